@@ -1,0 +1,60 @@
+using System;
+
+namespace Daldalio.Adaxes
+{
+	/// <summary>
+	/// Defines the class that holds version constants
+	/// </summary>
+	public class AdaxesVersions
+	{
+		/// <summary>
+		/// 2018.1 version (3.9)
+		/// </summary>
+        public static readonly Version Adaxes20181 = new Version(3, 9); //18.1
+
+		/// <summary>
+		/// 2019.1 version (3.11)
+		/// </summary>
+        public static readonly Version Adaxes20191 = new Version(3, 11); //19.1
+
+		/// <summary>
+		/// 2019.2 version (3.12)
+		/// </summary>
+        public static readonly Version Adaxes20192 = new Version(3, 12); //19.2
+
+		/// <summary>
+		/// 2020.1 version (3.13)
+		/// </summary>
+        public static readonly Version Adaxes20201 = new Version(3, 13); //20.1
+
+        /// <summary>
+        /// 2021.1 version (3.14)
+        /// </summary>
+        public static readonly Version Adaxes20211 = new Version(3, 14); //21.1
+
+        /// <summary>
+        /// 2022. 1 version (3.15)
+        /// </summary>
+        public static readonly Version Adaxes2022 = new Version(3, 15);
+        
+        /// <summary>
+        /// 2023. 2 version (3.16)
+        /// </summary>
+        public static readonly Version Adaxes20232 = new Version(3, 16);
+        
+        /// <summary>
+        /// 2024. 1 version (3.17)
+        /// </summary>
+        public static readonly Version Adaxes2024 = new Version(3, 17);
+        
+        /// <summary>
+        /// 2026. 1 version (3.18)
+        /// </summary>
+        public static readonly Version Adaxes20261 = new Version(3, 18);
+        
+        /// <summary>
+        /// 2026. 2 version (3.19)
+        /// </summary>
+        public static readonly Version Adaxes20262 = new Version(3, 19);
+	}
+}

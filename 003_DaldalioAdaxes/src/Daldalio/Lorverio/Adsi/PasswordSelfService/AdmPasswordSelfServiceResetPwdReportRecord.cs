@@ -1,0 +1,36 @@
+namespace Daldalio.Lorverio.Adsi.PasswordSelfService
+{
+    using System;
+
+    using Daldalio.Lorverio.Interop.Adsi.PasswordSelfService;
+
+    /// <summary>
+    /// Reset event record: adds whether the reset succeeded to the user, policy and host details.
+    /// </summary>
+    [Serializable]
+    public class AdmPasswordSelfServiceResetPwdReportRecord : AdmPasswordSelfServiceHostReportRecord,
+        IAdmPasswordSelfServiceResetPwdReportRecord
+    {
+        private bool isSuccessfull;
+
+        internal AdmPasswordSelfServiceResetPwdReportRecord(
+            DateTime eventDate,
+            PssReportUserInfo userInfo,
+            PssReportPolicyInfo enrollmentPolicyInfo,
+            PssReportHostInfo hostInfo,
+            bool isSuccessfull)
+            : base(eventDate, userInfo, enrollmentPolicyInfo, hostInfo)
+        {
+            this.isSuccessfull = isSuccessfull;
+        }
+
+        #region IAdmPasswordSelfServiceResetPwdReportRecord Members
+
+        public bool IsSuccessfull
+        {
+            get { return isSuccessfull; }
+        }
+
+        #endregion
+    }
+}

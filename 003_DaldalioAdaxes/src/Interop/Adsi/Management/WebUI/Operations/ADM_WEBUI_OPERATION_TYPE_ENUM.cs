@@ -1,0 +1,54 @@
+namespace Daldalio.Adaxes.Interop.Adsi.Management.WebUI.Operations
+{
+    using System.Runtime.InteropServices;
+
+    /// <summary>
+    /// COM clients see these as plain integers, so an existing member's number must never change.
+    /// Renumbering breaks callers built against the old values even when the names still match.
+    /// </summary>
+    [ComVisible(true)]
+    public enum ADM_WEBUI_OPERATION_TYPE_ENUM
+    {
+        /// <summary>
+        /// Zero is also the default of an unset field of this type, so such a field reads as VIEW.
+        /// </summary>
+        ADM_WEBUI_OPERATION_TYPE_VIEW = 0,
+        ADM_WEBUI_OPERATION_TYPE_ADD_MEMBERS = 1,
+        ADM_WEBUI_OPERATION_TYPE_ADD_TO_GROUP = 2,
+        ADM_WEBUI_OPERATION_TYPE_CHANGE_PASSWORD = 3,
+        ADM_WEBUI_OPERATION_TYPE_COPY = 4,
+        ADM_WEBUI_OPERATION_TYPE_CREATE = 5,
+        ADM_WEBUI_OPERATION_TYPE_CUSTOM = 6,
+        ADM_WEBUI_OPERATION_TYPE_DELETE = 7,
+        ADM_WEBUI_OPERATION_TYPE_DISABLE_ACCOUNT = 8,
+        ADM_WEBUI_OPERATION_TYPE_EDIT = 9,
+        ADM_WEBUI_OPERATION_TYPE_EDIT_USER_ADVANCED_PARAMETERS = 10,
+        ADM_WEBUI_OPERATION_TYPE_ENABLE_ACCOUNT = 11,
+        ADM_WEBUI_OPERATION_TYPE_EXCHANGE_TASKS = 12,
+        ADM_WEBUI_OPERATION_TYPE_EXPORT = 13,
+        ADM_WEBUI_OPERATION_TYPE_MOVE = 14,
+        ADM_WEBUI_OPERATION_TYPE_PRINT = 15,
+        /// <summary>
+        /// Numbers 16 and 17 are unassigned here.
+        /// </summary>
+        ADM_WEBUI_OPERATION_TYPE_RENAME = 18,
+        ADM_WEBUI_OPERATION_TYPE_RESET_ACCOUNT = 19,
+        ADM_WEBUI_OPERATION_TYPE_RESET_PASSWORD = 20,
+        ADM_WEBUI_OPERATION_TYPE_SEND_MAIL = 21,
+        ADM_WEBUI_OPERATION_TYPE_SEND_SMS = 22,
+        ADM_WEBUI_OPERATION_TYPE_UNLOCK_ACCOUNT = 23,
+        ADM_WEBUI_OPERATION_TYPE_RESTORE_DELETED_OBJECT = 24,
+        ADM_WEBUI_OPERATION_TYPE_ADD_TO_BASKET = 25,
+        ADM_WEBUI_OPERATION_TYPE_EXPORT_VCARD = 26,
+        ADM_WEBUI_OPERATION_TYPE_CREATE_MAILBOX = 27,
+        ADM_WEBUI_OPERATION_TYPE_MOVE_MAILBOX = 28,
+        ADM_WEBUI_OPERATION_TYPE_DELETE_MAILBOX = 29,
+        ADM_WEBUI_OPERATION_TYPE_ESTABLISH_EMAIL = 30,
+        ADM_WEBUI_OPERATION_TYPE_ESTABLISH_EMAIL_ON_GROUP = 31,
+        ADM_WEBUI_OPERATION_TYPE_DELETE_EMAIL = 32,
+        ADM_WEBUI_OPERATION_TYPE_EDIT_EXCHANGE_PROPERTIES = 33,
+        ADM_WEBUI_OPERATION_TYPE_CONVERT_TO_SHARED_MAILBOX = 34,
+        ADM_WEBUI_OPERATION_TYPE_CONVERT_TO_REGULAR_MAILBOX = 35,
+        ADM_WEBUI_OPERATION_TYPE_RESET_MULTIFACTOR_AUTHENTICATION = 36,
+    }
+}

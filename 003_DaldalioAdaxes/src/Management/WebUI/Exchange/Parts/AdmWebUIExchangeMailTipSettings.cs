@@ -1,0 +1,24 @@
+using System;
+using Daldalio.Adaxes.Interop.Adsi.Management.WebUI.Exchange;
+using System.Xml.Serialization;
+
+namespace Daldalio.Adaxes.Management.WebUI.Exchange.Parts
+{
+    /// <summary>
+    /// A single switch for showing MailTips. It is stored as the "enabled" attribute.
+    /// </summary>
+    [System.Serializable]
+    public class AdmWebUIExchangeMailTipSettings : IAdmWebUIExchangeMailTipSettings
+    {
+        #region IAdmWebUIExchangeMailTipSettings Members
+
+        [XmlAttribute("enabled")]
+        public bool Enabled
+        {
+            get;
+            set;
+        }
+
+        #endregion
+    }
+}

@@ -1,0 +1,12 @@
+namespace Daldalio.Adaxes.Models
+{
+	/// <summary>
+	/// Values are implicit from 0 and must keep the order of ADM_GROUPSCOPE_ENUM.
+	/// </summary>
+	public enum DirectoryGroupScope // ADM_GROUPSCOPE_ENUM
+	{
+		Local = 0,
+		Global,
+		Universal,
+	}
+}

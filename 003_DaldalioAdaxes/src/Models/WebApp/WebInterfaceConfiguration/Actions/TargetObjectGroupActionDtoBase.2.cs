@@ -1,0 +1,12 @@
+using Daldalio.Adaxes.Models.WebApp.WebInterfaceConfiguration.Actions.Utils;
+
+namespace Daldalio.Adaxes.Models.WebApp.WebInterfaceConfiguration.Actions
+{
+	/// <summary>
+	/// Adds a group choice on top of the target object selection.
+	/// </summary>
+	public abstract class TargetObjectGroupActionDtoBase : TargetObjectActionDtoBase
+	{
+		public TargetGroupSelectionDto GroupSelection { get; set; }
+	}
+}

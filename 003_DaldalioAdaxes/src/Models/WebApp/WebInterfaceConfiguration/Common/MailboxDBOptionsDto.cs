@@ -1,0 +1,11 @@
+using System;
+
+namespace Daldalio.Adaxes.Models.WebApp.WebInterfaceConfiguration.Common
+{
+	/// <summary>
+	/// Mailbox database options holding several database ids.
+	/// </summary>
+	public class MailboxDBOptionsDto : FieldOptionsDto<Guid[]>
+	{
+	}
+}

@@ -1,0 +1,164 @@
+using System;
+using System.Globalization;
+using System.IO;
+using System.Text;
+using Daldalio.Adaxes.Adsi.Resources;
+
+namespace Daldalio.Adaxes.Utils
+{
+    /// <summary>
+    ///  Offers a few simple implementations of the FNV-1 32-bit hashing algorithm
+    /// </summary>
+    public sealed class Fnv32
+    {
+        private const int HashOffset = unchecked((int)0x811c9dc5);
+        private const int HashPrime = 0x1000193;
+
+        public Fnv32()
+        {
+            Clear();
+        }
+
+        public Fnv32(string data)
+        {
+            ComputeHash(data);
+        }
+
+        public Fnv32(byte[] data)
+        {
+            ComputeHash(data);
+        }
+
+        public Fnv32(byte[] data, int offset, int count)
+        {
+            ComputeHash(data, offset, count);
+        }
+
+        public Fnv32(Stream stream)
+        {
+            ComputeHash(stream);
+        }
+
+        /// <summary>
+        ///  Gets the hash computed by the object
+        /// </summary>
+        public int Hash
+        {
+            get { return value; }
+        }
+
+        public void Clear()
+        {
+            value = HashOffset;
+        }
+
+        /// <summary>
+        ///  Computes the next hash value with the specified data
+        /// </summary>
+        /// <param name="data">data</param>
+        /// <param name="offset">offset in the data</param>
+        /// <param name="count">number of bytes</param>
+        /// <returns>current hash value</returns>
+        public int ComputeHash(byte[] data, int offset, int count)
+        {
+            if (data == null)
+            {
+                throw new ArgumentNullException("data");
+            }
+            if (offset < 0)
+            {
+                throw new ArgumentOutOfRangeException("offset",
+                                                      Strings.ErrorExpectedNonNegativeValue);
+            }
+            if ((count < 0) || (count > data.Length))
+            {
+                throw new ArgumentException(Strings.ErrorWrongElementsCount, "count");
+            }
+            if (data.Length - count < offset)
+            {
+                throw new ArgumentException(Strings.ErrorWrongOffset);
+            }
+            for (int i = 0; i < count; i++)
+            {
+                value *= HashPrime;
+                value ^= data[offset + i];
+            }
+            return value;
+        }
+
+        /// <summary>
+        ///  Computes the next hash value with the specified data
+        /// </summary>
+        /// <param name="data">data</param>
+        /// <returns>current hash value</returns>
+        public int ComputeHash(byte[] data)
+        {
+            if (data == null)
+            {
+                throw new ArgumentNullException("data");
+            }
+            return ComputeHash(data, 0, data.Length);
+        }
+
+        /// <summary>
+        ///  Computes the next hash value with the specified data
+        /// </summary>
+        /// <param name="data">data</param>
+        /// <returns>current hash value</returns>
+        public int ComputeHash(string data)
+        {
+            if (data == null)
+            {
+                throw new ArgumentNullException("data");
+            }
+            return ComputeHash(Encoding.UTF8.GetBytes(data));
+        }
+
+        /// <summary>
+        ///  Computes the next hash value with the specified data read from a stream
+        /// </summary>
+        /// <param name="stream">stream to read data</param>
+        /// <returns>current hash value</returns>
+        public int ComputeHash(Stream stream)
+        {
+            if (stream == null)
+            {
+                throw new ArgumentNullException("stream");
+            }
+            int read;
+            byte[] buffer = new byte[0x1000];
+            do
+            {
+                read = stream.Read(buffer, 0, buffer.Length);
+                if (read > 0)
+                {
+                    ComputeHash(buffer, 0, read);
+                }
+            } while (read > 0);
+
+            return value;
+        }
+
+        public static int GetHash(byte[] data)
+        {
+            return new Fnv32(data).Hash;
+        }
+
+        public static int GetHash(string data)
+        {
+            return new Fnv32(data).Hash;
+        }
+
+        public static int GetHash(Stream stream)
+        {
+            return new Fnv32(stream).Hash;
+        }
+
+        public override string ToString()
+        {
+            return "FNV32: " + value.ToString("X", CultureInfo.InvariantCulture);
+        }
+
+        private int value = HashOffset;
+    }
+}

@@ -1,0 +1,11 @@
+using System.Web;
+namespace Daldalio.Adaxes.Web.Common.AccessControl
+{
+  /// <summary>
+  /// Returns whether the request's signature verifies with the given public key.
+  /// </summary>
+  public interface IDigitalSignatureVerificator
+  {
+    bool Verify(HttpRequestBase request, RsaPublicKey key);
+  }
+}

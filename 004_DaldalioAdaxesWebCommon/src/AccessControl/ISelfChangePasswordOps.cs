@@ -1,0 +1,17 @@
+using System.Threading.Tasks;
+using Daldalio.Adaxes.Web.Common.Core;
+using Daldalio.Adaxes.Web.Common.Directory;
+
+namespace Daldalio.Adaxes.Web.Common.AccessControl
+{
+    /// <summary>
+    /// Operations with Adaxes web service related to self password change
+    /// </summary>
+    public interface ISelfChangePasswordOps
+    {
+        /// <summary>
+        /// Performs self change password operation
+        /// </summary>
+        Task<OperationResult> ChangePasswordAsync(SelfChangePasswordParameters parameters);
+    }
+}

@@ -1,0 +1,7 @@
+namespace Daldalio.Adaxes.Web.Common.ApplicationSettings
+{
+    public interface IAppSettingsProvider
+    {
+        AppSettings Current { get; }
+    }
+}

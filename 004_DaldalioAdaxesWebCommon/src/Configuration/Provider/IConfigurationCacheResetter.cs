@@ -1,0 +1,13 @@
+namespace Daldalio.Adaxes.Web.Common.Configuration.Provider
+{
+  /// <summary>
+    /// Resets configuration cache.
+    /// </summary>
+  public interface IConfigurationCacheResetter
+  {
+    /// <summary>
+    /// Resets configuration cache.
+    /// </summary>
+    void Reset();
+  }
+}

@@ -1,0 +1,13 @@
+namespace Daldalio.Adaxes.Web.Common.Core.ListView.Columns
+{
+    using Daldalio.Adaxes.CommonTypes;
+
+    public interface IListViewColumnAdapterProvider
+    {
+        /// <summary>
+        /// Registered factories are consulted by name in GetAdapter.
+        /// </summary>
+        void RegisterCustomColumnFactory(IListViewColumnAdapterFactory factory);
+        IListViewColumnAdapter GetAdapter(string columnName);
+    }
+}

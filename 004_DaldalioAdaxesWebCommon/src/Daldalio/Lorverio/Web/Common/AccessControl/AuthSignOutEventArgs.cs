@@ -1,0 +1,23 @@
+using System;
+
+using Daldalio.Lorverio.Adsi;
+
+namespace Daldalio.Lorverio.Web.Common.AccessControl
+{
+    /// <inheritdoc />
+    public class AuthSignOutEventArgs : EventArgs
+    {
+        /// <summary>
+        /// Set once at construction; handlers can read it but never replace it.
+        /// </summary>
+        private readonly Sid sid;
+
+        internal AuthSignOutEventArgs(Sid sid)
+        {
+            this.sid = sid;
+        }
+
+        /// <inheritdoc />
+        public Sid Sid { get { return sid; } }
+    }
+}

@@ -1,0 +1,35 @@
+namespace Daldalio.Adaxes.Web.Common.Directory.Exchange {
+	/// <summary>
+	/// Class that provides mail flow properties of Exchange 2007/2010/2013 mail-enabled object.
+	/// </summary>
+	public class ExchangeMailFlowParameters {
+		private ExchangeDeliveryOptions deliveryOptions;
+
+		/// <summary>
+		/// Each group may be null; the holder does no checks and creates no defaults.
+		/// </summary>
+		public ExchangeDeliveryOptions DeliveryOptions {
+			get { return deliveryOptions; }
+			set { deliveryOptions = value; }
+		}
+		private ExchangeMessageDeliveryRestrictions messageDeliveryRestrictions;
+
+		public ExchangeMessageDeliveryRestrictions MessageDeliveryRestrictions {
+			get { return messageDeliveryRestrictions; }
+			set { messageDeliveryRestrictions = value; }
+		}
+		private ExchangeMessageModeration messageModeration;
+
+		public ExchangeMessageModeration MessageModeration {
+			get { return messageModeration; }
+			set { messageModeration = value; }
+		}
+		private ExchangeMessageSizeRestrictions messageSizeRestrictions;
+
+		public ExchangeMessageSizeRestrictions MessageSizeRestrictions {
+			get { return messageSizeRestrictions; }
+			set { messageSizeRestrictions = value; }
+		}
+	
+	}
+}

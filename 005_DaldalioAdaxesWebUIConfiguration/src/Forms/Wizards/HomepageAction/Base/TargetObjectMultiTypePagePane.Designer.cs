@@ -1,0 +1,397 @@
+#pragma warning disable 420
+
+namespace Daldalio.Adaxes.Web.UI.Configuration.Forms.Wizards.HomepageAction.Base
+{
+    partial class TargetObjectMultiTypePagePane
+    {
+        /// <summary>
+        /// Required designer variable.
+        /// </summary>
+        private System.ComponentModel.IContainer components;
+
+        /// <summary> 
+        /// Clean up any resources being used.
+        /// </summary>
+        /// <param name="disposing">true if managed resources should be disposed; otherwise, false.</param>
+        protected override void Dispose(bool disposing)
+        {
+            if (disposing && (components != null))
+            {
+                components.Dispose();
+            }
+            base.Dispose(disposing);
+        }
+
+        #region Component Designer generated code
+
+        /// <summary> 
+        /// Required method for Designer support - do not modify 
+        /// the contents of this method with the code editor.
+        /// </summary>
+        private void InitializeComponent()
+        {
+            this.components = new System.ComponentModel.Container();
+            System.ComponentModel.ComponentResourceManager resources = new System.ComponentModel.ComponentResourceManager(typeof(TargetObjectMultiTypePagePane));
+            this.performOnCurrentUserRadioButton = new System.Windows.Forms.RadioButton();
+            this.viewSpecificADObjectRadioButton = new System.Windows.Forms.RadioButton();
+            this.performOnSelectedADObjectsRadioButton = new System.Windows.Forms.RadioButton();
+            this.viewSpecificADObjectPanel = new System.Windows.Forms.Panel();
+            this.viewSpecificADObjectExamplesLinkButton = new Daldalio.Adaxes.Web.UI.Configuration.Controls.ViewExamplesLinkButton();
+            this.viewSpecificADObjectTextBox = new Daldalio.Adaxes.Web.UI.Configuration.Controls.TextBoxWithDnValueRef(this.components);
+            this.viewSpecificADObjectLabel = new System.Windows.Forms.Label();
+            this.allowSelectingLocatedUnderOnlyCheckBox = new System.Windows.Forms.CheckBox();
+            this.performOnSelectedADObjectsGroupBox = new System.Windows.Forms.GroupBox();
+            this.performOnSelectedADObjectsPanel = new System.Windows.Forms.Panel();
+            this.allowSelectingOnlySpecificTypesCheckBox = new System.Windows.Forms.CheckBox();
+            this.allowSelectingLocatedUnderOnlyPanel = new System.Windows.Forms.Panel();
+            this.specificOUExamplesLinkButton = new Daldalio.Adaxes.Web.UI.Configuration.Controls.ViewExamplesLinkButton();
+            this.specificOUTextBox = new Daldalio.Adaxes.Web.UI.Configuration.Controls.TextBoxWithDnValueRef(this.components);
+            this.specificOULabel = new System.Windows.Forms.Label();
+            this.allowSelectingOnlySpecificTypesPanel = new System.Windows.Forms.Panel();
+            this.otListViewPanel = new System.Windows.Forms.Panel();
+            this.otListView = new System.Windows.Forms.ListView();
+            this.otImageList = new System.Windows.Forms.ImageList(this.components);
+            this.allowSelectingOnlySpecificTypesOtherButton = new System.Windows.Forms.Button();
+            this.allowSelectingOnlySpecificTypesLabel = new System.Windows.Forms.Label();
+            this.allowMultipeSelectionLabel = new System.Windows.Forms.Label();
+            this.allowMultipeSelectionCheckBox = new System.Windows.Forms.CheckBox();
+            this.allowSelectingObjectsMatchingFilterCheckBox = new System.Windows.Forms.CheckBox();
+            this.allowPendingDisplayLabel = new System.Windows.Forms.Label();
+            this.allowPendingDisplayCheckBox = new System.Windows.Forms.CheckBox();
+            this.allowSelectingObjectsMatchingFilterPanel = new System.Windows.Forms.Panel();
+            this.viewExamplesLinkButton1 = new Daldalio.Adaxes.Web.UI.Configuration.Controls.ViewExamplesLinkButton();
+            this.specificLDAPFilterTextBox = new Daldalio.Adaxes.Web.UI.Configuration.Controls.TextBoxWithValueRef(this.components);
+            this.specificLDAPFilterLabel = new System.Windows.Forms.Label();
+            this.performOnCurrentUserLabel = new System.Windows.Forms.Label();
+            this.toolTip = new System.Windows.Forms.ToolTip(this.components);
+            this.viewSpecificADObjectPanel.SuspendLayout();
+            this.performOnSelectedADObjectsGroupBox.SuspendLayout();
+            this.performOnSelectedADObjectsPanel.SuspendLayout();
+            this.allowSelectingLocatedUnderOnlyPanel.SuspendLayout();
+            this.allowSelectingOnlySpecificTypesPanel.SuspendLayout();
+            this.otListViewPanel.SuspendLayout();
+            this.allowSelectingObjectsMatchingFilterPanel.SuspendLayout();
+            this.SuspendLayout();
+            // 
+            // performOnCurrentUserRadioButton
+            // 
+            resources.ApplyResources(this.performOnCurrentUserRadioButton, "performOnCurrentUserRadioButton");
+            this.performOnCurrentUserRadioButton.Name = "performOnCurrentUserRadioButton";
+            this.performOnCurrentUserRadioButton.TabStop = true;
+            this.toolTip.SetToolTip(this.performOnCurrentUserRadioButton, resources.GetString("performOnCurrentUserRadioButton.ToolTip"));
+            this.performOnCurrentUserRadioButton.UseVisualStyleBackColor = true;
+            this.performOnCurrentUserRadioButton.Click += new System.EventHandler(this.UpdateControlsEvent);
+            // 
+            // viewSpecificADObjectRadioButton
+            // 
+            resources.ApplyResources(this.viewSpecificADObjectRadioButton, "viewSpecificADObjectRadioButton");
+            this.viewSpecificADObjectRadioButton.Name = "viewSpecificADObjectRadioButton";
+            this.viewSpecificADObjectRadioButton.TabStop = true;
+            this.toolTip.SetToolTip(this.viewSpecificADObjectRadioButton, resources.GetString("viewSpecificADObjectRadioButton.ToolTip"));
+            this.viewSpecificADObjectRadioButton.UseVisualStyleBackColor = true;
+            this.viewSpecificADObjectRadioButton.Click += new System.EventHandler(this.UpdateControlsEvent);
+            // 
+            // performOnSelectedADObjectsRadioButton
+            // 
+            resources.ApplyResources(this.performOnSelectedADObjectsRadioButton, "performOnSelectedADObjectsRadioButton");
+            this.performOnSelectedADObjectsRadioButton.Name = "performOnSelectedADObjectsRadioButton";
+            this.performOnSelectedADObjectsRadioButton.TabStop = true;
+            this.toolTip.SetToolTip(this.performOnSelectedADObjectsRadioButton, resources.GetString("performOnSelectedADObjectsRadioButton.ToolTip"));
+            this.performOnSelectedADObjectsRadioButton.UseVisualStyleBackColor = true;
+            this.performOnSelectedADObjectsRadioButton.Click += new System.EventHandler(this.UpdateControlsEvent);
+            // 
+            // viewSpecificADObjectPanel
+            // 
+            resources.ApplyResources(this.viewSpecificADObjectPanel, "viewSpecificADObjectPanel");
+            this.viewSpecificADObjectPanel.Controls.Add(this.viewSpecificADObjectExamplesLinkButton);
+            this.viewSpecificADObjectPanel.Controls.Add(this.viewSpecificADObjectTextBox);
+            this.viewSpecificADObjectPanel.Controls.Add(this.viewSpecificADObjectLabel);
+            this.viewSpecificADObjectPanel.Name = "viewSpecificADObjectPanel";
+            this.toolTip.SetToolTip(this.viewSpecificADObjectPanel, resources.GetString("viewSpecificADObjectPanel.ToolTip"));
+            // 
+            // viewSpecificADObjectExamplesLinkButton
+            // 
+            resources.ApplyResources(this.viewSpecificADObjectExamplesLinkButton, "viewSpecificADObjectExamplesLinkButton");
+            this.viewSpecificADObjectExamplesLinkButton.LinkColor = System.Drawing.Color.FromArgb(((int)(((byte)(100)))), ((int)(((byte)(139)))), ((int)(((byte)(203)))));
+            this.viewSpecificADObjectExamplesLinkButton.Name = "viewSpecificADObjectExamplesLinkButton";
+            this.viewSpecificADObjectExamplesLinkButton.TabStop = true;
+            this.toolTip.SetToolTip(this.viewSpecificADObjectExamplesLinkButton, resources.GetString("viewSpecificADObjectExamplesLinkButton.ToolTip"));
+            // 
+            // viewSpecificADObjectTextBox
+            // 
+            resources.ApplyResources(this.viewSpecificADObjectTextBox, "viewSpecificADObjectTextBox");
+            this.viewSpecificADObjectTextBox.Name = "viewSpecificADObjectTextBox";
+            this.viewSpecificADObjectTextBox.ServiceSchema = null;
+            this.viewSpecificADObjectTextBox.TabStop = true;
+            this.toolTip.SetToolTip(this.viewSpecificADObjectTextBox, resources.GetString("viewSpecificADObjectTextBox.ToolTip"));
+            // 
+            // viewSpecificADObjectLabel
+            // 
+            resources.ApplyResources(this.viewSpecificADObjectLabel, "viewSpecificADObjectLabel");
+            this.viewSpecificADObjectLabel.Name = "viewSpecificADObjectLabel";
+            this.toolTip.SetToolTip(this.viewSpecificADObjectLabel, resources.GetString("viewSpecificADObjectLabel.ToolTip"));
+            // 
+            // allowSelectingLocatedUnderOnlyCheckBox
+            // 
+            resources.ApplyResources(this.allowSelectingLocatedUnderOnlyCheckBox, "allowSelectingLocatedUnderOnlyCheckBox");
+            this.allowSelectingLocatedUnderOnlyCheckBox.Name = "allowSelectingLocatedUnderOnlyCheckBox";
+            this.toolTip.SetToolTip(this.allowSelectingLocatedUnderOnlyCheckBox, resources.GetString("allowSelectingLocatedUnderOnlyCheckBox.ToolTip"));
+            this.allowSelectingLocatedUnderOnlyCheckBox.UseVisualStyleBackColor = true;
+            this.allowSelectingLocatedUnderOnlyCheckBox.Click += new System.EventHandler(this.UpdateControlsEvent);
+            // 
+            // performOnSelectedADObjectsGroupBox
+            // 
+            resources.ApplyResources(this.performOnSelectedADObjectsGroupBox, "performOnSelectedADObjectsGroupBox");
+            this.performOnSelectedADObjectsGroupBox.Controls.Add(this.performOnSelectedADObjectsPanel);
+            this.performOnSelectedADObjectsGroupBox.Name = "performOnSelectedADObjectsGroupBox";
+            this.performOnSelectedADObjectsGroupBox.TabStop = false;
+            this.toolTip.SetToolTip(this.performOnSelectedADObjectsGroupBox, resources.GetString("performOnSelectedADObjectsGroupBox.ToolTip"));
+            // 
+            // performOnSelectedADObjectsPanel
+            // 
+            resources.ApplyResources(this.performOnSelectedADObjectsPanel, "performOnSelectedADObjectsPanel");
+            this.performOnSelectedADObjectsPanel.Controls.Add(this.allowSelectingOnlySpecificTypesCheckBox);
+            this.performOnSelectedADObjectsPanel.Controls.Add(this.allowSelectingLocatedUnderOnlyPanel);
+            this.performOnSelectedADObjectsPanel.Controls.Add(this.allowSelectingOnlySpecificTypesPanel);
+            this.performOnSelectedADObjectsPanel.Controls.Add(this.allowMultipeSelectionLabel);
+            this.performOnSelectedADObjectsPanel.Controls.Add(this.allowMultipeSelectionCheckBox);
+            this.performOnSelectedADObjectsPanel.Controls.Add(this.allowSelectingObjectsMatchingFilterCheckBox);
+            this.performOnSelectedADObjectsPanel.Controls.Add(this.allowPendingDisplayLabel);
+            this.performOnSelectedADObjectsPanel.Controls.Add(this.allowPendingDisplayCheckBox);
+            this.performOnSelectedADObjectsPanel.Controls.Add(this.allowSelectingObjectsMatchingFilterPanel);
+            this.performOnSelectedADObjectsPanel.Controls.Add(this.allowSelectingLocatedUnderOnlyCheckBox);
+            this.performOnSelectedADObjectsPanel.Name = "performOnSelectedADObjectsPanel";
+            this.toolTip.SetToolTip(this.performOnSelectedADObjectsPanel, resources.GetString("performOnSelectedADObjectsPanel.ToolTip"));
+            // 
+            // allowSelectingOnlySpecificTypesCheckBox
+            // 
+            resources.ApplyResources(this.allowSelectingOnlySpecificTypesCheckBox, "allowSelectingOnlySpecificTypesCheckBox");
+            this.allowSelectingOnlySpecificTypesCheckBox.Name = "allowSelectingOnlySpecificTypesCheckBox";
+            this.toolTip.SetToolTip(this.allowSelectingOnlySpecificTypesCheckBox, resources.GetString("allowSelectingOnlySpecificTypesCheckBox.ToolTip"));
+            this.allowSelectingOnlySpecificTypesCheckBox.UseVisualStyleBackColor = true;
+            this.allowSelectingOnlySpecificTypesCheckBox.CheckedChanged += new System.EventHandler(this.UpdateControlsEvent);
+            // 
+            // allowSelectingLocatedUnderOnlyPanel
+            // 
+            resources.ApplyResources(this.allowSelectingLocatedUnderOnlyPanel, "allowSelectingLocatedUnderOnlyPanel");
+            this.allowSelectingLocatedUnderOnlyPanel.Controls.Add(this.specificOUExamplesLinkButton);
+            this.allowSelectingLocatedUnderOnlyPanel.Controls.Add(this.specificOUTextBox);
+            this.allowSelectingLocatedUnderOnlyPanel.Controls.Add(this.specificOULabel);
+            this.allowSelectingLocatedUnderOnlyPanel.Name = "allowSelectingLocatedUnderOnlyPanel";
+            this.toolTip.SetToolTip(this.allowSelectingLocatedUnderOnlyPanel, resources.GetString("allowSelectingLocatedUnderOnlyPanel.ToolTip"));
+            // 
+            // specificOUExamplesLinkButton
+            // 
+            resources.ApplyResources(this.specificOUExamplesLinkButton, "specificOUExamplesLinkButton");
+            this.specificOUExamplesLinkButton.LinkColor = System.Drawing.Color.FromArgb(((int)(((byte)(100)))), ((int)(((byte)(139)))), ((int)(((byte)(203)))));
+            this.specificOUExamplesLinkButton.Name = "specificOUExamplesLinkButton";
+            this.specificOUExamplesLinkButton.TabStop = true;
+            this.toolTip.SetToolTip(this.specificOUExamplesLinkButton, resources.GetString("specificOUExamplesLinkButton.ToolTip"));
+            // 
+            // specificOUTextBox
+            // 
+            resources.ApplyResources(this.specificOUTextBox, "specificOUTextBox");
+            this.specificOUTextBox.Name = "specificOUTextBox";
+            this.specificOUTextBox.ServiceSchema = null;
+            this.toolTip.SetToolTip(this.specificOUTextBox, resources.GetString("specificOUTextBox.ToolTip"));
+            // 
+            // specificOULabel
+            // 
+            resources.ApplyResources(this.specificOULabel, "specificOULabel");
+            this.specificOULabel.Name = "specificOULabel";
+            this.toolTip.SetToolTip(this.specificOULabel, resources.GetString("specificOULabel.ToolTip"));
+            // 
+            // allowSelectingOnlySpecificTypesPanel
+            // 
+            resources.ApplyResources(this.allowSelectingOnlySpecificTypesPanel, "allowSelectingOnlySpecificTypesPanel");
+            this.allowSelectingOnlySpecificTypesPanel.Controls.Add(this.otListViewPanel);
+            this.allowSelectingOnlySpecificTypesPanel.Controls.Add(this.allowSelectingOnlySpecificTypesOtherButton);
+            this.allowSelectingOnlySpecificTypesPanel.Controls.Add(this.allowSelectingOnlySpecificTypesLabel);
+            this.allowSelectingOnlySpecificTypesPanel.Name = "allowSelectingOnlySpecificTypesPanel";
+            this.toolTip.SetToolTip(this.allowSelectingOnlySpecificTypesPanel, resources.GetString("allowSelectingOnlySpecificTypesPanel.ToolTip"));
+            // 
+            // otListViewPanel
+            // 
+            resources.ApplyResources(this.otListViewPanel, "otListViewPanel");
+            this.otListViewPanel.BorderStyle = System.Windows.Forms.BorderStyle.Fixed3D;
+            this.otListViewPanel.Controls.Add(this.otListView);
+            this.otListViewPanel.Name = "otListViewPanel";
+            this.toolTip.SetToolTip(this.otListViewPanel, resources.GetString("otListViewPanel.ToolTip"));
+            // 
+            // otListView
+            // 
+            resources.ApplyResources(this.otListView, "otListView");
+            this.otListView.Activation = System.Windows.Forms.ItemActivation.OneClick;
+            this.otListView.BorderStyle = System.Windows.Forms.BorderStyle.None;
+            this.otListView.CheckBoxes = true;
+            this.otListView.HeaderStyle = System.Windows.Forms.ColumnHeaderStyle.None;
+            this.otListView.Items.AddRange(new System.Windows.Forms.ListViewItem[] {
+            ((System.Windows.Forms.ListViewItem)(resources.GetObject("otListView.Items"))),
+            ((System.Windows.Forms.ListViewItem)(resources.GetObject("otListView.Items1"))),
+            ((System.Windows.Forms.ListViewItem)(resources.GetObject("otListView.Items2"))),
+            ((System.Windows.Forms.ListViewItem)(resources.GetObject("otListView.Items3")))});
+            this.otListView.Name = "otListView";
+            this.otListView.ShowGroups = false;
+            this.otListView.SmallImageList = this.otImageList;
+            this.otListView.TileSize = new System.Drawing.Size(250, 30);
+            this.toolTip.SetToolTip(this.otListView, resources.GetString("otListView.ToolTip"));
+            this.otListView.UseCompatibleStateImageBehavior = false;
+            this.otListView.View = System.Windows.Forms.View.SmallIcon;
+            // 
+            // otImageList
+            // 
+            this.otImageList.ColorDepth = System.Windows.Forms.ColorDepth.Depth8Bit;
+            resources.ApplyResources(this.otImageList, "otImageList");
+            this.otImageList.TransparentColor = System.Drawing.Color.Transparent;
+            // 
+            // allowSelectingOnlySpecificTypesOtherButton
+            // 
+            resources.ApplyResources(this.allowSelectingOnlySpecificTypesOtherButton, "allowSelectingOnlySpecificTypesOtherButton");
+            this.allowSelectingOnlySpecificTypesOtherButton.Name = "allowSelectingOnlySpecificTypesOtherButton";
+            this.toolTip.SetToolTip(this.allowSelectingOnlySpecificTypesOtherButton, resources.GetString("allowSelectingOnlySpecificTypesOtherButton.ToolTip"));
+            this.allowSelectingOnlySpecificTypesOtherButton.UseVisualStyleBackColor = true;
+            this.allowSelectingOnlySpecificTypesOtherButton.Click += new System.EventHandler(this.allowSelectingOnlySpecificTypesOtherButton_Click);
+            // 
+            // allowSelectingOnlySpecificTypesLabel
+            // 
+            resources.ApplyResources(this.allowSelectingOnlySpecificTypesLabel, "allowSelectingOnlySpecificTypesLabel");
+            this.allowSelectingOnlySpecificTypesLabel.Name = "allowSelectingOnlySpecificTypesLabel";
+            this.toolTip.SetToolTip(this.allowSelectingOnlySpecificTypesLabel, resources.GetString("allowSelectingOnlySpecificTypesLabel.ToolTip"));
+            // 
+            // allowMultipeSelectionLabel
+            // 
+            resources.ApplyResources(this.allowMultipeSelectionLabel, "allowMultipeSelectionLabel");
+            this.allowMultipeSelectionLabel.ForeColor = System.Drawing.SystemColors.GrayText;
+            this.allowMultipeSelectionLabel.Name = "allowMultipeSelectionLabel";
+            this.toolTip.SetToolTip(this.allowMultipeSelectionLabel, resources.GetString("allowMultipeSelectionLabel.ToolTip"));
+            // 
+            // allowMultipeSelectionCheckBox
+            // 
+            resources.ApplyResources(this.allowMultipeSelectionCheckBox, "allowMultipeSelectionCheckBox");
+            this.allowMultipeSelectionCheckBox.Name = "allowMultipeSelectionCheckBox";
+            this.toolTip.SetToolTip(this.allowMultipeSelectionCheckBox, resources.GetString("allowMultipeSelectionCheckBox.ToolTip"));
+            this.allowMultipeSelectionCheckBox.UseVisualStyleBackColor = true;
+            // 
+            // allowSelectingObjectsMatchingFilterCheckBox
+            // 
+            resources.ApplyResources(this.allowSelectingObjectsMatchingFilterCheckBox, "allowSelectingObjectsMatchingFilterCheckBox");
+            this.allowSelectingObjectsMatchingFilterCheckBox.Name = "allowSelectingObjectsMatchingFilterCheckBox";
+            this.toolTip.SetToolTip(this.allowSelectingObjectsMatchingFilterCheckBox, resources.GetString("allowSelectingObjectsMatchingFilterCheckBox.ToolTip"));
+            this.allowSelectingObjectsMatchingFilterCheckBox.UseVisualStyleBackColor = true;
+            this.allowSelectingObjectsMatchingFilterCheckBox.Click += new System.EventHandler(this.UpdateControlsEvent);
+            // 
+            // allowPendingDisplayLabel
+            // 
+            resources.ApplyResources(this.allowPendingDisplayLabel, "allowPendingDisplayLabel");
+            this.allowPendingDisplayLabel.ForeColor = System.Drawing.SystemColors.GrayText;
+            this.allowPendingDisplayLabel.Name = "allowPendingDisplayLabel";
+            this.toolTip.SetToolTip(this.allowPendingDisplayLabel, resources.GetString("allowPendingDisplayLabel.ToolTip"));
+            // 
+            // allowPendingDisplayCheckBox
+            // 
+            resources.ApplyResources(this.allowPendingDisplayCheckBox, "allowPendingDisplayCheckBox");
+            this.allowPendingDisplayCheckBox.Name = "allowPendingDisplayCheckBox";
+            this.toolTip.SetToolTip(this.allowPendingDisplayCheckBox, resources.GetString("allowPendingDisplayCheckBox.ToolTip"));
+            this.allowPendingDisplayCheckBox.UseVisualStyleBackColor = true;
+            // 
+            // allowSelectingObjectsMatchingFilterPanel
+            // 
+            resources.ApplyResources(this.allowSelectingObjectsMatchingFilterPanel, "allowSelectingObjectsMatchingFilterPanel");
+            this.allowSelectingObjectsMatchingFilterPanel.Controls.Add(this.viewExamplesLinkButton1);
+            this.allowSelectingObjectsMatchingFilterPanel.Controls.Add(this.specificLDAPFilterTextBox);
+            this.allowSelectingObjectsMatchingFilterPanel.Controls.Add(this.specificLDAPFilterLabel);
+            this.allowSelectingObjectsMatchingFilterPanel.Name = "allowSelectingObjectsMatchingFilterPanel";
+            this.toolTip.SetToolTip(this.allowSelectingObjectsMatchingFilterPanel, resources.GetString("allowSelectingObjectsMatchingFilterPanel.ToolTip"));
+            // 
+            // viewExamplesLinkButton1
+            // 
+            resources.ApplyResources(this.viewExamplesLinkButton1, "viewExamplesLinkButton1");
+            this.viewExamplesLinkButton1.LinkColor = System.Drawing.Color.FromArgb(((int)(((byte)(100)))), ((int)(((byte)(139)))), ((int)(((byte)(203)))));
+            this.viewExamplesLinkButton1.Name = "viewExamplesLinkButton1";
+            this.viewExamplesLinkButton1.TabStop = true;
+            this.toolTip.SetToolTip(this.viewExamplesLinkButton1, resources.GetString("viewExamplesLinkButton1.ToolTip"));
+            // 
+            // specificLDAPFilterTextBox
+            // 
+            resources.ApplyResources(this.specificLDAPFilterTextBox, "specificLDAPFilterTextBox");
+            this.specificLDAPFilterTextBox.Name = "specificLDAPFilterTextBox";
+            this.specificLDAPFilterTextBox.ServiceSchema = null;
+            this.toolTip.SetToolTip(this.specificLDAPFilterTextBox, resources.GetString("specificLDAPFilterTextBox.ToolTip"));
+            // 
+            // specificLDAPFilterLabel
+            // 
+            resources.ApplyResources(this.specificLDAPFilterLabel, "specificLDAPFilterLabel");
+            this.specificLDAPFilterLabel.Name = "specificLDAPFilterLabel";
+            this.toolTip.SetToolTip(this.specificLDAPFilterLabel, resources.GetString("specificLDAPFilterLabel.ToolTip"));
+            // 
+            // performOnCurrentUserLabel
+            // 
+            resources.ApplyResources(this.performOnCurrentUserLabel, "performOnCurrentUserLabel");
+            this.performOnCurrentUserLabel.ForeColor = System.Drawing.SystemColors.GrayText;
+            this.performOnCurrentUserLabel.Name = "performOnCurrentUserLabel";
+            this.toolTip.SetToolTip(this.performOnCurrentUserLabel, resources.GetString("performOnCurrentUserLabel.ToolTip"));
+            // 
+            // TargetObjectMultiTypePagePane
+            // 
+            resources.ApplyResources(this, "$this");
+            this.AutoScaleMode = System.Windows.Forms.AutoScaleMode.Font;
+            this.Controls.Add(this.performOnCurrentUserLabel);
+            this.Controls.Add(this.performOnSelectedADObjectsRadioButton);
+            this.Controls.Add(this.performOnSelectedADObjectsGroupBox);
+            this.Controls.Add(this.viewSpecificADObjectRadioButton);
+            this.Controls.Add(this.performOnCurrentUserRadioButton);
+            this.Controls.Add(this.viewSpecificADObjectPanel);
+            this.Name = "TargetObjectMultiTypePagePane";
+            this.toolTip.SetToolTip(this, resources.GetString("$this.ToolTip"));
+            this.viewSpecificADObjectPanel.ResumeLayout(false);
+            this.viewSpecificADObjectPanel.PerformLayout();
+            this.performOnSelectedADObjectsGroupBox.ResumeLayout(false);
+            this.performOnSelectedADObjectsPanel.ResumeLayout(false);
+            this.performOnSelectedADObjectsPanel.PerformLayout();
+            this.allowSelectingLocatedUnderOnlyPanel.ResumeLayout(false);
+            this.allowSelectingLocatedUnderOnlyPanel.PerformLayout();
+            this.allowSelectingOnlySpecificTypesPanel.ResumeLayout(false);
+            this.allowSelectingOnlySpecificTypesPanel.PerformLayout();
+            this.otListViewPanel.ResumeLayout(false);
+            this.allowSelectingObjectsMatchingFilterPanel.ResumeLayout(false);
+            this.allowSelectingObjectsMatchingFilterPanel.PerformLayout();
+            this.ResumeLayout(false);
+            this.PerformLayout();
+        }
+
+        #endregion
+
+        private System.Windows.Forms.RadioButton performOnCurrentUserRadioButton;
+        private System.Windows.Forms.RadioButton viewSpecificADObjectRadioButton;
+        private System.Windows.Forms.RadioButton performOnSelectedADObjectsRadioButton;
+        private System.Windows.Forms.CheckBox allowSelectingLocatedUnderOnlyCheckBox;
+        private System.Windows.Forms.Panel viewSpecificADObjectPanel;
+        private Controls.TextBoxWithDnValueRef viewSpecificADObjectTextBox;
+        private System.Windows.Forms.Label viewSpecificADObjectLabel;
+        private System.Windows.Forms.GroupBox performOnSelectedADObjectsGroupBox;
+        private System.Windows.Forms.Panel performOnSelectedADObjectsPanel;
+        private System.Windows.Forms.Panel allowSelectingLocatedUnderOnlyPanel;
+        private Controls.TextBoxWithDnValueRef specificOUTextBox;
+        private System.Windows.Forms.Label specificOULabel;
+        private System.Windows.Forms.Label allowPendingDisplayLabel;
+        private System.Windows.Forms.CheckBox allowPendingDisplayCheckBox;
+        private System.Windows.Forms.Panel allowSelectingObjectsMatchingFilterPanel;
+        private Controls.TextBoxWithValueRef specificLDAPFilterTextBox;
+        private System.Windows.Forms.Label specificLDAPFilterLabel;
+        private System.Windows.Forms.CheckBox allowSelectingObjectsMatchingFilterCheckBox;
+        private Controls.ViewExamplesLinkButton specificOUExamplesLinkButton;
+        private Controls.ViewExamplesLinkButton viewSpecificADObjectExamplesLinkButton;
+        private System.Windows.Forms.CheckBox allowMultipeSelectionCheckBox;
+        private System.Windows.Forms.Label allowMultipeSelectionLabel;
+        private System.Windows.Forms.Label performOnCurrentUserLabel;
+        private System.Windows.Forms.ToolTip toolTip;
+        private Controls.ViewExamplesLinkButton viewExamplesLinkButton1;
+        private System.Windows.Forms.CheckBox allowSelectingOnlySpecificTypesCheckBox;
+        private System.Windows.Forms.Panel allowSelectingOnlySpecificTypesPanel;
+        private System.Windows.Forms.Label allowSelectingOnlySpecificTypesLabel;
+        private System.Windows.Forms.Button allowSelectingOnlySpecificTypesOtherButton;
+        private System.Windows.Forms.ListView otListView;
+        private System.Windows.Forms.ImageList otImageList;
+        private System.Windows.Forms.Panel otListViewPanel;
+    }
+}

@@ -1,0 +1,79 @@
+using System;
+using System.Globalization;
+using System.Windows.Forms;
+using Daldalio.Adaxes.Ldap;
+using Daldalio.Adaxes.Utils.ValueReferences;
+using Daldalio.Adaxes.Web.UI.Configuration.Resources;
+using Daldalio.Adaxes.Web.UI.Configuration.Utils;
+using Strings = Daldalio.Adaxes.Web.UI.Configuration.Resources.Strings;
+
+namespace Daldalio.Adaxes.Web.UI.Configuration.Forms.Wizards.HomePageAction
+{
+	/// <summary>
+	/// Validator of DN editors.
+	/// </summary>
+	internal class DNEditorValidator
+	{
+		/// <summary>
+		/// Validates DN editor.
+		/// </summary>
+		/// <param name="editor">The editor.</param>
+		/// <param name="emptyDNErrorMessage">The empty DN error message.</param>
+		/// <returns></returns>
+		public static bool Validate(TextBox editor, string emptyDNErrorMessage)
+		{
+			// Text made only of whitespace counts as empty.
+			if (String.IsNullOrEmpty(editor.Text.Trim()))
+			{
+				BalloonHelper.ShowBalloon(editor, ToolTipIcon.Error, Strings.UnspecifiedParameter, emptyDNErrorMessage);
+				return false;
+			}
+
+			// Checks run in order: empty text, then invalid references, then DN syntax. Each
+			// failure shows a balloon on the editor and returns false.
+			var expression = new ValueReferenceExpression(editor.Text);
+
+			if (expression.InvalidReferences.Count > 0)
+			{
+				// Only the first invalid reference is reported.
+				BalloonHelper.ShowBalloon(editor, ToolTipIcon.Error, Strings.InvalidExpression,
+					String.Format(CultureInfo.CurrentCulture, Strings.ValueReferenceErrorTemplate, expression.InvalidReferences[0]));
+				return false;
+			}
+
+			if (expression.FindAllValueReferences().Count > 0)
+			{
+				//value references cannot be validated, skipping
+				return true;
+			}
+
+			// The parsed DN is thrown away; building it only checks the syntax of the untrimmed
+			// text.
+			try
+			{
+				new DN(editor.Text);
+			}
+			catch (InvalidDNException)
+			{
+				BalloonHelper.ShowBalloon(editor, ToolTipIcon.Error, Strings.InvalidValue, Strings.InvalidDN);
+				return false;
+			}
+
+			return true;
+		}
+
+		/// <summary>
+		/// Determines whether the text in the specified editor contains value references.
+		/// </summary>
+		/// <param name="editor">The editor.</param>
+		/// <returns>
+		/// 	<c>true</c> if text contains value references; otherwise, <c>false</c>.
+		/// </returns>
+		public static bool ContainsValueReferences(TextBox editor)
+		{
+			// Invalid references are not checked here; only valid ones are counted.
+			var expression = new ValueReferenceExpression(editor.Text);
+			return expression.FindAllValueReferences().Count > 0;
+		}
+	}
+}

@@ -1,0 +1,11 @@
+#nullable enable
+namespace Daldalio.Adaxes.CommandPipeline;
+
+/// <summary>
+/// Tells whether a command came from a client or from the service itself.
+/// </summary>
+public enum CommandSender
+{
+    Client,
+    Service
+}

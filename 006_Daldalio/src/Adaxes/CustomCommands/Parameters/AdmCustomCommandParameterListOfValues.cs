@@ -1,0 +1,25 @@
+using System.Runtime.InteropServices;
+using Daldalio.Adaxes.Interop.Adsi.CustomCommands;
+using Daldalio.Adaxes.Interop.Adsi.Parameters;
+using Daldalio.Adaxes.Parameters;
+using Daldalio.Adaxes.Resources;
+using Daldalio.Adaxes.Interop.Adsi;
+using Daldalio.Adaxes.Adsi;
+
+namespace Daldalio.Adaxes.CustomCommands.Parameters
+{
+  /// <summary>
+  /// List-of-values parameter whose value references resolve against the command's target object.
+  /// </summary>
+  [ComVisible(true)]
+  public class AdmCustomCommandParameterListOfValues : AdmParameterListOfValues, IAdmCustomCommandParameter
+  {
+    #region IAdmCustomCommandParameter Members
+
+    public IAdmCustomCommandParameter ResolveValueReferences(Interop.Adsi.IAdmTop targetObjectArg, out string[] warningsArg)
+    {
+      return CustomCommandParameterHelper.ResolveValueReferences(this, targetObjectArg, out warningsArg);
+    }
+    #endregion
+  }
+}

@@ -1,0 +1,51 @@
+using System;
+using Daldalio.Adaxes.Adsi.Resources;
+using Daldalio.Adaxes.Interop.Adsi.Parameters;
+using Daldalio.Adaxes.Parameters;
+
+namespace Daldalio.Adaxes.CustomCommands.Parameters
+{
+  /// <summary>
+  /// Parameters for command.
+  /// </summary>
+  class CustomCommandParameters : AdmParameterList
+  {
+    #region extended list
+
+    public override IAdmParameter CreateParameter(ADM_PARAMETERTYPE_ENUM type)
+    {
+      return Create(type);
+    }
+
+    /// <summary>
+    /// Maps each parameter type to its custom command variant; unsupported types throw
+    /// ArgumentOutOfRangeException.
+    /// </summary>
+    public static IAdmParameter Create(ADM_PARAMETERTYPE_ENUM type)
+    {
+      switch (type)
+      {
+        case ADM_PARAMETERTYPE_ENUM.PARAM_TYPE_CHECK:
+          return new AdmCustomCommandParameterCheck();
+        case ADM_PARAMETERTYPE_ENUM.PARAM_TYPE_TEXT:
+        // Lowercase text shares the plain text parameter class.
+        case ADM_PARAMETERTYPE_ENUM.PARAM_TYPE_LCASE_TEXT:
+          return new AdmCustomCommandParameterText();
+        case ADM_PARAMETERTYPE_ENUM.PARAM_TYPE_DATE_TIME:
+          return new AdmCustomCommandParameterDateTime();
+        case ADM_PARAMETERTYPE_ENUM.PARAM_TYPE_LIST_OF_VALUES:
+          return new AdmCustomCommandParameterListOfValues();
+        case ADM_PARAMETERTYPE_ENUM.PARAM_TYPE_CHECK_LIST:
+          return new AdmCustomCommandParameterCheckList();
+        case ADM_PARAMETERTYPE_ENUM.PARAM_TYPE_DIRECTORY_OBJECT:
+          return new AdmCustomCommandParameterDirectoryObject();
+        case ADM_PARAMETERTYPE_ENUM.PARAM_TYPE_PROPERTY_NAME:
+          return new AdmCustomCommandParameterPropertyName();
+        default:
+          throw new ArgumentOutOfRangeException("type", ParameterStrings.ErrorNotSupportedParameterType);
+      }
+    }
+
+    #endregion
+  }
+}

@@ -1,0 +1,30 @@
+using System.Xml.Serialization;
+using Daldalio.Adaxes.Management.WebInterface.Basket;
+using Daldalio.Adaxes.Management.WebInterface.UI;
+using Daldalio.Adaxes.Management.WebInterface.Visual;
+using Daldalio.Adaxes.Models.WebApp.WebInterfaceConfiguration.Operations;
+using Daldalio.Adaxes.Models.WebApp.WebInterfaceConfiguration.UI;
+using Daldalio.Adaxes.Utils;
+
+namespace Daldalio.Adaxes.Management.WebInterface.Operations
+{
+	/// <summary>
+	/// Add to Basket operation. It has no settings of its own, so only the common operation data is
+	/// converted.
+	/// </summary>
+	[XmlRoot( ElementName = "addToBasket", Namespace = AdaxesXml.NamespaceUri )]
+	public class AddToBasketOperation: OperationBase
+	{
+		public override OperationType OperationType => OperationType.AddItemsToBasketOperation;
+
+		public override OperationDtoBase ToDto( WebInterfaceConvertToDtoOptions options )
+		{
+			return ToDtoCore();
+		}
+
+		public override void FromDto( OperationDtoBase dto )
+		{
+			FromDtoCore( dto );
+		}
+	}
+}

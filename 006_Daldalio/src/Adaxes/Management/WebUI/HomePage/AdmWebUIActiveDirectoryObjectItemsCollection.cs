@@ -1,0 +1,17 @@
+using Daldalio.Adaxes.Management.WebUI.Base;
+using Daldalio.Adaxes.Interop.Adsi.AdOlf;
+using Daldalio.Adaxes.Interop.Adsi;
+using Daldalio.Adaxes.Interop.Adsi.Management.WebUI.HomePage;
+using Daldalio.Adaxes.Interop.Adsi.Management.WebUI.HomePage.Permissions;
+using System.Xml.Serialization;
+using Daldalio.Adaxes.Management.WebUI.HomePage.Permissions;
+
+namespace Daldalio.Adaxes.Management.WebUI.HomePage
+{
+	/// <summary>
+	/// Represents a collection of active directory items on the home page.
+	/// </summary>
+	public class AdmWebUIActiveDirectoryObjectItemsCollection : AdmWebUISettingsGenericCollection<IAdmWebUIActiveDirectoryObjectItem, AdmWebUIActiveDirectoryObjectItem>, IAdmWebUIActiveDirectoryObjectItemsCollection
+	{
+	}
+}

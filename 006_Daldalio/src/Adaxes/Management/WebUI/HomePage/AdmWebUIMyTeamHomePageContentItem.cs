@@ -1,0 +1,47 @@
+using Daldalio.Adaxes.Interop.Adsi.Management.WebUI.HomePage;
+using Daldalio.Adaxes.Interop.Adsi.Management.WebUI.HomePage.Permissions;
+using Daldalio.Adaxes.Management.WebUI.HomePage.Permissions;
+
+namespace Daldalio.Adaxes.Management.WebUI.HomePage
+{
+	/// <summary>
+	/// <para>
+	/// Represents the 'My team' component on the home page.
+	/// </para>
+	/// <para>
+	/// This class supplies the properties and methods for
+	/// specifying the displayed items of this type and
+	/// their respective order.
+	/// </para>
+	/// </summary>
+	public class AdmWebUIMyTeamHomePageContentItem : AdmWebUIHomePageContentItem, IAdmWebUIMyTeamHomePageContentItem
+	{
+		/// <summary>
+		/// Initializes a new instance of the <see cref="AdmWebUIMyTeamHomePageContentItem" /> class.
+		/// </summary>
+		public AdmWebUIMyTeamHomePageContentItem()
+		{ }
+
+
+		/// <summary>
+		/// Initializes a new instance of the <see cref="AdmWebUIMyTeamHomePageContentItem"/> class using the specified parameters.
+		/// </summary>
+		/// <param name="enabled">Initial value for the <see cref="IAdmWebUIHomePageContentItem.Enabled"/> property.</param>
+		/// <param name="title">Initial value for the <see cref="IAdmWebUIHomePageContentItem.Title"/> property.</param>
+		public AdmWebUIMyTeamHomePageContentItem(bool enabled, string title)
+			: base(enabled, title)
+		{ }
+
+		/// <summary>
+		/// Fixed per class; the collection's Create maps MyTeam to this class, and the holder
+		/// writes it as "myTeamItem".
+		/// </summary>
+		public override ADM_WEBUI_HOMEPAGECONTENTTYPE_ENUM ContentType
+		{
+			get
+			{
+				return ADM_WEBUI_HOMEPAGECONTENTTYPE_ENUM.ADM_WEBUI_HOMEPAGECONTENTTYPE_MYTEAM;
+			}
+		}
+	}
+}

@@ -1,0 +1,9 @@
+namespace Daldalio.Adaxes.PasswordSelfService
+{
+    /// <summary>
+    /// Holds no members.
+    /// </summary>
+    class EnrolledUserLog
+    {
+    }
+}

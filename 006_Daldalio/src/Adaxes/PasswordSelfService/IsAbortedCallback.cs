@@ -1,0 +1,8 @@
+using Daldalio.Adaxes.Adsi.Scripting;
+
+namespace Daldalio.Adaxes.PasswordSelfService;
+
+/// <summary>
+/// Polled to see if work should stop.
+/// </summary>
+internal delegate bool IsAbortedCallback();

@@ -1,0 +1,11 @@
+using System.Threading.Tasks;
+
+namespace Daldalio.Adaxes.Utils;
+
+/// <summary>
+/// Task that can also run asynchronously.
+/// </summary>
+public interface ITaskAsync : ITask
+{
+	Task ExecuteAsync();
+}

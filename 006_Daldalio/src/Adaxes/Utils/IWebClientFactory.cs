@@ -1,0 +1,9 @@
+namespace Daldalio.Adaxes.Utils;
+
+/// <summary>
+/// Creates web clients.
+/// </summary>
+internal interface IWebClientFactory
+{
+	IWebClient Create();
+}

@@ -1,0 +1,10 @@
+namespace Daldalio.Lorverio.AccessControl.Auth
+{
+    interface IAccountTokenAuthTicketProvider
+    {
+        /// <summary>
+        /// Try pattern: the return value tells whether a ticket was found for the token.
+        /// </summary>
+        bool TryGetFor(string token, out AuthenticationTicket result);
+    }
+}

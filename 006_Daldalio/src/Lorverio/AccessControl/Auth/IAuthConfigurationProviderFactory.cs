@@ -1,0 +1,13 @@
+namespace Daldalio.Lorverio.AccessControl.Auth
+{
+    /// <summary>
+    /// Builds a configuration provider, keyed either by application name or by SAML provider entity
+    /// ID.
+    /// </summary>
+    interface IAuthConfigurationProviderFactory
+    {
+        AuthConfigurationProvider CreateByApplicationName(string appName);
+
+        AuthConfigurationProvider CreateBySamlProviderEntityId(string providerEntityId);
+    }
+}

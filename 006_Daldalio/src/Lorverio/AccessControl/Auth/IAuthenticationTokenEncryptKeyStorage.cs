@@ -1,0 +1,14 @@
+using System;
+
+namespace Daldalio.Lorverio.AccessControl.Auth
+{
+    interface IAuthenticationTokenEncryptKeyStorage
+    {
+        /// <summary>
+        /// Decryption selects a key by service ID and version byte; encryption takes no selector.
+        /// </summary>
+        AuthenticationTokenEncryptKey GetKeyToDecrypt(Guid serviceId, byte version);
+
+        AuthenticationTokenEncryptKey GetKeyToEncrypt();
+    }
+}

@@ -1,0 +1,13 @@
+using Daldalio.Lorverio.Adsi.Exchange.ObjectReferenceConverters;
+
+namespace Daldalio.Lorverio.Adsi.Exchange
+{
+    internal interface IBuildMailParametersApiAdapter
+    {
+        /// <summary>
+        /// Separate converters for plain object references and for security principal references.
+        /// </summary>
+        IAdmObjectReferenceConverter ObjectReferenceConverter { get; }
+        IAdmObjectReferenceConverter PrincipalReferenceConverter { get; }
+    }
+}

@@ -1,0 +1,23 @@
+using Daldalio.Lorverio.Adsi.Exchange.Configuration;
+using Daldalio.Lorverio.Adsi.Search;
+
+namespace Daldalio.Lorverio.Adsi.Exchange
+{
+    internal interface IExchangeRecipient
+	{
+		string GetExchangeOnlineRecipientId();
+		/// <summary>
+		/// options are flags, so FastResult and ThrowException can be combined.
+		/// </summary>
+		ExchangeRecipientInfo GetRecipientInfo(GetExchangeRecipientInfoOptions options);
+		void UpdateRecipientInfoCache();
+		ExchangeMailboxDatabase GetMailboxDatabase();
+		ExchangeMailboxDatabase GetArchiveMailboxDatabase();
+		/// <summary>
+		/// location selects the on-premises or the online organization.
+		/// </summary>
+		ExchangeOrganization GetOrganization(ExchangeLocation location);
+		AdmSearchResult FindLinkedMailbox(string[] propertiesToLoad);
+		void SendMessage(ExchangeRecipientMessage message);
+	}
+}

@@ -1,0 +1,12 @@
+using Daldalio.Lorverio.Adsi.Exchange.Configuration;
+
+namespace Daldalio.Lorverio.Adsi.Exchange
+{
+    internal interface ILegacyMoveMailboxRequestExecutor
+    {
+        /// <summary>
+        /// badItemLimit caps how many corrupt items the move may skip.
+        /// </summary>
+        void MoveMailbox(IAdmObject mailboxOwner, ExchangeMailboxDatabase targetDatabase, int badItemLimit);
+    }
+}

@@ -1,0 +1,10 @@
+namespace Daldalio.Lorverio.Adsi.Exchange.PowerShellApi.Commands
+{
+	/// <summary>
+	/// Address book policies need no properties beyond the configuration object set.
+	/// </summary>
+	internal class AddressBookPolicyPropertySet :
+		ConfigurationObjectPropertySet
+	{
+	}
+}

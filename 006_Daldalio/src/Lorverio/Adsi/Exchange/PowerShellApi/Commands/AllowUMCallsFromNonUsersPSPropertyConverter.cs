@@ -1,0 +1,82 @@
+using System;
+using System.Globalization;
+using System.Management.Automation;
+
+namespace Daldalio.Lorverio.Adsi.Exchange.PowerShellApi.Commands
+{
+	using Daldalio.Lorverio.Adsi.PowerShell;
+	using AdoExchange = Daldalio.Lorverio.Interop.Adsi.Exchange;
+
+	/// <summary>
+	/// Maps the unified messaging calls-from-non-users flag to the shell strings "None" and
+	/// "SearchEnabled".
+	/// </summary>
+	internal class AllowUMCallsFromNonUsersPSPropertyConverter : PSPropertyConverter
+	{
+		private const string NoneValue = "None";
+		private const string SearchEnabledValue = "SearchEnabled";
+
+		private static readonly AllowUMCallsFromNonUsersPSPropertyConverter instanse =
+			new AllowUMCallsFromNonUsersPSPropertyConverter();
+
+		/// <summary>
+		/// Null and any unlisted flag value are sent as "None".
+		/// </summary>
+		public override object ConvertToPowerShell(object value)
+		{
+			if (value == null)
+			{
+				return NoneValue;
+			}
+
+			switch ((AdoExchange.ADM_EXCHANGE_ALLOWUMCALLSFROMNONUSERSFLAG_ENUM)value)
+			{
+				case AdoExchange.ADM_EXCHANGE_ALLOWUMCALLSFROMNONUSERSFLAG_ENUM.ADM_EXCHANGE_ALLOWUMCALLSFROMNONUSERSFLAG_ENUM_DISABLED:
+					return NoneValue;
+				case AdoExchange.ADM_EXCHANGE_ALLOWUMCALLSFROMNONUSERSFLAG_ENUM.ADM_EXCHANGE_ALLOWUMCALLSFROMNONUSERSFLAG_ENUM_ENABLED:
+					return SearchEnabledValue;
+				default:
+					return NoneValue;
+			}
+		}
+
+		/// <summary>
+		/// Null input means disabled.
+		/// </summary>
+		public override object ConvertFromPowerShell(object psValue)
+		{
+			if (psValue == null)
+			{
+				return AdoExchange.ADM_EXCHANGE_ALLOWUMCALLSFROMNONUSERSFLAG_ENUM.ADM_EXCHANGE_ALLOWUMCALLSFROMNONUSERSFLAG_ENUM_DISABLED;
+			}
+
+			// The value is converted to a string with the invariant culture, then compared to the
+			// names ignoring case under the current culture.
+			string stringValue = (string)LanguagePrimitives.ConvertTo(
+				psValue, typeof(string), CultureInfo.InvariantCulture);
+
+			// Strings other than the two names also fall back to disabled.
+			AdoExchange.ADM_EXCHANGE_ALLOWUMCALLSFROMNONUSERSFLAG_ENUM result =
+				AdoExchange.ADM_EXCHANGE_ALLOWUMCALLSFROMNONUSERSFLAG_ENUM.ADM_EXCHANGE_ALLOWUMCALLSFROMNONUSERSFLAG_ENUM_DISABLED;
+
+			if (StringComparer.CurrentCultureIgnoreCase.Equals(stringValue, NoneValue))
+			{
+				result = AdoExchange.ADM_EXCHANGE_ALLOWUMCALLSFROMNONUSERSFLAG_ENUM.ADM_EXCHANGE_ALLOWUMCALLSFROMNONUSERSFLAG_ENUM_DISABLED;
+			}
+			else if (StringComparer.CurrentCultureIgnoreCase.Equals(stringValue, SearchEnabledValue))
+			{
+				result = AdoExchange.ADM_EXCHANGE_ALLOWUMCALLSFROMNONUSERSFLAG_ENUM.ADM_EXCHANGE_ALLOWUMCALLSFROMNONUSERSFLAG_ENUM_ENABLED;
+			}
+
+			return result;
+		}
+
+		public static AllowUMCallsFromNonUsersPSPropertyConverter Instanse
+		{
+			get
+			{
+				return instanse;
+			}
+		}
+	}
+}

@@ -1,0 +1,24 @@
+using System.Collections.Generic; 
+
+using Daldalio.Lorverio.Adsi.Exchange.ObjectReferenceConverters;
+using Daldalio.Lorverio.Adsi.Exchange.PowerShellApi.Commands;
+using Daldalio.Lorverio.Adsi.Exchange.Security;
+using Daldalio.Common;
+
+namespace Daldalio.Lorverio.Adsi.Exchange.PowerShellApi
+{
+    internal interface IPowerShellSecurityDescriptorProvider :
+		ISecurityDescriptorProvider
+	{
+		/// <summary>
+		/// Returns the commands needed to apply the changes instead of applying them directly.
+		/// </summary>
+		IList<IdentityPowerShellCommand> ModifyMailboxSecurityDescriptor(
+			AdmObjectReference newOwner, IList<AceModification> aceModifications);
+
+		IList<IdentityPowerShellCommand> ModifyADObjectSecurityDescriptor(
+			IList<AceModification> aceModifications);
+
+		bool[] GetMailboxAutoMappingsFor(IAdmObject admObject, IList<AdmObjectReference> trustees);
+	}
+}

@@ -1,0 +1,14 @@
+using System;
+
+namespace Daldalio.Lorverio.Adsi
+{
+	internal interface IActivityScopeItemBaseObjectCache
+	{
+		bool TryGetObject(Guid objectGuid, out IAdmObject admObject);
+		void SetObject(IAdmObject admObject);
+		/// <summary>
+		/// Records a deletion by GUID only; no object instance is passed.
+		/// </summary>
+		void SetDeletedObject(Guid objectGuid);
+	}
+}

@@ -1,0 +1,19 @@
+using System;
+
+using Daldalio.Lorverio.Interop;
+
+namespace Daldalio.Lorverio.Adsi
+{
+	internal interface IExecutionEventAcceptor
+	{
+		void NotifyExecutionEventOccur(IAdmExecutionLogEntry entry);
+	}
+
+	/// <summary>
+	/// Public event source for execution events, separate from the internal acceptor above.
+	/// </summary>
+	public interface IExecutionEventNotifier
+	{
+		event EventHandler<ExecutionEventOccurEventArgs> ExecutionEventOccur;
+	}
+}

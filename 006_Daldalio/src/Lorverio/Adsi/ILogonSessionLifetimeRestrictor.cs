@@ -1,0 +1,10 @@
+namespace Daldalio.Lorverio.Adsi
+{
+    interface ILogonSessionLifetimeRestrictor
+    {
+        /// <summary>
+        /// True once the logon session has outlived its allowed lifetime.
+        /// </summary>
+        bool IsSessionExpired();
+    }
+}

@@ -1,0 +1,13 @@
+using System.DirectoryServices;
+
+namespace Daldalio.Lorverio.Adsi
+{
+	internal interface IRestoreDirectoryObject
+	{
+		/// <summary>
+		/// Restores under a new parent with a new RDN; NotifyRestoreComplete reports the outcome.
+		/// </summary>
+		void RestoreInto(IAdmObject newLocation, string newRdn);
+		void NotifyRestoreComplete(RestoreObjectArgs args);
+	}
+}

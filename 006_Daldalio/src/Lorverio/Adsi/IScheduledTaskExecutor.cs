@@ -1,0 +1,12 @@
+using Daldalio.Lorverio.CommandPipeline;
+
+namespace Daldalio.Lorverio.Adsi
+{
+    interface IScheduledTaskExecutor
+    {
+        /// <summary>
+        /// Runs the scheduled task with this ID on behalf of the given sender.
+        /// </summary>
+        void ExecuteScheduledTask(string scheduledTaskId, CommandSender sender);
+    }
+}

@@ -1,0 +1,13 @@
+namespace Daldalio.Lorverio
+{
+    /// <summary>
+    /// Values are explicit, so stored or transmitted numbers keep their meaning if members are
+    /// reordered.
+    /// </summary>
+    public enum CommandExecutionStage
+    {
+        NotExecuted = 0,
+        BeingExecuted = 1,
+        Executed = 2,
+    }
+}

@@ -1,0 +1,34 @@
+using System;
+using Daldalio.Lorverio.Interop.Adsi.Logging;
+using Daldalio.Lorverio.Logging.MSSql;
+using System.Net;
+
+namespace Daldalio.Lorverio.Logging
+{
+    /// <summary>
+    /// Maps a log database type to its provider; only SQL Server is built here.
+    /// </summary>
+    internal class ExternalDBProviderFactory: IExternalDBProviderFactory
+    {
+        static readonly ExternalDBProviderFactory instance = new ExternalDBProviderFactory();
+
+        public static ExternalDBProviderFactory Instance
+        {
+            get { return instance; }
+        }
+
+        public IExternalDBProvider CreateProvider(ADM_LOGDATABASETYPE_ENUM dbType, NetworkCredential credential)
+        {
+            switch (dbType)
+            {
+                case ADM_LOGDATABASETYPE_ENUM.ADM_LOGDATABASETYPE_NONE:
+                    // NONE has no provider, so callers must check for it before asking.
+                    throw new NotSupportedException();
+                case ADM_LOGDATABASETYPE_ENUM.ADM_LOGDATABASETYPE_MSSQL:
+                    return new MSSqlServerProvider(credential);
+                default:
+                    throw new ArgumentOutOfRangeException("dbType");
+            }
+        }
+    }
+}

@@ -1,0 +1,39 @@
+namespace Daldalio.Lorverio.Management.WebUI.Operations
+{
+	using System.Xml.Serialization;
+
+	using Interop.Adsi.Management.WebUI.Operations;
+
+
+	/// <summary>
+	/// Represents AWP operation of "edit object" type.
+	/// </summary>
+	[XmlRoot("edit", Namespace = AdmWebUIConfigurationSettingsContainer.AwpManagementConfigurationXmlNamespace)]
+	public class AdmWebUIEditOperation: AdmWebUIOperation
+	{
+		/// <summary>
+		/// Gets configurable operation type,.
+		/// </summary>
+		public override ADM_WEBUI_OPERATION_TYPE_ENUM OperationType
+		{
+			// Menu defaults are group 0, position 2, equal to edit exchange properties.
+			get { return ADM_WEBUI_OPERATION_TYPE_ENUM.ADM_WEBUI_OP_TYPE_EDIT_PROPERTIES; }
+		}
+
+		/// <summary>
+		/// Gets default index of the menu group for the operation.
+		/// </summary>
+		protected override int DefaultGroupIndex
+		{
+			get { return 0; }
+		}
+
+		/// <summary>
+		/// Gets default priority of the operations within a menu group.
+		/// </summary>
+		protected override int DefaultOrderPriority
+		{
+			get { return 2; }
+		}
+	}
+}

@@ -1,0 +1,39 @@
+namespace Daldalio.Lorverio.Management.WebUI.Operations
+{
+	using System.Xml.Serialization;
+
+	using Interop.Adsi.Management.WebUI.Operations;
+
+
+	/// <summary>
+	/// Represents AWP operation of "establish email" type.
+	/// </summary>
+	[XmlRoot("establishEmail", Namespace = AdmWebUIConfigurationSettingsContainer.AwpManagementConfigurationXmlNamespace)]
+	public class AdmWebUIEstablishEmailOperation: AdmWebUIOperation
+	{
+		/// <summary>
+		/// Gets configurable operation type,.
+		/// </summary>
+		public override ADM_WEBUI_OPERATION_TYPE_ENUM OperationType
+		{
+			// Menu defaults are group 0, position 7.
+			get { return ADM_WEBUI_OPERATION_TYPE_ENUM.ADM_WEBUI_OP_TYPE_ESTABLISH_EMAIL; }
+		}
+
+		/// <summary>
+		/// Gets default index of the menu group for the operation.
+		/// </summary>
+		protected override int DefaultGroupIndex
+		{
+			get { return 0; }
+		}
+
+		/// <summary>
+		/// Gets default priority of the operations within a menu group.
+		/// </summary>
+		protected override int DefaultOrderPriority
+		{
+			get { return 7; }
+		}
+	}
+}

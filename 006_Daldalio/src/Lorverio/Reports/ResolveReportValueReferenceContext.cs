@@ -1,0 +1,107 @@
+using System;
+
+using Daldalio.Lorverio.Adsi;
+using Daldalio.Lorverio.Adsi.Utils;
+using Daldalio.Lorverio.Directory.Schema;
+using Daldalio.Lorverio.Directory.Schema.Syntaxes;
+using Daldalio.Lorverio.Interop.Adsi.Reports;
+using Daldalio.Lorverio.Utils;
+using Daldalio.Lorverio.Utils.ValueReferences;
+
+
+namespace Daldalio.Lorverio.Reports
+{
+    /// <summary>
+    /// Allows resolve value references in reports recipient or filter (LDAP or PowerShell).
+    /// </summary>
+    class ResolveReportValueReferenceContext : ResolveValueReferenceContext
+    {
+        /// <summary>
+        /// Resolves aliases against the report recipient; a recipient that is not an IAdmObject is
+        /// passed on as null.
+        /// </summary>
+        public ResolveReportValueReferenceContext(IAdmReportArguments args)
+        {
+            base.Init(
+                PropertyListAliasResolver.Create(args.Recipient as IAdmObject),
+                new ReportReferencesValueRetriever(args),
+                CreateSyntaxDetector(args));
+        }
+
+        public ResolveReportValueReferenceContext(IAdmReportArguments args,
+            IPropertyAliasResolver aliasResolver, IPropertyValueRetriever valueRetriever)
+        {
+            base.Init(aliasResolver, valueRetriever, CreateSyntaxDetector(args));
+        }
+
+        /// <summary>
+        /// Same sources as the default constructor, but values are escaped for PowerShell before
+        /// they are substituted into a script filter.
+        /// </summary>
+        public static ResolveReportValueReferenceContext CreateForPowerShell(IAdmReportArguments args)
+        {
+            var valueRetriever = new ReportReferencesValueRetriever(args);
+
+            return new ResolveReportValueReferenceContext(
+                args, PropertyListAliasResolver.Create(args.Recipient as IAdmObject), valueRetriever)
+            {
+                ValueFormatter = EscapeValuePropertyValueFormatter.ForPowerShell
+            };
+        }
+
+        static IPropertySyntaxDetector CreateSyntaxDetector(IAdmReportArguments args)
+        {
+            return new ReportValueReferenceSyntaxDetector(args);
+        }
+
+        /// <summary>
+        /// Gives report parameters a syntax from their parameter type; all other names use the
+        /// service schema.
+        /// </summary>
+        public class ReportValueReferenceSyntaxDetector : ServiceSchemaPropertySyntaxDetector
+        {
+            private readonly IAdmReportArguments reportArguments;
+
+            public ReportValueReferenceSyntaxDetector(IAdmReportArguments reportArguments)
+                : base(Directory.Schema.ServiceDirectorySchemaProvider.Schema)
+            {
+                if (reportArguments == null)
+                    throw new ArgumentNullException("reportArguments");
+                this.reportArguments = reportArguments;
+            }
+
+            public override Syntax DetectSyntax(string name)
+            {
+                // Only names starting with "param-", in any case, are looked up as report
+                // parameters.
+                if (!string.IsNullOrEmpty(name) && name.StartsWith("param-", StringComparison.OrdinalIgnoreCase))
+                {
+                    IAdmReportParameter parameter = this.reportArguments.GetParameter(name);
+                    if (parameter != null)
+                    {
+                        switch (parameter.Type)
+                        {
+                            case Interop.Adsi.Parameters.ADM_PARAMETERTYPE_ENUM.ADM_PRMT_STRING:
+                            case Interop.Adsi.Parameters.ADM_PARAMETERTYPE_ENUM.ADM_PRMT_INT:
+                            // Integer, boolean and user-defined parameters are treated as strings,
+                            // so their values are substituted as text.
+                            case Interop.Adsi.Parameters.ADM_PARAMETERTYPE_ENUM.ADM_PRMT_USER_DEFINED:
+                            case Interop.Adsi.Parameters.ADM_PARAMETERTYPE_ENUM.ADM_PRMT_STRING_INDEXED:
+                            case Interop.Adsi.Parameters.ADM_PARAMETERTYPE_ENUM.ADM_PRMT_BOOLEAN:
+                                return Syntax.String;
+                            case Interop.Adsi.Parameters.ADM_PARAMETERTYPE_ENUM.ADM_PRMT_DATE:
+                                return Syntax.Date;
+                            case Interop.Adsi.Parameters.ADM_PARAMETERTYPE_ENUM.ADM_PRMT_DN_OBJECT:
+                                // DN parameters use collection syntax, so one parameter can yield
+                                // several distinguished names.
+                                return new DNSyntax(SyntaxType.Collection, ServiceContext.Instance);
+                        }
+                    }
+                }
+                // Reached for non-parameter names, unknown parameters and parameter types not
+                // listed above.
+                return base.DetectSyntax(name);
+            }
+        }
+    }
+}

@@ -1,0 +1,47 @@
+using System.Web;
+using System.Web.Services;
+using System.Web.UI;
+using System.Web.SessionState;
+using System.Web.UI.WebControls;
+using System.Web.UI.HtmlControls;
+
+using Daldalio.Adaxes.Web.Common;
+using Daldalio.Adaxes.Web.Common.Controls;
+using Daldalio.Adaxes.Web.Common.UserControls;
+using Daldalio.Adaxes.Web.UI.Common.Controls;
+
+using Daldalio.Adaxes.Web.UI.Common.ClientHandlers;
+
+using Daldalio.Adaxes.Web.UI.Home.UserControls;
+using Daldalio.Adaxes.Web.Home.Controls;
+using Daldalio.Adaxes.Web.Home.UserControls;
+using Control = System.Web.UI.Control;
+using Panel = Daldalio.Adaxes.Web.UI.Common.Controls.Panel;
+
+namespace Daldalio.Adaxes.Web.UI.Home.UserControls
+{
+	public class TargetObjectSimpleHomeActionControl : HomeActionControl, ITargetObjectHomeActionControl
+	{
+		protected Daldalio.Adaxes.Web.UI.Home.Controls.HomeActionTitleControl TitleCtrl;
+		protected Daldalio.Adaxes.Web.UI.Common.Controls.SelectDirectoryObjectControl SOCtrl;
+
+		#region ITargetObjectHomeActionControl Members
+
+		public ISelectDirectoryObjectControl SelectTargetObjectControl
+		{
+			get { return this.SOCtrl; }
+		}
+
+		protected override IPresenter CreatePresenter()
+		{
+            return new TargetObjectSimpleHomeActionControlPresenter(this);
+		}
+
+		protected override IHomeActionTitleControl TitleControl
+		{
+			get { return TitleCtrl; }
+		}
+
+		#endregion
+	}
+}

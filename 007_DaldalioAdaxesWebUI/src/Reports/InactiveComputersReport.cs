@@ -1,0 +1,137 @@
+using System;
+using System.Globalization;
+using System.Text;
+
+using Daldalio.Adaxes.Ldap;
+using Daldalio.Adaxes.Utils;
+using Daldalio.Adaxes.Web.Common.Controls.GridView;
+using Daldalio.Adaxes.Web.UI.Resources;
+
+namespace Daldalio.Adaxes.Web.UI.Reports
+{
+	/// <summary>
+	/// Provides information about computers, that were created more than the given number of days ago,
+	/// and have no last logon information or haven't logged on during that time.
+	/// </summary>
+	public class InactiveComputersReport : DaysNumberReport
+	{
+		#region Overridden Properties
+		/// <summary>
+		/// See <see cref="Report.Description"/>.
+		/// </summary>
+		protected override string Description
+		{
+			get { return ReportsEmbeddedStrings.InactiveComputersDescription; }
+		}
+
+		/// <summary>
+		/// See <see cref="Report.OptionsSpecificDescription"/>.
+		/// </summary>
+		protected override string OptionsSpecificDescription
+		{
+			get 
+			{
+				return String.Format(CultureInfo.CurrentCulture,
+					ReportsEmbeddedStrings.InactiveComputersOptionsDescriptionTemplate,
+					DaysNumber);
+			}
+		}
+
+		/// <summary>
+		/// See <see cref="Report.Name"/>.
+		/// </summary>
+		protected override string Name
+		{
+			get { return ReportsEmbeddedStrings.InactiveComputers; }
+		}
+
+		/// <summary>
+		/// See <see cref="DaysNumberReport.DefaultValue"/>.
+		/// </summary>
+		public override int DefaultValue
+		{
+			get { return 90; }
+		}
+		#endregion
+
+		#region Overridden Methods
+		/// <summary>
+		/// See <see cref="Report.InitDirectoryGridView"/>.
+		/// </summary>
+		protected override void InitDirectoryGridView(IDirectoryGridView gridView)
+		{
+			if (gridView == null)
+				throw new ArgumentNullException("gridView");
+
+			// The cutoff is local now minus DaysNumber; with 90 days, a computer qualifies only if
+			// created, logged on and password-set before that point.
+			DateTime shiftDate = DateTime.Now.AddDays(-DaysNumber);
+			// lastLogonTimestamp, lastLogon and pwdLastSet are compared as Windows file time,
+			// while whenCreated needs generalized time in UTC.
+			long shiftDateInFileTime = shiftDate.ToFileTime();
+			string shiftDateInGeneralizedTimeFormat = Transform.ToGeneralizedTime(shiftDate.ToUniversalTime());
+
+			StringBuilder builder = new StringBuilder("(&");
+			builder.Append(
+				FilterBuilder.CreateObjectTypesFilter(new string[] { SchemaConstants.Computer })
+			);
+			builder.Append(
+				FilterBuilder.CreateLess(
+					SchemaConstants.WhenCreated, shiftDateInGeneralizedTimeFormat)
+			);
+
+			// A missing lastLogonTimestamp counts as inactive, so never-used accounts are listed.
+			builder.Append("(|");
+			builder.Append(
+				FilterBuilder.CreateAttributeDoesNotHaveValueFilter(SchemaConstants.LastLogonTimestamp)
+			);
+			builder.Append(
+				FilterBuilder.CreateLess(
+					SchemaConstants.LastLogonTimestamp, shiftDateInFileTime)
+			);
+			builder.Append(")");
+
+			// lastLogon is checked too, and each of the two values must be either absent or older
+			// than the cutoff.
+			builder.Append("(|");
+			builder.Append(
+				FilterBuilder.CreateAttributeDoesNotHaveValueFilter(SchemaConstants.LastLogon)
+			);
+			builder.Append(
+				FilterBuilder.CreateLess(
+					SchemaConstants.LastLogon, shiftDateInFileTime)
+			);
+			builder.Append(")");
+
+			// The password must also predate the cutoff; a computer that changed its password
+			// recently is treated as active.
+			builder.Append(
+				FilterBuilder.CreateLess(
+					SchemaConstants.PwdLastSet, shiftDateInFileTime)
+			);
+			builder.Append(")");
+
+			gridView.SearchFilter = builder.ToString();
+		}
+
+		/// <summary>
+		/// See <see cref="Report.CreateOptionsControl"/>.
+		/// </summary>
+		protected override System.Web.UI.Control CreateOptionsControl()
+		{
+			// The base control must be created first, because CaptionLabel and DaysNumberTextBox
+			// are set only after that call.
+			System.Web.UI.Control optionsControl = base.CreateOptionsControl();
+			CaptionLabel.Text = ReportsEmbeddedStrings.InactiveComputersForLast + "&nbsp;";
+			DaysNumberTextBox.Text = DefaultValue.ToString(CultureInfo.InvariantCulture);
+			return optionsControl;
+		}
+		#endregion
+
+		#region Protected Methods
+		#endregion
+
+		#region Private Methods
+		#endregion
+	}
+}

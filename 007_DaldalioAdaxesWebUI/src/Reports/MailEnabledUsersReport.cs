@@ -1,0 +1,89 @@
+using System;
+using System.Text;
+
+using Daldalio.Adaxes.Ldap;
+using Daldalio.Adaxes.Utils;
+using Daldalio.Adaxes.Web.Common.Controls.GridView;
+using Daldalio.Adaxes.Web.UI.Resources;
+
+namespace Daldalio.Adaxes.Web.UI.Reports
+{
+	/// <summary>
+	/// Provides information about the mail-enabled users.
+	/// </summary>
+	public class MailEnabledUsersReport : Report
+	{
+		#region Overridden Properties
+		/// <summary>
+		/// See <see cref="Report.Description"/>.
+		/// </summary>
+		protected override string Description
+		{
+			get { return ReportsEmbeddedStrings.MailEnabledUsersDescription; }
+		}
+
+		/// <summary>
+		/// See <see cref="Report.Name"/>.
+		/// </summary>
+		protected override string Name
+		{
+			get { return ReportsEmbeddedStrings.MailEnabledUsers; }
+		}
+
+		/// <summary>
+		/// See <see cref="Report.OptionsSpecificDescription"/>.
+		/// </summary>
+		protected override string OptionsSpecificDescription
+		{
+			get { return Description; }
+		}
+		#endregion
+
+		#region Overridden Methods
+		/// <summary>
+		/// See <see cref="Report.InitDirectoryGridView"/>.
+		/// </summary>
+		protected override void InitDirectoryGridView(IDirectoryGridView gridView)
+		{
+			if (gridView == null)
+				throw new ArgumentNullException("gridView");
+			
+			StringBuilder builder = new StringBuilder();
+
+			// Mail-enabled users have a mail alias and a targetAddress, which points mail at an
+			// outside address.
+			builder.Append("(&");
+			builder.Append(
+				FilterBuilder.Create(SchemaConstants.ObjectCategory, SchemaConstants.Person));
+			builder.Append(
+				FilterBuilder.Create(SchemaConstants.ObjectClass, SchemaConstants.User));
+			// The bit match on sAMAccountType limits results to normal user accounts.
+			builder.Append(
+				FilterBuilder.CreateBitAndMatch(
+					SchemaConstants.SamAccountType, (int)AccountType.Normal));
+			builder.Append(
+				FilterBuilder.Create(SchemaConstants.MailNickname, "*", true));
+			builder.Append(
+				FilterBuilder.Create(SchemaConstants.TargetAddress, "*", true));
+
+			builder.Append(")");
+
+			gridView.SearchFilter = builder.ToString();			
+		}
+
+		/// <summary>
+		/// See <see cref="Report.CreateOptionsControl"/>.
+		/// </summary>
+		protected override System.Web.UI.Control CreateOptionsControl()
+		{
+			return null;
+		}
+		#endregion
+
+		#region Protected Methods
+		#endregion
+
+		#region Private Methods
+		#endregion
+	}
+}

@@ -1,0 +1,90 @@
+using System;
+using System.Text;
+
+using Daldalio.Adaxes.Ldap;
+using Daldalio.Adaxes.Utils;
+using Daldalio.Adaxes.Web.Common.Controls.GridView;
+using Daldalio.Adaxes.Web.UI.Resources;
+
+namespace Daldalio.Adaxes.Web.UI.Reports
+{
+	/// <summary>
+	/// Provides information about all the mailbox-enabled users.
+	/// </summary>
+	public class MailboxEnabledUsersReport : Report
+	{
+		#region Overridden Properties
+		/// <summary>
+		/// See <see cref="Report.Description"/>.
+		/// </summary>
+		protected override string Description
+		{
+			get { return ReportsEmbeddedStrings.MailboxEnabledUsersDescription; }
+		}
+
+		/// <summary>
+		/// See <see cref="Report.Name"/>.
+		/// </summary>
+		protected override string Name
+		{
+			get { return ReportsEmbeddedStrings.MailboxEnabledUsers; }
+		}
+
+		/// <summary>
+		/// See <see cref="Report.OptionsSpecificDescription"/>.
+		/// </summary>
+		protected override string OptionsSpecificDescription
+		{
+			get { return Description; }
+		}
+		#endregion
+
+		#region Overridden Methods
+		/// <summary>
+		/// See <see cref="Report.InitDirectoryGridView"/>.
+		/// </summary>
+		protected override void InitDirectoryGridView(IDirectoryGridView gridView)
+		{
+			if (gridView == null)
+				throw new ArgumentNullException("gridView");
+
+			StringBuilder builder = new StringBuilder();
+
+			// A mail alias alone is not enough; a home server value is what separates mailbox
+			// users from mail-enabled ones.
+			builder.Append("(&");
+			builder.Append(
+				FilterBuilder.Create(SchemaConstants.ObjectCategory, SchemaConstants.Person));
+			builder.Append(
+				FilterBuilder.Create(SchemaConstants.ObjectClass, SchemaConstants.User));
+			// The bit match on sAMAccountType limits results to normal user accounts and leaves
+			// out other person-class objects.
+			builder.Append(
+				FilterBuilder.CreateBitAndMatch(
+					SchemaConstants.SamAccountType, (int)AccountType.Normal));
+			builder.Append(
+				FilterBuilder.Create(SchemaConstants.MailNickname, "*", true));
+			builder.Append(
+				FilterBuilder.Create("msExchHomeServerName", "*", true));
+
+			builder.Append(")");
+
+			gridView.SearchFilter = builder.ToString();
+		}
+
+		/// <summary>
+		/// See <see cref="Report.CreateOptionsControl"/>.
+		/// </summary>
+		protected override System.Web.UI.Control CreateOptionsControl()
+		{
+			return null;
+		}
+		#endregion
+
+		#region Protected Methods
+		#endregion
+
+		#region Private Methods
+		#endregion
+	}
+}

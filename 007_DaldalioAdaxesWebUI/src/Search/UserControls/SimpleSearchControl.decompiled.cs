@@ -1,0 +1,1407 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Collections.Specialized;
+using System.Globalization;
+using System.Runtime.CompilerServices;
+using System.Runtime.InteropServices;
+using System.Text;
+using System.Web;
+using System.Web.Script.Serialization;
+using System.Web.UI;
+using System.Web.UI.HtmlControls;
+using System.Web.UI.WebControls;
+using Resources;
+using Daldalio.Adaxes.Adsi;
+using Daldalio.Adaxes.Directory;
+using Daldalio.Adaxes.Directory.ServerInfo;
+using Daldalio.Adaxes.Interop.Adsi;
+using Daldalio.Adaxes.Interop.Adsi.PersistentObjects;
+using Daldalio.Adaxes.Interop.Adsi.Schema;
+using Daldalio.Adaxes.Ldap;
+using Daldalio.Adaxes.Web.Common;
+using Daldalio.Adaxes.Web.Configuration;
+using Daldalio.Adaxes.Web.Search;
+using Daldalio.Adaxes.Web.UI.ClientSide;
+using Daldalio.Adaxes.Web.UI.Common.Controls;
+using Daldalio.Adaxes.Web.UI.Common.ControlState;
+using Daldalio.Adaxes.Web.UI.Common.Controls.GridView;
+using Daldalio.Adaxes.Web.UI.Common.Pages;
+using Daldalio.Adaxes.Web.UI.Common.UserControls;
+using Daldalio.Adaxes.Web.UI.ValueProcessors;
+using Daldalio.Adaxes.Web.Utils;
+
+namespace Daldalio.Adaxes.Web.UI.Search.UserControls
+{
+	[ClientScriptComponentType("Daldalio.Adaxes.SimpleSearchControl"), ClientScriptReference(ScriptFilePath = "~/ClientSide/Search/SimpleSearchControl.js")]
+	public class SimpleSearchControl : ScriptUserControlBase, IQueryStringStateClient
+	{
+		[Flags]
+		private enum PropertyForObjectType
+		{
+			DoesNotContain = 0x0,
+			Contains = 0x1,
+			Required = 0x2
+		}
+
+		private class CriteriaPanel : Panel, INamingContainer
+		{
+			private const string clearCssClass = "clear";
+
+			private const string propertyNamePanelCssClass = "propertyNames";
+
+			private const string conditionPanelCssClass = "conditions";
+
+			private const string valuesPanelCssClass = "values";
+
+			private const string valueEditorCssClass = "vEditor";
+
+			private const string addLinkCssClass = "add";
+
+			private const string removeLinkCssClass = "remove";
+
+			private const string removeCriteriaPanelCssClass = "removeCriteria";
+
+			private HiddenField clientStateField;
+
+			private DropDownList propertyNameList;
+
+			private Panel conditionPanel;
+
+			private DropDownList conditionList;
+
+			private Panel valueEditorsPanel;
+
+			private readonly List<WebControl> valueEditors = new List<WebControl>();
+
+			private readonly List<RequiredValidator> validators = new List<RequiredValidator>();
+
+			private Panel removeCriteriaPanel;
+
+			private readonly SimpleSearchControl parentControl;
+
+			/// <summary>
+			/// Empty editors return null and are dropped, so the resulting criterion may hold no
+			/// values.
+			/// </summary>
+			public SearchCriteriaInfo Value
+			{
+				get
+				{
+					EnsureChildControls();
+					string propertyName = PropertyName;
+					SearchCondition condition = Condition;
+					List<object> list = new List<object>(valueEditors.Count);
+					for (int i = 0; i < valueEditors.Count; i++)
+					{
+						WebControl editor = valueEditors[i];
+						object value = ValueProcessor.SearchAdapter.GetValue(editor);
+						if (value != null)
+						{
+							list.Add(value);
+						}
+					}
+					return new SearchCriteriaInfo(propertyName, condition, list);
+				}
+				set
+				{
+					if (value == null)
+					{
+						throw new ArgumentNullException("value");
+					}
+					EnsureChildControls();
+					PropertyName = value.PropertyName;
+					// Setting PropertyName already rebuilt the editors with one empty editor; they
+					// are cleared again so only the given values get editors. An empty value list
+					// leaves no editors.
+					ClearValueEditors();
+					for (int i = 0; i < value.Values.Count; i++)
+					{
+						CreateValueEditorPanel(value.Values[i], i, i == 0);
+					}
+					// The condition is set after the editors exist so the visibility and validator
+					// adjustment covers them. A condition the property does not allow throws.
+					Condition = value.Condition;
+				}
+			}
+
+			/// <summary>
+			/// The serialized form is [property name, condition, values as strings], the shape
+			/// stored in the page address.
+			/// </summary>
+			public object SerializedValue
+			{
+				get
+				{
+					SearchCriteriaInfo value = Value;
+					object[] array = new object[3];
+					array[0] = value.PropertyName;
+					array[1] = value.Condition;
+					List<string> list = new List<string>(value.Values.Count);
+					array[2] = list;
+					foreach (object item2 in value.Values)
+					{
+						string item = (string)ValueProcessor.SearchAdapter.ValueConverter.ConvertTo(item2, typeof(string));
+						list.Add(item);
+					}
+					return array;
+				}
+				set
+				{
+					if (value == null)
+					{
+						throw new ArgumentNullException("value");
+					}
+					EnsureChildControls();
+					try
+					{
+						ArrayList arrayList = (ArrayList)value;
+						PropertyName = (string)arrayList[0];
+						ClearValueEditors();
+						ArrayList arrayList2 = (ArrayList)arrayList[2];
+						// An empty value list still gets one empty editor. Empty strings stand for
+						// blank editors and are not converted.
+						if (arrayList2.Count == 0)
+						{
+							arrayList2.Add(string.Empty);
+						}
+						for (int i = 0; i < arrayList2.Count; i++)
+						{
+							object value2 = null;
+							if (!(arrayList2[i] is string text) || text.Length != 0)
+							{
+								value2 = ValueProcessor.SearchAdapter.ValueConverter.ConvertFrom(arrayList2[i]);
+							}
+							CreateValueEditorPanel(value2, i, i == 0);
+						}
+						Condition = (SearchCondition)arrayList[1];
+					}
+					catch (Exception innerException)
+					{
+						// Every failure, including wrong array shapes, is reported as
+						// ArgumentException, which the address loader treats as malformed state.
+						throw new ArgumentException(innerException.Message, "value", innerException);
+					}
+				}
+			}
+
+			private string PropertyName
+			{
+				get
+				{
+					EnsureChildControls();
+					return propertyNameList.SelectedValue;
+				}
+				// Changing the property rebuilds the condition list for its allowed conditions and
+				// resets the editors to one empty editor, because the editor type depends on the
+				// property.
+				set
+				{
+					EnsureChildControls();
+					propertyNameList.SelectedValue = value;
+					conditionList.Items.Clear();
+					BuildConditionListItems();
+					ClearValueEditors();
+					CreateValueEditorPanel(null, 0, firstValue: true);
+				}
+			}
+
+			private SearchCondition Condition
+			{
+				get
+				{
+					EnsureChildControls();
+					string selectedValue = conditionList.SelectedValue;
+					// With no selected condition, such as before the list is bound, the first
+					// allowed condition is used, or Equals when none are allowed.
+					if (int.TryParse(selectedValue, NumberStyles.Integer, CultureInfo.InvariantCulture, out var result))
+					{
+						return (SearchCondition)result;
+					}
+					if (ValueProcessor.SearchAdapter.AllowedConditions.Count == 0)
+					{
+						return SearchCondition.Equals;
+					}
+					return ValueProcessor.SearchAdapter.AllowedConditions[0];
+				}
+				set
+				{
+					EnsureChildControls();
+					if (!ValueProcessor.SearchAdapter.AllowedConditions.Contains(value))
+					{
+						throw new ArgumentOutOfRangeException("value");
+					}
+					conditionList.SelectedValue = ((int)value).ToString(CultureInfo.InvariantCulture);
+					AdjustValueEditorVisibility();
+				}
+			}
+
+			/// <summary>
+			/// The condition labels are built once per request and shared by all criteria panels
+			/// through Page.Items.
+			/// </summary>
+			private Dictionary<int, string> Conditions
+			{
+				get
+				{
+					if (!base.Page.Items.Contains("Adaxes.CriteriaPanel.Conditions"))
+					{
+						Dictionary<int, string> dictionary = new Dictionary<int, string>();
+						dictionary.Add(0, ClientStrings.EqualsOperation);
+						dictionary.Add(1, ClientStrings.StartsWithOperation);
+						dictionary.Add(2, ClientStrings.EndsWithOperation);
+						dictionary.Add(3, ClientStrings.ContainsOperation);
+						dictionary.Add(4, ClientStrings.IsEmptyOperation);
+						dictionary.Add(5, ClientStrings.NotEqualOperation);
+						dictionary.Add(6, ClientStrings.NotStartWithOperation);
+						dictionary.Add(7, ClientStrings.NotEndWithOperation);
+						dictionary.Add(8, ClientStrings.NotContainOperation);
+						dictionary.Add(9, ClientStrings.NotEmptyOperation);
+						dictionary.Add(10, ClientStrings.LessOrEqualOperation);
+						dictionary.Add(11, ClientStrings.GreaterOrEqualOperation);
+						// Condition 12 has an empty label.
+						dictionary.Add(12, string.Empty);
+						base.Page.Items["Adaxes.CriteriaPanel.Conditions"] = dictionary;
+					}
+					return (Dictionary<int, string>)base.Page.Items["Adaxes.CriteriaPanel.Conditions"];
+				}
+			}
+
+			private List<KeyValuePair<string, string>> PropertyNames
+			{
+				get
+				{
+					// Built once per request from the object types selected at that point, and
+					// shared by all panels.
+					if (!base.Page.Items.Contains("Adaxes.CriteriaPanel.PropertyNames"))
+					{
+						List<KeyValuePair<string, string>> list = propertyNameListBuilder.BuildPropertiesForTypes(parentControl.CBPanel.GetSelectedObjectTypesGrouped(), parentControl.IsQuickSearch);
+						list.Sort(PropertyNamePairComparer.Instance);
+						base.Page.Items["Adaxes.CriteriaPanel.PropertyNames"] = list;
+					}
+					return (List<KeyValuePair<string, string>>)base.Page.Items["Adaxes.CriteriaPanel.PropertyNames"];
+				}
+			}
+
+			private ValueProcessor ValueProcessor => ValueProcessorFactory.GetCurrent(base.Page, throwIfNotFound: true).GetValueProcessor(PropertyName);
+
+			public CriteriaPanel(SimpleSearchControl parentControl)
+			{
+				this.parentControl = parentControl;
+			}
+
+			protected override void CreateChildControls()
+			{
+				CssClass = "clear";
+				clientStateField = new HiddenField();
+				clientStateField.ID = "CState";
+				Controls.Add(clientStateField);
+				Panel panel = new Panel();
+				panel.CssClass = "propertyNames";
+				Controls.Add(panel);
+				propertyNameList = new DropDownList();
+				propertyNameList.ID = "PNames";
+				propertyNameList.DataSource = PropertyNames;
+				propertyNameList.DataValueField = "Key";
+				propertyNameList.DataTextField = "Value";
+				propertyNameList.DataBind();
+				// Defaults a new criterion to ANR with the contains condition; both must exist in
+				// the bound lists or the assignment throws.
+				propertyNameList.SelectedValue = "anr";
+				panel.Controls.Add(propertyNameList);
+				conditionPanel = new Panel();
+				conditionPanel.CssClass = "conditions";
+				Controls.Add(conditionPanel);
+				conditionList = new DropDownList();
+				conditionList.ID = "Conditions";
+				BuildConditionListItems();
+				conditionList.SelectedValue = 3.ToString(CultureInfo.InvariantCulture);
+				conditionList.Width = new Unit(150.0, UnitType.Pixel);
+				conditionList.SelectedIndexChanged += ConditionList_SelectedIndexChanged;
+				conditionPanel.Controls.Add(conditionList);
+				valueEditorsPanel = new Panel();
+				valueEditorsPanel.CssClass = "values";
+				Controls.Add(valueEditorsPanel);
+				CreateValueEditorPanel(null, 0, firstValue: true);
+				removeCriteriaPanel = new Panel();
+				removeCriteriaPanel.CssClass = "removeCriteria";
+				Controls.Add(removeCriteriaPanel);
+				HyperLink hyperLink = new HyperLink();
+				hyperLink.NavigateUrl = "javascript:{}";
+				hyperLink.Text = ClientStrings.RemoveCriteria;
+				removeCriteriaPanel.Controls.Add(hyperLink);
+			}
+
+			protected override void OnInit(EventArgs e)
+			{
+				base.OnInit(e);
+				EnsureChildControls();
+				if (base.Page.IsPostBack)
+				{
+					// The posted property name is applied before client state, because setting it
+					// resets the editors that LoadClientState then recreates for the posted editor
+					// indexes.
+					PropertyName = base.Context.Request.Form[propertyNameList.UniqueID];
+					LoadClientState(base.Context.Request.Form[clientStateField.UniqueID]);
+				}
+			}
+
+			protected override void OnPreRender(EventArgs e)
+			{
+				base.OnPreRender(e);
+				// The sole remaining criterion cannot be removed, so its remove link is hidden.
+				if (parentControl.CriteriasPanel.Controls.Count == 1)
+				{
+					removeCriteriaPanel.Style[HtmlTextWriterStyle.Display] = "none";
+				}
+				// A single allowed condition is hidden while keeping the list in the form, so its
+				// value is still posted.
+				if (conditionList.Items.Count == 1)
+				{
+					conditionPanel.Style[HtmlTextWriterStyle.Position] = "absolute";
+					conditionPanel.Style[HtmlTextWriterStyle.Visibility] = "hidden";
+				}
+				ScriptManager.RegisterExpandoAttribute(propertyNameList, propertyNameList.ClientID, "initpropertyname", PropertyName, encode: false);
+			}
+
+			private void BuildConditionListItems()
+			{
+				SearchCondition[] array = new SearchCondition[ValueProcessor.SearchAdapter.AllowedConditions.Count];
+				ValueProcessor.SearchAdapter.AllowedConditions.CopyTo(array, 0);
+				Array.Sort(array);
+				Dictionary<int, string> dictionary = new Dictionary<int, string>();
+				foreach (KeyValuePair<int, string> condition in Conditions)
+				{
+					if (Array.BinarySearch(array, (SearchCondition)condition.Key) >= 0)
+					{
+						dictionary.Add(condition.Key, condition.Value);
+					}
+				}
+				if (parentControl.IsPropertyRequired(propertyNameList.SelectedValue))
+				{
+					// When the property is required for every selected type, the empty and
+					// not-empty conditions are dropped. Keys 4 and 9 are the same keys labelled
+					// IsEmpty and NotEmpty above.
+					dictionary.Remove(4);
+					dictionary.Remove(9);
+				}
+				// The selection is cleared before rebinding so a previous value missing from the
+				// new list does not make DataBind throw.
+				conditionList.SelectedValue = null;
+				conditionList.DataSource = dictionary;
+				conditionList.DataValueField = "Key";
+				conditionList.DataTextField = "Value";
+				conditionList.DataBind();
+			}
+
+			private void ClearValueEditors()
+			{
+				valueEditorsPanel.Controls.Clear();
+				valueEditors.Clear();
+				validators.Clear();
+			}
+
+			private void CreateValueEditorPanel(object value, int valueEditorIndex, bool firstValue)
+			{
+				Panel panel = new Panel();
+				panel.CssClass = "clear";
+				valueEditorsPanel.Controls.Add(panel);
+				WebControl webControl = ValueProcessor.SearchAdapter.CreateEditor(parentControl.ValueSearchContext);
+				webControl.CssClass = ((!string.IsNullOrEmpty(webControl.CssClass)) ? (webControl.CssClass + " " + "vEditor") : "vEditor");
+				// Editor IDs use the client-supplied index so posted values map back to the same
+				// editor after values were added or removed on the client.
+				webControl.ID = "VEditor" + valueEditorIndex.ToString(CultureInfo.InvariantCulture);
+				panel.Controls.Add(webControl);
+				valueEditors.Add(webControl);
+				if (value != null)
+				{
+					ValueProcessor.SearchAdapter.SetValue(webControl, value);
+				}
+				HyperLink hyperLink = new HyperLink();
+				hyperLink.NavigateUrl = "javascript:{}";
+				panel.Controls.Add(hyperLink);
+				Image image = new Image();
+				// Only the first value row gets the add link; later rows get a remove link.
+				if (firstValue)
+				{
+					image.ImageUrl = CommonImages.BuildImageUrl("add.png");
+					image.Width = new Unit(13.0, UnitType.Pixel);
+					image.Height = new Unit(13.0, UnitType.Pixel);
+					image.AlternateText = (image.ToolTip = Strings.Or);
+					hyperLink.CssClass = "add";
+				}
+				else
+				{
+					image.ImageUrl = CommonImages.BuildImageUrl("delete.black.png");
+					image.Width = new Unit(11.0, UnitType.Pixel);
+					image.Height = new Unit(11.0, UnitType.Pixel);
+					image.AlternateText = (image.ToolTip = Strings.Remove);
+					hyperLink.CssClass = "remove";
+				}
+				hyperLink.Controls.Add(image);
+			}
+
+			private void LoadClientState(string source)
+			{
+				if (string.IsNullOrEmpty(source))
+				{
+					return;
+				}
+				try
+				{
+					// Malformed client state is ignored and the editors set by the property name
+					// are kept.
+					List<int> list = jsSerializer.Deserialize<List<int>>(source);
+					ClearValueEditors();
+					for (int i = 0; i < list.Count; i++)
+					{
+						int valueEditorIndex = list[i];
+						CreateValueEditorPanel(null, valueEditorIndex, i == 0);
+					}
+				}
+				catch (ArgumentException)
+				{
+				}
+			}
+
+			private void AdjustValueEditorVisibility()
+			{
+				// The empty and not-empty conditions take no values, so the editors are hidden and
+				// their validators disabled.
+				bool flag = Condition != SearchCondition.IsEmpty && Condition != SearchCondition.NotEmpty;
+				foreach (RequiredValidator validator in validators)
+				{
+					validator.Enabled = flag;
+				}
+				valueEditorsPanel.Style[HtmlTextWriterStyle.Display] = (flag ? "" : "none");
+			}
+
+			private void ConditionList_SelectedIndexChanged(object sender, EventArgs e)
+			{
+				AdjustValueEditorVisibility();
+			}
+		}
+
+		private class PropertyNamePairComparer : Comparer<KeyValuePair<string, string>>
+		{
+			private static PropertyNamePairComparer instance = new PropertyNamePairComparer();
+
+			public static PropertyNamePairComparer Instance => instance;
+
+			private PropertyNamePairComparer()
+			{
+			}
+
+			public override int Compare(KeyValuePair<string, string> x, KeyValuePair<string, string> y)
+			{
+				return StringComparer.CurrentCulture.Compare(x.Value, y.Value);
+			}
+		}
+
+		private class PropertyNameListBuilderCache
+		{
+			private readonly string[] objectTypes;
+
+			private readonly Dictionary<string, PropertyForObjectType[]> properties;
+
+			private readonly DateTime schemaLastModificationTime;
+
+			private readonly List<string> anrAttributes;
+
+			private readonly Dictionary<string, string[]> objectType2ExcludedProperties;
+
+			public IList<string> ObjectTypes => objectTypes;
+
+			public List<string> AnrAttributes => anrAttributes;
+
+			public bool IsUpToDate
+			{
+				get
+				{
+					IAdmServiceSchema nearestServiceSchema = GetNearestServiceSchema();
+					return nearestServiceSchema.LastModificationTime == schemaLastModificationTime;
+				}
+			}
+
+			public PropertyNameListBuilderCache()
+			{
+				IAdmServiceSchema nearestServiceSchema = GetNearestServiceSchema();
+				objectType2ExcludedProperties = CreateObjectType2ExcludedPropertiesMap();
+				Dictionary<string, IADsCollection> dictionary = CreateObjectType2PropertiesMap(nearestServiceSchema);
+				// objectTypes must be sorted before the flag arrays are built, because every flag
+				// array is indexed by position in this sorted array.
+				objectTypes = new string[dictionary.Count];
+				dictionary.Keys.CopyTo(objectTypes, 0);
+				Array.Sort(objectTypes, StringComparer.OrdinalIgnoreCase);
+				properties = CreateProperty2FlagsMap(nearestServiceSchema, dictionary);
+				anrAttributes = CreateAnrAttributesList(nearestServiceSchema);
+				// Captured last so IsUpToDate compares against the schema the data was actually
+				// built from.
+				schemaLastModificationTime = nearestServiceSchema.LastModificationTime;
+			}
+
+			/// <summary>
+			/// Quick search always needs "anr". When the configured properties lack it, a copy with
+			/// "anr" added is returned so the shared map is never mutated.
+			/// </summary>
+			public Dictionary<string, PropertyForObjectType[]> GetProperties(bool forQuickSearch)
+			{
+				if (!forQuickSearch || properties.ContainsKey("anr"))
+				{
+					return properties;
+				}
+				return new Dictionary<string, PropertyForObjectType[]>(properties, StringComparer.OrdinalIgnoreCase)
+				{
+					{
+						"anr",
+						CreateObjectTypeFlagsForAnr()
+					}
+				};
+			}
+
+			/// <summary>
+			/// objectTypes is sorted case-insensitively, so the binary search index is also the
+			/// slot in each property's flag array. Unknown types or properties give false.
+			/// </summary>
+			public bool CanObjectTypeContainProperty(string objectType, string propertyName)
+			{
+				int num = Array.BinarySearch(objectTypes, objectType, StringComparer.OrdinalIgnoreCase);
+				if (num < 0)
+				{
+					return false;
+				}
+				if (!properties.TryGetValue(propertyName, out var value))
+				{
+					return false;
+				}
+				return (value[num] & PropertyForObjectType.Contains) != 0;
+			}
+
+			private Dictionary<string, IADsCollection> CreateObjectType2PropertiesMap(IAdmServiceSchema schema)
+			{
+				Dictionary<string, IADsCollection> dictionary = new Dictionary<string, IADsCollection>(StringComparer.OrdinalIgnoreCase);
+				foreach (SearchForItemElement searchForItem in WebInterfaceSection.ReadOnlyInstance.SearchComponent.SearchForItems)
+				{
+					foreach (string key in searchForItem.ObjectTypes)
+					{
+						// A type listed under several search items is resolved once. Types missing
+						// from the schema throw COMException and are left out, so objectTypes
+						// holds only types that resolved.
+						if (dictionary.ContainsKey(key))
+						{
+							continue;
+						}
+						try
+						{
+							IAdmClass objectClassByName = AdsiSchemaHelper.GetObjectClassByName(schema, key);
+							IADsCollection iADsCollection = objectClassByName.FindAttributes(int.MinValue);
+							if (objectType2ExcludedProperties.TryGetValue(key, out var value))
+							{
+								for (int i = 0; i < value.Length; i++)
+								{
+									try
+									{
+										// Excluded attributes that the class does not have raise
+										// COMException and are skipped.
+										iADsCollection.Remove(value[i]);
+									}
+									catch (COMException)
+									{
+									}
+								}
+							}
+							dictionary.Add(key, iADsCollection);
+						}
+						catch (COMException)
+						{
+						}
+					}
+				}
+				return dictionary;
+			}
+
+			private static Dictionary<string, string[]> CreateObjectType2ExcludedPropertiesMap()
+			{
+				Dictionary<string, string[]> dictionary = new Dictionary<string, string[]>(StringComparer.OrdinalIgnoreCase);
+				string[] array = new string[69]
+				{
+					"1.2.840.113556.1.4.652",
+					"2.5.4.15",
+					"2.16.840.1.113730.3.1.1",
+					"2.5.4.7",
+					"1.2.840.113556.1.4.16",
+					"1.2.840.113556.1.2.146",
+					"1.2.840.113556.1.4.25",
+					"1.2.840.113556.1.2.131",
+					"1.2.840.113556.1.2.141",
+					"2.16.840.1.113730.3.1.2",
+					"2.5.4.27",
+					"1.2.840.113556.1.2.436",
+					"1.2.840.113556.1.4.261",
+					"0.9.2342.19200300.100.1.3",
+					"1.2.840.113556.1.4.35",
+					"1.2.840.113556.1.2.610",
+					"1.2.840.113556.1.2.613",
+					"2.5.4.23",
+					"1.2.840.113556.1.4.646",
+					"2.5.4.42",
+					"2.5.4.44",
+					"1.2.840.113556.1.2.617",
+					"1.2.840.113556.1.4.44",
+					"1.2.840.113556.1.4.45",
+					"0.9.2342.19200300.100.1.20",
+					"1.2.840.113556.1.2.277",
+					"2.5.4.51",
+					"1.2.840.113556.1.4.721",
+					"1.2.840.113556.1.4.722",
+					"2.5.4.43",
+					"2.5.4.25",
+					"1.3.6.1.4.1.250.1.57",
+					"1.2.840.113556.1.4.52",
+					"2.5.4.4",
+					"1.2.840.113556.1.4.58",
+					"1.2.840.113556.1.4.651",
+					"1.2.840.113556.1.4.654",
+					"0.9.2342.19200300.100.1.10",
+					"1.2.840.113556.1.2.102",
+					"2.16.840.1.113730.3.1.34",
+					"0.9.2342.19200300.100.1.41",
+					"1.2.840.113556.1.4.647",
+					"2.5.4.19",
+					"2.5.4.10",
+					"2.5.4.11",
+					"2.5.4.18",
+					"0.9.2342.19200300.100.1.42",
+					"1.2.840.113556.1.2.118",
+					"1.2.840.113556.1.2.615",
+					"2.5.4.16",
+					"2.5.4.28",
+					"2.16.840.1.113730.3.1.39",
+					"1.2.840.113556.1.4.649",
+					"1.2.840.113556.1.4.648",
+					"0.9.2342.19200300.100.1.6",
+					"0.9.2342.19200300.100.1.21",
+					"2.5.4.8",
+					"2.5.4.9",
+					"1.2.840.113556.1.2.256",
+					"2.5.4.20",
+					"1.2.840.113556.1.2.18",
+					"2.5.4.12",
+					"1.2.840.113556.1.4.156",
+					"0.9.2342.19200300.100.1.1",
+					"1.2.840.113556.1.2.464",
+					"1.2.840.113556.1.4.749",
+					"1.2.840.113556.1.4.751",
+					"1.2.840.113556.1.4.752",
+					"2.5.4.17"
+				};
+				dictionary.Add("computer", array);
+				return dictionary;
+			}
+
+			private Dictionary<string, PropertyForObjectType[]> CreateProperty2FlagsMap(IAdmServiceSchema schema, Dictionary<string, IADsCollection> objectType2Properties)
+			{
+				Dictionary<string, PropertyForObjectType[]> dictionary = new Dictionary<string, PropertyForObjectType[]>(WebInterfaceSection.ReadOnlyInstance.SearchComponent.SearchProperties.Count, StringComparer.OrdinalIgnoreCase);
+				foreach (PropertyNameElement searchProperty in WebInterfaceSection.ReadOnlyInstance.SearchComponent.SearchProperties)
+				{
+					// The key stored is lowercased, but the map compares case-insensitively, so
+					// the same property configured twice in different case is still added only
+					// once.
+					if (!dictionary.ContainsKey(searchProperty.PropertyName))
+					{
+						PropertyForObjectType[] value = CreateObjectTypeFlags(searchProperty.PropertyName, schema, objectType2Properties);
+						dictionary.Add(searchProperty.PropertyName.ToLowerInvariant(), value);
+					}
+				}
+				// Required flags are ORed onto the Contains flags, so this must run after all
+				// property arrays exist. Properties not in the configured list are ignored.
+				CreateRequiredPropertiesFlags(schema, dictionary);
+				return dictionary;
+			}
+
+			private void CreateRequiredPropertiesFlags(IAdmServiceSchema schema, Dictionary<string, PropertyForObjectType[]> propertyFlagsMap)
+			{
+				for (int i = 0; i < objectTypes.Length; i++)
+				{
+					IAdmClass objectClassByName = AdsiSchemaHelper.GetObjectClassByName(schema, objectTypes[i]);
+					IADsCollection iADsCollection = objectClassByName.FindAttributes(2);
+					foreach (IAdmProperty item in iADsCollection)
+					{
+						string ldapDisplayName = item.LdapDisplayName;
+						if (propertyFlagsMap.TryGetValue(ldapDisplayName, out var value))
+						{
+							// Indexed by i because objectTypes and each flag array share the same
+							// sorted order.
+							ref PropertyForObjectType reference = ref value[i];
+							reference |= PropertyForObjectType.Required;
+						}
+					}
+				}
+			}
+
+			private List<string> CreateAnrAttributesList(IAdmServiceSchema schema)
+			{
+				List<string> list = new List<string>();
+				IADsCollection properties = schema.Properties;
+				foreach (IAdmProperty item in properties)
+				{
+					NtdsSearchFlags ntdsSearchFlags = (NtdsSearchFlags)item.SearchFlags;
+					if ((ntdsSearchFlags & NtdsSearchFlags.IndexedAtAnr) != 0)
+					{
+						list.Add(item.LdapDisplayName);
+					}
+				}
+				return list;
+			}
+
+			private PropertyForObjectType[] CreateObjectTypeFlags(string propetyName, IAdmServiceSchema schema, Dictionary<string, IADsCollection> objectType2Properties)
+			{
+				if (StringComparer.OrdinalIgnoreCase.Equals(propetyName, "anr"))
+				{
+					return CreateObjectTypeFlagsForAnr();
+				}
+				PropertyForObjectType[] array = new PropertyForObjectType[objectTypes.Length];
+				IAdmProperty propertyByName;
+				try
+				{
+					propertyByName = AdsiSchemaHelper.GetPropertyByName(schema, propetyName);
+				}
+				catch (COMException)
+				{
+					// A configured property that is not in the schema gets an all-zero array,
+					// meaning no type contains it, and stays in the map.
+					return array;
+				}
+				foreach (KeyValuePair<string, IADsCollection> objectType2Property in objectType2Properties)
+				{
+					try
+					{
+						// GetObject throws COMException when the class lacks the attribute. Only a
+						// successful lookup marks that type as Contains.
+						objectType2Property.Value.GetObject(((IADsProperty)propertyByName).OID);
+						int num = Array.BinarySearch(objectTypes, objectType2Property.Key, StringComparer.OrdinalIgnoreCase);
+						if (num >= 0)
+						{
+							array[num] = PropertyForObjectType.Contains;
+						}
+					}
+					catch (COMException)
+					{
+					}
+				}
+				return array;
+			}
+
+			private PropertyForObjectType[] CreateObjectTypeFlagsForAnr()
+			{
+				PropertyForObjectType[] array = new PropertyForObjectType[objectTypes.Length];
+				for (int i = 0; i < array.Length; i++)
+				{
+					// ANR counts as both present and required on every type, so the empty and
+					// not-empty conditions are never offered for it.
+					array[i] = PropertyForObjectType.Contains | PropertyForObjectType.Required;
+				}
+				return array;
+			}
+
+			public bool IsPropertyRequiredForObjectTypes(string propertyName, string[] selectedObjectTypes)
+			{
+				if (!properties.TryGetValue(propertyName, out var value))
+				{
+					return false;
+				}
+				// Every selected type must mark the property as required. An unknown type makes
+				// the result false, and an empty selection makes it true.
+				foreach (string key in selectedObjectTypes)
+				{
+					int num = Array.BinarySearch(objectTypes, key, StringComparer.OrdinalIgnoreCase);
+					if (num < 0)
+					{
+						return false;
+					}
+					if ((value[num] & PropertyForObjectType.Required) == 0)
+					{
+						return false;
+					}
+				}
+				return true;
+			}
+		}
+
+		private class PropertyNameListBuilderClientDescriptor
+		{
+			public readonly string[] ObjectTypes;
+
+			public readonly Dictionary<string, object[]> Properties;
+
+			public PropertyNameListBuilderClientDescriptor(PropertyNameListBuilderCache cache, bool forQuickSearch)
+			{
+				ObjectTypes = new string[cache.ObjectTypes.Count];
+				for (int i = 0; i < cache.ObjectTypes.Count; i++)
+				{
+					// Type names are lowercased for the client, and the same lowercased names are
+					// used for the friendly-name lookup.
+					ObjectTypes[i] = cache.ObjectTypes[i].ToLowerInvariant();
+				}
+				AttributeFriendlyNamesCache instance = AttributeFriendlyNamesCache.GetInstance(CultureInfo.CurrentCulture);
+				Dictionary<string, PropertyForObjectType[]> dictionary = cache.GetProperties(forQuickSearch);
+				Properties = new Dictionary<string, object[]>(dictionary.Count);
+				IAdmServiceSchema nearestServiceSchema = GetNearestServiceSchema();
+				foreach (KeyValuePair<string, PropertyForObjectType[]> item in dictionary)
+				{
+					List<int> list = new List<int>();
+					// Each entry for the client is [indexes containing, indexes requiring, display
+					// name]. For ANR both index lists are the same list of all types.
+					if (StringComparer.OrdinalIgnoreCase.Equals(item.Key, "anr"))
+					{
+						for (int i = 0; i < cache.ObjectTypes.Count; i++)
+						{
+							list.Add(i);
+						}
+						Properties.Add(item.Key.ToLowerInvariant(), new object[3] { list, list, Strings.Name });
+					}
+					else
+					{
+						Dictionary<string, string> dictionary2 = null;
+						string propertyDisplayName = AdsiSchemaHelper.GetPropertyDisplayName(item.Key, null, nearestServiceSchema);
+						List<int> list2 = new List<int>();
+						for (int j = 0; j < item.Value.Length; j++)
+						{
+							if ((item.Value[j] & PropertyForObjectType.Required) != 0)
+							{
+								list2.Add(j);
+							}
+							if ((item.Value[j] & PropertyForObjectType.Contains) != 0)
+							{
+								list.Add(j);
+								if (instance.HasFriendlyName(item.Key))
+								{
+									string specificFriendlyName = instance.GetSpecificFriendlyName(item.Key, ObjectTypes[j]);
+									if (specificFriendlyName != null)
+									{
+										if (dictionary2 == null)
+										{
+											dictionary2 = new Dictionary<string, string>();
+										}
+										dictionary2.Add(j.ToString(CultureInfo.InvariantCulture), specificFriendlyName);
+									}
+								}
+							}
+						}
+						object value;
+						// When some types have a specific friendly name, the client gets a map
+						// from type index to name, with "-1" holding the generic display name as
+						// fallback.
+						if (dictionary2 != null)
+						{
+							dictionary2.Add("-1", propertyDisplayName);
+							value = dictionary2;
+						}
+						else
+						{
+							value = propertyDisplayName;
+						}
+						Properties.Add(item.Key.ToLowerInvariant(), new object[3] { list, list2, value });
+					}
+				}
+			}
+		}
+
+		private class PropertyNameListBuilder
+		{
+			private PropertyNameListBuilderCache cache;
+
+			private PropertyNameListBuilderCache Cache
+			{
+				get
+				{
+					// Double-checked rebuild: the cache is replaced whenever the nearest service's
+					// schema modification time differs from the one captured at build time. The
+					// check is repeated inside the lock so concurrent requests build it once.
+					if (cache == null || !cache.IsUpToDate)
+					{
+						lock (this)
+						{
+							if (cache == null || !cache.IsUpToDate)
+							{
+								cache = new PropertyNameListBuilderCache();
+							}
+						}
+					}
+					return cache;
+				}
+			}
+
+			public List<KeyValuePair<string, string>> BuildPropertiesForTypes(IList<string[]> objectTypesGrouped, bool forQuickSearch)
+			{
+				// The cache is read once into a local so the whole list is built from a single
+				// snapshot even if another request replaces it meanwhile.
+				PropertyNameListBuilderCache cache = Cache;
+				List<KeyValuePair<string, string>> list = new List<KeyValuePair<string, string>>();
+				IAdmServiceSchema nearestServiceSchema = GetNearestServiceSchema();
+				foreach (KeyValuePair<string, PropertyForObjectType[]> property in cache.GetProperties(forQuickSearch))
+				{
+					// The ANR pseudo-property is always offered, labelled as the name, regardless
+					// of the selected types.
+					if (StringComparer.OrdinalIgnoreCase.Equals(property.Key, "anr"))
+					{
+						list.Add(new KeyValuePair<string, string>(property.Key, Strings.Name));
+						continue;
+					}
+					bool flag = true;
+					bool flag2 = false;
+					string text = null;
+					// A property is listed only if every group of selected types has at least one
+					// type that can contain it. Within and across groups, if the per-type display
+					// names disagree, the generic display name is used instead.
+					foreach (string[] array2 in objectTypesGrouped)
+					{
+						bool flag3 = false;
+						foreach (string text2 in array2)
+						{
+							if (cache.CanObjectTypeContainProperty(text2, property.Key))
+							{
+								flag3 = true;
+								string propertyDisplayName = AdsiSchemaHelper.GetPropertyDisplayName(property.Key, text2, nearestServiceSchema);
+								if (text == null)
+								{
+									text = propertyDisplayName;
+								}
+								else if (!StringComparer.Ordinal.Equals(text, propertyDisplayName))
+								{
+									flag2 = true;
+								}
+							}
+						}
+						if (!flag3)
+						{
+							flag = false;
+							break;
+						}
+					}
+					if (flag)
+					{
+						if (flag2)
+						{
+							text = AdsiSchemaHelper.GetPropertyDisplayName(property.Key, null, nearestServiceSchema);
+						}
+						list.Add(new KeyValuePair<string, string>(property.Key, text));
+					}
+				}
+				return list;
+			}
+
+			public PropertyNameListBuilderClientDescriptor BuildPropertiesForClientSide(bool forQuickSearch)
+			{
+				return new PropertyNameListBuilderClientDescriptor(Cache, forQuickSearch);
+			}
+
+			public IList<string> GetAllProperties(bool forQuickSearch)
+			{
+				PropertyNameListBuilderCache cache = Cache;
+				Dictionary<string, PropertyForObjectType[]> properties = cache.GetProperties(forQuickSearch);
+				return new List<string>(properties.Keys);
+			}
+
+			public List<string> GetAnrAttributes()
+			{
+				return Cache.AnrAttributes;
+			}
+
+			public bool IsPropertyRequiredForObjectTypes(string propertyName, string[] objectTypes)
+			{
+				return Cache.IsPropertyRequiredForObjectTypes(propertyName, objectTypes);
+			}
+		}
+
+		private static readonly PropertyNameListBuilder propertyNameListBuilder = new PropertyNameListBuilder();
+
+		private static readonly JavaScriptSerializer jsSerializer = new JavaScriptSerializer();
+
+		protected HtmlGenericControl HideOptionsPnl;
+
+		protected HyperLink HideOptionsLink;
+
+		protected HtmlGenericControl ShowOptionsPnl;
+
+		protected HyperLink ShowOptionsLink;
+
+		protected HtmlGenericControl SearchInPnl;
+
+		protected Image AddValueSampleImg;
+
+		protected Image RemoveValueSampleImg;
+
+		protected DirectorySearchBaseObjectEditor BOEditor;
+
+		protected HtmlGenericControl SearchFormContentPanel;
+
+		protected Panel CriteriasPanel;
+
+		protected HyperLink AddCriteriaLink;
+
+		protected HtmlGenericControl SearchFormFooterPanel;
+
+		protected Button SearchButton;
+
+		protected ObjectTypeCheckBoxesPanel CBPanel;
+
+		protected RequiredValidator CBPanelRValidator;
+
+		protected ValidatorCalloutExtender CBPanelRValidatorEx;
+
+		protected HtmlGenericControl SeparatorPanel;
+
+		protected DirectoryGridView Gr;
+
+		private ValueSearchContext ValueSearchContext
+		{
+			get
+			{
+				string[] selectedObjectTypes = CBPanel.GetSelectedObjectTypes();
+				// Domain-scoped value editors get the domain only when the chosen base is a leaf
+				// path. Non-leaf or unparsable paths give a context with no domain.
+				if (!string.IsNullOrEmpty(BOEditor.SelectedObjectPath))
+				{
+					try
+					{
+						AdsPath adsPath = new AdsPath(BOEditor.SelectedObjectPath);
+						if (adsPath.PathType != AdsPathType.Leaf)
+						{
+							return new ValueSearchContext(null, selectedObjectTypes);
+						}
+						return new ValueSearchContext(AdsiHelper.GetObjectDomain(adsPath), selectedObjectTypes);
+					}
+					catch (FormatException)
+					{
+					}
+				}
+				return new ValueSearchContext(null, selectedObjectTypes);
+			}
+		}
+
+		private bool IsQuickSearch => !string.IsNullOrEmpty(Request.QueryString.Get("quickSearch"));
+
+		public string QueryStringControlKey => null;
+
+		public SimpleSearchControl()
+		{
+			EnabledClientState = true;
+		}
+
+		public void LoadQueryStringState(NameValueCollection state, bool forAsyncNavigating)
+		{
+			if (state == null)
+			{
+				throw new ArgumentNullException("state");
+			}
+			// State is applied on the first request and on async history navigation only. Ordinary
+			// postbacks rebuild the criteria from client state instead.
+			if (!base.IsPostBack || forAsyncNavigating)
+			{
+				// Any existing criteria panels are discarded so the panels rebuilt from the
+				// address replace them rather than add to them.
+				CriteriasPanel.Controls.Clear();
+				AdsPath adsPathParameter = QueryStringUtils.GetAdsPathParameter(state, HttpContextImpl.GetCurrent(Context));
+				if (adsPathParameter != (AdsPath)null)
+				{
+					BOEditor.SelectedObjectPath = ((object)adsPathParameter).ToString();
+				}
+				else if (forAsyncNavigating)
+				{
+					BOEditor.SelectedObjectPath = ((object)DirectoryObjectSearcher.RootAdsPath).ToString();
+				}
+				if (forAsyncNavigating)
+				{
+					string text = state["objectTypes"];
+					if (text != null)
+					{
+						CBPanel.Value = text;
+						CBPanel.SaveSelectedCheckBoxesInCookie();
+					}
+				}
+				string text2 = state["searchCriterias"];
+				if (text2 != null)
+				{
+					bool flag = false;
+					try
+					{
+						ArrayList arrayList = jsSerializer.Deserialize<ArrayList>(text2);
+						for (int i = 0; i < arrayList.Count; i++)
+						{
+							CriteriaPanel criteriaPanel = CreateAndAddCriteriaPanel(i);
+							criteriaPanel.SerializedValue = arrayList[i];
+						}
+					}
+					catch (InvalidOperationException)
+					{
+						flag = true;
+					}
+					catch (ArgumentException)
+					{
+						flag = true;
+					}
+					// Malformed criteria in the address fall back to a single empty criterion with
+					// no search run. Panels already added before the failure are kept.
+					if (flag)
+					{
+						CreateAndAddCriteriaPanel(0);
+						return;
+					}
+					SetSearchGridVisibility(visible: true);
+					InitSearchGrid();
+				}
+				else if (IsQuickSearch)
+				{
+					SearchCondition condition = SearchCondition.StartsWith;
+					string str = Request.QueryString["quickSearch"].Trim();
+					// A leading '*' turns the quick search into a contains match and all asterisks
+					// at both ends are stripped; otherwise it is a starts-with match. Example:
+					// "*smith" searches for names containing "smith".
+					if (str.IndexOf('*') == 0)
+					{
+						str = str.Trim('*');
+						condition = SearchCondition.Contains;
+					}
+					SearchCriteriaInfo value = new SearchCriteriaInfo("anr", condition, new object[1] { str });
+					CriteriaPanel criteriaPanel2 = CreateAndAddCriteriaPanel(0);
+					criteriaPanel2.Value = value;
+					BOEditor.SelectedObjectPath = ((object)DirectoryObjectSearcher.RootAdsPath).ToString();
+					SetSearchGridVisibility(visible: true);
+					InitSearchGrid();
+				}
+				else
+				{
+					CreateAndAddCriteriaPanel(0);
+					// Navigating back to a state with no criteria clears the grid's filter and
+					// base path so stale results are not shown.
+					if (forAsyncNavigating)
+					{
+						Gr.SearchFilter = null;
+						Gr.BaseObjectPath = null;
+						Gr.Update();
+					}
+				}
+			}
+		}
+
+		public void SaveQueryStringState(NameValueCollection state, bool forAsyncNavigating)
+		{
+			if (state == null)
+			{
+				throw new ArgumentNullException("state");
+			}
+			state.Add("path", BOEditor.SelectedObjectPath);
+			List<CriteriaPanel> criteriaPanels = GetCriteriaPanels();
+			List<object> list = new List<object>(criteriaPanels.Count);
+			foreach (CriteriaPanel item in criteriaPanels)
+			{
+				list.Add(item.SerializedValue);
+			}
+			state.Add("searchCriterias", jsSerializer.Serialize(list));
+			if (forAsyncNavigating)
+			{
+				state.Add("objectTypes", CBPanel.Value);
+			}
+		}
+
+		protected override void OnInit(EventArgs e)
+		{
+			base.OnInit(e);
+			if (IsQuickSearch)
+			{
+				CBPanel.SearchType = UserControls.SearchType.Quick;
+			}
+			else
+			{
+				CBPanel.SearchType = UserControls.SearchType.Simple;
+				if (!base.IsPostBack)
+				{
+					CBPanel.LoadSelectedCheckBoxesFromCookie();
+				}
+			}
+			SearchButton.Click += SearchButton_Click;
+			ValueProcessorFactory current = ValueProcessorFactory.GetCurrent(base.Page, throwIfNotFound: true);
+			current.EnableClientSide = true;
+			// All properties the form may offer are resolved up front so a value processor exists
+			// for any property a criteria panel selects.
+			current.EnsureAllPropertiesResolved(propertyNameListBuilder.GetAllProperties(IsQuickSearch));
+			base.Page.RegisterRequiresControlState(this);
+			((PageBase)base.Page).RegisterRequiresQueryStringState(this);
+		}
+
+		protected override void BuildScriptDescriptor(ScriptControlDescriptor descriptor)
+		{
+			if (descriptor == null)
+			{
+				throw new ArgumentNullException("descriptor");
+			}
+			base.BuildScriptDescriptor(descriptor);
+			descriptor.AddProperty("addValueIconUrl", ResolveUrl(AddValueSampleImg.ImageUrl));
+			descriptor.AddProperty("addValueIconWidth", AddValueSampleImg.Width.Value);
+			descriptor.AddProperty("addValueIconHeight", AddValueSampleImg.Height.Value);
+			descriptor.AddProperty("removeValueIconUrl", ResolveUrl(RemoveValueSampleImg.ImageUrl));
+			descriptor.AddProperty("removeValueIconWidth", RemoveValueSampleImg.Width.Value);
+			descriptor.AddProperty("removeValueIconHeight", RemoveValueSampleImg.Height.Value);
+			descriptor.AddProperty("validationGroup", SearchButton.ValidationGroup);
+			descriptor.AddProperty("searchButtonClickReference", base.Page.ClientScript.GetPostBackEventReference(SearchButton, null));
+			descriptor.AddProperty("propertyNameListBuilderDescriptor", propertyNameListBuilder.BuildPropertiesForClientSide(IsQuickSearch));
+			descriptor.AddComponentProperty("objectTypeCheckBoxesPanel", CBPanel.ClientID);
+			descriptor.AddComponentProperty("gridView", Gr.ClientID);
+		}
+
+		protected override void InitLocalizationResources()
+		{
+			base.InitLocalizationResources();
+			RemoveValueSampleImg.ToolTip = Strings.Remove;
+			SearchButton.Text = Strings.Search;
+		}
+
+		protected override void LoadClientState(string source)
+		{
+			if (string.IsNullOrEmpty(source))
+			{
+				CreateAndAddCriteriaPanel(0);
+				return;
+			}
+			try
+			{
+				// The client state is the list of criteria panel indexes. Each index becomes the
+				// panel ID suffix so control IDs, and the posted values tied to them, match across
+				// postbacks. Unparsable state falls back to one panel.
+				int[] array = jsSerializer.Deserialize<int[]>(source);
+				for (int i = 0; i < array.Length; i++)
+				{
+					CreateAndAddCriteriaPanel(array[i]);
+				}
+			}
+			catch (ArgumentException)
+			{
+				CreateAndAddCriteriaPanel(0);
+			}
+		}
+
+		private string BuildSearchFilter()
+		{
+			ICollection<string> selectedObjectTypes = CBPanel.GetSelectedObjectTypes();
+			// With no object types selected no filter is built, and the grid shows a prompt to
+			// pick types instead of running a search.
+			if (selectedObjectTypes.Count == 0)
+			{
+				Gr.NotInitializedMessage = Strings.SpecifySearchObjectTypes;
+				return null;
+			}
+			ICollection<CriteriaPanel> criteriaPanels = GetCriteriaPanels();
+			List<string> list = new List<string>(criteriaPanels.Count);
+			foreach (CriteriaPanel item in criteriaPanels)
+			{
+				string text = item.Value.ToSearchFilter(propertyNameListBuilder.GetAnrAttributes());
+				// Criteria whose filter comes back null add nothing to the AND group.
+				if (text != null)
+				{
+					list.Add(text);
+				}
+			}
+			StringBuilder stringBuilder = new StringBuilder();
+			// The OR wrapper is only added for two or more types; a single type's term stands
+			// alone so the filter stays well formed.
+			if (selectedObjectTypes.Count > 1)
+			{
+				stringBuilder.Append("(|");
+			}
+			foreach (string item2 in selectedObjectTypes)
+			{
+				if (list.Count > 0)
+				{
+					stringBuilder.Append("(&");
+				}
+				stringBuilder.Append(FilterBuilder.Create("objectCategory", item2));
+				foreach (string item3 in list)
+				{
+					stringBuilder.Append(item3);
+				}
+				if (list.Count > 0)
+				{
+					stringBuilder.Append(")");
+				}
+			}
+			if (selectedObjectTypes.Count > 1)
+			{
+				stringBuilder.Append(")");
+			}
+			return stringBuilder.ToString();
+		}
+
+		private CriteriaPanel CreateAndAddCriteriaPanel(int index)
+		{
+			CriteriaPanel criteriaPanel = new CriteriaPanel(this);
+			// IDs come from the given index, not the position, so after a criterion is removed on
+			// the client the remaining panels keep their IDs.
+			criteriaPanel.ID = "CPanel" + index.ToString(CultureInfo.InvariantCulture);
+			CriteriasPanel.Controls.Add(criteriaPanel);
+			return criteriaPanel;
+		}
+
+		private List<CriteriaPanel> GetCriteriaPanels()
+		{
+			List<CriteriaPanel> list = new List<CriteriaPanel>();
+			foreach (Control control in CriteriasPanel.Controls)
+			{
+				if (control is CriteriaPanel item)
+				{
+					list.Add(item);
+				}
+			}
+			return list;
+		}
+
+		private void SetSearchGridVisibility(bool visible)
+		{
+			SeparatorPanel.Style[HtmlTextWriterStyle.Display] = (visible ? "" : "none");
+			HideOptionsPnl.Style[HtmlTextWriterStyle.Display] = (visible ? "none" : "");
+			ShowOptionsPnl.Style[HtmlTextWriterStyle.Display] = (visible ? "" : "none");
+			SearchInPnl.Style[HtmlTextWriterStyle.Display] = (visible ? "none" : "");
+			SearchFormContentPanel.Style[HtmlTextWriterStyle.Display] = (visible ? "none" : "");
+			SearchFormFooterPanel.Style[HtmlTextWriterStyle.Display] = (visible ? "none" : "");
+		}
+
+		private void InitSearchGrid()
+		{
+			string text = BOEditor.SelectedObjectPath;
+			if (StringComparer.OrdinalIgnoreCase.Equals(((object)DirectoryObjectSearcher.RootAdsPath).ToString(), text))
+			{
+				text = null;
+			}
+			Gr.BaseObjectPath = text;
+			Gr.SearchScope = ADS_SCOPEENUM.ADS_SCOPE_SUBTREE;
+			Gr.SearchFilter = BuildSearchFilter();
+			Gr.Update();
+		}
+
+		private void SearchButton_Click(object sender, EventArgs e)
+		{
+			// Invalid pages, such as ones with no object type selected, never reach the search.
+			if (!base.Page.IsValid)
+			{
+				return;
+			}
+			SetSearchGridVisibility(visible: true);
+			Gr.Reset();
+			InitSearchGrid();
+			CBPanel.SaveSelectedCheckBoxesInCookie();
+			((PageBase)base.Page).AddHistoryPoint();
+		}
+
+		private static IAdmServiceSchema GetNearestServiceSchema()
+		{
+			IHttpContext current = HttpContextImpl.GetCurrent(HttpContext.Current);
+			return AdaxesServiceFactory.Instance.GetNearestService(current).Schema;
+		}
+
+		public bool IsPropertyRequired(string propertyName)
+		{
+			string[] selectedObjectTypes = CBPanel.GetSelectedObjectTypes();
+			return propertyNameListBuilder.IsPropertyRequiredForObjectTypes(propertyName, selectedObjectTypes);
+		}
+	}
+}

@@ -1,0 +1,48 @@
+namespace Daldalio.Adaxes.Web.UI.UserControls.ManageDirectory
+{
+    using System;
+
+    using Daldalio.Adaxes.Web.UI.Controls.ManageDirectory;
+
+    /// <summary>
+    /// Editor used to rename a group. The header's own rename link is hidden because this page is
+    /// already the rename page.
+    /// </summary>
+    public class GroupRenameControl : DirectoryObjectEditor
+    {
+        protected SimpleDirectoryObjectHeader GroupHeader;
+        protected DirectoryObjectFormView MainView;
+
+        #region Protected Properties (2)
+
+        protected override DirectoryObjectFormView FormView
+        {
+            get
+            {
+                return this.MainView;
+            }
+        }
+
+        protected override DirectoryObjectHeaderBase Header
+        {
+            get
+            {
+                return this.GroupHeader;
+            }
+        }
+
+        #endregion
+
+        #region Protected Methods (1)
+
+        protected override void OnPreRender(EventArgs e)
+        {
+            //call the expected protected method, not base.OnPreRender() because it is overriden in DirectoryObjectEditor.
+            base.OnLoad(e);
+
+            this.GroupHeader.RenameLinkVisible = false;
+        }
+
+        #endregion
+    }
+}

@@ -1,0 +1,45 @@
+using System.Collections.Generic;
+
+using Daldalio.Adaxes.TypedObject;
+using Daldalio.Adaxes.Utils;
+
+namespace Daldalio.Adaxes.Web.UI.ValueProcessors
+{
+    /// <summary>
+    /// Uses the account picker for editing; search and viewer adapters are not overridden in this
+    /// class.
+    /// </summary>
+    public class PrincipalValueProcessor : ValueProcessor
+    {
+        private string dialogTitle;
+        private string dialogPage;
+        private string editorCssClass;
+
+        public PrincipalValueProcessor(string editorCssClass, string dialogPage, string dialogTitle)
+        {
+            ExceptionHelper.ThrowIfNullOrEmpty(editorCssClass, "editorCssClass");
+            ExceptionHelper.ThrowIfNullOrEmpty(dialogPage, "dialogPage");
+
+            this.dialogTitle = dialogTitle;
+            this.dialogPage = dialogPage;
+            this.editorCssClass = editorCssClass;
+        }
+
+        protected override string ClientScriptTypeName
+        {
+            // Editing here needs no client-side logic, so a placeholder script type is named.
+            get { return "Daldalio.Adaxes.DummyValueProcessor"; }
+        }
+
+        protected override IDictionary<string, object> CreateClientScriptParameters()
+        {
+            return null;
+        }
+
+        protected override IValueEditorAdapter CreateEditorAdapter()
+        {
+            return new PrincipalEditorAdapter(dialogTitle, dialogPage, editorCssClass);
+        }
+
+    }
+}

@@ -1,0 +1,97 @@
+using System.Management.Automation;
+
+namespace Daldalio.Adaxes.PowerShellModule.Commands
+{
+	// Introduced for documentation completeness
+	// Parameters are documented through dynamic parameters
+	public class SetAdmAccountControlParameterSet : PropertyParameterSet
+	{
+		/// <summary>
+		/// Each flag is stored through SetPropertyValue under the property name, so only flags
+		/// actually bound are written.
+		/// </summary>
+		[Parameter]
+		public bool AccountNotDelegated
+		{
+			get { return GetPropertyValue<bool>(); }
+			set { SetPropertyValue(value); }
+		}
+
+		[Parameter]
+		public bool AllowReversiblePasswordEncryption
+		{
+			get { return GetPropertyValue<bool>(); }
+			set { SetPropertyValue(value); }
+		}
+
+		[Parameter]
+		public bool CannotChangePassword
+		{
+			get { return GetPropertyValue<bool>(); }
+			set { SetPropertyValue(value); }
+		}
+
+		[Parameter]
+		public bool DoesNotRequirePreAuth
+		{
+			get { return GetPropertyValue<bool>(); }
+			set { SetPropertyValue(value); }
+		}
+		
+		[Parameter]
+		public bool Enabled
+		{
+			get { return GetPropertyValue<bool>(); }
+			set { SetPropertyValue(value); }
+		}
+
+		[Parameter]
+		public bool HomedirRequired
+		{
+			get { return GetPropertyValue<bool>(); }
+			set { SetPropertyValue(value); }
+		}
+		
+		[Parameter]
+		public bool MNSLogonAccount
+		{
+			get { return GetPropertyValue<bool>(); }
+			set { SetPropertyValue(value); }
+		}
+
+		[Parameter]
+		public bool PasswordNeverExpires
+		{
+			get { return GetPropertyValue<bool>(); }
+			set { SetPropertyValue(value); }
+		}
+
+		[Parameter]
+		public bool PasswordNotRequired
+		{
+			get { return GetPropertyValue<bool>(); }
+			set { SetPropertyValue(value); }
+		}
+
+		[Parameter]
+		public bool TrustedForDelegation
+		{
+			get { return GetPropertyValue<bool>(); }
+			set { SetPropertyValue(value); }
+		}
+
+		[Parameter]
+		public bool TrustedToAuthForDelegation
+		{
+			get { return GetPropertyValue<bool>(); }
+			set { SetPropertyValue(value); }
+		}
+		
+		[Parameter]
+		public bool UseDESKeyOnly
+		{
+			get { return GetPropertyValue<bool>(); }
+			set { SetPropertyValue(value); }
+		}
+	}
+}

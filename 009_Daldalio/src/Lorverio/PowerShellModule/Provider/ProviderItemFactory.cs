@@ -1,0 +1,169 @@
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.Management.Automation;
+using System.Net;
+using System.Runtime.InteropServices;
+using Daldalio.Lorverio.Interop.Adsi.PersistentObjects;
+using Daldalio.Lorverio.PowerShellModule.Directory;
+using Daldalio.Lorverio.PowerShellModule.Directory.TypeDescriptors;
+using Daldalio.Lorverio.PowerShellModule.Resources;
+
+namespace Daldalio.Lorverio.PowerShellModule.Provider
+{
+    /// <summary>
+    /// Singleton; the protected constructor still allows subclasses, since GetItem is virtual.
+    /// </summary>
+    internal class ProviderItemFactory
+    {
+        private static readonly ProviderItemFactory instance = new ProviderItemFactory();
+
+        protected ProviderItemFactory()
+        {
+        }
+
+        public static ProviderItemFactory Instance
+        {
+            get { return instance; }
+        }
+
+        /// <summary>
+        /// Picks the most specific item the path allows: an object when there is a DN, then server,
+        /// then service, then root. Only Lorverio-rooted paths are handled.
+        /// </summary>
+        public virtual IProviderItem GetItem(ProviderPath path, ICollection<string> properties,
+            IPowerShellProvider provider, NetworkCredential credential)
+        {
+            if (path == null)
+            {
+                throw new ArgumentNullException("path");
+            }
+
+            if (path.Root == ProviderRoot.Lorverio)
+            {
+                if (path.ObjectDN != null)
+                {
+                    return GetDirectoryObjectProviderItem(path, properties, provider, credential);
+                }
+
+                if (path.Server != null)
+                {
+                    return GetServerRootProviderItem(path, properties, provider, credential);
+                }
+
+                if (path.LorverioService != null)
+                {
+                    return new LorverioServiceProviderItem(GetAdmService(path.LorverioService, credential),
+                        properties, provider, credential);
+                }
+
+                return new LorverioRootProviderItem(provider, credential);
+            }
+            else
+            {
+                throw new NotSupportedException();
+            }
+        }
+
+        private static DirectoryObjectProviderItem GetDirectoryObjectProviderItem(ProviderPath path,
+            ICollection<string> properties, IPowerShellProvider provider, NetworkCredential credential)
+        {
+            IAdmService lorverioService = null;
+            if (path.Root == ProviderRoot.Lorverio)
+            {
+                lorverioService = GetAdmService(path.LorverioService, credential);
+            }
+            try
+            {
+                // A COM failure while opening the object is reported to PowerShell as an item that
+                // was not found.
+                return new DirectoryObjectProviderItem(
+                    (ADObject)AdsConnection.CreateConnection(path.Server, credential, lorverioService).
+                    FetchDirectoryEntity(path.ObjectDN.ToString(), properties,
+                    ADEntityTypeDescriptor.ADObjectTypeDescriptor),
+                    lorverioService, provider, credential);
+            }
+            catch (COMException e)
+            {
+                throw new ItemNotFoundException(e.Message);
+            }
+        }
+
+        private static ServerRootProviderItem GetServerRootProviderItem(ProviderPath path,
+            ICollection<string> properties, IPowerShellProvider provider, NetworkCredential credential)
+        {
+            IAdmService lorverioService = null;
+            IAdmManagedDomainInfo domainInfo = null;
+
+            if (path.Root == ProviderRoot.Lorverio)
+            {
+                lorverioService = GetAdmService(path.LorverioService, credential);
+                foreach (IAdmManagedDomainInfo di in lorverioService.GetManagedDomains())
+                {
+                    if (StringComparer.OrdinalIgnoreCase.Equals(path.Server, di.Name))
+                    {
+                        domainInfo = di;
+                        break;
+                    }
+                }
+            }
+
+            // A managed domain that is not available is shown from its service record alone,
+            // without contacting the server.
+            if (domainInfo != null && domainInfo.Status !=
+                ADM_MANAGEDDOMAINSTATUS_ENUM.ADM_MANAGEDDOMAINSTATUS_Available)
+            {
+                ADManagedDomain managedDomain = new ADManagedDomain(domainInfo);
+                return new ServerRootProviderItem(path.Server, managedDomain, lorverioService, provider, credential);
+            }
+
+            try
+            {
+                AdsConnection connection =
+                    AdsConnection.CreateConnection(path.Server, credential, lorverioService);
+
+                // This list is built but not passed on; the fetch below receives the original
+                // properties.
+                List<string> requiredProperties = new List<string>();
+                requiredProperties.Add("*");
+                if (properties != null && properties.Count > 0)
+                {
+                    requiredProperties.AddRange(properties);
+                }
+
+                ADRootDse rootDse = (ADRootDse)connection.FetchDirectoryEntity("RootDSE", properties,
+                    ADEntityTypeDescriptor.ADRootDseTypeDescritpor);
+
+                // For a managed domain, the service record is wrapped around the RootDSE that was
+                // read.
+                if (domainInfo != null)
+                {
+                    rootDse = new ADManagedDomain(domainInfo, rootDse);
+                }
+
+                return new ServerRootProviderItem(path.Server, rootDse, lorverioService, provider, credential);
+            }
+            catch (COMException e)
+            {
+                throw new ItemNotFoundException(e.Message);
+            }
+        }
+
+        /// <summary>
+        /// Reports a failure to find the service as an item that was not found, keeping the COM
+        /// error as the inner exception.
+        /// </summary>
+        private static IAdmService GetAdmService(string host, NetworkCredential credential)
+        {
+            try
+            {
+                return AdmServiceFinder.Instance.FindService(host, credential);
+            }
+            catch (COMException e)
+            {
+                throw new ItemNotFoundException(
+                    string.Format(CultureInfo.CurrentCulture, Strings.ErrorNoInstalledLorverioService, host), e);
+            }
+        }
+    }
+}

@@ -1,0 +1,13 @@
+namespace Daldalio.Lorverio.Web.Configurator.Configuration.Api;
+
+/// <summary>
+/// Represents request to import config translations from temp file.
+/// </summary>
+public class ImportTranslationsRequest : IRequest<List<ResourceItemDto>>
+{
+    /// <summary>
+    /// Gets or sets the id of blob-file to import translations from.
+    /// </summary>
+    [Required]
+    public string BlobId { get; set; } = default!;
+}

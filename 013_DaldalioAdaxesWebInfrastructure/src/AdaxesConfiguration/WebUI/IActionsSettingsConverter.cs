@@ -1,0 +1,18 @@
+using Daldalio.Adaxes.Interop.Adsi.Management.WebUI;
+using Daldalio.Adaxes.Web.Core.AdaxesConfiguration.WebUI;
+
+namespace Daldalio.Adaxes.Web.Infrastructure.AdaxesConfiguration.WebUI
+{
+    /// <summary>
+    /// The interface represents a converter of the actions settings.
+    /// </summary>
+    public interface IActionsSettingsConverter : IConfigurationConverter
+    {
+        /// <summary>
+        /// Creates the <see cref="ActionsSettings"/> instance which contains the data extracted from the
+        /// specified object.
+        /// </summary>
+        /// <param name="admSettings">The object which contains the extracted data.</param>
+        ActionsSettings ConvertFromAdmConfiguration(IAdmWebUIActionsSettings admSettings);
+    }
+}

@@ -1,0 +1,19 @@
+using Daldalio.Adaxes.Interop.Adsi.Management.WebUI;
+using Daldalio.Adaxes.Web.Core.AdaxesConfiguration.WebUI;
+
+namespace Daldalio.Adaxes.Web.Infrastructure.AdaxesConfiguration.WebUI
+{
+    /// <summary>
+    /// The interface represents a converter of the home page cards settings.
+    /// </summary>
+    public interface IHomePageCardsSettingsConverter : IConfigurationConverter
+    {
+        /// <summary>
+        /// Creates the <see cref="HomePageCardsSettings"/> instance which contains the data extracted from the
+        /// specified object.
+        /// </summary>
+        /// <param name="admSettings">The object which contains the extracted data.</param>
+        HomePageCardsSettings ConvertFromAdmConfiguration(
+            IAdmWebUIHomePageCardsSettings admSettings);
+    }
+}

@@ -1,0 +1,36 @@
+namespace Daldalio.Adaxes.Web.Core.AdaxesConfiguration.WebUI.Actions
+{
+    using Daldalio.Adaxes.Interop.Adsi.Management.WebUI.Actions;
+    using Daldalio.Adaxes.Web.Core.AdaxesConfiguration.WebUI.Actions.Parts;
+
+    /// <summary>
+    /// Disable-account action on selected objects; it has no settings of its own beyond the base
+    /// class.
+    /// </summary>
+    public class DisableAccountAction : TargetObjectAction
+    {
+        public DisableAccountAction(
+            string id,
+            string displayName,
+            bool enabled,
+            string description,
+            string confirmation,
+            bool isCustomConfirmationEnabled,
+            int iconIndex,
+            TargetObjectSelection targetObjectSelection,
+            AccessControlSettings accessControl)
+            : base(
+                  id, displayName, enabled, description, confirmation, isCustomConfirmationEnabled, iconIndex,
+                  targetObjectSelection, accessControl)
+        {
+        }
+
+        /// <summary>
+        /// This constant is what tells it apart from EnableAccountAction, which has the same shape.
+        /// </summary>
+        public override ADM_WEBUI_ACTION_TYPE_ENUM ActionType
+        {
+            get { return ADM_WEBUI_ACTION_TYPE_ENUM.ADM_WEBUI_ACTION_DISABLE_ACCOUNT; }
+        }
+    }
+}

@@ -1,0 +1,30 @@
+using System;
+using Daldalio.Adaxes.Web.Core.AdaxesConfiguration.WebUI.Base;
+
+namespace Daldalio.Adaxes.Web.Core.AdaxesConfiguration.WebUI.Actions.Parts
+{
+    /// <summary>
+    /// Pairs a flag with object restore settings, which must be given when the flag is set.
+    /// </summary>
+    public class RestoreObjectSettingsCustomization
+    {
+        private readonly bool overrideDefaults;
+
+        private RestoreObjectSettings customizedValue;
+
+        public RestoreObjectSettingsCustomization(bool overrideDefaults, [CanBeNull]RestoreObjectSettings customizedValue)
+        {
+            // Only an override requires a value; otherwise null is stored and returned as is.
+            if (overrideDefaults && customizedValue == null)
+                throw new ArgumentNullException("customizedValue");
+
+            this.overrideDefaults = overrideDefaults;
+            this.customizedValue = customizedValue;
+        }
+
+        public bool OverrideDefaults => overrideDefaults;
+
+        [NotNull]
+        public RestoreObjectSettings CustomizedValue => customizedValue;
+    }
+}

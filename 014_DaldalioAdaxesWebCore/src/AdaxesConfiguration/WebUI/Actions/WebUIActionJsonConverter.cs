@@ -1,0 +1,84 @@
+using System;
+using Daldalio.Adaxes.Interop.Adsi.Management.WebUI.Actions;
+using Daldalio.Adaxes.Web.Core.AdaxesConfiguration.WebUI.Actions.Parts;
+using Daldalio.Adaxes.Web.Core.Utils.Json;
+
+namespace Daldalio.Adaxes.Web.Core.AdaxesConfiguration.WebUI.Actions
+{
+    /// <summary>
+    /// Chooses the concrete action class from the "ActionType" property of the stored JSON.
+    /// </summary>
+    public class WebUIActionJsonConverter : AbstractClassConverter<WebUIAction, ADM_WEBUI_ACTION_TYPE_ENUM>
+    {
+        /// <summary>
+        /// Must match the name of the ActionType property on WebUIAction, so that the serialized
+        /// value is found when reading.
+        /// </summary>
+        protected override string PropertyName => "ActionType";
+
+        /// <summary>
+        /// Every concrete action type must have a case here, and the mapping must agree with that
+        /// class's ActionType property.
+        /// </summary>
+        protected override Type TryDetermineType(ADM_WEBUI_ACTION_TYPE_ENUM typeId)
+        {
+            switch (typeId)
+            {
+                case ADM_WEBUI_ACTION_TYPE_ENUM.ADM_WEBUI_ACTION_UNKNOWN:
+                    return typeof(UnknownAction);
+                case ADM_WEBUI_ACTION_TYPE_ENUM.ADM_WEBUI_ACTION_CREATE:
+                    return typeof(CreateObjectAction);
+                case ADM_WEBUI_ACTION_TYPE_ENUM.ADM_WEBUI_ACTION_MODIFY:
+                    return typeof(ModifyObjectAction);
+                case ADM_WEBUI_ACTION_TYPE_ENUM.ADM_WEBUI_ACTION_COPY:
+                    return typeof(CopyObjectAction);
+                case ADM_WEBUI_ACTION_TYPE_ENUM.ADM_WEBUI_ACTION_VIEW:
+                    return typeof(ViewObjectAction);
+                case ADM_WEBUI_ACTION_TYPE_ENUM.ADM_WEBUI_ACTION_RESET_PASSWORD:
+                    return typeof(ResetPasswordAction);
+                case ADM_WEBUI_ACTION_TYPE_ENUM.ADM_WEBUI_ACTION_CHANGE_PASSWORD:
+                    return typeof(ChangePasswordAction);
+                case ADM_WEBUI_ACTION_TYPE_ENUM.ADM_WEBUI_ACTION_ENABLE:
+                    return typeof(EnableAccountAction);
+                case ADM_WEBUI_ACTION_TYPE_ENUM.ADM_WEBUI_ACTION_DISABLE:
+                    return typeof(DisableAccountAction);
+                case ADM_WEBUI_ACTION_TYPE_ENUM.ADM_WEBUI_ACTION_UNLOCK:
+                    return typeof(UnlockAccountAction);
+                case ADM_WEBUI_ACTION_TYPE_ENUM.ADM_WEBUI_ACTION_MOVE:
+                    return typeof(MoveObjectAction);
+                case ADM_WEBUI_ACTION_TYPE_ENUM.ADM_WEBUI_ACTION_ADD_MEMBER_OF:
+                    return typeof(AddGroupMemberAction);
+                case ADM_WEBUI_ACTION_TYPE_ENUM.ADM_WEBUI_ACTION_REMOVE_MEMBER_OF:
+                    return typeof(RemoveGroupMemberAction);
+                case ADM_WEBUI_ACTION_TYPE_ENUM.ADM_WEBUI_ACTION_MODIFY_MEMBER_OF:
+                    return typeof(ManageGroupMembersAction);
+                case ADM_WEBUI_ACTION_TYPE_ENUM.ADM_WEBUI_ACTION_DELETE:
+                    return typeof(DeleteObjectAction);
+                case ADM_WEBUI_ACTION_TYPE_ENUM.ADM_WEBUI_ACTION_CREATE_EXCHANGE_MAILBOX:
+                    return typeof(CreateExchangeMailboxAction);
+                case ADM_WEBUI_ACTION_TYPE_ENUM.ADM_WEBUI_ACTION_MODIFY_EXCHANGE_PROPERTIES:
+                    return typeof(ModifyExchangePropertiesAction);
+                case ADM_WEBUI_ACTION_TYPE_ENUM.ADM_WEBUI_ACTION_MOVE_EXCHANGE_MAILBOX:
+                    return typeof(MoveExchangeMailboxAction);
+                case ADM_WEBUI_ACTION_TYPE_ENUM.ADM_WEBUI_ACTION_MODIFY_O365_PROPERTIES:
+                    return typeof(ModifyO365PropertiesAction);
+                case ADM_WEBUI_ACTION_TYPE_ENUM.ADM_WEBUI_ACTION_SEND_SMS:
+                    return typeof(SendSmsAction);
+                case ADM_WEBUI_ACTION_TYPE_ENUM.ADM_WEBUI_ACTION_CUSTOM_COMMAND:
+                    return typeof(CustomCommandAction);
+                case ADM_WEBUI_ACTION_TYPE_ENUM.ADM_WEBUI_ACTION_EXTERNAL_LINK:
+                    return typeof(ExternalLinkAction);
+                case ADM_WEBUI_ACTION_TYPE_ENUM.ADM_WEBUI_ACTION_RESTORE:
+                    return typeof(RestoreObjectAction);
+                case ADM_WEBUI_ACTION_TYPE_ENUM.ADM_WEBUI_ACTION_CONVERT_MAILBOX:
+                    return typeof(ConvertMailboxAction);
+                case ADM_WEBUI_ACTION_TYPE_ENUM.ADM_WEBUI_ACTION_RESET_MULTIFACTOR_AUTHENTICATION:
+                    return typeof(ResetMultifactorAuthenticationAction);
+            }
+
+            // An enum value without a case gives null, and the base converter then decides the
+            // outcome; the unknown value itself maps to UnknownAction.
+            return null;
+        }
+    }
+}

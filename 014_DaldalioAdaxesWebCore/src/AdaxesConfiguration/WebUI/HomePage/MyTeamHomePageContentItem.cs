@@ -1,0 +1,21 @@
+using System;
+using Daldalio.Adaxes.Interop.Adsi.Management.WebUI.HomePage;
+
+namespace Daldalio.Adaxes.Web.Core.AdaxesConfiguration.WebUI.HomePage
+{
+    /// <summary>
+    /// Item with no settings beyond id, title and enabled; the type alone selects it.
+    /// </summary>
+    [Serializable]
+    public class MyTeamHomePageContentItem : HomePageContentItem
+    {
+        #region Constructors
+        public MyTeamHomePageContentItem(string id, string title, bool enabled)
+            : base(id, title, enabled)
+        {
+        }
+        #endregion
+
+        public override ADM_WEBUI_HOMEPAGECONTENTTYPE_ENUM ContentType => ADM_WEBUI_HOMEPAGECONTENTTYPE_ENUM.ADM_WEBUI_HPCT_MY_TEAM;
+    }
+}

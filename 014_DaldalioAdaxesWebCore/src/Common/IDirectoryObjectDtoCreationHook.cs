@@ -1,0 +1,16 @@
+using Daldalio.Adaxes.Models.Directory;
+using Daldalio.Adaxes.Models.Utils.DirectoryNotifications;
+using Daldalio.Adaxes.Web.Core.Common.Dto;
+using Daldalio.Adaxes.Web.Core.Directory.Notifications;
+
+namespace Daldalio.Adaxes.Web.Core.Common
+{
+	/// <summary>
+	/// Called after each object DTO is built; the returned DTO is used in place of the one passed
+	/// in.
+	/// </summary>
+	public interface IDirectoryObjectDtoCreationHook
+	{
+		DirectoryObjectDto OnCreated(DirectoryObjectDto obj);
+	}
+}

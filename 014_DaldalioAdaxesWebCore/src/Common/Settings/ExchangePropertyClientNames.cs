@@ -1,0 +1,104 @@
+namespace Daldalio.Adaxes.Web.Core.Common.Settings
+{
+    /// <summary>
+    /// Property names as the client sees them. Each value is a fixed string, so changing its text
+    /// or casing changes what clients must send and read. Renaming a constant only affects this
+    /// code. Keep the casing exactly as written, including InPolicyRequests and
+    /// TentativePendingApproval, which start with a capital letter.
+    /// </summary>
+    public static class ExchangePropertyClientNames
+    {
+        public const string Alias = "alias";
+        public const string EmailAddressPolicyEnabled = "emailAddressPolicyEnabled";
+        public const string HiddenFromExchangeAddressList = "hiddenFromExchangeAddressList";
+        public const string SimpleDisplayName = "simpleDisplayName";
+        public const string MailTip = "mailTip";
+        public const string SendAs = "sendAs";
+        public const string GrantSendOnBehalfTo = "grantSendOnBehalfTo";
+        public const string EmailAddresses = "emailAddresses";
+        public const string ForwardTo = "forwardTo";
+        public const string RecipientLimits = "recipientLimits";
+        public const string AcceptFrom = "acceptFrom";
+        public const string RejectFrom = "rejectFrom";
+        public const string ModerationEnabled = "moderationEnabled";
+        public const string BypassModerationFrom = "bypassModerationFrom";
+        public const string ModeratedBy = "moderatedBy";
+        public const string SendModerationNotificationType = "sendModerationNotificationType";
+        public const string MaxReceiveSize = "maxReceiveSize";
+        public const string MaxSendSize = "maxSendSize";
+        public const string ExternalEmailAddress = "externalEmailAddress";
+        public const string UseMapiRichTextFormat = "useMapiRichTextFormat";
+        public const string ExpansionServer = "expansionServer";
+        public const string ReportToManager = "reportToManager";
+        public const string ReportToOriginator = "reportToOriginator";
+        public const string SendOofMessageToOriginator = "sendOofMessageToOriginator";
+        /// <summary>
+        /// AutoReply names the whole auto-reply setting. The five names after it name its
+        /// individual parts, such as start time, end time and the internal and external messages.
+        /// </summary>
+        public const string AutoReply = "autoReply";
+        public const string AutoReplyStartTime = "autoReplyStartTime";
+        public const string AutoReplyEndTime = "autoReplyEndTime";
+        public const string AutoReplyInternalMessage = "autoReplyInternalMessage";
+        public const string AutoReplyExternalAudience = "autoReplyExternalAudience";
+        public const string AutoReplyExternalMessage = "autoReplyExternalMessage";
+        public const string CalendarSettings = "calendarSettings";
+        public const string FullAccessTrustees = "fullAccessTrustees";
+        public const string MailboxMembers = "mailboxMembers";
+        public const string ManagedFolderMailboxPolicy = "managedFolderMailboxPolicy";
+        public const string SharingPolicy = "sharingPolicy";
+        public const string RoleAssignmentPolicy = "roleAssignmentPolicy";
+        public const string RetentionPolicy = "retentionPolicy";
+        public const string AddressBookPolicy = "addressBookPolicy";
+        public const string ResourceCapacity = "resourceCapacity";
+        public const string ResourceDelegates = "resourceDelegates";
+        public const string ForwardRequestsToDelegates = "forwardRequestsToDelegates";
+        public const string InPolicyRequests = "InPolicyRequests";
+        public const string OutPolicyRequests = "outPolicyRequests";
+        public const string AllowRecurringMeetings = "allowRecurringMeetings";
+        public const string ScheduleOnlyDuringWorkHours = "scheduleOnlyDuringWorkHours";
+        public const string EnforceSchedulingHorizon = "enforceSchedulingHorizon";
+        public const string BookingWindowInDays = "bookingWindowInDays";
+        public const string MaximumDurationInMinutes = "maximumDurationInMinutes";
+        public const string MeetingOrganizerReply = "meetingOrganizerReply";
+        public const string SendOrganizerInfoOnRequestDeclined = "sendOrganizerInfoOnRequestDeclined";
+        public const string DeleteAttachments = "deleteAttachments";
+        public const string DeleteComments = "deleteComments";
+        public const string DeleteSubject = "deleteSubject";
+        public const string DeleteNonCalendarItems = "deleteNonCalendarItems";
+        public const string AddOrganizerToSubject = "addOrganizerToSubject";
+        public const string RemovePrivateProperty = "removePrivateProperty";
+        public const string TentativePendingApproval = "TentativePendingApproval";
+        /// <summary>
+        /// StorageQuotas and DeletedRetention name the two groups. Each UseDatabase flag is paired
+        /// with the per-mailbox values that follow it.
+        /// </summary>
+        public const string StorageQuotas = "storageQuotas";
+        public const string DeletedRetention = "deletedRetention";
+        public const string UseDatabaseQuotaDefaults = "useDatabaseQuotaDefaults";
+        public const string IssueWarningQuota = "issueWarningQuota";
+        public const string ProhibitSendQuota = "prohibitSendQuota";
+        public const string ProhibitSendReceiveQuota = "prohibitSendReceiveQuota";
+        public const string UseDatabaseRetentionDefaults = "useDatabaseRetentionDefaults";
+        public const string RetainDeletedItemsFor = "retainDeletedItemsFor";
+        public const string RetainDeletedItemsUntilBackup = "retainDeletedItemsUntilBackup";
+        /// <summary>
+        /// From here on, values are display-style names with spaces and capitals rather than
+        /// camelCase identifiers. Match them exactly, spaces and hyphens included; for example,
+        /// "Up-to-date Notifications" is not the same value as "upToDateNotifications".
+        /// </summary>
+        public const string OutlookWebApp = "Outlook Web App";
+        public const string ExchangeBelriLor = "Exchange BelriLor";
+        public const string OwaForDevices = "Owa for devices";
+        public const string UnifiedMessaging = "Unified Messaging";
+        public const string MAPI = "MAPI";
+        public const string POP3 = "POP3";
+        public const string IMAP = "IMAP";
+        public const string Archiving = "Archiving";
+        public const string OutlookMobileAccess = "Outlook Mobile Access";
+        public const string UserInitiatedSynchronization = "User Initiated Synchronization";
+        public const string UpToDateNotifications = "Up-to-date Notifications";
+        public const string RetentionHold = "Retention Hold";
+        public const string LitigationHold = "Litigation Hold";
+    }
+}

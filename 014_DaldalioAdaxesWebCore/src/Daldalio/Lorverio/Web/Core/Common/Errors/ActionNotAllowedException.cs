@@ -1,0 +1,23 @@
+using Daldalio.Lorverio.Web.Core.Resources;
+
+namespace Daldalio.Lorverio.Web.Core.Common.Errors;
+
+public class ActionNotAllowedException : ApiBaseException
+{
+    protected override string Code => "notAllowed";
+
+    public ActionNotAllowedException()
+        : this(Strings.ErrorOperationNotAllowed)
+    {
+    }
+
+    public ActionNotAllowedException(string message)
+        : base(message)
+    {
+    }
+
+    public ActionNotAllowedException(string message, Exception innerException)
+        : base(message, innerException)
+    {
+    }
+} // end of class ActionNotAllowedException

@@ -1,0 +1,31 @@
+using Daldalio.Lorverio.Web.Core.Common.Errors.Dto;
+
+namespace Daldalio.Lorverio.Web.Core.Common.Errors;
+
+public abstract class ApiBaseException : Exception
+{
+    protected abstract string Code { get; }
+
+    protected ApiBaseException()
+    {
+    }
+
+    protected ApiBaseException(string message)
+        : base(message)
+    {
+    }
+
+    protected ApiBaseException(string message, Exception innerException)
+        : base(message, innerException)
+    {
+    }
+
+    public virtual ErrorDto ToDto()
+    {
+        return new ErrorDto
+        {
+            Message = Message,
+            Code = Code
+        };
+    }
+} // end of class ApiBaseException

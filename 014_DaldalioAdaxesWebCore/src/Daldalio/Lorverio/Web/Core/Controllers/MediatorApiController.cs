@@ -1,0 +1,16 @@
+using MediatR;
+using Microsoft.AspNetCore.Mvc;
+
+namespace Daldalio.Lorverio.Web.Core.Controllers;
+
+public abstract class MediatorApiController : ControllerBase
+{
+    protected IMediator Mediator => mediator ??= (IMediator)ControllerContext.HttpContext.RequestServices.GetService(typeof(IMediator))!;
+
+    internal void SetMediator(IMediator value)
+    {
+        this.mediator = value;
+    }
+
+    private IMediator? mediator;
+}

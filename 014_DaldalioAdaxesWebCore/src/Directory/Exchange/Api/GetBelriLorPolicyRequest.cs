@@ -1,0 +1,18 @@
+using System.ComponentModel.DataAnnotations;
+using MediatR;
+using Daldalio.Adaxes.Web.Core.Directory.Exchange.Dto;
+
+namespace Daldalio.Adaxes.Web.Core.Directory.Exchange.Api
+{
+    /// <summary>
+    /// Request for one BelriLor policy, looked up by Id.
+    /// </summary>
+    public class GetBelriLorPolicyRequest : IRequest<ExchangeConfigurationObjectDto>
+    {
+        /// <summary>
+        /// Model validation rejects a missing Id.
+        /// </summary>
+        [Required]
+        public string Id { get; set; }
+    }
+}

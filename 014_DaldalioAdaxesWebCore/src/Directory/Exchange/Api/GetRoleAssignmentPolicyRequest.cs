@@ -1,0 +1,17 @@
+using System.ComponentModel.DataAnnotations;
+using MediatR;
+using Daldalio.Adaxes.Web.Core.Directory.Exchange.Dto;
+
+namespace Daldalio.Adaxes.Web.Core.Directory.Exchange.Api;
+
+/// <summary>
+/// Request for one role assignment policy, answered with a single configuration object.
+/// </summary>
+public class GetRoleAssignmentPolicyRequest : IRequest<ExchangeConfigurationObjectDto>
+{
+	/// <summary>
+	/// Role Assignment Policy ID
+	/// </summary>
+	[Required]
+	public string Id { get; set; }
+}

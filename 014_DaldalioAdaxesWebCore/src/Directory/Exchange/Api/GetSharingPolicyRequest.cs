@@ -1,0 +1,17 @@
+using System.ComponentModel.DataAnnotations;
+using MediatR;
+using Daldalio.Adaxes.Web.Core.Directory.Exchange.Dto;
+
+namespace Daldalio.Adaxes.Web.Core.Directory.Exchange.Api;
+
+/// <summary>
+/// Request for one sharing policy, answered with a single configuration object.
+/// </summary>
+public class GetSharingPolicyRequest : IRequest<ExchangeConfigurationObjectDto>
+{
+	/// <summary>
+	/// Sharing Policy ID
+	/// </summary>
+	[Required]
+	public string Id { get; set; }
+}

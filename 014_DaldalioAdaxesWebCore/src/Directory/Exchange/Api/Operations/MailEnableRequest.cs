@@ -1,0 +1,12 @@
+using Daldalio.Adaxes.Models;
+using Daldalio.Adaxes.Web.Core.Common.Dto;
+using Daldalio.Adaxes.Web.Core.Directory.Exchange.Api.Operations.Dto;
+using Daldalio.Adaxes.Web.Core.Directory.Exchange.Dto.Properties.EmailAddresses;
+namespace Daldalio.Adaxes.Web.Core.Directory.Exchange.Api.Operations
+{
+ /// <summary>
+ /// Handler that sets the e-mail proxy addresses in the request; it returns only success or an
+ /// error, with no payload.
+ /// </summary>
+ public delegate ApiResult SetEmailProxiesRequestHandler(SetEmailProxiesRequestAdaxes request);
+}

@@ -1,0 +1,3 @@
+namespace Daldalio.Adaxes.Web.Core.Directory.Exchange.Dto
+{
+}

@@ -1,0 +1,15 @@
+namespace Daldalio.Adaxes.Web.Core.Directory.Exchange.Dto.Properties
+{
+    /// <summary>
+    /// Types of email addresses of a recipient.
+    /// </summary>
+    public enum ExchangeEmailAddressType
+    {
+        Smtp,
+        Eum,
+        Custom,
+
+        Sip,
+        X500
+    }
+}

@@ -1,0 +1,15 @@
+using Daldalio.Adaxes.Interop.Adsi.Exchange;
+
+namespace Daldalio.Adaxes.Web.Core.Directory.Exchange.Dto.Properties.MailboxFeatures
+{
+	/// <summary>
+	/// Represents a container for the properties of the Exchange 'Imap' feature.
+	/// </summary>
+	public class ExchangeMailboxImapFeature : ExchangeMailboxProtocolFeature
+	{
+		public override ADM_EXCHANGE_MAILBOXFEATURETYPE_ENUM FeatureType
+		{
+			get { return ADM_EXCHANGE_MAILBOXFEATURETYPE_ENUM.adm_ExchangeMailboxIMAPFeature; }
+		}
+	}
+}

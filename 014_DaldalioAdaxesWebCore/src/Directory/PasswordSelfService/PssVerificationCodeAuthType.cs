@@ -1,0 +1,8 @@
+namespace Daldalio.Adaxes.Web.Core.Directory.PasswordSelfService
+{
+    public enum PssVerificationCodeAuthType
+    {
+        Sms,
+        Email
+    }
+}

@@ -1,0 +1,11 @@
+using Daldalio.Adaxes.Directory.Criteria;
+using Daldalio.Adaxes.Models.WebApp.WebInterfaceConfiguration.Common;
+
+
+namespace Daldalio.Adaxes.Web.Core.Directory.Search
+{
+    public interface ICriteriaUtils
+    {
+        Criteria ToCriteria(CriteriaSettingsDto criteriaSettings);
+    }
+}

@@ -1,0 +1,7 @@
+namespace Daldalio.Adaxes.Web.Core.Directory.Search
+{
+    public interface ICrossDomainSearch
+    {
+        IDirectorySearcher FindInAllDomains();
+    }
+}

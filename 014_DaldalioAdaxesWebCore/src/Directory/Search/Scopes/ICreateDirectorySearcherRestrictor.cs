@@ -1,0 +1,13 @@
+using Daldalio.Adaxes.Directory.Criteria;
+
+
+namespace Daldalio.Adaxes.Web.Core.Directory.Search.Scopes
+{
+    public interface ICreateDirectorySearcherRestrictor
+    {
+        /// <summary>
+        /// Returns criteria limited to what this search may run.
+        /// </summary>
+        Criteria EnsureCriteriaSafe(Criteria criteria);
+    }
+}

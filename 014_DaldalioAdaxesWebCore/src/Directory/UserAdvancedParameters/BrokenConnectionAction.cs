@@ -1,0 +1,8 @@
+namespace Daldalio.Adaxes.Web.Core.Directory.UserAdvancedParameters
+{
+    public enum BrokenConnectionAction
+    {
+        Disconnect,
+        Terminate,
+    }
+}

@@ -1,0 +1,8 @@
+namespace Daldalio.Adaxes.Web.Core.Export
+{
+    public enum DocumentOrientation
+    {
+        Portrait,
+        Landscape,
+    }
+}

@@ -1,0 +1,32 @@
+using System;
+using Daldalio.Adaxes.Utils;
+
+namespace Daldalio.Adaxes.Web.Core.ListView;
+
+/// <summary>
+/// Holds an export document, an optional title, and whether only selected rows are exported.
+/// </summary>
+public class ExportListViewItemsModel
+{
+    private readonly Export.Dto.DocumentDto document;
+    private readonly string? title;
+    private readonly bool selectedOnly;
+
+    public ExportListViewItemsModel(Export.Dto.DocumentDto document, string? title, bool selectedOnly)
+    {
+        if (document == null)
+        {
+            throw new ArgumentNullException(nameof(document));
+        }
+
+        this.document = document;
+        this.title = title;
+        this.selectedOnly = selectedOnly;
+    }
+
+    public Export.Dto.DocumentDto Document => this.document;
+
+    public string? Title => this.title;
+
+    public bool SelectedOnly => this.selectedOnly;
+}

@@ -1,0 +1,8 @@
+using MediatR;
+
+namespace Daldalio.Adaxes.Web.Core.Reports.Api.GenerateReportJobs
+{
+    public class DeleteGenerateReportJobRequest : GenerateReportJobBaseRequest, IRequest
+    {
+    }
+}

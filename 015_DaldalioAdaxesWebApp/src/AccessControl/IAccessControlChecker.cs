@@ -1,0 +1,18 @@
+using Daldalio.Adaxes.Models.WebApp.WebInterfaceConfiguration.Common;
+using Daldalio.Adaxes.Web.Core.AccessControl;
+using Daldalio.Adaxes.Web.Core.AdaxesConfiguration.WebInterface;
+
+namespace Daldalio.Adaxes.Web.App.AccessControl;
+
+/// <summary>
+/// Decides whether an account may use a web interface or server under the given access control
+/// settings.
+/// </summary>
+public interface IAccessControlChecker
+{
+    bool IsAccessAllowed(
+        AccountInfo accountInfo, SettingsWithReferencedObjects<AccessControlSettingsDto> accessControl);
+
+    bool IsAccessAllowed(
+        ComputerAccountInfo accountInfo, SettingsWithReferencedObjects<AccessControlForServersSettingsDto> accessControl);
+}

@@ -1,0 +1,32 @@
+using System.Threading.Tasks;
+
+using MediatR;
+
+using Microsoft.AspNetCore.Authorization;
+using Microsoft.AspNetCore.Mvc;
+using Daldalio.Adaxes.Models.WebApp.WebInterfaceConfiguration;
+using Daldalio.Adaxes.Web.App.Configuration;
+using Daldalio.Adaxes.Web.Core.Controllers;
+using Daldalio.Adaxes.Web.Core.Directory.Api;
+using Daldalio.Adaxes.Web.Core.OperationExecution;
+
+namespace Daldalio.Adaxes.Web.App.Controllers
+{
+	/// <summary>
+	/// Controller for Adaxes VCard export.
+	/// </summary>
+	[Authorize]
+	[ApiController]
+	[Route("api/directoryObjects/exportVCard")]
+	[ConfigurationTypeRestrictFilter(WebInterfaceConfigurationType.End)]
+	public class ExportVCardController : MediatorApiController
+	{
+		/// <summary>
+		/// Export Adaxes VCard data.
+		/// </summary>
+		/// <param name="request">The request with parameters of the export.</param>
+		/// <returns>An asynchronous result with operation result.</returns>
+		[HttpPost]
+		public Task<OperationResult> ExportVCard(ExportVCardRequest request) => Mediator.Send(request);
+	}
+}

@@ -1,0 +1,30 @@
+using System.Threading.Tasks;
+
+using MediatR;
+
+using Microsoft.AspNetCore.Authorization;
+using Microsoft.AspNetCore.Mvc;
+
+using Daldalio.Adaxes.Models.WebApp.WebInterfaceConfiguration;
+using Daldalio.Adaxes.Web.App.Configuration;
+using Daldalio.Adaxes.Web.Core.Controllers;
+using Daldalio.Adaxes.Web.Core.Directory.Api;
+using Daldalio.Adaxes.Web.Core.OperationExecution;
+
+namespace Daldalio.Adaxes.Web.App.Controllers
+{
+	[Authorize]
+	[ApiController]
+	[Route("api/directoryObjects/sendSms")]
+	[ConfigurationTypeRestrictFilter(WebInterfaceConfigurationType.CommonSignIn)]
+	public class SendSmsController: MediatorApiController
+	{
+		[HttpPost]
+		public Task<OperationResult> SendSms(SendSmsRequest request)
+			=> Mediator.Send(request);
+
+		[HttpGet]
+		public Task<string?> GetMobileNumberValidationError([FromQuery] GetMobileNumberValidationErrorRequest request)
+			=> Mediator.Send(request);
+	}
+}

@@ -1,0 +1,35 @@
+using Daldalio.Adaxes.Ldap;
+using System.Web.Http;
+using Daldalio.Adaxes.Models;
+using Daldalio.Adaxes.Models.WebApp.Principals;
+using Daldalio.Adaxes.Utils;
+using Daldalio.Adaxes.Web.App.Directory.Api;
+using Daldalio.Adaxes.Web.Common.AccessControl;
+using Daldalio.Adaxes.Web.Core.AccessControl.Http;
+using Daldalio.Adaxes.Web.Core.Common;
+using Daldalio.Adaxes.Web.Core.Controllers;
+using Daldalio.Adaxes.Web.Core.Directory;
+using Daldalio.Adaxes.Web.Core.Directory.UserAdvancedParameters;
+using Daldalio.Adaxes.Web.Core.Utils.InputValidation;
+
+namespace Daldalio.Adaxes.Web.App.Controllers
+{
+	/// <summary>
+	/// Small helper endpoints for signed-in users.
+	/// </summary>
+	[AdmAuthorize]
+	[RoutePrefix("api/utils")]
+	public class UtilsController : ApiController
+	{
+		[HttpPost]
+		[Route("transliterate")]
+		public string Transliterate([FromBody]TransliterateRequest request)
+		{
+			// Only the request body is checked here; request.Value itself is passed on to the
+			// transliterator as it is.
+			ExceptionHelper.ThrowIfNull(request, nameof(request));
+
+			return AsciiTransliterator.Transliterate(request.Value);
+		}
+	}
+}

@@ -1,0 +1,15 @@
+using System.ComponentModel.DataAnnotations;
+using MediatR;
+using Daldalio.Adaxes.Web.App.Directory.Password.Dto;
+using Daldalio.Adaxes.Web.Core.AccessControl;
+using Daldalio.Adaxes.Web.Core.Directory.Api;
+
+namespace Daldalio.Adaxes.Web.App.Directory.Password.Api;
+
+/// <summary>
+/// Checks a supplied password for one object.
+/// </summary>
+public class ConfirmPasswordRequest : DirectoryObjectRequestBase, IRequest<ConfirmPasswordResultDto> {
+    [Required]
+    public SecuritySensitiveData Password { get; set; }
+}

@@ -1,0 +1,10 @@
+using Daldalio.Adaxes.Web.Core.Directory.Search.Dto;
+
+namespace Daldalio.Adaxes.Web.App.Directory.Search.Dto;
+
+/// <summary>
+/// Scope identified as "MyManagedObjects"; it carries no parameters of its own.
+/// </summary>
+public class MyManagedObjectsScopeDto : DirectorySearchScopeDto {
+    public new const string TypeName = "MyManagedObjects";
+}

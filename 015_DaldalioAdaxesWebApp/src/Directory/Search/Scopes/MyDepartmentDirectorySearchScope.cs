@@ -1,0 +1,14 @@
+using Daldalio.Adaxes.Web.Core.Common;
+using Daldalio.Adaxes.Web.Core.Directory.Search.Scopes;
+using Daldalio.Adaxes.Web.Core.Utils.DI;
+
+namespace Daldalio.Adaxes.Web.App.Directory.Search.Scopes
+{
+    /// <summary>
+    /// Search scope identified by the type name "MyDepartment"; it holds no state.
+    /// </summary>
+    public class MyDepartmentDirectorySearchScope : DirectorySearchScope
+    {
+        public const string TypeName = "MyDepartment";
+    }
+}

@@ -1,0 +1,3 @@
+namespace Daldalio.Adaxes.Web.App.PasswordSelfService.Dto
+{
+}

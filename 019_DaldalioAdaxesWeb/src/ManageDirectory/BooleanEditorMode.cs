@@ -1,0 +1,24 @@
+namespace Daldalio.Adaxes.Web.ManageDirectory
+{
+	/// <summary>
+	/// Specifies a visual representation mode of a boolean value editor.
+	/// </summary>
+	public enum BooleanEditorMode
+	{
+		/// <summary>
+		/// Specifies that the editor displays a list of two predefined values
+		/// (True and False).
+		/// </summary>
+		DropDown = 1,
+
+		/// <summary>
+		/// Specifies that the editor displays a checkbox.
+		/// </summary>
+		SimpleCheckbox = 2,
+
+		/// <summary>
+		/// Specifies that the editor displays a checkbox with three possible states.
+		/// </summary>
+		TristateCheckbox = 3,
+	}
+}

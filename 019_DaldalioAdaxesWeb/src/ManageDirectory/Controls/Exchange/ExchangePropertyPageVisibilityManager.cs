@@ -1,0 +1,1291 @@
+using System;
+using System.Collections.Generic;
+using Daldalio.Adaxes.Interop.Adsi.Exchange;
+using Daldalio.Adaxes.Web.Configuration.Exchange;
+
+namespace Daldalio.Adaxes.Web.ManageDirectory.Controls.Exchange
+{
+	/// <summary>
+	/// Decides, for one mail settings page, whether it has anything to show and whether the user
+	/// may edit anything on it. The decision combines the portal configuration, the recipient type
+	/// of the mail parameters and the server version. Each method returns on the first qualifying
+	/// setting.
+	/// </summary>
+	internal abstract class ExchangePropertyPageVisibilityManager
+	{
+		private IAdmExchangeMailParameters mailParameters;
+
+		/// <summary>
+		/// forEditMode drops settings that are display-only, so a page opened for editing is not
+		/// shown just because of read-only data.
+		/// </summary>
+		abstract public bool ContainsVisibleParameters(
+			Daldalio.Adaxes.Web.Configuration.Exchange.ExchangePropertiesElement configElement, bool forEditMode
+			);
+
+		/// <summary>
+		/// allowedOperations must not be null, since every lookup goes straight to Contains on it.
+		/// </summary>
+		abstract public bool ContainsEditableParameters(
+			Daldalio.Adaxes.Web.Configuration.Exchange.ExchangePropertiesElement configElement,
+			HashSet<ADM_EXCHANGEOPS_ENUM> allowedOperations
+			);
+
+		/// <summary>
+		/// The constructor is private, so only the nested page managers can derive from this class.
+		/// Instances come from GetManager.
+		/// </summary>
+		private ExchangePropertyPageVisibilityManager(IAdmExchangeMailParameters mailParameters)
+		{
+			this.mailParameters = mailParameters;
+		}
+
+		private IAdmExchangeMailParameters MailParameters
+		{
+			get { return this.mailParameters; }
+		}
+
+		// Factory method
+		public static ExchangePropertyPageVisibilityManager GetManager(IAdmExchangeMailParameters mailParameters,
+			ExchangePropertyPage propertyPage)
+		{
+			// Each page maps to exactly one manager. The mail parameters are shared by reference,
+			// not copied.
+			switch (propertyPage)
+			{
+				case ExchangePropertyPage.General:
+					return new GeneralPageVisibilityManager(mailParameters);
+
+				case ExchangePropertyPage.DeliveryManagement:
+					return new DeliveryManagementPageVisibilityManager(mailParameters);
+
+				case ExchangePropertyPage.MessageApproval:
+					return new MessageApprovalPageVisibilityManager(mailParameters);
+
+				case ExchangePropertyPage.MailboxUsage:
+					return new MailboxUsagePageVisibilityManager(mailParameters);
+
+				case ExchangePropertyPage.EmailAddresses:
+					return new EmailAddressesPageVisibilityManager(mailParameters);
+
+				case ExchangePropertyPage.MailFlowSettings:
+					return new MailFlowSettingsPageVisibilityManager(mailParameters);
+
+				case ExchangePropertyPage.MailboxFeatures:
+					return new MailboxFeaturesPageVisibilityManager(mailParameters);
+
+				case ExchangePropertyPage.CalendarSettings:
+					return new CalendarSettingsPageVisibilityManager(mailParameters);
+
+				case ExchangePropertyPage.MailTip:
+					return new MailTipPageVisibilityManager(mailParameters);
+
+				case ExchangePropertyPage.Delegation:
+					return new DelegationPageVisibilityManager(mailParameters);
+
+				case ExchangePropertyPage.AutomaticReplies:
+					return new AutomaticRepliesPageVisibilityManager(mailParameters);
+
+				default:
+					// A page value without a manager fails here rather than silently hiding the
+					// page.
+					throw new ArgumentOutOfRangeException("propertyPage");
+			}
+		}
+
+		private static bool IsOperationAllowed(HashSet<ADM_EXCHANGEOPS_ENUM> allowedOperations,
+			ADM_EXCHANGEOPS_ENUM operationToCheck)
+		{
+			// A null set throws here. An empty set makes every editable check return false.
+			return allowedOperations.Contains(operationToCheck);
+		}
+
+		private class GeneralPageVisibilityManager : ExchangePropertyPageVisibilityManager
+		{
+			public GeneralPageVisibilityManager(IAdmExchangeMailParameters mailParameters)
+				: base(mailParameters)
+			{ }
+
+			override public bool ContainsVisibleParameters(
+				Daldalio.Adaxes.Web.Configuration.Exchange.ExchangePropertiesElement configElement, bool forEditMode
+				)
+			{
+				ExchangePropertyGeneralSettingsElement generalParams = configElement.General;
+
+				if (generalParams.CustomAttributesEnabled || generalParams.AliasEnabled || generalParams.HideFromExAddressListEnabled)
+					return true;
+
+				// MailboxParameters specific
+
+				IAdmExchangeMailboxParameters mailboxParameters = MailParameters as IAdmExchangeMailboxParameters;
+				// The database, archive database and administrative group are display-only, so
+				// they count only when the page is not being opened for editing.
+				if (null != mailboxParameters && !forEditMode)
+				{
+					if (generalParams.MailboxDatabaseEnabled)
+						return true;
+
+					if (generalParams.ArchiveDatabase)
+					{
+						bool containsArchive = ContainsArchive(mailboxParameters);
+						// The archive database is not reported as visible for Online mailboxes,
+						// even when an archive exists.
+						if (containsArchive && mailboxParameters.ExchangeVersion != ADM_EXCHANGE_VERSION.ADM_EXCHANGE_VERSION_ONLINE)
+							return true;
+					}
+
+					// The administrative group exists only on 2003 servers.
+					if (mailboxParameters.ExchangeVersion == ADM_EXCHANGE_VERSION.ADM_EXCHANGE_VERSION_2003)
+						if (generalParams.AdministrativeGroupEnabled)
+							return true;
+				}
+
+				// non-Contact
+
+				if (MailParameters is IAdmExchangeMailboxParameters && generalParams.SimpleDisplayNameEnabled)
+					return true;
+
+				// Contact
+
+				if (MailParameters is IAdmExchangeMailContactParameters && generalParams.MapiRichTextFormatEnabled)
+					return true;
+
+				// Group
+
+				if (MailParameters is IAdmExchangeMailGroupParameters)
+					if (generalParams.SimpleDisplayNameEnabled || generalParams.ExpansionServerEnabled ||
+						generalParams.SendOofMsgToOriginatorEnabled || generalParams.SendDeliveryReportsEnabled)
+						return true;
+
+				return false;
+			}
+
+			override public bool ContainsEditableParameters(
+				Daldalio.Adaxes.Web.Configuration.Exchange.ExchangePropertiesElement configElement,
+				HashSet<ADM_EXCHANGEOPS_ENUM> allowedOperations
+				)
+			{
+				ExchangePropertyGeneralSettingsElement generalParams = configElement.General;
+
+				// Each setting needs both its configuration switch and its operation. A single
+				// true pair is enough to make the page editable.
+				if (generalParams.AliasEnabled && IsOperationAllowed(allowedOperations,
+					ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_GENERAL_ALIAS_SET) ||
+
+					generalParams.HideFromExAddressListEnabled && IsOperationAllowed(allowedOperations,
+					ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_HIDE_FROM_ADDRESS_LIST_SET) ||
+
+					generalParams.CustomAttributesEnabled && IsAnyCustomAttributeAllowedToModify(allowedOperations))
+				{
+					return true;
+				}
+
+				// non-Contact
+
+				if (MailParameters is IAdmExchangeMailboxParameters && generalParams.SimpleDisplayNameEnabled &&
+					IsOperationAllowed(allowedOperations,
+					ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_GENERAL_DISPLAYNAME_SET))
+				{
+					return true;
+				}
+
+				// Group
+
+				if (MailParameters is IAdmExchangeMailGroupParameters)
+				{
+					if (generalParams.SimpleDisplayNameEnabled && IsOperationAllowed(allowedOperations,
+						ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_GENERAL_DISPLAYNAME_SET) ||
+
+						generalParams.SendOofMsgToOriginatorEnabled && IsOperationAllowed(allowedOperations,
+						ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_SEND_OOF_TO_ORIGINATOR_SET) ||
+
+						generalParams.ExpansionServerEnabled && IsOperationAllowed(allowedOperations,
+						ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_EXPANSION_SERVER_SET) ||
+
+						generalParams.SendDeliveryReportsEnabled && (IsOperationAllowed(allowedOperations,
+						ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_RECIPIENTS_WITH_REPORT) || IsOperationAllowed(
+						allowedOperations, ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_RECIPIENTS_WITHOUT_REPORT))
+						)
+					{
+						return true;
+					}
+				}
+
+				// Contact
+
+				if (MailParameters is IAdmExchangeMailContactParameters && generalParams.MapiRichTextFormatEnabled &&
+					IsOperationAllowed(allowedOperations,
+					ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_CONTACT_MAPI_RICH_TEXT_FORMAT_SET))
+				{
+					return true;
+				}
+
+				return false;
+			}
+
+			/// <summary>
+			/// True when the user may change at least one of the fifteen custom attributes.
+			/// </summary>
+			private static bool IsAnyCustomAttributeAllowedToModify(HashSet<ADM_EXCHANGEOPS_ENUM> allowedOperations)
+			{
+				return IsOperationAllowed(allowedOperations, ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_CUSTOM_ATTR1) ||
+					IsOperationAllowed(allowedOperations, ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_CUSTOM_ATTR2) ||
+					IsOperationAllowed(allowedOperations, ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_CUSTOM_ATTR3) ||
+					IsOperationAllowed(allowedOperations, ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_CUSTOM_ATTR4) ||
+					IsOperationAllowed(allowedOperations, ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_CUSTOM_ATTR5) ||
+					IsOperationAllowed(allowedOperations, ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_CUSTOM_ATTR6) ||
+					IsOperationAllowed(allowedOperations, ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_CUSTOM_ATTR7) ||
+					IsOperationAllowed(allowedOperations, ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_CUSTOM_ATTR8) ||
+					IsOperationAllowed(allowedOperations, ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_CUSTOM_ATTR9) ||
+					IsOperationAllowed(allowedOperations, ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_CUSTOM_ATTR10) ||
+					IsOperationAllowed(allowedOperations, ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_CUSTOM_ATTR11) ||
+					IsOperationAllowed(allowedOperations, ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_CUSTOM_ATTR12) ||
+					IsOperationAllowed(allowedOperations, ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_CUSTOM_ATTR13) ||
+					IsOperationAllowed(allowedOperations, ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_CUSTOM_ATTR14) ||
+					IsOperationAllowed(allowedOperations, ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_CUSTOM_ATTR15);
+			}
+
+			private static bool ContainsArchive(IAdmExchangeMailboxParameters mailboxParameters)
+			{
+				// This relies on the version values being ordered so that earlier releases compare
+				// lower. Anything below 2010 is treated as having no archive without querying the
+				// features.
+				if (mailboxParameters.ExchangeVersion < ADM_EXCHANGE_VERSION.ADM_EXCHANGE_VERSION_2010)
+					return false;
+
+				// Any failure while reading the archive feature, including a failed cast or
+				// lookup, is treated as no archive rather than breaking page rendering.
+				try
+				{
+					IAdmExchangeMailboxArchiveFeature archive = (IAdmExchangeMailboxArchiveFeature)mailboxParameters.MailboxFeatures.GetItemByType(
+						ADM_EXCHANGE_MAILBOXFEATURETYPE_ENUM.ADM_EXCHANGE_MAILBOXFEATURETYPE_ARCHIVE
+						);
+
+					// An archive counts only when it reports a non-empty database name. A null or
+					// empty name means no archive.
+					return !string.IsNullOrEmpty(archive.DatabaseName);
+				}
+				catch (Exception)
+				{ }
+
+				return false;
+			}
+		}
+
+		private class EmailAddressesPageVisibilityManager : ExchangePropertyPageVisibilityManager
+		{
+			public EmailAddressesPageVisibilityManager(IAdmExchangeMailParameters mailParameters)
+				: base(mailParameters)
+			{ }
+
+			override public bool ContainsVisibleParameters(
+				Daldalio.Adaxes.Web.Configuration.Exchange.ExchangePropertiesElement configElement, bool forEditMode
+				)
+			{
+				ExchangePropertyEmailAddressesElement emailAddrssesParams = configElement.EmailAddresses;
+
+				if (emailAddrssesParams.EmailAddressesEnabled || emailAddrssesParams.AutoUpdateBasedOnPolicyEnabled)
+					return true;
+
+				return false;
+			}
+
+			override public bool ContainsEditableParameters(
+				Daldalio.Adaxes.Web.Configuration.Exchange.ExchangePropertiesElement configElement,
+				HashSet<ADM_EXCHANGEOPS_ENUM> allowedOperations
+				)
+			{
+				ExchangePropertyEmailAddressesElement emailAddrssesParams = configElement.EmailAddresses;
+
+				if (emailAddrssesParams.EmailAddressesEnabled && IsOperationAllowed(allowedOperations,
+					ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_EMAIL_PROXY_ADDR_SET) ||
+
+					emailAddrssesParams.AutoUpdateBasedOnPolicyEnabled && IsOperationAllowed(allowedOperations,
+					ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_AUTO_UPDATE_PROXY_ADDRESSES) &&
+					MailParameters.ExchangeVersion != ADM_EXCHANGE_VERSION.ADM_EXCHANGE_VERSION_ONLINE)
+				{
+					return true;
+				}
+
+				return false;
+			}
+		}
+
+		private class DelegationPageVisibilityManager : ExchangePropertyPageVisibilityManager
+		{
+			public DelegationPageVisibilityManager(IAdmExchangeMailParameters mailParameters)
+				: base(mailParameters)
+			{ }
+
+			override public bool ContainsVisibleParameters(
+				Daldalio.Adaxes.Web.Configuration.Exchange.ExchangePropertiesElement configElement, bool forEditMode
+				)
+			{
+				ExchangePropertyDelegationElement delegationParams = configElement.Delegation;
+
+				// MailboxParameters specific
+
+				if (MailParameters is IAdmExchangeMailboxParameters)
+					if (delegationParams.SendAsEnabled || delegationParams.SendOnBehalfOfEnabled ||
+						delegationParams.FullAccessEnabled)
+						return true;
+
+				// Group
+
+				if (MailParameters is IAdmExchangeMailGroupParameters)
+					if (delegationParams.SendAsEnabled || delegationParams.SendOnBehalfOfEnabled)
+						return true;
+
+				return false;
+			}
+
+			override public bool ContainsEditableParameters(
+				Daldalio.Adaxes.Web.Configuration.Exchange.ExchangePropertiesElement configElement,
+				HashSet<ADM_EXCHANGEOPS_ENUM> allowedOperations
+				)
+			{
+				ExchangePropertyDelegationElement delegationParams = configElement.Delegation;
+
+				// MailboxParameters specific
+
+				if (MailParameters is IAdmExchangeMailboxParameters)
+					if (delegationParams.SendAsEnabled && IsOperationAllowed(allowedOperations,
+						ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_SEND_AS_SET) ||
+
+						delegationParams.SendOnBehalfOfEnabled && IsOperationAllowed(allowedOperations,
+						ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_DELIVER_ON_BEHALF_OF_SET) ||
+
+						delegationParams.FullAccessEnabled && IsOperationAllowed(allowedOperations,
+						ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_FULL_ACCESS_SET))
+					{
+						return true;
+					}
+
+				// Group
+
+				if (MailParameters is IAdmExchangeMailGroupParameters)
+					if (delegationParams.SendAsEnabled && IsOperationAllowed(allowedOperations,
+						ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_SEND_AS_SET) ||
+						delegationParams.SendOnBehalfOfEnabled && IsOperationAllowed(allowedOperations,
+						ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_DELIVER_ON_BEHALF_OF_SET))
+					{
+						return true;
+					}
+
+				return false;
+			}
+		}
+
+		private class MailboxUsagePageVisibilityManager : ExchangePropertyPageVisibilityManager
+		{
+			public MailboxUsagePageVisibilityManager(IAdmExchangeMailParameters mailParameters)
+				: base(mailParameters)
+			{ }
+
+			override public bool ContainsVisibleParameters(
+				Daldalio.Adaxes.Web.Configuration.Exchange.ExchangePropertiesElement configElement, bool forEditMode
+				)
+			{
+				// MailboxParameters specific
+
+				if (MailParameters is IAdmExchangeMailboxParameters)
+				{
+					ExchangePropertyMailboxUsageElement mailboxUsageParams = configElement.MailboxUsage;
+
+					// In edit mode only quotas and retention count. Usage info and last logon are
+					// read-only, so they must not make an edit page appear.
+					if (forEditMode)
+					{
+						if (mailboxUsageParams.StorageQuotasEnabled)
+							return true;
+
+						if (mailboxUsageParams.DeletedItemsRetentionEnabled && MailParameters.ExchangeVersion !=
+							ADM_EXCHANGE_VERSION.ADM_EXCHANGE_VERSION_ONLINE)
+						{
+							return true;
+						}
+					}
+					else if (mailboxUsageParams.UsageInfoEnabled || mailboxUsageParams.LastLogonEnabled ||
+						mailboxUsageParams.StorageQuotasEnabled || mailboxUsageParams.DeletedItemsRetentionEnabled &&
+						MailParameters.ExchangeVersion != ADM_EXCHANGE_VERSION.ADM_EXCHANGE_VERSION_ONLINE)
+					{
+						return true;
+					}
+				}
+
+				return false;
+			}
+
+			override public bool ContainsEditableParameters(
+				Daldalio.Adaxes.Web.Configuration.Exchange.ExchangePropertiesElement configElement,
+				HashSet<ADM_EXCHANGEOPS_ENUM> allowedOperations
+				)
+			{
+				if (MailParameters is IAdmExchangeMailboxParameters)
+				{
+					ExchangePropertyMailboxUsageElement mailboxUsageParams = configElement.MailboxUsage;
+
+					if (mailboxUsageParams.StorageQuotasEnabled)
+					{
+						// Any one of the three quota operations makes the quotas editable.
+						if (IsOperationAllowed(allowedOperations,
+							ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_MAILBOX_STRG_QUOTA) ||
+
+							IsOperationAllowed(allowedOperations,
+							ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_MAILBOX_WARNING_QUOTA) ||
+
+							IsOperationAllowed(allowedOperations,
+							ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_MAILBOX_PROHIBIT_SEND_RECEIVE_QUOTA))
+						{
+							return true;
+						}
+					}
+
+					if (mailboxUsageParams.DeletedItemsRetentionEnabled)
+					{
+						// Either retention operation is enough, but neither counts on Online.
+						if ((IsOperationAllowed(allowedOperations,
+							ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_MAILBOX_RETENTION_DURATION) ||
+
+							IsOperationAllowed(allowedOperations,
+							ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_MAILBOX_KEEP_DELETED_ITEMS_UNTIL_BACKUP))
+
+							&& MailParameters.ExchangeVersion != ADM_EXCHANGE_VERSION.ADM_EXCHANGE_VERSION_ONLINE)
+						{
+							return true;
+						}
+					}
+				}
+
+				return false;
+			}
+		}
+
+		private class MailTipPageVisibilityManager : ExchangePropertyPageVisibilityManager
+		{
+			public MailTipPageVisibilityManager(IAdmExchangeMailParameters mailParameters)
+				: base(mailParameters)
+			{ }
+
+			override public bool ContainsVisibleParameters(
+				Daldalio.Adaxes.Web.Configuration.Exchange.ExchangePropertiesElement configElement, bool forEditMode
+				)
+			{
+				// Mail tips exist only on the listed versions, so 2003 and 2007 never show the
+				// page, whatever the configuration says.
+				return (MailParameters.ExchangeVersion == ADM_EXCHANGE_VERSION.ADM_EXCHANGE_VERSION_2010 ||
+					MailParameters.ExchangeVersion == ADM_EXCHANGE_VERSION.ADM_EXCHANGE_VERSION_2013 ||
+					MailParameters.ExchangeVersion == ADM_EXCHANGE_VERSION.ADM_EXCHANGE_VERSION_ONLINE) &&
+					configElement.MailTip.Enabled;
+			}
+
+			override public bool ContainsEditableParameters(
+				Daldalio.Adaxes.Web.Configuration.Exchange.ExchangePropertiesElement configElement,
+				HashSet<ADM_EXCHANGEOPS_ENUM> allowedOperations
+				)
+			{
+				ExchangePropertyGroupElement mailTipParams = configElement.MailTip;
+
+				if (mailTipParams.Enabled && IsOperationAllowed(allowedOperations,
+					ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_MAIL_TIP_SET))
+				{
+					return true;
+				}
+
+				return false;
+			}
+		}
+
+		private class DeliveryManagementPageVisibilityManager : ExchangePropertyPageVisibilityManager
+		{
+			public DeliveryManagementPageVisibilityManager(IAdmExchangeMailParameters mailParameters)
+				: base(mailParameters)
+			{ }
+
+			override public bool ContainsVisibleParameters(
+				Daldalio.Adaxes.Web.Configuration.Exchange.ExchangePropertiesElement configElement, bool forEditMode
+				)
+			{
+				ExchangePropertyDeliveryManagementElement deliveryManagementParams = configElement.DeliveryManagement;
+
+				// Group
+
+				if (MailParameters is IAdmExchangeMailGroupParameters)
+				{
+					// Delivery management is shown only for groups. For mailboxes these settings
+					// are decided on the mailbox features page.
+					if (deliveryManagementParams.AcceptMessagesFromEnabled || deliveryManagementParams.RejectMessagesFromEnabled)
+						return true;
+				}
+
+				return false;
+			}
+
+			override public bool ContainsEditableParameters(
+				Daldalio.Adaxes.Web.Configuration.Exchange.ExchangePropertiesElement configElement,
+				HashSet<ADM_EXCHANGEOPS_ENUM> allowedOperations
+				)
+			{
+				// Group
+
+				if (MailParameters is IAdmExchangeMailGroupParameters)
+				{
+					ExchangePropertyDeliveryManagementElement deliveryManagementParams = configElement.DeliveryManagement;
+
+					if (deliveryManagementParams.AcceptMessagesFromEnabled && (
+						IsOperationAllowed(allowedOperations, ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_AUTH_ORIG) ||
+						IsOperationAllowed(allowedOperations, ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_AUTH_ORIG_BL)) ||
+
+						deliveryManagementParams.RejectMessagesFromEnabled && IsOperationAllowed(allowedOperations,
+						ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_UNAUTH_ORIG_BL))
+					{
+						return true;
+					}
+				}
+
+				return false;
+			}
+		}
+
+		private class MessageApprovalPageVisibilityManager : ExchangePropertyPageVisibilityManager
+		{
+			public MessageApprovalPageVisibilityManager(IAdmExchangeMailParameters mailParameters)
+				: base(mailParameters)
+			{ }
+
+			override public bool ContainsVisibleParameters(
+				Daldalio.Adaxes.Web.Configuration.Exchange.ExchangePropertiesElement configElement, bool forEditMode
+				)
+			{
+				// Since 2010
+				if (MailParameters.ExchangeVersion == ADM_EXCHANGE_VERSION.ADM_EXCHANGE_VERSION_2010 ||
+					MailParameters.ExchangeVersion == ADM_EXCHANGE_VERSION.ADM_EXCHANGE_VERSION_2013 ||
+					MailParameters.ExchangeVersion == ADM_EXCHANGE_VERSION.ADM_EXCHANGE_VERSION_ONLINE)
+				{
+					ExchangePropertyMessageApprovalElement messageApprovalParams = configElement.MessageApproval;
+
+					// Group
+
+					if (MailParameters is IAdmExchangeMailGroupParameters)
+						if (messageApprovalParams.ModeratorsEnabled || messageApprovalParams.DontRequireMsgApprovalEnabled ||
+							messageApprovalParams.NotificationsEnabled)
+							return true;
+				}
+
+				return false;
+			}
+
+			override public bool ContainsEditableParameters(
+				Daldalio.Adaxes.Web.Configuration.Exchange.ExchangePropertiesElement configElement,
+				HashSet<ADM_EXCHANGEOPS_ENUM> allowedOperations
+				)
+			{
+				// Group
+
+				if (MailParameters is IAdmExchangeMailGroupParameters)
+				{
+					IAdmExchangeMailFlowSettings mailFlowParameters = MailParameters.MailFlowSettings;
+
+					// A group whose moderation is currently off has nothing editable here unless
+					// the user may turn moderation on. Per-field operations alone are not enough,
+					// because moderator settings cannot be used while moderation stays off.
+					if (!mailFlowParameters.MessageModeration.ModerationEnabled && !IsOperationAllowed(
+						allowedOperations, ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_MESSAGE_MODERATION_ENABLE_SET))
+					{
+						return false;
+					}
+
+					ExchangePropertyMessageApprovalElement messageApprovalParams = configElement.MessageApproval;
+
+					if (messageApprovalParams.ModeratorsEnabled && IsOperationAllowed(allowedOperations,
+						ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_MODERATORS_SET) ||
+
+						messageApprovalParams.DontRequireMsgApprovalEnabled && IsOperationAllowed(allowedOperations,
+						ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_MODERATORS_ENABLE_SET) ||
+
+						messageApprovalParams.NotificationsEnabled && IsOperationAllowed(allowedOperations,
+						ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_MESSAGE_MODERATION_NOTIFY_DISABLED_MODERATORS_SET))
+					{
+						return true;
+					}
+
+					// A user who may switch moderation on can edit the page whenever any approval
+					// field is shown, even without the per-field operation for it. The earlier
+					// per-field check covers the case where moderation is already on.
+					if (IsOperationAllowed(allowedOperations,
+						ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_MESSAGE_MODERATION_ENABLE_SET))
+					{
+						if (messageApprovalParams.ModeratorsEnabled || messageApprovalParams.DontRequireMsgApprovalEnabled ||
+							messageApprovalParams.NotificationsEnabled)
+						{
+							return true;
+						}
+					}
+				}
+
+				return false;
+			}
+		}
+
+		private class MailFlowSettingsPageVisibilityManager : ExchangePropertyPageVisibilityManager
+		{
+			public MailFlowSettingsPageVisibilityManager(IAdmExchangeMailParameters mailParameters)
+				: base(mailParameters)
+			{ }
+
+			override public bool ContainsVisibleParameters(
+				Daldalio.Adaxes.Web.Configuration.Exchange.ExchangePropertiesElement configElement, bool forEditMode
+				)
+			{
+				ExchangePropertyMailFlowSettingsElement mailFlowParams = configElement.MailFlowSettings;
+
+				// Group
+
+				if (MailParameters is IAdmExchangeMailGroupParameters)
+				{
+					if (mailFlowParams.MessageSizeRestrictions.MaxSendingMessageSizeEnabled ||
+						mailFlowParams.MessageSizeRestrictions.MaxReceivingMessageSizeEnabled)
+					{
+						// Group size limits are not offered on Online.
+						if (MailParameters.ExchangeVersion != ADM_EXCHANGE_VERSION.ADM_EXCHANGE_VERSION_ONLINE)
+							return true;
+					}
+				}
+
+				// Contact
+
+				if (MailParameters is IAdmExchangeMailContactParameters)
+				{
+					// Size limits count only off Online, while accept/reject restrictions count on
+					// every version. Moving the parentheses would hide contact delivery
+					// restrictions on Online.
+					if (((mailFlowParams.MessageSizeRestrictions.MaxSendingMessageSizeEnabled ||
+						mailFlowParams.MessageSizeRestrictions.MaxReceivingMessageSizeEnabled)
+
+						&& MailParameters.ExchangeVersion != ADM_EXCHANGE_VERSION.ADM_EXCHANGE_VERSION_ONLINE)
+
+						|| (mailFlowParams.MessageDeliveryRestrictions.AcceptMessagesFromEnabled ||
+						mailFlowParams.MessageDeliveryRestrictions.RejectMessagesFromEnabled))
+					{
+						return true;
+					}
+				}
+
+				return false;
+			}
+
+			override public bool ContainsEditableParameters(
+				Daldalio.Adaxes.Web.Configuration.Exchange.ExchangePropertiesElement configElement,
+				HashSet<ADM_EXCHANGEOPS_ENUM> allowedOperations
+				)
+			{
+				ExchangePropertyMailFlowSettingsElement mailFlowParams = configElement.MailFlowSettings;
+
+				// Group
+
+				if (MailParameters is IAdmExchangeMailGroupParameters)
+				{
+					if (mailFlowParams.MessageSizeRestrictions.MaxReceivingMessageSizeEnabled &&
+						IsOperationAllowed(allowedOperations,
+						ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_REJECT_LARGE_MESSAGES) ||
+
+						mailFlowParams.MessageSizeRestrictions.MaxSendingMessageSizeEnabled && IsOperationAllowed(
+						allowedOperations, ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_SEND_LARGE_MESSAGES))
+					{
+						// Group size-limit operations never count on Online.
+						if (MailParameters.ExchangeVersion != ADM_EXCHANGE_VERSION.ADM_EXCHANGE_VERSION_ONLINE)
+							return true;
+					}
+				}
+
+				// Contact
+
+				if (MailParameters is IAdmExchangeMailContactParameters)
+				{
+					// Same grouping as the visibility check: the size-limit operations are
+					// excluded on Online, while the accept/reject operations are checked for every
+					// version.
+					if ((mailFlowParams.MessageSizeRestrictions.MaxReceivingMessageSizeEnabled &&
+						IsOperationAllowed(allowedOperations,
+						ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_REJECT_LARGE_MESSAGES) ||
+
+						mailFlowParams.MessageSizeRestrictions.MaxSendingMessageSizeEnabled && IsOperationAllowed(
+						allowedOperations, ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_SEND_LARGE_MESSAGES))
+
+						&& MailParameters.ExchangeVersion != ADM_EXCHANGE_VERSION.ADM_EXCHANGE_VERSION_ONLINE
+
+						|| (mailFlowParams.MessageDeliveryRestrictions.AcceptMessagesFromEnabled &&
+						IsOperationAllowed(allowedOperations, ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_AUTH_ORIG) ||
+
+						mailFlowParams.MessageDeliveryRestrictions.RejectMessagesFromEnabled && IsOperationAllowed(
+						allowedOperations, ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_UNAUTH_ORIG_BL)))
+					{
+						return true;
+					}
+				}
+
+				return false;
+			}
+		}
+
+		private class CalendarSettingsPageVisibilityManager : ExchangePropertyPageVisibilityManager
+		{
+			public CalendarSettingsPageVisibilityManager(IAdmExchangeMailParameters mailParameters)
+				: base(mailParameters)
+			{ }
+
+			override public bool ContainsVisibleParameters(
+				Daldalio.Adaxes.Web.Configuration.Exchange.ExchangePropertiesElement configElement, bool forEditMode
+				)
+			{
+				// MailboxParameters specific since 2007
+
+				if (MailParameters is IAdmExchangeMailboxParameters)
+				{
+					ExchangePropertyGroupElement calendarSettingsParams = configElement.CalendarSettings;
+
+					// This relies on the version order: any version comparing at least 2007
+					// qualifies.
+					if (MailParameters.ExchangeVersion >= ADM_EXCHANGE_VERSION.ADM_EXCHANGE_VERSION_2007 &&
+						calendarSettingsParams.Enabled)
+					{
+						return true;
+					}
+				}
+
+				return false;
+			}
+
+			override public bool ContainsEditableParameters(
+				Daldalio.Adaxes.Web.Configuration.Exchange.ExchangePropertiesElement configElement,
+				HashSet<ADM_EXCHANGEOPS_ENUM> allowedOperations
+				)
+			{
+				ExchangePropertyGroupElement calendarSettingsParams = configElement.CalendarSettings;
+
+				// The free/busy operation alone governs this page.
+				if (calendarSettingsParams.Enabled && IsOperationAllowed(allowedOperations,
+					ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_FREE_BUSY_SET))
+				{
+					return true;
+				}
+
+				return false;
+			}
+		}
+
+		private class AutomaticRepliesPageVisibilityManager : ExchangePropertyPageVisibilityManager
+		{
+			public AutomaticRepliesPageVisibilityManager(IAdmExchangeMailParameters mailParameters)
+				: base(mailParameters)
+			{ }
+
+			override public bool ContainsVisibleParameters(
+				Daldalio.Adaxes.Web.Configuration.Exchange.ExchangePropertiesElement configElement, bool forEditMode
+				)
+			{
+				// MailboxParameters specific since 2007
+
+				if (MailParameters is IAdmExchangeMailboxParameters &&
+					MailParameters.ExchangeVersion != ADM_EXCHANGE_VERSION.ADM_EXCHANGE_VERSION_2003)
+				{
+					ExchangePropertyAutomaticRepliesElement autoRepliesParams = configElement.AutomaticRepliesSettings;
+
+					if (autoRepliesParams.TimePeriodEnabled ||
+						autoRepliesParams.InsideMyOrganisationEnabled ||
+						autoRepliesParams.OutsideMyOrganisationEnabled)
+					{
+						return true;
+					}
+				}
+
+				return false;
+			}
+
+			override public bool ContainsEditableParameters(
+				Daldalio.Adaxes.Web.Configuration.Exchange.ExchangePropertiesElement configElement,
+				HashSet<ADM_EXCHANGEOPS_ENUM> allowedOperations
+				)
+			{
+				ExchangePropertyAutomaticRepliesElement autoRepliesParams = configElement.AutomaticRepliesSettings;
+
+				// Without the auto-replies operation nothing on this page is editable, whichever
+				// fields are enabled.
+				if (IsOperationAllowed(allowedOperations, ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_AUTO_REPLIES_SET))
+				{
+					if (autoRepliesParams.TimePeriodEnabled ||
+						autoRepliesParams.InsideMyOrganisationEnabled ||
+						autoRepliesParams.OutsideMyOrganisationEnabled)
+					{
+						return true;
+					}
+				}
+
+				return false;
+			}
+		}
+
+		private class MailboxFeaturesPageVisibilityManager : ExchangePropertyPageVisibilityManager
+		{
+			public MailboxFeaturesPageVisibilityManager(IAdmExchangeMailParameters mailParameters)
+				: base(mailParameters)
+			{ }
+
+			override public bool ContainsVisibleParameters(
+				Daldalio.Adaxes.Web.Configuration.Exchange.ExchangePropertiesElement configElement, bool forEditMode
+				)
+			{
+				IAdmExchangeMailboxParameters mailboxParameters = MailParameters as IAdmExchangeMailboxParameters;
+
+				// This page applies only to mailboxes. Contacts and groups never see it.
+				if (null == mailboxParameters)
+					return false;
+
+				// Mailbox Features
+
+				ExchangePropertyMailboxFeaturesSettingsElement mailboxFeaturesParams = configElement.MailboxFeaturesSettings;
+				ExchangePropertyPoliciesSettingsElement policiesParams = mailboxFeaturesParams.Policies;
+				ExchangePropertyFeaturesSettingsElement featuresParams = mailboxFeaturesParams.Features;
+
+				// Mail Flow Settings
+
+				ExchangePropertyDeliveryOptionsElement deliveryOptionsParams = mailboxFeaturesParams.MailFlowSettings.DeliveryOptions;
+				ExchangePropertyMessageSizeRestrictionsElement messageSizeParams = mailboxFeaturesParams.MailFlowSettings.MessageSizeRestrictions;
+				ExchangePropertyDeliveryManagementElement messageDeliveryParams =
+					mailboxFeaturesParams.MailFlowSettings.MessageDeliveryRestrictions;
+
+				// The && binds tighter than ||, so only the size limits are excluded on Online.
+				// Forwarding, recipient limits and delivery restrictions count on every version.
+				if (deliveryOptionsParams.ForwardingAddressEnabled || deliveryOptionsParams.RecipientsLimitsEnabled ||
+
+					(messageSizeParams.MaxReceivingMessageSizeEnabled || messageSizeParams.MaxSendingMessageSizeEnabled) &&
+					MailParameters.ExchangeVersion != ADM_EXCHANGE_VERSION.ADM_EXCHANGE_VERSION_ONLINE ||
+
+					messageDeliveryParams.AcceptMessagesFromEnabled || messageDeliveryParams.RejectMessagesFromEnabled)
+				{
+					return true;
+				}
+
+				// A version not listed in this switch contributes nothing beyond the mail-flow
+				// checks above.
+				switch (MailParameters.ExchangeVersion)
+				{
+					case ADM_EXCHANGE_VERSION.ADM_EXCHANGE_VERSION_2003:
+						if (featuresParams.OutlookMobileAccessEnabled || featuresParams.UserInitiatedSynchEnabled ||
+							featuresParams.UpToDateNotificationsEnabled || featuresParams.OutlookWebAppEnabled ||
+							featuresParams.ImapEnabled || featuresParams.Pop3Enabled)
+						{
+							return true;
+						}
+						break;
+
+					case ADM_EXCHANGE_VERSION.ADM_EXCHANGE_VERSION_2007:
+						if (policiesParams.ManagedFolderPolicyEnabled)
+							return true;
+
+						if (featuresParams.UnifiedMessagingEnabled || featuresParams.ExchangeBelriLorEnabled ||
+							featuresParams.OutlookWebAppEnabled || featuresParams.ImapEnabled || featuresParams.Pop3Enabled ||
+							featuresParams.MapiEnabled || featuresParams.RetentionHoldEnabled)
+						{
+							return true;
+						}
+						break;
+
+					case ADM_EXCHANGE_VERSION.ADM_EXCHANGE_VERSION_2010:
+						if (policiesParams.SharingPolicyEnabled || policiesParams.RoleAssignmentPolicyEnabled ||
+							policiesParams.RetentionPolicyEnabled || policiesParams.AddressBookPolicyEnabled)
+							return true;
+
+						if (featuresParams.UnifiedMessagingEnabled || featuresParams.ExchangeBelriLorEnabled ||
+							featuresParams.OutlookWebAppEnabled || featuresParams.ImapEnabled || featuresParams.Pop3Enabled ||
+							featuresParams.MapiEnabled || featuresParams.RetentionHoldEnabled ||
+							featuresParams.LitigationHoldEnabled || featuresParams.ArchivingEnabled)
+						{
+							return true;
+						}
+						break;
+
+					case ADM_EXCHANGE_VERSION.ADM_EXCHANGE_VERSION_2013:
+					case ADM_EXCHANGE_VERSION.ADM_EXCHANGE_VERSION_ONLINE:
+						if (policiesParams.SharingPolicyEnabled || policiesParams.RoleAssignmentPolicyEnabled ||
+							policiesParams.RetentionPolicyEnabled || policiesParams.AddressBookPolicyEnabled)
+							return true;
+
+						if (featuresParams.UnifiedMessagingEnabled || featuresParams.ExchangeBelriLorEnabled ||
+							featuresParams.OutlookWebAppEnabled || featuresParams.ImapEnabled || featuresParams.Pop3Enabled ||
+							featuresParams.MapiEnabled || featuresParams.RetentionHoldEnabled ||
+							featuresParams.LitigationHoldEnabled || featuresParams.ArchivingEnabled ||
+							featuresParams.OwaForDevicesEnabled)
+						{
+							return true;
+						}
+						break;
+				}
+
+				return false;
+			}
+
+			override public bool ContainsEditableParameters(
+				Daldalio.Adaxes.Web.Configuration.Exchange.ExchangePropertiesElement configElement,
+				HashSet<ADM_EXCHANGEOPS_ENUM> allowedOperations
+				)
+			{
+				// MailboxParameters specific
+
+				if (MailParameters is IAdmExchangeMailboxParameters)
+				{
+					// Mailbox Features
+
+					ExchangePropertyMailboxFeaturesSettingsElement mailboxFeaturesParams = configElement.MailboxFeaturesSettings;
+
+					ExchangePropertyPoliciesSettingsElement policiesParams = mailboxFeaturesParams.Policies;
+					ExchangePropertyFeaturesSettingsElement featuresParams = mailboxFeaturesParams.Features;
+
+					// Mail Flow Settings
+
+					ExchangePropertyDeliveryOptionsElement deliveryOptionsParams = mailboxFeaturesParams.MailFlowSettings.DeliveryOptions;
+					ExchangePropertyMessageSizeRestrictionsElement messageSizeParams = mailboxFeaturesParams.MailFlowSettings.MessageSizeRestrictions;
+					ExchangePropertyDeliveryManagementElement messageDeliveryParams =
+						mailboxFeaturesParams.MailFlowSettings.MessageDeliveryRestrictions;
+
+					// The && operators bind tighter than ||, so the Online exclusion applies only
+					// to recipient limits. A forwarding address stays editable on Online. For
+					// example, with forwarding enabled and FORWARDING_ADDRESS_SET allowed on
+					// Online, the result is true. With only recipient limits enabled and allowed
+					// on Online, the check falls through.
+					if (deliveryOptionsParams.ForwardingAddressEnabled &&
+						(IsOperationAllowed(allowedOperations,
+						ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_FORWARDING_ADDRESS_SET) ||
+
+						IsOperationAllowed(allowedOperations,
+						ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_FORWARDING_ADDRESS_ENABLE_SET)) ||
+
+						deliveryOptionsParams.RecipientsLimitsEnabled &&
+						IsOperationAllowed(allowedOperations, ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_RECIPIENT_LIMIT_SET) &&
+						MailParameters.ExchangeVersion != ADM_EXCHANGE_VERSION.ADM_EXCHANGE_VERSION_ONLINE)
+					{
+						return true;
+					}
+
+					if (messageSizeParams.MaxReceivingMessageSizeEnabled && IsOperationAllowed(allowedOperations,
+						ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_REJECT_LARGE_MESSAGES) ||
+
+						messageSizeParams.MaxSendingMessageSizeEnabled && IsOperationAllowed(allowedOperations,
+						ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_SEND_LARGE_MESSAGES))
+					{
+						// Mailbox size-limit operations never count on Online, even when they are
+						// allowed.
+						if (MailParameters.ExchangeVersion != ADM_EXCHANGE_VERSION.ADM_EXCHANGE_VERSION_ONLINE)
+							return true;
+					}
+
+					if (messageDeliveryParams.AcceptMessagesFromEnabled && IsOperationAllowed(allowedOperations,
+						ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_AUTH_ORIG) || messageDeliveryParams.RejectMessagesFromEnabled &&
+						IsOperationAllowed(allowedOperations, ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_UNAUTH_ORIG_BL))
+					{
+						return true;
+					}
+
+					// Policies exist only from 2007 on. 2003 and any unlisted version fall through
+					// to the feature checks.
+					switch (MailParameters.ExchangeVersion)
+					{
+						case ADM_EXCHANGE_VERSION.ADM_EXCHANGE_VERSION_2007:
+							if (policiesParams.ManagedFolderPolicyEnabled && IsOperationAllowed(allowedOperations,
+								ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_MAILBOX_MANAGED_FOLDER_POLICY_SET))
+							{
+								return true;
+							}
+							break;
+
+						case ADM_EXCHANGE_VERSION.ADM_EXCHANGE_VERSION_2010:
+						case ADM_EXCHANGE_VERSION.ADM_EXCHANGE_VERSION_2013:
+						case ADM_EXCHANGE_VERSION.ADM_EXCHANGE_VERSION_ONLINE:
+							if (policiesParams.SharingPolicyEnabled && IsOperationAllowed(allowedOperations,
+								ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_MAILBOX_SHARING_POLICY_SET) ||
+
+								policiesParams.RoleAssignmentPolicyEnabled && IsOperationAllowed(allowedOperations,
+								ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_MAILBOX_ROLE_POLICY_SET) ||
+
+								policiesParams.RetentionPolicyEnabled && IsOperationAllowed(allowedOperations,
+								ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_MAILBOX_RETENTION_POLICY_SET) ||
+
+								policiesParams.AddressBookPolicyEnabled && IsOperationAllowed(allowedOperations,
+								ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_MAILBOX_ADDRESS_BOOK_POLICY_SET))
+							{
+								return true;
+							}
+							break;
+					}
+
+					// OWA, IMAP and POP3 are checked for every version before the version-specific
+					// switch, so they apply to 2003 mailboxes as well.
+					if (featuresParams.OutlookWebAppEnabled && IsOwaFeatureAllowedToModify(allowedOperations) ||
+						featuresParams.ImapEnabled && IsImapFeatureAllowedToModify(allowedOperations) ||
+						featuresParams.Pop3Enabled && IsPop3FeatureAllowedToModify(allowedOperations))
+					{
+						return true;
+					}
+
+					// Each version offers its own feature set, and any version not listed here
+					// adds nothing.
+					switch (MailParameters.ExchangeVersion)
+					{
+						case ADM_EXCHANGE_VERSION.ADM_EXCHANGE_VERSION_2003:
+							if (featuresParams.OutlookMobileAccessEnabled && IsOperationAllowed(allowedOperations,
+								ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_MAILBOX_OMA_SET) ||
+
+								featuresParams.UserInitiatedSynchEnabled && IsOperationAllowed(allowedOperations,
+								ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_MAILBOX_USER_INIT_SYNC_SET) ||
+
+								featuresParams.UpToDateNotificationsEnabled && IsOperationAllowed(allowedOperations,
+								ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_MAILBOX_UP_TO_DATE_NOTIF_SET))
+							{
+								return true;
+							}
+							break;
+
+						case ADM_EXCHANGE_VERSION.ADM_EXCHANGE_VERSION_2007:
+							if (featuresParams.UnifiedMessagingEnabled && IsUMFeatureAllowedToModify(allowedOperations) ||
+								featuresParams.ExchangeBelriLorEnabled && IsBelriLorFeatureAllowedToModify(allowedOperations) ||
+								featuresParams.MapiEnabled && IsOperationAllowed(allowedOperations,
+								ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_MAILBOX_MAPI_SET) ||
+								featuresParams.RetentionHoldEnabled && IsRetentionHoldFeatureAllowedToModify(allowedOperations))
+							{
+								return true;
+							}
+							break;
+
+						case ADM_EXCHANGE_VERSION.ADM_EXCHANGE_VERSION_2010:
+							if (featuresParams.UnifiedMessagingEnabled && IsUMFeatureAllowedToModify(allowedOperations) ||
+								featuresParams.ExchangeBelriLorEnabled && IsBelriLorFeatureAllowedToModify(allowedOperations) ||
+								featuresParams.MapiEnabled && IsOperationAllowed(allowedOperations,
+								ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_MAILBOX_MAPI_SET) ||
+								featuresParams.RetentionHoldEnabled && IsRetentionHoldFeatureAllowedToModify(allowedOperations) ||
+								featuresParams.LitigationHoldEnabled &&
+								IsLitigationHoldFeatureAllowedToModify(allowedOperations, MailParameters.ExchangeVersion) ||
+								featuresParams.ArchivingEnabled && IsArchiveFeatureAllowedToModify(allowedOperations))
+							{
+								return true;
+							}
+							break;
+
+						case ADM_EXCHANGE_VERSION.ADM_EXCHANGE_VERSION_2013:
+						case ADM_EXCHANGE_VERSION.ADM_EXCHANGE_VERSION_ONLINE:
+							if (featuresParams.UnifiedMessagingEnabled && IsUMFeatureAllowedToModify(allowedOperations) ||
+								featuresParams.ExchangeBelriLorEnabled && IsBelriLorFeatureAllowedToModify(allowedOperations) ||
+								featuresParams.OwaForDevicesEnabled && IsOwaForDevicesFatureAllowedToModify(allowedOperations) ||
+								featuresParams.MapiEnabled && IsOperationAllowed(allowedOperations,
+								ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_MAILBOX_MAPI_SET) ||
+								featuresParams.RetentionHoldEnabled && IsRetentionHoldFeatureAllowedToModify(allowedOperations) ||
+								featuresParams.LitigationHoldEnabled &&
+								IsLitigationHoldFeatureAllowedToModify(allowedOperations, MailParameters.ExchangeVersion) ||
+								featuresParams.ArchivingEnabled && IsArchiveFeatureAllowedToModify(allowedOperations))
+							{
+								return true;
+							}
+							break;
+					}
+				}
+
+				return false;
+			}
+
+			/// <summary>
+			/// Rule shared by the feature helpers: the enable operation alone is enough, since it
+			/// lets the user switch the feature on. The detail operations count only while the
+			/// feature is already enabled on this mailbox.
+			/// </summary>
+			private bool IsOwaFeatureAllowedToModify(HashSet<ADM_EXCHANGEOPS_ENUM> allowedOperations)
+			{
+				// Global operations to check
+
+				if (IsOperationAllowed(allowedOperations, ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_OWA_ENABLE_SET))
+					return true;
+
+				// When the feature is off and cannot be enabled, its detail operations do not make
+				// the page editable.
+				if (!IsFeatureEnabled(ADM_EXCHANGE_MAILBOXFEATURETYPE_ENUM.ADM_EXCHANGE_MAILBOXFEATURETYPE_OWA))
+					return false;
+
+				return IsOperationAllowed(allowedOperations, ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_OWA_MODIFY);
+			}
+
+			private bool IsImapFeatureAllowedToModify(HashSet<ADM_EXCHANGEOPS_ENUM> allowedOperations)
+			{
+				// Global operations to check
+
+				if (IsOperationAllowed(allowedOperations, ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_IMAP4_ENABLE_SET))
+					return true;
+
+				if (!IsFeatureEnabled(ADM_EXCHANGE_MAILBOXFEATURETYPE_ENUM.ADM_EXCHANGE_MAILBOXFEATURETYPE_IMAP4))
+					return false;
+
+				// Either IMAP retrieval setting is enough.
+				return IsOperationAllowed(allowedOperations, ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_IMAP4_MAX_RETR_UIDL_SET) ||
+					IsOperationAllowed(allowedOperations, ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_IMAP4_DELETE_RETRIVED_ITEMS_SET);
+			}
+
+			private bool IsPop3FeatureAllowedToModify(HashSet<ADM_EXCHANGEOPS_ENUM> allowedOperations)
+			{
+				// Global operations to check
+
+				if (IsOperationAllowed(allowedOperations, ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_POP3_ENABLE_SET))
+					return true;
+
+				if (!IsFeatureEnabled(ADM_EXCHANGE_MAILBOXFEATURETYPE_ENUM.ADM_EXCHANGE_MAILBOXFEATURETYPE_POP3))
+					return false;
+
+				// Either POP3 retrieval setting is enough.
+				return IsOperationAllowed(allowedOperations, ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_POP3_MAX_RETR_UIDL_SET) ||
+					IsOperationAllowed(allowedOperations, ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_POP3_DELETE_RETRIVED_ITEMS_SET);
+			}
+
+			private bool IsUMFeatureAllowedToModify(HashSet<ADM_EXCHANGEOPS_ENUM> allowedOperations)
+			{
+				// Global operations to check
+
+				if (IsOperationAllowed(allowedOperations, ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_UM_ENABLE_SET))
+					return true;
+
+				if (!IsFeatureEnabled(ADM_EXCHANGE_MAILBOXFEATURETYPE_ENUM.ADM_EXCHANGE_MAILBOXFEATURETYPE_UM))
+					return false;
+
+				// Any single unified messaging setting is enough.
+				return IsOperationAllowed(allowedOperations, ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_UM_DIAL_PLAN_SET) ||
+					IsOperationAllowed(allowedOperations, ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_UM_EXTENSION_SET) ||
+					IsOperationAllowed(allowedOperations, ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_UM_PIN_RESET_INTERVAL_SET) ||
+					IsOperationAllowed(allowedOperations, ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_UM_MIN_PIN_LENGTH_SET) ||
+					IsOperationAllowed(allowedOperations, ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_UM_MAX_ATTEMPTS_SET) ||
+					IsOperationAllowed(allowedOperations, ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_UM_MIN_DURATION_SET) ||
+					IsOperationAllowed(allowedOperations, ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_UM_MAX_GREETING_DURATION_SET) ||
+					IsOperationAllowed(allowedOperations, ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_UM_PIN_LIFETIME_SET) ||
+					IsOperationAllowed(allowedOperations, ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_UM_OPERATOR_NUM_SET);
+			}
+
+			private bool IsBelriLorFeatureAllowedToModify(HashSet<ADM_EXCHANGEOPS_ENUM> allowedOperations)
+			{
+				// Global operations to check
+
+				if (IsOperationAllowed(allowedOperations, ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_EAS_ENABLE_SET))
+					return true;
+
+				if (!IsFeatureEnabled(ADM_EXCHANGE_MAILBOXFEATURETYPE_ENUM.ADM_EXCHANGE_MAILBOXFEATURETYPE_EAS))
+					return false;
+
+				return IsOperationAllowed(allowedOperations, ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_EAS_POLICY_SET);
+			}
+
+			private bool IsOwaForDevicesFatureAllowedToModify(HashSet<ADM_EXCHANGEOPS_ENUM> allowedOperations)
+			{
+				// Global operations to check
+
+				if (IsOperationAllowed(allowedOperations, ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_OWA_DEVICES_ENABLE_SET))
+					return true;
+
+				if (!IsFeatureEnabled(ADM_EXCHANGE_MAILBOXFEATURETYPE_ENUM.ADM_EXCHANGE_MAILBOXFEATURETYPE_OWA_FOR_DEVICES))
+					return false;
+
+				// Editing OWA for devices is gated on the BelriLor policy operation, not on an
+				// operation of its own.
+				return IsOperationAllowed(allowedOperations, ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_EAS_POLICY_SET);
+			}
+
+			private bool IsRetentionHoldFeatureAllowedToModify(HashSet<ADM_EXCHANGEOPS_ENUM> allowedOperations)
+			{
+				// Global operations to check
+
+				if (IsOperationAllowed(allowedOperations,
+					ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_MAILBOX_RETENTION_ENABLE_SET))
+				{
+					return true;
+				}
+
+				if (!IsFeatureEnabled(ADM_EXCHANGE_MAILBOXFEATURETYPE_ENUM.ADM_EXCHANGE_MAILBOXFEATURETYPE_RETENTION_HOLD))
+					return false;
+
+				// Either the hold itself or its end date is enough.
+				return IsOperationAllowed(allowedOperations, ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_MAILBOX_RETENTION_HOLD_SET) ||
+					IsOperationAllowed(allowedOperations,
+					ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_MAILBOX_RETENTION_HOLD_END_DATE_SET);
+			}
+
+			private bool IsLitigationHoldFeatureAllowedToModify(HashSet<ADM_EXCHANGEOPS_ENUM> allowedOperations,
+				ADM_EXCHANGE_VERSION exchangeVersion)
+			{
+				// Global operations to check
+
+				if (IsOperationAllowed(allowedOperations,
+					ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_MAILBOX_LITIGATION_HOLD_ENABLE_SET))
+				{
+					return true;
+				}
+
+				if (!IsFeatureEnabled(ADM_EXCHANGE_MAILBOXFEATURETYPE_ENUM.ADM_EXCHANGE_MAILBOXFEATURETYPE_LITIGATION_HOLD))
+					return false;
+
+				// The hold URL operation counts only for versions comparing at least 2013 in the
+				// version order. Earlier versions fall back to the hold and end-date operations.
+				if (exchangeVersion >= ADM_EXCHANGE_VERSION.ADM_EXCHANGE_VERSION_2013 &&
+					IsOperationAllowed(allowedOperations,
+						ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_MAILBOX_LITIGATION_HOLD_URL_SET))
+				{
+					return true;
+				}
+
+				return IsOperationAllowed(allowedOperations, ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_MAILBOX_LITIGATION_HOLD_SET) ||
+					IsOperationAllowed(allowedOperations,
+					ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_MAILBOX_LITIGATION_HOLD_END_DATE_SET);
+			}
+
+			private bool IsArchiveFeatureAllowedToModify(HashSet<ADM_EXCHANGEOPS_ENUM> allowedOperations)
+			{
+				// Global operations to check
+
+				if (IsOperationAllowed(allowedOperations,
+					ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_MAILBOX_ARCHIVING_ENABLE_SET))
+				{
+					return true;
+				}
+
+				if (!IsFeatureEnabled(ADM_EXCHANGE_MAILBOXFEATURETYPE_ENUM.ADM_EXCHANGE_MAILBOXFEATURETYPE_ARCHIVE))
+					return false;
+
+				// Enabling, disabling or checking the archive each counts as editing it.
+				return IsOperationAllowed(allowedOperations,
+					ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_RECIPIENT_ENABLE_ARCHIVE) ||
+					IsOperationAllowed(allowedOperations,
+					ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_RECIPIENT_DISABLE_ARCHIVE) ||
+					IsOperationAllowed(allowedOperations,
+					ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_RECIPIENT_CHECK_ARCHIVE);
+			}
+
+			/// <summary>
+			/// Returns false for anything that is not a mailbox, and whenever the feature lookup
+			/// throws. A feature whose state cannot be read therefore never unlocks its detail
+			/// operations.
+			/// </summary>
+			private bool IsFeatureEnabled(ADM_EXCHANGE_MAILBOXFEATURETYPE_ENUM featureType)
+			{
+				IAdmExchangeMailboxParameters mailboxParameters = MailParameters as IAdmExchangeMailboxParameters;
+
+				if (null == mailboxParameters)
+					return false;
+
+				// Failures from the feature collection are swallowed on purpose, so a single
+				// unreadable feature cannot break the whole page decision.
+				try
+				{
+					// The result is cast per feature type. A missing or mismatched item throws and
+					// is handled below.
+					IAdmExchangeMailboxFeature mailboxFeature = mailboxParameters.MailboxFeatures.GetItemByType(featureType);
+					return mailboxFeature.Enabled;
+				}
+				catch (Exception)
+				{ }
+
+				return false;
+			}
+		}
+	}
+}

@@ -1,0 +1,22 @@
+using Daldalio.Adaxes.Web.Common.UserControls;
+using Daldalio.Adaxes.Web.Configuration.Exchange;
+
+namespace Daldalio.Adaxes.Web.ManageDirectory.UserControls
+{
+	/// <summary>
+	/// Represents a control for bulk mailbox moving for selected Users
+	/// </summary>
+	public interface IExchangeMoveMailboxControl : IMultipleDirectoryObjectControl
+	{
+		/// <summary>
+		/// Gets or sets the configuration element that defines the behaviour of the child controls
+		/// </summary>
+		MoveMailboxParametersElement ConfigurationParameters { get; set; }
+
+		/// <summary>
+		/// Gets or sets the confirmation message that appears if mailbox(es) has been
+		/// successfully moved.
+		/// </summary>
+		string Confirmation { get; set; }
+	}
+}
