@@ -2,13 +2,13 @@ using System;
 using System.Diagnostics.CodeAnalysis;
 using System.Net;
 using System.Security.Permissions;
-using Daldalio.Lorverio.Adsi.Resources;
-using Daldalio.Lorverio.Utils;
+using Daldalio.Adaxes.Adsi.Resources;
+using Daldalio.Adaxes.Utils;
 
-namespace Daldalio.Lorverio.Adsi
+namespace Daldalio.Adaxes.Adsi
 {
     /// <summary>
-    /// Used by object browser it obtains references to Lorverio Directory objects.
+    /// Used by object browser it obtains references to Adaxes Directory objects.
     /// Must be accessed through the ADsGetObject method.
     /// </summary>
     internal static class AdmActivator
@@ -65,9 +65,9 @@ namespace Daldalio.Lorverio.Adsi
         /// <summary>
         /// Obtains an instance of the object by the given ADsPath.
         /// If the path is a generic one, the namespace object is returned;
-        /// otherwise the object is opened through the Lorverio service.
+        /// otherwise the object is opened through the Adaxes service.
         /// </summary>
-        /// <param name="admHost">The name of the Lorverio host.</param>
+        /// <param name="admHost">The name of the Adaxes host.</param>
         /// <param name="adsPath">The ADsPath of the object.</param>
         /// <param name="credential">
         /// The credentials to use. If null then the current user is used.
@@ -82,11 +82,11 @@ namespace Daldalio.Lorverio.Adsi
             // Generic paths name the namespace itself, so no service connection is opened for
             // them.
             if (AdsPathType.Generic == aPath.PathType) {
-                // The object is the Lorverio namespace
+                // The object is the Adaxes namespace
                 return new AdmNamespace(credential);
             }
 
-            ILorverioService admService;
+            IAdaxesService admService;
             // When no host is given, the factory picks the service from the server part of the
             // path.
             if (string.IsNullOrEmpty(admHost)) {

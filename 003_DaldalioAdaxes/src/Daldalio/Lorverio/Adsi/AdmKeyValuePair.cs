@@ -1,9 +1,9 @@
 using System;
 using System.Runtime.InteropServices;
 
-using Daldalio.Lorverio.Interop.Adsi;
+using Daldalio.Adaxes.Interop.Adsi;
 
-namespace Daldalio.Lorverio.Adsi
+namespace Daldalio.Adaxes.Adsi
 {
 	/// <summary>
 	/// The AdmKeyValuePair class represents a key/value pair.

@@ -1,7 +1,7 @@
 using System;
 using System.Runtime.InteropServices;
 
-namespace Daldalio.Lorverio.Adsi
+namespace Daldalio.Adaxes.Adsi
 {
 	/// <summary>
 	/// COM-visible helper for scripts; ToScriptable currently returns its argument unchanged, so
@@ -9,7 +9,7 @@ namespace Daldalio.Lorverio.Adsi
 	/// </summary>
 	[ComVisible(true)]
 	[Guid("80B60AF9-26B3-4C2C-91A3-05504639BB00")]
-	[ProgId("Lorverio.AdmScriptUtils")]
+	[ProgId("Adaxes.AdmScriptUtils")]
 	public class AdmScriptUtils : Interop.IAdmScriptUtils
 	{
 		#region Constructors

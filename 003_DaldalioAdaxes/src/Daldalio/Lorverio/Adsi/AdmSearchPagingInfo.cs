@@ -1,6 +1,6 @@
-using Daldalio.Lorverio.Adsi.Resources;
+using Daldalio.Adaxes.Adsi.Resources;
 
-namespace Daldalio.Lorverio.Adsi
+namespace Daldalio.Adaxes.Adsi
 {
     /// <summary>
     /// Paging position and page size for a search, plus an optional opaque cookie that is always

@@ -1,12 +1,12 @@
 using System.Collections;
 using System.Runtime.InteropServices;
-using Daldalio.Lorverio.Adsi.Resources;
-using Daldalio.Lorverio.Interop.Adsi;
-using Daldalio.Lorverio.Interop.Adsi.Cache;
-using Daldalio.Lorverio.Ldap;
-using Daldalio.Lorverio.Utils;
+using Daldalio.Adaxes.Adsi.Resources;
+using Daldalio.Adaxes.Interop.Adsi;
+using Daldalio.Adaxes.Interop.Adsi.Cache;
+using Daldalio.Adaxes.Ldap;
+using Daldalio.Adaxes.Utils;
 
-namespace Daldalio.Lorverio.Adsi
+namespace Daldalio.Adaxes.Adsi
 {
 	/// <summary>
 	/// The class represents a single search result.
@@ -221,7 +221,7 @@ namespace Daldalio.Lorverio.Adsi
 				if (this.adsPath.PathType != AdsPathType.DN) {
 					return this.adsPath.Path;
 				} else {
-					Daldalio.Lorverio.Ldap.DN dn = new Daldalio.Lorverio.Ldap.DN(this.adsPath.DN);
+					Daldalio.Adaxes.Ldap.DN dn = new Daldalio.Adaxes.Ldap.DN(this.adsPath.DN);
 					return dn.Leaf.Value;
 				}
 			}
@@ -291,13 +291,13 @@ namespace Daldalio.Lorverio.Adsi
 		/// if the passed attributes are not present in the search result.
 		/// </summary>
 		/// <param name="propertyNamesArg">The array of property names to add.</param>
-		/// <param name="skipLorverioCalculatedPropertiesArg">
-		/// Identifies whether to skip names of properties calculated by Lorverio in case
+		/// <param name="skipAdaxesCalculatedPropertiesArg">
+		/// Identifies whether to skip names of properties calculated by Adaxes in case
 		/// whey are not present in the search result.
 		/// </param>
 		public void AddEmptyValuesForNonExistingProperties(
 			string[] propertyNamesArg,
-			bool skipLorverioCalculatedPropertiesArg)
+			bool skipAdaxesCalculatedPropertiesArg)
 		{
 			if (propertyNamesArg == null || propertyNamesArg.Length == 0) {
 				return;
@@ -307,9 +307,9 @@ namespace Daldalio.Lorverio.Adsi
 				// Each name is added only when it is not present yet; product-calculated
 				// attributes and virtual columns are skipped only when the flag is set.
 				if (!this.properties.Contains(propertyName) &&
-					(!skipLorverioCalculatedPropertiesArg ||
-						(!AttributeNames.LorverioCalculatedAttributes.Contains(propertyName)
-						&& !ColumnValues.LorverioVirtualColumns.Instance.IsVirtualColumn(propertyName)))
+					(!skipAdaxesCalculatedPropertiesArg ||
+						(!AttributeNames.AdaxesCalculatedAttributes.Contains(propertyName)
+						&& !ColumnValues.AdaxesVirtualColumns.Instance.IsVirtualColumn(propertyName)))
 					)
 				{
 					// Placeholders get type ADSTYPE_UNKNOWN and no values, so ExtractValue returns

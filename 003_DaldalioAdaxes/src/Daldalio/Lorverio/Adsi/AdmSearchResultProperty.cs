@@ -2,10 +2,10 @@ using System;
 using System.Collections;
 using System.Runtime.InteropServices;
 
-using Daldalio.Lorverio.Interop.Adsi.Cache;
-using Daldalio.Lorverio.Utils;
+using Daldalio.Adaxes.Interop.Adsi.Cache;
+using Daldalio.Adaxes.Utils;
 
-namespace Daldalio.Lorverio.Adsi
+namespace Daldalio.Adaxes.Adsi
 {
 	/// <summary>
 	/// A search result property.

@@ -3,7 +3,7 @@ using System.Collections.ObjectModel;
 using System.Runtime.Serialization;
 using System.Security.Permissions;
 
-namespace Daldalio.Lorverio.Adsi
+namespace Daldalio.Adaxes.Adsi
 {
     /// <summary>
     /// This collection is specialized to store properties loaded into

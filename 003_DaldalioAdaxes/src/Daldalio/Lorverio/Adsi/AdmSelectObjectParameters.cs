@@ -3,9 +3,9 @@ using System.Runtime.InteropServices;
 using System.Xml;
 using System.Xml.Serialization;
 
-using Daldalio.Lorverio.Interop.Adsi;
+using Daldalio.Adaxes.Interop.Adsi;
 
-namespace Daldalio.Lorverio.Adsi
+namespace Daldalio.Adaxes.Adsi
 {
 	/// <summary>
 	/// Parameters for the Select Object dialog window.

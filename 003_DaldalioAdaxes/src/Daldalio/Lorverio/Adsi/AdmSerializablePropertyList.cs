@@ -8,13 +8,13 @@ using System.Security;
 using System.Xml;
 using System.Xml.Schema;
 using System.Xml.Serialization;
-using A = Daldalio.Lorverio.Interop.Adsi.Cache;
-using Daldalio.Lorverio.Adsi.Exceptions;
-using Daldalio.Lorverio.Adsi.Resources;
-using Daldalio.Lorverio.Adsi.Utils;
-using Daldalio.Lorverio.Utils;
+using A = Daldalio.Adaxes.Interop.Adsi.Cache;
+using Daldalio.Adaxes.Adsi.Exceptions;
+using Daldalio.Adaxes.Adsi.Resources;
+using Daldalio.Adaxes.Adsi.Utils;
+using Daldalio.Adaxes.Utils;
 
-namespace Daldalio.Lorverio.Adsi
+namespace Daldalio.Adaxes.Adsi
 {
 	[
 	ComVisible(true),
@@ -503,7 +503,7 @@ namespace Daldalio.Lorverio.Adsi
 				throw new ArgumentNullException("writer");
 
 			// *** XSI wrapper (root element)
-			XmlSerializationHelper.WriteXsiTypeAttribute(writer, new XmlQualifiedName(XsdType, XmlSerializationHelper.NSLorverioCore));
+			XmlSerializationHelper.WriteXsiTypeAttribute(writer, new XmlQualifiedName(XsdType, XmlSerializationHelper.NSAdaxesCore));
 
 			// *** Load version...
 			XmlSerializationHelper.WriteVersionAttribute(writer, currentVersion);
@@ -515,7 +515,7 @@ namespace Daldalio.Lorverio.Adsi
 			foreach (AdsPropertyEntry entry in entries)
 			{
 				// <entry>
-				writer.WriteStartElement(elementEntry, XmlSerializationHelper.NSLorverioCore);
+				writer.WriteStartElement(elementEntry, XmlSerializationHelper.NSAdaxesCore);
 
 				WritePropertyEntry(writer, entry);
  
@@ -527,7 +527,7 @@ namespace Daldalio.Lorverio.Adsi
             foreach (System.Collections.Generic.KeyValuePair<string, int> mask in masks)
 			{
 				// <mask>
-				writer.WriteStartElement(elementMask, XmlSerializationHelper.NSLorverioCore);
+				writer.WriteStartElement(elementMask, XmlSerializationHelper.NSAdaxesCore);
 
 				writer.WriteAttributeString(attrAttributeName, mask.Key);
 				writer.WriteString(mask.Value.ToString(CultureInfo.InvariantCulture));
@@ -543,8 +543,8 @@ namespace Daldalio.Lorverio.Adsi
 			if(schemas == null)
 				throw new ArgumentNullException("schemas");
 
-			schemas.Add(XmlSerializationHelper.LorverioCoreSchema);
-			return new XmlQualifiedName(xsdTypePropertyList, XmlSerializationHelper.NSLorverioCore);
+			schemas.Add(XmlSerializationHelper.AdaxesCoreSchema);
+			return new XmlQualifiedName(xsdTypePropertyList, XmlSerializationHelper.NSAdaxesCore);
 		}
 		#endregion
 
@@ -566,7 +566,7 @@ namespace Daldalio.Lorverio.Adsi
 			if(reader == null)
 				throw new ArgumentNullException("reader");
 
-			if(reader.LocalName == elementEntry && reader.NamespaceURI == XmlSerializationHelper.NSLorverioCore)
+			if(reader.LocalName == elementEntry && reader.NamespaceURI == XmlSerializationHelper.NSAdaxesCore)
 			{
                 AdsPropertyEntry entry = ReadPropertyEntry(reader);
 				// SetItem is used so that a repeated entry name in the XML replaces the earlier
@@ -574,7 +574,7 @@ namespace Daldalio.Lorverio.Adsi
 				entries.SetItem(entry);
                 return;
             }
- 			if(reader.LocalName == elementMask && reader.NamespaceURI == XmlSerializationHelper.NSLorverioCore)
+ 			if(reader.LocalName == elementMask && reader.NamespaceURI == XmlSerializationHelper.NSAdaxesCore)
             {
                 System.Collections.Generic.KeyValuePair<string, int> mask = ReadMask(reader);
 				// A repeated mask name keeps the last value read. Unlike PutPropertyItemMask, this
@@ -725,7 +725,7 @@ namespace Daldalio.Lorverio.Adsi
 			for (int j=0; j<vals.Length; j++)
 			{
 				// <value>
-				writer.WriteStartElement(elementValue, XmlSerializationHelper.NSLorverioCore);
+				writer.WriteStartElement(elementValue, XmlSerializationHelper.NSAdaxesCore);
 
 				// Every stored value must implement IADsPropertyValue, or this cast throws.
 				WritePropertyValue(writer, (A.IADsPropertyValue)vals[j]);
@@ -762,7 +762,7 @@ namespace Daldalio.Lorverio.Adsi
 				switch(reader.NodeType)
 				{
 					case XmlNodeType.Element:
-						if(reader.LocalName == elementValue && reader.NamespaceURI == XmlSerializationHelper.NSLorverioCore)
+						if(reader.LocalName == elementValue && reader.NamespaceURI == XmlSerializationHelper.NSAdaxesCore)
 							values.Add(ReadPropertyValue(reader));
 						break;
 					case XmlNodeType.EndElement:

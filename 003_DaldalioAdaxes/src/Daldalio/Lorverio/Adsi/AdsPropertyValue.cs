@@ -3,16 +3,16 @@ using System.Runtime.Serialization;
 using System.Runtime.InteropServices;
 using System.Text;
 using System.Globalization;
-using IADsPropertyValue = Daldalio.Lorverio.Interop.Adsi.Cache.IADsPropertyValue;
-using IADsPropertyValue2 = Daldalio.Lorverio.Interop.Adsi.Cache.IADsPropertyValue2;
-using ADSTYPEENUM = Daldalio.Lorverio.Interop.Adsi.Cache.ADSTYPEENUM;
+using IADsPropertyValue = Daldalio.Adaxes.Interop.Adsi.Cache.IADsPropertyValue;
+using IADsPropertyValue2 = Daldalio.Adaxes.Interop.Adsi.Cache.IADsPropertyValue2;
+using ADSTYPEENUM = Daldalio.Adaxes.Interop.Adsi.Cache.ADSTYPEENUM;
 
-using Daldalio.Lorverio.Adsi.Exceptions;
-using StringsRes = Daldalio.Lorverio.Adsi.Resources.Strings;
-using AdsiStringsRes = Daldalio.Lorverio.Adsi.Resources.AdsiStrings;
-using Daldalio.Lorverio.Utils;
+using Daldalio.Adaxes.Adsi.Exceptions;
+using StringsRes = Daldalio.Adaxes.Adsi.Resources.Strings;
+using AdsiStringsRes = Daldalio.Adaxes.Adsi.Resources.AdsiStrings;
+using Daldalio.Adaxes.Utils;
 
-namespace Daldalio.Lorverio.Adsi
+namespace Daldalio.Adaxes.Adsi
 {
     /// <summary>
     /// Represents an ADSI property value and provides the mechanism for setting and retrieving data of any ADSI type.
@@ -303,7 +303,7 @@ namespace Daldalio.Lorverio.Adsi
             // ADSTYPE_INVALID under a concrete type.
             if (typeArg != ADsType)
             {
-                throw new Lorverio.Adsi.Utils.ComExceptionBuilder(-2147463156 /*E_ADS_CANT_CONVERT_DATATYPE*/, null).CreateException();
+                throw new Adaxes.Adsi.Utils.ComExceptionBuilder(-2147463156 /*E_ADS_CANT_CONVERT_DATATYPE*/, null).CreateException();
             }
 
             // Getters hand out a clone made by the type, so callers cannot alter the stored value

@@ -1,9 +1,9 @@
 using System;
 using System.Runtime.Serialization;
 
-using Daldalio.Lorverio.Interop;
+using Daldalio.Adaxes.Interop;
 
-namespace Daldalio.Lorverio.Adsi
+namespace Daldalio.Adaxes.Adsi
 {
     /// <summary>
     /// The exception that is thrown when an attempt is made to find/read an object

@@ -1,10 +1,10 @@
 using System.Runtime.Serialization;
 using System.Security.Permissions;
 
-using Daldalio.Lorverio.Ldap;
-using Daldalio.Lorverio.Utils;
+using Daldalio.Adaxes.Ldap;
+using Daldalio.Adaxes.Utils;
 
-namespace Daldalio.Lorverio.Adsi
+namespace Daldalio.Adaxes.Adsi
 {
     /// <summary>
     /// Keeps deleted objects whose last known parent is the base container itself or lies anywhere

@@ -1,6 +1,6 @@
-using Daldalio.Lorverio.Utils;
+using Daldalio.Adaxes.Utils;
 
-namespace Daldalio.Lorverio.Adsi
+namespace Daldalio.Adaxes.Adsi
 {
     /// <summary>
     /// Matches a search result only when the enrollment info attribute was loaded and holds at

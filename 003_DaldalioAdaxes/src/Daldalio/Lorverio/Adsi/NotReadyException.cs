@@ -1,11 +1,11 @@
-using Daldalio.Lorverio.Interop;
+using Daldalio.Adaxes.Interop;
 
-namespace Daldalio.Lorverio.Adsi
+namespace Daldalio.Adaxes.Adsi
 {
     /// <summary>
-    /// The exception that is thrown when an attempt is made to execute an Lorverio
-    /// operation or manipulate Lorverio configuration before intitialization of
-    /// Lorverio Server.
+    /// The exception that is thrown when an attempt is made to execute an Adaxes
+    /// operation or manipulate Adaxes configuration before intitialization of
+    /// Adaxes Server.
     /// </summary>
     [System.Serializable]
     public class NotReadyException : DirectoryComException

@@ -3,7 +3,7 @@ using System.Collections.Concurrent;
 using System.Linq;
 using System.Text;
 
-namespace Daldalio.Lorverio.Utils
+namespace Daldalio.Adaxes.Utils
 {
     /// <summary>
     /// Supports transliteration of non-ASCII Unicode characters into their approximate ASCII equivalents.

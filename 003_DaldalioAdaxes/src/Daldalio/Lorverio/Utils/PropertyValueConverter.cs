@@ -4,17 +4,17 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
 using System.Text;
-using Daldalio.Lorverio.Adsi;
-using Daldalio.Lorverio.Adsi.Exchange;
-using Daldalio.Lorverio.Adsi.Resources;
-using Daldalio.Lorverio.Directory.ServerInfo;
-using Daldalio.Lorverio.Interop.Adsi;
-using Daldalio.Lorverio.Interop.Adsi.AccessControl;
-using Daldalio.Lorverio.Interop.Adsi.DataTypes;
-using Daldalio.Lorverio.Ldap;
-using Daldalio.Lorverio.Utils.Mime;
+using Daldalio.Adaxes.Adsi;
+using Daldalio.Adaxes.Adsi.Exchange;
+using Daldalio.Adaxes.Adsi.Resources;
+using Daldalio.Adaxes.Directory.ServerInfo;
+using Daldalio.Adaxes.Interop.Adsi;
+using Daldalio.Adaxes.Interop.Adsi.AccessControl;
+using Daldalio.Adaxes.Interop.Adsi.DataTypes;
+using Daldalio.Adaxes.Ldap;
+using Daldalio.Adaxes.Utils.Mime;
 
-namespace Daldalio.Lorverio.Utils
+namespace Daldalio.Adaxes.Utils
 {
 	/// <summary>
 	/// Converts a property value to/from different forms.

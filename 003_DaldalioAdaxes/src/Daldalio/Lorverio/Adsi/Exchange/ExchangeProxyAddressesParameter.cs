@@ -1,7 +1,7 @@
-using Daldalio.Lorverio.Adsi;
-using Daldalio.Lorverio.Interop.Adsi.Exchange;
+using Daldalio.Adaxes.Adsi;
+using Daldalio.Adaxes.Interop.Adsi.Exchange;
 
-namespace Daldalio.Lorverio.Adsi.Exchange
+namespace Daldalio.Adaxes.Adsi.Exchange
 {
     [System.Serializable]
     internal class ExchangeProxyAddressesParameter :

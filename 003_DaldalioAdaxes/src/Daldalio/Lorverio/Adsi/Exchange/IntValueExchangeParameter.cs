@@ -1,7 +1,7 @@
 using System.Globalization;
 using System.Collections.Generic;
 
-namespace Daldalio.Lorverio.Adsi.Exchange
+namespace Daldalio.Adaxes.Adsi.Exchange
 {
     [System.Serializable]
     internal class IntValueExchangeParameter : SingleValueExchangeParameter

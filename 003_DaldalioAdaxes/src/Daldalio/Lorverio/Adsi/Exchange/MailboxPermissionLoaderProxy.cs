@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 
-namespace Daldalio.Lorverio.Adsi.Exchange
+namespace Daldalio.Adaxes.Adsi.Exchange
 {
     /// <summary>
     /// Caches auto-mapping flags per trustee so each trustee is fetched from the loader at most

@@ -1,8 +1,8 @@
 using System;
 using System.Collections.Generic;
-using Daldalio.Lorverio.Interop.Adsi.Cache;
+using Daldalio.Adaxes.Interop.Adsi.Cache;
 
-namespace Daldalio.Lorverio.Adsi.Exchange
+namespace Daldalio.Adaxes.Adsi.Exchange
 {
     [Serializable]
     internal abstract class MultiValuedExchangeParameter<T> : ExchangeParameter where T : ICloneable

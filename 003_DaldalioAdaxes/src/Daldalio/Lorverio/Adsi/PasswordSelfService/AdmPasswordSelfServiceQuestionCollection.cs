@@ -1,4 +1,4 @@
-namespace Daldalio.Lorverio.Adsi.PasswordSelfService
+namespace Daldalio.Adaxes.Adsi.PasswordSelfService
 {
     using System;
     using System.Collections;
@@ -11,8 +11,8 @@ namespace Daldalio.Lorverio.Adsi.PasswordSelfService
     using System.Text;
     using System.Xml;
     using System.Xml.Serialization;
-    using Daldalio.Lorverio.Interop.Adsi.PasswordSelfService;
-    using Daldalio.Lorverio.Utils;
+    using Daldalio.Adaxes.Interop.Adsi.PasswordSelfService;
+    using Daldalio.Adaxes.Utils;
 
     /// <summary>
     /// Represents an ordered collection of questions.
@@ -20,7 +20,7 @@ namespace Daldalio.Lorverio.Adsi.PasswordSelfService
     /// </summary>
     [Guid("61705071-C03A-4C5A-AB60-19EA69A85F1A")]
     [ComVisible(true)]
-    [ProgId("Lorverio.AdmPasswordSelfServiceQuestionCollection")]
+    [ProgId("Adaxes.AdmPasswordSelfServiceQuestionCollection")]
     [Serializable]
     public sealed class AdmPasswordSelfServiceQuestionCollection : IAdmPasswordSelfServiceQuestionCollection,
         IEnumerable, ISerializable

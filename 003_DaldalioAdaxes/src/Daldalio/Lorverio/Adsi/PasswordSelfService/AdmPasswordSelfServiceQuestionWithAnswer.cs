@@ -1,18 +1,18 @@
-namespace Daldalio.Lorverio.Adsi.PasswordSelfService
+namespace Daldalio.Adaxes.Adsi.PasswordSelfService
 {
     using System;
     using System.Runtime.InteropServices;
     using System.Xml.Serialization;
 
-    using Daldalio.Lorverio.Interop.Adsi;
-    using Daldalio.Lorverio.Interop.Adsi.PasswordSelfService;
+    using Daldalio.Adaxes.Interop.Adsi;
+    using Daldalio.Adaxes.Interop.Adsi.PasswordSelfService;
 
     /// <summary>
     /// Represents a Password Security question with an answer.
     /// </summary>
     [Guid("9C1F4C3A-B5C3-48A9-AFC9-D4F443FC1E12")]
     [ComVisible(true)]
-    [ProgId("Lorverio.AdmPasswordSelfServiceQuestionWithAnswer")]
+    [ProgId("Adaxes.AdmPasswordSelfServiceQuestionWithAnswer")]
     [Serializable]
     public class AdmPasswordSelfServiceQuestionWithAnswer : IAdmPasswordSelfServiceQuestionWithAnswer
     {

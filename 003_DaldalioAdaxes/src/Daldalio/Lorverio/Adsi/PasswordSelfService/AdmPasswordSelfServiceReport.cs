@@ -1,8 +1,8 @@
 using System;
 
-using Daldalio.Lorverio.Interop.Adsi.PasswordSelfService;
+using Daldalio.Adaxes.Interop.Adsi.PasswordSelfService;
 
-namespace Daldalio.Lorverio.Adsi.PasswordSelfService
+namespace Daldalio.Adaxes.Adsi.PasswordSelfService
 {
     /// <summary>
     /// Report header: the report type is fixed at construction, and the record collection is

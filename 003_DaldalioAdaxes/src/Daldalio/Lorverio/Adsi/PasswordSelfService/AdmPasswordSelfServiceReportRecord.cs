@@ -1,8 +1,8 @@
 using System;
 
-using Daldalio.Lorverio.Interop.Adsi.PasswordSelfService;
+using Daldalio.Adaxes.Interop.Adsi.PasswordSelfService;
 
-namespace Daldalio.Lorverio.Adsi.PasswordSelfService
+namespace Daldalio.Adaxes.Adsi.PasswordSelfService
 {
     /// <summary>
     /// Base report record: the user info is required by GetUserInfo, while policy info and event

@@ -1,4 +1,4 @@
-namespace Daldalio.Lorverio.Adsi.PasswordSelfService
+namespace Daldalio.Adaxes.Adsi.PasswordSelfService
 {
     using System;
     using System.Collections;
@@ -7,8 +7,8 @@ namespace Daldalio.Lorverio.Adsi.PasswordSelfService
     using System.Runtime.Serialization;
     using System.Security;
 
-    using Daldalio.Lorverio.Interop.Adsi.PasswordSelfService;
-    using Daldalio.Lorverio.Utils;
+    using Daldalio.Adaxes.Interop.Adsi.PasswordSelfService;
+    using Daldalio.Adaxes.Utils;
 
     /// <summary>
     /// Report records in insertion order, with a lazily built index from user GUIDs to record

@@ -1,8 +1,8 @@
-namespace Daldalio.Lorverio.Adsi.PasswordSelfService
+namespace Daldalio.Adaxes.Adsi.PasswordSelfService
 {
     using System;
 
-    using Daldalio.Lorverio.Interop.Adsi.PasswordSelfService;
+    using Daldalio.Adaxes.Interop.Adsi.PasswordSelfService;
 
     /// <summary>
     /// Reset event record: adds whether the reset succeeded to the user, policy and host details.

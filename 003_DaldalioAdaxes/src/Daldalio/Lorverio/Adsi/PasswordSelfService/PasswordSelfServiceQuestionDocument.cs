@@ -2,9 +2,9 @@ using System;
 
 using System.Xml.Serialization;
 
-using Daldalio.Lorverio.Interop.Adsi.PasswordSelfService;
+using Daldalio.Adaxes.Interop.Adsi.PasswordSelfService;
 
-namespace Daldalio.Lorverio.Adsi.PasswordSelfService
+namespace Daldalio.Adaxes.Adsi.PasswordSelfService
 {
     /// <summary>
     /// The root and element names and the namespace set the XML format that SaveToXml writes and

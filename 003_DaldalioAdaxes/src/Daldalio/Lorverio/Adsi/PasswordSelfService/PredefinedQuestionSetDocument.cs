@@ -1,9 +1,9 @@
-namespace Daldalio.Lorverio.Adsi.PasswordSelfService
+namespace Daldalio.Adaxes.Adsi.PasswordSelfService
 {
     using System.Collections.Generic;
     using System.Xml.Serialization;
 
-    using Daldalio.Lorverio.Interop.Adsi.PasswordSelfService;
+    using Daldalio.Adaxes.Interop.Adsi.PasswordSelfService;
 
     /// <summary>
     /// The question-set namespace differs from the one used by the question document, so the two
@@ -12,7 +12,7 @@ namespace Daldalio.Lorverio.Adsi.PasswordSelfService
     [XmlRoot("predefinedQuestionSets", Namespace = XmlNamespace)]
     public class PredefinedQuestionSetDocument
     {
-        public const string XmlNamespace = "http://daldalio.com/2011/Lorverio/passwordSelfServiceQuestions";
+        public const string XmlNamespace = "http://daldalio.com/2011/Adaxes/passwordSelfServiceQuestions";
 
         private PredefinedQuestionSet[] questionSets;
 

@@ -1,9 +1,9 @@
 using System;
 
-using Daldalio.Lorverio.Interop.Adsi.PasswordSelfService;
-using Daldalio.Lorverio.Utils;
+using Daldalio.Adaxes.Interop.Adsi.PasswordSelfService;
+using Daldalio.Adaxes.Utils;
 
-namespace Daldalio.Lorverio.Adsi.PasswordSelfService
+namespace Daldalio.Adaxes.Adsi.PasswordSelfService
 {
     /// <summary>
     /// Host pair for a reset event; comparison ignores case on both host names.

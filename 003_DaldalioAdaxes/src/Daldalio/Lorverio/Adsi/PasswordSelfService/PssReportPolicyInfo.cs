@@ -1,8 +1,8 @@
 using System;
 
-using Daldalio.Lorverio.Utils;
+using Daldalio.Adaxes.Utils;
 
-namespace Daldalio.Lorverio.Adsi.PasswordSelfService
+namespace Daldalio.Adaxes.Adsi.PasswordSelfService
 {
     /// <summary>
     /// Policy identity compared by path and name, both ignoring case.

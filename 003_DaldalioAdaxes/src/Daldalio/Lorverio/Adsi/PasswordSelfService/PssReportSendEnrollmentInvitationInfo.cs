@@ -1,8 +1,8 @@
 using System;
 
-using Daldalio.Lorverio.Interop.Adsi.PasswordSelfService;
+using Daldalio.Adaxes.Interop.Adsi.PasswordSelfService;
 
-namespace Daldalio.Lorverio.Adsi.PasswordSelfService
+namespace Daldalio.Adaxes.Adsi.PasswordSelfService
 {
     /// <summary>
     /// Outcome of an invitation send: one constructor records a success date, the other an error

@@ -1,9 +1,9 @@
 using System;
 
-using Daldalio.Lorverio.Interop.Adsi.PasswordSelfService;
-using Daldalio.Lorverio.Utils;
+using Daldalio.Adaxes.Interop.Adsi.PasswordSelfService;
+using Daldalio.Adaxes.Utils;
 
-namespace Daldalio.Lorverio.Adsi.PasswordSelfService
+namespace Daldalio.Adaxes.Adsi.PasswordSelfService
 {
     /// <summary>
     /// Snapshot of a report user; the three boolean states are packed into one flags field.

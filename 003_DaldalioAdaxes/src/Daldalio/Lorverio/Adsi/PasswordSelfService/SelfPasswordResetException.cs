@@ -1,4 +1,4 @@
-namespace Daldalio.Lorverio.Adsi.PasswordSelfService
+namespace Daldalio.Adaxes.Adsi.PasswordSelfService
 {
     using System;
     using System.Runtime.Serialization;

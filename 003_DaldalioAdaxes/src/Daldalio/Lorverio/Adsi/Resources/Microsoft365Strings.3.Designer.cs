@@ -1,4 +1,4 @@
-namespace Daldalio.Lorverio.Adsi.Resources {
+namespace Daldalio.Adaxes.Adsi.Resources {
     /// <summary>
     ///   A strongly-typed resource class, for looking up localized strings, etc.
     /// </summary>

@@ -1,4 +1,4 @@
-namespace Daldalio.Lorverio.Adsi.Resources {
+namespace Daldalio.Adaxes.Adsi.Resources {
     internal partial class Microsoft365Strings {
         
         internal static string ServicePlan_DEFENDER_ENDPOINT_P1 {

@@ -1,4 +1,4 @@
-namespace Daldalio.Lorverio.Adsi.Resources {
+namespace Daldalio.Adaxes.Adsi.Resources {
     /// <summary>
     ///   A strongly-typed resource class, for looking up localized strings, etc.
     /// </summary>
@@ -26,7 +26,7 @@ namespace Daldalio.Lorverio.Adsi.Resources {
         internal static global::System.Resources.ResourceManager ResourceManager {
             get {
                 if (object.ReferenceEquals(resourceMan, null)) {
-                    global::System.Resources.ResourceManager temp = new global::System.Resources.ResourceManager("Daldalio.Lorverio.Adsi.Resources.ParameterStrings", typeof(ParameterStrings).Assembly);
+                    global::System.Resources.ResourceManager temp = new global::System.Resources.ResourceManager("Daldalio.Adaxes.Adsi.Resources.ParameterStrings", typeof(ParameterStrings).Assembly);
                     resourceMan = temp;
                 }
                 return resourceMan;

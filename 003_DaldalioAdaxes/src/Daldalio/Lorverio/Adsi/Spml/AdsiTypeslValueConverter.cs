@@ -2,10 +2,10 @@ using System;
 using System.Globalization;
 using System.Xml;
 using Daldalio.Spml2Library.Profiles.Dsml;
-using Daldalio.Lorverio.Interop.Adsi.DataTypes;
-using Daldalio.Lorverio.Adsi.Resources;
+using Daldalio.Adaxes.Interop.Adsi.DataTypes;
+using Daldalio.Adaxes.Adsi.Resources;
 
-namespace Daldalio.Lorverio.Adsi.Spml
+namespace Daldalio.Adaxes.Adsi.Spml
 {
 	// an example of extending the converter to add support for ADSI data types
 	//

@@ -2,9 +2,9 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Runtime.InteropServices;
-using Daldalio.Lorverio.Interop.Adsi.Utils.ObjectRequirements;
+using Daldalio.Adaxes.Interop.Adsi.Utils.ObjectRequirements;
 
-namespace Daldalio.Lorverio.Adsi.Utils
+namespace Daldalio.Adaxes.Adsi.Utils
 {
 	/// <summary>
 	/// Contains information used to get requirements of a certain directory object.

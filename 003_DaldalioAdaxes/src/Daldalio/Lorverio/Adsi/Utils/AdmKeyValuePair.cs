@@ -1,7 +1,7 @@
 using System;
 using System.Runtime.InteropServices;
 
-namespace Daldalio.Lorverio.Adsi.Utils
+namespace Daldalio.Adaxes.Adsi.Utils
 {
 	/// <summary>
 	/// Plain holder for a string key and any value, exposed to COM. Neither the key nor the value

@@ -1,15 +1,15 @@
-using Daldalio.Lorverio.Interop;
+using Daldalio.Adaxes.Interop;
 using System;
 using System.Runtime.InteropServices;
 
-namespace Daldalio.Lorverio.Adsi.Utils
+namespace Daldalio.Adaxes.Adsi.Utils
 {
 	/// <summary>
 	/// Represents additional functions that might be used while working with lorverio scripts
 	/// </summary>
 	[ComVisible(true)]
 	[Guid("80B60AF9-26B3-4C2C-91A3-05504639BB00")]
-	[ProgId("Lorverio.AdmScriptUtils")]
+	[ProgId("Adaxes.AdmScriptUtils")]
 	public class AdmScriptUtils : IAdmScriptUtils
 	{
 		/// <summary>

@@ -1,12 +1,12 @@
 using System;
 using System.Runtime.InteropServices;
-using Daldalio.Lorverio.Directory.Criteria;
-using Daldalio.Lorverio.Directory.Criteria.Filter;
-using Daldalio.Lorverio.Interop.Adsi;
-using Daldalio.Lorverio.Interop.Adsi.Criteria;
-using Daldalio.Lorverio.Resources;
+using Daldalio.Adaxes.Directory.Criteria;
+using Daldalio.Adaxes.Directory.Criteria.Filter;
+using Daldalio.Adaxes.Interop.Adsi;
+using Daldalio.Adaxes.Interop.Adsi.Criteria;
+using Daldalio.Adaxes.Resources;
 
-namespace Daldalio.Lorverio.Adsi.Utils
+namespace Daldalio.Adaxes.Adsi.Utils
 {
 	/// <summary>
 	/// Provides additional data to control the SelectObject method.

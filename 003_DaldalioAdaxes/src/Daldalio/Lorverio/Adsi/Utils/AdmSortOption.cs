@@ -1,6 +1,6 @@
 using System;
 
-namespace Daldalio.Lorverio.Adsi.Utils
+namespace Daldalio.Adaxes.Adsi.Utils
 {
 	/// <summary>
 	/// Specifies properties for sorting.

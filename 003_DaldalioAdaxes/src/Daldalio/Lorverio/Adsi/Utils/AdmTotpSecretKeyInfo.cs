@@ -1,7 +1,7 @@
 using System;
-using Daldalio.Lorverio.Interop.Adsi;
+using Daldalio.Adaxes.Interop.Adsi;
 
-namespace Daldalio.Lorverio.Adsi.Utils
+namespace Daldalio.Adaxes.Adsi.Utils
 {
 	/// <summary>
 	/// Contains information about user's TOTP secret key.

@@ -1,10 +1,10 @@
 using System;
 using System.Globalization;
 using System.Security.Principal;
-using Daldalio.Lorverio.Interop.Adsi;
-using Daldalio.Lorverio.Interop.Adsi.Utils;
+using Daldalio.Adaxes.Interop.Adsi;
+using Daldalio.Adaxes.Interop.Adsi.Utils;
 
-namespace Daldalio.Lorverio.Adsi.Utils
+namespace Daldalio.Adaxes.Adsi.Utils
 {
 	/// <summary>
 	/// Provides information about user returned in User information header.

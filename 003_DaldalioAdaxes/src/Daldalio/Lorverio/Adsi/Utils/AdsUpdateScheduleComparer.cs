@@ -2,10 +2,10 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Text;
-using Daldalio.Lorverio.Interop.Adsi.ScheduledTasks;
-using Daldalio.Lorverio.Utils;
+using Daldalio.Adaxes.Interop.Adsi.ScheduledTasks;
+using Daldalio.Adaxes.Utils;
 
-namespace Daldalio.Lorverio.Adsi.Utils
+namespace Daldalio.Adaxes.Adsi.Utils
 {
     /// <summary>
     /// Orders update schedules given as serialized recurrence-pattern XML. Null or empty values

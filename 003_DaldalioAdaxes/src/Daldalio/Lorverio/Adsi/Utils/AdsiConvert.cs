@@ -6,18 +6,18 @@ using System.IO;
 using System.Runtime.InteropServices;
 using System.Security;
 using System.Text;
-using Daldalio.Lorverio.Adsi.Exceptions;
-using Daldalio.Lorverio.Adsi.Resources;
-using Daldalio.Lorverio.Interop.Adsi;
-using Daldalio.Lorverio.Interop.Adsi.DataTypes;
-using Daldalio.Lorverio.Interop.Adsi.Utils;
-using Daldalio.Lorverio.Models;
-using Daldalio.Lorverio.Models.Common;
-using Daldalio.Lorverio.Models.WebApp;
-using Daldalio.Lorverio.Utils;
-using DirectoryGroupScope = Daldalio.Lorverio.Models.DirectoryGroupScope;
+using Daldalio.Adaxes.Adsi.Exceptions;
+using Daldalio.Adaxes.Adsi.Resources;
+using Daldalio.Adaxes.Interop.Adsi;
+using Daldalio.Adaxes.Interop.Adsi.DataTypes;
+using Daldalio.Adaxes.Interop.Adsi.Utils;
+using Daldalio.Adaxes.Models;
+using Daldalio.Adaxes.Models.Common;
+using Daldalio.Adaxes.Models.WebApp;
+using Daldalio.Adaxes.Utils;
+using DirectoryGroupScope = Daldalio.Adaxes.Models.DirectoryGroupScope;
 
-namespace Daldalio.Lorverio.Adsi.Utils
+namespace Daldalio.Adaxes.Adsi.Utils
 {
 	/// <summary>
 	/// Converts COM data types to .Net

@@ -1,10 +1,10 @@
 using System;
 using System.Globalization;
-using Daldalio.Lorverio.Adsi.Exceptions;
-using Daldalio.Lorverio.Interop;
-using Daldalio.Lorverio.Utils;
+using Daldalio.Adaxes.Adsi.Exceptions;
+using Daldalio.Adaxes.Interop;
+using Daldalio.Adaxes.Utils;
 
-namespace Daldalio.Lorverio.Adsi.Utils
+namespace Daldalio.Adaxes.Adsi.Utils
 {
 	/// <summary>
 	/// Represents a helper class that is able to create exceptions with specified parameters

@@ -4,15 +4,15 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Runtime.InteropServices;
 using System.Text.Json;
-using Daldalio.Lorverio.Adsi;
-using Daldalio.Lorverio.Interop.Adsi;
-using Daldalio.Lorverio.Interop.Adsi.Criteria;
-using Daldalio.Lorverio.Directory.Criteria.PostFilters;
-using Daldalio.Lorverio.Models.Directory.Criteria;
-using Daldalio.Lorverio.Utils;
-using Daldalio.Lorverio.Utils.Json;
+using Daldalio.Adaxes.Adsi;
+using Daldalio.Adaxes.Interop.Adsi;
+using Daldalio.Adaxes.Interop.Adsi.Criteria;
+using Daldalio.Adaxes.Directory.Criteria.PostFilters;
+using Daldalio.Adaxes.Models.Directory.Criteria;
+using Daldalio.Adaxes.Utils;
+using Daldalio.Adaxes.Utils.Json;
 
-namespace Daldalio.Lorverio.Directory.Criteria
+namespace Daldalio.Adaxes.Directory.Criteria
 {
 	/// <summary>
 	///  Manages Criteria Item(s) in relation to Object Type(s).

@@ -1,9 +1,9 @@
 using System;
 using System.Collections.Generic;
-using Daldalio.Lorverio.Adsi;
-using Daldalio.Lorverio.Utils;
+using Daldalio.Adaxes.Adsi;
+using Daldalio.Adaxes.Utils;
 
-namespace Daldalio.Lorverio.Directory.Criteria
+namespace Daldalio.Adaxes.Directory.Criteria
 {
 	public class CriteriaEqualityComparer : EqualityComparer<Criteria>
 	{

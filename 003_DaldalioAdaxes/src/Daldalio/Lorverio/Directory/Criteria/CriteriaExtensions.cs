@@ -1,13 +1,13 @@
-using Daldalio.Lorverio.Adsi;
-using Daldalio.Lorverio.Adsi.Resources;
-using Daldalio.Lorverio.Directory.Schema;
-using Daldalio.Lorverio.Utils;
-using Daldalio.Lorverio.Utils.ValueReferences;
+using Daldalio.Adaxes.Adsi;
+using Daldalio.Adaxes.Adsi.Resources;
+using Daldalio.Adaxes.Directory.Schema;
+using Daldalio.Adaxes.Utils;
+using Daldalio.Adaxes.Utils.ValueReferences;
 using System;
 using System.Collections.Generic;
 using System.Linq;
 
-namespace Daldalio.Lorverio.Directory.Criteria
+namespace Daldalio.Adaxes.Directory.Criteria
 {
 	/// <summary>
 	/// Provides useful extension methods for working with <see cref="Directory.Criteria"/>.

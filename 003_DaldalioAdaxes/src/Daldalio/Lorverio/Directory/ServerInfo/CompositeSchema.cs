@@ -1,4 +1,4 @@
-namespace Daldalio.Lorverio.Directory.ServerInfo
+namespace Daldalio.Adaxes.Directory.ServerInfo
 {
 	using System;
 	using System.Collections.Generic;
@@ -289,7 +289,7 @@ namespace Daldalio.Lorverio.Directory.ServerInfo
             foreach (INtdsSchema schema in schemas)
                 identifiers[i++] = schema.ContextId.ToString();
 			// Sorting makes the identifier independent of schema order; e.g. "b" and "a" give
-			// "a$b@LorverioSchema".
+			// "a$b@AdaxesSchema".
 			Array.Sort(identifiers, StringComparer.OrdinalIgnoreCase);
             return new NtdsContextIdentifier(string.Join("$", identifiers) + "@" + type.Name);
         }
@@ -308,7 +308,7 @@ namespace Daldalio.Lorverio.Directory.ServerInfo
 			{
 				// Lower-casing before hashing makes DNs that differ only in case yield the same
 				// component.
-				string hashCode = new Daldalio.Lorverio.Ldap.DN(schema.DistinguishedName.
+				string hashCode = new Daldalio.Adaxes.Ldap.DN(schema.DistinguishedName.
 					ToLower(System.Globalization.CultureInfo.InvariantCulture)).
 					GetHashCode().
 					ToString("X", System.Globalization.CultureInfo.InvariantCulture);

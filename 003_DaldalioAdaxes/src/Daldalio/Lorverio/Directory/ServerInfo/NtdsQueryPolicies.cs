@@ -4,7 +4,7 @@ using System.Globalization;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 
-namespace Daldalio.Lorverio.Directory.ServerInfo
+namespace Daldalio.Adaxes.Directory.ServerInfo
 {
 	/// <summary>
 	/// NTDS query policies. Represents a list of LDAP polices constraints for NTDS server.
@@ -129,7 +129,7 @@ namespace Daldalio.Lorverio.Directory.ServerInfo
 
 			// The connection is disposed as soon as loading ends, so the instance keeps no live
 			// link to the server.
-			using (LdapConnection connection = new Daldalio.Lorverio.Utils.LdapConnectionBuilder((LdapDirectoryIdentifier)serverInfo.DirectoryIdentifier, serverInfo.Credential).Build())
+			using (LdapConnection connection = new Daldalio.Adaxes.Utils.LdapConnectionBuilder((LdapDirectoryIdentifier)serverInfo.DirectoryIdentifier, serverInfo.Credential).Build())
 			{
 				try
 				{
@@ -382,7 +382,7 @@ namespace Daldalio.Lorverio.Directory.ServerInfo
 		private static void ThrowFormatException(string value, Exception e)
 		{
 			throw new FormatException(String.Format(CultureInfo.InvariantCulture,
-				Daldalio.Lorverio.Adsi.Resources.ServerInfoStrings.ErrorWrongQueryPolicyFormatTemplate, value), e);
+				Daldalio.Adaxes.Adsi.Resources.ServerInfoStrings.ErrorWrongQueryPolicyFormatTemplate, value), e);
 		}
 
 		private static string GetContainerDN(NtdsRootDse rootDse)

@@ -3,12 +3,12 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.Text;
 
-using Daldalio.Lorverio.Adsi;
-using Daldalio.Lorverio.Adsi.Resources;
-using Daldalio.Lorverio.Directory.Schema;
-using Daldalio.Lorverio.Interop.Adsi.DataTypes;
+using Daldalio.Adaxes.Adsi;
+using Daldalio.Adaxes.Adsi.Resources;
+using Daldalio.Adaxes.Directory.Schema;
+using Daldalio.Adaxes.Interop.Adsi.DataTypes;
 
-namespace Daldalio.Lorverio.Utils.ValueReferences
+namespace Daldalio.Adaxes.Utils.ValueReferences
 {
     /// <summary>
     /// Modifies date and time values in <see cref="ValueReference"/>.

@@ -1,6 +1,6 @@
 using System;
 
-namespace Daldalio.Lorverio.Utils.ValueReferences
+namespace Daldalio.Adaxes.Utils.ValueReferences
 {
     /// <summary>
     /// Contains an invalid value reference - it is not a valid value reference.

@@ -1,10 +1,10 @@
 using System;
 using System.Globalization;
 using System.Text;
-using Daldalio.Lorverio.Directory;
-using Daldalio.Lorverio.Directory.Schema;
+using Daldalio.Adaxes.Directory;
+using Daldalio.Adaxes.Directory.Schema;
 
-namespace Daldalio.Lorverio.Utils.ValueReferences
+namespace Daldalio.Adaxes.Utils.ValueReferences
 {
 	public class MailNicknameValueWithValueReferences : TrimSpacesPropertyValueWithSingleExpression
 	{

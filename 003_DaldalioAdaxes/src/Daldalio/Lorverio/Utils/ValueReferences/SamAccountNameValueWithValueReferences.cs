@@ -4,11 +4,11 @@ using System;
 using System.Collections.Generic;
 using System.Text;
 using JetBrains.Annotations;
-using Daldalio.Lorverio.Directory.Schema;
+using Daldalio.Adaxes.Directory.Schema;
 
 #endregion
 
-namespace Daldalio.Lorverio.Utils.ValueReferences
+namespace Daldalio.Adaxes.Utils.ValueReferences
 {
 	public class SamAccountNameValueWithValueReferences : TrimSpacesPropertyValueWithSingleExpression
 	{

@@ -1,7 +1,7 @@
 using System;
 using System.Runtime.CompilerServices;
 
-namespace Daldalio.Lorverio.Adsi.PasswordSelfService.Reset
+namespace Daldalio.Adaxes.Adsi.PasswordSelfService.Reset
 {
     /// <summary>
     /// Serializable inputs for creating a manager; username and app name are fixed at construction,
@@ -15,7 +15,7 @@ namespace Daldalio.Lorverio.Adsi.PasswordSelfService.Reset
         public string ClientHostName { get; set;}
 
         public bool EasierCaptcha { get; set;}
-        public Daldalio.Lorverio.AccessControl.Captcha.CaptchaPuzzle CaptchaPuzzle { get; set; }
+        public Daldalio.Adaxes.AccessControl.Captcha.CaptchaPuzzle CaptchaPuzzle { get; set; }
         /// <summary>
         /// Jagged array: each inner byte array is one solution. It may be null when no captcha is
         /// used.
@@ -26,8 +26,8 @@ namespace Daldalio.Lorverio.Adsi.PasswordSelfService.Reset
         {
             // Both values are checked at construction and cannot change later, since the
             // properties are get-only.
-            Daldalio.Lorverio.Utils.ExceptionHelper.ThrowIfNullOrEmpty(username, "username");
-            Daldalio.Lorverio.Utils.ExceptionHelper.ThrowIfNullOrEmpty(appName, "appName");
+            Daldalio.Adaxes.Utils.ExceptionHelper.ThrowIfNullOrEmpty(username, "username");
+            Daldalio.Adaxes.Utils.ExceptionHelper.ThrowIfNullOrEmpty(appName, "appName");
             this.Username = username;
             this.AppName = appName;
         }

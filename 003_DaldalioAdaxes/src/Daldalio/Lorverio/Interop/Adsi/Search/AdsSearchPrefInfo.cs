@@ -1,7 +1,7 @@
 using System;
-using Daldalio.Lorverio.Interop.Adsi.NonAutomation;
+using Daldalio.Adaxes.Interop.Adsi.NonAutomation;
 
-namespace Daldalio.Lorverio.Interop.Adsi.Search
+namespace Daldalio.Adaxes.Interop.Adsi.Search
 {
 	/// <summary>
 	/// Serializable requires AdsValue to be serializable too, or binary serialization of this class

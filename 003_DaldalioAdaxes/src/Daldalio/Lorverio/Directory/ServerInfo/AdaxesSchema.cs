@@ -1,4 +1,4 @@
-namespace Daldalio.Lorverio.Directory.ServerInfo
+namespace Daldalio.Adaxes.Directory.ServerInfo
 {
 	using System;
 	using System.Linq;
@@ -11,7 +11,7 @@ namespace Daldalio.Lorverio.Directory.ServerInfo
 	/// from its source schemas.
 	/// </summary>
 	[Serializable]
-	internal class LorverioSchema : CompositeSchema
+	internal class AdaxesSchema : CompositeSchema
     {
 		#region Fields
         private DateTime masterSchemaModifyTimestamp;
@@ -25,7 +25,7 @@ namespace Daldalio.Lorverio.Directory.ServerInfo
 		/// <summary>
 		/// A constructor.
 		/// </summary>
-		internal LorverioSchema()
+		internal AdaxesSchema()
 		{
         }
 
@@ -34,7 +34,7 @@ namespace Daldalio.Lorverio.Directory.ServerInfo
 		/// </summary>
 		/// <param name="info">The SerializationInfo that holds the serialized object data.</param>
 		/// <param name="context">The StreamingContext that contains contextual information.</param>
-		protected LorverioSchema(SerializationInfo info, StreamingContext context) : base(info, context)
+		protected AdaxesSchema(SerializationInfo info, StreamingContext context) : base(info, context)
 		{
 			// Field names must match those written in GetObjectData, or deserialization of cached
 			// schemas fails.
@@ -98,12 +98,12 @@ namespace Daldalio.Lorverio.Directory.ServerInfo
 
 			INtdsSchema[] schemas = new INtdsSchema[] { masterSchema, slaveSchema };
 
-			NtdsContextIdentifier contextId = CreateContextIdentifier(typeof(LorverioSchema), schemas);
+			NtdsContextIdentifier contextId = CreateContextIdentifier(typeof(AdaxesSchema), schemas);
 
 			NtdsSchemaCache cache = new NtdsSchemaCache();
 			// The cache key is built from the sorted context identifiers of both sources, so
 			// swapping master and slave finds the same cached entry.
-			LorverioSchema schema = (LorverioSchema)cache.Load(contextId);
+			AdaxesSchema schema = (AdaxesSchema)cache.Load(contextId);
 
 			//  Check if the schema is not expired
 			if (schema != null && GetModifyTimestampHash(schemas) != schema.ModifyTimestampHash)
@@ -118,7 +118,7 @@ namespace Daldalio.Lorverio.Directory.ServerInfo
 			if (schema == null)
 			{
 				// Reached both on a cache miss and after revoking an out-of-date entry.
-				schema = new LorverioSchema();
+				schema = new AdaxesSchema();
 				schema.Initialize(masterSchema, slaveSchema);
 				cache.Save(schema);
 			}
@@ -135,7 +135,7 @@ namespace Daldalio.Lorverio.Directory.ServerInfo
 		{
 			INtdsSchema[] schemas = new INtdsSchema[] { masterSchema, slaveSchema };
 
-			ContextId = CreateContextIdentifier(typeof(LorverioSchema), schemas);
+			ContextId = CreateContextIdentifier(typeof(AdaxesSchema), schemas);
 			DistinguishedName = CreateDistinguishedName(schemas);
 			// This is the build time of the composite schema, not a source timestamp; it is what
 			// the out-of-date log message reports.

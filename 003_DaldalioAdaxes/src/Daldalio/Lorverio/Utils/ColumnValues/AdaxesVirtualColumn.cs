@@ -1,13 +1,13 @@
 using System.Collections;
-using Daldalio.Lorverio.Adsi;
-using Daldalio.Lorverio.Adsi.ColumnValues;
-using Daldalio.Lorverio.Directory.Schema;
-using Daldalio.Lorverio.Interop.Adsi.PersistentObjects;
-using Daldalio.Lorverio.Interop.Adsi.Search;
+using Daldalio.Adaxes.Adsi;
+using Daldalio.Adaxes.Adsi.ColumnValues;
+using Daldalio.Adaxes.Directory.Schema;
+using Daldalio.Adaxes.Interop.Adsi.PersistentObjects;
+using Daldalio.Adaxes.Interop.Adsi.Search;
 
-namespace Daldalio.Lorverio.Utils.ColumnValues
+namespace Daldalio.Adaxes.Utils.ColumnValues
 {
-	public abstract class LorverioVirtualColumn
+	public abstract class AdaxesVirtualColumn
 	{
 		/// <summary>
 		/// Gets a title of the column.

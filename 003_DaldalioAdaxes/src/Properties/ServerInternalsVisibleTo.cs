@@ -1,0 +1,4 @@
+using System.Runtime.CompilerServices;
+
+// The service core (006) uses internal members of this assembly; the assemblies are not signed here.
+[assembly: InternalsVisibleTo("Daldalio.Adaxes.Server")]
