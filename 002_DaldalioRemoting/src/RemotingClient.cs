@@ -103,7 +103,7 @@ namespace Daldalio.Remoting
 
 		private IClientMessageSink BuildSinkChain(IList<IClientMessageSink> customSinks)
 		{
-			var currentSink = channel.CreateClientSink(this);
+			IClientMessageSink currentSink = channel.CreateClientSink(this);
 			// Sinks are linked from the end of the list, so CustomSinks[0] is first in the chain
 			// and the channel sink is last.
 			for (int i = customSinks.Count - 1; i >= 0; --i) {

@@ -125,7 +125,7 @@ public sealed class ObjectRepository : IObjectRepository, IDisposable
                 {
                     return new WeakReference<IServiceProxy>(proxy);
                 },
-                (_, prevRef) => 
+                (key, prevRef) => 
                 {
                     if (!prevRef.TryGetTarget(out _))
                     {

@@ -229,7 +229,7 @@ namespace Daldalio.Remoting.Channels.Tcp
 
 		private static async Task<int> ReadFromStreamAsync(Stream stream, byte[] buffer, int offset, int count)
 		{
-			int countBytesRead = await stream.ReadAsync(buffer.AsMemory(offset, count)).ConfigureAwait(false);
+			int countBytesRead = await stream.ReadAsync(buffer, offset, count).ConfigureAwait(false);
 			if (countBytesRead == 0)
 			{
 				throw new IOException(Strings.ErrorConnectionWasClosed);

@@ -95,7 +95,7 @@ namespace Daldalio.Remoting.Channels.Tcp
 		{
 			if (disposing)
 			{
-				listener.Dispose();
+				listener.Stop();
 				cts?.Dispose();
 			}
 			base.Dispose(disposing);
@@ -128,7 +128,7 @@ namespace Daldalio.Remoting.Channels.Tcp
 			{
 				try
 				{
-					TcpClient result = await listener.AcceptTcpClientAsync(cancellationToken).ConfigureAwait(false);
+					TcpClient result = await listener.AcceptTcpClientAsync().ConfigureAwait(false);
 					var param = new object[] { result, cancellationToken };
 					// Each connection runs on its own work item so that one slow client does not
 					// hold up accepting.
