@@ -72,7 +72,7 @@ namespace Daldalio.Remoting
 
 		public void Dispose()
 		{
-			(objectRepository as IDisposable)?.Dispose();
+			if (server == null) (objectRepository as IDisposable)?.Dispose(); // a server disposes the repository it shares
 			rootSink.Dispose();
 		}
 
