@@ -20,6 +20,8 @@ public interface ICalculatorService
     ICounter CreateCounter();
 
     int ReadCounter(ICounter counter);
+
+    Task<int> MultiplyAsync(int a, int b);
 }
 
 public interface ICounter
@@ -41,6 +43,12 @@ public class CalculatorService : MarshalByRefObjectBase, ICalculatorService
     public void Fail(string message) => throw new InvalidOperationException(message);
 
     public ICounter CreateCounter() => new Counter();
+
+    public async Task<int> MultiplyAsync(int a, int b)
+    {
+        await Task.Yield();
+        return a * b;
+    }
 
     /// <summary>
     /// Sees the server's own object when the client hands its proxy back.
@@ -87,6 +95,12 @@ public sealed class RemotingTests : IDisposable
         var result = await Task.Run(() => calculator.Add(2, 40));
 
         Assert.Equal(42, result);
+    }
+
+    [Fact(Timeout = TimeoutMs)]
+    public async Task TaskReturningCallIsSentAsynchronously()
+    {
+        Assert.Equal(42, await calculator.MultiplyAsync(6, 7));
     }
 
     [Fact(Timeout = TimeoutMs)]

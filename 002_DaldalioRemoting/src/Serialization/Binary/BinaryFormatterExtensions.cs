@@ -7,7 +7,7 @@ namespace Daldalio.Remoting.Serialization.Binary
 {
 	public static class BinaryFormatterExtensions
 	{
-		public static BinaryFormatter Safe(this BinaryFormatter formatter, ITypeNameBinder? typeNameBinder)
+		public static BinaryFormatter Safe(this BinaryFormatter formatter, ITypeNameBinder? typeNameBinder = null)
 		{
 			ExceptionHelper.ThrowIfNull(formatter, nameof(formatter));
 
