@@ -92,13 +92,35 @@ namespace Daldalio.Remoting.Serialization
 
 			var proxy = objectRepository.GetProxy(uri);
 			if (proxy != null)
-				return proxy;
+				return EnsureProxyHasInterfacesOf(proxy, objRef);
 
 			// A lightweight reference carries no type information to build a proxy from.
 			if (objRef.TypeInfo == null)
 				throw new RemotingException(Strings.ErrorNotRemotingInfoFound);
 
 			return objectRepository.EnsureProxyRegistered(objectFactory.CreateProxy(objRef));
+		}
+
+		/// <summary>
+		/// A reference may offer interfaces the proxy already held for its URI lacks; then a proxy
+		/// with the interfaces of both replaces it, unless another thread replaced it first.
+		/// </summary>
+		private IServiceProxy EnsureProxyHasInterfacesOf(IServiceProxy proxy, ObjRef objRef)
+		{
+			var oldTypeInfo = proxy.ObjRef.TypeInfo;
+			if (oldTypeInfo == null || objRef.TypeInfo == null)
+				return proxy;
+
+			var newTypeInfo = oldTypeInfo.MergeWith(objRef.TypeInfo);
+			if (newTypeInfo == oldTypeInfo)
+				return proxy;
+
+			// The reference itself is kept when it offers every interface, so its own type survives.
+			var newObjRef = objRef.TypeInfo.MergeWith(oldTypeInfo) == objRef.TypeInfo
+				? objRef
+				: new ObjRef(objRef.Uri, newTypeInfo);
+			var newProxy = objectFactory.CreateProxy(newObjRef);
+			return objectRepository.RegisterOrUpdateProxyIfNotModified(newProxy, proxy);
 		}
 
 		/// <summary>
