@@ -40,7 +40,7 @@ namespace Daldalio.Adaxes.Models.WebApp.WebInterfaceConfiguration.Actions
 		/// Gets or sets the unique identifier of an action.
 		/// </summary>
 		[DataMember]
-		[AdaxesVersion(AdaxesVersions.Adaxes20151)]
+		[AdaxesVersion(nameof(AdaxesVersions.Adaxes20151))]
 		public string Id { get; set; }
 
 		/// <summary>
@@ -48,7 +48,7 @@ namespace Daldalio.Adaxes.Models.WebApp.WebInterfaceConfiguration.Actions
 		/// Gets or sets the action title to be displayed on user interface.
 		/// </summary>
 		[DataMember]
-		[AdaxesVersion(AdaxesVersions.Adaxes20151)]
+		[AdaxesVersion(nameof(AdaxesVersions.Adaxes20151))]
 		public string DisplayName { get; set; }
 
 		/// <summary>
@@ -56,7 +56,7 @@ namespace Daldalio.Adaxes.Models.WebApp.WebInterfaceConfiguration.Actions
 		/// Gets or sets a value indicating whether the action is enabled and should be displayed to end users.
 		/// </summary>
 		[DataMember]
-		[AdaxesVersion(AdaxesVersions.Adaxes20151)]
+		[AdaxesVersion(nameof(AdaxesVersions.Adaxes20151))]
 		public bool Enabled { get; set; }
 
 		/// <summary>
@@ -64,7 +64,7 @@ namespace Daldalio.Adaxes.Models.WebApp.WebInterfaceConfiguration.Actions
 		/// Gets or sets the action description.
 		/// </summary>
 		[DataMember(EmitDefaultValue = false)]
-		[AdaxesVersion(AdaxesVersions.Adaxes20151)]
+		[AdaxesVersion(nameof(AdaxesVersions.Adaxes20151))]
 		public string Description { get; set; }
 
 		/// <summary>
@@ -72,14 +72,14 @@ namespace Daldalio.Adaxes.Models.WebApp.WebInterfaceConfiguration.Actions
 		/// Gets or sets the action confirmation.
 		/// </summary>
 		[DataMember(EmitDefaultValue = false)]
-		[AdaxesVersion(AdaxesVersions.Adaxes20151)]
+		[AdaxesVersion(nameof(AdaxesVersions.Adaxes20151))]
 		public string Confirmation { get; set; }
 
 		/// <summary>
 		/// Gets or sets a value indicating whether custom confirmation is enabled.
 		/// </summary>
 		[DataMember]
-		[AdaxesVersion(AdaxesVersions.Adaxes20153)]
+		[AdaxesVersion(nameof(AdaxesVersions.Adaxes20153))]
 		public bool CustomConfirmationEnabled { get; set; }
 
 		/// <summary>
@@ -87,7 +87,7 @@ namespace Daldalio.Adaxes.Models.WebApp.WebInterfaceConfiguration.Actions
 		/// Gets or sets the icon index.
 		/// </summary>
 		[DataMember(EmitDefaultValue = false)]
-		[AdaxesVersion(AdaxesVersions.Adaxes20151)]
+		[AdaxesVersion(nameof(AdaxesVersions.Adaxes20151))]
 		public int IconIndex { get; set; }
 
 		/// <summary>
@@ -98,7 +98,7 @@ namespace Daldalio.Adaxes.Models.WebApp.WebInterfaceConfiguration.Actions
 		/// If not specified, default access control is used.
 		/// </remarks>
 		[DataMember(EmitDefaultValue = false)]
-		[AdaxesVersion(AdaxesVersions.Adaxes20151)]
+		[AdaxesVersion(nameof(AdaxesVersions.Adaxes20151))]
 		public AccessControlSettingsDto AccessControl { get; set; }
 
 		/// <summary>
@@ -106,7 +106,7 @@ namespace Daldalio.Adaxes.Models.WebApp.WebInterfaceConfiguration.Actions
 		/// Gets or sets the settings of the operation reason view.
 		/// </summary>
 		[DataMember(EmitDefaultValue = false)]
-		[AdaxesVersion(AdaxesVersions.Adaxes20152)]
+		[AdaxesVersion(nameof(AdaxesVersions.Adaxes20152))]
 		public OperationReasonViewSettingsCustomizationDto Reason { get; set; }
 
 		/// <summary>
@@ -114,7 +114,7 @@ namespace Daldalio.Adaxes.Models.WebApp.WebInterfaceConfiguration.Actions
 		/// Gets or sets the settings of the operation result.
 		/// </summary>
 		[DataMember(EmitDefaultValue = false)]
-		[AdaxesVersion(AdaxesVersions.Adaxes20161)]
+		[AdaxesVersion(nameof(AdaxesVersions.Adaxes20161))]
 		public OperationResultViewSettingsCustomizationDto Result { get; set; }
 
 		#endregion

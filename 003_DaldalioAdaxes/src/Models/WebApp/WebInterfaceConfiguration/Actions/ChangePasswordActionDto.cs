@@ -8,20 +8,20 @@ namespace Daldalio.Adaxes.Models.WebApp.WebInterfaceConfiguration.Actions
 	/// Represents settings of an action that changes password.
 	/// </summary>
 	[DataContract(Namespace = AdaxesDataContractNamespaces.WebInterfaceConfiguration)]
-	[AdaxesVersion(AdaxesVersions.Adaxes20151)]
+	[AdaxesVersion(nameof(AdaxesVersions.Adaxes20151))]
 	public class ChangePasswordActionDto : TargetObjectActionDtoBase
 	{/// <summary>
 	 /// Gets or sets the parameters of the operation, such as password generation template.
 	 /// </summary>
 		[DataMember(EmitDefaultValue = false)]
-		[AdaxesVersion(AdaxesVersions.Adaxes20163)]
+		[AdaxesVersion(nameof(AdaxesVersions.Adaxes20163))]
 		public ChangePasswordSettingsCustomizationDto ParametersCustomization { get; set; }
 
 		/// <summary>
 		/// Gets or sets the customization of the message to be printed in event log.
 		/// </summary>
 		[DataMember(EmitDefaultValue = false)]
-		[AdaxesVersion(AdaxesVersions.Adaxes20163)]
+		[AdaxesVersion(nameof(AdaxesVersions.Adaxes20163))]
 		public CustomMessageCustomizationDto CustomMessageCustomization { get; set; }
 
 		/// <summary>

@@ -12,7 +12,7 @@ namespace Daldalio.Adaxes.Models.WebApp.WebInterfaceConfiguration.Actions
 	/// Represents settings of an action that converts mailbox.
 	/// </summary>
 	[DataContract(Namespace = AdaxesDataContractNamespaces.WebInterfaceConfiguration)]
-	[AdaxesVersion(AdaxesVersions.Adaxes20151)]
+	[AdaxesVersion(nameof(AdaxesVersions.Adaxes20151))]
 	public class ConvertMailboxActionDto : TargetObjectActionDtoBase
 	{
 		/// <summary>
@@ -23,7 +23,7 @@ namespace Daldalio.Adaxes.Models.WebApp.WebInterfaceConfiguration.Actions
 		/// If not specified the conversion type must be provided on conversion by end user.
 		/// </remarks>
 		[DataMember(EmitDefaultValue = false)]
-		[AdaxesVersion(AdaxesVersions.Adaxes20151, UntilVersion = AdaxesVersions.Adaxes20162)]
+		[AdaxesVersion(nameof(AdaxesVersions.Adaxes20151), UntilVersion = nameof(AdaxesVersions.Adaxes20162))]
 		[Obsolete("Use SettingsCustomization property.")]
 		public ADM_MAILBOXTYPEFORCONVERSION_ENUM? MailboxType { get; set; }
 
@@ -31,7 +31,7 @@ namespace Daldalio.Adaxes.Models.WebApp.WebInterfaceConfiguration.Actions
 		/// Gets or sets convert mailbox settings.
 		/// </summary>
 		[DataMember(EmitDefaultValue = false)]
-		[AdaxesVersion(AdaxesVersions.Adaxes20163)]
+		[AdaxesVersion(nameof(AdaxesVersions.Adaxes20163))]
 		public ConvertMailboxSettingsCustomizationDto SettingsCustomization { get; set; }
 
 		/// <summary>

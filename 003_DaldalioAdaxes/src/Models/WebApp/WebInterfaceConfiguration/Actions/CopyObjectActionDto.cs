@@ -9,14 +9,14 @@ namespace Daldalio.Adaxes.Models.WebApp.WebInterfaceConfiguration.Actions
 	/// Represents an action settings for copying directory objects.
 	/// </summary>
 	[DataContract(Namespace = AdaxesDataContractNamespaces.WebInterfaceConfiguration)]
-	[AdaxesVersion(AdaxesVersions.Adaxes20151)]
+	[AdaxesVersion(nameof(AdaxesVersions.Adaxes20151))]
 	public class CopyObjectActionDto : TargetObjectContainerActionDtoBase
 	{
 		/// <summary>
 		/// Gets or sets customization of the form used in copy operation.
 		/// </summary>
 		[DataMember(EmitDefaultValue = false)]
-		[AdaxesVersion(AdaxesVersions.Adaxes20163)]
+		[AdaxesVersion(nameof(AdaxesVersions.Adaxes20163))]
 		public FormCustomizationDto FormCustomization { get; set; }
 
 		/// <summary>
@@ -50,7 +50,7 @@ namespace Daldalio.Adaxes.Models.WebApp.WebInterfaceConfiguration.Actions
 		/// Gets or sets the settings of the summary.
 		/// </summary>
 		[DataMember(EmitDefaultValue = false)]
-		[AdaxesVersion(AdaxesVersions.Adaxes20152)]
+		[AdaxesVersion(nameof(AdaxesVersions.Adaxes20152))]
 		public SummarySettingsCustomizationDto Summary { get; set; }
 
 		/// <summary>

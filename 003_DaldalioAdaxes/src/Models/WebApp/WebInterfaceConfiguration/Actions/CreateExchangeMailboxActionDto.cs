@@ -8,14 +8,14 @@ namespace Daldalio.Adaxes.Models.WebApp.WebInterfaceConfiguration.Actions
 	/// Represents an action settings for creating Exchange mailbox.
 	/// </summary>
 	[DataContract(Namespace = AdaxesDataContractNamespaces.WebInterfaceConfiguration)]
-	[AdaxesVersion(AdaxesVersions.Adaxes20151)]
+	[AdaxesVersion(nameof(AdaxesVersions.Adaxes20151))]
 	public class CreateExchangeMailboxActionDto : TargetObjectActionDtoBase
 	{
 		/// <summary>
 		/// Gets or sets the parameters of the operation.
 		/// </summary>
 		[DataMember(EmitDefaultValue = false)]
-		[AdaxesVersion(AdaxesVersions.Adaxes20163)]
+		[AdaxesVersion(nameof(AdaxesVersions.Adaxes20163))]
 		public CreateExchangeMailboxSettingsCustomizationDto ParametersCustomization { get; set; }
 
 		/// <summary>

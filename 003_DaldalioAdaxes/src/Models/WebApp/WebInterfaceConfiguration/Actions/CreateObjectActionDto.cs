@@ -9,7 +9,7 @@ namespace Daldalio.Adaxes.Models.WebApp.WebInterfaceConfiguration.Actions
 	/// Represents an action settings for creating new objects.
 	/// </summary>
 	[DataContract(Namespace = AdaxesDataContractNamespaces.WebInterfaceConfiguration)]
-	[AdaxesVersion(AdaxesVersions.Adaxes20151)]
+	[AdaxesVersion(nameof(AdaxesVersions.Adaxes20151))]
 	public class CreateObjectActionDto : ActionDtoBase
 	{
 		/// <summary>
@@ -17,14 +17,14 @@ namespace Daldalio.Adaxes.Models.WebApp.WebInterfaceConfiguration.Actions
 		/// the container where object must be created in.
 		/// </summary>
 		[DataMember(EmitDefaultValue = false)]
-		[AdaxesVersion(AdaxesVersions.Adaxes20151)]
+		[AdaxesVersion(nameof(AdaxesVersions.Adaxes20151))]
 		public LocationSelectionDto LocationSelection { get; set; }
 
 		/// <summary>
 		/// Gets or sets customization of the form used in create operation.
 		/// </summary>
 		[DataMember(EmitDefaultValue = false)]
-		[AdaxesVersion(AdaxesVersions.Adaxes20163)]
+		[AdaxesVersion(nameof(AdaxesVersions.Adaxes20163))]
 		public FormCustomizationDto FormCustomization { get; set; }
 
 		/// <summary>
@@ -50,7 +50,7 @@ namespace Daldalio.Adaxes.Models.WebApp.WebInterfaceConfiguration.Actions
 		/// Gets or sets the settings of the summary.
 		/// </summary>
 		[DataMember(EmitDefaultValue = false)]
-		[AdaxesVersion(AdaxesVersions.Adaxes20163)]
+		[AdaxesVersion(nameof(AdaxesVersions.Adaxes20163))]
 		public SummarySettingsCustomizationDto Summary { get; set; }
 
 		/// <summary>

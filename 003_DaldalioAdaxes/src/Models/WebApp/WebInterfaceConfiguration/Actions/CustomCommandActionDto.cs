@@ -9,7 +9,7 @@ namespace Daldalio.Adaxes.Models.WebApp.WebInterfaceConfiguration.Actions
 	/// Represents settings of an action that executed a custom command instantly.
 	/// </summary>
 	[DataContract(Namespace = AdaxesDataContractNamespaces.WebInterfaceConfiguration)]
-	[AdaxesVersion(AdaxesVersions.Adaxes20163)]
+	[AdaxesVersion(nameof(AdaxesVersions.Adaxes20163))]
 	public class CustomCommandActionDto : TargetObjectActionDtoBase
 	{
 		/// <summary>

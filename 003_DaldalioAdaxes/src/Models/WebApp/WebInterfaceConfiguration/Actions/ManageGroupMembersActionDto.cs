@@ -10,21 +10,21 @@ namespace Daldalio.Adaxes.Models.WebApp.WebInterfaceConfiguration.Actions
 	/// Represents an action settings for managing group members.
 	/// </summary>
 	[DataContract(Namespace = AdaxesDataContractNamespaces.WebInterfaceConfiguration)]
-	[AdaxesVersion(AdaxesVersions.Adaxes20151)]
+	[AdaxesVersion(nameof(AdaxesVersions.Adaxes20151))]
 	public class ManageGroupMembersActionDto : ActionDtoBase
 	{
 		/// <summary>
 		/// Gets or sets the settings of the group selection view.
 		/// </summary>
 		[DataMember(EmitDefaultValue = false)]
-		[AdaxesVersion(AdaxesVersions.Adaxes20151)]
+		[AdaxesVersion(nameof(AdaxesVersions.Adaxes20151))]
 		public TargetGroupSelectionDto GroupSelection { get; set; }
 
 		/// <summary>
 		/// Gets or sets the settings of the group membership.
 		/// </summary>
 		[DataMember(EmitDefaultValue = false)]
-		[AdaxesVersion(AdaxesVersions.Adaxes20163)]
+		[AdaxesVersion(nameof(AdaxesVersions.Adaxes20163))]
 		public ManageGroupMembersSettingsCustomizationDto MemberManagementCustomization { get; set; }
 
 		/// <summary>

@@ -11,21 +11,21 @@ namespace Daldalio.Adaxes.Models.WebApp.WebInterfaceConfiguration.Actions
 	/// Represents settings of an action that modifies Exchange properties.
 	/// </summary>
 	[DataContract(Namespace = AdaxesDataContractNamespaces.WebInterfaceConfiguration)]
-	[AdaxesVersion(AdaxesVersions.Adaxes20153)]
+	[AdaxesVersion(nameof(AdaxesVersions.Adaxes20153))]
 	public class ModifyExchangePropertiesActionDto : TargetObjectActionDtoBase
 	{
 		/// <summary>
 		/// Gets or sets the recipient type the modify operation should be performed for.
 		/// </summary>
 		[DataMember(EmitDefaultValue = false)]
-		[AdaxesVersion(AdaxesVersions.Adaxes20153)]
+		[AdaxesVersion(nameof(AdaxesVersions.Adaxes20153))]
 		public ExchangePropertiesRecipientType RecipientType { get; set; }
 
 		/// <summary>
 		/// Gets or sets parameters of the Exchange properties management operation.
 		/// </summary>
 		[DataMember(EmitDefaultValue = false)]
-		[AdaxesVersion(AdaxesVersions.Adaxes20163)]
+		[AdaxesVersion(nameof(AdaxesVersions.Adaxes20163))]
 		public ExchangePropertiesSettingsCustomizationDto ParametersCustomization { get; set; }
 
 		/// <summary>
@@ -33,7 +33,7 @@ namespace Daldalio.Adaxes.Models.WebApp.WebInterfaceConfiguration.Actions
 		/// </summary>
 		[DataMember(EmitDefaultValue = false)]
 		[Obsolete("Use ParametersCustomization.")]
-		[AdaxesVersion(AdaxesVersions.Adaxes20153, UntilVersion = AdaxesVersions.Adaxes20162)]
+		[AdaxesVersion(nameof(AdaxesVersions.Adaxes20153), UntilVersion = nameof(AdaxesVersions.Adaxes20162))]
 		[JsonIgnore(Condition = JsonIgnoreCondition.WhenWritingNull)]
 		public ExchangePropertiesSettingsDto Parameters { get; set; }
 

@@ -9,14 +9,14 @@ namespace Daldalio.Adaxes.Models.WebApp.WebInterfaceConfiguration.Actions
 	/// Represents settings of an action that modifies Microsoft 365 properties.
 	/// </summary>
 	[DataContract(Namespace = AdaxesDataContractNamespaces.WebInterfaceConfiguration)]
-	[AdaxesVersion(AdaxesVersions.Adaxes20193)]
+	[AdaxesVersion(nameof(AdaxesVersions.Adaxes20193))]
 	public class ModifyM365PropertiesActionDto : TargetObjectActionDtoBase
 	{
 		/// <summary>
 		/// Gets or sets parameters of the Microsoft 365 properties management operation.
 		/// </summary>
 		[DataMember(EmitDefaultValue = false)]
-		[AdaxesVersion(AdaxesVersions.Adaxes20193)]
+		[AdaxesVersion(nameof(AdaxesVersions.Adaxes20193))]
 		public M365PropertiesSettingsCustomizationDto ParametersCustomization { get; set; }
 
 		/// <summary>

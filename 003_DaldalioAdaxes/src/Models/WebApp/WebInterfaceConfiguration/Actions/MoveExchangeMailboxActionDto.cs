@@ -9,14 +9,14 @@ namespace Daldalio.Adaxes.Models.WebApp.WebInterfaceConfiguration.Actions
 	/// Represents settings of an action that moves Exchange mailboxes.
 	/// </summary>
 	[DataContract(Namespace = AdaxesDataContractNamespaces.WebInterfaceConfiguration)]
-	[AdaxesVersion(AdaxesVersions.Adaxes20153)]
+	[AdaxesVersion(nameof(AdaxesVersions.Adaxes20153))]
 	public class MoveExchangeMailboxActionDto : TargetObjectActionDtoBase
 	{
 		/// <summary>
 		/// Gets or sets the parameters of the Exchange mailbox move operation.
 		/// </summary>
 		[DataMember(EmitDefaultValue = false)]
-		[AdaxesVersion(AdaxesVersions.Adaxes20163)]
+		[AdaxesVersion(nameof(AdaxesVersions.Adaxes20163))]
 		public MoveExchangeMailboxSettingsCustomizationDto ParametersCustomization { get; set; }
 
 		/// <summary>

@@ -9,7 +9,7 @@ namespace Daldalio.Adaxes.Models.WebApp.WebInterfaceConfiguration.Actions
 	/// Represents settings of an action that removes ab object from a group.
 	/// </summary>
 	[DataContract(Namespace = AdaxesDataContractNamespaces.WebInterfaceConfiguration)]
-	[AdaxesVersion(AdaxesVersions.Adaxes20262)]
+	[AdaxesVersion(nameof(AdaxesVersions.Adaxes20262))]
 	public class RemoveGroupMemberActionDto : TargetObjectGroupActionDtoBase
 	{
 		/// <summary>

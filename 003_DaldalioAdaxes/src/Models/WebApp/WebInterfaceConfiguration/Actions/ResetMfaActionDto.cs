@@ -12,14 +12,14 @@ namespace Daldalio.Adaxes.Models.WebApp.WebInterfaceConfiguration.Actions
 	/// Represents settings of an action that resets user MFA settings.
 	/// </summary>
 	[DataContract(Namespace = AdaxesDataContractNamespaces.WebInterfaceConfiguration)]
-	[AdaxesVersion(AdaxesVersions.Adaxes20203)]
+	[AdaxesVersion(nameof(AdaxesVersions.Adaxes20203))]
 	public class ResetMfaActionDto : TargetObjectActionDtoBase
 	{
 		/// <summary>
 		/// Gets or sets the parameters used for user MFA settings reset.
 		/// </summary>
 		[DataMember(EmitDefaultValue = false)]
-		[AdaxesVersion(AdaxesVersions.Adaxes20203)]
+		[AdaxesVersion(nameof(AdaxesVersions.Adaxes20203))]
 		public ResetMfaSettingsCustomizationDto ParametersCustomization { get; set; }
 
 		/// <summary>

@@ -10,21 +10,21 @@ namespace Daldalio.Adaxes.Models.WebApp.WebInterfaceConfiguration.Actions
 	/// Represents an action settings for resetting user passwords on end user request.
 	/// </summary>
 	[DataContract(Namespace = AdaxesDataContractNamespaces.WebInterfaceConfiguration)]
-	[AdaxesVersion(AdaxesVersions.Adaxes20151)]
+	[AdaxesVersion(nameof(AdaxesVersions.Adaxes20151))]
 	public class ResetPasswordActionDto : TargetObjectActionDtoBase
 	{
 		/// <summary>
 		/// Gets or sets the parameters used for password reset.
 		/// </summary>
 		[DataMember(EmitDefaultValue = false)]
-		[AdaxesVersion(AdaxesVersions.Adaxes20163)]
+		[AdaxesVersion(nameof(AdaxesVersions.Adaxes20163))]
 		public ResetPasswordSettingsCustomizationDto ParametersCustomization { get; set; }
 
 		/// <summary>
 		/// Gets or sets the customization of the message to be printed in event log.
 		/// </summary>
 		[DataMember(EmitDefaultValue = false)]
-		[AdaxesVersion(AdaxesVersions.Adaxes20163)]
+		[AdaxesVersion(nameof(AdaxesVersions.Adaxes20163))]
 		public CustomMessageCustomizationDto CustomMessageCustomization { get; set; }
 
 		/// <summary>

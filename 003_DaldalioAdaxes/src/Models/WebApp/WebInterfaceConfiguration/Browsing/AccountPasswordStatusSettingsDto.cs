@@ -24,14 +24,14 @@ namespace Daldalio.Adaxes.Models.WebApp.WebInterfaceConfiguration.Browsing
 		/// Gets or sets the number of days before account expiration to display the relevant status.
 		/// </summary>
 		[DataMember]
-		[AdaxesVersion(AdaxesVersions.Adaxes20183)]
+		[AdaxesVersion(nameof(AdaxesVersions.Adaxes20183))]
 		public int? AccountExpirationDays { get; set; }
 
 		/// <summary>
 		/// Gets or sets the number of days before password expiration to display the relevant status.
 		/// </summary>
 		[DataMember]
-		[AdaxesVersion(AdaxesVersions.Adaxes20183)]
+		[AdaxesVersion(nameof(AdaxesVersions.Adaxes20183))]
 		public int? PasswordExpirationDays { get; set; }
 	}
 }

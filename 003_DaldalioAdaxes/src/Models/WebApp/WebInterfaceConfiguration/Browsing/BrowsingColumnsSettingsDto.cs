@@ -8,7 +8,7 @@ namespace Daldalio.Adaxes.Models.WebApp.WebInterfaceConfiguration.Browsing
 	/// Defines the set of columns that are displayed in multiple object type views.
 	/// </summary>
 	[DataContract(Namespace = AdaxesDataContractNamespaces.WebInterfaceConfiguration)]
-	[AdaxesVersion(AdaxesVersions.Adaxes20151)]
+	[AdaxesVersion(nameof(AdaxesVersions.Adaxes20151))]
 	public class BrowsingColumnsSettingsDto
 	{
 		/// <summary>

@@ -8,7 +8,7 @@ namespace Daldalio.Adaxes.Models.WebApp.WebInterfaceConfiguration.Browsing
 	/// Contains settings for filtering the objects of a specific type in browsing mode.
 	/// </summary>
 	[DataContract(Namespace = AdaxesDataContractNamespaces.WebInterfaceConfiguration)]
-	[AdaxesVersion(AdaxesVersions.Adaxes20151)]
+	[AdaxesVersion(nameof(AdaxesVersions.Adaxes20151))]
 	public class BrowsingObjectTypeSettingsDto
 	{
 		/// <summary>

@@ -9,7 +9,7 @@ namespace Daldalio.Adaxes.Models.WebApp.WebInterfaceConfiguration.Browsing
 	/// Represents customizable column sets.
 	/// </summary>
 	[DataContract(Namespace = AdaxesDataContractNamespaces.WebInterfaceConfiguration)]
-	[AdaxesVersion(AdaxesVersions.Adaxes20153)]
+	[AdaxesVersion(nameof(AdaxesVersions.Adaxes20153))]
 	public class ComponentColumnsDto
 	{
 		/// <summary>

@@ -13,14 +13,14 @@ namespace Daldalio.Adaxes.Models.WebApp.WebInterfaceConfiguration.Browsing
 		/// Gets or sets a value indicating whether custom top-level nodes should be used.
 		/// </summary>
 		[DataMember]
-		[AdaxesVersion(AdaxesVersions.Adaxes20152)]
+		[AdaxesVersion(nameof(AdaxesVersions.Adaxes20152))]
 		public bool TopLevelNodesEnabled { get; set; }
 
 		/// <summary>
 		/// Gets or sets a list of object to use as the top-level nodes.
 		/// </summary>
 		[DataMember(EmitDefaultValue = false)]
-		[AdaxesVersion(AdaxesVersions.Adaxes20152)]
+		[AdaxesVersion(nameof(AdaxesVersions.Adaxes20152))]
 		public DirectoryRootDto[] TopLevelNodes { get; set; }
 
 		/// <summary>
@@ -45,7 +45,7 @@ namespace Daldalio.Adaxes.Models.WebApp.WebInterfaceConfiguration.Browsing
 		/// Gets or sets a value indicating whether the browsing starting from the business units node in the Directory menu should be avaialble.
 		/// </summary>
 		[DataMember(EmitDefaultValue = false)]
-		[AdaxesVersion(AdaxesVersions.Adaxes20183)]
+		[AdaxesVersion(nameof(AdaxesVersions.Adaxes20183))]
 		public bool? BrowsingInMainMenuBusinessUnitsNode { get; set; }
 
 		/// <summary>
@@ -64,28 +64,28 @@ namespace Daldalio.Adaxes.Models.WebApp.WebInterfaceConfiguration.Browsing
 		/// Gets or sets a value indicating whether the paths are enabled.
 		/// </summary>
 		[DataMember]
-		[AdaxesVersion(AdaxesVersions.Adaxes20152)]
+		[AdaxesVersion(nameof(AdaxesVersions.Adaxes20152))]
 		public bool PathsEnabled { get; set; }
 
 		/// <summary>
 		/// Gets or sets a value indicating whether the path should be visible in object views.
 		/// </summary>
 		[DataMember(EmitDefaultValue = false)]
-		[AdaxesVersion(AdaxesVersions.Adaxes20152)]
+		[AdaxesVersion(nameof(AdaxesVersions.Adaxes20152))]
 		public bool? PathsInObjectViews { get; set; }
 
 		/// <summary>
 		/// Gets or sets a value indicating whether the path should be visible in the mouseover popups.
 		/// </summary>
 		[DataMember(EmitDefaultValue = false)]
-		[AdaxesVersion(AdaxesVersions.Adaxes20152)]
+		[AdaxesVersion(nameof(AdaxesVersions.Adaxes20152))]
 		public bool? PathsInMouseoverPopups { get; set; }
 
 		/// <summary>
 		/// Gets or sets a value indicating whether the path should be visible when selecting objects in search results and explorer views.
 		/// </summary>
 		[DataMember(EmitDefaultValue = false)]
-		[AdaxesVersion(AdaxesVersions.Adaxes20193)]
+		[AdaxesVersion(nameof(AdaxesVersions.Adaxes20193))]
 		public bool? PathInObjectSelection { get; set; }
 	}
 }

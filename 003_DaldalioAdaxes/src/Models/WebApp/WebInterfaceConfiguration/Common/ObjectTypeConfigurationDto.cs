@@ -25,21 +25,21 @@ namespace Daldalio.Adaxes.Models.WebApp.WebInterfaceConfiguration.Common
 		/// Gets or sets the form settings to use to create the object of this schema class
 		/// </summary>
 		[DataMember]
-		[AdaxesVersion(AdaxesVersions.Adaxes20153)]
+		[AdaxesVersion(nameof(AdaxesVersions.Adaxes20153))]
 		public DirectoryObjectViewDto CreateForm { get; set; }
 
 		/// <summary>
 		/// Gets or sets the form settings to use modify the object of this schema class
 		/// </summary>
 		[DataMember]
-		[AdaxesVersion(AdaxesVersions.Adaxes20153)]
+		[AdaxesVersion(nameof(AdaxesVersions.Adaxes20153))]
 		public DirectoryObjectViewDto ModifyForm { get; set; }
 
 		/// <summary>
 		/// Gets or sets the form settings to use to rename the object of this schema class
 		/// </summary>
 		[DataMember]
-		[AdaxesVersion(AdaxesVersions.Adaxes20153)]
+		[AdaxesVersion(nameof(AdaxesVersions.Adaxes20153))]
 		public DirectoryObjectViewDto RenameForm { get; set; }
 	}
 }

@@ -19,63 +19,63 @@ namespace Daldalio.Adaxes.Models.WebApp.WebInterfaceConfiguration.Common
 		/// Gets or sets the value indicating whether the field is read-only.
 		/// </summary>
 		[DataMember]
-		[AdaxesVersion(AdaxesVersions.Adaxes20153)]
+		[AdaxesVersion(nameof(AdaxesVersions.Adaxes20153))]
 		public bool ReadOnly { get; set; }
 
 		/// <summary>
 		/// Gets or sets a value indicating whether password generation is enabled.
 		/// </summary>
 		[DataMember]
-		[AdaxesVersion(AdaxesVersions.Adaxes20153)]
+		[AdaxesVersion(nameof(AdaxesVersions.Adaxes20153))]
 		public bool GenerateEnabled { get; set; }
 
 		/// <summary>
 		/// Gets or sets a value indicating whether user can choose to view password in a spellable form.
 		/// </summary>
 		[DataMember]
-		[AdaxesVersion(AdaxesVersions.Adaxes20153)]
+		[AdaxesVersion(nameof(AdaxesVersions.Adaxes20153))]
 		public bool SpelloutEnabled { get; set; }
 
 		/// <summary>
 		/// Gets or sets a value indicating whether unlock account option is enabled.
 		/// </summary>
 		[DataMember]
-		[AdaxesVersion(AdaxesVersions.Adaxes20153)]
+		[AdaxesVersion(nameof(AdaxesVersions.Adaxes20153))]
 		public bool UnlockAccountEnabled { get; set; }
 
 		/// <summary>
 		/// Gets or sets the value indicating whether SMS-verification options are enabled.
 		/// </summary>
 		[DataMember]
-		[AdaxesVersion(AdaxesVersions.Adaxes20193)]
+		[AdaxesVersion(nameof(AdaxesVersions.Adaxes20193))]
 		public bool SmsVerificationEnabled { get; set; }
 
 		/// <summary>
 		/// Gets or sets the value indicating whether account options such as 'must change password at next logon' can be modified.
 		/// </summary>
 		[DataMember]
-		[AdaxesVersion(AdaxesVersions.Adaxes20211)]
+		[AdaxesVersion(nameof(AdaxesVersions.Adaxes20211))]
 		public bool ModifyAccountOptionsEnabled { get; set; }
 
 		/// <summary>
 		/// Gets or sets the mode in which account options are managed when <see cref="ModifyAccountOptionsEnabled"/> is true.
 		/// </summary>
 		[DataMember]
-		[AdaxesVersion(AdaxesVersions.Adaxes20211)]
+		[AdaxesVersion(nameof(AdaxesVersions.Adaxes20211))]
 		public ResetPasswordAccountOptionsMode Mode { get; set; }
 
 		/// <summary>
 		/// Gets or sets the settings used for Must change password at next logon option.
 		/// </summary>
 		[DataMember]
-		[AdaxesVersion(AdaxesVersions.Adaxes20231)]
+		[AdaxesVersion(nameof(AdaxesVersions.Adaxes20231))]
 		public MustChangePasswordOptionsDto MustChangePasswordOptions { get; set; }
 
 		/// <summary>
 		/// Gets or sets the settings used for all password-related options.
 		/// </summary>
 		[DataMember]
-		[AdaxesVersion(AdaxesVersions.Adaxes20231)]
+		[AdaxesVersion(nameof(AdaxesVersions.Adaxes20231))]
 		public AllPasswordRelatedOptionsDto AllPasswordRelatedOptions { get; set; }
 	}
 }

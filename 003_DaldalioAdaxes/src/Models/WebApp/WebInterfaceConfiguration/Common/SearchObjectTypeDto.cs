@@ -12,7 +12,7 @@ namespace Daldalio.Adaxes.Models.WebApp.WebInterfaceConfiguration.Common
 		/// Gets or sets the list of object stypes to search.
 		/// </summary>
 		[DataMember(EmitDefaultValue = false)]
-		[AdaxesVersion(AdaxesVersions.Adaxes20163)]
+		[AdaxesVersion(nameof(AdaxesVersions.Adaxes20163))]
 		public string[] ObjectTypes { get; set; }
 
 		/// <summary>
