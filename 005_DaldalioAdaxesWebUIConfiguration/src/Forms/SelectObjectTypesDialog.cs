@@ -136,7 +136,7 @@ namespace Daldalio.Adaxes.Web.UI.Configuration.Forms {
 					list.ShowObjectTypes(showAllCheckBox.Checked);
 				}
 			} catch (Exception ex) {
-				Logger.Log(Daldalio.Adaxes.WinForms.Common.MVP.MessageType.Information, ex);
+				Logger.Log(Daldalio.Adaxes.MessageType.Information, ex);
 			}
 		}
 		/// <summary> Gets selected object types list. </summary>
