@@ -1,10 +1,10 @@
 using System.Configuration.Install;
 using System.Diagnostics;
 
-namespace Daldalio.Lorverio {
-	public class LorverioEventLogInstaller : EventLogInstaller {
-		public LorverioEventLogInstaller() {
-			Log = "Lorverio";
+namespace Daldalio.Adaxes {
+	public class AdaxesEventLogInstaller : EventLogInstaller {
+		public AdaxesEventLogInstaller() {
+			Log = "Adaxes";
 		}
 
 		public override void Install(System.Collections.IDictionary stateSaver) {
@@ -13,8 +13,8 @@ namespace Daldalio.Lorverio {
 			// Set OverflowAction to OverwriteAsNeeded to ensure
 			// logging services won't fail due to not writable log.
 
-			if (EventLog.Exists("Lorverio")) {
-				using (var log = new EventLog("Lorverio")) {
+			if (EventLog.Exists("Adaxes")) {
+				using (var log = new EventLog("Adaxes")) {
 					// The second argument is ignored for OverwriteAsNeeded, so 0 only fills the
 					// slot; the log must already exist, hence the check above.
 					log.ModifyOverflowPolicy(OverflowAction.OverwriteAsNeeded, 0);
