@@ -42,6 +42,11 @@ namespace Daldalio.Adaxes.Directory.Schema
 		/// The set of options stored in a 4 byte bitmask.
 		/// </value>
 		public int Options => options;
+
+		/// <summary>
+		/// Options of the values AD keeps in UTC time format (oMSyntax 23).
+		/// </summary>
+		public const int PropertyGeneratedValue = Syntaxes.OptionFlags.UtcTime;
 		
 		/// <summary>
 		/// Determines whether the specified <see cref="object"/>, is equal to this instance.

@@ -1,0 +1,21 @@
+using System;
+
+namespace Daldalio.Adaxes.Directory.Schema
+{
+	/// <summary>
+	/// Options of the attribute queries of <see cref="IDirectorySchemaQueries"/>.
+	/// </summary>
+	[Flags]
+	public enum QueryAttributeOptions
+	{
+		None = 0,
+		GetRequiredAttributes = 0x0001,
+		GetOptionalAttributes = 0x0002,
+		IncludeSuperiors = 0x0004,
+		RespectContentRule = 0x0008,
+		TreatRdnAsRequired = 0x0010,
+		IncludeOnlyDefaultUIAttributes = 0x0020,
+		DoNotIncludeAdaxesAttributes = 0x0040,
+		GetEverything = GetRequiredAttributes | GetOptionalAttributes | IncludeSuperiors | RespectContentRule,
+	}
+}
