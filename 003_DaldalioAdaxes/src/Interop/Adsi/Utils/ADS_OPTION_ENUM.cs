@@ -1,0 +1,19 @@
+namespace Daldalio.Adaxes.Interop.Adsi.Utils
+{
+	/// <summary>
+	/// Options of IADsObjectOptions; the numbers are those of the native ADS_OPTION_ENUM.
+	/// </summary>
+	public enum ADS_OPTION_ENUM
+	{
+		ADS_OPTION_SERVERNAME = 0,
+		ADS_OPTION_REFERRALS = 1,
+		ADS_OPTION_PAGE_SIZE = 2,
+		ADS_OPTION_SECURITY_MASK = 3,
+		ADS_OPTION_MUTUAL_AUTH_STATUS = 4,
+		ADS_OPTION_QUOTA = 5,
+		ADS_OPTION_PASSWORD_PORTNUMBER = 6,
+		ADS_OPTION_PASSWORD_METHOD = 7,
+		ADS_OPTION_ACCUMULATIVE_MODIFICATION = 8,
+		ADS_OPTION_SKIP_SID_LOOKUP = 9,
+	}
+}
