@@ -1,6 +1,5 @@
 using System;
 using System.Runtime.InteropServices;
-using System.DirectoryServices.Interop;
 
 
 namespace Daldalio.Adaxes.Interop.Adsi.Exchange

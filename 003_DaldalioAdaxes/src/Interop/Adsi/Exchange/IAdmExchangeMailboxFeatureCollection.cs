@@ -1,7 +1,6 @@
 using System;
 using System.Collections;
 using System.Runtime.InteropServices;
-using System.DirectoryServices.Interop;
 
 
 namespace Daldalio.Adaxes.Interop.Adsi.Exchange

@@ -1,6 +1,5 @@
 using System;
 using System.Runtime.InteropServices;
-using System.DirectoryServices.Interop;
 using Daldalio.Adaxes.Interop.Adsi.Cache;
 
 
