@@ -288,7 +288,7 @@ namespace Daldalio.Adaxes.Interop.Adsi.CustomCommands
 	[InterfaceType(ComInterfaceType.InterfaceIsDual)]
 	[Guid("226C663D-2B27-4375-91AD-45F74FDE1827")]
 	[ComVisible(true)]
-	public interface IAdmCustomCommandArguments : CustomCommands.IAdmArguments
+	public interface IAdmCustomCommandArguments : IAdmArguments
 	{
 		[return: MarshalAs(UnmanagedType.BStr)]
 		String CustomCommandId { get; }
