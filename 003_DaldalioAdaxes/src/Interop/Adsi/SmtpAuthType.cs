@@ -1,6 +1,5 @@
 using System.Runtime.InteropServices;
 
-using Daldalio.Adaxes.Interop.Adsi.Object;
 
 
 namespace Daldalio.Adaxes.Interop.Adsi

@@ -631,7 +631,7 @@ namespace Daldalio.Adaxes.Interop.PowerShell
         {
             ADM_SERVICE_STATUS_ENUM currentStatus = ServiceStatusObservable.GetServiceStatus();
             return (currentStatus != ADM_SERVICE_STATUS_ENUM.ADM_SERVICE_STATUS_SHUTINGDOWN
-                && currentStatus != ADM_SERVICE_STATUS_ENUM.ADM_SERVICE_STATUS_UNKNOWN);
+                && currentStatus != ADM_SERVICE_STATUS_ENUM.ADM_SERVICE_STATUS_UNAVAILABLE);
         }
 
         /// <summary>

@@ -1,6 +1,5 @@
 using System;
 using System.Runtime.InteropServices;
-using Daldalio.Adaxes.PublicInterfaces.Wizards;
 using Daldalio.Adaxes.Interop.Adsi.Cache;
 
 

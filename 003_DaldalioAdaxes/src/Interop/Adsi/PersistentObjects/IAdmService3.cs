@@ -1,7 +1,6 @@
 using System;
 using System.Runtime.InteropServices;
 using Daldalio.Adaxes.Interop.Adsi.PasswordSelfService;
-using Daldalio.Adaxes.Interop.Adsi.Security;
 using Daldalio.Adaxes.Interop.Adsi.Utils;
 
 namespace Daldalio.Adaxes.Interop.Adsi.PersistentObjects

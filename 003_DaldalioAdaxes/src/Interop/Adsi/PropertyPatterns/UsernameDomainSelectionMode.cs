@@ -3,7 +3,6 @@ using Daldalio.Adaxes.Adsi;
 using System.DirectoryServices;
 using Daldalio.Adaxes.Interop.Adsi.PropertyPatterns;
 using System.Runtime.InteropServices;
-using Daldalio.Adaxes.Interop.Adsi.Exceptions;
 using Daldalio.Adaxes.Utils;
 
 namespace Daldalio.Adaxes.Interop.Adsi.PropertyPatterns

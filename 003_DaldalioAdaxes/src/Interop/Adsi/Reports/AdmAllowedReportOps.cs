@@ -5,33 +5,18 @@ using System.DirectoryServices;
 using Daldalio.Adaxes.Adsi;
 using Daldalio.Adaxes.Adsi.Exceptions;
 using Daldalio.Adaxes.Interop.Adsi.BusinessRules;
-using Daldalio.Adaxes.Interop.Adsi.Configuration;
 using Daldalio.Adaxes.Interop.Adsi.Criteria;
-using Daldalio.Adaxes.Interop.Adsi.DirectoryManagement;
 using Daldalio.Adaxes.Interop.Adsi.ListItems;
 using Daldalio.Adaxes.Interop.Adsi.PersistentObjects;
 using Daldalio.Adaxes.Interop.Adsi.Schema;
 using Daldalio.Adaxes.Interop.Adsi.Search;
-using Daldalio.Adaxes.Interop.Adsi.Utils.Debug;
 using Daldalio.Adaxes.Interop.Adsi.Parameters;
-using Daldalio.Adaxes.Interop.Adsi.Reports.Filters;
-using Daldalio.Adaxes.Interop.Adsi.Reports.Scripting;
-using Daldalio.Adaxes.Interop.Adsi.Reports.AccessControl;
 using Daldalio.Adaxes.Interop.Adsi.Reports.Document;
 using Daldalio.Adaxes.Interop.Adsi.Reports.Schedule;
-using Daldalio.Adaxes.Interop.Adsi.Registry;
-using Daldalio.Adaxes.Interop.Adsi.RunAs;
-using Daldalio.Adaxes.Interop.Adsi.SearchProviders;
 using Daldalio.Adaxes.Interop.Adsi.Utils;
-using Daldalio.Adaxes.Interop.Adsi.Utils.Activation;
-using Daldalio.Adaxes.Interop.Adsi.Workflow;
-using Daldalio.Adaxes.Interop.Adsi.Workflow.Jobs;
-using Daldalio.Adaxes.Interop.Adsi.Workspaces;
 using Daldalio.Adaxes.Utils;
 
 using System.Runtime.InteropServices;
-using Daldalio.Adaxes.Interop.Adsi.Exceptions;
-using Daldalio.Adaxes.Interop.Adsi.Utils.DirectoryProvider;
 
 namespace Daldalio.Adaxes.Interop.Adsi.Reports
 {

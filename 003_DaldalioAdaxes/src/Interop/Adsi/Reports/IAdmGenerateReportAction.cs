@@ -3,7 +3,6 @@ using System.DirectoryServices;
 
 using Daldalio.Adaxes.Adsi;
 using Daldalio.Adaxes.Adsi.Utils;
-using Daldalio.Adaxes.Interop.Adsi.Run;
 using Daldalio.Adaxes.Interop.Adsi.Utils;
 using System.Runtime.InteropServices;
 using Daldalio.Adaxes.Interop.Adsi.Search;

@@ -6,7 +6,6 @@ using Daldalio.Adaxes.Interop.Adsi.Search;
 using Daldalio.Adaxes.Interop.Adsi.PersistentObjects;
 using Daldalio.Adaxes.Interop.Adsi.Criteria;
 using Daldalio.Adaxes.Interop.Adsi.Utils;
-using Daldalio.Adaxes.Interop.Adsi.Utils.DirectoryProvider;
 
 namespace Daldalio.Adaxes.Interop.Adsi.Reports
 {

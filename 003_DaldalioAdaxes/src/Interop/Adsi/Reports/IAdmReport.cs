@@ -12,10 +12,6 @@ using Daldalio.Adaxes.Interop.Adsi.Reports.Document;
 using Daldalio.Adaxes.Interop.Adsi.Reports.Schedule;
 using Daldalio.Adaxes.Utils;
 using System.Runtime.InteropServices;
-using Daldalio.Adaxes.Interop.Adsi.Reports.Filters;
-using Daldalio.Adaxes.Interop.Adsi.Reports.AccessControl;
-using Daldalio.Adaxes.Interop.Adsi.Exceptions;
-using Daldalio.Adaxes.Interop.Adsi.Reports.Scripting;
 
 namespace Daldalio.Adaxes.Interop.Adsi.Reports
 {

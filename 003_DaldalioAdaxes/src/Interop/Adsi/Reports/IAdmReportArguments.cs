@@ -5,10 +5,8 @@ using Daldalio.Adaxes.Adsi;
 using Daldalio.Adaxes.Adsi.Exceptions;
 using Daldalio.Adaxes.Adsi.Utils;
 using Daldalio.Adaxes.Interop.Adsi.Criteria;
-using Daldalio.Adaxes.Interop.Adsi.Exceptions;
 using Daldalio.Adaxes.Interop.Adsi.ListItems;
 using Daldalio.Adaxes.Interop.Adsi.PersistentObjects;
-using Daldalio.Adaxes.Interop.Adsi.Registry;
 using Daldalio.Adaxes.Interop.Adsi.Search;
 
 namespace Daldalio.Adaxes.Interop.Adsi.Reports

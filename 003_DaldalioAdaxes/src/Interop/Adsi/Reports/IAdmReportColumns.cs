@@ -1,7 +1,6 @@
 using System;
 
 using Daldalio.Adaxes.Adsi;
-using Daldalio.Interop.Adsi;
 using System.Runtime.InteropServices;
 
 namespace Daldalio.Adaxes.Interop.Adsi.Reports

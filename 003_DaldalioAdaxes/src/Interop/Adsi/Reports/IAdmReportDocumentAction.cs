@@ -2,7 +2,6 @@ using System;
 using System.DirectoryServices;
 
 using Daldalio.Adaxes.Adsi;
-using Daldalio.Adaxes.Interop.Adsi.Run;
 using Daldalio.Adaxes.Interop.Adsi.Reports.Document;
 using System.Runtime.InteropServices;
 using Daldalio.Adaxes.Interop.Adsi.Reports.Schedule;

@@ -1,7 +1,6 @@
 using System;
 
 using Daldalio.Adaxes.Adsi;
-using Daldalio.Interop.Adsi;
 using Daldalio.Adaxes.Interop.Adsi.Parameters;
 using System.Runtime.InteropServices;
 

@@ -1,7 +1,6 @@
 using System;
 
 using Daldalio.Adaxes.Adsi;
-using Daldalio.Interop.Adsi;
 using System.Runtime.InteropServices;
 using Daldalio.Adaxes.Interop.Adsi.Criteria;
 using Daldalio.Adaxes.Interop.Adsi.Search;

@@ -2,7 +2,6 @@ using System;
 using System.DirectoryServices;
 
 using Daldalio.Adaxes.Adsi;
-using Daldalio.Interop.Adsi;
 using System.Runtime.InteropServices;
 
 namespace Daldalio.Adaxes.Interop.Adsi.Reports

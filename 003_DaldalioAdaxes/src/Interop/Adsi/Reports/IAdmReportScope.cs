@@ -1,9 +1,7 @@
 using System;
 
 using Daldalio.Adaxes.Adsi;
-using Daldalio.Interop.Adsi;
 using System.Runtime.InteropServices;
-using Daldalio.Adaxes.Interop.Adsi.Configuration;
 
 namespace Daldalio.Adaxes.Interop.Adsi.Reports
 {

@@ -2,7 +2,6 @@ using System;
 using Daldalio.Adaxes.Adsi;
 using System.Runtime.InteropServices;
 using Daldalio.Adaxes.Interop.Adsi.Utils;
-using Daldalio.Adaxes.Interop.Adsi.Utils.DirectoryProvider;
 
 namespace Daldalio.Adaxes.Interop.Adsi.Reports
 {

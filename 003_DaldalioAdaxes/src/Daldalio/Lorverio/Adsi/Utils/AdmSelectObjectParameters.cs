@@ -1,7 +1,6 @@
 using System;
 using System.Runtime.InteropServices;
 using Daldalio.Adaxes.Directory.Criteria;
-using Daldalio.Adaxes.Directory.Criteria.Filter;
 using Daldalio.Adaxes.Interop.Adsi;
 using Daldalio.Adaxes.Interop.Adsi.Criteria;
 using Daldalio.Adaxes.Resources;

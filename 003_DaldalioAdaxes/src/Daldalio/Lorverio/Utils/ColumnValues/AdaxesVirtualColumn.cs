@@ -1,6 +1,5 @@
 using System.Collections;
 using Daldalio.Adaxes.Adsi;
-using Daldalio.Adaxes.Adsi.ColumnValues;
 using Daldalio.Adaxes.Directory.Schema;
 using Daldalio.Adaxes.Interop.Adsi.PersistentObjects;
 using Daldalio.Adaxes.Interop.Adsi.Search;
