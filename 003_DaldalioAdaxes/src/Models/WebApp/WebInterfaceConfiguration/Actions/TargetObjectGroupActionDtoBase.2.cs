@@ -5,7 +5,7 @@ namespace Daldalio.Adaxes.Models.WebApp.WebInterfaceConfiguration.Actions
 	/// <summary>
 	/// Adds a group choice on top of the target object selection.
 	/// </summary>
-	public abstract class TargetObjectGroupActionDtoBase : TargetObjectActionDtoBase
+	public abstract partial class TargetObjectGroupActionDtoBase : TargetObjectActionDtoBase
 	{
 		public TargetGroupSelectionDto GroupSelection { get; set; }
 	}

@@ -6,7 +6,7 @@ namespace Daldalio.Adaxes.Models.WebApp.WebInterfaceConfiguration.Actions
 	/// Represents common settings for an group membership management actions.
 	/// </summary>
 	[DataContract(Namespace = AdaxesDataContractNamespaces.WebInterfaceConfiguration)]
-	public abstract class TargetObjectGroupActionDtoBase : TargetObjectActionDtoBase
+	public abstract partial class TargetObjectGroupActionDtoBase : TargetObjectActionDtoBase
 	{
 	}
 }
