@@ -1,0 +1,18 @@
+using System;
+using System.Runtime.InteropServices;
+
+namespace Daldalio.Adaxes.Interop.Adsi.Management.WebInterface
+{
+    /// <summary>
+    /// Binds this class to directory objects of type adm-WebUICommonSignInConfiguration.
+    /// </summary>
+    [ComVisible(true)]
+    [Guid("A3E3E376-B5F1-5147-B9F7-2876264D3665")]
+    [InterfaceType(ComInterfaceType.InterfaceIsDual)]
+    public interface IAdmCommonSignInConfiguration
+    {
+        string ToJson(string paramsJsonArg);
+
+        void FromJson(string paramsJsonArg, string dataJsonArg);
+    }
+}

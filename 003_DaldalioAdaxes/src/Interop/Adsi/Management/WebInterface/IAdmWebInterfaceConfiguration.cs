@@ -1,0 +1,18 @@
+using System;
+using System.Runtime.InteropServices;
+
+namespace Daldalio.Adaxes.Interop.Adsi.Management.WebInterface
+{
+    /// <summary>
+    /// This class represents a web interface configuration in the Web Interface Configuration container.
+    /// </summary>
+    [ComVisible(true)]
+    [Guid("4B633AAF-C776-57C0-9C2C-5651446328BF")]
+    [InterfaceType(ComInterfaceType.InterfaceIsDual)]
+    public interface IAdmWebInterfaceConfiguration
+    {
+        string ToJson(string paramsJsonArg);
+
+        void FromJson(string paramsJsonArg, string dataJsonArg);
+    }
+}

@@ -1,0 +1,15 @@
+using System;
+using System.Runtime.InteropServices;
+
+namespace Daldalio.Adaxes.Interop.Adsi.Management.WebUI.Actions
+{
+    /// <summary>
+    /// Each flag is written as an XML attribute; all default to false, so an element with no attributes shows and keeps nothing.
+    /// </summary>
+    [ComVisible(true)]
+    [Guid("285C7189-CD59-526D-9B32-F0D3E5E306BC")]
+    [InterfaceType(ComInterfaceType.InterfaceIsDual)]
+    public interface IAdmWebUIMyApprovalsRequestsSettings
+    {
+    }
+}

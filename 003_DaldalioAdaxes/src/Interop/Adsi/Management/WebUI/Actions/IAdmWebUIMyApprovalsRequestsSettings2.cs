@@ -1,0 +1,28 @@
+using System;
+using System.Runtime.InteropServices;
+
+namespace Daldalio.Adaxes.Interop.Adsi.Management.WebUI.Actions
+{
+    /// <summary>
+    /// Each flag is written as an XML attribute; all default to false, so an element with no attributes shows and keeps nothing.
+    /// </summary>
+    [ComVisible(true)]
+    [Guid("000ADCAE-3558-5F57-8219-B055E30425FA")]
+    [InterfaceType(ComInterfaceType.InterfaceIsDual)]
+    public interface IAdmWebUIMyApprovalsRequestsSettings2 : IAdmWebUIMyApprovalsRequestsSettings
+    {
+        bool MyApprovalsShowEnabled { get; set; }
+
+        bool MyApprovalsHideEmptyEnabled { get; set; }
+
+        bool MyRequestsShowEnabled { get; set; }
+
+        bool MyRequestsHideEmptyEnabled { get; set; }
+
+        bool MyRequestsShowOnTopEnabled { get; set; }
+
+        bool MyRequestsEnsureVisibleEnabled { get; set; }
+
+        bool MyRequestsDoNotDisplayOnSlidingPaneEnabled { get; set; }
+    }
+}

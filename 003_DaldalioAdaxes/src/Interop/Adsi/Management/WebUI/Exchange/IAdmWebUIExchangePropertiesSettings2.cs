@@ -1,0 +1,22 @@
+using System;
+using System.Runtime.InteropServices;
+
+namespace Daldalio.Adaxes.Interop.Adsi.Management.WebUI.Exchange
+{
+    /// <summary>
+    /// Settings root holding one section per area of the property page; each section is created up front, so a fresh instance serializes with every section present and no getter ever returns null.
+    /// </summary>
+    [ComVisible(true)]
+    [Guid("4CEE202E-96C8-5026-AFAF-DE4DF9AE0CCF")]
+    [InterfaceType(ComInterfaceType.InterfaceIsDual)]
+    public interface IAdmWebUIExchangePropertiesSettings2 : IAdmWebUIExchangePropertiesSettings
+    {
+        IAdmWebUIExchangeMembersSettings Members { get; }
+
+        IAdmWebUIExchangeBookingDelegatesSettings BookingDelegates { get; }
+
+        IAdmWebUIExchangeBookingPoliciesSettings BookingPolicies { get; }
+
+        IAdmWebUIExchangeCalendarPermissionsSettings CalendarPermissions { get; }
+    }
+}

@@ -1,0 +1,15 @@
+using System;
+using System.Runtime.InteropServices;
+
+namespace Daldalio.Adaxes.Interop.Adsi.Management.WebUI
+{
+    /// <summary>
+    /// Every switch is stored as an XML attribute of the componentsSettings element.
+    /// </summary>
+    [ComVisible(true)]
+    [Guid("5938A62A-3F1F-5E6B-8FAA-08DCDFC07944")]
+    [InterfaceType(ComInterfaceType.InterfaceIsDual)]
+    public interface IAdmWebUIComponentsSettings2 : IAdmWebUIComponentsSettings
+    {
+    }
+}

@@ -1,0 +1,18 @@
+using System;
+using System.Runtime.InteropServices;
+
+namespace Daldalio.Adaxes.Interop.Adsi.Management.WebUI
+{
+    /// <summary>
+    /// WebUIHelpSupportLinkSettings.
+    /// </summary>
+    [ComVisible(true)]
+    [Guid("48ACE32B-4205-5C77-A34A-6A698C2961BD")]
+    [InterfaceType(ComInterfaceType.InterfaceIsDual)]
+    public interface IAdmWebUIHelpSupportLinkSettings
+    {
+        IAdmWebUILinkElementSettings HelpLink { get; }
+
+        IAdmWebUILinkElementSettings SupportLink { get; }
+    }
+}

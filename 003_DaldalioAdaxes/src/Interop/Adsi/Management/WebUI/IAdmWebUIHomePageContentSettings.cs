@@ -1,0 +1,17 @@
+using Daldalio.Adaxes.Interop.Adsi.Management.WebUI.HomePage;
+using System;
+using System.Runtime.InteropServices;
+
+namespace Daldalio.Adaxes.Interop.Adsi.Management.WebUI
+{
+    /// <summary>
+    /// WebUIHomePageContentSettings.
+    /// </summary>
+    [ComVisible(true)]
+    [Guid("B8FEABB1-F9ED-56C7-9A88-78D61B6C7E77")]
+    [InterfaceType(ComInterfaceType.InterfaceIsDual)]
+    public interface IAdmWebUIHomePageContentSettings
+    {
+        IAdmWebUIHomePageContentItemsCollection ContentItems { get; }
+    }
+}

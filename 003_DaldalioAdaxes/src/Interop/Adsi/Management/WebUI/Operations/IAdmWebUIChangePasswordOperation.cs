@@ -1,0 +1,17 @@
+using Daldalio.Adaxes.Interop.Adsi.Management.WebUI.Base;
+using System;
+using System.Runtime.InteropServices;
+
+namespace Daldalio.Adaxes.Interop.Adsi.Management.WebUI.Operations
+{
+    /// <summary>
+    /// WebUIChangePasswordOperation.
+    /// </summary>
+    [ComVisible(true)]
+    [Guid("E71E5947-D8AC-53A6-8610-8B87A78CD437")]
+    [InterfaceType(ComInterfaceType.InterfaceIsDual)]
+    public interface IAdmWebUIChangePasswordOperation
+    {
+        IAdmWebUICustomMessage CustomMessage { get; set; }
+    }
+}

@@ -1,0 +1,16 @@
+using System;
+using System.Runtime.InteropServices;
+
+namespace Daldalio.Adaxes.Interop.Adsi.Management.WebUI.Operations
+{
+    /// <summary>
+    /// WebUICustomCommandOperation.
+    /// </summary>
+    [ComVisible(true)]
+    [Guid("8F545435-313F-563E-8CAC-F791C4DC4905")]
+    [InterfaceType(ComInterfaceType.InterfaceIsDual)]
+    public interface IAdmWebUICustomCommandOperation
+    {
+        string CustomCommandId { get; set; }
+    }
+}
