@@ -3,7 +3,6 @@ using System.Collections;
 using System.Collections.ObjectModel;
 using System.Runtime.Serialization;
 using Daldalio.Adaxes.Adsi.Resources;
-using Daldalio.Adaxes.Interop.Adsi.Exceptions;
 using Daldalio.Adaxes.Interop.Adsi.PersistentObjects;
 using Daldalio.Adaxes.Utils;
 

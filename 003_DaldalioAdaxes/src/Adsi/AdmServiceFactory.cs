@@ -769,18 +769,18 @@ namespace Daldalio.Adaxes.Adsi
         {
             private static readonly DomainServicesCache domain2ServicesCache = new DomainServicesCache();
             private readonly System.Net.NetworkCredential credential;
-            private readonly Utils.UsernameInfo usernameInfo;
+            private readonly Daldalio.Adaxes.Utils.UsernameInfo usernameInfo;
             private readonly bool bindAsAnonymous;
             protected FindServiceStrategy(System.Net.NetworkCredential credential, int authOptions)
             {
                 this.credential = credential;
-                this.usernameInfo = new Utils.UsernameInfo(Utils.NetworkCredentialHelper.ExtractUserName(credential));
+                this.usernameInfo = new Daldalio.Adaxes.Utils.UsernameInfo(Daldalio.Adaxes.Utils.NetworkCredentialHelper.ExtractUserName(credential));
                 // Bit 16 of authOptions is tested here; when set, the local-account error message
                 // below differs.
                 this.bindAsAnonymous = (authOptions & AuthAnonymousFlag) != 0;
             }
             protected System.Net.NetworkCredential Credential { get { return this.credential; } }
-            protected Utils.UsernameInfo UsernameInfo { get { return this.usernameInfo; } }
+            protected Daldalio.Adaxes.Utils.UsernameInfo UsernameInfo { get { return this.usernameInfo; } }
             protected string DefaultDomain
             {
                 get

@@ -1,6 +1,5 @@
 using Daldalio.Adaxes.Adsi;
 using Daldalio.Adaxes.Interop.Adsi.Logging;
-using Daldalio.Adaxes.Interop.Resources;
 
 namespace Daldalio.Adaxes.Logging
 {

@@ -1,9 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Diagnostics.CodeAnalysis;
-using Daldalio.Adaxes.Adsi.Exchange.Validation;
 using Daldalio.Adaxes.Adsi.Resources;
-using Daldalio.Adaxes.Adsi.Validation;
 using Daldalio.Adaxes.Interop.Adsi;
 using Daldalio.Adaxes.Interop.Adsi.Exchange;
 using Daldalio.Adaxes.Utils.ValueReferences;

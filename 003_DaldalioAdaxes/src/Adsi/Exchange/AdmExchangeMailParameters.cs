@@ -7,7 +7,6 @@ using Daldalio.Adaxes.Interop.Adsi.Exchange;
 
 using Daldalio.Adaxes.Adsi.Exceptions;
 using Daldalio.Adaxes.Adsi.Resources;
-using Daldalio.Adaxes.Modification;
 
 // ReSharper disable UseObjectOrCollectionInitializer
 namespace Daldalio.Adaxes.Adsi.Exchange
@@ -349,7 +348,7 @@ namespace Daldalio.Adaxes.Adsi.Exchange
             get { return true; }
         }
 
-        internal override void ResolveValueReferences(Utils.ValueReferences.ResolveValueReferenceContext context,
+        internal override void ResolveValueReferences(Daldalio.Adaxes.Utils.ValueReferences.ResolveValueReferenceContext context,
             string targetObjectType, List<string> warningsArg)
         {
             base.ResolveValueReferences(context, targetObjectType, warningsArg);

@@ -4,12 +4,8 @@ using System.Xml.Schema;
 using System.Xml.Serialization;
 using Daldalio.Adaxes.Adsi.Resources;
 using Daldalio.Adaxes.Utils;
-using Daldalio.Adaxes.Utils.Validation;
-using AdmXmlUtils = Daldalio.Adaxes.Adsi.Utils.AdmXmlUtils;
 using AdmExchangeEnums = Daldalio.Adaxes.Interop.Adsi.Exchange;
 using System.Runtime.InteropServices;
-using Daldalio.Adaxes.ServerConnector;
-using Daldalio.Adaxes.Utils.Collections;
 
 namespace Daldalio.Adaxes.Adsi.Exchange
 {

@@ -4,7 +4,6 @@ namespace Daldalio.Adaxes.Adsi.Exchange
     using System.Collections.Generic;
     using System.Runtime.InteropServices;
 
-    using Daldalio.Adaxes.Adsi.Cache;
     using Daldalio.Adaxes.Adsi.Exceptions;
     using Daldalio.Adaxes.Adsi.Resources;
     using Daldalio.Adaxes.Interop.Adsi;

@@ -10,7 +10,6 @@ using Daldalio.Adaxes.Adsi.Resources;
 using Daldalio.Adaxes.Adsi.Utils;
 using Daldalio.Adaxes.Interop.Adsi.Exchange;
 using Daldalio.Adaxes.Utils;
-using Daldalio.Adaxes.Adsi.Properties;
 
 namespace Daldalio.Adaxes.Adsi.Exchange
 {

@@ -9,7 +9,7 @@ namespace Daldalio.Adaxes.Adsi.Exchange
 	using System.Xml.Schema;
 	using System.Xml.Serialization;
 
-	using Utils.ValueReferences;
+	using Daldalio.Adaxes.Utils.ValueReferences;
 	using Resources;
 	using Utils;
 	using Interop.Adsi.Cache;

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using Daldalio.Adaxes.Interop.Adsi;
 using Daldalio.Adaxes.Interop.Adsi.DataTypes;
-using Daldalio.Adaxes.Interop.Adsi.Query;
 using Daldalio.Adaxes.Utils.ValueReferences;
 using System.DirectoryServices.Protocols;
 using Daldalio.Adaxes.Interop.Adsi.Exchange;

@@ -5,7 +5,6 @@ using System.Runtime.InteropServices;
 using Daldalio.Adaxes.Ldap;
 using Daldalio.Adaxes.Utils;
 using Daldalio.Adaxes.Utils.ColumnValues;
-using Daldalio.Adaxes.Adsi.Cache;
 using Daldalio.Adaxes.Adsi.Exceptions;
 using Daldalio.Adaxes.Interop.Adsi.Search;
 using Daldalio.Adaxes.Adsi.Resources;

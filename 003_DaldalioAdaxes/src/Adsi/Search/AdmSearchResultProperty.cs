@@ -3,7 +3,6 @@ using System.Collections;
 using System.Runtime.InteropServices;
 
 using Daldalio.Adaxes.Utils;
-using Daldalio.Adaxes.Adsi.Cache;
 using Daldalio.Adaxes.Interop.Adsi.Search;
 using Daldalio.Adaxes.Interop.Adsi.Cache;
 

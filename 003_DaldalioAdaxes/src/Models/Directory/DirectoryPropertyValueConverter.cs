@@ -1,6 +1,4 @@
 using Daldalio.Adaxes.Adsi;
-using Daldalio.Adaxes.Adsi.Memberships;
-using Daldalio.Adaxes.Adsi.Schema;
 using Daldalio.Adaxes.Adsi.Utils;
 using Daldalio.Adaxes.Directory.Schema;
 using Daldalio.Adaxes.Interop.Adsi.DataTypes;

@@ -1,10 +1,7 @@
 using System.Text.Json;
 using System.Text.Json.Nodes;
 using System.Text.Json.Serialization;
-using Daldalio.Adaxes.Models.Directory.JsonInternal;
 using Daldalio.Adaxes.Utils;
-using Daldalio.Adaxes.Utils.Core;
-using Daldalio.Adaxes.Utils.Core.Json;
 using Daldalio.Adaxes.Utils.Json;
 
 namespace Daldalio.Adaxes.Models.Directory;

@@ -4,7 +4,6 @@ using System.Text.Json;
 using System.Text.Json.Serialization;
 using Daldalio.Adaxes.Adsi.Resources;
 using Daldalio.Adaxes.Utils;
-using Daldalio.Adaxes.Utils.Core;
 using Daldalio.Adaxes.Utils.Json;
 using JsonConverter = System.Text.Json.Serialization.JsonConverter;
 

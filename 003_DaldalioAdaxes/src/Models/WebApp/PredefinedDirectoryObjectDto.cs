@@ -5,8 +5,6 @@ using Daldalio.Adaxes.Adsi;
 using Daldalio.Adaxes.Interop.Adsi;
 using Daldalio.Adaxes.Interop.Adsi.PersistentObjects;
 using Daldalio.Adaxes.Models.Directory.DirectoryObjectReference;
-using Daldalio.Adaxes.Models.JsonUtils.Dto;
-using Daldalio.Adaxes.Services.WebApp.WebInterfaceConfiguration.ReferencesResolving;
 
 namespace Daldalio.Adaxes.Models.WebApp
 {

@@ -1,10 +1,6 @@
 using System;
 using System.Management.Automation;
-using map = Daldalio.Adaxes.Adsi.PS.PSMapperCore;
 using Daldalio.Adaxes.Utils;
-using ADItems = Daldalio.Adaxes.Interop.Adsi.ActiveDirectory;
-using Daldalio.Adaxes.DataAccess;
-using Daldalio.Adaxes.Powershell;
 using Daldalio.Adaxes.Directory.Schema;
 using System.Net;
 

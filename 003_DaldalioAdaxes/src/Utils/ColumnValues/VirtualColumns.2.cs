@@ -3,11 +3,7 @@ using System.Collections.Generic;
 using System.Text.RegularExpressions;
 
 using Daldalio.Adaxes.Adsi;
-using Daldalio.Adaxes.Adsi.Auth;
-using Daldalio.Adaxes.Adsi.LdapCache;
-using Daldalio.Adaxes.Adsi.LdapCache.Structs;
 using Daldalio.Adaxes.Adsi.Search;
-using Daldalio.Adaxes.Core.Context;
 using Daldalio.Adaxes.Directory.Schema;
 using Daldalio.Adaxes.Interop.Adsi.Search;
 using Daldalio.Adaxes.Utils.ColumnValues;

@@ -1,6 +1,5 @@
 using System;
 using Daldalio.Adaxes.Interop.Adsi.ValueReferences;
-using Daldalio.Adaxes.Interop.Base.Properties;
 
 namespace Daldalio.Adaxes.Utils.ValueReferences
 {

@@ -1,7 +1,6 @@
 using System;
 
 using Daldalio.Adaxes.Interop.Adsi.ValueReferences;
-using Daldalio.Adaxes.Interop.Base.Properties;
 
 namespace Daldalio.Adaxes.Utils.ValueReferences
 {

@@ -2,7 +2,6 @@ using System;
 
 using Daldalio.Adaxes.Directory;
 using Daldalio.Adaxes.Directory.Schema;
-using Daldalio.Adaxes.Utils.DirectoryPropertyValue;
 using Daldalio.Adaxes.Utils.ValueReferences;
 
 namespace Daldalio.Adaxes.Utils.ValueReferences

@@ -5,7 +5,6 @@ using System.Diagnostics.CodeAnalysis;
 
 using Daldalio.Adaxes.Directory;
 using Daldalio.Adaxes.Directory.Schema;
-using Daldalio.Adaxes.Utils.DirectoryPropertyValue;
 
 namespace Daldalio.Adaxes.Utils.ValueReferences
 {

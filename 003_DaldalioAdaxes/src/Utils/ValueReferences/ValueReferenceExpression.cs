@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Text;
-using Daldalio.Adaxes.Utils.ValueReferences.Parser;
 
 namespace Daldalio.Adaxes.Utils.ValueReferences
 {

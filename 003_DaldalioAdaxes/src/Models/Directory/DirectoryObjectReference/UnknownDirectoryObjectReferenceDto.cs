@@ -1,7 +1,6 @@
 using System;
 using System.Text.Json.Serialization;
 
-using Daldalio.Adaxes.Directory.References;
 using Daldalio.Adaxes.Utils;
 
 namespace Daldalio.Adaxes.Models.Directory.DirectoryObjectReference

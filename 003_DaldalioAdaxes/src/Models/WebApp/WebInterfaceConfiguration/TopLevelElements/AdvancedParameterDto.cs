@@ -1,7 +1,5 @@
 using System;
 
-using Daldalio.Adaxes.Converters;
-using Daldalio.Adaxes.Models.JsonUtils.Dto;
 using Daldalio.Adaxes.Utils;
 
 namespace Daldalio.Adaxes.Models.WebApp.WebInterfaceConfiguration.TopLevelElements
