@@ -210,11 +210,11 @@ namespace Daldalio.Adaxes.Remoting
         private class ProxyData
         {
             readonly int leaseHashCode;
-            readonly WeakReference<IServiceProxy> proxy;
+            readonly Utils.WeakReference<IServiceProxy> proxy;
 
             public ProxyData(IServiceProxy proxy, int leaseHashCode)
             {
-                this.proxy = new WeakReference<IServiceProxy>(proxy);
+                this.proxy = new Utils.WeakReference<IServiceProxy>(proxy);
                 this.leaseHashCode = leaseHashCode;
             }
 
