@@ -2,8 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Globalization;
 
-using Daldalio.Adaxes.Directory.Schema.ContentRules;
-using Daldalio.Adaxes.Directory.Schema.MatchingRules;
 using Daldalio.Adaxes.Interop.Adsi.PersistentObjects;
 using Daldalio.Adaxes.Utils;
 // SUPPRESS 1591

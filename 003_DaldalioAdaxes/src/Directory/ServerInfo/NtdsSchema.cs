@@ -9,10 +9,7 @@ using System.Security.Permissions;
 
 using Daldalio.Adaxes.Adsi;
 using Daldalio.Adaxes.Adsi.Resources;
-using Daldalio.Adaxes.Diagnostics;
 using Daldalio.Adaxes.Interop;
-using Daldalio.Adaxes.Security;
-using Daldalio.Adaxes.Transactions;
 using Daldalio.Adaxes.Utils;
 
 namespace Daldalio.Adaxes.Directory.ServerInfo

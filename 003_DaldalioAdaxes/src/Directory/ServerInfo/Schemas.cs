@@ -8,10 +8,7 @@ using System.DirectoryServices.Protocols;
 using System.Security.Permissions;
 
 using Daldalio.Adaxes.Utils;
-using Daldalio.Adaxes.Directory.Native;
-using Daldalio.Adaxes.Directory.Native.ADsHelpers;
 
-using ADsPropertyAttributes = Daldalio.Adaxes.Directory.Native.ADsHelpers.ADsPropertyAttributes;
 
 namespace Daldalio.Adaxes.Directory.ServerInfo
 {
