@@ -1,0 +1,18 @@
+using System;
+using System.Runtime.InteropServices;
+
+namespace Daldalio.Adaxes.Interop.Adsi.Management
+{
+    /// <summary>
+    /// Implements  interface by providing access to in-memory notice board in Service.
+    /// </summary>
+    [ComVisible(true)]
+    [Guid("D653D8CD-D717-5C0C-9BDC-6BBB82009611")]
+    [InterfaceType(ComInterfaceType.InterfaceIsDual)]
+    public interface IAdmServiceNoticeBoard
+    {
+        IAdmServiceNotice GetItem(object noticeId);
+
+        int Count { get; }
+    }
+}
