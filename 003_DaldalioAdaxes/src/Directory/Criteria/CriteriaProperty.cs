@@ -1,5 +1,4 @@
 using System;
-using Daldalio.Adaxes.Directory.Criteria.Schema;
 using Daldalio.Adaxes.Directory.Schema;
 using Daldalio.Adaxes.Interop.Adsi.Criteria;
 using Daldalio.Adaxes.Interop.Adsi.PersistentObjects;

@@ -40,6 +40,16 @@ namespace Daldalio.Adaxes.Directory.ServerInfo
         #region Clone()
         protected internal abstract LdapSchemaItem Clone();
         #endregion
+        #region Merge()
+        /// <summary>
+        /// Merges this item with another definition of the same item, from another schema. Only the
+        /// kinds of items that a composite schema merges override it.
+        /// </summary>
+        protected internal virtual LdapSchemaItem Merge(LdapSchemaItem item)
+        {
+            throw new NotSupportedException();
+        }
+        #endregion
 
         #region Constructors
         /// <summary>

@@ -1,6 +1,5 @@
 using System;
 using Daldalio.Adaxes.Adsi.Search;
-using Daldalio.Adaxes.Directory.Mfa;
 using Daldalio.Adaxes.Models.Directory.Criteria.PostFilters;
 using Daldalio.Adaxes.Utils;
 

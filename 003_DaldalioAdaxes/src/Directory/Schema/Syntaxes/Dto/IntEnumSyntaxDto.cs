@@ -1,4 +1,3 @@
-using Daldalio.Adaxes.Models.Directory.Schema;
 using Daldalio.Adaxes.Utils;
 
 namespace Daldalio.Adaxes.Directory.Schema.Syntaxes.Dto

@@ -1,5 +1,4 @@
 using System.Text.Json.Serialization;
-using Daldalio.Adaxes.Models.Directory.Schema;
 
 namespace Daldalio.Adaxes.Directory.Schema.Syntaxes.Dto
 {
