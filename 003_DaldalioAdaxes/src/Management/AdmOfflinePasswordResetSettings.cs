@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using Daldalio.Adaxes.Interop.Adsi.Management;
 using Daldalio.Adaxes.Adsi;
-using Daldalio.Adaxes.Adsi.Interfaces;
 
 namespace Daldalio.Adaxes.Management
 {

@@ -6,7 +6,6 @@ using System.Runtime.InteropServices;
 using System.Text;
 using Daldalio.Adaxes.Adsi;
 using Daldalio.Adaxes.Adsi.Resources;
-using Daldalio.Adaxes.Adsi.Interfaces;
 using Daldalio.Adaxes.Interop.Adsi;
 using Daldalio.Adaxes.Interop.Adsi.Cache;
 using Daldalio.Adaxes.Interop.Adsi.Management;

@@ -1,6 +1,5 @@
 using System;
 
-using Daldalio.Adaxes.Adsi.Interfaces;
 using Daldalio.Adaxes.Interop.Adsi;
 using Daldalio.Adaxes.Interop.Adsi.Management;
 

@@ -1,6 +1,6 @@
 using System;
 
-using Daldalio.Adaxes.Models.WebApp;
+using WebInterfaceConfiguration = Daldalio.Adaxes.Models.WebApp.WebInterfaceConfiguration;
 
 namespace Daldalio.Adaxes.Management
 {

@@ -1,0 +1,24 @@
+using System;
+using System.Runtime.InteropServices;
+
+namespace Daldalio.Adaxes.Interop.Adsi.Management.WebUI.Base
+{
+    /// <summary>
+    /// WebUIObjectTypeConfigurationsCollection.
+    /// </summary>
+    [ComVisible(true)]
+    [Guid("9FDCB3F4-6D42-5E11-9740-7DDF39EDA286")]
+    [InterfaceType(ComInterfaceType.InterfaceIsDual)]
+    public interface IAdmWebUIObjectTypeConfigurationsCollection
+    {
+        void Add(IAdmWebUIObjectTypeConfiguration item);
+
+        void Clear();
+
+        int Count { get; }
+
+        IAdmWebUIObjectTypeConfiguration Create();
+
+        IAdmWebUIObjectTypeConfiguration GetItem(int index);
+    }
+}
