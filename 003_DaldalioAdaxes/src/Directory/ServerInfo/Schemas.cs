@@ -8,10 +8,7 @@ using System.DirectoryServices.Protocols;
 using System.Security.Permissions;
 
 using Daldalio.Adaxes.Utils;
-using Daldalio.Adaxes.Directory.Native;
-using Daldalio.Adaxes.Directory.Native.ADsHelpers;
 
-using ADsPropertyAttributes = Daldalio.Adaxes.Directory.Native.ADsHelpers.ADsPropertyAttributes;
 
 namespace Daldalio.Adaxes.Directory.ServerInfo
 {
@@ -42,6 +39,16 @@ namespace Daldalio.Adaxes.Directory.ServerInfo
         #endregion
         #region Clone()
         protected internal abstract LdapSchemaItem Clone();
+        #endregion
+        #region Merge()
+        /// <summary>
+        /// Merges this item with another definition of the same item, from another schema. Only the
+        /// kinds of items that a composite schema merges override it.
+        /// </summary>
+        protected internal virtual LdapSchemaItem Merge(LdapSchemaItem item)
+        {
+            throw new NotSupportedException();
+        }
         #endregion
 
         #region Constructors
