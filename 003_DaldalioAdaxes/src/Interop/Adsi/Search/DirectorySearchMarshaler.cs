@@ -11,6 +11,7 @@ using AdsDNWithStringStruct = Daldalio.Adaxes.Interop.Adsi.NonAutomation.AdsDNWi
 using AdsSortKey = Daldalio.Adaxes.Interop.Adsi.NonAutomation.AdsSortKey;
 using AdsVlv = Daldalio.Adaxes.Interop.Adsi.NonAutomation.AdsVlv;
 using AdsValue = Daldalio.Adaxes.Interop.Adsi.NonAutomation.AdsValue;
+using AdsSearchColumn = Daldalio.Adaxes.Interop.Adsi.NonAutomation.AdsSearchColumn;
 using ADS_STATUSENUM = Daldalio.Adaxes.Interop.Adsi.NonAutomation.ADS_STATUSENUM;
 
 namespace Daldalio.Adaxes.Interop.Adsi.Search

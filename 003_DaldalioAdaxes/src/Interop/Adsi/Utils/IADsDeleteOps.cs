@@ -16,6 +16,6 @@ namespace Daldalio.Adaxes.Interop.Adsi.Utils
 		/// <summary>
 		/// Deletes the object together with its children as the native operation defines.
 		/// </summary>
-		void DeleteObject([In] Daldalio.Adaxes.Interop.Adsi.Utils.ADM_DELETEOBJECTFLAGS_ENUM flags);
+		void DeleteObject([In] Daldalio.Adaxes.Interop.Adsi.ADM_DELETEOBJECTFLAGS_ENUM flags);
 	}
 }
