@@ -1,0 +1,19 @@
+using System;
+using System.Runtime.InteropServices;
+
+namespace Daldalio.Adaxes.Interop.Adsi.Exchange
+{
+    /// <summary>
+    /// Creates, deletes and moves the Exchange mailbox of a user.
+    /// </summary>
+    [ComVisible(true)]
+    [InterfaceType(ComInterfaceType.InterfaceIsDual)]
+    public interface IAdmExchangeMailboxOps
+    {
+        void CreateMailbox(string aliasArg, string storageDatabasePathArg);
+
+        void DeleteMailbox();
+
+        void MoveMailbox(string targetStorageDatabasePathArg);
+    }
+}
