@@ -337,9 +337,9 @@ namespace Daldalio.Adaxes
                     Monitor.Enter(lockObj, ref lockTaken);
                     if (!localApplicationDataDirectoryExists)
                     {
-                        if (!Directory.Exists(localApplicationDataDirectory))
+                        if (!System.IO.Directory.Exists(localApplicationDataDirectory))
                         {
-                            Directory.CreateDirectory(localApplicationDataDirectory);
+                            System.IO.Directory.CreateDirectory(localApplicationDataDirectory);
                         }
                         localApplicationDataDirectoryExists = true;
                     }
@@ -434,9 +434,9 @@ namespace Daldalio.Adaxes
                     Monitor.Enter(lockObj, ref lockTaken);
                     if (!tempApplicationDataDirectoryExists)
                     {
-                        if (!Directory.Exists(tempApplicationDataDirectory))
+                        if (!System.IO.Directory.Exists(tempApplicationDataDirectory))
                         {
-                            Directory.CreateDirectory(tempApplicationDataDirectory);
+                            System.IO.Directory.CreateDirectory(tempApplicationDataDirectory);
                         }
                         tempApplicationDataDirectoryExists = true;
                     }
