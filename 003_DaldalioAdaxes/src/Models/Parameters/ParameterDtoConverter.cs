@@ -5,7 +5,6 @@ using System.Globalization;
 using Daldalio.Adaxes.Adsi;
 using Daldalio.Adaxes.Adsi.ValueReferences;
 using Daldalio.Adaxes.Directory.Schema;
-using Daldalio.Adaxes.Directory.Schema.Syntax;
 using Daldalio.Adaxes.Interop.Adsi;
 using Daldalio.Adaxes.Interop.Adsi.Parameters;
 using Daldalio.Adaxes.Interop.Adsi.PersistentObjects;
