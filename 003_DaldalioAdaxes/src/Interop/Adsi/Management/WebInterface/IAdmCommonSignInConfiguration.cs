@@ -9,10 +9,7 @@ namespace Daldalio.Adaxes.Interop.Adsi.Management.WebInterface
     [ComVisible(true)]
     [Guid("A3E3E376-B5F1-5147-B9F7-2876264D3665")]
     [InterfaceType(ComInterfaceType.InterfaceIsDual)]
-    public interface IAdmCommonSignInConfiguration
+    public interface IAdmCommonSignInConfiguration : IAdmTop
     {
-        string ToJson(string paramsJsonArg);
-
-        void FromJson(string paramsJsonArg, string dataJsonArg);
     }
 }

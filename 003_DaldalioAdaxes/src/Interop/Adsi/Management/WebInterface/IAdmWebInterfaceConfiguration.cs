@@ -9,10 +9,7 @@ namespace Daldalio.Adaxes.Interop.Adsi.Management.WebInterface
     [ComVisible(true)]
     [Guid("4B633AAF-C776-57C0-9C2C-5651446328BF")]
     [InterfaceType(ComInterfaceType.InterfaceIsDual)]
-    public interface IAdmWebInterfaceConfiguration
+    public interface IAdmWebInterfaceConfiguration : IAdmTop
     {
-        string ToJson(string paramsJsonArg);
-
-        void FromJson(string paramsJsonArg, string dataJsonArg);
     }
 }

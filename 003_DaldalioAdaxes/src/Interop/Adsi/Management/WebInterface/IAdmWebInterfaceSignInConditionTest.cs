@@ -11,10 +11,6 @@ namespace Daldalio.Adaxes.Interop.Adsi.Management.WebInterface
     [InterfaceType(ComInterfaceType.InterfaceIsDual)]
     public interface IAdmWebInterfaceSignInConditionTest
     {
-        string ToJson(string paramsJsonArg);
-
-        void FromJson(string paramsJsonArg, string dataJsonArg);
-
         bool IsConditionMet(string conditionIdArg);
     }
 }

@@ -10,7 +10,7 @@ namespace Daldalio.Adaxes.Interop.Adsi.Management.WebUI
     [ComVisible(true)]
     [Guid("E47C2FF3-502E-5A26-8352-441E90C878CF")]
     [InterfaceType(ComInterfaceType.InterfaceIsDual)]
-    public interface IAdmWebUICommonSignInConfiguration
+    public interface IAdmWebUICommonSignInConfiguration : IAdmWebUIConfiguration
     {
         IAdmWebUIPasswordSelfServiceSettings PasswordSelfServiceSettings { get; set; }
 
