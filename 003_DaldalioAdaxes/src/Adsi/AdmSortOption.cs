@@ -1,4 +1,5 @@
 using System;
+using Daldalio.Adaxes.Adsi.Utils;
 
 namespace Daldalio.Adaxes.Adsi
 {

@@ -2,6 +2,7 @@ using System;
 using Daldalio.Adaxes.Adsi;
 using Daldalio.Adaxes.Interop.Adsi;
 using Daldalio.Adaxes.Interop.Adsi.ApprovalRequests;
+using ApprovalState = Daldalio.Adaxes.Interop.Adsi.ApprovalRequests.ADM_APPROVALSTATE_ENUM;
 
 namespace Daldalio.Adaxes.ApprovalRequests
 {

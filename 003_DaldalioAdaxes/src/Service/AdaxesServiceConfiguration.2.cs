@@ -153,6 +153,6 @@ namespace Daldalio.Adaxes.Service
 		/// By default Find searches the whole subtree; oneLevel limits it to direct children, and a
 		/// null parentId sets no parent.
 		/// </summary>
-		IDirectoryObjectEnumerable Find(Criteria criteria, string parentId = null, bool oneLevel = false);
+		IRepoSearchResult Find(Criteria criteria, string parentId = null, bool oneLevel = false);
 	}
 }

@@ -30,6 +30,11 @@ namespace Daldalio.Adaxes.Utils
 		public const string AdaxesNamespace = AdaxesCoreNs;
 
 		/// <summary>
+		/// Specifies the namespace for the Adaxes XML; the same as <see cref="AdaxesCoreNs"/>.
+		/// </summary>
+		public const string AdaxesCoreNamespace = AdaxesCoreNs;
+
+		/// <summary>
 		/// Specifies the namespace for the Adaxes log files.
 		/// </summary>
 		public const string AdaxesLoggingNs = "http://vendor.example/adaxes/logging";

@@ -26,7 +26,7 @@ namespace Daldalio.Adaxes.Service.RemoteExecution.Json
                 new TypeJsonConverter(),
                 new CriteriaJsonConverter(),
                 new EncryptedStringJsonConverter(),
-                new RemoteObjectJsonConverter<IDirectoryObjectEnumerable>(GetSerializationContext),
+                new RemoteObjectJsonConverter<IRepoSearchResult>(GetSerializationContext),
                 new RemoteObjectJsonConverter<IEnumerator<Models.Directory.DirectoryObjectDto>>(GetSerializationContext),
             },
         };
