@@ -1,6 +1,5 @@
 using System.Diagnostics.CodeAnalysis;
 using Daldalio.Adaxes.Interop.Adsi.Management;
-using Daldalio.Adaxes.Resources;
 
 namespace Daldalio.Adaxes.Utils.ValueReferences
 {

@@ -1,7 +1,6 @@
 using System;
 
 using Daldalio.Adaxes.Adsi.ValueReferences;
-using Daldalio.Adaxes.Resources;
 
 namespace Daldalio.Adaxes.Utils.ValueReferences
 {

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 
 using Daldalio.Adaxes.Interop.Adsi.Management;
-using Daldalio.Adaxes.Resources;
 
 namespace Daldalio.Adaxes.Utils.ValueReferences
 {

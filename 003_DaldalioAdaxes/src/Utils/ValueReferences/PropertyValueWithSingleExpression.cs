@@ -1,7 +1,6 @@
 using System;
 using System.Collections.ObjectModel;
 
-using Daldalio.Adaxes.Resources;
 
 namespace Daldalio.Adaxes.Utils.ValueReferences
 {

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using Adsi.Entities;
 
 namespace Daldalio.Adaxes.Utils.ValueReferences
 {
