@@ -1,0 +1,65 @@
+// A replacement of the beta Microsoft Graph client (Microsoft.Graph.Beta), written for this project;
+// it holds only the members that the suite calls.
+// What it is: the request builder of /deviceManagement/groupPolicyCategories (DeviceManagement.GroupPolicyCategories).
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Threading;
+using System.Threading.Tasks;
+using Microsoft.Kiota.Abstractions;
+using Microsoft.Kiota.Abstractions.Serialization;
+
+namespace Microsoft.Graph.Beta.DeviceManagement.GroupPolicyCategories
+{
+    public class GroupPolicyCategoriesRequestBuilder : BaseRequestBuilder
+    {
+        public GroupPolicyCategoriesRequestBuilder(Dictionary<string, object> pathParameters, IRequestAdapter requestAdapter) : base(requestAdapter, "{+baseurl}/deviceManagement/groupPolicyCategories{?%24count,%24expand,%24filter,%24orderby,%24search,%24select,%24skip,%24top}", pathParameters)
+        {
+        }
+
+        public GroupPolicyCategoriesRequestBuilder(string rawUrl, IRequestAdapter requestAdapter) : base(requestAdapter, "{+baseurl}/deviceManagement/groupPolicyCategories{?%24count,%24expand,%24filter,%24orderby,%24search,%24select,%24skip,%24top}", rawUrl)
+        {
+        }
+
+        public async Task<global::Microsoft.Graph.Beta.Models.GroupPolicyCategoryCollectionResponse> GetAsync(Action<RequestConfiguration<GroupPolicyCategoriesRequestBuilder.GroupPolicyCategoriesRequestBuilderGetQueryParameters>> requestConfiguration = default, CancellationToken cancellationToken = default)
+        {
+            var requestInfo = ToGetRequestInformation(requestConfiguration);
+            return await RequestAdapter.SendAsync<global::Microsoft.Graph.Beta.Models.GroupPolicyCategoryCollectionResponse>(requestInfo, global::Microsoft.Graph.Beta.Models.GroupPolicyCategoryCollectionResponse.CreateFromDiscriminatorValue, global::Microsoft.Graph.Beta.Models.ODataErrors.ODataError.ErrorMapping(), cancellationToken).ConfigureAwait(false);
+        }
+
+        public RequestInformation ToGetRequestInformation(Action<RequestConfiguration<GroupPolicyCategoriesRequestBuilder.GroupPolicyCategoriesRequestBuilderGetQueryParameters>> requestConfiguration = default)
+        {
+            var requestInfo = new RequestInformation(Method.GET, UrlTemplate, PathParameters);
+            requestInfo.Configure(requestConfiguration);
+            requestInfo.Headers.TryAdd("Accept", "application/json");
+            return requestInfo;
+        }
+
+        public class GroupPolicyCategoriesRequestBuilderGetQueryParameters
+        {
+            [QueryParameter("%24count")]
+            public bool? Count { get; set; }
+
+            [QueryParameter("%24expand")]
+            public string[] Expand { get; set; }
+
+            [QueryParameter("%24filter")]
+            public string Filter { get; set; }
+
+            [QueryParameter("%24orderby")]
+            public string[] Orderby { get; set; }
+
+            [QueryParameter("%24search")]
+            public string Search { get; set; }
+
+            [QueryParameter("%24select")]
+            public string[] Select { get; set; }
+
+            [QueryParameter("%24skip")]
+            public int? Skip { get; set; }
+
+            [QueryParameter("%24top")]
+            public int? Top { get; set; }
+        }
+    }
+}

@@ -1,0 +1,48 @@
+// A replacement of the beta Microsoft Graph client (Microsoft.Graph.Beta), written for this project;
+// it holds only the members that the suite calls.
+// What it is: a page of the groups delta function; IParsable, serialized and deserialized by Kiota under its Microsoft Graph JSON names.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using Microsoft.Kiota.Abstractions;
+using Microsoft.Kiota.Abstractions.Extensions;
+using Microsoft.Kiota.Abstractions.Serialization;
+using Microsoft.Kiota.Abstractions.Store;
+
+namespace Microsoft.Graph.Beta.Groups.Delta
+{
+    public class DeltaGetResponse : global::Microsoft.Graph.Beta.Models.BaseDeltaFunctionResponse, IParsable
+    {
+        public List<global::Microsoft.Graph.Beta.Models.Group> Value
+        {
+            get { return BackingStore.Get<List<global::Microsoft.Graph.Beta.Models.Group>>("value"); }
+            set { BackingStore.Set("value", value); }
+        }
+
+        public DeltaGetResponse() : base()
+        {
+        }
+
+        public static new DeltaGetResponse CreateFromDiscriminatorValue(IParseNode parseNode)
+        {
+            _ = parseNode ?? throw new ArgumentNullException(nameof(parseNode));
+            return new DeltaGetResponse();
+        }
+
+        public override IDictionary<string, Action<IParseNode>> GetFieldDeserializers()
+        {
+            return new Dictionary<string, Action<IParseNode>>(base.GetFieldDeserializers())
+            {
+                { "value", n => { Value = n.GetCollectionOfObjectValues<global::Microsoft.Graph.Beta.Models.Group>(global::Microsoft.Graph.Beta.Models.Group.CreateFromDiscriminatorValue)?.ToList(); } },
+            };
+        }
+
+        public override void Serialize(ISerializationWriter writer)
+        {
+            _ = writer ?? throw new ArgumentNullException(nameof(writer));
+            base.Serialize(writer);
+            writer.WriteCollectionOfObjectValues<global::Microsoft.Graph.Beta.Models.Group>("value", Value);
+        }
+    }
+}

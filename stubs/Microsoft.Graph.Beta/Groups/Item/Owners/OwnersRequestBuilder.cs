@@ -1,0 +1,82 @@
+// A replacement of the beta Microsoft Graph client (Microsoft.Graph.Beta), written for this project;
+// it holds only the members that the suite calls.
+// What it is: the request builder of /groups/{group%2Did}/owners (Groups.Item.Owners).
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Threading;
+using System.Threading.Tasks;
+using Microsoft.Kiota.Abstractions;
+using Microsoft.Kiota.Abstractions.Serialization;
+
+namespace Microsoft.Graph.Beta.Groups.Item.Owners
+{
+    public class OwnersRequestBuilder : BaseRequestBuilder
+    {
+        public global::Microsoft.Graph.Beta.Groups.Item.Owners.Ref.RefRequestBuilder Ref => new global::Microsoft.Graph.Beta.Groups.Item.Owners.Ref.RefRequestBuilder(PathParameters, RequestAdapter);
+
+        public global::Microsoft.Graph.Beta.Groups.Item.Owners.Item.DirectoryObjectItemRequestBuilder this[string position]
+        {
+            get
+            {
+                var urlTplParams = new Dictionary<string, object>(PathParameters);
+                urlTplParams.Add("directoryObject%2Did", position);
+                return new global::Microsoft.Graph.Beta.Groups.Item.Owners.Item.DirectoryObjectItemRequestBuilder(urlTplParams, RequestAdapter);
+            }
+        }
+
+        public OwnersRequestBuilder(Dictionary<string, object> pathParameters, IRequestAdapter requestAdapter) : base(requestAdapter, "{+baseurl}/groups/{group%2Did}/owners{?%24count,%24expand,%24filter,%24orderby,%24search,%24select,%24skip,%24top}", pathParameters)
+        {
+        }
+
+        public OwnersRequestBuilder(string rawUrl, IRequestAdapter requestAdapter) : base(requestAdapter, "{+baseurl}/groups/{group%2Did}/owners{?%24count,%24expand,%24filter,%24orderby,%24search,%24select,%24skip,%24top}", rawUrl)
+        {
+        }
+
+        public async Task<global::Microsoft.Graph.Beta.Models.DirectoryObjectCollectionResponse> GetAsync(Action<RequestConfiguration<OwnersRequestBuilder.OwnersRequestBuilderGetQueryParameters>> requestConfiguration = default, CancellationToken cancellationToken = default)
+        {
+            var requestInfo = ToGetRequestInformation(requestConfiguration);
+            return await RequestAdapter.SendAsync<global::Microsoft.Graph.Beta.Models.DirectoryObjectCollectionResponse>(requestInfo, global::Microsoft.Graph.Beta.Models.DirectoryObjectCollectionResponse.CreateFromDiscriminatorValue, global::Microsoft.Graph.Beta.Models.ODataErrors.ODataError.ErrorMapping(), cancellationToken).ConfigureAwait(false);
+        }
+
+        public RequestInformation ToGetRequestInformation(Action<RequestConfiguration<OwnersRequestBuilder.OwnersRequestBuilderGetQueryParameters>> requestConfiguration = default)
+        {
+            var requestInfo = new RequestInformation(Method.GET, UrlTemplate, PathParameters);
+            requestInfo.Configure(requestConfiguration);
+            requestInfo.Headers.TryAdd("Accept", "application/json");
+            return requestInfo;
+        }
+
+        public OwnersRequestBuilder WithUrl(string rawUrl)
+        {
+            return new OwnersRequestBuilder(rawUrl, RequestAdapter);
+        }
+
+        public class OwnersRequestBuilderGetQueryParameters
+        {
+            [QueryParameter("%24count")]
+            public bool? Count { get; set; }
+
+            [QueryParameter("%24expand")]
+            public string[] Expand { get; set; }
+
+            [QueryParameter("%24filter")]
+            public string Filter { get; set; }
+
+            [QueryParameter("%24orderby")]
+            public string[] Orderby { get; set; }
+
+            [QueryParameter("%24search")]
+            public string Search { get; set; }
+
+            [QueryParameter("%24select")]
+            public string[] Select { get; set; }
+
+            [QueryParameter("%24skip")]
+            public int? Skip { get; set; }
+
+            [QueryParameter("%24top")]
+            public int? Top { get; set; }
+        }
+    }
+}

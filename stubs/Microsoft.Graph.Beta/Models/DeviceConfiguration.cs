@@ -1,0 +1,54 @@
+// A replacement of the beta Microsoft Graph client (Microsoft.Graph.Beta), written for this project;
+// it holds only the members that the suite calls.
+// What it is: the Microsoft Graph resource #microsoft.graph.deviceConfiguration; IParsable, serialized and deserialized by Kiota under its Microsoft Graph JSON names.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using Microsoft.Kiota.Abstractions;
+using Microsoft.Kiota.Abstractions.Extensions;
+using Microsoft.Kiota.Abstractions.Serialization;
+using Microsoft.Kiota.Abstractions.Store;
+
+namespace Microsoft.Graph.Beta.Models
+{
+    public class DeviceConfiguration : global::Microsoft.Graph.Beta.Models.Entity, IParsable
+    {
+        public string DisplayName
+        {
+            get { return BackingStore.Get<string>("displayName"); }
+            set { BackingStore.Set("displayName", value); }
+        }
+
+        public DeviceConfiguration() : base()
+        {
+            OdataType = "#microsoft.graph.deviceConfiguration";
+        }
+
+        public static new DeviceConfiguration CreateFromDiscriminatorValue(IParseNode parseNode)
+        {
+            _ = parseNode ?? throw new ArgumentNullException(nameof(parseNode));
+            var mappingValue = parseNode.GetChildNode("@odata.type")?.GetStringValue();
+            return mappingValue switch
+            {
+                "#microsoft.graph.macOSCustomAppConfiguration" => new global::Microsoft.Graph.Beta.Models.MacOSCustomAppConfiguration(),
+                _ => new DeviceConfiguration(),
+            };
+        }
+
+        public override IDictionary<string, Action<IParseNode>> GetFieldDeserializers()
+        {
+            return new Dictionary<string, Action<IParseNode>>(base.GetFieldDeserializers())
+            {
+                { "displayName", n => { DisplayName = n.GetStringValue(); } },
+            };
+        }
+
+        public override void Serialize(ISerializationWriter writer)
+        {
+            _ = writer ?? throw new ArgumentNullException(nameof(writer));
+            base.Serialize(writer);
+            writer.WriteStringValue("displayName", DisplayName);
+        }
+    }
+}

@@ -1,0 +1,34 @@
+// A replacement of the beta Microsoft Graph client (Microsoft.Graph.Beta), written for this project;
+// it holds only the members that the suite calls.
+// What it is: the request builder of /users/{user%2Did}/authentication/phoneMethods (Users.Item.Authentication.PhoneMethods).
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Threading;
+using System.Threading.Tasks;
+using Microsoft.Kiota.Abstractions;
+using Microsoft.Kiota.Abstractions.Serialization;
+
+namespace Microsoft.Graph.Beta.Users.Item.Authentication.PhoneMethods
+{
+    public class PhoneMethodsRequestBuilder : BaseRequestBuilder
+    {
+        public global::Microsoft.Graph.Beta.Users.Item.Authentication.PhoneMethods.Item.PhoneAuthenticationMethodItemRequestBuilder this[string position]
+        {
+            get
+            {
+                var urlTplParams = new Dictionary<string, object>(PathParameters);
+                urlTplParams.Add("phoneAuthenticationMethod%2Did", position);
+                return new global::Microsoft.Graph.Beta.Users.Item.Authentication.PhoneMethods.Item.PhoneAuthenticationMethodItemRequestBuilder(urlTplParams, RequestAdapter);
+            }
+        }
+
+        public PhoneMethodsRequestBuilder(Dictionary<string, object> pathParameters, IRequestAdapter requestAdapter) : base(requestAdapter, "{+baseurl}/users/{user%2Did}/authentication/phoneMethods", pathParameters)
+        {
+        }
+
+        public PhoneMethodsRequestBuilder(string rawUrl, IRequestAdapter requestAdapter) : base(requestAdapter, "{+baseurl}/users/{user%2Did}/authentication/phoneMethods", rawUrl)
+        {
+        }
+    }
+}

@@ -1,0 +1,70 @@
+// A replacement of the beta Microsoft Graph client (Microsoft.Graph.Beta), written for this project;
+// it holds only the members that the suite calls.
+// What it is: the request builder of /users/{user%2Did}/memberOf (Users.Item.MemberOf).
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Threading;
+using System.Threading.Tasks;
+using Microsoft.Kiota.Abstractions;
+using Microsoft.Kiota.Abstractions.Serialization;
+
+namespace Microsoft.Graph.Beta.Users.Item.MemberOf
+{
+    public class MemberOfRequestBuilder : BaseRequestBuilder
+    {
+        public MemberOfRequestBuilder(Dictionary<string, object> pathParameters, IRequestAdapter requestAdapter) : base(requestAdapter, "{+baseurl}/users/{user%2Did}/memberOf{?%24count,%24expand,%24filter,%24orderby,%24search,%24select,%24skip,%24top}", pathParameters)
+        {
+        }
+
+        public MemberOfRequestBuilder(string rawUrl, IRequestAdapter requestAdapter) : base(requestAdapter, "{+baseurl}/users/{user%2Did}/memberOf{?%24count,%24expand,%24filter,%24orderby,%24search,%24select,%24skip,%24top}", rawUrl)
+        {
+        }
+
+        public async Task<global::Microsoft.Graph.Beta.Models.DirectoryObjectCollectionResponse> GetAsync(Action<RequestConfiguration<MemberOfRequestBuilder.MemberOfRequestBuilderGetQueryParameters>> requestConfiguration = default, CancellationToken cancellationToken = default)
+        {
+            var requestInfo = ToGetRequestInformation(requestConfiguration);
+            return await RequestAdapter.SendAsync<global::Microsoft.Graph.Beta.Models.DirectoryObjectCollectionResponse>(requestInfo, global::Microsoft.Graph.Beta.Models.DirectoryObjectCollectionResponse.CreateFromDiscriminatorValue, global::Microsoft.Graph.Beta.Models.ODataErrors.ODataError.ErrorMapping(), cancellationToken).ConfigureAwait(false);
+        }
+
+        public RequestInformation ToGetRequestInformation(Action<RequestConfiguration<MemberOfRequestBuilder.MemberOfRequestBuilderGetQueryParameters>> requestConfiguration = default)
+        {
+            var requestInfo = new RequestInformation(Method.GET, UrlTemplate, PathParameters);
+            requestInfo.Configure(requestConfiguration);
+            requestInfo.Headers.TryAdd("Accept", "application/json");
+            return requestInfo;
+        }
+
+        public MemberOfRequestBuilder WithUrl(string rawUrl)
+        {
+            return new MemberOfRequestBuilder(rawUrl, RequestAdapter);
+        }
+
+        public class MemberOfRequestBuilderGetQueryParameters
+        {
+            [QueryParameter("%24count")]
+            public bool? Count { get; set; }
+
+            [QueryParameter("%24expand")]
+            public string[] Expand { get; set; }
+
+            [QueryParameter("%24filter")]
+            public string Filter { get; set; }
+
+            [QueryParameter("%24orderby")]
+            public string[] Orderby { get; set; }
+
+            [QueryParameter("%24search")]
+            public string Search { get; set; }
+
+            [QueryParameter("%24select")]
+            public string[] Select { get; set; }
+
+            [QueryParameter("%24skip")]
+            public int? Skip { get; set; }
+
+            [QueryParameter("%24top")]
+            public int? Top { get; set; }
+        }
+    }
+}
