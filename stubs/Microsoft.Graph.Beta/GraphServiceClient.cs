@@ -11,6 +11,7 @@ using Microsoft.Graph.Authentication;
 using Microsoft.Graph.Core.Requests;
 using Microsoft.Kiota.Abstractions;
 using Microsoft.Kiota.Abstractions.Authentication;
+using Microsoft.Kiota.Abstractions.Store;
 using Microsoft.Kiota.Serialization.Json;
 
 namespace Microsoft.Graph.Beta
@@ -65,6 +66,9 @@ namespace Microsoft.Graph.Beta
             ApiClientBuilder.RegisterDefaultDeserializer<JsonParseNodeFactory>();
             RequestAdapter.BaseUrl = string.IsNullOrEmpty(baseUrl) ? DefaultBaseUrl : baseUrl.TrimEnd('/');
             PathParameters = new Dictionary<string, object> { { "baseurl", RequestAdapter.BaseUrl } };
+            // Models keep their values in a backing store: what a response brought counts as unchanged, so
+            // a model sent back serializes only the values set since.
+            RequestAdapter.EnableBackingStore(BackingStoreFactorySingleton.Instance);
         }
 
         private static GraphClientOptions CreateOptions()
