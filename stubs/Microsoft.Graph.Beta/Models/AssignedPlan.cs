@@ -28,12 +28,6 @@ namespace Microsoft.Graph.Beta.Models
             set { BackingStore.Set("@odata.type", value); }
         }
 
-        public DateTimeOffset? AssignedDateTime
-        {
-            get { return BackingStore.Get<DateTimeOffset?>("assignedDateTime"); }
-            set { BackingStore.Set("assignedDateTime", value); }
-        }
-
         public string CapabilityStatus
         {
             get { return BackingStore.Get<string>("capabilityStatus"); }
@@ -70,7 +64,6 @@ namespace Microsoft.Graph.Beta.Models
             return new Dictionary<string, Action<IParseNode>>
             {
                 { "@odata.type", n => { OdataType = n.GetStringValue(); } },
-                { "assignedDateTime", n => { AssignedDateTime = n.GetDateTimeOffsetValue(); } },
                 { "capabilityStatus", n => { CapabilityStatus = n.GetStringValue(); } },
                 { "service", n => { Service = n.GetStringValue(); } },
                 { "servicePlanId", n => { ServicePlanId = n.GetGuidValue(); } },
@@ -81,7 +74,6 @@ namespace Microsoft.Graph.Beta.Models
         {
             _ = writer ?? throw new ArgumentNullException(nameof(writer));
             writer.WriteStringValue("@odata.type", OdataType);
-            writer.WriteDateTimeOffsetValue("assignedDateTime", AssignedDateTime);
             writer.WriteStringValue("capabilityStatus", CapabilityStatus);
             writer.WriteStringValue("service", Service);
             writer.WriteGuidValue("servicePlanId", ServicePlanId);

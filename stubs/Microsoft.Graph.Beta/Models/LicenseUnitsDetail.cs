@@ -34,18 +34,6 @@ namespace Microsoft.Graph.Beta.Models
             set { BackingStore.Set("enabled", value); }
         }
 
-        public int? LockedOut
-        {
-            get { return BackingStore.Get<int?>("lockedOut"); }
-            set { BackingStore.Set("lockedOut", value); }
-        }
-
-        public int? Suspended
-        {
-            get { return BackingStore.Get<int?>("suspended"); }
-            set { BackingStore.Set("suspended", value); }
-        }
-
         public int? Warning
         {
             get { return BackingStore.Get<int?>("warning"); }
@@ -71,8 +59,6 @@ namespace Microsoft.Graph.Beta.Models
             {
                 { "@odata.type", n => { OdataType = n.GetStringValue(); } },
                 { "enabled", n => { Enabled = n.GetIntValue(); } },
-                { "lockedOut", n => { LockedOut = n.GetIntValue(); } },
-                { "suspended", n => { Suspended = n.GetIntValue(); } },
                 { "warning", n => { Warning = n.GetIntValue(); } },
             };
         }
@@ -82,8 +68,6 @@ namespace Microsoft.Graph.Beta.Models
             _ = writer ?? throw new ArgumentNullException(nameof(writer));
             writer.WriteStringValue("@odata.type", OdataType);
             writer.WriteIntValue("enabled", Enabled);
-            writer.WriteIntValue("lockedOut", LockedOut);
-            writer.WriteIntValue("suspended", Suspended);
             writer.WriteIntValue("warning", Warning);
             writer.WriteAdditionalData(AdditionalData);
         }

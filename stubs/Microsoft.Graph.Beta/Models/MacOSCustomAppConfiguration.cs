@@ -14,22 +14,10 @@ namespace Microsoft.Graph.Beta.Models
 {
     public class MacOSCustomAppConfiguration : global::Microsoft.Graph.Beta.Models.DeviceConfiguration, IParsable
     {
-        public string BundleId
-        {
-            get { return BackingStore.Get<string>("bundleId"); }
-            set { BackingStore.Set("bundleId", value); }
-        }
-
         public byte[] ConfigurationXml
         {
             get { return BackingStore.Get<byte[]>("configurationXml"); }
             set { BackingStore.Set("configurationXml", value); }
-        }
-
-        public string FileName
-        {
-            get { return BackingStore.Get<string>("fileName"); }
-            set { BackingStore.Set("fileName", value); }
         }
 
         public MacOSCustomAppConfiguration() : base()
@@ -47,9 +35,7 @@ namespace Microsoft.Graph.Beta.Models
         {
             return new Dictionary<string, Action<IParseNode>>(base.GetFieldDeserializers())
             {
-                { "bundleId", n => { BundleId = n.GetStringValue(); } },
                 { "configurationXml", n => { ConfigurationXml = n.GetByteArrayValue(); } },
-                { "fileName", n => { FileName = n.GetStringValue(); } },
             };
         }
 
@@ -57,9 +43,7 @@ namespace Microsoft.Graph.Beta.Models
         {
             _ = writer ?? throw new ArgumentNullException(nameof(writer));
             base.Serialize(writer);
-            writer.WriteStringValue("bundleId", BundleId);
             writer.WriteByteArrayValue("configurationXml", ConfigurationXml);
-            writer.WriteStringValue("fileName", FileName);
         }
     }
 }

@@ -46,18 +46,6 @@ namespace Microsoft.Graph.Beta.Models
             set { BackingStore.Set("hint", value); }
         }
 
-        public Guid? KeyId
-        {
-            get { return BackingStore.Get<Guid?>("keyId"); }
-            set { BackingStore.Set("keyId", value); }
-        }
-
-        public DateTimeOffset? StartDateTime
-        {
-            get { return BackingStore.Get<DateTimeOffset?>("startDateTime"); }
-            set { BackingStore.Set("startDateTime", value); }
-        }
-
         public PasswordCredential()
         {
             BackingStore = BackingStoreFactorySingleton.Instance.CreateBackingStore();
@@ -79,8 +67,6 @@ namespace Microsoft.Graph.Beta.Models
                 { "displayName", n => { DisplayName = n.GetStringValue(); } },
                 { "endDateTime", n => { EndDateTime = n.GetDateTimeOffsetValue(); } },
                 { "hint", n => { Hint = n.GetStringValue(); } },
-                { "keyId", n => { KeyId = n.GetGuidValue(); } },
-                { "startDateTime", n => { StartDateTime = n.GetDateTimeOffsetValue(); } },
             };
         }
 
@@ -91,8 +77,6 @@ namespace Microsoft.Graph.Beta.Models
             writer.WriteStringValue("displayName", DisplayName);
             writer.WriteDateTimeOffsetValue("endDateTime", EndDateTime);
             writer.WriteStringValue("hint", Hint);
-            writer.WriteGuidValue("keyId", KeyId);
-            writer.WriteDateTimeOffsetValue("startDateTime", StartDateTime);
             writer.WriteAdditionalData(AdditionalData);
         }
     }

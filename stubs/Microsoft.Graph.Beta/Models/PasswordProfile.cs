@@ -34,12 +34,6 @@ namespace Microsoft.Graph.Beta.Models
             set { BackingStore.Set("forceChangePasswordNextSignIn", value); }
         }
 
-        public bool? ForceChangePasswordNextSignInWithMfa
-        {
-            get { return BackingStore.Get<bool?>("forceChangePasswordNextSignInWithMfa"); }
-            set { BackingStore.Set("forceChangePasswordNextSignInWithMfa", value); }
-        }
-
         public string Password
         {
             get { return BackingStore.Get<string>("password"); }
@@ -65,7 +59,6 @@ namespace Microsoft.Graph.Beta.Models
             {
                 { "@odata.type", n => { OdataType = n.GetStringValue(); } },
                 { "forceChangePasswordNextSignIn", n => { ForceChangePasswordNextSignIn = n.GetBoolValue(); } },
-                { "forceChangePasswordNextSignInWithMfa", n => { ForceChangePasswordNextSignInWithMfa = n.GetBoolValue(); } },
                 { "password", n => { Password = n.GetStringValue(); } },
             };
         }
@@ -75,7 +68,6 @@ namespace Microsoft.Graph.Beta.Models
             _ = writer ?? throw new ArgumentNullException(nameof(writer));
             writer.WriteStringValue("@odata.type", OdataType);
             writer.WriteBoolValue("forceChangePasswordNextSignIn", ForceChangePasswordNextSignIn);
-            writer.WriteBoolValue("forceChangePasswordNextSignInWithMfa", ForceChangePasswordNextSignInWithMfa);
             writer.WriteStringValue("password", Password);
             writer.WriteAdditionalData(AdditionalData);
         }

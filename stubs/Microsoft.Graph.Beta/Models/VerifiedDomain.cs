@@ -28,12 +28,6 @@ namespace Microsoft.Graph.Beta.Models
             set { BackingStore.Set("@odata.type", value); }
         }
 
-        public string Capabilities
-        {
-            get { return BackingStore.Get<string>("capabilities"); }
-            set { BackingStore.Set("capabilities", value); }
-        }
-
         public bool? IsDefault
         {
             get { return BackingStore.Get<bool?>("isDefault"); }
@@ -76,7 +70,6 @@ namespace Microsoft.Graph.Beta.Models
             return new Dictionary<string, Action<IParseNode>>
             {
                 { "@odata.type", n => { OdataType = n.GetStringValue(); } },
-                { "capabilities", n => { Capabilities = n.GetStringValue(); } },
                 { "isDefault", n => { IsDefault = n.GetBoolValue(); } },
                 { "isInitial", n => { IsInitial = n.GetBoolValue(); } },
                 { "name", n => { Name = n.GetStringValue(); } },
@@ -88,7 +81,6 @@ namespace Microsoft.Graph.Beta.Models
         {
             _ = writer ?? throw new ArgumentNullException(nameof(writer));
             writer.WriteStringValue("@odata.type", OdataType);
-            writer.WriteStringValue("capabilities", Capabilities);
             writer.WriteBoolValue("isDefault", IsDefault);
             writer.WriteBoolValue("isInitial", IsInitial);
             writer.WriteStringValue("name", Name);

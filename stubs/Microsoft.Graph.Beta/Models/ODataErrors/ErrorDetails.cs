@@ -34,12 +34,6 @@ namespace Microsoft.Graph.Beta.Models.ODataErrors
             set { BackingStore.Set("message", value); }
         }
 
-        public string Target
-        {
-            get { return BackingStore.Get<string>("target"); }
-            set { BackingStore.Set("target", value); }
-        }
-
         public ErrorDetails()
         {
             BackingStore = BackingStoreFactorySingleton.Instance.CreateBackingStore();
@@ -58,7 +52,6 @@ namespace Microsoft.Graph.Beta.Models.ODataErrors
             {
                 { "code", n => { Code = n.GetStringValue(); } },
                 { "message", n => { Message = n.GetStringValue(); } },
-                { "target", n => { Target = n.GetStringValue(); } },
             };
         }
 
@@ -67,7 +60,6 @@ namespace Microsoft.Graph.Beta.Models.ODataErrors
             _ = writer ?? throw new ArgumentNullException(nameof(writer));
             writer.WriteStringValue("code", Code);
             writer.WriteStringValue("message", Message);
-            writer.WriteStringValue("target", Target);
             writer.WriteAdditionalData(AdditionalData);
         }
     }

@@ -1,6 +1,6 @@
 // A replacement of the beta Microsoft Graph client (Microsoft.Graph.Beta), written for this project;
 // it holds only the members that the suite calls.
-// What it is: the "error" object of a Microsoft Graph error answer (code, message, target, details).
+// What it is: the "error" object of a Microsoft Graph error answer (code, message, details).
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -17,8 +17,6 @@ namespace Microsoft.Graph.Beta.Models.ODataErrors
         public List<ErrorDetails> Details { get; set; }
 
         public string Message { get; set; }
-
-        public string Target { get; set; }
 
         public MainError()
         {
@@ -38,7 +36,6 @@ namespace Microsoft.Graph.Beta.Models.ODataErrors
                 { "code", n => { Code = n.GetStringValue(); } },
                 { "details", n => { Details = n.GetCollectionOfObjectValues<ErrorDetails>(ErrorDetails.CreateFromDiscriminatorValue)?.ToList(); } },
                 { "message", n => { Message = n.GetStringValue(); } },
-                { "target", n => { Target = n.GetStringValue(); } },
             };
         }
 
@@ -48,7 +45,6 @@ namespace Microsoft.Graph.Beta.Models.ODataErrors
             writer.WriteStringValue("code", Code);
             writer.WriteCollectionOfObjectValues<ErrorDetails>("details", Details);
             writer.WriteStringValue("message", Message);
-            writer.WriteStringValue("target", Target);
             writer.WriteAdditionalData(AdditionalData);
         }
     }

@@ -35,14 +35,15 @@ namespace Microsoft.Graph.Beta.DeviceManagement.DeviceConfigurations.Item
             return requestInfo;
         }
 
-        public async Task<global::Microsoft.Graph.Beta.Models.DeviceConfiguration> PatchAsync(global::Microsoft.Graph.Beta.Models.DeviceConfiguration body, Action<RequestConfiguration<DefaultQueryParameters>> requestConfiguration = default, CancellationToken cancellationToken = default)
+        // The suite passes this call's cancellation token by the name "token".
+        public async Task<global::Microsoft.Graph.Beta.Models.DeviceConfiguration> PatchAsync(global::Microsoft.Graph.Beta.Models.DeviceConfiguration body, Action<RequestConfiguration<DefaultQueryParameters>> requestConfiguration = default, CancellationToken token = default)
         {
             _ = body ?? throw new ArgumentNullException(nameof(body));
             var requestInfo = new RequestInformation(Method.PATCH, UrlTemplate, PathParameters);
             requestInfo.Configure(requestConfiguration);
             requestInfo.Headers.TryAdd("Accept", "application/json");
             requestInfo.SetContentFromParsable(RequestAdapter, "application/json", body);
-            return await RequestAdapter.SendAsync<global::Microsoft.Graph.Beta.Models.DeviceConfiguration>(requestInfo, global::Microsoft.Graph.Beta.Models.DeviceConfiguration.CreateFromDiscriminatorValue, global::Microsoft.Graph.Beta.Models.ODataErrors.ODataError.ErrorMapping(), cancellationToken).ConfigureAwait(false);
+            return await RequestAdapter.SendAsync<global::Microsoft.Graph.Beta.Models.DeviceConfiguration>(requestInfo, global::Microsoft.Graph.Beta.Models.DeviceConfiguration.CreateFromDiscriminatorValue, global::Microsoft.Graph.Beta.Models.ODataErrors.ODataError.ErrorMapping(), token).ConfigureAwait(false);
         }
 
         public class DeviceConfigurationItemRequestBuilderGetQueryParameters
