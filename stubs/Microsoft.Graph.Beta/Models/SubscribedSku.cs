@@ -3,10 +3,7 @@
 // What it is: the Microsoft Graph resource #microsoft.graph.subscribedSku; IParsable, serialized and deserialized by Kiota under its Microsoft Graph JSON names.
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
-using Microsoft.Kiota.Abstractions;
-using Microsoft.Kiota.Abstractions.Extensions;
 using Microsoft.Kiota.Abstractions.Serialization;
 using Microsoft.Kiota.Abstractions.Store;
 
