@@ -13,11 +13,11 @@ namespace Microsoft.Graph.Beta.DeviceManagement.GroupPolicyCategories
 {
     public class GroupPolicyCategoriesRequestBuilder : BaseRequestBuilder
     {
-        public GroupPolicyCategoriesRequestBuilder(Dictionary<string, object> pathParameters, IRequestAdapter requestAdapter) : base(requestAdapter, "{+baseurl}/deviceManagement/groupPolicyCategories{?%24count,%24expand,%24filter,%24orderby,%24search,%24select,%24skip,%24top}", pathParameters)
+        public GroupPolicyCategoriesRequestBuilder(Dictionary<string, object> pathParameters, IRequestAdapter requestAdapter) : base(requestAdapter, "{+baseurl}/deviceManagement/groupPolicyCategories{?%24count,%24expand,%24filter,%24select,%24top}", pathParameters)
         {
         }
 
-        public GroupPolicyCategoriesRequestBuilder(string rawUrl, IRequestAdapter requestAdapter) : base(requestAdapter, "{+baseurl}/deviceManagement/groupPolicyCategories{?%24count,%24expand,%24filter,%24orderby,%24search,%24select,%24skip,%24top}", rawUrl)
+        public GroupPolicyCategoriesRequestBuilder(string rawUrl, IRequestAdapter requestAdapter) : base(requestAdapter, "{+baseurl}/deviceManagement/groupPolicyCategories{?%24count,%24expand,%24filter,%24select,%24top}", rawUrl)
         {
         }
 
@@ -46,17 +46,8 @@ namespace Microsoft.Graph.Beta.DeviceManagement.GroupPolicyCategories
             [QueryParameter("%24filter")]
             public string Filter { get; set; }
 
-            [QueryParameter("%24orderby")]
-            public string[] Orderby { get; set; }
-
-            [QueryParameter("%24search")]
-            public string Search { get; set; }
-
             [QueryParameter("%24select")]
             public string[] Select { get; set; }
-
-            [QueryParameter("%24skip")]
-            public int? Skip { get; set; }
 
             [QueryParameter("%24top")]
             public int? Top { get; set; }

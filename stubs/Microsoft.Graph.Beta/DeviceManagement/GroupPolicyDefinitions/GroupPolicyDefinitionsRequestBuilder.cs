@@ -23,18 +23,12 @@ namespace Microsoft.Graph.Beta.DeviceManagement.GroupPolicyDefinitions
             }
         }
 
-        public GroupPolicyDefinitionsRequestBuilder(Dictionary<string, object> pathParameters, IRequestAdapter requestAdapter) : base(requestAdapter, "{+baseurl}/deviceManagement/groupPolicyDefinitions{?%24count,%24expand,%24filter,%24orderby,%24search,%24select,%24skip,%24top}", pathParameters)
+        public GroupPolicyDefinitionsRequestBuilder(Dictionary<string, object> pathParameters, IRequestAdapter requestAdapter) : base(requestAdapter, "{+baseurl}/deviceManagement/groupPolicyDefinitions{?%24count,%24expand,%24filter,%24select,%24top}", pathParameters)
         {
         }
 
-        public GroupPolicyDefinitionsRequestBuilder(string rawUrl, IRequestAdapter requestAdapter) : base(requestAdapter, "{+baseurl}/deviceManagement/groupPolicyDefinitions{?%24count,%24expand,%24filter,%24orderby,%24search,%24select,%24skip,%24top}", rawUrl)
+        public GroupPolicyDefinitionsRequestBuilder(string rawUrl, IRequestAdapter requestAdapter) : base(requestAdapter, "{+baseurl}/deviceManagement/groupPolicyDefinitions{?%24count,%24expand,%24filter,%24select,%24top}", rawUrl)
         {
-        }
-
-        public async Task<global::Microsoft.Graph.Beta.Models.GroupPolicyDefinitionCollectionResponse> GetAsync(Action<RequestConfiguration<GroupPolicyDefinitionsRequestBuilder.GroupPolicyDefinitionsRequestBuilderGetQueryParameters>> requestConfiguration = default, CancellationToken cancellationToken = default)
-        {
-            var requestInfo = ToGetRequestInformation(requestConfiguration);
-            return await RequestAdapter.SendAsync<global::Microsoft.Graph.Beta.Models.GroupPolicyDefinitionCollectionResponse>(requestInfo, global::Microsoft.Graph.Beta.Models.GroupPolicyDefinitionCollectionResponse.CreateFromDiscriminatorValue, global::Microsoft.Graph.Beta.Models.ODataErrors.ODataError.ErrorMapping(), cancellationToken).ConfigureAwait(false);
         }
 
         public RequestInformation ToGetRequestInformation(Action<RequestConfiguration<GroupPolicyDefinitionsRequestBuilder.GroupPolicyDefinitionsRequestBuilderGetQueryParameters>> requestConfiguration = default)
@@ -56,17 +50,8 @@ namespace Microsoft.Graph.Beta.DeviceManagement.GroupPolicyDefinitions
             [QueryParameter("%24filter")]
             public string Filter { get; set; }
 
-            [QueryParameter("%24orderby")]
-            public string[] Orderby { get; set; }
-
-            [QueryParameter("%24search")]
-            public string Search { get; set; }
-
             [QueryParameter("%24select")]
             public string[] Select { get; set; }
-
-            [QueryParameter("%24skip")]
-            public int? Skip { get; set; }
 
             [QueryParameter("%24top")]
             public int? Top { get; set; }

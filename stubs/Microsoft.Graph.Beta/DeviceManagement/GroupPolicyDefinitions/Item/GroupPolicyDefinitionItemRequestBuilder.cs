@@ -23,12 +23,6 @@ namespace Microsoft.Graph.Beta.DeviceManagement.GroupPolicyDefinitions.Item
         {
         }
 
-        public async Task<global::Microsoft.Graph.Beta.Models.GroupPolicyDefinition> GetAsync(Action<RequestConfiguration<GroupPolicyDefinitionItemRequestBuilder.GroupPolicyDefinitionItemRequestBuilderGetQueryParameters>> requestConfiguration = default, CancellationToken cancellationToken = default)
-        {
-            var requestInfo = ToGetRequestInformation(requestConfiguration);
-            return await RequestAdapter.SendAsync<global::Microsoft.Graph.Beta.Models.GroupPolicyDefinition>(requestInfo, global::Microsoft.Graph.Beta.Models.GroupPolicyDefinition.CreateFromDiscriminatorValue, global::Microsoft.Graph.Beta.Models.ODataErrors.ODataError.ErrorMapping(), cancellationToken).ConfigureAwait(false);
-        }
-
         public RequestInformation ToGetRequestInformation(Action<RequestConfiguration<GroupPolicyDefinitionItemRequestBuilder.GroupPolicyDefinitionItemRequestBuilderGetQueryParameters>> requestConfiguration = default)
         {
             var requestInfo = new RequestInformation(Method.GET, UrlTemplate, PathParameters);

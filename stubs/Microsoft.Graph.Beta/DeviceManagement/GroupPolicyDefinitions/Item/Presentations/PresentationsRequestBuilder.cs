@@ -13,18 +13,12 @@ namespace Microsoft.Graph.Beta.DeviceManagement.GroupPolicyDefinitions.Item.Pres
 {
     public class PresentationsRequestBuilder : BaseRequestBuilder
     {
-        public PresentationsRequestBuilder(Dictionary<string, object> pathParameters, IRequestAdapter requestAdapter) : base(requestAdapter, "{+baseurl}/deviceManagement/groupPolicyDefinitions/{groupPolicyDefinition%2Did}/presentations{?%24count,%24expand,%24filter,%24orderby,%24search,%24select,%24skip,%24top}", pathParameters)
+        public PresentationsRequestBuilder(Dictionary<string, object> pathParameters, IRequestAdapter requestAdapter) : base(requestAdapter, "{+baseurl}/deviceManagement/groupPolicyDefinitions/{groupPolicyDefinition%2Did}/presentations{?%24count,%24expand,%24filter,%24select,%24top}", pathParameters)
         {
         }
 
-        public PresentationsRequestBuilder(string rawUrl, IRequestAdapter requestAdapter) : base(requestAdapter, "{+baseurl}/deviceManagement/groupPolicyDefinitions/{groupPolicyDefinition%2Did}/presentations{?%24count,%24expand,%24filter,%24orderby,%24search,%24select,%24skip,%24top}", rawUrl)
+        public PresentationsRequestBuilder(string rawUrl, IRequestAdapter requestAdapter) : base(requestAdapter, "{+baseurl}/deviceManagement/groupPolicyDefinitions/{groupPolicyDefinition%2Did}/presentations{?%24count,%24expand,%24filter,%24select,%24top}", rawUrl)
         {
-        }
-
-        public async Task<global::Microsoft.Graph.Beta.Models.GroupPolicyPresentationCollectionResponse> GetAsync(Action<RequestConfiguration<PresentationsRequestBuilder.PresentationsRequestBuilderGetQueryParameters>> requestConfiguration = default, CancellationToken cancellationToken = default)
-        {
-            var requestInfo = ToGetRequestInformation(requestConfiguration);
-            return await RequestAdapter.SendAsync<global::Microsoft.Graph.Beta.Models.GroupPolicyPresentationCollectionResponse>(requestInfo, global::Microsoft.Graph.Beta.Models.GroupPolicyPresentationCollectionResponse.CreateFromDiscriminatorValue, global::Microsoft.Graph.Beta.Models.ODataErrors.ODataError.ErrorMapping(), cancellationToken).ConfigureAwait(false);
         }
 
         public RequestInformation ToGetRequestInformation(Action<RequestConfiguration<PresentationsRequestBuilder.PresentationsRequestBuilderGetQueryParameters>> requestConfiguration = default)
@@ -46,17 +40,8 @@ namespace Microsoft.Graph.Beta.DeviceManagement.GroupPolicyDefinitions.Item.Pres
             [QueryParameter("%24filter")]
             public string Filter { get; set; }
 
-            [QueryParameter("%24orderby")]
-            public string[] Orderby { get; set; }
-
-            [QueryParameter("%24search")]
-            public string Search { get; set; }
-
             [QueryParameter("%24select")]
             public string[] Select { get; set; }
-
-            [QueryParameter("%24skip")]
-            public int? Skip { get; set; }
 
             [QueryParameter("%24top")]
             public int? Top { get; set; }

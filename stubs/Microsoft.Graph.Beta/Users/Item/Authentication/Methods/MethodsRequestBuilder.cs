@@ -13,11 +13,11 @@ namespace Microsoft.Graph.Beta.Users.Item.Authentication.Methods
 {
     public class MethodsRequestBuilder : BaseRequestBuilder
     {
-        public MethodsRequestBuilder(Dictionary<string, object> pathParameters, IRequestAdapter requestAdapter) : base(requestAdapter, "{+baseurl}/users/{user%2Did}/authentication/methods{?%24count,%24expand,%24filter,%24orderby,%24search,%24select,%24skip,%24top}", pathParameters)
+        public MethodsRequestBuilder(Dictionary<string, object> pathParameters, IRequestAdapter requestAdapter) : base(requestAdapter, "{+baseurl}/users/{user%2Did}/authentication/methods{?%24count,%24expand,%24filter,%24select,%24top}", pathParameters)
         {
         }
 
-        public MethodsRequestBuilder(string rawUrl, IRequestAdapter requestAdapter) : base(requestAdapter, "{+baseurl}/users/{user%2Did}/authentication/methods{?%24count,%24expand,%24filter,%24orderby,%24search,%24select,%24skip,%24top}", rawUrl)
+        public MethodsRequestBuilder(string rawUrl, IRequestAdapter requestAdapter) : base(requestAdapter, "{+baseurl}/users/{user%2Did}/authentication/methods{?%24count,%24expand,%24filter,%24select,%24top}", rawUrl)
         {
         }
 
@@ -46,17 +46,8 @@ namespace Microsoft.Graph.Beta.Users.Item.Authentication.Methods
             [QueryParameter("%24filter")]
             public string Filter { get; set; }
 
-            [QueryParameter("%24orderby")]
-            public string[] Orderby { get; set; }
-
-            [QueryParameter("%24search")]
-            public string Search { get; set; }
-
             [QueryParameter("%24select")]
             public string[] Select { get; set; }
-
-            [QueryParameter("%24skip")]
-            public int? Skip { get; set; }
 
             [QueryParameter("%24top")]
             public int? Top { get; set; }

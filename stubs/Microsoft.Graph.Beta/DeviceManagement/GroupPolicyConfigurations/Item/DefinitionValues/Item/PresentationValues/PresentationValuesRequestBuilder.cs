@@ -13,18 +13,12 @@ namespace Microsoft.Graph.Beta.DeviceManagement.GroupPolicyConfigurations.Item.D
 {
     public class PresentationValuesRequestBuilder : BaseRequestBuilder
     {
-        public PresentationValuesRequestBuilder(Dictionary<string, object> pathParameters, IRequestAdapter requestAdapter) : base(requestAdapter, "{+baseurl}/deviceManagement/groupPolicyConfigurations/{groupPolicyConfiguration%2Did}/definitionValues/{groupPolicyDefinitionValue%2Did}/presentationValues{?%24count,%24expand,%24filter,%24orderby,%24search,%24select,%24skip,%24top}", pathParameters)
+        public PresentationValuesRequestBuilder(Dictionary<string, object> pathParameters, IRequestAdapter requestAdapter) : base(requestAdapter, "{+baseurl}/deviceManagement/groupPolicyConfigurations/{groupPolicyConfiguration%2Did}/definitionValues/{groupPolicyDefinitionValue%2Did}/presentationValues{?%24count,%24expand,%24filter,%24select,%24top}", pathParameters)
         {
         }
 
-        public PresentationValuesRequestBuilder(string rawUrl, IRequestAdapter requestAdapter) : base(requestAdapter, "{+baseurl}/deviceManagement/groupPolicyConfigurations/{groupPolicyConfiguration%2Did}/definitionValues/{groupPolicyDefinitionValue%2Did}/presentationValues{?%24count,%24expand,%24filter,%24orderby,%24search,%24select,%24skip,%24top}", rawUrl)
+        public PresentationValuesRequestBuilder(string rawUrl, IRequestAdapter requestAdapter) : base(requestAdapter, "{+baseurl}/deviceManagement/groupPolicyConfigurations/{groupPolicyConfiguration%2Did}/definitionValues/{groupPolicyDefinitionValue%2Did}/presentationValues{?%24count,%24expand,%24filter,%24select,%24top}", rawUrl)
         {
-        }
-
-        public async Task<global::Microsoft.Graph.Beta.Models.GroupPolicyPresentationValueCollectionResponse> GetAsync(Action<RequestConfiguration<PresentationValuesRequestBuilder.PresentationValuesRequestBuilderGetQueryParameters>> requestConfiguration = default, CancellationToken cancellationToken = default)
-        {
-            var requestInfo = ToGetRequestInformation(requestConfiguration);
-            return await RequestAdapter.SendAsync<global::Microsoft.Graph.Beta.Models.GroupPolicyPresentationValueCollectionResponse>(requestInfo, global::Microsoft.Graph.Beta.Models.GroupPolicyPresentationValueCollectionResponse.CreateFromDiscriminatorValue, global::Microsoft.Graph.Beta.Models.ODataErrors.ODataError.ErrorMapping(), cancellationToken).ConfigureAwait(false);
         }
 
         public RequestInformation ToGetRequestInformation(Action<RequestConfiguration<PresentationValuesRequestBuilder.PresentationValuesRequestBuilderGetQueryParameters>> requestConfiguration = default)
@@ -46,17 +40,8 @@ namespace Microsoft.Graph.Beta.DeviceManagement.GroupPolicyConfigurations.Item.D
             [QueryParameter("%24filter")]
             public string Filter { get; set; }
 
-            [QueryParameter("%24orderby")]
-            public string[] Orderby { get; set; }
-
-            [QueryParameter("%24search")]
-            public string Search { get; set; }
-
             [QueryParameter("%24select")]
             public string[] Select { get; set; }
-
-            [QueryParameter("%24skip")]
-            public int? Skip { get; set; }
 
             [QueryParameter("%24top")]
             public int? Top { get; set; }
