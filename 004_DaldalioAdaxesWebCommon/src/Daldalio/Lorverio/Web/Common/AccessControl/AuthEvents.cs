@@ -1,8 +1,8 @@
 using System;
 
-using Daldalio.Lorverio.Adsi;
+using Daldalio.Adaxes.Adsi;
 
-namespace Daldalio.Lorverio.Web.Common.AccessControl
+namespace Daldalio.Adaxes.Web.Common.AccessControl
 {
     /// <inheritdoc />
     public class AuthEvents : IAuthEvents

@@ -1,25 +1,25 @@
 using System;
 using System.Collections.Generic;
 using System.Runtime.InteropServices;
-using Daldalio.Lorverio.Adsi;
-using Daldalio.Lorverio.Interop;
-using Daldalio.Lorverio.Interop.Adsi;
-using Daldalio.Lorverio.Interop.Adsi.AccessControl;
-using Daldalio.Lorverio.Interop.Adsi.Exchange;
-using Daldalio.Lorverio.Interop.Adsi.ListItems;
-using Daldalio.Lorverio.Interop.Adsi.Utils;
-using Daldalio.Lorverio.Interop.Common;
-using Daldalio.Lorverio.Utils;
-using Daldalio.Lorverio.Web.Common.AccessControl;
-using Daldalio.Lorverio.Web.Common.BinaryAttributes;
-using Daldalio.Lorverio.Web.Common.Core.ListItems;
-using Daldalio.Lorverio.Web.Common.Directory.Exchange;
-using Daldalio.Lorverio.Web.Common.Directory.ListItems;
-using Daldalio.Lorverio.Web.Common.Directory.Search;
-using Daldalio.Lorverio.Web.Common.Interop;
-using Daldalio.Lorverio.Web.Common.Schema;
+using Daldalio.Adaxes.Adsi;
+using Daldalio.Adaxes.Interop;
+using Daldalio.Adaxes.Interop.Adsi;
+using Daldalio.Adaxes.Interop.Adsi.AccessControl;
+using Daldalio.Adaxes.Interop.Adsi.Exchange;
+using Daldalio.Adaxes.Interop.Adsi.ListItems;
+using Daldalio.Adaxes.Interop.Adsi.Utils;
+using Daldalio.Adaxes.Interop.Common;
+using Daldalio.Adaxes.Utils;
+using Daldalio.Adaxes.Web.Common.AccessControl;
+using Daldalio.Adaxes.Web.Common.BinaryAttributes;
+using Daldalio.Adaxes.Web.Common.Core.ListItems;
+using Daldalio.Adaxes.Web.Common.Directory.Exchange;
+using Daldalio.Adaxes.Web.Common.Directory.ListItems;
+using Daldalio.Adaxes.Web.Common.Directory.Search;
+using Daldalio.Adaxes.Web.Common.Interop;
+using Daldalio.Adaxes.Web.Common.Schema;
 
-namespace Daldalio.Lorverio.Web.Common.Directory
+namespace Daldalio.Adaxes.Web.Common.Directory
 {
 	public class AdmRootDseWrapper : AdmTopWrapper, IAdmRootDseWrapper
 	{

@@ -1,17 +1,17 @@
-namespace Daldalio.Lorverio.Web.Common.Reports {
+namespace Daldalio.Adaxes.Web.Common.Reports {
 	using System;
 	using System.Collections.Generic;
 	using System.Text;
 	using System.Threading.Tasks;
-	using Daldalio.Lorverio.Adsi;
-	using Daldalio.Lorverio.Interop.Adsi;
-	using Daldalio.Lorverio.Interop.Adsi.Reports;
-	using Daldalio.Lorverio.Interop.Adsi.Reports.Document;
-	using Daldalio.Lorverio.Ldap;
-	using Daldalio.Lorverio.Utils;
-	using Daldalio.Lorverio.Web.Common.Directory;
-	using Daldalio.Lorverio.Web.Common.Directory.Search;
-	using Daldalio.Lorverio.Web.Common.Reports.Documents;
+	using Daldalio.Adaxes.Adsi;
+	using Daldalio.Adaxes.Interop.Adsi;
+	using Daldalio.Adaxes.Interop.Adsi.Reports;
+	using Daldalio.Adaxes.Interop.Adsi.Reports.Document;
+	using Daldalio.Adaxes.Ldap;
+	using Daldalio.Adaxes.Utils;
+	using Daldalio.Adaxes.Web.Common.Directory;
+	using Daldalio.Adaxes.Web.Common.Directory.Search;
+	using Daldalio.Adaxes.Web.Common.Reports.Documents;
 
 	public class AdmReportsRootContainerWrapper
 		: AdmTopWrapper, IReportDocumentFactory, IReportQueries, IReportOverviewQueries, IReportScheduledTaskQueries,

@@ -1,8 +1,8 @@
-using Daldalio.Lorverio.Interop.Adsi.Reports.Schedule;
-using Daldalio.Lorverio.Web.Common.Core.ListView;
-using Daldalio.Lorverio.Web.Common.Reports;
-using Daldalio.Lorverio.Web.Common.Reports.Documents;
-namespace Daldalio.Lorverio.Web.Common.ScheduledReports
+using Daldalio.Adaxes.Interop.Adsi.Reports.Schedule;
+using Daldalio.Adaxes.Web.Common.Core.ListView;
+using Daldalio.Adaxes.Web.Common.Reports;
+using Daldalio.Adaxes.Web.Common.Reports.Documents;
+namespace Daldalio.Adaxes.Web.Common.ScheduledReports
 {
 	/// <summary>
 	/// Immutable set of delivery settings for one scheduled report; every value is fixed by the

@@ -1,7 +1,7 @@
 using Newtonsoft.Json;
-using Daldalio.Lorverio.Interop.Adsi.ScheduledTasks;
-using Daldalio.Lorverio.Utils;
-namespace Daldalio.Lorverio.Web.Common.ScheduledReports
+using Daldalio.Adaxes.Interop.Adsi.ScheduledTasks;
+using Daldalio.Adaxes.Utils;
+namespace Daldalio.Adaxes.Web.Common.ScheduledReports
 {
 	/// <summary>
 	/// Read-only description of a scheduled task; id and display name are guaranteed non-empty

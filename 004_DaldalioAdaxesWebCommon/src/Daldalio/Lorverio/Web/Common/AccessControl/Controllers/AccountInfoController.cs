@@ -3,26 +3,26 @@ using System.Globalization;
 using System.Threading.Tasks;
 using System.Web.Http;
 
-using Daldalio.Lorverio.Adsi.Exceptions;
-using Daldalio.Lorverio.Web.Common.AccessControl.Http;
-using Daldalio.Lorverio.Web.Core.AccessControl;
-using Daldalio.Lorverio.Web.Core.AccessControl.Http;
-using Daldalio.Lorverio.Web.Core.Common;
-using Daldalio.Lorverio.Web.Core.Common.Dto;
-using Daldalio.Lorverio.Web.Core.Directory;
-using Daldalio.Lorverio.Web.Core.Localization;
-using Daldalio.Lorverio.Models;
-using Daldalio.Lorverio.Models.WebApp.WebInterfaceConfiguration;
-using Daldalio.Lorverio.Models.Directory;
+using Daldalio.Adaxes.Adsi.Exceptions;
+using Daldalio.Adaxes.Web.Common.AccessControl.Http;
+using Daldalio.Adaxes.Web.Core.AccessControl;
+using Daldalio.Adaxes.Web.Core.AccessControl.Http;
+using Daldalio.Adaxes.Web.Core.Common;
+using Daldalio.Adaxes.Web.Core.Common.Dto;
+using Daldalio.Adaxes.Web.Core.Directory;
+using Daldalio.Adaxes.Web.Core.Localization;
+using Daldalio.Adaxes.Models;
+using Daldalio.Adaxes.Models.WebApp.WebInterfaceConfiguration;
+using Daldalio.Adaxes.Models.Directory;
 
-namespace Daldalio.Lorverio.Web.Common.AccessControl.Controllers
+namespace Daldalio.Adaxes.Web.Common.AccessControl.Controllers
 {
     /// <summary>
     /// Data returned to the browser about the signed-in user.
     /// </summary>
     public class AccountInfoData
     {
-        public Daldalio.Lorverio.Adsi.Sid ObjectSid { get; set; }
+        public Daldalio.Adaxes.Adsi.Sid ObjectSid { get; set; }
 
         public string ObjectDN { get; set; }
 

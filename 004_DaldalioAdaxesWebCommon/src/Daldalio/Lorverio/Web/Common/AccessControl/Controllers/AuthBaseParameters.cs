@@ -1,10 +1,10 @@
 using System.ComponentModel.DataAnnotations;
 
-using Daldalio.Lorverio.Utils;
-using Daldalio.Lorverio.Web.Common.Resources;
-using Daldalio.Lorverio.Web.Core.AccessControl;
+using Daldalio.Adaxes.Utils;
+using Daldalio.Adaxes.Web.Common.Resources;
+using Daldalio.Adaxes.Web.Core.AccessControl;
 
-namespace Daldalio.Lorverio.Web.Common.AccessControl.Controllers
+namespace Daldalio.Adaxes.Web.Common.AccessControl.Controllers
 {
     /// <summary>
     /// Base class for <see cref="AuthWindowsParameters"/> and <see cref="AuthCredentialsParameters"/>.

@@ -1,7 +1,7 @@
 using System;
 using System.Runtime.Serialization;
 
-namespace Daldalio.Lorverio.Web.Common.AccessControl.Errors
+namespace Daldalio.Adaxes.Web.Common.AccessControl.Errors
 {
     /// <summary>
     /// Generic refusal after sign-in checks; the client reads the "accessDenied" code.

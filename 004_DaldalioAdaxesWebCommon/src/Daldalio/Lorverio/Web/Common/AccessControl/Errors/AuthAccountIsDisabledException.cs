@@ -1,7 +1,7 @@
 using System;
 using System.Runtime.Serialization;
 
-namespace Daldalio.Lorverio.Web.Common.AccessControl.Errors
+namespace Daldalio.Adaxes.Web.Common.AccessControl.Errors
 {
     /// <summary>
     /// Sign-in failure for a disabled account; Code gives the client a stable identifier to branch

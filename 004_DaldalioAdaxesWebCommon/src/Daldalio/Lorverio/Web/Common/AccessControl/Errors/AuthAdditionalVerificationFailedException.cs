@@ -2,9 +2,9 @@ using System;
 using System.Runtime.Serialization;
 using System.Web.Http;
 
-using Daldalio.Lorverio.Web.Common.AccessControl.BruteForceProtection;
+using Daldalio.Adaxes.Web.Common.AccessControl.BruteForceProtection;
 
-namespace Daldalio.Lorverio.Web.Common.AccessControl.Errors
+namespace Daldalio.Adaxes.Web.Common.AccessControl.Errors
 {
     /// <summary>
     /// Carries the brute-force protection reason to the client alongside the

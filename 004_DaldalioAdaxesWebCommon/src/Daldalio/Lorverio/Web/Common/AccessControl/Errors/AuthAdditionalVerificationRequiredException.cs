@@ -2,7 +2,7 @@ using System;
 using System.Runtime.Serialization;
 using System.Web.Http;
 
-namespace Daldalio.Lorverio.Web.Common.AccessControl.Errors
+namespace Daldalio.Adaxes.Web.Common.AccessControl.Errors
 {
     /// <summary>
     /// Tells the client which extra checks to show before the next sign-in attempt.

@@ -1,7 +1,7 @@
 using System;
 using System.Runtime.Serialization;
 
-namespace Daldalio.Lorverio.Web.Common.AccessControl.Errors
+namespace Daldalio.Adaxes.Web.Common.AccessControl.Errors
 {
     /// <summary>
     /// Fallback sign-in failure with the "authFailed" code for cases no more specific exception

@@ -2,7 +2,7 @@ using System;
 using System.Runtime.Serialization;
 using System.Web.Http;
 
-namespace Daldalio.Lorverio.Web.Common.AccessControl.Errors
+namespace Daldalio.Adaxes.Web.Common.AccessControl.Errors
 {
     /// <summary>
     /// attemptsLeft is sent to the client; without the two-argument constructor it reports 0.

@@ -5,12 +5,12 @@ using System.Web.Http.Filters;
 using System.Net;
 using System.Net.Http;
 
-using Daldalio.Lorverio.Models.WebApp.WebInterfaceConfiguration;
-using Daldalio.Lorverio.Web.Core.LorverioConfiguration.WebInterface;
-using Daldalio.Lorverio.Web.Core.Common.Errors;
-using Daldalio.Lorverio.Web.Common.Resources;
+using Daldalio.Adaxes.Models.WebApp.WebInterfaceConfiguration;
+using Daldalio.Adaxes.Web.Core.AdaxesConfiguration.WebInterface;
+using Daldalio.Adaxes.Web.Core.Common.Errors;
+using Daldalio.Adaxes.Web.Common.Resources;
 
-namespace Daldalio.Lorverio.Web.Common.AccessControl.Http
+namespace Daldalio.Adaxes.Web.Common.AccessControl.Http
 {
     /// <summary>
     /// Provides procedures for restrict action execution by configuration type.

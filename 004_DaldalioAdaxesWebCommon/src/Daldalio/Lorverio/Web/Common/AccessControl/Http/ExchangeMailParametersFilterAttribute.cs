@@ -3,9 +3,9 @@ using System.Net.Http;
 using System.Web.Http.Controllers;
 using System.Web.Http.Filters;
 
-using Daldalio.Lorverio.Web.Core.Directory.Exchange.Dto.Properties;
+using Daldalio.Adaxes.Web.Core.Directory.Exchange.Dto.Properties;
 
-namespace Daldalio.Lorverio.Web.Common.AccessControl.Http
+namespace Daldalio.Adaxes.Web.Common.AccessControl.Http
 {
     /// <summary>
     /// Provides procedures for restore Exchange Mail modification parameters by cached key in case of stateless server.

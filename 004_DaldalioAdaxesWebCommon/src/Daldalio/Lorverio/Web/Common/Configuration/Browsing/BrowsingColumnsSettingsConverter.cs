@@ -1,17 +1,17 @@
-using Daldalio.Lorverio.Interop.Adsi;
-using Daldalio.Lorverio.Interop.Adsi.Management.WebUI;
-using Daldalio.Lorverio.Interop.Adsi.Management.WebUI.Base;
-using Daldalio.Lorverio.Interop.Adsi.Management.WebUI.Browsing;
-using Daldalio.Lorverio.Interop.Adsi.Utils;
-using Daldalio.Lorverio.Web.Common.Core.ListView;
-using Daldalio.Lorverio.Web.Common.Resources;
+using Daldalio.Adaxes.Interop.Adsi;
+using Daldalio.Adaxes.Interop.Adsi.Management.WebUI;
+using Daldalio.Adaxes.Interop.Adsi.Management.WebUI.Base;
+using Daldalio.Adaxes.Interop.Adsi.Management.WebUI.Browsing;
+using Daldalio.Adaxes.Interop.Adsi.Utils;
+using Daldalio.Adaxes.Web.Common.Core.ListView;
+using Daldalio.Adaxes.Web.Common.Resources;
 
 using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
 
-namespace Daldalio.Lorverio.Web.Common.Configuration.Browsing
+namespace Daldalio.Adaxes.Web.Common.Configuration.Browsing
 {
 	/// <summary>
 	/// Provides conversion of the Web UI columns settings.
@@ -259,7 +259,7 @@ namespace Daldalio.Lorverio.Web.Common.Configuration.Browsing
 				// layout.
 				throw new NotSupportedException(
 					string.Format(CultureInfo.CurrentCulture,
-						Strings.LorverioServiceNotSupportFeatureTemplate, Context.Service.DnsHostName));
+						Strings.AdaxesServiceNotSupportFeatureTemplate, Context.Service.DnsHostName));
 			}
 			else
 			{

@@ -1,9 +1,9 @@
-using Daldalio.Lorverio.Interop.Adsi.Management.WebUI.Conditions;
-using Daldalio.Lorverio.Web.Common.Utils.Json;
+using Daldalio.Adaxes.Interop.Adsi.Management.WebUI.Conditions;
+using Daldalio.Adaxes.Web.Common.Utils.Json;
 
 using System;
 
-namespace Daldalio.Lorverio.Web.Common.Configuration.Conditions
+namespace Daldalio.Adaxes.Web.Common.Configuration.Conditions
 {
 	/// <summary>
 	/// Provides converting of the specified <see cref="WebUISignInCondition"/> object from its json

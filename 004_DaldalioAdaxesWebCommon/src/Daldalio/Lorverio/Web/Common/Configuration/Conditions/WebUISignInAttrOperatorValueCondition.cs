@@ -1,9 +1,9 @@
-using Daldalio.Lorverio.Interop.Adsi;
-using Daldalio.Lorverio.Interop.Adsi.Management.WebUI.Conditions;
-using Daldalio.Lorverio.Web.Common.Directory;
+using Daldalio.Adaxes.Interop.Adsi;
+using Daldalio.Adaxes.Interop.Adsi.Management.WebUI.Conditions;
+using Daldalio.Adaxes.Web.Common.Directory;
 using System;
 
-namespace Daldalio.Lorverio.Web.Common.Configuration.Conditions
+namespace Daldalio.Adaxes.Web.Common.Configuration.Conditions
 {
 	/// <summary>
 	/// Specifies a self-service selection criteria based on naming the attribute, desired comparison operator

@@ -1,8 +1,8 @@
-using Daldalio.Lorverio.Interop.Adsi.BusinessRules;
-using Daldalio.Lorverio.Interop.Adsi.Management.WebUI.Conditions;
-using Daldalio.Lorverio.Web.Common.Directory;
+using Daldalio.Adaxes.Interop.Adsi.BusinessRules;
+using Daldalio.Adaxes.Interop.Adsi.Management.WebUI.Conditions;
+using Daldalio.Adaxes.Web.Common.Directory;
 
-namespace Daldalio.Lorverio.Web.Common.Configuration.Conditions
+namespace Daldalio.Adaxes.Web.Common.Configuration.Conditions
 {
 	/// <summary>
 	/// Represents self-service selection criteria based on determining whether the user in question is in a joined container.

@@ -1,6 +1,6 @@
-using Daldalio.Lorverio.Interop.Adsi.Management.WebUI.Conditions;
+using Daldalio.Adaxes.Interop.Adsi.Management.WebUI.Conditions;
 
-namespace Daldalio.Lorverio.Web.Common.Configuration.Conditions
+namespace Daldalio.Adaxes.Web.Common.Configuration.Conditions
 {
 	/// <summary>
 	/// Represents a WebUI sign-in selection condition of an unknown type.

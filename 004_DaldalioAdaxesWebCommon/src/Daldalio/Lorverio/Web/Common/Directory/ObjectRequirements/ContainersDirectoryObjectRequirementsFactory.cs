@@ -1,18 +1,18 @@
 using System;
 using System.Linq;
 
-using Daldalio.Lorverio.Directory.Criteria;
-using Daldalio.Lorverio.Utils;
-using Daldalio.Lorverio.Web.Common.Configuration;
-using Daldalio.Lorverio.Web.Core.Directory.ObjectRequirements;
-using Daldalio.Lorverio.Web.Core.Directory.ObjectRequirements.Api;
-using Daldalio.Lorverio.Web.Core.Directory.Schema;
-using Daldalio.Lorverio.Web.Core.Directory.Search;
-using Daldalio.Lorverio.Web.Core.Utils;
-using Daldalio.Lorverio.Web.Core.Utils.DI;
-using Daldalio.Lorverio.Models.Directory;
+using Daldalio.Adaxes.Directory.Criteria;
+using Daldalio.Adaxes.Utils;
+using Daldalio.Adaxes.Web.Common.Configuration;
+using Daldalio.Adaxes.Web.Core.Directory.ObjectRequirements;
+using Daldalio.Adaxes.Web.Core.Directory.ObjectRequirements.Api;
+using Daldalio.Adaxes.Web.Core.Directory.Schema;
+using Daldalio.Adaxes.Web.Core.Directory.Search;
+using Daldalio.Adaxes.Web.Core.Utils;
+using Daldalio.Adaxes.Web.Core.Utils.DI;
+using Daldalio.Adaxes.Models.Directory;
 
-namespace Daldalio.Lorverio.Web.Common.Directory.ObjectRequirements
+namespace Daldalio.Adaxes.Web.Common.Directory.ObjectRequirements
 {
     /// <summary>
     /// Provides requirements for directory objects of type "container".
@@ -87,9 +87,9 @@ namespace Daldalio.Lorverio.Web.Common.Directory.ObjectRequirements
             // "container", and "container" alone.
             var containerObjectTypes = configUtils.GetContainerObjectTypes();
 
-            var onlyContainersCriteria = new Daldalio.Lorverio.Directory.Criteria.Criteria().AddTypes(containerObjectTypes);
+            var onlyContainersCriteria = new Daldalio.Adaxes.Directory.Criteria.Criteria().AddTypes(containerObjectTypes);
 
-            var criteriaSettings = new Daldalio.Lorverio.Directory.Criteria.Criteria();
+            var criteriaSettings = new Daldalio.Adaxes.Directory.Criteria.Criteria();
 
             foreach (var containerObjectType in containerObjectTypes)
             {
@@ -101,7 +101,7 @@ namespace Daldalio.Lorverio.Web.Common.Directory.ObjectRequirements
                 }
             }
 
-            var onlyContainersCriteriaSettings = new Daldalio.Lorverio.Directory.Criteria.Criteria().AddType("container");
+            var onlyContainersCriteriaSettings = new Daldalio.Adaxes.Directory.Criteria.Criteria().AddType("container");
 
             // Each base criteria is merged with the same request criteria, so caller filters apply
             // equally to all three variants.

@@ -1,12 +1,12 @@
-using Daldalio.Lorverio.Directory.Criteria;
-using Daldalio.Lorverio.Utils;
-using Daldalio.Lorverio.Web.Core.Directory.ObjectRequirements;
-using Daldalio.Lorverio.Web.Core.Directory.ObjectRequirements.Api;
-using Daldalio.Lorverio.Web.Core.Directory.Search;
-using Daldalio.Lorverio.Web.Core.Utils.DI;
-using Daldalio.Lorverio.Models.Directory;
+using Daldalio.Adaxes.Directory.Criteria;
+using Daldalio.Adaxes.Utils;
+using Daldalio.Adaxes.Web.Core.Directory.ObjectRequirements;
+using Daldalio.Adaxes.Web.Core.Directory.ObjectRequirements.Api;
+using Daldalio.Adaxes.Web.Core.Directory.Search;
+using Daldalio.Adaxes.Web.Core.Utils.DI;
+using Daldalio.Adaxes.Models.Directory;
 
-namespace Daldalio.Lorverio.Web.Common.Directory.ObjectRequirements
+namespace Daldalio.Adaxes.Web.Common.Directory.ObjectRequirements
 {
     /// <summary>
     /// Provides configuration requirements for directory object (directory store object) of group.
@@ -71,7 +71,7 @@ namespace Daldalio.Lorverio.Web.Common.Directory.ObjectRequirements
                 filter = null;
             }
 
-            var allCriteria = new Daldalio.Lorverio.Directory.Criteria.Criteria().AddType("group", filter).MergeWith(requestCriteria);
+            var allCriteria = new Daldalio.Adaxes.Directory.Criteria.Criteria().AddType("group", filter).MergeWith(requestCriteria);
 
             var result = new DirectoryObjectRequirementsDto
             {

@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 
-namespace Daldalio.Lorverio.Web.Common.Directory.PasswordSelfService
+namespace Daldalio.Adaxes.Web.Common.Directory.PasswordSelfService
 {
 	/// <summary>
 	/// Contains settings describing the PSS enrollment process.

@@ -2,7 +2,7 @@ using Newtonsoft.Json;
 
 using System;
 
-namespace Daldalio.Lorverio.Web.Common.Configuration.Exchange.Parts
+namespace Daldalio.Adaxes.Web.Common.Configuration.Exchange.Parts
 {
 	/// <summary>
 	/// Provides access to settings connected with the Exchange Policies management.
