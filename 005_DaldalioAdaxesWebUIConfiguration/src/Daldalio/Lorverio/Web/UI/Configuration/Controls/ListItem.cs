@@ -1,4 +1,4 @@
-namespace Daldalio.Lorverio.Web.UI.Configuration.Controls
+namespace Daldalio.Adaxes.Web.UI.Configuration.Controls
 {
     public class ListItem<T>
     {

@@ -1,12 +1,12 @@
 using System.Collections.Generic;
 using System.Windows.Forms;
-using Daldalio.Lorverio.Web.UI.Configuration.Settings;
-using Daldalio.Lorverio.Web.UI.Configuration.Utils;
+using Daldalio.Adaxes.Web.UI.Configuration.Settings;
+using Daldalio.Adaxes.Web.UI.Configuration.Utils;
 
-using Adsi = Daldalio.Lorverio.Interop.Adsi;
-using Schema = Daldalio.Lorverio.Interop.Adsi.Schema;
+using Adsi = Daldalio.Adaxes.Interop.Adsi;
+using Schema = Daldalio.Adaxes.Interop.Adsi.Schema;
 
-namespace Daldalio.Lorverio.Web.UI.Configuration.Controls
+namespace Daldalio.Adaxes.Web.UI.Configuration.Controls
 {
     /// <summary>
     /// Provides a view of a list of object types.

@@ -6,7 +6,7 @@ using System.Windows.Forms;
 
 #endregion
 
-namespace Daldalio.Lorverio.Web.UI.Configuration.Controls
+namespace Daldalio.Adaxes.Web.UI.Configuration.Controls
 {
 	/// <summary>
 	/// Tree view that swallows double clicks on state images and selects the node under a right

@@ -5,7 +5,7 @@ using System.Windows.Forms;
 
 #endregion
 
-namespace Daldalio.Lorverio.Web.UI.Configuration.Controls
+namespace Daldalio.Adaxes.Web.UI.Configuration.Controls
 {
 	/// <summary>
 	/// LinkLabel control that that allows link navigation with space key pressed.

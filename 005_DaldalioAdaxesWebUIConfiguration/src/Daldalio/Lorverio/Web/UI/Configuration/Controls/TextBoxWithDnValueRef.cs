@@ -3,13 +3,13 @@ using System.ComponentModel;
 using System.Drawing;
 using System.Windows.Forms;
 
-using Daldalio.Lorverio.Web.UI.Configuration.Forms;
-using Daldalio.Lorverio.Web.UI.Configuration.Forms.Dialogs.SearchDn;
-using Daldalio.Lorverio.Web.UI.Configuration.Resources;
-using Daldalio.Lorverio.WinForms.Common.Utils;
-using Daldalio.Lorverio.Interop.Adsi.Schema;
+using Daldalio.Adaxes.Web.UI.Configuration.Forms;
+using Daldalio.Adaxes.Web.UI.Configuration.Forms.Dialogs.SearchDn;
+using Daldalio.Adaxes.Web.UI.Configuration.Resources;
+using Daldalio.Adaxes.WinForms.Common.Utils;
+using Daldalio.Adaxes.Interop.Adsi.Schema;
 
-namespace Daldalio.Lorverio.Web.UI.Configuration.Controls
+namespace Daldalio.Adaxes.Web.UI.Configuration.Controls
 {
 	/// <summary>
 	/// Adds a "..." button that opens a DN search and replaces the whole text with the escaped

@@ -6,18 +6,18 @@ using System.Drawing;
 using System.Text;
 using System.Windows.Forms;
 
-using Daldalio.Lorverio.Interop.Adsi.Schema;
-using Daldalio.Lorverio.Utils.ValueReferences;
+using Daldalio.Adaxes.Interop.Adsi.Schema;
+using Daldalio.Adaxes.Utils.ValueReferences;
 
-using AdsiConst = Daldalio.Lorverio.Interop.Adsi.AdsiConst;
-using AdmConst = Daldalio.Lorverio.Adsi.AdmConst;
+using AdsiConst = Daldalio.Adaxes.Interop.Adsi.AdsiConst;
+using AdmConst = Daldalio.Adaxes.Adsi.AdmConst;
 
-using Daldalio.Lorverio.Web.UI.Configuration.Forms;
-using Daldalio.Lorverio.Web.UI.Configuration.Forms.Dialogs.SearchDn;
-using Daldalio.Lorverio.Web.UI.Configuration.Resources;
-using Daldalio.Lorverio.Web.UI.Configuration.Utils;
+using Daldalio.Adaxes.Web.UI.Configuration.Forms;
+using Daldalio.Adaxes.Web.UI.Configuration.Forms.Dialogs.SearchDn;
+using Daldalio.Adaxes.Web.UI.Configuration.Resources;
+using Daldalio.Adaxes.Web.UI.Configuration.Utils;
 
-namespace Daldalio.Lorverio.Web.UI.Configuration.Controls
+namespace Daldalio.Adaxes.Web.UI.Configuration.Controls
 {
 	/// <summary>
 	/// Panel that pairs a text box with a button opening a property picker and inserting a value

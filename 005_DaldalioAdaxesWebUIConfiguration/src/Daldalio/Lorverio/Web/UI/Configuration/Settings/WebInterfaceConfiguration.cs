@@ -6,17 +6,17 @@ using System.Linq;
 using System.Reflection;
 using System.Web.Configuration;
 
-using Daldalio.Lorverio.Interop.Adsi;
-using Daldalio.Lorverio.Web.UI.Configuration.Controls;
-using Daldalio.Lorverio.Web.UI.Configuration.Resources;
-using Daldalio.Lorverio.Web.UI.Configuration.Utils;
-using Daldalio.Lorverio.Web.UI.Configuration.WebUXLorverioSettings;
+using Daldalio.Adaxes.Interop.Adsi;
+using Daldalio.Adaxes.Web.UI.Configuration.Controls;
+using Daldalio.Adaxes.Web.UI.Configuration.Resources;
+using Daldalio.Adaxes.Web.UI.Configuration.Utils;
+using Daldalio.Adaxes.Web.UI.Configuration.WebUXAdaxesSettings;
 
-namespace Daldalio.Lorverio.Web.UI.Configuration.Settings
+namespace Daldalio.Adaxes.Web.UI.Configuration.Settings
 {
 	internal class WebInterfaceConfiguration : WebInterfaceSettingsImpl
 	{
-		internal const string ConfigSectionName = "daldalio.lorverio/web.ui";
+		internal const string ConfigSectionName = "daldalio.adaxes/web.ui";
 		internal const string AuthorizationSectionName = "system.web/authorization";
 		internal const string CompilationSection = "system.web/compilation";
 		internal const string IdentitySection = "system.web/identity";
@@ -29,7 +29,7 @@ namespace Daldalio.Lorverio.Web.UI.Configuration.Settings
 		private System.Configuration.Configuration configuration;
 		private WebInterfaceAuthorizationSettings authorizationSettings;
 		private WebInterfaceConfigurationSettings configurationSettings;
-		private AssemblyName lorverioAssemblyName;
+		private AssemblyName adaxesAssemblyName;
 
 		public WebInterfaceConfiguration(string configurationType)
 			: base(configurationType)
@@ -41,9 +41,9 @@ namespace Daldalio.Lorverio.Web.UI.Configuration.Settings
 
 		#region public instance properties
 
-		public AssemblyName LorverioAssembly
+		public AssemblyName AdaxesAssembly
 		{
-			get { return lorverioAssemblyName; }
+			get { return adaxesAssemblyName; }
 		}
 
 		public WebInterfaceAuthorizationSettings AuthorizationSettings
@@ -124,7 +124,7 @@ namespace Daldalio.Lorverio.Web.UI.Configuration.Settings
 
 		#region private methods
 
-		private void LoadLorverioAssemblyInfo()
+		private void LoadAdaxesAssemblyInfo()
 		{
 			if (configuration == null)
 			{
@@ -138,21 +138,21 @@ namespace Daldalio.Lorverio.Web.UI.Configuration.Settings
 				return;
 			}
 
-			AssemblyName lorverioInteropAdsiAssemblyName = typeof(IAdmTop).Assembly.GetName();
+			AssemblyName adaxesInteropAdsiAssemblyName = typeof(IAdmTop).Assembly.GetName();
 
 			// Only the first referenced assembly whose simple name matches the interop assembly,
 			// ignoring case, is kept; the field stays as it was if none matches.
 			foreach (AssemblyInfo assemblyInfo in compilationSection.Assemblies)
 			{
 				AssemblyName assemblyName = new AssemblyName(assemblyInfo.Assembly);
-				if (cmp.Equals(assemblyName.Name, lorverioInteropAdsiAssemblyName.Name))
+				if (cmp.Equals(assemblyName.Name, adaxesInteropAdsiAssemblyName.Name))
 				{
-					lorverioAssemblyName = assemblyName;
+					adaxesAssemblyName = assemblyName;
 					return;
 				}
 			}
 		}
-		private void SaveLorverioAssemblyInfo()
+		private void SaveAdaxesAssemblyInfo()
 		{
 			// There is no null check on configuration here, unlike the load path, so Save must not
 			// run before ConfigurationObject is set.
@@ -164,7 +164,7 @@ namespace Daldalio.Lorverio.Web.UI.Configuration.Settings
 				return;
 			}
 
-			AssemblyName newLorverioInteropAdsiAssemblyName =
+			AssemblyName newAdaxesInteropAdsiAssemblyName =
 				typeof(IAdmTop).Assembly.GetName();
 
 			foreach (AssemblyInfo assemblyInfo in compilationSection.Assemblies)
@@ -174,11 +174,11 @@ namespace Daldalio.Lorverio.Web.UI.Configuration.Settings
 				// LoadLorverioAssemblyInfo, so a reference that differs only in case is read on
 				// load but not rewritten on save.
 				if (StringComparer.Ordinal.Equals(assemblyName.Name,
-					newLorverioInteropAdsiAssemblyName.Name))
+					newAdaxesInteropAdsiAssemblyName.Name))
 				{
 					// Rewrites the referenced assembly's version to the version of the running
 					// interop assembly; name, culture and token come from the existing entry.
-					assemblyName.Version = newLorverioInteropAdsiAssemblyName.Version;
+					assemblyName.Version = newAdaxesInteropAdsiAssemblyName.Version;
 					AssemblyInfo newAssemblyInfo = new AssemblyInfo(assemblyName.FullName);
 					// The entry is removed and re-added rather than edited in place, and the loop
 					// breaks straight after because the collection has just changed under the
@@ -280,7 +280,7 @@ namespace Daldalio.Lorverio.Web.UI.Configuration.Settings
 
 			// The assembly reference is read last; it depends only on the configuration that is
 			// already bound.
-			LoadLorverioAssemblyInfo();
+			LoadAdaxesAssemblyInfo();
 		}
 
 		public override void Save()
@@ -288,7 +288,7 @@ namespace Daldalio.Lorverio.Web.UI.Configuration.Settings
 			authorizationSettings.Save();
 			configurationSettings.Save();
 
-			SaveLorverioAssemblyInfo();
+			SaveAdaxesAssemblyInfo();
 		}
 
 		public override void CopyTo(object copy)

@@ -3,9 +3,9 @@ using System.Collections.Generic;
 using System.Drawing;
 using System.Linq;
 using System.Windows.Forms;
-using Daldalio.Lorverio.Web.UI.Configuration.Utils.Extensions;
+using Daldalio.Adaxes.Web.UI.Configuration.Utils.Extensions;
 
-namespace Daldalio.Lorverio.Web.UI.Configuration.Utils
+namespace Daldalio.Adaxes.Web.UI.Configuration.Utils
 {
 	/// <summary>
 	/// Wires drag-and-drop onto one TreeView; nodes can be moved or copied only within the rules

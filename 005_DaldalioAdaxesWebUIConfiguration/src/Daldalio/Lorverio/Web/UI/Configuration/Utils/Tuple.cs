@@ -1,4 +1,4 @@
-namespace Daldalio.Lorverio.Web.UI.Configuration.Utils
+namespace Daldalio.Adaxes.Web.UI.Configuration.Utils
 {
 	#region Tuple API
 

@@ -4,7 +4,7 @@ using System.Linq;
 using System.Text.RegularExpressions;
 using System.Globalization;
 
-namespace Daldalio.Lorverio.Web.UI.Configuration.Utils
+namespace Daldalio.Adaxes.Web.UI.Configuration.Utils
 {
 	/// <summary>
 	/// Makes an id unique among existing ids, comparing case-insensitively, by adding or bumping a

@@ -1,7 +1,7 @@
 using System;
 using System.Runtime.Serialization;
 
-namespace Daldalio.Lorverio.Web.UI.Configuration.Utils
+namespace Daldalio.Adaxes.Web.UI.Configuration.Utils
 {
     /// <summary>
     /// Serializable, with the standard constructor set, so it can cross serialization boundaries.

@@ -4,11 +4,11 @@ using System.Linq;
 
 using System.Runtime.InteropServices;
 using System.Threading;
-using Daldalio.Lorverio.Interop.Adsi.PersistentObjects;
-using Daldalio.Lorverio.Interop.Adsi.Schema;
-using Daldalio.Lorverio.Web.Utils;
+using Daldalio.Adaxes.Interop.Adsi.PersistentObjects;
+using Daldalio.Adaxes.Interop.Adsi.Schema;
+using Daldalio.Adaxes.Web.Utils;
 
-namespace Daldalio.Lorverio.Web.UI.Configuration.Utils
+namespace Daldalio.Adaxes.Web.UI.Configuration.Utils
 {
 	/// <summary>
 	/// Schema lookups that fall back to defaults when the service schema is missing or fails.
@@ -32,17 +32,17 @@ namespace Daldalio.Lorverio.Web.UI.Configuration.Utils
 			}
 		}
 
-        static List<string> lorverioVirtualAttributes;
-        public static IList<string> LorverioVirtualAttributes
+        static List<string> adaxesVirtualAttributes;
+        public static IList<string> AdaxesVirtualAttributes
         {
             get
             {
-                if (lorverioVirtualAttributes == null)
+                if (adaxesVirtualAttributes == null)
                 {
-                    var value = CreateLorverioVirtualAttributes();
-                    Interlocked.CompareExchange(ref lorverioVirtualAttributes, value, null);
+                    var value = CreateAdaxesVirtualAttributes();
+                    Interlocked.CompareExchange(ref adaxesVirtualAttributes, value, null);
                 }
-                return lorverioVirtualAttributes;
+                return adaxesVirtualAttributes;
             }
         }
 
@@ -108,7 +108,7 @@ namespace Daldalio.Lorverio.Web.UI.Configuration.Utils
 			};
 		}
 
-        private static List<string> CreateLorverioVirtualAttributes()
+        private static List<string> CreateAdaxesVirtualAttributes()
         {
             var list = new List<string>()
                 {

@@ -1,8 +1,8 @@
 using System.Collections.Generic;
-using Daldalio.Lorverio.Web.Configuration;
-using Daldalio.Lorverio.Web.UI.Configuration.Settings;
+using Daldalio.Adaxes.Web.Configuration;
+using Daldalio.Adaxes.Web.UI.Configuration.Settings;
 
-namespace Daldalio.Lorverio.Web.UI.Configuration.Utils
+namespace Daldalio.Adaxes.Web.UI.Configuration.Utils
 {
 	/// <summary>
 	/// Default per-type settings. The collections are exposed directly, so callers fill them in

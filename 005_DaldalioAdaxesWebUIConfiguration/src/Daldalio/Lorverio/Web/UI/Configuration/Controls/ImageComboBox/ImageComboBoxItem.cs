@@ -1,4 +1,4 @@
-namespace Daldalio.Lorverio.Web.UI.Configuration.Controls.ImageComboBox
+namespace Daldalio.Adaxes.Web.UI.Configuration.Controls.ImageComboBox
 {
     internal class ImageComboBoxItem
     {

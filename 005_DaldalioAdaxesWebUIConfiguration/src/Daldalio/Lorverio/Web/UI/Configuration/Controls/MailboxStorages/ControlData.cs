@@ -1,8 +1,8 @@
 using System.Collections.Generic;
 
-using Daldalio.Lorverio.Web.Configuration.Home.Base;
+using Daldalio.Adaxes.Web.Configuration.Home.Base;
 
-namespace Daldalio.Lorverio.Web.UI.Configuration.Controls.MailboxStorages
+namespace Daldalio.Adaxes.Web.UI.Configuration.Controls.MailboxStorages
 {
     /// <summary>
     /// Holds the selected storage option, storage id and the list of storages to choose from.

@@ -1,4 +1,4 @@
-namespace Daldalio.Lorverio.Web.UI.Configuration.Controls.MailboxStorages
+namespace Daldalio.Adaxes.Web.UI.Configuration.Controls.MailboxStorages
 {
     /// <summary>
     /// Settable implementation of IMailboxStorageInfo; no property is checked or defaulted.

@@ -1,4 +1,4 @@
-namespace Daldalio.Lorverio.Web.UI.Configuration.Controls.O365 {
+namespace Daldalio.Adaxes.Web.UI.Configuration.Controls.O365 {
     internal class LicenseItem {
         internal string Id { get; set;}
         internal string Text { get; set;}

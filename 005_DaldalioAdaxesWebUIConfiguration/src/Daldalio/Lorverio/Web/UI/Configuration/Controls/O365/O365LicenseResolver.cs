@@ -1,12 +1,12 @@
-using Daldalio.Lorverio.Interop.Adsi;
-using Daldalio.Lorverio.Interop.Adsi.CloudServices.Office365;
-using Daldalio.Lorverio.Interop.Adsi.PersistentObjects;
-using Daldalio.Lorverio.Web.UI.Configuration.Settings.Helpers;
+using Daldalio.Adaxes.Interop.Adsi;
+using Daldalio.Adaxes.Interop.Adsi.CloudServices.Office365;
+using Daldalio.Adaxes.Interop.Adsi.PersistentObjects;
+using Daldalio.Adaxes.Web.UI.Configuration.Settings.Helpers;
 using System;
 using System.Collections.Generic;
 using System.Linq;
 
-namespace Daldalio.Lorverio.Web.UI.Configuration.Controls.O365 {
+namespace Daldalio.Adaxes.Web.UI.Configuration.Controls.O365 {
     internal class O365LicenseResolver {
         private static Dictionary<string, string> licensesCached = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
 

@@ -1,10 +1,10 @@
 using System.Collections.Generic;
 
-using Daldalio.Lorverio.Interop.Adsi.Schema;
-using Daldalio.Lorverio.Web.UI.Configuration.Settings;
-using Daldalio.Lorverio.Web.UI.Configuration.Utils;
+using Daldalio.Adaxes.Interop.Adsi.Schema;
+using Daldalio.Adaxes.Web.UI.Configuration.Settings;
+using Daldalio.Adaxes.Web.UI.Configuration.Utils;
 
-namespace Daldalio.Lorverio.Web.UI.Configuration.Forms.Dialogs
+namespace Daldalio.Adaxes.Web.UI.Configuration.Forms.Dialogs
 {
 	/// <summary>
 	/// Data passed to the add-section-field dialog. No property is checked or defaulted here.

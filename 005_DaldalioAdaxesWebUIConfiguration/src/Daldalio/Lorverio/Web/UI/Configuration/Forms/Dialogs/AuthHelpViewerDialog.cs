@@ -1,8 +1,8 @@
 using System.ComponentModel;
 using System.Windows.Forms;
-using Daldalio.Lorverio.Web.UI.Configuration.Resources;
+using Daldalio.Adaxes.Web.UI.Configuration.Resources;
 
-namespace Daldalio.Lorverio.Web.UI.Configuration.Forms.Dialogs
+namespace Daldalio.Adaxes.Web.UI.Configuration.Forms.Dialogs
 {
 	/// <summary>
 	/// Read-only viewer for a help file. Drop, context menu and browser shortcuts are disabled and

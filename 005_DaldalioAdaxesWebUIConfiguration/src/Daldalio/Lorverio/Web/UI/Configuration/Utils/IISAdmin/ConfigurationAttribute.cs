@@ -1,4 +1,4 @@
-namespace Daldalio.Lorverio.Web.UI.Configuration.Utils.IISAdmin
+namespace Daldalio.Adaxes.Web.UI.Configuration.Utils.IISAdmin
 {
     /// <summary>
     /// Holds only a name and its parent element. Every read and write goes back to the parent, so

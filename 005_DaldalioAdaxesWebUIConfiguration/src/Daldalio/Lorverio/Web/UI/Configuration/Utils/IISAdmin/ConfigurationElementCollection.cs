@@ -1,4 +1,4 @@
-namespace Daldalio.Lorverio.Web.UI.Configuration.Utils.IISAdmin
+namespace Daldalio.Adaxes.Web.UI.Configuration.Utils.IISAdmin
 {
     class ConfigurationElementCollection : ConfigurationElementCollectionBase<ConfigurationElement>
     {

@@ -5,9 +5,9 @@ using System.Drawing;
 using System.Globalization;
 using System.Linq;
 using System.Windows.Forms;
-using Daldalio.Lorverio.Web.UI.Configuration.Controls.PropertyEditors.Resources;
+using Daldalio.Adaxes.Web.UI.Configuration.Controls.PropertyEditors.Resources;
 
-namespace Daldalio.Lorverio.Web.UI.Configuration.Controls.PropertyEditors.LogonHours
+namespace Daldalio.Adaxes.Web.UI.Configuration.Controls.PropertyEditors.LogonHours
 {
 	/// <summary>
 	/// Holds the layout of the 21-byte grid of 3 bytes per day and 24 hours, plus the conversions

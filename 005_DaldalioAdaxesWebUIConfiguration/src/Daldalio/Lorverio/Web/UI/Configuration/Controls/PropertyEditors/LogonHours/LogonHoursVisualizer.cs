@@ -2,9 +2,9 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
-using Daldalio.Lorverio.Web.UI.Configuration.Controls.PropertyEditors.Resources;
+using Daldalio.Adaxes.Web.UI.Configuration.Controls.PropertyEditors.Resources;
 
-namespace Daldalio.Lorverio.Web.UI.Configuration.Controls.PropertyEditors.LogonHours
+namespace Daldalio.Adaxes.Web.UI.Configuration.Controls.PropertyEditors.LogonHours
 {
 	/// <summary>
 	/// Renders a 168-bit weekly grid as text, working on the grid rotated into local time and the

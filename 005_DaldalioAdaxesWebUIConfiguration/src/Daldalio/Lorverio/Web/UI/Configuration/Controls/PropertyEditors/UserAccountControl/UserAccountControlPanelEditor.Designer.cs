@@ -1,4 +1,4 @@
-namespace Daldalio.Lorverio.Web.UI.Configuration.Controls.PropertyEditors.UserAccountControl
+namespace Daldalio.Adaxes.Web.UI.Configuration.Controls.PropertyEditors.UserAccountControl
 {
 	partial class UserAccountControlPanelEditor
 	{

@@ -5,15 +5,15 @@ using System.Linq;
 using System.Windows.Forms;
 
 using System.ComponentModel;
-using Daldalio.Lorverio.Interop.Adsi.PersistentObjects;
-using Daldalio.Lorverio.Web.UI.Configuration.Controls.PropertyEditors.BaseControls;
-using Daldalio.Lorverio.Web.UI.Configuration.Controls.SectionFieldParams;
-using Daldalio.Lorverio.Web.UI.Configuration.Controls.SectionFieldParams.Resources;
-using Daldalio.Lorverio.Web.UI.Configuration.Controls.SectionFieldParams.UserAccountControl;
-using Daldalio.Lorverio.Web.UI.Configuration.Utils.Extensions;
+using Daldalio.Adaxes.Interop.Adsi.PersistentObjects;
+using Daldalio.Adaxes.Web.UI.Configuration.Controls.PropertyEditors.BaseControls;
+using Daldalio.Adaxes.Web.UI.Configuration.Controls.SectionFieldParams;
+using Daldalio.Adaxes.Web.UI.Configuration.Controls.SectionFieldParams.Resources;
+using Daldalio.Adaxes.Web.UI.Configuration.Controls.SectionFieldParams.UserAccountControl;
+using Daldalio.Adaxes.Web.UI.Configuration.Utils.Extensions;
 
 
-namespace Daldalio.Lorverio.Web.UI.Configuration.Controls.PropertyEditors.UserAccountControl
+namespace Daldalio.Adaxes.Web.UI.Configuration.Controls.PropertyEditors.UserAccountControl
 {
 	internal partial class UserAccountControlPanelEditor : BasePanelEditor
 	{

@@ -3,10 +3,10 @@ using System.ComponentModel;
 using System.Security.Permissions;
 using System.Windows.Forms;
 
-using Daldalio.Lorverio.WinForms.Common.MVP;
-using Daldalio.Lorverio.WinForms.Common.Utils;
+using Daldalio.Adaxes.WinForms.Common.MVP;
+using Daldalio.Adaxes.WinForms.Common.Utils;
 
-namespace Daldalio.Lorverio.Web.UI.Configuration.Forms.Dialogs.Base
+namespace Daldalio.Adaxes.Web.UI.Configuration.Forms.Dialogs.Base
 {
 	/// <summary>
 	/// Base dialog whose accept step is supplied from outside as AcceptDelegate.

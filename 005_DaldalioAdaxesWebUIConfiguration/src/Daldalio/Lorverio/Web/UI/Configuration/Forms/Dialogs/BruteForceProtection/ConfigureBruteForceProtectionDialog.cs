@@ -1,10 +1,10 @@
 using System.ComponentModel;
 using System.Windows.Forms;
 
-using Daldalio.Lorverio.Interop.Adsi.Schema;
-using Daldalio.Lorverio.Web.UI.Configuration.Settings;
+using Daldalio.Adaxes.Interop.Adsi.Schema;
+using Daldalio.Adaxes.Web.UI.Configuration.Settings;
 
-namespace Daldalio.Lorverio.Web.UI.Configuration.Forms.Dialogs.BruteForceProtection
+namespace Daldalio.Adaxes.Web.UI.Configuration.Forms.Dialogs.BruteForceProtection
 {
 	/// <summary>
 	/// Dialog to configure settings of brute force protection.
@@ -96,7 +96,7 @@ namespace Daldalio.Lorverio.Web.UI.Configuration.Forms.Dialogs.BruteForceProtect
 		{
 			ComponentResourceManager resources = new ComponentResourceManager(typeof(ConfigureBruteForceProtectionDialog));
 			this.panel = new System.Windows.Forms.Panel();
-			this.view = new Daldalio.Lorverio.Web.UI.Configuration.Forms.Dialogs.BruteForceProtection.ConfigureBruteForceProtectionView();
+			this.view = new Daldalio.Adaxes.Web.UI.Configuration.Forms.Dialogs.BruteForceProtection.ConfigureBruteForceProtectionView();
 			this.panel.SuspendLayout();
 			this.SuspendLayout();
 			// 

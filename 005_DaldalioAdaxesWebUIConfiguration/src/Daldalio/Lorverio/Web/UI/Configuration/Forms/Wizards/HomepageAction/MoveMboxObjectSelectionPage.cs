@@ -1,4 +1,4 @@
-namespace Daldalio.Lorverio.Web.UI.Configuration.Forms.Wizards.HomepageAction
+namespace Daldalio.Adaxes.Web.UI.Configuration.Forms.Wizards.HomepageAction
 {
     internal class MoveMboxObjectSelectionPage : HPAWizardBasePage<MoveMboxObjectSelectionPagePane>
     {

@@ -1,4 +1,4 @@
-namespace Daldalio.Lorverio.Web.UI.Configuration.Forms.Wizards.HomePageAction
+namespace Daldalio.Adaxes.Web.UI.Configuration.Forms.Wizards.HomePageAction
 {
 	/// <summary>
 	/// Chooses which objects a home page action targets: the signed-in user or the objects picked

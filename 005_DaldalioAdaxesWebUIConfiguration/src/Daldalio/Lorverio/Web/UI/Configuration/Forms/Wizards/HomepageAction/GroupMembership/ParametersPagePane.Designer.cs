@@ -1,4 +1,4 @@
-namespace Daldalio.Lorverio.Web.UI.Configuration.Forms.Wizards.HomepageAction.GroupMembership
+namespace Daldalio.Adaxes.Web.UI.Configuration.Forms.Wizards.HomepageAction.GroupMembership
 {
 partial class ParametersPagePane
     {
@@ -29,7 +29,7 @@ partial class ParametersPagePane
         {
         System.ComponentModel.ComponentResourceManager resources = new System.ComponentModel.ComponentResourceManager (typeof (ParametersPagePane));
         this.panel1 = new System.Windows.Forms.Panel ();
-        this.view = new Daldalio.Lorverio.Web.UI.Configuration.Controls.SectionParams.Members.Control.View ();
+        this.view = new Daldalio.Adaxes.Web.UI.Configuration.Controls.SectionParams.Members.Control.View ();
         this.panel1.SuspendLayout ();
         this.SuspendLayout ();
         //
@@ -57,6 +57,6 @@ partial class ParametersPagePane
     #endregion
 
     private System.Windows.Forms.Panel panel1;
-    private Daldalio.Lorverio.Web.UI.Configuration.Controls.SectionParams.Members.Control.View view;
+    private Daldalio.Adaxes.Web.UI.Configuration.Controls.SectionParams.Members.Control.View view;
     }
 }

@@ -5,22 +5,22 @@ using System.Linq;
 using System.Windows.Forms;
 using System.ComponentModel;
 
-using Daldalio.Lorverio.WinForms.Common;
-using Daldalio.Lorverio.WinForms.Common.Utils;
-using Daldalio.Lorverio.WinForms.Common.Wizard;
-using Daldalio.Lorverio.Web.Configuration;
-using Daldalio.Lorverio.Web.Configuration.ManageDirectory;
-using Daldalio.Lorverio.Web.Configuration.Tree;
-using Daldalio.Lorverio.Web.Search;
-using Daldalio.Lorverio.Web.UI.Configuration.Controls.SectionParams.Members.Control;
-using Daldalio.Lorverio.Web.UI.Configuration.Controls.SectionParams.Members.Dialogs.CriteriaDialog;
-using Daldalio.Lorverio.Web.UI.Configuration.Settings.HomePage;
-using Daldalio.Lorverio.Web.UI.Configuration.Utils.Extensions;
-using Daldalio.Lorverio.Web.UI.Configuration.Validation;
+using Daldalio.Adaxes.WinForms.Common;
+using Daldalio.Adaxes.WinForms.Common.Utils;
+using Daldalio.Adaxes.WinForms.Common.Wizard;
+using Daldalio.Adaxes.Web.Configuration;
+using Daldalio.Adaxes.Web.Configuration.ManageDirectory;
+using Daldalio.Adaxes.Web.Configuration.Tree;
+using Daldalio.Adaxes.Web.Search;
+using Daldalio.Adaxes.Web.UI.Configuration.Controls.SectionParams.Members.Control;
+using Daldalio.Adaxes.Web.UI.Configuration.Controls.SectionParams.Members.Dialogs.CriteriaDialog;
+using Daldalio.Adaxes.Web.UI.Configuration.Settings.HomePage;
+using Daldalio.Adaxes.Web.UI.Configuration.Utils.Extensions;
+using Daldalio.Adaxes.Web.UI.Configuration.Validation;
 
 #endregion
 
-namespace Daldalio.Lorverio.Web.UI.Configuration.Forms.Wizards.HomepageAction.GroupMembership
+namespace Daldalio.Adaxes.Web.UI.Configuration.Forms.Wizards.HomepageAction.GroupMembership
 {
 /// <summary>
 /// Page for fine tuning of the 'Manage membership' home action

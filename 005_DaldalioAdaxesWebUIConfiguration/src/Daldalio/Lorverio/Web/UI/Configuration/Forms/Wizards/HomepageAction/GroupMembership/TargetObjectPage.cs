@@ -1,10 +1,10 @@
 #region Using
 
-using Daldalio.Lorverio.Web.UI.Configuration.Forms.Wizards.HomepageAction.Common;
+using Daldalio.Adaxes.Web.UI.Configuration.Forms.Wizards.HomepageAction.Common;
 
 #endregion
 
-namespace Daldalio.Lorverio.Web.UI.Configuration.Forms.Wizards.HomepageAction.GroupMembership
+namespace Daldalio.Adaxes.Web.UI.Configuration.Forms.Wizards.HomepageAction.GroupMembership
 {
 /// <summary>Page "To Target Object" of the wizard</summary>
 internal class TargetObjectPage : HPAWizardBasePage<TargetObjectPagePane>

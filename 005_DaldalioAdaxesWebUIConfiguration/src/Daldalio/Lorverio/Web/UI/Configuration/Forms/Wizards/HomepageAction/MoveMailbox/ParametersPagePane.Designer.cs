@@ -1,4 +1,4 @@
-namespace Daldalio.Lorverio.Web.UI.Configuration.Forms.Wizards.HomepageAction.MoveMailbox
+namespace Daldalio.Adaxes.Web.UI.Configuration.Forms.Wizards.HomepageAction.MoveMailbox
 {
     partial class ParametersPagePane
     {
@@ -33,7 +33,7 @@ namespace Daldalio.Lorverio.Web.UI.Configuration.Forms.Wizards.HomepageAction.Mo
             this.defaultSettingsLabel = new System.Windows.Forms.Label();
             this.useCustomizedRb = new System.Windows.Forms.RadioButton();
             this.customizedGBox = new System.Windows.Forms.GroupBox();
-            this.view = new Daldalio.Lorverio.Web.UI.Configuration.Controls.MoveMailbox.View();
+            this.view = new Daldalio.Adaxes.Web.UI.Configuration.Controls.MoveMailbox.View();
             this.useDefaultRb = new System.Windows.Forms.RadioButton();
             this.containerPanel.SuspendLayout();
             this.customizedGBox.SuspendLayout();
@@ -97,7 +97,7 @@ namespace Daldalio.Lorverio.Web.UI.Configuration.Forms.Wizards.HomepageAction.Mo
 
         #endregion
 
-        private Daldalio.Lorverio.Web.UI.Configuration.Controls.MoveMailbox.View view;
+        private Daldalio.Adaxes.Web.UI.Configuration.Controls.MoveMailbox.View view;
         private System.Windows.Forms.Panel containerPanel;
         private System.Windows.Forms.RadioButton useCustomizedRb;
         private System.Windows.Forms.RadioButton useDefaultRb;

@@ -3,12 +3,12 @@ using System.ComponentModel;
 using System.Diagnostics.CodeAnalysis;
 using System.Globalization;
 using System.Windows.Forms;
-using Daldalio.Lorverio.WinForms.Common;
-using Daldalio.Lorverio.WinForms.Common.Utils;
-using Daldalio.Lorverio.WinForms.Common.Wizard;
-using Daldalio.Lorverio.Web.UI.Configuration.Controls.MoveMailbox;
+using Daldalio.Adaxes.WinForms.Common;
+using Daldalio.Adaxes.WinForms.Common.Utils;
+using Daldalio.Adaxes.WinForms.Common.Wizard;
+using Daldalio.Adaxes.Web.UI.Configuration.Controls.MoveMailbox;
 
-namespace Daldalio.Lorverio.Web.UI.Configuration.Forms.Wizards.HomepageAction.MoveMailbox
+namespace Daldalio.Adaxes.Web.UI.Configuration.Forms.Wizards.HomepageAction.MoveMailbox
 {
     using Settings.HomePage.MoveMailbox;
 
