@@ -1,4 +1,4 @@
-namespace Daldalio.Lorverio
+namespace Daldalio.Adaxes
 {
     /// <summary>
     /// Values are explicit, so stored or transmitted numbers keep their meaning if members are

@@ -1,4 +1,4 @@
-namespace Daldalio.Lorverio
+namespace Daldalio.Adaxes
 {
     /// <summary>
     /// Cursor over a sequence. Call Begin before moving and End when finished. Current is only

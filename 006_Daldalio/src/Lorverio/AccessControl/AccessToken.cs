@@ -1,18 +1,18 @@
-using Daldalio.Lorverio.Adsi;
-using Daldalio.Lorverio.Adsi.Exceptions;
-using Daldalio.Lorverio.Adsi.Search;
-using Daldalio.Lorverio.Adsi.Utils;
-using Daldalio.Lorverio.Backend;
-using Daldalio.Lorverio.Configuration.Schema;
-using Daldalio.Lorverio.Directory;
-using Daldalio.Lorverio.Directory.Configuration;
-using Daldalio.Lorverio.Directory.Criteria;
-using Daldalio.Lorverio.Interop;
-using Daldalio.Lorverio.Interop.Adsi;
-using Daldalio.Lorverio.Interop.Adsi.PersistentObjects;
-using Daldalio.Lorverio.Resources;
-using Daldalio.Lorverio.Utils;
-using Daldalio.Lorverio.Utils.SystemLog;
+using Daldalio.Adaxes.Adsi;
+using Daldalio.Adaxes.Adsi.Exceptions;
+using Daldalio.Adaxes.Adsi.Search;
+using Daldalio.Adaxes.Adsi.Utils;
+using Daldalio.Adaxes.Backend;
+using Daldalio.Adaxes.Configuration.Schema;
+using Daldalio.Adaxes.Directory;
+using Daldalio.Adaxes.Directory.Configuration;
+using Daldalio.Adaxes.Directory.Criteria;
+using Daldalio.Adaxes.Interop;
+using Daldalio.Adaxes.Interop.Adsi;
+using Daldalio.Adaxes.Interop.Adsi.PersistentObjects;
+using Daldalio.Adaxes.Resources;
+using Daldalio.Adaxes.Utils;
+using Daldalio.Adaxes.Utils.SystemLog;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -22,7 +22,7 @@ using System.Xml;
 using System.Xml.Schema;
 using System.Xml.Serialization;
 
-namespace Daldalio.Lorverio.AccessControl
+namespace Daldalio.Adaxes.AccessControl
 {
 	/// <summary>
 	/// Contains information about groups to which a user belongs for creating access tokens.
@@ -755,8 +755,8 @@ namespace Daldalio.Lorverio.AccessControl
 		private const string attrUser = "user";
 		private const string attrDomain = "domain";
 
-		private const string xmlNamespace = "http://daldalio.com/lorverio";
-		private const string adsiProvider = "Lorverio";
+		private const string xmlNamespace = "http://daldalio.com/adaxes";
+		private const string adsiProvider = "Adaxes";
 
 		// Win32 error codes
 		private const int errorDsUnavailable = 8207;
@@ -882,7 +882,7 @@ namespace Daldalio.Lorverio.AccessControl
 			if (schemas == null)
 				throw new ArgumentNullException("schemas");
 
-			schemas.Add(XmlSerializationHelper.LorverioCoreSchema);
+			schemas.Add(XmlSerializationHelper.AdaxesCoreSchema);
 			return new XmlQualifiedName(xsdTypeAccessToken, xmlNamespace);
 		}
 

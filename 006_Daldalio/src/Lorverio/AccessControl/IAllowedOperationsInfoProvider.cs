@@ -1,8 +1,8 @@
 using System;
 
-using Daldalio.Lorverio.Adsi;
+using Daldalio.Adaxes.Adsi;
 
-namespace Daldalio.Lorverio.AccessControl
+namespace Daldalio.Adaxes.AccessControl
 {
     /// <summary>
     /// Answers what the trustee with this SID may do to the target object: move, rename, create

@@ -1,6 +1,6 @@
-using Daldalio.Lorverio.CommandPipeline;
+using Daldalio.Adaxes.CommandPipeline;
 
-namespace Daldalio.Lorverio.AccessControl
+namespace Daldalio.Adaxes.AccessControl
 {
 	/// <summary>
 	/// Pre- and post-processing hooks for commands; CanCheck tells whether this checker handles a

@@ -1,4 +1,4 @@
-namespace Daldalio.Lorverio.Adsi
+namespace Daldalio.Adaxes.Adsi
 {
 	/// <summary>
 	/// Bit flags that combine, e.g. HeadNamingContext | Writable = 0x1 | 0x4 = 0x5.

@@ -1,31 +1,31 @@
 using System;
 using System.Collections.Generic;
-using Daldalio.Lorverio.Adsi.AccessControl;
-using Daldalio.Lorverio.Adsi.Cache;
-using Daldalio.Lorverio.Adsi.Exceptions;
-using Daldalio.Lorverio.Adsi.ListItems;
-using Daldalio.Lorverio.Adsi.PropertyHandlers;
-using Daldalio.Lorverio.Adsi.Search;
-using Daldalio.Lorverio.Adsi.Utils;
-using Daldalio.Lorverio.AccessControl.Auth;
-using Daldalio.Lorverio.Directory.Configuration;
-using Daldalio.Lorverio.Directory.Connectors;
-using Daldalio.Lorverio.Interop;
-using Daldalio.Lorverio.Interop.Adsi;
-using Daldalio.Lorverio.Interop.Adsi.AccessControl;
-using Daldalio.Lorverio.Interop.Adsi.Cache;
-using Daldalio.Lorverio.Interop.Adsi.ListItems;
-using Daldalio.Lorverio.Interop.Adsi.PersistentObjects;
-using Daldalio.Lorverio.Interop.Adsi.Search;
-using Daldalio.Lorverio.Interop.Adsi.Utils;
-using Daldalio.Lorverio.Management;
-using Daldalio.Lorverio.Remoting;
-using Daldalio.Lorverio.Resources;
-using Daldalio.Lorverio.Utils;
-using Daldalio.Lorverio.Utils.Security;
-using Daldalio.Lorverio.Utils.SystemLog;
+using Daldalio.Adaxes.Adsi.AccessControl;
+using Daldalio.Adaxes.Adsi.Cache;
+using Daldalio.Adaxes.Adsi.Exceptions;
+using Daldalio.Adaxes.Adsi.ListItems;
+using Daldalio.Adaxes.Adsi.PropertyHandlers;
+using Daldalio.Adaxes.Adsi.Search;
+using Daldalio.Adaxes.Adsi.Utils;
+using Daldalio.Adaxes.AccessControl.Auth;
+using Daldalio.Adaxes.Directory.Configuration;
+using Daldalio.Adaxes.Directory.Connectors;
+using Daldalio.Adaxes.Interop;
+using Daldalio.Adaxes.Interop.Adsi;
+using Daldalio.Adaxes.Interop.Adsi.AccessControl;
+using Daldalio.Adaxes.Interop.Adsi.Cache;
+using Daldalio.Adaxes.Interop.Adsi.ListItems;
+using Daldalio.Adaxes.Interop.Adsi.PersistentObjects;
+using Daldalio.Adaxes.Interop.Adsi.Search;
+using Daldalio.Adaxes.Interop.Adsi.Utils;
+using Daldalio.Adaxes.Management;
+using Daldalio.Adaxes.Remoting;
+using Daldalio.Adaxes.Resources;
+using Daldalio.Adaxes.Utils;
+using Daldalio.Adaxes.Utils.Security;
+using Daldalio.Adaxes.Utils.SystemLog;
 
-namespace Daldalio.Lorverio.Adsi
+namespace Daldalio.Adaxes.Adsi
 {
    /// <summary>
    /// Root of the directory tree for this service: password generation and policy lookups, plus
@@ -228,8 +228,8 @@ namespace Daldalio.Lorverio.Adsi
          {
             base.WriteProperty(propertyModification, context);
             // Error 8257 means no service was waiting to receive the master key.
-            if (!ReplicableSecureStorage.ProvideMasterKeyForLorverioServices())
-               throw new DirectoryComException(ManagementStrings.ErrorNoLorverioServicesWaitingAuthorization, ComHresult.FromWin32(8257));
+            if (!ReplicableSecureStorage.ProvideMasterKeyForAdaxesServices())
+               throw new DirectoryComException(ManagementStrings.ErrorNoAdaxesServicesWaitingAuthorization, ComHresult.FromWin32(8257));
          }
       }
 

@@ -1,15 +1,15 @@
 using System;
 using System.Runtime.InteropServices;
-using Daldalio.Lorverio.Adsi;
-using Daldalio.Lorverio.Adsi.Cache;
-using Daldalio.Lorverio.Adsi.Search;
-using Daldalio.Lorverio.Adsi.Utils;
-using Daldalio.Lorverio.Directory.Schema;
-using Daldalio.Lorverio.Interop.Adsi.Cache;
-using Daldalio.Lorverio.Interop.Adsi.Schema;
-using Daldalio.Lorverio.Utils;
+using Daldalio.Adaxes.Adsi;
+using Daldalio.Adaxes.Adsi.Cache;
+using Daldalio.Adaxes.Adsi.Search;
+using Daldalio.Adaxes.Adsi.Utils;
+using Daldalio.Adaxes.Directory.Schema;
+using Daldalio.Adaxes.Interop.Adsi.Cache;
+using Daldalio.Adaxes.Interop.Adsi.Schema;
+using Daldalio.Adaxes.Utils;
 
-namespace Daldalio.Lorverio.Adsi
+namespace Daldalio.Adaxes.Adsi
 {
    /// <summary>
    /// Base for directory schema entries. It reads common schema attributes and lets subclasses seed

@@ -1,13 +1,13 @@
 using System.Collections.Generic;
 
-using Daldalio.Lorverio.Adsi.Interop.W32;
-using Daldalio.Lorverio.Api;
-using Daldalio.Lorverio.Resources;
-using Daldalio.Lorverio.Trace;
-using Daldalio.Lorverio.Utils;
-using Daldalio.Lorverio.Logging;
+using Daldalio.Adaxes.Adsi.Interop.W32;
+using Daldalio.Adaxes.Api;
+using Daldalio.Adaxes.Resources;
+using Daldalio.Adaxes.Trace;
+using Daldalio.Adaxes.Utils;
+using Daldalio.Adaxes.Logging;
 
-namespace Daldalio.Lorverio.Adsi
+namespace Daldalio.Adaxes.Adsi
 {
 	abstract class AdmUserExtraOperation
 	{

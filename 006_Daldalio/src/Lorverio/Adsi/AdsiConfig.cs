@@ -6,10 +6,10 @@ using System.Reflection;
 using System.Xml;
 using System.Xml.Schema;
 using System.Xml.Serialization;
-using Daldalio.Lorverio.Utils;
-using Daldalio.Lorverio.Resources;
+using Daldalio.Adaxes.Utils;
+using Daldalio.Adaxes.Resources;
 
-namespace Daldalio.Lorverio.Adsi
+namespace Daldalio.Adaxes.Adsi
 {
     /// <summary>
     /// Contains overridden settings.
@@ -20,7 +20,7 @@ namespace Daldalio.Lorverio.Adsi
     {
         #region Section Name, Element Names And Attribute Names
 
-        private const string sectionName = "daldalio.lorverio/adsi";
+        private const string sectionName = "daldalio.adaxes/adsi";
 
         #region Element Names
 
@@ -109,7 +109,7 @@ namespace Daldalio.Lorverio.Adsi
 
             // Registers the shared configuration schema so the returned qualified name resolves to
             // an AdsiSection type inside it.
-            schemas.Add(XmlSerializationHelper.LorverioConfigSchema);
+            schemas.Add(XmlSerializationHelper.AdaxesConfigSchema);
 
             return new XmlQualifiedName(xsdTypeAdsiSection, "http://vendor.example/directory/config");
         }
@@ -310,7 +310,7 @@ namespace Daldalio.Lorverio.Adsi
                 {
                     isIAdsObjectReceived = true;
                 }
-                else if (interfaceTypes[i] == typeof(Daldalio.Lorverio.Interop.Adsi.Cache.IADsPropertyList))
+                else if (interfaceTypes[i] == typeof(Daldalio.Adaxes.Interop.Adsi.Cache.IADsPropertyList))
                 {
                     isIADsPropertyInterfaceReceived = true;
                 }
@@ -327,7 +327,7 @@ namespace Daldalio.Lorverio.Adsi
             if (!isIADsPropertyInterfaceReceived)
             {
                 throw new InitializationException(ExceptionHelper.FormatMessage(Strings.ErrorObjectNotImplementInterfaceTemplate,
-                    typeof(Daldalio.Lorverio.Interop.Adsi.Cache.IADsPropertyList)));
+                    typeof(Daldalio.Adaxes.Interop.Adsi.Cache.IADsPropertyList)));
             }
             if (!isIXmlSerializableReceived)
             {

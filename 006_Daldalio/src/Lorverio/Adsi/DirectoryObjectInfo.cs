@@ -4,15 +4,15 @@ using System.Runtime.InteropServices;
 using System.Text;
 using System.Timers;
 using System.Threading;
-using Daldalio.Lorverio.Resources;
-using Daldalio.Lorverio.Utils;
-using Daldalio.Lorverio.Backend;
-using Daldalio.Lorverio.Ldap;
-using Daldalio.Lorverio.Directory;
-using Daldalio.Lorverio.Directory.Configuration;
-using Daldalio.Lorverio.Directory.ServerInfo;
-using Daldalio.Lorverio.Interop.Adsi;
-namespace Daldalio.Lorverio.Adsi
+using Daldalio.Adaxes.Resources;
+using Daldalio.Adaxes.Utils;
+using Daldalio.Adaxes.Backend;
+using Daldalio.Adaxes.Ldap;
+using Daldalio.Adaxes.Directory;
+using Daldalio.Adaxes.Directory.Configuration;
+using Daldalio.Adaxes.Directory.ServerInfo;
+using Daldalio.Adaxes.Interop.Adsi;
+namespace Daldalio.Adaxes.Adsi
 {
 	/// <summary>
 	/// Keeps a cache of directory partitions grouped by DNS root, refreshed on a timer and on
@@ -26,54 +26,54 @@ namespace Daldalio.Lorverio.Adsi
 		/// </summary>
 		private static readonly System.TimeSpan refreshTimeout = new System.TimeSpan(0, 3, 0);
 		private static readonly object syncRoot = new object();
-		private static System.Collections.Generic.Dictionary<string, System.Collections.Generic.List<Daldalio.Lorverio.Adsi.DirectoryObjectInfo.DirectoryPartition>> partitions;
+		private static System.Collections.Generic.Dictionary<string, System.Collections.Generic.List<Daldalio.Adaxes.Adsi.DirectoryObjectInfo.DirectoryPartition>> partitions;
 		private static System.Timers.Timer refreshPartitionsTimer;
-		private static System.Collections.Generic.Dictionary<string, System.Collections.Generic.List<Daldalio.Lorverio.Adsi.DirectoryObjectInfo.DirectoryPartition>> Partitions
+		private static System.Collections.Generic.Dictionary<string, System.Collections.Generic.List<Daldalio.Adaxes.Adsi.DirectoryObjectInfo.DirectoryPartition>> Partitions
 		{
 			get
 			{
 				// Double checked lazy start: the first reader builds the cache, subscribes to
 				// domain events and starts the timer exactly once under syncRoot.
-				if (Daldalio.Lorverio.Adsi.DirectoryObjectInfo.partitions == null)
+				if (Daldalio.Adaxes.Adsi.DirectoryObjectInfo.partitions == null)
 				{
-					lock (Daldalio.Lorverio.Adsi.DirectoryObjectInfo.syncRoot)
+					lock (Daldalio.Adaxes.Adsi.DirectoryObjectInfo.syncRoot)
 					{
-						if (Daldalio.Lorverio.Adsi.DirectoryObjectInfo.partitions == null)
+						if (Daldalio.Adaxes.Adsi.DirectoryObjectInfo.partitions == null)
 						{
-							Daldalio.Lorverio.Adsi.DirectoryObjectInfo.partitions = Daldalio.Lorverio.Adsi.DirectoryObjectInfo.GetPartitions();
-							ManagedDomain.Registration += Daldalio.Lorverio.Adsi.DirectoryObjectInfo.ManagedDomain_Registration;
-							ManagedDomain.StatusChanged += Daldalio.Lorverio.Adsi.DirectoryObjectInfo.ManagedDomain_StatusChanged;
-							Daldalio.Lorverio.Adsi.DirectoryObjectInfo.refreshPartitionsTimer = new System.Timers.Timer(Daldalio.Lorverio.Adsi.DirectoryObjectInfo.refreshTimeout.TotalMilliseconds);
-							Daldalio.Lorverio.Adsi.DirectoryObjectInfo.refreshPartitionsTimer.Elapsed += Daldalio.Lorverio.Adsi.DirectoryObjectInfo.RefreshPartitionsTimer_Elapsed;
+							Daldalio.Adaxes.Adsi.DirectoryObjectInfo.partitions = Daldalio.Adaxes.Adsi.DirectoryObjectInfo.GetPartitions();
+							ManagedDomain.Registration += Daldalio.Adaxes.Adsi.DirectoryObjectInfo.ManagedDomain_Registration;
+							ManagedDomain.StatusChanged += Daldalio.Adaxes.Adsi.DirectoryObjectInfo.ManagedDomain_StatusChanged;
+							Daldalio.Adaxes.Adsi.DirectoryObjectInfo.refreshPartitionsTimer = new System.Timers.Timer(Daldalio.Adaxes.Adsi.DirectoryObjectInfo.refreshTimeout.TotalMilliseconds);
+							Daldalio.Adaxes.Adsi.DirectoryObjectInfo.refreshPartitionsTimer.Elapsed += Daldalio.Adaxes.Adsi.DirectoryObjectInfo.RefreshPartitionsTimer_Elapsed;
 							// AutoReset is off and the Elapsed handler turns the timer back on
 							// when it ends, so refreshes never overlap and the next one starts
 							// three minutes after the previous one finishes.
-							Daldalio.Lorverio.Adsi.DirectoryObjectInfo.refreshPartitionsTimer.AutoReset = false;
-							Daldalio.Lorverio.Adsi.DirectoryObjectInfo.refreshPartitionsTimer.Enabled = true;
+							Daldalio.Adaxes.Adsi.DirectoryObjectInfo.refreshPartitionsTimer.AutoReset = false;
+							Daldalio.Adaxes.Adsi.DirectoryObjectInfo.refreshPartitionsTimer.Enabled = true;
 						}
 					}
 				}
-				return Daldalio.Lorverio.Adsi.DirectoryObjectInfo.partitions;
+				return Daldalio.Adaxes.Adsi.DirectoryObjectInfo.partitions;
 			}
 		}
-		public static string GetObjectDomain(Daldalio.Lorverio.Ldap.DN objectDN)
+		public static string GetObjectDomain(Daldalio.Adaxes.Ldap.DN objectDN)
 		{
 			if (null == objectDN)
 			{
 				throw new System.ArgumentNullException("objectDN");
 			}
-			Daldalio.Lorverio.Adsi.DirectoryObjectInfo.DirectoryPartition objectPartition = Daldalio.Lorverio.Adsi.DirectoryObjectInfo.GetObjectPartition(objectDN);
+			Daldalio.Adaxes.Adsi.DirectoryObjectInfo.DirectoryPartition objectPartition = Daldalio.Adaxes.Adsi.DirectoryObjectInfo.GetObjectPartition(objectDN);
 			if (objectPartition == null)
 			{
 				// When no cached partition matches, the domain is taken from the DN's own
 				// components.
-				return Daldalio.Lorverio.Utils.Transform.ExtractDomainNameFromDN(objectDN);
+				return Daldalio.Adaxes.Utils.Transform.ExtractDomainNameFromDN(objectDN);
 			}
 			// Application partitions report their security reference domain instead of their DNS
 			// root; the exact type test keeps plain partitions out of this branch.
-			if (objectPartition.GetType() == typeof(Daldalio.Lorverio.Adsi.DirectoryObjectInfo.ApplicationDirectoryPartition))
+			if (objectPartition.GetType() == typeof(Daldalio.Adaxes.Adsi.DirectoryObjectInfo.ApplicationDirectoryPartition))
 			{
-				return ((Daldalio.Lorverio.Adsi.DirectoryObjectInfo.ApplicationDirectoryPartition)objectPartition).SecurityReferenceDomain;
+				return ((Daldalio.Adaxes.Adsi.DirectoryObjectInfo.ApplicationDirectoryPartition)objectPartition).SecurityReferenceDomain;
 			}
 			return objectPartition.DnsRoot;
 		}
@@ -88,7 +88,7 @@ namespace Daldalio.Lorverio.Adsi
 			// resolved to an object path.
 			if (objectPath.PathType != AdsPathType.ADS_PATH_DN && objectPath.PathType != AdsPathType.ADS_PATH_DOMAIN && objectPath.PathType != AdsPathType.ADS_PATH_FILE)
 			{
-				path = Daldalio.Lorverio.Adsi.AdmObjectLocator.Locate(objectPath, null, false, null).AdsPath;
+				path = Daldalio.Adaxes.Adsi.AdmObjectLocator.Locate(objectPath, null, false, null).AdsPath;
 			}
 			else
 			{
@@ -96,7 +96,7 @@ namespace Daldalio.Lorverio.Adsi
 			}
 			if (path.PathType == AdsPathType.ADS_PATH_DN)
 			{
-				return Daldalio.Lorverio.Adsi.DirectoryObjectInfo.GetObjectDomain(new Daldalio.Lorverio.Ldap.DN(path.DN));
+				return Daldalio.Adaxes.Adsi.DirectoryObjectInfo.GetObjectDomain(new Daldalio.Adaxes.Ldap.DN(path.DN));
 			}
 			NtdsServerInfo serverInfo = ServerInfoFactory.GetServerInfo(path.Server);
 			if (serverInfo.RootDse.ServerKind == NtdsServerKind.Domain)
@@ -107,13 +107,13 @@ namespace Daldalio.Lorverio.Adsi
 			// null.
 			return string.Empty;
 		}
-		public static Daldalio.Lorverio.Ldap.DN GetObjectParent(Daldalio.Lorverio.Ldap.DN objectDN)
+		public static Daldalio.Adaxes.Ldap.DN GetObjectParent(Daldalio.Adaxes.Ldap.DN objectDN)
 		{
 			if (null == objectDN)
 			{
 				throw new System.ArgumentNullException("objectDN");
 			}
-			Daldalio.Lorverio.Adsi.DirectoryObjectInfo.DirectoryPartition objectPartition = Daldalio.Lorverio.Adsi.DirectoryObjectInfo.GetObjectPartition(objectDN);
+			Daldalio.Adaxes.Adsi.DirectoryObjectInfo.DirectoryPartition objectPartition = Daldalio.Adaxes.Adsi.DirectoryObjectInfo.GetObjectPartition(objectDN);
 			if (objectPartition == null)
 			{
 				return objectDN.Parent;
@@ -126,26 +126,26 @@ namespace Daldalio.Lorverio.Adsi
 			}
 			return objectDN.Parent;
 		}
-		public static Daldalio.Lorverio.Ldap.DN GetObjectPartitionDN(Daldalio.Lorverio.Ldap.DN objectDN)
+		public static Daldalio.Adaxes.Ldap.DN GetObjectPartitionDN(Daldalio.Adaxes.Ldap.DN objectDN)
 		{
 			if (null == objectDN)
 			{
 				throw new System.ArgumentNullException("objectDN");
 			}
-			Daldalio.Lorverio.Adsi.DirectoryObjectInfo.DirectoryPartition objectPartition = Daldalio.Lorverio.Adsi.DirectoryObjectInfo.GetObjectPartition(objectDN);
+			Daldalio.Adaxes.Adsi.DirectoryObjectInfo.DirectoryPartition objectPartition = Daldalio.Adaxes.Adsi.DirectoryObjectInfo.GetObjectPartition(objectDN);
 			if (objectPartition == null)
 			{
 				return null;
 			}
 			return objectPartition.DN;
 		}
-		public static string GetObjectReplicaServerName(Daldalio.Lorverio.Ldap.DN objectDN)
+		public static string GetObjectReplicaServerName(Daldalio.Adaxes.Ldap.DN objectDN)
 		{
 			if (null == objectDN)
 			{
 				throw new System.ArgumentNullException("objectDN");
 			}
-			Daldalio.Lorverio.Adsi.DirectoryObjectInfo.DirectoryPartition objectPartition = Daldalio.Lorverio.Adsi.DirectoryObjectInfo.GetObjectPartition(objectDN);
+			Daldalio.Adaxes.Adsi.DirectoryObjectInfo.DirectoryPartition objectPartition = Daldalio.Adaxes.Adsi.DirectoryObjectInfo.GetObjectPartition(objectDN);
 			if (objectPartition == null)
 			{
 				return null;
@@ -156,9 +156,9 @@ namespace Daldalio.Lorverio.Adsi
 			{
 				return BackendInfo.Current.Server;
 			}
-			Daldalio.Lorverio.Directory.Configuration.ManagedDomain managedDomain;
+			Daldalio.Adaxes.Directory.Configuration.ManagedDomain managedDomain;
 			// An operating managed domain is reached by its DNS name, so no replica is chosen.
-			if (ManagedDomainServices.TryGetManagedDomain(objectPartition.DnsRoot, out managedDomain) && managedDomain.Status == Daldalio.Lorverio.Directory.Configuration.ManagedDomainStatus.Operating)
+			if (ManagedDomainServices.TryGetManagedDomain(objectPartition.DnsRoot, out managedDomain) && managedDomain.Status == Daldalio.Adaxes.Directory.Configuration.ManagedDomainStatus.Operating)
 			{
 				return objectPartition.DnsRoot;
 			}
@@ -182,17 +182,17 @@ namespace Daldalio.Lorverio.Adsi
 		/// object under Configuration matches both, and the longer, more specific partition is
 		/// returned.
 		/// </summary>
-		private static Daldalio.Lorverio.Adsi.DirectoryObjectInfo.DirectoryPartition GetObjectPartition(Daldalio.Lorverio.Ldap.DN objectDN)
+		private static Daldalio.Adaxes.Adsi.DirectoryObjectInfo.DirectoryPartition GetObjectPartition(Daldalio.Adaxes.Ldap.DN objectDN)
 		{
-			string objectDomain = Daldalio.Lorverio.Utils.Transform.ExtractDomainNameFromDN(objectDN);
-			System.Collections.Generic.List<Daldalio.Lorverio.Adsi.DirectoryObjectInfo.DirectoryPartition> directoryPartitions;
+			string objectDomain = Daldalio.Adaxes.Utils.Transform.ExtractDomainNameFromDN(objectDN);
+			System.Collections.Generic.List<Daldalio.Adaxes.Adsi.DirectoryObjectInfo.DirectoryPartition> directoryPartitions;
 			// Lookup is by the domain name taken from the DN; the dictionary compares keys
 			// case-insensitively.
-			if (!Daldalio.Lorverio.Adsi.DirectoryObjectInfo.Partitions.TryGetValue(objectDomain, out directoryPartitions))
+			if (!Daldalio.Adaxes.Adsi.DirectoryObjectInfo.Partitions.TryGetValue(objectDomain, out directoryPartitions))
 			{
 				return null;
 			}
-			Daldalio.Lorverio.Adsi.DirectoryObjectInfo.DirectoryPartition directoryPartition = null;
+			Daldalio.Adaxes.Adsi.DirectoryObjectInfo.DirectoryPartition directoryPartition = null;
 			string objectDN2 = objectDN.ToString();
 			for (int i = 0; i < directoryPartitions.Count; i++)
 			{
@@ -207,22 +207,22 @@ namespace Daldalio.Lorverio.Adsi
 		{
 			try
 			{
-				Daldalio.Lorverio.Adsi.DirectoryObjectInfo.RefreshPartitions();
+				Daldalio.Adaxes.Adsi.DirectoryObjectInfo.RefreshPartitions();
 			}
 			finally
 			{
 				// Re-enabled in finally so that a failed refresh still schedules the next one.
-				Daldalio.Lorverio.Adsi.DirectoryObjectInfo.refreshPartitionsTimer.Enabled = true;
+				Daldalio.Adaxes.Adsi.DirectoryObjectInfo.refreshPartitionsTimer.Enabled = true;
 			}
 		}
 		private static void RefreshPartitions()
 		{
-			System.Collections.Generic.Dictionary<string, System.Collections.Generic.List<Daldalio.Lorverio.Adsi.DirectoryObjectInfo.DirectoryPartition>> value;
+			System.Collections.Generic.Dictionary<string, System.Collections.Generic.List<Daldalio.Adaxes.Adsi.DirectoryObjectInfo.DirectoryPartition>> value;
 			try
 			{
 				// On failure the error is logged and the old cache stays in place, so readers keep
 				// the last good data.
-				value = Daldalio.Lorverio.Adsi.DirectoryObjectInfo.GetPartitions();
+				value = Daldalio.Adaxes.Adsi.DirectoryObjectInfo.GetPartitions();
 			}
 			catch (System.Exception innerException)
 			{
@@ -232,16 +232,16 @@ namespace Daldalio.Lorverio.Adsi
 			}
 			// The new dictionary is swapped in as a whole and never changed after that, so readers
 			// always see a complete snapshot.
-			Interlocked.CompareExchange<Dictionary<string, List<DirectoryObjectInfo.DirectoryPartition>>>(ref Daldalio.Lorverio.Adsi.DirectoryObjectInfo.partitions, value, Daldalio.Lorverio.Adsi.DirectoryObjectInfo.partitions);
+			Interlocked.CompareExchange<Dictionary<string, List<DirectoryObjectInfo.DirectoryPartition>>>(ref Daldalio.Adaxes.Adsi.DirectoryObjectInfo.partitions, value, Daldalio.Adaxes.Adsi.DirectoryObjectInfo.partitions);
 		}
 		/// <summary>
 		/// Builds a new map from DNS root to partitions: the backend's naming contexts, each
 		/// managed domain, each forest's configuration and schema, and its application partitions.
 		/// </summary>
-		private static System.Collections.Generic.Dictionary<string, System.Collections.Generic.List<Daldalio.Lorverio.Adsi.DirectoryObjectInfo.DirectoryPartition>> GetPartitions()
+		private static System.Collections.Generic.Dictionary<string, System.Collections.Generic.List<Daldalio.Adaxes.Adsi.DirectoryObjectInfo.DirectoryPartition>> GetPartitions()
 		{
-			System.Collections.Generic.Dictionary<string, System.Collections.Generic.List<Daldalio.Lorverio.Adsi.DirectoryObjectInfo.DirectoryPartition>> dictionary = new System.Collections.Generic.Dictionary<string, System.Collections.Generic.List<Daldalio.Lorverio.Adsi.DirectoryObjectInfo.DirectoryPartition>>(System.StringComparer.OrdinalIgnoreCase);
-			IAdmObject rootDSE = Daldalio.Lorverio.Adsi.AdmObjectBinder.BindToObject(new Daldalio.Lorverio.Adsi.AdsPath(Daldalio.Lorverio.Backend.BackendInfo.Current.Server, "RootDSE"), null, false, new string[]
+			System.Collections.Generic.Dictionary<string, System.Collections.Generic.List<Daldalio.Adaxes.Adsi.DirectoryObjectInfo.DirectoryPartition>> dictionary = new System.Collections.Generic.Dictionary<string, System.Collections.Generic.List<Daldalio.Adaxes.Adsi.DirectoryObjectInfo.DirectoryPartition>>(System.StringComparer.OrdinalIgnoreCase);
+			IAdmObject rootDSE = Daldalio.Adaxes.Adsi.AdmObjectBinder.BindToObject(new Daldalio.Adaxes.Adsi.AdsPath(Daldalio.Adaxes.Backend.BackendInfo.Current.Server, "RootDSE"), null, false, new string[]
 			{
 				"namingContexts"
 			});
@@ -250,7 +250,7 @@ namespace Daldalio.Lorverio.Adsi
 			{
 				// If namingContexts cannot be read, the backend's own contexts are skipped and the
 				// managed domains are still added.
-				array = AdsiConvert.ToArray<string>(((Daldalio.Lorverio.Interop.Adsi.IADs)rootDSE).GetEx("namingContexts"));
+				array = AdsiConvert.ToArray<string>(((Daldalio.Adaxes.Interop.Adsi.IADs)rootDSE).GetEx("namingContexts"));
 			}
 			catch (System.Runtime.InteropServices.COMException)
 			{
@@ -261,38 +261,38 @@ namespace Daldalio.Lorverio.Adsi
 				for (int i = 0; i < array2.Length; i++)
 				{
 					string text = array2[i];
-					Daldalio.Lorverio.Adsi.DirectoryObjectInfo.DirectoryPartition directoryPartition = new Daldalio.Lorverio.Adsi.DirectoryObjectInfo.DirectoryPartition(string.Empty, new Daldalio.Lorverio.Ldap.DN(text));
-					Daldalio.Lorverio.Adsi.DirectoryObjectInfo.AddDirectoryPartition(dictionary, directoryPartition);
+					Daldalio.Adaxes.Adsi.DirectoryObjectInfo.DirectoryPartition directoryPartition = new Daldalio.Adaxes.Adsi.DirectoryObjectInfo.DirectoryPartition(string.Empty, new Daldalio.Adaxes.Ldap.DN(text));
+					Daldalio.Adaxes.Adsi.DirectoryObjectInfo.AddDirectoryPartition(dictionary, directoryPartition);
 				}
 			}
-			foreach (Daldalio.Lorverio.Directory.Configuration.ManagedForest current in Daldalio.Lorverio.Directory.Configuration.ManagedDomainServices.RegisteredForests)
+			foreach (Daldalio.Adaxes.Directory.Configuration.ManagedForest current in Daldalio.Adaxes.Directory.Configuration.ManagedDomainServices.RegisteredForests)
 			{
 				System.Collections.Generic.List<string> list = new System.Collections.Generic.List<string>();
-				Daldalio.Lorverio.Adsi.DirectoryObjectInfo.DirectoryPartition configurationPartition = null;
-				Daldalio.Lorverio.Adsi.DirectoryObjectInfo.DirectoryPartition schemaPartition = null;
-				foreach (Daldalio.Lorverio.Directory.Configuration.ManagedDomain current2 in current.Domains)
+				Daldalio.Adaxes.Adsi.DirectoryObjectInfo.DirectoryPartition configurationPartition = null;
+				Daldalio.Adaxes.Adsi.DirectoryObjectInfo.DirectoryPartition schemaPartition = null;
+				foreach (Daldalio.Adaxes.Directory.Configuration.ManagedDomain current2 in current.Domains)
 				{
 					// Unknown domains are skipped, and so are inactive ones that have no default
 					// naming context to build a DN from.
-					if (current2.Status != Daldalio.Lorverio.Directory.Configuration.ManagedDomainStatus.Unknown && (current2.Status != Daldalio.Lorverio.Directory.Configuration.ManagedDomainStatus.Inactive || current2.DefaultNamingContext != null))
+					if (current2.Status != Daldalio.Adaxes.Directory.Configuration.ManagedDomainStatus.Unknown && (current2.Status != Daldalio.Adaxes.Directory.Configuration.ManagedDomainStatus.Inactive || current2.DefaultNamingContext != null))
 					{
 						try
 						{
-							Daldalio.Lorverio.Adsi.DirectoryObjectInfo.AddDirectoryPartition(dictionary, new Daldalio.Lorverio.Adsi.DirectoryObjectInfo.DirectoryPartition(current2.Name, new Daldalio.Lorverio.Ldap.DN(current2.DefaultNamingContext)));
-							if (current2.Status == Daldalio.Lorverio.Directory.Configuration.ManagedDomainStatus.Operating)
+							Daldalio.Adaxes.Adsi.DirectoryObjectInfo.AddDirectoryPartition(dictionary, new Daldalio.Adaxes.Adsi.DirectoryObjectInfo.DirectoryPartition(current2.Name, new Daldalio.Adaxes.Ldap.DN(current2.DefaultNamingContext)));
+							if (current2.Status == Daldalio.Adaxes.Directory.Configuration.ManagedDomainStatus.Operating)
 							{
 								// The configuration and schema partitions are added once per
 								// forest; every operating domain is then added as a replica of
 								// both.
 								if (configurationPartition == null)
 								{
-									configurationPartition = new Daldalio.Lorverio.Adsi.DirectoryObjectInfo.DirectoryPartition(current.Name, new Daldalio.Lorverio.Ldap.DN(current2.ConfigurationNamingContext));
-									Daldalio.Lorverio.Adsi.DirectoryObjectInfo.AddDirectoryPartition(dictionary, configurationPartition);
+									configurationPartition = new Daldalio.Adaxes.Adsi.DirectoryObjectInfo.DirectoryPartition(current.Name, new Daldalio.Adaxes.Ldap.DN(current2.ConfigurationNamingContext));
+									Daldalio.Adaxes.Adsi.DirectoryObjectInfo.AddDirectoryPartition(dictionary, configurationPartition);
 								}
 								if (schemaPartition == null)
 								{
-									schemaPartition = new Daldalio.Lorverio.Adsi.DirectoryObjectInfo.DirectoryPartition(current.Name, new Daldalio.Lorverio.Ldap.DN(current2.SchemaNamingContext));
-									Daldalio.Lorverio.Adsi.DirectoryObjectInfo.AddDirectoryPartition(dictionary, schemaPartition);
+									schemaPartition = new Daldalio.Adaxes.Adsi.DirectoryObjectInfo.DirectoryPartition(current.Name, new Daldalio.Adaxes.Ldap.DN(current2.SchemaNamingContext));
+									Daldalio.Adaxes.Adsi.DirectoryObjectInfo.AddDirectoryPartition(dictionary, schemaPartition);
 								}
 								configurationPartition.ReplicaServerNames.Add(current2.Name);
 								schemaPartition.ReplicaServerNames.Add(current2.Name);
@@ -305,7 +305,7 @@ namespace Daldalio.Lorverio.Adsi
 										// Windows 2000 level controllers are left out as
 										// candidates for the application partition query;
 										// controllers that cannot be reached are dropped as well.
-										if (Daldalio.Lorverio.Directory.ServerInfoFactory.GetServerInfo(dn).RootDse.DomainControllerFunctionality != Daldalio.Lorverio.Directory.ServerInfo.ForestLevel.Windows2000)
+										if (Daldalio.Adaxes.Directory.ServerInfoFactory.GetServerInfo(dn).RootDse.DomainControllerFunctionality != Daldalio.Adaxes.Directory.ServerInfo.ForestLevel.Windows2000)
 										{
 											list.Add(dn);
 										}
@@ -343,13 +343,13 @@ namespace Daldalio.Lorverio.Adsi
 					}
 					try
 					{
-						System.Collections.Generic.List<Daldalio.Lorverio.Adsi.DirectoryObjectInfo.ApplicationDirectoryPartition> applicationPartitions = Daldalio.Lorverio.Adsi.DirectoryObjectInfo.FindApplicationPartitions(serverName);
-						using (System.Collections.Generic.List<Daldalio.Lorverio.Adsi.DirectoryObjectInfo.ApplicationDirectoryPartition>.Enumerator enumerator3 = applicationPartitions.GetEnumerator())
+						System.Collections.Generic.List<Daldalio.Adaxes.Adsi.DirectoryObjectInfo.ApplicationDirectoryPartition> applicationPartitions = Daldalio.Adaxes.Adsi.DirectoryObjectInfo.FindApplicationPartitions(serverName);
+						using (System.Collections.Generic.List<Daldalio.Adaxes.Adsi.DirectoryObjectInfo.ApplicationDirectoryPartition>.Enumerator enumerator3 = applicationPartitions.GetEnumerator())
 						{
 							while (enumerator3.MoveNext())
 							{
-								Daldalio.Lorverio.Adsi.DirectoryObjectInfo.ApplicationDirectoryPartition partition = enumerator3.Current;
-								Daldalio.Lorverio.Adsi.DirectoryObjectInfo.AddDirectoryPartition(dictionary, partition);
+								Daldalio.Adaxes.Adsi.DirectoryObjectInfo.ApplicationDirectoryPartition partition = enumerator3.Current;
+								Daldalio.Adaxes.Adsi.DirectoryObjectInfo.AddDirectoryPartition(dictionary, partition);
 							}
 						}
 					}
@@ -360,24 +360,24 @@ namespace Daldalio.Lorverio.Adsi
 			}
 			return dictionary;
 		}
-		private static void AddDirectoryPartition(System.Collections.Generic.Dictionary<string, System.Collections.Generic.List<Daldalio.Lorverio.Adsi.DirectoryObjectInfo.DirectoryPartition>> map, Daldalio.Lorverio.Adsi.DirectoryObjectInfo.DirectoryPartition partition)
+		private static void AddDirectoryPartition(System.Collections.Generic.Dictionary<string, System.Collections.Generic.List<Daldalio.Adaxes.Adsi.DirectoryObjectInfo.DirectoryPartition>> map, Daldalio.Adaxes.Adsi.DirectoryObjectInfo.DirectoryPartition partition)
 		{
-			System.Collections.Generic.List<Daldalio.Lorverio.Adsi.DirectoryObjectInfo.DirectoryPartition> list;
+			System.Collections.Generic.List<Daldalio.Adaxes.Adsi.DirectoryObjectInfo.DirectoryPartition> list;
 			// Partitions are grouped by DNS root, and several partitions can share one key.
 			if (!map.TryGetValue(partition.DnsRoot, out list))
 			{
-				list = new System.Collections.Generic.List<Daldalio.Lorverio.Adsi.DirectoryObjectInfo.DirectoryPartition>();
+				list = new System.Collections.Generic.List<Daldalio.Adaxes.Adsi.DirectoryObjectInfo.DirectoryPartition>();
 				map.Add(partition.DnsRoot, list);
 			}
 			list.Add(partition);
 		}
-		private static System.Collections.Generic.List<Daldalio.Lorverio.Adsi.DirectoryObjectInfo.ApplicationDirectoryPartition> FindApplicationPartitions(string serverName)
+		private static System.Collections.Generic.List<Daldalio.Adaxes.Adsi.DirectoryObjectInfo.ApplicationDirectoryPartition> FindApplicationPartitions(string serverName)
 		{
 			NtdsServerInfo serverInfo = ServerInfoFactory.GetServerInfo(serverName);
-			Daldalio.Lorverio.Adsi.Search.DirectorySearcher directorySearcher = new Daldalio.Lorverio.Adsi.Search.DirectorySearcher(null, false);
-			Daldalio.Lorverio.Ldap.DN dn = new Daldalio.Lorverio.Ldap.DN(serverInfo.RootDse.ConfigurationNamingContext);
+			Daldalio.Adaxes.Adsi.Search.DirectorySearcher directorySearcher = new Daldalio.Adaxes.Adsi.Search.DirectorySearcher(null, false);
+			Daldalio.Adaxes.Ldap.DN dn = new Daldalio.Adaxes.Ldap.DN(serverInfo.RootDse.ConfigurationNamingContext);
 			dn.AddLeaf(new Rdn("cn", "Partitions"));
-			directorySearcher.SearchParameters.BaseObjectPath = new Daldalio.Lorverio.Adsi.AdsPath(serverName, dn.ToString());
+			directorySearcher.SearchParameters.BaseObjectPath = new Daldalio.Adaxes.Adsi.AdsPath(serverName, dn.ToString());
 			System.Text.StringBuilder stringBuilder = new System.Text.StringBuilder();
 			stringBuilder.Append("(&");
 			stringBuilder.Append(FilterBuilder.Create("objectCategory", new object[]
@@ -388,15 +388,15 @@ namespace Daldalio.Lorverio.Adsi
 			stringBuilder.Append(FilterBuilder.CreateBitAndMatch("systemFlags", 5));
 			stringBuilder.Append(")");
 			directorySearcher.SearchParameters.Filter = stringBuilder.ToString();
-			directorySearcher.SearchParameters.PageSize = Daldalio.Lorverio.Adsi.AdsiHelper.GetServerMaxPageSize(serverInfo);
+			directorySearcher.SearchParameters.PageSize = Daldalio.Adaxes.Adsi.AdsiHelper.GetServerMaxPageSize(serverInfo);
 			directorySearcher.SearchParameters.PropertiesToLoad.Add("nCName");
 			directorySearcher.SearchParameters.PropertiesToLoad.Add("dnsRoot");
 			directorySearcher.SearchParameters.PropertiesToLoad.Add("msDS-NC-Replica-Locations");
 			directorySearcher.SearchParameters.PropertiesToLoad.Add("msDS-SDReferenceDomain");
-			directorySearcher.SearchParameters.ReferralChasing = Daldalio.Lorverio.Interop.Adsi.ADS_CHASE_REFERRALS_ENUM.ADS_CHASE_REFERRALS_NEVER;
-			directorySearcher.SearchParameters.SearchScope = Daldalio.Lorverio.Interop.Adsi.ADS_SCOPEENUM.ADS_SCOPE_ONELEVEL;
-			System.Collections.Generic.Dictionary<Daldalio.Lorverio.Adsi.DirectoryObjectInfo.ApplicationDirectoryPartition, System.Collections.Generic.List<Daldalio.Lorverio.Ldap.DN>> dictionary = new System.Collections.Generic.Dictionary<Daldalio.Lorverio.Adsi.DirectoryObjectInfo.ApplicationDirectoryPartition, System.Collections.Generic.List<Daldalio.Lorverio.Ldap.DN>>();
-			System.Collections.Generic.Dictionary<Daldalio.Lorverio.Ldap.DN, string> dictionary2 = new System.Collections.Generic.Dictionary<Daldalio.Lorverio.Ldap.DN, string>();
+			directorySearcher.SearchParameters.ReferralChasing = Daldalio.Adaxes.Interop.Adsi.ADS_CHASE_REFERRALS_ENUM.ADS_CHASE_REFERRALS_NEVER;
+			directorySearcher.SearchParameters.SearchScope = Daldalio.Adaxes.Interop.Adsi.ADS_SCOPEENUM.ADS_SCOPE_ONELEVEL;
+			System.Collections.Generic.Dictionary<Daldalio.Adaxes.Adsi.DirectoryObjectInfo.ApplicationDirectoryPartition, System.Collections.Generic.List<Daldalio.Adaxes.Ldap.DN>> dictionary = new System.Collections.Generic.Dictionary<Daldalio.Adaxes.Adsi.DirectoryObjectInfo.ApplicationDirectoryPartition, System.Collections.Generic.List<Daldalio.Adaxes.Ldap.DN>>();
+			System.Collections.Generic.Dictionary<Daldalio.Adaxes.Ldap.DN, string> dictionary2 = new System.Collections.Generic.Dictionary<Daldalio.Adaxes.Ldap.DN, string>();
 			foreach (AdmSearchResult current in directorySearcher)
 			{
 				if (current.Properties.Contains("dnsRoot"))
@@ -404,23 +404,23 @@ namespace Daldalio.Lorverio.Adsi
 					string dnsRoot = (string)current.Properties["dnsRoot"].Values[0];
 					if (current.Properties.Contains("nCName"))
 					{
-						Daldalio.Lorverio.Ldap.DN nCName = new Daldalio.Lorverio.Ldap.DN((string)current.Properties["nCName"].Values[0]);
+						Daldalio.Adaxes.Ldap.DN nCName = new Daldalio.Adaxes.Ldap.DN((string)current.Properties["nCName"].Values[0]);
 						// Entries without a security reference domain are not treated as
 						// application partitions.
 						if (current.Properties.Contains("msDS-SDReferenceDomain"))
 						{
 							string text = (string)current.Properties["msDS-SDReferenceDomain"].Values[0];
-							text = Daldalio.Lorverio.Utils.Transform.ExtractDomainNameFromDN(new Daldalio.Lorverio.Ldap.DN(text));
-							Daldalio.Lorverio.Adsi.DirectoryObjectInfo.ApplicationDirectoryPartition key = new Daldalio.Lorverio.Adsi.DirectoryObjectInfo.ApplicationDirectoryPartition(dnsRoot, nCName, text);
-							System.Collections.Generic.List<Daldalio.Lorverio.Ldap.DN> list = new System.Collections.Generic.List<Daldalio.Lorverio.Ldap.DN>();
+							text = Daldalio.Adaxes.Utils.Transform.ExtractDomainNameFromDN(new Daldalio.Adaxes.Ldap.DN(text));
+							Daldalio.Adaxes.Adsi.DirectoryObjectInfo.ApplicationDirectoryPartition key = new Daldalio.Adaxes.Adsi.DirectoryObjectInfo.ApplicationDirectoryPartition(dnsRoot, nCName, text);
+							System.Collections.Generic.List<Daldalio.Adaxes.Ldap.DN> list = new System.Collections.Generic.List<Daldalio.Adaxes.Ldap.DN>();
 							if (current.Properties.Contains("msDS-NC-Replica-Locations"))
 							{
 								foreach (object current2 in current.Properties["msDS-NC-Replica-Locations"].Values)
 								{
-									Daldalio.Lorverio.Ldap.DN dn2 = new Daldalio.Lorverio.Ldap.DN((string)current2);
+									Daldalio.Adaxes.Ldap.DN dn2 = new Daldalio.Adaxes.Ldap.DN((string)current2);
 									// A replica location points at the NTDS settings object; its
 									// parent is the server object, which holds dnsHostName.
-									Daldalio.Lorverio.Ldap.DN parent = dn2.Parent;
+									Daldalio.Adaxes.Ldap.DN parent = dn2.Parent;
 									if (!dictionary2.ContainsKey(parent))
 									{
 										// The value stays null until the Sites search fills in a
@@ -438,10 +438,10 @@ namespace Daldalio.Lorverio.Adsi
 			}
 			if (dictionary2.Count > 0)
 			{
-				directorySearcher = new Daldalio.Lorverio.Adsi.Search.DirectorySearcher(null, false);
-				Daldalio.Lorverio.Ldap.DN dn3 = new Daldalio.Lorverio.Ldap.DN(serverInfo.RootDse.ConfigurationNamingContext);
+				directorySearcher = new Daldalio.Adaxes.Adsi.Search.DirectorySearcher(null, false);
+				Daldalio.Adaxes.Ldap.DN dn3 = new Daldalio.Adaxes.Ldap.DN(serverInfo.RootDse.ConfigurationNamingContext);
 				dn3.AddLeaf(new Rdn("cn", "Sites"));
-				directorySearcher.SearchParameters.BaseObjectPath = new Daldalio.Lorverio.Adsi.AdsPath(serverName, dn3.ToString());
+				directorySearcher.SearchParameters.BaseObjectPath = new Daldalio.Adaxes.Adsi.AdsPath(serverName, dn3.ToString());
 				stringBuilder = new System.Text.StringBuilder();
 				stringBuilder.Append("(&");
 				stringBuilder.Append(FilterBuilder.Create("objectCategory", new object[]
@@ -454,7 +454,7 @@ namespace Daldalio.Lorverio.Adsi
 				{
 					stringBuilder.Append("(|");
 				}
-				foreach (System.Collections.Generic.KeyValuePair<Daldalio.Lorverio.Ldap.DN, string> current3 in dictionary2)
+				foreach (System.Collections.Generic.KeyValuePair<Daldalio.Adaxes.Ldap.DN, string> current3 in dictionary2)
 				{
 					stringBuilder.Append(FilterBuilder.Create("distinguishedName", new object[]
 					{
@@ -467,22 +467,22 @@ namespace Daldalio.Lorverio.Adsi
 				}
 				stringBuilder.Append(")");
 				directorySearcher.SearchParameters.Filter = stringBuilder.ToString();
-				directorySearcher.SearchParameters.PageSize = Daldalio.Lorverio.Adsi.AdsiHelper.GetServerMaxPageSize(serverInfo);
+				directorySearcher.SearchParameters.PageSize = Daldalio.Adaxes.Adsi.AdsiHelper.GetServerMaxPageSize(serverInfo);
 				directorySearcher.SearchParameters.PropertiesToLoad.Add("dnsHostName");
-				directorySearcher.SearchParameters.ReferralChasing = Daldalio.Lorverio.Interop.Adsi.ADS_CHASE_REFERRALS_ENUM.ADS_CHASE_REFERRALS_NEVER;
-				directorySearcher.SearchParameters.SearchScope = Daldalio.Lorverio.Interop.Adsi.ADS_SCOPEENUM.ADS_SCOPE_SUBTREE;
+				directorySearcher.SearchParameters.ReferralChasing = Daldalio.Adaxes.Interop.Adsi.ADS_CHASE_REFERRALS_ENUM.ADS_CHASE_REFERRALS_NEVER;
+				directorySearcher.SearchParameters.SearchScope = Daldalio.Adaxes.Interop.Adsi.ADS_SCOPEENUM.ADS_SCOPE_SUBTREE;
 				foreach (AdmSearchResult current4 in directorySearcher)
 				{
-					Daldalio.Lorverio.Ldap.DN key2 = new Daldalio.Lorverio.Ldap.DN(current4.AdsPath.DN);
+					Daldalio.Adaxes.Ldap.DN key2 = new Daldalio.Adaxes.Ldap.DN(current4.AdsPath.DN);
 					if (current4.Properties.Contains("dnsHostName"))
 					{
 						string text2 = (string)current4.Properties["dnsHostName"].Values[0];
 						dictionary2[key2] = text2;
 					}
 				}
-				foreach (System.Collections.Generic.KeyValuePair<Daldalio.Lorverio.Adsi.DirectoryObjectInfo.ApplicationDirectoryPartition, System.Collections.Generic.List<Daldalio.Lorverio.Ldap.DN>> current5 in dictionary)
+				foreach (System.Collections.Generic.KeyValuePair<Daldalio.Adaxes.Adsi.DirectoryObjectInfo.ApplicationDirectoryPartition, System.Collections.Generic.List<Daldalio.Adaxes.Ldap.DN>> current5 in dictionary)
 				{
-					foreach (Daldalio.Lorverio.Ldap.DN current6 in current5.Value)
+					foreach (Daldalio.Adaxes.Ldap.DN current6 in current5.Value)
 					{
 						string text3;
 						// Server objects that were not found or have no dnsHostName are left out
@@ -494,19 +494,19 @@ namespace Daldalio.Lorverio.Adsi
 					}
 				}
 			}
-			return new System.Collections.Generic.List<Daldalio.Lorverio.Adsi.DirectoryObjectInfo.ApplicationDirectoryPartition>(dictionary.Keys);
+			return new System.Collections.Generic.List<Daldalio.Adaxes.Adsi.DirectoryObjectInfo.ApplicationDirectoryPartition>(dictionary.Keys);
 		}
-		private static void ManagedDomain_StatusChanged(object sender, Daldalio.Lorverio.Directory.Configuration.ManagedDomainStatusEventArgs e)
+		private static void ManagedDomain_StatusChanged(object sender, Daldalio.Adaxes.Directory.Configuration.ManagedDomainStatusEventArgs e)
 		{
-			Daldalio.Lorverio.Adsi.DirectoryObjectInfo.RefreshPartitions();
+			Daldalio.Adaxes.Adsi.DirectoryObjectInfo.RefreshPartitions();
 		}
-		private static void ManagedDomain_Registration(object sender, Daldalio.Lorverio.Directory.Configuration.ManagedDomainRegistrationEventArgs e)
+		private static void ManagedDomain_Registration(object sender, Daldalio.Adaxes.Directory.Configuration.ManagedDomainRegistrationEventArgs e)
 		{
-			Daldalio.Lorverio.Adsi.DirectoryObjectInfo.RefreshPartitions();
+			Daldalio.Adaxes.Adsi.DirectoryObjectInfo.RefreshPartitions();
 		}
 		private class DirectoryPartition
 		{
-			private readonly Daldalio.Lorverio.Ldap.DN dn;
+			private readonly Daldalio.Adaxes.Ldap.DN dn;
 			private readonly string dnsRoot;
 			private readonly string normalizedDN;
 			private readonly System.Collections.Generic.List<string> replicaServerNames;
@@ -524,7 +524,7 @@ namespace Daldalio.Lorverio.Adsi
 					return this.dnsRoot;
 				}
 			}
-			public Daldalio.Lorverio.Ldap.DN DN
+			public Daldalio.Adaxes.Ldap.DN DN
 			{
 				get
 				{
@@ -538,7 +538,7 @@ namespace Daldalio.Lorverio.Adsi
 					return this.normalizedDN;
 				}
 			}
-			public DirectoryPartition(string dnsRoot, Daldalio.Lorverio.Ldap.DN dn)
+			public DirectoryPartition(string dnsRoot, Daldalio.Adaxes.Ldap.DN dn)
 			{
 				this.dnsRoot = dnsRoot;
 				this.dn = dn;
@@ -546,7 +546,7 @@ namespace Daldalio.Lorverio.Adsi
 				this.replicaServerNames = new System.Collections.Generic.List<string>();
 			}
 		}
-		private class ApplicationDirectoryPartition : Daldalio.Lorverio.Adsi.DirectoryObjectInfo.DirectoryPartition
+		private class ApplicationDirectoryPartition : Daldalio.Adaxes.Adsi.DirectoryObjectInfo.DirectoryPartition
 		{
 			private readonly string securityReferenceDomain;
 			public string SecurityReferenceDomain
@@ -556,7 +556,7 @@ namespace Daldalio.Lorverio.Adsi
 					return this.securityReferenceDomain;
 				}
 			}
-			public ApplicationDirectoryPartition(string dnsRoot, Daldalio.Lorverio.Ldap.DN dn, string securityReferenceDomain) : base(dnsRoot, dn)
+			public ApplicationDirectoryPartition(string dnsRoot, Daldalio.Adaxes.Ldap.DN dn, string securityReferenceDomain) : base(dnsRoot, dn)
 			{
 				this.securityReferenceDomain = securityReferenceDomain;
 			}

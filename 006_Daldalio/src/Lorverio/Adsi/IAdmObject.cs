@@ -1,11 +1,11 @@
 using System;
 
-using Daldalio.Lorverio.Interop.Adsi;
-using Daldalio.Lorverio.Interop.Adsi.Utils;
-using Daldalio.Lorverio.Adsi.Utils;
-using Daldalio.Lorverio.Adsi.Scripting;
+using Daldalio.Adaxes.Interop.Adsi;
+using Daldalio.Adaxes.Interop.Adsi.Utils;
+using Daldalio.Adaxes.Adsi.Utils;
+using Daldalio.Adaxes.Adsi.Scripting;
 
-namespace Daldalio.Lorverio.Adsi
+namespace Daldalio.Adaxes.Adsi
 {
 	public interface IAdmObject : IAdmTop, IADs, IADsObjectOptions, IADsDeleteOps,
 		IAdmSmsOps, IAdmRunScriptOps, IAdmSendMail

@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 
-namespace Daldalio.Lorverio.Adsi
+namespace Daldalio.Adaxes.Adsi
 {
     interface IAdmObjectReferenceResolver
     {

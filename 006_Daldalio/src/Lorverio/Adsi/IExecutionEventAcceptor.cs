@@ -1,8 +1,8 @@
 using System;
 
-using Daldalio.Lorverio.Interop;
+using Daldalio.Adaxes.Interop;
 
-namespace Daldalio.Lorverio.Adsi
+namespace Daldalio.Adaxes.Adsi
 {
 	internal interface IExecutionEventAcceptor
 	{

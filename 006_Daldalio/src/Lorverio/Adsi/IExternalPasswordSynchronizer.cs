@@ -1,4 +1,4 @@
-namespace Daldalio.Lorverio.Adsi
+namespace Daldalio.Adaxes.Adsi
 {
     interface IExternalPasswordSynchronizer
     {

@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using System.Threading;
 
-namespace Daldalio.Lorverio.Adsi
+namespace Daldalio.Adaxes.Adsi
 {
 	internal interface IDirectoryGroupMemberQueries
 	{

@@ -1,6 +1,6 @@
 using System.DirectoryServices;
 
-namespace Daldalio.Lorverio.Adsi
+namespace Daldalio.Adaxes.Adsi
 {
 	internal interface IRestoreDirectoryObject
 	{

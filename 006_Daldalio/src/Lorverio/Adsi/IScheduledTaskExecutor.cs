@@ -1,6 +1,6 @@
-using Daldalio.Lorverio.CommandPipeline;
+using Daldalio.Adaxes.CommandPipeline;
 
-namespace Daldalio.Lorverio.Adsi
+namespace Daldalio.Adaxes.Adsi
 {
     interface IScheduledTaskExecutor
     {

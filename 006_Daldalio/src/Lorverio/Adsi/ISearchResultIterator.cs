@@ -1,10 +1,10 @@
 using System.Threading;
 using System.Threading.Tasks;
 
-using Daldalio.Lorverio.Adsi.Search;
-using Daldalio.Lorverio.Interop.Adsi;
+using Daldalio.Adaxes.Adsi.Search;
+using Daldalio.Adaxes.Interop.Adsi;
 
-namespace Daldalio.Lorverio.Adsi
+namespace Daldalio.Adaxes.Adsi
 {
 	public interface ISearchResultIterator : IAdmSearchResultIterator
 	{

@@ -1,20 +1,20 @@
 using System;
 using System.Runtime.InteropServices;
-using Daldalio.Lorverio.Adsi;
-using Daldalio.Lorverio.Adsi.Exceptions;
-using Daldalio.Lorverio.Adsi.Metadata;
-using Daldalio.Lorverio.Adsi.Utils;
-using Daldalio.Lorverio.CommandPipeline;
-using Daldalio.Lorverio.CommandPipeline.Actions;
-using Daldalio.Lorverio.Interop.Adsi;
-using Daldalio.Lorverio.Interop.Adsi.ApprovalRequests;
-using Daldalio.Lorverio.Interop.Adsi.Cache;
-using Daldalio.Lorverio.Interop.Adsi.DataTypes;
-using Daldalio.Lorverio.Models.DisplayData;
-using Daldalio.Lorverio.Resources;
-using Daldalio.Lorverio.Utils;
+using Daldalio.Adaxes.Adsi;
+using Daldalio.Adaxes.Adsi.Exceptions;
+using Daldalio.Adaxes.Adsi.Metadata;
+using Daldalio.Adaxes.Adsi.Utils;
+using Daldalio.Adaxes.CommandPipeline;
+using Daldalio.Adaxes.CommandPipeline.Actions;
+using Daldalio.Adaxes.Interop.Adsi;
+using Daldalio.Adaxes.Interop.Adsi.ApprovalRequests;
+using Daldalio.Adaxes.Interop.Adsi.Cache;
+using Daldalio.Adaxes.Interop.Adsi.DataTypes;
+using Daldalio.Adaxes.Models.DisplayData;
+using Daldalio.Adaxes.Resources;
+using Daldalio.Adaxes.Utils;
 
-namespace Daldalio.Lorverio.ApprovalRequests
+namespace Daldalio.Adaxes.ApprovalRequests
 {
     /// <summary>
     /// Represents a request for approval of an operation performed by a user in a directory.
@@ -41,7 +41,7 @@ namespace Daldalio.Lorverio.ApprovalRequests
         /// </summary>
         /// <param name="objectInfo">A set of common properties of the object.</param>
         /// <param name="entry">An entry that was obtained from a search result.</param>
-        public AdmApprovalRequest(AdmObjectInfo objectInfo, Daldalio.Lorverio.Adsi.Search.AdmSearchResult entry)
+        public AdmApprovalRequest(AdmObjectInfo objectInfo, Daldalio.Adaxes.Adsi.Search.AdmSearchResult entry)
             : base(objectInfo, entry) { }
 
         #endregion

@@ -1,14 +1,14 @@
 using System;
-using Daldalio.Lorverio.Adsi;
-using Daldalio.Lorverio.Adsi.Metadata;
-using Daldalio.Lorverio.Adsi.Search;
-using Daldalio.Lorverio.Adsi.Utils;
-using Daldalio.Lorverio.Backend;
-using Daldalio.Lorverio.Interop.Adsi;
-using Daldalio.Lorverio.Interop.Adsi.ApprovalRequests;
-using Daldalio.Lorverio.Utils;
+using Daldalio.Adaxes.Adsi;
+using Daldalio.Adaxes.Adsi.Metadata;
+using Daldalio.Adaxes.Adsi.Search;
+using Daldalio.Adaxes.Adsi.Utils;
+using Daldalio.Adaxes.Backend;
+using Daldalio.Adaxes.Interop.Adsi;
+using Daldalio.Adaxes.Interop.Adsi.ApprovalRequests;
+using Daldalio.Adaxes.Utils;
 
-namespace Daldalio.Lorverio.ApprovalRequests
+namespace Daldalio.Adaxes.ApprovalRequests
 {
     /// <summary>
     /// Provides methods that add helper functionality for container that stores approval request objects.
@@ -34,7 +34,7 @@ namespace Daldalio.Lorverio.ApprovalRequests
         /// </summary>
         /// <param name="objectInfo">A set of common properties of the object.</param>
         /// <param name="entry">An entry that was obtained from a search result.</param>
-        public AdmApprovalRequestContainer(AdmObjectInfo objectInfo, Daldalio.Lorverio.Adsi.Search.AdmSearchResult entry)
+        public AdmApprovalRequestContainer(AdmObjectInfo objectInfo, Daldalio.Adaxes.Adsi.Search.AdmSearchResult entry)
             : base(objectInfo, entry) { }
 
         #endregion

@@ -1,14 +1,14 @@
 using System;
 using System.Runtime.InteropServices;
-using Daldalio.Lorverio.Adsi;
-using Daldalio.Lorverio.Adsi.Search;
-using Daldalio.Lorverio.Adsi.Utils;
-using Daldalio.Lorverio.Interop.Adsi;
-using Daldalio.Lorverio.Interop.Adsi.ApprovalRequests;
-using Daldalio.Lorverio.Management;
-using Daldalio.Lorverio.Utils;
+using Daldalio.Adaxes.Adsi;
+using Daldalio.Adaxes.Adsi.Search;
+using Daldalio.Adaxes.Adsi.Utils;
+using Daldalio.Adaxes.Interop.Adsi;
+using Daldalio.Adaxes.Interop.Adsi.ApprovalRequests;
+using Daldalio.Adaxes.Management;
+using Daldalio.Adaxes.Utils;
 
-namespace Daldalio.Lorverio.ApprovalRequests
+namespace Daldalio.Adaxes.ApprovalRequests
 {
     /// <summary>
     /// Provides the methods to access a container that stores approval request objects in a pipelined manner.

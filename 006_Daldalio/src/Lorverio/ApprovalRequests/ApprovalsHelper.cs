@@ -2,24 +2,24 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Runtime.InteropServices;
-using Daldalio.Lorverio.AccessControl;
-using Daldalio.Lorverio.Adsi;
-using Daldalio.Lorverio.Adsi.Search;
-using Daldalio.Lorverio.Adsi.Utils;
-using Daldalio.Lorverio.ApprovalRequests.Containers;
-using Daldalio.Lorverio.Directory;
-using Daldalio.Lorverio.Directory.Connectors;
-using Daldalio.Lorverio.Directory.Criteria;
-using Daldalio.Lorverio.Directory.Schema;
-using Daldalio.Lorverio.Interop;
-using Daldalio.Lorverio.Interop.Adsi;
-using Daldalio.Lorverio.Interop.Adsi.ApprovalRequests;
-using Daldalio.Lorverio.Ldap;
-using Daldalio.Lorverio.Models.ServiceConfiguration.ApprovalRequests;
-using Daldalio.Lorverio.Service.Providers;
-using Daldalio.Lorverio.Utils;
+using Daldalio.Adaxes.AccessControl;
+using Daldalio.Adaxes.Adsi;
+using Daldalio.Adaxes.Adsi.Search;
+using Daldalio.Adaxes.Adsi.Utils;
+using Daldalio.Adaxes.ApprovalRequests.Containers;
+using Daldalio.Adaxes.Directory;
+using Daldalio.Adaxes.Directory.Connectors;
+using Daldalio.Adaxes.Directory.Criteria;
+using Daldalio.Adaxes.Directory.Schema;
+using Daldalio.Adaxes.Interop;
+using Daldalio.Adaxes.Interop.Adsi;
+using Daldalio.Adaxes.Interop.Adsi.ApprovalRequests;
+using Daldalio.Adaxes.Ldap;
+using Daldalio.Adaxes.Models.ServiceConfiguration.ApprovalRequests;
+using Daldalio.Adaxes.Service.Providers;
+using Daldalio.Adaxes.Utils;
 
-namespace Daldalio.Lorverio.ApprovalRequests
+namespace Daldalio.Adaxes.ApprovalRequests
 {
 
     /// <summary>
@@ -204,7 +204,7 @@ namespace Daldalio.Lorverio.ApprovalRequests
             {
                 // Only a Win32 8240 error yields null, so a manager path that no longer binds
                 // counts as no manager; any other COM error is rethrown.
-                return AdmObjectBinder.BindToObject( new AdsPath( "Lorverio", null, managerPath ), clientContext );
+                return AdmObjectBinder.BindToObject( new AdsPath( "Adaxes", null, managerPath ), clientContext );
             }
             catch ( COMException e )
             {                

@@ -2,13 +2,13 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Runtime.InteropServices;
-using Daldalio.Lorverio.Adsi.Utils;
-using Daldalio.Lorverio.Interop;
-using Daldalio.Lorverio.Interop.Adsi;
-using Daldalio.Lorverio.Interop.Adsi.ApprovalRequests;
-using Daldalio.Lorverio.Remoting;
+using Daldalio.Adaxes.Adsi.Utils;
+using Daldalio.Adaxes.Interop;
+using Daldalio.Adaxes.Interop.Adsi;
+using Daldalio.Adaxes.Interop.Adsi.ApprovalRequests;
+using Daldalio.Adaxes.Remoting;
 
-namespace Daldalio.Lorverio.ApprovalRequests
+namespace Daldalio.Adaxes.ApprovalRequests
 {
 	/// <summary>
 	/// The fixed GUID identifies this class to COM clients, so changing it breaks callers that use

@@ -1,15 +1,15 @@
 using System;
 using System.DirectoryServices.Protocols;
 using System.Globalization;
-using Daldalio.Lorverio.Adsi;
-using Daldalio.Lorverio.Adsi.Utils;
-using Daldalio.Lorverio.Directory.ServerInfo;
-using Daldalio.Lorverio.Interop;
-using Daldalio.Lorverio.Ldap;
-using Daldalio.Lorverio.Utils;
-using Daldalio.Lorverio.Utils.Collections;
+using Daldalio.Adaxes.Adsi;
+using Daldalio.Adaxes.Adsi.Utils;
+using Daldalio.Adaxes.Directory.ServerInfo;
+using Daldalio.Adaxes.Interop;
+using Daldalio.Adaxes.Ldap;
+using Daldalio.Adaxes.Utils;
+using Daldalio.Adaxes.Utils.Collections;
 
-namespace Daldalio.Lorverio.Backend
+namespace Daldalio.Adaxes.Backend
 {
 	internal class AdamInstance
 	{

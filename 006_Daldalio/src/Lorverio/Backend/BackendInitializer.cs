@@ -6,27 +6,27 @@ using System.Runtime.InteropServices;
 using System.Security.Principal;
 using System.Threading;
 
-using Daldalio.Lorverio.Adsi;
-using Daldalio.Lorverio.Adsi.Exceptions;
-using Daldalio.Lorverio.Adsi.Utils;
-using Daldalio.Lorverio.Directory.ServerInfo;
-using Daldalio.Lorverio.Interop;
-using Daldalio.Lorverio.Interop.Adsi;
-using Daldalio.Lorverio.Ldap;
-using Daldalio.Lorverio.Management;
-using Daldalio.Lorverio.ServiceLocation;
-using Daldalio.Lorverio.Utils;
-using Daldalio.Lorverio.Utils.Security;
-using Daldalio.Lorverio.Utils.SystemLog;
+using Daldalio.Adaxes.Adsi;
+using Daldalio.Adaxes.Adsi.Exceptions;
+using Daldalio.Adaxes.Adsi.Utils;
+using Daldalio.Adaxes.Directory.ServerInfo;
+using Daldalio.Adaxes.Interop;
+using Daldalio.Adaxes.Interop.Adsi;
+using Daldalio.Adaxes.Ldap;
+using Daldalio.Adaxes.Management;
+using Daldalio.Adaxes.ServiceLocation;
+using Daldalio.Adaxes.Utils;
+using Daldalio.Adaxes.Utils.Security;
+using Daldalio.Adaxes.Utils.SystemLog;
 
 using ConfigurationManager = System.Configuration.ConfigurationManager;
 using ConfigurationUserLevel = System.Configuration.ConfigurationUserLevel;
 
-using Resources = Daldalio.Lorverio.Resources.Strings;
-using BackendStrings = Daldalio.Lorverio.Resources.BackendStrings;
+using Resources = Daldalio.Adaxes.Resources.Strings;
+using BackendStrings = Daldalio.Adaxes.Resources.BackendStrings;
 
 
-namespace Daldalio.Lorverio.Backend
+namespace Daldalio.Adaxes.Backend
 {
     internal static class BackendInitializer
     {
@@ -552,10 +552,10 @@ namespace Daldalio.Lorverio.Backend
         /// </summary>
         private static void WriteLocalPartitionDNToConfig(string partitionDN) {
             var configFile = ConfigurationManager.OpenExeConfiguration(ConfigurationUserLevel.None);
-            var section = (BackendInfoConfigurationSection) configFile.GetSection("daldalio.lorverio/backendInfo");
+            var section = (BackendInfoConfigurationSection) configFile.GetSection("daldalio.adaxes/backendInfo");
             section.LocalPartition.PartitionDN = partitionDN;
             configFile.Save();
-            ConfigurationManager.RefreshSection("daldalio.lorverio/backendInfo");
+            ConfigurationManager.RefreshSection("daldalio.adaxes/backendInfo");
         }
 
         /// <summary>

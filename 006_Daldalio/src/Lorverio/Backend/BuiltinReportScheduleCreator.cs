@@ -1,13 +1,13 @@
 using System;
 using System.Collections.Generic;
-using Daldalio.Lorverio.Adsi;
-using Daldalio.Lorverio.Adsi.Resources;
-using Daldalio.Lorverio.Interop.Adsi;
-using Daldalio.Lorverio.Interop.Adsi.BusinessRules;
-using Daldalio.Lorverio.Interop.Adsi.Reports.Schedule;
-using Daldalio.Lorverio.Interop.Adsi.ScheduledTasks;
+using Daldalio.Adaxes.Adsi;
+using Daldalio.Adaxes.Adsi.Resources;
+using Daldalio.Adaxes.Interop.Adsi;
+using Daldalio.Adaxes.Interop.Adsi.BusinessRules;
+using Daldalio.Adaxes.Interop.Adsi.Reports.Schedule;
+using Daldalio.Adaxes.Interop.Adsi.ScheduledTasks;
 
-namespace Daldalio.Lorverio.Backend
+namespace Daldalio.Adaxes.Backend
 {
   /// <summary>
   /// Each subclass supplies the name, description and recurrence of one built-in schedule. The

@@ -1,14 +1,14 @@
 using System;
 using System.Globalization;
-using Daldalio.Lorverio.Adsi;
-using Daldalio.Lorverio.Interop.Adsi;
-using Daldalio.Lorverio.Interop.Adsi.Management.WebUI;
-using Daldalio.Lorverio.Ldap;
-using Daldalio.Lorverio.Management.WebUI;
-using Daldalio.Lorverio.Resources;
-using Daldalio.Lorverio.Utils;
+using Daldalio.Adaxes.Adsi;
+using Daldalio.Adaxes.Interop.Adsi;
+using Daldalio.Adaxes.Interop.Adsi.Management.WebUI;
+using Daldalio.Adaxes.Ldap;
+using Daldalio.Adaxes.Management.WebUI;
+using Daldalio.Adaxes.Resources;
+using Daldalio.Adaxes.Utils;
 
-namespace Daldalio.Lorverio.Backend
+namespace Daldalio.Adaxes.Backend
 {
     /// <summary>
     /// Creates one built-in web interface configuration object. Subclasses supply the object class,

@@ -1,12 +1,12 @@
 using System;
 using System.Collections.Generic;
 using System.Threading;
-using Daldalio.Lorverio.Adsi;
-using Daldalio.Lorverio.Directory;
-using Daldalio.Lorverio.Directory.Criteria;
-using Daldalio.Lorverio.Utils;
+using Daldalio.Adaxes.Adsi;
+using Daldalio.Adaxes.Directory;
+using Daldalio.Adaxes.Directory.Criteria;
+using Daldalio.Adaxes.Utils;
 
-namespace Daldalio.Lorverio.Backend;
+namespace Daldalio.Adaxes.Backend;
 
 internal class ConfigurationObjectIdProcessorTaskManagerClient : TaskManagerClient
 {

@@ -1,17 +1,17 @@
-namespace Daldalio.Lorverio.BusinessRules
+namespace Daldalio.Adaxes.BusinessRules
 {
 using System;
 using System.Runtime.InteropServices;
-using Daldalio.Lorverio.Adsi;
-using Daldalio.Lorverio.Adsi.Utils;
-using Daldalio.Lorverio.CommandPipeline;
-using Daldalio.Lorverio.Directory.Serialization;
-using Daldalio.Lorverio.Interop.Adsi;
-using Daldalio.Lorverio.Interop.Adsi.BusinessRules;
-using Daldalio.Lorverio.Interop.Adsi.DataTypes;
-using Daldalio.Lorverio.Interop.Adsi.PersistentObjects;
-using Daldalio.Lorverio.Resources;
-using Daldalio.Lorverio.Utils;
+using Daldalio.Adaxes.Adsi;
+using Daldalio.Adaxes.Adsi.Utils;
+using Daldalio.Adaxes.CommandPipeline;
+using Daldalio.Adaxes.Directory.Serialization;
+using Daldalio.Adaxes.Interop.Adsi;
+using Daldalio.Adaxes.Interop.Adsi.BusinessRules;
+using Daldalio.Adaxes.Interop.Adsi.DataTypes;
+using Daldalio.Adaxes.Interop.Adsi.PersistentObjects;
+using Daldalio.Adaxes.Resources;
+using Daldalio.Adaxes.Utils;
 
 /// <summary>
 /// Represents a condition that checks account or password expiration.

@@ -1,15 +1,15 @@
-namespace Daldalio.Lorverio.BusinessRules
+namespace Daldalio.Adaxes.BusinessRules
 {
 
 using System;
 using System.Runtime.InteropServices;
-using Daldalio.Lorverio.CommandPipeline;
-using Daldalio.Lorverio.Directory.Serialization;
-using Daldalio.Lorverio.Interop.Adsi;
-using Daldalio.Lorverio.Interop.Adsi.BusinessRules;
-using Daldalio.Lorverio.Interop.Adsi.PersistentObjects;
-using Daldalio.Lorverio.Resources;
-using Daldalio.Lorverio.Utils;
+using Daldalio.Adaxes.CommandPipeline;
+using Daldalio.Adaxes.Directory.Serialization;
+using Daldalio.Adaxes.Interop.Adsi;
+using Daldalio.Adaxes.Interop.Adsi.BusinessRules;
+using Daldalio.Adaxes.Interop.Adsi.PersistentObjects;
+using Daldalio.Adaxes.Resources;
+using Daldalio.Adaxes.Utils;
 
 /// <summary>
 /// Represents a condition that checks user account status.

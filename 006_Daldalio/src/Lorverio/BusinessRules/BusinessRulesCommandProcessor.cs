@@ -2,17 +2,17 @@ using System.Globalization;
 using System.Linq;
 using System.Runtime.InteropServices;
 
-using Daldalio.Lorverio.Adsi;
-using Daldalio.Lorverio.Adsi.Search;
-using Daldalio.Lorverio.Backend;
-using Daldalio.Lorverio.CommandPipeline;
-using Daldalio.Lorverio.Directory.Criteria;
-using Daldalio.Lorverio.Interop;
-using Daldalio.Lorverio.Resources;
-using Daldalio.Lorverio.Utils;
-using ADSI = Daldalio.Lorverio.Interop.Adsi;
+using Daldalio.Adaxes.Adsi;
+using Daldalio.Adaxes.Adsi.Search;
+using Daldalio.Adaxes.Backend;
+using Daldalio.Adaxes.CommandPipeline;
+using Daldalio.Adaxes.Directory.Criteria;
+using Daldalio.Adaxes.Interop;
+using Daldalio.Adaxes.Resources;
+using Daldalio.Adaxes.Utils;
+using ADSI = Daldalio.Adaxes.Interop.Adsi;
 
-namespace Daldalio.Lorverio.BusinessRules
+namespace Daldalio.Adaxes.BusinessRules
 {
     /// <summary>
     /// Represents a command processor performing execution of business rules.

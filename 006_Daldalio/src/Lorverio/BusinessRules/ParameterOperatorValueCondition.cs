@@ -5,27 +5,27 @@ using System.IO;
 using System.Runtime.InteropServices;
 using System.Text.RegularExpressions;
 using System.Collections.Generic;
-using Daldalio.Lorverio.CommandPipeline;
-using Daldalio.Lorverio.Directory.Serialization;
-using Daldalio.Lorverio.Adsi.Exceptions;
-using Daldalio.Lorverio.Interop;
-using Daldalio.Lorverio.Interop.Adsi;
-using Daldalio.Lorverio.Interop.Adsi.Base;
-using Daldalio.Lorverio.Interop.Adsi.BusinessRules;
-using Daldalio.Lorverio.Interop.Adsi.CustomCommands;
-using Daldalio.Lorverio.Interop.Adsi.Parameters;
-using Daldalio.Lorverio.Interop.Adsi.Reports;
-using Daldalio.Lorverio.Ldap;
-using Daldalio.Lorverio.Parameters;
-using Daldalio.Lorverio.Resources;
-using Daldalio.Lorverio.Utils;
-using Daldalio.Lorverio.Utils.ValueReferences;
+using Daldalio.Adaxes.CommandPipeline;
+using Daldalio.Adaxes.Directory.Serialization;
+using Daldalio.Adaxes.Adsi.Exceptions;
+using Daldalio.Adaxes.Interop;
+using Daldalio.Adaxes.Interop.Adsi;
+using Daldalio.Adaxes.Interop.Adsi.Base;
+using Daldalio.Adaxes.Interop.Adsi.BusinessRules;
+using Daldalio.Adaxes.Interop.Adsi.CustomCommands;
+using Daldalio.Adaxes.Interop.Adsi.Parameters;
+using Daldalio.Adaxes.Interop.Adsi.Reports;
+using Daldalio.Adaxes.Ldap;
+using Daldalio.Adaxes.Parameters;
+using Daldalio.Adaxes.Resources;
+using Daldalio.Adaxes.Utils;
+using Daldalio.Adaxes.Utils.ValueReferences;
 using Daldalio.Serialization;
 using Daldalio.Serialization.Formatters.Binary;
-using ResourceStrings = Daldalio.Lorverio.Resources.Strings;
-using ResourceStrings2 = Daldalio.Lorverio.Adsi.Resources.ParameterStrings;
+using ResourceStrings = Daldalio.Adaxes.Resources.Strings;
+using ResourceStrings2 = Daldalio.Adaxes.Adsi.Resources.ParameterStrings;
 
-namespace Daldalio.Lorverio.BusinessRules
+namespace Daldalio.Adaxes.BusinessRules
 {
 	/// <summary>
 	/// Parameter operator value condition is a condition built from parameter (see <see cref="IAdmParameter"/>)

@@ -1,14 +1,14 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Daldalio.Lorverio.Adsi;
-using Daldalio.Lorverio.Interop.Adsi;
-using Daldalio.Lorverio.Interop.Adsi.BusinessUnits;
-using Daldalio.Lorverio.Interop.Adsi.Permissions;
-using Daldalio.Lorverio.Adsi.Search;
-using Daldalio.Lorverio.Adsi.Utils;
+using Daldalio.Adaxes.Adsi;
+using Daldalio.Adaxes.Interop.Adsi;
+using Daldalio.Adaxes.Interop.Adsi.BusinessUnits;
+using Daldalio.Adaxes.Interop.Adsi.Permissions;
+using Daldalio.Adaxes.Adsi.Search;
+using Daldalio.Adaxes.Adsi.Utils;
 
-namespace Daldalio.Lorverio.BusinessUnits
+namespace Daldalio.Adaxes.BusinessUnits
 {
     /// <summary>
     /// Builds the members search for a rules holder: enabled include rules become search sources,

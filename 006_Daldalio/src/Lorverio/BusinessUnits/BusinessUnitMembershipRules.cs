@@ -6,20 +6,20 @@ using System.Xml;
 using System.Xml.Schema;
 using System.Xml.Serialization;
 
-using Daldalio.Lorverio.Interop.Adsi;
-using Daldalio.Lorverio.Interop.Adsi.BusinessUnits;
-using Daldalio.Lorverio.Remoting;
-using Daldalio.Lorverio.Resources;
-using Daldalio.Lorverio.Utils;
-using Daldalio.Lorverio.Adsi;
-using Daldalio.Lorverio.Backend;
-using Daldalio.Lorverio.Adsi.Search;
-using Daldalio.Lorverio.Interop.Adsi.PersistentObjects;
-using Daldalio.Lorverio.Adsi.Utils;
-using Daldalio.Lorverio.Directory.Criteria;
-using Daldalio.Lorverio.Adsi.Exceptions;
+using Daldalio.Adaxes.Interop.Adsi;
+using Daldalio.Adaxes.Interop.Adsi.BusinessUnits;
+using Daldalio.Adaxes.Remoting;
+using Daldalio.Adaxes.Resources;
+using Daldalio.Adaxes.Utils;
+using Daldalio.Adaxes.Adsi;
+using Daldalio.Adaxes.Backend;
+using Daldalio.Adaxes.Adsi.Search;
+using Daldalio.Adaxes.Interop.Adsi.PersistentObjects;
+using Daldalio.Adaxes.Adsi.Utils;
+using Daldalio.Adaxes.Directory.Criteria;
+using Daldalio.Adaxes.Adsi.Exceptions;
 
-namespace Daldalio.Lorverio.BusinessUnits
+namespace Daldalio.Adaxes.BusinessUnits
 {
 	/// <summary>
 	/// Represents a list of business unit membership rules.
@@ -27,7 +27,7 @@ namespace Daldalio.Lorverio.BusinessUnits
 
 	[Guid("1CFB7D80-6ED1-4df1-9AB7-1F3D135067ED"),
 	ComVisible(true)]
-	[XmlRoot(ElementName = BusinessUnitMembershipRules.TagMembershipRules, Namespace = Constants.LorverioPersistenceNamespace)]
+	[XmlRoot(ElementName = BusinessUnitMembershipRules.TagMembershipRules, Namespace = Constants.AdaxesPersistenceNamespace)]
 	public sealed class BusinessUnitMembershipRules : AdmMarshalByRefObject, IAdmBusinessUnitMembershipRules, IXmlSerializable
 	{
 		#region IAdmBusinessUnitMembershipRules members
@@ -189,7 +189,7 @@ namespace Daldalio.Lorverio.BusinessUnits
 
                 // Reading stops at the first element that is not a membershipRule in the
                 // persistence namespace; such an element and anything after it are left unread.
-                while (reader.IsStartElement(tagMembershipRule, Constants.LorverioPersistenceNamespace)) //	<membershipRule ruleType=”1”>
+                while (reader.IsStartElement(tagMembershipRule, Constants.AdaxesPersistenceNamespace)) //	<membershipRule ruleType=”1”>
                 {
                     int ruleType = XmlSerializationHelper.ReadIntAttribute(reader, "ruleType", null, true);
                     // An unknown ruleType raises here, before Create would raise its own argument
@@ -227,7 +227,7 @@ namespace Daldalio.Lorverio.BusinessUnits
             XmlSerializationHelper.WriteBoolAttribute(writer, attrSorted, null, Sorted);
             foreach (IAdmBusinessUnitMembershipRule rule in Rules)
             {
-                writer.WriteStartElement(tagMembershipRule, Constants.LorverioPersistenceNamespace);
+                writer.WriteStartElement(tagMembershipRule, Constants.AdaxesPersistenceNamespace);
                 ((IXmlSerializable)rule).WriteXml(writer);
                 writer.WriteEndElement(); //	</membershipRule>
             }

@@ -2,17 +2,17 @@ using System;
 using System.Collections.Generic;
 using System.Runtime.InteropServices;
 using System.Xml;
-using Daldalio.Lorverio.Interop.Adsi;
-using Daldalio.Lorverio.Interop.Adsi.BusinessUnits;
-using Daldalio.Lorverio.Interop.Adsi.Permissions;
-using Daldalio.Lorverio.Interop.Adsi.PersistentObjects;
-using Daldalio.Lorverio.Adsi;
-using Daldalio.Lorverio.Adsi.Exceptions;
-using Daldalio.Lorverio.Adsi.Search;
-using Daldalio.Lorverio.Adsi.Utils;
-using Daldalio.Lorverio.Utils;
+using Daldalio.Adaxes.Interop.Adsi;
+using Daldalio.Adaxes.Interop.Adsi.BusinessUnits;
+using Daldalio.Adaxes.Interop.Adsi.Permissions;
+using Daldalio.Adaxes.Interop.Adsi.PersistentObjects;
+using Daldalio.Adaxes.Adsi;
+using Daldalio.Adaxes.Adsi.Exceptions;
+using Daldalio.Adaxes.Adsi.Search;
+using Daldalio.Adaxes.Adsi.Utils;
+using Daldalio.Adaxes.Utils;
 
-namespace Daldalio.Lorverio.BusinessUnits
+namespace Daldalio.Adaxes.BusinessUnits
 {
     /// <summary>
     /// Represents Owner rule.

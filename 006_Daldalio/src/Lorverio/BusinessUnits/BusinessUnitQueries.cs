@@ -1,16 +1,16 @@
 using System;
 using System.Collections.Generic;
-using Daldalio.Lorverio.Adsi;
-using Daldalio.Lorverio.Adsi.Search;
-using Daldalio.Lorverio.Adsi.Exceptions;
-using Daldalio.Lorverio.Interop;
-using Daldalio.Lorverio.Interop.Adsi.BusinessUnits;
-using Daldalio.Lorverio.Interop.Adsi.PersistentObjects;
-using Daldalio.Lorverio.Backend;
-using Daldalio.Lorverio.Directory.Criteria;
-using Daldalio.Lorverio.Utils;
+using Daldalio.Adaxes.Adsi;
+using Daldalio.Adaxes.Adsi.Search;
+using Daldalio.Adaxes.Adsi.Exceptions;
+using Daldalio.Adaxes.Interop;
+using Daldalio.Adaxes.Interop.Adsi.BusinessUnits;
+using Daldalio.Adaxes.Interop.Adsi.PersistentObjects;
+using Daldalio.Adaxes.Backend;
+using Daldalio.Adaxes.Directory.Criteria;
+using Daldalio.Adaxes.Utils;
 
-namespace Daldalio.Lorverio.BusinessUnits
+namespace Daldalio.Adaxes.BusinessUnits
 {
     internal static class BusinessUnitQueries
     {
@@ -58,7 +58,7 @@ namespace Daldalio.Lorverio.BusinessUnits
             // A missing unit raises a directory error that carries the id in its message, instead
             // of returning null.
             throw new DirectoryComException(
-                string.Format(System.Globalization.CultureInfo.CurrentCulture, Daldalio.Lorverio.Resources.Strings.ErrorBusinessUnitWithIdNotFoundTemplate, unitId),
+                string.Format(System.Globalization.CultureInfo.CurrentCulture, Daldalio.Adaxes.Resources.Strings.ErrorBusinessUnitWithIdNotFoundTemplate, unitId),
                 ComHresult.FromWin32(8240));
         }
     }

@@ -6,20 +6,20 @@ using System.Threading;
 using System.Xml;
 using System.Xml.Schema;
 using System.Xml.Serialization;
-using Daldalio.Lorverio.Adsi;
-using Daldalio.Lorverio.CommandPipeline.Actions;
-using Daldalio.Lorverio.Interop;
-using Daldalio.Lorverio.Interop.Adsi;
-using Daldalio.Lorverio.Resources;
-using Daldalio.Lorverio.Utils;
+using Daldalio.Adaxes.Adsi;
+using Daldalio.Adaxes.CommandPipeline.Actions;
+using Daldalio.Adaxes.Interop;
+using Daldalio.Adaxes.Interop.Adsi;
+using Daldalio.Adaxes.Resources;
+using Daldalio.Adaxes.Utils;
 
-namespace Daldalio.Lorverio.CommandPipeline
+namespace Daldalio.Adaxes.CommandPipeline
 {
 	/// <summary>
 	/// Represent a command - an action with some object.
 	/// </summary>
 	[XmlSchemaProvider("GetSchema")]
-	[XmlRoot("cmd", Namespace = "http://daldalio.com/lorverio")]
+	[XmlRoot("cmd", Namespace = "http://daldalio.com/adaxes")]
 	public class Command: ICommand, IXmlSerializable
 	{
 		#region Private fields
@@ -360,13 +360,13 @@ namespace Daldalio.Lorverio.CommandPipeline
 			executionLog.ReadXml(reader);
 			reader.Read();
 
-			if (reader.NodeType == XmlNodeType.Element && reader.NamespaceURI == "http://daldalio.com/lorverio" && reader.LocalName == elementBinaryResult) {
+			if (reader.NodeType == XmlNodeType.Element && reader.NamespaceURI == "http://daldalio.com/adaxes" && reader.LocalName == elementBinaryResult) {
 				reader.ReadStartElement();
 				result = XmlSerializationHelper.ReadSerializedObjectAsBase64(reader);
 				reader.ReadEndElement();
 			}
 
-			if (reader.NodeType == XmlNodeType.Element && reader.NamespaceURI == "http://daldalio.com/lorverio" && reader.LocalName == elementXmlResult) {
+			if (reader.NodeType == XmlNodeType.Element && reader.NamespaceURI == "http://daldalio.com/adaxes" && reader.LocalName == elementXmlResult) {
 				Type resultType = XmlSerializationHelper.ReadClrTypeAttribute(reader);
 				result = CreateSerializableInstance(typeof(IXmlSerializable), resultType);
 				((IXmlSerializable)result).ReadXml(reader);
@@ -392,34 +392,34 @@ namespace Daldalio.Lorverio.CommandPipeline
 			XmlSerializationHelper.WriteIntAttribute(writer, attrSender, null, (int)Sender);
 			writer.WriteAttributeString(attrCurrentCulture, null, currentCulture.Name);
 
-			writer.WriteStartElement(elementAction, "http://daldalio.com/lorverio");
+			writer.WriteStartElement(elementAction, "http://daldalio.com/adaxes");
 			XmlSerializationHelper.WriteClrTypeAttribute(writer, Action.GetType());
 			((IXmlSerializable)Action).WriteXml(writer);
 			writer.WriteEndElement();
 
-			writer.WriteStartElement(elementTargetObject, "http://daldalio.com/lorverio");
+			writer.WriteStartElement(elementTargetObject, "http://daldalio.com/adaxes");
 			XmlSerializationHelper.WriteClrTypeAttribute(writer, TargetObject.GetType());
 			((IXmlSerializable)TargetObject).WriteXml(writer);
 			writer.WriteEndElement();
 
-			writer.WriteStartElement(elementClientContext, "http://daldalio.com/lorverio");
+			writer.WriteStartElement(elementClientContext, "http://daldalio.com/adaxes");
 			ClientContext.WriteXml(writer);
 			writer.WriteEndElement();
 
-			writer.WriteStartElement(elementExecutionLog, "http://daldalio.com/lorverio");
+			writer.WriteStartElement(elementExecutionLog, "http://daldalio.com/adaxes");
 			executionLog.WriteXml(writer);
 			writer.WriteEndElement();
 
 			if (Result != null) {
 				IXmlSerializable serializableResult = Result as IXmlSerializable;
 				if (serializableResult != null) {
-					writer.WriteStartElement(elementXmlResult, "http://daldalio.com/lorverio");
+					writer.WriteStartElement(elementXmlResult, "http://daldalio.com/adaxes");
 					XmlSerializationHelper.WriteClrTypeAttribute(writer, Result.GetType());
 					serializableResult.WriteXml(writer);
 					writer.WriteEndElement();
 				}
 				else {
-					writer.WriteStartElement(elementBinaryResult, "http://daldalio.com/lorverio");
+					writer.WriteStartElement(elementBinaryResult, "http://daldalio.com/adaxes");
 					XmlSerializationHelper.WriteSerializedObjectAsBase64(writer, Result);
 					writer.WriteEndElement();
 				}
@@ -431,7 +431,7 @@ namespace Daldalio.Lorverio.CommandPipeline
 
 		#region IXmlSerializable specific methods
 
-		private static readonly XmlQualifiedName xsdType = new XmlQualifiedName(xsdTypeCommand, "http://daldalio.com/lorverio");
+		private static readonly XmlQualifiedName xsdType = new XmlQualifiedName(xsdTypeCommand, "http://daldalio.com/adaxes");
 
 		/// <summary>
 		/// Returns an instance of the <see cref="XmlSchema"/> class that represents
@@ -449,7 +449,7 @@ namespace Daldalio.Lorverio.CommandPipeline
 			if (schemas == null)
 				throw new ArgumentNullException("schemas");
 
-			schemas.Add(XmlSerializationHelper.LorverioCoreSchema);
+			schemas.Add(XmlSerializationHelper.AdaxesCoreSchema);
 
 			return xsdType;
 		}

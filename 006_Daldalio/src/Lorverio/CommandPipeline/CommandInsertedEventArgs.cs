@@ -1,6 +1,6 @@
 using System;
 
-namespace Daldalio.Lorverio.CommandPipeline
+namespace Daldalio.Adaxes.CommandPipeline
 {
 	/// <summary>
 	/// Provides data for the command processing events.

@@ -1,7 +1,7 @@
-using Daldalio.Lorverio.Resources;
+using Daldalio.Adaxes.Resources;
 using System;
 
-namespace Daldalio.Lorverio.CommandPipeline
+namespace Daldalio.Adaxes.CommandPipeline
 {
 	/// <summary>
 	/// Represents an error that occurred during the command processing.

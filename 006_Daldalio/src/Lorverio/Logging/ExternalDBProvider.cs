@@ -1,8 +1,8 @@
 using System.Net;
-using Daldalio.Lorverio.Adsi;
-using Daldalio.Lorverio.Interop.Adsi.Logging;
+using Daldalio.Adaxes.Adsi;
+using Daldalio.Adaxes.Interop.Adsi.Logging;
 
-namespace Daldalio.Lorverio.Logging
+namespace Daldalio.Adaxes.Logging
 {
     /// <summary>
     /// Base for external database providers; access providers it creates use this provider's type

@@ -1,9 +1,9 @@
 using System;
-using Daldalio.Lorverio.Interop.Adsi.Logging;
-using Daldalio.Lorverio.Logging.MSSql;
+using Daldalio.Adaxes.Interop.Adsi.Logging;
+using Daldalio.Adaxes.Logging.MSSql;
 using System.Net;
 
-namespace Daldalio.Lorverio.Logging
+namespace Daldalio.Adaxes.Logging
 {
     /// <summary>
     /// Maps a log database type to its provider; only SQL Server is built here.

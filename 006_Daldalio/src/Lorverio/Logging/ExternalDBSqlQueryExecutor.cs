@@ -3,9 +3,9 @@ using System.Data;
 using System.Collections.Generic;
 using System.Text;
 using System.Globalization;
-using Daldalio.Lorverio.Resources;
+using Daldalio.Adaxes.Resources;
 
-namespace Daldalio.Lorverio.Logging
+namespace Daldalio.Adaxes.Logging
 {
     /// <summary>
     /// Opens a new connection for each query and turns any error into ExternalDatabaseException

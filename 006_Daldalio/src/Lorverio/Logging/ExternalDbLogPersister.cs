@@ -2,16 +2,16 @@ using System;
 using System.Globalization;
 using System.Net;
 using System.Threading;
-using Daldalio.Lorverio.Adsi;
-using Daldalio.Lorverio.Backend;
-using Daldalio.Lorverio.Interop.Adsi;
-using Daldalio.Lorverio.Interop.Adsi.Logging;
-using Daldalio.Lorverio.Resources;
-using Daldalio.Lorverio.Utils;
-using Daldalio.Lorverio.Utils.Security;
-using Daldalio.Lorverio.Utils.SystemLog;
+using Daldalio.Adaxes.Adsi;
+using Daldalio.Adaxes.Backend;
+using Daldalio.Adaxes.Interop.Adsi;
+using Daldalio.Adaxes.Interop.Adsi.Logging;
+using Daldalio.Adaxes.Resources;
+using Daldalio.Adaxes.Utils;
+using Daldalio.Adaxes.Utils.Security;
+using Daldalio.Adaxes.Utils.SystemLog;
 
-namespace Daldalio.Lorverio.Logging
+namespace Daldalio.Adaxes.Logging
 {
     /// <summary>
     /// Copies local audit log records to the configured external database on one background thread,
@@ -366,7 +366,7 @@ namespace Daldalio.Lorverio.Logging
             {
                 TimeSpan optimizeInterval = TimeSpan.FromSeconds(1.0);
 
-                string computerName = LorverioEnvironment.CurrentComputerDnsFullyQualifiedName;
+                string computerName = AdaxesEnvironment.CurrentComputerDnsFullyQualifiedName;
                 IExternalDBAccessProvider accessProvider = context.GetNearestDbAccessProvider();
                 DateTime lastLogRecordDateTime = accessProvider.GetLastRecordDateTime(computerName);
                 DateTime sinceDateTime = lastLogRecordDateTime;
@@ -452,7 +452,7 @@ namespace Daldalio.Lorverio.Logging
                 string[] mailTo = addresses.Split(';');
                 string subject = LoggingStrings.LogExternalDBErrorReportSubj;
                 string text = String.Format(CultureInfo.CurrentCulture, LoggingStrings.LogExternalDBErrorReportTextTemplate,
-                                            LorverioEnvironment.CurrentComputerDnsFullyQualifiedName, exception);
+                                            AdaxesEnvironment.CurrentComputerDnsFullyQualifiedName, exception);
                 foreach (string mailAddress in mailTo)
                 {
                     if (String.IsNullOrWhiteSpace(mailAddress))

@@ -1,4 +1,4 @@
-namespace Daldalio.Lorverio.Logging
+namespace Daldalio.Adaxes.Logging
 {
     /// <summary>
     /// Base for factories that create a query executor for one server, database and credential.

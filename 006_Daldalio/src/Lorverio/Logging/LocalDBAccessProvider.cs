@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 
-namespace Daldalio.Lorverio.Logging
+namespace Daldalio.Adaxes.Logging
 {
     /// <summary>
     /// Local log store; its records are the source the external copy reads from.

@@ -1,9 +1,9 @@
 using System;
-using Daldalio.Lorverio.Interop.Adsi.Logging;
+using Daldalio.Adaxes.Interop.Adsi.Logging;
 using Daldalio.Remoting;
-using Daldalio.Lorverio.Utils.Security;
+using Daldalio.Adaxes.Utils.Security;
 
-namespace Daldalio.Lorverio.Logging
+namespace Daldalio.Adaxes.Logging
 {
     /// <summary>
     /// Reports the last published communication status; a status is returned only when it belongs

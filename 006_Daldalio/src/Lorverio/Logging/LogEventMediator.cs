@@ -1,6 +1,6 @@
 using System;
 
-namespace Daldalio.Lorverio.Logging
+namespace Daldalio.Adaxes.Logging
 {
     #region LogEventMediator class
 

@@ -6,23 +6,23 @@ using System.Text;
 using System.Threading;
 using System.Timers;
 
-using Daldalio.Lorverio.Adsi;
-using Daldalio.Lorverio.Adsi.Utils;
-using Daldalio.Lorverio.Backend;
-using Daldalio.Lorverio.CommandPipeline;
-using Daldalio.Lorverio.Interop;
-using Daldalio.Lorverio.Interop.Adsi;
-using Daldalio.Lorverio.Interop.Adsi.Cache;
-using Daldalio.Lorverio.Interop.Adsi.Logging;
-using Daldalio.Lorverio.Logging.Syslog;
-using Daldalio.Lorverio.Resources;
-using Daldalio.Lorverio.Utils;
-using Daldalio.Lorverio.Utils.Security;
-using Daldalio.Lorverio.Utils.SystemLog;
+using Daldalio.Adaxes.Adsi;
+using Daldalio.Adaxes.Adsi.Utils;
+using Daldalio.Adaxes.Backend;
+using Daldalio.Adaxes.CommandPipeline;
+using Daldalio.Adaxes.Interop;
+using Daldalio.Adaxes.Interop.Adsi;
+using Daldalio.Adaxes.Interop.Adsi.Cache;
+using Daldalio.Adaxes.Interop.Adsi.Logging;
+using Daldalio.Adaxes.Logging.Syslog;
+using Daldalio.Adaxes.Resources;
+using Daldalio.Adaxes.Utils;
+using Daldalio.Adaxes.Utils.Security;
+using Daldalio.Adaxes.Utils.SystemLog;
 
 using Timer = System.Timers.Timer;
 
-namespace Daldalio.Lorverio.Logging
+namespace Daldalio.Adaxes.Logging
 {
     public sealed class LoggingCommandProcessor : ICommandProcessor, IDisposable
     {
@@ -90,7 +90,7 @@ namespace Daldalio.Lorverio.Logging
             try
             {
                 InitContainer(context);
-                if (context.IsItStartingAfterUpgrade(LorverioVersions.Lorverio2022))
+                if (context.IsItStartingAfterUpgrade(AdaxesVersions.Adaxes2022))
                     SetInitialCulture(context);
 
                 // Initialize the Singleton

@@ -1,8 +1,8 @@
 using System;
-using Daldalio.Lorverio.Interop.Adsi.Parameters;
-using Daldalio.Lorverio.Remoting;
+using Daldalio.Adaxes.Interop.Adsi.Parameters;
+using Daldalio.Adaxes.Remoting;
 
-namespace Daldalio.Lorverio.Parameters {
+namespace Daldalio.Adaxes.Parameters {
 	/// <summary>
 	/// One selectable entry in a list-of-values parameter; each instance gets a unique ID unless
 	/// one is copied in.

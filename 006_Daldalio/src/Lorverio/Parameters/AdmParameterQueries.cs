@@ -1,20 +1,20 @@
 using System;
 using System.Globalization;
 using System.Linq;
-using Daldalio.Lorverio.Adsi;
-using Daldalio.Lorverio.Adsi.Exceptions;
-using Daldalio.Lorverio.Adsi.Search;
-using Daldalio.Lorverio.CustomCommands;
-using Daldalio.Lorverio.Interop;
-using Daldalio.Lorverio.Interop.Adsi;
-using Daldalio.Lorverio.Interop.Adsi.CustomCommands;
-using Daldalio.Lorverio.Interop.Adsi.Parameters;
-using Daldalio.Lorverio.Interop.Adsi.Reports;
-using Daldalio.Lorverio.Reports;
-using Daldalio.Lorverio.Resources;
-using Daldalio.Lorverio.Interop.Adsi.Resources;
+using Daldalio.Adaxes.Adsi;
+using Daldalio.Adaxes.Adsi.Exceptions;
+using Daldalio.Adaxes.Adsi.Search;
+using Daldalio.Adaxes.CustomCommands;
+using Daldalio.Adaxes.Interop;
+using Daldalio.Adaxes.Interop.Adsi;
+using Daldalio.Adaxes.Interop.Adsi.CustomCommands;
+using Daldalio.Adaxes.Interop.Adsi.Parameters;
+using Daldalio.Adaxes.Interop.Adsi.Reports;
+using Daldalio.Adaxes.Reports;
+using Daldalio.Adaxes.Resources;
+using Daldalio.Adaxes.Interop.Adsi.Resources;
 
-namespace Daldalio.Lorverio.Parameters {
+namespace Daldalio.Adaxes.Parameters {
 	internal static class AdmParameterQueries {
 		/// <summary>
 		/// Looks up the ID as a custom command first, then as a report; a null or empty ID goes

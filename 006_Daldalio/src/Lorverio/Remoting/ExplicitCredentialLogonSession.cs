@@ -1,9 +1,9 @@
-using Daldalio.Lorverio;
-using Daldalio.Lorverio.Adsi;
-using Daldalio.Lorverio.Interop.Adsi;
-using Daldalio.Lorverio.Utils;
+using Daldalio.Adaxes;
+using Daldalio.Adaxes.Adsi;
+using Daldalio.Adaxes.Interop.Adsi;
+using Daldalio.Adaxes.Utils;
 
-namespace Daldalio.Lorverio.Remoting
+namespace Daldalio.Adaxes.Remoting
 {
 	/// <summary>
 	/// An AdmSession implementation that allows to log on with explicit user

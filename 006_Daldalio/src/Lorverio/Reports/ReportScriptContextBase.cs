@@ -3,21 +3,21 @@ using System.Collections;
 using System.Globalization;
 using System.Net;
 using System.Security.AccessControl;
-using Daldalio.Lorverio.AccessControl;
-using Daldalio.Lorverio.Adsi;
-using Daldalio.Lorverio.Adsi.Resources;
-using Daldalio.Lorverio.Adsi.Scripting;
-using Daldalio.Lorverio.Adsi.Utils;
-using Daldalio.Lorverio.Backend;
-using Daldalio.Lorverio.Directory.Schema;
-using Daldalio.Lorverio.Interop.Adsi;
-using Daldalio.Lorverio.Interop.Adsi.AccessControl;
-using Daldalio.Lorverio.Interop.Adsi.PersistentObjects;
-using Daldalio.Lorverio.Interop.Adsi.Reports;
-using Daldalio.Lorverio.Utils;
-using Daldalio.Lorverio.Utils.ColumnValues;
+using Daldalio.Adaxes.AccessControl;
+using Daldalio.Adaxes.Adsi;
+using Daldalio.Adaxes.Adsi.Resources;
+using Daldalio.Adaxes.Adsi.Scripting;
+using Daldalio.Adaxes.Adsi.Utils;
+using Daldalio.Adaxes.Backend;
+using Daldalio.Adaxes.Directory.Schema;
+using Daldalio.Adaxes.Interop.Adsi;
+using Daldalio.Adaxes.Interop.Adsi.AccessControl;
+using Daldalio.Adaxes.Interop.Adsi.PersistentObjects;
+using Daldalio.Adaxes.Interop.Adsi.Reports;
+using Daldalio.Adaxes.Utils;
+using Daldalio.Adaxes.Utils.ColumnValues;
 
-namespace Daldalio.Lorverio.Reports;
+namespace Daldalio.Adaxes.Reports;
 
 /// <summary>
 /// Base for script contexts of report runs; scripts reach report parameters, display text and

@@ -1,12 +1,12 @@
 using System;
 using System.Globalization;
-using Daldalio.Lorverio.Backend;
-using Daldalio.Lorverio.Reports.Schedule;
-using Daldalio.Lorverio.Resources;
-using Daldalio.Lorverio.ScheduledTasks;
-using Daldalio.Lorverio.Utils;
+using Daldalio.Adaxes.Backend;
+using Daldalio.Adaxes.Reports.Schedule;
+using Daldalio.Adaxes.Resources;
+using Daldalio.Adaxes.ScheduledTasks;
+using Daldalio.Adaxes.Utils;
 
-namespace Daldalio.Lorverio.Reports;
+namespace Daldalio.Adaxes.Reports;
 
 static class ReportsInitializer
 {

@@ -1,6 +1,6 @@
 using System.Configuration;
 
-namespace Daldalio.Lorverio.Reports;
+namespace Daldalio.Adaxes.Reports;
 
 /// <summary>
 /// Optional configuration for the RDNs of the report containers; each value falls back to the
@@ -8,7 +8,7 @@ namespace Daldalio.Lorverio.Reports;
 /// </summary>
 public class ReportsSettingsSection : ConfigurationSection
 {
-    public const string SectionPath = "daldalio.lorverio/reports";
+    public const string SectionPath = "daldalio.adaxes/reports";
 
     public static ReportsSettingsSection Instance
     {

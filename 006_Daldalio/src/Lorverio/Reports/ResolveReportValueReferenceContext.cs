@@ -1,15 +1,15 @@
 using System;
 
-using Daldalio.Lorverio.Adsi;
-using Daldalio.Lorverio.Adsi.Utils;
-using Daldalio.Lorverio.Directory.Schema;
-using Daldalio.Lorverio.Directory.Schema.Syntaxes;
-using Daldalio.Lorverio.Interop.Adsi.Reports;
-using Daldalio.Lorverio.Utils;
-using Daldalio.Lorverio.Utils.ValueReferences;
+using Daldalio.Adaxes.Adsi;
+using Daldalio.Adaxes.Adsi.Utils;
+using Daldalio.Adaxes.Directory.Schema;
+using Daldalio.Adaxes.Directory.Schema.Syntaxes;
+using Daldalio.Adaxes.Interop.Adsi.Reports;
+using Daldalio.Adaxes.Utils;
+using Daldalio.Adaxes.Utils.ValueReferences;
 
 
-namespace Daldalio.Lorverio.Reports
+namespace Daldalio.Adaxes.Reports
 {
     /// <summary>
     /// Allows resolve value references in reports recipient or filter (LDAP or PowerShell).

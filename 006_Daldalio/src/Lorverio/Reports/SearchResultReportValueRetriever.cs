@@ -1,8 +1,8 @@
-using Daldalio.Lorverio.Interop.Adsi.Reports;
-using Daldalio.Lorverio.Interop.Adsi.Search;
-using Daldalio.Lorverio.Utils;
+using Daldalio.Adaxes.Interop.Adsi.Reports;
+using Daldalio.Adaxes.Interop.Adsi.Search;
+using Daldalio.Adaxes.Utils;
 
-namespace Daldalio.Lorverio.Reports
+namespace Daldalio.Adaxes.Reports
 {
     /// <summary>
     /// Value retriever supposed to be used in search result reader for reports on schema objects. 

@@ -1,4 +1,4 @@
-namespace Daldalio.Lorverio.Resources {
+namespace Daldalio.Adaxes.Resources {
     [global::System.CodeDom.Compiler.GeneratedCodeAttribute("System.Resources.Tools.StronglyTypedResourceBuilder", "4.0.0.0")]
     [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
     [global::System.Runtime.CompilerServices.CompilerGeneratedAttribute()]
@@ -16,7 +16,7 @@ namespace Daldalio.Lorverio.Resources {
         internal static global::System.Resources.ResourceManager ResourceManager {
             get {
                 if (object.ReferenceEquals(resourceMan, null)) {
-                    global::System.Resources.ResourceManager temp = new global::System.Resources.ResourceManager("Daldalio.Lorverio.Resources.Office365Strings", typeof(Office365Strings).Assembly);
+                    global::System.Resources.ResourceManager temp = new global::System.Resources.ResourceManager("Daldalio.Adaxes.Resources.Office365Strings", typeof(Office365Strings).Assembly);
                     resourceMan = temp;
                 }
                 return resourceMan;

@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Threading;
 
-namespace Daldalio.Lorverio.Utils
+namespace Daldalio.Adaxes.Utils
 {
   public abstract class SingleTaskManagerClient : TaskManagerClient
   {

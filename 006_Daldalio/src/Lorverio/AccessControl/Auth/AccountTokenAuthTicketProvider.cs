@@ -1,13 +1,13 @@
-using Daldalio.Lorverio.Adsi;
-using Daldalio.Lorverio.Adsi.Utils;
-using Daldalio.Lorverio.Interop.Adsi;
-using Daldalio.Lorverio.Interop.Adsi.PersistentObjects;
-using Daldalio.Lorverio.Remoting;
-using Daldalio.Lorverio.Utils;
+using Daldalio.Adaxes.Adsi;
+using Daldalio.Adaxes.Adsi.Utils;
+using Daldalio.Adaxes.Interop.Adsi;
+using Daldalio.Adaxes.Interop.Adsi.PersistentObjects;
+using Daldalio.Adaxes.Remoting;
+using Daldalio.Adaxes.Utils;
 using System.Collections.Generic;
 using System.Threading;
 
-namespace Daldalio.Lorverio.AccessControl.Auth
+namespace Daldalio.Adaxes.AccessControl.Auth
 {
     /// <summary>
     /// Thread-safe <see cref="IAccountTokenAuthTicketProvider"/> implementation wrapping the

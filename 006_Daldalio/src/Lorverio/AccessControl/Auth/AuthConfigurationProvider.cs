@@ -1,11 +1,11 @@
-using Daldalio.Lorverio.Adsi;
-using Daldalio.Lorverio.Management;
-using Daldalio.Lorverio.Management.WebInterface;
-using Daldalio.Lorverio.Management.WebInterface.SignIn;
-using Daldalio.Lorverio.Management.WebInterface.TopLevelElements;
-using Daldalio.Lorverio.Models.WebApp.WebInterfaceConfiguration.SignIn;
+using Daldalio.Adaxes.Adsi;
+using Daldalio.Adaxes.Management;
+using Daldalio.Adaxes.Management.WebInterface;
+using Daldalio.Adaxes.Management.WebInterface.SignIn;
+using Daldalio.Adaxes.Management.WebInterface.TopLevelElements;
+using Daldalio.Adaxes.Models.WebApp.WebInterfaceConfiguration.SignIn;
 
-namespace Daldalio.Lorverio.AccessControl.Auth
+namespace Daldalio.Adaxes.AccessControl.Auth
 {
     internal abstract class AuthConfigurationProvider
     {

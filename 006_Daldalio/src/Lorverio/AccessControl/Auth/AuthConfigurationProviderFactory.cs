@@ -1,14 +1,14 @@
-using Daldalio.Lorverio.Adsi;
-using Daldalio.Lorverio.Adsi.Exceptions;
-using Daldalio.Lorverio.CommandPipeline;
-using Daldalio.Lorverio.Interop.Adsi;
-using Daldalio.Lorverio.Interop.Adsi.Management.WebInterface;
-using Daldalio.Lorverio.Management;
-using Daldalio.Lorverio.Management.WebInterface;
-using Daldalio.Lorverio.Models.WebApp.WebInterfaceConfiguration.SignIn;
-using Daldalio.Lorverio.Resources;
+using Daldalio.Adaxes.Adsi;
+using Daldalio.Adaxes.Adsi.Exceptions;
+using Daldalio.Adaxes.CommandPipeline;
+using Daldalio.Adaxes.Interop.Adsi;
+using Daldalio.Adaxes.Interop.Adsi.Management.WebInterface;
+using Daldalio.Adaxes.Management;
+using Daldalio.Adaxes.Management.WebInterface;
+using Daldalio.Adaxes.Models.WebApp.WebInterfaceConfiguration.SignIn;
+using Daldalio.Adaxes.Resources;
 
-namespace Daldalio.Lorverio.AccessControl.Auth
+namespace Daldalio.Adaxes.AccessControl.Auth
 {
     internal class AuthConfigurationProviderFactory : IAuthConfigurationProviderFactory
     {

@@ -1,12 +1,12 @@
 using System;
 using System.IO;
 using System.Security.Cryptography;
-using Daldalio.Lorverio.AccessControl;
-using Daldalio.Lorverio.Resources;
-using Daldalio.Lorverio.Utils.Json;
+using Daldalio.Adaxes.AccessControl;
+using Daldalio.Adaxes.Resources;
+using Daldalio.Adaxes.Utils.Json;
 using System.Text.Json;
 
-namespace Daldalio.Lorverio.AccessControl.Auth
+namespace Daldalio.Adaxes.AccessControl.Auth
 {
     internal class AuthenticationTokenEncryptor : IAuthenticationTokenEncryptor
     {

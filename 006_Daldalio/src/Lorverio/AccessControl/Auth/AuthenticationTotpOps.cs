@@ -1,11 +1,11 @@
 using System;
 using System.Globalization;
-using Daldalio.Lorverio.Interop.Adsi;
-using Daldalio.Lorverio.Remoting;
-using Daldalio.Lorverio.Resources;
-using Daldalio.Lorverio.Utils;
+using Daldalio.Adaxes.Interop.Adsi;
+using Daldalio.Adaxes.Remoting;
+using Daldalio.Adaxes.Resources;
+using Daldalio.Adaxes.Utils;
 
-namespace Daldalio.Lorverio.AccessControl.Auth
+namespace Daldalio.Adaxes.AccessControl.Auth
 {
     internal class AuthenticationTotpOps : AdmMarshalByRefObject, IAuthenticationTotpOps
     {

@@ -1,4 +1,4 @@
-namespace Daldalio.Lorverio.AccessControl.Auth
+namespace Daldalio.Adaxes.AccessControl.Auth
 {
     interface IAccountTokenAuthTicketProvider
     {

@@ -1,4 +1,4 @@
-namespace Daldalio.Lorverio.AccessControl.Auth
+namespace Daldalio.Adaxes.AccessControl.Auth
 {
     /// <summary>
     /// Builds a configuration provider, keyed either by application name or by SAML provider entity

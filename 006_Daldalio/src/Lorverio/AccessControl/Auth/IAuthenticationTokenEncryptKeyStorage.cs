@@ -1,6 +1,6 @@
 using System;
 
-namespace Daldalio.Lorverio.AccessControl.Auth
+namespace Daldalio.Adaxes.AccessControl.Auth
 {
     interface IAuthenticationTokenEncryptKeyStorage
     {

@@ -1,4 +1,4 @@
-namespace Daldalio.Lorverio.AccessControl.Auth
+namespace Daldalio.Adaxes.AccessControl.Auth
 {
     /// <summary>
     /// Turns a token into an encrypted string and back; Decrypt takes a string in Encrypt's format.

@@ -1,18 +1,18 @@
 using System;
-using Daldalio.Lorverio.Adsi.Exceptions;
-using Daldalio.Lorverio.Interop.Adsi;
-using Daldalio.Lorverio.Management.WebInterface.SignIn;
-using Daldalio.Lorverio.Models.WebApp.WebInterfaceConfiguration.SignIn;
-using Daldalio.Lorverio.Remoting;
-using Daldalio.Lorverio.Resources;
-using Daldalio.Lorverio.Tracing;
-using Daldalio.Lorverio.Utils;
+using Daldalio.Adaxes.Adsi.Exceptions;
+using Daldalio.Adaxes.Interop.Adsi;
+using Daldalio.Adaxes.Management.WebInterface.SignIn;
+using Daldalio.Adaxes.Models.WebApp.WebInterfaceConfiguration.SignIn;
+using Daldalio.Adaxes.Remoting;
+using Daldalio.Adaxes.Resources;
+using Daldalio.Adaxes.Tracing;
+using Daldalio.Adaxes.Utils;
 using Daldalio.Saml;
 using Daldalio.Saml.Configuration;
 using Daldalio.Saml.Saml2P;
 using Daldalio.Saml.Tokens;
 
-namespace Daldalio.Lorverio.AccessControl.Auth
+namespace Daldalio.Adaxes.AccessControl.Auth
 {
     /// <summary>
     /// SAML sign-in: BuildSignInRequest makes the request for the identity provider.

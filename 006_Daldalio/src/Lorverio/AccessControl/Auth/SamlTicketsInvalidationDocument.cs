@@ -1,13 +1,13 @@
 using System;
 using System.Xml.Serialization;
 
-namespace Daldalio.Lorverio.AccessControl.Auth
+namespace Daldalio.Adaxes.AccessControl.Auth
 {
     /// <summary>
     /// XML form naming an issuer and a cut-off time. The element, attribute and namespace names fix
     /// the serialized format, so renaming them changes what is read and written.
     /// </summary>
-    [XmlRoot("samlTicketsInvalidation", Namespace = "http://daldalio.example/lorverio")]
+    [XmlRoot("samlTicketsInvalidation", Namespace = "http://daldalio.example/adaxes")]
     public class SamlTicketsInvalidationDocument
     {
         [XmlAttribute("issuedBy")]

@@ -1,13 +1,13 @@
 using System;
-using Daldalio.Lorverio.Adsi;
-using Daldalio.Lorverio.Interop.Adsi;
-using Daldalio.Lorverio.Interop.Adsi.Management.WebInterface;
-using Daldalio.Lorverio.Management.WebInterface;
-using Daldalio.Lorverio.Management.WebInterface.SignIn;
-using Daldalio.Lorverio.Models.WebApp.WebInterfaceConfiguration.SignIn;
-using Daldalio.Lorverio.Utils;
+using Daldalio.Adaxes.Adsi;
+using Daldalio.Adaxes.Interop.Adsi;
+using Daldalio.Adaxes.Interop.Adsi.Management.WebInterface;
+using Daldalio.Adaxes.Management.WebInterface;
+using Daldalio.Adaxes.Management.WebInterface.SignIn;
+using Daldalio.Adaxes.Models.WebApp.WebInterfaceConfiguration.SignIn;
+using Daldalio.Adaxes.Utils;
 
-namespace Daldalio.Lorverio.AccessControl.Auth
+namespace Daldalio.Adaxes.AccessControl.Auth
 {
     /// <summary>
     /// Sign-in settings for one portal. The name comes from admObject, and the sign-in options come

@@ -1,10 +1,10 @@
 using System;
-using Daldalio.Lorverio.AccessControl;
-using Daldalio.Lorverio.Interop.Adsi;
-using Daldalio.Lorverio.Remoting;
-using Daldalio.Lorverio.Utils;
+using Daldalio.Adaxes.AccessControl;
+using Daldalio.Adaxes.Interop.Adsi;
+using Daldalio.Adaxes.Remoting;
+using Daldalio.Adaxes.Utils;
 
-namespace Daldalio.Lorverio.AccessControl.Auth
+namespace Daldalio.Adaxes.AccessControl.Auth
 {
     /// <summary>
     /// Signs in with explicit credentials when they are given. Otherwise it signs in as the current

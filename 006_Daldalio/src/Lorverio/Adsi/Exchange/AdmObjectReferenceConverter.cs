@@ -1,8 +1,8 @@
 using System;
 using System.Net;
-using Daldalio.Lorverio.Adsi.Exchange.Configuration;
+using Daldalio.Adaxes.Adsi.Exchange.Configuration;
 
-namespace Daldalio.Lorverio.Adsi.Exchange
+namespace Daldalio.Adaxes.Adsi.Exchange
 {
 	/// <summary>
 	/// Defines a provider which handles specifics of identifying objects

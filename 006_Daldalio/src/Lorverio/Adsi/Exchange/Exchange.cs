@@ -1,4 +1,4 @@
-namespace Daldalio.Lorverio.Adsi.Exchange
+namespace Daldalio.Adaxes.Adsi.Exchange
 {
 	/// <summary>
 	/// None is 0, so an unset value of this type reads as None.

@@ -1,4 +1,4 @@
-namespace Daldalio.Lorverio.Adsi.Exchange
+namespace Daldalio.Adaxes.Adsi.Exchange
 {
 	/// <summary>
 	/// Full type names of exceptions and types returned from remote shell sessions, matched as

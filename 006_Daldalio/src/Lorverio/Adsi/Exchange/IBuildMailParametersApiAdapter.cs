@@ -1,6 +1,6 @@
-using Daldalio.Lorverio.Adsi.Exchange.ObjectReferenceConverters;
+using Daldalio.Adaxes.Adsi.Exchange.ObjectReferenceConverters;
 
-namespace Daldalio.Lorverio.Adsi.Exchange
+namespace Daldalio.Adaxes.Adsi.Exchange
 {
     internal interface IBuildMailParametersApiAdapter
     {

@@ -1,9 +1,9 @@
 using System.Net;
-using Daldalio.Lorverio.Adsi.Exchange.Configuration;
-using Daldalio.Lorverio.Adsi.Exchange.Operations;
-using Daldalio.Lorverio.Directory.Connectors.OnPremise;
+using Daldalio.Adaxes.Adsi.Exchange.Configuration;
+using Daldalio.Adaxes.Adsi.Exchange.Operations;
+using Daldalio.Adaxes.Directory.Connectors.OnPremise;
 
-namespace Daldalio.Lorverio.Adsi.Exchange
+namespace Daldalio.Adaxes.Adsi.Exchange
 {
     internal interface IExchangeOperationCredentialProvider : IOnPremiseObjectOperationCredentialProvider
 	{

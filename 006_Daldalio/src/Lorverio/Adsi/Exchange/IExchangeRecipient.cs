@@ -1,7 +1,7 @@
-using Daldalio.Lorverio.Adsi.Exchange.Configuration;
-using Daldalio.Lorverio.Adsi.Search;
+using Daldalio.Adaxes.Adsi.Exchange.Configuration;
+using Daldalio.Adaxes.Adsi.Search;
 
-namespace Daldalio.Lorverio.Adsi.Exchange
+namespace Daldalio.Adaxes.Adsi.Exchange
 {
     internal interface IExchangeRecipient
 	{

@@ -1,6 +1,6 @@
-using Daldalio.Lorverio.Adsi.Exchange.Configuration;
+using Daldalio.Adaxes.Adsi.Exchange.Configuration;
 
-namespace Daldalio.Lorverio.Adsi.Exchange
+namespace Daldalio.Adaxes.Adsi.Exchange
 {
     internal interface ILegacyMoveMailboxRequestExecutor
     {

@@ -1,4 +1,4 @@
-namespace Daldalio.Lorverio.Adsi.Exchange
+namespace Daldalio.Adaxes.Adsi.Exchange
 {
 	/// <summary>
 	/// Default has value 0, so an unset field means Default.

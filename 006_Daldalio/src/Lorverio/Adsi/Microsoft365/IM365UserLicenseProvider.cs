@@ -1,6 +1,6 @@
 using System;
 
-namespace Daldalio.Lorverio.Adsi.Microsoft365
+namespace Daldalio.Adaxes.Adsi.Microsoft365
 {
 	/// <summary>
 	/// Flags combine: ResetCache | RenewToken = 3 requests both.

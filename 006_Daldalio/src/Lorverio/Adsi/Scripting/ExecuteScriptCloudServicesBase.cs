@@ -2,17 +2,17 @@ using System;
 using System.Collections.Generic;
 using System.Security;
 
-using Daldalio.Lorverio.Adsi.Exceptions;
-using Daldalio.Lorverio.Adsi.Exchange;
-using Daldalio.Lorverio.Adsi.Exchange.PowerShellApi;
-using Daldalio.Lorverio.Adsi.Microsoft365;
-using Daldalio.Lorverio.Adsi.Utils;
-using Daldalio.Lorverio.Directory.Configuration;
-using Daldalio.Lorverio.Interop.Adsi;
-using Daldalio.Lorverio.Interop.Adsi.Microsoft365;
-using Daldalio.Lorverio.Resources;
+using Daldalio.Adaxes.Adsi.Exceptions;
+using Daldalio.Adaxes.Adsi.Exchange;
+using Daldalio.Adaxes.Adsi.Exchange.PowerShellApi;
+using Daldalio.Adaxes.Adsi.Microsoft365;
+using Daldalio.Adaxes.Adsi.Utils;
+using Daldalio.Adaxes.Directory.Configuration;
+using Daldalio.Adaxes.Interop.Adsi;
+using Daldalio.Adaxes.Interop.Adsi.Microsoft365;
+using Daldalio.Adaxes.Resources;
 
-namespace Daldalio.Lorverio.Adsi.Scripting;
+namespace Daldalio.Adaxes.Adsi.Scripting;
 
 /// <summary>
 /// Gives scripts cloud tenant details, access tokens and hosted mail connections for a directory
@@ -123,7 +123,7 @@ public class ExecuteScriptCloudServicesBase
     {
         // The cast assumes that the managed domain of a cloud directory object is always an
         // AzureADManagedDomain.
-        if (obj.DirectoryType == Daldalio.Lorverio.Directory.DirectoryType.AzureAD)
+        if (obj.DirectoryType == Daldalio.Adaxes.Directory.DirectoryType.AzureAD)
         {
             return new AzureADDomainStrategy(
                 (AzureADManagedDomain)ManagedDomainServices.GetManagedDomainFor(obj),
@@ -240,7 +240,7 @@ public class ExecuteScriptCloudServicesBase
         {
             // A tenant with no matching hosted mail organization in the cached configuration is
             // reported with the same "no tenant associated" error as a missing tenant.
-            if (!Daldalio.Lorverio.Adsi.Exchange.Configuration.ExchangeConfigurationCache.Instance.ExchangeConfiguration.Queries.TryGetM365Organization(this.tenant, out var org))
+            if (!Daldalio.Adaxes.Adsi.Exchange.Configuration.ExchangeConfigurationCache.Instance.ExchangeConfiguration.Queries.TryGetM365Organization(this.tenant, out var org))
             {
                 throw new DirectoryComException(Microsoft365Strings.ErrorNoTenantAssociatedWithObject);
             }

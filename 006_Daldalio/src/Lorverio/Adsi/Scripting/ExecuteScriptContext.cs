@@ -2,18 +2,18 @@ using System;
 using System.Globalization;
 using System.Net;
 
-using Daldalio.Lorverio;
-using Daldalio.Lorverio.ApprovalRequests;
-using Daldalio.Lorverio.BusinessRules;
-using Daldalio.Lorverio.CommandPipeline;
-using Daldalio.Lorverio.CommandPipeline.Actions;
-using Daldalio.Lorverio.Interop.Adsi;
-using Daldalio.Lorverio.Interop.Adsi.ApprovalRequests;
-using Daldalio.Lorverio.Interop.Adsi.PersistentObjects;
-using Daldalio.Lorverio.Resources;
-using Daldalio.Lorverio.Utils;
+using Daldalio.Adaxes;
+using Daldalio.Adaxes.ApprovalRequests;
+using Daldalio.Adaxes.BusinessRules;
+using Daldalio.Adaxes.CommandPipeline;
+using Daldalio.Adaxes.CommandPipeline.Actions;
+using Daldalio.Adaxes.Interop.Adsi;
+using Daldalio.Adaxes.Interop.Adsi.ApprovalRequests;
+using Daldalio.Adaxes.Interop.Adsi.PersistentObjects;
+using Daldalio.Adaxes.Resources;
+using Daldalio.Adaxes.Utils;
 
-namespace Daldalio.Lorverio.Adsi.Scripting;
+namespace Daldalio.Adaxes.Adsi.Scripting;
 
 /// <summary>
 /// Script context for a command running in the pipeline. It adds cancellation and approval
@@ -103,7 +103,7 @@ public class ExecuteScriptContext : ExecuteScriptContextActionConditionBase
                     continue;
                 }
                 var approver = AdmObjectBinder.BindToObject(
-                    new AdsPath("Lorverio:", null, approverDN), this.ClientContext, false, null);
+                    new AdsPath("Adaxes:", null, approverDN), this.ClientContext, false, null);
                 if (StringComparer.OrdinalIgnoreCase.Equals(((IADs)approver).Class, "group"))
                 {
                     approversInfo.ApproverGroups.Add((IAdmGroup)approver);

@@ -2,17 +2,17 @@ using System;
 using System.Net;
 using System.Runtime.InteropServices;
 
-using Daldalio.Lorverio.Adsi.Microsoft365;
-using Daldalio.Lorverio.Adsi.Utils;
-using Daldalio.Lorverio.CommandPipeline.Actions;
-using Daldalio.Lorverio.Directory.Configuration;
-using Daldalio.Lorverio.Interop.Adsi;
-using Daldalio.Lorverio.Interop.Adsi.Cache;
-using Daldalio.Lorverio.Interop.Adsi.CustomCommands;
-using Daldalio.Lorverio.Resources;
-using Daldalio.Lorverio.Utils;
+using Daldalio.Adaxes.Adsi.Microsoft365;
+using Daldalio.Adaxes.Adsi.Utils;
+using Daldalio.Adaxes.CommandPipeline.Actions;
+using Daldalio.Adaxes.Directory.Configuration;
+using Daldalio.Adaxes.Interop.Adsi;
+using Daldalio.Adaxes.Interop.Adsi.Cache;
+using Daldalio.Adaxes.Interop.Adsi.CustomCommands;
+using Daldalio.Adaxes.Resources;
+using Daldalio.Adaxes.Utils;
 
-namespace Daldalio.Lorverio.Adsi.Scripting;
+namespace Daldalio.Adaxes.Adsi.Scripting;
 
 /// <summary>
 /// Context for scripts run as business rule actions or conditions. It exposes the target object,

@@ -16,23 +16,23 @@ using System.Xml.Serialization;
 using ICSharpCode.SharpZipLib.Checksum;
 using ICSharpCode.SharpZipLib.Zip;
 using ICSharpCode.SharpZipLib.Zip.Compression;
-using Daldalio.Lorverio.Adsi;
-using Daldalio.Lorverio.Adsi.Utils;
-using Daldalio.Lorverio.CommandPipeline.Actions.DisplayData;
-using Daldalio.Lorverio.Directory;
-using Daldalio.Lorverio.Directory.Schema;
-using Daldalio.Lorverio.Directory.Serialization;
-using Daldalio.Lorverio.Expressions;
-using Daldalio.Lorverio.Interop.Adsi;
-using Daldalio.Lorverio.Interop.Adsi.PersistentObjects;
-using Daldalio.Lorverio.Reports;
-using Daldalio.Lorverio.Reports.Overviews;
-using Daldalio.Lorverio.Resources;
-using Daldalio.Lorverio.Utils;
-using Daldalio.Lorverio.Utils.ValueReferences;
+using Daldalio.Adaxes.Adsi;
+using Daldalio.Adaxes.Adsi.Utils;
+using Daldalio.Adaxes.CommandPipeline.Actions.DisplayData;
+using Daldalio.Adaxes.Directory;
+using Daldalio.Adaxes.Directory.Schema;
+using Daldalio.Adaxes.Directory.Serialization;
+using Daldalio.Adaxes.Expressions;
+using Daldalio.Adaxes.Interop.Adsi;
+using Daldalio.Adaxes.Interop.Adsi.PersistentObjects;
+using Daldalio.Adaxes.Reports;
+using Daldalio.Adaxes.Reports.Overviews;
+using Daldalio.Adaxes.Resources;
+using Daldalio.Adaxes.Utils;
+using Daldalio.Adaxes.Utils.ValueReferences;
 using Daldalio.Serialization;
 
-namespace Daldalio.Lorverio.CommandPipeline.Actions;
+namespace Daldalio.Adaxes.CommandPipeline.Actions;
 
 [DirectorySerializable]
 [ComVisible(true)]
@@ -116,7 +116,7 @@ public class ArchiveHomeDirectoryAction : ActionBase, IAdmArchiveHomeDirectoryAc
 
 	private const string xsdType = "ArchiveHomeDirectoryAction";
 
-	private static readonly XmlQualifiedName xsdTypeQualifiedName = new XmlQualifiedName("ArchiveHomeDirectoryAction", "http://daldalio.com/lorverio");
+	private static readonly XmlQualifiedName xsdTypeQualifiedName = new XmlQualifiedName("ArchiveHomeDirectoryAction", "http://daldalio.com/adaxes");
 
 	[DirectorySerializableMember("adm-ArchiveFilePath")]
 	public string ArchiveFilePath
@@ -191,7 +191,7 @@ public class ArchiveHomeDirectoryAction : ActionBase, IAdmArchiveHomeDirectoryAc
 		{
 			throw new ArgumentNullException("schemas");
 		}
-		schemas.Add(XmlSerializationHelper.LorverioCoreSchema);
+		schemas.Add(XmlSerializationHelper.AdaxesCoreSchema);
 		return xsdTypeQualifiedName;
 	}
 

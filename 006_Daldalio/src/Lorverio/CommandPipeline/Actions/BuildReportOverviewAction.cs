@@ -5,18 +5,18 @@ using System.Runtime.InteropServices;
 using System.Xml;
 using System.Xml.Schema;
 using System.Xml.Serialization;
-using Daldalio.Lorverio.Adsi;
-using Daldalio.Lorverio.Adsi.Utils;
-using Daldalio.Lorverio.CommandPipeline.Actions.DisplayData;
-using Daldalio.Lorverio.Directory.Serialization;
-using Daldalio.Lorverio.Interop.Adsi;
-using Daldalio.Lorverio.Interop.Adsi.Reports.Overviews;
-using Daldalio.Lorverio.Reports.Overviews;
-using Daldalio.Lorverio.Resources;
-using Daldalio.Lorverio.Utils;
+using Daldalio.Adaxes.Adsi;
+using Daldalio.Adaxes.Adsi.Utils;
+using Daldalio.Adaxes.CommandPipeline.Actions.DisplayData;
+using Daldalio.Adaxes.Directory.Serialization;
+using Daldalio.Adaxes.Interop.Adsi;
+using Daldalio.Adaxes.Interop.Adsi.Reports.Overviews;
+using Daldalio.Adaxes.Reports.Overviews;
+using Daldalio.Adaxes.Resources;
+using Daldalio.Adaxes.Utils;
 using Daldalio.Serialization;
 
-namespace Daldalio.Lorverio.CommandPipeline.Actions;
+namespace Daldalio.Adaxes.CommandPipeline.Actions;
 
 [DirectorySerializable]
 [ComVisible(true)]
@@ -31,7 +31,7 @@ public class BuildReportOverviewAction : ActionBase
 	/// </summary>
 	private const string XsdType = "ActionBase";
 
-	private static readonly XmlQualifiedName xsdTypeQualifiedName = new XmlQualifiedName("ActionBase", "http://daldalio.com/lorverio");
+	private static readonly XmlQualifiedName xsdTypeQualifiedName = new XmlQualifiedName("ActionBase", "http://daldalio.com/adaxes");
 
 	protected override XmlQualifiedName XsdTypeQualifiedName => xsdTypeQualifiedName;
 
@@ -57,7 +57,7 @@ public class BuildReportOverviewAction : ActionBase
 		{
 			throw new ArgumentNullException("schemas");
 		}
-		schemas.Add(XmlSerializationHelper.LorverioCoreSchema);
+		schemas.Add(XmlSerializationHelper.AdaxesCoreSchema);
 		return xsdTypeQualifiedName;
 	}
 

@@ -5,18 +5,18 @@ using System.Runtime.InteropServices;
 using System.Xml;
 using System.Xml.Schema;
 using System.Xml.Serialization;
-using Daldalio.Lorverio.Adsi;
-using Daldalio.Lorverio.CommandPipeline.Actions.DisplayData;
-using Daldalio.Lorverio.Directory.Serialization;
-using Daldalio.Lorverio.Directory.Schema;
-using Daldalio.Lorverio.Interop.Adsi;
-using Daldalio.Lorverio.Interop.Adsi.PersistentObjects;
-using Daldalio.Lorverio.Resources;
-using Daldalio.Lorverio.Utils;
-using Daldalio.Lorverio.Utils.ValueReferences;
+using Daldalio.Adaxes.Adsi;
+using Daldalio.Adaxes.CommandPipeline.Actions.DisplayData;
+using Daldalio.Adaxes.Directory.Serialization;
+using Daldalio.Adaxes.Directory.Schema;
+using Daldalio.Adaxes.Interop.Adsi;
+using Daldalio.Adaxes.Interop.Adsi.PersistentObjects;
+using Daldalio.Adaxes.Resources;
+using Daldalio.Adaxes.Utils;
+using Daldalio.Adaxes.Utils.ValueReferences;
 using Daldalio.Serialization;
 
-namespace Daldalio.Lorverio.CommandPipeline.Actions;
+namespace Daldalio.Adaxes.CommandPipeline.Actions;
 
 [DirectorySerializable]
 [ComVisible(true)]
@@ -62,7 +62,7 @@ public class CancelMeetingsAction : ActionBase, IAdmCancelMeetingsAction, IAdmAc
 	/// </summary>
 	private TimeRange preparedTime;
 
-	private static readonly XmlQualifiedName xsdTypeQualifiedName = new XmlQualifiedName("CancelMeetingsAction", "http://daldalio.com/lorverio");
+	private static readonly XmlQualifiedName xsdTypeQualifiedName = new XmlQualifiedName("CancelMeetingsAction", "http://daldalio.com/adaxes");
 
 	public CancelMeetingsAction()
 	{
@@ -166,7 +166,7 @@ public class CancelMeetingsAction : ActionBase, IAdmCancelMeetingsAction, IAdmAc
 		{
 			throw new ArgumentNullException("schemas");
 		}
-		schemas.Add(XmlSerializationHelper.LorverioCoreSchema);
+		schemas.Add(XmlSerializationHelper.AdaxesCoreSchema);
 		return xsdTypeQualifiedName;
 	}
 

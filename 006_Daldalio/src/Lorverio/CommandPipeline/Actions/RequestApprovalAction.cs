@@ -5,28 +5,28 @@ using System.Runtime.InteropServices;
 using System.Xml;
 using System.Xml.Schema;
 using System.Xml.Serialization;
-using Daldalio.Lorverio.Adsi;
-using Daldalio.Lorverio.Adsi.Utils;
-using Daldalio.Lorverio.CommandPipeline.Actions.DisplayData;
+using Daldalio.Adaxes.Adsi;
+using Daldalio.Adaxes.Adsi.Utils;
+using Daldalio.Adaxes.CommandPipeline.Actions.DisplayData;
 
-using Strings = Daldalio.Lorverio.Resources.Strings;
-using ActionNameTemplates = Daldalio.Lorverio.Resources.ActionNameTemplates;
-using Daldalio.Lorverio.Directory;
-using Daldalio.Lorverio.Directory.Serialization;
-using Daldalio.Lorverio.Interop.Adsi;
-using Daldalio.Lorverio.Utils;
+using Strings = Daldalio.Adaxes.Resources.Strings;
+using ActionNameTemplates = Daldalio.Adaxes.Resources.ActionNameTemplates;
+using Daldalio.Adaxes.Directory;
+using Daldalio.Adaxes.Directory.Serialization;
+using Daldalio.Adaxes.Interop.Adsi;
+using Daldalio.Adaxes.Utils;
 using System.Globalization;
 using System.IO;
 using System.Xml.XPath;
-using Daldalio.Lorverio.Directory.ActiveDirectory.Services;
-using Daldalio.Lorverio.Interop.Adsi.ApprovalRequests;
-using Daldalio.Lorverio.Interop;
-using Daldalio.Lorverio.Backend;
-using Daldalio.Lorverio.Utils.Json;
+using Daldalio.Adaxes.Directory.ActiveDirectory.Services;
+using Daldalio.Adaxes.Interop.Adsi.ApprovalRequests;
+using Daldalio.Adaxes.Interop;
+using Daldalio.Adaxes.Backend;
+using Daldalio.Adaxes.Utils.Json;
 using System.Management.Automation.Language;
 using System.Security.Principal;
 
-namespace Daldalio.Lorverio.CommandPipeline.Actions
+namespace Daldalio.Adaxes.CommandPipeline.Actions
 {
 	/// <summary>
 	/// Represents an action that performs a request for approval of some operation.
@@ -50,7 +50,7 @@ namespace Daldalio.Lorverio.CommandPipeline.Actions
 
 		const string xsdType = "RequestApprovalAction";
 		static readonly XmlQualifiedName xsdTypeQualifiedName =
-			new XmlQualifiedName(xsdType, Utils.XmlSerializationHelper.LorverioNamespace);
+			new XmlQualifiedName(xsdType, Utils.XmlSerializationHelper.AdaxesNamespace);
 
 		/// <summary>
 		/// Имя атрибута, содержащего GUID объекта ApprovalRequest.
@@ -110,7 +110,7 @@ namespace Daldalio.Lorverio.CommandPipeline.Actions
 				{
 					approvalRequest = (IAdmApprovalRequest)AdmObjectBinder.BindToObject(
 						new AdsPath(
-							"Lorverio",
+							"Adaxes",
 							BackendInfo.Instance.Server,
 							this.requestGuid),
 						this.ClientContext,
@@ -284,13 +284,13 @@ namespace Daldalio.Lorverio.CommandPipeline.Actions
 
 			base.WriteXml(writer);
 			
-			writer.WriteElementString(tagDescriptionOfOperationToApprove, Utils.XmlSerializationHelper.LorverioNamespace, this.DescriptionOfOperationToApprove);
-			writer.WriteElementString(tagDescriptionOfOperationToApproveXml, Utils.XmlSerializationHelper.LorverioNamespace, this.DescriptionOfOperationToApproveXml);
+			writer.WriteElementString(tagDescriptionOfOperationToApprove, Utils.XmlSerializationHelper.AdaxesNamespace, this.DescriptionOfOperationToApprove);
+			writer.WriteElementString(tagDescriptionOfOperationToApproveXml, Utils.XmlSerializationHelper.AdaxesNamespace, this.DescriptionOfOperationToApproveXml);
 			if (typeNamesOfOperationToApprove != null)
 			{
 				foreach(string item in typeNamesOfOperationToApprove)
 				{
-					writer.WriteElementString(tagTypeNameOperationToApproveXml, Utils.XmlSerializationHelper.LorverioNamespace, item);
+					writer.WriteElementString(tagTypeNameOperationToApproveXml, Utils.XmlSerializationHelper.AdaxesNamespace, item);
 				}
 			}
 
@@ -308,7 +308,7 @@ namespace Daldalio.Lorverio.CommandPipeline.Actions
 			}
 
 			// Make sure that the LorverioEngine schema is successfully loaded.
-			schemas.Add(Utils.XmlSerializationHelper.LorverioCoreSchema);
+			schemas.Add(Utils.XmlSerializationHelper.AdaxesCoreSchema);
 
 			return xsdTypeQualifiedName;
 		}
@@ -357,7 +357,7 @@ namespace Daldalio.Lorverio.CommandPipeline.Actions
 				return true;
 			}
 
-			if (reader.IsStartElement(tagDescriptionOfOperationToApprove, Utils.XmlSerializationHelper.LorverioNamespace))
+			if (reader.IsStartElement(tagDescriptionOfOperationToApprove, Utils.XmlSerializationHelper.AdaxesNamespace))
 			{
 				// An empty element such as <operationDescription/> is skipped, leaving the empty
 				// string set in ReadXmlPrepare.
@@ -369,7 +369,7 @@ namespace Daldalio.Lorverio.CommandPipeline.Actions
 			}
 
 
-			if (reader.IsStartElement(tagDescriptionOfOperationToApproveXml, Utils.XmlSerializationHelper.LorverioNamespace))
+			if (reader.IsStartElement(tagDescriptionOfOperationToApproveXml, Utils.XmlSerializationHelper.AdaxesNamespace))
 			{
 				if (false == reader.IsEmptyElement)
 				{
@@ -378,7 +378,7 @@ namespace Daldalio.Lorverio.CommandPipeline.Actions
 				return true;
 			}
 
-			if (reader.IsStartElement(tagTypeNameOperationToApproveXml, Utils.XmlSerializationHelper.LorverioNamespace))
+			if (reader.IsStartElement(tagTypeNameOperationToApproveXml, Utils.XmlSerializationHelper.AdaxesNamespace))
 			{
 				// Each operationTypeName element adds one entry. Duplicates are kept, and the list
 				// is created on the first element.
@@ -604,8 +604,8 @@ namespace Daldalio.Lorverio.CommandPipeline.Actions
 			{
 				// When there is no action, both descriptions fall back to the "not available"
 				// text, so neither is left null.
-				action.DescriptionOfOperationToApprove = Daldalio.Lorverio.Resources.Strings.NotAvailable;
-				action.DescriptionOfOperationToApproveXml = FormattedMessageXml.BuildDocument(Daldalio.Lorverio.Resources.Strings.NotAvailable);
+				action.DescriptionOfOperationToApprove = Daldalio.Adaxes.Resources.Strings.NotAvailable;
+				action.DescriptionOfOperationToApproveXml = FormattedMessageXml.BuildDocument(Daldalio.Adaxes.Resources.Strings.NotAvailable);
 			}
 
 			// Type names are cleared first so that stale values from an earlier command never
@@ -637,7 +637,7 @@ namespace Daldalio.Lorverio.CommandPipeline.Actions
 				{
 					XPathDocument doc = new XPathDocument(xmlReader);
 					XPathNavigator nav = doc.CreateNavigator();
-					if (nav.MoveToFollowing("message", Utils.XmlSerializationHelper.LorverioNamespace))
+					if (nav.MoveToFollowing("message", Utils.XmlSerializationHelper.AdaxesNamespace))
 					{
 						using (StringReader reader2 = new StringReader(nav.OuterXml))
 						{

@@ -5,18 +5,18 @@ using System.Linq;
 using System.Text;
 using System.Xml;
 
-using Daldalio.Lorverio.Adsi;
-using Daldalio.Lorverio.Adsi.Extensions;
-using Daldalio.Lorverio.Adsi.Search;
-using Daldalio.Lorverio.CommandPipeline.Actions.DisplayData;
-using Daldalio.Lorverio.Directory.Criteria;
-using Daldalio.Lorverio.Interop.Adsi;
-using Daldalio.Lorverio.Management;
-using Daldalio.Lorverio.Resources;
-using Daldalio.Lorverio.Schema;
-using Daldalio.Lorverio.Utils;
+using Daldalio.Adaxes.Adsi;
+using Daldalio.Adaxes.Adsi.Extensions;
+using Daldalio.Adaxes.Adsi.Search;
+using Daldalio.Adaxes.CommandPipeline.Actions.DisplayData;
+using Daldalio.Adaxes.Directory.Criteria;
+using Daldalio.Adaxes.Interop.Adsi;
+using Daldalio.Adaxes.Management;
+using Daldalio.Adaxes.Resources;
+using Daldalio.Adaxes.Schema;
+using Daldalio.Adaxes.Utils;
 
-namespace Daldalio.Lorverio.CommandPipeline.Actions
+namespace Daldalio.Adaxes.CommandPipeline.Actions
 {
 	/// <summary>
 	/// Adds and removes SIDs on a configuration set's unmanaged account list, and describes the
@@ -282,7 +282,7 @@ namespace Daldalio.Lorverio.CommandPipeline.Actions
 
 			DirectorySearcher searcher = DirectorySearcherBuilder.Everywhere()
 				.AddPropertiesToLoad("objectSid")
-				.Criteria(new Daldalio.Lorverio.Directory.Criteria.Criteria().AddType("user", simpleCriteriaItem))
+				.Criteria(new Daldalio.Adaxes.Directory.Criteria.Criteria().AddType("user", simpleCriteriaItem))
 				.Build();
 
 			var sidToAccountPairs = new Dictionary<string, AdsPath>(StringComparer.OrdinalIgnoreCase);

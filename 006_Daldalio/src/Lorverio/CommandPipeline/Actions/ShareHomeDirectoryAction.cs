@@ -7,16 +7,16 @@ using System.Xml;
 using System.Xml.Schema;
 using System.Xml.Serialization;
 
-using Daldalio.Lorverio.Adsi;
-using Daldalio.Lorverio.CommandPipeline.Actions.DisplayData;
-using Daldalio.Lorverio.Directory.Serialization;
-using Daldalio.Lorverio.Interop.Adsi;
-using Daldalio.Lorverio.Interop.Adsi.PersistentObjects;
-using Daldalio.Lorverio.Resources;
-using Daldalio.Lorverio.Utils;
-using Daldalio.Lorverio.Utils.ValueReferences;
+using Daldalio.Adaxes.Adsi;
+using Daldalio.Adaxes.CommandPipeline.Actions.DisplayData;
+using Daldalio.Adaxes.Directory.Serialization;
+using Daldalio.Adaxes.Interop.Adsi;
+using Daldalio.Adaxes.Interop.Adsi.PersistentObjects;
+using Daldalio.Adaxes.Resources;
+using Daldalio.Adaxes.Utils;
+using Daldalio.Adaxes.Utils.ValueReferences;
 
-namespace Daldalio.Lorverio.CommandPipeline.Actions
+namespace Daldalio.Adaxes.CommandPipeline.Actions
 {
 	/// <summary>
 	/// Represents options of "Share Home Directory" operation. 
@@ -29,7 +29,7 @@ namespace Daldalio.Lorverio.CommandPipeline.Actions
 		/// <summary>
 		/// Namespace of the XML elements. 
 		/// </summary>
-		private const string namespaceUri = "http://daldalio.example/lorverio";
+		private const string namespaceUri = "http://daldalio.example/adaxes";
 
 		/// <summary>
 		/// The type name comes from the element name constant and the namespace declared in this
@@ -227,7 +227,7 @@ namespace Daldalio.Lorverio.CommandPipeline.Actions
 			{
 				throw new ArgumentNullException("schemas");
 			}
-			schemas.Add(XmlSerializationHelper.LorverioCoreSchema);
+			schemas.Add(XmlSerializationHelper.AdaxesCoreSchema);
 
 			return xsdTypeQualifiedName;
 		}

@@ -4,18 +4,18 @@ using System.Collections.Generic;
 using System.IO;
 using System.Threading;
 using ICSharpCode.SharpZipLib.Zip;
-using Daldalio.Lorverio.Adsi;
-using Daldalio.Lorverio.Adsi.Search;
-using Daldalio.Lorverio.Adsi.Utils;
-using Daldalio.Lorverio.Backend;
-using Daldalio.Lorverio.ClientInfo;
-using Daldalio.Lorverio.Directory.Connectors.Azure;
-using Daldalio.Lorverio.Directory.Criteria;
-using Daldalio.Lorverio.Utils;
-using Daldalio.Lorverio.Utils.Adam;
-using Daldalio.Lorverio.Utils.SystemLog;
+using Daldalio.Adaxes.Adsi;
+using Daldalio.Adaxes.Adsi.Search;
+using Daldalio.Adaxes.Adsi.Utils;
+using Daldalio.Adaxes.Backend;
+using Daldalio.Adaxes.ClientInfo;
+using Daldalio.Adaxes.Directory.Connectors.Azure;
+using Daldalio.Adaxes.Directory.Criteria;
+using Daldalio.Adaxes.Utils;
+using Daldalio.Adaxes.Utils.Adam;
+using Daldalio.Adaxes.Utils.SystemLog;
 
-namespace Daldalio.Lorverio.Directory.Configuration
+namespace Daldalio.Adaxes.Directory.Configuration
 {
     public static class ManageDomainBackupsStore
     {
@@ -133,22 +133,22 @@ namespace Daldalio.Lorverio.Directory.Configuration
             try
             {
                 CompoundCriteriaItem criteria = new CompoundCriteriaItem();
-                criteria.Add(new SimpleCriteriaItem() { Property = "cn", Operator = "eq", ValueLogicalOperator = Daldalio.Lorverio.Directory.Criteria.LogicalOperator.Or, Values = { domainName } });
+                criteria.Add(new SimpleCriteriaItem() { Property = "cn", Operator = "eq", ValueLogicalOperator = Daldalio.Adaxes.Directory.Criteria.LogicalOperator.Or, Values = { domainName } });
                 // Also matches directory conflict copies of the backup object, whose cn is the
                 // name followed by "\nCNF:".
-                criteria.Add(new SimpleCriteriaItem() { Property = "cn", Operator = "startsWith", ValueLogicalOperator = Daldalio.Lorverio.Directory.Criteria.LogicalOperator.Or, Values = { domainName + "\nCNF:" } });
-                criteria.SetLogicalOperator(Daldalio.Lorverio.Directory.Criteria.LogicalOperator.Or);
-                Daldalio.Lorverio.Directory.Criteria.Criteria serachCriteria = new Daldalio.Lorverio.Directory.Criteria.Criteria();
+                criteria.Add(new SimpleCriteriaItem() { Property = "cn", Operator = "startsWith", ValueLogicalOperator = Daldalio.Adaxes.Directory.Criteria.LogicalOperator.Or, Values = { domainName + "\nCNF:" } });
+                criteria.SetLogicalOperator(Daldalio.Adaxes.Directory.Criteria.LogicalOperator.Or);
+                Daldalio.Adaxes.Directory.Criteria.Criteria serachCriteria = new Daldalio.Adaxes.Directory.Criteria.Criteria();
                 serachCriteria.AddType("adm-ManagedDomainBackup", criteria);
 
                 foreach (AdmSearchResult result in DirectorySearcherBuilder
                         .Default(baseContainer)
                         .PropertiesToLoad("objectGuid", "objectClass")
-                        .Scope(Daldalio.Lorverio.Interop.Adsi.ADS_SCOPEENUM.ADS_SCOPE_ONELEVEL)
+                        .Scope(Daldalio.Adaxes.Interop.Adsi.ADS_SCOPEENUM.ADS_SCOPE_ONELEVEL)
                         .Criteria(serachCriteria)
                         .Build())
                 {
-                    ((Daldalio.Lorverio.Interop.Adsi.Utils.IADsDeleteOps)Daldalio.Lorverio.Adsi.AdmObjectBinder.BindToObject(result, (ClientContext)null, false)).DeleteObject(Daldalio.Lorverio.Interop.Adsi.ADM_DELETEOBJECTFLAGS_ENUM.DOF_PSEUDO_DELETE);
+                    ((Daldalio.Adaxes.Interop.Adsi.Utils.IADsDeleteOps)Daldalio.Adaxes.Adsi.AdmObjectBinder.BindToObject(result, (ClientContext)null, false)).DeleteObject(Daldalio.Adaxes.Interop.Adsi.ADM_DELETEOBJECTFLAGS_ENUM.DOF_PSEUDO_DELETE);
                 }
             }
             catch (Exception e)
@@ -190,8 +190,8 @@ namespace Daldalio.Lorverio.Directory.Configuration
             string backupName = "cn=" + domainName;
 
             baseContainer.CreateChildPath(backupName).DeleteEntryIfExist();
-            Daldalio.Lorverio.Adsi.IAdmObject admObject = (Daldalio.Lorverio.Adsi.IAdmObject)((Daldalio.Lorverio.Interop.Adsi.IADsContainer)AdmObjectBinder.BindToObject(baseContainer, (ClientContext)null, false, (string[])null)).Create("adm-ManagedDomainBackup", backupName);
-            ((Daldalio.Lorverio.Interop.Adsi.IADs)admObject).SetInfo();
+            Daldalio.Adaxes.Adsi.IAdmObject admObject = (Daldalio.Adaxes.Adsi.IAdmObject)((Daldalio.Adaxes.Interop.Adsi.IADsContainer)AdmObjectBinder.BindToObject(baseContainer, (ClientContext)null, false, (string[])null)).Create("adm-ManagedDomainBackup", backupName);
+            ((Daldalio.Adaxes.Interop.Adsi.IADs)admObject).SetInfo();
 
             int chunkIndex = 0;
             while (true)
@@ -202,8 +202,8 @@ namespace Daldalio.Lorverio.Directory.Configuration
                     break;
                 }
 
-                ((Daldalio.Lorverio.Interop.Adsi.IADs)admObject).PutEx(Daldalio.Lorverio.Interop.Adsi.Cache.ADS_PROPERTY_OPERATION_ENUM.ADS_PROPERTY_APPEND, "adm-DataChunks", new object[] { chunk });
-                ((Daldalio.Lorverio.Interop.Adsi.IADs)admObject).SetInfo();
+                ((Daldalio.Adaxes.Interop.Adsi.IADs)admObject).PutEx(Daldalio.Adaxes.Interop.Adsi.Cache.ADS_PROPERTY_OPERATION_ENUM.ADS_PROPERTY_APPEND, "adm-DataChunks", new object[] { chunk });
+                ((Daldalio.Adaxes.Interop.Adsi.IADs)admObject).SetInfo();
 
                 chunkIndex += 1;
             }
@@ -287,13 +287,13 @@ namespace Daldalio.Lorverio.Directory.Configuration
         /// </summary>
         private static AdmSearchResult FindManagedDomainBackup(string domainName, string[] propertiesToLoad)
         {
-            Daldalio.Lorverio.Directory.Criteria.Criteria serachCriteria = new Daldalio.Lorverio.Directory.Criteria.Criteria();
-            serachCriteria.AddType("adm-ManagedDomainBackup", new SimpleCriteriaItem() { Property = "cn", Operator = "eq", ValueLogicalOperator = Daldalio.Lorverio.Directory.Criteria.LogicalOperator.Or, Values = { domainName } });
+            Daldalio.Adaxes.Directory.Criteria.Criteria serachCriteria = new Daldalio.Adaxes.Directory.Criteria.Criteria();
+            serachCriteria.AddType("adm-ManagedDomainBackup", new SimpleCriteriaItem() { Property = "cn", Operator = "eq", ValueLogicalOperator = Daldalio.Adaxes.Directory.Criteria.LogicalOperator.Or, Values = { domainName } });
 
             foreach (AdmSearchResult result in DirectorySearcherBuilder
                     .Default(baseContainer)
                     .AddPropertiesToLoad(propertiesToLoad)
-                    .Scope(Daldalio.Lorverio.Interop.Adsi.ADS_SCOPEENUM.ADS_SCOPE_ONELEVEL)
+                    .Scope(Daldalio.Adaxes.Interop.Adsi.ADS_SCOPEENUM.ADS_SCOPE_ONELEVEL)
                     .Criteria(serachCriteria)
                     .Build())
             {

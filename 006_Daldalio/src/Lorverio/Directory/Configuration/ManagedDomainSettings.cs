@@ -1,14 +1,14 @@
-using Daldalio.Lorverio.Adsi;
-using Daldalio.Lorverio.Adsi.Utils;
-using Daldalio.Lorverio.ClientInfo;
-using Daldalio.Lorverio.Directory.Configuration;
-using Daldalio.Lorverio.Directory.HealthChecks;
-using Daldalio.Lorverio.Interop.Adsi.PersistentObjects;
-using Daldalio.Lorverio.Models.ServiceConfiguration.ManagedDomains;
-using Daldalio.Lorverio.Resources;
-using Daldalio.Lorverio.Utils;
+using Daldalio.Adaxes.Adsi;
+using Daldalio.Adaxes.Adsi.Utils;
+using Daldalio.Adaxes.ClientInfo;
+using Daldalio.Adaxes.Directory.Configuration;
+using Daldalio.Adaxes.Directory.HealthChecks;
+using Daldalio.Adaxes.Interop.Adsi.PersistentObjects;
+using Daldalio.Adaxes.Models.ServiceConfiguration.ManagedDomains;
+using Daldalio.Adaxes.Resources;
+using Daldalio.Adaxes.Utils;
 
-namespace Daldalio.Lorverio.Directory.Configuration
+namespace Daldalio.Adaxes.Directory.Configuration
 {
     /// <summary>
     /// Base for a domain's cached settings; a copy counts as current only while the domain object's

@@ -1,11 +1,11 @@
 using System.Configuration;
-using Daldalio.Lorverio.Utils;
+using Daldalio.Adaxes.Utils;
 
-namespace Daldalio.Lorverio.Directory.Configuration
+namespace Daldalio.Adaxes.Directory.Configuration
 {
     public class ManagedDomainSettingsConfigurationSection : ConfigurationSectionBase
     {
-        public const string SectionName = "daldalio.lorverio/managedDomainSettings";
+        public const string SectionName = "daldalio.adaxes/managedDomainSettings";
 
         /// <summary>
         /// Returns null when the configuration file has no section under SectionName; callers must

@@ -1,6 +1,6 @@
 using System;
 
-namespace Daldalio.Lorverio.Directory.Configuration
+namespace Daldalio.Adaxes.Directory.Configuration
 {
     /// <summary>
     /// Carries a domain's status transition; ToString renders it as "old-&gt;new", for example

@@ -1,12 +1,12 @@
 using System;
 using System.Runtime.InteropServices;
-using Daldalio.Lorverio.Adsi.Exceptions;
-using Daldalio.Lorverio.Interop;
-using Daldalio.Lorverio.Interop.Adsi.PersistentObjects;
-using Daldalio.Lorverio.Models.ServiceConfiguration.ManagedDomains;
-using Daldalio.Lorverio.Resources;
+using Daldalio.Adaxes.Adsi.Exceptions;
+using Daldalio.Adaxes.Interop;
+using Daldalio.Adaxes.Interop.Adsi.PersistentObjects;
+using Daldalio.Adaxes.Models.ServiceConfiguration.ManagedDomains;
+using Daldalio.Adaxes.Resources;
 
-namespace Daldalio.Lorverio.Directory.Configuration
+namespace Daldalio.Adaxes.Directory.Configuration
 {
     /// <summary>
     /// Closed set of domain states; the private nested subclasses and the protected constructor

@@ -1,8 +1,8 @@
-using Daldalio.Lorverio.Interop.Adsi.PersistentObjects;
-using Daldalio.Lorverio.Remoting;
+using Daldalio.Adaxes.Interop.Adsi.PersistentObjects;
+using Daldalio.Adaxes.Remoting;
 using Daldalio.Remoting;
 
-namespace Daldalio.Lorverio.Directory.Configuration
+namespace Daldalio.Adaxes.Directory.Configuration
 {
     internal class ManagedDomainsOpsManager : MarshalByRefObjectBase, IRemoteObjectProvider<IAdmManagedDomainsOps>
     {

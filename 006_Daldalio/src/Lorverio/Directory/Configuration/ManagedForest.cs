@@ -1,14 +1,14 @@
 using System;
 using System.Collections.Generic;
-using Daldalio.Lorverio.Adsi.Domains;
-using Daldalio.Lorverio.Directory;
-using Daldalio.Lorverio.Directory.Cache;
-using Daldalio.Lorverio.Directory.Connectors;
-using Daldalio.Lorverio.Directory.Remoting;
-using Daldalio.Lorverio.Directory.Runtime;
-using Daldalio.Lorverio.Utils;
+using Daldalio.Adaxes.Adsi.Domains;
+using Daldalio.Adaxes.Directory;
+using Daldalio.Adaxes.Directory.Cache;
+using Daldalio.Adaxes.Directory.Connectors;
+using Daldalio.Adaxes.Directory.Remoting;
+using Daldalio.Adaxes.Directory.Runtime;
+using Daldalio.Adaxes.Utils;
 
-namespace Daldalio.Lorverio.Directory.Configuration
+namespace Daldalio.Adaxes.Directory.Configuration
 {
     /// <summary>
     /// A forest identified only by its name; domain lists and operational state are looked up on

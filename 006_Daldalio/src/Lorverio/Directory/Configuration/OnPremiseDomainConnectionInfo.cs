@@ -1,6 +1,6 @@
-using Daldalio.Lorverio.Adsi;
+using Daldalio.Adaxes.Adsi;
 
-namespace Daldalio.Lorverio.Directory.Configuration
+namespace Daldalio.Adaxes.Directory.Configuration
 {
     /// <summary>
     /// Keeps a domain name paired with its on-premises credential; DomainCredential exposes that

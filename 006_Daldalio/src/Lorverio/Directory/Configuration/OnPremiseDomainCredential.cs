@@ -1,10 +1,10 @@
 using System;
 using System.Globalization;
 using System.Net;
-using Daldalio.Lorverio.Resources;
-using Daldalio.Lorverio.Utils;
+using Daldalio.Adaxes.Resources;
+using Daldalio.Adaxes.Utils;
 
-namespace Daldalio.Lorverio.Directory.Configuration
+namespace Daldalio.Adaxes.Directory.Configuration
 {
     public class OnPremiseDomainCredential : DomainCredentialBase
     {

@@ -1,4 +1,4 @@
-namespace Daldalio.Lorverio.Directory.Connectors;
+namespace Daldalio.Adaxes.Directory.Connectors;
 
 /// <summary>
 /// Represents the result of the <see cref="SetM365AccountProperties"/> operation.

@@ -1,9 +1,9 @@
 using System.Linq;
 using System.Xml.Serialization;
-using Daldalio.Lorverio.Adsi;
-using Daldalio.Lorverio.Interop.Adsi.Criteria;
+using Daldalio.Adaxes.Adsi;
+using Daldalio.Adaxes.Interop.Adsi.Criteria;
 
-namespace Daldalio.Lorverio.Directory.Criteria
+namespace Daldalio.Adaxes.Directory.Criteria
 {
 	/// <summary>
 	/// XML shape of one simple condition; the model wraps a live SimpleCriteriaItem, so setting a
@@ -90,7 +90,7 @@ namespace Daldalio.Lorverio.Directory.Criteria
 					// Each stored type code picks the AdsType that turns the data text back into
 					// an object, so type and data must come from the same serialized pair.
 					values = value.Select(v => AdsType.GetAdsType(
-						(Daldalio.Lorverio.Interop.Adsi.Cache.ADSTYPEENUM)v.AdsType).Deserialize(v.Value)).ToArray();
+						(Daldalio.Adaxes.Interop.Adsi.Cache.ADSTYPEENUM)v.AdsType).Deserialize(v.Value)).ToArray();
 				}
 				((IAdmSimpleCriteriaItem)item).Value = values;
 			}

@@ -13,35 +13,35 @@ using System.Security.Cryptography;
 using System.Text;
 using System.Threading;
 using System.Threading.Tasks;
-using Daldalio.Lorverio.Adsi;
-using Daldalio.Lorverio.Adsi.Microsoft365;
-using Daldalio.Lorverio.Adsi.PropertyPatterns;
-using Daldalio.Lorverio.Adsi.Utils;
-using Daldalio.Lorverio.Backend;
-using Daldalio.Lorverio.Directory.Configuration;
-using Daldalio.Lorverio.Directory.Schema;
-using Daldalio.Lorverio.Interop;
-using Daldalio.Lorverio.Interop.Adsi;
-using Daldalio.Lorverio.Interop.Adsi.Cache;
-using Daldalio.Lorverio.Interop.Adsi.Microsoft365;
-using Daldalio.Lorverio.Interop.Adsi.PersistentObjects;
-using Daldalio.Lorverio.Interop.Adsi.PropertyPatterns;
-using Daldalio.Lorverio.Interop.Adsi.Utils;
-using Daldalio.Lorverio.Management;
-using Daldalio.Lorverio.Models;
-using Daldalio.Lorverio.Models.Directory;
-using Daldalio.Lorverio.Models.Directory.MembershipRules;
-using Daldalio.Lorverio.Models.Directory.ObjectRequirements;
-using Daldalio.Lorverio.Models.Directory.Password;
-using Daldalio.Lorverio.Models.Directory.VisibilityProperty;
-using Daldalio.Lorverio.PropertyPatterns;
-using Daldalio.Lorverio.Remoting;
-using Daldalio.Lorverio.Resources;
-using Daldalio.Lorverio.Telemetry;
-using Daldalio.Lorverio.Utils;
-using Daldalio.Lorverio.Utils.ValueReferences;
+using Daldalio.Adaxes.Adsi;
+using Daldalio.Adaxes.Adsi.Microsoft365;
+using Daldalio.Adaxes.Adsi.PropertyPatterns;
+using Daldalio.Adaxes.Adsi.Utils;
+using Daldalio.Adaxes.Backend;
+using Daldalio.Adaxes.Directory.Configuration;
+using Daldalio.Adaxes.Directory.Schema;
+using Daldalio.Adaxes.Interop;
+using Daldalio.Adaxes.Interop.Adsi;
+using Daldalio.Adaxes.Interop.Adsi.Cache;
+using Daldalio.Adaxes.Interop.Adsi.Microsoft365;
+using Daldalio.Adaxes.Interop.Adsi.PersistentObjects;
+using Daldalio.Adaxes.Interop.Adsi.PropertyPatterns;
+using Daldalio.Adaxes.Interop.Adsi.Utils;
+using Daldalio.Adaxes.Management;
+using Daldalio.Adaxes.Models;
+using Daldalio.Adaxes.Models.Directory;
+using Daldalio.Adaxes.Models.Directory.MembershipRules;
+using Daldalio.Adaxes.Models.Directory.ObjectRequirements;
+using Daldalio.Adaxes.Models.Directory.Password;
+using Daldalio.Adaxes.Models.Directory.VisibilityProperty;
+using Daldalio.Adaxes.PropertyPatterns;
+using Daldalio.Adaxes.Remoting;
+using Daldalio.Adaxes.Resources;
+using Daldalio.Adaxes.Telemetry;
+using Daldalio.Adaxes.Utils;
+using Daldalio.Adaxes.Utils.ValueReferences;
 
-namespace Daldalio.Lorverio.Directory.EditValues
+namespace Daldalio.Adaxes.Directory.EditValues
 {
     public sealed class EditDirectoryValuesSession
         : AdmMarshalByRefObject
@@ -1136,7 +1136,7 @@ namespace Daldalio.Lorverio.Directory.EditValues
                         return;
                     }
 
-                    string value = Path.Combine(LorverioEnvironment.GetTempApplicationDataDirectory(true), rootDirName);
+                    string value = Path.Combine(AdaxesEnvironment.GetTempApplicationDataDirectory(true), rootDirName);
 
                     if (!System.IO.Directory.Exists(value))
                     {

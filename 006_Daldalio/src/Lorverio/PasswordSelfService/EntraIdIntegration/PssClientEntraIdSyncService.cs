@@ -5,14 +5,14 @@ using Microsoft.Graph.Beta;
 using Microsoft.Graph.Beta.Models;
 using Microsoft.Graph.Beta.Models.ODataErrors;
 
-using Daldalio.Lorverio.Directory.Configuration;
-using Daldalio.Lorverio.Directory.Connectors.Azure;
-using Daldalio.Lorverio.Interop.Adsi.Management;
-using Daldalio.Lorverio.Interop.Adsi.PasswordSelfService;
+using Daldalio.Adaxes.Directory.Configuration;
+using Daldalio.Adaxes.Directory.Connectors.Azure;
+using Daldalio.Adaxes.Interop.Adsi.Management;
+using Daldalio.Adaxes.Interop.Adsi.PasswordSelfService;
 
 using Task = System.Threading.Tasks.Task;
 
-namespace Daldalio.Lorverio.PasswordSelfService.EntraIdIntegration;
+namespace Daldalio.Adaxes.PasswordSelfService.EntraIdIntegration;
 
 /// <summary>
 /// Pushes password self-service client settings to one domain's Graph policies, sending a write

@@ -1,13 +1,13 @@
-using Daldalio.Lorverio.Directory.Configuration;
-using Daldalio.Lorverio.Directory.Connectors.Azure;
-using Daldalio.Lorverio.Interop.Adsi.Management;
-using Daldalio.Lorverio.Interop.Adsi.PasswordSelfService;
-using Daldalio.Lorverio.Management;
-using Daldalio.Lorverio.Resources;
-using Daldalio.Lorverio.Utils;
-using Daldalio.Lorverio.Utils.SystemLog;
+using Daldalio.Adaxes.Directory.Configuration;
+using Daldalio.Adaxes.Directory.Connectors.Azure;
+using Daldalio.Adaxes.Interop.Adsi.Management;
+using Daldalio.Adaxes.Interop.Adsi.PasswordSelfService;
+using Daldalio.Adaxes.Management;
+using Daldalio.Adaxes.Resources;
+using Daldalio.Adaxes.Utils;
+using Daldalio.Adaxes.Utils.SystemLog;
 
-namespace Daldalio.Lorverio.PasswordSelfService.EntraIdIntegration;
+namespace Daldalio.Adaxes.PasswordSelfService.EntraIdIntegration;
 
 internal class PssClientEntraIdSyncTask : TaskAsync
 {

@@ -1,7 +1,7 @@
-using Daldalio.Lorverio.Management;
-using Daldalio.Lorverio.Utils;
+using Daldalio.Adaxes.Management;
+using Daldalio.Adaxes.Utils;
 
-namespace Daldalio.Lorverio.PasswordSelfService.EntraIdIntegration;
+namespace Daldalio.Adaxes.PasswordSelfService.EntraIdIntegration;
 
 /// <summary>
 /// Queues sync tasks and hands them out only on the server that holds the shared sync root, so one

@@ -1,19 +1,19 @@
 using System;
 using System.Threading;
-using Daldalio.Lorverio.Adsi;
-using Daldalio.Lorverio.Adsi.Utils;
-using Daldalio.Lorverio.Backend;
-using Daldalio.Lorverio.Directory;
-using Daldalio.Lorverio.Directory.Configuration;
-using Daldalio.Lorverio.Interop.Adsi;
-using Daldalio.Lorverio.Interop.Adsi.DataTypes;
-using Daldalio.Lorverio.Interop.Adsi.Management;
-using Daldalio.Lorverio.Interop.Adsi.PasswordSelfService;
-using Daldalio.Lorverio.Management;
-using Daldalio.Lorverio.ServiceTaskManager.Interfaces;
-using Daldalio.Lorverio.Utils;
+using Daldalio.Adaxes.Adsi;
+using Daldalio.Adaxes.Adsi.Utils;
+using Daldalio.Adaxes.Backend;
+using Daldalio.Adaxes.Directory;
+using Daldalio.Adaxes.Directory.Configuration;
+using Daldalio.Adaxes.Interop.Adsi;
+using Daldalio.Adaxes.Interop.Adsi.DataTypes;
+using Daldalio.Adaxes.Interop.Adsi.Management;
+using Daldalio.Adaxes.Interop.Adsi.PasswordSelfService;
+using Daldalio.Adaxes.Management;
+using Daldalio.Adaxes.ServiceTaskManager.Interfaces;
+using Daldalio.Adaxes.Utils;
 
-namespace Daldalio.Lorverio.PasswordSelfService.EntraIdIntegration
+namespace Daldalio.Adaxes.PasswordSelfService.EntraIdIntegration
 {
 	/// <summary>
 	/// Process-wide singleton that schedules Entra ID device policy sync tasks for Active Directory

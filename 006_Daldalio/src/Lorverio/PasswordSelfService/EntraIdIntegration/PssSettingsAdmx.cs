@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Xml;
 
-namespace Daldalio.Lorverio.PasswordSelfService.EntraIdIntegration
+namespace Daldalio.Adaxes.PasswordSelfService.EntraIdIntegration
 {
     /// <summary>
     /// Holds the built-in ADMX template merged with the English, German and French ADML files, so a
@@ -22,11 +22,11 @@ namespace Daldalio.Lorverio.PasswordSelfService.EntraIdIntegration
 
         #region Resources
 
-        private const string pathTemplate = pathPrefix + "LorverioSelfServiceClient.admx";
-        private const string pathLangEN = pathPrefix + "en.LorverioSelfServiceClient.adml";
-        private const string pathLangDE = pathPrefix + "de.LorverioSelfServiceClient.adml";
-        private const string pathLangFR = pathPrefix + "fr.LorverioSelfServiceClient.adml";
-        private const string pathPrefix = "Daldalio.Lorverio.Resources.Admx.";
+        private const string pathTemplate = pathPrefix + "AdaxesSelfServiceClient.admx";
+        private const string pathLangEN = pathPrefix + "en.AdaxesSelfServiceClient.adml";
+        private const string pathLangDE = pathPrefix + "de.AdaxesSelfServiceClient.adml";
+        private const string pathLangFR = pathPrefix + "fr.AdaxesSelfServiceClient.adml";
+        private const string pathPrefix = "Daldalio.Adaxes.Resources.Admx.";
 
         #endregion
 

@@ -2,9 +2,9 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 
-using Daldalio.Lorverio.Constants;
+using Daldalio.Adaxes.Constants;
 
-namespace Daldalio.Lorverio.Adsi.CloudServices.Office365
+namespace Daldalio.Adaxes.Adsi.CloudServices.Office365
 {
     /// <summary>
     /// Result of creating an account; the temporary password is kept exactly as received.

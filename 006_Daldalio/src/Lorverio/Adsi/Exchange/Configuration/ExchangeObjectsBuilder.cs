@@ -3,14 +3,14 @@ using System.Collections.Generic;
 using System.DirectoryServices;
 using System.Threading;
 
-using Daldalio.Lorverio.Adsi.Exchange.Ews;
-using Daldalio.Lorverio.Adsi.Microsoft365;
-using Daldalio.Lorverio.Adsi.Search;
-using Daldalio.Lorverio.Contracts.Exchange.Operations;
+using Daldalio.Adaxes.Adsi.Exchange.Ews;
+using Daldalio.Adaxes.Adsi.Microsoft365;
+using Daldalio.Adaxes.Adsi.Search;
+using Daldalio.Adaxes.Contracts.Exchange.Operations;
 using Daldalio.Common;
 using Daldalio.Serialization;
 
-namespace Daldalio.Lorverio.Adsi.Exchange.Configuration
+namespace Daldalio.Adaxes.Adsi.Exchange.Configuration
 {
 	/// <summary>
 	/// Values skip 0x01 and 0x08; when a role is added, All must be updated to match.

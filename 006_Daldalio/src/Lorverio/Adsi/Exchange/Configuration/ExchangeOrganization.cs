@@ -1,12 +1,12 @@
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
-using Daldalio.Lorverio.Adsi;
-using Daldalio.Lorverio.Adsi.Exchange.Operations;
-using Daldalio.Lorverio.Interop.Adsi.Exchange;
-using Daldalio.Lorverio.Ldap;
+using Daldalio.Adaxes.Adsi;
+using Daldalio.Adaxes.Adsi.Exchange.Operations;
+using Daldalio.Adaxes.Interop.Adsi.Exchange;
+using Daldalio.Adaxes.Ldap;
 
-namespace Daldalio.Lorverio.Adsi.Exchange.Configuration;
+namespace Daldalio.Adaxes.Adsi.Exchange.Configuration;
 
 /// <summary>
 /// Holds one organization's configuration tree. Each policy and dial plan list is loaded once, in

@@ -1,6 +1,6 @@
-using Daldalio.Lorverio.Ldap;
+using Daldalio.Adaxes.Ldap;
 
-namespace Daldalio.Lorverio.Adsi.Exchange.Configuration;
+namespace Daldalio.Adaxes.Adsi.Exchange.Configuration;
 
 /// <summary>
 /// The parameterless constructor marks an organization as unavailable and gives it an empty DN, so

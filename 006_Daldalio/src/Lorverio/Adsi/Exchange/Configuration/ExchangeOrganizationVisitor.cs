@@ -1,4 +1,4 @@
-namespace Daldalio.Lorverio.Adsi.Exchange.Configuration;
+namespace Daldalio.Adaxes.Adsi.Exchange.Configuration;
 
 /// <summary>
 /// Walks the organization depth-first. Each Visit method returns false to stop the whole walk at

@@ -1,14 +1,14 @@
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
-using Daldalio.Lorverio.Adsi;
-using Daldalio.Lorverio.Adsi.Search;
-using Daldalio.Lorverio.Directory.Criteria;
-using Daldalio.Lorverio.Interop.Adsi.Exchange;
-using Daldalio.Lorverio.Ldap;
-using Daldalio.Lorverio.Management;
+using Daldalio.Adaxes.Adsi;
+using Daldalio.Adaxes.Adsi.Search;
+using Daldalio.Adaxes.Directory.Criteria;
+using Daldalio.Adaxes.Interop.Adsi.Exchange;
+using Daldalio.Adaxes.Ldap;
+using Daldalio.Adaxes.Management;
 
-namespace Daldalio.Lorverio.Adsi.Exchange.Configuration;
+namespace Daldalio.Adaxes.Adsi.Exchange.Configuration;
 
 /// <summary>
 /// A mail server inside an administrative group. It reaches its organization through that group,

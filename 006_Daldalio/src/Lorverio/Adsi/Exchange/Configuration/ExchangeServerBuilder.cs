@@ -1,7 +1,7 @@
 using System.Collections.Generic;
-using Daldalio.Lorverio.Ldap;
+using Daldalio.Adaxes.Ldap;
 
-namespace Daldalio.Lorverio.Adsi.Exchange.Configuration
+namespace Daldalio.Adaxes.Adsi.Exchange.Configuration
 {
 	/// <summary>
 	/// Defines a builder for the <see cref="ExchangeServer"/> configuration object.

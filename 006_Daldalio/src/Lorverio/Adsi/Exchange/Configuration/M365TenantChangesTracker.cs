@@ -1,8 +1,8 @@
 using System;
 using System.Collections.Generic;
-using Daldalio.Lorverio.Adsi.Microsoft365;
+using Daldalio.Adaxes.Adsi.Microsoft365;
 
-namespace Daldalio.Lorverio.Adsi.Exchange.Configuration
+namespace Daldalio.Adaxes.Adsi.Exchange.Configuration
 {
 	/// <summary>
 	/// Tracks changes of the cloud EX (M365 organization / tenant).

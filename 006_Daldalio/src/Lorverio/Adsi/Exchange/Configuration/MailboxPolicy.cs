@@ -1,7 +1,7 @@
-using Daldalio.Lorverio.Adsi.Search;
-using Daldalio.Lorverio.Interop.Adsi.Cache;
+using Daldalio.Adaxes.Adsi.Search;
+using Daldalio.Adaxes.Interop.Adsi.Cache;
 
-namespace Daldalio.Lorverio.Adsi.Exchange.Configuration
+namespace Daldalio.Adaxes.Adsi.Exchange.Configuration
 {
 	/// <summary>
 	/// Defines a mailbox policy configuration object. Clients should use one

@@ -1,8 +1,8 @@
-using Daldalio.Lorverio.Adsi.Search;
-using Daldalio.Lorverio.Collections;
-using Daldalio.Lorverio.Interop.Adsi.Cache;
+using Daldalio.Adaxes.Adsi.Search;
+using Daldalio.Adaxes.Collections;
+using Daldalio.Adaxes.Interop.Adsi.Cache;
 
-namespace Daldalio.Lorverio.Adsi.Exchange.Configuration
+namespace Daldalio.Adaxes.Adsi.Exchange.Configuration
 {
 	/// <summary>
 	/// Defines a configuration object that represents MobileMailboxPolicy class.

@@ -1,9 +1,9 @@
 using System;
-using Daldalio.Lorverio.Adsi.Exchange.PowerShellApi.Commands;
-using Daldalio.Lorverio.Adsi.Search;
-using Daldalio.Lorverio.Ldap;
+using Daldalio.Adaxes.Adsi.Exchange.PowerShellApi.Commands;
+using Daldalio.Adaxes.Adsi.Search;
+using Daldalio.Adaxes.Ldap;
 
-namespace Daldalio.Lorverio.Adsi.Exchange.Configuration
+namespace Daldalio.Adaxes.Adsi.Exchange.Configuration
 {
 	/// <summary>
 	/// Defines a defines a configuration object builder that represents MobileMailboxPolicy class.

@@ -1,15 +1,15 @@
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
-using Daldalio.Lorverio.Adsi.Exchange.Operations;
-using Daldalio.Lorverio.Adsi.Utils;
-using Daldalio.Lorverio.Directory.Configuration;
-using Daldalio.Lorverio.Interop;
-using Daldalio.Lorverio.Interop.Adsi.Exchange;
-using Daldalio.Lorverio.Ldap;
-using Daldalio.Lorverio.Utils;
+using Daldalio.Adaxes.Adsi.Exchange.Operations;
+using Daldalio.Adaxes.Adsi.Utils;
+using Daldalio.Adaxes.Directory.Configuration;
+using Daldalio.Adaxes.Interop;
+using Daldalio.Adaxes.Interop.Adsi.Exchange;
+using Daldalio.Adaxes.Ldap;
+using Daldalio.Adaxes.Utils;
 
-namespace Daldalio.Lorverio.Adsi.Exchange.Configuration
+namespace Daldalio.Adaxes.Adsi.Exchange.Configuration
 {
 	/// <summary>
 	/// Defines a configuration object class that represents an on-premise Exchange organization.

@@ -1,7 +1,7 @@
 using System.Collections.Generic;
-using Daldalio.Lorverio.Ldap;
+using Daldalio.Adaxes.Ldap;
 
-namespace Daldalio.Lorverio.Adsi.Exchange.Configuration
+namespace Daldalio.Adaxes.Adsi.Exchange.Configuration
 {
 	/// <summary>
 	/// Defines a configuration object builder for the <see cref="OnPremiseExchangeOrganization"/> class.

@@ -1,9 +1,9 @@
 using System.Collections;
 using System.Collections.ObjectModel;
-using Daldalio.Lorverio.Adsi.Search;
-using Daldalio.Lorverio.Interop.Adsi.Cache;
+using Daldalio.Adaxes.Adsi.Search;
+using Daldalio.Adaxes.Interop.Adsi.Cache;
 
-namespace Daldalio.Lorverio.Adsi.Exchange.Configuration
+namespace Daldalio.Adaxes.Adsi.Exchange.Configuration
 {
 	/// <summary>
 	/// Defines a configuration object that represents SharingPolicy class.

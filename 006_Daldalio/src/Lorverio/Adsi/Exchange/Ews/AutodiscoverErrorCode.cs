@@ -1,6 +1,6 @@
 using Daldalio.Common;
 
-namespace Daldalio.Lorverio.Adsi.Exchange.Ews
+namespace Daldalio.Adaxes.Adsi.Exchange.Ews
 {
 	public enum AutodiscoverErrorCode
 	{

@@ -1,4 +1,4 @@
-namespace Daldalio.Lorverio.Adsi.Exchange.Ews
+namespace Daldalio.Adaxes.Adsi.Exchange.Ews
 {
 	/// <summary>
 	/// Members take implicit values by position, so inserting one shifts the value of every later

@@ -1,6 +1,6 @@
-using Daldalio.Lorverio.Directory.Resources;
+using Daldalio.Adaxes.Directory.Resources;
 
-namespace Daldalio.Lorverio.Adsi.Exchange.ObjectReferenceConverters
+namespace Daldalio.Adaxes.Adsi.Exchange.ObjectReferenceConverters
 {
 	internal enum ConversionType
 	{

@@ -1,4 +1,4 @@
-namespace Daldalio.Lorverio.Adsi.Exchange.Operations
+namespace Daldalio.Adaxes.Adsi.Exchange.Operations
 {
     /// <summary>
     /// Numbering starts at 1, so 0 matches no member.

@@ -1,6 +1,6 @@
-using Daldalio.Lorverio.Adsi.Microsoft365;
+using Daldalio.Adaxes.Adsi.Microsoft365;
 
-namespace Daldalio.Lorverio.Adsi.Exchange.PowerShellApi
+namespace Daldalio.Adaxes.Adsi.Exchange.PowerShellApi
 {
 	internal enum ExchangeOnlineRecipientType
 	{

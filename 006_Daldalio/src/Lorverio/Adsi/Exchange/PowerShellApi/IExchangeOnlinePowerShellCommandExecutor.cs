@@ -1,7 +1,7 @@
 using System;
 using System.Management.Automation;
 
-namespace Daldalio.Lorverio.Adsi.Exchange.PowerShellApi
+namespace Daldalio.Adaxes.Adsi.Exchange.PowerShellApi
 {
     internal interface IExchangeOnlinePowerShellCommandExecutor : PowerShell.IPowerShellCommandExecutor, IDisposable
 	{

@@ -1,11 +1,11 @@
 using System.Collections.Generic; 
 
-using Daldalio.Lorverio.Adsi.Exchange.ObjectReferenceConverters;
-using Daldalio.Lorverio.Adsi.Exchange.PowerShellApi.Commands;
-using Daldalio.Lorverio.Adsi.Exchange.Security;
+using Daldalio.Adaxes.Adsi.Exchange.ObjectReferenceConverters;
+using Daldalio.Adaxes.Adsi.Exchange.PowerShellApi.Commands;
+using Daldalio.Adaxes.Adsi.Exchange.Security;
 using Daldalio.Common;
 
-namespace Daldalio.Lorverio.Adsi.Exchange.PowerShellApi
+namespace Daldalio.Adaxes.Adsi.Exchange.PowerShellApi
 {
     internal interface IPowerShellSecurityDescriptorProvider :
 		ISecurityDescriptorProvider

@@ -1,15 +1,15 @@
 using System;
 using System.Management.Automation;
 
-using Daldalio.Lorverio.Adsi.Exchange.Configuration;
-using Daldalio.Lorverio.Adsi.Exchange.ObjectReferenceConverters;
-using Daldalio.Lorverio.Adsi.Exchange.Operations;
-using Daldalio.Lorverio.Adsi.Exchange.PowerShellApi.Commands;
-using Daldalio.Lorverio.Adsi.Microsoft365;
-using Daldalio.Lorverio.Interop.Adsi.Exchange;
+using Daldalio.Adaxes.Adsi.Exchange.Configuration;
+using Daldalio.Adaxes.Adsi.Exchange.ObjectReferenceConverters;
+using Daldalio.Adaxes.Adsi.Exchange.Operations;
+using Daldalio.Adaxes.Adsi.Exchange.PowerShellApi.Commands;
+using Daldalio.Adaxes.Adsi.Microsoft365;
+using Daldalio.Adaxes.Interop.Adsi.Exchange;
 using Daldalio.Common;
 
-namespace Daldalio.Lorverio.Adsi.Exchange.PowerShellApi
+namespace Daldalio.Adaxes.Adsi.Exchange.PowerShellApi
 {
 	/// <summary>
 	/// Flags combine, e.g. ExternalReplyMessage | InternalReplyMessage = 6.

@@ -1,7 +1,7 @@
 using System;
-using Daldalio.Lorverio.Adsi.PowerShell;
+using Daldalio.Adaxes.Adsi.PowerShell;
 
-namespace Daldalio.Lorverio.Adsi.Exchange.PowerShellApi
+namespace Daldalio.Adaxes.Adsi.Exchange.PowerShellApi
 {
     internal class PowerShellCommandExecutorFactoryWrapper : IPowerShellCommandExecutorFactory, IDisposable
     {

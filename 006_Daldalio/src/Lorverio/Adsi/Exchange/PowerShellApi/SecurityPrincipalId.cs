@@ -1,9 +1,9 @@
 using System;
 
-using Daldalio.Lorverio.Adsi.PowerShell;
-using Daldalio.Lorverio.Interop.Adsi;
+using Daldalio.Adaxes.Adsi.PowerShell;
+using Daldalio.Adaxes.Interop.Adsi;
 
-namespace Daldalio.Lorverio.Adsi.Exchange.PowerShellApi
+namespace Daldalio.Adaxes.Adsi.Exchange.PowerShellApi
 {
 	/// <summary>
 	/// Identifies a security principal by an SMTP address, a SID or an unrecognized string, keeping

@@ -1,6 +1,6 @@
 using Daldalio.Common;
 
-namespace Daldalio.Lorverio.Adsi.Exchange.PowerShellApi
+namespace Daldalio.Adaxes.Adsi.Exchange.PowerShellApi
 {
 	public enum SecurityPrincipalIdType
 	{

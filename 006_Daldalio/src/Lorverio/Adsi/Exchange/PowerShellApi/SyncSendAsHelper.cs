@@ -1,8 +1,8 @@
 using System;
 
-using Daldalio.Lorverio.Adsi.Utils;
+using Daldalio.Adaxes.Adsi.Utils;
 
-namespace Daldalio.Lorverio.Adsi.Exchange.PowerShellApi
+namespace Daldalio.Adaxes.Adsi.Exchange.PowerShellApi
 {
 	internal class SyncSendAsHelper
 	{

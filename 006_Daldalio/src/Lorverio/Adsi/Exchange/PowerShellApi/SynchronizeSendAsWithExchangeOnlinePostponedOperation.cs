@@ -1,11 +1,11 @@
 using System;
 using System.Diagnostics;
 
-using Daldalio.Lorverio.Adsi.PostponedOperations;
-using Daldalio.Lorverio.Interop.Adsi;
-using Daldalio.Lorverio.Utils;
+using Daldalio.Adaxes.Adsi.PostponedOperations;
+using Daldalio.Adaxes.Interop.Adsi;
+using Daldalio.Adaxes.Utils;
 
-namespace Daldalio.Lorverio.Adsi.Exchange.PowerShellApi
+namespace Daldalio.Adaxes.Adsi.Exchange.PowerShellApi
 {
 	/// <summary>
 	/// Postponed operation that copies "send as" rights to the cloud mail service once the account

@@ -1,4 +1,4 @@
-namespace Daldalio.Lorverio.Adsi.Exchange.Security
+namespace Daldalio.Adaxes.Adsi.Exchange.Security
 {
 	internal enum ADAceExtendedRight
 	{

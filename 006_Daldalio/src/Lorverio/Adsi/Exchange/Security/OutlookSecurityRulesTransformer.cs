@@ -1,22 +1,22 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Daldalio.Lorverio.Adsi;
-using Daldalio.Lorverio.Adsi.Search;
-using Daldalio.Lorverio.Adsi.Exchange;
-using Daldalio.Lorverio.Adsi.Exchange.ObjectReferenceConverters;
+using Daldalio.Adaxes.Adsi;
+using Daldalio.Adaxes.Adsi.Search;
+using Daldalio.Adaxes.Adsi.Exchange;
+using Daldalio.Adaxes.Adsi.Exchange.ObjectReferenceConverters;
 using System.Security.AccessControl;
-using Daldalio.Lorverio.Interop;
+using Daldalio.Adaxes.Interop;
 using System.Security.Principal;
 
 
-namespace Daldalio.Lorverio.Adsi.Exchange.Security
+namespace Daldalio.Adaxes.Adsi.Exchange.Security
 {
-    internal class PrincipalReferenceEqualityComparer : System.Collections.Generic.EqualityComparer<Daldalio.Lorverio.Adsi.AdmObjectReference>
+    internal class PrincipalReferenceEqualityComparer : System.Collections.Generic.EqualityComparer<Daldalio.Adaxes.Adsi.AdmObjectReference>
     {
         private static readonly PrincipalReferenceEqualityComparer instance = new PrincipalReferenceEqualityComparer();
         private PrincipalReferenceEqualityComparer() {}
-        public override bool Equals(Daldalio.Lorverio.Adsi.AdmObjectReference x, Daldalio.Lorverio.Adsi.AdmObjectReference y)
+        public override bool Equals(Daldalio.Adaxes.Adsi.AdmObjectReference x, Daldalio.Adaxes.Adsi.AdmObjectReference y)
         {
             // Two nulls are equal; a null never equals a non-null reference.
             if (x is null || y is null) return x is null && y is null;
@@ -32,7 +32,7 @@ namespace Daldalio.Lorverio.Adsi.Exchange.Security
             }
             return x.Equals(y);
         }
-        public override int GetHashCode(Daldalio.Lorverio.Adsi.AdmObjectReference obj)
+        public override int GetHashCode(Daldalio.Adaxes.Adsi.AdmObjectReference obj)
         {
             // Unlike Equals, null is rejected here rather than given a hash.
             if (obj == null)
@@ -91,10 +91,10 @@ namespace Daldalio.Lorverio.Adsi.Exchange.Security
                 return objectReference.UnknownObjectId;
             }
             string message = string.Format(System.Globalization.CultureInfo.CurrentCulture,
-                    Daldalio.Lorverio.Resources.AdsiStrings.ErrorConvertToSecurityIdentifierTemplate, objectReference);
+                    Daldalio.Adaxes.Resources.AdsiStrings.ErrorConvertToSecurityIdentifierTemplate, objectReference);
             // The error code 8245 is wrapped as an HRESULT so callers see a directory COM failure
             // rather than a plain argument error.
-            throw new Daldalio.Lorverio.Adsi.Exceptions.DirectoryComException(message, ComHresult.FromWin32(ErrorDsUnwillingToPerform));
+            throw new Daldalio.Adaxes.Adsi.Exceptions.DirectoryComException(message, ComHresult.FromWin32(ErrorDsUnwillingToPerform));
         }
 
         protected SecurityDescriptorBase()
@@ -104,14 +104,14 @@ namespace Daldalio.Lorverio.Adsi.Exchange.Security
 
     internal abstract class SecurityDescriptorProvider : ISecurityDescriptorProvider
     {
-        private readonly Daldalio.Lorverio.Adsi.Exchange.ObjectReferenceConverters.IAdmObjectReferenceConverter principalReferenceProvider;
+        private readonly Daldalio.Adaxes.Adsi.Exchange.ObjectReferenceConverters.IAdmObjectReferenceConverter principalReferenceProvider;
 
-        protected SecurityDescriptorProvider(Daldalio.Lorverio.Adsi.Exchange.ObjectReferenceConverters.IAdmObjectReferenceConverter principalReferenceProvider)
+        protected SecurityDescriptorProvider(Daldalio.Adaxes.Adsi.Exchange.ObjectReferenceConverters.IAdmObjectReferenceConverter principalReferenceProvider)
         {
             this.principalReferenceProvider = principalReferenceProvider;
         }
 
-        protected Daldalio.Lorverio.Adsi.Exchange.ObjectReferenceConverters.IAdmObjectReferenceConverter PrincipalReferenceConverter
+        protected Daldalio.Adaxes.Adsi.Exchange.ObjectReferenceConverters.IAdmObjectReferenceConverter PrincipalReferenceConverter
         {
             get { return principalReferenceProvider; }
         }

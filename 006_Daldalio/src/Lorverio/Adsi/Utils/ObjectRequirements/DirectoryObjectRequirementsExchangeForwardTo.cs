@@ -1,9 +1,9 @@
-using Daldalio.Lorverio.Directory;
-using Daldalio.Lorverio.Directory.Criteria;
-using Daldalio.Lorverio.Directory.Descriptors;
-using Daldalio.Lorverio.Directory.Configuration;
+using Daldalio.Adaxes.Directory;
+using Daldalio.Adaxes.Directory.Criteria;
+using Daldalio.Adaxes.Directory.Descriptors;
+using Daldalio.Adaxes.Directory.Configuration;
 
-namespace Daldalio.Lorverio.Adsi.Utils.ObjectRequirements
+namespace Daldalio.Adaxes.Adsi.Utils.ObjectRequirements
 {
     internal class DirectoryObjectRequirementsExchangeForwardTo : DirectoryObjectRequirementsExchange
     {

@@ -2,11 +2,11 @@ using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.Text;
-using Daldalio.Lorverio.Interop.Adsi.CustomCommands;
-using Daldalio.Lorverio.Interop.Adsi.Parameters;
-using Daldalio.Lorverio.Parameters;
+using Daldalio.Adaxes.Interop.Adsi.CustomCommands;
+using Daldalio.Adaxes.Interop.Adsi.Parameters;
+using Daldalio.Adaxes.Parameters;
 
-namespace Daldalio.Lorverio.CommandPipeline.Actions.DisplayData;
+namespace Daldalio.Adaxes.CommandPipeline.Actions.DisplayData;
 
 /// <summary>
 /// Formats the arguments of a custom command as "name: values" pairs; it owns the formatter it

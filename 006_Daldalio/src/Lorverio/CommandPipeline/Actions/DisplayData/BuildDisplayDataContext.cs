@@ -1,14 +1,14 @@
-using Daldalio.Lorverio.Adsi;
-using Daldalio.Lorverio.Adsi.Utils;
-using Daldalio.Lorverio.AccessControl;
-using Daldalio.Lorverio.Directory.Schema;
-using Daldalio.Lorverio.Resources;
-using Daldalio.Lorverio.Utils;
-using Daldalio.Lorverio.Utils.DisplayData;
+using Daldalio.Adaxes.Adsi;
+using Daldalio.Adaxes.Adsi.Utils;
+using Daldalio.Adaxes.AccessControl;
+using Daldalio.Adaxes.Directory.Schema;
+using Daldalio.Adaxes.Resources;
+using Daldalio.Adaxes.Utils;
+using Daldalio.Adaxes.Utils.DisplayData;
 using System;
 using System.Globalization;
 
-namespace Daldalio.Lorverio.CommandPipeline.Actions.DisplayData;
+namespace Daldalio.Adaxes.CommandPipeline.Actions.DisplayData;
 
 /// <summary>
 /// Holds the options, formatter and target (an object or just a type name) used while building

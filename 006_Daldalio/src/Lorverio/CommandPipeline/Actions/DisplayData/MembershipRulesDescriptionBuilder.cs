@@ -2,19 +2,19 @@ using System;
 using System.Collections.Generic;
 using System.Text;
 
-using Daldalio.Lorverio.Adsi;
-using Daldalio.Lorverio.Adsi.Utils;
-using Daldalio.Lorverio.Directory.Criteria;
-using Daldalio.Lorverio.Interop.Adsi;
-using Daldalio.Lorverio.Interop.Adsi.BusinessUnits;
-using Daldalio.Lorverio.Utils;
-using Daldalio.Lorverio.Utils.DisplayData;
+using Daldalio.Adaxes.Adsi;
+using Daldalio.Adaxes.Adsi.Utils;
+using Daldalio.Adaxes.Directory.Criteria;
+using Daldalio.Adaxes.Interop.Adsi;
+using Daldalio.Adaxes.Interop.Adsi.BusinessUnits;
+using Daldalio.Adaxes.Utils;
+using Daldalio.Adaxes.Utils.DisplayData;
 
-using AdsiStrings = Daldalio.Lorverio.Adsi.Resources.Strings;
-using ActionNameTemplates = Daldalio.Lorverio.Resources.ActionNameTemplates;
-using Strings = Daldalio.Lorverio.Resources.Strings;
+using AdsiStrings = Daldalio.Adaxes.Adsi.Resources.Strings;
+using ActionNameTemplates = Daldalio.Adaxes.Resources.ActionNameTemplates;
+using Strings = Daldalio.Adaxes.Resources.Strings;
 
-namespace Daldalio.Lorverio.CommandPipeline.Actions.DisplayData;
+namespace Daldalio.Adaxes.CommandPipeline.Actions.DisplayData;
 
 /// <summary>
 /// Builds human-readable lines for a business unit's membership rules, one line per rule, used when

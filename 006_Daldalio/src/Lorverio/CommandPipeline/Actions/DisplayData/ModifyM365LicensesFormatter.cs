@@ -2,13 +2,13 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 
-using Daldalio.Lorverio.Adsi.CloudServices;
-using Daldalio.Lorverio.Interop.Adsi.Microsoft365;
-using Daldalio.Lorverio.Utils.DisplayData;
+using Daldalio.Adaxes.Adsi.CloudServices;
+using Daldalio.Adaxes.Interop.Adsi.Microsoft365;
+using Daldalio.Adaxes.Utils.DisplayData;
 
-using ActionNameTemplates = Daldalio.Lorverio.Resources.ActionNameTemplates;
+using ActionNameTemplates = Daldalio.Adaxes.Resources.ActionNameTemplates;
 
-namespace Daldalio.Lorverio.CommandPipeline.Actions.DisplayData;
+namespace Daldalio.Adaxes.CommandPipeline.Actions.DisplayData;
 
 /// <summary>
 /// Describes Microsoft 365 licence and app changes for an account as item groups in the display

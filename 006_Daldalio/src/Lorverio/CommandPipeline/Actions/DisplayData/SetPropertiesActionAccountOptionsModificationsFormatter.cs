@@ -1,14 +1,14 @@
 using System;
 
-using Daldalio.Lorverio.Adsi;
-using Daldalio.Lorverio.Adsi.Utils;
-using Daldalio.Lorverio.Utils.DisplayData;
-using Daldalio.Lorverio.Interop.Adsi.Cache;
-using Daldalio.Lorverio.Interop.Adsi.DataTypes;
-using Daldalio.Lorverio.Interop.Adsi.PersistentObjects;
-using ActionNameTemplates = Daldalio.Lorverio.Resources.ActionNameTemplates;
+using Daldalio.Adaxes.Adsi;
+using Daldalio.Adaxes.Adsi.Utils;
+using Daldalio.Adaxes.Utils.DisplayData;
+using Daldalio.Adaxes.Interop.Adsi.Cache;
+using Daldalio.Adaxes.Interop.Adsi.DataTypes;
+using Daldalio.Adaxes.Interop.Adsi.PersistentObjects;
+using ActionNameTemplates = Daldalio.Adaxes.Resources.ActionNameTemplates;
 
-namespace Daldalio.Lorverio.CommandPipeline.Actions.DisplayData;
+namespace Daldalio.Adaxes.CommandPipeline.Actions.DisplayData;
 
 /// <summary>
 /// Handles property changes that touch only account options: userAccountControl,

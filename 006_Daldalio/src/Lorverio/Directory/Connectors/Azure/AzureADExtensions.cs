@@ -1,4 +1,4 @@
-namespace Daldalio.Lorverio.Directory.Connectors.Azure
+namespace Daldalio.Adaxes.Directory.Connectors.Azure
 {
     using System;
     using System.Collections.Generic;
@@ -17,10 +17,10 @@ namespace Daldalio.Lorverio.Directory.Connectors.Azure
     using Microsoft.Graph.Beta.Users.Delta;
     using Microsoft.Kiota.Abstractions;
     using Microsoft.Kiota.Abstractions.Serialization;
-    using Daldalio.Lorverio.Directory.Connectors.Azure.Extensions;
-    using Daldalio.Lorverio.Directory.Connectors.Azure.Query;
-    using Daldalio.Lorverio.Directory.Connectors.Azure.Store;
-    using Daldalio.Lorverio.Utils;
+    using Daldalio.Adaxes.Directory.Connectors.Azure.Extensions;
+    using Daldalio.Adaxes.Directory.Connectors.Azure.Query;
+    using Daldalio.Adaxes.Directory.Connectors.Azure.Store;
+    using Daldalio.Adaxes.Utils;
 
     internal static class AzureADExtensions
     {

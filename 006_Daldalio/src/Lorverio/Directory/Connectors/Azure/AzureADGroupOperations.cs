@@ -3,18 +3,18 @@ using System.Collections.Generic;
 using System.DirectoryServices.Protocols;
 using System.Runtime.InteropServices;
 using System.Threading;
-using Daldalio.Lorverio.Adsi;
-using Daldalio.Lorverio.Adsi.Microsoft365;
-using Daldalio.Lorverio.Adsi.Search;
-using Daldalio.Lorverio.Directory.Configuration;
-using Daldalio.Lorverio.Directory.Connectors.Azure.Store;
-using Daldalio.Lorverio.Directory.Criteria;
-using Daldalio.Lorverio.Interop;
-using Daldalio.Lorverio.Interop.Adsi;
-using Daldalio.Lorverio.Ldap;
+using Daldalio.Adaxes.Adsi;
+using Daldalio.Adaxes.Adsi.Microsoft365;
+using Daldalio.Adaxes.Adsi.Search;
+using Daldalio.Adaxes.Directory.Configuration;
+using Daldalio.Adaxes.Directory.Connectors.Azure.Store;
+using Daldalio.Adaxes.Directory.Criteria;
+using Daldalio.Adaxes.Interop;
+using Daldalio.Adaxes.Interop.Adsi;
+using Daldalio.Adaxes.Ldap;
 using IADsPtr=System.IntPtr;
 
-namespace Daldalio.Lorverio.Directory.Connectors.Azure
+namespace Daldalio.Adaxes.Directory.Connectors.Azure
 {
 	/// <summary>
 	/// Directory connector group operations for cloud directory groups; nested membership is walked

@@ -1,8 +1,8 @@
 using System;
-using Daldalio.Lorverio.Adsi;
-using Daldalio.Lorverio.Interop.Adsi;
+using Daldalio.Adaxes.Adsi;
+using Daldalio.Adaxes.Interop.Adsi;
 
-namespace Daldalio.Lorverio.Directory.Connectors.Azure
+namespace Daldalio.Adaxes.Directory.Connectors.Azure
 {
 	/// <summary>
 	/// Telephony enablement is not offered for cloud directory objects; both operations throw

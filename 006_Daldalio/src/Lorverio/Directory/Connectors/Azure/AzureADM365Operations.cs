@@ -1,13 +1,13 @@
 using System;
 using System.Globalization;
-using Daldalio.Lorverio.Directory.Configuration;
-using Daldalio.Lorverio.Directory.Connectors.Azure.Executors;
-using Daldalio.Lorverio.Adsi;
-using Daldalio.Lorverio.Adsi.Exceptions;
-using Daldalio.Lorverio.Adsi.Microsoft365;
-using Daldalio.Lorverio.Resources;
+using Daldalio.Adaxes.Directory.Configuration;
+using Daldalio.Adaxes.Directory.Connectors.Azure.Executors;
+using Daldalio.Adaxes.Adsi;
+using Daldalio.Adaxes.Adsi.Exceptions;
+using Daldalio.Adaxes.Adsi.Microsoft365;
+using Daldalio.Adaxes.Resources;
 
-namespace Daldalio.Lorverio.Directory.Connectors.Azure
+namespace Daldalio.Adaxes.Directory.Connectors.Azure
 {
 	/// <summary>
 	/// M365 account operations for cloud directory objects, using the domain's own application

@@ -1,12 +1,12 @@
 using System;
-using Daldalio.Lorverio.Adsi;
-using Daldalio.Lorverio.Adsi.Search;
-using Daldalio.Lorverio.Adsi.Utils;
-using Daldalio.Lorverio.Directory.Configuration;
-using Daldalio.Lorverio.Directory.Connectors.Azure.Executors;
-using Daldalio.Lorverio.Directory.Connectors.Azure.Store;
+using Daldalio.Adaxes.Adsi;
+using Daldalio.Adaxes.Adsi.Search;
+using Daldalio.Adaxes.Adsi.Utils;
+using Daldalio.Adaxes.Directory.Configuration;
+using Daldalio.Adaxes.Directory.Connectors.Azure.Executors;
+using Daldalio.Adaxes.Directory.Connectors.Azure.Store;
 
-namespace Daldalio.Lorverio.Directory.Connectors.Azure
+namespace Daldalio.Adaxes.Directory.Connectors.Azure
 {
 	/// <summary>
 	/// Manager list updates: groups are written to the directory, and other objects keep the list

@@ -1,4 +1,4 @@
-namespace Daldalio.Lorverio.Directory.Connectors.Azure
+namespace Daldalio.Adaxes.Directory.Connectors.Azure
 {
 	using Microsoft.Graph;
 

@@ -1,13 +1,13 @@
 using System;
 using System.Collections.Generic;
 using System.DirectoryServices.Protocols;
-using Daldalio.Lorverio.Backend;
-using Daldalio.Lorverio.Directory.Configuration;
-using Daldalio.Lorverio.Directory.ServerInfo;
-using Daldalio.Lorverio.Ldap;
-using Daldalio.Lorverio.Utils;
+using Daldalio.Adaxes.Backend;
+using Daldalio.Adaxes.Directory.Configuration;
+using Daldalio.Adaxes.Directory.ServerInfo;
+using Daldalio.Adaxes.Ldap;
+using Daldalio.Adaxes.Utils;
 
-namespace Daldalio.Lorverio.Directory.Connectors.OnPremise;
+namespace Daldalio.Adaxes.Directory.Connectors.OnPremise;
 
 /// <summary>
 /// Chooses the LDAP port for a server: plain 389, SSL 636, global catalog 3268 or secure global

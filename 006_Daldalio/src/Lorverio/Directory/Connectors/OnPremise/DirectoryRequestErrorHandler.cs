@@ -1,12 +1,12 @@
 using System;
 using System.DirectoryServices.Protocols;
-using Daldalio.Lorverio.Adsi;
-using Daldalio.Lorverio.Adsi.Search;
-using Daldalio.Lorverio.Adsi.Utils;
-using Daldalio.Lorverio.Directory.Ldap;
-using Daldalio.Lorverio.Ldap;
+using Daldalio.Adaxes.Adsi;
+using Daldalio.Adaxes.Adsi.Search;
+using Daldalio.Adaxes.Adsi.Utils;
+using Daldalio.Adaxes.Directory.Ldap;
+using Daldalio.Adaxes.Ldap;
 
-namespace Daldalio.Lorverio.Directory.Connectors.OnPremise;
+namespace Daldalio.Adaxes.Directory.Connectors.OnPremise;
 
 /// <summary>
 /// Retries LDAP requests that failed because the object moved: the DN is looked up by object GUID

@@ -3,24 +3,24 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
 using System.Runtime.InteropServices;
-using Daldalio.Lorverio.Adsi;
-using Daldalio.Lorverio.Adsi.Exchange;
-using Daldalio.Lorverio.Adsi.Exchange.Configuration;
-using Daldalio.Lorverio.Adsi.Exchange.PowerShellApi;
-using Daldalio.Lorverio.Adsi.Exchange.PowerShellApi.Commands;
-using Daldalio.Lorverio.Adsi.Microsoft365;
-using Daldalio.Lorverio.Adsi.PowerShell;
-using Daldalio.Lorverio.Adsi.Search;
-using Daldalio.Lorverio.Adsi.Utils;
-using Daldalio.Lorverio.Directory.Criteria;
-using Daldalio.Lorverio.Directory.ExtendingObjects;
-using Daldalio.Lorverio.Interop.Adsi;
-using Daldalio.Lorverio.Interop.Adsi.Cache;
-using Daldalio.Lorverio.Interop.Adsi.Directory;
-using Daldalio.Lorverio.Interop.Adsi.Exchange;
-using Daldalio.Lorverio.Interop.Adsi.PersistentObjects;
+using Daldalio.Adaxes.Adsi;
+using Daldalio.Adaxes.Adsi.Exchange;
+using Daldalio.Adaxes.Adsi.Exchange.Configuration;
+using Daldalio.Adaxes.Adsi.Exchange.PowerShellApi;
+using Daldalio.Adaxes.Adsi.Exchange.PowerShellApi.Commands;
+using Daldalio.Adaxes.Adsi.Microsoft365;
+using Daldalio.Adaxes.Adsi.PowerShell;
+using Daldalio.Adaxes.Adsi.Search;
+using Daldalio.Adaxes.Adsi.Utils;
+using Daldalio.Adaxes.Directory.Criteria;
+using Daldalio.Adaxes.Directory.ExtendingObjects;
+using Daldalio.Adaxes.Interop.Adsi;
+using Daldalio.Adaxes.Interop.Adsi.Cache;
+using Daldalio.Adaxes.Interop.Adsi.Directory;
+using Daldalio.Adaxes.Interop.Adsi.Exchange;
+using Daldalio.Adaxes.Interop.Adsi.PersistentObjects;
 
-namespace Daldalio.Lorverio.Directory.Connectors.OnPremise
+namespace Daldalio.Adaxes.Directory.Connectors.OnPremise
 {
 	/// <summary>
 	/// The ExchangeOnlinePropertiesStamper used in the AD adapter.

@@ -1,18 +1,18 @@
-using Daldalio.Lorverio.Adsi;
-using Daldalio.Lorverio.Adsi.Exceptions;
-using Daldalio.Lorverio.Adsi.Search;
-using Daldalio.Lorverio.Adsi.Utils;
-using Daldalio.Lorverio.Directory.Configuration;
-using Daldalio.Lorverio.Directory.Connectors.Azure;
-using Daldalio.Lorverio.Directory.Connectors.Azure.Store;
-using Daldalio.Lorverio.Directory.Criteria;
-using Daldalio.Lorverio.Directory.ServerInfo;
-using Daldalio.Lorverio.Interop;
-using Daldalio.Lorverio.Interop.Adsi;
-using Daldalio.Lorverio.Interop.Adsi.Cache;
-using Daldalio.Lorverio.Ldap;
-using Daldalio.Lorverio.Resources;
-using Daldalio.Lorverio.Utils;
+using Daldalio.Adaxes.Adsi;
+using Daldalio.Adaxes.Adsi.Exceptions;
+using Daldalio.Adaxes.Adsi.Search;
+using Daldalio.Adaxes.Adsi.Utils;
+using Daldalio.Adaxes.Directory.Configuration;
+using Daldalio.Adaxes.Directory.Connectors.Azure;
+using Daldalio.Adaxes.Directory.Connectors.Azure.Store;
+using Daldalio.Adaxes.Directory.Criteria;
+using Daldalio.Adaxes.Directory.ServerInfo;
+using Daldalio.Adaxes.Interop;
+using Daldalio.Adaxes.Interop.Adsi;
+using Daldalio.Adaxes.Interop.Adsi.Cache;
+using Daldalio.Adaxes.Ldap;
+using Daldalio.Adaxes.Resources;
+using Daldalio.Adaxes.Utils;
 using System;
 using System.Collections.Generic;
 using System.DirectoryServices.Protocols;
@@ -22,9 +22,9 @@ using System.Runtime.InteropServices;
 using System.Security.AccessControl;
 using System.Threading;
 
-namespace Daldalio.Lorverio.Directory.Connectors.OnPremise
+namespace Daldalio.Adaxes.Directory.Connectors.OnPremise
 {
-	using Utils = Daldalio.Lorverio.Adsi.Utils;
+	using Utils = Daldalio.Adaxes.Adsi.Utils;
 
 	internal class OnPremiseGroupOperations : DirectoryConnectorGroupOperations<OnPremiseDirectoryConnector>
 	{
@@ -532,14 +532,14 @@ namespace Daldalio.Lorverio.Directory.Connectors.OnPremise
 				// Build criteria
 				CompoundCriteriaItem dnDisjunctionCriteria = new CompoundCriteriaItem()
 				{
-					LogicalOperator = Daldalio.Lorverio.Directory.Criteria.LogicalOperator.And,
+					LogicalOperator = Daldalio.Adaxes.Directory.Criteria.LogicalOperator.And,
 					Items =
 					{
 						new SimpleCriteriaItem { Property = "primaryGroupID", Operator = "eq", Values = { primaryGroupToken } },
-						new SimpleCriteriaItem { Property = "distinguishedName", Operator = "eq", ValueLogicalOperator = Daldalio.Lorverio.Directory.Criteria.LogicalOperator.Or }.AddValues(unmarkedObjects)
+						new SimpleCriteriaItem { Property = "distinguishedName", Operator = "eq", ValueLogicalOperator = Daldalio.Adaxes.Directory.Criteria.LogicalOperator.Or }.AddValues(unmarkedObjects)
 					}
 				};
-				Daldalio.Lorverio.Directory.Criteria.Criteria criteria = new Daldalio.Lorverio.Directory.Criteria.Criteria().AddType("*", dnDisjunctionCriteria);
+				Daldalio.Adaxes.Directory.Criteria.Criteria criteria = new Daldalio.Adaxes.Directory.Criteria.Criteria().AddType("*", dnDisjunctionCriteria);
 
 				// Search marked objects
 				foreach (var marked in this.connector.BuildSearcher(this.operationContext).
@@ -704,14 +704,14 @@ namespace Daldalio.Lorverio.Directory.Connectors.OnPremise
 			private void MarkMembersByMemberAttribute(AdsPath groupPath, IList<String> unmarkedObjects)
 			{
 				// Build criteria
-				Daldalio.Lorverio.Directory.Criteria.Criteria criteria = new Daldalio.Lorverio.Directory.Criteria.Criteria();
+				Daldalio.Adaxes.Directory.Criteria.Criteria criteria = new Daldalio.Adaxes.Directory.Criteria.Criteria();
 				// foreignSecurityPrincipal objects are always loaded so their SIDs can be
 				// resolved; groups are loaded only when nested membership is wanted, for the
 				// recursion below.
 				criteria.AddType("foreignSecurityPrincipal", null);
 				if (!this.directOnly)
 					criteria.AddType("group", null);
-				criteria.AddType("*", new SimpleCriteriaItem { Property = "distinguishedName", Operator = "eq", ValueLogicalOperator = Daldalio.Lorverio.Directory.Criteria.LogicalOperator.Or }.AddValues(unmarkedObjects));
+				criteria.AddType("*", new SimpleCriteriaItem { Property = "distinguishedName", Operator = "eq", ValueLogicalOperator = Daldalio.Adaxes.Directory.Criteria.LogicalOperator.Or }.AddValues(unmarkedObjects));
 
 				// Create builder
 				var members = this.connector.BuildSearcher(this.operationContext).
@@ -836,15 +836,15 @@ namespace Daldalio.Lorverio.Directory.Connectors.OnPremise
 				// Build criteria
 				CompoundCriteriaItem memberCriteria = new CompoundCriteriaItem()
 				{
-					LogicalOperator = Daldalio.Lorverio.Directory.Criteria.LogicalOperator.And,
+					LogicalOperator = Daldalio.Adaxes.Directory.Criteria.LogicalOperator.And,
 					Items =
 					{
-						new SimpleCriteriaItem { Property = "objectSid", Operator = "eq", ValueLogicalOperator = Daldalio.Lorverio.Directory.Criteria.LogicalOperator.Or }.AddValues(sids),
-						new SimpleCriteriaItem { Property = "distinguishedName", Operator = "eq", ValueLogicalOperator = Daldalio.Lorverio.Directory.Criteria.LogicalOperator.Or }.AddValues(unmarkedObjectsDNs)
+						new SimpleCriteriaItem { Property = "objectSid", Operator = "eq", ValueLogicalOperator = Daldalio.Adaxes.Directory.Criteria.LogicalOperator.Or }.AddValues(sids),
+						new SimpleCriteriaItem { Property = "distinguishedName", Operator = "eq", ValueLogicalOperator = Daldalio.Adaxes.Directory.Criteria.LogicalOperator.Or }.AddValues(unmarkedObjectsDNs)
 					}
 				};
 
-				var memberCriteriaTier = new Daldalio.Lorverio.Directory.Criteria.Criteria().AddType("*", memberCriteria);
+				var memberCriteriaTier = new Daldalio.Adaxes.Directory.Criteria.Criteria().AddType("*", memberCriteria);
 
 				foreach (var domain in domains)
 				{
@@ -854,7 +854,7 @@ namespace Daldalio.Lorverio.Directory.Connectors.OnPremise
 					foreach (var member in this.connector.BuildSearcher(this.operationContext).
 						BaseObjectPath(domainPath).
 						Scope(ADS_SCOPEENUM.ADS_SCOPE_SUBTREE).
-						SizeLimit(Daldalio.Lorverio.Adsi.Utils.AdsiHelper.GetServerMaxPageSize(domain)).
+						SizeLimit(Daldalio.Adaxes.Adsi.Utils.AdsiHelper.GetServerMaxPageSize(domain)).
 						DoNotLoadProperties().
 						Criteria(memberCriteriaTier).
 						Build())
@@ -927,7 +927,7 @@ namespace Daldalio.Lorverio.Directory.Connectors.OnPremise
 						continue;
 
 					// Build criteria
-					Daldalio.Lorverio.Directory.Criteria.Criteria c = CreateCriteriaForSearchReferences(searchReferencesToProcess, server);
+					Daldalio.Adaxes.Directory.Criteria.Criteria c = CreateCriteriaForSearchReferences(searchReferencesToProcess, server);
 					if (c == null)
 						continue;
 
@@ -937,7 +937,7 @@ namespace Daldalio.Lorverio.Directory.Connectors.OnPremise
 					var searcher = this.connector.BuildSearcher(this.operationContext).
 						BaseObjectPath(basePath).
 						Scope(ADS_SCOPEENUM.ADS_SCOPE_SUBTREE).
-						PageSize(Daldalio.Lorverio.Adsi.Utils.AdsiHelper.GetServerMaxPageSize(server2)).
+						PageSize(Daldalio.Adaxes.Adsi.Utils.AdsiHelper.GetServerMaxPageSize(server2)).
 						PropertiesToLoad(GetSearchRequiredProperties()).
 						Criteria(c).
 						Build();
@@ -1015,7 +1015,7 @@ namespace Daldalio.Lorverio.Directory.Connectors.OnPremise
 				return false;
 			}
 
-			private static Daldalio.Lorverio.Directory.Criteria.Criteria CreateCriteriaForSearchReferences(List<ICollection<Uri>> references, String server)
+			private static Daldalio.Adaxes.Directory.Criteria.Criteria CreateCriteriaForSearchReferences(List<ICollection<Uri>> references, String server)
 			{
 				var dns = new List<String>();
 				foreach (var uris in references)
@@ -1035,7 +1035,7 @@ namespace Daldalio.Lorverio.Directory.Connectors.OnPremise
 				if (dns.Count == 0)
 					return null;
 
-				return Daldalio.Lorverio.Directory.Criteria.Criteria.CreateForDNs(dns, "group");
+				return Daldalio.Adaxes.Directory.Criteria.Criteria.CreateForDNs(dns, "group");
 			}
 
 			private static void RemoveProcessedSearchReferences(List<ICollection<Uri>> references, String server)

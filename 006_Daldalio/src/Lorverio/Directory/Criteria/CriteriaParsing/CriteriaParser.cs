@@ -1,15 +1,15 @@
 using System;
 using System.Collections.Generic;
-using Daldalio.Lorverio.Adsi;
-using Daldalio.Lorverio.Adsi.Resources;
-using Daldalio.Lorverio.Directory.Criteria.CriteriaParsing.PatternDetection;
-using Daldalio.Lorverio.Directory.Schema;
-using Daldalio.Lorverio.Ldap;
-using Daldalio.Lorverio.Ldap.Filter;
-using Daldalio.Lorverio.Utils;
-using Daldalio.Lorverio.Utils.ValueReferences;
+using Daldalio.Adaxes.Adsi;
+using Daldalio.Adaxes.Adsi.Resources;
+using Daldalio.Adaxes.Directory.Criteria.CriteriaParsing.PatternDetection;
+using Daldalio.Adaxes.Directory.Schema;
+using Daldalio.Adaxes.Ldap;
+using Daldalio.Adaxes.Ldap.Filter;
+using Daldalio.Adaxes.Utils;
+using Daldalio.Adaxes.Utils.ValueReferences;
 
-namespace Daldalio.Lorverio.Directory.Criteria.CriteriaParsing
+namespace Daldalio.Adaxes.Directory.Criteria.CriteriaParsing
 {
 	public static class CriteriaParser
 	{

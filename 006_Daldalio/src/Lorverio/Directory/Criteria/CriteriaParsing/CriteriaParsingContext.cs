@@ -1,6 +1,6 @@
-using Daldalio.Lorverio.Interop.Adsi.PersistentObjects;
+using Daldalio.Adaxes.Interop.Adsi.PersistentObjects;
 
-namespace Daldalio.Lorverio.Directory.Criteria.CriteriaParsing
+namespace Daldalio.Adaxes.Directory.Criteria.CriteriaParsing
 {
 	/// <summary>
 	/// Immutable settings shared by all detectors during one parse: tombstone mode, whether value

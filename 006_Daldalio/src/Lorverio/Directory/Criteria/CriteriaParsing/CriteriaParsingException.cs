@@ -1,6 +1,6 @@
 using System;
 
-namespace Daldalio.Lorverio.Directory.Criteria.CriteriaParsing
+namespace Daldalio.Adaxes.Directory.Criteria.CriteriaParsing
 {
 	/// <summary>
 	/// Thrown when a filter cannot be turned into structured criteria; ParseSafe catches it and

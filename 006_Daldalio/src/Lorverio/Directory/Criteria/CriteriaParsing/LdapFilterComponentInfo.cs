@@ -1,6 +1,6 @@
-using Daldalio.Lorverio.Ldap.Filter;
+using Daldalio.Adaxes.Ldap.Filter;
 
-namespace Daldalio.Lorverio.Directory.Criteria.CriteriaParsing {
+namespace Daldalio.Adaxes.Directory.Criteria.CriteriaParsing {
 	/// <summary>
 	/// Pairs a parsed filter component with a mutable processed flag; every other member forwards
 	/// to the wrapped component, so only the flag belongs to this wrapper.

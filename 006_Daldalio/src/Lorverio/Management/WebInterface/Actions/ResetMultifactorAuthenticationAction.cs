@@ -1,4 +1,4 @@
-namespace Daldalio.Lorverio.Management.WebInterface.Actions
+namespace Daldalio.Adaxes.Management.WebInterface.Actions
 {
 	using System.Collections.Generic;
 	using System.Xml.Serialization;

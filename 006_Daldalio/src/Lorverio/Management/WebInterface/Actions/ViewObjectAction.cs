@@ -2,14 +2,14 @@ using System;
 using System.Collections.Generic;
 using System.Xml.Serialization;
 
-using Daldalio.Lorverio.Adsi;
-using Daldalio.Lorverio.Management.WebInterface.Common;
-using Daldalio.Lorverio.Management.WebInterface.Actions.CustomizeOperation;
+using Daldalio.Adaxes.Adsi;
+using Daldalio.Adaxes.Management.WebInterface.Common;
+using Daldalio.Adaxes.Management.WebInterface.Actions.CustomizeOperation;
 
-using Daldalio.Lorverio.Models.WebApp.WebInterfaceConfiguration.Actions;
-using Daldalio.Lorverio.Models.WebApp.WebInterfaceConfiguration;
+using Daldalio.Adaxes.Models.WebApp.WebInterfaceConfiguration.Actions;
+using Daldalio.Adaxes.Models.WebApp.WebInterfaceConfiguration;
 
-namespace Daldalio.Lorverio.Management.WebInterface.Actions
+namespace Daldalio.Adaxes.Management.WebInterface.Actions
 {
 	// ViewObjectAction
 	public class ViewObjectAction : TargetObjectAction
@@ -47,7 +47,7 @@ namespace Daldalio.Lorverio.Management.WebInterface.Actions
 		/// The serializer writes and reads the customization through this property, while callers
 		/// use the read-only ViewCustomization.
 		/// </summary>
-		[XmlElement("viewCustomization", Namespace = "http://daldalio.example/lorverio")]
+		[XmlElement("viewCustomization", Namespace = "http://daldalio.example/adaxes")]
 		public ViewCustomization ViewCustomizationInternal
 		{
 			get

@@ -1,7 +1,7 @@
 using System.Xml.Serialization;
-using Daldalio.Lorverio.Models.WebApp.WebInterfaceConfiguration.Exchange;
+using Daldalio.Adaxes.Models.WebApp.WebInterfaceConfiguration.Exchange;
 
-namespace Daldalio.Lorverio.Management.WebInterface.Exchange
+namespace Daldalio.Adaxes.Management.WebInterface.Exchange
 {
     /// <summary>
     /// Persisted as XML and mapped to and from its transfer object; FromDto updates the existing

@@ -1,8 +1,8 @@
 using System.Xml.Serialization;
-using Daldalio.Lorverio.Management.WebInterface.Extensions;
-using Daldalio.Lorverio.Models.WebApp.WebInterfaceConfiguration.Exchange;
+using Daldalio.Adaxes.Management.WebInterface.Extensions;
+using Daldalio.Adaxes.Models.WebApp.WebInterfaceConfiguration.Exchange;
 
-namespace Daldalio.Lorverio.Management.WebInterface.Exchange
+namespace Daldalio.Adaxes.Management.WebInterface.Exchange
 {
     /// <summary>
     /// Feature switches for mailboxes plus nested mobile device settings, which are kept non-null

@@ -1,8 +1,8 @@
 using System.Xml.Serialization;
-using Daldalio.Lorverio.Models.WebApp.WebInterfaceConfiguration.Exchange;
+using Daldalio.Adaxes.Models.WebApp.WebInterfaceConfiguration.Exchange;
 
 #nullable disable
-namespace Daldalio.Lorverio.Management.WebInterface.Exchange;
+namespace Daldalio.Adaxes.Management.WebInterface.Exchange;
 
 /// <summary>
 /// Groups the three mail-flow sections; the recipient type decides which sections reach the portal.
@@ -15,7 +15,7 @@ public class ExchangeMailFlowSettings
 
 	private ExchangeMessageDeliveryRestrictionsSettings deliveryRestrictions = new ExchangeMessageDeliveryRestrictionsSettings();
 
-	[XmlElement("deliveryOptions", Namespace = "http://daldalio.com/lorverio")]
+	[XmlElement("deliveryOptions", Namespace = "http://daldalio.com/adaxes")]
 	public ExchangeDeliveryOptionsSettings DeliveryOptions
 	{
 		get
@@ -30,7 +30,7 @@ public class ExchangeMailFlowSettings
 		}
 	}
 
-	[XmlElement("messageSizeRestrictions", Namespace = "http://daldalio.com/lorverio")]
+	[XmlElement("messageSizeRestrictions", Namespace = "http://daldalio.com/adaxes")]
 	public ExchangeMessageSizeRestrictionsSettings MessageSizeRestrictions
 	{
 		get
@@ -43,7 +43,7 @@ public class ExchangeMailFlowSettings
 		}
 	}
 
-	[XmlElement("MessageDeliveryRestrictions", Namespace = "http://daldalio.com/lorverio")]
+	[XmlElement("MessageDeliveryRestrictions", Namespace = "http://daldalio.com/adaxes")]
 	public ExchangeMessageDeliveryRestrictionsSettings MessageDeliveryRestrictions
 	{
 		get

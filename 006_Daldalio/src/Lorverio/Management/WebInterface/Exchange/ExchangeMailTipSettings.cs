@@ -1,8 +1,8 @@
 using System.Xml.Serialization;
-using Daldalio.Lorverio.Models.WebApp.WebInterfaceConfiguration.Exchange;
+using Daldalio.Adaxes.Models.WebApp.WebInterfaceConfiguration.Exchange;
 
 #nullable disable
-namespace Daldalio.Lorverio.Management.WebInterface.Exchange;
+namespace Daldalio.Adaxes.Management.WebInterface.Exchange;
 
 /// <summary>
 /// Holds one switch for mail tips, stored as an XML attribute that defaults to false when absent.

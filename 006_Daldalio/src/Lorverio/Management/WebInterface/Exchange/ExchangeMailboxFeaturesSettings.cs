@@ -1,8 +1,8 @@
 using System.Xml.Serialization;
-using Daldalio.Lorverio.Management.WebInterface.Extensions;
-using Daldalio.Lorverio.Models.WebApp.WebInterfaceConfiguration.Exchange;
+using Daldalio.Adaxes.Management.WebInterface.Extensions;
+using Daldalio.Adaxes.Models.WebApp.WebInterfaceConfiguration.Exchange;
 
-namespace Daldalio.Lorverio.Management.WebInterface.Exchange
+namespace Daldalio.Adaxes.Management.WebInterface.Exchange
 {
     /// <summary>
     /// Groups policies, features and mail flow. Public getters are read-only; the Internal

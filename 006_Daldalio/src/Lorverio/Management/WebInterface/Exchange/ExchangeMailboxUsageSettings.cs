@@ -1,7 +1,7 @@
 using System.Xml.Serialization;
-using Daldalio.Lorverio.Models.WebApp.WebInterfaceConfiguration.Exchange;
+using Daldalio.Adaxes.Models.WebApp.WebInterfaceConfiguration.Exchange;
 
-namespace Daldalio.Lorverio.Management.WebInterface.Exchange
+namespace Daldalio.Adaxes.Management.WebInterface.Exchange
 {
     /// <summary>
     /// Which mailbox usage figures are shown; each is stored as a separate XML attribute.

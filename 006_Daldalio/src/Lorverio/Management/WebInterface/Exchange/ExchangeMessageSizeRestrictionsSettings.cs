@@ -1,7 +1,7 @@
 using System.Xml.Serialization;
-using Daldalio.Lorverio.Models.WebApp.WebInterfaceConfiguration.Exchange;
+using Daldalio.Adaxes.Models.WebApp.WebInterfaceConfiguration.Exchange;
 
-namespace Daldalio.Lorverio.Management.WebInterface.Exchange;
+namespace Daldalio.Adaxes.Management.WebInterface.Exchange;
 
 /// <summary>
 /// Switches for the receive and send size limits. Each one is a separate XML attribute and defaults

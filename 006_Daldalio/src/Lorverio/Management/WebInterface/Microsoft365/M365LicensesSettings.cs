@@ -1,15 +1,15 @@
 using System.Collections.Generic;
 using System.Linq;
 using System.Xml.Serialization;
-using Daldalio.Lorverio.Management.WebInterface.Common;
+using Daldalio.Adaxes.Management.WebInterface.Common;
 using Daldalio.Apm.Runtime.Serialization;
 
-using M365LicenseDisplayMode = Daldalio.Lorverio.Models.WebApp.WebInterfaceConfiguration.Microsoft365.M365LicenseDisplayMode;
-using M365LicensesSettingsDto = Daldalio.Lorverio.Models.WebApp.WebInterfaceConfiguration.Microsoft365.M365LicensesSettingsDto;
-using M365SkuSettingsDto = Daldalio.Lorverio.Models.WebApp.WebInterfaceConfiguration.Microsoft365.M365SkuSettingsDto;
-using M365ServiceSettingsDto = Daldalio.Lorverio.Models.WebApp.WebInterfaceConfiguration.Microsoft365.M365ServiceSettingsDto;
+using M365LicenseDisplayMode = Daldalio.Adaxes.Models.WebApp.WebInterfaceConfiguration.Microsoft365.M365LicenseDisplayMode;
+using M365LicensesSettingsDto = Daldalio.Adaxes.Models.WebApp.WebInterfaceConfiguration.Microsoft365.M365LicensesSettingsDto;
+using M365SkuSettingsDto = Daldalio.Adaxes.Models.WebApp.WebInterfaceConfiguration.Microsoft365.M365SkuSettingsDto;
+using M365ServiceSettingsDto = Daldalio.Adaxes.Models.WebApp.WebInterfaceConfiguration.Microsoft365.M365ServiceSettingsDto;
 
-namespace Daldalio.Lorverio.Management.WebInterface.Microsoft365
+namespace Daldalio.Adaxes.Management.WebInterface.Microsoft365
 {
     /// <summary>
     /// Stores Microsoft 365 license management module settings.
@@ -44,7 +44,7 @@ namespace Daldalio.Lorverio.Management.WebInterface.Microsoft365
         /// <summary>
         /// Gets or sets SkuPartNumbers of licenses that are either allowed to be managed, or denied, depending on <see cref="VisibleLicensesFilter"/>.
         /// </summary>
-        [XmlElement("visibleLicense", Namespace = "http://daldalio.com/lorverio")]
+        [XmlElement("visibleLicense", Namespace = "http://daldalio.com/adaxes")]
         public string[] VisibleLicenses
         {
             // Never returns null; the first read stores an empty array.
@@ -131,7 +131,7 @@ namespace Daldalio.Lorverio.Management.WebInterface.Microsoft365
             set => visibleLicensesFilter = (M365LicenseDisplayMode)value;
         }
 
-        [XmlElement("customizedSkus", Namespace = "http://daldalio.com/lorverio")]
+        [XmlElement("customizedSkus", Namespace = "http://daldalio.com/adaxes")]
         public M365SkuSettings[] CustomizedSkusInternal
         {
             // The serializer sees an empty array instead of null; the getter stores it as well.

@@ -1,4 +1,4 @@
-namespace Daldalio.Lorverio.Management.WebInterface.Operations
+namespace Daldalio.Adaxes.Management.WebInterface.Operations
 {
 	using System.Xml.Serialization;
 	using Models.WebApp.WebInterfaceConfiguration.Operations;
@@ -9,7 +9,7 @@ namespace Daldalio.Lorverio.Management.WebInterface.Operations
 	/// Serialized as the approvalsApprove element in the product namespace; renaming the element or
 	/// namespace breaks reading of existing configuration.
 	/// </summary>
-	[XmlRoot(ElementName = "approvalsApprove", Namespace = "http://daldalio.com/lorverio")]
+	[XmlRoot(ElementName = "approvalsApprove", Namespace = "http://daldalio.com/adaxes")]
 	public class ApprovalsApproveOperation : OperationBase
 	{
 		public override OperationType OperationType

@@ -1,4 +1,4 @@
-namespace Daldalio.Lorverio.Management.WebInterface.Operations
+namespace Daldalio.Adaxes.Management.WebInterface.Operations
 {
 	using System.Xml.Serialization;
 	using Models.WebApp.WebInterfaceConfiguration.Operations;
@@ -9,7 +9,7 @@ namespace Daldalio.Lorverio.Management.WebInterface.Operations
 	/// Serialized as approvalsResendNotification in the product namespace; stored configuration
 	/// depends on this element name staying unchanged.
 	/// </summary>
-	[XmlRoot(ElementName = "approvalsResendNotification", Namespace = "http://daldalio.com/lorverio")]
+	[XmlRoot(ElementName = "approvalsResendNotification", Namespace = "http://daldalio.com/adaxes")]
 	public class ApprovalsResendNotificationOperation : OperationBase
 	{
 		public override OperationType OperationType

@@ -1,4 +1,4 @@
-namespace Daldalio.Lorverio.Management.WebInterface.Operations
+namespace Daldalio.Adaxes.Management.WebInterface.Operations
 {
 	using System.Xml.Serialization;
 	using Models.WebApp.WebInterfaceConfiguration.Operations;
@@ -9,7 +9,7 @@ namespace Daldalio.Lorverio.Management.WebInterface.Operations
 	/// The XML element name is removeFromGroup, not the class name; configuration already written
 	/// uses it, so keep it as is.
 	/// </summary>
-	[XmlRoot(ElementName = "removeFromGroup", Namespace = "http://daldalio.com/lorverio")]
+	[XmlRoot(ElementName = "removeFromGroup", Namespace = "http://daldalio.com/adaxes")]
 	public class RemoveFromBasketOperation : OperationBase
 	{
 		public override OperationType OperationType

@@ -1,4 +1,4 @@
-namespace Daldalio.Lorverio.Management.WebInterface.Operations
+namespace Daldalio.Adaxes.Management.WebInterface.Operations
 {
 	using System.Xml.Serialization;
 	using Models.WebApp.WebInterfaceConfiguration.Operations;
@@ -8,7 +8,7 @@ namespace Daldalio.Lorverio.Management.WebInterface.Operations
 	/// Serialized as reportEditSchedule in the product namespace; stored configuration depends on
 	/// this element name staying unchanged.
 	/// </summary>
-	[XmlRoot(ElementName = "reportEditSchedule", Namespace = "http://daldalio.com/lorverio")]
+	[XmlRoot(ElementName = "reportEditSchedule", Namespace = "http://daldalio.com/adaxes")]
 	public class ReportEditScheduleOperation : OperationBase
 	{
 		public override OperationType OperationType

@@ -1,4 +1,4 @@
-namespace Daldalio.Lorverio.Management.WebInterface.Operations
+namespace Daldalio.Adaxes.Management.WebInterface.Operations
 {
 	using System.Xml.Serialization;
 	using Models.WebApp.WebInterfaceConfiguration.Operations;
@@ -8,7 +8,7 @@ namespace Daldalio.Lorverio.Management.WebInterface.Operations
 	/// Unlike its sibling operations, this class does not pass true to the base constructor, so it
 	/// takes the default base construction.
 	/// </summary>
-	[XmlRoot(ElementName = "resetMultifactorAuthentication", Namespace = "http://daldalio.com/lorverio")]
+	[XmlRoot(ElementName = "resetMultifactorAuthentication", Namespace = "http://daldalio.com/adaxes")]
 	public class ResetMultifactorAuthenticationOperation : OperationBase
 	{
 		public override OperationType OperationType

@@ -3,13 +3,13 @@ using System.Globalization;
 using System.Text.RegularExpressions;
 using System.Xml;
 using System.Xml.Serialization;
-using Daldalio.Lorverio.AccessControl;
-using Daldalio.Lorverio.Adsi;
-using Daldalio.Lorverio.Interop.Adsi;
-using Daldalio.Lorverio.Interop.Adsi.Cache;
-using Daldalio.Lorverio.Interop.Adsi.Management.WebUI.Conditions;
+using Daldalio.Adaxes.AccessControl;
+using Daldalio.Adaxes.Adsi;
+using Daldalio.Adaxes.Interop.Adsi;
+using Daldalio.Adaxes.Interop.Adsi.Cache;
+using Daldalio.Adaxes.Interop.Adsi.Management.WebUI.Conditions;
 
-namespace Daldalio.Lorverio.Management.WebUI.Conditions
+namespace Daldalio.Adaxes.Management.WebUI.Conditions
 {
 	/// <summary>
 	/// Sign-in condition that compares one attribute of the signed-in user with a typed value using

@@ -2,14 +2,14 @@ using System;
 using System.Runtime.InteropServices;
 using System.Xml;
 using System.Xml.Serialization;
-using Daldalio.Lorverio.AccessControl;
-using Daldalio.Lorverio.Adsi;
-using Daldalio.Lorverio.Interop.Adsi;
-using Daldalio.Lorverio.Interop.Adsi.BusinessRules;
-using Daldalio.Lorverio.Interop.Adsi.BusinessUnits;
-using Daldalio.Lorverio.Interop.Adsi.Management.WebUI.Conditions;
+using Daldalio.Adaxes.AccessControl;
+using Daldalio.Adaxes.Adsi;
+using Daldalio.Adaxes.Interop.Adsi;
+using Daldalio.Adaxes.Interop.Adsi.BusinessRules;
+using Daldalio.Adaxes.Interop.Adsi.BusinessUnits;
+using Daldalio.Adaxes.Interop.Adsi.Management.WebUI.Conditions;
 
-namespace Daldalio.Lorverio.Management.WebUI.Conditions
+namespace Daldalio.Adaxes.Management.WebUI.Conditions
 {
 	/// <summary>
 	/// Sign-in condition that checks whether the user is, or is not, a member of one business unit.
@@ -129,7 +129,7 @@ namespace Daldalio.Lorverio.Management.WebUI.Conditions
 		}
 
 
-		[XmlElement("businessUnit", Namespace = "http://daldalio.example/lorverio")]
+		[XmlElement("businessUnit", Namespace = "http://daldalio.example/adaxes")]
 		public string BusinessUnitInternal
 		{
 			get

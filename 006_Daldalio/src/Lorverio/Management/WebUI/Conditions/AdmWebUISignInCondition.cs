@@ -1,10 +1,10 @@
 using System;
 using System.Globalization;
 using System.Xml.Serialization;
-using Daldalio.Lorverio.AccessControl;
-using Daldalio.Lorverio.Interop.Adsi.Management.WebUI.Conditions;
+using Daldalio.Adaxes.AccessControl;
+using Daldalio.Adaxes.Interop.Adsi.Management.WebUI.Conditions;
 
-namespace Daldalio.Lorverio.Management.WebUI.Conditions
+namespace Daldalio.Adaxes.Management.WebUI.Conditions
 {
 	/// <summary>
 	/// Base for sign-in conditions; each one has a stable GUID id used in XML and as its string Id.

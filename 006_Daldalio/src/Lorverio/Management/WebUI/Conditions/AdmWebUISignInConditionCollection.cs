@@ -2,10 +2,10 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
-using Daldalio.Lorverio.Adsi;
-using Daldalio.Lorverio.Interop.Adsi.Management.WebUI.Conditions;
+using Daldalio.Adaxes.Adsi;
+using Daldalio.Adaxes.Interop.Adsi.Management.WebUI.Conditions;
 
-namespace Daldalio.Lorverio.Management.WebUI.Conditions
+namespace Daldalio.Adaxes.Management.WebUI.Conditions
 {
 	/// <summary>
 	/// Ordered list of sign-in conditions, serialized through holder objects.

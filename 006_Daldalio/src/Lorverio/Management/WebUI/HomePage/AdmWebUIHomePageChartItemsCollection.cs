@@ -1,10 +1,10 @@
 using System.Xml.Serialization;
-using Daldalio.Lorverio.Adsi;
-using Daldalio.Lorverio.Interop.Adsi.Management.WebUI.HomePage;
-using Daldalio.Lorverio.Management.WebUI.Base;
-using Daldalio.Lorverio.Utils;
+using Daldalio.Adaxes.Adsi;
+using Daldalio.Adaxes.Interop.Adsi.Management.WebUI.HomePage;
+using Daldalio.Adaxes.Management.WebUI.Base;
+using Daldalio.Adaxes.Utils;
 
-namespace Daldalio.Lorverio.Management.WebUI.HomePage
+namespace Daldalio.Adaxes.Management.WebUI.HomePage
 {
 	/// <summary>
 	/// A typed settings collection of home-page chart items.

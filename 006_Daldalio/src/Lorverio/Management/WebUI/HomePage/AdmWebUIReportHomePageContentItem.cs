@@ -3,12 +3,12 @@ using System.Globalization;
 using System.Xml;
 using System.Xml.Linq;
 using System.Xml.Serialization;
-using Daldalio.Lorverio.Interop.Adsi.Management.WebUI.HomePage;
-using Daldalio.Lorverio.Interop.Adsi.Reports;
-using Daldalio.Lorverio.Reports;
-using Daldalio.Lorverio.Utils;
+using Daldalio.Adaxes.Interop.Adsi.Management.WebUI.HomePage;
+using Daldalio.Adaxes.Interop.Adsi.Reports;
+using Daldalio.Adaxes.Reports;
+using Daldalio.Adaxes.Utils;
 
-namespace Daldalio.Lorverio.Management.WebUI.HomePage
+namespace Daldalio.Adaxes.Management.WebUI.HomePage
 {
 	/// <summary>
 	/// A home-page item that shows one report; it keeps the report id as a braced GUID string and
@@ -116,7 +116,7 @@ namespace Daldalio.Lorverio.Management.WebUI.HomePage
 		}
 
 
-		[XmlElement("reportArgumentsContainer", Namespace = "http://daldalio.example/lorverio")]
+		[XmlElement("reportArgumentsContainer", Namespace = "http://daldalio.example/adaxes")]
 		public XElement ReportArgumentsElement
 		{
 			get
@@ -137,7 +137,7 @@ namespace Daldalio.Lorverio.Management.WebUI.HomePage
 						// below.
 						using (XmlWriter xmlWriter = XmlWriter.Create(ms, new XmlWriterSettings { CloseOutput = false, OmitXmlDeclaration = true }))
 						{
-							xmlWriter.WriteStartElement("reportArguments", "http://daldalio.example/lorverio");
+							xmlWriter.WriteStartElement("reportArguments", "http://daldalio.example/adaxes");
 							XmlSerializationHelper.SerializeObject(reportArguments, xmlWriter, false);
 							xmlWriter.WriteEndElement();
 						}

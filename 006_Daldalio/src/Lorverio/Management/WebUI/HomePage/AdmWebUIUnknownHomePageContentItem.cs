@@ -1,10 +1,10 @@
 using System;
 using System.Xml;
 using System.Xml.Serialization;
-using Daldalio.Lorverio.Interop.Adsi.Management.WebUI.HomePage;
-using Daldalio.Lorverio.Utils;
+using Daldalio.Adaxes.Interop.Adsi.Management.WebUI.HomePage;
+using Daldalio.Adaxes.Utils;
 
-namespace Daldalio.Lorverio.Management.WebUI.HomePage
+namespace Daldalio.Adaxes.Management.WebUI.HomePage
 {
 	/// <summary>
 	/// Keeps a content item of an unrecognised type as its raw XML element, so it can be written

@@ -1,11 +1,11 @@
-namespace Daldalio.Lorverio.Management.WebUI.Operations
+namespace Daldalio.Adaxes.Management.WebUI.Operations
 {
 	using System.Linq;
 	using System.Xml.Serialization;
 
-	using Lorverio.Management.WebUI.Exchange;
-	using Daldalio.Lorverio.Interop.Adsi.Management.WebUI.Exchange;
-	using Daldalio.Lorverio.Interop.Adsi.Management.WebUI.Operations;
+	using Adaxes.Management.WebUI.Exchange;
+	using Daldalio.Adaxes.Interop.Adsi.Management.WebUI.Exchange;
+	using Daldalio.Adaxes.Interop.Adsi.Management.WebUI.Operations;
 
 
 	/// <summary>

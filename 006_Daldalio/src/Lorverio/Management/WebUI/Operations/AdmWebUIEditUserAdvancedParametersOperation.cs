@@ -1,4 +1,4 @@
-namespace Daldalio.Lorverio.Management.WebUI.Operations
+namespace Daldalio.Adaxes.Management.WebUI.Operations
 {
 	using System.Xml.Serialization;
 

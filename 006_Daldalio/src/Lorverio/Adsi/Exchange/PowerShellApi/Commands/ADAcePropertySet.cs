@@ -1,9 +1,9 @@
 using System.DirectoryServices;
 
-using Daldalio.Lorverio.Adsi.PowerShell;
-using Daldalio.Lorverio.Interop.Adsi.Exchange;
+using Daldalio.Adaxes.Adsi.PowerShell;
+using Daldalio.Adaxes.Interop.Adsi.Exchange;
 
-namespace Daldalio.Lorverio.Adsi.Exchange.PowerShellApi.Commands
+namespace Daldalio.Adaxes.Adsi.Exchange.PowerShellApi.Commands
 {
 	/// <summary>
 	/// Active Directory permission entry properties for Add-ADPermission.

@@ -1,8 +1,8 @@
 using System;
 
-using Daldalio.Lorverio.Adsi.PowerShell;
+using Daldalio.Adaxes.Adsi.PowerShell;
 
-namespace Daldalio.Lorverio.Adsi.Exchange.PowerShellApi.Commands
+namespace Daldalio.Adaxes.Adsi.Exchange.PowerShellApi.Commands
 {
 	/// <summary>
 	/// Identity and naming properties common to every directory object returned by the mail shell.

@@ -1,6 +1,6 @@
-using Daldalio.Lorverio.Adsi.PowerShell;
+using Daldalio.Adaxes.Adsi.PowerShell;
 
-namespace Daldalio.Lorverio.Adsi.Exchange.PowerShellApi.Commands
+namespace Daldalio.Adaxes.Adsi.Exchange.PowerShellApi.Commands
 {
 	/// <summary>
 	/// Shared entry properties for permission commands; Deny is sent as a switch parameter.

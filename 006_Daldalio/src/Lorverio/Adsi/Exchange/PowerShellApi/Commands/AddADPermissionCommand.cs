@@ -1,8 +1,8 @@
 using System.DirectoryServices;
 
-using Ado = Daldalio.Lorverio.Adsi;
+using Ado = Daldalio.Adaxes.Adsi;
 
-namespace Daldalio.Lorverio.Adsi.Exchange.PowerShellApi.Commands
+namespace Daldalio.Adaxes.Adsi.Exchange.PowerShellApi.Commands
 {
 	/// <summary>
 	/// Sends Add-ADPermission with the entries in ADAcePropertySet.

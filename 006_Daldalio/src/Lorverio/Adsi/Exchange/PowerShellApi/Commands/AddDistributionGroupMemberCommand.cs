@@ -1,4 +1,4 @@
-namespace Daldalio.Lorverio.Adsi.Exchange.PowerShellApi.Commands
+namespace Daldalio.Adaxes.Adsi.Exchange.PowerShellApi.Commands
 {
 	/// <summary>
 	/// The cloud service checks the role together with the BypassSecurityGroupManagerCheck

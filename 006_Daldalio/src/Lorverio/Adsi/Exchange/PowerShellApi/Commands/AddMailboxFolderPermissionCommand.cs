@@ -1,9 +1,9 @@
 using System.DirectoryServices;
 
-using ADO = Daldalio.Lorverio.Adsi;
-using MoBop = Daldalio.Lorverio.Interop.Adsi.Exchange;
+using ADO = Daldalio.Adaxes.Adsi;
+using MoBop = Daldalio.Adaxes.Interop.Adsi.Exchange;
 
-namespace Daldalio.Lorverio.Adsi.Exchange.PowerShellApi.Commands
+namespace Daldalio.Adaxes.Adsi.Exchange.PowerShellApi.Commands
 {
 	/// <summary>
 	/// Adds mailbox folder permissions; usable against the cloud service.

@@ -1,8 +1,8 @@
 using System.Management.Automation;
 
-using Ado = Daldalio.Lorverio.Adsi;
+using Ado = Daldalio.Adaxes.Adsi;
 
-namespace Daldalio.Lorverio.Adsi.Exchange.PowerShellApi.Commands
+namespace Daldalio.Adaxes.Adsi.Exchange.PowerShellApi.Commands
 {
 	/// <summary>
 	/// Adds mailbox permissions, with optional Owner and AutoMapping parameters.

@@ -1,4 +1,4 @@
-namespace Daldalio.Lorverio.Adsi.Exchange.PowerShellApi.Commands
+namespace Daldalio.Adaxes.Adsi.Exchange.PowerShellApi.Commands
 {
 	/// <summary>
 	/// Adds recipient permissions; the parameters come from the shared base command.

@@ -2,10 +2,10 @@ using System;
 using System.Globalization;
 using System.Management.Automation;
 
-namespace Daldalio.Lorverio.Adsi.Exchange.PowerShellApi.Commands
+namespace Daldalio.Adaxes.Adsi.Exchange.PowerShellApi.Commands
 {
-	using Daldalio.Lorverio.Adsi.PowerShell;
-	using AdoExchange = Daldalio.Lorverio.Interop.Adsi.Exchange;
+	using Daldalio.Adaxes.Adsi.PowerShell;
+	using AdoExchange = Daldalio.Adaxes.Interop.Adsi.Exchange;
 
 	/// <summary>
 	/// Maps the unified messaging calls-from-non-users flag to the shell strings "None" and

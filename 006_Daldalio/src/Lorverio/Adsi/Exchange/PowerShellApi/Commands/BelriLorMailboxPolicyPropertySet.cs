@@ -1,6 +1,6 @@
-using Daldalio.Lorverio.Adsi.PowerShell;
+using Daldalio.Adaxes.Adsi.PowerShell;
 
-namespace Daldalio.Lorverio.Adsi.Exchange.PowerShellApi.Commands
+namespace Daldalio.Adaxes.Adsi.Exchange.PowerShellApi.Commands
 {
 	/// <summary>
 	/// Policy flags are read-only here and stay null when the shell output omits them.

@@ -1,9 +1,9 @@
 using System.Globalization;
 using System.Management.Automation;
 
-using Daldalio.Lorverio.Adsi.PowerShell;
+using Daldalio.Adaxes.Adsi.PowerShell;
 
-namespace Daldalio.Lorverio.Adsi.Exchange.PowerShellApi.Commands
+namespace Daldalio.Adaxes.Adsi.Exchange.PowerShellApi.Commands
 {
 	/// <summary>
 	/// Converts mailbox size limits; the base class handles the unlimited value.

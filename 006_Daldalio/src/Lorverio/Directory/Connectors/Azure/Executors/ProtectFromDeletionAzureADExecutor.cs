@@ -1,4 +1,4 @@
-namespace Daldalio.Lorverio.Directory.Connectors.Azure.Executors
+namespace Daldalio.Adaxes.Directory.Connectors.Azure.Executors
 {
     /// <summary>
     /// Azure implementation of ProtectFromDeletion operation

@@ -3,10 +3,10 @@ using System.Collections.Generic;
 using Microsoft.Graph.Beta;
 using Microsoft.Graph.Beta.Models;
 using Microsoft.Graph.Beta.Models.ODataErrors;
-using Daldalio.Lorverio.Adsi;
-using Daldalio.Lorverio.Utils;
+using Daldalio.Adaxes.Adsi;
+using Daldalio.Adaxes.Utils;
 
-namespace Daldalio.Lorverio.Directory.Connectors.Azure.Executors
+namespace Daldalio.Adaxes.Directory.Connectors.Azure.Executors
 {
     /// <summary>
     /// Azure implementation of ResetM365Mfa operation

@@ -1,11 +1,11 @@
 using System;
 using System.Linq.Expressions;
 using Microsoft.Graph.Beta.Models;
-using Daldalio.Lorverio.Directory.Connectors.Azure.Syncing;
-using Daldalio.Lorverio.Resources;
-using Daldalio.Lorverio.Utils;
+using Daldalio.Adaxes.Directory.Connectors.Azure.Syncing;
+using Daldalio.Adaxes.Resources;
+using Daldalio.Adaxes.Utils;
 
-namespace Daldalio.Lorverio.Directory.Connectors.Azure.Executors
+namespace Daldalio.Adaxes.Directory.Connectors.Azure.Executors
 {
     /// <summary>
     /// Azure implementation of ResetPassword operation

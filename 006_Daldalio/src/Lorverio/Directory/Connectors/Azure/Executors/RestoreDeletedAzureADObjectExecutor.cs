@@ -2,17 +2,17 @@ using System;
 using System.Threading;
 using Microsoft.Graph.Beta.Models;
 using Microsoft.Graph.Beta.Models.ODataErrors;
-using Daldalio.Lorverio.Adsi;
-using Daldalio.Lorverio.Adsi.Utils;
-using Daldalio.Lorverio.Directory.Connectors.Azure.Store;
-using Daldalio.Lorverio.Directory.Connectors.Azure.Syncing;
-using Daldalio.Lorverio.Interop.Adsi;
-using Daldalio.Lorverio.Ldap;
-using Daldalio.Lorverio.Resources;
-using Daldalio.Lorverio.Utils;
-using Transform = Daldalio.Lorverio.Utils.Transform;
+using Daldalio.Adaxes.Adsi;
+using Daldalio.Adaxes.Adsi.Utils;
+using Daldalio.Adaxes.Directory.Connectors.Azure.Store;
+using Daldalio.Adaxes.Directory.Connectors.Azure.Syncing;
+using Daldalio.Adaxes.Interop.Adsi;
+using Daldalio.Adaxes.Ldap;
+using Daldalio.Adaxes.Resources;
+using Daldalio.Adaxes.Utils;
+using Transform = Daldalio.Adaxes.Utils.Transform;
 
-namespace Daldalio.Lorverio.Directory.Connectors.Azure.Executors
+namespace Daldalio.Adaxes.Directory.Connectors.Azure.Executors
 {
     /// <summary>
     /// Executor for RestoreDeletedAzureADObject operation
@@ -264,7 +264,7 @@ namespace Daldalio.Lorverio.Directory.Connectors.Azure.Executors
                 // The source goes back into the parent container it had before deletion, and keeps
                 // its old leaf when no new RDN is given.
                 DN dn = new DN(dnBeforeDelete);
-                AdsPath restoreTo = new AdsPath("Lorverio",
+                AdsPath restoreTo = new AdsPath("Adaxes",
                     AdsiHelper.GetObjectDomain(dn), dn.Parent.ToString());
                 if (string.IsNullOrEmpty(newRdn))
                 {

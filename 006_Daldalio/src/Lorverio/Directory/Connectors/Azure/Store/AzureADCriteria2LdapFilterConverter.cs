@@ -5,14 +5,14 @@ using System.Globalization;
 using System.Linq;
 using System.Text;
 
-using Daldalio.Lorverio.Directory.Configuration;
-using Daldalio.Lorverio.Directory.Criteria;
-using Daldalio.Lorverio.Directory.Schema;
-using Daldalio.Lorverio.Directory.Schema.Constants;
-using Daldalio.Lorverio.Interop.Adsi.PersistentObjects;
-using Daldalio.Lorverio.Ldap;
+using Daldalio.Adaxes.Directory.Configuration;
+using Daldalio.Adaxes.Directory.Criteria;
+using Daldalio.Adaxes.Directory.Schema;
+using Daldalio.Adaxes.Directory.Schema.Constants;
+using Daldalio.Adaxes.Interop.Adsi.PersistentObjects;
+using Daldalio.Adaxes.Ldap;
 
-namespace Daldalio.Lorverio.Directory.Connectors.Azure.Store
+namespace Daldalio.Adaxes.Directory.Connectors.Azure.Store
 {
 	internal class AzureADCriteria2LdapFilterConverter : Criteria2LdapFilterConverterBase
 	{

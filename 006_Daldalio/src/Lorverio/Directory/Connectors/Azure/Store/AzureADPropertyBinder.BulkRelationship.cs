@@ -5,7 +5,7 @@ using System.Linq.Expressions;
 using System.Text.Json;
 using System.Text.Json.Serialization;
 
-namespace Daldalio.Lorverio.Directory.Connectors.Azure.Store
+namespace Daldalio.Adaxes.Directory.Connectors.Azure.Store
 {
     partial class AzureADPropertyBinder<TAzureADObject>
     {

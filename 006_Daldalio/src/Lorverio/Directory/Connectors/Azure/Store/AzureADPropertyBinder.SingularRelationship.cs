@@ -1,13 +1,13 @@
 using Microsoft.Graph.Beta.Models;
-using Daldalio.Lorverio.Utils;
+using Daldalio.Adaxes.Utils;
 using System;
 using System.Collections.Generic;
 using System.Linq.Expressions;
 using System.Text.Json;
 using System.Text.Json.Serialization;
-using CollectionExtensions = Daldalio.Lorverio.Utils.CollectionExtensions;
+using CollectionExtensions = Daldalio.Adaxes.Utils.CollectionExtensions;
 
-namespace Daldalio.Lorverio.Directory.Connectors.Azure.Store
+namespace Daldalio.Adaxes.Directory.Connectors.Azure.Store
 {
     partial class AzureADPropertyBinder<TAzureADObject>
     {

@@ -1,17 +1,17 @@
 using Microsoft.Graph;
 using Microsoft.Graph.Beta.Models;
 using Microsoft.Kiota.Abstractions.Serialization;
-using Daldalio.Lorverio.Adsi;
-using Daldalio.Lorverio.Adsi.Search;
-using Daldalio.Lorverio.Adsi.Utils;
-using Daldalio.Lorverio.Directory.Connectors.Azure.Extensions;
-using Daldalio.Lorverio.Directory.Connectors.Azure.Models;
-using Daldalio.Lorverio.Directory.Schema;
-using Daldalio.Lorverio.Interop;
-using Daldalio.Lorverio.Interop.Adsi;
-using Daldalio.Lorverio.Interop.Adsi.Cache;
-using Daldalio.Lorverio.Interop.Adsi.DataTypes;
-using Daldalio.Lorverio.Utils;
+using Daldalio.Adaxes.Adsi;
+using Daldalio.Adaxes.Adsi.Search;
+using Daldalio.Adaxes.Adsi.Utils;
+using Daldalio.Adaxes.Directory.Connectors.Azure.Extensions;
+using Daldalio.Adaxes.Directory.Connectors.Azure.Models;
+using Daldalio.Adaxes.Directory.Schema;
+using Daldalio.Adaxes.Interop;
+using Daldalio.Adaxes.Interop.Adsi;
+using Daldalio.Adaxes.Interop.Adsi.Cache;
+using Daldalio.Adaxes.Interop.Adsi.DataTypes;
+using Daldalio.Adaxes.Utils;
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -21,9 +21,9 @@ using System.Reflection;
 using System.Text.Encodings.Web;
 using System.Text.Json;
 using System.Text.Json.Serialization;
-using CollectionExtensions = Daldalio.Lorverio.Utils.CollectionExtensions;
+using CollectionExtensions = Daldalio.Adaxes.Utils.CollectionExtensions;
 
-namespace Daldalio.Lorverio.Directory.Connectors.Azure.Store
+namespace Daldalio.Adaxes.Directory.Connectors.Azure.Store
 {
     internal partial class AzureADPropertyBinder<TAzureADObject> 
         where TAzureADObject : DirectoryObject

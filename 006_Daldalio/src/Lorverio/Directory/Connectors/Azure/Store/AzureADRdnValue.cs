@@ -1,9 +1,9 @@
 using System;
 using System.Text;
 using Microsoft.Graph.Beta.Models;
-using Daldalio.Lorverio.Ldap;
+using Daldalio.Adaxes.Ldap;
 
-namespace Daldalio.Lorverio.Directory.Connectors.Azure.Store;
+namespace Daldalio.Adaxes.Directory.Connectors.Azure.Store;
 
 /// <summary>
 /// Derived RDN attribute value for an Azure AD object.

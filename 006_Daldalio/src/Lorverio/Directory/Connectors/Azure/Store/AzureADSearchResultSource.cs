@@ -6,22 +6,22 @@ using System.Linq;
 using System.Text;
 using System.Threading;
 using System.Threading.Tasks;
-using Daldalio.Lorverio.Directory.Configuration;
-using Daldalio.Lorverio.Directory.Connectors.Azure.Customization;
-using Daldalio.Lorverio.Directory.Connectors.Azure.Provisioning;
-using Daldalio.Lorverio.Directory.Connectors.OnPremise;
-using Daldalio.Lorverio.Directory.Criteria;
-using Daldalio.Lorverio.Directory.Ldap;
-using Daldalio.Lorverio.Directory.Schema;
-using RequestHelper = Daldalio.Lorverio.Directory.Ldap.LdapRequestHelper;
-using Daldalio.Lorverio.Adsi;
-using Daldalio.Lorverio.Adsi.Exceptions;
-using Daldalio.Lorverio.Adsi.Search;
-using Daldalio.Lorverio.Adsi.Utils;
-using Daldalio.Lorverio.Interop.Adsi.Cache;
-using Daldalio.Lorverio.Ldap;
+using Daldalio.Adaxes.Directory.Configuration;
+using Daldalio.Adaxes.Directory.Connectors.Azure.Customization;
+using Daldalio.Adaxes.Directory.Connectors.Azure.Provisioning;
+using Daldalio.Adaxes.Directory.Connectors.OnPremise;
+using Daldalio.Adaxes.Directory.Criteria;
+using Daldalio.Adaxes.Directory.Ldap;
+using Daldalio.Adaxes.Directory.Schema;
+using RequestHelper = Daldalio.Adaxes.Directory.Ldap.LdapRequestHelper;
+using Daldalio.Adaxes.Adsi;
+using Daldalio.Adaxes.Adsi.Exceptions;
+using Daldalio.Adaxes.Adsi.Search;
+using Daldalio.Adaxes.Adsi.Utils;
+using Daldalio.Adaxes.Interop.Adsi.Cache;
+using Daldalio.Adaxes.Ldap;
 
-namespace Daldalio.Lorverio.Directory.Connectors.Azure.Store {
+namespace Daldalio.Adaxes.Directory.Connectors.Azure.Store {
 
 	internal class AzureADSearchResultSource : DirectoryConnectorSearchResultSource {
 		#region Repository
@@ -180,7 +180,7 @@ namespace Daldalio.Lorverio.Directory.Connectors.Azure.Store {
 
 				var prevDN = new DN(originalDN);
 
-				var objectPath = new AdsPath("Lorverio", source.backendStore.ManagedDomain.Name, objectId.Value);
+				var objectPath = new AdsPath("Adaxes", source.backendStore.ManagedDomain.Name, objectId.Value);
 				AdmSearchResult searchResult = source.Connector.GetObject(objectPath, Array.Empty<string>(), true, source.OperationContext);
 				if (searchResult == null) {
 					return null;
@@ -528,7 +528,7 @@ namespace Daldalio.Lorverio.Directory.Connectors.Azure.Store {
 			string shortProperyName = AdsiHelper.GetAttributeDescription(name);
 			// Attributes with no schema mapping and no internal-property status produce a null
 			// property, which drops them from the result.
-			if (!TryGetLorverioSchemaPropertyName(shortProperyName, out string schemaPropertyName)) {
+			if (!TryGetAdaxesSchemaPropertyName(shortProperyName, out string schemaPropertyName)) {
 				// does not require any mapping
 				return null;
 			}
@@ -597,7 +597,7 @@ namespace Daldalio.Lorverio.Directory.Connectors.Azure.Store {
 					}
 
 					string attrName = AdsiHelper.GetAttributeDescription(attr.Name);
-					if (!TryGetLorverioSchemaPropertyName(attrName, out string schemaPropertyName)) {
+					if (!TryGetAdaxesSchemaPropertyName(attrName, out string schemaPropertyName)) {
 						continue;
 					}
 
@@ -622,7 +622,7 @@ namespace Daldalio.Lorverio.Directory.Connectors.Azure.Store {
 		/// property, and it keeps its own name. A mapping to an attribute that the schema does not
 		/// have is rejected.
 		/// </summary>
-		private static bool TryGetLorverioSchemaPropertyName(string backendAttrName, out string result) {
+		private static bool TryGetAdaxesSchemaPropertyName(string backendAttrName, out string result) {
 			result = AzureADAttributeMap.FromBackendAttribute(backendAttrName);
 			if (result == null) {
 				if (calculatedAttributeHandlers.InternalProperties.Contains(backendAttrName)) {
@@ -720,7 +720,7 @@ namespace Daldalio.Lorverio.Directory.Connectors.Azure.Store {
 				// The search keeps the caller's criteria and narrows them to the collected DNs.
 				// The results go straight to the builder, so they bypass this source's attribute
 				// mapping.
-				var externalObjectsCriteria = Daldalio.Lorverio.Directory.Criteria.Criteria.CreateForDNs(item.Value, "*").MergeWith(Criteria, LogicalOperator.And);
+				var externalObjectsCriteria = Daldalio.Adaxes.Directory.Criteria.Criteria.CreateForDNs(item.Value, "*").MergeWith(Criteria, LogicalOperator.And);
 				// This copies the requested properties into a new array for the on-premises
 				// search.
 				var externalObjectDomainPropertiesToLoad = new string[PropertiesToLoad.Count];

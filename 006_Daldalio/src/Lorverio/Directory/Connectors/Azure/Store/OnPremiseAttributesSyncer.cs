@@ -4,19 +4,19 @@ using System.Diagnostics.CodeAnalysis;
 using System.Linq;
 using System.Runtime.InteropServices;
 using System.Threading;
-using Daldalio.Lorverio.Adsi;
-using Daldalio.Lorverio.Adsi.Search;
-using Daldalio.Lorverio.Adsi.Utils;
-using Daldalio.Lorverio.Backend;
-using Daldalio.Lorverio.Directory.Configuration;
-using Daldalio.Lorverio.Directory.Connectors.Azure.Syncing;
-using Daldalio.Lorverio.Directory.Connectors.OnPremise;
-using Daldalio.Lorverio.Directory.Criteria;
-using Daldalio.Lorverio.Directory.Schema;
-using Daldalio.Lorverio.Interop.Adsi;
-using Daldalio.Lorverio.Utils;
+using Daldalio.Adaxes.Adsi;
+using Daldalio.Adaxes.Adsi.Search;
+using Daldalio.Adaxes.Adsi.Utils;
+using Daldalio.Adaxes.Backend;
+using Daldalio.Adaxes.Directory.Configuration;
+using Daldalio.Adaxes.Directory.Connectors.Azure.Syncing;
+using Daldalio.Adaxes.Directory.Connectors.OnPremise;
+using Daldalio.Adaxes.Directory.Criteria;
+using Daldalio.Adaxes.Directory.Schema;
+using Daldalio.Adaxes.Interop.Adsi;
+using Daldalio.Adaxes.Utils;
 
-namespace Daldalio.Lorverio.Directory.Connectors.Azure.Store;
+namespace Daldalio.Adaxes.Directory.Connectors.Azure.Store;
 
 [SuppressMessage("Style", "IDE0305:Simplify collection initialization")]
 internal class OnPremiseAttributesSyncer

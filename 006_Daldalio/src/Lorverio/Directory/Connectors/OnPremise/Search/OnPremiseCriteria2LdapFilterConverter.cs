@@ -1,16 +1,16 @@
-using Daldalio.Lorverio.Adsi;
-using Daldalio.Lorverio.Adsi.PersistentObjects;
-using Daldalio.Lorverio.Adsi.Search;
-using Daldalio.Lorverio.Adsi.Utils;
-using Daldalio.Lorverio.Directory.Configuration;
-using Daldalio.Lorverio.Directory.Connectors.Azure;
-using Daldalio.Lorverio.Directory.Criteria;
-using Daldalio.Lorverio.Directory.Schema;
-using Daldalio.Lorverio.Interop;
-using Daldalio.Lorverio.Interop.Adsi.PersistentObjects;
-using Daldalio.Lorverio.Ldap;
-using Daldalio.Lorverio.Resources;
-using Daldalio.Lorverio.Utils;
+using Daldalio.Adaxes.Adsi;
+using Daldalio.Adaxes.Adsi.PersistentObjects;
+using Daldalio.Adaxes.Adsi.Search;
+using Daldalio.Adaxes.Adsi.Utils;
+using Daldalio.Adaxes.Directory.Configuration;
+using Daldalio.Adaxes.Directory.Connectors.Azure;
+using Daldalio.Adaxes.Directory.Criteria;
+using Daldalio.Adaxes.Directory.Schema;
+using Daldalio.Adaxes.Interop;
+using Daldalio.Adaxes.Interop.Adsi.PersistentObjects;
+using Daldalio.Adaxes.Ldap;
+using Daldalio.Adaxes.Resources;
+using Daldalio.Adaxes.Utils;
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
@@ -20,7 +20,7 @@ using System.Runtime.InteropServices;
 using System.Security.Principal;
 using System.Text;
 
-namespace Daldalio.Lorverio.Directory.Connectors.OnPremise.Search
+namespace Daldalio.Adaxes.Directory.Connectors.OnPremise.Search
 {
 internal class OnPremiseCriteria2LdapFilterConverter : Criteria2LdapFilterConverterBase
 {

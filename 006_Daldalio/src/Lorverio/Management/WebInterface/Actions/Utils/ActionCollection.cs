@@ -3,11 +3,11 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 
-using Daldalio.Lorverio.Adsi.Utils;
-using Daldalio.Lorverio.Management.WebInterface.Common;
-using Daldalio.Lorverio.Models.WebApp.WebInterfaceConfiguration.Actions;
+using Daldalio.Adaxes.Adsi.Utils;
+using Daldalio.Adaxes.Management.WebInterface.Common;
+using Daldalio.Adaxes.Models.WebApp.WebInterfaceConfiguration.Actions;
 
-namespace Daldalio.Lorverio.Management.WebInterface.Actions.Utils
+namespace Daldalio.Adaxes.Management.WebInterface.Actions.Utils
 {
 	// ActionCollection
 	public class ActionCollection : ConfigurationSettingsContainer, IEnumerable

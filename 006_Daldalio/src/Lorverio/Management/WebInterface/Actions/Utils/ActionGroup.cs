@@ -2,13 +2,13 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Xml.Serialization;
 
-using Daldalio.Lorverio.Management.WebInterface.Common;
-using Daldalio.Lorverio.Adsi;
-using Daldalio.Lorverio.Models.WebApp.WebInterfaceConfiguration;
-using Daldalio.Lorverio.Models.WebApp.WebInterfaceConfiguration.Actions;
-using Daldalio.Lorverio.Models.WebApp.WebInterfaceConfiguration.Actions.Utils;
+using Daldalio.Adaxes.Management.WebInterface.Common;
+using Daldalio.Adaxes.Adsi;
+using Daldalio.Adaxes.Models.WebApp.WebInterfaceConfiguration;
+using Daldalio.Adaxes.Models.WebApp.WebInterfaceConfiguration.Actions;
+using Daldalio.Adaxes.Models.WebApp.WebInterfaceConfiguration.Actions.Utils;
 
-namespace Daldalio.Lorverio.Management.WebInterface.Actions.Utils
+namespace Daldalio.Adaxes.Management.WebInterface.Actions.Utils
 {
 	// ActionGroup
 	public class ActionGroup : ConfigurationSettingsContainer
@@ -37,7 +37,7 @@ namespace Daldalio.Lorverio.Management.WebInterface.Actions.Utils
 		/// Each call builds a fresh holder array, so changes to that array do not reach the
 		/// collection; assigning replaces all actions.
 		/// </summary>
-		[XmlArray("actions", Namespace = "http://daldalio.example/lorverio"), XmlArrayItem("add")]
+		[XmlArray("actions", Namespace = "http://daldalio.example/adaxes"), XmlArrayItem("add")]
 		public ActionHolder[] ActionsInternal
 		{
 			get { return actions.ToActionHolders(); }

@@ -2,10 +2,10 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 
-using Daldalio.Lorverio.Management.WebInterface.Common;
-using Daldalio.Lorverio.Adsi.Utils;
+using Daldalio.Adaxes.Management.WebInterface.Common;
+using Daldalio.Adaxes.Adsi.Utils;
 
-namespace Daldalio.Lorverio.Management.WebInterface.Actions.Utils
+namespace Daldalio.Adaxes.Management.WebInterface.Actions.Utils
 {
 	// ActionGroupCollection
 	public class ActionGroupCollection : ConfigurationSettingsContainer, IEnumerable

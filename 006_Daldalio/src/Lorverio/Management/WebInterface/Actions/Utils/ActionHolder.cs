@@ -2,7 +2,7 @@ using System;
 using System.Xml;
 using System.Xml.Serialization;
 
-namespace Daldalio.Lorverio.Management.WebInterface.Actions.Utils
+namespace Daldalio.Adaxes.Management.WebInterface.Actions.Utils
 {
 	/// <summary>
 	/// ActionHolder is a class that allows to serialize and deserialize

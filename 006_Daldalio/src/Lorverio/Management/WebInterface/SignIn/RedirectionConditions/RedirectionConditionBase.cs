@@ -1,11 +1,11 @@
 using System;
 using System.Xml.Serialization;
-using Daldalio.Lorverio.AccessControl;
-using Daldalio.Lorverio.Management.WebInterface.Common;
-using RedirectionConditionDtoBase = Daldalio.Lorverio.Models.WebApp.WebInterfaceConfiguration.SignIn.RedirectionConditions.RedirectionConditionDtoBase;
-using RedirectionConditionType = Daldalio.Lorverio.Models.WebApp.WebInterfaceConfiguration.SignIn.RedirectionConditions.RedirectionConditionType;
+using Daldalio.Adaxes.AccessControl;
+using Daldalio.Adaxes.Management.WebInterface.Common;
+using RedirectionConditionDtoBase = Daldalio.Adaxes.Models.WebApp.WebInterfaceConfiguration.SignIn.RedirectionConditions.RedirectionConditionDtoBase;
+using RedirectionConditionType = Daldalio.Adaxes.Models.WebApp.WebInterfaceConfiguration.SignIn.RedirectionConditions.RedirectionConditionType;
 
-namespace Daldalio.Lorverio.Management.WebInterface.SignIn.RedirectionConditions
+namespace Daldalio.Adaxes.Management.WebInterface.SignIn.RedirectionConditions
 {
     /// <summary>
     /// Base abstract class for redirection condition configurations.

@@ -3,11 +3,11 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using System.Xml.Serialization;
-using Daldalio.Lorverio.Adsi.Utils;
-using Daldalio.Lorverio.Management.WebInterface.Common;
+using Daldalio.Adaxes.Adsi.Utils;
+using Daldalio.Adaxes.Management.WebInterface.Common;
 using Daldalio.Apm.Runtime.Serialization;
 
-namespace Daldalio.Lorverio.Management.WebInterface.SignIn.RedirectionConditions
+namespace Daldalio.Adaxes.Management.WebInterface.SignIn.RedirectionConditions
 {
     /// <summary>
     /// Typed collection of redirection conditions.

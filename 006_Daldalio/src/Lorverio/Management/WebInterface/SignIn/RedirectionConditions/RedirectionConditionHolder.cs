@@ -1,9 +1,9 @@
 using System.Xml;
 using System.Xml.Serialization;
-using Daldalio.Lorverio.Management.WebInterface.Common;
+using Daldalio.Adaxes.Management.WebInterface.Common;
 using Daldalio.Apm.Runtime.Serialization;
 
-namespace Daldalio.Lorverio.Management.WebInterface.SignIn.RedirectionConditions
+namespace Daldalio.Adaxes.Management.WebInterface.SignIn.RedirectionConditions
 {
     /// <summary>
     /// XML wrapper around one condition: known types map to named elements, anything else is kept
@@ -31,11 +31,11 @@ namespace Daldalio.Lorverio.Management.WebInterface.SignIn.RedirectionConditions
         [XmlIgnore]
         public RedirectionConditionBase Instance => instance;
 
-        [XmlElement("groupMember", Type = typeof(GroupMemberRedirectionCondition), Namespace = "http://daldalio.com/lorverio")]
-        [XmlElement("businessUnit", Type = typeof(BusinessUnitRedirectionCondition), Namespace = "http://daldalio.com/lorverio")]
-        [XmlElement("attrOperatorValue", Type = typeof(AttrOperatorValueRedirectionCondition), Namespace = "http://daldalio.com/lorverio")]
-        [XmlElement("isUser", Type = typeof(UserRedirectionCondition), Namespace = "http://daldalio.com/lorverio")]
-        [XmlElement("location", Type = typeof(LocationRedirectionCondition), Namespace = "http://daldalio.com/lorverio")]
+        [XmlElement("groupMember", Type = typeof(GroupMemberRedirectionCondition), Namespace = "http://daldalio.com/adaxes")]
+        [XmlElement("businessUnit", Type = typeof(BusinessUnitRedirectionCondition), Namespace = "http://daldalio.com/adaxes")]
+        [XmlElement("attrOperatorValue", Type = typeof(AttrOperatorValueRedirectionCondition), Namespace = "http://daldalio.com/adaxes")]
+        [XmlElement("isUser", Type = typeof(UserRedirectionCondition), Namespace = "http://daldalio.com/adaxes")]
+        [XmlElement("location", Type = typeof(LocationRedirectionCondition), Namespace = "http://daldalio.com/adaxes")]
         public RedirectionConditionBase SupportedCondition
         {
             get

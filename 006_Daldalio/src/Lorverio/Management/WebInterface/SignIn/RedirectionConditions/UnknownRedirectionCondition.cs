@@ -1,15 +1,15 @@
 using System;
 using System.Xml;
 using System.Xml.Serialization;
-using Daldalio.Lorverio.AccessControl;
-using Daldalio.Lorverio.Management.WebInterface.Common;
+using Daldalio.Adaxes.AccessControl;
+using Daldalio.Adaxes.Management.WebInterface.Common;
 using Daldalio.Apm.Runtime.Serialization;
-using RedirectionConditionDtoBase = Daldalio.Lorverio.Models.WebApp.WebInterfaceConfiguration.SignIn.RedirectionConditions.RedirectionConditionDtoBase;
-using RedirectionConditionType = Daldalio.Lorverio.Models.WebApp.WebInterfaceConfiguration.SignIn.RedirectionConditions.RedirectionConditionType;
-using UnknownRedirectionConditionDto = Daldalio.Lorverio.Models.WebApp.WebInterfaceConfiguration.SignIn.RedirectionConditions.UnknownRedirectionConditionDto;
+using RedirectionConditionDtoBase = Daldalio.Adaxes.Models.WebApp.WebInterfaceConfiguration.SignIn.RedirectionConditions.RedirectionConditionDtoBase;
+using RedirectionConditionType = Daldalio.Adaxes.Models.WebApp.WebInterfaceConfiguration.SignIn.RedirectionConditions.RedirectionConditionType;
+using UnknownRedirectionConditionDto = Daldalio.Adaxes.Models.WebApp.WebInterfaceConfiguration.SignIn.RedirectionConditions.UnknownRedirectionConditionDto;
 
 
-namespace Daldalio.Lorverio.Management.WebInterface.SignIn.RedirectionConditions
+namespace Daldalio.Adaxes.Management.WebInterface.SignIn.RedirectionConditions
 {
     /// <summary>
     /// This redirection condition stores an unknown XML structure that can be from a newer version of the application, or totally outdated.

@@ -1,18 +1,18 @@
 using System;
 using System.Xml.Serialization;
-using Daldalio.Lorverio.AccessControl;
-using Daldalio.Lorverio.Adsi;
-using Daldalio.Lorverio.Adsi.BusinessRules;
-using Daldalio.Lorverio.Adsi.DirectoryServices;
-using Daldalio.Lorverio.Adsi.Utils;
-using Daldalio.Lorverio.Interop.Adsi;
-using Daldalio.Lorverio.Interop.Adsi.BusinessRules;
-using Daldalio.Lorverio.Management.WebInterface.Common;
-using Daldalio.Lorverio.Models.WebApp.WebInterfaceConfiguration.SignIn.RedirectionConditions;
-using Daldalio.Lorverio.Utils;
+using Daldalio.Adaxes.AccessControl;
+using Daldalio.Adaxes.Adsi;
+using Daldalio.Adaxes.Adsi.BusinessRules;
+using Daldalio.Adaxes.Adsi.DirectoryServices;
+using Daldalio.Adaxes.Adsi.Utils;
+using Daldalio.Adaxes.Interop.Adsi;
+using Daldalio.Adaxes.Interop.Adsi.BusinessRules;
+using Daldalio.Adaxes.Management.WebInterface.Common;
+using Daldalio.Adaxes.Models.WebApp.WebInterfaceConfiguration.SignIn.RedirectionConditions;
+using Daldalio.Adaxes.Utils;
 using Daldalio.Apm.Runtime.Serialization;
 
-namespace Daldalio.Lorverio.Management.WebInterface.SignIn.RedirectionConditions
+namespace Daldalio.Adaxes.Management.WebInterface.SignIn.RedirectionConditions
 {
     /// <summary>
     /// A condition that checks a user.
@@ -68,7 +68,7 @@ namespace Daldalio.Lorverio.Management.WebInterface.SignIn.RedirectionConditions
         /// <summary>
         /// Serializable string representation of the <see cref="User"/>.
         /// </summary>
-        [XmlElement("user", Namespace = "http://daldalio.com/lorverio")]
+        [XmlElement("user", Namespace = "http://daldalio.com/adaxes")]
         public string UserInternal
         {
             // An unset user writes an empty element, which the setter reads back as null.
