@@ -7,10 +7,10 @@ using System.Web;
 using System.Web.Script.Serialization;
 using System.Web.UI;
 using System.Web.UI.WebControls;
-using Daldalio.Lorverio.Utils;
-using Daldalio.Lorverio.Web.UI.Core;
+using Daldalio.Adaxes.Utils;
+using Daldalio.Adaxes.Web.UI.Core;
 
-namespace Daldalio.Lorverio.Web.UI.Controls
+namespace Daldalio.Adaxes.Web.UI.Controls
 {
 	/// <summary>
 	/// Represents the web control data grid.
@@ -18,7 +18,7 @@ namespace Daldalio.Lorverio.Web.UI.Controls
 	[AspNetHostingPermission(SecurityAction.LinkDemand, Level = AspNetHostingPermissionLevel.Minimal)]
 	[AspNetHostingPermission(SecurityAction.InheritanceDemand, Level = AspNetHostingPermissionLevel.Minimal)]
 	[ClientScriptReference(ScriptFilePath = "~/ClientSide/Controls/ScriptGridViewControl.js")]
-	[ClientScriptComponentType("Daldalio.Lorverio.ScriptGridViewControl")]
+	[ClientScriptComponentType("Daldalio.Adaxes.ScriptGridViewControl")]
 	public class ScriptGridView : GridView, IScriptControl
 	{
 		/// <summary>
@@ -861,7 +861,7 @@ namespace Daldalio.Lorverio.Web.UI.Controls
 				get
 				{
 					Dictionary<string, object> clientParams = new Dictionary<string, object>();
-					clientParams.Add("type", "Daldalio.Lorverio.GridCommandColumn");
+					clientParams.Add("type", "Daldalio.Adaxes.GridCommandColumn");
 
 					// The header checkbox id is sent only when the header is rendered, since
 					// otherwise there is no element for the client to find.

@@ -2,14 +2,14 @@ using System;
 using System.Web;
 using System.Web.UI;
 using System.Web.UI.WebControls;
-using Daldalio.Lorverio.Utils;
-using Daldalio.Lorverio.Web.Directory;
-using Daldalio.Lorverio.Web.UI.Controls;
-using Daldalio.Lorverio.Web.UI.Core;
-using Daldalio.Lorverio.Web.UI.Utils;
-using Daldalio.Lorverio.Web.Utils;
+using Daldalio.Adaxes.Utils;
+using Daldalio.Adaxes.Web.Directory;
+using Daldalio.Adaxes.Web.UI.Controls;
+using Daldalio.Adaxes.Web.UI.Core;
+using Daldalio.Adaxes.Web.UI.Utils;
+using Daldalio.Adaxes.Web.Utils;
 
-namespace Daldalio.Lorverio.Web.UI.UserControls
+namespace Daldalio.Adaxes.Web.UI.UserControls
 {
 	/// <summary>
 	/// Hosts a DirectoryGridView and fills each data row's style, tooltip, type icon and name;

@@ -1,11 +1,11 @@
 using System;
 using System.Web.UI;
 using System.Web.UI.WebControls;
-using Daldalio.Lorverio.Web.UI.Common;
-using Daldalio.Lorverio.Web.UI.Common.UserControls;
-using Daldalio.Lorverio.Web.UI.Common.Controls;
+using Daldalio.Adaxes.Web.UI.Common;
+using Daldalio.Adaxes.Web.UI.Common.UserControls;
+using Daldalio.Adaxes.Web.UI.Common.Controls;
 
-namespace Daldalio.Lorverio.Web.UI.Search.UserControls
+namespace Daldalio.Adaxes.Web.UI.Search.UserControls
 {
     public class SearchNavigationPanel : NavigationPanelBase
     {

@@ -1,15 +1,15 @@
 using System;
 using System.Web.UI.WebControls;
-using Daldalio.Lorverio.Interop.Adsi.Exchange;
-using Daldalio.Lorverio.Web.Common.Controls;
-using Daldalio.Lorverio.Web.ManageDirectory.Controls.Exchange;
-using Daldalio.Lorverio.Web.UI.Common.Controls;
-using Daldalio.Lorverio.Web.Utils;
-using Panel = Daldalio.Lorverio.Web.UI.Common.Controls.Panel;
-using TextBox = Daldalio.Lorverio.Web.UI.Common.Controls.TextBox;
-using Label = Daldalio.Lorverio.Web.UI.Common.Controls.Label;
+using Daldalio.Adaxes.Interop.Adsi.Exchange;
+using Daldalio.Adaxes.Web.Common.Controls;
+using Daldalio.Adaxes.Web.ManageDirectory.Controls.Exchange;
+using Daldalio.Adaxes.Web.UI.Common.Controls;
+using Daldalio.Adaxes.Web.Utils;
+using Panel = Daldalio.Adaxes.Web.UI.Common.Controls.Panel;
+using TextBox = Daldalio.Adaxes.Web.UI.Common.Controls.TextBox;
+using Label = Daldalio.Adaxes.Web.UI.Common.Controls.Label;
 
-namespace Daldalio.Lorverio.Web.UI.ManageDirectory.Controls.Exchange
+namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls.Exchange
 {
     /// <summary>
     /// Editor half of a presenter pair: this control builds the mail tip controls and exposes them
@@ -140,7 +140,7 @@ namespace Daldalio.Lorverio.Web.UI.ManageDirectory.Controls.Exchange
             HtmlUtils.AddCssClass(cssClassBuilder, defaultCssClass);
         }
 
-        protected override Daldalio.Lorverio.Web.Common.IPresenter CreatePresenter()
+        protected override Daldalio.Adaxes.Web.Common.IPresenter CreatePresenter()
         {
             return new MailTipExchangeParametersEditorPresenter(this);
         }

@@ -1,14 +1,14 @@
 using System;
 using System.Web.UI.WebControls;
-using Daldalio.Lorverio.Interop.Adsi.Exchange;
-using Daldalio.Lorverio.Web.Common.Controls;
-using Daldalio.Lorverio.Web.ManageDirectory.Controls.Exchange;
-using Daldalio.Lorverio.Web.UI.Common.Controls;
-using Daldalio.Lorverio.Web.Utils;
-using Panel = Daldalio.Lorverio.Web.UI.Common.Controls.Panel;
-using Label = Daldalio.Lorverio.Web.UI.Common.Controls.Label;
+using Daldalio.Adaxes.Interop.Adsi.Exchange;
+using Daldalio.Adaxes.Web.Common.Controls;
+using Daldalio.Adaxes.Web.ManageDirectory.Controls.Exchange;
+using Daldalio.Adaxes.Web.UI.Common.Controls;
+using Daldalio.Adaxes.Web.Utils;
+using Panel = Daldalio.Adaxes.Web.UI.Common.Controls.Panel;
+using Label = Daldalio.Adaxes.Web.UI.Common.Controls.Label;
 
-namespace Daldalio.Lorverio.Web.UI.ManageDirectory.Controls.Exchange
+namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls.Exchange
 {
     /// <summary>
     /// Read-only view: shows the tip when enabled, a disabled notice otherwise, plus help text and
@@ -62,7 +62,7 @@ namespace Daldalio.Lorverio.Web.UI.ManageDirectory.Controls.Exchange
 
         #region ExchangeParametersViewer overrides
 
-        protected override Daldalio.Lorverio.Web.Common.IPresenter CreatePresenter()
+        protected override Daldalio.Adaxes.Web.Common.IPresenter CreatePresenter()
         {
             return new MailTipExchangeParametersViewerPresenter(this);
         }

@@ -3,28 +3,28 @@ using System.ComponentModel;
 using System.Web.UI;
 using System.Web.UI.WebControls;
 
-using Daldalio.Lorverio.Adsi;
-using Daldalio.Lorverio.Interop.Adsi;
-using Daldalio.Lorverio.Interop.Adsi.Cache;
-using Daldalio.Lorverio.Ldap;
-using Daldalio.Lorverio.Utils;
-using Daldalio.Lorverio.Web.ManageDirectory.Controls.Exchange;
-using Daldalio.Lorverio.Web.UI.Common;
-using Daldalio.Lorverio.Web.Common;
-using Daldalio.Lorverio.Web.Common.Controls;
-using Daldalio.Lorverio.Web.UI.Common.Controls;
-using Daldalio.Lorverio.Adsi.Exchange;
-using Daldalio.Lorverio.Interop.Adsi.Exchange;
-using Daldalio.Lorverio.Web.Utils;
+using Daldalio.Adaxes.Adsi;
+using Daldalio.Adaxes.Interop.Adsi;
+using Daldalio.Adaxes.Interop.Adsi.Cache;
+using Daldalio.Adaxes.Ldap;
+using Daldalio.Adaxes.Utils;
+using Daldalio.Adaxes.Web.ManageDirectory.Controls.Exchange;
+using Daldalio.Adaxes.Web.UI.Common;
+using Daldalio.Adaxes.Web.Common;
+using Daldalio.Adaxes.Web.Common.Controls;
+using Daldalio.Adaxes.Web.UI.Common.Controls;
+using Daldalio.Adaxes.Adsi.Exchange;
+using Daldalio.Adaxes.Interop.Adsi.Exchange;
+using Daldalio.Adaxes.Web.Utils;
 
-namespace Daldalio.Lorverio.Web.UI.ManageDirectory.Controls.Exchange
+namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls.Exchange
 {
     /// <summary>
     /// List box of directory objects that loads and saves object-reference collections and picks
     /// new items through DialogPage on the client.
     /// </summary>
     [ClientScriptReference(ScriptFilePath = "~/ClientSide/ManageDirectory/SelectDirectoryObjectListBox.js")]
-    [ClientScriptComponentType("Daldalio.Lorverio.SelectDirectoryObjectListBox")]
+    [ClientScriptComponentType("Daldalio.Adaxes.SelectDirectoryObjectListBox")]
     public class SelectDirectoryObjectListBox : SelectObjectListBoxBase, ISelectDirectoryObjectListBox
     {
         #region ISelectDirectoryObjectListBox

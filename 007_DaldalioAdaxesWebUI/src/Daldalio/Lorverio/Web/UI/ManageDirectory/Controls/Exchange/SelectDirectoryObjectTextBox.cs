@@ -4,21 +4,21 @@ using System.ComponentModel;
 using System.Web.UI;
 using System.Web.UI.WebControls;
 
-using Daldalio.Lorverio.Adsi;
-using Daldalio.Lorverio.Cts;
-using Daldalio.Lorverio.Web.Common;
-using Daldalio.Lorverio.Web.UI.Common;
-using Daldalio.Lorverio.Web.UI.Common.Controls;
+using Daldalio.Adaxes.Adsi;
+using Daldalio.Adaxes.Cts;
+using Daldalio.Adaxes.Web.Common;
+using Daldalio.Adaxes.Web.UI.Common;
+using Daldalio.Adaxes.Web.UI.Common.Controls;
 
 using Resources;
 
-namespace Daldalio.Lorverio.Web.UI.ManageDirectory.Controls.Exchange
+namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls.Exchange
 {
 	/// <summary>
 	/// Text box for picking one directory object; the client script component opens DialogPage to
 	/// pick it, and the properties below are sent to that component.
 	/// </summary>
-	[ClientScriptComponentType("Daldalio.Lorverio.SelectDirectoryObjectTextBox")]
+	[ClientScriptComponentType("Daldalio.Adaxes.SelectDirectoryObjectTextBox")]
 	[ClientScriptReference(ScriptFilePath = "~/ClientSide/ManageDirectory/SelectDirectoryObjectTextBox.js")]
 	public class SelectDirectoryObjectTextBox : SelectObjectTextBoxBase
 	{

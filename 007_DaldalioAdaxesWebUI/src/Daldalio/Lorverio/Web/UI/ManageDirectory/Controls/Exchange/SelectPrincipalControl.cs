@@ -2,29 +2,29 @@ using System.Collections.Generic;
 using System.Security.Principal;
 using System.Web.UI;
 
-using Daldalio.Lorverio;
-using Daldalio.Lorverio.Adsi;
-using Daldalio.Lorverio.Cts;
-using Daldalio.Lorverio.Ldap;
-using Daldalio.Lorverio.Web.IO;
-using Daldalio.Lorverio.Web.Common;
-using Daldalio.Lorverio.Web.Common.Ajax;
-using Daldalio.Lorverio.Web.ManageDirectory.Controls.Exchange;
-using Daldalio.Lorverio.Web.UI.Common;
-using Daldalio.Lorverio.Web.UI.Common.Controls;
-using Daldalio.Lorverio.Web.Utils;
-using Daldalio.Lorverio.Web.UI.Common.UserControls;
+using Daldalio.Adaxes;
+using Daldalio.Adaxes.Adsi;
+using Daldalio.Adaxes.Cts;
+using Daldalio.Adaxes.Ldap;
+using Daldalio.Adaxes.Web.IO;
+using Daldalio.Adaxes.Web.Common;
+using Daldalio.Adaxes.Web.Common.Ajax;
+using Daldalio.Adaxes.Web.ManageDirectory.Controls.Exchange;
+using Daldalio.Adaxes.Web.UI.Common;
+using Daldalio.Adaxes.Web.UI.Common.Controls;
+using Daldalio.Adaxes.Web.Utils;
+using Daldalio.Adaxes.Web.UI.Common.UserControls;
 
 using Resources;
 
-namespace Daldalio.Lorverio.Web.UI.ManageDirectory.Controls.Exchange
+namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls.Exchange
 {
 	/// <summary>
 	/// Directory object picker limited to users and groups, with an extra, initially hidden list of
 	/// well-known security principals.
 	/// </summary>
 	[ClientScriptReference(ScriptFilePath = "~/ClientSide/ManageDirectory/SelectPrincipalControl.js")]
-	[ClientScriptComponentType("Daldalio.Lorverio.SelectPrincipalControl")]
+	[ClientScriptComponentType("Daldalio.Adaxes.SelectPrincipalControl")]
 	[RequiredScript(typeof(ListBox))]
 	public class SelectPrincipalControl : SelectDirectoryObjectControl, ISelectPrincipalControl
 	{

@@ -3,22 +3,22 @@ using System.Text;
 using System.Web.UI;
 using System.Security.Principal;
 
-using Daldalio.Lorverio.Utils;
-using Daldalio.Lorverio.Web.UI.Common;
-using Daldalio.Lorverio.Web.UI.Common.Controls;
-using Daldalio.Lorverio.Web.Common.Controls;
-using Daldalio.Lorverio.Web.Utils;
+using Daldalio.Adaxes.Utils;
+using Daldalio.Adaxes.Web.UI.Common;
+using Daldalio.Adaxes.Web.UI.Common.Controls;
+using Daldalio.Adaxes.Web.Common.Controls;
+using Daldalio.Adaxes.Web.Utils;
 
 using Resources;
 
-namespace Daldalio.Lorverio.Web.UI.ManageDirectory.Controls.Exchange
+namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls.Exchange
 {
 	/// <summary>
 	/// Lists all well-known security principals in a filterable list box, with each item's value
 	/// set to the principal's SID string.
 	/// </summary>
 	[ClientScriptReference(ScriptFilePath = "~/ClientSide/ManageDirectory/SelectWellKnownSecurityPrincipalControl.js")]
-	[ClientScriptComponentType("Daldalio.Lorverio.SelectWellKnownSecurityPrincipalControl")]
+	[ClientScriptComponentType("Daldalio.Adaxes.SelectWellKnownSecurityPrincipalControl")]
     public class SelectWellKnownSecurityPrincipalControl : ScriptControlBase
 	{
 		#region Fields
@@ -35,7 +35,7 @@ namespace Daldalio.Lorverio.Web.UI.ManageDirectory.Controls.Exchange
 		/// Filter text box with cue text. The filtering itself is done by the client script
 		/// component.
 		/// </summary>
-		[ClientScriptComponentType("Daldalio.Lorverio.ListFilterPanel")]
+		[ClientScriptComponentType("Daldalio.Adaxes.ListFilterPanel")]
 		private class ListFilterPanel : ScriptControlBase
 		{
 			private const string listFilterPanelCssClass = "listFilterPanel";

@@ -4,24 +4,24 @@ using System.Drawing;
 using System.Web.UI;
 using System.Globalization;
 
-using Daldalio.Lorverio.Adsi;
-using Daldalio.Lorverio.Adsi.Exchange;
-using Daldalio.Lorverio.Interop.Adsi.Exchange;
-using Daldalio.Lorverio.Web.ManageDirectory.Controls.Exchange;
-using Daldalio.Lorverio.Web.UI.Common.Controls;
-using Daldalio.Lorverio.Web.UI.Common;
-using Daldalio.Lorverio.Web.Utils;
+using Daldalio.Adaxes.Adsi;
+using Daldalio.Adaxes.Adsi.Exchange;
+using Daldalio.Adaxes.Interop.Adsi.Exchange;
+using Daldalio.Adaxes.Web.ManageDirectory.Controls.Exchange;
+using Daldalio.Adaxes.Web.UI.Common.Controls;
+using Daldalio.Adaxes.Web.UI.Common;
+using Daldalio.Adaxes.Web.Utils;
 
 using Resources;
 
-namespace Daldalio.Lorverio.Web.UI.ManageDirectory.Controls.Exchange
+namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls.Exchange
 {
 	/// <summary>
 	/// Shows a mailbox's used size against its quotas: a pie chart drawn by client script, plus a
 	/// size label and an item count label.
 	/// </summary>
 	[ClientScriptReference(ScriptFilePath = "~/ClientSide/ManageDirectory/SizeUsageControl.js")]
-	[ClientScriptComponentType("Daldalio.Lorverio.SizeUsageControl")]
+	[ClientScriptComponentType("Daldalio.Adaxes.SizeUsageControl")]
 	//ReSharper disable InconsistentNaming
 	public class SizeUsageControl : ScriptControlBase, ISizeUsageControl
 	//ReSharper restore InconsistentNaming
