@@ -1,15 +1,15 @@
 using System.Management.Automation;
 
-using Daldalio.Lorverio.Adsi;
-using Daldalio.Lorverio.Interop.Adsi;
-using Daldalio.Lorverio.PowerShellModule.Directory;
-using Daldalio.Lorverio.PowerShellModule.Directory.IdentityResolvers;
-using Daldalio.Lorverio.PowerShellModule.Directory.TypeDescriptors;
-using Daldalio.Lorverio.PowerShellModule.Resources;
-using Daldalio.Lorverio.PowerShellModule.Utils;
+using Daldalio.Adaxes.Adsi;
+using Daldalio.Adaxes.Interop.Adsi;
+using Daldalio.Adaxes.PowerShellModule.Directory;
+using Daldalio.Adaxes.PowerShellModule.Directory.IdentityResolvers;
+using Daldalio.Adaxes.PowerShellModule.Directory.TypeDescriptors;
+using Daldalio.Adaxes.PowerShellModule.Resources;
+using Daldalio.Adaxes.PowerShellModule.Utils;
 
 
-namespace Daldalio.Lorverio.PowerShellModule.Commands
+namespace Daldalio.Adaxes.PowerShellModule.Commands
 {
     /// <summary>
     /// Moves one directory object per pipeline record under a new parent, optionally placing it on

@@ -1,17 +1,17 @@
 using System;
 using System.Management.Automation;
 
-using Daldalio.Lorverio.AccessControl;
-using Daldalio.Lorverio.Directory;
-using Daldalio.Lorverio.Directory.Criteria;
-using Daldalio.Lorverio.Interop.Adsi;
-using Daldalio.Lorverio.PowerShellModule.Directory;
-using Daldalio.Lorverio.PowerShellModule.Directory.IdentityResolvers;
-using Daldalio.Lorverio.PowerShellModule.Directory.TypeDescriptors;
-using Daldalio.Lorverio.PowerShellModule.Resources;
+using Daldalio.Adaxes.AccessControl;
+using Daldalio.Adaxes.Directory;
+using Daldalio.Adaxes.Directory.Criteria;
+using Daldalio.Adaxes.Interop.Adsi;
+using Daldalio.Adaxes.PowerShellModule.Directory;
+using Daldalio.Adaxes.PowerShellModule.Directory.IdentityResolvers;
+using Daldalio.Adaxes.PowerShellModule.Directory.TypeDescriptors;
+using Daldalio.Adaxes.PowerShellModule.Resources;
 
 
-namespace Daldalio.Lorverio.PowerShellModule.Commands
+namespace Daldalio.Adaxes.PowerShellModule.Commands
 {
     /// <summary>
     /// Cmdlet that creates an access token for the account given by Identity and writes the token

@@ -1,11 +1,11 @@
 using System.Management.Automation;
 
-using Daldalio.Lorverio.AccessControl;
-using Daldalio.Lorverio.PowerShellModule.Directory;
-using Daldalio.Lorverio.PowerShellModule.Resources;
+using Daldalio.Adaxes.AccessControl;
+using Daldalio.Adaxes.PowerShellModule.Directory;
+using Daldalio.Adaxes.PowerShellModule.Resources;
 
 
-namespace Daldalio.Lorverio.PowerShellModule.Commands
+namespace Daldalio.Adaxes.PowerShellModule.Commands
 {
     internal class NewAdmAccountTokenCommandExecutor : AccountTokenCommandExecutorBase<INewAdmAccountTokenCommand>
     {

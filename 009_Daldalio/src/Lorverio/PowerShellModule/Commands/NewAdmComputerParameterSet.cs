@@ -3,10 +3,10 @@ using System.Management.Automation;
 using System.Security;
 using System.Security.Cryptography.X509Certificates;
 
-using Daldalio.Lorverio.PowerShellModule.Directory;
+using Daldalio.Adaxes.PowerShellModule.Directory;
 
 
-namespace Daldalio.Lorverio.PowerShellModule.Commands
+namespace Daldalio.Adaxes.PowerShellModule.Commands
 {
     /// <summary>
     /// Represents a set of parameters that is added by Lorverio to the PowerShell command

@@ -1,11 +1,11 @@
 using System;
 using System.Management.Automation;
-using Daldalio.Lorverio.Directory;
-using Daldalio.Lorverio.Directory.Criteria;
-using Daldalio.Lorverio.Directory.Criteria.PSExpressionParser;
+using Daldalio.Adaxes.Directory;
+using Daldalio.Adaxes.Directory.Criteria;
+using Daldalio.Adaxes.Directory.Criteria.PSExpressionParser;
 
 
-namespace Daldalio.Lorverio.PowerShellModule.Commands
+namespace Daldalio.Adaxes.PowerShellModule.Commands
 {
     /// <summary>
     /// Builds a Criteria object from object types and an optional PowerShell-style expression.

@@ -1,8 +1,8 @@
 using System.Management.Automation;
-using Daldalio.Lorverio.PowerShellModule.Directory;
+using Daldalio.Adaxes.PowerShellModule.Directory;
 
 
-namespace Daldalio.Lorverio.PowerShellModule.Commands
+namespace Daldalio.Adaxes.PowerShellModule.Commands
 {
     /// <summary>
     /// Represents 'New-AdmGroup' command.

@@ -1,8 +1,8 @@
-using Daldalio.Lorverio.PowerShellModule.Directory;
-using Daldalio.Lorverio.PowerShellModule.Directory.TypeDescriptors;
+using Daldalio.Adaxes.PowerShellModule.Directory;
+using Daldalio.Adaxes.PowerShellModule.Directory.TypeDescriptors;
 
 
-namespace Daldalio.Lorverio.PowerShellModule.Commands
+namespace Daldalio.Adaxes.PowerShellModule.Commands
 {
     /// <summary>
     /// Concrete implementation of command executor class for 'New-AdmGroup' cmdlet.

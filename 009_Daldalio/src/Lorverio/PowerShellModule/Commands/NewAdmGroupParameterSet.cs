@@ -1,10 +1,10 @@
 using System.Management.Automation;
 
-using Daldalio.Lorverio.Interop.Adsi.PersistentObjects;
-using Daldalio.Lorverio.PowerShellModule.Directory;
+using Daldalio.Adaxes.Interop.Adsi.PersistentObjects;
+using Daldalio.Adaxes.PowerShellModule.Directory;
 
 
-namespace Daldalio.Lorverio.PowerShellModule.Commands
+namespace Daldalio.Adaxes.PowerShellModule.Commands
 {
     /// <summary>
     /// Represents a set of parameters that is added by Lorverio to the PowerShell command

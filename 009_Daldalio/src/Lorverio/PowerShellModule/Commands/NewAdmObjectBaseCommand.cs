@@ -1,10 +1,10 @@
 using System.Collections;
 using System.Management.Automation;
 
-using Daldalio.Lorverio.PowerShellModule.Directory;
+using Daldalio.Adaxes.PowerShellModule.Directory;
 
 
-namespace Daldalio.Lorverio.PowerShellModule.Commands
+namespace Daldalio.Adaxes.PowerShellModule.Commands
 {
     /// <summary>
     /// Base class for commands that create directory objects with dynamic parameters.

@@ -1,10 +1,10 @@
 using System.Management.Automation;
-using Daldalio.Lorverio.PowerShellModule.API;
-using Daldalio.Lorverio.PowerShellModule.Core;
-using Daldalio.Lorverio.PowerShellModule.Directory;
-using Daldalio.Lorverio.PowerShellModule.Directory.TypeDescriptors;
+using Daldalio.Adaxes.PowerShellModule.API;
+using Daldalio.Adaxes.PowerShellModule.Core;
+using Daldalio.Adaxes.PowerShellModule.Directory;
+using Daldalio.Adaxes.PowerShellModule.Directory.TypeDescriptors;
 
-namespace Daldalio.Lorverio.PowerShellModule.Commands
+namespace Daldalio.Adaxes.PowerShellModule.Commands
 {
     /// <summary>
     /// <para type="synopsis">Deletes an existing Lorverio user account from Active Directory.</para>

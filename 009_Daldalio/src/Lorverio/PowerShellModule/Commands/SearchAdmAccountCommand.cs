@@ -1,10 +1,10 @@
 using System;
 using System.Management.Automation;
-using Daldalio.Lorverio.PowerShellModule.API;
-using Daldalio.Lorverio.PowerShellModule.Core;
-using Daldalio.Lorverio.PowerShellModule.Directory;
+using Daldalio.Adaxes.PowerShellModule.API;
+using Daldalio.Adaxes.PowerShellModule.Core;
+using Daldalio.Adaxes.PowerShellModule.Directory;
 
-namespace Daldalio.Lorverio.PowerShellModule.Commands
+namespace Daldalio.Adaxes.PowerShellModule.Commands
 {
     /// <summary>
     /// Each required switch lives in its own parameter set, so PowerShell accepts exactly one

@@ -1,8 +1,8 @@
 using System.Management.Automation;
-using Daldalio.Lorverio.PowerShellModule.API;
-using Daldalio.Lorverio.PowerShellModule.Core;
+using Daldalio.Adaxes.PowerShellModule.API;
+using Daldalio.Adaxes.PowerShellModule.Core;
 
-namespace Daldalio.Lorverio.PowerShellModule.Commands
+namespace Daldalio.Adaxes.PowerShellModule.Commands
 {
     /// <summary>
     /// Confirm and WhatIf are offered here, but ConfirmImpact is left at its default, so unlike the

@@ -1,9 +1,9 @@
 using System.Collections.Generic;
 using System.Management.Automation;
-using Daldalio.Lorverio.PowerShellModule.API;
-using Daldalio.Lorverio.PowerShellModule.Core;
+using Daldalio.Adaxes.PowerShellModule.API;
+using Daldalio.Adaxes.PowerShellModule.Core;
 
-namespace Daldalio.Lorverio.PowerShellModule.Commands
+namespace Daldalio.Adaxes.PowerShellModule.Commands
 {
     /// <summary>
     /// <para type="synopsis">Removes an existing principal (user) from an existing group.</para>

@@ -5,9 +5,9 @@ using System.Management.Automation.Provider;
 using System.Net;
 using System.Security.AccessControl;
 using System.DirectoryServices;
-using Daldalio.Lorverio.PowerShellModule.Core;
+using Daldalio.Adaxes.PowerShellModule.Core;
 
-namespace Daldalio.Lorverio.PowerShellModule.Provider
+namespace Daldalio.Adaxes.PowerShellModule.Provider
 {
     /// <summary>
     /// Base for the directory drive providers. It implements the explicit IPowerShellObject and

@@ -1,10 +1,10 @@
 using System;
 using System.Collections.Generic;
 using System.Text;
-using Daldalio.Lorverio.Ldap;
-using Daldalio.Lorverio.PowerShellModule.Core;
+using Daldalio.Adaxes.Ldap;
+using Daldalio.Adaxes.PowerShellModule.Core;
 
-namespace Daldalio.Lorverio.PowerShellModule.Provider
+namespace Daldalio.Adaxes.PowerShellModule.Provider
 {
     internal class CanonicalProviderPathParser : ProviderPathParser
     {
@@ -71,7 +71,7 @@ namespace Daldalio.Lorverio.PowerShellModule.Provider
 
             // Only the Lorverio root carries the simple container name. Any other root yields a
             // path of just the server and container.
-            if (providerRoot == ProviderRoot.Lorverio)
+            if (providerRoot == ProviderRoot.Adaxes)
             {
                 return new ProviderPath(simpleContainerName, serverName, containerDN);
             }
@@ -104,10 +104,10 @@ namespace Daldalio.Lorverio.PowerShellModule.Provider
             {
                 string tokenString = tokenStrings[i];
                 // Root names match without regard to case.
-                if (StringComparer.OrdinalIgnoreCase.Equals(LorverioRoot, tokenString))
+                if (StringComparer.OrdinalIgnoreCase.Equals(AdaxesRoot, tokenString))
                 {
                     //Lorverio: 
-                    RootPathToken rootToken = new RootPathToken(ProviderRoot.Lorverio);
+                    RootPathToken rootToken = new RootPathToken(ProviderRoot.Adaxes);
                     tokens.Add(rootToken);
                 }
                 else if (StringComparer.OrdinalIgnoreCase.Equals(ActiveDirectoryRoot, tokenString))

@@ -1,6 +1,6 @@
 using System.Management.Automation;
 
-namespace Daldalio.Lorverio.PowerShellModule.Provider
+namespace Daldalio.Adaxes.PowerShellModule.Provider
 {
     /// <summary>
     /// Dynamic parameters shared by the provider's cmdlets. BaseProvider reads FormatType from here

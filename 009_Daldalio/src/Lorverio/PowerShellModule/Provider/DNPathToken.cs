@@ -1,6 +1,6 @@
-using Daldalio.Lorverio.Ldap;
+using Daldalio.Adaxes.Ldap;
 
-namespace Daldalio.Lorverio.PowerShellModule.Provider
+namespace Daldalio.Adaxes.PowerShellModule.Provider
 {
     /// <summary>
     /// Path token that holds a whole distinguished name along with the naming context that contains

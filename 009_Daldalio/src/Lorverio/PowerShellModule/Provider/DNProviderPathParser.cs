@@ -1,7 +1,7 @@
 using System;
-using Daldalio.Lorverio.Ldap;
+using Daldalio.Adaxes.Ldap;
 
-namespace Daldalio.Lorverio.PowerShellModule.Provider
+namespace Daldalio.Adaxes.PowerShellModule.Provider
 {
     /// <summary>
     /// Parses provider paths whose segments may be full distinguished names, as well as the root
@@ -25,9 +25,9 @@ namespace Daldalio.Lorverio.PowerShellModule.Provider
                 return;
             }
 
-            if (StringComparer.OrdinalIgnoreCase.Equals(LorverioRoot, str))
+            if (StringComparer.OrdinalIgnoreCase.Equals(AdaxesRoot, str))
             {
-                RootPathToken token = new RootPathToken(ProviderRoot.Lorverio);
+                RootPathToken token = new RootPathToken(ProviderRoot.Adaxes);
                 tokens.Add(token);
                 return;
             }
@@ -67,20 +67,20 @@ namespace Daldalio.Lorverio.PowerShellModule.Provider
         protected override ProviderPath ConvertToPath(PathTokenCollection tokens)
         {
             ProviderRoot root;
-            string lorverioService;
+            string adaxesService;
             string server;
             string objectPath;
             if (!tokens.DeterminePathParts(
-                out root, out lorverioService, out server, out objectPath))
+                out root, out adaxesService, out server, out objectPath))
             {
                 return null;
             }
 
             try
             {
-                if (root == ProviderRoot.Lorverio)
+                if (root == ProviderRoot.Adaxes)
                 {
-                    return new ProviderPath(lorverioService, server, objectPath);
+                    return new ProviderPath(adaxesService, server, objectPath);
                 }
                 return new ProviderPath(server, objectPath);
             }
@@ -98,12 +98,12 @@ namespace Daldalio.Lorverio.PowerShellModule.Provider
         {
             string server;
             ProviderRoot root;
-            string lorverioService;
+            string adaxesService;
             string objectPath;
-            if (!tokens.DeterminePathParts(out root, out lorverioService, out server, out objectPath))
+            if (!tokens.DeterminePathParts(out root, out adaxesService, out server, out objectPath))
             {
                 // With no root token yet, the server is guessed from the DN's domain components.
-                server = Daldalio.Lorverio.Utils.Transform.ExtractDomainNameFromDN(dn);
+                server = Daldalio.Adaxes.Utils.Transform.ExtractDomainNameFromDN(dn);
             }
 
             if (string.IsNullOrEmpty(server))

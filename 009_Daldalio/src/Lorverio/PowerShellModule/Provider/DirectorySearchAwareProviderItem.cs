@@ -2,18 +2,18 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Management.Automation;
 using System.Net;
-using Daldalio.Lorverio.Adsi;
-using Daldalio.Lorverio.Directory.Criteria;
-using Daldalio.Lorverio.Interop.Adsi.PersistentObjects;
-using Daldalio.Lorverio.Ldap;
-using Daldalio.Lorverio.PowerShellModule.Directory;
-using Daldalio.Lorverio.PowerShellModule.Directory.Filter;
-using Daldalio.Lorverio.PowerShellModule.Directory.TypeDescriptors;
-using Daldalio.Lorverio.Adsi.Exceptions;
-using AdmSearchResult = Daldalio.Lorverio.Adsi.Search.AdmSearchResult;
-using Criteria = Daldalio.Lorverio.Directory.Criteria;
+using Daldalio.Adaxes.Adsi;
+using Daldalio.Adaxes.Directory.Criteria;
+using Daldalio.Adaxes.Interop.Adsi.PersistentObjects;
+using Daldalio.Adaxes.Ldap;
+using Daldalio.Adaxes.PowerShellModule.Directory;
+using Daldalio.Adaxes.PowerShellModule.Directory.Filter;
+using Daldalio.Adaxes.PowerShellModule.Directory.TypeDescriptors;
+using Daldalio.Adaxes.Adsi.Exceptions;
+using AdmSearchResult = Daldalio.Adaxes.Adsi.Search.AdmSearchResult;
+using Criteria = Daldalio.Adaxes.Directory.Criteria;
 
-namespace Daldalio.Lorverio.PowerShellModule.Provider
+namespace Daldalio.Adaxes.PowerShellModule.Provider
 {
     /// <summary>
     /// Base for provider items that list their children by running a directory search against one
@@ -21,28 +21,28 @@ namespace Daldalio.Lorverio.PowerShellModule.Provider
     /// </summary>
     internal abstract class DirectorySearchAwareProviderItem : ProviderItem
     {
-        private readonly IAdmService lorverioService;
+        private readonly IAdmService adaxesService;
 
         /// <summary>
         /// A null service means connections and paths fall back to plain LDAP.
         /// </summary>
         protected DirectorySearchAwareProviderItem(
-            IAdmService lorverioService,
+            IAdmService adaxesService,
             IPowerShellProvider provider,
             NetworkCredential credential)
             : base(provider, credential)
         {
-            this.lorverioService = lorverioService;
+            this.adaxesService = adaxesService;
         }
 
-        protected IAdmService LorverioService
+        protected IAdmService AdaxesService
         {
-            get { return this.lorverioService; }
+            get { return this.adaxesService; }
         }
 
         protected AdsConnection CreateConnection(string server)
         {
-            return AdsConnection.CreateConnection(server, this.Credential, this.lorverioService);
+            return AdsConnection.CreateConnection(server, this.Credential, this.adaxesService);
         }
 
         /// <summary>
@@ -191,7 +191,7 @@ namespace Daldalio.Lorverio.PowerShellModule.Provider
                         return new DirectoryObjectProviderItem(
                             (ADObject)ADEntityTypeDescriptor.ADObjectTypeDescriptor.ObjectFactory.Create(
                             this.adObjectEnumerator.Current, this.createAdEntityContext),
-                                this.parentEnumerable.parentProviderItem.LorverioService,
+                                this.parentEnumerable.parentProviderItem.AdaxesService,
                                 this.parentEnumerable.parentProviderItem.Provider,
                                 this.parentEnumerable.parentProviderItem.Credential);
                     }
@@ -291,9 +291,9 @@ namespace Daldalio.Lorverio.PowerShellModule.Provider
         /// </summary>
         protected AdsPath BuildAdsPath(string server, string objectPath)
         {
-            return this.lorverioService == null ?
+            return this.adaxesService == null ?
                 new AdsPath("LDAP", server, objectPath) :
-                new AdsPath("Lorverio", server, objectPath);
+                new AdsPath("Adaxes", server, objectPath);
         }
 
         protected AdsObjectAdapter OpenAdsObject(string server, string objectPath)

@@ -1,11 +1,11 @@
 using System;
 using System.Collections.Generic;
 using System.Management.Automation;
-using Daldalio.Lorverio.Interop.Adsi.PersistentObjects;
-using Daldalio.Lorverio.Ldap;
-using Daldalio.Lorverio.Utils;
+using Daldalio.Adaxes.Interop.Adsi.PersistentObjects;
+using Daldalio.Adaxes.Ldap;
+using Daldalio.Adaxes.Utils;
 
-namespace Daldalio.Lorverio.PowerShellModule.Provider
+namespace Daldalio.Adaxes.PowerShellModule.Provider
 {
     /// <summary>
     /// Drive state for the provider: the path format chosen for display and a per-drive cache of

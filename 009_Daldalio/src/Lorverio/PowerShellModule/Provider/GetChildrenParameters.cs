@@ -1,6 +1,6 @@
 using System.Management.Automation;
 
-namespace Daldalio.Lorverio.PowerShellModule.Provider
+namespace Daldalio.Adaxes.PowerShellModule.Provider
 {
     /// <summary>
     /// Dynamic parameters for listing children. A value of 0 still overwrites the searcher settings

@@ -1,6 +1,6 @@
 using System.Management.Automation;
 
-namespace Daldalio.Lorverio.PowerShellModule.Provider
+namespace Daldalio.Adaxes.PowerShellModule.Provider
 {
     /// <summary>
     /// Dynamic parameter that names which properties to load; binding rejects null for it.

@@ -1,4 +1,4 @@
-namespace Daldalio.Lorverio.PowerShellModule.Provider
+namespace Daldalio.Adaxes.PowerShellModule.Provider
 {
     /// <summary>
     /// One segment of a parsed provider path. Combine returns false when it cannot merge with the

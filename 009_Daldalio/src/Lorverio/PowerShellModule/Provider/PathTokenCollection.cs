@@ -1,7 +1,7 @@
 using System.Collections.ObjectModel;
 using System.Text;
 
-namespace Daldalio.Lorverio.PowerShellModule.Provider
+namespace Daldalio.Adaxes.PowerShellModule.Provider
 {
     /// <summary>
     /// Ordered path segments. The first segment decides whether the path is a Lorverio path or a
@@ -80,11 +80,11 @@ namespace Daldalio.Lorverio.PowerShellModule.Provider
         /// Returns false unless the first token is a root token. Example for a Lorverio path:
         /// [root, svc, srv, a, b] gives service "svc", server "srv" and object path "a/b".
         /// </summary>
-        public bool DeterminePathParts(out ProviderRoot root, out string lorverioService, out string server,
+        public bool DeterminePathParts(out ProviderRoot root, out string adaxesService, out string server,
             out string objectPath)
         {
             root = ProviderRoot.ActiveDirectory;
-            lorverioService = null;
+            adaxesService = null;
             server = null;
             objectPath = null;
 
@@ -99,12 +99,12 @@ namespace Daldalio.Lorverio.PowerShellModule.Provider
                return false;
             }
 
-            if (rootToken.Root == ProviderRoot.Lorverio)
+            if (rootToken.Root == ProviderRoot.Adaxes)
             {
-                root = ProviderRoot.Lorverio;
+                root = ProviderRoot.Adaxes;
                 if (this.Count > 1)
                 {
-                    lorverioService = this[1].ToString();
+                    adaxesService = this[1].ToString();
 
                     if (this.Count > 2)
                     {

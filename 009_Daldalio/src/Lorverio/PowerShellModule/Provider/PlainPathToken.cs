@@ -1,6 +1,6 @@
 using System;
 
-namespace Daldalio.Lorverio.PowerShellModule.Provider
+namespace Daldalio.Adaxes.PowerShellModule.Provider
 {
     /// <summary>
     /// Path segment that is neither a root nor a valid DN. It compares without regard to case, has

@@ -5,7 +5,7 @@ using System.Management.Automation;
 using System.Net;
 using System.Security.AccessControl;
 
-namespace Daldalio.Lorverio.PowerShellModule.Provider
+namespace Daldalio.Adaxes.PowerShellModule.Provider
 {
     /// <summary>
     /// Base for every item the provider exposes; holds the provider callbacks and the credential

@@ -4,12 +4,12 @@ using System.Globalization;
 using System.Management.Automation;
 using System.Net;
 using System.Runtime.InteropServices;
-using Daldalio.Lorverio.Interop.Adsi.PersistentObjects;
-using Daldalio.Lorverio.PowerShellModule.Directory;
-using Daldalio.Lorverio.PowerShellModule.Directory.TypeDescriptors;
-using Daldalio.Lorverio.PowerShellModule.Resources;
+using Daldalio.Adaxes.Interop.Adsi.PersistentObjects;
+using Daldalio.Adaxes.PowerShellModule.Directory;
+using Daldalio.Adaxes.PowerShellModule.Directory.TypeDescriptors;
+using Daldalio.Adaxes.PowerShellModule.Resources;
 
-namespace Daldalio.Lorverio.PowerShellModule.Provider
+namespace Daldalio.Adaxes.PowerShellModule.Provider
 {
     /// <summary>
     /// Singleton; the protected constructor still allows subclasses, since GetItem is virtual.
@@ -39,7 +39,7 @@ namespace Daldalio.Lorverio.PowerShellModule.Provider
                 throw new ArgumentNullException("path");
             }
 
-            if (path.Root == ProviderRoot.Lorverio)
+            if (path.Root == ProviderRoot.Adaxes)
             {
                 if (path.ObjectDN != null)
                 {
@@ -51,13 +51,13 @@ namespace Daldalio.Lorverio.PowerShellModule.Provider
                     return GetServerRootProviderItem(path, properties, provider, credential);
                 }
 
-                if (path.LorverioService != null)
+                if (path.AdaxesService != null)
                 {
-                    return new LorverioServiceProviderItem(GetAdmService(path.LorverioService, credential),
+                    return new AdaxesServiceProviderItem(GetAdmService(path.AdaxesService, credential),
                         properties, provider, credential);
                 }
 
-                return new LorverioRootProviderItem(provider, credential);
+                return new AdaxesRootProviderItem(provider, credential);
             }
             else
             {
@@ -68,20 +68,20 @@ namespace Daldalio.Lorverio.PowerShellModule.Provider
         private static DirectoryObjectProviderItem GetDirectoryObjectProviderItem(ProviderPath path,
             ICollection<string> properties, IPowerShellProvider provider, NetworkCredential credential)
         {
-            IAdmService lorverioService = null;
-            if (path.Root == ProviderRoot.Lorverio)
+            IAdmService adaxesService = null;
+            if (path.Root == ProviderRoot.Adaxes)
             {
-                lorverioService = GetAdmService(path.LorverioService, credential);
+                adaxesService = GetAdmService(path.AdaxesService, credential);
             }
             try
             {
                 // A COM failure while opening the object is reported to PowerShell as an item that
                 // was not found.
                 return new DirectoryObjectProviderItem(
-                    (ADObject)AdsConnection.CreateConnection(path.Server, credential, lorverioService).
+                    (ADObject)AdsConnection.CreateConnection(path.Server, credential, adaxesService).
                     FetchDirectoryEntity(path.ObjectDN.ToString(), properties,
                     ADEntityTypeDescriptor.ADObjectTypeDescriptor),
-                    lorverioService, provider, credential);
+                    adaxesService, provider, credential);
             }
             catch (COMException e)
             {
@@ -92,13 +92,13 @@ namespace Daldalio.Lorverio.PowerShellModule.Provider
         private static ServerRootProviderItem GetServerRootProviderItem(ProviderPath path,
             ICollection<string> properties, IPowerShellProvider provider, NetworkCredential credential)
         {
-            IAdmService lorverioService = null;
+            IAdmService adaxesService = null;
             IAdmManagedDomainInfo domainInfo = null;
 
-            if (path.Root == ProviderRoot.Lorverio)
+            if (path.Root == ProviderRoot.Adaxes)
             {
-                lorverioService = GetAdmService(path.LorverioService, credential);
-                foreach (IAdmManagedDomainInfo di in lorverioService.GetManagedDomains())
+                adaxesService = GetAdmService(path.AdaxesService, credential);
+                foreach (IAdmManagedDomainInfo di in adaxesService.GetManagedDomains())
                 {
                     if (StringComparer.OrdinalIgnoreCase.Equals(path.Server, di.Name))
                     {
@@ -114,13 +114,13 @@ namespace Daldalio.Lorverio.PowerShellModule.Provider
                 ADM_MANAGEDDOMAINSTATUS_ENUM.ADM_MANAGEDDOMAINSTATUS_Available)
             {
                 ADManagedDomain managedDomain = new ADManagedDomain(domainInfo);
-                return new ServerRootProviderItem(path.Server, managedDomain, lorverioService, provider, credential);
+                return new ServerRootProviderItem(path.Server, managedDomain, adaxesService, provider, credential);
             }
 
             try
             {
                 AdsConnection connection =
-                    AdsConnection.CreateConnection(path.Server, credential, lorverioService);
+                    AdsConnection.CreateConnection(path.Server, credential, adaxesService);
 
                 // This list is built but not passed on; the fetch below receives the original
                 // properties.
@@ -141,7 +141,7 @@ namespace Daldalio.Lorverio.PowerShellModule.Provider
                     rootDse = new ADManagedDomain(domainInfo, rootDse);
                 }
 
-                return new ServerRootProviderItem(path.Server, rootDse, lorverioService, provider, credential);
+                return new ServerRootProviderItem(path.Server, rootDse, adaxesService, provider, credential);
             }
             catch (COMException e)
             {
@@ -162,7 +162,7 @@ namespace Daldalio.Lorverio.PowerShellModule.Provider
             catch (COMException e)
             {
                 throw new ItemNotFoundException(
-                    string.Format(CultureInfo.CurrentCulture, Strings.ErrorNoInstalledLorverioService, host), e);
+                    string.Format(CultureInfo.CurrentCulture, Strings.ErrorNoInstalledAdaxesService, host), e);
             }
         }
     }

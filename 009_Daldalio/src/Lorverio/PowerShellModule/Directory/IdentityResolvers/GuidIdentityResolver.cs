@@ -1,8 +1,8 @@
 using System;
-using Daldalio.Lorverio.Adsi;
-using Daldalio.Lorverio.Directory.Criteria;
+using Daldalio.Adaxes.Adsi;
+using Daldalio.Adaxes.Directory.Criteria;
 
-namespace Daldalio.Lorverio.PowerShellModule.Directory.IdentityResolvers
+namespace Daldalio.Adaxes.PowerShellModule.Directory.IdentityResolvers
 {
 	/// <summary>
 	/// Resolves a directory object by UUID.
@@ -19,7 +19,7 @@ namespace Daldalio.Lorverio.PowerShellModule.Directory.IdentityResolvers
 			}
 
 			// The path names the object by its Guid, so the search needs no filter.
-			AdsPath path = new AdsPath("Lorverio", null, guid.Value);
+			AdsPath path = new AdsPath("Adaxes", null, guid.Value);
 			var searcher = context.Connection.CreateSearcher(path.Path);
 			// Base scope returns only the object the path points to, never its children.
 			searcher.Settings.SearchScope = ADSearchScope.Base;
@@ -27,7 +27,7 @@ namespace Daldalio.Lorverio.PowerShellModule.Directory.IdentityResolvers
 			return searcher;
 		}
 
-		protected override Daldalio.Lorverio.Directory.Criteria.Criteria CreateCriteria(IdentityResolvingContext context)
+		protected override Daldalio.Adaxes.Directory.Criteria.Criteria CreateCriteria(IdentityResolvingContext context)
 		{
 			Guid? guid = GetGuid(context);
 			if (!guid.HasValue)
@@ -35,7 +35,7 @@ namespace Daldalio.Lorverio.PowerShellModule.Directory.IdentityResolvers
 				return null;
 			}
 
-			return Daldalio.Lorverio.Directory.Criteria.Criteria.Create(guid.Value);
+			return Daldalio.Adaxes.Directory.Criteria.Criteria.Create(guid.Value);
 		}
 
 		private static Guid? GetGuid(IdentityResolvingContext context)

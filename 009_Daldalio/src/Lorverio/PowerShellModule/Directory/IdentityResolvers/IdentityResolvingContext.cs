@@ -1,8 +1,8 @@
 using System.Collections.Generic;
 using System.Management.Automation;
-using Daldalio.Lorverio.PowerShellModule.Directory.TypeDescriptors;
+using Daldalio.Adaxes.PowerShellModule.Directory.TypeDescriptors;
 
-namespace Daldalio.Lorverio.PowerShellModule.Directory.IdentityResolvers
+namespace Daldalio.Adaxes.PowerShellModule.Directory.IdentityResolvers
 {
 	/// <summary>
 	/// Contains information aggregated while resolving object identity.

@@ -1,8 +1,8 @@
 using System;
 using System.Globalization;
-using Propsettings = Daldalio.Lorverio.PowerShellModule.Resources;
+using Propsettings = Daldalio.Adaxes.PowerShellModule.Resources;
 
-namespace Daldalio.Lorverio.PowerShellModule.Directory.IdentityResolvers
+namespace Daldalio.Adaxes.PowerShellModule.Directory.IdentityResolvers
 {
 	/// <summary>
 	/// Exception used for problems while resolving directory object by identity.

@@ -1,9 +1,9 @@
 using System.Security.Principal;
-using Daldalio.Lorverio.Adsi;
-using Daldalio.Lorverio.Directory.Criteria;
-using Daldalio.Lorverio.PowerShellModule.Utils;
+using Daldalio.Adaxes.Adsi;
+using Daldalio.Adaxes.Directory.Criteria;
+using Daldalio.Adaxes.PowerShellModule.Utils;
 
-namespace Daldalio.Lorverio.PowerShellModule.Directory.IdentityResolvers
+namespace Daldalio.Adaxes.PowerShellModule.Directory.IdentityResolvers
 {
 	/// <summary>
 	/// Resolves a directory object by security identifier (SID).
@@ -27,7 +27,7 @@ namespace Daldalio.Lorverio.PowerShellModule.Directory.IdentityResolvers
 			return searcher;
 		}
 
-		protected override Daldalio.Lorverio.Directory.Criteria.Criteria CreateCriteria(IdentityResolvingContext context)
+		protected override Daldalio.Adaxes.Directory.Criteria.Criteria CreateCriteria(IdentityResolvingContext context)
 		{
 			SecurityIdentifier sid = GetSid(context);
 			if (sid == null)
@@ -36,7 +36,7 @@ namespace Daldalio.Lorverio.PowerShellModule.Directory.IdentityResolvers
 			}
 
 			// "*" lets a SID match an object of any type.
-			return Daldalio.Lorverio.Directory.Criteria.Criteria.Create(new Sid(sid), "*");
+			return Daldalio.Adaxes.Directory.Criteria.Criteria.Create(new Sid(sid), "*");
 		}
 
 		private static SecurityIdentifier GetSid(IdentityResolvingContext context)

@@ -1,8 +1,8 @@
 using System;
-using Daldalio.Lorverio.Directory.Criteria;
-using Daldalio.Lorverio.Ldap;
+using Daldalio.Adaxes.Directory.Criteria;
+using Daldalio.Adaxes.Ldap;
 
-namespace Daldalio.Lorverio.PowerShellModule.Directory.IdentityResolvers
+namespace Daldalio.Adaxes.PowerShellModule.Directory.IdentityResolvers
 {
 	/// <summary>
 	/// Resolves a directory object by user principal name (UPN).
@@ -22,7 +22,7 @@ namespace Daldalio.Lorverio.PowerShellModule.Directory.IdentityResolvers
 			return FilterBuilder.Create("userPrincipalName", identifier);
 		}
 
-		protected override Daldalio.Lorverio.Directory.Criteria.Criteria CreateCriteria(string identifier)
+		protected override Daldalio.Adaxes.Directory.Criteria.Criteria CreateCriteria(string identifier)
 		{
 			if (identifier == null)
 			{
@@ -31,7 +31,7 @@ namespace Daldalio.Lorverio.PowerShellModule.Directory.IdentityResolvers
 
 			// "*" applies the condition to every object type. The UPN must equal the identifier
 			// exactly.
-			return new Daldalio.Lorverio.Directory.Criteria.Criteria()
+			return new Daldalio.Adaxes.Directory.Criteria.Criteria()
 				.AddType(
 					"*",
 					new SimpleCriteriaItem
