@@ -1,10 +1,10 @@
 using System;
 using System.Net;
 using System.Threading.Tasks;
-using Daldalio.Lorverio.Interop.Adsi;
-using Daldalio.Lorverio.Interop.Adsi.Management.WebUI;
+using Daldalio.Adaxes.Interop.Adsi;
+using Daldalio.Adaxes.Interop.Adsi.Management.WebUI;
 
-namespace Daldalio.Lorverio.Web.Configurator.AccessControl
+namespace Daldalio.Adaxes.Web.Configurator.AccessControl
 {
     /// <summary>
     /// The three checks run in order and stop at the first that grants; the outcome is kept in
@@ -12,13 +12,13 @@ namespace Daldalio.Lorverio.Web.Configurator.AccessControl
     /// </summary>
     public class CheckModifyConfigurationPermissionOperation : Common.AccessControl.IPrincipalContextOperation
     {
-        private readonly Common.Core.ILorverioServiceProvider lorverioServiceProvider;
+        private readonly Common.Core.IAdaxesServiceProvider adaxesServiceProvider;
         private bool result;
 
         public CheckModifyConfigurationPermissionOperation(
-            Common.Core.ILorverioServiceProvider lorverioServiceProvider)
+            Common.Core.IAdaxesServiceProvider adaxesServiceProvider)
         {
-            this.lorverioServiceProvider = lorverioServiceProvider;
+            this.adaxesServiceProvider = adaxesServiceProvider;
         }
 
         /// <summary>
@@ -27,7 +27,7 @@ namespace Daldalio.Lorverio.Web.Configurator.AccessControl
         /// </summary>
         public void Execute(object authenticationData)
         {
-            var service = lorverioServiceProvider.GetNearestService();
+            var service = adaxesServiceProvider.GetNearestService();
 
             var configContainerPath = service.GetWellKnowObjectPath("WebUIConfigurationContainer");
 

@@ -1,4 +1,4 @@
-namespace Daldalio.Lorverio.Web.Configurator.Configuration.Api;
+namespace Daldalio.Adaxes.Web.Configurator.Configuration.Api;
 
 /// <summary>
 /// Input for creating a new portal configuration. The new portal is based on the prototype

@@ -1,4 +1,4 @@
-namespace Daldalio.Lorverio.Web.Configurator.Configuration.Api;
+namespace Daldalio.Adaxes.Web.Configurator.Configuration.Api;
 
 public class ExportTranslationsRequest : IRequest<string>
 {

@@ -1,4 +1,4 @@
-namespace Daldalio.Lorverio.Web.Configurator.Configuration.Api;
+namespace Daldalio.Adaxes.Web.Configurator.Configuration.Api;
 
 public class HasActionInConfigRequest : IRequest<bool>
 {
@@ -91,6 +91,6 @@ public class HasActionInConfigRequestHandler : IRequestHandler<HasActionInConfig
 
     private Task<IWebInterfaceConfigurationDirectoryContainer> GetConfigurationContainer()
     {
-        return this.admObjectProvider.GetWellKnownObjectAsync<IWebInterfaceConfigurationDirectoryContainer>(WellKnownDirectoryObject.LorverioRootWebInterfaceConfigurationContainer);
+        return this.admObjectProvider.GetWellKnownObjectAsync<IWebInterfaceConfigurationDirectoryContainer>(WellKnownDirectoryObject.AdaxesRootWebInterfaceConfigurationContainer);
     }
 }

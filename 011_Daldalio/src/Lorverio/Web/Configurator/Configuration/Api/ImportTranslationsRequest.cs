@@ -1,4 +1,4 @@
-namespace Daldalio.Lorverio.Web.Configurator.Configuration.Api;
+namespace Daldalio.Adaxes.Web.Configurator.Configuration.Api;
 
 /// <summary>
 /// Represents request to import config translations from temp file.

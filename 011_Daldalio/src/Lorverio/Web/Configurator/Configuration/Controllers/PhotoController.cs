@@ -1,13 +1,13 @@
-namespace Daldalio.Lorverio.Web.Configurator.Configuration.Controllers
+namespace Daldalio.Adaxes.Web.Configurator.Configuration.Controllers
 {
     using System.Threading.Tasks;
     using System.Web.Http;
 
-    using Daldalio.Lorverio.Web.Common.AccessControl.Http;
-    using Daldalio.Lorverio.Web.Common.Configuration;
-    using Daldalio.Lorverio.Web.Common.Configuration.Restrictors;
-    using Daldalio.Lorverio.Web.Common.Directory;
-    using Daldalio.Lorverio.Web.Common.Directory.Controllers;
+    using Daldalio.Adaxes.Web.Common.AccessControl.Http;
+    using Daldalio.Adaxes.Web.Common.Configuration;
+    using Daldalio.Adaxes.Web.Common.Configuration.Restrictors;
+    using Daldalio.Adaxes.Web.Common.Directory;
+    using Daldalio.Adaxes.Web.Common.Directory.Controllers;
 
 
     /// <summary>

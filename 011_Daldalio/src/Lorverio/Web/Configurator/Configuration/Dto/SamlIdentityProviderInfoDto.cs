@@ -1,4 +1,4 @@
-namespace Daldalio.Lorverio.Web.Configurator.Configuration.Dto;
+namespace Daldalio.Adaxes.Web.Configurator.Configuration.Dto;
 
 /// <summary>
 /// The saml identity provider information.

@@ -1,4 +1,4 @@
-namespace Daldalio.Lorverio.Web.Configurator.Configuration.Settings;
+namespace Daldalio.Adaxes.Web.Configurator.Configuration.Settings;
 
 /// <summary>
 /// Custom application operations optimization settings for webui-type configuration
