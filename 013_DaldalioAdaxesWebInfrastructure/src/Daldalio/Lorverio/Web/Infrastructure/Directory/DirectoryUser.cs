@@ -1,25 +1,25 @@
 using System.Diagnostics.CodeAnalysis;
 using System.Net;
 using System.Runtime.InteropServices;
-using Daldalio.Lorverio.Adsi;
-using Daldalio.Lorverio.Adsi.ChangePassword;
-using Daldalio.Lorverio.Interop.Adsi;
-using Daldalio.Lorverio.Interop.Adsi.ApprovalRequests;
-using Daldalio.Lorverio.Interop.Adsi.Microsoft365;
-using Daldalio.Lorverio.Interop.Adsi.PersistentObjects;
-using Daldalio.Lorverio.Models;
-using Daldalio.Lorverio.Models.Directory;
-using Daldalio.Lorverio.Web.Core;
-using Daldalio.Lorverio.Web.Core.Common;
-using Daldalio.Lorverio.Web.Core.Directory;
-using Daldalio.Lorverio.Web.Core.Directory.UserAdvancedParameters;
-using Daldalio.Lorverio.Web.Core.OperationExecution;
-using Daldalio.Lorverio.Web.Core.Resources;
-using Daldalio.Lorverio.Web.Core.Utils.CollectionUtils;
-using Daldalio.Lorverio.Web.Core.Utils.DI;
-using Daldalio.Lorverio.Web.Infrastructure.Common;
+using Daldalio.Adaxes.Adsi;
+using Daldalio.Adaxes.Adsi.ChangePassword;
+using Daldalio.Adaxes.Interop.Adsi;
+using Daldalio.Adaxes.Interop.Adsi.ApprovalRequests;
+using Daldalio.Adaxes.Interop.Adsi.Microsoft365;
+using Daldalio.Adaxes.Interop.Adsi.PersistentObjects;
+using Daldalio.Adaxes.Models;
+using Daldalio.Adaxes.Models.Directory;
+using Daldalio.Adaxes.Web.Core;
+using Daldalio.Adaxes.Web.Core.Common;
+using Daldalio.Adaxes.Web.Core.Directory;
+using Daldalio.Adaxes.Web.Core.Directory.UserAdvancedParameters;
+using Daldalio.Adaxes.Web.Core.OperationExecution;
+using Daldalio.Adaxes.Web.Core.Resources;
+using Daldalio.Adaxes.Web.Core.Utils.CollectionUtils;
+using Daldalio.Adaxes.Web.Core.Utils.DI;
+using Daldalio.Adaxes.Web.Infrastructure.Common;
 
-namespace Daldalio.Lorverio.Web.Infrastructure.Directory
+namespace Daldalio.Adaxes.Web.Infrastructure.Directory
 {
     /// <summary>
     /// Implements directory user representation.

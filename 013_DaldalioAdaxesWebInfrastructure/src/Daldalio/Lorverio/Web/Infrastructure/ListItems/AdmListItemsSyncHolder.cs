@@ -1,7 +1,7 @@
-using Daldalio.Lorverio.Interop.Adsi.ListItems;
+using Daldalio.Adaxes.Interop.Adsi.ListItems;
 using System;
 
-namespace Daldalio.Lorverio.Web.Infrastructure.ListItems;
+namespace Daldalio.Adaxes.Web.Infrastructure.ListItems;
 
 /// <summary>
 /// Pairs a list-items object with a lock object; callers lock ColumnValuesSyncRoot while working

@@ -2,12 +2,12 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 
-using Daldalio.Lorverio.Interop.Adsi.Cache;
-using Daldalio.Lorverio.Adsi;
-using Daldalio.Lorverio.Adsi.Search;
-using Daldalio.Lorverio.Utils;
+using Daldalio.Adaxes.Interop.Adsi.Cache;
+using Daldalio.Adaxes.Adsi;
+using Daldalio.Adaxes.Adsi.Search;
+using Daldalio.Adaxes.Utils;
 
-namespace Daldalio.Lorverio.Web.Infrastructure.ListItems
+namespace Daldalio.Adaxes.Web.Infrastructure.ListItems
 {
     using Core.ListItems;
     using Core.Utils.DI;

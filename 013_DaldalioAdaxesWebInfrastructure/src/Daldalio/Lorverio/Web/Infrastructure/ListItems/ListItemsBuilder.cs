@@ -1,11 +1,11 @@
 using System;
 
-using Daldalio.Lorverio.Interop.Adsi;
-using Daldalio.Lorverio.Interop.Adsi.ListItems;
-using Daldalio.Lorverio.Utils;
-using Daldalio.Lorverio.Adsi.Exceptions;
+using Daldalio.Adaxes.Interop.Adsi;
+using Daldalio.Adaxes.Interop.Adsi.ListItems;
+using Daldalio.Adaxes.Utils;
+using Daldalio.Adaxes.Adsi.Exceptions;
 
-namespace Daldalio.Lorverio.Web.Infrastructure.ListItems
+namespace Daldalio.Adaxes.Web.Infrastructure.ListItems
 {
     using Core.Directory.Search;
     using Core.ListItems;

@@ -1,4 +1,4 @@
-namespace Daldalio.Lorverio.Web.Infrastructure.Resources {
+namespace Daldalio.Adaxes.Web.Infrastructure.Resources {
     using System;
     
     
@@ -29,7 +29,7 @@ namespace Daldalio.Lorverio.Web.Infrastructure.Resources {
         internal static global::System.Resources.ResourceManager ResourceManager {
             get {
                 if (object.ReferenceEquals(resourceMan, null)) {
-                    global::System.Resources.ResourceManager temp = new global::System.Resources.ResourceManager("Daldalio.Lorverio.Web.Infrastructure.Resources.Strings", typeof(Strings).Assembly);
+                    global::System.Resources.ResourceManager temp = new global::System.Resources.ResourceManager("Daldalio.Adaxes.Web.Infrastructure.Resources.Strings", typeof(Strings).Assembly);
                     resourceMan = temp;
                 }
                 return resourceMan;
@@ -54,9 +54,9 @@ namespace Daldalio.Lorverio.Web.Infrastructure.Resources {
         ///   Looks up a localized string similar to Lorverio service does not support required functionality. Add support for:
         ///{0}.
         /// </summary>
-        internal static string LorverioServiceNotSupportFeatureTemplate {
+        internal static string AdaxesServiceNotSupportFeatureTemplate {
             get {
-                return ResourceManager.GetString("LorverioServiceNotSupportFeatureTemplate", resourceCulture);
+                return ResourceManager.GetString("AdaxesServiceNotSupportFeatureTemplate", resourceCulture);
             }
         }
         
@@ -65,9 +65,9 @@ namespace Daldalio.Lorverio.Web.Infrastructure.Resources {
         ///{1}
         ///Contact your Administrator..
         /// </summary>
-        internal static string LorverioServiceWasUpdatedError {
+        internal static string AdaxesServiceWasUpdatedError {
             get {
-                return ResourceManager.GetString("LorverioServiceWasUpdatedError", resourceCulture);
+                return ResourceManager.GetString("AdaxesServiceWasUpdatedError", resourceCulture);
             }
         }
         

@@ -1,14 +1,14 @@
-namespace Daldalio.Lorverio.Web.Infrastructure.LorverioConfiguration.Reports
+namespace Daldalio.Adaxes.Web.Infrastructure.AdaxesConfiguration.Reports
 {
     using System;
     using System.Collections.Generic;
 
-    using Daldalio.Lorverio.Interop.Adsi.Reports;
-    using Daldalio.Lorverio.Interop.Adsi.Reports.Overviews;
-    using Daldalio.Lorverio.Models.OperationExecution;
-    using Daldalio.Lorverio.Web.Core.LorverioConfiguration.Reports;
-    using Daldalio.Lorverio.Web.Core.Utils.DI;
-    using Daldalio.Lorverio.Web.Infrastructure.Common;
+    using Daldalio.Adaxes.Interop.Adsi.Reports;
+    using Daldalio.Adaxes.Interop.Adsi.Reports.Overviews;
+    using Daldalio.Adaxes.Models.OperationExecution;
+    using Daldalio.Adaxes.Web.Core.AdaxesConfiguration.Reports;
+    using Daldalio.Adaxes.Web.Core.Utils.DI;
+    using Daldalio.Adaxes.Web.Infrastructure.Common;
 
     /// <summary>
     /// Wraps <see cref="IAdmReportOverviewItemBuilder"/>.

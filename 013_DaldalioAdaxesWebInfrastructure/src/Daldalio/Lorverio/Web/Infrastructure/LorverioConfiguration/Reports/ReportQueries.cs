@@ -1,23 +1,23 @@
-namespace Daldalio.Lorverio.Web.Infrastructure.LorverioConfiguration.Reports
+namespace Daldalio.Adaxes.Web.Infrastructure.AdaxesConfiguration.Reports
 {
     using System;
     using System.Collections.Generic;
 
-    using Daldalio.Lorverio.Adsi.Exceptions;
-    using Daldalio.Lorverio.Adsi.Search;
-    using Daldalio.Lorverio.Directory.Criteria;
-    using Daldalio.Lorverio.Interop.Adsi;
-    using Daldalio.Lorverio.Interop.Adsi.Reports;
-    using Daldalio.Lorverio.Ldap;
-    using Daldalio.Lorverio.Models;
-    using Daldalio.Lorverio.Models.WebApp;
-    using Daldalio.Lorverio.Web.Core.LorverioConfiguration.Reports;
-    using Daldalio.Lorverio.Web.Core.Common;
-    using Daldalio.Lorverio.Web.Core.Directory.Search;
-    using Daldalio.Lorverio.Web.Core.Utils;
-    using Daldalio.Lorverio.Web.Core.Utils.DI;
-    using Daldalio.Lorverio.Web.Infrastructure.Common;
-    using Daldalio.Lorverio.Web.Infrastructure.Utils;
+    using Daldalio.Adaxes.Adsi.Exceptions;
+    using Daldalio.Adaxes.Adsi.Search;
+    using Daldalio.Adaxes.Directory.Criteria;
+    using Daldalio.Adaxes.Interop.Adsi;
+    using Daldalio.Adaxes.Interop.Adsi.Reports;
+    using Daldalio.Adaxes.Ldap;
+    using Daldalio.Adaxes.Models;
+    using Daldalio.Adaxes.Models.WebApp;
+    using Daldalio.Adaxes.Web.Core.AdaxesConfiguration.Reports;
+    using Daldalio.Adaxes.Web.Core.Common;
+    using Daldalio.Adaxes.Web.Core.Directory.Search;
+    using Daldalio.Adaxes.Web.Core.Utils;
+    using Daldalio.Adaxes.Web.Core.Utils.DI;
+    using Daldalio.Adaxes.Web.Infrastructure.Common;
+    using Daldalio.Adaxes.Web.Infrastructure.Utils;
 
     /// <summary>
     /// Provides queries for reports.

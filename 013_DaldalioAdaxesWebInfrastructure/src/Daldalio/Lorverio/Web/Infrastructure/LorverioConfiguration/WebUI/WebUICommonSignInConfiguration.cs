@@ -2,27 +2,27 @@ using System;
 using System.Linq;
 using System.Threading.Tasks;
 using Autofac;
-using Daldalio.Lorverio.Adsi;
-using Daldalio.Lorverio.BusinessRules;
-using Daldalio.Lorverio.Interop.Adsi;
-using Daldalio.Lorverio.Interop.Adsi.Cache;
-using Daldalio.Lorverio.Interop.Adsi.Management.WebUI;
-using Daldalio.Lorverio.Interop.Adsi.Management.WebUI.Base;
-using Daldalio.Lorverio.Interop.Adsi.Management.WebUI.Conditions;
-using Daldalio.Lorverio.Interop.Adsi.Management.WebUI.WebUISelection;
-using Daldalio.Lorverio.Utils;
-using Daldalio.Lorverio.Web.Core.LorverioConfiguration.WebUI;
-using Daldalio.Lorverio.Web.Core.LorverioConfiguration.WebUI.Base;
-using Daldalio.Lorverio.Web.Core.LorverioConfiguration.WebUI.Conditions;
-using Daldalio.Lorverio.Web.Core.LorverioConfiguration.WebUI.WebUISelection;
-using Daldalio.Lorverio.Web.Core.Common;
-using Daldalio.Lorverio.Web.Core.Localization;
-using Daldalio.Lorverio.Web.Core.OperationExecution;
-using Daldalio.Lorverio.Web.Core.Utils.DI;
-using Daldalio.Lorverio.Web.Infrastructure.Common;
-using ADM_LOGICALOPERATION_ENUM = Daldalio.Lorverio.Interop.Adsi.BusinessRules.ADM_LOGICALOPERATION_ENUM;
+using Daldalio.Adaxes.Adsi;
+using Daldalio.Adaxes.BusinessRules;
+using Daldalio.Adaxes.Interop.Adsi;
+using Daldalio.Adaxes.Interop.Adsi.Cache;
+using Daldalio.Adaxes.Interop.Adsi.Management.WebUI;
+using Daldalio.Adaxes.Interop.Adsi.Management.WebUI.Base;
+using Daldalio.Adaxes.Interop.Adsi.Management.WebUI.Conditions;
+using Daldalio.Adaxes.Interop.Adsi.Management.WebUI.WebUISelection;
+using Daldalio.Adaxes.Utils;
+using Daldalio.Adaxes.Web.Core.AdaxesConfiguration.WebUI;
+using Daldalio.Adaxes.Web.Core.AdaxesConfiguration.WebUI.Base;
+using Daldalio.Adaxes.Web.Core.AdaxesConfiguration.WebUI.Conditions;
+using Daldalio.Adaxes.Web.Core.AdaxesConfiguration.WebUI.WebUISelection;
+using Daldalio.Adaxes.Web.Core.Common;
+using Daldalio.Adaxes.Web.Core.Localization;
+using Daldalio.Adaxes.Web.Core.OperationExecution;
+using Daldalio.Adaxes.Web.Core.Utils.DI;
+using Daldalio.Adaxes.Web.Infrastructure.Common;
+using ADM_LOGICALOPERATION_ENUM = Daldalio.Adaxes.Interop.Adsi.BusinessRules.ADM_LOGICALOPERATION_ENUM;
 
-namespace Daldalio.Lorverio.Web.Infrastructure.LorverioConfiguration.WebUI
+namespace Daldalio.Adaxes.Web.Infrastructure.AdaxesConfiguration.WebUI
 {
     [ServiceRegistration(typeof(IWebUICommonSignInConfiguration))]
     public class WebUICommonSignInConfiguration : WebUIConfiguration<IAdmWebUICommonSignInConfiguration>, IWebUICommonSignInConfiguration
