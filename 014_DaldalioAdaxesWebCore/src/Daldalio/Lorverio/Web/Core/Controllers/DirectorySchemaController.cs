@@ -1,10 +1,10 @@
 using Microsoft.AspNetCore.Mvc;
-using Daldalio.Lorverio.Directory.Schema.Syntaxes.Dto;
-using Daldalio.Lorverio.Web.Core.Common.Api;
-using Daldalio.Lorverio.Web.Core.Directory.Schema.Api;
-using Daldalio.Lorverio.Web.Core.Directory.Schema.Dto;
+using Daldalio.Adaxes.Directory.Schema.Syntaxes.Dto;
+using Daldalio.Adaxes.Web.Core.Common.Api;
+using Daldalio.Adaxes.Web.Core.Directory.Schema.Api;
+using Daldalio.Adaxes.Web.Core.Directory.Schema.Dto;
 
-namespace Daldalio.Lorverio.Web.Core.Controllers;
+namespace Daldalio.Adaxes.Web.Core.Controllers;
 
 [Route("api/directorySchema")]
 [ApiController]

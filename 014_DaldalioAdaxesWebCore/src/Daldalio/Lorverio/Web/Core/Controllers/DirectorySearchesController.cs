@@ -1,12 +1,12 @@
 using Microsoft.AspNetCore.Authorization;
 using Microsoft.AspNetCore.Mvc;
-using Daldalio.Lorverio.Models.Directory;
-using Daldalio.Lorverio.Web.Core.Directory.Search.Api;
-using Daldalio.Lorverio.Web.Core.Directory.Search.Api.Sessions;
-using Daldalio.Lorverio.Web.Core.Directory.Search.Api.Tree;
-using Daldalio.Lorverio.Web.Core.Directory.Search.Dto;
+using Daldalio.Adaxes.Models.Directory;
+using Daldalio.Adaxes.Web.Core.Directory.Search.Api;
+using Daldalio.Adaxes.Web.Core.Directory.Search.Api.Sessions;
+using Daldalio.Adaxes.Web.Core.Directory.Search.Api.Tree;
+using Daldalio.Adaxes.Web.Core.Directory.Search.Dto;
 
-namespace Daldalio.Lorverio.Web.Core.Controllers;
+namespace Daldalio.Adaxes.Web.Core.Controllers;
 
 [Authorize]
 [Route("api/directorySearches")]

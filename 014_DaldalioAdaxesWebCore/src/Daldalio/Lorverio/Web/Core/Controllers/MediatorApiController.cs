@@ -1,7 +1,7 @@
 using MediatR;
 using Microsoft.AspNetCore.Mvc;
 
-namespace Daldalio.Lorverio.Web.Core.Controllers;
+namespace Daldalio.Adaxes.Web.Core.Controllers;
 
 public abstract class MediatorApiController : ControllerBase
 {

@@ -1,9 +1,9 @@
 using Microsoft.AspNetCore.Authorization;
 using Microsoft.AspNetCore.Mvc;
-using Daldalio.Lorverio.Web.Core.AccessControl.Api;
-using Daldalio.Lorverio.Web.Core.AccessControl.Dto;
+using Daldalio.Adaxes.Web.Core.AccessControl.Api;
+using Daldalio.Adaxes.Web.Core.AccessControl.Dto;
 
-namespace Daldalio.Lorverio.Web.Core.Controllers;
+namespace Daldalio.Adaxes.Web.Core.Controllers;
 
 [Authorize]
 [Route("api/my/accountInfo")]

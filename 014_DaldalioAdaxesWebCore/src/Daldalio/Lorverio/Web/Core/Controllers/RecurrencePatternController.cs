@@ -1,8 +1,8 @@
 using Microsoft.AspNetCore.Authorization;
 using Microsoft.AspNetCore.Mvc;
-using Daldalio.Lorverio.Web.Core.Directory.Api;
+using Daldalio.Adaxes.Web.Core.Directory.Api;
 
-namespace Daldalio.Lorverio.Web.Core.Controllers;
+namespace Daldalio.Adaxes.Web.Core.Controllers;
 
 [Authorize]
 [Route("api/utils/recurrencePattern")]

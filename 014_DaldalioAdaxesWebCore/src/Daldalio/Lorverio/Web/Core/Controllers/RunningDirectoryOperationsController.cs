@@ -1,9 +1,9 @@
 using Microsoft.AspNetCore.Mvc;
-using Daldalio.Lorverio.Utils;
-using Daldalio.Lorverio.Web.Core.Common.Errors;
-using Daldalio.Lorverio.Web.Core.OperationExecution;
+using Daldalio.Adaxes.Utils;
+using Daldalio.Adaxes.Web.Core.Common.Errors;
+using Daldalio.Adaxes.Web.Core.OperationExecution;
 
-namespace Daldalio.Lorverio.Web.Core.Controllers;
+namespace Daldalio.Adaxes.Web.Core.Controllers;
 
 [Route("api/runningOperations")]
 [ApiController]

@@ -1,9 +1,9 @@
 using Microsoft.AspNetCore.Authorization;
 using Microsoft.AspNetCore.Mvc;
-using Daldalio.Lorverio.Web.Core.Utils.ValueReferences.Api;
-using Daldalio.Lorverio.Web.Core.Utils.ValueReferences.Dto;
+using Daldalio.Adaxes.Web.Core.Utils.ValueReferences.Api;
+using Daldalio.Adaxes.Web.Core.Utils.ValueReferences.Dto;
 
-namespace Daldalio.Lorverio.Web.Core.Controllers;
+namespace Daldalio.Adaxes.Web.Core.Controllers;
 
 [Authorize]
 [Route("api/valueReferences")]

@@ -1,9 +1,9 @@
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
-using Daldalio.Lorverio.Utils;
+using Daldalio.Adaxes.Utils;
 using System;
 
-namespace Daldalio.Lorverio.Web.Core.Directory
+namespace Daldalio.Adaxes.Web.Core.Directory
 {
 	public class TimestampJsonConverter : JsonConverter
 	{

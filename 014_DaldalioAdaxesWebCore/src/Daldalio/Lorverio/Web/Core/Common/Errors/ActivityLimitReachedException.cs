@@ -1,4 +1,4 @@
-namespace Daldalio.Lorverio.Web.Core.Common.Errors;
+namespace Daldalio.Adaxes.Web.Core.Common.Errors;
 
 public class ActivityLimitReachedException : ApiBaseException
 {

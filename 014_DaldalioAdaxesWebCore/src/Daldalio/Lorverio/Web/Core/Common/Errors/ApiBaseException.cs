@@ -1,6 +1,6 @@
-using Daldalio.Lorverio.Web.Core.Common.Errors.Dto;
+using Daldalio.Adaxes.Web.Core.Common.Errors.Dto;
 
-namespace Daldalio.Lorverio.Web.Core.Common.Errors;
+namespace Daldalio.Adaxes.Web.Core.Common.Errors;
 
 public abstract class ApiBaseException : Exception
 {

@@ -1,6 +1,6 @@
-using Daldalio.Lorverio.Web.Core.Resources;
+using Daldalio.Adaxes.Web.Core.Resources;
 
-namespace Daldalio.Lorverio.Web.Core.Common.Errors;
+namespace Daldalio.Adaxes.Web.Core.Common.Errors;
 
 public class InappropriateDirectoryObjectException : ApiBaseException
 {

@@ -1,10 +1,10 @@
 using System.Globalization;
 using System.Text;
 using Microsoft.AspNetCore.Mvc.ModelBinding;
-using Daldalio.Lorverio.Web.Core.Common.Errors.Dto;
-using Daldalio.Lorverio.Web.Core.Resources;
+using Daldalio.Adaxes.Web.Core.Common.Errors.Dto;
+using Daldalio.Adaxes.Web.Core.Resources;
 
-namespace Daldalio.Lorverio.Web.Core.Common.Errors;
+namespace Daldalio.Adaxes.Web.Core.Common.Errors;
 
 public class InvalidRequestException : ApiBaseException
 {

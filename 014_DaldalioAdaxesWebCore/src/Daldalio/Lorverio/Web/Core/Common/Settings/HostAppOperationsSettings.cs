@@ -1,12 +1,12 @@
-using Daldalio.Lorverio.Models.Directory;
-using Daldalio.Lorverio.Models.Directory.Exchange;
-using Daldalio.Lorverio.Models.WebApp.WebInterfaceConfiguration.Exchange;
-using Daldalio.Lorverio.Models.WebApp.WebInterfaceConfiguration.Operations;
-using Daldalio.Lorverio.Models.WebApp.WebInterfaceConfiguration.TopLevelElements;
-using Daldalio.Lorverio.Utils;
-using Daldalio.Lorverio.Web.Core.LorverioConfiguration.WebInterface;
+using Daldalio.Adaxes.Models.Directory;
+using Daldalio.Adaxes.Models.Directory.Exchange;
+using Daldalio.Adaxes.Models.WebApp.WebInterfaceConfiguration.Exchange;
+using Daldalio.Adaxes.Models.WebApp.WebInterfaceConfiguration.Operations;
+using Daldalio.Adaxes.Models.WebApp.WebInterfaceConfiguration.TopLevelElements;
+using Daldalio.Adaxes.Utils;
+using Daldalio.Adaxes.Web.Core.AdaxesConfiguration.WebInterface;
 
-namespace Daldalio.Lorverio.Web.Core.Common.Settings;
+namespace Daldalio.Adaxes.Web.Core.Common.Settings;
 
 // should be derived
 public abstract class HostAppOperationsSettings : IHostAppOperationsSettings
@@ -67,19 +67,19 @@ public abstract class HostAppOperationsSettings : IHostAppOperationsSettings
     #region Operation initing
 
     protected abstract void InitFromCopyOperation(OperationDtoBase operation,
-        Web.Core.LorverioConfiguration.WebInterface.WebInterfaceConfiguration configuration);
+        Web.Core.AdaxesConfiguration.WebInterface.WebInterfaceConfiguration configuration);
     protected abstract void InitFromCreateOperation(CreateOperationDto operation,
-        Web.Core.LorverioConfiguration.WebInterface.WebInterfaceConfiguration configuration);
+        Web.Core.AdaxesConfiguration.WebInterface.WebInterfaceConfiguration configuration);
     protected abstract void InitFromModifyOperation(OperationDtoBase operation,
-        Web.Core.LorverioConfiguration.WebInterface.WebInterfaceConfiguration configuration);
+        Web.Core.AdaxesConfiguration.WebInterface.WebInterfaceConfiguration configuration);
     protected abstract void InitFromEditExchangePropertiesConfiguration(
         EditExchangePropertiesOperationDto operation,
-        Web.Core.LorverioConfiguration.WebInterface.WebInterfaceConfiguration configuration);
+        Web.Core.AdaxesConfiguration.WebInterface.WebInterfaceConfiguration configuration);
     protected abstract void InitFromRenameOperation(OperationDtoBase operation,
-        Web.Core.LorverioConfiguration.WebInterface.WebInterfaceConfiguration configuration);
+        Web.Core.AdaxesConfiguration.WebInterface.WebInterfaceConfiguration configuration);
 
     protected void InitFromOperations(OperationsSettingsDto operationsSettings,
-        Web.Core.LorverioConfiguration.WebInterface.WebInterfaceConfiguration configuration)
+        Web.Core.AdaxesConfiguration.WebInterface.WebInterfaceConfiguration configuration)
     {
         if (operationsSettings == null)
         {
@@ -209,7 +209,7 @@ public abstract class HostAppOperationsSettings : IHostAppOperationsSettings
     }
 
     protected virtual void InitFromAddMemberOperation(OperationDtoBase operation,
-        Web.Core.LorverioConfiguration.WebInterface.WebInterfaceConfiguration configuration)
+        Web.Core.AdaxesConfiguration.WebInterface.WebInterfaceConfiguration configuration)
     {
         if (operation == null)
         {
@@ -224,7 +224,7 @@ public abstract class HostAppOperationsSettings : IHostAppOperationsSettings
     }
 
     protected virtual void InitFromRemoveMemberOperation(OperationDtoBase operation,
-        Web.Core.LorverioConfiguration.WebInterface.WebInterfaceConfiguration configuration)
+        Web.Core.AdaxesConfiguration.WebInterface.WebInterfaceConfiguration configuration)
     {
         if (operation == null)
         {
@@ -239,7 +239,7 @@ public abstract class HostAppOperationsSettings : IHostAppOperationsSettings
     }
 
     protected virtual void InitFromAddToGroupOperation(OperationDtoBase operation,
-        Web.Core.LorverioConfiguration.WebInterface.WebInterfaceConfiguration configuration)
+        Web.Core.AdaxesConfiguration.WebInterface.WebInterfaceConfiguration configuration)
     {
         if (operation == null)
         {
@@ -254,7 +254,7 @@ public abstract class HostAppOperationsSettings : IHostAppOperationsSettings
     }
 
     protected virtual void InitFromDeleteOperation(OperationDtoBase operation,
-        Web.Core.LorverioConfiguration.WebInterface.WebInterfaceConfiguration configuration)
+        Web.Core.AdaxesConfiguration.WebInterface.WebInterfaceConfiguration configuration)
     {
         if (operation == null)
         {
@@ -269,7 +269,7 @@ public abstract class HostAppOperationsSettings : IHostAppOperationsSettings
     }
 
     protected virtual void InitFromCreateMailboxOperation(OperationDtoBase operation,
-        Web.Core.LorverioConfiguration.WebInterface.WebInterfaceConfiguration configuration)
+        Web.Core.AdaxesConfiguration.WebInterface.WebInterfaceConfiguration configuration)
     {
         if (operation == null)
         {
@@ -284,7 +284,7 @@ public abstract class HostAppOperationsSettings : IHostAppOperationsSettings
     }
 
     protected virtual void InitFromEnableEmailAddressOperation(OperationDtoBase operation,
-        Web.Core.LorverioConfiguration.WebInterface.WebInterfaceConfiguration configuration)
+        Web.Core.AdaxesConfiguration.WebInterface.WebInterfaceConfiguration configuration)
     {
         if (operation == null)
         {
@@ -299,7 +299,7 @@ public abstract class HostAppOperationsSettings : IHostAppOperationsSettings
     }
 
     protected virtual void InitFromEnableAccountOperation(OperationDtoBase operation,
-                                                          Web.Core.LorverioConfiguration.WebInterface.WebInterfaceConfiguration
+                                                          Web.Core.AdaxesConfiguration.WebInterface.WebInterfaceConfiguration
                                                               configuration)
     {
         if (operation == null)
@@ -315,7 +315,7 @@ public abstract class HostAppOperationsSettings : IHostAppOperationsSettings
     }
 
     protected virtual void InitFromDisableAccountOperation(OperationDtoBase operation,
-                                                           Web.Core.LorverioConfiguration.WebInterface.
+                                                           Web.Core.AdaxesConfiguration.WebInterface.
                                                                WebInterfaceConfiguration
                                                                configuration)
     {

@@ -1,8 +1,8 @@
 using Microsoft.AspNetCore.Authorization;
 using Microsoft.AspNetCore.Mvc;
-using Daldalio.Lorverio.Web.Core.ListView.DataSource;
+using Daldalio.Adaxes.Web.Core.ListView.DataSource;
 
-namespace Daldalio.Lorverio.Web.Core.Controllers.ListView;
+namespace Daldalio.Adaxes.Web.Core.Controllers.ListView;
 
 [Authorize]
 [ApiController]

@@ -1,4 +1,4 @@
-namespace Daldalio.Lorverio.Web.Core.Directory.Api
+namespace Daldalio.Adaxes.Web.Core.Directory.Api
 {
     public class DisableAccountRequest
         : DirectoryObjectOperationRequest,

@@ -1,11 +1,11 @@
-using Daldalio.Lorverio.Adsi.Exceptions;
-using Daldalio.Lorverio.Models;
-using Daldalio.Lorverio.Web.Core.Common;
-using Daldalio.Lorverio.Web.Core.Common.Dto;
-using Daldalio.Lorverio.Web.Core.Common.Errors;
-using Daldalio.Lorverio.Web.Core.Common.Settings;
+using Daldalio.Adaxes.Adsi.Exceptions;
+using Daldalio.Adaxes.Models;
+using Daldalio.Adaxes.Web.Core.Common;
+using Daldalio.Adaxes.Web.Core.Common.Dto;
+using Daldalio.Adaxes.Web.Core.Common.Errors;
+using Daldalio.Adaxes.Web.Core.Common.Settings;
 
-namespace Daldalio.Lorverio.Web.Core.Directory.Api
+namespace Daldalio.Adaxes.Web.Core.Directory.Api
 {
     /// <summary>
     /// Provides methods to obtain and perform initial checks on directory objects.

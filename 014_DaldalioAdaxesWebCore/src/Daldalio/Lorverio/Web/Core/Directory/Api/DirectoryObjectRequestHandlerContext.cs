@@ -1,11 +1,11 @@
-using Daldalio.Lorverio.Web.Core.Common;
-using Daldalio.Lorverio.Web.Core.Common.Dto;
-using Daldalio.Lorverio.Web.Core.Common.Errors;
-using Daldalio.Lorverio.Web.Core.Common.Settings;
-using Daldalio.Lorverio.Web.Core.Directory.Schema;
-using Daldalio.Lorverio.Web.Core.Localization;
+using Daldalio.Adaxes.Web.Core.Common;
+using Daldalio.Adaxes.Web.Core.Common.Dto;
+using Daldalio.Adaxes.Web.Core.Common.Errors;
+using Daldalio.Adaxes.Web.Core.Common.Settings;
+using Daldalio.Adaxes.Web.Core.Directory.Schema;
+using Daldalio.Adaxes.Web.Core.Localization;
 
-namespace Daldalio.Lorverio.Web.Core.Directory.Api
+namespace Daldalio.Adaxes.Web.Core.Directory.Api
 {
     public abstract class DirectoryObjectRequestHandlerContext
         : IDirectoryObjectRequestHandlerContext

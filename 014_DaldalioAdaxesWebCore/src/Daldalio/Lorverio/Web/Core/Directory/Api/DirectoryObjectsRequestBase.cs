@@ -1,6 +1,6 @@
-using Daldalio.Lorverio.Models;
+using Daldalio.Adaxes.Models;
 
-namespace Daldalio.Lorverio.Web.Core.Directory.Api
+namespace Daldalio.Adaxes.Web.Core.Directory.Api
 {
     public abstract class DirectoryObjectsRequestBase
     {

@@ -1,10 +1,10 @@
 using MediatR;
-using Daldalio.Lorverio.Web.Core.OperationExecution;
-using Daldalio.Lorverio.Web.Core.Utils.Binary;
-using Daldalio.Lorverio.Web.Core.Utils.DI;
+using Daldalio.Adaxes.Web.Core.OperationExecution;
+using Daldalio.Adaxes.Web.Core.Utils.Binary;
+using Daldalio.Adaxes.Web.Core.Utils.DI;
 using System.Text;
 
-namespace Daldalio.Lorverio.Web.Core.Directory.Api
+namespace Daldalio.Adaxes.Web.Core.Directory.Api
 {
     public class ExportVCardRequest
         : DirectoryObjectRequestBase, IRequest<OperationResult>

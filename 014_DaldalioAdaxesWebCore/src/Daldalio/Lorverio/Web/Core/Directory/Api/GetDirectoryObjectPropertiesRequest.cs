@@ -1,8 +1,8 @@
 using MediatR;
-using Daldalio.Lorverio.Web.Core.Directory.Dto;
+using Daldalio.Adaxes.Web.Core.Directory.Dto;
 using System.ComponentModel.DataAnnotations;
 
-namespace Daldalio.Lorverio.Web.Core.Directory.Api
+namespace Daldalio.Adaxes.Web.Core.Directory.Api
 {
     public class GetDirectoryObjectPropertiesRequest
         : DirectoryObjectRequestBase, IRequest<GetPropertyValuesResultDto>

@@ -1,12 +1,12 @@
 using MediatR;
-using Daldalio.Lorverio.Models.Directory;
-using Daldalio.Lorverio.Utils;
-using Daldalio.Lorverio.Web.Core.Common;
-using Daldalio.Lorverio.Web.Core.Directory.Dto;
-using Daldalio.Lorverio.Web.Core.Directory.PropertyValues;
-using Daldalio.Lorverio.Web.Core.Utils.DI;
+using Daldalio.Adaxes.Models.Directory;
+using Daldalio.Adaxes.Utils;
+using Daldalio.Adaxes.Web.Core.Common;
+using Daldalio.Adaxes.Web.Core.Directory.Dto;
+using Daldalio.Adaxes.Web.Core.Directory.PropertyValues;
+using Daldalio.Adaxes.Web.Core.Utils.DI;
 
-namespace Daldalio.Lorverio.Web.Core.Directory.Api
+namespace Daldalio.Adaxes.Web.Core.Directory.Api
 {
     public class GetDirectoryObjectRequest
         : DirectoryObjectRequestBase, IRequest<DirectoryObjectDto>

@@ -1,10 +1,10 @@
 using MediatR;
-using Daldalio.Lorverio.Models;
-using Daldalio.Lorverio.Models.Directory;
-using Daldalio.Lorverio.Web.Core.Common;
-using Daldalio.Lorverio.Web.Core.Utils.DI;
+using Daldalio.Adaxes.Models;
+using Daldalio.Adaxes.Models.Directory;
+using Daldalio.Adaxes.Web.Core.Common;
+using Daldalio.Adaxes.Web.Core.Utils.DI;
 
-namespace Daldalio.Lorverio.Web.Core.Directory.Api
+namespace Daldalio.Adaxes.Web.Core.Directory.Api
 {
     /// <summary>
     /// Defines a request to obtain thumbnail photos of DirectoryObjects by a given set of keys.

@@ -1,11 +1,11 @@
 using MediatR;
-using Daldalio.Lorverio.Models;
-using Daldalio.Lorverio.Models.Directory;
-using Daldalio.Lorverio.Web.Core.Common;
-using Daldalio.Lorverio.Web.Core.Utils.DI;
+using Daldalio.Adaxes.Models;
+using Daldalio.Adaxes.Models.Directory;
+using Daldalio.Adaxes.Web.Core.Common;
+using Daldalio.Adaxes.Web.Core.Utils.DI;
 using System.ComponentModel.DataAnnotations;
 
-namespace Daldalio.Lorverio.Web.Core.Directory.Api
+namespace Daldalio.Adaxes.Web.Core.Directory.Api
 {
     /// <summary>
     /// Represents a request to resolve the directory objects by the directory object identity.

@@ -1,13 +1,13 @@
 using MediatR;
-using Daldalio.Lorverio.Models.Directory;
-using Daldalio.Lorverio.Web.Core.Common;
-using Daldalio.Lorverio.Web.Core.Common.Errors;
-using Daldalio.Lorverio.Web.Core.Directory.Search.Dto;
-using Daldalio.Lorverio.Web.Core.Resources;
-using Daldalio.Lorverio.Web.Core.Utils.DI;
+using Daldalio.Adaxes.Models.Directory;
+using Daldalio.Adaxes.Web.Core.Common;
+using Daldalio.Adaxes.Web.Core.Common.Errors;
+using Daldalio.Adaxes.Web.Core.Directory.Search.Dto;
+using Daldalio.Adaxes.Web.Core.Resources;
+using Daldalio.Adaxes.Web.Core.Utils.DI;
 using System.Globalization;
 
-namespace Daldalio.Lorverio.Web.Core.Directory.Api
+namespace Daldalio.Adaxes.Web.Core.Directory.Api
 {
     public class GetDirectoryObjectsByNameRequest : IRequest<ResolveDirectoryObjectNameResult[]>
     {

@@ -1,10 +1,10 @@
 using MediatR;
-using Daldalio.Lorverio.Models.Directory;
-using Daldalio.Lorverio.Models.Directory.DirectoryObjectReference;
-using Daldalio.Lorverio.Web.Core.Utils.DI;
+using Daldalio.Adaxes.Models.Directory;
+using Daldalio.Adaxes.Models.Directory.DirectoryObjectReference;
+using Daldalio.Adaxes.Web.Core.Utils.DI;
 using System.ComponentModel.DataAnnotations;
 
-namespace Daldalio.Lorverio.Web.Core.Directory.Api
+namespace Daldalio.Adaxes.Web.Core.Directory.Api
 {
     /// <summary>
     /// Represents a request to resolve a directory objects by the directory object references.

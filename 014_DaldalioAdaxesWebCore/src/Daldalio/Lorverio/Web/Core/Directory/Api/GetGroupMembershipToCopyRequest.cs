@@ -1,9 +1,9 @@
 using MediatR;
-using Daldalio.Lorverio.Models.Directory;
-using Daldalio.Lorverio.Web.Core.Directory.Dto;
+using Daldalio.Adaxes.Models.Directory;
+using Daldalio.Adaxes.Web.Core.Directory.Dto;
 using System.ComponentModel.DataAnnotations;
 
-namespace Daldalio.Lorverio.Web.Core.Directory.Api
+namespace Daldalio.Adaxes.Web.Core.Directory.Api
 {
     public class GetGroupMembershipToCopyRequest : DirectoryObjectRequestBase, IRequest<DirectoryGroupDto[]>
     {

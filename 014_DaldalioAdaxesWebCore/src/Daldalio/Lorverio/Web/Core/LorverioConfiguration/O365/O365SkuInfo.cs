@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 
-namespace Daldalio.Lorverio.Web.Core.LorverioConfiguration.O365
+namespace Daldalio.Adaxes.Web.Core.AdaxesConfiguration.O365
 {
 	[Serializable]
 	public class O365SkuInfo

@@ -1,9 +1,9 @@
 using System;
 using System.Collections.ObjectModel;
-using Daldalio.Lorverio.Interop.Adsi.Management.WebUI;
-using Daldalio.Lorverio.Web.Core.Directory;
+using Daldalio.Adaxes.Interop.Adsi.Management.WebUI;
+using Daldalio.Adaxes.Web.Core.Directory;
 
-namespace Daldalio.Lorverio.Web.Core.LorverioConfiguration.WebUI
+namespace Daldalio.Adaxes.Web.Core.AdaxesConfiguration.WebUI
 {
 	[Serializable]
 	public class AccessControlSettings

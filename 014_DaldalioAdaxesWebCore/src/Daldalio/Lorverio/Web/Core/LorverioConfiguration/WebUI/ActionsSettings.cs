@@ -1,8 +1,8 @@
 using System;
 using System.Collections.ObjectModel;
-using Daldalio.Lorverio.Web.Core.LorverioConfiguration.WebUI.Actions.Parts;
+using Daldalio.Adaxes.Web.Core.AdaxesConfiguration.WebUI.Actions.Parts;
 
-namespace Daldalio.Lorverio.Web.Core.LorverioConfiguration.WebUI
+namespace Daldalio.Adaxes.Web.Core.AdaxesConfiguration.WebUI
 {
 	public class ActionsSettings
 	{

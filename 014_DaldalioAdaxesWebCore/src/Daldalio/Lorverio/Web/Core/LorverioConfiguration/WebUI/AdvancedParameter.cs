@@ -1,7 +1,7 @@
 using Newtonsoft.Json;
-using Daldalio.Lorverio.Utils;
+using Daldalio.Adaxes.Utils;
 
-namespace Daldalio.Lorverio.Web.Core.LorverioConfiguration.WebUI
+namespace Daldalio.Adaxes.Web.Core.AdaxesConfiguration.WebUI
 {
 	public class AdvancedParameter
 	{

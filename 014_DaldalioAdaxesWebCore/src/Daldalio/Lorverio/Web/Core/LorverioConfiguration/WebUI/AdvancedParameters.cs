@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
 
-namespace Daldalio.Lorverio.Web.Core.LorverioConfiguration.WebUI
+namespace Daldalio.Adaxes.Web.Core.AdaxesConfiguration.WebUI
 {
 	public class AdvancedParameters
 	{

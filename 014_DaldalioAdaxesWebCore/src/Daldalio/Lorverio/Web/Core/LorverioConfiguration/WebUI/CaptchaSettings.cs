@@ -1,8 +1,8 @@
 using System;
-using Daldalio.Lorverio.Interop.Adsi.Management.WebUI;
-using Daldalio.Lorverio.Management.WebUI;
+using Daldalio.Adaxes.Interop.Adsi.Management.WebUI;
+using Daldalio.Adaxes.Management.WebUI;
 
-namespace Daldalio.Lorverio.Web.Core.LorverioConfiguration.WebUI
+namespace Daldalio.Adaxes.Web.Core.AdaxesConfiguration.WebUI
 {
 	[Serializable]
 	public class CaptchaSettings

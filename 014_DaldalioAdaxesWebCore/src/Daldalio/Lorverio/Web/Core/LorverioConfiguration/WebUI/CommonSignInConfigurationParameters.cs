@@ -1,6 +1,6 @@
-using Daldalio.Lorverio.Web.Core.LorverioConfiguration.WebUI.WebUISelection;
+using Daldalio.Adaxes.Web.Core.AdaxesConfiguration.WebUI.WebUISelection;
 
-namespace Daldalio.Lorverio.Web.Core.LorverioConfiguration.WebUI
+namespace Daldalio.Adaxes.Web.Core.AdaxesConfiguration.WebUI
 {
 	/// <summary>
 	/// Mutable input for building a snapshot; both settings may be left null, and the snapshot then

@@ -1,11 +1,11 @@
 using System;
-using Daldalio.Lorverio.Interop.Adsi.Management.WebUI.WebUISelection;
-using Daldalio.Lorverio.Web.Core.LorverioConfiguration.WebUI.Base;
-using Daldalio.Lorverio.Web.Core.LorverioConfiguration.WebUI.WebUISelection;
-using Daldalio.Lorverio.Web.Core.Localization;
-using Daldalio.Lorverio.Web.Core.Resources;
+using Daldalio.Adaxes.Interop.Adsi.Management.WebUI.WebUISelection;
+using Daldalio.Adaxes.Web.Core.AdaxesConfiguration.WebUI.Base;
+using Daldalio.Adaxes.Web.Core.AdaxesConfiguration.WebUI.WebUISelection;
+using Daldalio.Adaxes.Web.Core.Localization;
+using Daldalio.Adaxes.Web.Core.Resources;
 
-namespace Daldalio.Lorverio.Web.Core.LorverioConfiguration.WebUI
+namespace Daldalio.Adaxes.Web.Core.AdaxesConfiguration.WebUI
 {
 	public class CommonSignInConfigurationSnapshot : WebUIConfigurationSnapshot
 	{

@@ -1,6 +1,6 @@
-using Daldalio.Lorverio.Interop.Adsi.Management.WebUI;
+using Daldalio.Adaxes.Interop.Adsi.Management.WebUI;
 
-namespace Daldalio.Lorverio.Web.Core.LorverioConfiguration.WebUI
+namespace Daldalio.Adaxes.Web.Core.AdaxesConfiguration.WebUI
 {
 	/// <summary>
 	/// Flags for which portal components and menu items are shown; all values are fixed once the

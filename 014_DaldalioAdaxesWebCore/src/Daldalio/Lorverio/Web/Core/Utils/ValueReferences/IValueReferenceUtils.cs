@@ -1,12 +1,12 @@
-using Daldalio.Lorverio.Directory.Criteria;
-using Daldalio.Lorverio.Ldap;
-using Daldalio.Lorverio.Models;
-using Daldalio.Lorverio.Models.Directory;
-using Daldalio.Lorverio.Web.Core.Common;
+using Daldalio.Adaxes.Directory.Criteria;
+using Daldalio.Adaxes.Ldap;
+using Daldalio.Adaxes.Models;
+using Daldalio.Adaxes.Models.Directory;
+using Daldalio.Adaxes.Web.Core.Common;
 
 using System;
 
-namespace Daldalio.Lorverio.Web.Core.Utils.ValueReferences
+namespace Daldalio.Adaxes.Web.Core.Utils.ValueReferences
 {
     /// <summary>
     /// Utilities for processing <c>value references</c>.

@@ -1,11 +1,11 @@
 using Newtonsoft.Json;
 using Newtonsoft.Json.Serialization;
-using Daldalio.Lorverio.Interop.Adsi.Management.WebUI.HomePage;
+using Daldalio.Adaxes.Interop.Adsi.Management.WebUI.HomePage;
 using System;
 using System.Collections.ObjectModel;
 using System.Diagnostics.CodeAnalysis;
 
-namespace Daldalio.Lorverio.Web.Core.LorverioConfiguration.WebUI.HomePage
+namespace Daldalio.Adaxes.Web.Core.AdaxesConfiguration.WebUI.HomePage
 {
   /// <summary>
   /// Home page block listing directory objects with a page size. A null item array becomes an empty

@@ -1,11 +1,11 @@
 using Newtonsoft.Json;
 using Newtonsoft.Json.Serialization;
-using Daldalio.Lorverio.Interop.Adsi.Management.WebUI.Operations;
+using Daldalio.Adaxes.Interop.Adsi.Management.WebUI.Operations;
 using System.Collections.ObjectModel;
 using System.Diagnostics.CodeAnalysis;
 using System.Linq;
 
-namespace Daldalio.Lorverio.Web.Core.LorverioConfiguration.WebUI.Operations
+namespace Daldalio.Adaxes.Web.Core.AdaxesConfiguration.WebUI.Operations
 {
   /// <summary>
   /// Settings for the create operation. A null list of specific object types becomes an empty

@@ -1,12 +1,12 @@
 using Newtonsoft.Json;
 using Newtonsoft.Json.Serialization;
-using Daldalio.Lorverio.Interop.Adsi.Management.WebUI.Operations;
-using Daldalio.Lorverio.Web.Core.LorverioConfiguration.CustomCommands;
-using Daldalio.Lorverio.Web.Core.LorverioConfiguration.WebUI.Base;
+using Daldalio.Adaxes.Interop.Adsi.Management.WebUI.Operations;
+using Daldalio.Adaxes.Web.Core.AdaxesConfiguration.CustomCommands;
+using Daldalio.Adaxes.Web.Core.AdaxesConfiguration.WebUI.Base;
 using System;
 using System.Diagnostics.CodeAnalysis;
 
-namespace Daldalio.Lorverio.Web.Core.LorverioConfiguration.WebUI.Operations
+namespace Daldalio.Adaxes.Web.Core.AdaxesConfiguration.WebUI.Operations
 {
   /// <summary>
   /// Settings for a custom command operation. A null settings argument is replaced with a default

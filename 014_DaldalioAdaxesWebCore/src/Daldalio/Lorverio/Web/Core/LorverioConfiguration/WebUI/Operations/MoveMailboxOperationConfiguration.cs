@@ -1,10 +1,10 @@
 using Newtonsoft.Json;
 using Newtonsoft.Json.Serialization;
-using Daldalio.Lorverio.Interop.Adsi.Management.WebUI.Operations;
-using Daldalio.Lorverio.Web.Core.LorverioConfiguration.WebUI.Exchange;
+using Daldalio.Adaxes.Interop.Adsi.Management.WebUI.Operations;
+using Daldalio.Adaxes.Web.Core.AdaxesConfiguration.WebUI.Exchange;
 using System.Diagnostics.CodeAnalysis;
 
-namespace Daldalio.Lorverio.Web.Core.LorverioConfiguration.WebUI.Operations
+namespace Daldalio.Adaxes.Web.Core.AdaxesConfiguration.WebUI.Operations
 {
   /// <summary>
   /// Settings for the move-mailbox operation; the mailbox settings are stored as given and may be

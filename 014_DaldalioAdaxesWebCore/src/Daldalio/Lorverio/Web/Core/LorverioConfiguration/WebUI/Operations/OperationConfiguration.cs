@@ -2,15 +2,15 @@ using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using Newtonsoft.Json.Schema;
 using Newtonsoft.Json.Serialization;
-using Daldalio.Lorverio.Interop.Adsi.Management.WebUI.Base;
-using Daldalio.Lorverio.Interop.Adsi.Management.WebUI.Operations;
-using Daldalio.Lorverio.Web.Core.LorverioConfiguration.WebUI.Exchange;
-using Daldalio.Lorverio.Web.Core.Utils.Json;
+using Daldalio.Adaxes.Interop.Adsi.Management.WebUI.Base;
+using Daldalio.Adaxes.Interop.Adsi.Management.WebUI.Operations;
+using Daldalio.Adaxes.Web.Core.AdaxesConfiguration.WebUI.Exchange;
+using Daldalio.Adaxes.Web.Core.Utils.Json;
 using System;
 using System.Collections.ObjectModel;
 using System.Diagnostics.CodeAnalysis;
 
-namespace Daldalio.Lorverio.Web.Core.LorverioConfiguration.WebUI.Operations
+namespace Daldalio.Adaxes.Web.Core.AdaxesConfiguration.WebUI.Operations
 {
   /// <summary>
   /// Base for all operation settings. Subclasses fix OperationType and implement

@@ -1,4 +1,4 @@
-namespace Daldalio.Lorverio.Web.Core.Utils.ValueReferences.Api;
+namespace Daldalio.Adaxes.Web.Core.Utils.ValueReferences.Api;
 
 using System;
 using System.Collections.Generic;
@@ -9,11 +9,11 @@ using System.Threading.Tasks;
 
 using MediatR;
 
-using Daldalio.Lorverio.Adsi.ValueReferences;
-using Daldalio.Lorverio.Interop.Adsi.ValueReferences;
-using Daldalio.Lorverio.Utils;
-using Daldalio.Lorverio.Web.Core.Utils.DI;
-using Daldalio.Lorverio.Web.Core.Utils.ValueReferences.Dto;
+using Daldalio.Adaxes.Adsi.ValueReferences;
+using Daldalio.Adaxes.Interop.Adsi.ValueReferences;
+using Daldalio.Adaxes.Utils;
+using Daldalio.Adaxes.Web.Core.Utils.DI;
+using Daldalio.Adaxes.Web.Core.Utils.ValueReferences.Dto;
 
 [ServiceRegistration(typeof(IRequestHandler<ChunkValueReferenceRequest, ValrefExpressionDto>))]
 public class ChunkValueReferencesRequestHandler : IRequestHandler<ChunkValueReferenceRequest, ValrefExpressionDto>

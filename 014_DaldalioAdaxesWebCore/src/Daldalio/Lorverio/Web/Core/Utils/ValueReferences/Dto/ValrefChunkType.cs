@@ -1,4 +1,4 @@
-namespace Daldalio.Lorverio.Web.Core.Utils.ValueReferences.Dto
+namespace Daldalio.Adaxes.Web.Core.Utils.ValueReferences.Dto
 {
     /// <summary>
     /// Enumeration of all possible types of <see cref="ValrefChunk"/>s.
