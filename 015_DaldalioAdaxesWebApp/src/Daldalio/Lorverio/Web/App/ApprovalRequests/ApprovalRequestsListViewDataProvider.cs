@@ -3,20 +3,20 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Text;
 using System.Threading;
-using Daldalio.Lorverio.Adsi.Search;
-using Daldalio.Lorverio.Directory.Criteria;
-using Daldalio.Lorverio.Ldap;
-using Daldalio.Lorverio.Models;
-using Daldalio.Lorverio.Utils;
-using Daldalio.Lorverio.Web.Core.Common.Dto;
-using Daldalio.Lorverio.Web.Core.Common;
-using Daldalio.Lorverio.Web.Core.Directory.Search;
-using Daldalio.Lorverio.Web.Core.ListItems;
-using Daldalio.Lorverio.Web.Core.ListView.DataProviders;
-using Daldalio.Lorverio.Web.Core.Localization;
-using Daldalio.Lorverio.Web.Core.Utils;
+using Daldalio.Adaxes.Adsi.Search;
+using Daldalio.Adaxes.Directory.Criteria;
+using Daldalio.Adaxes.Ldap;
+using Daldalio.Adaxes.Models;
+using Daldalio.Adaxes.Utils;
+using Daldalio.Adaxes.Web.Core.Common.Dto;
+using Daldalio.Adaxes.Web.Core.Common;
+using Daldalio.Adaxes.Web.Core.Directory.Search;
+using Daldalio.Adaxes.Web.Core.ListItems;
+using Daldalio.Adaxes.Web.Core.ListView.DataProviders;
+using Daldalio.Adaxes.Web.Core.Localization;
+using Daldalio.Adaxes.Web.Core.Utils;
 
-namespace Daldalio.Lorverio.Web.App.ApprovalRequests
+namespace Daldalio.Adaxes.Web.App.ApprovalRequests
 {
     public class ApprovalRequestsListViewDataProvider : PlainListViewDataProvider, IListViewTotalCountAware
     {
@@ -71,7 +71,7 @@ namespace Daldalio.Lorverio.Web.App.ApprovalRequests
             {
                 Criteria criteria = Criteria.Create(idsToLoad, "*");
                 IDirectorySearcher searcher = this.DirectoryObjectProvider
-                                                .GetWellKnownObject(WellKnownDirectoryObject.LorverioRoot)
+                                                .GetWellKnownObject(WellKnownDirectoryObject.AdaxesRoot)
                                                 .As<ICrossDomainSearch>().FindInAllDomains();
                 searcher.Criteria = criteria;
                 var propsToLoad = new[] {

@@ -3,29 +3,29 @@ using System.Globalization;
 using System.Net;
 using System.Threading.Tasks;
 using System.Web.Http;
-using Daldalio.Lorverio.Adsi.Exceptions;
-using Daldalio.Lorverio.Models;
-using Daldalio.Lorverio.Models.WebApp.WebInterfaceConfiguration;
-using Daldalio.Lorverio.Web.App.Configuration.Restrictors;
-using Daldalio.Lorverio.Web.App.Resources;
-using Daldalio.Lorverio.Web.Common.AccessControl.Http;
-using Daldalio.Lorverio.Web.Common.Configuration;
-using Daldalio.Lorverio.Web.Common.Utils;
-using Daldalio.Lorverio.Web.Core.AccessControl;
-using Daldalio.Lorverio.Web.Core.AccessControl.Http;
-using Daldalio.Lorverio.Web.Core.LorverioConfiguration;
-using Daldalio.Lorverio.Web.Core.LorverioConfiguration.ApprovalRequests;
-using Daldalio.Lorverio.Web.Core.Common;
-using Daldalio.Lorverio.Web.Core.Common.Dto;
-using Daldalio.Lorverio.Web.Core.Common.Errors;
-using Daldalio.Lorverio.Web.Core.Configuration;
-using Daldalio.Lorverio.Web.Core.Directory;
-using Daldalio.Lorverio.Web.Core.Directory.Schema;
-using Daldalio.Lorverio.Web.Core.OperationExecution;
-using Daldalio.Lorverio.Web.Core.Resources;
-using Strings = Daldalio.Lorverio.Web.App.Resources.Strings;
+using Daldalio.Adaxes.Adsi.Exceptions;
+using Daldalio.Adaxes.Models;
+using Daldalio.Adaxes.Models.WebApp.WebInterfaceConfiguration;
+using Daldalio.Adaxes.Web.App.Configuration.Restrictors;
+using Daldalio.Adaxes.Web.App.Resources;
+using Daldalio.Adaxes.Web.Common.AccessControl.Http;
+using Daldalio.Adaxes.Web.Common.Configuration;
+using Daldalio.Adaxes.Web.Common.Utils;
+using Daldalio.Adaxes.Web.Core.AccessControl;
+using Daldalio.Adaxes.Web.Core.AccessControl.Http;
+using Daldalio.Adaxes.Web.Core.AdaxesConfiguration;
+using Daldalio.Adaxes.Web.Core.AdaxesConfiguration.ApprovalRequests;
+using Daldalio.Adaxes.Web.Core.Common;
+using Daldalio.Adaxes.Web.Core.Common.Dto;
+using Daldalio.Adaxes.Web.Core.Common.Errors;
+using Daldalio.Adaxes.Web.Core.Configuration;
+using Daldalio.Adaxes.Web.Core.Directory;
+using Daldalio.Adaxes.Web.Core.Directory.Schema;
+using Daldalio.Adaxes.Web.Core.OperationExecution;
+using Daldalio.Adaxes.Web.Core.Resources;
+using Strings = Daldalio.Adaxes.Web.App.Resources.Strings;
 
-namespace Daldalio.Lorverio.Web.App.ApprovalRequests.Controllers
+namespace Daldalio.Adaxes.Web.App.ApprovalRequests.Controllers
 {
 	/// <summary>
 	/// Controller for managing approval requests of current user for 'Approval Requests' dialog box.
@@ -39,7 +39,7 @@ namespace Daldalio.Lorverio.Web.App.ApprovalRequests.Controllers
 		private readonly IAuthenticatedUserInfoProvider authUserInfoProvider;
 		private readonly IApprovalRequestsStorage approvalRequestsStorage;
 		private readonly IAppConfigurationRestrictor configurationRestrictor;
-		private readonly ILorverioService lorverioService;
+		private readonly IAdaxesService adaxesService;
 		private readonly IDirectorySchemaOps schemaOps;
 
 		/// <summary>
@@ -53,7 +53,7 @@ namespace Daldalio.Lorverio.Web.App.ApprovalRequests.Controllers
 		/// <param name="lorverioService">Instance of <see cref="ILorverioService"/>.</param>
 		/// <exception cref="ArgumentNullException">The specified parameter is <see langword="null"/>.</exception>
 		public MyApprovalRequestsController(IDirectoryObjectProvider admObjectProvider, IAuthenticatedUserInfoProvider authUserInfoProvider,
-			IApprovalRequestsStorage approvalRequestsStorage, IAppConfigurationRestrictor configurationRestrictor, ILorverioService lorverioService,
+			IApprovalRequestsStorage approvalRequestsStorage, IAppConfigurationRestrictor configurationRestrictor, IAdaxesService adaxesService,
 			IDirectorySchemaOps schemaOps)
 		{
 			if (admObjectProvider == null)
@@ -68,8 +68,8 @@ namespace Daldalio.Lorverio.Web.App.ApprovalRequests.Controllers
 			if (configurationRestrictor == null)
 				throw new ArgumentNullException(nameof(configurationRestrictor));
 
-			if (lorverioService == null)
-				throw new ArgumentNullException(nameof(lorverioService));
+			if (adaxesService == null)
+				throw new ArgumentNullException(nameof(adaxesService));
 
 			if (schemaOps == null)
 				throw new ArgumentNullException(nameof(schemaOps));
@@ -78,7 +78,7 @@ namespace Daldalio.Lorverio.Web.App.ApprovalRequests.Controllers
 			this.authUserInfoProvider = authUserInfoProvider;
 			this.approvalRequestsStorage = approvalRequestsStorage;
 			this.configurationRestrictor = configurationRestrictor;
-			this.lorverioService = lorverioService;
+			this.adaxesService = adaxesService;
 			this.schemaOps = schemaOps;
 		}
 
@@ -293,7 +293,7 @@ namespace Daldalio.Lorverio.Web.App.ApprovalRequests.Controllers
 			if (!await IsSmtpServerSpecified())
 			{
 				return new OperationResult(new UnwillingToPerformException(string.Format(
-					CultureInfo.CurrentCulture, Strings.ErrorEmailSettingsNotConfiguredTemplate_srv, lorverioService.DnsHostName)));
+					CultureInfo.CurrentCulture, Strings.ErrorEmailSettingsNotConfiguredTemplate_srv, adaxesService.DnsHostName)));
 			}
 
 			IApprovalRequest approvalRequest = await admObjectProvider.GetBackendObjectAsync<IApprovalRequest>(new GuidDirectoryObjectKey(approval));
@@ -336,9 +336,9 @@ namespace Daldalio.Lorverio.Web.App.ApprovalRequests.Controllers
 		{
 			try
 			{
-				ILorverioServiceSettings lorverioServiceSettings =
-					await admObjectProvider.GetWellKnownObjectAsync<ILorverioServiceSettings>(WellKnownDirectoryObject.LorverioServer);
-				return lorverioServiceSettings.AreMailSettingsConfigured;
+				IAdaxesServiceSettings adaxesServiceSettings =
+					await admObjectProvider.GetWellKnownObjectAsync<IAdaxesServiceSettings>(WellKnownDirectoryObject.AdaxesServer);
+				return adaxesServiceSettings.AreMailSettingsConfigured;
 			}
 			catch (Exception)
 			{

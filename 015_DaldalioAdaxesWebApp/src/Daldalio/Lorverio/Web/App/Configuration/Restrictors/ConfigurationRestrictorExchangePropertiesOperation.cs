@@ -1,17 +1,17 @@
 using System;
 using System.Globalization;
 using System.Net;
-using Daldalio.Lorverio.Interop.Adsi.Exchange;
-using Daldalio.Lorverio.Models.Directory.DirectoryObjectReference;
-using Daldalio.Lorverio.Models.WebApp.WebInterfaceConfiguration.Exchange;
-using Daldalio.Lorverio.Web.App.Resources;
-using Daldalio.Lorverio.Web.Core.Common.Errors;
-using Daldalio.Lorverio.Web.Core.Directory.Exchange.Dto;
-using Daldalio.Lorverio.Web.Core.Directory.Exchange.Dto.Properties;
-using Daldalio.Lorverio.Web.Core.Directory.Exchange.Dto.Properties.AutoReply;
-using Daldalio.Lorverio.Web.Core.Directory.Exchange.Dto.Properties.MailboxFeatures;
+using Daldalio.Adaxes.Interop.Adsi.Exchange;
+using Daldalio.Adaxes.Models.Directory.DirectoryObjectReference;
+using Daldalio.Adaxes.Models.WebApp.WebInterfaceConfiguration.Exchange;
+using Daldalio.Adaxes.Web.App.Resources;
+using Daldalio.Adaxes.Web.Core.Common.Errors;
+using Daldalio.Adaxes.Web.Core.Directory.Exchange.Dto;
+using Daldalio.Adaxes.Web.Core.Directory.Exchange.Dto.Properties;
+using Daldalio.Adaxes.Web.Core.Directory.Exchange.Dto.Properties.AutoReply;
+using Daldalio.Adaxes.Web.Core.Directory.Exchange.Dto.Properties.MailboxFeatures;
 
-namespace Daldalio.Lorverio.Web.App.Configuration.Restrictors {
+namespace Daldalio.Adaxes.Web.App.Configuration.Restrictors {
     public class ConfigurationRestrictorExchangePropertiesOperation : ConfigurationRestrictorOperation,
         IConfigurationRestrictorExchangePropertiesOperation {
 

@@ -3,23 +3,23 @@ using System.Net.Http;
 using System.Threading.Tasks;
 using System.Web.Http;
 
-using Daldalio.Lorverio.Adsi.Exceptions;
-using Daldalio.Lorverio.Models;
-using Daldalio.Lorverio.Utils;
-using Daldalio.Lorverio.Web.App.Configuration.Restrictors;
-using Daldalio.Lorverio.Web.App.Directory.Api;
-using Daldalio.Lorverio.Web.App.Directory.Operations;
-using Daldalio.Lorverio.Web.App.Directory.Search.Dto;
-using Daldalio.Lorverio.Web.Core.Common;
-using Daldalio.Lorverio.Web.Core.Common.Dto;
-using Daldalio.Lorverio.Web.Core.Common.Errors;
-using Daldalio.Lorverio.Web.Core.Controllers;
-using Daldalio.Lorverio.Web.Core.Directory;
-using Daldalio.Lorverio.Web.Core.Directory.Search;
-using Daldalio.Lorverio.Web.Core.Directory.Search.Dto;
-using Daldalio.Lorverio.Web.Core.OperationExecution;
+using Daldalio.Adaxes.Adsi.Exceptions;
+using Daldalio.Adaxes.Models;
+using Daldalio.Adaxes.Utils;
+using Daldalio.Adaxes.Web.App.Configuration.Restrictors;
+using Daldalio.Adaxes.Web.App.Directory.Api;
+using Daldalio.Adaxes.Web.App.Directory.Operations;
+using Daldalio.Adaxes.Web.App.Directory.Search.Dto;
+using Daldalio.Adaxes.Web.Core.Common;
+using Daldalio.Adaxes.Web.Core.Common.Dto;
+using Daldalio.Adaxes.Web.Core.Common.Errors;
+using Daldalio.Adaxes.Web.Core.Controllers;
+using Daldalio.Adaxes.Web.Core.Directory;
+using Daldalio.Adaxes.Web.Core.Directory.Search;
+using Daldalio.Adaxes.Web.Core.Directory.Search.Dto;
+using Daldalio.Adaxes.Web.Core.OperationExecution;
 
-namespace Daldalio.Lorverio.Web.App.Directory.Controllers
+namespace Daldalio.Adaxes.Web.App.Directory.Controllers
 {
     /// <summary>
     /// A controller that supports add and remove group members operations.

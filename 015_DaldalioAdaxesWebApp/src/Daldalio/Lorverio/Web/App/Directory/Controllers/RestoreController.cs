@@ -2,18 +2,18 @@ using System;
 using System.Threading.Tasks;
 using System.Web.Http;
 
-using Daldalio.Lorverio.Adsi.Exceptions;
-using Daldalio.Lorverio.Models;
-using Daldalio.Lorverio.Web.App.Configuration.Restrictors;
-using Daldalio.Lorverio.Web.App.Directory.Api;
-using Daldalio.Lorverio.Web.App.Directory.Operations;
-using Daldalio.Lorverio.Web.Core.Common;
-using Daldalio.Lorverio.Web.Core.Controllers;
-using Daldalio.Lorverio.Web.Core.Localization;
-using Daldalio.Lorverio.Web.Core.OperationExecution;
-using Daldalio.Lorverio.Web.Core.Utils;
+using Daldalio.Adaxes.Adsi.Exceptions;
+using Daldalio.Adaxes.Models;
+using Daldalio.Adaxes.Web.App.Configuration.Restrictors;
+using Daldalio.Adaxes.Web.App.Directory.Api;
+using Daldalio.Adaxes.Web.App.Directory.Operations;
+using Daldalio.Adaxes.Web.Core.Common;
+using Daldalio.Adaxes.Web.Core.Controllers;
+using Daldalio.Adaxes.Web.Core.Localization;
+using Daldalio.Adaxes.Web.Core.OperationExecution;
+using Daldalio.Adaxes.Web.Core.Utils;
 
-namespace Daldalio.Lorverio.Web.App.Directory.Controllers
+namespace Daldalio.Adaxes.Web.App.Directory.Controllers
 {
     /// <summary>
     /// The controller that supports deleted object restoring.

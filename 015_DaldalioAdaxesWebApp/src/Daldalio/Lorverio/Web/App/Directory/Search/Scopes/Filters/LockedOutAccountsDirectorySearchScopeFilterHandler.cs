@@ -2,17 +2,17 @@ using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.Text;
-using Daldalio.Lorverio.Adsi;
-using Daldalio.Lorverio.Ldap;
-using Daldalio.Lorverio.Utils;
-using Daldalio.Lorverio.Web.Core.Common;
-using Daldalio.Lorverio.Web.Core.Directory;
-using Daldalio.Lorverio.Web.Core.Directory.Search;
-using Daldalio.Lorverio.Web.Core.Directory.Search.Scopes;
-using Daldalio.Lorverio.Web.Core.Directory.Search.Scopes.Filters;
-using Daldalio.Lorverio.Web.Core.Utils.DI;
+using Daldalio.Adaxes.Adsi;
+using Daldalio.Adaxes.Ldap;
+using Daldalio.Adaxes.Utils;
+using Daldalio.Adaxes.Web.Core.Common;
+using Daldalio.Adaxes.Web.Core.Directory;
+using Daldalio.Adaxes.Web.Core.Directory.Search;
+using Daldalio.Adaxes.Web.Core.Directory.Search.Scopes;
+using Daldalio.Adaxes.Web.Core.Directory.Search.Scopes.Filters;
+using Daldalio.Adaxes.Web.Core.Utils.DI;
 
-namespace Daldalio.Lorverio.Web.App.Directory.Search.Scopes.Filters
+namespace Daldalio.Adaxes.Web.App.Directory.Search.Scopes.Filters
 {
 	/// <summary>
 	/// Registered as a search-scope filter handler so the container resolves it with the other

@@ -1,12 +1,12 @@
 using System;
 using System.Globalization;
-using Daldalio.Lorverio.Web.Core.Common;
-using Daldalio.Lorverio.Web.Core.Directory;
-using Daldalio.Lorverio.Web.Core.Directory.Search;
-using Daldalio.Lorverio.Web.Core.Directory.Search.Scopes;
-using Daldalio.Lorverio.Web.Core.Directory.Search.Scopes.Filters;
+using Daldalio.Adaxes.Web.Core.Common;
+using Daldalio.Adaxes.Web.Core.Directory;
+using Daldalio.Adaxes.Web.Core.Directory.Search;
+using Daldalio.Adaxes.Web.Core.Directory.Search.Scopes;
+using Daldalio.Adaxes.Web.Core.Directory.Search.Scopes.Filters;
 
-namespace Daldalio.Lorverio.Web.App.Directory.Search.Scopes.Filters
+namespace Daldalio.Adaxes.Web.App.Directory.Search.Scopes.Filters
 {
 	/// <summary>
 	/// GroupInfo null means no target group, which gives the widest filter. GroupDomainName selects
@@ -85,7 +85,7 @@ namespace Daldalio.Lorverio.Web.App.Directory.Search.Scopes.Filters
 		}
 	}
 
-	[Daldalio.Lorverio.Web.Core.Utils.DI.ServiceRegistration(typeof(IDirectorySearchScopeFilterHandler))]
+	[Daldalio.Adaxes.Web.Core.Utils.DI.ServiceRegistration(typeof(IDirectorySearchScopeFilterHandler))]
 	public class PossibleGroupMembersDirectorySearchScopeFilterHandler : GroupMembersDirectorySearchScopeFilterHandler<PossibleGroupMembersDirectorySearchScopeFilter>
 	{
 		protected override IDirectorySearchScopeFilterSetter[] CreateFilterSettersCore(

@@ -1,11 +1,11 @@
 using System;
-using Daldalio.Lorverio.Utils;
-using Daldalio.Lorverio.Web.Core.Common;
-using Daldalio.Lorverio.Web.Core.Directory.Search;
-using Daldalio.Lorverio.Web.Core.Directory.Search.Scopes;
-using Daldalio.Lorverio.Web.Core.Directory.Search.Scopes.Filters;
+using Daldalio.Adaxes.Utils;
+using Daldalio.Adaxes.Web.Core.Common;
+using Daldalio.Adaxes.Web.Core.Directory.Search;
+using Daldalio.Adaxes.Web.Core.Directory.Search.Scopes;
+using Daldalio.Adaxes.Web.Core.Directory.Search.Scopes.Filters;
 
-namespace Daldalio.Lorverio.Web.App.Directory.Search.Scopes.Filters
+namespace Daldalio.Adaxes.Web.App.Directory.Search.Scopes.Filters
 {
 	/// <summary>
 	/// DirectoryObject is the prospective member. When it is null, no object is loaded and the
