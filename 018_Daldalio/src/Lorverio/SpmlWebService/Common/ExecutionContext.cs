@@ -2,7 +2,7 @@ using System;
 using System.Net;
 using System.Threading;
 
-namespace Daldalio.Lorverio.SpmlWebService.Common
+namespace Daldalio.Adaxes.SpmlWebService.Common
 {
 	public class ExecutionContext
 	{

@@ -1,6 +1,6 @@
 using System;
 
-namespace Daldalio.Lorverio.SpmlWebService.Common
+namespace Daldalio.Adaxes.SpmlWebService.Common
 {
 	public class FatalErrorException : Exception
 	{

@@ -1,4 +1,4 @@
-namespace Daldalio.Lorverio.SpmlWebService.Common
+namespace Daldalio.Adaxes.SpmlWebService.Common
 {
 	/// <summary>
 	/// Lets ExecutionContext.Current be kept in a store other than the default per-flow storage.

@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 
-namespace Daldalio.Lorverio.SpmlWebService.Common
+namespace Daldalio.Adaxes.SpmlWebService.Common
 {
 	public class ManagedForest
 	{

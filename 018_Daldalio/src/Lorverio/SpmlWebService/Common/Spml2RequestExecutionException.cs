@@ -3,7 +3,7 @@ using System;
 using Daldalio.Spml2Library.Messages.Core;
 using Daldalio.Spml2Library.Utils;
 
-namespace Daldalio.Lorverio.SpmlWebService.Common
+namespace Daldalio.Adaxes.SpmlWebService.Common
 {
 	[Serializable]
 	public class Spml2RequestExecutionException : Spml2Exception

@@ -2,12 +2,12 @@ using System;
 using System.Security;
 using System.Runtime.InteropServices;
 
-using Daldalio.Lorverio.Adsi.Utils;
-using Daldalio.Lorverio.Interop;
+using Daldalio.Adaxes.Adsi.Utils;
+using Daldalio.Adaxes.Interop;
 
-using Adsi = Daldalio.Lorverio.Interop.Adsi;
+using Adsi = Daldalio.Adaxes.Interop.Adsi;
 
-namespace Daldalio.Lorverio.SpmlWebService.Common
+namespace Daldalio.Adaxes.SpmlWebService.Common
 {
 	[SuppressUnmanagedCodeSecurity]
 	internal static class UnsafeNativeMethods

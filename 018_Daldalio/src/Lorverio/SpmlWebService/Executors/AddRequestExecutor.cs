@@ -1,12 +1,12 @@
-namespace Daldalio.Lorverio.SpmlWebService.Executors
+namespace Daldalio.Adaxes.SpmlWebService.Executors
 {
     using System;
     using System.Collections.Generic;
     using System.Collections.ObjectModel;
     using System.Runtime.InteropServices;
-    using Lorverio.Adsi;
-    using Lorverio.Interop;
-    using Lorverio.Interop.Adsi;
+    using Adaxes.Adsi;
+    using Adaxes.Interop;
+    using Adaxes.Interop.Adsi;
     using Ldap;
     using Spml2Library.Messages.Core;
     using Spml2Library.Profiles.Dsml;
@@ -390,14 +390,14 @@ namespace Daldalio.Lorverio.SpmlWebService.Executors
         private static string GetDefaultContainerPath(string targetId)
         {
             // For DS providers individual container can be specified for target.
-            if (!ConfigurationProvider.WebServiceSection.LorverioProvider.Disabled)
+            if (!ConfigurationProvider.WebServiceSection.AdaxesProvider.Disabled)
             {
-                var lorverioProviderSection = ConfigurationProvider.WebServiceSection.LorverioProvider;
+                var adaxesProviderSection = ConfigurationProvider.WebServiceSection.AdaxesProvider;
                 // A per-target default container from configuration takes precedence over the
                 // domain's default.
-                if (lorverioProviderSection.DefaultContainerDNToTargetIdMap[targetId] != null)
+                if (adaxesProviderSection.DefaultContainerDNToTargetIdMap[targetId] != null)
                 {
-                    return lorverioProviderSection.DefaultContainerDNToTargetIdMap[targetId].Value;
+                    return adaxesProviderSection.DefaultContainerDNToTargetIdMap[targetId].Value;
                 }
 
                 // The all-domains target has no single domain to take a default container from, so

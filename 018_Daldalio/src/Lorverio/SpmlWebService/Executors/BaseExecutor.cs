@@ -1,13 +1,13 @@
-namespace Daldalio.Lorverio.SpmlWebService.Executors
+namespace Daldalio.Adaxes.SpmlWebService.Executors
 {
     using System;
     using System.Collections.Generic;
     using System.Runtime.InteropServices;
     using System.Security.Principal;
     using Ldap;
-    using Lorverio.Adsi;
-    using Lorverio.Interop;
-    using Lorverio.Interop.Adsi;
+    using Adaxes.Adsi;
+    using Adaxes.Interop;
+    using Adaxes.Interop.Adsi;
     using Spml2Library.Messages.Core;
     using Spml2Library.Profiles.Dsml;
     using Spml2Library.Profiles.Dsml.Schema;
@@ -367,14 +367,14 @@ namespace Daldalio.Lorverio.SpmlWebService.Executors
                         return false;
                     }
                 }
-                else if (!ConfigurationProvider.WebServiceSection.LorverioProvider.Disabled)
+                else if (!ConfigurationProvider.WebServiceSection.AdaxesProvider.Disabled)
                 {
                     try
                     {
                         Interop.Adsi.PersistentObjects.IAdmService service = AdmObjectFactory.GetNearestService(null);
 
                         AdsPath path = new AdsPath(
-                            "Lorverio:",
+                            "Adaxes:",
                             service.Backend.DnsHostName + ":" + service.Backend.PortNumber,
                             "RootDSE");
                         AdmObjectFactory.GetObject<IADs>(

@@ -1,7 +1,7 @@
-namespace Daldalio.Lorverio.SpmlWebService.Executors
+namespace Daldalio.Adaxes.SpmlWebService.Executors
 {
-    using Daldalio.Lorverio.SpmlWebService.Configuration;
-    using Daldalio.Lorverio.SpmlWebService.Resources;
+    using Daldalio.Adaxes.SpmlWebService.Configuration;
+    using Daldalio.Adaxes.SpmlWebService.Resources;
     using Daldalio.Spml2Library.Messages;
     using Daldalio.Spml2Library.Messages.Core;
     using Daldalio.Spml2Library.Profiles.Dsml;

@@ -1,10 +1,10 @@
-namespace Daldalio.Lorverio.SpmlWebService.Executors
+namespace Daldalio.Adaxes.SpmlWebService.Executors
 {
-    using Daldalio.Lorverio.Interop.Adsi;
-    using Daldalio.Lorverio.Interop.Adsi.Cache;
-    using Daldalio.Lorverio.SpmlWebService.Common;
-    using Daldalio.Lorverio.SpmlWebService.Configuration;
-    using Daldalio.Lorverio.SpmlWebService.Resources;
+    using Daldalio.Adaxes.Interop.Adsi;
+    using Daldalio.Adaxes.Interop.Adsi.Cache;
+    using Daldalio.Adaxes.SpmlWebService.Common;
+    using Daldalio.Adaxes.SpmlWebService.Configuration;
+    using Daldalio.Adaxes.SpmlWebService.Resources;
     using Daldalio.Spml2Library.Messages;
     using Daldalio.Spml2Library.Messages.Core;
     using Daldalio.Spml2Library.Profiles.Dsml;

@@ -1,9 +1,9 @@
-namespace Daldalio.Lorverio.SpmlWebService.Executors
+namespace Daldalio.Adaxes.SpmlWebService.Executors
 {
-    using Daldalio.Lorverio.Interop.Adsi;
-    using Daldalio.Lorverio.Interop.Adsi.PersistentObjects;
-    using Daldalio.Lorverio.SpmlWebService.Configuration;
-    using Daldalio.Lorverio.SpmlWebService.Resources;
+    using Daldalio.Adaxes.Interop.Adsi;
+    using Daldalio.Adaxes.Interop.Adsi.PersistentObjects;
+    using Daldalio.Adaxes.SpmlWebService.Configuration;
+    using Daldalio.Adaxes.SpmlWebService.Resources;
     using Daldalio.Spml2Library.Messages.Core;
     using Daldalio.Spml2Library.Messages.Password;
     using Daldalio.Spml2Library.Utils;

@@ -1,6 +1,6 @@
-namespace Daldalio.Lorverio.SpmlWebService.Executors
+namespace Daldalio.Adaxes.SpmlWebService.Executors
 {
-    using Daldalio.Lorverio.Interop.Adsi;
+    using Daldalio.Adaxes.Interop.Adsi;
     using Daldalio.Spml2Library.Messages.Core;
     using Daldalio.Spml2Library.Messages.Suspend;
     using System;

@@ -1,6 +1,6 @@
-namespace Daldalio.Lorverio.SpmlWebService.Executors
+namespace Daldalio.Adaxes.SpmlWebService.Executors
 {
-    using Daldalio.Lorverio.SpmlWebService.Resources;
+    using Daldalio.Adaxes.SpmlWebService.Resources;
     using Daldalio.Spml2Library.Messages.Core;
     using Daldalio.Spml2Library.Messages.Password;
     using Daldalio.Spml2Library.Utils;

@@ -1,4 +1,4 @@
-namespace Daldalio.Lorverio.SpmlWebService.Models
+namespace Daldalio.Adaxes.SpmlWebService.Models
 {
 	/// <summary>
 	/// The numeric values are explicit, so stored or serialized values keep their meaning.

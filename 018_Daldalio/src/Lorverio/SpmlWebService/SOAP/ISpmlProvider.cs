@@ -2,9 +2,9 @@ using System.ServiceModel;
 using System.Threading.Tasks;
 using System.Xml;
 
-using Daldalio.Lorverio.SpmlWebService.Utils;
+using Daldalio.Adaxes.SpmlWebService.Utils;
 
-namespace Daldalio.Lorverio.SpmlWebService.SOAP
+namespace Daldalio.Adaxes.SpmlWebService.SOAP
 {
 	/// <summary>
 	/// The namespace appears in the SOAP contract, so changing it breaks existing clients.

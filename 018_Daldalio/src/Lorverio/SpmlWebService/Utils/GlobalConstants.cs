@@ -1,7 +1,7 @@
-namespace Daldalio.Lorverio.SpmlWebService.Utils
+namespace Daldalio.Adaxes.SpmlWebService.Utils
 {
 	internal static class GlobalConstants
 	{
-		public const string XmlNamespaceUri = "http://daldalio.example/lorverio/spmlwebservice";
+		public const string XmlNamespaceUri = "http://daldalio.example/adaxes/spmlwebservice";
 	}
 }
