@@ -4,10 +4,10 @@ using System.Collections.ObjectModel;
 using System.ComponentModel;
 using System.Configuration;
 using System.Globalization;
-using Daldalio.Lorverio.Utils;
-using Daldalio.Lorverio.Web.Resources;
+using Daldalio.Adaxes.Utils;
+using Daldalio.Adaxes.Web.Resources;
 
-namespace Daldalio.Lorverio.Web.Configuration
+namespace Daldalio.Adaxes.Web.Configuration
 {
     /// <summary>
     /// Represents a tablular grid settings.

@@ -1,15 +1,15 @@
 using System;
 using System.Collections.Generic;
-using Daldalio.Lorverio.Adsi;
-using Daldalio.Lorverio.Interop.Adsi.PersistentObjects;
-using Daldalio.Lorverio.Ldap;
-using Daldalio.Lorverio.Web.Configuration.Home;
-using Daldalio.Lorverio.Web.Common;
-using Daldalio.Lorverio.Web.Reports;
-using Daldalio.Lorverio.Web.Resources;
-using Daldalio.Lorverio.Web.Utils;
+using Daldalio.Adaxes.Adsi;
+using Daldalio.Adaxes.Interop.Adsi.PersistentObjects;
+using Daldalio.Adaxes.Ldap;
+using Daldalio.Adaxes.Web.Configuration.Home;
+using Daldalio.Adaxes.Web.Common;
+using Daldalio.Adaxes.Web.Reports;
+using Daldalio.Adaxes.Web.Resources;
+using Daldalio.Adaxes.Web.Utils;
 
-namespace Daldalio.Lorverio.Web.Home
+namespace Daldalio.Adaxes.Web.Home
 {
 	/// <summary>
 	/// Represents the home page action "Remove Member From Group".

@@ -1,11 +1,11 @@
 using System;
-using Daldalio.Lorverio.Configuration;
-using Daldalio.Lorverio.Web.Common;
-using Daldalio.Lorverio.Web.Configuration.Home;
-using Daldalio.Lorverio.Ldap;
-using Daldalio.Lorverio.Web.Resources;
+using Daldalio.Adaxes.Configuration;
+using Daldalio.Adaxes.Web.Common;
+using Daldalio.Adaxes.Web.Configuration.Home;
+using Daldalio.Adaxes.Ldap;
+using Daldalio.Adaxes.Web.Resources;
 
-namespace Daldalio.Lorverio.Web.Home
+namespace Daldalio.Adaxes.Web.Home
 {
 	/// <summary>
 	/// Represents the "Send SMS" home page action.

@@ -1,12 +1,12 @@
 using System;
 using System.Collections.Generic;
 using System.Text;
-using Daldalio.Lorverio.Adsi;
-using Daldalio.Lorverio.Ldap;
-using Daldalio.Lorverio.Web.Configuration.Home;
-using Daldalio.Lorverio.Web.Common;
+using Daldalio.Adaxes.Adsi;
+using Daldalio.Adaxes.Ldap;
+using Daldalio.Adaxes.Web.Configuration.Home;
+using Daldalio.Adaxes.Web.Common;
 
-namespace Daldalio.Lorverio.Web.Home
+namespace Daldalio.Adaxes.Web.Home
 {
 	/// <summary>
 	/// Determines the target object selection.

@@ -1,7 +1,7 @@
 using System.Configuration;
 using System.ComponentModel;
 
-namespace Daldalio.Lorverio.Web.Configuration.Exchange
+namespace Daldalio.Adaxes.Web.Configuration.Exchange
 {
 	[Description("RecipentTypes")]
 	public enum RecipentTypes : byte

@@ -1,10 +1,10 @@
 using System;
 using System.Collections.Specialized;
 using System.Globalization;
-using Daldalio.Lorverio.Web.Common;
-using Daldalio.Lorverio.Web.Resources;
+using Daldalio.Adaxes.Web.Common;
+using Daldalio.Adaxes.Web.Resources;
 
-namespace Daldalio.Lorverio.Web.Home.Pages
+namespace Daldalio.Adaxes.Web.Home.Pages
 {
 	public class HomeActionPagePresenter : AuthenticatedUserPresenter<IHomeActionPage>, IQueryStringStateClient
 	{

@@ -1,7 +1,7 @@
 using System;
-using Daldalio.Lorverio.Web.Common;
+using Daldalio.Adaxes.Web.Common;
 
-namespace Daldalio.Lorverio.Web.Home.UserControls
+namespace Daldalio.Adaxes.Web.Home.UserControls
 {
 	public abstract class HomeActionControlPresenter<T> : AuthenticatedUserPresenter<T>
 		where T : IHomeActionControl

@@ -1,16 +1,16 @@
 using System;
 using System.Collections.Generic;
-using Daldalio.Lorverio.Adsi;
-using Daldalio.Lorverio.Web.Common;
-using Daldalio.Lorverio.Web.Common.Controls;
-using Daldalio.Lorverio.Web.Configuration.Exchange;
-using Daldalio.Lorverio.Web.ManageDirectory.Controls;
-using Daldalio.Lorverio.Web.ManageDirectory.Controls.Exchange;
-using Daldalio.Lorverio.Web.Resources;
-using Daldalio.Lorverio.Interop.Adsi;
-using Daldalio.Lorverio.Interop.Adsi.Exchange;
+using Daldalio.Adaxes.Adsi;
+using Daldalio.Adaxes.Web.Common;
+using Daldalio.Adaxes.Web.Common.Controls;
+using Daldalio.Adaxes.Web.Configuration.Exchange;
+using Daldalio.Adaxes.Web.ManageDirectory.Controls;
+using Daldalio.Adaxes.Web.ManageDirectory.Controls.Exchange;
+using Daldalio.Adaxes.Web.Resources;
+using Daldalio.Adaxes.Interop.Adsi;
+using Daldalio.Adaxes.Interop.Adsi.Exchange;
 
-namespace Daldalio.Lorverio.Web.ManageDirectory.UserControls
+namespace Daldalio.Adaxes.Web.ManageDirectory.UserControls
 {
 	/// <summary>
 	/// Shows and saves the Exchange mail settings of one recipient, section by section. Several

@@ -2,19 +2,19 @@ using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Globalization;
-using Daldalio.Lorverio.Adsi;
-using Daldalio.Lorverio.Web.Common;
-using Daldalio.Lorverio.Web.Common.Controls;
-using Daldalio.Lorverio.Web.Configuration.Exchange;
-using Daldalio.Lorverio.Web.ManageDirectory.Controls;
-using Daldalio.Lorverio.Web.ManageDirectory.Controls.Exchange;
-using Daldalio.Lorverio.Web.Resources;
-using Daldalio.Lorverio.Web.Utils;
-using Daldalio.Lorverio.Interop.Adsi;
-using Daldalio.Lorverio.Interop.Adsi.Exchange;
-using Daldalio.Lorverio.Ldap;
+using Daldalio.Adaxes.Adsi;
+using Daldalio.Adaxes.Web.Common;
+using Daldalio.Adaxes.Web.Common.Controls;
+using Daldalio.Adaxes.Web.Configuration.Exchange;
+using Daldalio.Adaxes.Web.ManageDirectory.Controls;
+using Daldalio.Adaxes.Web.ManageDirectory.Controls.Exchange;
+using Daldalio.Adaxes.Web.Resources;
+using Daldalio.Adaxes.Web.Utils;
+using Daldalio.Adaxes.Interop.Adsi;
+using Daldalio.Adaxes.Interop.Adsi.Exchange;
+using Daldalio.Adaxes.Ldap;
 
-namespace Daldalio.Lorverio.Web.ManageDirectory.UserControls
+namespace Daldalio.Adaxes.Web.ManageDirectory.UserControls
 {
 	/// <summary>
 	/// Presenter for moving the Exchange mailboxes and archives of the selected recipients to

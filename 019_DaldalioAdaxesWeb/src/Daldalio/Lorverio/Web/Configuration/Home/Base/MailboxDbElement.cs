@@ -1,6 +1,6 @@
 using System.Configuration;
 
-namespace Daldalio.Lorverio.Web.Configuration.Home.Base
+namespace Daldalio.Adaxes.Web.Configuration.Home.Base
 {
 	/// <summary>
 	/// Config element choosing the mailbox database; "select" and "id" are required attributes, so

@@ -1,4 +1,4 @@
-namespace Daldalio.Lorverio.Web.Configuration.Home.Base
+namespace Daldalio.Adaxes.Web.Configuration.Home.Base
 {
 	/// <summary>
 	/// Numeric values are fixed explicitly; Auto is 0, so an unset or default value means automatic

@@ -1,6 +1,6 @@
 using System.Configuration;
 
-namespace Daldalio.Lorverio.Web.Configuration.Home.Base
+namespace Daldalio.Adaxes.Web.Configuration.Home.Base
 {
 	/// <summary>
 	/// Adds an optional "useValue" flag to the mailbox database settings; it defaults to false when
