@@ -1,8 +1,8 @@
-using Daldalio.Lorverio.Interop.Adsi.Management.WebUI.Exchange;
-using Daldalio.Lorverio.Web.Migration.LegacyConfiguration.Exchange;
+using Daldalio.Adaxes.Interop.Adsi.Management.WebUI.Exchange;
+using Daldalio.Adaxes.Web.Migration.LegacyConfiguration.Exchange;
 using System;
 
-namespace Daldalio.Lorverio.Web.Migration.Migrators.Exchange
+namespace Daldalio.Adaxes.Web.Migration.Migrators.Exchange
 {
     /// <summary>
     ///  Maps value from Exchange properties settings element.

@@ -1,10 +1,10 @@
-using Daldalio.Lorverio.Interop.Adsi.Management.WebUI.Operations;
-using Daldalio.Lorverio.Web.Migration.LegacyConfiguration;
-using Daldalio.Lorverio.Web.Migration.LegacyConfiguration.ManageDirectory;
-using Daldalio.Lorverio.Web.Migration.LegacyHelpers;
+using Daldalio.Adaxes.Interop.Adsi.Management.WebUI.Operations;
+using Daldalio.Adaxes.Web.Migration.LegacyConfiguration;
+using Daldalio.Adaxes.Web.Migration.LegacyConfiguration.ManageDirectory;
+using Daldalio.Adaxes.Web.Migration.LegacyHelpers;
 using System;
 
-namespace Daldalio.Lorverio.Web.Migration.Migrators.Operations
+namespace Daldalio.Adaxes.Web.Migration.Migrators.Operations
 {
 	/// <summary>
 	/// Migrates the add-members operation, including which object kinds the member picker searches

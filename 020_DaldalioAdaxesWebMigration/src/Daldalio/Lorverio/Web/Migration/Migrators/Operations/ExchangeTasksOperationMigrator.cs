@@ -1,11 +1,11 @@
-using Daldalio.Lorverio.Interop.Adsi.Management.WebUI.Exchange;
-using Daldalio.Lorverio.Interop.Adsi.Management.WebUI.Operations;
-using Daldalio.Lorverio.Web.Migration.LegacyConfiguration;
-using Daldalio.Lorverio.Web.Migration.LegacyConfiguration.Exchange;
-using Daldalio.Lorverio.Web.Migration.Migrators.Exchange;
+using Daldalio.Adaxes.Interop.Adsi.Management.WebUI.Exchange;
+using Daldalio.Adaxes.Interop.Adsi.Management.WebUI.Operations;
+using Daldalio.Adaxes.Web.Migration.LegacyConfiguration;
+using Daldalio.Adaxes.Web.Migration.LegacyConfiguration.Exchange;
+using Daldalio.Adaxes.Web.Migration.Migrators.Exchange;
 using System;
 
-namespace Daldalio.Lorverio.Web.Migration.Migrators.Operations
+namespace Daldalio.Adaxes.Web.Migration.Migrators.Operations
 {
 	/// <summary>
 	/// Migrates the Exchange tasks operation: the base class sets shared visibility first, then

@@ -1,14 +1,14 @@
-using Daldalio.Lorverio.Interop.Adsi.Management.WebUI.Base;
-using Daldalio.Lorverio.Interop.Adsi.Management.WebUI.Operations;
-using Daldalio.Lorverio.Management.WebUI.Operations;
-using Daldalio.Lorverio.Web.Migration.LegacyConfiguration;
-using Daldalio.Lorverio.Web.Migration.LegacyConfiguration.ManageDirectory;
-using Daldalio.Lorverio.Web.Migration.LegacyHelpers;
+using Daldalio.Adaxes.Interop.Adsi.Management.WebUI.Base;
+using Daldalio.Adaxes.Interop.Adsi.Management.WebUI.Operations;
+using Daldalio.Adaxes.Management.WebUI.Operations;
+using Daldalio.Adaxes.Web.Migration.LegacyConfiguration;
+using Daldalio.Adaxes.Web.Migration.LegacyConfiguration.ManageDirectory;
+using Daldalio.Adaxes.Web.Migration.LegacyHelpers;
 using System;
 using System.Collections.Generic;
 using System.Linq;
 
-namespace Daldalio.Lorverio.Web.Migration.Migrators.Operations
+namespace Daldalio.Adaxes.Web.Migration.Migrators.Operations
 {
 	/// <summary>
 	/// Base migrator for one named operation: finds it in the legacy grid view and object view

@@ -1,9 +1,9 @@
-using Daldalio.Lorverio.Interop.Adsi.Management.WebUI.Operations;
-using Daldalio.Lorverio.Web.Migration.LegacyConfiguration;
-using Daldalio.Lorverio.Web.Migration.LegacyConfiguration.ResetPassword;
+using Daldalio.Adaxes.Interop.Adsi.Management.WebUI.Operations;
+using Daldalio.Adaxes.Web.Migration.LegacyConfiguration;
+using Daldalio.Adaxes.Web.Migration.LegacyConfiguration.ResetPassword;
 using System;
 
-namespace Daldalio.Lorverio.Web.Migration.Migrators.Operations
+namespace Daldalio.Adaxes.Web.Migration.Migrators.Operations
 {
 	/// <summary>
 	/// Migrates the reset password operation: its parameters come from the grid view only, its
