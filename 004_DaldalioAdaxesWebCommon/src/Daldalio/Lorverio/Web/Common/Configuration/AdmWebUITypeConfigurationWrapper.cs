@@ -1,15 +1,15 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Daldalio.Lorverio.Interop.Adsi.Management.WebUI;
-using Daldalio.Lorverio.Interop.Adsi.Management.WebUI.Exchange;
-using Daldalio.Lorverio.Interop.Adsi.Management.WebUI.Operations;
-using Daldalio.Lorverio.Web.Common.Configuration.Base;
-using Daldalio.Lorverio.Web.Common.Configuration.Exchange;
-using Daldalio.Lorverio.Web.Common.Configuration.Operations;
-using Daldalio.Lorverio.Web.Common.Directory;
+using Daldalio.Adaxes.Interop.Adsi.Management.WebUI;
+using Daldalio.Adaxes.Interop.Adsi.Management.WebUI.Exchange;
+using Daldalio.Adaxes.Interop.Adsi.Management.WebUI.Operations;
+using Daldalio.Adaxes.Web.Common.Configuration.Base;
+using Daldalio.Adaxes.Web.Common.Configuration.Exchange;
+using Daldalio.Adaxes.Web.Common.Configuration.Operations;
+using Daldalio.Adaxes.Web.Common.Directory;
 
-namespace Daldalio.Lorverio.Web.Common.Configuration
+namespace Daldalio.Adaxes.Web.Common.Configuration
 {
     public partial class AdmWebUITypeConfigurationWrapper : AdmWebUIConfigurationWrapper, IAdmWebUITypeConfigurationWrapper
     {

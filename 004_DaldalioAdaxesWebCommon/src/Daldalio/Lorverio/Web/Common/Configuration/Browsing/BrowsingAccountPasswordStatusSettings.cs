@@ -1,6 +1,6 @@
-using Daldalio.Lorverio.Interop.Adsi.Management.WebUI.Browsing;
+using Daldalio.Adaxes.Interop.Adsi.Management.WebUI.Browsing;
 
-namespace Daldalio.Lorverio.Web.Common.Configuration.Browsing
+namespace Daldalio.Adaxes.Web.Common.Configuration.Browsing
 {
 	/// <summary>
 	/// Represents WebUI settings for account and password status display.

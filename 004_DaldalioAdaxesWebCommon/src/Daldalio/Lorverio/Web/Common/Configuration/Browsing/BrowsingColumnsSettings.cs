@@ -2,7 +2,7 @@ using Newtonsoft.Json;
 
 using System.Collections.Generic;
 
-namespace Daldalio.Lorverio.Web.Common.Configuration.Browsing
+namespace Daldalio.Adaxes.Web.Common.Configuration.Browsing
 {
 	/// <summary>
 	/// Provides settings of list view columns for all components.

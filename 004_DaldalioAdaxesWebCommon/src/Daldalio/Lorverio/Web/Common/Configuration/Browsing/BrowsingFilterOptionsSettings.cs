@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 
-namespace Daldalio.Lorverio.Web.Common.Configuration.Browsing
+namespace Daldalio.Adaxes.Web.Common.Configuration.Browsing
 {
 	/// <summary>
 	/// Provides WebUI filter options settings.
