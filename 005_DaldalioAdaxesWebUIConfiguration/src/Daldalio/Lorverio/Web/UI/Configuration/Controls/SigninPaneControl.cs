@@ -2,20 +2,20 @@
 
 using System;
 using System.Windows.Forms;
-using Daldalio.Lorverio.Web.UI.Configuration.Forms;
-using Daldalio.Lorverio.Web.UI.Configuration.Forms.Dialogs;
-using Daldalio.Lorverio.Web.UI.Configuration.Forms.Dialogs.BruteForceProtection;
-using Daldalio.Lorverio.Web.UI.Configuration.Resources;
-using Daldalio.Lorverio.Web.UI.Configuration.Settings;
-using Daldalio.Lorverio.Web.UI.Configuration.Utils;
+using Daldalio.Adaxes.Web.UI.Configuration.Forms;
+using Daldalio.Adaxes.Web.UI.Configuration.Forms.Dialogs;
+using Daldalio.Adaxes.Web.UI.Configuration.Forms.Dialogs.BruteForceProtection;
+using Daldalio.Adaxes.Web.UI.Configuration.Resources;
+using Daldalio.Adaxes.Web.UI.Configuration.Settings;
+using Daldalio.Adaxes.Web.UI.Configuration.Utils;
 using System.IO;
 using System.Globalization;
-using Daldalio.Lorverio.Interop.Adsi.Schema;
+using Daldalio.Adaxes.Interop.Adsi.Schema;
 using System.Drawing;
 
 #endregion
 
-namespace Daldalio.Lorverio.Web.UI.Configuration.Controls
+namespace Daldalio.Adaxes.Web.UI.Configuration.Controls
 {
 	/// <summary>
 	/// SigninPaneControl implementation.

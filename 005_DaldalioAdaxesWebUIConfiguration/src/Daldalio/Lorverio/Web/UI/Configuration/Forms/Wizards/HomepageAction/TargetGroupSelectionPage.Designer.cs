@@ -1,4 +1,4 @@
-namespace Daldalio.Lorverio.Web.UI.Configuration.Forms.Wizards.HomepageAction
+namespace Daldalio.Adaxes.Web.UI.Configuration.Forms.Wizards.HomepageAction
 {
 	partial class TargetGroupSelectionPage
 	{
@@ -33,16 +33,16 @@ namespace Daldalio.Lorverio.Web.UI.Configuration.Forms.Wizards.HomepageAction
         this.controlPanel = new System.Windows.Forms.Panel();
         this.alwaysModifySpecificGroupRadioButton = new System.Windows.Forms.RadioButton();
         this.alwaysModifySpecificGroupLabel = new System.Windows.Forms.Label();
-        this.alwaysModifySpecificGroupExampleLink = new Daldalio.Lorverio.Web.UI.Configuration.Controls.ViewExamplesLinkButton();
-        this.alwaysModifySpecificGroupTextBox = new Daldalio.Lorverio.Web.UI.Configuration.Controls.TextBoxWithDnValueRef();
+        this.alwaysModifySpecificGroupExampleLink = new Daldalio.Adaxes.Web.UI.Configuration.Controls.ViewExamplesLinkButton();
+        this.alwaysModifySpecificGroupTextBox = new Daldalio.Adaxes.Web.UI.Configuration.Controls.TextBoxWithDnValueRef();
         this.allowUsersSelectingGroupsGroupBox = new System.Windows.Forms.GroupBox();
         this.allowUsersSelectingGroupsRadioButton = new System.Windows.Forms.RadioButton();
         this.allowMultipeSelectionCheckBox = new System.Windows.Forms.CheckBox();
         this.allowMultipeSelectionLabel = new System.Windows.Forms.Label();
         this.allowSelectingLocatedUnderOnlyCheckBox = new System.Windows.Forms.CheckBox();
         this.allowSelectingLocatedUnderOnlyLabel = new System.Windows.Forms.Label();
-        this.allowSelectingLocatedUnderOnlyTextBox = new Daldalio.Lorverio.Web.UI.Configuration.Controls.TextBoxWithDnValueRef();
-        this.allowSelectingLocatedUnderOnlyExampleLink = new Daldalio.Lorverio.Web.UI.Configuration.Controls.ViewExamplesLinkButton();
+        this.allowSelectingLocatedUnderOnlyTextBox = new Daldalio.Adaxes.Web.UI.Configuration.Controls.TextBoxWithDnValueRef();
+        this.allowSelectingLocatedUnderOnlyExampleLink = new Daldalio.Adaxes.Web.UI.Configuration.Controls.ViewExamplesLinkButton();
         this.allowSelectingOnlySpecificTypesCheckBox = new System.Windows.Forms.CheckBox();
         this.allowSelectingOnlySpecificTypesLabel = new System.Windows.Forms.Label();
         this.localGroupCheckBox = new System.Windows.Forms.CheckBox();
@@ -52,8 +52,8 @@ namespace Daldalio.Lorverio.Web.UI.Configuration.Forms.Wizards.HomepageAction
         this.distributionGroupCheckBox = new System.Windows.Forms.CheckBox();
         this.allowSelectingGroupsMatchingFilterCheckBox = new System.Windows.Forms.CheckBox();
         this.allowSelectingGroupsMatchingFilterLabel = new System.Windows.Forms.Label();
-        this.allowSelectingGroupsMatchingFilterTextBox = new Daldalio.Lorverio.Web.UI.Configuration.Controls.TextBoxWithValueRef();
-        this.ldapFilterExampleLink = new Daldalio.Lorverio.Web.UI.Configuration.Controls.ViewExamplesLinkButton();
+        this.allowSelectingGroupsMatchingFilterTextBox = new Daldalio.Adaxes.Web.UI.Configuration.Controls.TextBoxWithValueRef();
+        this.ldapFilterExampleLink = new Daldalio.Adaxes.Web.UI.Configuration.Controls.ViewExamplesLinkButton();
         this.allowPendingDisplayCheckBox = new System.Windows.Forms.CheckBox();
         this.allowPendingDisplayLabel = new System.Windows.Forms.Label();
         // 
@@ -153,7 +153,7 @@ namespace Daldalio.Lorverio.Web.UI.Configuration.Forms.Wizards.HomepageAction
         // 
         // allowMultipeSelectionLabel
         // 
-        this.allowMultipeSelectionLabel.ForeColor = Daldalio.Lorverio.WinForms.Common.Utils.ColorUtils.FadedWindowTextColor;
+        this.allowMultipeSelectionLabel.ForeColor = Daldalio.Adaxes.WinForms.Common.Utils.ColorUtils.FadedWindowTextColor;
         this.allowMultipeSelectionLabel.Location = new System.Drawing.Point(42, 43);
         this.allowMultipeSelectionLabel.Name = "allowMultipeSelectionLabel";
         this.allowMultipeSelectionLabel.Size = new System.Drawing.Size(500, 28);
@@ -222,7 +222,7 @@ namespace Daldalio.Lorverio.Web.UI.Configuration.Forms.Wizards.HomepageAction
         this.localGroupCheckBox.Name = "localGroupCheckBox";
         this.localGroupCheckBox.Size = new System.Drawing.Size(226, 17);
         this.localGroupCheckBox.TabIndex = 12;
-        this.localGroupCheckBox.Text = Daldalio.Lorverio.Web.UI.Configuration.Resources.Strings.DomainLocalGroup;
+        this.localGroupCheckBox.Text = Daldalio.Adaxes.Web.UI.Configuration.Resources.Strings.DomainLocalGroup;
         this.localGroupCheckBox.UseVisualStyleBackColor = true;
         // 
         // globalGroupCheckBox
@@ -232,7 +232,7 @@ namespace Daldalio.Lorverio.Web.UI.Configuration.Forms.Wizards.HomepageAction
         this.globalGroupCheckBox.Name = "globalGroupCheckBox";
         this.globalGroupCheckBox.Size = new System.Drawing.Size(226, 17);
         this.globalGroupCheckBox.TabIndex = 12;
-        this.globalGroupCheckBox.Text = Daldalio.Lorverio.Web.UI.Configuration.Resources.Strings.GlobalGroup;
+        this.globalGroupCheckBox.Text = Daldalio.Adaxes.Web.UI.Configuration.Resources.Strings.GlobalGroup;
         this.globalGroupCheckBox.UseVisualStyleBackColor = true;
         // 
         // universalGroupCheckBox
@@ -242,7 +242,7 @@ namespace Daldalio.Lorverio.Web.UI.Configuration.Forms.Wizards.HomepageAction
         this.universalGroupCheckBox.Name = "universalGroupCheckBox";
         this.universalGroupCheckBox.Size = new System.Drawing.Size(226, 17);
         this.universalGroupCheckBox.TabIndex = 12;
-        this.universalGroupCheckBox.Text = Daldalio.Lorverio.Web.UI.Configuration.Resources.Strings.UniversalGroup;
+        this.universalGroupCheckBox.Text = Daldalio.Adaxes.Web.UI.Configuration.Resources.Strings.UniversalGroup;
         this.universalGroupCheckBox.UseVisualStyleBackColor = true;
         // 
         // securityGroupCheckBox
@@ -252,7 +252,7 @@ namespace Daldalio.Lorverio.Web.UI.Configuration.Forms.Wizards.HomepageAction
         this.securityGroupCheckBox.Name = "securityGroupCheckBox";
         this.securityGroupCheckBox.Size = new System.Drawing.Size(226, 17);
         this.securityGroupCheckBox.TabIndex = 12;
-        this.securityGroupCheckBox.Text = Daldalio.Lorverio.Web.UI.Configuration.Resources.Strings.SecurityGroup;
+        this.securityGroupCheckBox.Text = Daldalio.Adaxes.Web.UI.Configuration.Resources.Strings.SecurityGroup;
         this.securityGroupCheckBox.UseVisualStyleBackColor = true;
         // 
         // distributionGroupCheckBox
@@ -262,7 +262,7 @@ namespace Daldalio.Lorverio.Web.UI.Configuration.Forms.Wizards.HomepageAction
         this.distributionGroupCheckBox.Name = "distributionGroupCheckBox";
         this.distributionGroupCheckBox.Size = new System.Drawing.Size(226, 17);
         this.distributionGroupCheckBox.TabIndex = 12;
-        this.distributionGroupCheckBox.Text = Daldalio.Lorverio.Web.UI.Configuration.Resources.Strings.DistributionGroup;
+        this.distributionGroupCheckBox.Text = Daldalio.Adaxes.Web.UI.Configuration.Resources.Strings.DistributionGroup;
         this.distributionGroupCheckBox.UseVisualStyleBackColor = true;
         // 
         // allowSelectingGroupsMatchingFilterCheckBox
@@ -314,7 +314,7 @@ namespace Daldalio.Lorverio.Web.UI.Configuration.Forms.Wizards.HomepageAction
         // 
         // allowPendingDisplayLabel
         // 
-        this.allowPendingDisplayLabel.ForeColor = Daldalio.Lorverio.WinForms.Common.Utils.ColorUtils.FadedWindowTextColor;
+        this.allowPendingDisplayLabel.ForeColor = Daldalio.Adaxes.WinForms.Common.Utils.ColorUtils.FadedWindowTextColor;
         this.allowPendingDisplayLabel.Location = ((System.Drawing.Point)(resources.GetObject("allowPendingDisplayLabel.Location")));
         this.allowPendingDisplayLabel.Name = "allowPendingDisplayLabel";
         this.allowPendingDisplayLabel.AutoSize = false;

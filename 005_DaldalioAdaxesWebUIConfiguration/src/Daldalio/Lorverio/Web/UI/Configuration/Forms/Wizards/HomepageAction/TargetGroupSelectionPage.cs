@@ -1,14 +1,14 @@
 using System;
-using Daldalio.Lorverio.Web.Search;
-using Daldalio.Lorverio.Web.UI.Configuration.Forms.Dialogs.SearchDn;
-using Daldalio.Lorverio.Web.UI.Configuration.Utils;
-using Daldalio.Lorverio.Web.UI.Configuration.Utils.Extensions;
-using Daldalio.Lorverio.WinForms.Common.Utils;
-using Daldalio.Lorverio.WinForms.Common.Wizard;
-using Strings = Daldalio.Lorverio.Web.UI.Configuration.Resources.Strings;
-using SearchDnConfig = Daldalio.Lorverio.Web.UI.Configuration.Forms.Dialogs.SearchDn.Config;
+using Daldalio.Adaxes.Web.Search;
+using Daldalio.Adaxes.Web.UI.Configuration.Forms.Dialogs.SearchDn;
+using Daldalio.Adaxes.Web.UI.Configuration.Utils;
+using Daldalio.Adaxes.Web.UI.Configuration.Utils.Extensions;
+using Daldalio.Adaxes.WinForms.Common.Utils;
+using Daldalio.Adaxes.WinForms.Common.Wizard;
+using Strings = Daldalio.Adaxes.Web.UI.Configuration.Resources.Strings;
+using SearchDnConfig = Daldalio.Adaxes.Web.UI.Configuration.Forms.Dialogs.SearchDn.Config;
 
-namespace Daldalio.Lorverio.Web.UI.Configuration.Forms.Wizards.HomepageAction
+namespace Daldalio.Adaxes.Web.UI.Configuration.Forms.Wizards.HomepageAction
 {
     internal partial class TargetGroupSelectionPage : WizardPageBase
 	{
