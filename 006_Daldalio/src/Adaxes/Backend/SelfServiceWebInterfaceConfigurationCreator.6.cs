@@ -12,7 +12,7 @@ namespace Daldalio.Adaxes.Backend
     /// Self-service portal defaults. Each override narrows what the built-in configuration offers;
     /// anything not overridden here keeps the base behaviour.
     /// </summary>
-    internal class SelfServiceWebInterfaceConfigurationCreator : BuiltinWebInterfaceConfigurationCreator
+    internal partial class SelfServiceWebInterfaceConfigurationCreator : BuiltinWebInterfaceConfigurationCreator
     {
         /// <summary>
         /// A default-constructed DTO is used for users and contacts, whatever the recipient type.

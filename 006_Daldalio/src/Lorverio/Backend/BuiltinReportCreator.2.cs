@@ -1,20 +1,20 @@
 using System;
 using System.Collections.Generic;
 using System.Globalization;
-using Daldalio.Lorverio.Adsi;
-using Daldalio.Lorverio.Adsi.Resources;
-using Daldalio.Lorverio.ApprovalRequests;
-using Daldalio.Lorverio.Directory.Criteria;
-using Daldalio.Lorverio.Interop.Adsi;
-using Daldalio.Lorverio.Interop.Adsi.ApprovalRequests;
-using Daldalio.Lorverio.Interop.Adsi.Criteria;
-using Daldalio.Lorverio.Interop.Adsi.Parameters;
-using Daldalio.Lorverio.Interop.Adsi.Reports;
-using Daldalio.Lorverio.Parameters;
-using Daldalio.Lorverio.Reports;
+using Daldalio.Adaxes.Adsi;
+using Daldalio.Adaxes.Adsi.Resources;
+using Daldalio.Adaxes.ApprovalRequests;
+using Daldalio.Adaxes.Directory.Criteria;
+using Daldalio.Adaxes.Interop.Adsi;
+using Daldalio.Adaxes.Interop.Adsi.ApprovalRequests;
+using Daldalio.Adaxes.Interop.Adsi.Criteria;
+using Daldalio.Adaxes.Interop.Adsi.Parameters;
+using Daldalio.Adaxes.Interop.Adsi.Reports;
+using Daldalio.Adaxes.Parameters;
+using Daldalio.Adaxes.Reports;
 using Daldalio.Framework.Base;
 
-namespace Daldalio.Lorverio.Backend
+namespace Daldalio.Adaxes.Backend
 {
 	#region Implementation of AddParameter
 
@@ -418,7 +418,7 @@ namespace Daldalio.Lorverio.Backend
 				parameter.Separator = string.Empty;
 
 				parameter.SelectObjectParameters.SetCriteria(
-					new Daldalio.Lorverio.Directory.Criteria.Criteria().AddType(
+					new Daldalio.Adaxes.Directory.Criteria.Criteria().AddType(
 						"user", null));
 				parameter.SelectObjectParameters.AllowMultipleSelection = false;
 

@@ -1,10 +1,10 @@
 using System;
 using System.Globalization;
 
-using Daldalio.Lorverio.Interop.Adsi.Reports;
-using Daldalio.Lorverio.Adsi.Resources;
+using Daldalio.Adaxes.Interop.Adsi.Reports;
+using Daldalio.Adaxes.Adsi.Resources;
 
-namespace Daldalio.Lorverio.Backend
+namespace Daldalio.Adaxes.Backend
 {
 #pragma warning disable PS0005
 #pragma warning disable PS0002

@@ -1,11 +1,11 @@
 using System;
 
-using BackendTaskBuilder = Daldalio.Lorverio.Backend.BackendTask.Builder;
-using Daldalio.Lorverio.Adsi;
-using Daldalio.Lorverio.Interop.Adsi;
+using BackendTaskBuilder = Daldalio.Adaxes.Backend.BackendTask.Builder;
+using Daldalio.Adaxes.Adsi;
+using Daldalio.Adaxes.Interop.Adsi;
 
 
-namespace Daldalio.Lorverio.Backend
+namespace Daldalio.Adaxes.Backend
 {
     #region Reports
 
@@ -13,7 +13,7 @@ namespace Daldalio.Lorverio.Backend
     /// Subclasses supply the container name, description and optional base creator that decide
     /// where the report is placed.
     /// </summary>
-    internal abstract class BuiltinReportCreator : BuiltinConfigObjectCreator
+    internal abstract partial class BuiltinReportCreator : BuiltinConfigObjectCreator
     {
         public override void InitializeBuiltinObject(Guid configObjectGuid)
         {

@@ -1,9 +1,9 @@
 using System.Linq;
 
-using Daldalio.Lorverio.Models.WebApp.WebInterfaceConfiguration.Common;
-using Daldalio.Lorverio.Models.WebApp.WebInterfaceConfiguration.FormsAndViews;
+using Daldalio.Adaxes.Models.WebApp.WebInterfaceConfiguration.Common;
+using Daldalio.Adaxes.Models.WebApp.WebInterfaceConfiguration.FormsAndViews;
 
-namespace Daldalio.Lorverio.Backend
+namespace Daldalio.Adaxes.Backend
 {
     internal abstract partial class BuiltinWebInterfaceConfigurationCreator : BuiltinWebInterfaceConfigurationCreatorBase
     {

@@ -1,11 +1,11 @@
 using System.Collections.Generic;
 using System.Linq;
-using Daldalio.Lorverio.Interop.Adsi;
-using Daldalio.Lorverio.Models.WebApp.WebInterfaceConfiguration.Common;
-using Daldalio.Lorverio.Models.WebApp.WebInterfaceConfiguration.Exchange;
-using Daldalio.Lorverio.Models.WebApp.WebInterfaceConfiguration.FormsAndViews;
+using Daldalio.Adaxes.Interop.Adsi;
+using Daldalio.Adaxes.Models.WebApp.WebInterfaceConfiguration.Common;
+using Daldalio.Adaxes.Models.WebApp.WebInterfaceConfiguration.Exchange;
+using Daldalio.Adaxes.Models.WebApp.WebInterfaceConfiguration.FormsAndViews;
 
-namespace Daldalio.Lorverio.Backend
+namespace Daldalio.Adaxes.Backend
 {
     internal abstract partial class BuiltinWebInterfaceConfigurationCreator
     {

@@ -1,11 +1,11 @@
 using System.Linq;
 using System.Collections.Generic;
-using Daldalio.Lorverio.Models.WebApp.WebInterfaceConfiguration.Exchange;
-using Daldalio.Lorverio.Models.WebApp.WebInterfaceConfiguration.Common;
-using Daldalio.Lorverio.Models.WebApp.WebInterfaceConfiguration.Microsoft365;
-using Daldalio.Lorverio.Models.WebApp.WebInterfaceConfiguration.FormsAndViews;
+using Daldalio.Adaxes.Models.WebApp.WebInterfaceConfiguration.Exchange;
+using Daldalio.Adaxes.Models.WebApp.WebInterfaceConfiguration.Common;
+using Daldalio.Adaxes.Models.WebApp.WebInterfaceConfiguration.Microsoft365;
+using Daldalio.Adaxes.Models.WebApp.WebInterfaceConfiguration.FormsAndViews;
 
-namespace Daldalio.Lorverio.Backend
+namespace Daldalio.Adaxes.Backend
 {
     abstract partial class BuiltinWebInterfaceConfigurationCreator
         : BuiltinWebInterfaceConfigurationCreatorBase

@@ -1,18 +1,18 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Daldalio.Lorverio.Directory.Criteria;
-using Daldalio.Lorverio.Ldap;
-using Daldalio.Lorverio.Models.Common;
-using Daldalio.Lorverio.Models.WebApp.WebInterfaceConfiguration.Browsing;
-using Daldalio.Lorverio.Models.WebApp.WebInterfaceConfiguration.Common;
-using Daldalio.Lorverio.Models.WebApp.WebInterfaceConfiguration.HomePage;
-using Daldalio.Lorverio.Models.WebApp.WebInterfaceConfiguration.TopLevelElements;
+using Daldalio.Adaxes.Directory.Criteria;
+using Daldalio.Adaxes.Ldap;
+using Daldalio.Adaxes.Models.Common;
+using Daldalio.Adaxes.Models.WebApp.WebInterfaceConfiguration.Browsing;
+using Daldalio.Adaxes.Models.WebApp.WebInterfaceConfiguration.Common;
+using Daldalio.Adaxes.Models.WebApp.WebInterfaceConfiguration.HomePage;
+using Daldalio.Adaxes.Models.WebApp.WebInterfaceConfiguration.TopLevelElements;
 
-namespace Daldalio.Lorverio.Backend
+namespace Daldalio.Adaxes.Backend
 {
     // Feature - dafault web config -in - self-service
-    internal class SelfServiceWebInterfaceConfigurationCreator : BuiltinWebInterfaceConfigurationCreator
+    internal partial class SelfServiceWebInterfaceConfigurationCreator : BuiltinWebInterfaceConfigurationCreator
     {
         /// <summary>
         /// Each pane gets a fresh, empty ColumnsCustomizationDto, so no pane overrides the grid
@@ -240,7 +240,7 @@ namespace Daldalio.Lorverio.Backend
                 "adm-VirtualColumnVisibility",
                 "adm-VirtualColumnGuest"
             }
-            .Concat(AttributeNames.LorverioCustomAttributes).ToArray();
+            .Concat(AttributeNames.AdaxesCustomAttributes).ToArray();
         }
 
         protected override ColumnsDto CreateComponentColumnSettings(GridViewComponent component)

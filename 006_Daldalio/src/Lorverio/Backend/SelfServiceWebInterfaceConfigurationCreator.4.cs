@@ -1,16 +1,16 @@
 using System.Text.Json;
-using Daldalio.Lorverio.DirectoryServices.PropertySyntax;
-using Daldalio.Lorverio.MetadirectoryServices;
-using Daldalio.Lorverio.Models.Common.Metadirectory;
-using Daldalio.Lorverio.Models.WebApp.WebInterfaceConfiguration;
-using Daldalio.Lorverio.Models.WebApp.WebInterfaceConfiguration.Common;
-using Daldalio.Lorverio.Models.WebApp.WebInterfaceConfiguration.Exchange;
-using Daldalio.Lorverio.Models.WebApp.WebInterfaceConfiguration.FormsAndViews;
-using Daldalio.Lorverio.Remoting;
+using Daldalio.Adaxes.DirectoryServices.PropertySyntax;
+using Daldalio.Adaxes.MetadirectoryServices;
+using Daldalio.Adaxes.Models.Common.Metadirectory;
+using Daldalio.Adaxes.Models.WebApp.WebInterfaceConfiguration;
+using Daldalio.Adaxes.Models.WebApp.WebInterfaceConfiguration.Common;
+using Daldalio.Adaxes.Models.WebApp.WebInterfaceConfiguration.Exchange;
+using Daldalio.Adaxes.Models.WebApp.WebInterfaceConfiguration.FormsAndViews;
+using Daldalio.Adaxes.Remoting;
 
 #pragma warning disable CS0618
 
-namespace Daldalio.Lorverio.Backend;
+namespace Daldalio.Adaxes.Backend;
 
 internal partial class SelfServiceWebInterfaceConfigurationCreator
     : BuiltinWebInterfaceConfigurationCreator

@@ -1,21 +1,21 @@
 using System;
-using Daldalio.Lorverio.Directory.Criteria;
-using Daldalio.Lorverio.Models.Directory.Criteria;
-using Daldalio.Lorverio.Models.WebApp.WebInterfaceConfiguration.Actions;
-using Daldalio.Lorverio.Models.WebApp.WebInterfaceConfiguration.Actions.CustomizeOperation;
-using Daldalio.Lorverio.Models.WebApp.WebInterfaceConfiguration.Actions.Utils;
-using Daldalio.Lorverio.Models.WebApp.WebInterfaceConfiguration.Common;
-using Daldalio.Lorverio.Models.WebApp.WebInterfaceConfiguration.FormsAndViews;
-using Daldalio.Lorverio.Models.WebApp.WebInterfaceConfiguration.TopLevelElements;
-using Daldalio.Lorverio.Management;
+using Daldalio.Adaxes.Directory.Criteria;
+using Daldalio.Adaxes.Models.Directory.Criteria;
+using Daldalio.Adaxes.Models.WebApp.WebInterfaceConfiguration.Actions;
+using Daldalio.Adaxes.Models.WebApp.WebInterfaceConfiguration.Actions.CustomizeOperation;
+using Daldalio.Adaxes.Models.WebApp.WebInterfaceConfiguration.Actions.Utils;
+using Daldalio.Adaxes.Models.WebApp.WebInterfaceConfiguration.Common;
+using Daldalio.Adaxes.Models.WebApp.WebInterfaceConfiguration.FormsAndViews;
+using Daldalio.Adaxes.Models.WebApp.WebInterfaceConfiguration.TopLevelElements;
+using Daldalio.Adaxes.Management;
 
-namespace Daldalio.Lorverio.Backend {
+namespace Daldalio.Adaxes.Backend {
 	/// <summary>
 	/// Creates special built-in Web Interface configuration
 	/// that is used for My Account pages
 	/// </summary>
 
-	internal class SelfServiceWebInterfaceConfigurationCreator : BuiltinWebInterfaceConfigurationCreator {
+	internal partial class SelfServiceWebInterfaceConfigurationCreator : BuiltinWebInterfaceConfigurationCreator {
 		/// <summary>
 		/// Gets name of the configuration
 		/// </summary>

@@ -1,8 +1,8 @@
 using System;
 using System.Net;
-using Daldalio.Adaxes.Adsi.Exchange.Configuration;
+using Daldalio.Lorverio.Adsi.Exchange.Configuration;
 
-namespace Daldalio.Adaxes.Adsi.Exchange
+namespace Daldalio.Lorverio.Adsi.Exchange
 {
 	/// <summary>
 	/// Defines a provider which handles specifics of identifying objects

@@ -6,17 +6,17 @@ using System.Text;
 using System.Xml;
 using System.Xml.Schema;
 using System.Xml.Serialization;
-using Daldalio.Lorverio.Adsi;
-using Daldalio.Lorverio.Interop.Adsi;
-using Daldalio.Lorverio.Directory.Serialization;
-using Daldalio.Lorverio.Interop.Adsi.Exchange;
-using Daldalio.Lorverio.Models.DisplayData;
-using Daldalio.Lorverio.Utils;
-using Daldalio.Lorverio.Adsi.Utils;
-using Daldalio.Lorverio.CommandPipeline.Actions.DisplayData;
-using Daldalio.Lorverio.Resources;
+using Daldalio.Adaxes.Adsi;
+using Daldalio.Adaxes.Interop.Adsi;
+using Daldalio.Adaxes.Directory.Serialization;
+using Daldalio.Adaxes.Interop.Adsi.Exchange;
+using Daldalio.Adaxes.Models.DisplayData;
+using Daldalio.Adaxes.Utils;
+using Daldalio.Adaxes.Adsi.Utils;
+using Daldalio.Adaxes.CommandPipeline.Actions.DisplayData;
+using Daldalio.Adaxes.Resources;
 
-namespace Daldalio.Lorverio.CommandPipeline.Actions
+namespace Daldalio.Adaxes.CommandPipeline.Actions
 {
     /// <summary>
     /// Represents an action that moves an Exchange mailbox.
@@ -166,7 +166,7 @@ namespace Daldalio.Lorverio.CommandPipeline.Actions
         /// </summary>
         protected override XmlQualifiedName XsdTypeQualifiedName
         {
-            get { return new XmlQualifiedName(xsdTypeName, "http://daldalio.example/lorverio"); }
+            get { return new XmlQualifiedName(xsdTypeName, "http://daldalio.example/adaxes"); }
         }
 
         /// <summary>
@@ -245,9 +245,9 @@ namespace Daldalio.Lorverio.CommandPipeline.Actions
             {
                 throw new ArgumentNullException("schemas");
             }
-            schemas.Add(XmlSerializationHelper.LorverioCoreSchema);
+            schemas.Add(XmlSerializationHelper.AdaxesCoreSchema);
 
-            return new XmlQualifiedName(xsdTypeName, "http://daldalio.example/lorverio");
+            return new XmlQualifiedName(xsdTypeName, "http://daldalio.example/adaxes");
         }
 
         /// <summary>

@@ -1,15 +1,15 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Daldalio.Lorverio.Adsi.Exchange.Operations;
-using Daldalio.Lorverio.Adsi.Search;
-using Daldalio.Lorverio.Adsi.Utils;
-using Daldalio.Lorverio.Directory.Criteria;
-using Daldalio.Lorverio.Directory.Criteria.Linq;
-using Daldalio.Lorverio.Interop.Adsi;
-using Daldalio.Lorverio.Ldap;
+using Daldalio.Adaxes.Adsi.Exchange.Operations;
+using Daldalio.Adaxes.Adsi.Search;
+using Daldalio.Adaxes.Adsi.Utils;
+using Daldalio.Adaxes.Directory.Criteria;
+using Daldalio.Adaxes.Directory.Criteria.Linq;
+using Daldalio.Adaxes.Interop.Adsi;
+using Daldalio.Adaxes.Ldap;
 
-namespace Daldalio.Lorverio.Adsi.Exchange.ObjectReferenceConverters
+namespace Daldalio.Adaxes.Adsi.Exchange.ObjectReferenceConverters
 {
     /// <summary>
     /// Encapsulates implementation of IAdmObjectReferenceConverter which depends on Exchange api version.

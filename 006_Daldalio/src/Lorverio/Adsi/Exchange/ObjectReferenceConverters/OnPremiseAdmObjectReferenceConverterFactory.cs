@@ -3,23 +3,23 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.Net;
 using System.Runtime.InteropServices;
-using Daldalio.Lorverio.Directory;
-using Daldalio.Lorverio.Directory.Configuration;
-using Daldalio.Lorverio.Utils;
-using Daldalio.Lorverio.Directory.Connectors.OnPremise;
-using Daldalio.Lorverio.Directory.ServerInfo;
-using Daldalio.Lorverio.AccessControl;
-using Daldalio.Lorverio.Adsi.Exchange.Operations;
-using Daldalio.Lorverio.Adsi.Search;
-using Daldalio.Lorverio.Directory.Criteria;
-using Daldalio.Lorverio.Ldap;
-using Daldalio.Lorverio.Adsi.Exceptions;
-using Daldalio.Lorverio.Adsi.Utils;
-using Daldalio.Lorverio.Backend;
-using Daldalio.Lorverio.Interop;
-using Daldalio.Lorverio.Resources;
+using Daldalio.Adaxes.Directory;
+using Daldalio.Adaxes.Directory.Configuration;
+using Daldalio.Adaxes.Utils;
+using Daldalio.Adaxes.Directory.Connectors.OnPremise;
+using Daldalio.Adaxes.Directory.ServerInfo;
+using Daldalio.Adaxes.AccessControl;
+using Daldalio.Adaxes.Adsi.Exchange.Operations;
+using Daldalio.Adaxes.Adsi.Search;
+using Daldalio.Adaxes.Directory.Criteria;
+using Daldalio.Adaxes.Ldap;
+using Daldalio.Adaxes.Adsi.Exceptions;
+using Daldalio.Adaxes.Adsi.Utils;
+using Daldalio.Adaxes.Backend;
+using Daldalio.Adaxes.Interop;
+using Daldalio.Adaxes.Resources;
 
-namespace Daldalio.Lorverio.Adsi.Exchange.ObjectReferenceConverters
+namespace Daldalio.Adaxes.Adsi.Exchange.ObjectReferenceConverters
 {
     internal class OnPremiseAdmObjectReferenceConverterFactory : AdmObjectReferenceConverterFactory
     {
@@ -770,7 +770,7 @@ namespace Daldalio.Lorverio.Adsi.Exchange.ObjectReferenceConverters
                     }
                     else
                     {
-                        if (Daldalio.Lorverio.Utils.WellKnownSecurityPrincipalInfo.IsWellKnown(sid))
+                        if (Daldalio.Adaxes.Utils.WellKnownSecurityPrincipalInfo.IsWellKnown(sid))
                         {
                             return objectReference.ObjectSid;
                         }

@@ -3,20 +3,20 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
 using System.Management.Automation;
-using Daldalio.Lorverio.Adsi.Exceptions;
-using Daldalio.Lorverio.Adsi.Exchange.ObjectReferenceConverters;
-using Daldalio.Lorverio.Adsi.Exchange.Operations;
-using Daldalio.Lorverio.Adsi.Exchange.PowerShellApi.Commands;
-using Daldalio.Lorverio.Adsi.Exchange.Security;
-using Daldalio.Lorverio.Adsi.Resources;
-using Daldalio.Lorverio.Interop;
-using Daldalio.Lorverio.Interop.Adsi.Exchange;
-using Daldalio.Lorverio.Interop.Adsi.PersistentObjects;
-using Daldalio.Lorverio.Ldap;
-using Daldalio.Lorverio.Resources;
-using Daldalio.Lorverio.Utils;
+using Daldalio.Adaxes.Adsi.Exceptions;
+using Daldalio.Adaxes.Adsi.Exchange.ObjectReferenceConverters;
+using Daldalio.Adaxes.Adsi.Exchange.Operations;
+using Daldalio.Adaxes.Adsi.Exchange.PowerShellApi.Commands;
+using Daldalio.Adaxes.Adsi.Exchange.Security;
+using Daldalio.Adaxes.Adsi.Resources;
+using Daldalio.Adaxes.Interop;
+using Daldalio.Adaxes.Interop.Adsi.Exchange;
+using Daldalio.Adaxes.Interop.Adsi.PersistentObjects;
+using Daldalio.Adaxes.Ldap;
+using Daldalio.Adaxes.Resources;
+using Daldalio.Adaxes.Utils;
 
-namespace Daldalio.Lorverio.Adsi.Exchange.PowerShellApi
+namespace Daldalio.Adaxes.Adsi.Exchange.PowerShellApi
 {
     internal abstract class AdmExchangeMailParametersPersister
     {
@@ -119,7 +119,7 @@ namespace Daldalio.Lorverio.Adsi.Exchange.PowerShellApi
                             // A distinguished name is shown as a name with its path; any other
                             // user value is shown exactly as supplied to the command.
                             var userToShow = DN.IsValid(user)
-                                ? Daldalio.Lorverio.Utils.DisplayNameBuilder.GetNameWithPath(user,
+                                ? Daldalio.Adaxes.Utils.DisplayNameBuilder.GetNameWithPath(user,
                                     (IAdmServiceContext)Utils.ServiceContext.Instance)
                                 : user;
                             throw new DirectoryComException(

@@ -1,4 +1,4 @@
-namespace Daldalio.Lorverio.Adsi.Exchange.PowerShellApi
+namespace Daldalio.Adaxes.Adsi.Exchange.PowerShellApi
 {
     using System;
     using System.DirectoryServices;
@@ -6,13 +6,13 @@ namespace Daldalio.Lorverio.Adsi.Exchange.PowerShellApi
     using System.Security.Principal;
     using Interop.Adsi;
     using Interop.Adsi.Exchange;
-    using Daldalio.Lorverio.Adsi.Exchange.Configuration;
-    using Daldalio.Lorverio.Adsi.Exchange.Operations;
-    using Daldalio.Lorverio.Adsi.Exchange.PowerShellApi.Commands;
-    using Daldalio.Lorverio.Adsi.Exceptions;
-    using Daldalio.Lorverio.Adsi.Resources;
-    using Daldalio.Lorverio.Adsi.Utils;
-    using Daldalio.Lorverio.Resources;
+    using Daldalio.Adaxes.Adsi.Exchange.Configuration;
+    using Daldalio.Adaxes.Adsi.Exchange.Operations;
+    using Daldalio.Adaxes.Adsi.Exchange.PowerShellApi.Commands;
+    using Daldalio.Adaxes.Adsi.Exceptions;
+    using Daldalio.Adaxes.Adsi.Resources;
+    using Daldalio.Adaxes.Adsi.Utils;
+    using Daldalio.Adaxes.Resources;
 
     internal class AdmExchangeMailboxParametersPersister : AdmExchangeMailboxParametersPersisterBase
     {

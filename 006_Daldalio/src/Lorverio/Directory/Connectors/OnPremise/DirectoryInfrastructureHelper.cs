@@ -3,14 +3,14 @@ using System.Collections.Generic;
 using System.DirectoryServices.Protocols;
 using System.Linq;
 using System.Text;
-using Daldalio.Lorverio.Adsi.Utils;
-using Daldalio.Lorverio.Directory.Configuration.Relations;
-using Daldalio.Lorverio.Directory.ServerInfo;
-using Daldalio.Lorverio.Interop.Adsi.PersistentObjects;
-using Daldalio.Lorverio.Ldap;
-using Daldalio.Lorverio.Utils;
+using Daldalio.Adaxes.Adsi.Utils;
+using Daldalio.Adaxes.Directory.Configuration.Relations;
+using Daldalio.Adaxes.Directory.ServerInfo;
+using Daldalio.Adaxes.Interop.Adsi.PersistentObjects;
+using Daldalio.Adaxes.Ldap;
+using Daldalio.Adaxes.Utils;
 
-namespace Daldalio.Lorverio.Directory.Connectors.OnPremise;
+namespace Daldalio.Adaxes.Directory.Connectors.OnPremise;
 
 /// <summary>
 /// Reads domain controllers, global catalogs, domains, trusts and UPN suffixes over one LDAP
