@@ -1,21 +1,21 @@
-using Daldalio.Lorverio.Utils;
-using Daldalio.Lorverio.Web.Core;
-using Daldalio.Lorverio.Web.Core.AccessControl;
-using Daldalio.Lorverio.Web.Core.Common;
-using Daldalio.Lorverio.Web.Core.Common.Errors;
-using Daldalio.Lorverio.Web.Core.Utils;
-using Daldalio.Lorverio.Web.Core.Utils.Binary;
-using Daldalio.Lorverio.Web.Core.Utils.DI;
-using Daldalio.Lorverio.Web.Core.Utils.Logging;
+using Daldalio.Adaxes.Utils;
+using Daldalio.Adaxes.Web.Core;
+using Daldalio.Adaxes.Web.Core.AccessControl;
+using Daldalio.Adaxes.Web.Core.Common;
+using Daldalio.Adaxes.Web.Core.Common.Errors;
+using Daldalio.Adaxes.Web.Core.Utils;
+using Daldalio.Adaxes.Web.Core.Utils.Binary;
+using Daldalio.Adaxes.Web.Core.Utils.DI;
+using Daldalio.Adaxes.Web.Core.Utils.Logging;
 using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 using System.Text;
-using Daldalio.Lorverio.Web.Infrastructure.Resources;
-using Strings = Daldalio.Lorverio.Web.Infrastructure.Resources.Strings;
+using Daldalio.Adaxes.Web.Infrastructure.Resources;
+using Strings = Daldalio.Adaxes.Web.Infrastructure.Resources.Strings;
 
-namespace Daldalio.Lorverio.Web.Infrastructure.Utils.Binary;
+namespace Daldalio.Adaxes.Web.Infrastructure.Utils.Binary;
 
 /// <summary>
 /// Registered as a single instance, so one cleanup timer and one storage directory serve the whole
@@ -205,7 +205,7 @@ public sealed class BlobStorage : IBlobStorage, IDisposable
 
     private void PrepareDirectory()
     {
-        var appFolder = LorverioEnvironment.GetTempApplicationDataDirectory(true);
+        var appFolder = AdaxesEnvironment.GetTempApplicationDataDirectory(true);
         blobStorageDirectoryPath = Path.Combine(appFolder, blobStorageDirectoryName);
         try
         {
@@ -223,7 +223,7 @@ public sealed class BlobStorage : IBlobStorage, IDisposable
         catch (Exception ex)
         {
             // If preparation fails, the error is logged and the constructor still completes.
-            appFolder = LorverioEnvironment.GetTempApplicationDataDirectory(false);
+            appFolder = AdaxesEnvironment.GetTempApplicationDataDirectory(false);
             logger.Error(10009, appFolder, ex);
         }
     }
