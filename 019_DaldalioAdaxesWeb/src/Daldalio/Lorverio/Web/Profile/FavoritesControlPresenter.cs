@@ -3,16 +3,16 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Runtime.InteropServices;
 using System.Web.UI.WebControls;
-using Daldalio.Lorverio.Adsi;
-using Daldalio.Lorverio.Interop;
-using Daldalio.Lorverio.Interop.Adsi;
-using Daldalio.Lorverio.Interop.Adsi.PersistentObjects;
-using Daldalio.Lorverio.Utils;
-using Daldalio.Lorverio.Web.Directory;
-using Daldalio.Lorverio.Web.ManageDirectory;
-using Daldalio.Lorverio.Web.Resources;
+using Daldalio.Adaxes.Adsi;
+using Daldalio.Adaxes.Interop;
+using Daldalio.Adaxes.Interop.Adsi;
+using Daldalio.Adaxes.Interop.Adsi.PersistentObjects;
+using Daldalio.Adaxes.Utils;
+using Daldalio.Adaxes.Web.Directory;
+using Daldalio.Adaxes.Web.ManageDirectory;
+using Daldalio.Adaxes.Web.Resources;
 
-namespace Daldalio.Lorverio.Web.Profile
+namespace Daldalio.Adaxes.Web.Profile
 {
     /// <summary>
     /// Presenter for <see cref="IFavoritesControl"/>.
