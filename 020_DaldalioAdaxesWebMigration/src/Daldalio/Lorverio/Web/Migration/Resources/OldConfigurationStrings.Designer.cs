@@ -1,4 +1,4 @@
-namespace Daldalio.Lorverio.Web.Migration.Resources {
+namespace Daldalio.Adaxes.Web.Migration.Resources {
     /// <summary>
     ///   A strongly-typed resource class, for looking up localized strings, etc.
     /// </summary>
@@ -826,9 +826,9 @@ namespace Daldalio.Lorverio.Web.Migration.Resources {
             }
         }
         
-        internal static string Strings_WelcomeLorverio {
+        internal static string Strings_WelcomeAdaxes {
             get {
-                return ResourceManager.GetString("Strings_WelcomeLorverio", resourceCulture);
+                return ResourceManager.GetString("Strings_WelcomeAdaxes", resourceCulture);
             }
         }
         
