@@ -340,7 +340,7 @@ namespace Daldalio.Adaxes.Adsi.Search
 		{
 			string[] attributes = BuildAttributesToFetch(context);
 
-			string baseObjectDN = LdapRequestHelper.ConvertToDistingushedName(this.BaseObjectPath);
+			string baseObjectDN = LdapRequestHelper.ConvertToDistinguishedName(this.BaseObjectPath);
 			string filter;
 			if (string.IsNullOrEmpty(this.extraFilter))
 				filter = Filter;

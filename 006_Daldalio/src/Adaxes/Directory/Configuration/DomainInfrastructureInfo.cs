@@ -104,7 +104,7 @@ namespace Daldalio.Adaxes.Directory.Configuration
 
             try
             {
-                DirectoryInfrastructureHelper infrastructureHelper = new DirectoryInfrastructureHelper(connection);
+                DirectoryInfrastructureHelper infrastructureHelper = new DirectoryInfrastructureHelper(new Daldalio.Adaxes.Ldap.LdapConnectionImpl(connection));
 
                 List<string> domainControllersList = infrastructureHelper.FetchDomainDCDnsNames();
 

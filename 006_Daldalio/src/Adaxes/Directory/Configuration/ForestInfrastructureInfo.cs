@@ -74,7 +74,7 @@ namespace Daldalio.Adaxes.Directory.Configuration
             try
             {
                 DirectoryInfrastructureHelper infrastructureHelper =
-                    new DirectoryInfrastructureHelper(domainConnection);
+                    new DirectoryInfrastructureHelper(new Daldalio.Adaxes.Ldap.LdapConnectionImpl(domainConnection));
 
                 string forestName = infrastructureHelper.ForestName;
 
@@ -140,7 +140,7 @@ namespace Daldalio.Adaxes.Directory.Configuration
                 }
 
                 DirectoryInfrastructureHelper helper =
-                    new DirectoryInfrastructureHelper(conn);
+                    new DirectoryInfrastructureHelper(new Daldalio.Adaxes.Ldap.LdapConnectionImpl(conn));
 
                 List<TrustedRelation> relations = helper.FetchTrustedRelations().
                     Filter(r => r.IsForestTrust);

@@ -928,7 +928,7 @@ internal sealed class LdapConnectionPool : IDisposable
             set
             {
                 var notifyConnectionReleased = false;
-                WeakReference<PooledLdapConnection> weakReference;
+                Utils.WeakReference<PooledLdapConnection> weakReference;
 
                 if (value == null)
                 {
@@ -937,7 +937,7 @@ internal sealed class LdapConnectionPool : IDisposable
                 }
                 else
                 {
-                    weakReference = new WeakReference<PooledLdapConnection>(value);
+                    weakReference = new Utils.WeakReference<PooledLdapConnection>(value);
                 }
 
                 // The owner is held as a weak reference. If a wrapper is collected without
@@ -1091,7 +1091,7 @@ internal sealed class LdapConnectionPool : IDisposable
         private ILdapConnection connection;
 
         // Current connection owner
-        private WeakReference<PooledLdapConnection> currentOwner;
+        private Utils.WeakReference<PooledLdapConnection> currentOwner;
 
         // The number of connections pinned to this pool item
         private int pinnedConnectionCounter;

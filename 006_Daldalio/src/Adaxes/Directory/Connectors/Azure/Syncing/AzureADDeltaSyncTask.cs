@@ -1068,9 +1068,9 @@ namespace Daldalio.Adaxes.Directory.Connectors.Azure.Syncing
                     Context.CancellationToken);
             }
 
-            protected override IList<User> ExtractObjects(UserDeltaGetResponse page) => page.Value ?? Array.Empty<User>();
+            protected override IList<User> ExtractObjects(UserDeltaGetResponse page) => (IList<User>)page.Value ?? Array.Empty<User>();
 
-            protected override IList<User> ExtractObjects(UserCollectionResponse page) => page.Value ?? Array.Empty<User>();
+            protected override IList<User> ExtractObjects(UserCollectionResponse page) => (IList<User>)page.Value ?? Array.Empty<User>();
 
             protected async override Task<IList<User>> PrepareAliveObjectsBeforeSave(IList<User> page)
             {
@@ -1234,9 +1234,9 @@ namespace Daldalio.Adaxes.Directory.Connectors.Azure.Syncing
                     Context.CancellationToken);
             }
 
-            protected override IList<Group> ExtractObjects(GroupDeltaGetResponse page) => page.Value ?? Array.Empty<Group>();
+            protected override IList<Group> ExtractObjects(GroupDeltaGetResponse page) => (IList<Group>)page.Value ?? Array.Empty<Group>();
 
-            protected override IList<Group> ExtractObjects(GroupCollectionResponse page) => page.Value ?? Array.Empty<Group>();
+            protected override IList<Group> ExtractObjects(GroupCollectionResponse page) => (IList<Group>)page.Value ?? Array.Empty<Group>();
 
             protected async override Task<IList<Group>> PrepareAliveObjectsBeforeSave(IList<Group> page)
             {
