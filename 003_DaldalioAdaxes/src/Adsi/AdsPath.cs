@@ -5,359 +5,423 @@ using System.Text;
 namespace Daldalio.Adaxes.Adsi
 {
     /// <summary>
-    /// An ADS path: <c>Namespace://[Server/]ObjectName</c>, where the object name is a DN,
-    /// <c>&lt;GUID=...&gt;</c>, <c>&lt;WKGUID=...&gt;</c>, <c>&lt;SID=...&gt;</c>, <c>RootDSE</c> or <c>schema</c>.
-    /// A slash in a DN is escaped with a backslash in the path.
+    /// An ADsPath of the provider, taken apart: "Adaxes:" (the namespace root),
+    /// "Adaxes://server" (a server root), or "Adaxes://[server/]path", where the path is a DN,
+    /// "RootDSE", a schema path ("user,schema"), "&lt;GUID=hex&gt;", "&lt;SID=hex&gt;" or
+    /// "&lt;WKGUID=guid,dn&gt;". The server part may be left out. A '/' inside a DN is written
+    /// as "\/" in the path string; the DN property holds it without the backslash.
     /// </summary>
-    public class AdsPath
+    [Serializable]
+    public sealed partial class AdsPath : IEquatable<AdsPath>
     {
+        #region Constants
+
         /// <summary>
-        /// The namespace of paths built without one.
+        /// The namespace (moniker) of the provider, used when none is given.
         /// </summary>
         public const string DefaultNamespace = "Adaxes";
 
-        private const string separator = "://";
         private const string rootDse = "RootDSE";
-        private const string schema = "schema";
+        private const string schemaSuffix = ",schema";
         private const string guidPrefix = "<GUID=";
-        private const string wellKnownGuidPrefix = "<WKGUID=";
         private const string sidPrefix = "<SID=";
+        private const string wellKnownGuidPrefix = "<WKGUID=";
+
+        #endregion
+
+        #region Constructors
 
         /// <summary>
-        /// Parses an ADS path.
+        /// Parses an ADsPath string.
         /// </summary>
-        /// <exception cref="ArgumentException">The path is not an ADS path.</exception>
-        public AdsPath(string path)
+        /// <exception cref="ArgumentNullException">adsPath is null.</exception>
+        /// <exception cref="ArgumentException">adsPath is not an ADsPath.</exception>
+        public AdsPath(string adsPath)
         {
-            if (!TryParseCore(path, this))
+            if (adsPath == null)
+                throw new ArgumentNullException(nameof(adsPath));
+
+            if (!TryParseCore(adsPath, out this.ns, out this.server, out this.path))
+                throw new ArgumentException(string.Format(CultureInfo.InvariantCulture, "'{0}' is not a valid ADsPath.", adsPath), nameof(adsPath));
+
+            this.pathType = GetPathType(this.server, this.path);
+        }
+
+        /// <summary>
+        /// A path of the default namespace on the given server (null for none).
+        /// </summary>
+        public AdsPath(string server, string path)
+            : this(DefaultNamespace, server, path)
+        {
+        }
+
+        public AdsPath(string @namespace, string server, string path)
+        {
+            this.ns = NormalizeNamespace(@namespace);
+            this.server = string.IsNullOrEmpty(server) ? null : server;
+            this.path = path ?? string.Empty;
+            this.pathType = GetPathType(this.server, this.path);
+        }
+
+        /// <summary>
+        /// A path that binds to an object by its GUID, with no server.
+        /// </summary>
+        public AdsPath(Guid guid)
+            : this(DefaultNamespace, null, guid)
+        {
+        }
+
+        public AdsPath(string server, Guid guid)
+            : this(DefaultNamespace, server, guid)
+        {
+        }
+
+        public AdsPath(string @namespace, string server, Guid guid)
+            : this(@namespace, server, FormatGuid(guid))
+        {
+        }
+
+        #endregion
+
+        #region Properties
+
+        /// <summary>
+        /// The namespace without the colon, for example "Adaxes".
+        /// </summary>
+        public string Namespace
+        {
+            get { return this.ns; }
+        }
+
+        /// <summary>
+        /// The server (host name, domain name, or host:port), or null when the path names none.
+        /// </summary>
+        public string Server
+        {
+            get { return this.server; }
+        }
+
+        /// <summary>
+        /// The part after the server: a DN, "RootDSE", a schema path or a "&lt;...&gt;" form;
+        /// empty for the namespace and server roots.
+        /// </summary>
+        public string Path
+        {
+            get { return this.path; }
+        }
+
+        public AdsPathType PathType
+        {
+            get { return this.pathType; }
+        }
+
+        /// <summary>
+        /// The distinguished name for a DN path; empty for the namespace and server roots; null for
+        /// the other kinds of paths.
+        /// </summary>
+        public string DN
+        {
+            get
             {
-                throw new ArgumentException(string.Format(CultureInfo.InvariantCulture, "'{0}' is not a valid ADS path.", path), nameof(path));
+                switch (this.pathType)
+                {
+                    case AdsPathType.DN:
+                        return this.path;
+                    case AdsPathType.NamespaceRoot:
+                    case AdsPathType.ServerRoot:
+                        return string.Empty;
+                    default:
+                        return null;
+                }
             }
         }
 
         /// <summary>
-        /// A path to the object with the given DN (or RootDSE) on the given server (null for none).
+        /// The GUID of a "&lt;GUID=...&gt;" path.
         /// </summary>
-        public AdsPath(string server, string dn)
-            : this(DefaultNamespace, server, dn)
+        /// <exception cref="InvalidOperationException">The path is not a GUID path.</exception>
+        /// <exception cref="FormatException">The GUID in the path is not valid.</exception>
+        public Guid Guid
         {
-        }
-
-        /// <summary>
-        /// A path to the object with the given DN (or RootDSE) in the given namespace on the given server.
-        /// </summary>
-        public AdsPath(string ns, string server, string dn)
-        {
-            this.Namespace = TrimNamespace(ns);
-            this.Server = string.IsNullOrEmpty(server) ? null : server;
-            SetObjectName(dn ?? string.Empty, false);
-        }
-
-        /// <summary>
-        /// A path to the object with the given GUID.
-        /// </summary>
-        public AdsPath(Guid objectGuid)
-            : this(DefaultNamespace, null, objectGuid)
-        {
-        }
-
-        /// <summary>
-        /// A path to the object with the given GUID in the given namespace on the given server.
-        /// </summary>
-        public AdsPath(string ns, string server, Guid objectGuid)
-        {
-            this.Namespace = TrimNamespace(ns);
-            this.Server = string.IsNullOrEmpty(server) ? null : server;
-            this.PathType = AdsPathType.Guid;
-            this.Guid = objectGuid;
-        }
-
-        /// <summary>
-        /// A path to the object with the given SID in the given namespace on the given server.
-        /// </summary>
-        public AdsPath(string ns, string server = null, Sid objectSid = null)
-        {
-            if (objectSid == null)
+            get
             {
-                throw new ArgumentNullException(nameof(objectSid));
+                if (this.pathType != AdsPathType.Guid)
+                    throw new InvalidOperationException("The path does not bind by GUID.");
+
+                return ParseGuid(this.path.Substring(guidPrefix.Length, this.path.Length - guidPrefix.Length - 1));
             }
-
-            this.Namespace = TrimNamespace(ns);
-            this.Server = string.IsNullOrEmpty(server) ? null : server;
-            this.PathType = AdsPathType.Sid;
-            this.Sid = objectSid;
         }
 
-        private AdsPath()
+        #endregion
+
+        #region Public methods
+
+        /// <summary>
+        /// Parses an ADsPath string; false when it is not one.
+        /// </summary>
+        public static bool TryParse(string adsPath, out AdsPath result)
         {
+            result = null;
+            if (adsPath == null)
+                return false;
+
+            if (!TryParseCore(adsPath, out string ns, out string server, out string path))
+                return false;
+
+            result = new AdsPath(ns, server, path);
+            return true;
         }
 
         /// <summary>
-        /// Gets the namespace (provider) name, without the colon.
-        /// </summary>
-        public string Namespace { get; private set; }
-
-        /// <summary>
-        /// Gets the server, or null.
-        /// </summary>
-        public string Server { get; private set; }
-
-        /// <summary>
-        /// Gets the kind of the object name.
-        /// </summary>
-        public AdsPathType PathType { get; private set; }
-
-        /// <summary>
-        /// Gets the DN of a <see cref="AdsPathType.DN"/> path, or the DN part of a well-known GUID path.
-        /// </summary>
-        public string DN { get; private set; }
-
-        /// <summary>
-        /// Gets the GUID of a <see cref="AdsPathType.Guid"/> or <see cref="AdsPathType.WellKnownGuid"/> path.
-        /// </summary>
-        public Guid Guid { get; private set; }
-
-        /// <summary>
-        /// Gets the SID of a <see cref="AdsPathType.Sid"/> path.
-        /// </summary>
-        public Sid Sid { get; private set; }
-
-        /// <summary>
-        /// Parses an ADS path; false when the string is not one.
-        /// </summary>
-        public static bool TryParse(string path, out AdsPath adsPath)
-        {
-            var result = new AdsPath();
-            if (TryParseCore(path, result))
-            {
-                adsPath = result;
-                return true;
-            }
-
-            adsPath = null;
-            return false;
-        }
-
-        /// <summary>
-        /// The object name of a GUID path: <c>&lt;GUID=xxxxxxxx-xxxx-xxxx-xxxx-xxxxxxxxxxxx&gt;</c>.
+        /// The GUID form of a path: "&lt;GUID=hex&gt;", the hex digits of the GUID's bytes in
+        /// the order Guid.ToByteArray gives them (the octet string form the directory uses).
         /// </summary>
         public static string FormatGuid(Guid guid)
         {
-            return guidPrefix + guid.ToString("D") + ">";
+            return guidPrefix + ToHex(guid.ToByteArray()) + ">";
         }
 
         /// <summary>
-        /// The object name of a SID path: <c>&lt;SID=S-1-...&gt;</c>.
-        /// </summary>
-        public static string FormatSid(Sid sid)
-        {
-            if (sid == null)
-            {
-                throw new ArgumentNullException(nameof(sid));
-            }
-
-            return sidPrefix + sid + ">";
-        }
-
-        /// <summary>
-        /// Removes the backslashes that escape slashes of a DN in an ADS path.
+        /// Removes the backslashes that escape '/' in an ADsPath, giving the plain DN or RDN.
         /// </summary>
         public static string RemoveBackslashesInDN(string dn)
         {
-            return dn == null ? null : dn.Replace("\\/", "/");
+            if (string.IsNullOrEmpty(dn))
+                return dn;
+
+            return dn.Replace(@"\/", "/");
+        }
+
+        public override string ToString()
+        {
+            var builder = new StringBuilder(this.ns.Length + 3 + (this.server?.Length ?? 0) + this.path.Length + 1);
+            builder.Append(this.ns).Append(':');
+            if (this.server == null && this.path.Length == 0)
+                return builder.ToString();
+
+            builder.Append("//");
+            if (this.server != null)
+            {
+                builder.Append(this.server);
+                if (this.path.Length != 0)
+                    builder.Append('/');
+            }
+
+            builder.Append(this.pathType == AdsPathType.DN ? EscapeSlashes(this.path) : this.path);
+            return builder.ToString();
         }
 
         /// <summary>
-        /// Returns the path as a string.
+        /// Namespace, server and path are compared ignoring case, as the directory does.
         /// </summary>
-        public override string ToString()
+        public bool Equals(AdsPath other)
         {
-            var sb = new StringBuilder();
-            sb.Append(this.Namespace).Append(':');
-            if (this.PathType == AdsPathType.NamespaceRoot)
-            {
-                return sb.ToString();
-            }
+            if (ReferenceEquals(other, null))
+                return false;
+            if (ReferenceEquals(this, other))
+                return true;
 
-            sb.Append("//");
-            if (this.Server != null)
-            {
-                sb.Append(this.Server);
-                if (this.PathType == AdsPathType.ServerRoot)
-                {
-                    return sb.ToString();
-                }
-                sb.Append('/');
-            }
-
-            switch (this.PathType)
-            {
-                case AdsPathType.RootDse:
-                    sb.Append(rootDse);
-                    break;
-                case AdsPathType.Schema:
-                    sb.Append(this.DN);
-                    break;
-                case AdsPathType.Guid:
-                    sb.Append(FormatGuid(this.Guid));
-                    break;
-                case AdsPathType.WellKnownGuid:
-                    sb.Append(wellKnownGuidPrefix).Append(this.Guid.ToString("N")).Append(',').Append(this.DN).Append('>');
-                    break;
-                case AdsPathType.Sid:
-                    sb.Append(FormatSid(this.Sid));
-                    break;
-                default:
-                    sb.Append(this.DN.Replace("/", "\\/"));
-                    break;
-            }
-
-            return sb.ToString();
+            return StringComparer.OrdinalIgnoreCase.Equals(this.ns, other.ns)
+                && StringComparer.OrdinalIgnoreCase.Equals(this.server ?? string.Empty, other.server ?? string.Empty)
+                && StringComparer.OrdinalIgnoreCase.Equals(this.path, other.path);
         }
 
-        private static string TrimNamespace(string ns)
+        public override bool Equals(object obj)
         {
-            if (string.IsNullOrEmpty(ns))
+            return Equals(obj as AdsPath);
+        }
+
+        public override int GetHashCode()
+        {
+            unchecked
             {
-                return DefaultNamespace;
+                int hash = StringComparer.OrdinalIgnoreCase.GetHashCode(this.ns);
+                hash = hash * 31 + StringComparer.OrdinalIgnoreCase.GetHashCode(this.server ?? string.Empty);
+                return hash * 31 + StringComparer.OrdinalIgnoreCase.GetHashCode(this.path);
             }
+        }
+
+        #endregion
+
+        #region Private methods
+
+        private static string NormalizeNamespace(string ns)
+        {
+            // Both "Adaxes" and the moniker form "Adaxes:" are accepted.
+            if (string.IsNullOrEmpty(ns))
+                return DefaultNamespace;
 
             return ns.EndsWith(":", StringComparison.Ordinal) ? ns.Substring(0, ns.Length - 1) : ns;
         }
 
-        private static bool TryParseCore(string path, AdsPath result)
+        /// <summary>
+        /// Splits "ns:", "ns://server", "ns://path" and "ns://server/path". After "//" the text up
+        /// to the first '/' not escaped by a backslash is the server, unless it is itself a path
+        /// (a DN, RootDSE, a schema path or a "&lt;...&gt;" form) and no '/' follows.
+        /// </summary>
+        private static bool TryParseCore(string adsPath, out string ns, out string server, out string path)
         {
-            if (string.IsNullOrEmpty(path))
-            {
-                return false;
-            }
+            ns = null;
+            server = null;
+            path = string.Empty;
 
-            int colon = path.IndexOf(':');
+            int colon = adsPath.IndexOf(':');
             if (colon <= 0)
-            {
                 return false;
-            }
 
-            result.Namespace = path.Substring(0, colon);
-            if (colon == path.Length - 1)
-            {
-                result.PathType = AdsPathType.NamespaceRoot;
-                return true;
-            }
-
-            if (string.CompareOrdinal(path, colon, separator, 0, separator.Length) != 0)
-            {
+            ns = adsPath.Substring(0, colon);
+            if (ns.IndexOfAny(new[] { '/', '=', ',', '<' }) >= 0)
                 return false;
-            }
 
-            string rest = path.Substring(colon + separator.Length);
+            string rest = adsPath.Substring(colon + 1);
             if (rest.Length == 0)
-            {
-                return false;
-            }
-
-            // The server is the part before the first slash that is not escaped, unless that part
-            // is itself an object name.
-            int slash = FindUnescapedSlash(rest);
-            string first = slash < 0 ? rest : rest.Substring(0, slash);
-            bool firstIsObjectName = first.StartsWith("<", StringComparison.Ordinal)
-                || first.IndexOf('=') >= 0
-                || string.Equals(first, rootDse, StringComparison.OrdinalIgnoreCase);
-            if (firstIsObjectName)
-            {
-                return result.SetObjectName(rest, true);
-            }
-
-            result.Server = first;
-            if (slash < 0 || slash == rest.Length - 1)
-            {
-                result.PathType = AdsPathType.ServerRoot;
                 return true;
+
+            if (!rest.StartsWith("//", StringComparison.Ordinal))
+                return false;
+
+            rest = rest.Substring(2);
+            if (rest.Length == 0)
+                return true;
+
+            int slash = IndexOfUnescapedSlash(rest);
+            if (slash < 0)
+            {
+                if (LooksLikePath(rest))
+                    path = rest;
+                else
+                    server = rest;
+            }
+            else
+            {
+                server = rest.Substring(0, slash);
+                path = rest.Substring(slash + 1);
+                if (server.Length == 0)
+                    return false;
             }
 
-            return result.SetObjectName(rest.Substring(slash + 1), true);
+            // The '/' escapes belong to the ADsPath syntax only; the DN is kept without them.
+            if (path.Length != 0 && GetPathType(server, path) == AdsPathType.DN)
+                path = RemoveBackslashesInDN(path);
+
+            return true;
         }
 
-        private static int FindUnescapedSlash(string s)
+        private static int IndexOfUnescapedSlash(string s)
         {
             for (int i = 0; i < s.Length; i++)
             {
                 if (s[i] == '\\')
                 {
                     i++;
+                    continue;
                 }
-                else if (s[i] == '/')
-                {
+                if (s[i] == '/')
                     return i;
-                }
             }
-
             return -1;
         }
 
-        private bool SetObjectName(string name, bool escaped)
+        private static bool LooksLikePath(string s)
         {
-            if (string.Equals(name, rootDse, StringComparison.OrdinalIgnoreCase))
-            {
-                this.PathType = AdsPathType.RootDse;
-                return true;
-            }
+            return s.IndexOf('=') >= 0
+                || s.StartsWith("<", StringComparison.Ordinal)
+                || string.Equals(s, rootDse, StringComparison.OrdinalIgnoreCase)
+                || IsSchemaPath(s);
+        }
 
-            if (name.StartsWith(schema, StringComparison.OrdinalIgnoreCase)
-                && (name.Length == schema.Length || name[schema.Length] == '/'))
-            {
-                this.PathType = AdsPathType.Schema;
-                this.DN = name;
-                return true;
-            }
+        private static bool IsSchemaPath(string path)
+        {
+            return string.Equals(path, "schema", StringComparison.OrdinalIgnoreCase)
+                || path.EndsWith(schemaSuffix, StringComparison.OrdinalIgnoreCase);
+        }
 
-            if (name.StartsWith(guidPrefix, StringComparison.OrdinalIgnoreCase) && name.EndsWith(">", StringComparison.Ordinal))
+        private static AdsPathType GetPathType(string server, string path)
+        {
+            if (string.IsNullOrEmpty(path))
+                return string.IsNullOrEmpty(server) ? AdsPathType.NamespaceRoot : AdsPathType.ServerRoot;
+            if (string.Equals(path, rootDse, StringComparison.OrdinalIgnoreCase))
+                return AdsPathType.RootDse;
+            if (path.StartsWith(guidPrefix, StringComparison.OrdinalIgnoreCase) && path.EndsWith(">", StringComparison.Ordinal))
+                return AdsPathType.Guid;
+            if (path.StartsWith(sidPrefix, StringComparison.OrdinalIgnoreCase) && path.EndsWith(">", StringComparison.Ordinal))
+                return AdsPathType.Sid;
+            if (path.StartsWith(wellKnownGuidPrefix, StringComparison.OrdinalIgnoreCase) && path.EndsWith(">", StringComparison.Ordinal))
+                return AdsPathType.WellKnownGuid;
+            if (IsSchemaPath(path) || (server != null && string.Equals(server, "schema", StringComparison.OrdinalIgnoreCase)))
+                return AdsPathType.Schema;
+            return AdsPathType.DN;
+        }
+
+        private static string EscapeSlashes(string dn)
+        {
+            if (dn.IndexOf('/') < 0)
+                return dn;
+
+            var builder = new StringBuilder(dn.Length + 4);
+            for (int i = 0; i < dn.Length; i++)
             {
-                string value = name.Substring(guidPrefix.Length, name.Length - guidPrefix.Length - 1);
-                if (!Guid.TryParse(value, out Guid guid))
+                if (dn[i] == '\\' && i + 1 < dn.Length)
                 {
+                    // An existing escape is copied as it is.
+                    builder.Append(dn[i]).Append(dn[i + 1]);
+                    i++;
+                    continue;
+                }
+                if (dn[i] == '/')
+                    builder.Append('\\');
+                builder.Append(dn[i]);
+            }
+            return builder.ToString();
+        }
+
+        /// <summary>
+        /// Accepts the 32 hex digits of the GUID's bytes (the form FormatGuid writes) and the usual
+        /// GUID string forms ("D", "B", ...).
+        /// </summary>
+        private static Guid ParseGuid(string s)
+        {
+            if (s.Length == 32 && IsHex(s))
+                return new Guid(FromHex(s));
+
+            return new Guid(s);
+        }
+
+        private static bool IsHex(string s)
+        {
+            foreach (char c in s)
+            {
+                if (!Uri.IsHexDigit(c))
                     return false;
-                }
-
-                this.PathType = AdsPathType.Guid;
-                this.Guid = guid;
-                return true;
             }
-
-            if (name.StartsWith(wellKnownGuidPrefix, StringComparison.OrdinalIgnoreCase) && name.EndsWith(">", StringComparison.Ordinal))
-            {
-                string value = name.Substring(wellKnownGuidPrefix.Length, name.Length - wellKnownGuidPrefix.Length - 1);
-                int comma = value.IndexOf(',');
-                if (comma < 0 || !Guid.TryParse(value.Substring(0, comma), out Guid guid))
-                {
-                    return false;
-                }
-
-                this.PathType = AdsPathType.WellKnownGuid;
-                this.Guid = guid;
-                this.DN = value.Substring(comma + 1);
-                return true;
-            }
-
-            if (name.StartsWith(sidPrefix, StringComparison.OrdinalIgnoreCase) && name.EndsWith(">", StringComparison.Ordinal))
-            {
-                string value = name.Substring(sidPrefix.Length, name.Length - sidPrefix.Length - 1);
-                try
-                {
-                    this.Sid = new Sid(value);
-                }
-                catch (ArgumentException)
-                {
-                    return false;
-                }
-
-                this.PathType = AdsPathType.Sid;
-                return true;
-            }
-
-            this.PathType = AdsPathType.DN;
-            this.DN = escaped ? RemoveBackslashesInDN(name) : name;
             return true;
         }
+
+        private static string ToHex(byte[] bytes)
+        {
+            var builder = new StringBuilder(bytes.Length * 2);
+            foreach (byte b in bytes)
+                builder.Append(b.ToString("x2", CultureInfo.InvariantCulture));
+            return builder.ToString();
+        }
+
+        private static byte[] FromHex(string hex)
+        {
+            var bytes = new byte[hex.Length / 2];
+            for (int i = 0; i < bytes.Length; i++)
+                bytes[i] = byte.Parse(hex.Substring(i * 2, 2), NumberStyles.HexNumber, CultureInfo.InvariantCulture);
+            return bytes;
+        }
+
+        #endregion
+
+        #region Fields
+
+        private readonly string ns;
+        private readonly string server;
+        private readonly string path;
+        private readonly AdsPathType pathType;
+
+        #endregion
     }
 }
