@@ -81,6 +81,14 @@ namespace Daldalio.Adaxes.Adsi
         {
         }
 
+        /// <summary>
+        /// A path that binds to an object by its SID; the server may be left out.
+        /// </summary>
+        public AdsPath(string @namespace, string server = null, Sid objectSid = null)
+            : this(@namespace, server, FormatSid(objectSid))
+        {
+        }
+
         #endregion
 
         #region Properties
@@ -116,8 +124,8 @@ namespace Daldalio.Adaxes.Adsi
         }
 
         /// <summary>
-        /// The distinguished name for a DN path; empty for the namespace and server roots; null for
-        /// the other kinds of paths.
+        /// The distinguished name for a DN path, the container DN of a well-known GUID path; empty
+        /// for the namespace and server roots; null for the other kinds of paths.
         /// </summary>
         public string DN
         {
@@ -127,6 +135,8 @@ namespace Daldalio.Adaxes.Adsi
                 {
                     case AdsPathType.DN:
                         return this.path;
+                    case AdsPathType.WellKnownGuid:
+                        return GetWellKnownGuidPart(1);
                     case AdsPathType.NamespaceRoot:
                     case AdsPathType.ServerRoot:
                         return string.Empty;
@@ -137,18 +147,42 @@ namespace Daldalio.Adaxes.Adsi
         }
 
         /// <summary>
-        /// The GUID of a "&lt;GUID=...&gt;" path.
+        /// The GUID of a "&lt;GUID=...&gt;" or "&lt;WKGUID=guid,dn&gt;" path; Guid.Empty for
+        /// the other kinds of paths.
         /// </summary>
-        /// <exception cref="InvalidOperationException">The path is not a GUID path.</exception>
         /// <exception cref="FormatException">The GUID in the path is not valid.</exception>
         public Guid Guid
         {
             get
             {
-                if (this.pathType != AdsPathType.Guid)
-                    throw new InvalidOperationException("The path does not bind by GUID.");
+                switch (this.pathType)
+                {
+                    case AdsPathType.Guid:
+                        return ParseGuid(this.path.Substring(guidPrefix.Length, this.path.Length - guidPrefix.Length - 1));
+                    case AdsPathType.WellKnownGuid:
+                        return ParseGuid(GetWellKnownGuidPart(0));
+                    default:
+                        return Guid.Empty;
+                }
+            }
+        }
 
-                return ParseGuid(this.path.Substring(guidPrefix.Length, this.path.Length - guidPrefix.Length - 1));
+        /// <summary>
+        /// The SID of a "&lt;SID=...&gt;" path (hex digits of the binary SID, or the S-1-... form);
+        /// null for the other kinds of paths.
+        /// </summary>
+        public Sid Sid
+        {
+            get
+            {
+                if (this.pathType != AdsPathType.Sid)
+                    return null;
+
+                string value = this.path.Substring(sidPrefix.Length, this.path.Length - sidPrefix.Length - 1);
+                if (value.StartsWith("S-", StringComparison.OrdinalIgnoreCase))
+                    return new Sid(value);
+
+                return new Sid(FromHex(value), 0);
             }
         }
 
@@ -179,6 +213,17 @@ namespace Daldalio.Adaxes.Adsi
         public static string FormatGuid(Guid guid)
         {
             return guidPrefix + ToHex(guid.ToByteArray()) + ">";
+        }
+
+        /// <summary>
+        /// The SID form of a path: "&lt;SID=hex&gt;", the hex digits of the binary SID.
+        /// </summary>
+        public static string FormatSid(Sid sid)
+        {
+            if (sid == null)
+                throw new ArgumentNullException(nameof(sid));
+
+            return sidPrefix + ToHex(sid.GetBinaryForm()) + ">";
         }
 
         /// <summary>
@@ -385,6 +430,19 @@ namespace Daldalio.Adaxes.Adsi
                 return new Guid(FromHex(s));
 
             return new Guid(s);
+        }
+
+        /// <summary>
+        /// Part 0 (the GUID) or part 1 (the DN) of a "&lt;WKGUID=guid,dn&gt;" path.
+        /// </summary>
+        private string GetWellKnownGuidPart(int part)
+        {
+            string value = this.path.Substring(wellKnownGuidPrefix.Length, this.path.Length - wellKnownGuidPrefix.Length - 1);
+            int comma = value.IndexOf(',');
+            if (comma < 0)
+                return part == 0 ? value : string.Empty;
+
+            return part == 0 ? value.Substring(0, comma) : value.Substring(comma + 1);
         }
 
         private static bool IsHex(string s)
