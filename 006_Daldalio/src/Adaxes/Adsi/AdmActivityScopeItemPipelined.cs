@@ -1,9 +1,7 @@
 using System;
 using System.Runtime.InteropServices;
-using Daldalio.Adaxes.ActivityProcessing;
 using Daldalio.Adaxes.Adsi.Search;
 using Daldalio.Adaxes.Ldap;
-using Daldalio.Adaxes.Workflow.Values;
 using Daldalio.Adaxes.Interop;
 using Daldalio.Adaxes.Interop.Adsi;
 

@@ -9,7 +9,6 @@ namespace Daldalio.Adaxes.Adsi
     using Daldalio.Adaxes.Directory.Criteria;
     using Daldalio.Adaxes.Interop.Adsi;
     using Daldalio.Adaxes.Ldap;
-    using Daldalio.Adaxes.Metabase.DataUpdate;
 
     /// <summary>
     /// Maps the well-known configuration containers to the type of their child objects and to the

@@ -6,7 +6,6 @@ namespace Daldalio.Adaxes.Adsi
     using Daldalio.Adaxes.Adsi.Metadata;
     using Daldalio.Adaxes.Adsi.Search;
     using Daldalio.Adaxes.Adsi.Utils;
-    using Daldalio.Adaxes.Adsi.Schema;
     using Daldalio.Adaxes.Directory;
     using Daldalio.Adaxes.Directory.Schema;
     using Daldalio.Adaxes.Interop.Adsi;

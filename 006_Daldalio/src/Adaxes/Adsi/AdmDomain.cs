@@ -9,9 +9,6 @@ using Daldalio.Adaxes.Remoting;
 using System.Security;
 using Daldalio.Serialization;
 using Daldalio.Adaxes.Resources;
-using Daldalio.Adaxes.Adsi.Search.QueryOptimization;
-using Daldalio.Adaxes.Utils.Log;
-using Daldalio.Adaxes.Adsi.Search.Internal;
 using Daldalio.Adaxes.Interop.Adsi;
 
 namespace Daldalio.Adaxes.Adsi

@@ -5,12 +5,10 @@ using PersistentObjects = Daldalio.Adaxes.Interop.Adsi.PersistentObjects;
 using Daldalio.Adaxes.Adsi.Utils;
 using System.Runtime.InteropServices;
 using System.DirectoryServices.Protocols;
-using Daldalio.Adaxes.Backend.Connectors.Pdc;
 using Daldalio.Adaxes.Directory;
 using Daldalio.Adaxes.Directory.Connectors.OnPremise;
 using Daldalio.Adaxes.Resources;
 using System.Security;
-using Daldalio.Adaxes.Adsi.Search.Internal;
 
 namespace Daldalio.Adaxes.Adsi
 {

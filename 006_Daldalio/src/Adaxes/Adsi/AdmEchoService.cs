@@ -1,7 +1,6 @@
 using System;
 using System.Threading.Tasks;
 using Daldalio.Adaxes.Resources;
-using Daldalio.Adaxes.Utils.Log;
 using Daldalio.Remoting;
 using System.Security;
 

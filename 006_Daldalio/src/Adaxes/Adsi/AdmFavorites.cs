@@ -8,7 +8,6 @@ using Interop = Daldalio.Adaxes.Interop.Adsi;
 using System.Collections.Generic;
 using Daldalio.Adaxes.Directory.Criteria;
 using Daldalio.Adaxes.Backend;
-using Daldalio.Adaxes.Adsi.Search.Utils;
 using System.Runtime.InteropServices;
 
 namespace Daldalio.Adaxes.Adsi

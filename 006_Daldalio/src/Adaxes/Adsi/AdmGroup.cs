@@ -32,7 +32,6 @@ using Daldalio.Adaxes.Resources;
 using Daldalio.Adaxes.Utils;
 using Daldalio.Adaxes.Utils.EventBus;
 using Daldalio.Adaxes.Utils.SystemLog;
-using Daldalio.Adaxes.Validation;
 
 using SearchResult = Daldalio.Adaxes.Adsi.Search.AdmSearchResult;
 

@@ -1,7 +1,5 @@
 using System;
-using Daldalio.Adaxes.Adsi.BusinessUnits;
 using Daldalio.Adaxes.Adsi.RuleBasedGroups;
-using Daldalio.Adaxes.Adsi.ScheduledTasks;
 using Daldalio.Adaxes.Adsi.Utils;
 using Daldalio.Adaxes.BusinessUnits;
 using Daldalio.Adaxes.Directory;

@@ -3,9 +3,7 @@ namespace Daldalio.Adaxes.Adsi {
   using Daldalio.Adaxes.Interop.Adsi.Cache;
   using Daldalio.Adaxes.Interop.Adsi.Exchange;
   using Daldalio.Adaxes.Interop.Adsi.PersistentObjects;
-  using Daldalio.Adaxes.Adsi.BusinessUnits;
   using Daldalio.Adaxes.Adsi.Exchange;
-  using Daldalio.Adaxes.Adsi.ScheduledTasks;
   using Daldalio.Adaxes.Adsi.Utils;
   using Daldalio.Adaxes.Directory;
   using Daldalio.Adaxes.Directory.Configuration;

@@ -7,7 +7,6 @@ using System.Runtime.InteropServices;
 using Daldalio.Adaxes.Adsi.Exceptions;
 using Daldalio.Adaxes.Adsi.Exchange;
 using Daldalio.Adaxes.Adsi.Metadata;
-using Daldalio.Adaxes.Adsi.PersistentObjectPipelines;
 using Daldalio.Adaxes.Adsi.Search;
 using Daldalio.Adaxes.Adsi.PropertyHandlers;
 using Daldalio.Adaxes.Adsi.Utils;
@@ -19,7 +18,6 @@ using Daldalio.Adaxes.Directory.Connectors.Azure;
 using Daldalio.Adaxes.Directory.Connectors.Azure.Store;
 using Daldalio.Adaxes.Directory.Connectors.Azure.Syncing;
 using Daldalio.Adaxes.Directory.Connectors.OnPremise;
-using Daldalio.Adaxes.Directory.Connectors.OnPremise.Syncing;
 using Daldalio.Adaxes.Directory.ServerInfo;
 
 using Daldalio.Adaxes.Interop;
@@ -31,7 +29,6 @@ using Daldalio.Adaxes.Interop.Adsi.DataTypes;
 using Daldalio.Adaxes.Ldap;
 using Daldalio.Adaxes.Resources;
 using Daldalio.Adaxes.Utils;
-using Daldalio.Adaxes.Utils.Microsoft365;
 using Daldalio.Adaxes.Utils.Security;
 
 namespace Daldalio.Adaxes.Adsi

@@ -8,7 +8,6 @@ using Daldalio.Adaxes.Adsi.Search;
 using Daldalio.Adaxes.Adsi.Utils;
 using Daldalio.Adaxes.Backend;
 using Daldalio.Adaxes.Directory.Criteria;
-using Daldalio.Adaxes.Directory.ServiceInfo;
 using Daldalio.Adaxes.Interop;
 using Daldalio.Adaxes.Interop.Adsi;
 using Daldalio.Adaxes.Interop.Adsi.Cache;

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Runtime.InteropServices;
-using Daldalio.Adaxes.Adsi.Directory.Schema;
 using Daldalio.Adaxes.Adsi.Search;
 using Daldalio.Adaxes.Backend;
 using Daldalio.Adaxes.Directory;

@@ -2,7 +2,6 @@ using System;
 using Daldalio.Adaxes.Adsi.Exchange;
 using Daldalio.Adaxes.Adsi.Exchange.Configuration;
 using Daldalio.Adaxes.Adsi.Exchange.Operations;
-using Daldalio.Adaxes.Adsi.Interop;
 using Daldalio.Adaxes.Adsi.Search;
 using Daldalio.Adaxes.Adsi.Utils;
 using Daldalio.Adaxes.Directory.Connectors;

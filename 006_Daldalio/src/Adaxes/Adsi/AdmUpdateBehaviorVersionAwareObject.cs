@@ -1,4 +1,3 @@
-using Daldalio.Adaxes.Adsi.Modifications;
 using Daldalio.Adaxes.Directory;
 using Daldalio.Adaxes.Directory.ServerInfo;
 using Daldalio.Adaxes.Interop;
@@ -6,7 +5,6 @@ using Daldalio.Adaxes.Interop.Adsi.Cache;
 using Daldalio.Adaxes.Interop.Adsi.PersistentObjects;
 using Daldalio.Adaxes.Ldap;
 using Daldalio.Adaxes.Resources;
-using Daldalio.Adaxes.Adsi.Contracts;
 using Daldalio.Adaxes.Adsi.Search;
 using Daldalio.Adaxes.Utils;
 using System;

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Daldalio.Adaxes.Adsi.PipelineInterfaces;
 using Daldalio.Adaxes.Adsi.Search;
 using Daldalio.Adaxes.Adsi.Utils;
 using Daldalio.Adaxes.Adsi.Utils.ObjectRequirements;

@@ -2,7 +2,6 @@ using System;
 using System.Globalization;
 using System.Runtime.CompilerServices;
 using Daldalio.Adaxes.Adsi.Exceptions;
-using Daldalio.Adaxes.Adsi.Pipeline;
 using Daldalio.Adaxes.Adsi.Utils;
 using Daldalio.Adaxes.CommandPipeline;
 using Daldalio.Adaxes.CommandPipeline.Actions;

@@ -1,4 +1,3 @@
-using Daldalio.Adaxes.Directory.Authentication;
 
 namespace Daldalio.Adaxes.Adsi
 {

@@ -6,7 +6,6 @@ using System.Runtime.InteropServices;
 using System.Text;
 using System.Threading;
 
-using Daldalio.Adaxes.Adsi.Extensions;
 using Daldalio.Adaxes.Adsi.Search;
 using Daldalio.Adaxes.Backend;
 using Daldalio.Adaxes.Directory;

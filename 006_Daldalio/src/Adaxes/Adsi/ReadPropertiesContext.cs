@@ -3,8 +3,6 @@ using System.Collections.Generic;
 
 using Daldalio.Adaxes.Adsi.Search;
 using Daldalio.Adaxes.Adsi.Utils;
-using Daldalio.Adaxes.Adsi.Utils.Json;
-using Daldalio.Adaxes.Logging.Reference;
 
 namespace Daldalio.Adaxes.Adsi
 {

@@ -3,7 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using Daldalio.Adaxes.Adsi.Search;
 using Daldalio.Adaxes.Interop.Adsi;
-using Daldalio.Adaxes.Interop.Adsi.Query;
 using Daldalio.Adaxes.Remoting;
 
 namespace Daldalio.Adaxes.Adsi;

@@ -1,7 +1,5 @@
 using System;
 using System.Collections.Generic;
-using Daldalio.Adaxes.Adsi.AccessControl;
-using Daldalio.Adaxes.Adsi.Cache;
 using Daldalio.Adaxes.Adsi.Exceptions;
 using Daldalio.Adaxes.Adsi.ListItems;
 using Daldalio.Adaxes.Adsi.PropertyHandlers;

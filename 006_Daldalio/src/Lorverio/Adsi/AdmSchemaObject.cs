@@ -1,7 +1,6 @@
 using System;
 using System.Runtime.InteropServices;
 using Daldalio.Adaxes.Adsi;
-using Daldalio.Adaxes.Adsi.Cache;
 using Daldalio.Adaxes.Adsi.Search;
 using Daldalio.Adaxes.Adsi.Utils;
 using Daldalio.Adaxes.Directory.Schema;

@@ -1,9 +1,6 @@
 using System.Collections.Generic;
 
-using Daldalio.Adaxes.Adsi.Interop.W32;
-using Daldalio.Adaxes.Api;
 using Daldalio.Adaxes.Resources;
-using Daldalio.Adaxes.Trace;
 using Daldalio.Adaxes.Utils;
 using Daldalio.Adaxes.Logging;
 

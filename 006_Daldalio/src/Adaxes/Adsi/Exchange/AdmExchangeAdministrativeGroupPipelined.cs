@@ -2,7 +2,6 @@ using System.Runtime.InteropServices;
 using Daldalio.Adaxes.Interop.Adsi;
 using Daldalio.Adaxes.Interop.Adsi.Exchange;
 using Daldalio.Adaxes.Directory;
-using Daldalio.Adaxes.Project;
 using Daldalio.Adaxes.Utils;
 
 namespace Daldalio.Adaxes.Adsi.Exchange

@@ -1,4 +1,3 @@
-using Daldalio.Adaxes.Adsi.Configuration;
 using Daldalio.Adaxes.Adsi.Metadata;
 using Daldalio.Adaxes.Adsi.Search;
 using Daldalio.Adaxes.Adsi.Utils;

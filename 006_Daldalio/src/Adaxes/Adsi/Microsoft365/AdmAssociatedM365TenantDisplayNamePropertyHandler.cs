@@ -1,7 +1,6 @@
 using System;
 
 using Daldalio.Adaxes.Adsi.PropertyHandlers;
-using Daldalio.Adaxes.BackendInterface;
 using Daldalio.Adaxes.Interop.Adsi.Cache;
 
 namespace Daldalio.Adaxes.Adsi.Microsoft365

@@ -9,7 +9,6 @@ using Microsoft.Graph.Beta.Users;
 using Microsoft.Graph.Beta.Models.ODataErrors;
 using Microsoft.Kiota.Abstractions.Serialization;
 using Daldalio.Adaxes.Adsi.CloudServices;
-using Daldalio.Adaxes.Adsi.CloudServices.DomainSpecific;
 using Daldalio.Adaxes.Adsi.Exchange.PowerShellApi;
 using Daldalio.Adaxes.Adsi.Utils;
 using Daldalio.Adaxes.Directory.Configuration;
@@ -17,7 +16,6 @@ using Daldalio.Adaxes.Directory.Connectors.Azure;
 using Daldalio.Adaxes.Directory.Connectors.Azure.Executors;
 using Daldalio.Adaxes.Directory.Connectors.Azure.Store;
 using Daldalio.Adaxes.Interop.Adsi.PersistentObjects;
-using Daldalio.Adaxes.Memberships;
 using Daldalio.Adaxes.Resources;
 using Daldalio.Adaxes.Utils;
 

@@ -15,7 +15,6 @@ using Daldalio.Adaxes.Interop.Adsi.Search;
 using Daldalio.Adaxes.Interop.Adsi.Utils;
 using Daldalio.Adaxes.Ldap;
 using Daldalio.Adaxes.Resources;
-using Daldalio.Adaxes.Setup.PersistentJobs;
 using Daldalio.Adaxes.Utils;
 using Daldalio.Adaxes.Utils.Adam;
 using Daldalio.Adaxes.Utils.Ldif;

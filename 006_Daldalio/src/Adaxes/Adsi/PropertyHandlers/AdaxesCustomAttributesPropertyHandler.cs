@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
 using Daldalio.Adaxes.Adsi.Search;
-using Daldalio.Adaxes.Adsi.Services.DataSourceManagement;
 using Daldalio.Adaxes.Adsi.Utils;
 using Daldalio.Adaxes.Interop.Adsi.Cache;
 using Daldalio.Common.DbLayer.Queries;

@@ -1,8 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Globalization;
-using Daldalio.Adaxes.Adsi.PolicyManagement.AssignedPolicies;
-using Daldalio.Adaxes.Adsi.Services.DataSourceManagement;
 using Daldalio.Adaxes.Adsi.Utils;
 using Daldalio.Adaxes.Backend;
 using Daldalio.Adaxes.Interop.Adsi.Cache;

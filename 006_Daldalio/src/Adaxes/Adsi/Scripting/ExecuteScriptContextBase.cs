@@ -10,13 +10,9 @@ using System.Security.Principal;
 using System.Threading;
 
 using Daldalio.Adaxes.Adsi.Utils;
-using Daldalio.Adaxes.ActiveDirectory.AdamSchemaExtension;
-using Daldalio.Adaxes.Adsi.Const;
 using Daldalio.Adaxes.Adsi.Microsoft365;
-using Daldalio.Adaxes.Adsi.Scripting.Interop;
 using Daldalio.Adaxes.Adsi.Search;
 using Daldalio.Adaxes.Backend;
-using Daldalio.Adaxes.Configuration.Settings;
 using Daldalio.Adaxes.Directory.Connectors;
 using Daldalio.Adaxes.Interop;
 using Daldalio.Adaxes.Interop.Adsi;

@@ -1,7 +1,6 @@
 namespace Daldalio.Adaxes.Adsi.Search;
 
 using Daldalio.Adaxes.Adsi;
-using Daldalio.Adaxes.Adsi.Directory;
 using Daldalio.Adaxes.Adsi.Exceptions;
 using Daldalio.Adaxes.Adsi.Utils;
 using Daldalio.Adaxes.Directory.Connectors;

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Runtime.InteropServices;
 using System.Linq;
-using Daldalio.Adaxes.Adsi.Meta;
 using Daldalio.Adaxes.Adsi.Exceptions;
 using Daldalio.Adaxes.Backend;
 using Daldalio.Adaxes.Directory;

@@ -7,7 +7,6 @@ using Daldalio.Adaxes.Adsi.Search;
 using Daldalio.Adaxes.Directory;
 using Daldalio.Adaxes.Directory.Connectors.OnPremise;
 using Daldalio.Adaxes.Directory.Criteria;
-using Daldalio.Adaxes.Directory.SchemaObjects;
 using Daldalio.Adaxes.Interop.Adsi.PersistentObjects;
 using Daldalio.Adaxes.Ldap;
 using Daldalio.Adaxes.Resources;

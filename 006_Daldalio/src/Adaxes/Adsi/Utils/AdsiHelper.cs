@@ -6,7 +6,6 @@ using System.Linq;
 using System.Runtime.InteropServices;
 using System.Security.Cryptography;
 
-using Daldalio.Adaxes.Sec;
 using Daldalio.Adaxes.Utils;
 using Daldalio.Adaxes.Utils.SystemLog;
 using Daldalio.Adaxes.ScheduledTasks;
@@ -26,7 +25,6 @@ using Daldalio.Adaxes.Interop.Adsi.Utils;
 
 using Daldalio.Adaxes.Ldap;
 using Daldalio.Adaxes.AccessControl;
-using Daldalio.Adaxes.Serialization;
 using Daldalio.Adaxes.Adsi.Exceptions;
 
 using Daldalio.Adaxes.Resources;

@@ -2,7 +2,6 @@ using System.Globalization;
 using Daldalio.Adaxes.Adsi;
 using Daldalio.Adaxes.Adsi.Search;
 using Daldalio.Adaxes.Interop.Adsi;
-using Daldalio.Adaxes.LogOn;
 using Daldalio.Adaxes.Utils;
 
 namespace Daldalio.Adaxes.Adsi.Utils;

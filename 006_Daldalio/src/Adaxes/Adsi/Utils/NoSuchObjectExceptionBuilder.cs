@@ -1,7 +1,6 @@
 using System;
 using Daldalio.Adaxes.Backend;
 using Daldalio.Adaxes.Directory.Criteria;
-using Daldalio.Adaxes.Directory.Query;
 using Daldalio.Adaxes.Interop;
 using Daldalio.Adaxes.Interop.Adsi;
 using Daldalio.Adaxes.Ldap;

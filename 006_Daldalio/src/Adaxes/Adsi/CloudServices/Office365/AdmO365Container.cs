@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using Daldalio.Adaxes.Interop.Adsi;
 using Daldalio.Adaxes.Interop.Adsi.CloudServices.Office365;
-using Daldalio.Adaxes.Api;
 using Daldalio.Adaxes.Utils;
 using System.Net;
 

@@ -1,4 +1,3 @@
-using Daldalio.Adaxes.Api;
 using System.Runtime.InteropServices;
 using Daldalio.Adaxes.Interop.Adsi;
 using Daldalio.Adaxes.Interop.Adsi.CloudServices.Office365;

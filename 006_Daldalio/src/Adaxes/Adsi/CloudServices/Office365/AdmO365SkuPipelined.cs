@@ -1,4 +1,3 @@
-using Daldalio.Adaxes.Api;
 using System.Runtime.InteropServices;
 
 namespace Daldalio.Adaxes.Adsi.CloudServices.Office365

@@ -7,7 +7,6 @@ using Daldalio.Adaxes.Adsi;
 using Daldalio.Adaxes.Adsi.Exchange;
 using Daldalio.Adaxes.Adsi.Exchange.PowerShellApi;
 using Daldalio.Adaxes.Directory.ServerInfo;
-using Daldalio.Adaxes.Gateway;
 using Daldalio.Adaxes.Interop;
 using Daldalio.Adaxes.Interop.Adsi;
 using Daldalio.Adaxes.Interop.Adsi.Cache;

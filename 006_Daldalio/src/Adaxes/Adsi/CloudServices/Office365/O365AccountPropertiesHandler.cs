@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
 using Daldalio.Adaxes.Adsi;
-using Daldalio.Adaxes.Adsi.CloudServices.Office365.Graph;
 using Daldalio.Adaxes.Interop;
 using Daldalio.Adaxes.Interop.Adsi.Cache;
 using Daldalio.Adaxes.Interop.Adsi.CloudServices.Office365;

@@ -1,5 +1,4 @@
 using System.Net;
-using Daldalio.Adaxes.Adsi.CloudServices.Office365.Graph;
 
 namespace Daldalio.Adaxes.Adsi.CloudServices.Office365
 {

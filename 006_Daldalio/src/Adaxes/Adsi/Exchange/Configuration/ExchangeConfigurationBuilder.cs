@@ -14,7 +14,6 @@ using Daldalio.Adaxes.Directory.Criteria;
 using Daldalio.Adaxes.Interop.Adsi;
 using Daldalio.Adaxes.Interop.Adsi.Exchange;
 using Daldalio.Adaxes.Ldap;
-using Daldalio.Adaxes.Ldap.Utils;
 
 namespace Daldalio.Adaxes.Adsi.Exchange.Configuration
 {

@@ -5,7 +5,6 @@ using System.Globalization;
 using System.Runtime.InteropServices;
 using System.Text;
 
-using Daldalio.Adaxes.Adsi.Directory;
 using Daldalio.Adaxes.Adsi.Exceptions;
 using Daldalio.Adaxes.Adsi.Microsoft365;
 using Daldalio.Adaxes.Adsi.Utils;

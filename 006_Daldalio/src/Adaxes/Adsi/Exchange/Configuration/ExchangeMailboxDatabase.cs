@@ -1,7 +1,6 @@
 using System;
 
 using Daldalio.Adaxes.Adsi.Exchange.PowerShellApi.Commands;
-using Daldalio.Adaxes.Adsi.Mapi;
 using Daldalio.Adaxes.Adsi.Utils;
 using Daldalio.Adaxes.Ldap;
 

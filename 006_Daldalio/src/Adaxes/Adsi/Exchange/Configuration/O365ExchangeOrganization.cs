@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Diagnostics.CodeAnalysis;
 
 using Daldalio.Adaxes.Adsi;
-using Daldalio.Adaxes.Adsi.Exchange.Configuration.Cache;
 using Daldalio.Adaxes.Interop.Adsi.Exchange;
 using Daldalio.Adaxes.Adsi.Exchange.Configuration;
 using Daldalio.Adaxes.Adsi.CloudServices.Office365;

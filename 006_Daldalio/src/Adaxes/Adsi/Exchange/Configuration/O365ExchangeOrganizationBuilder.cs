@@ -1,5 +1,4 @@
 using Daldalio.Adaxes.Adsi.CloudServices.Office365;
-using Daldalio.Adaxes.Adsi.Exchange.Configuration.Cache;
 using Daldalio.Adaxes.Ldap;
 using Daldalio.Adaxes.Utils;
 

@@ -1,6 +1,5 @@
 using System.Net.Mail;
 using Daldalio.Adaxes.Adsi.Exchange.Configuration;
-using Daldalio.Adaxes.Adsi.Exchange.NativeApi;
 using Daldalio.Adaxes.Adsi.Exchange.Operations;
 using Daldalio.Adaxes.Adsi.Exchange.PowerShellApi.Commands;
 

@@ -3,7 +3,6 @@ using System.Management.Automation;
 using Daldalio.Adaxes.Adsi.Exchange.Operations;
 using Daldalio.Adaxes.Adsi.Exchange.ObjectReferenceConverters;
 using Daldalio.Adaxes.Adsi.Exchange.PowerShellApi.Commands;
-using Daldalio.Adaxes.Adsi.Exchange.Resources;
 using Daldalio.Adaxes.Adsi.PowerShell;
 using Daldalio.Adaxes.Interop.Adsi.Exchange;
 using Daldalio.Adaxes.Utils;

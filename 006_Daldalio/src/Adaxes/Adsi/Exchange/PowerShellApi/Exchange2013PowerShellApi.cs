@@ -5,7 +5,6 @@ namespace Daldalio.Adaxes.Adsi.Exchange.PowerShellApi
 	using System.Resources;
 	using System.Security;
 
-	using Daldalio.Adaxes.Adsi.Directory;
 	using Daldalio.Adaxes.Adsi.Exchange.Operations;
 	using Daldalio.Adaxes.Adsi.Exchange.PowerShellApi.Commands;
 	using Daldalio.Adaxes.Adsi.PowerShell;

@@ -1,7 +1,6 @@
 using System.Collections.ObjectModel;
 using Daldalio.Adaxes.Adsi.Exchange.Operations;
 using Daldalio.Adaxes.Adsi.Exchange.ObjectReferenceConverters;
-using Daldalio.Adaxes.Adsi.Exchange.Resources;
 using Daldalio.Adaxes.Adsi.Exchange.PowerShellApi.Commands;
 using Daldalio.Adaxes.Adsi.PowerShell;
 using Daldalio.Adaxes.Interop.Adsi.Exchange;

@@ -4,7 +4,6 @@ using Daldalio.Adaxes.Adsi.Exchange.PowerShellApi.Commands;
 using Daldalio.Adaxes.Adsi.Microsoft365;
 using Daldalio.Adaxes.Adsi.PowerShell;
 using Daldalio.Adaxes.Adsi.Utils;
-using Daldalio.Adaxes.Adsi.Utils.PowerShellGenerator;
 using Daldalio.Adaxes.Directory.Configuration;
 using Daldalio.Adaxes.Resources;
 using Daldalio.Adaxes.Utils.Tracing;

@@ -18,7 +18,6 @@ using Daldalio.Adaxes.Adsi.PowerShell;
 using Daldalio.Adaxes.Adsi.Resources;
 using Daldalio.Adaxes.Adsi.Search;
 using Daldalio.Adaxes.Adsi.Utils;
-using Daldalio.Adaxes.Adsi.Validation;
 using Daldalio.Adaxes.Directory;
 using Daldalio.Adaxes.Directory.Configuration;
 using Daldalio.Adaxes.Directory.Connectors;

@@ -1,10 +1,7 @@
 using System;
 using System.Threading;
 using Daldalio.Adaxes.Adsi.Exchange.PowerShellApi.Commands;
-using Daldalio.Adaxes.Adsi.Exchange.PowerShellGenerator;
 using Daldalio.Adaxes.Adsi.PowerShell;
-using Daldalio.Adaxes.Adsi.Utils.PowerShellGenerator;
-using Daldalio.Adaxes.Adsi.Utils.PowerShellGenerator.Generation;
 using Daldalio.Adaxes.Utils;
 using Daldalio.Adaxes.Utils.Tracing;
 

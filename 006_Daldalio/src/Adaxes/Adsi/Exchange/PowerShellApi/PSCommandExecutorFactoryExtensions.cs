@@ -1,6 +1,5 @@
 using System;
 using Daldalio.Adaxes.Adsi.Exchange.Configuration;
-using Daldalio.Adaxes.Adsi.Exchange.Interfaces;
 using Daldalio.Adaxes.Adsi.Microsoft365;
 using Daldalio.Adaxes.Adsi.PowerShell;
 using Daldalio.Adaxes.Directory.Configuration;

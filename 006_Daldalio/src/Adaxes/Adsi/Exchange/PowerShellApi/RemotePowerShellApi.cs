@@ -22,9 +22,6 @@ using Daldalio.Adaxes.Adsi.PowerShell;
 
 using Daldalio.Adaxes.Resources;
 using Daldalio.Adaxes.Directory.Connectors;
-using Daldalio.Adaxes.Serialization.Configuration;
-using Daldalio.Adaxes.Exchange;
-using Daldalio.Adaxes.SecureStrings;
 
 namespace Daldalio.Adaxes.Adsi.Exchange.PowerShellApi
 {

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 
 using Daldalio.Adaxes.Adsi.Exchange.Security;
-using Daldalio.Adaxes.Adsi.Tracing;
 using Daldalio.Adaxes.Interop.Adsi;
 using Daldalio.Adaxes.Interop.Adsi.AccessControl;
 using Daldalio.Adaxes.Interop.Adsi.Cache;

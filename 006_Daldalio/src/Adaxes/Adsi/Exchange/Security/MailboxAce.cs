@@ -1,7 +1,6 @@
 using System;
 
 using Daldalio.Adaxes.Adsi.Exchange.Security;
-using Daldalio.Adaxes.Adsi.Tracing;
 using Daldalio.Adaxes.Interop.Adsi.Exchange;
 
 namespace Daldalio.Adaxes.Adsi.Exchange.Security

@@ -4,7 +4,6 @@ using System.Linq;
 
 using Daldalio.Adaxes.Adsi;
 using Daldalio.Adaxes.Interop.Adsi.Exchange;
-using Daldalio.Adaxes.Adsi.Tracing;
 using Daldalio.Adaxes.Interop.Adsi;
 using Daldalio.Adaxes.Interop.Adsi.Cache;
 

@@ -10,8 +10,6 @@ using Daldalio.Adaxes.Interop.Adsi.Exchange;
 using Daldalio.Adaxes.Interop.Adsi.Microsoft365;
 using Daldalio.Adaxes.Interop.Adsi.PersistentObjects;
 using Daldalio.Adaxes.Interop.Adsi.Utils.ObjectRequirements;
-using Daldalio.Adaxes.Interop.Exchange;
-using Daldalio.Adaxes.Interop.Recorder;
 using Daldalio.Adaxes.Utils;
 
 namespace Daldalio.Adaxes.Adsi.Utils.ObjectRequirements

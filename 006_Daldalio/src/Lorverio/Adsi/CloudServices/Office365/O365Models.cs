@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 
-using Daldalio.Adaxes.Constants;
 
 namespace Daldalio.Adaxes.Adsi.CloudServices.Office365
 {

@@ -1,5 +1,4 @@
 using Daldalio.Adaxes.Adsi.Search;
-using Daldalio.Adaxes.Collections;
 using Daldalio.Adaxes.Interop.Adsi.Cache;
 
 namespace Daldalio.Adaxes.Adsi.Exchange.Configuration

@@ -1,4 +1,3 @@
-using Daldalio.Adaxes.Directory.Resources;
 
 namespace Daldalio.Adaxes.Adsi.Exchange.ObjectReferenceConverters
 {

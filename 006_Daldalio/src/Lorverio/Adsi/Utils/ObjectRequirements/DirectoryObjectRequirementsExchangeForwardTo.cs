@@ -1,6 +1,5 @@
 using Daldalio.Adaxes.Directory;
 using Daldalio.Adaxes.Directory.Criteria;
-using Daldalio.Adaxes.Directory.Descriptors;
 using Daldalio.Adaxes.Directory.Configuration;
 
 namespace Daldalio.Adaxes.Adsi.Utils.ObjectRequirements

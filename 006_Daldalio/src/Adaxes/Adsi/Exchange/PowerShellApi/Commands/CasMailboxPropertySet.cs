@@ -3,7 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using System.Management.Automation;
-using Daldalio.Adaxes.Adsi.Exchange.PowerShellApi.Utils;
 using Daldalio.Adaxes.Adsi.PowerShell;
 using Daldalio.Adaxes.Interop.Adsi.Exchange;
 

@@ -1,12 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Management.Automation;
-using Daldalio.Adaxes.Adsi.ActiveDirectory.Schema;
-using Daldalio.Adaxes.Adsi.Exchange.Attributes;
-using Daldalio.Adaxes.Adsi.Exchange.PowerShellApi.Commands.Base;
-using Daldalio.Adaxes.Adsi.Exchange.PowerShellApi.Commands.PropertySets;
-using Daldalio.Adaxes.Adsi.Exchange.TaskDialogs.GrantSendOnBehalfTo;
-using Daldalio.Adaxes.Adsi.Exchange.TaskDialogs.SendAsPermission;
 using Daldalio.Adaxes.Adsi.PowerShell;
 using Daldalio.Adaxes.Utils;
 

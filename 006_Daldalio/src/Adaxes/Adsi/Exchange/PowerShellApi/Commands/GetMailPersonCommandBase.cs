@@ -2,11 +2,8 @@ namespace Daldalio.Adaxes.Adsi.Exchange.PowerShellApi.Commands
 {
     using System.Management.Automation;
 
-    using Daldalio.Adaxes.Adsi.Directory;
     using Daldalio.Adaxes.Adsi.PowerShell;
     using Daldalio.Adaxes.Backend;
-    using Daldalio.Adaxes.Interop.Constants;
-    using Daldalio.Adaxes.Shared;
 
     /// <summary>
     /// Represents Exchange 2007/2010/2013 <c>Get-Mail*</c> command which retrieves mail parameters that can be applied to a person.
