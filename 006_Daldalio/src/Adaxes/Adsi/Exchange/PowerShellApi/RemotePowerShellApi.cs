@@ -806,23 +806,23 @@ namespace Daldalio.Adaxes.Adsi.Exchange.PowerShellApi
             switch (psValue)
             {
                 case DeviceAccessStateReason.Global:
-                    return ADM_MOBILE_DEVICE_ACCESS_STATE_REASON_ENUM.ADM_MOBILE_DEVICE_ACCESS_STATE_REASON_GLOBAL_POLICY;
+                    return ADM_MOBILE_DEVICE_ACCESS_STATE_REASON_ENUM.ADM_MOBILE_DEVICE_ACCESS_STATE_REASON_GLOBAL;
                 case DeviceAccessStateReason.Individual:
                     return ADM_MOBILE_DEVICE_ACCESS_STATE_REASON_ENUM.ADM_MOBILE_DEVICE_ACCESS_STATE_REASON_INDIVIDUAL;
                 case DeviceAccessStateReason.DeviceRule:
-                    return ADM_MOBILE_DEVICE_ACCESS_STATE_REASON_ENUM.ADM_MOBILE_DEVICE_ACCESS_STATE_REASON_DEVICE;
+                    return ADM_MOBILE_DEVICE_ACCESS_STATE_REASON_ENUM.ADM_MOBILE_DEVICE_ACCESS_STATE_REASON_DEVICERULE;
                 case DeviceAccessStateReason.Upgrade:
                     return ADM_MOBILE_DEVICE_ACCESS_STATE_REASON_ENUM.ADM_MOBILE_DEVICE_ACCESS_STATE_REASON_UPGRADE;
                 case DeviceAccessStateReason.Policy:
                     return ADM_MOBILE_DEVICE_ACCESS_STATE_REASON_ENUM.ADM_MOBILE_DEVICE_ACCESS_STATE_REASON_POLICY;
                 case DeviceAccessStateReason.UserAgentsChanges:
-                    return ADM_MOBILE_DEVICE_ACCESS_STATE_REASON_ENUM.ADM_MOBILE_DEVICE_ACCESS_STATE_REASON_USERAGENTCHANGELIMIT;
+                    return ADM_MOBILE_DEVICE_ACCESS_STATE_REASON_ENUM.ADM_MOBILE_DEVICE_ACCESS_STATE_REASON_USERAGENTSCHANGES;
                 case DeviceAccessStateReason.RecentCommands:
                     return ADM_MOBILE_DEVICE_ACCESS_STATE_REASON_ENUM.ADM_MOBILE_DEVICE_ACCESS_STATE_REASON_RECENTCOMMANDS;
                 case DeviceAccessStateReason.Watsons:
-                    return ADM_MOBILE_DEVICE_ACCESS_STATE_REASON_ENUM.ADM_MOBILE_DEVICE_ACCESS_STATE_REASON_WATSON;
+                    return ADM_MOBILE_DEVICE_ACCESS_STATE_REASON_ENUM.ADM_MOBILE_DEVICE_ACCESS_STATE_REASON_WATSONS;
                 case DeviceAccessStateReason.OutOfBudgets:
-                    return ADM_MOBILE_DEVICE_ACCESS_STATE_REASON_ENUM.ADM_MOBILE_DEVICE_ACCESS_STATE_REASON_ADMOBILETHROTTLE;
+                    return ADM_MOBILE_DEVICE_ACCESS_STATE_REASON_ENUM.ADM_MOBILE_DEVICE_ACCESS_STATE_REASON_OUTOFBUDGETS;
                 case DeviceAccessStateReason.SyncCommands:
                     return ADM_MOBILE_DEVICE_ACCESS_STATE_REASON_ENUM.ADM_MOBILE_DEVICE_ACCESS_STATE_REASON_SYNCCOMMANDS;
                 case DeviceAccessStateReason.EnableNotificationEmail:
@@ -830,7 +830,7 @@ namespace Daldalio.Adaxes.Adsi.Exchange.PowerShellApi
                 case DeviceAccessStateReason.CommandFrequency:
                     return ADM_MOBILE_DEVICE_ACCESS_STATE_REASON_ENUM.ADM_MOBILE_DEVICE_ACCESS_STATE_REASON_COMMANDFREQUENCY;
                 case DeviceAccessStateReason.ExternallyManaged:
-                    return ADM_MOBILE_DEVICE_ACCESS_STATE_REASON_ENUM.ADM_MOBILE_DEVICE_ACCESS_STATE_REASON_EXTERNALLYMANAGED;
+                    return ADM_MOBILE_DEVICE_ACCESS_STATE_REASON_ENUM.ADM_MOBILE_DEVICE_ACCESS_STATE_REASON_EXTERNALMDM;
                 case DeviceAccessStateReason.ExternalCompliance:
                     return ADM_MOBILE_DEVICE_ACCESS_STATE_REASON_ENUM.ADM_MOBILE_DEVICE_ACCESS_STATE_REASON_EXTERNALCOMPLIANCE;
                 case DeviceAccessStateReason.ExternalEnrollment:
@@ -844,7 +844,7 @@ namespace Daldalio.Adaxes.Adsi.Exchange.PowerShellApi
                 case DeviceAccessStateReason.AadRequireMfa:
                     return ADM_MOBILE_DEVICE_ACCESS_STATE_REASON_ENUM.ADM_MOBILE_DEVICE_ACCESS_STATE_REASON_AADREQUIREMFA;
                 case DeviceAccessStateReason.AadBlockDueToAccessPolicy:
-                    return ADM_MOBILE_DEVICE_ACCESS_STATE_REASON_ENUM.ADM_MOBILE_DEVICE_ACCESS_STATE_REASON_AADBLOCKEDDUETOACCESSPOLICY;
+                    return ADM_MOBILE_DEVICE_ACCESS_STATE_REASON_ENUM.ADM_MOBILE_DEVICE_ACCESS_STATE_REASON_AADBLOCKDUETOACCESSPOLICY;
                 case DeviceAccessStateReason.AadBlockDueToCompromisedPassword:
                     return ADM_MOBILE_DEVICE_ACCESS_STATE_REASON_ENUM.ADM_MOBILE_DEVICE_ACCESS_STATE_REASON_AADBLOCKDUETOCOMPROMISEDPASSWORD;
                 case DeviceAccessStateReason.AadInteractionRequiredDueToCompromisedPassword:
