@@ -9,13 +9,13 @@ namespace Daldalio.Adaxes.Management;
 /// XML form of the per-domain device-policy settings, stored as one document with one "add" element
 /// per domain.
 /// </summary>
-[XmlRoot(ElementName = "entraIdIntegrationDomains", Namespace = Namespaces.AdaxesNamespaceUri)]
+[XmlRoot(ElementName = "entraIdIntegrationDomains", Namespace = AdaxesXml.NamespaceUri)]
 public class EntraIdIntegrationDomainsDocument
 {
 	// do not allow NULL
 	private EntraIdIntegrationDomainSettings[] domains;
 
-	[XmlArray("domains", Namespace = Namespaces.AdaxesNamespaceUri)]
+	[XmlArray("domains", Namespace = AdaxesXml.NamespaceUri)]
 	[XmlArrayItem("add", typeof(EntraIdIntegrationDomainSettings))]
 	public EntraIdIntegrationDomainSettings[] Domains
 	{

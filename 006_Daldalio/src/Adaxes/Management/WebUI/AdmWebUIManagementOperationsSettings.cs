@@ -25,7 +25,7 @@ namespace Daldalio.Adaxes.Management.WebUI
 	/// directory and update it according to the new changes.
 	/// </remarks>
 	/// ------------------------------------------------------------------------
-	[XmlRoot("managementOperationsSettings", Namespace = AdmWebUISettings.SettingsNamespace)]
+	[XmlRoot("managementOperationsSettings", Namespace = AdaxesXml.NamespaceUri)]
 	public partial class AdmWebUIManagementOperationsSettings
 		: AdmWebUIConfigurationSettingsContainer
 		, IAdmWebUIManagementOperationsSettings
@@ -134,7 +134,7 @@ namespace Daldalio.Adaxes.Management.WebUI
 		/// for single selection or no selection.
 		/// </value>
 		/// ====================================================================
-		[XmlElement("operations", Namespace = AdmWebUISettings.SettingsNamespace)]
+		[XmlElement("operations", Namespace = AdaxesXml.NamespaceUri)]
 		public AdmWebUIOperationsHolder OperationsInternal
 		{
 			get
@@ -159,7 +159,7 @@ namespace Daldalio.Adaxes.Management.WebUI
 		/// custom command operations for single and multiple object selection.
 		/// </value>
 		/// ====================================================================
-		[XmlArray("customCommandOperations", Namespace = AdmWebUISettings.SettingsNamespace)]
+		[XmlArray("customCommandOperations", Namespace = AdaxesXml.NamespaceUri)]
 		[XmlArrayItem("add", Type = typeof(AdmWebUICustomCommandOperation))]
 		public AdmWebUICustomCommandOperationCollection CustomCommandOperationsInternal
 		{

@@ -24,7 +24,7 @@ namespace Daldalio.Adaxes.Management.WebUI
 	/// the new changes.
 	/// </remarks>
 	/// ------------------------------------------------------------------------
-	[XmlRoot("searchSettings", Namespace = AdmWebUISettings.SettingsNamespace)]
+	[XmlRoot("searchSettings", Namespace = AdaxesXml.NamespaceUri)]
 	public partial class AdmWebUIMouseoverPopupSettings
 		: AdmWebUIConfigurationSettingsContainer
 		, IAdmWebUIMouseoverPopupSettings
@@ -160,7 +160,7 @@ namespace Daldalio.Adaxes.Management.WebUI
 		/// An array of a mouse over popup type's settings.
 		/// </value>
 		/// ====================================================================
-		[XmlArray("settings", Namespace = AdmWebUISettings.SettingsNamespace)]
+		[XmlArray("settings", Namespace = AdaxesXml.NamespaceUri)]
 		[XmlArrayItem("add", typeof(AdmWebUIMouseoverPopupSettingsForObjectType))]
 		public AdmWebUIMouseoverPopupSettingsForObjectType[] SettingsInternal
 		{

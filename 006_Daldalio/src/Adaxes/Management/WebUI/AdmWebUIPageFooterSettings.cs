@@ -20,7 +20,7 @@ namespace Daldalio.Adaxes.Management.WebUI
 	/// directory and update it according to the new changes.
 	/// </remarks>
 	/// ------------------------------------------------------------------------
-	[XmlRoot("pageFooterSettings", Namespace = AdmWebUISettings.SettingsNamespace)]
+	[XmlRoot("pageFooterSettings", Namespace = AdaxesXml.NamespaceUri)]
 	public class AdmWebUIPageFooterSettings
 		: AdmWebUIConfigurationSettingsContainer
 		, IAdmWebUIPageFooterSettings
@@ -79,7 +79,7 @@ namespace Daldalio.Adaxes.Management.WebUI
 		///
 		/// <seealso cref="P:Daldalio.Adaxes.Management.WebUI.AdmWebUIPageFooterSettings.CustomFooterEnabled"/>
 		/// ====================================================================
-		[XmlElement("customFooterHtml", Namespace = AdmWebUISettings.SettingsNamespace)]
+		[XmlElement("customFooterHtml", Namespace = AdaxesXml.NamespaceUri)]
 		public string CustomFooterHtml
 		{
 			get

@@ -16,7 +16,7 @@ namespace Daldalio.Adaxes.Management.WebUI
 	/// Provides access to password self service settings.
 	/// </summary>
 	/// ------------------------------------------------------------------------
-	[XmlRoot("passwordSelfServiceSettings", Namespace = AdmWebUISettings.SettingsNamespace)]
+	[XmlRoot("passwordSelfServiceSettings", Namespace = AdaxesXml.NamespaceUri)]
 	public class AdmWebUIPasswordSelfServiceSettings
 		: AdmWebUIConfigurationSettingsContainer
 		, IAdmWebUIPasswordSelfServiceSettings
@@ -29,7 +29,7 @@ namespace Daldalio.Adaxes.Management.WebUI
 		/// so a new object and one read from empty XML differ.
 		/// </summary>
 		private bool forgotPasswordLinkEnabled;
-		private const string ns = AdmWebUISettings.SettingsNamespace;
+		private const string ns = AdaxesXml.NamespaceUri;
 		private const string forgotPasswordLinkEnabledAttrName = "forgotPasswordLinkEnabled";
 
 		#endregion

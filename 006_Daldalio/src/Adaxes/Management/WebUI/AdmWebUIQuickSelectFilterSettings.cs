@@ -14,7 +14,7 @@ namespace Daldalio.Adaxes.Management.WebUI
 	/// Provides access to quick select and filter behavior settings.
 	/// </summary>
 	/// ------------------------------------------------------------------------
-	[XmlRoot("quickSelectFilterSettings", Namespace = AdmWebUISettings.SettingsNamespace)]
+	[XmlRoot("quickSelectFilterSettings", Namespace = AdaxesXml.NamespaceUri)]
 	public partial class AdmWebUIQuickSelectFilterSettings
 		: AdmWebUIConfigurationSettingsContainer
 		, IAdmWebUIQuickSelectFilterSettings
@@ -247,8 +247,8 @@ namespace Daldalio.Adaxes.Management.WebUI
 		/// Gets or sets an array of "select" items.
 		/// </summary>
 		/// ====================================================================
-		[XmlArray("selectItems", Namespace = AdmWebUISettings.SettingsNamespace)]
-		[XmlArrayItem("add", Namespace = AdmWebUISettings.SettingsNamespace)]
+		[XmlArray("selectItems", Namespace = AdaxesXml.NamespaceUri)]
+		[XmlArrayItem("add", Namespace = AdaxesXml.NamespaceUri)]
 		public AdmWebUIQuickSelectFilterItem[] SelectItems
 		{
 			get
@@ -271,8 +271,8 @@ namespace Daldalio.Adaxes.Management.WebUI
 		/// Gets or sets an array of "filter" items.
 		/// </summary>
 		/// ====================================================================
-		[XmlArray("filterItems", Namespace = AdmWebUISettings.SettingsNamespace)]
-		[XmlArrayItem("add", Namespace = AdmWebUISettings.SettingsNamespace)]
+		[XmlArray("filterItems", Namespace = AdaxesXml.NamespaceUri)]
+		[XmlArrayItem("add", Namespace = AdaxesXml.NamespaceUri)]
 		public AdmWebUIQuickSelectFilterItem[] FilterItems
 		{
 			get

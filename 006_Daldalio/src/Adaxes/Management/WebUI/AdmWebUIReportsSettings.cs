@@ -24,7 +24,7 @@ namespace Daldalio.Adaxes.Management.WebUI
 	/// directory and update it according to the new changes.
 	/// </remarks>
 	/// ------------------------------------------------------------------------
-	[XmlRoot("reportsSettings", Namespace = AdmWebUISettings.SettingsNamespace)]
+	[XmlRoot("reportsSettings", Namespace = AdaxesXml.NamespaceUri)]
 	public partial class AdmWebUIReportsSettings
 		: AdmWebUIConfigurationSettingsContainer
 		, IAdmWebUIReportsSettings
@@ -111,7 +111,7 @@ namespace Daldalio.Adaxes.Management.WebUI
 		/// is set to <see cref="ADM_WEBUI_REPORTS_VISIBILITY_MODE_ENUM.ADM_WEBUI_REPORTS_VISIBILITY_MODE_SPECIFIC"/>. 
 		/// </value>
 		/// ====================================================================
-		[XmlArray("specificOverviews", Namespace = AdmWebUISettings.SettingsNamespace)]
+		[XmlArray("specificOverviews", Namespace = AdaxesXml.NamespaceUri)]
 		[XmlArrayItem("add", Type = typeof(string))]
 		public string[] SpecificOverviews
 		{
@@ -172,7 +172,7 @@ namespace Daldalio.Adaxes.Management.WebUI
 		///
 		/// <seealso cref="P:Daldalio.Adaxes.Management.WebUI.AdmWebUIReportsSettings.ReportsVisibilityMode"/>
 		/// ====================================================================
-		[XmlArray("specificReports", Namespace = AdmWebUISettings.SettingsNamespace)]
+		[XmlArray("specificReports", Namespace = AdaxesXml.NamespaceUri)]
 		[XmlArrayItem("add", Type = typeof(string))]
 		public string[] SpecificReports
 		{

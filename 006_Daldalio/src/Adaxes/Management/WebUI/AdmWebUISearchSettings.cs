@@ -8,7 +8,7 @@ namespace Daldalio.Adaxes.Management.WebUI
     /// Search settings serialized as XML. Each interface-typed list is [XmlIgnore] and backed by a
     /// class-typed "Internal" property, because XmlSerializer cannot serialize interface arrays.
     /// </summary>
-    [XmlRoot("searchSettings", Namespace = Ns)]
+    [XmlRoot("searchSettings", Namespace = AdaxesXml.NamespaceUri)]
     public class AdmWebUISearchSettings : AdmWebUIConfigurationSettingsContainer, Interop.Adsi.Management.WebUI.IAdmWebUISearchSettings
     {
         #region IAdmWebUISearchSettings
@@ -46,7 +46,7 @@ namespace Daldalio.Adaxes.Management.WebUI
         /// Serialized directly as string array. Reads return a copy, so changing the returned array
         /// does not alter the stored settings.
         /// </summary>
-        [XmlArray(ElementName = "advancedSearchAvailableProperties", Namespace = Ns)]
+        [XmlArray(ElementName = "advancedSearchAvailableProperties", Namespace = AdaxesXml.NamespaceUri)]
         [XmlArrayItem(ElementName = "add", Type = typeof(string))]
         public string[] AdvancedSearchProperties
         {
@@ -127,7 +127,7 @@ namespace Daldalio.Adaxes.Management.WebUI
         /// Exposes the raw field without copying or filtering, so XML round-trips keep whatever the
         /// serializer reads.
         /// </summary>
-        [XmlArray(ElementName = "advancedSearchObjectTypes", Namespace = Ns)]
+        [XmlArray(ElementName = "advancedSearchObjectTypes", Namespace = AdaxesXml.NamespaceUri)]
         [XmlArrayItem(ElementName = "add", Type = typeof(AdmWebUISearchObjectType))]
         public AdmWebUISearchObjectType[] AdvancedSearchObjectTypesInternal
         {
@@ -135,7 +135,7 @@ namespace Daldalio.Adaxes.Management.WebUI
             set { advancedSearchObjectTypes = value; }
         }
 
-        [XmlArray(ElementName = "quickSearchObjectTypes", Namespace = Ns)]
+        [XmlArray(ElementName = "quickSearchObjectTypes", Namespace = AdaxesXml.NamespaceUri)]
         [XmlArrayItem(ElementName = "add", Type = typeof(AdmWebUISearchObjectType))]
         public AdmWebUISearchObjectType[] QuickSearchObjectTypesInternal
         {
@@ -143,7 +143,7 @@ namespace Daldalio.Adaxes.Management.WebUI
             set { quickSearchObjectTypes = value; }
         }
 
-        [XmlArray(ElementName = "alphabeticalSearchObjectTypes", Namespace = Ns)]
+        [XmlArray(ElementName = "alphabeticalSearchObjectTypes", Namespace = AdaxesXml.NamespaceUri)]
         [XmlArrayItem(ElementName = "add", Type = typeof(AdmWebUISearchObjectType))]
         public AdmWebUISearchObjectType[] AlphabeticalSearchObjectTypesInternal
         {
@@ -151,7 +151,7 @@ namespace Daldalio.Adaxes.Management.WebUI
             set { alphabeticalSearchObjectTypes = value; }
         }
 
-        [XmlArray(ElementName = "alphabeticalSearchAlphabets", Namespace = Ns)]
+        [XmlArray(ElementName = "alphabeticalSearchAlphabets", Namespace = AdaxesXml.NamespaceUri)]
         [XmlArrayItem(ElementName = "add", Type = typeof(AdmWebUISearchAlphabet))]
         public AdmWebUISearchAlphabet[] AlphabeticalSearchAlphabetsInternal
         {

@@ -7,7 +7,7 @@ namespace Daldalio.Adaxes.Management.WebUI
     /// <summary>
     /// Automatic logon configuration settings, container for two-factor authentication methods settings.
     /// </summary>
-    [XmlRoot("autoLogonSettings", Namespace = Ns)]
+    [XmlRoot("autoLogonSettings", Namespace = AdaxesXml.NamespaceUri)]
     public class AdmWebUISignInAutoLogonSettings : AdmWebUIConfigurationSettingsContainer, IAdmWebUISignInAutoLogonSettings3
     {
         private bool enabled;

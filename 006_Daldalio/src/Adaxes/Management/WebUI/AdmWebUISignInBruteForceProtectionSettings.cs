@@ -7,7 +7,7 @@ namespace Daldalio.Adaxes.Management.WebUI
     /// <summary>
     /// Brute-force attack protection configuration settings for sign-in page.
     /// </summary>
-    [XmlRoot("bruteForceProtectionSettings", Namespace = Ns)]
+    [XmlRoot("bruteForceProtectionSettings", Namespace = AdaxesXml.NamespaceUri)]
     public class AdmWebUISignInBruteForceProtectionSettings : AdmWebUIConfigurationSettingsContainer, IAdmWebUISignInBruteForceProtectionSettings
     {
         private bool enabled;
@@ -136,7 +136,7 @@ namespace Daldalio.Adaxes.Management.WebUI
         /// <summary>
         /// Serialized as a child element. Null omits the element.
         /// </summary>
-        [XmlElement("captchaSettings", Namespace = Ns)]
+        [XmlElement("captchaSettings", Namespace = AdaxesXml.NamespaceUri)]
         public AdmWebUICaptchaSettings CaptchaSettingsInternal
         {
             get { return this.captchaSettings; }
@@ -144,7 +144,7 @@ namespace Daldalio.Adaxes.Management.WebUI
         }
         #endregion
 
-        private const string ns = Ns;
+        private const string ns = AdaxesXml.NamespaceUri;
 
         /// <summary>
         /// Initialized so that a missing attribute in the XML reads as the default limit instead of

@@ -6,7 +6,7 @@ namespace Daldalio.Adaxes.Management.WebUI
     /// <summary>
     /// Sign in page customization configuration settings.
     /// </summary>
-    [XmlRoot("signInPageCustomizationSettings", Namespace = Ns)]
+    [XmlRoot("signInPageCustomizationSettings", Namespace = AdaxesXml.NamespaceUri)]
     public class AdmWebUISignInPageCustomizationSettings : AdmWebUIConfigurationSettingsContainer, IAdmWebUISignInPageCustomizationSettings
     {
         /// <summary>
@@ -31,7 +31,7 @@ namespace Daldalio.Adaxes.Management.WebUI
         /// <summary>
         /// Serialized as elements rather than attributes because the values are HTML markup.
         /// </summary>
-        [XmlElement("topPartHtml", Namespace = Ns)]
+        [XmlElement("topPartHtml", Namespace = AdaxesXml.NamespaceUri)]
         public string TopPartHtml
         {
             get { return this.topPartHtml; }
@@ -48,7 +48,7 @@ namespace Daldalio.Adaxes.Management.WebUI
         /// <summary>
         /// Kept even when BottomPartHtmlCustomizationEnabled is false.
         /// </summary>
-        [XmlElement("bottomPartHtml", Namespace = Ns)]
+        [XmlElement("bottomPartHtml", Namespace = AdaxesXml.NamespaceUri)]
         public string BottomPartHtml
         {
             get { return this.bottomPartHtml; }

@@ -7,7 +7,7 @@ namespace Daldalio.Adaxes.Management.WebUI
     /// <summary>
     /// Username transformation configuration settings.
     /// </summary>
-    [XmlRoot("signInUsernameSettings", Namespace = Ns)]
+    [XmlRoot("signInUsernameSettings", Namespace = AdaxesXml.NamespaceUri)]
     public class AdmWebUISignInUsernameSettings : AdmWebUIConfigurationSettingsContainer, IAdmWebUISignInUsernameSettings
     {
         private bool defaultDomainEnabled;
@@ -37,7 +37,7 @@ namespace Daldalio.Adaxes.Management.WebUI
         /// With XmlElement on an array, each item is written as a repeated sibling
         /// "usernameProperties" element, with no wrapper.
         /// </summary>
-        [XmlElement("usernameProperties", Namespace = Ns)]
+        [XmlElement("usernameProperties", Namespace = AdaxesXml.NamespaceUri)]
         public string[] UsernameProperties
         {
             get

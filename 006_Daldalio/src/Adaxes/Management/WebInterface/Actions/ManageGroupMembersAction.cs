@@ -53,7 +53,7 @@ namespace Daldalio.Adaxes.Management.WebInterface.Actions
 			if (memberManagementCustomization != null) children.Add(memberManagementCustomization);
 		}
 
-		[XmlElement("targetGroupSelection", Namespace = AdaxesConfigNamespaceUri)]
+		[XmlElement("targetGroupSelection", Namespace = AdaxesXml.NamespaceUri)]
 		public GroupSelection TargetGroupSelectionInternal
 		{
 			get { return targetGroupSelection; }
@@ -63,14 +63,14 @@ namespace Daldalio.Adaxes.Management.WebInterface.Actions
 		}
 
 		[Obsolete]
-		[XmlElement("manageMembersSettings", Namespace = AdaxesConfigNamespaceUri)]
+		[XmlElement("manageMembersSettings", Namespace = AdaxesXml.NamespaceUri)]
 		public ManageGroupMembersSettings ManageMembersSettingsInternal
 		{
 			get { return manageMembersSettings; }
 			set { manageMembersSettings = value; }
 		}
 
-		[XmlElement("memberManagementCustomization", Namespace = AdaxesConfigNamespaceUri)]
+		[XmlElement("memberManagementCustomization", Namespace = AdaxesXml.NamespaceUri)]
 		public ManageGroupMembersSettingsCustomization MemberManagementCustomizationInternal
 		{
 			get { return memberManagementCustomization; }

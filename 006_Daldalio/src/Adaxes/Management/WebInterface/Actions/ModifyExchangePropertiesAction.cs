@@ -41,14 +41,14 @@ namespace Daldalio.Adaxes.Management.WebInterface.Actions
 		}
 
 		[Obsolete]
-		[XmlElement("parameters", Namespace = AdaxesConfigNamespaceUri)]
+		[XmlElement("parameters", Namespace = AdaxesXml.NamespaceUri)]
 		public ExchangePropertiesSettings ParametersInternal
 		{
 			get { return parameters; }
 			set { parameters = value; }
 		}
 
-		[XmlElement("parametersCustomization", Namespace = AdaxesConfigNamespaceUri)]
+		[XmlElement("parametersCustomization", Namespace = AdaxesXml.NamespaceUri)]
 		public ExchangePropertiesSettingsCustomization ParametersCustomizationInternal
 		{
 			get { return parametersCustomization; }

@@ -19,7 +19,7 @@ namespace Daldalio.Adaxes.Management.WebInterface.Actions
 		[XmlIgnore]
 		public M365PropertiesSettingsCustomization ParametersCustomization { get { return parametersCustomization; } }
 
-		[XmlElement("parametersCustomization", Namespace = AdaxesConfigNamespaceUri)]
+		[XmlElement("parametersCustomization", Namespace = AdaxesXml.NamespaceUri)]
 		public M365PropertiesSettingsCustomization ParametersCustomizationInternal
 		{
 			get { return parametersCustomization; }

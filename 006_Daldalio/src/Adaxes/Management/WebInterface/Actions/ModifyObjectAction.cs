@@ -40,7 +40,7 @@ namespace Daldalio.Adaxes.Management.WebInterface.Actions
         [XmlIgnore]
         public FormCustomization FormCustomization { get { return formCustomization; } }
 
-        [XmlElement("formCustomization", Namespace = AdaxesConfigNamespaceUri)]
+        [XmlElement("formCustomization", Namespace = AdaxesXml.NamespaceUri)]
         public FormCustomization FormCustomizationInternal
         {
             get { return formCustomization; }

@@ -23,7 +23,7 @@ namespace Daldalio.Adaxes.Management.WebInterface.Actions
 		/// The customization is stored under the element name "parameters", so that name must stay
 		/// for stored configurations to load.
 		/// </summary>
-		[XmlElement("parameters", Namespace = AdaxesConfigNamespaceUri)]
+		[XmlElement("parameters", Namespace = AdaxesXml.NamespaceUri)]
 		public MoveExchangeMailboxSettingsCustomization ParametersCustomizationInternal
 		{
 			get { return parametersCustomization; }

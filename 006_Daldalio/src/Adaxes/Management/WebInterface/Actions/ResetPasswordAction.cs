@@ -59,7 +59,7 @@ namespace Daldalio.Adaxes.Management.WebInterface.Actions
 		/// <summary>
 		/// Xml serialization purposes only.
 		/// </summary>
-		[XmlElement("parametersCustomization", Namespace = WebInterfaceConfigurationSchema.Namespace)]
+		[XmlElement("parametersCustomization", Namespace = AdaxesXml.NamespaceUri)]
 		public ResetPasswordSettingsCustomization ParametersCustomizationInternal
 		{
 			get { return parametersCustomization; }
@@ -71,7 +71,7 @@ namespace Daldalio.Adaxes.Management.WebInterface.Actions
 		/// <summary>
 		/// Xml serialization purposes only.
 		/// </summary>
-		[XmlElement("customMessageCustomization", Namespace = WebInterfaceConfigurationSchema.Namespace)]
+		[XmlElement("customMessageCustomization", Namespace = AdaxesXml.NamespaceUri)]
 		public CustomMessageCustomization CustomMessageCustomizationInternal
 		{
 			get { return customMessageCustomization; }

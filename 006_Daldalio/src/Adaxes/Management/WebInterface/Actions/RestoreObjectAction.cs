@@ -24,7 +24,7 @@ namespace Daldalio.Adaxes.Management.WebInterface.Actions
 		/// <summary>
 		/// Gets target object selection value
 		/// </summary>
-		[XmlElement("targetObjectSelection", Namespace = WebInterfaceConfigurationSchema.Namespace)]
+		[XmlElement("targetObjectSelection", Namespace = AdaxesXml.NamespaceUri)]
 		public override ObjectSelection TargetObjectSelection
 		{
 			// This override exists so the setter can mark every selection it receives before
@@ -58,7 +58,7 @@ namespace Daldalio.Adaxes.Management.WebInterface.Actions
 		/// <summary>
 		/// Xml serialization purposes only.
 		/// </summary>
-		[XmlElement("parametersCustomization", Namespace = WebInterfaceConfigurationSchema.Namespace)]
+		[XmlElement("parametersCustomization", Namespace = AdaxesXml.NamespaceUri)]
 		public RestoreObjectSettingsCustomization RestoreObjectSettingsCustomizationInternal
 		{
 			get { return parametersCustomization; }

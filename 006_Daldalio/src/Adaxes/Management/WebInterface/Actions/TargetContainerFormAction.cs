@@ -53,7 +53,7 @@ namespace Daldalio.Adaxes.Management.WebInterface.Actions
 		/// <summary>
 		/// Xml serialization purposes only.
 		/// </summary>
-		[XmlElement("targetContainerSelection", Namespace = WebInterfaceConfigurationSchema.Namespace)]
+		[XmlElement("targetContainerSelection", Namespace = AdaxesXml.NamespaceUri)]
 		public LocationSelection TargetContainerSelectionInternal
 		{
 			get { return targetContainerSelection; }
@@ -64,7 +64,7 @@ namespace Daldalio.Adaxes.Management.WebInterface.Actions
 		/// <summary>
 		/// Xml serialization purposes only.
 		/// </summary>
-		[XmlElement("formCustomization", Namespace = WebInterfaceConfigurationSchema.Namespace)]
+		[XmlElement("formCustomization", Namespace = AdaxesXml.NamespaceUri)]
 		public FormCustomization FormCustomizationInternal
 		{
 			get { return formCustomization; }

@@ -29,7 +29,7 @@ namespace Daldalio.Adaxes.Management.WebInterface.Actions
 		/// <summary>
 		/// Gets the target object selection.
 		/// </summary>
-		[XmlElement("targetObjectSelection", Namespace = WebInterfaceConfigurationSchema.Namespace)]
+		[XmlElement("targetObjectSelection", Namespace = AdaxesXml.NamespaceUri)]
 		public virtual ObjectSelection TargetObjectSelection
 		{
 			get

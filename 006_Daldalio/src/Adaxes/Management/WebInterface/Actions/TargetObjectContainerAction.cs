@@ -35,7 +35,7 @@ namespace Daldalio.Adaxes.Management.WebInterface.Actions
 			}
 		}
 
-		[XmlElement("targetContainerSelection", Namespace = WebInterfaceConfigurationSchema.Namespace)]
+		[XmlElement("targetContainerSelection", Namespace = AdaxesXml.NamespaceUri)]
 		public LocationSelection TargetContainerSelectionInternal
 		{
 			get { return targetContainerSelection; }

@@ -38,7 +38,7 @@ namespace Daldalio.Adaxes.Management.WebInterface.Actions
 		/// <summary>
 		/// Xml serialization purposes only.
 		/// </summary>
-		[XmlElement("formCustomization", Namespace = WebInterfaceConfigurationSchema.Namespace)]
+		[XmlElement("formCustomization", Namespace = AdaxesXml.NamespaceUri)]
 		public FormCustomization FormCustomizationInternal
 		{
 			get { return formCustomization; }

@@ -34,7 +34,7 @@ namespace Daldalio.Adaxes.Management.WebInterface.Actions
 			}
 		}
 
-		[XmlElement("targetGroupSelection", Namespace = WebInterfaceConfigurationSchema.Namespace)]
+		[XmlElement("targetGroupSelection", Namespace = AdaxesXml.NamespaceUri)]
 		public GroupSelection TargetGroupSelectionInternal
 		{
 			get { return targetGroupSelection; }

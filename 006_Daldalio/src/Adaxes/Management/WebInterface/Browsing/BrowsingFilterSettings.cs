@@ -17,7 +17,7 @@ namespace Daldalio.Adaxes.Management.WebInterface.Browsing;
 /// Root of the browsing filter configuration. Newer data lives in per-type criteria and
 /// CommonCriteria; the legacy filter attributes are still read so older XML can be upgraded.
 /// </summary>
-[XmlRoot("browsingFilterOptionsSettings", Namespace = AdmConsts.SchemaNamespace)]
+[XmlRoot("browsingFilterOptionsSettings", Namespace = AdaxesXml.NamespaceUri)]
 public class BrowsingFilterSettings : ConfigurationSettingsContainer
 {
     private BrowsingObjectTypeSettings[] objectTypes;
@@ -48,7 +48,7 @@ public class BrowsingFilterSettings : ConfigurationSettingsContainer
     /// <summary>
     /// Gets or sets an array of <see cref="BrowsingObjectTypeSettings"/>.
     /// </summary>
-    [XmlArray("objectType", Namespace = AdmConsts.SchemaNamespace)]
+    [XmlArray("objectType", Namespace = AdaxesXml.NamespaceUri)]
     [XmlArrayItem("add", typeof(BrowsingObjectTypeSettings))]
     public BrowsingObjectTypeSettings[] ObjectTypesInternal
     {
@@ -58,7 +58,7 @@ public class BrowsingFilterSettings : ConfigurationSettingsContainer
         set { this.objectTypes = value; }
     }
 
-    [XmlElement("commonCriteria", Namespace = AdmConsts.SchemaNamespace)]
+    [XmlElement("commonCriteria", Namespace = AdaxesXml.NamespaceUri)]
     public CriteriaItemSettings CommonCriteria
     {
         // Lazily creates an empty criteria item, so the getter never returns null.

@@ -37,7 +37,7 @@ public class BrowsingObjectTypeSettings
         set { this.objectType = value; }
     }
 
-    [XmlElement("criteria", Namespace = AdmConsts.SchemaNamespace)]
+    [XmlElement("criteria", Namespace = AdaxesXml.NamespaceUri)]
     public CriteriaItemSettings Criteria
     {
         // Lazily creates empty criteria, so the getter never returns null.

@@ -32,7 +32,7 @@ public class ComponentColumnSettingsHolder
         set { this.component = value; }
     }
 
-    [XmlElement("settings", Namespace = AdmConsts.SchemaNamespace)]
+    [XmlElement("settings", Namespace = AdaxesXml.NamespaceUri)]
     public AdmColumnSettings Settings
     {
         get { return this.settings; }

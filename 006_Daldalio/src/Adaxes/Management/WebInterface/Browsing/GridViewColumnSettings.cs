@@ -71,7 +71,7 @@ public class GridViewColumnSettings
         }
     }
 
-    [XmlArray("defaultVisibilityCustomizations", Namespace = AdmConsts.SchemaNamespace)]
+    [XmlArray("defaultVisibilityCustomizations", Namespace = AdaxesXml.NamespaceUri)]
     [XmlArrayItem("add", typeof(GridViewColumnVisibilityCustomization))]
     public GridViewColumnVisibilityCustomization[] DefaultVisibilityCustomizationsInternal
     {

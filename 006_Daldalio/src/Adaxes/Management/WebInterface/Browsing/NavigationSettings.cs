@@ -13,7 +13,7 @@ namespace Daldalio.Adaxes.Management.WebInterface.Browsing;
 /// Browse dialog and path display options for the web portal. The single legacy top-level node is
 /// still read and is converted into the TopLevelNodes list.
 /// </summary>
-[XmlRoot("browsingNavigationSettings", Namespace = AdmConsts.SchemaNamespace)]
+[XmlRoot("browsingNavigationSettings", Namespace = AdaxesXml.NamespaceUri)]
 public class NavigationSettings : ConfigurationSettingsContainer
 {
     private bool browseDialogEnabled;
@@ -84,7 +84,7 @@ public class NavigationSettings : ConfigurationSettingsContainer
         set { this.topLevelNodesEnabled = value; }
     }
 
-    [XmlArray("topLevelNodes", Namespace = AdmConsts.SchemaNamespace)]
+    [XmlArray("topLevelNodes", Namespace = AdaxesXml.NamespaceUri)]
     [XmlArrayItem("add", typeof(DirectoryRoot))]
     public DirectoryRoot[] TopLevelNodes
     {

@@ -9,7 +9,7 @@ namespace Daldalio.Adaxes.Management.WebInterface.Browsing;
 /// <summary>
 /// Lets an administrator choose a custom property as the source of user photos.
 /// </summary>
-[XmlRoot("browsingUserImagesSettings", Namespace = AdmConsts.SchemaNamespace)]
+[XmlRoot("browsingUserImagesSettings", Namespace = AdaxesXml.NamespaceUri)]
 public class UserImagesSettings : ConfigurationSettingsContainer
 {
     private bool customUserImagePropertyEnabled;

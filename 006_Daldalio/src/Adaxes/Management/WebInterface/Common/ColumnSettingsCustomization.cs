@@ -51,7 +51,7 @@ namespace Daldalio.Adaxes.Management.WebInterface.Common
         /// <summary>
         /// Gets or sets a value defining the customized query operations.
         /// </summary>
-        [XmlElement("customizedValue", Namespace = AdaxesConfiguration.ConfigurationNamespace)]
+        [XmlElement("customizedValue", Namespace = AdaxesXml.NamespaceUri)]
         public AdmColumnSettings CustomizedValueInternal
         {
             get { return customizedValue; }

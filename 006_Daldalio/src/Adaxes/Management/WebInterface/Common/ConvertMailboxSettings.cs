@@ -19,8 +19,8 @@ public class ConvertMailboxSettings
     /// <summary>
     /// Gets or sets a collection of specific types displayed.
     /// </summary>
-    [XmlArray("specificTypes", Namespace = AdaxesConfiguration.ConfigurationNamespace)]
-    [XmlArrayItem("add", Namespace = AdaxesConfiguration.ConfigurationNamespace)]
+    [XmlArray("specificTypes", Namespace = AdaxesXml.NamespaceUri)]
+    [XmlArrayItem("add", Namespace = AdaxesXml.NamespaceUri)]
     public ConvertMailboxType[] SpecificTypes
     {
         // An absent array is reported as empty and never null, and that empty array is cached.

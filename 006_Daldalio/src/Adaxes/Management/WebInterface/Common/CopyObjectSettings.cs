@@ -75,7 +75,7 @@ namespace Daldalio.Adaxes.Management.WebInterface.Common
         /// <summary>
         /// Gets the use copy group members options.
         /// </summary>
-        [XmlElement("copyGroupMembersOptions", Namespace = AdaxesConfiguration.ConfigurationNamespace)]
+        [XmlElement("copyGroupMembersOptions", Namespace = AdaxesXml.NamespaceUri)]
         public DisplayCheckboxOptions CopyGroupMembersOptionsInternal
         {
             get { return copyGroupMembersOptions; }
@@ -85,7 +85,7 @@ namespace Daldalio.Adaxes.Management.WebInterface.Common
         /// <summary>
         /// Gets the use copy group membership options.
         /// </summary>
-        [XmlElement("copyGroupMembershipOptions", Namespace = AdaxesConfiguration.ConfigurationNamespace)]
+        [XmlElement("copyGroupMembershipOptions", Namespace = AdaxesXml.NamespaceUri)]
         public DisplayCheckboxOptions CopyGroupMembershipOptionsInternal
         {
             get { return copyGroupMembershipOptions; }
@@ -115,7 +115,7 @@ namespace Daldalio.Adaxes.Management.WebInterface.Common
         /// <summary>
         /// Gets the use copy M365 paid licenses membership.
         /// </summary>
-        [XmlElement("m365LicensesOptions", Namespace = AdaxesConfiguration.ConfigurationNamespace)]
+        [XmlElement("m365LicensesOptions", Namespace = AdaxesXml.NamespaceUri)]
         public DisplayCheckboxOptionsM365 M365LicensesOptionsInternal
         {
             get { return m365LicensesOptions; }

@@ -41,7 +41,7 @@ namespace Daldalio.Adaxes.Management.WebInterface.Common
         /// <summary>
         /// Gets or sets a value defining query criteria.
         /// </summary>
-        [XmlElement("item", Namespace = AdaxesConfiguration.ConfigurationNamespace)]
+        [XmlElement("item", Namespace = AdaxesXml.NamespaceUri)]
         public CompoundCriteriaItemXmlModel ItemInternal
         {
             get

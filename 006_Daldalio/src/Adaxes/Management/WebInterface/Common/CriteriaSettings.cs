@@ -29,7 +29,7 @@ namespace Daldalio.Adaxes.Management.WebInterface.Common
         /// <summary>
         /// Gets or sets a value denoting the query criteria mode.
         /// </summary>
-        [XmlElement("mode", Namespace = AdaxesConfiguration.ConfigurationNamespace)]
+        [XmlElement("mode", Namespace = AdaxesXml.NamespaceUri)]
         public int ModeInternal
         {
             get { return (int)mode; }
@@ -39,7 +39,7 @@ namespace Daldalio.Adaxes.Management.WebInterface.Common
         /// <summary>
         /// Gets or sets a value defining a criteria item for all types of objects.
         /// </summary>
-        [XmlElement("defaultSettings", Namespace = AdaxesConfiguration.ConfigurationNamespace)]
+        [XmlElement("defaultSettings", Namespace = AdaxesXml.NamespaceUri)]
         public CriteriaItemSettings Default
         {
             get { return defaultSettings; }
@@ -49,7 +49,7 @@ namespace Daldalio.Adaxes.Management.WebInterface.Common
         /// <summary>
         /// Gets or sets a value defining specific object types criteria.
         /// </summary>
-        [XmlElement("specificSettings", Namespace = AdaxesConfiguration.ConfigurationNamespace)]
+        [XmlElement("specificSettings", Namespace = AdaxesXml.NamespaceUri)]
         public ObjectTypesCriteriaSettings Specific
         {
             get { return specificSettings; }

@@ -16,7 +16,7 @@ namespace Daldalio.Adaxes.Management.WebInterface.Common
         private ObjectTypeCriteriaSettings[] objectTypes;
         private CriteriaItemSettings commonCriteria;
 
-        [XmlArray("objectTypes", Namespace = Namespaces.AdaxesSchema, IsNullable = true)]
+        [XmlArray("objectTypes", Namespace = AdaxesXml.NamespaceUri, IsNullable = true)]
 		[XmlArrayItem("add", Type = typeof(ObjectTypeCriteriaSettings))]
         public ObjectTypeCriteriaSettings[] ObjectTypes
         {
@@ -30,7 +30,7 @@ namespace Daldalio.Adaxes.Management.WebInterface.Common
             }
         }
 
-        [XmlElement("commonCriteria", Namespace = Namespaces.AdaxesSchema)]
+        [XmlElement("commonCriteria", Namespace = AdaxesXml.NamespaceUri)]
         public CriteriaItemSettings CommonCriteria
         {
             get

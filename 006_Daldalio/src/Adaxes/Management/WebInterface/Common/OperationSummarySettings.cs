@@ -13,8 +13,8 @@ namespace Daldalio.Adaxes.Management.WebInterface.Common
 		/// <summary>
         /// Gets or sets list of object types, to which operation is applicable.
         /// </summary>
-        [XmlArray("objectTypes", Namespace = Namespaces.AdaxesSchema)]
-		[XmlArrayItem("add", Namespace = Namespaces.AdaxesSchema)]
+        [XmlArray("objectTypes", Namespace = AdaxesXml.NamespaceUri)]
+		[XmlArrayItem("add", Namespace = AdaxesXml.NamespaceUri)]
         public string[] ObjectTypes
         {
 			get

@@ -180,7 +180,7 @@ namespace Daldalio.Adaxes.Management.WebInterface.Common
         /// <summary>
         /// Serialization-only access; XML has no setter on the read-only public property to use.
         /// </summary>
-        [XmlElement("mustChangePasswordOptions", Namespace = Namespaces.AdaxesSchema)]
+        [XmlElement("mustChangePasswordOptions", Namespace = AdaxesXml.NamespaceUri)]
         public MustChangePasswordOptions MustChangePasswordOptionsInternal
         {
 			get
@@ -195,7 +195,7 @@ namespace Daldalio.Adaxes.Management.WebInterface.Common
             }
         }
 
-        [XmlElement("allPasswordOptions", Namespace = Namespaces.AdaxesSchema)]
+        [XmlElement("allPasswordOptions", Namespace = AdaxesXml.NamespaceUri)]
         public AllPasswordRelatedOptions AllPasswordOptionsInternal
         {
 			get

@@ -47,7 +47,7 @@ namespace Daldalio.Adaxes.Management.WebInterface.Common
 		/// <summary>
 		/// Allowed object types to search for.
 		/// </summary>
-		[XmlArray("objectTypes", Namespace = Namespaces.AdaxesSchema)]
+		[XmlArray("objectTypes", Namespace = AdaxesXml.NamespaceUri)]
 		[XmlArrayItem("add")]
 		public string[] DirectoryObjectTypes
 		{

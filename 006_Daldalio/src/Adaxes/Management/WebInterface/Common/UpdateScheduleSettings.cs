@@ -76,7 +76,7 @@ namespace Daldalio.Adaxes.Management.WebInterface.Common
 		/// <summary>
 		/// Contains serialized AdmRecurrencePattern
 		/// </summary>
-		[XmlElement("defaultValueContainer", Namespace = Namespaces.AdaxesSchema)]
+		[XmlElement("defaultValueContainer", Namespace = AdaxesXml.NamespaceUri)]
 		public XElement DefaultValueElement
 		{
 			get
@@ -97,7 +97,7 @@ namespace Daldalio.Adaxes.Management.WebInterface.Common
 
 					using (XmlWriter writer = XmlWriter.Create(stream, settings))
 					{
-						writer.WriteStartElement("defaultValue", Namespaces.AdaxesSchema);
+						writer.WriteStartElement("defaultValue", AdaxesXml.NamespaceUri);
 						XmlSerializationHelper.SerializeObject(this.defaultValue, writer, false);
 						writer.WriteEndElement();
 					}

@@ -28,14 +28,14 @@ namespace Daldalio.Adaxes.Management.WebInterface.FormsAndViews
 			set { showIndirectChildrenEnabled = value; }
 		}
 
-		[XmlElement("columnsCustomization", Namespace = WebInterfaceConfiguration.Namespace)]
+		[XmlElement("columnsCustomization", Namespace = AdaxesXml.NamespaceUri)]
 		public ColumnSettingsCustomization ColumnsCustomization
 		{
 			get { return columnsCustomization; }
 			set { columnsCustomization = value; }
 		}
 
-		[XmlElement("criteriaSettings", Namespace = WebInterfaceConfiguration.Namespace)]
+		[XmlElement("criteriaSettings", Namespace = AdaxesXml.NamespaceUri)]
 		public CriteriaSettings CriteriaSettings
 		{
 			get { return criteriaSettings; }
@@ -129,7 +129,7 @@ namespace Daldalio.Adaxes.Management.WebInterface.FormsAndViews
 		/// Serialized twin of FilterSettings with no Obsolete mark, so the XML serializer still
 		/// reads and writes the legacy element.
 		/// </summary>
-		[XmlElement("filterSettings", Namespace = WebInterfaceConfiguration.Namespace)]
+		[XmlElement("filterSettings", Namespace = AdaxesXml.NamespaceUri)]
 		public ChildObjectsFilterSettings FilterSettingsInternal
 		{
 			get => filterSettings;

@@ -39,7 +39,7 @@ namespace Daldalio.Adaxes.Management.WebInterface.FormsAndViews
 		/// The serializer goes through holders because each section is stored as an element named
 		/// after its concrete type.
 		/// </summary>
-		[XmlArray(SectionElemName, Namespace = WebInterfaceConfiguration.Namespace)]
+		[XmlArray(SectionElemName, Namespace = AdaxesXml.NamespaceUri)]
 		[XmlArrayItem(AddElemName)]
 		public DirectoryObjectViewSectionHolder[] SectionsInternal
 		{
@@ -55,9 +55,9 @@ namespace Daldalio.Adaxes.Management.WebInterface.FormsAndViews
 		[XmlIgnore]
 		public DirectoryObjectView OnPrem { get => onPrem; set => onPrem = value; }
 
-		[XmlElement("azure", Namespace = WebInterfaceConfiguration.Namespace)]
+		[XmlElement("azure", Namespace = AdaxesXml.NamespaceUri)]
 		public DirectoryObjectView AzureInternal { get => azure; set => azure = value; }
-		[XmlElement("onPrem", Namespace = WebInterfaceConfiguration.Namespace)]
+		[XmlElement("onPrem", Namespace = AdaxesXml.NamespaceUri)]
 		public DirectoryObjectView OnPremInternal { get => onPrem; set => onPrem = value; }
 
 		private DirectoryObjectView azure;

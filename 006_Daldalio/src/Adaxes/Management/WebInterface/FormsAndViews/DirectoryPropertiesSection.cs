@@ -26,7 +26,7 @@ namespace Daldalio.Adaxes.Management.WebInterface.FormsAndViews
 			get { return items; }
 		}
 
-		[XmlArray("items", Namespace = WebInterfaceConfiguration.Namespace)]
+		[XmlArray("items", Namespace = AdaxesXml.NamespaceUri)]
 		[XmlArrayItem("add", Type = typeof(DirectoryPropertiesSectionItem))]
 		public DirectoryPropertiesSectionItemCollection ItemsInternal
 		{

@@ -75,7 +75,7 @@ namespace Daldalio.Adaxes.Management.WebInterface.FormsAndViews
 			set { rootContainersEnabled = value; }
 		}
 
-		[XmlArray("rootContainers", Namespace = WebInterfaceManager.WebInterfaceNamespace)]
+		[XmlArray("rootContainers", Namespace = AdaxesXml.NamespaceUri)]
 		[XmlArrayItem("add", typeof(DirectoryRoot))]
 		public DirectoryRoot[] RootContainers
 		{
@@ -83,14 +83,14 @@ namespace Daldalio.Adaxes.Management.WebInterface.FormsAndViews
 			set { rootContainers = value; }
 		}
 
-		[XmlElement("columnsCustomization", Namespace = WebInterfaceManager.WebInterfaceNamespace)]
+		[XmlElement("columnsCustomization", Namespace = AdaxesXml.NamespaceUri)]
 		public ColumnSettingsCustomization ColumnsCustomization
 		{
 			get { return columnsCustomization; }
 			set { columnsCustomization = value; }
 		}
 
-		[XmlElement("criteriaSettings", Namespace = WebInterfaceManager.WebInterfaceNamespace)]
+		[XmlElement("criteriaSettings", Namespace = AdaxesXml.NamespaceUri)]
 		public CriteriaSettings CriteriaSettings
 		{
 			get { return criteriaSettings; }
@@ -307,7 +307,7 @@ namespace Daldalio.Adaxes.Management.WebInterface.FormsAndViews
 			set { objectTypes = value != null? value.Where(item => !String.IsNullOrEmpty(item)).ToArray(): null; }
 		}
 
-		[XmlArray(objectTypesAttr, Namespace = WebInterfaceManager.WebInterfaceNamespace, IsNullable = true)]
+		[XmlArray(objectTypesAttr, Namespace = AdaxesXml.NamespaceUri, IsNullable = true)]
 		[XmlArrayItem("add")]
 		public string[] ObjectTypesInternal
 		{

@@ -126,7 +126,7 @@ namespace Daldalio.Adaxes.Management.WebInterface.HomePage
         /// <summary>
         /// Gets or sets root objects settings collection.
         /// </summary>
-        [XmlArray("items", Namespace = ConfigurationSettingsContainer.DefaultXmlNamespace)]
+        [XmlArray("items", Namespace = AdaxesXml.NamespaceUri)]
         [XmlArrayItem("add", typeof(DirectoryObjectItem))]
         public DirectoryObjectItemsCollection Items
         {

@@ -147,7 +147,7 @@ namespace Daldalio.Adaxes.Management.WebInterface.HomePage
 
         #region Internal
 
-        [XmlElement("reportArgumentsContainer", Namespace = ConfigurationSettingsContainer.DefaultXmlNamespace)]
+        [XmlElement("reportArgumentsContainer", Namespace = AdaxesXml.NamespaceUri)]
         public XElement ReportArgumentsElement
         {
             get
@@ -169,7 +169,7 @@ namespace Daldalio.Adaxes.Management.WebInterface.HomePage
                         // output is flushed into memory.
                         using (XmlWriter writer = XmlWriter.Create(memory))
                         {
-                            writer.WriteStartElement("reportArguments", ConfigurationSettingsContainer.DefaultXmlNamespace);
+                            writer.WriteStartElement("reportArguments", AdaxesXml.NamespaceUri);
                             XmlSerializationHelper.SerializeObject(this.reportArguments, writer, false);
                             writer.WriteEndElement();
                         }

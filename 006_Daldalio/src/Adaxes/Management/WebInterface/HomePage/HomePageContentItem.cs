@@ -139,7 +139,7 @@ namespace Daldalio.Adaxes.Management.WebInterface.HomePage
         /// Gets or sets columns preferences.
         /// </summary>
         /// <value>Column settings.</value>
-        [XmlElement("columnsCustomization", Namespace = ConfigurationSettingsContainer.DefaultXmlNamespace)]
+        [XmlElement("columnsCustomization", Namespace = AdaxesXml.NamespaceUri)]
         public ColumnSettingsCustomization ColumnsCustomization
         {
             // Reads never return null. If the field were null, each read would return a new,

@@ -10,7 +10,7 @@ namespace Daldalio.Adaxes.Management.WebInterface.Operations
     /// Stored as the "sendSMS" element in the default configuration namespace; renaming it stops
     /// existing saved settings from deserializing into this type.
     /// </summary>
-    [XmlRoot("sendSMS", Namespace = ConfigurationSettingsContainer.DefaultXmlNamespace)]
+    [XmlRoot("sendSMS", Namespace = AdaxesXml.NamespaceUri)]
     public class SendSmsOperation : OperationBase
     {
         public override OperationType OperationType => OperationType.SendSms;
@@ -37,7 +37,7 @@ namespace Daldalio.Adaxes.Management.WebInterface.Operations
 	/// The element name "view" is the persisted key for this operation, so it has to stay stable
 	/// across saves.
 	/// </summary>
-	[XmlRoot("view", Namespace = ConfigurationSettingsContainer.DefaultXmlNamespace)]
+	[XmlRoot("view", Namespace = AdaxesXml.NamespaceUri)]
 	public class ViewOperation : OperationBase
 	{
 		public override OperationType OperationType => OperationType.View;
@@ -61,7 +61,7 @@ namespace Daldalio.Adaxes.Management.WebInterface.Operations
 	/// The element name "unlockAccount" is the persisted key; like the other operations, it
 	/// converts only the shared base state.
 	/// </summary>
-	[XmlRoot("unlockAccount", Namespace = ConfigurationSettingsContainer.DefaultXmlNamespace)]
+	[XmlRoot("unlockAccount", Namespace = AdaxesXml.NamespaceUri)]
 	public class UnlockAccountOperation : OperationBase
 	{
 		public override OperationType OperationType => OperationType.UnlockAccount;

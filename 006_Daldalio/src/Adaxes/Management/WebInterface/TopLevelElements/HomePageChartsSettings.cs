@@ -24,7 +24,7 @@ namespace Daldalio.Adaxes.Management.WebInterface.TopLevelElements
     /// XML-persisted settings for home page charts; each chart references a report by its
     /// identifier string.
     /// </summary>
-    [XmlRoot("homepageChartsSettings", Namespace = Constants.Namespace)]
+    [XmlRoot("homepageChartsSettings", Namespace = AdaxesXml.NamespaceUri)]
     public class HomePageChartsSettings : ConfigurationSettingsContainer
     {
         private bool enabled;
@@ -37,7 +37,7 @@ namespace Daldalio.Adaxes.Management.WebInterface.TopLevelElements
             set { enabled = value; }
         }
 
-        [XmlArray("charts", Namespace = Constants.Namespace)]
+        [XmlArray("charts", Namespace = AdaxesXml.NamespaceUri)]
         [XmlArrayItem("add", Type = typeof(HomePageChartItem))]
         public HomePageChartItemsCollection Charts
         {

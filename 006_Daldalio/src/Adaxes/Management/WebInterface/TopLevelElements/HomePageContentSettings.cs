@@ -11,7 +11,7 @@ namespace Daldalio.Adaxes.Management.WebInterface.TopLevelElements
     /// <summary>
     /// XML-persisted list of home page content blocks of several types.
     /// </summary>
-    [XmlRoot("homepageContentSettings", Namespace = Constants.Namespace)]
+    [XmlRoot("homepageContentSettings", Namespace = AdaxesXml.NamespaceUri)]
     public class HomePageContentSettings : ConfigurationSettingsContainer
     {
         private HomePageContentItemsCollection contentItems = new HomePageContentItemsCollection();
@@ -29,7 +29,7 @@ namespace Daldalio.Adaxes.Management.WebInterface.TopLevelElements
         /// Serialization goes through holder objects because the items are of varying types;
         /// ContentItems itself is ignored by the serializer.
         /// </summary>
-        [XmlArray(ElementName = "items", Namespace = Constants.Namespace)]
+        [XmlArray(ElementName = "items", Namespace = AdaxesXml.NamespaceUri)]
         [XmlArrayItem("add")]
         public HomePageContentItemHolder[] ContentItemsInternal
         {

@@ -4,7 +4,7 @@ using Daldalio.Adaxes.Models.WebApp.WebInterfaceConfiguration.TopLevelElements;
 
 namespace Daldalio.Adaxes.Management.WebInterface.TopLevelElements
 {
-    [XmlRoot("homepageHeaderSettings", Namespace = Constants.Namespace)]
+    [XmlRoot("homepageHeaderSettings", Namespace = AdaxesXml.NamespaceUri)]
     public class HomePageHeaderSettings : ConfigurationSettingsContainer
     {
         bool enabled;

@@ -4,7 +4,7 @@ using Daldalio.Adaxes.Models.WebApp.WebInterfaceConfiguration.TopLevelElements;
 
 namespace Daldalio.Adaxes.Management.WebInterface.TopLevelElements
 {
-    [XmlRoot("linkElementSettings", Namespace = Constants.Namespace)]
+    [XmlRoot("linkElementSettings", Namespace = AdaxesXml.NamespaceUri)]
     public class LinkElementSettings : ConfigurationSettingsContainer
     {
         bool displayEnabled;

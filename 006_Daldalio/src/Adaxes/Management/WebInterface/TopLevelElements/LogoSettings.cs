@@ -5,7 +5,7 @@ using Daldalio.Adaxes.Models.WebApp.WebInterfaceConfiguration.TopLevelElements;
 
 namespace Daldalio.Adaxes.Management.WebInterface.TopLevelElements
 {
-    [XmlRoot("logoSettings", Namespace = Constants.Namespace)]
+    [XmlRoot("logoSettings", Namespace = AdaxesXml.NamespaceUri)]
     public class LogoSettings : ConfigurationSettingsContainer
     {
         bool logoEnabled;
@@ -21,7 +21,7 @@ namespace Daldalio.Adaxes.Management.WebInterface.TopLevelElements
         /// <summary>
         /// The getter never returns null; an unset value becomes an empty array.
         /// </summary>
-        [XmlElement("logoBytes", Namespace = Constants.Namespace)]
+        [XmlElement("logoBytes", Namespace = AdaxesXml.NamespaceUri)]
         public byte[] LogoBytes
         {
             get

@@ -42,7 +42,7 @@ namespace Daldalio.Adaxes.Management.WebInterface.TopLevelElements
 		    set { objectType = value; }
 	    }
 
-        [XmlArray("displayAttributes", Namespace = Constants.Namespace)]
+        [XmlArray("displayAttributes", Namespace = AdaxesXml.NamespaceUri)]
         [XmlArrayItem("add")]
 	    public string[] DisplayAttributes
 	    {
@@ -86,7 +86,7 @@ namespace Daldalio.Adaxes.Management.WebInterface.TopLevelElements
     /// <summary>
     /// The XML root name differs from the class name; keep it so stored settings still load.
     /// </summary>
-    [XmlRoot("searchSettings", Namespace = Constants.Namespace)]
+    [XmlRoot("searchSettings", Namespace = AdaxesXml.NamespaceUri)]
     public class MouseoverPopupSettings : ConfigurationSettingsContainer
     {
         bool enabled;
@@ -108,7 +108,7 @@ namespace Daldalio.Adaxes.Management.WebInterface.TopLevelElements
             set { enabled = value; }
         }
 
-        [XmlArray("settings", Namespace = Constants.Namespace)]
+        [XmlArray("settings", Namespace = AdaxesXml.NamespaceUri)]
         [XmlArrayItem("add", typeof(MouseoverPopupObjectTypeSettings))]
         public MouseoverPopupObjectTypeSettings[] Settings
         {

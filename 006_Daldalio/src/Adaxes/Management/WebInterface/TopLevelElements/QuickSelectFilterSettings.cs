@@ -9,7 +9,7 @@ namespace Daldalio.Adaxes.Management.WebInterface.TopLevelElements;
 /// <summary>
 /// Represents settings of the fast filters.
 /// </summary>
-[XmlRoot(ElementName, Namespace = AdaxesManagementConsts.XmlConfigurationNamespace)]
+[XmlRoot(ElementName, Namespace = AdaxesXml.NamespaceUri)]
 public class QuickSelectFilterSettings : ConfigurationSettingsContainer
 {
     /// <summary>
@@ -22,8 +22,8 @@ public class QuickSelectFilterSettings : ConfigurationSettingsContainer
     /// <summary>
     /// Items configure filters that will be displayed in the 'Select' mode.
     /// </summary>
-    [XmlArray("selectItems", Namespace = AdaxesManagementConsts.XmlConfigurationNamespace)]
-    [XmlArrayItem("add", Namespace = AdaxesManagementConsts.XmlConfigurationNamespace)]
+    [XmlArray("selectItems", Namespace = AdaxesXml.NamespaceUri)]
+    [XmlArrayItem("add", Namespace = AdaxesXml.NamespaceUri)]
     public QuickSelectFilterItem[] SelectItems
     {
         // An empty map serializes as null rather than an empty array, which lets XmlSerializer
@@ -35,8 +35,8 @@ public class QuickSelectFilterSettings : ConfigurationSettingsContainer
     /// <summary>
     /// Items configure filters that will be displayed in the 'Filter' mode.
     /// </summary>
-    [XmlArray("filterItems", Namespace = AdaxesManagementConsts.XmlConfigurationNamespace)]
-    [XmlArrayItem("add", Namespace = AdaxesManagementConsts.XmlConfigurationNamespace)]
+    [XmlArray("filterItems", Namespace = AdaxesXml.NamespaceUri)]
+    [XmlArrayItem("add", Namespace = AdaxesXml.NamespaceUri)]
     public QuickSelectFilterItem[] FilterItems
     {
         get => ConvertToArray(filterItems);

@@ -11,7 +11,7 @@ namespace Daldalio.Adaxes.Management.WebInterface.TopLevelElements
     /// <summary>
     /// Represents a container for reports-related configuration settings.
     /// </summary>
-    [XmlRoot("reportsSettings", Namespace = AdaxesManagementConsts.XmlConfigurationNamespace)]
+    [XmlRoot("reportsSettings", Namespace = AdaxesXml.NamespaceUri)]
     public class ReportsSettings : ConfigurationSettingsContainer
     {
         private bool showOverviewsEnabled;
@@ -55,7 +55,7 @@ namespace Daldalio.Adaxes.Management.WebInterface.TopLevelElements
         /// <remarks>
         /// If the array contains null or empty string items, they will be ignored.
         /// </remarks>
-        [XmlArray("specificOverviews", Namespace = AdaxesManagementConsts.XmlConfigurationNamespace)]
+        [XmlArray("specificOverviews", Namespace = AdaxesXml.NamespaceUri)]
         [XmlArrayItem("add", typeof(string))]
         public string[] SpecificOverviews
         {
@@ -83,7 +83,7 @@ namespace Daldalio.Adaxes.Management.WebInterface.TopLevelElements
         ///<remarks>
         ///If the array contains null or empty string items, they will be ignored.
         ///</remarks>
-        [XmlArray("specificReports", Namespace = AdaxesManagementConsts.XmlConfigurationNamespace)]
+        [XmlArray("specificReports", Namespace = AdaxesXml.NamespaceUri)]
         [XmlArrayItem("add", typeof(string))]
         public string[] SpecificReports
         {

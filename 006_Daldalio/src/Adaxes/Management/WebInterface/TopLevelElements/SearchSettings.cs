@@ -12,7 +12,7 @@ namespace Daldalio.Adaxes.Management.WebInterface.TopLevelElements
     /// <summary>
     /// Represents a container for search settings.
     /// </summary>
-    [XmlRoot("searchSettings", Namespace = AdaxesManagementConsts.XmlConfigurationNamespace)]
+    [XmlRoot("searchSettings", Namespace = AdaxesXml.NamespaceUri)]
     public class SearchSettings : ConfigurationSettingsContainer
     {
         private SearchObjectType[] quickSearchObjectTypes;
@@ -22,7 +22,7 @@ namespace Daldalio.Adaxes.Management.WebInterface.TopLevelElements
         /// <summary>
         /// Gets or sets the collection of object types in advanced search.
         /// </summary>
-        [XmlArray("advancedSearchObjectTypes", Namespace = AdaxesManagementConsts.XmlConfigurationNamespace)]
+        [XmlArray("advancedSearchObjectTypes", Namespace = AdaxesXml.NamespaceUri)]
         [XmlArrayItem("add", typeof(SearchObjectType))]
         public SearchObjectType[] AdvancedSearchObjectTypes
         {
@@ -34,7 +34,7 @@ namespace Daldalio.Adaxes.Management.WebInterface.TopLevelElements
         /// <summary>
         /// Gets or sets the collection of object types in a quick search scope.
         /// </summary>
-        [XmlArray("quickSearchObjectTypes", Namespace = AdaxesManagementConsts.XmlConfigurationNamespace)]
+        [XmlArray("quickSearchObjectTypes", Namespace = AdaxesXml.NamespaceUri)]
         [XmlArrayItem("add", typeof(SearchObjectType))]
         public SearchObjectType[] QuickSearchObjectTypes
         {
@@ -48,7 +48,7 @@ namespace Daldalio.Adaxes.Management.WebInterface.TopLevelElements
         /// <remarks>
         /// If the array contains null or empty string items, they will be ignored.
         /// </remarks>
-        [XmlArray("advancedSearchAvailableProperties", Namespace = AdaxesManagementConsts.XmlConfigurationNamespace)]
+        [XmlArray("advancedSearchAvailableProperties", Namespace = AdaxesXml.NamespaceUri)]
         [XmlArrayItem("add", typeof(string))]
         public string[] AdvancedSearchProperties
         {

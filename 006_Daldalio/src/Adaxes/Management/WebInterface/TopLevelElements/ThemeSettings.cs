@@ -9,7 +9,7 @@ namespace Daldalio.Adaxes.Management.WebInterface.TopLevelElements
     /// <summary>
     /// Represents a container for Adaxes Web Application user interface appearance settings.
     /// </summary>
-    [XmlRoot("themeSettings", Namespace = AdaxesManagementConsts.XmlConfigurationNamespace)]
+    [XmlRoot("themeSettings", Namespace = AdaxesXml.NamespaceUri)]
     public class ThemeSettings : ConfigurationSettingsContainer
     {
         /// <summary>

@@ -171,7 +171,7 @@ namespace Daldalio.Adaxes.Management.WebUI.Operations
         /// These arrays hold the concrete classes because XmlSerializer cannot serialize
         /// interface-typed arrays; the interface-typed properties above wrap them.
         /// </summary>
-        [XmlArray("objectTypeVisibility", Namespace = SchemaConstants.AdaxesNamespace)]
+        [XmlArray("objectTypeVisibility", Namespace = AdaxesXml.NamespaceUri)]
         [XmlArrayItem("add", typeof(AdmWebUIOperationVisibilityObjectTypeCustomization))]
         public AdmWebUIOperationVisibilityObjectTypeCustomization[] ObjectTypeVisibilityCustomizationInternal
         {
@@ -179,7 +179,7 @@ namespace Daldalio.Adaxes.Management.WebUI.Operations
             set { objectTypeVisibilityCustomization = value; }
         }
 
-        [XmlArray("gridViewVisibility", Namespace = SchemaConstants.AdaxesNamespace)]
+        [XmlArray("gridViewVisibility", Namespace = AdaxesXml.NamespaceUri)]
         [XmlArrayItem("add", typeof(AdmWebUIOperationVisibilityGridViewCustomization))]
         public AdmWebUIOperationVisibilityGridViewCustomization[] GridViewVisibilityCustomizationInternal
         {

@@ -9,7 +9,7 @@ using Daldalio.Adaxes.Management.WebUI.Exchange;
 
 namespace Daldalio.Adaxes.Management.WebUI.Operations
 {
-  [XmlRoot(ElementName = "addMembers", Namespace = CommonNamespaces.Adaxes)]
+  [XmlRoot(ElementName = "addMembers", Namespace = AdaxesXml.NamespaceUri)]
   public class AdmWebUIAddMembersOperation : AdmWebUIOperation, IAdmWebUIAddMembersOperation
   {
     /// <summary>
@@ -64,7 +64,7 @@ namespace Daldalio.Adaxes.Management.WebUI.Operations
       get { return 1; }
     }
 
-    [XmlElement("filterSettings", Namespace = CommonNamespaces.Adaxes)]
+    [XmlElement("filterSettings", Namespace = AdaxesXml.NamespaceUri)]
     public AdmWebUIMembersFilterSettings FilterSettingsInternal
     {
       get { return this.filterSettings; }
@@ -72,7 +72,7 @@ namespace Daldalio.Adaxes.Management.WebUI.Operations
     }
   }
 
-  [XmlRoot(ElementName = "addToBasket", Namespace = CommonNamespaces.Adaxes)]
+  [XmlRoot(ElementName = "addToBasket", Namespace = AdaxesXml.NamespaceUri)]
   public class AdmWebUIAddToBasketOperation : AdmWebUIOperation
   {
     public override ADM_WEBUI_OPERATION_TYPE_ENUM OperationType
@@ -91,7 +91,7 @@ namespace Daldalio.Adaxes.Management.WebUI.Operations
     }
   }
 
-  [XmlRoot(ElementName = "addToGroup", Namespace = CommonNamespaces.Adaxes)]
+  [XmlRoot(ElementName = "addToGroup", Namespace = AdaxesXml.NamespaceUri)]
   public class AdmWebUIAddToGroupOperation : AdmWebUIOperation, IAdmWebUIAddToGroupOperation
   {
     /// <summary>
@@ -137,7 +137,7 @@ namespace Daldalio.Adaxes.Management.WebUI.Operations
       get { return 4; }
     }
 
-    [XmlElement("filterSettings", Namespace = CommonNamespaces.Adaxes)]
+    [XmlElement("filterSettings", Namespace = AdaxesXml.NamespaceUri)]
     public AdmWebUIGroupFilterSettings FilterSettingsInternal
     {
       get { return this.filterSettings; }
@@ -145,7 +145,7 @@ namespace Daldalio.Adaxes.Management.WebUI.Operations
     }
   }
 
-  [XmlRoot(ElementName = "changePassword", Namespace = CommonNamespaces.Adaxes)]
+  [XmlRoot(ElementName = "changePassword", Namespace = AdaxesXml.NamespaceUri)]
   public class AdmWebUIChangePasswordOperation : AdmWebUIOperation, IAdmWebUIChangePasswordOperation2
   {
     private AdmWebUICustomMessage customMessage;
@@ -189,14 +189,14 @@ namespace Daldalio.Adaxes.Management.WebUI.Operations
       get { return 6; }
     }
 
-    [XmlElement("customMessage", Namespace = CommonNamespaces.Adaxes)]
+    [XmlElement("customMessage", Namespace = AdaxesXml.NamespaceUri)]
     public AdmWebUICustomMessage CustomMessageInternal
     {
       get { return this.customMessage; }
       set { this.customMessage = value; }
     }
 
-    [XmlElement("parameters", Namespace = CommonNamespaces.Adaxes)]
+    [XmlElement("parameters", Namespace = AdaxesXml.NamespaceUri)]
     public AdmWebUIChangePasswordSettings ParametersInternal
     {
       get { return this.parameters; }
@@ -204,7 +204,7 @@ namespace Daldalio.Adaxes.Management.WebUI.Operations
     }
   }
 
-  [XmlRoot(ElementName = "convertToRegularMailbox", Namespace = CommonNamespaces.Adaxes)]
+  [XmlRoot(ElementName = "convertToRegularMailbox", Namespace = AdaxesXml.NamespaceUri)]
   public class AdmWebUIConvertToRegularMailboxOperation : AdmWebUIOperation
   {
     public override ADM_WEBUI_OPERATION_TYPE_ENUM OperationType
@@ -223,7 +223,7 @@ namespace Daldalio.Adaxes.Management.WebUI.Operations
     }
   }
 
-  [XmlRoot(ElementName = "convertToSharedMailbox", Namespace = CommonNamespaces.Adaxes)]
+  [XmlRoot(ElementName = "convertToSharedMailbox", Namespace = AdaxesXml.NamespaceUri)]
   public class AdmWebUIConvertToSharedMailboxOperation : AdmWebUIOperation
   {
     public override ADM_WEBUI_OPERATION_TYPE_ENUM OperationType
@@ -242,7 +242,7 @@ namespace Daldalio.Adaxes.Management.WebUI.Operations
     }
   }
 
-  [XmlRoot(ElementName = "copy", Namespace = CommonNamespaces.Adaxes)]
+  [XmlRoot(ElementName = "copy", Namespace = AdaxesXml.NamespaceUri)]
   public class AdmWebUICopyOperation : AdmWebUIOperation
   {
     public override ADM_WEBUI_OPERATION_TYPE_ENUM OperationType
@@ -261,7 +261,7 @@ namespace Daldalio.Adaxes.Management.WebUI.Operations
     }
   }
 
-  [XmlRoot(ElementName = "createMailbox", Namespace = CommonNamespaces.Adaxes)]
+  [XmlRoot(ElementName = "createMailbox", Namespace = AdaxesXml.NamespaceUri)]
   public class AdmWebUICreateMailboxOperation : AdmWebUIOperation, Interop.Adsi.Management.WebUI.Operations.IAdmWebUICreateMailboxOperation
   {
     private AdmWebUICreateExchangeMailboxSettings createMailboxSettings;
@@ -288,7 +288,7 @@ namespace Daldalio.Adaxes.Management.WebUI.Operations
       get { return 1; }
     }
 
-    [XmlElement("createMailboxSettings", Namespace = CommonNamespaces.Adaxes)]
+    [XmlElement("createMailboxSettings", Namespace = AdaxesXml.NamespaceUri)]
     public AdmWebUICreateExchangeMailboxSettings CreateMailboxSettingsInternal
     {
       get { return this.createMailboxSettings; }
@@ -296,7 +296,7 @@ namespace Daldalio.Adaxes.Management.WebUI.Operations
     }
   }
 
-  [XmlRoot(ElementName = "create", Namespace = CommonNamespaces.Adaxes)]
+  [XmlRoot(ElementName = "create", Namespace = AdaxesXml.NamespaceUri)]
   public class AdmWebUICreateOperation : AdmWebUIOperation, IAdmWebUICreateOperation
   {
     private bool allObjectTypesEnabled;
@@ -371,7 +371,7 @@ namespace Daldalio.Adaxes.Management.WebUI.Operations
     }
   }
 
-  [XmlRoot(ElementName = "custom", Namespace = CommonNamespaces.Adaxes)]
+  [XmlRoot(ElementName = "custom", Namespace = AdaxesXml.NamespaceUri)]
   public class AdmWebUICustomCommandOperation : AdmWebUIOperation, Interop.Adsi.Management.WebUI.Operations.IAdmWebUICustomCommandOperation2
   {
     private Guid customCommandId;
@@ -428,7 +428,7 @@ namespace Daldalio.Adaxes.Management.WebUI.Operations
       set { this.customCommandId = value; }
     }
 
-    [XmlElement("settings", Namespace = CommonNamespaces.Adaxes)]
+    [XmlElement("settings", Namespace = AdaxesXml.NamespaceUri)]
     public AdmWebUICustomCommandSettings CustomizedValueInternal
     {
       get { return this.settings; }

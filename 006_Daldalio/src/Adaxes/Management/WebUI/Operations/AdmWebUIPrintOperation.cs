@@ -9,7 +9,7 @@ namespace Daldalio.Adaxes.Management.WebUI.Operations
 	/// <summary>
 	/// Represents a Print button custom settings.
 	/// </summary>
-	[XmlRoot(ElementName=AdmWebUIOperation.PrintOperationName, Namespace=SchemaConstants.AdaxesNamespace)]
+	[XmlRoot(ElementName=AdmWebUIOperation.PrintOperationName, Namespace=AdaxesXml.NamespaceUri)]
 	public class AdmWebUIPrintOperation : AdmWebUIOperation
 	{
 		#region Properties

@@ -9,7 +9,7 @@ namespace Daldalio.Adaxes.Management.WebUI.Operations
 	/// <summary>
 	/// Represents a Rename button custom settings.
 	/// </summary>
-	[XmlRoot(ElementName=AdmWebUIOperation.RenameOperationName, Namespace=SchemaConstants.AdaxesNamespace)]
+	[XmlRoot(ElementName=AdmWebUIOperation.RenameOperationName, Namespace=AdaxesXml.NamespaceUri)]
 	public class AdmWebUIRenameOperation : AdmWebUIOperation
 	{
 		#region Properties

@@ -9,7 +9,7 @@ namespace Daldalio.Adaxes.Management.WebUI.Operations
 	/// <summary>
 	/// Represents a Reset Account button custom settings.
 	/// </summary>
-	[XmlRoot(ElementName=AdmWebUIOperation.ResetAccountOperationName, Namespace=SchemaConstants.AdaxesNamespace)]
+	[XmlRoot(ElementName=AdmWebUIOperation.ResetAccountOperationName, Namespace=AdaxesXml.NamespaceUri)]
 	public class AdmWebUIResetAccountOperation : AdmWebUIOperation
 	{
 		#region Properties

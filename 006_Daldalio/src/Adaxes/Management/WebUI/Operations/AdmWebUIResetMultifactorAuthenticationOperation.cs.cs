@@ -9,7 +9,7 @@ namespace Daldalio.Adaxes.Management.WebUI.Operations
 	/// <summary>
 	/// Represents a Reset Multifactor Authentication button custom settings.
 	/// </summary>
-	[XmlRoot(ElementName=AdmWebUIOperation.ResetMultifactorAuthenticationName, Namespace=SchemaConstants.AdaxesNamespace)]
+	[XmlRoot(ElementName=AdmWebUIOperation.ResetMultifactorAuthenticationName, Namespace=AdaxesXml.NamespaceUri)]
 	public class AdmWebUIResetMultifactorAuthenticationOperation : AdmWebUIOperation
 	{
 		#region Properties

@@ -7,7 +7,7 @@ using Daldalio.Adaxes.Management.WebUI.Base;
 namespace Daldalio.Adaxes.Management.WebUI.Operations
 {
 	#region AdmWebUIResetPasswordOperation
-	[XmlRoot(ElementName = AdmWebUIOperation.ResetPasswordOperationName, Namespace = SchemaConstants.AdaxesNamespace)]
+	[XmlRoot(ElementName = AdmWebUIOperation.ResetPasswordOperationName, Namespace = AdaxesXml.NamespaceUri)]
 	public class AdmWebUIResetPasswordOperation :
 		AdmWebUIOperation, IAdmWebUIResetPasswordOperation
 	{
@@ -61,7 +61,7 @@ namespace Daldalio.Adaxes.Management.WebUI.Operations
 		/// <summary>
 		/// Gets or sets the reset password settings
 		/// </summary>
-		[XmlElement(SchemaConstants.ParametersElement, Namespace = SchemaConstants.AdaxesNamespace)]
+		[XmlElement("parameters", Namespace = AdaxesXml.NamespaceUri)]
 		public AdmWebUIResetPasswordSettings ParametersInternal
 		{
 			get
@@ -79,7 +79,7 @@ namespace Daldalio.Adaxes.Management.WebUI.Operations
 		/// <summary>
 		/// Gets or sets the custom message.
 		/// </summary>
-		[XmlElement(SchemaConstants.CustomMessageElement, Namespace = SchemaConstants.AdaxesNamespace)]
+		[XmlElement("customMessage", Namespace = AdaxesXml.NamespaceUri)]
 		public AdmWebUICustomMessage CustomMessageInternal
 		{
 			get

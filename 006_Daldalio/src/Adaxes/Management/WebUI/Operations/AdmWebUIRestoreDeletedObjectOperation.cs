@@ -7,7 +7,7 @@ using Daldalio.Adaxes.Management.WebUI.Actions.Parts;
 namespace Daldalio.Adaxes.Management.WebUI.Operations
 {
 	#region AdmWebUIRestoreDeletedObjectOperation
-	[XmlRoot(ElementName=AdmWebUIOperation.RestoreDeletedObjectOperationName, Namespace=SchemaConstants.AdaxesNamespace)]
+	[XmlRoot(ElementName=AdmWebUIOperation.RestoreDeletedObjectOperationName, Namespace=AdaxesXml.NamespaceUri)]
 	public class AdmWebUIRestoreDeletedObjectOperation : AdmWebUIOperation, IAdmWebUIRestoreObjectOperation
 	{
 		private AdmWebUIRestoreObjectSettings parameters;
@@ -49,7 +49,7 @@ namespace Daldalio.Adaxes.Management.WebUI.Operations
 		/// <summary>
 		/// Gets or sets the restore object settings
 		/// </summary>
-		[XmlElement(SchemaConstants.ParametersElement, Namespace = SchemaConstants.AdaxesNamespace)]
+		[XmlElement("parameters", Namespace = AdaxesXml.NamespaceUri)]
 		public AdmWebUIRestoreObjectSettings RestoreObjectSettingsInternal
 		{
 			get

@@ -9,7 +9,7 @@ namespace Daldalio.Adaxes.Management.WebUI.Operations
 	/// <summary>
 	/// Represents a Send Mail button custom settings.
 	/// </summary>
-	[XmlRoot(ElementName=AdmWebUIOperation.SendMailOperationName, Namespace=SchemaConstants.AdaxesNamespace)]
+	[XmlRoot(ElementName=AdmWebUIOperation.SendMailOperationName, Namespace=AdaxesXml.NamespaceUri)]
 	public class AdmWebUISendMailOperation : AdmWebUIOperation
 	{
 		#region Properties

@@ -9,7 +9,7 @@ namespace Daldalio.Adaxes.Management.WebUI.Operations
 	/// <summary>
 	/// Represents a Send SMS button custom settings.
 	/// </summary>
-	[XmlRoot(ElementName=AdmWebUIOperation.SendSMSOperationName, Namespace=SchemaConstants.AdaxesNamespace)]
+	[XmlRoot(ElementName=AdmWebUIOperation.SendSMSOperationName, Namespace=AdaxesXml.NamespaceUri)]
 	public class AdmWebUISendSmsOperation : AdmWebUIOperation
 	{
 		#region Properties

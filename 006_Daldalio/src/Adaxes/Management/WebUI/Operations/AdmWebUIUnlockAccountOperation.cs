@@ -9,7 +9,7 @@ namespace Daldalio.Adaxes.Management.WebUI.Operations
 	/// <summary>
 	/// Represents a Unlock Account button custom settings.
 	/// </summary>
-	[XmlRoot(ElementName=AdmWebUIOperation.UnlockAccountOperationName, Namespace=SchemaConstants.AdaxesNamespace)]
+	[XmlRoot(ElementName=AdmWebUIOperation.UnlockAccountOperationName, Namespace=AdaxesXml.NamespaceUri)]
 	public class AdmWebUIUnlockAccountOperation : AdmWebUIOperation
 	{
 		#region Properties

@@ -9,7 +9,7 @@ namespace Daldalio.Adaxes.Management.WebUI.Operations
 	/// <summary>
 	/// Represents a View button custom settings.
 	/// </summary>
-	[XmlRoot(ElementName=AdmWebUIOperation.ViewOperationName, Namespace=SchemaConstants.AdaxesNamespace)]
+	[XmlRoot(ElementName=AdmWebUIOperation.ViewOperationName, Namespace=AdaxesXml.NamespaceUri)]
 	public class AdmWebUIViewOperation : AdmWebUIOperation
 	{
 		#region Properties

@@ -51,7 +51,7 @@ namespace Daldalio.Adaxes.Management.WebUI.Sections
 		}
 
 		/// <exclude />
-		[XmlElement("filterSettings", Namespace = AdmWebUIConstants.ADM_NAMESPACE)]
+		[XmlElement("filterSettings", Namespace = AdaxesXml.NamespaceUri)]
 		public AdmWebUIChildObjectsFilterSettings FilterSettingsInternal
 		{
 			// Unlike FilterSettings, this returns null when unset, so the XML element is left out
@@ -61,7 +61,7 @@ namespace Daldalio.Adaxes.Management.WebUI.Sections
 		}
 
 		/// <exclude />
-		[XmlElement("columnsCustomization", Namespace = AdmWebUIConstants.ADM_NAMESPACE)]
+		[XmlElement("columnsCustomization", Namespace = AdaxesXml.NamespaceUri)]
 		public AdmWebUIColumnSettingsCustomization ColumnsCustomizationInternal
 		{
 			get { return this.columnsCustomization; }

@@ -51,7 +51,7 @@ namespace Daldalio.Adaxes.Management.WebUI.Sections {
 		/// directly. Each get builds a new holder array, and each set restores the collection from
 		/// the holders.
 		/// </summary>
-		[XmlArray(SectionElemName, Namespace = XmlUtils.AdmNamespace)]
+		[XmlArray(SectionElemName, Namespace = AdaxesXml.NamespaceUri)]
 		[XmlArrayItem(AddElemName)]
 		public AdmWebUIDirectoryObjectViewSectionHolder[] SectionsInternal {
 			get { return this.sections.ToHolders(); }

@@ -86,7 +86,7 @@ namespace Daldalio.Adaxes.Management.WebUI.Sections {
 			children.Add(this.items);
 		}
 
-		[XmlArray("items", Namespace = XmlUtils.AdmNamespace)]
+		[XmlArray("items", Namespace = AdaxesXml.NamespaceUri)]
 		[XmlArrayItem("add", Type = typeof(AdmWebUIDirectoryPropertiesSectionItem))]
 		public AdmWebUIDirectoryPropertiesSectionItemCollection ItemsInternal {
 			get { return this.items; }

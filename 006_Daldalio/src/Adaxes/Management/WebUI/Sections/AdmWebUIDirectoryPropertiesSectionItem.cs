@@ -95,7 +95,7 @@ namespace Daldalio.Adaxes.Management.WebUI.Sections {
 			}
 		}
 
-		[XmlElement("parameters", Namespace = XmlUtils.AdmNamespace)]
+		[XmlElement("parameters", Namespace = AdaxesXml.NamespaceUri)]
 		public AdmWebUIDirectoryPropertiesSectionItemParamsHolder ParametersInternal {
 			get { return this.parametersHolder; }
 			set { this.parametersHolder = value; }

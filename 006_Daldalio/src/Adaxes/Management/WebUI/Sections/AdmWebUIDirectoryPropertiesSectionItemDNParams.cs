@@ -137,7 +137,7 @@ namespace Daldalio.Adaxes.Management.WebUI.Sections
 		private string[] objectTypes;
 
 		/// <exclude />
-		[XmlArray("objectTypes", Namespace = AdmWebUIConstants.ADM_NAMESPACE)]
+		[XmlArray("objectTypes", Namespace = AdaxesXml.NamespaceUri)]
 		[XmlArrayItem("add")]
 		public string[] ObjectTypes
 		{
@@ -199,7 +199,7 @@ namespace Daldalio.Adaxes.Management.WebUI.Sections
 
 
 		/// <exclude />
-		[XmlElement("columnsCustomization", Namespace = AdmWebUIConstants.ADM_NAMESPACE)]
+		[XmlElement("columnsCustomization", Namespace = AdaxesXml.NamespaceUri)]
 		public AdmWebUIColumnSettingsCustomization ColumnsCustomizationInternal
 		{
 			get { return this.columnsCustomization; }

@@ -30,19 +30,19 @@ namespace Daldalio.Adaxes.Management.WebUI.Sections {
 		}
 
 		[XmlElement("accountOptionsParameters",
-			typeof(AdmWebUIDirectoryPropertiesSectionItemAccountOptionsParams), Namespace = XmlUtils.AdmNamespace)]
+			typeof(AdmWebUIDirectoryPropertiesSectionItemAccountOptionsParams), Namespace = AdaxesXml.NamespaceUri)]
 		[XmlElement("boolParameters",
-			typeof(AdmWebUIDirectoryPropertiesSectionItemBoolParams), Namespace = XmlUtils.AdmNamespace)]
+			typeof(AdmWebUIDirectoryPropertiesSectionItemBoolParams), Namespace = AdaxesXml.NamespaceUri)]
 		[XmlElement("dnParameters",
-			typeof(AdmWebUIDirectoryPropertiesSectionItemDNParams), Namespace = XmlUtils.AdmNamespace)]
+			typeof(AdmWebUIDirectoryPropertiesSectionItemDNParams), Namespace = AdaxesXml.NamespaceUri)]
 		[XmlElement("primarySecondaryParameters",
-			typeof(AdmWebUIDirectoryPropertiesSectionItemPrimarySecondaryParams), Namespace = XmlUtils.AdmNamespace)]
+			typeof(AdmWebUIDirectoryPropertiesSectionItemPrimarySecondaryParams), Namespace = AdaxesXml.NamespaceUri)]
 		[XmlElement("groupManagedByParameters",
-			typeof(AdmWebUIDirectoryPropertiesSectionItemGroupManagedByParams), Namespace = XmlUtils.AdmNamespace)]
+			typeof(AdmWebUIDirectoryPropertiesSectionItemGroupManagedByParams), Namespace = AdaxesXml.NamespaceUri)]
 		[XmlElement("multilineParameters",
-			typeof(AdmWebUIDirectoryPropertiesSectionItemMultilineParams), Namespace = XmlUtils.AdmNamespace)]
+			typeof(AdmWebUIDirectoryPropertiesSectionItemMultilineParams), Namespace = AdaxesXml.NamespaceUri)]
 		[XmlElement("unicodePwdParameters",
-			typeof(AdmWebUIDirectoryPropertiesSectionItemUnicodePwdParams), Namespace = XmlUtils.AdmNamespace)]
+			typeof(AdmWebUIDirectoryPropertiesSectionItemUnicodePwdParams), Namespace = AdaxesXml.NamespaceUri)]
 		public AdmWebUIDirectoryPropertiesSectionItemParams SupportedParameters {
 			// Returns null for unknown parameters so that the serializer writes them only through
 			// UknownElements and not as a typed element.

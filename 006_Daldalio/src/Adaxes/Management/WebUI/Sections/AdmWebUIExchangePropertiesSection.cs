@@ -60,13 +60,13 @@ namespace Daldalio.Adaxes.Management.WebUI.Sections {
             get { return ADM_WEBUI_SECTION_TYPE_ENUM.ADM_WEBUI_SECTION_TYPE_EXCHANGE; }
         }
 
-        [XmlElement("parameters", Namespace = XmlUtils.AdmNamespace)]
+        [XmlElement("parameters", Namespace = AdaxesXml.NamespaceUri)]
         public AdmWebUIExchangePropertiesSettings ParametersInternal {
             get { return this.parameters; }
             set { this.parameters = value; }
         }
 
-        [XmlArray("recipientTypeSettings", Namespace = XmlUtils.AdmNamespace)]
+        [XmlArray("recipientTypeSettings", Namespace = AdaxesXml.NamespaceUri)]
         [XmlArrayItem("add", Type = typeof(AdmWebUIExchangePropertiesSettingsRecipientType))]
         public AdmWebUIExchangePropertiesSettingsRecipientType[] RecipientTypeSettingsInternal {
             get { return this.recipientTypeSettings; }

@@ -37,7 +37,7 @@ namespace Daldalio.Adaxes.Management.WebUI.Sections {
 		/// Only the stored value is written to XML. When absent, the element is omitted rather than
 		/// filled with defaults.
 		/// </summary>
-		[System.Xml.Serialization.XmlElement("manageMemberOfSettings", Namespace = XmlUtils.AdmNamespace)]
+		[System.Xml.Serialization.XmlElement("manageMemberOfSettings", Namespace = AdaxesXml.NamespaceUri)]
 		public AdmWebUIManageMemberOfSettings ManageMemberOfSettingsInternal {
 			get { return manageMemberOfSettings; }
 			set { this.manageMemberOfSettings = value; }

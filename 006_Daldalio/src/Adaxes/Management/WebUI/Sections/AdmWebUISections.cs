@@ -48,7 +48,7 @@ namespace Daldalio.Adaxes.Management.WebUI.Sections
     /// The serializer writes this public property, while the interface property above is ignored,
     /// so the stored XML keeps null when no settings were ever set.
     /// </summary>
-    [XmlElement("manageMembersSettings", Namespace = CommonNamespaces.Adaxes)]
+    [XmlElement("manageMembersSettings", Namespace = AdaxesXml.NamespaceUri)]
     public AdmWebUIManageGroupMembersSettings ManageMembersSettingsInternal
     {
       get { return this.manageMembersSettings; }
@@ -92,7 +92,7 @@ namespace Daldalio.Adaxes.Management.WebUI.Sections
       get { return ADM_WEBUI_SECTION_TYPE_ENUM.ADM_WEBUI_SCT_O365PROPERTIES; }
     }
 
-    [XmlElement("parameters", Namespace = CommonNamespaces.Adaxes)]
+    [XmlElement("parameters", Namespace = AdaxesXml.NamespaceUri)]
     public AdmWebUIO365PropertiesSettings ParametersInternal
     {
       get { return this.parameters; }

@@ -106,7 +106,7 @@ namespace Daldalio.Adaxes.Management.WebUI.WebUISelection
 		}
 
 		/// <exclude />
-		[XmlArray("conditions", Namespace = AdmWebUIConstants.ADM_NAMESPACE)]
+		[XmlArray("conditions", Namespace = AdaxesXml.NamespaceUri)]
 		[XmlArrayItem("add")]
 		public AdmWebUISignInConditionHolder[] ConditionsInternal
 		{

@@ -7,7 +7,7 @@ using Daldalio.Adaxes.Management.WebUI.Base;
 namespace Daldalio.Adaxes.Management.WebUI.WebUISelection
 {
 	/// <exclude />
-	[XmlRoot("targetWebUISelectionSettings", Namespace = AdmWebUIConstants.ADM_NAMESPACE)]
+	[XmlRoot("targetWebUISelectionSettings", Namespace = AdaxesXml.NamespaceUri)]
 	public class AdmWebUISignInTargetWebUISelectionSettings :
 		AdmWebUIConfigurationSettingsContainer,
 		IAdmWebUISignInTargetWebUISelectionSettings
@@ -23,7 +23,7 @@ namespace Daldalio.Adaxes.Management.WebUI.WebUISelection
 		}
 
 		/// <exclude />
-		[XmlElement("manualSelection", Namespace = AdmWebUIConstants.ADM_NAMESPACE)]
+		[XmlElement("manualSelection", Namespace = AdaxesXml.NamespaceUri)]
 		public AdmWebUISignInTargetWebUIManualSelection ManualSelectionInternal
 		{
 			get { return this.manualSelection; }
@@ -42,7 +42,7 @@ namespace Daldalio.Adaxes.Management.WebUI.WebUISelection
 		}
 
 		/// <exclude />
-		[XmlElement("autoSelection", Namespace = AdmWebUIConstants.ADM_NAMESPACE)]
+		[XmlElement("autoSelection", Namespace = AdaxesXml.NamespaceUri)]
 		public AdmWebUISignInTargetWebUIAutoSelection AutoSelectionInternal
 		{
 			get { return this.autoSelection; }

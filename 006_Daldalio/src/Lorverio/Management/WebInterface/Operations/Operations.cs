@@ -13,7 +13,7 @@ namespace Daldalio.Adaxes.Management.WebInterface.Operations
 	/// The element name given here is the root name used when this operation is serialized on its
 	/// own.
 	/// </summary>
-	[XmlRoot(ElementName = "editUserAdvancedParameters", Namespace = XmlConstants.NamespaceAdaxes)]
+	[XmlRoot(ElementName = "editUserAdvancedParameters", Namespace = AdaxesXml.NamespaceUri)]
 	public class EditUserAdvancedParametersOperation : OperationBase
 	{
 		/// <summary>
@@ -33,7 +33,7 @@ namespace Daldalio.Adaxes.Management.WebInterface.Operations
 		/// This is the serialized view of the same field. It returns null until something is
 		/// assigned or Settings is read, and then the element is omitted from the XML.
 		/// </summary>
-		[XmlElement("settings", Namespace = XmlConstants.NamespaceAdaxes)]
+		[XmlElement("settings", Namespace = AdaxesXml.NamespaceUri)]
 		public EditUserAdvancedParametersSettings SettingsInternal { get => settings; set => settings = value; }
 
 		/// <inheritdoc />
@@ -71,7 +71,7 @@ namespace Daldalio.Adaxes.Management.WebInterface.Operations
 		}
 	}
 
-	[XmlRoot(ElementName = "enableAccount", Namespace = XmlConstants.NamespaceAdaxes)]
+	[XmlRoot(ElementName = "enableAccount", Namespace = AdaxesXml.NamespaceUri)]
 	public class EnableAccountOperation : OperationBase
 	{
 		/// <inheritdoc />
@@ -91,7 +91,7 @@ namespace Daldalio.Adaxes.Management.WebInterface.Operations
 		}
 	}
 
-	[XmlRoot(ElementName = "establishEmailOnGroup", Namespace = XmlConstants.NamespaceAdaxes)]
+	[XmlRoot(ElementName = "establishEmailOnGroup", Namespace = AdaxesXml.NamespaceUri)]
 	public class EstablishEmailOnGroupOperation : OperationBase
 	{
 		/// <inheritdoc />
@@ -111,7 +111,7 @@ namespace Daldalio.Adaxes.Management.WebInterface.Operations
 		}
 	}
 
-	[XmlRoot(ElementName = "establishEmail", Namespace = XmlConstants.NamespaceAdaxes)]
+	[XmlRoot(ElementName = "establishEmail", Namespace = AdaxesXml.NamespaceUri)]
 	public class EstablishEmailOperation : OperationBase
 	{
 		/// <inheritdoc />
@@ -135,7 +135,7 @@ namespace Daldalio.Adaxes.Management.WebInterface.Operations
 	/// A single configuration entry holding on/off flags for several mailbox actions, plus settings
 	/// for create, move and edit-properties.
 	/// </summary>
-	[XmlRoot(ElementName = "exchangeTasks", Namespace = XmlConstants.NamespaceAdaxes)]
+	[XmlRoot(ElementName = "exchangeTasks", Namespace = AdaxesXml.NamespaceUri)]
 	public class ExchangeTasksOperation : OperationBase
 	{
 		private bool createMailboxEnabled;
@@ -176,7 +176,7 @@ namespace Daldalio.Adaxes.Management.WebInterface.Operations
 		/// Serialized view of the same field. It stays null, and the element is omitted, until
 		/// something reads or assigns the settings.
 		/// </summary>
-		[XmlElement("createMailboxSettings", Namespace = XmlConstants.NamespaceAdaxes)]
+		[XmlElement("createMailboxSettings", Namespace = AdaxesXml.NamespaceUri)]
 		public CreateExchangeMailboxSettings CreateMailboxSettingsInternal { get => createMailboxSettings; set => createMailboxSettings = value; }
 
 		/// <summary>
@@ -197,7 +197,7 @@ namespace Daldalio.Adaxes.Management.WebInterface.Operations
 		[XmlIgnore]
 		public MoveExchangeMailboxSettings MoveMailboxSettings { get => moveMailboxSettings ??= new MoveExchangeMailboxSettings(); set => moveMailboxSettings = value; }
 
-		[XmlElement("moveMailboxSettings", Namespace = XmlConstants.NamespaceAdaxes)]
+		[XmlElement("moveMailboxSettings", Namespace = AdaxesXml.NamespaceUri)]
 		public MoveExchangeMailboxSettings MoveMailboxSettingsInternal { get => moveMailboxSettings; set => moveMailboxSettings = value; }
 
 		/// <summary>
@@ -273,7 +273,7 @@ namespace Daldalio.Adaxes.Management.WebInterface.Operations
 		[XmlIgnore]
 		public ExchangePropertiesSettings EditExchangePropertiesSettings { get => editExchangePropertiesSettings ??= new ExchangePropertiesSettings(); set => editExchangePropertiesSettings = value; }
 
-		[XmlElement("editExchangePropertiesSettings", Namespace = XmlConstants.NamespaceAdaxes)]
+		[XmlElement("editExchangePropertiesSettings", Namespace = AdaxesXml.NamespaceUri)]
 		public ExchangePropertiesSettings EditExchangePropertiesSettingsInternal { get => editExchangePropertiesSettings; set => editExchangePropertiesSettings = value; }
 
 		/// <inheritdoc />
@@ -297,7 +297,7 @@ namespace Daldalio.Adaxes.Management.WebInterface.Operations
 		}
 	}
 
-	[XmlRoot(ElementName = "export", Namespace = XmlConstants.NamespaceAdaxes)]
+	[XmlRoot(ElementName = "export", Namespace = AdaxesXml.NamespaceUri)]
 	public class ExportOperation : OperationBase
 	{
 		/// <inheritdoc />
@@ -317,7 +317,7 @@ namespace Daldalio.Adaxes.Management.WebInterface.Operations
 		}
 	}
 
-	[XmlRoot(ElementName = "exportVCard", Namespace = XmlConstants.NamespaceAdaxes)]
+	[XmlRoot(ElementName = "exportVCard", Namespace = AdaxesXml.NamespaceUri)]
 	public class ExportVCardOperation : OperationBase
 	{
 		/// <inheritdoc />
@@ -337,7 +337,7 @@ namespace Daldalio.Adaxes.Management.WebInterface.Operations
 		}
 	}
 
-	[XmlRoot(ElementName = "moveMailbox", Namespace = XmlConstants.NamespaceAdaxes)]
+	[XmlRoot(ElementName = "moveMailbox", Namespace = AdaxesXml.NamespaceUri)]
 	public class MoveMailboxOperation : OperationBase
 	{
 		/// <summary>
@@ -349,7 +349,7 @@ namespace Daldalio.Adaxes.Management.WebInterface.Operations
 		[XmlIgnore]
 		public MoveExchangeMailboxSettings MoveMailboxSettings { get => moveMailboxSettings ??= new MoveExchangeMailboxSettings(); set => moveMailboxSettings = value; }
 
-		[XmlElement("moveMailboxSettings", Namespace = XmlConstants.NamespaceAdaxes)]
+		[XmlElement("moveMailboxSettings", Namespace = AdaxesXml.NamespaceUri)]
 		public MoveExchangeMailboxSettings MoveMailboxSettingsInternal { get => moveMailboxSettings; set => moveMailboxSettings = value; }
 
 		/// <inheritdoc />
@@ -382,7 +382,7 @@ namespace Daldalio.Adaxes.Management.WebInterface.Operations
 		}
 	}
 
-	[XmlRoot(ElementName = "move", Namespace = XmlConstants.NamespaceAdaxes)]
+	[XmlRoot(ElementName = "move", Namespace = AdaxesXml.NamespaceUri)]
 	public class MoveOperation : OperationBase
 	{
 		/// <inheritdoc />
@@ -646,7 +646,7 @@ namespace Daldalio.Adaxes.Management.WebInterface.Operations
 		/// Raw field for serialization. It can be null, and then the "objectTypeVisibility" element
 		/// is omitted.
 		/// </summary>
-		[XmlArray("objectTypeVisibility", Namespace = XmlConstants.NamespaceAdaxes)]
+		[XmlArray("objectTypeVisibility", Namespace = AdaxesXml.NamespaceUri)]
 		[XmlArrayItem("add", typeof(OperationObjectTypeCustomization))]
 		public OperationObjectTypeCustomization[] ObjectTypeVisibilityCustomizationInternal
 		{
@@ -658,7 +658,7 @@ namespace Daldalio.Adaxes.Management.WebInterface.Operations
 		/// Raw field for serialization. It can be null, and then the "gridViewVisibility" element
 		/// is omitted.
 		/// </summary>
-		[XmlArray("gridViewVisibility", Namespace = XmlConstants.NamespaceAdaxes)]
+		[XmlArray("gridViewVisibility", Namespace = AdaxesXml.NamespaceUri)]
 		[XmlArrayItem("add", typeof(OperationGridViewCustomization))]
 		public OperationGridViewCustomization[] GridViewVisibilityCustomizationInternal
 		{
@@ -676,7 +676,7 @@ namespace Daldalio.Adaxes.Management.WebInterface.Operations
 		/// Because the field starts with an instance, the "result" element is written unless null
 		/// is assigned here.
 		/// </summary>
-		[XmlElement("result", Namespace = XmlConstants.NamespaceAdaxes)]
+		[XmlElement("result", Namespace = AdaxesXml.NamespaceUri)]
 		public OperationResultViewSettings ResultInternal { get => result; set => result = value; }
 
 		/// <summary>
@@ -688,7 +688,7 @@ namespace Daldalio.Adaxes.Management.WebInterface.Operations
 		/// <summary>
 		/// Same as ResultInternal: a new object writes "reason" by default.
 		/// </summary>
-		[XmlElement("reason", Namespace = XmlConstants.NamespaceAdaxes)]
+		[XmlElement("reason", Namespace = AdaxesXml.NamespaceUri)]
 		public OperationReasonViewSettings ReasonInternal { get => reason; set => reason = value; }
 
 		/// <summary>

@@ -8,7 +8,7 @@ namespace Daldalio.Adaxes.Management.WebUI.Operations
 	/// <summary>
 	/// Represents AWP operation of "delete e-mail" type.
 	/// </summary>
-	[XmlRoot("deleteEmail", Namespace = AdmWebUIConfigurationSettingsContainer.AwpManagementConfigurationXmlNamespace)]
+	[XmlRoot("deleteEmail", Namespace = AdaxesXml.NamespaceUri)]
 	public class AdmWebUIDeleteEmailOperation: AdmWebUIOperation
 	{
 		/// <summary>

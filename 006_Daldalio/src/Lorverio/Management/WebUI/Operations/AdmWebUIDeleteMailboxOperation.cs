@@ -8,7 +8,7 @@ namespace Daldalio.Adaxes.Management.WebUI.Operations
 	/// <summary>
 	/// Represents AWP operation of "delete mailbox" type.
 	/// </summary>
-	[XmlRoot("deleteMailbox", Namespace = AdmWebUIConfigurationSettingsContainer.AwpManagementConfigurationXmlNamespace)]
+	[XmlRoot("deleteMailbox", Namespace = AdaxesXml.NamespaceUri)]
 	public class AdmWebUIDeleteMailboxOperation: AdmWebUIOperation
 	{
 		/// <summary>

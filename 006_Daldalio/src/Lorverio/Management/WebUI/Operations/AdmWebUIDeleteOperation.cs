@@ -8,7 +8,7 @@ namespace Daldalio.Adaxes.Management.WebUI.Operations
 	/// <summary>
 	/// Represents AWP operation of "delete object" type.
 	/// </summary>
-	[XmlRoot("delete", Namespace = AdmWebUIConfigurationSettingsContainer.AwpManagementConfigurationXmlNamespace)]
+	[XmlRoot("delete", Namespace = AdaxesXml.NamespaceUri)]
 	public class AdmWebUIDeleteOperation: AdmWebUIOperation
 	{
 		/// <summary>

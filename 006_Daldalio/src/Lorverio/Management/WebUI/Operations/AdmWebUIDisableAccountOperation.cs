@@ -8,7 +8,7 @@ namespace Daldalio.Adaxes.Management.WebUI.Operations
 	/// <summary>
 	/// Represents AWP operation of "disable account" type.
 	/// </summary>
-	[XmlRoot("disableAccount", Namespace = AdmWebUIConfigurationSettingsContainer.AwpManagementConfigurationXmlNamespace)]
+	[XmlRoot("disableAccount", Namespace = AdaxesXml.NamespaceUri)]
 	public class AdmWebUIDisableAccountOperation: AdmWebUIOperation
 	{
 		/// <summary>

@@ -11,7 +11,7 @@ namespace Daldalio.Adaxes.Management.WebUI.Operations
 	/// <summary>
 	/// Represents AWP operation of "edit exchange attributes" type.
 	/// </summary>
-	[XmlRoot("editExchangeProperties", Namespace = AdmWebUIConfigurationSettingsContainer.AwpManagementConfigurationXmlNamespace)]
+	[XmlRoot("editExchangeProperties", Namespace = AdaxesXml.NamespaceUri)]
 	public class AdmWebUIEditExchangePropertiesOperation:
 		AdmWebUIOperation,
 		IAdmWebUIEditExchangePropertiesOperation
@@ -61,7 +61,7 @@ namespace Daldalio.Adaxes.Management.WebUI.Operations
 		/// Serialized form of the settings; the interface property above is ignored by the
 		/// serializer, so only this one reaches the XML.
 		/// </summary>
-		[XmlArray("recipientTypeSettings", Namespace = AwpManagementConfigurationXmlNamespace)]
+		[XmlArray("recipientTypeSettings", Namespace = AdaxesXml.NamespaceUri)]
         [XmlArrayItem("add", Type = typeof(AdmWebUIExchangePropertiesSettingsRecipientType))]
 		public AdmWebUIExchangePropertiesSettingsRecipientType[] RecipientTypeSettingsInternal
 		{

@@ -8,7 +8,7 @@ namespace Daldalio.Adaxes.Management.WebUI.Operations
 	/// <summary>
 	/// Represents AWP operation of "edit object" type.
 	/// </summary>
-	[XmlRoot("edit", Namespace = AdmWebUIConfigurationSettingsContainer.AwpManagementConfigurationXmlNamespace)]
+	[XmlRoot("edit", Namespace = AdaxesXml.NamespaceUri)]
 	public class AdmWebUIEditOperation: AdmWebUIOperation
 	{
 		/// <summary>

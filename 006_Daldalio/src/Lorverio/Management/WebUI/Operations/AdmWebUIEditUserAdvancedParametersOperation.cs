@@ -8,7 +8,7 @@ namespace Daldalio.Adaxes.Management.WebUI.Operations
 	/// <summary>
 	/// Represents AWP operation of "edit user advanced parameters" type.
 	/// </summary>
-	[XmlRoot("editUserAdvancedParameters", Namespace = AdmWebUIConfigurationSettingsContainer.AwpManagementConfigurationXmlNamespace)]
+	[XmlRoot("editUserAdvancedParameters", Namespace = AdaxesXml.NamespaceUri)]
 	public class AdmWebUIEditUserAdvancedParametersOperation: AdmWebUIOperation
 	{
 		/// <summary>

@@ -8,7 +8,7 @@ namespace Daldalio.Adaxes.Management.WebUI.Operations
 	/// <summary>
 	/// Represents AWP operation of "enable account" type.
 	/// </summary>
-	[XmlRoot("enableAccount", Namespace = AdmWebUIConfigurationSettingsContainer.AwpManagementConfigurationXmlNamespace)]
+	[XmlRoot("enableAccount", Namespace = AdaxesXml.NamespaceUri)]
 	public class AdmWebUIEnableAccountOperation: AdmWebUIOperation
 	{
 		/// <summary>

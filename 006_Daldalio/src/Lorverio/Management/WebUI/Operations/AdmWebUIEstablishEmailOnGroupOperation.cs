@@ -8,7 +8,7 @@ namespace Daldalio.Adaxes.Management.WebUI.Operations
 	/// <summary>
 	/// Represents AWP operation of "establish email on group" type.
 	/// </summary>
-	[XmlRoot("establishEmailOnGroup", Namespace = AdmWebUIConfigurationSettingsContainer.AwpManagementConfigurationXmlNamespace)]
+	[XmlRoot("establishEmailOnGroup", Namespace = AdaxesXml.NamespaceUri)]
 	public class AdmWebUIEstablishEmailOnGroupOperation: AdmWebUIOperation
 	{
 		/// <summary>

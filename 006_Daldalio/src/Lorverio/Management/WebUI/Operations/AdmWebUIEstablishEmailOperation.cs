@@ -8,7 +8,7 @@ namespace Daldalio.Adaxes.Management.WebUI.Operations
 	/// <summary>
 	/// Represents AWP operation of "establish email" type.
 	/// </summary>
-	[XmlRoot("establishEmail", Namespace = AdmWebUIConfigurationSettingsContainer.AwpManagementConfigurationXmlNamespace)]
+	[XmlRoot("establishEmail", Namespace = AdaxesXml.NamespaceUri)]
 	public class AdmWebUIEstablishEmailOperation: AdmWebUIOperation
 	{
 		/// <summary>

@@ -10,7 +10,7 @@ namespace Daldalio.Adaxes.Management.WebUI.Operations
 	/// <summary>
 	/// Represents AWP operation of "exchange tasks" type.
 	/// </summary>
-	[XmlRoot("exchangeTasks", Namespace = AdmWebUIConfigurationSettingsContainer.AwpManagementConfigurationXmlNamespace)]
+	[XmlRoot("exchangeTasks", Namespace = AdaxesXml.NamespaceUri)]
 	public class AdmWebUIExchangeTasksOperation:
 		AdmWebUIOperation,
 		IAdmWebUIExchangeTasksOperation
@@ -191,7 +191,7 @@ namespace Daldalio.Adaxes.Management.WebUI.Operations
         /// <summary>
         /// Get internal implementation of <see cref="CreateMailboxSettings"/>.
         /// </summary>
-        [XmlElement("createMailboxSettings", Namespace = AdmWebUIConfigurationSettingsContainer.AwpManagementConfigurationXmlNamespace)]
+        [XmlElement("createMailboxSettings", Namespace = AdaxesXml.NamespaceUri)]
         public AdmWebUICreateExchangeMailboxSettings CreateMailboxSettingsInternal
         {
             // Serialized view of the create settings; returns the raw field, so null means the
@@ -203,7 +203,7 @@ namespace Daldalio.Adaxes.Management.WebUI.Operations
         /// <summary>
         /// Get internal implementation of <see cref="MoveMailboxSettings"/>.
         /// </summary>
-        [XmlElement("moveMailboxSettings", Namespace = AdmWebUIConfigurationSettingsContainer.AwpManagementConfigurationXmlNamespace)]
+        [XmlElement("moveMailboxSettings", Namespace = AdaxesXml.NamespaceUri)]
         public AdmWebUIMoveExchangeMailboxSettings MoveMailboxSettingsInternal
         {
             // Raw field for serialization; null omits the element.
@@ -214,7 +214,7 @@ namespace Daldalio.Adaxes.Management.WebUI.Operations
         /// <summary>
         /// Get internal implementation of <see cref="EditExchangePropertiesSettings"/>.
         /// </summary>
-        [XmlElement("editExchangePropertiesSettings", Namespace = AdmWebUIConfigurationSettingsContainer.AwpManagementConfigurationXmlNamespace)]
+        [XmlElement("editExchangePropertiesSettings", Namespace = AdaxesXml.NamespaceUri)]
         public AdmWebUIExchangePropertiesSettings EditExchangePropertiesSettingsInternal
         {
             // Raw field for serialization; null omits the element.

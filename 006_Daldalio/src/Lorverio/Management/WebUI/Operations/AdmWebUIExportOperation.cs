@@ -8,7 +8,7 @@ namespace Daldalio.Adaxes.Management.WebUI.Operations
 	/// <summary>
 	/// Represents AWP operation of "export" type.
 	/// </summary>
-	[XmlRoot("export", Namespace = AdmWebUIConfigurationSettingsContainer.AwpManagementConfigurationXmlNamespace)]
+	[XmlRoot("export", Namespace = AdaxesXml.NamespaceUri)]
 	public class AdmWebUIExportOperation: AdmWebUIOperation
 	{
 		/// <summary>

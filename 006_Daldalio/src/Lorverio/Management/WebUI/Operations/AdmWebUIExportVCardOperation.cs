@@ -8,7 +8,7 @@ namespace Daldalio.Adaxes.Management.WebUI.Operations
 	/// <summary>
 	/// Represents AWP operation of "export VCard" type.
 	/// </summary>
-	[XmlRoot("exportVCard", Namespace = AdmWebUIConfigurationSettingsContainer.AwpManagementConfigurationXmlNamespace)]
+	[XmlRoot("exportVCard", Namespace = AdaxesXml.NamespaceUri)]
 	public class AdmWebUIExportVCardOperation: AdmWebUIOperation
 	{
 		/// <summary>

@@ -10,7 +10,7 @@ namespace Daldalio.Adaxes.Management.WebUI.Operations
 	/// <summary>
 	/// Represents AWP operation of "move mailbox" type.
 	/// </summary>
-	[XmlRoot("moveMailbox", Namespace = AdmWebUIConfigurationSettingsContainer.AwpManagementConfigurationXmlNamespace)]
+	[XmlRoot("moveMailbox", Namespace = AdaxesXml.NamespaceUri)]
 	public class AdmWebUIMoveMailboxOperation:
 		AdmWebUIOperation,
 		IAdmWebUIMoveMailboxOperation
@@ -64,7 +64,7 @@ namespace Daldalio.Adaxes.Management.WebUI.Operations
         /// <summary>
         /// Gets internal implementation of <see cref="MoveMailboxSettings"/>.
         /// </summary>
-        [XmlElement("moveMailboxSettings", Namespace = AdmWebUIConfigurationSettingsContainer.AwpManagementConfigurationXmlNamespace)]
+        [XmlElement("moveMailboxSettings", Namespace = AdaxesXml.NamespaceUri)]
         public AdmWebUIMoveExchangeMailboxSettings MoveMailboxSettingsInternal
         {
             // Raw field for serialization; null omits the element from the XML.

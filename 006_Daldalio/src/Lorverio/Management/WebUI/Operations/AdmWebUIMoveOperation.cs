@@ -8,7 +8,7 @@ namespace Daldalio.Adaxes.Management.WebUI.Operations
 	/// <summary>
 	/// Represents AWP operation of "move object" type.
 	/// </summary>
-	[XmlRoot("move", Namespace = AdmWebUIConfigurationSettingsContainer.AwpManagementConfigurationXmlNamespace)]
+	[XmlRoot("move", Namespace = AdaxesXml.NamespaceUri)]
 	public class AdmWebUIMoveOperation: AdmWebUIOperation
 	{
 		/// <summary>
