@@ -6,7 +6,6 @@ using Daldalio.Adaxes.Adsi;
 using Daldalio.Adaxes.Adsi.Utils;
 using Daldalio.Adaxes.Directory.Criteria;
 using Daldalio.Adaxes.Interop.Adsi;
-using Daldalio.Adaxes.Management.WebInterface.PermissionManager;
 using Daldalio.Adaxes.Models;
 using Daldalio.Adaxes.Models.Directory.DirectoryObjectReference;
 using Daldalio.Adaxes.Models.Utils;
@@ -23,10 +22,8 @@ namespace Daldalio.Adaxes.Backend
 /// Base for portal creators that also need shared defaults for search types, reports and
 /// components; derived creators fill in the components through InitComponents.
 /// </summary>
-internal abstract class BuiltinWebInterfaceConfigurationCreator : BuiltinWebInterfaceConfigurationCreatorBase
+internal abstract partial class BuiltinWebInterfaceConfigurationCreator : BuiltinWebInterfaceConfigurationCreatorBase
 {
-protected abstract void InitComponents(ComponentsSettingsDto components);
-
 protected static SearchObjectTypeDto CreateResourcesSearchType(bool visible, bool searchByDefault)
 {
 return new SearchObjectTypeDto

@@ -1,5 +1,4 @@
 using Daldalio.Adaxes.Adsi;
-using Daldalio.Adaxes.Backend.Dirsyncer;
 using Daldalio.Adaxes.Contracts.DAL;
 using Daldalio.Adaxes.Contracts.DAL.LDS;
 using Daldalio.Adaxes.MigrationUtilities;

@@ -1,6 +1,5 @@
 using Daldalio.Adaxes.Adsi;
 using Daldalio.Adaxes.Adsi.Utils;
-using Daldalio.Adaxes.Management.Schema;
 using Daldalio.Adaxes.Management.WebInterface.Browsing;
 using Daldalio.Adaxes.Management.WebInterface.SignIn;
 using Daldalio.Adaxes.Management.WebInterface.TopLevelElements;

@@ -8,7 +8,6 @@ using Daldalio.Adaxes.Adsi;
 using Daldalio.Adaxes.Resources;
 using Daldalio.Adaxes.Adsi.Search;
 using Daldalio.Adaxes.Reports;
-using Daldalio.Adaxes.Management.WebUI.Parameters;
 using System.Xml.Linq;
 using Daldalio.Adaxes.Backend;
 using Daldalio.Adaxes.Utils;
@@ -736,7 +735,7 @@ namespace Daldalio.Adaxes.Management.WebUI
             }
         }
 
-        private class AfterDeserializationContext : IAfterDeserializationContext, IReportArgumentsBuilder
+        private class AfterDeserializationContext : IAfterDeserializationContext, WebInterface.IReportArgumentsBuilder
         {
             private readonly string serializedValue;
             private readonly ClientContext clientContext;

@@ -8,7 +8,6 @@ using Daldalio.Adaxes.Management.WebInterface.TopLevelElements;
 using Daldalio.Adaxes.Models.WebApp.WebInterfaceConfiguration.Actions;
 using Daldalio.Adaxes.Management.WebInterface.Actions.CustomizeOperation;
 using System.Xml.Schema;
-using Daldalio.Adaxes.Management.WebInterface.Resources;
 using Daldalio.Adaxes.Models.WebApp.WebInterfaceConfiguration.Common;
 using Daldalio.Adaxes.Adsi;
 

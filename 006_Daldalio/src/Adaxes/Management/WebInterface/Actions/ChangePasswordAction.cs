@@ -8,7 +8,6 @@ using Daldalio.Adaxes.Management.WebInterface.Actions.CustomizeOperation;
 using Daldalio.Adaxes.Models.WebApp.WebInterfaceConfiguration.Actions;
 using System.Xml.Schema;
 using Daldalio.Adaxes.Management.WebInterface.Common;
-using Daldalio.Adaxes.Management.WebInterface.Resources;
 
 namespace Daldalio.Adaxes.Management.WebInterface.Actions
 {

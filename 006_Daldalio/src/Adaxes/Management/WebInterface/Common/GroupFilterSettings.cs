@@ -3,7 +3,6 @@ using System.Xml.Serialization;
 using Daldalio.Adaxes.Adsi.Utils;
 using Daldalio.Adaxes.Directory.Criteria;
 using Daldalio.Adaxes.Directory.Criteria.CriteriaParsing;
-using Daldalio.Adaxes.Management.WebInterface.ObjectFind;
 
 
 namespace Daldalio.Adaxes.Management.WebInterface.Common

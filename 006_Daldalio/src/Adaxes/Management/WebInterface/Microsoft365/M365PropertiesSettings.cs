@@ -1,7 +1,6 @@
 using System.Xml;
 using System.Xml.Serialization;
 using Daldalio.Adaxes.Utils;
-using Daldalio.Adaxes.Management.WebInterface.Visual;
 using Daldalio.Adaxes.Management.WebInterface.Common;
 using Daldalio.Adaxes.Models.WebApp.WebInterfaceConfiguration.Microsoft365;
 

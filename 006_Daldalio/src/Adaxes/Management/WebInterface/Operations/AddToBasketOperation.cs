@@ -1,7 +1,4 @@
 using System.Xml.Serialization;
-using Daldalio.Adaxes.Management.WebInterface.Basket;
-using Daldalio.Adaxes.Management.WebInterface.UI;
-using Daldalio.Adaxes.Management.WebInterface.Visual;
 using Daldalio.Adaxes.Models.WebApp.WebInterfaceConfiguration.Operations;
 using Daldalio.Adaxes.Models.WebApp.WebInterfaceConfiguration.UI;
 using Daldalio.Adaxes.Utils;

@@ -2,7 +2,6 @@ using System;
 using System.Xml;
 using System.Xml.Serialization;
 using Daldalio.Adaxes.Management.WebInterface.Common;
-using Daldalio.Adaxes.Management.WebInterface.UI;
 using Daldalio.Adaxes.Models.WebApp.WebInterfaceConfiguration.Common;
 using Daldalio.Adaxes.Models.WebApp.WebInterfaceConfiguration.Operations;
 using Daldalio.Adaxes.Utils;

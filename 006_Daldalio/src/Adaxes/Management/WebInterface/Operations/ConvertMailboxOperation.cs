@@ -1,8 +1,6 @@
 using System.Xml;
 using System.Xml.Serialization;
 using Daldalio.Adaxes.Management.WebInterface.Common;
-using Daldalio.Adaxes.Management.WebInterface.ObjectProperties;
-using Daldalio.Adaxes.Management.WebInterface.Visual;
 using Daldalio.Adaxes.Models.WebApp.WebInterfaceConfiguration.Operations;
 using Daldalio.Adaxes.Utils;
 

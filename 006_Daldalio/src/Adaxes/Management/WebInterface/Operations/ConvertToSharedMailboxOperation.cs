@@ -1,6 +1,5 @@
 using System;
 using System.Xml.Serialization;
-using Daldalio.Adaxes.Management.WebInterface.Visual;
 using Daldalio.Adaxes.Models.WebApp.WebInterfaceConfiguration.Operations;
 using Daldalio.Adaxes.Utils;
 

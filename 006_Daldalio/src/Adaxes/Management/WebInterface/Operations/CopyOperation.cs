@@ -1,6 +1,5 @@
 using System.Xml.Serialization;
 using Daldalio.Adaxes.Management.WebInterface.Common;
-using Daldalio.Adaxes.Management.WebInterface.UI;
 using Daldalio.Adaxes.Models.WebApp.WebInterfaceConfiguration.Operations;
 using Daldalio.Adaxes.Utils;
 

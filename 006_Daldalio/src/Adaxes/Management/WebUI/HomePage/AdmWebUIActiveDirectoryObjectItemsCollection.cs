@@ -4,7 +4,6 @@ using Daldalio.Adaxes.Interop.Adsi;
 using Daldalio.Adaxes.Interop.Adsi.Management.WebUI.HomePage;
 using Daldalio.Adaxes.Interop.Adsi.Management.WebUI.HomePage.Permissions;
 using System.Xml.Serialization;
-using Daldalio.Adaxes.Management.WebUI.HomePage.Permissions;
 
 namespace Daldalio.Adaxes.Management.WebUI.HomePage
 {

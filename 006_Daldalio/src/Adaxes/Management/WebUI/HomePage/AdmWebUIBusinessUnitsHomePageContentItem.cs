@@ -1,7 +1,6 @@
 using Daldalio.Adaxes.Interop.Adsi.Management.WebUI.HomePage;
 using Daldalio.Adaxes.Interop.Adsi.Management.WebUI.HomePage.Permissions;
 using System.Xml.Serialization;
-using Daldalio.Adaxes.Management.WebUI.HomePage.Permissions;
 using Daldalio.Adaxes.Utils;
 
 namespace Daldalio.Adaxes.Management.WebUI.HomePage

@@ -1,6 +1,5 @@
 using Daldalio.Adaxes.Interop.Adsi.Management.WebUI.HomePage;
 using Daldalio.Adaxes.Interop.Adsi.Management.WebUI.HomePage.Permissions;
-using Daldalio.Adaxes.Management.WebUI.HomePage.Permissions;
 
 namespace Daldalio.Adaxes.Management.WebUI.HomePage
 {

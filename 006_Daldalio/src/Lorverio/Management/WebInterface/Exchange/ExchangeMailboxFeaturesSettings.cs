@@ -1,5 +1,4 @@
 using System.Xml.Serialization;
-using Daldalio.Adaxes.Management.WebInterface.Extensions;
 using Daldalio.Adaxes.Models.WebApp.WebInterfaceConfiguration.Exchange;
 
 namespace Daldalio.Adaxes.Management.WebInterface.Exchange
