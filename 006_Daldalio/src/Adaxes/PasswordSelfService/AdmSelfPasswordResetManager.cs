@@ -23,6 +23,7 @@ using Daldalio.Adaxes.Models.Directory.Password;
 using Daldalio.Adaxes.Remoting;
 using Daldalio.Adaxes.Resources;
 using Daldalio.Adaxes.Utils;
+using Task = System.Threading.Tasks.Task;
 using Daldalio.Adaxes.Utils.SystemLog;
 using Daldalio.Adaxes.Utils.ValueReferences;
 using Strings = Daldalio.Adaxes.Resources.PasswordSelfServiceStrings;

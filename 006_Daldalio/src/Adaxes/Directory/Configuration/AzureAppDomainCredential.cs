@@ -24,7 +24,7 @@ namespace Daldalio.Adaxes.Directory.Configuration
 
         public override DomainCredentialType Type
         {
-            get { return DomainCredentialType.AzureApp; }
+            get { return DomainCredentialType.AzureApplicationCredential; }
         }
 
         public override string LogonName

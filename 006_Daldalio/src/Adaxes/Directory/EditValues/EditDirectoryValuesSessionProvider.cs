@@ -7,6 +7,7 @@ using Daldalio.Adaxes.ClusterService.Backend;
 using Daldalio.Adaxes.Interop.Adsi;
 using Daldalio.Adaxes.Resources;
 using Daldalio.Adaxes.Utils;
+using Task = System.Threading.Tasks.Task;
 using Daldalio.Remoting;
 
 #nullable enable

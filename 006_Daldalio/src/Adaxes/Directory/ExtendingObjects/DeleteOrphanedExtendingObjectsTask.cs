@@ -16,7 +16,7 @@ namespace Daldalio.Adaxes.Directory.ExtendingObjects
     /// Daily job. Extension records whose main object is found again get their deletion time
     /// cleared; newly orphaned ones get one set; records past their deletion time are deleted.
     /// </summary>
-    internal class DeleteOrphanedExtendingObjectsTask : Task
+    internal class DeleteOrphanedExtendingObjectsTask : Utils.Task
     {
         private const string taskName = "DeleteOrphanedExtendingObjectsTask";
 

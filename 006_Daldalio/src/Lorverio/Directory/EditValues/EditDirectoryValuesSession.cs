@@ -39,6 +39,7 @@ using Daldalio.Adaxes.Remoting;
 using Daldalio.Adaxes.Resources;
 using Daldalio.Adaxes.Telemetry;
 using Daldalio.Adaxes.Utils;
+using Task = System.Threading.Tasks.Task;
 using Daldalio.Adaxes.Utils.ValueReferences;
 
 namespace Daldalio.Adaxes.Directory.EditValues

@@ -5,6 +5,7 @@ using Daldalio.Adaxes.Interop.Adsi.PasswordSelfService;
 using Daldalio.Adaxes.Management;
 using Daldalio.Adaxes.Resources;
 using Daldalio.Adaxes.Utils;
+using Task = System.Threading.Tasks.Task;
 using Daldalio.Adaxes.Utils.SystemLog;
 
 namespace Daldalio.Adaxes.PasswordSelfService.EntraIdIntegration;

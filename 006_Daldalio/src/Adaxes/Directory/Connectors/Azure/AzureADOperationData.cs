@@ -5,7 +5,7 @@ using Daldalio.Adaxes.Adsi.EndPoint;
 using Daldalio.Adaxes.Adsi.Exceptions;
 using Daldalio.Adaxes.Adsi.Search;
 using Daldalio.Adaxes.Adsi.Utils;
-using Daldalio.Adaxes.ClientContext;
+using AdmClientContext = Daldalio.Adaxes.ClientContext;
 using Daldalio.Adaxes.Directory.Configuration;
 using Daldalio.Adaxes.Directory.Settings;
 using Daldalio.Adaxes.Extensions;

@@ -1,6 +1,5 @@
 using Daldalio.Adaxes.Adsi;
 using Daldalio.Adaxes.Adsi.ChangePassword;
-using Daldalio.Adaxes.ClientContext;
 using Daldalio.Adaxes.Directory.Configuration;
 using Daldalio.Adaxes.Directory.Connectors.Azure.Executors;
 using Daldalio.Adaxes.Extensions;

@@ -1,7 +1,7 @@
 using Daldalio.Adaxes.Adsi;
 using Daldalio.Adaxes.Adsi.EndPoint;
 using Daldalio.Adaxes.Adsi.Search;
-using Daldalio.Adaxes.ClientContext;
+using AdmClientContext = Daldalio.Adaxes.ClientContext;
 using Daldalio.Adaxes.Directory.Configuration;
 using Daldalio.Adaxes.Directory.Connectors.Azure.Store;
 using Daldalio.Adaxes.Directory.Settings;

@@ -5,6 +5,7 @@ using System.Globalization;
 using System.Net;
 using System.Runtime.InteropServices;
 using System.Timers;
+using Timer = System.Timers.Timer;
 using Daldalio.Adaxes.Adsi;
 using Daldalio.Adaxes.Adsi.Exceptions;
 using Daldalio.Adaxes.Adsi.Resources;

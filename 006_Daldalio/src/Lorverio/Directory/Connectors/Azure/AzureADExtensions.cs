@@ -21,6 +21,7 @@ namespace Daldalio.Adaxes.Directory.Connectors.Azure
     using Daldalio.Adaxes.Directory.Connectors.Azure.Query;
     using Daldalio.Adaxes.Directory.Connectors.Azure.Store;
     using Daldalio.Adaxes.Utils;
+    using Task = System.Threading.Tasks.Task;
 
     internal static class AzureADExtensions
     {

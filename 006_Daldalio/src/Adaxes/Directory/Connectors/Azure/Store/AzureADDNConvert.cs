@@ -652,7 +652,7 @@ namespace Daldalio.Adaxes.Directory.Connectors.Azure.Store
 			return char.IsDigit(c) || c is 'A' or 'a' or 'B' or 'b' or 'C' or 'c' or 'D' or 'd' or 'E' or 'e' or 'F' or 'f';
 		}
 
-		private class ResetOnPremisesObjectGuidTask : Task
+		private class ResetOnPremisesObjectGuidTask : Utils.Task
 		{
 			public ResetOnPremisesObjectGuidTask(ICollection<string> internalDNs)
 			{

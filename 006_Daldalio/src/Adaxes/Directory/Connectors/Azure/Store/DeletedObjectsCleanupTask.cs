@@ -7,7 +7,7 @@ using System.Threading;
 
 namespace Daldalio.Adaxes.Directory.Connectors.Azure.Store
 {
-    internal class DeletedObjectsCleanupTask : Task
+    internal class DeletedObjectsCleanupTask : Utils.Task
     {
         const string taskName = "AzureADDeletedObjectsCleanupTask";
         /// <summary>

@@ -11,6 +11,7 @@ using Daldalio.Adaxes.Directory.Configuration;
 using Daldalio.Adaxes.Directory.Connectors.Azure.Store;
 using Daldalio.Adaxes.Resources;
 using Daldalio.Adaxes.Utils;
+using Task = System.Threading.Tasks.Task;
 using Daldalio.Adaxes.Utils.SystemLog;
 using System.Diagnostics;
 using System.Globalization;

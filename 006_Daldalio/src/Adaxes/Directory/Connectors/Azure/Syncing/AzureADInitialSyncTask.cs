@@ -13,6 +13,7 @@ using Daldalio.Adaxes.Directory.Connectors.Azure.Store;
 using Daldalio.Adaxes.Directory.Store;
 using Daldalio.Adaxes.Resources;
 using Daldalio.Adaxes.Utils;
+using Task = System.Threading.Tasks.Task;
 using Daldalio.Adaxes.Utils.Tracing;
 using Microsoft.Graph.Beta;
 using Microsoft.Graph.Beta.DirectoryNamespace.DeletedItems.GraphGroup;

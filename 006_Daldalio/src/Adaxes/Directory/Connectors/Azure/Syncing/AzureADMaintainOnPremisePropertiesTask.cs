@@ -14,7 +14,7 @@ namespace Daldalio.Adaxes.Directory.Connectors.Azure.Syncing;
 /// If not specified, updates all relevant properties (full maintain), otherwise updates for the
 /// specified on-premises domains only (partial maintain).
 /// </summary>
-internal class AzureADMaintainOnPremisePropertiesTask : Task, IAzureADDomainSyncTask
+internal class AzureADMaintainOnPremisePropertiesTask : Utils.Task, IAzureADDomainSyncTask
 {
     /// <summary>
     /// Used both in the failure log entry and in the debug trace, so the two always name the task

@@ -24,7 +24,7 @@ namespace Daldalio.Adaxes.Directory.Connectors.Azure.Syncing
 	/// - lending ownership of Entra ID domains to newer services;
 	/// - returning the borrowed ownership of Entra ID domains.
 	/// </summary>
-	class MaintainAzureADDomainOwnershipTask : Task
+	class MaintainAzureADDomainOwnershipTask : Utils.Task
 	{
 		public MaintainAzureADDomainOwnershipTask(IEnumerable<AzureADManagedDomain> managedDomains)
 		{
