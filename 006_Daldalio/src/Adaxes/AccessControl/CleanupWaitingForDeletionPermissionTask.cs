@@ -1,3 +1,5 @@
+using RolePermissionAccessMask = Daldalio.Adaxes.Interop.Adsi.ADS_RIGHTS_ENUM;
+
 namespace Daldalio.Adaxes.AccessControl;
 
 public class CleanupWaitingForDeletionPermissionTask : Utils.Task

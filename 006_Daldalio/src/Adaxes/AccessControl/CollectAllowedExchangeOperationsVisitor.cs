@@ -1,4 +1,5 @@
 using Daldalio.Adaxes.Interop.Adsi.Exchange;
+using RolePermissionAccessMask = Daldalio.Adaxes.Interop.Adsi.ADS_RIGHTS_ENUM;
 
 namespace Daldalio.Adaxes.AccessControl;
 
