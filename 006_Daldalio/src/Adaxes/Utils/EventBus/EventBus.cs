@@ -141,7 +141,7 @@ namespace Daldalio.Adaxes.Utils.EventBus
           {
             // The list is removed only if it is still the one mapped to the key, so a newer list
             // created by a racing subscribe is left in place.
-            subscriptions.TryRemove(new KeyValuePair<Type, List<Subscription>>(key, subs));
+            ((ICollection<KeyValuePair<Type, List<Subscription>>>)subscriptions).Remove(new KeyValuePair<Type, List<Subscription>>(key, subs));
           }
         }
       }
