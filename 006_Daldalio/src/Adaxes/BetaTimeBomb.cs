@@ -5,6 +5,7 @@ using System.Timers;
 
 using Daldalio.Adaxes.CommandPipeline;
 using Daldalio.Adaxes.Resources;
+using Timer = System.Timers.Timer;
 
 namespace Daldalio.Adaxes
 {

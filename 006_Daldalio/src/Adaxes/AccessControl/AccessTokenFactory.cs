@@ -5,6 +5,7 @@ using Daldalio.Adaxes.Adsi;
 using Daldalio.Adaxes.Directory.Configuration;
 using Daldalio.Adaxes.Resources;
 using Daldalio.Adaxes.Utils;
+using Timer = System.Timers.Timer;
 
 namespace Daldalio.Adaxes.AccessControl
 {

@@ -8,6 +8,7 @@ using Daldalio.Adaxes.CommandPipeline;
 using Daldalio.Adaxes.Directory.Criteria;
 using Daldalio.Adaxes.Utils;
 using Daldalio.Adaxes.Utils.SystemLog;
+using Task = Daldalio.Adaxes.Utils.Task;
 
 namespace Daldalio.Adaxes.ApprovalRequests
 {

@@ -12,6 +12,7 @@ using Daldalio.Adaxes.Interop.Adsi.ApprovalRequests;
 using Daldalio.Adaxes.Management;
 using Daldalio.Adaxes.Utils;
 using Daldalio.Adaxes.Utils.SystemLog;
+using Task = Daldalio.Adaxes.Utils.Task;
 
 namespace Daldalio.Adaxes.ApprovalRequests
 {

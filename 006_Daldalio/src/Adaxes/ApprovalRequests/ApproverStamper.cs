@@ -21,6 +21,7 @@ using Daldalio.Adaxes.Resources;
 using Daldalio.Adaxes.Utils;
 using Daldalio.Adaxes.Utils.DiagnosticsCommon;
 using Daldalio.Adaxes.Utils.SystemLog;
+using Task = Daldalio.Adaxes.Utils.Task;
 
 namespace Daldalio.Adaxes.ApprovalRequests;
 

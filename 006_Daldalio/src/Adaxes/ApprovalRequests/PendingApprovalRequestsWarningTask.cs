@@ -14,6 +14,7 @@ namespace Daldalio.Adaxes.ApprovalRequests
 {
     using ProjectVersion;
     using System.Globalization;
+    using Task = Daldalio.Adaxes.Utils.Task;
 
     internal class PendingApprovalRequestsWarningTask : Task
     {

@@ -25,6 +25,7 @@ using Daldalio.Adaxes.Utils;
 using Daldalio.Adaxes.Utils.Collections;
 using Daldalio.Adaxes.Utils.SystemLog;
 using Convert=System.Convert;
+using Task = Daldalio.Adaxes.Utils.Task;
 
 namespace Daldalio.Adaxes.CommandPipeline
 {

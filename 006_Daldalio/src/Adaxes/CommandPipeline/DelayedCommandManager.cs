@@ -11,6 +11,7 @@ using Daldalio.Adaxes.Utils;
 using Daldalio.Adaxes.Utils.SystemLog;
 using Daldalio.Adaxes.Interop.Adsi;
 using Daldalio.Adaxes.Interop.Adsi.Utils;
+using Task = Daldalio.Adaxes.Utils.Task;
 
 namespace Daldalio.Adaxes.CommandPipeline
 {

@@ -4,6 +4,7 @@ using System.Timers;
 using Daldalio.Adaxes.Adsi;
 using Daldalio.Adaxes.Adsi.Utils;
 using Daldalio.Adaxes.Management;
+using Timer = System.Timers.Timer;
 
 namespace Daldalio.Adaxes.Licensing
 {

@@ -1,6 +1,7 @@
 using System;
 using System.Threading.Tasks;
 using Daldalio.Adaxes.Utils;
+using Task = System.Threading.Tasks.Task;
 
 
 namespace Daldalio.Adaxes.AccessControl.Auth

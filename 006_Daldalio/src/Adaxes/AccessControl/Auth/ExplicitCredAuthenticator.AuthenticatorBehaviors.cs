@@ -26,6 +26,7 @@ using Daldalio.Adaxes.Resources;
 using Daldalio.Adaxes.TwoFactorAuthentication.Totp;
 using Daldalio.Adaxes.Utils;
 using Daldalio.Adaxes.Utils.SystemLog;
+using Task = System.Threading.Tasks.Task;
 
 namespace Daldalio.Adaxes.AccessControl.Auth
 {
