@@ -31,7 +31,6 @@ namespace Daldalio.Adaxes
 	using Daldalio.Adaxes.Directory.ServerInfo;
 	using Daldalio.Adaxes.Licensing;
 	using Daldalio.Adaxes.Management;
-	using Daldalio.Adaxes.Management.ApprovalWorkflows;
 	using Daldalio.Adaxes.Management.WebInterface;
 	using Daldalio.Adaxes.Adsi.PostponedOperations;
 	using Daldalio.Adaxes.Interop;
@@ -49,7 +48,6 @@ namespace Daldalio.Adaxes
 	using Daldalio.Adaxes.ApprovalRequests;
 	using Strings = Resources.Strings;
 	using Daldalio.Adaxes.ServiceLocation;
-	using Daldalio.Adaxes.AccessControl.Tokens;
 
 	public static class Initializer
 	{

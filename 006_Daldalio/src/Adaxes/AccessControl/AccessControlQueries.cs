@@ -8,7 +8,6 @@ using System.Threading;
 
 using Daldalio.Adaxes.Adsi;
 using Daldalio.Adaxes.Adsi.ActivityScope;
-using Daldalio.Adaxes.Adsi.ACL;
 using Daldalio.Adaxes.Adsi.Exchange;
 using Daldalio.Adaxes.Adsi.Search;
 using Daldalio.Adaxes.Adsi.Utils;
@@ -21,7 +20,6 @@ using Daldalio.Adaxes.Interop;
 using Daldalio.Adaxes.Interop.Adsi.AccessControl;
 using Daldalio.Adaxes.Ldap;
 using Daldalio.Adaxes.Utils;
-using Daldalio.Adaxes.Utils.Diagnostics;
 using Daldalio.Adaxes.Interop.Adsi;
 
 

@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System.Runtime.InteropServices;
 using Daldalio.Adaxes.Directory.Schema;
 using Daldalio.Adaxes.Interop.Adsi;
-using Daldalio.Adaxes.Shared.Sql.Cached;
 using Daldalio.Adaxes.Utils;
 
 namespace Daldalio.Adaxes.AccessControl {

@@ -2,7 +2,6 @@ namespace Daldalio.Adaxes.AccessControl;
 using System;
 using System.Collections.Generic;
 using Daldalio.Adaxes.Adsi;
-using Daldalio.Adaxes.Adsi.AccessControl;
 using Daldalio.Adaxes.Adsi.Exchange;
 using Daldalio.Adaxes.Adsi.Utils;
 using Daldalio.Adaxes.Directory;

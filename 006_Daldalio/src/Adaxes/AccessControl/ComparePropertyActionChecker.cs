@@ -3,7 +3,6 @@ using System.Runtime.InteropServices;
 using Daldalio.Adaxes.Adsi;
 using Daldalio.Adaxes.Adsi.Exceptions;
 using Daldalio.Adaxes.Adsi.Utils;
-using Daldalio.Adaxes.AdsiHelpers;
 using Daldalio.Adaxes.CommandPipeline;
 using Daldalio.Adaxes.Directory;
 using Daldalio.Adaxes.Interop;

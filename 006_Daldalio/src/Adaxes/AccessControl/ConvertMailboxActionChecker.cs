@@ -1,7 +1,6 @@
 using System;
 using Daldalio.Adaxes.Adsi;
 using Daldalio.Adaxes.Adsi.Utils;
-using Daldalio.Adaxes.AdsiHelpers;
 using Daldalio.Adaxes.CommandPipeline;
 using Daldalio.Adaxes.Directory;
 using Daldalio.Adaxes.Directory.Connectors;

@@ -8,7 +8,6 @@ using Daldalio.Adaxes.Adsi;
 using Daldalio.Adaxes.Adsi.Utils;
 using Daldalio.Adaxes.Interop.Adsi.Reports.Overviews;
 using Daldalio.Adaxes.Ldap;
-using Daldalio.Adaxes.Adsi.Services;
 using Daldalio.Adaxes.Backend;
 using Daldalio.Adaxes.Directory;
 using System.Collections.Generic;

@@ -9,7 +9,6 @@ using Daldalio.Adaxes.Ldap;
 using Daldalio.Adaxes.Interop.Adsi;
 using Daldalio.Adaxes.Interop.Adsi.Cache;
 using Daldalio.Adaxes.Interop.Adsi.AccessControl;
-using Daldalio.Adaxes.Adsi.Services;
 
 namespace Daldalio.Adaxes.AccessControl
 {

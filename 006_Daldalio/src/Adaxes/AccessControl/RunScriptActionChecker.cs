@@ -4,7 +4,6 @@ using Daldalio.Adaxes.Directory.Configuration;
 using Daldalio.Adaxes.Interop.Adsi;
 using Daldalio.Adaxes.Interop.Adsi.AccessControl;
 using Daldalio.Adaxes.Directory.Criteria;
-using Daldalio.Adaxes.Directory.Profiles;
 using Daldalio.Adaxes.Adsi;
 using Daldalio.Adaxes.Adsi.Search;
 using Daldalio.Adaxes.Backend;

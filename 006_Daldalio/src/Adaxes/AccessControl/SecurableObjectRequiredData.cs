@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Security.Principal;
 using Daldalio.Adaxes.Adsi;
-using Daldalio.Adaxes.Adsi.Interfaces;
 using Daldalio.Adaxes.Adsi.Search;
 using Daldalio.Adaxes.Interop.Adsi;
 using Daldalio.Adaxes.Interop.Adsi.AccessControl;

@@ -3,8 +3,6 @@ using System.IO;
 using Daldalio.Adaxes.Adsi;
 using Daldalio.Adaxes.CommandPipeline;
 using Daldalio.Adaxes.Directory;
-using Daldalio.Adaxes.Infrastructure;
-using Daldalio.Adaxes.Infrastructure.Diagnostics;
 using Daldalio.Adaxes.Interop.Adsi;
 using Daldalio.Adaxes.Interop.Adsi.AccessControl;
 using Daldalio.Adaxes.Ldap;

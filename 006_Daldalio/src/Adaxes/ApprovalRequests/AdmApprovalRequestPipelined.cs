@@ -1,16 +1,13 @@
 using System;
 using System.Runtime.InteropServices;
 using Daldalio.Adaxes.Adsi;
-using Daldalio.Adaxes.Adsi.Inspection;
 using Daldalio.Adaxes.Adsi.Search;
-using Daldalio.Adaxes.Adsi.Schema;
 using Daldalio.Adaxes.Adsi.Utils;
 using Daldalio.Adaxes.Interop;
 using Daldalio.Adaxes.Interop.Adsi;
 using Daldalio.Adaxes.Interop.Adsi.ApprovalRequests;
 using Daldalio.Adaxes.Interop.Adsi.Cache;
 using Daldalio.Adaxes.Interop.Adsi.DataTypes;
-using Daldalio.Adaxes.Interop.Adsi.Query;
 using Daldalio.Adaxes.Interop.Adsi.Schema;
 using Daldalio.Adaxes.CommandPipeline;
 using Daldalio.Adaxes.CommandPipeline.Actions;

@@ -4,13 +4,10 @@ using System.Runtime.InteropServices;
 
 using Daldalio.Adaxes.ApprovalRequests;
 using Daldalio.Adaxes.Utils;
-using Daldalio.Adaxes.Utils.DiagnosticsCommon;
 using Daldalio.Adaxes.Adsi;
-using Daldalio.Adaxes.Adsi.Schema;
 using Daldalio.Adaxes.Adsi.Search;
 using Daldalio.Adaxes.Adsi.Utils;
 using Daldalio.Adaxes.Directory.Criteria;
-using Daldalio.Adaxes.Engine.Deprecated;
 using Daldalio.Adaxes.Interop;
 using Daldalio.Adaxes.Interop.Adsi;
 using Daldalio.Adaxes.Interop.Adsi.ApprovalRequests;

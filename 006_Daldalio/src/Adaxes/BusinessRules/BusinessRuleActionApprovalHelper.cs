@@ -3,8 +3,6 @@ using System.Xml;
 
 using Daldalio.Adaxes.Adsi;
 using Daldalio.Adaxes.ApprovalRequests;
-using Daldalio.Adaxes.Directory.Request.Types;
-using Daldalio.Adaxes.Directory.Request.Types.Serialization;
 using Daldalio.Adaxes.Adsi.Exceptions;
 using Daldalio.Adaxes.Interop;
 using Daldalio.Adaxes.Interop.Adsi;

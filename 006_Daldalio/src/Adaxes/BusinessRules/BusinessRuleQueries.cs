@@ -14,10 +14,7 @@ using Daldalio.Adaxes.Interop;
 using Daldalio.Adaxes.Interop.Adsi;
 using Daldalio.Adaxes.Interop.Adsi.Cache;
 using Daldalio.Adaxes.Logging;
-using Daldalio.Adaxes.Management.Events;
-using Daldalio.Adaxes.Management.Scheduler;
 using Daldalio.Adaxes.Resources;
-using Daldalio.Adaxes.Task;
 
 namespace Daldalio.Adaxes.BusinessRules
 {

@@ -4,7 +4,6 @@ using System.Globalization;
 using System.Runtime.InteropServices;
 using Daldalio.Adaxes.Adsi;
 using Daldalio.Adaxes.BusinessRules;
-using Daldalio.Adaxes.BusinessRules.Conditions.Wrappers;
 using Daldalio.Adaxes.CommandPipeline;
 using Daldalio.Adaxes.CommandPipeline.Actions;
 using Daldalio.Adaxes.Interop;
@@ -13,7 +12,6 @@ using Daldalio.Adaxes.Interop.Adsi.ApprovalRequests;
 using Daldalio.Adaxes.Interop.Adsi.BusinessRules;
 using Daldalio.Adaxes.Resources;
 using Daldalio.Adaxes.Utils;
-using Daldalio.Adaxes.Utils.ObjectInterfaceWrapper;
 using Daldalio.Adaxes.Utils.SystemLog;
 using Daldalio.Adaxes.Utils.ValueReferences;
 

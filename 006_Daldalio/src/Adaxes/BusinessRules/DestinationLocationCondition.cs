@@ -2,7 +2,6 @@ using System;
 using System.Globalization;
 using System.Runtime.InteropServices;
 using Daldalio.Adaxes.Adsi;
-using Daldalio.Adaxes.Common;
 using Daldalio.Adaxes.CommandPipeline;
 using Daldalio.Adaxes.Directory.Serialization;
 using Daldalio.Adaxes.Ldap;
@@ -12,8 +11,6 @@ using Daldalio.Adaxes.Utils.ValueReferences;
 using Daldalio.Adaxes.Interop;
 using Daldalio.Adaxes.Interop.Adsi;
 using Daldalio.Adaxes.Interop.Adsi.BusinessRules;
-using Daldalio.Adaxes.Interop.Remoting;
-using Daldalio.Adaxes.Utils.StringFormatting;
 
 namespace Daldalio.Adaxes.BusinessRules
 {

@@ -11,8 +11,6 @@ using Daldalio.Adaxes.Resources;
 using Daldalio.Adaxes.Utils;
 using Daldalio.Adaxes.Interop;
 using Daldalio.Adaxes.Interop.Adsi.BusinessRules;
-using Daldalio.Adaxes.Interop.Remoting;
-using Daldalio.Adaxes.Utils.StringFormatting;
 
 namespace Daldalio.Adaxes.BusinessRules
 {

@@ -7,7 +7,6 @@ using Daldalio.Adaxes.Interop.Adsi.BusinessRules;
 using Daldalio.Adaxes.Interop.Adsi.PersistentObjects;
 using Daldalio.Adaxes.Resources;
 using Daldalio.Adaxes.Utils;
-using Daldalio.Adaxes.Utils.StringFormatting;
 
 namespace Daldalio.Adaxes.BusinessRules
 {

@@ -10,7 +10,6 @@ using Daldalio.Adaxes.Interop.Adsi.BusinessRules;
 using Daldalio.Adaxes.Ldap;
 using Daldalio.Adaxes.Resources;
 using Daldalio.Adaxes.Adsi;
-using Daldalio.Adaxes.Adsi.Joins;
 using Daldalio.Adaxes.Adsi.Utils;
 using Daldalio.Adaxes.Utils;
 using Daldalio.Adaxes.Utils.ValueReferences;

@@ -11,7 +11,6 @@ using Daldalio.Adaxes.Directory.Schema;
 using Daldalio.Adaxes.Interop.Adsi;
 using Daldalio.Adaxes.Interop.Adsi.BusinessRules;
 using Daldalio.Adaxes.Interop.Adsi.PersistentObjects;
-using Daldalio.Adaxes.PersistentObjects;
 using Daldalio.Adaxes.Utils;
 
 using Daldalio.Adaxes.Interop.Adsi.Cache;

@@ -12,7 +12,6 @@ using Daldalio.Adaxes.Interop.Adsi;
 using Daldalio.Adaxes.Interop.Adsi.BusinessRules;
 using Daldalio.Adaxes.Interop.Adsi.BusinessUnits;
 using Daldalio.Adaxes.Interop.Adsi.PersistentObjects;
-using Daldalio.Adaxes.PersistentObjects;
 using Daldalio.Adaxes.Resources;
 using Daldalio.Adaxes.Utils;
 

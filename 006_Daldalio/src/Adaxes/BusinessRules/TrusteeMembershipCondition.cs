@@ -3,7 +3,6 @@ using System.Globalization;
 using System.Runtime.InteropServices;
 
 using Daldalio.Adaxes.Adsi;
-using Daldalio.Adaxes.Adsi.ActiveDirectory;
 using Daldalio.Adaxes.Adsi.Utils;
 using Daldalio.Adaxes.CommandPipeline;
 using Daldalio.Adaxes.Directory.Serialization;

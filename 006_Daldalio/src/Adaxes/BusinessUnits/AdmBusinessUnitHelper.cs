@@ -9,7 +9,6 @@ using System.Xml.Serialization;
 using Daldalio.Adaxes.Adsi;
 using Daldalio.Adaxes.Adsi.Utils;
 using Daldalio.Adaxes.AccessControl;
-using Daldalio.Adaxes.Expressions;
 using Daldalio.Adaxes.Interop.Adsi;
 using Daldalio.Adaxes.Interop.Adsi.BusinessUnits;
 using Daldalio.Adaxes.Interop.Adsi.Utils;

@@ -5,7 +5,6 @@ using Daldalio.Adaxes.Adsi.Metadata;
 using Daldalio.Adaxes.Adsi.Search;
 using Daldalio.Adaxes.Adsi.Utils;
 using Daldalio.Adaxes.Interop.Adsi.BusinessUnits;
-using Daldalio.Adaxes.Model.Accounts;
 
 namespace Daldalio.Adaxes.BusinessUnits;
 

@@ -1,9 +1,7 @@
 using System;
 using Daldalio.Adaxes.Resources;
-using Daldalio.Adaxes.Resources.Schema;
 using Daldalio.Adaxes.Utils;
 using Daldalio.Adaxes.Utils.SystemLog;
-using Daldalio.Adaxes.Utils.SystemLog.Counters;
 
 namespace Daldalio.Adaxes.CommandPipeline
 {

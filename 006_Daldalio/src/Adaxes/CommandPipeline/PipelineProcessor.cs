@@ -7,7 +7,6 @@ using System.Text;
 using System.Threading;
 using Daldalio.Adaxes.Adsi;
 using Daldalio.Adaxes.Adsi.Exceptions;
-using Daldalio.Adaxes.Adsi.Memory;
 using Daldalio.Adaxes.Adsi.Utils;
 using Daldalio.Adaxes.Backend;
 using Daldalio.Adaxes.Interop;
@@ -18,7 +17,6 @@ using Daldalio.Adaxes.Utils.SystemLog;
 
 namespace Daldalio.Adaxes.CommandPipeline {
 	using System.Runtime.CompilerServices;
-	using Daldalio.Adaxes.Common;
 
 	public static class PipelineProcessor {
 		private static bool initialized = false;

@@ -7,7 +7,6 @@ using Daldalio.Adaxes.Adsi.Search;
 using Daldalio.Adaxes.BusinessRules;
 using Daldalio.Adaxes.CommandPipeline;
 using Daldalio.Adaxes.Adsi;
-using Daldalio.Adaxes.Adsi.Constants;
 using Daldalio.Adaxes.Interop.Adsi;
 using Daldalio.Adaxes.Interop.Adsi.BusinessRules;
 using Daldalio.Adaxes.Interop.Adsi.CustomCommands;
@@ -18,8 +17,6 @@ using Daldalio.Adaxes.Utils;
 
 using Daldalio.Adaxes.Interop;
 using Daldalio.Adaxes.Directory.Schema;
-using Daldalio.Adaxes.Parameters.Validation;
-using Daldalio.Adaxes.Adsi.Invoker;
 using Daldalio.Adaxes.Utils.ValueReferences;
 using Daldalio.Adaxes.Directory;
 

@@ -3,7 +3,6 @@ using System.Text;
 using System.Globalization;
 
 using Daldalio.Adaxes.Utils;
-using Daldalio.Adaxes.ClientSettings;
 using Daldalio.Adaxes.Resources;
 
 namespace Daldalio.Adaxes.Licensing

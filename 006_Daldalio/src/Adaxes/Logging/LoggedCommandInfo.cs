@@ -9,7 +9,6 @@ using Daldalio.Adaxes.Adsi.Utils;
 using Daldalio.Adaxes.CommandPipeline;
 using Daldalio.Adaxes.Interop;
 using Daldalio.Adaxes.Interop.Adsi;
-using Daldalio.Adaxes.Logging.Interop;
 using Daldalio.Adaxes.Utils;
 
 namespace Daldalio.Adaxes.Logging

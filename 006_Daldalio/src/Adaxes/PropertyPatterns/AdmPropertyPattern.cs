@@ -10,7 +10,6 @@ using Daldalio.Adaxes.Adsi.Utils;
 using Daldalio.Adaxes.Adsi.Search;
 using Daldalio.Adaxes.Configuration;
 using Daldalio.Adaxes.Ldap;
-using Daldalio.Adaxes.Logging.SystemLog;
 using Daldalio.Adaxes.Resources;
 using Daldalio.Adaxes.Utils;
 using AttrNames = Daldalio.Adaxes.Adsi.Metadata.AttributeNames;

@@ -10,7 +10,6 @@ using Daldalio.Adaxes.Adsi;
 using Daldalio.Adaxes.Adsi.Utils;
 using Daldalio.Adaxes.Adsi.Exceptions;
 using Daldalio.Adaxes.Adsi.Metadata;
-using Daldalio.Adaxes.Logging.SystemLog;
 using Daldalio.Adaxes.Resources;
 using Daldalio.Adaxes.Utils;
 using Daldalio.Adaxes.Utils.SystemLog;

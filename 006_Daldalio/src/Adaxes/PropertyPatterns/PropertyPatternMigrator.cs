@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using Daldalio.Adaxes.Adsi;
 using Daldalio.Adaxes.Adsi.Exceptions;
 using Daldalio.Adaxes.Adsi.PropertyPatterns;
-using Daldalio.Adaxes.Adsi.Schema;
 using Daldalio.Adaxes.Adsi.Search;
 using Daldalio.Adaxes.Adsi.Utils;
 using Daldalio.Adaxes.Interop.Adsi;

@@ -1,6 +1,5 @@
 using System;
 using Daldalio.Adaxes.Adsi;
-using Daldalio.Adaxes.Adsi.Extensions;
 using Daldalio.Adaxes.Backend;
 using Daldalio.Adaxes.CommandPipeline;
 using Daldalio.Adaxes.Interop;

@@ -14,7 +14,6 @@ using Daldalio.Adaxes.Adsi.Utils;
 using Daldalio.Adaxes.Directory.Criteria;
 using Daldalio.Adaxes.Interop;
 using Daldalio.Adaxes.Interop.Adsi;
-using Daldalio.Adaxes.Interop.Adsi.Adss;
 using Daldalio.Adaxes.Interop.Adsi.Parameters;
 using Daldalio.Adaxes.Interop.Adsi.Reports;
 using Daldalio.Adaxes.Parameters;

@@ -14,7 +14,6 @@ using Daldalio.Adaxes.Interop.Adsi.Cache;
 using Daldalio.Adaxes.Interop.Adsi.Reports;
 using Daldalio.Adaxes.Interop.Adsi.Utils;
 using Daldalio.Adaxes.Ldap;
-using Daldalio.Adaxes.Utils.Serialization;
 using Daldalio.Adaxes.Utils.SystemLog;
 
 namespace Daldalio.Adaxes.Reports;

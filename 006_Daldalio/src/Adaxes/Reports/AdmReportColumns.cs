@@ -17,7 +17,6 @@ using Daldalio.Adaxes.Interop;
 using Daldalio.Adaxes.Interop.Adsi;
 using Daldalio.Adaxes.Interop.Adsi.Cache;
 using Daldalio.Adaxes.Interop.Adsi.Reports;
-using Daldalio.Adaxes.PowerShellEnvironment;
 using Daldalio.Adaxes.Remoting;
 using Daldalio.Adaxes.Utils;
 

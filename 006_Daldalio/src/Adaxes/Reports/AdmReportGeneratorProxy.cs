@@ -9,7 +9,6 @@ using Daldalio.Adaxes.Adsi;
 using Daldalio.Adaxes.Adsi.Exceptions;
 using Daldalio.Adaxes.Adsi.Resources;
 using Daldalio.Adaxes.Adsi.Search;
-using Daldalio.Adaxes.Adsi.Statements;
 using Daldalio.Adaxes.Adsi.Utils;
 using Daldalio.Adaxes.Interop.Adsi.Cache;
 using Daldalio.Adaxes.Interop.Adsi.ListItems;

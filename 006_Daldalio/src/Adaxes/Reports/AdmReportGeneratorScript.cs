@@ -18,7 +18,6 @@ using Daldalio.Adaxes.Adsi.Utils;
 using Daldalio.Adaxes.Resources;
 using Daldalio.Adaxes.Utils;
 using Daldalio.Adaxes.Utils.ValueReferences;
-using Daldalio.Adaxes.Serialization;
 using System.Management.Automation;
 using Daldalio.Adaxes.Adsi.Scripting;
 using Daldalio.Adaxes.CommandPipeline;

@@ -2,7 +2,6 @@ using Daldalio.Adaxes.Adsi;
 using Daldalio.Adaxes.Interop;
 using Daldalio.Adaxes.Interop.Adsi;
 using Daldalio.Adaxes.Interop.Adsi.Reports;
-using Daldalio.Adaxes.Interop.Adsi.Pipelines;
 using Daldalio.Adaxes.Interop.Adsi.ListItems;
 
 namespace Daldalio.Adaxes.Reports

@@ -7,7 +7,6 @@ using System.Runtime.InteropServices;
 using System.Xml;
 using System.Xml.Schema;
 using Daldalio.Adaxes.Adsi;
-using Daldalio.Adaxes.Adsi.BusinessUnits;
 using Daldalio.Adaxes.Adsi.Exceptions;
 using Daldalio.Adaxes.Adsi.Resources;
 using Daldalio.Adaxes.Adsi.Search;

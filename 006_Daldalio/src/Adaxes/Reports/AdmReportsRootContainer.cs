@@ -1,5 +1,4 @@
 using Daldalio.Adaxes.Adsi;
-using Daldalio.Adaxes.Adsi.ManagedWrappers;
 using Daldalio.Adaxes.Adsi.Metadata;
 using Daldalio.Adaxes.Adsi.Search;
 using Daldalio.Adaxes.Adsi.Utils;

@@ -12,7 +12,6 @@ using Daldalio.Adaxes.Adsi.Resources;
 using Daldalio.Adaxes.Adsi.Scripting;
 using Daldalio.Adaxes.Adsi.Search;
 using Daldalio.Adaxes.Adsi.Utils;
-using Daldalio.Adaxes.AdsiContracts.Powershell;
 using Daldalio.Adaxes.CommandPipeline.Actions;
 using Daldalio.Adaxes.Directory.Criteria;
 using Daldalio.Adaxes.Interop.Adsi;

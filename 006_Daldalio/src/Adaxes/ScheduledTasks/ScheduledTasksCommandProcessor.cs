@@ -9,7 +9,6 @@ using Daldalio.Adaxes.Resources;
 using Daldalio.Adaxes.Utils;
 using System.Runtime.InteropServices;
 using Daldalio.Adaxes.BusinessRules;
-using Daldalio.Adaxes.Fsp;
 using Daldalio.Adaxes.Adsi.Search;
 using Daldalio.Adaxes.Management;
 using System.Collections.Generic;

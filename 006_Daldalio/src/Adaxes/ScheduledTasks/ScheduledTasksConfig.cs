@@ -3,7 +3,6 @@ using System.Xml.Serialization;
 using Daldalio.Adaxes.Adsi;
 using Daldalio.Adaxes.Backend;
 using Daldalio.Adaxes.Configuration;
-using Daldalio.Adaxes.WebCore;
 
 namespace Daldalio.Adaxes.ScheduledTasks
 {

@@ -1,5 +1,4 @@
 using System;
-using Daldalio.Adaxes.ActiveDirectory;
 using Daldalio.Adaxes.Adsi;
 using Daldalio.Adaxes.Resources;
 

@@ -3,13 +3,11 @@ using System.Security.Principal;
 using Daldalio.Adaxes.AccessControl.Auth;
 using Daldalio.Adaxes.Adsi;
 using Daldalio.Adaxes.Adsi.Exceptions;
-using Daldalio.Adaxes.Adsi.Ldap;
 using Daldalio.Adaxes.Interop.Adsi;
 using Daldalio.Adaxes.Interop.Adsi.Utils;
 using Daldalio.Adaxes.Ldap;
 using Daldalio.Adaxes.Remoting;
 using Daldalio.Remoting;
-using Daldalio.Adaxes.Bootstrap;
 
 namespace Daldalio.Adaxes.Utils
 {

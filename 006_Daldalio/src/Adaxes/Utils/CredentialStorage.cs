@@ -9,9 +9,7 @@ using System.Security.Cryptography;
 using System.Text;
 using System.Xml;
 using System.Xml.Serialization;
-using Daldalio.Adaxes.Clients.UIModel;
 using Daldalio.Adaxes.Resources;
-using Daldalio.Adaxes.WebCore;
 
 namespace Daldalio.Adaxes.Utils
 {

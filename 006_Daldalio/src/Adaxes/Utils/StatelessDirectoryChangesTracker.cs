@@ -1,5 +1,4 @@
 using Daldalio.Adaxes.Adsi;
-using Daldalio.Adaxes.Directory.Connectors.Ldap;
 
 namespace Daldalio.Adaxes.Utils;
 

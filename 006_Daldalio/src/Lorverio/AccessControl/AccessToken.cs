@@ -3,7 +3,6 @@ using Daldalio.Adaxes.Adsi.Exceptions;
 using Daldalio.Adaxes.Adsi.Search;
 using Daldalio.Adaxes.Adsi.Utils;
 using Daldalio.Adaxes.Backend;
-using Daldalio.Adaxes.Configuration.Schema;
 using Daldalio.Adaxes.Directory;
 using Daldalio.Adaxes.Directory.Configuration;
 using Daldalio.Adaxes.Directory.Criteria;

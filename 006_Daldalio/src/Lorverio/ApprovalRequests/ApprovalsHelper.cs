@@ -6,7 +6,6 @@ using Daldalio.Adaxes.AccessControl;
 using Daldalio.Adaxes.Adsi;
 using Daldalio.Adaxes.Adsi.Search;
 using Daldalio.Adaxes.Adsi.Utils;
-using Daldalio.Adaxes.ApprovalRequests.Containers;
 using Daldalio.Adaxes.Directory;
 using Daldalio.Adaxes.Directory.Connectors;
 using Daldalio.Adaxes.Directory.Criteria;
@@ -16,7 +15,6 @@ using Daldalio.Adaxes.Interop.Adsi;
 using Daldalio.Adaxes.Interop.Adsi.ApprovalRequests;
 using Daldalio.Adaxes.Ldap;
 using Daldalio.Adaxes.Models.ServiceConfiguration.ApprovalRequests;
-using Daldalio.Adaxes.Service.Providers;
 using Daldalio.Adaxes.Utils;
 
 namespace Daldalio.Adaxes.ApprovalRequests

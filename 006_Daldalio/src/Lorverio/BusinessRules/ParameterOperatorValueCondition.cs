@@ -10,7 +10,6 @@ using Daldalio.Adaxes.Directory.Serialization;
 using Daldalio.Adaxes.Adsi.Exceptions;
 using Daldalio.Adaxes.Interop;
 using Daldalio.Adaxes.Interop.Adsi;
-using Daldalio.Adaxes.Interop.Adsi.Base;
 using Daldalio.Adaxes.Interop.Adsi.BusinessRules;
 using Daldalio.Adaxes.Interop.Adsi.CustomCommands;
 using Daldalio.Adaxes.Interop.Adsi.Parameters;

@@ -4,7 +4,6 @@ using System.Linq;
 using Daldalio.Adaxes.Adsi;
 using Daldalio.Adaxes.Interop.Adsi;
 using Daldalio.Adaxes.Interop.Adsi.BusinessUnits;
-using Daldalio.Adaxes.Interop.Adsi.Permissions;
 using Daldalio.Adaxes.Adsi.Search;
 using Daldalio.Adaxes.Adsi.Utils;
 

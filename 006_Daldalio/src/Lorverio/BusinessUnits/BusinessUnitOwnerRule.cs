@@ -4,7 +4,6 @@ using System.Runtime.InteropServices;
 using System.Xml;
 using Daldalio.Adaxes.Interop.Adsi;
 using Daldalio.Adaxes.Interop.Adsi.BusinessUnits;
-using Daldalio.Adaxes.Interop.Adsi.Permissions;
 using Daldalio.Adaxes.Interop.Adsi.PersistentObjects;
 using Daldalio.Adaxes.Adsi;
 using Daldalio.Adaxes.Adsi.Exceptions;

@@ -12,7 +12,6 @@ using Daldalio.Adaxes.Interop.Adsi.Parameters;
 using Daldalio.Adaxes.Interop.Adsi.Reports;
 using Daldalio.Adaxes.Reports;
 using Daldalio.Adaxes.Resources;
-using Daldalio.Adaxes.Interop.Adsi.Resources;
 
 namespace Daldalio.Adaxes.Parameters {
 	internal static class AdmParameterQueries {

@@ -4,7 +4,6 @@ using System.Collections.ObjectModel;
 using Daldalio.Adaxes.Remoting;
 using Daldalio.Adaxes.Resources;
 using Daldalio.Adaxes.Management.WebInterface.SignIn;
-using Daldalio.Adaxes.Remoting.Logon;
 using Daldalio.Adaxes.Adsi;
 using Daldalio.Adaxes.CommandPipeline;
 using Daldalio.Adaxes.Utils;

@@ -23,7 +23,6 @@ using Daldalio.Adaxes.Models.Directory.Password;
 using Daldalio.Adaxes.PasswordSelfService;
 using Daldalio.Adaxes.Remoting;
 using Daldalio.Adaxes.Resources;
-using Daldalio.Adaxes.TwoFactorAuthentication.Totp;
 using Daldalio.Adaxes.Utils;
 using Daldalio.Adaxes.Utils.SystemLog;
 using Task = System.Threading.Tasks.Task;

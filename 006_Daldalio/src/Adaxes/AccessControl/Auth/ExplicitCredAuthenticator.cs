@@ -24,7 +24,6 @@ using Daldalio.Adaxes.PasswordSelfService;
 using Daldalio.Adaxes.Remoting;
 using Daldalio.Adaxes.Resources;
 using Daldalio.Adaxes.Utils;
-using Daldalio.Adaxes.TwoFactorAuthentication.Totp;
 using Daldalio.Adaxes.Adsi.Microsoft365;
 using Task = System.Threading.Tasks.Task;
 

@@ -1,4 +1,3 @@
-using Daldalio.Adaxes.AccessControl.ConfigurationLoading;
 using Daldalio.Adaxes.Adsi;
 using Daldalio.Adaxes.Adsi.Utils;
 using Daldalio.Adaxes.Interop.Adsi;

@@ -8,7 +8,6 @@ using System.Runtime.InteropServices;
 using Daldalio.Adaxes.Adsi;
 using Daldalio.Adaxes.Adsi.Exceptions;
 using Daldalio.Adaxes.Adsi.Search;
-using Daldalio.Adaxes.Common;
 using Daldalio.Adaxes.Directory;
 using Daldalio.Adaxes.Directory.Configuration;
 using Daldalio.Adaxes.Directory.Connectors.Azure;

@@ -1,5 +1,4 @@
 using System;
-using Daldalio.Adaxes.AccessControl.DataSource;
 using Daldalio.Adaxes.Adsi;
 using Daldalio.Adaxes.Management.WebInterface.SignIn;
 using Daldalio.Adaxes.Models.WebApp.WebInterfaceConfiguration.SignIn;

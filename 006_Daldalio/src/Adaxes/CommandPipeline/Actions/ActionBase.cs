@@ -14,7 +14,6 @@ using Daldalio.Adaxes.Adsi.Utils;
 using Daldalio.Adaxes.Utils;
 using Daldalio.Adaxes.Utils.SystemLog;
 using Daldalio.Adaxes.Resources;
-using Daldalio.Adaxes.Diagnostics;
 using Daldalio.Adaxes.Utils.ValueReferences;
 using Daldalio.Adaxes.Directory.Serialization;
 using Daldalio.Adaxes.Models.DisplayData;

@@ -9,7 +9,6 @@ using Daldalio.Adaxes.Interop.Adsi;
 using Daldalio.Adaxes.CommandPipeline.Actions.DisplayData;
 using Daldalio.Adaxes.Directory.Serialization;
 using Daldalio.Adaxes.Resources;
-using Daldalio.Adaxes.Serialization;
 using Daldalio.Adaxes.Utils;
 
 namespace Daldalio.Adaxes.CommandPipeline.Actions

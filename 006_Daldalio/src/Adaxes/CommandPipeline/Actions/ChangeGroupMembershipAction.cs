@@ -20,7 +20,6 @@ using Daldalio.Adaxes.Models.DisplayData;
 using Daldalio.Adaxes.Utils;
 using Daldalio.Adaxes.Utils.ValueReferences;
 using Daldalio.Adaxes.Resources;
-using Daldalio.Adaxes.Serialization;
 
 namespace Daldalio.Adaxes.CommandPipeline.Actions
 {

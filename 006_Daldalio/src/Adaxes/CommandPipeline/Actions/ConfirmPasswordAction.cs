@@ -6,7 +6,6 @@ using Daldalio.Adaxes.CommandPipeline.Actions.DisplayData;
 using Daldalio.Adaxes.Utils;
 using Daldalio.Adaxes.Resources;
 using System.Globalization;
-using Daldalio.Adaxes.Services.Extensions;
 using Daldalio.Adaxes.Adsi.ChangePassword;
 
 namespace Daldalio.Adaxes.CommandPipeline.Actions

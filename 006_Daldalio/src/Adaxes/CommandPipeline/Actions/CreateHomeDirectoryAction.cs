@@ -8,7 +8,6 @@ using System.Xml;
 using System.Xml.Serialization;
 using System.Xml.Schema;
 using Daldalio.Adaxes.Adsi;
-using Daldalio.Adaxes.Exceptions;
 using Daldalio.Adaxes.Utils;
 using Daldalio.Adaxes.Directory.Serialization;
 using Daldalio.Adaxes.CommandPipeline.Actions.DisplayData;

@@ -7,7 +7,6 @@ using Daldalio.Adaxes.Adsi.Utils;
 using Daldalio.Adaxes.Directory.Serialization;
 
 using Daldalio.Adaxes.Resources;
-using Daldalio.Adaxes.Extensibility.GenericHelpers;
 using Daldalio.Adaxes.Adsi.Exchange;
 using Daldalio.Adaxes.CommandPipeline.Actions.DisplayData;
 

@@ -6,7 +6,6 @@ using System.Xml;
 using System.Xml.Schema;
 using System.Xml.Serialization;
 using Daldalio.Adaxes.CommandPipeline.Actions.DisplayData;
-using Daldalio.Adaxes.Extensibility.GenericHelpers;
 using Daldalio.Adaxes.Interop.Adsi;
 using Daldalio.Adaxes.Interop.Adsi.PasswordSelfService;
 using Daldalio.Adaxes.Resources;

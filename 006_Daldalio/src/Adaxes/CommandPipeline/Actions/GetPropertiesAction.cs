@@ -14,7 +14,6 @@ using Daldalio.Adaxes.Adsi.Utils;
 using Daldalio.Adaxes.Utils;
 using Daldalio.Adaxes.Resources;
 using Daldalio.Adaxes.Directory.Serialization;
-using Daldalio.Adaxes.Extensibility.GenericHelpers;
 using System.Globalization;
 using System.Text;
 using Daldalio.Adaxes.CommandPipeline.Actions.DisplayData;

@@ -10,12 +10,9 @@ using System.Xml.Serialization;
 using System.Xml.Schema;
 using System.Linq.Expressions;
 using Daldalio.Adaxes.Resources;
-using Daldalio.Adaxes.Directory.Shared.Serializers.Extensions;
 using System.Globalization;
 using System.Linq;
 using Daldalio.Adaxes.Utils;
-using Daldalio.Adaxes.Adsi.Generic;
-using Daldalio.Adaxes.Extensibility.GenericHelpers;
 using Daldalio.Adaxes.CommandPipeline.Actions.DisplayData;
 using SpecificStrings = Daldalio.Adaxes.Adsi.Resources;
 

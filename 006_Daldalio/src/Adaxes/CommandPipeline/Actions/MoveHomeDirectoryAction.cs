@@ -11,7 +11,6 @@ using Daldalio.Adaxes.Adsi;
 using Daldalio.Adaxes.CommandPipeline.Actions.DisplayData;
 using Daldalio.Adaxes.Directory.Serialization;
 using Daldalio.Adaxes.Interop.Adsi;
-using Daldalio.Adaxes.Interop.Adsi.Attributes;
 using Daldalio.Adaxes.Interop.Adsi.Cache;
 using Daldalio.Adaxes.Interop.Adsi.PersistentObjects;
 using Daldalio.Adaxes.Models.DisplayData;

@@ -7,7 +7,6 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions
     using Daldalio.Adaxes.Interop.Adsi.Cache;
     using Daldalio.Adaxes.Utils;
     using Daldalio.Adaxes.Resources;
-    using Daldalio.Adaxes.Templates;
 
     /// <summary>
     /// Builds the readable text for a single ADSI property entry that an operation will write.

@@ -9,24 +9,20 @@ using System.Xml.Serialization;
 using System.Globalization;
 
 using Daldalio.Adaxes.Reports.Document;
-using Daldalio.Reports;
 using Daldalio.Adaxes.Interop;
 using Daldalio.Adaxes.Interop.Adsi;
 using Daldalio.Adaxes.Interop.Adsi.Reports;
 using Daldalio.Adaxes.Interop.Adsi.Reports.Document;
 using Daldalio.Adaxes.Interop.Adsi.Reports.Schedule;
 using Daldalio.Adaxes.Adsi;
-using Daldalio.Adaxes.Adsi.Attributes;
 using Daldalio.Adaxes.Adsi.Utils;
 using Daldalio.Adaxes.Utils;
 using Daldalio.Adaxes.Resources;
-using Daldalio.Adaxes.Interop.Adsi.Attributes;
 using Daldalio.Adaxes.Models.DisplayData;
 using Adaxes.DirectoryAccess.Exceptions;
 
 using Daldalio.Adaxes.Directory.Serialization;
 using Daldalio.Adaxes.Reports.Schedule;
-using Daldalio.Adaxes.Utils.SearchableEntity;
 using Daldalio.Adaxes.CommandPipeline.Actions.DisplayData;
 
 namespace Daldalio.Adaxes.CommandPipeline.Actions

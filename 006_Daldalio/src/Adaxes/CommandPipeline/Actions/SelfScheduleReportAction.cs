@@ -9,14 +9,11 @@ using System.Xml.Serialization;
 
 using Daldalio.Adaxes.Adsi.Utils;
 using Daldalio.Adaxes.CommandPipeline.Actions.DisplayData;
-using Daldalio.Adaxes.CommandPipeline.Actions.PropertyValues;
 using Daldalio.Adaxes.Directory.Serialization;
-using Daldalio.Adaxes.Globalization;
 using Daldalio.Adaxes.Interop;
 using Daldalio.Adaxes.Interop.Adsi;
 using Daldalio.Adaxes.Interop.Adsi.Reports.Schedule;
 using Daldalio.Adaxes.Models.DisplayData;
-using Daldalio.Adaxes.Operations;
 using Daldalio.Adaxes.Reports.Schedule;
 using Daldalio.Adaxes.Resources;
 using Daldalio.Adaxes.Utils;

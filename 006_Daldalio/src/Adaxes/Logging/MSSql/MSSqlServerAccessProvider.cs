@@ -7,7 +7,6 @@ using System.Collections.Generic;
 using System.Text;
 using Daldalio.Adaxes.Interop;
 using Daldalio.Adaxes.Interop.Adsi.Logging;
-using Daldalio.Adaxes.Logging.Configuration;
 using Daldalio.Adaxes.Configuration;
 using Daldalio.Adaxes.Resources;
 using Daldalio.Adaxes.Utils;

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Xml;
 using Daldalio.Adaxes.Adsi;
 using Daldalio.Adaxes.Adsi.Reports;
-using Daldalio.Adaxes.Adsi.Rules;
 using Daldalio.Adaxes.Utils;
 using Assert = Daldalio.Adaxes.Utils.AdmAssert;
 
@@ -20,7 +19,6 @@ using IAdmSearchResultProperty = Daldalio.Adaxes.Interop.Adsi.Search.IAdmSearchR
 using Daldalio.Adaxes.Remoting;
 using Daldalio.Adaxes.Adsi.Resources;
 using Daldalio.Adaxes.Interop.Adsi.Search;
-using Daldalio.Adaxes.Adsi.Cache;
 using System.Linq;
 
 namespace Daldalio.Adaxes.Reports.Charts

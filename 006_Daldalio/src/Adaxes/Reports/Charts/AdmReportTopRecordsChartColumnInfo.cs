@@ -1,5 +1,4 @@
 using System;
-using Daldalio.Adaxes.BindingHelpers.Management;
 using Daldalio.Adaxes.Remoting;
 
 namespace Daldalio.Adaxes.Reports.Charts

@@ -24,7 +24,6 @@ using Daldalio.Adaxes.Ldap;
 using Daldalio.Adaxes.Remoting;
 using Daldalio.Adaxes.Utils;
 using Daldalio.Adaxes.Utils.ColumnValues;
-using Daldalio.Adaxes.Utils.Schema;
 using AdsiResources = Daldalio.Adaxes.Adsi.Resources;
 
 namespace Daldalio.Adaxes.Reports.Document

@@ -14,7 +14,6 @@ using EPplus = OfficeOpenXml;                              // document file
 using MigraDoc.Rendering;                                  // sample rendering
 using MigraDoc.DocumentObjectModel.Tables;
 using Daldalio.Adaxes.Adsi;
-using Daldalio.Adaxes.Adsi.Reports.Computation;
 using Daldalio.Adaxes.Utils.ColumnValues;
 using Daldalio.Adaxes.Directory.Schema;
 using Daldalio.Adaxes.Interop;
@@ -23,16 +22,13 @@ using Daldalio.Adaxes.Interop.Adsi.ListItems;
 using Daldalio.Adaxes.Interop.Adsi.PersistentObjects;
 using Daldalio.Adaxes.Interop.Adsi.Reports;
 using Daldalio.Adaxes.Interop.Adsi.Reports.Document;
-using Daldalio.Adaxes.Interop.Adsi.Resources;
 using Daldalio.Adaxes.Interop.Adsi.Search;
 using Daldalio.Adaxes.Parameters;
 using Daldalio.Adaxes.Utils;
-using Daldalio.Adaxes.Utils.CanonicalTextUtils;
 using ParameterStrings = Daldalio.Adaxes.Adsi.Resources.ParameterStrings;
 using ReportStrings = Daldalio.Adaxes.Adsi.Resources.ReportStrings;
 using ResultStrings = Daldalio.Adaxes.Adsi.Resources.ReportStrings;
 using Daldalio.Adaxes.Adsi.Utils;
-using Daldalio.Adaxes.Adsi.PersistentObjects;
 using Daldalio.Adaxes.Adsi.Resources;
 using Daldalio.Adaxes.Adsi.ListItems;
 using Daldalio.Adaxes.Adsi.Search;

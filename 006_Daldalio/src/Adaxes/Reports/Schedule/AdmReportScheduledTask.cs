@@ -9,7 +9,6 @@ using Daldalio.Adaxes.Adsi.Utils;
 using Daldalio.Adaxes.Adsi.Resources;
 using Daldalio.Adaxes.Backend;
 using Daldalio.Adaxes.Directory.Criteria;
-using Daldalio.Adaxes.Exceptions;
 using Daldalio.Adaxes.Interop;
 using Daldalio.Adaxes.Interop.Adsi;
 using Daldalio.Adaxes.Interop.Adsi.Cache;

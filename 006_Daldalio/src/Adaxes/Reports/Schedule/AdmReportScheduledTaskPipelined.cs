@@ -7,12 +7,8 @@ using Daldalio.Adaxes.Adsi;
 using Daldalio.Adaxes.Adsi.Search;
 using Daldalio.Adaxes.Utils;
 using Daldalio.Adaxes.Adsi.Metadata;
-using Daldalio.Adaxes.Adsi.Attributes;
 using ReportAttrs = Daldalio.Adaxes.Adsi.Resources.ReportAttributeStrings;
 using Daldalio.Adaxes.Adsi.Reports;
-using Daldalio.Adaxes.Adsi.Reports.Document;
-using Daldalio.Adaxes.Adsi.Reports.Schedule;
-using Daldalio.Adaxes.Interop.Adsi.Constants;
 using System.Security.Principal;
 using Daldalio.Adaxes.Adsi.Utils;
 

@@ -4,7 +4,6 @@ using System.Runtime.InteropServices;
 using Daldalio.Adaxes.Adsi;
 using Daldalio.Adaxes.Adsi.ActivityScope;
 using Daldalio.Adaxes.Adsi.Metadata;
-using Daldalio.Adaxes.Adsi.Reports.Schedule;
 using Daldalio.Adaxes.Adsi.Search;
 using Daldalio.Adaxes.Adsi.Utils;
 using PipelinedManager = Daldalio.Adaxes.Adsi.Utils.AdsiHelper;

@@ -3,8 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Net;
 using System.Threading;
-using Daldalio.Adaxes.Interop.Exceptions;
-using Daldalio.Adaxes.Interop.Utils;
 using Daldalio.Adaxes.Resources;
 using Daldalio.Adaxes.Utils.SystemLog;
 using Logger = Daldalio.Adaxes.Logger;

@@ -9,7 +9,6 @@ using Daldalio.Adaxes.Adsi.Search;
 using Daldalio.Adaxes.Adsi.Utils;
 using Daldalio.Adaxes.Directory.Criteria;
 using Daldalio.Adaxes.Interop.Adsi;
-using Daldalio.Adaxes.Interop.Utils;
 using Daldalio.Adaxes.Utils.SystemLog;
 using Logger = Daldalio.Adaxes.Logger;
 using Daldalio.Adaxes.Resources;

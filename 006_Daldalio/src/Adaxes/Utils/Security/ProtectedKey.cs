@@ -1,4 +1,3 @@
-using Daldalio.Adaxes.Utils.Collection;
 using System;
 using System.Security.Cryptography;
 

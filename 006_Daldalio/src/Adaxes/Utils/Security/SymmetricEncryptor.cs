@@ -1,6 +1,5 @@
 using System;
 using System.Security.Cryptography;
-using Daldalio.Adaxes.Utils.Diagnostics;
 
 namespace Daldalio.Adaxes.Utils.Security
 {

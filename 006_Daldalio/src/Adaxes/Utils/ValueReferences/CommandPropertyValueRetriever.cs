@@ -3,7 +3,6 @@ using Daldalio.Adaxes.CommandPipeline.Actions;
 using ADSI = Daldalio.Adaxes.Interop.Adsi;
 using Daldalio.Adaxes.CommandPipeline;
 using Daldalio.Adaxes.Resources;
-using Daldalio.Adaxes.Adsi.Management;
 using Daldalio.Adaxes.Utils;
 using Daldalio.Adaxes.Utils.SystemLog;
 using Daldalio.Adaxes.Interop;

@@ -3,7 +3,6 @@ using ADSI = Daldalio.Adaxes.Interop.Adsi;
 using CacheSDK = Daldalio.Adaxes.Interop.Adsi.Cache;
 using Daldalio.Adaxes.Adsi;
 using Daldalio.Adaxes.Directory.Schema;
-using Daldalio.Adaxes.Adsi.Management;
 using Daldalio.Adaxes.Adsi.Utils;
 using Daldalio.Adaxes.Management;
 using Daldalio.Adaxes.Interop;

@@ -5,7 +5,6 @@ using Daldalio.Adaxes.Management.WebInterface.SignIn;
 using Daldalio.Adaxes.Models.WebApp.WebInterfaceConfiguration.SignIn;
 using Daldalio.Adaxes.Remoting;
 using Daldalio.Adaxes.Resources;
-using Daldalio.Adaxes.Tracing;
 using Daldalio.Adaxes.Utils;
 using Daldalio.Saml;
 using Daldalio.Saml.Configuration;

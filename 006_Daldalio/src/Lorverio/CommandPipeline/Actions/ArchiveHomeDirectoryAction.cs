@@ -22,7 +22,6 @@ using Daldalio.Adaxes.CommandPipeline.Actions.DisplayData;
 using Daldalio.Adaxes.Directory;
 using Daldalio.Adaxes.Directory.Schema;
 using Daldalio.Adaxes.Directory.Serialization;
-using Daldalio.Adaxes.Expressions;
 using Daldalio.Adaxes.Interop.Adsi;
 using Daldalio.Adaxes.Interop.Adsi.PersistentObjects;
 using Daldalio.Adaxes.Reports;

@@ -18,7 +18,6 @@ using Daldalio.Adaxes.Utils;
 using System.Globalization;
 using System.IO;
 using System.Xml.XPath;
-using Daldalio.Adaxes.Directory.ActiveDirectory.Services;
 using Daldalio.Adaxes.Interop.Adsi.ApprovalRequests;
 using Daldalio.Adaxes.Interop;
 using Daldalio.Adaxes.Backend;

@@ -6,14 +6,12 @@ using System.Text;
 using System.Xml;
 
 using Daldalio.Adaxes.Adsi;
-using Daldalio.Adaxes.Adsi.Extensions;
 using Daldalio.Adaxes.Adsi.Search;
 using Daldalio.Adaxes.CommandPipeline.Actions.DisplayData;
 using Daldalio.Adaxes.Directory.Criteria;
 using Daldalio.Adaxes.Interop.Adsi;
 using Daldalio.Adaxes.Management;
 using Daldalio.Adaxes.Resources;
-using Daldalio.Adaxes.Schema;
 using Daldalio.Adaxes.Utils;
 
 namespace Daldalio.Adaxes.CommandPipeline.Actions

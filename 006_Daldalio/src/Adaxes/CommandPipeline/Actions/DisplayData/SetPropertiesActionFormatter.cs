@@ -3,7 +3,6 @@ using Daldalio.Adaxes.Directory.Schema;
 using Daldalio.Adaxes.Interop.Adsi.Cache;
 using Daldalio.Adaxes.Ldap;
 using Daldalio.Adaxes.Models.DisplayData;
-using Daldalio.Adaxes.TypeConversion;
 using Daldalio.Adaxes.Utils;
 using System;
 using System.Collections.Generic;

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using Daldalio.Adaxes.Adsi;
-using Daldalio.Adaxes.CommandPipeline.Actions.Model.Microsoft365ExecutableConfigurators;
 using Daldalio.Adaxes.Interop.Adsi.Microsoft365;
 
 namespace Daldalio.Adaxes.CommandPipeline.Actions.DisplayData;
