@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Runtime.InteropServices;
-using Adsi = Daldalio.Adaxes.Interop.Adsi;
 using Daldalio.Adaxes.ScheduledTasks;
 using Daldalio.Adaxes.Adsi;
 using Daldalio.Adaxes.Adsi.Search;
@@ -14,6 +13,7 @@ using Daldalio.Adaxes.Adsi.Utils;
 
 namespace Daldalio.Adaxes.Reports.Schedule
 {
+	using Adsi = Daldalio.Adaxes.Interop.Adsi;
 	/// <summary>
 	/// Pipelined wrapper for a report scheduled task; the self-service members route work through
 	/// operations or the non-pipelined object.

@@ -3,7 +3,6 @@ using System.IO;
 using System.Xml;
 using System.Xml.Serialization;
 using Daldalio.Adaxes.Remoting;
-using Adsi = Daldalio.Adaxes.Interop.Adsi;
 using ReportAttributeStrings = Daldalio.Adaxes.Adsi.Resources.ReportAttributeStrings;
 using Daldalio.Adaxes.Reports.Document;
 using Daldalio.Adaxes.Adsi;
@@ -18,6 +17,7 @@ using System.Globalization;
 
 namespace Daldalio.Adaxes.Reports.Schedule
 {
+	using Adsi = Daldalio.Adaxes.Interop.Adsi;
 	/// <summary>
 	/// Settings of one scheduled report, saved to and loaded from XML stored as a property value.
 	/// </summary>

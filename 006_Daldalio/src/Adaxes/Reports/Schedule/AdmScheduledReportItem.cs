@@ -7,12 +7,12 @@ using Daldalio.Adaxes.Adsi.Metadata;
 using Daldalio.Adaxes.Adsi.Search;
 using Daldalio.Adaxes.Adsi.Utils;
 using PipelinedManager = Daldalio.Adaxes.Adsi.Utils.AdsiHelper;
-using Adsi = Daldalio.Adaxes.Interop.Adsi;
 using ReportAttrs = Daldalio.Adaxes.Adsi.Resources.ReportAttributeStrings;
 
 
 namespace Daldalio.Adaxes.Reports.Schedule
 {
+	using Adsi = Daldalio.Adaxes.Interop.Adsi;
 	/// <summary>
 	/// Directory object holding one scheduled report; its data and recipients are read through the
 	/// helper.

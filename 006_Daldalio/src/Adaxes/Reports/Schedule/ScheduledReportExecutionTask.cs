@@ -10,7 +10,6 @@ using Daldalio.Adaxes.Adsi.Utils;
 using Daldalio.Adaxes.CommandPipeline;
 using Daldalio.Adaxes.Management;
 using Daldalio.Adaxes.ScheduledTasks;
-using Adsi = Daldalio.Adaxes.Interop.Adsi;
 using ScheduledTasksAdsi = Daldalio.Adaxes.Interop.Adsi.ScheduledTasks;
 using ReportsAdsi = Daldalio.Adaxes.Interop.Adsi.Reports;
 using ReportsSchedule = Daldalio.Adaxes.Interop.Adsi.Reports.Schedule;
@@ -24,6 +23,7 @@ using System.IO;
 
 namespace Daldalio.Adaxes.Reports.Schedule
 {
+	using Adsi = Daldalio.Adaxes.Interop.Adsi;
 	/// <summary>
 	/// Runs one report schedule: for every scheduled report item it finds the recipients in scope,
 	/// then generates, builds and delivers the report for each recipient. Items that have no report
