@@ -4,16 +4,15 @@ using System.Runtime.InteropServices;
 using Daldalio.Adaxes.Adsi;
 using Daldalio.Adaxes.Adsi.ActivityScope;
 using Daldalio.Adaxes.Adsi.Metadata;
-using Daldalio.Adaxes.Adsi.Reports.Schedule;
 using Daldalio.Adaxes.Adsi.Search;
 using Daldalio.Adaxes.Adsi.Utils;
 using PipelinedManager = Daldalio.Adaxes.Adsi.Utils.AdsiHelper;
-using Adsi = Daldalio.Adaxes.Interop.Adsi;
 using ReportAttrs = Daldalio.Adaxes.Adsi.Resources.ReportAttributeStrings;
 
 
 namespace Daldalio.Adaxes.Reports.Schedule
 {
+	using Adsi = Daldalio.Adaxes.Interop.Adsi;
 	/// <summary>
 	/// Directory object holding one scheduled report; its data and recipients are read through the
 	/// helper.
