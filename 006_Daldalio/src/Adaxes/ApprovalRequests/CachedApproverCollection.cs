@@ -5,7 +5,6 @@ using Daldalio.Adaxes.Interop.Adsi;
 
 namespace Daldalio.Adaxes.ApprovalRequests
 {
-	using ProjectVersion;
 	using System;
 	using System.Collections;
 	using System.Collections.Generic;

@@ -12,7 +12,6 @@ using Daldalio.Adaxes.Utils.SystemLog;
 
 namespace Daldalio.Adaxes.ApprovalRequests
 {
-    using ProjectVersion;
     using System.Globalization;
     using Task = Daldalio.Adaxes.Utils.Task;
 

@@ -4,7 +4,6 @@ using Daldalio.Adaxes.Utils;
 
 namespace Daldalio.Adaxes.ApprovalRequests
 {
-    using ProjectVersion;
     internal class PendingApprovalRequestsWarningTaskManagerClient : SingleTaskManagerClient
     {
         const int updateIntervalWarningNotRegisteredMin = 120;

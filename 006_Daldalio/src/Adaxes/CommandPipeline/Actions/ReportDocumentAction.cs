@@ -19,7 +19,6 @@ using Daldalio.Adaxes.Adsi.Utils;
 using Daldalio.Adaxes.Utils;
 using Daldalio.Adaxes.Resources;
 using Daldalio.Adaxes.Models.DisplayData;
-using Adaxes.DirectoryAccess.Exceptions;
 
 using Daldalio.Adaxes.Directory.Serialization;
 using Daldalio.Adaxes.Reports.Schedule;

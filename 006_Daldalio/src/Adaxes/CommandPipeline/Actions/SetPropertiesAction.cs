@@ -9,17 +9,14 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions
 	using System.Xml.Schema;
 	using System.Xml.Serialization;
 	using Adsi;
-	using Adsi.PersistentObjects;
 	using Adsi.PropertyHandlers;
 	using Adsi.Utils;
 	using Directory.Serialization;
 	using Adsi.Exceptions;
     using Interop;
     using Interop.Adsi.Cache;
-	using Interop.Adsi.Extensions;
 	using Interop.Adsi.PersistentObjects;
 	using Parameters;
-	using PersistentObjects;
 	using Resources;
 	using Utils;
 	using Utils.Security;
