@@ -7,8 +7,9 @@ namespace Daldalio.Adaxes.Management
 	public static class AdaxesXml
 	{
 		/// <summary>
-		/// The namespace URI that the configuration elements are written in.
+		/// The namespace URI that the configuration elements are written in: the one the client
+		/// side's web UI settings classes write (003, Management.WebUI.Constants).
 		/// </summary>
-		public const string NamespaceUri = "http://daldalio.com/adaxes";
+		public const string NamespaceUri = WebUI.Constants.NamespaceUri;
 	}
 }
