@@ -24,8 +24,8 @@ using Daldalio.Adaxes.PasswordSelfService;
 using Daldalio.Adaxes.Remoting;
 using Daldalio.Adaxes.Resources;
 using Daldalio.Adaxes.Utils;
-using Daldalio.Adaxes.TwoFactorAuthentication.Totp;
 using Daldalio.Adaxes.Adsi.Microsoft365;
+using Task = System.Threading.Tasks.Task;
 
 namespace Daldalio.Adaxes.AccessControl.Auth
 {
