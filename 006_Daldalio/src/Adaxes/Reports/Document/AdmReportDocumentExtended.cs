@@ -8,7 +8,7 @@ using System.IO;
 using System.Runtime.InteropServices;
 using System.Xml;
 
-using MigraDoc.DocumentObjectModel;
+using MigraDocCore.DocumentObjectModel;
 
 using Daldalio.Adaxes.Adsi;
 using Daldalio.Adaxes.Adsi.Reports;

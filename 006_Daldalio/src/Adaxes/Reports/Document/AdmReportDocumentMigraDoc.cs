@@ -23,7 +23,7 @@ using Daldalio.Adaxes.Utils.ColumnValues;
 
 namespace Daldalio.Adaxes.Reports.Document
 {
-	using MigraDoc = MigraDoc.DocumentObjectModel;
+	using MigraDoc = MigraDocCore.DocumentObjectModel;
 
 	[ComVisible(true)]
 	public abstract class AdmReportDocumentMigraDoc : AdmReportDocumentExtendedWithLayout

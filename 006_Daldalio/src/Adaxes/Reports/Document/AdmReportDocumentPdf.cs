@@ -4,8 +4,8 @@ using System.IO;
 using System.Linq;
 using System.Runtime.InteropServices;
 using System.Text;
-using MigraDoc.DocumentObjectModel;
-using MigraDoc.Rendering;
+using MigraDocCore.DocumentObjectModel;
+using MigraDocCore.Rendering;
 using PdfSharp.Drawing;
 using PdfSharp.Pdf;
 using Daldalio.Adaxes.Interop;
@@ -39,7 +39,7 @@ namespace Daldalio.Adaxes.Reports.Document
 				throw new ArgumentNullException("context");
 			}
 
-			MigraDoc.DocumentObjectModel.Document document;
+			MigraDocCore.DocumentObjectModel.Document document;
 			using (XGraphics graphics = CreateXGraphics())
 			{
 				// PdfSharp's XGraphics is not thread safe, every time the document is created we will need
@@ -48,7 +48,7 @@ namespace Daldalio.Adaxes.Reports.Document
 				// The XGraphics instance only lives for this block, so every measurement in text
 				// preprocessing must happen inside CreateMigraDocDocument; rendering below no
 				// longer needs it.
-				document = (MigraDoc.DocumentObjectModel.Document)CreateMigraDocDocument(context, out chartLog);
+				document = (MigraDocCore.DocumentObjectModel.Document)CreateMigraDocDocument(context, out chartLog);
 			}
 
 			PdfDocumentRenderer renderer = new PdfDocumentRenderer();

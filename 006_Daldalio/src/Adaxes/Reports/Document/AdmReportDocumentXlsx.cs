@@ -9,10 +9,10 @@ using System.IO;
 using System.Runtime.InteropServices;
 using System.Text;
 using System.Xml;
-using MigraDoc.DocumentObjectModel;                        // typesetting
+using MigraDocCore.DocumentObjectModel;                        // typesetting
 using EPplus = OfficeOpenXml;                              // document file
-using MigraDoc.Rendering;                                  // sample rendering
-using MigraDoc.DocumentObjectModel.Tables;
+using MigraDocCore.Rendering;                                  // sample rendering
+using MigraDocCore.DocumentObjectModel.Tables;
 using Daldalio.Adaxes.Adsi;
 using Daldalio.Adaxes.Utils.ColumnValues;
 using Daldalio.Adaxes.Directory.Schema;
