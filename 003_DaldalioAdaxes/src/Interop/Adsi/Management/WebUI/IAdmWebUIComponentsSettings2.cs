@@ -11,5 +11,11 @@ namespace Daldalio.Adaxes.Interop.Adsi.Management.WebUI
     [InterfaceType(ComInterfaceType.InterfaceIsDual)]
     public interface IAdmWebUIComponentsSettings2 : IAdmWebUIComponentsSettings
     {
+        IAdmWebUIPasswordSelfServiceComponentSettings PasswordSelfServiceSettings { get; set; }
+
+        /// <summary>
+        /// Callers invoke it to find out whether the object supports this interface at all.
+        /// </summary>
+        void PingIAdmWebUIComponentsSettings2();
     }
 }

@@ -10,7 +10,7 @@ namespace Daldalio.Adaxes.Interop.Adsi.Management.WebUI.Operations
     [ComVisible(true)]
     [Guid("E71E5947-D8AC-53A6-8610-8B87A78CD437")]
     [InterfaceType(ComInterfaceType.InterfaceIsDual)]
-    public interface IAdmWebUIChangePasswordOperation
+    public interface IAdmWebUIChangePasswordOperation : IAdmWebUIOperation
     {
         IAdmWebUICustomMessage CustomMessage { get; set; }
     }

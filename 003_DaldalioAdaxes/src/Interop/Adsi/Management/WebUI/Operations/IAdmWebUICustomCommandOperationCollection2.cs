@@ -11,5 +11,14 @@ namespace Daldalio.Adaxes.Interop.Adsi.Management.WebUI.Operations
     [InterfaceType(ComInterfaceType.InterfaceIsDual)]
     public interface IAdmWebUICustomCommandOperationCollection2 : IAdmWebUICustomCommandOperationCollection
     {
+        /// <summary>
+        /// Whether custom command operations not configured one by one are enabled.
+        /// </summary>
+        bool DefaultEnabledState { get; set; }
+
+        /// <summary>
+        /// Callers invoke it to find out whether the object supports this interface at all.
+        /// </summary>
+        void PingIAdmWebUICustomCommandOperationCollection2();
     }
 }

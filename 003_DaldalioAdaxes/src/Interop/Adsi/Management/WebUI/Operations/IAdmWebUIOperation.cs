@@ -20,5 +20,7 @@ namespace Daldalio.Adaxes.Interop.Adsi.Management.WebUI.Operations
         int GroupIndex { get; set; }
 
         int OrderPriority { get; set; }
+
+        ADM_WEBUI_OPERATION_TYPE_ENUM OperationType { get; }
     }
 }

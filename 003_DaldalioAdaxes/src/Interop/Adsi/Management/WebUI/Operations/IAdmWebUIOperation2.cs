@@ -13,8 +13,6 @@ namespace Daldalio.Adaxes.Interop.Adsi.Management.WebUI.Operations
     {
         bool IsPersisted { get; set; }
 
-        ADM_WEBUI_OPERATION_TYPE_ENUM OperationType { get; }
-
         void PingIAdmWebUIOperation2();
     }
 }

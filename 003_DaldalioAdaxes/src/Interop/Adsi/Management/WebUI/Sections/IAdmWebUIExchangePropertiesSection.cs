@@ -10,7 +10,7 @@ namespace Daldalio.Adaxes.Interop.Adsi.Management.WebUI.Sections
     [ComVisible(true)]
     [Guid("0D7AA0E2-1FAC-5020-8D84-4FD5D045E96E")]
     [InterfaceType(ComInterfaceType.InterfaceIsDual)]
-    public interface IAdmWebUIExchangePropertiesSection
+    public interface IAdmWebUIExchangePropertiesSection : IAdmWebUIDirectoryObjectViewSection
     {
         bool IsEditable { get; set; }
 
