@@ -32,8 +32,6 @@ namespace Daldalio.Adaxes.Interop.Adsi.CloudServices.Office365
 
         void InitLicenses(IAdmO365SkuInfo[] skusArg);
 
-        System.DateTime LastDirSyncTimeUtc { get; }
-
         void InitAllLicenses(IAdmO365Container o365ContainerArg, bool enabledOnlyArg);
 
         void SaveToPropertyList(IAdmPropertyList propertyList, bool saveModificationsOnly);
