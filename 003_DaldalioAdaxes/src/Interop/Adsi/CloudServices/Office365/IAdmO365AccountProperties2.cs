@@ -13,7 +13,7 @@ namespace Daldalio.Adaxes.Interop.Adsi.CloudServices.Office365
     public interface IAdmO365AccountProperties2 : IAdmO365AccountProperties
     {
         /// <summary>
-        /// DateTime.MinValue when the account has never been synchronized.
+        /// DateTime.MinValue when the time is not known.
         /// </summary>
         DateTime LastDirSyncTimeUtc { get; }
     }
