@@ -4,7 +4,7 @@ using System.Runtime.InteropServices;
 namespace Daldalio.Adaxes.Interop.Adsi.CloudServices.Office365
 {
     /// <summary>
-    /// O365License.
+    /// Microsoft 365 license.
     /// </summary>
     [ComVisible(true)]
     [Guid("90213A6C-8563-530F-B397-583B95016444")]

@@ -5,7 +5,7 @@ using System.Runtime.InteropServices;
 namespace Daldalio.Adaxes.Interop.Adsi.CloudServices.Office365
 {
     /// <summary>
-    /// O365LicenseCondition.
+    /// Microsoft 365 license condition.
     /// </summary>
     [ComVisible(true)]
     [Guid("9EF62084-91D7-5450-B37D-8B2701B94704")]

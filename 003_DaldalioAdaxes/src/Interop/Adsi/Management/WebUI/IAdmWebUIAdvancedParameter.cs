@@ -4,7 +4,7 @@ using System.Runtime.InteropServices;
 namespace Daldalio.Adaxes.Interop.Adsi.Management.WebUI
 {
     /// <summary>
-    /// WebUIAdvancedParameter.
+    /// Web interface advanced parameter.
     /// </summary>
     [ComVisible(true)]
     [Guid("71319409-9771-57DF-B9E6-7499D5F1F5C9")]

@@ -4,7 +4,7 @@ using System.Runtime.InteropServices;
 namespace Daldalio.Adaxes.Interop.Adsi.Management.WebUI
 {
     /// <summary>
-    /// WebUIAdvancedParameters.
+    /// Web interface advanced parameters.
     /// </summary>
     [ComVisible(true)]
     [Guid("76B2AA58-FA9F-5F53-A828-6BA629F47EF3")]

@@ -5,7 +5,7 @@ using System.Runtime.InteropServices;
 namespace Daldalio.Adaxes.Interop.Adsi.Management.WebUI
 {
     /// <summary>
-    /// WebUIBrowsingAccountPasswordStatusSettings.
+    /// Web interface browsing account password status settings.
     /// </summary>
     [ComVisible(true)]
     [Guid("B346A9FC-B04E-5677-A03E-65B813FF1372")]

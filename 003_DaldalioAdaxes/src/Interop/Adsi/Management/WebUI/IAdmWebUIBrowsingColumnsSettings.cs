@@ -5,7 +5,7 @@ using System.Runtime.InteropServices;
 namespace Daldalio.Adaxes.Interop.Adsi.Management.WebUI
 {
     /// <summary>
-    /// WebUIBrowsingColumnsSettings.
+    /// Web interface browsing columns settings.
     /// </summary>
     [ComVisible(true)]
     [Guid("870C3484-F41C-585D-BBB6-03133F046BF0")]

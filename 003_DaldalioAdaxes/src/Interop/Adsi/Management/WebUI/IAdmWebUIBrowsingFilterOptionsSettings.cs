@@ -5,7 +5,7 @@ using System.Runtime.InteropServices;
 namespace Daldalio.Adaxes.Interop.Adsi.Management.WebUI
 {
     /// <summary>
-    /// WebUIBrowsingFilterOptionsSettings.
+    /// Web interface browsing filter options settings.
     /// </summary>
     [ComVisible(true)]
     [Guid("07C405E3-F911-5981-8F42-5A60FAA884D6")]

@@ -5,7 +5,7 @@ using System.Runtime.InteropServices;
 namespace Daldalio.Adaxes.Interop.Adsi.Management.WebUI
 {
     /// <summary>
-    /// WebUIHomePageCardsSettings.
+    /// Web interface home page cards settings.
     /// </summary>
     [ComVisible(true)]
     [Guid("4BDAE681-9652-5DAF-863A-291B5258B9A8")]

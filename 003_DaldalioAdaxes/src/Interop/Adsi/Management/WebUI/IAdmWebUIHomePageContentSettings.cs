@@ -5,7 +5,7 @@ using System.Runtime.InteropServices;
 namespace Daldalio.Adaxes.Interop.Adsi.Management.WebUI
 {
     /// <summary>
-    /// WebUIHomePageContentSettings.
+    /// Web interface home page content settings.
     /// </summary>
     [ComVisible(true)]
     [Guid("B8FEABB1-F9ED-56C7-9A88-78D61B6C7E77")]

@@ -4,7 +4,7 @@ using System.Runtime.InteropServices;
 namespace Daldalio.Adaxes.Interop.Adsi.Management.WebUI
 {
     /// <summary>
-    /// WebUILinkElementSettings.
+    /// Web interface link element settings.
     /// </summary>
     [ComVisible(true)]
     [Guid("DB84632E-560B-5CDE-8333-B2948C82C30D")]

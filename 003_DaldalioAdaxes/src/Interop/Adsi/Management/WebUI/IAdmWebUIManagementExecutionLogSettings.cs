@@ -4,7 +4,7 @@ using System.Runtime.InteropServices;
 namespace Daldalio.Adaxes.Interop.Adsi.Management.WebUI
 {
     /// <summary>
-    /// WebUIManagementExecutionLogSettings.
+    /// Web interface management execution log settings.
     /// </summary>
     [ComVisible(true)]
     [Guid("884F7726-7400-50E7-BE43-A7415A53DAB6")]

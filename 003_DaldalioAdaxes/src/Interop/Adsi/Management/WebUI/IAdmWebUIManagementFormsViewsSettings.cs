@@ -5,7 +5,7 @@ using System.Runtime.InteropServices;
 namespace Daldalio.Adaxes.Interop.Adsi.Management.WebUI
 {
     /// <summary>
-    /// WebUIManagementFormsViewsSettings.
+    /// Web interface management forms views settings.
     /// </summary>
     [ComVisible(true)]
     [Guid("69EB5919-9760-5EC8-8165-A2F0776352B7")]

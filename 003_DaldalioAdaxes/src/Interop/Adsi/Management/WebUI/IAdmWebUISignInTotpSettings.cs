@@ -4,7 +4,7 @@ using System.Runtime.InteropServices;
 namespace Daldalio.Adaxes.Interop.Adsi.Management.WebUI
 {
     /// <summary>
-    /// WebUISignInTotpSettings.
+    /// Web interface sign-in TOTP settings.
     /// </summary>
     [ComVisible(true)]
     [Guid("2C31A600-2BA4-5E27-A752-FFB92A999FA6")]

@@ -5,7 +5,7 @@ using System.Runtime.InteropServices;
 namespace Daldalio.Adaxes.Interop.Adsi.Management.WebUI
 {
     /// <summary>
-    /// WebUITranslationItem.
+    /// Web interface translation item.
     /// </summary>
     [ComVisible(true)]
     [Guid("83BAF4F7-DE18-5140-8EA8-1993157B9438")]

@@ -4,7 +4,7 @@ using System.Runtime.InteropServices;
 namespace Daldalio.Adaxes.Interop.Adsi.Management.WebUI.Base
 {
     /// <summary>
-    /// WebUIObjectTypeConfigurationsCollection.
+    /// Web interface object type configurations collection.
     /// </summary>
     [ComVisible(true)]
     [Guid("9FDCB3F4-6D42-5E11-9740-7DDF39EDA286")]

@@ -5,7 +5,7 @@ using System.Runtime.InteropServices;
 namespace Daldalio.Adaxes.Interop.Adsi.Management.WebUI.Conditions
 {
     /// <summary>
-    /// WebUISignInAttrOperatorValueCondition.
+    /// Web interface sign-in attr operator value condition.
     /// </summary>
     [ComVisible(true)]
     [Guid("90DC9FFB-368F-5D7A-94ED-45BBA0EC774F")]

@@ -4,7 +4,7 @@ using System.Runtime.InteropServices;
 namespace Daldalio.Adaxes.Interop.Adsi.Management.WebUI.Conditions
 {
     /// <summary>
-    /// WebUISignInCondition.
+    /// Web interface sign-in condition.
     /// </summary>
     [ComVisible(true)]
     [Guid("7663EBD0-2DF1-5AAE-A1E0-3FB23421651E")]

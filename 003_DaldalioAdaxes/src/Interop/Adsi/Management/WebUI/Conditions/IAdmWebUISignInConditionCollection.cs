@@ -5,7 +5,7 @@ using System.Runtime.InteropServices;
 namespace Daldalio.Adaxes.Interop.Adsi.Management.WebUI.Conditions
 {
     /// <summary>
-    /// WebUISignInConditionCollection.
+    /// Web interface sign-in condition collection.
     /// </summary>
     [ComVisible(true)]
     [Guid("EEF09E8D-A05C-5C3B-98E8-5A6B8D27D2B0")]

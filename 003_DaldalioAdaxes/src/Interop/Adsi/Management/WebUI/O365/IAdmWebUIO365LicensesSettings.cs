@@ -4,7 +4,7 @@ using System.Runtime.InteropServices;
 namespace Daldalio.Adaxes.Interop.Adsi.Management.WebUI.O365
 {
     /// <summary>
-    /// WebUIO365LicensesSettings.
+    /// Web interface o 365 licenses settings.
     /// </summary>
     [ComVisible(true)]
     [Guid("2CFF3A7C-BEBA-5DFC-8EF8-679EEDA3E4CB")]

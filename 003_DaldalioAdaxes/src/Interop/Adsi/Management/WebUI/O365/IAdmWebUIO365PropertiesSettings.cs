@@ -4,7 +4,7 @@ using System.Runtime.InteropServices;
 namespace Daldalio.Adaxes.Interop.Adsi.Management.WebUI.O365
 {
     /// <summary>
-    /// WebUIO365PropertiesSettings.
+    /// Web interface o 365 properties settings.
     /// </summary>
     [ComVisible(true)]
     [Guid("7CF5A8F5-76B6-553F-8B18-53C4C19940BB")]

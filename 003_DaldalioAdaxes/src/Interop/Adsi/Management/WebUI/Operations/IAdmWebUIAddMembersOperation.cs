@@ -5,7 +5,7 @@ using System.Runtime.InteropServices;
 namespace Daldalio.Adaxes.Interop.Adsi.Management.WebUI.Operations
 {
     /// <summary>
-    /// WebUIAddMembersOperation.
+    /// Web interface add members operation.
     /// </summary>
     [ComVisible(true)]
     [Guid("23D4E28A-DF1F-5500-8A9E-7426C5F06D01")]

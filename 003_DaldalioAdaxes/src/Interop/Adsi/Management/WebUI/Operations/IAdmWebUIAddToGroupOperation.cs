@@ -5,7 +5,7 @@ using System.Runtime.InteropServices;
 namespace Daldalio.Adaxes.Interop.Adsi.Management.WebUI.Operations
 {
     /// <summary>
-    /// WebUIAddToGroupOperation.
+    /// Web interface add to group operation.
     /// </summary>
     [ComVisible(true)]
     [Guid("AD12C20B-F027-5E44-923C-7691E8111DE5")]

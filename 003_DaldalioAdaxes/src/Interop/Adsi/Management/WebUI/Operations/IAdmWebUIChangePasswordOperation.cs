@@ -5,7 +5,7 @@ using System.Runtime.InteropServices;
 namespace Daldalio.Adaxes.Interop.Adsi.Management.WebUI.Operations
 {
     /// <summary>
-    /// WebUIChangePasswordOperation.
+    /// Web interface change password operation.
     /// </summary>
     [ComVisible(true)]
     [Guid("E71E5947-D8AC-53A6-8610-8B87A78CD437")]

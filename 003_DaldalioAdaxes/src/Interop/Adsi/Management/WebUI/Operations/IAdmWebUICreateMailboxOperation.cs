@@ -5,7 +5,7 @@ using System.Runtime.InteropServices;
 namespace Daldalio.Adaxes.Interop.Adsi.Management.WebUI.Operations
 {
     /// <summary>
-    /// WebUICreateMailboxOperation.
+    /// Web interface create mailbox operation.
     /// </summary>
     [ComVisible(true)]
     [Guid("CA9938D3-1235-51C7-A4A3-54F9A861717A")]

@@ -4,7 +4,7 @@ using System.Runtime.InteropServices;
 namespace Daldalio.Adaxes.Interop.Adsi.Management.WebUI.Operations
 {
     /// <summary>
-    /// WebUICreateOperation.
+    /// Web interface create operation.
     /// </summary>
     [ComVisible(true)]
     [Guid("215FD845-D27E-5C12-BA42-A92640084B80")]

@@ -5,7 +5,7 @@ using System.Runtime.InteropServices;
 namespace Daldalio.Adaxes.Interop.Adsi.Management.WebUI.Operations
 {
     /// <summary>
-    /// WebUICustomCommandOperationCollection.
+    /// Web interface custom command operation collection.
     /// </summary>
     [ComVisible(true)]
     [Guid("A30AD01F-D793-5476-BA77-0D1407D97722")]

@@ -5,7 +5,7 @@ using System.Runtime.InteropServices;
 namespace Daldalio.Adaxes.Interop.Adsi.Management.WebUI.Operations
 {
     /// <summary>
-    /// WebUIEditExchangePropertiesOperation.
+    /// Web interface edit Exchange properties operation.
     /// </summary>
     [ComVisible(true)]
     [Guid("42838162-AD7F-50E6-A916-762F9B228118")]

@@ -5,7 +5,7 @@ using System.Runtime.InteropServices;
 namespace Daldalio.Adaxes.Interop.Adsi.Management.WebUI.Operations
 {
     /// <summary>
-    /// WebUIExchangeTasksOperation.
+    /// Web interface Exchange tasks operation.
     /// </summary>
     [ComVisible(true)]
     [Guid("84F855C7-4727-54A7-B9B4-A00433FA8716")]

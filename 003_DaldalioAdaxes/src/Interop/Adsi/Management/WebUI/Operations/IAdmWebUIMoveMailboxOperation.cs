@@ -5,7 +5,7 @@ using System.Runtime.InteropServices;
 namespace Daldalio.Adaxes.Interop.Adsi.Management.WebUI.Operations
 {
     /// <summary>
-    /// WebUIMoveMailboxOperation.
+    /// Web interface move mailbox operation.
     /// </summary>
     [ComVisible(true)]
     [Guid("9F1C98F6-A606-5D5A-BC81-E9DC65BB5E3B")]

@@ -4,7 +4,7 @@ using System.Runtime.InteropServices;
 namespace Daldalio.Adaxes.Interop.Adsi.Management.WebUI.Operations
 {
     /// <summary>
-    /// Represents custom operation
+    /// Web interface operation.
     /// </summary>
     [ComVisible(true)]
     [Guid("44EF155E-B380-5661-B2E9-21CECC62253F")]

@@ -4,7 +4,7 @@ using System.Runtime.InteropServices;
 namespace Daldalio.Adaxes.Interop.Adsi.Management.WebUI.Operations
 {
     /// <summary>
-    /// Represents custom operation
+    /// Extends <see cref="IAdmWebUIOperation"/>; web interface operation.
     /// </summary>
     [ComVisible(true)]
     [Guid("6A03A546-2D34-58E2-88A2-52974510A557")]

@@ -4,7 +4,7 @@ using System.Runtime.InteropServices;
 namespace Daldalio.Adaxes.Interop.Adsi.Management.WebUI.Operations
 {
     /// <summary>
-    /// WebUIOperationVisibilityObjectTypeCustomization.
+    /// Web interface operation visibility object type customization.
     /// </summary>
     [ComVisible(true)]
     [Guid("25D8FF83-E18A-5089-9CFD-0300D14EB108")]

@@ -5,7 +5,7 @@ using System.Runtime.InteropServices;
 namespace Daldalio.Adaxes.Interop.Adsi.Management.WebUI.Operations
 {
     /// <summary>
-    /// WebUIResetPasswordOperation.
+    /// Web interface reset password operation.
     /// </summary>
     [ComVisible(true)]
     [Guid("366050D1-EB0A-5FAE-BB07-4417394DB5CA")]

@@ -4,7 +4,7 @@ using System.Runtime.InteropServices;
 namespace Daldalio.Adaxes.Interop.Adsi.Management.WebUI.Search
 {
     /// <summary>
-    /// WebUISearchObjectType.
+    /// Web interface search object type.
     /// </summary>
     [ComVisible(true)]
     [Guid("F2F8ADD3-303B-5248-A755-DF22C548A957")]

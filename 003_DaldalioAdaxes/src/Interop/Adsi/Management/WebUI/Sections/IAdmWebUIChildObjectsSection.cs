@@ -5,7 +5,7 @@ using System.Runtime.InteropServices;
 namespace Daldalio.Adaxes.Interop.Adsi.Management.WebUI.Sections
 {
     /// <summary>
-    /// WebUIChildObjectsSection.
+    /// Web interface child objects section.
     /// </summary>
     [ComVisible(true)]
     [Guid("F4BE6EF7-6C1A-5F4D-88BA-245EAD6F5C85")]

@@ -5,7 +5,7 @@ using System.Runtime.InteropServices;
 namespace Daldalio.Adaxes.Interop.Adsi.Management.WebUI.Sections
 {
     /// <summary>
-    /// WebUIDirectoryObjectViewSectionCollection.
+    /// Web interface directory object view section collection.
     /// </summary>
     [ComVisible(true)]
     [Guid("D4AC77F4-0157-5A7D-94FF-4F115D29C56F")]

@@ -4,7 +4,7 @@ using System.Runtime.InteropServices;
 namespace Daldalio.Adaxes.Interop.Adsi.Management.WebUI.Sections
 {
     /// <summary>
-    /// WebUIDirectoryPropertiesSectionItemParams.
+    /// Web interface directory properties section item params.
     /// </summary>
     [ComVisible(true)]
     [Guid("EB4AEA14-90EC-555C-89F2-2C13C9DDA662")]

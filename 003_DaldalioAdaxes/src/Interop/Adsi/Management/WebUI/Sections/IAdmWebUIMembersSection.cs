@@ -5,7 +5,7 @@ using System.Runtime.InteropServices;
 namespace Daldalio.Adaxes.Interop.Adsi.Management.WebUI.Sections
 {
     /// <summary>
-    /// WebUIMembersSection.
+    /// Web interface members section.
     /// </summary>
     [ComVisible(true)]
     [Guid("A314395E-B580-5701-9DEF-883B9BCA11E7")]

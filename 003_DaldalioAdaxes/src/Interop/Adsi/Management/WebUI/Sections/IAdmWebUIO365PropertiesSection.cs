@@ -5,7 +5,7 @@ using System.Runtime.InteropServices;
 namespace Daldalio.Adaxes.Interop.Adsi.Management.WebUI.Sections
 {
     /// <summary>
-    /// WebUIO365PropertiesSection.
+    /// Web interface o 365 properties section.
     /// </summary>
     [ComVisible(true)]
     [Guid("E53D1D43-D587-54CE-92C4-A7D07ECCB953")]

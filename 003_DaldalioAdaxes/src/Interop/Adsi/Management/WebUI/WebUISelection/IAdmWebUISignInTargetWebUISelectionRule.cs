@@ -6,7 +6,7 @@ using System.Runtime.InteropServices;
 namespace Daldalio.Adaxes.Interop.Adsi.Management.WebUI.WebUISelection
 {
     /// <summary>
-    /// WebUISignInTargetWebUISelectionRule.
+    /// Web interface sign-in target web UI selection rule.
     /// </summary>
     [ComVisible(true)]
     [Guid("620810FF-06CA-5DC8-ACEF-7DA12A8B473E")]

@@ -4,7 +4,7 @@ using System.Runtime.InteropServices;
 namespace Daldalio.Adaxes.Interop.Adsi.Management.WebUI.WebUISelection
 {
     /// <summary>
-    /// WebUISignInTargetWebUISelectionSettings.
+    /// Web interface sign-in target web UI selection settings.
     /// </summary>
     [ComVisible(true)]
     [Guid("A86F965D-B957-510E-8FC4-102E1A660445")]
