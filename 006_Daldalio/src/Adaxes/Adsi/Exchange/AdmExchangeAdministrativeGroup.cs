@@ -11,7 +11,7 @@ namespace Daldalio.Adaxes.Adsi.Exchange
     [DirectoryObjectType("msExchAdminGroup")]
     public class AdmExchangeAdministrativeGroup : AdmContainer, IAdmExchangeAdministrativeGroup
     {
-        private static readonly Utils.AdmObjectTypeInfo objectTypeInfo = new Utils.AdmObjectTypeInfo(
+        private static readonly AdmObjectTypeInfo objectTypeInfo = new AdmObjectTypeInfo(
             typeof(AdmExchangeAdministrativeGroupPipelined),
             typeof(IAdmExchangeAdministrativeGroup));
 
@@ -59,7 +59,7 @@ namespace Daldalio.Adaxes.Adsi.Exchange
         /// Contains information about the latest version
         /// of the type of the class.
         /// </summary>
-        public override Utils.AdmObjectTypeInfo ObjectTypeInfo
+        public override AdmObjectTypeInfo ObjectTypeInfo
         {
             // One shared type info for all instances, naming the pipelined class and the
             // interface.

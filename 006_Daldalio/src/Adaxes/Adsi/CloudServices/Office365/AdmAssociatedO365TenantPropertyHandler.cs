@@ -2,6 +2,7 @@ using System;
 
 using Daldalio.Adaxes.Adsi;
 using Daldalio.Adaxes.Interop.Adsi.Cache;
+using Daldalio.Adaxes.Adsi.PropertyHandlers;
 
 namespace Daldalio.Adaxes.Adsi.CloudServices.Office365
 {

@@ -253,8 +253,8 @@ namespace Daldalio.Adaxes.Adsi.CloudServices.Office365
 
 			IList<O365Tenant> allTenants = O365TenantManager.Instance.GetRegisteredTenants();
 
-			List<ActivityScope> higherPriorityTenantsScopes = new List<ActivityScope>();
-			ActivityScope searchScope = tenant.AssociatedObjectsScope;
+			List<ActivityScope.ActivityScope> higherPriorityTenantsScopes = new List<ActivityScope.ActivityScope>();
+			ActivityScope.ActivityScope searchScope = tenant.AssociatedObjectsScope;
 			// The loop relies on GetRegisteredTenants listing higher-precedence tenants before
 			// this one. Every tenant before the match, compared by name, is collected as an
 			// exclusion. If no name matches, every tenant's scope is collected.

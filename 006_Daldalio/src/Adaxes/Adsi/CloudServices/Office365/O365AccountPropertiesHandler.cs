@@ -13,6 +13,8 @@ using Daldalio.Adaxes.Adsi.Exchange;
 using Daldalio.Adaxes.Adsi.Exchange.Configuration;
 using Daldalio.Adaxes.Interop.Adsi.Exchange;
 using Daldalio.Adaxes.Utils.ValueReferences;
+using Daldalio.Adaxes.Adsi.PropertyHandlers;
+using Daldalio.Adaxes.Adsi.Utils;
 
 namespace Daldalio.Adaxes.Adsi.CloudServices.Office365
 {

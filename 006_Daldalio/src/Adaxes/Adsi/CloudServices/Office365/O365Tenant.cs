@@ -30,7 +30,7 @@ namespace Daldalio.Adaxes.Adsi.CloudServices.Office365
         /// A null scope becomes an empty scope, so AssociatedObjectsScope is never null; skus and
         /// domains must not be null because they are copied into new lists.
         /// </summary>
-        public O365Tenant(Guid id, string name, ActivityScope associatedObjectsScope, IAdmO365TenantCompanyInfo companyInfo, int priority, bool synchronizePasswords, bool displayTemporaryPasswords, bool emailTemporaryPasswords, string temporaryPasswordsRecipients, IEnumerable<O365Sku> skus, IEnumerable<O365Domain> domains, bool? enableRemoteMailboxes, string remoteMailboxesRemoteRoutingAddress, bool? disableRemoteMailboxes, string sourceAnchor)
+        public O365Tenant(Guid id, string name, ActivityScope.ActivityScope associatedObjectsScope, IAdmO365TenantCompanyInfo companyInfo, int priority, bool synchronizePasswords, bool displayTemporaryPasswords, bool emailTemporaryPasswords, string temporaryPasswordsRecipients, IEnumerable<O365Sku> skus, IEnumerable<O365Domain> domains, bool? enableRemoteMailboxes, string remoteMailboxesRemoteRoutingAddress, bool? disableRemoteMailboxes, string sourceAnchor)
         {
             this.id = id;
             if (associatedObjectsScope != null)
@@ -39,7 +39,7 @@ namespace Daldalio.Adaxes.Adsi.CloudServices.Office365
             }
             else
             {
-                this.associatedObjectsScope = new ActivityScope(new ScopeItem[] { });
+                this.associatedObjectsScope = new ActivityScope.ActivityScope(new ScopeItem[] { });
             }
 
             // The company info is wrapped in a new object so this instance does not share the
@@ -92,7 +92,7 @@ namespace Daldalio.Adaxes.Adsi.CloudServices.Office365
             {
                 activityScopeItems = new string[]{};
             }
-            this.associatedObjectsScope = new ActivityScope(activityScopeItems);
+            this.associatedObjectsScope = new ActivityScope.ActivityScope(activityScopeItems);
 
             var skusArray = AdmO365TenantHelper.GetSkus(admObject);
             List<O365Sku> skus = new List<O365Sku>(skusArray.Length);
@@ -159,7 +159,7 @@ namespace Daldalio.Adaxes.Adsi.CloudServices.Office365
         }
 
 
-        public ActivityScope AssociatedObjectsScope
+        public ActivityScope.ActivityScope AssociatedObjectsScope
         {
             get { return this.associatedObjectsScope; }
         }
@@ -550,7 +550,7 @@ namespace Daldalio.Adaxes.Adsi.CloudServices.Office365
 
 
         private readonly Guid id;
-        private readonly ActivityScope associatedObjectsScope;
+        private readonly ActivityScope.ActivityScope associatedObjectsScope;
         private readonly AdmO365TenantCompanyInfo companyInfo;
         private readonly string name;
         private readonly int priority;
