@@ -13,7 +13,6 @@ namespace Daldalio.Adaxes.Directory
     using Daldalio.Adaxes.Backend;
     using Daldalio.Adaxes.Directory.Configuration;
     using Daldalio.Adaxes.Directory.ServerInfo;
-    using Daldalio.Adaxes.Directory.SessionOptions;
     using Daldalio.Adaxes.Interop.Adsi;
     using Daldalio.Adaxes.Resources;
 

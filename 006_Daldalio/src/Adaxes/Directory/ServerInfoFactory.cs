@@ -2,7 +2,6 @@ using Daldalio.Adaxes.Adsi;
 using Daldalio.Adaxes.Directory.Configuration;
 using Daldalio.Adaxes.Directory.Connectors;
 using Daldalio.Adaxes.Directory.Connectors.OnPremise;
-using Daldalio.Adaxes.Directory.Search;
 using Daldalio.Adaxes.Backend;
 using Daldalio.Adaxes.Interop.Adsi;
 using Daldalio.Adaxes.Ldap;

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Runtime.InteropServices;
 using Daldalio.Adaxes.Adsi;
-using Daldalio.Adaxes.Adsi.Backend;
 using Daldalio.Adaxes.Adsi.Metadata;
 using Daldalio.Adaxes.Adsi.PropertyHandlers;
 using Daldalio.Adaxes.Adsi.Search;
@@ -13,9 +12,6 @@ using Daldalio.Adaxes.Interop;
 using Daldalio.Adaxes.Interop.Adsi;
 using Daldalio.Adaxes.Interop.Adsi.Cache;
 using Daldalio.Adaxes.Interop.Adsi.PasswordSelfService;
-using Daldalio.Adaxes.Interop.Adsi.Scripting;
-using Daldalio.Adaxes.Interop.Backend;
-using Daldalio.Adaxes.Search.Backend;
 using Daldalio.Adaxes.Utils;
 
 namespace Daldalio.Adaxes.PasswordSelfService

@@ -6,7 +6,6 @@ using System.Runtime.InteropServices;
 using System.Xml;
 using System.Xml.Serialization;
 using Daldalio.Adaxes.Adsi;
-using Daldalio.Adaxes.Adsi.Backend;
 using Daldalio.Adaxes.Adsi.Metadata;
 using Daldalio.Adaxes.Adsi.PasswordSelfService;
 using Daldalio.Adaxes.Adsi.PropertyHandlers;
@@ -17,9 +16,6 @@ using Daldalio.Adaxes.Interop;
 using Daldalio.Adaxes.Interop.Adsi;
 using Daldalio.Adaxes.Interop.Adsi.Cache;
 using Daldalio.Adaxes.Interop.Adsi.PasswordSelfService;
-using Daldalio.Adaxes.Interop.Adsi.Scripting;
-using Daldalio.Adaxes.Interop.Backend;
-using Daldalio.Adaxes.Search.Backend;
 using Daldalio.Adaxes.Utils;
 
 namespace Daldalio.Adaxes.PasswordSelfService

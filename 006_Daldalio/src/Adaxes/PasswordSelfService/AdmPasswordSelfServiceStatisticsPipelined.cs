@@ -3,7 +3,6 @@ using System.Runtime.InteropServices;
 using System;
 
 using Daldalio.Adaxes.Adsi;
-using Daldalio.Adaxes.Adsi.Helpers;
 using Daldalio.Adaxes.Adsi.PasswordSelfService;
 using Daldalio.Adaxes.Adsi.Search;
 using Daldalio.Adaxes.Interop;

@@ -1,6 +1,5 @@
 using System.Collections.ObjectModel;
 
-using Daldalio.Adaxes.Serialization;
 using Daldalio.Adaxes.Adsi.PasswordSelfService;
 using Daldalio.Adaxes.Utils;
 

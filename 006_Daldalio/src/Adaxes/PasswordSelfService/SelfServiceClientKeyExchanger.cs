@@ -9,7 +9,6 @@ using Daldalio.Adaxes.Adsi;
 using Daldalio.Adaxes.Adsi.Utils;
 using Daldalio.Adaxes.Adsi.Search;
 using Daldalio.Adaxes.Adsi.PasswordSelfService;
-using Daldalio.Adaxes.Adsi.Helpers;
 using Daldalio.Adaxes.Directory.Configuration;
 using Daldalio.Adaxes.Directory.Criteria;
 using Daldalio.Adaxes.Management;

@@ -4,8 +4,6 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using Daldalio.Adaxes.Adsi;
 using Daldalio.Adaxes.Utils;
-using Daldalio.Adaxes.Utils.Assert;
-using Daldalio.Adaxes.Utils.Diagnostics;
 using Daldalio.Adaxes.Directory.Configuration.Relations;
 using Daldalio.Adaxes.Directory.ServerInfo;
 using Daldalio.Adaxes.Interop.Adsi;

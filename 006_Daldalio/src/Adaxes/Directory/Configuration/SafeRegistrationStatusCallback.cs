@@ -3,38 +3,13 @@ using System;
 using Daldalio.Adaxes.Interop;
 using Daldalio.Adaxes.Interop.Adsi;
 using Daldalio.Adaxes.Interop.Adsi.PersistentObjects;
-using Daldalio.Adaxes.Interop.Adsi.GroupManagement;
-using Daldalio.Adaxes.Interop.Adsi.Computers;
-using Daldalio.Adaxes.Interop.Adsi.Contacts;
-using Daldalio.Adaxes.Interop.Adsi.Conversion;
-using Daldalio.Adaxes.Interop.Adsi.DynamicObject;
-using Daldalio.Adaxes.Interop.Adsi.OrganizationalUnits;
-using Daldalio.Adaxes.Interop.Adsi.Users;
-using Daldalio.Adaxes.Interop.Adsi.Printers;
-using Daldalio.Adaxes.Interop.Adsi.SharedFolders;
-using Daldalio.Adaxes.Interop.Adsi.InetOrgPersons;
 using Daldalio.Adaxes.Interop.Adsi.Parameters;
-using Daldalio.Adaxes.Interop.Adsi.Mailboxes;
-using Daldalio.Adaxes.Interop.Adsi.EnhancedAttributeProvider;
-using Daldalio.Adaxes.Interop.Adsi.CollectionManagement;
-using Daldalio.Adaxes.Interop.Adsi.Delegation;
-using Daldalio.Adaxes.Interop.Adsi.BackEnd;
-using Daldalio.Adaxes.Interop.Adsi.Services;
-using Daldalio.Adaxes.Interop.Adsi.Aces;
-using Daldalio.Adaxes.Interop.Adsi.Policies;
-using Daldalio.Adaxes.Interop.Adsi.InheritedGPO;
-using Daldalio.Adaxes.Interop.Adsi.ListEnumerators;
-using Daldalio.Adaxes.Interop.Adsi.SearchModel;
-using Daldalio.Adaxes.Interop.Adsi.BatchOperations;
-using Daldalio.Adaxes.Interop.Adsi.ActiveDirectory;
-using Daldalio.Adaxes.Interop.Adsi.EmailTemplates;
 
 using Daldalio.Adaxes.Utils;
 using Daldalio.Adaxes.Ldap;
 using System.DirectoryServices.Protocols;
 using Daldalio.Adaxes.Resources;
 using Daldalio.Adaxes.Management;
-using Daldalio.Adaxes.Management.NetworkAPI;
 
 namespace Daldalio.Adaxes.Directory.Configuration
 {

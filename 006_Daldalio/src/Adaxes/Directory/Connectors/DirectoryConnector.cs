@@ -5,7 +5,6 @@ using System.Runtime.InteropServices;
 using Daldalio.Adaxes.Adsi;
 using Daldalio.Adaxes.Adsi.Search;
 using Daldalio.Adaxes.Adsi.Utils;
-using Daldalio.Adaxes.Adsi.Attributes.Utils;
 using Daldalio.Adaxes.Adsi.Exceptions;
 using Daldalio.Adaxes.Ldap;
 using Daldalio.Adaxes.Utils;

@@ -1,7 +1,6 @@
 using Daldalio.Adaxes.Adsi.Search;
 using Daldalio.Adaxes.Directory.Configuration;
 using Daldalio.Adaxes.Directory.Criteria;
-using Daldalio.Adaxes.Search;
 using System;
 using System.Collections.Generic;
 

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Threading.Tasks;
 using Daldalio.Adaxes.Adsi;
 using Daldalio.Adaxes.Backend;
-using Daldalio.Adaxes.ClusterService.Backend;
 using Daldalio.Adaxes.Interop.Adsi;
 using Daldalio.Adaxes.Resources;
 using Daldalio.Adaxes.Utils;

@@ -1,5 +1,4 @@
 using System;
-using Daldalio.Serialization.Xml.Serialization;
 
 namespace Daldalio.Adaxes.Directory.Serialization
 {

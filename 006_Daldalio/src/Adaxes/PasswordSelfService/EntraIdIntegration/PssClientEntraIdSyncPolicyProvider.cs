@@ -12,7 +12,6 @@ using Daldalio.Adaxes.Adsi.Exceptions;
 using Daldalio.Adaxes.Directory.Configuration;
 using Daldalio.Adaxes.Directory.Connectors.Azure;
 using Daldalio.Adaxes.Interop.Adsi;
-using Daldalio.Adaxes.Interop.Adsi.ClientSdk;
 using Daldalio.Adaxes.Interop.Adsi.Management;
 using Daldalio.Adaxes.Interop.Adsi.PasswordSelfService;
 using Daldalio.Adaxes.Management;

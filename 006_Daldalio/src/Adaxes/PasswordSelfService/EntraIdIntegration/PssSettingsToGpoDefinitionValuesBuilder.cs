@@ -1,5 +1,4 @@
 using Daldalio.Adaxes.Interop.Adsi;
-using Daldalio.Adaxes.Interop.Adsi.LDAP;
 using Daldalio.Adaxes.Interop.Adsi.Management;
 using System.Collections;
 using System.Globalization;

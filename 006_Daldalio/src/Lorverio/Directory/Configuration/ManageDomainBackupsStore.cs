@@ -8,7 +8,6 @@ using Daldalio.Adaxes.Adsi;
 using Daldalio.Adaxes.Adsi.Search;
 using Daldalio.Adaxes.Adsi.Utils;
 using Daldalio.Adaxes.Backend;
-using Daldalio.Adaxes.ClientInfo;
 using Daldalio.Adaxes.Directory.Connectors.Azure;
 using Daldalio.Adaxes.Directory.Criteria;
 using Daldalio.Adaxes.Utils;

@@ -1,8 +1,6 @@
 using Daldalio.Adaxes.Adsi;
 using Daldalio.Adaxes.Adsi.Utils;
-using Daldalio.Adaxes.ClientInfo;
 using Daldalio.Adaxes.Directory.Configuration;
-using Daldalio.Adaxes.Directory.HealthChecks;
 using Daldalio.Adaxes.Interop.Adsi.PersistentObjects;
 using Daldalio.Adaxes.Models.ServiceConfiguration.ManagedDomains;
 using Daldalio.Adaxes.Resources;

@@ -1,11 +1,7 @@
 using System;
 using System.Collections.Generic;
-using Daldalio.Adaxes.Adsi.Domains;
 using Daldalio.Adaxes.Directory;
-using Daldalio.Adaxes.Directory.Cache;
 using Daldalio.Adaxes.Directory.Connectors;
-using Daldalio.Adaxes.Directory.Remoting;
-using Daldalio.Adaxes.Directory.Runtime;
 using Daldalio.Adaxes.Utils;
 
 namespace Daldalio.Adaxes.Directory.Configuration

@@ -10,7 +10,6 @@ using Daldalio.Adaxes.Interop.Adsi.DataTypes;
 using Daldalio.Adaxes.Interop.Adsi.Management;
 using Daldalio.Adaxes.Interop.Adsi.PasswordSelfService;
 using Daldalio.Adaxes.Management;
-using Daldalio.Adaxes.ServiceTaskManager.Interfaces;
 using Daldalio.Adaxes.Utils;
 
 namespace Daldalio.Adaxes.PasswordSelfService.EntraIdIntegration

@@ -9,7 +9,6 @@ using Microsoft.Graph.Beta.Models.ODataErrors;
 using Microsoft.Identity.Client;
 using Daldalio.Adaxes.Adsi;
 using Daldalio.Adaxes.Adsi.Exceptions;
-using Daldalio.Adaxes.Adsi.PersistentObjects;
 using Daldalio.Adaxes.Adsi.Utils;
 using Daldalio.Adaxes.Directory.Configuration;
 using Daldalio.Adaxes.Directory.Connectors.Azure.Extensions;

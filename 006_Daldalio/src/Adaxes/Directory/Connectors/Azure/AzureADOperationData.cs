@@ -1,14 +1,11 @@
 using System.Runtime.InteropServices;
 using Microsoft.Graph.Beta;
 using Daldalio.Adaxes.Adsi;
-using Daldalio.Adaxes.Adsi.EndPoint;
 using Daldalio.Adaxes.Adsi.Exceptions;
 using Daldalio.Adaxes.Adsi.Search;
 using Daldalio.Adaxes.Adsi.Utils;
 using AdmClientContext = Daldalio.Adaxes.ClientContext;
 using Daldalio.Adaxes.Directory.Configuration;
-using Daldalio.Adaxes.Directory.Settings;
-using Daldalio.Adaxes.Extensions;
 using Daldalio.Adaxes.Interop;
 using Daldalio.Adaxes.Interop.Adsi;
 using Daldalio.Adaxes.Utils;

@@ -2,7 +2,6 @@ using Daldalio.Adaxes.Adsi;
 using Daldalio.Adaxes.Adsi.ChangePassword;
 using Daldalio.Adaxes.Directory.Configuration;
 using Daldalio.Adaxes.Directory.Connectors.Azure.Executors;
-using Daldalio.Adaxes.Extensions;
 using Daldalio.Adaxes.Interop.Adsi;
 using Daldalio.Adaxes.Resources;
 

@@ -1,10 +1,8 @@
 using Daldalio.Adaxes.Adsi;
-using Daldalio.Adaxes.Adsi.EndPoint;
 using Daldalio.Adaxes.Adsi.Search;
 using AdmClientContext = Daldalio.Adaxes.ClientContext;
 using Daldalio.Adaxes.Directory.Configuration;
 using Daldalio.Adaxes.Directory.Connectors.Azure.Store;
-using Daldalio.Adaxes.Directory.Settings;
 using Daldalio.Adaxes.Interop.Adsi.PersistentObjects;
 
 namespace Daldalio.Adaxes.Directory.Connectors.Azure;

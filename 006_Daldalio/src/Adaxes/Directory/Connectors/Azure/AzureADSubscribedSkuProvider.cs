@@ -1,7 +1,6 @@
 using Microsoft.Graph;
 using Microsoft.Graph.Beta.Models;
 using Microsoft.Graph.Beta.SubscribedSkus;
-using Daldalio.Adaxes.Extensions;
 
 namespace Daldalio.Adaxes.Directory.Connectors.Azure;
 

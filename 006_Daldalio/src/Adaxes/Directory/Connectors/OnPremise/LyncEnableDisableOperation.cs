@@ -1,5 +1,4 @@
 using Daldalio.Adaxes.Adsi;
-using Daldalio.Adaxes.Plugins;
 using Daldalio.Adaxes.Adsi.Utils;
 using Daldalio.Adaxes.Interop.Adsi;
 using System;

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.DirectoryServices.Protocols;
 using System.Text;
 using Daldalio.Adaxes.Adsi;
-using Daldalio.Adaxes.Adsi.Partitions;
 using Daldalio.Adaxes.Adsi.Search;
 using Daldalio.Adaxes.Backend;
 using Daldalio.Adaxes.Directory.Ldap;

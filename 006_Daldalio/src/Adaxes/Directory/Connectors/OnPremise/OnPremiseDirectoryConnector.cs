@@ -9,7 +9,6 @@ using Daldalio.Adaxes.Directory.Schema;
 using Daldalio.Adaxes.Directory.ServerInfo;
 using Daldalio.Adaxes.Interop;
 using Daldalio.Adaxes.Interop.Adsi;
-using Daldalio.Adaxes.Interop.Adsi.Backend.ObjectGuid;
 using Daldalio.Adaxes.Interop.Adsi.Cache;
 using Daldalio.Adaxes.Interop.Adsi.Search;
 using Daldalio.Adaxes.Interop.Adsi.PersistentObjects;

@@ -4,7 +4,6 @@ using System.DirectoryServices.Protocols;
 using System.Globalization;
 using System.Net;
 using Daldalio.Adaxes.Adsi;
-using Daldalio.Adaxes.Adsi.DirectoryEntries.Internal.Impl;
 using Daldalio.Adaxes.Adsi.Exceptions;
 using Daldalio.Adaxes.Adsi.Utils;
 using Daldalio.Adaxes.Directory.Schema;

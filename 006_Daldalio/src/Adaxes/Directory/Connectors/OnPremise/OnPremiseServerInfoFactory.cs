@@ -18,7 +18,6 @@ using Daldalio.Adaxes.Interop;
 using Daldalio.Adaxes.Interop.Adsi.PersistentObjects;
 using Daldalio.Adaxes.Ldap;
 using Daldalio.Adaxes.Resources;
-using Daldalio.Adaxes.Schema;
 using Daldalio.Adaxes.Utils;
 using Daldalio.Adaxes.Utils.SystemLog;
 using Strings = Daldalio.Adaxes.Resources.Strings;

@@ -11,14 +11,11 @@ using Daldalio.Adaxes.Adsi.Microsoft365;
 using Daldalio.Adaxes.Adsi.Search;
 using Daldalio.Adaxes.Adsi.Utils;
 using Daldalio.Adaxes.Directory.Connectors.Azure.Store;
-using Daldalio.Adaxes.Directory.Connectors.OnPremise.Execution;
 using Daldalio.Adaxes.Directory.Connectors.OnPremise.HomeDirectory;
 using Daldalio.Adaxes.Interop.Adsi;
 using Daldalio.Adaxes.Interop.Adsi.Cache;
-using Daldalio.Adaxes.Interop.Adsi.Constants;
 using Daldalio.Adaxes.Interop.Adsi.PersistentObjects;
 using Daldalio.Adaxes.Ldap;
-using Daldalio.Adaxes.Security;
 using Daldalio.Adaxes.Utils;
 
 namespace Daldalio.Adaxes.Directory.Connectors.OnPremise

@@ -1,5 +1,4 @@
 using Daldalio.Adaxes.Adsi;
-using Daldalio.Adaxes.Directory.Connectors.Native;
 
 namespace Daldalio.Adaxes.Directory.Connectors.OnPremise
 {

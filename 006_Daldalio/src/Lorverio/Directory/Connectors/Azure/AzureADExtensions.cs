@@ -18,7 +18,6 @@ namespace Daldalio.Adaxes.Directory.Connectors.Azure
     using Microsoft.Kiota.Abstractions;
     using Microsoft.Kiota.Abstractions.Serialization;
     using Daldalio.Adaxes.Directory.Connectors.Azure.Extensions;
-    using Daldalio.Adaxes.Directory.Connectors.Azure.Query;
     using Daldalio.Adaxes.Directory.Connectors.Azure.Store;
     using Daldalio.Adaxes.Utils;
     using Task = System.Threading.Tasks.Task;

@@ -16,7 +16,6 @@ using Daldalio.Adaxes.Directory.Criteria;
 using Daldalio.Adaxes.Directory.ExtendingObjects;
 using Daldalio.Adaxes.Interop.Adsi;
 using Daldalio.Adaxes.Interop.Adsi.Cache;
-using Daldalio.Adaxes.Interop.Adsi.Directory;
 using Daldalio.Adaxes.Interop.Adsi.Exchange;
 using Daldalio.Adaxes.Interop.Adsi.PersistentObjects;
 

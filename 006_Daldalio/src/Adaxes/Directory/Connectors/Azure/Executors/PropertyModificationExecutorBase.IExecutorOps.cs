@@ -26,7 +26,6 @@ using Daldalio.Adaxes.Adsi.Utils;
 using Daldalio.Adaxes.Directory.Connectors.Azure.Store;
 using Daldalio.Adaxes.Directory.Connectors.OnPremise;
 using Daldalio.Adaxes.Directory.Schema;
-using Daldalio.Adaxes.Handshake;
 using Daldalio.Adaxes.Interop;
 using Daldalio.Adaxes.Interop.Adsi;
 using Daldalio.Adaxes.Interop.Adsi.Cache;

@@ -18,7 +18,6 @@ using Daldalio.Adaxes.Directory.Configuration;
 using Daldalio.Adaxes.Directory.Connectors.Azure.Store;
 using Daldalio.Adaxes.Directory.Connectors.OnPremise;
 using Daldalio.Adaxes.Directory.Schema;
-using Daldalio.Adaxes.Handshake;
 using Daldalio.Adaxes.Interop.Adsi;
 using Daldalio.Adaxes.Interop.Adsi.Cache;
 using Daldalio.Adaxes.Interop.Adsi.DataTypes;

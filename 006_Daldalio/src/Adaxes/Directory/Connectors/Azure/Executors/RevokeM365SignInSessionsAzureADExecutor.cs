@@ -5,7 +5,6 @@ using Microsoft.Graph.Beta.Users.Item.RevokeSignInSessions;
 using Microsoft.Kiota.Abstractions;
 
 using Daldalio.Adaxes.Adsi;
-using Daldalio.Adaxes.Directory.Connectors.Azure.Objects;
 using Daldalio.Adaxes.Directory.Connectors.Azure.Syncing;
 using Daldalio.Adaxes.Utils;
 

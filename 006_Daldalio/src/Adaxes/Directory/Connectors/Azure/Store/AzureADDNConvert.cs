@@ -11,7 +11,6 @@ using Daldalio.Adaxes.Directory.Criteria;
 using Daldalio.Adaxes.Interop.Adsi;
 using Daldalio.Adaxes.Ldap;
 using Daldalio.Adaxes.Utils;
-using Daldalio.Common;
 
 namespace Daldalio.Adaxes.Directory.Connectors.Azure.Store
 {

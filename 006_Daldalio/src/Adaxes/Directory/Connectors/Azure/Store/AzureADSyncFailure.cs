@@ -1,6 +1,5 @@
 using System;
 using Daldalio.Adaxes.Directory.Connectors.Azure;
-using Daldalio.Adaxes.Directory.Identification;
 using Daldalio.Adaxes.Resources;
 using Daldalio.Adaxes.Utils;
 using Task = System.Threading.Tasks.Task;

@@ -1,6 +1,4 @@
 using Daldalio.Adaxes.Adsi;
-using Daldalio.Adaxes.Directory.Connectors.Base.Watchers;
-using Daldalio.Adaxes.Directory.Connectors.Base.Watchers.Deletion;
 using Daldalio.Adaxes.Interop.Adsi;
 using Daldalio.Adaxes.Resources;
 using Daldalio.Adaxes.Utils;

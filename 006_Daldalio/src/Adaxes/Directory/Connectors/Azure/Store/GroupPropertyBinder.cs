@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using Microsoft.Graph.Beta.Models;
 using Daldalio.Adaxes.Adsi;
-using Daldalio.Adaxes.Adsi.Extensibility.DtoConverters;
 using Daldalio.Adaxes.Adsi.Utils;
 using Daldalio.Adaxes.Directory.Connectors.Azure;
 using Daldalio.Adaxes.Interop;

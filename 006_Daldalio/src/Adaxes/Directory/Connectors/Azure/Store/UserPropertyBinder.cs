@@ -1,14 +1,11 @@
 using Microsoft.Graph.Beta.Models;
 using Daldalio.Adaxes.Adsi;
 using Daldalio.Adaxes.Adsi.Utils;
-using Daldalio.Adaxes.Checks.Cache;
-using Daldalio.Adaxes.Directory.ObjectModel;
 using Daldalio.Adaxes.Directory.Schema;
 using Daldalio.Adaxes.Interop;
 using Daldalio.Adaxes.Interop.Adsi.Cache;
 using Daldalio.Adaxes.Interop.Adsi.DataTypes;
 using Daldalio.Adaxes.Interop.Adsi.PersistentObjects;
-using Daldalio.Adaxes.Security.Authentication.Ldap;
 using Daldalio.Adaxes.Utils;
 using System;
 using System.Linq;

@@ -10,7 +10,6 @@ using System.Threading;
 using System.Threading.Tasks;
 using Daldalio.Adaxes.Directory.Configuration;
 using Daldalio.Adaxes.Directory.Connectors.Azure.Store;
-using Daldalio.Adaxes.Directory.Store;
 using Daldalio.Adaxes.Resources;
 using Daldalio.Adaxes.Utils;
 using Task = System.Threading.Tasks.Task;

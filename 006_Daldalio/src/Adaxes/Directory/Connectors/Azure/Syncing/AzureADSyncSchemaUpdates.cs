@@ -9,7 +9,6 @@ using Daldalio.Adaxes.Backend;
 using Daldalio.Adaxes.Directory.Connectors.Azure.Store;
 using Daldalio.Adaxes.Directory.Criteria;
 using Daldalio.Adaxes.Interop.Adsi;
-using Daldalio.Adaxes.Misc;
 
 namespace Daldalio.Adaxes.Directory.Connectors.Azure.Syncing
 {

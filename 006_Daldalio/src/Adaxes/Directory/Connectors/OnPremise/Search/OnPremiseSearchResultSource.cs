@@ -7,7 +7,6 @@ using System.Security.Principal;
 using System.Diagnostics.CodeAnalysis;
 
 using Daldalio.Adaxes.Adsi;
-using Daldalio.Adaxes.Adsi.Collections;
 using Daldalio.Adaxes.Adsi.Search;
 using Daldalio.Adaxes.Directory.Ldap;
 using Daldalio.Adaxes.Interop.Adsi.Cache;

@@ -8,7 +8,6 @@ using System.Text;
 using Daldalio.Adaxes.Directory.Configuration;
 using Daldalio.Adaxes.Directory.Criteria;
 using Daldalio.Adaxes.Directory.Schema;
-using Daldalio.Adaxes.Directory.Schema.Constants;
 using Daldalio.Adaxes.Interop.Adsi.PersistentObjects;
 using Daldalio.Adaxes.Ldap;
 

@@ -7,8 +7,6 @@ using System.Text;
 using System.Threading;
 using System.Threading.Tasks;
 using Daldalio.Adaxes.Directory.Configuration;
-using Daldalio.Adaxes.Directory.Connectors.Azure.Customization;
-using Daldalio.Adaxes.Directory.Connectors.Azure.Provisioning;
 using Daldalio.Adaxes.Directory.Connectors.OnPremise;
 using Daldalio.Adaxes.Directory.Criteria;
 using Daldalio.Adaxes.Directory.Ldap;

@@ -1,5 +1,4 @@
 using Daldalio.Adaxes.Adsi;
-using Daldalio.Adaxes.Adsi.PersistentObjects;
 using Daldalio.Adaxes.Adsi.Search;
 using Daldalio.Adaxes.Adsi.Utils;
 using Daldalio.Adaxes.Directory.Configuration;
