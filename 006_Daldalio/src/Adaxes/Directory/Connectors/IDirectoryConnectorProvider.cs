@@ -13,5 +13,5 @@ internal interface IDirectoryConnectorProvider
 	/// By default returns connectors for both on-premises and cloud directories, since the flags
 	/// are combined.
 	/// </summary>
-	IList<IDirectoryConnector> GetConnectors(DirectoryTypes directoryTypes = DirectoryTypes.ActiveDirectory | DirectoryTypes.AzureAD);
+	IList<IDirectoryConnector> GetConnectors(DirectoryTypes directoryTypes = DirectoryTypes.OnPremise | DirectoryTypes.AzureAD);
 }

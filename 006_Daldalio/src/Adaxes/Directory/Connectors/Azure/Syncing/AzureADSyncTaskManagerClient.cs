@@ -180,7 +180,7 @@ namespace Daldalio.Adaxes.Directory.Connectors.Azure.Syncing
     /// Per-tenant scheduling. Until the store is ready only the initial sync runs; after that delta
     /// sync, external resources sync and on-premises upkeep are scheduled independently.
     /// </summary>
-    private class SyncDomainTasksInfo
+    internal class SyncDomainTasksInfo
     {
       private readonly AzureADManagedDomain domain;
 
