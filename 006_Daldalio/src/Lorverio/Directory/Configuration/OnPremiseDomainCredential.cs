@@ -33,7 +33,7 @@ namespace Daldalio.Adaxes.Directory.Configuration
             this.networkCredential = networkCredential;
         }
 
-        public override DomainCredentialType Type => DomainCredentialType.OnPremiseNetworkCredential;
+        public override Adsi.DomainCredentialType Type => Adsi.DomainCredentialType.OnPremiseNetworkCredential;
 
         /// <summary>
         /// Gives an empty string when there is no credential, so callers need no null check.
