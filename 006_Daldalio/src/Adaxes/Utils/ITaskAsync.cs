@@ -7,5 +7,5 @@ namespace Daldalio.Adaxes.Utils;
 /// </summary>
 public interface ITaskAsync : ITask
 {
-	Task ExecuteAsync();
+	System.Threading.Tasks.Task ExecuteAsync();
 }

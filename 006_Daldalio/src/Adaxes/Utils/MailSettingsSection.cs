@@ -135,7 +135,7 @@ namespace Daldalio.Adaxes.Utils
             }
         }
 
-        internal static void SaveSection(MailSettingsSection section, Configuration config)
+        internal static void SaveSection(MailSettingsSection section, System.Configuration.Configuration config)
         {
             // Saving only modified settings does not work,
             // so we need to workaround it by unprotecting and saving section twice

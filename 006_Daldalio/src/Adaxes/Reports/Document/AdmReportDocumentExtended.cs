@@ -27,6 +27,7 @@ using Daldalio.Adaxes.Interop.Adsi.Parameters;
 using Daldalio.Adaxes.Interop.Adsi.Reports;
 using Daldalio.Adaxes.Interop.Adsi.Reports.Document;
 using Daldalio.Adaxes.Interop.Adsi.Search;
+using Color = System.Drawing.Color;
 
 namespace Daldalio.Adaxes.Reports.Document
 {

@@ -57,7 +57,7 @@ namespace Daldalio.Adaxes.Utils.Backup
         /// Writes each non-null holder into its configuration section and then saves the whole file
         /// once; a null holder leaves that section untouched.
         /// </summary>
-        public void SaveTo(Configuration configuration)
+        public void SaveTo(System.Configuration.Configuration configuration)
         {
             if (configuration == null)
             {
@@ -119,7 +119,7 @@ namespace Daldalio.Adaxes.Utils.Backup
         /// Fills holders only for the sections that exist; a missing section leaves its holder as
         /// it was, not null.
         /// </summary>
-        public void LoadFrom(Configuration configuration, bool loadCredentials)
+        public void LoadFrom(System.Configuration.Configuration configuration, bool loadCredentials)
         {
             if (configuration == null)
             {

@@ -22,6 +22,7 @@ using Daldalio.Adaxes.Utils.SystemLog;
 
 namespace Daldalio.Adaxes.Utils.Security
 {
+  using Task = System.Threading.Tasks.Task;
   /// <summary>
   /// Runs a daily check of the client secrets used by Entra domains, Microsoft 365 tenants and SMTP
   /// settings. It also reruns the check early when any of these sources changes.

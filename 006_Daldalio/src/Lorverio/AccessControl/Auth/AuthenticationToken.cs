@@ -51,7 +51,7 @@ namespace Daldalio.Adaxes.AccessControl.Auth
 
         [JsonPropertyName("authOps")]
         [JsonIgnore(Condition = JsonIgnoreCondition.WhenWritingDefault)]
-        [DefaultValue(ADS_AUTHENTICATION_ENUM.NONE)]
+        [DefaultValue((ADS_AUTHENTICATION_ENUM)0)]
         public ADS_AUTHENTICATION_ENUM AuthOptions { get; }
 
         [JsonPropertyName("signKey")]
