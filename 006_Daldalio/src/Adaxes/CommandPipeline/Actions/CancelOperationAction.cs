@@ -60,7 +60,7 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions
         /// <summary>
         /// Reason which is displayed when action is cancelled.
         /// </summary>
-        [DirectorySerializableMember(DirectoryAttributeNames.Adm.CancelingReason)]
+        [DirectorySerializableMember(Ldap.AttributeNames.AdmCancelingReason)]
         public string ReasonMessage
         {
             get { return reasonMessage; }

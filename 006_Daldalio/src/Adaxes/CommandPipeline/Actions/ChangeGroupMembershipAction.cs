@@ -112,7 +112,7 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions
         /// <summary>
         /// Gets or sets the action type.
         /// </summary>
-        [DirectorySerializableMember(DirectoryAttributeNames.Adm.ChangeGroupMembershipActionType)]
+        [DirectorySerializableMember(AttributeNames.AdmChangeGroupMembershipActionType)]
         public ADM_CHANGEGROUPMEMBERSHIPACTION_ENUM ActionType
         {
             get { return actionType; }
@@ -123,7 +123,7 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions
         /// Gets or sets the template of DN of the group whose members to change.
         /// '%' the reference is supported.
         /// </summary>
-        [DirectorySerializableMember(DirectoryAttributeNames.Adm.GroupDNTemplate)]
+        [DirectorySerializableMember(AttributeNames.AdmGroupDNTemplate)]
         public string GroupDnTemplate
         {
             get { return groupDnTemplate; }
@@ -275,7 +275,7 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions
             get { return currentVersion; }
         }
 
-        [DirectorySerializableMember(DirectoryAttributeNames.Adm.GroupGuid)]
+        [DirectorySerializableMember(AttributeNames.AdmGroupGuid)]
         public Guid GroupGuid
         {
             get

@@ -319,7 +319,7 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions
             context.ResultBuilder.SetPrimaryItem(operationName);
         }
 
-        [DirectorySerializableMember(AdmReportAttributeNames.AdmSerializedXmlData)]
+        [DirectorySerializableMember(Ldap.AttributeNames.AdmSerializedXmlData)]
         internal string SerializedXml
         {
             // Builds a self-contained fragment: actionData with attributes, then log, exception
