@@ -89,13 +89,13 @@ namespace Daldalio.Adaxes.AccessControl.Auth
             /// Weak references keep tracking from holding sessions alive. IsExpired turns true once
             /// every target has been collected.
             /// </summary>
-            private readonly List<WeakReference<SamlAuthenticationSession>> sessions;
+            private readonly List<System.WeakReference<SamlAuthenticationSession>> sessions;
             private readonly SamlAuthenticationSessionKey sessionKey;
 
             public SamlAuthSessionsHolder(SamlAuthSessionExpirationTracker owner, SamlAuthenticationSessionKey sessionKey)
             {
                 this.owner = owner;
-                this.sessions = new List<WeakReference<SamlAuthenticationSession>>(1);
+                this.sessions = new List<System.WeakReference<SamlAuthenticationSession>>(1);
                 this.sessionKey = sessionKey;
             }
 
@@ -145,7 +145,7 @@ namespace Daldalio.Adaxes.AccessControl.Auth
             {
                 lock (sessions)
                 {
-                    sessions.Add(new WeakReference<SamlAuthenticationSession>(session));
+                    sessions.Add(new System.WeakReference<SamlAuthenticationSession>(session));
                     session.TrackedBy = owner;
                 }
             }
