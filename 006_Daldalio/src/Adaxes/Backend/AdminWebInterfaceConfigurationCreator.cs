@@ -2,10 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Daldalio.Adaxes.Adsi;
-using Daldalio.Adaxes.Adsi.ScheduledTasks;
 using Daldalio.Adaxes.Contracts.Attributes;
-using Daldalio.Adaxes.ExchangeIntegration.WebPart;
-using Daldalio.Adaxes.Extension;
 using Daldalio.Adaxes.Interop.Adsi.PersistentObjects;
 using Daldalio.Adaxes.Interop.Adsi.ScheduledTasks;
 using Daldalio.Adaxes.Ldap;
@@ -430,8 +427,8 @@ namespace Daldalio.Adaxes.Backend
 
       var generalProperties = new List<DirectoryPropertiesSectionItemDto>
       {
-        new DirectoryPropertiesSectionItemDto { Name = ObjectProperties.sAMAccountName },
-        new DirectoryPropertiesSectionItemDto { Name = ObjectProperties.description },
+        new DirectoryPropertiesSectionItemDto { Name = AttributeNames.SamAccountName },
+        new DirectoryPropertiesSectionItemDto { Name = AttributeNames.Description },
       };
 
       // dnsHostName is shown only for group-managed and delegated accounts. The plain managed type
@@ -443,12 +440,12 @@ namespace Daldalio.Adaxes.Backend
 
       if (isManaged)
       {
-        generalProperties.Add(new DirectoryPropertiesSectionItemDto { Name = ObjectProperties.msDSHostServiceAccountBL });
+        generalProperties.Add(new DirectoryPropertiesSectionItemDto { Name = AttributeNames.MsDsHostServiceAccountBL });
       }
 
       // Managers are added after the type-specific items, so they always appear last in the
       // General section.
-      generalProperties.Add(new DirectoryPropertiesSectionItemDto { Name = ObjectProperties.admManagedByList });
+      generalProperties.Add(new DirectoryPropertiesSectionItemDto { Name = AttributeNames.AdmManagedByList });
 
       sections.Add(new DirectoryPropertiesSectionDto
       {
@@ -459,27 +456,27 @@ namespace Daldalio.Adaxes.Backend
 
       var accountProperties = new List<DirectoryPropertiesSectionItemDto>
       {
-        new DirectoryPropertiesSectionItemDto { Name = ObjectProperties.servicePrincipalName },
+        new DirectoryPropertiesSectionItemDto { Name = AttributeNames.ServicePrincipalName },
       };
 
       // The password interval and the principals allowed to retrieve the managed password apply
       // only to group-managed and delegated accounts.
       if (isGroupManaged || isDelegated)
       {
-        accountProperties.Add(new DirectoryPropertiesSectionItemDto { Name = ObjectProperties.msDSManagedPasswordInterval });
-        accountProperties.Add(new DirectoryPropertiesSectionItemDto { Name = ObjectProperties.admPrincipalsAllowedToRetrieveManagedPassword });
+        accountProperties.Add(new DirectoryPropertiesSectionItemDto { Name = AttributeNames.MsDsManagedPasswordInterval });
+        accountProperties.Add(new DirectoryPropertiesSectionItemDto { Name = AttributeNames.AdmPrincipalsAllowedToRetrieveManagedPassword });
       }
 
       // Only the delegated type shows its state and the link to the account it precedes.
       if (isDelegated)
       {
-        accountProperties.Add(new DirectoryPropertiesSectionItemDto { Name = ObjectProperties.msDSDelegatedMSAState });
-        accountProperties.Add(new DirectoryPropertiesSectionItemDto { Name = ObjectProperties.msDSManagedAccountPrecededByLink });
+        accountProperties.Add(new DirectoryPropertiesSectionItemDto { Name = AttributeNames.MsDsDelegatedMSAState });
+        accountProperties.Add(new DirectoryPropertiesSectionItemDto { Name = AttributeNames.MsDsManagedAccountPrecededByLink });
       }
 
       // Account expiry is added after the type-specific items, so it stays last in the Account
       // section.
-      accountProperties.Add(new DirectoryPropertiesSectionItemDto { Name = ObjectProperties.accountExpires });
+      accountProperties.Add(new DirectoryPropertiesSectionItemDto { Name = AttributeNames.AccountExpires });
 
       sections.Add(new DirectoryPropertiesSectionDto
       {
@@ -511,9 +508,9 @@ namespace Daldalio.Adaxes.Backend
         Editable = true,
         Items = new[]
         {
-          new DirectoryPropertiesSectionItemDto { Name = ObjectProperties.seeAlso },
-          new DirectoryPropertiesSectionItemDto { Name = ObjectProperties.whenCreated },
-          new DirectoryPropertiesSectionItemDto { Name = ObjectProperties.admProtectedFromDeletion },
+          new DirectoryPropertiesSectionItemDto { Name = AttributeNames.SeeAlso },
+          new DirectoryPropertiesSectionItemDto { Name = AttributeNames.WhenCreated },
+          new DirectoryPropertiesSectionItemDto { Name = AttributeNames.AdmProtectedFromDeletion },
         },
       });
 
@@ -538,9 +535,9 @@ namespace Daldalio.Adaxes.Backend
 
       var generalProperties = new List<DirectoryPropertiesSectionItemDto>
       {
-        new DirectoryPropertiesSectionItemDto { Name = ObjectProperties.cn },
-        new DirectoryPropertiesSectionItemDto { Name = ObjectProperties.sAMAccountName },
-        new DirectoryPropertiesSectionItemDto { Name = ObjectProperties.description },
+        new DirectoryPropertiesSectionItemDto { Name = AttributeNames.CN },
+        new DirectoryPropertiesSectionItemDto { Name = AttributeNames.SamAccountName },
+        new DirectoryPropertiesSectionItemDto { Name = AttributeNames.Description },
       };
 
       if (isGroupManaged || isDelegated)
@@ -550,7 +547,7 @@ namespace Daldalio.Adaxes.Backend
 
       // This is added after dnsHostName, so it ends the General section for every service account
       // type.
-      generalProperties.Add(new DirectoryPropertiesSectionItemDto { Name = ObjectProperties.admProtectedFromDeletion });
+      generalProperties.Add(new DirectoryPropertiesSectionItemDto { Name = AttributeNames.AdmProtectedFromDeletion });
 
       sections.Add(new DirectoryPropertiesSectionDto
       {
@@ -565,24 +562,24 @@ namespace Daldalio.Adaxes.Backend
         Title = Configuration.OwnersSectionTitle,
         Items = new[]
         {
-          new DirectoryPropertiesSectionItemDto { Name = ObjectProperties.admManagedByList },
+          new DirectoryPropertiesSectionItemDto { Name = AttributeNames.AdmManagedByList },
         },
       });
 
       var accountProperties = new List<DirectoryPropertiesSectionItemDto>
       {
-        new DirectoryPropertiesSectionItemDto { Name = ObjectProperties.servicePrincipalName },
+        new DirectoryPropertiesSectionItemDto { Name = AttributeNames.ServicePrincipalName },
       };
 
       // Unlike the view, the create form offers no delegated-only items. The delegated type gets
       // the same account fields as the group-managed type.
       if (isGroupManaged || isDelegated)
       {
-        accountProperties.Add(new DirectoryPropertiesSectionItemDto { Name = ObjectProperties.msDSManagedPasswordInterval });
-        accountProperties.Add(new DirectoryPropertiesSectionItemDto { Name = ObjectProperties.admPrincipalsAllowedToRetrieveManagedPassword });
+        accountProperties.Add(new DirectoryPropertiesSectionItemDto { Name = AttributeNames.MsDsManagedPasswordInterval });
+        accountProperties.Add(new DirectoryPropertiesSectionItemDto { Name = AttributeNames.AdmPrincipalsAllowedToRetrieveManagedPassword });
       }
 
-      accountProperties.Add(new DirectoryPropertiesSectionItemDto { Name = ObjectProperties.accountExpires });
+      accountProperties.Add(new DirectoryPropertiesSectionItemDto { Name = AttributeNames.AccountExpires });
 
       sections.Add(new DirectoryPropertiesSectionDto
       {
@@ -598,7 +595,7 @@ namespace Daldalio.Adaxes.Backend
         HiddenByDefault = true,
         Items = new[]
         {
-          new DirectoryPropertiesSectionItemDto { Name = ObjectProperties.seeAlso },
+          new DirectoryPropertiesSectionItemDto { Name = AttributeNames.SeeAlso },
         },
       });
 
@@ -629,14 +626,14 @@ namespace Daldalio.Adaxes.Backend
       bool isDelegated = StringComparer.OrdinalIgnoreCase.Equals(objectType, "msDS-DelegatedManagedServiceAccount");
 
       var generalProperties = new List<DirectoryPropertiesSectionItemDto>();
-      generalProperties.Add(new DirectoryPropertiesSectionItemDto { Name = ObjectProperties.description });
+      generalProperties.Add(new DirectoryPropertiesSectionItemDto { Name = AttributeNames.Description });
 
       if (isGroupManaged || isDelegated)
       {
         generalProperties.Add(new DirectoryPropertiesSectionItemDto { Name = "dnsHostName" });
       }
 
-      generalProperties.Add(new DirectoryPropertiesSectionItemDto { Name = ObjectProperties.admManagedByList });
+      generalProperties.Add(new DirectoryPropertiesSectionItemDto { Name = AttributeNames.AdmManagedByList });
 
       sections.Add(new DirectoryPropertiesSectionDto
       {
@@ -646,17 +643,17 @@ namespace Daldalio.Adaxes.Backend
 
       var accountProperties = new List<DirectoryPropertiesSectionItemDto>
       {
-        new DirectoryPropertiesSectionItemDto { Name = ObjectProperties.servicePrincipalName },
+        new DirectoryPropertiesSectionItemDto { Name = AttributeNames.ServicePrincipalName },
       };
 
       // Only the retrieve-password principals are editable after creation. The password interval
       // is not offered here.
       if (isGroupManaged || isDelegated)
       {
-        accountProperties.Add(new DirectoryPropertiesSectionItemDto { Name = ObjectProperties.admPrincipalsAllowedToRetrieveManagedPassword });
+        accountProperties.Add(new DirectoryPropertiesSectionItemDto { Name = AttributeNames.AdmPrincipalsAllowedToRetrieveManagedPassword });
       }
 
-      accountProperties.Add(new DirectoryPropertiesSectionItemDto { Name = ObjectProperties.accountExpires });
+      accountProperties.Add(new DirectoryPropertiesSectionItemDto { Name = AttributeNames.AccountExpires });
 
       sections.Add(new DirectoryPropertiesSectionDto
       {
@@ -665,8 +662,8 @@ namespace Daldalio.Adaxes.Backend
       });
 
       var otherSectionItems = new List<DirectoryPropertiesSectionItemDto>();
-      otherSectionItems.Add(new DirectoryPropertiesSectionItemDto { Name = ObjectProperties.seeAlso });
-      otherSectionItems.Add(new DirectoryPropertiesSectionItemDto { Name = ObjectProperties.admProtectedFromDeletion });
+      otherSectionItems.Add(new DirectoryPropertiesSectionItemDto { Name = AttributeNames.SeeAlso });
+      otherSectionItems.Add(new DirectoryPropertiesSectionItemDto { Name = AttributeNames.AdmProtectedFromDeletion });
 
       sections.Add(new DirectoryPropertiesSectionDto
       {
@@ -702,7 +699,7 @@ namespace Daldalio.Adaxes.Backend
               {
                 new DirectoryPropertiesSectionItemDto
                 {
-                  Name = ObjectProperties.cn,
+                  Name = AttributeNames.CN,
                 },
               },
             },
@@ -714,7 +711,7 @@ namespace Daldalio.Adaxes.Backend
               {
                 new DirectoryPropertiesSectionItemDto
                 {
-                  Name = ObjectProperties.sAMAccountName,
+                  Name = AttributeNames.SamAccountName,
                 },
               },
             },

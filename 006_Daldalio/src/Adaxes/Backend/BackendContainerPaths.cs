@@ -10,4 +10,5 @@ public static class BackendContainerPaths
     public const string Reports = "Reports";
     public const string ReportOverviews = "ReportOverviews";
     public const string ReportCategories = "ReportCategories";
+    public const string ScheduledTasks = "ScheduledTasks";
 }

@@ -375,7 +375,7 @@ namespace Daldalio.Adaxes.Backend
 				{ "AccessControlRoles", new KeyValuePair<string, string>("AccessControl", BackendRdns.SecurityRoles) },
 				{ "BusinessRules", new KeyValuePair<string, string>("ConfigurationRoot", BackendRdns.BusinessRules) },
 				{ "CustomCommands", new KeyValuePair<string, string>("ConfigurationRoot", BackendRdns.CustomCommands) },
-				{ "ScheduledTasks", new KeyValuePair<string, string>("ConfigurationRoot", BackendRdns.ScheduledTasks) },
+				{ BackendContainerPaths.ScheduledTasks, new KeyValuePair<string, string>("ConfigurationRoot", BackendRdns.ScheduledTasks) },
 				{ "ApprovalRequests", new KeyValuePair<string, string>("ConfigurationRoot", BackendRdns.ApprovalRequests) },
 				{ "PropertyPatterns", new KeyValuePair<string, string>("ConfigurationRoot", BackendRdns.PropertyPatterns) },
 				{ "ServiceLog", new KeyValuePair<string, string>("ConfigurationRoot", BackendRdns.ServiceLog) },

@@ -26,7 +26,7 @@ namespace Daldalio.Adaxes.Backend
 
       try
       {
-        container = BuiltinConfigObjectCreator.CreateBuiltinContainer(ContainerAliases.ReportCategories,
+        container = BuiltinConfigObjectCreator.CreateBuiltinContainer(BackendContainerPaths.ReportCategories,
           BackendStrings.ReportCategoriesContainerDescription);
       }
       catch (Exception e)
@@ -39,7 +39,7 @@ namespace Daldalio.Adaxes.Backend
 
       try
       {
-        if (!IsBuiltinObjExist(ContainerAliases.ReportCategories, configObjectGuid))
+        if (!IsBuiltinObjExist(BackendContainerPaths.ReportCategories, configObjectGuid))
           this.CreateBuiltinObject(container, configObjectGuid, this.Name, null);
       }
       catch (Exception e)

@@ -6,7 +6,6 @@ using Daldalio.Adaxes.Interop.Adsi.BusinessRules;
 using Daldalio.Adaxes.Interop.Adsi.Cache;
 using Daldalio.Adaxes.Interop.Adsi.ScheduledTasks;
 using Daldalio.Adaxes.Resources;
-using Daldalio.Adaxes.Utility.Extensions;
 
 namespace Daldalio.Adaxes.Backend
 {
@@ -77,7 +76,7 @@ namespace Daldalio.Adaxes.Backend
 
 				condition = (IAdmBusinessRuleCondition)group.Conditions.CreateEx(AdmConditions.AttributeOperatorValue);
 				attrCondition = (IAdmAttrOperatorValueCondition)condition.GetCondition();
-				attrCondition.AttributeName = AdmProps.WhenMarkedInactive;
+				attrCondition.AttributeName = Ldap.AttributeNames.AdmWhenMarkedInactive;
 				attrCondition.ComparisonOperator = ADM_COMPARISONOPERATOR_ENUM.ADM_OPERATOR_NOT_EXISTS;
 				condition.SetCondition(attrCondition);
 				condition.SetInfo();
@@ -88,11 +87,11 @@ namespace Daldalio.Adaxes.Backend
 				action = (IAdmBusinessRuleAction)group.Actions.CreateEx(AdmActions.SetProperties);
 				action.ExecutionOptions = ADM_ACTIONEXECUTIONOPTIONS_ENUM.ADM_EXECOPTION_DEFAULT;
 				IAdmSetPropertiesAction setPropertiesAction = (IAdmSetPropertiesAction)action.GetAction();
-				var disablePropertyEntry = new AdsPropertyEntry(AdsProps.UserAccountControl, ADSTYPEENUM.ADSTYPE_INTEGER,
+				var disablePropertyEntry = new AdsPropertyEntry(Ldap.AttributeNames.UserAccountControl, ADSTYPEENUM.ADSTYPE_INTEGER,
 					ADS_PROPERTY_OPERATION_ENUM.ADS_PROPERTY_UPDATE, new object[] { BuiltinConfigObjectCreator.DisableAccountAccountControlFlags});
 				setPropertiesAction.PropertyList.PutPropertyItem(disablePropertyEntry);
 				// Mask must be set to prevent overwritting other UAC available flags
-				setPropertiesAction.PropertyList.PutPropertyItemMask(AdsProps.UserAccountControl, BuiltinConfigObjectCreator.DisableAccountAccountControlFlags);
+				setPropertiesAction.PropertyList.PutPropertyItemMask(Ldap.AttributeNames.UserAccountControl, BuiltinConfigObjectCreator.DisableAccountAccountControlFlags);
 				action.SetAction(setPropertiesAction);
 
 				SetActionApprovers(action);
@@ -113,7 +112,7 @@ namespace Daldalio.Adaxes.Backend
 
 				condition = (IAdmBusinessRuleCondition)group.Conditions.CreateEx(AdmConditions.AttributeOperatorValue);
 				attrCondition = (IAdmAttrOperatorValueCondition)condition.GetCondition();
-				attrCondition.AttributeName = AdmProps.WhenMarkedInactive;
+				attrCondition.AttributeName = Ldap.AttributeNames.AdmWhenMarkedInactive;
 				attrCondition.ComparisonOperator = ADM_COMPARISONOPERATOR_ENUM.ADM_OPERATOR_LESS_THAN;
 				attrCondition.Value = new AdsPropertyValue(DeleteWhenMarkInactiveValue, ADSTYPEENUM.ADSTYPE_CASE_IGNORE_STRING);
 				condition.SetCondition(attrCondition);

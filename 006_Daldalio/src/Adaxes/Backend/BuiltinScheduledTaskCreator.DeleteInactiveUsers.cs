@@ -7,7 +7,6 @@ using Daldalio.Adaxes.Interop.Adsi.CustomCommands;
 using Daldalio.Adaxes.Interop.Adsi.Cache;
 using Daldalio.Adaxes.Interop.Adsi.ScheduledTasks;
 using Daldalio.Adaxes.Resources;
-using Daldalio.Adaxes.Utility.Extensions;
 
 namespace Daldalio.Adaxes.Backend
 {
@@ -73,7 +72,7 @@ namespace Daldalio.Adaxes.Backend
 
 				condition = (IAdmBusinessRuleCondition)group.Conditions.CreateEx(AdmConditions.AttributeOperatorValue);
 				attrCondition = (IAdmAttrOperatorValueCondition)condition.GetCondition();
-				attrCondition.AttributeName = AdmProps.WhenMarkedInactive;
+				attrCondition.AttributeName = Ldap.AttributeNames.AdmWhenMarkedInactive;
 				attrCondition.ComparisonOperator = ADM_COMPARISONOPERATOR_ENUM.ADM_OPERATOR_NOT_EXISTS;
 				condition.SetCondition(attrCondition);
 				condition.SetInfo();
@@ -102,7 +101,7 @@ namespace Daldalio.Adaxes.Backend
 
 				condition = (IAdmBusinessRuleCondition)group.Conditions.CreateEx(AdmConditions.AttributeOperatorValue);
 				attrCondition = (IAdmAttrOperatorValueCondition)condition.GetCondition();
-				attrCondition.AttributeName = AdmProps.WhenMarkedInactive;
+				attrCondition.AttributeName = Ldap.AttributeNames.AdmWhenMarkedInactive;
 				attrCondition.ComparisonOperator = ADM_COMPARISONOPERATOR_ENUM.ADM_OPERATOR_LESS_THAN;
 				attrCondition.Value = new AdsPropertyValue(DeleteWhenMarkInactiveValue, ADSTYPEENUM.ADSTYPE_CASE_IGNORE_STRING);
 				condition.SetCondition(attrCondition);

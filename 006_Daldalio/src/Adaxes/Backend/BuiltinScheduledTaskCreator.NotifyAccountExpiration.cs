@@ -26,7 +26,7 @@ namespace Daldalio.Adaxes.Backend
 			/// resolved for each target at run time.
 			/// </summary>
 			private static readonly string ToManagerAddress =
-				string.Format(CultureInfo.InvariantCulture, "%{0}%", AdmProps.ManagerEmail);
+				string.Format(CultureInfo.InvariantCulture, "%{0}%", Ldap.AttributeNames.AdmManagerEmail);
 
 			protected override IAdmRecurrencePattern GetRecurrencePattern()
 			{
@@ -82,7 +82,7 @@ namespace Daldalio.Adaxes.Backend
 				// The format arguments are property names, which the templates are expected to
 				// wrap as %...% placeholders that are filled in at send time.
 				string userSubject = string.Format(CultureInfo.CurrentCulture,
-					BuiltinConfigStrings.AccountExpiryNotifierTaskUserSubjectTemplate, AdmProps.AccountExpiresDaysLeft);
+					BuiltinConfigStrings.AccountExpiryNotifierTaskUserSubjectTemplate, Ldap.AttributeNames.AdmAccountExpiresDaysLeft);
 				string userBody = string.Format(CultureInfo.CurrentCulture,
 					BuiltinConfigStrings.AccountExpiryNotifierTaskUserBodyTemplate, "name", "accountExpires");
 				AddSendMailNotificationAction(group, ToUserAddress, userSubject, userBody, false);
@@ -114,9 +114,9 @@ namespace Daldalio.Adaxes.Backend
 				group.Conditions.Add(condition);
 
 				string managerSubject = string.Format(CultureInfo.CurrentCulture,
-					BuiltinConfigStrings.AccountExpiryNotifierTaskManagerSubjectTemplate, "name", AdmProps.AccountExpiresDaysLeft);
+					BuiltinConfigStrings.AccountExpiryNotifierTaskManagerSubjectTemplate, "name", Ldap.AttributeNames.AdmAccountExpiresDaysLeft);
 				string managerBody = string.Format(CultureInfo.CurrentCulture,
-					BuiltinConfigStrings.AccountExpiryNotifierTaskManagerBodyTemplate, AdmProps.ManagerFullName, "name", "username", "accountExpires");
+					BuiltinConfigStrings.AccountExpiryNotifierTaskManagerBodyTemplate, Ldap.AttributeNames.AdmManagerFullName, "name", "username", "accountExpires");
 				AddSendMailNotificationAction(group, ToManagerAddress, managerSubject, managerBody, false);
 
 				task.ConditionedActions.Add(group);

@@ -68,9 +68,9 @@ namespace Daldalio.Adaxes.Backend
 				// The format arguments are property names that become placeholders in the
 				// template, filled in for each user at send time.
 				string subject = string.Format(CultureInfo.CurrentCulture,
-					BuiltinConfigStrings.PasswordExpiryNotifierTaskUserSubjectTemplate, AdmProps.PasswordExpiresDaysLeft);
+					BuiltinConfigStrings.PasswordExpiryNotifierTaskUserSubjectTemplate, Ldap.AttributeNames.AdmPasswordExpiresDaysLeft);
 				string body = string.Format(CultureInfo.CurrentCulture,
-					BuiltinConfigStrings.PasswordExpiryNotifierTaskUserBodyTemplate, "name", AdmProps.PasswordExpires, AdmProps.WebInterfaceUrl);
+					BuiltinConfigStrings.PasswordExpiryNotifierTaskUserBodyTemplate, "name", Ldap.AttributeNames.AdmPasswordExpires, Ldap.AttributeNames.AdmWebInterfaceUrl);
 
 				AddSendMailNotificationAction(group, ToAddress, subject, body, false);
 

@@ -5,7 +5,6 @@ using Daldalio.Adaxes.Interop.Adsi;
 using Daldalio.Adaxes.Interop.Adsi.BusinessRules;
 using Daldalio.Adaxes.Interop.Adsi.ScheduledTasks;
 using Daldalio.Adaxes.Resources;
-using Daldalio.Adaxes.Utility.Extensions;
 
 namespace Daldalio.Adaxes.Backend
 {

@@ -4,7 +4,6 @@ using System.Globalization;
 
 using Daldalio.Adaxes.Adsi;
 using Daldalio.Adaxes.ApprovalRequests;
-using Daldalio.Adaxes.Client;
 using Daldalio.Adaxes.Interop.Adsi;
 using Daldalio.Adaxes.Interop.Adsi.BusinessRules;
 using Daldalio.Adaxes.Interop.Adsi.Cache;
@@ -30,7 +29,7 @@ namespace Daldalio.Adaxes.Backend
 		{
 			IADsContainer scheduledTasksContainer;
 			try {
-				scheduledTasksContainer = CreateBuiltinContainer(BuiltinContainerNames.ScheduledTasks, Resources.BackendStrings.BackendContainerDescriptionBuiltinScheduledTasks);
+				scheduledTasksContainer = CreateBuiltinContainer(BackendContainerPaths.ScheduledTasks, Resources.BackendStrings.BackendContainerDescriptionBuiltinScheduledTasks);
 			}
 			catch (Exception ex) {
 				LogCreateBuiltinObjectError(ex, 2012);
@@ -40,7 +39,7 @@ namespace Daldalio.Adaxes.Backend
 			try {
 				// This existence check makes the call repeatable: running setup again never adds a
 				// second copy of the task.
-				if (!IsBuiltinObjExist(BuiltinContainerNames.ScheduledTasks, configObjectGuid)) {
+				if (!IsBuiltinObjExist(BackendContainerPaths.ScheduledTasks, configObjectGuid)) {
 					CreateBuiltinObject(scheduledTasksContainer, configObjectGuid, Name, null);
 				}
 			}
@@ -77,7 +76,7 @@ namespace Daldalio.Adaxes.Backend
 			scheduledTask.Put("description", taskDescription);
 			// The GUID is stored in binary form, and IsBuiltinObjExist uses it to recognise this
 			// task later.
-			scheduledTask.Put(AdmProps.BuiltinObjectGuid, configObjectGuid.ToByteArray());
+			scheduledTask.Put(Ldap.AttributeNames.AdmBuiltinObjectGuid, configObjectGuid.ToByteArray());
 			scheduledTask.ObjectType = objectType;
 			// An empty or null value means the task covers only the one object type.
 			if (!string.IsNullOrEmpty(additionalObjectType)) {
@@ -130,7 +129,7 @@ namespace Daldalio.Adaxes.Backend
 			IAdmBusinessRuleAction action = (IAdmBusinessRuleAction)conditionedActions.Actions.CreateEx(AdmActions.SetProperties);
 			action.ExecutionOptions = ADM_ACTIONEXECUTIONOPTIONS_ENUM.ADM_EXECOPTION_DEFAULT;
 			IAdmSetPropertiesAction setPropertiesAction = (IAdmSetPropertiesAction)action.GetAction();
-			var dateTimeEntry = new AdsPropertyEntry(AdmProps.WhenMarkedInactive, ADSTYPEENUM.ADSTYPE_UNKNOWN,
+			var dateTimeEntry = new AdsPropertyEntry(Ldap.AttributeNames.AdmWhenMarkedInactive, ADSTYPEENUM.ADSTYPE_UNKNOWN,
 				ADS_PROPERTY_OPERATION_ENUM.ADS_PROPERTY_UPDATE, new object[] { BuiltinConfigObjectCreator.CurrentDateTimeValue });
 			setPropertiesAction.PropertyList.PutPropertyItem(dateTimeEntry);
 			action.SetAction(setPropertiesAction);

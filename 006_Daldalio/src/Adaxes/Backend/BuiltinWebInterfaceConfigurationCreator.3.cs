@@ -1,12 +1,7 @@
 using Daldalio.Adaxes.Adsi;
-using Daldalio.Adaxes.Contracts.DAL;
-using Daldalio.Adaxes.Contracts.DAL.LDS;
-using Daldalio.Adaxes.MigrationUtilities;
 
-using Daldalio.Adaxes.Common.WebApp.SearchScopes;
 using Daldalio.Adaxes.Models.WebApp.WebInterfaceConfiguration.FormsAndViews;
 using Daldalio.Adaxes.Models.WebApp.WebInterfaceConfiguration.Common;
-using Daldalio.Adaxes.Models.WebApp.WebInterfaceConfiguration.Permissions;
 
 namespace Daldalio.Adaxes.Backend
 {

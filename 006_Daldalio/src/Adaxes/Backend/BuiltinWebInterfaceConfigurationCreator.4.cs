@@ -1,4 +1,3 @@
-using Daldalio.Adaxes.Shared;
 using Daldalio.Adaxes.Models.WebApp.WebInterfaceConfiguration;
 using Daldalio.Adaxes.Models.WebApp.WebInterfaceConfiguration.Common;
 using Daldalio.Adaxes.Models.WebApp.WebInterfaceConfiguration.FormsAndViews;
@@ -8,9 +7,7 @@ using Daldalio.Adaxes.Models.WebApp.WebInterfaceConfiguration.Exchange;
 using Daldalio.Adaxes.Models.WebApp.WebInterfaceConfiguration.CollectionsAndSearch.TreeView;
 using Daldalio.Adaxes.Models.WebApp.WebInterfaceConfiguration.Actions;
 using Daldalio.Adaxes.Models.WebApp.WebInterfaceConfiguration.GuidesAndCheckins;
-using Daldalio.Serialization.XML;
 
-using Daldalio.Common;
 
 namespace Daldalio.Adaxes.Backend
 {

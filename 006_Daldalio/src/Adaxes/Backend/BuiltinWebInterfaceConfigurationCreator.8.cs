@@ -1,11 +1,9 @@
 using System;
 
-using Daldalio.Adaxes.Api;
 using Daldalio.Adaxes.Models.WebApp.WebInterfaceConfiguration;
 using Daldalio.Adaxes.Models.WebApp.WebInterfaceConfiguration.Common;
 using Daldalio.Adaxes.Models.WebApp.WebInterfaceConfiguration.Exchange;
 using Daldalio.Adaxes.Models.WebApp.WebInterfaceConfiguration.FormsAndViews;
-using Daldalio.Adaxes.Utility;
 
 
 namespace Daldalio.Adaxes.Backend

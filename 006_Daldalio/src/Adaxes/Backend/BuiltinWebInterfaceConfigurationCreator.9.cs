@@ -1,6 +1,5 @@
 using Daldalio.Adaxes.Management.WebInterface;
 using Daldalio.Adaxes.Management.WebInterface.TopLevelElements;
-using Daldalio.Adaxes.Management.WebInterface.UiElements.Common;
 using Daldalio.Adaxes.Models.WebApp.WebInterfaceConfiguration.Common;
 using Daldalio.Adaxes.Models.WebApp.WebInterfaceConfiguration.Exchange;
 using Daldalio.Adaxes.Models.WebApp.WebInterfaceConfiguration.Operations;

@@ -1,5 +1,3 @@
-using Daldalio.Adaxes.Common.Exchange;
-using Daldalio.Adaxes.Common.WindowsAzure.Graph;
 using Daldalio.Adaxes.Models.WebApp.WebInterfaceConfiguration.Actions;
 using Daldalio.Adaxes.Models.WebApp.WebInterfaceConfiguration.Actions.ActionParameters;
 using Daldalio.Adaxes.Models.WebApp.WebInterfaceConfiguration.Actions.ActionParametersSourceProviders;

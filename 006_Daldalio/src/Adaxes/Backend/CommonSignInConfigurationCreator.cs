@@ -2,7 +2,6 @@ using System;
 using System.Linq;
 
 using Daldalio.Adaxes.Adsi;
-using Daldalio.Adaxes.Directory.Directories.SecondaryDirectories;
 using Daldalio.Adaxes.Ldap;
 using Daldalio.Adaxes.Management.WebInterface;
 using Daldalio.Adaxes.Management.WebInterface.TopLevelElements;

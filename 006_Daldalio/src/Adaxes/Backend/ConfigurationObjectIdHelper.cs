@@ -2,13 +2,11 @@ using System;
 using System.Diagnostics.CodeAnalysis;
 
 using Daldalio.Adaxes.Adsi;
-using Daldalio.Adaxes.Adsi.Expressions;
 using Daldalio.Adaxes.Adsi.Search;
 using Daldalio.Adaxes.Adsi.Utils;
 using Daldalio.Adaxes.Directory.Criteria;
 using Daldalio.Adaxes.Ldap;
 using Daldalio.Adaxes.Logging;
-using Daldalio.Adaxes.Server;
 using Daldalio.Adaxes.Utils;
 using Task = Daldalio.Adaxes.Utils.Task;
 using TaskExceptionHandling = Daldalio.Adaxes.Utils.TaskExceptionHandling;

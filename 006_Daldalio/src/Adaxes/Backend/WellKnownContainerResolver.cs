@@ -5,7 +5,6 @@ namespace Daldalio.Adaxes.Backend
 	using Daldalio.Adaxes.Utils;
 	using Daldalio.Adaxes.Adsi;
 	using Daldalio.Adaxes.Resources;	
-	using Daldalio.Adaxes.Diagnostics;
 
 	/// <summary>
 	/// Provides methods for resolving path to well-known container.

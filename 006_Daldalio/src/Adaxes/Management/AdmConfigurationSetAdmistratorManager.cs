@@ -12,7 +12,6 @@ using System.Security.Principal;
 
 using Daldalio.Adaxes.Adsi;
 using Daldalio.Adaxes.Adsi.Exceptions;
-using Daldalio.Adaxes.Adsi.Forwarders;
 using Daldalio.Adaxes.Interop;
 using Daldalio.Adaxes.Interop.Adsi;
 using Daldalio.Adaxes.Interop.Adsi.Utils;
@@ -20,8 +19,6 @@ using Daldalio.Adaxes.Interop.Adsi.Management;
 using Daldalio.Adaxes.Interop.Adsi.DataTypes;
 using Daldalio.Adaxes.AccessControl;
 using Daldalio.Adaxes.Remoting;
-using Daldalio.Adaxes.Adsi.SchemaExtension;
-using Daldalio.Adaxes.Adsi.Attributes;
 using Daldalio.Adaxes.Adsi.Utils;
 
 using DirectoryObjectTypeAttribute = Daldalio.Adaxes.Adsi.Metadata.DirectoryObjectTypeAttribute;

@@ -3,7 +3,6 @@ using Daldalio.Adaxes.Backend;
 using Daldalio.Adaxes.Interop.Adsi;
 using Daldalio.Adaxes.Interop.Adsi.Management;
 using Daldalio.Adaxes.Adsi.Utils;
-using Daldalio.Adaxes.Adsi.NativeInterop;
 using Daldalio.Adaxes.Adsi.Search;
 using Daldalio.Adaxes.Interop.Adsi.Extensions.PersistentObjects;
 

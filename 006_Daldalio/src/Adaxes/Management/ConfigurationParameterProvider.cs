@@ -5,7 +5,6 @@ using System.Linq;
 using System.Xml.Serialization;
 using Daldalio.Adaxes.Adsi;
 using Daldalio.Adaxes.Adsi.Utils;
-using Daldalio.Adaxes.Helpers;
 using Daldalio.Adaxes.Interop.Adsi;
 using Daldalio.Adaxes.Interop.Adsi.Cache;
 using Daldalio.Adaxes.Models.Utils;

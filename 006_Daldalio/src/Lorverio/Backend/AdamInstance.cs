@@ -7,7 +7,6 @@ using Daldalio.Adaxes.Directory.ServerInfo;
 using Daldalio.Adaxes.Interop;
 using Daldalio.Adaxes.Ldap;
 using Daldalio.Adaxes.Utils;
-using Daldalio.Adaxes.Utils.Collections;
 
 namespace Daldalio.Adaxes.Backend
 {

@@ -12,7 +12,6 @@ using Daldalio.Adaxes.Interop.Adsi.Parameters;
 using Daldalio.Adaxes.Interop.Adsi.Reports;
 using Daldalio.Adaxes.Parameters;
 using Daldalio.Adaxes.Reports;
-using Daldalio.Framework.Base;
 
 namespace Daldalio.Adaxes.Backend
 {

@@ -1,6 +1,4 @@
 using System.Text.Json;
-using Daldalio.Adaxes.DirectoryServices.PropertySyntax;
-using Daldalio.Adaxes.MetadirectoryServices;
 using Daldalio.Adaxes.Models.Common.Metadirectory;
 using Daldalio.Adaxes.Models.WebApp.WebInterfaceConfiguration;
 using Daldalio.Adaxes.Models.WebApp.WebInterfaceConfiguration.Common;

@@ -5,7 +5,6 @@ using Daldalio.Adaxes.Management.WebInterface.SignIn;
 using Daldalio.Adaxes.Management.WebInterface.TopLevelElements;
 using Daldalio.Adaxes.Models;
 using Daldalio.Adaxes.Models.Directory.DirectoryObjectReference;
-using Daldalio.Adaxes.Schema;
 using Daldalio.Adaxes.Utils;
 using System;
 using System.Collections.Generic;

@@ -9,8 +9,6 @@ using Daldalio.Adaxes.Interop.Adsi.Management.WebUI.Browsing;
 using Daldalio.Adaxes.Interop.Adsi.Utils;
 using Daldalio.Adaxes.Management.WebUI.Base;
 using Daldalio.Adaxes.Management.WebUI.Browsing;
-using Daldalio.Adaxes.Management.WebUI.Browsing.AD;
-using Daldalio.Adaxes.Management.WebUI.Browsing.BU;
 using Daldalio.Adaxes.Utils;
 using Daldalio.Adaxes.Utils.ColumnValues;
 namespace Daldalio.Adaxes.Management.WebUI

@@ -1,7 +1,6 @@
 using System;
 using System.Xml.Serialization;
 using Daldalio.Adaxes.Adsi;
-using Daldalio.Adaxes.Adsi.ExceptionHandling;
 using Daldalio.Adaxes.Interop.Adsi;
 using Daldalio.Adaxes.Interop.Adsi.Management.WebUI;
 using Daldalio.Adaxes.Resources;

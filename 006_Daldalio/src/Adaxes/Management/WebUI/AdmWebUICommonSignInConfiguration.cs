@@ -2,7 +2,6 @@ using Daldalio.Adaxes.Adsi;
 using Daldalio.Adaxes.Interop.Adsi.Management.WebUI;
 using Daldalio.Adaxes.Interop.Adsi.Management.WebUI.WebUISelection;
 using Daldalio.Adaxes.Management.WebUI.Base;
-using Daldalio.Adaxes.Management.WebUI.Common;
 using Daldalio.Adaxes.Resources;
 namespace Daldalio.Adaxes.Management.WebUI
 {

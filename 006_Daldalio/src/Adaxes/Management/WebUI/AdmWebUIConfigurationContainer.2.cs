@@ -4,7 +4,6 @@ using System.Globalization;
 
 using Daldalio.Adaxes.Adsi;
 using Daldalio.Adaxes.Interop.Adsi.Management.WebUI;
-using Daldalio.Adaxes.Management.WebUI.Pipelined;
 using IAbstractAdmWebUIConfigurationContainer = Daldalio.Adaxes.Interop.Adsi.Management.WebUI.IAdmWebUIConfigurationContainer;
 using IAbstractAdmWebUIConfiguration = Daldalio.Adaxes.Interop.Adsi.Management.WebUI.IAdmWebUIConfiguration;
 using IAbstractAdmWebUITypeConfiguration = Daldalio.Adaxes.Interop.Adsi.Management.WebUI.IAdmWebUITypeConfiguration;

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Xml.Serialization;
 using Daldalio.Adaxes.Adsi;
-using Daldalio.Adaxes.Common.ConfigurationSection;
 using Daldalio.Adaxes.Adsi.Resources;
 using Daldalio.Adaxes.Management.WebInterface.Common;
 using Daldalio.Adaxes.Models.WebApp.WebInterfaceConfiguration.Actions;

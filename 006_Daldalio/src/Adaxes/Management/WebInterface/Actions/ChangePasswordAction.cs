@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Xml.Serialization;
-using Daldalio.Adaxes.Common.ConfigurationSection;
 using Daldalio.Adaxes.Adsi;
 using Daldalio.Adaxes.Adsi.Resources;
 using Daldalio.Adaxes.Management.WebInterface.Actions.CustomizeOperation;

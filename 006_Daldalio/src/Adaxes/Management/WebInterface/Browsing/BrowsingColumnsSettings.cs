@@ -9,7 +9,6 @@ namespace Daldalio.Adaxes.Management.WebInterface.Browsing
 	using Daldalio.Adaxes.Utils.ColumnValues;
 	using Daldalio.Adaxes.Management.WebInterface.Common;
 	using Daldalio.Adaxes.Interop.Adsi.Utils;
-	using Daldalio.Remoting.Interfaces.Serialization;
 	using Daldalio.Adaxes.Utils;
 
 	using Models = Models.WebApp.WebInterfaceConfiguration.Browsing;

@@ -10,7 +10,6 @@ using Daldalio.Adaxes.Models.WebApp;
 using Daldalio.Adaxes.Models.WebApp.WebInterfaceConfiguration.HomePage;
 using Daldalio.Adaxes.Reports;
 using Daldalio.Adaxes.Resources;
-using Daldalio.Adaxes.Security;
 using Daldalio.Adaxes.Utils;
 
 namespace Daldalio.Adaxes.Management.WebInterface.HomePage

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.Xml.Serialization;
 using Daldalio.Adaxes.Adsi;
-using Daldalio.Adaxes.Adsi.PersistentObjects;
 using Daldalio.Adaxes.Adsi.Search;
 using Daldalio.Adaxes.Adsi.Utils;
 using Daldalio.Adaxes.Interop.Adsi.PersistentObjects;

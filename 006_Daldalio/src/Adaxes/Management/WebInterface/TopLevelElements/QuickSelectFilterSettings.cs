@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using System.Xml.Serialization;
 
 using Daldalio.Adaxes.Management.WebInterface.Common;
+using Daldalio.Adaxes.Management.WebInterface.Configuration;
 using Daldalio.Adaxes.Models.WebApp.WebInterfaceConfiguration.Browsing;
 
 namespace Daldalio.Adaxes.Management.WebInterface.TopLevelElements;

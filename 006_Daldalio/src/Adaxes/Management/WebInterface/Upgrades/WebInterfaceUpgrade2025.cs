@@ -5,7 +5,6 @@ using Daldalio.Adaxes.Backend;
 using Daldalio.Adaxes.Directory;
 using Daldalio.Adaxes.Interop.Adsi;
 using Daldalio.Adaxes.Ldap;
-using Daldalio.Adaxes.Logic.Helpers;
 using Daldalio.Adaxes.Models.Common;
 using Daldalio.Adaxes.Models.Directory.Exchange;
 using Daldalio.Adaxes.Models.Parameters;

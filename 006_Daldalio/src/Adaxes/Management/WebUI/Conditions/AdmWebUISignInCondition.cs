@@ -2,7 +2,6 @@ using System;
 using System.Xml.Serialization;
 using Daldalio.Adaxes.Interop.Adsi;
 using Daldalio.Adaxes.AccessControl;
-using Daldalio.Adaxes.Exceptions;
 using Daldalio.Adaxes.Adsi;
 using Daldalio.Adaxes.Utils;
 using Daldalio.Adaxes.Interop.Adsi.BusinessRules;

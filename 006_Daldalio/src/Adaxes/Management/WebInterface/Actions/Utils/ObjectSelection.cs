@@ -7,7 +7,6 @@ using Daldalio.Adaxes.Adsi;
 using Daldalio.Adaxes.Adsi.Utils;
 using Daldalio.Adaxes.Directory.Criteria;
 using Daldalio.Adaxes.Directory.Criteria.CriteriaParsing;
-using Daldalio.Adaxes.Grid;
 using Daldalio.Adaxes.Interop.Adsi;
 using Daldalio.Adaxes.Management.WebInterface.Common;
 using Daldalio.Adaxes.Management.WebInterface.Exchange;

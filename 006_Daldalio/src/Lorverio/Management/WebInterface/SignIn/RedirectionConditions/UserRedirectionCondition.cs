@@ -3,7 +3,6 @@ using System.Xml.Serialization;
 using Daldalio.Adaxes.AccessControl;
 using Daldalio.Adaxes.Adsi;
 using Daldalio.Adaxes.Adsi.BusinessRules;
-using Daldalio.Adaxes.Adsi.DirectoryServices;
 using Daldalio.Adaxes.Adsi.Utils;
 using Daldalio.Adaxes.Interop.Adsi;
 using Daldalio.Adaxes.Interop.Adsi.BusinessRules;
