@@ -62,7 +62,7 @@ namespace Daldalio.Adaxes.Backend
 
 				// First group of conditions/actions
 
-				condition = (IAdmBusinessRuleCondition)group.Conditions.CreateEx(AdmConditions.InactiveAccount);
+				condition = (IAdmBusinessRuleCondition)group.Conditions.CreateEx(Ldap.ObjectClassNames.AdmInactiveAccountCondition);
 				inactiveCondition = (IAdmInactiveAccountCondition)condition.GetCondition();
 				inactiveCondition.PeriodOperator = ADM_PERIODCOMPARISONOPERATOR_ENUM.ADM_PERIODCOMPARISON_GREATER_THAN;
 				inactiveCondition.PeriodValue = WeeksToMarkInactive;
@@ -70,7 +70,7 @@ namespace Daldalio.Adaxes.Backend
 				condition.SetInfo();
 				group.Conditions.Add(condition);
 
-				condition = (IAdmBusinessRuleCondition)group.Conditions.CreateEx(AdmConditions.AttributeOperatorValue);
+				condition = (IAdmBusinessRuleCondition)group.Conditions.CreateEx(Ldap.ObjectClassNames.AdmAttributeOperatorValueCondition);
 				attrCondition = (IAdmAttrOperatorValueCondition)condition.GetCondition();
 				attrCondition.AttributeName = Ldap.AttributeNames.AdmWhenMarkedInactive;
 				attrCondition.ComparisonOperator = ADM_COMPARISONOPERATOR_ENUM.ADM_OPERATOR_NOT_EXISTS;
@@ -80,7 +80,7 @@ namespace Daldalio.Adaxes.Backend
 
 				IAdmBusinessRuleAction action;
 
-				action = (IAdmBusinessRuleAction)group.Actions.CreateEx(AdmActions.CustomCommand);
+				action = (IAdmBusinessRuleAction)group.Actions.CreateEx(Ldap.ObjectClassNames.AdmCustomCommandAction);
 				action.ExecutionOptions = ADM_ACTIONEXECUTIONOPTIONS_ENUM.ADM_EXECOPTION_DEFAULT;
 				IAdmCustomCommandAction customCmdAction = (IAdmCustomCommandAction)action.GetAction();
 				// The "B" format writes the GUID in braces, as in {xxxxxxxx-...}.
@@ -99,7 +99,7 @@ namespace Daldalio.Adaxes.Backend
 				group.ConditionsLogicalOperation = ADM_LOGICALOPERATION_ENUM.ADM_LOGOP_OR;
 				group.SetInfo();
 
-				condition = (IAdmBusinessRuleCondition)group.Conditions.CreateEx(AdmConditions.AttributeOperatorValue);
+				condition = (IAdmBusinessRuleCondition)group.Conditions.CreateEx(Ldap.ObjectClassNames.AdmAttributeOperatorValueCondition);
 				attrCondition = (IAdmAttrOperatorValueCondition)condition.GetCondition();
 				attrCondition.AttributeName = Ldap.AttributeNames.AdmWhenMarkedInactive;
 				attrCondition.ComparisonOperator = ADM_COMPARISONOPERATOR_ENUM.ADM_OPERATOR_LESS_THAN;
@@ -108,7 +108,7 @@ namespace Daldalio.Adaxes.Backend
 				condition.SetInfo();
 				group.Conditions.Add(condition);
 
-				action = (IAdmBusinessRuleAction)group.Actions.CreateEx(AdmActions.DeleteObject);
+				action = (IAdmBusinessRuleAction)group.Actions.CreateEx(Ldap.ObjectClassNames.AdmDeleteObjectAction);
 				action.ExecutionOptions = ADM_ACTIONEXECUTIONOPTIONS_ENUM.ADM_EXECOPTION_DEFAULT;
 				IAdmAction deleteAction = action.GetAction();
 				action.SetAction(deleteAction);

@@ -69,7 +69,7 @@ namespace Daldalio.Adaxes.Backend
 				group.ConditionsLogicalOperation = ADM_LOGICALOPERATION_ENUM.ADM_LOGOP_OR;
 				group.SetInfo();
                 
-				condition = (IAdmBusinessRuleCondition)group.Conditions.CreateEx(AdmConditions.AccountPasswordExpiration);
+				condition = (IAdmBusinessRuleCondition)group.Conditions.CreateEx(Ldap.ObjectClassNames.AdmAccountPasswordExpirationCondition);
 				passwordExpirationCondition = (IAdmAccountPasswordExpirationCondition)condition.GetCondition();
 				passwordExpirationCondition.ExpirationType = ADM_EXPIRATIONTYPE_ENUM.ADM_EXPIRATION_ACCOUNT_EXPIRES;
 				passwordExpirationCondition.ExpirationOperator = ADM_EXPIRATIONOPERATOR_ENUM.ADM_EXOPERATOR_EXPIRES;
@@ -95,7 +95,7 @@ namespace Daldalio.Adaxes.Backend
 				group.ConditionsLogicalOperation = ADM_LOGICALOPERATION_ENUM.ADM_LOGOP_AND;
 				group.SetInfo();
 
-				condition = (IAdmBusinessRuleCondition)group.Conditions.CreateEx(AdmConditions.AttributeOperatorValue);
+				condition = (IAdmBusinessRuleCondition)group.Conditions.CreateEx(Ldap.ObjectClassNames.AdmAttributeOperatorValueCondition);
 				var attrCondition = (IAdmAttrOperatorValueCondition)condition.GetCondition();
 				attrCondition.AttributeName = "manager";
 				attrCondition.ComparisonOperator = ADM_COMPARISONOPERATOR_ENUM.ADM_OPERATOR_EXISTS;
@@ -103,7 +103,7 @@ namespace Daldalio.Adaxes.Backend
 				condition.SetInfo();
 				group.Conditions.Add(condition);
                 
-				condition = (IAdmBusinessRuleCondition)group.Conditions.CreateEx(AdmConditions.AccountPasswordExpiration);
+				condition = (IAdmBusinessRuleCondition)group.Conditions.CreateEx(Ldap.ObjectClassNames.AdmAccountPasswordExpirationCondition);
 				passwordExpirationCondition = (IAdmAccountPasswordExpirationCondition)condition.GetCondition();
 				passwordExpirationCondition.ExpirationType = ADM_EXPIRATIONTYPE_ENUM.ADM_EXPIRATION_ACCOUNT_EXPIRES;
 				passwordExpirationCondition.ExpirationOperator = ADM_EXPIRATIONOPERATOR_ENUM.ADM_EXOPERATOR_EXPIRES;

@@ -55,7 +55,7 @@ namespace Daldalio.Adaxes.Backend
 				group.ConditionsLogicalOperation = ADM_LOGICALOPERATION_ENUM.ADM_LOGOP_OR;
 				group.SetInfo();
 
-				IAdmBusinessRuleCondition condition = (IAdmBusinessRuleCondition)group.Conditions.CreateEx(AdmConditions.AccountPasswordExpiration);
+				IAdmBusinessRuleCondition condition = (IAdmBusinessRuleCondition)group.Conditions.CreateEx(Ldap.ObjectClassNames.AdmAccountPasswordExpirationCondition);
 				IAdmAccountPasswordExpirationCondition passwordExpirationCondition = (IAdmAccountPasswordExpirationCondition)condition.GetCondition();
 				passwordExpirationCondition.ExpirationType = ADM_EXPIRATIONTYPE_ENUM.ADM_EXPIRATION_PASSWORD_EXPIRES;
 				passwordExpirationCondition.ExpirationOperator = ADM_EXPIRATIONOPERATOR_ENUM.ADM_EXOPERATOR_EXPIRES;

@@ -105,14 +105,14 @@ namespace Daldalio.Adaxes.Backend
 				ca.ConditionsLogicalOperation = ADM_LOGICALOPERATION_ENUM.ADM_LOGOP_AND;
 				ca.SetInfo();
 
-				IAdmBusinessRuleCondition c = (IAdmBusinessRuleCondition)ca.Conditions.CreateEx(AdmConditions.AccountStatus);
+				IAdmBusinessRuleCondition c = (IAdmBusinessRuleCondition)ca.Conditions.CreateEx(Ldap.ObjectClassNames.AdmAccountStatusCondition);
 				var ac = (IAdmAccountStatusCondition)c.GetCondition();
 				ac.AccountStatus = ADM_ACCOUNTSTATUS_ENUM.ADM_ACCOUNTSTATUS_ENABLED;
 				c.SetCondition(ac);
 				c.SetInfo();
 				ca.Conditions.Add(c);
 
-				c = (IAdmBusinessRuleCondition)ca.Conditions.CreateEx(AdmConditions.AccountPasswordExpiration);
+				c = (IAdmBusinessRuleCondition)ca.Conditions.CreateEx(Ldap.ObjectClassNames.AdmAccountPasswordExpirationCondition);
 				var ac2 = (IAdmAccountPasswordExpirationCondition)c.GetCondition();
 				ac2.ExpirationType = ADM_EXPIRATIONTYPE_ENUM.ADM_EXPIRATION_ACCOUNT_EXPIRES;
 				ac2.ExpirationOperator = ADM_EXPIRATIONOPERATOR_ENUM.ADM_EXOPERATOR_DOES_NOT_EXPIRE;
@@ -122,7 +122,7 @@ namespace Daldalio.Adaxes.Backend
 
 				IAdmBusinessRuleAction a;
 
-				a = (IAdmBusinessRuleAction)ca.Actions.CreateEx(AdmActions.RunScriptAction);
+				a = (IAdmBusinessRuleAction)ca.Actions.CreateEx(Ldap.ObjectClassNames.AdmRunScriptAction);
 				a.ExecutionOptions = ADM_ACTIONEXECUTIONOPTIONS_ENUM.ADM_EXECOPTION_DEFAULT;
 				var ra = (IAdmRunScriptAction)a.GetAction();
 				ra.ScriptType = ADM_SCRIPTTYPE_ENUM.ADM_SCRIPTTYPE_POWERSHELL;

@@ -126,7 +126,7 @@ namespace Daldalio.Adaxes.Backend
 		/// </summary>
 		private static void AddSetWhenMarkedInactiveAction(IAdmBusinessRuleConditionedActions conditionedActions)
 		{
-			IAdmBusinessRuleAction action = (IAdmBusinessRuleAction)conditionedActions.Actions.CreateEx(AdmActions.SetProperties);
+			IAdmBusinessRuleAction action = (IAdmBusinessRuleAction)conditionedActions.Actions.CreateEx(Ldap.ObjectClassNames.AdmSetPropertiesAction);
 			action.ExecutionOptions = ADM_ACTIONEXECUTIONOPTIONS_ENUM.ADM_EXECOPTION_DEFAULT;
 			IAdmSetPropertiesAction setPropertiesAction = (IAdmSetPropertiesAction)action.GetAction();
 			var dateTimeEntry = new AdsPropertyEntry(Ldap.AttributeNames.AdmWhenMarkedInactive, ADSTYPEENUM.ADSTYPE_UNKNOWN,
@@ -140,7 +140,7 @@ namespace Daldalio.Adaxes.Backend
 		private static void AddSendMailNotificationAction(IAdmBusinessRuleConditionedActions conditionedActions, string to, string subject,
 			string body, bool formatAsHtml)
 		{
-			IAdmBusinessRuleAction action = (IAdmBusinessRuleAction)conditionedActions.Actions.CreateEx(AdmActions.SendMailNotification);
+			IAdmBusinessRuleAction action = (IAdmBusinessRuleAction)conditionedActions.Actions.CreateEx(Ldap.ObjectClassNames.AdmSendMailNotificationAction);
 			action.ExecutionOptions = ADM_ACTIONEXECUTIONOPTIONS_ENUM.ADM_EXECOPTION_DEFAULT;
 			IAdmSendMailNotificationAction mailAction = (IAdmSendMailNotificationAction)action.GetAction();
 			mailAction.RecipientAddresses = to;

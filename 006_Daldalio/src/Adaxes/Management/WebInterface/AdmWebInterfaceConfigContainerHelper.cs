@@ -41,7 +41,7 @@ namespace Daldalio.Adaxes.Management.WebInterface
 			using (ISearchResultIterator searchResultIterator = DirectorySearcherBuilder
 				.Default(clientContext, pipelined, configContainerAdsPath)
 				.Scope(ADS_SCOPEENUM.ADS_SCOPE_ONELEVEL)
-				.AddPropertiesToLoad(AdmAttribute.ObjectClass, AdmAttribute.ObjectGuid)
+				.AddPropertiesToLoad(Ldap.AttributeNames.ObjectClass, Ldap.AttributeNames.ObjectGuid)
 				.Criteria(new Criteria()
 					.AddType("adm-WebUICommonSignInConfiguration")
 				)
@@ -70,7 +70,7 @@ namespace Daldalio.Adaxes.Management.WebInterface
 			using (ISearchResultIterator searchResultIterator = DirectorySearcherBuilder
 				.Default(clientContext, pipelined, configContainerAdsPath)
 				.Scope(ADS_SCOPEENUM.ADS_SCOPE_ONELEVEL)
-				.AddPropertiesToLoad(AdmAttribute.ObjectClass, AdmAttribute.ObjectGuid)
+				.AddPropertiesToLoad(Ldap.AttributeNames.ObjectClass, Ldap.AttributeNames.ObjectGuid)
 				.Criteria(new Criteria()
 					.AddType("adm-WebUITypeConfiguration")
 				)
@@ -99,7 +99,7 @@ namespace Daldalio.Adaxes.Management.WebInterface
 			{
 				Items =
 				{
-					SimpleCriteriaItem.CreateEqual(AdmAttribute.CommonName, nameOrId)
+					SimpleCriteriaItem.CreateEqual(Ldap.AttributeNames.CN, nameOrId)
 				},
 				LogicalOperator = LogicalOperator.Or
 			};
@@ -107,7 +107,7 @@ namespace Daldalio.Adaxes.Management.WebInterface
 			if (Guid.TryParse(nameOrId, out var id))
 			{
 				criteriaItem.Add(SimpleCriteriaItem.CreateEqual("adm-WebUITypeID", id));
-				criteriaItem.Add(SimpleCriteriaItem.CreateEqual(AdmAttribute.ObjectGuid, id));
+				criteriaItem.Add(SimpleCriteriaItem.CreateEqual(Ldap.AttributeNames.ObjectGuid, id));
 			}
 
 			// Any object type directly under the container can match.
@@ -119,7 +119,7 @@ namespace Daldalio.Adaxes.Management.WebInterface
 			var configContainerSearcher = DirectorySearcherBuilder
 				.Default(clientContext, pipelined, configContainerAdsPath)
 				.Scope(ADS_SCOPEENUM.ADS_SCOPE_ONELEVEL)
-				.AddPropertiesToLoad(AdmAttribute.ObjectClass, AdmAttribute.ObjectGuid)
+				.AddPropertiesToLoad(Ldap.AttributeNames.ObjectClass, Ldap.AttributeNames.ObjectGuid)
 				.Criteria(criteria)
 				.Build();
 
@@ -165,7 +165,7 @@ namespace Daldalio.Adaxes.Management.WebInterface
 			using (ISearchResultIterator searchResultIterator = DirectorySearcherBuilder
 				.Default(clientContext, pipelined, configContainerAdsPath)
 				.Scope(ADS_SCOPEENUM.ADS_SCOPE_ONELEVEL)
-				.AddPropertiesToLoad(AdmAttribute.ObjectClass, AdmAttribute.ObjectGuid)
+				.AddPropertiesToLoad(Ldap.AttributeNames.ObjectClass, Ldap.AttributeNames.ObjectGuid)
 				.Criteria(new Criteria()
 					.AddTypes(new string[] { "adm-WebUITypeConfiguration", "adm-WebUICommonSignInConfiguration" }))
 				.Build()
