@@ -4,6 +4,8 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using Daldalio.Adaxes.Adsi;
 using Daldalio.Adaxes.Utils;
+using Daldalio.Adaxes.Utils.Assert;
+using Daldalio.Adaxes.Utils.Diagnostics;
 using Daldalio.Adaxes.Directory.Configuration.Relations;
 using Daldalio.Adaxes.Directory.ServerInfo;
 using Daldalio.Adaxes.Interop.Adsi;
@@ -102,7 +104,7 @@ namespace Daldalio.Adaxes.Directory.Configuration
 
             try
             {
-                DirectoryInfrastructureHelper infrastructureHelper = new DirectoryInfrastructureHelper(new Daldalio.Adaxes.Ldap.LdapConnectionImpl(connection));
+                DirectoryInfrastructureHelper infrastructureHelper = new DirectoryInfrastructureHelper(connection);
 
                 List<string> domainControllersList = infrastructureHelper.FetchDomainDCDnsNames();
 

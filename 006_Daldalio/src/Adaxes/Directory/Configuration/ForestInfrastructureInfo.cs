@@ -5,6 +5,8 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using Daldalio.Adaxes.Adsi;
 using Daldalio.Adaxes.Utils;
+using Daldalio.Adaxes.Utils.Assert;
+using Daldalio.Adaxes.Utils.Diagnostics;
 using Daldalio.Adaxes.Directory.Configuration.Relations;
 using Daldalio.Adaxes.Directory.ServerInfo;
 using Daldalio.Adaxes.Interop.Adsi;
@@ -72,7 +74,7 @@ namespace Daldalio.Adaxes.Directory.Configuration
             try
             {
                 DirectoryInfrastructureHelper infrastructureHelper =
-                    new DirectoryInfrastructureHelper(new Daldalio.Adaxes.Ldap.LdapConnectionImpl(domainConnection));
+                    new DirectoryInfrastructureHelper(domainConnection);
 
                 string forestName = infrastructureHelper.ForestName;
 
@@ -138,7 +140,7 @@ namespace Daldalio.Adaxes.Directory.Configuration
                 }
 
                 DirectoryInfrastructureHelper helper =
-                    new DirectoryInfrastructureHelper(new Daldalio.Adaxes.Ldap.LdapConnectionImpl(conn));
+                    new DirectoryInfrastructureHelper(conn);
 
                 List<TrustedRelation> relations = helper.FetchTrustedRelations().
                     Filter(r => r.IsForestTrust);
