@@ -55,7 +55,7 @@ namespace Daldalio.Adaxes.Backend
 				group.ConditionsLogicalOperation = ADM_LOGICALOPERATION_ENUM.ADM_LOGOP_OR;
 				group.SetInfo();
 
-				IAdmBusinessRuleCondition condition = (IAdmBusinessRuleCondition)group.Conditions.CreateEx(AdmConditions.AccountPasswordExpiration);
+				IAdmBusinessRuleCondition condition = (IAdmBusinessRuleCondition)group.Conditions.CreateEx(Ldap.ObjectClassNames.AdmAccountPasswordExpirationCondition);
 				IAdmAccountPasswordExpirationCondition passwordExpirationCondition = (IAdmAccountPasswordExpirationCondition)condition.GetCondition();
 				passwordExpirationCondition.ExpirationType = ADM_EXPIRATIONTYPE_ENUM.ADM_EXPIRATION_PASSWORD_EXPIRES;
 				passwordExpirationCondition.ExpirationOperator = ADM_EXPIRATIONOPERATOR_ENUM.ADM_EXOPERATOR_EXPIRES;
@@ -68,9 +68,9 @@ namespace Daldalio.Adaxes.Backend
 				// The format arguments are property names that become placeholders in the
 				// template, filled in for each user at send time.
 				string subject = string.Format(CultureInfo.CurrentCulture,
-					BuiltinConfigStrings.PasswordExpiryNotifierTaskUserSubjectTemplate, AdmProps.PasswordExpiresDaysLeft);
+					BuiltinConfigStrings.PasswordExpiryNotifierTaskUserSubjectTemplate, Ldap.AttributeNames.AdmPasswordExpiresDaysLeft);
 				string body = string.Format(CultureInfo.CurrentCulture,
-					BuiltinConfigStrings.PasswordExpiryNotifierTaskUserBodyTemplate, "name", AdmProps.PasswordExpires, AdmProps.WebInterfaceUrl);
+					BuiltinConfigStrings.PasswordExpiryNotifierTaskUserBodyTemplate, "name", Ldap.AttributeNames.AdmPasswordExpires, Ldap.AttributeNames.AdmWebInterfaceUrl);
 
 				AddSendMailNotificationAction(group, ToAddress, subject, body, false);
 

@@ -19,7 +19,6 @@ using Daldalio.Adaxes.Adsi.Utils;
 using Daldalio.Adaxes.Utils;
 using Daldalio.Adaxes.Resources;
 using Daldalio.Adaxes.Models.DisplayData;
-using Adaxes.DirectoryAccess.Exceptions;
 
 using Daldalio.Adaxes.Directory.Serialization;
 using Daldalio.Adaxes.Reports.Schedule;
@@ -320,7 +319,7 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions
             context.ResultBuilder.SetPrimaryItem(operationName);
         }
 
-        [DirectorySerializableMember(AdmReportAttributeNames.AdmSerializedXmlData)]
+        [DirectorySerializableMember(Ldap.AttributeNames.AdmSerializedXmlData)]
         internal string SerializedXml
         {
             // Builds a self-contained fragment: actionData with attributes, then log, exception

@@ -1,12 +1,10 @@
 using Daldalio.Adaxes.Adsi;
 using Daldalio.Adaxes.Adsi.Utils;
-using Daldalio.Adaxes.Management.Schema;
 using Daldalio.Adaxes.Management.WebInterface.Browsing;
 using Daldalio.Adaxes.Management.WebInterface.SignIn;
 using Daldalio.Adaxes.Management.WebInterface.TopLevelElements;
 using Daldalio.Adaxes.Models;
 using Daldalio.Adaxes.Models.Directory.DirectoryObjectReference;
-using Daldalio.Adaxes.Schema;
 using Daldalio.Adaxes.Utils;
 using System;
 using System.Collections.Generic;
