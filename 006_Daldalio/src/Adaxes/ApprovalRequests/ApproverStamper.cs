@@ -7,11 +7,9 @@ using System.Runtime.InteropServices;
 using System.Text;
 using System.Threading;
 using Daldalio.Adaxes.Adsi;
-using Daldalio.Adaxes.Adsi.Schema;
 using Daldalio.Adaxes.Adsi.Search;
 using Daldalio.Adaxes.Adsi.Utils;
 using Daldalio.Adaxes.Directory.Criteria;
-using Daldalio.Adaxes.Engine.Deprecated;
 using Daldalio.Adaxes.Interop;
 using Daldalio.Adaxes.Interop.Adsi;
 using Daldalio.Adaxes.Interop.Adsi.ApprovalRequests;
@@ -19,8 +17,8 @@ using Daldalio.Adaxes.Interop.Adsi.Cache;
 using Daldalio.Adaxes.Management;
 using Daldalio.Adaxes.Resources;
 using Daldalio.Adaxes.Utils;
-using Daldalio.Adaxes.Utils.DiagnosticsCommon;
 using Daldalio.Adaxes.Utils.SystemLog;
+using Task = Daldalio.Adaxes.Utils.Task;
 
 namespace Daldalio.Adaxes.ApprovalRequests;
 

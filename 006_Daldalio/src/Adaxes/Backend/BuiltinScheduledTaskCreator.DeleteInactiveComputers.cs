@@ -6,7 +6,6 @@ using Daldalio.Adaxes.Interop.Adsi.BusinessRules;
 using Daldalio.Adaxes.Interop.Adsi.Cache;
 using Daldalio.Adaxes.Interop.Adsi.ScheduledTasks;
 using Daldalio.Adaxes.Resources;
-using Daldalio.Adaxes.Utility.Extensions;
 
 namespace Daldalio.Adaxes.Backend
 {
@@ -67,7 +66,7 @@ namespace Daldalio.Adaxes.Backend
 
 				// First group of conditions/actions
 
-				condition = (IAdmBusinessRuleCondition)group.Conditions.CreateEx(AdmConditions.InactiveAccount);
+				condition = (IAdmBusinessRuleCondition)group.Conditions.CreateEx(Ldap.ObjectClassNames.AdmInactiveAccountCondition);
 				inactiveCondition = (IAdmInactiveAccountCondition)condition.GetCondition();
 				inactiveCondition.PeriodOperator = ADM_PERIODCOMPARISONOPERATOR_ENUM.ADM_PERIODCOMPARISON_GREATER_THAN;
 				inactiveCondition.PeriodValue = WeeksToMarkInactive;
@@ -75,9 +74,9 @@ namespace Daldalio.Adaxes.Backend
 				condition.SetInfo();
 				group.Conditions.Add(condition);
 
-				condition = (IAdmBusinessRuleCondition)group.Conditions.CreateEx(AdmConditions.AttributeOperatorValue);
+				condition = (IAdmBusinessRuleCondition)group.Conditions.CreateEx(Ldap.ObjectClassNames.AdmAttributeOperatorValueCondition);
 				attrCondition = (IAdmAttrOperatorValueCondition)condition.GetCondition();
-				attrCondition.AttributeName = AdmProps.WhenMarkedInactive;
+				attrCondition.AttributeName = Ldap.AttributeNames.AdmWhenMarkedInactive;
 				attrCondition.ComparisonOperator = ADM_COMPARISONOPERATOR_ENUM.ADM_OPERATOR_NOT_EXISTS;
 				condition.SetCondition(attrCondition);
 				condition.SetInfo();
@@ -85,14 +84,14 @@ namespace Daldalio.Adaxes.Backend
 
 				IAdmBusinessRuleAction action;
 
-				action = (IAdmBusinessRuleAction)group.Actions.CreateEx(AdmActions.SetProperties);
+				action = (IAdmBusinessRuleAction)group.Actions.CreateEx(Ldap.ObjectClassNames.AdmSetPropertiesAction);
 				action.ExecutionOptions = ADM_ACTIONEXECUTIONOPTIONS_ENUM.ADM_EXECOPTION_DEFAULT;
 				IAdmSetPropertiesAction setPropertiesAction = (IAdmSetPropertiesAction)action.GetAction();
-				var disablePropertyEntry = new AdsPropertyEntry(AdsProps.UserAccountControl, ADSTYPEENUM.ADSTYPE_INTEGER,
+				var disablePropertyEntry = new AdsPropertyEntry(Ldap.AttributeNames.UserAccountControl, ADSTYPEENUM.ADSTYPE_INTEGER,
 					ADS_PROPERTY_OPERATION_ENUM.ADS_PROPERTY_UPDATE, new object[] { BuiltinConfigObjectCreator.DisableAccountAccountControlFlags});
 				setPropertiesAction.PropertyList.PutPropertyItem(disablePropertyEntry);
 				// Mask must be set to prevent overwritting other UAC available flags
-				setPropertiesAction.PropertyList.PutPropertyItemMask(AdsProps.UserAccountControl, BuiltinConfigObjectCreator.DisableAccountAccountControlFlags);
+				setPropertiesAction.PropertyList.PutPropertyItemMask(Ldap.AttributeNames.UserAccountControl, BuiltinConfigObjectCreator.DisableAccountAccountControlFlags);
 				action.SetAction(setPropertiesAction);
 
 				SetActionApprovers(action);
@@ -111,16 +110,16 @@ namespace Daldalio.Adaxes.Backend
 				group.ConditionsLogicalOperation = ADM_LOGICALOPERATION_ENUM.ADM_LOGOP_OR;
 				group.SetInfo();
 
-				condition = (IAdmBusinessRuleCondition)group.Conditions.CreateEx(AdmConditions.AttributeOperatorValue);
+				condition = (IAdmBusinessRuleCondition)group.Conditions.CreateEx(Ldap.ObjectClassNames.AdmAttributeOperatorValueCondition);
 				attrCondition = (IAdmAttrOperatorValueCondition)condition.GetCondition();
-				attrCondition.AttributeName = AdmProps.WhenMarkedInactive;
+				attrCondition.AttributeName = Ldap.AttributeNames.AdmWhenMarkedInactive;
 				attrCondition.ComparisonOperator = ADM_COMPARISONOPERATOR_ENUM.ADM_OPERATOR_LESS_THAN;
 				attrCondition.Value = new AdsPropertyValue(DeleteWhenMarkInactiveValue, ADSTYPEENUM.ADSTYPE_CASE_IGNORE_STRING);
 				condition.SetCondition(attrCondition);
 				condition.SetInfo();
 				group.Conditions.Add(condition);
 
-				action = (IAdmBusinessRuleAction)group.Actions.CreateEx(AdmActions.DeleteObject);
+				action = (IAdmBusinessRuleAction)group.Actions.CreateEx(Ldap.ObjectClassNames.AdmDeleteObjectAction);
 				action.ExecutionOptions = ADM_ACTIONEXECUTIONOPTIONS_ENUM.ADM_EXECOPTION_DEFAULT;
 				IAdmAction deleteAction = action.GetAction();
 				action.SetAction(deleteAction);

@@ -19,12 +19,11 @@ using Daldalio.Adaxes.Interop.Adsi;
 using Daldalio.Adaxes.Interop.Adsi.ApprovalRequests;
 using Daldalio.Adaxes.Ldap;
 using Daldalio.Adaxes.Resources;
-using Daldalio.Adaxes.Scripting;
 using Daldalio.Adaxes.Security;
 using Daldalio.Adaxes.Utils;
-using Daldalio.Adaxes.Utils.Collections;
 using Daldalio.Adaxes.Utils.SystemLog;
 using Convert=System.Convert;
+using Task = Daldalio.Adaxes.Utils.Task;
 
 namespace Daldalio.Adaxes.CommandPipeline
 {

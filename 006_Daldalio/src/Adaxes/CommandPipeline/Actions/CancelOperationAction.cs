@@ -9,7 +9,6 @@ using Daldalio.Adaxes.Interop.Adsi;
 using Daldalio.Adaxes.CommandPipeline.Actions.DisplayData;
 using Daldalio.Adaxes.Directory.Serialization;
 using Daldalio.Adaxes.Resources;
-using Daldalio.Adaxes.Serialization;
 using Daldalio.Adaxes.Utils;
 
 namespace Daldalio.Adaxes.CommandPipeline.Actions
@@ -61,7 +60,7 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions
         /// <summary>
         /// Reason which is displayed when action is cancelled.
         /// </summary>
-        [DirectorySerializableMember(DirectoryAttributeNames.Adm.CancelingReason)]
+        [DirectorySerializableMember(Ldap.AttributeNames.AdmCancelingReason)]
         public string ReasonMessage
         {
             get { return reasonMessage; }

@@ -1,10 +1,10 @@
 using System;
 using System.ComponentModel;
-using Daldalio.Lorverio.Adsi;
-using Daldalio.Lorverio.Interop.Adsi;
+using Daldalio.Adaxes.Adsi;
+using Daldalio.Adaxes.Interop.Adsi;
 using System.Text.Json.Serialization;
 
-namespace Daldalio.Lorverio.AccessControl.Auth
+namespace Daldalio.Adaxes.AccessControl.Auth
 {
     public class AuthenticationToken
     {
@@ -51,7 +51,7 @@ namespace Daldalio.Lorverio.AccessControl.Auth
 
         [JsonPropertyName("authOps")]
         [JsonIgnore(Condition = JsonIgnoreCondition.WhenWritingDefault)]
-        [DefaultValue(ADS_AUTHENTICATION_ENUM.NONE)]
+        [DefaultValue((ADS_AUTHENTICATION_ENUM)0)]
         public ADS_AUTHENTICATION_ENUM AuthOptions { get; }
 
         [JsonPropertyName("signKey")]

@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
 using Daldalio.Adaxes.Adsi;
-using Daldalio.Adaxes.Adsi.CloudServices.Office365.Graph;
 using Daldalio.Adaxes.Interop;
 using Daldalio.Adaxes.Interop.Adsi.Cache;
 using Daldalio.Adaxes.Interop.Adsi.CloudServices.Office365;
@@ -14,6 +13,8 @@ using Daldalio.Adaxes.Adsi.Exchange;
 using Daldalio.Adaxes.Adsi.Exchange.Configuration;
 using Daldalio.Adaxes.Interop.Adsi.Exchange;
 using Daldalio.Adaxes.Utils.ValueReferences;
+using Daldalio.Adaxes.Adsi.PropertyHandlers;
+using Daldalio.Adaxes.Adsi.Utils;
 
 namespace Daldalio.Adaxes.Adsi.CloudServices.Office365
 {

@@ -1,9 +1,7 @@
 using Daldalio.Adaxes.Adsi;
 using Daldalio.Adaxes.Adsi.ChangePassword;
-using Daldalio.Adaxes.ClientContext;
 using Daldalio.Adaxes.Directory.Configuration;
 using Daldalio.Adaxes.Directory.Connectors.Azure.Executors;
-using Daldalio.Adaxes.Extensions;
 using Daldalio.Adaxes.Interop.Adsi;
 using Daldalio.Adaxes.Resources;
 

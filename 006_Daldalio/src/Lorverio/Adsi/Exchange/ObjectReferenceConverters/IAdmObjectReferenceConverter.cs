@@ -1,6 +1,5 @@
-using Daldalio.Lorverio.Directory.Resources;
 
-namespace Daldalio.Lorverio.Adsi.Exchange.ObjectReferenceConverters
+namespace Daldalio.Adaxes.Adsi.Exchange.ObjectReferenceConverters
 {
 	internal enum ConversionType
 	{
