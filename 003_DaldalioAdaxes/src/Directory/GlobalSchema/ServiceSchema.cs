@@ -10,7 +10,6 @@ namespace Daldalio.Adaxes.Directory.GlobalSchema
 
     using Daldalio.Adaxes.Directory.ServerInfo;
     using Daldalio.Adaxes.Interop.Adsi.Schema;
-	using Daldalio.Adaxes.Interop.Windows;
 	using Daldalio.Adaxes.Utils;
 	using LdapSchemaItem = Directory.ServerInfo.LdapSchemaItem;
 	using Resources = Adsi.Resources.Strings;

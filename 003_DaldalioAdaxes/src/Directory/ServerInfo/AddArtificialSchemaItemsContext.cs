@@ -4,7 +4,6 @@ namespace Daldalio.Adaxes.Directory.ServerInfo
 
 	using Daldalio.Adaxes.Adsi.Resources;
 	using Daldalio.Adaxes.Interop.Adsi.Schema;
-	using Daldalio.Adaxes.Interop.Windows;
 	using Resources = Adsi.Resources.Strings;
 	using LdapSchemaItem = Directory.ServerInfo.LdapSchemaItem;
 
