@@ -4,7 +4,7 @@ using System.Runtime.InteropServices;
 namespace Daldalio.Adaxes.Interop.Adsi.Management.WebUI.Operations
 {
     /// <summary>
-    /// Represents custom operation
+    /// Extends <see cref="IAdmWebUIOperation"/>; web interface operation.
     /// </summary>
     [ComVisible(true)]
     [Guid("6A03A546-2D34-58E2-88A2-52974510A557")]
@@ -12,8 +12,6 @@ namespace Daldalio.Adaxes.Interop.Adsi.Management.WebUI.Operations
     public interface IAdmWebUIOperation2 : IAdmWebUIOperation
     {
         bool IsPersisted { get; set; }
-
-        ADM_WEBUI_OPERATION_TYPE_ENUM OperationType { get; }
 
         void PingIAdmWebUIOperation2();
     }
