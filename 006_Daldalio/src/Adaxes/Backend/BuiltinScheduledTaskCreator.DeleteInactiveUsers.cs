@@ -7,7 +7,6 @@ using Daldalio.Adaxes.Interop.Adsi.CustomCommands;
 using Daldalio.Adaxes.Interop.Adsi.Cache;
 using Daldalio.Adaxes.Interop.Adsi.ScheduledTasks;
 using Daldalio.Adaxes.Resources;
-using Daldalio.Adaxes.Utility.Extensions;
 
 namespace Daldalio.Adaxes.Backend
 {
@@ -63,7 +62,7 @@ namespace Daldalio.Adaxes.Backend
 
 				// First group of conditions/actions
 
-				condition = (IAdmBusinessRuleCondition)group.Conditions.CreateEx(AdmConditions.InactiveAccount);
+				condition = (IAdmBusinessRuleCondition)group.Conditions.CreateEx(Ldap.ObjectClassNames.AdmInactiveAccountCondition);
 				inactiveCondition = (IAdmInactiveAccountCondition)condition.GetCondition();
 				inactiveCondition.PeriodOperator = ADM_PERIODCOMPARISONOPERATOR_ENUM.ADM_PERIODCOMPARISON_GREATER_THAN;
 				inactiveCondition.PeriodValue = WeeksToMarkInactive;
@@ -71,9 +70,9 @@ namespace Daldalio.Adaxes.Backend
 				condition.SetInfo();
 				group.Conditions.Add(condition);
 
-				condition = (IAdmBusinessRuleCondition)group.Conditions.CreateEx(AdmConditions.AttributeOperatorValue);
+				condition = (IAdmBusinessRuleCondition)group.Conditions.CreateEx(Ldap.ObjectClassNames.AdmAttributeOperatorValueCondition);
 				attrCondition = (IAdmAttrOperatorValueCondition)condition.GetCondition();
-				attrCondition.AttributeName = AdmProps.WhenMarkedInactive;
+				attrCondition.AttributeName = Ldap.AttributeNames.AdmWhenMarkedInactive;
 				attrCondition.ComparisonOperator = ADM_COMPARISONOPERATOR_ENUM.ADM_OPERATOR_NOT_EXISTS;
 				condition.SetCondition(attrCondition);
 				condition.SetInfo();
@@ -81,7 +80,7 @@ namespace Daldalio.Adaxes.Backend
 
 				IAdmBusinessRuleAction action;
 
-				action = (IAdmBusinessRuleAction)group.Actions.CreateEx(AdmActions.CustomCommand);
+				action = (IAdmBusinessRuleAction)group.Actions.CreateEx(Ldap.ObjectClassNames.AdmCustomCommandAction);
 				action.ExecutionOptions = ADM_ACTIONEXECUTIONOPTIONS_ENUM.ADM_EXECOPTION_DEFAULT;
 				IAdmCustomCommandAction customCmdAction = (IAdmCustomCommandAction)action.GetAction();
 				// The "B" format writes the GUID in braces, as in {xxxxxxxx-...}.
@@ -100,16 +99,16 @@ namespace Daldalio.Adaxes.Backend
 				group.ConditionsLogicalOperation = ADM_LOGICALOPERATION_ENUM.ADM_LOGOP_OR;
 				group.SetInfo();
 
-				condition = (IAdmBusinessRuleCondition)group.Conditions.CreateEx(AdmConditions.AttributeOperatorValue);
+				condition = (IAdmBusinessRuleCondition)group.Conditions.CreateEx(Ldap.ObjectClassNames.AdmAttributeOperatorValueCondition);
 				attrCondition = (IAdmAttrOperatorValueCondition)condition.GetCondition();
-				attrCondition.AttributeName = AdmProps.WhenMarkedInactive;
+				attrCondition.AttributeName = Ldap.AttributeNames.AdmWhenMarkedInactive;
 				attrCondition.ComparisonOperator = ADM_COMPARISONOPERATOR_ENUM.ADM_OPERATOR_LESS_THAN;
 				attrCondition.Value = new AdsPropertyValue(DeleteWhenMarkInactiveValue, ADSTYPEENUM.ADSTYPE_CASE_IGNORE_STRING);
 				condition.SetCondition(attrCondition);
 				condition.SetInfo();
 				group.Conditions.Add(condition);
 
-				action = (IAdmBusinessRuleAction)group.Actions.CreateEx(AdmActions.DeleteObject);
+				action = (IAdmBusinessRuleAction)group.Actions.CreateEx(Ldap.ObjectClassNames.AdmDeleteObjectAction);
 				action.ExecutionOptions = ADM_ACTIONEXECUTIONOPTIONS_ENUM.ADM_EXECOPTION_DEFAULT;
 				IAdmAction deleteAction = action.GetAction();
 				action.SetAction(deleteAction);

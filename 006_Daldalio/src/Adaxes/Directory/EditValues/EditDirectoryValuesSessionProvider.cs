@@ -3,10 +3,10 @@ using System.Collections.Generic;
 using System.Threading.Tasks;
 using Daldalio.Adaxes.Adsi;
 using Daldalio.Adaxes.Backend;
-using Daldalio.Adaxes.ClusterService.Backend;
 using Daldalio.Adaxes.Interop.Adsi;
 using Daldalio.Adaxes.Resources;
 using Daldalio.Adaxes.Utils;
+using Task = System.Threading.Tasks.Task;
 using Daldalio.Remoting;
 
 #nullable enable

@@ -8,7 +8,7 @@ using System.IO;
 using System.Runtime.InteropServices;
 using System.Xml;
 
-using MigraDoc.DocumentObjectModel;
+using MigraDocCore.DocumentObjectModel;
 
 using Daldalio.Adaxes.Adsi;
 using Daldalio.Adaxes.Adsi.Reports;
@@ -27,6 +27,7 @@ using Daldalio.Adaxes.Interop.Adsi.Parameters;
 using Daldalio.Adaxes.Interop.Adsi.Reports;
 using Daldalio.Adaxes.Interop.Adsi.Reports.Document;
 using Daldalio.Adaxes.Interop.Adsi.Search;
+using Color = System.Drawing.Color;
 
 namespace Daldalio.Adaxes.Reports.Document
 {

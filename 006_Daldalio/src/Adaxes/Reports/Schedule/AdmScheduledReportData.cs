@@ -2,13 +2,7 @@ using System;
 using System.IO;
 using System.Xml;
 using System.Xml.Serialization;
-using Daldalio.Adaxes.Adsi.Reports.Document;
-using Daldalio.Adaxes.Adsi.Reports.Schedule;
-using Daldalio.Adaxes.Adsi.Reports.Task;
-using Daldalio.Adaxes.Reports.Task;
-using Daldalio.Adaxes.Reports.Utils;
 using Daldalio.Adaxes.Remoting;
-using Adsi = Daldalio.Adaxes.Interop.Adsi;
 using ReportAttributeStrings = Daldalio.Adaxes.Adsi.Resources.ReportAttributeStrings;
 using Daldalio.Adaxes.Reports.Document;
 using Daldalio.Adaxes.Adsi;
@@ -23,6 +17,7 @@ using System.Globalization;
 
 namespace Daldalio.Adaxes.Reports.Schedule
 {
+	using Adsi = Daldalio.Adaxes.Interop.Adsi;
 	/// <summary>
 	/// Settings of one scheduled report, saved to and loaded from XML stored as a property value.
 	/// </summary>

@@ -1,10 +1,10 @@
 using System;
 using System.Globalization;
 using System.Net;
-using Daldalio.Lorverio.Resources;
-using Daldalio.Lorverio.Utils;
+using Daldalio.Adaxes.Resources;
+using Daldalio.Adaxes.Utils;
 
-namespace Daldalio.Lorverio.Directory.Configuration
+namespace Daldalio.Adaxes.Directory.Configuration
 {
     public class OnPremiseDomainCredential : DomainCredentialBase
     {
@@ -33,7 +33,7 @@ namespace Daldalio.Lorverio.Directory.Configuration
             this.networkCredential = networkCredential;
         }
 
-        public override DomainCredentialType Type => DomainCredentialType.OnPremise;
+        public override Adsi.DomainCredentialType Type => Adsi.DomainCredentialType.OnPremiseNetworkCredential;
 
         /// <summary>
         /// Gives an empty string when there is no credential, so callers need no null check.

@@ -1,14 +1,12 @@
 using System;
 using System.Collections.Generic;
 using System.Xml.Serialization;
-using Daldalio.Adaxes.Common.ConfigurationSection;
 using Daldalio.Adaxes.Adsi;
 using Daldalio.Adaxes.Adsi.Resources;
 using Daldalio.Adaxes.Management.WebInterface.Actions.CustomizeOperation;
 using Daldalio.Adaxes.Models.WebApp.WebInterfaceConfiguration.Actions;
 using System.Xml.Schema;
 using Daldalio.Adaxes.Management.WebInterface.Common;
-using Daldalio.Adaxes.Management.WebInterface.Resources;
 
 namespace Daldalio.Adaxes.Management.WebInterface.Actions
 {

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.Xml.Serialization;
 using Daldalio.Adaxes.Adsi;
-using Daldalio.Adaxes.Adsi.PersistentObjects;
 using Daldalio.Adaxes.Adsi.Search;
 using Daldalio.Adaxes.Adsi.Utils;
 using Daldalio.Adaxes.Interop.Adsi.PersistentObjects;
@@ -24,7 +23,7 @@ namespace Daldalio.Adaxes.Management.WebInterface.TopLevelElements
     /// XML-persisted settings for home page charts; each chart references a report by its
     /// identifier string.
     /// </summary>
-    [XmlRoot("homepageChartsSettings", Namespace = Constants.Namespace)]
+    [XmlRoot("homepageChartsSettings", Namespace = AdaxesXml.NamespaceUri)]
     public class HomePageChartsSettings : ConfigurationSettingsContainer
     {
         private bool enabled;
@@ -37,7 +36,7 @@ namespace Daldalio.Adaxes.Management.WebInterface.TopLevelElements
             set { enabled = value; }
         }
 
-        [XmlArray("charts", Namespace = Constants.Namespace)]
+        [XmlArray("charts", Namespace = AdaxesXml.NamespaceUri)]
         [XmlArrayItem("add", Type = typeof(HomePageChartItem))]
         public HomePageChartItemsCollection Charts
         {

@@ -1,4 +1,4 @@
-namespace Daldalio.Lorverio.Management.WebUI.Operations
+namespace Daldalio.Adaxes.Management.WebUI.Operations
 {
 	using System.Xml.Serialization;
 
@@ -8,7 +8,7 @@ namespace Daldalio.Lorverio.Management.WebUI.Operations
 	/// <summary>
 	/// Represents AWP operation of "enable account" type.
 	/// </summary>
-	[XmlRoot("enableAccount", Namespace = AdmWebUIConfigurationSettingsContainer.AwpManagementConfigurationXmlNamespace)]
+	[XmlRoot("enableAccount", Namespace = AdaxesXml.NamespaceUri)]
 	public class AdmWebUIEnableAccountOperation: AdmWebUIOperation
 	{
 		/// <summary>

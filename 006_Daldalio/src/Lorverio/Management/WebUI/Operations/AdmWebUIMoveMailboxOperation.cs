@@ -1,16 +1,16 @@
-namespace Daldalio.Lorverio.Management.WebUI.Operations
+namespace Daldalio.Adaxes.Management.WebUI.Operations
 {
 	using System.Xml.Serialization;
 
-	using Lorverio.Management.WebUI.Exchange;
-	using Daldalio.Lorverio.Interop.Adsi.Management.WebUI.Exchange;
-	using Daldalio.Lorverio.Interop.Adsi.Management.WebUI.Operations;
+	using Adaxes.Management.WebUI.Exchange;
+	using Daldalio.Adaxes.Interop.Adsi.Management.WebUI.Exchange;
+	using Daldalio.Adaxes.Interop.Adsi.Management.WebUI.Operations;
 
 
 	/// <summary>
 	/// Represents AWP operation of "move mailbox" type.
 	/// </summary>
-	[XmlRoot("moveMailbox", Namespace = AdmWebUIConfigurationSettingsContainer.AwpManagementConfigurationXmlNamespace)]
+	[XmlRoot("moveMailbox", Namespace = AdaxesXml.NamespaceUri)]
 	public class AdmWebUIMoveMailboxOperation:
 		AdmWebUIOperation,
 		IAdmWebUIMoveMailboxOperation
@@ -64,7 +64,7 @@ namespace Daldalio.Lorverio.Management.WebUI.Operations
         /// <summary>
         /// Gets internal implementation of <see cref="MoveMailboxSettings"/>.
         /// </summary>
-        [XmlElement("moveMailboxSettings", Namespace = AdmWebUIConfigurationSettingsContainer.AwpManagementConfigurationXmlNamespace)]
+        [XmlElement("moveMailboxSettings", Namespace = AdaxesXml.NamespaceUri)]
         public AdmWebUIMoveExchangeMailboxSettings MoveMailboxSettingsInternal
         {
             // Raw field for serialization; null omits the element from the XML.

@@ -11,7 +11,6 @@ using Daldalio.Adaxes.Directory.Criteria;
 using Daldalio.Adaxes.Interop.Adsi;
 using Daldalio.Adaxes.Ldap;
 using Daldalio.Adaxes.Utils;
-using Daldalio.Common;
 
 namespace Daldalio.Adaxes.Directory.Connectors.Azure.Store
 {
@@ -652,7 +651,7 @@ namespace Daldalio.Adaxes.Directory.Connectors.Azure.Store
 			return char.IsDigit(c) || c is 'A' or 'a' or 'B' or 'b' or 'C' or 'c' or 'D' or 'd' or 'E' or 'e' or 'F' or 'f';
 		}
 
-		private class ResetOnPremisesObjectGuidTask : Task
+		private class ResetOnPremisesObjectGuidTask : Utils.Task
 		{
 			public ResetOnPremisesObjectGuidTask(ICollection<string> internalDNs)
 			{
