@@ -1,5 +1,6 @@
 using System;
 using System.Runtime.InteropServices;
+using Daldalio.Adaxes.Directory;
 
 namespace Daldalio.Adaxes.Interop.Adsi
 {
@@ -32,6 +33,11 @@ namespace Daldalio.Adaxes.Interop.Adsi
         IAdmTop BoundAs { get; }
 
         string AzureId { get; }
+
+        /// <summary>
+        /// The kind of directory (Active Directory, Azure AD, ...) of the domain the object is in.
+        /// </summary>
+        DirectoryType DirectoryType { get; }
 
         IAdmObjectSnapshot GetSnapshot([In, MarshalAs(UnmanagedType.Struct)] object props);
 
