@@ -26,7 +26,7 @@ namespace Daldalio.Adaxes.Adsi.Exchange
             return int.Parse(serializedDefaultValue, CultureInfo.InvariantCulture);
         }
         protected override object ResolveValueReferences(
-            object valueToResolve, Utils.ValueReferences.ResolveValueReferenceContext context,
+            object valueToResolve, Adaxes.Utils.ValueReferences.ResolveValueReferenceContext context,
             string parameterDisplayNameArg, List<string> warnings)
         {
             // Whole numbers carry no references, so the value passes through unchanged.

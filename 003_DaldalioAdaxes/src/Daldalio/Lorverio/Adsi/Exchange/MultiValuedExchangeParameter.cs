@@ -20,7 +20,7 @@ namespace Daldalio.Adaxes.Adsi.Exchange
         protected abstract object ConvertPropertyListValueToItem(
             string propertyListValue, PropertyListSerializationContext context);
         protected abstract object ResolveValueReferencesInValue(
-            object item, Utils.ValueReferences.ResolveValueReferenceContext context,
+            object item, Adaxes.Utils.ValueReferences.ResolveValueReferenceContext context,
             string parameterDisplayNameArg, List<string> warnings);
         protected MultiValuedExchangeParameter(string directoryPropertyName)
             : base(directoryPropertyName)
@@ -206,7 +206,7 @@ namespace Daldalio.Adaxes.Adsi.Exchange
             return null;
         }
         protected override object ResolveValueReferences(
-            object valueToResolve, Utils.ValueReferences.ResolveValueReferenceContext context,
+            object valueToResolve, Adaxes.Utils.ValueReferences.ResolveValueReferenceContext context,
             string parameterDisplayNameArg, List<string> warnings)
         {
             if (valueToResolve == null)
