@@ -371,7 +371,7 @@ namespace Daldalio.Adaxes.Utils
 		/// <param name="value">The DateTime value or string to write.</param>
 		public static void WriteDateTimeAttributeWithValueReference(XmlWriter writer, string localName, string ns, object value)
 			{
-			ExceptionHelper.ThrowIfNotStringAndNotTypeOf<DateTime>(value, shouldBeNullable: true);
+			ExceptionHelper.ThrowIfNotStringAndNotTypeOf<DateTime>(value, isRequired: false);
 
 			string valueString = value as string ??
 				((DateTime)value).ToString("o", CultureInfo.InvariantCulture);
