@@ -8,7 +8,6 @@ using System.Threading;
 
 using Daldalio.Adaxes.Adsi;
 using Daldalio.Adaxes.Adsi.ActivityScope;
-using Daldalio.Adaxes.Adsi.ACL;
 using Daldalio.Adaxes.Adsi.Exchange;
 using Daldalio.Adaxes.Adsi.Search;
 using Daldalio.Adaxes.Adsi.Utils;
@@ -21,7 +20,6 @@ using Daldalio.Adaxes.Interop;
 using Daldalio.Adaxes.Interop.Adsi.AccessControl;
 using Daldalio.Adaxes.Ldap;
 using Daldalio.Adaxes.Utils;
-using Daldalio.Adaxes.Utils.Diagnostics;
 using Daldalio.Adaxes.Interop.Adsi;
 
 
@@ -44,7 +42,7 @@ namespace Daldalio.Adaxes.AccessControl
 			| ADS_RIGHTS_ENUM.ADS_RIGHT_DS_SELF
 			| ADS_RIGHTS_ENUM.ADS_RIGHT_DS_WRITE_PROP;
 		internal const ADS_RIGHTS_ENUM GenericExecuteRights = ADS_RIGHTS_ENUM.ADS_RIGHT_READ_CONTROL
-			| ADS_RIGHTS_ENUM.ADS_RIGHT_DS_LIST;
+			| ADS_RIGHTS_ENUM.ADS_RIGHT_ACTRL_DS_LIST;
 
 		/// <summary>
 		/// Also includes the bits 0xE00 beyond the named ADS rights.
@@ -56,7 +54,7 @@ namespace Daldalio.Adaxes.AccessControl
 			| ADS_RIGHTS_ENUM.ADS_RIGHT_WRITE_OWNER
 			| ADS_RIGHTS_ENUM.ADS_RIGHT_DS_CREATE_CHILD
 			| ADS_RIGHTS_ENUM.ADS_RIGHT_DS_DELETE_CHILD
-			| ADS_RIGHTS_ENUM.ADS_RIGHT_DS_LIST
+			| ADS_RIGHTS_ENUM.ADS_RIGHT_ACTRL_DS_LIST
 			| ADS_RIGHTS_ENUM.ADS_RIGHT_DS_SELF
 			| ADS_RIGHTS_ENUM.ADS_RIGHT_DS_READ_PROP
 			| ADS_RIGHTS_ENUM.ADS_RIGHT_DS_WRITE_PROP

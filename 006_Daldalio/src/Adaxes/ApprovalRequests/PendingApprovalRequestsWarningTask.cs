@@ -12,8 +12,8 @@ using Daldalio.Adaxes.Utils.SystemLog;
 
 namespace Daldalio.Adaxes.ApprovalRequests
 {
-    using ProjectVersion;
     using System.Globalization;
+    using Task = Daldalio.Adaxes.Utils.Task;
 
     internal class PendingApprovalRequestsWarningTask : Task
     {

@@ -1,23 +1,19 @@
 using System;
 using System.Collections.Generic;
 using System.Runtime.InteropServices;
-using Adsi = Daldalio.Adaxes.Interop.Adsi;
 using Daldalio.Adaxes.ScheduledTasks;
 using Daldalio.Adaxes.Adsi;
 using Daldalio.Adaxes.Adsi.Search;
 using Daldalio.Adaxes.Utils;
 using Daldalio.Adaxes.Adsi.Metadata;
-using Daldalio.Adaxes.Adsi.Attributes;
 using ReportAttrs = Daldalio.Adaxes.Adsi.Resources.ReportAttributeStrings;
 using Daldalio.Adaxes.Adsi.Reports;
-using Daldalio.Adaxes.Adsi.Reports.Document;
-using Daldalio.Adaxes.Adsi.Reports.Schedule;
-using Daldalio.Adaxes.Interop.Adsi.Constants;
 using System.Security.Principal;
 using Daldalio.Adaxes.Adsi.Utils;
 
 namespace Daldalio.Adaxes.Reports.Schedule
 {
+	using Adsi = Daldalio.Adaxes.Interop.Adsi;
 	/// <summary>
 	/// Pipelined wrapper for a report scheduled task; the self-service members route work through
 	/// operations or the non-pipelined object.

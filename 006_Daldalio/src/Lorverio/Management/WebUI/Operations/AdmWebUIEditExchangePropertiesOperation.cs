@@ -1,17 +1,17 @@
-namespace Daldalio.Lorverio.Management.WebUI.Operations
+namespace Daldalio.Adaxes.Management.WebUI.Operations
 {
 	using System.Linq;
 	using System.Xml.Serialization;
 
-	using Lorverio.Management.WebUI.Exchange;
-	using Daldalio.Lorverio.Interop.Adsi.Management.WebUI.Exchange;
-	using Daldalio.Lorverio.Interop.Adsi.Management.WebUI.Operations;
+	using Adaxes.Management.WebUI.Exchange;
+	using Daldalio.Adaxes.Interop.Adsi.Management.WebUI.Exchange;
+	using Daldalio.Adaxes.Interop.Adsi.Management.WebUI.Operations;
 
 
 	/// <summary>
 	/// Represents AWP operation of "edit exchange attributes" type.
 	/// </summary>
-	[XmlRoot("editExchangeProperties", Namespace = AdmWebUIConfigurationSettingsContainer.AwpManagementConfigurationXmlNamespace)]
+	[XmlRoot("editExchangeProperties", Namespace = AdaxesXml.NamespaceUri)]
 	public class AdmWebUIEditExchangePropertiesOperation:
 		AdmWebUIOperation,
 		IAdmWebUIEditExchangePropertiesOperation
@@ -61,7 +61,7 @@ namespace Daldalio.Lorverio.Management.WebUI.Operations
 		/// Serialized form of the settings; the interface property above is ignored by the
 		/// serializer, so only this one reaches the XML.
 		/// </summary>
-		[XmlArray("recipientTypeSettings", Namespace = AwpManagementConfigurationXmlNamespace)]
+		[XmlArray("recipientTypeSettings", Namespace = AdaxesXml.NamespaceUri)]
         [XmlArrayItem("add", Type = typeof(AdmWebUIExchangePropertiesSettingsRecipientType))]
 		public AdmWebUIExchangePropertiesSettingsRecipientType[] RecipientTypeSettingsInternal
 		{
