@@ -3,7 +3,6 @@ using System.Runtime.InteropServices;
 using Daldalio.Adaxes.Directory.Criteria;
 using Daldalio.Adaxes.Interop.Adsi;
 using Daldalio.Adaxes.Interop.Adsi.Criteria;
-using Daldalio.Adaxes.Resources;
 
 namespace Daldalio.Adaxes.Adsi.Utils
 {
