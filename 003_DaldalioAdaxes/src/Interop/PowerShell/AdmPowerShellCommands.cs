@@ -184,7 +184,7 @@ namespace Daldalio.Adaxes.Interop.PowerShell
                 throw new ArgumentNullException("commands");
             }
 
-            if (!CollectionExtensions.IsNullOrEmpty(commands.cmdlets))
+            if (!Daldalio.Adaxes.Utils.CollectionExtensions.IsNullOrEmpty(commands.cmdlets))
             {
                 cmdlets.AddRange(commands.cmdlets);
             }

@@ -67,7 +67,7 @@ namespace Daldalio.Adaxes.Interop.PowerShell
                 throw new ArgumentNullException("helpData");
             }
 
-            if (!CollectionExtensions.IsNullOrEmpty(helpData.helpInfo))
+            if (!Daldalio.Adaxes.Utils.CollectionExtensions.IsNullOrEmpty(helpData.helpInfo))
             {
                 helpInfo.AddRange(helpData.helpInfo);
             }
