@@ -441,7 +441,7 @@ namespace Daldalio.Adaxes.Management
 			private readonly MaintainKeyTask maintainKeyTask;
 		}
 
-		private class MaintainKeyTask : Task
+		private class MaintainKeyTask : Utils.Task
 		{
 			public MaintainKeyTask(KeyManager keyManager)
 			{
