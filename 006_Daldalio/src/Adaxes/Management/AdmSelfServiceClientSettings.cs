@@ -305,7 +305,7 @@ public class AdmSelfServiceClientSettings : AdmContainer, IAdmSelfServiceClientS
 	/// </summary>
 	public static IAdmObject BindToEntraIdSyncResultsObject()
 	{
-		string path = BackendInfo.GetContainerPath("SelfServiceClientSettings").CreateChildPath(EntraIdSyncObjectRdn);
+		AdsPath path = BackendInfo.GetContainerPath("SelfServiceClientSettings").CreateChildPath(EntraIdSyncObjectRdn);
 		IAdmObject obj = AdmObjectBinder.BindToObject(path, (ClientContext)null, false, (string[])null);
 		return obj;
 	}

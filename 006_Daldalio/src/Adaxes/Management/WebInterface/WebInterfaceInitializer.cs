@@ -43,7 +43,7 @@ namespace Daldalio.Adaxes.Management.WebInterface
 		{
 			try
 			{
-				string wellKnownContainerPath = BackendInfo.GetContainerPath("WebUIConfigurationContainer");
+				AdsPath wellKnownContainerPath = BackendInfo.GetContainerPath("WebUIConfigurationContainer");
 				WellKnownContainerManager.EnsureExistsAndRegistered(wellKnownContainerPath, "adm-WebUIConfigurationContainer", BackendStrings.BackendContainerDescriptionWebUIContainer, "WebUIConfigurationContainer");
 			}
 			catch (COMException ex)
