@@ -97,7 +97,18 @@ namespace Daldalio.Adaxes.Adsi
             get { return description; }
         }
 
-        public object Icon
+        /// <summary>
+        /// The icon index; null when the command has an image of its own or no icon.
+        /// </summary>
+        public int? Icon
+        {
+            get { return icon as int?; }
+        }
+
+        /// <summary>
+        /// The icon index or the image bytes, as the directory keeps them.
+        /// </summary>
+        object IAdmCustomCommandInfo.Icon
         {
             get { return icon; }
         }
