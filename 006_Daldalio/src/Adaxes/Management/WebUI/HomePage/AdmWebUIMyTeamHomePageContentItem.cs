@@ -1,5 +1,4 @@
 using Daldalio.Adaxes.Interop.Adsi.Management.WebUI.HomePage;
-using Daldalio.Adaxes.Interop.Adsi.Management.WebUI.HomePage.Permissions;
 
 namespace Daldalio.Adaxes.Management.WebUI.HomePage
 {
