@@ -1,5 +1,6 @@
 using Daldalio.Adaxes.Directory.Connectors;
 using System;
+using Daldalio.Adaxes.Adsi.Utils;
 
 namespace Daldalio.Adaxes.Adsi
 {

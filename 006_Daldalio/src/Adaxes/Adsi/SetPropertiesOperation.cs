@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
 using System.Runtime.InteropServices;
+using Daldalio.Adaxes.Adsi.Utils;
 using global::Daldalio.Adaxes.Adsi.Search;
 using global::Daldalio.Adaxes.Adsi.Utils;
 using global::Daldalio.Adaxes.CommandPipeline;

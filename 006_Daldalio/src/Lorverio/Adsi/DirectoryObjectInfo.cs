@@ -12,6 +12,7 @@ using Daldalio.Adaxes.Directory;
 using Daldalio.Adaxes.Directory.Configuration;
 using Daldalio.Adaxes.Directory.ServerInfo;
 using Daldalio.Adaxes.Interop.Adsi;
+using Daldalio.Adaxes.Adsi.Utils;
 namespace Daldalio.Adaxes.Adsi
 {
 	/// <summary>

@@ -4,6 +4,7 @@ using System.Text;
 using System.DirectoryServices.Protocols;
 using Daldalio.Adaxes.Ldap;
 using Daldalio.Adaxes.Interop.Adsi;
+using Daldalio.Adaxes.Adsi.Utils;
 
 namespace Daldalio.Adaxes.Adsi.Search
 {

@@ -17,6 +17,7 @@ namespace Daldalio.Adaxes.Adsi.Search
 	using Daldalio.Adaxes.Ldap;
 	using Daldalio.Adaxes.Resources;
 	using Daldalio.Adaxes.Utils;
+using Daldalio.Adaxes.Adsi.Utils;
 	using ADSTYPE = Daldalio.Adaxes.Interop.Adsi.Cache.ADSTYPEENUM;
 
 	internal abstract class DirectoryServerSourceBase : SearchResultSource,

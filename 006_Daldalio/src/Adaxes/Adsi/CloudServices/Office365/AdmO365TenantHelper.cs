@@ -9,6 +9,7 @@ using Daldalio.Adaxes.Backend;
 using Daldalio.Adaxes.Interop.Adsi;
 using Daldalio.Adaxes.Interop.Adsi.CloudServices.Office365;
 using Daldalio.Adaxes.Utils;
+using Daldalio.Adaxes.Adsi.Utils;
 
 namespace Daldalio.Adaxes.Adsi.CloudServices.Office365
 {

@@ -2,6 +2,7 @@ using System;
 using System.Collections;
 using Daldalio.Adaxes.Adsi;
 using Daldalio.Adaxes.Interop.Adsi;
+using Daldalio.Adaxes.Adsi.Utils;
 
 namespace Daldalio.Adaxes.Adsi.CloudServices.Office365
 {

@@ -12,6 +12,7 @@ using Daldalio.Adaxes.Interop.Adsi.CloudServices.Office365;
 using Daldalio.Adaxes.Ldap;
 using Daldalio.Adaxes.Resources;
 using Daldalio.Adaxes.Utils;
+using Daldalio.Adaxes.Adsi.Utils;
 
 namespace Daldalio.Adaxes.Adsi.CloudServices.Office365
 {

@@ -1,6 +1,7 @@
 using Daldalio.Adaxes.Adsi.CloudServices.Office365;
 using Daldalio.Adaxes.Ldap;
 using Daldalio.Adaxes.Utils;
+using Daldalio.Adaxes.Adsi.Utils;
 
 namespace Daldalio.Adaxes.Adsi.Exchange.Configuration
 {

@@ -12,6 +12,7 @@ using Daldalio.Adaxes.Interop;
 using Daldalio.Adaxes.Interop.Adsi;
 using Daldalio.Adaxes.Ldap;
 using Daldalio.Adaxes.Utils;
+using Daldalio.Adaxes.Adsi.Utils;
 
 using IADs = Daldalio.Adaxes.Interop.Adsi.IADs;
 using ComHresult = Daldalio.Adaxes.Interop.ComHresult;

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Daldalio.Adaxes.Interop.Adsi.Exchange;
+using Daldalio.Adaxes.Adsi.Utils;
 
 
 namespace Daldalio.Adaxes.Adsi.Exchange.PowerShellApi

@@ -8,6 +8,7 @@ using Daldalio.Adaxes.Interop.Adsi;
 using Daldalio.Adaxes.Resources;
 using Daldalio.Adaxes.Utils;
 using Daldalio.Adaxes.Ldap;
+using Daldalio.Adaxes.Adsi.Utils;
 
 namespace Daldalio.Adaxes.Adsi.Exchange.PowerShellApi
 {

@@ -15,6 +15,7 @@ using Daldalio.Adaxes.Interop.Adsi.PersistentObjects;
 using Daldalio.Adaxes.Ldap;
 using Daldalio.Adaxes.Resources;
 using Daldalio.Adaxes.Utils;
+using Daldalio.Adaxes.Adsi.Utils;
 
 namespace Daldalio.Adaxes.Adsi.Exchange.PowerShellApi
 {
