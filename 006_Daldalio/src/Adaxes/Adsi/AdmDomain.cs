@@ -19,7 +19,7 @@ namespace Daldalio.Adaxes.Adsi
     /// the same.
     /// </summary>
     [DirectoryObjectType ("domainDns")]
-    public class AdmDomain : AdmUpdateBehaviorVersionAwareObject, Interop.PersistentObjects.IAdmDomain, Interop.PersistentObjects.IADsDomain
+    public class AdmDomain : AdmUpdateBehaviorVersionAwareObject, Interop.Adsi.PersistentObjects.IAdmDomain, Interop.Adsi.PersistentObjects.IADsDomain
     {
         #region Construction
 
@@ -49,7 +49,7 @@ namespace Daldalio.Adaxes.Adsi
         /// Shared by all instances and returned from ObjectTypeInfo. It pairs the pipelined type
         /// with the interface it exposes.
         /// </summary>
-        private static readonly AdmObjectTypeInfo objectTypeInfo = new AdmObjectTypeInfo (typeof (AdmDomainPipelined), typeof (Interop.PersistentObjects.IAdmDomain));
+        private static readonly AdmObjectTypeInfo objectTypeInfo = new AdmObjectTypeInfo (typeof (AdmDomainPipelined), typeof (Interop.Adsi.PersistentObjects.IAdmDomain));
 
         #endregion
 
@@ -140,13 +140,13 @@ namespace Daldalio.Adaxes.Adsi
             set { AdmDomainHelper.SetLockoutObservationInterval (this, value); }
         }
 
-        public Interop.PersistentObjects.ADM_DOMAIN_FUNCTIONAL_LEVEL_ENUM DomainFunctionalLevel
+        public Interop.Adsi.PersistentObjects.ADM_DOMAIN_FUNCTIONAL_LEVEL_ENUM DomainFunctionalLevel
         {
             get { return AdmDomainHelper.GetDomainFunctionalLevel (this); }
             set { AdmDomainHelper.SetDomainFunctionalLevel (this, value); }
         }
 
-        public Interop.PersistentObjects.IAdmCrossRefContainer ForestCrossRefContainer
+        public Interop.Adsi.PersistentObjects.IAdmCrossRefContainer ForestCrossRefContainer
         {
             get { return AdmDomainHelper.GetForestCrossRefContainer (this); }
         }
@@ -160,7 +160,7 @@ namespace Daldalio.Adaxes.Adsi
         {
             // The current level is read from the RootDSE of the bound server, so this throws
             // NotSupportedException for Azure AD before masteredBy is read.
-            Interop.PersistentObjects.ADM_DOMAIN_FUNCTIONAL_LEVEL_ENUM current = this.DomainFunctionalLevel;
+            Interop.Adsi.PersistentObjects.ADM_DOMAIN_FUNCTIONAL_LEVEL_ENUM current = this.DomainFunctionalLevel;
             string[] masteredByDCs;
             try
             {
@@ -199,12 +199,12 @@ namespace Daldalio.Adaxes.Adsi
             }
         }
 
-        public Interop.PersistentObjects.IADsCollection FindDomainControllersNtdsDsaObjects (Interop.PersistentObjects.ADM_FIND_DC_PARAM_ENUM findParam)
+        public Interop.Adsi.PersistentObjects.IADsCollection FindDomainControllersNtdsDsaObjects (Interop.Adsi.PersistentObjects.ADM_FIND_DC_PARAM_ENUM findParam)
         {
             return AdmDomainHelper.FindDomainControllersNtdsDsaObjects (this, findParam);
         }
 
-        public Interop.IAdmTop GetFsmoRoleObject (Interop.PersistentObjects.ADM_FSMO_ROLE_ENUM roleArg)
+        public Interop.Adsi.IAdmTop GetFsmoRoleObject (Interop.Adsi.PersistentObjects.ADM_FSMO_ROLE_ENUM roleArg)
         {
             return AdmDomainHelper.GetFsmoRoleObject (this, roleArg);
         }

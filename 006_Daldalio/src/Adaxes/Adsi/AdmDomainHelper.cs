@@ -30,7 +30,7 @@ namespace Daldalio.Adaxes.Adsi
         /// Returns the minimum length of the password for a domain.
         /// </summary>
         /// <returns>The minimum permitted length for a password, given in characters.</returns>
-        public static int GetMinPasswordLength (Interop.IAdmTop obj)
+        public static int GetMinPasswordLength (Interop.Adsi.IAdmTop obj)
         {
             // A plain integer attribute, cast straight from the ADSI value with no unit
             // conversion.
@@ -40,7 +40,7 @@ namespace Daldalio.Adaxes.Adsi
         /// <summary>
         /// Sets the minimum length of the password for a domain.
         /// </summary>
-        public static void SetMinPasswordLength (Interop.IAdmTop obj, int value)
+        public static void SetMinPasswordLength (Interop.Adsi.IAdmTop obj, int value)
         {
             ((Interop.IADs) obj).Put ("minPwdLength", value);
         }
@@ -50,7 +50,7 @@ namespace Daldalio.Adaxes.Adsi
         /// must be changed.
         /// </summary>
         /// <returns>The minimum period that the password exists, given in seconds.</returns>
-        public static int GetMinPasswordAge (Interop.IAdmTop obj)
+        public static int GetMinPasswordAge (Interop.Adsi.IAdmTop obj)
         {
             return GetIntervalPropertyValue (obj, "minPwdAge");
         }
@@ -60,7 +60,7 @@ namespace Daldalio.Adaxes.Adsi
         /// be changed.
         /// </summary>
         /// <param name="value">The minimum period that the password exists, given in seconds.</param>
-        public static void SetMinPasswordAge (Interop.IAdmTop obj, int value)
+        public static void SetMinPasswordAge (Interop.Adsi.IAdmTop obj, int value)
         {
             SetIntervalPropertyValue (obj, "minPwdAge", value);
         }
@@ -70,7 +70,7 @@ namespace Daldalio.Adaxes.Adsi
         /// must be changed.
         /// </summary>
         /// <returns>The maximum period that the password exists, given in seconds.</returns>
-        public static int GetMaxPasswordAge (Interop.IAdmTop obj)
+        public static int GetMaxPasswordAge (Interop.Adsi.IAdmTop obj)
         {
             return GetIntervalPropertyValue (obj, "maxPwdAge");
         }
@@ -79,7 +79,7 @@ namespace Daldalio.Adaxes.Adsi
         /// Sets the maximum age of the password for a domain - the maximum period that a password can exist before it must be changed.
         /// </summary>
         /// <param name="value">The maximum period that the password exists, given in seconds.</param>
-        public static void SetMaxPasswordAge (Interop.IAdmTop obj, int value)
+        public static void SetMaxPasswordAge (Interop.Adsi.IAdmTop obj, int value)
         {
             SetIntervalPropertyValue (obj, "maxPwdAge", value);
         }
@@ -88,7 +88,7 @@ namespace Daldalio.Adaxes.Adsi
         /// Returns the lockout threshold - the number of failed user-initiated sign-in attempts that cause a user account to be locked out.
         /// </summary>
         /// <returns>The lockout threshold.</returns>
-        public static int GetMaxBadPasswordsAllowed (Interop.IAdmTop obj)
+        public static int GetMaxBadPasswordsAllowed (Interop.Adsi.IAdmTop obj)
         {
             return (int)((Interop.IADs) obj).Get ("lockoutThreshold");
         }
@@ -96,7 +96,7 @@ namespace Daldalio.Adaxes.Adsi
         /// <summary>
         /// Sets the lockout threshold - the number of failed user-initiated sign-in attempts that cause a user account to be locked out.
         /// </summary>
-        public static void SetMaxBadPasswordsAllowed (Interop.IAdmTop obj, int value)
+        public static void SetMaxBadPasswordsAllowed (Interop.Adsi.IAdmTop obj, int value)
         {
             ((Interop.IADs) obj).Put ("lockoutThreshold", value);
         }
@@ -105,7 +105,7 @@ namespace Daldalio.Adaxes.Adsi
         /// Returns the size of the password history for a domain - a count of the number of previous passwords that are stored.
         /// </summary>
         /// <returns>The size of the password history.</returns>
-        public static int GetPasswordHistoryLength (Interop.IAdmTop obj)
+        public static int GetPasswordHistoryLength (Interop.Adsi.IAdmTop obj)
         {
             return (int)((Interop.IADs) obj).Get ("pwdHistoryLength");
         }
@@ -113,7 +113,7 @@ namespace Daldalio.Adaxes.Adsi
         /// <summary>
         /// Sets the size of the password history for a domain - a count of the number of previous passwords that are stored.
         /// </summary>
-        public static void SetPasswordHistoryLength (Interop.IAdmTop obj, int value)
+        public static void SetPasswordHistoryLength (Interop.Adsi.IAdmTop obj, int value)
         {
             ((Interop.IADs) obj).Put ("pwdHistoryLength", value);
         }
@@ -123,7 +123,7 @@ namespace Daldalio.Adaxes.Adsi
         /// remain locked out before automatically becoming unlocked.
         /// </summary>
         /// <returns>The lockout duration.</returns>
-        public static int GetAutoUnlockInterval (Interop.IAdmTop obj)
+        public static int GetAutoUnlockInterval (Interop.Adsi.IAdmTop obj)
         {
             return GetIntervalPropertyValue (obj, "lockoutDuration");
         }
@@ -132,7 +132,7 @@ namespace Daldalio.Adaxes.Adsi
         /// Sets the lockout duration value in seconds - the number of seconds that locked out accounts
         /// remain locked out before automatically becoming unlocked.
         /// </summary>
-        public static void SetAutoUnlockInterval (Interop.IAdmTop obj, int value)
+        public static void SetAutoUnlockInterval (Interop.Adsi.IAdmTop obj, int value)
         {
             SetIntervalPropertyValue (obj, "lockoutDuration", value);
         }
@@ -141,7 +141,7 @@ namespace Daldalio.Adaxes.Adsi
         /// Gets the lockout window value in seconds - the number of seconds before bad logon counts are reset.
         /// </summary>
         /// <returns>The lockout window.</returns>
-        public static int GetLockoutObservationInterval (Interop.IAdmTop obj)
+        public static int GetLockoutObservationInterval (Interop.Adsi.IAdmTop obj)
         {
             return GetIntervalPropertyValue (obj, "lockOutObservationWindow");
         }
@@ -149,7 +149,7 @@ namespace Daldalio.Adaxes.Adsi
         /// <summary>
         /// Sets the lockout window in seconds - the number of seconds before bad logon counts are reset.
         /// </summary>
-        public static void SetLockoutObservationInterval (Interop.IAdmTop obj, int value)
+        public static void SetLockoutObservationInterval (Interop.Adsi.IAdmTop obj, int value)
         {
             SetIntervalPropertyValue (obj, "lockOutObservationWindow", value);
         }
@@ -158,7 +158,7 @@ namespace Daldalio.Adaxes.Adsi
         /// Gets the functional level of a domain.
         /// </summary>
         /// <returns>Functional level of the domain.</returns>
-        public static PersistentObjects.ADM_DOMAIN_FUNCTIONAL_LEVEL_ENUM GetDomainFunctionalLevel (Interop.IAdmTop obj)
+        public static PersistentObjects.ADM_DOMAIN_FUNCTIONAL_LEVEL_ENUM GetDomainFunctionalLevel (Interop.Adsi.IAdmTop obj)
         {
             // The level comes from RootDSE domainFunctionality on the server in the object path,
             // not from an attribute of this object.
@@ -176,7 +176,7 @@ namespace Daldalio.Adaxes.Adsi
         /// Sets a new functional level for a domain.
         /// </summary>
         /// <param name="level">New functional level for the domain.</param>
-        public static void SetDomainFunctionalLevel (Interop.IAdmTop obj, PersistentObjects.ADM_DOMAIN_FUNCTIONAL_LEVEL_ENUM level)
+        public static void SetDomainFunctionalLevel (Interop.Adsi.IAdmTop obj, PersistentObjects.ADM_DOMAIN_FUNCTIONAL_LEVEL_ENUM level)
         {
             if (obj.DirectoryType == DirectoryType.AzureAD)
                 throw new NotSupportedException (DirectoryStrings.OperationNotSupportedAzureAD);
@@ -197,13 +197,13 @@ namespace Daldalio.Adaxes.Adsi
         /// Binds the forest cross-reference container on the same server, client context and
         /// pipelined mode as the domain.
         /// </summary>
-        public static Interop.PersistentObjects.IAdmCrossRefContainer GetForestCrossRefContainer(IAdmObject obj)
+        public static Interop.Adsi.PersistentObjects.IAdmCrossRefContainer GetForestCrossRefContainer(IAdmObject obj)
         {
-            if (((Interop.IAdmTop) obj).DirectoryType == DirectoryType.AzureAD)
+            if (((Interop.Adsi.IAdmTop) obj).DirectoryType == DirectoryType.AzureAD)
                 throw new NotSupportedException (DirectoryStrings.OperationNotSupportedAzureAD);
 
             string containerDn = WellKnownDirectoryObjectResolver.GetCrossRefContainerDN (obj.ObjectInfo.Path.Server);
-            return (Interop.PersistentObjects.IAdmCrossRefContainer) AdmObjectBinder.BindToObject 
+            return (Interop.Adsi.PersistentObjects.IAdmCrossRefContainer) AdmObjectBinder.BindToObject 
                 (
                     new AdsPath (obj.ObjectInfo.Path.Server, containerDn), 
                     obj.ObjectInfo.ClientContext,
@@ -216,9 +216,9 @@ namespace Daldalio.Adaxes.Adsi
         /// </summary>
         /// <param name="findParam">Flags to specify the retrieved Domain Controllers.</param>
         /// <returns>A collection of ntdsDSA objects for Domain Controllers in the domain.</returns>
-        public static Interop.PersistentObjects.IADsCollection FindDomainControllersNtdsDsaObjects (IAdmObject obj, Interop.PersistentObjects.ADM_FIND_DC_PARAM_ENUM findParam)
+        public static Interop.Adsi.PersistentObjects.IADsCollection FindDomainControllersNtdsDsaObjects (IAdmObject obj, Interop.Adsi.PersistentObjects.ADM_FIND_DC_PARAM_ENUM findParam)
         {
-            if (((Interop.IAdmTop) obj).DirectoryType == DirectoryType.AzureAD)
+            if (((Interop.Adsi.IAdmTop) obj).DirectoryType == DirectoryType.AzureAD)
                 throw new NotSupportedException (DirectoryStrings.OperationNotSupportedAzureAD);
 
             string[] ntdsDsaObjects;
@@ -255,7 +255,7 @@ namespace Daldalio.Adaxes.Adsi
         /// <param name="role">Flag to specify FSMO role object which we need to return.</param>
         /// <returns>FSMO role object.</returns>
         /// <remarks>
-        /// The <see cref="Interop.PersistentObjects.IAdmDomain.GetFsmoRoleObject"/> method returns related FSMO roles objects for current domain. 
+        /// The <see cref="Interop.Adsi.PersistentObjects.IAdmDomain.GetFsmoRoleObject"/> method returns related FSMO roles objects for current domain. 
         /// The following role objects can be returned:
         ///<list type="bullet">
         /// <item><description>PDC FSMO Role Object</description></item>
@@ -267,9 +267,9 @@ namespace Daldalio.Adaxes.Adsi
         /// Such restrictions prevent unauthorized users from using the Administrator group to gain access to the FSMO role objects and 
         /// therefore bypass the security system.
         /// </remarks>
-        public static Interop.IAdmTop GetFsmoRoleObject (IAdmObject obj, Interop.PersistentObjects.ADM_FSMO_ROLE_ENUM role)
+        public static Interop.Adsi.IAdmTop GetFsmoRoleObject (IAdmObject obj, Interop.Adsi.PersistentObjects.ADM_FSMO_ROLE_ENUM role)
         {
-            if (((Interop.IAdmTop) obj).DirectoryType == DirectoryType.AzureAD)
+            if (((Interop.Adsi.IAdmTop) obj).DirectoryType == DirectoryType.AzureAD)
                 throw new NotSupportedException (DirectoryStrings.OperationNotSupportedAzureAD);
 
             // The role's distinguished name is worked out from the server of the domain path, and
@@ -288,14 +288,14 @@ namespace Daldalio.Adaxes.Adsi
         /// Divides by the coefficient using integer division, so fractions of a second are
         /// truncated. Results beyond the int range overflow in the unchecked cast.
         /// </summary>
-        private static int GetIntervalPropertyValue (Interop.IAdmTop obj, string attributeName)
+        private static int GetIntervalPropertyValue (Interop.Adsi.IAdmTop obj, string attributeName)
         {
             long value = AdsLargeInteger.ToInt64 ((Interop.DataTypes.IADsLargeInteger)((Interop.IADs) obj).Get (attributeName));
 
             return (int) (value / convertCoefficient);
         }
 
-        private static void SetIntervalPropertyValue (Interop.IAdmTop obj, string attributeName, int value)
+        private static void SetIntervalPropertyValue (Interop.Adsi.IAdmTop obj, string attributeName, int value)
         {
             // Widens to long before multiplying, so large second counts do not overflow int. For
             // example, 86400 s becomes 864,000,000,000.

@@ -15,7 +15,7 @@ namespace Daldalio.Adaxes.Adsi
     /// <summary>
     /// Container for Favorite Viewer objects
     /// </summary>
-    public class AdmFavorites : AdmMarshalByRefObject, Interop.PersistentObjects.IAdmFavorites
+    public class AdmFavorites : AdmMarshalByRefObject, Interop.Adsi.PersistentObjects.IAdmFavorites
     {
         /// <summary>
         /// Favourites are stored as a serialized XML byte array in this attribute of the parent
@@ -41,7 +41,7 @@ namespace Daldalio.Adaxes.Adsi
         /// <summary>
         /// Gets or sets the container with favorites
         /// </summary>
-        public Interop.PersistentObjects.IAdmFavoriteObjectContainer RootContainer
+        public Interop.Adsi.PersistentObjects.IAdmFavoriteObjectContainer RootContainer
         {
             get {
                 var loParentObject = AdsiHelper.GetPipelined( parentObject );
@@ -64,7 +64,7 @@ namespace Daldalio.Adaxes.Adsi
                     containerData = XmlSerializationHelper.SerializeObject(container);
                     ((Interop.IADs) loParentObject).Put( property, containerData );
 
-                    ((Interop.IAdmTop) loParentObject).SetInfoEx( new string[] { property } );
+                    ((Interop.Adsi.IAdmTop) loParentObject).SetInfoEx( new string[] { property } );
 
                     container = (AdmFavoriteObjectContainer)XmlSerializationHelper.DeserializeObject(containerData);
                 }
@@ -104,7 +104,7 @@ namespace Daldalio.Adaxes.Adsi
         }
 
         /// <inheritdoc />
-        public Interop.PersistentObjects.ADM_FETCHPROPERTIESSTATUS_ENUM FetchProperties(ref Interop.PersistentObjects.IAdmFavoriteObjectContainer favoriteContainer, object propertiesToFetch)
+        public Interop.Adsi.PersistentObjects.ADM_FETCHPROPERTIESSTATUS_ENUM FetchProperties(ref Interop.Adsi.PersistentObjects.IAdmFavoriteObjectContainer favoriteContainer, object propertiesToFetch)
         {
             if (favoriteContainer == null)
                 throw new ArgumentNullException(nameof(favoriteContainer));
@@ -118,13 +118,13 @@ namespace Daldalio.Adaxes.Adsi
 
             // Byte-array keys need a value comparer, because the default comparer compares
             // references. With the indexer, a duplicate id keeps only the last favourite.
-            Dictionary<byte[], Interop.PersistentObjects.IAdmFavoriteObject> favoriteObjectMap =
-                new Dictionary<byte[], Interop.PersistentObjects.IAdmFavoriteObject>(ByteArrayComparer.Default);
+            Dictionary<byte[], Interop.Adsi.PersistentObjects.IAdmFavoriteObject> favoriteObjectMap =
+                new Dictionary<byte[], Interop.Adsi.PersistentObjects.IAdmFavoriteObject>(ByteArrayComparer.Default);
             AddFavoriteObjectsToMap(favoriteObjectMap, favoriteContainer);
             if (favoriteObjectMap.Count == 0)
             {
                 // Nothing to fetch.
-                return Interop.PersistentObjects.ADM_FETCHPROPERTIESSTATUS_ENUM.ADM_FETCHPROPERTIESSTATUS_NOCHANGES;
+                return Interop.Adsi.PersistentObjects.ADM_FETCHPROPERTIESSTATUS_ENUM.ADM_FETCHPROPERTIESSTATUS_NOCHANGES;
             }
 
             // Fetch DCT.
@@ -140,7 +140,7 @@ namespace Daldalio.Adaxes.Adsi
                 } } }))
                 .Build();
 
-            Interop.PersistentObjects.ADM_FETCHPROPERTIESSTATUS_ENUM result;
+            Interop.Adsi.PersistentObjects.ADM_FETCHPROPERTIESSTATUS_ENUM result;
             using (IEnumerator<AdmSearchResult> enumerator = directorySearcher.GetEnumerator())
                 result = FetchProperties(enumerator, favoriteObjectMap);
 
@@ -151,8 +151,8 @@ namespace Daldalio.Adaxes.Adsi
             try
             {
                 using (IEnumerator<AdmSearchResult> enumerator = directorySearcher.GetEnumerator())
-                    if (FetchProperties(enumerator, favoriteObjectMap) == Interop.PersistentObjects.ADM_FETCHPROPERTIESSTATUS_ENUM.ADM_FETCHPROPERTIESSTATUS_OK)
-                        result = Interop.PersistentObjects.ADM_FETCHPROPERTIESSTATUS_ENUM.ADM_FETCHPROPERTIESSTATUS_OK;
+                    if (FetchProperties(enumerator, favoriteObjectMap) == Interop.Adsi.PersistentObjects.ADM_FETCHPROPERTIESSTATUS_ENUM.ADM_FETCHPROPERTIESSTATUS_OK)
+                        result = Interop.Adsi.PersistentObjects.ADM_FETCHPROPERTIESSTATUS_ENUM.ADM_FETCHPROPERTIESSTATUS_OK;
             }
             catch (COMException e)
             {
@@ -167,13 +167,13 @@ namespace Daldalio.Adaxes.Adsi
 
         public void SetInfo()
         {
-            Interop.IAdmTop parentObject = (Interop.IAdmTop) AdsiHelper.GetPipelined(this.parentObject);
+            Interop.Adsi.IAdmTop parentObject = (Interop.Adsi.IAdmTop) AdsiHelper.GetPipelined(this.parentObject);
             parentObject.SetInfoEx(new object[] { property });
         }
 
-        private static Interop.PersistentObjects.ADM_FETCHPROPERTIESSTATUS_ENUM FetchProperties(IEnumerator<AdmSearchResult> enumerator, Dictionary<byte[], Interop.PersistentObjects.IAdmFavoriteObject> map)
+        private static Interop.Adsi.PersistentObjects.ADM_FETCHPROPERTIESSTATUS_ENUM FetchProperties(IEnumerator<AdmSearchResult> enumerator, Dictionary<byte[], Interop.Adsi.PersistentObjects.IAdmFavoriteObject> map)
         {
-            Interop.PersistentObjects.ADM_FETCHPROPERTIESSTATUS_ENUM result = Interop.PersistentObjects.ADM_FETCHPROPERTIESSTATUS_ENUM.ADM_FETCHPROPERTIESSTATUS_NOCHANGES;
+            Interop.Adsi.PersistentObjects.ADM_FETCHPROPERTIESSTATUS_ENUM result = Interop.Adsi.PersistentObjects.ADM_FETCHPROPERTIESSTATUS_ENUM.ADM_FETCHPROPERTIESSTATUS_NOCHANGES;
 
             while (enumerator.MoveNext())
             {
@@ -185,7 +185,7 @@ namespace Daldalio.Adaxes.Adsi
                     byte[] guid = (byte[])entry.Properties["objectGuid"].Values[0];
                     if (map.ContainsKey(guid))
                     {
-                        Interop.PersistentObjects.IAdmFavoriteObject favorite = map[guid];
+                        Interop.Adsi.PersistentObjects.IAdmFavoriteObject favorite = map[guid];
                         favorite.SearchResult = (Interop.Search.IAdmSearchResult)entry;
 
                         string name = GetObjectName(entry);
@@ -194,7 +194,7 @@ namespace Daldalio.Adaxes.Adsi
                         if (!StringComparer.Ordinal.Equals(favorite.Name, name))
                         {
                             favorite.Name = name;
-                            result = Interop.PersistentObjects.ADM_FETCHPROPERTIESSTATUS_ENUM.ADM_FETCHPROPERTIESSTATUS_OK;
+                            result = Interop.Adsi.PersistentObjects.ADM_FETCHPROPERTIESSTATUS_ENUM.ADM_FETCHPROPERTIESSTATUS_OK;
                         }
                     }
                 }
@@ -215,11 +215,11 @@ namespace Daldalio.Adaxes.Adsi
                 return result.AdsPath.Path;
         }
 
-        private static void AddFavoriteObjectsToMap(Dictionary<byte[], Interop.PersistentObjects.IAdmFavoriteObject> map, Interop.PersistentObjects.IAdmFavoriteObjectContainer container)
+        private static void AddFavoriteObjectsToMap(Dictionary<byte[], Interop.Adsi.PersistentObjects.IAdmFavoriteObject> map, Interop.Adsi.PersistentObjects.IAdmFavoriteObjectContainer container)
         {
             for (int i = 0; i < container.Objects.Count; i++)
             {
-                Interop.PersistentObjects.IAdmFavoriteObject favorite = container.Objects.GetItem(i);
+                Interop.Adsi.PersistentObjects.IAdmFavoriteObject favorite = container.Objects.GetItem(i);
                 // Favourites without an id are left out of the search and are never refreshed.
                 byte[] id = (byte[])favorite.Id;
                 if (id != null)

@@ -5,7 +5,6 @@ using ADS = Daldalio.Adaxes.Interop.Adsi.Cache.ADS_PROPERTY_OPERATION_ENUM;
 using Daldalio.Adaxes.Adsi.Exchange;
 using Daldalio.Adaxes.Utils;
 using Daldalio.Adaxes.Adsi.Utils;
-using EX_CONSTS = Daldalio.Adaxes.Interop.Adsi.Exchange.ExchangeConstants;
 
 namespace Daldalio.Adaxes.Adsi
 {

@@ -31,7 +31,6 @@ using Daldalio.Adaxes.ScheduledTasks;
 using Daldalio.Adaxes.Directory;
 using Daldalio.Adaxes.Directory.Criteria;
 using Daldalio.Adaxes.Directory.Schema;
-using Administering = Daldalio.Adaxes.AdministeringAgents;
 using System.Security.Principal;
 using OtpNet;
 using System.Runtime.InteropServices;

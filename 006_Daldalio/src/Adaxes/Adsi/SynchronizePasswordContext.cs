@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using global::Daldalio.Adaxes.Replication;
 
 #nullable disable
 namespace Daldalio.Adaxes.Adsi;

@@ -14,7 +14,6 @@ using Daldalio.Adaxes.Adsi.ActivityScope;
 using Daldalio.Adaxes.Directory.Criteria;
 using Daldalio.Adaxes.CommandPipeline.Actions;
 using Daldalio.Adaxes.CommandPipeline;
-using SubscriptionCommands = Daldalio.Adaxes.CommandPipeline.Actions.Subscriptions;
 using Daldalio.Adaxes.Adsi.Utils;
 using MimeKit;
 

@@ -4,11 +4,8 @@ using Daldalio.Adaxes.Adsi.Search;
 using Daldalio.Adaxes.Adsi.Utils;
 using Daldalio.Adaxes.Interop.Adsi.Cache;
 using Daldalio.Common.DbLayer.Queries;
-using LdapStrings = Daldalio.Adaxes.Adsi.Constants.LdapStrings;
 using LdapAttributes = Daldalio.Adaxes.Ldap.AttributeNames;
-using LdapClasses = Daldalio.Adaxes.Ldap.ClassNames;
 using BackendInfo = Daldalio.Adaxes.Backend.BackendInfo;
-using NtdsObjectNameService = Daldalio.Adaxes.Backend.NtdsObjectNameService;
 
 namespace Daldalio.Adaxes.Adsi.PropertyHandlers
 {

@@ -11,7 +11,6 @@ using Daldalio.Adaxes.Utils;
 using Daldalio.Adaxes.Utils.SystemLog;
 using Daldalio.Common.DbLayer;
 using LdapAttributes = Daldalio.Adaxes.Ldap.AttributeNames;
-using LdapStrings = Daldalio.Adaxes.Adsi.Constants.LdapStrings;
 
 namespace Daldalio.Adaxes.Adsi.RuleBasedGroups
 {

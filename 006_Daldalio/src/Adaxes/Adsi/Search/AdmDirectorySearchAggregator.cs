@@ -9,7 +9,6 @@ using Daldalio.Adaxes.Ldap;
 using Daldalio.Adaxes.Remoting;
 using Daldalio.Adaxes.Utils;
 using AdsPath = Daldalio.Adaxes.Adsi.AdsPath;
-using IAdmProperty = Daldalio.Adaxes.Interop.Adsi.IAdmProperty;
 
 namespace Daldalio.Adaxes.Adsi.Search
 {
