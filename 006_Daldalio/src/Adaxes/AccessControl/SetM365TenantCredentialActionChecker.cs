@@ -6,7 +6,6 @@ using Daldalio.Adaxes.Directory;
 using Daldalio.Adaxes.Interop.Adsi;
 using Daldalio.Adaxes.Interop.Adsi.AccessControl;
 using Daldalio.Adaxes.Ldap;
-using Daldalio.Adaxes.Security.Principal;
 
 namespace Daldalio.Adaxes.AccessControl
 {

@@ -19,7 +19,6 @@ using Daldalio.Adaxes.Interop.Adsi;
 using Daldalio.Adaxes.Interop.Adsi.ApprovalRequests;
 using Daldalio.Adaxes.Ldap;
 using Daldalio.Adaxes.Resources;
-using Daldalio.Adaxes.Security;
 using Daldalio.Adaxes.Utils;
 using Daldalio.Adaxes.Utils.SystemLog;
 using Convert=System.Convert;
