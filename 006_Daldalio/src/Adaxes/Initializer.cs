@@ -48,6 +48,7 @@ namespace Daldalio.Adaxes
 	using Daldalio.Adaxes.ApprovalRequests;
 	using Strings = Resources.Strings;
 	using Daldalio.Adaxes.ServiceLocation;
+	using SystemLog = Daldalio.Adaxes.Utils.SystemLog;
 
 	public static class Initializer
 	{

@@ -15,6 +15,7 @@ using Daldalio.Adaxes.Ldap;
 using Daldalio.Adaxes.Resources;
 using Daldalio.Adaxes.Utils;
 using Task = Daldalio.Adaxes.Utils.Task;
+using SystemLog = Daldalio.Adaxes.Utils.SystemLog;
 
 namespace Daldalio.Adaxes.AccessControl
 {

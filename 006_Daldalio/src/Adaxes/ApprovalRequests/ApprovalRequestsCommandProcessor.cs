@@ -27,6 +27,7 @@ using Daldalio.Adaxes.Resources;
 using Daldalio.Adaxes.Utils;
 using Daldalio.Adaxes.Utils.Mime;
 using Daldalio.Adaxes.Utils.ValueReferences;
+using SystemLog = Daldalio.Adaxes.Utils.SystemLog;
 
 namespace Daldalio.Adaxes.ApprovalRequests
 {

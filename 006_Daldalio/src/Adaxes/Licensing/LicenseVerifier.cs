@@ -14,6 +14,7 @@ using Daldalio.Adaxes.Management;
 using Daldalio.Adaxes.Models.ServiceConfiguration.Licensing;
 using Daldalio.Adaxes.Resources;
 using Daldalio.Adaxes.Utils;
+using SystemLog = Daldalio.Adaxes.Utils.SystemLog;
 
 namespace Daldalio.Adaxes.Licensing
 {

@@ -12,6 +12,7 @@ using Daldalio.Adaxes.Interop.Adsi;
 using Daldalio.Adaxes.Interop;
 using Daldalio.Adaxes.Models.DisplayData;
 using Daldalio.Adaxes.CommandPipeline.Actions.DisplayData;
+using SystemLog = Daldalio.Adaxes.Utils.SystemLog;
 
 namespace Daldalio.Adaxes.CommandPipeline.Actions
 {
