@@ -15,7 +15,6 @@ using Daldalio.Adaxes.Backend;
 using Daldalio.Adaxes.Directory;
 using Daldalio.Adaxes.Directory.Criteria;
 using Daldalio.Adaxes.Directory.Schema;
-using Daldalio.Adaxes.Directory.SecurityDescriptor;
 using Daldalio.Adaxes.Interop;
 using Daldalio.Adaxes.Interop.Adsi.AccessControl;
 using Daldalio.Adaxes.Ldap;
