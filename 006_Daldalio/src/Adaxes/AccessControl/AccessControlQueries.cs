@@ -15,7 +15,6 @@ using Daldalio.Adaxes.Backend;
 using Daldalio.Adaxes.Directory;
 using Daldalio.Adaxes.Directory.Criteria;
 using Daldalio.Adaxes.Directory.Schema;
-using Daldalio.Adaxes.Directory.SecurityDescriptor;
 using Daldalio.Adaxes.Interop;
 using Daldalio.Adaxes.Interop.Adsi.AccessControl;
 using Daldalio.Adaxes.Ldap;
@@ -42,7 +41,7 @@ namespace Daldalio.Adaxes.AccessControl
 			| ADS_RIGHTS_ENUM.ADS_RIGHT_DS_SELF
 			| ADS_RIGHTS_ENUM.ADS_RIGHT_DS_WRITE_PROP;
 		internal const ADS_RIGHTS_ENUM GenericExecuteRights = ADS_RIGHTS_ENUM.ADS_RIGHT_READ_CONTROL
-			| ADS_RIGHTS_ENUM.ADS_RIGHT_DS_LIST;
+			| ADS_RIGHTS_ENUM.ADS_RIGHT_ACTRL_DS_LIST;
 
 		/// <summary>
 		/// Also includes the bits 0xE00 beyond the named ADS rights.
@@ -54,7 +53,7 @@ namespace Daldalio.Adaxes.AccessControl
 			| ADS_RIGHTS_ENUM.ADS_RIGHT_WRITE_OWNER
 			| ADS_RIGHTS_ENUM.ADS_RIGHT_DS_CREATE_CHILD
 			| ADS_RIGHTS_ENUM.ADS_RIGHT_DS_DELETE_CHILD
-			| ADS_RIGHTS_ENUM.ADS_RIGHT_DS_LIST
+			| ADS_RIGHTS_ENUM.ADS_RIGHT_ACTRL_DS_LIST
 			| ADS_RIGHTS_ENUM.ADS_RIGHT_DS_SELF
 			| ADS_RIGHTS_ENUM.ADS_RIGHT_DS_READ_PROP
 			| ADS_RIGHTS_ENUM.ADS_RIGHT_DS_WRITE_PROP

@@ -26,7 +26,7 @@ namespace Daldalio.Adaxes.Backend
 			/// resolved for each target at run time.
 			/// </summary>
 			private static readonly string ToManagerAddress =
-				string.Format(CultureInfo.InvariantCulture, "%{0}%", AdmProps.ManagerEmail);
+				string.Format(CultureInfo.InvariantCulture, "%{0}%", Ldap.AttributeNames.AdmManagerEmail);
 
 			protected override IAdmRecurrencePattern GetRecurrencePattern()
 			{
@@ -69,7 +69,7 @@ namespace Daldalio.Adaxes.Backend
 				group.ConditionsLogicalOperation = ADM_LOGICALOPERATION_ENUM.ADM_LOGOP_OR;
 				group.SetInfo();
                 
-				condition = (IAdmBusinessRuleCondition)group.Conditions.CreateEx(AdmConditions.AccountPasswordExpiration);
+				condition = (IAdmBusinessRuleCondition)group.Conditions.CreateEx(Ldap.ObjectClassNames.AdmAccountPasswordExpirationCondition);
 				passwordExpirationCondition = (IAdmAccountPasswordExpirationCondition)condition.GetCondition();
 				passwordExpirationCondition.ExpirationType = ADM_EXPIRATIONTYPE_ENUM.ADM_EXPIRATION_ACCOUNT_EXPIRES;
 				passwordExpirationCondition.ExpirationOperator = ADM_EXPIRATIONOPERATOR_ENUM.ADM_EXOPERATOR_EXPIRES;
@@ -82,7 +82,7 @@ namespace Daldalio.Adaxes.Backend
 				// The format arguments are property names, which the templates are expected to
 				// wrap as %...% placeholders that are filled in at send time.
 				string userSubject = string.Format(CultureInfo.CurrentCulture,
-					BuiltinConfigStrings.AccountExpiryNotifierTaskUserSubjectTemplate, AdmProps.AccountExpiresDaysLeft);
+					BuiltinConfigStrings.AccountExpiryNotifierTaskUserSubjectTemplate, Ldap.AttributeNames.AdmAccountExpiresDaysLeft);
 				string userBody = string.Format(CultureInfo.CurrentCulture,
 					BuiltinConfigStrings.AccountExpiryNotifierTaskUserBodyTemplate, "name", "accountExpires");
 				AddSendMailNotificationAction(group, ToUserAddress, userSubject, userBody, false);
@@ -95,7 +95,7 @@ namespace Daldalio.Adaxes.Backend
 				group.ConditionsLogicalOperation = ADM_LOGICALOPERATION_ENUM.ADM_LOGOP_AND;
 				group.SetInfo();
 
-				condition = (IAdmBusinessRuleCondition)group.Conditions.CreateEx(AdmConditions.AttributeOperatorValue);
+				condition = (IAdmBusinessRuleCondition)group.Conditions.CreateEx(Ldap.ObjectClassNames.AdmAttributeOperatorValueCondition);
 				var attrCondition = (IAdmAttrOperatorValueCondition)condition.GetCondition();
 				attrCondition.AttributeName = "manager";
 				attrCondition.ComparisonOperator = ADM_COMPARISONOPERATOR_ENUM.ADM_OPERATOR_EXISTS;
@@ -103,7 +103,7 @@ namespace Daldalio.Adaxes.Backend
 				condition.SetInfo();
 				group.Conditions.Add(condition);
                 
-				condition = (IAdmBusinessRuleCondition)group.Conditions.CreateEx(AdmConditions.AccountPasswordExpiration);
+				condition = (IAdmBusinessRuleCondition)group.Conditions.CreateEx(Ldap.ObjectClassNames.AdmAccountPasswordExpirationCondition);
 				passwordExpirationCondition = (IAdmAccountPasswordExpirationCondition)condition.GetCondition();
 				passwordExpirationCondition.ExpirationType = ADM_EXPIRATIONTYPE_ENUM.ADM_EXPIRATION_ACCOUNT_EXPIRES;
 				passwordExpirationCondition.ExpirationOperator = ADM_EXPIRATIONOPERATOR_ENUM.ADM_EXOPERATOR_EXPIRES;
@@ -114,9 +114,9 @@ namespace Daldalio.Adaxes.Backend
 				group.Conditions.Add(condition);
 
 				string managerSubject = string.Format(CultureInfo.CurrentCulture,
-					BuiltinConfigStrings.AccountExpiryNotifierTaskManagerSubjectTemplate, "name", AdmProps.AccountExpiresDaysLeft);
+					BuiltinConfigStrings.AccountExpiryNotifierTaskManagerSubjectTemplate, "name", Ldap.AttributeNames.AdmAccountExpiresDaysLeft);
 				string managerBody = string.Format(CultureInfo.CurrentCulture,
-					BuiltinConfigStrings.AccountExpiryNotifierTaskManagerBodyTemplate, AdmProps.ManagerFullName, "name", "username", "accountExpires");
+					BuiltinConfigStrings.AccountExpiryNotifierTaskManagerBodyTemplate, Ldap.AttributeNames.AdmManagerFullName, "name", "username", "accountExpires");
 				AddSendMailNotificationAction(group, ToManagerAddress, managerSubject, managerBody, false);
 
 				task.ConditionedActions.Add(group);

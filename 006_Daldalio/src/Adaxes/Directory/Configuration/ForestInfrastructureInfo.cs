@@ -74,7 +74,7 @@ namespace Daldalio.Adaxes.Directory.Configuration
             try
             {
                 DirectoryInfrastructureHelper infrastructureHelper =
-                    new DirectoryInfrastructureHelper(new Daldalio.Adaxes.Ldap.LdapConnectionImpl(domainConnection));
+                    new DirectoryInfrastructureHelper(domainConnection);
 
                 string forestName = infrastructureHelper.ForestName;
 
@@ -140,7 +140,7 @@ namespace Daldalio.Adaxes.Directory.Configuration
                 }
 
                 DirectoryInfrastructureHelper helper =
-                    new DirectoryInfrastructureHelper(new Daldalio.Adaxes.Ldap.LdapConnectionImpl(conn));
+                    new DirectoryInfrastructureHelper(conn);
 
                 List<TrustedRelation> relations = helper.FetchTrustedRelations().
                     Filter(r => r.IsForestTrust);
