@@ -3,7 +3,6 @@ using System.Linq;
 using Daldalio.Adaxes.Adsi.Search;
 using Daldalio.Adaxes.Adsi.Utils;
 using Daldalio.Adaxes.Interop.Adsi.Cache;
-using Daldalio.Common.DbLayer.Queries;
 using LdapAttributes = Daldalio.Adaxes.Ldap.AttributeNames;
 using BackendInfo = Daldalio.Adaxes.Backend.BackendInfo;
 

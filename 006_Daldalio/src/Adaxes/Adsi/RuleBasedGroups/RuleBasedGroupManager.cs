@@ -9,7 +9,6 @@ using Daldalio.Adaxes.Management;
 using Daldalio.Adaxes.Resources;
 using Daldalio.Adaxes.Utils;
 using Daldalio.Adaxes.Utils.SystemLog;
-using Daldalio.Common.DbLayer;
 using LdapAttributes = Daldalio.Adaxes.Ldap.AttributeNames;
 
 namespace Daldalio.Adaxes.Adsi.RuleBasedGroups

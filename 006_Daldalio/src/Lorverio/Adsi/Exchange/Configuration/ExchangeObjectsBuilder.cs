@@ -6,7 +6,6 @@ using System.Threading;
 using Daldalio.Adaxes.Adsi.Exchange.Ews;
 using Daldalio.Adaxes.Adsi.Microsoft365;
 using Daldalio.Adaxes.Adsi.Search;
-using Daldalio.Common;
 using Daldalio.Serialization;
 
 namespace Daldalio.Adaxes.Adsi.Exchange.Configuration

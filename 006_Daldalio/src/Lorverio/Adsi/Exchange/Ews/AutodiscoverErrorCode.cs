@@ -1,4 +1,3 @@
-using Daldalio.Common;
 
 namespace Daldalio.Adaxes.Adsi.Exchange.Ews
 {

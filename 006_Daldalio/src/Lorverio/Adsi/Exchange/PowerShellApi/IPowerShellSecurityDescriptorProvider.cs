@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using Daldalio.Adaxes.Adsi.Exchange.ObjectReferenceConverters;
 using Daldalio.Adaxes.Adsi.Exchange.PowerShellApi.Commands;
 using Daldalio.Adaxes.Adsi.Exchange.Security;
-using Daldalio.Common;
 
 namespace Daldalio.Adaxes.Adsi.Exchange.PowerShellApi
 {

@@ -7,7 +7,6 @@ using Daldalio.Adaxes.Adsi.Exchange.Operations;
 using Daldalio.Adaxes.Adsi.Exchange.PowerShellApi.Commands;
 using Daldalio.Adaxes.Adsi.Microsoft365;
 using Daldalio.Adaxes.Interop.Adsi.Exchange;
-using Daldalio.Common;
 
 namespace Daldalio.Adaxes.Adsi.Exchange.PowerShellApi
 {
