@@ -8,6 +8,7 @@ using Daldalio.Adaxes.Interop.Adsi;
 using Daldalio.Adaxes.Utils;
 using System;
 using System.Collections.Generic;
+using Task = Daldalio.Adaxes.Utils.Task;
 
 namespace Daldalio.Adaxes.Adsi
 {

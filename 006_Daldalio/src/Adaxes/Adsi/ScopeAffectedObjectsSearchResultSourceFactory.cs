@@ -2,6 +2,7 @@ using Daldalio.Adaxes.Adsi.Search;
 using Daldalio.Adaxes.Directory.Criteria;
 using Daldalio.Adaxes.Utils;
 using Daldalio.Adaxes.Adsi.ActivityScope;
+using Task = System.Threading.Tasks.Task;
 
 namespace Daldalio.Adaxes.Adsi
 {

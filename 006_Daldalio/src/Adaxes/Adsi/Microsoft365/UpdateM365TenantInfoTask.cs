@@ -2,6 +2,7 @@ using Daldalio.Adaxes.Utils;
 using System;
 using System.Collections.Generic;
 using Daldalio.Adaxes.Utils.SystemLog;
+using Task = Daldalio.Adaxes.Utils.Task;
 
 namespace Daldalio.Adaxes.Adsi.Microsoft365;
 

@@ -9,6 +9,7 @@ using Daldalio.Adaxes.Management;
 using Daldalio.Adaxes.Resources;
 using Daldalio.Adaxes.Utils;
 using Daldalio.Adaxes.Utils.SystemLog;
+using Task = Daldalio.Adaxes.Utils.Task;
 using LdapAttributes = Daldalio.Adaxes.Ldap.AttributeNames;
 
 namespace Daldalio.Adaxes.Adsi.RuleBasedGroups

@@ -7,6 +7,7 @@ using System.Threading.Tasks;
 using Daldalio.Adaxes.CommandPipeline.Actions;
 using Daldalio.Adaxes.Adsi.Utils;
 using Daldalio.Adaxes.Resources;
+using Task = System.Threading.Tasks.Task;
 
 
 namespace Daldalio.Adaxes.Adsi.Search

@@ -7,6 +7,7 @@ using Daldalio.Adaxes.Adsi;
 using Daldalio.Adaxes.Directory.Connectors;
 using Daldalio.Adaxes.Resources;
 using Daldalio.Adaxes.Utils;
+using Task = System.Threading.Tasks.Task;
 
 namespace Daldalio.Adaxes.Adsi.Search
 {

@@ -6,6 +6,7 @@ using System.Threading.Tasks;
 using Daldalio.Adaxes.Adsi.Utils;
 using Daldalio.Adaxes.Resources;
 using Daldalio.Adaxes.Utils;
+using Task = System.Threading.Tasks.Task;
 
 namespace Daldalio.Adaxes.Adsi.Search
 {

@@ -3,6 +3,7 @@ using System.Globalization;
 using Daldalio.Adaxes.Adsi.CloudServices.Office365;
 using Daldalio.Adaxes.Resources;
 using Daldalio.Adaxes.Utils;
+using Task = Daldalio.Adaxes.Utils.Task;
 
 namespace Daldalio.Adaxes.Adsi.CloudServices.Office365
 {

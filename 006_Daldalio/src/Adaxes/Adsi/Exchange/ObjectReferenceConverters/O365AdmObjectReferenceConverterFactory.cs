@@ -23,6 +23,7 @@ using Daldalio.Adaxes.Interop.Adsi.Cache;
 using Daldalio.Adaxes.Ldap;
 using Daldalio.Adaxes.Resources;
 using Daldalio.Adaxes.Utils;
+using PSPropertySet = Daldalio.Adaxes.Adsi.PowerShell.PSPropertySet;
 
 namespace Daldalio.Adaxes.Adsi.Exchange.ObjectReferenceConverters
 {

@@ -5,6 +5,7 @@ using Daldalio.Adaxes.Adsi.Utils;
 using Daldalio.Adaxes.Directory.Criteria;
 using Daldalio.Adaxes.Directory.ExtendingObjects;
 using Daldalio.Adaxes.Utils;
+using Task = Daldalio.Adaxes.Utils.Task;
 
 namespace Daldalio.Adaxes.Adsi.Exchange.PowerShellApi
 {

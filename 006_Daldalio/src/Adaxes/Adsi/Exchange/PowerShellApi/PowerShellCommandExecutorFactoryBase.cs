@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using Daldalio.Adaxes.Adsi.PowerShell;
 using Daldalio.Adaxes.Utils;
+using Task = Daldalio.Adaxes.Utils.Task;
 
 namespace Daldalio.Adaxes.Adsi.Exchange.PowerShellApi;
 

@@ -22,6 +22,7 @@ using Daldalio.Adaxes.Adsi.PowerShell;
 
 using Daldalio.Adaxes.Resources;
 using Daldalio.Adaxes.Directory.Connectors;
+using Task = Daldalio.Adaxes.Utils.Task;
 
 namespace Daldalio.Adaxes.Adsi.Exchange.PowerShellApi
 {

@@ -2,6 +2,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Management.Automation;
 using Daldalio.Adaxes.Adsi.PowerShell;
+using PSPropertySet = Daldalio.Adaxes.Adsi.PowerShell.PSPropertySet;
 
 namespace Daldalio.Adaxes.Adsi.CloudServices.Office365.Commands
 {

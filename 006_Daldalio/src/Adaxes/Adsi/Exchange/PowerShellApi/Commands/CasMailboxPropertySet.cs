@@ -5,6 +5,7 @@ using System.Linq;
 using System.Management.Automation;
 using Daldalio.Adaxes.Adsi.PowerShell;
 using Daldalio.Adaxes.Interop.Adsi.Exchange;
+using PSPropertySet = Daldalio.Adaxes.Adsi.PowerShell.PSPropertySet;
 
 namespace Daldalio.Adaxes.Adsi.Exchange.PowerShellApi.Commands
 {

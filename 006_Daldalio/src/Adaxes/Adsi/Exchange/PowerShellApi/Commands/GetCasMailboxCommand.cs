@@ -1,5 +1,6 @@
 using System.Management.Automation;
 using Daldalio.Adaxes.Adsi.PowerShell;
+using PSPropertySet = Daldalio.Adaxes.Adsi.PowerShell.PSPropertySet;
 
 namespace Daldalio.Adaxes.Adsi.Exchange.PowerShellApi.Commands
 {

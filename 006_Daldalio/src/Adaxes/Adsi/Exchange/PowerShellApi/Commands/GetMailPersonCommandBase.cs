@@ -4,6 +4,7 @@ namespace Daldalio.Adaxes.Adsi.Exchange.PowerShellApi.Commands
 
     using Daldalio.Adaxes.Adsi.PowerShell;
     using Daldalio.Adaxes.Backend;
+using PSPropertySet = Daldalio.Adaxes.Adsi.PowerShell.PSPropertySet;
 
     /// <summary>
     /// Represents Exchange 2007/2010/2013 <c>Get-Mail*</c> command which retrieves mail parameters that can be applied to a person.

@@ -1,6 +1,7 @@
 using System.Management.Automation;
 using PSObject = System.Management.Automation.PSObject;
 using Daldalio.Adaxes.Adsi.PowerShell;
+using PSPropertySet = Daldalio.Adaxes.Adsi.PowerShell.PSPropertySet;
 
 namespace Daldalio.Adaxes.Adsi.Exchange.PowerShellApi.Commands
 {

@@ -1,6 +1,7 @@
 using System.Management.Automation;
 using Daldalio.Adaxes.Adsi.PowerShell;
 using Daldalio.Adaxes.Adsi.Utils;
+using PSPropertySet = Daldalio.Adaxes.Adsi.PowerShell.PSPropertySet;
 
 namespace Daldalio.Adaxes.Adsi.Exchange.PowerShellApi.Commands;
 

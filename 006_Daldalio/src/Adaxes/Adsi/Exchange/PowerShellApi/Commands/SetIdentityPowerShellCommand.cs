@@ -2,6 +2,7 @@ using Daldalio.Adaxes.Adsi.PowerShell;
 using Daldalio.Adaxes.Utils;
 using System.Collections.Generic;
 using System.Management.Automation;
+using PSPropertySet = Daldalio.Adaxes.Adsi.PowerShell.PSPropertySet;
 
 namespace Daldalio.Adaxes.Adsi.Exchange.PowerShellApi.Commands;
 
