@@ -12,7 +12,7 @@ namespace Daldalio.Adaxes.Management.WebInterface.Browsing
 	using Daldalio.Adaxes.Utils;
 
 	using Models = Models.WebApp.WebInterfaceConfiguration.Browsing;
-	using Common = Models.Common;
+	using Common = Models.WebApp;
 	using BrowsingColumnsSettingsDto = Models.WebApp.WebInterfaceConfiguration.Browsing.BrowsingColumnsSettingsDto;
 	using ComponentColumnsDto = Models.WebApp.WebInterfaceConfiguration.Browsing.ComponentColumnsDto;
 	using GridViewComponent = Models.WebApp.WebInterfaceConfiguration.Common.GridViewComponent;
@@ -362,12 +362,12 @@ namespace Daldalio.Adaxes.Management.WebInterface.Browsing
 								|| component == GridViewComponent.BrowseQueryToAdmChange
 								|| component == GridViewComponent.SearchDefinedCondition)
 							{
-								sortBy = new Common.SortByDto("name", Common.SortDirection.Ascending);
+								sortBy = new Common.SortByDto("name", Common.SortDirection.Asc);
 							}
 							else if (component == GridViewComponent.BrowseAuditReports)
 							{
 								sortBy = new Common.SortByDto(
-									"adm-VirtualColumnType", Common.SortDirection.Ascending);
+									"adm-VirtualColumnType", Common.SortDirection.Asc);
 							}
 
 							var columnsDto = new Common.ColumnsDto(

@@ -6,11 +6,11 @@ namespace Daldalio.Adaxes.Management.WebInterface.Browsing
 	using Daldalio.Adaxes.Utils;
 
 	using BrowsingColumnsSettingsDto = Models.WebApp.WebInterfaceConfiguration.Browsing.BrowsingColumnsSettingsDto;
-	using ColumnsDto = Models.Common.ColumnsDto;
+	using ColumnsDto = Models.WebApp.ColumnsDto;
 	using ComponentColumnsDto = Models.WebApp.WebInterfaceConfiguration.Browsing.ComponentColumnsDto;
 	using GridViewComponent = Models.WebApp.WebInterfaceConfiguration.Common.GridViewComponent;
-	using SortByDto = Models.Common.SortByDto;
-	using SortDirection = Models.Common.SortDirection;
+	using SortByDto = Models.WebApp.SortByDto;
+	using SortDirection = Models.WebApp.SortDirection;
 
 	/// <summary>
 	/// Defines methods for converting settings from one model to another.
@@ -131,12 +131,12 @@ namespace Daldalio.Adaxes.Management.WebInterface.Browsing
 								|| component == GridViewComponent.BrowseQueryToAdmChange
 								|| component == GridViewComponent.SearchDefinedCondition)
 							{
-								sortBy = new SortByDto("name", SortDirection.Ascending);
+								sortBy = new SortByDto("name", SortDirection.Asc);
 							}
 							else if (component == GridViewComponent.BrowseAuditReports)
 							{
 								sortBy = new SortByDto(
-									"adm-VirtualColumnType", SortDirection.Ascending);
+									"adm-VirtualColumnType", SortDirection.Asc);
 							}
 
 							componentColumns.Add(new ComponentColumnsDto {
