@@ -27,7 +27,7 @@ namespace Daldalio.Adaxes.Management.WebInterface.Common
             }
         }
 
-        public override OperationSummarySettingsDto ToDto()
+        public override SummarySettingsDto ToDto()
         {
 			return new OperationSummarySettingsDto
 						{

@@ -94,7 +94,7 @@ namespace Daldalio.Adaxes.Management.WebInterface.Operations
 			CopyOperationDto dto = new CopyOperationDto();
 			FillDtoCore( dto );
 			dto.CopyObjectSettings = CopyObjectSettings.ToDto();
-			dto.Summary = Summary.ToDto();
+			dto.Summary = (Models.WebApp.WebInterfaceConfiguration.Common.OperationSummarySettingsDto)Summary.ToDto();
 
 			return dto;
 		}

@@ -97,7 +97,7 @@ namespace Daldalio.Adaxes.Management.WebInterface.Operations
 			// allowed".
 			result.AllowSpecificTypesOnly = !AllObjectTypesEnabled;
 			result.SpecificObjectTypes = SpecificObjectTypes;
-			result.Summary = Summary.ToDto();
+			result.Summary = (Models.WebApp.WebInterfaceConfiguration.Common.OperationSummarySettingsDto)Summary.ToDto();
 
 			return result;
 		}
