@@ -280,10 +280,10 @@ namespace Daldalio.Adaxes.Management.WebUI.Sections
     {
       Guid id;
       // A missing or malformed id attribute falls back to Guid.Empty instead of failing the load.
-      if (!Guid.TryParse(xmlElement.GetAttribute(AdmWebUIConfigurationSettingsContainer.IdAttrName), out id))
+      if (!Guid.TryParse(xmlElement.GetAttribute(AdmWebUIDirectoryObjectViewSection.IdAttrName), out id))
         id = Guid.Empty;
-      string title = xmlElement.GetAttribute(AdmWebUIConfigurationSettingsContainer.TitleAttrName);
-      string description = xmlElement.GetAttribute(AdmWebUIConfigurationSettingsContainer.DescriptionAttrName);
+      string title = xmlElement.GetAttribute(AdmWebUIDirectoryObjectViewSection.TitleAttrName);
+      string description = xmlElement.GetAttribute(AdmWebUIDirectoryObjectViewSection.DescriptionAttrName);
       bool hiddenByDefault;
       // Any hiddenByDefault value other than a parseable boolean, including a missing attribute,
       // counts as visible.
