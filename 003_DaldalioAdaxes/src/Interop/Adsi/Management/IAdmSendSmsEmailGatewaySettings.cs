@@ -9,10 +9,8 @@ namespace Daldalio.Adaxes.Interop.Adsi.Management
     [ComVisible(true)]
     [Guid("3E13DD92-3E82-55D7-8EF5-928FC854315D")]
     [InterfaceType(ComInterfaceType.InterfaceIsDual)]
-    public interface IAdmSendSmsEmailGatewaySettings
+    public interface IAdmSendSmsEmailGatewaySettings : IAdmSendSmsGatewaySettings
     {
-        ADM_SMSGATEWAYTYPE_ENUM GatewayType { get; }
-
         string To { get; set; }
 
         string From { get; set; }

@@ -4,7 +4,8 @@ using System.Runtime.InteropServices;
 namespace Daldalio.Adaxes.Interop.Adsi.Management
 {
     /// <summary>
-    /// Placeholder for a stored gateway type this code does not recognise; it carries no settings.
+    /// Settings of the gateway SMS messages are sent through; GatewayType tells which derived
+    /// interface (e-mail or HTTP) the object also implements.
     /// </summary>
     [ComVisible(true)]
     [Guid("833C1C10-116E-5C2F-8CF5-EC71881B635A")]
