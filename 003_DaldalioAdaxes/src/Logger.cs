@@ -118,6 +118,20 @@ namespace Daldalio.Adaxes
 
         #endregion
 
+        #region Plain messages
+
+        /// <summary>
+        /// Writes a message with specified type to log.
+        /// </summary>
+        /// <param name="type">Message type.</param>
+        /// <param name="msg">Message to be logged.</param>
+        public static void Log(MessageType type, string msg)
+        {
+            OnLoggerEvent(null, type, msg);
+        }
+
+        #endregion
+
         #region Predefined messages
 
         /// <summary>

@@ -234,7 +234,7 @@ namespace Daldalio.Adaxes.Utils
             StringBuilder result = new StringBuilder();
             result.Append(EnsureAccuracy(exception.Message));
 
-            if (contents != FormattedMessageContent.Primary)
+            if (contents != FormattedMessageContent.PrimaryOnly)
             {
                 // Primary gives only the outer message, PrimaryAndFirstInner adds one inner
                 // message, and any other value walks the whole inner chain, one message per line.

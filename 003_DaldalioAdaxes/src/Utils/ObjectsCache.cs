@@ -105,9 +105,9 @@ namespace Daldalio.Adaxes.Utils
 				try
 				{
 					string cacheFileDirectory = Path.GetDirectoryName(fileSynchronizer.CacheFilePath);
-					if (!Directory.Exists(cacheFileDirectory))
+					if (!System.IO.Directory.Exists(cacheFileDirectory))
 					{
-						Directory.CreateDirectory(cacheFileDirectory);
+						System.IO.Directory.CreateDirectory(cacheFileDirectory);
 					}
 					// OpenOrCreate does not truncate, so a shorter payload leaves old bytes at the
 					// end of the file. FileShare.None blocks other readers while the write is in
@@ -148,7 +148,7 @@ namespace Daldalio.Adaxes.Utils
 			{
 				try
 				{
-					if (!Directory.Exists(Path.GetDirectoryName(fileSynchronizer.CacheFilePath)))
+					if (!System.IO.Directory.Exists(Path.GetDirectoryName(fileSynchronizer.CacheFilePath)))
 					{
 						// A missing cache folder means there is nothing to delete. File.Delete
 						// itself does not throw for a missing file.

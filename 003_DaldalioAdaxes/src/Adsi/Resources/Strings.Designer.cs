@@ -861,6 +861,18 @@ namespace Daldalio.Adaxes.Adsi.Resources {
             }
         }
         
+        internal static string FailedLoadSchemaInfoForObjectClassTemplate {
+            get {
+                return ResourceManager.GetString("FailedLoadSchemaInfoForObjectClassTemplate", resourceCulture);
+            }
+        }
+        
+        internal static string FailedLoadSchemaInfoForPropertyTemplate {
+            get {
+                return ResourceManager.GetString("FailedLoadSchemaInfoForPropertyTemplate", resourceCulture);
+            }
+        }
+        
         internal static string FailedToUnprotectSecretTemplate {
             get {
                 return ResourceManager.GetString("FailedToUnprotectSecretTemplate", resourceCulture);

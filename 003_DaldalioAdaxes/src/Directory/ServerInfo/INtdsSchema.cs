@@ -4,10 +4,10 @@ using System.Collections.ObjectModel;
 namespace Daldalio.Adaxes.Directory.ServerInfo
 {
 	/// <summary>
-	/// The schema of one Active Directory naming context, with the NTDS views of its syntaxes,
-	/// attribute types and object classes.
+	/// The schema of one Active Directory naming context: an LDAP schema whose syntaxes,
+	/// attribute types and object classes are also seen as their NTDS forms.
 	/// </summary>
-	public interface INtdsSchema
+	public interface INtdsSchema : ILdapSchema
 	{
 		NtdsContextIdentifier ContextId { get; }
 
@@ -15,25 +15,17 @@ namespace Daldalio.Adaxes.Directory.ServerInfo
 
 		DateTime ModifyTimestamp { get; }
 
-		ReadOnlyCollection<NtdsAttributeSyntax> AttributeSyntaxes { get; }
+		new ReadOnlyCollection<NtdsAttributeSyntax> AttributeSyntaxes { get; }
 
-		ReadOnlyCollection<NtdsAttributeType> AttributeTypes { get; }
+		new ReadOnlyCollection<NtdsAttributeType> AttributeTypes { get; }
 
-		ReadOnlyCollection<NtdsObjectClass> ObjectClasses { get; }
-
-		ReadOnlyCollection<LdapMatchingRule> MatchingRules { get; }
-
-		ReadOnlyCollection<LdapContentRule> ContentRules { get; }
+		new ReadOnlyCollection<NtdsObjectClass> ObjectClasses { get; }
 
 		NtdsAttributeSyntax GetAttributeSyntax(String oid, Int32 xomSyntax, Byte[] xomObjectClass);
 
-		NtdsAttributeType GetAttributeType(String oidOrName);
+		new NtdsAttributeType GetAttributeType(String oidOrName);
 
-		NtdsObjectClass GetObjectClass(String oidOrName);
-
-		LdapMatchingRule GetMatchingRule(String oidOrName);
-
-		LdapContentRule GetContentRule(String oidOrName);
+		new NtdsObjectClass GetObjectClass(String oidOrName);
 
 		NtdsAttributeSyntax[] Find(Predicate<NtdsAttributeSyntax> match);
 
@@ -43,12 +35,8 @@ namespace Daldalio.Adaxes.Directory.ServerInfo
 
 		NtdsAttributeSyntax TryGetAttributeSyntax(String oid, Int32 xomSyntax, Byte[] xomObjectClass);
 
-		NtdsAttributeType TryGetAttributeType(String oidOrName);
+		new NtdsAttributeType TryGetAttributeType(String oidOrName);
 
-		NtdsObjectClass TryGetObjectClass(String oidOrName);
-
-		LdapMatchingRule TryGetMatchingRule(String oidOrName);
-
-		LdapContentRule TryGetContentRule(String oidOrName);
+		new NtdsObjectClass TryGetObjectClass(String oidOrName);
 	}
 }

@@ -127,8 +127,8 @@ namespace Daldalio.Adaxes.Directory.ServerInfo
 		{
 			// Compares RDNs
 
-			System.Collections.ObjectModel.Collection<Rdn> xRdns = x.Rdns;
-			System.Collections.ObjectModel.Collection<Rdn> yRdns = y.Rdns;
+			System.Collections.Generic.IReadOnlyList<Rdn> xRdns = x.Rdns;
+			System.Collections.Generic.IReadOnlyList<Rdn> yRdns = y.Rdns;
 
 			int minRdnCount = 0;
 
@@ -239,8 +239,8 @@ namespace Daldalio.Adaxes.Directory.ServerInfo
 		/// <returns>true when DNs are equal; otherwise, false.</returns>
 		private static bool Equals(DN x, DN y, INtdsSchema schema)
 		{
-			System.Collections.ObjectModel.Collection<Rdn> xRdns = x.Rdns;
-			System.Collections.ObjectModel.Collection<Rdn> yRdns = y.Rdns;
+			System.Collections.Generic.IReadOnlyList<Rdn> xRdns = x.Rdns;
+			System.Collections.Generic.IReadOnlyList<Rdn> yRdns = y.Rdns;
 
 			if (xRdns.Count != yRdns.Count)
 			{
