@@ -12,6 +12,8 @@ using Daldalio.Adaxes.Interop.Adsi.CloudServices.Office365;
 using Daldalio.Adaxes.Ldap;
 using Daldalio.Adaxes.Resources;
 using Daldalio.Adaxes.Utils;
+using Daldalio.Adaxes.Adsi.Utils;
+using Task = Daldalio.Adaxes.Utils.Task;
 
 namespace Daldalio.Adaxes.Adsi.CloudServices.Office365
 {
