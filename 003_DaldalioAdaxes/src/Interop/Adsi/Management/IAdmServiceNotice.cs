@@ -4,7 +4,7 @@ using System.Runtime.InteropServices;
 namespace Daldalio.Adaxes.Interop.Adsi.Management
 {
     /// <summary>
-    /// Read-only notice; its fields are set only through the constructor, and the parameterless constructor leaves them null or default.
+    /// A notice published on the service notice board: its text, type, identifier and extra data.
     /// </summary>
     [ComVisible(true)]
     [Guid("E4EB8A77-B6AA-58B4-A015-2DAE53F14C0F")]

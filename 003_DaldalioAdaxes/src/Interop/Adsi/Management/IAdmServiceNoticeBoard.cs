@@ -4,7 +4,7 @@ using System.Runtime.InteropServices;
 namespace Daldalio.Adaxes.Interop.Adsi.Management
 {
     /// <summary>
-    /// Implements  interface by providing access to in-memory notice board in Service.
+    /// The board of notices the service currently publishes to its clients.
     /// </summary>
     [ComVisible(true)]
     [Guid("D653D8CD-D717-5C0C-9BDC-6BBB82009611")]

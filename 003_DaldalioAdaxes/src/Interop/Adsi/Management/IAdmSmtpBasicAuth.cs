@@ -4,12 +4,12 @@ using System.Runtime.InteropServices;
 namespace Daldalio.Adaxes.Interop.Adsi.Management
 {
     /// <summary>
-    /// Sign-in with a user name and password; both are excluded from XML serialization and travel only through the security-sensitive data methods.
+    /// SMTP authentication with a user name and password.
     /// </summary>
     [ComVisible(true)]
     [Guid("FB2ADACC-6034-572D-B0DC-553E3D2822CB")]
     [InterfaceType(ComInterfaceType.InterfaceIsDual)]
-    public interface IAdmSmtpBasicAuth
+    public interface IAdmSmtpBasicAuth : IAdmSmtpAuth
     {
         string Password { get; set; }
 
