@@ -4,7 +4,7 @@ using System.Runtime.InteropServices;
 namespace Daldalio.Adaxes.Interop.Adsi.Management.WebInterface
 {
     /// <summary>
-    /// Binds this class to directory objects of type adm-WebUICommonSignInConfiguration.
+    /// The sign-in configuration shared by all Web interfaces.
     /// </summary>
     [ComVisible(true)]
     [Guid("A3E3E376-B5F1-5147-B9F7-2876264D3665")]

@@ -4,7 +4,7 @@ using System.Runtime.InteropServices;
 namespace Daldalio.Adaxes.Interop.Adsi.Management.WebInterface
 {
     /// <summary>
-    /// The root element name differs from the class name and must stay as is for stored documents to load.
+    /// Settings of the Web interface configurator.
     /// </summary>
     [ComVisible(true)]
     [Guid("7B684C86-C151-5B13-9501-D1F871878D21")]

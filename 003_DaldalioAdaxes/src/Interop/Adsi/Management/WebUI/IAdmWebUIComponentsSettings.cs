@@ -4,7 +4,7 @@ using System.Runtime.InteropServices;
 namespace Daldalio.Adaxes.Interop.Adsi.Management.WebUI
 {
     /// <summary>
-    /// Every switch is stored as an XML attribute of the componentsSettings element.
+    /// Switches for the components of the Web interface.
     /// </summary>
     [ComVisible(true)]
     [Guid("35C470B1-F272-50B4-AFD1-D3F54D817948")]

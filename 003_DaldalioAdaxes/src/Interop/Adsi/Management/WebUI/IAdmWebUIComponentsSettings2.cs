@@ -4,7 +4,7 @@ using System.Runtime.InteropServices;
 namespace Daldalio.Adaxes.Interop.Adsi.Management.WebUI
 {
     /// <summary>
-    /// Every switch is stored as an XML attribute of the componentsSettings element.
+    /// Extends <see cref="IAdmWebUIComponentsSettings"/> with the password self-service component settings.
     /// </summary>
     [ComVisible(true)]
     [Guid("5938A62A-3F1F-5E6B-8FAA-08DCDFC07944")]

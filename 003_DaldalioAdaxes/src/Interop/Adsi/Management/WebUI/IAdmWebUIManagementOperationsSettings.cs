@@ -5,7 +5,7 @@ using System.Runtime.InteropServices;
 namespace Daldalio.Adaxes.Interop.Adsi.Management.WebUI
 {
     /// <summary>
-    /// Provides access to management operations behavior settings written in XML format.
+    /// Settings of the management operations the Web interface offers.
     /// </summary>
     [ComVisible(true)]
     [Guid("F92E4DED-CA7B-5DD1-BD69-BFF9475799EC")]

@@ -4,7 +4,7 @@ using System.Runtime.InteropServices;
 namespace Daldalio.Adaxes.Interop.Adsi.Management.WebUI
 {
     /// <summary>
-    /// Provides access to settings of the Adaxes management interface page footer, written in XML format.
+    /// Settings of the page footer of the Web interface.
     /// </summary>
     [ComVisible(true)]
     [Guid("72B498B0-752A-5945-BF6C-1CE1C0AE1DC2")]

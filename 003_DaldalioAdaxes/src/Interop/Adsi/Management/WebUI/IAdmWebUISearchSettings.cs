@@ -5,7 +5,7 @@ using System.Runtime.InteropServices;
 namespace Daldalio.Adaxes.Interop.Adsi.Management.WebUI
 {
     /// <summary>
-    /// Search settings serialized as XML.
+    /// Search settings of the Web interface.
     /// </summary>
     [ComVisible(true)]
     [Guid("831203CD-2498-5A9A-9F1A-758529C9EEA4")]

@@ -4,7 +4,7 @@ using System.Runtime.InteropServices;
 namespace Daldalio.Adaxes.Interop.Adsi.Management.WebUI.Actions
 {
     /// <summary>
-    /// Each flag is written as an XML attribute; all default to false, so an element with no attributes shows and keeps nothing.
+    /// Which approval requests the user sees in My approvals.
     /// </summary>
     [ComVisible(true)]
     [Guid("285C7189-CD59-526D-9B32-F0D3E5E306BC")]

@@ -4,7 +4,7 @@ using System.Runtime.InteropServices;
 namespace Daldalio.Adaxes.Interop.Adsi.Management.WebUI.Actions
 {
     /// <summary>
-    /// Each flag is written as an XML attribute; all default to false, so an element with no attributes shows and keeps nothing.
+    /// Extends <see cref="IAdmWebUIMyApprovalsRequestsSettings"/> with further request kinds.
     /// </summary>
     [ComVisible(true)]
     [Guid("000ADCAE-3558-5F57-8219-B055E30425FA")]

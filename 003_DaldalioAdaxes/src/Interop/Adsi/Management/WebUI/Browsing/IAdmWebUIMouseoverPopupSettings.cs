@@ -4,7 +4,7 @@ using System.Runtime.InteropServices;
 namespace Daldalio.Adaxes.Interop.Adsi.Management.WebUI.Browsing
 {
     /// <summary>
-    /// Provides access to mouse over popup settings written in XML format.
+    /// Settings of the popup shown when the mouse is over an object.
     /// </summary>
     [ComVisible(true)]
     [Guid("80B7E9E1-1768-5F1B-BD04-CA86222056F2")]

@@ -4,7 +4,7 @@ using System.Runtime.InteropServices;
 namespace Daldalio.Adaxes.Interop.Adsi.Management.WebUI.Exchange
 {
     /// <summary>
-    /// Delegation options; the three permission flags are plain attributes, while full-access details live in a nested element.
+    /// Settings of the mailbox delegation part of the Exchange property page.
     /// </summary>
     [ComVisible(true)]
     [Guid("37B4B43E-DB5A-5456-8C91-B4F7C1651883")]

@@ -4,7 +4,7 @@ using System.Runtime.InteropServices;
 namespace Daldalio.Adaxes.Interop.Adsi.Management.WebUI.Exchange
 {
     /// <summary>
-    /// Delegation options; the three permission flags are plain attributes, while full-access details live in a nested element.
+    /// Extends <see cref="IAdmWebUIExchangeDelegationSettings"/> with the full access settings.
     /// </summary>
     [ComVisible(true)]
     [Guid("7521E2F6-BA55-51B0-A36F-81DE00B1A676")]

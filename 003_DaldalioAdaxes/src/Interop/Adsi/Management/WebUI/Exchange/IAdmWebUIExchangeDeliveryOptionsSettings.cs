@@ -4,7 +4,7 @@ using System.Runtime.InteropServices;
 namespace Daldalio.Adaxes.Interop.Adsi.Management.WebUI.Exchange
 {
     /// <summary>
-    /// Delivery-option switches; both default to false when their attribute is missing from the stored XML.
+    /// Settings of the delivery options part of the Exchange property page.
     /// </summary>
     [ComVisible(true)]
     [Guid("2070ED8A-63D9-57DA-B5AE-CA5ACAD7DDF9")]

@@ -4,7 +4,7 @@ using System.Runtime.InteropServices;
 namespace Daldalio.Adaxes.Interop.Adsi.Management.WebUI.Exchange
 {
     /// <summary>
-    /// Settings root holding one section per area of the property page; each section is created up front, so a fresh instance serializes with every section present and no getter ever returns null.
+    /// Settings of the Exchange property page, one part per area of the page.
     /// </summary>
     [ComVisible(true)]
     [Guid("507AE9D5-61CE-5A62-A032-2A372B89A736")]

@@ -4,7 +4,7 @@ using System.Runtime.InteropServices;
 namespace Daldalio.Adaxes.Interop.Adsi.Management.WebUI.Exchange
 {
     /// <summary>
-    /// Settings root holding one section per area of the property page; each section is created up front, so a fresh instance serializes with every section present and no getter ever returns null.
+    /// Extends <see cref="IAdmWebUIExchangePropertiesSettings"/> with the members, booking and calendar permission parts.
     /// </summary>
     [ComVisible(true)]
     [Guid("4CEE202E-96C8-5026-AFAF-DE4DF9AE0CCF")]

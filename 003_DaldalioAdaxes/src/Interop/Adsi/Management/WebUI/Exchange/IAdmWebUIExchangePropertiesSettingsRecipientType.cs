@@ -4,7 +4,7 @@ using System.Runtime.InteropServices;
 namespace Daldalio.Adaxes.Interop.Adsi.Management.WebUI.Exchange
 {
     /// <summary>
-    /// Pairs a recipient type with its own property-page settings and an on/off flag; one instance is stored per recipient type.
+    /// Exchange property page settings for one recipient type, and whether they are used.
     /// </summary>
     [ComVisible(true)]
     [Guid("1EE84CBA-BA36-50F6-9616-00872D691181")]

@@ -4,7 +4,7 @@ using System.Runtime.InteropServices;
 namespace Daldalio.Adaxes.Interop.Adsi.Management.WebUI.HomePage
 {
     /// <summary>
-    /// Represents the base class for all supported  COM objects.
+    /// An item of the home page content; ContentType tells which derived interface it implements.
     /// </summary>
     [ComVisible(true)]
     [Guid("F130C61C-3A4E-5598-B8B7-553EEAC284E5")]

@@ -4,7 +4,7 @@ using System.Runtime.InteropServices;
 namespace Daldalio.Adaxes.Interop.Adsi.Management.WebUI.O365
 {
     /// <summary>
-    /// Settings of one service within a SKU, stored as attributes; an absent attribute leaves false or null.
+    /// Settings of one service plan within a Microsoft 365 SKU.
     /// </summary>
     [ComVisible(true)]
     [Guid("BAC96237-3282-5D82-BFA7-CAA4D90A79BC")]

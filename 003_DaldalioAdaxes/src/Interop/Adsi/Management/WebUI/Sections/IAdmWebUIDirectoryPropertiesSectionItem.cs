@@ -4,7 +4,7 @@ using System.Runtime.InteropServices;
 namespace Daldalio.Adaxes.Interop.Adsi.Management.WebUI.Sections
 {
     /// <summary>
-    /// One property shown in a section, identified by its property name, with optional editor parameters wrapped in a holder for XML.
+    /// One property shown in a section, with optional parameters of its editor.
     /// </summary>
     [ComVisible(true)]
     [Guid("2E6D52A7-CD2C-515E-BDF6-0740DB65D9D8")]
