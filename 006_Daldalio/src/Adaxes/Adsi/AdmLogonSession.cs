@@ -37,7 +37,7 @@ namespace Daldalio.Adaxes.Adsi
             get { return innerSession; }
         }
 
-        public bool IsExpired()
+        public virtual bool IsExpired()
         {
             //  We need to lock because IsSessionExpired() call may require AD query
             //  which might take significant amount of time.

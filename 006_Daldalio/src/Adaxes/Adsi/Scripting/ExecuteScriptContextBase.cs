@@ -82,7 +82,7 @@ namespace Daldalio.Adaxes.Adsi.Scripting
             OnExecutionEventOccur(eventArgs);
         }
 
-        internal virtual void AddInitScripts(PowerShell ps) { }
+        internal virtual void AddInitScripts(System.Management.Automation.PowerShell ps) { }
 
         internal void AddCleanupAction(Action action)
         {
