@@ -24,6 +24,11 @@ namespace Daldalio.Adaxes.Backend
   /// </summary>
   internal abstract class BuiltinConfigObjectCreator
   {
+    /// <summary>
+    /// The userAccountControl bit that built-in actions set to disable an account.
+    /// </summary>
+    internal const int DisableAccountAccountControlFlags = (int)Interop.Adsi.PersistentObjects.ADS_USER_FLAG_ENUM.ADS_UF_ACCOUNTDISABLE;
+
     public abstract void InitializeBuiltinObject(Guid configObjectGuid);
 
     protected abstract string Name { get; }
@@ -162,12 +167,12 @@ namespace Daldalio.Adaxes.Backend
         .Criteria(new Criteria(
           new SimpleCriteriaItem
           {
-            Property = AdmProperty.ObjectClass,
+            Property = Ldap.AttributeNames.ObjectClass,
             Operator = SimpleCriteriaBase.EqualsOperator,
             Values = { "adm-BuiltinObjectContainer" }
           }
         ))
-        .AddPropertiesToLoad(AdmProperty.ObjectClass, AdmProperty.ObjectGuid)
+        .AddPropertiesToLoad(Ldap.AttributeNames.ObjectClass, Ldap.AttributeNames.ObjectGuid)
         .SizeLimit(1)
         .Build();
 
@@ -197,7 +202,7 @@ namespace Daldalio.Adaxes.Backend
         .Criteria(new Criteria(
           new SimpleCriteriaItem
           {
-            Property = AdmProperty.BuiltinObjectGuid,
+            Property = Ldap.AttributeNames.AdmBuiltinObjectGuid,
             Operator = SimpleCriteriaBase.EqualsOperator,
             Values = { configObjectGuid }
           }))
@@ -259,8 +264,8 @@ namespace Daldalio.Adaxes.Backend
     {
       List<IAdmObject> result = new List<IAdmObject>();
       DirectorySearcher ds = DirectorySearcherBuilder.Default(BackendInfo.Instance.ConfigurationContainerPath).
-        AddPropertiesToLoad(AdmProperty.ObjectGuid, AdmProperty.ObjectClass).
-        Criteria(Criteria.Create(AdmProperty.BuiltinObjectGuid, new Guid[] { builtinGuid })).
+        AddPropertiesToLoad(Ldap.AttributeNames.ObjectGuid, Ldap.AttributeNames.ObjectClass).
+        Criteria(Criteria.Create(Ldap.AttributeNames.AdmBuiltinObjectGuid, new Guid[] { builtinGuid })).
         Build();
       foreach (AdmSearchResult res in ds)
       {

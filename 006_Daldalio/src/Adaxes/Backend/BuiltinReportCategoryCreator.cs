@@ -120,10 +120,10 @@ namespace Daldalio.Adaxes.Backend
       // The name is not RDN-escaped here, unlike the names built in the base class.
       string rdn = String.Format(CultureInfo.InvariantCulture, "CN={0}", name);
       IAdmReportCategory res = (IAdmReportCategory)container.Create("adm-ReportCategory", rdn);
-      res.Put(AdmProperty.Description, description);
+      res.Put(Ldap.AttributeNames.Description, description);
       res.Color = color.ToArgb();
       res.Put("adm-ObjectID", categoryId.ToByteArray());
-      res.Put(AdmProperty.BuiltinObjectGuid, configObjectGuid.ToByteArray());
+      res.Put(Ldap.AttributeNames.AdmBuiltinObjectGuid, configObjectGuid.ToByteArray());
       res.SetInfo();
 
       return (IAdmObject)res;

@@ -38,7 +38,7 @@ namespace Daldalio.Adaxes.Backend
 			protected override IAdmObject CreateBuiltinObject(IADsContainer container, Guid configObjectGuid, string taskName, IAdmObject objectToRestore)
 			{
 				IAdmScheduledTask task = CreateScheduledTask(container, taskName, BuiltinConfigStrings.TaskDescriptionDeleteInactiveComputers,
-					AdmObjects.ObjectType_Computer, string.Empty, configObjectGuid);
+					Ldap.ObjectClassNames.Computer, string.Empty, configObjectGuid);
 
 				InitTask(task);
 

@@ -84,7 +84,7 @@ namespace Daldalio.Adaxes.Backend
 			protected override IAdmObject CreateBuiltinObject(IADsContainer container, Guid configObjectGuid, string taskName, IAdmObject objectToRestore)
 			{
 				IAdmScheduledTask task = CreateScheduledTask(container, taskName, BuiltinConfigStrings.TaskDescriptionSpsAutoenroll,
-					AdmObjects.ObjectType_User, AdmObjects.ObjectType_InetOrgPerson, configObjectGuid);
+					Ldap.ObjectClassNames.User, Ldap.ObjectClassNames.InetOrgPerson, configObjectGuid);
 
 				InitTask(task);
 

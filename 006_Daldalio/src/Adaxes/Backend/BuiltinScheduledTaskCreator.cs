@@ -72,7 +72,7 @@ namespace Daldalio.Adaxes.Backend
 			string objectType, string additionalObjectType, Guid configObjectGuid)
 		{
 			string childContainerName = string.Format(CultureInfo.InvariantCulture, "CN={0}", taskName);
-			var scheduledTask = (IAdmScheduledTask)container.Create(AdmObjects.ScheduledTask, childContainerName);
+			var scheduledTask = (IAdmScheduledTask)container.Create(Ldap.ObjectClassNames.AdmScheduledTask, childContainerName);
 			scheduledTask.Put("description", taskDescription);
 			// The GUID is stored in binary form, and IsBuiltinObjExist uses it to recognise this
 			// task later.
