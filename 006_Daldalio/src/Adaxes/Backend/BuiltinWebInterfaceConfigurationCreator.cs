@@ -521,19 +521,19 @@ namespace Daldalio.Adaxes.Backend
             switch (component)
             {
                 case GridViewComponent.DomainObjectsLookup:
-                    return new ColumnsDto(new[] { "name", "adm-VirtualColumnParent", "description" }, new SortByDto("name", SortDirection.Ascending));
+                    return new ColumnsDto(new[] { "name", "adm-VirtualColumnParent", "description" }, new SortByDto("name", SortDirection.Asc));
                 case GridViewComponent.ProfilesManagersLookup:
                     // ProfilesManagersLookup shows only the name column and, unlike most other
                     // lookups, passes no sort.
                     return new ColumnsDto(new[] { "name" });
                 case GridViewComponent.ContainersLookup:
-                    return new ColumnsDto(new[] { "name", "adm-VirtualColumnParent", "description" }, new SortByDto("adm-VirtualColumnType", SortDirection.Ascending));
+                    return new ColumnsDto(new[] { "name", "adm-VirtualColumnParent", "description" }, new SortByDto("adm-VirtualColumnType", SortDirection.Asc));
                 case GridViewComponent.UsersLookupDlg:
                 case GridViewComponent.UsersLookupPage:
-                    return new ColumnsDto(new[] { "name", "title", "mail", "telephoneNumber", "mobile" }, new SortByDto("name", SortDirection.Ascending));
+                    return new ColumnsDto(new[] { "name", "title", "mail", "telephoneNumber", "mobile" }, new SortByDto("name", SortDirection.Asc));
                 case GridViewComponent.ComputersLookup:
                 case GridViewComponent.ContactsLookup:
-                    return new ColumnsDto(new[] { "name", "description" }, new SortByDto("name", SortDirection.Ascending));
+                    return new ColumnsDto(new[] { "name", "description" }, new SortByDto("name", SortDirection.Asc));
                 default:
                     return new ColumnsDto(new[] { "name", "description" });
             }
