@@ -29,6 +29,11 @@ namespace Daldalio.Adaxes.Backend
     /// </summary>
     internal const int DisableAccountAccountControlFlags = (int)Interop.Adsi.PersistentObjects.ADS_USER_FLAG_ENUM.ADS_UF_ACCOUNTDISABLE;
 
+    /// <summary>
+    /// A value reference that built-in actions write: it resolves to the date and time the action runs.
+    /// </summary>
+    internal const string CurrentDateTimeValue = "%" + Ldap.AttributeNames.AdmCurrentDateTime + "%";
+
     public abstract void InitializeBuiltinObject(Guid configObjectGuid);
 
     protected abstract string Name { get; }
