@@ -174,7 +174,7 @@ namespace Daldalio.Adaxes.Adsi {
 		/// <value><c>true</c> if the FastBind authentication option was used; otherwise, <c>false</c>.</value>
 		public bool IsFastBound {
 			// False when there is no client context, since no authentication options can be known.
-			get { return ClientContext != null && ((ClientContext.AuthOptions & AuthOptions.FastBind) != 0); }
+			get { return ClientContext != null && ((ClientContext.AuthOptions & Interop.Adsi.ADS_AUTHENTICATION_ENUM.ADS_FAST_BIND) != 0); }
 		}
 
 		#endregion
