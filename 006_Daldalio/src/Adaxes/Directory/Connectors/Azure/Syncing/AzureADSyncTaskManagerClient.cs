@@ -281,7 +281,7 @@ namespace Daldalio.Adaxes.Directory.Connectors.Azure.Syncing
     /// Tracks at most one running task of one kind and its next due time. A cancelled task's
     /// completion clears it without calling OnTaskCompleted, so no new due time is set.
     /// </summary>
-    private abstract class SyncDomainTaskInfoBase<T> where T : class, ITask
+    internal abstract class SyncDomainTaskInfoBase<T> where T : class, ITask
     {
       private T currentTask;
       private bool cancelled;
@@ -452,7 +452,7 @@ namespace Daldalio.Adaxes.Directory.Connectors.Azure.Syncing
       }
     }
 
-    private class MaintainOnPremisePropertiesTaskInfo : SyncDomainTaskInfoBase<AzureADMaintainOnPremisePropertiesTask>
+    internal class MaintainOnPremisePropertiesTaskInfo : SyncDomainTaskInfoBase<AzureADMaintainOnPremisePropertiesTask>
     {
       private const int runIntervalCoefficient = 20;
 
