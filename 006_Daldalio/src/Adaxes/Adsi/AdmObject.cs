@@ -936,6 +936,8 @@ namespace Daldalio.Adaxes.Adsi
 			return new XmlQualifiedName(xsdTypeAdsObject, XmlSerializationHelper.AdaxesCoreNamespace);
 		}
 
+		System.Xml.Schema.XmlSchema IXmlSerializable.GetSchema() => null;
+
 		#endregion
 
 		#region ICloneable Members
