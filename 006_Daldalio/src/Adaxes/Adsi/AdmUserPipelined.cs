@@ -65,7 +65,7 @@ namespace Daldalio.Adaxes.Adsi
         /// GetSchema(XmlSchemaSet) supplies the XML type to the serializer in place of the
         /// interface method, which returns null.
         /// </summary>
-        [XmlRoot("properties", Namespace = AdaxesNamespaces.Core)]
+        [XmlRoot("properties", Namespace = XmlSerializationHelper.AdaxesCoreNamespace)]
         [XmlSchemaProvider("GetSchema")]
         private class UserPropertiesContainer : IXmlSerializable
         {
@@ -103,7 +103,7 @@ namespace Daldalio.Adaxes.Adsi
 
                 while (reader.NodeType == XmlNodeType.Element &&
                        reader.LocalName == elementProperty &&
-                       reader.NamespaceURI == AdaxesNamespaces.Core)
+                       reader.NamespaceURI == XmlSerializationHelper.AdaxesCoreNamespace)
                 {
                     // The property name attribute is read as required, so an element without it
                     // fails the read.
@@ -130,13 +130,13 @@ namespace Daldalio.Adaxes.Adsi
                 }
 
                 XmlSerializationHelper.WriteXsiTypeAttribute(
-                    writer, new XmlQualifiedName(xsdTypeUserProperties, AdaxesNamespaces.Core));
+                    writer, new XmlQualifiedName(xsdTypeUserProperties, XmlSerializationHelper.AdaxesCoreNamespace));
 
                 XmlSerializationHelper.WriteVersionAttribute(writer, version);
 
                 foreach (KeyValuePair<string, string> pair in propertiesDictionary)
                 {
-                    writer.WriteStartElement(elementProperty, AdaxesNamespaces.Core);
+                    writer.WriteStartElement(elementProperty, XmlSerializationHelper.AdaxesCoreNamespace);
                     writer.WriteAttributeString(attrPropertyName, pair.Key);
                     writer.WriteString(pair.Value);
                     writer.WriteEndElement();
@@ -151,7 +151,7 @@ namespace Daldalio.Adaxes.Adsi
                 }
 
                 schemas.Add(XmlSerializationHelper.AdaxesCoreSchema);
-                return new XmlQualifiedName(xsdTypeUserProperties, AdaxesNamespaces.Core);
+                return new XmlQualifiedName(xsdTypeUserProperties, XmlSerializationHelper.AdaxesCoreNamespace);
             }
 
             public string this[string propertyName]
