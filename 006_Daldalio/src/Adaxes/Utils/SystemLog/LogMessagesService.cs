@@ -1,6 +1,9 @@
 using Daldalio.Adaxes.Adsi.Resources;
 using Daldalio.Adaxes.Resources;
 using Daldalio.Adaxes.Utils;
+using Strings = Daldalio.Adaxes.Resources.Strings;
+using AdsiStrings = Daldalio.Adaxes.Resources.AdsiStrings;
+using Microsoft365Strings = Daldalio.Adaxes.Resources.Microsoft365Strings;
 
 namespace Daldalio.Adaxes.Utils.SystemLog;
 
