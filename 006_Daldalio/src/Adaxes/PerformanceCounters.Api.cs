@@ -160,7 +160,7 @@ namespace Daldalio.Adaxes
         {
             if (!PerformanceCounters.CategoryExists)
             {
-                Logger.Log(2516, (LogMessageOptions)null, null);
+                Logger.Log(2516);
                 return;
             }
             // create and reset each counter
