@@ -30,13 +30,13 @@ namespace Daldalio.Adaxes.Directory.Schema.Syntaxes
 			// the four listed members, including combined bits, shows as Unknown.
 			switch ((AzureADGroupType)value)
 			{
-				case AzureADGroupType.Microsoft365:
+				case global::Daldalio.Adaxes.Interop.Adsi.AzureADGroupType.Microsoft365:
 					return context.GetString(InjectableResourceId.Microsoft365);
-				case AzureADGroupType.Distribution:
+				case global::Daldalio.Adaxes.Interop.Adsi.AzureADGroupType.Distribution:
 					return context.GetString(InjectableResourceId.Distribution);
-				case AzureADGroupType.MailEnabledSecurity:
+				case global::Daldalio.Adaxes.Interop.Adsi.AzureADGroupType.MailEnabledSecurity:
 					return context.GetString(InjectableResourceId.MailEnabledSecurity);
-				case AzureADGroupType.Security:
+				case global::Daldalio.Adaxes.Interop.Adsi.AzureADGroupType.Security:
 					return context.GetString(InjectableResourceId.Security);
 				default:
 					return context.GetString(InjectableResourceId.Unknown);

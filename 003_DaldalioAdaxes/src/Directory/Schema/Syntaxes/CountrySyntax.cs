@@ -35,7 +35,7 @@ namespace Daldalio.Adaxes.Directory.Schema.Syntaxes
 		protected override string ToDisplayStringCore(object value, LocalizationContext context)
 		{
 			// The context is checked first because both branches need it.
-			context.ThrowIfNull(nameof(context));
+			ExceptionHelper.ThrowIfNull(context, nameof(context));
 
 			var countryCode = value as string;
 

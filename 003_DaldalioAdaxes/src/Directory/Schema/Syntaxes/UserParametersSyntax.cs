@@ -396,27 +396,27 @@ namespace Daldalio.Adaxes.Directory.Schema.Syntaxes
 			{
 				if (StringComparer.OrdinalIgnoreCase.Equals(propertyName, allowLogonName))
 				{
-					result.AllowLogon = Int32.Parse(propertyValue, context.CultureInfo);
+					result.AllowLogon = int.Parse(propertyValue, context.CultureInfo);
 				}
 				else if (StringComparer.OrdinalIgnoreCase.Equals(propertyName, brokenConnectionActionName))
 				{
-					result.BrokenConnectionAction = Int32.Parse(propertyValue, context.CultureInfo);
+					result.BrokenConnectionAction = int.Parse(propertyValue, context.CultureInfo);
 				}
 				else if (StringComparer.OrdinalIgnoreCase.Equals(propertyName, connectClientDrivesAtLogonName))
 				{
-					result.ConnectClientDrivesAtLogon = Int32.Parse(propertyValue, context.CultureInfo);
+					result.ConnectClientDrivesAtLogon = int.Parse(propertyValue, context.CultureInfo);
 				}
 				else if (StringComparer.OrdinalIgnoreCase.Equals(propertyName, connectClientPrintersAtLogonName))
 				{
-					result.ConnectClientPrintersAtLogon = Int32.Parse(propertyValue, context.CultureInfo);
+					result.ConnectClientPrintersAtLogon = int.Parse(propertyValue, context.CultureInfo);
 				}
 				else if (StringComparer.OrdinalIgnoreCase.Equals(propertyName, defaultToMainPrinterName))
 				{
-					result.DefaultToMainPrinter = Int32.Parse(propertyValue, context.CultureInfo);
+					result.DefaultToMainPrinter = int.Parse(propertyValue, context.CultureInfo);
 				}
 				else if (StringComparer.OrdinalIgnoreCase.Equals(propertyName, enableRemoteControlName))
 				{
-					result.EnableRemoteControl = Int32.Parse(propertyValue, context.CultureInfo);
+					result.EnableRemoteControl = int.Parse(propertyValue, context.CultureInfo);
 				}
 				else if (StringComparer.OrdinalIgnoreCase.Equals(propertyName, homeDirectoryName))
 				{
@@ -432,15 +432,15 @@ namespace Daldalio.Adaxes.Directory.Schema.Syntaxes
 				}
 				else if (StringComparer.OrdinalIgnoreCase.Equals(propertyName, maxConnectionTimeName))
 				{
-					result.MaxConnectionTime = Int32.Parse(propertyValue, context.CultureInfo);
+					result.MaxConnectionTime = int.Parse(propertyValue, context.CultureInfo);
 				}
 				else if (StringComparer.OrdinalIgnoreCase.Equals(propertyName, maxDisconnectionTimeName))
 				{
-					result.MaxDisconnectionTime = Int32.Parse(propertyValue, context.CultureInfo);
+					result.MaxDisconnectionTime = int.Parse(propertyValue, context.CultureInfo);
 				}
 				else if (StringComparer.OrdinalIgnoreCase.Equals(propertyName, maxIdleTimeName))
 				{
-					result.MaxIdleTime = Int32.Parse(propertyValue, context.CultureInfo);
+					result.MaxIdleTime = int.Parse(propertyValue, context.CultureInfo);
 				}
 				else if (StringComparer.OrdinalIgnoreCase.Equals(propertyName, profilePathName))
 				{
@@ -448,7 +448,7 @@ namespace Daldalio.Adaxes.Directory.Schema.Syntaxes
 				}
 				else if (StringComparer.OrdinalIgnoreCase.Equals(propertyName, reconnectionActionName))
 				{
-					result.ReconnectionAction = Int32.Parse(propertyValue, context.CultureInfo);
+					result.ReconnectionAction = int.Parse(propertyValue, context.CultureInfo);
 				}
 				else if (StringComparer.OrdinalIgnoreCase.Equals(propertyName, workDirectoryName))
 				{
