@@ -78,7 +78,7 @@ namespace Daldalio.Adaxes.Directory.Schema
 
             // DirectoryType is tested as a flag set: true when the item shares any bit with the
             // given value.
-            return (item.DirectoryType & directory) != 0;
+            return (item.DirectoryType & (DirectoryTypes)directory) != 0;
         }
 
         public static bool IsAdaxesObjectClass(this ObjectClass objectClass)

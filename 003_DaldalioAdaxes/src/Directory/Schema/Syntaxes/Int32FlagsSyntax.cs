@@ -13,7 +13,7 @@ internal class Int32FlagsSyntax : Int32Syntax
     private readonly SyntaxType type;
     private readonly FlagDescriptor<int>[] flagDescriptors;
 
-    public Int32FlagsSyntax(SyntaxType type, FlagDescriptor<int>[] flagDescriptors)
+    public Int32FlagsSyntax(SyntaxType type, params FlagDescriptor<int>[] flagDescriptors)
     {
         this.type = type;
         this.flagDescriptors = flagDescriptors;

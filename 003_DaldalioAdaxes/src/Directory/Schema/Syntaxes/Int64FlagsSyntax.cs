@@ -16,7 +16,7 @@ internal class Int64FlagsSyntax : Int64Syntax
     private SyntaxType type;
     private readonly FlagDescriptor<long>[] flagDescriptors;
 
-    public Int64FlagsSyntax(SyntaxType type, FlagDescriptor<long>[] flagDescriptors)
+    public Int64FlagsSyntax(SyntaxType type, params FlagDescriptor<long>[] flagDescriptors)
     {
         this.type = type;
         this.flagDescriptors = flagDescriptors;
