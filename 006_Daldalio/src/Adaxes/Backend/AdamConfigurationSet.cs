@@ -158,7 +158,7 @@ namespace Daldalio.Adaxes.Backend
 				catch (COMException ex)
 				{
 					Logger.Log( 2330, role, instanceToTransfer.HostPort,
-						new SystemLog.LogMessageOptions() { Exception = ex } );
+						new Utils.SystemLog.LogMessageOptions() { Exception = ex } );
 				}
 			}
 		}

@@ -114,7 +114,7 @@ namespace Daldalio.Adaxes.Management {
                   }
                   catch (Exception exc) {
                      //not a big deal in case of errors here. just logging it
-                     Logger.Log(LogMessage.DebugGetDeletedAccountsTimeoutError, new SystemLog.LogMessageOptions {
+                     Logger.Log(LogMessage.DebugGetDeletedAccountsTimeoutError, new Utils.SystemLog.LogMessageOptions {
                         Exception = exc
                      });
                   }
@@ -636,7 +636,7 @@ namespace Daldalio.Adaxes.Management {
             // The exception object is only constructed, never thrown; the failure is only logged,
             // so initialization continues.
             new InitializationException(string.Format(CultureInfo.CurrentCulture, Strings.ErrorFailedToMigrateFromTemplate, "SpellOutDictionary.xml"), ex);
-            Logger.Log(LogMessage.InitExFailedToMigrate, new SystemLog.LogMessageOptions { Exception = ex });
+            Logger.Log(LogMessage.InitExFailedToMigrate, new Utils.SystemLog.LogMessageOptions { Exception = ex });
          }
       }
 

@@ -178,7 +178,7 @@ namespace Daldalio.Adaxes.Management
                 }
                 catch (Exception exception)
                 {
-                    var options = new SystemLog.LogMessageOptions()
+                    var options = new Utils.SystemLog.LogMessageOptions()
                     {
                         Exception = exception
                     };
