@@ -104,7 +104,7 @@ namespace Daldalio.Adaxes
                     daysBeforeDetonation);
 
                 noticeBoard.PublishNotice(msg,
-                    Interop.Adsi.ADM_SERVICENOTICETYPE_ENUM.ADM_SERVICENOTICETYPE_WARNING,
+                    Interop.Adsi.ADM_SERVICENOTICETYPE_ENUM.ADM_SERVICENOTICETYPE_ALERT,
                     noticeId, NoticeExtraData);
             }
             else if (daysBeforeDetonation > ErrorNoticeThreshold &&
@@ -126,13 +126,13 @@ namespace Daldalio.Adaxes
                 }
 
                 noticeBoard.PublishNotice(msg,
-                    Interop.Adsi.ADM_SERVICENOTICETYPE_ENUM.ADM_SERVICENOTICETYPE_ERROR,
+                    Interop.Adsi.ADM_SERVICENOTICETYPE_ENUM.ADM_SERVICENOTICETYPE_CRITICALISSUE,
                     noticeId, NoticeExtraData);
             }
             else if (daysBeforeDetonation <= ErrorNoticeThreshold)
             {
                 noticeBoard.PublishNotice(Strings.TimeBombServiceExpired,
-                    Interop.Adsi.ADM_SERVICENOTICETYPE_ENUM.ADM_SERVICENOTICETYPE_CRITICAL, 
+                    Interop.Adsi.ADM_SERVICENOTICETYPE_ENUM.ADM_SERVICENOTICETYPE_CRITICALISSUE, 
                     noticeId, NoticeExtraData);
             }
         }

@@ -41,7 +41,7 @@ namespace Daldalio.Adaxes.AccessControl
 				if (targetObjectAccessInfo.DeleteObject.HasValue)
 				{
 					// An explicit deny on the object itself wins over any grant on the parent.
-					if (targetObjectAccessInfo.DeleteObject.Value == Interop.Adsi.AccessControl.ADM_PERMISSION_TYPE_ENUM.ADM_PERMISSIONTYPE_DENY)
+					if (targetObjectAccessInfo.DeleteObject.Value == Interop.Adsi.AccessControl.ADM_PERMISSION_TYPE_ENUM.ADM_PERMISSION_TYPE_DENY)
 					{
 						return false;
 					}
@@ -56,14 +56,14 @@ namespace Daldalio.Adaxes.AccessControl
 				parentAccessInfo.DeleteChildrenInfo.SpecificPermissionTypes.ContainsKey(objSchemaClass))
 			{
 				return parentAccessInfo.DeleteChildrenInfo.SpecificPermissionTypes[objSchemaClass] == 
-					Interop.Adsi.AccessControl.ADM_PERMISSION_TYPE_ENUM.ADM_PERMISSIONTYPE_GRANT;
+					Interop.Adsi.AccessControl.ADM_PERMISSION_TYPE_ENUM.ADM_PERMISSION_TYPE_ALLOW;
 			}
 
 			if (parentAccessInfo != null)
 			{
 				if (parentAccessInfo.DeleteChildrenInfo.GeneralPermissionType.HasValue)
 				{
-					return parentAccessInfo.DeleteChildrenInfo.GeneralPermissionType.Value == Interop.Adsi.AccessControl.ADM_PERMISSION_TYPE_ENUM.ADM_PERMISSIONTYPE_GRANT;
+					return parentAccessInfo.DeleteChildrenInfo.GeneralPermissionType.Value == Interop.Adsi.AccessControl.ADM_PERMISSION_TYPE_ENUM.ADM_PERMISSION_TYPE_ALLOW;
 				}
 			}
 
@@ -71,7 +71,7 @@ namespace Daldalio.Adaxes.AccessControl
 			{
 				if (targetObjectAccessInfo.DeleteObject.HasValue)
 				{
-					return targetObjectAccessInfo.DeleteObject.Value == Interop.Adsi.AccessControl.ADM_PERMISSION_TYPE_ENUM.ADM_PERMISSIONTYPE_GRANT;
+					return targetObjectAccessInfo.DeleteObject.Value == Interop.Adsi.AccessControl.ADM_PERMISSION_TYPE_ENUM.ADM_PERMISSION_TYPE_ALLOW;
 				}
 			}
 
@@ -86,7 +86,7 @@ namespace Daldalio.Adaxes.AccessControl
 				return false;
 			}
 
-			return permission.Value == Interop.Adsi.AccessControl.ADM_PERMISSION_TYPE_ENUM.ADM_PERMISSIONTYPE_GRANT;
+			return permission.Value == Interop.Adsi.AccessControl.ADM_PERMISSION_TYPE_ENUM.ADM_PERMISSION_TYPE_ALLOW;
 		}
 
 		public static bool CanPropertyBeWritten(string propertyName, ObjectAccessInfo objAccessInfo)

@@ -49,7 +49,7 @@ public class AllowedOperationsInfoProvider : IAllowedOperationsInfoProvider {
             return false;
         }
         if (targetObjectInfo.Move == null ||
-            targetObjectInfo.Move.Value != ADM_PERMISSION_TYPE_ENUM.PERMISSION_GRANTED) {
+            targetObjectInfo.Move.Value != ADM_PERMISSION_TYPE_ENUM.ADM_PERMISSION_TYPE_ALLOW) {
             return false;
         }
         AccessToken trustee = AllowedOperationsInfoProvider.GetAccessToken(trusteeSid);
@@ -436,7 +436,7 @@ public class AllowedOperationsInfoProvider : IAllowedOperationsInfoProvider {
         }
         // An explicit deny on Delete blocks deletion even when Delete Tree is granted; a Delete
         // value that is merely not granted does not block it.
-        if (targetObjectInfo.DeleteObject == ADM_PERMISSION_TYPE_ENUM.PERMISSION_DENIED) {
+        if (targetObjectInfo.DeleteObject == ADM_PERMISSION_TYPE_ENUM.ADM_PERMISSION_TYPE_DENY) {
             return false;
         }
         return AccessControlHelper.IsRightGranted(targetObjectInfo.DeleteTree);

@@ -42,7 +42,7 @@ namespace Daldalio.Adaxes.AccessControl
 			var permissions = new List<RolePermission>(role.Permissions.Count);
 			foreach (RolePermission rolePermission in role.Permissions)
 			{
-				if (rolePermission.AccessType != ADM_PERMISSION_TYPE_ENUM.ADM_PERMISSION_DENY
+				if (rolePermission.AccessType != ADM_PERMISSION_TYPE_ENUM.ADM_PERMISSION_TYPE_DENY
 					&& !CanPermissionBeIgnored(rolePermission))
 				{
 					permissions.Add(rolePermission);

@@ -53,13 +53,13 @@ namespace Daldalio.Adaxes.AccessControl
             if (SpecificPermissionTypes.ContainsKey(objectGuid))
             {
                 var specificPermissionType = SpecificPermissionTypes[objectGuid];
-                return specificPermissionType == ADM_PERMISSION_TYPE_ENUM.ADM_PERMISSION_ALLOW;
+                return specificPermissionType == ADM_PERMISSION_TYPE_ENUM.ADM_PERMISSION_TYPE_ALLOW;
             }
 
             if (GeneralPermissionType.HasValue)
             {
                 var generalPermissionType = GeneralPermissionType.Value;
-                return generalPermissionType == ADM_PERMISSION_TYPE_ENUM.ADM_PERMISSION_ALLOW;
+                return generalPermissionType == ADM_PERMISSION_TYPE_ENUM.ADM_PERMISSION_TYPE_ALLOW;
             }
 
             // With no specific entry and no general type, neither grant nor deny is reported; this
@@ -79,13 +79,13 @@ namespace Daldalio.Adaxes.AccessControl
             if (SpecificPermissionTypes.ContainsKey(objectGuid))
             {
                 var specificPermissionType = SpecificPermissionTypes[objectGuid];
-                return specificPermissionType == ADM_PERMISSION_TYPE_ENUM.ADM_PERMISSION_DENY;
+                return specificPermissionType == ADM_PERMISSION_TYPE_ENUM.ADM_PERMISSION_TYPE_DENY;
             }
 
             if (GeneralPermissionType.HasValue)
             {
                 var generalPermissionType = GeneralPermissionType.Value;
-                return generalPermissionType == ADM_PERMISSION_TYPE_ENUM.ADM_PERMISSION_DENY;
+                return generalPermissionType == ADM_PERMISSION_TYPE_ENUM.ADM_PERMISSION_TYPE_DENY;
             }
 
             // IsObjectRightGranted and IsObjectRightDenied can both be false for the same GUID, so

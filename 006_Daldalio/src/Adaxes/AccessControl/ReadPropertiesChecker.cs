@@ -53,7 +53,7 @@ namespace Daldalio.Adaxes.AccessControl
 
 				if (accessInfo.ReadControl.HasValue &&
 				    accessInfo.ReadControl.Value ==
-				    Interop.Adsi.AccessControl.ADM_PERMISSION_TYPE_ENUM.ADM_PERMISSION_ALLOW)
+				    Interop.Adsi.AccessControl.ADM_PERMISSION_TYPE_ENUM.ADM_PERMISSION_TYPE_ALLOW)
 				{
 					return true;
 				}
@@ -63,7 +63,7 @@ namespace Daldalio.Adaxes.AccessControl
 				if (accessInfo.AccessSacl.HasValue)
 				{
 					return accessInfo.AccessSacl.Value ==
-					       Interop.Adsi.AccessControl.ADM_PERMISSION_TYPE_ENUM.ADM_PERMISSION_ALLOW;
+					       Interop.Adsi.AccessControl.ADM_PERMISSION_TYPE_ENUM.ADM_PERMISSION_TYPE_ALLOW;
 				}
 
 				return false;

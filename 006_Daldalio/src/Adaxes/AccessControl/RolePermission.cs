@@ -37,13 +37,13 @@ namespace Daldalio.Adaxes.AccessControl
 
 			// Denied and allowed are compared explicitly, so other combinations of access type
 			// fall through to the object-type rules.
-			if (AccessType == ADM_PERMISSION_TYPE_ENUM.ADM_PERMISSION_DENIED
-				&& other.AccessType == ADM_PERMISSION_TYPE_ENUM.ADM_PERMISSION_ALLOWED)
+			if (AccessType == ADM_PERMISSION_TYPE_ENUM.ADM_PERMISSION_TYPE_DENY
+				&& other.AccessType == ADM_PERMISSION_TYPE_ENUM.ADM_PERMISSION_TYPE_ALLOW)
 			{
 				return currentLess;
 			}
-			if (AccessType == ADM_PERMISSION_TYPE_ENUM.ADM_PERMISSION_ALLOWED
-				&& other.AccessType == ADM_PERMISSION_TYPE_ENUM.ADM_PERMISSION_DENIED)
+			if (AccessType == ADM_PERMISSION_TYPE_ENUM.ADM_PERMISSION_TYPE_ALLOW
+				&& other.AccessType == ADM_PERMISSION_TYPE_ENUM.ADM_PERMISSION_TYPE_DENY)
 			{
 				return currentGreater;
 			}

@@ -101,7 +101,7 @@ namespace Daldalio.Adaxes.ApprovalRequests
             IServiceNoticeBoardPublisher publisher = AdmServiceNoticeBoardManager.GetInstance();
             // Publishing under a fixed notice ID lets later runs find and delete this same notice.
             publisher.PublishNotice(message,
-                ADM_SERVICENOTICETYPE_ENUM.ADM_SERVICENOTICE_WARNING,
+                ADM_SERVICENOTICETYPE_ENUM.ADM_SERVICENOTICETYPE_ALERT,
                 PendingRequestsWarningNoticeId,
                 string.Empty);
 

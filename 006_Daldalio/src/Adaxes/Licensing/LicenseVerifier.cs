@@ -160,7 +160,7 @@ namespace Daldalio.Adaxes.Licensing
 			{
 				((IServiceNoticeBoardPublisher)AdmServiceNoticeBoardManager.GetInstance()).PublishNotice(
 					licenseSoftErrorMessage, // text
-					ADM_SERVICENOTICETYPE_ENUM.ADM_SERVICENOTICETYPE_ERROR, // type
+					ADM_SERVICENOTICETYPE_ENUM.ADM_SERVICENOTICETYPE_CRITICALISSUE, // type
 					LicenseVerifierConstants.InvalidLicenseNoticeId, // unique id
 					String.Empty);
 			}
@@ -464,15 +464,15 @@ namespace Daldalio.Adaxes.Licensing
 			if (license.ExpireDate < curUtcTime)
 			{
 				title = LicensingStrings.LicenseKeyExpired;
-				notifType = ADM_SERVICENOTICETYPE_ENUM.ADM_SERVICENOTICETYPE_ERROR;
+				notifType = ADM_SERVICENOTICETYPE_ENUM.ADM_SERVICENOTICETYPE_CRITICALISSUE;
 				msgType = MessageType.Error;
 				messageId = MessageId.LicenseExpired;
 			}
 			else
 			{
 				notifType = daysLeft < 6
-					? ADM_SERVICENOTICETYPE_ENUM.ADM_SERVICENOTICETYPE_ERROR
-					: ADM_SERVICENOTICETYPE_ENUM.ADM_SERVICENOTICETYPE_WARNING;
+					? ADM_SERVICENOTICETYPE_ENUM.ADM_SERVICENOTICETYPE_CRITICALISSUE
+					: ADM_SERVICENOTICETYPE_ENUM.ADM_SERVICENOTICETYPE_ALERT;
 
 				msgType = daysLeft < 6
 					? MessageType.Error
@@ -529,7 +529,7 @@ namespace Daldalio.Adaxes.Licensing
 			}
 
 			((IServiceNoticeBoardPublisher)AdmServiceNoticeBoardManager.GetInstance()).PublishNotice( title,
-				(daysLeft > 1) ? ADM_SERVICENOTICETYPE_ENUM.ADM_SERVICENOTICETYPE_WARNING : ADM_SERVICENOTICETYPE_ENUM.ADM_SERVICENOTICETYPE_ERROR,
+				(daysLeft > 1) ? ADM_SERVICENOTICETYPE_ENUM.ADM_SERVICENOTICETYPE_ALERT : ADM_SERVICENOTICETYPE_ENUM.ADM_SERVICENOTICETYPE_CRITICALISSUE,
 				LicenseVerifierConstants.EvaluationNoticeId,
 				String.Empty );
 
@@ -574,7 +574,7 @@ namespace Daldalio.Adaxes.Licensing
 			}
 
 			((IServiceNoticeBoardPublisher)AdmServiceNoticeBoardManager.GetInstance()).PublishNotice( title,
-				ADM_SERVICENOTICETYPE_ENUM.ADM_SERVICENOTICETYPE_ERROR,// always error 
+				ADM_SERVICENOTICETYPE_ENUM.ADM_SERVICENOTICETYPE_CRITICALISSUE,// always error 
 				LicenseVerifierConstants.ViolationNoticeId,
 				LicenseVisualPresenter.BuildLicenseInfo( license, true ) );
 

@@ -271,7 +271,7 @@ namespace Daldalio.Adaxes.Logging
                 foreach (string host in hosts)
                 {
                     AdmServiceLogDatabaseServerCommunicationInfo commInfoImpl =
-                        new AdmServiceLogDatabaseServerCommunicationInfo(host, null, null, ADM_COMUNICATIONSTATUS_ENUM.ADM_COMUNICATIONSTATUS_OK, null);
+                        new AdmServiceLogDatabaseServerCommunicationInfo(host, null, null, ADM_COMUNICATIONSTATUS_ENUM.ADM_COMUNICATIONSTATUS_SUCCESS, null);
                     commImpls.Add(commInfoImpl);
                 }
                 return commImpls.ToArray();
@@ -302,7 +302,7 @@ namespace Daldalio.Adaxes.Logging
                 {
                     AdmServiceLogDatabaseServerCommunicationInfo commInfoImpl =
                         new AdmServiceLogDatabaseServerCommunicationInfo(host, null, null, 
-                        ADM_COMUNICATIONSTATUS_ENUM.ADM_COMUNICATIONSTATUS_UNKNOWN, e.Message);
+                        ADM_COMUNICATIONSTATUS_ENUM.ADM_COMUNICATIONSTATUS_PENDING, e.Message);
                     commImpls.Add(commInfoImpl);
                 }
             }
@@ -319,7 +319,7 @@ namespace Daldalio.Adaxes.Logging
             ADM_LOGDATABASETYPE_ENUM databaseType = DatabaseType;
             // A local database is always reported OK without contacting any service.
             if (databaseType == ADM_LOGDATABASETYPE_ENUM.ADM_LOGDATABASETYPE_LOCAL)
-                return ADM_COMUNICATIONSTATUS_ENUM.ADM_COMUNICATIONSTATUS_OK;
+                return ADM_COMUNICATIONSTATUS_ENUM.ADM_COMUNICATIONSTATUS_SUCCESS;
 
             ExternalDatabase currentDatabase =
                 GetExternalDbProvider(databaseType, string.Empty, null).LoadDatabaseInfo(this);
@@ -333,18 +333,18 @@ namespace Daldalio.Adaxes.Logging
                     GetCommunicationStatusOperation op = new GetCommunicationStatusOperation(host, currentDatabase);
                     op.Execute();
                     ADM_COMUNICATIONSTATUS_ENUM result = op.Result;
-                    if (result != ADM_COMUNICATIONSTATUS_ENUM.ADM_COMUNICATIONSTATUS_OK)
+                    if (result != ADM_COMUNICATIONSTATUS_ENUM.ADM_COMUNICATIONSTATUS_SUCCESS)
                         return result;
                 }
                 catch (Exception)
                 {
                     // Any failure reaching a host ends the check with UNKNOWN.
-                    return ADM_COMUNICATIONSTATUS_ENUM.ADM_COMUNICATIONSTATUS_UNKNOWN;
+                    return ADM_COMUNICATIONSTATUS_ENUM.ADM_COMUNICATIONSTATUS_PENDING;
                 }
             }
 
             // Reached when every host reports OK, or when there are no hosts.
-            return ADM_COMUNICATIONSTATUS_ENUM.ADM_COMUNICATIONSTATUS_OK;
+            return ADM_COMUNICATIONSTATUS_ENUM.ADM_COMUNICATIONSTATUS_SUCCESS;
         }
 
         /// <summary>

@@ -14,7 +14,7 @@ internal class CommunicationStatusInfo
     /// Shared instance for the local database, which always reports OK.
     /// </summary>
     private static readonly CommunicationStatusInfo localDBStatusInfo = 
-        new CommunicationStatusInfo(null, ADM_COMUNICATIONSTATUS_ENUM.ADM_COMUNICATIONSTATUS_OK);
+        new CommunicationStatusInfo(null, ADM_COMUNICATIONSTATUS_ENUM.ADM_COMUNICATIONSTATUS_SUCCESS);
 
     #endregion
 

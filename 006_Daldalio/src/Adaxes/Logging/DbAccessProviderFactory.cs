@@ -61,8 +61,8 @@ internal class DbAccessProviderFactory : IDBAccessProviderFactory
 		// each call.
 		return databaseType switch
 		{
-			ADM_LOGDATABASETYPE_ENUM.ADM_LOGDBMS_SQLITE => LocalDbProvider, 
-			ADM_LOGDATABASETYPE_ENUM.ADM_LOGDBMS_MSSQL => CreateMSSqlServerAccessProvider(databaseInfo, credential), 
+			ADM_LOGDATABASETYPE_ENUM.ADM_LOGDATABASETYPE_LOCAL => LocalDbProvider, 
+			ADM_LOGDATABASETYPE_ENUM.ADM_LOGDATABASETYPE_MSSQL => CreateMSSqlServerAccessProvider(databaseInfo, credential), 
 			_ => throw new ArgumentOutOfRangeException("databaseType"), 
 		};
 	}
@@ -75,7 +75,7 @@ internal class DbAccessProviderFactory : IDBAccessProviderFactory
 	{
 		IAdmServiceLog serviceLog = (IAdmServiceLog)AdmObjectBinder.BindToObject(BackendInfo.GetContainerPath("ServiceLog"));
 		ADM_LOGDATABASETYPE_ENUM databaseType = serviceLog.DatabaseType;
-		if (databaseType == ADM_LOGDATABASETYPE_ENUM.ADM_LOGDBMS_SQLITE)
+		if (databaseType == ADM_LOGDATABASETYPE_ENUM.ADM_LOGDATABASETYPE_LOCAL)
 		{
 			return LocalDbProvider;
 		}

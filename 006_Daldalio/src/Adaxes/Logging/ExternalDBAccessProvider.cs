@@ -135,7 +135,7 @@ internal abstract class ExternalDBAccessProvider : DBAccessProvider, IExternalDB
 		}
 		catch (Exception ex)
 		{
-			return new AdmServiceLogDatabaseServerCommunicationInfo(AdaxesEnvironment.CurrentComputerDnsFullyQualifiedName, QueryExecutor.UserName, QueryExecutor.Database.ToAdmObject(), ADM_COMUNICATIONSTATUS_ENUM.ADM_COMUNICATIONSTATUS_FAILED, ex.Message);
+			return new AdmServiceLogDatabaseServerCommunicationInfo(AdaxesEnvironment.CurrentComputerDnsFullyQualifiedName, QueryExecutor.UserName, QueryExecutor.Database.ToAdmObject(), ADM_COMUNICATIONSTATUS_ENUM.ADM_COMUNICATIONSTATUS_ERROR, ex.Message);
 		}
 	}
 

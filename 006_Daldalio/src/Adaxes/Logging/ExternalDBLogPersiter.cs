@@ -348,7 +348,7 @@ namespace Daldalio.Adaxes.Logging
             {
                 try
                 {
-                    context.UpdateCommunicationStatus(Interop.Adsi.Logging.ADM_COMUNICATIONSTATUS_ENUM.ADM_COMUNICATIONSTATUS_AVAILABLE);
+                    context.UpdateCommunicationStatus(Interop.Adsi.Logging.ADM_COMUNICATIONSTATUS_ENUM.ADM_COMUNICATIONSTATUS_SUCCESS);
 
                     try
                     {
@@ -384,7 +384,7 @@ namespace Daldalio.Adaxes.Logging
                         try
                         {
                             SaveRecords();
-                            context.UpdateCommunicationStatus(Interop.Adsi.Logging.ADM_COMUNICATIONSTATUS_ENUM.ADM_COMUNICATIONSTATUS_AVAILABLE);
+                            context.UpdateCommunicationStatus(Interop.Adsi.Logging.ADM_COMUNICATIONSTATUS_ENUM.ADM_COMUNICATIONSTATUS_SUCCESS);
                         }
                         catch (InvalidDatabaseTypeException)
                         {
@@ -495,8 +495,8 @@ namespace Daldalio.Adaxes.Logging
             /// </summary>
             private void HandleSaveRecordsException(Exception exception)
             {
-                if (context.UpdateCommunicationStatus(Interop.Adsi.Logging.ADM_COMUNICATIONSTATUS_ENUM.ADM_COMUNICATIONSTATUS_UNAVAILABLE)
-                    == Interop.Adsi.Logging.ADM_COMUNICATIONSTATUS_ENUM.ADM_COMUNICATIONSTATUS_AVAILABLE)
+                if (context.UpdateCommunicationStatus(Interop.Adsi.Logging.ADM_COMUNICATIONSTATUS_ENUM.ADM_COMUNICATIONSTATUS_ERROR)
+                    == Interop.Adsi.Logging.ADM_COMUNICATIONSTATUS_ENUM.ADM_COMUNICATIONSTATUS_SUCCESS)
                 {
                     Logger.Log(MessageType.Error, Resources.LoggingStrings.ErrorSaveLogRecordsExternalDB, exception);
                     ReportErrorViaEmail(exception);
@@ -652,7 +652,7 @@ namespace Daldalio.Adaxes.Logging
                 this.mailerFactory = mailerFactory;
                 this.runningThreadsCounter = runningThreadsCounter;
                 this.flushToDBInterval = flushToDBInterval;
-                this.communicationStatusInfo = new CommunicationStatusInfo(this.mainDatabase, Interop.Adsi.Logging.ADM_COMUNICATIONSTATUS_ENUM.ADM_COMUNICATIONSTATUS_AVAILABLE);
+                this.communicationStatusInfo = new CommunicationStatusInfo(this.mainDatabase, Interop.Adsi.Logging.ADM_COMUNICATIONSTATUS_ENUM.ADM_COMUNICATIONSTATUS_SUCCESS);
             }
 
             #endregion

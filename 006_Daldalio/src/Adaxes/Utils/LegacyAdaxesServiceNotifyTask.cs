@@ -76,7 +76,7 @@ internal class LegacyAdaxesServiceNotifyTask : Task
 		{
 			string currentServiceDnsHostName = BackendInfo.Instance.NtdsBasicInfo.DnsHostName;
 			string notifyText = string.Format(CultureInfo.CurrentCulture, Strings.LegacyAdaxesServiceNotifyTeamplate, currentServiceDnsHostName);
-			AdmServiceNoticeBoardManager.GetInstance().PublishNotice(notifyText, ADM_SERVICENOTICETYPE_ENUM.ADM_SERVICENOTICETYPE_WARNING, LegacyAdaxesServiceNotifyId, string.Empty);
+			AdmServiceNoticeBoardManager.GetInstance().PublishNotice(notifyText, ADM_SERVICENOTICETYPE_ENUM.ADM_SERVICENOTICETYPE_ALERT, LegacyAdaxesServiceNotifyId, string.Empty);
 			Logger.Log(LogId.LegacyAdaxesServiceNotifyTaskIsNotified, currentServiceDnsHostName);
 		}
 		else

@@ -287,7 +287,7 @@ namespace Daldalio.Adaxes.Logging
                 try
                 {
                     // update the status first of all
-                    context.UpdateCommunicationStatus(ADM_COMUNICATIONSTATUS_ENUM.ADM_COMUNICATIONSTATUS_OK);
+                    context.UpdateCommunicationStatus(ADM_COMUNICATIONSTATUS_ENUM.ADM_COMUNICATIONSTATUS_SUCCESS);
                     try
                     {
                         // A failure here is logged but copying goes on; the message code warns
@@ -321,7 +321,7 @@ namespace Daldalio.Adaxes.Logging
                         try
                         {
                             SaveRecords();
-                            context.UpdateCommunicationStatus(ADM_COMUNICATIONSTATUS_ENUM.ADM_COMUNICATIONSTATUS_OK);
+                            context.UpdateCommunicationStatus(ADM_COMUNICATIONSTATUS_ENUM.ADM_COMUNICATIONSTATUS_SUCCESS);
                         }
                         catch (InvalidDatabaseTypeException)
                         {
@@ -424,8 +424,8 @@ namespace Daldalio.Adaxes.Logging
             {
                 // Mail and the first-error log are sent only on the change from OK to FAILED, not
                 // on every failed cycle.
-                if (context.UpdateCommunicationStatus(ADM_COMUNICATIONSTATUS_ENUM.ADM_COMUNICATIONSTATUS_FAILED) ==
-                    ADM_COMUNICATIONSTATUS_ENUM.ADM_COMUNICATIONSTATUS_OK)
+                if (context.UpdateCommunicationStatus(ADM_COMUNICATIONSTATUS_ENUM.ADM_COMUNICATIONSTATUS_ERROR) ==
+                    ADM_COMUNICATIONSTATUS_ENUM.ADM_COMUNICATIONSTATUS_SUCCESS)
                 {
                     // log status has been OK before, this first error
                     Logger.Log(MessageCode.LogExternalDBFirstWriteError, new LogMessageOptions { Exception = exception });
@@ -545,7 +545,7 @@ namespace Daldalio.Adaxes.Logging
                 this.mailerFactory = mailerFactory;
                 this.runningThreadsCounter = runningThreadsCounter;
                 this.flushToDbInterval = flushToDbInterval;
-                communicationStatusInfo = new CommunicationStatusInfo(this.mainDatabase, ADM_COMUNICATIONSTATUS_ENUM.ADM_COMUNICATIONSTATUS_OK);
+                communicationStatusInfo = new CommunicationStatusInfo(this.mainDatabase, ADM_COMUNICATIONSTATUS_ENUM.ADM_COMUNICATIONSTATUS_SUCCESS);
             }
 
             public IAdmObject AdmServiceLog

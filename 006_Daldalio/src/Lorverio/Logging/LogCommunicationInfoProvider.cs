@@ -47,24 +47,24 @@ namespace Daldalio.Adaxes.Logging
                 if (statusInfo.ExternalDatabase != null)
                 {
                     // current db type is "NONE", but communication info still relates to some external DB
-                    return ADM_COMUNICATIONSTATUS_ENUM.ADM_COMUNICATIONSTATUS_UNDEFINED;
+                    return ADM_COMUNICATIONSTATUS_ENUM.ADM_COMUNICATIONSTATUS_PENDING;
                 }
             }
             else
             {
                 if (statusInfo.ExternalDatabase == null)
                 {
-                    return ADM_COMUNICATIONSTATUS_ENUM.ADM_COMUNICATIONSTATUS_UNDEFINED;
+                    return ADM_COMUNICATIONSTATUS_ENUM.ADM_COMUNICATIONSTATUS_PENDING;
                 }
                 if (statusInfo.ExternalDatabase.DatabaseType != databaseType)
                 {
-                    return ADM_COMUNICATIONSTATUS_ENUM.ADM_COMUNICATIONSTATUS_UNDEFINED;
+                    return ADM_COMUNICATIONSTATUS_ENUM.ADM_COMUNICATIONSTATUS_PENDING;
                 }
                 // Settings differing from the ones the status was published for make that status
                 // UNDEFINED.
                 if (!Object.Equals(statusInfo.ExternalDatabase.ToAdmObject(), databaseInfo))
                 {
-                    return ADM_COMUNICATIONSTATUS_ENUM.ADM_COMUNICATIONSTATUS_UNDEFINED;
+                    return ADM_COMUNICATIONSTATUS_ENUM.ADM_COMUNICATIONSTATUS_PENDING;
                 }
             }
             return statusInfo.Status;

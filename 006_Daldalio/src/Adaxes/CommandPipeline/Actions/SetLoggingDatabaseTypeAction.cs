@@ -140,7 +140,7 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions
 
             switch (this.databaseType)
             {
-                case ADM_LOGDATABASETYPE_ENUM.ADM_LOG_DB_LOCAL:
+                case ADM_LOGDATABASETYPE_ENUM.ADM_LOGDATABASETYPE_LOCAL:
                     string localDbTypeFormatted = context.Formatter.EnclosePropertyValue(
                         ActionNameTemplates.SetLoggingDatabaseTypeActionLocalDBType);
 
@@ -149,7 +149,7 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions
                         ActionNameTemplates.SetLoggingDatabaseTypeActionLocalPresentCapitalized,
                         localDbTypeFormatted);
                     break;
-                case ADM_LOGDATABASETYPE_ENUM.ADM_LOG_DB_MSSQL:
+                case ADM_LOGDATABASETYPE_ENUM.ADM_LOGDATABASETYPE_MSSQL:
                     string mssqlDbTypeFormatted = context.Formatter.EnclosePropertyValue(
                         ActionNameTemplates.SetLoggingDatabaseTypeActionMSSqlDBType);
 

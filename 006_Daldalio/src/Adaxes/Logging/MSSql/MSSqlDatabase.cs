@@ -154,7 +154,7 @@ namespace Daldalio.Adaxes.Logging.MSSql
 		{
 			get
 			{
-				return ADM_LOGDATABASETYPE_ENUM.ADM_LOGDATABASETYPE_MSSQLSERVER;
+				return ADM_LOGDATABASETYPE_ENUM.ADM_LOGDATABASETYPE_MSSQL;
 			}
 		}
 

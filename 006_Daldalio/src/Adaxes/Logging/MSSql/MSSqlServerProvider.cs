@@ -35,7 +35,7 @@ internal class MSSqlServerProvider : ExternalDBProvider
     
     public override ADM_LOGDATABASETYPE_ENUM DatabaseType
     {
-        get { return ADM_LOGDATABASETYPE_ENUM.SQL_DB; }
+        get { return ADM_LOGDATABASETYPE_ENUM.ADM_LOGDATABASETYPE_MSSQL; }
     }
 
     /// <summary>
@@ -97,7 +97,7 @@ internal class MSSqlServerProvider : ExternalDBProvider
             admObjects.Add(action);
             // So the result holds every failed attempt plus at most one success, which is always
             // last.
-            if (action.Status == ADM_COMUNICATIONSTATUS_ENUM.ACOS_OK)
+            if (action.Status == ADM_COMUNICATIONSTATUS_ENUM.ADM_COMUNICATIONSTATUS_SUCCESS)
             {
                 break;
             }
@@ -188,7 +188,7 @@ internal class MSSqlServerProvider : ExternalDBProvider
         GetDBAccessProvider(databaseWithRepGroup.GetPublisher())
             .EnsureDatabaseStructureCreated(false);
 
-        admObject.Put("adm-ServiceLogDBType", (int)ADM_LOGDATABASETYPE_ENUM.SQL_DB);
+        admObject.Put("adm-ServiceLogDBType", (int)ADM_LOGDATABASETYPE_ENUM.ADM_LOGDATABASETYPE_MSSQL);
 
         byte[] dbInfoBytes = SerializeDatabaseInfo(database);
         admObject.Put("adm-ServiceLogDBInfo", dbInfoBytes);
@@ -249,7 +249,7 @@ internal class MSSqlServerProvider : ExternalDBProvider
 
         // A missing type attribute reads as 0, which is not SQL_DB, so an unconfigured object is
         // rejected here.
-        if (Adsi.Utils.AdsiHelper.GetAttributeValue<int>(propertyList, "adm-ServiceLogDBType", 0) != (int)ADM_LOGDATABASETYPE_ENUM.SQL_DB)
+        if (Adsi.Utils.AdsiHelper.GetAttributeValue<int>(propertyList, "adm-ServiceLogDBType", 0) != (int)ADM_LOGDATABASETYPE_ENUM.ADM_LOGDATABASETYPE_MSSQL)
         {
             throw new InvalidDatabaseTypeException(LoggingStrings.ErrorLogDBTypeInvalid);
         }
