@@ -114,7 +114,7 @@ namespace Daldalio.Adaxes.Utils
                 IAdmObject obj = AdmObjectBinder.BindToObject(adsPath, null, false, null);
                 try
                 {
-                    ((IADsDeleteOps)obj).DeleteObject(ADM_DELETEOBJECTFLAGS_ENUM.ADM_DELETEFLAG_SUBTREE);
+                    ((IADsDeleteOps)obj).DeleteObject(ADM_DELETEOBJECTFLAGS_ENUM.ADM_DELETEOBJECTFLAGS_SUBTREE);
                 }
                 catch (DirectoryComException exception)
                 {
@@ -127,7 +127,7 @@ namespace Daldalio.Adaxes.Utils
                     //additional check for objects with protection.
                     ((IADs)obj).Put("adm-ProtectedFromDeletion", false);
                     ((IADs)obj).SetInfo();
-                    ((IADsDeleteOps)obj).DeleteObject(ADM_DELETEOBJECTFLAGS_ENUM.ADM_DELETEFLAG_SUBTREE);
+                    ((IADsDeleteOps)obj).DeleteObject(ADM_DELETEOBJECTFLAGS_ENUM.ADM_DELETEOBJECTFLAGS_SUBTREE);
                 }
             }
         }

@@ -16,10 +16,10 @@ static class ActionDescriptionHelper
     public static string GetChangeGroupMembershipTemplate(ADM_CHANGEGROUPMEMBERSHIPACTION_ENUM actionType, bool isCapitalized)
     {
         return isCapitalized
-            ? actionType == ADM_CHANGEGROUPMEMBERSHIPACTION_ENUM.ADM_CGMA_REMOVE_MEMBERS
+            ? actionType == ADM_CHANGEGROUPMEMBERSHIPACTION_ENUM.ADM_CHANGEGROUPMEMBERSHIPACTION_REMOVE
                 ? ActionNameTemplates.RemoveMemberFromPresentSpecificCapitalized
                 : ActionNameTemplates.AddMemberToPresentSpecificCapitalized
-            : actionType == ADM_CHANGEGROUPMEMBERSHIPACTION_ENUM.ADM_CGMA_REMOVE_MEMBERS
+            : actionType == ADM_CHANGEGROUPMEMBERSHIPACTION_ENUM.ADM_CHANGEGROUPMEMBERSHIPACTION_REMOVE
                 ? ActionNameTemplates.RemoveMemberFromPresentSpecific
                 : ActionNameTemplates.AddMemberToPresentSpecific;
     }
@@ -31,10 +31,10 @@ static class ActionDescriptionHelper
     public static string GetChangeTheObjToGroupMembershipTemplate(ADM_CHANGEGROUPMEMBERSHIPACTION_ENUM actionType, bool isCapitalized)
     {
         return isCapitalized
-            ? actionType == ADM_CHANGEGROUPMEMBERSHIPACTION_ENUM.ADM_CGMA_REMOVE_MEMBERS
+            ? actionType == ADM_CHANGEGROUPMEMBERSHIPACTION_ENUM.ADM_CHANGEGROUPMEMBERSHIPACTION_REMOVE
                 ? ActionNameTemplates.RemoveMemberPresentSpecificCapitalized
                 : ActionNameTemplates.AddMemberPresentSpecificCapitalized
-            : actionType == ADM_CHANGEGROUPMEMBERSHIPACTION_ENUM.ADM_CGMA_REMOVE_MEMBERS
+            : actionType == ADM_CHANGEGROUPMEMBERSHIPACTION_ENUM.ADM_CHANGEGROUPMEMBERSHIPACTION_REMOVE
                 ? ActionNameTemplates.RemoveMemberPresentSpecific
                 : ActionNameTemplates.AddMemberPresentSpecific;
     }
@@ -46,10 +46,10 @@ static class ActionDescriptionHelper
     public static string GetChangeThisGroupMembershipTemplate(ADM_CHANGEGROUPMEMBERSHIPACTION_ENUM actionType, bool isCapitalized)
     {
         return isCapitalized
-            ? actionType == ADM_CHANGEGROUPMEMBERSHIPACTION_ENUM.ADM_CGMA_REMOVE_MEMBERS
+            ? actionType == ADM_CHANGEGROUPMEMBERSHIPACTION_ENUM.ADM_CHANGEGROUPMEMBERSHIPACTION_REMOVE
                 ? ActionNameTemplates.RemoveMemberFromThisGroupPresentSpecificCapitalized
                 : ActionNameTemplates.AddMemberToThisGroupPresentSpecificCapitalized
-            : actionType == ADM_CHANGEGROUPMEMBERSHIPACTION_ENUM.ADM_CGMA_REMOVE_MEMBERS
+            : actionType == ADM_CHANGEGROUPMEMBERSHIPACTION_ENUM.ADM_CHANGEGROUPMEMBERSHIPACTION_REMOVE
                 ? ActionNameTemplates.RemoveMemberFromThisGroupPresentSpecific
                 : ActionNameTemplates.AddMemberToThisGroupPresentSpecific;
     }

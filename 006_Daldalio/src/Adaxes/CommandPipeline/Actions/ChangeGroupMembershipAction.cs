@@ -550,11 +550,11 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions
             ADS_PROPERTY_OPERATION_ENUM propertyOperation;
             // Only add and remove are supported; any other ActionType throws
             // InvalidOperationException.
-            if (ActionType == ADM_CHANGEGROUPMEMBERSHIPACTION_ENUM.ADM_ADD_TO_GROUP)
+            if (ActionType == ADM_CHANGEGROUPMEMBERSHIPACTION_ENUM.ADM_CHANGEGROUPMEMBERSHIPACTION_ADD)
             {
                 propertyOperation = ADS_PROPERTY_OPERATION_ENUM.ADS_PROPERTY_APPEND;
             }
-            else if (ActionType == ADM_CHANGEGROUPMEMBERSHIPACTION_ENUM.ADM_REMOVE_FROM_GROUP)
+            else if (ActionType == ADM_CHANGEGROUPMEMBERSHIPACTION_ENUM.ADM_CHANGEGROUPMEMBERSHIPACTION_REMOVE)
             {
                 propertyOperation = ADS_PROPERTY_OPERATION_ENUM.ADS_PROPERTY_DELETE;
             }
@@ -591,11 +591,11 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions
                 // always runs for a non-group.
                 if (onExecute && !(targetGroup is IADsGroup))
                 {
-                    if (ActionType == ADM_CHANGEGROUPMEMBERSHIPACTION_ENUM.ADM_ADD_TO_GROUP)
+                    if (ActionType == ADM_CHANGEGROUPMEMBERSHIPACTION_ENUM.ADM_CHANGEGROUPMEMBERSHIPACTION_ADD)
                     {
                         throw new InvalidOperationException(Strings.ErrorAddToGroupTargetNotGroup);
                     }
-                    if (ActionType == ADM_CHANGEGROUPMEMBERSHIPACTION_ENUM.ADM_REMOVE_FROM_GROUP)
+                    if (ActionType == ADM_CHANGEGROUPMEMBERSHIPACTION_ENUM.ADM_CHANGEGROUPMEMBERSHIPACTION_REMOVE)
                     {
                         throw new InvalidOperationException(Strings.ErrorRemoveFromGroupTargetNotGroup);
                     }

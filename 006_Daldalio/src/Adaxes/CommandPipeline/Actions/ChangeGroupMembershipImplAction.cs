@@ -151,10 +151,10 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions
             // Any control code other than append is shown as removal.
             if (entry.ControlCode == ADS_PROPERTY_OPERATION_ENUM.ADS_PROPERTY_APPEND)
             {
-                return ADM_CHANGEGROUPMEMBERSHIPACTION_ENUM.ADM_ADD_TO_GROUP;
+                return ADM_CHANGEGROUPMEMBERSHIPACTION_ENUM.ADM_CHANGEGROUPMEMBERSHIPACTION_ADD;
             }
 
-            return ADM_CHANGEGROUPMEMBERSHIPACTION_ENUM.ADM_REMOVE_FROM_GROUP;
+            return ADM_CHANGEGROUPMEMBERSHIPACTION_ENUM.ADM_CHANGEGROUPMEMBERSHIPACTION_REMOVE;
         }
         #endregion
         #endregion

@@ -223,13 +223,13 @@ namespace Daldalio.Adaxes.Utils.Backup
         }
 
         // The restored settings are written into the executable's own configuration.
-        Configuration config = ConfigurationManager.OpenExeConfiguration(ConfigurationUserLevel.None);
+        System.Configuration.Configuration config = ConfigurationManager.OpenExeConfiguration(ConfigurationUserLevel.None);
         holder.SaveTo(config);
       }
 
       private static void SaveConfigurationFile(string filePath, bool savePasswords)
       {
-        Configuration config = ConfigurationManager.OpenExeConfiguration(ConfigurationUserLevel.None);
+        System.Configuration.Configuration config = ConfigurationManager.OpenExeConfiguration(ConfigurationUserLevel.None);
         ServiceConfigHolder holder = new();
         // savePasswords is true only for the per-user file, so passwords are left out of the
         // unprotected machine-wide copy.
