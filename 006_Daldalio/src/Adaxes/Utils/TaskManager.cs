@@ -64,7 +64,7 @@ namespace Daldalio.Adaxes.Utils
 					{
 						// A failing client is logged and skipped so the remaining clients are
 						// still disposed.
-						Logger.Log<object>(2620, clientInfo.Client,
+						Logger.Log(2620, clientInfo.Client,
 							new LogMessageOptions
 							{
 								Exception = e
@@ -354,7 +354,7 @@ namespace Daldalio.Adaxes.Utils
 				}
 				catch (Exception e)
 				{
-					Logger.Log<object>(2618, client,
+					Logger.Log(2618, client,
 						new LogMessageOptions
 						{
 							Exception = e
@@ -457,7 +457,7 @@ namespace Daldalio.Adaxes.Utils
 					}
 					catch (Exception e)
 					{
-						Logger.Log<object>(2619, task,
+						Logger.Log(2619, task,
 							new LogMessageOptions
 							{
 								Exception = e
@@ -522,7 +522,7 @@ namespace Daldalio.Adaxes.Utils
 
 								if (prevTask.IsFaulted && prevTask.Exception is not null)
 								{
-									Logger.Log<object>(2619, task,
+									Logger.Log(2619, task,
 										new LogMessageOptions
 										{
 											Exception = prevTask.Exception.GetBaseException()
