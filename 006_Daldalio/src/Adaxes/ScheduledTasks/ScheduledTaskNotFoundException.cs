@@ -25,7 +25,7 @@ namespace Daldalio.Adaxes.ScheduledTasks
 		/// </summary>
 		/// <param name="taskId">The ID of the non-existent scheduled task.</param>
 		public ScheduledTaskNotFoundException(string taskId)
-			: base(String.Format(CultureInfo.CurrentCulture, Strings.ErrorScheduledTaskWithIdNotFoundTemplate, taskId))
+			: base(String.Format(CultureInfo.CurrentCulture, Adsi.Resources.Strings.ErrorScheduledTaskWithIdNotFoundTemplate, taskId))
 		{ }
 
 		/// <summary>
@@ -35,7 +35,7 @@ namespace Daldalio.Adaxes.ScheduledTasks
 		/// <param name="taskId">The ID of the non-existent scheduled task.</param>
 		/// <param name="e">The exception that is the cause of the current exception.</param>
 		public ScheduledTaskNotFoundException(string taskId, Exception e)
-			: base(String.Format(CultureInfo.CurrentCulture, Strings.ErrorScheduledTaskWithIdNotFoundTemplate, taskId), e)
+			: base(String.Format(CultureInfo.CurrentCulture, Adsi.Resources.Strings.ErrorScheduledTaskWithIdNotFoundTemplate, taskId), e)
 		{ }
 
 		/// <summary>
