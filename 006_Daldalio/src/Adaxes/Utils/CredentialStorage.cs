@@ -95,7 +95,7 @@ namespace Daldalio.Adaxes.Utils
                             string.Format(CultureInfo.CurrentCulture, Strings.ErrorLoadCredentialsTemplate, managerName),
 							e);
 
-                        Logger.Log(MessageType.Error, mcEx);
+                        Logger.Log(MessageType.Error, mcEx.ToString());
 					}
 				}
 			}
@@ -142,7 +142,7 @@ namespace Daldalio.Adaxes.Utils
                         string.Format(CultureInfo.CurrentCulture, Strings.ErrorSaveCredentialsTemplate, managerName),
                         e);
 
-                    Logger.Log(MessageType.Error, mcEx);
+                    Logger.Log(MessageType.Error, mcEx.ToString());
 				}
 			}
 		}
@@ -274,7 +274,7 @@ namespace Daldalio.Adaxes.Utils
 
 		private static IList<string> GetAllManagerNames()
 		{
-			string[] files = Directory.GetFiles(GetParentDirectoryPath(), "*" + FileNameSuffix);
+			string[] files = System.IO.Directory.GetFiles(GetParentDirectoryPath(), "*" + FileNameSuffix);
 			var managerNames = new List<string>(files.Length);
 			foreach (string file in files)
 			{
