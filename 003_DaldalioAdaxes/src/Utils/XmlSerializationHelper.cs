@@ -60,6 +60,16 @@ namespace Daldalio.Adaxes.Utils
 		public const string DaldalioAttributeFriendlyNamesNs = "http://vendor.example/2008/LDAP/friendlyNames";
 
 		/// <summary>
+		/// Specifies the namespace for the Adaxes attribute aliases; the same as <see cref="DaldalioAttributeAliasesNs"/>.
+		/// </summary>
+		public const string DaldalioAttributeAliasesNamespace = DaldalioAttributeAliasesNs;
+
+		/// <summary>
+		/// Specifies the namespace for the Adaxes attribute friendly names; the same as <see cref="DaldalioAttributeFriendlyNamesNs"/>.
+		/// </summary>
+		public const string DaldalioAttributeFriendlyNamesNamespace = DaldalioAttributeFriendlyNamesNs;
+
+		/// <summary>
 		/// Specifies the namespace for the framework XML class library schema for instances (<b>http://www.w3.org/2001/XMLSchema-instance</b>).
 		/// </summary>
 		public const string SchemaInstanceNs = "http://www.w3.org/2001/XMLSchema-instance";
