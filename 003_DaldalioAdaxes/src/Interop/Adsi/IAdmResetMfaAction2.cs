@@ -1,0 +1,14 @@
+using System;
+using System.Runtime.InteropServices;
+
+namespace Daldalio.Adaxes.Interop.Adsi
+{
+	/// <summary>
+	/// Second version of the reset multi-factor authentication action; it adds no member that callers use.
+	/// </summary>
+	[InterfaceType(ComInterfaceType.InterfaceIsDual)]
+	[ComVisible(true)]
+	public interface IAdmResetMfaAction2 : IAdmResetMfaAction
+	{
+	}
+}
