@@ -166,7 +166,7 @@ namespace Daldalio.Adaxes.Directory.Schema
                         Path.GetDirectoryName(cacheFilePath)
                     },
                     (LogMessageOptions)null,
-                    null);
+                    (object)null);
             }
             else
             {
@@ -211,7 +211,7 @@ namespace Daldalio.Adaxes.Directory.Schema
                         Path.GetDirectoryName(cacheFilePath)
                     },
                     (LogMessageOptions)null,
-                    null);
+                    (object)null);
             }
             else
             {

@@ -66,7 +66,7 @@ namespace Daldalio.Adaxes.Directory.Schema
                 Logger.Log(
                     99,
                     new LogMessageOptions { Exception = exception },
-                    null);
+                    (object)null);
             }
         }
 
@@ -121,7 +121,7 @@ namespace Daldalio.Adaxes.Directory.Schema
                 Logger.Log(
                     99,
                     new LogMessageOptions { Exception = exception },
-                    null);
+                    (object)null);
             }
         }
 
@@ -139,7 +139,7 @@ namespace Daldalio.Adaxes.Directory.Schema
                         Path.GetDirectoryName(cacheFilePath)
                     },
                     (LogMessageOptions)null,
-                    null);
+                    (object)null);
             }
             else
             {

@@ -5,7 +5,7 @@ namespace Daldalio.Adaxes.Directory.Schema
 	[Serializable]
 	public class MatchingRule : DirectorySchemaItem
 	{
-		public MatchingRule(string oid, string name) : base(oid, name)
+		public MatchingRule(string oid, string name) : base(oid, name, null)
 		{
 		}
 
