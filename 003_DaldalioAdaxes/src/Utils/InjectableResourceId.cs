@@ -547,6 +547,8 @@ namespace Daldalio.Adaxes.Utils
         /// <summary>
         /// This is the last member, so its value, 502, is the highest one. New members go after it.
         /// </summary>
-        LessThanSecondLower                       // 502
+        LessThanSecondLower,                      // 502
+        True,                                     // 503
+        False                                     // 504
     }
 }
