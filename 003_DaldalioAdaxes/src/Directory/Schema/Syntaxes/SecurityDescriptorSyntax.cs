@@ -5,6 +5,7 @@ using Daldalio.Adaxes.Adsi.Utils;
 using Daldalio.Adaxes.Interop.Adsi.AccessControl;
 using Daldalio.Adaxes.Interop.Adsi.Cache;
 using Daldalio.Adaxes.Utils;
+using SecurityDescriptorConvertor = Daldalio.Adaxes.Adsi.SecurityDescriptorConvertor;
 
 namespace Daldalio.Adaxes.Directory.Schema.Syntaxes
 {

@@ -112,27 +112,27 @@ namespace Daldalio.Adaxes.Directory.Schema.Syntaxes
 			AppendProperty(connectClientPrintersAtLogonName, value.ConnectClientPrintersAtLogon, context, buff);
 			AppendProperty(defaultToMainPrinterName,    value.DefaultToMainPrinter,		context, buff);
 			AppendProperty(enableRemoteControlName,		value.EnableRemoteControl,		context, buff);
-			if (!String.IsNullOrEmpty(value.HomeDirectory))
+			if (!string.IsNullOrEmpty(value.HomeDirectory))
 			{
 				AppendProperty(homeDirectoryName, value.HomeDirectory, buff);
 			}
-			if (!String.IsNullOrEmpty(value.HomeDrive))
+			if (!string.IsNullOrEmpty(value.HomeDrive))
 			{
 				AppendProperty(homeDriveName, value.HomeDrive, buff);
 			}
-			if (!String.IsNullOrEmpty(value.InitialProgram))
+			if (!string.IsNullOrEmpty(value.InitialProgram))
 			{
 				AppendProperty(initialProgramName, value.InitialProgram, buff);
 			}
 			AppendProperty(maxConnectionTimeName,		value.MaxConnectionTime, context, buff);
 			AppendProperty(maxDisconnectionTimeName,	value.MaxDisconnectionTime, context, buff);
 			AppendProperty(maxIdleTimeName,				value.MaxIdleTime,		context, buff);
-			if (!String.IsNullOrEmpty(value.ProfilePath))
+			if (!string.IsNullOrEmpty(value.ProfilePath))
 			{
 				AppendProperty(profilePathName, value.ProfilePath, buff);
 			}
 			AppendProperty(reconnectionActionName,		value.ReconnectionAction, context, buff);
-			if (!String.IsNullOrEmpty(value.WorkDirectory))
+			if (!string.IsNullOrEmpty(value.WorkDirectory))
 			{
 				AppendProperty(workDirectoryName, value.WorkDirectory, buff);
 			}
@@ -230,7 +230,7 @@ namespace Daldalio.Adaxes.Directory.Schema.Syntaxes
 		private static void AppendPropertyDisplayString(InjectableResourceId nameId, String value, LocalizationContext context, StringBuilder result)
 		{
 			// Empty values are left out completely, so no label appears without a value.
-			if(String.IsNullOrEmpty(value))
+			if(string.IsNullOrEmpty(value))
 			{
 				return;
 			}
@@ -385,7 +385,7 @@ namespace Daldalio.Adaxes.Directory.Schema.Syntaxes
 		private static bool TryAddProperty(String propertyName, String propertyValue, LocalizationContext context, UserParamsValue result)
 		{
 			// Catches input such as "=5;" or ";" where the name is empty.
-			if (String.IsNullOrEmpty(propertyName))
+			if (string.IsNullOrEmpty(propertyName))
 			{
 				return false;
 			}
