@@ -8,7 +8,7 @@ namespace Daldalio.Adaxes.Adsi
 {
 	public class ComExceptionBuilder
 	{
-		public ComExceptionBuilder(int hResult, Exception innerException)
+		public ComExceptionBuilder(int hResult, Exception innerException = null)
 		{
 			this.hResult = hResult;
 			this.innerException = innerException;
