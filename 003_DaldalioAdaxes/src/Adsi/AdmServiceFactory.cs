@@ -236,7 +236,7 @@ namespace Daldalio.Adaxes.Adsi
                 }
                 catch (ArgumentException ex)
                 {
-                    Logger.Log(99, new Utils.SystemLog.LogMessageOptions { Exception = ex }, null);
+                    Logger.Log(99, new Adaxes.Utils.SystemLog.LogMessageOptions { Exception = ex }, null);
                 }
             }
 
@@ -266,7 +266,7 @@ namespace Daldalio.Adaxes.Adsi
 
             // Port selection runs outside the cache lock, so two threads can resolve the same
             // name; Add keeps the last distinct result.
-            resolved = Utils.DirectoryIdentifierPortSelector.SelectPort(identifier);
+            resolved = Adaxes.Utils.DirectoryIdentifierPortSelector.SelectPort(identifier);
             resolvedIdentifierCache.Add(serverName, resolved);
             return resolved;
         }
@@ -326,7 +326,7 @@ namespace Daldalio.Adaxes.Adsi
             {
                 get
                 {
-                    Utils.ExceptionHelper.ThrowIfObjectDisposed(this.disposed, typeof(BestServiceCache));
+                    Adaxes.Utils.ExceptionHelper.ThrowIfObjectDisposed(this.disposed, typeof(BestServiceCache));
                     lock (this.items)
                     {
                         if (this.items.TryGetValue(targetServer, out BestServiceCacheItem found))
@@ -336,7 +336,7 @@ namespace Daldalio.Adaxes.Adsi
                 }
                 set
                 {
-                    Utils.ExceptionHelper.ThrowIfObjectDisposed(this.disposed, typeof(BestServiceCache));
+                    Adaxes.Utils.ExceptionHelper.ThrowIfObjectDisposed(this.disposed, typeof(BestServiceCache));
                     lock (this.items)
                     {
                         this.items[targetServer] = value;
@@ -462,7 +462,7 @@ namespace Daldalio.Adaxes.Adsi
             {
                 get
                 {
-                    Utils.ExceptionHelper.ThrowIfObjectDisposed(this.disposed, typeof(DomainServicesCache));
+                    Adaxes.Utils.ExceptionHelper.ThrowIfObjectDisposed(this.disposed, typeof(DomainServicesCache));
                     lock (this.items)
                     {
                         if (this.items.TryGetValue(domainName, out DomainServicesCacheItem found))
@@ -472,7 +472,7 @@ namespace Daldalio.Adaxes.Adsi
                 }
                 set
                 {
-                    Utils.ExceptionHelper.ThrowIfObjectDisposed(this.disposed, typeof(DomainServicesCache));
+                    Adaxes.Utils.ExceptionHelper.ThrowIfObjectDisposed(this.disposed, typeof(DomainServicesCache));
                     Ldap.NtdsBasicInfo rootDseInfo;
                     try
                     {
@@ -502,7 +502,7 @@ namespace Daldalio.Adaxes.Adsi
 
             public IAdaxesService GetService(string serviceHost)
             {
-                Utils.ExceptionHelper.ThrowIfObjectDisposed(this.disposed, typeof(DomainServicesCache));
+                Adaxes.Utils.ExceptionHelper.ThrowIfObjectDisposed(this.disposed, typeof(DomainServicesCache));
                 IDictionary<string, DomainServicesCacheItem> itemsCopy;
                 lock (this.items)
                 {
@@ -525,7 +525,7 @@ namespace Daldalio.Adaxes.Adsi
 
             public void RemoveDomainItem(string domainName)
             {
-                Utils.ExceptionHelper.ThrowIfObjectDisposed(this.disposed, typeof(DomainServicesCache));
+                Adaxes.Utils.ExceptionHelper.ThrowIfObjectDisposed(this.disposed, typeof(DomainServicesCache));
                 lock (this.items)
                 {
                     this.items.Remove(domainName);
@@ -647,7 +647,7 @@ namespace Daldalio.Adaxes.Adsi
             {
                 get
                 {
-                    Utils.ExceptionHelper.ThrowIfObjectDisposed(this.disposed, typeof(Host2ServiceCache));
+                    Adaxes.Utils.ExceptionHelper.ThrowIfObjectDisposed(this.disposed, typeof(Host2ServiceCache));
                     lock (this.services)
                     {
                         if (this.services.TryGetValue(hostName, out IAdaxesService found))
@@ -657,7 +657,7 @@ namespace Daldalio.Adaxes.Adsi
                 }
                 set
                 {
-                    Utils.ExceptionHelper.ThrowIfObjectDisposed(this.disposed, typeof(Host2ServiceCache));
+                    Adaxes.Utils.ExceptionHelper.ThrowIfObjectDisposed(this.disposed, typeof(Host2ServiceCache));
                     lock (this.services)
                     {
                         this.services[hostName] = value;
@@ -800,10 +800,10 @@ namespace Daldalio.Adaxes.Adsi
                 string domainOrServer = null;
                 try
                 {
-                    domainOrServer = Utils.NetworkCredentialHelper.ExtractDomain(this.Credential);
+                    domainOrServer = Adaxes.Utils.NetworkCredentialHelper.ExtractDomain(this.Credential);
                     // Validates the credential against the domain taken from it before any service
                     // lookup, so a bad credential fails here instead of as an empty service list.
-                    Utils.NetworkCredentialHelper.EnsureCredentialValid(ResolveAndAddToCache(domainOrServer), this.Credential);
+                    Adaxes.Utils.NetworkCredentialHelper.EnsureCredentialValid(ResolveAndAddToCache(domainOrServer), this.Credential);
                 }
                 catch (System.Runtime.InteropServices.COMException ex)
                 {
@@ -890,7 +890,7 @@ namespace Daldalio.Adaxes.Adsi
                         if (serviceHostFound != null)
                             return serviceHostFound;
                         else
-                            serviceHostDomainNotFoundMessage = Utils.ExceptionHelper.FormatMessage(Resources.ServiceLocationStrings.HostDoesNotHaveServicesTemplate, this.serviceHost);
+                            serviceHostDomainNotFoundMessage = Adaxes.Utils.ExceptionHelper.FormatMessage(Resources.ServiceLocationStrings.HostDoesNotHaveServicesTemplate, this.serviceHost);
                     }
                 }
                 catch (ServiceLocation.ServiceConnectionPointException) { }
@@ -941,8 +941,8 @@ namespace Daldalio.Adaxes.Adsi
                     if (serviceHostDomainNotFoundMessage != null)
                         throw new Exceptions.DirectoryComException(serviceHostDomainNotFoundMessage, Interop.ComHresult.FromWin32(Interop.Win32ErrorCode.ServerUnavailable));
                     if (domainName != null)
-                        throw new Exceptions.DirectoryComException(Utils.ExceptionHelper.FormatMessage(Resources.ServiceLocationStrings.ErrorUserCanSearchServiceTemplate,
-                        Utils.NetworkCredentialHelper.ExtractUserName(this.Credential), domainName), Interop.ComHresult.FromWin32(Interop.Win32ErrorCode.ServerUnavailable));
+                        throw new Exceptions.DirectoryComException(Adaxes.Utils.ExceptionHelper.FormatMessage(Resources.ServiceLocationStrings.ErrorUserCanSearchServiceTemplate,
+                        Adaxes.Utils.NetworkCredentialHelper.ExtractUserName(this.Credential), domainName), Interop.ComHresult.FromWin32(Interop.Win32ErrorCode.ServerUnavailable));
                 }
                 catch (ServiceLocation.ServiceConnectionPointException) { }
 

@@ -5,6 +5,7 @@ using System.Security.Principal;
 using System.Threading.Tasks;
 
 using Daldalio.Adaxes.Adsi;
+using Daldalio.Adaxes.Adsi.Exceptions;
 using Daldalio.Adaxes.Utils;
 using Daldalio.Adaxes.Web.Common.AccessControl.BruteForceProtection;
 using Daldalio.Adaxes.Web.Common.AccessControl.Controllers;

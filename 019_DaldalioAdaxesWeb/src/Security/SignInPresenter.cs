@@ -7,6 +7,7 @@ using Daldalio.Adaxes.Utils;
 using Res = Daldalio.Adaxes.Web.Resources;
 using System.Net;
 using Daldalio.Adaxes.Adsi;
+using Daldalio.Adaxes.Adsi.Exceptions;
 using Daldalio.Adaxes.Web.Directory;
 
 namespace Daldalio.Adaxes.Web.Security

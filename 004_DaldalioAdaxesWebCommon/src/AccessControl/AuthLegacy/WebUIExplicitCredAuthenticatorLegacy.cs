@@ -6,6 +6,7 @@ using System.Net;
 using System.Security.Cryptography;
 using Daldalio.Adaxes.AccessControl.Auth;
 using Daldalio.Adaxes.Adsi;
+using Daldalio.Adaxes.Adsi.Exceptions;
 using Daldalio.Adaxes.Adsi.Utils;
 using Daldalio.Adaxes.Extensions;
 using Daldalio.Adaxes.Interop;

@@ -6,6 +6,7 @@ using System.Web.Http.Filters;
 
 using Daldalio.Adaxes.Web.Common.AccessControl;
 using Daldalio.Adaxes.Adsi;
+using Daldalio.Adaxes.Adsi.Exceptions;
 using Daldalio.Adaxes.Web.Common.Directory.Operations;
 
 namespace Daldalio.Adaxes.Web.Common.Utils.Http

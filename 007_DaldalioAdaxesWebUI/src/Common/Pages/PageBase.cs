@@ -13,6 +13,7 @@ namespace Daldalio.Adaxes.Web.UI.Common.Pages
     using System.Web.Security;
     using System.Web.UI;
     using Daldalio.Adaxes.Adsi;
+    using Daldalio.Adaxes.Adsi.Exceptions;
     using Daldalio.Adaxes.Interop;
     using Daldalio.Adaxes.Interop.Adsi.PersistentObjects;
     using Daldalio.Adaxes.Utils;

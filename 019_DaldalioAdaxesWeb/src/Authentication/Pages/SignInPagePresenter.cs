@@ -8,6 +8,7 @@ using System.Text;
 using System.Web;
 
 using Daldalio.Adaxes.Adsi;
+using Daldalio.Adaxes.Adsi.Exceptions;
 using Daldalio.Adaxes.Adsi.PasswordSelfService;
 using Daldalio.Adaxes.Adsi.Session;
 using Daldalio.Adaxes.Adsi.Session.Service;

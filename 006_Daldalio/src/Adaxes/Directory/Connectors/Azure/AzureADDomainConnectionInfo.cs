@@ -1,3 +1,4 @@
+using Daldalio.Adaxes.Directory.Configuration;
 using Daldalio.Adaxes.Interop.Adsi.PersistentObjects;
 
 namespace Daldalio.Adaxes.Directory.Connectors.Azure
