@@ -30,7 +30,7 @@ namespace Daldalio.Adaxes.Web.Core.AccessControl
 
             // A string that is not valid encrypted-data JSON returns false instead of throwing, so
             // plain values pass through.
-            if (!JsonSerializationHelper.TryDeserializeObject(json, out SecuritySensitiveData? securityData))
+            if (!JsonSerializationHelper.TryDeserialize(json, out SecuritySensitiveData? securityData))
             {
                 result = null;
                 return false;

@@ -2,6 +2,7 @@ using Daldalio.Adaxes.Adsi.Utils;
 using Daldalio.Adaxes.Interop.Adsi;
 using Daldalio.Adaxes.Models;
 using Daldalio.Adaxes.Utils;
+using Daldalio.Adaxes.Utils.Json;
 using Daldalio.Adaxes.Web.Core.AccessControl;
 using Daldalio.Adaxes.Web.Core.AdaxesConfiguration.Reports;
 using Daldalio.Adaxes.Web.Core.AdaxesConfiguration.Reports.Documents;
@@ -353,7 +354,7 @@ namespace Daldalio.Adaxes.Web.App.Reports
                 var reportDataString = (string)itemValues.GetColumnValue(ReportWellKnownAttrNames.adm_ScheduledReportData);
                 // When deserialization fails, reportScheduleData is left as its default value and
                 // the DTO is still built.
-                JsonSerializationHelper.TryDeserializeObject(reportDataString, out ReportScheduleDataDto reportScheduleData);
+                JsonSerializationHelper.TryDeserialize(reportDataString, out ReportScheduleDataDto reportScheduleData);
 
                 var taskId = new Guid((byte[])itemValues.GetColumnValue(ReportWellKnownAttrNames.adm_ScheduledTaskID));
                 var title = (string)itemValues.GetColumnValue(ReportWellKnownAttrNames.adm_VirtualColumnReportDocumentTitle);

@@ -160,6 +160,14 @@ namespace Daldalio.Adaxes.Directory.Criteria
             return Add(itemObj);
         }
 
+        /// <summary>
+        /// Adds an "eq" item on the property that matches any of the values.
+        /// </summary>
+        public CompoundCriteriaItem Add<T>(string property, IEnumerable<T> values)
+        {
+            return Add(SimpleCriteriaItem.CombineWithOr(property, values));
+        }
+
         public CriteriaItem GetItem(int index)
         {
             return items[index];
