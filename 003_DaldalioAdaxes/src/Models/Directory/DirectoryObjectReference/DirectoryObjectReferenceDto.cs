@@ -40,7 +40,7 @@ namespace Daldalio.Adaxes.Models.Directory.DirectoryObjectReference
 				return typeof(TemplateDirectoryObjectReferenceDto);
 			}
 
-			if (discriminatorValue.ValueInt == (int)DirectoryObjectReferenceType.Unknown)
+			if (discriminatorValue.ValueInt == (int)DirectoryObjectReferenceType.UnknownObject)
 			{
 				return typeof(UnknownDirectoryObjectReferenceDto);
 			}
