@@ -114,7 +114,7 @@ namespace Daldalio.Adaxes.Management
             string result;
             if (!values.TryGetValue(key, out result))
             {
-                throw new ComExceptionBuilder(PropertyNotFoundErrorCode, null).CreateException();
+                throw new Adsi.ComExceptionBuilder(PropertyNotFoundErrorCode, null).CreateException();
             }
             return result;
         }

@@ -211,7 +211,7 @@ public class AdmFileVaultSyncPromptSettings : IAdmFileVaultSyncPromptSettings
     {
         if (!Values.TryGetValue(key, out var result))
         {
-            throw new ComExceptionBuilder(PropertyNotFoundErrorCode, null).CreateException();
+            throw new Adsi.ComExceptionBuilder(PropertyNotFoundErrorCode, null).CreateException();
         }
 
         return result;

@@ -275,7 +275,7 @@ namespace Daldalio.Adaxes.Management
             string propValue;
             if (!values.TryGetValue(key, out propValue))
             {
-                throw new Adaxes.Adsi.Utils.ComExceptionBuilder(PropertyNotFoundError, null)
+                throw new Adaxes.Adsi.ComExceptionBuilder(PropertyNotFoundError, null)
                     .CreateException();
             }
             return propValue;

@@ -91,7 +91,7 @@ namespace Daldalio.Adaxes.Management
                 Aliases = items.ToArray()
             };
 
-            return XmlSerializationHelper.SerializeObjectByXmlSerializer(document, writeWhitespace: false, writeEncoding: false);
+            return XmlSerializationHelper.SerializeObjectByXmlSerializer(document, omitXmlDeclaration: true);
         }
 
         /// <summary>

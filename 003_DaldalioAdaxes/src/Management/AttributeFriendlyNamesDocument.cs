@@ -98,7 +98,7 @@ namespace Daldalio.Adaxes.Management
                 items = items.ToArray()
             };
 
-            return XmlSerializationHelper.SerializeObjectByXmlSerializer(document, writeWhitespace: false, writeEncoding: false);
+            return XmlSerializationHelper.SerializeObjectByXmlSerializer(document, omitXmlDeclaration: true);
         }
 
         private IAdmAttributeFriendlyNames[] ToAdmAttributeFriendlyNames()

@@ -65,9 +65,9 @@ namespace Daldalio.Adaxes.Management.WebUI
 			if (reader.NodeType != XmlNodeType.Element)
 				throw new ArgumentException(Strings.ErrorCurrentNodeMustBeElement, "reader");
 			// Attributes are read first, while the reader is still on the element.
-			language = XmlSerializationHelper.ReadStringAttribute(reader, attrNameLanguage, null);
+			language = XmlSerializationHelper.ReadStringAttribute(reader, attrNameLanguage, null, false);
 
-			string attrIsVisible = XmlSerializationHelper.ReadStringAttribute(reader, attrNameIsVisible, null);
+			string attrIsVisible = XmlSerializationHelper.ReadStringAttribute(reader, attrNameIsVisible, null, false);
 			bool boolResult;
 			if (!string.IsNullOrEmpty(attrIsVisible) && bool.TryParse(attrIsVisible, out boolResult))
 				isVisible = boolResult;

@@ -24,7 +24,7 @@ namespace Daldalio.Adaxes.Management.WebUI
 				throw new ArgumentNullException("reader");
 
 			// Read while the reader is still on the item element; base.ReadXml comes after.
-			comment = XmlSerializationHelper.ReadStringAttribute(reader, CommentAttrName, null);
+			comment = XmlSerializationHelper.ReadStringAttribute(reader, CommentAttrName, null, false);
 			base.ReadXml(reader);  
 		}
 

@@ -220,7 +220,7 @@ namespace Daldalio.Adaxes.Adsi
 			try
 			{
 				AdsPropertyEntry entry = entries[propItemName];
-				object[] values = entry.ExtractRawValues<object>();
+				object[] values = entry.ExtractRawValues<object>(true);
 				// Each value is converted from the stored type to the requested type, and the
 				// returned entry reports the requested type. The stored entry itself keeps its
 				// original type.
@@ -282,7 +282,7 @@ namespace Daldalio.Adaxes.Adsi
 					// used without a null check. A value that fails the type check throws before
 					// anything is stored, so the list is left unchanged.
 					curType = AdsType.GetAdsType((values[i] as A.IADsPropertyValue).ADsType);
-					rawValues[i] = AdsPropertyValue.ExtractValue(values[i]);
+					rawValues[i] = AdsPropertyValue.ExtractValue(values[i], true);
 					if(!curType.IsTypeSuitable(rawValues[i]))
 						throw new ComExceptionBuilder(E_ADS_CANT_CONVERT_DATATYPE).CreateException();
 
@@ -503,7 +503,7 @@ namespace Daldalio.Adaxes.Adsi
 				throw new ArgumentNullException("writer");
 
 			// *** XSI wrapper (root element)
-			XmlSerializationHelper.WriteXsiTypeAttribute(writer, new XmlQualifiedName(XsdType, XmlSerializationHelper.NSAdaxesCore));
+			XmlSerializationHelper.WriteXsiTypeAttribute(writer, new XmlQualifiedName(XsdType, XmlSerializationHelper.AdaxesCoreNs));
 
 			// *** Load version...
 			XmlSerializationHelper.WriteVersionAttribute(writer, currentVersion);
@@ -515,7 +515,7 @@ namespace Daldalio.Adaxes.Adsi
 			foreach (AdsPropertyEntry entry in entries)
 			{
 				// <entry>
-				writer.WriteStartElement(elementEntry, XmlSerializationHelper.NSAdaxesCore);
+				writer.WriteStartElement(elementEntry, XmlSerializationHelper.AdaxesCoreNs);
 
 				WritePropertyEntry(writer, entry);
  
@@ -527,7 +527,7 @@ namespace Daldalio.Adaxes.Adsi
             foreach (System.Collections.Generic.KeyValuePair<string, int> mask in masks)
 			{
 				// <mask>
-				writer.WriteStartElement(elementMask, XmlSerializationHelper.NSAdaxesCore);
+				writer.WriteStartElement(elementMask, XmlSerializationHelper.AdaxesCoreNs);
 
 				writer.WriteAttributeString(attrAttributeName, mask.Key);
 				writer.WriteString(mask.Value.ToString(CultureInfo.InvariantCulture));
@@ -544,7 +544,7 @@ namespace Daldalio.Adaxes.Adsi
 				throw new ArgumentNullException("schemas");
 
 			schemas.Add(XmlSerializationHelper.AdaxesCoreSchema);
-			return new XmlQualifiedName(xsdTypePropertyList, XmlSerializationHelper.NSAdaxesCore);
+			return new XmlQualifiedName(xsdTypePropertyList, XmlSerializationHelper.AdaxesCoreNs);
 		}
 		#endregion
 
@@ -566,7 +566,7 @@ namespace Daldalio.Adaxes.Adsi
 			if(reader == null)
 				throw new ArgumentNullException("reader");
 
-			if(reader.LocalName == elementEntry && reader.NamespaceURI == XmlSerializationHelper.NSAdaxesCore)
+			if(reader.LocalName == elementEntry && reader.NamespaceURI == XmlSerializationHelper.AdaxesCoreNs)
 			{
                 AdsPropertyEntry entry = ReadPropertyEntry(reader);
 				// SetItem is used so that a repeated entry name in the XML replaces the earlier
@@ -574,7 +574,7 @@ namespace Daldalio.Adaxes.Adsi
 				entries.SetItem(entry);
                 return;
             }
- 			if(reader.LocalName == elementMask && reader.NamespaceURI == XmlSerializationHelper.NSAdaxesCore)
+ 			if(reader.LocalName == elementMask && reader.NamespaceURI == XmlSerializationHelper.AdaxesCoreNs)
             {
                 System.Collections.Generic.KeyValuePair<string, int> mask = ReadMask(reader);
 				// A repeated mask name keeps the last value read. Unlike PutPropertyItemMask, this
@@ -725,7 +725,7 @@ namespace Daldalio.Adaxes.Adsi
 			for (int j=0; j<vals.Length; j++)
 			{
 				// <value>
-				writer.WriteStartElement(elementValue, XmlSerializationHelper.NSAdaxesCore);
+				writer.WriteStartElement(elementValue, XmlSerializationHelper.AdaxesCoreNs);
 
 				// Every stored value must implement IADsPropertyValue, or this cast throws.
 				WritePropertyValue(writer, (A.IADsPropertyValue)vals[j]);
@@ -762,7 +762,7 @@ namespace Daldalio.Adaxes.Adsi
 				switch(reader.NodeType)
 				{
 					case XmlNodeType.Element:
-						if(reader.LocalName == elementValue && reader.NamespaceURI == XmlSerializationHelper.NSAdaxesCore)
+						if(reader.LocalName == elementValue && reader.NamespaceURI == XmlSerializationHelper.AdaxesCoreNs)
 							values.Add(ReadPropertyValue(reader));
 						break;
 					case XmlNodeType.EndElement:
@@ -784,7 +784,7 @@ namespace Daldalio.Adaxes.Adsi
 			XmlSerializationHelper.WriteIntAttribute(writer, attrType, null, (int)value.ADsType);
 			// *** value
 			AdsType type = AdsType.GetAdsType(value.ADsType);
-			object obj = AdsPropertyValue.ExtractValue(value);
+			object obj = AdsPropertyValue.ExtractValue(value, false);
 			string str = type.Serialize(obj);
 			writer.WriteString(str);
 		}

@@ -282,6 +282,9 @@ namespace Daldalio.Adaxes.Interop.Adsi.Cache
         ADS_PROPERTY_UPDATE = 2, 
         ADS_PROPERTY_APPEND = 3, 
         ADS_PROPERTY_DELETE = 4, 
+        // Not an ADSI control code: AdmSerializablePropertyList marks entries that hold values as loaded, not
+        // modified (RemoveNotModifiedEntries drops them); no caller fixes its value, so the next free one.
+        ADS_PROPERTY_INIT = 5,
     }
     #endregion
 

@@ -208,11 +208,11 @@ namespace Daldalio.Adaxes.Directory.ServerInfo
 				else if (!StringComparer.Ordinal.Equals(classNamePair.Value.ObjectIdentifier, "2.5.6.0"))
 				{
 					// Check that class does not have our extension
-					var extension = classNamePair.Value.FindExtension(Xml.Names.XDaldalioAdmContextExtension);
+					var extension = classNamePair.Value.FindExtension(XDaldalioAdmContextExtension);
 					bool isBackend = false;
 					// Only a class whose extension holds exactly one value equal to the backend
 					// pseudo-forest name counts as backend.
-					if (extension != null && extension.Values.Count == 1 && extension.Values[0] == Adsi.AdsiServerInfo.BackendPseudoForestName)
+					if (extension != null && extension.Values.Count == 1 && extension.Values[0] == BackendPseudoForestName)
 						isBackend = true;
 
 					// For non-backend we implement fictive parent class
