@@ -185,7 +185,7 @@ namespace Daldalio.Adaxes.Interop.PowerShell
             catch (Exception ex)
             {
                 Logger.Log(
-                    SoftLogEvent.ADAXES_SERVICE_POWERSHELL_ENVIRONMENT_CACHE_UPDATE_FAILURE,
+                    LogMessagesAdsi.ErrorFailedToInitializePowerShellCache,
                     new LogMessageOptions { Exception = ex });
             }
         }

@@ -39,7 +39,7 @@ namespace Daldalio.Adaxes.Interop.PowerShell
 		{
 			string[] modules;
 			// Default installed environment
-			using (Runspace remote = RunspaceFactory.CreateRunspace(RunspaceConfiguration.Create()))
+			using (Runspace remote = RunspaceFactory.CreateRunspace(InitialSessionState.CreateDefault()))
 			{
 				// The runspace must be open before a pipeline can be created and invoked on it.
 				remote.Open();

@@ -178,7 +178,8 @@ namespace Daldalio.Adaxes.Interop.Adsi.Reports
 		ADM_REPORTCUSTOMCOLUMNTYPE_TIMESTAMP,		//!< Timestamp
 		ADM_REPORTCUSTOMCOLUMNTYPE_BOOL,		//!< Boolean
 		ADM_REPORTCUSTOMCOLUMNTYPE_ADOBJECT,		//!< Object (AD objects, metabase items, etc.)
-		ADM_REPORTCUSTOMCOLUMNTYPE_URL
+		ADM_REPORTCUSTOMCOLUMNTYPE_URL,
+		ADM_REPORTCUSTOMCOLUMNTYPE_EXPRESSION	//!< Expression (after URL, as new types go)
 	}
 
 	/// <summary>

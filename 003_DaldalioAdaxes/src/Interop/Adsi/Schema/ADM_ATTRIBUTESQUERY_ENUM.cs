@@ -19,6 +19,8 @@ namespace Daldalio.Adaxes.Interop.Adsi.Schema
         ADM_ATTRIBUTESQUERY_TREAT_RDN_AS_REQUIRED = 64, // 0x00000040
         ADM_ATTRIBUTESQUERY_INCLUDE_ONLY_DEFAULT_UI_ATTRIBUTES = 256, // 0x00000100
         ADM_ATTRIBUTESQUERY_DO_NOT_INCLUDE_ADM_ATTRIBUTES = 512, // 0x00000200
+        // No caller fixes its value: the next free bit.
+        ADM_ATTRIBUTESQUERY_INCLUDE_ADM_CUSTOM_ATTRIBUTES = 1024, // 0x00000400
         ADM_ATTRIBUTESQUERY_RETURN_AS_GUID = 1073741824, // 0x40000000
         /// <summary>
         /// Bit 31 set, so the value is negative when held in the signed int underlying the enum.
