@@ -549,6 +549,83 @@ namespace Daldalio.Adaxes.Utils
         /// </summary>
         LessThanSecondLower,                      // 502
         True,                                     // 503
-        False                                     // 504
+        False,                                    // 504
+        AccountIsLockedOut,                       // 505
+        AccountIsNotLocked,                       // 506
+        AccoutOptionCanBeDeleted,                 // 507
+        AccoutOptionCannotBeDelegated,            // 508
+        AccoutOptionDisabled,                     // 509
+        AccoutOptionEnabled,                      // 510
+        AccoutOptionIsWorkstationOrServer,        // 511
+        AccoutOptionKerberosPreAuthIsRequired,    // 512
+        AccoutOptionKerberosPreAuthNotRequired,   // 513
+        AccoutOptionMustChangePasswordAtNextLogon,// 514
+        AccoutOptionNoReversiblePasswordEncryption,// 515
+        AccoutOptionNoUseDesEncryptionTypes,      // 516
+        AccoutOptionNotTrustedForDelegation,      // 517
+        AccoutOptionNotUseAesKeys,                // 518
+        AccoutOptionPasswordExpired,              // 519
+        AccoutOptionPasswordExpires,              // 520
+        AccoutOptionPasswordIsNotRequired,        // 521
+        AccoutOptionPasswordIsRequired,           // 522
+        AccoutOptionPasswordNeverExpires,         // 523
+        AccoutOptionPasswordNotExpired,           // 524
+        AccoutOptionReversiblePasswordEncryption, // 525
+        AccoutOptionSmartcardIsNotRequired,       // 526
+        AccoutOptionSmartcardIsRequired,          // 527
+        AccoutOptionTrustedForDelegation,         // 528
+        AccoutOptionTrustedToAuthenticateHost,    // 529
+        AccoutOptionUseAesKeys,                   // 530
+        AccoutOptionUseDesEncryptionTypes,        // 531
+        AdaxesViolationsMustChangePassword,       // 532
+        AdaxesVirtualColumnGroupAccountLockedOutNo,// 533
+        AdaxesVirtualColumnGroupAccountLockedOutYes,// 534
+        AdaxesVirtualColumnGroupKerberosPreAuthNotRequiredNo,// 535
+        AdaxesVirtualColumnGroupKerberosPreAuthNotRequiredYes,// 536
+        AdaxesVirtualColumnGroupMustChangePasswordNo,// 537
+        AdaxesVirtualColumnGroupMustChangePasswordYes,// 538
+        AdaxesVirtualColumnGroupPasswordExpiredNo,// 539
+        AdaxesVirtualColumnGroupPasswordExpiredYes,// 540
+        AdaxesVirtualColumnGroupPasswordNeverExpiresNo,// 541
+        AdaxesVirtualColumnGroupPasswordNeverExpiresYes,// 542
+        AdaxesVirtualColumnGroupPasswordNotRequiredNo,// 543
+        AdaxesVirtualColumnGroupPasswordNotRequiredYes,// 544
+        AdaxesVirtualColumnGroupReadOnlyDomainControllerNo,// 545
+        AdaxesVirtualColumnGroupReadOnlyDomainControllerYes,// 546
+        AdaxesVirtualColumnGroupReversiblePasswordNo,// 547
+        AdaxesVirtualColumnGroupReversiblePasswordYes,// 548
+        AdaxesVirtualColumnGroupSmartcardRequiredNo,// 549
+        AdaxesVirtualColumnGroupSmartcardRequiredYes,// 550
+        AdaxesVirtualColumnGroupTypeAndScope,     // 551
+        AdaxesVirtualColumnGroupUseDesEncryptionTypesNo,// 552
+        AdaxesVirtualColumnGroupUseDesEncryptionTypesYes,// 553
+        AlreadyExpired,                           // 554
+        ColumnValueGroupRODCNo,                   // 555
+        ColumnValueGroupRODCYes,                  // 556
+        DuringTheLastDays,                        // 557
+        ExpiredDuringThe,                         // 558
+        ExpiredMoreThanDaysAgo1,                  // 559
+        ExpiredMoreThanDaysAgo2,                  // 560
+        GroupOthers,                              // 561
+        IsNotSet,                                 // 562
+        IsSet,                                    // 563
+        LastWeek,                                 // 564
+        MemberComputer,                           // 565
+        MonthNext,                                // 566
+        MoreThanDaysAgo,                          // 567
+        NormalAccount,                            // 568
+        NotExpired,                               // 569
+        NotRequireKerboresPreauth,                // 570
+        OtherYear,                                // 571
+        OtherYearNext,                            // 572
+        SameWeek,                                 // 573
+        SameWeekNext,                             // 574
+        ServerTrustAccount,                       // 575
+        ThisMonth,                                // 576
+        ThisYear,                                 // 577
+        UseDESForAccount,                         // 578
+        WillExpireWithin,                         // 579
+        WorkstationTrustAccount,                  // 580
+        YearNext                                  // 581
     }
 }

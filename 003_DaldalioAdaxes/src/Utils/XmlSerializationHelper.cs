@@ -35,6 +35,16 @@ namespace Daldalio.Adaxes.Utils
 		public const string AdaxesCoreNamespace = AdaxesCoreNs;
 
 		/// <summary>
+		/// The Adaxes CORE namespace; the same as <see cref="AdaxesCoreNs"/>.
+		/// </summary>
+		public const string AdaxesXmlNamespace = AdaxesCoreNs;
+
+		/// <summary>
+		/// The Adaxes CORE namespace; the same as <see cref="AdaxesCoreNs"/>.
+		/// </summary>
+		public const string NSAdaxesCore = AdaxesCoreNs;
+
+		/// <summary>
 		/// Specifies the namespace for the Adaxes log files.
 		/// </summary>
 		public const string AdaxesLoggingNs = "http://vendor.example/adaxes/logging";
@@ -81,6 +91,8 @@ namespace Daldalio.Adaxes.Utils
 		private const string adaxesCoreSchemaFile = "Adaxes.Core.xsd";
 		private const string adaxesLoggingSchemaFile = "Adaxes.Logging.xsd";
 		private const string adaxesConfigSchemaFile = "Adaxes.Config.xsd";
+		private const string attributeAliasesSchemaFile = "Daldalio.AttributeAliases.xsd";
+		private const string attributeFriendlyNamesSchemaFile = "Daldalio.AttributeFriendlyNames.xsd";
 		private const string attributeType = "type";
 		private const string attributeVersion = "ver";
 		private const string attributeHResult = "hresult";
@@ -95,6 +107,8 @@ namespace Daldalio.Adaxes.Utils
 		private static XmlSchema adaxesCoreSchema;
 		private static XmlSchema adaxesLoggingSchema;
 		private static XmlSchema adaxesConfigSchema;
+		private static XmlSchema attributeAliasesSchema;
+		private static XmlSchema attributeFriendlyNamesSchema;
 
 		#endregion
 
@@ -117,6 +131,44 @@ namespace Daldalio.Adaxes.Utils
 					}
 				}
 				return adaxesCoreSchema;
+			}
+		}
+
+		/// <summary>
+		/// Returns the XML schema of the attribute aliases (<see cref="DaldalioAttributeAliasesNs"/>) for reading.
+		/// </summary>
+		public static XmlSchema DaldalioAttributeAliasesSchema
+		{
+			get
+			{
+				if (attributeAliasesSchema == null)
+				{
+					lock (schemasSyncRoot)
+					{
+						if (attributeAliasesSchema == null)
+							attributeAliasesSchema = ReadSchema(attributeAliasesSchemaFile);
+					}
+				}
+				return attributeAliasesSchema;
+			}
+		}
+
+		/// <summary>
+		/// Returns the XML schema of the attribute friendly names (<see cref="DaldalioAttributeFriendlyNamesNs"/>) for reading.
+		/// </summary>
+		public static XmlSchema DaldalioAttributeFriendlyNamesSchema
+		{
+			get
+			{
+				if (attributeFriendlyNamesSchema == null)
+				{
+					lock (schemasSyncRoot)
+					{
+						if (attributeFriendlyNamesSchema == null)
+							attributeFriendlyNamesSchema = ReadSchema(attributeFriendlyNamesSchemaFile);
+					}
+				}
+				return attributeFriendlyNamesSchema;
 			}
 		}
 
@@ -163,6 +215,46 @@ namespace Daldalio.Adaxes.Utils
 		#endregion
 
 		#region Public read/write methods
+
+		/// <summary>
+		/// Reads the value of an attribute without a namespace; <b>null</b> if it is not found.
+		/// </summary>
+		public static string ReadStringAttribute(XmlReader reader, string localName)
+		{
+			return ReadStringAttribute(reader, localName, null, false);
+		}
+
+		/// <summary>
+		/// Reads the value of an attribute; <b>null</b> if it is not found.
+		/// </summary>
+		public static string ReadStringAttribute(XmlReader reader, string localName, string ns)
+		{
+			return ReadStringAttribute(reader, localName, ns, false);
+		}
+
+		/// <summary>
+		/// Reads the integer value of an attribute without a namespace; 0 if it is not found.
+		/// </summary>
+		public static int ReadIntAttribute(XmlReader reader, string localName)
+		{
+			return ReadIntAttribute(reader, localName, null, false);
+		}
+
+		/// <summary>
+		/// Reads the boolean value of an attribute without a namespace; <b>false</b> if it is not found.
+		/// </summary>
+		public static bool ReadBoolAttribute(XmlReader reader, string localName)
+		{
+			return ReadBoolAttribute(reader, localName, null, false);
+		}
+
+		/// <summary>
+		/// Reads a date or a value reference from an attribute without a namespace; <b>null</b> if it is not found.
+		/// </summary>
+		public static object ReadDateTimeAttributeWithValueReference(XmlReader reader, string localName)
+		{
+			return ReadDateTimeAttributeWithValueReference(reader, localName, null, false);
+		}
 
 		/// <summary>
 		/// Reads string value of attribute.

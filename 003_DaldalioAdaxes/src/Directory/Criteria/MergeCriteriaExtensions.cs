@@ -128,7 +128,7 @@ namespace Daldalio.Adaxes.Directory.Criteria
     /// <summary>
     /// An item with no conditions matches everything, so AND returns a copy of the other side.
     /// </summary>
-    internal static CompoundCriteriaItem And(CompoundCriteriaItem x, CompoundCriteriaItem y)
+    internal static CompoundCriteriaItem And(this CompoundCriteriaItem x, CompoundCriteriaItem y)
     {
       if (x.Items.Count == 0)
       {
@@ -274,7 +274,7 @@ namespace Daldalio.Adaxes.Directory.Criteria
     /// <summary>
     /// An empty item matches everything, so OR of anything with it is that empty item.
     /// </summary>
-    internal static CompoundCriteriaItem Or(CompoundCriteriaItem x, CompoundCriteriaItem y)
+    internal static CompoundCriteriaItem Or(this CompoundCriteriaItem x, CompoundCriteriaItem y)
     {
       if (x.Items.Count == 0)
       {

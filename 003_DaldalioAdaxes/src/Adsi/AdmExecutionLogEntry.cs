@@ -1,0 +1,108 @@
+using System;
+using System.Runtime.InteropServices;
+using Daldalio.Adaxes.Interop;
+
+namespace Daldalio.Adaxes.Adsi
+{
+    /// <summary>
+    /// One message of an operation's execution log: its type, text, source, the error code it
+    /// stands for, and the messages nested under it.
+    /// </summary>
+    [Serializable]
+    [ComVisible(true)]
+    public class AdmExecutionLogEntry : IAdmExecutionLogEntry
+    {
+        public AdmExecutionLogEntry(int errorCode, MessageType type, string message)
+            : this(errorCode, type, message, null)
+        {
+        }
+
+        public AdmExecutionLogEntry(int errorCode, MessageType type, string message, string source)
+        {
+            this.errorCode = errorCode;
+            this.type = type;
+            this.message = message;
+            this.source = source;
+        }
+
+        public int ErrorCode => errorCode;
+
+        public MessageType Type
+        {
+            get
+            {
+                return type;
+            }
+            set
+            {
+                type = value;
+            }
+        }
+
+        public string Message => message;
+
+        public string Source => source;
+
+        /// <summary>
+        /// Created lazily, so an entry without sub-entries carries no collection.
+        /// </summary>
+        public AdmExecutionLogEntryCollection SubEntries
+        {
+            get
+            {
+                if (subEntries == null)
+                {
+                    subEntries = new AdmExecutionLogEntryCollection();
+                }
+
+                return subEntries;
+            }
+        }
+
+        IAdmExecutionLogEntryCollection IAdmExecutionLogEntry.SubEntries => SubEntries;
+
+        /// <summary>
+        /// Adds to <paramref name="target"/> a copy of each entry of <paramref name="source"/>,
+        /// with the copies of their sub-entries beneath.
+        /// </summary>
+        public static void CopySubEntries(IAdmExecutionLogEntryCollection source, IAdmExecutionLogEntryCollection target)
+        {
+            if (source == null)
+            {
+                throw new ArgumentNullException(nameof(source));
+            }
+
+            if (target == null)
+            {
+                throw new ArgumentNullException(nameof(target));
+            }
+
+            foreach (IAdmExecutionLogEntry entry in source)
+            {
+                int entryErrorCode = entry is AdmExecutionLogEntry admEntry ? admEntry.ErrorCode : 0;
+                AdmExecutionLogEntry copy = new AdmExecutionLogEntry(entryErrorCode, entry.Type, entry.Message, entry.Source);
+                if (entry.SubEntries != null)
+                {
+                    CopySubEntries(entry.SubEntries, copy.SubEntries);
+                }
+
+                target.Add(copy);
+            }
+        }
+
+        public override string ToString()
+        {
+            return message;
+        }
+
+        private readonly int errorCode;
+
+        private MessageType type;
+
+        private readonly string message;
+
+        private readonly string source;
+
+        private AdmExecutionLogEntryCollection subEntries;
+    }
+}
