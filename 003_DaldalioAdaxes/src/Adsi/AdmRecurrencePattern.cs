@@ -512,7 +512,7 @@ namespace Daldalio.Adaxes.Adsi
 				var now = DateTime.Now;
 				// Today's date is combined with the requested clock time; the Unspecified kind
 				// lets ConvertTime treat it as time in the given zone.
-				startTime = new DateTime(now.Year, now.Month, now.Day, dto.StartTime.Hour, dto.StartTime.Minute, 0, 0, DateTimeKind.Unspecified);
+				startTime = new DateTime(now.Year, now.Month, now.Day, dto.StartTime.Value.Hour, dto.StartTime.Value.Minute, 0, 0, DateTimeKind.Unspecified);
 				if (timeZone != null)
 				{
 					// Converted from the caller's zone into server local time before it is stored

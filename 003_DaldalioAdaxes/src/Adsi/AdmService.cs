@@ -278,7 +278,7 @@ namespace Daldalio.Adaxes.Adsi
 				var newEx = new AdsiException.SecureConnectionEstablishException(
 					ExceptionHelper.FormatMessage(Resources.AdsiStrings.ErrorSecureConnectionEstablishTemplate,
 					DnsHostName, AdaxesEnvironment.CurrentUsername), e);
-				Logger.Log(LogMessageId.ErrorSecureConnectionEstablish, DnsHostName, AdaxesEnvironment.CurrentUsername,
+				Logger.Log(LogMessagesAdsi.ErrorSecureConnectionEstablish, DnsHostName, AdaxesEnvironment.CurrentUsername,
 					new LogMessageOptions { Exception = newEx });
 				throw newEx;
 			}
@@ -387,7 +387,7 @@ namespace Daldalio.Adaxes.Adsi
 			{
 				if (this.ensureAvailableResult.IsGoing)
 				{
-					throw new Utils.ComExceptionBuilder(PendingHresult, null).CreateException();
+					throw new ComExceptionBuilder(PendingHresult, null).CreateException();
 				}
 				else if (this.ensureAvailableResult.IsUpToDate())
 				{
@@ -421,7 +421,7 @@ namespace Daldalio.Adaxes.Adsi
 				}
 			});
 
-			throw new Utils.ComExceptionBuilder(PendingHresult, null).CreateException();
+			throw new ComExceptionBuilder(PendingHresult, null).CreateException();
 		}
 
 		public object OpenObject(string pathArg, string usernameArg, string passwordArg, int authOptions)
@@ -921,7 +921,7 @@ namespace Daldalio.Adaxes.Adsi
 						return i != -1 ? x.Substring(0, i) : x;
 					}).ToArray());
 
-				Logger.Log(LogMessageId.ErrorNoCompatibleProtocol, this.DnsHostName,
+				Logger.Log(LogMessagesAdsi.ErrorClientChannelsDoNotMatchServerChannels, this.DnsHostName,
 					"tcp", bindings);
 			}
 		}

@@ -236,7 +236,7 @@ namespace Daldalio.Adaxes.Adsi
                 }
                 catch (ArgumentException ex)
                 {
-                    Logger.Log(99, new Adaxes.Utils.SystemLog.LogMessageOptions { Exception = ex }, null);
+                    Logger.Log(99, new Adaxes.Utils.SystemLog.LogMessageOptions { Exception = ex }, sender: null);
                 }
             }
 

@@ -537,7 +537,7 @@ namespace Daldalio.Adaxes.Adsi
 					}
 					return item.Service;
 				}
-				Logger.Log(SystemLogEvents.MsgSystemLogEvent_No_Active_Administration_Service_Found, this.domainName);
+				Logger.Log(LogMessagesAdsi.SelectServiceHostNotFound, this.domainName);
 				// No failures but no result means the filtered list was empty: either no complete
 				// service matched the given set, or none was registered at all.
 				if (failures.Count == 0)

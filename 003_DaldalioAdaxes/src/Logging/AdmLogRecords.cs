@@ -57,7 +57,7 @@ namespace Daldalio.Adaxes.Logging
 			// An index outside 0..Count-1 is reported as a COM error with a fixed HRESULT rather
 			// than an ArgumentOutOfRangeException.
 			if (indx < 0 || indx >= records.Count)
-				throw new ComExceptionBuilder(unchecked((int)0x80005008), null).CreateException();
+				throw new Adsi.ComExceptionBuilder(unchecked((int)0x80005008), null).CreateException();
 			return (IAdmLogRecord)records[indx];
 		}
 

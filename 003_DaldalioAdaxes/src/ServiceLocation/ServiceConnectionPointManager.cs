@@ -335,7 +335,7 @@ namespace Daldalio.Adaxes.ServiceLocation
             {
                 // Failures of the delete are logged and not rethrown, so callers cannot tell
                 // whether removal succeeded.
-                Logger.Log(LogID.String103, ex.Message);
+                Logger.Log(LogMessagesAdsi.ErrorCantRemoveScp, ex.Message);
             }
         }
 
@@ -470,7 +470,7 @@ namespace Daldalio.Adaxes.ServiceLocation
             }
             catch (Exception ex)
             {
-                Logger.Log(LogID.String104, entry.DistinguishedName, new LogMessageOptions { Exception = ex });
+                Logger.Log(LogMessagesAdsi.ErrorParseScp, entry.DistinguishedName, new LogMessageOptions { Exception = ex });
                 return null;
             }
         }

@@ -9,7 +9,7 @@ namespace Daldalio.Adaxes.Utils
         {
             // Falls back to the code itself, so an unknown or unlisted code still displays as its
             // raw value instead of null.
-            return Resources.Countries.ResourceManager.GetString(twoLetterIsoName, cultureInfo) ?? twoLetterIsoName;
+            return Adsi.Resources.Countries.ResourceManager.GetString(twoLetterIsoName, cultureInfo) ?? twoLetterIsoName;
         }
     }
 }

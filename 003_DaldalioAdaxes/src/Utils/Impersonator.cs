@@ -183,7 +183,7 @@ namespace Daldalio.Adaxes.Utils
                 // other call can overwrite it.
                 if (logonUserResult == 0)
                 {
-                    throw new ComExceptionBuilder(ComHresult.FromWin32(Marshal.GetLastWin32Error())).CreateException();
+                    throw new Adsi.ComExceptionBuilder(ComHresult.FromWin32(Marshal.GetLastWin32Error())).CreateException();
                 }
 
                 // The handle takes ownership of the token, so disposing it closes the token.
@@ -201,7 +201,7 @@ namespace Daldalio.Adaxes.Utils
 
                 if (!UnsafeNativeMethods.LoadUserProfile(accessTokenHandle.DangerousGetHandle(), ref profileInfo))
                 {
-                    throw new ComExceptionBuilder(ComHresult.FromWin32(Marshal.GetLastWin32Error())).CreateException();
+                    throw new Adsi.ComExceptionBuilder(ComHresult.FromWin32(Marshal.GetLastWin32Error())).CreateException();
                 }
                 return profileInfo.hProfile;
             }

@@ -296,7 +296,7 @@ public static class NetworkCredentialHelper
                     throw new LogonFailureException(
                         LogonFailureReason.Unknown,
                         null,
-                        ComExceptionBuilder.GetErrorMessage(ComHresult.FromWin32(errorCode)));
+                        ComExceptionBuilder.GetErrorMessage(ComHresult.FromWin32(errorCode)), null);
                 }
                 else
                 {

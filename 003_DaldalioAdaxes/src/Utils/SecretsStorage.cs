@@ -63,7 +63,7 @@ namespace Daldalio.Adaxes.Utils
 						{
 							// Decryption failures (wrong user, damaged file) are logged and
 							// reported as null instead of thrown.
-							Logger.Log(EventId.CanNotGetSavedSecret, name, new LogMessageOptions { Exception = exception });
+							Logger.Log(LogMessagesAdsi.UtilsFailedToUnprotectSecret, name, new LogMessageOptions { Exception = exception });
 							return null;
 						}
 					}

@@ -641,7 +641,7 @@ namespace Daldalio.Adaxes.Adsi.Exchange
 			// Valid flag; any other implementation fails with a bad-parameter COM error.
 			AdmExchangeProxyAddress proxyAddressClass = proxyAddress as AdmExchangeProxyAddress;
 			if (!(proxyAddress is AdmExchangeProxyAddress))
-				throw new Utils.ComExceptionBuilder(AdsBadParameterHresult).CreateException();
+				throw new ComExceptionBuilder(AdsBadParameterHresult).CreateException();
 
 			return proxyAddressClass;
 		}

@@ -159,7 +159,7 @@ namespace Daldalio.Adaxes.Adsi.Exchange
 			// Only the concrete class is accepted, because the collection uses its events.
 			AdmExchangeUMProxyAddress proxyAddressClass = proxyAddress as AdmExchangeUMProxyAddress;
 			if (proxyAddressClass == null)
-				throw new Utils.ComExceptionBuilder(AdsBadParameterHresult).CreateException();
+				throw new ComExceptionBuilder(AdsBadParameterHresult).CreateException();
 
 			return proxyAddressClass;
 		}

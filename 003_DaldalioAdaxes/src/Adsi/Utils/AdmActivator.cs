@@ -64,7 +64,7 @@ namespace Daldalio.Adaxes.Adsi.Utils
 		{
 			var parsed = new AdsPath(adsPath);
 			// Namespace paths are answered locally without contacting any service.
-			if (parsed.PathType == AdsPathTypeWithDepricated.Namespace)
+			if (parsed.PathType == AdsPathType.NamespaceRoot)
 			{
 				return new AdmNamespace(credential);
 			}

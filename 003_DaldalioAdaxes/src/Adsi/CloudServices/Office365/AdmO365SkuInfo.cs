@@ -9,7 +9,7 @@ namespace Daldalio.Adaxes.Adsi.CloudServices.Office365
 
 	using Resources;
 
-	using Utils;
+	using Daldalio.Adaxes.Utils;
 
 
 	/// <summary>

@@ -14,7 +14,7 @@ namespace Daldalio.Adaxes.Models.WebApp.WebInterfaceConfiguration.Common
 			set;
 		}
 
-		public ColumnsDto CustomizedValue
+		public Models.Common.ColumnsDto CustomizedValue
 		{
 			get;
 			set;
@@ -32,7 +32,7 @@ namespace Daldalio.Adaxes.Models.WebApp.WebInterfaceConfiguration.Common
 				{
 					return 0;
 				}
-				return ColumnsDto.CalculateHash(CustomizedValue);
+				return Models.Common.ColumnsDto.CalculateHash(CustomizedValue);
 			}
 		}
 	}
