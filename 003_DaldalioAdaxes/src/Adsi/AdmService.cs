@@ -287,14 +287,14 @@ namespace Daldalio.Adaxes.Adsi
 				COMException comEx = ex as COMException;
 				// The service-unavailable HRESULT passes through unwrapped. The Status getter maps
 				// any COMException to UNAVAILABLE.
-				if (comEx != null && comEx.ErrorCode == ComHresult.FromWin32((int)DirectoryException.ErrorCode.WinError_ServiceUnavailable))
+				if (comEx != null && comEx.ErrorCode == ComHresult.FromWin32((int)ErrorCode.ERROR_DS_UNAVAILABLE))
 				{
 					//Pass this exception through.
 					throw;
 				}
 
 				throw new AdsiException.ServiceUnavailableException(
-					(ExceptionHelper.FormatMessage(Resources.AdsiStrings.ErrorCheckServiceAvailabilityTemplate, DnsHostName, ex.Message).EnsureAccuracy()),
+					FormattedMessageUtils.EnsureAccuracy(ExceptionHelper.FormatMessage(Resources.AdsiStrings.ErrorCheckServiceAvailabilityTemplate, DnsHostName, ex.Message)),
 					ex);
 			}
 			finally
@@ -347,7 +347,7 @@ namespace Daldalio.Adaxes.Adsi
 				// EnsureAvailable passes through.
 				throw new AdsiException.DirectoryComException(
 					ExceptionHelper.FormatMessage(Resources.AdsiStrings.ErrorServiceUnavailableTemplate, dnsHostName),
-					ComHresult.FromWin32((int)DirectoryException.ErrorCode.WinError_ServiceUnavailable), socketException);
+					ComHresult.FromWin32((int)ErrorCode.ERROR_DS_UNAVAILABLE), socketException);
 			}
 
 			var managedDomainsCollection = new AdsCollection();
@@ -866,7 +866,7 @@ namespace Daldalio.Adaxes.Adsi
             throw new AdsiException.DirectoryComException(
 				ExceptionHelper.FormatMessage(Resources.AdsiStrings.ErrorServiceUnavailableTemplate,
 					admServerId),
-				ComHresult.FromWin32((int)DirectoryException.ErrorCode.WinError_ServiceUnavailable));
+				ComHresult.FromWin32((int)ErrorCode.ERROR_DS_UNAVAILABLE));
 		}
 
 		internal static IDisposable SetObjectFactoryForLocalhost(IAdmObjectFactoryComposite objectFactory)
@@ -921,8 +921,8 @@ namespace Daldalio.Adaxes.Adsi
 						return i != -1 ? x.Substring(0, i) : x;
 					}).ToArray());
 
-				Logger.Log(LogMessagesAdsi.ErrorClientChannelsDoNotMatchServerChannels, this.DnsHostName,
-					"tcp", bindings);
+				Logger.Log(LogMessagesAdsi.ErrorClientChannelsDoNotMatchServerChannels, new object[] { this.DnsHostName,
+					"tcp", bindings });
 			}
 		}
 

@@ -549,7 +549,7 @@ namespace Daldalio.Adaxes.Adsi
 							AdsiStrings.ErrorNoServicesRegisteredForDomainTemplate, domainName));
 				}
 
-				throw new SelectNearestServiceException(failures);
+				throw new SelectNearestServiceException(failures, this.domainName);
 			}
 
 			public IAdaxesService[] GetSortedByQualityServices()

@@ -659,7 +659,7 @@ namespace Daldalio.Adaxes.Adsi
                     // gives "5a3a00". Those six ASCII bytes are then read as UTF-16, packing two
                     // hex digits into each char.
                     byte[] decoded = Encoding.Default.GetBytes(this.Parameters[paramName]);
-                    String decodedString = decoded.ToHexString();
+                    String decodedString = Transform.ToHexString(decoded);
                     byte[] encodedArray = Encoding.Default.GetBytes(decodedString.ToLowerInvariant());
                     byte[] result = new byte[encodedArray.Length + 2];
                     encodedArray.CopyTo(result, 0);
@@ -767,7 +767,7 @@ namespace Daldalio.Adaxes.Adsi
                 else if (StringArrayContainsValue(timeParameters, paramName))
                 {
                     List<byte> codes = DecodeStringToBytes(paramValue, false);
-                    String strParamVal = codes.ToArray().ToHexString();
+                    String strParamVal = Transform.ToHexString(codes.ToArray());
                     int intParamVal = DecodeTime(strParamVal);
                     this.parameters.Add(paramName, intParamVal.ToString(CultureInfo.InvariantCulture));
                 }

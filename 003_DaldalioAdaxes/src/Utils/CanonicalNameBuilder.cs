@@ -229,7 +229,7 @@ namespace Daldalio.Adaxes.Utils
                     if ((configurationOnlyDN.Rdns.Count - 1 >= 0) &&
                         (backendContainerDN.Rdns[i].Equals(configurationOnlyDN.Rdns[configurationOnlyDN.Rdns.Count - 1])))
                     {
-                        configurationOnlyDN.Rdns.RemoveAt(configurationOnlyDN.Rdns.Count - 1);
+                        ((List<Rdn>)configurationOnlyDN.Rdns).RemoveAt(configurationOnlyDN.Rdns.Count - 1);
                     }
                     else
                     {

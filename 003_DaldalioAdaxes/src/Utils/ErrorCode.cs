@@ -12,6 +12,7 @@ namespace Daldalio.Adaxes.Utils
         ERROR_ACCOUNT_EXPIRED = 1793,
         ERROR_PASSWORD_MUST_CHANGE = 1907,
         ERROR_ACCOUNT_LOCKED_OUT = 1909,
+        ERROR_DS_UNAVAILABLE = 8207,
         ERROR_DS_NO_SUCH_OBJECT = 8240,
     }
 }

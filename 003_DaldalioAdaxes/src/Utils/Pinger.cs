@@ -384,7 +384,7 @@ namespace Daldalio.Adaxes.Utils
                 catch (ThreadAbortException) { break; }
                 catch (Exception e)
                 {
-                    Logger.Log(MessageType.Error, e);
+                    Logger.Log(MessageType.Error, e.ToString());
                 }
             }
         }

@@ -72,25 +72,25 @@ namespace Daldalio.Adaxes.Adsi.Spml
         {
             switch (capabilityCode)
             {
-                case CapabilityCode.AsycFetch:
+                case CapabilityCode.Async:
                     return ADM_SPMLCAPABILITYCODE_ENUM.ADM_FETCHSPMLPROVIDERDATASTATE_ASYNC;
-                case CapabilityCode.BatchFetch:
+                case CapabilityCode.Batch:
                     return ADM_SPMLCAPABILITYCODE_ENUM.ADM_FETCHSPMLPROVIDERDATASTATE_BATCH;
-                case CapabilityCode.BulkFetch:
+                case CapabilityCode.Bulk:
                     return ADM_SPMLCAPABILITYCODE_ENUM.ADM_FETCHSPMLPROVIDERDATASTATE_BULK;
-                case CapabilityCode.PasswordFetch:
+                case CapabilityCode.Password:
                     return ADM_SPMLCAPABILITYCODE_ENUM.ADM_FETCHSPMLPROVIDERDATASTATE_PASSWORD;
-                case CapabilityCode.ReferenceIDFetch:
+                case CapabilityCode.Reference:
                     return ADM_SPMLCAPABILITYCODE_ENUM.ADM_FETCHSPMLPROVIDERDATASTATE_REFERENCE;
-                case CapabilityCode.SearchFetch:
+                case CapabilityCode.Search:
                     return ADM_SPMLCAPABILITYCODE_ENUM.ADM_FETCHSPMLPROVIDERDATASTATE_SEARCH;
-                case CapabilityCode.SuspendFetch:
+                case CapabilityCode.Suspend:
                     return ADM_SPMLCAPABILITYCODE_ENUM.ADM_FETCHSPMLPROVIDERDATASTATE_SUSPEND;
-                case CapabilityCode.UpdateFetch:
+                case CapabilityCode.Update:
                     return ADM_SPMLCAPABILITYCODE_ENUM.ADM_FETCHSPMLPROVIDERDATASTATE_UPDATE;
                 // CustomFetch and any code with no explicit case both map to the custom value, so
                 // callers cannot tell a custom capability from an unrecognised one.
-                case CapabilityCode.CustomFetch:
+                case CapabilityCode.Custom:
                     return ADM_SPMLCAPABILITYCODE_ENUM.ADM_FETCHSPMLPROVIDERDATASTATE_CUSTOM;
                 default:
                     return ADM_SPMLCAPABILITYCODE_ENUM.ADM_FETCHSPMLPROVIDERDATASTATE_CUSTOM;

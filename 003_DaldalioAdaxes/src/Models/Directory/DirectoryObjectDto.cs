@@ -8,6 +8,13 @@ namespace Daldalio.Adaxes.Models.Directory
     public class DirectoryObjectDto
     {
         /// <summary>
+        /// For derived DTOs built by deserializers: nothing is set.
+        /// </summary>
+        public DirectoryObjectDto()
+        {
+        }
+
+        /// <summary>
         /// For deserialization: only the object type and its code are known.
         /// </summary>
         public DirectoryObjectDto(string objectType, DirectoryObjectTypeCode objectTypeCode)

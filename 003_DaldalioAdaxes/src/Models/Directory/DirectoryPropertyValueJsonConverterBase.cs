@@ -81,7 +81,7 @@ namespace Daldalio.Adaxes.Models.Directory
 				{
 					Data = tokenValue,
 					Size = tokenValue.Length,
-					Type = MimeParser.Detect(tokenValue).ConvertToString()
+					Type = MimeTypes.ConvertToString(MimeParser.Detect(tokenValue))
 				};
 			}
 

@@ -12,6 +12,8 @@ namespace Daldalio.Adaxes.Models.Parameters;
 [JsonDerivedType(typeof(ParameterDateTimeInfoDto), (int)ParameterType.DateTime)]
 [JsonDerivedType(typeof(ParameterDirectoryObjectInfoDto), (int)ParameterType.ADObject)]
 [JsonDerivedType(typeof(ParameterListInfoDto), (int)ParameterType.List)]
+[JsonDerivedType(typeof(ParameterTextInfoDto), (int)ParameterType.Text)]
+[JsonDerivedType(typeof(ParameterPropertyNameInfoDto), (int)ParameterType.PropertyName)]
 public interface IStronglyTypedParameterInfo
 {
 	/// <summary>

@@ -671,7 +671,7 @@ namespace Daldalio.Adaxes.Models.Parameters
 
 				try
 				{
-					return Date.FromAny(rawValue, LocalizationContext.Current);
+					return Syntax.Date.FromAny(rawValue, LocalizationContext.Current);
 				}
 				catch (Exception)
 				{

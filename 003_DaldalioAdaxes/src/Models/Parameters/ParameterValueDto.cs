@@ -22,5 +22,11 @@ namespace Daldalio.Adaxes.Models.Parameters
 		/// Gets the parameter value.
 		/// </summary>
 		public T Value { get; }
+
+		/// <inheritdoc />
+		public override object GetValue()
+		{
+			return Value;
+		}
 	}
 }

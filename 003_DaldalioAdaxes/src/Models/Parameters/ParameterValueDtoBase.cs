@@ -26,5 +26,10 @@ namespace Daldalio.Adaxes.Models.Parameters
 		/// Gets the parameter name.
 		/// </summary>
 		public string Name { get; }
+
+		/// <summary>
+		/// Gets the parameter value, boxed.
+		/// </summary>
+		public abstract object GetValue();
 	}
 }

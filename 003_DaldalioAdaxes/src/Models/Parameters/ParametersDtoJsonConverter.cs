@@ -36,7 +36,7 @@ public class ParametersDtoJsonConverter : AbstractClassConverter<ParameterValueD
                 return typeof(ParameterValueDto<string>);
 
             case ParameterType.ADObject:
-                return typeof(ParameterValueDto<DirectoryObjectReference.DirectoryObjectReferenceDto[]>);
+                return typeof(ParameterValueDto<Directory.DirectoryObjectReference.DirectoryObjectReferenceDto[]>);
 
             // Unlisted types fall back to an object value, so the read does not fail.
             default: return typeof(ParameterValueDto<object>);

@@ -303,7 +303,7 @@ namespace Daldalio.Adaxes.Adsi
             // ADSTYPE_INVALID under a concrete type.
             if (typeArg != ADsType)
             {
-                throw new Adaxes.Adsi.Utils.ComExceptionBuilder(-2147463156 /*E_ADS_CANT_CONVERT_DATATYPE*/, null).CreateException();
+                throw new Adaxes.Adsi.ComExceptionBuilder(-2147463156 /*E_ADS_CANT_CONVERT_DATATYPE*/, null).CreateException();
             }
 
             // Getters hand out a clone made by the type, so callers cannot alter the stored value
