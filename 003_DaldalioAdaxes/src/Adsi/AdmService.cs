@@ -278,7 +278,7 @@ namespace Daldalio.Adaxes.Adsi
 				var newEx = new AdsiException.SecureConnectionEstablishException(
 					ExceptionHelper.FormatMessage(Resources.AdsiStrings.ErrorSecureConnectionEstablishTemplate,
 					DnsHostName, AdaxesEnvironment.CurrentUsername), e);
-				Logger.Log(LogMessageId.ErrorSecureConnectionEstablish, DnsHostName, AdaxesEnvironment.CurrentUsername,
+				Logger.Log(LogMessagesAdsi.ErrorSecureConnectionEstablish, DnsHostName, AdaxesEnvironment.CurrentUsername,
 					new LogMessageOptions { Exception = newEx });
 				throw newEx;
 			}
@@ -287,14 +287,14 @@ namespace Daldalio.Adaxes.Adsi
 				COMException comEx = ex as COMException;
 				// The service-unavailable HRESULT passes through unwrapped. The Status getter maps
 				// any COMException to UNAVAILABLE.
-				if (comEx != null && comEx.ErrorCode == ComHresult.FromWin32((int)DirectoryException.ErrorCode.WinError_ServiceUnavailable))
+				if (comEx != null && comEx.ErrorCode == ComHresult.FromWin32((int)ErrorCode.ERROR_DS_UNAVAILABLE))
 				{
 					//Pass this exception through.
 					throw;
 				}
 
 				throw new AdsiException.ServiceUnavailableException(
-					(ExceptionHelper.FormatMessage(Resources.AdsiStrings.ErrorCheckServiceAvailabilityTemplate, DnsHostName, ex.Message).EnsureAccuracy()),
+					FormattedMessageUtils.EnsureAccuracy(ExceptionHelper.FormatMessage(Resources.AdsiStrings.ErrorCheckServiceAvailabilityTemplate, DnsHostName, ex.Message)),
 					ex);
 			}
 			finally
@@ -347,7 +347,7 @@ namespace Daldalio.Adaxes.Adsi
 				// EnsureAvailable passes through.
 				throw new AdsiException.DirectoryComException(
 					ExceptionHelper.FormatMessage(Resources.AdsiStrings.ErrorServiceUnavailableTemplate, dnsHostName),
-					ComHresult.FromWin32((int)DirectoryException.ErrorCode.WinError_ServiceUnavailable), socketException);
+					ComHresult.FromWin32((int)ErrorCode.ERROR_DS_UNAVAILABLE), socketException);
 			}
 
 			var managedDomainsCollection = new AdsCollection();
@@ -387,7 +387,7 @@ namespace Daldalio.Adaxes.Adsi
 			{
 				if (this.ensureAvailableResult.IsGoing)
 				{
-					throw new Utils.ComExceptionBuilder(PendingHresult, null).CreateException();
+					throw new ComExceptionBuilder(PendingHresult, null).CreateException();
 				}
 				else if (this.ensureAvailableResult.IsUpToDate())
 				{
@@ -421,7 +421,7 @@ namespace Daldalio.Adaxes.Adsi
 				}
 			});
 
-			throw new Utils.ComExceptionBuilder(PendingHresult, null).CreateException();
+			throw new ComExceptionBuilder(PendingHresult, null).CreateException();
 		}
 
 		public object OpenObject(string pathArg, string usernameArg, string passwordArg, int authOptions)
@@ -866,7 +866,7 @@ namespace Daldalio.Adaxes.Adsi
             throw new AdsiException.DirectoryComException(
 				ExceptionHelper.FormatMessage(Resources.AdsiStrings.ErrorServiceUnavailableTemplate,
 					admServerId),
-				ComHresult.FromWin32((int)DirectoryException.ErrorCode.WinError_ServiceUnavailable));
+				ComHresult.FromWin32((int)ErrorCode.ERROR_DS_UNAVAILABLE));
 		}
 
 		internal static IDisposable SetObjectFactoryForLocalhost(IAdmObjectFactoryComposite objectFactory)
@@ -921,8 +921,8 @@ namespace Daldalio.Adaxes.Adsi
 						return i != -1 ? x.Substring(0, i) : x;
 					}).ToArray());
 
-				Logger.Log(LogMessageId.ErrorNoCompatibleProtocol, this.DnsHostName,
-					"tcp", bindings);
+				Logger.Log(LogMessagesAdsi.ErrorClientChannelsDoNotMatchServerChannels, new object[] { this.DnsHostName,
+					"tcp", bindings });
 			}
 		}
 
