@@ -4,7 +4,6 @@ using System.Xml;
 using Daldalio.Adaxes.Adsi;
 using Daldalio.Adaxes.Adsi.Reports;
 using Daldalio.Adaxes.Utils;
-using Assert = Daldalio.Adaxes.Utils.AdmAssert;
 
 using IAdmReportColumn = Daldalio.Adaxes.Interop.Adsi.Reports.IAdmReportColumn;
 using IAdmReportColumns = Daldalio.Adaxes.Interop.Adsi.Reports.IAdmReportColumns;
