@@ -104,7 +104,7 @@ namespace Daldalio.Adaxes.Adsi {
 
 			// The xsi:type must name the same qualified type that GetSchema(XmlSchemaSet) returns,
 			// or schema-aware readers will not match it.
-			XmlSerializationHelper.WriteXsiTypeAttribute(writer, new XmlQualifiedName(xsdTypeAdsObjectInfo, XmlSerializationHelper.AdaxesNamespaceUri));
+			XmlSerializationHelper.WriteXsiTypeAttribute(writer, new XmlQualifiedName(xsdTypeAdsObjectInfo, XmlSerializationHelper.AdaxesNamespace));
 			XmlSerializationHelper.WriteVersionAttribute(writer, currentVersion);			
 			writer.WriteAttributeString(attributePath, Path.ToString());
 			XmlSerializationHelper.WriteBoolAttribute(writer, attributeBound, null, this.Bound);
@@ -114,7 +114,7 @@ namespace Daldalio.Adaxes.Adsi {
 			// The context element is written only when a context exists, which is what lets
 			// ReadXml treat an empty element as having none.
 			if (ClientContext != null) {
-				writer.WriteStartElement(elementClientContext, XmlSerializationHelper.AdaxesNamespaceUri);
+				writer.WriteStartElement(elementClientContext, XmlSerializationHelper.AdaxesNamespace);
 				ClientContext.WriteXml(writer);
 				writer.WriteEndElement();
 			}
@@ -125,7 +125,7 @@ namespace Daldalio.Adaxes.Adsi {
 				throw new ArgumentNullException("schemas");
 			}
 			schemas.Add(XmlSerializationHelper.AdaxesCoreSchema);
-			return new XmlQualifiedName(xsdTypeAdsObjectInfo, XmlSerializationHelper.AdaxesNamespaceUri);
+			return new XmlQualifiedName(xsdTypeAdsObjectInfo, XmlSerializationHelper.AdaxesNamespace);
 		}
 		#endregion
 
