@@ -40,6 +40,7 @@ using Daldalio.Adaxes.Utils.EventBus;
 using Daldalio.Adaxes.Utils.SystemLog;
 using Daldalio.Adaxes.Utils.ValueReferences;
 using OtpNet;
+using ComErrorCode = Daldalio.Adaxes.Interop.COMConstants;
 
 
 namespace Daldalio.Adaxes.Adsi

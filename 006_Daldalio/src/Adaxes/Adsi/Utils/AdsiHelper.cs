@@ -28,6 +28,7 @@ using Daldalio.Adaxes.AccessControl;
 using Daldalio.Adaxes.Adsi.Exceptions;
 
 using Daldalio.Adaxes.Resources;
+using NativeMethods = Daldalio.Adaxes.Interop.Win32Error;
 
 namespace Daldalio.Adaxes.Adsi.Utils
 {

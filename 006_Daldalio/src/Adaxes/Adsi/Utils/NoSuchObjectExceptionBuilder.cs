@@ -5,6 +5,7 @@ using Daldalio.Adaxes.Interop;
 using Daldalio.Adaxes.Interop.Adsi;
 using Daldalio.Adaxes.Ldap;
 using Daldalio.Adaxes.Utils;
+using ErrorCodes = Daldalio.Adaxes.Interop.Win32Error;
 
 namespace Daldalio.Adaxes.Adsi.Utils;
 

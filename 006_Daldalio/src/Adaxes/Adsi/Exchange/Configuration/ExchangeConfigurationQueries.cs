@@ -13,6 +13,7 @@ using Daldalio.Adaxes.Interop;
 using Daldalio.Adaxes.Ldap;
 using Daldalio.Adaxes.Resources;
 using Daldalio.Adaxes.Utils;
+using NativeMethods = Daldalio.Adaxes.Interop.Win32Error;
 
 #nullable enable
 
