@@ -110,7 +110,7 @@ internal sealed class AuthenticationTicketInvalidationManager : IAuthenticationT
 		}
 		catch (COMException ex)
 		{
-			Daldalio.Adaxes.Logger.Log(LogMessageRawId.AdsiAuthTicketCannotInvalidateTicket, new LogMessageOptions() { Exception = ex });
+			Daldalio.Adaxes.Logger.Log(LogMessagesService.ErrorSaveAuthTicketInvalidation, new LogMessageOptions() { Exception = ex });
 		}
 
 		lock (cacheMap)
@@ -147,7 +147,7 @@ internal sealed class AuthenticationTicketInvalidationManager : IAuthenticationT
 		}
 		catch (COMException ex)
 		{
-			Daldalio.Adaxes.Logger.Log(LogMessageRawId.AdsiAuthTicketCannotInvalidateTicket, new LogMessageOptions() { Exception = ex });
+			Daldalio.Adaxes.Logger.Log(LogMessagesService.ErrorSaveAuthTicketInvalidation, new LogMessageOptions() { Exception = ex });
 		}
 
 		// Clears cached "valid" statuses of this account so they are re-evaluated against the new
@@ -453,7 +453,7 @@ internal sealed class AuthenticationTicketInvalidationManager : IAuthenticationT
 		}
 		catch (Exception ex)
 		{
-			Daldalio.Adaxes.Logger.Log(LogMessageRawId.AdsiAuthTicketCannotRemoveOutDatedInvalidations, new LogMessageOptions() { Exception = ex });
+			Daldalio.Adaxes.Logger.Log(LogMessagesService.ErrorDeleteOutdatedAuthTicketInvalidations, new LogMessageOptions() { Exception = ex });
 		}
 	}
 
@@ -515,7 +515,7 @@ internal sealed class AuthenticationTicketInvalidationManager : IAuthenticationT
 		}
 		catch (Exception ex)
 		{
-			Daldalio.Adaxes.Logger.Log(LogMessageRawId.AdsiAuthTicketCannotUpdateInvalidations, new LogMessageOptions() { Exception = ex });
+			Daldalio.Adaxes.Logger.Log(LogMessagesService.ErrorUpdateCacheAuthTicketInvalidations, new LogMessageOptions() { Exception = ex });
 		}
 	}
 
