@@ -618,14 +618,14 @@ public class SetPropertiesActionChecker : BaseCommandChecker
             rights |= ADS_RIGHTS_ENUM.ADS_RIGHT_WRITE_OWNER;
         }
 
-        if ((securityDescriptor.Control & SecurityDescriptorControlFlag.SE_DACL_PRESENT) ==
-            SecurityDescriptorControlFlag.SE_DACL_PRESENT)
+        if ((securityDescriptor.Control & SECURITY_DESCRIPTOR_CONTROL.SE_DACL_PRESENT) ==
+            SECURITY_DESCRIPTOR_CONTROL.SE_DACL_PRESENT)
         {
             rights |= ADS_RIGHTS_ENUM.ADS_RIGHT_WRITE_DAC;
         }
 
-        if ((securityDescriptor.Control & SecurityDescriptorControlFlag.SE_SACL_PRESENT) ==
-            SecurityDescriptorControlFlag.SE_SACL_PRESENT)
+        if ((securityDescriptor.Control & SECURITY_DESCRIPTOR_CONTROL.SE_SACL_PRESENT) ==
+            SECURITY_DESCRIPTOR_CONTROL.SE_SACL_PRESENT)
         {
             rights |= ADS_RIGHTS_ENUM.ADS_RIGHT_ACCESS_SYSTEM_SECURITY;
         }

@@ -156,7 +156,7 @@ namespace Daldalio.Adaxes.ApprovalRequests
                 {
                   Property = "adm-ApprovalState",
                   Operator = "ne",
-                  Values = { (int)AdmOperationState.Waiting },
+                  Values = { (int)ADM_APPROVALSTATE_ENUM.ADM_APPROVALSTATE_PENDING },
                 },
                 new SimpleCriteriaItem
                 {
@@ -217,7 +217,7 @@ namespace Daldalio.Adaxes.ApprovalRequests
                 {
                   Property = "adm-ApprovalState",
                   Operator = "eq",
-                  Values = { (int)AdmOperationState.Waiting },
+                  Values = { (int)ADM_APPROVALSTATE_ENUM.ADM_APPROVALSTATE_PENDING },
                 },
                 new SimpleCriteriaItem
                 {
@@ -272,7 +272,7 @@ namespace Daldalio.Adaxes.ApprovalRequests
                 {
                   Property = "adm-ApprovalState",
                   Operator = "ne",
-                  Values = { (int)AdmOperationState.Waiting },
+                  Values = { (int)ADM_APPROVALSTATE_ENUM.ADM_APPROVALSTATE_PENDING },
                 },
                 new SimpleCriteriaItem
                 {
