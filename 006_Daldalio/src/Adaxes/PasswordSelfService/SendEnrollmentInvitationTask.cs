@@ -136,7 +136,7 @@ namespace Daldalio.Adaxes.PasswordSelfService
 						usersBuilder.Append('\n');
 						usersBuilder.Append(each);
 					}
-					this.Logger.Log(
+					Logger.Log(
 						1400,
 						new object[] { this.policy.Name, usersBuilder });
 				}
@@ -150,7 +150,7 @@ namespace Daldalio.Adaxes.PasswordSelfService
 						strBuilder.Append(" -");
 						strBuilder.Append(each);
 					}
-					this.Logger.Log(
+					Logger.Log(
 						1402,
 						new object[] { this.policy.Name, strBuilder });
 				}

@@ -8,5 +8,6 @@ internal enum ManagedDomainRegistrationAction
 {
     Registration,
     Update,
-    Unregistration
+    Unregistration,
+    Initialization
 }

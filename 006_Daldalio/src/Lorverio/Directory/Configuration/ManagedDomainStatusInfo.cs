@@ -8,6 +8,7 @@ using Daldalio.Adaxes.Resources;
 
 namespace Daldalio.Adaxes.Directory.Configuration
 {
+    using ManagedDomainStatus = Daldalio.Adaxes.Models.ServiceConfiguration.ManagedDomains.ManagedDomainStatus;
     /// <summary>
     /// Closed set of domain states; the private nested subclasses and the protected constructor
     /// restrict instances to those built by the factory methods below.
@@ -40,17 +41,17 @@ namespace Daldalio.Adaxes.Directory.Configuration
         /// </summary>
         public static ManagedDomainStatusInfo GetInactive(Exception error)
         {
-            var status = ManagedDomainStatus.InactiveDirectoryAccessError;
+            var status = ManagedDomainStatus.UnableToConnect;
             COMException comError = error as COMException;
             if (comError != null)
             {
                 if (comError.HResult == ComHresult.FromWin32(1326))
                 {
-                    status = ManagedDomainStatus.InactiveAccessDenied;
+                    status = ManagedDomainStatus.AuthenticationFailed;
                 }
                 else if (comError.HResult == ComHresult.FromWin32(8207) || comError.HResult == ComHresult.FromWin32(8250))
                 {
-                    status = ManagedDomainStatus.DomainWithStandbyDC;
+                    status = ManagedDomainStatus.Unavailable;
                 }
             }
 
@@ -79,9 +80,9 @@ namespace Daldalio.Adaxes.Directory.Configuration
             {
             }
 
-            public override ADM_MANAGEDDOMAINSTATUS_ENUM ToAdmStatusEnum() => ADM_MANAGEDDOMAINSTATUS_ENUM.MD_ACTIVE;
+            public override ADM_MANAGEDDOMAINSTATUS_ENUM ToAdmStatusEnum() => ADM_MANAGEDDOMAINSTATUS_ENUM.ADM_MANAGEDDOMAINSTATUS_OPERATING;
 
-            public override ManagedDomainStatus ToStatusEnum() => ManagedDomainStatus.Operational;
+            public override ManagedDomainStatus ToStatusEnum() => ManagedDomainStatus.Running;
 
             public override string ToString() => "Operational";
 
@@ -116,12 +117,12 @@ namespace Daldalio.Adaxes.Directory.Configuration
 
             public override void EnsureOperating()
             {
-                throw new InvalidDomainException(domainName, ADM_MANAGEDDOMAINSTATUS_ENUM.MD_WAITINGFORINIT);
+                throw new InvalidDomainException(domainName, ADM_MANAGEDDOMAINSTATUS_ENUM.ADM_MANAGEDDOMAINSTATUS_UNREGISTERED);
             }
 
-            public override ADM_MANAGEDDOMAINSTATUS_ENUM ToAdmStatusEnum() => ADM_MANAGEDDOMAINSTATUS_ENUM.MD_WAITINGFORINIT;
+            public override ADM_MANAGEDDOMAINSTATUS_ENUM ToAdmStatusEnum() => ADM_MANAGEDDOMAINSTATUS_ENUM.ADM_MANAGEDDOMAINSTATUS_UNREGISTERED;
 
-            public override ManagedDomainStatus ToStatusEnum() => ManagedDomainStatus.Initializing;
+            public override ManagedDomainStatus ToStatusEnum() => ManagedDomainStatus.Unavailable;
 
             public override string ToString() => "Waiting for initialization";
 
@@ -166,7 +167,7 @@ namespace Daldalio.Adaxes.Directory.Configuration
                 throw new InvalidDomainException(error);
             }
 
-            public override ADM_MANAGEDDOMAINSTATUS_ENUM ToAdmStatusEnum() => ADM_MANAGEDDOMAINSTATUS_ENUM.MD_INACTIVE;
+            public override ADM_MANAGEDDOMAINSTATUS_ENUM ToAdmStatusEnum() => ADM_MANAGEDDOMAINSTATUS_ENUM.ADM_MANAGEDDOMAINSTATUS_INACTIVE;
 
             public override ManagedDomainStatus ToStatusEnum() => status;
 
@@ -211,7 +212,7 @@ namespace Daldalio.Adaxes.Directory.Configuration
                 throw new InvalidDomainException(DirectoryStrings.ErrorDomainDataIsBeingCached);
             }
 
-            public override ADM_MANAGEDDOMAINSTATUS_ENUM ToAdmStatusEnum() => ADM_MANAGEDDOMAINSTATUS_ENUM.MD_INACTIVE;
+            public override ADM_MANAGEDDOMAINSTATUS_ENUM ToAdmStatusEnum() => ADM_MANAGEDDOMAINSTATUS_ENUM.ADM_MANAGEDDOMAINSTATUS_INACTIVE;
 
             public override ManagedDomainStatus ToStatusEnum() => ManagedDomainStatus.Caching;
 

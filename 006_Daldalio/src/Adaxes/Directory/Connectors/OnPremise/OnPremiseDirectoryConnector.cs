@@ -37,7 +37,7 @@ namespace Daldalio.Adaxes.Directory.Connectors.OnPremise
 {
 	using Criteria = Daldalio.Adaxes.Directory.Criteria.Criteria;
 
-	internal class OnPremiseDirectoryConnector : DirectoryConnector<OnPremiseDirectoryConnectorQueries, OnPremiseGroupOperations, OnPremiseDomainManager, OnPremiseUserOperations, OnPremiseManagedByOperations, OnPremiseExchangeOperations>
+	internal partial class OnPremiseDirectoryConnector : DirectoryConnector<OnPremiseDirectoryConnectorQueries, OnPremiseGroupOperations, OnPremiseDomainManager, OnPremiseUserOperations, OnPremiseManagedByOperations, OnPremiseExchangeOperations>
 	{
 		public override DirectoryType DirectoryType => DirectoryType.OnPremise;
 

@@ -10,7 +10,7 @@ namespace Daldalio.Adaxes.Directory.Criteria.CriteriaParsing.PatternDetection
 	/// Holds the placeholder bindings collected while a pattern tree is matched against a filter.
 	/// Names are compared case-insensitively.
 	/// </summary>
-	internal class DetectPatternContext
+	internal partial class DetectPatternContext
 	{
         public static bool IsParameterPlaceholder(string str, out string paramName)
         {
