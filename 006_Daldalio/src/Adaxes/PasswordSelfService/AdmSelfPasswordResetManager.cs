@@ -673,7 +673,7 @@ public sealed class AdmSelfPasswordResetManager : AdmMarshalByRefObject,
 
             // A blocked account is rethrown so the caller can stop the flow. Any other failed
             // check is reported as false after the throttling delay.
-            if (e.Reason == SelfPasswordResetExceptionReason.ErrorAccountBlockedForSelfPwdReset)
+            if (e.Reason == SelfPasswordResetExceptionReason.AccountIsBlocked)
             {
                 throw;
             }
@@ -714,7 +714,7 @@ public sealed class AdmSelfPasswordResetManager : AdmMarshalByRefObject,
 
             // A blocked account is rethrown. Any other wrong code returns false only after the
             // attempt is counted and delayed.
-            if (e.Reason == SelfPasswordResetExceptionReason.ErrorAccountBlockedForSelfPwdReset)
+            if (e.Reason == SelfPasswordResetExceptionReason.AccountIsBlocked)
             {
                 throw;
             }
@@ -752,7 +752,7 @@ public sealed class AdmSelfPasswordResetManager : AdmMarshalByRefObject,
             BruteForceProtector.Instance.NotifyInvalidAttempt();
             await BruteForceProtector.Instance.Delay(false).ConfigureAwait(false);
 
-            if (e.Reason == SelfPasswordResetExceptionReason.ErrorAccountBlockedForSelfPwdReset)
+            if (e.Reason == SelfPasswordResetExceptionReason.AccountIsBlocked)
             {
                 throw;
             }
@@ -1007,7 +1007,7 @@ public sealed class AdmSelfPasswordResetManager : AdmMarshalByRefObject,
                 }
             }
 
-            throw new SelfPasswordResetException(SelfPasswordResetExceptionReason.UserNotEnrolledInPss,
+            throw new SelfPasswordResetException(SelfPasswordResetExceptionReason.UserIsNotEnrolled,
                 PasswordSelfServiceStrings.UserNotEnrolledInPss);
         }
         catch (COMException exc)
@@ -1015,7 +1015,7 @@ public sealed class AdmSelfPasswordResetManager : AdmMarshalByRefObject,
             // A missing effective policy object is reported as the user having no policy.
             if (exc.ErrorCode == ComHresult.FromWin32(ErrorDsNoSuchObject))
             {
-                throw new SelfPasswordResetException(SelfPasswordResetExceptionReason.TargetUserHasNoPolicy,
+                throw new SelfPasswordResetException(SelfPasswordResetExceptionReason.NoEffectivePolicy,
                     PasswordSelfServiceStrings.NoEffectivePolicyForUser);
             }
 
@@ -1040,7 +1040,7 @@ public sealed class AdmSelfPasswordResetManager : AdmMarshalByRefObject,
             // A missing mobile number is tolerated only if the policy allows bypass and questions
             // or TOTP remain configured. Otherwise the user could pass with no verification at
             // all.
-            if (e.Reason == SelfPasswordResetExceptionReason.NoMobileNumber
+            if (e.Reason == SelfPasswordResetExceptionReason.MobileNumberIsNotSpecified
                 && policy.SmsVerificationInfo.NoMobileNumberBypassed
                 && (IsQuestionsAndAnswersConfigured() || IsTotpVerificationConfigured()))
             {
@@ -1102,7 +1102,7 @@ public sealed class AdmSelfPasswordResetManager : AdmMarshalByRefObject,
     {
         if (((IPasswordSelfServiceOps)targetUser).IsBlocked)
         {
-            throw new SelfPasswordResetException(SelfPasswordResetExceptionReason.ErrorAccountBlockedForSelfPwdReset,
+            throw new SelfPasswordResetException(SelfPasswordResetExceptionReason.AccountIsBlocked,
                 PasswordSelfServiceStrings.ErrorAccountBlockedForSelfPwdReset);
         }
     }
@@ -1565,7 +1565,7 @@ public sealed class AdmSelfPasswordResetManager : AdmMarshalByRefObject,
             }
             catch (Exception exc)
             {
-                throw new SelfPasswordResetException(SelfPasswordResetExceptionReason.NoSmsServer, exc.Message);
+                throw new SelfPasswordResetException(SelfPasswordResetExceptionReason.SmsSettingsNotConfigured, exc.Message);
             }
 
             string mobileNumberPropertyName;
@@ -1588,7 +1588,7 @@ public sealed class AdmSelfPasswordResetManager : AdmMarshalByRefObject,
                 // InitSmsVerificationInfo may bypass. Other COM errors propagate.
                 if (exc.ErrorCode == PropertyNotFoundHResult)
                 {
-                    throw new SelfPasswordResetException(SelfPasswordResetExceptionReason.NoMobileNumber,
+                    throw new SelfPasswordResetException(SelfPasswordResetExceptionReason.MobileNumberIsNotSpecified,
                         PasswordSelfServiceStrings.CanNotUserPssNoMobileNumber);
                 }
 
@@ -1925,7 +1925,7 @@ public sealed class AdmSelfPasswordResetManager : AdmMarshalByRefObject,
             if (Array.IndexOf(applicationsEnrolledIn, totpApplication) == -1)
             {
                 throw new SelfPasswordResetException(
-                    SelfPasswordResetExceptionReason.UserNotEnrolledInPss,
+                    SelfPasswordResetExceptionReason.UserIsNotEnrolled,
                     PasswordSelfServiceStrings.UserNotEnrolledInPss);
             }
         }

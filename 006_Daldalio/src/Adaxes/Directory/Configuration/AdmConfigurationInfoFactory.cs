@@ -22,7 +22,7 @@ namespace Daldalio.Adaxes.Directory.Configuration
 			}
 		}
 
-		public ServiceConnectionPoint GetConnectionPoint() => ServiceConnectionPointBuilder.Instance.Create(ServiceConnectionPointLocation.Local);
+		public ServiceConnectionPoint GetConnectionPoint() => ServiceConnectionPointBuilder.Instance.Create(ServiceConnectionPointLocation.ComputerObject);
 
 		public Task<ServiceConnectionPoint> GetConnectionPointAsync() => Task.FromResult(this.GetConnectionPoint());
 

@@ -111,7 +111,7 @@ namespace Daldalio.Adaxes.Directory.Configuration
 			// Every passed domain gets an entry, with the default value when no extra data is
 			// found.
 			var result = new Dictionary<string, ADM_EXCHANGE_ORGTYPE_ENUM>(domains.Count, StringComparer.OrdinalIgnoreCase);
-			IDictionary<string, DomainExtraData> dict = this.extraDataProvider.GetForDomains(domains, GetDomainInfoOptions.RequestExchangeOrgType);
+			IDictionary<string, DomainExtraData> dict = this.extraDataProvider.GetForDomains(domains, GetDomainInfoOptions.ReturnExchangeOrgTypes);
 
 			foreach (ManagedDomain domain in domains)
 			{
@@ -141,8 +141,8 @@ namespace Daldalio.Adaxes.Directory.Configuration
 
 			// Extra data is fetched only when one of its options is requested, so cheaper queries
 			// never touch the cache or trigger a refresh.
-			bool fetchExtraDataOptionsSet = (options & GetDomainInfoOptions.RequestExchangeOrgType) != 0
-				|| (options & GetDomainInfoOptions.M365Information) != 0;
+			bool fetchExtraDataOptionsSet = (options & GetDomainInfoOptions.ReturnExchangeOrgTypes) != 0
+				|| (options & GetDomainInfoOptions.ReturnHasAssociatedM365Tenant) != 0;
 			IDictionary<string, DomainExtraData> extraData = null;
 			if (fetchExtraDataOptionsSet)
 			{
@@ -161,9 +161,9 @@ namespace Daldalio.Adaxes.Directory.Configuration
 				// A domain missing from the cache reports no mail organization type and no
 				// associated tenant.
 				ADM_EXCHANGE_ORGTYPE_ENUM orgType = data?.AvailableExchangeOrganizationTypes
-					?? ADM_EXCHANGE_ORGTYPE_ENUM.ADM_EXCHANGE_NONE;
+					?? ADM_EXCHANGE_ORGTYPE_ENUM.ADM_EXCHANGE_ORGTYPE_NONE;
 
-				bool isExchangeSupported = (orgType & ADM_EXCHANGE_ORGTYPE_ENUM.ADM_EXCHANGE_LOCAL) != 0;
+				bool isExchangeSupported = (orgType & ADM_EXCHANGE_ORGTYPE_ENUM.ADM_EXCHANGE_ORGTYPE_ONPREMISE) != 0;
 
 				var domainInfo = new AdmManagedDomainInfo()
 				{
@@ -234,13 +234,13 @@ namespace Daldalio.Adaxes.Directory.Configuration
 			public DomainExtraData Copy(GetDomainInfoOptions options)
 			{
 				bool hasAssociatedM365Tenant = false;
-				if ((options & GetDomainInfoOptions.M365Information) != 0)
+				if ((options & GetDomainInfoOptions.ReturnHasAssociatedM365Tenant) != 0)
 				{
 					hasAssociatedM365Tenant = this.HasAssociatedM365Tenant;
 				}
 
-				ADM_EXCHANGE_ORGTYPE_ENUM orgType = ADM_EXCHANGE_ORGTYPE_ENUM.ADM_EXCHANGE_NONE;
-				if ((options & GetDomainInfoOptions.RequestExchangeOrgType) != 0)
+				ADM_EXCHANGE_ORGTYPE_ENUM orgType = ADM_EXCHANGE_ORGTYPE_ENUM.ADM_EXCHANGE_ORGTYPE_NONE;
+				if ((options & GetDomainInfoOptions.ReturnExchangeOrgTypes) != 0)
 				{
 					orgType = this.AvailableExchangeOrganizationTypes;
 				}
@@ -528,19 +528,19 @@ namespace Daldalio.Adaxes.Directory.Configuration
 				M365Tenant[] tenants,
 				CancellationToken cancellationToken)
 			{
-				var orgType = ADM_EXCHANGE_ORGTYPE_ENUM.ADM_EXCHANGE_NONE;
+				var orgType = ADM_EXCHANGE_ORGTYPE_ENUM.ADM_EXCHANGE_ORGTYPE_NONE;
 				bool hasAssociatedTenant = false;
 
 				if (domain is AzureADManagedDomain azureAdDomain && azureAdDomain.HasExchangeServices)
 				{
-					orgType = ADM_EXCHANGE_ORGTYPE_ENUM.ADM_EXCHANGE_REMOTE;
+					orgType = ADM_EXCHANGE_ORGTYPE_ENUM.ADM_EXCHANGE_ORGTYPE_EXCHANGEONLINE;
 				}
 
 				if (domain is OnPremiseManagedDomain onPremiseDomain)
 				{
 					if (onPremiseDomain.ExchangeInstalled)
 					{
-						orgType |= ADM_EXCHANGE_ORGTYPE_ENUM.ADM_EXCHANGE_LOCAL;
+						orgType |= ADM_EXCHANGE_ORGTYPE_ENUM.ADM_EXCHANGE_ORGTYPE_ONPREMISE;
 					}
 
 					if (!OnPremiseExchangeOperations.GetForestsPossibleForLinkedMailboxes(onPremiseDomain).IsNullOrEmpty())
@@ -555,7 +555,7 @@ namespace Daldalio.Adaxes.Directory.Configuration
 
 					// Once a tenant is associated and remote mail is already set, further tenants
 					// cannot change the result.
-					if (hasAssociatedTenant && (orgType & ADM_EXCHANGE_ORGTYPE_ENUM.ADM_EXCHANGE_REMOTE) != 0)
+					if (hasAssociatedTenant && (orgType & ADM_EXCHANGE_ORGTYPE_ENUM.ADM_EXCHANGE_ORGTYPE_EXCHANGEONLINE) != 0)
 					{
 						break;
 					}
@@ -566,7 +566,7 @@ namespace Daldalio.Adaxes.Directory.Configuration
 
 						if (tenant.IsExchangeOnlineEnabled)
 						{
-							orgType |= ADM_EXCHANGE_ORGTYPE_ENUM.ADM_EXCHANGE_REMOTE;
+							orgType |= ADM_EXCHANGE_ORGTYPE_ENUM.ADM_EXCHANGE_ORGTYPE_EXCHANGEONLINE;
 						}
 					}
 				}

@@ -132,7 +132,7 @@ namespace Daldalio.Adaxes.Directory.Configuration
         {
             if (credential == null && throwIfNotSet)
             {
-                throw new InvalidDomainException(domainName, ADM_MANAGEDDOMAINSTATUS_ENUM.ADM_MANAGEDDOMAINSTATUS_CRED);
+                throw new InvalidDomainException(domainName, ADM_MANAGEDDOMAINSTATUS_ENUM.ADM_MANAGEDDOMAINSTATUS_UNREGISTERED);
             }
 
             return credential;

@@ -183,7 +183,7 @@ namespace Daldalio.Adaxes.Directory.Configuration
 			}
 			catch (KeyNotFoundException)
 			{
-				throw new InvalidDomainException(name, Interop.Adsi.PersistentObjects.ADM_MANAGEDDOMAINSTATUS_ENUM.admManagedDomainStatus_NotInitialized);
+				throw new InvalidDomainException(name, Interop.Adsi.PersistentObjects.ADM_MANAGEDDOMAINSTATUS_ENUM.ADM_MANAGEDDOMAINSTATUS_UNREGISTERED);
 			}
 		}
 
@@ -409,7 +409,7 @@ namespace Daldalio.Adaxes.Directory.Configuration
 			}
 			catch (KeyNotFoundException)
 			{
-				throw new InvalidDomainException(name, Interop.Adsi.PersistentObjects.ADM_MANAGEDDOMAINSTATUS_ENUM.admManagedDomainStatus_NotInitialized);
+				throw new InvalidDomainException(name, Interop.Adsi.PersistentObjects.ADM_MANAGEDDOMAINSTATUS_ENUM.ADM_MANAGEDDOMAINSTATUS_UNREGISTERED);
 			}
 		}
 
@@ -556,7 +556,7 @@ namespace Daldalio.Adaxes.Directory.Configuration
 				prevManagedDomain = SetManagedDomainSettings(prevManagedDomain, newSettings);
 
 				// An inactive configuration status keeps the new settings but skips reconnecting.
-				if (domainObj.Status != Interop.Adsi.PersistentObjects.ADM_MANAGEDDOMAINSTATUS_ENUM.admManagedDomainStatus_Inactive)
+				if (domainObj.Status != Interop.Adsi.PersistentObjects.ADM_MANAGEDDOMAINSTATUS_ENUM.ADM_MANAGEDDOMAINSTATUS_INACTIVE)
 				{
 					DomainConnectionInfoBase connectionInfo = prevManagedDomain.GetConnectionInfo(false);
 

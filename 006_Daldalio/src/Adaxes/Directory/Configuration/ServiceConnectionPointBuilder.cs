@@ -123,7 +123,7 @@ internal class ServiceConnectionPointBuilder
 	/// </summary>
 	private static string GetScpName(ServiceConnectionPointLocation location)
 	{
-		if (location == ServiceConnectionPointLocation.SystemContainer)
+		if (location == ServiceConnectionPointLocation.DomainSystemContainer)
 		{
 			return "Adaxes";
 		}

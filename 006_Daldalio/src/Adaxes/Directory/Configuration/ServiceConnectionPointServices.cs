@@ -206,11 +206,11 @@ namespace Daldalio.Adaxes.Directory.Configuration
 								ServiceConnectionPoint.ConvertGuidToString( BackendInfo.Instance.ConfigurationSetId ) )
 						 };
 						targetScps = scpManager.Find(
-							ServiceConnectionPointLocation.CurrentDomain, keywords);
+							ServiceConnectionPointLocation.DomainSystemContainer, keywords);
 					}
 					else
 					{
-						ServiceConnectionPoint targetScp = scpManager.Find(ServiceConnectionPointLocation.CurrentDomain, BackendInfo.Instance.ServiceInstanceId);
+						ServiceConnectionPoint targetScp = scpManager.Find(ServiceConnectionPointLocation.DomainSystemContainer, BackendInfo.Instance.ServiceInstanceId);
 						targetScps = new List<ServiceConnectionPoint>(1);
 						if (targetScp != null)
 						{
@@ -251,7 +251,7 @@ namespace Daldalio.Adaxes.Directory.Configuration
 					Directory.Connectors.OnPremise.DirectoryIdentifierPortResolver.Resolve(SafeNativeMethods.GetComputerDomainName()), null, LocatorFlags.WriteableRequired))
 				{
 					// Find the corresponding service scp.
-					ServiceConnectionPoint scp = scpManager.Find(ServiceConnectionPointLocation.CurrentComputer, BackendInfo.Instance.ServiceInstanceId);
+					ServiceConnectionPoint scp = scpManager.Find(ServiceConnectionPointLocation.ComputerObject, BackendInfo.Instance.ServiceInstanceId);
 
 					// Remove the found scp.
 					if (scp != null)
@@ -279,7 +279,7 @@ namespace Daldalio.Adaxes.Directory.Configuration
 
 				// Use some controller to store the scp.
 				NtdsDirectoryIdentifier directoryId = Directory.Connectors.OnPremise.DirectoryIdentifierPortResolver.Resolve(managedDomain);
-				const ServiceConnectionPointLocation scpLocation = ServiceConnectionPointLocation.CurrentDomain;
+				const ServiceConnectionPointLocation scpLocation = ServiceConnectionPointLocation.DomainSystemContainer;
 				CreateOrUpdateScp(directoryId, credential, scpLocation);
 			}
 			catch (Exception ex)
@@ -331,7 +331,7 @@ namespace Daldalio.Adaxes.Directory.Configuration
 		{
 			try
 			{
-				const ServiceConnectionPointLocation scpLocation = ServiceConnectionPointLocation.CurrentComputer;
+				const ServiceConnectionPointLocation scpLocation = ServiceConnectionPointLocation.ComputerObject;
 				CreateOrUpdateScp(
 					Directory.Connectors.OnPremise.DirectoryIdentifierPortResolver.Resolve(SafeNativeMethods.GetComputerDomainName()),
 					null, scpLocation);

@@ -51,7 +51,7 @@ namespace Daldalio.Adaxes.Directory.Connectors
             // Objects whose schema query lacks adm-ManagedByList are rejected with a Win32 error
             // before any binding takes place.
             if (!ServiceDirectorySchemaProvider.Schema.GetQueries(serverInfo.ForestName)
-                                                      .IsInAttributes(objectType, "adm-ManagedByList", QueryAttributeOptions.AllOutput))
+                                                      .IsInAttributes(objectType, "adm-ManagedByList", QueryAttributeOptions.GetEverything))
             {
                 var hresult = ComHresult.FromWin32(8239);
                 var comExceptionBuilder = new ComExceptionBuilder(hresult, null);

@@ -123,7 +123,7 @@ namespace Daldalio.Adaxes.Directory.Serialization
 			{
 				byte[] serializableObject = (byte[])value;
 
-				if (syntax.GetBaseSyntax() == SyntaxType.OctetString)
+				if (syntax.GetBaseSyntax() == SyntaxType.Binary)
 				{
 					return new object[] { serializableObject };
 				}
@@ -137,7 +137,7 @@ namespace Daldalio.Adaxes.Directory.Serialization
 
 			public override object ConvertFromDirectoryType(object[] values, SyntaxType syntax)
 			{
-				if (syntax.GetBaseSyntax() == SyntaxType.OctetString)
+				if (syntax.GetBaseSyntax() == SyntaxType.Binary)
 				{
 					return values[0];
 				}
@@ -176,11 +176,11 @@ namespace Daldalio.Adaxes.Directory.Serialization
 						replacedValue = sourceValue;
 						break;
 
-					case SyntaxType.Integer:
+					case SyntaxType.Int32:
 						replacedValue = sourceValue ? 1 : 0;
 						break;
 
-					case SyntaxType.OctetString:
+					case SyntaxType.Binary:
 						replacedValue = Serialize(sourceValue);
 						break;
 
@@ -205,10 +205,10 @@ namespace Daldalio.Adaxes.Directory.Serialization
 					case SyntaxType.Boolean:
 						return values[0];
 
-					case SyntaxType.Integer:
+					case SyntaxType.Int32:
 						return ((int)values[0]) != 0;
 
-					case SyntaxType.OctetString:
+					case SyntaxType.Binary:
 						return Deserialize((byte[])values[0]);
 
 					default:
@@ -240,11 +240,11 @@ namespace Daldalio.Adaxes.Directory.Serialization
 
 				switch (baseSyntax)
 				{
-					case SyntaxType.UtcTime:
+					case SyntaxType.DateTime:
 						replacedValue = sourceValue;
 						break;
 
-					case SyntaxType.OctetString:
+					case SyntaxType.Binary:
 						replacedValue = Serialize(sourceValue);
 						break;
 
@@ -269,10 +269,10 @@ namespace Daldalio.Adaxes.Directory.Serialization
 
 				switch (baseSyntax)
 				{
-					case SyntaxType.UtcTime:
+					case SyntaxType.DateTime:
 						return values[0];
 
-					case SyntaxType.OctetString:
+					case SyntaxType.Binary:
 						return Deserialize((byte[])values[0]);
 				}
 
@@ -311,11 +311,11 @@ namespace Daldalio.Adaxes.Directory.Serialization
 						replacedValue = value.ToString();
 						break;
 
-					case SyntaxType.Integer:
+					case SyntaxType.Int32:
 						replacedValue = (int)value;
 						break;
 
-					case SyntaxType.OctetString:
+					case SyntaxType.Binary:
 						replacedValue = Serialize(value);
 						break;
 
@@ -337,10 +337,10 @@ namespace Daldalio.Adaxes.Directory.Serialization
 					case SyntaxType.String:
 						return Enum.Parse(enumType, (string)values[0]);
 
-					case SyntaxType.Integer:
+					case SyntaxType.Int32:
 						return Enum.ToObject(enumType, values[0]);
 
-					case SyntaxType.OctetString:
+					case SyntaxType.Binary:
 						return Deserialize((byte[])values[0]);
 
 					default:
@@ -371,7 +371,7 @@ namespace Daldalio.Adaxes.Directory.Serialization
 
 				switch (syntax.GetBaseSyntax())
 				{
-					case SyntaxType.OctetString:
+					case SyntaxType.Binary:
 						replacedValue = sourceValue.ToByteArray();
 						break;
 
@@ -394,7 +394,7 @@ namespace Daldalio.Adaxes.Directory.Serialization
 			{
 				switch (syntax.GetBaseSyntax())
 				{
-					case SyntaxType.OctetString:
+					case SyntaxType.Binary:
 						return new Guid((byte[])values[0]);
 
 					case SyntaxType.String:
@@ -434,11 +434,11 @@ namespace Daldalio.Adaxes.Directory.Serialization
 						replacedValue = ((int)value).ToString(CultureInfo.InvariantCulture);
 						break;
 
-					case SyntaxType.Integer:
+					case SyntaxType.Int32:
 						replacedValue = (int)value;
 						break;
 
-					case SyntaxType.OctetString:
+					case SyntaxType.Binary:
 						replacedValue = Serialize(value);
 						break;
 
@@ -460,10 +460,10 @@ namespace Daldalio.Adaxes.Directory.Serialization
 					case SyntaxType.String:
 						return int.Parse((string)values[0], CultureInfo.InvariantCulture);
 
-					case SyntaxType.Integer:
+					case SyntaxType.Int32:
 						return values[0];
 
-					case SyntaxType.OctetString:
+					case SyntaxType.Binary:
 						return Deserialize((byte[])values[0]);
 
 					default:
@@ -499,7 +499,7 @@ namespace Daldalio.Adaxes.Directory.Serialization
 						replacedValue = string.IsNullOrEmpty(sourceValue) ? null : sourceValue;
 						break;
 
-					case SyntaxType.OctetString:
+					case SyntaxType.Binary:
 						replacedValue = Serialize(sourceValue);
 						break;
 
@@ -522,7 +522,7 @@ namespace Daldalio.Adaxes.Directory.Serialization
 					case SyntaxType.String:
 						return values[0];
 
-					case SyntaxType.OctetString:
+					case SyntaxType.Binary:
 						return Deserialize((byte[])values[0]);
 				}
 
@@ -547,7 +547,7 @@ namespace Daldalio.Adaxes.Directory.Serialization
 
 			public override object[] ConvertToDirectoryType(object value, SyntaxType syntax)
 			{
-				if (syntax.GetBaseSyntax() == SyntaxType.OctetString)
+				if (syntax.GetBaseSyntax() == SyntaxType.Binary)
 				{
 					return new object[] { Serialize(value) };
 				}
@@ -561,7 +561,7 @@ namespace Daldalio.Adaxes.Directory.Serialization
 
 			public override object ConvertFromDirectoryType(object[] values, SyntaxType syntax)
 			{
-				if (syntax.GetBaseSyntax() == SyntaxType.OctetString)
+				if (syntax.GetBaseSyntax() == SyntaxType.Binary)
 				{
 					return Deserialize((byte[])values[0]);
 				}
@@ -633,7 +633,7 @@ namespace Daldalio.Adaxes.Directory.Serialization
 
 			public override object[] ConvertToDirectoryType(object value, SyntaxType syntax)
 			{
-				if (syntax.GetBaseSyntax() == SyntaxType.OctetString)
+				if (syntax.GetBaseSyntax() == SyntaxType.Binary)
 				{
 					return new object[] { Utils.XmlSerializationHelper.SerializeObject(value) };
 				}
@@ -647,7 +647,7 @@ namespace Daldalio.Adaxes.Directory.Serialization
 
 			public override object ConvertFromDirectoryType(object[] values, SyntaxType syntax)
 			{
-				if (syntax.GetBaseSyntax() == SyntaxType.OctetString)
+				if (syntax.GetBaseSyntax() == SyntaxType.Binary)
 				{
 					return Utils.XmlSerializationHelper.DeserializeObject((byte[])values[0]);
 				}

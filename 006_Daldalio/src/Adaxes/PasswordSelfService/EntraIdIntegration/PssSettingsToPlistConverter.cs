@@ -209,13 +209,13 @@ namespace Daldalio.Adaxes.PasswordSelfService.EntraIdIntegration
         {
             switch (value)
             {
-                case ADM_LOGINSCREENPOSITION_ENUM.ADM_PSS_LOGINSCREEN_POS_BOTTOMRIGHT:
+                case ADM_LOGINSCREENPOSITION_ENUM.ADM_LOGINSCREENPOSITION_BOTTOMRIGHT:
                     return "bottom-right";
-                case ADM_LOGINSCREENPOSITION_ENUM.ADM_PSS_LOGINSCREEN_POS_BOTTOMLEFT:
+                case ADM_LOGINSCREENPOSITION_ENUM.ADM_LOGINSCREENPOSITION_BOTTOMLEFT:
                     return "bottom-left";
-                case ADM_LOGINSCREENPOSITION_ENUM.ADM_PSS_LOGINSCREEN_POS_TOPRIGHT:
+                case ADM_LOGINSCREENPOSITION_ENUM.ADM_LOGINSCREENPOSITION_TOPRIGHT:
                     return "top-right";
-                case ADM_LOGINSCREENPOSITION_ENUM.ADM_PSS_LOGINSCREEN_POS_TOPLEFT:
+                case ADM_LOGINSCREENPOSITION_ENUM.ADM_LOGINSCREENPOSITION_TOPLEFT:
                     return "top-left";
                 default:
                     return "bottom-right";

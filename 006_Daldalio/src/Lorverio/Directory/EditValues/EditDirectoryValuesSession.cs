@@ -654,7 +654,7 @@ namespace Daldalio.Adaxes.Directory.EditValues
             {
                 if (value is null)
                 {
-                    return DirectoryPropertyValueConverter.ToDto(null, SyntaxType.TimestampUtc);
+                    return DirectoryPropertyValueConverter.ToDto(null, SyntaxType.Timestamp);
                 }
 
                 DateTime timestamp = (DateTime)value;
@@ -685,7 +685,7 @@ namespace Daldalio.Adaxes.Directory.EditValues
                 var timestamp = (TimestampDto)dto.Value!;
 
                 // Any non-specific timestamp kind becomes DateTime.MinValue.
-                if (timestamp.Kind != TimestampKind.SpecificValue)
+                if (timestamp.Kind != TimestampKind.Specific)
                 {
                     return DateTime.MinValue;
                 }
@@ -729,7 +729,7 @@ namespace Daldalio.Adaxes.Directory.EditValues
                 }
 
                 var blobId = blobStorage.AddValue((byte[])value, false);
-                var dto = (BinaryBlobDto)DirectoryPropertyValueConverter.ToDtoValue(value, SyntaxType.BinaryValue);
+                var dto = (BinaryBlobDto)DirectoryPropertyValueConverter.ToDtoValue(value, SyntaxType.Binary);
 
                 dto.Id = blobId.ToString();
                 dto = dto.ToPreview();
@@ -1637,7 +1637,7 @@ namespace Daldalio.Adaxes.Directory.EditValues
                     if (!state.Required && extraData.Requirements is not null)
                     {
                         if (Array.Exists(extraData.Requirements,
-                            r => r.Type == PasswordRequirementType.PasswordNotEmpty))
+                            r => r.Type == PasswordRequirementType.PasswordRequired))
                         {
                             state.Required = true;
                         }
@@ -1861,7 +1861,7 @@ namespace Daldalio.Adaxes.Directory.EditValues
                             list.AddRange(requirements);
                             list.Add(new PlainPasswordRequirementDto(PasswordRequirementType.PasswordRequired));
 
-                            if (!Array.Exists(requirements, r => r.Type == PasswordRequirementType.PasswordNotEmpty))
+                            if (!Array.Exists(requirements, r => r.Type == PasswordRequirementType.PasswordRequired))
                             {
                                 list.Add(new PasswordLengthRequirementDto { MinLength = 1 });
                             }
@@ -3321,7 +3321,7 @@ namespace Daldalio.Adaxes.Directory.EditValues
                 // For manual groups the client is told which rule-based settings it cannot set:
                 // those the user may not modify and that have no value yet.
                 if (state.Is("adm-GroupMembershipType")
-                    && GetMembershipType() == ADM_GROUPMEMBERSHIPTYPE_ENUM.ADM_GROUPMEMBERSHIPTYPE_MANUAL
+                    && GetMembershipType() == ADM_GROUPMEMBERSHIPTYPE_ENUM.ADM_GROUPMEMBERSHIPTYPE_ASSIGNED
                     && context.AllowedToModifyProps is not null)
                 {
                     var extraData = (GroupMembershipTypeExtraDataDto?)state.ExtraData;
@@ -3534,7 +3534,7 @@ namespace Daldalio.Adaxes.Directory.EditValues
 
                 // A missing membership type counts as manual.
                 if (!membershipTypeObj.HasValue)
-                    return ADM_GROUPMEMBERSHIPTYPE_ENUM.ADM_GROUPMEMBERSHIPTYPE_MANUAL;
+                    return ADM_GROUPMEMBERSHIPTYPE_ENUM.ADM_GROUPMEMBERSHIPTYPE_ASSIGNED;
                 else
                     return (ADM_GROUPMEMBERSHIPTYPE_ENUM)membershipTypeObj.Value;
             }
@@ -4561,7 +4561,7 @@ namespace Daldalio.Adaxes.Directory.EditValues
                 "0.0.0.0",
                 Guid.Empty);
 
-            builder.SetSyntax(SyntaxType.CaseIgnoreString);
+            builder.SetSyntax(SyntaxType.String);
 
             var context = new BuildSchemaContext(new Dictionary<SyntaxIdentifier, Syntax>());
 
@@ -4937,7 +4937,7 @@ namespace Daldalio.Adaxes.Directory.EditValues
         {
             if (attribute is null)
             {
-                return DefaultValueConverter.GetFor(SyntaxType.CaseIgnoreString);
+                return DefaultValueConverter.GetFor(SyntaxType.String);
             }
 
             if (StringComparer.OrdinalIgnoreCase.Equals(

@@ -822,7 +822,7 @@ namespace Daldalio.Adaxes.Directory.Connectors.OnPremise
 				AdsPath domainPath = new AdsPath(server, serverInfo.RootDse.DefaultNamingContext);
 				IAdmDomain domain = (IAdmDomain)AdmObjectBinder.BindToObject(domainPath);
 
-				var ridMasterDN = new DN(AdsiHelper.GetAttributeValue<string>(domain.GetFsmoRoleObject(ADM_FSMO_ROLE_ENUM.ADM_FSMO_RID_MASTER), "fSMORoleOwner"));
+				var ridMasterDN = new DN(AdsiHelper.GetAttributeValue<string>(domain.GetFsmoRoleObject(ADM_FSMO_ROLE_ENUM.ADM_FSMO_ROLE_RID), "fSMORoleOwner"));
 				string dnsHostName = AdsiHelper.GetAttributeValue<string>(AdmObjectBinder.BindToObject(new AdsPath(server, ridMasterDN.Parent.ToString()), null, false, ["dnsHostName"]), "dnsHostName");
 				if (string.IsNullOrEmpty(dnsHostName))
 				{

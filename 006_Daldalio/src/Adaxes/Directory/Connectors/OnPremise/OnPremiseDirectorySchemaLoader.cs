@@ -286,7 +286,7 @@ internal static class OnPremiseDirectorySchemaLoader
 
         attr = entry.Attributes["systemFlags"];
         if (attr != null && (int.Parse(attr[0].ToString()!, CultureInfo.InvariantCulture) &
-                             (int)NtdsSystemFlags.IsConstructed) != 0)
+                             (int)NtdsSystemFlags.Constructed) != 0)
         {
             writable = false;
         }
@@ -308,7 +308,7 @@ internal static class OnPremiseDirectorySchemaLoader
         {
             NtdsSearchFlags flags = (NtdsSearchFlags)int.Parse(attr[0].ToString()!, CultureInfo.InvariantCulture);
 
-            schemaItem.SetShouldCopy((flags & NtdsSearchFlags.MustBeCopiedDuringReplModif) != 0,
+            schemaItem.SetShouldCopy((flags & NtdsSearchFlags.CopyValue) != 0,
                 DirectoryTypes.OnPremise);
         }
 

@@ -890,19 +890,19 @@ namespace Daldalio.Adaxes.Directory.Connectors.OnPremise
 
             var stampingProperties = new M365StampingProperties(recipient);
 
-            if (newType == ADM_MAILBOXTYPEFORCONVERSION_ENUM.ADM_MAILBOXTYPEFORCONVERSION_ENUM_USERMAILBOX)
+            if (newType == ADM_MAILBOXTYPEFORCONVERSION_ENUM.ADM_MAILBOXTYPEFORCONVERSION_REGULAR)
             {
                 stampingProperties.RecipientTypeDetails = ExchangeOnlineRecipientTypeDetails.UserMailbox;
             }
-            else if (newType == ADM_MAILBOXTYPEFORCONVERSION_ENUM.ADM_MAILBOXTYPEFORCONVERSION_ENUM_SHAREDMAILBOX)
+            else if (newType == ADM_MAILBOXTYPEFORCONVERSION_ENUM.ADM_MAILBOXTYPEFORCONVERSION_SHARED)
             {
                 stampingProperties.RecipientTypeDetails = ExchangeOnlineRecipientTypeDetails.SharedMailbox;
             }
-            else if (newType == ADM_MAILBOXTYPEFORCONVERSION_ENUM.ADM_MAILBOXTYPEFORCONVERSION_ENUM_ROOMMAILBOX)
+            else if (newType == ADM_MAILBOXTYPEFORCONVERSION_ENUM.ADM_MAILBOXTYPEFORCONVERSION_ROOM)
             {
                 stampingProperties.RecipientTypeDetails = ExchangeOnlineRecipientTypeDetails.RoomMailbox;
             }
-            else if (newType == ADM_MAILBOXTYPEFORCONVERSION_ENUM.ADM_MAILBOXTYPEFORCONVERSION_ENUM_EQUIPMENTMAILBOX)
+            else if (newType == ADM_MAILBOXTYPEFORCONVERSION_ENUM.ADM_MAILBOXTYPEFORCONVERSION_EQUIPMENT)
             {
                 stampingProperties.RecipientTypeDetails = ExchangeOnlineRecipientTypeDetails.EquipmentMailbox;
             }

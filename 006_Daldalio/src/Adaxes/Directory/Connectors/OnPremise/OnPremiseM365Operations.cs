@@ -371,7 +371,7 @@ namespace Daldalio.Adaxes.Directory.Connectors.OnPremise
                 foreach (string proxyAddressString in proxyAddresses)
                 {
                     var proxyAddress = AdmExchangeProxyAddress.Parse(proxyAddressString);
-                    if (proxyAddress.AddressType == ADM_EXCHANGE_ADDRTYPE_ENUM.ADM_ADDRTYPE_SMTP && proxyAddress.IsPrimary)
+                    if (proxyAddress.AddressType == ADM_EXCHANGE_ADDRTYPE_ENUM.ADM_EXCHANGE_ADDRTYPE_SMTP && proxyAddress.IsPrimary)
                     {
                         return proxyAddress.Address;
                     }

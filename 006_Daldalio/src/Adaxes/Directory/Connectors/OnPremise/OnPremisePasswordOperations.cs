@@ -128,7 +128,7 @@ namespace Daldalio.Adaxes.Directory.Connectors.OnPremise
             if ((Connector.GetObject(objectPath, new[] { "userAccountControl" }, false, context)
                     .GetValue<int>("userAccountControl") & 262144) != 0)
             {
-                return new ConfirmPasswordResult(ConfirmPasswordResultType.Ok);
+                return new ConfirmPasswordResult(ConfirmPasswordResultType.Valid);
             }
 				
             var serverInfo = Connector.GetServerInfo(objectPath.Server);
@@ -144,22 +144,22 @@ namespace Daldalio.Adaxes.Directory.Connectors.OnPremise
             try
             {
                 verifier.VerifyPassword(password);
-                return new ConfirmPasswordResult(ConfirmPasswordResultType.Ok);
+                return new ConfirmPasswordResult(ConfirmPasswordResultType.Valid);
             }
             catch (DomainIsNotTrustedException)
             {
-                return new ConfirmPasswordResult(ConfirmPasswordResultType.Ok);
+                return new ConfirmPasswordResult(ConfirmPasswordResultType.Valid);
             }
             catch (LogonFailureException ex)
             {
                 if (ex.Reason == LogonFailureReason.PasswordMustChange ||
                     ex.Reason == LogonFailureReason.PasswordExpired)
                 {
-                    return new ConfirmPasswordResult(ConfirmPasswordResultType.Ok);
+                    return new ConfirmPasswordResult(ConfirmPasswordResultType.Valid);
                 }
                 if (ex.Reason == LogonFailureReason.LogonFailure)
                 {
-                    return new ConfirmPasswordResult(ConfirmPasswordResultType.InvalidPassword, ex.AdditionalInfo);
+                    return new ConfirmPasswordResult(ConfirmPasswordResultType.Invalid, ex.AdditionalInfo);
                 }
                 else if (ex.Reason == LogonFailureReason.AccountLockedOut)
                 {
@@ -167,10 +167,10 @@ namespace Daldalio.Adaxes.Directory.Connectors.OnPremise
                     if (lockoutTimeSpan.HasValue)
                     {
                         return new ConfirmPasswordResult(
-                            ConfirmPasswordResultType.UserAccountIsLocked,
+                            ConfirmPasswordResultType.AccountLocked,
                             DateTime.UtcNow.Add(lockoutTimeSpan.Value));
                     }
-                    return new ConfirmPasswordResult(ConfirmPasswordResultType.UserAccountIsLocked);
+                    return new ConfirmPasswordResult(ConfirmPasswordResultType.AccountLocked);
                 }
                 return new ConfirmPasswordResult(ConfirmPasswordResultType.Unknown);
             }

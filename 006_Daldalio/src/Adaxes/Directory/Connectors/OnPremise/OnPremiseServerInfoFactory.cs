@@ -86,7 +86,7 @@ internal static class OnPremiseServerInfoFactory
             throw;
         }
 
-        if (rootDse.ServerKind == NtdsServerKind.DirectoryServices)
+        if (rootDse.ServerKind == NtdsServerKind.ActiveDirectory)
         {
             return CreateServerInfoForADServer(directoryIdentifier, rootDse, true);
         }
@@ -364,7 +364,7 @@ internal static class OnPremiseServerInfoFactory
                     continue;
                 }
 
-                if (newRootDse.ServerKind == NtdsServerKind.DirectoryServices)
+                if (newRootDse.ServerKind == NtdsServerKind.ActiveDirectory)
                 {
                     try
                     {
@@ -498,7 +498,7 @@ internal static class OnPremiseServerInfoFactory
 
             foreach (NtdsServerInfo serverInfo in serverInfos)
             {
-                if (serverInfo.RootDse.ServerKind == NtdsServerKind.DirectoryServices)
+                if (serverInfo.RootDse.ServerKind == NtdsServerKind.ActiveDirectory)
                 {
                     if (UpdateSchema(serverInfo, ref updateSchemaSuccessful))
                     {
@@ -674,7 +674,7 @@ internal static class OnPremiseServerInfoFactory
 
         // Otherwise try to construct Server Info with credentials that match any other domain of the server's forest
         if (identifier.HasGlobalCatalogPort
-            && rootDse.ServerKind == NtdsServerKind.DirectoryServices
+            && rootDse.ServerKind == NtdsServerKind.ActiveDirectory
             && ManagedDomainServices.TryGetManagedForest(Transform.ExtractDomainNameFromDN(new DN(rootDse.RootDomainNamingContext)), out ManagedForest? forest))
         {
             foreach (ManagedDomain managedDomain in forest.ManagedDomains)
@@ -689,7 +689,7 @@ internal static class OnPremiseServerInfoFactory
         // When the domain is known but not operating, this reports its actual status; otherwise
         // the generic not-operating error is thrown.
         domain?.Status.EnsureOperating();
-        throw new InvalidDomainException(rootDse.DomainName, ADM_MANAGEDDOMAINSTATUS_ENUM.ADM_MANAGEDDOMAINSTATUS_NOTOPERATING);
+        throw new InvalidDomainException(rootDse.DomainName, ADM_MANAGEDDOMAINSTATUS_ENUM.ADM_MANAGEDDOMAINSTATUS_INACTIVE);
     }
 
     private static bool IsServerDownException(COMException e)
@@ -835,7 +835,7 @@ internal static class OnPremiseServerInfoFactory
                 if (pair.Value != null)
                 {
                     NtdsRootDse rootDse = pair.Value.RootDse;
-                    if (rootDse.ServerKind == NtdsServerKind.DirectoryServices
+                    if (rootDse.ServerKind == NtdsServerKind.ActiveDirectory
                         && StringComparer.OrdinalIgnoreCase.Equals(rootDse.DomainName, domain.Name))
                     {
                         serversToRemove.Add(pair.Key);

@@ -388,17 +388,17 @@ namespace Daldalio.Adaxes.Directory.Criteria.CriteriaParsing
 			{
 				case LdapMatchingType.EqualityMatch:
 					return ParseEqualityComponent(treeNode, context);
-				case LdapMatchingType.GreaterOrEqualCompare:
+				case LdapMatchingType.GreaterOrEqual:
 					return ParseGreaterOrEqualComponent(treeNode, context);
-				case LdapMatchingType.LessOrEqualCompare:
+				case LdapMatchingType.LessOrEqual:
 					return ParseLessOrEqualComponent(treeNode, context);
 				case LdapMatchingType.ApproximateMatch:
 					throw new CriteriaParsingException(Strings.ErrorCanNotParseCriteria);
 				case LdapMatchingType.ExtensibleMatch:
 					return ParseExtensibleMatchComponent(treeNode, context);
-				case LdapMatchingType.SubstringMatch:
+				case LdapMatchingType.Substring:
 					return ParseSubstringComponent(treeNode, context);
-				case LdapMatchingType.PresentMatch:
+				case LdapMatchingType.Present:
 					return ParsePresentComponent(treeNode, context);
 				default:
 					return null;

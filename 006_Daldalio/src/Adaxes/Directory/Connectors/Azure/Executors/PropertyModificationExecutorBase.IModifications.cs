@@ -150,7 +150,7 @@ namespace Daldalio.Adaxes.Directory.Connectors.Azure.Executors
 
                             if (objClassMandatoryAttrs == null)
                             {
-                                objClassMandatoryAttrs = schema.GetQueries("AzureAD").CollectAttributes(((IADs)Data.Object).Class, QueryAttributeOptions.Mandatory);
+                                objClassMandatoryAttrs = schema.GetQueries("AzureAD").CollectAttributes(((IADs)Data.Object).Class, QueryAttributeOptions.GetRequiredAttributes);
                             }
 
                             if (objClassMandatoryAttrs.Contains(mod.PropertyName))

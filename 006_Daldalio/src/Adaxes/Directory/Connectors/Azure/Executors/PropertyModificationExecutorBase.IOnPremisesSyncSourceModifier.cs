@@ -621,7 +621,7 @@ namespace Daldalio.Adaxes.Directory.Connectors.Azure.Executors
             /// </summary>
             private void EnsureCanModifyExchangeProperty(IAdmObject onPremObj, string propertyName)
             {
-                if (!(data.Object is IAdmExchangeMailOps mailOps) || mailOps.RecipientType != ADM_EXCHANGERECIPIENTTYPE_ENUM.ADM_ERT_Mailbox)
+                if (!(data.Object is IAdmExchangeMailOps mailOps) || mailOps.RecipientType != ADM_EXCHANGERECIPIENTTYPE_ENUM.ADM_EXCHANGERECIPIENTTYPE_MAILBOXENABLED)
                 {
                     throw new DirectoryComException(
                         DirectoryStrings.ErrorAssignOwnersSyncedGroupNotMailEnabled, Daldalio.Adaxes.Interop.ComHresult.FromWin32(8245));

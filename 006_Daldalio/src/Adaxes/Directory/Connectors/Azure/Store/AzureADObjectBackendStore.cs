@@ -77,7 +77,7 @@ namespace Daldalio.Adaxes.Directory.Connectors.Azure.Store
 			catch (COMException e) when (e.HResult == ComHresult.FromWin32(errorDsNoSuchObject))
 			{
 				// A missing managed domain object means the domain is not set up.
-				throw new InvalidDomainException(managedDomain.Name, ADM_MANAGEDDOMAINSTATUS_ENUM.ADM_MDS_NOT_SET_UP);
+				throw new InvalidDomainException(managedDomain.Name, ADM_MANAGEDDOMAINSTATUS_ENUM.ADM_MANAGEDDOMAINSTATUS_UNREGISTERED);
 			}
 
 			DN tmpManagedDomainDN = managedDomainObj.ObjectInfo.DN;
@@ -468,7 +468,7 @@ namespace Daldalio.Adaxes.Directory.Connectors.Azure.Store
 
 			if (domainDnsObj == null)
 			{
-				throw new InvalidDomainException(ADM_MANAGEDDOMAINSTATUS_ENUM.ADM_MDS_UNKNOWN);
+				throw new InvalidDomainException(ADM_MANAGEDDOMAINSTATUS_ENUM.ADM_MANAGEDDOMAINSTATUS_INACTIVE);
 			}
 
 			IADsDNWithBinary[] oldValues = AdsiHelper.GetAttributeValues<IADsDNWithBinary>(domainDnsObj, propertyName, false);

@@ -242,7 +242,7 @@ namespace Daldalio.Adaxes.Directory.Connectors.Azure.Syncing
                 .Criteria(GetCriteria())
                 .AddPropertiesToLoad("adm-AzureSyncSchemaVersion")
                 .Scope(ADS_SCOPEENUM.ADS_SCOPE_ONELEVEL)
-                .Sort(new AdmSortOption("adm-AzureSyncSchemaVersion", AdmSortDirection.Desc))
+                .Sort(new AdmSortOption("adm-AzureSyncSchemaVersion", AdmSortDirection.Descending))
                 .SizeLimit(1)
                 .Build())
             {
@@ -262,7 +262,7 @@ namespace Daldalio.Adaxes.Directory.Connectors.Azure.Syncing
                 .AddPropertiesToLoad("adm-AzureSyncSchemaVersion",
                     "adm-AdaxesServiceVersion", "adm-AzureProperties")
                 .Scope(ADS_SCOPEENUM.ADS_SCOPE_ONELEVEL)
-                .Sort(new AdmSortOption("adm-AzureSyncSchemaVersion", AdmSortDirection.Asc))
+                .Sort(new AdmSortOption("adm-AzureSyncSchemaVersion", AdmSortDirection.Ascending))
                 .Build();
 
             var result = new List<AzureADSyncSchemaUpdate>();

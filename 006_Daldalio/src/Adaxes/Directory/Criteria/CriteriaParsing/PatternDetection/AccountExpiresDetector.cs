@@ -36,7 +36,7 @@ internal static class AccountExpiresDetector
   /// </summary>
   private static bool PreCheck(TreeNode<LdapFilterComponentInfo> treeNode, CriteriaParsingContext context)
   {
-    return treeNode.FindNode(c => c.ComponentType == LdapFilterComponentType.Matching &&
+    return treeNode.FindNode(c => c.ComponentType == LdapFilterComponentType.Match &&
       StringComparer.OrdinalIgnoreCase.Equals(c.AttributeName, attributeName)) != null;
   }
 
@@ -53,11 +53,11 @@ internal static class AccountExpiresDetector
     {
       var treeNode = TreeNode<LdapFilterComponent>.CreateRootNode(LdapFilterComponent.CreateOrComponent());
 
-      var component = LdapFilterComponent.CreateMatchingComponent(attributeName, LdapMatchingType.Equality,
+      var component = LdapFilterComponent.CreateMatchingComponent(attributeName, LdapMatchingType.EqualityMatch,
         TimestampAttributePatternBase.NeverValue);
       treeNode.CreateAndAddAsChild(component);
 
-      component = LdapFilterComponent.CreateMatchingComponent(attributeName, LdapMatchingType.Equality,
+      component = LdapFilterComponent.CreateMatchingComponent(attributeName, LdapMatchingType.EqualityMatch,
         TimestampAttributePatternBase.UnspecifiedValue);
       treeNode.CreateAndAddAsChild(component);
 
@@ -78,11 +78,11 @@ internal static class AccountExpiresDetector
       component = LdapFilterComponent.CreateOrComponent();
       var subSubNode = subNode.CreateAndAddAsChild(component);
 
-      component = LdapFilterComponent.CreateMatchingComponent(attributeName, LdapMatchingType.Equality,
+      component = LdapFilterComponent.CreateMatchingComponent(attributeName, LdapMatchingType.EqualityMatch,
         TimestampAttributePatternBase.NeverValue);
       subSubNode.CreateAndAddAsChild(component);
 
-      component = LdapFilterComponent.CreateMatchingComponent(attributeName, LdapMatchingType.Equality,
+      component = LdapFilterComponent.CreateMatchingComponent(attributeName, LdapMatchingType.EqualityMatch,
         TimestampAttributePatternBase.UnspecifiedValue);
       subSubNode.CreateAndAddAsChild(component);
 
@@ -122,11 +122,11 @@ internal static class AccountExpiresDetector
       component = LdapFilterComponent.CreateOrComponent();
       var subSubNode = subNode.CreateAndAddAsChild(component);
 
-      component = LdapFilterComponent.CreateMatchingComponent(attributeName, LdapMatchingType.Equality,
+      component = LdapFilterComponent.CreateMatchingComponent(attributeName, LdapMatchingType.EqualityMatch,
         TimestampAttributePatternBase.NeverValue);
       subSubNode.CreateAndAddAsChild(component);
 
-      component = LdapFilterComponent.CreateMatchingComponent(attributeName, LdapMatchingType.Equality,
+      component = LdapFilterComponent.CreateMatchingComponent(attributeName, LdapMatchingType.EqualityMatch,
         TimestampAttributePatternBase.UnspecifiedValue);
       subSubNode.CreateAndAddAsChild(component);
 
@@ -146,7 +146,7 @@ internal static class AccountExpiresDetector
       var component = LdapFilterComponent.CreateNotComponent();
       var subNode = treeNode.CreateAndAddAsChild(component);
 
-      component = LdapFilterComponent.CreateMatchingComponent(attributeName, LdapMatchingType.Equality,
+      component = LdapFilterComponent.CreateMatchingComponent(attributeName, LdapMatchingType.EqualityMatch,
         TimestampAttributePatternBase.UnspecifiedValue);
       subNode.CreateAndAddAsChild(component);
 
@@ -166,7 +166,7 @@ internal static class AccountExpiresDetector
     {
       var treeNode = TreeNode<LdapFilterComponent>.CreateRootNode(LdapFilterComponent.CreateOrComponent());
 
-      var component = LdapFilterComponent.CreateMatchingComponent(attributeName, LdapMatchingType.Equality,
+      var component = LdapFilterComponent.CreateMatchingComponent(attributeName, LdapMatchingType.EqualityMatch,
         TimestampAttributePatternBase.UnspecifiedValue);
       treeNode.CreateAndAddAsChild(component);
 
@@ -186,11 +186,11 @@ internal static class AccountExpiresDetector
       var component = LdapFilterComponent.CreateOrComponent();
       var subNode = treeNode.CreateAndAddAsChild(component);
 
-      component = LdapFilterComponent.CreateMatchingComponent(attributeName, LdapMatchingType.Equality,
+      component = LdapFilterComponent.CreateMatchingComponent(attributeName, LdapMatchingType.EqualityMatch,
         TimestampAttributePatternBase.NeverValue);
       subNode.CreateAndAddAsChild(component);
 
-      component = LdapFilterComponent.CreateMatchingComponent(attributeName, LdapMatchingType.Equality,
+      component = LdapFilterComponent.CreateMatchingComponent(attributeName, LdapMatchingType.EqualityMatch,
         TimestampAttributePatternBase.UnspecifiedValue);
       subNode.CreateAndAddAsChild(component);
 
@@ -207,11 +207,11 @@ internal static class AccountExpiresDetector
     {
       var treeNode = TreeNode<LdapFilterComponent>.CreateRootNode(LdapFilterComponent.CreateOrComponent());
 
-      var component = LdapFilterComponent.CreateMatchingComponent(attributeName, LdapMatchingType.Equality,
+      var component = LdapFilterComponent.CreateMatchingComponent(attributeName, LdapMatchingType.EqualityMatch,
         TimestampAttributePatternBase.NeverValue);
       treeNode.CreateAndAddAsChild(component);
 
-      component = LdapFilterComponent.CreateMatchingComponent(attributeName, LdapMatchingType.Equality,
+      component = LdapFilterComponent.CreateMatchingComponent(attributeName, LdapMatchingType.EqualityMatch,
         TimestampAttributePatternBase.UnspecifiedValue);
       treeNode.CreateAndAddAsChild(component);
 
@@ -235,7 +235,7 @@ internal static class AccountExpiresDetector
         valuePlaceholder);
       subNode.CreateAndAddAsChild(component);
 
-      component = LdapFilterComponent.CreateMatchingComponent(attributeName, LdapMatchingType.Equality,
+      component = LdapFilterComponent.CreateMatchingComponent(attributeName, LdapMatchingType.EqualityMatch,
         TimestampAttributePatternBase.UnspecifiedValue);
       treeNode.CreateAndAddAsChild(component);
 
@@ -254,11 +254,11 @@ internal static class AccountExpiresDetector
       component = LdapFilterComponent.CreateOrComponent();
       var subSubNode = subNode.CreateAndAddAsChild(component);
 
-      component = LdapFilterComponent.CreateMatchingComponent(attributeName, LdapMatchingType.Equality,
+      component = LdapFilterComponent.CreateMatchingComponent(attributeName, LdapMatchingType.EqualityMatch,
         TimestampAttributePatternBase.NeverValue);
       subSubNode.CreateAndAddAsChild(component);
 
-      component = LdapFilterComponent.CreateMatchingComponent(attributeName, LdapMatchingType.Equality,
+      component = LdapFilterComponent.CreateMatchingComponent(attributeName, LdapMatchingType.EqualityMatch,
         TimestampAttributePatternBase.UnspecifiedValue);
       subSubNode.CreateAndAddAsChild(component);
 
@@ -284,7 +284,7 @@ internal static class AccountExpiresDetector
       var component = LdapFilterComponent.CreateNotComponent();
       var subNode = treeNode.CreateAndAddAsChild(component);
 
-      component = LdapFilterComponent.CreateMatchingComponent(attributeName, LdapMatchingType.Equality,
+      component = LdapFilterComponent.CreateMatchingComponent(attributeName, LdapMatchingType.EqualityMatch,
         TimestampAttributePatternBase.UnspecifiedValue);
       subNode.CreateAndAddAsChild(component);
 
@@ -348,12 +348,12 @@ internal static class AccountExpiresDetector
       var component = LdapFilterComponent.CreateOrComponent();
       var subSubNode = subNode.CreateAndAddAsChild(component);
 
-      component = LdapFilterComponent.CreateMatchingComponent(attributeName, LdapMatchingType.Equality,
+      component = LdapFilterComponent.CreateMatchingComponent(attributeName, LdapMatchingType.EqualityMatch,
         TimestampAttributePatternBase.NeverValue);
 
       subSubNode.CreateAndAddAsChild(component);
 
-      component = LdapFilterComponent.CreateMatchingComponent(attributeName, LdapMatchingType.Equality,
+      component = LdapFilterComponent.CreateMatchingComponent(attributeName, LdapMatchingType.EqualityMatch,
         TimestampAttributePatternBase.UnspecifiedValue);
 
       subSubNode.CreateAndAddAsChild(component);
@@ -385,12 +385,12 @@ internal static class AccountExpiresDetector
       var component = LdapFilterComponent.CreateOrComponent();
       var subSubNode = subNode.CreateAndAddAsChild(component);
 
-      component = LdapFilterComponent.CreateMatchingComponent(attributeName, LdapMatchingType.Equality,
+      component = LdapFilterComponent.CreateMatchingComponent(attributeName, LdapMatchingType.EqualityMatch,
         TimestampAttributePatternBase.NeverValue);
 
       subSubNode.CreateAndAddAsChild(component);
 
-      component = LdapFilterComponent.CreateMatchingComponent(attributeName, LdapMatchingType.Equality,
+      component = LdapFilterComponent.CreateMatchingComponent(attributeName, LdapMatchingType.EqualityMatch,
         TimestampAttributePatternBase.UnspecifiedValue);
 
       subSubNode.CreateAndAddAsChild(component);
@@ -423,11 +423,11 @@ internal static class AccountExpiresDetector
       component = LdapFilterComponent.CreateOrComponent();
       var subSubNode = subNode.CreateAndAddAsChild(component);
 
-      component = LdapFilterComponent.CreateMatchingComponent(attributeName, LdapMatchingType.Equality,
+      component = LdapFilterComponent.CreateMatchingComponent(attributeName, LdapMatchingType.EqualityMatch,
         TimestampAttributePatternBase.NeverValue);
       subSubNode.CreateAndAddAsChild(component);
 
-      component = LdapFilterComponent.CreateMatchingComponent(attributeName, LdapMatchingType.Equality,
+      component = LdapFilterComponent.CreateMatchingComponent(attributeName, LdapMatchingType.EqualityMatch,
         TimestampAttributePatternBase.UnspecifiedValue);
       subSubNode.CreateAndAddAsChild(component);
 
@@ -450,7 +450,7 @@ internal static class AccountExpiresDetector
       var component = LdapFilterComponent.CreateNotComponent();
       var subNode = treeNode.CreateAndAddAsChild(component);
 
-      component = LdapFilterComponent.CreateMatchingComponent(attributeName, LdapMatchingType.Equality,
+      component = LdapFilterComponent.CreateMatchingComponent(attributeName, LdapMatchingType.EqualityMatch,
         TimestampAttributePatternBase.NeverValue);
       subNode.CreateAndAddAsChild(component);
 

@@ -31,7 +31,7 @@ internal static class AccountOptionsDetector
         static bool CheckComponent(LdapFilterComponentInfo component)
         {
             var comparer = StringComparer.OrdinalIgnoreCase;
-            return component.ComponentType == LdapFilterComponentType.ExtensibleMatch
+            return component.ComponentType == LdapFilterComponentType.Match
                 && comparer.Equals(component.AttributeName, "userAccountControl");
         }
         return treeNode.FindNode(CheckComponent) != null;
@@ -51,7 +51,7 @@ internal static class AccountOptionsDetector
         var extensibleMatchFilter = LdapFilterComponent.CreateExtensibleMatchComponent("userAccountControl", false,
             "1.2.840.113556.1.4.803", ((int)ADS_USER_FLAG_ENUM.ADS_UF_DONT_EXPIRE_PASSWD).ToString());
         treeNode11.CreateAndAddAsChild(extensibleMatchFilter);
-        var pwdLastSetFilter = LdapFilterComponent.CreateMatchingComponent("pwdLastSet", LdapMatchingType.EqualTo, "0");
+        var pwdLastSetFilter = LdapFilterComponent.CreateMatchingComponent("pwdLastSet", LdapMatchingType.EqualityMatch, "0");
         treeNode1.CreateAndAddAsChild(pwdLastSetFilter);
 
         var pattern = new AccountOptionsPattern(new PatternInfo(treeNode1), "adm-SearchAttrChangePasswordAtLogon");

@@ -35,9 +35,9 @@ internal static class AttributeOperatorDetector
         // attribute and value.
         var treeNode1 = TreeNode<LdapFilterComponent>.CreateRootNode(LdapFilterComponent.CreateAndComponent());
         var treeNode11 = treeNode1.CreateAndAddAsChild(LdapFilterComponent.CreateNotComponent());
-        var filter1 = LdapFilterComponent.CreateMatchingComponent(attrPlaceholder, LdapMatchingType.EqualTo, valuePlaceholder);
+        var filter1 = LdapFilterComponent.CreateMatchingComponent(attrPlaceholder, LdapMatchingType.EqualityMatch, valuePlaceholder);
         treeNode11.CreateAndAddAsChild(filter1);
-        var filter2 = LdapFilterComponent.CreateMatchingComponent(attrPlaceholder, LdapMatchingType.GreaterOrEqualTo, valuePlaceholder);
+        var filter2 = LdapFilterComponent.CreateMatchingComponent(attrPlaceholder, LdapMatchingType.GreaterOrEqual, valuePlaceholder);
         treeNode1.CreateAndAddAsChild(filter2);
 
         var pattern = new AttributeGenericPattern(new PatternInfo(treeNode1), "gt");
@@ -46,9 +46,9 @@ internal static class AttributeOperatorDetector
         // (&(!(a=v))(a<=v)) is strictly less than v.
         var treeNode2 = TreeNode<LdapFilterComponent>.CreateRootNode(LdapFilterComponent.CreateAndComponent());
         var treeNode21 = treeNode2.CreateAndAddAsChild(LdapFilterComponent.CreateNotComponent());
-        var filter3 = LdapFilterComponent.CreateMatchingComponent(attrPlaceholder, LdapMatchingType.EqualTo, valuePlaceholder);
+        var filter3 = LdapFilterComponent.CreateMatchingComponent(attrPlaceholder, LdapMatchingType.EqualityMatch, valuePlaceholder);
         treeNode21.CreateAndAddAsChild(filter3);
-        var filter4 = LdapFilterComponent.CreateMatchingComponent(attrPlaceholder, LdapMatchingType.LessOrEqualTo, valuePlaceholder);
+        var filter4 = LdapFilterComponent.CreateMatchingComponent(attrPlaceholder, LdapMatchingType.LessOrEqual, valuePlaceholder);
         treeNode2.CreateAndAddAsChild(filter4);
 
         pattern = new AttributeGenericPattern(new PatternInfo(treeNode2), "lt");

@@ -28,7 +28,7 @@ namespace Daldalio.Adaxes.Directory.Criteria.CriteriaParsing.PatternDetection
         {
             // Cheap filter before full pattern matching: a subtree with no equality or extensible
             // match on userAccountControl cannot match any pattern here.
-            return treeNode.FindNode(component => StringComparer.OrdinalIgnoreCase.Equals(component.AttributeName, "userAccountControl") && component.ComponentType == LdapFilterComponentType.MatchingItem && (component.MatchingType == LdapMatchingType.ExtensibleMatch || component.MatchingType == LdapMatchingType.Equal)) != null;
+            return treeNode.FindNode(component => StringComparer.OrdinalIgnoreCase.Equals(component.AttributeName, "userAccountControl") && component.ComponentType == LdapFilterComponentType.Match && (component.MatchingType == LdapMatchingType.ExtensibleMatch || component.MatchingType == LdapMatchingType.EqualityMatch)) != null;
         }
 
         private static List<Pattern> CreatePatterns()

@@ -35,7 +35,7 @@ namespace Daldalio.Adaxes.Directory.Criteria.CriteriaParsing.PatternDetection
         {
             // Skips pattern matching unless some matching item in the subtree targets an attribute
             // whose schema syntax is DateTime.
-            return treeNode.FindNode(component => component.ComponentType == LdapFilterComponentType.MatchingItem && context.Context.Schema.GetAttributeSyntax(component.AttributeName).Type == SyntaxType.DateTime) != null;
+            return treeNode.FindNode(component => component.ComponentType == LdapFilterComponentType.Match && context.Context.Schema.GetAttributeSyntax(component.AttributeName).Type == SyntaxType.DateTime) != null;
         }
 
         private static List<Pattern> CreatePatterns()
@@ -45,7 +45,7 @@ namespace Daldalio.Adaxes.Directory.Criteria.CriteriaParsing.PatternDetection
 
             List<Pattern> result = new List<Pattern>();
 
-            TreeNode<LdapFilterComponent> treeNode1 = TreeNode<LdapFilterComponent>.CreateRootNode(LdapFilterComponent.CreateMatchingComponent(attributePlaceholder, LdapMatchingType.LessThanOrEqual, valuePlaceholder));
+            TreeNode<LdapFilterComponent> treeNode1 = TreeNode<LdapFilterComponent>.CreateRootNode(LdapFilterComponent.CreateMatchingComponent(attributePlaceholder, LdapMatchingType.LessOrEqual, valuePlaceholder));
             // The same "<=" tree yields two patterns; weight 1 sorts occurredMoreThan ahead of the
             // plain "lt" fallback, so a relative-day value is recognised before the literal
             // comparison.
@@ -65,7 +65,7 @@ namespace Daldalio.Adaxes.Directory.Criteria.CriteriaParsing.PatternDetection
             pattern1 = new DateTimeAttributePattern(new PatternInfo(CreateMinMaxFilter(), true, false, TombstoneAllowability.Everywhere, 0), "willOccurIn");
             result.Add(pattern1);
 
-            TreeNode<LdapFilterComponent> treeNode2 = TreeNode<LdapFilterComponent>.CreateRootNode(LdapFilterComponent.CreateMatchingComponent(attributePlaceholder, LdapMatchingType.GreaterThanOrEqual, valuePlaceholder));
+            TreeNode<LdapFilterComponent> treeNode2 = TreeNode<LdapFilterComponent>.CreateRootNode(LdapFilterComponent.CreateMatchingComponent(attributePlaceholder, LdapMatchingType.GreaterOrEqual, valuePlaceholder));
             // Weight 1 makes willOccurInMoreThan win over plain "gt" on the same ">=" tree.
             DateTimeAttributePattern pattern2 = new DateTimeAttributePattern(new PatternInfo(treeNode2, false, false, TombstoneAllowability.Everywhere, 1), "willOccurInMoreThan");
             result.Add(pattern2);
@@ -91,8 +91,8 @@ namespace Daldalio.Adaxes.Directory.Criteria.CriteriaParsing.PatternDetection
 
             TreeNode<LdapFilterComponent> result = TreeNode<LdapFilterComponent>.CreateRootNode(LdapFilterComponent.CreateAndComponent());
 
-            result.CreateAndAddAsChild(LdapFilterComponent.CreateMatchingComponent(attributePlaceholder, LdapMatchingType.GreaterThanOrEqual, valuePlaceholderMin));
-            result.CreateAndAddAsChild(LdapFilterComponent.CreateMatchingComponent(attributePlaceholder, LdapMatchingType.LessThanOrEqual, valuePlaceholderMax));
+            result.CreateAndAddAsChild(LdapFilterComponent.CreateMatchingComponent(attributePlaceholder, LdapMatchingType.GreaterOrEqual, valuePlaceholderMin));
+            result.CreateAndAddAsChild(LdapFilterComponent.CreateMatchingComponent(attributePlaceholder, LdapMatchingType.LessOrEqual, valuePlaceholderMax));
 
             return result;
         }

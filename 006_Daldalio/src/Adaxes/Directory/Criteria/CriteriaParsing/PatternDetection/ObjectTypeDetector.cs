@@ -70,7 +70,7 @@ namespace Daldalio.Adaxes.Directory.Criteria.CriteriaParsing.PatternDetection
                 return null;
             // MatchingType is read through .Value, so a Match component is expected to always
             // carry a matching type here.
-            if (info.MatchingType.Value != LdapMatchingType.Equal)
+            if (info.MatchingType.Value != LdapMatchingType.EqualityMatch)
                 return null;
             if (!StringComparer.OrdinalIgnoreCase.Equals(info.AttributeName, "objectClass") &&
                 !StringComparer.OrdinalIgnoreCase.Equals(info.AttributeName, "objectCategory"))

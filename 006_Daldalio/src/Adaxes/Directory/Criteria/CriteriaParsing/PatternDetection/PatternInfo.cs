@@ -198,7 +198,7 @@ internal class PatternInfo
     /// </summary>
     private static ComponentInfo BuildAllPermutations(TreeNode<LdapFilterComponent> treeNode, bool componentNegated = false)
     {
-        if (treeNode.Data.ComponentType == LdapFilterComponentType.Matching)
+        if (treeNode.Data.ComponentType == LdapFilterComponentType.Match)
         {
             return new ComponentInfo(treeNode.Data, componentNegated);
         }

@@ -36,7 +36,7 @@ internal class TimestampAttributeDetector
     {
         var timestampComponent = treeNode.FindNode(component =>
         {
-            if (component.ComponentType != LdapFilterComponentType.Matching)
+            if (component.ComponentType != LdapFilterComponentType.Match)
             {
                 return false;
             }
@@ -121,7 +121,7 @@ internal class TimestampAttributeDetector
         patterns.Add(pattern);
 
         pattern = new TimestampAttributePattern(new PatternInfo(TreeNode<LdapFilterComponent>.CreateRootNode(LdapFilterComponent.CreateMatchingComponent(
-            attributeParam, LdapMatchingType.LessThanOrEquals, valueParam))), TimestampAttributePatternBase.IsUnspecifiedOrLessThanOperator);
+            attributeParam, LdapMatchingType.LessOrEqual, valueParam))), TimestampAttributePatternBase.IsUnspecifiedOrLessThanOperator);
         patterns.Add(pattern);
 
         innerPattern = TreeNode<LdapFilterComponent>.CreateRootNode(LdapFilterComponent.CreateAndComponent());
@@ -131,7 +131,7 @@ internal class TimestampAttributeDetector
             TimestampAttributePatternBase.UnspecifiedValue);
         notNode.CreateAndAddAsChild(matchingComponent);
 
-        comparisonComponent = LdapFilterComponent.CreateMatchingComponent(attributeParam, LdapMatchingType.LessThanOrEquals, valueParam);
+        comparisonComponent = LdapFilterComponent.CreateMatchingComponent(attributeParam, LdapMatchingType.LessOrEqual, valueParam);
         innerPattern.CreateAndAddAsChild(comparisonComponent);
 
         // This shape is registered twice, with the same tree. The extra weight sorts
@@ -161,13 +161,13 @@ internal class TimestampAttributeDetector
 
         // (attr>=constValue)
         pattern = new TimestampAttributePattern(new PatternInfo(TreeNode<LdapFilterComponent>.CreateRootNode(LdapFilterComponent.CreateMatchingComponent(
-            attributeParam, LdapMatchingType.GreaterThanOrEquals, valueParam))), TimestampAttributePatternBase.IsNeverOrGreaterThanOperator);
+            attributeParam, LdapMatchingType.GreaterOrEqual, valueParam))), TimestampAttributePatternBase.IsNeverOrGreaterThanOperator);
         patterns.Add(pattern);
 
         // (&(attr>=constValue)(!(attr=9223372036854775807)))
         innerPattern = TreeNode<LdapFilterComponent>.CreateRootNode(LdapFilterComponent.CreateAndComponent());
 
-        comparisonComponent = LdapFilterComponent.CreateMatchingComponent(attributeParam, LdapMatchingType.GreaterThanOrEquals, valueParam);
+        comparisonComponent = LdapFilterComponent.CreateMatchingComponent(attributeParam, LdapMatchingType.GreaterOrEqual, valueParam);
         innerPattern.CreateAndAddAsChild(comparisonComponent);
 
         notComponent = LdapFilterComponent.CreateNotComponent();
@@ -197,8 +197,8 @@ internal class TimestampAttributeDetector
         var maxParam = DetectPatternContext.BuildPlaceholder("MaxValue");
 
         var returnValue = TreeNode<LdapFilterComponent>.CreateRootNode(LdapFilterComponent.CreateAndComponent());
-        returnValue.CreateAndAddAsChild(LdapFilterComponent.CreateMatchingComponent(attributeParam, LdapMatchingType.GreaterThanOrEquals, minParam));
-        returnValue.CreateAndAddAsChild(LdapFilterComponent.CreateMatchingComponent(attributeParam, LdapMatchingType.LessThanOrEquals, maxParam));
+        returnValue.CreateAndAddAsChild(LdapFilterComponent.CreateMatchingComponent(attributeParam, LdapMatchingType.GreaterOrEqual, minParam));
+        returnValue.CreateAndAddAsChild(LdapFilterComponent.CreateMatchingComponent(attributeParam, LdapMatchingType.LessOrEqual, maxParam));
 
         return returnValue;
     }

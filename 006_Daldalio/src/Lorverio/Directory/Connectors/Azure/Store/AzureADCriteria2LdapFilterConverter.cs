@@ -585,7 +585,7 @@ namespace Daldalio.Adaxes.Directory.Connectors.Azure.Store
 				bool filterCreated = false;
 				if (typeInfo.ForType(Schema.ObjectClasses.Group))
 				{
-					var ownerSyntax = ServiceDirectorySchemaProvider.Schema.GetSyntax(SyntaxType.Dn);
+					var ownerSyntax = ServiceDirectorySchemaProvider.Schema.GetSyntax(SyntaxType.DN);
 					foreach (var pair in ownerGuid2DNs)
 					{
 						string dnStr = ToFilterValue(pair.Value, ownerSyntax, null, context);
@@ -743,7 +743,7 @@ namespace Daldalio.Adaxes.Directory.Connectors.Azure.Store
 			CreateSimpleItemFilterBuilderProvider()
 		{
 			SimpleItemFilterBuilderProvider provider = base.CreateSimpleItemFilterBuilderProvider();
-			provider.SyntaxSpecificBuilders.Add(SyntaxType.Dn,
+			provider.SyntaxSpecificBuilders.Add(SyntaxType.DN,
 				new DNAttributeFilterBuilder(null, true, ConvertPropertyName, ConvertDNValue));
 
 			provider.PropertySpecificBuilders.Add("pwdLastSet", new PwdLastSetFilterBuilder(ConvertPropertyName));

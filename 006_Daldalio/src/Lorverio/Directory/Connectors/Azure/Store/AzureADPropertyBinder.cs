@@ -757,7 +757,7 @@ namespace Daldalio.Adaxes.Directory.Connectors.Azure.Store
                 // date-time, and this is fixed when the object is constructed.
                 var serverInfo = ServerInfoFactory.GetBackendServerInfo();
                 var attributeSyntax = serverInfo.DirectorySchema.GetAttributeSyntax(backendProperty);
-                if (attributeSyntax.Type.GetBaseSyntax() == SyntaxType.LargeInteger)
+                if (attributeSyntax.Type.GetBaseSyntax() == SyntaxType.Int64)
                 {
                     this.backendPropertyLargeInt = true;
                 }

@@ -233,7 +233,7 @@ namespace Daldalio.Adaxes.Directory.Connectors.Azure.Store {
 				}
 
 				searchResult.Properties.Remove("pwdLastSet");
-				searchResult.Properties.Add(new AdmSearchResultProperty("pwdLastSet", ADSTYPEENUM.ADSTYPE_INTEGER8, new object[] { 0L }));
+				searchResult.Properties.Add(new AdmSearchResultProperty("pwdLastSet", ADSTYPEENUM.ADSTYPE_LARGE_INTEGER, new object[] { 0L }));
 			}
 		}
 

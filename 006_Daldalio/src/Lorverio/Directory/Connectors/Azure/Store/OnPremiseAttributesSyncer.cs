@@ -686,7 +686,7 @@ internal class OnPremiseAttributesSyncer
                         // Binary anchor attributes are compared by their decoded bytes, and other
                         // syntaxes by the immutable ID text itself. An ID that does not decode
                         // cannot match a binary attribute and is skipped.
-                        if (attribute.Syntax.Type.GetBaseSyntax() == SyntaxType.OctetString)
+                        if (attribute.Syntax.Type.GetBaseSyntax() == SyntaxType.Binary)
                         {
                             try
                             {

@@ -193,7 +193,7 @@ internal class OnPremiseCriteria2LdapFilterConverter : Criteria2LdapFilterConver
       bprovider.PropertySpecificBuilders.Add("adm-SearchAttrLockout", (SimpleItemFilterBuilder)new LockoutAccountFilterBuilder());
       bprovider.PropertySpecificBuilders.Add("adm-SearchAttrGuest", (SimpleItemFilterBuilder)new GuestFilterBuilder());
       bprovider.PropertySpecificBuilders.Add("adm-SearchAttrTemporaryDuplicateAccount", (SimpleItemFilterBuilder)new UserAccountControlFilterBuilder(ADS_USER_FLAG_ENUM.ADS_UF_TEMP_DUPLICATE_ACCOUNT));
-      bprovider.PropertySpecificBuilders.Add("adm-SearchAttrPacMustNotBeIncluded", (SimpleItemFilterBuilder)new UserAccountControlFilterBuilder(ADS_USER_FLAG_ENUM.ADS_UF_PAC_MUST_NOT_BE_INCLUDED));
+      bprovider.PropertySpecificBuilders.Add("adm-SearchAttrPacMustNotBeIncluded", (SimpleItemFilterBuilder)new UserAccountControlFilterBuilder(ADS_USER_FLAG_ENUM.ADS_UF_NO_AUTH_DATA_REQUIRED));
       bprovider.PropertySpecificBuilders.Add("adm-SearchAttrChangePasswordAtLogon", (SimpleItemFilterBuilder)new ChangePasswordAtLogonFilterBuilder());
       bprovider.PropertySpecificBuilders.Add("adm-SearchAttrMailEnabled", (SimpleItemFilterBuilder)new MailEnabledFilterBuilder());
       bprovider.PropertySpecificBuilders.Add("adm-SearchAttrComputerType", (SimpleItemFilterBuilder)new ComputerTypeFilterBuilder());
