@@ -27,7 +27,7 @@ namespace Daldalio.Adaxes.BusinessRules
         /// Defaults to OnPremises, matching the serializer's DefaultValue, so a stored condition
         /// that omits this attribute reads back as on-premises.
         /// </summary>
-        private DirectoryType directoryType = DirectoryType.OnPremises;
+        private DirectoryType directoryType = DirectoryType.OnPremise;
 
         public DirectoryTypeCondition()
         {
@@ -42,7 +42,7 @@ namespace Daldalio.Adaxes.BusinessRules
         ///  Gets or sets the directory type.
         /// </summary>
         /// <value>The directory type.</value>
-        [DirectorySerializableMember("adm-DirectoryType", DefaultValue = DirectoryType.OnPremises)]
+        [DirectorySerializableMember("adm-DirectoryType", DefaultValue = DirectoryType.OnPremise)]
         public DirectoryType DirectoryType
         {
             get { return directoryType; }
@@ -132,7 +132,7 @@ namespace Daldalio.Adaxes.BusinessRules
         {
             switch (DirectoryType)
             {
-                case DirectoryType.OnPremises:
+                case DirectoryType.OnPremise:
                     return ConditionNameTemplates.DirectoryTypeConditionOnPremises;
                 case DirectoryType.M365:
                     // This label is a literal string rather than a resource, so it is not

@@ -59,7 +59,7 @@ namespace Daldalio.Adaxes.BusinessRules
         #region IAdmCondition public properties (type, logical operator)
 
         [DirectorySerializableMember("adm-ConditionType",
-                                     DefaultValue = ADM_M365ACCOUNT_CONDITION_TYPE_ENUM.ADM_O365ACCOUNT_CONDITION_TYPE_IS_LICENSED)]
+                                     DefaultValue = ADM_M365ACCOUNT_CONDITION_TYPE_ENUM.ADM_M365ACCOUNT_CONDITION_TYPE_ISLICENSED)]
         public ADM_M365ACCOUNT_CONDITION_TYPE_ENUM ConditionType
         {
             get
@@ -73,7 +73,7 @@ namespace Daldalio.Adaxes.BusinessRules
         }
 
         [DirectorySerializableMember("adm-ConditionLogicalOperation",
-                                     DefaultValue = ADM_LOGICALOPERATION_ENUM.ADM_LOGICALOPERATION_LOGICALAND)]
+                                     DefaultValue = ADM_LOGICALOPERATION_ENUM.ADM_LOGICALOPERATION_AND)]
         public ADM_LOGICALOPERATION_ENUM LogicalOperator
         {
             get
@@ -577,16 +577,16 @@ namespace Daldalio.Adaxes.BusinessRules
 
             switch (ConditionType)
             {
-                case ADM_M365ACCOUNT_CONDITION_TYPE_ENUM.ADM_O365ACCOUNT_CONDITION_TYPE_IS_LICENSED:
+                case ADM_M365ACCOUNT_CONDITION_TYPE_ENUM.ADM_M365ACCOUNT_CONDITION_TYPE_ISLICENSED:
                     return !assignedLicenses.IsNullOrEmpty();
 
-                case ADM_M365ACCOUNT_CONDITION_TYPE_ENUM.ADM_O365ACCOUNT_CONDITION_TYPE_IS_NOT_LICENSED:
+                case ADM_M365ACCOUNT_CONDITION_TYPE_ENUM.ADM_M365ACCOUNT_CONDITION_TYPE_ISNOTLICENSED:
                     return assignedLicenses.IsNullOrEmpty();
 
-                case ADM_M365ACCOUNT_CONDITION_TYPE_ENUM.ADM_O365ACCOUNT_CONDITION_TYPE_SERVICE_SPECIFIC:
+                case ADM_M365ACCOUNT_CONDITION_TYPE_ENUM.ADM_M365ACCOUNT_CONDITION_TYPE_SERVICESPECIFIC:
                     return TestServiceSpecificConditionType(assignedLicenses);
 
-                case ADM_M365ACCOUNT_CONDITION_TYPE_ENUM.ADM_O365ACCOUNT_CONDITION_TYPE_LICENCE_SPECIFIC:
+                case ADM_M365ACCOUNT_CONDITION_TYPE_ENUM.ADM_M365ACCOUNT_CONDITION_TYPE_LICENSESPECIFIC:
                     return TestLicenseSpecificConditionType(assignedLicenses);
 
                 default:
@@ -625,16 +625,16 @@ namespace Daldalio.Adaxes.BusinessRules
 
             switch (ConditionType)
             {
-                case ADM_M365ACCOUNT_CONDITION_TYPE_ENUM.ADM_O365ACCOUNT_CONDITION_TYPE_IS_LICENSED:
+                case ADM_M365ACCOUNT_CONDITION_TYPE_ENUM.ADM_M365ACCOUNT_CONDITION_TYPE_ISLICENSED:
                     return GetIsLicensedDescription(objectName);
 
-                case ADM_M365ACCOUNT_CONDITION_TYPE_ENUM.ADM_O365ACCOUNT_CONDITION_TYPE_IS_NOT_LICENSED:
+                case ADM_M365ACCOUNT_CONDITION_TYPE_ENUM.ADM_M365ACCOUNT_CONDITION_TYPE_ISNOTLICENSED:
                     return GetIsNotLicensedDescription(objectName);
 
-                case ADM_M365ACCOUNT_CONDITION_TYPE_ENUM.ADM_O365ACCOUNT_CONDITION_TYPE_SERVICE_SPECIFIC:
+                case ADM_M365ACCOUNT_CONDITION_TYPE_ENUM.ADM_M365ACCOUNT_CONDITION_TYPE_SERVICESPECIFIC:
                     return GetServiceSpecificDescription(objectName, forXml);
 
-                case ADM_M365ACCOUNT_CONDITION_TYPE_ENUM.ADM_O365ACCOUNT_CONDITION_TYPE_LICENCE_SPECIFIC:
+                case ADM_M365ACCOUNT_CONDITION_TYPE_ENUM.ADM_M365ACCOUNT_CONDITION_TYPE_LICENSESPECIFIC:
                     return GetLicenseSpecificDescription(objectName, forXml);
 
                 default:
@@ -859,7 +859,7 @@ namespace Daldalio.Adaxes.BusinessRules
             // OR phrases take the singular template even with several items, because only one of
             // them has to hold. For example, "A or B is enabled" versus "A and B are enabled".
             if (itemDisplayNames.Count == 1
-                || logicalOperator == ADM_LOGICALOPERATION_ENUM.ADM_LOGICALOPERATION_LOGICALOR)
+                || logicalOperator == ADM_LOGICALOPERATION_ENUM.ADM_LOGICALOPERATION_OR)
             {
                 return string.Format(CultureInfo.CurrentCulture, templateSingle, sb);
             }
@@ -873,10 +873,10 @@ namespace Daldalio.Adaxes.BusinessRules
         {
             switch (logicalOperator)
             {
-                case ADM_LOGICALOPERATION_ENUM.ADM_LOGICALOPERATION_LOGICALOR:
+                case ADM_LOGICALOPERATION_ENUM.ADM_LOGICALOPERATION_OR:
                     return ConditionNameTemplates.LogicalOperatorOr;
 
-                case ADM_LOGICALOPERATION_ENUM.ADM_LOGICALOPERATION_LOGICALAND:
+                case ADM_LOGICALOPERATION_ENUM.ADM_LOGICALOPERATION_AND:
                     return ConditionNameTemplates.LogicalOperatorAnd;
 
                 default:
@@ -899,7 +899,7 @@ namespace Daldalio.Adaxes.BusinessRules
 
             // With AND, the result is true until a requirement is not met.
             // With OR, the result is false until a requirement is met.
-            bool initialResult = LogicalOperator == ADM_LOGICALOPERATION_ENUM.ADM_LOGICALOPERATION_LOGICALAND;
+            bool initialResult = LogicalOperator == ADM_LOGICALOPERATION_ENUM.ADM_LOGICALOPERATION_AND;
 
             foreach (var registeredService in ServiceRequirementsList)
             {
@@ -968,7 +968,7 @@ namespace Daldalio.Adaxes.BusinessRules
             // active requirements means true.
             Nullable<bool> result = null;
 
-            bool initialResult = LogicalOperator == ADM_LOGICALOPERATION_ENUM.ADM_LOGICALOPERATION_LOGICALAND;
+            bool initialResult = LogicalOperator == ADM_LOGICALOPERATION_ENUM.ADM_LOGICALOPERATION_AND;
 
             foreach (var requirement in LicenseRequirementsList)
             {

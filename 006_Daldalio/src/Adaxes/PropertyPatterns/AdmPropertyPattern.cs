@@ -12,7 +12,6 @@ using Daldalio.Adaxes.Configuration;
 using Daldalio.Adaxes.Ldap;
 using Daldalio.Adaxes.Resources;
 using Daldalio.Adaxes.Utils;
-using AttrNames = Daldalio.Adaxes.Adsi.Metadata.AttributeNames;
 
 namespace Daldalio.Adaxes.PropertyPatterns
 {

@@ -8,7 +8,6 @@ using Daldalio.Adaxes.Adsi;
 using Daldalio.Adaxes.Adsi.Utils;
 using Daldalio.Adaxes.Adsi.Search;
 using Daldalio.Adaxes.Adsi.Metadata;
-using AttrNames = Daldalio.Adaxes.Adsi.Metadata.AttributeNames;
 
 namespace Daldalio.Adaxes.PropertyPatterns
 {

@@ -6,7 +6,6 @@ using Daldalio.Adaxes.Interop.Adsi.PropertyPatterns;
 using Daldalio.Adaxes.Adsi;
 using Daldalio.Adaxes.Adsi.Utils;
 using Daldalio.Adaxes.Adsi.Metadata;
-using AttrNames = Daldalio.Adaxes.Adsi.Metadata.AttributeNames;
 
 namespace Daldalio.Adaxes.PropertyPatterns
 {

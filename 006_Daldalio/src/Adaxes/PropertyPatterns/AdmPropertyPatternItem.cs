@@ -4,7 +4,6 @@ using Daldalio.Adaxes.Adsi;
 using Daldalio.Adaxes.Adsi.Search;
 using Daldalio.Adaxes.Adsi.Metadata;
 using Daldalio.Adaxes.Adsi.Utils;
-using AttrNames = Daldalio.Adaxes.Adsi.Metadata.AttributeNames;
 
 namespace Daldalio.Adaxes.PropertyPatterns
 {

@@ -13,7 +13,6 @@ using Daldalio.Adaxes.Adsi.Metadata;
 using Daldalio.Adaxes.Resources;
 using Daldalio.Adaxes.Utils;
 using Daldalio.Adaxes.Utils.SystemLog;
-using AttrNames = Daldalio.Adaxes.Adsi.Metadata.AttributeNames;
 
 namespace Daldalio.Adaxes.PropertyPatterns
 {

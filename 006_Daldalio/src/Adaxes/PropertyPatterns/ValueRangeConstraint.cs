@@ -35,7 +35,7 @@ namespace Daldalio.Adaxes.PropertyPatterns
 	[Guid("E434D3FA-220E-4714-8C9F-755CFD7EFE55")]
     [ComVisible(true)]
     [XmlSchemaProvider("GetSchema")]
-	[XmlRoot("constraint", Namespace= XmlSerializationHelper.AdaxesCoreXmlNamespace)]
+	[XmlRoot("constraint", Namespace= XmlSerializationHelper.AdaxesCoreNamespace)]
 	public class ValueRangeConstraint : 
 		PropertyPatternConstraint, IAdmValueRangeConstraint
 	{
@@ -250,7 +250,7 @@ namespace Daldalio.Adaxes.PropertyPatterns
 		/// </summary>
 		protected override XmlQualifiedName XsdType
 		{
-			get { return new XmlQualifiedName(xsdType, XmlSerializationHelper.AdaxesCoreXmlNamespace); }
+			get { return new XmlQualifiedName(xsdType, XmlSerializationHelper.AdaxesCoreNamespace); }
 		}
 
 		/// <summary>
@@ -427,7 +427,7 @@ namespace Daldalio.Adaxes.PropertyPatterns
 			}
 
 			reader.Read();
-			if ((reader.LocalName == elementValues) && (reader.NamespaceURI == XmlSerializationHelper.AdaxesCoreXmlNamespace)
+			if ((reader.LocalName == elementValues) && (reader.NamespaceURI == XmlSerializationHelper.AdaxesCoreNamespace)
 				&& (reader.NodeType == XmlNodeType.Element))
 			{
 				// An empty values element maps to an empty array, not null. This keeps the
@@ -447,7 +447,7 @@ namespace Daldalio.Adaxes.PropertyPatterns
 				reader.Read();
 
 				var valuesArray = new List<object>();
-				while ((reader.LocalName == elementValue) && (reader.NamespaceURI == XmlSerializationHelper.AdaxesCoreXmlNamespace)
+				while ((reader.LocalName == elementValue) && (reader.NamespaceURI == XmlSerializationHelper.AdaxesCoreNamespace)
 					&& (reader.NodeType == XmlNodeType.Element))
 				{
 					// read the next array item
@@ -477,7 +477,7 @@ namespace Daldalio.Adaxes.PropertyPatterns
 			// A null list writes no values element at all, so ReadXml restores it as null.
 			if (this.values != null)
 			{
-				writer.WriteStartElement(elementValues, XmlSerializationHelper.AdaxesCoreXmlNamespace);
+				writer.WriteStartElement(elementValues, XmlSerializationHelper.AdaxesCoreNamespace);
 				if (values.Length != 0)
 				{
                     // One ADS type, taken from the first item, is written once and used to
@@ -488,7 +488,7 @@ namespace Daldalio.Adaxes.PropertyPatterns
                     foreach (object value in values)
                     {
                         var serializedValue = SerializeValue(value, type);
-                        writer.WriteElementString(elementValue, XmlSerializationHelper.AdaxesCoreXmlNamespace, serializedValue);
+                        writer.WriteElementString(elementValue, XmlSerializationHelper.AdaxesCoreNamespace, serializedValue);
                     }
 				}
 				else
@@ -519,7 +519,7 @@ namespace Daldalio.Adaxes.PropertyPatterns
 				throw new ArgumentNullException("schemas");
 
 			schemas.Add(XmlSerializationHelper.AdaxesCoreSchema);
-			return new XmlQualifiedName(xsdType, XmlSerializationHelper.AdaxesCoreXmlNamespace);
+			return new XmlQualifiedName(xsdType, XmlSerializationHelper.AdaxesCoreNamespace);
 		}
 
 		#endregion

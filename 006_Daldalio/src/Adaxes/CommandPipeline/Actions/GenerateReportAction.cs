@@ -275,7 +275,7 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions
 		#endregion ExecuteFinishActionParams class
 
 		private static readonly XmlQualifiedName xsdTypeQualifiedName = new XmlQualifiedName
-            (xsdType, XmlSerializationHelper.AdaxesCoreXmlNamespace);
+            (xsdType, XmlSerializationHelper.AdaxesCoreNamespace);
 
 		private const string currentVersion = "1.0";
 

@@ -34,7 +34,7 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions
         /// <summary>
         /// The xsd type qualified name
         /// </summary>
-        private static readonly XmlQualifiedName xsdTypeQualifiedName = new XmlQualifiedName(xsdType, XmlSerializationHelper.AdaxesCoreXmlNamespace);
+        private static readonly XmlQualifiedName xsdTypeQualifiedName = new XmlQualifiedName(xsdType, XmlSerializationHelper.AdaxesCoreNamespace);
 
         /// <summary>
         /// The current version

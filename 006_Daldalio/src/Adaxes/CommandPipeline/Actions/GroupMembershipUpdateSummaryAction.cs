@@ -225,5 +225,9 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions
         private readonly Boolean isCancelled = false;
 
         #endregion
+
+        protected override System.Xml.XmlQualifiedName XsdTypeQualifiedName => new System.Xml.XmlQualifiedName("GroupMembershipUpdateSummaryAction", XmlSerializationHelper.AdaxesNamespace);
+
+        protected override string CurrentVersion => "1.0";
     }
 }

@@ -135,5 +135,9 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions
         private readonly string memberPath;
 
         private static readonly HashSet<string> permittedTypes;
+
+        protected override System.Xml.XmlQualifiedName XsdTypeQualifiedName => new System.Xml.XmlQualifiedName("ModifyRuleBasedGroupMembershipAction", XmlSerializationHelper.AdaxesNamespace);
+
+        protected override string CurrentVersion => "1.0";
     }
 }
