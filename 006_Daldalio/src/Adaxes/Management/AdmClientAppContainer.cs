@@ -212,22 +212,14 @@ namespace Daldalio.Adaxes.Management
             //Operations that are not enabled; all other operations get enabled.
             var operations = new HashSet<OperationType>
             {
-                OperationType.Save,
-                OperationType.SaveAndCopy,
-                OperationType.DeleteObjects, 
+                OperationType.Delete, 
                 OperationType.ResetPassword,
                 OperationType.ChangePassword,
-                OperationType.Unlock,
-                OperationType.Enable, 
-                OperationType.Disable, 
-                OperationType.MoveObjects, 
+                OperationType.UnlockAccount,
+                OperationType.EnableAccount, 
+                OperationType.DisableAccount, 
+                OperationType.Move, 
                 OperationType.Rename,
-                OperationType.TransferMembership,
-                OperationType.CopyProperties, 
-                OperationType.TransferManagement, 
-                OperationType.CopyConnectionSettings,
-                OperationType.SendMessage, 
-                OperationType.invokePowerShellScript
             };
 
 
@@ -329,7 +321,7 @@ namespace Daldalio.Adaxes.Management
                 operation.Enabled = !operationsToDisable.Contains(operation.Type);
                 // Creation is not restricted to specific object types. The cast relies on
                 // CreateObject entries always being CreateOperationDto.
-                if (operation.Type == OperationType.CreateObject)
+                if (operation.Type == OperationType.Create)
                     ((CreateOperationDto)operation).AllowSpecificTypesOnly = false;
             }
             // Writes the whole DTO back, which holds only the operations element read above.

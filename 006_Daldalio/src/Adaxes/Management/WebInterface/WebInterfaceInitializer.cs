@@ -511,7 +511,7 @@ namespace Daldalio.Adaxes.Management.WebInterface
 			}
 			foreach (ActionDtoBase action in actions)
 			{
-				if (action.Type == ActionType.ModifyExchangeProperties)
+				if (action.Type == ActionType.EditExchangeProperties)
 				{
 					var modifyExchangePropertiesAction = (ModifyExchangePropertiesActionDto)action;
 					if (modifyExchangePropertiesAction.RecipientType == ExchangePropertiesRecipientType.UserMailbox)
@@ -530,7 +530,7 @@ namespace Daldalio.Adaxes.Management.WebInterface
 				return;
 			}
 			OperationDtoBase resetMultifactorAuthenticationOperation = config.Operations.Operations.FirstOrDefault(
-				operation => operation.Type == OperationType.ResetMultifactorAuthentication);
+				operation => operation.Type == OperationType.ResetMfa);
 			if (resetMultifactorAuthenticationOperation == null)
 			{
 				return;
@@ -962,25 +962,25 @@ namespace Daldalio.Adaxes.Management.WebInterface
 			
 			foreach (ActionDtoBase action in actions)
 			{
-				if (action.Type == ActionType.CreateObject)
+				if (action.Type == ActionType.Create)
 				{
 					var createAction = (CreateObjectActionDto)action;
 					UpgradePredefinedFieldsTo2022(createAction.ObjectType, createAction.FormCustomization?.PredefinedFields);
 					UpgradeFormsAndViewsTo2022(createAction.ObjectType, createAction.FormCustomization?.CustomizedView, builtinConfig, FormType.Create);
 				}
-				if (action.Type == ActionType.ModifyObject)
+				if (action.Type == ActionType.Modify)
 				{
 					var modifyAction = (ModifyObjectActionDto)action;
 					UpgradePredefinedFieldsTo2022(modifyAction.ObjectType, modifyAction.FormCustomization?.PredefinedFields);
 					UpgradeFormsAndViewsTo2022(modifyAction.ObjectType, modifyAction.FormCustomization?.CustomizedView, builtinConfig, FormType.Modify);
 				}
-				if (action.Type == ActionType.CopyObject)
+				if (action.Type == ActionType.Copy)
 				{
 					var copyAction = (CopyObjectActionDto)action;
 					UpgradePredefinedFieldsTo2022(copyAction.ObjectType, copyAction.FormCustomization?.PredefinedFields);
 					UpgradeFormsAndViewsTo2022(copyAction.ObjectType, copyAction.FormCustomization?.CustomizedView, builtinConfig, FormType.Create);
 				}
-				if (action.Type == ActionType.ViewObject)
+				if (action.Type == ActionType.View)
 				{
 					var viewobjectAction = (ViewObjectActionDto)action;
 					UpgradeFormsAndViewsTo2022(viewobjectAction.ObjectType, viewobjectAction.ViewCustomization?.CustomizedView, builtinConfig, FormType.View);
@@ -1410,7 +1410,7 @@ namespace Daldalio.Adaxes.Management.WebInterface
 			
 			foreach (ActionDtoBase action in actions)
 			{
-				if (action.Type == ActionType.ViewObject)
+				if (action.Type == ActionType.View)
 				{
 					var viewobjectAction = (ViewObjectActionDto)action;
 					UpgradeFormsAndViewsTo2023(viewobjectAction.ViewCustomization?.CustomizedView);

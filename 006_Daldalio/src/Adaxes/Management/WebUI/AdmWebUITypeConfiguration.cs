@@ -10,7 +10,7 @@ using Daldalio.Adaxes.Interop.Adsi.Management.WebUI.Browsing;
 using Daldalio.Adaxes.Interop.Adsi.Cache;
 using Daldalio.Adaxes.Resources;
 using IAbstractAdmWebUIConfiguration = Daldalio.Adaxes.Interop.Adsi.Management.WebUI.IAdmWebUIConfiguration;
-using AdmWebUITypeConfigurationPipelined = Daldalio.Adaxes.Management.WebUI.Pipelined.AdmWebUITypeConfigurationPipelined;
+using AdmWebUITypeConfigurationPipelined = Daldalio.Adaxes.Management.WebUI.AdmWebUITypeConfigurationPipelined;
 
 namespace Daldalio.Adaxes.Management.WebUI
 {

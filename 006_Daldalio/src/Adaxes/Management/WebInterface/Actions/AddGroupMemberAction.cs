@@ -22,7 +22,7 @@ namespace Daldalio.Adaxes.Management.WebInterface.Actions
 		public override ActionType ActionType
 		{
 			// The web interface action type is cast to the shared ActionType enum.
-			get { return (ActionType)WebInterfaceActionType.AddGroupMember; }
+			get { return ActionType.AddGroupMember; }
 		}
 
         public override ActionDtoBase ToDto(Dictionary<Guid, AdmCustomCommandInfo> customCommandsInfo, WebInterfaceConvertToDtoOptions options)

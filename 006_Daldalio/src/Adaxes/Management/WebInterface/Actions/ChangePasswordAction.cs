@@ -39,7 +39,7 @@ namespace Daldalio.Adaxes.Management.WebInterface.Actions
 		[XmlIgnore]
 		public override ActionType ActionType
 		{
-			get { return (ActionType)WebInterfaceActionType.ChangePassword; }
+			get { return ActionType.ChangePassword; }
 		}
 
         public override ActionDtoBase ToDto(Dictionary<Guid, AdmCustomCommandInfo> customCommandsInfo, WebInterfaceConvertToDtoOptions options)

@@ -137,7 +137,7 @@ namespace Daldalio.Adaxes.Management.WebInterface.Actions
     {
       get
       {
-        return ActionType.CopyObjectTo;
+        return ActionType.Copy;
       }
     }
 

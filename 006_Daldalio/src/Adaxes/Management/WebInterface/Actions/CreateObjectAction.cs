@@ -84,7 +84,7 @@ namespace Daldalio.Adaxes.Management.WebInterface.Actions
     {
       get
       {
-        return ActionType.CreateObject;
+        return ActionType.Create;
       }
     }
 

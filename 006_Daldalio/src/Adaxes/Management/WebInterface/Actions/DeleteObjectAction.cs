@@ -21,7 +21,7 @@ namespace Daldalio.Adaxes.Management.WebInterface.Actions
     {
       get
       {
-        return ActionType.DeleteObject;
+        return ActionType.Delete;
       }
     }
 

@@ -71,7 +71,7 @@ namespace Daldalio.Adaxes.Management.WebInterface.Actions
 		[XmlIgnore]
 		public override ActionType ActionType
 		{
-			get { return Models.WebApp.WebInterfaceConfiguration.Actions.ActionType.ModifyExchangeProperties; }
+			get { return Models.WebApp.WebInterfaceConfiguration.Actions.ActionType.EditExchangeProperties; }
 		}
 
 		public override ActionDtoBase ToDto(Dictionary<Guid, AdmCustomCommandInfo> customCommandsInfo, WebInterfaceConvertToDtoOptions options)

@@ -39,7 +39,7 @@ namespace Daldalio.Adaxes.Management.WebInterface.Actions
 		[XmlIgnore]
 		public override ActionType ActionType
 		{
-			get { return Models.WebApp.WebInterfaceConfiguration.Actions.ActionType.ModifyM365Properties; }
+			get { return Models.WebApp.WebInterfaceConfiguration.Actions.ActionType.EditMicrosoft365Properties; }
 		}
 
 		public override ActionDtoBase ToDto(Dictionary<Guid, AdmCustomCommandInfo> customCommandsInfo, WebInterfaceConvertToDtoOptions options)

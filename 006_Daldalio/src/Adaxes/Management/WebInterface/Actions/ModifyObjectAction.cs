@@ -52,7 +52,7 @@ namespace Daldalio.Adaxes.Management.WebInterface.Actions
 		[XmlIgnore]
 		public override ActionType ActionType
 		{
-			get { return Models.WebApp.WebInterfaceConfiguration.Actions.ActionType.ModifyObject; }
+			get { return Models.WebApp.WebInterfaceConfiguration.Actions.ActionType.Modify; }
 		}
 
 		public override ActionDtoBase ToDto(Dictionary<Guid, AdmCustomCommandInfo> customCommandsInfo, WebInterfaceConvertToDtoOptions options)

@@ -18,7 +18,7 @@ namespace Daldalio.Adaxes.Management.WebInterface.Actions
 		[XmlIgnore]
 		public override ActionType ActionType
 		{
-			get { return Models.WebApp.WebInterfaceConfiguration.Actions.ActionType.MoveObject; }
+			get { return Models.WebApp.WebInterfaceConfiguration.Actions.ActionType.Move; }
 		}
 
 		public override ActionDtoBase ToDto(Dictionary<Guid, AdmCustomCommandInfo> customCommandsInfo, WebInterfaceConvertToDtoOptions options)

@@ -44,7 +44,7 @@ namespace Daldalio.Adaxes.Management.WebInterface.Actions
 		{
 			get
 			{
-				return ActionType.WebLink;
+				return ActionType.Url;
 			}
 		}
 

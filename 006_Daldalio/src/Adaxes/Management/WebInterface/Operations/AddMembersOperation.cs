@@ -112,7 +112,7 @@ namespace Daldalio.Adaxes.Management.WebInterface.Operations
 				criteriaSettings = value;
 			}
 		}
-		public override OperationType OperationType => OperationType.AddMembersOperation;
+		public override OperationType OperationType => OperationType.AddMembers;
 
 		public override OperationDtoBase ToDto( WebInterfaceConvertToDtoOptions options )
 		{

@@ -12,7 +12,7 @@ namespace Daldalio.Adaxes.Management.WebInterface.Operations
 	[XmlRoot( ElementName = "addToBasket", Namespace = AdaxesXml.NamespaceUri )]
 	public class AddToBasketOperation: OperationBase
 	{
-		public override OperationType OperationType => OperationType.AddItemsToBasketOperation;
+		public override OperationType OperationType => OperationType.AddToBasket;
 
 		public override OperationDtoBase ToDto( WebInterfaceConvertToDtoOptions options )
 		{

@@ -114,7 +114,7 @@ namespace Daldalio.Adaxes.Management.WebInterface.Operations
 			}
 		}
 
-		public override OperationType OperationType => OperationType.AddToGroupOperation;
+		public override OperationType OperationType => OperationType.AddToGroup;
 
 		public override OperationDtoBase ToDto( WebInterfaceConvertToDtoOptions options )
 		{

@@ -79,7 +79,7 @@ namespace Daldalio.Adaxes.Management.WebInterface.Operations
 				parameters = value;
 			}
 		}
-		public override OperationType OperationType => OperationType.ChangePasswordOperation;
+		public override OperationType OperationType => OperationType.ChangePassword;
 
 		public override OperationDtoBase ToDto( WebInterfaceConvertToDtoOptions options )
 		{

@@ -14,7 +14,7 @@ namespace Daldalio.Adaxes.Management.WebInterface.Operations
 	public class ConvertMailboxOperation : OperationBase
 	{
 		private ConvertMailboxSettings settings;
-		public override OperationType OperationType => OperationType.ConvertMailboxOperation;
+		public override OperationType OperationType => OperationType.ConvertMailbox;
 
 		/// <summary>
 		/// Options for mailbox conversion.

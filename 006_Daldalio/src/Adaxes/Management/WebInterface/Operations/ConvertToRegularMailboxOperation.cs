@@ -12,7 +12,7 @@ namespace Daldalio.Adaxes.Management.WebInterface.Operations
 	[XmlRoot(ElementName = "convertToRegularMailbox", Namespace = AdaxesXml.NamespaceUri)]
 	public class ConvertToRegularMailboxOperation : OperationBase
 	{
-		public override OperationType OperationType => OperationType.ConvertToRegularMailboxOperation;
+		public override OperationType OperationType => OperationType.ConvertToRegularMailbox;
 
 		public override OperationDtoBase ToDto( WebInterfaceConvertToDtoOptions options )
 		{

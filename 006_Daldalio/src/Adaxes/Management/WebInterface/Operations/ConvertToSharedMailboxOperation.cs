@@ -12,7 +12,7 @@ namespace Daldalio.Adaxes.Management.WebInterface.Operations
 	[XmlRoot( ElementName = "convertToSharedMailbox", Namespace = AdaxesXml.NamespaceUri )]
 	public class ConvertToSharedMailboxOperation : OperationBase
 	{
-		public override OperationType OperationType => OperationType.ConvertToSharedMailboxOperation;
+		public override OperationType OperationType => OperationType.ConvertToSharedMailbox;
 
 		public override OperationDtoBase ToDto( WebInterfaceConvertToDtoOptions options )
 		{

@@ -87,7 +87,7 @@ namespace Daldalio.Adaxes.Management.WebInterface.Operations
 			}
 		}
 
-		public override OperationType OperationType => OperationType.CopyOperation;
+		public override OperationType OperationType => OperationType.Copy;
 
 		public override OperationDtoBase ToDto( WebInterfaceConvertToDtoOptions options )
 		{

@@ -35,7 +35,7 @@ namespace Daldalio.Adaxes.Management.WebInterface.Operations
 			get { return createMailboxSettings; }
 			set { createMailboxSettings = value; }
 		}
-		public override OperationType OperationType => OperationType.CreateMailboxOperation;
+		public override OperationType OperationType => OperationType.CreateMailbox;
 
 		public override OperationDtoBase ToDto( WebInterfaceConvertToDtoOptions options )
 		{

@@ -9,7 +9,7 @@ namespace Daldalio.Adaxes.Management.WebInterface.Operations
 	[XmlRoot("deleteEmail", Namespace = "http://daldalio.com/adaxes")]
 	public class DeleteEmailOperation : OperationBase
 	{
-		public override OperationType OperationType => OperationType.DeleteEmail;
+		public override OperationType OperationType => OperationType.DeleteEmailAddress;
 
 		public override OperationDtoBase ToDto(WebInterfaceConvertToDtoOptions options)
 		{

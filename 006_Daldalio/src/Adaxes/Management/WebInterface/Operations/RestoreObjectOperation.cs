@@ -31,7 +31,7 @@ namespace Daldalio.Adaxes.Management.WebInterface.Operations
 		}
 
 		public override OperationType OperationType =>
-			OperationType.RestoreObject;
+			OperationType.RestoreDeletedObject;
 
 		public override OperationDtoBase ToDto(WebInterfaceConvertToDtoOptions options)
 		{

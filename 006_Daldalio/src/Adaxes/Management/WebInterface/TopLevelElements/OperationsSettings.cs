@@ -105,12 +105,11 @@ namespace Daldalio.Adaxes.Management.WebInterface.TopLevelElements
         {
             // CommitChangesOperation is never exported. Every other enum value produces at most
             // one entry, in declared enum order.
-            IEnumerable<OperationType> operationTypes = Enum.GetValues(typeof(OperationType)).Cast<OperationType>()
-                .Except(new[] {OperationType.CommitChangesOperation});
+            IEnumerable<OperationType> operationTypes = Enum.GetValues(typeof(OperationType)).Cast<OperationType>();
             // This cast fails if the entry stored under ExchangeTasksOperation is some other type.
             // It is null when the entry is missing, and the mailbox branches below would then
             // dereference null.
-            var tasksVis = (ExchangeTasksOperation)GetOperation(OperationType.ExchangeTasksOperation);
+            var tasksVis = (ExchangeTasksOperation)GetOperation(OperationType.ExchangeTasks);
             var operations = new List<OperationDtoBase>();
             foreach (var operationType in operationTypes)
             {
@@ -203,7 +202,7 @@ namespace Daldalio.Adaxes.Management.WebInterface.TopLevelElements
 
             switch (type)
             {
-                case OperationType.CreateMailboxOperation:
+                case OperationType.CreateMailbox:
                 {
                     return new CreateMailboxOperationDto
                     {
@@ -215,7 +214,7 @@ namespace Daldalio.Adaxes.Management.WebInterface.TopLevelElements
                         CreateMailboxSettings = exchangeTask.CreateMailboxSettings.ToDto()
                     };
                 }
-                case OperationType.MoveMailboxOperation:
+                case OperationType.MoveMailbox:
                 {
                     bool enabled = exchangeTask.Enabled && exchangeTask.MoveMailboxEnabled;
                     return new MoveMailboxOperationDto
@@ -228,9 +227,9 @@ namespace Daldalio.Adaxes.Management.WebInterface.TopLevelElements
                         MoveMailboxSettings = exchangeTask.MoveMailboxSettings.ToDto()
                     };
                 }
-                case OperationType.DeleteMailboxOperation:
+                case OperationType.DeleteMailbox:
                 {
-                    return new SimpleOperationDto(OperationType.DeleteMailboxOperation)
+                    return new SimpleOperationDto(OperationType.DeleteMailbox)
                     {
                         Enabled = exchangeTask.Enabled && exchangeTask.DeleteMailboxEnabled,
                         ObjectTypeCustomizations = objectTypeCustomizations,
@@ -239,9 +238,9 @@ namespace Daldalio.Adaxes.Management.WebInterface.TopLevelElements
                         Reason = defaultReason
                     };
                 }
-                case OperationType.DeleteEMailAddressOperation:
+                case OperationType.DeleteEmailAddress:
                 {
-                    return new SimpleOperationDto(OperationType.DeleteEMailAddressOperation)
+                    return new SimpleOperationDto(OperationType.DeleteEmailAddress)
                     {
                         Enabled = exchangeTask.Enabled && exchangeTask.DeleteEMailAddressEnabled,
                         ObjectTypeCustomizations = objectTypeCustomizations,
@@ -250,9 +249,9 @@ namespace Daldalio.Adaxes.Management.WebInterface.TopLevelElements
                         Reason = defaultReason
                     };
                 }
-                case OperationType.EnableMailBoxOperation:
+                case OperationType.EstablishEmailAddress:
                 {
-                    return new SimpleOperationDto(OperationType.EnableMailBoxOperation)
+                    return new SimpleOperationDto(OperationType.EstablishEmailAddress)
                     {
                         Enabled = exchangeTask.Enabled && exchangeTask.EstablishEMailAddressEnabled,
                         ObjectTypeCustomizations = objectTypeCustomizations,
@@ -261,9 +260,9 @@ namespace Daldalio.Adaxes.Management.WebInterface.TopLevelElements
                         Reason = defaultReason
                     };
                 }
-                case OperationType.EnableMailBoxInGroupOperation:
+                case OperationType.EstablishEmailAddressOnGroup:
                 {
-                    return new SimpleOperationDto(OperationType.EnableMailBoxInGroupOperation)
+                    return new SimpleOperationDto(OperationType.EstablishEmailAddressOnGroup)
                     {
                         Enabled = exchangeTask.Enabled && exchangeTask.EstablishEMailAddressOnGroupEnabled,
                         ObjectTypeCustomizations = objectTypeCustomizations,
@@ -272,7 +271,7 @@ namespace Daldalio.Adaxes.Management.WebInterface.TopLevelElements
                         Reason = defaultReason
                     };
                 }
-                case OperationType.EditExchangePropertiesOperation:
+                case OperationType.EditExchangeProperties:
                 {
                     // Builds one entry per recipient type in ExchangeRecipientTypes, passing true
                     // for each.

@@ -56,21 +56,17 @@ namespace Daldalio.Adaxes.Management.WebInterface.Upgrades {
 					SendSmsActionDto sendSmsActionDto = (SendSmsActionDto)action;
 					upgraded |= UpgradeSendSmsAction(sendSmsActionDto);
 					break;
-				case ActionType.CreateObject:
+				case ActionType.Create:
 					CreateObjectActionDto createObjectActionDto = (CreateObjectActionDto)action;
 					upgraded |= UpdateCreateObjectAction(createObjectActionDto);
 					break;
-				case ActionType.CopyObject:
+				case ActionType.Copy:
 					CopyObjectActionDto copyObjectActionDto = (CopyObjectActionDto)action;
 					upgraded |= UpdateCopyObjectAction(copyObjectActionDto);
 					break;
-				case ActionType.ViewObject:
+				case ActionType.View:
 					ViewObjectActionDto viewObjectActionDto = (ViewObjectActionDto)action;
 					upgraded |= UpdateViewObjectAction(viewObjectActionDto);
-					break;
-				case ActionType.ShowMessage:
-				case ActionType.ShowMessageUrl:
-				case ActionType.Folder:
 					break;
 			}
 
@@ -313,10 +309,10 @@ namespace Daldalio.Adaxes.Management.WebInterface.Upgrades {
 					case OperationType.ConvertMailbox:
 						convertMailBoxDto = (ConvertMailboxOperationDto)operation;
 						break;
-					case OperationType.ConvertToShared:
+					case OperationType.ConvertToSharedMailbox:
 						convertToSharedDto = (SimpleOperationDto)operation;
 						break;
-					case OperationType.ConvertToRegular:
+					case OperationType.ConvertToRegularMailbox:
 						convertToRegularDto = (SimpleOperationDto)operation;
 						break;
 					case OperationType.AddMembers:
@@ -352,7 +348,7 @@ namespace Daldalio.Adaxes.Management.WebInterface.Upgrades {
 			{
 				upgraded |= UpgradeCopyOperation((CopyOperationDto)config);
 			}
-			else if (config.Type == OperationType.EditUserAdvancedParameters)
+			else if (config.Type == OperationType.AdvancedParameters)
 			{
 				upgraded |= UpgradeEditUserAdvancedParametersOperation((EditUserAdvancedParametersOperationDto)config);
 			}

@@ -32,7 +32,7 @@ namespace Daldalio.Adaxes.Management.WebInterface.Upgrades
 
             // The cast relies on ModifyM365Properties actions always being
             // ModifyM365PropertiesActionDto.
-            if (action.Type == ActionType.ModifyM365Properties)
+            if (action.Type == ActionType.EditMicrosoft365Properties)
             {
                 var editM365PropAction = (ModifyM365PropertiesActionDto)action;
                 changed |= UpgradeEditM365PropAction(editM365PropAction);

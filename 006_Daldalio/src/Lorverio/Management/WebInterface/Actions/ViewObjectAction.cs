@@ -65,7 +65,7 @@ namespace Daldalio.Adaxes.Management.WebInterface.Actions
 		[XmlIgnore]
 		public override ActionType ActionType
 		{
-			get { return ActionType.ViewObject; }
+			get { return ActionType.View; }
 		}
 
 		public override ActionDtoBase ToDto(Dictionary<Guid, AdmCustomCommandInfo> customCommandsInfo, WebInterfaceConvertToDtoOptions options)

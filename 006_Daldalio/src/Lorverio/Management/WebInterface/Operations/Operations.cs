@@ -38,7 +38,7 @@ namespace Daldalio.Adaxes.Management.WebInterface.Operations
 
 		/// <inheritdoc />
 		[XmlIgnore]
-		public override OperationType OperationType => OperationType.EditUserAdvancedParameters;
+		public override OperationType OperationType => OperationType.AdvancedParameters;
 
 		/// <inheritdoc />
 		public override OperationDtoBase ToDto(WebInterfaceConvertToDtoOptions options = WebInterfaceConvertToDtoOptions.None)
@@ -96,7 +96,7 @@ namespace Daldalio.Adaxes.Management.WebInterface.Operations
 	{
 		/// <inheritdoc />
 		[XmlIgnore]
-		public override OperationType OperationType => OperationType.EstablishEmailOnGroup;
+		public override OperationType OperationType => OperationType.EstablishEmailAddressOnGroup;
 
 		/// <inheritdoc />
 		public override OperationDtoBase ToDto(WebInterfaceConvertToDtoOptions options = WebInterfaceConvertToDtoOptions.None)
@@ -116,7 +116,7 @@ namespace Daldalio.Adaxes.Management.WebInterface.Operations
 	{
 		/// <inheritdoc />
 		[XmlIgnore]
-		public override OperationType OperationType => OperationType.EstablishEmail;
+		public override OperationType OperationType => OperationType.EstablishEmailAddress;
 
 		/// <inheritdoc />
 		public override OperationDtoBase ToDto(WebInterfaceConvertToDtoOptions options = WebInterfaceConvertToDtoOptions.None)

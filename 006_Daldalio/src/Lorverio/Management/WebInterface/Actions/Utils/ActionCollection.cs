@@ -60,16 +60,16 @@ namespace Daldalio.Adaxes.Management.WebInterface.Actions.Utils
 		{
 			switch (typeArg)
 			{
-				case ActionType.CreateObject:
+				case ActionType.Create:
 					return new CreateObjectAction();
 
-				case ActionType.ModifyObject:
+				case ActionType.Modify:
 					return new ModifyObjectAction();
 
-				case ActionType.CopyObject:
+				case ActionType.Copy:
 					return new CopyObjectAction();
 
-				case ActionType.ViewObject:
+				case ActionType.View:
 					return new ViewObjectAction();
 
 				case ActionType.ResetPassword:
@@ -87,7 +87,7 @@ namespace Daldalio.Adaxes.Management.WebInterface.Actions.Utils
 				case ActionType.UnlockAccount:
 					return new UnlockAccountAction();
 
-				case ActionType.MoveObject:
+				case ActionType.Move:
 					return new MoveObjectAction();
 
 				case ActionType.AddGroupMember:
@@ -99,19 +99,19 @@ namespace Daldalio.Adaxes.Management.WebInterface.Actions.Utils
 				case ActionType.ManageGroupMembers:
 					return new ManageGroupMembersAction();
 
-				case ActionType.DeleteObject:
+				case ActionType.Delete:
 					return new DeleteObjectAction();
 
 				case ActionType.CreateExchangeMailbox:
 					return new CreateExchangeMailboxAction();
 
-				case ActionType.ModifyExchangeProperties:
+				case ActionType.EditExchangeProperties:
 					return new ModifyExchangePropertiesAction();
 
 				case ActionType.MoveExchangeMailbox:
 					return new MoveExchangeMailboxAction();
 
-				case ActionType.ModifyO365Properties:
+				case ActionType.EditMicrosoft365Properties:
 					// The ModifyO365Properties type is served by ModifyM365PropertiesAction.
 					return new ModifyM365PropertiesAction();
 
@@ -124,7 +124,7 @@ namespace Daldalio.Adaxes.Management.WebInterface.Actions.Utils
 				case ActionType.Url:
 					return new UrlAction();
 
-				case ActionType.RestoreObject:
+				case ActionType.RestoreDeletedObject:
 					return new RestoreObjectAction();
 
 				case ActionType.ConvertMailbox:
