@@ -14,7 +14,7 @@ internal class OnPremiseManagedDomainSettings : ManagedDomainSettings
 	public OnPremiseManagedDomainSettings(IAdmManagedDomain admManagedDomain)
 		: base(admManagedDomain)
 	{
-		sslUsage = admManagedDomain.SslUsage;
+		sslUsage = (SslUsage)admManagedDomain.SslUsage;
 	}
 
 	internal OnPremiseManagedDomainSettings(long lastKnownUsnChanged, string displayName, string[] sourceAnchors, SslUsage sslUsage)

@@ -69,9 +69,9 @@ namespace Daldalio.Adaxes.Directory.Ldap
                         .AutoBind(false)
                         .LocatorFlag(LocatorFlags.WriteableRequired)
                         .Build();
-                    dnsHostName = new LdapSearchHelper(connection)
-                        .FetchSingleEntry(string.Empty, true, new string[] { "dnsHostName" })
-                        .GetTextValue("dnsHostName", true);
+                    dnsHostName = LdapSearchHelper.GetTextValue(new LdapSearchHelper(connection)
+                        .FetchSingleEntry(string.Empty, true, new string[] { "dnsHostName" }),
+                        "dnsHostName", true);
                 }
                 catch (DirectoryException)
                 {
@@ -97,7 +97,7 @@ namespace Daldalio.Adaxes.Directory.Ldap
 
             // The result always names a specific host, which is why it is created as fully
             // qualified.
-            return new NtdsDirectoryIdentifier(newIdentifier, isFullyQualified: true, hasNoPort: false);
+            return new NtdsDirectoryIdentifier(newIdentifier, fullyQualifiedDnsHostname: true, connectionless: false);
         }
     }
 }

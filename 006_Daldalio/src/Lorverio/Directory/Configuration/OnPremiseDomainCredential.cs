@@ -46,7 +46,7 @@ namespace Daldalio.Adaxes.Directory.Configuration
                 {
                     return string.Empty;
                 }
-                return networkCredential.ExtractUserName();
+                return NetworkCredentialHelper.ExtractUserName(networkCredential);
             }
         }
 

@@ -1,3 +1,4 @@
+using Daldalio.Adaxes.Directory.Configuration;
 using Daldalio.Adaxes.Utils.Tracing;
 
 namespace Daldalio.Adaxes.Directory.Connectors.Azure

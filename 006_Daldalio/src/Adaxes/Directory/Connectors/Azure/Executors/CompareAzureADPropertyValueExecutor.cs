@@ -12,7 +12,7 @@ internal class CompareAzureADPropertyValueExecutor
     public static bool Execute(AdsPath objectPath, string? propertyName, object? value, 
         AzureADDirectoryConnector connector, DirectoryConnectorOperationContext context)
     {
-        ExceptionHelper.ThrowIfNull(objectPath);
+        ExceptionHelper.ThrowIfNull(objectPath, nameof(objectPath));
 
         AzureADOperationData data = new(objectPath, connector, context);
         AzureADObjectBackendStore store = new(data.Domain);

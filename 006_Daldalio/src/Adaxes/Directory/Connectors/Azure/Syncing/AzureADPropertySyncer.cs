@@ -41,8 +41,8 @@ internal class AzureADPropertySyncer
         var userContext = new SaveAzureADUserContext(
             data.Domain,
             propertiesToSync,
-            isFullObject: false,
-            createCopy: false,
+            initialSync: false,
+            skipNotExistentObjects: false,
             CancellationToken.None)
         {
             WhenChangedToSet = setWhenChanged ? DateTime.Now : null
@@ -67,8 +67,8 @@ internal class AzureADPropertySyncer
         SaveAzureADUserContext userContext = new(
             data.Domain,
             properties,
-            isFullObject: false,
-            createCopy: true,
+            initialSync: false,
+            skipNotExistentObjects: true,
             CancellationToken.None);
         if (setWhenChanged) {
           userContext.WhenChangedToSet = DateTime.UtcNow;
@@ -99,8 +99,8 @@ internal class AzureADPropertySyncer
         AzureADObjectBackendStore store = new(data.Domain);
         SaveAzureADObjectContext context = new(
             properties,
-            isFullObject: false,
-            createCopy: true,
+            initialSync: false,
+            skipNotExistentObjects: true,
             CancellationToken.None);
         if (setWhenChanged) {
           context.WhenChangedToSet = DateTime.UtcNow;

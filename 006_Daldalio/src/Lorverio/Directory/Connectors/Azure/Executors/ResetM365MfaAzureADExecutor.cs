@@ -73,7 +73,7 @@ namespace Daldalio.Adaxes.Directory.Connectors.Azure.Executors
             {
                 // Errors from both passes reach the caller as COM exceptions, matching the list
                 // call above.
-                throw e.ToComException();
+                throw AzureADExceptionHelper.ToComException(e);
             }
         }
 
