@@ -230,7 +230,7 @@ namespace Daldalio.Adaxes.Directory.Connectors
             {
                 // Both HRESULTs are treated as "not found"; any other COM error is rethrown
                 // unchanged.
-                if (exception.ErrorCode == Interop.ComHresult.FromWin32(NativeErrorCodes.ERROR_DS_NO_SUCH_OBJECT) ||
+                if (exception.ErrorCode == Interop.ComHresult.FromWin32(Interop.Win32ErrorCode.ERROR_DS_NO_SUCH_OBJECT) ||
                     exception.ErrorCode == unchecked((int)0x80005001))
                 {
                     if (suppressNotFoundException)

@@ -139,7 +139,7 @@ namespace Daldalio.Adaxes.Directory.Connectors.OnPremise
                     // Only a logon failure is reported as bad credentials; any other bind error,
                     // or any error when no explicit credential was given, is thrown because it
                     // points to a connection or server problem rather than a wrong password.
-                    if (convertedEx.HResult != ComHresult.FromWin32(ComError.ERROR_LOGON_FAILURE))
+                    if (convertedEx.HResult != ComHresult.FromWin32(COMConstants.ERROR_LOGON_FAILURE))
                     {
                         throw convertedEx;
                     }

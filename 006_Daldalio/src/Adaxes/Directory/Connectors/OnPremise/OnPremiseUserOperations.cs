@@ -20,6 +20,8 @@ using Daldalio.Adaxes.Utils;
 
 namespace Daldalio.Adaxes.Directory.Connectors.OnPremise
 {
+	using AdsAccessMask = Daldalio.Adaxes.Interop.Adsi.AccessControl.ADS_RIGHTS_ENUM;
+
 	/// <summary>
 	/// Exposes the base user operations for directories reached directly over LDAP; each
 	/// home-folder call builds a one-shot operation object and runs it at once.

@@ -160,7 +160,7 @@ namespace Daldalio.Adaxes.Directory.Connectors.OnPremise.HomeDirectory
 					SHARE_INFO_502 shareInfo = new SHARE_INFO_502
 					{
 						shi502_netname = this.shareName,
-						shi502_type = (int)Share_Type.STYPE_DISKTREE,
+						shi502_type = (int)SHARE_TYPE_ENUM.STYPE_DISKTREE,
 						shi502_remark = this.shareComment,
 						shi502_permissions = 0,
 						shi502_max_uses = this.concurrentConnectionsLimit,
