@@ -526,7 +526,7 @@ namespace Daldalio.Adaxes
 			var scp = new ServiceConnectionPointBuilder() { CreateIncomplete = true}.Create(ServiceConnectionPointLocation.CurrentService);
 
 			string currentDomainName = SafeNativeMethods.GetComputerDomainName(null);
-			IDirectoryIdentifier domainId = new NtdsDirectoryIdentifier(currentDomainName);
+			NtdsDirectoryIdentifier domainId = new NtdsDirectoryIdentifier(currentDomainName);
 			domainId = DirectoryIdentifierPortSelector.SelectPort(domainId);
 
 			try

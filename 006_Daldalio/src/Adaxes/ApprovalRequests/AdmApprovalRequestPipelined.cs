@@ -117,7 +117,7 @@ namespace Daldalio.Adaxes.ApprovalRequests
 		public void NotifyApprovers()
 		{
 			IAdmApprovalRequest request = (IAdmApprovalRequest) NonPipelinedObject;
-			IClientContext clientContext = ObjectInfo.ClientContext;
+			ClientContext clientContext = ObjectInfo.ClientContext;
 
 			// Notifying is allowed to anyone who could either approve/deny or cancel; otherwise it
 			// fails with Win32 access denied (5).

@@ -123,12 +123,12 @@ namespace Daldalio.Adaxes.Reports {
       if (searchResult == null) {
         return false;
       }
-      if (!searchResult.ContainsProperty(AdmTopObject.PropertyNames.UserAccountControl)) {
+      if (!searchResult.ContainsProperty(Ldap.AttributeNames.UserAccountControl)) {
         return false;
       }
       // Only the first value counts. The flag test is a bitwise AND, so other set UAC bits do not
       // affect the result.
-      var uac = (object[])((searchResult.GetPropertyByName(AdmTopObject.PropertyNames.UserAccountControl)).Values);
+      var uac = (object[])((searchResult.GetPropertyByName(Ldap.AttributeNames.UserAccountControl)).Values);
       if ((uac == null) || (uac.Length == 0)) {
         return false;
       }
@@ -144,10 +144,10 @@ namespace Daldalio.Adaxes.Reports {
       if (searchResult == null) {
         return false;
       }
-      if (!searchResult.ContainsProperty(AdmTopObject.PropertyNames.AccountExpires)) {
+      if (!searchResult.ContainsProperty(Ldap.AttributeNames.AccountExpires)) {
         return false;
       }
-      var values = (object[])((searchResult.GetPropertyByName(AdmTopObject.PropertyNames.AccountExpires)).Values);
+      var values = (object[])((searchResult.GetPropertyByName(Ldap.AttributeNames.AccountExpires)).Values);
       if ((values == null) || (values.Length == 0)) {
         return false;
       }
@@ -204,10 +204,10 @@ namespace Daldalio.Adaxes.Reports {
       if (parentSecurityDescriptor == null) {
         return false;
       }
-      if (!searchResult.ContainsProperty(AdmTopObject.PropertyNames.NtSecurityDescriptor)) {
+      if (!searchResult.ContainsProperty(Ldap.AttributeNames.NTSecurityDescriptor)) {
         return false;
       }
-      var values = (object[])((searchResult.GetPropertyByName(AdmTopObject.PropertyNames.NtSecurityDescriptor)).Values);
+      var values = (object[])((searchResult.GetPropertyByName(Ldap.AttributeNames.NTSecurityDescriptor)).Values);
       if ((values == null) || (values.Length == 0)) {
         return false;
       }
@@ -253,11 +253,11 @@ namespace Daldalio.Adaxes.Reports {
         // If the descriptor was already requested, the action's extra mask bits are added to the
         // existing masks. Otherwise the masks are replaced and the descriptor is requested. Either
         // way, nTSecurityDescriptor is always loaded.
-        if (propertiesToLoad.Contains(AdmTopObject.PropertyNames.NtSecurityDescriptor)) {
+        if (propertiesToLoad.Contains(Ldap.AttributeNames.NTSecurityDescriptor)) {
           this.searcher.SecurityMasks |= searchAction.AdditionalSecurityDescriptorInfo;
         } else {
           this.searcher.SecurityMasks = searchAction.AdditionalSecurityDescriptorInfo;
-          propertiesToLoad.Add(AdmTopObject.PropertyNames.NtSecurityDescriptor);
+          propertiesToLoad.Add(Ldap.AttributeNames.NTSecurityDescriptor);
         }
         propertiesToLoad.UnionWith(searchAction.AdditionalRequestedProperties);
         this.propertiesToFetch = propertiesToLoad.ToArray();

@@ -60,7 +60,7 @@ namespace Daldalio.Adaxes.Reports {
       // without warning.
       DirectorySearcher searcher = DirectorySearcherBuilder.Default(
         BackendInfo.GetContainerPath(BackendContainerPaths.ReportCategories))
-        .AddPropertiesToLoad("objectGuid", AdmTopObject.PropertyNames.ObjectClass)
+        .AddPropertiesToLoad("objectGuid", Ldap.AttributeNames.ObjectClass)
         .Criteria(Criteria.Create<byte[]>("objectGuid", categoryIDs, "*"))
         .Build();
 
@@ -119,7 +119,7 @@ namespace Daldalio.Adaxes.Reports {
     /// It shouldn't be a server or cluster node because it isn't supported yet.</param>
     public static void SaveForChildObjects(IAdmObject containerObj) {
       DirectorySearcher searcher = DirectorySearcherBuilder.Default(containerObj.ObjectInfo.Path)
-        .AddPropertiesToLoad("objectGuid", AdmTopObject.PropertyNames.ObjectClass)
+        .AddPropertiesToLoad("objectGuid", Ldap.AttributeNames.ObjectClass)
         .Criteria(new Criteria().AddTypes(new[] { AdmReport.Const.ObjectClassName, AdmReportOverview.Const.ObjectClassName }))
         .Build();
 

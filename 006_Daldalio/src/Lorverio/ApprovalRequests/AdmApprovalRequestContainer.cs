@@ -107,7 +107,7 @@ namespace Daldalio.Adaxes.ApprovalRequests
         {
             ExceptionHelper.ThrowIfNull(parameters, "parameters");
 
-            DirectorySearchParams searchParams = ApprovalsHelper.GetParamsToFindApprovalRequest(this, parameters);
+            SearchParameters searchParams = ApprovalsHelper.GetParamsToFindApprovalRequest(this, parameters);
             // The searcher runs with the caller's client context, so directory permissions still
             // apply to the results.
             return new DirectorySearcher(searchParams, this.ObjectInfo.ClientContext);

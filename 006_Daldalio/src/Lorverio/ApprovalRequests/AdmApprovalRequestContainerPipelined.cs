@@ -106,7 +106,7 @@ namespace Daldalio.Adaxes.ApprovalRequests
                 throw new ComExceptionBuilder(AccessDeniedHResult).CreateException();
             }
 
-            DirectorySearchParams searchParams = ApprovalsHelper.GetParamsToFindApprovalRequest(this, parameters);
+            SearchParameters searchParams = ApprovalsHelper.GetParamsToFindApprovalRequest(this, parameters);
             // A pipelined searcher is returned, so that searches made through this wrapper keep
             // going through the pipeline.
             return new AdmDirectorySearchPipelined(searchParams, this.ObjectInfo.ClientContext);
