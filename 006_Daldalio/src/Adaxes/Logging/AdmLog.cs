@@ -17,7 +17,7 @@ using Daldalio.Adaxes.Utils;
 namespace Daldalio.Adaxes.Logging
 {
     [Serializable]
-    [XmlRoot(ElementName = "log", Namespace = XmlSerializationHelper.AdaxesLoggingNamespace)]
+    [XmlRoot(ElementName = "log", Namespace = XmlSerializationHelper.AdaxesLoggingNs)]
     [XmlSchemaProvider("GetSchema")]
     [ComVisible(true)]
     public partial class AdmLog : AdmMarshalByRefObject, IAdmLog, IXmlSerializable, ILogRecordDataFetcher2
@@ -143,7 +143,7 @@ namespace Daldalio.Adaxes.Logging
                 throw new ArgumentNullException("writer");
 
             XmlSerializationHelper.WriteXsiTypeAttribute(writer,
-                new XmlQualifiedName(xsdTypeLog, XmlSerializationHelper.AdaxesLoggingNamespace));
+                new XmlQualifiedName(xsdTypeLog, XmlSerializationHelper.AdaxesLoggingNs));
             XmlSerializationHelper.WriteVersionAttribute(writer, currentVersion);
 
             // Fetching the execution log here uses this log as the data fetcher, so DataFetcher is
@@ -156,7 +156,7 @@ namespace Daldalio.Adaxes.Logging
                 if (record.GetExecutionLog() == null)
                     return;
 
-                writer.WriteStartElement(tagRecord, XmlSerializationHelper.AdaxesLoggingNamespace);
+                writer.WriteStartElement(tagRecord, XmlSerializationHelper.AdaxesLoggingNs);
                 writer.WriteAttributeString(attrTargetObject, record.TargetObjectGuid);
                 if (!string.IsNullOrEmpty(record.TargetObjectName))
                     writer.WriteAttributeString(attrTargetObjectName, record.TargetObjectName);
@@ -186,13 +186,13 @@ namespace Daldalio.Adaxes.Logging
                 // array produces an empty element.
                 if (record.GetOperationTypes() != null)
                 {
-                    writer.WriteStartElement(tagOperationTypes, XmlSerializationHelper.AdaxesLoggingNamespace);
+                    writer.WriteStartElement(tagOperationTypes, XmlSerializationHelper.AdaxesLoggingNs);
                     foreach (var type in (string[])record.GetOperationTypes())
-                        writer.WriteElementString(tagType, XmlSerializationHelper.AdaxesLoggingNamespace, type);
+                        writer.WriteElementString(tagType, XmlSerializationHelper.AdaxesLoggingNs, type);
                     writer.WriteEndElement();
                 }
 
-                writer.WriteStartElement(tagInitiator, XmlSerializationHelper.AdaxesLoggingNamespace);
+                writer.WriteStartElement(tagInitiator, XmlSerializationHelper.AdaxesLoggingNs);
                 writer.WriteAttributeString(attrSid, record.Initiator.Sid);
                 writer.WriteAttributeString(attrName, record.Initiator.Name);
                 writer.WriteAttributeString(attrComputer, record.Initiator.LogonComputer);
@@ -202,10 +202,10 @@ namespace Daldalio.Adaxes.Logging
 
                 // Only the inner content of the stored description document is embedded, so its
                 // root element is not repeated inside the description element.
-                writer.WriteElementString(tagDescription, XmlSerializationHelper.AdaxesLoggingNamespace,
+                writer.WriteElementString(tagDescription, XmlSerializationHelper.AdaxesLoggingNs,
                     GetInnerXmlFromDescriptionXml(record.DescriptionXml));
 
-                writer.WriteStartElement(tagExecutionLog, XmlSerializationHelper.AdaxesLoggingNamespace);
+                writer.WriteStartElement(tagExecutionLog, XmlSerializationHelper.AdaxesLoggingNs);
                 ((IXmlSerializable)record.GetExecutionLog()).WriteXml(writer);
                 writer.WriteEndElement();
 
@@ -227,7 +227,7 @@ namespace Daldalio.Adaxes.Logging
             schemas.Add(XmlSerializationHelper.AdaxesLoggingSchema);
             schemas.Add(XmlSerializationHelper.AdaxesCoreSchema);
 
-            return new XmlQualifiedName(xsdTypeLog, XmlSerializationHelper.AdaxesLoggingNamespace);
+            return new XmlQualifiedName(xsdTypeLog, XmlSerializationHelper.AdaxesLoggingNs);
         }
 
         #region ILogRecordDataFetcher Members

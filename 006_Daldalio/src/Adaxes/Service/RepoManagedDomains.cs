@@ -538,13 +538,13 @@ internal partial class RepoManagedDomains : RepoConfigObjects<ManagedDomainDto, 
 			};
 		}
 
-		private ManagedDomainStatus GetDomainStatus()
+		private Models.ServiceConfiguration.ManagedDomains.ManagedDomainStatus GetDomainStatus()
 		{
 			if (managedDomain == null)
 			{
 				// No runtime domain means it was never registered, or that registration is not yet
 				// known to the service.
-				return ManagedDomainStatus.NotRegistered;
+				return Models.ServiceConfiguration.ManagedDomains.ManagedDomainStatus.NotRegistered;
 			}
 			return managedDomain.Status.ToStatusEnum();
 		}
