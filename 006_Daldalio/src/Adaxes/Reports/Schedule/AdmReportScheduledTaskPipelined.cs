@@ -6,7 +6,6 @@ using Daldalio.Adaxes.Adsi;
 using Daldalio.Adaxes.Adsi.Search;
 using Daldalio.Adaxes.Utils;
 using Daldalio.Adaxes.Adsi.Metadata;
-using ReportAttrs = Daldalio.Adaxes.Adsi.Resources.ReportAttributeStrings;
 using Daldalio.Adaxes.Adsi.Reports;
 using System.Security.Principal;
 using Daldalio.Adaxes.Adsi.Utils;

@@ -3,7 +3,6 @@ using System.IO;
 using System.Xml;
 using System.Xml.Serialization;
 using Daldalio.Adaxes.Remoting;
-using ReportAttributeStrings = Daldalio.Adaxes.Adsi.Resources.ReportAttributeStrings;
 using Daldalio.Adaxes.Reports.Document;
 using Daldalio.Adaxes.Adsi;
 using Daldalio.Adaxes.Adsi.Utils;

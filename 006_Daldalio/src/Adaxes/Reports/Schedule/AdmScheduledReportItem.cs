@@ -7,7 +7,6 @@ using Daldalio.Adaxes.Adsi.Metadata;
 using Daldalio.Adaxes.Adsi.Search;
 using Daldalio.Adaxes.Adsi.Utils;
 using PipelinedManager = Daldalio.Adaxes.Adsi.Utils.AdsiHelper;
-using ReportAttrs = Daldalio.Adaxes.Adsi.Resources.ReportAttributeStrings;
 
 
 namespace Daldalio.Adaxes.Reports.Schedule
