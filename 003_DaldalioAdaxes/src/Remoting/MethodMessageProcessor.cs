@@ -3,6 +3,7 @@ using System.Reflection;
 using System.Threading;
 
 using Daldalio.Adaxes.Interop.Adsi.Search;
+using Daldalio.Adaxes.Interop.Adsi.NonAutomation;
 using Daldalio.Remoting.Messaging;
 
 namespace Daldalio.Adaxes.Remoting;

@@ -371,7 +371,7 @@ namespace Daldalio.Adaxes.ServiceLocation
             // guid.
             byte[] attributeValue = LdapSearchHelper.GetBinaryValue(entry,
                 "objectGuid",
-                evenIfMissing: false);
+                throwIfNotThere: false);
 
             if (attributeValue != null)
             {
@@ -413,11 +413,11 @@ namespace Daldalio.Adaxes.ServiceLocation
             // serviceDnsNameType.
             this.dnsNameType = LdapSearchHelper.GetTextValue(entry,
                 "serviceDNSNameType",
-                evenIfMissing: false);
+                throwIfNotThere: false);
 
             // serviceBindingInformation.
             temp = LdapSearchHelper.GetTextValues(entry,
-                "serviceBindingInformation", evenIfMissing: false);
+                "serviceBindingInformation", throwIfNotThere: false);
             if (temp != null)
             {
                 this.bindingInformation.AddRange(temp);
@@ -426,13 +426,13 @@ namespace Daldalio.Adaxes.ServiceLocation
             // serviceClassName.
             this.className = LdapSearchHelper.GetTextValue(entry,
                 "serviceClassName",
-                evenIfMissing: false);
+                throwIfNotThere: false);
 
             // vendor
-            this.vendor = LdapSearchHelper.GetTextValue(entry, keyVendor, evenIfMissing: false);
+            this.vendor = LdapSearchHelper.GetTextValue(entry, keyVendor, throwIfNotThere: false);
 
             // description.
-            this.description = LdapSearchHelper.GetTextValue(entry, keyDescription, evenIfMissing: false);
+            this.description = LdapSearchHelper.GetTextValue(entry, keyDescription, throwIfNotThere: false);
 
             // whenChanged.
             string text = LdapSearchHelper.GetTextValue(entry,

@@ -240,7 +240,7 @@ namespace Daldalio.Adaxes.ServiceLocation
             ExceptionHelper.ThrowIfNullOrEmpty(keywords, "keywords");
 
             string dn;
-            if (location == ServiceConnectionPointLocation.LocalComputer)
+            if (location == ServiceConnectionPointLocation.ComputerObject)
             {
                 dn = SafeNativeMethods.GetComputerName(ExtendedNameFormat.FullyQualifiedDN);
             }
@@ -389,7 +389,7 @@ namespace Daldalio.Adaxes.ServiceLocation
 
             // Relies on the enum values forming a contiguous range from LocalComputer to
             // Direcotry.
-            if (location < ServiceConnectionPointLocation.LocalComputer || location > ServiceConnectionPointLocation.Direcotry)
+            if (location < ServiceConnectionPointLocation.ComputerObject || location > ServiceConnectionPointLocation.DomainSystemContainer)
             {
                 throw new InvalidEnumArgumentException("location", (int)location, typeof(ServiceConnectionPointLocation));
             }
@@ -520,7 +520,7 @@ namespace Daldalio.Adaxes.ServiceLocation
             // For the local computer location the computer object itself is the container.
             // Otherwise the container is the product folder inside the company folder of the LostAndFound container.
 
-            if (location == ServiceConnectionPointLocation.LocalComputer)
+            if (location == ServiceConnectionPointLocation.ComputerObject)
             {
                 return SafeNativeMethods.GetComputerName(ExtendedNameFormat.FullyQualifiedDN);
             }

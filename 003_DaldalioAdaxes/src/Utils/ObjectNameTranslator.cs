@@ -319,7 +319,7 @@ namespace Daldalio.Adaxes.Utils
 			PrincipalStyle principalStyle,
 			NetworkCredential credential)
 		{
-			ObjectNameType originalType = (principalStyle == PrincipalStyle.Kerberos) ? ObjectNameType.DomainSimple : ObjectNameType.Nt4;
+			ObjectNameType originalType = (principalStyle == PrincipalStyle.Kerberos) ? ObjectNameType.DomainSimple : ObjectNameType.NT4;
 			ObjectNameTranslator translator = new ObjectNameTranslator(normalizedDomainName, credential);
 			string dn = translator.Translate(accountName, originalType, ObjectNameType.Rfc1779);
 			return dn;

@@ -59,6 +59,14 @@ namespace Daldalio.Adaxes.Utils
             return localTarget != null;
         }
 
+        /// <summary>
+        /// Sets the object referenced.
+        /// </summary>
+        public void SetTarget(T target)
+        {
+            this.Target = target;
+        }
+
 
 
     }

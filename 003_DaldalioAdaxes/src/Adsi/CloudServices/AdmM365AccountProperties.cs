@@ -368,7 +368,7 @@ namespace Daldalio.Adaxes.Adsi.CloudServices
             {
                 // Only "property not found" is swallowed; any other COM failure is passed on to
                 // the caller.
-                if (ex.ErrorCode != AdsiError.E_ADS_PROPERTY_NOT_FOUND)
+                if (ex.ErrorCode != Interop.ComHresult.E_ADS_PROPERTY_NOT_FOUND)
                 {
                     throw;
                 }
@@ -385,7 +385,7 @@ namespace Daldalio.Adaxes.Adsi.CloudServices
             }
             catch (COMException ex)
             {
-                if (ex.ErrorCode != AdsiError.E_ADS_PROPERTY_NOT_FOUND)
+                if (ex.ErrorCode != Interop.ComHresult.E_ADS_PROPERTY_NOT_FOUND)
                 {
                     throw;
                 }
@@ -402,7 +402,7 @@ namespace Daldalio.Adaxes.Adsi.CloudServices
             }
             catch (COMException ex)
             {
-                if (ex.ErrorCode != AdsiError.E_ADS_PROPERTY_NOT_FOUND)
+                if (ex.ErrorCode != Interop.ComHresult.E_ADS_PROPERTY_NOT_FOUND)
                 {
                     throw;
                 }
@@ -419,7 +419,7 @@ namespace Daldalio.Adaxes.Adsi.CloudServices
             }
             catch (COMException ex)
             {
-                if (ex.ErrorCode != AdsiError.E_ADS_PROPERTY_NOT_FOUND)
+                if (ex.ErrorCode != Interop.ComHresult.E_ADS_PROPERTY_NOT_FOUND)
                 {
                     throw;
                 }

@@ -192,7 +192,7 @@ namespace Daldalio.Adaxes.Adsi.ValueReferences
                     var textCaseFormatter = formatter as TextCaseValueReferenceFormatter;
                     if (textCaseFormatter != null)
                     {
-                        textCase = textCaseFormatter.FormattingType == FormattingType.Lower ? ValueReferenceTextCase.Lower : ValueReferenceTextCase.Upper;
+                        textCase = textCaseFormatter.FormattingType == TextCaseValueReferenceFormatterType.ToLowerCase ? ValueReferenceTextCase.Lower : ValueReferenceTextCase.Upper;
                         continue;
                     }
                     if (formatter is FormatValueReferenceFormatter formatValueReferenceFormatter)

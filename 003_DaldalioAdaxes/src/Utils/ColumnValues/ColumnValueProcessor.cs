@@ -211,7 +211,7 @@ namespace Daldalio.Adaxes.Utils.ColumnValues
                 // Second attempt: infer a syntax from the value's own runtime type. This covers
                 // values whose type does not match the column's declared syntax.
                 syntax = Syntax.GetSyntaxForValue(value, false);
-                if (syntax.Type != SyntaxType.Undefined)
+                if (syntax.Type != SyntaxType.Unknown)
                 {
                     try
                     {
@@ -489,7 +489,7 @@ namespace Daldalio.Adaxes.Utils.ColumnValues
             catch (Exception) { }
 
             syntax = Syntax.GetSyntaxForValue(value, false);
-            if (syntax.Type != SyntaxType.Undefined)
+            if (syntax.Type != SyntaxType.Unknown)
             {
                 try
                 {

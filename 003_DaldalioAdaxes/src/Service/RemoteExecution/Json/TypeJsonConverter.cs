@@ -46,7 +46,7 @@ namespace Daldalio.Adaxes.Service.RemoteExecution.Json
             {
                 // A single name binds with no assembly; with throwError set to false, a failed
                 // bind presumably yields null rather than an exception.
-                return this.typeNameBinder.BindToType(typeNameParts[0], assemblyName: null, throwError: false);
+                return this.typeNameBinder.BindToType(typeNameParts[0], assemblyName: null, suppressException: true);
             }
 
             if (typeNameParts.Length == 2)
@@ -57,8 +57,8 @@ namespace Daldalio.Adaxes.Service.RemoteExecution.Json
                 // The short assembly name is compared without case and mapped back to the full
                 // local name; any other name is bound as given.
                 return StringComparer.OrdinalIgnoreCase.Equals(assemblyName, this.adsiAssemblyName.Name)
-                    ? this.typeNameBinder.BindToType(typeName, this.adsiAssemblyName, throwError: false)
-                    : this.typeNameBinder.BindToType(typeName, new AssemblyName(assemblyName), throwError: false);
+                    ? this.typeNameBinder.BindToType(typeName, this.adsiAssemblyName, suppressException: true)
+                    : this.typeNameBinder.BindToType(typeName, new AssemblyName(assemblyName), suppressException: true);
             }
 
             // Any other array length is rejected.
