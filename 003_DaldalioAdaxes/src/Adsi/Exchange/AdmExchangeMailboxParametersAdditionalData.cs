@@ -54,24 +54,24 @@ namespace Daldalio.Adaxes.Adsi.Exchange
 				throw new ArgumentNullException( "reader" );
 			}
 
-			if (reader.LocalName == UsageInfoElementName && reader.NamespaceURI == AdaxesCoreSchema.Namespace)
+			if (reader.LocalName == UsageInfoElementName && reader.NamespaceURI == XmlSerializationHelper.AdaxesCoreNamespace)
 			{
 				this.usageInfo = new AdmExchangeMailboxUsageInfo();
 				this.usageInfo.ReadXml( reader );
 				reader.Read();
 			}
-			else if (reader.LocalName == UsageInfoExceptionElementName && reader.NamespaceURI == AdaxesCoreSchema.Namespace)
+			else if (reader.LocalName == UsageInfoExceptionElementName && reader.NamespaceURI == XmlSerializationHelper.AdaxesCoreNamespace)
 			{
 				reader.ReadStartElement();
 				this.usageInfoException = (Exception)XmlSerializationHelper.ReadSerializedObjectAsBase64( reader );
 				reader.ReadEndElement();
 			}
-			else if (reader.LocalName == LinkedMailboxName && reader.NamespaceURI == AdaxesCoreSchema.Namespace)
+			else if (reader.LocalName == LinkedMailboxName && reader.NamespaceURI == XmlSerializationHelper.AdaxesCoreNamespace)
 			{
 				this.LinkedMailbox = new AdmObjectReference();
 				this.LinkedMailbox.Identifier = reader.ReadElementString();
 			}
-			else if (reader.LocalName == LinkedMailboxTrustedDomainsName && reader.NamespaceURI == AdaxesCoreSchema.Namespace)
+			else if (reader.LocalName == LinkedMailboxTrustedDomainsName && reader.NamespaceURI == XmlSerializationHelper.AdaxesCoreNamespace)
 			{
 				if (reader.IsEmptyElement)
 				{
@@ -87,14 +87,14 @@ namespace Daldalio.Adaxes.Adsi.Exchange
 					{
 						reader.MoveToContent();
 						if (reader.NodeType == XmlNodeType.Element && reader.LocalName == DomainElementName &&
-								reader.NamespaceURI == AdaxesCoreSchema.Namespace)
+								reader.NamespaceURI == XmlSerializationHelper.AdaxesCoreNamespace)
 						{
 							domains.Add( reader.ReadElementString() );
 							continue;
 						}
 
 						if (reader.NodeType == XmlNodeType.EndElement && reader.LocalName == LinkedMailboxTrustedDomainsName &&
-								reader.NamespaceURI == AdaxesCoreSchema.Namespace)
+								reader.NamespaceURI == XmlSerializationHelper.AdaxesCoreNamespace)
 						{
 							reader.ReadEndElement();
 							break;
@@ -141,13 +141,13 @@ namespace Daldalio.Adaxes.Adsi.Exchange
 
 			if (usageInfo != null)
 			{
-				writer.WriteStartElement( UsageInfoElementName, AdaxesCoreSchema.Namespace );
+				writer.WriteStartElement( UsageInfoElementName, XmlSerializationHelper.AdaxesCoreNamespace );
 				this.usageInfo.WriteXml( writer );
 				writer.WriteEndElement();
 			}
 			else if (this.usageInfoException != null)
 			{
-				writer.WriteStartElement( UsageInfoExceptionElementName, AdaxesCoreSchema.Namespace );
+				writer.WriteStartElement( UsageInfoExceptionElementName, XmlSerializationHelper.AdaxesCoreNamespace );
 				XmlSerializationHelper.WriteSerializedObjectAsBase64( writer, this.usageInfoException );
 				writer.WriteEndElement();
 			}
@@ -159,7 +159,7 @@ namespace Daldalio.Adaxes.Adsi.Exchange
 
 			if (this.linkedMailboxTrustedDomains != null && this.linkedMailboxTrustedDomains.Length != 0)
 			{
-				writer.WriteStartElement( LinkedMailboxTrustedDomainsName, AdaxesCoreSchema.Namespace );
+				writer.WriteStartElement( LinkedMailboxTrustedDomainsName, XmlSerializationHelper.AdaxesCoreNamespace );
 				for (int i = 0; i < this.linkedMailboxTrustedDomains.Length; i++)
 				{
 					writer.WriteElementString( DomainElementName, this.linkedMailboxTrustedDomains[i] );
@@ -175,7 +175,7 @@ namespace Daldalio.Adaxes.Adsi.Exchange
 				throw new ArgumentNullException( "schemas" );
 			}
 			schemas.Add( XmlSerializationHelper.AdaxesCoreSchema );
-			return new XmlQualifiedName( XsdType, AdaxesCoreSchema.Namespace );
+			return new XmlQualifiedName( XsdType, XmlSerializationHelper.AdaxesCoreNamespace );
 		}
 
 		public bool ElcV2IsUsed

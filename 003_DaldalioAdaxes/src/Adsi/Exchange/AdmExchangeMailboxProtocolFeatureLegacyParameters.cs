@@ -79,7 +79,7 @@ namespace Daldalio.Adaxes.Adsi.Exchange
 			}
 			schemas.Add( XmlSerializationHelper.AdaxesCoreSchema );
 			return new XmlQualifiedName( AdmExchangeMailboxProtocolFeatureLegacyParameters.XsdType,
-				AdaxesCoreSchema.Namespace );
+				XmlSerializationHelper.AdaxesCoreNamespace );
 		}
 
 		#region IXmlSerializable members
@@ -117,7 +117,7 @@ namespace Daldalio.Adaxes.Adsi.Exchange
 			}
 
 			XmlSerializationHelper.WriteXsiTypeAttribute( writer,
-				new XmlQualifiedName( this.XsdTypeName, AdaxesCoreSchema.Namespace ) );
+				new XmlQualifiedName( this.XsdTypeName, XmlSerializationHelper.AdaxesCoreNamespace ) );
 			XmlSerializationHelper.WriteVersionAttribute( writer, XmlVersion );
 
 			if (!string.IsNullOrEmpty( defaultCharacterSet ))

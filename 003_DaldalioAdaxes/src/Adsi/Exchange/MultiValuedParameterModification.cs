@@ -27,6 +27,16 @@ namespace Daldalio.Adaxes.Adsi.Exchange
 		public T Value { get; }
 
 		/// <summary>
+		/// A copy with the same operation; a value that can be cloned is cloned, so the copy shares
+		/// no value object with this one.
+		/// </summary>
+		public MultiValuedParameterModification<T> Clone()
+		{
+			T value = this.Value is ICloneable cloneable ? (T)cloneable.Clone() : this.Value;
+			return new MultiValuedParameterModification<T>(this.Operation, value);
+		}
+
+		/// <summary>
 		/// Two modifications are equal when their operations and values are.
 		/// </summary>
 		public override bool Equals(object obj)
