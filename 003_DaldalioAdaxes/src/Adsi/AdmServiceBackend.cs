@@ -214,7 +214,7 @@ namespace Daldalio.Adaxes.Adsi
 			}
 			catch
 			{
-				throw Utils.ServiceNotSupportFeatureException.CreateFor(DnsHostName);
+				throw Adaxes.Utils.ServiceNotSupportFeatureException.CreateFor(DnsHostName);
 			}
 
 			lock (cache)

@@ -892,7 +892,7 @@ namespace Daldalio.Adaxes.Adsi
                 byte[] paramBytes = Encoding.Default.GetBytes(paramValue);
                 // The value's ASCII bytes are reinterpreted as UTF-16, two bytes per char. For
                 // example, "00f02090" becomes 4 chars holding those 8 bytes.
-                builder.Append(HexToString(paramBytes.ToHexString()));
+                builder.Append(HexToString(Transform.ToHexString(paramBytes)));
             }
             return builder.ToString();
         }

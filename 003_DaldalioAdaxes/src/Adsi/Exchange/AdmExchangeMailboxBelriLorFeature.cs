@@ -183,7 +183,7 @@ namespace Daldalio.Adaxes.Adsi.Exchange
             catch (COMException ex)
             {
                 // Only a missing property is tolerated; any other COM error goes up to the caller.
-                if (ex.ErrorCode != (int)ADS_ERROR.E_ADS_PROPERTY_NOT_FOUND)
+                if (ex.ErrorCode != Interop.ComHresult.E_ADS_PROPERTY_NOT_FOUND)
                 {
                     throw;
                 }
@@ -365,7 +365,7 @@ namespace Daldalio.Adaxes.Adsi.Exchange
                 {
                     throw new DirectoryComException(
                         Strings.AdaxesServiceNotSupportFeature,
-                        (int)ADS_ERROR.E_ADS_PROPERTY_NOT_SUPPORTED);
+                        Interop.ComHresult.E_ADS_PROPERTY_NOT_SUPPORTED);
                 }
 
                 var holder = this.DevicesHolder;

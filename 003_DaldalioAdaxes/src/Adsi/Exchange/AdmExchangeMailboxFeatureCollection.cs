@@ -465,7 +465,7 @@ namespace Daldalio.Adaxes.Adsi.Exchange
             foreach (var exchangeVersion in managedServerVersionsArg)
             {
                 // ADM_EXCHANGE_ANY expects every type, since no single version limits the set.
-                if (exchangeVersion == ADM_EXCHANGE_VERSION.ADM_EXCHANGE_ANY)
+                if (exchangeVersion == ADM_EXCHANGE_VERSION.ADM_EXCHANGE_UNKNOWN)
                 {
                     expectedFeatureTypes.UnionWith(new[]
                         {

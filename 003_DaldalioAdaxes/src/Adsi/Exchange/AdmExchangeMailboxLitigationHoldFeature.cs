@@ -112,7 +112,7 @@ namespace Daldalio.Adaxes.Adsi.Exchange
                 // rejected with a COM exception before the base stores it.
                 if ((value != null) && !(value is AdmExchangeEnableLitigationHoldParams))
                     //The specified value for the parameter is not valid.
-                    throw new Daldalio.Adaxes.Adsi.Utils.ComExceptionBuilder(-2147463160, null).CreateException();
+                    throw new Daldalio.Adaxes.Adsi.ComExceptionBuilder(-2147463160, null).CreateException();
                 base.EnableParameters = value;
             }
         }

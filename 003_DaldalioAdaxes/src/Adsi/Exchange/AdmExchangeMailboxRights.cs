@@ -9,6 +9,7 @@ namespace Daldalio.Adaxes.Adsi.Exchange
 	using System.Xml.Schema;
 	using System.Xml.Serialization;
 
+	using Daldalio.Adaxes.Utils;
 	using Daldalio.Adaxes.Utils.ValueReferences;
 	using Resources;
 	using Utils;

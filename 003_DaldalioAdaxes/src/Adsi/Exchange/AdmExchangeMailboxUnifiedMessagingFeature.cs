@@ -217,7 +217,7 @@ namespace Daldalio.Adaxes.Adsi.Exchange
                 // Only AdmExchangeEnableUMMailboxParams or null is accepted; any other type raises
                 // the same COM error as an invalid operation.
                 if (value != null && !(value is AdmExchangeEnableUMMailboxParams))
-                    throw new Adaxes.Adsi.Utils.ComExceptionBuilder(unchecked((int)0x80005008), null).CreateException();
+                    throw new Adaxes.Adsi.ComExceptionBuilder(unchecked((int)0x80005008), null).CreateException();
 
                 base.EnableParameters = value;
             }

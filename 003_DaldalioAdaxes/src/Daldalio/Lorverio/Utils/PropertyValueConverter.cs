@@ -7,6 +7,7 @@ using System.Text;
 using Daldalio.Adaxes.Adsi;
 using Daldalio.Adaxes.Adsi.Exchange;
 using Daldalio.Adaxes.Adsi.Resources;
+using Daldalio.Adaxes.Adsi.Utils;
 using Daldalio.Adaxes.Directory.ServerInfo;
 using Daldalio.Adaxes.Interop.Adsi;
 using Daldalio.Adaxes.Interop.Adsi.AccessControl;

@@ -39,7 +39,7 @@ namespace Daldalio.Adaxes.Directory.Criteria.PostFilters
             {
                 // Objects of the Aad directory type can always be reset in M365 when that option
                 // is on.
-                if (searchResult.GetValue<int>("adm-DirectoryType") == (int)DirectoryTypes.Aad)
+                if (searchResult.GetValue<int>("adm-DirectoryType") == (int)DirectoryTypes.AzureAD)
                 {
                     return true;
                 }

@@ -150,6 +150,7 @@ namespace Daldalio.Adaxes.Interop.Adsi.Exchange
     [Flags]
     public enum ADM_EXCHANGE_MAILBOX_RIGHTS_ENUM
     {
+        ADM_EXCHANGE_MAILBOX_RIGHTS_NONE = 0x00000000,
         /// <summary>
         /// A trustee has full access to the mailbox.
         /// </summary>

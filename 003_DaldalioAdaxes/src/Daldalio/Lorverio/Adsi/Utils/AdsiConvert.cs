@@ -16,6 +16,9 @@ using Daldalio.Adaxes.Models.Common;
 using Daldalio.Adaxes.Models.WebApp;
 using Daldalio.Adaxes.Utils;
 using DirectoryGroupScope = Daldalio.Adaxes.Models.DirectoryGroupScope;
+using ColumnsDto = Daldalio.Adaxes.Models.Common.ColumnsDto;
+using SortByDto = Daldalio.Adaxes.Models.Common.SortByDto;
+using SortDirection = Daldalio.Adaxes.Models.Common.SortDirection;
 
 namespace Daldalio.Adaxes.Adsi.Utils
 {
