@@ -295,7 +295,7 @@ namespace Daldalio.Adaxes.Adsi.Utils
       /// <param name="pipelined">Specifies whether the object version needed is
       /// pipelined.</param>
       /// <returns>The converted object or same object if the conversion is not needed.</returns>
-      public static T GetPipelined<T>(T obj, bool pipelined)
+      public static T GetPipelined<T>(this T obj, bool pipelined)
       {
          // A null input gives default(T), even when a non-null object was expected.
          if (obj == null)
@@ -510,7 +510,7 @@ namespace Daldalio.Adaxes.Adsi.Utils
       /// <param name="obj">The object attribute is being retrieved from.</param>
       /// <param name="attrName">The name of attribute.</param>
       /// <returns>The value of the retrieved multi-valued attribute.</returns>
-      public static T[] GetRangeValue<T>(IAdmObject obj, string attrName)
+      public static T[] GetRangeValue<T>(this IAdmObject obj, string attrName)
       {
          // objectClass is read whole, without ranged retrieval.
          if (string.Compare(attrName, "objectClass",
@@ -1234,7 +1234,7 @@ namespace Daldalio.Adaxes.Adsi.Utils
       /// <returns>
       /// <b>true</b> if the attribute exists, otherwise <b>false</b>.
       /// </returns>
-      public static bool DoesAttributeExist(IAdmObject admObject, string attributeName)
+      public static bool DoesAttributeExist(this IAdmObject admObject, string attributeName)
       {
          try
          {
@@ -1269,7 +1269,7 @@ namespace Daldalio.Adaxes.Adsi.Utils
       /// </param>
       /// <returns>The attribute value if it exists, otherwise the default value.</returns>
       public static T GetAttributeValue<T>(
-         IAdmObject admObject, string attributeName, T defaultValue, bool reloadValue = false)
+         this IAdmObject admObject, string attributeName, T defaultValue = default, bool reloadValue = false)
       {
          try
          {
@@ -1315,7 +1315,7 @@ namespace Daldalio.Adaxes.Adsi.Utils
       /// An array of values of the attribute if it exists, otherwise <b>null</b>.
       /// </returns>
       public static T[] GetAttributeValues<T>(
-         IAdmObject admObject, string attributeName, bool reloadValues = false)
+         this IAdmObject admObject, string attributeName, bool reloadValues = false)
       {
          try
          {
@@ -1351,7 +1351,7 @@ namespace Daldalio.Adaxes.Adsi.Utils
       /// <param name="attributeName">The name of the attribute.</param>
       /// <returns>An array of the attribute values if it exists, otherwise <b>null</b>.</returns>
       public static T[] GetAttributeValues<T>(
-         IADsPropertyList propertyList, string attributeName)
+         this IADsPropertyList propertyList, string attributeName)
       {
          try
          {
@@ -1381,7 +1381,7 @@ namespace Daldalio.Adaxes.Adsi.Utils
       /// </param>
       /// <returns>The value of the attribute if it exists, otherwise the default value.</returns>
       public static T GetAttributeValue<T>(
-         IADsPropertyList propertyList, string attributeName, T defaultValue)
+         this IADsPropertyList propertyList, string attributeName, T defaultValue = default)
       {
          try
          {
@@ -1524,7 +1524,7 @@ namespace Daldalio.Adaxes.Adsi.Utils
       /// </param>
       /// <returns>The <b>GUID</b> retrieved from the attribute.</returns>
       public static Guid? GetGuidAttributeValue(
-         IAdmObject admObject, string attributeName, bool reloadFromDirectory)
+         this IAdmObject admObject, string attributeName, bool reloadFromDirectory)
       {
          byte[] rawAttributeValue = GetAttributeValue<byte[]>(
             admObject, attributeName, null, reloadFromDirectory);
@@ -1552,7 +1552,7 @@ namespace Daldalio.Adaxes.Adsi.Utils
       /// object to get the attribute value from.</param>
       /// <param name="attributeName">The <b>GUID</b> attribute name.</param>
       /// <returns>The <b>GUID</b> retrieved from the attribute.</returns>
-      public static Guid? GetGuidAttributeValue(IADsPropertyList propertyList,
+      public static Guid? GetGuidAttributeValue(this IADsPropertyList propertyList,
          string attributeName)
       {
          byte[] rawAttributeValue = GetAttributeValue<byte[]>(
@@ -1572,7 +1572,7 @@ namespace Daldalio.Adaxes.Adsi.Utils
       /// </param>
       /// <returns>The <b>SID</b> retrieved from the attribute.</returns>
       public static Sid GetSidAttributeValue(
-         IAdmObject admObject, string attributeName, bool reloadFromDirectory)
+         this IAdmObject admObject, string attributeName, bool reloadFromDirectory)
       {
          byte[] attributeValue = GetAttributeValue<byte[]>(
             admObject, attributeName, null, reloadFromDirectory);
@@ -1587,7 +1587,7 @@ namespace Daldalio.Adaxes.Adsi.Utils
       /// object to get the attribute value from.</param>
       /// <param name="attributeName">The <b>SID</b> attribute name.</param>
       /// <returns>The <b>SID</b> retrieved from the attribute.</returns>
-      public static Sid GetSidAttributeValue(IADsPropertyList propertyList,
+      public static Sid GetSidAttributeValue(this IADsPropertyList propertyList,
          string attributeName)
       {
          byte[] attributeValue = GetAttributeValue<byte[]>(
