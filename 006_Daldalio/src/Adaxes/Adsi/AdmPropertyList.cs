@@ -13,7 +13,7 @@ namespace Daldalio.Adaxes.Adsi
 	/// AdmSerializablePropertyList.
 	/// </summary>
 	[XmlSchemaProvider( "GetSchema" )]
-	public class AdmPropertyList : AdmMarshalByRefObject, IAdmPropertyList, IXmlSerializable
+	public partial class AdmPropertyList : AdmMarshalByRefObject, IAdmPropertyList, IXmlSerializable
 	{
 		public AdmPropertyList( )
 			: this( new AdmSerializablePropertyList( ) )
