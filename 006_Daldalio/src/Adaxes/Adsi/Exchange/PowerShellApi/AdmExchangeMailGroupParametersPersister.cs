@@ -9,6 +9,7 @@ using Daldalio.Adaxes.Adsi.Exchange.Operations;
 using Daldalio.Adaxes.Adsi.Exchange.PowerShellApi.Commands;
 using Daldalio.Adaxes.Adsi.Resources;
 using Daldalio.Adaxes.Resources;
+using AdsiStrings = Daldalio.Adaxes.Resources.AdsiStrings;
 using Daldalio.Adaxes.Utils;
 
 namespace Daldalio.Adaxes.Adsi.Exchange.PowerShellApi;

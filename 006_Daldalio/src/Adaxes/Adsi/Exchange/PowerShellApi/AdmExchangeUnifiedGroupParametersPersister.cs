@@ -5,6 +5,7 @@ using Daldalio.Adaxes.Adsi.Exchange.Operations;
 using Daldalio.Adaxes.Adsi.Resources;
 using Daldalio.Adaxes.Interop.Adsi.Exchange;
 using Daldalio.Adaxes.Resources;
+using AdsiStrings = Daldalio.Adaxes.Resources.AdsiStrings;
 
 namespace Daldalio.Adaxes.Adsi.Exchange.PowerShellApi
 {

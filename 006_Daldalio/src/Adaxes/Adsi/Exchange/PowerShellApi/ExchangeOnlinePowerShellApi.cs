@@ -31,6 +31,8 @@ using Daldalio.Adaxes.Interop.Adsi.AccessControl;
 using Daldalio.Adaxes.Interop.Adsi.Cache;
 using Daldalio.Adaxes.Interop.Adsi.Exchange;
 using Daldalio.Adaxes.Resources;
+using AdsiStrings = Daldalio.Adaxes.Resources.AdsiStrings;
+using Strings = Daldalio.Adaxes.Resources.Strings;
 using Daldalio.Adaxes.Utils;
 using Daldalio.Adaxes.Utils.SystemLog;
 

@@ -14,6 +14,7 @@ using Daldalio.Adaxes.Interop.Adsi.Exchange;
 using Daldalio.Adaxes.Interop.Adsi.PersistentObjects;
 using Daldalio.Adaxes.Ldap;
 using Daldalio.Adaxes.Resources;
+using AdsiStrings = Daldalio.Adaxes.Resources.AdsiStrings;
 using Daldalio.Adaxes.Utils;
 
 namespace Daldalio.Adaxes.Adsi.Exchange.PowerShellApi

@@ -13,6 +13,7 @@ namespace Daldalio.Adaxes.Adsi.Exchange.PowerShellApi
     using Daldalio.Adaxes.Adsi.Resources;
     using Daldalio.Adaxes.Adsi.Utils;
     using Daldalio.Adaxes.Resources;
+    using AdsiStrings = Daldalio.Adaxes.Resources.AdsiStrings;
 
     internal class AdmExchangeMailboxParametersPersister : AdmExchangeMailboxParametersPersisterBase
     {

@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Management.Automation;
 using Daldalio.Adaxes.Adsi.PowerShell;
+using PSProperty = Daldalio.Adaxes.Adsi.PowerShell.PSProperty;
 using Daldalio.Adaxes.Interop.Adsi.Exchange;
 using PSPropertySet = Daldalio.Adaxes.Adsi.PowerShell.PSPropertySet;
 

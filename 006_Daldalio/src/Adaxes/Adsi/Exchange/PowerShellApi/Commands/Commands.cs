@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Management.Automation;
 using Daldalio.Adaxes.Adsi.PowerShell;
+using PSProperty = Daldalio.Adaxes.Adsi.PowerShell.PSProperty;
 using Daldalio.Adaxes.Utils;
 
 namespace Daldalio.Adaxes.Adsi.Exchange.PowerShellApi.Commands

@@ -1,5 +1,6 @@
 using System.Management.Automation;
 using Daldalio.Adaxes.Adsi.PowerShell;
+using PSProperty = Daldalio.Adaxes.Adsi.PowerShell.PSProperty;
 
 namespace Daldalio.Adaxes.Adsi.Exchange.PowerShellApi.Commands
 {

@@ -2,6 +2,7 @@ using System;
 using System.Management.Automation;
 
 using Daldalio.Adaxes.Adsi.PowerShell;
+using PSProperty = Daldalio.Adaxes.Adsi.PowerShell.PSProperty;
 using PSPropertySet = Daldalio.Adaxes.Adsi.PowerShell.PSPropertySet;
 
 namespace Daldalio.Adaxes.Adsi.Exchange.PowerShellApi.Commands
