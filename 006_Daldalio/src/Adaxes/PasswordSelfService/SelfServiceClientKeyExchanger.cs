@@ -13,6 +13,7 @@ using Daldalio.Adaxes.Directory.Configuration;
 using Daldalio.Adaxes.Directory.Criteria;
 using Daldalio.Adaxes.Management;
 using Daldalio.Adaxes.Utils;
+using Daldalio.Adaxes.Ldap;
 
 namespace Daldalio.Adaxes.PasswordSelfService
 {
@@ -106,7 +107,7 @@ namespace Daldalio.Adaxes.PasswordSelfService
 		public void SetUserPassword(IAdmObject user, string newPwd)
 		{
 			string pwdDomain = AdsiHelper.GetObjectDomain(user.ObjectInfo.Path);
-			string username = PrincipalCracker.ToKerberosStyleName(AdsiHelper.GetAttributeValue<string>(user, LdapNames.SAMAccountName, string.Empty, false), pwdDomain);
+			string username = PrincipalCracker.ToKerberosStyleName(AdsiHelper.GetAttributeValue<string>(user, AttributeNames.SamAccountName, string.Empty, false), pwdDomain);
 
 			this.usernamePwdHash = GetMsCash2(username, newPwd);
 		}

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using Daldalio.Adaxes.Directory.Connectors.Azure;
 using Daldalio.Adaxes.Interop.Adsi.PersistentObjects;
 
 namespace Daldalio.Adaxes.Directory.Configuration

@@ -4,6 +4,7 @@ using Daldalio.Adaxes.Directory.Configuration;
 using Daldalio.Adaxes.Directory.Criteria;
 using Daldalio.Adaxes.Adsi;
 using Daldalio.Adaxes.Adsi.Search;
+using Daldalio.Adaxes.Ldap;
 using System.Linq;
 
 namespace Daldalio.Adaxes.Directory.Connectors.Azure
@@ -63,9 +64,9 @@ namespace Daldalio.Adaxes.Directory.Connectors.Azure
             var searcher = DirectorySearcherBuilder
                 .Default(new AdsPath(domain.Name, domain.DefaultNamingContext))
                 .Criteria(criteria)
-                .AddPropertiesToLoad(AzureADObjectPropertyNames.ObjectGuid,
-                                     AzureADObjectPropertyNames.OnPremisesObjectGuid,
-                                     AzureADObjectPropertyNames.OnPremisesDomainName)
+                .AddPropertiesToLoad(AttributeNames.ObjectGuid,
+                                     AttributeNames.OnPremisesObjectGuid,
+                                     AttributeNames.OnPremisesDomainName)
                 .SearchResultSourceFactory(AzureADSearchResultSourceFactory.CreateAllSyncedObjectVisible(domain))
                 .Build();
 
@@ -76,8 +77,8 @@ namespace Daldalio.Adaxes.Directory.Connectors.Azure
                 Guid? objectGuid = searchResult.GetObjectGuid();
                 if (!objectGuid.HasValue) continue;
 
-                string onPremiseDomainName = searchResult.GetValue<string>(AzureADObjectPropertyNames.OnPremisesDomainName);
-                Guid? onPremiseObjectGuid = searchResult.GetGuidValue(AzureADObjectPropertyNames.OnPremisesObjectGuid);
+                string onPremiseDomainName = searchResult.GetValue<string>(AttributeNames.OnPremisesDomainName);
+                Guid? onPremiseObjectGuid = searchResult.GetGuidValue(AttributeNames.OnPremisesObjectGuid);
 
                 // All three conditions are needed: without the domain name or the on-premises id
                 // there is no way to look up the original.
@@ -187,7 +188,7 @@ namespace Daldalio.Adaxes.Directory.Connectors.Azure
             var criteria = Criteria.Criteria.Create(onPremiseId2AzureIdMap.Keys, "*");
             var searcher = DirectorySearcherBuilder.Default(new AdsPath(cloudDomain.Name, cloudDomain.DefaultNamingContext))
                 .Criteria(criteria)
-                .AddPropertiesToLoad(AzureADObjectPropertyNames.ObjectGuid)
+                .AddPropertiesToLoad(AttributeNames.ObjectGuid)
                 .Build();
 
             foreach (AdmSearchResult searchResult in searcher)

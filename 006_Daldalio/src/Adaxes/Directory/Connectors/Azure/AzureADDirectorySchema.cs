@@ -1,5 +1,6 @@
 using Daldalio.Adaxes.Directory.Connectors.Azure.Store;
 using Daldalio.Adaxes.Directory.Schema;
+using Daldalio.Adaxes.Ldap;
 using System;
 using System.Collections.Generic;
 
@@ -26,15 +27,15 @@ namespace Daldalio.Adaxes.Directory.Connectors.Azure
             = new Dictionary<string, Action<AttributeTypeBuilder>>(StringComparer.OrdinalIgnoreCase)
         {
             {
-                CommonConstants.CnAttrName,
+                AttributeNames.CN,
                 builder => builder.SetRanges(1, 64)
             },
             {
-                CommonConstants.OuAttrName,
+                AttributeNames.OU,
                 builder => builder.SetRanges(1, 64)
             },
             {
-                AzureADObjectPropertyNames.AccountExpires,
+                AttributeNames.AccountExpires,
                 builder =>
                 {
                     builder.SetCanWrite(false, DirectoryTypes.AzureAD);
@@ -42,7 +43,7 @@ namespace Daldalio.Adaxes.Directory.Connectors.Azure
                 }
             },
             {
-                AzureADObjectPropertyNames.WwwHomePage,
+                AttributeNames.WwwHomePage,
                 builder =>
                 {
                     builder.SetCanWrite(false, DirectoryTypes.AzureAD);
@@ -101,36 +102,36 @@ namespace Daldalio.Adaxes.Directory.Connectors.Azure
             // with names translated through FromBackendMap.
             AddSyncedObjectProperties(
                 builder.AddObjectClassTop()
-                    .AddRequiredAttributes(CommonConstants.ObjectClassAttrName)
-                    .AddOptionalAttributes(CommonConstants.NameAttrName, CommonConstants.DistinguishedNameAttrName,
-                        CommonConstants.LastKnownParentAttrName, SystemAttrNames.DirectReports,
-                        SystemAttrNames.USNCreated, SystemAttrNames.USNChanged, "msDS-Approx-Immed-Subordinates"),
+                    .AddRequiredAttributes(AttributeNames.ObjectClass)
+                    .AddOptionalAttributes(AttributeNames.Name, AttributeNames.DistinguishedName,
+                        AttributeNames.LastKnownParent, AttributeNames.DirectReports,
+                        AttributeNames.UsnCreated, AttributeNames.UsnChanged, "msDS-Approx-Immed-Subordinates"),
                 backendDirSchema.GetObjectClass("adm-AzureTop"),
                 AzureADAttributeMap.FromBackendMap);
 
             AddSyncedObjectProperties(
                 builder.AddObjectClassDomainDns()
-                    .AddSuperior(CommonConstants.TopObjClassName)
-                    .AddPossibleInferiors(CommonConstants.OrganizationalUnitObjClassName,
-                                          CommonConstants.UserObjClassName, CommonConstants.GroupObjClassName),
+                    .AddSuperior(ObjectClassNames.Top)
+                    .AddPossibleInferiors(ObjectClassNames.OrganizationalUnit,
+                                          ObjectClassNames.User, ObjectClassNames.Group),
                 backendDirSchema.GetObjectClass("adm-AzureDomainDns"),
                 AzureADAttributeMap.FromBackendMap);
 
             AddSyncedObjectProperties(
                 builder.AddObjectClassOrganizationalUnit()
-                    .AddSuperior(CommonConstants.TopObjClassName)
-                    .AddPossibleSuperiors(CommonConstants.OrganizationalUnitObjClassName, CommonConstants.DomainDnsObjClassName)
-                    .AddPossibleInferiors(CommonConstants.OrganizationalUnitObjClassName, CommonConstants.UserObjClassName,
-                                          CommonConstants.GroupObjClassName),
+                    .AddSuperior(ObjectClassNames.Top)
+                    .AddPossibleSuperiors(ObjectClassNames.OrganizationalUnit, ObjectClassNames.DomainDns)
+                    .AddPossibleInferiors(ObjectClassNames.OrganizationalUnit, ObjectClassNames.User,
+                                          ObjectClassNames.Group),
                 backendDirSchema.GetObjectClass("adm-AzureOrganizationalUnit"),
                 AzureADAttributeMap.FromBackendMap);
 
             var userObjClass = builder.AddObjectClassUser()
-                .AddSuperior(CommonConstants.TopObjClassName)
-                .AddRequiredAttributes(CommonConstants.CnAttrName)
-                .AddOptionalAttributes(CommonConstants.TokenGroupsAttrName)
-                .AddPossibleSuperiors(CommonConstants.OrganizationalUnitObjClassName, CommonConstants.DomainDnsObjClassName)
-                .SetRdnAttribute(CommonConstants.CnAttrName);
+                .AddSuperior(ObjectClassNames.Top)
+                .AddRequiredAttributes(AttributeNames.CN)
+                .AddOptionalAttributes(AttributeNames.TokenGroups)
+                .AddPossibleSuperiors(ObjectClassNames.OrganizationalUnit, ObjectClassNames.DomainDns)
+                .SetRdnAttribute(AttributeNames.CN);
             // User and group both merge the generic synced-object class before their specific one,
             // so required/optional lists combine both.
             AddSyncedObjectProperties(userObjClass,
@@ -144,16 +145,16 @@ namespace Daldalio.Adaxes.Directory.Connectors.Azure
             userObjClass.OptionalAttributes.AddItem("adm-AzureId");
             // The UPN is forced to be required and removed from the optional list, so it ends up
             // in exactly one list.
-            userObjClass.RequiredAttributes.AddItem(AzureADObjectPropertyNames.UserPrincipalName);
-            userObjClass.OptionalAttributes.RemoveItem(AzureADObjectPropertyNames.UserPrincipalName);
+            userObjClass.RequiredAttributes.AddItem(AttributeNames.UserPrincipalName);
+            userObjClass.OptionalAttributes.RemoveItem(AttributeNames.UserPrincipalName);
 
 
             var groupObjClass = builder.AddObjectClassGroup()
-                .AddSuperior(CommonConstants.TopObjClassName)
-                .AddRequiredAttributes(CommonConstants.CnAttrName)
-                .AddOptionalAttributes(CommonConstants.TokenGroupsAttrName)
-                .AddPossibleSuperiors(CommonConstants.OrganizationalUnitObjClassName, CommonConstants.DomainDnsObjClassName)
-                .SetRdnAttribute(CommonConstants.CnAttrName);
+                .AddSuperior(ObjectClassNames.Top)
+                .AddRequiredAttributes(AttributeNames.CN)
+                .AddOptionalAttributes(AttributeNames.TokenGroups)
+                .AddPossibleSuperiors(ObjectClassNames.OrganizationalUnit, ObjectClassNames.DomainDns)
+                .SetRdnAttribute(AttributeNames.CN);
             AddSyncedObjectProperties(groupObjClass,
                 backendDirSchema.GetObjectClass("adm-AzureSyncedObject"),
                 AzureADAttributeMap.FromBackendMap);
@@ -169,7 +170,7 @@ namespace Daldalio.Adaxes.Directory.Connectors.Azure
 
 
             // These two attributes are not declared by any class, so they are added explicitly.
-            AddAttributeType(CommonConstants.AnrAttrName, backendDirSchema, AzureADAttributeMap.ToBackendMap, builder);
+            AddAttributeType(AttributeNames.Anr, backendDirSchema, AzureADAttributeMap.ToBackendMap, builder);
 
             AddAttributeType("adm-SyncPendingProperties", backendDirSchema, AzureADAttributeMap.ToBackendMap, builder);
 

@@ -17,6 +17,7 @@ using Daldalio.Adaxes.Resources;
 using Daldalio.Adaxes.Utils;
 using Daldalio.Adaxes.Utils.SystemLog;
 using Daldalio.Adaxes.Utils.ValueReferences;
+using Daldalio.Adaxes.Ldap;
 
 
 namespace Daldalio.Adaxes.Directory.Connectors.OnPremise
@@ -45,18 +46,18 @@ namespace Daldalio.Adaxes.Directory.Connectors.OnPremise
 
             AdmSearchResult searchResult = Connector.GetObject(objectPath, new string[]
             {
-                CommonPropertyNames.O365ObjectId,
-                CommonPropertyNames.O365LastKnownAssociatedTenantId
+                AttributeNames.AdmO365ObjectId,
+                AttributeNames.AdmO365LastKnownAssociatedTenantId
             }, false, context);
 
             // The stored cloud object ID is trusted only when it was stamped for this same tenant;
             // otherwise the account is looked up again.
-            Guid? lastKnownAssociatedTenantId = searchResult.GetGuidValue(CommonPropertyNames.O365LastKnownAssociatedTenantId);
+            Guid? lastKnownAssociatedTenantId = searchResult.GetGuidValue(AttributeNames.AdmO365LastKnownAssociatedTenantId);
             if (lastKnownAssociatedTenantId != null)
             {
                 if (tenant.Id.Equals(lastKnownAssociatedTenantId.Value))
                 {
-                    return searchResult.GetGuidValue(CommonPropertyNames.O365ObjectId);
+                    return searchResult.GetGuidValue(AttributeNames.AdmO365ObjectId);
                 }
             }
 
@@ -114,7 +115,7 @@ namespace Daldalio.Adaxes.Directory.Connectors.OnPremise
             if (string.IsNullOrEmpty(accountInfo.ImmutableId))
             {
                 //need to update immutable id
-                AdmSearchResult selfSR = Connector.GetObject(objectPath, new string[] { CommonPropertyNames.ObjectGuid }, false, context);
+                AdmSearchResult selfSR = Connector.GetObject(objectPath, new string[] { AttributeNames.ObjectGuid }, false, context);
                 // Value is read unguarded; every directory object read here is expected to carry
                 // an objectGuid.
                 Guid objectGuid = selfSR.GetObjectGuid().Value;
@@ -138,15 +139,15 @@ namespace Daldalio.Adaxes.Directory.Connectors.OnPremise
             List<string> attributesList = new List<string>();
             attributesList.AddRange(new string[]
             {
-                CommonPropertyNames.ObjectGuid,
-                CommonPropertyNames.ObjectClass,
-                CommonPropertyNames.O365ObjectId,
-                CommonPropertyNames.Mail,
-                CommonPropertyNames.ProxyAddresses,
-                CommonPropertyNames.UserPrincipalName,
-                CommonPropertyNames.SamAccountName,
-                CommonPropertyNames.DisplayName,
-                CommonPropertyNames.Name
+                AttributeNames.ObjectGuid,
+                AttributeNames.ObjectClass,
+                AttributeNames.AdmO365ObjectId,
+                AttributeNames.Mail,
+                AttributeNames.ProxyAddresses,
+                AttributeNames.UserPrincipalName,
+                AttributeNames.SamAccountName,
+                AttributeNames.DisplayName,
+                AttributeNames.Name
             }
             );
 
@@ -162,7 +163,7 @@ namespace Daldalio.Adaxes.Directory.Connectors.OnPremise
 
             using (IM365Api api = this.CreateM365Api(tenant))
             {
-                Guid? o365ObjectId = searchResult.GetGuidValue(CommonPropertyNames.O365ObjectId);
+                Guid? o365ObjectId = searchResult.GetGuidValue(AttributeNames.AdmO365ObjectId);
                 if (o365ObjectId != null)
                 {
                     M365AccountInfo account = api.GetUserAccountByObjectId(o365ObjectId.Value.ToString("D", System.Globalization.CultureInfo.InvariantCulture),
@@ -309,7 +310,7 @@ namespace Daldalio.Adaxes.Directory.Connectors.OnPremise
                 x => x.IsDefault && x.Status == M365DomainStatus.Verified);
 
 
-            string upn = searchResult.GetValue<string>(CommonPropertyNames.UserPrincipalName);
+            string upn = searchResult.GetValue<string>(AttributeNames.UserPrincipalName);
             string resultUpn = null;
 
             if (!string.IsNullOrEmpty(upn))
@@ -344,7 +345,7 @@ namespace Daldalio.Adaxes.Directory.Connectors.OnPremise
 
             if (string.IsNullOrEmpty(resultUpn))
             {
-                string logonName = searchResult.GetValue<string>(CommonPropertyNames.SamAccountName);
+                string logonName = searchResult.GetValue<string>(AttributeNames.SamAccountName);
                 if (!string.IsNullOrEmpty(logonName) && tenantDefaultVerifiedUpnSuffix != null)
                 {
                     resultUpn = PrincipalCracker.ToKerberosStyleName(logonName, tenantDefaultVerifiedUpnSuffix.Name);
@@ -365,7 +366,7 @@ namespace Daldalio.Adaxes.Directory.Connectors.OnPremise
         /// </summary>
         private static string GetPrimaryEmailAddress(AdmSearchResult searchResult)
         {
-            string[] proxyAddresses = searchResult.GetValues<string>(CommonPropertyNames.ProxyAddresses);
+            string[] proxyAddresses = searchResult.GetValues<string>(AttributeNames.ProxyAddresses);
             if (proxyAddresses != null)
             {
                 foreach (string proxyAddressString in proxyAddresses)
@@ -378,7 +379,7 @@ namespace Daldalio.Adaxes.Directory.Connectors.OnPremise
                 }
             }
 
-            string mail = searchResult.GetValue<string>(CommonPropertyNames.Mail);
+            string mail = searchResult.GetValue<string>(AttributeNames.Mail);
             if (!string.IsNullOrEmpty(mail))
             {
                 return mail;
@@ -471,11 +472,11 @@ namespace Daldalio.Adaxes.Directory.Connectors.OnPremise
         {
             AdmSearchResult searchResult = Connector.GetObject(objectPath, new string[]
             {
-                CommonPropertyNames.ObjectGuid,
-                CommonPropertyNames.ObjectClass,
-                CommonPropertyNames.UserPrincipalName,
-                CommonPropertyNames.SamAccountName,
-                CommonPropertyNames.DisplayName,
+                AttributeNames.ObjectGuid,
+                AttributeNames.ObjectClass,
+                AttributeNames.UserPrincipalName,
+                AttributeNames.SamAccountName,
+                AttributeNames.DisplayName,
             },
             false, context);
 
@@ -659,7 +660,7 @@ namespace Daldalio.Adaxes.Directory.Connectors.OnPremise
         /// </summary>
         private static string GetTargetObjectDisplayName(AdmSearchResult searchResult)
         {
-            string displayName = searchResult.GetValue<string>(CommonPropertyNames.DisplayName);
+            string displayName = searchResult.GetValue<string>(AttributeNames.DisplayName);
             if (!string.IsNullOrEmpty(displayName) && displayName.Trim().Length > 0)
             {
                 return displayName;
@@ -735,12 +736,12 @@ namespace Daldalio.Adaxes.Directory.Connectors.OnPremise
             List<string> attributesList = new List<string>();
             attributesList.AddRange(new string[]
             {
-                CommonPropertyNames.O365ObjectId,
+                AttributeNames.AdmO365ObjectId,
             }
             );
 
             AdmSearchResult searchResult = Connector.GetObject(objectPath, attributesList.ToArray(), false, context);
-            Guid? objectId = searchResult.GetGuidValue(CommonPropertyNames.O365ObjectId);
+            Guid? objectId = searchResult.GetGuidValue(AttributeNames.AdmO365ObjectId);
             if (objectId != null)
             {
                 return objectId.Value.ToString();

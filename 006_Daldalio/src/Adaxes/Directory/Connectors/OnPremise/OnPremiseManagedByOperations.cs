@@ -1,5 +1,6 @@
 using Daldalio.Adaxes.Adsi;
 using Daldalio.Adaxes.Adsi.Utils;
+using Daldalio.Adaxes.Ldap;
 
 
 namespace Daldalio.Adaxes.Directory.Connectors.OnPremise
@@ -18,7 +19,7 @@ namespace Daldalio.Adaxes.Directory.Connectors.OnPremise
         /// </summary>
         public override void SetManagedByList(AdsPath objectPath, PropertyModification modification, DirectoryConnectorOperationContext context)
         {
-            var searchResult = Connector.GetObject(objectPath, new[] { CommonPropertyNames.ObjectClass, CommonPropertyNames.ObjectGuid }, false, context);
+            var searchResult = Connector.GetObject(objectPath, new[] { AttributeNames.ObjectClass, AttributeNames.ObjectGuid }, false, context);
             SetManagedByListAsManagedByListGuids(searchResult, modification);
         }
     }

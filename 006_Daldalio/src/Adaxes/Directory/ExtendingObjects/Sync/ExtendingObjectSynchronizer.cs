@@ -14,6 +14,7 @@ using Daldalio.Adaxes.Directory.Connectors;
 using Daldalio.Adaxes.Directory.Connectors.Azure;
 using Daldalio.Adaxes.Directory.Criteria;
 using Daldalio.Adaxes.Utils;
+using Daldalio.Adaxes.Ldap;
 
 using TaskManager = Daldalio.Adaxes.Utils.TaskManager;
 
@@ -452,14 +453,14 @@ namespace Daldalio.Adaxes.Directory.ExtendingObjects.Sync
                 var extendingObjects = extendingObjectFetcher.FetchExtendingObjects(map.Keys, [
                     "objectGuid",
                     "objectClass",
-                    ExtendingObjectSchema.ExtendingObjectGuidAttrName,
-                    ExtendingObjectSchema.ExtendingObjectSyncIdsAttrName,
+                    AttributeNames.AdmExtendingObjectGuid,
+                    AttributeNames.AdmExtendingObjectSyncIds,
                     "objectVersion"
                 ]);
 
                 foreach (var extendingObject in extendingObjects)
                 {
-                    var extendingObjectGuid = extendingObject.GetGuidValue(ExtendingObjectSchema.ExtendingObjectGuidAttrName);
+                    var extendingObjectGuid = extendingObject.GetGuidValue(AttributeNames.AdmExtendingObjectGuid);
 
                     if (!extendingObjectGuid.HasValue)
                     {
@@ -565,8 +566,8 @@ namespace Daldalio.Adaxes.Directory.ExtendingObjects.Sync
             [
                 "objectGuid",
                 "objectClass",
-                ExtendingObjectSchema.ExtendingObjectGuidAttrName,
-                ExtendingObjectSchema.ExtendingObjectSyncIdsAttrName,
+                AttributeNames.AdmExtendingObjectGuid,
+                AttributeNames.AdmExtendingObjectSyncIds,
 
                 .. propertiesToSync
             ]);
@@ -574,7 +575,7 @@ namespace Daldalio.Adaxes.Directory.ExtendingObjects.Sync
             Dictionary<Guid, AdmSearchResult> extendingObjectMap = new(idsToFetch.Count);
             foreach (var extendingObject in extendingObjects)
             {
-                var extendingObjectGuid = extendingObject.GetGuidValue(ExtendingObjectSchema.ExtendingObjectGuidAttrName);
+                var extendingObjectGuid = extendingObject.GetGuidValue(AttributeNames.AdmExtendingObjectGuid);
                 if (extendingObjectGuid.HasValue)
                 {
                     extendingObjectMap[extendingObjectGuid.Value] = extendingObject;
@@ -678,7 +679,7 @@ namespace Daldalio.Adaxes.Directory.ExtendingObjects.Sync
 
                 // The Azure side's extending user is created already carrying the ids computed
                 // here, so it joins the On-Premise user's sync group from the start.
-                extendingObjectFetcher.BindToExtendingObject(azureUserId, ADConstants.USER_CLASS, null, () => new CreateExtendingObjectParams()
+                extendingObjectFetcher.BindToExtendingObject(azureUserId, ObjectClassNames.User, null, () => new CreateExtendingObjectParams()
                 {
                     DirectoryType = DirectoryType.AzureAD,
                     SynchronizationIds = newSyncSourceIds?.ToArray()
@@ -688,7 +689,7 @@ namespace Daldalio.Adaxes.Directory.ExtendingObjects.Sync
 
         private void StampUserWithSyncIds(AdmSearchResult searchResult, ICollection<string> immutableIds)
         {
-            var immutableIdsAttrName = ExtendingObjectSchema.ExtendingObjectSyncIdsAttrName;
+            var immutableIdsAttrName = AttributeNames.AdmExtendingObjectSyncIds;
 
             string[] currentIds = searchResult.GetValues<string>(immutableIdsAttrName);
             var currentObjectVersion = searchResult.GetValue<int>("objectVersion");
@@ -746,7 +747,7 @@ namespace Daldalio.Adaxes.Directory.ExtendingObjects.Sync
                 };
             }
 
-            return new Criteria.Criteria().AddType(ADConstants.USER_CLASS, usnChangedCriteria);
+            return new Criteria.Criteria().AddType(ObjectClassNames.User, usnChangedCriteria);
         }
 
         private void StampUsersCreatedByLegacyServersWithSyncIds(SyncContext context, System.Threading.CancellationToken cancellationToken)
@@ -794,14 +795,14 @@ namespace Daldalio.Adaxes.Directory.ExtendingObjects.Sync
             }
 
             var criteria = new Criteria.Criteria()
-                .AddType(ADConstants.ADM_USER_CLASS, compoundCriteria);
+                .AddType(ObjectClassNames.AdmUser, compoundCriteria);
 
             var searcher = this.extendingObjectFetcher.CreateSearcher(builder =>
                 builder.Criteria(criteria)
                 .Sort(new AdmSortOption("uSNCreated", AdmSortDirection.Ascending))
                 .AddPropertiesToLoad(["objectClass", "objectGuid",
-                                      ExtendingObjectSchema.ExtendingObjectGuidAttrName, "uSNCreated",
-                                      ExtendingObjectSchema.DirectoryTypeAttrName])
+                                      AttributeNames.AdmExtendingObjectGuid, "uSNCreated",
+                                      AttributeNames.AdmDirectoryType])
                 .PageSize(pageSize));
 
             Dictionary<Guid, AdmSearchResult> map = null;
@@ -833,7 +834,7 @@ namespace Daldalio.Adaxes.Directory.ExtendingObjects.Sync
 
                 foreach (var result in page)
                 {
-                    var objectGuid = result.GetGuidValue(ExtendingObjectSchema.ExtendingObjectGuidAttrName);
+                    var objectGuid = result.GetGuidValue(AttributeNames.AdmExtendingObjectGuid);
                     if (objectGuid != null)
                     {
                         previousLastProcessedUsn = result.GetValue<long>("uSNCreated");
@@ -872,7 +873,7 @@ namespace Daldalio.Adaxes.Directory.ExtendingObjects.Sync
                 List<Guid> idsToFetch = [];
                 foreach (var pair in extendingObjectMap)
                 {
-                    var dirType = (DirectoryType)pair.Value.GetValue<int>(ExtendingObjectSchema.DirectoryTypeAttrName);
+                    var dirType = (DirectoryType)pair.Value.GetValue<int>(AttributeNames.AdmDirectoryType);
                     // Entries whose directory type is unset (None) are treated as On-Premise.
                     if (dirType == DirectoryType.None || dirType == DirectoryType.OnPremise)
                     {
@@ -904,7 +905,7 @@ namespace Daldalio.Adaxes.Directory.ExtendingObjects.Sync
                 List<Guid> idsToFetch = [];
                 foreach (var pair in extendingObjectMap)
                 {
-                    var dirType = (DirectoryType)pair.Value.GetValue<int>(ExtendingObjectSchema.DirectoryTypeAttrName);
+                    var dirType = (DirectoryType)pair.Value.GetValue<int>(AttributeNames.AdmDirectoryType);
                     if (dirType == DirectoryType.AzureAD)
                     {
                         idsToFetch.Add(pair.Key);
@@ -1004,8 +1005,8 @@ namespace Daldalio.Adaxes.Directory.ExtendingObjects.Sync
             {
                 using var iterator = DirectorySearcherBuilder
                     .Default(BackendInfo.Instance.ReplicatedPartition.PartitionPath)
-                    .Criteria(new Criteria.Criteria().AddType(ADConstants.ADM_USER_CLASS))
-                    .AddPropertiesToLoad([ExtendingObjectSchema.ExtendingObjectSyncIdsAttrName])
+                    .Criteria(new Criteria.Criteria().AddType(ObjectClassNames.AdmUser))
+                    .AddPropertiesToLoad([AttributeNames.AdmExtendingObjectSyncIds])
                     .DirSync(context.ChangeSyncIdCookies)
                     .Build()
                     .ExecuteSearch();
@@ -1027,7 +1028,7 @@ namespace Daldalio.Adaxes.Directory.ExtendingObjects.Sync
                     }
 
                     SyncPropsOnSyncIdChange(
-                        page.SelectMany(x => x.GetValues<string>(ExtendingObjectSchema.ExtendingObjectSyncIdsAttrName) ?? []),
+                        page.SelectMany(x => x.GetValues<string>(AttributeNames.AdmExtendingObjectSyncIds) ?? []),
                         context, cancellationToken);
                 }
 
@@ -1096,11 +1097,11 @@ namespace Daldalio.Adaxes.Directory.ExtendingObjects.Sync
                 // The criterion restricts DirSync to extending users that have at least one sync
                 // id, so unlinked users are not tracked.
                 var syncedIdCriteria = SimpleCriteriaItem.CreateEmpty(
-                    ExtendingObjectSchema.ExtendingObjectSyncIdsAttrName, false);
+                    AttributeNames.AdmExtendingObjectSyncIds, false);
 
                 using var iterator = DirectorySearcherBuilder
                     .Default(BackendInfo.Instance.ReplicatedPartition.PartitionPath)
-                    .Criteria(new Criteria.Criteria().AddType(ADConstants.ADM_USER_CLASS, syncedIdCriteria))
+                    .Criteria(new Criteria.Criteria().AddType(ObjectClassNames.AdmUser, syncedIdCriteria))
                     .AddPropertiesToLoad(propertiesToSync)
                     .DirSync(context.ChangeSyncPropertiesCookies)
                     .Build()
@@ -1171,9 +1172,9 @@ namespace Daldalio.Adaxes.Directory.ExtendingObjects.Sync
             // The sync ids of the modified objects are re-read from the directory, because DirSync
             // results carry only the changed synced properties.
             var syncedIds = this.extendingObjectFetcher.FetchExtendingObjects(
-                Criteria.Criteria.Create(modifiedMap.Keys, "*"), [ExtendingObjectSchema.ExtendingObjectSyncIdsAttrName],
+                Criteria.Criteria.Create(modifiedMap.Keys, "*"), [AttributeNames.AdmExtendingObjectSyncIds],
                 withPrefetchingWorkaround: false)
-                .SelectMany(x => x.GetValues<string>(ExtendingObjectSchema.ExtendingObjectSyncIdsAttrName) ?? []);
+                .SelectMany(x => x.GetValues<string>(AttributeNames.AdmExtendingObjectSyncIds) ?? []);
             foreach (var idsGroup in GroupBySyncedIds(syncedIds))
             {
                 for (var i = 0; i < idsGroup.Count; ++i)
@@ -1245,7 +1246,7 @@ namespace Daldalio.Adaxes.Directory.ExtendingObjects.Sync
         private IList<List<IAdmObject>> GroupBySyncedIds(IEnumerable<string> syncIds)
         {
             var criteria = SimpleCriteriaItem.CombineWithOr(
-                ExtendingObjectSchema.ExtendingObjectSyncIdsAttrName, syncIds);
+                AttributeNames.AdmExtendingObjectSyncIds, syncIds);
 
             // With no ids to match, an empty result is returned instead of a search with an empty
             // filter.
@@ -1256,7 +1257,7 @@ namespace Daldalio.Adaxes.Directory.ExtendingObjects.Sync
                 "objectGuid",
                 "objectClass",
                 "adm-DirectoryType",
-                ExtendingObjectSchema.ExtendingObjectSyncIdsAttrName
+                AttributeNames.AdmExtendingObjectSyncIds
             ], withPrefetchingWorkaround: false);
 
             List<List<IAdmObject>> list = [];
@@ -1264,7 +1265,7 @@ namespace Daldalio.Adaxes.Directory.ExtendingObjects.Sync
 
             foreach (var searchResult in searchResults)
             {
-                var syncIdStrings = searchResult.GetValues<string>(ExtendingObjectSchema.ExtendingObjectSyncIdsAttrName);
+                var syncIdStrings = searchResult.GetValues<string>(AttributeNames.AdmExtendingObjectSyncIds);
                 // Objects without sync ids cannot join any group and are skipped.
                 if (syncIdStrings is null or { Length: 0 })
                     continue;

@@ -7,6 +7,7 @@ using Daldalio.Adaxes.Interop.Adsi.Cache;
 using Daldalio.Adaxes.Interop.Adsi.DataTypes;
 using Daldalio.Adaxes.Interop.Adsi.PersistentObjects;
 using Daldalio.Adaxes.Utils;
+using Daldalio.Adaxes.Ldap;
 using System;
 using System.Linq;
 using System.Collections.Generic;
@@ -207,7 +208,7 @@ namespace Daldalio.Adaxes.Directory.Connectors.Azure.Store
 				{
 					return new[]
 						{
-							DataStoreConstants.BackendPropertyUserAccountControl
+							AttributeNames.UserAccountControl
 						};
 				}
 			}
@@ -254,10 +255,10 @@ namespace Daldalio.Adaxes.Directory.Connectors.Azure.Store
 				IAdmPropertyList propList = (IAdmPropertyList)obj;
 
 				int currValue = AdsiHelper.GetAttributeValue<int>((IADsPropertyList)propList,
-					DataStoreConstants.BackendPropertyUserAccountControl, 0);
+					AttributeNames.UserAccountControl, 0);
 
 				int currMask = AdsiHelper.GetPropertyMask(propList,
-					DataStoreConstants.BackendPropertyUserAccountControl);
+					AttributeNames.UserAccountControl);
 
 				if (value)
 				{
@@ -268,14 +269,14 @@ namespace Daldalio.Adaxes.Directory.Connectors.Azure.Store
 					currValue &= ~((int)mask);
 				}
 
-				obj.Put(DataStoreConstants.BackendPropertyUserAccountControl, currValue);
+				obj.Put(AttributeNames.UserAccountControl, currValue);
 
 				// The mask is widened even when the bit is cleared, so an explicit false is also
 				// reported as a change rather than treated as untouched.
 				currMask |= ((int)mask);
 
 				propList.PutPropertyItemMask(
-					DataStoreConstants.BackendPropertyUserAccountControl, currMask);
+					AttributeNames.UserAccountControl, currMask);
 			}
 		}
 
@@ -416,7 +417,7 @@ namespace Daldalio.Adaxes.Directory.Connectors.Azure.Store
 				{
 					return new[]
 						{
-							DataStoreConstants.BackendPropertyUserAccountControl,
+							AttributeNames.UserAccountControl,
 							"unicodePwd"
 						};
 				}
@@ -434,7 +435,7 @@ namespace Daldalio.Adaxes.Directory.Connectors.Azure.Store
 			public override bool IsCurrentValueRequiredForModification(string adsiPropertyName)
 			{
 				// Retrieving current value here for the must-change-password flag
-				return DataStoreConstants.BackendPropertyUserAccountControl
+				return AttributeNames.UserAccountControl
 					.Equals(adsiPropertyName, StringComparison.OrdinalIgnoreCase);
 			}
 

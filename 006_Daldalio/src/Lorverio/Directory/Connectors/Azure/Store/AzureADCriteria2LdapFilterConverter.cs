@@ -407,14 +407,14 @@ namespace Daldalio.Adaxes.Directory.Connectors.Azure.Store
 				base.AddIsUnspecifiedFilter(property, result);
 
 				//value of 'change password at logon' variable is int.MinValue
-				result.Append(FilterBuilder.CreateBitAndMatch(LdapPropertyNames.UserAccountControl, int.MinValue));
+				result.Append(FilterBuilder.CreateBitAndMatch(AttributeNames.UserAccountControl, int.MinValue));
 				result.Append(")");
 			}
 
 			private static void AddNotMustChangePwdAtLogon(StringBuilder result)
 			{
 				result.Append("(!");
-				result.Append(FilterBuilder.CreateBitAndMatch(LdapPropertyNames.UserAccountControl, int.MinValue));
+				result.Append(FilterBuilder.CreateBitAndMatch(AttributeNames.UserAccountControl, int.MinValue));
 				result.Append(")");
 			}
 		}
