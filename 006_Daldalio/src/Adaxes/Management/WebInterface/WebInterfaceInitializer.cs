@@ -1092,7 +1092,7 @@ namespace Daldalio.Adaxes.Management.WebInterface
 
 			foreach (DirectoryObjectViewSectionDtoBase section in view.Default.Sections)
 			{
-				if (section == null || section.Type != SectionType.DirectoryProperties)
+				if (section == null || section.Type != SectionType.Properties)
 				{
 					continue;
 				}
@@ -1438,7 +1438,7 @@ namespace Daldalio.Adaxes.Management.WebInterface
 			
 			foreach (DirectoryObjectViewSectionDtoBase section in viewSettings.Sections)
 			{
-				if (section == null || section.Type != SectionType.DirectoryProperties)
+				if (section == null || section.Type != SectionType.Properties)
 				{
 					continue;
 				}
@@ -1498,7 +1498,7 @@ namespace Daldalio.Adaxes.Management.WebInterface
 			}
 			foreach (DirectoryObjectViewSectionDtoBase section in sections)
 			{
-				if (section == null || section.Type != SectionType.DirectoryProperties)
+				if (section == null || section.Type != SectionType.Properties)
 				{
 					continue;
 				}

@@ -110,7 +110,7 @@ namespace Daldalio.Adaxes.Management.WebInterface.Common
             else
             {
                 //both criteria are used -> show it all
-                Mode = Models.WebApp.WebInterfaceConfiguration.Common.CriteriaSettingsMode.SpecificTypes;
+                Mode = Models.WebApp.WebInterfaceConfiguration.Common.CriteriaSettingsMode.Specific;
                 Specific = new();
                 Specific.FromLegacySettings(objectTypesMap, criteria);
             }
@@ -126,7 +126,7 @@ namespace Daldalio.Adaxes.Management.WebInterface.Common
             {
                 return;
             }
-            Mode = Models.WebApp.WebInterfaceConfiguration.Common.CriteriaSettingsMode.SpecificTypes;
+            Mode = Models.WebApp.WebInterfaceConfiguration.Common.CriteriaSettingsMode.Specific;
             Specific = new();
             Specific.FromCriteriaItems(objectTypesMap);
         }
@@ -167,7 +167,7 @@ namespace Daldalio.Adaxes.Management.WebInterface.Common
 
             if (generalCriteria != null)
             {
-                Mode = Models.WebApp.WebInterfaceConfiguration.Common.CriteriaSettingsMode.AllTypes;
+                Mode = Models.WebApp.WebInterfaceConfiguration.Common.CriteriaSettingsMode.Default;
                 Default = new CriteriaItemSettings
                 {
                     Enabled = true,
@@ -210,7 +210,7 @@ namespace Daldalio.Adaxes.Management.WebInterface.Common
                         patches.Add(expression);
                     }
                 }
-                Mode = Models.WebApp.WebInterfaceConfiguration.Common.CriteriaSettingsMode.AllTypes;
+                Mode = Models.WebApp.WebInterfaceConfiguration.Common.CriteriaSettingsMode.Default;
                 Default = new CriteriaItemSettings
                 {
                     Enabled = true,
@@ -221,7 +221,7 @@ namespace Daldalio.Adaxes.Management.WebInterface.Common
             {
                 // No all-types entry: every type becomes its own specific setting, and Default is
                 // left as it was.
-                Mode = Models.WebApp.WebInterfaceConfiguration.Common.CriteriaSettingsMode.SpecificTypes;
+                Mode = Models.WebApp.WebInterfaceConfiguration.Common.CriteriaSettingsMode.Specific;
                 Specific = new();
                 Specific.FromCriteriaItems(specificTypesCriteria);
             }

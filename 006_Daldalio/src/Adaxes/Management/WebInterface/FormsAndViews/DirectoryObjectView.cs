@@ -195,7 +195,7 @@ namespace Daldalio.Adaxes.Management.WebInterface.FormsAndViews
 
 			foreach (DirectoryObjectViewSection section in sections)
 			{
-				if (section.SectionType != SectionType.DirectoryProperties)
+				if (section.SectionType != SectionType.Properties)
 					continue;
 
 				foreach (DirectoryPropertiesSectionItem item in ((DirectoryPropertiesSection)section).Items)

@@ -56,12 +56,12 @@ namespace Daldalio.Adaxes.Management.WebInterface.FormsAndViews
 		{
 			switch (sectionTypeArg)
 			{
-				case SectionType.DirectoryProperties: return new DirectoryPropertiesSection();
+				case SectionType.Properties: return new DirectoryPropertiesSection();
 				case SectionType.AdditionalProperties: return new AdditionalPropertiesSection();
 				case SectionType.MemberOf: return new MemberOfSection();
 				case SectionType.Members: return new MembersSection();
 				case SectionType.ExchangeProperties: return new ExchangePropertiesSection();
-				case SectionType.O365Properties: return new M365PropertiesSection();
+				case SectionType.M365Properties: return new M365PropertiesSection();
 				case SectionType.ChildObjects: return new ChildObjectsSection();
 				case SectionType.MembershipType: return new MembershipTypeSection();
 				case SectionType.AzureGroupSettings: return new AzureGroupSettingsSection();

@@ -83,7 +83,7 @@ namespace Daldalio.Adaxes.Management.WebInterface.FormsAndViews
 
 		#region Overrides
 
-		public override SectionType SectionType => SectionType.DirectoryProperties;
+		public override SectionType SectionType => SectionType.Properties;
 
 		public override DirectoryObjectViewSectionDtoBase ToDto(WebInterfaceConvertToDtoOptions options)
 		{

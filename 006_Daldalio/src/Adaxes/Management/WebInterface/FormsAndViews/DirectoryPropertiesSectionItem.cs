@@ -103,10 +103,10 @@ namespace Daldalio.Adaxes.Management.WebInterface.FormsAndViews
                 case PropertiesSectionItemType.AccountOptions:
                     return new DirectoryPropertiesSectionItemAccountOptionsParams();
 
-                case PropertiesSectionItemType.Bool:
+                case PropertiesSectionItemType.Boolean:
                     return new DirectoryPropertiesSectionItemBoolParams();
 
-                case PropertiesSectionItemType.DistinguishedName:
+                case PropertiesSectionItemType.DirectoryObject:
                     return new DirectoryPropertiesSectionItemDNParams();
 
                 case PropertiesSectionItemType.PrimarySecondary:
@@ -124,7 +124,7 @@ namespace Daldalio.Adaxes.Management.WebInterface.FormsAndViews
                 case PropertiesSectionItemType.Binary:
                     return new DirectoryPropertiesSectionItemBinaryParams();
 
-                case PropertiesSectionItemType.Phone:
+                case PropertiesSectionItemType.PhoneNumber:
                     return new DirectoryPropertiesSectionItemPhoneParams();
 
                 case PropertiesSectionItemType.DateTime:

@@ -57,7 +57,7 @@ namespace Daldalio.Adaxes.Management.WebInterface.FormsAndViews
         {
             get
             {
-                return PropertiesSectionItemType.Bool;
+                return PropertiesSectionItemType.Boolean;
             }
         }
 

@@ -99,7 +99,7 @@ namespace Daldalio.Adaxes.Management.WebInterface.FormsAndViews
 
 		public override Models.WebApp.WebInterfaceConfiguration.FormsAndViews.PropertiesSectionItemType ParametersType
 		{
-			get { return Models.WebApp.WebInterfaceConfiguration.FormsAndViews.PropertiesSectionItemType.DNPropertyParams; }
+			get { return Models.WebApp.WebInterfaceConfiguration.FormsAndViews.PropertiesSectionItemType.DirectoryObject; }
 		}
 
 		public override Models.WebApp.WebInterfaceConfiguration.FormsAndViews.DirectoryPropertiesSectionItemParamsDto ToDto(

@@ -32,7 +32,7 @@ namespace Daldalio.Adaxes.Management.WebInterface.FormsAndViews
 
 		public override Models.WebApp.WebInterfaceConfiguration.FormsAndViews.PropertiesSectionItemType ParametersType
 		{
-			get { return Models.WebApp.WebInterfaceConfiguration.FormsAndViews.PropertiesSectionItemType.MultilineParams; }
+			get { return Models.WebApp.WebInterfaceConfiguration.FormsAndViews.PropertiesSectionItemType.Multiline; }
 		}
 
 		public override Models.WebApp.WebInterfaceConfiguration.FormsAndViews.DirectoryPropertiesSectionItemParamsDto ToDto(

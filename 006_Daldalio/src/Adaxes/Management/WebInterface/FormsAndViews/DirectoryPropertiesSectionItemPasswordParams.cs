@@ -21,7 +21,7 @@ namespace Daldalio.Adaxes.Management.WebInterface.FormsAndViews {
     /// <summary>
     /// Stored under the unicodePwdParameters element name in the holder.
     /// </summary>
-    public override Models.WebApp.WebInterfaceConfiguration.FormsAndViews.PropertiesSectionItemType ParametersType => Models.WebApp.WebInterfaceConfiguration.FormsAndViews.PropertiesSectionItemType.UnicodePwdParamsType;
+    public override Models.WebApp.WebInterfaceConfiguration.FormsAndViews.PropertiesSectionItemType ParametersType => Models.WebApp.WebInterfaceConfiguration.FormsAndViews.PropertiesSectionItemType.Password;
 
     /// <summary>
     /// Options are not used; the DTO names differ from the XML names (GenerateEnabled maps to

@@ -42,7 +42,7 @@ public class DirectoryPropertiesSectionItemPhoneParams : DirectoryPropertiesSect
   #endregion
 
   public override Models.WebApp.WebInterfaceConfiguration.FormsAndViews.PropertiesSectionItemType ParametersType =>
-    Models.WebApp.WebInterfaceConfiguration.FormsAndViews.PropertiesSectionItemType.PhoneParamsType;
+    Models.WebApp.WebInterfaceConfiguration.FormsAndViews.PropertiesSectionItemType.PhoneNumber;
 
   /// <summary>
   /// Both inherited and own values are copied, because this override replaces the base DTO with a

@@ -42,7 +42,7 @@ public class DirectoryPropertiesSectionItemPrimarySecondaryParams : DirectoryPro
 
   #endregion
 
-  public override Models.WebApp.WebInterfaceConfiguration.FormsAndViews.PropertiesSectionItemType ParametersType => Models.WebApp.WebInterfaceConfiguration.FormsAndViews.PropertiesSectionItemType.PrimarySecondaryParamsType;
+  public override Models.WebApp.WebInterfaceConfiguration.FormsAndViews.PropertiesSectionItemType ParametersType => Models.WebApp.WebInterfaceConfiguration.FormsAndViews.PropertiesSectionItemType.PrimarySecondary;
 
   /// <summary>
   /// Phone parameters override this, so this DTO is produced only for the plain primary/secondary

@@ -30,7 +30,7 @@ internal class DirectoryPropertiesSectionItemUnknownParams : DirectoryProperties
 
   #endregion
 
-  public override Models.WebApp.WebInterfaceConfiguration.FormsAndViews.PropertiesSectionItemType ParametersType => Models.WebApp.WebInterfaceConfiguration.FormsAndViews.PropertiesSectionItemType.UknownParamsType;
+  public override Models.WebApp.WebInterfaceConfiguration.FormsAndViews.PropertiesSectionItemType ParametersType => Models.WebApp.WebInterfaceConfiguration.FormsAndViews.PropertiesSectionItemType.Unknown;
 
   /// <summary>
   /// The portal gets only an empty marker DTO; the kept element is not exposed to it.

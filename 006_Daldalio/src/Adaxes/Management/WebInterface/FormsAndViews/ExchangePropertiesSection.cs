@@ -116,7 +116,7 @@ public class ExchangePropertiesSection : DirectoryObjectViewSection
     }
   }
 
-  public override Models.WebApp.WebInterfaceConfiguration.FormsAndViews.SectionType SectionType => Models.WebApp.WebInterfaceConfiguration.FormsAndViews.SectionType.Exchange;
+  public override Models.WebApp.WebInterfaceConfiguration.FormsAndViews.SectionType SectionType => Models.WebApp.WebInterfaceConfiguration.FormsAndViews.SectionType.ExchangeProperties;
 
   public override Models.WebApp.WebInterfaceConfiguration.FormsAndViews.DirectoryObjectViewSectionDtoBase ToDto(WebInterfaceConvertToDtoOptions options) {
     var recipientTypeSettingsDtos = new List<Models.WebApp.WebInterfaceConfiguration.Exchange.ExchangePropertiesSettingsRecipientTypeDto>();

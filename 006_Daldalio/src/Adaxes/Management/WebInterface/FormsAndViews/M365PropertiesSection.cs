@@ -75,7 +75,7 @@ public class M365PropertiesSection : DirectoryObjectViewSection
 
   #endregion
 
-  public override Models.WebApp.WebInterfaceConfiguration.FormsAndViews.SectionType SectionType => Models.WebApp.WebInterfaceConfiguration.FormsAndViews.SectionType.M365;
+  public override Models.WebApp.WebInterfaceConfiguration.FormsAndViews.SectionType SectionType => Models.WebApp.WebInterfaceConfiguration.FormsAndViews.SectionType.M365Properties;
 
   public override Models.WebApp.WebInterfaceConfiguration.FormsAndViews.DirectoryObjectViewSectionDtoBase ToDto(WebInterfaceConvertToDtoOptions options) {
     return new Models.WebApp.WebInterfaceConfiguration.FormsAndViews.M365PropertiesSectionDto() {

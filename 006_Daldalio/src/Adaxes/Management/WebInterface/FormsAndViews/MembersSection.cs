@@ -47,7 +47,7 @@ namespace Daldalio.Adaxes.Management.WebInterface.FormsAndViews
 
     public override SectionType SectionType
     {
-      get { return SectionType.GroupMembers; }
+      get { return SectionType.Members; }
     }
 
     protected override void AddChildContainers(IList<ConfigurationSettingsContainer> children)

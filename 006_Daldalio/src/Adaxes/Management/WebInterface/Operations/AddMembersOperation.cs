@@ -148,7 +148,7 @@ namespace Daldalio.Adaxes.Management.WebInterface.Operations
 			{
 				settings = filterSettings?.ToCriteriaSettings();
 				if ( settings != null )
-					settings.Mode = filterEnabled ? CriteriaSettingsMode.SetPredefinedFilters : CriteriaSettingsMode.ShowAll;
+					settings.Mode = filterEnabled ? CriteriaSettingsMode.Specific : CriteriaSettingsMode.Default;
 			}
 
 			return ( settings ?? new CriteriaSettings() ).ToDto();

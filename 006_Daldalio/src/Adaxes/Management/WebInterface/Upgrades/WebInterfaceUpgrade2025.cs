@@ -179,15 +179,15 @@ namespace Daldalio.Adaxes.Management.WebInterface.Upgrades {
 			{
 				if (view.Default != null)
 				{
-					upgraded |= UpdateActionFormCustomization(view.Default, config.ObjectType, FormViewType.EditView);
+					upgraded |= UpdateActionFormCustomization(view.Default, config.ObjectType, FormViewType.Modify);
 				}
 				if (view.Azure != null)
 				{
-					upgraded |= UpdateActionFormCustomization(view.Azure, config.ObjectType, FormViewType.EditView);
+					upgraded |= UpdateActionFormCustomization(view.Azure, config.ObjectType, FormViewType.Modify);
 				}
 				if (view.OnPrem != null)
 				{
-					upgraded |= UpdateActionFormCustomization(view.OnPrem, config.ObjectType, FormViewType.EditView);
+					upgraded |= UpdateActionFormCustomization(view.OnPrem, config.ObjectType, FormViewType.Modify);
 				}
 			}
 
@@ -203,11 +203,11 @@ namespace Daldalio.Adaxes.Management.WebInterface.Upgrades {
 
 			foreach (var section in config.Sections)
 			{
-				if (viewType == FormViewType.EditView && section.Type == SectionType.PropertiesSection)
+				if (viewType == FormViewType.Modify && section.Type == SectionType.Properties)
 				{
 					updated |= UpgradeViewPropertiesSettingsSection((DirectoryPropertiesSectionDto)section, objectType);
 				}
-				else if (viewType == FormViewType.CreateView && section.Type == SectionType.PropertiesSection)
+				else if (viewType == FormViewType.Create && section.Type == SectionType.Properties)
 				{
 					updated |= UpgradeCreatePropertiesSettingsSection((DirectoryPropertiesSectionDto)section, objectType);
 				}
@@ -521,12 +521,12 @@ namespace Daldalio.Adaxes.Management.WebInterface.Upgrades {
 				upgraded |= UpgradeAzureGroupSettingsSection((AzureGroupSettingsSectionDto)config, viewType);
 			}
 
-			if (viewType == FormViewType.EditView && config.Type == SectionType.PropertiesSection)
+			if (viewType == FormViewType.Modify && config.Type == SectionType.Properties)
 			{
 				upgraded |= UpgradeViewPropertiesSettingsSection((DirectoryPropertiesSectionDto)config, objectType);
 			}
 
-			if (viewType == FormViewType.CreateView && config.Type == SectionType.PropertiesSection)
+			if (viewType == FormViewType.Create && config.Type == SectionType.Properties)
 			{
 				upgraded |= UpgradeCreatePropertiesSettingsSection((DirectoryPropertiesSectionDto)config, objectType);
 			}
@@ -620,7 +620,7 @@ namespace Daldalio.Adaxes.Management.WebInterface.Upgrades {
 			}
 
 			bool upgraded = false;
-			if (viewType == FormViewType.EditView)
+			if (viewType == FormViewType.Modify)
 			{
 				foreach (var groupSetting in config.GroupSettings)
 				{
@@ -636,7 +636,7 @@ namespace Daldalio.Adaxes.Management.WebInterface.Upgrades {
 					}
 				}
 			}
-			else if (viewType == FormViewType.CreateView)
+			else if (viewType == FormViewType.Create)
 			{
 				foreach (var groupSetting in config.GroupSettings)
 				{
@@ -663,7 +663,7 @@ namespace Daldalio.Adaxes.Management.WebInterface.Upgrades {
 		// But on edit view "Principal can join computer" isn't visible because targetType=computer.
 		private bool ReplacePrincipalCanJoinComputerWkfield(DirectoryObjectViewSectionDtoBase[] config, string objectType, FormViewType viewType)
 		{
-			if (viewType != FormViewType.CreateView || !string.Equals(objectType, "computer", StringComparison.OrdinalIgnoreCase))
+			if (viewType != FormViewType.Create || !string.Equals(objectType, "computer", StringComparison.OrdinalIgnoreCase))
 			{
 				return false;
 			}
@@ -678,7 +678,7 @@ namespace Daldalio.Adaxes.Management.WebInterface.Upgrades {
 		{
 			foreach (var section in config)
 			{
-				if (section.Type == SectionType.PropertiesSection)
+				if (section.Type == SectionType.Properties)
 				{
 					foreach (var sectionItem in ((DirectoryPropertiesSectionDto)section).Items)
 					{
@@ -702,7 +702,7 @@ namespace Daldalio.Adaxes.Management.WebInterface.Upgrades {
 			bool upgraded = false;
 			foreach (var section in config)
 			{
-				if (section.Type == SectionType.PropertiesSection)
+				if (section.Type == SectionType.Properties)
 				{
 					bool sectionUpgraded = false;
 					DirectoryPropertiesSectionDto directoryPropertiesSection = (DirectoryPropertiesSectionDto)section;

@@ -47,7 +47,7 @@ namespace Daldalio.Adaxes.Management.WebUI.Actions
             {
                 // Fixed per class, so the action kind comes from the concrete type rather than
                 // from the XML; the property is excluded from serialization.
-                return Interop.Adsi.Management.WebUI.Actions.ADM_WEBUI_ACTION_TYPE_ENUM.ADM_WEBUI_ACTION_TYPE_COPYOBJECT;
+                return Interop.Adsi.Management.WebUI.Actions.ADM_WEBUI_ACTION_TYPE_ENUM.ADM_WEBUI_ACTION_TYPE_COPY_OBJECT;
             }
         }
 

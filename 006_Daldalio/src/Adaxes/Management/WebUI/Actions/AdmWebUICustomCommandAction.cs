@@ -68,7 +68,7 @@ namespace Daldalio.Adaxes.Management.WebUI.Actions
         [XmlIgnore]
         public override ADM_WEBUI_ACTION_TYPE_ENUM ActionType
         {
-            get { return ADM_WEBUI_ACTION_TYPE_ENUM.ADM_WEBUI_ACTION_TYPE_DELEGATECLIENTACTION; }
+            get { return ADM_WEBUI_ACTION_TYPE_ENUM.ADM_WEBUI_ACTION_TYPE_CUSTOM_COMMAND; }
         }
 
         /// <summary>

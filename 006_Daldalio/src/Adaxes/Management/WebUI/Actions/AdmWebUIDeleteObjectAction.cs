@@ -21,7 +21,7 @@ namespace Daldalio.Adaxes.Management.WebUI.Actions
         {
             // The action kind is the only thing that sets this class apart from its target-object
             // base.
-            get { return ADM_WEBUI_ACTION_TYPE_ENUM.ADM_WEBUI_ACTION_TYPE_DELETEOBJECT; }
+            get { return ADM_WEBUI_ACTION_TYPE_ENUM.ADM_WEBUI_ACTION_TYPE_DELETE_OBJECT; }
         }
 
         #endregion

@@ -40,7 +40,7 @@ namespace Daldalio.Adaxes.Management.WebUI.Actions
         public override Interop.Adsi.Management.WebUI.Actions.ADM_WEBUI_ACTION_TYPE_ENUM ActionType
         {
             // Constant, and excluded from the XML through XmlIgnore.
-            get { return Interop.Adsi.Management.WebUI.Actions.ADM_WEBUI_ACTION_TYPE_ENUM.ADM_WEBUI_ACTION_TYPE_ENABLEACCOUNT; }
+            get { return Interop.Adsi.Management.WebUI.Actions.ADM_WEBUI_ACTION_TYPE_ENUM.ADM_WEBUI_ACTION_TYPE_ENABLE_ACCOUNT; }
         }
 
         #endregion

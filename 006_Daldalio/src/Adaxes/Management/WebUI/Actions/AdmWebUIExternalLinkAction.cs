@@ -19,7 +19,7 @@ namespace Daldalio.Adaxes.Management.WebUI.Actions
         public override Interop.Adsi.Management.WebUI.Actions.ADM_WEBUI_ACTION_TYPE_ENUM ActionType
         {
             // Derives from the plain action base, so it carries no target object.
-            get { return Interop.Adsi.Management.WebUI.Actions.ADM_WEBUI_ACTION_TYPE_ENUM.ADM_WEBUI_ACTION_TYPE_OPENEXTERNALLINK; }
+            get { return Interop.Adsi.Management.WebUI.Actions.ADM_WEBUI_ACTION_TYPE_ENUM.ADM_WEBUI_ACTION_TYPE_EXTERNAL_LINK; }
         }
 
         /// <summary>

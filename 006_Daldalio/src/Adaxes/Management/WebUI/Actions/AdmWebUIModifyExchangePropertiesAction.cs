@@ -24,7 +24,7 @@ namespace Daldalio.Adaxes.Management.WebUI.Actions
         [XmlIgnore]
         public override ADM_WEBUI_ACTION_TYPE_ENUM ActionType
         {
-            get { return ADM_WEBUI_ACTION_TYPE_ENUM.ADM_WEBUI_ACTION_TYPE_MANAGEEXCHANGEPROPERTIES; }
+            get { return ADM_WEBUI_ACTION_TYPE_ENUM.ADM_WEBUI_ACTION_TYPE_MODIFY_EXCHANGE_PROPERTIES; }
         }
 
         /// <summary>

@@ -21,7 +21,7 @@ namespace Daldalio.Adaxes.Management.WebUI.Actions
         {
             // The target object and the destination container both come from the container-action
             // base.
-            get { return ADM_WEBUI_ACTION_TYPE_ENUM.ADM_WEBUI_ACTION_TYPE_MOVEOBJECT; }
+            get { return ADM_WEBUI_ACTION_TYPE_ENUM.ADM_WEBUI_ACTION_TYPE_MOVE_OBJECT; }
         }
 
         #endregion

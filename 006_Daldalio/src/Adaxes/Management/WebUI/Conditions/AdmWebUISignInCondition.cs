@@ -148,18 +148,18 @@ namespace Daldalio.Adaxes.Management.WebUI.Conditions
             byte[] groupGuid = GetGroupGuid();
 
             if (groupGuid == null)
-                return IsOperator == ADM_ISOPERATOR_ENUM.ADM_ISOPERATOR_NOT;
+                return IsOperator == ADM_ISOPERATOR_ENUM.ADM_ISOPERATOR_ISNOT;
 
             if (memberOfGuids == null)
-                return IsOperator == ADM_ISOPERATOR_ENUM.ADM_ISOPERATOR_NOT;
+                return IsOperator == ADM_ISOPERATOR_ENUM.ADM_ISOPERATOR_ISNOT;
 
             // Each membership value is cast to byte[]; a value of any other type would throw
             // InvalidCastException here.
             foreach (byte[] guid in memberOfGuids)
                 if (ByteArrayComparer.Default.Compare(guid, groupGuid) == 0)
-                    return IsOperator == ADM_ISOPERATOR_ENUM.ADM_ISOPERATOR_EQUALS;
+                    return IsOperator == ADM_ISOPERATOR_ENUM.ADM_ISOPERATOR_IS;
 
-            return IsOperator == ADM_ISOPERATOR_ENUM.ADM_ISOPERATOR_NOT;
+            return IsOperator == ADM_ISOPERATOR_ENUM.ADM_ISOPERATOR_ISNOT;
         }
 
         #endregion
@@ -251,16 +251,16 @@ namespace Daldalio.Adaxes.Management.WebUI.Conditions
             IAdmObject user = accessToken.GetUser();
 
             if (user == null)
-                return IsOperator == ADM_ISOPERATOR_ENUM.ADM_ISOPERATOR_NOT;
+                return IsOperator == ADM_ISOPERATOR_ENUM.ADM_ISOPERATOR_ISNOT;
 
             System.Guid? guid = GetUserGuid();
 
             if (!guid.HasValue)
-                return IsOperator == ADM_ISOPERATOR_ENUM.ADM_ISOPERATOR_NOT;
+                return IsOperator == ADM_ISOPERATOR_ENUM.ADM_ISOPERATOR_ISNOT;
 
             // Comparing a Guid? with a Guid is false only when the values differ, because HasValue
             // was already checked above.
-            return (guid == user.ObjectInfo.ObjectGuid) ? IsOperator == ADM_ISOPERATOR_ENUM.ADM_ISOPERATOR_EQUALS : IsOperator == ADM_ISOPERATOR_ENUM.ADM_ISOPERATOR_NOT;
+            return (guid == user.ObjectInfo.ObjectGuid) ? IsOperator == ADM_ISOPERATOR_ENUM.ADM_ISOPERATOR_IS : IsOperator == ADM_ISOPERATOR_ENUM.ADM_ISOPERATOR_ISNOT;
         }
 
         internal override void AfterDeserialization(IAfterDeserializationContext context)
@@ -358,12 +358,12 @@ namespace Daldalio.Adaxes.Management.WebUI.Conditions
             IAdmObject user = accessToken.GetUser();
 
             if (user == null)
-                return IsOperator == ADM_ISOPERATOR_ENUM.ADM_ISOPERATOR_NOT;
+                return IsOperator == ADM_ISOPERATOR_ENUM.ADM_ISOPERATOR_ISNOT;
 
             byte[] containerGuid = GetContainerGuid();
 
             if (containerGuid == null)
-                return IsOperator == ADM_ISOPERATOR_ENUM.ADM_ISOPERATOR_NOT;
+                return IsOperator == ADM_ISOPERATOR_ENUM.ADM_ISOPERATOR_ISNOT;
 
             // Only the first ancestor value is used for the one-level test, so this relies on the
             // nearest parent being listed first.
@@ -371,7 +371,7 @@ namespace Daldalio.Adaxes.Management.WebUI.Conditions
 
             // A user with no recorded ancestors counts as outside every container.
             if (parentGuids == null || parentGuids.Length == 0)
-                return IsOperator == ADM_ISOPERATOR_ENUM.ADM_ISOPERATOR_NOT;
+                return IsOperator == ADM_ISOPERATOR_ENUM.ADM_ISOPERATOR_ISNOT;
 
 
             if (oneLevel)
@@ -379,19 +379,19 @@ namespace Daldalio.Adaxes.Management.WebUI.Conditions
                 byte[] parentGuid = (byte[])parentGuids[0];
 
                 if (ByteArrayComparer.Default.Equals(parentGuid, containerGuid))
-                    return IsOperator == ADM_ISOPERATOR_ENUM.ADM_ISOPERATOR_EQUALS;
+                    return IsOperator == ADM_ISOPERATOR_ENUM.ADM_ISOPERATOR_IS;
                 else
-                    return IsOperator == ADM_ISOPERATOR_ENUM.ADM_ISOPERATOR_NOT;
+                    return IsOperator == ADM_ISOPERATOR_ENUM.ADM_ISOPERATOR_ISNOT;
             }
             else
             {
                 foreach (byte[] parentGuid in parentGuids)
                 {
                     if (ByteArrayComparer.Default.Equals(parentGuid, containerGuid))
-                        return IsOperator == ADM_ISOPERATOR_ENUM.ADM_ISOPERATOR_EQUALS;
+                        return IsOperator == ADM_ISOPERATOR_ENUM.ADM_ISOPERATOR_IS;
                 }
 
-                return IsOperator == ADM_ISOPERATOR_ENUM.ADM_ISOPERATOR_NOT;
+                return IsOperator == ADM_ISOPERATOR_ENUM.ADM_ISOPERATOR_ISNOT;
             }
         }
 

@@ -47,7 +47,7 @@ namespace Daldalio.Adaxes.Management.WebUI.Operations
 
     public override ADM_WEBUI_OPERATION_TYPE_ENUM OperationType
     {
-      get { return ADM_WEBUI_OPERATION_TYPE_ENUM.ADM_WEBUI_OPERATION_ADDMEMBERS; }
+      get { return ADM_WEBUI_OPERATION_TYPE_ENUM.ADM_WEBUI_OPERATION_TYPE_ADD_MEMBERS; }
     }
 
     /// <summary>
@@ -77,7 +77,7 @@ namespace Daldalio.Adaxes.Management.WebUI.Operations
   {
     public override ADM_WEBUI_OPERATION_TYPE_ENUM OperationType
     {
-      get { return ADM_WEBUI_OPERATION_TYPE_ENUM.ADM_WEBUI_OPERATION_ADDTOBASKET; }
+      get { return ADM_WEBUI_OPERATION_TYPE_ENUM.ADM_WEBUI_OPERATION_TYPE_ADD_TO_BASKET; }
     }
 
     protected override int DefaultGroupIndex
@@ -124,7 +124,7 @@ namespace Daldalio.Adaxes.Management.WebUI.Operations
 
     public override ADM_WEBUI_OPERATION_TYPE_ENUM OperationType
     {
-      get { return ADM_WEBUI_OPERATION_TYPE_ENUM.ADM_WEBUI_OPERATION_ADDTOGROUP; }
+      get { return ADM_WEBUI_OPERATION_TYPE_ENUM.ADM_WEBUI_OPERATION_TYPE_ADD_TO_GROUP; }
     }
 
     protected override int DefaultGroupIndex
@@ -176,7 +176,7 @@ namespace Daldalio.Adaxes.Management.WebUI.Operations
 
     public override ADM_WEBUI_OPERATION_TYPE_ENUM OperationType
     {
-      get { return ADM_WEBUI_OPERATION_TYPE_ENUM.ADM_WEBUI_OPERATION_CHANGEPASSWORD; }
+      get { return ADM_WEBUI_OPERATION_TYPE_ENUM.ADM_WEBUI_OPERATION_TYPE_CHANGE_PASSWORD; }
     }
 
     protected override int DefaultGroupIndex
@@ -209,7 +209,7 @@ namespace Daldalio.Adaxes.Management.WebUI.Operations
   {
     public override ADM_WEBUI_OPERATION_TYPE_ENUM OperationType
     {
-      get { return ADM_WEBUI_OPERATION_TYPE_ENUM.ADM_WEBUI_OPERATION_CONVERT_TO_REGULAR_MAILBOX; }
+      get { return ADM_WEBUI_OPERATION_TYPE_ENUM.ADM_WEBUI_OPERATION_TYPE_CONVERT_TO_REGULAR_MAILBOX; }
     }
 
     protected override int DefaultGroupIndex
@@ -228,7 +228,7 @@ namespace Daldalio.Adaxes.Management.WebUI.Operations
   {
     public override ADM_WEBUI_OPERATION_TYPE_ENUM OperationType
     {
-      get { return ADM_WEBUI_OPERATION_TYPE_ENUM.ADM_WEBUI_OPERATION_CONVERT_TO_SHARED_MAILBOX; }
+      get { return ADM_WEBUI_OPERATION_TYPE_ENUM.ADM_WEBUI_OPERATION_TYPE_CONVERT_TO_SHARED_MAILBOX; }
     }
 
     protected override int DefaultGroupIndex
@@ -247,7 +247,7 @@ namespace Daldalio.Adaxes.Management.WebUI.Operations
   {
     public override ADM_WEBUI_OPERATION_TYPE_ENUM OperationType
     {
-      get { return ADM_WEBUI_OPERATION_TYPE_ENUM.ADM_WEBUI_OPERATION_COPY; }
+      get { return ADM_WEBUI_OPERATION_TYPE_ENUM.ADM_WEBUI_OPERATION_TYPE_COPY; }
     }
 
     protected override int DefaultGroupIndex
@@ -275,7 +275,7 @@ namespace Daldalio.Adaxes.Management.WebUI.Operations
 
     public override ADM_WEBUI_OPERATION_TYPE_ENUM OperationType
     {
-      get { return ADM_WEBUI_OPERATION_TYPE_ENUM.ADM_WEBUI_OPERATION_CREATEMAILBOX; }
+      get { return ADM_WEBUI_OPERATION_TYPE_ENUM.ADM_WEBUI_OPERATION_TYPE_CREATE_MAILBOX; }
     }
 
     protected override int DefaultGroupIndex
@@ -323,7 +323,7 @@ namespace Daldalio.Adaxes.Management.WebUI.Operations
 
     public override ADM_WEBUI_OPERATION_TYPE_ENUM OperationType
     {
-      get { return ADM_WEBUI_OPERATION_TYPE_ENUM.ADM_WEBUI_OPERATION_CREATE; }
+      get { return ADM_WEBUI_OPERATION_TYPE_ENUM.ADM_WEBUI_OPERATION_TYPE_CREATE; }
     }
 
     protected override int DefaultGroupIndex
@@ -404,7 +404,7 @@ namespace Daldalio.Adaxes.Management.WebUI.Operations
 
     public override ADM_WEBUI_OPERATION_TYPE_ENUM OperationType
     {
-      get { return ADM_WEBUI_OPERATION_TYPE_ENUM.ADM_WEBUI_OPERATION_CUSTOM_COMMAND; }
+      get { return ADM_WEBUI_OPERATION_TYPE_ENUM.ADM_WEBUI_OPERATION_TYPE_CUSTOM; }
     }
 
     protected override int DefaultGroupIndex

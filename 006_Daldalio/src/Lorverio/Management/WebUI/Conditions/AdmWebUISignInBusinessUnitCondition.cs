@@ -84,11 +84,11 @@ namespace Daldalio.Adaxes.Management.WebUI.Conditions
 			// membership is taken as false, so only IS_NOT passes.
 			if (user == null)
 			{
-				return IsOperator == ADM_ISOPERATOR_ENUM.ADM_ISOPERATOR_IS_NOT;
+				return IsOperator == ADM_ISOPERATOR_ENUM.ADM_ISOPERATOR_ISNOT;
 			}
 			if (businessUnit == null)
 			{
-				return IsOperator == ADM_ISOPERATOR_ENUM.ADM_ISOPERATOR_IS_NOT;
+				return IsOperator == ADM_ISOPERATOR_ENUM.ADM_ISOPERATOR_ISNOT;
 			}
 			AdsPath businessUnitPath;
 			try
@@ -97,7 +97,7 @@ namespace Daldalio.Adaxes.Management.WebUI.Conditions
 			}
 			catch (ArgumentException)
 			{
-				return (IsOperator == ADM_ISOPERATOR_ENUM.ADM_ISOPERATOR_IS_NOT);
+				return (IsOperator == ADM_ISOPERATOR_ENUM.ADM_ISOPERATOR_ISNOT);
 			}
 			try
 			{
@@ -112,11 +112,11 @@ namespace Daldalio.Adaxes.Management.WebUI.Conditions
 			}
 			catch (COMException)
 			{
-				return IsOperator == ADM_ISOPERATOR_ENUM.ADM_ISOPERATOR_IS_NOT;
+				return IsOperator == ADM_ISOPERATOR_ENUM.ADM_ISOPERATOR_ISNOT;
 			}
 			catch (InvalidCastException)
 			{
-				return IsOperator == ADM_ISOPERATOR_ENUM.ADM_ISOPERATOR_IS_NOT;
+				return IsOperator == ADM_ISOPERATOR_ENUM.ADM_ISOPERATOR_ISNOT;
 			}
 		}
 

@@ -17,7 +17,7 @@ namespace Daldalio.Adaxes.Management.WebUI.Operations
 		public override ADM_WEBUI_OPERATION_TYPE_ENUM OperationType
 		{
 			// Menu defaults for this type are group 0, position 9, the same as disable account.
-			get { return ADM_WEBUI_OPERATION_TYPE_ENUM.ADM_WEBUI_OP_TYPE_DELETE_EMAIL; }
+			get { return ADM_WEBUI_OPERATION_TYPE_ENUM.ADM_WEBUI_OPERATION_TYPE_DELETE_EMAIL; }
 		}
 
 		/// <summary>

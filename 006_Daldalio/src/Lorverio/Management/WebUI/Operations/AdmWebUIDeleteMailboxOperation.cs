@@ -18,7 +18,7 @@ namespace Daldalio.Adaxes.Management.WebUI.Operations
 		{
 			// Menu defaults for this type are group 0, position 6, between move mailbox (5) and
 			// establish email (7).
-			get { return ADM_WEBUI_OPERATION_TYPE_ENUM.ADM_WEBUI_OP_TYPE_DELETE_MAILBOX; }
+			get { return ADM_WEBUI_OPERATION_TYPE_ENUM.ADM_WEBUI_OPERATION_TYPE_DELETE_MAILBOX; }
 		}
 
 		/// <summary>

@@ -18,7 +18,7 @@ namespace Daldalio.Adaxes.Management.WebUI.Operations
 		{
 			// Menu defaults are group 2, position 2, placing it after move object (group 2,
 			// priority 0).
-			get { return ADM_WEBUI_OPERATION_TYPE_ENUM.ADM_WEBUI_OP_TYPE_DELETE; }
+			get { return ADM_WEBUI_OPERATION_TYPE_ENUM.ADM_WEBUI_OPERATION_TYPE_DELETE; }
 		}
 
 		/// <summary>

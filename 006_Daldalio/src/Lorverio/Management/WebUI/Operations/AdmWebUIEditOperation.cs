@@ -17,7 +17,7 @@ namespace Daldalio.Adaxes.Management.WebUI.Operations
 		public override ADM_WEBUI_OPERATION_TYPE_ENUM OperationType
 		{
 			// Menu defaults are group 0, position 2, equal to edit exchange properties.
-			get { return ADM_WEBUI_OPERATION_TYPE_ENUM.ADM_WEBUI_OP_TYPE_EDIT_PROPERTIES; }
+			get { return ADM_WEBUI_OPERATION_TYPE_ENUM.ADM_WEBUI_OPERATION_TYPE_EDIT; }
 		}
 
 		/// <summary>

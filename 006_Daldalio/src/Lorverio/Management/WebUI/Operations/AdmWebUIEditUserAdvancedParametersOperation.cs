@@ -18,7 +18,7 @@ namespace Daldalio.Adaxes.Management.WebUI.Operations
 		{
 			// Menu defaults are group 0, position 12, the highest priority value among the group 0
 			// operations in these files.
-			get { return ADM_WEBUI_OPERATION_TYPE_ENUM.ADM_WEBUI_OP_TYPE_EDIT_ADVANCED_USER_PARAMETERS; }
+			get { return ADM_WEBUI_OPERATION_TYPE_ENUM.ADM_WEBUI_OPERATION_TYPE_EDIT_USER_ADVANCED_PARAMETERS; }
 		}
 
 		/// <summary>

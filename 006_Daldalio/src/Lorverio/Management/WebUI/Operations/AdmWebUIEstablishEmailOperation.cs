@@ -17,7 +17,7 @@ namespace Daldalio.Adaxes.Management.WebUI.Operations
 		public override ADM_WEBUI_OPERATION_TYPE_ENUM OperationType
 		{
 			// Menu defaults are group 0, position 7.
-			get { return ADM_WEBUI_OPERATION_TYPE_ENUM.ADM_WEBUI_OP_TYPE_ESTABLISH_EMAIL; }
+			get { return ADM_WEBUI_OPERATION_TYPE_ENUM.ADM_WEBUI_OPERATION_TYPE_ESTABLISH_EMAIL; }
 		}
 
 		/// <summary>

@@ -169,7 +169,7 @@ namespace Daldalio.Adaxes.Management.WebUI.Operations
 		{
 			// Menu defaults are group 1, position 0; no other operation in these files uses group
 			// 1.
-			get { return ADM_WEBUI_OPERATION_TYPE_ENUM.ADM_WEBUI_OP_TYPE_EXCHANGE_TASKS; }
+			get { return ADM_WEBUI_OPERATION_TYPE_ENUM.ADM_WEBUI_OPERATION_TYPE_EXCHANGE_TASKS; }
 		}
 
 		/// <summary>

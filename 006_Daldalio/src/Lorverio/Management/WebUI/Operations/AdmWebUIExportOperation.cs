@@ -17,7 +17,7 @@ namespace Daldalio.Adaxes.Management.WebUI.Operations
 		public override ADM_WEBUI_OPERATION_TYPE_ENUM OperationType
 		{
 			// Menu defaults are group 5, position 0, ahead of export vCard.
-			get { return ADM_WEBUI_OPERATION_TYPE_ENUM.ADM_WEBUI_OP_TYPE_EXPORT; }
+			get { return ADM_WEBUI_OPERATION_TYPE_ENUM.ADM_WEBUI_OPERATION_TYPE_EXPORT; }
 		}
 
 		/// <summary>

@@ -42,7 +42,7 @@ namespace Daldalio.Adaxes.Management.WebUI.Operations
 		public override ADM_WEBUI_OPERATION_TYPE_ENUM OperationType
 		{
 			// Menu defaults are group 0, position 5.
-			get { return ADM_WEBUI_OPERATION_TYPE_ENUM.ADM_WEBUI_OP_TYPE_MOVE_MAILBOX; }
+			get { return ADM_WEBUI_OPERATION_TYPE_ENUM.ADM_WEBUI_OPERATION_TYPE_MOVE_MAILBOX; }
 		}
 
 		/// <summary>

@@ -89,19 +89,19 @@ namespace Daldalio.Adaxes.Management.WebInterface.SignIn.RedirectionConditions
 				// With no user value, every negated operator and "is empty" succeed.
 				switch (compOp)
 				{
-					case ADM_COMPARISONOPERATOR_ENUM.ADM_AO_CO_NOTEQUALS:
-					case ADM_COMPARISONOPERATOR_ENUM.ADM_AO_CO_NOTSTARTSWITH:
-					case ADM_COMPARISONOPERATOR_ENUM.ADM_AO_CO_NOTENDSWITH:
-					case ADM_COMPARISONOPERATOR_ENUM.ADM_AO_CO_ISEMPTY:
-					case ADM_COMPARISONOPERATOR_ENUM.ADM_AO_CO_NOTCONTAINS:
-					case ADM_COMPARISONOPERATOR_ENUM.ADM_AO_CO_NOTREGEX:
+					case ADM_COMPARISONOPERATOR_ENUM.ADM_COMPARISONOPERATOR_NOTEQUAL:
+					case ADM_COMPARISONOPERATOR_ENUM.ADM_COMPARISONOPERATOR_NOTSTARTWITH:
+					case ADM_COMPARISONOPERATOR_ENUM.ADM_COMPARISONOPERATOR_NOTENDWITH:
+					case ADM_COMPARISONOPERATOR_ENUM.ADM_COMPARISONOPERATOR_EMPTY:
+					case ADM_COMPARISONOPERATOR_ENUM.ADM_COMPARISONOPERATOR_NOTCONTAIN:
+					case ADM_COMPARISONOPERATOR_ENUM.ADM_COMPARISONOPERATOR_NOTMATCHREGEXP:
 						return true;
 				}
 
 				// Otherwise a missing user value matches only when the condition has no value
 				// either, except for "is not empty".
 				return condVal == null &&
-					compOp != ADM_COMPARISONOPERATOR_ENUM.ADM_AO_CO_ISNOTEMPTY;
+					compOp != ADM_COMPARISONOPERATOR_ENUM.ADM_COMPARISONOPERATOR_NOTEMPTY;
 			}
 
 			// A condition with no value can only answer the emptiness operators. Every other
@@ -110,9 +110,9 @@ namespace Daldalio.Adaxes.Management.WebInterface.SignIn.RedirectionConditions
 			{
 				switch (compOp)
 				{
-					case ADM_COMPARISONOPERATOR_ENUM.ADM_AO_CO_ISEMPTY:
+					case ADM_COMPARISONOPERATOR_ENUM.ADM_COMPARISONOPERATOR_EMPTY:
 						return false;
-					case ADM_COMPARISONOPERATOR_ENUM.ADM_AO_CO_ISNOTEMPTY:
+					case ADM_COMPARISONOPERATOR_ENUM.ADM_COMPARISONOPERATOR_NOTEMPTY:
 						return true;
 				}
 
@@ -147,21 +147,21 @@ namespace Daldalio.Adaxes.Management.WebInterface.SignIn.RedirectionConditions
 			// operator yields false.
 			switch (ComparisonOperator)
 			{
-				case ADM_COMPARISONOPERATOR_ENUM.ADM_AO_CO_EQUALS:
+				case ADM_COMPARISONOPERATOR_ENUM.ADM_COMPARISONOPERATOR_EQUAL:
 					return condValueAdsType.EqualityComparer.Equals(objVal,
 						actualVal);
 
-				case ADM_COMPARISONOPERATOR_ENUM.ADM_AO_CO_NOTEQUALS:
+				case ADM_COMPARISONOPERATOR_ENUM.ADM_COMPARISONOPERATOR_NOTEQUAL:
 					return !condValueAdsType.EqualityComparer.Equals(objVal,
 						actualVal);
 
-				case ADM_COMPARISONOPERATOR_ENUM.ADM_AO_CO_ISEMPTY:
+				case ADM_COMPARISONOPERATOR_ENUM.ADM_COMPARISONOPERATOR_EMPTY:
 					return false;
 
-				case ADM_COMPARISONOPERATOR_ENUM.ADM_AO_CO_ISNOTEMPTY:
+				case ADM_COMPARISONOPERATOR_ENUM.ADM_COMPARISONOPERATOR_NOTEMPTY:
 					return true;
 
-				case ADM_COMPARISONOPERATOR_ENUM.ADM_AO_CO_LESSTHANOREQ:
+				case ADM_COMPARISONOPERATOR_ENUM.ADM_COMPARISONOPERATOR_LESSOREQUAL:
 					// An ArgumentException from the comparer means the values cannot be ordered,
 					// so the range test fails instead of throwing.
 					try
@@ -173,7 +173,7 @@ namespace Daldalio.Adaxes.Management.WebInterface.SignIn.RedirectionConditions
 						return false;
 					}
 
-				case ADM_COMPARISONOPERATOR_ENUM.ADM_AO_CO_GREATERTHANOREQ:
+				case ADM_COMPARISONOPERATOR_ENUM.ADM_COMPARISONOPERATOR_GREATEROREQUAL:
 					try
 					{
 						return CompareValues(objVal, actualVal, condValueAdsType) >= 0;
@@ -251,21 +251,21 @@ namespace Daldalio.Adaxes.Management.WebInterface.SignIn.RedirectionConditions
 
 			switch (ComparisonOperator)
 			{
-				case ADM_COMPARISONOPERATOR_ENUM.ADM_AO_CO_EQUALS:
+				case ADM_COMPARISONOPERATOR_ENUM.ADM_COMPARISONOPERATOR_EQUAL:
 					if (string.Compare(objVal, conditionVal, comparison) == 0)
 					{
 						return true;
 					}
 					break;
 
-				case ADM_COMPARISONOPERATOR_ENUM.ADM_AO_CO_NOTEQUALS:
+				case ADM_COMPARISONOPERATOR_ENUM.ADM_COMPARISONOPERATOR_NOTEQUAL:
 					if (string.Compare(objVal, conditionVal, comparison) != 0)
 					{
 						return true;
 					}
 					break;
 
-				case ADM_COMPARISONOPERATOR_ENUM.ADM_AO_CO_STARTSWITH:
+				case ADM_COMPARISONOPERATOR_ENUM.ADM_COMPARISONOPERATOR_STARTWITH:
 					// The null checks keep a null user value from matching the prefix, suffix and
 					// contains operators, including their negations.
 					if (objVal != null && objVal.StartsWith(conditionVal, comparison))
@@ -274,56 +274,56 @@ namespace Daldalio.Adaxes.Management.WebInterface.SignIn.RedirectionConditions
 					}
 					break;
 
-				case ADM_COMPARISONOPERATOR_ENUM.ADM_AO_CO_NOTSTARTSWITH:
+				case ADM_COMPARISONOPERATOR_ENUM.ADM_COMPARISONOPERATOR_NOTSTARTWITH:
 					if (objVal != null && !objVal.StartsWith(conditionVal, comparison))
 					{
 						return true;
 					}
 					break;
 
-				case ADM_COMPARISONOPERATOR_ENUM.ADM_AO_CO_ENDSWITH:
+				case ADM_COMPARISONOPERATOR_ENUM.ADM_COMPARISONOPERATOR_ENDWITH:
 					if (objVal != null && objVal.EndsWith(conditionVal, comparison))
 					{
 						return true;
 					}
 					break;
 
-				case ADM_COMPARISONOPERATOR_ENUM.ADM_AO_CO_NOTENDSWITH:
+				case ADM_COMPARISONOPERATOR_ENUM.ADM_COMPARISONOPERATOR_NOTENDWITH:
 					if (objVal != null && !objVal.EndsWith(conditionVal, comparison))
 					{
 						return true;
 					}
 					break;
 
-				case ADM_COMPARISONOPERATOR_ENUM.ADM_AO_CO_ISEMPTY:
+				case ADM_COMPARISONOPERATOR_ENUM.ADM_COMPARISONOPERATOR_EMPTY:
 					if (string.IsNullOrEmpty(objVal))
 					{
 						return true;
 					}
 					break;
 
-				case ADM_COMPARISONOPERATOR_ENUM.ADM_AO_CO_ISNOTEMPTY:
+				case ADM_COMPARISONOPERATOR_ENUM.ADM_COMPARISONOPERATOR_NOTEMPTY:
 					if (!string.IsNullOrEmpty(objVal))
 					{
 						return true;
 					}
 					break;
 
-				case ADM_COMPARISONOPERATOR_ENUM.ADM_AO_CO_CONTAINS:
+				case ADM_COMPARISONOPERATOR_ENUM.ADM_COMPARISONOPERATOR_CONTAIN:
 					if (objVal != null && objVal.IndexOf(conditionVal, comparison) != -1)
 					{
 						return true;
 					}
 					break;
 
-				case ADM_COMPARISONOPERATOR_ENUM.ADM_AO_CO_NOTCONTAINS:
+				case ADM_COMPARISONOPERATOR_ENUM.ADM_COMPARISONOPERATOR_NOTCONTAIN:
 					if (objVal != null && objVal.IndexOf(conditionVal, comparison) == -1)
 					{
 						return true;
 					}
 					break;
 
-				case ADM_COMPARISONOPERATOR_ENUM.ADM_AO_CO_REGEX:
+				case ADM_COMPARISONOPERATOR_ENUM.ADM_COMPARISONOPERATOR_MATCHREGEXP:
 					var regexOptions = System.Text.RegularExpressions.RegexOptions.CultureInvariant;
 					if (!CaseSensitive)
 						regexOptions |= System.Text.RegularExpressions.RegexOptions.IgnoreCase;
@@ -335,7 +335,7 @@ namespace Daldalio.Adaxes.Management.WebInterface.SignIn.RedirectionConditions
 					}
 					break;
 
-				case ADM_COMPARISONOPERATOR_ENUM.ADM_AO_CO_NOTREGEX:
+				case ADM_COMPARISONOPERATOR_ENUM.ADM_COMPARISONOPERATOR_NOTMATCHREGEXP:
 					regexOptions = System.Text.RegularExpressions.RegexOptions.CultureInvariant;
 					if (!CaseSensitive)
 						regexOptions |= System.Text.RegularExpressions.RegexOptions.IgnoreCase;
@@ -352,7 +352,7 @@ namespace Daldalio.Adaxes.Management.WebInterface.SignIn.RedirectionConditions
 
 		public override RedirectionConditionType ConditionType
 		{
-			get { return RedirectionConditionType.AttrOperatorValue; }
+			get { return RedirectionConditionType.PropertyRelationValue; }
 		}
 
 		/// <summary>
@@ -453,11 +453,11 @@ namespace Daldalio.Adaxes.Management.WebInterface.SignIn.RedirectionConditions
 			// Negated operators must hold for every value, while positive ones need only one
 			// match. For example, with values "a" and "b", "not equals a" is false and "equals a"
 			// is true.
-			bool negative = ComparisonOperator == ADM_COMPARISONOPERATOR_ENUM.ADM_AO_CO_NOTEQUALS ||
-				ComparisonOperator == ADM_COMPARISONOPERATOR_ENUM.ADM_AO_CO_NOTSTARTSWITH ||
-				ComparisonOperator == ADM_COMPARISONOPERATOR_ENUM.ADM_AO_CO_NOTENDSWITH ||
-				ComparisonOperator == ADM_COMPARISONOPERATOR_ENUM.ADM_AO_CO_NOTCONTAINS ||
-				ComparisonOperator == ADM_COMPARISONOPERATOR_ENUM.ADM_AO_CO_NOTREGEX;
+			bool negative = ComparisonOperator == ADM_COMPARISONOPERATOR_ENUM.ADM_COMPARISONOPERATOR_NOTEQUAL ||
+				ComparisonOperator == ADM_COMPARISONOPERATOR_ENUM.ADM_COMPARISONOPERATOR_NOTSTARTWITH ||
+				ComparisonOperator == ADM_COMPARISONOPERATOR_ENUM.ADM_COMPARISONOPERATOR_NOTENDWITH ||
+				ComparisonOperator == ADM_COMPARISONOPERATOR_ENUM.ADM_COMPARISONOPERATOR_NOTCONTAIN ||
+				ComparisonOperator == ADM_COMPARISONOPERATOR_ENUM.ADM_COMPARISONOPERATOR_NOTMATCHREGEXP;
 			bool negativeMet = negative;
 			foreach (object val in objVals)
 			{

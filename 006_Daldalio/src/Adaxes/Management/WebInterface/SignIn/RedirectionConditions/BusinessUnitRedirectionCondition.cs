@@ -80,7 +80,7 @@ namespace Daldalio.Adaxes.Management.WebInterface.SignIn.RedirectionConditions
 
 		public override RedirectionConditionType ConditionType
 		{
-			get { return RedirectionConditionType.BusinessUnit; }
+			get { return RedirectionConditionType.BusinessUnitMember; }
 		}
 
 		internal override RedirectionConditionDtoBase ToDto()

@@ -100,7 +100,7 @@ namespace Daldalio.Adaxes.Management.WebInterface.SignIn.RedirectionConditions
 
 		public override RedirectionConditionType ConditionType
 		{
-			get { return RedirectionConditionType.MemberOf; }
+			get { return RedirectionConditionType.GroupMember; }
 		}
 
 		internal override RedirectionConditionDtoBase ToDto()

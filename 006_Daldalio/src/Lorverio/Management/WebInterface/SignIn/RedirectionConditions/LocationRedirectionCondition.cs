@@ -165,13 +165,13 @@ namespace Daldalio.Adaxes.Management.WebInterface.SignIn.RedirectionConditions
             {
                 // With no signed-in user, or no usable container or ancestor list, the user counts
                 // as not located in the container, so only the "is not" operator matches.
-                return isOperator == ADM_ISOPERATOR_ENUM.ADM_ISNOT;
+                return isOperator == ADM_ISOPERATOR_ENUM.ADM_ISOPERATOR_ISNOT;
             }
 
             var containerGuid = GetContainerGuid();
             if (containerGuid == null)
             {
-                return isOperator == ADM_ISOPERATOR_ENUM.ADM_ISNOT;
+                return isOperator == ADM_ISOPERATOR_ENUM.ADM_ISOPERATOR_ISNOT;
             }
 
             // The ancestor guids are read as byte arrays; the first entry is taken as the direct
@@ -180,7 +180,7 @@ namespace Daldalio.Adaxes.Management.WebInterface.SignIn.RedirectionConditions
             if (ancestors == null ||
                 ancestors.Length == 0)
             {
-                return isOperator == ADM_ISOPERATOR_ENUM.ADM_ISNOT;
+                return isOperator == ADM_ISOPERATOR_ENUM.ADM_ISOPERATOR_ISNOT;
             }
 
             // One-level compares only the first ancestor; otherwise any ancestor at any depth
@@ -191,10 +191,10 @@ namespace Daldalio.Adaxes.Management.WebInterface.SignIn.RedirectionConditions
                 byte[] ancestorGuid = (byte[])ancestors[0];
                 if (ByteArrayComparer.Default.Equals(ancestorGuid, containerGuid))
                 {
-                    return isOperator == ADM_ISOPERATOR_ENUM.ADM_IS;
+                    return isOperator == ADM_ISOPERATOR_ENUM.ADM_ISOPERATOR_IS;
                 }
 
-                return isOperator == ADM_ISOPERATOR_ENUM.ADM_ISNOT;
+                return isOperator == ADM_ISOPERATOR_ENUM.ADM_ISOPERATOR_ISNOT;
             }
 
             // Indirect membership check
@@ -202,11 +202,11 @@ namespace Daldalio.Adaxes.Management.WebInterface.SignIn.RedirectionConditions
             {
                 if (ByteArrayComparer.Default.Equals(ancestorGuid, containerGuid))
                 {
-                    return isOperator == ADM_ISOPERATOR_ENUM.ADM_IS;
+                    return isOperator == ADM_ISOPERATOR_ENUM.ADM_ISOPERATOR_IS;
                 }
             }
 
-            return isOperator == ADM_ISOPERATOR_ENUM.ADM_ISNOT;
+            return isOperator == ADM_ISOPERATOR_ENUM.ADM_ISOPERATOR_ISNOT;
         }
 
         /// <summary>

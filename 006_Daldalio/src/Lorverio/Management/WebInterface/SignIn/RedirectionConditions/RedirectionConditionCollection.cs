@@ -92,9 +92,9 @@ namespace Daldalio.Adaxes.Management.WebInterface.SignIn.RedirectionConditions
             return conditionTypeArg switch
             {
                 Models.WebApp.WebInterfaceConfiguration.SignIn.RedirectionConditions.RedirectionConditionType.GroupMember => new GroupMemberRedirectionCondition(),
-                Models.WebApp.WebInterfaceConfiguration.SignIn.RedirectionConditions.RedirectionConditionType.BusinessUnit => new BusinessUnitRedirectionCondition(),
-                Models.WebApp.WebInterfaceConfiguration.SignIn.RedirectionConditions.RedirectionConditionType.AttrOperatorValue => new AttrOperatorValueRedirectionCondition(),
-                Models.WebApp.WebInterfaceConfiguration.SignIn.RedirectionConditions.RedirectionConditionType.User => new UserRedirectionCondition(),
+                Models.WebApp.WebInterfaceConfiguration.SignIn.RedirectionConditions.RedirectionConditionType.BusinessUnitMember => new BusinessUnitRedirectionCondition(),
+                Models.WebApp.WebInterfaceConfiguration.SignIn.RedirectionConditions.RedirectionConditionType.PropertyRelationValue => new AttrOperatorValueRedirectionCondition(),
+                Models.WebApp.WebInterfaceConfiguration.SignIn.RedirectionConditions.RedirectionConditionType.SpecificUser => new UserRedirectionCondition(),
                 Models.WebApp.WebInterfaceConfiguration.SignIn.RedirectionConditions.RedirectionConditionType.Location => new LocationRedirectionCondition(),
                 _ => throw new ArgumentOutOfRangeException(nameof(conditionTypeArg))
             };

@@ -104,7 +104,7 @@ namespace Daldalio.Adaxes.Management.WebInterface.SignIn.RedirectionConditions
 
         #region Overrides
 
-        public override RedirectionConditionType ConditionType => RedirectionConditionType.User;
+        public override RedirectionConditionType ConditionType => RedirectionConditionType.SpecificUser;
 
         internal override RedirectionConditionDtoBase ToDto()
         {
@@ -139,22 +139,22 @@ namespace Daldalio.Adaxes.Management.WebInterface.SignIn.RedirectionConditions
             {
                 // With no signed-in user or no usable configured guid, the user counts as not
                 // being the configured one, so only "is not" matches.
-                return isOperator == ADM_ISOPERATOR_ENUM.ADM_ISNOT;
+                return isOperator == ADM_ISOPERATOR_ENUM.ADM_ISOPERATOR_ISNOT;
             }
 
             Guid? guid = GetUserGuid();
             if (!guid.HasValue)
             {
-                return isOperator == ADM_ISOPERATOR_ENUM.ADM_ISNOT;
+                return isOperator == ADM_ISOPERATOR_ENUM.ADM_ISOPERATOR_ISNOT;
             }
 
             // Compares the configured guid with the signed-in user's object guid.
             if (guid == userForCheck.ObjectInfo.ObjectGuid)
             {
-                return isOperator == ADM_ISOPERATOR_ENUM.ADM_IS;
+                return isOperator == ADM_ISOPERATOR_ENUM.ADM_ISOPERATOR_IS;
             }
 
-            return isOperator == ADM_ISOPERATOR_ENUM.ADM_ISNOT;
+            return isOperator == ADM_ISOPERATOR_ENUM.ADM_ISOPERATOR_ISNOT;
         }
 
         internal override void AfterDeserialization(IAfterDeserializationContext context)
