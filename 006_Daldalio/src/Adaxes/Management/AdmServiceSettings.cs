@@ -4,7 +4,6 @@ using Daldalio.Adaxes.Interop.Adsi;
 using Daldalio.Adaxes.Interop.Adsi.Management;
 using Daldalio.Adaxes.Adsi.Utils;
 using Daldalio.Adaxes.Adsi.Search;
-using Daldalio.Adaxes.Interop.Adsi.Extensions.PersistentObjects;
 
 namespace Daldalio.Adaxes.Management
 {

@@ -1,6 +1,5 @@
 using System.Xml.Serialization;
 using Daldalio.Adaxes.Models.WebApp.WebInterfaceConfiguration.Operations;
-using Daldalio.Adaxes.Models.WebApp.WebInterfaceConfiguration.UI;
 using Daldalio.Adaxes.Utils;
 
 namespace Daldalio.Adaxes.Management.WebInterface.Operations

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using Daldalio.Adaxes.Interop.Adsi.AdOlf;
 using Daldalio.Adaxes.Interop.Adsi.Management.WebUI.HomePage;
 using Daldalio.Adaxes.Interop.Adsi.Management.WebUI.HomePage.Permissions;
 using System.Xml.Serialization;

@@ -1,5 +1,4 @@
 using Daldalio.Adaxes.Management.WebUI.Base;
-using Daldalio.Adaxes.Interop.Adsi.AdOlf;
 using Daldalio.Adaxes.Interop.Adsi;
 using Daldalio.Adaxes.Interop.Adsi.Management.WebUI.HomePage;
 using Daldalio.Adaxes.Interop.Adsi.Management.WebUI.HomePage.Permissions;

@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Xml.Serialization;
 using Daldalio.Adaxes.Management.WebInterface.Common;
-using Daldalio.Apm.Runtime.Serialization;
 
 using M365LicenseDisplayMode = Daldalio.Adaxes.Models.WebApp.WebInterfaceConfiguration.Microsoft365.M365LicenseDisplayMode;
 using M365LicensesSettingsDto = Daldalio.Adaxes.Models.WebApp.WebInterfaceConfiguration.Microsoft365.M365LicensesSettingsDto;

@@ -6,7 +6,6 @@ using Daldalio.Adaxes.Adsi.Utils;
 using Daldalio.Adaxes.AccessControl;
 using Daldalio.Adaxes.Interop.Adsi;
 using Daldalio.Adaxes.Interop.Adsi.BusinessRules;
-using Daldalio.Adaxes.Interop.Adsi.Groups;
 using Daldalio.Adaxes.Models;
 using Daldalio.Adaxes.Models.WebApp.WebInterfaceConfiguration.SignIn.RedirectionConditions;
 

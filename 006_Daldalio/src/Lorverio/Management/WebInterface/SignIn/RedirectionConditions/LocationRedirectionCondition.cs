@@ -6,11 +6,9 @@ using Daldalio.Adaxes.Adsi.BusinessRules;
 using Daldalio.Adaxes.Adsi.Utils;
 using Daldalio.Adaxes.Interop.Adsi;
 using Daldalio.Adaxes.Interop.Adsi.BusinessRules;
-using Daldalio.Adaxes.Interop.Adsi.DirectoryServices;
 using Daldalio.Adaxes.Management.WebInterface.Common;
 using Daldalio.Adaxes.Models.WebApp.WebInterfaceConfiguration.SignIn.RedirectionConditions;
 using Daldalio.Adaxes.Utils;
-using Daldalio.Apm.Runtime.Serialization;
 
 namespace Daldalio.Adaxes.Management.WebInterface.SignIn.RedirectionConditions
 {

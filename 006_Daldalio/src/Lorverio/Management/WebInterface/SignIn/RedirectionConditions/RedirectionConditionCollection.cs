@@ -5,7 +5,6 @@ using System.Linq;
 using System.Xml.Serialization;
 using Daldalio.Adaxes.Adsi.Utils;
 using Daldalio.Adaxes.Management.WebInterface.Common;
-using Daldalio.Apm.Runtime.Serialization;
 
 namespace Daldalio.Adaxes.Management.WebInterface.SignIn.RedirectionConditions
 {

@@ -1,7 +1,6 @@
 using System.Xml;
 using System.Xml.Serialization;
 using Daldalio.Adaxes.Management.WebInterface.Common;
-using Daldalio.Apm.Runtime.Serialization;
 
 namespace Daldalio.Adaxes.Management.WebInterface.SignIn.RedirectionConditions
 {

@@ -3,7 +3,6 @@ using System.Xml;
 using System.Xml.Serialization;
 using Daldalio.Adaxes.AccessControl;
 using Daldalio.Adaxes.Management.WebInterface.Common;
-using Daldalio.Apm.Runtime.Serialization;
 using RedirectionConditionDtoBase = Daldalio.Adaxes.Models.WebApp.WebInterfaceConfiguration.SignIn.RedirectionConditions.RedirectionConditionDtoBase;
 using RedirectionConditionType = Daldalio.Adaxes.Models.WebApp.WebInterfaceConfiguration.SignIn.RedirectionConditions.RedirectionConditionType;
 using UnknownRedirectionConditionDto = Daldalio.Adaxes.Models.WebApp.WebInterfaceConfiguration.SignIn.RedirectionConditions.UnknownRedirectionConditionDto;

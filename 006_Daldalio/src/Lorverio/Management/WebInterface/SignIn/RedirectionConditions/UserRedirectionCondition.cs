@@ -9,7 +9,6 @@ using Daldalio.Adaxes.Interop.Adsi.BusinessRules;
 using Daldalio.Adaxes.Management.WebInterface.Common;
 using Daldalio.Adaxes.Models.WebApp.WebInterfaceConfiguration.SignIn.RedirectionConditions;
 using Daldalio.Adaxes.Utils;
-using Daldalio.Apm.Runtime.Serialization;
 
 namespace Daldalio.Adaxes.Management.WebInterface.SignIn.RedirectionConditions
 {
