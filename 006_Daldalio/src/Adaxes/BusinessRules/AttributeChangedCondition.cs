@@ -32,7 +32,7 @@ namespace Daldalio.Adaxes.BusinessRules
 			// Default: an empty name with the Changed operator. Both parameterized constructors
 			// and deserialization can replace these.
 			this.attributeName = String.Empty;
-			this.isOperator = ADM_ISOPERATOR_ENUM.AdmIsOperatorChanged;
+			this.isOperator = ADM_ISOPERATOR_ENUM.ADM_ISOPERATOR_IS;
 		}
 
 		/// <summary>
@@ -44,7 +44,7 @@ namespace Daldalio.Adaxes.BusinessRules
 			: base(clientContext, pipelined)
 		{
 			this.attributeName = String.Empty;
-			this.isOperator = ADM_ISOPERATOR_ENUM.AdmIsOperatorChanged;
+			this.isOperator = ADM_ISOPERATOR_ENUM.ADM_ISOPERATOR_IS;
 		}
 
 		/// <summary>
@@ -142,12 +142,12 @@ namespace Daldalio.Adaxes.BusinessRules
 				// Requests other than create or set-properties never change the attribute, so only
 				// the "has not changed" operator matches. This check comes before the cast, which
 				// would fail for other action types.
-				return IsOperator == ADM_ISOPERATOR_ENUM.AdmIsOperatorValueNotEqual;
+				return IsOperator == ADM_ISOPERATOR_ENUM.ADM_ISOPERATOR_ISNOT;
 			}
 
 			// we don't know whether country name has changed until we perform the command; 
 			// so we pretend that it has if any country-specific property is being modified.
-			if (command.TargetObject.DirectoryType == DirectoryType.ActiveDirectory &&
+			if (command.TargetObject.DirectoryType == DirectoryType.OnPremise &&
 					CountryPropertyHelper.IsCountrySpecificProperty(AttributeName))
 			{
 				// In Active Directory, any modified country-specific property counts as a change
@@ -156,18 +156,18 @@ namespace Daldalio.Adaxes.BusinessRules
 				foreach (string name in CountryPropertyHelper.GetCountrySpecificProperties())
 				{
 					if (IsAttributeBeingModified(name, action, command))
-						return IsOperator == ADM_ISOPERATOR_ENUM.AdmIsOperatorChanged;
+						return IsOperator == ADM_ISOPERATOR_ENUM.ADM_ISOPERATOR_IS;
 				}
 
-				return IsOperator == ADM_ISOPERATOR_ENUM.AdmIsOperatorValueNotEqual;
+				return IsOperator == ADM_ISOPERATOR_ENUM.ADM_ISOPERATOR_ISNOT;
 			}
 			
 			// Result matrix: modified with Changed gives true, unmodified with ValueNotEqual gives
 			// true, and any other operator value gives false in both cases.
 			if (IsAttributeBeingModified(AttributeName, action, command))
-				return IsOperator == ADM_ISOPERATOR_ENUM.AdmIsOperatorChanged;
+				return IsOperator == ADM_ISOPERATOR_ENUM.ADM_ISOPERATOR_IS;
 			else
-				return IsOperator == ADM_ISOPERATOR_ENUM.AdmIsOperatorValueNotEqual;
+				return IsOperator == ADM_ISOPERATOR_ENUM.ADM_ISOPERATOR_ISNOT;
 		}
 
 		/// <summary>
@@ -191,11 +191,11 @@ namespace Daldalio.Adaxes.BusinessRules
 		{
 			get
 			{
-				if (IsOperator == ADM_ISOPERATOR_ENUM.AdmIsOperatorChanged)
+				if (IsOperator == ADM_ISOPERATOR_ENUM.ADM_ISOPERATOR_IS)
 				{
 					return ConditionNameTemplates.AttributeChangedConditionHasChanged;
 				}
-				else if (IsOperator == ADM_ISOPERATOR_ENUM.AdmIsOperatorValueNotEqual)
+				else if (IsOperator == ADM_ISOPERATOR_ENUM.ADM_ISOPERATOR_ISNOT)
 				{
 					return ConditionNameTemplates.AttributeChangedConditionHasNotChanged;
 				}
@@ -268,13 +268,13 @@ namespace Daldalio.Adaxes.BusinessRules
 
 			// Clearing the attribute is deliberately not counted as a change, even if the
 			// attribute held values before.
-			if (entry.ControlCode == ADS_PROPERTY_OPERATION_ENUM.AdsPropertyClear)
+			if (entry.ControlCode == ADS_PROPERTY_OPERATION_ENUM.ADS_PROPERTY_CLEAR)
 				return false;
 
 			// Only an update in the Before stage can be a no-op, since the target still holds its
 			// old values to compare against. Append, delete and any update seen in a later stage
 			// count as a change.
-			if (entry.ControlCode == ADS_PROPERTY_OPERATION_ENUM.AdsPropertyUpdate && 
+			if (entry.ControlCode == ADS_PROPERTY_OPERATION_ENUM.ADS_PROPERTY_UPDATE && 
 				command.ExecutionStage == ExecutionStage.Before)
 			{
 				// For each property in ADS_PROPERTY_UPDATE operation, Adaxes command processor checks 

@@ -48,7 +48,7 @@ namespace Daldalio.Adaxes.BusinessRules
 	protected AttributeOperatorValueConditionBase()
 	{
 		attributeName = string.Empty;
-		comparisonOperator = ADM_COMPARISONOPERATOR_ENUM.ADM_COMPARISONOPERATOR_Equal;
+		comparisonOperator = ADM_COMPARISONOPERATOR_ENUM.ADM_COMPARISONOPERATOR_EQUAL;
 	}
 
 	/// <summary>
@@ -61,7 +61,7 @@ namespace Daldalio.Adaxes.BusinessRules
 		: base(clientContext, pipelined)
 	{
 		attributeName = string.Empty;
-		comparisonOperator = ADM_COMPARISONOPERATOR_ENUM.ADM_COMPARISONOPERATOR_Equal;
+		comparisonOperator = ADM_COMPARISONOPERATOR_ENUM.ADM_COMPARISONOPERATOR_EQUAL;
 	}
 
 	/// <summary>
@@ -155,11 +155,11 @@ namespace Daldalio.Adaxes.BusinessRules
 		// value. For values "a" and "b" with Equal "b" the result is true, while with NotEqual "b"
 		// it is false because "b" fails.
 		bool negativeOperator =
-			(ComparisonOperator == ADM_COMPARISONOPERATOR_ENUM.ADM_COMPARISONOPERATOR_NotEqual
-			|| ComparisonOperator == ADM_COMPARISONOPERATOR_ENUM.ADM_COMPARISONOPERATOR_NotStartWith
-			|| ComparisonOperator == ADM_COMPARISONOPERATOR_ENUM.ADM_COMPARISONOPERATOR_NotEndWith
-			|| ComparisonOperator == ADM_COMPARISONOPERATOR_ENUM.ADM_COMPARISONOPERATOR_NotInludes
-			|| ComparisonOperator == ADM_COMPARISONOPERATOR_ENUM.ADM_COMPARISONOPERATOR_NotMatch
+			(ComparisonOperator == ADM_COMPARISONOPERATOR_ENUM.ADM_COMPARISONOPERATOR_NOTEQUAL
+			|| ComparisonOperator == ADM_COMPARISONOPERATOR_ENUM.ADM_COMPARISONOPERATOR_NOTSTARTWITH
+			|| ComparisonOperator == ADM_COMPARISONOPERATOR_ENUM.ADM_COMPARISONOPERATOR_NOTENDWITH
+			|| ComparisonOperator == ADM_COMPARISONOPERATOR_ENUM.ADM_COMPARISONOPERATOR_NOTCONTAIN
+			|| ComparisonOperator == ADM_COMPARISONOPERATOR_ENUM.ADM_COMPARISONOPERATOR_NOTMATCHREGEXP
 			);
 
 		// The starting result is the answer when every value passes a negative test or no value
@@ -198,18 +198,18 @@ namespace Daldalio.Adaxes.BusinessRules
 
 		if (value == null)
 		{
-			if (op == ADM_COMPARISONOPERATOR_ENUM.ADM_COMPARISONOPERATOR_IsNotSet)
+			if (op == ADM_COMPARISONOPERATOR_ENUM.ADM_COMPARISONOPERATOR_EMPTY)
 			{
 				return true;
 			}
 
 			// A missing value counts as not equal to, not starting with, not including and not
 			// matching any configured value.
-			if (op == ADM_COMPARISONOPERATOR_ENUM.ADM_COMPARISONOPERATOR_NotEqual
-				|| op == ADM_COMPARISONOPERATOR_ENUM.ADM_COMPARISONOPERATOR_NotStartWith
-				|| op == ADM_COMPARISONOPERATOR_ENUM.ADM_COMPARISONOPERATOR_NotEndWith
-				|| op == ADM_COMPARISONOPERATOR_ENUM.ADM_COMPARISONOPERATOR_NotInludes
-				|| op == ADM_COMPARISONOPERATOR_ENUM.ADM_COMPARISONOPERATOR_NotMatch
+			if (op == ADM_COMPARISONOPERATOR_ENUM.ADM_COMPARISONOPERATOR_NOTEQUAL
+				|| op == ADM_COMPARISONOPERATOR_ENUM.ADM_COMPARISONOPERATOR_NOTSTARTWITH
+				|| op == ADM_COMPARISONOPERATOR_ENUM.ADM_COMPARISONOPERATOR_NOTENDWITH
+				|| op == ADM_COMPARISONOPERATOR_ENUM.ADM_COMPARISONOPERATOR_NOTCONTAIN
+				|| op == ADM_COMPARISONOPERATOR_ENUM.ADM_COMPARISONOPERATOR_NOTMATCHREGEXP
 				)
 			{
 				return true;
@@ -217,15 +217,15 @@ namespace Daldalio.Adaxes.BusinessRules
 
 			// With no value on either side, every operator except IsSet and the negative ones
 			// succeeds, so Equal with no configured value matches an unset attribute.
-			return condValue == null && op != ADM_COMPARISONOPERATOR_ENUM.ADM_COMPARISONOPERATOR_IsSet;
+			return condValue == null && op != ADM_COMPARISONOPERATOR_ENUM.ADM_COMPARISONOPERATOR_NOTEMPTY;
 		}
 		else if (condValue == null)
 		{
 			switch (op)
 			{
-				case ADM_COMPARISONOPERATOR_ENUM.ADM_COMPARISONOPERATOR_IsNotSet:
+				case ADM_COMPARISONOPERATOR_ENUM.ADM_COMPARISONOPERATOR_EMPTY:
 					return false;
-				case ADM_COMPARISONOPERATOR_ENUM.ADM_COMPARISONOPERATOR_IsSet:
+				case ADM_COMPARISONOPERATOR_ENUM.ADM_COMPARISONOPERATOR_NOTEMPTY:
 					return true;
 				default:
 					return false;
@@ -265,7 +265,7 @@ namespace Daldalio.Adaxes.BusinessRules
 		
 		switch (ComparisonOperator)
 		{
-			case ADM_COMPARISONOPERATOR_ENUM.ADM_COMPARISONOPERATOR_Equal:
+			case ADM_COMPARISONOPERATOR_ENUM.ADM_COMPARISONOPERATOR_EQUAL:
 				// Date attributes compare only the local calendar day, so two times on the same
 				// day are equal.
 				if (!IsDateProperty())
@@ -274,20 +274,20 @@ namespace Daldalio.Adaxes.BusinessRules
 				}
 				return EqualsDateValues(value, conditionValue, conditionValueAdsType);
 				
-			case ADM_COMPARISONOPERATOR_ENUM.ADM_COMPARISONOPERATOR_NotEqual:
+			case ADM_COMPARISONOPERATOR_ENUM.ADM_COMPARISONOPERATOR_NOTEQUAL:
 				if (!IsDateProperty())
 				{
 					return !conditionValueAdsType.EqualityComparer.Equals(value, conditionValue);
 				}
 				return !EqualsDateValues(value, conditionValue, conditionValueAdsType);
 				
-			case ADM_COMPARISONOPERATOR_ENUM.ADM_COMPARISONOPERATOR_IsNotSet:
+			case ADM_COMPARISONOPERATOR_ENUM.ADM_COMPARISONOPERATOR_EMPTY:
 				return false;
 				
-			case ADM_COMPARISONOPERATOR_ENUM.ADM_COMPARISONOPERATOR_IsSet:
+			case ADM_COMPARISONOPERATOR_ENUM.ADM_COMPARISONOPERATOR_NOTEMPTY:
 				return true;
 
-			case ADM_COMPARISONOPERATOR_ENUM.ADM_COMPARISONOPERATOR_LessOrEqual:
+			case ADM_COMPARISONOPERATOR_ENUM.ADM_COMPARISONOPERATOR_LESSOREQUAL:
 				// The comparer can throw ArgumentException for values it cannot order; that is
 				// treated as not meeting the condition.
 				try
@@ -299,7 +299,7 @@ namespace Daldalio.Adaxes.BusinessRules
 					return false;
 				}
 
-			case ADM_COMPARISONOPERATOR_ENUM.ADM_COMPARISONOPERATOR_GreaterOrEqual:
+			case ADM_COMPARISONOPERATOR_ENUM.ADM_COMPARISONOPERATOR_GREATEROREQUAL:
 				try
 				{
 					return CompareValues(value, conditionValue, conditionValueAdsType) >= 0;
@@ -387,7 +387,7 @@ namespace Daldalio.Adaxes.BusinessRules
 		RegexOptions regexOptions = RegexOptions.CultureInvariant | (CaseSensitive ? RegexOptions.None : RegexOptions.IgnoreCase);
 		switch (ComparisonOperator)
 		{
-			case ADM_COMPARISONOPERATOR_ENUM.ADM_COMPARISONOPERATOR_Equal:
+			case ADM_COMPARISONOPERATOR_ENUM.ADM_COMPARISONOPERATOR_EQUAL:
 				if (string.Compare(value, conditionValue, cmp) == 0)
 				{
 					return true;
@@ -395,7 +395,7 @@ namespace Daldalio.Adaxes.BusinessRules
 
 				break;
 
-			case ADM_COMPARISONOPERATOR_ENUM.ADM_COMPARISONOPERATOR_NotEqual:
+			case ADM_COMPARISONOPERATOR_ENUM.ADM_COMPARISONOPERATOR_NOTEQUAL:
 				if (string.Compare(value, conditionValue, cmp) != 0)
 				{
 					return true;
@@ -403,7 +403,7 @@ namespace Daldalio.Adaxes.BusinessRules
 
 				break;
 
-			case ADM_COMPARISONOPERATOR_ENUM.ADM_COMPARISONOPERATOR_StartWith:
+			case ADM_COMPARISONOPERATOR_ENUM.ADM_COMPARISONOPERATOR_STARTWITH:
 				if (value != null && value.StartsWith(conditionValue, cmp))
 				{
 					return true;
@@ -411,7 +411,7 @@ namespace Daldalio.Adaxes.BusinessRules
 
 				break;
 
-			case ADM_COMPARISONOPERATOR_ENUM.ADM_COMPARISONOPERATOR_NotStartWith:
+			case ADM_COMPARISONOPERATOR_ENUM.ADM_COMPARISONOPERATOR_NOTSTARTWITH:
 				if (value != null && !value.StartsWith(conditionValue, cmp))
 				{
 					return true;
@@ -419,7 +419,7 @@ namespace Daldalio.Adaxes.BusinessRules
 
 				break;
 
-			case ADM_COMPARISONOPERATOR_ENUM.ADM_COMPARISONOPERATOR_EndWith:
+			case ADM_COMPARISONOPERATOR_ENUM.ADM_COMPARISONOPERATOR_ENDWITH:
 				if (value != null && value.EndsWith(conditionValue, cmp))
 				{
 					return true;
@@ -427,7 +427,7 @@ namespace Daldalio.Adaxes.BusinessRules
 
 				break;
 
-			case ADM_COMPARISONOPERATOR_ENUM.ADM_COMPARISONOPERATOR_NotEndWith:
+			case ADM_COMPARISONOPERATOR_ENUM.ADM_COMPARISONOPERATOR_NOTENDWITH:
 				if (value != null && !value.EndsWith(conditionValue, cmp))
 				{
 					return true;
@@ -435,7 +435,7 @@ namespace Daldalio.Adaxes.BusinessRules
 
 				break;
 
-			case ADM_COMPARISONOPERATOR_ENUM.ADM_COMPARISONOPERATOR_IsNotSet:
+			case ADM_COMPARISONOPERATOR_ENUM.ADM_COMPARISONOPERATOR_EMPTY:
 				if (string.IsNullOrEmpty(value))
 				{
 					return true;
@@ -443,7 +443,7 @@ namespace Daldalio.Adaxes.BusinessRules
 
 				break;
 
-			case ADM_COMPARISONOPERATOR_ENUM.ADM_COMPARISONOPERATOR_IsSet:
+			case ADM_COMPARISONOPERATOR_ENUM.ADM_COMPARISONOPERATOR_NOTEMPTY:
 				if (!string.IsNullOrEmpty(value))
 				{
 					return true;
@@ -451,7 +451,7 @@ namespace Daldalio.Adaxes.BusinessRules
 
 				break;
 
-			case ADM_COMPARISONOPERATOR_ENUM.ADM_COMPARISONOPERATOR_Includes:
+			case ADM_COMPARISONOPERATOR_ENUM.ADM_COMPARISONOPERATOR_CONTAIN:
 				if (value != null && value.IndexOf(conditionValue, cmp) != -1)
 				{
 					return true;
@@ -459,7 +459,7 @@ namespace Daldalio.Adaxes.BusinessRules
 
 				break;
 
-			case ADM_COMPARISONOPERATOR_ENUM.ADM_COMPARISONOPERATOR_NotInludes:
+			case ADM_COMPARISONOPERATOR_ENUM.ADM_COMPARISONOPERATOR_NOTCONTAIN:
 				if (value != null && value.IndexOf(conditionValue, cmp) == -1)
 				{
 					return true;
@@ -467,7 +467,7 @@ namespace Daldalio.Adaxes.BusinessRules
 
 				break;
 
-			case ADM_COMPARISONOPERATOR_ENUM.ADM_COMPARISONOPERATOR_Match:
+			case ADM_COMPARISONOPERATOR_ENUM.ADM_COMPARISONOPERATOR_MATCHREGEXP:
 				// The configured value is used as a regular expression; an invalid pattern throws
 				// ArgumentException out of this method.
 				if (value != null && Regex.IsMatch(value, conditionValue, regexOptions))
@@ -477,7 +477,7 @@ namespace Daldalio.Adaxes.BusinessRules
 
 				break;
 
-			case ADM_COMPARISONOPERATOR_ENUM.ADM_COMPARISONOPERATOR_NotMatch:
+			case ADM_COMPARISONOPERATOR_ENUM.ADM_COMPARISONOPERATOR_NOTMATCHREGEXP:
 				if (value != null && !Regex.IsMatch(value, conditionValue, regexOptions))
 				{
 					return true;

@@ -202,7 +202,7 @@ namespace Daldalio.Adaxes.BusinessRules
                 // Only SYNC and ASYNC are handled. An action with any other execution option
                 // builds commands but is silently dropped. The IsCommandApprovalRequest flag is
                 // set only on sync entries.
-                if (efficientActionInfo.BusinessRuleAction.ExecutionOptions == ADM_ACTIONEXECUTIONOPTIONS_ENUM.ADM_ACTIONEXECUTE_SYNC)
+                if (efficientActionInfo.BusinessRuleAction.ExecutionOptions == ADM_ACTIONEXECUTIONOPTIONS_ENUM.ADM_ACTIONEXECUTIONOPTIONS_SYNC)
                 {
                     RuleProcessorCommandInfo commandInfo = new RuleProcessorCommandInfo(executeActionCommand, directApprovalCommand,
                                                                        efficientActionInfo.BusinessRule,
@@ -212,7 +212,7 @@ namespace Daldalio.Adaxes.BusinessRules
                                                            };
                     syncCommands.Add(commandInfo);
                 }
-                else if (efficientActionInfo.BusinessRuleAction.ExecutionOptions == ADM_ACTIONEXECUTIONOPTIONS_ENUM.ADM_ACTIONEXECUTE_ASYNC)
+                else if (efficientActionInfo.BusinessRuleAction.ExecutionOptions == ADM_ACTIONEXECUTIONOPTIONS_ENUM.ADM_ACTIONEXECUTIONOPTIONS_ASYNC)
                 {
                     RuleProcessorCommandInfo commandInfo = new RuleProcessorCommandInfo(executeActionCommand, directApprovalCommand,
                                                                        efficientActionInfo.BusinessRule,

@@ -258,43 +258,43 @@ namespace Daldalio.Adaxes.BusinessRules
         {
             switch (@operator)
             {
-                case Interop.Adsi.ADM_COMPARISONOPERATOR_ENUM.ADM_COMPARATOR_EQUAL:
+                case Interop.Adsi.ADM_COMPARISONOPERATOR_ENUM.ADM_COMPARISONOPERATOR_EQUAL:
                     return Resources.ConditionNameTemplates.ComparisonOperatorNameEqual;
 
-                case Interop.Adsi.ADM_COMPARISONOPERATOR_ENUM.ADM_COMPARATOR_NOT_EQUAL:
+                case Interop.Adsi.ADM_COMPARISONOPERATOR_ENUM.ADM_COMPARISONOPERATOR_NOTEQUAL:
                     return Resources.ConditionNameTemplates.ComparisonOperatorNameNotEqual;
 
-                case Interop.Adsi.ADM_COMPARISONOPERATOR_ENUM.ADM_COMPARATOR_START_WITH:
+                case Interop.Adsi.ADM_COMPARISONOPERATOR_ENUM.ADM_COMPARISONOPERATOR_STARTWITH:
                     return Resources.ConditionNameTemplates.ComparisonOperatorNameStartWith;
 
-                case Interop.Adsi.ADM_COMPARISONOPERATOR_ENUM.ADM_COMPARATOR_NOT_START_WITH:
+                case Interop.Adsi.ADM_COMPARISONOPERATOR_ENUM.ADM_COMPARISONOPERATOR_NOTSTARTWITH:
                     return Resources.ConditionNameTemplates.ComparisonOperatorNameNotStartWith;
 
-                case Interop.Adsi.ADM_COMPARISONOPERATOR_ENUM.ADM_COMPARATOR_END_WITH:
+                case Interop.Adsi.ADM_COMPARISONOPERATOR_ENUM.ADM_COMPARISONOPERATOR_ENDWITH:
                     return Resources.ConditionNameTemplates.ComparisonOperatorNameEndWith;
 
-                case Interop.Adsi.ADM_COMPARISONOPERATOR_ENUM.ADM_COMPARATOR_NOT_END_WITH:
+                case Interop.Adsi.ADM_COMPARISONOPERATOR_ENUM.ADM_COMPARISONOPERATOR_NOTENDWITH:
                     return Resources.ConditionNameTemplates.ComparisonOperatorNameNotEndWith;
 
-                case Interop.Adsi.ADM_COMPARISONOPERATOR_ENUM.ADM_COMPARATOR_EMPTY:
+                case Interop.Adsi.ADM_COMPARISONOPERATOR_ENUM.ADM_COMPARISONOPERATOR_EMPTY:
                     return Resources.ConditionNameTemplates.ComparisonOperatorNameEmpty;
 
-                case Interop.Adsi.ADM_COMPARISONOPERATOR_ENUM.ADM_COMPARATOR_NOT_EMPTY:
+                case Interop.Adsi.ADM_COMPARISONOPERATOR_ENUM.ADM_COMPARISONOPERATOR_NOTEMPTY:
                     return Resources.ConditionNameTemplates.ComparisonOperatorNameNotEmpty;
 
-                case Interop.Adsi.ADM_COMPARISONOPERATOR_ENUM.ADM_COMPARATOR_CONTAIN:
+                case Interop.Adsi.ADM_COMPARISONOPERATOR_ENUM.ADM_COMPARISONOPERATOR_CONTAIN:
                     return Resources.ConditionNameTemplates.ComparisonOperatorNameContain;
 
-                case Interop.Adsi.ADM_COMPARISONOPERATOR_ENUM.ADM_COMPARATOR_NOT_CONTAIN:
+                case Interop.Adsi.ADM_COMPARISONOPERATOR_ENUM.ADM_COMPARISONOPERATOR_NOTCONTAIN:
                     return Resources.ConditionNameTemplates.ComparisonOperatorNameNotContain;
 
-                case Interop.Adsi.ADM_COMPARISONOPERATOR_ENUM.ADM_COMPARATOR_MATCH_REG_EXP:
+                case Interop.Adsi.ADM_COMPARISONOPERATOR_ENUM.ADM_COMPARISONOPERATOR_MATCHREGEXP:
                     return Resources.ConditionNameTemplates.ComparisonOperatorNameMatchRegExp;
 
-                case Interop.Adsi.ADM_COMPARISONOPERATOR_ENUM.ADM_COMPARATOR_NOT_MATCH_REG_EXP:
+                case Interop.Adsi.ADM_COMPARISONOPERATOR_ENUM.ADM_COMPARISONOPERATOR_NOTMATCHREGEXP:
                     return Resources.ConditionNameTemplates.ComparisonOperatorNameNotMatchRegExp;
 
-                case Interop.Adsi.ADM_COMPARISONOPERATOR_ENUM.ADM_COMPARATOR_LESS_OR_EQUAL:
+                case Interop.Adsi.ADM_COMPARISONOPERATOR_ENUM.ADM_COMPARISONOPERATOR_LESSOREQUAL:
                     {
                         if (isTimeAttribute)
                         {
@@ -306,7 +306,7 @@ namespace Daldalio.Adaxes.BusinessRules
                         }
                     }
 
-                case Interop.Adsi.ADM_COMPARISONOPERATOR_ENUM.ADM_COMPARATOR_GREATER_OR_EQUAL:
+                case Interop.Adsi.ADM_COMPARISONOPERATOR_ENUM.ADM_COMPARISONOPERATOR_GREATEROREQUAL:
                     {
                         if (isTimeAttribute)
                         {

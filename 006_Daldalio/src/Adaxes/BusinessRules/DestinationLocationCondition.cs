@@ -100,8 +100,8 @@ namespace Daldalio.Adaxes.BusinessRules
             // yield true and the positive ones yield false. This same rule is repeated at every
             // failure point below.
             if (location == null)
-                return Operator == ADM_LOCATIONOPERATOR_ENUM.ADM_LOCATIONOPERATOR_NEQ
-                    || Operator == ADM_LOCATIONOPERATOR_ENUM.ADM_LOCATIONOPERATOR_NOT_UNDER;
+                return Operator == ADM_LOCATIONOPERATOR_ENUM.ADM_LOCATIONOPERATOR_ISNOT
+                    || Operator == ADM_LOCATIONOPERATOR_ENUM.ADM_LOCATIONOPERATOR_ISNOTUNDER;
 
             // Resolve the location specified in the condition
             IAdmObjectReference sourceLocationRef;
@@ -124,8 +124,8 @@ namespace Daldalio.Adaxes.BusinessRules
             }
             catch (InvalidDNException)
             {
-                return Operator == ADM_LOCATIONOPERATOR_ENUM.ADM_LOCATIONOPERATOR_NEQ
-                    || Operator == ADM_LOCATIONOPERATOR_ENUM.ADM_LOCATIONOPERATOR_NOT_UNDER;
+                return Operator == ADM_LOCATIONOPERATOR_ENUM.ADM_LOCATIONOPERATOR_ISNOT
+                    || Operator == ADM_LOCATIONOPERATOR_ENUM.ADM_LOCATIONOPERATOR_ISNOTUNDER;
             }
 
             // Get managed object
@@ -144,8 +144,8 @@ namespace Daldalio.Adaxes.BusinessRules
                 // other COM error propagates to the caller.
                 if (e.ErrorCode == ComHresult.FromWin32(8240))
                 {
-                    return Operator == ADM_LOCATIONOPERATOR_ENUM.ADM_LOCATIONOPERATOR_NEQ
-                        || Operator == ADM_LOCATIONOPERATOR_ENUM.ADM_LOCATIONOPERATOR_NOT_UNDER;
+                    return Operator == ADM_LOCATIONOPERATOR_ENUM.ADM_LOCATIONOPERATOR_ISNOT
+                        || Operator == ADM_LOCATIONOPERATOR_ENUM.ADM_LOCATIONOPERATOR_ISNOTUNDER;
                 }
 
                 throw;
@@ -167,8 +167,8 @@ namespace Daldalio.Adaxes.BusinessRules
                 }
                 catch (Exception)
                 {
-                    return Operator == ADM_LOCATIONOPERATOR_ENUM.ADM_LOCATIONOPERATOR_NEQ
-                    || Operator == ADM_LOCATIONOPERATOR_ENUM.ADM_LOCATIONOPERATOR_NOT_UNDER;
+                    return Operator == ADM_LOCATIONOPERATOR_ENUM.ADM_LOCATIONOPERATOR_ISNOT
+                    || Operator == ADM_LOCATIONOPERATOR_ENUM.ADM_LOCATIONOPERATOR_ISNOTUNDER;
                 }
 
                 // If target container isn't set as an object binding
@@ -213,8 +213,8 @@ namespace Daldalio.Adaxes.BusinessRules
                     }
                     catch (Exception)
                     {
-                        return Operator == ADM_LOCATIONOPERATOR_ENUM.ADM_LOCATIONOPERATOR_NEQ
-                        || Operator == ADM_LOCATIONOPERATOR_ENUM.ADM_LOCATIONOPERATOR_NOT_UNDER;
+                        return Operator == ADM_LOCATIONOPERATOR_ENUM.ADM_LOCATIONOPERATOR_ISNOT
+                        || Operator == ADM_LOCATIONOPERATOR_ENUM.ADM_LOCATIONOPERATOR_ISNOTUNDER;
                     }
 
                     // If it wasn't specified
@@ -244,8 +244,8 @@ namespace Daldalio.Adaxes.BusinessRules
 
             // If destination target container hasn't been found
             if (admTargetLocation == null)
-                return Operator == ADM_LOCATIONOPERATOR_ENUM.ADM_LOCATIONOPERATOR_NEQ
-                    || Operator == ADM_LOCATIONOPERATOR_ENUM.ADM_LOCATIONOPERATOR_NOT_UNDER;
+                return Operator == ADM_LOCATIONOPERATOR_ENUM.ADM_LOCATIONOPERATOR_ISNOT
+                    || Operator == ADM_LOCATIONOPERATOR_ENUM.ADM_LOCATIONOPERATOR_ISNOTUNDER;
 
             // Here we have the specified and destination locations
             IAdmObject targetLocationObject = (IAdmObject)admTargetLocation;
@@ -253,18 +253,18 @@ namespace Daldalio.Adaxes.BusinessRules
 
             // EQ and NEQ compare object GUIDs only, so the same object reached through different
             // paths still counts as equal.
-            if (Operator == ADM_LOCATIONOPERATOR_ENUM.ADM_LOCATIONOPERATOR_EQ
-                || Operator == ADM_LOCATIONOPERATOR_ENUM.ADM_LOCATIONOPERATOR_NEQ)
+            if (Operator == ADM_LOCATIONOPERATOR_ENUM.ADM_LOCATIONOPERATOR_IS
+                || Operator == ADM_LOCATIONOPERATOR_ENUM.ADM_LOCATIONOPERATOR_ISNOT)
             {
                 if (targetGuid != sourceLocation.ObjectInfo.ObjectGuid)
-                    return Operator == ADM_LOCATIONOPERATOR_ENUM.ADM_LOCATIONOPERATOR_NEQ;
-                return Operator == ADM_LOCATIONOPERATOR_ENUM.ADM_LOCATIONOPERATOR_EQ;
+                    return Operator == ADM_LOCATIONOPERATOR_ENUM.ADM_LOCATIONOPERATOR_ISNOT;
+                return Operator == ADM_LOCATIONOPERATOR_ENUM.ADM_LOCATIONOPERATOR_IS;
             }
 
             // For UNDER and NOT_UNDER, a destination equal to the location itself counts as under
             // it. NOT_UNDER therefore yields false in that case.
             if (targetGuid == sourceLocation.ObjectInfo.ObjectGuid)
-                return Operator == ADM_LOCATIONOPERATOR_ENUM.ADM_LOCATIONOPERATOR_UNDER;
+                return Operator == ADM_LOCATIONOPERATOR_ENUM.ADM_LOCATIONOPERATOR_ISUNDER;
 
             // Check whether the destination is under the specified location
             object[] targetAncestry;
@@ -278,7 +278,7 @@ namespace Daldalio.Adaxes.BusinessRules
                 // NOT_UNDER. Other errors are rethrown.
                 if (e.ErrorCode == -2147463155)
                 {
-                    return Operator == ADM_LOCATIONOPERATOR_ENUM.ADM_LOCATIONOPERATOR_NOT_UNDER;
+                    return Operator == ADM_LOCATIONOPERATOR_ENUM.ADM_LOCATIONOPERATOR_ISNOTUNDER;
                 }
 
                 throw;
@@ -286,7 +286,7 @@ namespace Daldalio.Adaxes.BusinessRules
 
             if (targetAncestry == null || targetAncestry.Length == 0)
             {
-                return Operator == ADM_LOCATIONOPERATOR_ENUM.ADM_LOCATIONOPERATOR_NOT_UNDER;
+                return Operator == ADM_LOCATIONOPERATOR_ENUM.ADM_LOCATIONOPERATOR_ISNOTUNDER;
             }
 
             // Checking result
@@ -297,11 +297,11 @@ namespace Daldalio.Adaxes.BusinessRules
             {
                 if (ByteArrayComparer.Default.Compare(guid, sourceObjectGuidByteArray) == 0)
                 {
-                    return Operator == ADM_LOCATIONOPERATOR_ENUM.ADM_LOCATIONOPERATOR_UNDER;
+                    return Operator == ADM_LOCATIONOPERATOR_ENUM.ADM_LOCATIONOPERATOR_ISUNDER;
                 }
             }
 
-            return Operator == ADM_LOCATIONOPERATOR_ENUM.ADM_LOCATIONOPERATOR_NOT_UNDER;
+            return Operator == ADM_LOCATIONOPERATOR_ENUM.ADM_LOCATIONOPERATOR_ISNOTUNDER;
         }
 
         /// <summary>
@@ -475,16 +475,16 @@ namespace Daldalio.Adaxes.BusinessRules
             string operatorName;
             switch (Operator)
             {
-                case ADM_LOCATIONOPERATOR_ENUM.ADM_LOCATIONOPERATOR_EQ:
+                case ADM_LOCATIONOPERATOR_ENUM.ADM_LOCATIONOPERATOR_IS:
                     operatorName = ConditionNameTemplates.ConditionDescriptionIs;
                     break;
-                case ADM_LOCATIONOPERATOR_ENUM.ADM_LOCATIONOPERATOR_NEQ:
+                case ADM_LOCATIONOPERATOR_ENUM.ADM_LOCATIONOPERATOR_ISNOT:
                     operatorName = ConditionNameTemplates.ConditionDescriptionIsNot;
                     break;
-                case ADM_LOCATIONOPERATOR_ENUM.ADM_LOCATIONOPERATOR_UNDER:
+                case ADM_LOCATIONOPERATOR_ENUM.ADM_LOCATIONOPERATOR_ISUNDER:
                     operatorName = ConditionNameTemplates.ConditionDescriptionIsUnder;
                     break;
-                case ADM_LOCATIONOPERATOR_ENUM.ADM_LOCATIONOPERATOR_NOT_UNDER:
+                case ADM_LOCATIONOPERATOR_ENUM.ADM_LOCATIONOPERATOR_ISNOTUNDER:
                     operatorName = ConditionNameTemplates.ConditionDescriptionIsNotUnder;
                     break;
                 default:

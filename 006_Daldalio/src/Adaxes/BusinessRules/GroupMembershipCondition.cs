@@ -149,9 +149,9 @@ namespace Daldalio.Adaxes.BusinessRules
         {
             string operatorName;
 
-            if (IsOperator == ADM_ISOPERATOR_ENUM.ADM_ISOPERATOR_EQ)
+            if (IsOperator == ADM_ISOPERATOR_ENUM.ADM_ISOPERATOR_IS)
                 operatorName = CheckDirectMembersOnly ? ConditionNameTemplates.GroupMembershipConditionDescriptionIsDirectMember : ConditionNameTemplates.GroupMembershipConditionDescriptionIsMember;
-            else if (IsOperator == ADM_ISOPERATOR_ENUM.ADM_ISOPERATOR_NEQ)
+            else if (IsOperator == ADM_ISOPERATOR_ENUM.ADM_ISOPERATOR_ISNOT)
                 operatorName = CheckDirectMembersOnly ? ConditionNameTemplates.GroupMembershipConditionDescriptionIsNotDirectMember : ConditionNameTemplates.GroupMembershipConditionDescriptionIsNotMember;
             else
                 operatorName = ConditionNameTemplates.GroupMembershipConditionDescriptionUnknownOperator;

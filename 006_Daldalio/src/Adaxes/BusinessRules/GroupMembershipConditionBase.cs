@@ -113,7 +113,7 @@ namespace Daldalio.Adaxes.BusinessRules
 			// gives false.
 			if (cachedGroupGuid == Guid.Empty)
 			{
-				return IsOperator == ADM_ISOPERATOR_ENUM.ADM_NOT;
+				return IsOperator == ADM_ISOPERATOR_ENUM.ADM_ISOPERATOR_ISNOT;
 			}
 
 			AdmObjectWithParentGroups objectToCheckMembership =
@@ -122,7 +122,7 @@ namespace Daldalio.Adaxes.BusinessRules
 			// With no object to check, the result is the same as for a non-member.
 			if (objectToCheckMembership == null)
 			{
-				return IsOperator == ADM_ISOPERATOR_ENUM.ADM_NOT;
+				return IsOperator == ADM_ISOPERATOR_ENUM.ADM_ISOPERATOR_ISNOT;
 			}
 
 			bool isGroupParent;
@@ -141,11 +141,11 @@ namespace Daldalio.Adaxes.BusinessRules
 
 			if (isGroupParent)
 			{
-				return IsOperator == ADM_ISOPERATOR_ENUM.ADM_IS;
+				return IsOperator == ADM_ISOPERATOR_ENUM.ADM_ISOPERATOR_IS;
 			}
 			else
 			{
-				return IsOperator == ADM_ISOPERATOR_ENUM.ADM_NOT;
+				return IsOperator == ADM_ISOPERATOR_ENUM.ADM_ISOPERATOR_ISNOT;
 			}
 		}
 

@@ -29,13 +29,13 @@ namespace Daldalio.Adaxes.BusinessRules
 		public HasM365AccountCondition()
 		{
 			// With no operator given, the condition checks that an account exists.
-			isOperator = ADM_ISOPERATOR_ENUM.ADM_IS;
+			isOperator = ADM_ISOPERATOR_ENUM.ADM_ISOPERATOR_IS;
 		}
 
 		public HasM365AccountCondition(ClientContext clientContext, bool pipelined)
 			: base(clientContext, pipelined)
 		{
-			isOperator = ADM_ISOPERATOR_ENUM.ADM_IS;
+			isOperator = ADM_ISOPERATOR_ENUM.ADM_ISOPERATOR_IS;
 		}
 
 		/// <summary>
@@ -121,11 +121,11 @@ namespace Daldalio.Adaxes.BusinessRules
 				m365Account.M365ObjectId != Guid.Empty;
 			if (hasM365Account)
 			{
-				return IsOperator == ADM_ISOPERATOR_ENUM.ADM_IS;
+				return IsOperator == ADM_ISOPERATOR_ENUM.ADM_ISOPERATOR_IS;
 			}
 			else
 			{
-				return IsOperator == ADM_ISOPERATOR_ENUM.ADM_NOT;
+				return IsOperator == ADM_ISOPERATOR_ENUM.ADM_ISOPERATOR_ISNOT;
 			}
 		}
 		#endregion
@@ -172,13 +172,13 @@ namespace Daldalio.Adaxes.BusinessRules
 				// Without an object name, a generic sentence is used instead of the template.
 				if (string.IsNullOrEmpty(objectName))
 				{
-					description = (IsOperator == ADM_ISOPERATOR_ENUM.ADM_IS) ?
+					description = (IsOperator == ADM_ISOPERATOR_ENUM.ADM_ISOPERATOR_IS) ?
 						ConditionNameTemplates.HasAccountInM365 :
 						ConditionNameTemplates.HasNotAccountInM365;
 				}
 				else
 				{
-					string template = (IsOperator == ADM_ISOPERATOR_ENUM.ADM_IS) ?
+					string template = (IsOperator == ADM_ISOPERATOR_ENUM.ADM_ISOPERATOR_IS) ?
 						ConditionNameTemplates.HasAccountInM365Template :
 						ConditionNameTemplates.HasNotAccountInM365Template;
 

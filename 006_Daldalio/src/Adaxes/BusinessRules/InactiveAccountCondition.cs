@@ -118,10 +118,10 @@ namespace Daldalio.Adaxes.BusinessRules
 			// positive period is true for an account with no recorded inactivity.
 			switch (PeriodOperator)
 			{
-				case ADM_PERIODCOMPARISONOPERATOR_ENUM.ADM_PERIOD_LT:
+				case ADM_PERIODCOMPARISONOPERATOR_ENUM.ADM_EXPIRATIONCOMPARISONOPERATOR_LESSTHAN:
 					return durationInDays < PeriodValue * 7;
 
-				case ADM_PERIODCOMPARISONOPERATOR_ENUM.ADM_PERIOD_GE:
+				case ADM_PERIODCOMPARISONOPERATOR_ENUM.ADM_EXPIRATIONCOMPARISONOPERATOR_MORETHAN:
 					return durationInDays >= PeriodValue * 7;
 
 				// An unrecognised operator never matches.
@@ -175,11 +175,11 @@ namespace Daldalio.Adaxes.BusinessRules
 			string descrTemplate;
 			switch (this.periodOperator)
 			{
-				case ADM_PERIODCOMPARISONOPERATOR_ENUM.ADM_PERIOD_LT:
+				case ADM_PERIODCOMPARISONOPERATOR_ENUM.ADM_EXPIRATIONCOMPARISONOPERATOR_LESSTHAN:
 					template = ConditionNameTemplates.InactiveAccountConditionLessThanWeekDescr;
 					descrTemplate = ConditionNameTemplates.InactiveAccountConditionLessThanWeeksDescrTemplate;
 					break;
-				case ADM_PERIODCOMPARISONOPERATOR_ENUM.ADM_PERIOD_GE:
+				case ADM_PERIODCOMPARISONOPERATOR_ENUM.ADM_EXPIRATIONCOMPARISONOPERATOR_MORETHAN:
 					template = ConditionNameTemplates.InactiveAccountConditionMoreThanWeekDescr;
 					descrTemplate = ConditionNameTemplates.InactiveAccountConditionMoreThanWeeksDescrTemplate;
 					break;

@@ -47,7 +47,7 @@ namespace Daldalio.Adaxes.BusinessRules
       public LocationCondition ()
       {
          // Defaults: the target must be in the container or anywhere in its subtree.
-         isOperator = ADM_ISOPERATOR_ENUM.ADM_IS;
+         isOperator = ADM_ISOPERATOR_ENUM.ADM_ISOPERATOR_IS;
          Scope = ADS_SCOPEENUM.ADS_SCOPE_SUBTREE;
       }
       
@@ -60,7 +60,7 @@ namespace Daldalio.Adaxes.BusinessRules
          bool pipelined) : 
          base (clientContext, pipelined)
       {
-         isOperator = ADM_ISOPERATOR_ENUM.ADM_IS;
+         isOperator = ADM_ISOPERATOR_ENUM.ADM_ISOPERATOR_IS;
          Scope = ADS_SCOPEENUM.ADS_SCOPE_SUBTREE;
       }
 
@@ -397,7 +397,7 @@ namespace Daldalio.Adaxes.BusinessRules
          byte[] containerGuid = cachedContainerGuid.Value.ToByteArray ();
          if (cachedContainerGuid.Value == System.Guid.Empty)
          {
-            return IsOperator == ADM_ISOPERATOR_ENUM.ADM_ISNOT;
+            return IsOperator == ADM_ISOPERATOR_ENUM.ADM_ISOPERATOR_ISNOT;
          }
          try
          {
@@ -410,7 +410,7 @@ namespace Daldalio.Adaxes.BusinessRules
             // the target is in no container, so the result depends only on the operator.
             if (exception.ErrorCode == -2147463155)
             {
-               return IsOperator == ADM_ISOPERATOR_ENUM.ADM_ISNOT;
+               return IsOperator == ADM_ISOPERATOR_ENUM.ADM_ISOPERATOR_ISNOT;
             }
             throw;
          }
@@ -418,7 +418,7 @@ namespace Daldalio.Adaxes.BusinessRules
          //Check whether the target object has the parents at all.
          if ((containersTarget == null) || (containersTarget.Length == 0))
          {
-            return IsOperator == ADM_ISOPERATOR_ENUM.ADM_ISNOT;
+            return IsOperator == ADM_ISOPERATOR_ENUM.ADM_ISOPERATOR_ISNOT;
          }
 
          if (Scope == ADS_SCOPEENUM.ADS_SCOPE_ONELEVEL)
@@ -432,12 +432,12 @@ namespace Daldalio.Adaxes.BusinessRules
                ((ByteArrayComparer.Default.Compare (containerTarget, containerGuid)
                  == 0)
                 &&
-                 (IsOperator == ADM_ISOPERATOR_ENUM.ADM_IS))
+                 (IsOperator == ADM_ISOPERATOR_ENUM.ADM_ISOPERATOR_IS))
                ||
                ((ByteArrayComparer.Default.Compare (containerTarget, containerGuid)
                  != 0)
                 &&
-                 (IsOperator == ADM_ISOPERATOR_ENUM.ADM_ISNOT))
+                 (IsOperator == ADM_ISOPERATOR_ENUM.ADM_ISOPERATOR_ISNOT))
                ? true : false;
          }
          else if (Scope == ADS_SCOPEENUM.ADS_SCOPE_SUBTREE)
@@ -448,10 +448,10 @@ namespace Daldalio.Adaxes.BusinessRules
             {
                if (ByteArrayComparer.Default.Compare (containerTarget, containerGuid) == 0)
                {
-                  return IsOperator == ADM_ISOPERATOR_ENUM.ADM_IS;
+                  return IsOperator == ADM_ISOPERATOR_ENUM.ADM_ISOPERATOR_IS;
                }
             }
-            return IsOperator == ADM_ISOPERATOR_ENUM.ADM_ISNOT;
+            return IsOperator == ADM_ISOPERATOR_ENUM.ADM_ISOPERATOR_ISNOT;
          }
          else
          {
@@ -562,7 +562,7 @@ namespace Daldalio.Adaxes.BusinessRules
          {
             // An operator outside ADM_IS and ADM_ISNOT gets an "unknown" text instead of an
             // exception so a description can still be shown; an invalid scope still throws.
-            if (IsOperator == ADM_ISOPERATOR_ENUM.ADM_IS)
+            if (IsOperator == ADM_ISOPERATOR_ENUM.ADM_ISOPERATOR_IS)
             {
                switch (Scope)
                {
@@ -574,7 +574,7 @@ namespace Daldalio.Adaxes.BusinessRules
                      throw new InvalidOperationException ();
                }
             }
-            else if (IsOperator == ADM_ISOPERATOR_ENUM.ADM_ISNOT)
+            else if (IsOperator == ADM_ISOPERATOR_ENUM.ADM_ISOPERATOR_ISNOT)
             {
                switch (Scope)
                {

@@ -30,7 +30,7 @@ namespace Daldalio.Adaxes.BusinessRules
         /// </summary>
         public MailEnabledCondition()
         {
-            this.isOperator = ADM_ISOPERATOR_ENUM.ADM_IS;
+            this.isOperator = ADM_ISOPERATOR_ENUM.ADM_ISOPERATOR_IS;
         }
 
         /// <summary>
@@ -40,7 +40,7 @@ namespace Daldalio.Adaxes.BusinessRules
         /// <param name="pipelined"></param>
         public MailEnabledCondition(ClientContext clientContext, bool pipelined) : base(clientContext, pipelined)
         {
-            this.isOperator = ADM_ISOPERATOR_ENUM.ADM_IS;
+            this.isOperator = ADM_ISOPERATOR_ENUM.ADM_ISOPERATOR_IS;
         }
 
         
@@ -136,7 +136,7 @@ namespace Daldalio.Adaxes.BusinessRules
             bool isMailEnabled = ADM_EXCHANGERECIPIENTTYPE_ENUM.ADM_EXCH_RECIPIENT_TYPE_MAILUSER == adsiExchangeMailbox.RecipientType;
             // With ADM_IS a mail user gives true; with ADM_IS_NOT any other recipient type gives
             // true. An unknown operator gives false either way.
-            return isMailEnabled ? IsOperator == ADM_ISOPERATOR_ENUM.ADM_IS : IsOperator == ADM_ISOPERATOR_ENUM.ADM_IS_NOT;
+            return isMailEnabled ? IsOperator == ADM_ISOPERATOR_ENUM.ADM_ISOPERATOR_IS : IsOperator == ADM_ISOPERATOR_ENUM.ADM_ISOPERATOR_ISNOT;
         }
 
         /// <summary>
@@ -220,11 +220,11 @@ namespace Daldalio.Adaxes.BusinessRules
         private string SelectOperatorString(string isOperatorString, string isNotOperatorString)
         {
             // An operator outside IS/IS NOT throws here, so describing such a condition fails.
-            if (IsOperator == ADM_ISOPERATOR_ENUM.ADM_IS)
+            if (IsOperator == ADM_ISOPERATOR_ENUM.ADM_ISOPERATOR_IS)
             {
                 return isOperatorString;
             }
-            else if (IsOperator == ADM_ISOPERATOR_ENUM.ADM_IS_NOT)
+            else if (IsOperator == ADM_ISOPERATOR_ENUM.ADM_ISOPERATOR_ISNOT)
             {
                 return isNotOperatorString;
             }

@@ -30,7 +30,7 @@ namespace Daldalio.Adaxes.BusinessRules
         /// </summary>
         public MailboxEnabledCondition()
         {
-            this.isOperator = ADM_ISOPERATOR_ENUM.ADM_IS;
+            this.isOperator = ADM_ISOPERATOR_ENUM.ADM_ISOPERATOR_IS;
         }
 
         /// <summary>
@@ -40,7 +40,7 @@ namespace Daldalio.Adaxes.BusinessRules
         /// <param name="pipelined"></param>
         public MailboxEnabledCondition(ClientContext clientContext, bool pipelined) : base(clientContext, pipelined)
         {
-            this.isOperator = ADM_ISOPERATOR_ENUM.ADM_IS;
+            this.isOperator = ADM_ISOPERATOR_ENUM.ADM_ISOPERATOR_IS;
         }
 
         /// <summary>
@@ -134,7 +134,7 @@ namespace Daldalio.Adaxes.BusinessRules
             bool isMailboxEnabled = ADM_EXCHANGERECIPIENTTYPE_ENUM.ADM_EXCH_RECIPIENT_TYPE_USERMAILBOX == adsiExchangeMailbox.RecipientType;
             // With ADM_IS a mailbox gives true; with ADM_IS_NOT the absence of a mailbox gives
             // true. Any other operator value makes the condition false in both cases.
-            return isMailboxEnabled ? IsOperator == ADM_ISOPERATOR_ENUM.ADM_IS : IsOperator == ADM_ISOPERATOR_ENUM.ADM_IS_NOT;
+            return isMailboxEnabled ? IsOperator == ADM_ISOPERATOR_ENUM.ADM_ISOPERATOR_IS : IsOperator == ADM_ISOPERATOR_ENUM.ADM_ISOPERATOR_ISNOT;
         }
 
         /// <summary>
@@ -221,11 +221,11 @@ namespace Daldalio.Adaxes.BusinessRules
         {
             // Any operator other than ADM_IS or ADM_IS_NOT has no description text and throws, so
             // a description can fail where Test only returns false.
-            if (IsOperator == ADM_ISOPERATOR_ENUM.ADM_IS)
+            if (IsOperator == ADM_ISOPERATOR_ENUM.ADM_ISOPERATOR_IS)
             {
                 return isOperatorString;
             }
-            else if (IsOperator == ADM_ISOPERATOR_ENUM.ADM_IS_NOT)
+            else if (IsOperator == ADM_ISOPERATOR_ENUM.ADM_ISOPERATOR_ISNOT)
             {
                 return isNotOperatorString;
             }

@@ -145,7 +145,7 @@ namespace Daldalio.Adaxes.BusinessRules
         {
             // Exists and not-exists comparisons have no operand, so the value is left out of the
             // description.
-            bool addValue = !(this.ComparisonOperator == ADM_COMPARISONOPERATOR_ENUM.ADM_CMP_EXISTS || this.ComparisonOperator == ADM_COMPARISONOPERATOR_ENUM.ADM_CMP_NONEXISTS);
+            bool addValue = !(this.ComparisonOperator == ADM_COMPARISONOPERATOR_ENUM.ADM_COMPARISONOPERATOR_NOTEMPTY || this.ComparisonOperator == ADM_COMPARISONOPERATOR_ENUM.ADM_COMPARISONOPERATOR_EMPTY);
 
             string stringValue;
             IADsPropertyValue propertyValue = Value;

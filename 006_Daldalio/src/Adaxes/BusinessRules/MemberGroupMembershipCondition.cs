@@ -164,11 +164,11 @@ namespace Daldalio.Adaxes.BusinessRules
             string operatorName;
             // The wording depends on both the operator and whether only direct membership counts.
             // An unknown operator gets its own text instead of throwing.
-            if (IsOperator == ADM_ISOPERATOR_ENUM.ADM_IS)
+            if (IsOperator == ADM_ISOPERATOR_ENUM.ADM_ISOPERATOR_IS)
             {
                 operatorName = CheckDirectMembersOnly ? ConditionNameTemplates.TrusteeMembershipConditionDescriptionIsDirectMember : ConditionNameTemplates.TrusteeMembershipConditionDescriptionIsMember;
             }
-            else if (IsOperator == ADM_ISOPERATOR_ENUM.ADM_IS_NOT)
+            else if (IsOperator == ADM_ISOPERATOR_ENUM.ADM_ISOPERATOR_ISNOT)
             {
                 operatorName = CheckDirectMembersOnly ? ConditionNameTemplates.TrusteeMembershipConditionDescriptionIsNotDirectMember : ConditionNameTemplates.TrusteeMembershipConditionDescriptionIsNotMember;
             }

@@ -148,7 +148,7 @@ namespace Daldalio.Adaxes.BusinessRules
                 // With nothing to check, the object counts as absent. This also covers a template
                 // that resolved to an empty DN, where ResolveContainedValueReferences clears the
                 // reference.
-                return IsOperator == ADM_ISOPERATOR_ENUM.ADM_ISOPERATOR_DOESNTEXIST;
+                return IsOperator == ADM_ISOPERATOR_ENUM.ADM_ISOPERATOR_ISNOT;
             }
 
             IAdmObjectReference objectToCheckReference;
@@ -166,7 +166,7 @@ namespace Daldalio.Adaxes.BusinessRules
             {
                 // A template that does not parse as a DN is treated like a missing object, so the
                 // condition passes only for the "doesn't exist" operator instead of throwing.
-                return IsOperator == ADM_ISOPERATOR_ENUM.ADM_ISOPERATOR_DOESNTEXIST;
+                return IsOperator == ADM_ISOPERATOR_ENUM.ADM_ISOPERATOR_ISNOT;
             }
 
             try
@@ -176,7 +176,7 @@ namespace Daldalio.Adaxes.BusinessRules
                 AdmObjectBinder.BindToObject(AdmObjectReference.ToAdsPath(objectToCheckReference), null, false, null);
 
                 // The object exists
-                return IsOperator == ADM_ISOPERATOR_ENUM.ADM_ISOPERATOR_EXISTS;
+                return IsOperator == ADM_ISOPERATOR_ENUM.ADM_ISOPERATOR_IS;
             }
             catch (COMException ex)
             {
@@ -186,7 +186,7 @@ namespace Daldalio.Adaxes.BusinessRules
                 if (ex.ErrorCode == ComHresult.FromWin32(ErrorDsNoSuchObject))
                 {
                     // The object doesn't exist
-                    return IsOperator == ADM_ISOPERATOR_ENUM.ADM_ISOPERATOR_DOESNTEXIST;
+                    return IsOperator == ADM_ISOPERATOR_ENUM.ADM_ISOPERATOR_ISNOT;
                 }
 
                 throw;
@@ -432,7 +432,7 @@ namespace Daldalio.Adaxes.BusinessRules
             get
             {
                 // Any operator value other than EXISTS is described as "doesn't exist".
-                if (IsOperator == ADM_ISOPERATOR_ENUM.ADM_ISOPERATOR_EXISTS)
+                if (IsOperator == ADM_ISOPERATOR_ENUM.ADM_ISOPERATOR_IS)
                 {
                     return ConditionNameTemplates.ObjectExistsConditionDescriptionExists;
                 }

@@ -217,7 +217,7 @@ namespace Daldalio.Adaxes.BusinessRules
                     }
                 }
 
-                cachedScriptExecutor = ScriptExecutor.GetExecutor(ADM_SCRIPTTYPE_ENUM.ADM_STPOW);
+                cachedScriptExecutor = ScriptExecutor.GetExecutor(ADM_SCRIPTTYPE_ENUM.ADM_SCRIPTTYPE_POWERSHELL);
                 // RunAs is replaced only when a username or password was found.
                 if (!string.IsNullOrEmpty(username) || !string.IsNullOrEmpty(password))
                 {

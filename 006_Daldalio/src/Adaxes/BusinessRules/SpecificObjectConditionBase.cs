@@ -84,7 +84,7 @@ namespace Daldalio.Adaxes.BusinessRules
 			// With no configured object nothing can match, so only is-not succeeds.
 			if (objectToCompare == null)
 			{
-				return IsOperator == ADM_ISOPERATOR_ENUM.admIsNot;
+				return IsOperator == ADM_ISOPERATOR_ENUM.ADM_ISOPERATOR_ISNOT;
 			}
 
 			// A non-empty Template is treated as a DN; it has already had its value references
@@ -98,7 +98,7 @@ namespace Daldalio.Adaxes.BusinessRules
 			}
 			catch (InvalidDNException)
 			{
-				return IsOperator == ADM_ISOPERATOR_ENUM.admIsNot;
+				return IsOperator == ADM_ISOPERATOR_ENUM.ADM_ISOPERATOR_ISNOT;
 			}
 
 			IAdmObject objectToCompareAdsi;
@@ -114,7 +114,7 @@ namespace Daldalio.Adaxes.BusinessRules
 				// COM failure propagates.
 				if (e.ErrorCode == ComHresult.FromWin32(ErrorDsNoSuchObject))
 				{
-					return IsOperator == ADM_ISOPERATOR_ENUM.admIsNot;
+					return IsOperator == ADM_ISOPERATOR_ENUM.ADM_ISOPERATOR_ISNOT;
 				}
 				throw;
 			}
@@ -126,10 +126,10 @@ namespace Daldalio.Adaxes.BusinessRules
 			// branch.
 			if (!AdsiHelper.IsEqualObject(objectToCompareAdsi, getObjectToCheck))
 			{
-				return IsOperator == ADM_ISOPERATOR_ENUM.admIsNot;
+				return IsOperator == ADM_ISOPERATOR_ENUM.ADM_ISOPERATOR_ISNOT;
 			}
 
-			return IsOperator == ADM_ISOPERATOR_ENUM.admIs;
+			return IsOperator == ADM_ISOPERATOR_ENUM.ADM_ISOPERATOR_IS;
 		}
 
 		// IValueReferenceHolder
@@ -278,7 +278,7 @@ namespace Daldalio.Adaxes.BusinessRules
 		{
 			string opName;
 			// Every value other than admIs is worded as "is not".
-			if (IsOperator == ADM_ISOPERATOR_ENUM.admIs)
+			if (IsOperator == ADM_ISOPERATOR_ENUM.ADM_ISOPERATOR_IS)
 			{
 				opName = ConditionNameTemplates.ConditionDescriptionIs;
 			}

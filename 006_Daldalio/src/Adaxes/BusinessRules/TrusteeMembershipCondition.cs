@@ -113,13 +113,13 @@ namespace Daldalio.Adaxes.BusinessRules
 			string opName;
 			// The wording depends on both the operator and CheckDirectMembersOnly, giving four
 			// variants plus a fallback.
-			if (IsOperator == ADM_ISOPERATOR_ENUM.admIs)
+			if (IsOperator == ADM_ISOPERATOR_ENUM.ADM_ISOPERATOR_IS)
 			{ //Required is check
 				opName = CheckDirectMembersOnly 
 					? Resources.ConditionNameTemplates.TrusteeMembershipConditionDescriptionIsDirectMember 
 					: Resources.ConditionNameTemplates.TrusteeMembershipConditionDescriptionIsMember;
 			}
-			else if (IsOperator == ADM_ISOPERATOR_ENUM.admIsNot)
+			else if (IsOperator == ADM_ISOPERATOR_ENUM.ADM_ISOPERATOR_ISNOT)
 			{ //Required is not check
 				opName = CheckDirectMembersOnly 
 					? Resources.ConditionNameTemplates.TrusteeMembershipConditionDescriptionIsNotDirectMember 

@@ -117,7 +117,7 @@ namespace Daldalio.Adaxes.BusinessRules
             if (user == null)
             {
                 // Any operator other than Is and IsNot returns false on every path.
-                return (this.IsOperator == ADM_ISOPERATOR_ENUM.ADM_OPERATOR_IS_NOT);
+                return (this.IsOperator == ADM_ISOPERATOR_ENUM.ADM_ISOPERATOR_ISNOT);
             }
 
             // bind to target object and get managedBy attribute, if this fails then use the API
@@ -214,12 +214,12 @@ namespace Daldalio.Adaxes.BusinessRules
 
             if (!matched)
             {
-                return (this.IsOperator == ADM_ISOPERATOR_ENUM.ADM_OPERATOR_IS_NOT);
+                return (this.IsOperator == ADM_ISOPERATOR_ENUM.ADM_ISOPERATOR_ISNOT);
             }
 
             // so say "Is"
 
-            return (this.IsOperator == ADM_ISOPERATOR_ENUM.ADM_OPERATOR_IS);
+            return (this.IsOperator == ADM_ISOPERATOR_ENUM.ADM_ISOPERATOR_IS);
         }
 
         #endregion
@@ -270,7 +270,7 @@ namespace Daldalio.Adaxes.BusinessRules
         {
             get
             {
-                if (this.IsOperator == ADM_ISOPERATOR_ENUM.ADM_OPERATOR_IS)
+                if (this.IsOperator == ADM_ISOPERATOR_ENUM.ADM_ISOPERATOR_IS)
                 {
                     return ConditionNameTemplates.ConditionDescriptionIs;
                 }

@@ -35,7 +35,7 @@ namespace Daldalio.Adaxes.BusinessRules
         {
             // Default operator is Is, so a condition built without an operator tests for an
             // assigned role.
-            isOperator = ADM_ISOPERATOR_ENUM.ADM_OPERATOR_IS;
+            isOperator = ADM_ISOPERATOR_ENUM.ADM_ISOPERATOR_IS;
         }
 
         /// <summary>
@@ -46,7 +46,7 @@ namespace Daldalio.Adaxes.BusinessRules
         public TrusteeRoleCondition(ClientContext clientContext, bool pipelined)
             : base(clientContext, pipelined)
         {
-            isOperator = ADM_ISOPERATOR_ENUM.ADM_OPERATOR_IS;
+            isOperator = ADM_ISOPERATOR_ENUM.ADM_ISOPERATOR_IS;
         }
 
         /// <summary>
@@ -252,7 +252,7 @@ namespace Daldalio.Adaxes.BusinessRules
             IAdmObject user = command.ClientContext.AccessToken.GetUser();
             if (user == null)
             {
-                return (this.IsOperator == ADM_ISOPERATOR_ENUM.ADM_OPERATOR_IS_NOT);
+                return (this.IsOperator == ADM_ISOPERATOR_ENUM.ADM_ISOPERATOR_ISNOT);
             }
 
             IAdmRole testRole;
@@ -267,7 +267,7 @@ namespace Daldalio.Adaxes.BusinessRules
                 {
                     // Role has been deleted - and thus there is no way the requested 
                     // trustee to have it 
-                    return (this.IsOperator == ADM_ISOPERATOR_ENUM.ADM_OPERATOR_IS_NOT);
+                    return (this.IsOperator == ADM_ISOPERATOR_ENUM.ADM_ISOPERATOR_ISNOT);
                 }
                 else
                 {
@@ -279,10 +279,10 @@ namespace Daldalio.Adaxes.BusinessRules
             // count.
             if (AccessControlQueries.IsRoleAssigned(testRole, user, command.TargetObject))
             {
-                return (this.IsOperator == ADM_ISOPERATOR_ENUM.ADM_OPERATOR_IS);
+                return (this.IsOperator == ADM_ISOPERATOR_ENUM.ADM_ISOPERATOR_IS);
             }
 
-            return (this.IsOperator == ADM_ISOPERATOR_ENUM.ADM_OPERATOR_IS_NOT);
+            return (this.IsOperator == ADM_ISOPERATOR_ENUM.ADM_ISOPERATOR_ISNOT);
         }
 
         protected override string[] GetInvolvedProperties()
@@ -329,11 +329,11 @@ namespace Daldalio.Adaxes.BusinessRules
             get
             {
                 // Operators other than Is and IsNot get the unknown-assignment text.
-                if (this.IsOperator == ADM_ISOPERATOR_ENUM.ADM_OPERATOR_IS)
+                if (this.IsOperator == ADM_ISOPERATOR_ENUM.ADM_ISOPERATOR_IS)
                 {
                     return ConditionNameTemplates.TrusteeRoleConditionDescriptionIsAssigned;
                 }
-                else if (this.IsOperator == ADM_ISOPERATOR_ENUM.ADM_OPERATOR_IS_NOT)
+                else if (this.IsOperator == ADM_ISOPERATOR_ENUM.ADM_ISOPERATOR_ISNOT)
                 {
                     return ConditionNameTemplates.TrusteeRoleConditionDescriptionIsNotAssigned;
                 }

@@ -229,7 +229,7 @@ namespace Daldalio.Adaxes.BusinessRules
 			IAdmObject clientObject = command.ClientContext.AccessToken.GetUser();
 			if (clientObject == null)
 			{
-				return (IsOperator == ADM_ISOPERATOR_ENUM.ADM_ISOPERATOR_IS_NOT);
+				return (IsOperator == ADM_ISOPERATOR_ENUM.ADM_ISOPERATOR_ISNOT);
 			}
 
 			Guid requiredObjectGuid;
@@ -260,7 +260,7 @@ namespace Daldalio.Adaxes.BusinessRules
 						Logger.Log( 2102,
 							ex.Message, conditionDescription );
 					}
-					return (IsOperator == ADM_ISOPERATOR_ENUM.ADM_ISOPERATOR_IS_NOT);
+					return (IsOperator == ADM_ISOPERATOR_ENUM.ADM_ISOPERATOR_ISNOT);
 				}
 
 				requiredObjectGuid = requiredObject.ObjectInfo.ObjectGuid;
@@ -277,7 +277,7 @@ namespace Daldalio.Adaxes.BusinessRules
 				{
 					if (ex.ErrorCode == ComHresult.FromWin32( (int)Win32ErrorCode.ERROR_DS_NO_SUCH_OBJECT ))
 					{
-						return (IsOperator == ADM_ISOPERATOR_ENUM.ADM_ISOPERATOR_IS_NOT);
+						return (IsOperator == ADM_ISOPERATOR_ENUM.ADM_ISOPERATOR_ISNOT);
 					}
 					throw;
 				}
@@ -286,13 +286,13 @@ namespace Daldalio.Adaxes.BusinessRules
 			// An empty GUID means no user is configured, which is never a match.
 			if (requiredObjectGuid == Guid.Empty)
 			{
-				return (IsOperator == ADM_ISOPERATOR_ENUM.ADM_ISOPERATOR_IS_NOT);
+				return (IsOperator == ADM_ISOPERATOR_ENUM.ADM_ISOPERATOR_ISNOT);
 			}
 
 			Guid currentUserGuid = clientObject.ObjectInfo.ObjectGuid;
 			if (currentUserGuid == Guid.Empty)
 			{
-				return (IsOperator == ADM_ISOPERATOR_ENUM.ADM_ISOPERATOR_IS_NOT);
+				return (IsOperator == ADM_ISOPERATOR_ENUM.ADM_ISOPERATOR_ISNOT);
 			}
 
 			// Identity is compared by object GUID only, so a renamed or moved account still
@@ -302,7 +302,7 @@ namespace Daldalio.Adaxes.BusinessRules
 				return (IsOperator == ADM_ISOPERATOR_ENUM.ADM_ISOPERATOR_IS);
 			}
 
-			return (IsOperator == ADM_ISOPERATOR_ENUM.ADM_ISOPERATOR_IS_NOT);
+			return (IsOperator == ADM_ISOPERATOR_ENUM.ADM_ISOPERATOR_ISNOT);
 		}
 
 		/// <summary>
@@ -347,7 +347,7 @@ namespace Daldalio.Adaxes.BusinessRules
 				{
 					return ConditionNameTemplates.ConditionDescriptionIs;
 				}
-				else if (IsOperator == ADM_ISOPERATOR_ENUM.ADM_ISOPERATOR_IS_NOT)
+				else if (IsOperator == ADM_ISOPERATOR_ENUM.ADM_ISOPERATOR_ISNOT)
 				{
 					return ConditionNameTemplates.ConditionDescriptionIsNot;
 				}

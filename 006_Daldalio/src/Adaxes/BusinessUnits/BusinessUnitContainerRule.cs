@@ -57,7 +57,7 @@ namespace Daldalio.Adaxes.BusinessUnits
 		{
 			get
 			{
-				return ADM_BUSINESSUNITMEMBERSHIPTYPE_ENUM.ADSI_BUSINESSUNITMEMBERSHIPTYPE_CONTAINER;
+				return ADM_BUSINESSUNITMEMBERSHIPTYPE_ENUM.ADM_BUSINESSUNITMEMBERSHIPTYPE_CONTAINER;
 			}
 		}
 		
@@ -186,7 +186,7 @@ namespace Daldalio.Adaxes.BusinessUnits
 			}
 
 			CompoundCriteriaItem item = new CompoundCriteriaItem();
-			item.SetLogicalOperator(LogicalOperator.AND);
+			item.SetLogicalOperator(LogicalOperator.And);
 			if (scope != null)
 				item.Add(scope);
 
@@ -195,7 +195,7 @@ namespace Daldalio.Adaxes.BusinessUnits
 				item.Add(new SimpleCriteriaItem()
 					.SetProperty("adm-SearchAttrObjectType")
 					.SetComparisonOperator("eq")
-					.SetValueLogicalOperator(LogicalOperator.OR)
+					.SetValueLogicalOperator(LogicalOperator.Or)
 					.AddValues(objectTypes)
 					);
 			}

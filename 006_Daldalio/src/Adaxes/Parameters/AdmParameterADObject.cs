@@ -205,7 +205,7 @@ namespace Daldalio.Adaxes.Parameters
 
         protected override ADM_PARAMETERTYPE_ENUM ParameterType
         {
-            get { return ADM_PARAMETERTYPE_ENUM.ADM_PARAMETERTYPE_ADOBJECT; }
+            get { return ADM_PARAMETERTYPE_ENUM.ADM_PARAMETERTYPE_DIRECTORYOBJECT; }
         }
 
         #endregion // Properties

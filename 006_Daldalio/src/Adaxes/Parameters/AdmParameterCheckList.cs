@@ -118,7 +118,7 @@ namespace Daldalio.Adaxes.Parameters
         /// <summary>Gets parameter type.</summary>
         protected override ADM_PARAMETERTYPE_ENUM ParameterType
         {
-            get { return ADM_PARAMETERTYPE_ENUM.ADM_PARAMTYPE_CHECK_LIST; }
+            get { return ADM_PARAMETERTYPE_ENUM.ADM_PARAMETERTYPE_CHECKLIST; }
         }
 
         /// <summary>Gets the string, that represents the parameter.</summary>

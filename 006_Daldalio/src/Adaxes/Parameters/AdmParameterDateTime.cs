@@ -94,7 +94,7 @@ namespace Daldalio.Adaxes.Parameters
         /// <summary>Gets parameter type.</summary>
         protected override ADM_PARAMETERTYPE_ENUM ParameterType
         {
-            get { return ADM_PARAMETERTYPE_ENUM.ADM_PARAMTYPE_DATETIME; }
+            get { return ADM_PARAMETERTYPE_ENUM.ADM_PARAMETERTYPE_DATETIME; }
         }
 
         /// <summary>

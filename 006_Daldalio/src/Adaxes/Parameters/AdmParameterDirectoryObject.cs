@@ -145,7 +145,7 @@ namespace Daldalio.Adaxes.Parameters
 
         protected override ADM_PARAMETERTYPE_ENUM ParameterType
         {
-            get { return ADM_PARAMETERTYPE_ENUM.ADM_PARAMETERTYPE_ADOBJECT; }
+            get { return ADM_PARAMETERTYPE_ENUM.ADM_PARAMETERTYPE_DIRECTORYOBJECT; }
         }
 
         public override string ValueToString(object valueArg, ADM_VALUETARGET_ENUM valueTargetArg)

@@ -77,7 +77,7 @@ namespace Daldalio.Adaxes.Parameters
                         && DateTime.TryParse(resValue, CultureInfo.CurrentCulture, DateTimeStyles.RoundtripKind, out date))
                         resValue = date.ToString("g", CultureInfo.CurrentCulture);
                     break;
-                case ADM_PARAMETERTYPE_ENUM.ADM_PARAMETERTYPE_LISTOFVALUES:
+                case ADM_PARAMETERTYPE_ENUM.ADM_PARAMETERTYPE_LIST:
                     var predefValue = ((IAdmParameterListOfValues)param).GetPredefinedValue(value);
                     if (predefValue != null)
                         resValue = predefValue.DisplayName;
@@ -108,14 +108,14 @@ namespace Daldalio.Adaxes.Parameters
                         resValue = PropertyNameHelper.GetDisplayNameEx(value, ServiceContext.Instance, options);
                     }
                     break;    
-                case ADM_PARAMETERTYPE_ENUM.ADM_PARAMETERTYPE_ADOBJECT:
+                case ADM_PARAMETERTYPE_ENUM.ADM_PARAMETERTYPE_DIRECTORYOBJECT:
                     // Directory object values return one entry per object instead of one joined
                     // string.
                     return GetAdObjectParameterValuesDisplayText(param, valueObj);
                 case ADM_PARAMETERTYPE_ENUM.ADM_PARAMETERTYPE_TEXT:
                     // Password text is always masked, whatever its length, and even when the value
                     // is empty.
-                    if (((IAdmParameterText2)param).ValueType == ParameterTextValueType.PasswordText)
+                    if (((IAdmParameterText2)param).ValueType == ParameterTextValueType.Password)
                         resValue = "******";
                     break;
             }

@@ -36,7 +36,7 @@ namespace Daldalio.Adaxes.Parameters
 
 		private bool allowEmptyValue = false;
 
-		private ParameterTextValueType valueType = ParameterTextValueType.Regular;
+		private ParameterTextValueType valueType = ParameterTextValueType.Text;
 		#endregion
 
 		#region IAdmParameterText Members
@@ -61,7 +61,7 @@ namespace Daldalio.Adaxes.Parameters
 					// Save value-type if Numeric was unset.
 					if (valueType == ParameterTextValueType.Numeric)
 					{
-						valueType = ParameterTextValueType.Regular;
+						valueType = ParameterTextValueType.Text;
 					}
 				}
 			}

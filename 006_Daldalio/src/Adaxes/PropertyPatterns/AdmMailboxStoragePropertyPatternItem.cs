@@ -91,7 +91,7 @@ namespace Daldalio.Adaxes.PropertyPatterns
 			catch (COMException exception)
 			{
 				if (exception.ErrorCode == E_ADS_PROPERTY_NOT_FOUND)
-					return ADM_MAILBOXSTORAGESELECTIONTYPE_ENUM.ADM_MAILBOXSTORAGESELECTIONTYPE_EMPTY;
+					return ADM_MAILBOXSTORAGESELECTIONTYPE_ENUM.ADM_MAILBOXSTORAGESELECTIONTYPE_NONE;
 
 				throw;
 			}

@@ -86,7 +86,7 @@ namespace Daldalio.Adaxes.PropertyPatterns
                     // distribution and dynamic distribution groups keep allowExternalSenders.
                     if (items.TryGetValue("visibility", out item)
                         && item.DefaultValue != null
-                        && azureGroupType != AzureADGroupType.Unified)
+                        && azureGroupType != AzureADGroupType.Microsoft365)
                     {
                         item.ResetDefaultValue();
                     }
@@ -104,7 +104,7 @@ namespace Daldalio.Adaxes.PropertyPatterns
                     // whatever the pattern says.
                     if (items.TryGetValue("mailNickname", out item)
                         && item.DefaultValue != null
-                        && azureGroupType == AzureADGroupType.Unified)
+                        && azureGroupType == AzureADGroupType.Microsoft365)
                     {
                         item.GenerateDefaultValueDuringCreating = true;
                         item.GenerateDefaultValueDuringEditing = true;
@@ -802,7 +802,7 @@ namespace Daldalio.Adaxes.PropertyPatterns
                 // For Azure objects, "c" and "co" are two forms of the same country value, so a
                 // missing entry is built from whichever of the pair the user did set. This keeps a
                 // required check on one of them from failing when only the other was sent.
-                if (((IAdmTop)command.TargetObject).DirectoryType == DirectoryType.Azure
+                if (((IAdmTop)command.TargetObject).DirectoryType == DirectoryType.AzureAD
                     && CountryPropertyHelper.IsCountrySpecificProperty(propertyName))
                 {
                     return TryCreateCountryPropertyEntry(propertyName);
@@ -1143,7 +1143,7 @@ namespace Daldalio.Adaxes.PropertyPatterns
             // continues, so all violations are reported together.
             command.State = OPERATION_STATE_ENUM.OPERATION_STATE_FAILED_TO_EXEC;
             AdmExecutionLogEntry logEntry = new AdmExecutionLogEntry(
-                ComHresult.FromWin32(8239), MessageType.Failure, message, PropertyPatternsCommandProcessor.Name);
+                ComHresult.FromWin32(8239), MessageType.Error, message, PropertyPatternsCommandProcessor.Name);
 
             command.ExecutionLog.Add(logEntry);
         }

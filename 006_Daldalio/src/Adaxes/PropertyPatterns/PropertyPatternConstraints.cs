@@ -134,16 +134,16 @@ namespace Daldalio.Adaxes.PropertyPatterns
             // bad-parameter code before an instance is created.
             switch (typeArg)
             {
-            case ADM_PROPERTYCONSTRAINTTYPE_ENUM.ADM_PCT_REGEXPPATTERN:
+            case ADM_PROPERTYCONSTRAINTTYPE_ENUM.ADM_PROPERTYCONSTRAINTTYPE_REGEXP:
                 newItem = new RegexpConstraint();
                 break;
-            case ADM_PROPERTYCONSTRAINTTYPE_ENUM.ADM_PCT_VALUELENGTH:
+            case ADM_PROPERTYCONSTRAINTTYPE_ENUM.ADM_PROPERTYCONSTRAINTTYPE_VALUELENGTH:
                 newItem = new ValueLengthConstraint();
                 break;
-            case ADM_PROPERTYCONSTRAINTTYPE_ENUM.ADM_PCT_NUMVALUERANGE:
+            case ADM_PROPERTYCONSTRAINTTYPE_ENUM.ADM_PROPERTYCONSTRAINTTYPE_VALUERANGE:
                 newItem = new ValueRangeConstraint();
                 break;
-            case ADM_PROPERTYCONSTRAINTTYPE_ENUM.ADM_PCT_STRVALUE:
+            case ADM_PROPERTYCONSTRAINTTYPE_ENUM.ADM_PROPERTYCONSTRAINTTYPE_STRINGVALUE:
                 newItem = new StringValueConstraint();
                 break;
             default:

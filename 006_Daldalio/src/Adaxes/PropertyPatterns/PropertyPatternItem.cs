@@ -80,7 +80,7 @@ namespace Daldalio.Adaxes.PropertyPatterns
                 if (StringComparer.OrdinalIgnoreCase.Equals(propertyName, "mailNickname"))
                 {
                     string objClassName = AdsiHelper.GetObjectClassName(obj);
-                    generateDefaultValueDuringCreating = (obj.DirectoryType == DirectoryType.ActiveDirectory) ||
+                    generateDefaultValueDuringCreating = (obj.DirectoryType == DirectoryType.OnPremise) ||
                             StringComparer.OrdinalIgnoreCase.Equals("adm-RoomMailbox", objClassName) ||
                             StringComparer.OrdinalIgnoreCase.Equals("adm-EquipmentMailbox", objClassName);
                     generateDefaultValueDuringEditing = true;
@@ -110,8 +110,8 @@ namespace Daldalio.Adaxes.PropertyPatterns
             }
             //Process helpmode stuff
             hint = AdsiHelper.GetAttributeValue(propertyList, AdmPropertyList.Names.ADM_HintText, (string)null);
-            propertyInfoMode = (ADM_PROPERTYPATTERNINFOMODE_ENUM)AdsiHelper.GetAttributeValue(propertyList, AdmPropertyList.Names.ADM_PropertyInfoMode, (int)ADM_PROPERTYPATTERNINFOMODE_ENUM.ADM_PPIM_NONE);
-            if (propertyInfoMode == ADM_PROPERTYPATTERNINFOMODE_ENUM.ADM_PPIM_CUSTOM_TEXT)
+            propertyInfoMode = (ADM_PROPERTYPATTERNINFOMODE_ENUM)AdsiHelper.GetAttributeValue(propertyList, AdmPropertyList.Names.ADM_PropertyInfoMode, (int)ADM_PROPERTYPATTERNINFOMODE_ENUM.ADM_PROPERTYPATTERNINFOMODE_NONE);
+            if (propertyInfoMode == ADM_PROPERTYPATTERNINFOMODE_ENUM.ADM_PROPERTYPATTERNINFOMODE_HELP)
             {
                 customHelpText = AdsiHelper.GetAttributeValue(propertyList, AdmPropertyList.Names.ADM_HelpText, (string)null);
             }
@@ -382,10 +382,10 @@ namespace Daldalio.Adaxes.PropertyPatterns
                 hint = otherItem.Hint;
             }
             //setting help type
-            if (propertyInfoMode == ADM_PROPERTYPATTERNINFOMODE_ENUM.ADM_PPIM_NONE && otherItem.PropertyInfoMode != ADM_PROPERTYPATTERNINFOMODE_ENUM.ADM_PPIM_NONE)
+            if (propertyInfoMode == ADM_PROPERTYPATTERNINFOMODE_ENUM.ADM_PROPERTYPATTERNINFOMODE_NONE && otherItem.PropertyInfoMode != ADM_PROPERTYPATTERNINFOMODE_ENUM.ADM_PROPERTYPATTERNINFOMODE_NONE)
             {
                 propertyInfoMode = otherItem.PropertyInfoMode;
-                if (propertyInfoMode == ADM_PROPERTYPATTERNINFOMODE_ENUM.ADM_PPIM_CUSTOM_TEXT)
+                if (propertyInfoMode == ADM_PROPERTYPATTERNINFOMODE_ENUM.ADM_PROPERTYPATTERNINFOMODE_HELP)
                 {
                     customHelpText = otherItem.CustomHelpText;
                 }

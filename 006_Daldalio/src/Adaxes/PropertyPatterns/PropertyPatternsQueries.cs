@@ -483,7 +483,7 @@ namespace Daldalio.Adaxes.PropertyPatterns
 				// AAD and gets false on creation.
 				if (StringComparer.OrdinalIgnoreCase.Equals(propertyName, "mailNickname") && defaultValue != null) {
 					// Special condition for hybrid mailboxes when internal domain is set through default value, but is allowed to be changed when editing
-					generateDefaultValueOnAdd = objectsInfo.DirectoryTypes == DirectoryTypes.AAD || StringComparer.OrdinalIgnoreCase.Equals("adm-RoomMailbox", objectsInfo.ObjectType) || StringComparer.OrdinalIgnoreCase.Equals("adm-EquipmentMailbox", objectsInfo.ObjectType);
+					generateDefaultValueOnAdd = objectsInfo.DirectoryTypes == DirectoryTypes.AzureAD || StringComparer.OrdinalIgnoreCase.Equals("adm-RoomMailbox", objectsInfo.ObjectType) || StringComparer.OrdinalIgnoreCase.Equals("adm-EquipmentMailbox", objectsInfo.ObjectType);
 					generateDefaultValueOnEdit = true;
 					result = new AdmPropertyPatternItemInfo(
 						propertyName, defaultValue, generateDefaultValueOnAdd, generateDefaultValueOnEdit, isRequired, constraintsInfo, item.Hint, item.PropertyInfoMode, item.CustomHelpText
@@ -511,22 +511,22 @@ namespace Daldalio.Adaxes.PropertyPatterns
 				IAdmPropertyPatternConstraintInfo patternConstraint;
 				switch (constraint.Type)
 				{
-					case ADM_PROPERTYCONSTRAINTTYPE_ENUM.ADM_PROPERTYCONSTRAINTTYPE_ENUM_REGEXP:
+					case ADM_PROPERTYCONSTRAINTTYPE_ENUM.ADM_PROPERTYCONSTRAINTTYPE_REGEXP:
 						IAdmRegexpConstraint regexConstraint = (IAdmRegexpConstraint)constraint;
 						patternConstraint = new AdmRegexpConstraintInfo(regexConstraint.RegularExpression, regexConstraint.CustomErrorMessage, description, descriptionXml, constraintType, constraintCategory);
 						break;
 
-					case ADM_PROPERTYCONSTRAINTTYPE_ENUM.ADM_PROPERTYCONSTRAINTTYPE_ENUM_VALUELENGTH:
+					case ADM_PROPERTYCONSTRAINTTYPE_ENUM.ADM_PROPERTYCONSTRAINTTYPE_VALUELENGTH:
 						IAdmValueLengthConstraint lengthConstraint = (IAdmValueLengthConstraint)constraint;
 						patternConstraint = new AdmValueLengthConstraintInfo(lengthConstraint.MaxLength, lengthConstraint.MinLength, description, descriptionXml, constraintType, constraintCategory);
 						break;
 
-					case ADM_PROPERTYCONSTRAINTTYPE_ENUM.ADM_PROPERTYCONSTRAINTTYPE_ENUM_VALUERANGE:
+					case ADM_PROPERTYCONSTRAINTTYPE_ENUM.ADM_PROPERTYCONSTRAINTTYPE_VALUERANGE:
 						IAdmValueRangeConstraint valueConstraint = (IAdmValueRangeConstraint)constraint;
 						patternConstraint = new AdmValueRangeConstraintInfo(valueConstraint.Values, valueConstraint.AreValuesDenied, description, descriptionXml, constraintType, constraintCategory);
 						break;
 
-					case ADM_PROPERTYCONSTRAINTTYPE_ENUM.ADM_PROPERTYCONSTRAINTTYPE_ENUM_STRINGVALUE:
+					case ADM_PROPERTYCONSTRAINTTYPE_ENUM.ADM_PROPERTYCONSTRAINTTYPE_STRINGVALUE:
 						IAdmStringValueConstraint stringConstraint = (IAdmStringValueConstraint)constraint;
 						patternConstraint = new AdmStringValueConstraintInfo(
 							stringConstraint.StartWith, stringConstraint.NotStartWith, stringConstraint.EndWith, stringConstraint.NotEndWith, stringConstraint.Contain, stringConstraint.NotContain, description, descriptionXml, constraintType, constraintCategory

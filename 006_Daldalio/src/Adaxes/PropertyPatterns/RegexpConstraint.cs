@@ -87,7 +87,7 @@ namespace Daldalio.Adaxes.PropertyPatterns
 			get
 			{
 				EnsureInitialized();
-				return ADM_PROPERTYCONSTRAINTTYPE_ENUM.ADM_PROPERTYCONSTRAINTTYPE_Regexp;
+				return ADM_PROPERTYCONSTRAINTTYPE_ENUM.ADM_PROPERTYCONSTRAINTTYPE_REGEXP;
 			}
 		}
 

@@ -121,7 +121,7 @@ namespace Daldalio.Adaxes.PropertyPatterns
 			get
 			{
 				EnsureInitialized();
-				return ADM_PROPERTYCONSTRAINTTYPE_ENUM.ADM_PROPERTYCONSTRAINTTYPE_StringValue;
+				return ADM_PROPERTYCONSTRAINTTYPE_ENUM.ADM_PROPERTYCONSTRAINTTYPE_STRINGVALUE;
 			}
 		}
 

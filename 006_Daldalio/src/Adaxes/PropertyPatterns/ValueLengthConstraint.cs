@@ -70,7 +70,7 @@ namespace Daldalio.Adaxes.PropertyPatterns
 			get
 			{
 				EnsureInitialized();
-				return ADM_PROPERTYCONSTRAINTTYPE_ENUM.ADM_PROPERTYCONSTRAINTTYPE_ValueLength;
+				return ADM_PROPERTYCONSTRAINTTYPE_ENUM.ADM_PROPERTYCONSTRAINTTYPE_VALUELENGTH;
 			}
 		}
 

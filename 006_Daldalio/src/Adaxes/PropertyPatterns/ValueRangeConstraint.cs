@@ -226,7 +226,7 @@ namespace Daldalio.Adaxes.PropertyPatterns
 			get
 			{
 				EnsureInitialized();
-				return ADM_PROPERTYCONSTRAINTTYPE_ENUM.ADM_CONSTRAINTTYPE_VALUERANGE;
+				return ADM_PROPERTYCONSTRAINTTYPE_ENUM.ADM_PROPERTYCONSTRAINTTYPE_VALUERANGE;
 			}
 		}
 

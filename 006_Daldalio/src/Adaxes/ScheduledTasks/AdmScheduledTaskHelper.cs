@@ -86,20 +86,20 @@ namespace Daldalio.Adaxes.ScheduledTasks
                 typeof(ADM_RECURRENCEPATTERNTYPE_ENUM), intRecurType);
             result.RecurrenceType = (ADM_RECURRENCEPATTERNTYPE_ENUM)intRecurType;
 
-            if (ADM_RECURRENCEPATTERNTYPE_ENUM.RCRTYPE_MINUTELY == result.RecurrenceType
-                || ADM_RECURRENCEPATTERNTYPE_ENUM.RCRTYPE_HOURLY == result.RecurrenceType
-                || ADM_RECURRENCEPATTERNTYPE_ENUM.RCRTYPE_DAILY == result.RecurrenceType)
+            if (ADM_RECURRENCEPATTERNTYPE_ENUM.ADM_RECURRENCEPATTERNTYPE_MINUTELY == result.RecurrenceType
+                || ADM_RECURRENCEPATTERNTYPE_ENUM.ADM_RECURRENCEPATTERNTYPE_HOURLY == result.RecurrenceType
+                || ADM_RECURRENCEPATTERNTYPE_ENUM.ADM_RECURRENCEPATTERNTYPE_DAILY == result.RecurrenceType)
             {
                 // A missing interval defaults to 1, meaning every minute, hour or day.
                 result.Interval = AdsiHelper.GetAttributeValue<int>(obj, numOfPeriodsAttr, 1);
             }
 
-            if (ADM_RECURRENCEPATTERNTYPE_ENUM.RCRTYPE_WEEKLY == result.RecurrenceType)
+            if (ADM_RECURRENCEPATTERNTYPE_ENUM.ADM_RECURRENCEPATTERNTYPE_WEEKLY == result.RecurrenceType)
             {
                 result.DayOfWeekMask = (ADM_DAYSOFWEEK_ENUM)AdsiHelper.GetAttributeValue<int>(obj, weekDaysAttr, 0);
             }
 
-            if (ADM_RECURRENCEPATTERNTYPE_ENUM.RCRTYPE_MONTHLY == result.RecurrenceType)
+            if (ADM_RECURRENCEPATTERNTYPE_ENUM.ADM_RECURRENCEPATTERNTYPE_MONTHLY == result.RecurrenceType)
             {
                 // A missing month day is returned as -1.
                 result.DayOfMonth = AdsiHelper.GetAttributeValue<int>(obj, monthDayAttr, -1);
@@ -130,9 +130,9 @@ namespace Daldalio.Adaxes.ScheduledTasks
 
             obj.Put("adm-SchedulePeriodType", (int)recurrencePattern.RecurrenceType);
 
-            if (ADM_RECURRENCEPATTERNTYPE_ENUM.RCRTYPE_MINUTELY == recurrencePattern.RecurrenceType
-                || ADM_RECURRENCEPATTERNTYPE_ENUM.RCRTYPE_HOURLY == recurrencePattern.RecurrenceType
-                || ADM_RECURRENCEPATTERNTYPE_ENUM.RCRTYPE_DAILY == recurrencePattern.RecurrenceType)
+            if (ADM_RECURRENCEPATTERNTYPE_ENUM.ADM_RECURRENCEPATTERNTYPE_MINUTELY == recurrencePattern.RecurrenceType
+                || ADM_RECURRENCEPATTERNTYPE_ENUM.ADM_RECURRENCEPATTERNTYPE_HOURLY == recurrencePattern.RecurrenceType
+                || ADM_RECURRENCEPATTERNTYPE_ENUM.ADM_RECURRENCEPATTERNTYPE_DAILY == recurrencePattern.RecurrenceType)
             {
                 obj.Put("adm-ScheduleNumOfPeriods", recurrencePattern.Interval);
             }
@@ -141,7 +141,7 @@ namespace Daldalio.Adaxes.ScheduledTasks
                 obj.Put("adm-ScheduleNumOfPeriods", null);
             }
 
-            if (ADM_RECURRENCEPATTERNTYPE_ENUM.RCRTYPE_WEEKLY == recurrencePattern.RecurrenceType)
+            if (ADM_RECURRENCEPATTERNTYPE_ENUM.ADM_RECURRENCEPATTERNTYPE_WEEKLY == recurrencePattern.RecurrenceType)
             {
                 obj.Put("adm-ScheduleWeekDays", (int)recurrencePattern.DayOfWeekMask);
             }
@@ -150,7 +150,7 @@ namespace Daldalio.Adaxes.ScheduledTasks
                 obj.Put("adm-ScheduleWeekDays", null);
             }
 
-            if (ADM_RECURRENCEPATTERNTYPE_ENUM.RCRTYPE_MONTHLY == recurrencePattern.RecurrenceType)
+            if (ADM_RECURRENCEPATTERNTYPE_ENUM.ADM_RECURRENCEPATTERNTYPE_MONTHLY == recurrencePattern.RecurrenceType)
             {
                 obj.Put("adm-ScheduleMonthDay", recurrencePattern.DayOfMonth);
             }
@@ -280,8 +280,8 @@ namespace Daldalio.Adaxes.ScheduledTasks
             // Only a non-recurring task flagged for deletion is removed; recurring tasks keep
             // running on later cycles even when the flag is set.
             if (AdsiHelper.GetAttributeValue(taskObj, "adm-ScheduleDeleteTaskAfterExecution", false) &&
-                AdsiHelper.GetAttributeValue(taskObj, "adm-SchedulePeriodType", ADM_RECURRENCEPATTERNTYPE_ENUM.RCRTYPE_NONE) ==
-                ADM_RECURRENCEPATTERNTYPE_ENUM.RCRTYPE_NONRECUR)
+                AdsiHelper.GetAttributeValue(taskObj, "adm-SchedulePeriodType", ADM_RECURRENCEPATTERNTYPE_ENUM.ADM_RECURRENCEPATTERNTYPE_NONE) ==
+                ADM_RECURRENCEPATTERNTYPE_ENUM.ADM_RECURRENCEPATTERNTYPE_ONCE)
             {
                 ((IADsDeleteOps)scheduledTask).DeleteObject(ADM_DELETEOBJECTFLAGS_ENUM.ADM_FLAG_RECURSIVE);
 

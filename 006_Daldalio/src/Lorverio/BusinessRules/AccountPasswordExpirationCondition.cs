@@ -108,15 +108,15 @@ public ADM_PERIODCOMPARISONOPERATOR_ENUM PeriodOperator
 		// The stored periodOperator is kept unchanged by the setter; only the getter masks it, so
 		// switching back to a period-based operator restores the earlier value.
 		if ((expirationOperator ==
-				ADM_EXPIRATIONOPERATOR_ENUM.adm_HasExpired) ||
+				ADM_EXPIRATIONOPERATOR_ENUM.ADM_EXPIRATIONOPERATOR_HASEXPIRED) ||
 			(expirationOperator ==
-				ADM_EXPIRATIONOPERATOR_ENUM.adm_HasNotExpired) ||
+				ADM_EXPIRATIONOPERATOR_ENUM.ADM_EXPIRATIONOPERATOR_HASNOTEXPIRED) ||
 			(expirationOperator ==
-				ADM_EXPIRATIONOPERATOR_ENUM.adm_NeverExpires) ||
+				ADM_EXPIRATIONOPERATOR_ENUM.ADM_EXPIRATIONOPERATOR_NEVEREXPIRES) ||
 			(expirationOperator ==
-				ADM_EXPIRATIONOPERATOR_ENUM.adm_NotNeverExpires))
+				ADM_EXPIRATIONOPERATOR_ENUM.ADM_EXPIRATIONOPERATOR_EXPIRES))
 		{
-			return ADM_PERIODCOMPARISONOPERATOR_ENUM.adm_LessThan;
+			return ADM_PERIODCOMPARISONOPERATOR_ENUM.ADM_EXPIRATIONCOMPARISONOPERATOR_LESSTHAN;
 		}
 		return periodOperator;
 	}
@@ -140,13 +140,13 @@ public int PeriodValue
 		// As with PeriodOperator, operators that take no period report 0, so two conditions
 		// differing only in an unused stored period still compare equal.
 		if ((expirationOperator ==
-				ADM_EXPIRATIONOPERATOR_ENUM.adm_HasExpired) ||
+				ADM_EXPIRATIONOPERATOR_ENUM.ADM_EXPIRATIONOPERATOR_HASEXPIRED) ||
 			(expirationOperator ==
-				ADM_EXPIRATIONOPERATOR_ENUM.adm_HasNotExpired) ||
+				ADM_EXPIRATIONOPERATOR_ENUM.ADM_EXPIRATIONOPERATOR_HASNOTEXPIRED) ||
 			(expirationOperator ==
-				ADM_EXPIRATIONOPERATOR_ENUM.adm_NeverExpires) ||
+				ADM_EXPIRATIONOPERATOR_ENUM.ADM_EXPIRATIONOPERATOR_NEVEREXPIRES) ||
 			(expirationOperator ==
-				ADM_EXPIRATIONOPERATOR_ENUM.adm_NotNeverExpires))
+				ADM_EXPIRATIONOPERATOR_ENUM.ADM_EXPIRATIONOPERATOR_EXPIRES))
 		{
 			return 0;
 		}
@@ -209,11 +209,11 @@ public override bool Test(ICommand command)
 	string propertyValue;
 	switch (ExpirationType)
 	{
-	case ADM_EXPIRATIONTYPE_ENUM.adm_Account:
+	case ADM_EXPIRATIONTYPE_ENUM.ADM_EXPIRATIONTYPE_ACCOUNT:
 		propertyValue = "accountExpires";
 		break;
 
-	case ADM_EXPIRATIONTYPE_ENUM.adm_Password:
+	case ADM_EXPIRATIONTYPE_ENUM.ADM_EXPIRATIONTYPE_PASSWORD:
 		propertyValue = "adm-PasswordExpires";
 		break;
 
@@ -302,9 +302,9 @@ private string GetDescriptionImpl(bool forXml)
 	// Chooses the template from the raw operator field; only will-expire and expired include a
 	// period value.
 	bool useTriplet = (expirationOperator ==
-			ADM_EXPIRATIONOPERATOR_ENUM.adm_WillExipre) ||
+			ADM_EXPIRATIONOPERATOR_ENUM.ADM_EXPIRATIONOPERATOR_WILLEXPIRE) ||
 		(expirationOperator ==
-			ADM_EXPIRATIONOPERATOR_ENUM.adm_Expired);
+			ADM_EXPIRATIONOPERATOR_ENUM.ADM_EXPIRATIONOPERATOR_EXPIRED);
 
 	string expirationTypeText = GetExpirationTypeAsString();
 	if (xmlEncoder != null)
@@ -376,10 +376,10 @@ private string GetExpirationTypeAsString()
 {
 	switch (expirationType)
 	{
-	case ADM_EXPIRATIONTYPE_ENUM.adm_Account:
+	case ADM_EXPIRATIONTYPE_ENUM.ADM_EXPIRATIONTYPE_ACCOUNT:
 		return ConditionNameTemplates.AccountPwdExpirationConditionAccount;
 
-	case ADM_EXPIRATIONTYPE_ENUM.adm_Password:
+	case ADM_EXPIRATIONTYPE_ENUM.ADM_EXPIRATIONTYPE_PASSWORD:
 		return ConditionNameTemplates.AccountPwdExpirationConditionPassword;
 	}
 	return string.Empty;
@@ -389,22 +389,22 @@ private string GetExpirationOperatorAsString()
 {
 	switch (expirationOperator)
 	{
-	case ADM_EXPIRATIONOPERATOR_ENUM.adm_WillExipre:
+	case ADM_EXPIRATIONOPERATOR_ENUM.ADM_EXPIRATIONOPERATOR_WILLEXPIRE:
 		return ConditionNameTemplates.AccountPwdExpirationConditionWillExpire;
 
-	case ADM_EXPIRATIONOPERATOR_ENUM.adm_Expired:
+	case ADM_EXPIRATIONOPERATOR_ENUM.ADM_EXPIRATIONOPERATOR_EXPIRED:
 		return ConditionNameTemplates.AccountPwdExpirationConditionExpired;
 
-	case ADM_EXPIRATIONOPERATOR_ENUM.adm_HasExpired:
+	case ADM_EXPIRATIONOPERATOR_ENUM.ADM_EXPIRATIONOPERATOR_HASEXPIRED:
 		return ConditionNameTemplates.AccountPwdExpirationConditionHasExpired;
 
-	case ADM_EXPIRATIONOPERATOR_ENUM.adm_HasNotExpired:
+	case ADM_EXPIRATIONOPERATOR_ENUM.ADM_EXPIRATIONOPERATOR_HASNOTEXPIRED:
 		return ConditionNameTemplates.AccountPwdExpirationConditionHasNotExpired;
 
-	case ADM_EXPIRATIONOPERATOR_ENUM.adm_NeverExpires:
+	case ADM_EXPIRATIONOPERATOR_ENUM.ADM_EXPIRATIONOPERATOR_NEVEREXPIRES:
 		return ConditionNameTemplates.AccountPwdExpirationConditionNeverExpires;
 
-	case ADM_EXPIRATIONOPERATOR_ENUM.adm_NotNeverExpires:
+	case ADM_EXPIRATIONOPERATOR_ENUM.ADM_EXPIRATIONOPERATOR_EXPIRES:
 		return ConditionNameTemplates.AccountPwdExpirationConditionNotNeverExpires;
 	}
 
@@ -415,13 +415,13 @@ private string GetPeriodOperatorAsString()
 {
 	switch (periodOperator)
 	{
-	case ADM_PERIODCOMPARISONOPERATOR_ENUM.adm_LessThan:
+	case ADM_PERIODCOMPARISONOPERATOR_ENUM.ADM_EXPIRATIONCOMPARISONOPERATOR_LESSTHAN:
 		return ConditionNameTemplates.AccountPwdExpirationConditionLessThan;
 
-	case ADM_PERIODCOMPARISONOPERATOR_ENUM.adm_MoreThan:
+	case ADM_PERIODCOMPARISONOPERATOR_ENUM.ADM_EXPIRATIONCOMPARISONOPERATOR_MORETHAN:
 		return ConditionNameTemplates.AccountPwdExpirationConditionMoreThan;
 
-	case ADM_PERIODCOMPARISONOPERATOR_ENUM.adm_ExactDay:
+	case ADM_PERIODCOMPARISONOPERATOR_ENUM.ADM_EXPIRATIONCOMPARISONOPERATOR_EXACTLY:
 		return string.Empty;
 	}
 	return string.Empty;
@@ -434,12 +434,12 @@ private string GetPeriodValueAsString()
 
 	switch (expirationOperator)
 	{
-	case ADM_EXPIRATIONOPERATOR_ENUM.adm_WillExipre:
+	case ADM_EXPIRATIONOPERATOR_ENUM.ADM_EXPIRATIONOPERATOR_WILLEXPIRE:
 		daysTemplate = ConditionNameTemplates.AccountPwdExpirationConditionDaysTemplate;
 		singularDayText = ConditionNameTemplates.AccountPwdExpirationConditionDay;
 		break;
 
-	case ADM_EXPIRATIONOPERATOR_ENUM.adm_Expired:
+	case ADM_EXPIRATIONOPERATOR_ENUM.ADM_EXPIRATIONOPERATOR_EXPIRED:
 		daysTemplate = ConditionNameTemplates.AccountPwdExpirationConditionDaysAgoTemplate;
 		singularDayText = ConditionNameTemplates.AccountPwdExpirationConditionDayAgo;
 		break;
@@ -494,22 +494,22 @@ private bool Test(ICommand command, string expirationPropertyName)
 	// condition false.
 	switch (ExpirationOperator)
 	{
-	case ADM_EXPIRATIONOPERATOR_ENUM.adm_WillExipre:
+	case ADM_EXPIRATIONOPERATOR_ENUM.ADM_EXPIRATIONOPERATOR_WILLEXPIRE:
 		return TestWillExpire(expirationPropertyValue);
 
-	case ADM_EXPIRATIONOPERATOR_ENUM.adm_Expired:
+	case ADM_EXPIRATIONOPERATOR_ENUM.ADM_EXPIRATIONOPERATOR_EXPIRED:
 		return TestExpired(expirationPropertyValue);
 
-	case ADM_EXPIRATIONOPERATOR_ENUM.adm_HasExpired:
+	case ADM_EXPIRATIONOPERATOR_ENUM.ADM_EXPIRATIONOPERATOR_HASEXPIRED:
 		return TestHasExpired(expirationPropertyValue);
 
-	case ADM_EXPIRATIONOPERATOR_ENUM.adm_HasNotExpired:
+	case ADM_EXPIRATIONOPERATOR_ENUM.ADM_EXPIRATIONOPERATOR_HASNOTEXPIRED:
 		return TestHasNotExpired(expirationPropertyValue);
 
-	case ADM_EXPIRATIONOPERATOR_ENUM.adm_NeverExpires:
+	case ADM_EXPIRATIONOPERATOR_ENUM.ADM_EXPIRATIONOPERATOR_NEVEREXPIRES:
 		return TestNeverExpires(expirationPropertyValue);
 
-	case ADM_EXPIRATIONOPERATOR_ENUM.adm_NotNeverExpires:
+	case ADM_EXPIRATIONOPERATOR_ENUM.ADM_EXPIRATIONOPERATOR_EXPIRES:
 		// NotNeverExpires is the plain negation, so an unspecified or already-expired value makes
 		// it true.
 		return !TestNeverExpires(expirationPropertyValue);
@@ -536,15 +536,15 @@ private bool TestWillExpire(IADsLargeInteger expirationPropertyValue)
 	TimeSpan timespan = expirationDate.Subtract(currentDate);
 	switch (PeriodOperator)
 	{
-	case ADM_PERIODCOMPARISONOPERATOR_ENUM.adm_LessThan:
+	case ADM_PERIODCOMPARISONOPERATOR_ENUM.ADM_EXPIRATIONCOMPARISONOPERATOR_LESSTHAN:
 		// TotalDays is fractional, so with a period of 7, an expiry 6.9 days away passes less-than
 		// and 7.1 days away passes more-than; exactly 7.0 passes neither.
 		return timespan.TotalDays < PeriodValue;
 
-	case ADM_PERIODCOMPARISONOPERATOR_ENUM.adm_MoreThan:
+	case ADM_PERIODCOMPARISONOPERATOR_ENUM.ADM_EXPIRATIONCOMPARISONOPERATOR_MORETHAN:
 		return timespan.TotalDays > PeriodValue;
 
-	case ADM_PERIODCOMPARISONOPERATOR_ENUM.adm_ExactDay:
+	case ADM_PERIODCOMPARISONOPERATOR_ENUM.ADM_EXPIRATIONCOMPARISONOPERATOR_EXACTLY:
 		// Exact-day compares calendar dates only: with a period of 3, an expiration at any time on
 		// today's date plus 3 days matches. This reads the field directly, which here equals
 		// PeriodValue because the operator is will-expire.
@@ -572,13 +572,13 @@ private bool TestExpired(IADsLargeInteger expirationPropertyValue)
 	TimeSpan timespan = currentDate.Subtract(expirationDate);
 	switch (PeriodOperator)
 	{
-	case ADM_PERIODCOMPARISONOPERATOR_ENUM.adm_LessThan:
+	case ADM_PERIODCOMPARISONOPERATOR_ENUM.ADM_EXPIRATIONCOMPARISONOPERATOR_LESSTHAN:
 		return timespan.TotalDays < PeriodValue;
 
-	case ADM_PERIODCOMPARISONOPERATOR_ENUM.adm_MoreThan:
+	case ADM_PERIODCOMPARISONOPERATOR_ENUM.ADM_EXPIRATIONCOMPARISONOPERATOR_MORETHAN:
 		return timespan.TotalDays > PeriodValue;
 
-	case ADM_PERIODCOMPARISONOPERATOR_ENUM.adm_ExactDay:
+	case ADM_PERIODCOMPARISONOPERATOR_ENUM.ADM_EXPIRATIONCOMPARISONOPERATOR_EXACTLY:
 		// Exact-day looks back: with a period of 2, only an expiration on the calendar date two
 		// days before today matches.
 		return currentDate.Date.AddDays(-periodValue) == expirationDate.Date;

@@ -133,23 +133,23 @@ public class AccountStatusCondition : ConditionBase, IAdmAccountStatusCondition
 
 		// Enabled/Disabled are tested from userAccountControl, Locked/NotLocked from the user
 		// object's IsAccountLocked; any other status value makes the condition false.
-		if ((accountStatus == ADM_ACCOUNTSTATUS_ENUM.adm_Enabled) ||
-			(accountStatus == ADM_ACCOUNTSTATUS_ENUM.adm_Disabled))
+		if ((accountStatus == ADM_ACCOUNTSTATUS_ENUM.ADM_ACCOUNTSTATUS_ENABLED) ||
+			(accountStatus == ADM_ACCOUNTSTATUS_ENUM.ADM_ACCOUNTSTATUS_DISABLED))
 		{
 			bool accountIsDisabled = GetAccountDisabledValue(command);
-			if ((accountStatus == ADM_ACCOUNTSTATUS_ENUM.adm_Disabled && accountIsDisabled) ||
-				(accountStatus == ADM_ACCOUNTSTATUS_ENUM.adm_Enabled && !accountIsDisabled))
+			if ((accountStatus == ADM_ACCOUNTSTATUS_ENUM.ADM_ACCOUNTSTATUS_DISABLED && accountIsDisabled) ||
+				(accountStatus == ADM_ACCOUNTSTATUS_ENUM.ADM_ACCOUNTSTATUS_ENABLED && !accountIsDisabled))
 			{
 				return true;
 			}
 			return false;
 		}
-		if ((accountStatus == ADM_ACCOUNTSTATUS_ENUM.adm_Locked) ||
-			(accountStatus == ADM_ACCOUNTSTATUS_ENUM.adm_NotLocked))
+		if ((accountStatus == ADM_ACCOUNTSTATUS_ENUM.ADM_ACCOUNTSTATUS_LOCKED) ||
+			(accountStatus == ADM_ACCOUNTSTATUS_ENUM.ADM_ACCOUNTSTATUS_NOTLOCKED))
 		{
 			bool accountIsLocked = GetAccountLockedValue(command);
-			if ((accountStatus == ADM_ACCOUNTSTATUS_ENUM.adm_Locked && accountIsLocked) ||
-				(accountStatus == ADM_ACCOUNTSTATUS_ENUM.adm_NotLocked && !accountIsLocked))
+			if ((accountStatus == ADM_ACCOUNTSTATUS_ENUM.ADM_ACCOUNTSTATUS_LOCKED && accountIsLocked) ||
+				(accountStatus == ADM_ACCOUNTSTATUS_ENUM.ADM_ACCOUNTSTATUS_NOTLOCKED && !accountIsLocked))
 			{
 				return true;
 			}
@@ -253,13 +253,13 @@ public class AccountStatusCondition : ConditionBase, IAdmAccountStatusCondition
 		{
 			switch (AccountStatus)
 			{
-			case ADM_ACCOUNTSTATUS_ENUM.adm_Enabled:
+			case ADM_ACCOUNTSTATUS_ENUM.ADM_ACCOUNTSTATUS_ENABLED:
 				return ConditionNameTemplates.AccountStatusConditionDescriptionEnabled;
-			case ADM_ACCOUNTSTATUS_ENUM.adm_Disabled:
+			case ADM_ACCOUNTSTATUS_ENUM.ADM_ACCOUNTSTATUS_DISABLED:
 				return ConditionNameTemplates.AccountStatusConditionDescriptionDisabled;
-			case ADM_ACCOUNTSTATUS_ENUM.adm_Locked:
+			case ADM_ACCOUNTSTATUS_ENUM.ADM_ACCOUNTSTATUS_LOCKED:
 				return ConditionNameTemplates.AccountStatusConditionDescriptionLocked;
-			case ADM_ACCOUNTSTATUS_ENUM.adm_NotLocked:
+			case ADM_ACCOUNTSTATUS_ENUM.ADM_ACCOUNTSTATUS_NOTLOCKED:
 				return ConditionNameTemplates.AccountStatusConditionDescriptionNotLocked;
 			default:
 				// Unrecognised statuses still produce a description rather than an empty string.

@@ -117,7 +117,7 @@ namespace Daldalio.Adaxes.BusinessRules
         {
             ExceptionHelper.ThrowIfNull(command, "command");
 
-            ProcessCommand(command, ADSI.BusinessRules.ADM_BUSINESSRULEEXECMOMENT_ENUM.DoBefore);
+            ProcessCommand(command, ADSI.BusinessRules.ADM_BUSINESSRULEEXECMOMENT_ENUM.ADM_BUSINESSRULEEXECMOMENT_BEFORE);
         } // Preprocess
 
         /// <summary>
@@ -139,7 +139,7 @@ namespace Daldalio.Adaxes.BusinessRules
                 return;
             }
 
-            ProcessCommand(command, ADSI.BusinessRules.ADM_BUSINESSRULEEXECMOMENT_ENUM.DoAfter);
+            ProcessCommand(command, ADSI.BusinessRules.ADM_BUSINESSRULEEXECMOMENT_ENUM.ADM_BUSINESSRULEEXECMOMENT_AFTER);
         } // Postprocess
 
         #endregion

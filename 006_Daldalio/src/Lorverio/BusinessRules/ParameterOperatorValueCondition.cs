@@ -184,23 +184,23 @@ namespace Daldalio.Adaxes.BusinessRules
 
 			switch (param.Type)
 			{
-			case ADM_PARAMETERTYPE_ENUM.ADM_PARAMETER_TEXT:
+			case ADM_PARAMETERTYPE_ENUM.ADM_PARAMETERTYPE_TEXT:
 			case ADM_PARAMETERTYPE_ENUM.ADM_PARAMETER_ENCRYPTED_TEXT:
 				return TestValueForTextParameter(param, val);
 
-			case ADM_PARAMETERTYPE_ENUM.ADM_PARAMETER_CHECK:
+			case ADM_PARAMETERTYPE_ENUM.ADM_PARAMETERTYPE_CHECK:
 				return TestValueForCheckParameter(val);
 
-			case ADM_PARAMETERTYPE_ENUM.ADM_PARAMETER_DATETIME:
+			case ADM_PARAMETERTYPE_ENUM.ADM_PARAMETERTYPE_DATETIME:
 				return TestValueForDateTimeParameter(val);
 
-			case ADM_PARAMETERTYPE_ENUM.ADM_PARAMETER_LIST:
+			case ADM_PARAMETERTYPE_ENUM.ADM_PARAMETERTYPE_LIST:
 				return TestValueForListParameter(val);
 
-			case ADM_PARAMETERTYPE_ENUM.ADM_PARAMETER_CHECKLIST:
+			case ADM_PARAMETERTYPE_ENUM.ADM_PARAMETERTYPE_CHECKLIST:
 				return TestValueForCheckListParameter(param, val);
 
-			case ADM_PARAMETERTYPE_ENUM.ADM_PARAMETER_DIRECTORY_OBJECT:
+			case ADM_PARAMETERTYPE_ENUM.ADM_PARAMETERTYPE_DIRECTORYOBJECT:
 				return TestValueForAdObjectParameter(val);
 
 			default:
@@ -386,9 +386,9 @@ namespace Daldalio.Adaxes.BusinessRules
 			IAdmParameter param = GetParameter(false);
 
 			string paramDisplayName = param == null ? Resources.Strings.NotAvailable : param.DisplayName;
-			ADM_PARAMETERTYPE_ENUM type = param == null ? ADM_PARAMETERTYPE_ENUM.ADM_PARAMETER_TEXT : param.Type;
+			ADM_PARAMETERTYPE_ENUM type = param == null ? ADM_PARAMETERTYPE_ENUM.ADM_PARAMETERTYPE_TEXT : param.Type;
 
-			if (type == ADM_PARAMETERTYPE_ENUM.ADM_PARAMETER_CHECKLIST)
+			if (type == ADM_PARAMETERTYPE_ENUM.ADM_PARAMETERTYPE_CHECKLIST)
 			{
 				try
 				{
@@ -397,10 +397,10 @@ namespace Daldalio.Adaxes.BusinessRules
 				catch (Exception) { }
 			}
 
-			bool showValue = ComparisonOperator != ADM_COMPARISONOPERATOR_ENUM.ADM_OP_EXIST
-				&& ComparisonOperator != ADM_COMPARISONOPERATOR_ENUM.ADM_OP_NOT_EXIST;
+			bool showValue = ComparisonOperator != ADM_COMPARISONOPERATOR_ENUM.ADM_COMPARISONOPERATOR_NOTEMPTY
+				&& ComparisonOperator != ADM_COMPARISONOPERATOR_ENUM.ADM_COMPARISONOPERATOR_EMPTY;
 
-			bool isDate = type == ADM_PARAMETERTYPE_ENUM.ADM_PARAMETER_DATETIME;
+			bool isDate = type == ADM_PARAMETERTYPE_ENUM.ADM_PARAMETERTYPE_DATETIME;
 
 			if (showValue)
 			{
@@ -423,7 +423,7 @@ namespace Daldalio.Adaxes.BusinessRules
 		{
 			if (param == null)
 				throw new ArgumentNullException("param");
-			if (ComparisonOperator != ADM_COMPARISONOPERATOR_ENUM.ADM_OP_EQUAL)
+			if (ComparisonOperator != ADM_COMPARISONOPERATOR_ENUM.ADM_COMPARISONOPERATOR_EQUAL)
 				throw new InvalidOperationException();
 
 			if (Mask == null)
@@ -469,7 +469,7 @@ namespace Daldalio.Adaxes.BusinessRules
 			{
 				try
 				{
-					if (value != null && param.Type == ADM_PARAMETERTYPE_ENUM.ADM_PARAMETER_DATETIME && value is DateTime)
+					if (value != null && param.Type == ADM_PARAMETERTYPE_ENUM.ADM_PARAMETERTYPE_DATETIME && value is DateTime)
 					{
 						DateTime date = (DateTime)value;
 						if (date.Kind == DateTimeKind.Unspecified)
@@ -553,7 +553,7 @@ namespace Daldalio.Adaxes.BusinessRules
 
 			// in case of numeric parameter the comparison is done as numbers
 			if (!string.IsNullOrEmpty(userValString) && !string.IsNullOrEmpty(condValString)
-				&& param.Type == ADM_PARAMETERTYPE_ENUM.ADM_PARAMETER_TEXT
+				&& param.Type == ADM_PARAMETERTYPE_ENUM.ADM_PARAMETERTYPE_TEXT
 				&& ((IAdmParameterText)param).Numeric)
 			{
 				long userValInt, condValInt;
@@ -561,16 +561,16 @@ namespace Daldalio.Adaxes.BusinessRules
 				{
 					switch (ComparisonOperator)
 					{
-					case ADM_COMPARISONOPERATOR_ENUM.ADM_OP_EQUAL:
+					case ADM_COMPARISONOPERATOR_ENUM.ADM_COMPARISONOPERATOR_EQUAL:
 						return userValInt == condValInt;
 
-					case ADM_COMPARISONOPERATOR_ENUM.ADM_OP_NOT_EQUAL:
+					case ADM_COMPARISONOPERATOR_ENUM.ADM_COMPARISONOPERATOR_NOTEQUAL:
 						return userValInt != condValInt;
 
-					case ADM_COMPARISONOPERATOR_ENUM.ADM_OP_LESS_THAN_OR_EQUAL:
+					case ADM_COMPARISONOPERATOR_ENUM.ADM_COMPARISONOPERATOR_LESSOREQUAL:
 						return userValInt <= condValInt;
 
-					case ADM_COMPARISONOPERATOR_ENUM.ADM_OP_GREATER_THAN_OR_EQUAL:
+					case ADM_COMPARISONOPERATOR_ENUM.ADM_COMPARISONOPERATOR_GREATEROREQUAL:
 						return userValInt >= condValInt;
 					}
 				}
@@ -601,26 +601,26 @@ namespace Daldalio.Adaxes.BusinessRules
 			DateTime? userDate = AdmParameterDateTime.ConvertToDateTime(userValue);
 
 			if (condDate == null || userDate == null)
-				return ComparisonOperator == ADM_COMPARISONOPERATOR_ENUM.ADM_OP_NOT_EQUAL;
+				return ComparisonOperator == ADM_COMPARISONOPERATOR_ENUM.ADM_COMPARISONOPERATOR_NOTEQUAL;
 
 			condDate = ConvertDateToUtc(condDate.Value);
 			userDate = ConvertDateToUtc(userDate.Value);
 
 			switch (ComparisonOperator)
 			{
-			case ADM_COMPARISONOPERATOR_ENUM.ADM_OP_EQUAL:
-			case ADM_COMPARISONOPERATOR_ENUM.ADM_OP_NOT_EQUAL:
+			case ADM_COMPARISONOPERATOR_ENUM.ADM_COMPARISONOPERATOR_EQUAL:
+			case ADM_COMPARISONOPERATOR_ENUM.ADM_COMPARISONOPERATOR_NOTEQUAL:
 				var abstractDate1 = new DateTime(condDate.Value.Year, condDate.Value.Month, condDate.Value.Day, 0, 0, 0);
 				var abstractDate2 = new DateTime(userDate.Value.Year, userDate.Value.Month, userDate.Value.Day, 0, 0, 0);
 				if (DateTime.Compare(abstractDate1, abstractDate2) != 0)
-					return ComparisonOperator == ADM_COMPARISONOPERATOR_ENUM.ADM_OP_NOT_EQUAL;
+					return ComparisonOperator == ADM_COMPARISONOPERATOR_ENUM.ADM_COMPARISONOPERATOR_NOTEQUAL;
 
-				return ComparisonOperator == ADM_COMPARISONOPERATOR_ENUM.ADM_OP_EQUAL;
+				return ComparisonOperator == ADM_COMPARISONOPERATOR_ENUM.ADM_COMPARISONOPERATOR_EQUAL;
 
-			case ADM_COMPARISONOPERATOR_ENUM.ADM_OP_LESS_THAN_OR_EQUAL:
+			case ADM_COMPARISONOPERATOR_ENUM.ADM_COMPARISONOPERATOR_LESSOREQUAL:
 				return DateTime.Compare(userDate.Value, condDate.Value) <= 0;
 
-			case ADM_COMPARISONOPERATOR_ENUM.ADM_OP_GREATER_THAN_OR_EQUAL:
+			case ADM_COMPARISONOPERATOR_ENUM.ADM_COMPARISONOPERATOR_GREATEROREQUAL:
 				return DateTime.Compare(userDate.Value, condDate.Value) >= 0;
 
 			default:
@@ -640,13 +640,13 @@ namespace Daldalio.Adaxes.BusinessRules
 
 		private bool TestValueForListParameter(object userValue)
 		{
-			if (ComparisonOperator != ADM_COMPARISONOPERATOR_ENUM.ADM_OP_EQUAL
-				&& ComparisonOperator != ADM_COMPARISONOPERATOR_ENUM.ADM_OP_NOT_EQUAL)
+			if (ComparisonOperator != ADM_COMPARISONOPERATOR_ENUM.ADM_COMPARISONOPERATOR_EQUAL
+				&& ComparisonOperator != ADM_COMPARISONOPERATOR_ENUM.ADM_COMPARISONOPERATOR_NOTEQUAL)
 			{
 				throw new ArgumentException(ResourceStrings.ErrorUnexpextedConditionComparisonOperator);
 			}
 
-			bool isEqual = ComparisonOperator == ADM_COMPARISONOPERATOR_ENUM.ADM_OP_EQUAL;
+			bool isEqual = ComparisonOperator == ADM_COMPARISONOPERATOR_ENUM.ADM_COMPARISONOPERATOR_EQUAL;
 
 			string condVal = AdmParameterBase.ConvertValueToString(Value);
 			string userVal = AdmParameterBase.ConvertValueToString(userValue);
@@ -705,8 +705,8 @@ namespace Daldalio.Adaxes.BusinessRules
 
 		private bool TestValueForAdObjectParameter(object userValue)
 		{
-			if (ComparisonOperator == ADM_COMPARISONOPERATOR_ENUM.ADM_OP_EXIST
-				|| ComparisonOperator == ADM_COMPARISONOPERATOR_ENUM.ADM_OP_NOT_EXIST)
+			if (ComparisonOperator == ADM_COMPARISONOPERATOR_ENUM.ADM_COMPARISONOPERATOR_NOTEMPTY
+				|| ComparisonOperator == ADM_COMPARISONOPERATOR_ENUM.ADM_COMPARISONOPERATOR_EMPTY)
 			{
 				bool isEmpty;
 				string userValString = userValue as string;
@@ -720,17 +720,17 @@ namespace Daldalio.Adaxes.BusinessRules
 					isEmpty = items == null || items.Length == 0;
 				}
 
-				return (isEmpty && ComparisonOperator == ADM_COMPARISONOPERATOR_ENUM.ADM_OP_NOT_EXIST)
-					|| (!isEmpty && ComparisonOperator == ADM_COMPARISONOPERATOR_ENUM.ADM_OP_EXIST);
+				return (isEmpty && ComparisonOperator == ADM_COMPARISONOPERATOR_ENUM.ADM_COMPARISONOPERATOR_EMPTY)
+					|| (!isEmpty && ComparisonOperator == ADM_COMPARISONOPERATOR_ENUM.ADM_COMPARISONOPERATOR_NOTEMPTY);
 			}
-			else if (ComparisonOperator == ADM_COMPARISONOPERATOR_ENUM.ADM_OP_EQUAL
-				|| ComparisonOperator == ADM_COMPARISONOPERATOR_ENUM.ADM_OP_NOT_EQUAL)
+			else if (ComparisonOperator == ADM_COMPARISONOPERATOR_ENUM.ADM_COMPARISONOPERATOR_EQUAL
+				|| ComparisonOperator == ADM_COMPARISONOPERATOR_ENUM.ADM_COMPARISONOPERATOR_NOTEQUAL)
 			{
 				string condValDN = GetObjectDN(this.Value);
 				if (string.IsNullOrEmpty(condValDN))
 				{
 					// compare with empty value
-					return ComparisonOperator == ADM_COMPARISONOPERATOR_ENUM.ADM_OP_NOT_EQUAL;
+					return ComparisonOperator == ADM_COMPARISONOPERATOR_ENUM.ADM_COMPARISONOPERATOR_NOTEQUAL;
 				}
 
 				object[] items = AdmParameterDirectoryObject.GetADObjectArray(userValue);
@@ -754,8 +754,8 @@ namespace Daldalio.Adaxes.BusinessRules
 						}
 					}
 				}
-				return (equalObjFound && ComparisonOperator == ADM_COMPARISONOPERATOR_ENUM.ADM_OP_EQUAL)
-					|| (!equalObjFound && ComparisonOperator == ADM_COMPARISONOPERATOR_ENUM.ADM_OP_NOT_EQUAL);
+				return (equalObjFound && ComparisonOperator == ADM_COMPARISONOPERATOR_ENUM.ADM_COMPARISONOPERATOR_EQUAL)
+					|| (!equalObjFound && ComparisonOperator == ADM_COMPARISONOPERATOR_ENUM.ADM_COMPARISONOPERATOR_NOTEQUAL);
 			}
 			else
 				throw new ArgumentException(ResourceStrings.ErrorUnexpextedConditionComparisonOperator);
@@ -782,57 +782,57 @@ namespace Daldalio.Adaxes.BusinessRules
 			RegexOptions opt;
 			switch (ComparisonOperator)
 			{
-			case ADM_COMPARISONOPERATOR_ENUM.ADM_OP_EQUAL:
+			case ADM_COMPARISONOPERATOR_ENUM.ADM_COMPARISONOPERATOR_EQUAL:
 				if (string.Compare(objVal, conditionVal, sc) == 0)
 					return true;
 				break;
 
-			case ADM_COMPARISONOPERATOR_ENUM.ADM_OP_NOT_EQUAL:
+			case ADM_COMPARISONOPERATOR_ENUM.ADM_COMPARISONOPERATOR_NOTEQUAL:
 				if (string.Compare(objVal, conditionVal, sc) != 0)
 					return true;
 				break;
 
-			case ADM_COMPARISONOPERATOR_ENUM.ADM_OP_STARTS_WITH:
+			case ADM_COMPARISONOPERATOR_ENUM.ADM_COMPARISONOPERATOR_STARTWITH:
 				if (objVal.StartsWith(conditionVal, sc))
 					return true;
 				break;
 
-			case ADM_COMPARISONOPERATOR_ENUM.ADM_OP_NOT_STARTS_WITH:
+			case ADM_COMPARISONOPERATOR_ENUM.ADM_COMPARISONOPERATOR_NOTSTARTWITH:
 				if (!objVal.StartsWith(conditionVal, sc))
 					return true;
 				break;
 
-			case ADM_COMPARISONOPERATOR_ENUM.ADM_OP_ENDS_WITH:
+			case ADM_COMPARISONOPERATOR_ENUM.ADM_COMPARISONOPERATOR_ENDWITH:
 				if (objVal.EndsWith(conditionVal, sc))
 					return true;
 				break;
 
-			case ADM_COMPARISONOPERATOR_ENUM.ADM_OP_NOT_ENDS_WITH:
+			case ADM_COMPARISONOPERATOR_ENUM.ADM_COMPARISONOPERATOR_NOTENDWITH:
 				if (!objVal.EndsWith(conditionVal, sc))
 					return true;
 				break;
 
-			case ADM_COMPARISONOPERATOR_ENUM.ADM_OP_EXIST:
+			case ADM_COMPARISONOPERATOR_ENUM.ADM_COMPARISONOPERATOR_NOTEMPTY:
 				if (!string.IsNullOrEmpty(objVal))
 					return true;
 				break;
 
-			case ADM_COMPARISONOPERATOR_ENUM.ADM_OP_NOT_EXIST:
+			case ADM_COMPARISONOPERATOR_ENUM.ADM_COMPARISONOPERATOR_EMPTY:
 				if (string.IsNullOrEmpty(objVal))
 					return true;
 				break;
 
-			case ADM_COMPARISONOPERATOR_ENUM.ADM_OP_CONTAINS:
+			case ADM_COMPARISONOPERATOR_ENUM.ADM_COMPARISONOPERATOR_CONTAIN:
 				if (objVal.IndexOf(conditionVal, sc) != -1)
 					return true;
 				break;
 
-			case ADM_COMPARISONOPERATOR_ENUM.ADM_OP_NOT_CONTAINS:
+			case ADM_COMPARISONOPERATOR_ENUM.ADM_COMPARISONOPERATOR_NOTCONTAIN:
 				if (objVal.IndexOf(conditionVal, sc) == -1)
 					return true;
 				break;
 
-			case ADM_COMPARISONOPERATOR_ENUM.ADM_OP_MATCHES:
+			case ADM_COMPARISONOPERATOR_ENUM.ADM_COMPARISONOPERATOR_MATCHREGEXP:
 				opt = RegexOptions.CultureInvariant;
 				if (!CaseSensitive)
 					opt |= RegexOptions.IgnoreCase;
@@ -840,7 +840,7 @@ namespace Daldalio.Adaxes.BusinessRules
 					return true;
 				break;
 
-			case ADM_COMPARISONOPERATOR_ENUM.ADM_OP_NOT_MATCHES:
+			case ADM_COMPARISONOPERATOR_ENUM.ADM_COMPARISONOPERATOR_NOTMATCHREGEXP:
 				opt = RegexOptions.CultureInvariant;
 				if (!CaseSensitive)
 					opt |= RegexOptions.IgnoreCase;
@@ -848,12 +848,12 @@ namespace Daldalio.Adaxes.BusinessRules
 					return true;
 				break;
 
-			case ADM_COMPARISONOPERATOR_ENUM.ADM_OP_LESS_THAN_OR_EQUAL:
+			case ADM_COMPARISONOPERATOR_ENUM.ADM_COMPARISONOPERATOR_LESSOREQUAL:
 				if (string.Compare(objVal, conditionVal, sc) <= 0)
 					return true;
 				break;
 
-			case ADM_COMPARISONOPERATOR_ENUM.ADM_OP_GREATER_THAN_OR_EQUAL:
+			case ADM_COMPARISONOPERATOR_ENUM.ADM_COMPARISONOPERATOR_GREATEROREQUAL:
 				if (string.Compare(objVal, conditionVal, sc) >= 0)
 					return true;
 				break;

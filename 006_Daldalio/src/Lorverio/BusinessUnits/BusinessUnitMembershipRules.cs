@@ -53,15 +53,15 @@ namespace Daldalio.Adaxes.BusinessUnits
 			// to the list here.
 			switch (typeArg)
 			{
-				case ADM_BUSINESSUNITMEMBERSHIPTYPE_ENUM.admQueryRule:
+				case ADM_BUSINESSUNITMEMBERSHIPTYPE_ENUM.ADM_BUSINESSUNITMEMBERSHIPTYPE_QUERY:
 					return new BusinessUnitQueryRule(objectToResolveValueReferences, this, ClientContext, Pipelined);
-				case ADM_BUSINESSUNITMEMBERSHIPTYPE_ENUM.admContainerRule:
+				case ADM_BUSINESSUNITMEMBERSHIPTYPE_ENUM.ADM_BUSINESSUNITMEMBERSHIPTYPE_CONTAINER:
 					return new BusinessUnitContainerRule(objectToResolveValueReferences, this, ClientContext, Pipelined);
-				case ADM_BUSINESSUNITMEMBERSHIPTYPE_ENUM.admGroupRule:
+				case ADM_BUSINESSUNITMEMBERSHIPTYPE_ENUM.ADM_BUSINESSUNITMEMBERSHIPTYPE_GROUP:
 					return new BusinessUnitGroupRule(objectToResolveValueReferences, this, ClientContext, Pipelined);
-				case ADM_BUSINESSUNITMEMBERSHIPTYPE_ENUM.admSpecificObjectRule:
+				case ADM_BUSINESSUNITMEMBERSHIPTYPE_ENUM.ADM_BUSINESSUNITMEMBERSHIPTYPE_SPECIFIC:
 					return new BusinessUnitSpecificObjectRule(objectToResolveValueReferences, this, ClientContext, Pipelined);
-				case ADM_BUSINESSUNITMEMBERSHIPTYPE_ENUM.admOwnerRule:
+				case ADM_BUSINESSUNITMEMBERSHIPTYPE_ENUM.ADM_BUSINESSUNITMEMBERSHIPTYPE_OWNER:
 					return new BusinessUnitOwnerRule(objectToResolveValueReferences, this, ClientContext, Pipelined);
 				default:
 					throw new System.ArgumentException(

@@ -32,7 +32,7 @@ namespace Daldalio.Adaxes.BusinessUnits
         /// </value>
         public override ADM_BUSINESSUNITMEMBERSHIPTYPE_ENUM Type
         {
-            get { return ADM_BUSINESSUNITMEMBERSHIPTYPE_ENUM.admOwnerRule; }
+            get { return ADM_BUSINESSUNITMEMBERSHIPTYPE_ENUM.ADM_BUSINESSUNITMEMBERSHIPTYPE_OWNER; }
         }
         #endregion
 

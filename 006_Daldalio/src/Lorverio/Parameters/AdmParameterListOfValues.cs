@@ -152,7 +152,7 @@ namespace Daldalio.Adaxes.Parameters {
 		//AdmParameterBase overriden abstract members and metods
 		protected override ADM_PARAMETERTYPE_ENUM ParameterType {
 			get {
-				return ADM_PARAMETERTYPE_ENUM.ADM_PARAMETERTYPE_LIST_OF_VALUES;
+				return ADM_PARAMETERTYPE_ENUM.ADM_PARAMETERTYPE_LIST;
 			}
 		}
 

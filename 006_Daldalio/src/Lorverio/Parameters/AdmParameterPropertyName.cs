@@ -69,7 +69,7 @@ namespace Daldalio.Adaxes.Parameters {
 		//AdmParameterBase overriden abstract members and metods
 		protected override ADM_PARAMETERTYPE_ENUM ParameterType {
 			get {
-				return ADM_PARAMETERTYPE_ENUM.ADM_PARAMETERTYPE_PROP_NAME;
+				return ADM_PARAMETERTYPE_ENUM.ADM_PARAMETERTYPE_PROPERTYNAME;
 			}
 		}
 

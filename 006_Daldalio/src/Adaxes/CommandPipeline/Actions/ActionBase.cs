@@ -266,13 +266,13 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions
 				options |= BuildDisplayDataOptions.Xml;
 			}
 
-			if ((format & Interop.ADM_ACTIONNAMEFORMAT_ENUM.ADM_ACTIONNAMEOBJNAMESSHORTFORM)
+			if ((format & Interop.ADM_ACTIONNAMEFORMAT_ENUM.ADM_ACTIONNAMEFORMAT_SHORTNAME)
 				!= 0x00)
 			{
 				options |= BuildDisplayDataOptions.ObjectNamesInShortFormat;
 			}
 
-			if ((format & Interop.ADM_ACTIONNAMEFORMAT_ENUM.ADM_ACTIONNAMEOBJTYPEFORMAT)
+			if ((format & Interop.ADM_ACTIONNAMEFORMAT_ENUM.ADM_ACTIONNAMEFORMAT_OBJECTTYPE)
 				!= 0x00)
 			{
 				options |= BuildDisplayDataOptions.ObjectTypeFormat;
@@ -419,7 +419,7 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions
             int hr = Daldalio.Adaxes.Interop.ComHresult.FromWin32(Daldalio.Adaxes.Interop.ComHresult.ERROR_REQUEST_ABORTED);
             command.ExecutionLog.Add(new Daldalio.Adaxes.Adsi.AdmExecutionLogEntry(
                 hr,
-                MessageType.ADM_MESSAGETYPE_ERROR,
+                MessageType.Error,
                 exception.Message,
                 Strings.PipelineProcessorName));
 
@@ -448,7 +448,7 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions
             {
                 command.ExecutionLog.Add(new Daldalio.Adaxes.Adsi.AdmExecutionLogEntry(
                     0,
-                    MessageType.ADM_MESSAGETYPE_INFO,
+                    MessageType.Information,
                     Strings.OperationCanceledExecutionLogMessage,
                     Strings.PipelineProcessorName));
             }
@@ -505,7 +505,7 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions
 
                     command.ExecutionLog.Add(new Daldalio.Adaxes.Adsi.AdmExecutionLogEntry(
                         hr,
-                        MessageType.ADM_MESSAGETYPE_ERROR,
+                        MessageType.Error,
                         exception.Message,
                         Strings.PipelineProcessorName));
                 }

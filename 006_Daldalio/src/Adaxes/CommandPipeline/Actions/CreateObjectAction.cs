@@ -714,7 +714,7 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions
 
 					if (mustChangePassword.HasValue && mustChangePassword.Value)
 					{
-						uacValue = uacValue.Or(ADS_USER_FLAG_ENUM.ADS_UF_MUST_CHANGE_PASSWORD);
+						uacValue = uacValue.Or(ADS_USER_FLAG_ENUM.ADAXES_UF_MUST_CHANGE_PASSWD_AT_LOGON);
 					}
 				}
 
@@ -752,14 +752,14 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions
 						if (context.TargetObject.DirectoryType == DirectoryType.AzureAD)
 						{
 							uacFlags = uacFlags.Or(
-									ADS_USER_FLAG_ENUM.ADS_UF_MUST_CHANGE_PASSWORD
+									ADS_USER_FLAG_ENUM.ADAXES_UF_MUST_CHANGE_PASSWD_AT_LOGON
 									| ADS_USER_FLAG_ENUM.ADS_UF_DONT_EXPIRE_PASSWD
 									| ADS_USER_FLAG_ENUM.ADS_UF_ACCOUNTDISABLE);
 						}
 						else
 						{
 							uacFlags = uacFlags.Or(
-									ADS_USER_FLAG_ENUM.ADS_UF_MUST_CHANGE_PASSWORD
+									ADS_USER_FLAG_ENUM.ADAXES_UF_MUST_CHANGE_PASSWD_AT_LOGON
 									| ADS_USER_FLAG_ENUM.ADS_UF_DONT_EXPIRE_PASSWD
 									| ADS_USER_FLAG_ENUM.ADS_UF_PASSWD_CANT_CHANGE
 									| ADS_USER_FLAG_ENUM.ADS_UF_ACCOUNTDISABLE
@@ -1341,7 +1341,7 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions
 				ADM_MANAGEDDOMAIN_SSLUSAGE_ENUM sslUsage = (ADM_MANAGEDDOMAIN_SSLUSAGE_ENUM)value;
 				switch (sslUsage)
 				{
-					case ADM_MANAGEDDOMAIN_SSLUSAGE_ENUM.ADM_MANAGEDDOMAIN_SSLUSAGE_SECURITYONLY:
+					case ADM_MANAGEDDOMAIN_SSLUSAGE_ENUM.ADM_MANAGEDDOMAIN_SSLUSAGE_SENSITIVEOPS:
 						return Strings.SslUsagesSecurityOnly;
 					case ADM_MANAGEDDOMAIN_SSLUSAGE_ENUM.ADM_MANAGEDDOMAIN_SSLUSAGE_ALWAYS:
 						return Strings.SslUsagesAlways;
@@ -1365,7 +1365,7 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions
 				DirectoryType domainType = (DirectoryType)value;
 				switch (domainType)
 				{
-					case DirectoryType.OnPremises:
+					case DirectoryType.OnPremise:
 						return Strings.DomainTypeOnPremises;
 					case DirectoryType.AzureAD:
 						return Strings.DomainTypeAzureAd;

@@ -263,7 +263,7 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions
           IAdmParameter parameter = parameters[i];
           // Directory-object parameters also add the referenced objects as related items when the
           // context asks for them.
-          if (parameter.Type == ADM_PARAMETERTYPE_ENUM.admParameterTypeDirectoryObject)
+          if (parameter.Type == ADM_PARAMETERTYPE_ENUM.ADM_PARAMETERTYPE_DIRECTORYOBJECT)
           {
             if (context.RelatedObjectShouldBeAdded)
             {

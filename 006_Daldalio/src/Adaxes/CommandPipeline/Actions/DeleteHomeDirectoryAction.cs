@@ -185,7 +185,7 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions
       }
 
       // An "only if empty" condition adds a suffix to whichever template was chosen.
-      if (deleteCondition == ADM_USERHOMEDIRECTORYDELETECONDITION_ENUM.admDeleteIfEmpty)
+      if (deleteCondition == ADM_USERHOMEDIRECTORYDELETECONDITION_ENUM.ADM_USERHOMEDIRECTORYDELETECONDITION_IFEMPTY)
       {
         format = format + " " + ActionNameTemplates.OnlyIfEmptySuffix;
       }

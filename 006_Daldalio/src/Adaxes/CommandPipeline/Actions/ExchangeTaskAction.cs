@@ -1384,12 +1384,12 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions
 			{
 				// if no storage is specified, check selection type
 
-				if (this.MailboxStorageSelectionType == ADM_MAILBOXSTORAGESELECTIONTYPE_ENUM.adm2EXT_ROUNDROBIN)
+				if (this.MailboxStorageSelectionType == ADM_MAILBOXSTORAGESELECTIONTYPE_ENUM.ADM_MAILBOXSTORAGESELECTIONTYPE_ROUNDROBIN)
 				{
 					return Strings.ExchangeMailboxSelectionTypeRoundRobin;
 				}
 
-				if (this.MailboxStorageSelectionType == ADM_MAILBOXSTORAGESELECTIONTYPE_ENUM.adm2EXT_LEASTMAILBOXES)
+				if (this.MailboxStorageSelectionType == ADM_MAILBOXSTORAGESELECTIONTYPE_ENUM.ADM_MAILBOXSTORAGESELECTIONTYPE_LEASTMAILBOXNUMBER)
 				{
 					return Strings.ExchangeMailboxSelectionTypeLeastNumberOfMailboxes;
 				}

@@ -340,13 +340,13 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions
 			{
 				case ADM_EXPORTMAILBOXACTION_MODE_ENUM.ADM_EXPORTMAILBOXACTION_MODE_EXPORT:
 					return StringComparer.OrdinalIgnoreCase.Equals (typeArg, "export mailbox");
-				case ADM_EXPORTMAILBOXACTION_MODE_ENUM.ADM_EXPORTMAILBOXACTION_MODE_CREATE_REQUEST:
+				case ADM_EXPORTMAILBOXACTION_MODE_ENUM.ADM_EXPORTMAILBOXACTION_MODE_CREATEREQUEST:
 					return StringComparer.OrdinalIgnoreCase.Equals (typeArg, "create mailbox export request");
-				case ADM_EXPORTMAILBOXACTION_MODE_ENUM.ADM_EXPORTMAILBOXACTION_MODE_GET_REQUEST_INFO:
+				case ADM_EXPORTMAILBOXACTION_MODE_ENUM.ADM_EXPORTMAILBOXACTION_MODE_GETSTATUS:
 					return StringComparer.OrdinalIgnoreCase.Equals (typeArg, "get mailbox export request status");
-				case ADM_EXPORTMAILBOXACTION_MODE_ENUM.ADM_EXPORTMAILBOXACTION_MODE_CANCEL_REQUEST:
+				case ADM_EXPORTMAILBOXACTION_MODE_ENUM.ADM_EXPORTMAILBOXACTION_MODE_CANCELREQUEST:
 					return StringComparer.OrdinalIgnoreCase.Equals (typeArg, "cancel mailbox export request");
-				case ADM_EXPORTMAILBOXACTION_MODE_ENUM.ADM_EXPORTMAILBOXACTION_MODE_DELETE_REQUEST:
+				case ADM_EXPORTMAILBOXACTION_MODE_ENUM.ADM_EXPORTMAILBOXACTION_MODE_DELETEREQUEST:
 					return StringComparer.OrdinalIgnoreCase.Equals (typeArg, "delete mailbox export request");
 			}
 
@@ -378,16 +378,16 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions
 				case ADM_EXPORTMAILBOXACTION_MODE_ENUM.ADM_EXPORTMAILBOXACTION_MODE_EXPORT:
 					operationTypes.Add ("export mailbox");
 					break;
-				case ADM_EXPORTMAILBOXACTION_MODE_ENUM.ADM_EXPORTMAILBOXACTION_MODE_CREATE_REQUEST:
+				case ADM_EXPORTMAILBOXACTION_MODE_ENUM.ADM_EXPORTMAILBOXACTION_MODE_CREATEREQUEST:
 					operationTypes.Add ("create mailbox export request");
 					break;
-				case ADM_EXPORTMAILBOXACTION_MODE_ENUM.ADM_EXPORTMAILBOXACTION_MODE_GET_REQUEST_INFO:
+				case ADM_EXPORTMAILBOXACTION_MODE_ENUM.ADM_EXPORTMAILBOXACTION_MODE_GETSTATUS:
 					operationTypes.Add ("get mailbox export request status");
 					break;
-				case ADM_EXPORTMAILBOXACTION_MODE_ENUM.ADM_EXPORTMAILBOXACTION_MODE_CANCEL_REQUEST:
+				case ADM_EXPORTMAILBOXACTION_MODE_ENUM.ADM_EXPORTMAILBOXACTION_MODE_CANCELREQUEST:
 					operationTypes.Add ("cancel mailbox export request");
 					break;
-				case ADM_EXPORTMAILBOXACTION_MODE_ENUM.ADM_EXPORTMAILBOXACTION_MODE_DELETE_REQUEST:
+				case ADM_EXPORTMAILBOXACTION_MODE_ENUM.ADM_EXPORTMAILBOXACTION_MODE_DELETEREQUEST:
 					operationTypes.Add ("delete mailbox export request");
 					break;
 			}
@@ -437,25 +437,25 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions
 					ExportMailbox (exportMailboxManager);
 					break;
 
-				case ADM_EXPORTMAILBOXACTION_MODE_ENUM.ADM_EXPORTMAILBOXACTION_MODE_CREATE_REQUEST:
+				case ADM_EXPORTMAILBOXACTION_MODE_ENUM.ADM_EXPORTMAILBOXACTION_MODE_CREATEREQUEST:
 					// Create-request mode returns the server's request id as the action result and
 					// does not store it in requestId, unlike export mode.
 					string result = exportMailboxManager.CreateMailboxExportRequest (filePath, badItemLimit,
 						largeItemLimit);
 					return result;
 
-				case ADM_EXPORTMAILBOXACTION_MODE_ENUM.ADM_EXPORTMAILBOXACTION_MODE_GET_REQUEST_INFO:
+				case ADM_EXPORTMAILBOXACTION_MODE_ENUM.ADM_EXPORTMAILBOXACTION_MODE_GETSTATUS:
 					// Get-info mode returns the request info object as the action result;
 					// includeReport only affects this mode.
 					IAdmExportExchangeMailboxRequestInfo requestInfo = exportMailboxManager.GetMailboxExportRequestInfo
 						(requestId, includeReport);
 					return requestInfo;
 
-				case ADM_EXPORTMAILBOXACTION_MODE_ENUM.ADM_EXPORTMAILBOXACTION_MODE_CANCEL_REQUEST:
+				case ADM_EXPORTMAILBOXACTION_MODE_ENUM.ADM_EXPORTMAILBOXACTION_MODE_CANCELREQUEST:
 					exportMailboxManager.CancelMailboxExportRequest(requestId);
 					break;
 
-				case ADM_EXPORTMAILBOXACTION_MODE_ENUM.ADM_EXPORTMAILBOXACTION_MODE_DELETE_REQUEST:
+				case ADM_EXPORTMAILBOXACTION_MODE_ENUM.ADM_EXPORTMAILBOXACTION_MODE_DELETEREQUEST:
 					exportMailboxManager.DeleteMailboxExportRequest(requestId);
 					break;
 
@@ -494,7 +494,7 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions
 					);
 					break;
 
-				case ADM_EXPORTMAILBOXACTION_MODE_ENUM.ADM_EXPORTMAILBOXACTION_MODE_CREATE_REQUEST:
+				case ADM_EXPORTMAILBOXACTION_MODE_ENUM.ADM_EXPORTMAILBOXACTION_MODE_CREATEREQUEST:
 					resultString = string.Format
 					(
 						CultureInfo.CurrentCulture,
@@ -504,7 +504,7 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions
 					);
 					break;
 
-				case ADM_EXPORTMAILBOXACTION_MODE_ENUM.ADM_EXPORTMAILBOXACTION_MODE_GET_REQUEST_INFO:
+				case ADM_EXPORTMAILBOXACTION_MODE_ENUM.ADM_EXPORTMAILBOXACTION_MODE_GETSTATUS:
 					resultString = string.Format
 					(
 						CultureInfo.CurrentCulture,
@@ -513,7 +513,7 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions
 					);
 					break;
 
-				case ADM_EXPORTMAILBOXACTION_MODE_ENUM.ADM_EXPORTMAILBOXACTION_MODE_CANCEL_REQUEST:
+				case ADM_EXPORTMAILBOXACTION_MODE_ENUM.ADM_EXPORTMAILBOXACTION_MODE_CANCELREQUEST:
 					resultString = string.Format
 					(
 						CultureInfo.CurrentCulture,
@@ -522,7 +522,7 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions
 					);
 					break;
 
-				case ADM_EXPORTMAILBOXACTION_MODE_ENUM.ADM_EXPORTMAILBOXACTION_MODE_DELETE_REQUEST:
+				case ADM_EXPORTMAILBOXACTION_MODE_ENUM.ADM_EXPORTMAILBOXACTION_MODE_DELETEREQUEST:
 					resultString = string.Format
 					(
 						CultureInfo.CurrentCulture,
@@ -605,7 +605,7 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions
 
 					// Throwing the delay exception asks the pipeline to run this action again
 					// after WaitExportResultDelay, so each pending poll costs one execution.
-					case ADM_EXPORTMAILBOXSTATUS_ENUM.ADM_EXPORTMAILBOXSTATUS_PENDING:
+					case ADM_EXPORTMAILBOXSTATUS_ENUM.ADM_EXPORTMAILBOXSTATUS_INPROCESS:
 
 						// continue waiting
 						throw new DelayCommandException (AdsiStrings.ErrorMailboxIsBeingExported,
@@ -613,7 +613,7 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions
 
 					// The request is deleted before returning so the server queue does not keep
 					// finished requests; requestId is left set.
-					case ADM_EXPORTMAILBOXSTATUS_ENUM.ADM_EXPORTMAILBOXSTATUS_COMPLETED:
+					case ADM_EXPORTMAILBOXSTATUS_ENUM.ADM_EXPORTMAILBOXSTATUS_SUCCEEDED:
 
 						//Remove the request from the server queue
 						exportMailboxOps.DeleteMailboxExportRequest (requestId);
@@ -621,7 +621,7 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions
 
 					// The request is deleted before the exception is thrown, so a failed export
 					// also leaves nothing queued.
-					case ADM_EXPORTMAILBOXSTATUS_ENUM.ADM_EXPORTMAILBOXSTATUS_COMPLETED_WITH_ERROR:
+					case ADM_EXPORTMAILBOXSTATUS_ENUM.ADM_EXPORTMAILBOXSTATUS_FAILED:
 
 						//Remove the request from the server queue
 						exportMailboxOps.DeleteMailboxExportRequest (requestId);

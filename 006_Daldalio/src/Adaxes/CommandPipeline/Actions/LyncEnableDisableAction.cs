@@ -629,7 +629,7 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions
 
 			ADM_LYNCTELEPHONYMODE_ENUM telephonyType = TelephonyOptions;
 			// With no telephony the whole telephony part is left out of the description.
-			if (telephonyType == ADM_LYNCTELEPHONYMODE_ENUM.admLyncTelephonyDoNotEnable)
+			if (telephonyType == ADM_LYNCTELEPHONYMODE_ENUM.ADM_LYNCTELEPHONYMODE_NONE)
 			{
 				return null;
 			}
@@ -645,7 +645,7 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions
 
 			// For this mode only the mode name is shown; line and server URIs are not listed even
 			// if set.
-			if (telephonyType == ADM_LYNCTELEPHONYMODE_ENUM.admLyncTelephonyIpDisabled)
+			if (telephonyType == ADM_LYNCTELEPHONYMODE_ENUM.ADM_LYNCTELEPHONYMODE_AVDISABLED)
 			{
 				// Nothing else for this type.
 				return telephonyInfoStr.ToString();
@@ -662,8 +662,8 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions
 			}
 
 			// Line Server URI, if needed.
-			if (telephonyType == ADM_LYNCTELEPHONYMODE_ENUM.admLyncTelephonyRemoteCallControl ||
-				telephonyType == ADM_LYNCTELEPHONYMODE_ENUM.admLyncTelephonyRemoteCallControlOnly)
+			if (telephonyType == ADM_LYNCTELEPHONYMODE_ENUM.ADM_LYNCTELEPHONYMODE_REMOTECALLCONTROL ||
+				telephonyType == ADM_LYNCTELEPHONYMODE_ENUM.ADM_LYNCTELEPHONYMODE_REMOTECALLCONTROLONLY)
 			{
 				string lineServerUriStr = PrepareValueForOperationName(context, LineServerUri);
 				if (lineServerUriStr != null)
@@ -676,7 +676,7 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions
 			}
 
 			// If enterprice voice, policies.
-			if (telephonyType == ADM_LYNCTELEPHONYMODE_ENUM.admLyncTelephonyEnterpriseVoice)
+			if (telephonyType == ADM_LYNCTELEPHONYMODE_ENUM.ADM_LYNCTELEPHONYMODE_ENTVOICE)
 			{
 				// Voice policy.
 				if (VoicePolicy != null)
@@ -699,15 +699,15 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions
 		{
 			switch (telephonyType)
 			{
-				case ADM_LYNCTELEPHONYMODE_ENUM.admLyncTelephonyIpDisabled:
+				case ADM_LYNCTELEPHONYMODE_ENUM.ADM_LYNCTELEPHONYMODE_AVDISABLED:
 					return Resources.ActionNameTemplates.LyncTelephonyNameAvdisabled;
-				case ADM_LYNCTELEPHONYMODE_ENUM.admLyncTelephonyPCToPC:
+				case ADM_LYNCTELEPHONYMODE_ENUM.ADM_LYNCTELEPHONYMODE_PC2PC:
 					return Resources.ActionNameTemplates.LyncTelephonyNamePcToPc;
-				case ADM_LYNCTELEPHONYMODE_ENUM.admLyncTelephonyEnterpriseVoice:
+				case ADM_LYNCTELEPHONYMODE_ENUM.ADM_LYNCTELEPHONYMODE_ENTVOICE:
 					return Resources.ActionNameTemplates.LyncTelephonyNameEntVoice;
-				case ADM_LYNCTELEPHONYMODE_ENUM.admLyncTelephonyRemoteCallControl:
+				case ADM_LYNCTELEPHONYMODE_ENUM.ADM_LYNCTELEPHONYMODE_REMOTECALLCONTROL:
 					return Resources.ActionNameTemplates.LyncTelephonyNameRemoteCallControl;
-				case ADM_LYNCTELEPHONYMODE_ENUM.admLyncTelephonyRemoteCallControlOnly:
+				case ADM_LYNCTELEPHONYMODE_ENUM.ADM_LYNCTELEPHONYMODE_REMOTECALLCONTROLONLY:
 					return Resources.ActionNameTemplates.LyncTelephonyNameRemoteCallControlOnly;
 			}
 			// Any mode not listed above, including one with no telephony, is shown with the "not
@@ -759,27 +759,27 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions
 		{
 			switch (policyType)
 			{
-				case ADM_LYNCPOLICY_ENUM.admLyncPolicyConferencing:
+				case ADM_LYNCPOLICY_ENUM.ADM_LYNCPOLICY_CONFERENCING:
 					return Resources.ActionNameTemplates.LyncPolicyNameConferencing;
-				case ADM_LYNCPOLICY_ENUM.admLyncPolicyClientVersion:
+				case ADM_LYNCPOLICY_ENUM.ADM_LYNCPOLICY_CLIENTVERSION:
 					return Resources.ActionNameTemplates.LyncPolicyNameClientVersion;
-				case ADM_LYNCPOLICY_ENUM.admLyncPolicyPIN:
+				case ADM_LYNCPOLICY_ENUM.ADM_LYNCPOLICY_PIN:
 					return Resources.ActionNameTemplates.LyncPolicyNamePin;
-				case ADM_LYNCPOLICY_ENUM.admLyncPolicyExternalAccess:
+				case ADM_LYNCPOLICY_ENUM.ADM_LYNCPOLICY_EXTERNALACCESS:
 					return Resources.ActionNameTemplates.LyncPolicyNameExternalAccess;
-				case ADM_LYNCPOLICY_ENUM.admLyncPolicyArchiving:
+				case ADM_LYNCPOLICY_ENUM.ADM_LYNCPOLICY_ARCHIVING:
 					return Resources.ActionNameTemplates.LyncPolicyNameArchiving;
-				case ADM_LYNCPOLICY_ENUM.admLyncPolicyLocation:
+				case ADM_LYNCPOLICY_ENUM.ADM_LYNCPOLICY_LOCATION:
 					return Resources.ActionNameTemplates.LyncPolicyNameLocation;
-				case ADM_LYNCPOLICY_ENUM.admLyncPolicyMobility:
+				case ADM_LYNCPOLICY_ENUM.ADM_LYNCPOLICY_MOBILITY:
 					return Resources.ActionNameTemplates.LyncPolicyNameMobility;
-				case ADM_LYNCPOLICY_ENUM.admLyncPolicyPersistentChat:
+				case ADM_LYNCPOLICY_ENUM.ADM_LYNCPOLICY_PERSISTENTCHAT:
 					return Resources.ActionNameTemplates.LyncPolicyNamePersistentChat;
-				case ADM_LYNCPOLICY_ENUM.admLyncPolicyClient:
+				case ADM_LYNCPOLICY_ENUM.ADM_LYNCPOLICY_CLIENT:
 					return Resources.ActionNameTemplates.LyncPolicyNameClient;
-				case ADM_LYNCPOLICY_ENUM.admLyncPolicyVoice:
+				case ADM_LYNCPOLICY_ENUM.ADM_LYNCPOLICY_VOICE:
 					return Resources.ActionNameTemplates.LyncPolicyNameVoice;
-				case ADM_LYNCPOLICY_ENUM.admLyncPolicyDialPlan:
+				case ADM_LYNCPOLICY_ENUM.ADM_LYNCPOLICY_DIALPLAN:
 					return Resources.ActionNameTemplates.LyncPolicyNameDialPlan;
 			}
 

@@ -210,7 +210,7 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions
 				warnings.Add(ActionNameTemplates.ResolveValRefsInO365AccountLocationIsEmpty);
 				// On activation, a location that resolved to empty is dropped from the changes
 				// rather than sent as a cleared location.
-				if (this.Operation == ADM_M365ACCOUNT_OPERATION_ENUM.ADM_M365ACCOUNT_ACTIVATE)
+				if (this.Operation == ADM_M365ACCOUNT_OPERATION_ENUM.ADM_M365ACCOUNT_OPERATION_ACTIVATE)
 					properties.LocationModificationEnabled = false;
 			}
 
@@ -242,7 +242,7 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions
 
 			#region Update SignIn blocked status modification
 
-			if (this.Operation == ADM_M365ACCOUNT_OPERATION_ENUM.ADM_M365ACCOUNT_ACTIVATE)
+			if (this.Operation == ADM_M365ACCOUNT_OPERATION_ENUM.ADM_M365ACCOUNT_OPERATION_ACTIVATE)
 			{
 				// Activation always unblocks sign-in unless the caller set the sign-in state
 				// explicitly.
@@ -252,7 +252,7 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions
 					properties.SignInBlockedModificationEnabled = true;
 				}
 			}
-			else if (this.Operation == ADM_M365ACCOUNT_OPERATION_ENUM.ADM_M365ACCOUNT_DEACTIVATE)
+			else if (this.Operation == ADM_M365ACCOUNT_OPERATION_ENUM.ADM_M365ACCOUNT_OPERATION_DEACTIVATE)
 			{
 				// workaround for legacy Office 365 accounts which do not contain the corresponding attributes
 				var m365Account = targetObject as IAdmM365Account;
@@ -337,7 +337,7 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions
 		{
 			// Only activation is adjusted; for modify and deactivate the properties pass through
 			// unchanged.
-			if (operation == ADM_M365ACCOUNT_OPERATION_ENUM.ADM_M365ACCOUNT_ACTIVATE)
+			if (operation == ADM_M365ACCOUNT_OPERATION_ENUM.ADM_M365ACCOUNT_OPERATION_ACTIVATE)
 			{
 				if (!String.IsNullOrEmpty(properties.Location))
 					properties.LocationModificationEnabled = true;
@@ -441,7 +441,7 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions
 			string operationNameTemplate;
 			switch (operation)
 			{
-				case ADM_M365ACCOUNT_OPERATION_ENUM.ADM_M365ACCOUNT_ACTIVATE:
+				case ADM_M365ACCOUNT_OPERATION_ENUM.ADM_M365ACCOUNT_OPERATION_ACTIVATE:
 					// The own-account text returns at once and takes no target name; the templates
 					// set below are filled with the target display name.
 					if (context.IsTargetObjectOwnAccount)
@@ -451,7 +451,7 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions
 					else
 						operationNameTemplate = ActionNameTemplates.ActivateO365AccountPresentCapitalized;
 					break;
-				case ADM_M365ACCOUNT_OPERATION_ENUM.ADM_M365ACCOUNT_MODIFY:
+				case ADM_M365ACCOUNT_OPERATION_ENUM.ADM_M365ACCOUNT_OPERATION_MODIFY:
 					// For modify and deactivate, the "the user" text wins over the own-account
 					// text when the object-type format applies to a user.
 					if (context.ObjTypeFormat && context.IsTargetObjectOfType("user"))
@@ -463,7 +463,7 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions
 					else
 						operationNameTemplate = ActionNameTemplates.ModifyO365AccountPresentCapitalized;
 					break;
-				case ADM_M365ACCOUNT_OPERATION_ENUM.ADM_M365ACCOUNT_DEACTIVATE:
+				case ADM_M365ACCOUNT_OPERATION_ENUM.ADM_M365ACCOUNT_OPERATION_DEACTIVATE:
 					if (context.ObjTypeFormat && context.IsTargetObjectOfType("user"))
 						return ActionNameTemplates.DeactivateO365AccountTheUserCapitalized;
 					else if (context.IsTargetObjectOwnAccount)

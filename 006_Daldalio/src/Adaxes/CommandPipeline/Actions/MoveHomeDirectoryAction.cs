@@ -497,7 +497,7 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions
 			string errMsg = string.Format( CultureInfo.CurrentCulture,
 				Strings.ErrorCantMoveHomeDirectoryAttributeNotSpecifiedTemplate, propName );
 			AdmExecutionLogEntry log = new AdmExecutionLogEntry(
-				HRESULT.E_ADS_PROPERTY_NOT_FOUND, MessageType.Bad, errMsg, name );
+				HRESULT.E_ADS_PROPERTY_NOT_FOUND, MessageType.Error, errMsg, name );
 
 			OnExecutionEventOccur( new ExecutionEventOccurEventArgs( log ) );
 			Logger.Log( 1109, propName );

@@ -201,9 +201,9 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions
 			// Only getting a report returns data; resetting the cache returns null.
 			switch ( ReportOperation )
 			{
-				case ADM_PSSREPORTOPERATION_ENUM.ADM_PSS_GET_REPORT:
+				case ADM_PSSREPORTOPERATION_ENUM.ADM_PSSREPORTOPERATION_GETREPORT:
 					return statisticsTarget.GetReport( ReportType );
-				case ADM_PSSREPORTOPERATION_ENUM.ADM_PSS_RESET_REPORT_CACHE:
+				case ADM_PSSREPORTOPERATION_ENUM.ADM_PSSREPORTOPERATION_RESETCACHE:
 					// Only resetting the cache, so nothing to return
 					statisticsTarget.ResetReportCache( reportType );
 					return null;
@@ -224,10 +224,10 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions
 			// display never fails.
 			switch ( reportOperation )
 			{
-				case ADM_PSSREPORTOPERATION_ENUM.ADM_PSS_GET_REPORT:
+				case ADM_PSSREPORTOPERATION_ENUM.ADM_PSSREPORTOPERATION_GETREPORT:
 					template = ActionNameTemplates.GetPssReportPresentSpecificCapitalized;
 					break;
-				case ADM_PSSREPORTOPERATION_ENUM.ADM_PSS_RESET_REPORT_CACHE:
+				case ADM_PSSREPORTOPERATION_ENUM.ADM_PSSREPORTOPERATION_RESETCACHE:
 					template = ActionNameTemplates.ResetPssReportCachePresentSpecificCapitalized;
 					break;
 				default: // impossible
@@ -243,9 +243,9 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions
 		{
 			switch ( ReportOperation )
 			{
-				case ADM_PSSREPORTOPERATION_ENUM.ADM_PSS_GET_REPORT:
+				case ADM_PSSREPORTOPERATION_ENUM.ADM_PSSREPORTOPERATION_GETREPORT:
 					return "pwd self-service get report";
-				case ADM_PSSREPORTOPERATION_ENUM.ADM_PSS_RESET_REPORT_CACHE:
+				case ADM_PSSREPORTOPERATION_ENUM.ADM_PSSREPORTOPERATION_RESETCACHE:
 					return "pwd self-service reset report cache";
 				default:
 					// Always provide a value, even if the operation type value is invalid.

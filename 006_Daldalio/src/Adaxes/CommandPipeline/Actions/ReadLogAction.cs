@@ -37,7 +37,7 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions
         /// Defaults to the action log, so a freshly constructed or deserialized action with no
         /// logType element reads the action log.
         /// </summary>
-        private LogTypeInfo logTypeInfo = LogTypeInfo.GetLogTypeInfo(ADM_LOG_TYPE_ENUM.LOG_TYPE_ACTION_USE);
+        private LogTypeInfo logTypeInfo = LogTypeInfo.GetLogTypeInfo(ADM_LOG_TYPE_ENUM.ADM_LOG_TYPE_ACTIONLOG);
 
         private static readonly XmlQualifiedName xsdTypeQualifiedName = 
             new XmlQualifiedName(xsdType, XmlSerializationHelper.AdaxesXmlNamespace);
@@ -73,13 +73,13 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions
             {
                 switch (logType)
                 {
-                    case ADM_LOG_TYPE_ENUM.LOG_TYPE_ACTION_USE:
+                    case ADM_LOG_TYPE_ENUM.ADM_LOG_TYPE_ACTIONLOG:
                         return actionLogInfo;
 
-                    case ADM_LOG_TYPE_ENUM.LOG_TYPE_MODIFICATION:
+                    case ADM_LOG_TYPE_ENUM.ADM_LOG_TYPE_MODIFICATIONLOG:
                         return modificationLogInfo;
 
-                    case ADM_LOG_TYPE_ENUM.LOG_TYPE_GENERAL:
+                    case ADM_LOG_TYPE_ENUM.ADM_LOG_TYPE_GENERALLOG:
                         return summaryLogInfo;
 
                     default:
@@ -94,7 +94,7 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions
         {
             public override ADM_LOG_TYPE_ENUM LogType
             {
-                get { return ADM_LOG_TYPE_ENUM.LOG_TYPE_ACTION_USE; }
+                get { return ADM_LOG_TYPE_ENUM.ADM_LOG_TYPE_ACTIONLOG; }
             }
 
             public override string OperationType
@@ -127,7 +127,7 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions
         {
             public override ADM_LOG_TYPE_ENUM LogType
             {
-                get { return ADM_LOG_TYPE_ENUM.LOG_TYPE_MODIFICATION; }
+                get { return ADM_LOG_TYPE_ENUM.ADM_LOG_TYPE_MODIFICATIONLOG; }
             }
 
             public override string OperationType
@@ -155,7 +155,7 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions
         {
             public override ADM_LOG_TYPE_ENUM LogType
             {
-                get { return ADM_LOG_TYPE_ENUM.LOG_TYPE_GENERAL; }
+                get { return ADM_LOG_TYPE_ENUM.ADM_LOG_TYPE_GENERALLOG; }
             }
 
             public override string OperationType

@@ -523,9 +523,9 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions
                 {
                     case Exchange.ADM_EXCHANGE_MAILPARAMSTYPE_ENUM.ADM_EXCHANGE_MAILPARAMSTYPE_MAILBOX:
                         return new SetMailboxParametersDescriptionBuilder(context);
-                    case Exchange.ADM_EXCHANGE_MAILPARAMSTYPE_ENUM.ADM_EXCHANGE_MAILPARAMSTYPE_MAILCONTACT:
+                    case Exchange.ADM_EXCHANGE_MAILPARAMSTYPE_ENUM.ADM_EXCHANGE_MAILPARAMSTYPE_MAILENABLEDCONTACT:
                         return new SetContactMailParametersDescriptionBuilder(context);
-                    case Exchange.ADM_EXCHANGE_MAILPARAMSTYPE_ENUM.ADM_EXCHANGE_MAILPARAMSTYPE_MAILGROUP:
+                    case Exchange.ADM_EXCHANGE_MAILPARAMSTYPE_ENUM.ADM_EXCHANGE_MAILPARAMSTYPE_MAILENABLEDGROUP:
                         return new SetGroupMailParametersDescriptionBuilder(context);
                     case Exchange.ADM_EXCHANGE_MAILPARAMSTYPE_ENUM.ADM_EXCHANGE_MAILPARAMSTYPE_RESOURCEMAILBOX:
                         return new SetResourceMailboxParametersDescriptionBuilder(context);
@@ -1862,7 +1862,7 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions
 
 				// A null configuration is described the same way as a disabled state, and nothing
 				// more is listed.
-				if (value == null || value.AutoReplyState == Exchange.ADM_EXCHANGE_OOFSTATETYPE_ENUM.ADM_EXCHANGE_OOF_DISABLED)
+				if (value == null || value.AutoReplyState == Exchange.ADM_EXCHANGE_OOFSTATETYPE_ENUM.ADM_EXCHANGE_OOFSTATETYPE_DISABLED)
 				{
 					groupBuilder.AddItem(String.Format(CultureInfo.CurrentCulture,
 						Res.ActionNameTemplates.DisableTemplate,
@@ -1881,7 +1881,7 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions
 
 				// Start and end times only apply to the scheduled state. An unset
 				// DateTime.MinValue shows as cleared.
-				if (value.AutoReplyState == Exchange.ADM_EXCHANGE_OOFSTATETYPE_ENUM.ADM_EXCHANGE_OOF_SCHEDULED)
+				if (value.AutoReplyState == Exchange.ADM_EXCHANGE_OOFSTATETYPE_ENUM.ADM_EXCHANGE_OOFSTATETYPE_SCHEDULED)
 				{
 					groupBuilder.AddItem(FormatSetPropertyNameValue(
 						Res.ActionNameTemplates.StartTime,
@@ -1934,7 +1934,7 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions
 
 				// Declining requests, cancelling meetings and blocking the calendar are only
 				// reported for scheduled replies.
-				if (value.AutoReplyState == Exchange.ADM_EXCHANGE_OOFSTATETYPE_ENUM.ADM_EXCHANGE_OOF_SCHEDULED)
+				if (value.AutoReplyState == Exchange.ADM_EXCHANGE_OOFSTATETYPE_ENUM.ADM_EXCHANGE_OOFSTATETYPE_SCHEDULED)
 				{
 					if (value.AutoDeclineNewRequests)
 					{
@@ -2115,13 +2115,13 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions
                             return new OwaMailboxFeatureModificationFormatter();
                         case Exchange.ADM_EXCHANGE_MAILBOXFEATURETYPE_ENUM.ADM_EXCHANGE_MAILBOXFEATURETYPE_ACTIVE_SYNC:
                             return new BelriLorFeatureModificationFormatter(false);
-                        case Exchange.ADM_EXCHANGE_MAILBOXFEATURETYPE_ENUM.ADM_EXCHANGE_MAILBOXFEATURETYPE_UNIFIED_MESSAGING:
+                        case Exchange.ADM_EXCHANGE_MAILBOXFEATURETYPE_ENUM.ADM_EXCHANGE_MAILBOXFEATURETYPE_UNIFIEDMESSAGING:
                             return new UMFeatureModificationFormatter();
                         case Exchange.ADM_EXCHANGE_MAILBOXFEATURETYPE_ENUM.ADM_EXCHANGE_MAILBOXFEATURETYPE_MAPI:
                             return new MailboxFeatureModificationFormatter(Res.ActionNameTemplates.MapiFeature);
                         case Exchange.ADM_EXCHANGE_MAILBOXFEATURETYPE_ENUM.ADM_EXCHANGE_MAILBOXFEATURETYPE_POP3:
                             return new ProtocolMailboxFeatureModificationFormatter(Res.ActionNameTemplates.Pop3FeatureName);
-                        case Exchange.ADM_EXCHANGE_MAILBOXFEATURETYPE_ENUM.ADM_EXCHANGE_MAILBOXFEATURETYPE_IMAP4:
+                        case Exchange.ADM_EXCHANGE_MAILBOXFEATURETYPE_ENUM.ADM_EXCHANGE_MAILBOXFEATURETYPE_IMAP:
                             return new ImapMailboxFeatureModificationFormatter();
                         case Exchange.ADM_EXCHANGE_MAILBOXFEATURETYPE_ENUM.ADM_EXCHANGE_MAILBOXFEATURETYPE_ARCHIVE:
                             return new ArchiveMailboxFeatureModificationFormatter();
@@ -2131,9 +2131,9 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions
                             return new MailboxFeatureModificationFormatter(Res.ActionNameTemplates.UisFeatureName);
                         case Exchange.ADM_EXCHANGE_MAILBOXFEATURETYPE_ENUM.ADM_EXCHANGE_MAILBOXFEATURETYPE_UDN:
                             return new MailboxFeatureModificationFormatter(Res.ActionNameTemplates.UdnFeatureName);
-                        case Exchange.ADM_EXCHANGE_MAILBOXFEATURETYPE_ENUM.ADM_EXCHANGE_MAILBOXFEATURETYPE_RETENTION_HOLD:
+                        case Exchange.ADM_EXCHANGE_MAILBOXFEATURETYPE_ENUM.ADM_EXCHANGE_MAILBOXFEATURETYPE_RETENTIONHOLD:
                             return new RetentionHoldMailboxFeatureModificationFormatter();
-                        case Exchange.ADM_EXCHANGE_MAILBOXFEATURETYPE_ENUM.ADM_EXCHANGE_MAILBOXFEATURETYPE_LITIGATION_HOLD:
+                        case Exchange.ADM_EXCHANGE_MAILBOXFEATURETYPE_ENUM.ADM_EXCHANGE_MAILBOXFEATURETYPE_LITIGATIONHOLD:
                             return new LitigationHoldMailboxFeatureModificationFormatter();
                         case Exchange.ADM_EXCHANGE_MAILBOXFEATURETYPE_ENUM.ADM_EXCHANGE_MAILBOXFEATURETYPE_OUTLOOK:
                             return new MailboxFeatureModificationFormatter(Res.ActionNameTemplates.ExchangeOutlookAppFeatureName);
@@ -2371,7 +2371,7 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions
 					{
 						switch (device.DeviceAccessState)
 						{
-                            case Exchange.ADM_MOBILE_DEVICE_ACCESS_STATE_ENUM.ADM_MOBILE_DEVICE_ACCESS_STATE_ALLOW:
+                            case Exchange.ADM_MOBILE_DEVICE_ACCESS_STATE_ENUM.ADM_MOBILE_DEVICE_ACCESS_STATE_ALLOWED:
 								groupBuilder.AddItem(
 									String.Format(
 										CultureInfo.CurrentCulture,
@@ -2379,7 +2379,7 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions
 										formattedDeviceValue));
 								break;
 
-                            case Exchange.ADM_MOBILE_DEVICE_ACCESS_STATE_ENUM.ADM_MOBILE_DEVICE_ACCESS_STATE_BLOCK:
+                            case Exchange.ADM_MOBILE_DEVICE_ACCESS_STATE_ENUM.ADM_MOBILE_DEVICE_ACCESS_STATE_BLOCKED:
 								groupBuilder.AddItem(
 									String.Format(
 										CultureInfo.CurrentCulture,
@@ -2672,19 +2672,19 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions
 
 					switch (value.Value)
 					{
-						case Exchange.ADM_EXCHANGE_MESSAGESENCODINGTYPE_ENUM.ADM_EXCHANGE_MESSAGESENCODING_MIME_TEXT_HTML:
+						case Exchange.ADM_EXCHANGE_MESSAGESENCODINGTYPE_ENUM.ADM_EXCHANGE_POPMESSAGEENCODINGTYPE_MIMEHTMLANDTEXT:
 							return Res.ActionNameTemplates.EncodingMimePlainTextHtml;
 
-						case Exchange.ADM_EXCHANGE_MESSAGESENCODINGTYPE_ENUM.ADM_EXCHANGE_MESSAGESENCODING_MIME_TEXT_ONLY:
+						case Exchange.ADM_EXCHANGE_MESSAGESENCODINGTYPE_ENUM.ADM_EXCHANGE_POPMESSAGEENCODINGTYPE_MIMETEXT:
 							return Res.ActionNameTemplates.EncodingMimePlainText;
 
-						case Exchange.ADM_EXCHANGE_MESSAGESENCODINGTYPE_ENUM.ADM_EXCHANGE_MESSAGESENCODING_UUENC_BINHEX:
+						case Exchange.ADM_EXCHANGE_MESSAGESENCODINGTYPE_ENUM.ADM_EXCHANGE_POPMESSAGEENCODINGTYPE_UUENCODEBINTEXT:
 							return Res.ActionNameTemplates.EncodingUUEncodeBinHex;
 
-						case Exchange.ADM_EXCHANGE_MESSAGESENCODINGTYPE_ENUM.ADM_EXCHANGE_MESSAGESENCODING_UUENC_TEXT_ONLY:
+						case Exchange.ADM_EXCHANGE_MESSAGESENCODINGTYPE_ENUM.ADM_EXCHANGE_POPMESSAGEENCODINGTYPE_UUENCODE:
 							return Res.ActionNameTemplates.EncodingUUEncode;
 
-						case Exchange.ADM_EXCHANGE_MESSAGESENCODINGTYPE_ENUM.ADM_EXCHANGE_MESSAGESENCODING_MIME_HTML:
+						case Exchange.ADM_EXCHANGE_MESSAGESENCODINGTYPE_ENUM.ADM_EXCHANGE_POPMESSAGEENCODINGTYPE_MIMEHTML:
 							return Res.ActionNameTemplates.EncodingMimeHtml;
 
                         default:
@@ -2700,25 +2700,25 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions
 					}
 					switch (value.Value)
 					{
-						case Exchange.ADM_EXCHANGE_MIMEMESSAGESRETRIEVALTYPE_ENUM.ADM_EXCHANGE_MIME_RETRIEVAL_TEXT_ONLY:
+						case Exchange.ADM_EXCHANGE_MIMEMESSAGESRETRIEVALTYPE_ENUM.ADM_EXCHANGE_MESSAGESRETRIEVALTYPE_TEXT:
 							return Res.ActionNameTemplates.MessageRetrievalFormatText;
 
-						case Exchange.ADM_EXCHANGE_MIMEMESSAGESRETRIEVALTYPE_ENUM.ADM_EXCHANGE_MIME_RETRIEVAL_HTML_ONLY:
+						case Exchange.ADM_EXCHANGE_MIMEMESSAGESRETRIEVALTYPE_ENUM.ADM_EXCHANGE_MESSAGESRETRIEVALTYPE_HTML:
 							return Res.ActionNameTemplates.MessageRetrievalFormatHtml;
 
-                        case Exchange.ADM_EXCHANGE_MIMEMESSAGESRETRIEVALTYPE_ENUM.ADM_EXCHANGE_MIME_RETRIEVAL_HTML_AND_TEXT:
+                        case Exchange.ADM_EXCHANGE_MIMEMESSAGESRETRIEVALTYPE_ENUM.ADM_EXCHANGE_MESSAGESRETRIEVALTYPE_HTMLANDALTERNATIVETEXT:
 							return Res.ActionNameTemplates.MessageRetrievalFormatHtmlAltText;
 
-                        case Exchange.ADM_EXCHANGE_MIMEMESSAGESRETRIEVALTYPE_ENUM.ADM_EXCHANGE_MIME_RETRIEVAL_ENRICHED_TEXT_ONLY:
+                        case Exchange.ADM_EXCHANGE_MIMEMESSAGESRETRIEVALTYPE_ENUM.ADM_EXCHANGE_MESSAGESRETRIEVALTYPE_ENRICHEDTEXT:
 							return Res.ActionNameTemplates.MessageRetrievalFormatEnrichedTextOnly;
 
-                        case Exchange.ADM_EXCHANGE_MIMEMESSAGESRETRIEVALTYPE_ENUM.ADM_EXCHANGE_MIME_RETRIEVAL_ENRICHED_TEXT_AND_TEXT:
+                        case Exchange.ADM_EXCHANGE_MIMEMESSAGESRETRIEVALTYPE_ENUM.ADM_EXCHANGE_MESSAGESRETRIEVALTYPE_ENRICHEDTEXTANDALTERNATIVETEXT:
 							return Res.ActionNameTemplates.MessageRetrievalFormatEnrichedTextAltText;
 
-						case Exchange.ADM_EXCHANGE_MIMEMESSAGESRETRIEVALTYPE_ENUM.ADM_EXCHANGE_MIME_RETRIEVAL_RFC822_BEST_ADVANCED_ONLY:
+						case Exchange.ADM_EXCHANGE_MIMEMESSAGESRETRIEVALTYPE_ENUM.ADM_EXCHANGE_MESSAGESRETRIEVALTYPE_BESTBODYFORMAT:
 							return Res.ActionNameTemplates.MessageRetrievalFormatBestBodyFormat;
 
-						case Exchange.ADM_EXCHANGE_MIMEMESSAGESRETRIEVALTYPE_ENUM.ADM_EXCHANGE_MIME_RETRIEVAL_RFC822_TNEF:
+						case Exchange.ADM_EXCHANGE_MIMEMESSAGESRETRIEVALTYPE_ENUM.ADM_EXCHANGE_MESSAGESRETRIEVALTYPE_TNEF:
 							return Res.ActionNameTemplates.MessageRetrievalFormatTnef;
 
 						default:
@@ -3118,15 +3118,15 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions
 				{
 					switch (value.Value)
 					{
-						case Exchange.ADM_EXCHANGE_MEMBERJOINTYPE_ENUM.ADM_EXCHANGE_MEMBERJOIN_CLOSED:
+						case Exchange.ADM_EXCHANGE_MEMBERJOINTYPE_ENUM.ADM_EXCHANGE_MEMBERJOINTYPE_CLOSED:
 							joinRestrictionValue = Res.ActionNameTemplates.Closed;
 							break;
 
-						case Exchange.ADM_EXCHANGE_MEMBERJOINTYPE_ENUM.ADM_EXCHANGE_MEMBERJOIN_OPEN:
+						case Exchange.ADM_EXCHANGE_MEMBERJOINTYPE_ENUM.ADM_EXCHANGE_MEMBERJOINTYPE_OPEN:
 							joinRestrictionValue = Res.ActionNameTemplates.Open;
 							break;
 
-						case Exchange.ADM_EXCHANGE_MEMBERJOINTYPE_ENUM.ADM_EXCHANGE_MEMBERJOIN_APPROVAL:
+						case Exchange.ADM_EXCHANGE_MEMBERJOINTYPE_ENUM.ADM_EXCHANGE_MEMBERJOINTYPE_APPROVALREQUIRED:
 							joinRestrictionValue = Res.ActionNameTemplates.OwnerApproval;
 							break;
 
@@ -3152,11 +3152,11 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions
 				{
 					switch (value.Value)
 					{
-						case Exchange.ADM_EXCHANGE_MEMBERDEPARTTYPE_ENUM.ADM_EXCHANGE_MEMBERDEPART_CLOSED:
+						case Exchange.ADM_EXCHANGE_MEMBERDEPARTTYPE_ENUM.ADM_EXCHANGE_MEMBERDEPARTTYPE_CLOSED:
 							departRestrictionValue = Res.ActionNameTemplates.Closed;
 							break;
 
-						case Exchange.ADM_EXCHANGE_MEMBERDEPARTTYPE_ENUM.ADM_EXCHANGE_MEMBERDEPART_OPEN:
+						case Exchange.ADM_EXCHANGE_MEMBERDEPARTTYPE_ENUM.ADM_EXCHANGE_MEMBERDEPARTTYPE_OPEN:
 							departRestrictionValue = Res.ActionNameTemplates.Open;
 							break;
 
@@ -3196,13 +3196,13 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions
 					string value;
                     switch (mailContactParameters.UseMapiRichTextFormat)
 					{
-						case Exchange.ADM_EXCHANGE_USEMAPIRICHTEXTFORMATTYPE_ENUM.ADM_EXCHANGE_USEMAPIRICHTEXTFORMAT_NEVER:
+						case Exchange.ADM_EXCHANGE_USEMAPIRICHTEXTFORMATTYPE_ENUM.ADM_EXCHANGE_USEMAPIRICHTEXTFORMATTYPE_NEVER:
 							value = Res.ActionNameTemplates.Never; 
 							break;
-						case Exchange.ADM_EXCHANGE_USEMAPIRICHTEXTFORMATTYPE_ENUM.ADM_EXCHANGE_USEMAPIRICHTEXTFORMAT_ALWAYS:
+						case Exchange.ADM_EXCHANGE_USEMAPIRICHTEXTFORMATTYPE_ENUM.ADM_EXCHANGE_USEMAPIRICHTEXTFORMATTYPE_ALWAYS:
 							value = Res.ActionNameTemplates.Always;
 							break;
-						case Exchange.ADM_EXCHANGE_USEMAPIRICHTEXTFORMATTYPE_ENUM.ADM_EXCHANGE_USEMAPIRICHTEXTFORMAT_USEDEFAULTSETTINGS:
+						case Exchange.ADM_EXCHANGE_USEMAPIRICHTEXTFORMATTYPE_ENUM.ADM_EXCHANGE_USEMAPIRICHTEXTFORMATTYPE_USEDEFAULTSETTINGS:
 							value = Res.ActionNameTemplates.UseDefaultSettings;
 							break;
 						default:
@@ -3392,7 +3392,7 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions
                 // modified. The list is described only in the "select" mode.
                 switch (parameters.OutPolicyRequestFromMode)
                 {
-					case Exchange.ADM_EXCHANGE_SELECTITEMSMODE_ENUM.ADM_EXCHANGE_SELECTITEMS_NONE:
+					case Exchange.ADM_EXCHANGE_SELECTITEMSMODE_ENUM.ADM_EXCHANGE_SELECTITEMSMODE_NONE:
 						if (parameters.OutPolicyRequestFromModeModificationEnabled)
 						{
 							groupBuilder.AddItem(
@@ -3403,7 +3403,7 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions
 						}
 						break;
 
-					case Exchange.ADM_EXCHANGE_SELECTITEMSMODE_ENUM.ADM_EXCHANGE_SELECTITEMS_ALL:
+					case Exchange.ADM_EXCHANGE_SELECTITEMSMODE_ENUM.ADM_EXCHANGE_SELECTITEMSMODE_ALL:
 						if (parameters.OutPolicyRequestFromModeModificationEnabled)
 						{
 							groupBuilder.AddItem(
@@ -3414,7 +3414,7 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions
 						}
 						break;
 
-					case Exchange.ADM_EXCHANGE_SELECTITEMSMODE_ENUM.ADM_EXCHANGE_SELECTITEMS_SELECT:
+					case Exchange.ADM_EXCHANGE_SELECTITEMSMODE_ENUM.ADM_EXCHANGE_SELECTITEMSMODE_SPECIFIC:
                         if (parameters.OutPolicyRequestFromModificationEnabled)
                         {
 							var requesters = new FormatMultiValuePropertyParameters<SDK.AdmObjectReference>(
@@ -3445,7 +3445,7 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions
             {
                 switch (parameters.InPolicyBookFromMode)
                 {
-					case Exchange.ADM_EXCHANGE_SELECTITEMSMODE_ENUM.ADM_EXCHANGE_SELECTITEMS_NONE:
+					case Exchange.ADM_EXCHANGE_SELECTITEMSMODE_ENUM.ADM_EXCHANGE_SELECTITEMSMODE_NONE:
 						if (parameters.InPolicyBookFromModeModificationEnabled)
 						{
 							groupBuilder.AddItem(
@@ -3456,7 +3456,7 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions
 						}
 						break;
 
-					case Exchange.ADM_EXCHANGE_SELECTITEMSMODE_ENUM.ADM_EXCHANGE_SELECTITEMS_ALL:
+					case Exchange.ADM_EXCHANGE_SELECTITEMSMODE_ENUM.ADM_EXCHANGE_SELECTITEMSMODE_ALL:
 						if (parameters.InPolicyBookFromModeModificationEnabled)
 						{
 							groupBuilder.AddItem(
@@ -3467,7 +3467,7 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions
 						}
 						break;
 
-					case Exchange.ADM_EXCHANGE_SELECTITEMSMODE_ENUM.ADM_EXCHANGE_SELECTITEMS_SELECT:
+					case Exchange.ADM_EXCHANGE_SELECTITEMSMODE_ENUM.ADM_EXCHANGE_SELECTITEMSMODE_SPECIFIC:
                         if (parameters.InPolicyBookFromModificationEnabled)
                         {
 							var requesters = new FormatMultiValuePropertyParameters<SDK.AdmObjectReference>(
@@ -3494,7 +3494,7 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions
 
                 switch (parameters.InPolicyRequestFromMode)
                 {
-					case Exchange.ADM_EXCHANGE_SELECTITEMSMODE_ENUM.ADM_EXCHANGE_SELECTITEMS_NONE:
+					case Exchange.ADM_EXCHANGE_SELECTITEMSMODE_ENUM.ADM_EXCHANGE_SELECTITEMSMODE_NONE:
 						if (parameters.InPolicyRequestFromModeModificationEnabled)
 						{
 							groupBuilder.AddItem(
@@ -3505,7 +3505,7 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions
 						}
 						break;
 
-					case Exchange.ADM_EXCHANGE_SELECTITEMSMODE_ENUM.ADM_EXCHANGE_SELECTITEMS_ALL:
+					case Exchange.ADM_EXCHANGE_SELECTITEMSMODE_ENUM.ADM_EXCHANGE_SELECTITEMSMODE_ALL:
 						if (parameters.InPolicyRequestFromModeModificationEnabled)
 						{
 							groupBuilder.AddItem(
@@ -3516,7 +3516,7 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions
 						}
 						break;
 
-					case Exchange.ADM_EXCHANGE_SELECTITEMSMODE_ENUM.ADM_EXCHANGE_SELECTITEMS_SELECT:
+					case Exchange.ADM_EXCHANGE_SELECTITEMSMODE_ENUM.ADM_EXCHANGE_SELECTITEMSMODE_SPECIFIC:
 						if (parameters.InPolicyRequestFromModificationEnabled)
 						{
 							var requesters = new FormatMultiValuePropertyParameters<SDK.AdmObjectReference>(

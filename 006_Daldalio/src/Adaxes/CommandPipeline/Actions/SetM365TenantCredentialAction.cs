@@ -110,7 +110,7 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions
             // mismatch throws InvalidCastException.
             switch (credential.CredentialType)
             {
-                case ADM_M365TENANT_CREDTYPE_ENUM.ADM_M365TENANT_CREDTYPE_USERNAME:
+                case ADM_M365TENANT_CREDTYPE_ENUM.ADM_M365TENANT_CREDTYPE_USERNAMEPWD:
                     var usernameCredential = (IAdmM365UsernamePwdTenantCredential)credential;
                     var username = context.Formatter.EnclosePropertyValue(usernameCredential.Username);
                     primaryItemText = string.Format(
@@ -119,7 +119,7 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions
                         targetObjectDisplayName,
                         username);
                     break;
-                case ADM_M365TENANT_CREDTYPE_ENUM.ADM_M365TENANT_CREDTYPE_APP:
+                case ADM_M365TENANT_CREDTYPE_ENUM.ADM_M365TENANT_CREDTYPE_APPSECRET:
                     var appCredential = (IAdmM365AppSecretTenantCredential)credential;
                     var appId = context.Formatter.EnclosePropertyValue(appCredential.AppId);
                     primaryItemText = string.Format(

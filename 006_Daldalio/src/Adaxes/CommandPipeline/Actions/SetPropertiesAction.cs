@@ -524,7 +524,7 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions
 
 			// Without the additional-data flag, the base wording is used and no display data is
 			// built.
-			if ((format & ADM_ACTIONNAMEFORMAT_ENUM.ADM_ACTIONNAMEFORMAT_ADDITIONALDATA) == 0)
+			if ((format & ADM_ACTIONNAMEFORMAT_ENUM.ADM_ACTIONNAMEFORMAT_INADDITIONALDATA) == 0)
 				return base.GetOperationNameByTypeXml(objectTypeArg, format);
 
 			// There is no real object, so display data is built for the object type alone, without
@@ -565,7 +565,7 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions
 		/// </returns>
 		public override string GetOperationNameXml(IAdmTop targetObjectArg, ADM_ACTIONNAMEFORMAT_ENUM format)
 		{
-			if ((format & ADM_ACTIONNAMEFORMAT_ENUM.ADM_ACTIONNAMEFORMAT_ADDITIONALDATA) == 0)
+			if ((format & ADM_ACTIONNAMEFORMAT_ENUM.ADM_ACTIONNAMEFORMAT_INADDITIONALDATA) == 0)
 				return base.GetOperationNameXml(targetObjectArg, format);
 
 			// The formatter chosen for this target can refuse detailed names. Display data is then

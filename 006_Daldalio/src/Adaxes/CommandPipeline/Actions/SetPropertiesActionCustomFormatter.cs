@@ -183,14 +183,14 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions
 
                 if (propEntry == null)
                 {
-                    result = ADM_APPROVALSTATE_ENUM.ADM_APPROVALSTATE_OPEN;
+                    result = ADM_APPROVALSTATE_ENUM.ADM_APPROVALSTATE_PENDING;
                     return false;
                 }
 
                 if (propEntry.ControlCode !=
                     ADS_PROPERTY_OPERATION_ENUM.ADS_PROPERTY_UPDATE)
                 {
-                    result = ADM_APPROVALSTATE_ENUM.ADM_APPROVALSTATE_OPEN;
+                    result = ADM_APPROVALSTATE_ENUM.ADM_APPROVALSTATE_PENDING;
                     return false;
                 }
 
@@ -201,13 +201,13 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions
                 }
                 catch (InvalidCastException)
                 {
-                    result = ADM_APPROVALSTATE_ENUM.ADM_APPROVALSTATE_OPEN;
+                    result = ADM_APPROVALSTATE_ENUM.ADM_APPROVALSTATE_PENDING;
                     return false;
                 }
 
                 if (values.Length != 1)
                 {
-                    result = ADM_APPROVALSTATE_ENUM.ADM_APPROVALSTATE_OPEN;
+                    result = ADM_APPROVALSTATE_ENUM.ADM_APPROVALSTATE_PENDING;
                     return false;
                 }
 

@@ -25,21 +25,21 @@ namespace Daldalio.Adaxes.CustomCommands.Parameters
     {
       switch (type)
       {
-        case ADM_PARAMETERTYPE_ENUM.PARAM_TYPE_CHECK:
+        case ADM_PARAMETERTYPE_ENUM.ADM_PARAMETERTYPE_CHECK:
           return new AdmCustomCommandParameterCheck();
-        case ADM_PARAMETERTYPE_ENUM.PARAM_TYPE_TEXT:
+        case ADM_PARAMETERTYPE_ENUM.ADM_PARAMETERTYPE_TEXT:
         // Lowercase text shares the plain text parameter class.
         case ADM_PARAMETERTYPE_ENUM.PARAM_TYPE_LCASE_TEXT:
           return new AdmCustomCommandParameterText();
-        case ADM_PARAMETERTYPE_ENUM.PARAM_TYPE_DATE_TIME:
+        case ADM_PARAMETERTYPE_ENUM.ADM_PARAMETERTYPE_DATETIME:
           return new AdmCustomCommandParameterDateTime();
-        case ADM_PARAMETERTYPE_ENUM.PARAM_TYPE_LIST_OF_VALUES:
+        case ADM_PARAMETERTYPE_ENUM.ADM_PARAMETERTYPE_LIST:
           return new AdmCustomCommandParameterListOfValues();
-        case ADM_PARAMETERTYPE_ENUM.PARAM_TYPE_CHECK_LIST:
+        case ADM_PARAMETERTYPE_ENUM.ADM_PARAMETERTYPE_CHECKLIST:
           return new AdmCustomCommandParameterCheckList();
-        case ADM_PARAMETERTYPE_ENUM.PARAM_TYPE_DIRECTORY_OBJECT:
+        case ADM_PARAMETERTYPE_ENUM.ADM_PARAMETERTYPE_DIRECTORYOBJECT:
           return new AdmCustomCommandParameterDirectoryObject();
-        case ADM_PARAMETERTYPE_ENUM.PARAM_TYPE_PROPERTY_NAME:
+        case ADM_PARAMETERTYPE_ENUM.ADM_PARAMETERTYPE_PROPERTYNAME:
           return new AdmCustomCommandParameterPropertyName();
         default:
           throw new ArgumentOutOfRangeException("type", ParameterStrings.ErrorNotSupportedParameterType);

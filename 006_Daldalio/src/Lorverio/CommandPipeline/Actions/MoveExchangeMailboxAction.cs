@@ -311,13 +311,13 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions
                 // or permission checks and type queries disagree.
                 return mode ==
                     ADM_MOVEMAILBOXACTION_MODE_ENUM.
-                    ADM_MOVEMAILBOXACTION_MODE_CREATE_MOVEMAILBOXREQUEST ||
+                    ADM_MOVEMAILBOXACTION_MODE_CREATEREQUEST ||
                     mode ==
                     ADM_MOVEMAILBOXACTION_MODE_ENUM.
-                    ADM_MOVEMAILBOXACTION_MODE_CANCEL_MOVEMAILBOXREQUEST ||
+                    ADM_MOVEMAILBOXACTION_MODE_CANCELREQUEST ||
                     mode ==
                     ADM_MOVEMAILBOXACTION_MODE_ENUM.
-                    ADM_MOVEMAILBOXACTION_MODE_DELETE_MOVEMAILBOXREQUEST;
+                    ADM_MOVEMAILBOXACTION_MODE_DELETEREQUEST;
             }
 
             if (StringComparer.OrdinalIgnoreCase.Equals(
@@ -325,7 +325,7 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions
             {
                 return mode ==
                     ADM_MOVEMAILBOXACTION_MODE_ENUM.
-                    ADM_MOVEMAILBOXACTION_MODE_CREATE_MOVEMAILBOXREQUEST;
+                    ADM_MOVEMAILBOXACTION_MODE_CREATEREQUEST;
             }
 
             if (StringComparer.OrdinalIgnoreCase.Equals(
@@ -333,7 +333,7 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions
             {
                 return mode ==
                     ADM_MOVEMAILBOXACTION_MODE_ENUM.
-                    ADM_MOVEMAILBOXACTION_MODE_GET_MOVEMAILBOXREQUEST;
+                    ADM_MOVEMAILBOXACTION_MODE_GETREQUEST;
             }
 
             if (StringComparer.OrdinalIgnoreCase.Equals(
@@ -341,7 +341,7 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions
             {
                 return mode ==
                     ADM_MOVEMAILBOXACTION_MODE_ENUM.
-                    ADM_MOVEMAILBOXACTION_MODE_CANCEL_MOVEMAILBOXREQUEST;
+                    ADM_MOVEMAILBOXACTION_MODE_CANCELREQUEST;
             }
 
             if (StringComparer.OrdinalIgnoreCase.Equals(
@@ -349,7 +349,7 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions
             {
                 return mode ==
                     ADM_MOVEMAILBOXACTION_MODE_ENUM.
-                    ADM_MOVEMAILBOXACTION_MODE_DELETE_MOVEMAILBOXREQUEST;
+                    ADM_MOVEMAILBOXACTION_MODE_DELETEREQUEST;
             }
 
             // Unknown operation types and mismatched modes are not applicable. Comparisons are
@@ -382,24 +382,24 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions
             switch (mode)
             {
                 case ADM_MOVEMAILBOXACTION_MODE_ENUM.
-                    ADM_MOVEMAILBOXACTION_MODE_CREATE_MOVEMAILBOXREQUEST:
+                    ADM_MOVEMAILBOXACTION_MODE_CREATEREQUEST:
                     operationTypes.Add("create move mailbox request");
                     operationTypes.Add("exchange task");
                     break;
 
                 case ADM_MOVEMAILBOXACTION_MODE_ENUM.
-                    ADM_MOVEMAILBOXACTION_MODE_GET_MOVEMAILBOXREQUEST:
+                    ADM_MOVEMAILBOXACTION_MODE_GETREQUEST:
                     operationTypes.Add("get move mailbox request");
                     break;
 
                 case ADM_MOVEMAILBOXACTION_MODE_ENUM.
-                    ADM_MOVEMAILBOXACTION_MODE_CANCEL_MOVEMAILBOXREQUEST:
+                    ADM_MOVEMAILBOXACTION_MODE_CANCELREQUEST:
                     operationTypes.Add("cancel move mailbox request");
                     operationTypes.Add("exchange task");
                     break;
 
                 case ADM_MOVEMAILBOXACTION_MODE_ENUM.
-                    ADM_MOVEMAILBOXACTION_MODE_DELETE_MOVEMAILBOXREQUEST:
+                    ADM_MOVEMAILBOXACTION_MODE_DELETEREQUEST:
                     operationTypes.Add("delete move mailbox request");
                     operationTypes.Add("exchange task");
                     break;
@@ -438,7 +438,7 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions
             switch (mode)
             {
                 case ADM_MOVEMAILBOXACTION_MODE_ENUM.
-                    ADM_MOVEMAILBOXACTION_MODE_CREATE_MOVEMAILBOXREQUEST:
+                    ADM_MOVEMAILBOXACTION_MODE_CREATEREQUEST:
                     string primaryMailboxTargetDatabasePath = null;
                     // The property may bind the database from its GUID on first access. The second
                     // read reuses the cached object. A missing database becomes a null path,
@@ -465,16 +465,16 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions
                     break;
 
                 case ADM_MOVEMAILBOXACTION_MODE_ENUM.
-                    ADM_MOVEMAILBOXACTION_MODE_GET_MOVEMAILBOXREQUEST:
+                    ADM_MOVEMAILBOXACTION_MODE_GETREQUEST:
                     return actionOps.GetMoveMailboxRequestInfo(includeReport);
 
                 case ADM_MOVEMAILBOXACTION_MODE_ENUM.
-                    ADM_MOVEMAILBOXACTION_MODE_CANCEL_MOVEMAILBOXREQUEST:
+                    ADM_MOVEMAILBOXACTION_MODE_CANCELREQUEST:
                     actionOps.CancelMoveMailboxRequest();
                     break;
 
                 case ADM_MOVEMAILBOXACTION_MODE_ENUM.
-                    ADM_MOVEMAILBOXACTION_MODE_DELETE_MOVEMAILBOXREQUEST:
+                    ADM_MOVEMAILBOXACTION_MODE_DELETEREQUEST:
                     actionOps.DeleteMoveMailboxRequest();
                     break;
 
@@ -503,12 +503,12 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions
             switch (mode)
             {
                 case ADM_MOVEMAILBOXACTION_MODE_ENUM.
-                    ADM_MOVEMAILBOXACTION_MODE_CREATE_MOVEMAILBOXREQUEST:
+                    ADM_MOVEMAILBOXACTION_MODE_CREATEREQUEST:
                     operationName = BuildMoveMailboxOperationName(context);
                     break;
 
                 case ADM_MOVEMAILBOXACTION_MODE_ENUM.
-                    ADM_MOVEMAILBOXACTION_MODE_GET_MOVEMAILBOXREQUEST:
+                    ADM_MOVEMAILBOXACTION_MODE_GETREQUEST:
                     operationName = string.Format(
                         CultureInfo.CurrentCulture,
                         ActionNameTemplates.
@@ -517,7 +517,7 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions
                     break;
 
                 case ADM_MOVEMAILBOXACTION_MODE_ENUM.
-                    ADM_MOVEMAILBOXACTION_MODE_CANCEL_MOVEMAILBOXREQUEST:
+                    ADM_MOVEMAILBOXACTION_MODE_CANCELREQUEST:
                     operationName = string.Format(
                         CultureInfo.CurrentCulture,
                         ActionNameTemplates.
@@ -526,7 +526,7 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions
                     break;
 
                 case ADM_MOVEMAILBOXACTION_MODE_ENUM.
-                    ADM_MOVEMAILBOXACTION_MODE_DELETE_MOVEMAILBOXREQUEST:
+                    ADM_MOVEMAILBOXACTION_MODE_DELETEREQUEST:
                     operationName = string.Format(
                         CultureInfo.CurrentCulture,
                         ActionNameTemplates.

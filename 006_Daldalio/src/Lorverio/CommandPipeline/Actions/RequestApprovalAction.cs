@@ -521,7 +521,7 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions
 			command.State = OPERATION_STATE_ENUM.ADM_OPERATION_FAILED;
 
 			int errorCode = ExceptionHelper.ExtractHResult(exception);
-			command.ExecutionLog.Add(new AdmExecutionLogEntry(errorCode, MessageType.Failed, exception.Message, Strings.PipelineProcessorName));
+			command.ExecutionLog.Add(new AdmExecutionLogEntry(errorCode, MessageType.Error, exception.Message, Strings.PipelineProcessorName));
 			return null;
 		}
 

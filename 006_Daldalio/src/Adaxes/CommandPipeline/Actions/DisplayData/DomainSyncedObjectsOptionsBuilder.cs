@@ -15,15 +15,15 @@ internal static class DomainSyncedObjectsOptionsBuilder
     {
         switch (syncedObjectManagementOptions.ManagementType)
         {
-            case ADM_SYNCHRONIZATIONMANAGEMENT_TYPE_ENUM.ADM_SYNCHRONIZATIONMANAGEMENT_TYPE_NOTHING:
+            case ADM_SYNCHRONIZATIONMANAGEMENT_TYPE_ENUM.ADM_SYNCHRONIZATIONMANAGEMENT_TYPE_MANAGENOTHING:
                 return Strings.DomainSyncedObjectManagementNothing;
 
-            case ADM_SYNCHRONIZATIONMANAGEMENT_TYPE_ENUM.ADM_SYNCHRONIZATIONMANAGEMENT_TYPE_ALL:
+            case ADM_SYNCHRONIZATIONMANAGEMENT_TYPE_ENUM.ADM_SYNCHRONIZATIONMANAGEMENT_TYPE_MANAGEALLDOMAINS:
                 return Strings.DomainSyncedObjectManagementManageAll;
 
             // For example, managed domains a and b are listed as "a, b" inside the
             // specific-domains template.
-            case ADM_SYNCHRONIZATIONMANAGEMENT_TYPE_ENUM.ADM_SYNCHRONIZATIONMANAGEMENT_TYPE_SPECIFIC:
+            case ADM_SYNCHRONIZATIONMANAGEMENT_TYPE_ENUM.ADM_SYNCHRONIZATIONMANAGEMENT_TYPE_MANAGESPECIFICDOMAINS:
                 var template = Strings.DomainSyncedObjectManagementSpecificTemplate;
                 var domains = ((IList<string>)syncedObjectManagementOptions.ManagedDomains).Join(", ", true);
                 return string.Format(CultureInfo.CurrentCulture, template, domains);

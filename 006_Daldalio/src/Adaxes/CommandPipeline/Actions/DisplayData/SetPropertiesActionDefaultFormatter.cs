@@ -1015,7 +1015,7 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions.DisplayData
                 {
                     ADM_APPROVALSTATE_ENUM.ADM_APPROVALSTATE_APPROVED =>
                         GetApprovalRequestTemplate(isCapitalized),
-                    ADM_APPROVALSTATE_ENUM.ADM_APPROVALSTATE_CANCELLED =>
+                    ADM_APPROVALSTATE_ENUM.ADM_APPROVALSTATE_CANCELED =>
                         GetCancelApprovalRequestTemplate(isCapitalized),
                     ADM_APPROVALSTATE_ENUM.ADM_APPROVALSTATE_DENIED =>
                         GetDenyApprovalRequestTemplate(isCapitalized),
@@ -1190,9 +1190,9 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions.DisplayData
 
                 return sslUsage switch
                 {
-                    ADM_MANAGEDDOMAIN_SSLUSAGE_ENUM.ADM_MANAGEDDOMAIN_SSLUSAGE_SecurityOnly
+                    ADM_MANAGEDDOMAIN_SSLUSAGE_ENUM.ADM_MANAGEDDOMAIN_SSLUSAGE_SENSITIVEOPS
                         => Strings.SslUsagesSecurityOnly,
-                    ADM_MANAGEDDOMAIN_SSLUSAGE_ENUM.ADM_MANAGEDDOMAIN_SSLUSAGE_Always
+                    ADM_MANAGEDDOMAIN_SSLUSAGE_ENUM.ADM_MANAGEDDOMAIN_SSLUSAGE_ALWAYS
                         => Strings.SslUsagesAlways,
                     _ => Strings.NotAvailable,
                 };
@@ -1214,7 +1214,7 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions.DisplayData
 
                 return dirType switch
                 {
-                    DirectoryType.OnPremises => Strings.DomainTypeOnPremises,
+                    DirectoryType.OnPremise => Strings.DomainTypeOnPremises,
                     DirectoryType.AzureAD => Strings.DomainTypeAzureAd,
                     _ => Strings.NotAvailable,
                 };

@@ -467,7 +467,7 @@ internal class AccountOptionsValueFormatter(
                 Value = [
                     new Models.Directory.DirectoryValueDto
                     {
-                        Type = Models.DirectoryValueType.Int,
+                        Type = Models.DirectoryValueType.Integer,
                         Value = value ? mask : 0
                     }
                 ],

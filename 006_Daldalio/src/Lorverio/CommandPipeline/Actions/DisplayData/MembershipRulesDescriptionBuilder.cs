@@ -65,19 +65,19 @@ internal static class MembershipRulesDescriptionBuilder
         // which the caller embeds as empty text.
         switch (rule.Type)
         {
-            case ADM_BUSINESSUNITMEMBERSHIPTYPE_ENUM.ADM_BUSINESSUNIT_MEMBERSHIPTYPE_SPECIFICOBJECT:
+            case ADM_BUSINESSUNITMEMBERSHIPTYPE_ENUM.ADM_BUSINESSUNITMEMBERSHIPTYPE_SPECIFIC:
                 return BuildSpecificMembershipRuleDescription(
                     (IAdmBusinessUnitSpecificObjectRule)rule, context);
-            case ADM_BUSINESSUNITMEMBERSHIPTYPE_ENUM.ADM_BUSINESSUNIT_MEMBERSHIPTYPE_GROUP:
+            case ADM_BUSINESSUNITMEMBERSHIPTYPE_ENUM.ADM_BUSINESSUNITMEMBERSHIPTYPE_GROUP:
                 return BuildGroupMembershipRuleDescription(
                     (IAdmBusinessUnitGroupRule)rule, context);
-            case ADM_BUSINESSUNITMEMBERSHIPTYPE_ENUM.ADM_BUSINESSUNIT_MEMBERSHIPTYPE_CONTAINER:
+            case ADM_BUSINESSUNITMEMBERSHIPTYPE_ENUM.ADM_BUSINESSUNITMEMBERSHIPTYPE_CONTAINER:
                 return BuildContainerMembershipRuleDescription(
                     (IAdmBusinessUnitContainerRule)rule, context);
-            case ADM_BUSINESSUNITMEMBERSHIPTYPE_ENUM.ADM_BUSINESSUNIT_MEMBERSHIPTYPE_QUERY:
+            case ADM_BUSINESSUNITMEMBERSHIPTYPE_ENUM.ADM_BUSINESSUNITMEMBERSHIPTYPE_QUERY:
                 return BuildQueryMembershipRuleDescription(
                     (IAdmBusinessUnitQueryRule)rule, context);
-            case ADM_BUSINESSUNITMEMBERSHIPTYPE_ENUM.ADM_BUSINESSUNIT_MEMBERSHIPTYPE_GROUP_OWNER:
+            case ADM_BUSINESSUNITMEMBERSHIPTYPE_ENUM.ADM_BUSINESSUNITMEMBERSHIPTYPE_OWNER:
                 return context.Formatter.EnclosePropertyValue(Strings.GroupOwner);
         }
 
