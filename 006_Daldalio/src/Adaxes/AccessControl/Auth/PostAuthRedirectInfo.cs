@@ -337,13 +337,13 @@ namespace Daldalio.Adaxes.AccessControl.Auth
                 bool canAccess;
                 switch (accessControl.AccessControlType)
                 {
-                    case Models.WebApp.WebInterfaceConfiguration.Common.AccessControlType.All:
+                    case Models.WebApp.WebInterfaceConfiguration.Common.AccessControlType.AllowAll:
                         canAccess = true;
                         break;
-                    case Models.WebApp.WebInterfaceConfiguration.Common.AccessControlType.SpecificItems:
+                    case Models.WebApp.WebInterfaceConfiguration.Common.AccessControlType.AllowSpecific:
                         canAccess = IsAppHostInList(appHost.DnsHostName, appHostSids, accessControl.AllowedSpecificItems);
                         break;
-                    case Models.WebApp.WebInterfaceConfiguration.Common.AccessControlType.ExceptSpecificItems:
+                    case Models.WebApp.WebInterfaceConfiguration.Common.AccessControlType.DenySpecific:
                         canAccess = !IsAppHostInList(appHost.DnsHostName, appHostSids, accessControl.DeniedSpecificItems);
                         break;
                     default:
