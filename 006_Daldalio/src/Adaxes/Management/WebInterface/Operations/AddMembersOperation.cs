@@ -112,7 +112,7 @@ namespace Daldalio.Adaxes.Management.WebInterface.Operations
 				criteriaSettings = value;
 			}
 		}
-		public override OperationType OperationType => OperationType.AddMembersOperation;
+		public override OperationType OperationType => OperationType.AddMembers;
 
 		public override OperationDtoBase ToDto( WebInterfaceConvertToDtoOptions options )
 		{
@@ -148,7 +148,7 @@ namespace Daldalio.Adaxes.Management.WebInterface.Operations
 			{
 				settings = filterSettings?.ToCriteriaSettings();
 				if ( settings != null )
-					settings.Mode = filterEnabled ? CriteriaSettingsMode.SetPredefinedFilters : CriteriaSettingsMode.ShowAll;
+					settings.Mode = filterEnabled ? CriteriaSettingsMode.Specific : CriteriaSettingsMode.Default;
 			}
 
 			return ( settings ?? new CriteriaSettings() ).ToDto();

@@ -1,6 +1,5 @@
 using System.Xml.Serialization;
 using Daldalio.Adaxes.Models.WebApp.WebInterfaceConfiguration.Operations;
-using Daldalio.Adaxes.Models.WebApp.WebInterfaceConfiguration.UI;
 using Daldalio.Adaxes.Utils;
 
 namespace Daldalio.Adaxes.Management.WebInterface.Operations
@@ -12,7 +11,7 @@ namespace Daldalio.Adaxes.Management.WebInterface.Operations
 	[XmlRoot( ElementName = "addToBasket", Namespace = AdaxesXml.NamespaceUri )]
 	public class AddToBasketOperation: OperationBase
 	{
-		public override OperationType OperationType => OperationType.AddItemsToBasketOperation;
+		public override OperationType OperationType => OperationType.AddToBasket;
 
 		public override OperationDtoBase ToDto( WebInterfaceConvertToDtoOptions options )
 		{
