@@ -40,7 +40,7 @@ namespace Daldalio.Adaxes.Adsi
         /// <param name="pipelined">If <c>true</c>, only attributes that have been loaded will be available via <see cref="IAdmTop.Get(string,bool)"/>. Update options and propagation algorithm will be changed.</param>
         /// <param name="requiredAttributes">Array of attributes required by the caller.</param>
         /// <returns>The interface of object's parent parent.</returns>
-        public static IAdmObject BindToParent(AdsPath objPath, ClientContext clientContext, bool pipelined, string[] requiredAttributes)
+        public static IAdmObject BindToParent(AdsPath objPath, ClientContext clientContext = null, bool pipelined = false, params string[] requiredAttributes)
         {
             if (objPath == null)
             {
@@ -93,7 +93,7 @@ namespace Daldalio.Adaxes.Adsi
         /// <param name="pipelined">Determines whether pipelined update should be performed to save changes.</param>
         /// <param name="requiredAttributes">Array of attributes required by the caller.</param>
         /// <returns>The bound directory object.</returns>
-        public static IAdmObject BindToObject(string path, ClientContext clientContext, bool pipelined, string[] requiredAttributes)
+        public static IAdmObject BindToObject(string path, ClientContext clientContext = null, bool pipelined = false, params string[] requiredAttributes)
         {
             AdsPath adsPath = new AdsPath(path);
             return AdmObjectBinder.BindToObject(adsPath, clientContext, pipelined, requiredAttributes);
@@ -107,7 +107,7 @@ namespace Daldalio.Adaxes.Adsi
         /// <param name="pipelined">Determines whether pipelined update should be performed to save changes.</param>
         /// <param name="requiredAttributes">Array of attributes required by the caller.</param>
         /// <returns>The bound directory object.</returns>
-        public static IAdmObject BindToObject(Sid sid, ClientContext clientContext, bool pipelined, string[] requiredAttributes)
+        public static IAdmObject BindToObject(Sid sid, ClientContext clientContext = null, bool pipelined = false, params string[] requiredAttributes)
         {
             // SID and GUID paths carry no server, so the locator has to resolve them to a concrete
             // replica.
@@ -123,7 +123,7 @@ namespace Daldalio.Adaxes.Adsi
         /// <param name="pipelined">Determines whether pipelined update should be performed to save changes.</param>
         /// <param name="requiredAttributes">Array of attributes required by the caller.</param>
         /// <returns>The bound directory object.</returns>
-        public static IAdmObject BindToObject(Guid guid, ClientContext clientContext, bool pipelined, string[] requiredAttributes)
+        public static IAdmObject BindToObject(Guid guid, ClientContext clientContext = null, bool pipelined = false, params string[] requiredAttributes)
         {
             AdsPath adsPath = new AdsPath("Adaxes", null, guid);
             return AdmObjectBinder.BindToObject(adsPath, clientContext, pipelined, requiredAttributes);
@@ -137,7 +137,7 @@ namespace Daldalio.Adaxes.Adsi
         /// <param name="pipelined">Determines whether pipelined update should be performed to save changes.</param>
         /// <param name="requiredAttributes">Array of attributes required by the caller.</param>
         /// <returns>The bound directory object.</returns>
-        public static IAdmObject BindToObject(AdsPath adsPath, ClientContext clientContext, bool pipelined, string[] requiredAttributes)
+        public static IAdmObject BindToObject(AdsPath adsPath, ClientContext clientContext = null, bool pipelined = false, params string[] requiredAttributes)
         {
             bool fastBind = false;
             if (clientContext != null)
@@ -180,7 +180,7 @@ namespace Daldalio.Adaxes.Adsi
         /// <param name="clientContext">Client context.</param>
         /// <param name="pipelined">Determines whether pipelined update should be performed to save changes.</param>
         /// <returns>The bound directory object.</returns>
-        public static IAdmObject BindToObject(AdmSearchResult searchResult, ClientContext clientContext, bool pipelined)
+        public static IAdmObject BindToObject(AdmSearchResult searchResult, ClientContext clientContext = null, bool pipelined = false)
         {
             if (searchResult == null)
             {
@@ -296,7 +296,7 @@ namespace Daldalio.Adaxes.Adsi
         /// <param name="pipelined">Determines whether pipelined update should be performed to save changes.</param>
         /// <param name="requiredAttributes">Array of attributes required by the caller.</param>
         /// <returns>The bound object.</returns>
-        public static IAdmObject BindToObject(AdmObjectReference objectReference, ClientContext clientContext, bool pipelined, params string[] requiredAttributes)
+        public static IAdmObject BindToObject(AdmObjectReference objectReference, ClientContext clientContext = null, bool pipelined = false, params string[] requiredAttributes)
         {
             if (objectReference == null)
             {
@@ -364,7 +364,7 @@ namespace Daldalio.Adaxes.Adsi
         /// <param name="pipelined">Determines whether pipelined update should be performed to save changes.</param>
         /// <param name="requiredAttributes">Array of attributes required by the caller.</param>
         /// <returns>The bound directory object.</returns>
-        public static IAdmObject BindToConfigurationObject(AdsPath adsPath, ClientContext clientContext, bool pipelined, string[] requiredAttributes)
+        public static IAdmObject BindToConfigurationObject(AdsPath adsPath, ClientContext clientContext = null, bool pipelined = false, params string[] requiredAttributes)
         {
             if (adsPath == null) 
             {

@@ -314,7 +314,7 @@ namespace Daldalio.Adaxes.Adsi
         /// The finally block forwards the log entries even when Execute throws, and the exception
         /// still propagates to the caller.
         /// </summary>
-        internal void ExecuteExchangeOperation(ExchangeOperation exchangeOperation, bool addWarningsToExecutionLog)
+        internal void ExecuteExchangeOperation(ExchangeOperation exchangeOperation, bool isChangeOp = true)
         {
             try
             {
@@ -322,7 +322,7 @@ namespace Daldalio.Adaxes.Adsi
             }
             finally
             {
-                if (addWarningsToExecutionLog)
+                if (isChangeOp)
                 {
                     foreach (AdmExecutionLogEntry logEntry in exchangeOperation.LogEntries)
                     {

@@ -2882,7 +2882,7 @@ namespace Daldalio.Adaxes.Adsi
 								e.Message);
 
 							var executionLogEntry = new AdmExecutionLogEntry(
-								errNum: 1,
+								errorCode: 1,
 								MessageType.Warning,
 								warning);
 
@@ -3492,7 +3492,7 @@ namespace Daldalio.Adaxes.Adsi
 
 			foreach (var warning in syncContext.Warnings)
 			{
-				var executionLogEntry = new AdmExecutionLogEntry(errNum: 1, MessageType.Warning, warning);
+				var executionLogEntry = new AdmExecutionLogEntry(errorCode: 1, MessageType.Warning, warning);
 				OnExecutionEventOccur(new ExecutionEventOccurEventArgs(executionLogEntry));
 			}
 		}
@@ -4912,7 +4912,7 @@ namespace Daldalio.Adaxes.Adsi
 						Microsoft365Strings.ErrorDisableRemoteMailboxTemplate,
 						e.Message);
 
-					var executionLogEntry = new AdmExecutionLogEntry(errNum: 1, MessageType.Warning, message);
+					var executionLogEntry = new AdmExecutionLogEntry(errorCode: 1, MessageType.Warning, message);
 					user.OnExecutionEventOccur(new ExecutionEventOccurEventArgs(executionLogEntry));
 				}
 			}
@@ -4978,7 +4978,7 @@ namespace Daldalio.Adaxes.Adsi
 						foreach (var warning in warnings)
 						{
 							var log = new AdmExecutionLogEntry(
-								errNum: 1,
+								errorCode: 1,
 								MessageType.Warning,
 								warning);
 
@@ -5003,7 +5003,7 @@ namespace Daldalio.Adaxes.Adsi
 						Microsoft365Strings.ErrorEnableRemoteMailboxTemplate,
 						e.Message);
 
-					var executionLogEntry = new AdmExecutionLogEntry(errNum: 1, MessageType.Warning, message);
+					var executionLogEntry = new AdmExecutionLogEntry(errorCode: 1, MessageType.Warning, message);
 					user.OnExecutionEventOccur(new ExecutionEventOccurEventArgs(executionLogEntry));
 				}
 			}
@@ -5026,7 +5026,7 @@ namespace Daldalio.Adaxes.Adsi
 							warningMessagedTemplate,
 							e.Message);
 
-						var executionLogEntry = new AdmExecutionLogEntry(errNum: 1, MessageType.Warning, message);
+						var executionLogEntry = new AdmExecutionLogEntry(errorCode: 1, MessageType.Warning, message);
 						user.OnExecutionEventOccur(new ExecutionEventOccurEventArgs(executionLogEntry));
 
 						holder = null;

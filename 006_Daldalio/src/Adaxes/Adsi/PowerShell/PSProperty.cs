@@ -50,7 +50,7 @@ namespace Daldalio.Adaxes.Adsi.PowerShell
             set { isValueModified = value; }
         }
 
-        public bool GetValueAsBoolean(bool defaultValue)
+        public bool GetValueAsBoolean(bool defaultValue = false)
         {
             return GetValueAs(defaultValue);
         }

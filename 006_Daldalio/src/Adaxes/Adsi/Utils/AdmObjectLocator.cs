@@ -25,7 +25,7 @@ namespace Daldalio.Adaxes.Adsi.Utils
 			get { return instance; }
 		}
 
-		public Search.AdmSearchResult Locate(AdsPath bindPath, ClientContext clientContext, bool pipelined, string[] requestedAttributes)
+		public Search.AdmSearchResult Locate(AdsPath bindPath, ClientContext clientContext = null, bool pipelined = false, params string[] requestedAttributes)
 		{
 			switch (bindPath.PathType)
 			{

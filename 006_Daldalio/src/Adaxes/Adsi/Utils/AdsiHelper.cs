@@ -295,7 +295,7 @@ namespace Daldalio.Adaxes.Adsi.Utils
       /// <param name="pipelined">Specifies whether the object version needed is
       /// pipelined.</param>
       /// <returns>The converted object or same object if the conversion is not needed.</returns>
-      public static T GetPipelined<T>(this T obj, bool pipelined)
+      public static T GetPipelined<T>(this T obj, bool pipelined = true)
       {
          // A null input gives default(T), even when a non-null object was expected.
          if (obj == null)
