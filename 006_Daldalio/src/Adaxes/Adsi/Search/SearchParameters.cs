@@ -17,7 +17,7 @@ namespace Daldalio.Adaxes.Adsi.Search
 	/// for a particular user, computer, printer or other object according to your
 	/// criteria.
 	/// </remarks>
-	public class SearchParameters
+	public partial class SearchParameters
 	{
 		#region Fields (27) 
 
