@@ -66,7 +66,7 @@ namespace Daldalio.Adaxes.Adsi.Exchange.Configuration
         {
             get
             {
-                return ExchangeLocation.Office365;
+                return ExchangeLocation.ExchangeOnline;
             }
         }
 

@@ -134,7 +134,7 @@ namespace Daldalio.Adaxes.Adsi.Exchange.ObjectReferenceConverters
 				if (ensureRecipientTypeIsNotNone)
 				{
 					var recipientInfo = recipient.GetRecipientInfo(GetExchangeRecipientInfoOptions.FastResult);
-					if (recipientInfo == null || recipientInfo.RecipientType == RecipientType.None)
+					if (recipientInfo == null || recipientInfo.RecipientType == ExchangeRecipientType.None)
 						throw new NotExchangeRecipientException(
 							string.Format(CultureInfo.CurrentCulture, AdsiStrings.ErrorObjIsNotO365RecipientTemplate,
 								ObjectNameHelper.GetObjectNameForErrorMessage(adObject)));

@@ -111,7 +111,7 @@ namespace Daldalio.Adaxes.Adsi.Exchange.Operations
     /// </summary>
     protected static void ThrowIfRecipientHasMailboxOrMailEnabled(ExchangeRecipientInfo recipientInfo)
     {
-      if (recipientInfo.RecipientType == ExchangeRecipientType.NotRecipient)
+      if (recipientInfo.RecipientType == ExchangeRecipientType.None)
       {
         // if not recipient, can do everything
         return;

@@ -96,7 +96,7 @@ internal class OnPremiseExchangeEdgePowerShellApi : ExchangeEdgePowerShellApi
         ExchangeOnlineRecipientSyncStatus syncStatus = SyncSendAsHelper.GetExchangeOnlineRecipientSyncStatus(
             operation.PureRecipient
         );
-        if (syncStatus == ExchangeOnlineRecipientSyncStatus.None)
+        if (syncStatus == ExchangeOnlineRecipientSyncStatus.NotReplicated)
             return;
 
         // If the mailbox is waiting for replication, postpone the synchronization.
