@@ -710,7 +710,7 @@ namespace Daldalio.Adaxes.Adsi
 		private class AdmManagedDomainStatusPropertyHandler : SingleCustomPropertyHandler
 		{
 			public AdmManagedDomainStatusPropertyHandler()
-				: base("adm-ManagedDomainStatus", isSingleValued: true, ADSTYPEENUM.ADSTYPE_INTEGER)
+				: base("adm-ManagedDomainStatus", isReadOnly: true, ADSTYPEENUM.ADSTYPE_INTEGER)
 			{
 			}
 
@@ -1062,7 +1062,7 @@ namespace Daldalio.Adaxes.Adsi
 		private class AdmDefaultLocationsPropertyHandler : SingleCustomPropertyHandler
 		{
 			public AdmDefaultLocationsPropertyHandler()
-				: base("adm-DefaultLocations", isSingleValued: false, ADSTYPEENUM.ADSTYPE_CASE_IGNORE_STRING)
+				: base("adm-DefaultLocations", isReadOnly: false, ADSTYPEENUM.ADSTYPE_CASE_IGNORE_STRING)
 			{
 			}
 

@@ -446,7 +446,7 @@ namespace Daldalio.Adaxes.Adsi
 			return SendSmsEx(mobileNumbers, smsTextArg, asyncArg);
 		}
 
-		public string SendSmsEx(string mobileNumbersArg, string smsTextArg, bool asyncArg)
+		public string SendSmsEx(string mobileNumbersArg, string smsTextArg, bool asyncArg = false)
 		{
 			if (string.IsNullOrEmpty(mobileNumbersArg))
 			{

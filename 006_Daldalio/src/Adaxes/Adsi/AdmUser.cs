@@ -3658,7 +3658,7 @@ namespace Daldalio.Adaxes.Adsi
 				: base(
 					"adm-UserOrGroupThatCanJoinComputerToDomain",
 					isReadOnly: false,
-					adsType: ADSTYPEENUM.ADSTYPE_BOOLEAN)
+					adsPropertyType: ADSTYPEENUM.ADSTYPE_BOOLEAN)
 			{ }
 
 			protected override object[] FetchPropertyValues(ReadPropertiesContext context)
@@ -4407,7 +4407,7 @@ namespace Daldalio.Adaxes.Adsi
 				: base(
 					"adm-WhenMarkedInactive",
 					isReadOnly: false,
-					adsType: ADSTYPEENUM.ADSTYPE_UTC_TIME)
+					adsPropertyType: ADSTYPEENUM.ADSTYPE_UTC_TIME)
 			{}
 
 			protected override void OnPropertyRequesting(ReadPropertiesContext context)
@@ -4460,7 +4460,7 @@ namespace Daldalio.Adaxes.Adsi
 				: base(
 					"adm-PasswordSelfServiceUnblockTimestamp",
 					isReadOnly: false,
-					adsType: ADSTYPEENUM.ADSTYPE_LARGE_INTEGER)
+					adsPropertyType: ADSTYPEENUM.ADSTYPE_LARGE_INTEGER)
 			{ }
 
 			protected override void WriteProperty(
@@ -5017,7 +5017,7 @@ namespace Daldalio.Adaxes.Adsi
 					{
 						// For a cloud user, the on-premises source holds the mailbox. A failure to
 						// find it is logged, and the caller then skips the mailbox step.
-						holder = user.GetOnPremiseSyncSource(throwExceptionOnError: true);
+						holder = user.GetOnPremiseSyncSource(true);
 					}
 					catch (Exception e)
 					{

@@ -316,7 +316,7 @@ namespace Daldalio.Adaxes.Adsi
 
         //=========================================================================
         public static IAdmM365AccountProperties GetMicrosoft365Properties(
-            IAdmObject admObject, bool initializeServices)
+            IAdmObject admObject, bool initializeServices = true)
         //=========================================================================
         {
             IAdmObject pipelinedAdmObject = AdsiHelper.GetPipelined(admObject);

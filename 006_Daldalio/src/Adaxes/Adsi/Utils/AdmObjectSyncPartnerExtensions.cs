@@ -41,7 +41,7 @@ namespace Daldalio.Adaxes.Adsi.Utils
 		/// </summary>
 		public static IAdmObject GetOnPremiseSyncSource(
 			this IAdmObject admObject,
-			bool throwIfOnPremiseDomainNotManaged
+			bool throwIfOnPremiseDomainNotManaged = false
 		)
 		{
 			var connectorContext = CreateConnectorContext(admObject);

@@ -23,7 +23,7 @@ namespace Daldalio.Adaxes.Adsi.Exchange.ObjectReferenceConverters
 		/// type selects the ID form for the context, such as calendar permissions, mail delegation
 		/// or an organizational unit.
 		/// </summary>
-		string ConvertToApiSpecificObjectId(AdmObjectReference objectReference, ConversionType type);
+		string ConvertToApiSpecificObjectId(AdmObjectReference objectReference, ConversionType type = ConversionType.General);
 
 		AdmObjectReference ConvertForwardingSmtpAddressToObjectReference(string emailAddress);
 
