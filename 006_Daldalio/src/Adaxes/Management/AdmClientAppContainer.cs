@@ -233,7 +233,7 @@ namespace Daldalio.Adaxes.Management
             var settings = new WebInterfaceConfigurationDto
             {
                 BruteForceProtection = brute,
-                AccessControlForUsers = new AccessControlSettingsDto { Type = AccessControlType.AllUsers },
+                AccessControlForUsers = new AccessControlSettingsDto { Type = AccessControlType.AllowAll },
                 Components = new ComponentsSettingsDto
                 {
                     ApprovalsEnabled = true

@@ -219,10 +219,10 @@ namespace Daldalio.Adaxes.Management {
             case ADM_GETATTRALIASMODE_ENUM.ADM_GETATTRALIASMODE_MERGED:
                return GetMergedAttributeAliases(admObj);
 
-            case ADM_GETATTRALIASMODE_ENUM.ADM_GETATTRALIASMODE_DEFAULT:
+            case ADM_GETATTRALIASMODE_ENUM.ADM_GETATTRALIASMODE_PREDEFINED:
                return AttributeAliasesDocument.ReadDefault();
 
-            case ADM_GETATTRALIASMODE_ENUM.ADM_GETATTRALIASMODE_USERDEFINED:
+            case ADM_GETATTRALIASMODE_ENUM.ADM_GETATTRALIASMODE_USERDEF:
                return GetUserDefinedAttributeAliases(admObj);
 
             default:
@@ -355,10 +355,10 @@ namespace Daldalio.Adaxes.Management {
             case ADM_GETATTRFRIENDLYNAMESMODE_ENUM.ADM_GETATTRFRIENDLYNAMESMODE_MERGED:
                return GetMergedFriendlyNames(admObject, languageArg);
 
-            case ADM_GETATTRFRIENDLYNAMESMODE_ENUM.ADM_GETATTRFRIENDLYNAMESMODE_DEFAULT:
+            case ADM_GETATTRFRIENDLYNAMESMODE_ENUM.ADM_GETATTRFRIENDLYNAMESMODE_PREDEFINED:
                return AttributeFriendlyNamesDocument.ReadDefault(languageArg);
 
-            case ADM_GETATTRFRIENDLYNAMESMODE_ENUM.ADM_GETATTRFRIENDLYNAMESMODE_USERDEFINED:
+            case ADM_GETATTRFRIENDLYNAMESMODE_ENUM.ADM_GETATTRFRIENDLYNAMESMODE_USERDEF:
                return GetUserDefinedFriendlyNames(admObject, languageArg);
 
             default:

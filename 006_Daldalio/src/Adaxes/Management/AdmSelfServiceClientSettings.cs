@@ -137,20 +137,20 @@ public class AdmSelfServiceClientSettings : AdmContainer, IAdmSelfServiceClientS
 
 	public IAdmEntraIdDomainPolicy[] GetWinDevicePolicies(string domainName)
 	{
-		return AdmSelfServiceClientSettingsHelper.GetPolicies(ADM_PSSCLIENTENTRASYNCTYPE_ENUM.ADM_PSSCLIENTENTRASYNCTYPE_WINDOWS, domainName);
+		return AdmSelfServiceClientSettingsHelper.GetPolicies(ADM_PSSCLIENTENTRASYNCTYPE_ENUM.ADM_PSSCLIENTENTRASYNCTYPE_WIN, domainName);
 	}
 	public IAdmEntraIdDomainPolicy GetWinDevicePolicy(string domainName, string policyId)
 	{
-		return AdmSelfServiceClientSettingsHelper.GetPolicy(policyId, ADM_PSSCLIENTENTRASYNCTYPE_ENUM.ADM_PSSCLIENTENTRASYNCTYPE_WINDOWS, domainName);
+		return AdmSelfServiceClientSettingsHelper.GetPolicy(policyId, ADM_PSSCLIENTENTRASYNCTYPE_ENUM.ADM_PSSCLIENTENTRASYNCTYPE_WIN, domainName);
 	}
 
 	public IAdmEntraIdDomainPolicy[] GetMacOsDevicePolicies(string domainName)
 	{
-		return AdmSelfServiceClientSettingsHelper.GetPolicies(ADM_PSSCLIENTENTRASYNCTYPE_ENUM.ADM_PSSCLIENTENTRASYNCTYPE_MACOS, domainName);
+		return AdmSelfServiceClientSettingsHelper.GetPolicies(ADM_PSSCLIENTENTRASYNCTYPE_ENUM.ADM_PSSCLIENTENTRASYNCTYPE_MAC, domainName);
 	}
 	public IAdmEntraIdDomainPolicy GetMacOsDevicePolicy(string domainName, string policyId)
 	{
-		return AdmSelfServiceClientSettingsHelper.GetPolicy(policyId, ADM_PSSCLIENTENTRASYNCTYPE_ENUM.ADM_PSSCLIENTENTRASYNCTYPE_MACOS, domainName);
+		return AdmSelfServiceClientSettingsHelper.GetPolicy(policyId, ADM_PSSCLIENTENTRASYNCTYPE_ENUM.ADM_PSSCLIENTENTRASYNCTYPE_MAC, domainName);
 	}
 
 	public IAdmSelfServiceClientEntraIdSyncResult[] GetLastSyncResultsForAllDomains()

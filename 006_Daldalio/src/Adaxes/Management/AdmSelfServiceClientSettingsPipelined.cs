@@ -349,25 +349,25 @@ namespace Daldalio.Adaxes.Management
         /// <exclude />
         public IAdmEntraIdDomainPolicy[] GetWinDevicePolicies(string domainName)
         {
-            return AdmSelfServiceClientSettingsHelper.GetPolicies(ADM_PSSCLIENTENTRASYNCTYPE_ENUM.PSSCLIENTENTRASYNCTYPE_WINDOWS, domainName);
+            return AdmSelfServiceClientSettingsHelper.GetPolicies(ADM_PSSCLIENTENTRASYNCTYPE_ENUM.ADM_PSSCLIENTENTRASYNCTYPE_WIN, domainName);
         }
 
         /// <exclude />
         public IAdmEntraIdDomainPolicy GetWinDevicePolicy(string domainName, string policyId)
         {
-            return AdmSelfServiceClientSettingsHelper.GetPolicy(policyId, ADM_PSSCLIENTENTRASYNCTYPE_ENUM.PSSCLIENTENTRASYNCTYPE_WINDOWS, domainName);
+            return AdmSelfServiceClientSettingsHelper.GetPolicy(policyId, ADM_PSSCLIENTENTRASYNCTYPE_ENUM.ADM_PSSCLIENTENTRASYNCTYPE_WIN, domainName);
         }
 
         /// <exclude />
         public IAdmEntraIdDomainPolicy[] GetMacOsDevicePolicies(string domainName)
         {
-            return AdmSelfServiceClientSettingsHelper.GetPolicies(ADM_PSSCLIENTENTRASYNCTYPE_ENUM.PSSCLIENTENTRASYNCTYPE_MACOS, domainName);
+            return AdmSelfServiceClientSettingsHelper.GetPolicies(ADM_PSSCLIENTENTRASYNCTYPE_ENUM.ADM_PSSCLIENTENTRASYNCTYPE_MAC, domainName);
         }
 
         /// <exclude />
         public IAdmEntraIdDomainPolicy GetMacOsDevicePolicy(string domainName, string policyId)
         {
-            return AdmSelfServiceClientSettingsHelper.GetPolicy(policyId, ADM_PSSCLIENTENTRASYNCTYPE_ENUM.PSSCLIENTENTRASYNCTYPE_MACOS, domainName);
+            return AdmSelfServiceClientSettingsHelper.GetPolicy(policyId, ADM_PSSCLIENTENTRASYNCTYPE_ENUM.ADM_PSSCLIENTENTRASYNCTYPE_MAC, domainName);
         }
 
         /// <exclude />

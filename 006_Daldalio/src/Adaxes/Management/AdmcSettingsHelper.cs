@@ -22,7 +22,7 @@ namespace Daldalio.Adaxes.Management
         private static readonly Dictionary<AdmcSettingsTypes, string> typeMap
             = new Dictionary<AdmcSettingsTypes, string>
             {
-                { AdmcSettingsTypes.WebInterfaceFormsAndViews, "adm-WebUIManagementFormsViews" },
+                { AdmcSettingsTypes.FormsAndViews, "adm-WebUIManagementFormsViews" },
             };
 
         public static string ToJson(IAdmObject obj, string paramsJson)
@@ -65,13 +65,13 @@ namespace Daldalio.Adaxes.Management
             WebInterfaceConfigurationDto config = null;
             var settings = new AdmcSettingsDto();
 
-            if (NeedAddType(types, AdmcSettingsTypes.WebInterfaceFormsAndViews))
+            if (NeedAddType(types, AdmcSettingsTypes.FormsAndViews))
             {
                 config = CreateBuiltInConfig();
                 settings.FormsAndViews = config.FormsAndViews;
             }
 
-            if (NeedAddType(types, AdmcSettingsTypes.WebInterfaceOperations))
+            if (NeedAddType(types, AdmcSettingsTypes.Operations))
             {
                 // The built-in config is created at most once when both types are requested.
                 config ??= CreateBuiltInConfig();
@@ -93,16 +93,16 @@ namespace Daldalio.Adaxes.Management
                 obj.GetInfoEx((object)typesToFetch, 0);
             }
 
-            if (NeedAddType(types, AdmcSettingsTypes.WebInterfaceFormsAndViews))
+            if (NeedAddType(types, AdmcSettingsTypes.FormsAndViews))
             {
                 settings.FormsAndViews = WebInterfaceConfigHelper.GetFormsAndViews(obj)?.ToDto();
             }
 
-            if (NeedAddType(types, AdmcSettingsTypes.WebInterfaceOperations))
+            if (NeedAddType(types, AdmcSettingsTypes.Operations))
             {
                 // Operations are never stored per object, so the built-in defaults are always
                 // returned for them.
-                settings.Operations = GetDefaultSettings(AdmcSettingsTypes.WebInterfaceOperations).Operations;
+                settings.Operations = GetDefaultSettings(AdmcSettingsTypes.Operations).Operations;
             }
 
             return settings;

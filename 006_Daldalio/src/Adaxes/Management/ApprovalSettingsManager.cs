@@ -62,7 +62,7 @@ internal class ApprovalSettingsManager
             {
                 // Only the Initiated notification sets EmbedApprovalLinks; the other types leave
                 // it null, which GetNotification also returns for them.
-                Type = ApprovalSettingsNotificationType.Initiated,
+                Type = ApprovalSettingsNotificationType.Submitted,
                 Enabled = true,
                 Subject = MailStrings.ApprovalRequestNotificationInitiatedSubject,
                 Header = MailStrings.ApprovalRequestNotificationInitiatedHeader,
@@ -87,7 +87,7 @@ internal class ApprovalSettingsManager
             },
             new()
             {
-                Type = ApprovalSettingsNotificationType.Cancelled,
+                Type = ApprovalSettingsNotificationType.Canceled,
                 Enabled = true,
                 Subject = MailStrings.ApprovalRequestNotificationCancelledSubject,
                 Header = MailStrings.ApprovalRequestNotificationCancelledHeader,
@@ -135,7 +135,7 @@ internal class ApprovalSettingsManager
         {
             switch (type)
             {
-                case ApprovalSettingsNotificationType.Initiated:
+                case ApprovalSettingsNotificationType.Submitted:
                     Disabled = "adm-RequestEmailDisabledInitiated";
                     Subject = "adm-RequestEmailTemplateInitiatedSubject";
                     Header = "adm-RequestEmailTemplateInitiatedHeader";
@@ -153,7 +153,7 @@ internal class ApprovalSettingsManager
                     Header = "adm-RequestEmailTemplateDeniedHeader";
                     Footer = "adm-RequestEmailTemplateDeniedFooter";
                     break;
-                case ApprovalSettingsNotificationType.Cancelled:
+                case ApprovalSettingsNotificationType.Canceled:
                     Disabled = "adm-RequestEmailDisabledCancelled";
                     Subject = "adm-RequestEmailTemplateCancelledSubject";
                     Header = "adm-RequestEmailTemplateCancelledHeader";
@@ -185,10 +185,10 @@ internal class ApprovalSettingsManager
     {
         return
         [
-            GetNotification(ApprovalSettingsNotificationType.Initiated),
+            GetNotification(ApprovalSettingsNotificationType.Submitted),
             GetNotification(ApprovalSettingsNotificationType.Approved),
             GetNotification(ApprovalSettingsNotificationType.Denied),
-            GetNotification(ApprovalSettingsNotificationType.Cancelled),
+            GetNotification(ApprovalSettingsNotificationType.Canceled),
             GetNotification(ApprovalSettingsNotificationType.Failed),
         ];
     }
@@ -206,7 +206,7 @@ internal class ApprovalSettingsManager
         var footer = approvalSettings.GetAttributeValue<string>(attributes.Footer, /*defaultValue*/string.Empty, /*throwIfNotFound*/false);
 
         bool? embedApprovalLinks = null;
-        if (type == ApprovalSettingsNotificationType.Initiated)
+        if (type == ApprovalSettingsNotificationType.Submitted)
         {
             // Other types keep EmbedApprovalLinks null to mark that the option does not apply to
             // them.
@@ -268,7 +268,7 @@ internal class ApprovalSettingsManager
 
             // Only Initiated writes the shared link flag, so other types in the array never
             // overwrite it.
-            if (notification.Type == ApprovalSettingsNotificationType.Initiated)
+            if (notification.Type == ApprovalSettingsNotificationType.Submitted)
             {
                 ((IADs)approvalSettings).Put(attributes.EmbedApprovalLinks, notification.EmbedApprovalLinks);
             }

@@ -266,7 +266,7 @@ namespace Daldalio.Adaxes.Management.WebUI
             // the distinguishedName property when the result includes it, and otherwise stays
             // null.
             string dn = null;
-            if (ser.AdsPath.PathType == AdsPathType.Dn) {
+            if (ser.AdsPath.PathType == AdsPathType.DN) {
                 dn = ser.AdsPath.DN;
             } else {
                 AdmSearchResultPropertyCollection props = ser.Properties;

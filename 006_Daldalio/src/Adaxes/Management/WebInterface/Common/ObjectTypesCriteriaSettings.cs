@@ -223,7 +223,7 @@ namespace Daldalio.Adaxes.Management.WebInterface.Common
                     // Both sources must hold, so they are joined with AND, e.g. legacy
                     // "department" plus mapped "title" gives (department AND title).
                     criteriaItem = new CompoundCriteriaItem();
-                    criteriaItem.LogicalOperator = LogicalOperator.LogicalAnd;
+                    criteriaItem.LogicalOperator = LogicalOperator.And;
                     foreach (var compoundItem in items)
                     {
                         criteriaItem.Add(compoundItem);

@@ -26,7 +26,7 @@ namespace Daldalio.Adaxes.Management.WebInterface.FormsAndViews
 		}
 		
 		private Models.WebApp.WebInterfaceConfiguration.FormsAndViews.ManagedByParamsOwnersTypes ownersTypes = 
-			Models.WebApp.WebInterfaceConfiguration.FormsAndViews.ManagedByParamsOwnersTypes.Manager;
+			Models.WebApp.WebInterfaceConfiguration.FormsAndViews.ManagedByParamsOwnersTypes.Primary;
 		
 		private bool? hideManagerCanUpdateMembership;
 		

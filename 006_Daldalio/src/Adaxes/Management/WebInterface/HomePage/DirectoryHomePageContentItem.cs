@@ -156,7 +156,7 @@ namespace Daldalio.Adaxes.Management.WebInterface.HomePage
         {
             get
             {
-                return HomePageContentType.Directory;
+                return HomePageContentType.DirectoryObjects;
             }
         }
 

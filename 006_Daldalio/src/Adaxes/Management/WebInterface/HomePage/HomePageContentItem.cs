@@ -331,7 +331,7 @@ namespace Daldalio.Adaxes.Management.WebInterface.HomePage
         {
             switch (typeArg)
             {
-                case HomePageContentType.Directory:
+                case HomePageContentType.DirectoryObjects:
                     return new DirectoryHomePageContentItem();
                 case HomePageContentType.BusinessUnits:
                     return new BusinessUnitsHomePageContentItem();

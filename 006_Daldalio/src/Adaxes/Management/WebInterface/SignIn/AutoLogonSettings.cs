@@ -41,7 +41,7 @@ namespace Daldalio.Adaxes.Management.WebInterface.SignIn
 				{
 					// With no stored type, the Enabled flag alone decides the type: true gives
 					// ActiveDirectory and false gives Off.
-					return enabled ? AutoLogonType.ActiveDirectory : AutoLogonType.Off;
+					return enabled ? AutoLogonType.Windows : AutoLogonType.Disabled;
 				}
 
 				return autoLogonType.Value;
@@ -140,10 +140,10 @@ namespace Daldalio.Adaxes.Management.WebInterface.SignIn
 			switch (AutoLogonType)
 			{
 				// Only the Off type carries TOTP settings in the DTO.
-				case Models.WebApp.WebInterfaceConfiguration.SignIn.AutoLogonType.Off:
+				case Models.WebApp.WebInterfaceConfiguration.SignIn.AutoLogonType.Disabled:
 					return new AutoLogonSettingsDto
 					{
-						LogonType = AutoLogonType.Off,
+						LogonType = AutoLogonType.Disabled,
 						TotpSettings = new SignInTotpSettingsDto
 						{
 							Enabled = TotpSettings.Enabled,
@@ -205,7 +205,7 @@ namespace Daldalio.Adaxes.Management.WebInterface.SignIn
 					SamlSettings = null;
 				}
 
-				if (dto.LogonType == AutoLogonType.Off)
+				if (dto.LogonType == AutoLogonType.Disabled)
 				{
 					TotpSettings.Enabled = dto.TotpSettings.Enabled;
 					if (dto.TotpSettings.TotpApplication.HasValue)

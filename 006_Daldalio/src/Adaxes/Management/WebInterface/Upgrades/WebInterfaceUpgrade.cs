@@ -498,12 +498,12 @@ internal abstract class WebInterfaceUpgrade
 
         if (config.OnPrem != null)
         {
-            changed |= UpgradeFormsAndViews(config.OnPrem, objectType, viewType, DirectoryType.Ad, context);
+            changed |= UpgradeFormsAndViews(config.OnPrem, objectType, viewType, DirectoryType.OnPremise, context);
         }
 
         if (config.Azure != null)
         {
-            changed |= UpgradeFormsAndViews(config.Azure, objectType, viewType, DirectoryType.Azure, context);
+            changed |= UpgradeFormsAndViews(config.Azure, objectType, viewType, DirectoryType.AzureAD, context);
         }
 
         return changed;

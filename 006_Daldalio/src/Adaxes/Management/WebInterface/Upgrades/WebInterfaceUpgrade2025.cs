@@ -100,7 +100,7 @@ namespace Daldalio.Adaxes.Management.WebInterface.Upgrades {
 			var mailboxType = config.MailboxType;
 			if (mailboxType != ADM_MAILBOXTYPEFORCONVERSION_ENUM.admmailbox_NotARemoteMailbox)
 			{
-				settingsCustomization.CustomizedValue.SpecificTypes = [ConvertMailboxType.User];
+				settingsCustomization.CustomizedValue.SpecificTypes = [ConvertMailboxType.Regular];
 			}
 			else
 			{
@@ -403,7 +403,7 @@ namespace Daldalio.Adaxes.Management.WebInterface.Upgrades {
 				// Enabling only the convert-to-shared operation maps to SpecificTypes User. This
 				// matches the action upgrade, where a non-NotARemoteMailbox type also maps to
 				// User.
-				convertMailBoxDto.Settings.SpecificTypes = [ConvertMailboxType.User];
+				convertMailBoxDto.Settings.SpecificTypes = [ConvertMailboxType.Regular];
 				convertMailBoxDto.GridViewCustomizations = convertToSharedDto.GridViewCustomizations;
 				convertMailBoxDto.ObjectTypeCustomizations = convertToSharedDto.ObjectTypeCustomizations;
 			}
@@ -624,7 +624,7 @@ namespace Daldalio.Adaxes.Management.WebInterface.Upgrades {
 			{
 				foreach (var groupSetting in config.GroupSettings)
 				{
-					if (groupSetting.GroupType == AzureADGroupType.SecurityGroup)
+					if (groupSetting.GroupType == AzureADGroupType.Security)
 					{
 						groupSetting.IsAssignableToRole = true;
 						upgraded = true;
@@ -640,7 +640,7 @@ namespace Daldalio.Adaxes.Management.WebInterface.Upgrades {
 			{
 				foreach (var groupSetting in config.GroupSettings)
 				{
-					if (groupSetting.GroupType == AzureADGroupType.SecurityGroup)
+					if (groupSetting.GroupType == AzureADGroupType.Security)
 					{
 						if (groupSetting.Privacy == true)
 						{

@@ -63,7 +63,7 @@ namespace Daldalio.Adaxes.Management.WebInterface.Upgrades
             {
                 switch (config.Type)
                 {
-                    case WebInterfaceConfigurationType.BuiltinCommonSignIn:
+                    case WebInterfaceConfigurationType.CommonSignIn:
                         config.Description = "Configuration.DescriptionBuiltinCommonSignIn";
                         return true;
                     case WebInterfaceConfigurationType.BuiltinFullAccess:
