@@ -12,6 +12,7 @@ using Daldalio.Adaxes.Interop.Adsi.DataTypes;
 using Daldalio.Adaxes.Interop.Adsi.PersistentObjects;
 using Daldalio.Adaxes.Resources;
 using Daldalio.Adaxes.Utils;
+using Daldalio.Adaxes.Interop;
 
 namespace Daldalio.Adaxes.BusinessRules
 {

@@ -1207,7 +1207,7 @@ namespace Daldalio.Adaxes.CommandPipeline
 			catch (COMException e)
 			{
 				string containerRdnName = FormattedMessageUtils.EncloseConfigObjectName(containerRdn);
-				if (e.ErrorCode == ComHresult.FromWin32(NativeInterop.ErrorCodes.ERROR_DS_NO_SUCH_OBJECT))
+				if (e.ErrorCode == ComHresult.FromWin32(ComHresult.ERROR_DS_NO_SUCH_OBJECT))
 				{
 					try
 					{
@@ -1267,7 +1267,7 @@ namespace Daldalio.Adaxes.CommandPipeline
 			catch (COMException e)
 			{
 				string containerRdnName = FormattedMessageUtils.EncloseConfigObjectName(delayedCommandContainerRdn);
-				if (e.ErrorCode == ComHresult.FromWin32(NativeInterop.ErrorCodes.ERROR_DS_NO_SUCH_OBJECT))
+				if (e.ErrorCode == ComHresult.FromWin32(ComHresult.ERROR_DS_NO_SUCH_OBJECT))
 				{
 					IADsContainer containerAsIADsContainer = (IADsContainer)container;
 					try
@@ -1569,7 +1569,7 @@ namespace Daldalio.Adaxes.CommandPipeline
 			{
 				// The object may already be gone, for example after Dequeue. The change is then
 				// dropped.
-				if (e.ErrorCode == ComHresult.FromWin32(NativeInterop.ErrorCodes.ERROR_DS_NO_SUCH_OBJECT))
+				if (e.ErrorCode == ComHresult.FromWin32(ComHresult.ERROR_DS_NO_SUCH_OBJECT))
 				{
 					return;
 				}
@@ -1595,7 +1595,7 @@ namespace Daldalio.Adaxes.CommandPipeline
 			}
 			catch (COMException e)
 			{
-				if (e.ErrorCode == ComHresult.FromWin32(NativeInterop.ErrorCodes.ERROR_DS_NO_SUCH_OBJECT))
+				if (e.ErrorCode == ComHresult.FromWin32(ComHresult.ERROR_DS_NO_SUCH_OBJECT))
 				{
 					return;
 				}

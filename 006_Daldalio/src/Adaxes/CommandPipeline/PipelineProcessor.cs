@@ -575,14 +575,14 @@ namespace Daldalio.Adaxes.CommandPipeline {
 
             if (!initialized) {
                 InvalidOperationException e = new InvalidOperationException(Strings.ErrorPipelineProcessorNotInitialized);
-                command.ExecutionLog.Add(new AdmExecutionLogEntry(HResultConstants.E_Unexpected, MessageType.Error, e.ToString(), Strings.PipelineProcessorName));
+                command.ExecutionLog.Add(new AdmExecutionLogEntry(ComHresult.E_UNEXPECTED, MessageType.Error, e.ToString(), Strings.PipelineProcessorName));
                 throw new CommandProcessingException(string.Format(CultureInfo.CurrentCulture, Strings.ErrorCommandFailedToProcessTemplate, command), e);
             }
             // During shutdown only commands already in the queue may still pass, so queued work
             // can finish before the queue is saved.
             if (shutdown && !CommandQueue.Contains(command.Id)) {
                 ShutdownException e = new ShutdownException(Strings.ErrorApplicationServiceIsBeingShutdown);
-                command.ExecutionLog.Add(new AdmExecutionLogEntry(HResultConstants.E_Unexpected, MessageType.Error, e.ToString(), Strings.PipelineProcessorName));
+                command.ExecutionLog.Add(new AdmExecutionLogEntry(ComHresult.E_UNEXPECTED, MessageType.Error, e.ToString(), Strings.PipelineProcessorName));
                 throw e;
             }
 
@@ -591,7 +591,7 @@ namespace Daldalio.Adaxes.CommandPipeline {
                 command.State == OPERATION_STATE_ENUM.ADM_OPERATION_STATE_PROCESSED ||
                 command.State == OPERATION_STATE_ENUM.ADM_OPERATION_STATE_DECLINED) {
                 string stateStr = string.Format(CultureInfo.CurrentCulture, Strings.ErrorExecLogCommandStateIsIncorrectTemplate, command.State);
-                command.ExecutionLog.Add(new AdmExecutionLogEntry(HResultConstants.E_Argument, MessageType.Error, stateStr, Strings.PipelineProcessorName));
+                command.ExecutionLog.Add(new AdmExecutionLogEntry(ComHresult.E_INVALIDARG, MessageType.Error, stateStr, Strings.PipelineProcessorName));
                 throw new ArgumentException(string.Format(CultureInfo.CurrentCulture, Strings.ErrorCommandStateIsIncorrectTemplate, command, command.State));
             }
 
@@ -619,7 +619,7 @@ namespace Daldalio.Adaxes.CommandPipeline {
             } else if (startingProcessorId != Guid.Empty) {
                 if (!processorIter.MoveTo(startingProcessorId)) {
                     string stateStr = string.Format(CultureInfo.CurrentCulture, Strings.ErrorExecLogStartingPipelineProcessorNotRegisteredTemplate, startingProcessorId);
-                    command.ExecutionLog.Add(new AdmExecutionLogEntry(HResultConstants.E_Argument, MessageType.Error, stateStr, Strings.PipelineProcessorName));
+                    command.ExecutionLog.Add(new AdmExecutionLogEntry(ComHresult.E_INVALIDARG, MessageType.Error, stateStr, Strings.PipelineProcessorName));
                     throw new ArgumentException(string.Format(CultureInfo.CurrentCulture, Strings.ErrorStartingPipelineProcessorNotRegisteredTemplate, command, startingProcessorId));
                 }
                 // The iterator is put one step before the stored processor because the loops below
@@ -740,7 +740,7 @@ namespace Daldalio.Adaxes.CommandPipeline {
                             command.State = OPERATION_STATE_ENUM.ADM_OPERATION_STATE_SUCCESSFULLY_EXECUTED;
                         }
                     } catch (DelayCommandException e) {
-                        command.ExecutionLog.Add(new AdmExecutionLogEntry(HResultConstants.S_ExecLog_Message, MessageType.Information, e.Message, null));
+                        command.ExecutionLog.Add(new AdmExecutionLogEntry(ComHresult.S_OK, MessageType.Information, e.Message, null));
                         if (command.State == OPERATION_STATE_ENUM.ADM_OPERATION_STATE_NEW) {
                             command.State = OPERATION_STATE_ENUM.ADM_OPERATION_STATE_SUCCESSFULLY_EXECUTED;
                         }
@@ -749,7 +749,7 @@ namespace Daldalio.Adaxes.CommandPipeline {
                         command.State = OPERATION_STATE_ENUM.ADM_OPERATION_STATE_DECLINED;
                         Logger.Log(LogEvent.ProcessCommandUnhandledException, new LogMessageOptions() { Exception = e });
                         string message = string.Format(CultureInfo.CurrentCulture, Strings.ExecutionLogErrorUnhandledExceptionThrownWhileProcessingCommandTemplate, e);
-                        command.ExecutionLog.Add(new AdmExecutionLogEntry(HResultConstants.E_Unexpected, MessageType.Error, message, Strings.PipelineProcessorName));
+                        command.ExecutionLog.Add(new AdmExecutionLogEntry(ComHresult.E_UNEXPECTED, MessageType.Error, message, Strings.PipelineProcessorName));
                     }
                 } finally {
                     OnCommandEvent(PreCommandQuit, command);

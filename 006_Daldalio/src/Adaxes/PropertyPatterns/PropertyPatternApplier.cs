@@ -370,15 +370,15 @@ namespace Daldalio.Adaxes.PropertyPatterns
                     UserAccountControlModifications modifications = UserAccountControlHelper.GetModifications((ADS_USER_FLAG_ENUM)option);
 
                     AdsPropertyEntry propertyEntry = new AdsPropertyEntry(
-                        AdsiConst.PropNameUserAccountControl, ADSTYPEENUM.ADSTYPE_INTEGER, ADS_PROPERTY_OPERATION_ENUM.ADS_PROPERTY_UPDATE, new object[] { (int)modifications.UserAccountControlValue });
+                        Daldalio.Adaxes.Ldap.AttributeNames.UserAccountControl, ADSTYPEENUM.ADSTYPE_INTEGER, ADS_PROPERTY_OPERATION_ENUM.ADS_PROPERTY_UPDATE, new object[] { (int)modifications.UserAccountControlValue });
                     propertyList.PutPropertyItem(propertyEntry);
 
                     // Related password properties are added only when the user did not set them,
                     // so an explicit value always wins over one derived here.
-                    if (modifications.PwdLastSetValue != null && !AdmPropertyList.IsEntryInCache(propertyList, AdsiConst.PropNamePwdLastSet))
+                    if (modifications.PwdLastSetValue != null && !AdmPropertyList.IsEntryInCache(propertyList, Daldalio.Adaxes.Ldap.AttributeNames.PwdLastSet))
                     {
                         propertyEntry = new AdsPropertyEntry(
-                            AdsiConst.PropNamePwdLastSet, ADSTYPEENUM.ADSTYPE_LARGE_INTEGER, ADS_PROPERTY_OPERATION_ENUM.ADS_PROPERTY_UPDATE, new object[] { modifications.PwdLastSetValue });
+                            Daldalio.Adaxes.Ldap.AttributeNames.PwdLastSet, ADSTYPEENUM.ADSTYPE_LARGE_INTEGER, ADS_PROPERTY_OPERATION_ENUM.ADS_PROPERTY_UPDATE, new object[] { modifications.PwdLastSetValue });
                         propertyList.PutPropertyItem(propertyEntry);
                     }
 
@@ -540,7 +540,7 @@ namespace Daldalio.Adaxes.PropertyPatterns
                         string[] allowedSuffixes = PropertyPatternApplier.GetUsernameAllowedSuffixes(command, items);
 
                         context.RegisterValueModifier(
-                            AdsiConst.PropNameUserPrincipalName,
+                            Daldalio.Adaxes.Ldap.AttributeNames.UserPrincipalName,
                             new UpnGeneratedValueModifier(
                                 directoryTypes,
                                 defaultSuffix,
@@ -873,7 +873,7 @@ namespace Daldalio.Adaxes.PropertyPatterns
 
         private void ApplyUsernameUpnSuffix()
         {
-            if (!AdmPropertyList.IsEntryInCache(action.PropertyList, AdsiConst.PropNameUserPrincipalName))
+            if (!AdmPropertyList.IsEntryInCache(action.PropertyList, Daldalio.Adaxes.Ldap.AttributeNames.UserPrincipalName))
             {
                 return;
             }
@@ -885,7 +885,7 @@ namespace Daldalio.Adaxes.PropertyPatterns
                 return;
             }
 
-            IADsPropertyEntry upnEntry = (IADsPropertyEntry)action.PropertyList.Item(AdsiConst.PropNameUserPrincipalName);
+            IADsPropertyEntry upnEntry = (IADsPropertyEntry)action.PropertyList.Item(Daldalio.Adaxes.Ldap.AttributeNames.UserPrincipalName);
 
             string[] upnValues = AdsPropertyEntry.ExtractRawValues<string>(upnEntry);
             if (upnValues.IsNullOrEmpty())
@@ -920,7 +920,7 @@ namespace Daldalio.Adaxes.PropertyPatterns
             // The suffix of the object's current UPN takes priority over the configured domain
             // options. This keeps an edited account in its existing domain.
             if (TryGetUpnSuffix(
-                    command.TargetObject.GetAttributeValue<string>(AdsiConst.PropNameUserPrincipalName, null),
+                    command.TargetObject.GetAttributeValue<string>(Daldalio.Adaxes.Ldap.AttributeNames.UserPrincipalName, null),
                     out string currentSuffix
                 ))
             {
@@ -929,7 +929,7 @@ namespace Daldalio.Adaxes.PropertyPatterns
 
             string[] usernameDomainOptions = null;
             PropertyPatternItem usernamePpItem;
-            if (items.TryGetValue(AdsiConst.PropNameUserPrincipalName, out usernamePpItem))
+            if (items.TryGetValue(Daldalio.Adaxes.Ldap.AttributeNames.UserPrincipalName, out usernamePpItem))
             {
                 usernameDomainOptions = usernamePpItem.UsernameDomainOptions;
             }
@@ -949,7 +949,7 @@ namespace Daldalio.Adaxes.PropertyPatterns
         {
             string[] usernameDomainOptions = null;
             PropertyPatternItem usernamePpItem;
-            if (items.TryGetValue(AdsiConst.PropNameUserPrincipalName, out usernamePpItem))
+            if (items.TryGetValue(Daldalio.Adaxes.Ldap.AttributeNames.UserPrincipalName, out usernamePpItem))
             {
                 usernameDomainOptions = usernamePpItem.UsernameDomainOptions;
             }

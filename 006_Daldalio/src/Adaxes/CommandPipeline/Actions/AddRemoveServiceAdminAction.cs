@@ -201,7 +201,7 @@ public class AddRemoveServiceAdminAction : ActionBase, IAdmAddRemoveServiceAdmin
 
     protected override void BuildOperationDisplayData(BuildDisplayDataContext? context)
     {
-        ExceptionHelper.ThrowIfNull(context);
+        ExceptionHelper.ThrowIfNull(context, nameof(context));
 
         // The name lookup is cached until the SID is changed through the TrusteeSid setter.
         trusteeName ??= GetTrusteeName(trusteeSid);

@@ -196,7 +196,7 @@ public class ApprovalRequestInfoAction : ActionBase, IAdmApprovalRequestInfoActi
 
     protected override void BuildOperationDisplayData(BuildDisplayDataContext? context)
     {
-        ExceptionHelper.ThrowIfNull(context);
+        ExceptionHelper.ThrowIfNull(context, nameof(context));
 
         context.ResultBuilder.SetPrimaryItem(ActionNameTemplates.RequestApprovalInfoPresentCapitalized);
     }

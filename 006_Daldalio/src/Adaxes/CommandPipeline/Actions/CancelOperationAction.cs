@@ -30,7 +30,7 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions
 
         // xml constants
         private static readonly XmlQualifiedName xsdTypeQualifiedName = new XmlQualifiedName(
-            xsdType, SchemaNamespaces.Adaxes);
+            xsdType, XmlSerializationHelper.AdaxesNamespace);
         /// <summary>
         /// The static field initializer above can use this because it is a const, even though it is
         /// declared later.
@@ -105,7 +105,7 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions
             // ReasonMessage at whatever it held before. A whitespace-only reason is still written.
             if (!String.IsNullOrEmpty(ReasonMessage))
             {
-                writer.WriteElementString(tagReason, SchemaNamespaces.Adaxes, ReasonMessage);
+                writer.WriteElementString(tagReason, XmlSerializationHelper.AdaxesNamespace, ReasonMessage);
             }
         }
 
@@ -129,7 +129,7 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions
                 return true;
             }
 
-            if (reader.IsStartElement(tagReason, SchemaNamespaces.Adaxes))
+            if (reader.IsStartElement(tagReason, XmlSerializationHelper.AdaxesNamespace))
             {
                 ReasonMessage = reader.ReadString();
                 return true;

@@ -20,6 +20,7 @@ using Daldalio.Adaxes.Models.DisplayData;
 using Daldalio.Adaxes.Utils;
 using Daldalio.Adaxes.Utils.ValueReferences;
 using Daldalio.Adaxes.Resources;
+using Daldalio.Adaxes.Interop;
 
 namespace Daldalio.Adaxes.CommandPipeline.Actions
 {
@@ -197,7 +198,7 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions
 
             if (!String.IsNullOrEmpty(GroupDnTemplate))
             {
-                writer.WriteElementString(tagGroupDnTemplate, SchemaNamespaces.Adaxes, GroupDnTemplate);
+                writer.WriteElementString(tagGroupDnTemplate, XmlSerializationHelper.AdaxesNamespace, GroupDnTemplate);
             }
         }
 
@@ -256,7 +257,7 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions
                 return true;
             }
 
-            if (reader.IsStartElement(tagGroupDnTemplate, SchemaNamespaces.Adaxes))
+            if (reader.IsStartElement(tagGroupDnTemplate, XmlSerializationHelper.AdaxesNamespace))
             {
                 GroupDnTemplate = reader.ReadString();
                 return true;
@@ -327,7 +328,7 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions
             // is reported as a missing directory object instead of being run.
             if (ReferenceEquals(command.Action, this))
             {
-                throw new ComExceptionBuilder(ComHresult.FromWin32(WinApiConstants.ErrorDsNoSuchObject)).CreateException();
+                throw new ComExceptionBuilder(ComHresult.FromWin32(Daldalio.Adaxes.Interop.ComHresult.ERROR_DS_NO_SUCH_OBJECT)).CreateException();
             }
             // The command's target is the group, not the original target object. The member change
             // is carried by the inner action's "member" entry.
@@ -412,7 +413,7 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions
             catch (COMException e)
             {
                 // Only a missing group is tolerated here; any other COM error propagates.
-                if (e.ErrorCode != ComHresult.FromWin32(WinApiConstants.ErrorDsNoSuchObject))
+                if (e.ErrorCode != ComHresult.FromWin32(Daldalio.Adaxes.Interop.ComHresult.ERROR_DS_NO_SUCH_OBJECT))
                 {
                     throw;
                 }
@@ -455,7 +456,7 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions
 
         #region Private Methods
         static private readonly XmlQualifiedName xsdTypeQualifiedName = new XmlQualifiedName(
-            xsdType, SchemaNamespaces.Adaxes);
+            xsdType, XmlSerializationHelper.AdaxesNamespace);
 
         /// <summary>
         /// Retrieves the object displayName of the group.
@@ -500,7 +501,7 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions
             {
                 // A deleted group is named by its last known DN when that DN can be found;
                 // otherwise it shows NotAvailable. Any other COM error is rethrown.
-                if (ex.ErrorCode == ComHresult.FromWin32(WinApiConstants.ErrorDsNoSuchObject))
+                if (ex.ErrorCode == ComHresult.FromWin32(Daldalio.Adaxes.Interop.ComHresult.ERROR_DS_NO_SUCH_OBJECT))
                 {
                     if (groupGuid != Guid.Empty)
                     {
@@ -611,7 +612,7 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions
                     // cases share the handler below.
                     if (targetGroup == null)
                     {
-                        throw new ComExceptionBuilder(ComHresult.FromWin32(WinApiConstants.ErrorDsNoSuchObject)).CreateException();
+                        throw new ComExceptionBuilder(ComHresult.FromWin32(Daldalio.Adaxes.Interop.ComHresult.ERROR_DS_NO_SUCH_OBJECT)).CreateException();
                     }
                 }
                 catch (Exception e)
@@ -620,11 +621,11 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions
                     {
                         // During execution, a missing group gets an action-specific message but
                         // keeps the no-such-object HRESULT.
-                        if (e is COMException && ((COMException)e).ErrorCode == ComHresult.FromWin32(WinApiConstants.ErrorDsNoSuchObject))
+                        if (e is COMException && ((COMException)e).ErrorCode == ComHresult.FromWin32(Daldalio.Adaxes.Interop.ComHresult.ERROR_DS_NO_SUCH_OBJECT))
                         {
                             throw new DirectoryComException(
                                 Strings.ErrorChangeGroupMembershipNoGroup, 
-                                ComHresult.FromWin32(WinApiConstants.ErrorDsNoSuchObject));
+                                ComHresult.FromWin32(Daldalio.Adaxes.Interop.ComHresult.ERROR_DS_NO_SUCH_OBJECT));
                         }
                         throw;
                     }
@@ -673,7 +674,7 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions
                 }
                 catch (COMException e)
                 {
-                    if (e.ErrorCode != ComHresult.FromWin32(WinApiConstants.ErrorDsNoSuchObject))
+                    if (e.ErrorCode != ComHresult.FromWin32(Daldalio.Adaxes.Interop.ComHresult.ERROR_DS_NO_SUCH_OBJECT))
                     {
                         throw;
                     }

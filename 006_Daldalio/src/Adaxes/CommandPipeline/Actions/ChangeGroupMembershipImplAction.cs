@@ -10,6 +10,7 @@ using Daldalio.Adaxes.Interop.Adsi;
 using Daldalio.Adaxes.Interop.Adsi.Cache;
 using Daldalio.Adaxes.Resources;
 using Daldalio.Adaxes.Utils;
+using Daldalio.Adaxes.Interop;
 
 namespace Daldalio.Adaxes.CommandPipeline.Actions
 {
@@ -73,7 +74,7 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions
                     {
                         group = AdmObjectBinder.BindToObject(groupGuid, ClientContext, false);
                     }
-                    catch (COMException e) when (e.ErrorCode == ComHresult.FromWin32(WinApiConstants.ErrorDsNoSuchObject))
+                    catch (COMException e) when (e.ErrorCode == ComHresult.FromWin32(Daldalio.Adaxes.Interop.ComHresult.ERROR_DS_NO_SUCH_OBJECT))
                     {
                         return null;
                     }

@@ -563,7 +563,7 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions
 				string displayText = context.DisplayDataHelper.GetPropertyDisplayName(this.PropertyEntry.Name, GetObjectClass(context.TargetObject));
 				// Values are read without conversion, so the display helper receives them in their
 				// raw form.
-				object[] values = this.PropertyEntry.ExtractRawValues<object>(false);
+				object[] values = AdsPropertyEntry.ExtractRawValues<object>(this.PropertyEntry, false);
 				string propValues = context.DisplayDataHelper.GetDisplayPropertyValues(
 					this.PropertyEntry.Name, GetSyntaxDetector(this.PropertyEntry.Name), values, ObjectDisplayNameOptions.EncloseAsPropertyValue);
 
@@ -575,7 +575,7 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions
 			protected T GetPropertyValue<T>(T defaultValue)
 			{
 				// The first value is returned, or the given default when the entry has no values.
-				T[] values = this.propertyEntry.ExtractRawValues<T>(false);
+				T[] values = AdsPropertyEntry.ExtractRawValues<T>(this.propertyEntry, false);
 
 				return values.Length == 0 ? defaultValue : values[0];
 			}
@@ -673,7 +673,7 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions
 				if (pe.ControlCode == ADS_PROPERTY_OPERATION_ENUM.ADS_PROPERTY_UPDATE
 					|| pe.ControlCode == ADS_PROPERTY_OPERATION_ENUM.ADS_PROPERTY_APPEND)
 				{
-					if (pe.TryExtractValue<int>(out int val))
+					if (AdsPropertyEntry.TryExtractValue<int>(pe, out int val))
 					{
 						ADS_USER_FLAG_ENUM flagVal = (ADS_USER_FLAG_ENUM)val;
 						uacValue = uacValue.Or(flagVal);
@@ -730,7 +730,7 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions
 				ADS_USER_FLAG_ENUM skipMask = ADS_USER_FLAG_ENUM.ADS_UF_NORMAL_ACCOUNT;
 				if (StringComparer.OrdinalIgnoreCase.Equals(
 						context.TargetObjectType,
-						DirectoryObjectClassNames.Computer))
+						ObjectClassNames.Computer))
 				{
 					// Computer accounts: add workstation trust account and password not required flags into skip list
 					skipMask |= ADS_USER_FLAG_ENUM.ADS_UF_WORKSTATION_TRUST_ACCOUNT |
@@ -746,8 +746,8 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions
 				// leave out PASSWD_CANT_CHANGE from this set.
 				if (!context.SingleLineFormat)
 				{
-					if (StringComparer.OrdinalIgnoreCase.Equals(context.TargetObjectType, DirectoryObjectClassNames.User)
-						|| StringComparer.OrdinalIgnoreCase.Equals(context.TargetObjectType, DirectoryObjectClassNames.UserInetOrgPerson))
+					if (StringComparer.OrdinalIgnoreCase.Equals(context.TargetObjectType, ObjectClassNames.User)
+						|| StringComparer.OrdinalIgnoreCase.Equals(context.TargetObjectType, ObjectClassNames.InetOrgPerson))
 					{
 						if (context.TargetObject.DirectoryType == DirectoryType.AzureAD)
 						{
@@ -790,7 +790,7 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions
 			public override void BuildItemGroup(BuildDisplayDataContext context, OperationItemGroupBuilder itemGroup)
 			{
 				string displayText = context.DisplayDataHelper.GetPropertyDisplayName(this.PropertyEntry.Name, GetObjectClass(context.TargetObject));
-				object[] values = this.PropertyEntry.ExtractRawValues<object>(false);
+				object[] values = AdsPropertyEntry.ExtractRawValues<object>(this.PropertyEntry, false);
 
 				string propValues;
 				int imagesCount = values.Length;
@@ -954,7 +954,7 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions
 				{
 					// The join-to-domain value is stored as a SID. It is converted to a DN so the
 					// display helper can show the account's name instead of raw bytes.
-					if (pe.TryExtractValue<byte[]>(out byte[] sidValue))
+					if (AdsPropertyEntry.TryExtractValue<byte[]>(pe, out byte[] sidValue))
 					{
 						string userDN = AdsiHelper.ConvertSidToDN(sidValue);
 						string displayValue = context.DisplayDataHelper.GetDisplayPropertyValues(
@@ -978,7 +978,7 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions
 					ServiceContext.Instance, null);
 				// The item data keeps the original SID values, while the text shows the converted
 				// DN.
-				object[] values = this.PropertyEntry.ExtractRawValues<object>();
+				object[] values = AdsPropertyEntry.ExtractRawValues<object>(this.PropertyEntry);
 
 				itemGroup.AddItem(CreateItem(
 					string.Format(CultureInfo.CurrentCulture, @"{0}{1}{2}", context.Formatter.EnclosePropertyName(displayText), GetSpacer(context.SingleLineFormat), displayValue),
@@ -994,7 +994,7 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions
 			public override void BuildItemGroup(BuildDisplayDataContext context, OperationItemGroupBuilder itemGroup)
 			{
 				// An empty value list adds no item, even before the control code is checked.
-				int[] values = this.PropertyEntry.ExtractRawValues<int>();
+				int[] values = AdsPropertyEntry.ExtractRawValues<int>(this.PropertyEntry);
 				if (values.IsNullOrEmpty())
 					return;
 
@@ -1045,7 +1045,7 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions
 			{
 				// An empty schedule list adds no item. Only the first value is used when there is
 				// more than one.
-				string[] values = this.PropertyEntry.ExtractRawValues<string>();
+				string[] values = AdsPropertyEntry.ExtractRawValues<string>(this.PropertyEntry);
 				if (values.IsNullOrEmpty())
 					return;
 
@@ -1192,7 +1192,7 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions
 			{
 				// Group rules are stored as a string and are encoded as UTF-8 before
 				// deserialization.
-				string[] values = this.PropertyEntry.ExtractRawValues<string>();
+				string[] values = AdsPropertyEntry.ExtractRawValues<string>(this.PropertyEntry);
 				if (values.IsNullOrEmpty())
 					return null;
 
@@ -1244,7 +1244,7 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions
 			{
 				// Business unit rules arrive as raw bytes and are deserialized as they are. The
 				// group variant above first encodes its string value as UTF-8.
-				byte[][] values = this.PropertyEntry.ExtractRawValues<byte[]>();
+				byte[][] values = AdsPropertyEntry.ExtractRawValues<byte[]>(this.PropertyEntry);
 				if (values.IsNullOrEmpty())
 					return null;
 
@@ -1319,7 +1319,7 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions
 					Xml = string.Format(CultureInfo.CurrentCulture, @"{0}{1}{2}", displayText, GetSpacer(context.SingleLineFormat), displayValue),
 				};
 
-				object[] values = this.PropertyEntry.ExtractRawValues<object>();
+				object[] values = AdsPropertyEntry.ExtractRawValues<object>(this.PropertyEntry);
 				if (context.ItemDataShouldBeAdded && values.Length != 0)
 				{
 					item.Data = CreateItemDataDefault(this.PropertyEntry.Name, values, context);
@@ -1397,7 +1397,7 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions
 
 			public override void BuildItemGroup(BuildDisplayDataContext context, OperationItemGroupBuilder itemGroup)
 			{
-				string[] values = this.PropertyEntry.ExtractRawValues<string>();
+				string[] values = AdsPropertyEntry.ExtractRawValues<string>(this.PropertyEntry);
 
 				string displayText = PropertyNameHelper.GetDisplayName(
 					DirectoryAttributes.PropertyDomainSyncedObjectManagement, GetObjectClass(context.TargetObject),
@@ -1426,7 +1426,7 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions
 
 				// The raw values are read again as plain objects, so the item data matches what
 				// other formatters attach.
-				object[] refValues = this.PropertyEntry.ExtractRawValues<object>();
+				object[] refValues = AdsPropertyEntry.ExtractRawValues<object>(this.PropertyEntry);
 
 				itemGroup.AddItem(CreateItem(
 					string.Format(CultureInfo.CurrentCulture, @"{0}{1}{2}", context.Formatter.EnclosePropertyName(displayText), GetSpacer(context.SingleLineFormat), context.Formatter.EnclosePropertyValue(displayValue)),
@@ -1456,7 +1456,7 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions
 
 			private void BuildItemGroupForManagedDomain(BuildDisplayDataContext context, OperationItemGroupBuilder itemGroup)
 			{
-				var values = this.PropertyEntry.ExtractRawValues<string>();
+				var values = AdsPropertyEntry.ExtractRawValues<string>(this.PropertyEntry);
 
 				// For a managed domain, an empty first UPN value is shown as the service-account
 				// text instead of an empty value. A non-empty UPN uses the generic display.
@@ -1468,7 +1468,7 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions
 
 					string hiddenValue = Strings.AdaxesServiceAccount;
 
-					object[] refValues = this.PropertyEntry.ExtractRawValues<object>();
+					object[] refValues = AdsPropertyEntry.ExtractRawValues<object>(this.PropertyEntry);
 
 					itemGroup.AddItem(CreateItem(
 						string.Format(CultureInfo.CurrentCulture, @"{0}{1}{2}", context.Formatter.EnclosePropertyName(displayText), GetSpacer(context.SingleLineFormat), context.Formatter.EnclosePropertyValue(hiddenValue)),
@@ -1483,7 +1483,7 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions
 			private static bool IsTargetObjectManagedDomain(BuildDisplayDataContext context)
 			{
 				// A null target, or a class other than the managed domain, gives false.
-				if (context.TargetObject == null || !StringComparer.OrdinalIgnoreCase.Equals(GetObjectClass(context.TargetObject), DirectoryObjectClassNames.ManagedDomain))
+				if (context.TargetObject == null || !StringComparer.OrdinalIgnoreCase.Equals(GetObjectClass(context.TargetObject), ObjectClassNames.AdmManagedDomain))
 				{
 					return false;
 				}
@@ -1516,7 +1516,7 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions
 				BuildDisplayDataContext context, OperationItemGroupBuilder itemGroup)
 			{
 				// A value that cannot be extracted as a string adds no item.
-				if (this.PropertyEntry.TryExtractValue<string>(out string tenantCompanyInfoData) == false)
+				if (AdsPropertyEntry.TryExtractValue<string>(this.PropertyEntry, out string tenantCompanyInfoData) == false)
 					return;
 
 				AdmM365TenantCompanyInfo tenantCompanyInfo =
@@ -1583,27 +1583,27 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions
 				StringComparer cmp = StringComparer.OrdinalIgnoreCase;
 
 				// Users, inetOrgPersons and contacts are formatted in the same manner.
-				if (cmp.Equals(DirectoryObjectClassNames.User, objectType) ||
-					cmp.Equals(DirectoryObjectClassNames.UserInetOrgPerson, objectType) ||
-					cmp.Equals(DirectoryObjectClassNames.Contact, objectType))
+				if (cmp.Equals(ObjectClassNames.User, objectType) ||
+					cmp.Equals(ObjectClassNames.InetOrgPerson, objectType) ||
+					cmp.Equals(ObjectClassNames.Contact, objectType))
 					return new UserDisplayDataBuilder(action);
 
 				// Groups, managed domains, computers and organizational units each have their own
 				// builder.
-				if (cmp.Equals(DirectoryObjectClassNames.Group, objectType))
+				if (cmp.Equals(ObjectClassNames.Group, objectType))
 					return new GroupDisplayDataBuilder(action);
 
-				if (cmp.Equals(DirectoryObjectClassNames.ManagedDomain, objectType))
+				if (cmp.Equals(ObjectClassNames.AdmManagedDomain, objectType))
 					return new ManagedDomainDisplayDataBuilder(action);
 
 				// Tenants are matched by their class name and described with the register wording.
 				if (cmp.Equals("adm-O365Tenant", objectType))
 					return new M365TenantDisplayDataBuilder(action);
 
-				if (cmp.Equals(DirectoryObjectClassNames.Computer, objectType))
+				if (cmp.Equals(ObjectClassNames.Computer, objectType))
 					return new ComputerDisplayDataBuilder(action);
 
-				if (cmp.Equals(DirectoryObjectClassNames.OrganizationalUnit, objectType))
+				if (cmp.Equals(ObjectClassNames.OrganizationalUnit, objectType))
 					return new OrganizationalUnitDisplayDataBuilder(action);
 
 				// Room and equipment mailboxes share one builder.

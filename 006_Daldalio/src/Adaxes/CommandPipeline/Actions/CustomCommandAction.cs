@@ -110,7 +110,7 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions
       base.WriteXml(writer);
       if (args != null)
       {
-        writer.WriteStartElement(tagArguments, AdaxesNamespace.AdaxesNamespaceUri);
+        writer.WriteStartElement(tagArguments, XmlSerializationHelper.AdaxesNamespace);
         IXmlSerializable serializable = args as IXmlSerializable;
         // Only argument objects that can serialize themselves to XML are supported; any other
         // implementation fails the write.
@@ -154,7 +154,7 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions
       {
         return true;
       }
-      if (reader.IsStartElement(tagArguments, AdaxesNamespace.AdaxesNamespaceUri))
+      if (reader.IsStartElement(tagArguments, XmlSerializationHelper.AdaxesNamespace))
       {
         // A fresh arguments object is built here, so any earlier arguments are replaced rather
         // than merged.
@@ -472,7 +472,7 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions
     private const string tagArguments = "customCommandArguments";
     private const string xsdType = "CustomCommandAction";
     private static readonly XmlQualifiedName xsdTypeQualifiedName =
-      new XmlQualifiedName(xsdType, AdaxesNamespace.AdaxesNamespaceUri);
+      new XmlQualifiedName(xsdType, XmlSerializationHelper.AdaxesNamespace);
 
     private Guid commandId;
     private string commandName;

@@ -154,6 +154,6 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions
     }
 
     private static readonly XmlQualifiedName xsdTypeQualifiedName =
-      new XmlQualifiedName(xsdType, AdaxesNamespace.AdaxesNamespaceUri);
+      new XmlQualifiedName(xsdType, XmlSerializationHelper.AdaxesNamespace);
   }
 }

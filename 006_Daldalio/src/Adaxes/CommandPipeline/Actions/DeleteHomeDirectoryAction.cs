@@ -228,7 +228,7 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions
 
     private const string xsdType = "DeleteHomeDirectoryAction";
     private static readonly XmlQualifiedName xsdTypeQualifiedName =
-      new XmlQualifiedName(xsdType, AdaxesNamespace.AdaxesNamespaceUri);
+      new XmlQualifiedName(xsdType, XmlSerializationHelper.AdaxesNamespace);
 
     private const string currentVersion = "1.0";
     private const string attrDeleteCondition = "deleteCondition";

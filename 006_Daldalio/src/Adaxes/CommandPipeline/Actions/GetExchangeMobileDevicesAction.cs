@@ -105,7 +105,7 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions
 
         protected override void BuildOperationDisplayData(BuildDisplayDataContext context)
         {
-            context.ThrowIfNull(nameof(context));            
+            ExceptionHelper.ThrowIfNull(context, nameof(context));            
     
             context.ResultBuilder.SetPrimaryItem(
                     string.Format(CultureInfo.CurrentCulture, ActionNameTemplates.GetMobileDevicesPresentCapitalized, context.GetTargetObjectDisplayName()));

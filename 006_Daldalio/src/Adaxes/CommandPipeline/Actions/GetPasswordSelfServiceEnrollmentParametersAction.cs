@@ -117,7 +117,7 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions
 
         protected override void BuildOperationDisplayData(BuildDisplayDataContext context)
         {
-            context.ThrowIfNull(nameof(context));
+            ExceptionHelper.ThrowIfNull(context, nameof(context));
 
             context.ResultBuilder.SetPrimaryItem(
                 string.Format(
@@ -161,7 +161,7 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions
         private const string attrPolicyType = "policyType";
 
         private static readonly XmlQualifiedName xsdTypeQualifiedName =
-            new XmlQualifiedName(xsdType, AdaxesConstants.AdaxesNamespaceUri);
+            new XmlQualifiedName(xsdType, AdaxesConstants.ADAXES_XML_NAMESPACE);
 
         private ADM_PSSPOLICYTYPE_ENUM policyType;
 

@@ -96,7 +96,7 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions
             }
 
             base.WriteXml(writer);
-            writer.WriteStartElement(tagRequestedProperties, AdaxesConstants.AdaxesNamespaceUri);
+            writer.WriteStartElement(tagRequestedProperties, AdaxesConstants.ADAXES_XML_NAMESPACE);
             // Null is written as an empty requestedProperties element, which reading turns back
             // into null.
             string[] props = (string[])this.RequestedProperties;
@@ -104,7 +104,7 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions
             {
                 foreach (string prop in props)
                 {
-                    writer.WriteElementString(tagProperty, AdaxesConstants.AdaxesNamespaceUri, prop);
+                    writer.WriteElementString(tagProperty, AdaxesConstants.ADAXES_XML_NAMESPACE, prop);
                 }
             }
             writer.WriteEndElement();
@@ -141,7 +141,7 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions
                 return true;
             }
 
-            if (reader.IsStartElement(tagRequestedProperties, AdaxesConstants.AdaxesNamespaceUri))
+            if (reader.IsStartElement(tagRequestedProperties, AdaxesConstants.ADAXES_XML_NAMESPACE))
             {
                 // Try to read RequestedPropertiesProducer
                 if (!reader.IsEmptyElement)
@@ -171,7 +171,7 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions
             while (reader.NodeType != XmlNodeType.EndElement || reader.Name != elementName)
             {
                 // Not self-closed element
-                if (reader.IsStartElement(tag, AdaxesConstants.AdaxesNamespaceUri))
+                if (reader.IsStartElement(tag, AdaxesConstants.ADAXES_XML_NAMESPACE))
                 {
                     string prop = reader.ReadString();
                     // Blank or whitespace names are dropped, so "a", "", "b" loads as two names.
@@ -319,7 +319,7 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions
 
         protected override void BuildOperationDisplayData(BuildDisplayDataContext context)
         {
-            context.ThrowIfNull(nameof(context));
+            ExceptionHelper.ThrowIfNull(context, nameof(context));
 
             String resultString;
             if (this.requestedProperties == null || this.requestedProperties.Length == 0)
@@ -378,7 +378,7 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions
         private string[] requestedProperties;
 
         private static readonly XmlQualifiedName xsdTypeQualifiedName
-            = new XmlQualifiedName(GetPropertiesAction.xsdType, AdaxesConstants.AdaxesNamespaceUri);
+            = new XmlQualifiedName(GetPropertiesAction.xsdType, AdaxesConstants.ADAXES_XML_NAMESPACE);
         private const string xsdType = "GetPropertiesAction";
 
 

@@ -85,7 +85,7 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions
 
         protected override void BuildOperationDisplayData(BuildDisplayDataContext context)
         {
-            context.ThrowIfNull("context");
+            ExceptionHelper.ThrowIfNull(context, "context");
 
 
             String addedMembersCountString = addedMembersCount.ToString(CultureInfo.InvariantCulture);

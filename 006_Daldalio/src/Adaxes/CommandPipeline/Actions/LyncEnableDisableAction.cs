@@ -201,22 +201,22 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions
 			// that have a value.
 			if (!string.IsNullOrEmpty(Pool))
 			{
-				writer.WriteElementString(tagPool, XmlSerializationHelper.AdaxesCoreUri, Pool);
+				writer.WriteElementString(tagPool, XmlSerializationHelper.AdaxesCoreNamespace, Pool);
 			}
 
 			if (!string.IsNullOrEmpty(SipAddress))
 			{
-				writer.WriteElementString(tagSipAddress, XmlSerializationHelper.AdaxesCoreUri, SipAddress);
+				writer.WriteElementString(tagSipAddress, XmlSerializationHelper.AdaxesCoreNamespace, SipAddress);
 			}
 
 			if (!string.IsNullOrEmpty(LineUri))
 			{
-				writer.WriteElementString(tagLineUri, XmlSerializationHelper.AdaxesCoreUri, LineUri);
+				writer.WriteElementString(tagLineUri, XmlSerializationHelper.AdaxesCoreNamespace, LineUri);
 			}
 
 			if (!string.IsNullOrEmpty(LineServerUri))
 			{
-				writer.WriteElementString(tagLineServerUri, XmlSerializationHelper.AdaxesCoreUri, LineServerUri);
+				writer.WriteElementString(tagLineServerUri, XmlSerializationHelper.AdaxesCoreNamespace, LineServerUri);
 			}
 
 			if (VoicePolicy != null)
@@ -289,37 +289,37 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions
 				return true;
 			}
 
-			if (reader.IsStartElement(tagPool, XmlSerializationHelper.AdaxesCoreUri))
+			if (reader.IsStartElement(tagPool, XmlSerializationHelper.AdaxesCoreNamespace))
 			{
 				Pool = reader.ReadString();
 				return true;
 			}
 
-			if (reader.IsStartElement(tagSipAddress, XmlSerializationHelper.AdaxesCoreUri))
+			if (reader.IsStartElement(tagSipAddress, XmlSerializationHelper.AdaxesCoreNamespace))
 			{
 				SipAddress = reader.ReadString();
 				return true;
 			}
 
-			if (reader.IsStartElement(tagLineUri, XmlSerializationHelper.AdaxesCoreUri))
+			if (reader.IsStartElement(tagLineUri, XmlSerializationHelper.AdaxesCoreNamespace))
 			{
 				LineUri = reader.ReadString();
 				return true;
 			}
 
-			if (reader.IsStartElement(tagLineServerUri, XmlSerializationHelper.AdaxesCoreUri))
+			if (reader.IsStartElement(tagLineServerUri, XmlSerializationHelper.AdaxesCoreNamespace))
 			{
 				LineServerUri = reader.ReadString();
 				return true;
 			}
 
-			if (reader.IsStartElement(tagVoicePolicy, XmlSerializationHelper.AdaxesCoreUri))
+			if (reader.IsStartElement(tagVoicePolicy, XmlSerializationHelper.AdaxesCoreNamespace))
 			{
 				VoicePolicy = ReadPolicy(reader, tagVoicePolicy);
 				return true;
 			}
 
-			if (reader.IsStartElement(tagDialPlanPolicy, XmlSerializationHelper.AdaxesCoreUri))
+			if (reader.IsStartElement(tagDialPlanPolicy, XmlSerializationHelper.AdaxesCoreNamespace))
 			{
 				DialPlanPolicy = ReadPolicy(reader, tagDialPlanPolicy);
 				return true;
@@ -990,14 +990,14 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions
 			}
 
 			int policyTypeInt = XmlSerializationHelper.ReadIntAttribute(
-				reader, attrPolicyType, XmlSerializationHelper.AdaxesCoreUri, true);
+				reader, attrPolicyType, XmlSerializationHelper.AdaxesCoreNamespace, true);
 			// As with the telephony mode, the raw integer is checked first because the enum cast
 			// alone would accept undefined values.
 			ExceptionHelper.ThrowIfValueNotInEnum(typeof(ADM_LYNCPOLICY_ENUM), policyTypeInt);
 			policy.Type = (ADM_LYNCPOLICY_ENUM)policyTypeInt;
 
 			policy.Identity = XmlSerializationHelper.ReadStringAttribute(
-				reader, attrPolicyIdentity, XmlSerializationHelper.AdaxesCoreUri, true);
+				reader, attrPolicyIdentity, XmlSerializationHelper.AdaxesCoreNamespace, true);
 
 			return policy;
 		}
@@ -1017,7 +1017,7 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions
 		private IAdmLyncPolicy dialPlanPolicy;
 
 		private static readonly XmlQualifiedName xsdTypeQualifiedName =
-			new XmlQualifiedName("LyncEnableDisableAction", XmlSerializationHelper.AdaxesCoreUri);
+			new XmlQualifiedName("LyncEnableDisableAction", XmlSerializationHelper.AdaxesCoreNamespace);
 
 		private const string currentVersion = "1.0";
 

@@ -163,7 +163,7 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions
 
 		protected override void BuildOperationDisplayData(BuildDisplayDataContext context)
 		{
-			context.ThrowIfNull(nameof(context));
+			ExceptionHelper.ThrowIfNull(context, nameof(context));
 
 			var stringBuilder = new StringBuilder();
 

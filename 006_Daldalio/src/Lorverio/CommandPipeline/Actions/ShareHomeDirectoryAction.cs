@@ -202,9 +202,9 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions
 
 			// Attributes have to be written before base.WriteXml and the child elements, because
 			// an XmlWriter cannot add attributes once element content has started.
-			writer.WriteIntAttribute(attrUserLimit, null, UserLimit);
-			writer.WriteIntAttribute(attrUserAccessPermissions, null, (int)UserAccessPermissions);
-			writer.WriteIntAttribute(attrEveryoneAccessPermissions, null, (int)EveryoneAccessPermissions);
+			XmlSerializationHelper.WriteIntAttribute(writer, attrUserLimit, null, UserLimit);
+			XmlSerializationHelper.WriteIntAttribute(writer, attrUserAccessPermissions, null, (int)UserAccessPermissions);
+			XmlSerializationHelper.WriteIntAttribute(writer, attrEveryoneAccessPermissions, null, (int)EveryoneAccessPermissions);
 			base.WriteXml(writer);
 			// A null or empty share name or comment is left out rather than written as an empty
 			// element; on reading, a missing element leaves the value null.
@@ -423,7 +423,7 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions
 		/// </param>
 		protected override void BuildOperationDisplayData(BuildDisplayDataContext context)
 		{
-			context.ThrowIfNull(nameof(context));
+			ExceptionHelper.ThrowIfNull(context, nameof(context));
 
 			string operationName;
 

@@ -186,7 +186,7 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions.DisplayData
                     }
                     else if (syntax.Type == ADS_SYNTAXID_ENUM.CaseExactString) // in some cases we can detect image data - so formatting is still applicable
                     {
-                        var values = entry.ExtractRawValues<byte[]>();
+                        var values = AdsPropertyEntry.ExtractRawValues<byte[]>(entry);
 
                         // Every value must be recognised as an image; an empty list or a single
                         // non-image value keeps the generic formatter.
@@ -321,7 +321,7 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions.DisplayData
             {
                 if (objectType != null)
                 {
-                    if (StringComparer.OrdinalIgnoreCase.Equals(objectType, AdmClasses.User)
+                    if (StringComparer.OrdinalIgnoreCase.Equals(objectType, Daldalio.Adaxes.Ldap.ObjectClassNames.User)
                         || StringComparer.OrdinalIgnoreCase.Equals(objectType, AdmClasses.Contact)
                         || StringComparer.OrdinalIgnoreCase.Equals(objectType, AdmClasses.InetOrgPerson)
                         || StringComparer.OrdinalIgnoreCase.Equals(objectType, AdmClasses.LinkedMailbox))
@@ -329,7 +329,7 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions.DisplayData
                         return GetOrderedProperties(userProps, action);
                     }
 
-                    if (StringComparer.OrdinalIgnoreCase.Equals(objectType, AdmClasses.Group))
+                    if (StringComparer.OrdinalIgnoreCase.Equals(objectType, Daldalio.Adaxes.Ldap.ObjectClassNames.Group))
                     {
                         return GetOrderedProperties(groupProps, action);
                     }
@@ -339,7 +339,7 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions.DisplayData
                         return GetOrderedProperties(computerProps, action);
                     }
 
-                    if (StringComparer.OrdinalIgnoreCase.Equals(objectType, AdmClasses.OrganizationalUnit))
+                    if (StringComparer.OrdinalIgnoreCase.Equals(objectType, Daldalio.Adaxes.Ldap.ObjectClassNames.OrganizationalUnit))
                     {
                         return GetOrderedProperties(ouProps, action);
                     }
@@ -349,7 +349,7 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions.DisplayData
                         return GetOrderedProperties(containerProps, action);
                     }
 
-                    if (StringComparer.OrdinalIgnoreCase.Equals(objectType, AdmClasses.RoomMailbox)
+                    if (StringComparer.OrdinalIgnoreCase.Equals(objectType, Daldalio.Adaxes.Ldap.ObjectClassNames.AdmRoomMailbox)
                         || StringComparer.OrdinalIgnoreCase.Equals(objectType, AdmClasses.EquipmentMailbox))
                     {
                         return GetOrderedProperties(resourceMailboxProps, action);
@@ -533,7 +533,7 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions.DisplayData
                     return null;
                 }
 
-                if (!StringComparer.OrdinalIgnoreCase.Equals(ParentContext.TargetObjectType, AdmClasses.Group))
+                if (!StringComparer.OrdinalIgnoreCase.Equals(ParentContext.TargetObjectType, Daldalio.Adaxes.Ldap.ObjectClassNames.Group))
                 {
                     return false;
                 }
@@ -578,7 +578,7 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions.DisplayData
                     entry.ControlCode == ADS_PROPERTY_OPERATION_ENUM.ADS_PROPERTY_DELETE ||
                     entry.ControlCode == ADS_PROPERTY_OPERATION_ENUM.ADS_PROPERTY_UPDATE)
                 {
-                    object[] rawValues = entry.ExtractRawValues<object>();
+                    object[] rawValues = AdsPropertyEntry.ExtractRawValues<object>(entry);
 
                     values = helper.GetDisplayPropertyValues(entry.Name, GetSyntaxDetector(entry.Name), rawValues,
                         ObjectDisplayNameOptions.EncloseAsPropertyValue);
@@ -646,7 +646,7 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions.DisplayData
                     entry.ControlCode == ADS_PROPERTY_OPERATION_ENUM.ADS_PROPERTY_DELETE ||
                     entry.ControlCode == ADS_PROPERTY_OPERATION_ENUM.ADS_PROPERTY_UPDATE)
                 {
-                    object[] rawValues = entry.ExtractRawValues<object>();
+                    object[] rawValues = AdsPropertyEntry.ExtractRawValues<object>(entry);
 
                     if (dataProvider != null && context.ParentContext.ItemDataShouldBeAdded)
                     {
@@ -839,7 +839,7 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions.DisplayData
                 // Only an update with a readable integer is translated; append, delete and clear
                 // keep the generic add/remove wording.
                 if (entry.ControlCode == ADS_PROPERTY_OPERATION_ENUM.ADS_PROPERTY_UPDATE
-                    && entry.TryExtractValue<int>(out int value))
+                    && AdsPropertyEntry.TryExtractValue<int>(entry, out int value))
                 {
                     string propDisplayName = context.GetPropertyDisplayName(entry.Name);
                     string valueDescription = ConvertValueToDisplayString(value);
@@ -881,7 +881,7 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions.DisplayData
                 SetPropertiesAction action, PropertyModificationFormatterContext context)
             {
                 if (entry.ControlCode == ADS_PROPERTY_OPERATION_ENUM.ADS_PROPERTY_UPDATE
-                    && entry.TryExtractValue<bool>(out bool value))
+                    && AdsPropertyEntry.TryExtractValue<bool>(entry, out bool value))
                 {
                     string template = GetTemplateForAdmEnabledProperty(false, value);
                     string objName = GetObjectName(context.ParentContext.TargetObject);
@@ -920,7 +920,7 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions.DisplayData
                     return Strings.GetObjectNameObjectTypeIfNoClass;
                 }
 
-                if (StringComparer.OrdinalIgnoreCase.Equals(objClass, AdmClasses.Role))
+                if (StringComparer.OrdinalIgnoreCase.Equals(objClass, Daldalio.Adaxes.Ldap.ObjectClassNames.AdmRole))
                 {
                     return ActionNameTemplates.Role;
                 }
@@ -930,7 +930,7 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions.DisplayData
                     return ActionNameTemplates.BusinessRule;
                 }
 
-                if (StringComparer.OrdinalIgnoreCase.Equals(objClass, AdmClasses.ServiceLog))
+                if (StringComparer.OrdinalIgnoreCase.Equals(objClass, Daldalio.Adaxes.Ldap.ObjectClassNames.AdmServiceLog))
                 {
                     return ActionNameTemplates.ServiceLog;
                 }
@@ -945,7 +945,7 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions.DisplayData
                     return ActionNameTemplates.ModificationLog;
                 }
 
-                if (StringComparer.OrdinalIgnoreCase.Equals(objClass, AdmClasses.PropertyPattern))
+                if (StringComparer.OrdinalIgnoreCase.Equals(objClass, Daldalio.Adaxes.Ldap.ObjectClassNames.AdmPropertyPattern))
                 {
                     return ActionNameTemplates.PropertyPattern;
                 }
@@ -987,7 +987,7 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions.DisplayData
                 SetPropertiesAction action, PropertyModificationFormatterContext context)
             {
                 if (entry.ControlCode == ADS_PROPERTY_OPERATION_ENUM.ADS_PROPERTY_UPDATE
-                    && entry.TryExtractValue<int>(out int value))
+                    && AdsPropertyEntry.TryExtractValue<int>(entry, out int value))
                 {
                     // Unknown state numbers are described generically, so the throwing default arm
                     // of GetApprovalStateTemplate is reached only for a defined state it does not
@@ -1084,7 +1084,7 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions.DisplayData
             protected override OperationItemDto CreateDisplayDataItem(IADsPropertyEntry entry,
                 SetPropertiesAction action, PropertyModificationFormatterContext context)
             {
-                var values = entry.ExtractRawValues<byte[]>();
+                var values = AdsPropertyEntry.ExtractRawValues<byte[]>(entry);
                 // With no serialized value (for example a clear) the generic wording is used.
                 if (values.IsNullOrEmpty())
                 {
@@ -1155,8 +1155,8 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions.DisplayData
             {
                 if (context.ParentContext.TargetObject != null
                     && StringComparer.OrdinalIgnoreCase.Equals(
-                        context.ParentContext.TargetObjectType, AdmClasses.ManagedDomain)
-                    && !(entry.TryExtractValue<string>(out string value) && !value.IsEmpty()))
+                        context.ParentContext.TargetObjectType, Daldalio.Adaxes.Ldap.ObjectClassNames.AdmManagedDomain)
+                    && !(AdsPropertyEntry.TryExtractValue<string>(entry, out string value) && !value.IsEmpty()))
                 {
                     string propDisplayName = context.GetPropertyDisplayName(ADProperties.UserPrincipalName);
                     string adaxesAccountName = Strings.AdaxesServiceAccount;
@@ -1237,7 +1237,7 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions.DisplayData
             {
                 try
                 {
-                    var optionsList = entry.ExtractRawValues<string>();
+                    var optionsList = AdsPropertyEntry.ExtractRawValues<string>(entry);
 
                     string propDisplayName = context.GetPropertyDisplayName(
                         AdmProperties.DomainSyncedObjectManagement);
@@ -1285,7 +1285,7 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions.DisplayData
                     || entry.ControlCode == ADS_PROPERTY_OPERATION_ENUM.ADS_PROPERTY_APPEND)
                 {
                     string propDisplayName = context.GetPropertyDisplayName(entry.Name);
-                    string[] dnList = entry.ExtractRawValues<string>();
+                    string[] dnList = AdsPropertyEntry.ExtractRawValues<string>(entry);
                     var parentRoleNameList = new string[dnList.Length];
 
                     for (int i = 0; i < dnList.Length; i++)
@@ -1556,7 +1556,7 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions.DisplayData
                     if (entry.ControlCode == ADS_PROPERTY_OPERATION_ENUM.ADS_PROPERTY_UPDATE 
                         || entry.ControlCode == ADS_PROPERTY_OPERATION_ENUM.ADS_PROPERTY_APPEND)
                     {
-                        if (entry.TryExtractValue<int>(out int value))
+                        if (AdsPropertyEntry.TryExtractValue<int>(entry, out int value))
                         {
                             var flag = (ADS_USER_FLAG_ENUM)value;
 
@@ -1576,7 +1576,7 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions.DisplayData
 
                 if (StringComparer.OrdinalIgnoreCase.Equals(entry.Name, AdmProperties.CannotChangePassword)
                     && entry.ControlCode == ADS_PROPERTY_OPERATION_ENUM.ADS_PROPERTY_UPDATE 
-                    && entry.TryExtractValue<bool>(out bool cannotChangePassword))
+                    && AdsPropertyEntry.TryExtractValue<bool>(entry, out bool cannotChangePassword))
                 {
                     // Only the set case adds the bit; the bit stays clear for false, while
                     // changedFlags still records it so the option is reported as turned off.
@@ -1590,7 +1590,7 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions.DisplayData
 
                 if (StringComparer.OrdinalIgnoreCase.Equals(entry.Name, ADProperties.PwdLastSet)
                     && entry.ControlCode == ADS_PROPERTY_OPERATION_ENUM.ADS_PROPERTY_UPDATE 
-                    && entry.TryExtractValue<IADsLargeInteger>(out var pwdLastSet))
+                    && AdsPropertyEntry.TryExtractValue<IADsLargeInteger>(entry, out var pwdLastSet))
                 {
                     long valueAsInt64 = pwdLastSet.ToInt64();
 
@@ -1736,7 +1736,7 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions.DisplayData
             private static bool IsAccountBeingUnlocked([NotNull] IADsPropertyEntry entry)
             {
                 if (entry.ControlCode != ADS_PROPERTY_OPERATION_ENUM.ADS_PROPERTY_UPDATE
-                    || !entry.TryExtractValue<IADsLargeInteger>(out var lockoutTime))
+                    || !AdsPropertyEntry.TryExtractValue<IADsLargeInteger>(entry, out var lockoutTime))
                 {
                     return false;
                 }
@@ -1867,7 +1867,7 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions.DisplayData
                     }
                 }
 
-                return CreateItemDataDefault(coEntry.Name, coEntry.ExtractRawValues<object>(), context.ParentContext);
+                return CreateItemDataDefault(coEntry.Name, AdsPropertyEntry.ExtractRawValues<object>(coEntry), context.ParentContext);
             }
         }
 
@@ -1924,7 +1924,7 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions.DisplayData
             public override string GetModificationDescriptionXml(IADsPropertyEntry entry, int mask = 0)
             {
                 if (entry.ControlCode == ADS_PROPERTY_OPERATION_ENUM.ADS_PROPERTY_UPDATE 
-                    && entry.TryExtractValue<string>(out string newName))
+                    && AdsPropertyEntry.TryExtractValue<string>(entry, out string newName))
                 {
                     using var formatter = OperationNameFormatter.Create(true);
                     return GetRenameDescription(newName, true, formatter);
@@ -1937,7 +1937,7 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions.DisplayData
                 SetPropertiesAction action, PropertyModificationFormatterContext context)
             {
                 if (entry.ControlCode == ADS_PROPERTY_OPERATION_ENUM.ADS_PROPERTY_UPDATE 
-                    && entry.TryExtractValue<string>(out string newName))
+                    && AdsPropertyEntry.TryExtractValue<string>(entry, out string newName))
                 {
                     string valueItemXml = GetRenameDescription(newName, false, context.ParentContext.Formatter);
 
@@ -1996,7 +1996,7 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions.DisplayData
 
                 var item = new OperationItemDto { Xml = valueItemXml };
 
-                var values = entry.ExtractRawValues<object>();
+                var values = AdsPropertyEntry.ExtractRawValues<object>(entry);
 
                 // Item data is attached only when there are values to record; a clear carries
                 // none.
@@ -2049,7 +2049,7 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions.DisplayData
 
                 string images;
 
-                var values = entry.ExtractRawValues<object>();
+                var values = AdsPropertyEntry.ExtractRawValues<object>(entry);
 
                 // One image or none needs no count; only two or more add the suffix.
                 if (values.Length <= 1)
@@ -2105,7 +2105,7 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions.DisplayData
                 if (entry.ControlCode == ADS_PROPERTY_OPERATION_ENUM.ADS_PROPERTY_UPDATE 
                     || entry.ControlCode == ADS_PROPERTY_OPERATION_ENUM.ADS_PROPERTY_APPEND)
                 {
-                    if (entry.TryExtractValue<int>(out int value))
+                    if (AdsPropertyEntry.TryExtractValue<int>(entry, out int value))
                     {
                         var membershipType = (ADM_GROUPMEMBERSHIPTYPE_ENUM)value;
 
@@ -2301,7 +2301,7 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions.DisplayData
                 if (entry.ControlCode == ADS_PROPERTY_OPERATION_ENUM.ADS_PROPERTY_UPDATE 
                     || entry.ControlCode == ADS_PROPERTY_OPERATION_ENUM.ADS_PROPERTY_APPEND)
                 {
-                    if (entry.TryExtractValue<string>(out string recurrencePatternRawValue))
+                    if (AdsPropertyEntry.TryExtractValue<string>(entry, out string recurrencePatternRawValue))
                     {
                         try
                         {
@@ -2344,7 +2344,7 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions.DisplayData
                 if (context.ParentContext.RelatedObjectShouldBeAdded
                     || entry.ControlCode != ADS_PROPERTY_OPERATION_ENUM.ADS_PROPERTY_CLEAR)
                 {
-                    string[] dnList = entry.ExtractRawValues<string>();
+                    string[] dnList = AdsPropertyEntry.ExtractRawValues<string>(entry);
                     var relatedObjects = new List<DirectoryObjectKey>(dnList.Length);
 
                     foreach (string dn in dnList)
@@ -2401,7 +2401,7 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions.DisplayData
 
                 string membersDescription = displayDataHelper.GetDisplayPropertyValues(
                     PropertyName, GetSyntaxDetector(PropertyName),
-                    EnsureEntryValuesAreDNs(entry).ExtractRawValues<object>(), options);
+                    AdsPropertyEntry.ExtractRawValues<object>(EnsureEntryValuesAreDNs(entry)), options);
 
                 if (string.IsNullOrEmpty(membersDescription))
                 {
