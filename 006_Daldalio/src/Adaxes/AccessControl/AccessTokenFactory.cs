@@ -198,7 +198,7 @@ namespace Daldalio.Adaxes.AccessControl
                     AccessControlStrings.ErrorUpdateAccessTokenCache,
                     exception);
 
-                Logger.Log(ADSE_AC_EVENT_ID.EVENT_ID_ACCESS_TOKEN_UPDATE_FAILED,
+                Logger.Log(Adaxes.Utils.SystemLog.LogMessagesService.ErrorUpdateAccessTokenCache,
                     new Adaxes.Utils.SystemLog.LogMessageOptions { Exception = exception },
                     null);
             }

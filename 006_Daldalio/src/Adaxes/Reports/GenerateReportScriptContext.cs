@@ -133,7 +133,7 @@ namespace Daldalio.Adaxes.Reports {
         return false;
       }
       int uacValue = (int)uac[0];
-      return (uacValue & (int)ADS_UF_ENUM.ADS_UF_ACCOUNTDISABLE) == (int)ADS_UF_ENUM.ADS_UF_ACCOUNTDISABLE;
+      return (uacValue & (int)Interop.Adsi.PersistentObjects.ADS_USER_FLAG_ENUM.ADS_UF_ACCOUNTDISABLE) == (int)Interop.Adsi.PersistentObjects.ADS_USER_FLAG_ENUM.ADS_UF_ACCOUNTDISABLE;
     }
 
     /// <summary>

@@ -211,7 +211,7 @@ namespace Daldalio.Adaxes.Logging
             }
             catch (Exception ex)
             {
-                Logger.Log(MessageCode.LogUnexpectedError, new LogMessageOptions { Exception = ex });
+                Logger.Log(LogMessagesService.UnhandledExceptionId, new LogMessageOptions { Exception = ex });
             }
         }
 
@@ -301,7 +301,7 @@ namespace Daldalio.Adaxes.Logging
                     }
                     catch (Exception ex)
                     {
-                        Logger.Log(MessageCode.LogReplicationGroupUpdateErrorPossibleDuplicates, new LogMessageOptions { Exception = ex });
+                        Logger.Log(LogMessagesService.ErrorUpdateReplicationGroupInfo, new LogMessageOptions { Exception = ex });
                     }
                     try
                     {
@@ -314,7 +314,7 @@ namespace Daldalio.Adaxes.Logging
                     }
                     catch (Exception ex)
                     {
-                        Logger.Log(MessageCode.LogDatabaseStructureCreationErrorDuringCommunicationCheck, new LogMessageOptions { Exception = ex });
+                        Logger.Log(LogMessagesService.ErrorEnsureDbStructureIsCorrect, new LogMessageOptions { Exception = ex });
                     }
                     while (!aborted)
                     {
@@ -347,7 +347,7 @@ namespace Daldalio.Adaxes.Logging
                 }
                 catch (Exception ex)
                 {
-                    Logger.Log(MessageCode.LogUnexpectedError, new LogMessageOptions { Exception = ex });
+                    Logger.Log(LogMessagesService.UnhandledExceptionId, new LogMessageOptions { Exception = ex });
                 }
                 finally
                 {
@@ -428,7 +428,7 @@ namespace Daldalio.Adaxes.Logging
                     ADM_COMUNICATIONSTATUS_ENUM.ADM_COMUNICATIONSTATUS_SUCCESS)
                 {
                     // log status has been OK before, this first error
-                    Logger.Log(MessageCode.LogExternalDBFirstWriteError, new LogMessageOptions { Exception = exception });
+                    Logger.Log(LogMessagesService.ErrorSaveLogRecordsExternalDb, new LogMessageOptions { Exception = exception });
                     ReportErrorViaEmail(exception);
                 }
             }
@@ -465,7 +465,7 @@ namespace Daldalio.Adaxes.Logging
                     }
                     catch (Exception ex)
                     {
-                        Logger.Log(MessageCode.LogExternalDBErrorReportFailed, mailAddress, new LogMessageOptions { Exception = ex });
+                        Logger.Log(LogMessagesService.ErrorSendLogErrorReport, mailAddress, new LogMessageOptions { Exception = ex });
                     }
                 }
             }

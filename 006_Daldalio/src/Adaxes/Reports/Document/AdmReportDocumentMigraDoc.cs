@@ -552,7 +552,7 @@ namespace Daldalio.Adaxes.Reports.Document
 					para.Format.Font.Color = MigraDoc.Color.FromArgb(0xff, titleColor.R, titleColor.G, titleColor.B);
 				}
 
-				if ((Content & ReportContent.DocumentDescription) != 0 && !string.IsNullOrEmpty(description))
+				if ((Content & ADM_REPORTDOCUMENTCONTENT_ENUM.ADM_REPORTDOCUMENTCONTENT_REPORTDESCRIPTION) != 0 && !string.IsNullOrEmpty(description))
 				{
 					para = section.AddParagraph();
 					para.Style = styleDarkGrey.Name;
@@ -560,12 +560,12 @@ namespace Daldalio.Adaxes.Reports.Document
 					para.AddText(description);
 				}
 
-				if ((Content & ReportContent.ScopeAndParameters) != 0)
+				if ((Content & ADM_REPORTDOCUMENTCONTENT_ENUM.ADM_REPORTDOCUMENTCONTENT_SCOPEANDPARAMETERS) != 0)
 				{
 					InsertScopeAndParameters(section, (IAdmObject)context.GetReport(true), context.GetReportArguments(true));
 				}
 
-				if ((Content & ReportContent.Chart) != 0)
+				if ((Content & ADM_REPORTDOCUMENTCONTENT_ENUM.ADM_REPORTDOCUMENTCONTENT_CHART) != 0)
 				{
 					IAdmReportChart chart = context.ReportConfiguration.Generator.Chart;
 					if (chart != null && chart.Enabled && chart.Type != ADM_REPORTCHARTTYPE_ENUM.ADM_REPORTCHARTTYPE_NONE)
@@ -584,7 +584,7 @@ namespace Daldalio.Adaxes.Reports.Document
 				para.Format.LineSpacingRule = MigraDoc.LineSpacingRule.Exactly;
 
 				// Add total list items count
-				if ((Content & ReportContent.ItemsTotalCount) != 0)
+				if ((Content & ADM_REPORTDOCUMENTCONTENT_ENUM.ADM_REPORTDOCUMENTCONTENT_TOTALCOUNT) != 0)
 				{
 					int totalCount = context.ListItems.GetCount(true);
 					string totalCountText = string.Format(CultureInfo.CurrentCulture, Resources.ReportStrings.DocumentTotalCountTemplate, totalCount);
@@ -968,7 +968,7 @@ namespace Daldalio.Adaxes.Reports.Document
 
 		private void InsertHeader(MigraDoc.Section section, byte[] headerImageBytes)
 		{
-			bool showDate = (Content & ReportContent.Date) != 0;
+			bool showDate = (Content & ADM_REPORTDOCUMENTCONTENT_ENUM.ADM_REPORTDOCUMENTCONTENT_GENERATIONDATE) != 0;
 
 			// The header table is only added when there is a logo or a date to show.
 			if (headerImageBytes == null && !showDate)
@@ -1265,13 +1265,13 @@ namespace Daldalio.Adaxes.Reports.Document
 
 			// Bold and italic can only be turned on here, never off. A bold name cell stays bold
 			// whatever the style says.
-			ADM_LISTITEMFONTSTYLE_FLAGS fontStyle = objectStyle.FontStyle;
-			if ((fontStyle & ADM_LISTITEMFONTSTYLE_FLAGS.ADM_LISTITEMFONTSTYLE_BOLD) != 0)
+			ADM_LISTITEMFONTSTYLES_ENUM fontStyle = objectStyle.FontStyle;
+			if ((fontStyle & ADM_LISTITEMFONTSTYLES_ENUM.ADM_LISTITEMFONTSTYLE_BOLD) != 0)
 			{
 				cell.Format.Font.Bold = true;
 			}
 
-			if ((fontStyle & ADM_LISTITEMFONTSTYLE_FLAGS.ADM_LISTITEMFONTSTYLE_ITALIC) != 0)
+			if ((fontStyle & ADM_LISTITEMFONTSTYLES_ENUM.ADM_LISTITEMFONTSTYLE_ITALIC) != 0)
 			{
 				cell.Format.Font.Italic = true;
 			}

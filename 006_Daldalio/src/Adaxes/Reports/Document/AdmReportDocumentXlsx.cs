@@ -391,7 +391,7 @@ namespace Daldalio.Adaxes.Reports.Document {
 
 			// Without a total count row, a merged blank row keeps the first item block apart from
 			// the sections above it.
-			if (0 == (Content & AdmReportDocumentContentFlags.TotalCount))
+			if (0 == (Content & ADM_REPORTDOCUMENTCONTENT_ENUM.ADM_REPORTDOCUMENTCONTENT_TOTALCOUNT))
 			{
 				ExcelRange cell = ws.Cells[currentRowIndex, 1, currentRowIndex, 2];
 				cell.Merge = true;
@@ -524,7 +524,7 @@ namespace Daldalio.Adaxes.Reports.Document {
 			chartLog = null;
 
 			IAdmReportColumns columns = null;
-			bool tableExists = ((int)(Content & AdmReportDocumentContentFlags.Table)) != 0;
+			bool tableExists = ((int)(Content & ADM_REPORTDOCUMENTCONTENT_ENUM.ADM_REPORTDOCUMENTCONTENT_TABLE)) != 0;
 			// Estimate header length
 			if (tableExists && (context.ListItems.GetCount(true) > 0)) {
 				if (this.MultipleTables) {
@@ -558,13 +558,13 @@ namespace Daldalio.Adaxes.Reports.Document {
 			InsertDescription(ws, context.DocumentDescription);
 
 			// Parameters
-			if (0 != (Content & AdmReportDocumentContentFlags.Parameters))
+			if (0 != (Content & ADM_REPORTDOCUMENTCONTENT_ENUM.ADM_REPORTDOCUMENTCONTENT_SCOPEANDPARAMETERS))
 			{
 				InsertScopeAndParameters(ws, (IAdmObject)context.GetReport(true), context.GetReportArguments(true));
 			}
 
 			// Chart
-			if (0 != (Content & AdmReportDocumentContentFlags.Chart)) {
+			if (0 != (Content & ADM_REPORTDOCUMENTCONTENT_ENUM.ADM_REPORTDOCUMENTCONTENT_CHART)) {
 				IAdmReportChart chart = context.ReportConfiguration.Generator.Chart;
 				if ((chart != null && chart.Enabled) &&
 					(chart.Type != ADM_REPORTCHARTTYPE_ENUM.ADM_REPORTCHARTTYPE_NONE)) {
@@ -574,7 +574,7 @@ namespace Daldalio.Adaxes.Reports.Document {
 			}
 
 			// Total count
-			if (0 != (Content & AdmReportDocumentContentFlags.TotalCount)) {
+			if (0 != (Content & ADM_REPORTDOCUMENTCONTENT_ENUM.ADM_REPORTDOCUMENTCONTENT_TOTALCOUNT)) {
 				InsertTotalCount(ws, context.ListItems);
 			}
 
@@ -613,7 +613,7 @@ namespace Daldalio.Adaxes.Reports.Document {
 
 
 		private void InsertHeaderImageAndDate(ExcelWorksheet ws) {
-			bool hasDate = (0 != (Content & AdmReportDocumentContentFlags.DocInfo));
+			bool hasDate = (0 != (Content & ADM_REPORTDOCUMENTCONTENT_ENUM.ADM_REPORTDOCUMENTCONTENT_GENERATIONDATE));
 			int imageHeightPx = 50;
 			Byte[] imgBytes = GeneralSettings.IsHeaderImageEnabled ? GeneralSettings.HeaderImage : null;
 			// Nothing to show, so no row is used and the title becomes the first row after the
@@ -729,7 +729,7 @@ namespace Daldalio.Adaxes.Reports.Document {
 
 
 		private void InsertDescription(ExcelWorksheet ws, string description) {
-			if (0 == (Content & AdmReportDocumentContentFlags.Description))
+			if (0 == (Content & ADM_REPORTDOCUMENTCONTENT_ENUM.ADM_REPORTDOCUMENTCONTENT_REPORTDESCRIPTION))
 				return;
 			if (string.IsNullOrEmpty(description)) {
 				return;
@@ -1199,13 +1199,13 @@ namespace Daldalio.Adaxes.Reports.Document {
 				cell.Style.Fill.PatternType = ExcelFillStyle.Solid;
 				cell.Style.Fill.BackgroundColor.SetColor(bkcolor);
 			}
-			if ((itemStyle.FontStyle & ADM_FONTSTYLE_ENUM.ADM_FONTSTYLE_BOLD) != 0) {
+			if ((itemStyle.FontStyle & ADM_LISTITEMFONTSTYLES_ENUM.ADM_LISTITEMFONTSTYLE_BOLD) != 0) {
 				cell.Style.Font.Bold = true;
 			}
-			if ((itemStyle.FontStyle & ADM_FONTSTYLE_ENUM.ADM_FONTSTYLE_ITALIC) != 0) {
+			if ((itemStyle.FontStyle & ADM_LISTITEMFONTSTYLES_ENUM.ADM_LISTITEMFONTSTYLE_ITALIC) != 0) {
 				cell.Style.Font.Italic = true;
 			}
-			if ((itemStyle.FontStyle & ADM_FONTSTYLE_ENUM.ADM_FONTSTYLE_STRIKEDOUT) != 0) {
+			if ((itemStyle.FontStyle & ADM_LISTITEMFONTSTYLES_ENUM.ADM_LISTITEMFONTSTYLE_STRIKEDOUT) != 0) {
 				cell.Style.Font.Strike = true;
 			}
 		}

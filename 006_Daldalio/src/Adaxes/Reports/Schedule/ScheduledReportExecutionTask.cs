@@ -165,7 +165,7 @@ namespace Daldalio.Adaxes.Reports.Schedule
 						string recipientPath = ObjectNameHelper.GetObjectName(recipientSearchResult.AdsPath,
 							ObjectNameFormattingOptions.IncludePath);
 
-						Logger.Log(EvtLogMessage.Error_ReportScheduledTaskItemExecutionError,
+						Logger.Log(LogMessagesService.ErrorGenerateReportByScheduledTask,
 							new object[] { caption, reportName, recipientPath },
 							new LogMessageOptions { Exception = ex });
 					}

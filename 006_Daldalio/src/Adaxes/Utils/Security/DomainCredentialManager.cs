@@ -147,7 +147,7 @@ namespace Daldalio.Adaxes.Utils.Security
 			{
 				// Cleanup runs on a pool thread, so any failure is logged here rather than
 				// escaping that thread.
-				Logger.Log(LogMessageCode.ErrorCredentialMgr, Name, new Utils.SystemLog.LogMessageOptions { Exception = exc });
+				Logger.Log(Utils.SystemLog.LogMessagesService.ErrorCleanOrphanedCredentials, Name, new Utils.SystemLog.LogMessageOptions { Exception = exc });
 			}
 		}
 

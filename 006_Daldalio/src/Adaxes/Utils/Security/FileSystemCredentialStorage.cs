@@ -395,7 +395,7 @@ namespace Daldalio.Adaxes.Utils.Security
                         // Decryption failures also land here, so a file written under a different
                         // account reads as if it had no credentials.
                         Logger.Log(
-                                LogEventId.CredentialStorage_LoadCredentials_Error,
+                                LogMessagesService.ErrorLoadCredentials,
                                 managerName,
                                 new LogMessageOptions { Exception = error });
                     }
@@ -451,7 +451,7 @@ namespace Daldalio.Adaxes.Utils.Security
                     // Save failures are only logged, so callers cannot tell whether the write
                     // succeeded.
                     Logger.Log(
-                            LogEventId.CredentialStorage_SaveCredentials_Error,
+                            LogMessagesService.ErrorSaveCredentials,
                             managerName,
                             new LogMessageOptions { Exception = error });
                 }
@@ -479,7 +479,7 @@ namespace Daldalio.Adaxes.Utils.Security
                 catch (Exception error)
                 {
                     Logger.Log(
-                            LogEventId.CredentialStorage_DeleteCredentials_Error,
+                            LogMessagesService.ErrorDeleteCredentials,
                             managerName,
                             new LogMessageOptions { Exception = error });
                 }
