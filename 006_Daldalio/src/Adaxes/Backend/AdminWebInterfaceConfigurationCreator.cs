@@ -803,7 +803,7 @@ namespace Daldalio.Adaxes.Backend
       // visible and not read-only.
       membershipType.MembershipTypeSettings = new MembershipTypeSettingsDto
       {
-        DefaultValue = ADM_GROUPMEMBERSHIPTYPE_ENUM.ADM_GROUPMEMBERSHIPTYPE_DIRECT,
+        DefaultValue = ADM_GROUPMEMBERSHIPTYPE_ENUM.ADM_GROUPMEMBERSHIPTYPE_ASSIGNED,
         Visible = true,
         ReadOnly = false
       };
@@ -816,7 +816,7 @@ namespace Daldalio.Adaxes.Backend
         ReadOnly = false,
         DefaultValue = AdmRecurrencePattern.ToDto(new AdmRecurrencePattern
         {
-          RecurrenceType = ADM_RECURRENCEPATTERNTYPE_ENUM.ADM_RECURRENCEPATTERN_WEEKLY,
+          RecurrenceType = ADM_RECURRENCEPATTERNTYPE_ENUM.ADM_RECURRENCEPATTERNTYPE_WEEKLY,
           Interval = 2
         }, null)
       };

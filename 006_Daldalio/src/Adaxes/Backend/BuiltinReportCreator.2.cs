@@ -20,7 +20,7 @@ namespace Daldalio.Adaxes.Backend
 			{
 				// The parameter must be created as a directory-object parameter. Otherwise the
 				// cast to IAdmParameterDirectoryObject below throws InvalidCastException.
-				IAdmReportParameter param = config.CreateParameter(ADM_PARAMETERTYPE_ENUM.ADM_PARAMETERTYPE_DIRECTORY_OBJECT);
+				IAdmReportParameter param = config.CreateParameter(ADM_PARAMETERTYPE_ENUM.ADM_PARAMETERTYPE_DIRECTORYOBJECT);
 				param.Name = paramName;
 				param.DisplayName = ReportStrings.TargetObjectParam;
 
@@ -648,7 +648,7 @@ namespace Daldalio.Adaxes.Backend
 				col.DisplayName = ReportStrings.ColumnInitiator;
 				// Because the column type is Path, the script sets a distinguished name rather
 				// than display text.
-				col.Type = ADM_REPORTCUSTOMCOLUMNTYPE_ENUM.ADM_REPORTCUSTOMCOLUMNTYPE_PATH;
+				col.Type = ADM_REPORTCUSTOMCOLUMNTYPE_ENUM.ADM_REPORTCUSTOMCOLUMNTYPE_ADOBJECT;
 				// A failure inside the try block, such as a missing requestor, is swallowed, and
 				// Context.Value stays unset. The cell is then left empty.
 				col.Script = @"$request = $Context.GetDirectoryObject()
@@ -674,7 +674,7 @@ catch
 				col.ValueGenerationType = ADM_REPORTCUSTOMCOLUMNGENERATIONTYPE_ENUM
 					.ADM_REPORTCUSTOMCOLUMNGENERATIONTYPE_SCRIPT;
 				col.DisplayName = ReportStrings.ColumnProcessedBy;
-				col.Type = ADM_REPORTCUSTOMCOLUMNTYPE_ENUM.ADM_REPORTCUSTOMCOLUMNTYPE_PATH;
+				col.Type = ADM_REPORTCUSTOMCOLUMNTYPE_ENUM.ADM_REPORTCUSTOMCOLUMNTYPE_ADOBJECT;
 				// This works the same way as the initiator column: any error while reading
 				// ProcessedBy leaves Context.Value unset, and the cell stays empty.
 				col.Script = @"$request = $Context.GetDirectoryObject()

@@ -106,7 +106,7 @@ namespace Daldalio.Adaxes.Backend
 		/// </summary>
 		protected void AddRelatedReport(Guid reportId)
 		{
-			AdmReportOverviewItem item = CreateItem(reportId, ADM_REPORTOVERVIEWITEMTYPE_ENUM.OVERVIEWITEM_CONCISED,
+			AdmReportOverviewItem item = CreateItem(reportId, ADM_REPORTOVERVIEWITEMTYPE_ENUM.ADM_REPORTOVERVIEWITEMTYPE_TOTALCOUNT,
 				null, null);
 			if (item == null)
 				return;
@@ -229,43 +229,43 @@ namespace Daldalio.Adaxes.Backend
 			{
 				// The first main item gets a custom title; the others keep their report names.
 				AddMainReport(WellKnownBuiltinConfigObjects.ReportGuidUsers,
-							  ADM_REPORTOVERVIEWITEMTYPE_ENUM.OVERVIEWITEM_DETAILED,
+							  ADM_REPORTOVERVIEWITEMTYPE_ENUM.ADM_REPORTOVERVIEWITEMTYPE_CHART,
 							  ReportStrings.OverviewReportUserAccounts,
 							  relatedReportIds: new[] {
 								  WellKnownBuiltinConfigObjects.ReportGuidUsersMembershipInGroups,
 								  WellKnownBuiltinConfigObjects.ReportGuidEnabledAndNotExpiredUsers
 							  });
 				AddMainReport(WellKnownBuiltinConfigObjects.ReportGuidAccountExpiration,
-							  ADM_REPORTOVERVIEWITEMTYPE_ENUM.OVERVIEWITEM_DETAILED,
+							  ADM_REPORTOVERVIEWITEMTYPE_ENUM.ADM_REPORTOVERVIEWITEMTYPE_CHART,
 							  relatedReportIds: new[] {
 								  WellKnownBuiltinConfigObjects.ReportGuidRecentlyExpiredUsers
 							  });
 				AddMainReport(WellKnownBuiltinConfigObjects.ReportGuidLastLogon,
-							  ADM_REPORTOVERVIEWITEMTYPE_ENUM.OVERVIEWITEM_DETAILED,
+							  ADM_REPORTOVERVIEWITEMTYPE_ENUM.ADM_REPORTOVERVIEWITEMTYPE_CHART,
 							  relatedReportIds: new[] {
 								  WellKnownBuiltinConfigObjects.ReportGuidInactiveUsers
 							  });
 				AddMainReport(WellKnownBuiltinConfigObjects.ReportGuidLogonHours,
-							  ADM_REPORTOVERVIEWITEMTYPE_ENUM.OVERVIEWITEM_DETAILED);
+							  ADM_REPORTOVERVIEWITEMTYPE_ENUM.ADM_REPORTOVERVIEWITEMTYPE_CHART);
 				AddMainReport(WellKnownBuiltinConfigObjects.ReportGuidLogonComputers,
-							  ADM_REPORTOVERVIEWITEMTYPE_ENUM.OVERVIEWITEM_DETAILED);
+							  ADM_REPORTOVERVIEWITEMTYPE_ENUM.ADM_REPORTOVERVIEWITEMTYPE_CHART);
 				AddMainReport(WellKnownBuiltinConfigObjects.ReportGuidHomeFolders,
-							  ADM_REPORTOVERVIEWITEMTYPE_ENUM.OVERVIEWITEM_DETAILED,
+							  ADM_REPORTOVERVIEWITEMTYPE_ENUM.ADM_REPORTOVERVIEWITEMTYPE_CHART,
 							  relatedReportIds: new[] {
 								  WellKnownBuiltinConfigObjects.ReportGuidNetworkHomeFolderSizes,
 								  WellKnownBuiltinConfigObjects.ReportGuidNonExistingNetworkHomeFolders,
 								  WellKnownBuiltinConfigObjects.ReportGuidUsersWithoutHomeFolders
 							  });
 				AddMainReport(WellKnownBuiltinConfigObjects.ReportGuidNotUniqueHomeFolders,
-							  ADM_REPORTOVERVIEWITEMTYPE_ENUM.OVERVIEWITEM_CONCISED);
+							  ADM_REPORTOVERVIEWITEMTYPE_ENUM.ADM_REPORTOVERVIEWITEMTYPE_TOTALCOUNT);
 				AddMainReport(WellKnownBuiltinConfigObjects.ReportGuidManagers,
-							  ADM_REPORTOVERVIEWITEMTYPE_ENUM.OVERVIEWITEM_DETAILED,
+							  ADM_REPORTOVERVIEWITEMTYPE_ENUM.ADM_REPORTOVERVIEWITEMTYPE_CHART,
 							  relatedReportIds: new[] {
 								  WellKnownBuiltinConfigObjects.ReportGuidUsersWithoutManager,
 								  WellKnownBuiltinConfigObjects.ReportGuidSubordinatesOfUser
 							  });
 				AddMainReport(WellKnownBuiltinConfigObjects.ReportGuidObjectOwners,
-							  ADM_REPORTOVERVIEWITEMTYPE_ENUM.OVERVIEWITEM_DETAILED,
+							  ADM_REPORTOVERVIEWITEMTYPE_ENUM.ADM_REPORTOVERVIEWITEMTYPE_CHART,
 							  relatedReportIds: new[] {
 								  WellKnownBuiltinConfigObjects.ReportGuidManagedObjects,
 								  WellKnownBuiltinConfigObjects.ReportGuidUnmanagedObjects,
@@ -274,31 +274,31 @@ namespace Daldalio.Adaxes.Backend
 				// The recently created and deleted items use the shared titles that every
 				// object-type overview uses for these two reports.
 				AddSidebarReport(WellKnownBuiltinConfigObjects.ReportGuidRecentlyCreatedUsers,
-								 ADM_REPORTOVERVIEWITEMTYPE_ENUM.OVERVIEWITEM_CONCISED,
+								 ADM_REPORTOVERVIEWITEMTYPE_ENUM.ADM_REPORTOVERVIEWITEMTYPE_TOTALCOUNT,
 								 ReportStrings.OverviewCreatedRecently);
 				AddSidebarReport(WellKnownBuiltinConfigObjects.ReportGuidRecentlyDeletedUsers,
-								 ADM_REPORTOVERVIEWITEMTYPE_ENUM.OVERVIEWITEM_CONCISED,
+								 ADM_REPORTOVERVIEWITEMTYPE_ENUM.ADM_REPORTOVERVIEWITEMTYPE_TOTALCOUNT,
 								 ReportStrings.OverviewDeletedRecently);
 				AddSidebarReport(WellKnownBuiltinConfigObjects.ReportGuidPasswordExpiration,
-								 ADM_REPORTOVERVIEWITEMTYPE_ENUM.OVERVIEWITEM_DETAILED);
+								 ADM_REPORTOVERVIEWITEMTYPE_ENUM.ADM_REPORTOVERVIEWITEMTYPE_CHART);
 				AddSidebarReport(WellKnownBuiltinConfigObjects.ReportGuidLastPasswordChange,
-								 ADM_REPORTOVERVIEWITEMTYPE_ENUM.OVERVIEWITEM_DETAILED);
+								 ADM_REPORTOVERVIEWITEMTYPE_ENUM.ADM_REPORTOVERVIEWITEMTYPE_CHART);
 				AddSidebarReport(WellKnownBuiltinConfigObjects.ReportGuidMustChangePasswordAtNextLogon,
-								 ADM_REPORTOVERVIEWITEMTYPE_ENUM.OVERVIEWITEM_CONCISED);
+								 ADM_REPORTOVERVIEWITEMTYPE_ENUM.ADM_REPORTOVERVIEWITEMTYPE_TOTALCOUNT);
 				AddSidebarReport(WellKnownBuiltinConfigObjects.ReportGuidCannotChangeOwnPassword,
-								 ADM_REPORTOVERVIEWITEMTYPE_ENUM.OVERVIEWITEM_CONCISED);
+								 ADM_REPORTOVERVIEWITEMTYPE_ENUM.ADM_REPORTOVERVIEWITEMTYPE_TOTALCOUNT);
 				AddSidebarReport(WellKnownBuiltinConfigObjects.ReportGuidPasswordPolicies,
-								 ADM_REPORTOVERVIEWITEMTYPE_ENUM.OVERVIEWITEM_DETAILED);
+								 ADM_REPORTOVERVIEWITEMTYPE_ENUM.ADM_REPORTOVERVIEWITEMTYPE_CHART);
 				AddSidebarReport(WellKnownBuiltinConfigObjects.ReportGuidNoPasswordComplexity,
-								 ADM_REPORTOVERVIEWITEMTYPE_ENUM.OVERVIEWITEM_CONCISED);
+								 ADM_REPORTOVERVIEWITEMTYPE_ENUM.ADM_REPORTOVERVIEWITEMTYPE_TOTALCOUNT);
 				AddSidebarReport(WellKnownBuiltinConfigObjects.ReportGuidReversiblePasswords,
-								 ADM_REPORTOVERVIEWITEMTYPE_ENUM.OVERVIEWITEM_CONCISED);
+								 ADM_REPORTOVERVIEWITEMTYPE_ENUM.ADM_REPORTOVERVIEWITEMTYPE_TOTALCOUNT);
 				AddSidebarReport(WellKnownBuiltinConfigObjects.ReportGuidUserProfilePaths,
-								 ADM_REPORTOVERVIEWITEMTYPE_ENUM.OVERVIEWITEM_DETAILED);
+								 ADM_REPORTOVERVIEWITEMTYPE_ENUM.ADM_REPORTOVERVIEWITEMTYPE_CHART);
 				AddSidebarReport(WellKnownBuiltinConfigObjects.ReportGuidUsersWithLogonScript,
-								 ADM_REPORTOVERVIEWITEMTYPE_ENUM.OVERVIEWITEM_CONCISED);
+								 ADM_REPORTOVERVIEWITEMTYPE_ENUM.ADM_REPORTOVERVIEWITEMTYPE_TOTALCOUNT);
 				AddSidebarReport(WellKnownBuiltinConfigObjects.ReportGuidSmartCardLogonUsers,
-								 ADM_REPORTOVERVIEWITEMTYPE_ENUM.OVERVIEWITEM_CONCISED);
+								 ADM_REPORTOVERVIEWITEMTYPE_ENUM.ADM_REPORTOVERVIEWITEMTYPE_TOTALCOUNT);
 				AddRelatedReport(WellKnownBuiltinConfigObjects.ReportGuidRemoteDesktopProfiles);
 				AddRelatedReport(WellKnownBuiltinConfigObjects.ReportGuidDialinSettings);
 				AddRelatedReport(WellKnownBuiltinConfigObjects.ReportGuidRemoteControlSettings);
@@ -325,7 +325,7 @@ namespace Daldalio.Adaxes.Backend
 				string name, IAdmObject objectToRestore)
 			{
 				AddMainReport(WellKnownBuiltinConfigObjects.ReportGuidGroups,
-							  ADM_REPORTOVERVIEWITEMTYPE_ENUM.OVERVIEWITEM_DETAILED,
+							  ADM_REPORTOVERVIEWITEMTYPE_ENUM.ADM_REPORTOVERVIEWITEMTYPE_CHART,
 							  ReportStrings.OverviewReportGroups,
 							  relatedReportIds: new[] {
 								  WellKnownBuiltinConfigObjects.ReportGuidMembershipInGroups,
@@ -333,28 +333,28 @@ namespace Daldalio.Adaxes.Backend
 								  WellKnownBuiltinConfigObjects.ReportGuidGroupMembers
 							  });
 				AddMainReport(WellKnownBuiltinConfigObjects.ReportGuidEmptyGroups,
-							  ADM_REPORTOVERVIEWITEMTYPE_ENUM.OVERVIEWITEM_DETAILED);
+							  ADM_REPORTOVERVIEWITEMTYPE_ENUM.ADM_REPORTOVERVIEWITEMTYPE_CHART);
 				AddMainReport(WellKnownBuiltinConfigObjects.ReportGuidRuleBasedGroups,
-							  ADM_REPORTOVERVIEWITEMTYPE_ENUM.OVERVIEWITEM_CONCISED);
+							  ADM_REPORTOVERVIEWITEMTYPE_ENUM.ADM_REPORTOVERVIEWITEMTYPE_TOTALCOUNT);
 				AddMainReport(WellKnownBuiltinConfigObjects.ReportGuidDirectMemberCount,
-							  ADM_REPORTOVERVIEWITEMTYPE_ENUM.OVERVIEWITEM_DETAILED);
+							  ADM_REPORTOVERVIEWITEMTYPE_ENUM.ADM_REPORTOVERVIEWITEMTYPE_CHART);
 				AddMainReport(WellKnownBuiltinConfigObjects.ReportGuidNestedSecurityGroups,
-							  ADM_REPORTOVERVIEWITEMTYPE_ENUM.OVERVIEWITEM_CONCISED);
+							  ADM_REPORTOVERVIEWITEMTYPE_ENUM.ADM_REPORTOVERVIEWITEMTYPE_TOTALCOUNT);
 				AddMainReport(WellKnownBuiltinConfigObjects.ReportGuidGroupOwners,
-							  ADM_REPORTOVERVIEWITEMTYPE_ENUM.OVERVIEWITEM_DETAILED,
+							  ADM_REPORTOVERVIEWITEMTYPE_ENUM.ADM_REPORTOVERVIEWITEMTYPE_CHART,
 							  relatedReportIds: new[] {
 								  WellKnownBuiltinConfigObjects.ReportGuidManagedGroups,
 								  WellKnownBuiltinConfigObjects.ReportGuidUnmanagedGroups,
 								  WellKnownBuiltinConfigObjects.ReportGuidMembersOfMyManagedGroups
 							  });
 				AddSidebarReport(WellKnownBuiltinConfigObjects.ReportGuidRecentlyCreatedGroups,
-								 ADM_REPORTOVERVIEWITEMTYPE_ENUM.OVERVIEWITEM_CONCISED,
+								 ADM_REPORTOVERVIEWITEMTYPE_ENUM.ADM_REPORTOVERVIEWITEMTYPE_TOTALCOUNT,
 								 ReportStrings.OverviewCreatedRecently);
 				AddSidebarReport(WellKnownBuiltinConfigObjects.ReportGuidRecentlyDeletedGroups,
-								 ADM_REPORTOVERVIEWITEMTYPE_ENUM.OVERVIEWITEM_CONCISED,
+								 ADM_REPORTOVERVIEWITEMTYPE_ENUM.ADM_REPORTOVERVIEWITEMTYPE_TOTALCOUNT,
 								 ReportStrings.OverviewDeletedRecently);
 				AddSidebarReport(WellKnownBuiltinConfigObjects.ReportGuidGroupsWithoutDescription,
-								 ADM_REPORTOVERVIEWITEMTYPE_ENUM.OVERVIEWITEM_CONCISED);
+								 ADM_REPORTOVERVIEWITEMTYPE_ENUM.ADM_REPORTOVERVIEWITEMTYPE_TOTALCOUNT);
 				AddRelatedReport(WellKnownBuiltinConfigObjects.ReportGuidGroupsNotProtectedFromDeletion);
 				AddRelatedReport(WellKnownBuiltinConfigObjects.ReportGuidSecurityGroupsNotProtectedFromDeletion);
 				AddRelatedReport(WellKnownBuiltinConfigObjects.ReportGuidRecentlyModifiedGroups);
@@ -374,33 +374,33 @@ namespace Daldalio.Adaxes.Backend
 				string name, IAdmObject objectToRestore)
 			{
 				AddMainReport(WellKnownBuiltinConfigObjects.ReportGuidAllComputers,
-							  ADM_REPORTOVERVIEWITEMTYPE_ENUM.OVERVIEWITEM_DETAILED,
+							  ADM_REPORTOVERVIEWITEMTYPE_ENUM.ADM_REPORTOVERVIEWITEMTYPE_CHART,
 							  ReportStrings.OverviewReportComputers,
 							  relatedReportIds: new[] {
 								  WellKnownBuiltinConfigObjects.ReportGuidComputersMembershipInGroups
 							  });
 				AddMainReport(WellKnownBuiltinConfigObjects.ReportGuidComputerOperatingSystems,
-							  ADM_REPORTOVERVIEWITEMTYPE_ENUM.OVERVIEWITEM_DETAILED);
+							  ADM_REPORTOVERVIEWITEMTYPE_ENUM.ADM_REPORTOVERVIEWITEMTYPE_CHART);
 				AddMainReport(WellKnownBuiltinConfigObjects.ReportGuidNeverLoggedComputers,
-							  ADM_REPORTOVERVIEWITEMTYPE_ENUM.OVERVIEWITEM_CONCISED,
+							  ADM_REPORTOVERVIEWITEMTYPE_ENUM.ADM_REPORTOVERVIEWITEMTYPE_TOTALCOUNT,
 							  relatedReportIds: new[] {
 								  WellKnownBuiltinConfigObjects.ReportGuidInactiveComputers,
 								  WellKnownBuiltinConfigObjects.ReportGuidActiveComputers
 							  });
 				AddMainReport(WellKnownBuiltinConfigObjects.ReportGuidComputerOwners,
-							  ADM_REPORTOVERVIEWITEMTYPE_ENUM.OVERVIEWITEM_DETAILED,
+							  ADM_REPORTOVERVIEWITEMTYPE_ENUM.ADM_REPORTOVERVIEWITEMTYPE_CHART,
 							  relatedReportIds: new[] {
 								  WellKnownBuiltinConfigObjects.ReportGuidManagedComputers,
 								  WellKnownBuiltinConfigObjects.ReportGuidUnmanagedComputers
 							  });
 				AddSidebarReport(WellKnownBuiltinConfigObjects.ReportGuidRecentlyCreatedComputers,
-								 ADM_REPORTOVERVIEWITEMTYPE_ENUM.OVERVIEWITEM_CONCISED,
+								 ADM_REPORTOVERVIEWITEMTYPE_ENUM.ADM_REPORTOVERVIEWITEMTYPE_TOTALCOUNT,
 								 ReportStrings.OverviewCreatedRecently);
 				AddSidebarReport(WellKnownBuiltinConfigObjects.ReportGuidRecentlyDeletedComputers,
-								 ADM_REPORTOVERVIEWITEMTYPE_ENUM.OVERVIEWITEM_CONCISED,
+								 ADM_REPORTOVERVIEWITEMTYPE_ENUM.ADM_REPORTOVERVIEWITEMTYPE_TOTALCOUNT,
 								 ReportStrings.OverviewDeletedRecently);
 				AddSidebarReport(WellKnownBuiltinConfigObjects.ReportGuidComputersTrustedForDelegation,
-								 ADM_REPORTOVERVIEWITEMTYPE_ENUM.OVERVIEWITEM_CONCISED);
+								 ADM_REPORTOVERVIEWITEMTYPE_ENUM.ADM_REPORTOVERVIEWITEMTYPE_TOTALCOUNT);
 				AddRelatedReport(WellKnownBuiltinConfigObjects.ReportGuidComputersNotProtectedFromDeletion);
 				AddRelatedReport(WellKnownBuiltinConfigObjects.ReportGuidEnabledComputers);
 				AddRelatedReport(WellKnownBuiltinConfigObjects.ReportGuidDisabledComputers);
@@ -421,31 +421,31 @@ namespace Daldalio.Adaxes.Backend
 				string name, IAdmObject objectToRestore)
 			{
 				AddMainReport(WellKnownBuiltinConfigObjects.ReportGuidAllOUs,
-							  ADM_REPORTOVERVIEWITEMTYPE_ENUM.OVERVIEWITEM_DETAILED,
+							  ADM_REPORTOVERVIEWITEMTYPE_ENUM.ADM_REPORTOVERVIEWITEMTYPE_CHART,
 							  ReportStrings.OverviewReportOUs,
 							  relatedReportIds:
 								  new[]
 								  {WellKnownBuiltinConfigObjects.ReportGuidOUsWithObjectTypes, WellKnownBuiltinConfigObjects.ReportGuidObjectsInOUs, WellKnownBuiltinConfigObjects.ReportGuidObjectsInSelectedOU}
 							 );
 				AddMainReport(WellKnownBuiltinConfigObjects.ReportGuidGpoLinkedOUs,
-							  ADM_REPORTOVERVIEWITEMTYPE_ENUM.OVERVIEWITEM_CONCISED,
+							  ADM_REPORTOVERVIEWITEMTYPE_ENUM.ADM_REPORTOVERVIEWITEMTYPE_TOTALCOUNT,
 							  relatedReportIds: new[] {
 								  WellKnownBuiltinConfigObjects.ReportGuidOUsWithBlockedGpoInheritance
 							  });
 				AddMainReport(WellKnownBuiltinConfigObjects.ReportGuidOuOwners,
-							  ADM_REPORTOVERVIEWITEMTYPE_ENUM.OVERVIEWITEM_DETAILED,
+							  ADM_REPORTOVERVIEWITEMTYPE_ENUM.ADM_REPORTOVERVIEWITEMTYPE_CHART,
 							  relatedReportIds: new[] {
 								  WellKnownBuiltinConfigObjects.ReportGuidManagedOUs,
 								  WellKnownBuiltinConfigObjects.ReportGuidUnmanagedOUs
 							  });
 				AddSidebarReport(WellKnownBuiltinConfigObjects.ReportGuidRecentlyCreatedOUs,
-								 ADM_REPORTOVERVIEWITEMTYPE_ENUM.OVERVIEWITEM_CONCISED,
+								 ADM_REPORTOVERVIEWITEMTYPE_ENUM.ADM_REPORTOVERVIEWITEMTYPE_TOTALCOUNT,
 								 ReportStrings.OverviewCreatedRecently);
 				AddSidebarReport(WellKnownBuiltinConfigObjects.ReportGuidRecentlyDeletedOUs,
-								 ADM_REPORTOVERVIEWITEMTYPE_ENUM.OVERVIEWITEM_CONCISED,
+								 ADM_REPORTOVERVIEWITEMTYPE_ENUM.ADM_REPORTOVERVIEWITEMTYPE_TOTALCOUNT,
 								 ReportStrings.OverviewDeletedRecently);
 				AddSidebarReport(WellKnownBuiltinConfigObjects.ReportGuidOUsWithoutDescription,
-								 ADM_REPORTOVERVIEWITEMTYPE_ENUM.OVERVIEWITEM_CONCISED);
+								 ADM_REPORTOVERVIEWITEMTYPE_ENUM.ADM_REPORTOVERVIEWITEMTYPE_TOTALCOUNT);
 				AddRelatedReport(WellKnownBuiltinConfigObjects.ReportGuidOUsNotProtectedFromDeletion);
 				AddRelatedReport(WellKnownBuiltinConfigObjects.ReportGuidEmptyOUs);
 				AddRelatedReport(WellKnownBuiltinConfigObjects.ReportGuidRecentlyModifiedOUs);
@@ -466,48 +466,48 @@ namespace Daldalio.Adaxes.Backend
 				string name, IAdmObject objectToRestore)
 			{
 				AddMainReport(WellKnownBuiltinConfigObjects.ReportGuidAllMailboxes,
-							  ADM_REPORTOVERVIEWITEMTYPE_ENUM.OVERVIEWITEM_DETAILED,
+							  ADM_REPORTOVERVIEWITEMTYPE_ENUM.ADM_REPORTOVERVIEWITEMTYPE_CHART,
 							  ReportStrings.OverviewReportMailboxes,
 							  relatedReportIds: new[] {
 								  WellKnownBuiltinConfigObjects.ReportGuidUsersWithoutMailbox
 							  });
 				AddMainReport(WellKnownBuiltinConfigObjects.ReportGuidAllMailEnabledRecipients,
-							  ADM_REPORTOVERVIEWITEMTYPE_ENUM.OVERVIEWITEM_DETAILED);
+							  ADM_REPORTOVERVIEWITEMTYPE_ENUM.ADM_REPORTOVERVIEWITEMTYPE_CHART);
 				AddMainReport(WellKnownBuiltinConfigObjects.ReportGuidMailEnabledGroups,
-							  ADM_REPORTOVERVIEWITEMTYPE_ENUM.OVERVIEWITEM_DETAILED,
+							  ADM_REPORTOVERVIEWITEMTYPE_ENUM.ADM_REPORTOVERVIEWITEMTYPE_CHART,
 							  relatedReportIds: new[] {
 								  WellKnownBuiltinConfigObjects.ReportGuidMailEnabledGroupsWithModerators,
 								  WellKnownBuiltinConfigObjects.ReportGuidMailEnabledGroupsWithoutModerators
 							  });
 				AddMainReport(WellKnownBuiltinConfigObjects.ReportGuidRemoteMailboxes,
-							  ADM_REPORTOVERVIEWITEMTYPE_ENUM.OVERVIEWITEM_DETAILED);
+							  ADM_REPORTOVERVIEWITEMTYPE_ENUM.ADM_REPORTOVERVIEWITEMTYPE_CHART);
 				AddMainReport(WellKnownBuiltinConfigObjects.ReportGuidAcceptMessagesFromSpecificSenders,
-							  ADM_REPORTOVERVIEWITEMTYPE_ENUM.OVERVIEWITEM_CONCISED,
+							  ADM_REPORTOVERVIEWITEMTYPE_ENUM.ADM_REPORTOVERVIEWITEMTYPE_TOTALCOUNT,
 							  relatedReportIds: new[] {
 								  WellKnownBuiltinConfigObjects.ReportGuidAcceptMessagesFromEveryone,
 								  WellKnownBuiltinConfigObjects.ReportGuidAcceptMessagesFromMyOrganization,
 								  WellKnownBuiltinConfigObjects.ReportGuidRejectMessagesFromSpecificSenders
 							  });
 				AddSidebarReport(WellKnownBuiltinConfigObjects.ReportGuidMailboxesWithForwarding,
-								 ADM_REPORTOVERVIEWITEMTYPE_ENUM.OVERVIEWITEM_CONCISED);
+								 ADM_REPORTOVERVIEWITEMTYPE_ENUM.ADM_REPORTOVERVIEWITEMTYPE_TOTALCOUNT);
 				AddSidebarReport(WellKnownBuiltinConfigObjects.ReportGuidEmailConnectivity,
-								 ADM_REPORTOVERVIEWITEMTYPE_ENUM.OVERVIEWITEM_DETAILED);
+								 ADM_REPORTOVERVIEWITEMTYPE_ENUM.ADM_REPORTOVERVIEWITEMTYPE_CHART);
 				AddSidebarReport(WellKnownBuiltinConfigObjects.ReportGuidPhoneAndVoiceFeatures,
-								 ADM_REPORTOVERVIEWITEMTYPE_ENUM.OVERVIEWITEM_DETAILED);
+								 ADM_REPORTOVERVIEWITEMTYPE_ENUM.ADM_REPORTOVERVIEWITEMTYPE_CHART);
 				AddSidebarReport(WellKnownBuiltinConfigObjects.ReportGuidCustomStorageQuotas,
-								 ADM_REPORTOVERVIEWITEMTYPE_ENUM.OVERVIEWITEM_CONCISED);
+								 ADM_REPORTOVERVIEWITEMTYPE_ENUM.ADM_REPORTOVERVIEWITEMTYPE_TOTALCOUNT);
 				AddSidebarReport(WellKnownBuiltinConfigObjects.ReportGuidCustomDeletedItemRetention,
-								 ADM_REPORTOVERVIEWITEMTYPE_ENUM.OVERVIEWITEM_CONCISED);
+								 ADM_REPORTOVERVIEWITEMTYPE_ENUM.ADM_REPORTOVERVIEWITEMTYPE_TOTALCOUNT);
 				AddSidebarReport(WellKnownBuiltinConfigObjects.ReportGuidLitigationHold,
-								 ADM_REPORTOVERVIEWITEMTYPE_ENUM.OVERVIEWITEM_DETAILED);
+								 ADM_REPORTOVERVIEWITEMTYPE_ENUM.ADM_REPORTOVERVIEWITEMTYPE_CHART);
 				AddSidebarReport(WellKnownBuiltinConfigObjects.ReportGuidArchiving,
-								 ADM_REPORTOVERVIEWITEMTYPE_ENUM.OVERVIEWITEM_DETAILED);
+								 ADM_REPORTOVERVIEWITEMTYPE_ENUM.ADM_REPORTOVERVIEWITEMTYPE_CHART);
 				AddSidebarReport(WellKnownBuiltinConfigObjects.ReportGuidCustomSendingMessageSize,
-								 ADM_REPORTOVERVIEWITEMTYPE_ENUM.OVERVIEWITEM_CONCISED);
+								 ADM_REPORTOVERVIEWITEMTYPE_ENUM.ADM_REPORTOVERVIEWITEMTYPE_TOTALCOUNT);
 				AddSidebarReport(WellKnownBuiltinConfigObjects.ReportGuidCustomReceivingMessageSize,
-								 ADM_REPORTOVERVIEWITEMTYPE_ENUM.OVERVIEWITEM_CONCISED);
+								 ADM_REPORTOVERVIEWITEMTYPE_ENUM.ADM_REPORTOVERVIEWITEMTYPE_TOTALCOUNT);
 				AddSidebarReport(WellKnownBuiltinConfigObjects.ReportGuidCustomMaximumRecipients,
-								 ADM_REPORTOVERVIEWITEMTYPE_ENUM.OVERVIEWITEM_CONCISED);
+								 ADM_REPORTOVERVIEWITEMTYPE_ENUM.ADM_REPORTOVERVIEWITEMTYPE_TOTALCOUNT);
 				AddRelatedReport(WellKnownBuiltinConfigObjects.ReportGuidDefaultMaximumRecipients);
 				AddRelatedReport(WellKnownBuiltinConfigObjects.ReportGuidDefaultStorageQuotas);
 				AddRelatedReport(WellKnownBuiltinConfigObjects.ReportGuidDefaultDeletedItemRetention);
@@ -549,28 +549,28 @@ namespace Daldalio.Adaxes.Backend
 				// The same report also appears on the Users page as a related item without
 				// arguments. The arguments here make this item show only enabled guests.
 				AddMainReport(WellKnownBuiltinConfigObjects.ReportGuidGuestAccounts,
-					ADM_REPORTOVERVIEWITEMTYPE_ENUM.OVERVIEWITEM_CONCISED,
+					ADM_REPORTOVERVIEWITEMTYPE_ENUM.ADM_REPORTOVERVIEWITEMTYPE_TOTALCOUNT,
 					ReportStrings.OverviewReportEnabledGuests, args: argsEnabledGuests);
 				AddMainReport(WellKnownBuiltinConfigObjects.ReportGuidNoPasswordComplexity,
-							  ADM_REPORTOVERVIEWITEMTYPE_ENUM.OVERVIEWITEM_CONCISED);
+							  ADM_REPORTOVERVIEWITEMTYPE_ENUM.ADM_REPORTOVERVIEWITEMTYPE_TOTALCOUNT);
 				AddMainReport(WellKnownBuiltinConfigObjects.ReportGuidReversiblePasswords,
-							  ADM_REPORTOVERVIEWITEMTYPE_ENUM.OVERVIEWITEM_CONCISED);
+							  ADM_REPORTOVERVIEWITEMTYPE_ENUM.ADM_REPORTOVERVIEWITEMTYPE_TOTALCOUNT);
 				AddMainReport(WellKnownBuiltinConfigObjects.ReportGuidPasswordNeverExpires,
-							  ADM_REPORTOVERVIEWITEMTYPE_ENUM.OVERVIEWITEM_CONCISED);
+							  ADM_REPORTOVERVIEWITEMTYPE_ENUM.ADM_REPORTOVERVIEWITEMTYPE_TOTALCOUNT);
 				AddMainReport(WellKnownBuiltinConfigObjects.ReportGuidNestedSecurityGroups,
-							  ADM_REPORTOVERVIEWITEMTYPE_ENUM.OVERVIEWITEM_CONCISED);
+							  ADM_REPORTOVERVIEWITEMTYPE_ENUM.ADM_REPORTOVERVIEWITEMTYPE_TOTALCOUNT);
 				AddMainReport(WellKnownBuiltinConfigObjects.ReportGuidSecurityGroupsNotProtectedFromDeletion,
-							  ADM_REPORTOVERVIEWITEMTYPE_ENUM.OVERVIEWITEM_CONCISED,
+							  ADM_REPORTOVERVIEWITEMTYPE_ENUM.ADM_REPORTOVERVIEWITEMTYPE_TOTALCOUNT,
 							  relatedReportIds: new[] {
 							  WellKnownBuiltinConfigObjects.ReportGuidUsersNotProtectedFromDeletion,
 							  WellKnownBuiltinConfigObjects.ReportGuidGroupsNotProtectedFromDeletion
 						  });
 				AddSidebarReport(WellKnownBuiltinConfigObjects.ReportGuidLockedUsers,
-								 ADM_REPORTOVERVIEWITEMTYPE_ENUM.OVERVIEWITEM_CONCISED);
+								 ADM_REPORTOVERVIEWITEMTYPE_ENUM.ADM_REPORTOVERVIEWITEMTYPE_TOTALCOUNT);
 				AddSidebarReport(WellKnownBuiltinConfigObjects.ReportGuidComputersTrustedForDelegation,
-								 ADM_REPORTOVERVIEWITEMTYPE_ENUM.OVERVIEWITEM_CONCISED);
+								 ADM_REPORTOVERVIEWITEMTYPE_ENUM.ADM_REPORTOVERVIEWITEMTYPE_TOTALCOUNT);
 				AddSidebarReport(WellKnownBuiltinConfigObjects.ReportGuidDomainsWithRecycleBinDisabled,
-								 ADM_REPORTOVERVIEWITEMTYPE_ENUM.OVERVIEWITEM_CONCISED);
+								 ADM_REPORTOVERVIEWITEMTYPE_ENUM.ADM_REPORTOVERVIEWITEMTYPE_TOTALCOUNT);
 				AddRelatedReport(WellKnownBuiltinConfigObjects.ReportGuidNoPasswordRequired);
 				AddRelatedReport(WellKnownBuiltinConfigObjects.ReportGuidUsersChangedPasswordLongAgo);
 				AddRelatedReport(WellKnownBuiltinConfigObjects.ReportGuidExpiredPasswords);
@@ -593,16 +593,16 @@ namespace Daldalio.Adaxes.Backend
 				string name, IAdmObject objectToRestore)
 			{
 				AddMainReport(WellKnownBuiltinConfigObjects.ReportGuidEmptyGroups,
-						ADM_REPORTOVERVIEWITEMTYPE_ENUM.OVERVIEWITEM_DETAILED);
+						ADM_REPORTOVERVIEWITEMTYPE_ENUM.ADM_REPORTOVERVIEWITEMTYPE_CHART);
 				AddMainReport(WellKnownBuiltinConfigObjects.ReportGuidEmptyOUs,
-							  ADM_REPORTOVERVIEWITEMTYPE_ENUM.OVERVIEWITEM_CONCISED);
+							  ADM_REPORTOVERVIEWITEMTYPE_ENUM.ADM_REPORTOVERVIEWITEMTYPE_TOTALCOUNT);
 				// This item is titled with the generic inactive-users report name rather than a
 				// title of its own.
 				AddSidebarReport(WellKnownBuiltinConfigObjects.ReportGuidInactiveUsersAllowedToLogIn,
-								 ADM_REPORTOVERVIEWITEMTYPE_ENUM.OVERVIEWITEM_CONCISED,
+								 ADM_REPORTOVERVIEWITEMTYPE_ENUM.ADM_REPORTOVERVIEWITEMTYPE_TOTALCOUNT,
 								 ReportStrings.ReportNameInactiveUsers);
 				AddSidebarReport(WellKnownBuiltinConfigObjects.ReportGuidInactiveComputers,
-								 ADM_REPORTOVERVIEWITEMTYPE_ENUM.OVERVIEWITEM_CONCISED);
+								 ADM_REPORTOVERVIEWITEMTYPE_ENUM.ADM_REPORTOVERVIEWITEMTYPE_TOTALCOUNT);
 				AddRelatedReport(WellKnownBuiltinConfigObjects.ReportGuidNeverLoggedUsers);
 				return (IAdmObject)CreateReportOverview(container, name,
 					ReportStrings.ReportOverviewDescriptionCleanup, configObjectGuid);

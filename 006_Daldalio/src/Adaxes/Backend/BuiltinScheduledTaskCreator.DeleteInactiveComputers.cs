@@ -27,7 +27,7 @@ namespace Daldalio.Adaxes.Backend
 			protected override IAdmRecurrencePattern GetRecurrencePattern()
 			{
 				var result = new AdmRecurrencePattern {
-					RecurrenceType = ADM_RECURRENCEPATTERNTYPE_ENUM.ADM_RECPATTERN_DAILY,
+					RecurrenceType = ADM_RECURRENCEPATTERNTYPE_ENUM.ADM_RECURRENCEPATTERNTYPE_DAILY,
 					Interval = 1,
 				};
                 DateTime now = DateTime.Now;
@@ -57,7 +57,7 @@ namespace Daldalio.Adaxes.Backend
 			private static void InitTask(IAdmScheduledTask task)
 			{
 				var group = (IAdmBusinessRuleConditionedActions)task.ConditionedActions.Create();
-				group.ConditionsLogicalOperation = ADM_LOGICALOPERATION_ENUM.ADM_LOGOP_AND;
+				group.ConditionsLogicalOperation = ADM_LOGICALOPERATION_ENUM.ADM_LOGICALOPERATION_AND;
 				group.SetInfo();
 
 				IAdmBusinessRuleCondition condition;
@@ -68,7 +68,7 @@ namespace Daldalio.Adaxes.Backend
 
 				condition = (IAdmBusinessRuleCondition)group.Conditions.CreateEx(Ldap.ObjectClassNames.AdmInactiveAccountCondition);
 				inactiveCondition = (IAdmInactiveAccountCondition)condition.GetCondition();
-				inactiveCondition.PeriodOperator = ADM_PERIODCOMPARISONOPERATOR_ENUM.ADM_PERIODCOMPARISON_GREATER_THAN;
+				inactiveCondition.PeriodOperator = ADM_PERIODCOMPARISONOPERATOR_ENUM.ADM_EXPIRATIONCOMPARISONOPERATOR_MORETHAN;
 				inactiveCondition.PeriodValue = WeeksToMarkInactive;
 				condition.SetCondition(inactiveCondition);
 				condition.SetInfo();
@@ -77,7 +77,7 @@ namespace Daldalio.Adaxes.Backend
 				condition = (IAdmBusinessRuleCondition)group.Conditions.CreateEx(Ldap.ObjectClassNames.AdmAttributeOperatorValueCondition);
 				attrCondition = (IAdmAttrOperatorValueCondition)condition.GetCondition();
 				attrCondition.AttributeName = Ldap.AttributeNames.AdmWhenMarkedInactive;
-				attrCondition.ComparisonOperator = ADM_COMPARISONOPERATOR_ENUM.ADM_OPERATOR_NOT_EXISTS;
+				attrCondition.ComparisonOperator = ADM_COMPARISONOPERATOR_ENUM.ADM_COMPARISONOPERATOR_EMPTY;
 				condition.SetCondition(attrCondition);
 				condition.SetInfo();
 				group.Conditions.Add(condition);
@@ -85,7 +85,7 @@ namespace Daldalio.Adaxes.Backend
 				IAdmBusinessRuleAction action;
 
 				action = (IAdmBusinessRuleAction)group.Actions.CreateEx(Ldap.ObjectClassNames.AdmSetPropertiesAction);
-				action.ExecutionOptions = ADM_ACTIONEXECUTIONOPTIONS_ENUM.ADM_EXECOPTION_DEFAULT;
+				action.ExecutionOptions = ADM_ACTIONEXECUTIONOPTIONS_ENUM.ADM_ACTIONEXECUTIONOPTIONS_SYNC;
 				IAdmSetPropertiesAction setPropertiesAction = (IAdmSetPropertiesAction)action.GetAction();
 				var disablePropertyEntry = new AdsPropertyEntry(Ldap.AttributeNames.UserAccountControl, ADSTYPEENUM.ADSTYPE_INTEGER,
 					ADS_PROPERTY_OPERATION_ENUM.ADS_PROPERTY_UPDATE, new object[] { BuiltinConfigObjectCreator.DisableAccountAccountControlFlags});
@@ -107,20 +107,20 @@ namespace Daldalio.Adaxes.Backend
 
 				group = (IAdmBusinessRuleConditionedActions)task.ConditionedActions.Create();
 				// This group has a single condition, so OR and AND give the same result here.
-				group.ConditionsLogicalOperation = ADM_LOGICALOPERATION_ENUM.ADM_LOGOP_OR;
+				group.ConditionsLogicalOperation = ADM_LOGICALOPERATION_ENUM.ADM_LOGICALOPERATION_OR;
 				group.SetInfo();
 
 				condition = (IAdmBusinessRuleCondition)group.Conditions.CreateEx(Ldap.ObjectClassNames.AdmAttributeOperatorValueCondition);
 				attrCondition = (IAdmAttrOperatorValueCondition)condition.GetCondition();
 				attrCondition.AttributeName = Ldap.AttributeNames.AdmWhenMarkedInactive;
-				attrCondition.ComparisonOperator = ADM_COMPARISONOPERATOR_ENUM.ADM_OPERATOR_LESS_THAN;
+				attrCondition.ComparisonOperator = ADM_COMPARISONOPERATOR_ENUM.ADM_COMPARISONOPERATOR_LESSOREQUAL;
 				attrCondition.Value = new AdsPropertyValue(DeleteWhenMarkInactiveValue, ADSTYPEENUM.ADSTYPE_CASE_IGNORE_STRING);
 				condition.SetCondition(attrCondition);
 				condition.SetInfo();
 				group.Conditions.Add(condition);
 
 				action = (IAdmBusinessRuleAction)group.Actions.CreateEx(Ldap.ObjectClassNames.AdmDeleteObjectAction);
-				action.ExecutionOptions = ADM_ACTIONEXECUTIONOPTIONS_ENUM.ADM_EXECOPTION_DEFAULT;
+				action.ExecutionOptions = ADM_ACTIONEXECUTIONOPTIONS_ENUM.ADM_ACTIONEXECUTIONOPTIONS_SYNC;
 				IAdmAction deleteAction = action.GetAction();
 				action.SetAction(deleteAction);
 

@@ -24,7 +24,7 @@ namespace Daldalio.Adaxes.Backend
 			protected override IAdmRecurrencePattern GetRecurrencePattern()
 			{
 				var result = new AdmRecurrencePattern {
-					RecurrenceType = ADM_RECURRENCEPATTERNTYPE_ENUM.ADM_RECPATTERN_DAILY,
+					RecurrenceType = ADM_RECURRENCEPATTERNTYPE_ENUM.ADM_RECURRENCEPATTERNTYPE_DAILY,
 					Interval = 1,
 				};
                 DateTime now = DateTime.Now;
@@ -53,7 +53,7 @@ namespace Daldalio.Adaxes.Backend
 			private static void InitTask(IAdmScheduledTask task)
 			{
 				var group = (IAdmBusinessRuleConditionedActions)task.ConditionedActions.Create();
-				group.ConditionsLogicalOperation = ADM_LOGICALOPERATION_ENUM.ADM_LOGOP_AND;
+				group.ConditionsLogicalOperation = ADM_LOGICALOPERATION_ENUM.ADM_LOGICALOPERATION_AND;
 				group.SetInfo();
 
 				IAdmBusinessRuleCondition condition;
@@ -64,7 +64,7 @@ namespace Daldalio.Adaxes.Backend
 
 				condition = (IAdmBusinessRuleCondition)group.Conditions.CreateEx(Ldap.ObjectClassNames.AdmInactiveAccountCondition);
 				inactiveCondition = (IAdmInactiveAccountCondition)condition.GetCondition();
-				inactiveCondition.PeriodOperator = ADM_PERIODCOMPARISONOPERATOR_ENUM.ADM_PERIODCOMPARISON_GREATER_THAN;
+				inactiveCondition.PeriodOperator = ADM_PERIODCOMPARISONOPERATOR_ENUM.ADM_EXPIRATIONCOMPARISONOPERATOR_MORETHAN;
 				inactiveCondition.PeriodValue = WeeksToMarkInactive;
 				condition.SetCondition(inactiveCondition);
 				condition.SetInfo();
@@ -73,7 +73,7 @@ namespace Daldalio.Adaxes.Backend
 				condition = (IAdmBusinessRuleCondition)group.Conditions.CreateEx(Ldap.ObjectClassNames.AdmAttributeOperatorValueCondition);
 				attrCondition = (IAdmAttrOperatorValueCondition)condition.GetCondition();
 				attrCondition.AttributeName = Ldap.AttributeNames.AdmWhenMarkedInactive;
-				attrCondition.ComparisonOperator = ADM_COMPARISONOPERATOR_ENUM.ADM_OPERATOR_NOT_EXISTS;
+				attrCondition.ComparisonOperator = ADM_COMPARISONOPERATOR_ENUM.ADM_COMPARISONOPERATOR_EMPTY;
 				condition.SetCondition(attrCondition);
 				condition.SetInfo();
 				group.Conditions.Add(condition);
@@ -81,7 +81,7 @@ namespace Daldalio.Adaxes.Backend
 				IAdmBusinessRuleAction action;
 
 				action = (IAdmBusinessRuleAction)group.Actions.CreateEx(Ldap.ObjectClassNames.AdmCustomCommandAction);
-				action.ExecutionOptions = ADM_ACTIONEXECUTIONOPTIONS_ENUM.ADM_EXECOPTION_DEFAULT;
+				action.ExecutionOptions = ADM_ACTIONEXECUTIONOPTIONS_ENUM.ADM_ACTIONEXECUTIONOPTIONS_SYNC;
 				IAdmCustomCommandAction customCmdAction = (IAdmCustomCommandAction)action.GetAction();
 				// The "B" format writes the GUID in braces, as in {xxxxxxxx-...}.
 				customCmdAction.CustomCommandId = BuiltinConfigObjectCreator.DeprovisionCustomCommandId.ToString("B");
@@ -96,20 +96,20 @@ namespace Daldalio.Adaxes.Backend
 
 				task.ConditionedActions.Add(group);
 				group = (IAdmBusinessRuleConditionedActions)task.ConditionedActions.Create();
-				group.ConditionsLogicalOperation = ADM_LOGICALOPERATION_ENUM.ADM_LOGOP_OR;
+				group.ConditionsLogicalOperation = ADM_LOGICALOPERATION_ENUM.ADM_LOGICALOPERATION_OR;
 				group.SetInfo();
 
 				condition = (IAdmBusinessRuleCondition)group.Conditions.CreateEx(Ldap.ObjectClassNames.AdmAttributeOperatorValueCondition);
 				attrCondition = (IAdmAttrOperatorValueCondition)condition.GetCondition();
 				attrCondition.AttributeName = Ldap.AttributeNames.AdmWhenMarkedInactive;
-				attrCondition.ComparisonOperator = ADM_COMPARISONOPERATOR_ENUM.ADM_OPERATOR_LESS_THAN;
+				attrCondition.ComparisonOperator = ADM_COMPARISONOPERATOR_ENUM.ADM_COMPARISONOPERATOR_LESSOREQUAL;
 				attrCondition.Value = new AdsPropertyValue(DeleteWhenMarkInactiveValue, ADSTYPEENUM.ADSTYPE_CASE_IGNORE_STRING);
 				condition.SetCondition(attrCondition);
 				condition.SetInfo();
 				group.Conditions.Add(condition);
 
 				action = (IAdmBusinessRuleAction)group.Actions.CreateEx(Ldap.ObjectClassNames.AdmDeleteObjectAction);
-				action.ExecutionOptions = ADM_ACTIONEXECUTIONOPTIONS_ENUM.ADM_EXECOPTION_DEFAULT;
+				action.ExecutionOptions = ADM_ACTIONEXECUTIONOPTIONS_ENUM.ADM_ACTIONEXECUTIONOPTIONS_SYNC;
 				IAdmAction deleteAction = action.GetAction();
 				action.SetAction(deleteAction);
 

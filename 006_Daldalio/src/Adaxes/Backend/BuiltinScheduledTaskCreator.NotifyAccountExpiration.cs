@@ -31,7 +31,7 @@ namespace Daldalio.Adaxes.Backend
 			protected override IAdmRecurrencePattern GetRecurrencePattern()
 			{
 				var result = new AdmRecurrencePattern {
-					RecurrenceType = ADM_RECURRENCEPATTERNTYPE_ENUM.ADM_RECPATTERN_DAILY,
+					RecurrenceType = ADM_RECURRENCEPATTERNTYPE_ENUM.ADM_RECURRENCEPATTERNTYPE_DAILY,
 					Interval = 1,
 				};
                 DateTime now = DateTime.Now;
@@ -66,14 +66,14 @@ namespace Daldalio.Adaxes.Backend
 				// First group of conditions/actions
 
 				group = (IAdmBusinessRuleConditionedActions)task.ConditionedActions.Create();
-				group.ConditionsLogicalOperation = ADM_LOGICALOPERATION_ENUM.ADM_LOGOP_OR;
+				group.ConditionsLogicalOperation = ADM_LOGICALOPERATION_ENUM.ADM_LOGICALOPERATION_OR;
 				group.SetInfo();
                 
 				condition = (IAdmBusinessRuleCondition)group.Conditions.CreateEx(Ldap.ObjectClassNames.AdmAccountPasswordExpirationCondition);
 				passwordExpirationCondition = (IAdmAccountPasswordExpirationCondition)condition.GetCondition();
-				passwordExpirationCondition.ExpirationType = ADM_EXPIRATIONTYPE_ENUM.ADM_EXPIRATION_ACCOUNT_EXPIRES;
-				passwordExpirationCondition.ExpirationOperator = ADM_EXPIRATIONOPERATOR_ENUM.ADM_EXOPERATOR_EXPIRES;
-				passwordExpirationCondition.PeriodOperator = ADM_PERIODCOMPARISONOPERATOR_ENUM.ADM_PERIODCOMPARISON_LESS_THAN;
+				passwordExpirationCondition.ExpirationType = ADM_EXPIRATIONTYPE_ENUM.ADM_EXPIRATIONTYPE_ACCOUNT;
+				passwordExpirationCondition.ExpirationOperator = ADM_EXPIRATIONOPERATOR_ENUM.ADM_EXPIRATIONOPERATOR_EXPIRES;
+				passwordExpirationCondition.PeriodOperator = ADM_PERIODCOMPARISONOPERATOR_ENUM.ADM_EXPIRATIONCOMPARISONOPERATOR_LESSTHAN;
 				passwordExpirationCondition.PeriodValue = DaysToSendNotificationsToUsers;
 				condition.SetCondition(passwordExpirationCondition);
 				condition.SetInfo();
@@ -92,22 +92,22 @@ namespace Daldalio.Adaxes.Backend
 				// Second group of conditions/actions
 
 				group = (IAdmBusinessRuleConditionedActions)task.ConditionedActions.Create();
-				group.ConditionsLogicalOperation = ADM_LOGICALOPERATION_ENUM.ADM_LOGOP_AND;
+				group.ConditionsLogicalOperation = ADM_LOGICALOPERATION_ENUM.ADM_LOGICALOPERATION_AND;
 				group.SetInfo();
 
 				condition = (IAdmBusinessRuleCondition)group.Conditions.CreateEx(Ldap.ObjectClassNames.AdmAttributeOperatorValueCondition);
 				var attrCondition = (IAdmAttrOperatorValueCondition)condition.GetCondition();
 				attrCondition.AttributeName = "manager";
-				attrCondition.ComparisonOperator = ADM_COMPARISONOPERATOR_ENUM.ADM_OPERATOR_EXISTS;
+				attrCondition.ComparisonOperator = ADM_COMPARISONOPERATOR_ENUM.ADM_COMPARISONOPERATOR_NOTEMPTY;
 				condition.SetCondition(attrCondition);
 				condition.SetInfo();
 				group.Conditions.Add(condition);
                 
 				condition = (IAdmBusinessRuleCondition)group.Conditions.CreateEx(Ldap.ObjectClassNames.AdmAccountPasswordExpirationCondition);
 				passwordExpirationCondition = (IAdmAccountPasswordExpirationCondition)condition.GetCondition();
-				passwordExpirationCondition.ExpirationType = ADM_EXPIRATIONTYPE_ENUM.ADM_EXPIRATION_ACCOUNT_EXPIRES;
-				passwordExpirationCondition.ExpirationOperator = ADM_EXPIRATIONOPERATOR_ENUM.ADM_EXOPERATOR_EXPIRES;
-				passwordExpirationCondition.PeriodOperator = ADM_PERIODCOMPARISONOPERATOR_ENUM.ADM_PERIODCOMPARISON_LESS_THAN;
+				passwordExpirationCondition.ExpirationType = ADM_EXPIRATIONTYPE_ENUM.ADM_EXPIRATIONTYPE_ACCOUNT;
+				passwordExpirationCondition.ExpirationOperator = ADM_EXPIRATIONOPERATOR_ENUM.ADM_EXPIRATIONOPERATOR_EXPIRES;
+				passwordExpirationCondition.PeriodOperator = ADM_PERIODCOMPARISONOPERATOR_ENUM.ADM_EXPIRATIONCOMPARISONOPERATOR_LESSTHAN;
 				passwordExpirationCondition.PeriodValue = DaysToSendNotificationsToManagers;
 				condition.SetCondition(passwordExpirationCondition);
 				condition.SetInfo();

@@ -22,7 +22,7 @@ namespace Daldalio.Adaxes.Backend
 			protected override IAdmRecurrencePattern GetRecurrencePattern()
 			{
 				var result = new AdmRecurrencePattern {
-					RecurrenceType = ADM_RECURRENCEPATTERNTYPE_ENUM.ADM_RECPATTERN_DAILY,
+					RecurrenceType = ADM_RECURRENCEPATTERNTYPE_ENUM.ADM_RECURRENCEPATTERNTYPE_DAILY,
 					Interval = 1,
 				};
                 DateTime now = DateTime.Now;
@@ -52,14 +52,14 @@ namespace Daldalio.Adaxes.Backend
 				// The conditions and actions
 
 				IAdmBusinessRuleConditionedActions group = (IAdmBusinessRuleConditionedActions)task.ConditionedActions.Create();
-				group.ConditionsLogicalOperation = ADM_LOGICALOPERATION_ENUM.ADM_LOGOP_OR;
+				group.ConditionsLogicalOperation = ADM_LOGICALOPERATION_ENUM.ADM_LOGICALOPERATION_OR;
 				group.SetInfo();
 
 				IAdmBusinessRuleCondition condition = (IAdmBusinessRuleCondition)group.Conditions.CreateEx(Ldap.ObjectClassNames.AdmAccountPasswordExpirationCondition);
 				IAdmAccountPasswordExpirationCondition passwordExpirationCondition = (IAdmAccountPasswordExpirationCondition)condition.GetCondition();
-				passwordExpirationCondition.ExpirationType = ADM_EXPIRATIONTYPE_ENUM.ADM_EXPIRATION_PASSWORD_EXPIRES;
-				passwordExpirationCondition.ExpirationOperator = ADM_EXPIRATIONOPERATOR_ENUM.ADM_EXOPERATOR_EXPIRES;
-				passwordExpirationCondition.PeriodOperator = ADM_PERIODCOMPARISONOPERATOR_ENUM.ADM_PERIODCOMPARISON_LESS_THAN;
+				passwordExpirationCondition.ExpirationType = ADM_EXPIRATIONTYPE_ENUM.ADM_EXPIRATIONTYPE_PASSWORD;
+				passwordExpirationCondition.ExpirationOperator = ADM_EXPIRATIONOPERATOR_ENUM.ADM_EXPIRATIONOPERATOR_EXPIRES;
+				passwordExpirationCondition.PeriodOperator = ADM_PERIODCOMPARISONOPERATOR_ENUM.ADM_EXPIRATIONCOMPARISONOPERATOR_LESSTHAN;
 				passwordExpirationCondition.PeriodValue = DaysToSendNotifications;
 				condition.SetCondition(passwordExpirationCondition);
 				condition.SetInfo();

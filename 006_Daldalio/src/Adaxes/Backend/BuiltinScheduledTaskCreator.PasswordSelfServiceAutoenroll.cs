@@ -73,7 +73,7 @@ namespace Daldalio.Adaxes.Backend
 			protected override IAdmRecurrencePattern GetRecurrencePattern()
 			{
 				var result = new AdmRecurrencePattern {
-					RecurrenceType = ADM_RECURRENCEPATTERNTYPE_ENUM.ADM_RECPATTERN_WEEKLY,
+					RecurrenceType = ADM_RECURRENCEPATTERNTYPE_ENUM.ADM_RECURRENCEPATTERNTYPE_WEEKLY,
 					DayOfWeekMask = ADM_DAYSOFWEEK_ENUM.ADM_DAYSOFWEEK_SUNDAY,
 				};
 				DateTime now = DateTime.Now;
@@ -102,7 +102,7 @@ namespace Daldalio.Adaxes.Backend
 			{
 				IAdmBusinessRuleConditionedActions ca;
 				ca = (IAdmBusinessRuleConditionedActions)task.ConditionedActions.Create();
-				ca.ConditionsLogicalOperation = ADM_LOGICALOPERATION_ENUM.ADM_LOGOP_AND;
+				ca.ConditionsLogicalOperation = ADM_LOGICALOPERATION_ENUM.ADM_LOGICALOPERATION_AND;
 				ca.SetInfo();
 
 				IAdmBusinessRuleCondition c = (IAdmBusinessRuleCondition)ca.Conditions.CreateEx(Ldap.ObjectClassNames.AdmAccountStatusCondition);
@@ -114,8 +114,8 @@ namespace Daldalio.Adaxes.Backend
 
 				c = (IAdmBusinessRuleCondition)ca.Conditions.CreateEx(Ldap.ObjectClassNames.AdmAccountPasswordExpirationCondition);
 				var ac2 = (IAdmAccountPasswordExpirationCondition)c.GetCondition();
-				ac2.ExpirationType = ADM_EXPIRATIONTYPE_ENUM.ADM_EXPIRATION_ACCOUNT_EXPIRES;
-				ac2.ExpirationOperator = ADM_EXPIRATIONOPERATOR_ENUM.ADM_EXOPERATOR_DOES_NOT_EXPIRE;
+				ac2.ExpirationType = ADM_EXPIRATIONTYPE_ENUM.ADM_EXPIRATIONTYPE_ACCOUNT;
+				ac2.ExpirationOperator = ADM_EXPIRATIONOPERATOR_ENUM.ADM_EXPIRATIONOPERATOR_NEVEREXPIRES;
 				c.SetCondition(ac2);
 				c.SetInfo();
 				ca.Conditions.Add(c);
@@ -123,7 +123,7 @@ namespace Daldalio.Adaxes.Backend
 				IAdmBusinessRuleAction a;
 
 				a = (IAdmBusinessRuleAction)ca.Actions.CreateEx(Ldap.ObjectClassNames.AdmRunScriptAction);
-				a.ExecutionOptions = ADM_ACTIONEXECUTIONOPTIONS_ENUM.ADM_EXECOPTION_DEFAULT;
+				a.ExecutionOptions = ADM_ACTIONEXECUTIONOPTIONS_ENUM.ADM_ACTIONEXECUTIONOPTIONS_SYNC;
 				var ra = (IAdmRunScriptAction)a.GetAction();
 				ra.ScriptType = ADM_SCRIPTTYPE_ENUM.ADM_SCRIPTTYPE_POWERSHELL;
 				ra.ScriptDescription = BuiltinConfigStrings.ScheduledTaskSpsAutoenrollScriptDescription;

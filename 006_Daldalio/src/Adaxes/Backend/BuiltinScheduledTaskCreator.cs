@@ -94,7 +94,7 @@ namespace Daldalio.Adaxes.Backend
 			scopeItem.BaseObject = null;
 			scopeItem.Inheritance = ADS_SCOPEENUM.ADS_SCOPE_BASE;
 			scopeItem.Exclude = false;
-			scopeItem.Type = ADM_SCOPEBASEOBJECTTYPE_ENUM.ADM_SCOPEBASEOBJECT_DOMAIN;
+			scopeItem.Type = ADM_SCOPEBASEOBJECTTYPE_ENUM.ADM_SCOPEBASEOBJECTTYPE_ALL_DIRECTORY;
 			scopeItem.SetInfo();
 			scheduledTask.ActivityScopeItems.Add(scopeItem);
 
@@ -127,7 +127,7 @@ namespace Daldalio.Adaxes.Backend
 		private static void AddSetWhenMarkedInactiveAction(IAdmBusinessRuleConditionedActions conditionedActions)
 		{
 			IAdmBusinessRuleAction action = (IAdmBusinessRuleAction)conditionedActions.Actions.CreateEx(Ldap.ObjectClassNames.AdmSetPropertiesAction);
-			action.ExecutionOptions = ADM_ACTIONEXECUTIONOPTIONS_ENUM.ADM_EXECOPTION_DEFAULT;
+			action.ExecutionOptions = ADM_ACTIONEXECUTIONOPTIONS_ENUM.ADM_ACTIONEXECUTIONOPTIONS_SYNC;
 			IAdmSetPropertiesAction setPropertiesAction = (IAdmSetPropertiesAction)action.GetAction();
 			var dateTimeEntry = new AdsPropertyEntry(Ldap.AttributeNames.AdmWhenMarkedInactive, ADSTYPEENUM.ADSTYPE_UNKNOWN,
 				ADS_PROPERTY_OPERATION_ENUM.ADS_PROPERTY_UPDATE, new object[] { BuiltinConfigObjectCreator.CurrentDateTimeValue });
@@ -141,7 +141,7 @@ namespace Daldalio.Adaxes.Backend
 			string body, bool formatAsHtml)
 		{
 			IAdmBusinessRuleAction action = (IAdmBusinessRuleAction)conditionedActions.Actions.CreateEx(Ldap.ObjectClassNames.AdmSendMailNotificationAction);
-			action.ExecutionOptions = ADM_ACTIONEXECUTIONOPTIONS_ENUM.ADM_EXECOPTION_DEFAULT;
+			action.ExecutionOptions = ADM_ACTIONEXECUTIONOPTIONS_ENUM.ADM_ACTIONEXECUTIONOPTIONS_SYNC;
 			IAdmSendMailNotificationAction mailAction = (IAdmSendMailNotificationAction)action.GetAction();
 			mailAction.RecipientAddresses = to;
 			mailAction.Subject = subject;

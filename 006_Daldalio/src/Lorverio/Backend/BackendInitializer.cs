@@ -43,7 +43,7 @@ namespace Daldalio.Adaxes.Backend
                 WaitUntilBackendIsSynchronized(initContext);
                 // Stopping the service during the wait abandons initialisation, so no objects are
                 // created on a replica that may be partly synchronised.
-                if( ServiceStatusObservable.GetServiceStatus() == ADM_SERVICE_STATUS_ENUM.ADM_SERVICE_STOPPED ) {
+                if( ServiceStatusObservable.GetServiceStatus() == ADM_SERVICE_STATUS_ENUM.ADM_SERVICE_STATUS_SHUTINGDOWN ) {
                     return;
                 }
             }
@@ -119,7 +119,7 @@ namespace Daldalio.Adaxes.Backend
         /// </summary>
         private static bool CreateLocalPartition() {
             while( true ) {
-                if( ServiceStatusObservable.GetServiceStatus() == ADM_SERVICE_STATUS_ENUM.ADM_SERVICE_STOPPED ) {
+                if( ServiceStatusObservable.GetServiceStatus() == ADM_SERVICE_STATUS_ENUM.ADM_SERVICE_STATUS_SHUTINGDOWN ) {
                     return false;
                 }
 
@@ -158,7 +158,7 @@ namespace Daldalio.Adaxes.Backend
                 // times out; it ends only when the entry appears or the service status becomes
                 // stopped.
                 while( true ) {
-                    if( ServiceStatusObservable.GetServiceStatus() == ADM_SERVICE_STATUS_ENUM.ADM_SERVICE_STOPPED ) {
+                    if( ServiceStatusObservable.GetServiceStatus() == ADM_SERVICE_STATUS_ENUM.ADM_SERVICE_STATUS_SHUTINGDOWN ) {
                         return false;
                     }
 
@@ -616,13 +616,13 @@ namespace Daldalio.Adaxes.Backend
                 // SetServiceStatus returns the status in effect before the change. The finally
                 // block restores that status, but only if nobody else changed the status in the
                 // meantime. This keeps a concurrent stop from being overwritten.
-                ADM_SERVICE_STATUS_ENUM initialStatus = ServiceStatusObservable.SetServiceStatus(ADM_SERVICE_STATUS_ENUM.ADM_SERVICE_SYNCHRONIZING);
-                ADM_SERVICE_STATUS_ENUM statusToRestore = ADM_SERVICE_STATUS_ENUM.ADM_SERVICE_SYNCHRONIZING;
+                ADM_SERVICE_STATUS_ENUM initialStatus = ServiceStatusObservable.SetServiceStatus(ADM_SERVICE_STATUS_ENUM.ADM_SERVICE_STATUS_REPLICATING);
+                ADM_SERVICE_STATUS_ENUM statusToRestore = ADM_SERVICE_STATUS_ENUM.ADM_SERVICE_STATUS_REPLICATING;
                 try {
                     // If the service was already stopping when synchronisation began, the loop is
                     // skipped. The finally block still runs and reverts the SYNCHRONIZING status
                     // set above.
-                    if( initialStatus == ADM_SERVICE_STATUS_ENUM.ADM_SERVICE_STOPPED ) {
+                    if( initialStatus == ADM_SERVICE_STATUS_ENUM.ADM_SERVICE_STATUS_SHUTINGDOWN ) {
                         return;
                     }
 
@@ -637,7 +637,7 @@ namespace Daldalio.Adaxes.Backend
                     while( true ) {
                         try {
                             currentBackendConnection.Bind();
-                            if( ServiceStatusObservable.GetServiceStatus() == ADM_SERVICE_STATUS_ENUM.ADM_SERVICE_STOPPED ) {
+                            if( ServiceStatusObservable.GetServiceStatus() == ADM_SERVICE_STATUS_ENUM.ADM_SERVICE_STATUS_SHUTINGDOWN ) {
                                 return;
                             }
                             if( !isSynchronizedSet ) {
@@ -667,12 +667,12 @@ namespace Daldalio.Adaxes.Backend
                         if( !IsSourceServerAlive() ) {
                             string replicationSourceStatus = ExceptionHelper.FormatMessage(
                                 BackendStrings.ErrorServiceReplicateTemplate, ((LdapDirectoryIdentifier) ((DirectoryConnection)replicationSourceConnection).Directory).Servers[0] );
-                            if( ServiceStatusObservable.SetServiceStatusIfEqual(ADM_SERVICE_STATUS_ENUM.ADM_SERVICE_STARTED_PARTLY, replicationSourceStatus, statusToRestore) ) {
-                                statusToRestore = ADM_SERVICE_STATUS_ENUM.ADM_SERVICE_STARTED_PARTLY;
+                            if( ServiceStatusObservable.SetServiceStatusIfEqual(ADM_SERVICE_STATUS_ENUM.ADM_SERVICE_STATUS_UNAVAILABLE, replicationSourceStatus, statusToRestore) ) {
+                                statusToRestore = ADM_SERVICE_STATUS_ENUM.ADM_SERVICE_STATUS_UNAVAILABLE;
                             }
-                        } else if( (statusToRestore == ADM_SERVICE_STATUS_ENUM.ADM_SERVICE_STARTED_PARTLY) &&
-                            ServiceStatusObservable.SetServiceStatusIfEqual(ADM_SERVICE_STATUS_ENUM.ADM_SERVICE_SYNCHRONIZING, statusToRestore) ) {
-                            statusToRestore = ADM_SERVICE_STATUS_ENUM.ADM_SERVICE_SYNCHRONIZING;
+                        } else if( (statusToRestore == ADM_SERVICE_STATUS_ENUM.ADM_SERVICE_STATUS_UNAVAILABLE) &&
+                            ServiceStatusObservable.SetServiceStatusIfEqual(ADM_SERVICE_STATUS_ENUM.ADM_SERVICE_STATUS_REPLICATING, statusToRestore) ) {
+                            statusToRestore = ADM_SERVICE_STATUS_ENUM.ADM_SERVICE_STATUS_REPLICATING;
                         }
                         Thread.Sleep(sleepInterval);
                     }

@@ -31,7 +31,7 @@ namespace Daldalio.Adaxes.Backend
 				#region Parameter Definition
 
 				IAdmReportParameter param =
-					config.CreateParameter(ADM_PARAMETERTYPE_ENUM.ADM_PARAMETERTYPE_ENUM_BUILTIN_VALUE_LIST);
+					config.CreateParameter(ADM_PARAMETERTYPE_ENUM.ADM_PARAMETERTYPE_LIST);
 				param.Name = paramName;
 				param.DisplayName = ReportStrings.ReportInactiveDaysParam;
 
@@ -106,7 +106,7 @@ namespace Daldalio.Adaxes.Backend
 				#region Parameter Definition
 
 				IAdmReportParameter param =
-					config.CreateParameter(ADM_PARAMETERTYPE_ENUM.ADM_PARAMETERTYPE_ENUM_BUILTIN_VALUE_LIST);
+					config.CreateParameter(ADM_PARAMETERTYPE_ENUM.ADM_PARAMETERTYPE_LIST);
 				param.Name = paramName;
 				param.DisplayName = ReportStrings.ReportRecentlyLoggedDaysParam;
 
@@ -156,7 +156,7 @@ namespace Daldalio.Adaxes.Backend
 				#region Parameter Definition
 
 				IAdmReportParameter param =
-					config.CreateParameter(ADM_PARAMETERTYPE_ENUM.ADM_PARAMETERTYPE_ENUM_CHECK);
+					config.CreateParameter(ADM_PARAMETERTYPE_ENUM.ADM_PARAMETERTYPE_CHECK);
 				param.Name = paramName;
 				param.DisplayName = ReportStrings.ParamNameHideDisabledAccounts;
 
@@ -177,7 +177,7 @@ namespace Daldalio.Adaxes.Backend
 				#region Parameter Definition
 
 				IAdmReportParameter param =
-					config.CreateParameter(ADM_PARAMETERTYPE_ENUM.ADM_PARAMETERTYPE_ENUM_CHECK);
+					config.CreateParameter(ADM_PARAMETERTYPE_ENUM.ADM_PARAMETERTYPE_CHECK);
 				param.Name = paramName;
 				param.DisplayName = ReportStrings.ParamNameHideDisabledAndExpiredAccounts;
 
@@ -204,7 +204,7 @@ namespace Daldalio.Adaxes.Backend
 				#region Parameter Definition
 
 				IAdmReportParameter param =
-					config.CreateParameter(ADM_PARAMETERTYPE_ENUM.ADM_PARAMETERTYPE_ENUM_BUILTIN_VALUE_LIST);
+					config.CreateParameter(ADM_PARAMETERTYPE_ENUM.ADM_PARAMETERTYPE_LIST);
 				param.Name = paramName;
 				param.DisplayName = ReportStrings.ReportObjectTypesParam;
 
@@ -339,7 +339,7 @@ namespace Daldalio.Adaxes.Backend
 				#region Parameter Definition
 
 				IAdmReportParameter param =
-					config.CreateParameter(ADM_PARAMETERTYPE_ENUM.ADM_PARAMETERTYPE_ENUM_BUILTIN_VALUE_LIST);
+					config.CreateParameter(ADM_PARAMETERTYPE_ENUM.ADM_PARAMETERTYPE_LIST);
 				param.Name = paramName;
 				param.DisplayName = ReportStrings.ParamNameApprovalRequestState;
 
@@ -351,7 +351,7 @@ namespace Daldalio.Adaxes.Backend
 				var pendingItem = listOfValues.CreateValue();
 				pendingItem.DisplayName = ReportStrings.ParamValuePending;
 				pendingItem.Value = Enum.GetName(
-					typeof(ADM_APPROVALSTATE_ENUM), ADM_APPROVALSTATE_ENUM.ADM_APPROVALSTATE_ENUM_PENDING);
+					typeof(ADM_APPROVALSTATE_ENUM), ADM_APPROVALSTATE_ENUM.ADM_APPROVALSTATE_PENDING);
 				pendingItem.IsDefault = true;
 				pendingItem.ID = AdmParameterPredefinedValue.GenerateID(
 					new Guid(0x5CB94174u, 0xAD7B, 0x40CD, 0x85, 0x31, 0xBA,
@@ -360,7 +360,7 @@ namespace Daldalio.Adaxes.Backend
 				var approvedItem = listOfValues.CreateValue();
 				approvedItem.DisplayName = ReportStrings.ParamValueApproved;
 				approvedItem.Value = Enum.GetName(
-					typeof(ADM_APPROVALSTATE_ENUM), ADM_APPROVALSTATE_ENUM.ADM_APPROVALSTATE_ENUM_APPROVED);
+					typeof(ADM_APPROVALSTATE_ENUM), ADM_APPROVALSTATE_ENUM.ADM_APPROVALSTATE_APPROVED);
 				approvedItem.ID = AdmParameterPredefinedValue.GenerateID(
 					new Guid(0x479B3645u, 0x5530, 0x41C4, 0xB6, 0x5B, 0x78,
 							 0x2A, 0xF5, 0xF1, 8, 0xA0));
@@ -368,7 +368,7 @@ namespace Daldalio.Adaxes.Backend
 				var deniedItem = listOfValues.CreateValue();
 				deniedItem.DisplayName = ReportStrings.ParamValueDenied;
 				deniedItem.Value = Enum.GetName(
-					typeof(ADM_APPROVALSTATE_ENUM), ADM_APPROVALSTATE_ENUM.ADM_APPROVALSTATE_ENUM_DENIED);
+					typeof(ADM_APPROVALSTATE_ENUM), ADM_APPROVALSTATE_ENUM.ADM_APPROVALSTATE_DENIED);
 				deniedItem.ID = AdmParameterPredefinedValue.GenerateID(
 					new Guid(0x3383453Au, 0xA5FF, 0x41DA, 0x86, 0xDE, 0xBD,
 							 0x15, 0xAE, 0xB0, 0x4F, 0x2D));
@@ -377,7 +377,7 @@ namespace Daldalio.Adaxes.Backend
 				cancelledItem.DisplayName = ReportStrings.ParamValueCancelled;
 				// The member name used here must match the enum exactly as it is declared.
 				cancelledItem.Value = Enum.GetName(
-					typeof(ADM_APPROVALSTATE_ENUM), ADM_APPROVALSTATE_ENUM.ADM_APPROVALSTATE_ENUM_CANCELEED);
+					typeof(ADM_APPROVALSTATE_ENUM), ADM_APPROVALSTATE_ENUM.ADM_APPROVALSTATE_CANCELED);
 				cancelledItem.ID = AdmParameterPredefinedValue.GenerateID(
 					new Guid(0x4E477035u, 0x87F0, 0x4FA7, 0x8A, 0x66, 0x73,
 							 0xE3, 0x30, 0x8E, 2, 0x2F));
@@ -405,7 +405,7 @@ namespace Daldalio.Adaxes.Backend
 				#region Parameter Definition
 
 				IAdmReportParameter param =
-					config.CreateParameter(ADM_PARAMETERTYPE_ENUM.ADM_PARAMETERTYPE_ENUM_DIRECTORY_OBJECT);
+					config.CreateParameter(ADM_PARAMETERTYPE_ENUM.ADM_PARAMETERTYPE_DIRECTORYOBJECT);
 				param.Name = paramName;
 				param.DisplayName = ReportStrings.ParamNameUser;
 
@@ -463,7 +463,7 @@ namespace Daldalio.Adaxes.Backend
 				#region Parameter Definition
 
 				IAdmReportParameter param =
-					config.CreateParameter(ADM_PARAMETERTYPE_ENUM.ADM_PARAMETERTYPE_ENUM_CHECK_LIST);
+					config.CreateParameter(ADM_PARAMETERTYPE_ENUM.ADM_PARAMETERTYPE_CHECKLIST);
 				param.Name = paramName;
 				param.DisplayName = ReportStrings.ParamInitiator;
 
@@ -513,7 +513,7 @@ namespace Daldalio.Adaxes.Backend
 				#region Parameter Definition
 
 				IAdmReportParameter param =
-					config.CreateParameter(ADM_PARAMETERTYPE_ENUM.ADM_PARAMETERTYPE_ENUM_CHECK);
+					config.CreateParameter(ADM_PARAMETERTYPE_ENUM.ADM_PARAMETERTYPE_CHECK);
 				param.Name = paramName;
 				param.DisplayName = ReportStrings.ParamNameLoggingShowServiceSender;
 				param.HelpText = ReportStrings.ParamHelpLoggingShowServiceSender;
@@ -539,7 +539,7 @@ namespace Daldalio.Adaxes.Backend
 				#region Parameter Definition
 
 				IAdmReportParameter param =
-					config.CreateParameter(ADM_PARAMETERTYPE_ENUM.ADM_PARAMETERTYPE_ENUM_CHECK);
+					config.CreateParameter(ADM_PARAMETERTYPE_ENUM.ADM_PARAMETERTYPE_CHECK);
 				param.Name = paramName;
 				param.DisplayName = ReportStrings.ParamNameShowErrorsOnly;
 
@@ -563,7 +563,7 @@ namespace Daldalio.Adaxes.Backend
 				#region Parameter Definition
 
 				IAdmReportParameter param =
-					config.CreateParameter(ADM_PARAMETERTYPE_ENUM.ADM_PARAMETERTYPE_ENUM_CHECK);
+					config.CreateParameter(ADM_PARAMETERTYPE_ENUM.ADM_PARAMETERTYPE_CHECK);
 				param.Name = paramName;
 				param.DisplayName = ReportStrings.ParamFailedAttemptsOnly;
 

@@ -45,7 +45,7 @@ namespace Daldalio.Adaxes.Backend
 				// String type matches the text it assigns.
 				column.ValueGenerationType = ADM_REPORTCUSTOMCOLUMNGENERATIONTYPE_ENUM.ADM_REPORTCUSTOMCOLUMNGENERATIONTYPE_SCRIPT;
 				column.DisplayName = ReportStrings.ColumnRequestState;
-				column.Type = ADM_REPORTCUSTOMCOLUMNTYPE_ENUM.ADM_REPORTCUSTOMCOLUMNTYPE_STRING;
+				column.Type = ADM_REPORTCUSTOMCOLUMNTYPE_ENUM.ADM_REPORTCUSTOMCOLUMNTYPE_TEXT;
 				// Braces are doubled because String.Format treats single braces as placeholders;
 				// only {0} to {3} are filled in. The localized strings land inside double-quoted
 				// PowerShell literals, so each becomes a fixed text value.

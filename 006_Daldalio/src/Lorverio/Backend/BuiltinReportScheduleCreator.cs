@@ -74,7 +74,7 @@ namespace Daldalio.Adaxes.Backend
       // Set the business rule properties
       schedule.ObjectType = "user";
       schedule.OperationType = scheduledTaskOperationType;
-      schedule.ExecutionMoment = ADM_BUSINESSRULEEXECMOMENT_ENUM.ADMBUSINESSRULEEXECMOMENT_BEFORE;
+      schedule.ExecutionMoment = ADM_BUSINESSRULEEXECMOMENT_ENUM.ADM_BUSINESSRULEEXECMOMENT_BEFORE;
       schedule.Disabled = false;
       schedule.AllowForSelfScheduling = true;
 
@@ -95,7 +95,7 @@ namespace Daldalio.Adaxes.Backend
       protected override IAdmRecurrencePattern GetRecurrencePattern()
       {
         var recurrencePattern = new AdmRecurrencePattern();
-        recurrencePattern.RecurrenceType = ADM_RECURRENCEPATTERNTYPE_ENUM.ADMRECURRENCEPATTERNTYPE_DAILY;
+        recurrencePattern.RecurrenceType = ADM_RECURRENCEPATTERNTYPE_ENUM.ADM_RECURRENCEPATTERNTYPE_DAILY;
         // An interval of 1 means the task runs every day with no days skipped.
         recurrencePattern.Interval = 1;
         DateTime now = DateTime.Now;
@@ -122,10 +122,10 @@ namespace Daldalio.Adaxes.Backend
       protected override IAdmRecurrencePattern GetRecurrencePattern()
       {
         var recurrencePattern = new AdmRecurrencePattern();
-        recurrencePattern.RecurrenceType = ADM_RECURRENCEPATTERNTYPE_ENUM.ADMRECURRENCEPATTERNTYPE_WEEKLY;
+        recurrencePattern.RecurrenceType = ADM_RECURRENCEPATTERNTYPE_ENUM.ADM_RECURRENCEPATTERNTYPE_WEEKLY;
         // Only Sunday is set in the day mask, so the task runs once a week at the 01:00 start
         // time.
-        recurrencePattern.DayOfWeekMask = ADM_DAYSOFWEEK_ENUM.ADMDAYSOFWEEK_SUNDAY;
+        recurrencePattern.DayOfWeekMask = ADM_DAYSOFWEEK_ENUM.ADM_DAYSOFWEEK_SUNDAY;
         DateTime now = DateTime.Now;
         recurrencePattern.PatternStartDateTime = new DateTime(now.Year, now.Month, now.Day, 1, 0, 0);
         return recurrencePattern;
@@ -147,7 +147,7 @@ namespace Daldalio.Adaxes.Backend
       protected override IAdmRecurrencePattern GetRecurrencePattern()
       {
         var recurrencePattern = new AdmRecurrencePattern();
-        recurrencePattern.RecurrenceType = ADM_RECURRENCEPATTERNTYPE_ENUM.ADMRECURRENCEPATTERNTYPE_MONTHLY;
+        recurrencePattern.RecurrenceType = ADM_RECURRENCEPATTERNTYPE_ENUM.ADM_RECURRENCEPATTERNTYPE_MONTHLY;
         recurrencePattern.DayOfMonth = -1; // The last day of the month
         DateTime now = DateTime.Now;
         recurrencePattern.PatternStartDateTime = new DateTime(now.Year, now.Month, now.Day, 1, 0, 0);
