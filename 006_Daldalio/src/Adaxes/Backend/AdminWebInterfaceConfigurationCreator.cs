@@ -730,10 +730,10 @@ namespace Daldalio.Adaxes.Backend
 
       // all recipient types support these four types of email addresses
       ExchangeEmailAddressTypes addressTypes =
-         ExchangeEmailAddressTypes.SMTP |
+         ExchangeEmailAddressTypes.Smtp |
          ExchangeEmailAddressTypes.X500 |
          ExchangeEmailAddressTypes.X400 |
-         ExchangeEmailAddressTypes.EUM;
+         ExchangeEmailAddressTypes.Eum;
 
       // Despite the fact that Microsoft allows setup Federated-type of email address 
       // for public folder, I think there is no any, that apply this type. All user,
@@ -970,7 +970,7 @@ namespace Daldalio.Adaxes.Backend
             ObjectType = ObjectClassNames.User,
             ObjectSelection = new TargetObjectSelectionDto
             {
-              Type = TargetObjectSelectionType.Single,
+              Type = TargetObjectSelectionType.Specific,
               ColumnsSettings = new ColumnsCustomizationDto(),
             },
             FormCustomization = new FormCustomizationDto
@@ -987,7 +987,7 @@ namespace Daldalio.Adaxes.Backend
             IconIndex = -1,
             GroupSelection = new TargetGroupSelectionDto
             {
-              Type = TargetGroupSelectionType.Single,
+              Type = TargetGroupSelectionType.Specific,
               Criteria = new CriteriaItemSettingsDto(),
               ColumnsSettings = new ColumnsCustomizationDto(),
             },
@@ -1020,7 +1020,7 @@ namespace Daldalio.Adaxes.Backend
             IconIndex = -1,
             GroupSelection = new TargetGroupSelectionDto
             {
-              Type = TargetGroupSelectionType.Single,
+              Type = TargetGroupSelectionType.Specific,
               Criteria = new CriteriaItemSettingsDto(),
               ColumnsSettings = new ColumnsCustomizationDto(),
             },

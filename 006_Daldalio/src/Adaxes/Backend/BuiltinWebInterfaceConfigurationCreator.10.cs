@@ -277,7 +277,7 @@ namespace Daldalio.Adaxes.Backend
             // it.
             operation.MoveMailboxSettings = new MoveExchangeMailboxSettingsDto
             {
-                MoveMailboxMode = new FieldOptionsBaseDto<MoveMailboxMode> { Value = MoveMailboxMode.Move, Hidden = false },
+                MoveMailboxMode = new FieldOptionsBaseDto<MoveMailboxMode> { Value = MoveMailboxMode.PrimaryAndArchive, Hidden = false },
                 TargetMailboxDb = new FieldOptionsBaseDto<Guid?> { Value = null, Hidden = false },
                 TargetArchiveDb = new FieldOptionsBaseDto<Guid?> { Value = null, Hidden = false },
                 BadItemLimit = new FieldOptionsBaseDto<int> { Value = 0, Hidden = false },
@@ -406,7 +406,7 @@ namespace Daldalio.Adaxes.Backend
                 UnlockAccountEnabled = true,
                 SmsVerificationEnabled = true,
                 ModifyAccountOptionsEnabled = true,
-                Mode = ResetPasswordAccountOptionsMode.AllPasswordRelatedOptions,
+                Mode = ResetPasswordAccountOptionsMode.All,
                 MustChangePasswordOptions = new MustChangePasswordOptionsDto
                 {
                     Visible = true,
@@ -438,7 +438,7 @@ namespace Daldalio.Adaxes.Backend
             // pane.
             return new ExecutionLogSettingsDto
             {
-                DisplayMode = ExecutionLogDisplayMode.Hidden,
+                DisplayMode = ExecutionLogDisplayMode.Never,
                 ExpandMode = ExecutionLogExpandMode.PreviewPane
             };
         }

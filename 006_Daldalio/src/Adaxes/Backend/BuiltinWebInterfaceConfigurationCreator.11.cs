@@ -64,9 +64,9 @@ return new ReportsSettingsDto
 {
 Overviews = true,
 SpecificOverviews = Array.Empty<Guid>(),
-OverviewsMode = ReportVisibilityMode.AllExceptSpecified,
+OverviewsMode = ReportVisibilityMode.HideSpecific,
 Reports = true,
-ReportsMode = ReportVisibilityMode.AllExceptSpecified,
+ReportsMode = ReportVisibilityMode.HideSpecific,
 SpecificReports = Array.Empty<Guid>(),
 ScheduledReports = true,
 SelfScheduling = true,

@@ -93,7 +93,7 @@ private static WebInterfaceSelectionSettingsDto CreateWebInterfaceSelection()
 {
 return new WebInterfaceSelectionSettingsDto
 {
-Type = WebInterfaceRedirectionType.ManualOnly,
+Type = WebInterfaceRedirectionType.Manual,
 ManualSelection = new WebInterfaceSelectionSettingsManualDto
 {
 AvailabilityOption = AvailableWebInterfacesMode.All,
@@ -105,9 +105,9 @@ DeniedOnly = Array.Empty<string>()
 },
 AutoSelection = new WebInterfaceSelectionSettingsAutoDto
 {
-AutoSelectionType = AutoRedirectionType.MatchingRule,
+AutoSelectionType = AutoRedirectionType.Rules,
 Rules = Array.Empty<WebInterfaceSelectionRuleDto>(),
-WhenAutoSelectionFails = RedirectionFallbackType.DisplayErrorMessage,
+WhenAutoSelectionFails = RedirectionFallbackType.Error,
 AutoSelectionErrorMessage = null
 }
 };

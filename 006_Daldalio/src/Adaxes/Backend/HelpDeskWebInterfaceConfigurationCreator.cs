@@ -583,7 +583,7 @@ internal class HelpDeskWebInterfaceConfigurationCreator : BuiltinWebInterfaceCon
                     ObjectType = "user",
                     ObjectSelection = new TargetObjectSelectionDto
                     {
-                        Type = TargetObjectSelectionType.Default,
+                        Type = TargetObjectSelectionType.Select,
                         CriteriaSettings = new CriteriaSettingsDto(),
                         ColumnsSettings = new ColumnsCustomizationDto()
                     },
@@ -601,7 +601,7 @@ internal class HelpDeskWebInterfaceConfigurationCreator : BuiltinWebInterfaceCon
                     IconIndex = -1,
                     GroupSelection = new TargetGroupSelectionDto
                     {
-                        Type = TargetGroupSelectionType.Default,
+                        Type = TargetGroupSelectionType.Select,
                         MultipleSelectionEnabled = true,
                         Criteria = new CriteriaItemSettingsDto(),
                         ColumnsSettings = new ColumnsCustomizationDto()
@@ -638,7 +638,7 @@ internal class HelpDeskWebInterfaceConfigurationCreator : BuiltinWebInterfaceCon
                     IconIndex = -1,
                     GroupSelection = new TargetGroupSelectionDto
                     {
-                        Type = TargetGroupSelectionType.Default,
+                        Type = TargetGroupSelectionType.Select,
                         MultipleSelectionEnabled = true,
                         Criteria = new CriteriaItemSettingsDto(),
                         ColumnsSettings = new ColumnsCustomizationDto()

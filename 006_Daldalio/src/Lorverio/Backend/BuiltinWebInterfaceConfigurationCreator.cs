@@ -440,7 +440,7 @@ namespace Daldalio.Adaxes.Backend
                 AddressTypes = new ExchangeEmailAddressTypesSettingsDto()
                 {
                     UseSpecificTypes = true,
-                    SpecificTypes = ExchangeEmailAddressTypes.SMTP
+                    SpecificTypes = ExchangeEmailAddressTypes.Smtp
                 }
             };
         }

@@ -253,18 +253,18 @@ namespace Daldalio.Adaxes.Backend
                 case GridViewComponent.HomePageSelectedContainerChart:
                     return new ColumnsDto(
                         new[] { "name", "title", "mail", "telephoneNumber", "mobile" },
-                        new SortByDto("name", SortDirection.Ascending));
+                        new SortByDto("name", SortDirection.Asc));
                 // This uses the same columns as the home page grids but passes no sort argument.
                 case GridViewComponent.ResultTable:
                     return new ColumnsDto(new[] { "name", "title", "mail", "telephoneNumber", "mobile" });
                 case GridViewComponent.ContainerCrossReferenceResultTableContainersView:
                 case GridViewComponent.ContainerCrossReferenceResultTableUsersView:
-                    return new ColumnsDto(new[] { "name", "description" }, new SortByDto("name", SortDirection.Ascending));
+                    return new ColumnsDto(new[] { "name", "description" }, new SortByDto("name", SortDirection.Asc));
                 // This view shows only name and description, yet it is sorted by
                 // adm-VirtualColumnType, which is not one of the shown columns; that attribute is
                 // in the available list above.
                 case GridViewComponent.ContainerCrossReferenceResultTableCustomMetaView:
-                    return new ColumnsDto(new[] { "name", "description" }, new SortByDto("adm-VirtualColumnType", SortDirection.Ascending));
+                    return new ColumnsDto(new[] { "name", "description" }, new SortByDto("adm-VirtualColumnType", SortDirection.Asc));
                 case GridViewComponent.WSTMemberships:
                     return new ColumnsDto(new[] { "name" });
 

@@ -67,7 +67,7 @@ namespace Daldalio.Adaxes.Backend {
 						Enabled = true,
 						IconIndex = -1,
 						ObjectSelection = new TargetObjectSelectionDto {
-							Type = TargetObjectSelectionType.AutomaticResolve,
+							Type = TargetObjectSelectionType.CurrentUser,
 							CriteriaSettings = new CriteriaSettingsDto(),
 							ColumnsSettings = new ColumnsCustomizationDto()
 						},
@@ -90,7 +90,7 @@ namespace Daldalio.Adaxes.Backend {
 						Enabled = true,
 						IconIndex = -1,
 						ObjectSelection = new TargetObjectSelectionDto {
-							Type = TargetObjectSelectionType.AutomaticResolve,
+							Type = TargetObjectSelectionType.CurrentUser,
 							CriteriaSettings = new CriteriaSettingsDto(),
 							ColumnsSettings = new ColumnsCustomizationDto()
 						},
@@ -114,7 +114,7 @@ namespace Daldalio.Adaxes.Backend {
 						IconIndex = 138,
 						ObjectType = "user",
 						ObjectSelection = new TargetObjectSelectionDto {
-							Type = TargetObjectSelectionType.AutomaticResolve,
+							Type = TargetObjectSelectionType.CurrentUser,
 							CriteriaSettings = new CriteriaSettingsDto(),
 							ColumnsSettings = new ColumnsCustomizationDto()
 						},

@@ -581,7 +581,7 @@ namespace Daldalio.Adaxes.Management.WebInterface.Actions.Utils
 
     public class GroupSelection : ConfigurationSettingsContainer
 	{
-		private TargetGroupSelectionType selectionType = TargetGroupSelectionType.None;
+		private TargetGroupSelectionType selectionType = TargetGroupSelectionType.Select;
 		private AdmObjectReference specificGroup = null;
 		private bool multipleSelectionEnabled = false;
 		private bool			rootContainersEnabled		   	 		= false;
