@@ -81,7 +81,7 @@ return id.GetValueOrDefault();
 
 private static Guid CreateForWebUITypeConfiguration(IAdmObject obj)
 {
-var id = AdsiHelper.GetGuidAttributeValue(obj, AttributeNames.AdmWebUITypeID, false);
+var id = AdsiHelper.GetGuidAttributeValue(obj, AttributeNames.AdmWebUITypeId, false);
 if (id == null)
 {
 return obj.ObjectInfo.ObjectGuid;

@@ -364,7 +364,7 @@ namespace Daldalio.Adaxes.Management.WebUI
             /// modification for this property is written.
             /// </summary>
             private static void ChangeModification(WritePropertiesContext context, PropertyModification oldModification, IAdmWebUISignInSamlSettings samlSettings) {
-                string samlSettingsXml = XmlSerializationHelper.SerializeObjectByXmlSerialier(samlSettings);
+                string samlSettingsXml = XmlSerializationHelper.SerializeObjectByXmlSerializer(samlSettings);
 
                 PropertyModification newModification = new PropertyModification(
                     oldModification.PropertyName,
