@@ -9,7 +9,6 @@ using Daldalio.Adaxes.Ldap;
 using Daldalio.Adaxes.Logging;
 using Daldalio.Adaxes.Utils;
 using Task = Daldalio.Adaxes.Utils.Task;
-using TaskExceptionHandling = Daldalio.Adaxes.Utils.TaskExceptionHandling;
 using TaskExecutionMode = Daldalio.Adaxes.Utils.TaskExecutionMode;
 
 namespace Daldalio.Adaxes.Backend

@@ -13,7 +13,6 @@ using Daldalio.Adaxes.Models.WebApp.WebInterfaceConfiguration.HomePage;
 using Daldalio.Adaxes.Models.WebApp.WebInterfaceConfiguration.Operations;
 using Daldalio.Adaxes.Models.WebApp.WebInterfaceConfiguration.TopLevelElements;
 using Daldalio.Adaxes.Directory.Criteria;
-using DtoConstants = Daldalio.Adaxes.Models.WebApp.WebInterfaceConfiguration.Constants;
 
 namespace Daldalio.Adaxes.Backend;
 

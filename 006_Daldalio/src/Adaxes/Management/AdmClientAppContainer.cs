@@ -11,9 +11,6 @@ using Daldalio.Adaxes.Utils.SystemLog;
 using Daldalio.Adaxes.Adsi.Utils;
 
 using DirectoryObjectTypeAttribute = Daldalio.Adaxes.Adsi.Metadata.DirectoryObjectTypeAttribute;
-using PropertyAttribute = Daldalio.Adaxes.Adsi.Attributes.PropertyAttribute;
-using MultivaluedPropertyAttribute = Daldalio.Adaxes.Adsi.Attributes.MultivaluedPropertyAttribute;
-using CustomSchemaExtensionAttribute = Daldalio.Adaxes.Adsi.SchemaExtension.CustomSchemaExtensionAttribute;
 using Daldalio.Adaxes.Resources;
 using Daldalio.Adaxes.Adsi.Search;
 using Daldalio.Adaxes.Models.WebApp;
@@ -31,7 +28,6 @@ using Daldalio.Adaxes.CommandPipeline;
 namespace Daldalio.Adaxes.Management
 {
     using IADs = Daldalio.Adaxes.Interop.Adsi.IADs;
-    using IDirectoryObject = Daldalio.Adaxes.Adsi.IDirectoryObject;
     /// <summary>	
     /// Client app container Administration Manager.
     /// </summary>

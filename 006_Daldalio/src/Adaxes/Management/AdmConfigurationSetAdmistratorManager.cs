@@ -22,9 +22,6 @@ using Daldalio.Adaxes.Remoting;
 using Daldalio.Adaxes.Adsi.Utils;
 
 using DirectoryObjectTypeAttribute = Daldalio.Adaxes.Adsi.Metadata.DirectoryObjectTypeAttribute;
-using PropertyAttribute = Daldalio.Adaxes.Adsi.SchemaExtension.PropertyAttribute;
-using MultivaluedPropertyAttribute = Daldalio.Adaxes.Adsi.SchemaExtension.MultivaluedPropertyAttribute;
-using CustomSchemaExtensionAttribute = Daldalio.Adaxes.Adsi.SchemaExtension.CustomSchemaExtensionAttribute;
 
 using MimeKit;
 

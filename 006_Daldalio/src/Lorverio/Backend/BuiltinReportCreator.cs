@@ -1,6 +1,5 @@
 using System;
 
-using BackendTaskBuilder = Daldalio.Adaxes.Backend.BackendTask.Builder;
 using Daldalio.Adaxes.Adsi;
 using Daldalio.Adaxes.Interop.Adsi;
 

@@ -5,7 +5,6 @@ using System.Xml.Serialization;
 using Daldalio.Adaxes.Management.WebInterface.Common;
 using Daldalio.Adaxes.Models.WebApp.WebInterfaceConfiguration.SignIn;
 using Daldalio.Adaxes.Models.WebApp.WebInterfaceConfiguration.SignIn.RedirectionConditions;
-using Version = Daldalio.Adaxes.Interop.Adsi.Types.Version;
 
 namespace Daldalio.Adaxes.Management.WebInterface.SignIn
 {
