@@ -266,7 +266,7 @@ namespace Daldalio.Adaxes.Management.WebUI
             // the distinguishedName property when the result includes it, and otherwise stays
             // null.
             string dn = null;
-            if (ser.AdsPath.PathType == AdsPathType.Dn) {
+            if (ser.AdsPath.PathType == AdsPathType.DN) {
                 dn = ser.AdsPath.DN;
             } else {
                 AdmSearchResultPropertyCollection props = ser.Properties;
@@ -364,7 +364,7 @@ namespace Daldalio.Adaxes.Management.WebUI
             /// modification for this property is written.
             /// </summary>
             private static void ChangeModification(WritePropertiesContext context, PropertyModification oldModification, IAdmWebUISignInSamlSettings samlSettings) {
-                string samlSettingsXml = XmlSerializationHelper.SerializeObjectByXmlSerialier(samlSettings);
+                string samlSettingsXml = XmlSerializationHelper.SerializeObjectByXmlSerializer(samlSettings);
 
                 PropertyModification newModification = new PropertyModification(
                     oldModification.PropertyName,
