@@ -112,7 +112,7 @@ internal class AzureADUserOperations
 
         // throwADsError is false, so a failed read yields an empty or partial result rather than
         // an exception.
-        var azureResult = Connector.GetObject(objectPath, attributes, throwADsError: false, context);
+        var azureResult = Connector.GetObject(objectPath, attributes, suppressNotFoundException: true, context);
 
         // The on-premises source has createTimeStamp instead of whenCreated, so the attribute list
         // differs from the cloud one.
@@ -171,7 +171,7 @@ internal class AzureADUserOperations
             "adm-AzureId"
         };
 
-        var searchResult = Connector.GetObject(objectPath, attributes, throwADsError: false, context);
+        var searchResult = Connector.GetObject(objectPath, attributes, suppressNotFoundException: true, context);
 
         var uac = searchResult.GetValue<int>("userAccountControl");
 

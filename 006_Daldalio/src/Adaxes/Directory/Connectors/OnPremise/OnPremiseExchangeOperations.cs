@@ -45,7 +45,7 @@ namespace Daldalio.Adaxes.Directory.Connectors.OnPremise
         {
             // The object is read with suppressError false, so a missing object makes this call
             // throw instead of returning null.
-            Guid? exchangeObjectId = Connector.GetObject(objectPath, ["adm-O365ExchangeObjectId"], suppressError: false, context).GetGuidValue("adm-O365ExchangeObjectId");
+            Guid? exchangeObjectId = Connector.GetObject(objectPath, ["adm-O365ExchangeObjectId"], suppressNotFoundException: false, context).GetGuidValue("adm-O365ExchangeObjectId");
             if (exchangeObjectId.HasValue)
             {
                 // The empty format gives the default "D" form, for example
@@ -89,7 +89,7 @@ namespace Daldalio.Adaxes.Directory.Connectors.OnPremise
         {
             var requiredAttributes = new[] { "objectClass", "objectGuid", "objectSid",
                                              "msExchRecipientTypeDetails", "msExchHomeServerName", "homeMDB", "mailNickname", "legacyExchangeDN", "msExchVersion" };
-            AdmSearchResult searchResult = Connector.GetObject(objectPath, requiredAttributes, suppressError: true, context);
+            AdmSearchResult searchResult = Connector.GetObject(objectPath, requiredAttributes, suppressNotFoundException: true, context);
 
             if (searchResult == null)
             {
@@ -176,7 +176,7 @@ namespace Daldalio.Adaxes.Directory.Connectors.OnPremise
             var stampingProperties = new M365StampingProperties(recipient);
             if (stampingProperties.RecipientType.HasValue)
             {
-                stampingProperties.Reset(removeAll: false);
+                stampingProperties.Reset(resetExternalDirectoryObjectId: false);
                 stampingProperties.Save(recipient);
             }
         }
@@ -238,7 +238,7 @@ namespace Daldalio.Adaxes.Directory.Connectors.OnPremise
             {
                 // With no tenant, all cached data is cleared and the type is set to None, so later
                 // fast lookups treat the object as resolved.
-                stampingProperties.Reset(removeAll: true);
+                stampingProperties.Reset(resetExternalDirectoryObjectId: true);
                 //set the recipient type at least, to let others know it's resolved
                 stampingProperties.RecipientType = ExchangeOnlineRecipientType.None;
                 stampingProperties.Save(recipient);
@@ -264,7 +264,7 @@ namespace Daldalio.Adaxes.Directory.Connectors.OnPremise
             // and thus we should re-resolve properties
             if (stampingProperties.LastKnownAssociatedTenantId != tenant.Id)
             {
-                stampingProperties.Reset(removeAll: true);
+                stampingProperties.Reset(resetExternalDirectoryObjectId: true);
                 stampingProperties.Save(recipient);
             }
 
@@ -299,7 +299,7 @@ namespace Daldalio.Adaxes.Directory.Connectors.OnPremise
 
             var requiredAttributes = new[] { "msExchRecipientTypeDetails" };
             // suppressError is false here, so a missing object throws instead of returning false.
-            AdmSearchResult searchResult = Connector.GetObject(objectPath, requiredAttributes, suppressError: false, context);
+            AdmSearchResult searchResult = Connector.GetObject(objectPath, requiredAttributes, suppressNotFoundException: false, context);
             return HasRemoteMailbox(searchResult);
         }
 
@@ -446,7 +446,7 @@ namespace Daldalio.Adaxes.Directory.Connectors.OnPremise
             {
                 // With no tenant, everything is removed; on a reset with a tenant, only part of
                 // the cache is cleared.
-                stampingProperties.Reset(removeAll: tenant == null);
+                stampingProperties.Reset(resetExternalDirectoryObjectId: tenant == null);
                 stampingProperties.Save(adsiObject);
             }
 
@@ -921,7 +921,7 @@ namespace Daldalio.Adaxes.Directory.Connectors.OnPremise
         private IAdmObject BindToRecipient(AdsPath objectPath, DirectoryConnectorOperationContext context)
         {
             var requiredAttributes = new[] { "objectGuid", "objectClass" };
-            AdmSearchResult recipient = Connector.GetObject(objectPath, requiredAttributes, suppressError: true, context);
+            AdmSearchResult recipient = Connector.GetObject(objectPath, requiredAttributes, suppressNotFoundException: true, context);
             if (recipient == null)
             {
                 return null;

@@ -117,7 +117,7 @@ namespace Daldalio.Adaxes.Directory.Connectors.Azure
             return memberName;
         }
 
-        public static IEnumerable<string> ExtractPropertyNames<T>(this Expression<Func<T, object>> expression, bool checkUnique)
+        public static IEnumerable<string> ExtractPropertyNames<T>(this Expression<Func<T, object>> expression, bool checkUnique = false)
         {
             ExceptionHelper.ThrowIfNull(expression, nameof(expression));
 

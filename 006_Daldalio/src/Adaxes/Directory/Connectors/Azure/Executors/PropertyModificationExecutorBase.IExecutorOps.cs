@@ -205,7 +205,7 @@ namespace Daldalio.Adaxes.Directory.Connectors.Azure.Executors
                     case ADS_PROPERTY_OPERATION_ENUM.ADS_PROPERTY_APPEND:
                         string dn = mod.GetValue<string>();
                         store = new AzureADObjectBackendStore(Data.Domain);
-                        string id = store.GetAzureId(dn, throwIfNotFound: true);
+                        string id = store.GetAzureId(dn, throwOnError: true);
                         var body = new ReferenceUpdate { OdataId = ToOdataId(Data, id) };
                         Data.Client.Users[Data.ObjectId].Manager.Ref.PutAsync(body).ToComException().ExecuteSync();
                         break;
@@ -522,7 +522,7 @@ namespace Daldalio.Adaxes.Directory.Connectors.Azure.Executors
                     {
                         foreach (string dn in addDNs)
                         {
-                            string ownerId = backendStore.GetAzureId(dn, throwIfNotFound: true);
+                            string ownerId = backendStore.GetAzureId(dn, throwOnError: true);
                             try
                             {
                                 AddOwner(ownerId);
@@ -549,7 +549,7 @@ namespace Daldalio.Adaxes.Directory.Connectors.Azure.Executors
                     {
                         foreach (string dn in removeDNs)
                         {
-                            string ownerId = backendStore.GetAzureId(dn, throwIfNotFound: true);
+                            string ownerId = backendStore.GetAzureId(dn, throwOnError: true);
                             try
                             {
                                 // When owners were just added, removal retries through replication
@@ -682,7 +682,7 @@ namespace Daldalio.Adaxes.Directory.Connectors.Azure.Executors
                     {
                         foreach (string dn in addDNs)
                         {
-                            string memberId = backendStore.GetAzureId(dn, throwIfNotFound: true);
+                            string memberId = backendStore.GetAzureId(dn, throwOnError: true);
                             CheckCanAddMember(memberId, backendStore);
                             AddMember(memberId, dn, allowRetry: true);
 
@@ -699,7 +699,7 @@ namespace Daldalio.Adaxes.Directory.Connectors.Azure.Executors
                     {
                         foreach (string dn in removeDNs)
                         {
-                            string memberId = backendStore.GetAzureId(dn, throwIfNotFound: true);
+                            string memberId = backendStore.GetAzureId(dn, throwOnError: true);
                             RemoveMember(memberId);
 
                             if (deletedDNs == null)

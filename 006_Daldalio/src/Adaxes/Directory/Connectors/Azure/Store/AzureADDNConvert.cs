@@ -75,7 +75,7 @@ namespace Daldalio.Adaxes.Directory.Connectors.Azure.Store
 			ResolveInternalDNs(internalDNs);
 		}
 
-		public string FromInternalDN(string dn, bool returnDeletedObjectDN)
+		public string FromInternalDN(string dn, bool returnDeletedObjectDN = false)
 		{
 			if (TryResolveInternalDNFromCache(dn, returnDeletedObjectDN, out string resolvedDN))
 			{

@@ -28,9 +28,9 @@ namespace Daldalio.Adaxes.Directory.Criteria.CriteriaParsing.PatternDetection
             const string selectMailEnabledRecipientsFilter = "(&(mailNickname=*)(|(&(targetAddress=*)(!(msExchRecipientTypeDetails=*))(!(objectCategory=publicFolder)))(msExchRecipientTypeDetails=128)(objectCategory=group)))";
             var criteriaPattern = new GlobalPattern(
                 new PatternInfo(
-                    @ref: LdapFilterParser.Parse(selectMailEnabledRecipientsFilter),
-                    requiresManualDetectionIfLonely: false,
-                    requiresLdapKnowledgeOfTombstones: true,
+                    patternRoot: LdapFilterParser.Parse(selectMailEnabledRecipientsFilter),
+                    isContainsValueReference: false,
+                    doesNotSupportPermutations: true,
                     TombstoneAllowability.Everywhere),
                 CreateMailEnabledRecipientsCriteria);
             patterns.Add(criteriaPattern);
@@ -41,9 +41,9 @@ namespace Daldalio.Adaxes.Directory.Criteria.CriteriaParsing.PatternDetection
             const string selectMailEnabledContactsFilter = "(&(objectClass=contact)(mailNickname=*)(targetAddress=*))";
             criteriaPattern = new GlobalPattern(
                 new PatternInfo(
-                    @ref: LdapFilterParser.Parse(selectMailEnabledContactsFilter),
-                    requiresManualDetectionIfLonely: false,
-                    requiresLdapKnowledgeOfTombstones: true,
+                    patternRoot: LdapFilterParser.Parse(selectMailEnabledContactsFilter),
+                    isContainsValueReference: false,
+                    doesNotSupportPermutations: true,
                     TombstoneAllowability.Everywhere),
                 CreateMailEnabledContactsCriteria);
             patterns.Add(criteriaPattern);
@@ -52,9 +52,9 @@ namespace Daldalio.Adaxes.Directory.Criteria.CriteriaParsing.PatternDetection
             const string selectForHiddenFromAddressRecipientsFilter = "(&(msExchHideFromAddressLists=TRUE)(!(objectClass=publicFolder)))";
             criteriaPattern = new GlobalPattern(
                 new PatternInfo(
-                    @ref: LdapFilterParser.Parse(selectForHiddenFromAddressRecipientsFilter),
-                    requiresManualDetectionIfLonely: false,
-                    requiresLdapKnowledgeOfTombstones: true,
+                    patternRoot: LdapFilterParser.Parse(selectForHiddenFromAddressRecipientsFilter),
+                    isContainsValueReference: false,
+                    doesNotSupportPermutations: true,
                     TombstoneAllowability.Everywhere),
                 CreateHiddenFromAddressRecipientsCriteria);
             patterns.Add(criteriaPattern);
@@ -64,9 +64,9 @@ namespace Daldalio.Adaxes.Directory.Criteria.CriteriaParsing.PatternDetection
             const string selectForMailEnabledUsersFilter = "(&(sAMAccountType=805306368)(mailNickname=*)(targetAddress=*)(|(msExchRecipientTypeDetails=128)(!(msExchRecipientTypeDetails=*))))";
             criteriaPattern = new GlobalPattern(
                 new PatternInfo(
-                    @ref: LdapFilterParser.Parse(selectForMailEnabledUsersFilter),
-                    requiresManualDetectionIfLonely: false,
-                    requiresLdapKnowledgeOfTombstones: true,
+                    patternRoot: LdapFilterParser.Parse(selectForMailEnabledUsersFilter),
+                    isContainsValueReference: false,
+                    doesNotSupportPermutations: true,
                     TombstoneAllowability.Everywhere),
                 CreateMailEnabledUserCriteria);
             patterns.Add(criteriaPattern);
@@ -76,9 +76,9 @@ namespace Daldalio.Adaxes.Directory.Criteria.CriteriaParsing.PatternDetection
             const string selectMailEnabledDistributionListsFilter = "(&(objectCategory=group)(!(msExchRecipientTypeDetails=8796093022208))(!(msExchRecipientTypeDetails=1099511627776))(!(groupType:1.2.840.113556.1.4.803:=2147483648))(mailNickname=*))";
             criteriaPattern = new GlobalPattern(
                 new PatternInfo(
-                    @ref: LdapFilterParser.Parse(selectMailEnabledDistributionListsFilter),
-                    requiresManualDetectionIfLonely: false,
-                    requiresLdapKnowledgeOfTombstones: true,
+                    patternRoot: LdapFilterParser.Parse(selectMailEnabledDistributionListsFilter),
+                    isContainsValueReference: false,
+                    doesNotSupportPermutations: true,
                     TombstoneAllowability.Everywhere),
                 CreateMailEnabledDistributionListCriteria);
             patterns.Add(criteriaPattern);
@@ -88,9 +88,9 @@ namespace Daldalio.Adaxes.Directory.Criteria.CriteriaParsing.PatternDetection
             const string selectRemoteMailboxesFilter = "(&(sAMAccountType=805306368)(|(msExchRecipientTypeDetails=2147483648)(msExchRecipientTypeDetails=8589934592)(msExchRecipientTypeDetails=17179869184)(msExchRecipientTypeDetails=34359738368)(msExchRecipientTypeDetails=274877906944)(msExchRecipientTypeDetails=8796093022208)))";
             criteriaPattern = new GlobalPattern(
                 new PatternInfo(
-                    @ref: LdapFilterParser.Parse(selectRemoteMailboxesFilter),
-                    requiresManualDetectionIfLonely: false,
-                    requiresLdapKnowledgeOfTombstones: true,
+                    patternRoot: LdapFilterParser.Parse(selectRemoteMailboxesFilter),
+                    isContainsValueReference: false,
+                    doesNotSupportPermutations: true,
                     TombstoneAllowability.Everywhere),
                 CreateRemoteMailboxesCriteria);
             patterns.Add(criteriaPattern);
@@ -99,9 +99,9 @@ namespace Daldalio.Adaxes.Directory.Criteria.CriteriaParsing.PatternDetection
             const string excludeCriticalSystemUserGroupsFilter = "(&(|(!(objectCategory=group))(!(isCriticalSystemObject=TRUE)))(|(!(sAMAccountType=805306368))(!(isCriticalSystemObject=TRUE))))";
             criteriaPattern = new GlobalPattern(
                 new PatternInfo(
-                    @ref: LdapFilterParser.Parse(excludeCriticalSystemUserGroupsFilter),
-                    requiresManualDetectionIfLonely: false,
-                    requiresLdapKnowledgeOfTombstones: true,
+                    patternRoot: LdapFilterParser.Parse(excludeCriticalSystemUserGroupsFilter),
+                    isContainsValueReference: false,
+                    doesNotSupportPermutations: true,
                     TombstoneAllowability.Everywhere),
                 CreateExcludeCriticalSystemUserGroups);
             patterns.Add(criteriaPattern);
@@ -111,9 +111,9 @@ namespace Daldalio.Adaxes.Directory.Criteria.CriteriaParsing.PatternDetection
             const string excludeCriticalSystemGroupsAndDisabledExpiredCriticalSystemUsersFilter = "(&(|(!(objectCategory=group))(&(!(groupType:1.2.840.113556.1.4.803:=1))(!(isCriticalSystemObject=TRUE))))(|(!(sAMAccountType=805306368))(&(!(userAccountControl:1.2.840.113556.1.4.803:=2))(!(isCriticalSystemObject=TRUE))(|(accountExpires=0)(accountExpires>=%datetime:format[timestamp]%)))))";
             criteriaPattern = new GlobalPattern(
                 new PatternInfo(
-                    @ref: LdapFilterParser.Parse(excludeCriticalSystemGroupsAndDisabledExpiredCriticalSystemUsersFilter),
-                    requiresManualDetectionIfLonely: false,
-                    requiresLdapKnowledgeOfTombstones: true,
+                    patternRoot: LdapFilterParser.Parse(excludeCriticalSystemGroupsAndDisabledExpiredCriticalSystemUsersFilter),
+                    isContainsValueReference: false,
+                    doesNotSupportPermutations: true,
                     TombstoneAllowability.Everywhere),
                 CreateExcludeCriticalSystemGroupsAndDisabledExpiredCriticalSystemUsers);
             patterns.Add(criteriaPattern);
@@ -122,9 +122,9 @@ namespace Daldalio.Adaxes.Directory.Criteria.CriteriaParsing.PatternDetection
             const string alwaysTrueFilter = "(objectClass=*)";
             criteriaPattern = new GlobalPattern(
                 new PatternInfo(
-                    @ref: LdapFilterParser.Parse(alwaysTrueFilter),
-                    requiresManualDetectionIfLonely: false,
-                    requiresLdapKnowledgeOfTombstones: true,
+                    patternRoot: LdapFilterParser.Parse(alwaysTrueFilter),
+                    isContainsValueReference: false,
+                    doesNotSupportPermutations: true,
                     TombstoneAllowability.Everywhere),
                 CreateEmptyCriteria);
             patterns.Add(criteriaPattern);

@@ -31,7 +31,7 @@ namespace Daldalio.Adaxes.Directory.Criteria.CriteriaParsing.PatternDetection
 		public static TreeNode<LdapFilterComponent> PrepareFilter(TreeNode<LdapFilterComponent> node)
 		{
 			if (!StringComparer.OrdinalIgnoreCase.Equals(node.Data.AttributeName, "groupType") ||
-				node.Data.ComponentType != LdapFilterComponentType.Match || node.Data.MatchingType != LdapMatchingType.BitAnd)
+				node.Data.ComponentType != LdapFilterComponentType.Match || node.Data.MatchingType != LdapMatchingType.ExtensibleMatch)
 			{
 				return node;
 			}
@@ -91,7 +91,7 @@ namespace Daldalio.Adaxes.Directory.Criteria.CriteriaParsing.PatternDetection
 			LdapFilterComponentInfo info = treeNode.FindNode(component =>
 				StringComparer.OrdinalIgnoreCase.Equals(component.AttributeName, "groupType") &&
 				component.ComponentType == LdapFilterComponentType.Match &&
-				(component.MatchingType == LdapMatchingType.BitAnd || component.MatchingType == LdapMatchingType.BitOr));
+				(component.MatchingType == LdapMatchingType.ExtensibleMatch || component.MatchingType == LdapMatchingType.ExtensibleMatch));
 			return info != null;
 		}
 

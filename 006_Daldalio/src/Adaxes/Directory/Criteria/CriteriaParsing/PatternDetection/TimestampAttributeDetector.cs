@@ -65,7 +65,7 @@ internal class TimestampAttributeDetector
         // extra weight puts it ahead of the general "unspecified" pattern that has the same shape.
         var pattern = new TimestampAttributePattern(
             new PatternInfo(TreeNode<LdapFilterComponent>.CreateRootNode(LdapFilterComponent.CreateMatchingComponent(attributeParam,
-                LdapMatchingType.Equals, TimestampAttributePatternBase.UnspecifiedValue)),
+                LdapMatchingType.EqualityMatch, TimestampAttributePatternBase.UnspecifiedValue)),
                 doesNotSupportPermutations: false,
                 additionalWeight: 1),
             TimestampAttributePatternBase.IsNeverOperator, 
@@ -79,7 +79,7 @@ internal class TimestampAttributeDetector
         var comparisonComponent = LdapFilterComponent.CreatePresentComponent(attributeParam);
         notNode.CreateAndAddAsChild(comparisonComponent);
 
-        var matchingComponent = LdapFilterComponent.CreateMatchingComponent(attributeParam, LdapMatchingType.Equals,
+        var matchingComponent = LdapFilterComponent.CreateMatchingComponent(attributeParam, LdapMatchingType.EqualityMatch,
             TimestampAttributePatternBase.UnspecifiedValue);
         innerPattern.CreateAndAddAsChild(matchingComponent);
 
@@ -93,14 +93,14 @@ internal class TimestampAttributeDetector
         // applies only to the remaining timestamp attributes.
         pattern = new TimestampAttributePattern(new PatternInfo(
                 TreeNode<LdapFilterComponent>.CreateRootNode(LdapFilterComponent.CreateMatchingComponent(attributeParam,
-                    LdapMatchingType.Equals, TimestampAttributePatternBase.NeverValue))),
+                    LdapMatchingType.EqualityMatch, TimestampAttributePatternBase.NeverValue))),
             TimestampAttributePatternBase.IsNeverOperator, 
             notApplicableFor: new[] { "lastLogonTimestamp", "badPasswordTime", "pwdLastSet", "lockoutTime" });
         patterns.Add(pattern);
 
         pattern = new TimestampAttributePattern(new PatternInfo(
                 TreeNode<LdapFilterComponent>.CreateRootNode(LdapFilterComponent.CreateMatchingComponent(attributeParam,
-                    LdapMatchingType.Equals, TimestampAttributePatternBase.UnspecifiedValue))),
+                    LdapMatchingType.EqualityMatch, TimestampAttributePatternBase.UnspecifiedValue))),
             TimestampAttributePatternBase.IsUnspecifiedOperator, 
             notApplicableFor: new[] { "lastLogonTimestamp", "badPasswordTime", "pwdLastSet", "lockoutTime" });
         patterns.Add(pattern);
@@ -112,7 +112,7 @@ internal class TimestampAttributeDetector
         comparisonComponent = LdapFilterComponent.CreatePresentComponent(attributeParam);
         notNode.CreateAndAddAsChild(comparisonComponent);
 
-        matchingComponent = LdapFilterComponent.CreateMatchingComponent(attributeParam, LdapMatchingType.Equals,
+        matchingComponent = LdapFilterComponent.CreateMatchingComponent(attributeParam, LdapMatchingType.EqualityMatch,
             TimestampAttributePatternBase.UnspecifiedValue);
         innerPattern.CreateAndAddAsChild(matchingComponent);
 
@@ -127,7 +127,7 @@ internal class TimestampAttributeDetector
         innerPattern = TreeNode<LdapFilterComponent>.CreateRootNode(LdapFilterComponent.CreateAndComponent());
         notComponent = LdapFilterComponent.CreateNotComponent();
         notNode = innerPattern.CreateAndAddAsChild(notComponent);
-        matchingComponent = LdapFilterComponent.CreateMatchingComponent(attributeParam, LdapMatchingType.Equals,
+        matchingComponent = LdapFilterComponent.CreateMatchingComponent(attributeParam, LdapMatchingType.EqualityMatch,
             TimestampAttributePatternBase.UnspecifiedValue);
         notNode.CreateAndAddAsChild(matchingComponent);
 
@@ -172,7 +172,7 @@ internal class TimestampAttributeDetector
 
         notComponent = LdapFilterComponent.CreateNotComponent();
         notNode = innerPattern.CreateAndAddAsChild(notComponent);
-        matchingComponent = LdapFilterComponent.CreateMatchingComponent(attributeParam, LdapMatchingType.Equals,
+        matchingComponent = LdapFilterComponent.CreateMatchingComponent(attributeParam, LdapMatchingType.EqualityMatch,
             TimestampAttributePatternBase.NeverValue);
         notNode.CreateAndAddAsChild(matchingComponent);
 
