@@ -276,7 +276,7 @@ namespace Daldalio.Adaxes.CommandPipeline {
                 try {
                     bool restored = queueBackupHelper.LoadCommandQueue(out backupFilePath);
                     if (restored) {
-                        Logger.Log(LogEvent.CommadQueueRestoredAfterInvalidShutdown);
+                        Logger.Log(LogMessagesService.InfoPendingOperationHaveBeenRestored);
                     }
                 } catch (Exception e) {
                     StringBuilder backupPaths = new StringBuilder();
@@ -329,7 +329,7 @@ namespace Daldalio.Adaxes.CommandPipeline {
                 commandsToExec = commandQueue.RecoverCommands();
             } catch (Exception e) {
                 commandsToExec = null;
-                Logger.Log(LogEvent.ErrorOccurredDuringCommandRecovery, new LogMessageOptions() { Exception = e });
+                Logger.Log(LogMessagesService.ErrorFailedToRecoverCommandQueueCommands, new LogMessageOptions() { Exception = e });
             }
             executionLogManager = new ExecutionLogManager(ExecutionLogManagerContainerRdn, commandQueue.Container);
 
@@ -341,7 +341,7 @@ namespace Daldalio.Adaxes.CommandPipeline {
                 try {
                     commandQueue.ExecuteRecoveredCommands(commandsToExec);
                 } catch (Exception e) {
-                    Logger.Log(LogEvent.ErrorOccurredDuringRecoveredCommandsExecution, new LogMessageOptions() { Exception = e });
+                    Logger.Log(LogMessagesService.ErrorFailedToExecuteRecoveredQueueCommands, new LogMessageOptions() { Exception = e });
                 }
             }
 
@@ -481,9 +481,9 @@ namespace Daldalio.Adaxes.CommandPipeline {
             try {
                 var queueBackupHelper = CreateCommandQueueBackupHelper();
                 queueBackupHelper.SaveCommandQueue();
-                Logger.Log(LogEvent.CommadQueueSavedForRestore);
+                Logger.Log(LogMessagesService.InfoPendingOperationHaveBeenBackedUp);
             } catch (Exception e) {
-                Logger.Log(LogEvent.ErrorOccurredDuringCommandQueueSave, new LogMessageOptions() { Exception = e });
+                Logger.Log(LogMessagesService.ErrorBackupPendingOperations, new LogMessageOptions() { Exception = e });
             }
         }
 
@@ -728,7 +728,7 @@ namespace Daldalio.Adaxes.CommandPipeline {
                             if ((oldState == OPERATION_STATE_ENUM.ADM_OPERATION_STATE_DECLINED && command.State != OPERATION_STATE_ENUM.ADM_OPERATION_STATE_DECLINED) ||
                                 (oldState == OPERATION_STATE_ENUM.ADM_OPERATION_STATE_PROCESSED && command.State != OPERATION_STATE_ENUM.ADM_OPERATION_STATE_PROCESSED) ||
                                 (oldState == OPERATION_STATE_ENUM.ADM_OPERATION_STATE_SUSPENDED && command.State != OPERATION_STATE_ENUM.ADM_OPERATION_STATE_SUSPENDED)) {
-                                Logger.Log(LogEvent.WarningProcessorSetIncorrectCommandState, processorIter.Current.Name, command.State, command, oldState);
+                                Logger.Log(LogMessagesService.WarningProcessorSetIncorrectCommandState, processorIter.Current.Name, command.State, command, oldState);
                                 command.State = oldState;
                             }
 
@@ -747,7 +747,7 @@ namespace Daldalio.Adaxes.CommandPipeline {
                         throw;
                     } catch (Exception e) {
                         command.State = OPERATION_STATE_ENUM.ADM_OPERATION_STATE_DECLINED;
-                        Logger.Log(LogEvent.ProcessCommandUnhandledException, new LogMessageOptions() { Exception = e });
+                        Logger.Log(LogMessagesService.ErrorUnhandledExceptionThrownWhileProcessingCommand, new LogMessageOptions() { Exception = e });
                         string message = string.Format(CultureInfo.CurrentCulture, Strings.ExecutionLogErrorUnhandledExceptionThrownWhileProcessingCommandTemplate, e);
                         command.ExecutionLog.Add(new AdmExecutionLogEntry(ComHresult.E_UNEXPECTED, MessageType.Error, message, Strings.PipelineProcessorName));
                     }
@@ -782,12 +782,12 @@ namespace Daldalio.Adaxes.CommandPipeline {
                  command.State == OPERATION_STATE_ENUM.ADM_OPERATION_STATE_SUCCESSFULLY_EXECUTED ||
                  command.State == OPERATION_STATE_ENUM.ADM_OPERATION_STATE_UNINITIALIZED) {
 
-                Logger.Log(LogEvent.WarningProcessorSetIncorrectCommandState, processor.Name, command.State, command, OPERATION_STATE_ENUM.ADM_OPERATION_STATE_NEW);
+                Logger.Log(LogMessagesService.WarningProcessorSetIncorrectCommandState, processor.Name, command.State, command, OPERATION_STATE_ENUM.ADM_OPERATION_STATE_NEW);
                 command.State = OPERATION_STATE_ENUM.ADM_OPERATION_STATE_NEW;
             }
 
             if (command.ExecutionStage != expectedExecStage) {
-                Logger.Log(LogEvent.WarningProcessorSetIncorrectCommandStage, processor.Name, command.ExecutionStage, command, expectedExecStage);
+                Logger.Log(LogMessagesService.WarningProcessorSetIncorrectExecutionStage, processor.Name, command.ExecutionStage, command, expectedExecStage);
                 command.ExecutionStage = expectedExecStage;
             }
         }
@@ -809,7 +809,7 @@ namespace Daldalio.Adaxes.CommandPipeline {
                 return;
             }
 
-            Logger.Log(LogEvent.CommandProcessorThrewException, processor.Name, command, new LogMessageOptions() { Exception = e });
+            Logger.Log(LogMessagesService.ErrorCommandProcessorThrewException, processor.Name, command, new LogMessageOptions() { Exception = e });
 
             string message = FormattedMessageUtils.Format(new CommandProcessingException(string.Format(CultureInfo.CurrentCulture, Strings.ErrorExecLogCmmandProcessorThrewExceptionTemplate, processor.Name), e), FormattedMessageContent.BriefStackTrace);
             command.ExecutionLog.Add(new AdmExecutionLogEntry((int)ComHresult.E_FAIL, MessageType.Error, message, processor.Name));
