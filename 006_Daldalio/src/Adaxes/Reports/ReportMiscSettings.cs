@@ -39,7 +39,7 @@ namespace Daldalio.Adaxes.Reports {
         byte[] byteArray = stream.ToArray();
         // The common serialized-XML property is used here, whereas related reports use their own
         // attribute.
-        reportArg.Put(AdmCommonPutExPropNames.SerializedXmlData, Encoding.UTF8.GetString(byteArray));
+        reportArg.Put(Ldap.AttributeNames.AdmSerializedXmlData, Encoding.UTF8.GetString(byteArray));
       }
 
       return null;
@@ -53,7 +53,7 @@ namespace Daldalio.Adaxes.Reports {
       // Reset first, so missing data, or XML without a misc element, leaves the setting false.
       this.generateOnOpen = false;
 
-      string seriliazedMisc = AdsiHelper.GetAttributeValue<string>(reportArg, AdmCommonPutExPropNames.SerializedXmlData, null, false);
+      string seriliazedMisc = AdsiHelper.GetAttributeValue<string>(reportArg, Ldap.AttributeNames.AdmSerializedXmlData, null, false);
       if (!String.IsNullOrEmpty(seriliazedMisc)) {
         using (MemoryStream stream = new MemoryStream(Encoding.UTF8.GetBytes(seriliazedMisc))) {
           XmlReaderSettings settings = new XmlReaderSettings();

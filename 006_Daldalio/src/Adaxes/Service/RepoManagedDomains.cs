@@ -206,7 +206,7 @@ internal partial class RepoManagedDomains : RepoConfigObjects<ManagedDomainDto, 
 		// is treated as a domain name and bound as the child "dc=<name>".
 		if (Guid.TryParse(idOrName, out var id))
 		{
-			AdmSearchResult? admSearchResult = ((IEnumerable<AdmSearchResult>)DirectorySearcherBuilder.Default(((RepoBase)this).ClientContext, bAsynchronous: true, domainContainerPath).Scope(ADS_SCOPEENUM.ADS_SCOPE_SUBTREE).Criteria(Criteria.Create(new[] { id }, "adm-ManagedDomain")).PropertiesToLoad("objectClass", "objectGuid")
+			AdmSearchResult? admSearchResult = ((IEnumerable<AdmSearchResult>)DirectorySearcherBuilder.Default(this.ClientContext, true, domainContainerPath).Scope(ADS_SCOPEENUM.ADS_SCOPE_SUBTREE).Criteria(Criteria.Create(new[] { id }, "adm-ManagedDomain")).PropertiesToLoad("objectClass", "objectGuid")
 				.Build()).ToArray().FirstOrDefault();
 			if (admSearchResult == null)
 			{
@@ -216,7 +216,7 @@ internal partial class RepoManagedDomains : RepoConfigObjects<ManagedDomainDto, 
 				}
 				throw new DirectoryObjectNotFoundException();
 			}
-			return (IAdmManagedDomain)(object)AdmObjectBinder.BindToObject(admSearchResult, ((RepoBase)this).ClientContext, bIgnoreDistinguishedNameProperty: true);
+			return (IAdmManagedDomain)(object)AdmObjectBinder.BindToObject(admSearchResult, this.ClientContext, true);
 		}
 		AdsPath domainPath = domainContainerPath.CreateChildPath(((object)new Rdn("dc", idOrName)).ToString());
 		try

@@ -406,7 +406,7 @@ namespace Daldalio.Adaxes.ApprovalRequests
                 IDirectoryServerInfo server = ServerInfoFactory.GetServerInfo( obj.ObjectInfo.Path.Server );
                 // Manager is allowed only when it is among the attributes the forest schema
                 // collects for the object's class.
-                IDirectorySchemaObjectAttributes attributes = ServiceDirectorySchemaProvider.Schema.GetQueries( server.ForestName ).CollectAttributes( obj.Class );
+                ISet<string> attributes = ServiceDirectorySchemaProvider.Schema.GetQueries( server.ForestName ).CollectAttributes( obj.Class, QueryAttributeOptions.GetEverything );
                 if ( attributes.Contains( "manager" ) )
                     managerPropertyAllowed = true;
             }

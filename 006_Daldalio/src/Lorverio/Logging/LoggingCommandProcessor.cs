@@ -599,9 +599,9 @@ namespace Daldalio.Adaxes.Logging
             {
                 case OPERATION_STATE_ENUM.POSTPONED:
                 case OPERATION_STATE_ENUM.ERROR:
-                    return SyslogMessageSeverity.Error;
+                    return SyslogSeverities.Error;
                 default:
-                    return SyslogMessageSeverity.Informational;
+                    return SyslogSeverities.Information;
             }
         }
 
@@ -931,7 +931,7 @@ namespace Daldalio.Adaxes.Logging
                 Encoding encoding = string.IsNullOrEmpty(encodingName) ? Encoding.UTF8 : Encoding.GetEncoding(encodingName);
                 var clientParams = new SyslogClientParameters(SyslogEndpoint.Parse(servers[0]), sizeLimit, encoding);
 
-                int facility = AdsiHelper.GetAttributeValue<int>(serviceLogPropertyList, "adm-ServiceLogSyslogMessageFacility", SyslogMessageFacility.User);
+                int facility = AdsiHelper.GetAttributeValue<int>(serviceLogPropertyList, "adm-ServiceLogSyslogMessageFacility", SyslogFacilities.User);
                 // A null severity means each record's state picks its severity.
                 int? severity = AdsiHelper.GetAttributeValue<int?>(serviceLogPropertyList, "adm-ServiceLogSyslogMessageSeverity", null);
 

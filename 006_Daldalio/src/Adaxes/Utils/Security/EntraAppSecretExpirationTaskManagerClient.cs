@@ -579,7 +579,7 @@ namespace Daldalio.Adaxes.Utils.Security
 
           private void PublishNotice(string notice, string noticeId)
           {
-              board.PublishNotice(notice, (ADM_SERVICENOTICETYPE_ENUM)ServiceNoticeType.Warning, noticeId, string.Empty);
+              board.PublishNotice(notice, ADM_SERVICENOTICETYPE_ENUM.ADM_SERVICENOTICETYPE_ALERT, noticeId, string.Empty);
               publishedNoticeIds.Add(noticeId);
           }
 
