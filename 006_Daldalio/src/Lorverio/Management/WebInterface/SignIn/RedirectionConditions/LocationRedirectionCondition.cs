@@ -6,11 +6,9 @@ using Daldalio.Adaxes.Adsi.BusinessRules;
 using Daldalio.Adaxes.Adsi.Utils;
 using Daldalio.Adaxes.Interop.Adsi;
 using Daldalio.Adaxes.Interop.Adsi.BusinessRules;
-using Daldalio.Adaxes.Interop.Adsi.DirectoryServices;
 using Daldalio.Adaxes.Management.WebInterface.Common;
 using Daldalio.Adaxes.Models.WebApp.WebInterfaceConfiguration.SignIn.RedirectionConditions;
 using Daldalio.Adaxes.Utils;
-using Daldalio.Apm.Runtime.Serialization;
 
 namespace Daldalio.Adaxes.Management.WebInterface.SignIn.RedirectionConditions
 {
@@ -165,13 +163,13 @@ namespace Daldalio.Adaxes.Management.WebInterface.SignIn.RedirectionConditions
             {
                 // With no signed-in user, or no usable container or ancestor list, the user counts
                 // as not located in the container, so only the "is not" operator matches.
-                return isOperator == ADM_ISOPERATOR_ENUM.ADM_ISNOT;
+                return isOperator == ADM_ISOPERATOR_ENUM.ADM_ISOPERATOR_ISNOT;
             }
 
             var containerGuid = GetContainerGuid();
             if (containerGuid == null)
             {
-                return isOperator == ADM_ISOPERATOR_ENUM.ADM_ISNOT;
+                return isOperator == ADM_ISOPERATOR_ENUM.ADM_ISOPERATOR_ISNOT;
             }
 
             // The ancestor guids are read as byte arrays; the first entry is taken as the direct
@@ -180,7 +178,7 @@ namespace Daldalio.Adaxes.Management.WebInterface.SignIn.RedirectionConditions
             if (ancestors == null ||
                 ancestors.Length == 0)
             {
-                return isOperator == ADM_ISOPERATOR_ENUM.ADM_ISNOT;
+                return isOperator == ADM_ISOPERATOR_ENUM.ADM_ISOPERATOR_ISNOT;
             }
 
             // One-level compares only the first ancestor; otherwise any ancestor at any depth
@@ -191,10 +189,10 @@ namespace Daldalio.Adaxes.Management.WebInterface.SignIn.RedirectionConditions
                 byte[] ancestorGuid = (byte[])ancestors[0];
                 if (ByteArrayComparer.Default.Equals(ancestorGuid, containerGuid))
                 {
-                    return isOperator == ADM_ISOPERATOR_ENUM.ADM_IS;
+                    return isOperator == ADM_ISOPERATOR_ENUM.ADM_ISOPERATOR_IS;
                 }
 
-                return isOperator == ADM_ISOPERATOR_ENUM.ADM_ISNOT;
+                return isOperator == ADM_ISOPERATOR_ENUM.ADM_ISOPERATOR_ISNOT;
             }
 
             // Indirect membership check
@@ -202,11 +200,11 @@ namespace Daldalio.Adaxes.Management.WebInterface.SignIn.RedirectionConditions
             {
                 if (ByteArrayComparer.Default.Equals(ancestorGuid, containerGuid))
                 {
-                    return isOperator == ADM_ISOPERATOR_ENUM.ADM_IS;
+                    return isOperator == ADM_ISOPERATOR_ENUM.ADM_ISOPERATOR_IS;
                 }
             }
 
-            return isOperator == ADM_ISOPERATOR_ENUM.ADM_ISNOT;
+            return isOperator == ADM_ISOPERATOR_ENUM.ADM_ISOPERATOR_ISNOT;
         }
 
         /// <summary>
