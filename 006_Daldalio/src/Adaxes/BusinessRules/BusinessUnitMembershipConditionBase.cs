@@ -143,7 +143,7 @@ namespace Daldalio.Adaxes.BusinessRules
             catch (System.Runtime.InteropServices.COMException exc)
             {
                 // The business unit may have been deleted already
-                if (exc.ErrorCode == ComHresult.FromWin32(WinError.ERROR_DS_NO_SUCH_OBJECT))
+                if (exc.ErrorCode == ComHresult.FromWin32(ComHresult.ERROR_DS_NO_SUCH_OBJECT))
                 {
                     // A deleted unit has no members: "is not a member" holds, and "is a member"
                     // and unknown operators fail.
@@ -205,7 +205,7 @@ namespace Daldalio.Adaxes.BusinessRules
             }
             catch (System.Runtime.InteropServices.COMException exc)
             {
-                if (exc.ErrorCode == ComHresult.FromWin32(WinError.ERROR_DS_NO_SUCH_OBJECT))
+                if (exc.ErrorCode == ComHresult.FromWin32(ComHresult.ERROR_DS_NO_SUCH_OBJECT))
                 {
                     myGuid = Guid.Empty;
                 }
@@ -224,7 +224,7 @@ namespace Daldalio.Adaxes.BusinessRules
             }
             catch (System.Runtime.InteropServices.COMException exc)
             {
-                if (exc.ErrorCode == ComHresult.FromWin32(WinError.ERROR_DS_NO_SUCH_OBJECT))
+                if (exc.ErrorCode == ComHresult.FromWin32(ComHresult.ERROR_DS_NO_SUCH_OBJECT))
                 {
                     condGuid = Guid.Empty;
                 }
@@ -254,7 +254,7 @@ namespace Daldalio.Adaxes.BusinessRules
             }
             catch (System.Runtime.InteropServices.COMException exc)
             {
-                if (exc.ErrorCode == ComHresult.FromWin32(WinError.ERROR_DS_NO_SUCH_OBJECT))
+                if (exc.ErrorCode == ComHresult.FromWin32(ComHresult.ERROR_DS_NO_SUCH_OBJECT))
                 {
                     myGuid = Guid.Empty;
                 }

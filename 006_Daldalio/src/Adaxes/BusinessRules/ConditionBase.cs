@@ -392,7 +392,7 @@ namespace Daldalio.Adaxes.BusinessRules
                 // A missing property or a deleted target means "no value"; any other COM error
                 // goes to the caller.
                 if (exc.ErrorCode != ComHresult.E_ADS_PROPERTY_NOT_FOUND
-                    && exc.ErrorCode != ComHresult.FromWin32(WinError.ERROR_DS_NO_SUCH_OBJECT))
+                    && exc.ErrorCode != ComHresult.FromWin32(ComHresult.ERROR_DS_NO_SUCH_OBJECT))
                 {
                     throw;
                 }

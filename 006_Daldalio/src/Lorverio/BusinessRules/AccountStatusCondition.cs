@@ -313,6 +313,8 @@ public class AccountStatusCondition : ConditionBase, IAdmAccountStatusCondition
 
 	#endregion
 
+	private ADM_ACCOUNTSTATUS_ENUM accountStatus;
+
 } // class AccountStatusCondition
 
 } // namespace Daldalio.Lorverio.BusinessRules

@@ -41,7 +41,7 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions
 
         private bool inheritParentPermissions = defaultInheritParentPermissions;
         private bool setUserAsOwner = defaultSetUserAsOwner;
-        private static readonly XmlQualifiedName xsdTypeQualifiedName = new XmlQualifiedName(name, AdaxesNamespace);
+        private static readonly XmlQualifiedName xsdTypeQualifiedName = new XmlQualifiedName(name, XmlSerializationHelper.AdaxesNamespace);
 
         #endregion Fields
 

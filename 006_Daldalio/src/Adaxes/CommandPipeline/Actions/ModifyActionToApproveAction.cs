@@ -41,7 +41,7 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions
 		private const string tagModifications = "modifications";
 
 		private static readonly XmlQualifiedName xsdTypeQualifiedName =
-			new XmlQualifiedName(xsdType, XmlSerializationHelper.AdaxesSchemaNamespace);
+			new XmlQualifiedName(xsdType, XmlSerializationHelper.AdaxesNamespace);
 
 		/// <summary>
 		/// Pending property changes to apply to the approval request; null and an empty list both
@@ -95,7 +95,7 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions
 			// missing element leaves Modifications null.
 			if (this.modifications != null)
 			{
-				writer.WriteStartElement(tagModifications, XmlSerializationHelper.AdaxesSchemaNamespace);
+				writer.WriteStartElement(tagModifications, XmlSerializationHelper.AdaxesNamespace);
 				((IXmlSerializable)this.Modifications).WriteXml(writer);
 				writer.WriteEndElement();
 			}
@@ -130,7 +130,7 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions
 			if (base.ReadXmlSubElement(reader, state))
 				return true;
 
-			if (reader.IsStartElement(tagModifications, XmlSerializationHelper.AdaxesSchemaNamespace))
+			if (reader.IsStartElement(tagModifications, XmlSerializationHelper.AdaxesNamespace))
 			{
 				// Each modifications element replaces any earlier list rather than merging into
 				// it.

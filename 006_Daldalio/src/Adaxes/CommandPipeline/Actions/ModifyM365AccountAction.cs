@@ -36,7 +36,7 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions
 	[XmlSchemaProvider(@"GetSchema")]
 	public class ModifyM365AccountAction : SetPropertiesAction, IAdmModifyM365AccountAction
 	{
-		private static readonly XmlQualifiedName xsdTypeName = new XmlQualifiedName("ModifyM365AccountAction", XmlSerializationHelper.AdaxesSchemaNamespace);
+		private static readonly XmlQualifiedName xsdTypeName = new XmlQualifiedName("ModifyM365AccountAction", XmlSerializationHelper.AdaxesNamespace);
 
 		private const string version = "1.0";
 

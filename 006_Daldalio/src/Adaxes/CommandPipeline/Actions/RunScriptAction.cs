@@ -22,7 +22,7 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions
     [XmlSchemaProvider("GetSchema")]
     public class RunScriptAction : ActionBase, IAdmRunScriptAction, IAdmRunScriptAction2, IAdmRunScriptAction3, IAdmPowerShellEnvironment
     {
-        private static readonly XmlQualifiedName xsdTypeQualifiedName = new XmlQualifiedName("RunScriptAction", XmlNamespace);
+        private static readonly XmlQualifiedName xsdTypeQualifiedName = new XmlQualifiedName("RunScriptAction", XmlSerializationHelper.AdaxesNamespace);
 
         private ADM_SCRIPTTYPE_ENUM type = ADM_SCRIPTTYPE_ENUM.ADM_SCRIPTTYPE_VBSCRIPT;
         private string description;
@@ -293,13 +293,13 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions
                 return true;
             }
 
-            if (reader.IsStartElement(tagDescription, XmlNamespace))
+            if (reader.IsStartElement(tagDescription, XmlSerializationHelper.AdaxesNamespace))
             {
                 ScriptDescription = reader.ReadString();
                 return true;
             }
 
-            if (reader.IsStartElement(tagScript, XmlNamespace))
+            if (reader.IsStartElement(tagScript, XmlSerializationHelper.AdaxesNamespace))
             {
                 Script = reader.ReadString();
                 return true;
@@ -307,7 +307,7 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions
 
             // Stored credentials are only collected here; they are applied in ReadXmlComplete once
             // every sub-element has been read.
-            if (reader.IsStartElement(tagRunAsUser, XmlNamespace))
+            if (reader.IsStartElement(tagRunAsUser, XmlSerializationHelper.AdaxesNamespace))
             {
                 reader.ReadStartElement();
                 byte[] protectedValue = XmlSerializationHelper.ReadBinaryAsBase64(reader);
@@ -318,7 +318,7 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions
                 return true;
             }
 
-            if (reader.IsStartElement(tagRunAsPassword, XmlNamespace))
+            if (reader.IsStartElement(tagRunAsPassword, XmlSerializationHelper.AdaxesNamespace))
             {
                 reader.ReadStartElement();
                 byte[] protectedValue = XmlSerializationHelper.ReadBinaryAsBase64(reader);
@@ -329,7 +329,7 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions
                 return true;
             }
 
-            if (reader.IsStartElement(tagContextAction, XmlNamespace))
+            if (reader.IsStartElement(tagContextAction, XmlSerializationHelper.AdaxesNamespace))
             {                
                 // Assigning through the property applies the circularity check to the loaded step
                 // as well.
@@ -376,10 +376,10 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions
 
             if (!string.IsNullOrEmpty(ScriptDescription))
             {
-                writer.WriteElementString(RunScriptAction.tagDescription, XmlNamespace, ScriptDescription);
+                writer.WriteElementString(RunScriptAction.tagDescription, XmlSerializationHelper.AdaxesNamespace, ScriptDescription);
             }
 
-            writer.WriteElementString(RunScriptAction.tagScript, XmlNamespace, Script);
+            writer.WriteElementString(RunScriptAction.tagScript, XmlSerializationHelper.AdaxesNamespace, Script);
 
             // Credentials appear in the XML only when a storage entry exists and still resolves;
             // both values are written encrypted, never in plain text.
@@ -394,11 +394,11 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions
                     byte[] protectedUsername = DataProtector.ProtectData(System.Text.Encoding.UTF8.GetBytes(username));
                     byte[] protectedPassword = DataProtector.ProtectData(System.Text.Encoding.UTF8.GetBytes(password));
 
-                    writer.WriteStartElement(tagRunAsUser, XmlNamespace);
+                    writer.WriteStartElement(tagRunAsUser, XmlSerializationHelper.AdaxesNamespace);
                     writer.WriteBase64(protectedUsername, 0, protectedUsername.Length);
                     writer.WriteEndElement();
 
-                    writer.WriteStartElement(tagRunAsPassword, XmlNamespace);
+                    writer.WriteStartElement(tagRunAsPassword, XmlSerializationHelper.AdaxesNamespace);
                     writer.WriteBase64(protectedPassword, 0, protectedPassword.Length);
                     writer.WriteEndElement();
                 }

@@ -18,7 +18,7 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions
     [XmlSchemaProvider("GetSchema")]
     public class ScheduledTaskAction : ActionBase, Interop.Adsi.ScheduledTasks.IAdmScheduledTaskAction
     {
-        private static readonly XmlQualifiedName xsdTypeQualifiedName = new XmlQualifiedName("ScheduledTaskAction", XmlNamespace);
+        private static readonly XmlQualifiedName xsdTypeQualifiedName = new XmlQualifiedName("ScheduledTaskAction", XmlSerializationHelper.AdaxesNamespace);
 
         private Guid scheduledTaskId;
         private string scheduledTaskName;
@@ -112,7 +112,7 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions
             // fallback name, is written to the XML as well.
             if (!string.IsNullOrEmpty(ScheduledTaskName))
             {
-                writer.WriteElementString(tagName, XmlNamespace,
+                writer.WriteElementString(tagName, XmlSerializationHelper.AdaxesNamespace,
                                                 ScheduledTaskName);
             }
         }

@@ -20,7 +20,7 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions
     [XmlSchemaProvider("GetSchema")]
     public class SearchAction : GetPropertiesAction, ISearchAction
     {
-        private static readonly XmlQualifiedName xsdTypeQualifiedName = new XmlQualifiedName("SearchAction", XmlNamespace);
+        private static readonly XmlQualifiedName xsdTypeQualifiedName = new XmlQualifiedName("SearchAction", XmlSerializationHelper.AdaxesNamespace);
 
         private HashSet<string> additionalRequestedProperties;
         private ADS_SECURITY_INFO_ENUM additionalSecurityDescriptorInfo;

@@ -127,7 +127,7 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions
 
             // The element is always written, even when empty, so the unschedule-all meaning
             // survives a round trip.
-            writer.WriteElementString (tagScheduleReportData, AdaxesNamespaceUri, scheduleDataString);
+            writer.WriteElementString (tagScheduleReportData, XmlSerializationHelper.AdaxesNamespace, scheduleDataString);
         }
 
         public static XmlQualifiedName GetSchema (XmlSchemaSet schemas)
@@ -157,7 +157,7 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions
             if (base.ReadXmlSubElement (reader, state))
                 return true;
 
-            if (reader.IsStartElement (tagScheduleReportData, AdaxesNamespaceUri))
+            if (reader.IsStartElement (tagScheduleReportData, XmlSerializationHelper.AdaxesNamespace))
             {
                 // ReadString returns an empty string for an empty element. That case is handled
                 // together with null below.
@@ -328,7 +328,7 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions
         private const string tagScheduleReportData = "scheduleReportData";
 
         private static readonly XmlQualifiedName xsdTypeQualifiedName =
-            new XmlQualifiedName (xsdType, AdaxesNamespaceUri);
+            new XmlQualifiedName (xsdType, XmlSerializationHelper.AdaxesNamespace);
 
         #endregion
 

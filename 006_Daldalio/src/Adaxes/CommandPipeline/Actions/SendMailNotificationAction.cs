@@ -145,13 +145,13 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions
             base.WriteXml (writer);
 
             if (!string.IsNullOrEmpty (RecipientAddresses))
-                writer.WriteElementString (tagRecipients, AdaxesNamespaceUri, RecipientAddresses);
+                writer.WriteElementString (tagRecipients, XmlSerializationHelper.AdaxesNamespace, RecipientAddresses);
 
             if (!string.IsNullOrEmpty (Subject))
-                writer.WriteElementString (tagSubject, AdaxesNamespaceUri, Subject);
+                writer.WriteElementString (tagSubject, XmlSerializationHelper.AdaxesNamespace, Subject);
 
             if (!string.IsNullOrEmpty (Text))
-                writer.WriteElementString (tagText, AdaxesNamespaceUri, Text);
+                writer.WriteElementString (tagText, XmlSerializationHelper.AdaxesNamespace, Text);
         }
 
         public static XmlQualifiedName GetSchema (XmlSchemaSet schemas)
@@ -193,19 +193,19 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions
             if (base.ReadXmlSubElement (reader, state))
                 return true;
 
-            if (reader.IsStartElement (tagRecipients, AdaxesNamespaceUri))
+            if (reader.IsStartElement (tagRecipients, XmlSerializationHelper.AdaxesNamespace))
             {
                 RecipientAddresses = reader.ReadString ();
                 return true;
             }
 
-            if (reader.IsStartElement (tagSubject, AdaxesNamespaceUri))
+            if (reader.IsStartElement (tagSubject, XmlSerializationHelper.AdaxesNamespace))
             {
                 Subject = reader.ReadString ();
                 return true;
             }
 
-            if (reader.IsStartElement (tagText, AdaxesNamespaceUri))
+            if (reader.IsStartElement (tagText, XmlSerializationHelper.AdaxesNamespace))
             {
                 Text = reader.ReadString ();
                 return true;
@@ -512,7 +512,7 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions
         private const string xsdType = "SendMailNotificationAction";
 
         private static readonly XmlQualifiedName xsdTypeQualifiedName =
-            new XmlQualifiedName (xsdType, AdaxesNamespaceUri);
+            new XmlQualifiedName (xsdType, XmlSerializationHelper.AdaxesNamespace);
 
         #endregion
 

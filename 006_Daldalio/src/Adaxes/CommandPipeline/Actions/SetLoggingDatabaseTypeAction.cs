@@ -239,7 +239,7 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions
 
         protected override XmlQualifiedName XsdTypeQualifiedName
         {
-            get { return new XmlQualifiedName(xsdType, AdaxesNamespace); }
+            get { return new XmlQualifiedName(xsdType, XmlSerializationHelper.AdaxesNamespace); }
         }
 
         protected override string CurrentVersion
@@ -255,7 +255,7 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions
             }
 
             schemas.Add(XmlSerializationHelper.AdaxesCoreSchema);
-            return new XmlQualifiedName(xsdType, AdaxesNamespace);
+            return new XmlQualifiedName(xsdType, XmlSerializationHelper.AdaxesNamespace);
         }
 
         public override void WriteXml(XmlWriter writer)

@@ -30,7 +30,7 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions
 
         protected override XmlQualifiedName XsdTypeQualifiedName
         {
-            get { return new XmlQualifiedName(xsdType, AdaxesNamespace); }
+            get { return new XmlQualifiedName(xsdType, XmlSerializationHelper.AdaxesNamespace); }
         }
 
         protected override string CurrentVersion

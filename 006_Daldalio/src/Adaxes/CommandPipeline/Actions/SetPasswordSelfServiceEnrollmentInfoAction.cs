@@ -28,7 +28,7 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions
         private const string tagAnswer = "answer";
 
         private static readonly XmlQualifiedName xsdTypeQualifiedName =
-            new XmlQualifiedName(xsdType, AdaxesNamespace);
+            new XmlQualifiedName(xsdType, XmlSerializationHelper.AdaxesNamespace);
 
         private IAdmPasswordSelfServiceEnrollmentInfo enrollmentInfo;
 
@@ -76,7 +76,7 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions
 
             if (enrollmentInfo != null)
             {
-                writer.WriteStartElement(tagEnrollmentInfo, AdaxesNamespace);
+                writer.WriteStartElement(tagEnrollmentInfo, XmlSerializationHelper.AdaxesNamespace);
 
                 // An empty policy GUID is left out; on reading, a missing attribute gives null, so
                 // empty and null do not survive a round trip unchanged.
@@ -94,12 +94,12 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions
                         IAdmPasswordSelfServiceQuestionWithAnswer qna =
                             enrollmentInfo.QuestionsWithAnswers[i];
 
-                        writer.WriteStartElement(tagQuestionWithAnswer, AdaxesNamespace);
+                        writer.WriteStartElement(tagQuestionWithAnswer, XmlSerializationHelper.AdaxesNamespace);
 
                         // Each pair is written as a question element followed by an answer
                         // element, and the reader expects exactly that order.
-                        writer.WriteElementString(tagQuestion, AdaxesNamespace, qna.Question);
-                        writer.WriteElementString(tagAnswer, AdaxesNamespace, qna.Answer);
+                        writer.WriteElementString(tagQuestion, XmlSerializationHelper.AdaxesNamespace, qna.Question);
+                        writer.WriteElementString(tagAnswer, XmlSerializationHelper.AdaxesNamespace, qna.Answer);
 
                         writer.WriteEndElement();
                     }
@@ -128,7 +128,7 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions
                 return true;
             }
 
-            if (reader.IsStartElement(tagEnrollmentInfo, AdaxesNamespace))
+            if (reader.IsStartElement(tagEnrollmentInfo, XmlSerializationHelper.AdaxesNamespace))
             {
                 // The info is always created once the element is present, so an enrollment with no
                 // pairs reads back as an enroll, not a disenroll.
@@ -145,7 +145,7 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions
 
                 // The loop stops at the first node that is not a questionWithAnswer element.
                 while (reader.LocalName == tagQuestionWithAnswer &&
-                    reader.NamespaceURI == AdaxesNamespace &&
+                    reader.NamespaceURI == XmlSerializationHelper.AdaxesNamespace &&
                     reader.NodeType == XmlNodeType.Element)
                 {
                     AdmPasswordSelfServiceQuestionWithAnswer qna =
@@ -155,11 +155,11 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions
                     reader.ReadStartElement();
                     reader.MoveToContent();
 
-                    qna.Question = reader.ReadElementString(tagQuestion, AdaxesNamespace);
+                    qna.Question = reader.ReadElementString(tagQuestion, XmlSerializationHelper.AdaxesNamespace);
 
                     reader.MoveToContent();
 
-                    qna.Answer = reader.ReadElementString(tagAnswer, AdaxesNamespace);
+                    qna.Answer = reader.ReadElementString(tagAnswer, XmlSerializationHelper.AdaxesNamespace);
 
                     questions.Add(qna);
 

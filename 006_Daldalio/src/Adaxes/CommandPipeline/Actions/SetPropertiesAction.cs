@@ -1113,7 +1113,7 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions
 						}
 						catch (COMException ex)
 						{
-							if (ex.ErrorCode != ComHresult.FromWin32(WinError.ERROR_DS_NO_SUCH_OBJECT))
+							if (ex.ErrorCode != ComHresult.FromWin32(ComHresult.ERROR_DS_NO_SUCH_OBJECT))
 								resultValues[i] = val;
 							throw;
 						}
@@ -2036,7 +2036,7 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions
 			{
 				// 'There is no such object on the server.'
 				// 'The directory property cannot be found in the cache.'
-				if (e.ErrorCode == ComHresult.FromWin32(WinError.ERROR_DS_NO_SUCH_OBJECT) ||
+				if (e.ErrorCode == ComHresult.FromWin32(ComHresult.ERROR_DS_NO_SUCH_OBJECT) ||
 					e.ErrorCode == E_ADS_PROPERTY_NOT_FOUND)
 				{
 					return defaultValue;

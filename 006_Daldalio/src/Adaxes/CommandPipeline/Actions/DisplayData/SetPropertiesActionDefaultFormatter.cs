@@ -19,6 +19,7 @@ using Daldalio.Adaxes.Resources;
 using Daldalio.Adaxes.Utils;
 using Daldalio.Adaxes.Utils.DisplayData;
 using Daldalio.Adaxes.Utils.Mime;
+using Daldalio.Adaxes.Ldap;
 
 namespace Daldalio.Adaxes.CommandPipeline.Actions.DisplayData
 {
@@ -322,9 +323,9 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions.DisplayData
                 if (objectType != null)
                 {
                     if (StringComparer.OrdinalIgnoreCase.Equals(objectType, Daldalio.Adaxes.Ldap.ObjectClassNames.User)
-                        || StringComparer.OrdinalIgnoreCase.Equals(objectType, AdmClasses.Contact)
-                        || StringComparer.OrdinalIgnoreCase.Equals(objectType, AdmClasses.InetOrgPerson)
-                        || StringComparer.OrdinalIgnoreCase.Equals(objectType, AdmClasses.LinkedMailbox))
+                        || StringComparer.OrdinalIgnoreCase.Equals(objectType, ObjectClassNames.Contact)
+                        || StringComparer.OrdinalIgnoreCase.Equals(objectType, ObjectClassNames.InetOrgPerson)
+                        || StringComparer.OrdinalIgnoreCase.Equals(objectType, ObjectClassNames.AdmLinkedMailbox))
                     {
                         return GetOrderedProperties(userProps, action);
                     }
@@ -334,7 +335,7 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions.DisplayData
                         return GetOrderedProperties(groupProps, action);
                     }
 
-                    if (StringComparer.OrdinalIgnoreCase.Equals(objectType, AdmClasses.Computer))
+                    if (StringComparer.OrdinalIgnoreCase.Equals(objectType, ObjectClassNames.Computer))
                     {
                         return GetOrderedProperties(computerProps, action);
                     }
@@ -344,13 +345,13 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions.DisplayData
                         return GetOrderedProperties(ouProps, action);
                     }
 
-                    if (StringComparer.OrdinalIgnoreCase.Equals(objectType, AdmClasses.Container))
+                    if (StringComparer.OrdinalIgnoreCase.Equals(objectType, ObjectClassNames.Container))
                     {
                         return GetOrderedProperties(containerProps, action);
                     }
 
                     if (StringComparer.OrdinalIgnoreCase.Equals(objectType, Daldalio.Adaxes.Ldap.ObjectClassNames.AdmRoomMailbox)
-                        || StringComparer.OrdinalIgnoreCase.Equals(objectType, AdmClasses.EquipmentMailbox))
+                        || StringComparer.OrdinalIgnoreCase.Equals(objectType, ObjectClassNames.AdmEquipmentMailbox))
                     {
                         return GetOrderedProperties(resourceMailboxProps, action);
                     }
@@ -925,7 +926,7 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions.DisplayData
                     return ActionNameTemplates.Role;
                 }
 
-                if (StringComparer.OrdinalIgnoreCase.Equals(objClass, AdmClasses.BusinessRule))
+                if (StringComparer.OrdinalIgnoreCase.Equals(objClass, ObjectClassNames.AdmBusinessRule))
                 {
                     return ActionNameTemplates.BusinessRule;
                 }
