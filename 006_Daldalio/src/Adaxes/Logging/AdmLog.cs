@@ -134,6 +134,26 @@ namespace Daldalio.Adaxes.Logging
         #region IXmlSerializable Members
 
         /// <summary>
+        /// Not supported: the schema is supplied by the static GetSchema that XmlSchemaProvider
+        /// names, not by this method.
+        /// </summary>
+        /// <exception cref="NotSupportedException">Always.</exception>
+        public XmlSchema GetSchema()
+        {
+            throw new NotSupportedException();
+        }
+
+        /// <summary>
+        /// Not supported: a log is only written to XML (see ToXml). Its records come from the log
+        /// database through its access provider, which the XML does not carry.
+        /// </summary>
+        /// <exception cref="NotSupportedException">Always.</exception>
+        public void ReadXml(XmlReader reader)
+        {
+            throw new NotSupportedException();
+        }
+
+        /// <summary>
         /// Writes only the first page of records for the current search and sort (page index 0),
         /// not the whole history.
         /// </summary>
