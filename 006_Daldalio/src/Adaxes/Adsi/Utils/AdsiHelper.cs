@@ -639,7 +639,7 @@ namespace Daldalio.Adaxes.Adsi.Utils
          else
          {
             // Bind the object to find out it's path
-            IAdmObject admObj = AdmObjectLocator.Instance
+            Search.AdmSearchResult admObj = AdmObjectLocator.Instance
                .Locate(objectPath, pipelined: false);
 
             adsPath = admObj.AdsPath;

@@ -1,6 +1,7 @@
 using System;
 using System.Globalization;
 using Daldalio.Adaxes.Adsi.CloudServices.Office365;
+using Daldalio.Adaxes.Adsi.Utils;
 using Daldalio.Adaxes.Interop;
 using Daldalio.Adaxes.Utils;
 

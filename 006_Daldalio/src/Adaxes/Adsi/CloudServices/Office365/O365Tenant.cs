@@ -7,6 +7,7 @@ using System.Collections.ObjectModel;
 using Daldalio.Adaxes.Ldap;
 using Daldalio.Adaxes.Adsi;
 using Daldalio.Adaxes.Adsi.Search;
+using Daldalio.Adaxes.Adsi.Utils;
 using Daldalio.Adaxes.Utils;
 using Daldalio.Adaxes.Interop;
 using Daldalio.Adaxes.Interop.Adsi;
