@@ -389,11 +389,11 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions
             // Both template kinds take the target's display name as {0} and the group name as {1}.
             if (context.ObjTypeFormat)
             {
-                actionNameTemplate = ActionDescriptionHelper.GetChangeTheObjToGroupMembershipTemplate(ActionType, capitalizeFirst: true);
+                actionNameTemplate = ActionDescriptionHelper.GetChangeTheObjToGroupMembershipTemplate(ActionType, isCapitalized: true);
             }
             else
             {
-                actionNameTemplate = ActionDescriptionHelper.GetChangeGroupMembershipTemplate(ActionType, capitalizeFirst: true);
+                actionNameTemplate = ActionDescriptionHelper.GetChangeGroupMembershipTemplate(ActionType, isCapitalized: true);
             }
             string fullActionName = String.Format(CultureInfo.CurrentCulture, actionNameTemplate, targetObjDisplayName, groupName);
             context.ResultBuilder.SetPrimaryItem(fullActionName);

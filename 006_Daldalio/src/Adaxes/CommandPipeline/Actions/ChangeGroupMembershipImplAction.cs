@@ -138,7 +138,7 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions
                                             Strings.GetObjectNameSpecificTypeNameTemplate,
                                             BuildDisplayDataContext.GetDisplayObjType(memberType));
 
-            string actionNameTemplate = ActionDescriptionHelper.GetChangeTheObjToGroupMembershipTemplate(actionType, capitalizeFirst: true);
+            string actionNameTemplate = ActionDescriptionHelper.GetChangeTheObjToGroupMembershipTemplate(actionType, isCapitalized: true);
 
             string actionName = String.Format(System.Globalization.CultureInfo.CurrentCulture,
                                               actionNameTemplate,

@@ -238,7 +238,7 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions
 
             // The target is validated, including its password properties, before the cast, so a
             // bad target fails on that check first.
-            CheckTargetObject(targetObject, checkPasswordProperties: true);
+            CheckTargetObject(targetObject, mustBeBound: true);
 
             var target = targetObject as IADsUser;
             if (target == null)

@@ -225,7 +225,7 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions
         {
             if (targetObject == null) { throw new ArgumentNullException("targetObject"); }
 
-            CheckTargetObject(targetObject, checkPasswordProperties: true);
+            CheckTargetObject(targetObject, mustBeBound: true);
 
             // Exactly one requested property is allowed; zero or several stop the action before
             // the directory is touched.

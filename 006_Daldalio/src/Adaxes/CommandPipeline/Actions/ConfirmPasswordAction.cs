@@ -85,7 +85,7 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions
         {
             ExceptionHelper.ThrowIfNull(targetObject, nameof(targetObject));
 
-            this.CheckTargetObject(targetObject, checkPasswordProperties: true);
+            this.CheckTargetObject(targetObject, mustBeBound: true);
 
             // The target must implement IChangePassword; any other object causes an
             // InvalidCastException that names the expected interface.

@@ -178,7 +178,7 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions
 
             // The target is validated, including its password properties, before the Exchange
             // interface is checked.
-            CheckTargetObject(targetObject, checkPasswordProperties: true);
+            CheckTargetObject(targetObject, mustBeBound: true);
 
             var target = targetObject as IAdmExchangeMailboxOps3;
             if (target == null)

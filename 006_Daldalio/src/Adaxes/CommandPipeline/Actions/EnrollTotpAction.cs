@@ -129,7 +129,7 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions
 
             // When the attribute is missing, the value read is the helper's default. It then has
             // to pass the enum check below like any other value.
-            var application = XmlSerializationHelper.ReadIntAttribute(reader, attrApplication, null, allowMissing : true);
+            var application = XmlSerializationHelper.ReadIntAttribute(reader, attrApplication, null, throwIfNotFound: false);
             // An undefined number causes an exception here, before the property is assigned, so
             // Application never holds a value outside the enum.
             ExceptionHelper.ThrowIfValueNotInEnum(typeof(ADM_TOTPENROLLMENTAPPLICATION_ENUM), application);

@@ -78,7 +78,7 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions
                 throw new ArgumentNullException("targetObject");
             }
 
-            CheckTargetObject(targetObject, pipelined: true);
+            CheckTargetObject(targetObject, mustBeBound: true);
 
             var passwordSelfServiceOps = targetObject as IAdmPasswordSelfServiceOps;
             if (passwordSelfServiceOps == null)
@@ -133,7 +133,7 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions
             base.ReadXmlAttributes(reader, state);
 
             string policyTypeAttrName = attrPolicyType;
-            int policyTypeAttrValueInt = XmlSerializationHelper.ReadIntAttribute(reader, policyTypeAttrName, ns: null, required: true);
+            int policyTypeAttrValueInt = XmlSerializationHelper.ReadIntAttribute(reader, policyTypeAttrName, ns: null, throwIfNotFound: true);
             // An integer outside the enum is rejected before the cast, because a C# enum cast
             // would accept any int.
             ExceptionHelper.ThrowIfValueNotInEnum(typeof(ADM_PSSPOLICYTYPE_ENUM), policyTypeAttrValueInt);

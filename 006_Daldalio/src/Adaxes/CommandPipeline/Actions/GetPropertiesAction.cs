@@ -226,7 +226,7 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions
                 throw new ArgumentNullException("targetObject");
             }
 
-            CheckTargetObject(targetObject, pipelined: false);
+            CheckTargetObject(targetObject, mustBeBound: false);
 
             // Only the serialization setter can store an empty array; with nothing requested there
             // is nothing to return.

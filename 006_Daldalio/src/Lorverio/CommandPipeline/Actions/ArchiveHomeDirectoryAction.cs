@@ -199,8 +199,8 @@ public class ArchiveHomeDirectoryAction : ActionBase, IAdmArchiveHomeDirectoryAc
 		base.ReadXmlAttributes(reader, state);
 		// Both attributes are read with mustResolve set, unlike the optional times in
 		// CancelMeetingsAction.
-		archiveFilePath = XmlSerializationHelper.ReadStringAttribute(reader, "archiveFilePath", null, mustResolve: true);
-		compressionLevel = XmlSerializationHelper.ReadIntAttribute(reader, "compressionLevel", null, mustResolve: true);
+		archiveFilePath = XmlSerializationHelper.ReadStringAttribute(reader, "archiveFilePath", null, throwIfNotFound: true);
+		compressionLevel = XmlSerializationHelper.ReadIntAttribute(reader, "compressionLevel", null, throwIfNotFound: true);
 	}
 
 	protected override void BuildOperationTypes(IAdmTop targetObject, IList<string> operationTypes)

@@ -173,8 +173,8 @@ public class CancelMeetingsAction : ActionBase, IAdmCancelMeetingsAction, IAdmAc
 	protected override void ReadXmlAttributes(XmlReader reader, object state)
 	{
 		base.ReadXmlAttributes(reader, state);
-		startTime = XmlSerializationHelper.ReadDateTimeAttributeWithValueReference(reader, "startTime", null, mustResolve: false);
-		endTime = XmlSerializationHelper.ReadDateTimeAttributeWithValueReference(reader, "endTime", null, mustResolve: false);
+		startTime = XmlSerializationHelper.ReadDateTimeAttributeWithValueReference(reader, "startTime", null, throwIfNotFound: false);
+		endTime = XmlSerializationHelper.ReadDateTimeAttributeWithValueReference(reader, "endTime", null, throwIfNotFound: false);
 	}
 
 	[DirectorySerializableMember("adm-CancelMeetingsStartTime")]

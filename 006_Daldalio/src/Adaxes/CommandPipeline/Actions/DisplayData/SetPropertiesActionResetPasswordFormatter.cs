@@ -242,7 +242,7 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions.DisplayData
 
 			// "Reset password of user 1, "
 			context.ResultBuilder.SetPrimaryItem(
-				displayString: resetPassword
+				xml: resetPassword
 			);
 		}
 
@@ -276,7 +276,7 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions.DisplayData
 				: null;
 
 			instance.AddItem(
-				displayString: string.Format(
+				xml: string.Format(
 					CultureInfo.CurrentCulture,
 					ActionNameTemplates.SetPropertyPresentSpecific,
 					context.Formatter.EnclosePropertyName(displayName),

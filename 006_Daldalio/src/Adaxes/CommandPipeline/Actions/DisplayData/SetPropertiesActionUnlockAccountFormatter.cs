@@ -61,7 +61,7 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions.DisplayData
 			}
 
 			context.ResultBuilder.SetPrimaryItem(
-				displayString: unlockAccountActionName
+				xml: unlockAccountActionName
 			);
 		}
 

@@ -55,7 +55,7 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions.DisplayData
 			string unregisterDomainAction = string.Format(CultureInfo.CurrentCulture, ActionNameTemplates.ManagedDomainUnregisterPresentCapitalized, context.GetTargetObjectDisplayName());
 
 			context.ResultBuilder.SetPrimaryItem(
-				displayString: unregisterDomainAction
+				xml: unregisterDomainAction
 			);
 		}
 
