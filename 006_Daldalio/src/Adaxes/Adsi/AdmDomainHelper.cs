@@ -34,7 +34,7 @@ namespace Daldalio.Adaxes.Adsi
         {
             // A plain integer attribute, cast straight from the ADSI value with no unit
             // conversion.
-            return (int)((Interop.IADs) obj).Get ("minPwdLength");
+            return (int)((Interop.Adsi.IADs) obj).Get ("minPwdLength");
         }
 
         /// <summary>
@@ -42,7 +42,7 @@ namespace Daldalio.Adaxes.Adsi
         /// </summary>
         public static void SetMinPasswordLength (Interop.Adsi.IAdmTop obj, int value)
         {
-            ((Interop.IADs) obj).Put ("minPwdLength", value);
+            ((Interop.Adsi.IADs) obj).Put ("minPwdLength", value);
         }
 
         /// <summary>
@@ -90,7 +90,7 @@ namespace Daldalio.Adaxes.Adsi
         /// <returns>The lockout threshold.</returns>
         public static int GetMaxBadPasswordsAllowed (Interop.Adsi.IAdmTop obj)
         {
-            return (int)((Interop.IADs) obj).Get ("lockoutThreshold");
+            return (int)((Interop.Adsi.IADs) obj).Get ("lockoutThreshold");
         }
 
         /// <summary>
@@ -98,7 +98,7 @@ namespace Daldalio.Adaxes.Adsi
         /// </summary>
         public static void SetMaxBadPasswordsAllowed (Interop.Adsi.IAdmTop obj, int value)
         {
-            ((Interop.IADs) obj).Put ("lockoutThreshold", value);
+            ((Interop.Adsi.IADs) obj).Put ("lockoutThreshold", value);
         }
 
         /// <summary>
@@ -107,7 +107,7 @@ namespace Daldalio.Adaxes.Adsi
         /// <returns>The size of the password history.</returns>
         public static int GetPasswordHistoryLength (Interop.Adsi.IAdmTop obj)
         {
-            return (int)((Interop.IADs) obj).Get ("pwdHistoryLength");
+            return (int)((Interop.Adsi.IADs) obj).Get ("pwdHistoryLength");
         }
 
         /// <summary>
@@ -115,7 +115,7 @@ namespace Daldalio.Adaxes.Adsi
         /// </summary>
         public static void SetPasswordHistoryLength (Interop.Adsi.IAdmTop obj, int value)
         {
-            ((Interop.IADs) obj).Put ("pwdHistoryLength", value);
+            ((Interop.Adsi.IADs) obj).Put ("pwdHistoryLength", value);
         }
 
         /// <summary>
@@ -189,8 +189,8 @@ namespace Daldalio.Adaxes.Adsi
             )
                 throw new ComExceptionBuilder(E_ADS_BAD_PARAMETER, null).CreateException ();
 
-             ((Interop.IADs) obj).Put ("nTMixedDomain", 0);
-             ((Interop.IADs) obj).Put ("msDS-Behavior-Version", (int) MsDsBehaviorVersionConverter.ConvertFromDomainFunctionalLevel (level));
+             ((Interop.Adsi.IADs) obj).Put ("nTMixedDomain", 0);
+             ((Interop.Adsi.IADs) obj).Put ("msDS-Behavior-Version", (int) MsDsBehaviorVersionConverter.ConvertFromDomainFunctionalLevel (level));
         }
 
         /// <summary>
@@ -290,7 +290,7 @@ namespace Daldalio.Adaxes.Adsi
         /// </summary>
         private static int GetIntervalPropertyValue (Interop.Adsi.IAdmTop obj, string attributeName)
         {
-            long value = AdsLargeInteger.ToInt64 ((Interop.DataTypes.IADsLargeInteger)((Interop.IADs) obj).Get (attributeName));
+            long value = AdsLargeInteger.ToInt64 ((Interop.DataTypes.IADsLargeInteger)((Interop.Adsi.IADs) obj).Get (attributeName));
 
             return (int) (value / convertCoefficient);
         }
@@ -300,14 +300,14 @@ namespace Daldalio.Adaxes.Adsi
             // Widens to long before multiplying, so large second counts do not overflow int. For
             // example, 86400 s becomes 864,000,000,000.
             long longValue = (long) value * convertCoefficient;
-            ((Interop.IADs) obj).Put (attributeName, new AdsLargeInteger (longValue));
+            ((Interop.Adsi.IADs) obj).Put (attributeName, new AdsLargeInteger (longValue));
         }
 
         private static string[] GetObjectMasteredBy (IAdmObject obj)
         {
             try
             {
-                return AdsiConvert.ToArray<string>(((Interop.IADs) obj).GetEx("masteredBy"));
+                return AdsiConvert.ToArray<string>(((Interop.Adsi.IADs) obj).GetEx("masteredBy"));
             }
             catch (COMException ex)
             {

@@ -62,7 +62,7 @@ namespace Daldalio.Adaxes.Adsi
                 if (HasContainersWithoutId(container))
                 {
                     containerData = XmlSerializationHelper.SerializeObject(container);
-                    ((Interop.IADs) loParentObject).Put( property, containerData );
+                    ((Interop.Adsi.IADs) loParentObject).Put( property, containerData );
 
                     ((Interop.Adsi.IAdmTop) loParentObject).SetInfoEx( new string[] { property } );
 
@@ -77,7 +77,7 @@ namespace Daldalio.Adaxes.Adsi
                 // until SetInfo is called.
                 if( value == null )
                 {
-                    ((Interop.IADs) loParentObject).PutEx(
+                    ((Interop.Adsi.IADs) loParentObject).PutEx(
                         Interop.Cache.ADS_PROPERTY_OPERATION_ENUM.CLEAR_PROPERTY,
                         property,
                         null
@@ -86,7 +86,7 @@ namespace Daldalio.Adaxes.Adsi
                 }
 
                 byte[] containerData = XmlSerializationHelper.SerializeObject( value );
-                ((Interop.IADs) loParentObject).Put( property, containerData );
+                ((Interop.Adsi.IADs) loParentObject).Put( property, containerData );
             }
         }
 
