@@ -143,7 +143,7 @@ namespace Daldalio.Adaxes.Adsi
       if (!objectInfo.IsFastBound && objectInfo.Path.PathType != AdsPathType.LDAP && objectInfo.Path.PathType != AdsPathType.WinNT)
       {
         throw new ArgumentException(ExceptionHelper.FormatMessage(
-          Resources.AdsiStrings.ErrorIncorrectPathTypeTemplate, new object[] { AdsPathType.LDAP, AdsPathType.WinNT }), nameof(objectInfo));
+          Adaxes.Resources.AdsiStrings.ErrorIncorrectPathTypeTemplate, new object[] { AdsPathType.LDAP, AdsPathType.WinNT }), nameof(objectInfo));
       }
 
       ObjectInfo = objectInfo;

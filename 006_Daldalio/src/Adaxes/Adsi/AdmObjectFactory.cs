@@ -79,19 +79,19 @@ namespace Daldalio.Adaxes.Adsi
 
             if (!(logonSession is AdmLogonSession))
             {
-                throw new ArgumentException(Resources.AdsiStrings.ErrorLogonSessionInvalid);
+                throw new ArgumentException(Adaxes.Resources.AdsiStrings.ErrorLogonSessionInvalid);
             }
 
             AdmLogonSession currentLogonSession = logonSession as AdmLogonSession;
             if (!(logonSession is AdmLogonSession))
             {
-                throw new ArgumentException(Resources.AdsiStrings.ErrorLogonSessionInvalid);
+                throw new ArgumentException(Adaxes.Resources.AdsiStrings.ErrorLogonSessionInvalid);
             }
 
             if (currentLogonSession.IsExpired())
             {
                 throw new Exceptions.LogonFailureException(Daldalio.Adaxes.Interop.Adsi.LogonFailureReason.Expired,
-                    Resources.Strings.ErrorLogonSessionIsExpired, null);
+                    Adaxes.Resources.Strings.ErrorLogonSessionIsExpired, null);
             }
 
             ClientContext clientContext = currentLogonSession.InnerSession.GetClientContext(new ClientContextParams { ClientVersion = ClientVersionHolder.Get() });
@@ -228,7 +228,7 @@ namespace Daldalio.Adaxes.Adsi
             if (auth == null)
             {
                 throw new InvalidOperationException(string.Format(System.Globalization.CultureInfo.CurrentCulture,
-                    Resources.Strings.ErrorConfigurationDoesNotHaveSamlSettings, configurationName));
+                    Adaxes.Resources.Strings.ErrorConfigurationDoesNotHaveSamlSettings, configurationName));
             }
             return auth;
         }

@@ -444,7 +444,7 @@ namespace Daldalio.Adaxes.Adsi
                     && adsPath.PathType != AdsPathType.Sid)
                 {
                     throw new ArgumentException(ExceptionHelper.FormatMessage(
-                        Resources.AdsiStrings.ErrorAdsPathInvalidTemplate,
+                        Adaxes.Resources.AdsiStrings.ErrorAdsPathInvalidTemplate,
                         adsPath.ToString()));
                 }
                 else

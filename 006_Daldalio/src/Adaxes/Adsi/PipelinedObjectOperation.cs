@@ -143,7 +143,7 @@ namespace Daldalio.Adaxes.Adsi
             {
                 throw new InvalidCastException(string.Format(
                     CultureInfo.CurrentCulture,
-                    Resources.Strings.ErrorInvalidCastTemplate,
+                    Adaxes.Resources.Strings.ErrorInvalidCastTemplate,
                     command.Action.GetType(),
                     typeof(IValueReferenceHolder)));
             }

@@ -389,7 +389,7 @@ namespace Daldalio.Adaxes.Adsi.Exchange
                 throw new FormatException(
                     String.Format(
                         CultureInfo.CurrentCulture,
-                        Resources.Strings.ErrorInvalidX400AddressTemplate,
+                        Adaxes.Resources.Strings.ErrorInvalidX400AddressTemplate,
                         x400Address));
             }
         }
@@ -402,7 +402,7 @@ namespace Daldalio.Adaxes.Adsi.Exchange
                 throw new FormatException(
                     String.Format(
                         CultureInfo.CurrentCulture,
-                        Resources.Strings.ErrorInvalidSmtpAddressTemplate,
+                        Adaxes.Resources.Strings.ErrorInvalidSmtpAddressTemplate,
                         smtpAddress));
             }
         }

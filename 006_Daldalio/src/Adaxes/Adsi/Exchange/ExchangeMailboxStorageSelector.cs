@@ -146,7 +146,7 @@ namespace Daldalio.Adaxes.Adsi.Exchange
 
 				if (storePaths.Count == 0)
 				{
-					throw new DirectoryComException(Resources.Strings.ErrorFindAppropriateExchangeMailboxStorages, ComHresult.FromWin32(8245));
+					throw new DirectoryComException(Adaxes.Resources.Strings.ErrorFindAppropriateExchangeMailboxStorages, ComHresult.FromWin32(8245));
 				}
 
 				IAdmObject targetStore = null;
@@ -193,7 +193,7 @@ namespace Daldalio.Adaxes.Adsi.Exchange
 				}
 
 				if (targetStore == null)
-					throw new DirectoryComException(Resources.Strings.ErrorFindMailboxStorageWithLeastMailboxes, ComHresult.FromWin32(8245));
+					throw new DirectoryComException(Adaxes.Resources.Strings.ErrorFindMailboxStorageWithLeastMailboxes, ComHresult.FromWin32(8245));
 
 				return
 					(IAdmExchangeStorageDatabase)
@@ -231,7 +231,7 @@ namespace Daldalio.Adaxes.Adsi.Exchange
 
 				if (storageDatabases.Count == 0)
 				{
-					throw new DirectoryComException(Resources.Strings.ErrorFindAppropriateExchangeMailboxStorages, ComHresult.FromWin32(8245));
+					throw new DirectoryComException(Adaxes.Resources.Strings.ErrorFindAppropriateExchangeMailboxStorages, ComHresult.FromWin32(8245));
 				}
 
 				// Guid.Empty is used as "not chosen yet". Stores are keyed by objectGuid, so no
@@ -289,7 +289,7 @@ namespace Daldalio.Adaxes.Adsi.Exchange
 
 				if (mailboxStorageGuid == Guid.Empty)
 				{
-					throw new DirectoryComException(Resources.Strings.ErrorFindNextMailboxStorageRoundRobin, ComHresult.FromWin32(8245));
+					throw new DirectoryComException(Adaxes.Resources.Strings.ErrorFindNextMailboxStorageRoundRobin, ComHresult.FromWin32(8245));
 				}
 
 				return

@@ -103,7 +103,7 @@ namespace Daldalio.Adaxes.Adsi.Exchange
                     // request, discarding its status.
                     if (!existingRequestJobItem.Completed)
                     {
-                        throw new DirectoryComException(Resources.AdsiStrings.ErrorMailboxIsBeingMoved, ComHresult.FromWin32(8245));
+                        throw new DirectoryComException(Adaxes.Resources.AdsiStrings.ErrorMailboxIsBeingMoved, ComHresult.FromWin32(8245));
                     }
                     jobItems.Remove(mailboxOwnerGuid);
                 }
@@ -213,7 +213,7 @@ namespace Daldalio.Adaxes.Adsi.Exchange
                 catch (Exception ex)
                 {
                     BackgroundThreadException bgEx =
-                        new BackgroundThreadException(Resources.AdsiStrings.ErrorCleanupMoveMailboxRequests, ex);
+                        new BackgroundThreadException(Adaxes.Resources.AdsiStrings.ErrorCleanupMoveMailboxRequests, ex);
                     Logger.Log(MessageType.Error, bgEx);
                 }
                 finally

@@ -11,7 +11,7 @@ namespace Daldalio.Adaxes.Adsi.Microsoft365
     internal class AdmAssociatedM365TenantDisplayNamePropertyHandler : SingleCustomPropertyHandler
     {
         public AdmAssociatedM365TenantDisplayNamePropertyHandler() :
-            base("adm-AssociatedO365TenantDisplayName", readOnly: true, ADSTYPEENUM.ADSTYPE_CASE_IGNORE_STRING)
+            base("adm-AssociatedO365TenantDisplayName", isReadOnly: true, ADSTYPEENUM.ADSTYPE_CASE_IGNORE_STRING)
         { }
 
         protected override object[] FetchPropertyValues(ReadPropertiesContext context)

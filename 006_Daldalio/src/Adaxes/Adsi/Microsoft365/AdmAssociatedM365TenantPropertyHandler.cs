@@ -12,7 +12,7 @@ namespace Daldalio.Adaxes.Adsi.Microsoft365
     internal class AdmAssociatedM365TenantPropertyHandler : SingleCustomPropertyHandler
     {
         public AdmAssociatedM365TenantPropertyHandler() :
-            base("adm-AssociatedO365Tenant", readOnly: true, ADSTYPEENUM.ADSTYPE_DN_STRING)
+            base("adm-AssociatedO365Tenant", isReadOnly: true, ADSTYPEENUM.ADSTYPE_DN_STRING)
         { }
 
         protected override object[] FetchPropertyValues(ReadPropertiesContext context)

@@ -481,6 +481,6 @@ internal static class M365ServiceDependencyChecker
         var lastServiceName = Adsi.CloudServices.ServiceDisplayNameProvider.GetServiceDisplayName(
             disabledRequiredServices[disabledRequiredServices.Length - 1] );
         return string.Format( CultureInfo.CurrentCulture,
-            Resources.Strings.OrTemplate, sb, lastServiceName );
+            Adaxes.Resources.Strings.OrTemplate, sb, lastServiceName );
     }
 }

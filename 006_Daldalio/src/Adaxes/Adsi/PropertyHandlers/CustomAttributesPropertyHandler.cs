@@ -125,7 +125,7 @@ namespace Daldalio.Adaxes.Adsi.PropertyHandlers
                     if (context.IsObjectBeingCreated)
                     {
                         int hr = ExceptionHelper.ExtractHResult(ex);
-                        string message = ExceptionHelper.FormatMessage(Resources.AdsiStrings.ErrorSetCustomPropertiesTemplate, ex.Message);
+                        string message = ExceptionHelper.FormatMessage(Adaxes.Resources.AdsiStrings.ErrorSetCustomPropertiesTemplate, ex.Message);
                         AdmExecutionLogEntry logEntry = new AdmExecutionLogEntry(hr, MessageType.Error, message, null);
                         context.TargetObject.OnExecutionEventOccur(new ExecutionEventOccurEventArgs(logEntry));
                     }

@@ -18,7 +18,7 @@ namespace Daldalio.Adaxes.Adsi.RuleBasedGroups
 		{
 			return string.Format(
 				CultureInfo.CurrentCulture,
-				Resources.Strings.ErrorFailedToUpdateRuleBasedGroupTemplate,
+				Adaxes.Resources.Strings.ErrorFailedToUpdateRuleBasedGroupTemplate,
 				groupName
 			);
 		}

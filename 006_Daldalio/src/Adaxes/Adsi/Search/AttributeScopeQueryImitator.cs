@@ -36,7 +36,7 @@ namespace Daldalio.Adaxes.Adsi.Search
 			if(String.IsNullOrEmpty(attributeScopeQuery))
 			{
 				throw new InvalidOperationException(
-					Utils.ExceptionHelper.FormatMessage(Resources.AdsiStrings.ErrorClassUseAttributeScopeSearchTemplate, typeof(AttributeScopeQueryImitator).FullName));
+					Utils.ExceptionHelper.FormatMessage(Adaxes.Resources.AdsiStrings.ErrorClassUseAttributeScopeSearchTemplate, typeof(AttributeScopeQueryImitator).FullName));
 			}
 
 			EnsureAttributeValuesFetched();

@@ -62,7 +62,7 @@ namespace Daldalio.Adaxes.Adsi.Search
             // searcher without a context is rejected at construction.
             if (pipelined && clientContext == null)
             {
-                throw new ArgumentException(Resources.AdsiStrings.ErrorPipelinedSearcherWithoutClientContext,
+                throw new ArgumentException(Adaxes.Resources.AdsiStrings.ErrorPipelinedSearcherWithoutClientContext,
                                     nameof(clientContext));
             }
 
@@ -84,7 +84,7 @@ namespace Daldalio.Adaxes.Adsi.Search
             // Same rule as the two-argument constructor: pipelined requires a client context.
             if (pipelined && clientContext == null)
             {
-                throw new ArgumentException(Resources.AdsiStrings.ErrorPipelinedSearcherWithoutClientContext,
+                throw new ArgumentException(Adaxes.Resources.AdsiStrings.ErrorPipelinedSearcherWithoutClientContext,
                                     nameof(clientContext));
             }
 

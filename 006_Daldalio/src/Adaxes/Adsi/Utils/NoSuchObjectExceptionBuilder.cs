@@ -47,7 +47,7 @@ public class NoSuchObjectExceptionBuilder : ComExceptionBuilder
 			objectName = FormattedMessageUtils.EncloseObjectName(this.objectPath.ToString());
 		}
 
-		return ExceptionHelper.FormatMessage(Resources.AdsiStrings.ErrorObjectNotExistTemplate,
+		return ExceptionHelper.FormatMessage(Adaxes.Resources.AdsiStrings.ErrorObjectNotExistTemplate,
 											 objectName);
 	}
 }

@@ -440,7 +440,7 @@ namespace Daldalio.Adaxes.Adsi.Exchange.LegacyApi
 				// handler is tried for them.
 				case ADM_EXCHANGE_MAILPARAMSTYPE_ENUM.ADM_EXCHANGE_MAILPARAMSTYPE_EXTERNAL:
 					throw new DirectoryComException(
-						Resources.AdsiStrings.ErrorOperationNotSupportedForExchange2007,
+						Adaxes.Resources.AdsiStrings.ErrorOperationNotSupportedForExchange2007,
 						Interop.ComHresult.FromWin32(8245));
 
 				// Unknown parameter types return false so that another implementation may try.
@@ -499,7 +499,7 @@ namespace Daldalio.Adaxes.Adsi.Exchange.LegacyApi
 
 				case ADM_EXCHANGE_MAILPARAMSTYPE_ENUM.ADM_EXCHANGE_MAILPARAMSTYPE_EXTERNAL:
 					throw new DirectoryComException(
-						Resources.AdsiStrings.ErrorOperationNotSupportedForExchange2007,
+						Adaxes.Resources.AdsiStrings.ErrorOperationNotSupportedForExchange2007,
 						Interop.ComHresult.FromWin32(8245));
 
 				// Unknown parameter types save nothing, yet TryExecuteOperation still reports
@@ -571,7 +571,7 @@ namespace Daldalio.Adaxes.Adsi.Exchange.LegacyApi
 
 				if (groupType.HasValue && groupType.Value != securityGroupConstant && groupType.Value != distributionGroupConstant)
 				{
-					throw new DirectoryComException(Resources.Strings.ErrorMailEnableGroupTypeInvalid, Interop.ComHresult.FromWin32(8245), null);
+					throw new DirectoryComException(Adaxes.Resources.Strings.ErrorMailEnableGroupTypeInvalid, Interop.ComHresult.FromWin32(8245), null);
 				}
 			}
 

@@ -46,7 +46,7 @@ namespace Daldalio.Adaxes.Adsi.Exchange.Operations
             sb.Append(Description);
             sb.Append(" (");
             sb.AppendFormat(System.Globalization.CultureInfo.CurrentCulture,
-                            Resources.AdsiStrings.ExchangeOperationOrganizationTemplate, ExchangeOrganization.DisplayName);
+                            Adaxes.Resources.AdsiStrings.ExchangeOperationOrganizationTemplate, ExchangeOrganization.DisplayName);
             sb.Append(").");
 
             return sb.ToString();

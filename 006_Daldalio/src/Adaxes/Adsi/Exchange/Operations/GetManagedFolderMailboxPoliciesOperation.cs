@@ -30,7 +30,7 @@ namespace Daldalio.Adaxes.Adsi.Exchange.Operations
         /// <inheritdoc />
         protected override string Description
         {
-            get { return Resources.AdsiStrings.GetManagedFolderMailboxPolicies; }
+            get { return Adaxes.Resources.AdsiStrings.GetManagedFolderMailboxPolicies; }
         }
     }
 }

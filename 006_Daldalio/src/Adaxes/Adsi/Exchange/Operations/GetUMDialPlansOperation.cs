@@ -16,7 +16,7 @@ namespace Daldalio.Adaxes.Adsi.Exchange.Operations
         /// <inheritdoc />
         protected override string Description
         {
-            get { return Resources.AdsiStrings.GetExchangeUMDialPlans; }
+            get { return Adaxes.Resources.AdsiStrings.GetExchangeUMDialPlans; }
         }
 
         /// <inheritdoc />

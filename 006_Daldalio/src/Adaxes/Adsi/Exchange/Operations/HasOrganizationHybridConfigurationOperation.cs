@@ -41,7 +41,7 @@ namespace Daldalio.Adaxes.Adsi.Exchange.Operations
         public override string ToString()
         {
             return string.Format(
-                System.Globalization.CultureInfo.CurrentCulture, Resources.AdsiStrings.GetExchangeHybridConfigurationOpName,
+                System.Globalization.CultureInfo.CurrentCulture, Adaxes.Resources.AdsiStrings.GetExchangeHybridConfigurationOpName,
                 exchangeOrganization.DisplayName);
         }
 

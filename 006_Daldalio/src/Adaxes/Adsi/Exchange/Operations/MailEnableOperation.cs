@@ -58,7 +58,7 @@ namespace Daldalio.Adaxes.Adsi.Exchange.Operations
       if (administrativeGroup.Servers.Count == 0)
       {
         throw new DirectoryComException(
-          Resources.Strings.ErrorNoServersInExchangeAdminGroup, ComHresult.FromWin32(8245), null);
+          Adaxes.Resources.Strings.ErrorNoServersInExchangeAdminGroup, ComHresult.FromWin32(8245), null);
       }
 
       ExceptionHelper.ThrowIfNullOrEmpty(alias, "alias");
@@ -204,7 +204,7 @@ namespace Daldalio.Adaxes.Adsi.Exchange.Operations
       {
         throw new DirectoryComException(
           string.Format(CultureInfo.CurrentCulture,
-            Resources.Strings.ErrorRecipientWithAddressAlreadyExistsTemplate,
+            Adaxes.Resources.Strings.ErrorRecipientWithAddressAlreadyExistsTemplate,
             proxyAddress,
             ObjectNameHelper.GetObjectNameForErrorMessage(existingAddress)
           ),
@@ -241,7 +241,7 @@ namespace Daldalio.Adaxes.Adsi.Exchange.Operations
       if (string.IsNullOrEmpty(adminGroupPath))
       {
         throw new ArgumentException(
-          Resources.Strings.ErrorCantMailEnableTargetAdminGroupNotSpecified);
+          Adaxes.Resources.Strings.ErrorCantMailEnableTargetAdminGroupNotSpecified);
       }
 
       return exchangeConfiguration.Queries.GetAdministrativeGroup(new AdsPath(adminGroupPath));
@@ -254,7 +254,7 @@ namespace Daldalio.Adaxes.Adsi.Exchange.Operations
       {
         throw new DirectoryComException(
           string.Format(CultureInfo.CurrentCulture,
-            Resources.Strings.ErrorAdminGroupInDifferentForestTemplate,
+            Adaxes.Resources.Strings.ErrorAdminGroupInDifferentForestTemplate,
             administrativeGroup.Name,
             ObjectNameHelper.GetObjectNameForErrorMessage(recipient.ObjectInfo.Path)
           ),
@@ -278,19 +278,19 @@ namespace Daldalio.Adaxes.Adsi.Exchange.Operations
 
       if (mailAddressType.IndexOf(':') != -1)
       {
-        throw new FormatException(Resources.Strings.ErrorEmailTypeContainsColon);
+        throw new FormatException(Adaxes.Resources.Strings.ErrorEmailTypeContainsColon);
       }
 
       // The Length check is always true here, since empty input has already thrown.
       if (mailAddressType.Length != 0 && string.IsNullOrEmpty(mailAddressType.Trim()))
       {
-        throw new FormatException(Resources.Strings.ErrorEmailTypeContainsOnlySpaces);
+        throw new FormatException(Adaxes.Resources.Strings.ErrorEmailTypeContainsOnlySpaces);
       }
 
       if (mailAddressType.Length > mailAddressTypeMaxLength)
       {
         throw new FormatException(string.Format(CultureInfo.CurrentCulture,
-          Resources.Strings.ErrorEmailTypeLengthExceededTemplate, mailAddressTypeMaxLength));
+          Adaxes.Resources.Strings.ErrorEmailTypeLengthExceededTemplate, mailAddressTypeMaxLength));
       }
 
       // Matches only characters below U+0080; the empty string would also match, but it never gets
@@ -298,7 +298,7 @@ namespace Daldalio.Adaxes.Adsi.Exchange.Operations
       Regex asciiOnly = new Regex("^[^\u0080-\uffff]*$", RegexOptions.Compiled);
       if (!asciiOnly.IsMatch(mailAddressType))
       {
-        throw new FormatException(Resources.Strings.ErrorEmailTypeNonAsciiChar);
+        throw new FormatException(Adaxes.Resources.Strings.ErrorEmailTypeNonAsciiChar);
       }
     }
 

@@ -57,12 +57,12 @@ namespace Daldalio.Adaxes.Adsi.Exchange.Operations
       if (mailParameters.ParametersType == Interop.Adsi.Exchange.ADM_EXCHANGE_MAILPARAMSTYPE_ENUM.ADM_EXCHANGE_MAILBOX && 
           this.MailParametersType == Interop.Adsi.Exchange.ADM_EXCHANGE_MAILPARAMSTYPE_ENUM.ADM_EXCHANGE_MAIL_USER)
       {
-        throw new NotExchangeRecipientException(Resources.Strings.ErrorUserHasNoMailbox);
+        throw new NotExchangeRecipientException(Adaxes.Resources.Strings.ErrorUserHasNoMailbox);
       }
       if (mailParameters.ParametersType == Interop.Adsi.Exchange.ADM_EXCHANGE_MAILPARAMSTYPE_ENUM.ADM_EXCHANGE_MAIL_USER && 
           this.MailParametersType == Interop.Adsi.Exchange.ADM_EXCHANGE_MAILPARAMSTYPE_ENUM.ADM_EXCHANGE_MAILBOX)
       {
-        throw new NotExchangeRecipientException(Resources.Strings.ErrorOperationParametersIsSupportedForMailEnabledUsersNotMailboxUsers);
+        throw new NotExchangeRecipientException(Adaxes.Resources.Strings.ErrorOperationParametersIsSupportedForMailEnabledUsersNotMailboxUsers);
       }
     }
 	}

@@ -29,7 +29,7 @@ namespace Daldalio.Adaxes.Adsi.Exchange.Operations
         throw new NotExchangeRecipientException(
           string.Format(
             System.Globalization.CultureInfo.CurrentCulture, 
-            Resources.AdsiStrings.ErrorStampExchangeOnlinePropertiesTemplate, 
+            Adaxes.Resources.AdsiStrings.ErrorStampExchangeOnlinePropertiesTemplate, 
             targetName
           )
         );

@@ -120,7 +120,7 @@ namespace Daldalio.Adaxes.Adsi.Exchange.Operations
       if (recipientInfo.IsMailEnabled())
       {
         throw new DirectoryComException(
-          Resources.Strings.ErrorExchangeRecipientTypeAlreadyMailEnabled,
+          Adaxes.Resources.Strings.ErrorExchangeRecipientTypeAlreadyMailEnabled,
           ComHresult.FromWin32(8245),
           null);
       }
@@ -128,7 +128,7 @@ namespace Daldalio.Adaxes.Adsi.Exchange.Operations
       if (recipientInfo.IsMailboxEnabled())
       {
         throw new DirectoryComException(
-          Resources.Strings.ErrorExchangeRecipientTypeAlreadyHasMailbox,
+          Adaxes.Resources.Strings.ErrorExchangeRecipientTypeAlreadyHasMailbox,
           ComHresult.FromWin32(8245),
           null);
       }

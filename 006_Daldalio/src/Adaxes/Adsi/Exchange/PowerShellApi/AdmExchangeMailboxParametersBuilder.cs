@@ -525,7 +525,7 @@ namespace Daldalio.Adaxes.Adsi.Exchange.PowerShellApi
             }
             catch (Exception ex)
             {
-                Adsi.Exceptions.DirectoryComException exception = ExchangeApi.CreateGetParameterException(Resources.AdsiStrings.ErrorGetMailboxUsage, ex);
+                Adsi.Exceptions.DirectoryComException exception = ExchangeApi.CreateGetParameterException(Adaxes.Resources.AdsiStrings.ErrorGetMailboxUsage, ex);
                 // The error is thrown only when usage is the sole requested section. In any
                 // combined mode it is stored, and the remaining sections still run. The same rule
                 // is applied to rights, calendar settings, automatic replies and calendar
@@ -562,7 +562,7 @@ namespace Daldalio.Adaxes.Adsi.Exchange.PowerShellApi
             }
             catch (Exception ex)
             {
-                Adsi.Exceptions.DirectoryComException exception = ExchangeApi.CreateGetParameterException(Resources.AdsiStrings.ErrorGetMailboxRights, ex);
+                Adsi.Exceptions.DirectoryComException exception = ExchangeApi.CreateGetParameterException(Adaxes.Resources.AdsiStrings.ErrorGetMailboxRights, ex);
                 if (Operation.Mode == GetExchangeParameterMode.MailboxRights)
                 {
                     throw exception;
@@ -608,7 +608,7 @@ namespace Daldalio.Adaxes.Adsi.Exchange.PowerShellApi
             }
             catch (Exception ex)
             {
-                Adsi.Exceptions.DirectoryComException exception = ExchangeApi.CreateGetParameterException(Resources.AdsiStrings.ErrorReadCalendarSettings, ex);
+                Adsi.Exceptions.DirectoryComException exception = ExchangeApi.CreateGetParameterException(Adaxes.Resources.AdsiStrings.ErrorReadCalendarSettings, ex);
                 if (Operation.Mode == GetExchangeParameterMode.CalendarSettings)
                 {
                     throw exception;
@@ -630,7 +630,7 @@ namespace Daldalio.Adaxes.Adsi.Exchange.PowerShellApi
             }
             catch (Exception ex)
             {
-                Adsi.Exceptions.DirectoryComException exception = ExchangeApi.CreateGetParameterException(Resources.AdsiStrings.ErrorGetAutomaticRepliesSettings, ex);
+                Adsi.Exceptions.DirectoryComException exception = ExchangeApi.CreateGetParameterException(Adaxes.Resources.AdsiStrings.ErrorGetAutomaticRepliesSettings, ex);
                 if (Operation.Mode == GetExchangeParameterMode.AutoReplySettings)
                 {
                     throw exception;
@@ -648,7 +648,7 @@ namespace Daldalio.Adaxes.Adsi.Exchange.PowerShellApi
             // section, so the caller gets no exception here.
             if (ApiAdapter.ApiVersion < Interop.Adsi.Exchange.ADM_EXCHANGE_VERSION.ADM_EXCHANGE_VERSION_2013)
             {
-                string message = string.Format(System.Globalization.CultureInfo.CurrentCulture, Resources.AdsiStrings.ErrorExchangeOperationNotSupportedTemplate, "2013");
+                string message = string.Format(System.Globalization.CultureInfo.CurrentCulture, Adaxes.Resources.AdsiStrings.ErrorExchangeOperationNotSupportedTemplate, "2013");
                 mbxMailParams.GetCalendarPermissionsException = new Adsi.Exceptions.DirectoryComException(message, E_ADS_PROPERTY_NOT_SUPPORTED);
                 return;
             }
@@ -666,7 +666,7 @@ namespace Daldalio.Adaxes.Adsi.Exchange.PowerShellApi
             }
             catch (Exception ex)
             {
-                Adsi.Exceptions.DirectoryComException exception = ExchangeApi.CreateGetParameterException(Resources.AdsiStrings.ErrorReadCalendarPermissions, ex);
+                Adsi.Exceptions.DirectoryComException exception = ExchangeApi.CreateGetParameterException(Adaxes.Resources.AdsiStrings.ErrorReadCalendarPermissions, ex);
                 if (Operation.Mode == GetExchangeParameterMode.CalendarPermissions)
                 {
                     throw exception;
