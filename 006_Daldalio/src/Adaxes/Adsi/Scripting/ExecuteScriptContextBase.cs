@@ -366,7 +366,7 @@ namespace Daldalio.Adaxes.Adsi.Scripting
                     // Informational entries carry 0, warnings 1 and errors the general failure
                     // HRESULT, stored as a negative int via unchecked.
                     number = 0;
-                    mType = MessageType.Info;
+                    mType = MessageType.Information;
                     break;
                 case ExecuteScriptLogMessageType.Warning:
                     number = 1;

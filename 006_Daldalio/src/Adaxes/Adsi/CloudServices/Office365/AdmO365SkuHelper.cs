@@ -69,7 +69,7 @@ namespace Daldalio.Adaxes.Adsi.CloudServices.Office365
             string propertyValue = null;
 
             if (skuInfoHolder != null)
-                propertyValue = XmlSerializationHelper.SerializeObjectByXmlSerialier(skuInfoHolder);
+                propertyValue = XmlSerializationHelper.SerializeObjectByXmlSerializer(skuInfoHolder);
             
             ((Interop.Adsi.IADs)admObject).Put(AdmPropertyNames.O365SkuInfo, propertyValue);
         }
@@ -154,7 +154,7 @@ namespace Daldalio.Adaxes.Adsi.CloudServices.Office365
 
             var services = new AdmO365Service[value.Count];
             value.CopyTo(services, 0);
-            string propertyValue = XmlSerializationHelper.SerializeObjectByXmlSerialier(new AdmO365ServicesHolder() { Services = services });
+            string propertyValue = XmlSerializationHelper.SerializeObjectByXmlSerializer(new AdmO365ServicesHolder() { Services = services });
 
             ((Interop.Adsi.IADs)admObject).Put(AdmPropertyNames.O365SkuServices, propertyValue);
         }

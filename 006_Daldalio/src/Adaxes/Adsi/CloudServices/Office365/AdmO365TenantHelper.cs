@@ -74,7 +74,7 @@ namespace Daldalio.Adaxes.Adsi.CloudServices.Office365
 			string serializedValue = null;
 			if (companyInfo != null)
 			{
-				serializedValue = XmlSerializationHelper.SerializeObjectByXmlSerialier(companyInfo);
+				serializedValue = XmlSerializationHelper.SerializeObjectByXmlSerializer(companyInfo);
 			}
 			((IADs)admObject).Put("adm-O365TenantCompanyInfo", serializedValue);
 		}

@@ -356,7 +356,7 @@ namespace Daldalio.Adaxes.Adsi.CloudServices.Office365
                     {
                         string fallbackMessage = string.Format(CultureInfo.CurrentCulture, Office365Strings.TempPasswordWasSetTemplate, newAccount.TempPassword);
                         //info message ('cause it is explicitly requested by a user)
-                        this.executionLogEntries.Add(new AdmExecutionLogEntry(0, MessageType.Info, fallbackMessage, null));
+                        this.executionLogEntries.Add(new AdmExecutionLogEntry(0, MessageType.Information, fallbackMessage, null));
                     }
                     if (this.tenant.EmailTemporaryPasswords)
                     {

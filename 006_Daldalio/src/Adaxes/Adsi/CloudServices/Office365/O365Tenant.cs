@@ -412,7 +412,7 @@ namespace Daldalio.Adaxes.Adsi.CloudServices.Office365
             // list is also written again.
             if (!currentDomains.SequenceEqual(this.domains))
             {
-                string serializedDomains = XmlSerializationHelper.SerializeObjectByXmlSerialier(new O365DomainsHolder(this.domains));
+                string serializedDomains = XmlSerializationHelper.SerializeObjectByXmlSerializer(new O365DomainsHolder(this.domains));
                 admObject.Put("adm-O365TenantDomains", serializedDomains);
                 admObjectChanged = true;
             }

@@ -46,7 +46,7 @@ namespace Daldalio.Adaxes.Adsi.CloudServices.Office365
 
         public override void Execute()
         {
-            Logger.Log(MessageType.Info, string.Format(CultureInfo.CurrentCulture, Office365Strings.TaskStartedTemplate, "Update Office 365 Tenant Info"));
+            Logger.Log(MessageType.Information, string.Format(CultureInfo.CurrentCulture, Office365Strings.TaskStartedTemplate, "Update Office 365 Tenant Info"));
 
             if (tenant == null)
             {
@@ -63,7 +63,7 @@ namespace Daldalio.Adaxes.Adsi.CloudServices.Office365
                 UpdateTenantInfo(tenant);                    
             }
 
-            Logger.Log(MessageType.Info, string.Format(CultureInfo.CurrentCulture, Office365Strings.TaskFinishedTemplate, "Update Office 365 Tenant Info"));
+            Logger.Log(MessageType.Information, string.Format(CultureInfo.CurrentCulture, Office365Strings.TaskFinishedTemplate, "Update Office 365 Tenant Info"));
         }
 
         public override string ToString()

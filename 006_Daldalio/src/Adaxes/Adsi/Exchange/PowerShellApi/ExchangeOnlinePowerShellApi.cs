@@ -1653,7 +1653,7 @@ namespace Daldalio.Adaxes.Adsi.Exchange.PowerShellApi
                         string wrnMessageTempl = AdsiStrings.WarningModifyPropsInO365Template;
                         string wrnMessage = string.Format(CultureInfo.CurrentCulture, wrnMessageTempl, updatedPropsSb);
                         ApiAdapter.Context.ExchangeOperation.AddLogEntry(
-                            MessageType.WrnNotClassified,
+                            MessageType.Warning,
                             wrnMessage);
                     }
 
@@ -2454,7 +2454,7 @@ namespace Daldalio.Adaxes.Adsi.Exchange.PowerShellApi
                     if (!ApiAdapter.ConfigurationSettings.SuppressDirSyncedPropsUpdateWarnings)
                     {
                         ApiAdapter.Context.ExchangeOperation.AddLogEntry(
-                            MessageType.WrnNotClassified,
+                            MessageType.Warning,
                             AdsiStrings.WarningModifyPropsInO365EnableArchive);
                     }
 
@@ -2479,7 +2479,7 @@ namespace Daldalio.Adaxes.Adsi.Exchange.PowerShellApi
                     if (!ApiAdapter.ConfigurationSettings.SuppressDirSyncedPropsUpdateWarnings)
                     {
                         ApiAdapter.Context.ExchangeOperation.AddLogEntry(
-                            MessageType.WrnNotClassified,
+                            MessageType.Warning,
                             AdsiStrings.WarningModifyPropsInO365DisableArchive);
                     }
 

@@ -158,7 +158,7 @@ namespace Daldalio.Adaxes.Adsi.Exchange.PowerShellApi
                 }
 
                 Logger.Log(
-                    MessageType.Info,
+                    MessageType.Information,
                     string.Format(
                         System.Globalization.CultureInfo.CurrentCulture,
                         Office365Strings.ExchangeStampTaskStartedTemplate,
@@ -174,7 +174,7 @@ namespace Daldalio.Adaxes.Adsi.Exchange.PowerShellApi
                     if (Aborted)
                     {
                         Logger.Log(
-                            MessageType.Info,
+                            MessageType.Information,
                             string.Format(
                                 System.Globalization.CultureInfo.CurrentCulture,
                                 Office365Strings.ExchangeStampTaskAbordedTemplate,
@@ -198,7 +198,7 @@ namespace Daldalio.Adaxes.Adsi.Exchange.PowerShellApi
                 }
 
                 Logger.Log(
-                    MessageType.Info,
+                    MessageType.Information,
                     string.Format(
                         System.Globalization.CultureInfo.CurrentCulture,
                         Office365Strings.ExchangeStampTaskFinishedTemplate,
