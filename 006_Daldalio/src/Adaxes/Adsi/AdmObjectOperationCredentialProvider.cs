@@ -16,10 +16,10 @@ namespace Daldalio.Adaxes.Adsi
                 throw new System.ArgumentNullException(nameof(targetObject));
             }
 
-            return ManagedDomainServices
+            return ((OnPremiseManagedDomain)ManagedDomainServices
                 .GetManagedDomain(DirectoryObjectInfo
-                    .GetObjectDomain(targetObject.ObjectInfo.DN))
-                .Credential;
+                    .GetObjectDomain(targetObject.ObjectInfo.DN)))
+                .NetworkCredential;
         }
     }
 }
