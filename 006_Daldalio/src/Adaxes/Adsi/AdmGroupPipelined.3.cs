@@ -32,7 +32,7 @@ namespace Daldalio.Adaxes.Adsi
         {
             var op = new ExchangeTaskPipelinedOperation(
                 this,
-                ADM_EXCHANGETASKTYPE_ENUM.ADM_EXCHANGETASK_CREATE_MAILUSER,
+                ADM_EXCHANGETASKTYPE_ENUM.ADM_EXCHANGETASKTYPE_MAILENABLE,
                 aliasArg, mailAddressArg, mailAddressTypeArg, administrativeGroupPathArg);
             // Mail enabling runs as a pipelined Exchange task, so it goes through the same
             // operation processing as other changes.
@@ -42,7 +42,7 @@ namespace Daldalio.Adaxes.Adsi
         void IAdmExchangeMailOps.MailDisable()
         {
             var op = new ExchangeTaskPipelinedOperation(
-                this, ADM_EXCHANGETASKTYPE_ENUM.ADM_EXCHANGETASK_DELETE_MAILUSER);
+                this, ADM_EXCHANGETASKTYPE_ENUM.ADM_EXCHANGETASKTYPE_MAILDISABLE);
             ExecuteOperation(op, false);
         }
 

@@ -45,7 +45,7 @@ namespace Daldalio.Adaxes.Adsi
 			// Mail-enable runs as a pipelined task, and ExecuteOperation is passed false for
 			// continue-on-error.
 			ExchangeTaskPipelinedOperation operation = new ExchangeTaskPipelinedOperation( this,
-				ADM_EXCHANGETASKTYPE_ENUM.ADM_EXCHANGETASKTYPE_MAIL_ENABLE, aliasArg,
+				ADM_EXCHANGETASKTYPE_ENUM.ADM_EXCHANGETASKTYPE_MAILENABLE, aliasArg,
 				mailAddressArg, mailAddressTypeArg, administrativeGroupPathArg );
 			ExecuteOperation( operation, false );
 		}
@@ -54,7 +54,7 @@ namespace Daldalio.Adaxes.Adsi
 		public void MailDisable( )
 		{
 			ExchangeTaskPipelinedOperation operation = new ExchangeTaskPipelinedOperation( this,
-				ADM_EXCHANGETASKTYPE_ENUM.ADM_EXCHANGETASKTYPE_MAIL_DISABLE );
+				ADM_EXCHANGETASKTYPE_ENUM.ADM_EXCHANGETASKTYPE_MAILDISABLE );
 			ExecuteOperation( operation, false );
 		}
 

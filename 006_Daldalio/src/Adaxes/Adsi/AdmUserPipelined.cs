@@ -1636,7 +1636,7 @@ namespace Daldalio.Adaxes.Adsi
         {
             var operation = new ExchangeTaskPipelinedOperation(
                 this,
-                ADM_EXCHANGETASKTYPE_ENUM.ADM_TASKTYPE_CREATEMAILBOX,
+                ADM_EXCHANGETASKTYPE_ENUM.ADM_EXCHANGETASKTYPE_CREATEMAILBOX,
                 aliasArg,
                 storageDatabasePathArg);
             ExecuteOperation(operation, false);
@@ -1655,7 +1655,7 @@ namespace Daldalio.Adaxes.Adsi
 
             var operation = new ExchangeTaskPipelinedOperation(
                 this,
-                ADM_EXCHANGETASKTYPE_ENUM.ADM_TASKTYPE_DELETEMAILBOX);
+                ADM_EXCHANGETASKTYPE_ENUM.ADM_EXCHANGETASKTYPE_DELETEMAILBOX);
             ExecuteOperation(operation, false);
         }
 
@@ -1695,7 +1695,7 @@ namespace Daldalio.Adaxes.Adsi
 
             var operation = new ExchangeTaskPipelinedOperation(
                 this,
-                ADM_EXCHANGETASKTYPE_ENUM.ADM_TASKTYPE_CREATELINKEDMAILBOX,
+                ADM_EXCHANGETASKTYPE_ENUM.ADM_EXCHANGETASKTYPE_CREATELINKEDMAILBOX,
                 nameArg,
                 userLogonNameArg,
                 organizationalUnitArg,
