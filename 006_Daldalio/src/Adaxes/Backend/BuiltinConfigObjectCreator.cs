@@ -155,8 +155,8 @@ namespace Daldalio.Adaxes.Backend
       const string objectClass = "adm-BuiltinObjectContainer";
       AdsiHelper.EnsureObjectExists(containerPath, builtInName, objectClass, description);
 
-      string builtInPath = containerPath.CreateChildPath(builtInName);
-      IAdmObject builtInObj = Daldalio.Adaxes.Adsi.AdmObjectBinder.BindToObject(builtInPath, directoryServer: null, pipelined: false);
+      AdsPath builtInPath = containerPath.CreateChildPath(builtInName);
+      IAdmObject builtInObj = Daldalio.Adaxes.Adsi.AdmObjectBinder.BindToObject(builtInPath, clientContext: null, pipelined: false);
 
       return (IADsContainer)builtInObj;
     }
@@ -173,7 +173,7 @@ namespace Daldalio.Adaxes.Backend
           new SimpleCriteriaItem
           {
             Property = Ldap.AttributeNames.ObjectClass,
-            Operator = SimpleCriteriaBase.EqualsOperator,
+            Operator = CriteriaOperators.Equal,
             Values = { "adm-BuiltinObjectContainer" }
           }
         ))
@@ -186,7 +186,7 @@ namespace Daldalio.Adaxes.Backend
       {
         AdmSearchResult searchResult = builtinContainerSearch.GetFirstSearchResult();
 
-        container = (IADsContainer)Daldalio.Adaxes.Adsi.AdmObjectBinder.BindToObject(searchResult, directoryServer: null, pipelined: false);
+        container = (IADsContainer)Daldalio.Adaxes.Adsi.AdmObjectBinder.BindToObject(searchResult, clientContext: null, pipelined: false);
         return result;
       }
 
@@ -208,7 +208,7 @@ namespace Daldalio.Adaxes.Backend
           new SimpleCriteriaItem
           {
             Property = Ldap.AttributeNames.AdmBuiltinObjectGuid,
-            Operator = SimpleCriteriaBase.EqualsOperator,
+            Operator = CriteriaOperators.Equal,
             Values = { configObjectGuid }
           }))
         .SizeLimit(1)
@@ -246,11 +246,11 @@ namespace Daldalio.Adaxes.Backend
     protected static IADsContainer CreateParentContainer(string name, string description, string objectClass, AdsPath parentPath,
       int uniqueIndex)
     {
-      string rdn = uniqueIndex == 0 ? "CN=" + name.EscapeAttributeValue() : "CN=" + name.EscapeAttributeValue() + uniqueIndex;
+      string rdn = uniqueIndex == 0 ? "CN=" + Rdn.EscapeAttributeValue(name) : "CN=" + Rdn.EscapeAttributeValue(name) + uniqueIndex;
       AdsiHelper.EnsureObjectExists(parentPath, rdn, objectClass, description);
 
-      string parentContainerPath = parentPath.CreateChildPath(rdn);
-      IAdmObject parentContainer = Daldalio.Adaxes.Adsi.AdmObjectBinder.BindToObject(parentContainerPath, directoryServer: null, pipelined: false);
+      AdsPath parentContainerPath = parentPath.CreateChildPath(rdn);
+      IAdmObject parentContainer = Daldalio.Adaxes.Adsi.AdmObjectBinder.BindToObject(parentContainerPath, clientContext: null, pipelined: false);
 
       if (!StringComparer.OrdinalIgnoreCase.Equals(((IADs)parentContainer).Class, objectClass))
       {
@@ -274,7 +274,7 @@ namespace Daldalio.Adaxes.Backend
         Build();
       foreach (AdmSearchResult res in ds)
       {
-        result.Add(Daldalio.Adaxes.Adsi.AdmObjectBinder.BindToObject(res, directoryServer: null, pipelined: false));
+        result.Add(Daldalio.Adaxes.Adsi.AdmObjectBinder.BindToObject(res, clientContext: null, pipelined: false));
       }
 
       return result;

@@ -42,7 +42,7 @@ namespace Daldalio.Adaxes.Backend
                             new OperationRefDto{OperationType=OperationType.ConvertMailbox},
                             new OperationRefDto{OperationType=OperationType.ChangeManager},
                             new OperationRefDto{OperationType=OperationType.AddSecondaryManagers},
-                            new OperationRefDto{OperationType=OperationType.RestoreObject}
+                            new OperationRefDto{OperationType=OperationType.RestoreDeletedObject}
                         }
                     },
                     new OperationGroupDto

@@ -132,24 +132,24 @@ protected static CompoundCriteriaItem CreateNotSystemGroupsCriteria()
 {
 var countCriteria = new CompoundCriteriaItem
 {
-LogicalOperator = LogicalOperator.AND,
+LogicalOperator = LogicalOperator.And,
 Items =
 {
 new CompoundCriteriaItem
 {
-LogicalOperator = LogicalOperator.AND,
+LogicalOperator = LogicalOperator.And,
 Items =
 {
 new SimpleCriteriaItem
 {
 Property = Ldap.AttributeNames.AdmSearchAttrGroupType,
-Operator = ComparisonOperator.ne,
+Operator = CriteriaOperators.NotEqual,
 Values = { "system" }
 },
 new SimpleCriteriaItem
 {
 Property = Ldap.AttributeNames.isCriticalSystemObject,
-Operator = ComparisonOperator.ne,
+Operator = CriteriaOperators.NotEqual,
 Values = { true }
 }
 }

@@ -381,7 +381,7 @@ internal abstract partial class BuiltinWebInterfaceConfigurationCreator : Builti
 				InitResetPasswordOperation((ResetPasswordOperationDto)operation);
 				break;
 
-			case OperationType.RestoreObject:
+			case OperationType.RestoreDeletedObject:
 				InitRestoreObjectOperation((RestoreObjectOperationDto)operation);
 				break;
 

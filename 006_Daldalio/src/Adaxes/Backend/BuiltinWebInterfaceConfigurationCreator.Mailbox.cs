@@ -364,7 +364,7 @@ internal abstract partial class BuiltinWebInterfaceConfigurationCreator : Builti
                     Sections = viewFormSections
                 }
             },
-            CreateForm = this.CreateCreateFormForResourceMailbox(),
+            CreateForm = CreateCreateFormForResourceMailbox(),
             ModifyForm = new()
             {
                 Default = new()

@@ -369,7 +369,7 @@ namespace Daldalio.Adaxes.Backend
                 // Each string is converted using the directory Integer syntax.
                 values[i] = DirectoryPropertyValueConverter.ToDto(
                     groupTypes[i],
-                    Directory.Schema.SyntaxType.Integer);
+                    Directory.Schema.SyntaxType.Int32);
             }
 
             // This builds an equality criterion on adm-SearchAttrGroupType using all the converted
@@ -391,7 +391,7 @@ namespace Daldalio.Adaxes.Backend
             {
                 values[i] = DirectoryPropertyValueConverter.ToDto(
                     groupTypes[i],
-                    Directory.Schema.SyntaxType.Integer);
+                    Directory.Schema.SyntaxType.Int32);
             }
 
             // This is the same criterion with the "ne" operator instead of "eq".

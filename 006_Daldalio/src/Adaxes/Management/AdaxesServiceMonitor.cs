@@ -71,7 +71,7 @@ namespace Daldalio.Adaxes.Management
 			}
 			catch (Exception e)
 			{
-				Logger.Log(logMessageGeneralError, new() { Exception = e });
+				Logger.Log(logMessageGeneralError, new LogMessageOptions() { Exception = e });
 				return Array.Empty<AdaxesServiceMonitoringData>();
 			}
 
@@ -103,7 +103,7 @@ namespace Daldalio.Adaxes.Management
 				{
 					// A malformed data object is logged and skipped, so one bad record does not
 					// hide the others.
-					Logger.Log(logMessageFailedMonitorServices, new() { Exception = e });
+					Logger.Log(logMessageFailedMonitorServices, new LogMessageOptions() { Exception = e });
 				}
 			}
 
@@ -179,7 +179,7 @@ namespace Daldalio.Adaxes.Management
 			}
 			catch (Exception e)
 			{
-				Logger.Log(logMessageFailedPublishServiceData, new() { Exception = e });
+				Logger.Log(logMessageFailedPublishServiceData, new LogMessageOptions() { Exception = e });
 			}
 		}
 

@@ -418,7 +418,7 @@ namespace Daldalio.Adaxes.Management
 				//NOTE: store only for current user. because EntityProtected stored only for current user
 
 				return Path.Combine(
-					AdaxesEnvironment.GetTempApplicationDataDirectory(makeWritable: true),
+					AdaxesEnvironment.GetTempApplicationDataDirectory(createIfNotExist: true),
 					"PasswordSelfServiceKey-" + Backend.BackendInfo.Instance.ConfigurationSetImmutableId.ToString() + ".data");
 			}
 

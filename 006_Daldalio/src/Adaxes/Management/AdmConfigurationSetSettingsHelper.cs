@@ -161,7 +161,7 @@ namespace Daldalio.Adaxes.Management {
                }
                catch (Exception e) {
                   //replace original exception with exception with message saying that sid was wrong
-                  throw new Exceptions.DirectoryComException(e.Message, unchecked ((int) 0x80005008));
+                  throw new Adsi.Exceptions.DirectoryComException(e.Message, unchecked ((int) 0x80005008));
                }
 
                byte[] sidValue = new byte[sid.BinaryLength];

@@ -38,7 +38,7 @@ namespace Daldalio.Adaxes.Management.WebInterface
 
         #region Overrides
 
-        public override Daldalio.Adaxes.Adsi.Utils.AdmObjectTypeInfo ObjectTypeInfo
+        public override Daldalio.Adaxes.Adsi.AdmObjectTypeInfo ObjectTypeInfo
         {
             get
             {
@@ -65,7 +65,7 @@ namespace Daldalio.Adaxes.Management.WebInterface
         /// <summary>
         /// Shared by all instances, and links this type to its pipelined class and COM interface.
         /// </summary>
-        private static readonly Daldalio.Adaxes.Adsi.Utils.AdmObjectTypeInfo objectTypeInfo = new Daldalio.Adaxes.Adsi.Utils.AdmObjectTypeInfo(
+        private static readonly Daldalio.Adaxes.Adsi.AdmObjectTypeInfo objectTypeInfo = new Daldalio.Adaxes.Adsi.AdmObjectTypeInfo(
             typeof(AdmCommonSignInConfigurationPipelined),
             typeof(IAdmCommonSignInConfiguration));
 

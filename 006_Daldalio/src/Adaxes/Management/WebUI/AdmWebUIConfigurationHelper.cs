@@ -427,7 +427,7 @@ namespace Daldalio.Adaxes.Management.WebUI
                 BeforeSerialization(value);
 
                 string serializedValue =
-                    XmlSerializationHelper.SerializeObjectByXmlSerialier(value);
+                    XmlSerializationHelper.SerializeObjectByXmlSerializer(value);
 
                 admObject.Put(propertyName, serializedValue);
             }
@@ -535,7 +535,7 @@ namespace Daldalio.Adaxes.Management.WebUI
                         }
                     }
 
-                    string serializedValue = XmlSerializationHelper.SerializeObjectByXmlSerialier(translation);
+                    string serializedValue = XmlSerializationHelper.SerializeObjectByXmlSerializer(translation);
                     serializedValues.Add(serializedValue);
                 }
 

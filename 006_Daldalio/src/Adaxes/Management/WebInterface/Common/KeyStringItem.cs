@@ -50,7 +50,7 @@ namespace Daldalio.Adaxes.Management.WebInterface.Common
             // The key is read before the element content is consumed; a missing attribute gives an
             // empty key, never null.
             Key = XmlSerializationHelper.ReadStringAttribute(reader, keyAttrName,
-                isNamespaceAware: true) ?? String.Empty;
+                null) ?? String.Empty;
 
             // An empty element keeps the previous value and is consumed with Read, leaving the
             // reader on the next node.
