@@ -34,10 +34,10 @@ namespace Daldalio.Adaxes.Backend
                             new OperationRefDto{OperationType=OperationType.Rename},
                             new OperationRefDto{OperationType=OperationType.ResetPassword},
                             new OperationRefDto{OperationType=OperationType.ChangePassword},
-                            new OperationRefDto{OperationType=OperationType.CopyObject},
-                            new OperationRefDto{OperationType=OperationType.ModifyObject},
+                            new OperationRefDto{OperationType=OperationType.Copy},
+                            new OperationRefDto{OperationType=OperationType.Edit},
                             new OperationRefDto{OperationType=OperationType.EditExchangeProperties},
-                            new OperationRefDto{OperationType=OperationType.EditUserAdvancedParameters},
+                            new OperationRefDto{OperationType=OperationType.AdvancedParameters},
                             new OperationRefDto{OperationType=OperationType.MoveMailbox},
                             new OperationRefDto{OperationType=OperationType.ConvertMailbox},
                             new OperationRefDto{OperationType=OperationType.ChangeManager},
@@ -51,7 +51,7 @@ namespace Daldalio.Adaxes.Backend
                         Operations = new OperationRefDto[]
                         {
 							new OperationRefDto{OperationType = OperationType.AssignRoles },
-							new OperationRefDto{OperationType = OperationType.Disable },
+							new OperationRefDto{OperationType = OperationType.DisableAccount },
 							new OperationRefDto{OperationType = OperationType.Connect },
                             new OperationRefDto{OperationType=OperationType.Delete}
 						}
@@ -85,7 +85,7 @@ namespace Daldalio.Adaxes.Backend
 						Name = "Secondary",
 						Operations = new OperationRefDto[]
                         {
-                            new OperationRefDto{OperationType = OperationType.ViewObject  },
+                            new OperationRefDto{OperationType = OperationType.View  },
                             new OperationRefDto{OperationType = OperationType.PerformQuery },
                             new OperationRefDto{OperationType = OperationType.ChangeScheduleDialog},
                             new OperationRefDto{OperationType = OperationType.ChangeScheduleWorkweek },

@@ -142,13 +142,13 @@ Items =
 {
 new SimpleCriteriaItem
 {
-Property = Ldap.AttributeNames.AdmSearchAttrGroupType,
+Property = CriteriaProperties.GroupType,
 Operator = CriteriaOperators.NotEqual,
 Values = { "system" }
 },
 new SimpleCriteriaItem
 {
-Property = Ldap.AttributeNames.isCriticalSystemObject,
+Property = Ldap.AttributeNames.IsCriticalSystemObject,
 Operator = CriteriaOperators.NotEqual,
 Values = { true }
 }

@@ -268,7 +268,7 @@ namespace Daldalio.Adaxes.Backend
 				origObject = (IAdmObject)origParent.MoveHere(origObject.ADsPath, tempRdn);				
 				newObject = (IAdmObject)origParent.MoveHere(newObject.ADsPath, origDN.Leaf.ToString());
 
-				((IADsDeleteOps)origObject).DeleteObject(ADM_DELETEOBJECTFLAGS_ENUM.ADM_DELETEOBJECTFLAG_SKIP_DROP_SUBORDINATES);
+				((IADsDeleteOps)origObject).DeleteObject(ADM_DELETEOBJECTFLAGS_ENUM.ADM_DELETEOBJECTFLAGS_LEAF);
 
 				return newObject;
 			}
@@ -281,7 +281,7 @@ namespace Daldalio.Adaxes.Backend
 				{
 					// this part is in case if notification server was stopped in the process
 					MoveAllChildren((IADsContainer)newObject, (IADsContainer)origObject);
-					((IADsDeleteOps)newObject).DeleteObject(ADM_DELETEOBJECTFLAGS_ENUM.ADM_DELETEOBJECTFLAG_SKIP_DROP_SUBORDINATES);
+					((IADsDeleteOps)newObject).DeleteObject(ADM_DELETEOBJECTFLAGS_ENUM.ADM_DELETEOBJECTFLAGS_LEAF);
 
 					if (!origObject.ObjectInfo.DN.Leaf.Equals(origDN.Leaf))
 					{

@@ -38,7 +38,7 @@ namespace Daldalio.Adaxes.Management
 			// the server DN list.
 			foreach (AdmSearchResult item in ds)
 			{
-				if (item.AdsPath.PathType == AdsPathType.LdapPath)
+				if (item.AdsPath.PathType == AdsPathType.DN)
 				{
 					var dsService = new DN(item.AdsPath.DN);
 

@@ -117,7 +117,7 @@ namespace Daldalio.Adaxes.Management
 
             foreach (var domain in Daldalio.Adaxes.Directory.Configuration.ManagedDomainServices.AllManagedDomains)
             {
-                if (domain.DirectoryType == Daldalio.Adaxes.Directory.DirectoryType.Entra)
+                if (domain.DirectoryType == Daldalio.Adaxes.Directory.DirectoryType.AzureAD)
                 {
                     result.Add(domain.Name, new AdmEntraIdIntegrationDomainSettings(domain.Name));
                 }
