@@ -14,6 +14,7 @@ using Daldalio.Adaxes.Resources;
 using Daldalio.Adaxes.Utils;
 using Daldalio.Remoting;
 using Interop = Daldalio.Adaxes.Interop.Adsi.PasswordSelfService;
+using Task = System.Threading.Tasks.Task;
 
 /// <summary>
 /// Process-wide factory for password reset sessions. Each registered manager sits in a temporary

@@ -84,7 +84,7 @@ namespace Daldalio.Adaxes.Directory.Configuration
                 // The root domain's DN is turned into the domain name used for credential lookup
                 // and the root connection.
                 string rootDomain =
-                    DirectoryObjectInfo.GetObjectDomain(new Ldap.DN(infrastructureHelper.ForestRootDomain));
+                    DirectoryObjectInfo.GetObjectDomain(new Adaxes.Ldap.DN(infrastructureHelper.ForestRootDomain));
 
                 List<TrustedRelation> relations = FetchForestRelations(
                     infrastructureHelper.DomainName, rootDomain);

@@ -48,7 +48,7 @@ namespace Daldalio.Adaxes.Directory.Configuration
 				{
 					OnProgressPrivate(callback, msgArg);
 				}
-				catch (System.Runtime.Remoting.RemotingException ex)
+				catch (Daldalio.Remoting.RemotingException ex)
 				{
 					Logger.Log(MessageType.SoftwareError, ex);
 					// After one failure the client is dropped, and later notifications are
@@ -67,7 +67,7 @@ namespace Daldalio.Adaxes.Directory.Configuration
 				{
 					OnStopPrivate(callback, resultArg, errorMessageArg);
 				}
-				catch (System.Runtime.Remoting.RemotingException ex)
+				catch (Daldalio.Remoting.RemotingException ex)
 				{
 					Logger.Log(MessageType.SoftwareError, ex);
 					realCallback = null;
@@ -103,7 +103,7 @@ namespace Daldalio.Adaxes.Directory.Configuration
 			{
 				// Every client failure is turned into RemotingException, so the public methods
 				// catch just that one type.
-				throw new System.Runtime.Remoting.RemotingException(
+				throw new Daldalio.Remoting.RemotingException(
 					ConfigurationStrings.FailedCallingClientCallback, ex);
 			}
 		}
@@ -116,7 +116,7 @@ namespace Daldalio.Adaxes.Directory.Configuration
 			}
 			catch (Exception ex)
 			{
-				throw new System.Runtime.Remoting.RemotingException(
+				throw new Daldalio.Remoting.RemotingException(
 					ConfigurationStrings.FailedCallingClientCallback, ex);
 			}
 		}

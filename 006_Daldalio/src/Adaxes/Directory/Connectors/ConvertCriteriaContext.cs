@@ -50,8 +50,8 @@ namespace Daldalio.Adaxes.Directory.Connectors
 			// new one; with null shared data the cache is private to this instance.
 			this.objectGuid2DnCache = SearchResultSourceSharedData.SetSafe<ConcurrentDictionary<Guid, string>>(sharedData, SharedDataKeys.ObjectGuid2DnCache, () => new());
 			// DN keys use the DN comparer, so two spellings of the same DN share one entry.
-			this.object2ParentGroupsCache = SearchResultSourceSharedData.SetSafe<ConcurrentDictionary<string, Guid[]>>(sharedData, SharedDataKeys.Object2ParentGroupsCache, () => new(Ldap.DN.StringComparer));
-			this.syncPartnerDNCache = SearchResultSourceSharedData.SetSafe<ConcurrentDictionary<string, string>>(sharedData, SharedDataKeys.SyncPartnerDNCache, () => new(Ldap.DN.StringComparer));
+			this.object2ParentGroupsCache = SearchResultSourceSharedData.SetSafe<ConcurrentDictionary<string, Guid[]>>(sharedData, SharedDataKeys.Object2ParentGroupsCache, () => new(Adaxes.Ldap.DN.StringComparer));
+			this.syncPartnerDNCache = SearchResultSourceSharedData.SetSafe<ConcurrentDictionary<string, string>>(sharedData, SharedDataKeys.SyncPartnerDNCache, () => new(Adaxes.Ldap.DN.StringComparer));
 		}
 
 		public string SearchBaseDN => searchBaseDN;
@@ -271,12 +271,12 @@ namespace Daldalio.Adaxes.Directory.Connectors
 		/// </summary>
 		public Daldalio.Adaxes.Directory.Configuration.ManagedDomain? GetCurrentDomain()
 		{
-			Ldap.DN searchBase;
+			Adaxes.Ldap.DN searchBase;
 			try
 			{
 				searchBase = new(this.SearchBaseDN);
 			}
-			catch (Ldap.InvalidDNException)
+			catch (Adaxes.Ldap.InvalidDNException)
 			{
 				// search base is not a DN -> find object to retrieve it's DN
 				AdmSearchResult? objectResult = this.FindObject(this.SearchBaseDN, null);

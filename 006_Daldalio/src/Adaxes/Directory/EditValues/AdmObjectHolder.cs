@@ -54,7 +54,7 @@ namespace Daldalio.Adaxes.Directory.EditValues
             {
                 // Computer objects also expose the user interface, so they are excluded by class
                 // name.
-                return this.obj is Interop.IAdmUser
+                return this.obj is Interop.Adsi.PersistentObjects.IAdmUser
                     && !StringComparer.OrdinalIgnoreCase.Equals(ObjectClass.Name, "computer");
             }
         }

@@ -174,7 +174,7 @@ namespace Daldalio.Adaxes.Directory.EditValues
 
                         if (userUsage >= trusteeSessionLimit)
                         {
-                            throw new Adsi.Utils.ComExceptionBuilder(
+                            throw new Adsi.ComExceptionBuilder(
                                 Interop.ComHresult.FromWin32(0x200E), null)
                                     .CreateException();
                         }

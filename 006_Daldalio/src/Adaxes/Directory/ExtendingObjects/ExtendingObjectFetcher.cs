@@ -566,7 +566,7 @@ namespace Daldalio.Adaxes.Directory.ExtendingObjects
                             // Only auxiliary classes are gathered; structural and abstract classes
                             // of a duplicate cannot be added to an existing record.
                             var objectClass = backendSchema.TryGetObjectClass(objectClassName);
-                            if (objectClass?.Kind == Adaxes.Directory.Schema.ObjectClassKind.Auxiliary)
+                            if (objectClass?.Kind == Adaxes.Directory.ObjectClassKind.Auxiliary)
                             {
                                 objectClasses ??= new HashSet<string>(StringComparer.OrdinalIgnoreCase);
                                 objectClasses.Add(objectClassName);

@@ -15,6 +15,7 @@ using Daldalio.Adaxes.Models.ServiceConfiguration.ManagedDomains;
 using Daldalio.Adaxes.Resources;
 using Daldalio.Adaxes.Utils;
 using Daldalio.Adaxes.Utils.Security;
+using ManagedDomainStatus = Daldalio.Adaxes.Models.ServiceConfiguration.ManagedDomains.ManagedDomainStatus;
 
 namespace Daldalio.Adaxes.Directory.Connectors.Azure
 {
@@ -57,7 +58,7 @@ namespace Daldalio.Adaxes.Directory.Connectors.Azure
 				{
 					managedDomain = new AzureADManagedDomain(domainInfo,
 						ManagedDomainStatusInfo.GetInactive(cacheStatus.Error,
-							ManagedDomainStatus.UserProfileNotFound),
+							ManagedDomainStatus.Unavailable),
 						cInfo.AzureDomainCredential, (AzureADManagedDomainSettings)settings);
 				}
 

@@ -312,14 +312,14 @@ namespace Daldalio.Adaxes.Directory.Connectors.Azure
 
 				// DN comparison follows the LDAP DN comparer, so keys differing only in form still
 				// count as duplicates.
-				this.objectsMap = new Dictionary<string, bool>(objectDNs.Count, Ldap.DN.StringComparer);
+				this.objectsMap = new Dictionary<string, bool>(objectDNs.Count, Adaxes.Ldap.DN.StringComparer);
 				this.processedGroup = new HashSet<Guid>();
 				foreach (string objectDN in objectDNs)
 				{
 					// To reduce the search criteria length remove group members and avoid adding the group itself.
 					// The loss of the criteria length is ~40% per one object (group or computer or user).
 					// For computers and users the criteria length is reduced to 0 after processing the 'member' attribute.
-					if (!this.objectsMap.ContainsKey(objectDN) && !Ldap.DN.StringComparer.Equals(this.groupPath.DN, objectDN))
+					if (!this.objectsMap.ContainsKey(objectDN) && !Adaxes.Ldap.DN.StringComparer.Equals(this.groupPath.DN, objectDN))
 					{
 						this.objectsMap.Add(objectDN, false);
 					}

@@ -215,14 +215,14 @@ namespace Daldalio.Adaxes.Directory.Connectors.OnPremise
 			if (objectGuid == null)
 				return;
 
-			List<Utils.PropertyModification> propertyModifications = new List<Utils.PropertyModification>();
-			propertyModifications.Add(new Utils.PropertyModification("objectClass", ADSTYPEENUM.ADSTYPE_CASE_IGNORE_STRING, ADS_PROPERTY_OPERATION_ENUM.ADS_PROPERTY_UPDATE, new Object[] { "group" }));
-			propertyModifications.Add(new Utils.PropertyModification("adm-AzureGroupType", ADSTYPEENUM.ADSTYPE_INTEGER, ADS_PROPERTY_OPERATION_ENUM.ADS_PROPERTY_UPDATE, new Object[] { (Int32)groupInfo.GroupType }));
-			propertyModifications.Add(new Utils.PropertyModification("mail", ADSTYPEENUM.ADSTYPE_CASE_IGNORE_STRING, ADS_PROPERTY_OPERATION_ENUM.ADS_PROPERTY_UPDATE, new Object[] { groupInfo.Email }));
+			List<Adsi.PropertyModification> propertyModifications = new List<Adsi.PropertyModification>();
+			propertyModifications.Add(new Adsi.PropertyModification("objectClass", ADSTYPEENUM.ADSTYPE_CASE_IGNORE_STRING, ADS_PROPERTY_OPERATION_ENUM.ADS_PROPERTY_UPDATE, new Object[] { "group" }));
+			propertyModifications.Add(new Adsi.PropertyModification("adm-AzureGroupType", ADSTYPEENUM.ADSTYPE_INTEGER, ADS_PROPERTY_OPERATION_ENUM.ADS_PROPERTY_UPDATE, new Object[] { (Int32)groupInfo.GroupType }));
+			propertyModifications.Add(new Adsi.PropertyModification("mail", ADSTYPEENUM.ADSTYPE_CASE_IGNORE_STRING, ADS_PROPERTY_OPERATION_ENUM.ADS_PROPERTY_UPDATE, new Object[] { groupInfo.Email }));
 			// The cloud group name falls back to cn when displayName is empty, and the same name
 			// makes the new object's RDN.
 			String groupName = obj.GetValue<String>("displayName") ?? obj.GetValue<String>("cn");
-			propertyModifications.Add(new Utils.PropertyModification("name", ADSTYPEENUM.ADSTYPE_CASE_IGNORE_STRING, ADS_PROPERTY_OPERATION_ENUM.ADS_PROPERTY_UPDATE, new Object[] { groupName }));
+			propertyModifications.Add(new Adsi.PropertyModification("name", ADSTYPEENUM.ADSTYPE_CASE_IGNORE_STRING, ADS_PROPERTY_OPERATION_ENUM.ADS_PROPERTY_UPDATE, new Object[] { groupName }));
 			AzureADObjectBackendStore processor = new AzureADObjectBackendStore(groupInfo.AzureDomain);
 			String parentDN = processor.GetDefaultLocationDN(AzureADDomainWkContainers.GroupsId);
 			AdsPath path = new AdsPath(groupInfo.AzureDomain.Name,
@@ -234,9 +234,9 @@ namespace Daldalio.Adaxes.Directory.Connectors.OnPremise
 			// linked to the source group.
 			processor.SaveProperties(createResult.Path, new[]
 			{
-				new Utils.PropertyModification("onPremisesSecurityIdentifier", ADSTYPEENUM.ADSTYPE_CASE_IGNORE_STRING, ADS_PROPERTY_OPERATION_ENUM.ADS_PROPERTY_UPDATE, new Object[] { groupSid.ToString() }),
-				new Utils.PropertyModification("onPremisesDomainName", ADSTYPEENUM.ADSTYPE_CASE_IGNORE_STRING, ADS_PROPERTY_OPERATION_ENUM.ADS_PROPERTY_UPDATE, new Object[] { managedDomain.Name }),
-				new Utils.PropertyModification("adm-AzurePreCreatedFromGuid", ADSTYPEENUM.ADSTYPE_OCTET_STRING, ADS_PROPERTY_OPERATION_ENUM.ADS_PROPERTY_UPDATE, new Object[] { objectGuid.Value.ToByteArray() }),
+				new Adsi.PropertyModification("onPremisesSecurityIdentifier", ADSTYPEENUM.ADSTYPE_CASE_IGNORE_STRING, ADS_PROPERTY_OPERATION_ENUM.ADS_PROPERTY_UPDATE, new Object[] { groupSid.ToString() }),
+				new Adsi.PropertyModification("onPremisesDomainName", ADSTYPEENUM.ADSTYPE_CASE_IGNORE_STRING, ADS_PROPERTY_OPERATION_ENUM.ADS_PROPERTY_UPDATE, new Object[] { managedDomain.Name }),
+				new Adsi.PropertyModification("adm-AzurePreCreatedFromGuid", ADSTYPEENUM.ADSTYPE_OCTET_STRING, ADS_PROPERTY_OPERATION_ENUM.ADS_PROPERTY_UPDATE, new Object[] { objectGuid.Value.ToByteArray() }),
 			});
 			var azureId = processor.GetAzureId(createResult.Path.DN, true);
 			// Membership is synced right after creation; CancellationToken.None means this step

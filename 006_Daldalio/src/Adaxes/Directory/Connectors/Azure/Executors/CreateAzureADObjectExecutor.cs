@@ -91,7 +91,7 @@ namespace Daldalio.Adaxes.Directory.Connectors.Azure.Executors
             // path. For example, "CN=Jo,OU=X" gives "Jo".
             if (!addName)
             {
-                var dn = new Ldap.DN(objectPath.DN);
+                var dn = new Adaxes.Ldap.DN(objectPath.DN);
                 string name = dn.Leaf.Value;
                 mods.Add(new PropertyModification("name", ADSTYPEENUM.ADSTYPE_CASE_IGNORE_STRING, ADS_PROPERTY_OPERATION_ENUM.ADS_PROPERTY_UPDATE, name));
             }
@@ -188,7 +188,7 @@ namespace Daldalio.Adaxes.Directory.Connectors.Azure.Executors
                     // The organizational unit's name becomes its "ou=" RDN and is not passed on as
                     // an ordinary property. If several name entries are present, the last one
                     // wins.
-                    rdn = new Ldap.Rdn("ou", mod.GetValue<string>()).ToString();
+                    rdn = new Adaxes.Ldap.Rdn("ou", mod.GetValue<string>()).ToString();
                     continue;
                 }
 

@@ -3289,7 +3289,7 @@ namespace Daldalio.Adaxes.Directory.Connectors.Azure.Store
 				.Criteria(criteria)
 				.Build();
 			List<AdmSearchResult> backendObjects = new List<AdmSearchResult>();
-			Dictionary<string, string> dnsWithReferences = new Dictionary<string, string>(Ldap.DN.StringComparer);
+			Dictionary<string, string> dnsWithReferences = new Dictionary<string, string>(Adaxes.Ldap.DN.StringComparer);
 
 			foreach (AdmSearchResult objResult in searcher)
 			{

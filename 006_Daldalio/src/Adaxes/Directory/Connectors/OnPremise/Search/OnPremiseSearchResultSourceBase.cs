@@ -5,6 +5,7 @@ using Daldalio.Adaxes.Adsi.Search;
 using Daldalio.Adaxes.Directory.Ldap;
 using Daldalio.Adaxes.Interop.Adsi;
 using Daldalio.Adaxes.Interop.Adsi.Cache;
+using SearchOption = System.DirectoryServices.Protocols.SearchOption;
 
 namespace Daldalio.Adaxes.Directory.Connectors.OnPremise.Search
 {

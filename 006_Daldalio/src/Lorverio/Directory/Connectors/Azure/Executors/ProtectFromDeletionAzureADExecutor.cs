@@ -17,11 +17,11 @@ namespace Daldalio.Adaxes.Directory.Connectors.Azure.Executors
 
             // Unprotecting clears the attribute instead of writing false, so an unprotected object
             // has no stored value and IsProtected falls back to its default.
-            Adsi.Utils.PropertyModification propertyModification = protect ?
-                new Adsi.Utils.PropertyModification("adm-ProtectedFromDeletion", Interop.Adsi.Cache.ADSTYPEENUM.ADSTYPE_BOOLEAN, Interop.Adsi.Cache.ADS_PROPERTY_OPERATION_ENUM.ADS_PROPERTY_UPDATE, true) :
-                new Adsi.Utils.PropertyModification("adm-ProtectedFromDeletion", Interop.Adsi.Cache.ADSTYPEENUM.ADSTYPE_BOOLEAN, Interop.Adsi.Cache.ADS_PROPERTY_OPERATION_ENUM.ADS_PROPERTY_CLEAR, null);
+            Adsi.PropertyModification propertyModification = protect ?
+                new Adsi.PropertyModification("adm-ProtectedFromDeletion", Interop.Adsi.Cache.ADSTYPEENUM.ADSTYPE_BOOLEAN, Interop.Adsi.Cache.ADS_PROPERTY_OPERATION_ENUM.ADS_PROPERTY_UPDATE, true) :
+                new Adsi.PropertyModification("adm-ProtectedFromDeletion", Interop.Adsi.Cache.ADSTYPEENUM.ADSTYPE_BOOLEAN, Interop.Adsi.Cache.ADS_PROPERTY_OPERATION_ENUM.ADS_PROPERTY_CLEAR, null);
 
-            PropertyModificationExecutorBase.SaveModificationsOnBackend(backendStore, data.ObjectPath, new Adsi.Utils.PropertyModification[] { propertyModification });
+            PropertyModificationExecutorBase.SaveModificationsOnBackend(backendStore, data.ObjectPath, new Adsi.PropertyModification[] { propertyModification });
         }
 
         public static bool IsProtected(Adsi.AdsPath objectPath, AzureADDirectoryConnector connector, DirectoryConnectorOperationContext context)

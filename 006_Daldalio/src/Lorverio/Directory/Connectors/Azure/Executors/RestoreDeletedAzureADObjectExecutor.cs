@@ -152,7 +152,7 @@ namespace Daldalio.Adaxes.Directory.Connectors.Azure.Executors
 
             if (!string.IsNullOrEmpty(message))
             {
-                throw new Adsi.Exceptions.DirectoryComException(message, Interop.ComHresult.FromWin32(Interop.WinError.ERROR_DS_UNWILLING_TO_PERFORM));
+                throw new Adsi.Exceptions.DirectoryComException(message, Interop.ComHresult.FromWin32(Interop.COMConstants.ERROR_DS_UNWILLING_TO_PERFORM));
             }
 
             throw e.ToComException();
@@ -184,16 +184,16 @@ namespace Daldalio.Adaxes.Directory.Connectors.Azure.Executors
             // the cloud object is restored after the next sync.
             if (!isSyncEnabled)
             {
-                Adsi.Utils.PropertyModification propertyModification;
+                Adsi.PropertyModification propertyModification;
                 if (restoreToPath != null)
                 {
                     string dn = restoreToPath.PathType == AdsPathType.DN ? restoreToPath.DN : restoreToPath.Path;
-                    propertyModification = new Adsi.Utils.PropertyModification("adm-AzureRestoreTo",
+                    propertyModification = new Adsi.PropertyModification("adm-AzureRestoreTo",
                         Interop.Adsi.Cache.ADSTYPEENUM.ADSTYPE_DN_STRING, Interop.Adsi.Cache.ADS_PROPERTY_OPERATION_ENUM.ADS_PROPERTY_UPDATE, dn);
                 }
                 else
                 {
-                    propertyModification = new Adsi.Utils.PropertyModification("adm-AzureRestoreTo",
+                    propertyModification = new Adsi.PropertyModification("adm-AzureRestoreTo",
                         Interop.Adsi.Cache.ADSTYPEENUM.ADSTYPE_DN_STRING, Interop.Adsi.Cache.ADS_PROPERTY_OPERATION_ENUM.ADS_PROPERTY_CLEAR);
                 }
 
@@ -258,7 +258,7 @@ namespace Daldalio.Adaxes.Directory.Connectors.Azure.Executors
                 if (string.IsNullOrEmpty(dnBeforeDelete))
                 {
                     throw new Adsi.Exceptions.DirectoryComException(DirectoryStrings.ErrorGetLastKnownPath,
-                        Interop.ComHresult.FromWin32(Interop.WinError.ERROR_DS_UNWILLING_TO_PERFORM));
+                        Interop.ComHresult.FromWin32(Interop.COMConstants.ERROR_DS_UNWILLING_TO_PERFORM));
                 }
 
                 // The source goes back into the parent container it had before deletion, and keeps
@@ -301,7 +301,7 @@ namespace Daldalio.Adaxes.Directory.Connectors.Azure.Executors
 
                 string objName = ObjectNameHelper.GetObjectNameForErrorMessage(syncSource.ObjectInfo.DN.ToString());
                 throw new Adsi.Exceptions.DirectoryComException(ExceptionHelper.FormatMessage(templ, objName, e.Message),
-                    Interop.ComHresult.FromWin32(Interop.WinError.ERROR_DS_UNWILLING_TO_PERFORM), e);
+                    Interop.ComHresult.FromWin32(Interop.COMConstants.ERROR_DS_UNWILLING_TO_PERFORM), e);
             }
         }
 
@@ -453,7 +453,7 @@ namespace Daldalio.Adaxes.Directory.Connectors.Azure.Executors
                 }
 
                 throw new Adsi.Exceptions.DirectoryComException(messageTemplate + ' ' + e.Message,
-                    Interop.ComHresult.FromWin32(Interop.WinError.ERROR_DS_UNWILLING_TO_PERFORM), e);
+                    Interop.ComHresult.FromWin32(Interop.COMConstants.ERROR_DS_UNWILLING_TO_PERFORM), e);
             }
         }
 

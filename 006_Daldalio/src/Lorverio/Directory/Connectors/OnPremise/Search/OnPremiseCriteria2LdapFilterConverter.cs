@@ -1182,7 +1182,7 @@ internal class OnPremiseCriteria2LdapFilterConverter : Criteria2LdapFilterConver
           else
           {
             List<object> onPremiseValues = new List<object>(values.Length);
-            Dictionary<string, AzureADManagedDomain> azureADSyncedValues = new Dictionary<string, AzureADManagedDomain>(values.Length, Ldap.DN.StringComparer);
+            Dictionary<string, AzureADManagedDomain> azureADSyncedValues = new Dictionary<string, AzureADManagedDomain>(values.Length, Adaxes.Ldap.DN.StringComparer);
             foreach (object v in values)
             {
               string dnValue = v as string;
@@ -1482,7 +1482,7 @@ internal class OnPremiseCriteria2LdapFilterConverter : Criteria2LdapFilterConver
         if (groupDomain == null)
           return;
         var searchDnString = context.SearchBaseDN;
-        var searchDn = new Ldap.DN(searchDnString);
+        var searchDn = new Adaxes.Ldap.DN(searchDnString);
         var criteria = typeInfo.GetCriteria()
                 .And(Criteria.Criteria.CreateNot("adm-SearchAttrObjectType", new[] { "foreignSecurityPrincipal" }, "*"), true);
         // Port 3268 is the global catalog. An attribute-scoped query on "member" returns the
@@ -1500,7 +1500,7 @@ internal class OnPremiseCriteria2LdapFilterConverter : Criteria2LdapFilterConver
             var memberDNstring = member.GetObjectDN();
             if (!string.IsNullOrEmpty(memberDNstring))
             {
-              var memberDn = new Ldap.DN(memberDNstring);
+              var memberDn = new Adaxes.Ldap.DN(memberDNstring);
               // Only members under the search base DN, or the base itself, are kept.
               if (memberDn.IsDescendantOf(searchDn) || memberDn.Equals(searchDn))
               {
@@ -1529,10 +1529,10 @@ internal class OnPremiseCriteria2LdapFilterConverter : Criteria2LdapFilterConver
         };
 
         var searchDnString = context.SearchBaseDN;
-        var searchDn = new Ldap.DN(searchDnString);
+        var searchDn = new Adaxes.Ldap.DN(searchDnString);
         foreach (var valueDn in values)
         {
-          var valueDnDn = new Ldap.DN(valueDn);
+          var valueDnDn = new Adaxes.Ldap.DN(valueDn);
           if (valueDnDn.IsDescendantOf(searchDn) || valueDnDn.Equals(searchDn))
             valueItem.AddValue(valueDn);
         }
@@ -1612,7 +1612,7 @@ internal class OnPremiseCriteria2LdapFilterConverter : Criteria2LdapFilterConver
           };
           foreach (var valueDn in values)
           {
-            var valueDnDn = new Ldap.DN(valueDn);
+            var valueDnDn = new Adaxes.Ldap.DN(valueDn);
             if (Sid.TryParse(valueDnDn.Leaf.Value, out var _))
               valueItem.AddValue(valueDn);
           }
