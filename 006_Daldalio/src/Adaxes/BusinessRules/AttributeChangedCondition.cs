@@ -275,7 +275,7 @@ namespace Daldalio.Adaxes.BusinessRules
 			// old values to compare against. Append, delete and any update seen in a later stage
 			// count as a change.
 			if (entry.ControlCode == ADS_PROPERTY_OPERATION_ENUM.ADS_PROPERTY_UPDATE && 
-				command.ExecutionStage == ExecutionStage.Before)
+				command.ExecutionStage == CommandExecutionStage.NotExecuted)
 			{
 				// For each property in ADS_PROPERTY_UPDATE operation, Adaxes command processor checks 
 				// if new value and existing value(s) are different. 

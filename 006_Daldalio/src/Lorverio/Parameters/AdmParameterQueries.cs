@@ -44,7 +44,7 @@ namespace Daldalio.Adaxes.Parameters {
 			// Not-found is reported as the directory's no-such-object error so COM callers see a
 			// standard HRESULT.
 			if( throwExceptionOnError ) {
-				throw new DirectoryComException( string.Format( CultureInfo.CurrentCulture, Strings.ErrorObjectWithIdNotFoundTemplate, holderId ), ComHresult.FromWin32( ( int )ConstAdsiErrors.ERROR_DS_NO_SUCH_OBJECT ) );
+				throw new DirectoryComException( string.Format( CultureInfo.CurrentCulture, Strings.ErrorObjectWithIdNotFoundTemplate, holderId ), ComHresult.FromWin32( ( int )ComHresult.ERROR_DS_NO_SUCH_OBJECT ) );
 			}
 			return null;
 		}

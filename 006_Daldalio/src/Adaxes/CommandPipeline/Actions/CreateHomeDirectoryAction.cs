@@ -484,7 +484,7 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions
             // returns false without throwing. ExecuteAction then returns null and creates nothing.
             AdmExecutionLogEntry executionLogEntry = new AdmExecutionLogEntry(
                 (int) Daldalio.Adaxes.Interop.ComHresult.E_ADS_PROPERTY_NOT_FOUND,
-                Hresults.MessageType.Error,
+                MessageType.Error,
                 message,
                 name);
             OnExecutionEventOccur(new ExecutionEventOccurEventArgs(executionLogEntry));

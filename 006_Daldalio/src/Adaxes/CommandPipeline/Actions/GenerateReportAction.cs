@@ -316,7 +316,7 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions
 
 			base.WriteXml(writer);
 
-			writer.WriteElementString(xmlElementSerializedXmlData, AdaxesConst.AdaxesCoreXmlNamespace, SerializedXml);
+			writer.WriteElementString(xmlElementSerializedXmlData, XmlSerializationHelper.AdaxesCoreNamespace, SerializedXml);
 		}
 
 		/// <summary>
@@ -349,7 +349,7 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions
 			{
 				return true;
 			}
-			if (reader.IsStartElement(xmlElementSerializedXmlData, AdaxesConst.AdaxesCoreXmlNamespace))
+			if (reader.IsStartElement(xmlElementSerializedXmlData, XmlSerializationHelper.AdaxesCoreNamespace))
 			{
                 SerializedXml = reader.ReadString();
 				return true;

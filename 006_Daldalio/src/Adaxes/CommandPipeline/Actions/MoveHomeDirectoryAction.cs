@@ -223,7 +223,7 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions
 				}
 				catch ( COMException ex )
 				{
-					if ( ex.ErrorCode == HRESULT.E_ADS_PROPERTY_NOT_FOUND )
+					if ( ex.ErrorCode == Daldalio.Adaxes.Interop.ComHresult.E_ADS_PROPERTY_NOT_FOUND )
 					{
 						return string.Empty;
 					}
@@ -497,7 +497,7 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions
 			string errMsg = string.Format( CultureInfo.CurrentCulture,
 				Strings.ErrorCantMoveHomeDirectoryAttributeNotSpecifiedTemplate, propName );
 			AdmExecutionLogEntry log = new AdmExecutionLogEntry(
-				HRESULT.E_ADS_PROPERTY_NOT_FOUND, MessageType.Error, errMsg, name );
+				Daldalio.Adaxes.Interop.ComHresult.E_ADS_PROPERTY_NOT_FOUND, MessageType.Error, errMsg, name );
 
 			OnExecutionEventOccur( new ExecutionEventOccurEventArgs( log ) );
 			Logger.Log( 1109, propName );

@@ -571,7 +571,7 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions
                         try
                         {
                             recipientAddress = AdsiHelper.GetAttributeValue<string>(
-                                (IAdmObject)Recipient, ADSchemaAttributeNames.mail);
+                                (IAdmObject)Recipient, Daldalio.Adaxes.Ldap.AttributeNames.Mail);
                         }
                         catch (COMException e)
                         {

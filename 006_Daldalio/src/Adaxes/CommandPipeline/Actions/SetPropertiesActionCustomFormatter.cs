@@ -155,7 +155,7 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions
                 try
                 {
                     return action.GetValueFromPropertyList<string>(
-                        SchemaPropertyNames.Adm_DenialOrCancelingReason);
+                        Daldalio.Adaxes.Ldap.AttributeNames.AdmDenialOrCancelingReason);
                 }
                 catch (COMException comEx)
                 {
@@ -179,7 +179,7 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions
             private static bool TryGetApprovalState(
                 SetPropertiesAction action, out ADM_APPROVALSTATE_ENUM result)
             {
-                IADsPropertyEntry propEntry = GetPropertyEntry(action, SchemaPropertyNames.Adm_ApprovalState);
+                IADsPropertyEntry propEntry = GetPropertyEntry(action, Daldalio.Adaxes.Ldap.AttributeNames.AdmApprovalState);
 
                 if (propEntry == null)
                 {

@@ -502,8 +502,8 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions
 
 		protected override object HandleExecutionException(Exception exception, ICommand command)
 		{
-			Exceptions.Assert.ArgumentNotNull(exception, "exception");
-			Exceptions.Assert.ArgumentNotNull(command, "command");
+			ExceptionHelper.ThrowIfNull(exception, "exception");
+			ExceptionHelper.ThrowIfNull(command, "command");
 
 			AbortCommandProcessingException abortCommandExc =
 				exception as AbortCommandProcessingException;
@@ -577,8 +577,8 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions
 
 		internal static void UpdateDescriptionOfOperationToApprove(IAdmRequestApprovalAction3 action, ICommand commandToApprove)
 		{
-			Exceptions.Assert.ArgumentNotNull(action, "action");
-			Exceptions.Assert.ArgumentNotNull(commandToApprove, "commandToApprove");
+			ExceptionHelper.ThrowIfNull(action, "action");
+			ExceptionHelper.ThrowIfNull(commandToApprove, "commandToApprove");
 
 			// A custom description from the command's action takes priority. It is XML-encoded
 			// before being wrapped, so markup in user text does not alter the document.
