@@ -13,7 +13,6 @@ using Daldalio.Adaxes.Models.WebApp.WebInterfaceConfiguration.HomePage;
 using Daldalio.Adaxes.Models.WebApp.WebInterfaceConfiguration.Operations;
 using Daldalio.Adaxes.Models.WebApp.WebInterfaceConfiguration.TopLevelElements;
 using Daldalio.Adaxes.Directory.Criteria;
-using DtoConstants = Daldalio.Adaxes.Models.WebApp.WebInterfaceConfiguration.Constants;
 
 namespace Daldalio.Adaxes.Backend;
 
@@ -583,7 +582,7 @@ internal class HelpDeskWebInterfaceConfigurationCreator : BuiltinWebInterfaceCon
                     ObjectType = "user",
                     ObjectSelection = new TargetObjectSelectionDto
                     {
-                        Type = TargetObjectSelectionType.Default,
+                        Type = TargetObjectSelectionType.Select,
                         CriteriaSettings = new CriteriaSettingsDto(),
                         ColumnsSettings = new ColumnsCustomizationDto()
                     },
@@ -601,7 +600,7 @@ internal class HelpDeskWebInterfaceConfigurationCreator : BuiltinWebInterfaceCon
                     IconIndex = -1,
                     GroupSelection = new TargetGroupSelectionDto
                     {
-                        Type = TargetGroupSelectionType.Default,
+                        Type = TargetGroupSelectionType.Select,
                         MultipleSelectionEnabled = true,
                         Criteria = new CriteriaItemSettingsDto(),
                         ColumnsSettings = new ColumnsCustomizationDto()
@@ -638,7 +637,7 @@ internal class HelpDeskWebInterfaceConfigurationCreator : BuiltinWebInterfaceCon
                     IconIndex = -1,
                     GroupSelection = new TargetGroupSelectionDto
                     {
-                        Type = TargetGroupSelectionType.Default,
+                        Type = TargetGroupSelectionType.Select,
                         MultipleSelectionEnabled = true,
                         Criteria = new CriteriaItemSettingsDto(),
                         ColumnsSettings = new ColumnsCustomizationDto()
