@@ -19,6 +19,8 @@ using Daldalio.Adaxes.Interop.Adsi.Reports;
 using Daldalio.Adaxes.Interop.Adsi.Search;
 using Daldalio.Adaxes.Remoting;
 using Daldalio.Adaxes.Resources;
+using Strings = Daldalio.Adaxes.Resources.Strings;
+using AdsiStrings = Daldalio.Adaxes.Adsi.Resources.AdsiStrings;
 using Daldalio.Adaxes.Utils;
 
 namespace Daldalio.Adaxes.Reports

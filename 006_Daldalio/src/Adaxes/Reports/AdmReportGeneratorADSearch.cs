@@ -23,6 +23,7 @@ namespace Daldalio.Adaxes.Reports
     using Daldalio.Adaxes.Interop.Adsi.Reports;
     using Daldalio.Adaxes.Interop.Adsi.Utils;
     using Daldalio.Adaxes.Resources;
+    using Strings = Daldalio.Adaxes.Resources.Strings;
     using Daldalio.Adaxes.Utils;
     using Daldalio.Adaxes.Utils.ValueReferences;
 

@@ -16,6 +16,7 @@ using Daldalio.Adaxes.Adsi.ListItems;
 using Daldalio.Adaxes.Adsi.Search;
 using Daldalio.Adaxes.Adsi.Utils;
 using Daldalio.Adaxes.Resources;
+using Strings = Daldalio.Adaxes.Resources.Strings;
 using Daldalio.Adaxes.Utils;
 using Daldalio.Adaxes.Utils.ValueReferences;
 using System.Management.Automation;

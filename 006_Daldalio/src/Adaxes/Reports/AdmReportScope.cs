@@ -21,6 +21,7 @@ using Daldalio.Adaxes.Interop.Adsi.Reports;
 using Daldalio.Adaxes.Ldap;
 using Daldalio.Adaxes.Remoting;
 using Daldalio.Adaxes.Resources;
+using Strings = Daldalio.Adaxes.Resources.Strings;
 using Daldalio.Adaxes.Utils;
 using Daldalio.Adaxes.Utils.ColumnValues;
 using Daldalio.Adaxes.Utils.ValueReferences;

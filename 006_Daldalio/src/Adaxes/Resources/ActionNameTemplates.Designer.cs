@@ -76,6 +76,24 @@ namespace Daldalio.Adaxes.Resources {
             }
         }
         
+        internal static string ApproveOperationContinuousCapitalizedTemplate {
+            get {
+                return ResourceManager.GetString("ApproveOperationContinuousCapitalizedTemplate", resourceCulture);
+            }
+        }
+        
+        internal static string ApproveOperationContinuousTemplate {
+            get {
+                return ResourceManager.GetString("ApproveOperationContinuousTemplate", resourceCulture);
+            }
+        }
+        
+        internal static string ApproveOperationPresentTemplate {
+            get {
+                return ResourceManager.GetString("ApproveOperationPresentTemplate", resourceCulture);
+            }
+        }
+        
         internal static string BelriLorFeatureName {
             get {
                 return ResourceManager.GetString("BelriLorFeatureName", resourceCulture);
@@ -550,6 +568,18 @@ namespace Daldalio.Adaxes.Resources {
             }
         }
         
+        internal static string CancelOperationContinuousCapitalizedTemplate {
+            get {
+                return ResourceManager.GetString("CancelOperationContinuousCapitalizedTemplate", resourceCulture);
+            }
+        }
+        
+        internal static string CancelOperationContinuousTemplate {
+            get {
+                return ResourceManager.GetString("CancelOperationContinuousTemplate", resourceCulture);
+            }
+        }
+        
         internal static string CancelOperationPresentCapitalizedTemplate {
             get {
                 return ResourceManager.GetString("CancelOperationPresentCapitalizedTemplate", resourceCulture);
@@ -559,6 +589,12 @@ namespace Daldalio.Adaxes.Resources {
         internal static string CancelOperationPresentSpecificCapitalized {
             get {
                 return ResourceManager.GetString("CancelOperationPresentSpecificCapitalized", resourceCulture);
+            }
+        }
+        
+        internal static string CancelOperationPresentTemplate {
+            get {
+                return ResourceManager.GetString("CancelOperationPresentTemplate", resourceCulture);
             }
         }
         
@@ -964,9 +1000,27 @@ namespace Daldalio.Adaxes.Resources {
             }
         }
         
+        internal static string DenyOperationContinuousCapitalizedTemplate {
+            get {
+                return ResourceManager.GetString("DenyOperationContinuousCapitalizedTemplate", resourceCulture);
+            }
+        }
+        
+        internal static string DenyOperationContinuousTemplate {
+            get {
+                return ResourceManager.GetString("DenyOperationContinuousTemplate", resourceCulture);
+            }
+        }
+        
         internal static string DenyOperationPresentCapitalizedTemplate {
             get {
                 return ResourceManager.GetString("DenyOperationPresentCapitalizedTemplate", resourceCulture);
+            }
+        }
+        
+        internal static string DenyOperationPresentTemplate {
+            get {
+                return ResourceManager.GetString("DenyOperationPresentTemplate", resourceCulture);
             }
         }
         

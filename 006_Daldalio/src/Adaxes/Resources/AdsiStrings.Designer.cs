@@ -245,6 +245,12 @@ namespace Daldalio.Adaxes.Resources {
             }
         }
         
+        internal static string ErrorCanNotFindTypeTemplate {
+            get {
+                return ResourceManager.GetString("ErrorCanNotFindTypeTemplate", resourceCulture);
+            }
+        }
+        
         internal static string ErrorCanNotRemoveMemberRuleBasedGroup {
             get {
                 return ResourceManager.GetString("ErrorCanNotRemoveMemberRuleBasedGroup", resourceCulture);
@@ -1151,6 +1157,12 @@ namespace Daldalio.Adaxes.Resources {
             }
         }
         
+        internal static string ErrorObjectClassSpecifiedTwiceTemplate {
+            get {
+                return ResourceManager.GetString("ErrorObjectClassSpecifiedTwiceTemplate", resourceCulture);
+            }
+        }
+        
         internal static string ErrorObjectDoesntExist {
             get {
                 return ResourceManager.GetString("ErrorObjectDoesntExist", resourceCulture);
@@ -1559,6 +1571,18 @@ namespace Daldalio.Adaxes.Resources {
             }
         }
         
+        internal static string ErrorTypeIsAbstractTemplate {
+            get {
+                return ResourceManager.GetString("ErrorTypeIsAbstractTemplate", resourceCulture);
+            }
+        }
+        
+        internal static string ErrorTypeMustHaveConstructorTemplate {
+            get {
+                return ResourceManager.GetString("ErrorTypeMustHaveConstructorTemplate", resourceCulture);
+            }
+        }
+        
         internal static string ErrorUMPolicyNotInDialPlanTemplate {
             get {
                 return ResourceManager.GetString("ErrorUMPolicyNotInDialPlanTemplate", resourceCulture);
@@ -1673,6 +1697,12 @@ namespace Daldalio.Adaxes.Resources {
             }
         }
         
+        internal static string ExchangePSTraceErrorTemplate {
+            get {
+                return ResourceManager.GetString("ExchangePSTraceErrorTemplate", resourceCulture);
+            }
+        }
+        
         internal static string ExchangePSTraceSelectingServerTemplate {
             get {
                 return ResourceManager.GetString("ExchangePSTraceSelectingServerTemplate", resourceCulture);
@@ -1682,6 +1712,12 @@ namespace Daldalio.Adaxes.Resources {
         internal static string ExchangePSTraceServerConnectedTemplate {
             get {
                 return ResourceManager.GetString("ExchangePSTraceServerConnectedTemplate", resourceCulture);
+            }
+        }
+        
+        internal static string ExchangePSTraceSucceed {
+            get {
+                return ResourceManager.GetString("ExchangePSTraceSucceed", resourceCulture);
             }
         }
         

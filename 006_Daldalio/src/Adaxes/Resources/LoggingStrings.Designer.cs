@@ -71,6 +71,12 @@ namespace Daldalio.Adaxes.Resources {
             }
         }
         
+        internal static string ErrorDBBelongManyReplicationGroupsTemplate {
+            get {
+                return ResourceManager.GetString("ErrorDBBelongManyReplicationGroupsTemplate", resourceCulture);
+            }
+        }
+        
         internal static string ErrorDisposeConnection {
             get {
                 return ResourceManager.GetString("ErrorDisposeConnection", resourceCulture);

@@ -431,6 +431,18 @@ namespace Daldalio.Adaxes.Resources {
             }
         }
         
+        internal static string ErrorAnixisPpeApi {
+            get {
+                return ResourceManager.GetString("ErrorAnixisPpeApi", resourceCulture);
+            }
+        }
+        
+        internal static string ErrorAnixisPpeApiDllNotFound {
+            get {
+                return ResourceManager.GetString("ErrorAnixisPpeApiDllNotFound", resourceCulture);
+            }
+        }
+        
         internal static string ErrorAnonymousCallsAreNotAllowed {
             get {
                 return ResourceManager.GetString("ErrorAnonymousCallsAreNotAllowed", resourceCulture);
@@ -668,6 +680,12 @@ namespace Daldalio.Adaxes.Resources {
         internal static string ErrorCantExecuteScheduledTaskActionNoSuchObjectTemplate {
             get {
                 return ResourceManager.GetString("ErrorCantExecuteScheduledTaskActionNoSuchObjectTemplate", resourceCulture);
+            }
+        }
+        
+        internal static string ErrorCantFindBusinessUnitByEmptyId {
+            get {
+                return ResourceManager.GetString("ErrorCantFindBusinessUnitByEmptyId", resourceCulture);
             }
         }
         
@@ -1070,6 +1088,12 @@ namespace Daldalio.Adaxes.Resources {
         internal static string ErrorEmptyExternalEMailAfterResolvingReferencesTemplate {
             get {
                 return ResourceManager.GetString("ErrorEmptyExternalEMailAfterResolvingReferencesTemplate", resourceCulture);
+            }
+        }
+        
+        internal static string ErrorEmptyFilterAfterResolvingReferencesTemplate {
+            get {
+                return ResourceManager.GetString("ErrorEmptyFilterAfterResolvingReferencesTemplate", resourceCulture);
             }
         }
         
@@ -1937,6 +1961,12 @@ namespace Daldalio.Adaxes.Resources {
             }
         }
         
+        internal static string ErrorInvalidReferenceInFilterTemplate {
+            get {
+                return ResourceManager.GetString("ErrorInvalidReferenceInFilterTemplate", resourceCulture);
+            }
+        }
+        
         internal static string ErrorInvalidReferenceInLyncLineServerUriTemplate {
             get {
                 return ResourceManager.GetString("ErrorInvalidReferenceInLyncLineServerUriTemplate", resourceCulture);
@@ -2090,6 +2120,12 @@ namespace Daldalio.Adaxes.Resources {
         internal static string ErrorInvalidReferencesInExternalEMailTemplate {
             get {
                 return ResourceManager.GetString("ErrorInvalidReferencesInExternalEMailTemplate", resourceCulture);
+            }
+        }
+        
+        internal static string ErrorInvalidReferencesInFilterTemplate {
+            get {
+                return ResourceManager.GetString("ErrorInvalidReferencesInFilterTemplate", resourceCulture);
             }
         }
         
