@@ -5,26 +5,6 @@ using Daldalio.Remoting;
 
 namespace Daldalio.Adaxes.Management
 {
-	/// <summary>
-	/// Интерфейс, реализуемый объекто-поставщиком имён атрибутов.
-	/// </summary>
-	public interface IAttributeFriendlyNamesProvider
-	{
-		/// <summary>
-		/// Получить текущий USN кэша.
-		/// </summary>
-		long GetUsnChanged();
-
-		/// <summary>
-		/// Получить отображаемые имена атрибутов для определённого языка.
-		/// </summary>
-		/// <param name="language">Язык.</param>
-		/// <returns>Если для указанного языка не нашлось отображаемых имён, то возвращается <c>null</c>.
-		/// Иначе - массив данных, в котором каждый элемент содержит имя атрибута, отображаемое имя по умолчанию,
-		/// и, возможно, отображаемые имена, зависящие от типов объектов.</returns>
-		IAdmAttributeFriendlyNames[] GetFriendlyNames(string language);
-	}
-
 	//--------------------------------------------------
 	/// <summary>
 	/// Тиражируемый между доменами объект, распространяющий данные об отображаемых именах атрибутов.
