@@ -74,7 +74,7 @@ namespace Daldalio.Adaxes.Management {
                      };
                      criteriaItem.AddValues(listUnprocessedSids.ToArray());
 
-                     Criteria.Criteria criteria = new Criteria.Criteria(
+                     Directory.Criteria.Criteria criteria = new Directory.Criteria.Criteria(
                               new Dictionary<string, CompoundCriteriaItem> {
                                  {
                                     "user", new CompoundCriteriaItem {
@@ -203,7 +203,7 @@ namespace Daldalio.Adaxes.Management {
             .DoNotCacheResults()
             .AddPropertiesToLoad("objectClass", "objectGuid")
             .AddPropertiesToLoad(fetchSids ? new[] { "adm-UnmanagedAccountsSid" } : null)
-            .Criteria(new Criteria.Criteria()
+            .Criteria(new Directory.Criteria.Criteria()
                          .AddType("adm-UnmanagedAccountsHolder", null))
             .Build();
 

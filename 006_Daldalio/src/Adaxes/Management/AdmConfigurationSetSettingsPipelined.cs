@@ -315,7 +315,7 @@ namespace Daldalio.Adaxes.Management
 
             protected override string BuildOperationNameWithoutCommand()
             {
-                var userName = AddRemoveServiceAdminAction.GetTrusteeName(new Sid(trusteeSid));
+                var userName = AddRemoveServiceAdminAction.GetTrusteeName(new Sid(trusteeSid, 0));
                 // Anything other than append is named as a removal.
                 var nameTemplate = operation == ADS_PROPERTY_OPERATION_ENUM.ADS_PROPERTY_APPEND
                     ? ActionNameTemplates.AddServiceAdminPresentCapitalized

@@ -331,7 +331,7 @@ namespace Daldalio.Adaxes.Management
                     if (enumerator.Current != null && 
                         enumerator.Current.Properties.Contains("objectSid"))
                     {
-                        Sid sid = new Sid((byte[])enumerator.Current.Properties["objectSid"].Value);
+                        Sid sid = new Sid((byte[])enumerator.Current.Properties["objectSid"].Value, 0);
                         isUnmanaged = UnmanagedAccountsCache.Instance.IsAccountUnmanaged(sid);
                     }
 

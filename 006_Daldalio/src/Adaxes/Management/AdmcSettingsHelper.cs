@@ -45,7 +45,7 @@ namespace Daldalio.Adaxes.Management
             {
                 // Current settings are loaded first and the DTO is merged into them, so values the
                 // DTO does not carry are kept.
-                FormsAndViewsSettings settings = WebInterfaceConfigHelper.GetFormsAndViews(obj.AsNonPipelined(), (AdmObjectPipelined)null);
+                FormsAndViewsSettings settings = WebInterfaceConfigHelper.GetFormsAndViews(obj.AsNonPipelined());
                 settings.FromDto(dto.FormsAndViews);
                 WebInterfaceConfigHelper.SetFormsAndViews(obj, settings);
             }

@@ -453,7 +453,7 @@ namespace Daldalio.Adaxes.Management.WebInterface
 		/// </summary>
 		public static WebInterfaceSelectionSettings GetWebInterfaceSelection(
 			IAdmObject admObject,
-			System.Collections.Generic.Dictionary<Daldalio.Adaxes.Models.DirectoryObjectKey, Daldalio.Adaxes.Models.Directory.DirectoryObjectReference.ReferencedObjectInfoDto> referencedObjects)
+			System.Collections.Generic.Dictionary<Daldalio.Adaxes.Models.DirectoryObjectKey, Daldalio.Adaxes.Models.Directory.DirectoryObjectReference.ReferencedObjectInfoDto> referencedObjects = null)
 		{
 			return WebInterfaceCommonConfigHelper.DeserializeValue<WebInterfaceSelectionSettings>(
 				admObject,

@@ -1115,7 +1115,7 @@ internal static class WebInterfaceCommonConfigHelper
 	/// non-null object unless the creator returns null. For settings containers, object references
 	/// are resolved after deserialization and, when a map is given, added to it.
 	/// </summary>
-	public static T DeserializeValue<T>(IAdmObject obj, string propertyName, Func<T> defaultValueCreator, Dictionary<DirectoryObjectKey, ReferencedObjectInfoDto> referencedObjects)
+	public static T DeserializeValue<T>(IAdmObject obj, string propertyName, Func<T> defaultValueCreator, Dictionary<DirectoryObjectKey, ReferencedObjectInfoDto> referencedObjects = null)
 	{
 		string attributeValue = obj.GetAttributeValue<string>(propertyName);
 		if (string.IsNullOrEmpty(attributeValue))

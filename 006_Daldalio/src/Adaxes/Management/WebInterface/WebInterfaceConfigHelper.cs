@@ -127,7 +127,7 @@ namespace Daldalio.Adaxes.Management.WebInterface
     #region Forms and views
 
     public static FormsAndViewsSettings GetFormsAndViews(
-      IAdmObject admObject, Dictionary<DirectoryObjectKey, ReferencedObjectInfoDto> referencedObjects)
+      IAdmObject admObject, Dictionary<DirectoryObjectKey, ReferencedObjectInfoDto> referencedObjects = null)
     {
       // The dictionary is passed into deserialization with the attribute, so the settings can
       // resolve the directory objects they refer to.
