@@ -5,6 +5,7 @@ using System.IO;
 using System.Linq;
 using System.Xml;
 using Daldalio.Adaxes.Adsi;
+using Daldalio.Adaxes.Adsi.Utils;
 using Daldalio.Adaxes.Resources;
 using Daldalio.Adaxes.Adsi.Search;
 using Daldalio.Adaxes.Reports;
@@ -397,7 +398,7 @@ namespace Daldalio.Adaxes.Management.WebUI
         /// deserialization hook is skipped for these defaults.
         /// </summary>
         public static T DeserializeValue<T>(
-            IAdmObject admObject, string propertyName, Func<T> defaultValueCreator)
+            this IAdmObject admObject, string propertyName, Func<T> defaultValueCreator)
         {
             string serializedValue = AdsiHelper.GetAttributeValue(
                 admObject, propertyName, (string)null);
@@ -416,7 +417,7 @@ namespace Daldalio.Adaxes.Management.WebUI
         /// Null clears the attribute. Otherwise the pre-serialization hook runs first and may
         /// change the value (for example, replacing type names with IDs) before it is written.
         /// </summary>
-        public static void SerializeValue(IAdmObject admObject, string propertyName, object value)
+        public static void SerializeValue(this IAdmObject admObject, string propertyName, object value)
         {
             if (value == null)
             {

@@ -4,6 +4,8 @@ using System.Xml.Serialization;
 using System.Xml;
 
 using Daldalio.Adaxes.Adsi;
+
+using Daldalio.Adaxes.Adsi.Utils;
 using Daldalio.Adaxes.Interop.Adsi;
 using Daldalio.Adaxes.Interop.Adsi.Management.WebUI;
 using Base = Daldalio.Adaxes.Management.WebUI.Base;

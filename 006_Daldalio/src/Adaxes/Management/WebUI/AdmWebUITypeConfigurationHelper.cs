@@ -1,6 +1,7 @@
 using System;
 using System.Globalization;
 using Daldalio.Adaxes.Adsi;
+using Daldalio.Adaxes.Adsi.Utils;
 using Daldalio.Adaxes.Interop.Adsi;
 using Daldalio.Adaxes.Interop.Adsi.Management.WebUI;
 using Daldalio.Adaxes.Interop.Adsi.Management.WebUI.Browsing;

@@ -3,6 +3,7 @@ using System.Xml.Serialization;
 using Daldalio.Adaxes.Interop.Adsi;
 using Daldalio.Adaxes.AccessControl;
 using Daldalio.Adaxes.Adsi;
+using Daldalio.Adaxes.Adsi.Utils;
 using Daldalio.Adaxes.Utils;
 using Daldalio.Adaxes.Interop.Adsi.BusinessRules;
 using Daldalio.Adaxes.Interop.Adsi.Management.WebUI.Conditions;

@@ -5,6 +5,7 @@ using System.Xml;
 using System.Xml.Serialization;
 using Daldalio.Adaxes.AccessControl;
 using Daldalio.Adaxes.Adsi;
+using Daldalio.Adaxes.Adsi.Utils;
 using Daldalio.Adaxes.Interop.Adsi;
 using Daldalio.Adaxes.Interop.Adsi.Cache;
 using Daldalio.Adaxes.Interop.Adsi.Management.WebUI.Conditions;
