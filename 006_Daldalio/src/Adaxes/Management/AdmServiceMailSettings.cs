@@ -288,12 +288,12 @@ namespace Daldalio.Adaxes.Management
 		{
 			if (serviceSettings.ObjectInfo.ClientContext == null && serviceSettings.Pipelined)
 			{
-				throw new Adsi.Utils.ComExceptionBuilder(AccessDeniedErrorCode, null).CreateException();
+				throw new Adsi.ComExceptionBuilder(AccessDeniedErrorCode, null).CreateException();
 			}
 
 			if (serviceSettings.ObjectInfo.ClientContext != null && !AdmConfigurationSetAdmistratorManager.IsAdministrator(serviceSettings.ObjectInfo.ClientContext.AccessToken))
 			{
-				throw new Adsi.Utils.ComExceptionBuilder(AccessDeniedErrorCode, null).CreateException();
+				throw new Adsi.ComExceptionBuilder(AccessDeniedErrorCode, null).CreateException();
 			}
 		}
 

@@ -3,6 +3,7 @@ using Daldalio.Adaxes.Interop.Adsi.Management.WebUI;
 using Daldalio.Adaxes.Interop.Adsi.Management.WebUI.WebUISelection;
 using Daldalio.Adaxes.Management.WebUI.Base;
 using Daldalio.Adaxes.Resources;
+using Daldalio.Adaxes.Adsi.Search;
 namespace Daldalio.Adaxes.Management.WebUI
 {
 	/// <summary>

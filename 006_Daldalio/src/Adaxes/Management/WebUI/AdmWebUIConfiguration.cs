@@ -7,6 +7,7 @@ using Daldalio.Adaxes.Adsi;
 using Daldalio.Adaxes.AccessControl;
 using Daldalio.Adaxes.Interop.Adsi.Cache;
 using Daldalio.Adaxes.Interop.Adsi.Management.WebUI;
+using Daldalio.Adaxes.Adsi.Search;
 using IADs = Daldalio.Adaxes.Interop.Adsi.IADs;
 
 namespace Daldalio.Adaxes.Management.WebUI

@@ -11,6 +11,8 @@ using IAbstractAdmWebUICommonSignInConfiguration = Daldalio.Adaxes.Interop.Adsi.
 using IAdmDirectoryChangesTracker = Daldalio.Adaxes.Interop.Adsi.Utils.IAdmDirectoryChangesTracker;
 using Daldalio.Adaxes.Utils;
 using Daldalio.Adaxes.Backend;
+using Daldalio.Adaxes.Adsi.Search;
+using Daldalio.Adaxes.Adsi.Exceptions;
 
 namespace Daldalio.Adaxes.Management.WebUI
 {

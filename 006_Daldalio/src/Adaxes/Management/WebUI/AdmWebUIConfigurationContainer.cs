@@ -11,6 +11,7 @@ using Daldalio.Adaxes.Utils;
 using System;
 using System.Collections.Generic;
 using System.Globalization;
+using Daldalio.Adaxes.Adsi.Search;
 
 namespace Daldalio.Adaxes.Management.WebUI
 {

@@ -3,6 +3,7 @@ using System.Collections;
 using System.Collections.Generic;
 using Daldalio.Adaxes.Adsi.Utils;
 using Daldalio.Adaxes.Utils;
+using Daldalio.Adaxes.Adsi;
 
 namespace Daldalio.Adaxes.Management.WebInterface.Common
 {

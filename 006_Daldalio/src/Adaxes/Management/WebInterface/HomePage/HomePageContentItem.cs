@@ -6,6 +6,7 @@ using System.Xml.Serialization;
 using Daldalio.Adaxes.Adsi.Utils;
 using Daldalio.Adaxes.Management.WebInterface.Common;
 using Daldalio.Adaxes.Models.WebApp.WebInterfaceConfiguration.HomePage;
+using Daldalio.Adaxes.Adsi;
 
 namespace Daldalio.Adaxes.Management.WebInterface.HomePage
 {

@@ -391,7 +391,7 @@ namespace Daldalio.Adaxes.Management.WebInterface.SignIn
 			{
 				// An out-of-range index raises a COM-style exception built from this HRESULT, not
 				// ArgumentOutOfRangeException.
-				throw new Daldalio.Adaxes.Adsi.Utils.ComExceptionBuilder(-2147463160, null).CreateException();
+				throw new Daldalio.Adaxes.Adsi.ComExceptionBuilder(-2147463160, null).CreateException();
 			}
 
 			return container[index];
@@ -406,7 +406,7 @@ namespace Daldalio.Adaxes.Management.WebInterface.SignIn
 			if (index < 0 || index >= container.Count)
 			{
 				// Uses the same out-of-range error as GetItem.
-				throw new Daldalio.Adaxes.Adsi.Utils.ComExceptionBuilder(-2147463160, null).CreateException();
+				throw new Daldalio.Adaxes.Adsi.ComExceptionBuilder(-2147463160, null).CreateException();
 			}
 
 			container.RemoveAt(index);

@@ -4,6 +4,7 @@ using System.Collections.Generic;
 
 using Daldalio.Adaxes.Management.WebInterface.Common;
 using Daldalio.Adaxes.Adsi.Utils;
+using Daldalio.Adaxes.Adsi;
 
 namespace Daldalio.Adaxes.Management.WebInterface.Actions.Utils
 {

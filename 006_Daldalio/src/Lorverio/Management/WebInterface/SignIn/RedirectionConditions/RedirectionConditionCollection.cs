@@ -5,6 +5,7 @@ using System.Linq;
 using System.Xml.Serialization;
 using Daldalio.Adaxes.Adsi.Utils;
 using Daldalio.Adaxes.Management.WebInterface.Common;
+using Daldalio.Adaxes.Adsi;
 
 namespace Daldalio.Adaxes.Management.WebInterface.SignIn.RedirectionConditions
 {
