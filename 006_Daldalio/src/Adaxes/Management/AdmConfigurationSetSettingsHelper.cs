@@ -204,7 +204,7 @@ namespace Daldalio.Adaxes.Management {
             .AddPropertiesToLoad("objectClass", "objectGuid")
             .AddPropertiesToLoad(fetchSids ? new[] { "adm-UnmanagedAccountsSid" } : null)
             .Criteria(new Directory.Criteria.Criteria()
-                         .AddType("adm-UnmanagedAccountsHolder", null))
+                         .AddType("adm-UnmanagedAccountsHolder"))
             .Build();
 
          List<AdmSearchResult> hostsList = new List<AdmSearchResult>();

@@ -52,7 +52,7 @@ namespace Daldalio.Adaxes.Management
         public object GetCustomCommandsInfo(bool onlyEnabledCommands)
         {
             return AdsiConvert.ToObject<IAdmCustomCommandInfo>(
-                CustomCommandQueries.GetCommandsInfo(onlyEnabledCommands, null));
+                CustomCommandQueries.GetCommandsInfo(onlyEnabledCommands, (string)null));
         }
 
         public object GetEffectivePropertyPatterns(IAdmTop targetObjectArg)
@@ -112,7 +112,7 @@ namespace Daldalio.Adaxes.Management
                 // the first match.
                 var results = DirectorySearcherBuilder
                     .Default(BackendInfo.GetContainerPath("WebUISetting"))
-                    .Criteria(new Directory.Criteria.Criteria().AddType("adm-WebUISettings", null))
+                    .Criteria(new Directory.Criteria.Criteria().AddType("adm-WebUISettings"))
                     .AddPropertiesToLoad("1.1")
                     .SizeLimit(1)
                     .Build();

@@ -27,7 +27,7 @@ namespace Daldalio.Adaxes.Management.WebInterface
 		public static IAdmDirectoryChangesTracker GetChangesTracker (IAdmObject admObject)
 		{
 			// The tracker reports changes only for these object types.
-			IEnumerable<string> SupportedObjectTypes = new string[] { "adm-WebUIConfigurationContainer", "adm-WebUITypeConfiguration", "adm-WebUICommonSignInConfiguration" };
+			string[] SupportedObjectTypes = new string[] { "adm-WebUIConfigurationContainer", "adm-WebUITypeConfiguration", "adm-WebUICommonSignInConfiguration" };
 
 			return new AdmDirectoryChangesTracker(admObject.ObjectInfo.Path, SupportedObjectTypes);
 		}

@@ -348,7 +348,7 @@ namespace Daldalio.Adaxes.Management.WebInterface
 				.SizeLimit(1)
 				.AddPropertiesToLoad("adm-Priority")
 				.Criteria(new Directory.Criteria.Criteria().AddType(
-				"adm-WebUITypeConfiguration", null))
+				"adm-WebUITypeConfiguration"))
 				.Build();
 
 			try

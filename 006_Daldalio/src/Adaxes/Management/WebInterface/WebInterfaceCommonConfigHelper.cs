@@ -1090,7 +1090,7 @@ internal static class WebInterfaceCommonConfigHelper
 		IAdmCustomCommandInfo[] commandsInfo;
 		try
 		{
-			commandsInfo = CustomCommandQueries.GetCommandsInfo(false, null);
+			commandsInfo = CustomCommandQueries.GetCommandsInfo(false, (string)null);
 		}
 		catch (DirectoryComException ex)
 		{

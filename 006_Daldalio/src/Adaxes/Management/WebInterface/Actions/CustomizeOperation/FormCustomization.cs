@@ -158,7 +158,7 @@ public class FormCustomization : ViewCustomization {
 			if (valueDto.Value is string referenceExpressionText && ValueReferenceExpression.ContainsValueReferences(referenceExpressionText))
 				propertyValue = referenceExpressionText;
 			else
-				propertyValue = DirectoryPropertyValueConverter.FromDto(valueDto, propertySyntax.Type);
+				propertyValue = DirectoryPropertyValueConverter.FromDto(valueDto, propertySyntax.Type, null);
 			adsPropertyValues[i] = new AdsPropertyValue(propertyValue, AdsType.GetAdsType(propertyValue).Type);
 		}
 		return adsPropertyValues;

@@ -125,7 +125,7 @@ namespace Daldalio.Adaxes.Management.WebInterface.SignIn.RedirectionConditions
 			if (!condValueAdsType.IsTypeSuitable(objVal))
 				return false;
 
-			object actualVal = AdsPropertyValue.ExtractValue(condVal);
+			object actualVal = AdsPropertyValue.ExtractValue(condVal, false);
 			// String-typed conditions are compared as text, which supports the prefix, suffix,
 			// contains and regex operators and honours CaseSensitive.
 			if (condVal.ADsType == ADSTYPEENUM.ADSTYPE_CASE_EXACT_STRING ||
@@ -367,7 +367,7 @@ namespace Daldalio.Adaxes.Management.WebInterface.SignIn.RedirectionConditions
 			{
 				try
 				{
-					var value = AdsPropertyValue.ExtractValue(Value);
+					var value = AdsPropertyValue.ExtractValue(Value, false);
 
 					// An attribute unknown to the schema is converted with the Unknown syntax.
 					var syntax = ServiceDirectorySchemaProvider.Schema.TryGetAttributeType(AttributeName)?.Syntax ?? Syntax.Unknown;
@@ -417,7 +417,7 @@ namespace Daldalio.Adaxes.Management.WebInterface.SignIn.RedirectionConditions
 				{
 					Value = source.Value,
 					Type = source.ValueType,
-				}, syntax?.Type ?? SyntaxType.Unknown);
+				}, syntax?.Type ?? SyntaxType.Unknown, null);
 
 				// Uses the schema's ADSI type if the attribute is known. Otherwise the type is
 				// taken from the converted value.
