@@ -22,12 +22,12 @@ using Daldalio.Adaxes.Utils.SystemLog;
 using ConfigurationManager = System.Configuration.ConfigurationManager;
 using ConfigurationUserLevel = System.Configuration.ConfigurationUserLevel;
 
-using Resources = Daldalio.Adaxes.Resources.Strings;
 using BackendStrings = Daldalio.Adaxes.Resources.BackendStrings;
 
 
 namespace Daldalio.Adaxes.Backend
 {
+    using Resources = Daldalio.Adaxes.Resources.Strings;
     internal static class BackendInitializer
     {
         private const int sleepInterval = 4000;
