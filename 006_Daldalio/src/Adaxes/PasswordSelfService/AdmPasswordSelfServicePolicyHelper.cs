@@ -445,7 +445,7 @@ namespace Daldalio.Adaxes.PasswordSelfService
             var searchParams = new SearchParameters();
 
             var criteria = new Criteria()
-                .AddType("user", null);
+                .AddType("user");
 
             // The factory gets this policy's scope, the scopes of the enabled policies ahead of
             // it, and a filter on the user type. Given three enabled policies A, B and C in that

@@ -585,7 +585,7 @@ namespace Daldalio.Adaxes.PasswordSelfService
                 .Scope(ADS_SCOPEENUM.ADS_SCOPE_ONELEVEL)
                 .AddPropertiesToLoad("*")
                 .Criteria(
-                    new Criteria().AddType("adm-PasswordSelfServicePolicy", null))
+                    new Criteria().AddType("adm-PasswordSelfServicePolicy"))
                 .Build();
 
             var list = new List<PasswordSelfServicePolicy>();

@@ -154,7 +154,7 @@ namespace Daldalio.Adaxes.PasswordSelfService
                 return DirectorySearcherBuilder.Everywhere()
                     .DoNotCacheResults()
                     .AddPropertiesToLoad(directoryPropertiesToFetch.ToArray())
-                    .Criteria(new Criteria().AddType("user", null))
+                    .Criteria(new Criteria().AddType("user"))
                     .Build();
             }
 
@@ -645,7 +645,7 @@ namespace Daldalio.Adaxes.PasswordSelfService
                             string name = ObjectNameHelper.GetObjectName(directoryObjResult.AdsPath,
                                 ObjectNameFormattingOptions.ShortFormat);
                             Logger.Log(1407, new object[] { name, ex.Message },
-                                new LogMessageOptions { Exception = ex }, null);
+                                new LogMessageOptions { Exception = ex }, sender: null);
                         }
                     }
                 }

@@ -356,7 +356,7 @@ namespace Daldalio.Adaxes.Directory.ExtendingObjects
                         FormatSearchResultDNs(conflictingSearchResults)
                     },
                     null,
-                    null);
+                    sender: null);
             }
             catch (Exception ex)
             {
@@ -372,7 +372,7 @@ namespace Daldalio.Adaxes.Directory.ExtendingObjects
                         FormatSearchResultDNs(conflictingSearchResults)
                     },
                     new LogMessageOptions { Exception = ex },
-                    null);
+                    sender: null);
             }
             finally
             {

@@ -8,7 +8,6 @@ using Daldalio.Adaxes.Resources;
 
 namespace Daldalio.Adaxes.Directory.Configuration
 {
-    using ManagedDomainStatus = Daldalio.Adaxes.Models.ServiceConfiguration.ManagedDomains.ManagedDomainStatus;
     /// <summary>
     /// Closed set of domain states; the private nested subclasses and the protected constructor
     /// restrict instances to those built by the factory methods below.
@@ -41,24 +40,24 @@ namespace Daldalio.Adaxes.Directory.Configuration
         /// </summary>
         public static ManagedDomainStatusInfo GetInactive(Exception error)
         {
-            var status = ManagedDomainStatus.UnableToConnect;
+            var status = Models.ServiceConfiguration.ManagedDomains.ManagedDomainStatus.UnableToConnect;
             COMException comError = error as COMException;
             if (comError != null)
             {
                 if (comError.HResult == ComHresult.FromWin32(1326))
                 {
-                    status = ManagedDomainStatus.AuthenticationFailed;
+                    status = Models.ServiceConfiguration.ManagedDomains.ManagedDomainStatus.AuthenticationFailed;
                 }
                 else if (comError.HResult == ComHresult.FromWin32(8207) || comError.HResult == ComHresult.FromWin32(8250))
                 {
-                    status = ManagedDomainStatus.Unavailable;
+                    status = Models.ServiceConfiguration.ManagedDomains.ManagedDomainStatus.Unavailable;
                 }
             }
 
             return new InactiveStatusInfo(error.Message, status);
         }
 
-        public static ManagedDomainStatusInfo GetInactive(string error, ManagedDomainStatus status) => new InactiveStatusInfo(error, status);
+        public static ManagedDomainStatusInfo GetInactive(string error, Models.ServiceConfiguration.ManagedDomains.ManagedDomainStatus status) => new InactiveStatusInfo(error, status);
 
         public static ManagedDomainStatusInfo CreateCaching() => new CachingStatusInfo();
 
@@ -82,7 +81,7 @@ namespace Daldalio.Adaxes.Directory.Configuration
 
             public override ADM_MANAGEDDOMAINSTATUS_ENUM ToAdmStatusEnum() => ADM_MANAGEDDOMAINSTATUS_ENUM.ADM_MANAGEDDOMAINSTATUS_OPERATING;
 
-            public override ManagedDomainStatus ToStatusEnum() => ManagedDomainStatus.Running;
+            public override Models.ServiceConfiguration.ManagedDomains.ManagedDomainStatus ToStatusEnum() => Models.ServiceConfiguration.ManagedDomains.ManagedDomainStatus.Running;
 
             public override string ToString() => "Operational";
 
@@ -122,7 +121,7 @@ namespace Daldalio.Adaxes.Directory.Configuration
 
             public override ADM_MANAGEDDOMAINSTATUS_ENUM ToAdmStatusEnum() => ADM_MANAGEDDOMAINSTATUS_ENUM.ADM_MANAGEDDOMAINSTATUS_UNREGISTERED;
 
-            public override ManagedDomainStatus ToStatusEnum() => ManagedDomainStatus.Unavailable;
+            public override Models.ServiceConfiguration.ManagedDomains.ManagedDomainStatus ToStatusEnum() => Models.ServiceConfiguration.ManagedDomains.ManagedDomainStatus.Unavailable;
 
             public override string ToString() => "Waiting for initialization";
 
@@ -145,10 +144,10 @@ namespace Daldalio.Adaxes.Directory.Configuration
         /// </summary>
         private class InactiveStatusInfo : ManagedDomainStatusInfo
         {
-            private readonly ManagedDomainStatus status;
+            private readonly Models.ServiceConfiguration.ManagedDomains.ManagedDomainStatus status;
             private readonly string error;
 
-            public InactiveStatusInfo(string error, ManagedDomainStatus status)
+            public InactiveStatusInfo(string error, Models.ServiceConfiguration.ManagedDomains.ManagedDomainStatus status)
             {
                 this.error = error;
                 this.status = status;
@@ -169,7 +168,7 @@ namespace Daldalio.Adaxes.Directory.Configuration
 
             public override ADM_MANAGEDDOMAINSTATUS_ENUM ToAdmStatusEnum() => ADM_MANAGEDDOMAINSTATUS_ENUM.ADM_MANAGEDDOMAINSTATUS_INACTIVE;
 
-            public override ManagedDomainStatus ToStatusEnum() => status;
+            public override Models.ServiceConfiguration.ManagedDomains.ManagedDomainStatus ToStatusEnum() => status;
 
             public override string ToString() => "Inactive (" + error + ")";
 
@@ -214,7 +213,7 @@ namespace Daldalio.Adaxes.Directory.Configuration
 
             public override ADM_MANAGEDDOMAINSTATUS_ENUM ToAdmStatusEnum() => ADM_MANAGEDDOMAINSTATUS_ENUM.ADM_MANAGEDDOMAINSTATUS_INACTIVE;
 
-            public override ManagedDomainStatus ToStatusEnum() => ManagedDomainStatus.Caching;
+            public override Models.ServiceConfiguration.ManagedDomains.ManagedDomainStatus ToStatusEnum() => Models.ServiceConfiguration.ManagedDomains.ManagedDomainStatus.Caching;
 
             public override string ToString() => "Caching";
 
@@ -242,7 +241,7 @@ namespace Daldalio.Adaxes.Directory.Configuration
 
         public abstract ADM_MANAGEDDOMAINSTATUS_ENUM ToAdmStatusEnum();
 
-        public abstract ManagedDomainStatus ToStatusEnum();
+        public abstract Models.ServiceConfiguration.ManagedDomains.ManagedDomainStatus ToStatusEnum();
 
         #endregion Publics
 

@@ -385,7 +385,7 @@ namespace Daldalio.Adaxes.Directory.Connectors.Azure
 				// The group can contain nested groups. All members of nested groups should be included in criteria.
 				if (!this.directOnly)
 				{
-					criteria.AddType("group", null);
+					criteria.AddType("group");
 				}
 				criteria.AddType(
 									"*",

@@ -708,9 +708,9 @@ namespace Daldalio.Adaxes.Directory.Connectors.OnPremise
 				// foreignSecurityPrincipal objects are always loaded so their SIDs can be
 				// resolved; groups are loaded only when nested membership is wanted, for the
 				// recursion below.
-				criteria.AddType("foreignSecurityPrincipal", null);
+				criteria.AddType("foreignSecurityPrincipal");
 				if (!this.directOnly)
-					criteria.AddType("group", null);
+					criteria.AddType("group");
 				criteria.AddType("*", new SimpleCriteriaItem { Property = "distinguishedName", Operator = "eq", ValueLogicalOperator = Daldalio.Adaxes.Directory.Criteria.LogicalOperator.Or }.AddValues(unmarkedObjects));
 
 				// Create builder

@@ -163,7 +163,7 @@ namespace Daldalio.Adaxes.Directory.Connectors.Azure.Syncing
 			}
 			catch (Exception ex)
 			{
-				Logger.Log(1206, new object[] { Domain.Name, taskName }, new Utils.SystemLog.LogMessageOptions { Exception = ex }, null);
+				Logger.Log(1206, new object[] { Domain.Name, taskName }, new Utils.SystemLog.LogMessageOptions { Exception = ex }, sender: null);
 
 				BackendStore.SaveLastSyncError(ex.Message);
 				traceRecord?.SetResult(ex, false);
@@ -669,7 +669,7 @@ namespace Daldalio.Adaxes.Directory.Connectors.Azure.Syncing
 				string failureInfo = GetFailuresAsString();
 				if (!string.IsNullOrEmpty(failureInfo))
 				{
-					Logger.Log(1205, new object[] { this.domain.Name, taskName, failureInfo }, null, null);
+					Logger.Log(1205, new object[] { this.domain.Name, taskName, failureInfo }, null, sender: null);
 				}
 			}
 

@@ -283,7 +283,7 @@ namespace Daldalio.Adaxes.Directory.Connectors.Azure.Syncing
         private static Criteria.Criteria GetCriteria()
         {
             var criteria = new Criteria.Criteria();
-            criteria.AddType("adm-AzureSyncSchemaUpdate", null);
+            criteria.AddType("adm-AzureSyncSchemaUpdate");
 
             return criteria;
         }

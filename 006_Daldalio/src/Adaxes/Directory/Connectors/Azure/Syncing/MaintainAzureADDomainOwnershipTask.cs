@@ -509,7 +509,7 @@ namespace Daldalio.Adaxes.Directory.Connectors.Azure.Syncing
 							ownerDnsHostName = Strings.NotAvailable;
 						}
 
-						Daldalio.Adaxes.Logger.Log(1204, new object[] { parameters.Domain.Name, ownerDnsHostName }, null, null);
+						Daldalio.Adaxes.Logger.Log(1204, new object[] { parameters.Domain.Name, ownerDnsHostName }, null, sender: null);
 
 						break;
 					}
@@ -522,7 +522,7 @@ namespace Daldalio.Adaxes.Directory.Connectors.Azure.Syncing
 							ownerDnsHostName = Strings.NotAvailable;
 						}
 
-						Daldalio.Adaxes.Logger.Log(1207, new object[] { parameters.Domain.Name, ownerDnsHostName }, null, null);
+						Daldalio.Adaxes.Logger.Log(1207, new object[] { parameters.Domain.Name, ownerDnsHostName }, null, sender: null);
 
 						break;
 					}

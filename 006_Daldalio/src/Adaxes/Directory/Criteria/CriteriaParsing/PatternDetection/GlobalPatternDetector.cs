@@ -274,7 +274,7 @@ namespace Daldalio.Adaxes.Directory.Criteria.CriteriaParsing.PatternDetection
                 Property = "isCriticalSystemObject",
                 Operator = "ne",
                 Values = { true }
-            }).AddType("*", null);
+            }).AddType("*");
             return criteria;
         }
 
@@ -329,7 +329,7 @@ namespace Daldalio.Adaxes.Directory.Criteria.CriteriaParsing.PatternDetection
                             Values = { true }
                         }
                     }
-                }).AddType("*", null);
+                }).AddType("*");
             return criteria;
         }
 

@@ -85,7 +85,7 @@ namespace Daldalio.Adaxes.Directory.Criteria.CriteriaParsing.PatternDetection
                 return null;
 
             Criteria criteria = new Criteria();
-            criteria.AddType(objectType, null);
+            criteria.AddType(objectType);
             return criteria;
         }
 
@@ -225,7 +225,7 @@ namespace Daldalio.Adaxes.Directory.Criteria.CriteriaParsing.PatternDetection
                     Operator = "ne",
                     Values = { "remote" }
                 });
-                c.AddType("adm-LinkedMailbox", null);
+                c.AddType("adm-LinkedMailbox");
                 return c;
             });
             patterns.Add(objectTypePattern);
@@ -266,7 +266,7 @@ namespace Daldalio.Adaxes.Directory.Criteria.CriteriaParsing.PatternDetection
                     Operator = "eq",
                     Values = { "local" }
                 });
-                c.AddType("adm-LinkedMailbox", null);
+                c.AddType("adm-LinkedMailbox");
                 return c;
             });
             patterns.Add(objectTypePattern);
@@ -305,7 +305,7 @@ namespace Daldalio.Adaxes.Directory.Criteria.CriteriaParsing.PatternDetection
                     Operator = "eq",
                     Values = { "local user" }
                 });
-                c.AddType("adm-LinkedMailbox", null);
+                c.AddType("adm-LinkedMailbox");
                 return c;
             });
             patterns.Add(objectTypePattern);

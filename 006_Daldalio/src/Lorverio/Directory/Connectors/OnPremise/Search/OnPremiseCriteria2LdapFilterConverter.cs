@@ -1592,7 +1592,7 @@ internal class OnPremiseCriteria2LdapFilterConverter : Criteria2LdapFilterConver
             .PropertiesToLoad(new[] { "objectSid" })
             .Criteria(
               new Criteria.Criteria()
-              .AddType("foreignSecurityPrincipal", null)
+              .AddType("foreignSecurityPrincipal")
             )
             .Build();
           return FindCrossForestMembers(fspSearcher, typeInfo, context);
