@@ -125,7 +125,7 @@ internal class AzureADUserOperations
 
         var result = DirectoryConnectorProvider.Instance
             .AzureADConnector
-            .GetOnPremiseSyncSource(objectPath, onPremSyncAttributes, throwADsError: false, context);
+            .GetOnPremiseSyncSource(objectPath, onPremSyncAttributes, throwIfOnPremiseDomainNotManaged: false, context);
 
         var inactiveDate = GetApproximateInactiveAccountDuration(azureResult);
 
@@ -184,7 +184,6 @@ internal class AzureADUserOperations
 
         var managedDomain = ManagedDomainServices.GetManagedDomainFor(
             objectPath
-            , throwOnEmpty: false
         );
 
         // The cast throws if the managed domain is not a cloud domain or is null, since

@@ -250,7 +250,7 @@ namespace Daldalio.Adaxes.Directory.Connectors.OnPremise
                 }
 
                 // throwNotFound is false, so owner may be null here.
-                ManagedDomain owner = ManagedDomainServices.GetManagedDomainFor(searchResult.AdsPath, throwNotFound: false);
+                ManagedDomain owner = ManagedDomainServices.GetManagedDomainFor(searchResult.AdsPath);
 
                 if (ExchangeConfiguration.Queries.TryGetM365Organization(owner.Guid, out ExchangeOnlineOrganization guestOrg))
                 {

@@ -139,7 +139,7 @@ namespace Daldalio.Adaxes.Directory.Connectors.Azure.Executors
                 // Restored only after the patch succeeds; on failure the cache is left untouched.
                 obj.Id = Data.ObjectId;
 
-                SaveUserToBackend(obj, azureProperties);
+                SaveUserToBackend(obj, azureProperties, false);
             }
 
             public override void UpdateExternalSources(User obj, IList<string> azureProperties)
@@ -188,7 +188,7 @@ namespace Daldalio.Adaxes.Directory.Connectors.Azure.Executors
             {
                 if (ExchangeGroup)
                 {
-                    UpdateInExchange(obj, azureProperties);
+                    UpdateInExchange(obj, azureProperties, false);
                 }
                 else
                 {
@@ -236,7 +236,7 @@ namespace Daldalio.Adaxes.Directory.Connectors.Azure.Executors
                 // Set in both branches, including the Exchange path, before saving to the cache.
                 obj.Id = Data.ObjectId;
 
-                SaveGroupToBackend(obj, azureProperties);
+                SaveGroupToBackend(obj, azureProperties, false);
             }
 
             public override void UpdateExternalSources(Group obj, IList<string> azureProperties)

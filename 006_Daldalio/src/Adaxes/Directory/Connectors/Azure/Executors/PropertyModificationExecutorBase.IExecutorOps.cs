@@ -184,7 +184,7 @@ namespace Daldalio.Adaxes.Directory.Connectors.Azure.Executors
             private void SavePhotoToBackend(byte[] photoBytes)
             {
                 var store = new AzureADObjectBackendStore(Data.Domain);
-                store.SaveUserPhoto(Data.ObjectId, new AzureADPhoto { PhotoBytes = photoBytes }, updateTemporaryPathLink: true);
+                store.SaveUserPhoto(Data.ObjectId, new AzureADPhoto { PhotoBytes = photoBytes }, updateWhenChanged: true);
             }
 
             /// <summary>

@@ -892,7 +892,7 @@ namespace Daldalio.Adaxes.Directory.Connectors.Azure.Store
 			return GetAzureObjects(propertyBinder, AzureADExtensions.ExtractPropertyNames(selectExpression).ToArray(), criteria);
 		}
 
-		public void SaveUserPhoto(string azureId, AzureADPhoto photo, bool updateWhenChanged)
+		public void SaveUserPhoto(string azureId, AzureADPhoto photo, bool updateWhenChanged = false)
 		{
 			string photoHash = photo.PhotoHash;
 			byte[] photoBytes = photo.PhotoBytes;

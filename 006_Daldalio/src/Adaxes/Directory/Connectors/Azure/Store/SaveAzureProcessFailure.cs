@@ -6,7 +6,7 @@ namespace Daldalio.Adaxes.Directory.Connectors.Azure.Store {
 		private readonly string message;
 		private readonly bool tryShowPartOfError;
 
-		public SaveAzureProcessFailure(Exception exception, string message, bool tryShowPartOfError)
+		public SaveAzureProcessFailure(Exception exception, string message, bool tryShowPartOfError = false)
 			: base(exception) {
 			this.message = message;
 			this.tryShowPartOfError = tryShowPartOfError;

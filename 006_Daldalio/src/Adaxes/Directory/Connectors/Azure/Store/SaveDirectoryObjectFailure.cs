@@ -10,7 +10,7 @@ namespace Daldalio.Adaxes.Directory.Connectors.Azure.Store {
 
 		private string objectDisplayName;
 
-		public SaveDirectoryObjectFailure(DirectoryObject obj, Exception exception, string additionalMessage)
+		public SaveDirectoryObjectFailure(DirectoryObject obj, Exception exception, string additionalMessage = null)
 			: base(exception) {
 			@object = obj;
 			this.additionalMessage = additionalMessage;

@@ -72,8 +72,8 @@ namespace Daldalio.Adaxes.Directory.Connectors.Azure.Syncing
 
                 try
                 {
-                    var saveUserContext = new SaveAzureADUserContext(Domain, SelectUserExpression, addFailuresToContext: false, tryUpdateOnAdd: false, token);
-                    var saveGroupContext = new SaveAzureADObjectContext(SelectGroupExpression, addFailuresToContext: false, tryUpdateOnAdd: false, token);
+                    var saveUserContext = new SaveAzureADUserContext(Domain, SelectUserExpression, initialSync: false, skipNotExistentObjects: false, token);
+                    var saveGroupContext = new SaveAzureADObjectContext(SelectGroupExpression, initialSync: false, skipNotExistentObjects: false, token);
 
                     IDirectoryObjectSynchronizer[] synchronizers = new IDirectoryObjectSynchronizer[]
                     {

@@ -91,7 +91,7 @@ namespace Daldalio.Adaxes.Directory.Connectors.Azure.Syncing
         /// Maps each service version to the newest schema version it supports, in the same order;
         /// an unknown or too old service version gives 0.
         /// </summary>
-        public int[] ToSupportedSchemaVersions(Version[] versions)
+        public int[] ToSupportedSchemaVersions(params Version[] versions)
         {
             var result = new int[versions.Length];
             lock (cache)
