@@ -76,7 +76,7 @@ public class AdmBusinessUnitPipelined : AdmContainerPipelined, IBusinessUnit
         }
         catch (System.Runtime.InteropServices.COMException e)
         {
-            if (e.ErrorCode != HResults.E_ADS_PROPERTY_NOT_FOUND)
+            if (e.ErrorCode != Interop.ComHresult.E_ADS_PROPERTY_NOT_FOUND)
                 throw;
         }
 

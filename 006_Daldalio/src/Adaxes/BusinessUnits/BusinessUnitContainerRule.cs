@@ -190,7 +190,7 @@ namespace Daldalio.Adaxes.BusinessUnits
 			if (scope != null)
 				item.Add(scope);
 
-			if (!CollectionExtensions.IsNullOrEmpty(objectTypes))
+			if (!Utils.CollectionExtensions.IsNullOrEmpty(objectTypes))
 			{
 				item.Add(new SimpleCriteriaItem()
 					.SetProperty("adm-SearchAttrObjectType")
@@ -317,7 +317,7 @@ namespace Daldalio.Adaxes.BusinessUnits
 			List<string> objectTypesArg = null;
 			// Reads consecutive objectType elements; when there are none, objectTypes keeps its
 			// previous value instead of being cleared.
-			while (reader.IsStartElement(tagObjectType, Constants.AdaxesNamespace))
+			while (reader.IsStartElement(tagObjectType, Constants.AdaxesPersistenceNamespace))
 			{
 				string objectType = reader.ReadString();
 				if (objectTypesArg == null)
@@ -343,7 +343,7 @@ namespace Daldalio.Adaxes.BusinessUnits
 			// mean "all types".
 			if (objectTypes != null)
 				foreach (string objectType in objectTypes)
-					writer.WriteElementString(tagObjectType, Constants.AdaxesNamespace, objectType);
+					writer.WriteElementString(tagObjectType, Constants.AdaxesPersistenceNamespace, objectType);
 		}
 	}
 }
