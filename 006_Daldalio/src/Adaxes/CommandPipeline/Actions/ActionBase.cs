@@ -579,7 +579,7 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions
         protected virtual void AddRelatedTargetObjToDisplayData(BuildDisplayDataContext context)
         {
             if (context.RelatedObjectShouldBeAdded)
-                context.ResultBuilder.AddRelatedObject(context.TargetObject, RelatedObjectType.Target);
+                context.ResultBuilder.AddRelatedObject(context.TargetObject, RelatedObjectType.TargetObject);
         }
 		
 		/// <summary>

@@ -399,7 +399,7 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions
             context.ResultBuilder.SetPrimaryItem(fullActionName);
             if (context.RelatedObjectShouldBeAdded)
             {
-                context.ResultBuilder.AddRelatedObject(context.TargetObject, RelatedObjectType.RelatedTarget);
+                context.ResultBuilder.AddRelatedObject(context.TargetObject, RelatedObjectType.TargetObject);
             }
         }
 
@@ -420,7 +420,7 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions
             }
             if (group != null)
             {
-                context.ResultBuilder.AddRelatedObject((IAdmObject)group, RelatedObjectType.RelatedObject);
+                context.ResultBuilder.AddRelatedObject((IAdmObject)group, RelatedObjectType.Object);
             }
             else
             {
@@ -432,13 +432,13 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions
                     if (!lastKnownDn.IsNullOrEmpty())
                     {
                         context.ResultBuilder.AddRelatedObject(
-                            AdmObjectReference.CreateFromDN(lastKnownDn), RelatedObjectType.RelatedObject);
+                            AdmObjectReference.CreateFromDN(lastKnownDn), RelatedObjectType.Object);
                         return;
                     }
                     else
                     {
                         context.ResultBuilder.AddRelatedObject(
-                            AdmObjectReference.CreateFromGuid(groupGuid), RelatedObjectType.RelatedObject);
+                            AdmObjectReference.CreateFromGuid(groupGuid), RelatedObjectType.Object);
                         return;
                     }
                 }
@@ -448,7 +448,7 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions
                 if (!String.IsNullOrEmpty(groupDnTemplate) && DN.IsValid(groupDnTemplate))
                 {
                     context.ResultBuilder.AddRelatedObject(
-                        AdmObjectReference.CreateFromDN(groupDnTemplate), RelatedObjectType.RelatedObject);
+                        AdmObjectReference.CreateFromDN(groupDnTemplate), RelatedObjectType.Object);
                 }
             }
         }

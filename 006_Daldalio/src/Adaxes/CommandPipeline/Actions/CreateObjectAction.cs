@@ -1740,7 +1740,7 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions
 				// The destination container is recorded as a related object only when it is known.
 				if (context.RelatedObjectShouldBeAdded && targetContainer != null)
 				{
-					context.ResultBuilder.AddRelatedObject(targetContainer, RelatedObjectType.Destination);
+					context.ResultBuilder.AddRelatedObject(targetContainer, RelatedObjectType.NewLocation);
 				}
 
 				// In single-line output followed by detail items, ". " is appended so the details

@@ -744,7 +744,7 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions
 
                     if (this.Context.RelatedObjectShouldBeAdded && deliveryOptions.ForwardingAddressInternal != null)
                     {
-                        this.Context.ResultBuilder.AddRelatedObject(deliveryOptions.ForwardingAddressInternal, Models.DisplayData.RelatedObjectType.DeliveryForwardingAddress);
+                        this.Context.ResultBuilder.AddRelatedObject(deliveryOptions.ForwardingAddressInternal, Models.DisplayData.RelatedObjectType.ForwardTo);
                     }
                 }
 
@@ -825,7 +825,7 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions
 
                             AddRelatedObjects(
                                 messageDeliveryRestrictions.AcceptMessagesOnlyFromInternal,
-                                Models.DisplayData.RelatedObjectType.MessageAcceptor);
+                                Models.DisplayData.RelatedObjectType.AcceptMessagesFrom);
                         }
                     }
                     else
@@ -834,7 +834,7 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions
 
                         AddRelatedObjects(
                             messageDeliveryRestrictions.AcceptMessagesOnlyFromInternal,
-                            Models.DisplayData.RelatedObjectType.MessageAcceptor);
+                            Models.DisplayData.RelatedObjectType.AcceptMessagesFrom);
                     }
                 }
                 else if (messageDeliveryRestrictions.AcceptMessagesOnlyFromModificationEnabled)
@@ -851,7 +851,7 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions
 
                     AddRelatedObjects(
                         messageDeliveryRestrictions.AcceptMessagesOnlyFromInternal,
-                        Models.DisplayData.RelatedObjectType.MessageAcceptor);
+                        Models.DisplayData.RelatedObjectType.AcceptMessagesFrom);
                 }
                 else if (messageDeliveryRestrictions.RequireSenderAuthenticationModificationEnabled)
                 {
@@ -876,7 +876,7 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions
 
                     AddRelatedObjects(
                         messageDeliveryRestrictions.RejectMessagesFromInternal,
-                        Models.DisplayData.RelatedObjectType.MessageRejecter);
+                        Models.DisplayData.RelatedObjectType.RejectMessagesFrom);
                 }
             }
 
@@ -904,7 +904,7 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions
 
                     AddRelatedObjects(
                         messageModeration.ModeratedByInternal,
-                        Models.DisplayData.RelatedObjectType.GroupModerator);
+                        Models.DisplayData.RelatedObjectType.Moderator);
                 }
 
                 if (messageModeration.BypassModerationFromModificationEnabled)
@@ -1031,7 +1031,7 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions
 
                     AddSetPropertyNameValuesDescriptions(this.context, sendAs, group);
 
-                    AddRelatedObjects(mailParameters.SendAsInternal, Models.DisplayData.RelatedObjectType.SendAsTrustee);
+                    AddRelatedObjects(mailParameters.SendAsInternal, Models.DisplayData.RelatedObjectType.SendAs);
                 }
 
                 return group;
@@ -2054,7 +2054,7 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions
 
                 AddSetPropertyNameValuesDescriptions(this.Context, permissionsValueFormatter, groupBuilder);
 
-                AddRelatedObjects(calendarPermissions, Models.DisplayData.RelatedObjectType.ResourceDelegates);
+                AddRelatedObjects(calendarPermissions, Models.DisplayData.RelatedObjectType.Delegate);
 
                 return groupBuilder.GetResult();
 			}
@@ -3341,7 +3341,7 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions
 
                     AddSetPropertyNameValuesDescriptions(this.Context, resourceDelegates, groupBuilder);
 
-                    AddRelatedObjects(parameters.ResourceDelegatesInternal, Models.DisplayData.RelatedObjectType.ResourceDelegates);
+                    AddRelatedObjects(parameters.ResourceDelegatesInternal, Models.DisplayData.RelatedObjectType.Delegate);
                 }
 				
                 if (parameters.ForwardRequestsToDelegatesModificationEnabled)
@@ -3436,7 +3436,7 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions
 
                 // Requesters from both the in-policy and out-of-policy lists are sent as one
                 // related-object set.
-                AddRelatedObjects(requesterList, Models.DisplayData.RelatedObjectType.AllowedRequester);
+                AddRelatedObjects(requesterList, Models.DisplayData.RelatedObjectType.Requester);
 
                 return groupBuilder.GetResult();
 			}

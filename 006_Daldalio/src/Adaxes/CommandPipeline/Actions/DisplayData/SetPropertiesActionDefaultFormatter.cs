@@ -2368,7 +2368,7 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions.DisplayData
                         var relatedObjectsArray = relatedObjects.ToArray();
 
                         context.ParentContext.ResultBuilder.AddRelatedObjects(relatedObjectsArray,
-                            RelatedObjectType.GroupMember);
+                            RelatedObjectType.Member);
                     }
                 }
 
