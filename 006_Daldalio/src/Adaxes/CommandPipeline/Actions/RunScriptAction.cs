@@ -409,7 +409,7 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions
             if (contextAction != null)
             {
                 // Write inner object tag.
-                writer.WriteStartElement(RunScriptAction.tagContextAction, RunScriptAction.XmlNamespace);
+                writer.WriteStartElement(RunScriptAction.tagContextAction, XmlSerializationHelper.AdaxesNamespace);
                 XmlSerializationHelper.SerializeObject(contextAction, writer, false); 
             }
         }

@@ -146,7 +146,7 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions
             if (newPassword != null)
             {
                 var entry = new AdsPropertyEntry
-                    (PropertyNames.UnicodePassword, ADSTYPEENUM.ADSTYPE_OCTET_STRING,
+                    (PropertyNames.UnicodePwd, ADSTYPEENUM.ADSTYPE_OCTET_STRING,
                         ADS_PROPERTY_OPERATION_ENUM.ADS_PROPERTY_UPDATE,
                         AdsiConvert.ConvertPasswordToUnicodePwd (newPassword));
                 propertyList.PutPropertyItem (entry);
@@ -155,7 +155,7 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions
             if (unlockAccount)
             {
                 var entry = new AdsPropertyEntry
-                    (PropertyNames.LockoutTime, ADSTYPEENUM.ADSTYPE_LARGE_INTEGER,
+                    (Ldap.AttributeNames.LockoutTime, ADSTYPEENUM.ADSTYPE_LARGE_INTEGER,
                         ADS_PROPERTY_OPERATION_ENUM.ADS_PROPERTY_UPDATE, new AdsLargeInteger ());
                 propertyList.PutPropertyItem (entry);
             }
