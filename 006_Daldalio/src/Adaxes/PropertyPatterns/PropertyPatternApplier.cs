@@ -77,7 +77,7 @@ namespace Daldalio.Adaxes.PropertyPatterns
 
             public override void Do(IDictionary<string, PropertyPatternItem> items)
             {
-                if (DirectoryType == DirectoryType.Azure
+                if (DirectoryType == DirectoryType.AzureAD
                     && azureGroupType != AzureADGroupType.NotAzureADGroup)
                 {
                     PropertyPatternItem item;
@@ -125,7 +125,7 @@ namespace Daldalio.Adaxes.PropertyPatterns
 
                 // For Azure users, mailNickname is always generated on create and edit when the
                 // pattern has a default value.
-                if (DirectoryType == DirectoryType.Azure
+                if (DirectoryType == DirectoryType.AzureAD
                     && items.TryGetValue("mailNickname", out item)
                     && item.DefaultValue != null)
                 {
@@ -667,11 +667,11 @@ namespace Daldalio.Adaxes.PropertyPatterns
             private object[] BuildReferenceErrorMessageArgs(IList<string> invalidReferences, string propertyName)
             {
                 string createdPropertyPatternConfigName = GetPropertyPatternAppliedToPropertyName(propertyName);
-                string formattedPropertyName = FormattedMessageUtils.EnclosePropertyName(propertyName);
+                string formattedPropertyName = FormattedMessageUtils.EnclosePropertyName(propertyName, false);
 
                 if (invalidReferences.Count == 1)
                 {
-                    string formattedInvalidReference = FormattedMessageUtils.EnclosePropertyValue(invalidReferences[0]);
+                    string formattedInvalidReference = FormattedMessageUtils.EnclosePropertyValue(invalidReferences[0], false);
 
                     return new object[]
                     {
@@ -688,14 +688,14 @@ namespace Daldalio.Adaxes.PropertyPatterns
                     // separate argument, for example [a, b, c] gives "a, b" and "c".
                     for (int i = 0; i < invalidReferences.Count - 1; i++)
                     {
-                        invalidReferencesBulder.Append(FormattedMessageUtils.EnclosePropertyValue(invalidReferences[i]));
+                        invalidReferencesBulder.Append(FormattedMessageUtils.EnclosePropertyValue(invalidReferences[i], false));
                         if (i < invalidReferences.Count - 2)
                         {
                             invalidReferencesBulder.Append(", ");
                         }
                     }
 
-                    string formattedInvalidReference = FormattedMessageUtils.EnclosePropertyValue(invalidReferences[invalidReferences.Count - 1]);
+                    string formattedInvalidReference = FormattedMessageUtils.EnclosePropertyValue(invalidReferences[invalidReferences.Count - 1], false);
 
                     return new object[]
                     {
@@ -1005,7 +1005,7 @@ namespace Daldalio.Adaxes.PropertyPatterns
             string message = string.Format(
                 CultureInfo.CurrentCulture,
                 messageTemplate,
-                FormattedMessageUtils.EnclosePropertyName(propDisplayName));
+                FormattedMessageUtils.EnclosePropertyName(propDisplayName, false));
 
             // A missing entry fails only on create, where the property would never be set. On
             // edit, the stored value is kept, so the missing entry is not a failure.

@@ -584,11 +584,11 @@ namespace Daldalio.Adaxes.PropertyPatterns
 						IDirectorySchemaQueries schemaQueries;
 						// AAD-only and on-premises-only groups use their own schema. None or a mix
 						// of both falls back to the combined schema.
-						if (DirectoryTypes == DirectoryTypes.AAD)
+						if (DirectoryTypes == DirectoryTypes.AzureAD)
 						{
 							schemaQueries = ServiceDirectorySchemaProvider.Schema.GetQueries("AzureAD");
 						}
-						else if (DirectoryTypes == DirectoryTypes.OnPremiseAD)
+						else if (DirectoryTypes == DirectoryTypes.OnPremise)
 						{
 							schemaQueries = ServiceDirectorySchemaProvider.Schema.GetQueries("OnPremiseAD");
 						}
@@ -629,7 +629,7 @@ namespace Daldalio.Adaxes.PropertyPatterns
 						result |= managedDomain.DirectoryType;
 						// The loop stops early once both kinds are present, because further DNs
 						// cannot add anything.
-						if (result == (DirectoryTypes.OnPremiseAD | DirectoryTypes.AAD))
+						if (result == (DirectoryTypes.OnPremise | DirectoryTypes.AzureAD))
 						{
 							break;
 						}

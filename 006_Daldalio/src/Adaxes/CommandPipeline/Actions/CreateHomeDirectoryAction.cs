@@ -475,7 +475,7 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions
             }
 
             var unspecifiedPropertyName = requiredProperties[indexOfFirstUnspecifiedProperty];
-            var formattedAttributeName = FormattedMessageUtils.EnclosePropertyName(unspecifiedPropertyName);
+            var formattedAttributeName = FormattedMessageUtils.EnclosePropertyName(unspecifiedPropertyName, false);
             string message = string.Format(
                 System.Globalization.CultureInfo.CurrentCulture,
                 MsgStr.ErrorCantCreateHomeDirectoryAttributeNotSpecifiedTemplate,

@@ -1685,7 +1685,7 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions
 				if (invalidReferences.Count == 1)
 				{
 					return string.Format(CultureInfo.CurrentCulture, Strings.ErrorInvalidReferenceTemplate,
-						invalidReferences[0].EnclosePropertyValue(), value.EnclosePropertyValue(), propertyName.EnclosePropertyName());
+						FormattedMessageUtils.EnclosePropertyValue(invalidReferences[0], false), FormattedMessageUtils.EnclosePropertyValue(value, false), FormattedMessageUtils.EnclosePropertyName(propertyName, false));
 				}
 				else
 				{
@@ -1694,13 +1694,13 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions
 					// "a, b" and then c is passed on its own.
 					for (int i = 0; i < invalidReferences.Count - 1; i++)
 					{
-						sb.Append(invalidReferences[i].EnclosePropertyValue());
+						sb.Append(FormattedMessageUtils.EnclosePropertyValue(invalidReferences[i], false));
 						if (i < invalidReferences.Count - 2)
 						{
 							sb.Append(", ");
 						}
 					}
-					return string.Format(CultureInfo.CurrentCulture, Strings.ErrorInvalidReferencesTemplate, sb, invalidReferences[invalidReferences.Count - 1].EnclosePropertyValue(), value.EnclosePropertyValue(), propertyName.EnclosePropertyName());
+					return string.Format(CultureInfo.CurrentCulture, Strings.ErrorInvalidReferencesTemplate, sb, FormattedMessageUtils.EnclosePropertyValue(invalidReferences[invalidReferences.Count - 1], false), FormattedMessageUtils.EnclosePropertyValue(value, false), FormattedMessageUtils.EnclosePropertyName(propertyName, false));
 				}
 			}
 
@@ -1709,20 +1709,20 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions
 				if (invalidReferences.Count == 1)
 				{
 					return string.Format(CultureInfo.CurrentCulture, Strings.ErrorCyclicalReferenceTemplate,
-						invalidReferences[0].EnclosePropertyValue(), value.EnclosePropertyValue(), propertyName.EnclosePropertyName());
+						FormattedMessageUtils.EnclosePropertyValue(invalidReferences[0], false), FormattedMessageUtils.EnclosePropertyValue(value, false), FormattedMessageUtils.EnclosePropertyName(propertyName, false));
 				}
 				else
 				{
 					StringBuilder sb = new StringBuilder();
 					for (int i = 0; i < invalidReferences.Count - 1; i++)
 					{
-						sb.Append(invalidReferences[i].EnclosePropertyValue());
+						sb.Append(FormattedMessageUtils.EnclosePropertyValue(invalidReferences[i], false));
 						if (i < invalidReferences.Count - 2)
 						{
 							sb.Append(", ");
 						}
 					}
-					return string.Format(CultureInfo.CurrentCulture, Strings.ErrorCyclicalReferencesTemplate, sb, invalidReferences[invalidReferences.Count - 1].EnclosePropertyValue(), value.EnclosePropertyValue(), propertyName.EnclosePropertyName());
+					return string.Format(CultureInfo.CurrentCulture, Strings.ErrorCyclicalReferencesTemplate, sb, FormattedMessageUtils.EnclosePropertyValue(invalidReferences[invalidReferences.Count - 1], false), FormattedMessageUtils.EnclosePropertyValue(value, false), FormattedMessageUtils.EnclosePropertyName(propertyName, false));
 				}
 			}
 		}

@@ -257,13 +257,13 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions
 			base.ReadXmlAttributes(reader, state);
 			// UserLimitAttr is used so the value is read without going through the UserLimit
 			// validation.
-			UserLimitAttr = reader.ReadIntAttribute(attrUserLimit, null, true);
-			int intValue = reader.ReadIntAttribute(attrUserAccessPermissions, null, true);
+			UserLimitAttr = XmlSerializationHelper.ReadIntAttribute(reader, attrUserLimit, null, true);
+			int intValue = XmlSerializationHelper.ReadIntAttribute(reader, attrUserAccessPermissions, null, true);
 			// The integer is checked against the enum's defined values before the cast, because a
 			// cast alone accepts any integer.
 			ExceptionHelper.ThrowIfValueNotInEnum(typeof(ADM_USERACCESSPERMISSION_ENUM), intValue);
 			UserAccessPermissions = (ADM_USERACCESSPERMISSION_ENUM)intValue;
-			intValue = reader.ReadIntAttribute(attrEveryoneAccessPermissions, null, true);
+			intValue = XmlSerializationHelper.ReadIntAttribute(reader, attrEveryoneAccessPermissions, null, true);
 			ExceptionHelper.ThrowIfValueNotInEnum(typeof(ADM_USERACCESSPERMISSION_ENUM), intValue);
 			EveryoneAccessPermissions = (ADM_USERACCESSPERMISSION_ENUM)intValue;
 		}
