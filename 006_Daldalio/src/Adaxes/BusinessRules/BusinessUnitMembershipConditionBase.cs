@@ -427,7 +427,7 @@ namespace Daldalio.Adaxes.BusinessRules
                 return ConditionNameTemplates.BusinessUnitConditionDescriptionUnknownOperator;
             }
 
-            res = forXml ? FormattedMessageUtils.XmlEncode(res) : res;
+            res = forXml ? FormattedMessageUtils.XmlEncode(res, null) : res;
             return res;
         }
 

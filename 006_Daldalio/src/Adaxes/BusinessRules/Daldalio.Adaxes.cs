@@ -85,7 +85,7 @@ namespace Daldalio.Adaxes.BusinessRules
             // them.
             if (forXml && !String.IsNullOrEmpty(objectName))
             {
-                objectName = FormattedMessageUtils.XmlEncode(objectName);
+                objectName = FormattedMessageUtils.XmlEncode(objectName, null);
             }
 
             string operatorName = GetOperatorName(forXml);

@@ -177,7 +177,7 @@ namespace Daldalio.Adaxes.BusinessRules
                 operatorName = ConditionNameTemplates.TrusteeMembershipConditionDescriptionUnknownOperator;
             }
             // Only this text is XML-encoded here; groupName is inserted as it is passed in.
-            operatorName = forXml ? FormattedMessageUtils.XmlEncode(operatorName) : operatorName;
+            operatorName = forXml ? FormattedMessageUtils.XmlEncode(operatorName, null) : operatorName;
             return operatorName;
         }
     }

@@ -232,7 +232,7 @@ namespace Daldalio.Adaxes.BusinessRules
                 CultureInfo.CurrentCulture,
                 ConditionNameTemplates.ObjectExistsConditionDescriptionTemplate,
                 FormattedMessageUtils.EncloseObjectName(ObjectToCheckName, true),
-                FormattedMessageUtils.XmlEncode(OperatorName)));
+                FormattedMessageUtils.XmlEncode(OperatorName, null)));
         }
 
         //----------------------------------------------------------------------

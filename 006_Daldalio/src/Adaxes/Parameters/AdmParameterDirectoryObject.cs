@@ -207,7 +207,7 @@ namespace Daldalio.Adaxes.Parameters
 
             writer.WriteAttributeString(xmlAttributeSeparator, separator);
             Utils.XmlSerializationHelper.WriteBoolAttribute(
-                writer, xmlAttributeAllowEmptyValue, allowEmptyValue);
+                writer, xmlAttributeAllowEmptyValue, null, allowEmptyValue);
 
             SelectObjectParametersSerializer.Serialize(writer, SelectObjectParameters);
 
@@ -234,7 +234,7 @@ namespace Daldalio.Adaxes.Parameters
             if (reader == null) throw new ArgumentNullException("reader");
 
             separator = Utils.XmlSerializationHelper.ReadStringAttribute(reader, xmlAttributeSeparator, true);
-            allowEmptyValue = Utils.XmlSerializationHelper.ReadBoolAttribute(reader, xmlAttributeAllowEmptyValue, true);
+            allowEmptyValue = Utils.XmlSerializationHelper.ReadBoolAttribute(reader, xmlAttributeAllowEmptyValue, null, true);
 
             // Moves the reader forward to the select-object settings element before they are
             // deserialized.

@@ -52,7 +52,7 @@ namespace Daldalio.Adaxes.Parameters
                         writer.WriteStartElement(xmlElementParam);
                         // The type attribute is written first because Deserialize reads it to
                         // choose which parameter class to create.
-                        XmlSerializationHelper.WriteIntAttribute(writer, xmlAttributeType, (int)param.Type);
+                        XmlSerializationHelper.WriteIntAttribute(writer, xmlAttributeType, null, (int)param.Type);
 
                         var xmlSerializable = param as IXmlSerializable;
                         if (xmlSerializable == null)
@@ -95,7 +95,7 @@ namespace Daldalio.Adaxes.Parameters
                         {
                             do
                             {
-                                int iType = XmlSerializationHelper.ReadIntAttribute(reader, xmlAttributeType, true);
+                                int iType = XmlSerializationHelper.ReadIntAttribute(reader, xmlAttributeType, null, true);
                                 // An unknown type number throws instead of creating a parameter.
                                 ExceptionHelper.ThrowIfValueNotInEnum(typeof(ADM_PARAMETERTYPE_ENUM), iType);
                                 var type = (ADM_PARAMETERTYPE_ENUM)iType;

@@ -626,7 +626,7 @@ namespace Daldalio.Adaxes.PropertyPatterns
 					// object is like that, the result is None.
 					if (!string.IsNullOrEmpty(objectDomain) && ManagedDomainServices.TryGetManagedDomain(objectDomain, out ManagedDomain managedDomain))
 					{
-						result |= managedDomain.DirectoryType;
+						result |= (DirectoryTypes)managedDomain.DirectoryType;
 						// The loop stops early once both kinds are present, because further DNs
 						// cannot add anything.
 						if (result == (DirectoryTypes.OnPremise | DirectoryTypes.AzureAD))
