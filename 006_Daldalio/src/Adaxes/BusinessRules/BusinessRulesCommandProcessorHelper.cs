@@ -788,7 +788,7 @@ namespace Daldalio.Adaxes.BusinessRules
             {
                 get
                 {
-                    return (int)AdmErrorCode.RuleActionExecutionFailedForNonExistingObject;
+                    return (int)LogMessagesService.ErrorCantExecuteBusinessRuleActionNoSuchObject;
                 }
             }
 
@@ -796,7 +796,7 @@ namespace Daldalio.Adaxes.BusinessRules
             {
                 get
                 {
-                    return (int)AdmErrorCode.ErrorProcessActionValRefsInBusinessRule;
+                    return (int)LogMessagesService.ErrorProcessActionValRefsLogger;
                 }
             }
 
@@ -804,7 +804,7 @@ namespace Daldalio.Adaxes.BusinessRules
             {
                 get
                 {
-                    return (int)AdmErrorCode.ErrorProcessConditionValRefsInBusinessRule;
+                    return (int)LogMessagesService.ErrorProcessConditionValRefsLogger;
                 }
             }
 
@@ -812,7 +812,7 @@ namespace Daldalio.Adaxes.BusinessRules
             {
                 get
                 {
-                    return (int)AdmErrorCode.ResolveValueRefsInRuleActionWarning;
+                    return (int)LogMessagesService.WarningResolveValueRefsInRuleAction;
                 }
             }
 
@@ -871,7 +871,7 @@ namespace Daldalio.Adaxes.BusinessRules
             {
                 get
                 {
-                    return (int)AdmErrorCode.CustomCommandActionExecutionFailedForNonExistingObject;
+                    return (int)LogMessagesService.ErrorCantExecuteCustomCommandActionNoSuchObject;
                 }
             }
 
@@ -879,7 +879,7 @@ namespace Daldalio.Adaxes.BusinessRules
             {
                 get
                 {
-                    return (int)AdmErrorCode.ErrorProcessActionValRefsInCustomCommand;
+                    return (int)LogMessagesService.ErrorProcessCustomCommandActionValRefsLogger;
                 }
             }
 
@@ -887,7 +887,7 @@ namespace Daldalio.Adaxes.BusinessRules
             {
                 get
                 {
-                    return (int)AdmErrorCode.ErrorProcessConditionValRefsInCustomCommand;
+                    return (int)LogMessagesService.ErrorProcessCustomCommandConditionValRefsLogger;
                 }
             }
 
@@ -895,7 +895,7 @@ namespace Daldalio.Adaxes.BusinessRules
             {
                 get
                 {
-                    return (int)AdmErrorCode.ResolveValueRefsInCustomCommandActionWarning;
+                    return (int)LogMessagesService.WarningResolveValueRefsInCmdAction;
                 }
             }
 
@@ -947,7 +947,7 @@ namespace Daldalio.Adaxes.BusinessRules
             {
                 get
                 {
-                    return (int)AdmErrorCode.ScheduledTaskActionExecutionFailedForNonExistingObject;
+                    return (int)LogMessagesService.ErrorCantExecuteScheduledTaskActionNoSuchObject;
                 }
             }
 
@@ -955,7 +955,7 @@ namespace Daldalio.Adaxes.BusinessRules
             {
                 get
                 {
-                    return (int)AdmErrorCode.ErrorProcessActionValRefsInScheduledTask;
+                    return (int)LogMessagesService.ErrorProcessScheduledTaskActionValRefsLogger;
                 }
             }
 
@@ -963,7 +963,7 @@ namespace Daldalio.Adaxes.BusinessRules
             {
                 get
                 {
-                    return (int)AdmErrorCode.ErrorProcessConditionValRefsInScheduledTask;
+                    return (int)LogMessagesService.ErrorProcessScheduledTaskConditionValRefsLogger;
                 }
             }
 
@@ -971,7 +971,7 @@ namespace Daldalio.Adaxes.BusinessRules
             {
                 get
                 {
-                    return (int)AdmErrorCode.ResolveValueRefsInScheduledTaskActionWarning;
+                    return (int)LogMessagesService.WarningResolveValueRefsInScheduledTask;
                 }
             }
 

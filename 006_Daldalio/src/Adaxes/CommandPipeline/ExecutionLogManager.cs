@@ -288,7 +288,7 @@ namespace Daldalio.Adaxes.CommandPipeline
                     }
                     catch (COMException comException)
                     {
-                        if (comException.ErrorCode == ComHresult.FromWin32(ErrorCode.ERROR_DS_NO_SUCH_OBJECT))
+                        if (comException.ErrorCode == ComHresult.FromWin32((int)ErrorCode.ERROR_DS_NO_SUCH_OBJECT))
                         {
                             continue;
                         }
@@ -303,7 +303,7 @@ namespace Daldalio.Adaxes.CommandPipeline
                     }
                     catch (COMException comException)
                     {
-                        if (comException.ErrorCode == ComHresult.FromWin32(ErrorCode.ERROR_DS_NO_SUCH_OBJECT))
+                        if (comException.ErrorCode == ComHresult.FromWin32((int)ErrorCode.ERROR_DS_NO_SUCH_OBJECT))
                         {
                             continue;
                         }
@@ -336,7 +336,7 @@ namespace Daldalio.Adaxes.CommandPipeline
                     }
                     catch (COMException comException)
                     {
-                        if (comException.ErrorCode == ComHresult.FromWin32(ErrorCode.ERROR_DS_NO_SUCH_OBJECT))
+                        if (comException.ErrorCode == ComHresult.FromWin32((int)ErrorCode.ERROR_DS_NO_SUCH_OBJECT))
                         {
                             continue;
                         }
@@ -834,7 +834,7 @@ namespace Daldalio.Adaxes.CommandPipeline
                 }
                 catch (COMException comException)
                 {
-                    if (comException.ErrorCode == ComHresult.FromWin32(ErrorCode.ERROR_DS_NO_SUCH_OBJECT))
+                    if (comException.ErrorCode == ComHresult.FromWin32((int)ErrorCode.ERROR_DS_NO_SUCH_OBJECT))
                     {
                         return CreateStorageObject(storageObjectRdn, parentContainer, needUseXml);
                     }

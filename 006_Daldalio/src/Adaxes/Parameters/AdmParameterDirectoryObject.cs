@@ -233,7 +233,7 @@ namespace Daldalio.Adaxes.Parameters
         {
             if (reader == null) throw new ArgumentNullException("reader");
 
-            separator = Utils.XmlSerializationHelper.ReadStringAttribute(reader, xmlAttributeSeparator, true);
+            separator = Utils.XmlSerializationHelper.ReadStringAttribute(reader, xmlAttributeSeparator, null, true);
             allowEmptyValue = Utils.XmlSerializationHelper.ReadBoolAttribute(reader, xmlAttributeAllowEmptyValue, null, true);
 
             // Moves the reader forward to the select-object settings element before they are

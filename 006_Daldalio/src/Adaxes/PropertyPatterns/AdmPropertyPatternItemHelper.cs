@@ -168,7 +168,7 @@ namespace Daldalio.Adaxes.PropertyPatterns
 			}
 			catch (XmlException ex)
 			{
-				Logger.Log(Event.ConstraintXmlParsingError, new object[] { ((IADs)item).ADsPath, ex.Message },
+				Logger.Log(LogMessagesService.ErrorDeserializeConstraints, new object[] { ((IADs)item).ADsPath, ex.Message },
 					new LogMessageOptions { Exception = ex }, null);
 				constraints = new PropertyPatternConstraints();
 			}

@@ -299,7 +299,7 @@ namespace Daldalio.Adaxes.PropertyPatterns
                     catch (Exception e)
                     {
                         // The failure to load just one constraint should not prevent the whole property list from loading.
-                        Logger.Log(LogID.Constraints_DeserializeFail, new object[] { typeToDeserialize.FullName, e.Message }, new LogMessageOptions { Exception = e });
+                        Logger.Log(LogMessagesService.ErrorDeserializeConstraint, new object[] { typeToDeserialize.FullName, e.Message }, new LogMessageOptions { Exception = e });
 
                         // A constraint that fails to load is logged and dropped, and the remaining
                         // constraints still load.
