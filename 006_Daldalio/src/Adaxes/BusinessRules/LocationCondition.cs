@@ -14,7 +14,6 @@ using Daldalio.Adaxes.Adsi.Utils;
 using Daldalio.Adaxes.Utils;
 using Daldalio.Adaxes.Utils.ValueReferences;
 
-using DirectoryException = Daldalio.Adaxes.Interop.Adsi.DirectoryException;
 
 namespace Daldalio.Adaxes.BusinessRules
 {
@@ -614,7 +613,7 @@ namespace Daldalio.Adaxes.BusinessRules
          catch (System.Runtime.InteropServices.COMException exception)
          {
             if (exception.ErrorCode == ComHresult.FromWin32 (
-               DirectoryException.ADSERR_NO_SUCH_OBJECT))
+               ComHresult.ERROR_DS_NO_SUCH_OBJECT))
             {
                // Guid can't be retrieved because container object doesn't exist:
                containerGuid = System.Guid.Empty;
@@ -633,7 +632,7 @@ namespace Daldalio.Adaxes.BusinessRules
          catch (System.Runtime.InteropServices.COMException exception)
          {
             if (exception.ErrorCode == ComHresult.FromWin32 (
-               DirectoryException.ADSERR_NO_SUCH_OBJECT))
+               ComHresult.ERROR_DS_NO_SUCH_OBJECT))
             {
                // Guid can't be retrieved because container object doesn't exist:
                conditionContainerGuid = System.Guid.Empty;
@@ -682,7 +681,7 @@ namespace Daldalio.Adaxes.BusinessRules
          catch (System.Runtime.InteropServices.COMException exception)
          {
             if (exception.ErrorCode == ComHresult.FromWin32 (
-               DirectoryException.ADSERR_NO_SUCH_OBJECT))
+               ComHresult.ERROR_DS_NO_SUCH_OBJECT))
             {
                // Guid can't be retrieved because container object doesn't exist:
                containerGuid = System.Guid.Empty;
@@ -752,7 +751,7 @@ namespace Daldalio.Adaxes.BusinessRules
          catch (System.Runtime.InteropServices.COMException comException)
          {
             if (comException.ErrorCode == 
-               ComHresult.FromWin32 (DirectoryException.ADSERR_NO_SUCH_OBJECT))
+               ComHresult.FromWin32 (ComHresult.ERROR_DS_NO_SUCH_OBJECT))
             {
                // This may occur if we are exporting a condition that refers to a
                // container which no longer exist. Use the GUID of the container
@@ -822,7 +821,7 @@ namespace Daldalio.Adaxes.BusinessRules
             catch (System.Runtime.InteropServices.COMException exception)
             {
                if (exception.ErrorCode == ComHresult.FromWin32 (
-                  DirectoryException.ADSERR_NO_SUCH_OBJECT))
+                  ComHresult.ERROR_DS_NO_SUCH_OBJECT))
                {
                   // Guid can't be retrieved because container object doesn't exist:
                   return System.Guid.Empty;

@@ -133,7 +133,7 @@ namespace Daldalio.Adaxes.CommandPipeline {
 
         [MethodImpl(MethodImplOptions.NoInlining)]
 		private static void HandleSendEventException(Exception e, Delegate d) {
-            Logger.Log(LogEvent.HandlerThrewException, d.Method, d.Method.DeclaringType, e);
+            Logger.Log(LogMessagesService.ErrorCommandQuitHandlerThrownExceptionTemplate, d.Method, d.Method.DeclaringType, e);
         }
 
 		#endregion
@@ -366,21 +366,21 @@ namespace Daldalio.Adaxes.CommandPipeline {
             string appDataBackupDirPath = Path.Combine(appDataTempDir, @"AdaxesCommandQueueBackup");
             string appDataDir = AdaxesEnvironment.GetCommonApplicationDataDirectory();
             string adaxesBackupDirPath = Path.Combine(appDataDir, @"AdaxesCommandQueueBackup");
-            bool backupDirInProgramdataExisted = Directory.Exists(appDataBackupDirPath);
-            bool backupDirInAdaxesDataExisted = Directory.Exists(adaxesBackupDirPath);
+            bool backupDirInProgramdataExisted = System.IO.Directory.Exists(appDataBackupDirPath);
+            bool backupDirInAdaxesDataExisted = System.IO.Directory.Exists(adaxesBackupDirPath);
             // When a base folder already exists, a failure to prepare the second folder is ignored
             // and only the first file is used.
             if (backupDirInProgramdataExisted || backupDirInAdaxesDataExisted) {
                 appDataBackupDirPath = Path.Combine(appDataBackupDirPath, serverId);
-                if (!Directory.Exists(appDataBackupDirPath)) {
-                    Directory.CreateDirectory(appDataBackupDirPath);
+                if (!System.IO.Directory.Exists(appDataBackupDirPath)) {
+                    System.IO.Directory.CreateDirectory(appDataBackupDirPath);
                 }
                 string appDataBackupFilePath = Path.Combine(appDataBackupDirPath, @"AdaxesCommandQueueBackup.ldif");
                 queueBackupHelper.BackupFiles.Add(appDataBackupFilePath);
                 adaxesBackupDirPath = Path.Combine(adaxesBackupDirPath, serverId);
                 try {
-                    if (!Directory.Exists(adaxesBackupDirPath)) {
-                        Directory.CreateDirectory(adaxesBackupDirPath);
+                    if (!System.IO.Directory.Exists(adaxesBackupDirPath)) {
+                        System.IO.Directory.CreateDirectory(adaxesBackupDirPath);
                     }
                     string adaxesBackupFilePath = Path.Combine(adaxesBackupDirPath, @"AdaxesCommandQueueBackup.ldif");
                     queueBackupHelper.BackupFiles.Add(adaxesBackupFilePath);
@@ -388,7 +388,7 @@ namespace Daldalio.Adaxes.CommandPipeline {
                 }
             } else {
                 appDataBackupDirPath = Path.Combine(appDataBackupDirPath, serverId);
-                Directory.CreateDirectory(appDataBackupDirPath);
+                System.IO.Directory.CreateDirectory(appDataBackupDirPath);
                 string appDataBackupFilePath = Path.Combine(appDataBackupDirPath, @"AdaxesCommandQueueBackup.ldif");
                 string obsoleteAppDataBackupFilePath = Path.Combine(appDataTempDir, @"AdaxesCommandQueueBackup.ldif");
                 try {
@@ -404,7 +404,7 @@ namespace Daldalio.Adaxes.CommandPipeline {
                 string adaxesBackupFilePath = Path.Combine(adaxesBackupDirPath, @"AdaxesCommandQueueBackup.ldif");
                 string strOldFilePath = Path.Combine(appDataDir, @"AdaxesCommandQueueBackup.ldif");
                 try {
-                    Directory.CreateDirectory(adaxesBackupDirPath);
+                    System.IO.Directory.CreateDirectory(adaxesBackupDirPath);
                     if (File.Exists(strOldFilePath)) {
                         File.Move(strOldFilePath, adaxesBackupFilePath);
                     }

@@ -386,7 +386,7 @@ namespace Daldalio.Adaxes.CustomCommands
 					}
 					catch ( System.Runtime.InteropServices.COMException comException )
 					{
-						if ( comException.HResult != ComHresult.FromWin32( Adsi.ADMWIN32.ERROR_DS_NO_SUCH_OBJECT ) )
+						if ( comException.HResult != ComHresult.FromWin32( ComHresult.ERROR_DS_NO_SUCH_OBJECT ) )
 						{
 							throw;
 						}
