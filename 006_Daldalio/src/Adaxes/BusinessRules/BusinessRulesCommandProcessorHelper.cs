@@ -167,7 +167,7 @@ namespace Daldalio.Adaxes.BusinessRules
                         string logMessage = stringManager.BuildExecuteActionNoSuchObjectError(ruleName, actionDescription);
 
                         Logger.Log(stringManager.ExecuteActionNoSuchObjectErrorMessageId, new object[] {ruleName, actionDescription},
-                                   new LogMessageOptions {Exception = ex}, null
+                                   new LogMessageOptions {Exception = ex}, sender: null
                         );
 
                         AdmExecutionLogEntry logEntry = new AdmExecutionLogEntry(0,
@@ -496,7 +496,7 @@ namespace Daldalio.Adaxes.BusinessRules
                                                                    ADM_ACTIONNAMEFORMAT_ENUM.ADM_ACTIONNAME_NAME);
 
                 Logger.Log(stringManager.ProcessActionValRefsLoggerErrorMessageId, new object[] {ruleName, actionDescription},
-                           new LogMessageOptions {Exception = ex}, null
+                           new LogMessageOptions {Exception = ex}, sender: null
                 );
 
                 string warning = string.Format(CultureInfo.CurrentCulture,
@@ -542,7 +542,7 @@ namespace Daldalio.Adaxes.BusinessRules
                 string conditionDescription = ((IAdmCondition)condition).GetDescription(objectName);
 
                 Logger.Log(stringManager.ProcessConditionValRefsLoggerErrorMessageId, new object[] {ruleName, conditionDescription},
-                           new LogMessageOptions {Exception = ex}, null
+                           new LogMessageOptions {Exception = ex}, sender: null
                 )
                 ;
 

@@ -133,7 +133,7 @@ namespace Daldalio.Adaxes.CommandPipeline {
 
         [MethodImpl(MethodImplOptions.NoInlining)]
 		private static void HandleSendEventException(Exception e, Delegate d) {
-            Logger.Log(LogMessagesService.ErrorCommandQuitHandlerThrownExceptionTemplate, d.Method, d.Method.DeclaringType, e);
+            Logger.Log(LogMessagesService.ErrorCommandQuitHandlerThrownExceptionTemplate, d.Method, d.Method.DeclaringType, new LogMessageOptions { Exception = e });
         }
 
 		#endregion
@@ -728,7 +728,7 @@ namespace Daldalio.Adaxes.CommandPipeline {
                             if ((oldState == OPERATION_STATE_ENUM.ADM_OPERATION_STATE_DECLINED && command.State != OPERATION_STATE_ENUM.ADM_OPERATION_STATE_DECLINED) ||
                                 (oldState == OPERATION_STATE_ENUM.ADM_OPERATION_STATE_PROCESSED && command.State != OPERATION_STATE_ENUM.ADM_OPERATION_STATE_PROCESSED) ||
                                 (oldState == OPERATION_STATE_ENUM.ADM_OPERATION_STATE_SUSPENDED && command.State != OPERATION_STATE_ENUM.ADM_OPERATION_STATE_SUSPENDED)) {
-                                Logger.Log(LogMessagesService.WarningProcessorSetIncorrectCommandState, processorIter.Current.Name, command.State, command, oldState);
+                                Logger.Log(LogMessagesService.WarningProcessorSetIncorrectCommandState, new object[] { processorIter.Current.Name, command.State, command, oldState });
                                 command.State = oldState;
                             }
 
@@ -782,12 +782,12 @@ namespace Daldalio.Adaxes.CommandPipeline {
                  command.State == OPERATION_STATE_ENUM.ADM_OPERATION_STATE_SUCCESSFULLY_EXECUTED ||
                  command.State == OPERATION_STATE_ENUM.ADM_OPERATION_STATE_UNINITIALIZED) {
 
-                Logger.Log(LogMessagesService.WarningProcessorSetIncorrectCommandState, processor.Name, command.State, command, OPERATION_STATE_ENUM.ADM_OPERATION_STATE_NEW);
+                Logger.Log(LogMessagesService.WarningProcessorSetIncorrectCommandState, new object[] { processor.Name, command.State, command, OPERATION_STATE_ENUM.ADM_OPERATION_STATE_NEW });
                 command.State = OPERATION_STATE_ENUM.ADM_OPERATION_STATE_NEW;
             }
 
             if (command.ExecutionStage != expectedExecStage) {
-                Logger.Log(LogMessagesService.WarningProcessorSetIncorrectExecutionStage, processor.Name, command.ExecutionStage, command, expectedExecStage);
+                Logger.Log(LogMessagesService.WarningProcessorSetIncorrectExecutionStage, new object[] { processor.Name, command.ExecutionStage, command, expectedExecStage });
                 command.ExecutionStage = expectedExecStage;
             }
         }

@@ -169,7 +169,7 @@ namespace Daldalio.Adaxes.PropertyPatterns
 			catch (XmlException ex)
 			{
 				Logger.Log(LogMessagesService.ErrorDeserializeConstraints, new object[] { ((IADs)item).ADsPath, ex.Message },
-					new LogMessageOptions { Exception = ex }, null);
+					new LogMessageOptions { Exception = ex }, sender: null);
 				constraints = new PropertyPatternConstraints();
 			}
 

@@ -40,7 +40,7 @@ namespace Daldalio.Adaxes.PropertyPatterns
             }
             catch (Exception ex)
             {
-                Logger.Log(2514, new LogMessageOptions { Exception = ex }, null);
+                Logger.Log(2514, new LogMessageOptions { Exception = ex }, sender: null);
             }
         }
 

@@ -485,7 +485,7 @@ namespace Daldalio.Adaxes.CommandPipeline
 		public override string ToString()
 		{
 			if (action != null)
-				return action.GetOperationName(TargetObject);
+				return action.GetOperationName(TargetObject, ADM_ACTIONNAMEFORMAT_ENUM.ADM_ACTIONNAMEFORMAT_NONE);
 
 			return base.ToString();
 		}

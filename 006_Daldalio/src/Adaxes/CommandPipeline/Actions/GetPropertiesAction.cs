@@ -276,7 +276,7 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions
                                             entry.ControlCode, FormattedMessageUtils.EnclosePropertyName(attributeName, false), objectName, default(ADS_PROPERTY_OPERATION_ENUM)
                                         },
                                         null,
-                                        null);
+                                        sender: null);
                         }
                         
                         ret.PutPropertyItem(entry);
