@@ -5,6 +5,7 @@ using Daldalio.Adaxes.Interop.Adsi.CustomCommands;
 using Daldalio.Adaxes.Interop.Adsi.Parameters;
 using Daldalio.Adaxes.Ldap;
 using Daldalio.Adaxes.Utils;
+using Daldalio.Adaxes.Adsi.Search;
 
 namespace Daldalio.Adaxes.Adsi
 {
