@@ -892,7 +892,7 @@ namespace Daldalio.Adaxes.Directory.Connectors.Azure.Store
 			return GetAzureObjects(propertyBinder, AzureADExtensions.ExtractPropertyNames(selectExpression).ToArray(), criteria);
 		}
 
-		public void SaveUserPhoto(string azureId, AzureADPhoto photo, bool updateWhenChanged)
+		public void SaveUserPhoto(string azureId, AzureADPhoto photo, bool updateWhenChanged = false)
 		{
 			string photoHash = photo.PhotoHash;
 			byte[] photoBytes = photo.PhotoBytes;
@@ -3289,7 +3289,7 @@ namespace Daldalio.Adaxes.Directory.Connectors.Azure.Store
 				.Criteria(criteria)
 				.Build();
 			List<AdmSearchResult> backendObjects = new List<AdmSearchResult>();
-			Dictionary<string, string> dnsWithReferences = new Dictionary<string, string>(Ldap.DN.StringComparer);
+			Dictionary<string, string> dnsWithReferences = new Dictionary<string, string>(Adaxes.Ldap.DN.StringComparer);
 
 			foreach (AdmSearchResult objResult in searcher)
 			{
