@@ -80,7 +80,7 @@ internal class AutoEnrollmentTask : Task
                 // auto-reenrollment is on and their answers no longer satisfy it.
                 if (user.IsEnrollmentPolicy(policy))
                 {
-                    if (policy.AutoReenrollmentEnabled && !policy.DoesEnrollmentInfoMeetPolicy(user.EnrollmentInfo, force: false))
+                    if (policy.AutoReenrollmentEnabled && !policy.DoesEnrollmentInfoMeetPolicy(user.EnrollmentInfo, strictCheck: false))
                     {
                         user.UserAsPssOps.DisenrollUserSafe();
                     }
@@ -106,7 +106,7 @@ internal class AutoEnrollmentTask : Task
 
                 // The user moves to this policy if the existing answers satisfy it. Otherwise they
                 // must enroll again.
-                if (policy.DoesEnrollmentInfoMeetPolicy(user.EnrollmentInfo, force: false))
+                if (policy.DoesEnrollmentInfoMeetPolicy(user.EnrollmentInfo, strictCheck: false))
                 {
                     user.UserAsPssOps.ReenrollUser(policy);
                 }

@@ -79,7 +79,7 @@ namespace Daldalio.Adaxes.Microsoft365.Configuration
 			// Throws for a domain that is not operating before any network call is made.
 			domain.Status.EnsureOperating();
 
-			var connectionInfo = (AzureADDomainConnectionInfo) domain.GetConnectionInfo(includeSecrets: true);
+			var connectionInfo = (AzureADDomainConnectionInfo) domain.GetConnectionInfo(throwIfNotSet: true);
 
 			var nationalCloud = new M365NationalCloudInfo(connectionInfo.NationalCloud);
 			var authority = nationalCloud.AuthUrl + "/" + connectionInfo.AzureDomainCredential.TenantId;
@@ -156,7 +156,7 @@ namespace Daldalio.Adaxes.Microsoft365.Configuration
 				try
 				{
 					var graphClient = this.serviceClientProvider.GetForDomain(domain.Name);
-					var connectionInfo = (AzureADDomainConnectionInfo) domain.GetConnectionInfo(includeSecrets: true);
+					var connectionInfo = (AzureADDomainConnectionInfo) domain.GetConnectionInfo(throwIfNotSet: true);
 
 					var servicePrincipals = await graphClient.ServicePrincipals
 						.GetAsync(config =>

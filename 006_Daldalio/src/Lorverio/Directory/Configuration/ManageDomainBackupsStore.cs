@@ -177,7 +177,7 @@ namespace Daldalio.Adaxes.Directory.Configuration
 
         public static void CreateBackupsContainer()
         {
-            baseContainer.EnsureContainerExists(null);
+            AdsiHelper.EnsureContainerExists(baseContainer, null);
         }
 
         /// <summary>
@@ -188,7 +188,7 @@ namespace Daldalio.Adaxes.Directory.Configuration
         {
             string backupName = "cn=" + domainName;
 
-            baseContainer.CreateChildPath(backupName).DeleteEntryIfExist();
+            AdsiHelper.DeleteEntryIfExist(baseContainer.CreateChildPath(backupName));
             Daldalio.Adaxes.Adsi.IAdmObject admObject = (Daldalio.Adaxes.Adsi.IAdmObject)((Daldalio.Adaxes.Interop.Adsi.IADsContainer)AdmObjectBinder.BindToObject(baseContainer, (ClientContext)null, false, (string[])null)).Create("adm-ManagedDomainBackup", backupName);
             ((Daldalio.Adaxes.Interop.Adsi.IADs)admObject).SetInfo();
 

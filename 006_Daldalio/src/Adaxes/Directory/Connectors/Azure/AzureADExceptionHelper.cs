@@ -111,14 +111,14 @@ namespace Daldalio.Adaxes.Directory.Connectors.Azure
 				{
 					properExceptionMessage =
 						string.Format(CultureInfo.CurrentCulture, DirectoryStrings.ErrorUnableToSetPropertyTemplate,
-							propertyDisplayNames.ElementAt(0).EnclosePropertyName(false),
+							FormattedMessageUtils.EnclosePropertyName(propertyDisplayNames.ElementAt(0), false),
 							ToComException(exception).Message);
 				}
 				else
 				{
 					properExceptionMessage =
 						string.Format(CultureInfo.CurrentCulture, DirectoryStrings.ErrorUnableToSetPropertiesTemplate,
-							propertyDisplayNames.FormatItemsWithAndTemplate(true),
+							FormattedMessageUtils.FormatItemsWithAndTemplate(propertyDisplayNames, true),
 							ToComException(exception).Message);
 				}
 			}
@@ -136,17 +136,17 @@ namespace Daldalio.Adaxes.Directory.Connectors.Azure
 			// The parameter order for the error must be <target item> <location>.
 			if (objectType.Equals("user", StringComparison.OrdinalIgnoreCase))
 			{
-				strMessage = DirectoryStrings.ErrorNotAvailableInAzureDomainUserTemplate.FormatMessage(objectName,
+				strMessage = ExceptionHelper.FormatMessage(DirectoryStrings.ErrorNotAvailableInAzureDomainUserTemplate, objectName,
 					domainName);
 			}
 			else if (objectType.Equals("group", StringComparison.OrdinalIgnoreCase))
 			{
-				strMessage = DirectoryStrings.ErrorNotAvailableInAzureDomainGroupTemplate.FormatMessage(
+				strMessage = ExceptionHelper.FormatMessage(DirectoryStrings.ErrorNotAvailableInAzureDomainGroupTemplate,
 					objectName, domainName);
 			}
 			else
 			{
-				strMessage = DirectoryStrings.ErrorNotAvailableInAzureDomainTemplate.FormatMessage(
+				strMessage = ExceptionHelper.FormatMessage(DirectoryStrings.ErrorNotAvailableInAzureDomainTemplate,
 					objectName, domainName);
 			}
 
@@ -169,30 +169,30 @@ namespace Daldalio.Adaxes.Directory.Connectors.Azure
 			if (dnObjectType.Equals("user", StringComparison.OrdinalIgnoreCase)
 				&& objObjectType.Equals("user", StringComparison.OrdinalIgnoreCase))
 			{
-				strMessage = DirectoryStrings.ErrorNotAvailableInOnPremWhileObjSyncedUserUserTemplate
-					.FormatMessage(dnObjectName, objObjectName, objDomainName);
+				strMessage = ExceptionHelper.FormatMessage(DirectoryStrings.ErrorNotAvailableInOnPremWhileObjSyncedUserUserTemplate,
+					dnObjectName, objObjectName, objDomainName);
 			}
 			else if (dnObjectType.Equals("user", StringComparison.OrdinalIgnoreCase)
 				&& objObjectType.Equals("group", StringComparison.OrdinalIgnoreCase))
 			{
-				strMessage = DirectoryStrings.ErrorNotAvailableInOnPremWhileObjSyncedUserGroupTemplate
-					.FormatMessage(dnObjectName, objObjectName, objDomainName);
+				strMessage = ExceptionHelper.FormatMessage(DirectoryStrings.ErrorNotAvailableInOnPremWhileObjSyncedUserGroupTemplate,
+					dnObjectName, objObjectName, objDomainName);
 			}
 			else if (dnObjectType.Equals("group", StringComparison.OrdinalIgnoreCase)
 				&& objObjectType.Equals("user", StringComparison.OrdinalIgnoreCase))
 			{
-				strMessage = DirectoryStrings.ErrorNotAvailableInOnPremWhileObjSyncedGroupUserTemplate
-					.FormatMessage(dnObjectName, objObjectName, objDomainName);
+				strMessage = ExceptionHelper.FormatMessage(DirectoryStrings.ErrorNotAvailableInOnPremWhileObjSyncedGroupUserTemplate,
+					dnObjectName, objObjectName, objDomainName);
 			}
 			else if (dnObjectType.Equals("group", StringComparison.OrdinalIgnoreCase)
 				&& objObjectType.Equals("group", StringComparison.OrdinalIgnoreCase))
 			{
-				strMessage = DirectoryStrings.ErrorNotAvailableInOnPremWhileObjSyncedGroupGroupTemplate
-					.FormatMessage(dnObjectName, objObjectName, objDomainName);
+				strMessage = ExceptionHelper.FormatMessage(DirectoryStrings.ErrorNotAvailableInOnPremWhileObjSyncedGroupGroupTemplate,
+					dnObjectName, objObjectName, objDomainName);
 			}
 			else
 			{
-				strMessage = DirectoryStrings.ErrorNotAvailableInOnPremWhileObjSyncedTemplate.FormatMessage(
+				strMessage = ExceptionHelper.FormatMessage(DirectoryStrings.ErrorNotAvailableInOnPremWhileObjSyncedTemplate,
 					dnObjectName, objObjectName, objDomainName);
 			}
 
@@ -206,18 +206,18 @@ namespace Daldalio.Adaxes.Directory.Connectors.Azure
 			// The owners list gets its own message since it is not one settable property.
 			if (propertyName.Equals("adm-ManagedByList", StringComparison.OrdinalIgnoreCase))
 			{
-				errMessage = DirectoryStrings.ErrorUnableToUpdateOwnersTemplate.FormatMessage(e.Message);
+				errMessage = ExceptionHelper.FormatMessage(DirectoryStrings.ErrorUnableToUpdateOwnersTemplate, e.Message);
 			}
 			else
 			{
 				string propDisplayName = PropertyNameHelper.GetDisplayName(propertyName,
 					objectType: objectType, serviceContext: Adsi.Utils.ServiceContext.Instance);
 
-				errMessage = DirectoryStrings.ErrorUnableToSetPropertyTemplate.FormatMessage(
-					propDisplayName.EnclosePropertyName(false), e.Message);
+				errMessage = ExceptionHelper.FormatMessage(DirectoryStrings.ErrorUnableToSetPropertyTemplate,
+					FormattedMessageUtils.EnclosePropertyName(propDisplayName, false), e.Message);
 			}
 
-			throw new DirectoryComException(errMessage, e.ExtractHResult(), e);
+			throw new DirectoryComException(errMessage, ExceptionHelper.ExtractHResult(e), e);
 		}
 
 		public static void ThrowNotSupportedByGraphApiForSynced()

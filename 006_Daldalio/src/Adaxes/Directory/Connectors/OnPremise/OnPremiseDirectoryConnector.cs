@@ -1152,7 +1152,7 @@ namespace Daldalio.Adaxes.Directory.Connectors.OnPremise
 				return TimeSpan.Zero;
 			}
 
-			DateTime remoteTime = remoteTimeStr.ParseGeneralizedTime();
+			DateTime remoteTime = Transform.ParseGeneralizedTime(remoteTimeStr);
 			return localTime.Subtract(remoteTime);
 		}
 

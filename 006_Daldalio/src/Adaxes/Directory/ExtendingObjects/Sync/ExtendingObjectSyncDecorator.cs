@@ -341,7 +341,7 @@ internal class ExtendingObjectSyncDecorator
             ((IADs)obj).GetInfoEx(["whenChanged", "uSNChanged"], 0);
         var filetime = obj.GetAttributeValue
             ("whenChanged", DateTime.MinValue, false);
-        long usn = obj.GetLargeIntegerValue("uSNChanged");
+        long usn = AdsiHelper.GetLargeIntegerValue(obj, "uSNChanged");
 
         // A missing whenChanged becomes 0 rather than the FILETIME of DateTime.MinValue.
         long whenChanged = filetime == DateTime.MinValue ? 0 : filetime.ToFileTime();

@@ -144,7 +144,7 @@ namespace Daldalio.Adaxes.Directory.ExtendingObjects.Sync
 
             var fetcher = ExtendingObjectFetcher.Instance;
 
-            var candidates = fetcher.FetchExtendingObjects(new Criteria.Criteria(criteria, "*"), returnedAttributes: ["objectGuid", "objectClass"]).
+            var candidates = fetcher.FetchExtendingObjects(new Criteria.Criteria(criteria, "*"), propertiesToLoad: ["objectGuid", "objectClass"]).
                 Select(x => AdmObjectBinder.BindToObject(x)).
                 ToList();
 

@@ -659,7 +659,7 @@ namespace Daldalio.Adaxes.Directory.ExtendingObjects.Sync
                     }
 
                     this.extendingObjectFetcher.BindToExtendingObject(syncSource.ObjectInfo.ObjectGuid,
-                                                                        syncSource.GetObjectClassName(),
+                                                                        AdsiHelper.GetObjectClassName(syncSource),
                                                                         null,
                                                                         () => CreateExtendingObjectParams.Create(syncSource));
                 }
@@ -1173,7 +1173,7 @@ namespace Daldalio.Adaxes.Directory.ExtendingObjects.Sync
             // results carry only the changed synced properties.
             var syncedIds = this.extendingObjectFetcher.FetchExtendingObjects(
                 Criteria.Criteria.Create(modifiedMap.Keys, "*"), [AttributeNames.AdmExtendingObjectSyncIds],
-                withPrefetchingWorkaround: false)
+                skipConflictCheck: false)
                 .SelectMany(x => x.GetValues<string>(AttributeNames.AdmExtendingObjectSyncIds) ?? []);
             foreach (var idsGroup in GroupBySyncedIds(syncedIds))
             {
@@ -1258,7 +1258,7 @@ namespace Daldalio.Adaxes.Directory.ExtendingObjects.Sync
                 "objectClass",
                 "adm-DirectoryType",
                 AttributeNames.AdmExtendingObjectSyncIds
-            ], withPrefetchingWorkaround: false);
+            ], skipConflictCheck: false);
 
             List<List<IAdmObject>> list = [];
             Dictionary<string, List<IAdmObject>> map = new();

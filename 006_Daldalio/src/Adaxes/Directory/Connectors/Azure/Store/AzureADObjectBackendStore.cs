@@ -2774,7 +2774,7 @@ namespace Daldalio.Adaxes.Directory.Connectors.Azure.Store
 			{
 				return null;
 			}
-			return new AdsPath(new DN(dn).GetObjectDomain(), dn);
+			return new AdsPath(AdsiHelper.GetObjectDomain(new DN(dn)), dn);
 		}
 
 		private static void UpdatePropertiesOnMoveFromDeletedObjects(IAdmObject obj, bool updateWhenChanged)

@@ -742,7 +742,7 @@ internal class OnPremiseCriteria2LdapFilterConverter : Criteria2LdapFilterConver
               result.Append(FormatLogicalOperator(addNegation ? LogicalOperator.And : LogicalOperator.Or));
               AddDNPropertyEqualOperatorFilter("distinguishedName", true, managedBy, addNegation, context, result);
               foreach (Guid memberGuid in groupMembers)
-                AddPropertyOperatorValueFilter("objectGuid", "=", memberGuid.ToByteArray().ToRfc2254HexString(), addNegation, result);
+                AddPropertyOperatorValueFilter("objectGuid", "=", Transform.ToRfc2254HexString(memberGuid.ToByteArray()), addNegation, result);
               result.Append(")");
             }
           }
@@ -1012,7 +1012,7 @@ internal class OnPremiseCriteria2LdapFilterConverter : Criteria2LdapFilterConver
       {
         // The 1.2.840.113556.1.4.1941 matching rule (in-chain) follows the link attribute
         // transitively.
-        return FilterBuilder.CreateExtensible(AttributeName, "1.2.840.113556.1.4.1941", valueString.EscapeLdapFilterValue());
+        return FilterBuilder.CreateExtensible(AttributeName, "1.2.840.113556.1.4.1941", Transform.EscapeLdapFilterValue(valueString));
       }
 
       private IEnumerable<string> ExpandValue(string valueString, ManagedDomain valueDomain, ConvertCriteriaContext context) {
