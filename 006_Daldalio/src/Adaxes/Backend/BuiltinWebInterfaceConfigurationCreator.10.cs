@@ -34,15 +34,15 @@ namespace Daldalio.Adaxes.Backend
                             new OperationRefDto{OperationType=OperationType.Rename},
                             new OperationRefDto{OperationType=OperationType.ResetPassword},
                             new OperationRefDto{OperationType=OperationType.ChangePassword},
-                            new OperationRefDto{OperationType=OperationType.CopyObject},
-                            new OperationRefDto{OperationType=OperationType.ModifyObject},
+                            new OperationRefDto{OperationType=OperationType.Copy},
+                            new OperationRefDto{OperationType=OperationType.Edit},
                             new OperationRefDto{OperationType=OperationType.EditExchangeProperties},
-                            new OperationRefDto{OperationType=OperationType.EditUserAdvancedParameters},
+                            new OperationRefDto{OperationType=OperationType.AdvancedParameters},
                             new OperationRefDto{OperationType=OperationType.MoveMailbox},
                             new OperationRefDto{OperationType=OperationType.ConvertMailbox},
                             new OperationRefDto{OperationType=OperationType.ChangeManager},
                             new OperationRefDto{OperationType=OperationType.AddSecondaryManagers},
-                            new OperationRefDto{OperationType=OperationType.RestoreObject}
+                            new OperationRefDto{OperationType=OperationType.RestoreDeletedObject}
                         }
                     },
                     new OperationGroupDto
@@ -51,7 +51,7 @@ namespace Daldalio.Adaxes.Backend
                         Operations = new OperationRefDto[]
                         {
 							new OperationRefDto{OperationType = OperationType.AssignRoles },
-							new OperationRefDto{OperationType = OperationType.Disable },
+							new OperationRefDto{OperationType = OperationType.DisableAccount },
 							new OperationRefDto{OperationType = OperationType.Connect },
                             new OperationRefDto{OperationType=OperationType.Delete}
 						}
@@ -85,7 +85,7 @@ namespace Daldalio.Adaxes.Backend
 						Name = "Secondary",
 						Operations = new OperationRefDto[]
                         {
-                            new OperationRefDto{OperationType = OperationType.ViewObject  },
+                            new OperationRefDto{OperationType = OperationType.View  },
                             new OperationRefDto{OperationType = OperationType.PerformQuery },
                             new OperationRefDto{OperationType = OperationType.ChangeScheduleDialog},
                             new OperationRefDto{OperationType = OperationType.ChangeScheduleWorkweek },
@@ -277,7 +277,7 @@ namespace Daldalio.Adaxes.Backend
             // it.
             operation.MoveMailboxSettings = new MoveExchangeMailboxSettingsDto
             {
-                MoveMailboxMode = new FieldOptionsBaseDto<MoveMailboxMode> { Value = MoveMailboxMode.Move, Hidden = false },
+                MoveMailboxMode = new FieldOptionsBaseDto<MoveMailboxMode> { Value = MoveMailboxMode.PrimaryAndArchive, Hidden = false },
                 TargetMailboxDb = new FieldOptionsBaseDto<Guid?> { Value = null, Hidden = false },
                 TargetArchiveDb = new FieldOptionsBaseDto<Guid?> { Value = null, Hidden = false },
                 BadItemLimit = new FieldOptionsBaseDto<int> { Value = 0, Hidden = false },
@@ -406,7 +406,7 @@ namespace Daldalio.Adaxes.Backend
                 UnlockAccountEnabled = true,
                 SmsVerificationEnabled = true,
                 ModifyAccountOptionsEnabled = true,
-                Mode = ResetPasswordAccountOptionsMode.AllPasswordRelatedOptions,
+                Mode = ResetPasswordAccountOptionsMode.All,
                 MustChangePasswordOptions = new MustChangePasswordOptionsDto
                 {
                     Visible = true,
@@ -438,7 +438,7 @@ namespace Daldalio.Adaxes.Backend
             // pane.
             return new ExecutionLogSettingsDto
             {
-                DisplayMode = ExecutionLogDisplayMode.Hidden,
+                DisplayMode = ExecutionLogDisplayMode.Never,
                 ExpandMode = ExecutionLogExpandMode.PreviewPane
             };
         }

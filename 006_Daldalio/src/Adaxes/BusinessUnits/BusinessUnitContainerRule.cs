@@ -57,7 +57,7 @@ namespace Daldalio.Adaxes.BusinessUnits
 		{
 			get
 			{
-				return ADM_BUSINESSUNITMEMBERSHIPTYPE_ENUM.ADSI_BUSINESSUNITMEMBERSHIPTYPE_CONTAINER;
+				return ADM_BUSINESSUNITMEMBERSHIPTYPE_ENUM.ADM_BUSINESSUNITMEMBERSHIPTYPE_CONTAINER;
 			}
 		}
 		
@@ -186,16 +186,16 @@ namespace Daldalio.Adaxes.BusinessUnits
 			}
 
 			CompoundCriteriaItem item = new CompoundCriteriaItem();
-			item.SetLogicalOperator(LogicalOperator.AND);
+			item.SetLogicalOperator(LogicalOperator.And);
 			if (scope != null)
 				item.Add(scope);
 
-			if (!CollectionExtensions.IsNullOrEmpty(objectTypes))
+			if (!Utils.CollectionExtensions.IsNullOrEmpty(objectTypes))
 			{
 				item.Add(new SimpleCriteriaItem()
 					.SetProperty("adm-SearchAttrObjectType")
 					.SetComparisonOperator("eq")
-					.SetValueLogicalOperator(LogicalOperator.OR)
+					.SetValueLogicalOperator(LogicalOperator.Or)
 					.AddValues(objectTypes)
 					);
 			}
@@ -317,7 +317,7 @@ namespace Daldalio.Adaxes.BusinessUnits
 			List<string> objectTypesArg = null;
 			// Reads consecutive objectType elements; when there are none, objectTypes keeps its
 			// previous value instead of being cleared.
-			while (reader.IsStartElement(tagObjectType, Constants.AdaxesNamespace))
+			while (reader.IsStartElement(tagObjectType, Constants.AdaxesPersistenceNamespace))
 			{
 				string objectType = reader.ReadString();
 				if (objectTypesArg == null)
@@ -343,7 +343,7 @@ namespace Daldalio.Adaxes.BusinessUnits
 			// mean "all types".
 			if (objectTypes != null)
 				foreach (string objectType in objectTypes)
-					writer.WriteElementString(tagObjectType, Constants.AdaxesNamespace, objectType);
+					writer.WriteElementString(tagObjectType, Constants.AdaxesPersistenceNamespace, objectType);
 		}
 	}
 }

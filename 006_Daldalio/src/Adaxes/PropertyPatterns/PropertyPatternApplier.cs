@@ -77,7 +77,7 @@ namespace Daldalio.Adaxes.PropertyPatterns
 
             public override void Do(IDictionary<string, PropertyPatternItem> items)
             {
-                if (DirectoryType == DirectoryType.Azure
+                if (DirectoryType == DirectoryType.AzureAD
                     && azureGroupType != AzureADGroupType.NotAzureADGroup)
                 {
                     PropertyPatternItem item;
@@ -86,7 +86,7 @@ namespace Daldalio.Adaxes.PropertyPatterns
                     // distribution and dynamic distribution groups keep allowExternalSenders.
                     if (items.TryGetValue("visibility", out item)
                         && item.DefaultValue != null
-                        && azureGroupType != AzureADGroupType.Unified)
+                        && azureGroupType != AzureADGroupType.Microsoft365)
                     {
                         item.ResetDefaultValue();
                     }
@@ -104,7 +104,7 @@ namespace Daldalio.Adaxes.PropertyPatterns
                     // whatever the pattern says.
                     if (items.TryGetValue("mailNickname", out item)
                         && item.DefaultValue != null
-                        && azureGroupType == AzureADGroupType.Unified)
+                        && azureGroupType == AzureADGroupType.Microsoft365)
                     {
                         item.GenerateDefaultValueDuringCreating = true;
                         item.GenerateDefaultValueDuringEditing = true;
@@ -125,7 +125,7 @@ namespace Daldalio.Adaxes.PropertyPatterns
 
                 // For Azure users, mailNickname is always generated on create and edit when the
                 // pattern has a default value.
-                if (DirectoryType == DirectoryType.Azure
+                if (DirectoryType == DirectoryType.AzureAD
                     && items.TryGetValue("mailNickname", out item)
                     && item.DefaultValue != null)
                 {
@@ -370,15 +370,15 @@ namespace Daldalio.Adaxes.PropertyPatterns
                     UserAccountControlModifications modifications = UserAccountControlHelper.GetModifications((ADS_USER_FLAG_ENUM)option);
 
                     AdsPropertyEntry propertyEntry = new AdsPropertyEntry(
-                        AdsiConst.PropNameUserAccountControl, ADSTYPEENUM.ADSTYPE_INTEGER, ADS_PROPERTY_OPERATION_ENUM.ADS_PROPERTY_UPDATE, new object[] { (int)modifications.UserAccountControlValue });
+                        Daldalio.Adaxes.Ldap.AttributeNames.UserAccountControl, ADSTYPEENUM.ADSTYPE_INTEGER, ADS_PROPERTY_OPERATION_ENUM.ADS_PROPERTY_UPDATE, new object[] { (int)modifications.UserAccountControlValue });
                     propertyList.PutPropertyItem(propertyEntry);
 
                     // Related password properties are added only when the user did not set them,
                     // so an explicit value always wins over one derived here.
-                    if (modifications.PwdLastSetValue != null && !AdmPropertyList.IsEntryInCache(propertyList, AdsiConst.PropNamePwdLastSet))
+                    if (modifications.PwdLastSetValue != null && !AdmPropertyList.IsEntryInCache(propertyList, Daldalio.Adaxes.Ldap.AttributeNames.PwdLastSet))
                     {
                         propertyEntry = new AdsPropertyEntry(
-                            AdsiConst.PropNamePwdLastSet, ADSTYPEENUM.ADSTYPE_LARGE_INTEGER, ADS_PROPERTY_OPERATION_ENUM.ADS_PROPERTY_UPDATE, new object[] { modifications.PwdLastSetValue });
+                            Daldalio.Adaxes.Ldap.AttributeNames.PwdLastSet, ADSTYPEENUM.ADSTYPE_LARGE_INTEGER, ADS_PROPERTY_OPERATION_ENUM.ADS_PROPERTY_UPDATE, new object[] { modifications.PwdLastSetValue });
                         propertyList.PutPropertyItem(propertyEntry);
                     }
 
@@ -540,7 +540,7 @@ namespace Daldalio.Adaxes.PropertyPatterns
                         string[] allowedSuffixes = PropertyPatternApplier.GetUsernameAllowedSuffixes(command, items);
 
                         context.RegisterValueModifier(
-                            AdsiConst.PropNameUserPrincipalName,
+                            Daldalio.Adaxes.Ldap.AttributeNames.UserPrincipalName,
                             new UpnGeneratedValueModifier(
                                 directoryTypes,
                                 defaultSuffix,
@@ -667,11 +667,11 @@ namespace Daldalio.Adaxes.PropertyPatterns
             private object[] BuildReferenceErrorMessageArgs(IList<string> invalidReferences, string propertyName)
             {
                 string createdPropertyPatternConfigName = GetPropertyPatternAppliedToPropertyName(propertyName);
-                string formattedPropertyName = FormattedMessageUtils.EnclosePropertyName(propertyName);
+                string formattedPropertyName = FormattedMessageUtils.EnclosePropertyName(propertyName, false);
 
                 if (invalidReferences.Count == 1)
                 {
-                    string formattedInvalidReference = FormattedMessageUtils.EnclosePropertyValue(invalidReferences[0]);
+                    string formattedInvalidReference = FormattedMessageUtils.EnclosePropertyValue(invalidReferences[0], false);
 
                     return new object[]
                     {
@@ -688,14 +688,14 @@ namespace Daldalio.Adaxes.PropertyPatterns
                     // separate argument, for example [a, b, c] gives "a, b" and "c".
                     for (int i = 0; i < invalidReferences.Count - 1; i++)
                     {
-                        invalidReferencesBulder.Append(FormattedMessageUtils.EnclosePropertyValue(invalidReferences[i]));
+                        invalidReferencesBulder.Append(FormattedMessageUtils.EnclosePropertyValue(invalidReferences[i], false));
                         if (i < invalidReferences.Count - 2)
                         {
                             invalidReferencesBulder.Append(", ");
                         }
                     }
 
-                    string formattedInvalidReference = FormattedMessageUtils.EnclosePropertyValue(invalidReferences[invalidReferences.Count - 1]);
+                    string formattedInvalidReference = FormattedMessageUtils.EnclosePropertyValue(invalidReferences[invalidReferences.Count - 1], false);
 
                     return new object[]
                     {
@@ -802,7 +802,7 @@ namespace Daldalio.Adaxes.PropertyPatterns
                 // For Azure objects, "c" and "co" are two forms of the same country value, so a
                 // missing entry is built from whichever of the pair the user did set. This keeps a
                 // required check on one of them from failing when only the other was sent.
-                if (((IAdmTop)command.TargetObject).DirectoryType == DirectoryType.Azure
+                if (((IAdmTop)command.TargetObject).DirectoryType == DirectoryType.AzureAD
                     && CountryPropertyHelper.IsCountrySpecificProperty(propertyName))
                 {
                     return TryCreateCountryPropertyEntry(propertyName);
@@ -873,7 +873,7 @@ namespace Daldalio.Adaxes.PropertyPatterns
 
         private void ApplyUsernameUpnSuffix()
         {
-            if (!AdmPropertyList.IsEntryInCache(action.PropertyList, AdsiConst.PropNameUserPrincipalName))
+            if (!AdmPropertyList.IsEntryInCache(action.PropertyList, Daldalio.Adaxes.Ldap.AttributeNames.UserPrincipalName))
             {
                 return;
             }
@@ -885,7 +885,7 @@ namespace Daldalio.Adaxes.PropertyPatterns
                 return;
             }
 
-            IADsPropertyEntry upnEntry = (IADsPropertyEntry)action.PropertyList.Item(AdsiConst.PropNameUserPrincipalName);
+            IADsPropertyEntry upnEntry = (IADsPropertyEntry)action.PropertyList.Item(Daldalio.Adaxes.Ldap.AttributeNames.UserPrincipalName);
 
             string[] upnValues = AdsPropertyEntry.ExtractRawValues<string>(upnEntry);
             if (upnValues.IsNullOrEmpty())
@@ -920,7 +920,7 @@ namespace Daldalio.Adaxes.PropertyPatterns
             // The suffix of the object's current UPN takes priority over the configured domain
             // options. This keeps an edited account in its existing domain.
             if (TryGetUpnSuffix(
-                    command.TargetObject.GetAttributeValue<string>(AdsiConst.PropNameUserPrincipalName, null),
+                    command.TargetObject.GetAttributeValue<string>(Daldalio.Adaxes.Ldap.AttributeNames.UserPrincipalName, null),
                     out string currentSuffix
                 ))
             {
@@ -929,7 +929,7 @@ namespace Daldalio.Adaxes.PropertyPatterns
 
             string[] usernameDomainOptions = null;
             PropertyPatternItem usernamePpItem;
-            if (items.TryGetValue(AdsiConst.PropNameUserPrincipalName, out usernamePpItem))
+            if (items.TryGetValue(Daldalio.Adaxes.Ldap.AttributeNames.UserPrincipalName, out usernamePpItem))
             {
                 usernameDomainOptions = usernamePpItem.UsernameDomainOptions;
             }
@@ -949,7 +949,7 @@ namespace Daldalio.Adaxes.PropertyPatterns
         {
             string[] usernameDomainOptions = null;
             PropertyPatternItem usernamePpItem;
-            if (items.TryGetValue(AdsiConst.PropNameUserPrincipalName, out usernamePpItem))
+            if (items.TryGetValue(Daldalio.Adaxes.Ldap.AttributeNames.UserPrincipalName, out usernamePpItem))
             {
                 usernameDomainOptions = usernamePpItem.UsernameDomainOptions;
             }
@@ -1005,7 +1005,7 @@ namespace Daldalio.Adaxes.PropertyPatterns
             string message = string.Format(
                 CultureInfo.CurrentCulture,
                 messageTemplate,
-                FormattedMessageUtils.EnclosePropertyName(propDisplayName));
+                FormattedMessageUtils.EnclosePropertyName(propDisplayName, false));
 
             // A missing entry fails only on create, where the property would never be set. On
             // edit, the stored value is kept, so the missing entry is not a failure.
@@ -1143,7 +1143,7 @@ namespace Daldalio.Adaxes.PropertyPatterns
             // continues, so all violations are reported together.
             command.State = OPERATION_STATE_ENUM.OPERATION_STATE_FAILED_TO_EXEC;
             AdmExecutionLogEntry logEntry = new AdmExecutionLogEntry(
-                ComHresult.FromWin32(8239), MessageType.Failure, message, PropertyPatternsCommandProcessor.Name);
+                ComHresult.FromWin32(8239), MessageType.Error, message, PropertyPatternsCommandProcessor.Name);
 
             command.ExecutionLog.Add(logEntry);
         }

@@ -185,7 +185,7 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions
       }
 
       // An "only if empty" condition adds a suffix to whichever template was chosen.
-      if (deleteCondition == ADM_USERHOMEDIRECTORYDELETECONDITION_ENUM.admDeleteIfEmpty)
+      if (deleteCondition == ADM_USERHOMEDIRECTORYDELETECONDITION_ENUM.ADM_USERHOMEDIRECTORYDELETECONDITION_IFEMPTY)
       {
         format = format + " " + ActionNameTemplates.OnlyIfEmptySuffix;
       }
@@ -228,7 +228,7 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions
 
     private const string xsdType = "DeleteHomeDirectoryAction";
     private static readonly XmlQualifiedName xsdTypeQualifiedName =
-      new XmlQualifiedName(xsdType, AdaxesNamespace.AdaxesNamespaceUri);
+      new XmlQualifiedName(xsdType, XmlSerializationHelper.AdaxesNamespace);
 
     private const string currentVersion = "1.0";
     private const string attrDeleteCondition = "deleteCondition";

@@ -155,7 +155,7 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions
                 try
                 {
                     return action.GetValueFromPropertyList<string>(
-                        SchemaPropertyNames.Adm_DenialOrCancelingReason);
+                        Daldalio.Adaxes.Ldap.AttributeNames.AdmDenialOrCancelingReason);
                 }
                 catch (COMException comEx)
                 {
@@ -179,18 +179,18 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions
             private static bool TryGetApprovalState(
                 SetPropertiesAction action, out ADM_APPROVALSTATE_ENUM result)
             {
-                IADsPropertyEntry propEntry = GetPropertyEntry(action, SchemaPropertyNames.Adm_ApprovalState);
+                IADsPropertyEntry propEntry = GetPropertyEntry(action, Daldalio.Adaxes.Ldap.AttributeNames.AdmApprovalState);
 
                 if (propEntry == null)
                 {
-                    result = ADM_APPROVALSTATE_ENUM.ADM_APPROVALSTATE_OPEN;
+                    result = ADM_APPROVALSTATE_ENUM.ADM_APPROVALSTATE_PENDING;
                     return false;
                 }
 
                 if (propEntry.ControlCode !=
                     ADS_PROPERTY_OPERATION_ENUM.ADS_PROPERTY_UPDATE)
                 {
-                    result = ADM_APPROVALSTATE_ENUM.ADM_APPROVALSTATE_OPEN;
+                    result = ADM_APPROVALSTATE_ENUM.ADM_APPROVALSTATE_PENDING;
                     return false;
                 }
 
@@ -201,13 +201,13 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions
                 }
                 catch (InvalidCastException)
                 {
-                    result = ADM_APPROVALSTATE_ENUM.ADM_APPROVALSTATE_OPEN;
+                    result = ADM_APPROVALSTATE_ENUM.ADM_APPROVALSTATE_PENDING;
                     return false;
                 }
 
                 if (values.Length != 1)
                 {
-                    result = ADM_APPROVALSTATE_ENUM.ADM_APPROVALSTATE_OPEN;
+                    result = ADM_APPROVALSTATE_ENUM.ADM_APPROVALSTATE_PENDING;
                     return false;
                 }
 

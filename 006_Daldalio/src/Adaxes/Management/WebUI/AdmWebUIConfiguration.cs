@@ -7,6 +7,7 @@ using Daldalio.Adaxes.Adsi;
 using Daldalio.Adaxes.AccessControl;
 using Daldalio.Adaxes.Interop.Adsi.Cache;
 using Daldalio.Adaxes.Interop.Adsi.Management.WebUI;
+using Daldalio.Adaxes.Adsi.Search;
 using IADs = Daldalio.Adaxes.Interop.Adsi.IADs;
 
 namespace Daldalio.Adaxes.Management.WebUI
@@ -266,7 +267,7 @@ namespace Daldalio.Adaxes.Management.WebUI
             // the distinguishedName property when the result includes it, and otherwise stays
             // null.
             string dn = null;
-            if (ser.AdsPath.PathType == AdsPathType.Dn) {
+            if (ser.AdsPath.PathType == AdsPathType.DN) {
                 dn = ser.AdsPath.DN;
             } else {
                 AdmSearchResultPropertyCollection props = ser.Properties;
@@ -364,7 +365,7 @@ namespace Daldalio.Adaxes.Management.WebUI
             /// modification for this property is written.
             /// </summary>
             private static void ChangeModification(WritePropertiesContext context, PropertyModification oldModification, IAdmWebUISignInSamlSettings samlSettings) {
-                string samlSettingsXml = XmlSerializationHelper.SerializeObjectByXmlSerialier(samlSettings);
+                string samlSettingsXml = XmlSerializationHelper.SerializeObjectByXmlSerializer(samlSettings);
 
                 PropertyModification newModification = new PropertyModification(
                     oldModification.PropertyName,
