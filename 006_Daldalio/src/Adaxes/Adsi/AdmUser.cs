@@ -2882,7 +2882,7 @@ namespace Daldalio.Adaxes.Adsi
 								e.Message);
 
 							var executionLogEntry = new AdmExecutionLogEntry(
-								errNum: 1,
+								errorCode: 1,
 								MessageType.Warning,
 								warning);
 
@@ -3492,7 +3492,7 @@ namespace Daldalio.Adaxes.Adsi
 
 			foreach (var warning in syncContext.Warnings)
 			{
-				var executionLogEntry = new AdmExecutionLogEntry(errNum: 1, MessageType.Warning, warning);
+				var executionLogEntry = new AdmExecutionLogEntry(errorCode: 1, MessageType.Warning, warning);
 				OnExecutionEventOccur(new ExecutionEventOccurEventArgs(executionLogEntry));
 			}
 		}
@@ -3658,7 +3658,7 @@ namespace Daldalio.Adaxes.Adsi
 				: base(
 					"adm-UserOrGroupThatCanJoinComputerToDomain",
 					isReadOnly: false,
-					adsType: ADSTYPEENUM.ADSTYPE_BOOLEAN)
+					adsPropertyType: ADSTYPEENUM.ADSTYPE_BOOLEAN)
 			{ }
 
 			protected override object[] FetchPropertyValues(ReadPropertiesContext context)
@@ -4407,7 +4407,7 @@ namespace Daldalio.Adaxes.Adsi
 				: base(
 					"adm-WhenMarkedInactive",
 					isReadOnly: false,
-					adsType: ADSTYPEENUM.ADSTYPE_UTC_TIME)
+					adsPropertyType: ADSTYPEENUM.ADSTYPE_UTC_TIME)
 			{}
 
 			protected override void OnPropertyRequesting(ReadPropertiesContext context)
@@ -4460,7 +4460,7 @@ namespace Daldalio.Adaxes.Adsi
 				: base(
 					"adm-PasswordSelfServiceUnblockTimestamp",
 					isReadOnly: false,
-					adsType: ADSTYPEENUM.ADSTYPE_LARGE_INTEGER)
+					adsPropertyType: ADSTYPEENUM.ADSTYPE_LARGE_INTEGER)
 			{ }
 
 			protected override void WriteProperty(
@@ -4912,7 +4912,7 @@ namespace Daldalio.Adaxes.Adsi
 						Microsoft365Strings.ErrorDisableRemoteMailboxTemplate,
 						e.Message);
 
-					var executionLogEntry = new AdmExecutionLogEntry(errNum: 1, MessageType.Warning, message);
+					var executionLogEntry = new AdmExecutionLogEntry(errorCode: 1, MessageType.Warning, message);
 					user.OnExecutionEventOccur(new ExecutionEventOccurEventArgs(executionLogEntry));
 				}
 			}
@@ -4978,7 +4978,7 @@ namespace Daldalio.Adaxes.Adsi
 						foreach (var warning in warnings)
 						{
 							var log = new AdmExecutionLogEntry(
-								errNum: 1,
+								errorCode: 1,
 								MessageType.Warning,
 								warning);
 
@@ -5003,7 +5003,7 @@ namespace Daldalio.Adaxes.Adsi
 						Microsoft365Strings.ErrorEnableRemoteMailboxTemplate,
 						e.Message);
 
-					var executionLogEntry = new AdmExecutionLogEntry(errNum: 1, MessageType.Warning, message);
+					var executionLogEntry = new AdmExecutionLogEntry(errorCode: 1, MessageType.Warning, message);
 					user.OnExecutionEventOccur(new ExecutionEventOccurEventArgs(executionLogEntry));
 				}
 			}
@@ -5017,7 +5017,7 @@ namespace Daldalio.Adaxes.Adsi
 					{
 						// For a cloud user, the on-premises source holds the mailbox. A failure to
 						// find it is logged, and the caller then skips the mailbox step.
-						holder = user.GetOnPremiseSyncSource(throwExceptionOnError: true);
+						holder = user.GetOnPremiseSyncSource(true);
 					}
 					catch (Exception e)
 					{
@@ -5026,7 +5026,7 @@ namespace Daldalio.Adaxes.Adsi
 							warningMessagedTemplate,
 							e.Message);
 
-						var executionLogEntry = new AdmExecutionLogEntry(errNum: 1, MessageType.Warning, message);
+						var executionLogEntry = new AdmExecutionLogEntry(errorCode: 1, MessageType.Warning, message);
 						user.OnExecutionEventOccur(new ExecutionEventOccurEventArgs(executionLogEntry));
 
 						holder = null;

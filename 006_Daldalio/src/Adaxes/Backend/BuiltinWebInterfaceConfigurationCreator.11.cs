@@ -64,9 +64,9 @@ return new ReportsSettingsDto
 {
 Overviews = true,
 SpecificOverviews = Array.Empty<Guid>(),
-OverviewsMode = ReportVisibilityMode.AllExceptSpecified,
+OverviewsMode = ReportVisibilityMode.HideSpecific,
 Reports = true,
-ReportsMode = ReportVisibilityMode.AllExceptSpecified,
+ReportsMode = ReportVisibilityMode.HideSpecific,
 SpecificReports = Array.Empty<Guid>(),
 ScheduledReports = true,
 SelfScheduling = true,
@@ -132,24 +132,24 @@ protected static CompoundCriteriaItem CreateNotSystemGroupsCriteria()
 {
 var countCriteria = new CompoundCriteriaItem
 {
-LogicalOperator = LogicalOperator.AND,
+LogicalOperator = LogicalOperator.And,
 Items =
 {
 new CompoundCriteriaItem
 {
-LogicalOperator = LogicalOperator.AND,
+LogicalOperator = LogicalOperator.And,
 Items =
 {
 new SimpleCriteriaItem
 {
-Property = Ldap.AttributeNames.AdmSearchAttrGroupType,
-Operator = ComparisonOperator.ne,
+Property = CriteriaProperties.GroupType,
+Operator = CriteriaOperators.NotEqual,
 Values = { "system" }
 },
 new SimpleCriteriaItem
 {
-Property = Ldap.AttributeNames.isCriticalSystemObject,
-Operator = ComparisonOperator.ne,
+Property = Ldap.AttributeNames.IsCriticalSystemObject,
+Operator = CriteriaOperators.NotEqual,
 Values = { true }
 }
 }

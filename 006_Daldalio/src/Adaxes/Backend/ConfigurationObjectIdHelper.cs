@@ -9,7 +9,6 @@ using Daldalio.Adaxes.Ldap;
 using Daldalio.Adaxes.Logging;
 using Daldalio.Adaxes.Utils;
 using Task = Daldalio.Adaxes.Utils.Task;
-using TaskExceptionHandling = Daldalio.Adaxes.Utils.TaskExceptionHandling;
 using TaskExecutionMode = Daldalio.Adaxes.Utils.TaskExecutionMode;
 
 namespace Daldalio.Adaxes.Backend
@@ -81,7 +80,7 @@ return id.GetValueOrDefault();
 
 private static Guid CreateForWebUITypeConfiguration(IAdmObject obj)
 {
-var id = AdsiHelper.GetGuidAttributeValue(obj, AttributeNames.AdmWebUITypeID, false);
+var id = AdsiHelper.GetGuidAttributeValue(obj, AttributeNames.AdmWebUITypeId, false);
 if (id == null)
 {
 return obj.ObjectInfo.ObjectGuid;

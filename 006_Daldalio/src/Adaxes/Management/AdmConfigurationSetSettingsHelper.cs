@@ -74,7 +74,7 @@ namespace Daldalio.Adaxes.Management {
                      };
                      criteriaItem.AddValues(listUnprocessedSids.ToArray());
 
-                     Criteria.Criteria criteria = new Criteria.Criteria(
+                     Directory.Criteria.Criteria criteria = new Directory.Criteria.Criteria(
                               new Dictionary<string, CompoundCriteriaItem> {
                                  {
                                     "user", new CompoundCriteriaItem {
@@ -161,7 +161,7 @@ namespace Daldalio.Adaxes.Management {
                }
                catch (Exception e) {
                   //replace original exception with exception with message saying that sid was wrong
-                  throw new Exceptions.DirectoryComException(e.Message, unchecked ((int) 0x80005008));
+                  throw new Adsi.Exceptions.DirectoryComException(e.Message, unchecked ((int) 0x80005008));
                }
 
                byte[] sidValue = new byte[sid.BinaryLength];
@@ -203,8 +203,8 @@ namespace Daldalio.Adaxes.Management {
             .DoNotCacheResults()
             .AddPropertiesToLoad("objectClass", "objectGuid")
             .AddPropertiesToLoad(fetchSids ? new[] { "adm-UnmanagedAccountsSid" } : null)
-            .Criteria(new Criteria.Criteria()
-                         .AddType("adm-UnmanagedAccountsHolder", null))
+            .Criteria(new Directory.Criteria.Criteria()
+                         .AddType("adm-UnmanagedAccountsHolder"))
             .Build();
 
          List<AdmSearchResult> hostsList = new List<AdmSearchResult>();
@@ -219,10 +219,10 @@ namespace Daldalio.Adaxes.Management {
             case ADM_GETATTRALIASMODE_ENUM.ADM_GETATTRALIASMODE_MERGED:
                return GetMergedAttributeAliases(admObj);
 
-            case ADM_GETATTRALIASMODE_ENUM.ADM_GETATTRALIASMODE_DEFAULT:
+            case ADM_GETATTRALIASMODE_ENUM.ADM_GETATTRALIASMODE_PREDEFINED:
                return AttributeAliasesDocument.ReadDefault();
 
-            case ADM_GETATTRALIASMODE_ENUM.ADM_GETATTRALIASMODE_USERDEFINED:
+            case ADM_GETATTRALIASMODE_ENUM.ADM_GETATTRALIASMODE_USERDEF:
                return GetUserDefinedAttributeAliases(admObj);
 
             default:
@@ -355,10 +355,10 @@ namespace Daldalio.Adaxes.Management {
             case ADM_GETATTRFRIENDLYNAMESMODE_ENUM.ADM_GETATTRFRIENDLYNAMESMODE_MERGED:
                return GetMergedFriendlyNames(admObject, languageArg);
 
-            case ADM_GETATTRFRIENDLYNAMESMODE_ENUM.ADM_GETATTRFRIENDLYNAMESMODE_DEFAULT:
+            case ADM_GETATTRFRIENDLYNAMESMODE_ENUM.ADM_GETATTRFRIENDLYNAMESMODE_PREDEFINED:
                return AttributeFriendlyNamesDocument.ReadDefault(languageArg);
 
-            case ADM_GETATTRFRIENDLYNAMESMODE_ENUM.ADM_GETATTRFRIENDLYNAMESMODE_USERDEFINED:
+            case ADM_GETATTRFRIENDLYNAMESMODE_ENUM.ADM_GETATTRFRIENDLYNAMESMODE_USERDEF:
                return GetUserDefinedFriendlyNames(admObject, languageArg);
 
             default:

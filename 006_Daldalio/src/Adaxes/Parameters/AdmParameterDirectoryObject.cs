@@ -145,7 +145,7 @@ namespace Daldalio.Adaxes.Parameters
 
         protected override ADM_PARAMETERTYPE_ENUM ParameterType
         {
-            get { return ADM_PARAMETERTYPE_ENUM.ADM_PARAMETERTYPE_ADOBJECT; }
+            get { return ADM_PARAMETERTYPE_ENUM.ADM_PARAMETERTYPE_DIRECTORYOBJECT; }
         }
 
         public override string ValueToString(object valueArg, ADM_VALUETARGET_ENUM valueTargetArg)
@@ -207,7 +207,7 @@ namespace Daldalio.Adaxes.Parameters
 
             writer.WriteAttributeString(xmlAttributeSeparator, separator);
             Utils.XmlSerializationHelper.WriteBoolAttribute(
-                writer, xmlAttributeAllowEmptyValue, allowEmptyValue);
+                writer, xmlAttributeAllowEmptyValue, null, allowEmptyValue);
 
             SelectObjectParametersSerializer.Serialize(writer, SelectObjectParameters);
 
@@ -233,8 +233,8 @@ namespace Daldalio.Adaxes.Parameters
         {
             if (reader == null) throw new ArgumentNullException("reader");
 
-            separator = Utils.XmlSerializationHelper.ReadStringAttribute(reader, xmlAttributeSeparator, true);
-            allowEmptyValue = Utils.XmlSerializationHelper.ReadBoolAttribute(reader, xmlAttributeAllowEmptyValue, true);
+            separator = Utils.XmlSerializationHelper.ReadStringAttribute(reader, xmlAttributeSeparator, null, true);
+            allowEmptyValue = Utils.XmlSerializationHelper.ReadBoolAttribute(reader, xmlAttributeAllowEmptyValue, null, true);
 
             // Moves the reader forward to the select-object settings element before they are
             // deserialized.

@@ -168,8 +168,8 @@ namespace Daldalio.Adaxes.PropertyPatterns
 			}
 			catch (XmlException ex)
 			{
-				Logger.Log(Event.ConstraintXmlParsingError, new object[] { ((IADs)item).ADsPath, ex.Message },
-					new LogMessageOptions { Exception = ex }, null);
+				Logger.Log(LogMessagesService.ErrorDeserializeConstraints, new object[] { ((IADs)item).ADsPath, ex.Message },
+					new LogMessageOptions { Exception = ex }, sender: null);
 				constraints = new PropertyPatternConstraints();
 			}
 

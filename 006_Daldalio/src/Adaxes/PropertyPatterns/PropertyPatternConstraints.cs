@@ -134,16 +134,16 @@ namespace Daldalio.Adaxes.PropertyPatterns
             // bad-parameter code before an instance is created.
             switch (typeArg)
             {
-            case ADM_PROPERTYCONSTRAINTTYPE_ENUM.ADM_PCT_REGEXPPATTERN:
+            case ADM_PROPERTYCONSTRAINTTYPE_ENUM.ADM_PROPERTYCONSTRAINTTYPE_REGEXP:
                 newItem = new RegexpConstraint();
                 break;
-            case ADM_PROPERTYCONSTRAINTTYPE_ENUM.ADM_PCT_VALUELENGTH:
+            case ADM_PROPERTYCONSTRAINTTYPE_ENUM.ADM_PROPERTYCONSTRAINTTYPE_VALUELENGTH:
                 newItem = new ValueLengthConstraint();
                 break;
-            case ADM_PROPERTYCONSTRAINTTYPE_ENUM.ADM_PCT_NUMVALUERANGE:
+            case ADM_PROPERTYCONSTRAINTTYPE_ENUM.ADM_PROPERTYCONSTRAINTTYPE_VALUERANGE:
                 newItem = new ValueRangeConstraint();
                 break;
-            case ADM_PROPERTYCONSTRAINTTYPE_ENUM.ADM_PCT_STRVALUE:
+            case ADM_PROPERTYCONSTRAINTTYPE_ENUM.ADM_PROPERTYCONSTRAINTTYPE_STRINGVALUE:
                 newItem = new StringValueConstraint();
                 break;
             default:
@@ -299,7 +299,7 @@ namespace Daldalio.Adaxes.PropertyPatterns
                     catch (Exception e)
                     {
                         // The failure to load just one constraint should not prevent the whole property list from loading.
-                        Logger.Log(LogID.Constraints_DeserializeFail, new object[] { typeToDeserialize.FullName, e.Message }, new LogMessageOptions { Exception = e });
+                        Logger.Log(LogMessagesService.ErrorDeserializeConstraint, new object[] { typeToDeserialize.FullName, e.Message }, new LogMessageOptions { Exception = e });
 
                         // A constraint that fails to load is logged and dropped, and the remaining
                         // constraints still load.

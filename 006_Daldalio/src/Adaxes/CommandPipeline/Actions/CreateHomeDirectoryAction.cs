@@ -41,7 +41,7 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions
 
         private bool inheritParentPermissions = defaultInheritParentPermissions;
         private bool setUserAsOwner = defaultSetUserAsOwner;
-        private static readonly XmlQualifiedName xsdTypeQualifiedName = new XmlQualifiedName(name, AdaxesNamespace);
+        private static readonly XmlQualifiedName xsdTypeQualifiedName = new XmlQualifiedName(name, XmlSerializationHelper.AdaxesNamespace);
 
         #endregion Fields
 
@@ -234,7 +234,7 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions
                 catch (System.Runtime.InteropServices.COMException e)
                 {
                     // Check if attribute is not set.
-                    if (e.ErrorCode == (int) ADSTYPEERR.E_ADS_PROPERTY_NOT_FOUND)
+                    if (e.ErrorCode == (int) Daldalio.Adaxes.Interop.ComHresult.E_ADS_PROPERTY_NOT_FOUND)
                     {
                         return string.Empty;
                     }
@@ -255,7 +255,7 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions
                 catch (System.Runtime.InteropServices.COMException e)
                 {
                     // Check if attribute is not set.
-                    if (e.ErrorCode == (int) ADSTYPEERR.E_ADS_PROPERTY_NOT_FOUND)
+                    if (e.ErrorCode == (int) Daldalio.Adaxes.Interop.ComHresult.E_ADS_PROPERTY_NOT_FOUND)
                     {
                         return string.Empty;
                     }
@@ -475,7 +475,7 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions
             }
 
             var unspecifiedPropertyName = requiredProperties[indexOfFirstUnspecifiedProperty];
-            var formattedAttributeName = FormattedMessageUtils.EnclosePropertyName(unspecifiedPropertyName);
+            var formattedAttributeName = FormattedMessageUtils.EnclosePropertyName(unspecifiedPropertyName, false);
             string message = string.Format(
                 System.Globalization.CultureInfo.CurrentCulture,
                 MsgStr.ErrorCantCreateHomeDirectoryAttributeNotSpecifiedTemplate,
@@ -483,8 +483,8 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions
             // The missing-property error goes to the execution log and the logger, and the action
             // returns false without throwing. ExecuteAction then returns null and creates nothing.
             AdmExecutionLogEntry executionLogEntry = new AdmExecutionLogEntry(
-                (int) ADSTYPEERR.E_ADS_PROPERTY_NOT_FOUND,
-                Hresults.MessageType.Error,
+                (int) Daldalio.Adaxes.Interop.ComHresult.E_ADS_PROPERTY_NOT_FOUND,
+                MessageType.Error,
                 message,
                 name);
             OnExecutionEventOccur(new ExecutionEventOccurEventArgs(executionLogEntry));

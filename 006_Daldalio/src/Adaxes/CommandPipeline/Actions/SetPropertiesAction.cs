@@ -524,7 +524,7 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions
 
 			// Without the additional-data flag, the base wording is used and no display data is
 			// built.
-			if ((format & ADM_ACTIONNAMEFORMAT_ENUM.ADM_ACTIONNAMEFORMAT_ADDITIONALDATA) == 0)
+			if ((format & ADM_ACTIONNAMEFORMAT_ENUM.ADM_ACTIONNAMEFORMAT_INADDITIONALDATA) == 0)
 				return base.GetOperationNameByTypeXml(objectTypeArg, format);
 
 			// There is no real object, so display data is built for the object type alone, without
@@ -565,7 +565,7 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions
 		/// </returns>
 		public override string GetOperationNameXml(IAdmTop targetObjectArg, ADM_ACTIONNAMEFORMAT_ENUM format)
 		{
-			if ((format & ADM_ACTIONNAMEFORMAT_ENUM.ADM_ACTIONNAMEFORMAT_ADDITIONALDATA) == 0)
+			if ((format & ADM_ACTIONNAMEFORMAT_ENUM.ADM_ACTIONNAMEFORMAT_INADDITIONALDATA) == 0)
 				return base.GetOperationNameXml(targetObjectArg, format);
 
 			// The formatter chosen for this target can refuse detailed names. Display data is then
@@ -1113,7 +1113,7 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions
 						}
 						catch (COMException ex)
 						{
-							if (ex.ErrorCode != ComHresult.FromWin32(WinError.ERROR_DS_NO_SUCH_OBJECT))
+							if (ex.ErrorCode != ComHresult.FromWin32(ComHresult.ERROR_DS_NO_SUCH_OBJECT))
 								resultValues[i] = val;
 							throw;
 						}
@@ -1685,7 +1685,7 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions
 				if (invalidReferences.Count == 1)
 				{
 					return string.Format(CultureInfo.CurrentCulture, Strings.ErrorInvalidReferenceTemplate,
-						invalidReferences[0].EnclosePropertyValue(), value.EnclosePropertyValue(), propertyName.EnclosePropertyName());
+						FormattedMessageUtils.EnclosePropertyValue(invalidReferences[0], false), FormattedMessageUtils.EnclosePropertyValue(value, false), FormattedMessageUtils.EnclosePropertyName(propertyName, false));
 				}
 				else
 				{
@@ -1694,13 +1694,13 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions
 					// "a, b" and then c is passed on its own.
 					for (int i = 0; i < invalidReferences.Count - 1; i++)
 					{
-						sb.Append(invalidReferences[i].EnclosePropertyValue());
+						sb.Append(FormattedMessageUtils.EnclosePropertyValue(invalidReferences[i], false));
 						if (i < invalidReferences.Count - 2)
 						{
 							sb.Append(", ");
 						}
 					}
-					return string.Format(CultureInfo.CurrentCulture, Strings.ErrorInvalidReferencesTemplate, sb, invalidReferences[invalidReferences.Count - 1].EnclosePropertyValue(), value.EnclosePropertyValue(), propertyName.EnclosePropertyName());
+					return string.Format(CultureInfo.CurrentCulture, Strings.ErrorInvalidReferencesTemplate, sb, FormattedMessageUtils.EnclosePropertyValue(invalidReferences[invalidReferences.Count - 1], false), FormattedMessageUtils.EnclosePropertyValue(value, false), FormattedMessageUtils.EnclosePropertyName(propertyName, false));
 				}
 			}
 
@@ -1709,20 +1709,20 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions
 				if (invalidReferences.Count == 1)
 				{
 					return string.Format(CultureInfo.CurrentCulture, Strings.ErrorCyclicalReferenceTemplate,
-						invalidReferences[0].EnclosePropertyValue(), value.EnclosePropertyValue(), propertyName.EnclosePropertyName());
+						FormattedMessageUtils.EnclosePropertyValue(invalidReferences[0], false), FormattedMessageUtils.EnclosePropertyValue(value, false), FormattedMessageUtils.EnclosePropertyName(propertyName, false));
 				}
 				else
 				{
 					StringBuilder sb = new StringBuilder();
 					for (int i = 0; i < invalidReferences.Count - 1; i++)
 					{
-						sb.Append(invalidReferences[i].EnclosePropertyValue());
+						sb.Append(FormattedMessageUtils.EnclosePropertyValue(invalidReferences[i], false));
 						if (i < invalidReferences.Count - 2)
 						{
 							sb.Append(", ");
 						}
 					}
-					return string.Format(CultureInfo.CurrentCulture, Strings.ErrorCyclicalReferencesTemplate, sb, invalidReferences[invalidReferences.Count - 1].EnclosePropertyValue(), value.EnclosePropertyValue(), propertyName.EnclosePropertyName());
+					return string.Format(CultureInfo.CurrentCulture, Strings.ErrorCyclicalReferencesTemplate, sb, FormattedMessageUtils.EnclosePropertyValue(invalidReferences[invalidReferences.Count - 1], false), FormattedMessageUtils.EnclosePropertyValue(value, false), FormattedMessageUtils.EnclosePropertyName(propertyName, false));
 				}
 			}
 		}
@@ -2036,7 +2036,7 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions
 			{
 				// 'There is no such object on the server.'
 				// 'The directory property cannot be found in the cache.'
-				if (e.ErrorCode == ComHresult.FromWin32(WinError.ERROR_DS_NO_SUCH_OBJECT) ||
+				if (e.ErrorCode == ComHresult.FromWin32(ComHresult.ERROR_DS_NO_SUCH_OBJECT) ||
 					e.ErrorCode == E_ADS_PROPERTY_NOT_FOUND)
 				{
 					return defaultValue;

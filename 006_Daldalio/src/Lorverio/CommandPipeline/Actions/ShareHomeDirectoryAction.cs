@@ -202,9 +202,9 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions
 
 			// Attributes have to be written before base.WriteXml and the child elements, because
 			// an XmlWriter cannot add attributes once element content has started.
-			writer.WriteIntAttribute(attrUserLimit, null, UserLimit);
-			writer.WriteIntAttribute(attrUserAccessPermissions, null, (int)UserAccessPermissions);
-			writer.WriteIntAttribute(attrEveryoneAccessPermissions, null, (int)EveryoneAccessPermissions);
+			XmlSerializationHelper.WriteIntAttribute(writer, attrUserLimit, null, UserLimit);
+			XmlSerializationHelper.WriteIntAttribute(writer, attrUserAccessPermissions, null, (int)UserAccessPermissions);
+			XmlSerializationHelper.WriteIntAttribute(writer, attrEveryoneAccessPermissions, null, (int)EveryoneAccessPermissions);
 			base.WriteXml(writer);
 			// A null or empty share name or comment is left out rather than written as an empty
 			// element; on reading, a missing element leaves the value null.
@@ -257,13 +257,13 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions
 			base.ReadXmlAttributes(reader, state);
 			// UserLimitAttr is used so the value is read without going through the UserLimit
 			// validation.
-			UserLimitAttr = reader.ReadIntAttribute(attrUserLimit, null, true);
-			int intValue = reader.ReadIntAttribute(attrUserAccessPermissions, null, true);
+			UserLimitAttr = XmlSerializationHelper.ReadIntAttribute(reader, attrUserLimit, null, true);
+			int intValue = XmlSerializationHelper.ReadIntAttribute(reader, attrUserAccessPermissions, null, true);
 			// The integer is checked against the enum's defined values before the cast, because a
 			// cast alone accepts any integer.
 			ExceptionHelper.ThrowIfValueNotInEnum(typeof(ADM_USERACCESSPERMISSION_ENUM), intValue);
 			UserAccessPermissions = (ADM_USERACCESSPERMISSION_ENUM)intValue;
-			intValue = reader.ReadIntAttribute(attrEveryoneAccessPermissions, null, true);
+			intValue = XmlSerializationHelper.ReadIntAttribute(reader, attrEveryoneAccessPermissions, null, true);
 			ExceptionHelper.ThrowIfValueNotInEnum(typeof(ADM_USERACCESSPERMISSION_ENUM), intValue);
 			EveryoneAccessPermissions = (ADM_USERACCESSPERMISSION_ENUM)intValue;
 		}
@@ -423,7 +423,7 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions
 		/// </param>
 		protected override void BuildOperationDisplayData(BuildDisplayDataContext context)
 		{
-			context.ThrowIfNull(nameof(context));
+			ExceptionHelper.ThrowIfNull(context, nameof(context));
 
 			string operationName;
 

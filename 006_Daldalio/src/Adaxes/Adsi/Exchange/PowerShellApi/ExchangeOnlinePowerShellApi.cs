@@ -31,6 +31,8 @@ using Daldalio.Adaxes.Interop.Adsi.AccessControl;
 using Daldalio.Adaxes.Interop.Adsi.Cache;
 using Daldalio.Adaxes.Interop.Adsi.Exchange;
 using Daldalio.Adaxes.Resources;
+using AdsiStrings = Daldalio.Adaxes.Resources.AdsiStrings;
+using Strings = Daldalio.Adaxes.Resources.Strings;
 using Daldalio.Adaxes.Utils;
 using Daldalio.Adaxes.Utils.SystemLog;
 
@@ -1651,7 +1653,7 @@ namespace Daldalio.Adaxes.Adsi.Exchange.PowerShellApi
                         string wrnMessageTempl = AdsiStrings.WarningModifyPropsInO365Template;
                         string wrnMessage = string.Format(CultureInfo.CurrentCulture, wrnMessageTempl, updatedPropsSb);
                         ApiAdapter.Context.ExchangeOperation.AddLogEntry(
-                            MessageType.WrnNotClassified,
+                            MessageType.Warning,
                             wrnMessage);
                     }
 
@@ -2452,7 +2454,7 @@ namespace Daldalio.Adaxes.Adsi.Exchange.PowerShellApi
                     if (!ApiAdapter.ConfigurationSettings.SuppressDirSyncedPropsUpdateWarnings)
                     {
                         ApiAdapter.Context.ExchangeOperation.AddLogEntry(
-                            MessageType.WrnNotClassified,
+                            MessageType.Warning,
                             AdsiStrings.WarningModifyPropsInO365EnableArchive);
                     }
 
@@ -2477,7 +2479,7 @@ namespace Daldalio.Adaxes.Adsi.Exchange.PowerShellApi
                     if (!ApiAdapter.ConfigurationSettings.SuppressDirSyncedPropsUpdateWarnings)
                     {
                         ApiAdapter.Context.ExchangeOperation.AddLogEntry(
-                            MessageType.WrnNotClassified,
+                            MessageType.Warning,
                             AdsiStrings.WarningModifyPropsInO365DisableArchive);
                     }
 

@@ -6,6 +6,7 @@ using System.Linq;
 using Daldalio.Adaxes.Adsi.Utils;
 using Daldalio.Adaxes.Management.WebInterface.Common;
 using Daldalio.Adaxes.Models.WebApp.WebInterfaceConfiguration.FormsAndViews;
+using Daldalio.Adaxes.Adsi;
 
 namespace Daldalio.Adaxes.Management.WebInterface.FormsAndViews
 {
@@ -56,12 +57,12 @@ namespace Daldalio.Adaxes.Management.WebInterface.FormsAndViews
 		{
 			switch (sectionTypeArg)
 			{
-				case SectionType.DirectoryProperties: return new DirectoryPropertiesSection();
+				case SectionType.Properties: return new DirectoryPropertiesSection();
 				case SectionType.AdditionalProperties: return new AdditionalPropertiesSection();
 				case SectionType.MemberOf: return new MemberOfSection();
 				case SectionType.Members: return new MembersSection();
 				case SectionType.ExchangeProperties: return new ExchangePropertiesSection();
-				case SectionType.O365Properties: return new M365PropertiesSection();
+				case SectionType.M365Properties: return new M365PropertiesSection();
 				case SectionType.ChildObjects: return new ChildObjectsSection();
 				case SectionType.MembershipType: return new MembershipTypeSection();
 				case SectionType.AzureGroupSettings: return new AzureGroupSettingsSection();

@@ -6,6 +6,7 @@ using System.Xml.Serialization;
 using Daldalio.Adaxes.Adsi.Utils;
 using Daldalio.Adaxes.Management.WebInterface.Common;
 using Daldalio.Adaxes.Models.WebApp.WebInterfaceConfiguration.HomePage;
+using Daldalio.Adaxes.Adsi;
 
 namespace Daldalio.Adaxes.Management.WebInterface.HomePage
 {
@@ -331,7 +332,7 @@ namespace Daldalio.Adaxes.Management.WebInterface.HomePage
         {
             switch (typeArg)
             {
-                case HomePageContentType.Directory:
+                case HomePageContentType.DirectoryObjects:
                     return new DirectoryHomePageContentItem();
                 case HomePageContentType.BusinessUnits:
                     return new BusinessUnitsHomePageContentItem();

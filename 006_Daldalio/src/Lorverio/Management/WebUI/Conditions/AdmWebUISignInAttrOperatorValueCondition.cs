@@ -5,6 +5,7 @@ using System.Xml;
 using System.Xml.Serialization;
 using Daldalio.Adaxes.AccessControl;
 using Daldalio.Adaxes.Adsi;
+using Daldalio.Adaxes.Adsi.Utils;
 using Daldalio.Adaxes.Interop.Adsi;
 using Daldalio.Adaxes.Interop.Adsi.Cache;
 using Daldalio.Adaxes.Interop.Adsi.Management.WebUI.Conditions;
@@ -89,11 +90,11 @@ namespace Daldalio.Adaxes.Management.WebUI.Conditions
 			// value. For values "a","b" and NOT_EQUALS "a", the first value fails, so the result
 			// is false.
 			bool isStopValue =
-					ComparisonOperator == ADM_COMPARISONOPERATOR_ENUM.ADM_COMPARISONOPERATOR_NOT_EQUALS ||
-					ComparisonOperator == ADM_COMPARISONOPERATOR_ENUM.ADM_COMPARISONOPERATOR_NOT_STARTS_WITH ||
-					ComparisonOperator == ADM_COMPARISONOPERATOR_ENUM.ADM_COMPARISONOPERATOR_NOT_ENDS_WITH ||
-					ComparisonOperator == ADM_COMPARISONOPERATOR_ENUM.ADM_COMPARISONOPERATOR_NOT_CONTAINS ||
-					ComparisonOperator == ADM_COMPARISONOPERATOR_ENUM.ADM_COMPARISONOPERATOR_NOT_MATCHES;
+					ComparisonOperator == ADM_COMPARISONOPERATOR_ENUM.ADM_COMPARISONOPERATOR_NOTEQUAL ||
+					ComparisonOperator == ADM_COMPARISONOPERATOR_ENUM.ADM_COMPARISONOPERATOR_NOTSTARTWITH ||
+					ComparisonOperator == ADM_COMPARISONOPERATOR_ENUM.ADM_COMPARISONOPERATOR_NOTENDWITH ||
+					ComparisonOperator == ADM_COMPARISONOPERATOR_ENUM.ADM_COMPARISONOPERATOR_NOTCONTAIN ||
+					ComparisonOperator == ADM_COMPARISONOPERATOR_ENUM.ADM_COMPARISONOPERATOR_NOTMATCHREGEXP;
 			bool returnValue = isStopValue;
 			foreach (object val in attributeValues)
 			{
@@ -192,30 +193,30 @@ namespace Daldalio.Adaxes.Management.WebUI.Conditions
 			if (objVal == null)
 			{
 				// An empty attribute passes NOT_PRESENT and every negated operator.
-				if (op == ADM_COMPARISONOPERATOR_ENUM.ADM_COMPARISONOPERATOR_NOT_PRESENT)
+				if (op == ADM_COMPARISONOPERATOR_ENUM.ADM_COMPARISONOPERATOR_EMPTY)
 				{
 					return true;
 				}
-				if (op == ADM_COMPARISONOPERATOR_ENUM.ADM_COMPARISONOPERATOR_NOT_EQUALS ||
-						op == ADM_COMPARISONOPERATOR_ENUM.ADM_COMPARISONOPERATOR_NOT_STARTS_WITH ||
-						op == ADM_COMPARISONOPERATOR_ENUM.ADM_COMPARISONOPERATOR_NOT_ENDS_WITH ||
-						op == ADM_COMPARISONOPERATOR_ENUM.ADM_COMPARISONOPERATOR_NOT_CONTAINS ||
-						op == ADM_COMPARISONOPERATOR_ENUM.ADM_COMPARISONOPERATOR_NOT_MATCHES)
+				if (op == ADM_COMPARISONOPERATOR_ENUM.ADM_COMPARISONOPERATOR_NOTEQUAL ||
+						op == ADM_COMPARISONOPERATOR_ENUM.ADM_COMPARISONOPERATOR_NOTSTARTWITH ||
+						op == ADM_COMPARISONOPERATOR_ENUM.ADM_COMPARISONOPERATOR_NOTENDWITH ||
+						op == ADM_COMPARISONOPERATOR_ENUM.ADM_COMPARISONOPERATOR_NOTCONTAIN ||
+						op == ADM_COMPARISONOPERATOR_ENUM.ADM_COMPARISONOPERATOR_NOTMATCHREGEXP)
 				{
 					return true;
 				}
 				// Otherwise it passes only when the condition has no value and the operator is not
 				// PRESENT.
-				return (val == null) && (op != ADM_COMPARISONOPERATOR_ENUM.ADM_COMPARISONOPERATOR_PRESENT);
+				return (val == null) && (op != ADM_COMPARISONOPERATOR_ENUM.ADM_COMPARISONOPERATOR_NOTEMPTY);
 			}
 			// With no condition value only the presence operators can pass.
 			if (val == null)
 			{
-				if (op == ADM_COMPARISONOPERATOR_ENUM.ADM_COMPARISONOPERATOR_NOT_PRESENT)
+				if (op == ADM_COMPARISONOPERATOR_ENUM.ADM_COMPARISONOPERATOR_EMPTY)
 				{
 					return objVal == null;
 				}
-				return (op == ADM_COMPARISONOPERATOR_ENUM.ADM_COMPARISONOPERATOR_PRESENT) && (objVal != null);
+				return (op == ADM_COMPARISONOPERATOR_ENUM.ADM_COMPARISONOPERATOR_NOTEMPTY) && (objVal != null);
 			}
 
 			AdsType adsType = AdsType.GetAdsType(val.ADsType);
@@ -241,15 +242,15 @@ namespace Daldalio.Adaxes.Management.WebUI.Conditions
 			ADM_COMPARISONOPERATOR_ENUM compOp = ComparisonOperator;
 			switch (compOp)
 			{
-				case ADM_COMPARISONOPERATOR_ENUM.ADM_COMPARISONOPERATOR_EQUALS:
+				case ADM_COMPARISONOPERATOR_ENUM.ADM_COMPARISONOPERATOR_EQUAL:
 					return adsType.EqualityComparer.Equals(objVal, ownVal);
-				case ADM_COMPARISONOPERATOR_ENUM.ADM_COMPARISONOPERATOR_NOT_EQUALS:
+				case ADM_COMPARISONOPERATOR_ENUM.ADM_COMPARISONOPERATOR_NOTEQUAL:
 					return !adsType.EqualityComparer.Equals(objVal, ownVal);
-				case ADM_COMPARISONOPERATOR_ENUM.ADM_COMPARISONOPERATOR_NOT_PRESENT:
+				case ADM_COMPARISONOPERATOR_ENUM.ADM_COMPARISONOPERATOR_EMPTY:
 					return (objVal == null);
-				case ADM_COMPARISONOPERATOR_ENUM.ADM_COMPARISONOPERATOR_PRESENT:
+				case ADM_COMPARISONOPERATOR_ENUM.ADM_COMPARISONOPERATOR_NOTEMPTY:
 					return (objVal != null);
-				case ADM_COMPARISONOPERATOR_ENUM.ADM_COMPARISONOPERATOR_LESS_OR_EQUALS:
+				case ADM_COMPARISONOPERATOR_ENUM.ADM_COMPARISONOPERATOR_LESSOREQUAL:
 					try
 					{
 						return CompareValues(objVal, ownVal, adsType) <= 0;
@@ -258,7 +259,7 @@ namespace Daldalio.Adaxes.Management.WebUI.Conditions
 					{
 						return false;
 					}
-				case ADM_COMPARISONOPERATOR_ENUM.ADM_COMPARISONOPERATOR_MORE_OR_EQUALS:
+				case ADM_COMPARISONOPERATOR_ENUM.ADM_COMPARISONOPERATOR_GREATEROREQUAL:
 					try
 					{
 						return CompareValues(objVal, ownVal, adsType) >= 0;
@@ -295,27 +296,27 @@ namespace Daldalio.Adaxes.Management.WebUI.Conditions
 			StringComparison sc = CaseSensitive ? StringComparison.CurrentCulture : StringComparison.CurrentCultureIgnoreCase;
 			switch (ComparisonOperator)
 			{
-				case ADM_COMPARISONOPERATOR_ENUM.ADM_COMPARISONOPERATOR_EQUALS:
+				case ADM_COMPARISONOPERATOR_ENUM.ADM_COMPARISONOPERATOR_EQUAL:
 					return string.Compare(objVal, conditionVal, sc) == 0;
-				case ADM_COMPARISONOPERATOR_ENUM.ADM_COMPARISONOPERATOR_NOT_EQUALS:
+				case ADM_COMPARISONOPERATOR_ENUM.ADM_COMPARISONOPERATOR_NOTEQUAL:
 					return string.Compare(objVal, conditionVal, sc) != 0;
-				case ADM_COMPARISONOPERATOR_ENUM.ADM_COMPARISONOPERATOR_STARTS_WITH:
+				case ADM_COMPARISONOPERATOR_ENUM.ADM_COMPARISONOPERATOR_STARTWITH:
 					return objVal.StartsWith(conditionVal, sc);
-				case ADM_COMPARISONOPERATOR_ENUM.ADM_COMPARISONOPERATOR_NOT_STARTS_WITH:
+				case ADM_COMPARISONOPERATOR_ENUM.ADM_COMPARISONOPERATOR_NOTSTARTWITH:
 					return !objVal.StartsWith(conditionVal, sc);
-				case ADM_COMPARISONOPERATOR_ENUM.ADM_COMPARISONOPERATOR_ENDS_WITH:
+				case ADM_COMPARISONOPERATOR_ENUM.ADM_COMPARISONOPERATOR_ENDWITH:
 					return objVal.EndsWith(conditionVal, sc);
-				case ADM_COMPARISONOPERATOR_ENUM.ADM_COMPARISONOPERATOR_NOT_ENDS_WITH:
+				case ADM_COMPARISONOPERATOR_ENUM.ADM_COMPARISONOPERATOR_NOTENDWITH:
 					return !objVal.EndsWith(conditionVal, sc);
-				case ADM_COMPARISONOPERATOR_ENUM.ADM_COMPARISONOPERATOR_NOT_PRESENT:
+				case ADM_COMPARISONOPERATOR_ENUM.ADM_COMPARISONOPERATOR_EMPTY:
 					return string.IsNullOrEmpty(objVal);
-				case ADM_COMPARISONOPERATOR_ENUM.ADM_COMPARISONOPERATOR_PRESENT:
+				case ADM_COMPARISONOPERATOR_ENUM.ADM_COMPARISONOPERATOR_NOTEMPTY:
 					return !string.IsNullOrEmpty(objVal);
-				case ADM_COMPARISONOPERATOR_ENUM.ADM_COMPARISONOPERATOR_CONTAINS:
+				case ADM_COMPARISONOPERATOR_ENUM.ADM_COMPARISONOPERATOR_CONTAIN:
 					return objVal.IndexOf(conditionVal, sc) != -1;
-				case ADM_COMPARISONOPERATOR_ENUM.ADM_COMPARISONOPERATOR_NOT_CONTAINS:
+				case ADM_COMPARISONOPERATOR_ENUM.ADM_COMPARISONOPERATOR_NOTCONTAIN:
 					return objVal.IndexOf(conditionVal, sc) == -1;
-				case ADM_COMPARISONOPERATOR_ENUM.ADM_COMPARISONOPERATOR_MATCHES:
+				case ADM_COMPARISONOPERATOR_ENUM.ADM_COMPARISONOPERATOR_MATCHREGEXP:
 					{
 						RegexOptions regOpts = RegexOptions.CultureInvariant;
 						if (!CaseSensitive)
@@ -329,7 +330,7 @@ namespace Daldalio.Adaxes.Management.WebUI.Conditions
 						}
 						break;
 					}
-				case ADM_COMPARISONOPERATOR_ENUM.ADM_COMPARISONOPERATOR_NOT_MATCHES:
+				case ADM_COMPARISONOPERATOR_ENUM.ADM_COMPARISONOPERATOR_NOTMATCHREGEXP:
 					{
 						RegexOptions regOpts = RegexOptions.CultureInvariant;
 						if (!CaseSensitive)
