@@ -4,6 +4,7 @@ using System.Globalization;
 using System.Text;
 
 using Daldalio.Adaxes.Adsi;
+using Daldalio.Adaxes.Adsi.Search;
 using Daldalio.Adaxes.Directory.ServerInfo;
 using Daldalio.Adaxes.Ldap;
 
@@ -243,7 +244,7 @@ namespace Daldalio.Adaxes.Directory
 
                     if (isSearchInTombstone)
                     {
-                        replacementString = FilterBuilder.CreateBitORMatch(
+                        replacementString = FilterBuilder.CreateBitOrMatch(
                             MsExchangeRecipientTypeDetailsName,
                             replacementValue);
                     }
@@ -252,7 +253,7 @@ namespace Daldalio.Adaxes.Directory
                         // Without the tombstone flag the bit match is wrapped in an AND that also
                         // requires that account type.
                         replacementString = "(&(sAMAccountType=805306368)" +
-                            FilterBuilder.CreateBitORMatch(
+                            FilterBuilder.CreateBitOrMatch(
                             MsExchangeRecipientTypeDetailsName,
                             replacementValue) + ")";
                     }

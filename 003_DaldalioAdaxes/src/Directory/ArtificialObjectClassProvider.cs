@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 
 using Daldalio.Adaxes.Adsi;
+using Daldalio.Adaxes.Adsi.Search;
 using Daldalio.Adaxes.Directory.ServerInfo;
 using Daldalio.Adaxes.Ldap;
 

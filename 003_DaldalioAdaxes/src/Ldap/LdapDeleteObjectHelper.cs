@@ -96,7 +96,7 @@ namespace Daldalio.Adaxes.Ldap
                 // An object that no longer exists counts as deleted, so a race with another
                 // deletion or a child already gone is not an error; everything else is rethrown as
                 // the original DirectoryException.
-                if (exception.ErrorCode != ComHresult.FromWin32((int)ActiveDirectoryError.ERROR_DS_NO_SUCH_OBJECT))
+                if (exception.ErrorCode != ComHresult.FromWin32(Win32Error.ERROR_DS_NO_SUCH_OBJECT))
                 {
                     throw;
                 }

@@ -81,6 +81,30 @@ namespace Daldalio.Adaxes.Adsi.Resources {
             }
         }
         
+        internal static string Computers {
+            get {
+                return ResourceManager.GetString("Computers", resourceCulture);
+            }
+        }
+        
+        internal static string ComputersCapital {
+            get {
+                return ResourceManager.GetString("ComputersCapital", resourceCulture);
+            }
+        }
+        
+        internal static string Contacts {
+            get {
+                return ResourceManager.GetString("Contacts", resourceCulture);
+            }
+        }
+        
+        internal static string ContactsCapital {
+            get {
+                return ResourceManager.GetString("ContactsCapital", resourceCulture);
+            }
+        }
+        
         internal static string CurrentlyLoggedOnUser {
             get {
                 return ResourceManager.GetString("CurrentlyLoggedOnUser", resourceCulture);
@@ -90,6 +114,18 @@ namespace Daldalio.Adaxes.Adsi.Resources {
         internal static string Distribution {
             get {
                 return ResourceManager.GetString("Distribution", resourceCulture);
+            }
+        }
+        
+        internal static string EquipmentMailboxes {
+            get {
+                return ResourceManager.GetString("EquipmentMailboxes", resourceCulture);
+            }
+        }
+        
+        internal static string EquipmentMailboxesCapital {
+            get {
+                return ResourceManager.GetString("EquipmentMailboxesCapital", resourceCulture);
             }
         }
         
@@ -891,6 +927,18 @@ namespace Daldalio.Adaxes.Adsi.Resources {
             }
         }
         
+        internal static string Groups {
+            get {
+                return ResourceManager.GetString("Groups", resourceCulture);
+            }
+        }
+        
+        internal static string GroupsCapital {
+            get {
+                return ResourceManager.GetString("GroupsCapital", resourceCulture);
+            }
+        }
+        
         internal static string HoursString {
             get {
                 return ResourceManager.GetString("HoursString", resourceCulture);
@@ -1002,6 +1050,18 @@ namespace Daldalio.Adaxes.Adsi.Resources {
         internal static string LdifUnexpectedChunkTemplate {
             get {
                 return ResourceManager.GetString("LdifUnexpectedChunkTemplate", resourceCulture);
+            }
+        }
+        
+        internal static string LinkedMailboxes {
+            get {
+                return ResourceManager.GetString("LinkedMailboxes", resourceCulture);
+            }
+        }
+        
+        internal static string LinkedMailboxesCapital {
+            get {
+                return ResourceManager.GetString("LinkedMailboxesCapital", resourceCulture);
             }
         }
         
@@ -1251,6 +1311,18 @@ namespace Daldalio.Adaxes.Adsi.Resources {
             }
         }
         
+        internal static string RoomMailboxes {
+            get {
+                return ResourceManager.GetString("RoomMailboxes", resourceCulture);
+            }
+        }
+        
+        internal static string RoomMailboxesCapital {
+            get {
+                return ResourceManager.GetString("RoomMailboxesCapital", resourceCulture);
+            }
+        }
+        
         internal static string Saturday {
             get {
                 return ResourceManager.GetString("Saturday", resourceCulture);
@@ -1368,6 +1440,18 @@ namespace Daldalio.Adaxes.Adsi.Resources {
         internal static string UsageTemplate {
             get {
                 return ResourceManager.GetString("UsageTemplate", resourceCulture);
+            }
+        }
+        
+        internal static string Users {
+            get {
+                return ResourceManager.GetString("Users", resourceCulture);
+            }
+        }
+        
+        internal static string UsersCapital {
+            get {
+                return ResourceManager.GetString("UsersCapital", resourceCulture);
             }
         }
         

@@ -33,7 +33,7 @@ namespace Daldalio.Adaxes.Directory.Configuration
                     {
                         if (StringComparer.OrdinalIgnoreCase.Equals(info.Name, domainName))
                         {
-                            result |= info.DomainType;
+                            result |= (DirectoryTypes)info.DomainType;
                             // Only the first registered domain whose name matches, ignoring case,
                             // is counted for each name.
                             break;
@@ -45,7 +45,7 @@ namespace Daldalio.Adaxes.Directory.Configuration
             {
                 foreach (var info in managedDomainInfos)
                 {
-                    result |= info.DomainType;
+                    result |= (DirectoryTypes)info.DomainType;
                 }
             }
 

@@ -38,7 +38,7 @@ internal class AdmClassCustomCollection : global::Daldalio.Adaxes.Directory.Glob
 		}
 		else
 		{
-			throw new global::Daldalio.Adaxes.Adsi.Utils.ComExceptionBuilder(-2147463164).CreateException();
+			throw new global::Daldalio.Adaxes.Adsi.ComExceptionBuilder(-2147463164).CreateException();
 		}
 	}
 

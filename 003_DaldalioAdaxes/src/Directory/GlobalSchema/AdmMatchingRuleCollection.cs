@@ -58,7 +58,7 @@ internal class AdmMatchingRuleCollection : global::Daldalio.Adaxes.Directory.Glo
 		}
 		else
 		{
-			throw new global::Daldalio.Adaxes.Adsi.Utils.ComExceptionBuilder(-2147463164).CreateException();
+			throw new global::Daldalio.Adaxes.Adsi.ComExceptionBuilder(-2147463164).CreateException();
 		}
 	}
 

@@ -158,7 +158,7 @@ internal class AdmProperty : global::Daldalio.Adaxes.Directory.GlobalSchema.AdsN
 			{
 				// A missing bound raises a COM error instead of returning 0, so that 0 still means
 				// a real limit.
-				throw new global::Daldalio.Adaxes.Adsi.Utils.ComExceptionBuilder(-2147463155).CreateException();
+				throw new global::Daldalio.Adaxes.Adsi.ComExceptionBuilder(-2147463155).CreateException();
 			}
 		}
 		set
@@ -178,7 +178,7 @@ internal class AdmProperty : global::Daldalio.Adaxes.Directory.GlobalSchema.AdsN
 			}
 			else
 			{
-				throw new global::Daldalio.Adaxes.Adsi.Utils.ComExceptionBuilder(-2147463155).CreateException();
+				throw new global::Daldalio.Adaxes.Adsi.ComExceptionBuilder(-2147463155).CreateException();
 			}
 		}
 		set

@@ -37,7 +37,7 @@ internal class AdmPropertyCustomCollection : global::Daldalio.Adaxes.Directory.G
 		}
 		else
 		{
-			throw new global::Daldalio.Adaxes.Adsi.Utils.ComExceptionBuilder(-2147463164).CreateException();
+			throw new global::Daldalio.Adaxes.Adsi.ComExceptionBuilder(-2147463164).CreateException();
 		}
 	}
 

@@ -66,7 +66,7 @@ internal class AdmSyntaxCollection : global::Daldalio.Adaxes.Directory.GlobalSch
 		}
 		else
 		{
-			throw new global::Daldalio.Adaxes.Adsi.Utils.ComExceptionBuilder(-2147463164).CreateException();
+			throw new global::Daldalio.Adaxes.Adsi.ComExceptionBuilder(-2147463164).CreateException();
 		}
 	}
 

@@ -98,7 +98,7 @@ namespace Daldalio.Adaxes.Ldap.Filter
 
                 // A substring component may be given null or an empty array, so there is no first
                 // value; null is returned rather than throwing.
-                if (CollectionExtensions.IsNullOrEmpty(values))
+                if (Utils.CollectionExtensions.IsNullOrEmpty(values))
                 {
                     return null;
                 }

@@ -28,7 +28,7 @@ namespace Daldalio.Adaxes.Ldap.Filter
         /// <returns>Composed LDAP filter.</returns>
         public static string Compose(TreeNode<LdapFilterComponent> filterRoot)
         {
-            filterRoot.ThrowIfNull("filterRoot");
+            ExceptionHelper.ThrowIfNull(filterRoot, "filterRoot");
 
             StringBuilder builder = new StringBuilder();
             Compose(filterRoot, builder);

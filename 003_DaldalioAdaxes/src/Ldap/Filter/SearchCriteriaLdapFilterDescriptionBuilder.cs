@@ -4,7 +4,6 @@ using System.Text;
 using Daldalio.Adaxes.Interop.Adsi;
 using Daldalio.Adaxes.Interop.Adsi.BusinessRules;
 using Daldalio.Adaxes.Interop.Adsi.PersistentObjects;
-using Daldalio.Adaxes.CommandPipeline.Actions;
 using Daldalio.Adaxes.Directory.ServerInfo;
 using Daldalio.Adaxes.Ldap.Filter.PropertyCriteria;
 using Daldalio.Adaxes.Utils;
@@ -210,7 +209,7 @@ namespace Daldalio.Adaxes.Ldap.Filter
 						// DURING describes a window ending now, e.g. "will expire within 1 day" or
 						// "within 5 days". Any other period operator falls through to the "more
 						// than" wording.
-						if (criterionValue.PeriodOperator == ADM_EXPIRATIONPERIOD_ENUM.ADM_EXPIRATIONPERIOD_DURING)
+						if (criterionValue.PeriodOperator == ADM_PERIODCOMPARISONOPERATOR_ENUM.ADM_EXPIRATIONCOMPARISONOPERATOR_LESSTHAN)
 						{
 							// One day has its own resource so that the singular form reads
 							// naturally. Every other count goes through DaysTemplate.
@@ -230,7 +229,7 @@ namespace Daldalio.Adaxes.Ldap.Filter
 					}
 				case ADM_EXPIRATIONOPERATOR_ENUM.ADM_EXPIRATIONOPERATOR_EXPIRED:
 					{
-						if (criterionValue.PeriodOperator == ADM_EXPIRATIONPERIOD_ENUM.ADM_EXPIRATIONPERIOD_DURING)
+						if (criterionValue.PeriodOperator == ADM_PERIODCOMPARISONOPERATOR_ENUM.ADM_EXPIRATIONCOMPARISONOPERATOR_LESSTHAN)
 						{
 							string periodDescription;
 							if (criterionValue.PeriodDays == 1)

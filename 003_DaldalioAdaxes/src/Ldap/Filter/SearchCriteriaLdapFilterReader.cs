@@ -417,7 +417,7 @@ namespace Daldalio.Adaxes.Ldap.Filter
 			if (node.Children.Count == 0 || node.Children.Count > 3)
 				return null;
 			
-			long bits, mask;
+			long bits = 0, mask;
 			StringComparer cmp = StringComparer.OrdinalIgnoreCase;
 			var childNode0 = node.Children[0];
 			if (node.Children.Count == 1)
@@ -997,7 +997,7 @@ namespace Daldalio.Adaxes.Ldap.Filter
 					return null;
 				}
 				return new PropertyOperatorValueCriterion(token, ADM_COMPARISONOPERATOR_ENUM.ADM_COMPARISONOPERATOR_EQUAL,
-					conditionSign);
+					new object[] { conditionSign });
 			}
 			
 			if (node.Data.ComponentType == FilterComponentType.And)
@@ -1034,7 +1034,7 @@ namespace Daldalio.Adaxes.Ldap.Filter
 					return null;
 				}
 				return new PropertyOperatorValueCriterion("adm-SearchAttrChangePasswordAtLogon",
-					ADM_COMPARISONOPERATOR_ENUM.ADM_COMPARISONOPERATOR_EQUAL, conditionSign);
+					ADM_COMPARISONOPERATOR_ENUM.ADM_COMPARISONOPERATOR_EQUAL, new object[] { conditionSign });
 			}
 
 			return null;
@@ -1151,16 +1151,16 @@ namespace Daldalio.Adaxes.Ldap.Filter
 					if (!String.IsNullOrEmpty(val0))
 					{
 						comparisonOperator = isNot
-												? ADM_COMPARISONOPERATOR_ENUM.ADM_COMPARISONOPERATOR_NOTBEGINBY
-												: ADM_COMPARISONOPERATOR_ENUM.ADM_COMPARISONOPERATOR_BEGINBY;
+												? ADM_COMPARISONOPERATOR_ENUM.ADM_COMPARISONOPERATOR_NOTSTARTWITH
+												: ADM_COMPARISONOPERATOR_ENUM.ADM_COMPARISONOPERATOR_STARTWITH;
 						value = val0;
 					}
 					// ends with
 					else if (!String.IsNullOrEmpty(val1))
 					{
 						comparisonOperator = isNot
-												? ADM_COMPARISONOPERATOR_ENUM.ADM_COMPARISONOPERATOR_NOTENDBY
-												: ADM_COMPARISONOPERATOR_ENUM.ADM_COMPARISONOPERATOR_ENDBY;
+												? ADM_COMPARISONOPERATOR_ENUM.ADM_COMPARISONOPERATOR_NOTENDWITH
+												: ADM_COMPARISONOPERATOR_ENUM.ADM_COMPARISONOPERATOR_ENDWITH;
 						value = val1;
 					}
 				}
@@ -1175,8 +1175,8 @@ namespace Daldalio.Adaxes.Ldap.Filter
 					}
 
 					comparisonOperator = isNot
-											? ADM_COMPARISONOPERATOR_ENUM.ADM_COMPARISONOPERATOR_NOTCONTAINS
-											: ADM_COMPARISONOPERATOR_ENUM.ADM_COMPARISONOPERATOR_CONTAINS;
+											? ADM_COMPARISONOPERATOR_ENUM.ADM_COMPARISONOPERATOR_NOTCONTAIN
+											: ADM_COMPARISONOPERATOR_ENUM.ADM_COMPARISONOPERATOR_CONTAIN;
 
 					value = filterComponent.Values[1];
 				}
@@ -1936,7 +1936,7 @@ namespace Daldalio.Adaxes.Ldap.Filter
 			}
 
 			StringComparer cmp = StringComparer.OrdinalIgnoreCase;
-			if (!cmp.Equals(filterComponent.AttributeName, AttributeNames.SAMAccountType) ||
+			if (!cmp.Equals(filterComponent.AttributeName, AttributeNames.SamAccountType) ||
 				!cmp.Equals(filterComponent.Value, "805306368"))
 			{
 				return false;

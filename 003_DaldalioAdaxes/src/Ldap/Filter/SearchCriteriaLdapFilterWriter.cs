@@ -396,7 +396,7 @@ namespace Daldalio.Adaxes.Ldap.Filter {
 
           // OR bit match: any one of the selected scopes is enough. For example, Local together
           // with Global gives the mask 0x6. If no scope flag is set, the mask stays 0.
-          Write(FilterBuilder.CreateBitORMatch("groupType", groupScopeMask));
+          Write(FilterBuilder.CreateBitOrMatch("groupType", groupScopeMask));
         }
 
         WriteClose();
@@ -453,7 +453,7 @@ namespace Daldalio.Adaxes.Ldap.Filter {
       }
 
       if (comparer.Equals("adm-SearchAttrChangePasswordAtLogon", criterion.PropertyName)) {
-        filterExpr = FilterBuilder.CreateAnded(
+        filterExpr = FilterBuilder.CombineWithAnd(
           FilterBuilder.CreateNegation(FilterBuilder.CreateBitAndMatch(
             "userAccountControl", 65536)),
           FilterBuilder.Create(
@@ -530,7 +530,7 @@ namespace Daldalio.Adaxes.Ldap.Filter {
 
       // An all-hours value and an absent logonHours are treated as the same thing: logon allowed
       // at any time.
-      var logonHoursEqualTo255 = FilterBuilder.CreateOrred(
+      var logonHoursEqualTo255 = FilterBuilder.CombineWithOr(
         FilterBuilder.Create("logonHours", logonHoursValue),
         FilterBuilder.CreateAttributeDoesNotHaveValueFilter("logonHours"));
       if (comparisonOperator == ADM_COMPARISONOPERATOR_ENUM.ADM_COMPARISONOPERATOR_NOTEQUAL) {

@@ -21,7 +21,7 @@ namespace Daldalio.Adaxes.Ldap.Filter.PropertyCriteria
 
       if (groupScope.HasValue)
       {
-        if (groupScope == GroupScopes.GROUPSCOPE_NONE)
+        if (groupScope == GroupScopes.None)
         {
           throw new ArgumentOutOfRangeException("groupScope");
         }
