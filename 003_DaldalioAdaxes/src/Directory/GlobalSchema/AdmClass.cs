@@ -2,14 +2,11 @@ namespace Daldalio.Adaxes.Directory.GlobalSchema
 {
 
 /// <summary>
-/// Scripting view of one object class. Values are derived from ObjectClass; every setter throws
-/// the ADSI "property not supported" error, and FindAttributes and Qualifiers are not implemented.
+/// Scripting view of one object class, the counterpart of AdmProperty. Values are derived from
+/// ObjectClass and the schema it belongs to, and every setter throws.
 /// </summary>
 internal class AdmClass : global::Daldalio.Adaxes.Directory.GlobalSchema.AdsNotImplemented,  global::Daldalio.Adaxes.Interop.Adsi.Schema.IAdmClass,  global::Daldalio.Adaxes.Interop.Adsi.Schema.IADsClass,  global::Daldalio.Adaxes.Interop.Adsi.IADs,  global::Daldalio.Adaxes.Interop.Adsi.Schema.IAdmSchemaObject
 {
-	// E_ADS_PROPERTY_NOT_SUPPORTED (0x80005006).
-	private const int E_ADS_PROPERTY_NOT_SUPPORTED = -2147463162;
-
 	private readonly global::Daldalio.Adaxes.Directory.Schema.ObjectClass objectClass;
 	private readonly global::Daldalio.Adaxes.Directory.Schema.IDirectorySchema schema;
 	public AdmClass( global::Daldalio.Adaxes.Directory.Schema.ObjectClass objectClass,  global::Daldalio.Adaxes.Directory.Schema.IDirectorySchema schema)
@@ -46,20 +43,36 @@ internal class AdmClass : global::Daldalio.Adaxes.Directory.GlobalSchema.AdsNotI
 	{
 		get
 		{
-			throw new global::Daldalio.Adaxes.Adsi.ComExceptionBuilder(E_ADS_PROPERTY_NOT_SUPPORTED).CreateException();
+			throw new global::System.NotImplementedException();
 		}
 	}
 
+	/// <summary>
+	/// The attributes of this class that the query criteria select, read from the schema the way
+	/// AdmServiceSchema.QueryProperties reads them for a set of classes.
+	/// </summary>
 	public global::Daldalio.Adaxes.Interop.Adsi.PersistentObjects.IADsCollection FindAttributes(int queryCriteria)
 	{
-		throw new global::System.NotImplementedException();
+		global::Daldalio.Adaxes.Directory.Schema.QueryAttributeOptions queryOptions = global::Daldalio.Adaxes.Adsi.AdmServiceSchema.TranslateQueryCriteria((global::Daldalio.Adaxes.Interop.Adsi.Schema.ADM_ATTRIBUTESQUERY_ENUM)queryCriteria);
+		global::Daldalio.Adaxes.Directory.GlobalSchema.ResultKind resultKind = global::Daldalio.Adaxes.Adsi.AdmServiceSchema.TrnaslateResultKind((global::Daldalio.Adaxes.Interop.Adsi.Schema.ADM_ATTRIBUTESQUERY_ENUM)queryCriteria);
+		global::System.Collections.Generic.List<global::Daldalio.Adaxes.Directory.Schema.AttributeType> attributeTypes = new global::System.Collections.Generic.List<global::Daldalio.Adaxes.Directory.Schema.AttributeType>();
+		foreach (string attributeName in this.schema.GetQueries().CollectAttributes(this.objectClass.Name, queryOptions))
+		{
+			global::Daldalio.Adaxes.Directory.Schema.AttributeType attributeType = this.schema.TryGetAttributeType(attributeName);
+			if (attributeType != null)
+			{
+				attributeTypes.Add(attributeType);
+			}
+		}
+		return global::Daldalio.Adaxes.Directory.GlobalSchema.AdmPropertyCollection.CreateInstance(this.schema, attributeTypes, resultKind);
 	}
 
 	public string PrimaryInterface
 	{
 		get
 		{
-			throw new global::Daldalio.Adaxes.Adsi.ComExceptionBuilder(E_ADS_PROPERTY_NOT_SUPPORTED).CreateException();
+			// The brace-formatted GUID of IADsClass, the primary interface of a class schema object.
+			return typeof(global::Daldalio.Adaxes.Interop.Adsi.Schema.IADsClass).GUID.ToString("B");
 		}
 	}
 
@@ -67,11 +80,11 @@ internal class AdmClass : global::Daldalio.Adaxes.Directory.GlobalSchema.AdsNotI
 	{
 		get
 		{
-			throw new global::Daldalio.Adaxes.Adsi.ComExceptionBuilder(E_ADS_PROPERTY_NOT_SUPPORTED).CreateException();
+			throw new global::System.NotImplementedException();
 		}
 		set
 		{
-			throw new global::Daldalio.Adaxes.Adsi.ComExceptionBuilder(E_ADS_PROPERTY_NOT_SUPPORTED).CreateException();
+			throw new global::System.NotImplementedException();
 		}
 	}
 
@@ -83,7 +96,7 @@ internal class AdmClass : global::Daldalio.Adaxes.Directory.GlobalSchema.AdsNotI
 		}
 		set
 		{
-			throw new global::Daldalio.Adaxes.Adsi.ComExceptionBuilder(E_ADS_PROPERTY_NOT_SUPPORTED).CreateException();
+			throw new global::System.NotImplementedException();
 		}
 	}
 
@@ -95,7 +108,7 @@ internal class AdmClass : global::Daldalio.Adaxes.Directory.GlobalSchema.AdsNotI
 		}
 		set
 		{
-			throw new global::Daldalio.Adaxes.Adsi.ComExceptionBuilder(E_ADS_PROPERTY_NOT_SUPPORTED).CreateException();
+			throw new global::System.NotImplementedException();
 		}
 	}
 
@@ -107,7 +120,7 @@ internal class AdmClass : global::Daldalio.Adaxes.Directory.GlobalSchema.AdsNotI
 		}
 		set
 		{
-			throw new global::Daldalio.Adaxes.Adsi.ComExceptionBuilder(E_ADS_PROPERTY_NOT_SUPPORTED).CreateException();
+			throw new global::System.NotImplementedException();
 		}
 	}
 
@@ -119,7 +132,7 @@ internal class AdmClass : global::Daldalio.Adaxes.Directory.GlobalSchema.AdsNotI
 		}
 		set
 		{
-			throw new global::Daldalio.Adaxes.Adsi.ComExceptionBuilder(E_ADS_PROPERTY_NOT_SUPPORTED).CreateException();
+			throw new global::System.NotImplementedException();
 		}
 	}
 
@@ -131,7 +144,7 @@ internal class AdmClass : global::Daldalio.Adaxes.Directory.GlobalSchema.AdsNotI
 		}
 		set
 		{
-			throw new global::Daldalio.Adaxes.Adsi.ComExceptionBuilder(E_ADS_PROPERTY_NOT_SUPPORTED).CreateException();
+			throw new global::System.NotImplementedException();
 		}
 	}
 
@@ -143,7 +156,7 @@ internal class AdmClass : global::Daldalio.Adaxes.Directory.GlobalSchema.AdsNotI
 		}
 		set
 		{
-			throw new global::Daldalio.Adaxes.Adsi.ComExceptionBuilder(E_ADS_PROPERTY_NOT_SUPPORTED).CreateException();
+			throw new global::System.NotImplementedException();
 		}
 	}
 
@@ -155,7 +168,7 @@ internal class AdmClass : global::Daldalio.Adaxes.Directory.GlobalSchema.AdsNotI
 		}
 		set
 		{
-			throw new global::Daldalio.Adaxes.Adsi.ComExceptionBuilder(E_ADS_PROPERTY_NOT_SUPPORTED).CreateException();
+			throw new global::System.NotImplementedException();
 		}
 	}
 
@@ -167,7 +180,7 @@ internal class AdmClass : global::Daldalio.Adaxes.Directory.GlobalSchema.AdsNotI
 		}
 		set
 		{
-			throw new global::Daldalio.Adaxes.Adsi.ComExceptionBuilder(E_ADS_PROPERTY_NOT_SUPPORTED).CreateException();
+			throw new global::System.NotImplementedException();
 		}
 	}
 
@@ -179,7 +192,7 @@ internal class AdmClass : global::Daldalio.Adaxes.Directory.GlobalSchema.AdsNotI
 		}
 		set
 		{
-			throw new global::Daldalio.Adaxes.Adsi.ComExceptionBuilder(E_ADS_PROPERTY_NOT_SUPPORTED).CreateException();
+			throw new global::System.NotImplementedException();
 		}
 	}
 
@@ -191,7 +204,7 @@ internal class AdmClass : global::Daldalio.Adaxes.Directory.GlobalSchema.AdsNotI
 		}
 		set
 		{
-			throw new global::Daldalio.Adaxes.Adsi.ComExceptionBuilder(E_ADS_PROPERTY_NOT_SUPPORTED).CreateException();
+			throw new global::System.NotImplementedException();
 		}
 	}
 
@@ -199,11 +212,13 @@ internal class AdmClass : global::Daldalio.Adaxes.Directory.GlobalSchema.AdsNotI
 	{
 		get
 		{
-			return this.objectClass.PossibleInferiors.Count > 0;
+			// As for a class schema object in the directory: true when "leaf" is among the
+			// superiors the schema collects for this class.
+			return this.schema.GetQueries().CollectSuperiors(this.objectClass.Name).Contains("leaf");
 		}
 		set
 		{
-			throw new global::Daldalio.Adaxes.Adsi.ComExceptionBuilder(E_ADS_PROPERTY_NOT_SUPPORTED).CreateException();
+			throw new global::System.NotImplementedException();
 		}
 	}
 
@@ -211,11 +226,11 @@ internal class AdmClass : global::Daldalio.Adaxes.Directory.GlobalSchema.AdsNotI
 	{
 		get
 		{
-			throw new global::Daldalio.Adaxes.Adsi.ComExceptionBuilder(E_ADS_PROPERTY_NOT_SUPPORTED).CreateException();
+			return string.Empty;
 		}
 		set
 		{
-			throw new global::Daldalio.Adaxes.Adsi.ComExceptionBuilder(E_ADS_PROPERTY_NOT_SUPPORTED).CreateException();
+			throw new global::System.NotImplementedException();
 		}
 	}
 
@@ -223,17 +238,17 @@ internal class AdmClass : global::Daldalio.Adaxes.Directory.GlobalSchema.AdsNotI
 	{
 		get
 		{
-			throw new global::Daldalio.Adaxes.Adsi.ComExceptionBuilder(E_ADS_PROPERTY_NOT_SUPPORTED).CreateException();
+			return 0;
 		}
 		set
 		{
-			throw new global::Daldalio.Adaxes.Adsi.ComExceptionBuilder(E_ADS_PROPERTY_NOT_SUPPORTED).CreateException();
+			throw new global::System.NotImplementedException();
 		}
 	}
 
 	public global::Daldalio.Adaxes.Interop.Adsi.PersistentObjects.IADsCollection Qualifiers()
 	{
-		throw new global::System.NotImplementedException();
+		throw new global::System.NotSupportedException();
 	}
 
 	public string SchemaGuid
