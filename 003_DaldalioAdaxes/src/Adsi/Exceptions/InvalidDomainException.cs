@@ -73,7 +73,7 @@ namespace Daldalio.Adaxes.Adsi.Exceptions
         /// </summary>
         private static string CreateMessage(string domainName, Interop.Adsi.PersistentObjects.ADM_MANAGEDDOMAINSTATUS_ENUM domainStatus)
         {
-            if (domainStatus == Interop.Adsi.PersistentObjects.ADM_MANAGEDDOMAINSTATUS_ENUM.ADM_MANAGEDDOMAIN_DISABLED)
+            if (domainStatus == Interop.Adsi.PersistentObjects.ADM_MANAGEDDOMAINSTATUS_ENUM.ADM_MANAGEDDOMAINSTATUS_INACTIVE)
             {
                 if (domainName == null)
                     return Strings.ErrorDomainIsNotOperating;
