@@ -28,6 +28,12 @@ namespace Daldalio.Adaxes.Adsi.Exchange
         /// </summary>
         void ResetPropertiesWithoutModifications();
 
+        bool IsModificationEnabled { get; set; }
+
+        void Reset();
+
+        void MarkAllParametersAsUnmodified();
+
         /// <summary>
         /// Resolves value references for the given target object type. Problems are added to
         /// warnings instead of being thrown.
