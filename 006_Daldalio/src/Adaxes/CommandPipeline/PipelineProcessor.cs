@@ -133,7 +133,7 @@ namespace Daldalio.Adaxes.CommandPipeline {
 
         [MethodImpl(MethodImplOptions.NoInlining)]
 		private static void HandleSendEventException(Exception e, Delegate d) {
-            Logger.Log(LogEvent.HandlerThrewException, d.Method, d.Method.DeclaringType, e);
+            Logger.Log(LogMessagesService.ErrorCommandQuitHandlerThrownExceptionTemplate, d.Method, d.Method.DeclaringType, new LogMessageOptions { Exception = e });
         }
 
 		#endregion
@@ -366,21 +366,21 @@ namespace Daldalio.Adaxes.CommandPipeline {
             string appDataBackupDirPath = Path.Combine(appDataTempDir, @"AdaxesCommandQueueBackup");
             string appDataDir = AdaxesEnvironment.GetCommonApplicationDataDirectory();
             string adaxesBackupDirPath = Path.Combine(appDataDir, @"AdaxesCommandQueueBackup");
-            bool backupDirInProgramdataExisted = Directory.Exists(appDataBackupDirPath);
-            bool backupDirInAdaxesDataExisted = Directory.Exists(adaxesBackupDirPath);
+            bool backupDirInProgramdataExisted = System.IO.Directory.Exists(appDataBackupDirPath);
+            bool backupDirInAdaxesDataExisted = System.IO.Directory.Exists(adaxesBackupDirPath);
             // When a base folder already exists, a failure to prepare the second folder is ignored
             // and only the first file is used.
             if (backupDirInProgramdataExisted || backupDirInAdaxesDataExisted) {
                 appDataBackupDirPath = Path.Combine(appDataBackupDirPath, serverId);
-                if (!Directory.Exists(appDataBackupDirPath)) {
-                    Directory.CreateDirectory(appDataBackupDirPath);
+                if (!System.IO.Directory.Exists(appDataBackupDirPath)) {
+                    System.IO.Directory.CreateDirectory(appDataBackupDirPath);
                 }
                 string appDataBackupFilePath = Path.Combine(appDataBackupDirPath, @"AdaxesCommandQueueBackup.ldif");
                 queueBackupHelper.BackupFiles.Add(appDataBackupFilePath);
                 adaxesBackupDirPath = Path.Combine(adaxesBackupDirPath, serverId);
                 try {
-                    if (!Directory.Exists(adaxesBackupDirPath)) {
-                        Directory.CreateDirectory(adaxesBackupDirPath);
+                    if (!System.IO.Directory.Exists(adaxesBackupDirPath)) {
+                        System.IO.Directory.CreateDirectory(adaxesBackupDirPath);
                     }
                     string adaxesBackupFilePath = Path.Combine(adaxesBackupDirPath, @"AdaxesCommandQueueBackup.ldif");
                     queueBackupHelper.BackupFiles.Add(adaxesBackupFilePath);
@@ -388,7 +388,7 @@ namespace Daldalio.Adaxes.CommandPipeline {
                 }
             } else {
                 appDataBackupDirPath = Path.Combine(appDataBackupDirPath, serverId);
-                Directory.CreateDirectory(appDataBackupDirPath);
+                System.IO.Directory.CreateDirectory(appDataBackupDirPath);
                 string appDataBackupFilePath = Path.Combine(appDataBackupDirPath, @"AdaxesCommandQueueBackup.ldif");
                 string obsoleteAppDataBackupFilePath = Path.Combine(appDataTempDir, @"AdaxesCommandQueueBackup.ldif");
                 try {
@@ -404,7 +404,7 @@ namespace Daldalio.Adaxes.CommandPipeline {
                 string adaxesBackupFilePath = Path.Combine(adaxesBackupDirPath, @"AdaxesCommandQueueBackup.ldif");
                 string strOldFilePath = Path.Combine(appDataDir, @"AdaxesCommandQueueBackup.ldif");
                 try {
-                    Directory.CreateDirectory(adaxesBackupDirPath);
+                    System.IO.Directory.CreateDirectory(adaxesBackupDirPath);
                     if (File.Exists(strOldFilePath)) {
                         File.Move(strOldFilePath, adaxesBackupFilePath);
                     }
@@ -728,7 +728,7 @@ namespace Daldalio.Adaxes.CommandPipeline {
                             if ((oldState == OPERATION_STATE_ENUM.ADM_OPERATION_STATE_DECLINED && command.State != OPERATION_STATE_ENUM.ADM_OPERATION_STATE_DECLINED) ||
                                 (oldState == OPERATION_STATE_ENUM.ADM_OPERATION_STATE_PROCESSED && command.State != OPERATION_STATE_ENUM.ADM_OPERATION_STATE_PROCESSED) ||
                                 (oldState == OPERATION_STATE_ENUM.ADM_OPERATION_STATE_SUSPENDED && command.State != OPERATION_STATE_ENUM.ADM_OPERATION_STATE_SUSPENDED)) {
-                                Logger.Log(LogMessagesService.WarningProcessorSetIncorrectCommandState, processorIter.Current.Name, command.State, command, oldState);
+                                Logger.Log(LogMessagesService.WarningProcessorSetIncorrectCommandState, new object[] { processorIter.Current.Name, command.State, command, oldState });
                                 command.State = oldState;
                             }
 
@@ -782,12 +782,12 @@ namespace Daldalio.Adaxes.CommandPipeline {
                  command.State == OPERATION_STATE_ENUM.ADM_OPERATION_STATE_SUCCESSFULLY_EXECUTED ||
                  command.State == OPERATION_STATE_ENUM.ADM_OPERATION_STATE_UNINITIALIZED) {
 
-                Logger.Log(LogMessagesService.WarningProcessorSetIncorrectCommandState, processor.Name, command.State, command, OPERATION_STATE_ENUM.ADM_OPERATION_STATE_NEW);
+                Logger.Log(LogMessagesService.WarningProcessorSetIncorrectCommandState, new object[] { processor.Name, command.State, command, OPERATION_STATE_ENUM.ADM_OPERATION_STATE_NEW });
                 command.State = OPERATION_STATE_ENUM.ADM_OPERATION_STATE_NEW;
             }
 
             if (command.ExecutionStage != expectedExecStage) {
-                Logger.Log(LogMessagesService.WarningProcessorSetIncorrectExecutionStage, processor.Name, command.ExecutionStage, command, expectedExecStage);
+                Logger.Log(LogMessagesService.WarningProcessorSetIncorrectExecutionStage, new object[] { processor.Name, command.ExecutionStage, command, expectedExecStage });
                 command.ExecutionStage = expectedExecStage;
             }
         }
