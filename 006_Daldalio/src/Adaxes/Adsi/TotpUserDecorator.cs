@@ -29,7 +29,7 @@ internal class TotpUserDecorator : AdmObjectDecorator
     public bool IsTotpEnrolled()
     {
         // A user without an extending object counts as not enrolled, and no error is raised.
-        IAdmObject extendingObject = GetExtendingObject(throwIfNull: false);
+        IAdmObject extendingObject = GetExtendingObject(createIfNotExist: false);
         if (extendingObject == null)
         {
             return false;
@@ -55,12 +55,12 @@ internal class TotpUserDecorator : AdmObjectDecorator
 
     public IList<TotpEnrollmentInfo> GetAllEnrollments()
     {
-        IAdmObject extendingObject = GetExtendingObject(throwIfNull: false);
+        IAdmObject extendingObject = GetExtendingObject(createIfNotExist: false);
         if (extendingObject == null)
         {
             return Array.Empty<TotpEnrollmentInfo>();
         }
-        string[] attributeValues = extendingObject.GetAttributeValues<string>("adm-TotpEnrollmentInfo", returnCopy: false);
+        string[] attributeValues = extendingObject.GetAttributeValues<string>("adm-TotpEnrollmentInfo");
         if (attributeValues == null)
         {
             return Array.Empty<TotpEnrollmentInfo>();
@@ -105,7 +105,7 @@ internal class TotpUserDecorator : AdmObjectDecorator
         // return early. An append still goes through to the save.
         if (controlCode == ADS_PROPERTY_OPERATION_ENUM.ADS_PROPERTY_CLEAR || controlCode == ADS_PROPERTY_OPERATION_ENUM.ADS_PROPERTY_DELETE)
         {
-            if (GetExtendingObject(throwIfNull: false) == null)
+            if (GetExtendingObject(createIfNotExist: false) == null)
             {
                 return;
             }

@@ -428,7 +428,7 @@ namespace Daldalio.Adaxes.Adsi.Utils
       /// Merged array or <b>null</b> if both <paramref name="first"/> and
       /// <paramref name="second"/> are <b>null</b> or empty.
       /// </returns>
-      public static string[] MergeAttributeNames(string[] first, string[] second)
+      public static string[] MergeAttributeNames(string[] first, params string[] second)
       {
          bool firstIsNullOrEmpty = first == null || first.Length == 0;
          bool secondIsNullOrEmpty = second == null || second.Length == 0;

@@ -213,7 +213,7 @@ namespace Daldalio.Adaxes.Adsi.Utils.ObjectRequirements
             /// Returns every managed domain sharing the given domain's forest, including the domain
             /// itself unless excludeGivenDomain is set; an unmanaged domain gives an empty result.
             /// </summary>
-            public IEnumerable<string> GetDomainsFromSameForest(string domain, bool excludeGivenDomain)
+            public IEnumerable<string> GetDomainsFromSameForest(string domain, bool excludeGivenDomain = false)
             {
                 ExceptionHelper.ThrowIfNullOrEmpty(domain, nameof(domain));
                 if (!Domains.TryGetValue(domain, out IAdmManagedDomainInfo? domainInfo))
