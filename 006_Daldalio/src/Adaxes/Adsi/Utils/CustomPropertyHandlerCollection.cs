@@ -14,7 +14,7 @@ public class CustomPropertyHandlerCollection
     private readonly List<CustomPropertyHandler> allPropertiesHandlers = new List<CustomPropertyHandler>();
 
 	#region CustomPropertyHandlerCollection
-	public CustomPropertyHandlerCollection(IList<CustomPropertyHandler> handlers)
+	public CustomPropertyHandlerCollection(params CustomPropertyHandler[] handlers)
 	{
 		if (handlers == null)
 		{
