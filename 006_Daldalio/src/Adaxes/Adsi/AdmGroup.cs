@@ -339,7 +339,7 @@ namespace Daldalio.Adaxes.Adsi
                 // throwing.
                 if (info == null)
                 {
-                    return ADM_EXCHANGE_VERSION.ADM_EXCHANGE_VERSION_UNKNOWN;
+                    return ADM_EXCHANGE_VERSION.ADM_EXCHANGE_UNKNOWN;
                 }
 
                 return info.Version;

@@ -197,7 +197,7 @@ namespace Daldalio.Adaxes.Adsi
             get
             {
                 // A null RecipientInfo is reported as an unknown version instead of throwing.
-                return this.RecipientInfo?.Version ?? ADM_EXCHANGE_VERSION.ADM_EXCHANGE_VERSION_UNKNOWN;
+                return this.RecipientInfo?.Version ?? ADM_EXCHANGE_VERSION.ADM_EXCHANGE_UNKNOWN;
             }
         }
 

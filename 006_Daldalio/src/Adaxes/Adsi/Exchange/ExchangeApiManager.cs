@@ -33,11 +33,11 @@ namespace Daldalio.Adaxes.Adsi.Exchange
             // together.
             this.exchange2010PowerShellApi = new Exchange2010PowerShellApi();
             this.exchange2013PowerShellApi = new OnPremiseExchangeEdgePowerShellApi(
-                ADM_EXCHANGE_VERSION.ADM_EXCHANGE_VERSION_2013);
+                ADM_EXCHANGE_VERSION.ADM_EXCHANGE_2013);
             this.exchange2016PowerShellApi = new OnPremiseExchangeEdgePowerShellApi(
-                ADM_EXCHANGE_VERSION.ADM_EXCHANGE_VERSION_2016);
+                ADM_EXCHANGE_VERSION.ADM_EXCHANGE_2016);
             this.exchange2019PowerShellApi = new OnPremiseExchangeEdgePowerShellApi(
-                ADM_EXCHANGE_VERSION.ADM_EXCHANGE_VERSION_2019);
+                ADM_EXCHANGE_VERSION.ADM_EXCHANGE_2019);
             this.exchangeOnlineApi = new ExchangeOnlinePowerShellApi();
         }
 
@@ -143,25 +143,25 @@ namespace Daldalio.Adaxes.Adsi.Exchange
             // does not count for any version.
             HashSet<string> allowedRemoteServers = ExchangeConfigurationSettings.Instance.PowerShellSettings.AllowedRemoteServers;
 
-            if (organization.ContainsServerOfVersion(ADM_EXCHANGE_VERSION.ADM_EXCHANGE_VERSION_2019,
+            if (organization.ContainsServerOfVersion(ADM_EXCHANGE_VERSION.ADM_EXCHANGE_2019,
                     allowedRemoteServers))
             {
                 apisContainer.Add(this.exchange2019PowerShellApi);
             }
 
-            if (organization.ContainsServerOfVersion(ADM_EXCHANGE_VERSION.ADM_EXCHANGE_VERSION_2016,
+            if (organization.ContainsServerOfVersion(ADM_EXCHANGE_VERSION.ADM_EXCHANGE_2016,
                     allowedRemoteServers))
             {
                 apisContainer.Add(this.exchange2016PowerShellApi);
             }
 
-            if (organization.ContainsServerOfVersion(ADM_EXCHANGE_VERSION.ADM_EXCHANGE_VERSION_2013,
+            if (organization.ContainsServerOfVersion(ADM_EXCHANGE_VERSION.ADM_EXCHANGE_2013,
                     allowedRemoteServers))
             {
                 apisContainer.Add(this.exchange2013PowerShellApi);
             }
 
-            if (organization.ContainsServerOfVersion(ADM_EXCHANGE_VERSION.ADM_EXCHANGE_VERSION_2010,
+            if (organization.ContainsServerOfVersion(ADM_EXCHANGE_VERSION.ADM_EXCHANGE_2010,
                     allowedRemoteServers))
             {
                 apisContainer.Add(this.exchange2010PowerShellApi);

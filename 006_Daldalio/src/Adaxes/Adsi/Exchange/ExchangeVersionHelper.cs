@@ -77,19 +77,19 @@ internal static class ExchangeVersionHelper
 
         if (version.Major >= Exchange2010MinVersion.Major)
         {
-            if (organization.ContainsServerOfVersion(ADM_EXCHANGE_VERSION.ADM_EXCHANGE_VERSION_EXCHANGE2019, allowedRemoteServers))
+            if (organization.ContainsServerOfVersion(ADM_EXCHANGE_VERSION.ADM_EXCHANGE_2019, allowedRemoteServers))
             {
-                return ADM_EXCHANGE_VERSION.ADM_EXCHANGE_VERSION_EXCHANGE2019;
+                return ADM_EXCHANGE_VERSION.ADM_EXCHANGE_2019;
             }
 
-            if (organization.ContainsServerOfVersion(ADM_EXCHANGE_VERSION.ADM_EXCHANGE_VERSION_EXCHANGE2016, allowedRemoteServers))
+            if (organization.ContainsServerOfVersion(ADM_EXCHANGE_VERSION.ADM_EXCHANGE_2016, allowedRemoteServers))
             {
-                return ADM_EXCHANGE_VERSION.ADM_EXCHANGE_VERSION_EXCHANGE2016;
+                return ADM_EXCHANGE_VERSION.ADM_EXCHANGE_2016;
             }
 
-            if (organization.ContainsServerOfVersion(ADM_EXCHANGE_VERSION.ADM_EXCHANGE_VERSION_EXCHANGE2013, allowedRemoteServers))
+            if (organization.ContainsServerOfVersion(ADM_EXCHANGE_VERSION.ADM_EXCHANGE_2013, allowedRemoteServers))
             {
-                return ADM_EXCHANGE_VERSION.ADM_EXCHANGE_VERSION_EXCHANGE2013;
+                return ADM_EXCHANGE_VERSION.ADM_EXCHANGE_2013;
             }
         }
 
@@ -106,32 +106,32 @@ internal static class ExchangeVersionHelper
         {
             if (admVersion >= Exchange2019MinVersion)
             {
-                return ADM_EXCHANGE_VERSION.ADM_EXCHANGE_VERSION_EXCHANGE2019;
+                return ADM_EXCHANGE_VERSION.ADM_EXCHANGE_2019;
             }
 
             if (admVersion >= Exchange2016MinVersion)
             {
-                return ADM_EXCHANGE_VERSION.ADM_EXCHANGE_VERSION_EXCHANGE2016;
+                return ADM_EXCHANGE_VERSION.ADM_EXCHANGE_2016;
             }
 
             if (admVersion >= Exchange2013MinVersion)
             {
-                return ADM_EXCHANGE_VERSION.ADM_EXCHANGE_VERSION_EXCHANGE2013;
+                return ADM_EXCHANGE_VERSION.ADM_EXCHANGE_2013;
             }
 
             if (admVersion >= Exchange2010MinVersion)
             {
-                return ADM_EXCHANGE_VERSION.ADM_EXCHANGE_VERSION_EXCHANGE2010;
+                return ADM_EXCHANGE_VERSION.ADM_EXCHANGE_2010;
             }
 
             if (admVersion >= Exchange2007MinVersion)
             {
-                return ADM_EXCHANGE_VERSION.ADM_EXCHANGE_VERSION_EXCHANGE2007;
+                return ADM_EXCHANGE_VERSION.ADM_EXCHANGE_2007;
             }
 
             if (admVersion >= Exchange2003MinVersion)
             {
-                return ADM_EXCHANGE_VERSION.ADM_EXCHANGE_VERSION_EXCHANGE2003;
+                return ADM_EXCHANGE_VERSION.ADM_EXCHANGE_2003;
             }
         }
 
@@ -284,25 +284,25 @@ internal static class ExchangeVersionHelper
         case ADM_EXCHANGE_VERSION.ADM_EXCHANGE_VERSION_NOT_SET:
             return null;
 
-        case ADM_EXCHANGE_VERSION.ADM_EXCHANGE_VERSION_EXCHANGE2003:
+        case ADM_EXCHANGE_VERSION.ADM_EXCHANGE_2003:
             return Exchange2003MinVersion;
 
-        case ADM_EXCHANGE_VERSION.ADM_EXCHANGE_VERSION_EXCHANGE2007:
+        case ADM_EXCHANGE_VERSION.ADM_EXCHANGE_2007:
             return Exchange2007MinVersion;
 
-        case ADM_EXCHANGE_VERSION.ADM_EXCHANGE_VERSION_EXCHANGE2010:
+        case ADM_EXCHANGE_VERSION.ADM_EXCHANGE_2010:
             return Exchange2010MinVersion;
 
-        case ADM_EXCHANGE_VERSION.ADM_EXCHANGE_VERSION_EXCHANGE2013:
+        case ADM_EXCHANGE_VERSION.ADM_EXCHANGE_2013:
             return Exchange2013MinVersion;
 
-        case ADM_EXCHANGE_VERSION.ADM_EXCHANGE_VERSION_EXCHANGE2016:
+        case ADM_EXCHANGE_VERSION.ADM_EXCHANGE_2016:
             return Exchange2016MinVersion;
 
-        case ADM_EXCHANGE_VERSION.ADM_EXCHANGE_VERSION_EXCHANGE2019:
+        case ADM_EXCHANGE_VERSION.ADM_EXCHANGE_2019:
             return Exchange2019MinVersion;
 
-        case ADM_EXCHANGE_VERSION.ADM_EXCHANGE_VERSION_UNKNOWN:
+        case ADM_EXCHANGE_VERSION.ADM_EXCHANGE_UNKNOWN:
             return null;
 
         default:

@@ -53,7 +53,7 @@ internal class ExchangeOnlineOrganization : ExchangeOrganization
     /// <summary>
     /// Cloud organizations report a single version entry, the Office 365 one.
     /// </summary>
-    public override ADM_EXCHANGE_VERSION[] GetServerVersions() => new ADM_EXCHANGE_VERSION[] { ADM_EXCHANGE_VERSION.ADM_EXCHANGE_VERSION_O365 };
+    public override ADM_EXCHANGE_VERSION[] GetServerVersions() => new ADM_EXCHANGE_VERSION[] { ADM_EXCHANGE_VERSION.ADM_EXCHANGE_ONLINE };
 
     public override bool IsUnifiedMessagingSupported() => true;
 

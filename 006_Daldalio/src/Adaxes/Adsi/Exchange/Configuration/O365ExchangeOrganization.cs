@@ -146,7 +146,7 @@ namespace Daldalio.Adaxes.Adsi.Exchange.Configuration
         public override ADM_EXCHANGE_VERSION[] GetServerVersions()
         {            
             // A single-element array, so callers checking for any on-premises version find none.
-            return new ADM_EXCHANGE_VERSION[] { ADM_EXCHANGE_VERSION.ADM_EXCHANGE_O365 };
+            return new ADM_EXCHANGE_VERSION[] { ADM_EXCHANGE_VERSION.ADM_EXCHANGE_ONLINE };
         }
 
         /// <summary>

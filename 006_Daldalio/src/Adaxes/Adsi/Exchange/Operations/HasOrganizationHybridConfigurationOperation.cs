@@ -31,7 +31,7 @@ namespace Daldalio.Adaxes.Adsi.Exchange.Operations
         {
             // When the organization has no server of version 2010 or later, no interface is tried
             // and Result stays false.
-            if (!exchangeOrganization.ContainsServerOfVersionOrLater(ADM_EXCHANGE_VERSION.ADM_EXCHANGE_VERSION_2010))
+            if (!exchangeOrganization.ContainsServerOfVersionOrLater(ADM_EXCHANGE_VERSION.ADM_EXCHANGE_2010))
                 return;
 
             base.Execute();

@@ -41,7 +41,7 @@ namespace Daldalio.Adaxes.Adsi.Exchange.PowerShellApi
                 // For Office 365, EmailAddressPolicyEnabled is not taken from the property set. It
                 // is read by a separate call that runs after the recipient properties are built,
                 // so it overwrites whatever they set.
-                if (MailParameters.ExchangeVersion == Interop.Adsi.Exchange.ADM_EXCHANGE_VERSION.ADM_EXCHANGE_VERSION_OFFICE365)
+                if (MailParameters.ExchangeVersion == Interop.Adsi.Exchange.ADM_EXCHANGE_VERSION.ADM_EXCHANGE_ONLINE)
                 {
                     //retrieves EmailAddressPolicyEnabled property of the recipient through a separate operation.
                     InitEmailAddressPolicyEnabledFromRemoteMailbox();
@@ -585,7 +585,7 @@ namespace Daldalio.Adaxes.Adsi.Exchange.PowerShellApi
                 // The Exchange 2007 API has no calendar processing command, so the older mailbox
                 // calendar settings command is used instead. Both share a base whose result set is
                 // read the same way below.
-                if (ApiAdapter.ApiVersion == Interop.Adsi.Exchange.ADM_EXCHANGE_VERSION.ADM_EXCHANGE_VERSION_2007)
+                if (ApiAdapter.ApiVersion == Interop.Adsi.Exchange.ADM_EXCHANGE_VERSION.ADM_EXCHANGE_2007)
                 {
                     cmd = new Adsi.Exchange.PowerShellApi.Commands.GetMailboxCalendarSettingsCommand();
                 }
@@ -646,7 +646,7 @@ namespace Daldalio.Adaxes.Adsi.Exchange.PowerShellApi
             // Before Exchange 2013, calendar permissions are not read at all. A not-supported
             // error is stored instead, and it is stored even when this is the only requested
             // section, so the caller gets no exception here.
-            if (ApiAdapter.ApiVersion < Interop.Adsi.Exchange.ADM_EXCHANGE_VERSION.ADM_EXCHANGE_VERSION_2013)
+            if (ApiAdapter.ApiVersion < Interop.Adsi.Exchange.ADM_EXCHANGE_VERSION.ADM_EXCHANGE_2013)
             {
                 string message = string.Format(System.Globalization.CultureInfo.CurrentCulture, Adaxes.Resources.AdsiStrings.ErrorExchangeOperationNotSupportedTemplate, "2013");
                 mbxMailParams.GetCalendarPermissionsException = new Adsi.Exceptions.DirectoryComException(message, E_ADS_PROPERTY_NOT_SUPPORTED);

@@ -33,7 +33,7 @@ namespace Daldalio.Adaxes.Adsi.Exchange.PowerShellApi
 			{
 				mailboxPropertySet = GetMailboxPropertySet();
 				BuildFromMailboxProperties(mailboxPropertySet);
-				if (MailParameters.ExchangeVersion == ADM_EXCHANGE_VERSION.ADM_EXCHANGE_12)
+				if (MailParameters.ExchangeVersion == ADM_EXCHANGE_VERSION.ADM_EXCHANGE_2007)
 				{
 					// This runs only for ADM_EXCHANGE_12, after the mailbox properties are in
 					// place, so that any value it sets is not overwritten.

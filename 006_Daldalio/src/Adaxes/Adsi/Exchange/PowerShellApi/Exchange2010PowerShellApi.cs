@@ -17,7 +17,7 @@ namespace Daldalio.Adaxes.Adsi.Exchange.PowerShellApi
 		#region Constructor
 
 		public Exchange2010PowerShellApi() :
-			this(new OnPremisePowerShellCommandExecutorFactory(ADM_EXCHANGE_VERSION.E2010),
+			this(new OnPremisePowerShellCommandExecutorFactory(ADM_EXCHANGE_VERSION.ADM_EXCHANGE_2010),
 				new OnPremiseAdmObjectReferenceConverterFactory(ObjectNameType.Sid, ExchangeOperationCredentialProvider.Instance),
 				ExchangeOperationCredentialProvider.Instance)
 		{
@@ -45,7 +45,7 @@ namespace Daldalio.Adaxes.Adsi.Exchange.PowerShellApi
 
 		protected override ADM_EXCHANGE_VERSION ExchangeVersion
 		{
-			get { return ADM_EXCHANGE_VERSION.E2010; }
+			get { return ADM_EXCHANGE_VERSION.ADM_EXCHANGE_2010; }
 		}
 
 

@@ -20,7 +20,7 @@ namespace Daldalio.Adaxes.Adsi.Exchange.PowerShellApi
         #region Constructors
 
         public Exchange2013PowerShellApi()
-            : this(new OnPremiseRemotePowerShellCommandExecutorFactory(ADM_EXCHANGE_VERSION.Exchange2013),
+            : this(new OnPremiseRemotePowerShellCommandExecutorFactory(ADM_EXCHANGE_VERSION.ADM_EXCHANGE_2013),
                    new OnPremiseAdmObjectReferenceConverterFactory(ObjectNameType.UserPrincipal),
                    ExchangeOperationCredentialProvider.Instance)
         {
@@ -49,7 +49,7 @@ namespace Daldalio.Adaxes.Adsi.Exchange.PowerShellApi
 		/// </summary>
 		protected override ADM_EXCHANGE_VERSION ExchangeVersion
 		{
-			get { return ADM_EXCHANGE_VERSION.Exchange2013; }
+			get { return ADM_EXCHANGE_VERSION.ADM_EXCHANGE_2013; }
 		}
 		#endregion
 

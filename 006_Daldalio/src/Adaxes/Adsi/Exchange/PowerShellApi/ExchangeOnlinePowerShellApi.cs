@@ -50,7 +50,7 @@ namespace Daldalio.Adaxes.Adsi.Exchange.PowerShellApi
                 new ExchangeOnlineAdmObjectReferenceConverterFactory(),
                 ExchangeOperationCredentialProvider.Instance,
                 M365ConfigurationSettings.Instance,
-                new OnPremisePowerShellCommandExecutorFactory(ADM_EXCHANGE_VERSION.ADM_EXCHANGE_VERSION_UNKNOWN),
+                new OnPremisePowerShellCommandExecutorFactory(ADM_EXCHANGE_VERSION.ADM_EXCHANGE_UNKNOWN),
                 M365TenantManager.Instance)
         {
         }
@@ -63,7 +63,7 @@ namespace Daldalio.Adaxes.Adsi.Exchange.PowerShellApi
             IPowerShellCommandExecutorFactory onPremiseExecutorFactory,
             IM365TenantManager tenantManager)
             : base(
-                ADM_EXCHANGE_VERSION.ADM_EXCHANGE_VERSION_O365,
+                ADM_EXCHANGE_VERSION.ADM_EXCHANGE_ONLINE,
                 executorFactory,
                 objectRefConverterFactory,
                 credentialProvider)

@@ -693,7 +693,7 @@ namespace Daldalio.Adaxes.Adsi.Exchange.PowerShellApi
 					return false;
 				}
 			}
-			else if (ExchangeVersion != ADM_EXCHANGE_VERSION.ADM_EXCHANGE_VERSION_ONLINE)
+			else if (ExchangeVersion != ADM_EXCHANGE_VERSION.ADM_EXCHANGE_ONLINE)
 			{
 				return false;
 			}

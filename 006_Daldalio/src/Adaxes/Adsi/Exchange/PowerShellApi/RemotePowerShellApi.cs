@@ -458,7 +458,7 @@ namespace Daldalio.Adaxes.Adsi.Exchange.PowerShellApi
             // request.
             cmd.BadItemLimit = operation.BadItemLimit;
             // LargeItemLimit is sent only to Exchange 2013 and later.
-            if (ExchangeVersion >= ADM_EXCHANGE_VERSION.ADM_EXCHVER_2013)
+            if (ExchangeVersion >= ADM_EXCHANGE_VERSION.ADM_EXCHANGE_2013)
             {
                 cmd.LargeItemLimit = operation.LargeItemLimit;
             }
@@ -1121,7 +1121,7 @@ namespace Daldalio.Adaxes.Adsi.Exchange.PowerShellApi
         {
             // Meeting cancellation needs Exchange 2019 or later, or Exchange Online. This check
             // throws before the common checks run.
-            if (ExchangeVersion < ADM_EXCHANGE_VERSION.ADM_EXCHVER_2019 && ExchangeVersion != ADM_EXCHANGE_VERSION.ADM_EXCHVER_ONLINE)
+            if (ExchangeVersion < ADM_EXCHANGE_VERSION.ADM_EXCHANGE_2019 && ExchangeVersion != ADM_EXCHANGE_VERSION.ADM_EXCHANGE_ONLINE)
             {
                 throw new PowerlessExchangeApiException(AdsiStrings.ErrorOperationSupportedStartingExchange2019);
             }

@@ -103,7 +103,7 @@ namespace Daldalio.Adaxes.Adsi.Exchange.Configuration
 		{
 			// ContainsServerOfVersionOrLater relies on the version enum values rising with release
 			// order.
-			return ContainsServerOfVersionOrLater(ADM_EXCHANGE_VERSION.ADM_EXCHANGE_VERSION_2010);
+			return ContainsServerOfVersionOrLater(ADM_EXCHANGE_VERSION.ADM_EXCHANGE_2010);
 		}
 
 		/// <summary>
@@ -113,8 +113,8 @@ namespace Daldalio.Adaxes.Adsi.Exchange.Configuration
 		{
 			// Exact matches only: an organization with only 2013 or later servers reports no
 			// managed folder policy support.
-			return ContainsServerOfVersion(ADM_EXCHANGE_VERSION.ADM_EXCHANGE_VERSION_2007)
-				|| ContainsServerOfVersion(ADM_EXCHANGE_VERSION.ADM_EXCHANGE_VERSION_2010);
+			return ContainsServerOfVersion(ADM_EXCHANGE_VERSION.ADM_EXCHANGE_2007)
+				|| ContainsServerOfVersion(ADM_EXCHANGE_VERSION.ADM_EXCHANGE_2010);
 		}
 
 		/// <summary>
@@ -122,7 +122,7 @@ namespace Daldalio.Adaxes.Adsi.Exchange.Configuration
 		/// </summary>
 		public override bool AreSharingPoliciesSupported()
 		{
-			return ContainsServerOfVersionOrLater(ADM_EXCHANGE_VERSION.ADM_EXCHANGE_VERSION_2010);
+			return ContainsServerOfVersionOrLater(ADM_EXCHANGE_VERSION.ADM_EXCHANGE_2010);
 		}
 
 		/// <summary>
@@ -130,7 +130,7 @@ namespace Daldalio.Adaxes.Adsi.Exchange.Configuration
 		/// </summary>
 		public override bool AreRoleAssignmentPoliciesSupported()
 		{
-			return ContainsServerOfVersionOrLater(ADM_EXCHANGE_VERSION.ADM_EXCHANGE_VERSION_2010);
+			return ContainsServerOfVersionOrLater(ADM_EXCHANGE_VERSION.ADM_EXCHANGE_2010);
 		}
 
 		/// <summary>
@@ -138,7 +138,7 @@ namespace Daldalio.Adaxes.Adsi.Exchange.Configuration
 		/// </summary>
 		public override bool AreRetentionPoliciesSupported()
 		{
-			return ContainsServerOfVersionOrLater(ADM_EXCHANGE_VERSION.ADM_EXCHANGE_VERSION_2010);
+			return ContainsServerOfVersionOrLater(ADM_EXCHANGE_VERSION.ADM_EXCHANGE_2010);
 		}
 
 		/// <summary>
@@ -146,7 +146,7 @@ namespace Daldalio.Adaxes.Adsi.Exchange.Configuration
 		/// </summary>
 		public override bool AreMobileDevicesMailboxPoliciesSupported()
 		{
-			return ContainsServerOfVersionOrLater(ADM_EXCHANGE_VERSION.ADM_EXCHANGE_VERSION_2007);
+			return ContainsServerOfVersionOrLater(ADM_EXCHANGE_VERSION.ADM_EXCHANGE_2007);
 		}
 
 		/// <summary>
@@ -154,7 +154,7 @@ namespace Daldalio.Adaxes.Adsi.Exchange.Configuration
 		/// </summary>
 		public override bool AreOwaMailboxPoliciesSupported()
 		{
-			return ContainsServerOfVersionOrLater(ADM_EXCHANGE_VERSION.ADM_EXCHANGE_VERSION_2010);
+			return ContainsServerOfVersionOrLater(ADM_EXCHANGE_VERSION.ADM_EXCHANGE_2010);
 		}
 
 		/// <summary>
@@ -173,10 +173,10 @@ namespace Daldalio.Adaxes.Adsi.Exchange.Configuration
 		{
 			// Exact versions only, so versions after 2016 or before 2007 do not enable Unified
 			// Messaging.
-			return ContainsServerOfVersion(ADM_EXCHANGE_VERSION.ADM_EXCHANGE_VERSION_2007)
-			    || ContainsServerOfVersion(ADM_EXCHANGE_VERSION.ADM_EXCHANGE_VERSION_2010)
-			    || ContainsServerOfVersion(ADM_EXCHANGE_VERSION.ADM_EXCHANGE_VERSION_2013)
-			    || ContainsServerOfVersion(ADM_EXCHANGE_VERSION.ADM_EXCHANGE_VERSION_2016);
+			return ContainsServerOfVersion(ADM_EXCHANGE_VERSION.ADM_EXCHANGE_2007)
+			    || ContainsServerOfVersion(ADM_EXCHANGE_VERSION.ADM_EXCHANGE_2010)
+			    || ContainsServerOfVersion(ADM_EXCHANGE_VERSION.ADM_EXCHANGE_2013)
+			    || ContainsServerOfVersion(ADM_EXCHANGE_VERSION.ADM_EXCHANGE_2016);
 		}
 
 		#endregion

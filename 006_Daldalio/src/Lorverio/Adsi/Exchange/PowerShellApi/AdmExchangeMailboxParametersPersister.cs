@@ -68,7 +68,7 @@ namespace Daldalio.Adaxes.Adsi.Exchange.PowerShellApi
             if (cmd.PropertySet.ContainsModifications())
             {
                 // On 2013 and later, Force is set on Set-Mailbox; earlier versions leave it unset.
-                if (ApiAdapter.ApiVersion >= ADM_EXCHANGE_VERSION.ADM_EXCHANGE_VERSION_2013)
+                if (ApiAdapter.ApiVersion >= ADM_EXCHANGE_VERSION.ADM_EXCHANGE_2013)
                 {
                     cmd.Force = true;
                 }
@@ -154,7 +154,7 @@ namespace Daldalio.Adaxes.Adsi.Exchange.PowerShellApi
             {
                 // Each of these policies throws on a server older than 2010 instead of being
                 // silently dropped, so a single unsupported field fails the whole save.
-                if (ApiAdapter.ApiVersion < ADM_EXCHANGE_VERSION.ADM_EXCHANGE_VERSION_2010)
+                if (ApiAdapter.ApiVersion < ADM_EXCHANGE_VERSION.ADM_EXCHANGE_2010)
                 {
                     throw new NotSupportedException(string.Format(
                         CultureInfo.CurrentCulture, AdsiStrings.ErrorParameterNotSupportedExchange2007Template, ExchangeParameterNames.FederatedSharingPolicy));
@@ -166,7 +166,7 @@ namespace Daldalio.Adaxes.Adsi.Exchange.PowerShellApi
 
             if (mailboxParameters.RoleAssignmentPolicyModificationEnabled)
             {
-                if (ApiAdapter.ApiVersion < ADM_EXCHANGE_VERSION.ADM_EXCHANGE_VERSION_2010)
+                if (ApiAdapter.ApiVersion < ADM_EXCHANGE_VERSION.ADM_EXCHANGE_2010)
                 {
                     throw new NotSupportedException(string.Format(
                         CultureInfo.CurrentCulture, AdsiStrings.ErrorParameterNotSupportedExchange2007Template, ExchangeParameterNames.RoleAssignmentPolicy));
@@ -178,7 +178,7 @@ namespace Daldalio.Adaxes.Adsi.Exchange.PowerShellApi
 
             if (mailboxParameters.AddressBookPolicyModificationEnabled)
             {
-                if (ApiAdapter.ApiVersion < ADM_EXCHANGE_VERSION.ADM_EXCHANGE_VERSION_2010)
+                if (ApiAdapter.ApiVersion < ADM_EXCHANGE_VERSION.ADM_EXCHANGE_2010)
                 {
                     throw new NotSupportedException(string.Format(
                         CultureInfo.CurrentCulture, AdsiStrings.ErrorParameterNotSupportedExchange2007Template, ExchangeParameterNames.AddressBookPolicy));
@@ -190,7 +190,7 @@ namespace Daldalio.Adaxes.Adsi.Exchange.PowerShellApi
 
             if (mailboxParameters.RetentionPolicyModificationEnabled)
             {
-                if (ApiAdapter.ApiVersion < ADM_EXCHANGE_VERSION.ADM_EXCHANGE_VERSION_2010)
+                if (ApiAdapter.ApiVersion < ADM_EXCHANGE_VERSION.ADM_EXCHANGE_2010)
                 {
                     throw new NotSupportedException(string.Format(
                         CultureInfo.CurrentCulture, AdsiStrings.ErrorParameterNotSupportedExchange2007Template, ExchangeParameterNames.RetentionPolicy));
@@ -334,7 +334,7 @@ namespace Daldalio.Adaxes.Adsi.Exchange.PowerShellApi
             }
             if (owaFeature.ParametersModificationsEnabled && owaFeature.PolicyModificationEnabled)
             {
-                if (ApiAdapter.ApiVersion < ADM_EXCHANGE_VERSION.ADM_EXCHANGE_VERSION_2010)
+                if (ApiAdapter.ApiVersion < ADM_EXCHANGE_VERSION.ADM_EXCHANGE_2010)
                 {
                     throw new NotSupportedException(string.Format(
                         CultureInfo.CurrentCulture,
@@ -380,7 +380,7 @@ namespace Daldalio.Adaxes.Adsi.Exchange.PowerShellApi
             if (mobileDevice.IsWaitingForDeletion)
             {
                 // The flag passed to the command is true only on exactly 2010.
-                var removeMobileDeviceCommand = new RemoveMobileDeviceCommand(ApiAdapter.ApiVersion == ADM_EXCHANGE_VERSION.ADM_EXCHANGE_VERSION_2010);
+                var removeMobileDeviceCommand = new RemoveMobileDeviceCommand(ApiAdapter.ApiVersion == ADM_EXCHANGE_VERSION.ADM_EXCHANGE_2010);
 
                 removeMobileDeviceCommand.Identity = mobileDevice.Identity;
 
@@ -411,7 +411,7 @@ namespace Daldalio.Adaxes.Adsi.Exchange.PowerShellApi
             // only one of these commands can be called at a time (during a modification batch save)
             if (mobileDevice.WipeStatus != mobileDevice.WipeStatusLastCommitted)
             {
-                var clearCmd = new ClearMobileDeviceCommand(ApiAdapter.ApiVersion == ADM_EXCHANGE_VERSION.ADM_EXCHANGE_VERSION_2010);
+                var clearCmd = new ClearMobileDeviceCommand(ApiAdapter.ApiVersion == ADM_EXCHANGE_VERSION.ADM_EXCHANGE_2010);
                 clearCmd.Identity = mobileDevice.Identity;
 
                 switch (mobileDevice.WipeStatus)
@@ -422,7 +422,7 @@ namespace Daldalio.Adaxes.Adsi.Exchange.PowerShellApi
                     case ADM_MOBILE_DEVICE_WIPE_STATUS_ENUM.ADM_MOBILE_DEVICE_WIPE_STATUS_WIPE_ACCOUNT_ONLY:
                         // An account-only wipe requires 2016 or later and throws on older servers
                         // instead of falling back to a full wipe.
-                        if (ApiAdapter.ApiVersion < ADM_EXCHANGE_VERSION.ADM_EXCHANGE_VERSION_2016)
+                        if (ApiAdapter.ApiVersion < ADM_EXCHANGE_VERSION.ADM_EXCHANGE_2016)
                         {
                             throw new NotSupportedException(AdsiStrings.ErrorAccountOnlyRemoteWipeNotSupported);
                         }
@@ -447,7 +447,7 @@ namespace Daldalio.Adaxes.Adsi.Exchange.PowerShellApi
         {
             // Unified messaging is rejected on any server newer than 2016, before any change is
             // examined.
-            if (ApiAdapter.ApiVersion > ADM_EXCHANGE_VERSION.ADM_EXCHANGE_VERSION_2016)
+            if (ApiAdapter.ApiVersion > ADM_EXCHANGE_VERSION.ADM_EXCHANGE_2016)
             {
                 throw new NotSupportedException(string.Format(
                     CultureInfo.CurrentCulture, AdsiStrings.ErrorFeatureNotSupportedTemplate, ActionNameTemplates.UMFeatureName));
@@ -536,7 +536,7 @@ namespace Daldalio.Adaxes.Adsi.Exchange.PowerShellApi
                 }
                 // On versions before 2010, a requested change to call answering rules is silently
                 // ignored instead of rejected.
-                if (ApiAdapter.ApiVersion >= ADM_EXCHANGE_VERSION.ADM_EXCHANGE_VERSION_2010 && umFeature.CallAnsweringRulesEnabledModificationEnabled)
+                if (ApiAdapter.ApiVersion >= ADM_EXCHANGE_VERSION.ADM_EXCHANGE_2010 && umFeature.CallAnsweringRulesEnabledModificationEnabled)
                 {
                     setUMMailboxCmd.PropertySet.CallAnsweringRulesEnabled = umFeature.CallAnsweringRulesEnabled;
                 }
@@ -712,7 +712,7 @@ namespace Daldalio.Adaxes.Adsi.Exchange.PowerShellApi
 
         private void SaveOutlookAppFeatureModifications(AdmExchangeMailboxFeature feature, CasMailboxPropertySet propertySet)
         {
-            if (ApiAdapter.ApiVersion < ADM_EXCHANGE_VERSION.ADM_EXCHANGE_VERSION_2013)
+            if (ApiAdapter.ApiVersion < ADM_EXCHANGE_VERSION.ADM_EXCHANGE_2013)
             {
                 throw new NotSupportedException(string.Format(
                     CultureInfo.CurrentCulture, AdsiStrings.ErrorFeatureNotSupportedTemplate, ActionNameTemplates.ExchangeOutlookAppFeatureName));
@@ -777,7 +777,7 @@ namespace Daldalio.Adaxes.Adsi.Exchange.PowerShellApi
         private void SaveLitigationHoldFeatureModifications(
             AdmExchangeMailboxLitigationHoldFeature litigationHoldFeature, MailboxPropertySet mailboxPropertySet)
         {
-            if (ApiAdapter.ApiVersion < ADM_EXCHANGE_VERSION.ADM_EXCHANGE_VERSION_2010)
+            if (ApiAdapter.ApiVersion < ADM_EXCHANGE_VERSION.ADM_EXCHANGE_2010)
             {
                 throw new NotSupportedException(string.Format(
                     CultureInfo.CurrentCulture,
@@ -806,7 +806,7 @@ namespace Daldalio.Adaxes.Adsi.Exchange.PowerShellApi
                     // later.
                     if (lhParams.DurationDays != 0)
                     {
-                        if (ApiAdapter.ApiVersion < ADM_EXCHANGE_VERSION.ADM_EXCHANGE_VERSION_2013)
+                        if (ApiAdapter.ApiVersion < ADM_EXCHANGE_VERSION.ADM_EXCHANGE_2013)
                         {
                             throw new NotSupportedException(AdsiStrings.ErrorLitigationHoldDurationNotSupported);
                         }
@@ -846,7 +846,7 @@ namespace Daldalio.Adaxes.Adsi.Exchange.PowerShellApi
 
                 if (litigationHoldFeature.DurationDaysModificationEnabled)
                 {
-                    if (ApiAdapter.ApiVersion < ADM_EXCHANGE_VERSION.ADM_EXCHANGE_VERSION_2013)
+                    if (ApiAdapter.ApiVersion < ADM_EXCHANGE_VERSION.ADM_EXCHANGE_2013)
                     {
                         throw new NotSupportedException(AdsiStrings.ErrorLitigationHoldDurationNotSupported);
                     }
@@ -859,7 +859,7 @@ namespace Daldalio.Adaxes.Adsi.Exchange.PowerShellApi
         private void SaveArchiveFeatureModifications(
             AdmExchangeMailboxArchiveFeature archiveFeature, MailboxPropertySet mailboxPropertySet, System.Collections.Generic.List<IIdentityPowerShellCommand> psCommands)
         {
-            if (ApiAdapter.ApiVersion < ADM_EXCHANGE_VERSION.ADM_EXCHANGE_VERSION_2010)
+            if (ApiAdapter.ApiVersion < ADM_EXCHANGE_VERSION.ADM_EXCHANGE_2010)
             {
                 throw new NotSupportedException(string.Format(
                     CultureInfo.CurrentCulture,
@@ -933,7 +933,7 @@ namespace Daldalio.Adaxes.Adsi.Exchange.PowerShellApi
             CalendarConfigurationPropertySet calendarConfigurationPropertySet;
             // Exactly 2007 uses the older calendar settings command; every other version uses
             // Set-CalendarProcessing.
-            if (ApiAdapter.ApiVersion == ADM_EXCHANGE_VERSION.ADM_EXCHANGE_VERSION_2007)
+            if (ApiAdapter.ApiVersion == ADM_EXCHANGE_VERSION.ADM_EXCHANGE_2007)
             {
                 var cmd = new SetMailboxCalendarSettingsCommand();
                 calendarConfigurationPropertySet = cmd.PropertySet;  // not a COW instance
@@ -958,7 +958,7 @@ namespace Daldalio.Adaxes.Adsi.Exchange.PowerShellApi
         private void SaveAutoReplyConfiguration(System.Collections.Generic.List<IIdentityPowerShellCommand> psCommands)
         {
             // Before 2010, auto-reply changes are ignored without an error.
-            if (ApiAdapter.ApiVersion < ADM_EXCHANGE_VERSION.ADM_EXCHANGE_VERSION_2010)
+            if (ApiAdapter.ApiVersion < ADM_EXCHANGE_VERSION.ADM_EXCHANGE_2010)
             {
                 return;
             }
@@ -1020,7 +1020,7 @@ namespace Daldalio.Adaxes.Adsi.Exchange.PowerShellApi
 
                 // Auto-decline, meeting cancellation and calendar blocking need 2019 or later. On
                 // older versions they produce warnings instead of failing.
-                bool autoDeclineNewRequestsSupported = ApiAdapter.ApiVersion >= ADM_EXCHANGE_VERSION.ADM_EXCHANGE_VERSION_2019;
+                bool autoDeclineNewRequestsSupported = ApiAdapter.ApiVersion >= ADM_EXCHANGE_VERSION.ADM_EXCHANGE_2019;
 
                 if (autoDeclineNewRequestsSupported)
                 {
@@ -1117,7 +1117,7 @@ namespace Daldalio.Adaxes.Adsi.Exchange.PowerShellApi
                 return;
             }
 
-            if (ApiAdapter.ApiVersion < ADM_EXCHANGE_VERSION.ADM_EXCHANGE_VERSION_2013)
+            if (ApiAdapter.ApiVersion < ADM_EXCHANGE_VERSION.ADM_EXCHANGE_2013)
             {
                 throw new NotSupportedException(string.Format(
                     CultureInfo.CurrentCulture, AdsiStrings.ErrorExchangeOperationNotSupportedTemplate, "2013"));
@@ -1299,7 +1299,7 @@ namespace Daldalio.Adaxes.Adsi.Exchange.PowerShellApi
             // cannot be expressed, so they are rejected.
             if (propertySet.AccessRights == MailboxFolderAccessRight.Editor)
             {
-                if (ApiAdapter.ApiVersion == ADM_EXCHANGE_VERSION.ADM_EXCHANGE_VERSION_ONLINE)
+                if (ApiAdapter.ApiVersion == ADM_EXCHANGE_VERSION.ADM_EXCHANGE_ONLINE)
                 {
                     // sharing flags are set for the Default and Anonymous trustees only when there are any
                     if (!(StringComparer.OrdinalIgnoreCase.Equals(propertySet.User, "Anonymous") || StringComparer.OrdinalIgnoreCase.Equals(propertySet.User, "Default"))
