@@ -412,13 +412,13 @@ namespace Daldalio.Adaxes.Adsi
             {
                 switch (type)
                 {
-                    case ADM_SCOPEBASEOBJECTTYPE_ENUM.ADM_SCOPE_CONTAINER:
+                    case ADM_SCOPEBASEOBJECTTYPE_ENUM.ADM_SCOPEBASEOBJECTTYPE_CONTAINER:
                         return 1;
                     case ADM_SCOPEBASEOBJECTTYPE_ENUM.ADM_SCOPE_DOMAIN:
                         return 2;
                     case ADM_SCOPEBASEOBJECTTYPE_ENUM.ADM_SCOPE_OU:
                         return 3;
-                    case ADM_SCOPEBASEOBJECTTYPE_ENUM.ADM_SCOPE_GROUP:
+                    case ADM_SCOPEBASEOBJECTTYPE_ENUM.ADM_SCOPEBASEOBJECTTYPE_GROUP:
                         return 4;
                     case ADM_SCOPEBASEOBJECTTYPE_ENUM.ADM_SCOPE_USER:
                         return 5;

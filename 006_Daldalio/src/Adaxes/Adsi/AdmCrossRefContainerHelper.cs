@@ -20,7 +20,7 @@ namespace Daldalio.Adaxes.Adsi
         {
             // The 2003 interim level cannot be set through this property and is rejected with
             // E_ADS_BAD_PARAMETER before anything is written.
-            if (level == ADM_FOREST_FUNCTIONAL_LEVEL_ENUM.ADM_FOREST_FUNCTIONAL_LEVEL_2003_INTERIM)
+            if (level == ADM_FOREST_FUNCTIONAL_LEVEL_ENUM.ADM_FOREST_FUNCTIONAL_LEVEL_2003INTERIM)
             {
                 // E_ADS_BAD_PARAMETER
                 throw new Utils.ComExceptionBuilder(unchecked((int)0x80005008)).CreateException();

@@ -232,11 +232,11 @@ namespace Daldalio.Adaxes.Adsi
                     return null;
                 case ADM_LYNCPOLICY_ENUM.ADM_LYNCPOLICY_CONFERENCING:
                     return string.Format(CultureInfo.InvariantCulture, "Grant-CsConferencingPolicy -PolicyName \"{0}\" -DomainController \"{1}\" -Confirm:$False", identity, domainController);
-                case ADM_LYNCPOLICY_ENUM.ADM_LYNCPOLICY_CLIENT_VERSION:
+                case ADM_LYNCPOLICY_ENUM.ADM_LYNCPOLICY_CLIENTVERSION:
                     return string.Format(CultureInfo.InvariantCulture, "Grant-CsClientVersionPolicy -PolicyName \"{0}\" -DomainController \"{1}\" -Confirm:$False", identity, domainController);
                 case ADM_LYNCPOLICY_ENUM.ADM_LYNCPOLICY_PIN:
                     return string.Format(CultureInfo.InvariantCulture, "Grant-CsPinPolicy -PolicyName \"{0}\" -DomainController \"{1}\" -Confirm:$False", identity, domainController);
-                case ADM_LYNCPOLICY_ENUM.ADM_LYNCPOLICY_EXTERNAL_ACCESS:
+                case ADM_LYNCPOLICY_ENUM.ADM_LYNCPOLICY_EXTERNALACCESS:
                     return string.Format(CultureInfo.InvariantCulture, "Grant-CsExternalAccessPolicy -PolicyName \"{0}\" -DomainController \"{1}\" -Confirm:$False", identity, domainController);
                 case ADM_LYNCPOLICY_ENUM.ADM_LYNCPOLICY_ARCHIVING:
                     return string.Format(CultureInfo.InvariantCulture, "Grant-CsArchivingPolicy -PolicyName \"{0}\" -DomainController \"{1}\" -Confirm:$False", identity, domainController);
@@ -244,7 +244,7 @@ namespace Daldalio.Adaxes.Adsi
                     return string.Format(CultureInfo.InvariantCulture, "Grant-CsLocationPolicy -PolicyName \"{0}\" -DomainController \"{1}\" -Confirm:$False", identity, domainController);
                 case ADM_LYNCPOLICY_ENUM.ADM_LYNCPOLICY_MOBILITY:
                     return string.Format(CultureInfo.InvariantCulture, "Grant-CsMobilityPolicy -PolicyName \"{0}\" -DomainController \"{1}\" -Confirm:$False", identity, domainController);
-                case ADM_LYNCPOLICY_ENUM.ADM_LYNCPOLICY_PERSISTENT_CHAT:
+                case ADM_LYNCPOLICY_ENUM.ADM_LYNCPOLICY_PERSISTENTCHAT:
                     return string.Format(CultureInfo.InvariantCulture, "Grant-CsPersistentChatPolicy -PolicyName \"{0}\" -DomainController \"{1}\" -Confirm:$False", identity, domainController);
                 case ADM_LYNCPOLICY_ENUM.ADM_LYNCPOLICY_CLIENT:
                     return string.Format(CultureInfo.InvariantCulture, "Grant-CsClientPolicy -PolicyName \"{0}\" -DomainController \"{1}\" -Confirm:$False", identity, domainController);

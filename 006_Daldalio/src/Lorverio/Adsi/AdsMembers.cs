@@ -99,7 +99,7 @@ namespace Daldalio.Lorverio.Adsi
 			}
 			// The page size is read from the parent's ADSI options so the enumeration pages the
 			// same way the parent was bound.
-			directorySearcher.SearchParameters.PageSize = (int)((Daldalio.Lorverio.Interop.Adsi.Utils.IADsObjectOptions)this.parent).GetOption(Daldalio.Lorverio.Interop.Adsi.Utils.ADS_OPTION_ENUM.ADS_OPTION_PAGESIZE);
+			directorySearcher.SearchParameters.PageSize = (int)((Daldalio.Lorverio.Interop.Adsi.Utils.IADsObjectOptions)this.parent).GetOption(Daldalio.Lorverio.Interop.Adsi.Utils.ADS_OPTION_ENUM.ADS_OPTION_PAGE_SIZE);
 			// The parent must also implement IDirectoryRequestErrorHandler, or this cast throws
 			// InvalidCastException.
 			directorySearcher.SearchParameters.ErrorHandler = (IDirectoryRequestErrorHandler)this.parent;

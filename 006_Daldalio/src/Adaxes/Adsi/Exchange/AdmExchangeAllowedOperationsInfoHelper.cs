@@ -52,17 +52,17 @@ internal class AdmExchangeAllowedOperationsInfoHelper
 		// Check extended rights.
 		if (objAccessInfo.ExtendedRightsInfo.IsObjectRightGranted(ExtendedRights.CreateMailbox))
 		{
-			result.Add(ADM_EXCHANGEOPS_ENUM.ADM_EXCHOPS_CREATE_MAILBOX);
+			result.Add(ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_CREATE_MAILBOX);
 		}
 
 		if (objAccessInfo.ExtendedRightsInfo.IsObjectRightGranted(ExtendedRights.DeleteMailbox))
 		{
-			result.Add(ADM_EXCHANGEOPS_ENUM.ADM_EXCHOPS_DELETE_MAILBOX);
+			result.Add(ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_DELETE_MAILBOX);
 		}
 
 		if (objAccessInfo.ExtendedRightsInfo.IsObjectRightGranted(ExtendedRights.MoveMailbox))
 		{
-			result.Add(ADM_EXCHANGEOPS_ENUM.ADM_EXCHOPS_MOVE_MAILBOX);
+			result.Add(ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_MOVE_MAILBOX);
 		}
 
 		if (objAccessInfo.ExtendedRightsInfo.IsObjectRightGranted(ExtendedRights.EstablishEmailAddress))
@@ -377,7 +377,7 @@ internal class AdmExchangeAllowedOperationsInfoHelper
 				//100 operations names
 				{ AttributeGuids.AdmMsExchLitigationHoldDuration, ADM_EXCHANGEOPS_ENUM.ADM_EXCHOPS_HOLD_FOR_DURATION},
 				//101 operations names
-				{ AttributeGuids.MsExchResourceCapacity, ADM_EXCHANGEOPS_ENUM.ADM_EXCHOPS_SET_RESOURCE_CAPACITY},
+				{ AttributeGuids.MsExchResourceCapacity, ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_SET_RESOURCE_CAPACITY},
 				//102 operations names
 				{ AttributeGuids.AdmMsExchResourceDelegates, ADM_EXCHANGEOPS_ENUM.ADM_EXCHOPS_SET_RESOURCE_DELEGATES},
 				//103 operations names
@@ -385,51 +385,51 @@ internal class AdmExchangeAllowedOperationsInfoHelper
 				//104 operations names
 				{ AttributeGuids.AdmMsExchInPolicyRequestsProcessingMode, ADM_EXCHANGEOPS_ENUM.ADM_EXCHOPS_SET_POLICY_REQUEST_PROCESSING_MODE},
 				//105 operations names
-				{ AttributeGuids.AdmMsExchInPolicyBookFromMode, ADM_EXCHANGEOPS_ENUM.ADM_EXCHOPS_SET_IN_POLICY_BOOK_FROM_MODE},
+				{ AttributeGuids.AdmMsExchInPolicyBookFromMode, ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_SET_INPOLICY_BOOK_FROM_MODE},
 				//106 operations names
-				{ AttributeGuids.AdmMsExchInPolicyBookFrom, ADM_EXCHANGEOPS_ENUM.ADM_EXCHOPS_SET_IN_POLICY_BOOK_FROM},
+				{ AttributeGuids.AdmMsExchInPolicyBookFrom, ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_SET_INPOLICY_BOOK_FROM},
 				//107 operations names
-				{ AttributeGuids.AdmMsExchInPolicyRequestFromMode, ADM_EXCHANGEOPS_ENUM.ADM_EXCHOPS_SET_IN_POLICY_REQUEST_FROM_MODE},
+				{ AttributeGuids.AdmMsExchInPolicyRequestFromMode, ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_SET_INPOLICY_REQUEST_FROM_MODE},
 				//108 operations names
-				{ AttributeGuids.AdmMsExchInPolicyRequestFrom, ADM_EXCHANGEOPS_ENUM.ADM_EXCHOPS_SET_IN_POLICY_REQUEST_FROM},
+				{ AttributeGuids.AdmMsExchInPolicyRequestFrom, ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_SET_INPOLICY_REQUEST_FROM},
 				//109 operations names
-				{ AttributeGuids.AdmMsExchOutPolicyRequestFromMode, ADM_EXCHANGEOPS_ENUM.ADM_EXCHOPS_SET_OUT_POLICY_REQUEST_FROM_MODE},
+				{ AttributeGuids.AdmMsExchOutPolicyRequestFromMode, ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_SET_OUTPOLICY_REQUEST_FROM_MODE},
 				//110 operations names
-				{ AttributeGuids.AdmMsExchOutPolicyRequestFrom, ADM_EXCHANGEOPS_ENUM.ADM_EXCHOPS_SET_OUT_POLICY_REQUEST_FROM},
+				{ AttributeGuids.AdmMsExchOutPolicyRequestFrom, ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_SET_OUTPOLICY_REQUEST_FROM},
 				//111 operations names
-				{ AttributeGuids.AdmMsExchAllowRecurringMeetings, ADM_EXCHANGEOPS_ENUM.ADM_EXCHOPS_SET_ALLOW_RECURRING_MEETINGS},
+				{ AttributeGuids.AdmMsExchAllowRecurringMeetings, ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_SET_ALLOW_RECURRING_MEETINGS},
 				//112 operations names
-				{ AttributeGuids.AdmMsExchAllowConflicts, ADM_EXCHANGEOPS_ENUM.ADM_EXCHOPS_SET_ALLOW_CONFLICTS},
+				{ AttributeGuids.AdmMsExchAllowConflicts, ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_SET_ALLOW_CONFLICTS},
 				//113 operations names
-				{ AttributeGuids.AdmMsExchScheduleOnlyDuringWorkHours, ADM_EXCHANGEOPS_ENUM.ADM_EXCHOPS_SET_SCHEDULE_ONLY_DURING_WORK_HOURS},
+				{ AttributeGuids.AdmMsExchScheduleOnlyDuringWorkHours, ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_SET_SCHEDULE_ONLY_DURING_WORK_HOURS},
 				//114 operations names
-				{ AttributeGuids.AdmMsExchEnforceSchedulingHorizon, ADM_EXCHANGEOPS_ENUM.ADM_EXCHOPS_SET_ENFORCE_SCHEDULING_HORIZON},
+				{ AttributeGuids.AdmMsExchEnforceSchedulingHorizon, ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_SET_ENFORCE_SCHEDULING_HORIZON},
 				//115 operations names
-				{ AttributeGuids.AdmMsExchBookingWindowInDays, ADM_EXCHANGEOPS_ENUM.ADM_EXCHOPS_SET_BOOKING_WINDOW_IN_DAYS},
+				{ AttributeGuids.AdmMsExchBookingWindowInDays, ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_SET_BOOKING_WINDOW_IN_DAYS},
 				//116 operations names
-				{ AttributeGuids.AdmMsExchMaximumDurationInMinutes, ADM_EXCHANGEOPS_ENUM.ADM_EXCHOPS_SET_MAXIMUM_DURATION_IN_MINUTES},
+				{ AttributeGuids.AdmMsExchMaximumDurationInMinutes, ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_SET_MAXIMUM_DURATION_IN_MINUTES},
 				//117 operations names
-				{ AttributeGuids.AdmMsExchMeetingOrganizerReply, ADM_EXCHANGEOPS_ENUM.ADM_EXCHOPS_SET_MEETING_ORGANIZER_REPLY},
+				{ AttributeGuids.AdmMsExchMeetingOrganizerReply, ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_SET_MEETING_ORGANIZER_REPLY},
 				//118 operations names
-				{ AttributeGuids.AdmMsExchSendOrganizerInfoOnRequestDeclined, ADM_EXCHANGEOPS_ENUM.ADM_EXCHOPS_SET_SEND_ORGANIZER_INFO_ON_REQUEST_DECLINED},
+				{ AttributeGuids.AdmMsExchSendOrganizerInfoOnRequestDeclined, ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_SET_SEND_ORGANIZER_INFO_ON_REQUEST_DECLINED},
 				//119 operations names
-				{ AttributeGuids.AdmMsExchDeleteAttachments, ADM_EXCHANGEOPS_ENUM.ADM_EXCHOPS_SET_DELETE_ATTACHMENTS},
+				{ AttributeGuids.AdmMsExchDeleteAttachments, ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_SET_DELETE_ATTACHMENTS},
 				//120 operations names
-				{ AttributeGuids.AdmMsExchDeleteComments, ADM_EXCHANGEOPS_ENUM.ADM_EXCHOPS_SET_DELETE_COMMENTS},
+				{ AttributeGuids.AdmMsExchDeleteComments, ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_SET_DELETE_COMMENTS},
 				//121 operations names
-				{ AttributeGuids.AdmMsExchDeleteSubject, ADM_EXCHANGEOPS_ENUM.ADM_EXCHOPS_SET_DELETE_SUBJECT},
+				{ AttributeGuids.AdmMsExchDeleteSubject, ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_SET_DELETE_SUBJECT},
 				//122 operations names
-				{ AttributeGuids.AdmMsExchDeleteNonCalendarItems, ADM_EXCHANGEOPS_ENUM.ADM_EXCHOPS_SET_DELETE_NONCALENDAR_ITEMS},
+				{ AttributeGuids.AdmMsExchDeleteNonCalendarItems, ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_SET_DELETE_NON_CALENDAR_ITEMS},
 				//123 operations names
-				{ AttributeGuids.AdmMsExchAddOrganizerToSubject, ADM_EXCHANGEOPS_ENUM.ADM_EXCHOPS_SET_ADD_ORGANIZER_TO_SUBJECT},
+				{ AttributeGuids.AdmMsExchAddOrganizerToSubject, ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_SET_ADD_ORGANIZER_TO_SUBJECT},
 				//124 operations names
-				{ AttributeGuids.AdmMsExchRemovePrivateProperty, ADM_EXCHANGEOPS_ENUM.ADM_EXCHOPS_SET_REMOVE_PRIVATE_PROPERTY},
+				{ AttributeGuids.AdmMsExchRemovePrivateProperty, ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_SET_REMOVE_PRIVATE_PROPERTY},
 				//125 operations names
-				{ AttributeGuids.AdmMsExchTentativePendingApproval, ADM_EXCHANGEOPS_ENUM.ADM_EXCHOPS_SET_TENTATIVE_PENDING_APPROVAL},
+				{ AttributeGuids.AdmMsExchTentativePendingApproval, ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_SET_TENTATIVE_PENDING_APPROVAL},
 				//126 operations names
-				{ AttributeGuids.AdmMsExchMobileDevices, ADM_EXCHANGEOPS_ENUM.ADM_EXCHOPS_SET_MOBILE_DEVICES},
+				{ AttributeGuids.AdmMsExchMobileDevices, ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_SET_MOBILE_DEVICES},
 				//127 operations names
-				{ AttributeGuids.AdmMsExchMailboxCalendarPermissions, ADM_EXCHANGEOPS_ENUM.ADM_EXCHOPS_SET_MAILBOX_CALENDAR_PERMISSIONS}
+				{ AttributeGuids.AdmMsExchMailboxCalendarPermissions, ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_SET_MAILBOX_CALENDAR_PERMISSIONS}
 	};
 	#endregion
 }

@@ -14,7 +14,7 @@ internal static class ExchangeRecipientInfoExtensions
     {
         if (recipientInfo == null)
         {
-            return ADM_EXCHANGERECIPIENTTYPE_ENUM.ADMEXCHANGERECIPIENTTYPE_ENUM_NONE;
+            return ADM_EXCHANGERECIPIENTTYPE_ENUM.ADM_EXCHANGERECIPIENTTYPE_NONE;
         }
 
         // The INTERNAL list must stay in step with IsMailboxEnabled and the EXTERNAL list with
@@ -22,7 +22,7 @@ internal static class ExchangeRecipientInfoExtensions
         switch (recipientInfo.RecipientType)
         {
         case ExchangeRecipientType.None:
-            return ADM_EXCHANGERECIPIENTTYPE_ENUM.ADMEXCHANGERECIPIENTTYPE_ENUM_NONE;
+            return ADM_EXCHANGERECIPIENTTYPE_ENUM.ADM_EXCHANGERECIPIENTTYPE_NONE;
 
         case ExchangeRecipientType.MailGroup:
         case ExchangeRecipientType.UnifiedGroup:
@@ -53,7 +53,7 @@ internal static class ExchangeRecipientInfoExtensions
     {
         if (recipientInfo == null || recipientInfo.RecipientType == ExchangeRecipientType.None)
         {
-            return ADM_EXCHANGERECIPIENTLOCATION_ENUM.ADMEXCHANGERECIPIENTLOCATION_ENUM_NONE;
+            return ADM_EXCHANGERECIPIENTLOCATION_ENUM.ADM_EXCHANGERECIPIENTLOCATION_NONE;
         }
 
         // A master account is checked before the organization is read, so its location is reported
@@ -66,10 +66,10 @@ internal static class ExchangeRecipientInfoExtensions
         // Any location other than ExchangeOnline is reported as on-premises.
         if (recipientInfo.Organization.Location == ExchangeLocation.ExchangeOnline)
         {
-            return ADM_EXCHANGERECIPIENTLOCATION_ENUM.ADMEXCHANGERECIPIENTLOCATION_ENUM_EXCHANGE_ONLINE;
+            return ADM_EXCHANGERECIPIENTLOCATION_ENUM.ADM_EXCHANGERECIPIENTLOCATION_EXCHANGEONLINE;
         }
 
-        return ADM_EXCHANGERECIPIENTLOCATION_ENUM.ADMEXCHANGERECIPIENTLOCATION_ENUM_ONPREMISE;
+        return ADM_EXCHANGERECIPIENTLOCATION_ENUM.ADM_EXCHANGERECIPIENTLOCATION_ONPREMISE;
     }
 
     /// <summary>

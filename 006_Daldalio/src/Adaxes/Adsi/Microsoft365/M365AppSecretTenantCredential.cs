@@ -19,7 +19,7 @@ namespace Daldalio.Adaxes.Adsi.Microsoft365
 
 		public override ADM_M365TENANT_CREDTYPE_ENUM CredentialType
 		{
-			get { return ADM_M365TENANT_CREDTYPE_ENUM.ADM_M365TENANT_CREDTYPE_APP_SECRET; }
+			get { return ADM_M365TENANT_CREDTYPE_ENUM.ADM_M365TENANT_CREDTYPE_APPSECRET; }
 		}
 
 		public override string PrincipalName

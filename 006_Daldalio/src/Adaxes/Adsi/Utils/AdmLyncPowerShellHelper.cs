@@ -74,39 +74,39 @@ namespace Daldalio.Adaxes.Adsi.Utils
       {
         // None means the caller gave no policy type. This is a usage error, distinct from an
         // unknown value.
-        case ADM_LYNCPOLICY_ENUM.ADM_SKYPE_NONE:
+        case ADM_LYNCPOLICY_ENUM.ADM_LYNCPOLICY_NONE:
           throw new UnwillingToPerformException(Strings.ErrorSkype4bPolicyNotSpecified);
-        case ADM_LYNCPOLICY_ENUM.ADM_SKYPE_CONFERENCING:
+        case ADM_LYNCPOLICY_ENUM.ADM_LYNCPOLICY_CONFERENCING:
           psCmdText = "Get-CsConferencingPolicy";
           break;
-        case ADM_LYNCPOLICY_ENUM.ADM_SKYPE_CLIENTVERSION:
+        case ADM_LYNCPOLICY_ENUM.ADM_LYNCPOLICY_CLIENTVERSION:
           psCmdText = "Get-CsClientVersionPolicy";
           break;
-        case ADM_LYNCPOLICY_ENUM.ADM_SKYPE_PIN:
+        case ADM_LYNCPOLICY_ENUM.ADM_LYNCPOLICY_PIN:
           psCmdText = "Get-CsPinPolicy";
           break;
-        case ADM_LYNCPOLICY_ENUM.ADM_SKYPE_EXTERNALACCESS:
+        case ADM_LYNCPOLICY_ENUM.ADM_LYNCPOLICY_EXTERNALACCESS:
           psCmdText = "Get-CsExternalAccessPolicy";
           break;
-        case ADM_LYNCPOLICY_ENUM.ADM_SKYPE_ARCHIVING:
+        case ADM_LYNCPOLICY_ENUM.ADM_LYNCPOLICY_ARCHIVING:
           psCmdText = "Get-CsArchivingPolicy";
           break;
-        case ADM_LYNCPOLICY_ENUM.ADM_SKYPE_LOCATION:
+        case ADM_LYNCPOLICY_ENUM.ADM_LYNCPOLICY_LOCATION:
           psCmdText = "Get-CsLocationPolicy";
           break;
-        case ADM_LYNCPOLICY_ENUM.ADM_SKYPE_MOBILITY:
+        case ADM_LYNCPOLICY_ENUM.ADM_LYNCPOLICY_MOBILITY:
           psCmdText = "Get-CsMobilityPolicy";
           break;
-        case ADM_LYNCPOLICY_ENUM.ADM_SKYPE_PERSISTENTCHAT:
+        case ADM_LYNCPOLICY_ENUM.ADM_LYNCPOLICY_PERSISTENTCHAT:
           psCmdText = "Get-CsPersistentChatPolicy";
           break;
-        case ADM_LYNCPOLICY_ENUM.ADM_SKYPE_CLIENT:
+        case ADM_LYNCPOLICY_ENUM.ADM_LYNCPOLICY_CLIENT:
           psCmdText = "Get-CsClientPolicy";
           break;
-        case ADM_LYNCPOLICY_ENUM.ADM_SKYPE_VOICE:
+        case ADM_LYNCPOLICY_ENUM.ADM_LYNCPOLICY_VOICE:
           psCmdText = "Get-CsVoicePolicy";
           break;
-        case ADM_LYNCPOLICY_ENUM.ADM_SKYPE_DIALPLAN:
+        case ADM_LYNCPOLICY_ENUM.ADM_LYNCPOLICY_DIALPLAN:
           psCmdText = "Get-CsDialPlan";
           break;
         default:

@@ -313,12 +313,12 @@ namespace Daldalio.Adaxes.Adsi.Exchange.LegacyApi
                                 AdsiStrings.ErrorFeatureNotSupportedTemplate,
                                 ActionNameTemplates.ExchangeOutlookAppFeatureName));
                     }
-                case ADM_EXCHANGE_MAILBOXFEATURETYPE_ENUM.ADM_EXCHANGE_MAILBOXFEATURETYPE_RetentionHold:
+                case ADM_EXCHANGE_MAILBOXFEATURETYPE_ENUM.ADM_EXCHANGE_MAILBOXFEATURETYPE_RETENTIONHOLD:
                     {
                         SaveRetentionHoldMailboxFeature((AdmExchangeMailboxRetentionHoldFeature)mailboxFeature);
                     }
                     break;
-                case ADM_EXCHANGE_MAILBOXFEATURETYPE_ENUM.ADM_EXCHANGE_MAILBOXFEATURETYPE_LitigationHold:
+                case ADM_EXCHANGE_MAILBOXFEATURETYPE_ENUM.ADM_EXCHANGE_MAILBOXFEATURETYPE_LITIGATIONHOLD:
                     {
                         throw new NotSupportedException(
                             string.Format(

@@ -82,19 +82,19 @@ namespace Daldalio.Adaxes.Adsi.Exchange.Operations
 
             switch (this.mailboxType)
             {
-                case ADM_MAILBOXTYPEFORCONVERSION_ENUM.ADM_MAILBOXTYPE_REGULAR:
+                case ADM_MAILBOXTYPEFORCONVERSION_ENUM.ADM_MAILBOXTYPEFORCONVERSION_REGULAR:
                     actionName = ActionNameTemplates.ConvertToRegularMailboxPresentCapitalized;
                     break;
 
-                case ADM_MAILBOXTYPEFORCONVERSION_ENUM.ADM_MAILBOXTYPE_SHARED:
+                case ADM_MAILBOXTYPEFORCONVERSION_ENUM.ADM_MAILBOXTYPEFORCONVERSION_SHARED:
                     actionName = ActionNameTemplates.ConvertToSharedMailboxPresentCapitalized;
                     break;
 
-                case ADM_MAILBOXTYPEFORCONVERSION_ENUM.ADM_MAILBOXTYPE_ROOM:
+                case ADM_MAILBOXTYPEFORCONVERSION_ENUM.ADM_MAILBOXTYPEFORCONVERSION_ROOM:
                     actionName = ActionNameTemplates.ConvertToRoomMailboxPresentCapitalized;
                     break;
 
-                case ADM_MAILBOXTYPEFORCONVERSION_ENUM.ADM_MAILBOXTYPE_EQUIPMENT:
+                case ADM_MAILBOXTYPEFORCONVERSION_ENUM.ADM_MAILBOXTYPEFORCONVERSION_EQUIPMENT:
                     actionName = ActionNameTemplates.ConvertToEquipmentrMailboxPresentCapitalized;
                     break;
 

@@ -34,7 +34,7 @@ namespace Daldalio.Adaxes.Adsi.Exchange.Operations
 
 			// Only a purely on-premise location is rejected. The base constructor has already run,
 			// so its own checks apply first.
-			if (TargetObjectRecipientLocation == Interop.Adsi.Exchange.ADM_EXCHANGERECIPIENTLOCATION_ENUM.ADM_EXCHANGERECIPIENTLOCATION_ON_PREMISE)
+			if (TargetObjectRecipientLocation == Interop.Adsi.Exchange.ADM_EXCHANGERECIPIENTLOCATION_ENUM.ADM_EXCHANGERECIPIENTLOCATION_ONPREMISE)
 			{
 				throw new DirectoryComException(AdsiStrings.ErrorMailboxIsNotInO365, Interop.ComHresult.FromWin32(8245));
 			}

@@ -652,7 +652,7 @@ namespace Daldalio.Adaxes.Adsi.Exchange.PowerShellApi
                         string message = ex.Message;
                         // When a conversion to shared fails because the Type parameter is invalid,
                         // a more specific message is used. Other failures keep the raw message.
-                        if (operation.MailboxType == ADM_MAILBOXTYPEFORCONVERSION_ENUM.ADM_MAILBOXTYPE_SHARED
+                        if (operation.MailboxType == ADM_MAILBOXTYPEFORCONVERSION_ENUM.ADM_MAILBOXTYPEFORCONVERSION_SHARED
                             && PowerShellHelper.IsInvalidParameterException(ex.SerializedRemoteException, "Type"))
                         {
                             string templ = AdsiStrings.ErrorConvertMailboxNotSupportedWithoutUpdatesTemplate;
@@ -680,28 +680,28 @@ namespace Daldalio.Adaxes.Adsi.Exchange.PowerShellApi
             long typeDetailsFlags;
             switch (mailboxType)
             {
-                case ADM_MAILBOXTYPEFORCONVERSION_ENUM.ADM_MAILBOXTYPE_REGULAR:
+                case ADM_MAILBOXTYPEFORCONVERSION_ENUM.ADM_MAILBOXTYPEFORCONVERSION_REGULAR:
                     admObj.Put(
                         "msExchRecipientTypeDetails",
                         2147483648L); // RemoteUserMailbox
                     admObj.Put("msExchRecipientDisplayType", -2147483642); // 0x80000006
                     typeDetailsFlags = 0;
                     break;
-                case ADM_MAILBOXTYPEFORCONVERSION_ENUM.ADM_MAILBOXTYPE_SHARED:
+                case ADM_MAILBOXTYPEFORCONVERSION_ENUM.ADM_MAILBOXTYPEFORCONVERSION_SHARED:
                     admObj.Put(
                         "msExchRecipientTypeDetails",
                         34359738368L); // RemoteSharedMailbox
                     admObj.Put("msExchRecipientDisplayType", -2147483642); // 0x80000006
                     typeDetailsFlags = 0x60;
                     break;
-                case ADM_MAILBOXTYPEFORCONVERSION_ENUM.ADM_MAILBOXTYPE_ROOM:
+                case ADM_MAILBOXTYPEFORCONVERSION_ENUM.ADM_MAILBOXTYPEFORCONVERSION_ROOM:
                     admObj.Put(
                         "msExchRecipientTypeDetails",
                         8589934592L); // RemoteRoomMailbox
                     admObj.Put("msExchRecipientDisplayType", -2147481850); // 0x80000706
                     typeDetailsFlags = 0x20;
                     break;
-                case ADM_MAILBOXTYPEFORCONVERSION_ENUM.ADM_MAILBOXTYPE_EQUIPMENT:
+                case ADM_MAILBOXTYPEFORCONVERSION_ENUM.ADM_MAILBOXTYPEFORCONVERSION_EQUIPMENT:
                     admObj.Put(
                         "msExchRecipientTypeDetails",
                         17179869184L); // RemoteEquipmentMailbox

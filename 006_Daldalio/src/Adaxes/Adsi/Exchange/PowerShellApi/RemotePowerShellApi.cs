@@ -793,7 +793,7 @@ namespace Daldalio.Adaxes.Adsi.Exchange.PowerShellApi
                 case DeviceAccessState.Quarantined:
                     return ADM_MOBILE_DEVICE_ACCESS_STATE_ENUM.ADM_MOBILE_DEVICE_ACCESS_STATE_QUARANTINED;
                 case DeviceAccessState.DeviceDiscovery:
-                    return ADM_MOBILE_DEVICE_ACCESS_STATE_ENUM.ADM_MOBILE_DEVICE_ACCESS_STATE_DEVICE_DISCOVERY;
+                    return ADM_MOBILE_DEVICE_ACCESS_STATE_ENUM.ADM_MOBILE_DEVICE_ACCESS_STATE_DEVICEDISCOVERY;
                 default:
                     return ADM_MOBILE_DEVICE_ACCESS_STATE_ENUM.ADM_MOBILE_DEVICE_ACCESS_STATE_UNKNOWN;
             }

@@ -163,7 +163,7 @@ namespace Daldalio.Adaxes.Adsi.Exchange.ObjectReferenceConverters
                         if (findResult.OnPremiseObj != null &&
                             IsSameOrganization(findResult.OnPremiseObj) &&
                             findResult.OnPremiseObj is Interop.Adsi.Exchange.IAdmExchangeMailOps2 mailOps2 &&
-                            mailOps2.RecipientType != Interop.Adsi.Exchange.ADM_EXCHANGERECIPIENTTYPE_ENUM.ADM_RT_NONE)
+                            mailOps2.RecipientType != Interop.Adsi.Exchange.ADM_EXCHANGERECIPIENTTYPE_ENUM.ADM_EXCHANGERECIPIENTTYPE_NONE)
                         {
                             return ConvertToApiSpecificObjectId(findResult.OnPremiseObj);
                         }
@@ -178,7 +178,7 @@ namespace Daldalio.Adaxes.Adsi.Exchange.ObjectReferenceConverters
                     // forwarded by its email address. If it has no address, it falls through to
                     // the normal conversion.
                     if (!IsSameOrganization(obj) || !(obj is Interop.Adsi.Exchange.IAdmExchangeMailOps2 mailOps2) ||
-                        mailOps2.RecipientType == Interop.Adsi.Exchange.ADM_EXCHANGERECIPIENTTYPE_ENUM.ADM_RT_NONE)
+                        mailOps2.RecipientType == Interop.Adsi.Exchange.ADM_EXCHANGERECIPIENTTYPE_ENUM.ADM_EXCHANGERECIPIENTTYPE_NONE)
                     {
                         string emailAddress = GetObjectEmailAddress(obj);
                         if (!string.IsNullOrEmpty(emailAddress))
@@ -667,7 +667,7 @@ namespace Daldalio.Adaxes.Adsi.Exchange.ObjectReferenceConverters
                     // Delegating to an object that is not mail-enabled raises an error naming the
                     // object, rather than passing an id the Exchange API would reject.
                     if (type == ConversionType.ForMailDelegation &&
-                        mailOps2.RecipientType == Interop.Adsi.Exchange.ADM_EXCHANGERECIPIENTTYPE_ENUM.ADM_RT_NONE)
+                        mailOps2.RecipientType == Interop.Adsi.Exchange.ADM_EXCHANGERECIPIENTTYPE_ENUM.ADM_EXCHANGERECIPIENTTYPE_NONE)
                     {
                         string objName = DisplayNameBuilder.GetNameWithPath(
                             obj.ObjectInfo.DN, Utils.ServiceContext.Instance);

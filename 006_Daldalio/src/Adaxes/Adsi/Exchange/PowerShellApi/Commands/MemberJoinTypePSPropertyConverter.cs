@@ -32,7 +32,7 @@ namespace Daldalio.Adaxes.Adsi.Exchange.PowerShellApi.Commands
 					return ClosedValue;
 				case ADM_EXCHANGE_MEMBERJOINTYPE_ENUM.ADM_EXCHANGE_MEMBERJOINTYPE_OPEN:
 					return OpenValue;
-				case ADM_EXCHANGE_MEMBERJOINTYPE_ENUM.ADM_EXCHANGE_MEMBERJOINTYPE_APPROVAL_REQUIRED:
+				case ADM_EXCHANGE_MEMBERJOINTYPE_ENUM.ADM_EXCHANGE_MEMBERJOINTYPE_APPROVALREQUIRED:
 					return ApprovalRequiredValue;
 				default:
 					throw new ArgumentOutOfRangeException("value");
@@ -65,7 +65,7 @@ namespace Daldalio.Adaxes.Adsi.Exchange.PowerShellApi.Commands
 			}
 			else if (StringComparer.OrdinalIgnoreCase.Equals(stringPsValue, ApprovalRequiredValue))
 			{
-				type = ADM_EXCHANGE_MEMBERJOINTYPE_ENUM.ADM_EXCHANGE_MEMBERJOINTYPE_APPROVAL_REQUIRED;
+				type = ADM_EXCHANGE_MEMBERJOINTYPE_ENUM.ADM_EXCHANGE_MEMBERJOINTYPE_APPROVALREQUIRED;
 			}
 
 			return type;
