@@ -92,7 +92,7 @@ namespace Daldalio.Adaxes.Backend
 
 			public static void Location(IAdmReportConfiguration config, string title)
 			{
-				var scope = config.CreateScope(ADM_REPORTSCOPETYPE_ENUM.ADM_REPORTSCOPETYPE_CONTAINER);
+				var scope = config.CreateScope(ADM_REPORTSCOPETYPE_ENUM.ADM_REPORTSCOPETYPE_LOCATION);
 
 				scope.Title = title;
 				scope.ListItemText = ReportStrings.BuiltinReportAdLocationListText;
@@ -114,7 +114,7 @@ namespace Daldalio.Adaxes.Backend
 			/// </summary>
 			public static void Domain(IAdmReportConfiguration config)
 			{
-				var scope = config.CreateScope(ADM_REPORTSCOPETYPE_ENUM.ADM_REPORTSCOPETYPE_CONTAINER);
+				var scope = config.CreateScope(ADM_REPORTSCOPETYPE_ENUM.ADM_REPORTSCOPETYPE_LOCATION);
 
 				scope.Title = ReportStrings.BuiltinReportAdLocationTitle;
 				scope.ListItemText = ReportStrings.BuiltinReportDomainLocationListText;
@@ -263,7 +263,7 @@ namespace Daldalio.Adaxes.Backend
 				IAdmReportConfiguration config,
 				string title)
 			{
-				var scope = config.CreateScope(ADM_REPORTSCOPETYPE_ENUM.ADM_REPORTSCOPETYPE_BUSINESSUNIT);
+				var scope = config.CreateScope(ADM_REPORTSCOPETYPE_ENUM.ADM_REPORTSCOPETYPE_BUSINESSUNITMEMBERS);
 
 				scope.Title = title;
 				scope.ListItemText = ReportStrings.BuiltinReportBusinessUnitListText;

@@ -62,7 +62,7 @@ namespace Daldalio.Adaxes.Management
 				// before only dnsHostName is requested.
 				ds.SearchParameters.PropertiesToLoad.Clear();
 				ds.SearchParameters.PropertiesToLoad.AddRange(
-					"dnsHostName"
+					new[] { "dnsHostName" }
 					);
 
 				foreach (AdmSearchResult item in ds)

@@ -143,7 +143,7 @@ namespace Daldalio.Adaxes.Management {
                // is already gone.
                AdmObjectBinder
                   .BindToObject(holder, admObject.ObjectInfo.ClientContext, admObject.Pipelined)
-                  .DeleteObject(ADM_DELETEOBJECTFLAGS_ENUM.ADM_DELETEOBJECT_NOUNBIND);
+                  .DeleteObject(ADM_DELETEOBJECTFLAGS_ENUM.ADM_DELETEOBJECTFLAGS_AUTO);
             }
 
             // A null or empty array clears the list: holders are deleted and none are created.

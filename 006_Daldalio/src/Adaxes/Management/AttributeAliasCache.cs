@@ -203,7 +203,7 @@ internal class AttributeAliasCache
         // at the next check rather than hidden.
         long usnChanged = ReadUsnChanged(admObj);
         return new CacheInfo(
-            ((IADMs) (object) admObj).GetAliases(Interop.Adsi.Management.ADM_GETATTRALIASMODE_ENUM.ADM_GETATTRALIAS_ALL),
+            ((IADMs) (object) admObj).GetAliases(Interop.Adsi.Management.ADM_GETATTRALIASMODE_ENUM.ADM_GETATTRALIASMODE_MERGED),
             usnChanged
         );
     }

@@ -1299,7 +1299,7 @@ internal static class WebInterfaceCommonConfigHelper
 			return null;
 		}
 		AdmReportArguments admReportArguments = new AdmReportArguments(reportId, null);
-		AdmReportScope admReportScope = new AdmReportScope(ADM_REPORTSCOPETYPE_ENUM.ADM_RSCOPE_PARTITIONS_AND_CONTAINERS);
+		AdmReportScope admReportScope = new AdmReportScope(ADM_REPORTSCOPETYPE_ENUM.ADM_REPORTSCOPETYPE_LOCATION);
 		IAdmReportPredefinedObject admReportPredefinedObject = admReportScope.CreateBaseObject();
 		admReportScope.BaseObjects = new IAdmReportPredefinedObject[1] { admReportPredefinedObject };
 		admReportArguments.Scope = admReportScope;

@@ -796,7 +796,7 @@ namespace Daldalio.Adaxes.Management.WebInterface
 							switch (objectClass)
 							{
 								case "adm-LinkedMailbox":
-									ExchangePropertiesGeneralSettingsDto generalSettings =
+									ExchangeGeneralPropertiesSettingsDto generalSettings =
 										exchangePropertiesSettings.General;
 									if (generalSettings != null)
 									{

@@ -4,6 +4,7 @@ using Daldalio.Adaxes.Interop.Adsi.Management.WebUI.WebUISelection;
 using Daldalio.Adaxes.Management.WebUI.Base;
 using Daldalio.Adaxes.Resources;
 using Daldalio.Adaxes.Adsi.Search;
+using Daldalio.Adaxes.Adsi.Exceptions;
 namespace Daldalio.Adaxes.Management.WebUI
 {
 	/// <summary>

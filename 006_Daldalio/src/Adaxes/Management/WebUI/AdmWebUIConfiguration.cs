@@ -8,6 +8,8 @@ using Daldalio.Adaxes.AccessControl;
 using Daldalio.Adaxes.Interop.Adsi.Cache;
 using Daldalio.Adaxes.Interop.Adsi.Management.WebUI;
 using Daldalio.Adaxes.Adsi.Search;
+using Daldalio.Adaxes.Adsi.PropertyHandlers;
+using Daldalio.Adaxes.Adsi.Utils;
 using IADs = Daldalio.Adaxes.Interop.Adsi.IADs;
 
 namespace Daldalio.Adaxes.Management.WebUI
@@ -226,10 +228,10 @@ namespace Daldalio.Adaxes.Management.WebUI
         /// <summary>
         /// The base handlers go first, then the SAML handler is appended to the same list.
         /// </summary>
-        protected override void AddCustomPropertyHandlers(LinkedList<CustomPropertyHandler> container)
+        protected override void AddCustomPropertyHandlers(List<CustomPropertyHandlerCollection> container)
         {
             base.AddCustomPropertyHandlers(container);
-            AddCustomPropertyHandlers(container, AdmWebUIConfiguration.customPropertyHandlers);
+            container.Add(new CustomPropertyHandlerCollection(AdmWebUIConfiguration.customPropertyHandlers));
         }
 
         /// <summary>

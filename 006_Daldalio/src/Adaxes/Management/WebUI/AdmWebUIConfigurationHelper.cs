@@ -556,7 +556,7 @@ namespace Daldalio.Adaxes.Management.WebUI
             AdmReportArguments reportArguments = new AdmReportArguments(reportId, null);
 
             AdmReportScope reportScope = new AdmReportScope(
-                Interop.Adsi.Reports.ADM_REPORTSCOPETYPE_ENUM.ADM_REPORTSCOPETYPE_CONTAINER);
+                Interop.Adsi.Reports.ADM_REPORTSCOPETYPE_ENUM.ADM_REPORTSCOPETYPE_LOCATION);
             Interop.Adsi.Reports.IAdmReportPredefinedObject obj = reportScope.CreateBaseObject();
             reportScope.BaseObjects = new Interop.Adsi.Reports.IAdmReportPredefinedObject[] { obj };
 

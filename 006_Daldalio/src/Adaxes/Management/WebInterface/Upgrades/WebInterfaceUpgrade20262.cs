@@ -66,7 +66,7 @@ namespace Daldalio.Adaxes.Management.WebInterface.Upgrades
                     case WebInterfaceConfigurationType.CommonSignIn:
                         config.Description = "Configuration.DescriptionBuiltinCommonSignIn";
                         return true;
-                    case WebInterfaceConfigurationType.BuiltinFullAccess:
+                    case WebInterfaceConfigurationType.WebInterface:
                         // Built-in full-access configurations share one type, so the id tells them
                         // apart; a missing id becomes Guid.Empty and matches none of them.
                         var id = ((WebInterfaceConfigurationDto)config).Id ?? Guid.Empty;
