@@ -6,7 +6,6 @@ using Daldalio.Adaxes.Adsi;
 using Daldalio.Adaxes.Interop;
 using Daldalio.Adaxes.Interop.Adsi;
 using Daldalio.Adaxes.Adsi.Exceptions;
-using Daldalio.Adaxes.Interop.Security;
 using Daldalio.Adaxes.Utils.SystemLog;
 using Daldalio.Adaxes.Adsi.Utils;
 
@@ -221,7 +220,7 @@ namespace Daldalio.Adaxes.Management
 
             // Request signing is turned off for the REST API by default.
             AdvancedParameters advancedParameters = new AdvancedParameters();
-            advancedParameters.SetParameter(new AdvancedParameter("Security.RequestSigningEnabled", false));
+            advancedParameters.SetParameter(new AdvancedParameter("Security.RequestSigningEnabled", new object[] { false }));
 
             // All users may use the app, approvals are on, and custom commands start enabled. The
             // per-operation switches are set afterwards by EnableOperations, because that list

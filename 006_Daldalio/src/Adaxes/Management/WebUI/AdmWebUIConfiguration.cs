@@ -327,6 +327,10 @@ namespace Daldalio.Adaxes.Management.WebUI
         {
             private const string propertyName = "adm-WebUISignInSamlSettings";
 
+            public override IEnumerable<string> GetPropertyNames() {
+                return new[] { propertyName };
+            }
+
             public override void PrepareRead(ReadPropertiesContext context) {
             }
 

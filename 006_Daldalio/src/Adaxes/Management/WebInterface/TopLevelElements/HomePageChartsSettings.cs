@@ -56,7 +56,7 @@ namespace Daldalio.Adaxes.Management.WebInterface.TopLevelElements
             {
                 HomePageChartItem chartItem = Charts.GetItem(i);
                 // Missing report arguments become an empty transfer object rather than null.
-                var reportArguments = chartItem.ReportArguments?.ToDto(true, ServiceContext.Instance) ?? new ReportArgumentsDto(null, null);
+                var reportArguments = (chartItem.ReportArguments != null ? ReportDtoConverter.ToDto(chartItem.ReportArguments, true, ServiceContext.Instance) : null) ?? new ReportArgumentsDto(null, null, null, false, true);
 
                 Guid reportId;
                 // Items whose stored ReportId does not parse as a Guid are left out of the result,
