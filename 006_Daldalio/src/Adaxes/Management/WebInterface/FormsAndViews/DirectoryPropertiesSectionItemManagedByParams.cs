@@ -3,6 +3,7 @@ using System.Globalization;
 using System.Xml;
 using System.Xml.Serialization;
 using Daldalio.Adaxes.Management.WebInterface.Common;
+using Daldalio.Adaxes.Adsi;
 
 namespace Daldalio.Adaxes.Management.WebInterface.FormsAndViews
 {

@@ -207,7 +207,7 @@ namespace Daldalio.Adaxes.Management.WebInterface.SignIn.RedirectionConditions
 				if (inputStr.StartsWith("<GUID="))
 				{
 					var targetObject = AdmObjectBinder.BindToObject(
-						new AdsPath(null, inputStr), null, false) as IAdmTop;
+						new AdsPath(null, inputStr), null, false) as IAdmObject;
 
 					return targetObject.ObjectInfo.DN.ToString();
 				}
