@@ -177,7 +177,7 @@ namespace Daldalio.Adaxes.Directory.Connectors
                     var response = LdapRequestHelper.SendDirectoryRequest(
                             connection,
                             request,
-                            ReferralChasing,
+                            (ReferralChasingOptions)ReferralChasing,
                             ClientTimeout,
                             directoryRequestErrorHandler
                     ) as SearchResponse;
@@ -225,7 +225,7 @@ namespace Daldalio.Adaxes.Directory.Connectors
                     var response = await LdapRequestHelper.SendDirectoryRequestAsync(
                         connection,
                         request,
-                        ReferralChasing,
+                        (ReferralChasingOptions)ReferralChasing,
                         ClientTimeout,
                         directoryRequestErrorHandler,
                         cancellationToken) as SearchResponse;
@@ -284,11 +284,11 @@ namespace Daldalio.Adaxes.Directory.Connectors
             var request = new SearchRequest(
                     baseDN,
                     filter,
-                    SearchScope,
+                    (System.DirectoryServices.Protocols.SearchScope)SearchScope,
                     attributesToLoad
             )
             {
-                Aliases = DerefAlias
+                Aliases = (DereferenceAlias)DerefAlias
             };
 
             if (DirectorySynchronization != null)
@@ -1117,7 +1117,7 @@ namespace Daldalio.Adaxes.Directory.Connectors
                                 {
                                     DistinguishedName = BackendInfo.Instance.ExtendingObjectsContainerPath.DN,
                                     Filter = FilterBuilder.CombineWithOr("adm-ExtendingObjectGuid", objectGuids),
-                                    Scope = SearchScope.OneLevel
+                                    Scope = System.DirectoryServices.Protocols.SearchScope.OneLevel
                                 };
 
                                 searchRequest.Attributes.AddRange(Context.GetExtendingAttributesToLoad());

@@ -318,7 +318,7 @@ namespace Daldalio.Adaxes.Directory.Connectors.OnPremise
 				// Without the flag control the server would apply the default descriptor parts;
 				// the context decides which parts (owner, group, DACL, SACL) are written.
 				modifyRequest.Controls.Add(
-					new SecurityDescriptorFlagControl(context.SecurityInfo));
+					new SecurityDescriptorFlagControl((SecurityMasks)context.SecurityInfo));
 			}
 
 			// Send request to appropriate domain controller (if this request isn't empty)

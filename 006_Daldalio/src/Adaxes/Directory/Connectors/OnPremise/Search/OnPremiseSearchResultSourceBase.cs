@@ -72,7 +72,7 @@ namespace Daldalio.Adaxes.Directory.Connectors.OnPremise.Search
 			if (isSecurityDescriptorPropertyToLoad)
 			{
 				SecurityDescriptorFlagControl securityDescriptorFlagControl =
-							new SecurityDescriptorFlagControl(SecurityMasks);
+							new SecurityDescriptorFlagControl((System.DirectoryServices.Protocols.SecurityMasks)SecurityMasks);
 				AttachControlToRequest(request, securityDescriptorFlagControl);
 			}
 
