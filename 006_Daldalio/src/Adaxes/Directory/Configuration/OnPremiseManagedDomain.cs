@@ -189,7 +189,7 @@ internal class OnPremiseManagedDomain : ManagedDomain
 			{
 				continue;
 			}
-			ManagedDomain[] managedDomains = trustedForest.ManagedDomains;
+			var managedDomains = trustedForest.ManagedDomains;
 			foreach (ManagedDomain managedDomain in managedDomains)
 			{
 				if (managedDomain.Status.IsOperating && !trustedDomains.ContainsKey(managedDomain.Name))

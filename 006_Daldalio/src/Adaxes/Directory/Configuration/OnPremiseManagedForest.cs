@@ -78,7 +78,7 @@ internal class OnPremiseManagedForest : ManagedForest
 					List<DN> replicaLocations = new List<DN>();
 					if (result.Properties.Contains("msDS-NC-Replica-Locations"))
 					{
-						object[] locations = result.Properties["msDS-NC-Replica-Locations"].Values;
+						var locations = result.Properties["msDS-NC-Replica-Locations"].Values;
 						foreach (object location in locations)
 						{
 							DN ntdsSettingsDn = new DN((string)location);

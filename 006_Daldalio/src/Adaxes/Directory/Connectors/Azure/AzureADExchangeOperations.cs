@@ -357,7 +357,7 @@ internal class AzureADExchangeOperations : DirectoryConnectorExchangeOperations<
 	private static bool HasExchangeLicense(AzureADSku sku, AzureADAssignedLicense assignedLicense)
 	{
 		IList<string> ignoreExchangeServices = M365ConfigurationSettings.Instance.IgnoreExchangeServices;
-		AzureADServicePlan[] services = sku.Services;
+		var services = sku.Services;
 		foreach (AzureADServicePlan azureADServicePlan in services)
 		{
 			if (assignedLicense.DisabledPlans == null || Array.IndexOf(assignedLicense.DisabledPlans, azureADServicePlan.Id) < 0)

@@ -45,7 +45,7 @@ namespace Daldalio.Adaxes.Directory.Connectors.OnPremise
 
 		public override IDirectorySchema GetDirectorySchema(string forestName)
 		{
-			NtdsServerInfo serverInfo = OnPremiseServerInfoFactory.LookupContextInfo(forestName);
+			var serverInfo = OnPremiseServerInfoFactory.LookupContextInfo(forestName);
 			return serverInfo?.DirectorySchema;
 		}
 

@@ -869,7 +869,7 @@ namespace Daldalio.Adaxes.Directory.Connectors.OnPremise
         {
             // A missing msExchVersion is read as 0 by GetValue<long>, and that 0 is then
             // converted.
-            Version msExchVersion = ExchangeVersionHelper.ConvertBuildNumberToVersion(
+            var msExchVersion = ExchangeVersionHelper.ConvertBuildNumberToVersion(
                 recipient.GetValue<long>("msExchVersion"));
 
             return ExchangeVersionHelper.GetMaxPossibleExchangeVersion(msExchVersion, organization);

@@ -35,8 +35,8 @@ internal class ExtendingObjectSyncDecorator
             "uSNChanged",
             ModificationLog.PropertyName,
         ];
-        _ = ((IADs)extendingObj).GetInfoEx(namesToGetInfo, 0);
-        _ = ((IADs)partner.extendingObj).GetInfoEx(namesToGetInfo, 0);
+        ((IADs)extendingObj).GetInfoEx(namesToGetInfo, 0);
+        ((IADs)partner.extendingObj).GetInfoEx(namesToGetInfo, 0);
 
         var syncedAnyProperty = false;
         foreach (var prop in props)
@@ -246,7 +246,7 @@ internal class ExtendingObjectSyncDecorator
         var convertedValues = PropertyValueHandler.Instance.ConvertValuesFor
             (property, values, source.extendingObj, target.extendingObj);
         ((IADs)target.extendingObj).Put(property, convertedValues);
-        ((IAdmTop)target.extendingObj).SetInfoEx([property]);
+        ((IAdmTop)target.extendingObj).SetInfoEx(new[] { property });
         // The target logs the source's hashes and timestamp, not its own, so the next sync sees
         // equal values with matching log entries.
         target.Log.Append(property, valueHashes, timestamp);
@@ -279,7 +279,7 @@ internal class ExtendingObjectSyncDecorator
                 var converteedValues = PropertyValueHandler.Instance.ConvertValuesFor
                     (property, values, extendingObj, partner.extendingObj);
                 ((IADs)partner.extendingObj).Put(property, converteedValues);
-                ((IAdmTop)partner.extendingObj).SetInfoEx([property]);
+                ((IAdmTop)partner.extendingObj).SetInfoEx(new[] { property });
                 partner.Log.Append(property, valueHashes, timestamp);
             }
             return true;
@@ -313,7 +313,7 @@ internal class ExtendingObjectSyncDecorator
         partnerValues = PropertyValueHandler.Instance.ConvertValuesFor(property,
             values, extendingObj, partner.extendingObj);
         ((IADs)partner.extendingObj).Put(property, partnerValues);
-        ((IAdmTop)partner.extendingObj).SetInfoEx([property]);
+        ((IAdmTop)partner.extendingObj).SetInfoEx(new[] { property });
         partner.Log.Append(property, valueHashes, timestamp);
         return true;
     }
@@ -338,7 +338,7 @@ internal class ExtendingObjectSyncDecorator
     private static ModifyTimestamp GetObjectModifyTimestamp(IAdmObject obj, bool reload)
     {
         if (reload)
-            ((IADs)obj).GetInfoEx(["whenChanged", "uSNChanged"], 0);
+            ((IADs)obj).GetInfoEx(new[] { "whenChanged", "uSNChanged" }, 0);
         var filetime = obj.GetAttributeValue
             ("whenChanged", DateTime.MinValue, false);
         long usn = AdsiHelper.GetLargeIntegerValue(obj, "uSNChanged");
@@ -530,7 +530,7 @@ internal class ExtendingObjectSyncDecorator
             {
                 ((IADs)holder).PutEx(ADS_PROPERTY_OPERATION_ENUM.ADS_PROPERTY_APPEND,
                     PropertyName, itemsToPut.ToArray());
-                ((IAdmTop)holder).SetInfoEx([PropertyName]);
+                ((IAdmTop)holder).SetInfoEx(new[] { PropertyName });
             }
         }
 
@@ -600,7 +600,7 @@ internal class ExtendingObjectSyncDecorator
             {
                 ((IADs)holder).PutEx(ADS_PROPERTY_OPERATION_ENUM.ADS_PROPERTY_DELETE,
                     PropertyName, newItems.ToArray());
-                ((IAdmTop)holder).SetInfoEx([PropertyName]);
+                ((IAdmTop)holder).SetInfoEx(new[] { PropertyName });
             }
         }
 

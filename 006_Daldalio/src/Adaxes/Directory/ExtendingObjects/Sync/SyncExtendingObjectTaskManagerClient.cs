@@ -179,7 +179,7 @@ namespace Daldalio.Adaxes.Directory.ExtendingObjects.Sync
 
         private static CrossServiceSyncRoot GetCrossServiceSyncRoot()
         {
-            string path = BackendInfo.Instance.ExtendingObjectsContainerPath;
+            AdsPath path = BackendInfo.Instance.ExtendingObjectsContainerPath;
 
             var obj = AdmObjectBinder.BindToObject(path, properties: CrossServiceSyncRoot.AllAttributes);
 

@@ -40,7 +40,7 @@ internal static class AttributeOperatorDetector
         var filter2 = LdapFilterComponent.CreateMatchingComponent(attrPlaceholder, LdapMatchingType.GreaterOrEqual, valuePlaceholder);
         treeNode1.CreateAndAddAsChild(filter2);
 
-        var pattern = new AttributeGenericPattern(new PatternInfo(treeNode1), "gt");
+        Pattern pattern = new AttributeGenericPattern(new PatternInfo(treeNode1), "gt");
         patterns.Add(pattern);
 
         // (&(!(a=v))(a<=v)) is strictly less than v.

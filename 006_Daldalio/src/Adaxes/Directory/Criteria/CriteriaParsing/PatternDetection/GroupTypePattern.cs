@@ -88,7 +88,7 @@ namespace Daldalio.Adaxes.Directory.Criteria.CriteriaParsing.PatternDetection
 		/// </summary>
 		private static bool PreCheck(TreeNode<LdapFilterComponentInfo> treeNode, CriteriaParsingContext context)
 		{
-			LdapFilterComponentInfo info = treeNode.FindNode(component =>
+			TreeNode<LdapFilterComponentInfo> info = treeNode.FindNode(component =>
 				StringComparer.OrdinalIgnoreCase.Equals(component.AttributeName, "groupType") &&
 				component.ComponentType == LdapFilterComponentType.Match &&
 				(component.MatchingType == LdapMatchingType.ExtensibleMatch || component.MatchingType == LdapMatchingType.ExtensibleMatch));
@@ -263,12 +263,12 @@ namespace Daldalio.Adaxes.Directory.Criteria.CriteriaParsing.PatternDetection
 		/// </summary>
 		private static GroupTypePattern CreatePattern(LdapFilterComponent component, params string[] values)
 		{
-			return new GroupTypePattern(new PatternInfo(new TreeNode<LdapFilterComponent>(component)), values);
+			return new GroupTypePattern(new PatternInfo(TreeNode<LdapFilterComponent>.CreateRootNode(component)), values);
 		}
 
 		private static GroupTypePattern CreatePatternWithNegation(LdapFilterComponent component, params string[] values)
 		{
-			TreeNode<LdapFilterComponent> node = new TreeNode<LdapFilterComponent>(LdapFilterComponent.CreateNotComponent());
+			TreeNode<LdapFilterComponent> node = TreeNode<LdapFilterComponent>.CreateRootNode(LdapFilterComponent.CreateNotComponent());
 			node.CreateAndAddAsChild(component);
 			return new GroupTypePattern(new PatternInfo(node), values);
 		}
