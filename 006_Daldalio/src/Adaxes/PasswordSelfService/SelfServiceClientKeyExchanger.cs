@@ -449,7 +449,7 @@ namespace Daldalio.Adaxes.PasswordSelfService
 				using(ISearchResultIterator bsri = DirectorySearcherBuilder
 					.Default(new AdsPath(managedDomain.Name, managedDomain.DefaultNamingContext))
 					.DoNotLoadProperties()
-					.Criteria(Directory.Criteria.Criteria.Create(sid, AdmObjectTypes.Computer))
+					.Criteria(Directory.Criteria.Criteria.Create(sid, ObjectClassNames.Computer))
 					.Build()
 					.ExecuteSearch())
 				{

@@ -129,12 +129,12 @@ internal static class AzureADUtils
     /// </summary>
     public static bool IsPropertyReadOnlyOnUpdate(AttributeType property)
     {
-        return (property.OptionsAzureAD & AttributeOptionsAzureAD.WritableOnUpdate) == 0;
+        return (property.OptionsAzureAD & AttributeTypeOptions.CanWrite) == 0;
     }
 
     public static bool IsPropertyReadOnlyOnCreate(AttributeType property)
     {
-        return (property.OptionsAzureAD & AttributeOptionsAzureAD.WritableOnCreate) == 0;
+        return (property.OptionsAzureAD & AttributeTypeOptions.CanWriteOnCreate) == 0;
     }
 
     /// <summary>

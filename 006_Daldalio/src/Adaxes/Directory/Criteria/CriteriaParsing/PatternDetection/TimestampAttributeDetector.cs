@@ -48,7 +48,7 @@ internal class TimestampAttributeDetector
                 return false;
             }
 
-            return attributeType.Syntax.Type == DirectorySyntaxType.IntervalTimestamp;
+            return attributeType.Syntax.Type == SyntaxType.Timestamp;
         });
 
         return timestampComponent != null;

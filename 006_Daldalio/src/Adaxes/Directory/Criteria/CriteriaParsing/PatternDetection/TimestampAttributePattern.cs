@@ -54,7 +54,7 @@ internal class TimestampAttributePattern : TimestampAttributePatternBase
         }
 
         if (context.ParsingContext.Context.Schema.GetAttributeSyntax(attributeName).Type !=
-            DirectorySyntaxType.IntervalTimestamp)
+            SyntaxType.Timestamp)
         {
             return false;
         }
