@@ -133,7 +133,7 @@ namespace Daldalio.Adaxes.CommandPipeline {
 
         [MethodImpl(MethodImplOptions.NoInlining)]
 		private static void HandleSendEventException(Exception e, Delegate d) {
-            Logger.Log(LogEvent.HandlerThrewException, d.Method, d.Method.DeclaringType, e);
+            Logger.Log(LogMessagesService.ErrorCommandQuitHandlerThrownExceptionTemplate, d.Method, d.Method.DeclaringType, new LogMessageOptions { Exception = e });
         }
 
 		#endregion
@@ -276,7 +276,7 @@ namespace Daldalio.Adaxes.CommandPipeline {
                 try {
                     bool restored = queueBackupHelper.LoadCommandQueue(out backupFilePath);
                     if (restored) {
-                        Logger.Log(LogEvent.CommadQueueRestoredAfterInvalidShutdown);
+                        Logger.Log(LogMessagesService.InfoPendingOperationHaveBeenRestored);
                     }
                 } catch (Exception e) {
                     StringBuilder backupPaths = new StringBuilder();
@@ -329,7 +329,7 @@ namespace Daldalio.Adaxes.CommandPipeline {
                 commandsToExec = commandQueue.RecoverCommands();
             } catch (Exception e) {
                 commandsToExec = null;
-                Logger.Log(LogEvent.ErrorOccurredDuringCommandRecovery, new LogMessageOptions() { Exception = e });
+                Logger.Log(LogMessagesService.ErrorFailedToRecoverCommandQueueCommands, new LogMessageOptions() { Exception = e });
             }
             executionLogManager = new ExecutionLogManager(ExecutionLogManagerContainerRdn, commandQueue.Container);
 
@@ -341,7 +341,7 @@ namespace Daldalio.Adaxes.CommandPipeline {
                 try {
                     commandQueue.ExecuteRecoveredCommands(commandsToExec);
                 } catch (Exception e) {
-                    Logger.Log(LogEvent.ErrorOccurredDuringRecoveredCommandsExecution, new LogMessageOptions() { Exception = e });
+                    Logger.Log(LogMessagesService.ErrorFailedToExecuteRecoveredQueueCommands, new LogMessageOptions() { Exception = e });
                 }
             }
 
@@ -366,21 +366,21 @@ namespace Daldalio.Adaxes.CommandPipeline {
             string appDataBackupDirPath = Path.Combine(appDataTempDir, @"AdaxesCommandQueueBackup");
             string appDataDir = AdaxesEnvironment.GetCommonApplicationDataDirectory();
             string adaxesBackupDirPath = Path.Combine(appDataDir, @"AdaxesCommandQueueBackup");
-            bool backupDirInProgramdataExisted = Directory.Exists(appDataBackupDirPath);
-            bool backupDirInAdaxesDataExisted = Directory.Exists(adaxesBackupDirPath);
+            bool backupDirInProgramdataExisted = System.IO.Directory.Exists(appDataBackupDirPath);
+            bool backupDirInAdaxesDataExisted = System.IO.Directory.Exists(adaxesBackupDirPath);
             // When a base folder already exists, a failure to prepare the second folder is ignored
             // and only the first file is used.
             if (backupDirInProgramdataExisted || backupDirInAdaxesDataExisted) {
                 appDataBackupDirPath = Path.Combine(appDataBackupDirPath, serverId);
-                if (!Directory.Exists(appDataBackupDirPath)) {
-                    Directory.CreateDirectory(appDataBackupDirPath);
+                if (!System.IO.Directory.Exists(appDataBackupDirPath)) {
+                    System.IO.Directory.CreateDirectory(appDataBackupDirPath);
                 }
                 string appDataBackupFilePath = Path.Combine(appDataBackupDirPath, @"AdaxesCommandQueueBackup.ldif");
                 queueBackupHelper.BackupFiles.Add(appDataBackupFilePath);
                 adaxesBackupDirPath = Path.Combine(adaxesBackupDirPath, serverId);
                 try {
-                    if (!Directory.Exists(adaxesBackupDirPath)) {
-                        Directory.CreateDirectory(adaxesBackupDirPath);
+                    if (!System.IO.Directory.Exists(adaxesBackupDirPath)) {
+                        System.IO.Directory.CreateDirectory(adaxesBackupDirPath);
                     }
                     string adaxesBackupFilePath = Path.Combine(adaxesBackupDirPath, @"AdaxesCommandQueueBackup.ldif");
                     queueBackupHelper.BackupFiles.Add(adaxesBackupFilePath);
@@ -388,7 +388,7 @@ namespace Daldalio.Adaxes.CommandPipeline {
                 }
             } else {
                 appDataBackupDirPath = Path.Combine(appDataBackupDirPath, serverId);
-                Directory.CreateDirectory(appDataBackupDirPath);
+                System.IO.Directory.CreateDirectory(appDataBackupDirPath);
                 string appDataBackupFilePath = Path.Combine(appDataBackupDirPath, @"AdaxesCommandQueueBackup.ldif");
                 string obsoleteAppDataBackupFilePath = Path.Combine(appDataTempDir, @"AdaxesCommandQueueBackup.ldif");
                 try {
@@ -404,7 +404,7 @@ namespace Daldalio.Adaxes.CommandPipeline {
                 string adaxesBackupFilePath = Path.Combine(adaxesBackupDirPath, @"AdaxesCommandQueueBackup.ldif");
                 string strOldFilePath = Path.Combine(appDataDir, @"AdaxesCommandQueueBackup.ldif");
                 try {
-                    Directory.CreateDirectory(adaxesBackupDirPath);
+                    System.IO.Directory.CreateDirectory(adaxesBackupDirPath);
                     if (File.Exists(strOldFilePath)) {
                         File.Move(strOldFilePath, adaxesBackupFilePath);
                     }
@@ -481,9 +481,9 @@ namespace Daldalio.Adaxes.CommandPipeline {
             try {
                 var queueBackupHelper = CreateCommandQueueBackupHelper();
                 queueBackupHelper.SaveCommandQueue();
-                Logger.Log(LogEvent.CommadQueueSavedForRestore);
+                Logger.Log(LogMessagesService.InfoPendingOperationHaveBeenBackedUp);
             } catch (Exception e) {
-                Logger.Log(LogEvent.ErrorOccurredDuringCommandQueueSave, new LogMessageOptions() { Exception = e });
+                Logger.Log(LogMessagesService.ErrorBackupPendingOperations, new LogMessageOptions() { Exception = e });
             }
         }
 
@@ -575,14 +575,14 @@ namespace Daldalio.Adaxes.CommandPipeline {
 
             if (!initialized) {
                 InvalidOperationException e = new InvalidOperationException(Strings.ErrorPipelineProcessorNotInitialized);
-                command.ExecutionLog.Add(new AdmExecutionLogEntry(HResultConstants.E_Unexpected, MessageType.Error, e.ToString(), Strings.PipelineProcessorName));
+                command.ExecutionLog.Add(new AdmExecutionLogEntry(ComHresult.E_UNEXPECTED, MessageType.Error, e.ToString(), Strings.PipelineProcessorName));
                 throw new CommandProcessingException(string.Format(CultureInfo.CurrentCulture, Strings.ErrorCommandFailedToProcessTemplate, command), e);
             }
             // During shutdown only commands already in the queue may still pass, so queued work
             // can finish before the queue is saved.
             if (shutdown && !CommandQueue.Contains(command.Id)) {
                 ShutdownException e = new ShutdownException(Strings.ErrorApplicationServiceIsBeingShutdown);
-                command.ExecutionLog.Add(new AdmExecutionLogEntry(HResultConstants.E_Unexpected, MessageType.Error, e.ToString(), Strings.PipelineProcessorName));
+                command.ExecutionLog.Add(new AdmExecutionLogEntry(ComHresult.E_UNEXPECTED, MessageType.Error, e.ToString(), Strings.PipelineProcessorName));
                 throw e;
             }
 
@@ -591,7 +591,7 @@ namespace Daldalio.Adaxes.CommandPipeline {
                 command.State == OPERATION_STATE_ENUM.ADM_OPERATION_STATE_PROCESSED ||
                 command.State == OPERATION_STATE_ENUM.ADM_OPERATION_STATE_DECLINED) {
                 string stateStr = string.Format(CultureInfo.CurrentCulture, Strings.ErrorExecLogCommandStateIsIncorrectTemplate, command.State);
-                command.ExecutionLog.Add(new AdmExecutionLogEntry(HResultConstants.E_Argument, MessageType.Error, stateStr, Strings.PipelineProcessorName));
+                command.ExecutionLog.Add(new AdmExecutionLogEntry(ComHresult.E_INVALIDARG, MessageType.Error, stateStr, Strings.PipelineProcessorName));
                 throw new ArgumentException(string.Format(CultureInfo.CurrentCulture, Strings.ErrorCommandStateIsIncorrectTemplate, command, command.State));
             }
 
@@ -619,7 +619,7 @@ namespace Daldalio.Adaxes.CommandPipeline {
             } else if (startingProcessorId != Guid.Empty) {
                 if (!processorIter.MoveTo(startingProcessorId)) {
                     string stateStr = string.Format(CultureInfo.CurrentCulture, Strings.ErrorExecLogStartingPipelineProcessorNotRegisteredTemplate, startingProcessorId);
-                    command.ExecutionLog.Add(new AdmExecutionLogEntry(HResultConstants.E_Argument, MessageType.Error, stateStr, Strings.PipelineProcessorName));
+                    command.ExecutionLog.Add(new AdmExecutionLogEntry(ComHresult.E_INVALIDARG, MessageType.Error, stateStr, Strings.PipelineProcessorName));
                     throw new ArgumentException(string.Format(CultureInfo.CurrentCulture, Strings.ErrorStartingPipelineProcessorNotRegisteredTemplate, command, startingProcessorId));
                 }
                 // The iterator is put one step before the stored processor because the loops below
@@ -728,7 +728,7 @@ namespace Daldalio.Adaxes.CommandPipeline {
                             if ((oldState == OPERATION_STATE_ENUM.ADM_OPERATION_STATE_DECLINED && command.State != OPERATION_STATE_ENUM.ADM_OPERATION_STATE_DECLINED) ||
                                 (oldState == OPERATION_STATE_ENUM.ADM_OPERATION_STATE_PROCESSED && command.State != OPERATION_STATE_ENUM.ADM_OPERATION_STATE_PROCESSED) ||
                                 (oldState == OPERATION_STATE_ENUM.ADM_OPERATION_STATE_SUSPENDED && command.State != OPERATION_STATE_ENUM.ADM_OPERATION_STATE_SUSPENDED)) {
-                                Logger.Log(LogEvent.WarningProcessorSetIncorrectCommandState, processorIter.Current.Name, command.State, command, oldState);
+                                Logger.Log(LogMessagesService.WarningProcessorSetIncorrectCommandState, new object[] { processorIter.Current.Name, command.State, command, oldState });
                                 command.State = oldState;
                             }
 
@@ -740,16 +740,16 @@ namespace Daldalio.Adaxes.CommandPipeline {
                             command.State = OPERATION_STATE_ENUM.ADM_OPERATION_STATE_SUCCESSFULLY_EXECUTED;
                         }
                     } catch (DelayCommandException e) {
-                        command.ExecutionLog.Add(new AdmExecutionLogEntry(HResultConstants.S_ExecLog_Message, MessageType.Information, e.Message, null));
+                        command.ExecutionLog.Add(new AdmExecutionLogEntry(ComHresult.S_OK, MessageType.Information, e.Message, null));
                         if (command.State == OPERATION_STATE_ENUM.ADM_OPERATION_STATE_NEW) {
                             command.State = OPERATION_STATE_ENUM.ADM_OPERATION_STATE_SUCCESSFULLY_EXECUTED;
                         }
                         throw;
                     } catch (Exception e) {
                         command.State = OPERATION_STATE_ENUM.ADM_OPERATION_STATE_DECLINED;
-                        Logger.Log(LogEvent.ProcessCommandUnhandledException, new LogMessageOptions() { Exception = e });
+                        Logger.Log(LogMessagesService.ErrorUnhandledExceptionThrownWhileProcessingCommand, new LogMessageOptions() { Exception = e });
                         string message = string.Format(CultureInfo.CurrentCulture, Strings.ExecutionLogErrorUnhandledExceptionThrownWhileProcessingCommandTemplate, e);
-                        command.ExecutionLog.Add(new AdmExecutionLogEntry(HResultConstants.E_Unexpected, MessageType.Error, message, Strings.PipelineProcessorName));
+                        command.ExecutionLog.Add(new AdmExecutionLogEntry(ComHresult.E_UNEXPECTED, MessageType.Error, message, Strings.PipelineProcessorName));
                     }
                 } finally {
                     OnCommandEvent(PreCommandQuit, command);
@@ -782,12 +782,12 @@ namespace Daldalio.Adaxes.CommandPipeline {
                  command.State == OPERATION_STATE_ENUM.ADM_OPERATION_STATE_SUCCESSFULLY_EXECUTED ||
                  command.State == OPERATION_STATE_ENUM.ADM_OPERATION_STATE_UNINITIALIZED) {
 
-                Logger.Log(LogEvent.WarningProcessorSetIncorrectCommandState, processor.Name, command.State, command, OPERATION_STATE_ENUM.ADM_OPERATION_STATE_NEW);
+                Logger.Log(LogMessagesService.WarningProcessorSetIncorrectCommandState, new object[] { processor.Name, command.State, command, OPERATION_STATE_ENUM.ADM_OPERATION_STATE_NEW });
                 command.State = OPERATION_STATE_ENUM.ADM_OPERATION_STATE_NEW;
             }
 
             if (command.ExecutionStage != expectedExecStage) {
-                Logger.Log(LogEvent.WarningProcessorSetIncorrectCommandStage, processor.Name, command.ExecutionStage, command, expectedExecStage);
+                Logger.Log(LogMessagesService.WarningProcessorSetIncorrectExecutionStage, new object[] { processor.Name, command.ExecutionStage, command, expectedExecStage });
                 command.ExecutionStage = expectedExecStage;
             }
         }
@@ -809,7 +809,7 @@ namespace Daldalio.Adaxes.CommandPipeline {
                 return;
             }
 
-            Logger.Log(LogEvent.CommandProcessorThrewException, processor.Name, command, new LogMessageOptions() { Exception = e });
+            Logger.Log(LogMessagesService.ErrorCommandProcessorThrewException, processor.Name, command, new LogMessageOptions() { Exception = e });
 
             string message = FormattedMessageUtils.Format(new CommandProcessingException(string.Format(CultureInfo.CurrentCulture, Strings.ErrorExecLogCmmandProcessorThrewExceptionTemplate, processor.Name), e), FormattedMessageContent.BriefStackTrace);
             command.ExecutionLog.Add(new AdmExecutionLogEntry((int)ComHresult.E_FAIL, MessageType.Error, message, processor.Name));

@@ -295,7 +295,7 @@ namespace Daldalio.Adaxes.Adsi.Utils
       /// <param name="pipelined">Specifies whether the object version needed is
       /// pipelined.</param>
       /// <returns>The converted object or same object if the conversion is not needed.</returns>
-      public static T GetPipelined<T>(this T obj, bool pipelined)
+      public static T GetPipelined<T>(this T obj, bool pipelined = true)
       {
          // A null input gives default(T), even when a non-null object was expected.
          if (obj == null)
@@ -639,7 +639,7 @@ namespace Daldalio.Adaxes.Adsi.Utils
          else
          {
             // Bind the object to find out it's path
-            IAdmObject admObj = AdmObjectLocator.Instance
+            Search.AdmSearchResult admObj = AdmObjectLocator.Instance
                .Locate(objectPath, pipelined: false);
 
             adsPath = admObj.AdsPath;

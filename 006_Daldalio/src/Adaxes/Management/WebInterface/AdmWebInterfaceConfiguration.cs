@@ -348,7 +348,7 @@ namespace Daldalio.Adaxes.Management.WebInterface
 				.SizeLimit(1)
 				.AddPropertiesToLoad("adm-Priority")
 				.Criteria(new Directory.Criteria.Criteria().AddType(
-				"adm-WebUITypeConfiguration", null))
+				"adm-WebUITypeConfiguration"))
 				.Build();
 
 			try
@@ -453,7 +453,7 @@ namespace Daldalio.Adaxes.Management.WebInterface
 		/// </summary>
 		public static WebInterfaceSelectionSettings GetWebInterfaceSelection(
 			IAdmObject admObject,
-			System.Collections.Generic.Dictionary<Daldalio.Adaxes.Models.DirectoryObjectKey, Daldalio.Adaxes.Models.Directory.DirectoryObjectReference.ReferencedObjectInfoDto> referencedObjects)
+			System.Collections.Generic.Dictionary<Daldalio.Adaxes.Models.DirectoryObjectKey, Daldalio.Adaxes.Models.Directory.DirectoryObjectReference.ReferencedObjectInfoDto> referencedObjects = null)
 		{
 			return WebInterfaceCommonConfigHelper.DeserializeValue<WebInterfaceSelectionSettings>(
 				admObject,

@@ -1,4 +1,5 @@
 using Daldalio.Adaxes.Adsi;
+using Daldalio.Adaxes.Adsi.Utils;
 using Daldalio.Adaxes.Interop;
 using Daldalio.Adaxes.Interop.Adsi;
 using Daldalio.Adaxes.Interop.Adsi.Cache;
@@ -10,6 +11,7 @@ using Daldalio.Adaxes.Utils;
 using System;
 using System.Collections.Generic;
 using System.Globalization;
+using Daldalio.Adaxes.Adsi.Search;
 
 namespace Daldalio.Adaxes.Management.WebUI
 {
