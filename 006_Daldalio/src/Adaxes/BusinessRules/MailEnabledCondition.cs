@@ -133,7 +133,7 @@ namespace Daldalio.Adaxes.BusinessRules
 
             // Only the mail user recipient type counts as mail-enabled. A user mailbox is not
             // counted, so this condition and the mailbox condition are true for different objects.
-            bool isMailEnabled = ADM_EXCHANGERECIPIENTTYPE_ENUM.ADM_EXCH_RECIPIENT_TYPE_MAILUSER == adsiExchangeMailbox.RecipientType;
+            bool isMailEnabled = ADM_EXCHANGERECIPIENTTYPE_ENUM.ADM_EXCHANGERECIPIENTTYPE_MAILENABLED == adsiExchangeMailbox.RecipientType;
             // With ADM_IS a mail user gives true; with ADM_IS_NOT any other recipient type gives
             // true. An unknown operator gives false either way.
             return isMailEnabled ? IsOperator == ADM_ISOPERATOR_ENUM.ADM_ISOPERATOR_IS : IsOperator == ADM_ISOPERATOR_ENUM.ADM_ISOPERATOR_ISNOT;

@@ -131,7 +131,7 @@ namespace Daldalio.Adaxes.BusinessRules
 
             // Only a recipient type of user mailbox counts as mailbox-enabled; a mail user or any
             // other recipient type is treated as not enabled.
-            bool isMailboxEnabled = ADM_EXCHANGERECIPIENTTYPE_ENUM.ADM_EXCH_RECIPIENT_TYPE_USERMAILBOX == adsiExchangeMailbox.RecipientType;
+            bool isMailboxEnabled = ADM_EXCHANGERECIPIENTTYPE_ENUM.ADM_EXCHANGERECIPIENTTYPE_MAILBOXENABLED == adsiExchangeMailbox.RecipientType;
             // With ADM_IS a mailbox gives true; with ADM_IS_NOT the absence of a mailbox gives
             // true. Any other operator value makes the condition false in both cases.
             return isMailboxEnabled ? IsOperator == ADM_ISOPERATOR_ENUM.ADM_ISOPERATOR_IS : IsOperator == ADM_ISOPERATOR_ENUM.ADM_ISOPERATOR_ISNOT;

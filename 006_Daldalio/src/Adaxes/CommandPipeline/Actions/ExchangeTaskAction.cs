@@ -335,27 +335,27 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions
 
 			if (String.Compare("mailbox-enable", typeArg, StringComparison.OrdinalIgnoreCase) == 0)
 			{
-				return (taskType == ADM_EXCHANGETASKTYPE_ENUM.adm2EXT_CREATE_MAILBOX);
+				return (taskType == ADM_EXCHANGETASKTYPE_ENUM.ADM_EXCHANGETASKTYPE_CREATEMAILBOX);
 			}
 
 			if (String.Compare("mailbox-disable", typeArg, StringComparison.OrdinalIgnoreCase) == 0)
 			{
-				return (taskType == ADM_EXCHANGETASKTYPE_ENUM.adm2EXT_DELETE_MAILBOX);
+				return (taskType == ADM_EXCHANGETASKTYPE_ENUM.ADM_EXCHANGETASKTYPE_DELETEMAILBOX);
 			}
 
 			if (String.Compare("mail-enable", typeArg, StringComparison.OrdinalIgnoreCase) == 0)
 			{
-				return (taskType == ADM_EXCHANGETASKTYPE_ENUM.adm2EXT_MAIL_ENABLE);
+				return (taskType == ADM_EXCHANGETASKTYPE_ENUM.ADM_EXCHANGETASKTYPE_MAILENABLE);
 			}
 
 			if (String.Compare("mail-disable", typeArg, StringComparison.OrdinalIgnoreCase) == 0)
 			{
-				return (taskType == ADM_EXCHANGETASKTYPE_ENUM.adm2EXT_MAIL_DISABLE);
+				return (taskType == ADM_EXCHANGETASKTYPE_ENUM.ADM_EXCHANGETASKTYPE_MAILDISABLE);
 			}
 
 			if (String.Compare("create linked mailbox", typeArg, StringComparison.OrdinalIgnoreCase) == 0)
 			{
-				return (taskType == ADM_EXCHANGETASKTYPE_ENUM.adm2EXT_CREATE_LINKED_MAILBOX);
+				return (taskType == ADM_EXCHANGETASKTYPE_ENUM.ADM_EXCHANGETASKTYPE_CREATELINKEDMAILBOX);
 			}
 
 			return false;
@@ -375,7 +375,7 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions
 			XmlSerializationHelper.WriteIntAttribute(writer, attrTaskType, null, (int)TaskType);
 			// The selection type is written only for mailbox creation. On read it is optional, so
 			// for other task types it comes back as the value returned for a missing attribute.
-			if (TaskType == ADM_EXCHANGETASKTYPE_ENUM.adm2EXT_CREATE_MAILBOX)
+			if (TaskType == ADM_EXCHANGETASKTYPE_ENUM.ADM_EXCHANGETASKTYPE_CREATEMAILBOX)
 			{
 				XmlSerializationHelper.WriteIntAttribute(writer, attrMailboxSelectionType, null, (int)MailboxStorageSelectionType);
 			}
@@ -609,19 +609,19 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions
 			operationTypes.Add("exchange task");
 			switch (TaskType)
 			{
-				case ADM_EXCHANGETASKTYPE_ENUM.adm2EXT_CREATE_MAILBOX:
+				case ADM_EXCHANGETASKTYPE_ENUM.ADM_EXCHANGETASKTYPE_CREATEMAILBOX:
 					operationTypes.Add("mailbox-enable");
 					break;
-				case ADM_EXCHANGETASKTYPE_ENUM.adm2EXT_DELETE_MAILBOX:
+				case ADM_EXCHANGETASKTYPE_ENUM.ADM_EXCHANGETASKTYPE_DELETEMAILBOX:
 					operationTypes.Add("mailbox-disable");
 					break;
-				case ADM_EXCHANGETASKTYPE_ENUM.adm2EXT_MAIL_ENABLE:
+				case ADM_EXCHANGETASKTYPE_ENUM.ADM_EXCHANGETASKTYPE_MAILENABLE:
 					operationTypes.Add("mail-enable");
 					break;
-				case ADM_EXCHANGETASKTYPE_ENUM.adm2EXT_MAIL_DISABLE:
+				case ADM_EXCHANGETASKTYPE_ENUM.ADM_EXCHANGETASKTYPE_MAILDISABLE:
 					operationTypes.Add("mail-disable");
 					break;
-				case ADM_EXCHANGETASKTYPE_ENUM.adm2EXT_CREATE_LINKED_MAILBOX:
+				case ADM_EXCHANGETASKTYPE_ENUM.ADM_EXCHANGETASKTYPE_CREATELINKEDMAILBOX:
 					operationTypes.Add("create linked mailbox");
 					break;
 			}
@@ -639,31 +639,31 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions
 
 			CheckTargetObject(targetObject, true);
 
-			if (TaskType == ADM_EXCHANGETASKTYPE_ENUM.adm2EXT_CREATE_MAILBOX)
+			if (TaskType == ADM_EXCHANGETASKTYPE_ENUM.ADM_EXCHANGETASKTYPE_CREATEMAILBOX)
 			{
 				CreateMailbox(targetObject);
 				return null;
 			}
 
-			if (TaskType == ADM_EXCHANGETASKTYPE_ENUM.adm2EXT_DELETE_MAILBOX)
+			if (TaskType == ADM_EXCHANGETASKTYPE_ENUM.ADM_EXCHANGETASKTYPE_DELETEMAILBOX)
 			{
 				DeleteMailbox(targetObject);
 				return null;
 			}
 
-			if (TaskType == ADM_EXCHANGETASKTYPE_ENUM.adm2EXT_MAIL_ENABLE)
+			if (TaskType == ADM_EXCHANGETASKTYPE_ENUM.ADM_EXCHANGETASKTYPE_MAILENABLE)
 			{
 				MailEnable(targetObject);
 				return null;
 			}
 
-			if (TaskType == ADM_EXCHANGETASKTYPE_ENUM.adm2EXT_MAIL_DISABLE)
+			if (TaskType == ADM_EXCHANGETASKTYPE_ENUM.ADM_EXCHANGETASKTYPE_MAILDISABLE)
 			{
 				MailDisable(targetObject);
 				return null;
 			}
 
-			if (TaskType == ADM_EXCHANGETASKTYPE_ENUM.adm2EXT_CREATE_LINKED_MAILBOX)
+			if (TaskType == ADM_EXCHANGETASKTYPE_ENUM.ADM_EXCHANGETASKTYPE_CREATELINKEDMAILBOX)
 			{
 				CreateLinkedMailbox(targetObject);
 				return null;
@@ -693,7 +693,7 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions
 			// Unique names are built only for linked mailbox creation and only when enabled. They
 			// are computed once, when the command is made, and the properties are overwritten with
 			// the unique values, so a second call builds on the already adjusted names.
-			if ((taskType == ADM_EXCHANGETASKTYPE_ENUM.adm2EXT_CREATE_LINKED_MAILBOX)
+			if ((taskType == ADM_EXCHANGETASKTYPE_ENUM.ADM_EXCHANGETASKTYPE_CREATELINKEDMAILBOX)
 				&& (NeedBuildUniqueNames == true))
 			{
 				if (!String.IsNullOrEmpty(Name))
@@ -723,7 +723,7 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions
 			string targetObjectName = context.GetTargetObjectDisplayName();
 			string operationDescription;
 
-			if (TaskType == ADM_EXCHANGETASKTYPE_ENUM.adm2EXT_CREATE_MAILBOX)
+			if (TaskType == ADM_EXCHANGETASKTYPE_ENUM.ADM_EXCHANGETASKTYPE_CREATEMAILBOX)
 			{
 				// format an alias with highlighting
 				string aliasStr = context.Formatter.EnclosePropertyValue(this.MailAlias);
@@ -745,7 +745,7 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions
 					CultureInfo.CurrentCulture, templateKey,
 					targetObjectName, aliasStr, storageNameStr);
 			}
-			else if (TaskType == ADM_EXCHANGETASKTYPE_ENUM.adm2EXT_DELETE_MAILBOX)
+			else if (TaskType == ADM_EXCHANGETASKTYPE_ENUM.ADM_EXCHANGETASKTYPE_DELETEMAILBOX)
 			{
 				if (context.ObjTypeFormat)
 				{
@@ -756,17 +756,17 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions
 					operationDescription = string.Format(CultureInfo.CurrentCulture, ActionNameTemplates.ExchangeDeleteMailboxTargetObjectDefinedCapitalized, targetObjectName);
 				}
 			}
-			else if (TaskType == ADM_EXCHANGETASKTYPE_ENUM.adm2EXT_MAIL_ENABLE)
+			else if (TaskType == ADM_EXCHANGETASKTYPE_ENUM.ADM_EXCHANGETASKTYPE_MAILENABLE)
 			{
 				operationDescription = this.GetMailEnableOperationName(targetObjectName, context);
 			}
-			else if (TaskType == ADM_EXCHANGETASKTYPE_ENUM.adm2EXT_MAIL_DISABLE)
+			else if (TaskType == ADM_EXCHANGETASKTYPE_ENUM.ADM_EXCHANGETASKTYPE_MAILDISABLE)
 			{
 				operationDescription = string.Format(
 					CultureInfo.CurrentCulture, ActionNameTemplates.ExchangeMailDisablePresentCapitalized,
 					targetObjectName);
 			}
-			else if (TaskType == ADM_EXCHANGETASKTYPE_ENUM.adm2EXT_CREATE_LINKED_MAILBOX)
+			else if (TaskType == ADM_EXCHANGETASKTYPE_ENUM.ADM_EXCHANGETASKTYPE_CREATELINKEDMAILBOX)
 			{
 				operationDescription = this.GetCreateLinkedMailboxOperationName(targetObjectName, context);
 			}

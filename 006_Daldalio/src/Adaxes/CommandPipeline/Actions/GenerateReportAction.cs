@@ -122,11 +122,11 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions
 		{
 			switch (this.Stage)
 			{
-				case ADM_GENERATEREPORTACTIONSTAGE_ENUM.ADM_GENERATEREPORT_START:
+				case ADM_GENERATEREPORTACTIONSTAGE_ENUM.ADM_GENERATEREPORTACTIONSTAGE_START:
 					{
 						return (String.Compare("generate report start", typeArg, StringComparison.OrdinalIgnoreCase) == 0);
 					}
-				case ADM_GENERATEREPORTACTIONSTAGE_ENUM.ADM_GENERATEREPORT_FINISH:
+				case ADM_GENERATEREPORTACTIONSTAGE_ENUM.ADM_GENERATEREPORTACTIONSTAGE_FINISH:
 					{
 						return (String.Compare("generate report finish", typeArg, StringComparison.OrdinalIgnoreCase) == 0);
 					}
@@ -151,11 +151,11 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions
 
 			switch (this.Stage)
 			{
-				case ADM_GENERATEREPORTACTIONSTAGE_ENUM.ADM_GENERATEREPORT_START:
+				case ADM_GENERATEREPORTACTIONSTAGE_ENUM.ADM_GENERATEREPORTACTIONSTAGE_START:
 					{
                         return GenerateReport(targetObject);
 					}
-                case ADM_GENERATEREPORTACTIONSTAGE_ENUM.ADM_GENERATEREPORT_FINISH:
+                case ADM_GENERATEREPORTACTIONSTAGE_ENUM.ADM_GENERATEREPORTACTIONSTAGE_FINISH:
 					{
 						this.CopyExecutionLog();
                         if (this.exception != null)
@@ -207,7 +207,7 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions
                 recipientDisplayName = null;
             }
 
-            starting = (this.Stage == ADM_GENERATEREPORTACTIONSTAGE_ENUM.ADM_GENERATEREPORT_START);
+            starting = (this.Stage == ADM_GENERATEREPORTACTIONSTAGE_ENUM.ADM_GENERATEREPORTACTIONSTAGE_START);
 
             var objectDisplayName = context.GetTargetObjectDisplayName(ObjectDisplayNameOptions.None);
 
@@ -394,12 +394,12 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions
 
 			switch (this.Stage)
 			{
-				case ADM_GENERATEREPORTACTIONSTAGE_ENUM.ADM_GENERATEREPORT_START:
+				case ADM_GENERATEREPORTACTIONSTAGE_ENUM.ADM_GENERATEREPORTACTIONSTAGE_START:
 					{
                         operationTypes.Add("generate report start");
 						break;
 					}
-				case ADM_GENERATEREPORTACTIONSTAGE_ENUM.ADM_GENERATEREPORT_FINISH:
+				case ADM_GENERATEREPORTACTIONSTAGE_ENUM.ADM_GENERATEREPORTACTIONSTAGE_FINISH:
 					{
                         operationTypes.Add("generate report finish");
 						break;
@@ -560,7 +560,7 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions
 			}
 
 			IAdmListItems itemEnum = report.Generate(this.args);
-			if (this.stage == ADM_GENERATEREPORTACTIONSTAGE_ENUM.ADM_GENERATEREPORT_START)
+			if (this.stage == ADM_GENERATEREPORTACTIONSTAGE_ENUM.ADM_GENERATEREPORTACTIONSTAGE_START)
 			{
 				//это реальное исполнение. надо по окончанию переисполнить.
 				AdmObjectPipelined reportPipelined = AdsiHelper.GetPipelined((IAdmTop)targetObject, true) as AdmObjectPipelined;

@@ -79,7 +79,7 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions
             string t = Resources.ActionNameTemplates.GetMailSettingsPresentCapitalized;
             IAdmExchangeMailOps targetObjectMailOps = context.TargetObject as IAdmExchangeMailOps;
             if (targetObjectMailOps != null
-                && targetObjectMailOps.RecipientType == ADM_EXCHANGERECIPIENTTYPE_ENUM.ADM_RECIPIENTTYPE_MAILBOX)
+                && targetObjectMailOps.RecipientType == ADM_EXCHANGERECIPIENTTYPE_ENUM.ADM_EXCHANGERECIPIENTTYPE_MAILBOXENABLED)
             {
                 t = Resources.ActionNameTemplates.GetMailboxSettingsPresentCapitalized;
             }

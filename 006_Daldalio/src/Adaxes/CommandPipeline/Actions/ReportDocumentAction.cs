@@ -58,7 +58,7 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions
         private static readonly XmlQualifiedName xsdTypeQualifiedName = 
             new XmlQualifiedName(xsdType, XmlSerializationHelper.AdaxesXmlNamespace);
 
-        private ADM_REPORTDOCUMENTACTIONTYPE_ENUM actionType = ADM_REPORTDOCUMENTACTIONTYPE_ENUM.ADM_REPORTDOCUMENTACTION_TYPE_CREATE;
+        private ADM_REPORTDOCUMENTACTIONTYPE_ENUM actionType = ADM_REPORTDOCUMENTACTIONTYPE_ENUM.ADM_REPORTDOCUMENTACTIONTYPE_CREATE;
         private ADM_REPORTDOCUMENTTYPE_ENUM documentType = ADM_REPORTDOCUMENTTYPE_ENUM.ADM_REPORTDOCUMENT_TYPE_DETAIL;
         private string documentName;
         private Guid recipientGuid = Guid.Empty;
@@ -178,9 +178,9 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions
             // string.
             switch (ActionType)
             {
-                case ADM_REPORTDOCUMENTACTIONTYPE_ENUM.ADM_REPORTDOCUMENTACTION_TYPE_CREATE:
+                case ADM_REPORTDOCUMENTACTIONTYPE_ENUM.ADM_REPORTDOCUMENTACTIONTYPE_CREATE:
                     return string.Compare(OperationTypeCreateReportDocument, typeArg, StringComparison.OrdinalIgnoreCase) == 0;
-                case ADM_REPORTDOCUMENTACTIONTYPE_ENUM.ADM_REPORTDOCUMENTACTION_TYPE_DELIVER:
+                case ADM_REPORTDOCUMENTACTIONTYPE_ENUM.ADM_REPORTDOCUMENTACTIONTYPE_DELIVER:
                     return string.Compare(OperationTypeDeliverReportDocument, typeArg, StringComparison.OrdinalIgnoreCase) == 0;
             }
 
@@ -273,10 +273,10 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions
             // Other action types add nothing, matching IsOperationOfType.
             switch (ActionType)
             {
-                case ADM_REPORTDOCUMENTACTIONTYPE_ENUM.ADM_REPORTDOCUMENTACTION_TYPE_CREATE:
+                case ADM_REPORTDOCUMENTACTIONTYPE_ENUM.ADM_REPORTDOCUMENTACTIONTYPE_CREATE:
                     operationTypes.Add(OperationTypeCreateReportDocument);
                     break;
-                case ADM_REPORTDOCUMENTACTIONTYPE_ENUM.ADM_REPORTDOCUMENTACTION_TYPE_DELIVER:
+                case ADM_REPORTDOCUMENTACTIONTYPE_ENUM.ADM_REPORTDOCUMENTACTIONTYPE_DELIVER:
                     operationTypes.Add(OperationTypeDeliverReportDocument);
                     break;
             }
@@ -409,7 +409,7 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions
                 // recipient object is not cleared here.
                 if (string.IsNullOrEmpty(value))
                 {
-                    actionType = ADM_REPORTDOCUMENTACTIONTYPE_ENUM.ADM_REPORTDOCUMENTACTION_TYPE_CREATE;
+                    actionType = ADM_REPORTDOCUMENTACTIONTYPE_ENUM.ADM_REPORTDOCUMENTACTIONTYPE_CREATE;
                     documentType = ADM_REPORTDOCUMENTTYPE_ENUM.ADM_REPORTDOCUMENT_TYPE_DETAIL;
                     documentName = null;
                     log = null;
@@ -539,7 +539,7 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions
         private string GetTemplate()
         {
             // Every action type other than Deliver uses the Create template.
-            if (ActionType != ADM_REPORTDOCUMENTACTIONTYPE_ENUM.ADM_REPORTDOCUMENTACTION_TYPE_DELIVER)
+            if (ActionType != ADM_REPORTDOCUMENTACTIONTYPE_ENUM.ADM_REPORTDOCUMENTACTIONTYPE_DELIVER)
             {
                 return ActionNameTemplates.ReportDocumentPresentCapitalizedSpecificCreate;
             }
@@ -551,10 +551,10 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions
         {
             switch (ActionType)
             {
-                case ADM_REPORTDOCUMENTACTIONTYPE_ENUM.ADM_REPORTDOCUMENTACTION_TYPE_CREATE:
+                case ADM_REPORTDOCUMENTACTIONTYPE_ENUM.ADM_REPORTDOCUMENTACTIONTYPE_CREATE:
                     return GetRecipientDisplayName(formatForXml);
 
-                case ADM_REPORTDOCUMENTACTIONTYPE_ENUM.ADM_REPORTDOCUMENTACTION_TYPE_DELIVER:
+                case ADM_REPORTDOCUMENTACTIONTYPE_ENUM.ADM_REPORTDOCUMENTACTIONTYPE_DELIVER:
                     // The display text prefers email and file together, then either one alone,
                     // then the recipient name.
                     if (deliveryInfo == null)

@@ -1904,13 +1904,13 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions
 
 				switch (value.ExternalAudience)
 				{
-					case Exchange.ADM_EXCHANGE_EXTERNALAUDIENCETYPE_ENUM.ADM_EXCHANGE_EXTERNALAUDIENCE_NONE:
+					case Exchange.ADM_EXCHANGE_EXTERNALAUDIENCETYPE_ENUM.ADM_EXCHANGE_EXTERNALAUDIENCETYPE_NONE:
 						externalMessageOption = Res.ActionNameTemplates.NoSenders;
 						break;
-					case Exchange.ADM_EXCHANGE_EXTERNALAUDIENCETYPE_ENUM.ADM_EXCHANGE_EXTERNALAUDIENCE_CONTACTSONLY:
+					case Exchange.ADM_EXCHANGE_EXTERNALAUDIENCETYPE_ENUM.ADM_EXCHANGE_EXTERNALAUDIENCETYPE_KNOWN:
 						externalMessageOption = Res.ActionNameTemplates.SenderFromContactsList;
 						break;
-					case Exchange.ADM_EXCHANGE_EXTERNALAUDIENCETYPE_ENUM.ADM_EXCHANGE_EXTERNALAUDIENCE_ALL:
+					case Exchange.ADM_EXCHANGE_EXTERNALAUDIENCETYPE_ENUM.ADM_EXCHANGE_EXTERNALAUDIENCETYPE_ALL:
 						externalMessageOption = Res.ActionNameTemplates.AllSenders;
 						break;
 					default:
@@ -1924,7 +1924,7 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions
 					this.Context.Formatter));
 
 				// The external message is omitted when no external audience is selected.
-				if (value.ExternalAudience != Exchange.ADM_EXCHANGE_EXTERNALAUDIENCETYPE_ENUM.ADM_EXCHANGE_EXTERNALAUDIENCE_NONE)
+				if (value.ExternalAudience != Exchange.ADM_EXCHANGE_EXTERNALAUDIENCETYPE_ENUM.ADM_EXCHANGE_EXTERNALAUDIENCETYPE_NONE)
 				{
 					groupBuilder.AddItem(FormatSetPropertyNameValue(
                         Daldalio.Adaxes.Adsi.Resources.ExchangeParameterNames.OutsideOrganizationMessage,
@@ -1950,10 +1950,10 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions
 
 						switch (value.CancelMeetingMessageType)
 						{
-							case Exchange.ADM_EXCHANGE_CANCELMEETINGMESSAGETYPE_ENUM.ADM_EXCHANGE_CANCELMEETINGMSGTYPE_INSIDE:
+							case Exchange.ADM_EXCHANGE_CANCELMEETINGMESSAGETYPE_ENUM.ADM_EXCHANGE_CANCELMEETINGMESSAGETYPE_INTERNAL:
 								replyType = Res.ActionNameTemplates.InsideMyOrganizationReply;
 								break;
-							case Exchange.ADM_EXCHANGE_CANCELMEETINGMESSAGETYPE_ENUM.ADM_EXCHANGE_CANCELMEETINGMSGTYPE_OUTSIDE:
+							case Exchange.ADM_EXCHANGE_CANCELMEETINGMESSAGETYPE_ENUM.ADM_EXCHANGE_CANCELMEETINGMESSAGETYPE_EXTERNAL:
 								replyType = Res.ActionNameTemplates.OutsideMyOrganizationReply;
 								break;
 							case Exchange.ADM_EXCHANGE_CANCELMEETINGMESSAGETYPE_ENUM.ADM_EXCHANGE_CANCELMEETINGMSGTYPE_BOTH:
@@ -3360,7 +3360,7 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions
                     {
 						// The mode itself is reported only when the mode flag is modifiable. The
 						// custom mode always defers to the detailed description.
-						case Exchange.ADM_EXCHANGE_INPOLICYREQUEST_PROC_MODE_ENUM.ADM_EXCHANGE_INPOLICYREQUEST_AUTOACCEPT:
+						case Exchange.ADM_EXCHANGE_INPOLICYREQUEST_PROC_MODE_ENUM.ADM_EXCHANGE_INPOLICYREQUEST_PROC_MODE_ALLACCEPT:
 							if (parameters.InPolicyRequestsProcessingModeModificationEnabled)
 							{
 								groupBuilder.AddItem(
@@ -3382,7 +3382,7 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions
 							}
 							break;
 
-						case Exchange.ADM_EXCHANGE_INPOLICYREQUEST_PROC_MODE_ENUM.ADM_EXCHANGE_INPOLICYREQUEST_CUSTOM:
+						case Exchange.ADM_EXCHANGE_INPOLICYREQUEST_PROC_MODE_ENUM.ADM_EXCHANGE_INPOLICYREQUEST_PROC_MODE_CUSTOM:
 							BuildInPolicyRequestsOptionsCustomModeDescription(parameters, groupBuilder, requesterList);
 							break;
                     }
@@ -3865,10 +3865,10 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions
 					case Exchange.ADM_EXCHANGE_CALENDAR_RIGHT_ENUM.ADM_EXCHANGE_CALENDAR_RIGHT_NONE:
 						permissionDescriptionTemplate = Res.ActionNameTemplates.CalendarPermissionNoneTemplate;
 						break;
-					case Exchange.ADM_EXCHANGE_CALENDAR_RIGHT_ENUM.ADM_EXCHANGE_CALENDAR_RIGHT_REVIEWERAVAILABILITY:
+					case Exchange.ADM_EXCHANGE_CALENDAR_RIGHT_ENUM.ADM_EXCHANGE_CALENDAR_RIGHT_AVAILABILITYONLY:
 						permissionDescriptionTemplate = Res.ActionNameTemplates.CalendarPermissionReviewerAvailabilityOnlyTemplate;
 						break;
-					case Exchange.ADM_EXCHANGE_CALENDAR_RIGHT_ENUM.ADM_EXCHANGE_CALENDAR_RIGHT_REVIEWERLIMITED:
+					case Exchange.ADM_EXCHANGE_CALENDAR_RIGHT_ENUM.ADM_EXCHANGE_CALENDAR_RIGHT_LIMITEDDETAILS:
 						permissionDescriptionTemplate = Res.ActionNameTemplates.CalendarPermissionReviewerLimitedDetailsTemplate;
 						break;
 					case Exchange.ADM_EXCHANGE_CALENDAR_RIGHT_ENUM.ADM_EXCHANGE_CALENDAR_RIGHT_REVIEWER:
@@ -3880,7 +3880,7 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions
 					case Exchange.ADM_EXCHANGE_CALENDAR_RIGHT_ENUM.ADM_EXCHANGE_CALENDAR_RIGHT_DELEGATE:
 						permissionDescriptionTemplate = Res.ActionNameTemplates.CalendarPermissionDelegateTemplate;
 						break;
-					case Exchange.ADM_EXCHANGE_CALENDAR_RIGHT_ENUM.ADM_EXCHANGE_CALENDAR_RIGHT_DELEGATEWITHPRIVATEEVENTS:
+					case Exchange.ADM_EXCHANGE_CALENDAR_RIGHT_ENUM.ADM_EXCHANGE_CALENDAR_RIGHT_DELEGATEANDPRIVATEEVENTS:
 						permissionDescriptionTemplate = Res.ActionNameTemplates.CalendarPermissionDelegatePrivateEventsTemplate;
 						break;
 					case Exchange.ADM_EXCHANGE_CALENDAR_RIGHT_ENUM.ADM_EXCHANGE_CALENDAR_RIGHT_CUSTOM:
