@@ -1529,7 +1529,7 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions.DisplayData
                 // A change that touches only the disable bit is shown as a single enable or
                 // disable sentence instead of the full account-options list; enable is chosen when
                 // the new flags do not have the bit set.
-                if (changedFlags.Flags == ADS_USER_FLAG_ENUM.ADS_UF_ACCOUNTDISABLE)
+                if (changedFlags.Flags == (int)ADS_USER_FLAG_ENUM.ADS_UF_ACCOUNTDISABLE)
                 {
                     var item = CreateItem(GetDisableAccountTemplate(false, !flags.AccountDisable),
                         ADProperties.UserAccountControl, flags.AccountDisable,
@@ -1630,7 +1630,7 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions.DisplayData
 
                 // The disable bit alone becomes one enable or disable sentence; any other mix of
                 // bits goes to the account-options formatter below.
-                if (changedFlags.Flags == ADS_USER_FLAG_ENUM.ADS_UF_ACCOUNTDISABLE)
+                if (changedFlags.Flags == (int)ADS_USER_FLAG_ENUM.ADS_UF_ACCOUNTDISABLE)
                 {
                     return GetDisableAccountTemplate(true, !flags.AccountDisable);
                 }
