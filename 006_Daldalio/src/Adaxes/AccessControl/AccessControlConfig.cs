@@ -87,8 +87,8 @@ namespace Daldalio.Adaxes.AccessControl
 			var intervalValue = XmlSerializationHelper.ReadStringAttribute(
 				reader,
 				attrCleanupPermissionInterval,
-				defaultValue: null,
-				throwIfMissing: false);
+				null,
+				false);
 			if (!string.IsNullOrEmpty(intervalValue))
 			{
 				// TryParse overwrites the field even when it fails, so the default has to be
@@ -268,7 +268,7 @@ namespace Daldalio.Adaxes.AccessControl
 						{
 							current = ConfigurationManager.GetSection(sectionName) as AccessControlConfig;
 							if (current == null)
-								throw new ConfigurationSectionMissingException(sectionName);
+								throw new Configuration.ConfigurationSectionMissingException(sectionName);
 						}
 					}
 				}

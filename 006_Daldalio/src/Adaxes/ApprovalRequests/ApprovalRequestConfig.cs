@@ -122,7 +122,7 @@ namespace Daldalio.Adaxes.ApprovalRequests
 
                             if (current == null)
                             {
-                                throw new ConfigurationSectionMissingException(SectionName);
+                                throw new Configuration.ConfigurationSectionMissingException(SectionName);
                             }
                         }
                     }

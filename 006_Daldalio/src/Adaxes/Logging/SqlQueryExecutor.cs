@@ -118,7 +118,7 @@ namespace Daldalio.Adaxes.Logging
 		/// </summary>
 		private static int GetCommandExecutionTimeout()
 		{
-			return (int)Management.ConfigurationParameterCache.Instance.GetParameter("Logging.SqlQueryTimeout");
+			return (int)ConfigurationParameterCache.Instance.GetParameter("Logging.SqlQueryTimeout");
 		}
 	}
 }

@@ -97,7 +97,7 @@ namespace Daldalio.Adaxes.AccessControl.Auth
             // layout.
             using var stream = new MemoryStream(buffer);
             var writer = new BinaryWriter(stream);
-            puzzle.WriteTo(writer, includeSignature: false);
+            puzzle.WriteTo(writer, skipSignature: true);
 
             // fill the buffer end with all available seeds and count the hash for each buffer state
             foreach (byte[] seed in solutions)
