@@ -179,7 +179,7 @@ namespace Daldalio.Adaxes.ApprovalRequests
                     resourceId,
                     propertyEntry.Name,
                     attachmentName,
-                    fileType?.MimeType ?? MimeTypeEnum.OctetStream,
+                    fileType?.MimeType ?? MimeTypeEnum.GenericBinary,
                     rawValue);
                 
                 newAttachments.Add(attachment);
