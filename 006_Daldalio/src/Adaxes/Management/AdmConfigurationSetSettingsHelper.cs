@@ -74,7 +74,7 @@ namespace Daldalio.Adaxes.Management {
                      };
                      criteriaItem.AddValues(listUnprocessedSids.ToArray());
 
-                     Criteria.Criteria criteria = new Criteria.Criteria(
+                     Directory.Criteria.Criteria criteria = new Directory.Criteria.Criteria(
                               new Dictionary<string, CompoundCriteriaItem> {
                                  {
                                     "user", new CompoundCriteriaItem {
@@ -161,7 +161,7 @@ namespace Daldalio.Adaxes.Management {
                }
                catch (Exception e) {
                   //replace original exception with exception with message saying that sid was wrong
-                  throw new Exceptions.DirectoryComException(e.Message, unchecked ((int) 0x80005008));
+                  throw new Adsi.Exceptions.DirectoryComException(e.Message, unchecked ((int) 0x80005008));
                }
 
                byte[] sidValue = new byte[sid.BinaryLength];
@@ -203,8 +203,8 @@ namespace Daldalio.Adaxes.Management {
             .DoNotCacheResults()
             .AddPropertiesToLoad("objectClass", "objectGuid")
             .AddPropertiesToLoad(fetchSids ? new[] { "adm-UnmanagedAccountsSid" } : null)
-            .Criteria(new Criteria.Criteria()
-                         .AddType("adm-UnmanagedAccountsHolder", null))
+            .Criteria(new Directory.Criteria.Criteria()
+                         .AddType("adm-UnmanagedAccountsHolder"))
             .Build();
 
          List<AdmSearchResult> hostsList = new List<AdmSearchResult>();

@@ -389,17 +389,17 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions
             // Both template kinds take the target's display name as {0} and the group name as {1}.
             if (context.ObjTypeFormat)
             {
-                actionNameTemplate = ActionDescriptionHelper.GetChangeTheObjToGroupMembershipTemplate(ActionType, capitalizeFirst: true);
+                actionNameTemplate = ActionDescriptionHelper.GetChangeTheObjToGroupMembershipTemplate(ActionType, isCapitalized: true);
             }
             else
             {
-                actionNameTemplate = ActionDescriptionHelper.GetChangeGroupMembershipTemplate(ActionType, capitalizeFirst: true);
+                actionNameTemplate = ActionDescriptionHelper.GetChangeGroupMembershipTemplate(ActionType, isCapitalized: true);
             }
             string fullActionName = String.Format(CultureInfo.CurrentCulture, actionNameTemplate, targetObjDisplayName, groupName);
             context.ResultBuilder.SetPrimaryItem(fullActionName);
             if (context.RelatedObjectShouldBeAdded)
             {
-                context.ResultBuilder.AddRelatedObject(context.TargetObject, RelatedObjectType.RelatedTarget);
+                context.ResultBuilder.AddRelatedObject(context.TargetObject, RelatedObjectType.TargetObject);
             }
         }
 
@@ -420,7 +420,7 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions
             }
             if (group != null)
             {
-                context.ResultBuilder.AddRelatedObject((IAdmObject)group, RelatedObjectType.RelatedObject);
+                context.ResultBuilder.AddRelatedObject((IAdmObject)group, RelatedObjectType.Object);
             }
             else
             {
@@ -432,13 +432,13 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions
                     if (!lastKnownDn.IsNullOrEmpty())
                     {
                         context.ResultBuilder.AddRelatedObject(
-                            AdmObjectReference.CreateFromDN(lastKnownDn), RelatedObjectType.RelatedObject);
+                            AdmObjectReference.CreateFromDN(lastKnownDn), RelatedObjectType.Object);
                         return;
                     }
                     else
                     {
                         context.ResultBuilder.AddRelatedObject(
-                            AdmObjectReference.CreateFromGuid(groupGuid), RelatedObjectType.RelatedObject);
+                            AdmObjectReference.CreateFromGuid(groupGuid), RelatedObjectType.Object);
                         return;
                     }
                 }
@@ -448,7 +448,7 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions
                 if (!String.IsNullOrEmpty(groupDnTemplate) && DN.IsValid(groupDnTemplate))
                 {
                     context.ResultBuilder.AddRelatedObject(
-                        AdmObjectReference.CreateFromDN(groupDnTemplate), RelatedObjectType.RelatedObject);
+                        AdmObjectReference.CreateFromDN(groupDnTemplate), RelatedObjectType.Object);
                 }
             }
         }

@@ -226,7 +226,7 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions
                 throw new ArgumentNullException("targetObject");
             }
 
-            CheckTargetObject(targetObject, pipelined: false);
+            CheckTargetObject(targetObject, mustBeBound: false);
 
             // Only the serialization setter can store an empty array; with nothing requested there
             // is nothing to return.
@@ -276,7 +276,7 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions
                                             entry.ControlCode, FormattedMessageUtils.EnclosePropertyName(attributeName, false), objectName, default(ADS_PROPERTY_OPERATION_ENUM)
                                         },
                                         null,
-                                        null);
+                                        sender: null);
                         }
                         
                         ret.PutPropertyItem(entry);

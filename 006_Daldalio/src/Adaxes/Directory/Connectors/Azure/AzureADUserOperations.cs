@@ -112,7 +112,7 @@ internal class AzureADUserOperations
 
         // throwADsError is false, so a failed read yields an empty or partial result rather than
         // an exception.
-        var azureResult = Connector.GetObject(objectPath, attributes, throwADsError: false, context);
+        var azureResult = Connector.GetObject(objectPath, attributes, suppressNotFoundException: true, context);
 
         // The on-premises source has createTimeStamp instead of whenCreated, so the attribute list
         // differs from the cloud one.
@@ -125,7 +125,7 @@ internal class AzureADUserOperations
 
         var result = DirectoryConnectorProvider.Instance
             .AzureADConnector
-            .GetOnPremiseSyncSource(objectPath, onPremSyncAttributes, throwADsError: false, context);
+            .GetOnPremiseSyncSource(objectPath, onPremSyncAttributes, throwIfOnPremiseDomainNotManaged: false, context);
 
         var inactiveDate = GetApproximateInactiveAccountDuration(azureResult);
 
@@ -171,7 +171,7 @@ internal class AzureADUserOperations
             "adm-AzureId"
         };
 
-        var searchResult = Connector.GetObject(objectPath, attributes, throwADsError: false, context);
+        var searchResult = Connector.GetObject(objectPath, attributes, suppressNotFoundException: true, context);
 
         var uac = searchResult.GetValue<int>("userAccountControl");
 
@@ -184,7 +184,6 @@ internal class AzureADUserOperations
 
         var managedDomain = ManagedDomainServices.GetManagedDomainFor(
             objectPath
-            , throwOnEmpty: false
         );
 
         // The cast throws if the managed domain is not a cloud domain or is null, since
