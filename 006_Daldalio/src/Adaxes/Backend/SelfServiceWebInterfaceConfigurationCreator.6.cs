@@ -359,7 +359,7 @@ namespace Daldalio.Adaxes.Backend
             components.MyMenuPssEnabled = true;
         }
 
-        private static SimpleCriteriaItemDto CreateGroupTypeEqualCriteria(string[] groupTypes)
+        private static SimpleCriteriaItemDto CreateGroupTypeEqualCriteria(params string[] groupTypes)
         {
             // The result has one value per input string, in the same order. An empty array gives a
             // criterion with no values. A null array throws on Length.
@@ -382,7 +382,7 @@ namespace Daldalio.Adaxes.Backend
             };
         }
 
-        private static SimpleCriteriaItemDto CreateGroupTypeNotEqualCriteria(string[] groupTypes)
+        private static SimpleCriteriaItemDto CreateGroupTypeNotEqualCriteria(params string[] groupTypes)
         {
             // The conversion is the same as in the equality builder. Only the operator below
             // differs.
