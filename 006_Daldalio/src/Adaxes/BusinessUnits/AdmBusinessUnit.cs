@@ -82,7 +82,7 @@ namespace Daldalio.Adaxes.BusinessUnits
 			if (!writePropertiesContext.PropertiesToWrite.ContainsKey("adm-ObjectID"))
 			{
 				var prop = new PropertyModification("adm-ObjectID",
-					adsTypeEnum: ADSTYPEENUM.ADSTYPE_OCTET_STRING,
+					propertyType: ADSTYPEENUM.ADSTYPE_OCTET_STRING,
 					controlCode: ADS_PROPERTY_OPERATION_ENUM.ADS_PROPERTY_UPDATE,
 					values: new object[] { Guid.NewGuid().ToByteArray() }
 				);
@@ -260,12 +260,12 @@ namespace Daldalio.Adaxes.BusinessUnits
 		/// </remarks>
 		public object FindMembers()
 		{
-			ISearchParameters searchParams = AdmBusinessUnitHelper.GetFindMembersSearchParams(this);
+			SearchParameters searchParams = AdmBusinessUnitHelper.GetFindMembersSearchParams(this, null);
 
 			// The search is built with the caller's client context, so the results reflect that
 			// client's permissions and connection.
 			return DirectorySearcherBuilder
-				.WithParameters(searchParams, ObjectInfo.ClientContext, doNotSkipLast: false)
+				.WithParameters(searchParams, ObjectInfo.ClientContext, pipelined: false)
 				.Build();
 		}
 
@@ -278,10 +278,10 @@ namespace Daldalio.Adaxes.BusinessUnits
 		{
 			ExceptionHelper.ThrowIfNull(rulesArg, "rulesArg");
 
-			ISearchParameters searchParams = AdmBusinessUnitHelper.GetFindMembersSearchParams(this, rulesArg);
+			SearchParameters searchParams = AdmBusinessUnitHelper.GetFindMembersSearchParams(this, rulesArg);
 
 			return DirectorySearcherBuilder
-				.WithParameters(searchParams, ObjectInfo.ClientContext, doNotSkipLast: false)
+				.WithParameters(searchParams, ObjectInfo.ClientContext, pipelined: false)
 				.Build();
 		}
 
