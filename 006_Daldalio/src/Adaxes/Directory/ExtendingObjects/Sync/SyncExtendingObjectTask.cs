@@ -54,7 +54,7 @@ namespace Daldalio.Adaxes.Directory.ExtendingObjects.Sync
                         additionalInfo.AddItem(name, value);
                     }
 
-                    Logger.Log(LogEventId.ExtendingObjectSyncFinishedSuccessfiully, new LogMessageOptions
+                    Logger.Log(LogMessagesService.ExtendingPropsSyncCompleted, new LogMessageOptions
                     {
                         AdditionalInfo = additionalInfo,
                     });
@@ -66,7 +66,7 @@ namespace Daldalio.Adaxes.Directory.ExtendingObjects.Sync
             }
             catch (Exception ex)
             {
-                Logger.Log(LogEventId.ExtendingObjectSyncFinishedWithError, new LogMessageOptions
+                Logger.Log(LogMessagesService.ExtendingPropsSyncFailed, new LogMessageOptions
                 {
                     Exception = ex
                 });

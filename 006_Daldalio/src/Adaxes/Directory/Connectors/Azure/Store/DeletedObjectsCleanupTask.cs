@@ -47,9 +47,9 @@ namespace Daldalio.Adaxes.Directory.Connectors.Azure.Store
 
             if (failedDomains != null)
             {
-                Logger.Log(LogEventId.AzureADDeletedObjectsCleanupFailed,
+                Logger.Log(LogMessagesService.DeletedObjectsCleanupLogMessageErrors,
                     new LogMessageOptions() { AdditionalInfo = failedDomains },
-                    null);
+                    sender: null);
             }
         }
 

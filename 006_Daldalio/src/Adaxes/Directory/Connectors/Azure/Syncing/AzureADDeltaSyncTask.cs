@@ -155,7 +155,7 @@ namespace Daldalio.Adaxes.Directory.Connectors.Azure.Syncing
             }
             catch (Exception exception)
             {
-                Logger.Log(MessageCode.AzureSyncFailed, Domain.Name, taskName, exception: exception);
+                Logger.Log(Utils.SystemLog.LogMessagesService.ErrorUpdateAzureADObjectCache, Domain.Name, taskName, new Utils.SystemLog.LogMessageOptions { Exception = exception });
                 traceRecord?.SetResult(exception, isCancelled: false);
             }
             finally
@@ -391,7 +391,7 @@ namespace Daldalio.Adaxes.Directory.Connectors.Azure.Syncing
                 string? failures = GetFailuresAsString();
                 if (!string.IsNullOrEmpty(failures))
                 {
-                    Logger.Log(MessageCode.AzureSyncCompletedWithFailure, domain.Name, taskName, failures);
+                    Logger.Log(Utils.SystemLog.LogMessagesService.AzureAdObjectCacheUpdated, new object[] { domain.Name, taskName, failures });
                 }
             }
 

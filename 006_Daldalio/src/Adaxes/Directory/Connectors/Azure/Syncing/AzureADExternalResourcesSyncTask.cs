@@ -129,7 +129,7 @@ internal class AzureADExternalResourcesSyncTask : AzureADSyncTaskBase
         }
         catch (Exception ex)
         {
-            Logger.Log(LogCode.SyncTaskFailure, [Domain.Name, taskName], new LogMessageOptions { Exception = ex });
+            Logger.Log(LogMessagesService.ErrorUpdateAzureADObjectCache, [Domain.Name, taskName], new LogMessageOptions { Exception = ex });
         }
 
         // The last sync time is saved even after a failure. The update time is saved only when

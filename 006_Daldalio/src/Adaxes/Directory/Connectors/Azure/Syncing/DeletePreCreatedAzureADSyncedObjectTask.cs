@@ -286,7 +286,7 @@ internal class DeletePreCreatedAzureADSyncedObjectTask : Task
                 // Error message id depends on type so the log names a group or a user.
                 bool isGroup = StringComparer.OrdinalIgnoreCase.Equals(azureObject.ObjectType, "group");
                 Logger.Log(
-                    isGroup ? LogMessageId.DeleteUnexistedGroupError : LogMessageId.DeleteUnexistedUserError,
+                    isGroup ? Utils.SystemLog.LogMessagesService.ErrorDeleteSyncedGroup : Utils.SystemLog.LogMessagesService.ErrorDeleteSyncedUser,
                     new[]
                     {
                         ObjectNameHelper.GetObjectNameForErrorMessage(azureObject.AdsPath),
