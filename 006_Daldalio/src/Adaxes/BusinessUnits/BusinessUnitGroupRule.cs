@@ -148,7 +148,7 @@ namespace Daldalio.Adaxes.BusinessUnits
 			set
 			{
 				AdsPath path = new AdsPath(value);
-				if (path.PathType == AdsPathType.GUID)
+				if (path.PathType == AdsPathType.Guid)
 					GroupGuid = path.Guid;
 				else
 				{

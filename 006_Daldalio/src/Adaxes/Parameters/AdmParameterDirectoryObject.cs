@@ -383,7 +383,7 @@ namespace Daldalio.Adaxes.Parameters
 
             // A path that already holds a DN is returned without binding; other paths are bound to
             // read the DN.
-            if (path.PathType == AdsPathType.ADsPath_DN)
+            if (path.PathType == AdsPathType.DN)
                 return path.DN;
 
             IAdmObject admObject;

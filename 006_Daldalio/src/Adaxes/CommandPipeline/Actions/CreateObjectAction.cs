@@ -686,14 +686,14 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions
 				// is folded in as the PASSWD_CANT_CHANGE flag to be listed together with the other
 				// account options. Only a true value adds the flag.
 				if (pl.ContainsEntry(DirectoryAttributes.PropertyCanNotChangePassword)
-					&& ((IADsPropertyEntry)pl.GetEntryWithoutCloning(DirectoryAttributes.PropertyCanNotChangePassword)).TryExtractValue<bool>(out bool canNotChangePwd))
+					&& AdsPropertyEntry.TryExtractValue<bool>((IADsPropertyEntry)pl.GetEntryWithoutCloning(DirectoryAttributes.PropertyCanNotChangePassword), out bool canNotChangePwd))
 				{
 					if (canNotChangePwd)
 						uacValue = uacValue.Or(ADS_USER_FLAG_ENUM.ADS_UF_PASSWD_CANT_CHANGE);
 				}
 
 				if (pl.ContainsEntry(DirectoryAttributes.PwdLastSet)
-					&& ((IADsPropertyEntry)pl.GetEntryWithoutCloning(DirectoryAttributes.PwdLastSet)).TryExtractValue<IADsLargeInteger>(out IADsLargeInteger passwordReset))
+					&& AdsPropertyEntry.TryExtractValue<IADsLargeInteger>((IADsPropertyEntry)pl.GetEntryWithoutCloning(DirectoryAttributes.PwdLastSet), out IADsLargeInteger passwordReset))
 				{
 					// For pwdLastSet, 0 means the user must change the password at next logon and
 					// -1 means must not. Any other value leaves the flag unset. Only the "must

@@ -427,7 +427,7 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions
                 // Properties with no known schema attribute are always copied. Known ones are
                 // copied only if their directory type overlaps the new object's type.
                 if (attrType == null
-                    || (attrType.DirectoryType & objDirectoryType) != 0)
+                    || (attrType.DirectoryType & (Directory.DirectoryTypes)objDirectoryType) != 0)
                 {
                     pipelinedObj.PutPropertyItem(entry);
                 }

@@ -276,7 +276,7 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions.DisplayData
                 return false;
             }
 
-            if (path?.PathType == AdsPathType.Dn && user.ObjectInfo.DN.Equals(new DN(path.DN)))
+            if (path?.PathType == AdsPathType.DN && user.ObjectInfo.DN.Equals(new DN(path.DN)))
             {
                 return true;
             }
@@ -414,7 +414,7 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions.DisplayData
         /// </summary>
         private bool TryGetConfigurationObjDisplayName(AdsPath? adsPath, ObjectNameFormattingOptions nameFormatOptions, out string result)
         {
-            if (adsPath?.PathType != AdsPathType.Dn || !adsPath.DN.EndsWith(BackendInfo.Instance.ConfigurationContainerPath.DN, StringComparison.OrdinalIgnoreCase))
+            if (adsPath?.PathType != AdsPathType.DN || !adsPath.DN.EndsWith(BackendInfo.Instance.ConfigurationContainerPath.DN, StringComparison.OrdinalIgnoreCase))
             {
                 result = null!;
                 return false;

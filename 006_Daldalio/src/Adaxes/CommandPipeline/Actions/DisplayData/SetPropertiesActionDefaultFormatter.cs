@@ -1399,7 +1399,7 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions.DisplayData
                     if (entry.ControlCode == ADS_PROPERTY_OPERATION_ENUM.ADS_PROPERTY_UPDATE 
                         || entry.ControlCode == ADS_PROPERTY_OPERATION_ENUM.ADS_PROPERTY_APPEND)
                     {
-                        if (entry.TryExtractValue<int>(out int value))
+                        if (AdsPropertyEntry.TryExtractValue<int>(entry, out int value))
                         {
                             var flag = (ADS_USER_FLAG_ENUM)value;
 
@@ -1449,7 +1449,7 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions.DisplayData
                     var entry = action.AdmPropertyList.GetEntryWithoutCloning(AdmProperties.CannotChangePassword);
 
                     if (entry.ControlCode == ADS_PROPERTY_OPERATION_ENUM.ADS_PROPERTY_UPDATE 
-                        && entry.TryExtractValue<bool>(out bool value))
+                        && AdsPropertyEntry.TryExtractValue<bool>(entry, out bool value))
                     {
                         if (value)
                         {
@@ -1476,7 +1476,7 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions.DisplayData
                     var entry = action.AdmPropertyList.GetEntryWithoutCloning(ADProperties.PwdLastSet);
 
                     if (entry.ControlCode == ADS_PROPERTY_OPERATION_ENUM.ADS_PROPERTY_UPDATE 
-                        && entry.TryExtractValue<IADsLargeInteger>(out var value))
+                        && AdsPropertyEntry.TryExtractValue<IADsLargeInteger>(entry, out var value))
                     {
                         long valueAsInt64 = value.ToInt64();
 
@@ -2181,7 +2181,7 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions.DisplayData
 
                 IList<string> rules = null;
 
-                if (entry.TryExtractValue<string>(out string rulesRawValue))
+                if (AdsPropertyEntry.TryExtractValue<string>(entry, out string rulesRawValue))
                 {
                     rules = FormatRules(rulesRawValue, context);
                 }
