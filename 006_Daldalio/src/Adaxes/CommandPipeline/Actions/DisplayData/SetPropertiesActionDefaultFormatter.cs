@@ -1399,7 +1399,7 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions.DisplayData
                     if (entry.ControlCode == ADS_PROPERTY_OPERATION_ENUM.ADS_PROPERTY_UPDATE 
                         || entry.ControlCode == ADS_PROPERTY_OPERATION_ENUM.ADS_PROPERTY_APPEND)
                     {
-                        if (entry.TryExtractValue<int>(out int value))
+                        if (AdsPropertyEntry.TryExtractValue<int>(entry, out int value))
                         {
                             var flag = (ADS_USER_FLAG_ENUM)value;
 
@@ -1449,7 +1449,7 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions.DisplayData
                     var entry = action.AdmPropertyList.GetEntryWithoutCloning(AdmProperties.CannotChangePassword);
 
                     if (entry.ControlCode == ADS_PROPERTY_OPERATION_ENUM.ADS_PROPERTY_UPDATE 
-                        && entry.TryExtractValue<bool>(out bool value))
+                        && AdsPropertyEntry.TryExtractValue<bool>(entry, out bool value))
                     {
                         if (value)
                         {
@@ -1476,7 +1476,7 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions.DisplayData
                     var entry = action.AdmPropertyList.GetEntryWithoutCloning(ADProperties.PwdLastSet);
 
                     if (entry.ControlCode == ADS_PROPERTY_OPERATION_ENUM.ADS_PROPERTY_UPDATE 
-                        && entry.TryExtractValue<IADsLargeInteger>(out var value))
+                        && AdsPropertyEntry.TryExtractValue<IADsLargeInteger>(entry, out var value))
                     {
                         long valueAsInt64 = value.ToInt64();
 
@@ -1529,7 +1529,7 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions.DisplayData
                 // A change that touches only the disable bit is shown as a single enable or
                 // disable sentence instead of the full account-options list; enable is chosen when
                 // the new flags do not have the bit set.
-                if (changedFlags.Flags == ADS_USER_FLAG_ENUM.ADS_UF_ACCOUNTDISABLE)
+                if (changedFlags.Flags == (int)ADS_USER_FLAG_ENUM.ADS_UF_ACCOUNTDISABLE)
                 {
                     var item = CreateItem(GetDisableAccountTemplate(false, !flags.AccountDisable),
                         ADProperties.UserAccountControl, flags.AccountDisable,
@@ -1630,7 +1630,7 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions.DisplayData
 
                 // The disable bit alone becomes one enable or disable sentence; any other mix of
                 // bits goes to the account-options formatter below.
-                if (changedFlags.Flags == ADS_USER_FLAG_ENUM.ADS_UF_ACCOUNTDISABLE)
+                if (changedFlags.Flags == (int)ADS_USER_FLAG_ENUM.ADS_UF_ACCOUNTDISABLE)
                 {
                     return GetDisableAccountTemplate(true, !flags.AccountDisable);
                 }
@@ -2181,7 +2181,7 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions.DisplayData
 
                 IList<string> rules = null;
 
-                if (entry.TryExtractValue<string>(out string rulesRawValue))
+                if (AdsPropertyEntry.TryExtractValue<string>(entry, out string rulesRawValue))
                 {
                     rules = FormatRules(rulesRawValue, context);
                 }
