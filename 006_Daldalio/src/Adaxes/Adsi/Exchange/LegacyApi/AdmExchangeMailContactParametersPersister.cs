@@ -47,7 +47,7 @@ namespace Daldalio.Adaxes.Adsi.Exchange.LegacyApi
                         this.PutPropertyValue("mAPIRecipient", true);
                         break;
 
-                    case ADM_EXCHANGE_USEMAPIRICHTEXTFORMATTYPE_ENUM.ADM_EXCHANGE_USEMAPIRICHTEXTFORMATTYPE_USEADSIDEFAULT:
+                    case ADM_EXCHANGE_USEMAPIRICHTEXTFORMATTYPE_ENUM.ADM_EXCHANGE_USEMAPIRICHTEXTFORMATTYPE_USEDEFAULTSETTINGS:
                         // target attr has syntax Boolean[2^0], so no-value means "no console value" 
                         // (target attr is not Tri-state Boolean[2^1])
                         PutPropertyValue("mAPIRecipient", null);

@@ -472,14 +472,14 @@ namespace Daldalio.Adaxes.Adsi.Exchange.LegacyApi
 
             // Directory search listing defaults to enabled; only an explicit 0 in
             // msExchUMListInDirectorySearch turns it off, while a missing value keeps it enabled.
-            umFeature.AllowUMCallsFromNonUsersFlag = ADM_EXCHANGE_ALLOWUMCALLSFROMNONUSERSFLAG_ENUM.adm_exchange_allowumcallsfromnonusersflag_searchenabled;
+            umFeature.AllowUMCallsFromNonUsersFlag = ADM_EXCHANGE_ALLOWUMCALLSFROMNONUSERSFLAG_ENUM.ADM_EXCHANGE_ALLOWUMCALLSFROMNONUSERSFLAG_SEARCHENABLED;
             int? msExchUMListInDirectorySearch = AdsiHelper.GetAttributeValue<int?>(
                 TargetObjectAsPropertyList, 
                 "msExchUMListInDirectorySearch",
                 null);
             if (msExchUMListInDirectorySearch != null && msExchUMListInDirectorySearch.Value == 0)
             {
-                umFeature.AllowUMCallsFromNonUsersFlag = ADM_EXCHANGE_ALLOWUMCALLSFROMNONUSERSFLAG_ENUM.adm_exchange_allowumcallsfromnonusersflag_none;
+                umFeature.AllowUMCallsFromNonUsersFlag = ADM_EXCHANGE_ALLOWUMCALLSFROMNONUSERSFLAG_ENUM.ADM_EXCHANGE_ALLOWUMCALLSFROMNONUSERSFLAG_NONE;
             }
             umFeature.AnonymousCallersCanLeaveMessages =
                 (msExchUMEnabledFlags & 256) != 0;
