@@ -120,7 +120,7 @@ namespace Daldalio.Adaxes.Adsi
             // Only domains that are operating in the managed forest are checked; a domain in mixed
             // mode or at the 2003 interim level blocks raising the forest level.
             string[] ntMixedDomains = GetDomainsInSpecifiedMode(managedForest,
-                ADM_DOMAIN_FUNCTIONAL_LEVEL_ENUM.ADM_DOMAIN_FUNCTIONAL_LEVEL_MIXED);
+                ADM_DOMAIN_FUNCTIONAL_LEVEL_ENUM.ADM_DOMAIN_FUNCTIONAL_LEVEL_2000MIXED);
 
             string[] win2003MixedDomains = GetDomainsInSpecifiedMode(managedForest,
                 ADM_DOMAIN_FUNCTIONAL_LEVEL_ENUM.
@@ -143,7 +143,7 @@ namespace Daldalio.Adaxes.Adsi
             // Domain mixed mode maps to forest 2000, and any unlisted value maps to 2025.
             maxLevelArg = info.MaxSupportedFunctionalLevel switch
             {
-                ADM_DOMAIN_FUNCTIONAL_LEVEL_ENUM.ADM_DOMAIN_FUNCTIONAL_LEVEL_MIXED
+                ADM_DOMAIN_FUNCTIONAL_LEVEL_ENUM.ADM_DOMAIN_FUNCTIONAL_LEVEL_2000MIXED
                     => ADM_FOREST_FUNCTIONAL_LEVEL_ENUM.ADM_FOREST_FUNCTIONAL_LEVEL_2000,
                 ADM_DOMAIN_FUNCTIONAL_LEVEL_ENUM.ADM_DOMAIN_FUNCTIONAL_LEVEL_2000
                     => ADM_FOREST_FUNCTIONAL_LEVEL_ENUM.ADM_FOREST_FUNCTIONAL_LEVEL_2000,

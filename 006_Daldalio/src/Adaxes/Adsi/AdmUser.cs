@@ -2166,7 +2166,7 @@ namespace Daldalio.Adaxes.Adsi
 
 		/// <summary>
 		/// Converts user shared mailbox to user mailbox.
-		/// <see cref="ADM_EXCHANGE_MAILBOXTYPE_ENUM.ADM_EXCHMT_SHARED_MAILBOX" />
+		/// <see cref="ADM_EXCHANGE_MAILBOXTYPE_ENUM.ADM_EXCHANGE_MAILBOXTYPE_SHARED" />
 		/// mailbox type is allowed only.
 		/// </summary>
 		public void ConvertToRegularMailbox()
@@ -2176,7 +2176,7 @@ namespace Daldalio.Adaxes.Adsi
 
 		/// <summary>
 		/// Converts user mailbox to user shared mailbox.
-		/// <see cref="ADM_EXCHANGE_MAILBOXTYPE_ENUM.ADM_EXCHMT_REGULAR_MAILBOX" />
+		/// <see cref="ADM_EXCHANGE_MAILBOXTYPE_ENUM.ADM_EXCHANGE_MAILBOXTYPE_USER" />
 		/// mailbox type is allowed only.
 		/// </summary>
 		public void ConvertToSharedMailbox()

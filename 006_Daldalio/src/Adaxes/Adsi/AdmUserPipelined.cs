@@ -1766,25 +1766,25 @@ namespace Daldalio.Adaxes.Adsi
                     ((IAdmExchangeMailboxOps2)(IAdmExchangeMailboxOps3)ParentObject.NonPipelinedObject).MailboxType;
 
                 // Each guard pairs one current mailbox type with its matching conversion target.
-                if (currentMailboxType == ADM_EXCHANGE_MAILBOXTYPE_ENUM.ADM_MAILBOXTYPE_REGULAR &&
+                if (currentMailboxType == ADM_EXCHANGE_MAILBOXTYPE_ENUM.ADM_EXCHANGE_MAILBOXTYPE_USER &&
                     mailboxType == ADM_MAILBOXTYPEFORCONVERSION_ENUM.ADM_MAILBOXTYPEFORCONVERSION_REGULAR)
                 {
                     return null;
                 }
 
-                if (currentMailboxType == ADM_EXCHANGE_MAILBOXTYPE_ENUM.ADM_MAILBOXTYPE_SHARED &&
+                if (currentMailboxType == ADM_EXCHANGE_MAILBOXTYPE_ENUM.ADM_EXCHANGE_MAILBOXTYPE_SHARED &&
                     mailboxType == ADM_MAILBOXTYPEFORCONVERSION_ENUM.ADM_MAILBOXTYPEFORCONVERSION_SHARED)
                 {
                     return null;
                 }
 
-                if (currentMailboxType == ADM_EXCHANGE_MAILBOXTYPE_ENUM.ADM_MAILBOXTYPE_ROOM &&
+                if (currentMailboxType == ADM_EXCHANGE_MAILBOXTYPE_ENUM.ADM_EXCHANGE_MAILBOXTYPE_ROOM &&
                     mailboxType == ADM_MAILBOXTYPEFORCONVERSION_ENUM.ADM_MAILBOXTYPEFORCONVERSION_ROOM)
                 {
                     return null;
                 }
 
-                if (currentMailboxType == ADM_EXCHANGE_MAILBOXTYPE_ENUM.ADM_MAILBOXTYPE_EQUIPMENT &&
+                if (currentMailboxType == ADM_EXCHANGE_MAILBOXTYPE_ENUM.ADM_EXCHANGE_MAILBOXTYPE_EQUIPMENT &&
                     mailboxType == ADM_MAILBOXTYPEFORCONVERSION_ENUM.ADM_MAILBOXTYPEFORCONVERSION_EQUIPMENT)
                 {
                     return null;

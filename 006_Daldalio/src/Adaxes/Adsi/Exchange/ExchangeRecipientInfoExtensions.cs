@@ -95,25 +95,25 @@ internal static class ExchangeRecipientInfoExtensions
         // A linked mailbox master account is reported as an ordinary user mailbox, not as a linked
         // mailbox.
         case ExchangeRecipientType.LinkedMailboxMasterAccount:
-            return ADM_EXCHANGE_MAILBOXTYPE_ENUM.ADM_EXCHANGE_MAILBOXTYPE_USERMAILBOX;
+            return ADM_EXCHANGE_MAILBOXTYPE_ENUM.ADM_EXCHANGE_MAILBOXTYPE_USER;
 
         case ExchangeRecipientType.SharedMailbox:
-            return ADM_EXCHANGE_MAILBOXTYPE_ENUM.ADM_EXCHANGE_MAILBOXTYPE_SHAREDMAILBOX;
+            return ADM_EXCHANGE_MAILBOXTYPE_ENUM.ADM_EXCHANGE_MAILBOXTYPE_SHARED;
 
         case ExchangeRecipientType.RoomMailbox:
-            return ADM_EXCHANGE_MAILBOXTYPE_ENUM.ADM_EXCHANGE_MAILBOXTYPE_ROOMMAILBOX;
+            return ADM_EXCHANGE_MAILBOXTYPE_ENUM.ADM_EXCHANGE_MAILBOXTYPE_ROOM;
 
         case ExchangeRecipientType.EquipmentMailbox:
-            return ADM_EXCHANGE_MAILBOXTYPE_ENUM.ADM_EXCHANGE_MAILBOXTYPE_EQUIPMENTMAILBOX;
+            return ADM_EXCHANGE_MAILBOXTYPE_ENUM.ADM_EXCHANGE_MAILBOXTYPE_EQUIPMENT;
 
         case ExchangeRecipientType.LinkedMailbox:
-            return ADM_EXCHANGE_MAILBOXTYPE_ENUM.ADM_EXCHANGE_MAILBOXTYPE_LINKEDMAILBOX;
+            return ADM_EXCHANGE_MAILBOXTYPE_ENUM.ADM_EXCHANGE_MAILBOXTYPE_LINKED;
 
         case ExchangeRecipientType.PublicFolderMailbox:
-            return ADM_EXCHANGE_MAILBOXTYPE_ENUM.ADM_EXCHANGE_MAILBOXTYPE_PUBLICFOLDERMAILBOX;
+            return ADM_EXCHANGE_MAILBOXTYPE_ENUM.ADM_EXCHANGE_MAILBOXTYPE_PUBLICFOLDER;
 
         case ExchangeRecipientType.SystemMailbox:
-            return ADM_EXCHANGE_MAILBOXTYPE_ENUM.ADM_EXCHANGE_MAILBOXTYPE_SYSTEMMAILBOX;
+            return ADM_EXCHANGE_MAILBOXTYPE_ENUM.ADM_EXCHANGE_MAILBOXTYPE_SYSTEM;
 
         default:
             return ADM_EXCHANGE_MAILBOXTYPE_ENUM.ADM_EXCHANGE_MAILBOXTYPE_NONE;

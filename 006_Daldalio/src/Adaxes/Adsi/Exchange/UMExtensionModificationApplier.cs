@@ -66,7 +66,7 @@ internal class UMExtensionModificationApplier : ProxyAddressModificationApplier<
     {
         // An extension here is any non-primary address of type eATOther; a primary eATOther
         // address is treated as an ordinary address.
-        return proxyAddress.AddressType == ADM_EXCHANGE_ADDRTYPE_ENUM.eATOther
+        return proxyAddress.AddressType == ADM_EXCHANGE_ADDRTYPE_ENUM.ADM_EXCHANGE_ADDRTYPE_CUSTOM
             && !proxyAddress.IsPrimary;
     }
 }

@@ -39,7 +39,7 @@ namespace Daldalio.Adaxes.Adsi.Microsoft365
          var credential = new AdmM365UsernamePwdTenantCredential(username, password);
          // This overload always registers for real with the worldwide cloud; an empty password is
          // allowed, only null is rejected.
-         return RegisterTenant(admObject, new AdmM365TenantRegistrationParams(credential, ADM_M365NATIONALCLOUD_ENUM.ADM_M365NATIONALCLOUD_WORLDWIDE_OR_UNKNOWN), checkOnly: false);
+         return RegisterTenant(admObject, new AdmM365TenantRegistrationParams(credential, ADM_M365NATIONALCLOUD_ENUM.ADM_M365NATIONALCLOUD_DEFAULT), checkOnly: false);
       }
 
       public static IAdmM365Tenant RegisterTenant(IAdmObject admObject, IAdmM365TenantRegistrationParams registrationParams, bool checkOnly)

@@ -68,7 +68,7 @@ namespace Daldalio.Adaxes.Adsi.Microsoft365
 
             switch (nationalCloud)
             {
-                case ADM_M365NATIONALCLOUD_ENUM.ADM_M365NATIONALCLOUD_ENUM_DEFAULT:
+                case ADM_M365NATIONALCLOUD_ENUM.ADM_M365NATIONALCLOUD_DEFAULT:
                     authUrl = DefaultAuthUrl;
                     graphApiUrl = DefaultGraphApiUrl;
                     exchangePSUrl = DefaultExchangePSUrl;
@@ -76,7 +76,7 @@ namespace Daldalio.Adaxes.Adsi.Microsoft365
                     exchangeAuthResourceUrl = DefaultExchangeAuthResourceUrl;
                     exchangePSEnvironment = DefaultExchangePSEnvironment;
                     return;
-                case ADM_M365NATIONALCLOUD_ENUM.ADM_M365NATIONALCLOUD_ENUM_GERMANY:
+                case ADM_M365NATIONALCLOUD_ENUM.ADM_M365NATIONALCLOUD_GERMANY:
                     authUrl = GermanyAuthUrl;
                     graphApiUrl = GermanyGraphApiUrl;
                     exchangePSUrl = GermanyExchangePSUrl;
@@ -84,7 +84,7 @@ namespace Daldalio.Adaxes.Adsi.Microsoft365
                     exchangeAuthResourceUrl = GermanyExchangeAuthResourceUrl;
                     exchangePSEnvironment = GermanyExchangePSEnvironment;
                     return;
-                case ADM_M365NATIONALCLOUD_ENUM.ADM_M365NATIONALCLOUD_ENUM_USGCCHIGH:
+                case ADM_M365NATIONALCLOUD_ENUM.ADM_M365NATIONALCLOUD_USGOVGCCHIGH:
                     authUrl = USGccHighAuthUrl;
                     graphApiUrl = USGccHighGraphApiUrl;
                     exchangePSUrl = USGccHighExchangePSUrl;
@@ -92,7 +92,7 @@ namespace Daldalio.Adaxes.Adsi.Microsoft365
                     exchangeAuthResourceUrl = USGccHighExchangeAuthResourceUrl;
                     exchangePSEnvironment = USGccHighExchangePSEnvironment;
                     return;
-                case ADM_M365NATIONALCLOUD_ENUM.ADM_M365NATIONALCLOUD_ENUM_USDOD:
+                case ADM_M365NATIONALCLOUD_ENUM.ADM_M365NATIONALCLOUD_USGOVDOD:
                     authUrl = USDodAuthUrl;
                     graphApiUrl = USDodGraphApiUrl;
                     exchangePSUrl = USDodExchangePSUrl;
@@ -100,7 +100,7 @@ namespace Daldalio.Adaxes.Adsi.Microsoft365
                     exchangeAuthResourceUrl = USDodExchangeAuthResourceUrl;
                     exchangePSEnvironment = USDodExchangePSEnvironment;
                     return;
-                case ADM_M365NATIONALCLOUD_ENUM.ADM_M365NATIONALCLOUD_ENUM_CHINA:
+                case ADM_M365NATIONALCLOUD_ENUM.ADM_M365NATIONALCLOUD_CHINA:
                     authUrl = ChinaAuthUrl;
                     graphApiUrl = ChinaGraphApiUrl;
                     exchangePSUrl = ChinaExchangePSUrl;
@@ -168,15 +168,15 @@ namespace Daldalio.Adaxes.Adsi.Microsoft365
         {
             switch (m365Enum)
             {
-                case ADM_M365NATIONALCLOUD_ENUM.ADM_M365NATIONALCLOUD_ENUM_DEFAULT:
+                case ADM_M365NATIONALCLOUD_ENUM.ADM_M365NATIONALCLOUD_DEFAULT:
                     return AzureNationalCloud.AzureDefault;
-                case ADM_M365NATIONALCLOUD_ENUM.ADM_M365NATIONALCLOUD_ENUM_USGCCHIGH:
+                case ADM_M365NATIONALCLOUD_ENUM.ADM_M365NATIONALCLOUD_USGOVGCCHIGH:
                     return AzureNationalCloud.AzureUSGccHigh;
-                case ADM_M365NATIONALCLOUD_ENUM.ADM_M365NATIONALCLOUD_ENUM_USDOD:
+                case ADM_M365NATIONALCLOUD_ENUM.ADM_M365NATIONALCLOUD_USGOVDOD:
                     return AzureNationalCloud.AzureUSDoD;
-                case ADM_M365NATIONALCLOUD_ENUM.ADM_M365NATIONALCLOUD_ENUM_GERMANY:
+                case ADM_M365NATIONALCLOUD_ENUM.ADM_M365NATIONALCLOUD_GERMANY:
                     return AzureNationalCloud.AzureGermany;
-                case ADM_M365NATIONALCLOUD_ENUM.ADM_M365NATIONALCLOUD_ENUM_CHINA:
+                case ADM_M365NATIONALCLOUD_ENUM.ADM_M365NATIONALCLOUD_CHINA:
                     return AzureNationalCloud.AzureChina;
             }
 
@@ -188,18 +188,18 @@ namespace Daldalio.Adaxes.Adsi.Microsoft365
             switch (azureADEnum)
             {
                 case AzureNationalCloud.AzureDefault:
-                    return ADM_M365NATIONALCLOUD_ENUM.ADM_M365NATIONALCLOUD_ENUM_DEFAULT;
+                    return ADM_M365NATIONALCLOUD_ENUM.ADM_M365NATIONALCLOUD_DEFAULT;
                 case AzureNationalCloud.AzureUSGccHigh:
-                    return ADM_M365NATIONALCLOUD_ENUM.ADM_M365NATIONALCLOUD_ENUM_USGCCHIGH;
+                    return ADM_M365NATIONALCLOUD_ENUM.ADM_M365NATIONALCLOUD_USGOVGCCHIGH;
                 case AzureNationalCloud.AzureUSDoD:
-                    return ADM_M365NATIONALCLOUD_ENUM.ADM_M365NATIONALCLOUD_ENUM_USDOD;
+                    return ADM_M365NATIONALCLOUD_ENUM.ADM_M365NATIONALCLOUD_USGOVDOD;
                 case AzureNationalCloud.AzureGermany:
-                    return ADM_M365NATIONALCLOUD_ENUM.ADM_M365NATIONALCLOUD_ENUM_GERMANY;
+                    return ADM_M365NATIONALCLOUD_ENUM.ADM_M365NATIONALCLOUD_GERMANY;
                 case AzureNationalCloud.AzureChina:
-                    return ADM_M365NATIONALCLOUD_ENUM.ADM_M365NATIONALCLOUD_ENUM_CHINA;
+                    return ADM_M365NATIONALCLOUD_ENUM.ADM_M365NATIONALCLOUD_CHINA;
             }
 
-            return ADM_M365NATIONALCLOUD_ENUM.ADM_M365NATIONALCLOUD_ENUM_DEFAULT;
+            return ADM_M365NATIONALCLOUD_ENUM.ADM_M365NATIONALCLOUD_DEFAULT;
         }
     }
 }

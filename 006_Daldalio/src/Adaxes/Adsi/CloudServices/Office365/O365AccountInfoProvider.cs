@@ -625,7 +625,7 @@ namespace Daldalio.Adaxes.Adsi.CloudServices.Office365
                 foreach (string proxyAddressStr in proxyAddresses)
                 {
                     var proxyAddress = AdmExchangeProxyAddress.Parse(proxyAddressStr);
-                    if (proxyAddress.AddressType == ADM_EXCHANGE_ADDRTYPE_ENUM.ADM_EXCHANGE_SMTP &&
+                    if (proxyAddress.AddressType == ADM_EXCHANGE_ADDRTYPE_ENUM.ADM_EXCHANGE_ADDRTYPE_SMTP &&
                         proxyAddress.IsPrimary)
                     {
                         return proxyAddress.Address;

@@ -508,7 +508,7 @@ namespace Daldalio.Adaxes.Adsi.Exchange.LegacyApi
 					// Only the primary SMTP entry is validated and counted. Invalid entries of
 					// other types are kept without a warning.
 					if (proxyAddress.IsPrimary
-						&& proxyAddress.AddressType == ADM_EXCHANGE_ADDRTYPE_ENUM.adxaddrSMTP)
+						&& proxyAddress.AddressType == ADM_EXCHANGE_ADDRTYPE_ENUM.ADM_EXCHANGE_ADDRTYPE_SMTP)
 					{
 						primarySMTPAddressCount++;
 						string error;

@@ -599,7 +599,7 @@ namespace Daldalio.Adaxes.Adsi.Exchange.LegacyApi
 
             // Forwarding and deliver-and-forward are written only for mailboxes; for other
             // recipient types those flags are ignored, while recipient limits apply to every type.
-            if (this.Operation.MailParametersType == Interop.Adsi.Exchange.ADM_EXCHANGE_MAILPARAMSTYPE_ENUM.MBX)
+            if (this.Operation.MailParametersType == Interop.Adsi.Exchange.ADM_EXCHANGE_MAILPARAMSTYPE_ENUM.ADM_EXCHANGE_MAILPARAMSTYPE_MAILBOX)
             {
                 if (deliveryOptions.ForwardingAddressModificationEnabled)
                 {

@@ -428,11 +428,11 @@ namespace Daldalio.Adaxes.Adsi.Exchange.LegacyApi
 						securityDescriptorProvider, usageInfoFetcher, ooConfigurationManager);
 					break;
 
-				case ADM_EXCHANGE_MAILPARAMSTYPE_ENUM.ADM_EXCHANGE_MAILPARAMSTYPE_MAILCONTACT:
+				case ADM_EXCHANGE_MAILPARAMSTYPE_ENUM.ADM_EXCHANGE_MAILPARAMSTYPE_MAILENABLEDCONTACT:
 					parametersBuilder = new AdmExchangeMailContactParametersBuilder(operation, referenceConverter, securityDescriptorProvider);
 					break;
 
-				case ADM_EXCHANGE_MAILPARAMSTYPE_ENUM.ADM_EXCHANGE_MAILPARAMSTYPE_MAILGROUP:
+				case ADM_EXCHANGE_MAILPARAMSTYPE_ENUM.ADM_EXCHANGE_MAILPARAMSTYPE_MAILENABLEDGROUP:
 					parametersBuilder = new AdmExchangeMailGroupParametersBuilder(operation, referenceConverter, securityDescriptorProvider);
 					break;
 
@@ -487,12 +487,12 @@ namespace Daldalio.Adaxes.Adsi.Exchange.LegacyApi
 						referenceResolver, securityDescriptorProvider, uniquenessQueries, ooConfigurationManager);
 					break;
 
-				case ADM_EXCHANGE_MAILPARAMSTYPE_ENUM.ADM_EXCHANGE_MAILPARAMSTYPE_MAILCONTACT:
+				case ADM_EXCHANGE_MAILPARAMSTYPE_ENUM.ADM_EXCHANGE_MAILPARAMSTYPE_MAILENABLEDCONTACT:
 					parametersPersister = new AdmExchangeMailContactParametersPersister(operation,
 						referenceResolver, securityDescriptorProvider, uniquenessQueries);
 					break;
 
-				case ADM_EXCHANGE_MAILPARAMSTYPE_ENUM.ADM_EXCHANGE_MAILPARAMSTYPE_MAILGROUP:
+				case ADM_EXCHANGE_MAILPARAMSTYPE_ENUM.ADM_EXCHANGE_MAILPARAMSTYPE_MAILENABLEDGROUP:
 					parametersPersister = new AdmExchangeMailGroupParametersPersister(operation,
 						referenceResolver, securityDescriptorProvider, uniquenessQueries);
 					break;

@@ -28,7 +28,7 @@ namespace Daldalio.Adaxes.Adsi.Exchange.Operations
 		{
 			// Only a mailbox already in Exchange Online is rejected. Other locations go on to the
 			// move request.
-			if (TargetObjectRecipientLocation == Interop.Adsi.Exchange.ADM_EXCHANGERECIPIENTLOCATION_ENUM.ADM_EXCHANGERECIPIENTLOCATION_ONLINE_EXCHANGE)
+			if (TargetObjectRecipientLocation == Interop.Adsi.Exchange.ADM_EXCHANGERECIPIENTLOCATION_ENUM.ADM_EXCHANGERECIPIENTLOCATION_EXCHANGEONLINE)
 			{
 				throw new DirectoryComException(AdsiStrings.ErrorMailboxIsAlreadyInO365, Interop.ComHresult.FromWin32(8245));
 			}

@@ -113,7 +113,7 @@ namespace Daldalio.Adaxes.Adsi.Exchange.Operations
                 case ADM_EXCHANGERECIPIENTTYPE_ENUM.ADM_EXCHANGERECIPIENTTYPE_USERMAILBOX:
                 case ADM_EXCHANGERECIPIENTTYPE_ENUM.ADM_EXCHANGERECIPIENTTYPE_SHAREDMAILBOX:
 
-                    if (exchangeRecipient.RecipientLocation == ADM_EXCHANGERECIPIENTLOCATION_ENUM.ADM_EXCHANGERECIPIENTLOCATION_ONLINE)
+                    if (exchangeRecipient.RecipientLocation == ADM_EXCHANGERECIPIENTLOCATION_ENUM.ADM_EXCHANGERECIPIENTLOCATION_EXCHANGEONLINE)
                     {
                         throw new NotSupportedException(AdsiStrings.ErrorOperationNotSupportedExchangeOnline);
                     }

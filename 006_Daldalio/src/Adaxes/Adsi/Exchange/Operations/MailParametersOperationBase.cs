@@ -78,7 +78,7 @@ namespace Daldalio.Adaxes.Adsi.Exchange.Operations
         case ExchangeRecipientType.MailGroup:
         // Unified groups take the same parameter set as mail-enabled distribution groups.
         case ExchangeRecipientType.UnifiedGroup:
-          return Interop.Adsi.Exchange.ADM_EXCHANGE_MAILPARAMSTYPE_ENUM.ADM_EXCHANGE_MAIL_DISTRIBUTION_GROUP;
+          return Interop.Adsi.Exchange.ADM_EXCHANGE_MAILPARAMSTYPE_ENUM.ADM_EXCHANGE_MAILPARAMSTYPE_MAILENABLEDGROUP;
 
         case ExchangeRecipientType.MailUser:
         case ExchangeRecipientType.MailContact:
@@ -92,11 +92,11 @@ namespace Daldalio.Adaxes.Adsi.Exchange.Operations
         case ExchangeRecipientType.LinkedMailboxMasterAccount:
         case ExchangeRecipientType.PublicFolderMailbox:
         case ExchangeRecipientType.SystemMailbox:
-          return Interop.Adsi.Exchange.ADM_EXCHANGE_MAILPARAMSTYPE_ENUM.ADM_EXCHANGE_MAILBOX;
+          return Interop.Adsi.Exchange.ADM_EXCHANGE_MAILPARAMSTYPE_ENUM.ADM_EXCHANGE_MAILPARAMSTYPE_MAILBOX;
 
         case ExchangeRecipientType.RoomMailbox:
         case ExchangeRecipientType.EquipmentMailbox:
-          return Interop.Adsi.Exchange.ADM_EXCHANGE_MAILPARAMSTYPE_ENUM.ADM_EXCHANGE_RESOURCE_MAILBOX;
+          return Interop.Adsi.Exchange.ADM_EXCHANGE_MAILPARAMSTYPE_ENUM.ADM_EXCHANGE_MAILPARAMSTYPE_RESOURCEMAILBOX;
 
         default:
           throw new NotExchangeRecipientException();

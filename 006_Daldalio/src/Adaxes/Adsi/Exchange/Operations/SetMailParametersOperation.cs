@@ -28,8 +28,8 @@ namespace Daldalio.Adaxes.Adsi.Exchange.Operations
       string template;
       // Resource mailboxes share the mailbox wording; groups and mail users use the mail settings
       // wording.
-      if (this.MailParametersType == Interop.Adsi.Exchange.ADM_EXCHANGE_MAILPARAMSTYPE_ENUM.ADM_EXCHANGE_MAILBOX || 
-          this.MailParametersType == Interop.Adsi.Exchange.ADM_EXCHANGE_MAILPARAMSTYPE_ENUM.ADM_EXCHANGE_RESOURCE_MAILBOX)
+      if (this.MailParametersType == Interop.Adsi.Exchange.ADM_EXCHANGE_MAILPARAMSTYPE_ENUM.ADM_EXCHANGE_MAILPARAMSTYPE_MAILBOX || 
+          this.MailParametersType == Interop.Adsi.Exchange.ADM_EXCHANGE_MAILPARAMSTYPE_ENUM.ADM_EXCHANGE_MAILPARAMSTYPE_RESOURCEMAILBOX)
       {
         template = ActionNameTemplates.ModifyMailBoxSettingsPresentCapitalized;
       }
@@ -54,13 +54,13 @@ namespace Daldalio.Adaxes.Adsi.Exchange.Operations
     private void ValidateMailParameters(AdmExchangeMailParameters mailParameters)
     {
       // check if parameters match recipient type
-      if (mailParameters.ParametersType == Interop.Adsi.Exchange.ADM_EXCHANGE_MAILPARAMSTYPE_ENUM.ADM_EXCHANGE_MAILBOX && 
+      if (mailParameters.ParametersType == Interop.Adsi.Exchange.ADM_EXCHANGE_MAILPARAMSTYPE_ENUM.ADM_EXCHANGE_MAILPARAMSTYPE_MAILBOX && 
           this.MailParametersType == Interop.Adsi.Exchange.ADM_EXCHANGE_MAILPARAMSTYPE_ENUM.ADM_EXCHANGE_MAIL_USER)
       {
         throw new NotExchangeRecipientException(Adaxes.Resources.Strings.ErrorUserHasNoMailbox);
       }
       if (mailParameters.ParametersType == Interop.Adsi.Exchange.ADM_EXCHANGE_MAILPARAMSTYPE_ENUM.ADM_EXCHANGE_MAIL_USER && 
-          this.MailParametersType == Interop.Adsi.Exchange.ADM_EXCHANGE_MAILPARAMSTYPE_ENUM.ADM_EXCHANGE_MAILBOX)
+          this.MailParametersType == Interop.Adsi.Exchange.ADM_EXCHANGE_MAILPARAMSTYPE_ENUM.ADM_EXCHANGE_MAILPARAMSTYPE_MAILBOX)
       {
         throw new NotExchangeRecipientException(Adaxes.Resources.Strings.ErrorOperationParametersIsSupportedForMailEnabledUsersNotMailboxUsers);
       }

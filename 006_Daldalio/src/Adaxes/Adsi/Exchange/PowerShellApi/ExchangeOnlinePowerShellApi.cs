@@ -142,7 +142,7 @@ namespace Daldalio.Adaxes.Adsi.Exchange.PowerShellApi
                 //Rethrow exception unless the mail parameters type of the target has changed.
                 ((IExchangeRecipient)operation.TargetObject).UpdateRecipientInfoCache();
 
-                if (((IAdmExchangeMailOps2)operation.TargetObject).RecipientLocation == ADM_EXCHANGERECIPIENTLOCATION_ENUM.ADM_EXCHANGERECIPIENTLOCATION_CLOUD)
+                if (((IAdmExchangeMailOps2)operation.TargetObject).RecipientLocation == ADM_EXCHANGERECIPIENTLOCATION_ENUM.ADM_EXCHANGERECIPIENTLOCATION_EXCHANGEONLINE)
                 {
                     //Check if the mail parameters type of the target has changed
                     ADM_EXCHANGE_MAILPARAMSTYPE_ENUM mailParamsType = operation.MailParametersType;
@@ -167,7 +167,7 @@ namespace Daldalio.Adaxes.Adsi.Exchange.PowerShellApi
                     }
 
                     //Check if new created group (it has created date in last 30 min)
-                    if (mailParamsType == ADM_EXCHANGE_MAILPARAMSTYPE_ENUM.ADM_EXCHANGE_MAILPARAMSTYPE_DISTRIBUTIONLISTORSECURITYGROUP
+                    if (mailParamsType == ADM_EXCHANGE_MAILPARAMSTYPE_ENUM.ADM_EXCHANGE_MAILPARAMSTYPE_MAILENABLEDGROUP
                         && IsNewM365Group(operation.TargetObject))
                     {
                         throw new NotReadyException(AdsiStrings.ErrorExchangeOnlineGroupNotCreatedYet);
@@ -290,7 +290,7 @@ namespace Daldalio.Adaxes.Adsi.Exchange.PowerShellApi
                 //Rethrow exception unless the mail parameters type of the target has changed.
                 ((IExchangeRecipient)operation.TargetObject).UpdateRecipientInfoCache();
 
-                if (((IAdmExchangeMailOps2)operation.TargetObject).RecipientLocation == ADM_EXCHANGERECIPIENTLOCATION_ENUM.ADM_EXCHANGERECIPIENTLOCATION_CLOUD)
+                if (((IAdmExchangeMailOps2)operation.TargetObject).RecipientLocation == ADM_EXCHANGERECIPIENTLOCATION_ENUM.ADM_EXCHANGERECIPIENTLOCATION_EXCHANGEONLINE)
                 {
                     //Check if the mail parameters type of the target has changed
                     ADM_EXCHANGE_MAILPARAMSTYPE_ENUM mailParamsType = operation.MailParametersType;
@@ -313,7 +313,7 @@ namespace Daldalio.Adaxes.Adsi.Exchange.PowerShellApi
                     }
 
                     //Check if new created group (it has created date in last 30 min)
-                    if (mailParamsType == ADM_EXCHANGE_MAILPARAMSTYPE_ENUM.ADM_EXCHANGE_MAILPARAMSTYPE_DISTRIBUTIONLISTORSECURITYGROUP
+                    if (mailParamsType == ADM_EXCHANGE_MAILPARAMSTYPE_ENUM.ADM_EXCHANGE_MAILPARAMSTYPE_MAILENABLEDGROUP
                         && IsNewM365Group(operation.TargetObject))
                     {
                         throw new NotReadyException(AdsiStrings.ErrorExchangeOnlineGroupNotCreatedYet);
@@ -937,7 +937,7 @@ namespace Daldalio.Adaxes.Adsi.Exchange.PowerShellApi
             foreach (string proxyAddress in proxyAddresses)
             {
                 var proxy = AdmExchangeProxyAddress.Parse(proxyAddress);
-                if (proxy.AddressType == ADM_EXCHANGE_ADDRTYPE_ENUM.ADM_EXCHANGEADDRTYPE_SMTP && proxy.IsPrimary)
+                if (proxy.AddressType == ADM_EXCHANGE_ADDRTYPE_ENUM.ADM_EXCHANGE_ADDRTYPE_SMTP && proxy.IsPrimary)
                 {
                     return proxy.Address;
                 }

@@ -303,10 +303,10 @@ namespace Daldalio.Adaxes.Adsi.Exchange.PowerShellApi
 				case ADM_EXCHANGE_MAILPARAMSTYPE_ENUM.ADM_EXCHANGE_MAILPARAMSTYPE_MAILBOX:
 					builder = new AdmExchangeMailboxParametersBuilder(operation, apiAdapter);
 					break;
-				case ADM_EXCHANGE_MAILPARAMSTYPE_ENUM.ADM_EXCHANGE_MAILPARAMSTYPE_MAILCONTACT:
+				case ADM_EXCHANGE_MAILPARAMSTYPE_ENUM.ADM_EXCHANGE_MAILPARAMSTYPE_MAILENABLEDCONTACT:
 					builder = new AdmExchangeMailContactParametersBuilder(operation, apiAdapter);
 					break;
-				case ADM_EXCHANGE_MAILPARAMSTYPE_ENUM.ADM_EXCHANGE_MAILPARAMSTYPE_MAILGROUP:
+				case ADM_EXCHANGE_MAILPARAMSTYPE_ENUM.ADM_EXCHANGE_MAILPARAMSTYPE_MAILENABLEDGROUP:
 					if (operation.RecipientInfo.RecipientType == ExchangeRecipientType.UnifiedGroup)
 					{
 						builder = new AdmExchangeUnifiedGroupParametersBuilder(operation, apiAdapter);
@@ -386,11 +386,11 @@ namespace Daldalio.Adaxes.Adsi.Exchange.PowerShellApi
 					persister = new AdmExchangeMailboxParametersPersister(operation,
 						AdmObjectReferenceResolver.Instance, apiAdapter);
 					break;
-				case ADM_EXCHANGE_MAILPARAMSTYPE_ENUM.ADM_EXCHANGE_MAILPARAMSTYPE_MAILCONTACT:
+				case ADM_EXCHANGE_MAILPARAMSTYPE_ENUM.ADM_EXCHANGE_MAILPARAMSTYPE_MAILENABLEDCONTACT:
 					persister = new AdmExchangeMailContactParametersPersister(operation,
 						AdmObjectReferenceResolver.Instance, apiAdapter);
 					break;
-				case ADM_EXCHANGE_MAILPARAMSTYPE_ENUM.ADM_EXCHANGE_MAILPARAMSTYPE_MAILGROUP:
+				case ADM_EXCHANGE_MAILPARAMSTYPE_ENUM.ADM_EXCHANGE_MAILPARAMSTYPE_MAILENABLEDGROUP:
 					if (operation.RecipientInfo.RecipientType == ExchangeRecipientType.UnifiedGroup)
 					{
 						persister = new AdmExchangeUnifiedGroupParametersPersister(operation,

@@ -89,9 +89,9 @@ namespace Daldalio.Adaxes.Adsi.Utils.ObjectRequirements
 					if((orgType & ADM_EXCHANGE_ORGTYPE_ENUM.ADM_EXCHANGE_ORGTYPE_EXTERNAL) != 0)
 						curLocation = ADM_EXCHANGERECIPIENTLOCATION_ENUM.ADM_EXCHANGERECIPIENTLOCATION_BOTH;
 					else if((orgType & ADM_EXCHANGE_ORGTYPE_ENUM.ADM_EXCHANGE_ORGTYPE_ONLINE) != 0)
-						curLocation = ADM_EXCHANGERECIPIENTLOCATION_ENUM.ADM_EXCHANGERECIPIENTLOCATION_ONLINE;
+						curLocation = ADM_EXCHANGERECIPIENTLOCATION_ENUM.ADM_EXCHANGERECIPIENTLOCATION_EXCHANGEONLINE;
 					else if((orgType & ADM_EXCHANGE_ORGTYPE_ENUM.ADM_EXCHANGE_ORGTYPE_ONPREMISE) != 0)
-						curLocation = ADM_EXCHANGERECIPIENTLOCATION_ENUM.ADM_EXCHANGERECIPIENTLOCATION_ONPREMISES;
+						curLocation = ADM_EXCHANGERECIPIENTLOCATION_ENUM.ADM_EXCHANGERECIPIENTLOCATION_ONPREMISE;
 					else
 						curLocation = ADM_EXCHANGERECIPIENTLOCATION_ENUM.ADM_EXCHANGERECIPIENTLOCATION_BOTH;
 
@@ -125,7 +125,7 @@ namespace Daldalio.Adaxes.Adsi.Utils.ObjectRequirements
 							// Azure domains only need synced objects when the recipient itself is
 							// online; for Both or on-premises locations any Azure candidate
 							// passes.
-							if(curLocation == ADM_EXCHANGERECIPIENTLOCATION_ENUM.ADM_EXCHANGERECIPIENTLOCATION_ONLINE)
+							if(curLocation == ADM_EXCHANGERECIPIENTLOCATION_ENUM.ADM_EXCHANGERECIPIENTLOCATION_EXCHANGEONLINE)
 								targetDomainCriteria = CriteriaOps.ExcludeNotSyncedToAzure(targetDomainCriteria);
 
 							result.DomainCriteria[domain] = targetDomainCriteria;
@@ -328,7 +328,7 @@ namespace Daldalio.Adaxes.Adsi.Utils.ObjectRequirements
 			{
 				if(ManagedDomains.GetDomainType(domain) == DirectoryType.AzureAd)
 					onPremises = true;
-				else if(ADM_EXCHANGERECIPIENTLOCATION_ENUM.ADM_EXCHANGERECIPIENTLOCATION_ONPREMISES == location)
+				else if(ADM_EXCHANGERECIPIENTLOCATION_ENUM.ADM_EXCHANGERECIPIENTLOCATION_ONPREMISE == location)
 					onPremises = true;
 				else
 					azure = true;
@@ -348,7 +348,7 @@ namespace Daldalio.Adaxes.Adsi.Utils.ObjectRequirements
 
 			// For an online recipient in an on-premises domain, every candidate must also be
 			// synced to Azure, since only synced objects can be referenced from the cloud side.
-			if(domainType == DirectoryType.MsAd && ADM_EXCHANGERECIPIENTLOCATION_ENUM.ADM_EXCHANGERECIPIENTLOCATION_ONLINE == location)
+			if(domainType == DirectoryType.MsAd && ADM_EXCHANGERECIPIENTLOCATION_ENUM.ADM_EXCHANGERECIPIENTLOCATION_EXCHANGEONLINE == location)
 				result = CriteriaOps.ExcludeNotSyncedToAzure(result);
 
 			return result;
@@ -358,10 +358,10 @@ namespace Daldalio.Adaxes.Adsi.Utils.ObjectRequirements
 		{
 			switch(GetRecipientLocation())
 			{
-				case ADM_EXCHANGERECIPIENTLOCATION_ENUM.ADM_EXCHANGERECIPIENTLOCATION_ONPREMISES:
+				case ADM_EXCHANGERECIPIENTLOCATION_ENUM.ADM_EXCHANGERECIPIENTLOCATION_ONPREMISE:
 					return ADM_EXCHANGE_ORGTYPE_ENUM.ADM_EXCHANGE_ORGTYPE_ONPREMISE;
 
-				case ADM_EXCHANGERECIPIENTLOCATION_ENUM.ADM_EXCHANGERECIPIENTLOCATION_ONLINE:
+				case ADM_EXCHANGERECIPIENTLOCATION_ENUM.ADM_EXCHANGERECIPIENTLOCATION_EXCHANGEONLINE:
 					return ADM_EXCHANGE_ORGTYPE_ENUM.ADM_EXCHANGE_ORGTYPE_ONLINE;
 
 				// A recipient located in both places is mapped to the external org type, which
