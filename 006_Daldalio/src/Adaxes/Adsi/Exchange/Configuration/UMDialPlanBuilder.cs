@@ -44,8 +44,8 @@ namespace Daldalio.Adaxes.Adsi.Exchange.Configuration {
 			// Unlike the digit count, these are copied unconditionally, so a null phone context
 			// stays null.
 			phoneContext = propertySet.PhoneContext;
-			uriType = propertySet.UriType;
-			voIPSecurity = propertySet.VoIPSecurity;
+			uriType = (ADM_UM_URI_TYPE_ENUM)propertySet.UriType;
+			voIPSecurity = (ADM_UM_VOIP_SECURITY_TYPE_ENUM)propertySet.VoIPSecurity;
 		}
 
 		internal UMDialPlanBuilder( DN dn) : base( dn) {

@@ -39,7 +39,7 @@ namespace Daldalio.Adaxes.Adsi.Exchange.PowerShellApi
       ApiAdapter.ExecuteIdentityPSCommand(mailboxCommand, Operation.PureRecipient);
 
       // May be null when the command returns nothing; callers must check.
-      return mailboxCommand.ResultPropertySet;
+      return (MailboxPropertySet)mailboxCommand.ResultPropertySet;
     }
 
     protected virtual void InitGetMailboxCommand(GetMailboxParametersCommand cmd)

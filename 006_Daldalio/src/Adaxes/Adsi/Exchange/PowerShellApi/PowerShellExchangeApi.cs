@@ -1117,7 +1117,7 @@ namespace Daldalio.Adaxes.Adsi.Exchange.PowerShellApi
 				mailboxAcePropertySet.User = PrincipalReferenceConverter.ConvertToApiSpecificObjectId(mailboxAce.User,
 					ConversionType.General);
 				mailboxAcePropertySet.Deny = mailboxAce.Deny;
-				mailboxAcePropertySet.AccessRights = mailboxAce.AccessRights;
+				mailboxAcePropertySet.AccessRights = (MailboxRights)mailboxAce.AccessRights;
 			}
 
 			private void CopyToADAcePropertySet(ADAce adAce, ADAcePropertySet adAcePropertySet)
@@ -1125,7 +1125,7 @@ namespace Daldalio.Adaxes.Adsi.Exchange.PowerShellApi
 				adAcePropertySet.User = PrincipalReferenceConverter.ConvertToApiSpecificObjectId(adAce.User,
 					ConversionType.General);
 				adAcePropertySet.Deny = adAce.Deny;
-				adAcePropertySet.AccessRights = adAce.AccessRights;
+				adAcePropertySet.AccessRights = (ActiveDirectoryRights)adAce.AccessRights;
 				// Writing supports only SendAs; any other non-null extended right, including
 				// Unsupported from a read, throws NotSupportedException.
 				if (adAce.ExtendedRight != null)
