@@ -1819,6 +1819,10 @@ namespace Daldalio.Adaxes.Adsi.ListItems
             private readonly AdmListItems owner;
             private int index;
 
+            protected AdmListItems Owner => owner;
+
+            protected int Index => index;
+
             public ListItemIterator(AdmListItems owner)
             {
                 this.owner = owner;

@@ -288,7 +288,7 @@ namespace Daldalio.Adaxes.Adsi.Exchange.Configuration
 			AdmSearchResult[] exchangeOrganizationContainers;
 			using (ISearchResultIterator searchResultIterator
 				= DirectorySearcherBuilder.Default(context.ExchangeConfigurationContainerPath)
-				.PageSize(AdsiHelper.GetServerMaxPageSize(null))
+				.PageSize(AdsiHelper.GetServerMaxPageSize((string)null))
 				.AddPropertiesToLoad(new[]
 					{
 						"objectGuid",
@@ -355,7 +355,7 @@ namespace Daldalio.Adaxes.Adsi.Exchange.Configuration
 		{
 			foreach (AdmSearchResult administrativeGroupSearchResult
 				in DirectorySearcherBuilder.Default(context.ExchangeConfigurationContainerPath)
-					.PageSize(AdsiHelper.GetServerMaxPageSize(null))
+					.PageSize(AdsiHelper.GetServerMaxPageSize((string)null))
 					.AddPropertiesToLoad(new[]
 						{
 							"objectGuid",
