@@ -620,9 +620,9 @@ namespace Daldalio.Adaxes.Adsi.ListItems
                         .PropertiesToLoad("objectGuid")
                         .Build();
 
-                    foreach (AdmSearchResult result in searcher)
+                    foreach (AdmSearchResult searchResult in searcher)
                     {
-                        Guid? guid = result.GetGuidValue("objectGuid");
+                        Guid? guid = searchResult.GetGuidValue("objectGuid");
                         if (guid.HasValue)
                         {
                             modifiedObjectIds.Add(guid.Value);
@@ -689,9 +689,9 @@ namespace Daldalio.Adaxes.Adsi.ListItems
                         .Tombstone(true)
                         .Build();
 
-                    foreach (AdmSearchResult result in searcher)
+                    foreach (AdmSearchResult searchResult in searcher)
                     {
-                        Guid? guid = result.GetGuidValue("objectGuid");
+                        Guid? guid = searchResult.GetGuidValue("objectGuid");
                         if (guid.HasValue)
                         {
                             deletedObjectIds.Add(guid.Value);
