@@ -275,13 +275,13 @@ namespace Daldalio.Adaxes.Adsi
         /// <see cref="IAdmExchangeMailParametersOps.GetMailParameters(ADM_GET_EXCHANGE_PARAMS_FLAGS_ENUM)"/>
         public IAdmExchangeMailParameters GetMailParameters(ADM_GET_EXCHANGE_PARAMS_FLAGS_ENUM flagsArg)
         {
-            var mode = GetExchangeParameterMode.LoadAll;
+            var mode = GetExchangeParameterMode.All;
 
             // Asking for local parameters only switches to the fast load. In that mode no loader
             // is attached to the result, so later on-demand loading is not available.
             if ((flagsArg & ADM_GET_EXCHANGE_PARAMS_FLAGS_ENUM.ADM_GET_EXCHANGE_PARAMS_FLAG_RETURN_ONLY_LOCAL_PARAMS) != 0)
             {
-                mode = GetExchangeParameterMode.LoadFast;
+                mode = GetExchangeParameterMode.Initial;
             }
 
             return FetchParameters(mode);
@@ -362,7 +362,7 @@ namespace Daldalio.Adaxes.Adsi
             var result = operation.MailParameters;
 
             // Only a full load hands this group to the result as its loader.
-            if (mode == GetExchangeParameterMode.LoadAll)
+            if (mode == GetExchangeParameterMode.All)
             {
                 result.Loader = this;
             }

@@ -98,10 +98,10 @@ namespace Daldalio.Adaxes.Adsi
 		{
 			// Fast binding is the default, and only the INCLUDE_ALL bit switches to fetching the
 			// entire info.
-			GetExchangeParameterMode mode = GetExchangeParameterMode.FastBinding;
+			GetExchangeParameterMode mode = GetExchangeParameterMode.Initial;
 			if ( ( flagsArg & ADM_GET_EXCHANGE_PARAMS_FLAGS_ENUM.ADM_GET_EXCHANGE_PARAMS_INCLUDE_ALL ) != 0 )
 			{
-				mode = GetExchangeParameterMode.EntireInfo;
+				mode = GetExchangeParameterMode.All;
 			}
 
 			return FetchParameters( mode );
@@ -167,7 +167,7 @@ namespace Daldalio.Adaxes.Adsi
 			ExecuteOperation( operation, false );
 
 			AdmExchangeMailParameters parameters = operation.ResultMailParameters;
-			if ( mode == GetExchangeParameterMode.FastBinding )
+			if ( mode == GetExchangeParameterMode.Initial )
 			{
 				parameters.Loader = this;
 			}

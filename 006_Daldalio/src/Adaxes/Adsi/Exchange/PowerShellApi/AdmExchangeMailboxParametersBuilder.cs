@@ -55,7 +55,7 @@ namespace Daldalio.Adaxes.Adsi.Exchange.PowerShellApi
                 }
             }
 
-            if (IsModeAllOrSpecified(GetExchangeParameterMode.MailboxUsage))
+            if (IsModeAllOrSpecified(GetExchangeParameterMode.MailboxUsageOnly))
             {
                 // The property set is fetched here only when the mailbox-parameters section was
                 // not requested. When both sections run, one Get-Mailbox call serves both.
@@ -67,31 +67,31 @@ namespace Daldalio.Adaxes.Adsi.Exchange.PowerShellApi
                 BuildMailboxUsageInfo(mbxPropertySet);
             }
 
-            if (IsModeAllOrSpecified(GetExchangeParameterMode.MailboxRights)
+            if (IsModeAllOrSpecified(GetExchangeParameterMode.MailboxRightsOnly)
                 && MailboxType != ExchangeMailboxType.PublicFolderMailbox)
             {
                 BuildMailboxRights();
             }
 
-            if (IsModeAllOrSpecified(GetExchangeParameterMode.SendAsParameter)
+            if (IsModeAllOrSpecified(GetExchangeParameterMode.SendAsOnly)
                 && MailboxType != ExchangeMailboxType.PublicFolderMailbox)
             {
                 BuildSendAsParameter();
             }
 
-            if (IsModeAllOrSpecified(GetExchangeParameterMode.CalendarSettings)
+            if (IsModeAllOrSpecified(GetExchangeParameterMode.CalendarSettingsOnly)
                 && MailboxType != ExchangeMailboxType.PublicFolderMailbox)
             {
                 BuildCalendarSettings();
             }
 
-            if (IsModeAllOrSpecified(GetExchangeParameterMode.AutoReplySettings)
+            if (IsModeAllOrSpecified(GetExchangeParameterMode.AutoRelpyOnly)
                 && MailboxType != ExchangeMailboxType.PublicFolderMailbox)
             {
                 BuildAutomaticRepliesSettings();
             }
 
-            if (IsModeAllOrSpecified(GetExchangeParameterMode.CalendarPermissions)
+            if (IsModeAllOrSpecified(GetExchangeParameterMode.CalendarPermissionsOnly)
                 && MailboxType != ExchangeMailboxType.PublicFolderMailbox)
             {
                 BuildCalendarPermissions();
@@ -530,7 +530,7 @@ namespace Daldalio.Adaxes.Adsi.Exchange.PowerShellApi
                 // combined mode it is stored, and the remaining sections still run. The same rule
                 // is applied to rights, calendar settings, automatic replies and calendar
                 // permissions below.
-                if (Operation.Mode == GetExchangeParameterMode.MailboxUsage)
+                if (Operation.Mode == GetExchangeParameterMode.MailboxUsageOnly)
                 {
                     throw exception;
                 }
@@ -563,7 +563,7 @@ namespace Daldalio.Adaxes.Adsi.Exchange.PowerShellApi
             catch (Exception ex)
             {
                 Adsi.Exceptions.DirectoryComException exception = ExchangeApi.CreateGetParameterException(Adaxes.Resources.AdsiStrings.ErrorGetMailboxRights, ex);
-                if (Operation.Mode == GetExchangeParameterMode.MailboxRights)
+                if (Operation.Mode == GetExchangeParameterMode.MailboxRightsOnly)
                 {
                     throw exception;
                 }
@@ -609,7 +609,7 @@ namespace Daldalio.Adaxes.Adsi.Exchange.PowerShellApi
             catch (Exception ex)
             {
                 Adsi.Exceptions.DirectoryComException exception = ExchangeApi.CreateGetParameterException(Adaxes.Resources.AdsiStrings.ErrorReadCalendarSettings, ex);
-                if (Operation.Mode == GetExchangeParameterMode.CalendarSettings)
+                if (Operation.Mode == GetExchangeParameterMode.CalendarSettingsOnly)
                 {
                     throw exception;
                 }
@@ -631,7 +631,7 @@ namespace Daldalio.Adaxes.Adsi.Exchange.PowerShellApi
             catch (Exception ex)
             {
                 Adsi.Exceptions.DirectoryComException exception = ExchangeApi.CreateGetParameterException(Adaxes.Resources.AdsiStrings.ErrorGetAutomaticRepliesSettings, ex);
-                if (Operation.Mode == GetExchangeParameterMode.AutoReplySettings)
+                if (Operation.Mode == GetExchangeParameterMode.AutoRelpyOnly)
                 {
                     throw exception;
                 }
@@ -667,7 +667,7 @@ namespace Daldalio.Adaxes.Adsi.Exchange.PowerShellApi
             catch (Exception ex)
             {
                 Adsi.Exceptions.DirectoryComException exception = ExchangeApi.CreateGetParameterException(Adaxes.Resources.AdsiStrings.ErrorReadCalendarPermissions, ex);
-                if (Operation.Mode == GetExchangeParameterMode.CalendarPermissions)
+                if (Operation.Mode == GetExchangeParameterMode.CalendarPermissionsOnly)
                 {
                     throw exception;
                 }

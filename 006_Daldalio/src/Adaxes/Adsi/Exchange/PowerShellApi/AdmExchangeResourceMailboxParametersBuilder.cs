@@ -59,12 +59,12 @@ namespace Daldalio.Adaxes.Adsi.Exchange.PowerShellApi
 				BuildMailboxUsageInfo(mailboxPropertySet);
 			}
 
-			if (IsModeAllOrSpecified(GetExchangeParameterMode.MailboxRights))
+			if (IsModeAllOrSpecified(GetExchangeParameterMode.MailboxRightsOnly))
 			{
 				BuildMailboxRights();
 			}
 
-			if (IsModeAllOrSpecified(GetExchangeParameterMode.SendAs))
+			if (IsModeAllOrSpecified(GetExchangeParameterMode.SendAsOnly))
 			{
 				BuildSendAsParameter();
 			}

@@ -20,7 +20,7 @@ namespace Daldalio.Adaxes.Adsi.Exchange.PowerShellApi
 			ApiAdapter.ExecuteIdentityPSCommand(cmdGetUnifiedGroup, Operation.PureRecipient);
 			BuildFromUnifiedGroupProperties((UnifiedGroupPropertySet)cmdGetUnifiedGroup.ResultPropertySet);
 
-			if (IsModeAllOrSpecified(GetExchangeParameterMode.SendAs))
+			if (IsModeAllOrSpecified(GetExchangeParameterMode.SendAsOnly))
 			{
 				BuildSendAsParameter();
 			}
