@@ -169,33 +169,33 @@ namespace Daldalio.Adaxes.Adsi.Microsoft365
             switch (m365Enum)
             {
                 case ADM_M365NATIONALCLOUD_ENUM.ADM_M365NATIONALCLOUD_DEFAULT:
-                    return AzureNationalCloud.AzureDefault;
+                    return AzureNationalCloud.Default;
                 case ADM_M365NATIONALCLOUD_ENUM.ADM_M365NATIONALCLOUD_USGOVGCCHIGH:
-                    return AzureNationalCloud.AzureUSGccHigh;
+                    return AzureNationalCloud.USGovernmentGccHigh;
                 case ADM_M365NATIONALCLOUD_ENUM.ADM_M365NATIONALCLOUD_USGOVDOD:
-                    return AzureNationalCloud.AzureUSDoD;
+                    return AzureNationalCloud.USGovernmentDod;
                 case ADM_M365NATIONALCLOUD_ENUM.ADM_M365NATIONALCLOUD_GERMANY:
-                    return AzureNationalCloud.AzureGermany;
+                    return AzureNationalCloud.Germany;
                 case ADM_M365NATIONALCLOUD_ENUM.ADM_M365NATIONALCLOUD_CHINA:
-                    return AzureNationalCloud.AzureChina;
+                    return AzureNationalCloud.China;
             }
 
-            return AzureNationalCloud.AzureDefault;
+            return AzureNationalCloud.Default;
         }
 
         public static ADM_M365NATIONALCLOUD_ENUM ToM365Enum(AzureNationalCloud azureADEnum)
         {
             switch (azureADEnum)
             {
-                case AzureNationalCloud.AzureDefault:
+                case AzureNationalCloud.Default:
                     return ADM_M365NATIONALCLOUD_ENUM.ADM_M365NATIONALCLOUD_DEFAULT;
-                case AzureNationalCloud.AzureUSGccHigh:
+                case AzureNationalCloud.USGovernmentGccHigh:
                     return ADM_M365NATIONALCLOUD_ENUM.ADM_M365NATIONALCLOUD_USGOVGCCHIGH;
-                case AzureNationalCloud.AzureUSDoD:
+                case AzureNationalCloud.USGovernmentDod:
                     return ADM_M365NATIONALCLOUD_ENUM.ADM_M365NATIONALCLOUD_USGOVDOD;
-                case AzureNationalCloud.AzureGermany:
+                case AzureNationalCloud.Germany:
                     return ADM_M365NATIONALCLOUD_ENUM.ADM_M365NATIONALCLOUD_GERMANY;
-                case AzureNationalCloud.AzureChina:
+                case AzureNationalCloud.China:
                     return ADM_M365NATIONALCLOUD_ENUM.ADM_M365NATIONALCLOUD_CHINA;
             }
 
