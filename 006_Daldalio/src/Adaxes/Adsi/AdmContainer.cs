@@ -500,7 +500,7 @@ namespace Daldalio.Adaxes.Adsi
 
             // The maximum allowed gap between the deletion times of consecutive objects
             // depends on the directory type.
-            TimeSpan maxLag = DirectoryType == Daldalio.Adaxes.Directory.DirectoryType.ActiveDirectory
+            TimeSpan maxLag = DirectoryType == Daldalio.Adaxes.Directory.DirectoryType.OnPremise
                                   ? TimeSpan.FromSeconds(6)
                                   : TimeSpan.FromSeconds(2);
             // The chain starts from the parent's own whenChanged, so the first child must fall

@@ -497,7 +497,7 @@ namespace Daldalio.Adaxes.Adsi
 
             // Only Azure groups that carry pre-create info also get a synced on-premises
             // counterpart.
-            if (DirectoryType != DirectoryType.Azure)
+            if (DirectoryType != DirectoryType.AzureAD)
             {
                 return;
             }
@@ -1139,7 +1139,7 @@ namespace Daldalio.Adaxes.Adsi
 
                 // Once the base write is done, an Azure group's membership type is pushed to its
                 // synced counterpart as well. Any failure there is left to the synchronizer.
-                if (context.TargetObject.DirectoryType == DirectoryType.Azure)
+                if (context.TargetObject.DirectoryType == DirectoryType.AzureAD)
                 {
                     AzureADSyncedGroupMembershipTypeSynchronizer.TrySynchronizeFrom(context.TargetObject);
                 }

@@ -146,7 +146,7 @@ namespace Daldalio.Adaxes.Adsi {
           return null;
         }
 
-        if (groupDomain.DirectoryType == DirectoryType.ActiveDirectory) {
+        if (groupDomain.DirectoryType == DirectoryType.OnPremise) {
           if (!StringComparer.OrdinalIgnoreCase.Equals(memberDomain.ForestName, groupDomain.ForestName)) {
             //  Members from another forest are stored as foreign security principals
             var memberSid = GetObjectSid(memberPath);

@@ -553,7 +553,7 @@ namespace Daldalio.Adaxes.Adsi
 
 			// The sync root is created only for Azure domains and only after the object exists,
 			// since it is created under this object.
-			if (domainType == DirectoryType.Azure)
+			if (domainType == DirectoryType.AzureAD)
 			{
 				EnsureSyncRootCreated();
 			}
@@ -665,7 +665,7 @@ namespace Daldalio.Adaxes.Adsi
 				}
 				else if (azureADOnlyProperties.Contains(modification.Key))
 				{
-					cannotModify = domainType != DirectoryType.Azure;
+					cannotModify = domainType != DirectoryType.AzureAD;
 				}
 
 				if (cannotModify)
@@ -694,7 +694,7 @@ namespace Daldalio.Adaxes.Adsi
 		{
 			// The connector is picked from the credential type alone: an Azure app credential goes
 			// to the Azure connector and anything else to the on-premises one.
-			var connector = DirectoryConnectorProvider.Instance.GetConnector(connectionInfo.DomainCredential.Type == DomainCredentialType.AzureApp ? DirectoryType.Azure : DirectoryType.OnPremise);
+			var connector = DirectoryConnectorProvider.Instance.GetConnector(connectionInfo.DomainCredential.Type == DomainCredentialType.AzureApp ? DirectoryType.AzureAD : DirectoryType.OnPremise);
 			return connector.DomainManager.ValidateServiceAccount(connectionInfo);
 		}
 		#endregion
@@ -862,7 +862,7 @@ namespace Daldalio.Adaxes.Adsi
 						? (domainType switch
 							{
 								DirectoryType.OnPremise => new OnPremiseDomainCredential(principal, secret),
-								DirectoryType.Azure => new AzureAppDomainCredential(GetDomainTenantId(context), principal, secret),
+								DirectoryType.AzureAD => new AzureAppDomainCredential(GetDomainTenantId(context), principal, secret),
 								_ => null
 							  })
 						: null;
@@ -870,7 +870,7 @@ namespace Daldalio.Adaxes.Adsi
 					var state = new WritePropertiesState(credential);
 					// Tenant and cloud properties are taken out of the write bag for non-Azure
 					// domains, so they are never stored on an on-premises domain.
-					if (domainType != DirectoryType.Azure)
+					if (domainType != DirectoryType.AzureAD)
 					{
 						// Ensure both properties don't exist
 						context.PropertiesToWrite.Remove("adm-DomainTenantId");
@@ -1232,7 +1232,7 @@ namespace Daldalio.Adaxes.Adsi
 
 			public override void PrepareWrite(WritePropertiesContext context)
 			{
-				var isAzureADDomain = AdmManagedDomainHelper.GetDomainType(context.TargetObject) == DirectoryType.Azure;
+				var isAzureADDomain = AdmManagedDomainHelper.GetDomainType(context.TargetObject) == DirectoryType.AzureAD;
 
 				// Always remove properties from write bag
 				if (context.PropertiesToWrite.TryGetValue("adm-SyncDataOwner", out var ownerModification))

@@ -386,7 +386,7 @@ internal static class AdmObjectHelper
         {
             IADsPropertyEntry entry = (IADsPropertyEntry)sourceList.Item(i);
 
-            if (targetType == DirectoryType.Azure)
+            if (targetType == DirectoryType.AzureAD)
             {
                 // The user and group checks run at most once each and only when copying to Azure;
                 // the class does not change during the loop.
@@ -417,10 +417,10 @@ internal static class AdmObjectHelper
             {
                 switch (targetType)
                 {
-                    case DirectoryType.ActiveDirectory:
+                    case DirectoryType.OnPremise:
                         entry = ConvertFromAzureToOnPrem(entry);
                         break;
-                    case DirectoryType.Azure:
+                    case DirectoryType.AzureAD:
                         entry = ConvertFromOnPremToAzure(entry);
                         break;
                 }
@@ -479,10 +479,10 @@ internal static class AdmObjectHelper
         }
 
         // Keep only values referring to objects synchronized with the target domain
-        if (((IAdmTop)copiedObj).DirectoryType == DirectoryType.Azure)
+        if (((IAdmTop)copiedObj).DirectoryType == DirectoryType.AzureAD)
         {
             // Between two Azure directories DN values are dropped altogether.
-            if (((IAdmTop)sourceObj).DirectoryType == DirectoryType.Azure)
+            if (((IAdmTop)sourceObj).DirectoryType == DirectoryType.AzureAD)
             {
                 return null;
             }

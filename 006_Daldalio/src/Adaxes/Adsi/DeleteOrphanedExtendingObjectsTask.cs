@@ -99,7 +99,7 @@ namespace Daldalio.Adaxes.Adsi
 
 				// A missing directory type is read as AD, so such objects never get the Azure AD
 				// re-check.
-				DirectoryType directoryType = searchResult.GetValue<int?>("adm-DirectoryType") is int value ? (DirectoryType)value : DirectoryType.AD;
+				DirectoryType directoryType = searchResult.GetValue<int?>("adm-DirectoryType") is int value ? (DirectoryType)value : DirectoryType.OnPremise;
 
 				DateTime deletionTime = DateTime.MinValue;
 				if (searchResult.Properties.Contains("adm-ExtendingObjectDeletionTime"))

@@ -27,7 +27,7 @@ namespace Daldalio.Adaxes.Adsi
         /// </summary>
         public static PreCreateAzureADObjectInfo GetFor(IAdmObject obj)
         {
-            if (obj.DirectoryType != DirectoryType.ActiveDirectory)
+            if (obj.DirectoryType != DirectoryType.OnPremise)
             {
                 return null;
             }

@@ -108,7 +108,7 @@ namespace Daldalio.Adaxes.Adsi
       {
          get
          {
-            return Directory.DirectoryTypes.ActiveDirectory;
+            return Directory.DirectoryTypes.OnPremise;
          }
       }
 

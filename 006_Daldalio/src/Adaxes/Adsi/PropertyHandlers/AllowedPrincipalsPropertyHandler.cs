@@ -367,7 +367,7 @@ namespace Daldalio.Adaxes.Adsi.PropertyHandlers
             var sid = new Sid(commonAce.SecurityIdentifier);
             // The SID is resolved across forests; a null result makes the entry invisible to reads
             // and untouched by clear, update and delete.
-            var principal = InterForestQueries.GetObjectBySid(sid, null, DirectoryTypes.AD, false, true);
+            var principal = InterForestQueries.GetObjectBySid(sid, null, DirectoryTypes.OnPremise, false, true);
             if (principal != null)
             {
                 result = new ObjInfo

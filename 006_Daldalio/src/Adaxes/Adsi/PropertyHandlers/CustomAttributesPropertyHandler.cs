@@ -100,7 +100,7 @@ namespace Daldalio.Adaxes.Adsi.PropertyHandlers
             {
                 // A subclass may write everything through its own backend for AD objects; true
                 // means done and skips the extending-object path.
-                if (context.TargetObject.DirectoryType == DirectoryType.AD
+                if (context.TargetObject.DirectoryType == DirectoryType.OnPremise
                     && TryWriteBackendProperties(context, state.PlainModifications.Concat(state.DNModifications).ToArray()))
                 {
                     return;

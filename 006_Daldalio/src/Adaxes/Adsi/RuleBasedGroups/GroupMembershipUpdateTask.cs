@@ -190,7 +190,7 @@ namespace Daldalio.Adaxes.Adsi.RuleBasedGroups
 
             // Only groups in Active Directory get their membership type pushed to synced Azure
             // copies.
-            if (((IAdmObject)Group).DirectoryType == DirectoryType.ActiveDirectory)
+            if (((IAdmObject)Group).DirectoryType == DirectoryType.OnPremise)
             {
               AzureADSyncedGroupMembershipTypeSynchronizer.TrySynchronizeFrom((IAdmObject)Group);
             }
@@ -925,7 +925,7 @@ namespace Daldalio.Adaxes.Adsi.RuleBasedGroups
           var managedDomain = ManagedDomainServices.GetManagedDomainFor(member.Value, false);
           // Only members in a directory of type Azure are bound to read onPremisesObjectGuid. This
           // keeps the extra bind limited to members that can be synced copies.
-          if (managedDomain != null && managedDomain.DirectoryType == DirectoryType.Azure)
+          if (managedDomain != null && managedDomain.DirectoryType == DirectoryType.AzureAD)
           {
             adSyncedUserPaths.Add(member.Value);
           }

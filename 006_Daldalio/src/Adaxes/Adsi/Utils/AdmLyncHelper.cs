@@ -28,7 +28,7 @@ namespace Daldalio.Adaxes.Adsi.Utils
     {
       // Cloud directories hold no such pools, so they get the same "no such object" error as a
       // domain without any pool.
-      if (domain is IAdmManagedDomain { DomainType: DirectoryType.AzureActiveDirectory })
+      if (domain is IAdmManagedDomain { DomainType: DirectoryType.AzureAD })
       {
         throw new ComExceptionBuilder(ComHresult.FromWin32(ErrorDsNoSuchObject), null).CreateException();
       }

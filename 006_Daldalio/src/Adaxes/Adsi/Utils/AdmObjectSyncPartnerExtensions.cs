@@ -21,13 +21,13 @@ namespace Daldalio.Adaxes.Adsi.Utils
 			bool returnHiddenAzureADObject = false
 		)
 		{
-			if (admObject.DirectoryType == DirectoryType.AzureActiveDirectory)
+			if (admObject.DirectoryType == DirectoryType.AzureAD)
 			{
 				// Get on-premise sync source directory object
 				return admObject.GetOnPremiseSyncSource(false);
 			}
 
-			if (admObject.DirectoryType == DirectoryType.ActiveDirectory)
+			if (admObject.DirectoryType == DirectoryType.OnPremise)
 			{
 				// Get Azure AD synchronized object
 				return admObject.GetAzureADSyncedObject(returnHiddenAzureADObject);

@@ -2014,7 +2014,7 @@ namespace Daldalio.Adaxes.Adsi.Utils
       public static string ConvertSidToDN(Sid sid)
       {
          AdmSearchResult adSearchResult = InterForestQueries.GetObjectBySid(sid,
-            null, DirectoryTypes.ActiveDirectory, false, true);
+            null, DirectoryTypes.OnPremise, false, true);
          // A SID not found in Active Directory is returned as a formatted SID string instead of a
          // DN.
          if (adSearchResult == null)

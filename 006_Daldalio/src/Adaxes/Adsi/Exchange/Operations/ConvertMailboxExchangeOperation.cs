@@ -37,7 +37,7 @@ namespace Daldalio.Adaxes.Adsi.Exchange.Operations
         {
             // For a cloud directory object the flags are written to its on-premises sync source.
             // The argument false lets a missing source give null, which skips the update.
-            IAdmObject unlinkTarget = this.PureRecipient.DirectoryType == Directory.DirectoryType.AzureActiveDirectory ?
+            IAdmObject unlinkTarget = this.PureRecipient.DirectoryType == Directory.DirectoryType.AzureAD ?
                 PureRecipient.GetOnPremiseSyncSource(false) :
                 PureRecipient;
 

@@ -148,7 +148,7 @@ namespace Daldalio.Adaxes.Adsi.Exchange.Operations
     /// </summary>
     protected static void ThrowIfObjectFromAzureADDomain(IAdmObject admObj)
     {
-      if (((IAdmTop)admObj).DirectoryType == DirectoryType.Azure)
+      if (((IAdmTop)admObj).DirectoryType == DirectoryType.AzureAD)
       {
         throw new NotSupportedException(AdsiResources.ErrorOperationNotSupportedExchangeOnline);
       }

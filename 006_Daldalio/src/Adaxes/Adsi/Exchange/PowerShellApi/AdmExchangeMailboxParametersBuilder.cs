@@ -197,7 +197,7 @@ namespace Daldalio.Adaxes.Adsi.Exchange.PowerShellApi
                 // Only Active Directory domains are on-premises managed domains. The cast below
                 // depends on this check. For any other directory type, the trusted-domain list is
                 // not set.
-                if (linkedMbxManagedDomain.DirectoryType == Directory.DirectoryType.Ad)
+                if (linkedMbxManagedDomain.DirectoryType == Directory.DirectoryType.OnPremise)
                 {
                     Directory.Configuration.OnPremiseManagedDomain domain = (Directory.Configuration.OnPremiseManagedDomain)linkedMbxManagedDomain;
                     // Only outbound trusts are listed, and only by name. For example, a domain

@@ -206,7 +206,7 @@ namespace Daldalio.Adaxes.Adsi.Utils.ObjectRequirements
 
             public IEnumerable<string> GetOnPremDomains()
             {
-                return Domains.Values.Where(d => d.DomainType == DirectoryType.ActiveDirectory).Select(d => d.Name);
+                return Domains.Values.Where(d => d.DomainType == DirectoryType.OnPremise).Select(d => d.Name);
             }
 
             /// <summary>
@@ -242,7 +242,7 @@ namespace Daldalio.Adaxes.Adsi.Utils.ObjectRequirements
 
                 return Domains.Values
                     .Where(d =>
-                        d.DomainType == DirectoryType.ActiveDirectory &&
+                        d.DomainType == DirectoryType.OnPremise &&
                         d.Status == ADM_MANAGEDDOMAINSTATUS_ENUM.ADM_MDS_ENABLED &&
                         !d.Forest.Equals(domainInfo.Forest, StringComparison.OrdinalIgnoreCase))
                     .Select(d => d.Name);

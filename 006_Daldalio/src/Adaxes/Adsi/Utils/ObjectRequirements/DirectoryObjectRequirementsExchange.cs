@@ -40,7 +40,7 @@ namespace Daldalio.Adaxes.Adsi.Utils.ObjectRequirements
 				string targetDomain = Domains.ElementAt(0);
 				result.DefaultDomain = targetDomain;
 
-				if(ManagedDomains.GetDomainType(targetDomain) == DirectoryType.AzureAd)
+				if(ManagedDomains.GetDomainType(targetDomain) == DirectoryType.AzureAD)
 				{
 					result.AllowedDomains.Add(targetDomain);
 
@@ -48,7 +48,7 @@ namespace Daldalio.Adaxes.Adsi.Utils.ObjectRequirements
 					if(!syncedOnPremDomains.IsNullOrEmpty())
 						result.AllowedDomains.AddRange(syncedOnPremDomains);
 
-					var defaultAzureCriteria = factory.Create(DirectoryType.AzureAd);
+					var defaultAzureCriteria = factory.Create(DirectoryType.AzureAD);
 					// Senders and moderators of a synced Azure object are updated locally, so the
 					// criteria are widened to cover the on-premises source of such objects.
 					if(factory.LocalUpdateIfSynced && Object != null && AzureOps.IsSynced(Object))
@@ -95,7 +95,7 @@ namespace Daldalio.Adaxes.Adsi.Utils.ObjectRequirements
 					else
 						curLocation = ADM_EXCHANGERECIPIENTLOCATION_ENUM.ADM_EXCHANGERECIPIENTLOCATION_BOTH;
 
-					var defaultCriteria = CreateCriteriaForDomain(targetDomain, DirectoryType.MsAd, curLocation, true);
+					var defaultCriteria = CreateCriteriaForDomain(targetDomain, DirectoryType.OnPremise, curLocation, true);
 					result.DefaultCriteria = defaultCriteria;
 					result.DomainCriteria[targetDomain]= defaultCriteria;
 
@@ -110,7 +110,7 @@ namespace Daldalio.Adaxes.Adsi.Utils.ObjectRequirements
 							if(!domain.Equals(targetDomain, StringComparison.OrdinalIgnoreCase))
 							{
 								bool sameForest = forestDomainsLst != null && forestDomainsLst.Contains(domain, StringComparer.OrdinalIgnoreCase);
-								var targetDomainCriteria = CreateCriteriaForDomain(domain, DirectoryType.MsAd, curLocation, sameForest);
+								var targetDomainCriteria = CreateCriteriaForDomain(domain, DirectoryType.OnPremise, curLocation, sameForest);
 								result.DomainCriteria[domain] = targetDomainCriteria;
 							}
 						}
@@ -120,7 +120,7 @@ namespace Daldalio.Adaxes.Adsi.Utils.ObjectRequirements
 					{
 						foreach(var domain in allowedAzureDomains)
 						{
-							var targetDomainCriteria = factory.Create(DirectoryType.AzureAd);
+							var targetDomainCriteria = factory.Create(DirectoryType.AzureAD);
 
 							// Azure domains only need synced objects when the recipient itself is
 							// online; for Both or on-premises locations any Azure candidate
@@ -309,7 +309,7 @@ namespace Daldalio.Adaxes.Adsi.Utils.ObjectRequirements
 				// A Microsoft AD target keeps on-premises rules only; for other target types, a
 				// domain with a managed synced Azure domain also accepts mail-enabled objects
 				// without Exchange attributes.
-				if(targetDomainType != DirectoryType.MsAd && ManagedDomains.AnySyncedAzureDomainManaged(domain))
+				if(targetDomainType != DirectoryType.OnPremise && ManagedDomains.AnySyncedAzureDomainManaged(domain))
 					azure = true;
 			}
 			// External Exchange adds plain users as candidates when the location is Both, when the
@@ -326,7 +326,7 @@ namespace Daldalio.Adaxes.Adsi.Utils.ObjectRequirements
 			// mail attributes are checked.
 			if((orgType & ADM_EXCHANGE_ORGTYPE_ENUM.ADM_EXCHANGE_ORGTYPE_ONLINE) != 0)
 			{
-				if(ManagedDomains.GetDomainType(domain) == DirectoryType.AzureAd)
+				if(ManagedDomains.GetDomainType(domain) == DirectoryType.AzureAD)
 					onPremises = true;
 				else if(ADM_EXCHANGERECIPIENTLOCATION_ENUM.ADM_EXCHANGERECIPIENTLOCATION_ONPREMISE == location)
 					onPremises = true;
@@ -348,7 +348,7 @@ namespace Daldalio.Adaxes.Adsi.Utils.ObjectRequirements
 
 			// For an online recipient in an on-premises domain, every candidate must also be
 			// synced to Azure, since only synced objects can be referenced from the cloud side.
-			if(domainType == DirectoryType.MsAd && ADM_EXCHANGERECIPIENTLOCATION_ENUM.ADM_EXCHANGERECIPIENTLOCATION_EXCHANGEONLINE == location)
+			if(domainType == DirectoryType.OnPremise && ADM_EXCHANGERECIPIENTLOCATION_ENUM.ADM_EXCHANGERECIPIENTLOCATION_EXCHANGEONLINE == location)
 				result = CriteriaOps.ExcludeNotSyncedToAzure(result);
 
 			return result;
@@ -478,7 +478,7 @@ namespace Daldalio.Adaxes.Adsi.Utils.ObjectRequirements
 			// Only a verified Azure AD managed domain whose GUID equals the tenant ID is accepted;
 			// the first match wins.
 			var azureDomainTenant = ManagedDomains.Domains.Values.FirstOrDefault(
-				di => di.DomainType == DirectoryType.AzureAd &&
+				di => di.DomainType == DirectoryType.AzureAD &&
 					tenantId == new Guid(di.Guid) &&
 					di.Status == ADM_MANAGEDDOMAINSTATUS_ENUM.ADM_MANAGEDDOMAINSTATUS_VERIFIED);
 
@@ -497,7 +497,7 @@ namespace Daldalio.Adaxes.Adsi.Utils.ObjectRequirements
 			List<string> lst = null;
 
 			foreach(var di in ManagedDomains.Domains.Values)
-				if(di.DomainType == DirectoryType.MsAd && (di.AvailableExchangeOrganizationTypes & ADM_EXCHANGE_ORGTYPE_ENUM.ADM_EXCHANGE_ORGTYPE_ONLINE) != 0)
+				if(di.DomainType == DirectoryType.OnPremise && (di.AvailableExchangeOrganizationTypes & ADM_EXCHANGE_ORGTYPE_ENUM.ADM_EXCHANGE_ORGTYPE_ONLINE) != 0)
 				{
 					if(lst == null)
 						lst = new List<string>();
@@ -700,7 +700,7 @@ namespace Daldalio.Adaxes.Adsi.Utils.ObjectRequirements
 				// directories use the trustee rules as they are.
 				var criteria = Trustee(directoryType);
 
-				if(directoryType == DirectoryType.MsAd)
+				if(directoryType == DirectoryType.OnPremise)
 					ExcludeNotUniversalGroups(criteria);
 
 				return criteria;
@@ -830,7 +830,7 @@ namespace Daldalio.Adaxes.Adsi.Utils.ObjectRequirements
 				           	};
 				// Microsoft 365 groups are excluded only in Azure AD, where they can match the
 				// mail-enabled security group type.
-				if(directoryType == DirectoryType.AzureAd)
+				if(directoryType == DirectoryType.AzureAD)
 				{
 					item.Add(new SimpleCriteriaItem { Property = "adm-SearchAttrGroupType", Operator = "ne", Values = { "microsoft 365" } });
 				}

@@ -89,7 +89,7 @@ namespace Daldalio.Adaxes.Adsi.Utils.ObjectRequirements
 					CreateAddMemberOnPrem(admDirectoryObjectRequirements);
 					return admDirectoryObjectRequirements;
 				}
-				if (DirectoryTypes == Directory.DirectoryTypes.Azure)
+				if (DirectoryTypes == Directory.DirectoryTypes.AzureAD)
 				{
 					CreateAddMemberAzure(admDirectoryObjectRequirements);
 					return admDirectoryObjectRequirements;
@@ -349,7 +349,7 @@ namespace Daldalio.Adaxes.Adsi.Utils.ObjectRequirements
 					result.AllowedDomains.AddRange(array3);
 					return;
 				}
-				if (domainType == DirectoryType.Azure)
+				if (domainType == DirectoryType.AzureAD)
 				{
 					Criteria criteria4 = new Criteria().AddTypes(new string[] { "user", "adm-RoomMailbox", "adm-EquipmentMailbox" });
 					DirectoryObjectRequirementsGroupMembership.AddType.Groups(criteria4, false, DirectoryObjectRequirementsGroupMembership.GroupTypes.Exclude, new string[] { "microsoft 365" });
@@ -397,7 +397,7 @@ namespace Daldalio.Adaxes.Adsi.Utils.ObjectRequirements
 					CreateAddToGroupOnPremOtherTypes(admDirectoryObjectRequirements);
 					return admDirectoryObjectRequirements;
 				}
-				else if (DirectoryTypes == Directory.DirectoryTypes.Azure)
+				else if (DirectoryTypes == Directory.DirectoryTypes.AzureAD)
 				{
 					CreateAddToGroupAzure(admDirectoryObjectRequirements);
 					return admDirectoryObjectRequirements;
@@ -657,7 +657,7 @@ namespace Daldalio.Adaxes.Adsi.Utils.ObjectRequirements
 					result.AllowedDomains.Clear();
 					return;
 				}
-				if (domainType == DirectoryType.Azure)
+				if (domainType == DirectoryType.AzureAD)
 				{
 					Criteria criteria3 = new Criteria().AddType("group", (CriteriaItem)null);
 					criteria3 = DirectoryObjectRequirementsGroupMembership.Exclude.DynamicGroups(criteria3);

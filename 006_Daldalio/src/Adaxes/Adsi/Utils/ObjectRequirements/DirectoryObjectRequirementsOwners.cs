@@ -54,7 +54,7 @@ namespace Daldalio.Adaxes.Adsi.Utils.ObjectRequirements
 			var domainTypes = ManagedDomains.GetDomainTypes(Domains);
 			// Only a context made up solely of Azure AD domains counts. Any mix with Active
 			// Directory makes the flags differ from this value.
-			var isAzureGroup = domainTypes == DirectoryTypes.AzureActiveDirectory
+			var isAzureGroup = domainTypes == DirectoryTypes.AzureAD
 				&& !string.IsNullOrEmpty(objectClass)
 				&& (objectClass.Equals("group", System.StringComparison.OrdinalIgnoreCase));
 			// The synced path needs all four conditions. With more than one domain, with no
@@ -78,7 +78,7 @@ namespace Daldalio.Adaxes.Adsi.Utils.ObjectRequirements
 			// Domains allowed for an Active Directory context or for an organizational unit are
 			// all managed domains. Otherwise they come from the rules for the adm-ManagedByList
 			// property.
-			if ((domainTypes.HasFlag(DirectoryTypes.ActiveDirectory))
+			if ((domainTypes.HasFlag(DirectoryTypes.OnPremise))
 				|| ((!string.IsNullOrEmpty(objectClass))
 					&& (objectClass.Equals("organizationalUnit", System.StringComparison.OrdinalIgnoreCase))))
 			{
@@ -254,7 +254,7 @@ namespace Daldalio.Adaxes.Adsi.Utils.ObjectRequirements
 			result.DomainCriteria[result.DefaultDomain] = azureCriteria;
 			foreach (var domain in domains)
 			{
-				if (ManagedDomains.GetDomainType(domain) == DirectoryType.AzureActiveDirectory)
+				if (ManagedDomains.GetDomainType(domain) == DirectoryType.AzureAD)
 				{
 					result.DomainCriteria[domain] = azureCriteria;
 				}

@@ -98,7 +98,7 @@ namespace Daldalio.Adaxes.Adsi.Utils.ObjectRequirements
                     Criteria onPremDomainCriteria = null;
                     foreach (string allowedDomain in dos.AllowedDomains)
                     {
-                        if (ManagedDomains.GetDomainType(allowedDomain) == DirectoryType.AD)
+                        if (ManagedDomains.GetDomainType(allowedDomain) == DirectoryType.OnPremise)
                         {
                             if (onPremDomainCriteria == null)
                             {
@@ -143,7 +143,7 @@ namespace Daldalio.Adaxes.Adsi.Utils.ObjectRequirements
                         // Applies only when the edited object is on-premises; an Azure AD object
                         // or no object leaves the Azure domains with the default criteria.
                         if (obj != null &&
-                            obj.DirectoryType == DirectoryType.AD)
+                            obj.DirectoryType == DirectoryType.OnPremise)
                         {
                             // Computed once on the first Azure AD domain and reused for the rest,
                             // because it depends only on the edited object's forest.
@@ -207,7 +207,7 @@ namespace Daldalio.Adaxes.Adsi.Utils.ObjectRequirements
             // The forest domains from which the objects for the attribute can be selected.
             var onPremForestDomains = new HashSet<string>(StringComparer.OrdinalIgnoreCase);
 
-            if ((manageDomainType & DirectoryTypes.AD) != 0)
+            if ((manageDomainType & DirectoryTypes.OnPremise) != 0)
             {
                 IList<string> onPremDomains = GetAllowedDomainsOnPrem();
                 if (!onPremDomains.IsNullOrEmpty())
@@ -256,7 +256,7 @@ namespace Daldalio.Adaxes.Adsi.Utils.ObjectRequirements
             // Expands to every known AD domain in the same forests as the managed domains.
             foreach (IAdmManagedDomainInfo domain in ManagedDomains.Domains.Values)
             {
-                if (domain.DomainType == DirectoryType.AD && objectAdDomains.Contains(domain.Forest))
+                if (domain.DomainType == DirectoryType.OnPremise && objectAdDomains.Contains(domain.Forest))
                 {
                     forestDomains.Add(domain.Name);
                 }
@@ -351,7 +351,7 @@ namespace Daldalio.Adaxes.Adsi.Utils.ObjectRequirements
 
         private static bool IsOnPremObjectSyncedToAzureAD(IAdmObject obj)
         {
-            if (obj.DirectoryType != DirectoryType.AD)
+            if (obj.DirectoryType != DirectoryType.OnPremise)
             {
                 return false;
             }
