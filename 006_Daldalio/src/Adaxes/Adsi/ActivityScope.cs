@@ -329,7 +329,7 @@ namespace Daldalio.Adaxes.Adsi
             {
                 // Results whose path is not DN-based are never added to the map, so neither
                 // operation returns them.
-                if (searchResult.AdsPath.PathType == AdsPathType.AdsPathTypeDN)
+                if (searchResult.AdsPath.PathType == AdsPathType.DN)
                 {
                     // When DNs repeat, ignoring case, only the first result is kept and the rest
                     // are dropped.

@@ -34,7 +34,7 @@ namespace Daldalio.Adaxes.Adsi
 			//  According ADSI documentation: "The valid values for pszADsPath are relative, ADsPath or LDAP format."
 			//  However, AD LDS accepts only ADsPath and LDAP paths.
 			//  So when we remove a member, we should use DN as object path because this is suitable for all situations.
-			var newMember = (objectPath.PathType == AdsPathType.Dn) ? objectPath.DN : objectPath.Path;
+			var newMember = (objectPath.PathType == AdsPathType.DN) ? objectPath.DN : objectPath.Path;
 
 			// Append adds the value without replacing existing members, and SetInfoEx then commits
 			// only the member attribute so other pending changes in the property cache stay
@@ -53,7 +53,7 @@ namespace Daldalio.Adaxes.Adsi
 			var adsPath = new AdsPath(objectToRemove);
 			// Same DN-or-ADsPath choice as AddMember, so a value added through one helper can be
 			// removed through the other.
-			var memberToRemove = (adsPath.PathType == AdsPathType.Dn) ? adsPath.DN : adsPath.Path;
+			var memberToRemove = (adsPath.PathType == AdsPathType.DN) ? adsPath.DN : adsPath.Path;
 
 			group.PutEx(
 				ADS_PROPERTY_OPERATION_ENUM.ADS_PROPERTY_DELETE,
@@ -71,7 +71,7 @@ namespace Daldalio.Adaxes.Adsi
 			var memberPath = new AdsPath(member);
 			// The comparison is made against the member attribute on the directory side, with the
 			// bare DN when the path is a DN and the full ADsPath otherwise.
-			return (memberPath.PathType == AdsPathType.Dn)
+			return (memberPath.PathType == AdsPathType.DN)
 				? obj.Compare("member", memberPath.DN)
 				: obj.Compare("member", memberPath.Path);
 		}

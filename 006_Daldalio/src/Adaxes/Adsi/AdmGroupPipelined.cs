@@ -163,7 +163,7 @@ namespace Daldalio.Adaxes.Adsi {
           // Across domains in the same forest the member attribute holds a DN, so a non-DN path is
           // bound to get its DN.
           if (!StringComparer.OrdinalIgnoreCase.Equals(memberDomain.Name, groupDomain.Name)) {
-            if (memberPath.PathType == AdsPathType.Dn) {
+            if (memberPath.PathType == AdsPathType.DN) {
               return Compare("member", memberPath.DN);
             }
             var memberObject = AdmObjectBinder.BindToObject(memberPath, null, false, null);

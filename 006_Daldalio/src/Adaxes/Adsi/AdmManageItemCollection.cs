@@ -205,7 +205,7 @@ namespace Daldalio.Adaxes.Adsi
 
 				// LDAP paths get the dedicated name formatter, and other path types are quoted as
 				// plain strings.
-				if (Settings.ParentObject.ObjectInfo.Path.PathType == AdsPathType.Ldap)
+				if (Settings.ParentObject.ObjectInfo.Path.PathType == AdsPathType.DN)
 				{
 					objectName = ObjectNameHelper.GetObjectNameForErrorMessage(Settings.ParentObject.ObjectInfo.Path);
 				}

@@ -140,10 +140,10 @@ namespace Daldalio.Adaxes.Adsi
 
       // Fast-bound objects skip the path-type check; only LDAP and WinNT paths are accepted
       // otherwise. The real binding happens later, in EnsureObjectIsNotFastBound.
-      if (!objectInfo.IsFastBound && objectInfo.Path.PathType != AdsPathType.LDAP && objectInfo.Path.PathType != AdsPathType.WinNT)
+      if (!objectInfo.IsFastBound && objectInfo.Path.PathType != AdsPathType.DN && objectInfo.Path.PathType != AdsPathType.WinNT)
       {
         throw new ArgumentException(ExceptionHelper.FormatMessage(
-          Adaxes.Resources.AdsiStrings.ErrorIncorrectPathTypeTemplate, new object[] { AdsPathType.LDAP, AdsPathType.WinNT }), nameof(objectInfo));
+          Adaxes.Resources.AdsiStrings.ErrorIncorrectPathTypeTemplate, new object[] { AdsPathType.DN, AdsPathType.WinNT }), nameof(objectInfo));
       }
 
       ObjectInfo = objectInfo;
@@ -377,7 +377,7 @@ namespace Daldalio.Adaxes.Adsi
 
       GetInfoEx(new object[] { ActiveDirectorySchema.Attributes.DistinguishedName }, 0);
 
-      if (ObjectInfo.Path.PathType == AdsPathType.LDAP && PropertyList.ContainsEntry(ActiveDirectorySchema.Attributes.DistinguishedName))
+      if (ObjectInfo.Path.PathType == AdsPathType.DN && PropertyList.ContainsEntry(ActiveDirectorySchema.Attributes.DistinguishedName))
       {
         string adsPathNew = AdsiHelper.GetAttributeValue<string>((IADsPropertyList)PropertyList, ActiveDirectorySchema.Attributes.DistinguishedName, null);
         if (!string.IsNullOrEmpty(adsPathNew))
@@ -1959,7 +1959,7 @@ namespace Daldalio.Adaxes.Adsi
         if (context == null)
           throw new ArgumentNullException(nameof(context));
 
-        if (context.TargetObject.ObjectInfo.Path.PathType != AdsPathType.LDAP)
+        if (context.TargetObject.ObjectInfo.Path.PathType != AdsPathType.DN)
           return;
 
         // if object has defined a naming attribute (RDN), and this attribute has been modified
@@ -2351,7 +2351,7 @@ namespace Daldalio.Adaxes.Adsi
         if (adsPath.PathType == AdsPathType.WinNT)
           return; // can not handle nonLDAP paths 
 
-        if (adsPath.PathType != AdsPathType.LDAP)
+        if (adsPath.PathType != AdsPathType.DN)
           return;
 
         DN currentObjectDN = new DN(adsPath.DN);

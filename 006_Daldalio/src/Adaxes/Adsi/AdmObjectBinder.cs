@@ -156,7 +156,7 @@ namespace Daldalio.Adaxes.Adsi
                 AdsPath objAdsPath = adsPath;
                 // A DN without a server is given a replica server derived from the DN, because no
                 // lookup will pick one later.
-                if (string.IsNullOrEmpty(objAdsPath.Server) && objAdsPath.PathType == AdsPathType.DistinguishedName)
+                if (string.IsNullOrEmpty(objAdsPath.Server) && objAdsPath.PathType == AdsPathType.DN)
                 {
                     Ldap.DN objDN = new Ldap.DN(objAdsPath.DN);
                     objAdsPath = new AdsPath(AdsiHelper.GetObjectReplicaServerName(objDN), objAdsPath.Path);
@@ -196,7 +196,7 @@ namespace Daldalio.Adaxes.Adsi
             // An LDAP or ADSI path type in a search result stands for the directory root, which
             // has no GUID or class to read; it is wrapped as RootDSE on the same namespace and
             // server.
-            if (searchResult.AdsPath.PathType == AdsPathType.LDAP || searchResult.AdsPath.PathType == AdsPathType.ADSI)
+            if (searchResult.AdsPath.PathType == AdsPathType.DN || searchResult.AdsPath.PathType == AdsPathType.ADSI)
             {
                 // binding to RootDSE
                 objAdsPath = new AdsPath(searchResult.AdsPath.Namespace, searchResult.AdsPath.Server, "RootDSE");
@@ -374,7 +374,7 @@ namespace Daldalio.Adaxes.Adsi
             Daldalio.Adaxes.Directory.Criteria.Criteria criteria;
             // Only DN and GUID paths can be turned into a search filter; every other path type is
             // reported as not found.
-            if (adsPath.PathType == AdsPathType.DistinguishedName)
+            if (adsPath.PathType == AdsPathType.DN)
             {
                 criteria = Daldalio.Adaxes.Directory.Criteria.Criteria.Create("distinguishedName", adsPath.DN, "*");
             }

@@ -27,12 +27,12 @@ internal static class AdmObjectHelper
     public static string GetName(IAdmObject obj)
     {
         // For LDAP paths the name comes from the path's DN without reading any attribute.
-        if (obj.ObjectInfo.Path.PathType == AdsPathType.LDAP)
+        if (obj.ObjectInfo.Path.PathType == AdsPathType.DN)
         {
             return obj.ObjectInfo.DN.Leaf.ToString();
         }
 
-        if (obj.ObjectInfo.Path.PathType == AdsPathType.RootDSE)
+        if (obj.ObjectInfo.Path.PathType == AdsPathType.RootDse)
         {
             return "RootDSE";
         }
@@ -52,7 +52,7 @@ internal static class AdmObjectHelper
             }
         }
 
-        if (obj.ObjectInfo.Path.PathType == AdsPathType.RootDSE)
+        if (obj.ObjectInfo.Path.PathType == AdsPathType.RootDse)
         {
             return "RootDSE";
         }
@@ -131,7 +131,7 @@ internal static class AdmObjectHelper
 
     public static string GetParent(IAdmObject obj)
     {
-        if (obj.ObjectInfo.Path.PathType == AdsPathType.LDAP)
+        if (obj.ObjectInfo.Path.PathType == AdsPathType.DN)
         {
             // The parent keeps the child's namespace and server so it binds through the same
             // connection.
@@ -139,7 +139,7 @@ internal static class AdmObjectHelper
             return new AdsPath(obj.ObjectInfo.Path.Namespace, obj.ObjectInfo.Path.Server, parentDN.ToString()).ToString();
         }
 
-        if (obj.ObjectInfo.Path.PathType == AdsPathType.RootDSE)
+        if (obj.ObjectInfo.Path.PathType == AdsPathType.RootDse)
         {
             // The parent of RootDSE is the server root, a path with an empty DN.
             return new AdsPath(obj.ObjectInfo.Path.Namespace, obj.ObjectInfo.Path.Server, string.Empty).ToString();
@@ -158,7 +158,7 @@ internal static class AdmObjectHelper
                 throw;
             }
 
-            if (obj.ObjectInfo.Path.PathType == AdsPathType.RootDSE)
+            if (obj.ObjectInfo.Path.PathType == AdsPathType.RootDse)
             {
                 return new AdsPath(obj.ObjectInfo.Path.Namespace, obj.ObjectInfo.Path.Server, string.Empty).ToString();
             }
@@ -347,7 +347,7 @@ internal static class AdmObjectHelper
         string rdnAttribute = objClass?.RdnAttribute.ItemName;
         // When the schema gives no RDN attribute, the leaf type of the target DN is used instead,
         // e.g. "CN" from "CN=x,OU=y". This only works for LDAP paths.
-        if (string.IsNullOrEmpty(rdnAttribute) && copiedObj.ObjectInfo.Path.PathType == AdsPathType.LDAP)
+        if (string.IsNullOrEmpty(rdnAttribute) && copiedObj.ObjectInfo.Path.PathType == AdsPathType.DN)
         {
             DN newObjectDN = new DN(copiedObj.ObjectInfo.Path.DN);
             rdnAttribute = newObjectDN.Leaf.Type;

@@ -19,11 +19,11 @@ namespace Daldalio.Adaxes.Adsi
 		{
 			switch (bindPath.PathType)
 			{
-			case AdsPathType.Distinguished:
+			case AdsPathType.DN:
 				return LocateByDN(bindPath, clientContext, pipelined, requestedAttributes);
 			case AdsPathType.Guid:
 				return LocateByGuid(bindPath, clientContext, pipelined, requestedAttributes);
-			case AdsPathType.RootDSE:
+			case AdsPathType.RootDse:
 				return LocateRootDse(bindPath, clientContext, pipelined, requestedAttributes);
 			case AdsPathType.ServerRoot:
 				return LocateServerRoot(bindPath, clientContext, pipelined, requestedAttributes);
@@ -284,7 +284,7 @@ namespace Daldalio.Adaxes.Adsi
 		}
 		private static bool IsInDeletedObjectsContainer(AdsPath adsPath)
 		{
-			if (adsPath.PathType != AdsPathType.Distinguished)
+			if (adsPath.PathType != AdsPathType.DN)
 			{
 				return false;
 			}

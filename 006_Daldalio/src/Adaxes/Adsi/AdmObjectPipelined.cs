@@ -1468,7 +1468,7 @@ namespace Daldalio.Adaxes.Adsi
         {
             // A DN-type path gives the DN directly. Other path types read the "dn" property from
             // the object.
-            if (ObjectInfo.Path.PathType == AdsPathType.AdsPathTypeDN)
+            if (ObjectInfo.Path.PathType == AdsPathType.DN)
                 return new DN(ObjectInfo.Path.DN);
 
             return new DN((string)NonPipelinedObject.Get("dn"));

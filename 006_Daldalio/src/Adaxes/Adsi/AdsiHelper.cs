@@ -316,7 +316,7 @@ namespace Daldalio.Adaxes.Adsi
 			AdsPath location = objectPath;
 			// Paths other than computer and DN paths, or paths without a server, are located first
 			// so that the parent can be taken from a DN.
-			if ((location.PathType != AdsPathType.Computer && location.PathType != AdsPathType.DistinguishedName)
+			if ((location.PathType != AdsPathType.Computer && location.PathType != AdsPathType.DN)
 				|| objectPath.Server == null)
 			{
 				// locate the object

@@ -439,7 +439,7 @@ namespace Daldalio.Adaxes.Adsi
             {
                 // Only DN, GUID and SID paths can be turned into search criteria, so any other
                 // type rejects the whole collection.
-                if (adsPath.PathType != AdsPathType.Distinguished
+                if (adsPath.PathType != AdsPathType.DN
                     && adsPath.PathType != AdsPathType.Guid
                     && adsPath.PathType != AdsPathType.Sid)
                 {
@@ -456,7 +456,7 @@ namespace Daldalio.Adaxes.Adsi
                         // A serverless DN is assigned to the server that holds a replica of its
                         // naming context; GUID and SID paths stay in the empty-key group searched
                         // from the virtual root.
-                        if (adsPath.PathType == AdsPathType.Distinguished)
+                        if (adsPath.PathType == AdsPathType.DN)
                         {
                             // Group by DN, put an object into appropriate group - default or specified by DN.
                             // Otherwise, grouping works incorrectly.
@@ -535,7 +535,7 @@ namespace Daldalio.Adaxes.Adsi
 
             foreach (AdsPath adsPath in adsPaths)
             {
-                if (adsPath.PathType == AdsPathType.Distinguished)
+                if (adsPath.PathType == AdsPathType.DN)
                 {
                     if (criteriaDn == null)
                     {

@@ -61,7 +61,7 @@ internal class SpecificObjectScopeItem : ScopeItem
         }
         // Only LDAP-path objects can match. Objects addressed by other path types are always out
         // of scope.
-        if (obj.ObjectInfo.Path.PathType != AdsPathType.Ldap)
+        if (obj.ObjectInfo.Path.PathType != AdsPathType.DN)
         {
             return false;
         }

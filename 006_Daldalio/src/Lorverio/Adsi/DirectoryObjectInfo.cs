@@ -87,7 +87,7 @@ namespace Daldalio.Adaxes.Adsi
 			AdsPath path;
 			// Only DN, domain and file paths are used as they are; any other path form is first
 			// resolved to an object path.
-			if (objectPath.PathType != AdsPathType.ADS_PATH_DN && objectPath.PathType != AdsPathType.ADS_PATH_DOMAIN && objectPath.PathType != AdsPathType.ADS_PATH_FILE)
+			if (objectPath.PathType != AdsPathType.DN && objectPath.PathType != AdsPathType.ADS_PATH_DOMAIN && objectPath.PathType != AdsPathType.ADS_PATH_FILE)
 			{
 				path = Daldalio.Adaxes.Adsi.AdmObjectLocator.Locate(objectPath, null, false, null).AdsPath;
 			}
@@ -95,7 +95,7 @@ namespace Daldalio.Adaxes.Adsi
 			{
 				path = objectPath;
 			}
-			if (path.PathType == AdsPathType.ADS_PATH_DN)
+			if (path.PathType == AdsPathType.DN)
 			{
 				return Daldalio.Adaxes.Adsi.DirectoryObjectInfo.GetObjectDomain(new Daldalio.Adaxes.Ldap.DN(path.DN));
 			}

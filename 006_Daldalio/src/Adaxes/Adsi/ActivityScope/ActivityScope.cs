@@ -381,7 +381,7 @@ namespace Daldalio.Adaxes.Adsi.ActivityScope
 			foreach (AdmSearchResult item in source)
 			{
 				// Non-LDAP results are dropped by both operations, including Complement.
-				if (item.AdsPath.PathType != AdsPathType.LDAP)
+				if (item.AdsPath.PathType != AdsPathType.DN)
 				{
 					continue;
 				}

@@ -267,7 +267,7 @@ namespace Daldalio.Adaxes.Adsi.ActivityScope
 
 			public Boolean IsUpToDate(AdmSearchResult searchResult)
 			{
-				if (searchResult.AdsPath.PathType != AdsPathType.LDAP)
+				if (searchResult.AdsPath.PathType != AdsPathType.DN)
 				{
 					return false;
 				}

@@ -122,7 +122,7 @@ namespace Daldalio.Adaxes.Adsi.Exchange
                 }
                 // A search result counts only when its path is LDAP. A DN can be read only from an
                 // LDAP path, so a result with any other path type falls through to the SID check.
-                if (objectReference.SearchResult != null && objectReference.SearchResult.AdsPath.PathType == AdsPathType.LDAP)
+                if (objectReference.SearchResult != null && objectReference.SearchResult.AdsPath.PathType == AdsPathType.DN)
                 {
                     return objectReference.SearchResult.AdsPath.DN;
                 }

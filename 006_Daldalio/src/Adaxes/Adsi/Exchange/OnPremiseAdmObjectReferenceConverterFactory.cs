@@ -249,7 +249,7 @@ namespace Daldalio.Adaxes.Adsi.Exchange
                         Sid objectSid = new Sid(sidBuffer, 0);
                         return objectSid.ToString();
                     }
-                    if (objectReference.SearchResult.AdsPath.PathType == AdsPathType.LDAP)
+                    if (objectReference.SearchResult.AdsPath.PathType == AdsPathType.DN)
                     {
                         // If a DN is provided, use it for direct resolution
                         return objectReference.SearchResult.AdsPath.DN;

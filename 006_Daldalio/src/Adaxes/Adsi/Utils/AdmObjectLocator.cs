@@ -33,7 +33,7 @@ namespace Daldalio.Adaxes.Adsi.Utils
 					return LocateByDN(bindPath, clientContext, pipelined, requestedAttributes);
 				case AdsPathType.HexADsPath:
 					return LocateByGuid(bindPath, clientContext, pipelined, requestedAttributes);
-				case AdsPathType.LDAP:
+				case AdsPathType.DN:
 					return LocateRootDse(bindPath, clientContext, pipelined, requestedAttributes);
 				case AdsPathType.ServerRoot:
 					return LocateServerRoot(bindPath, clientContext, pipelined, requestedAttributes);

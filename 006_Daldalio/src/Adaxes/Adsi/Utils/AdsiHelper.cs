@@ -631,7 +631,7 @@ namespace Daldalio.Adaxes.Adsi.Utils
          // located first, which costs a directory round trip.
          if (objectPath.PathType == AdsPathType.LdapObject
              || objectPath.PathType == AdsPathType.AdsPath
-             || objectPath.PathType == AdsPathType.Ldap)
+             || objectPath.PathType == AdsPathType.DN)
          {
             // The most of the paths are already of that type
             adsPath = objectPath;
@@ -721,7 +721,7 @@ namespace Daldalio.Adaxes.Adsi.Utils
          switch (locatedPath.PathType)
          {
             // These path types carry no DN to walk up, so they have no parent.
-            case AdsPathType.Ldap:
+            case AdsPathType.DN:
             case AdsPathType.AdsPath:
                // No parent is resolved for paths of those types
                return null;

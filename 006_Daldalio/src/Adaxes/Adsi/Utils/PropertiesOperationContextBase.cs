@@ -133,7 +133,7 @@ namespace Daldalio.Adaxes.Adsi.Utils
         {
             try
             {
-                if (this.targetObject.ObjectInfo.Path.PathType != AdsPathType.Distinguished)
+                if (this.targetObject.ObjectInfo.Path.PathType != AdsPathType.DN)
                 {
                     return false;
                 }

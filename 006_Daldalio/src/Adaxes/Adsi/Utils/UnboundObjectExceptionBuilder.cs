@@ -33,7 +33,7 @@ namespace Daldalio.Adaxes.Adsi.Utils
         {
             string objectName;
 
-            if (this.objectPath.PathType == AdsPathType.Distinguished)
+            if (this.objectPath.PathType == AdsPathType.DN)
             {
                 objectName = ObjectNameHelper.GetObjectNameForErrorMessage(this.objectPath);
             }

@@ -214,7 +214,7 @@ namespace Daldalio.Adaxes.Adsi.Exchange.LegacyApi
                 return objectReference.ObjectDN;
             }
             if (objectReference.SearchResult != null &&
-                objectReference.SearchResult.AdsPath.PathType == AdsPathType.DistinguishedName)
+                objectReference.SearchResult.AdsPath.PathType == AdsPathType.DN)
             {
                 return objectReference.SearchResult.AdsPath.DN;
             }

@@ -276,7 +276,7 @@ internal abstract class ExchangeOrganization : ExchangeConfigurationObject
         {
             return TryGetObject(new DN(objectReference.ObjectDN), out result);
         }
-        else if (objectReference.SearchResult != null && objectReference.SearchResult.AdsPath.PathType == AdsPathType.LDAP)
+        else if (objectReference.SearchResult != null && objectReference.SearchResult.AdsPath.PathType == AdsPathType.DN)
         {
             return TryGetObject(new DN(objectReference.SearchResult.AdsPath.DN), out result);
         }
