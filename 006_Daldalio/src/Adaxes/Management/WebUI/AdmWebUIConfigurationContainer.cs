@@ -12,6 +12,7 @@ using System;
 using System.Collections.Generic;
 using System.Globalization;
 using Daldalio.Adaxes.Adsi.Search;
+using Daldalio.Adaxes.Adsi.Exceptions;
 
 namespace Daldalio.Adaxes.Management.WebUI
 {

@@ -12,6 +12,7 @@ using Daldalio.Adaxes.Reports;
 using System.Xml.Linq;
 using Daldalio.Adaxes.Backend;
 using Daldalio.Adaxes.Utils;
+using Daldalio.Adaxes.Adsi.Exceptions;
 
 namespace Daldalio.Adaxes.Management.WebUI
 {

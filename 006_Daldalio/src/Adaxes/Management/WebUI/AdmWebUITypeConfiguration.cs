@@ -10,6 +10,7 @@ using Daldalio.Adaxes.Interop.Adsi.Management.WebUI.Browsing;
 using Daldalio.Adaxes.Interop.Adsi.Cache;
 using Daldalio.Adaxes.Resources;
 using Daldalio.Adaxes.Adsi.Utils;
+using Daldalio.Adaxes.Adsi.Exceptions;
 using IAbstractAdmWebUIConfiguration = Daldalio.Adaxes.Interop.Adsi.Management.WebUI.IAdmWebUIConfiguration;
 using AdmWebUITypeConfigurationPipelined = Daldalio.Adaxes.Management.WebUI.AdmWebUITypeConfigurationPipelined;
 

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using Daldalio.Adaxes.Interop.Adsi.Management.WebUI.HomePage;
-using Daldalio.Adaxes.Interop.Adsi.Management.WebUI.HomePage.Permissions;
 using System.Xml.Serialization;
 using Daldalio.Adaxes.Utils;
 

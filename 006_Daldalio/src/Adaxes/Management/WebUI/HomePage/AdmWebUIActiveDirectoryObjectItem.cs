@@ -2,7 +2,6 @@ using System;
 using Daldalio.Adaxes.Adsi;
 using Daldalio.Adaxes.Interop.Adsi;
 using Daldalio.Adaxes.Interop.Adsi.Management.WebUI.HomePage;
-using Daldalio.Adaxes.Interop.Adsi.Management.WebUI.HomePage.Permissions;
 using System.Xml.Serialization;
 
 namespace Daldalio.Adaxes.Management.WebUI.HomePage

@@ -1,7 +1,6 @@
 using Daldalio.Adaxes.Management.WebUI.Base;
 using Daldalio.Adaxes.Interop.Adsi;
 using Daldalio.Adaxes.Interop.Adsi.Management.WebUI.HomePage;
-using Daldalio.Adaxes.Interop.Adsi.Management.WebUI.HomePage.Permissions;
 using System.Xml.Serialization;
 
 namespace Daldalio.Adaxes.Management.WebUI.HomePage
