@@ -368,7 +368,7 @@ namespace Daldalio.Adaxes.Management
                 };
                 return action.GetOperationName(
                     this.ParentObject.NonPipelinedObject,
-                    ADM_ACTIONNAMEFORMAT_ENUM.ADM_ACTIONNAMEFORMAT_PRECOMMIT);
+                    ADM_ACTIONNAMEFORMAT_ENUM.ADM_ACTIONNAMEFORMAT_NONE);
             }
 
             protected override ICommand CreateCommand(bool resolveValueRefs)
