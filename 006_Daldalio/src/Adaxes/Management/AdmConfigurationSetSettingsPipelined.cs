@@ -104,7 +104,7 @@ namespace Daldalio.Adaxes.Management
                 this,
                 license,
                 operation);
-            operationObj.Execute();
+            operationObj.Execute(false);
         }
 
         #endregion
@@ -127,7 +127,7 @@ namespace Daldalio.Adaxes.Management
 
             var operationObj = new AddRemoveServiceAdminOperation(
                 this, trusteeSid, ADS_PROPERTY_OPERATION_ENUM.ADS_PROPERTY_APPEND);
-            operationObj.Execute();
+            operationObj.Execute(false);
         }
 
         public void RemoveAdministrator(byte[] trusteeSid)
@@ -139,7 +139,7 @@ namespace Daldalio.Adaxes.Management
 
             var operationObj = new AddRemoveServiceAdminOperation(
                 this, trusteeSid, ADS_PROPERTY_OPERATION_ENUM.ADS_PROPERTY_DELETE);
-            operationObj.Execute();
+            operationObj.Execute(false);
         }
 
         #endregion
@@ -180,7 +180,7 @@ namespace Daldalio.Adaxes.Management
                 }
 
                 var operationObj = new SetUnmanagedAccountsOperation(this, null, allExistingSids);
-                operationObj.Execute();
+                operationObj.Execute(false);
                 return;
             }
 
@@ -220,13 +220,13 @@ namespace Daldalio.Adaxes.Management
             if (toAdd.Count > 0)
             {
                 var addOperation = new SetUnmanagedAccountsOperation(this, toAdd.ToArray(), null);
-                addOperation.Execute();
+                addOperation.Execute(false);
             }
 
             if (toRemove.Count > 0)
             {
                 var removeOperation = new SetUnmanagedAccountsOperation(this, null, toRemove.ToArray());
-                removeOperation.Execute();
+                removeOperation.Execute(false);
             }
         }
 
@@ -324,13 +324,13 @@ namespace Daldalio.Adaxes.Management
                 return string.Format(
                     System.Globalization.CultureInfo.CurrentCulture,
                     nameTemplate,
-                    FormattedMessageUtils.EncloseObjectName(userName));
+                    FormattedMessageUtils.EncloseObjectName(userName, false));
             }
 
             protected override ICommand CreateCommand(bool resolveValueRefs)
             {
                 var action = new AddRemoveServiceAdminAction(
-                    this.ParentObject.ObjectInfo.ClientContext)
+                    this.ParentObject.ObjectInfo.ClientContext, false)
                 {
                     TrusteeSid = this.trusteeSid,
                     Operation = this.operation
@@ -361,7 +361,7 @@ namespace Daldalio.Adaxes.Management
             protected override string BuildOperationNameWithoutCommand()
             {
                 var action = new SetAdaxesLicenseAction(
-                    this.ParentObject.ObjectInfo.ClientContext)
+                    this.ParentObject.ObjectInfo.ClientContext, false)
                 {
                     License = this.license,
                     Operation = this.operation
@@ -374,7 +374,7 @@ namespace Daldalio.Adaxes.Management
             protected override ICommand CreateCommand(bool resolveValueRefs)
             {
                 var action = new SetAdaxesLicenseAction(
-                    this.ParentObject.ObjectInfo.ClientContext)
+                    this.ParentObject.ObjectInfo.ClientContext, false)
                 {
                     License = this.license,
                     Operation = this.operation
