@@ -217,7 +217,7 @@ namespace Daldalio.Adaxes.Backend
 				mailboxesItem.DisplayName = ReportStrings.ParamValueMailboxes;
 				// The second argument is false for this built-in entry.
 				mailboxesItem.Value =
-					CriteriaBuilder.Mailboxes(mailboxTypes, false).ToJson();
+					CriteriaBuilder.Mailboxes(mailboxTypes, false).ToJson(null);
 				if (defaultValueMailboxes)
 				{
 					mailboxesItem.IsDefault = true;
@@ -235,7 +235,7 @@ namespace Daldalio.Adaxes.Backend
 					{
 						{"user", CriteriaBuilder.UserMailboxesAndMailEnabledUsers()},
 						{"contact", CriteriaBuilder.MailEnabled()}
-					}).ToJson();
+					}).ToJson(null);
 				usersAndContactsItem.ID = AdmParameterPredefinedValue.GenerateID(
 					new Guid(0x71DB1907u, 0xE9B, 0x485C, 0xA6, 0xB6, 0xB, 0x66, 0xC7, 0xC, 0xB8, 0x50));
 
@@ -245,7 +245,7 @@ namespace Daldalio.Adaxes.Backend
 					new Criteria(new Dictionary<string, CompoundCriteriaItem>
 					{
 						{"group", CriteriaBuilder.MailEnabled()}
-					}).ToJson();
+					}).ToJson(null);
 				groupsItem.ID = AdmParameterPredefinedValue.GenerateID(
 					new Guid(0xBC20AA72u, 0x9067, 0x4108, 0x92, 0xF1, 0xA3, 0xE1, 0xCC, 0xA1, 0xAF, 0x55));
 
@@ -257,7 +257,7 @@ namespace Daldalio.Adaxes.Backend
 						{"user", CriteriaBuilder.UserMailboxesAndMailEnabledUsers()},
 						{"contact", CriteriaBuilder.MailEnabled()},
 						{"group", CriteriaBuilder.MailEnabled()}
-					}).ToJson();
+					}).ToJson(null);
 				if (!defaultValueMailboxes)
 				{
 					usersContactsGroupsItem.IsDefault = true;
@@ -310,7 +310,7 @@ namespace Daldalio.Adaxes.Backend
 								}
 							}
 						}
-					}).ToJson();
+					}).ToJson(null);
 				allObjectsItem.ID = AdmParameterPredefinedValue.GenerateID(
 					new Guid(0x9079DF61u, 0x281E, 0x4594, 0xA1, 0x2D, 0xA0, 0xF4, 4, 0xE9, 0xD0, 9));
 
@@ -418,7 +418,7 @@ namespace Daldalio.Adaxes.Backend
 
 				parameter.SelectObjectParameters.SetCriteria(
 					new Daldalio.Adaxes.Directory.Criteria.Criteria().AddType(
-						"user", null));
+						"user"));
 				parameter.SelectObjectParameters.AllowMultipleSelection = false;
 
 				IAdmPredefinedObject predefinedObjectMe = parameter.CreatePredefinedObject();
