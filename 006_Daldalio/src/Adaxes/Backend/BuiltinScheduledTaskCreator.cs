@@ -83,7 +83,7 @@ namespace Daldalio.Adaxes.Backend
 				scheduledTask.AdditionalObjectType = additionalObjectType;
 			}
 			scheduledTask.OperationType = scheduledTaskOperationType;
-			scheduledTask.ExecutionMoment = ADM_BUSINESSRULEEXECMOMENT_ENUM.ADM_RULEEXMOMENT_SCHEDULECONTROLLED;
+			scheduledTask.ExecutionMoment = ADM_BUSINESSRULEEXECMOMENT_ENUM.ADM_BUSINESSRULEEXECMOMENT_BEFORE;
 			scheduledTask.Disabled = true;
 			scheduledTask.SetRecurrencePattern(GetRecurrencePattern());
 			scheduledTask.SetInfo();
