@@ -28,7 +28,7 @@ internal class AzureADRequestTraceHandler : DelegatingHandler
         catch (Exception ex)
         {
             // The exception is recorded and then rethrown unchanged.
-            responseTrace.SetResult(ex, actual: false);
+            responseTrace.SetResult(ex, messageOnly: false);
             throw;
         }
         finally

@@ -18,7 +18,7 @@ internal class ChangePasswordAzureADExecutor
 
     public static void Execute(AdsPath objectPath, string? oldPassword, string? newPassword, AzureADDirectoryConnector connector, DirectoryConnectorOperationContext context)
     {
-        ExceptionHelper.ThrowIfNull(objectPath);
+        ExceptionHelper.ThrowIfNull(objectPath, nameof(objectPath));
 
         // Rejected locally with an ill-formed-password code so an empty value never reaches the
         // service.

@@ -156,7 +156,7 @@ namespace Daldalio.Adaxes.Directory.Connectors.Azure.Syncing
             catch (Exception exception)
             {
                 Logger.Log(Utils.SystemLog.LogMessagesService.ErrorUpdateAzureADObjectCache, Domain.Name, taskName, new Utils.SystemLog.LogMessageOptions { Exception = exception });
-                traceRecord?.SetResult(exception, isCancelled: false);
+                traceRecord?.SetResult(exception, messageOnly: false);
             }
             finally
             {

@@ -67,7 +67,7 @@ internal class AzureADMaintainOnPremisePropertiesTask : Utils.Task, IAzureADDoma
         catch (Exception e)
         {
             Logger.Log(
-                MsgID.AzureADOnPremPropTaskFailed,
+                SystemLog.LogMessagesService.ErrorUpdateAzureADObjectCache,
                 new object[]{ Domain.Name, taskName },
                 new SystemLog.LogMessageOptions() { Exception = e });
         }
