@@ -110,7 +110,7 @@ public sealed class AdmSelfPasswordResetManager : AdmMarshalByRefObject,
                 targetUser = logonSession.BindToObject();
 
                 // Account Sync: if target user is a cloud (Azure AD) user, find the on-premises (AD DS) counterpart
-                if (targetUser.DirectoryType == DirectoryType.Cloud)
+                if (targetUser.DirectoryType == DirectoryType.AzureAD)
                 {
                     var onPremSource = targetUser.GetOnPremiseSyncSource();
                     if (onPremSource != null)

@@ -195,7 +195,7 @@ namespace Daldalio.Adaxes.Directory.Configuration
                 return Array.Empty<string>();
             }
 
-            var onPremiseDomains = ManagedDomainServices.GetManagedDomains(DirectoryType.ActiveDirectory);
+            var onPremiseDomains = ManagedDomainServices.GetManagedDomains(DirectoryType.OnPremise);
             var resultList = new List<string>(onPremiseDomains.Count);
             // If the store reports the domain unavailable partway through, the names found so far
             // are returned rather than an error.
@@ -268,7 +268,7 @@ namespace Daldalio.Adaxes.Directory.Configuration
                 domainsToExclude = null;
             }
             
-            var onPremiseDomains = ManagedDomainServices.GetManagedDomains(DirectoryType.ActiveDirectory);
+            var onPremiseDomains = ManagedDomainServices.GetManagedDomains(DirectoryType.OnPremise);
 
             return new HashSet<string>(
                 onPremiseDomains.Where(domain => domainsToExclude == null || !domainsToExclude.Contains(domain.Name))

@@ -266,7 +266,7 @@ namespace Daldalio.Adaxes.Directory.Configuration
 				// The GUID lookup goes through the directory. Its path is resolved again, so a
 				// server-based path is also checked against the registry.
 				AdmSearchResult result = InterForestQueries.GetObjectByGuid(objectPath.Guid, null,
-					DirectoryTypes.AnyDirectoryType, false, true);
+					DirectoryTypes.All, false, true);
 				if (result == null)
 				{
 					return null;

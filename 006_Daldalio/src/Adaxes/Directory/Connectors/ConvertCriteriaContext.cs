@@ -340,7 +340,7 @@ namespace Daldalio.Adaxes.Directory.Connectors
 		{
 			// Only Azure domains with a non-empty hide list are considered; with none, no grouping
 			// or search is done.
-			AzureADManagedDomain[] azureADDomains = ManagedDomainServices.GetManagedDomains(DirectoryType.Azure).Select(domain => (AzureADManagedDomain)domain).Where(domain => domain.DomainsToHideSyncedObjectsFrom.Count > 0).ToArray();
+			AzureADManagedDomain[] azureADDomains = ManagedDomainServices.GetManagedDomains(DirectoryType.AzureAD).Select(domain => (AzureADManagedDomain)domain).Where(domain => domain.DomainsToHideSyncedObjectsFrom.Count > 0).ToArray();
 			if (azureADDomains.Length == 0)
 			{
 				return Array.Empty<AdmSearchResult>();
@@ -356,7 +356,7 @@ namespace Daldalio.Adaxes.Directory.Connectors
 
 			foreach (var domainedObjects in groups)
 			{
-				if (domainedObjects.Key is null || domainedObjects.Key.DirectoryType == DirectoryType.Azure)
+				if (domainedObjects.Key is null || domainedObjects.Key.DirectoryType == DirectoryType.AzureAD)
 				{//Directory domains cannot be synced with azure as objects in azure cannot have on-premises syncProperties, therefore there must not be such objects.
 					continue;
 				}

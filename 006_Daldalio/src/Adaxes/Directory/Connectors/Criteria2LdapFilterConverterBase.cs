@@ -2005,11 +2005,11 @@ namespace Daldalio.Adaxes.Directory.Connectors
 				}
 				// Only "on-premises" or "azure" can equal the configured type, ignoring case. Any
 				// other value, or a non-string value, counts as a different type.
-				if (this.directoryType == DirectoryType.OnPremises)
+				if (this.directoryType == DirectoryType.OnPremise)
 				{
 					return StringComparer.OrdinalIgnoreCase.Equals(valueStr, "on-premises");
 				}
-				return this.directoryType == DirectoryType.Azure && StringComparer.OrdinalIgnoreCase.Equals(valueStr, "azure");
+				return this.directoryType == DirectoryType.AzureAD && StringComparer.OrdinalIgnoreCase.Equals(valueStr, "azure");
 			}
 
 			private static Exception CreateInvalidOperatorException(string operatorName)
@@ -2210,7 +2210,7 @@ namespace Daldalio.Adaxes.Directory.Connectors
 			criteria = criteria.MergeWith(new Criteria().AddType("*", new SimpleCriteriaItem
 			{
 				Property = "adm-DirectoryType",
-				Operator = (directoryType == DirectoryType.Azure) ? "eq" : "ne",
+				Operator = (directoryType == DirectoryType.AzureAD) ? "eq" : "ne",
 				Values =
 				{
 					2,
@@ -2252,7 +2252,7 @@ namespace Daldalio.Adaxes.Directory.Connectors
 
 		protected static string GetObjectGuidProperty(DirectoryType directoryType)
 		{
-			if (directoryType != DirectoryType.Azure)
+			if (directoryType != DirectoryType.AzureAD)
 			{
 				return "objectGuid";
 			}

@@ -50,7 +50,7 @@ namespace Daldalio.Adaxes.Directory.Connectors
         {
             switch (domainType)
             {
-                case DirectoryType.ActiveDirectory:
+                case DirectoryType.OnPremise:
                     return this.onPremiseConnector;
                 case DirectoryType.AzureAD:
                     return this.azureADConnector;
@@ -72,7 +72,7 @@ namespace Daldalio.Adaxes.Directory.Connectors
                 directoryConnectors.Add(onPremiseConnector);
             }
 
-            if ((directoryTypes & DirectoryTypes.Azure) != 0)
+            if ((directoryTypes & DirectoryTypes.AzureAD) != 0)
             {
                 directoryConnectors.Add(azureADConnector);
             }

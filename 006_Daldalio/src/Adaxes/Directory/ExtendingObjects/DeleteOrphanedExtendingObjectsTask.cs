@@ -328,7 +328,7 @@ namespace Daldalio.Adaxes.Directory.ExtendingObjects
                 // the cloud.
                 DirectoryType directoryType = searchResult.GetValue<int?>("adm-DirectoryType") is { } dirType
                     ? (DirectoryType)dirType
-                    : DirectoryType.AD;
+                    : DirectoryType.OnPremise;
 
                 DateTime deletionTime = DateTime.MinValue;
                 if (searchResult.Properties.Contains("adm-ExtendingObjectDeletionTime"))

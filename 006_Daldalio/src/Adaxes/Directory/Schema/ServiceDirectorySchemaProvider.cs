@@ -183,7 +183,7 @@ namespace Daldalio.Adaxes.Directory.Schema
         {
             IDirectorySchema backendSchema =
                 DirectoryConnectorProvider.Instance
-                                          .GetConnector(DirectoryType.Adsi)
+                                          .GetConnector(DirectoryType.OnPremise)
                                           .GetServerInfo(Backend.BackendInfo.Instance.Server)
                                           .DirectorySchema;
 
@@ -191,7 +191,7 @@ namespace Daldalio.Adaxes.Directory.Schema
 
             if (includeForests)
             {
-                IList<ManagedForest> onPremiseForests = ManagedDomainServices.GetManagedForests(DirectoryType.Adsi);
+                IList<ManagedForest> onPremiseForests = ManagedDomainServices.GetManagedForests(DirectoryType.OnPremise);
                 IList<ManagedDomain> azureDomains = ManagedDomainServices.GetManagedDomains(DirectoryType.AzureAD);
 
                 otherSchemas = new List<ForestDirectorySchemaInfo>(onPremiseForests.Count + azureDomains.Count);

@@ -129,7 +129,7 @@ namespace Daldalio.Adaxes.Microsoft365.Configuration
 
 		private void ManagedDomainServices_Registration(object sender, ManagedDomainRegistrationEventArgs e)
 		{
-			if (e.ManagedDomain.DirectoryType != Directory.DirectoryType.AzureActiveDirectory)
+			if (e.ManagedDomain.DirectoryType != Directory.DirectoryType.AzureAD)
 			{
 				return;
 			}

@@ -4372,7 +4372,7 @@ namespace Daldalio.Adaxes.Directory.EditValues
 
             if (Object.IsGroup)
             {
-                if (Object.DirectoryType == DirectoryType.ActiveDirectory)
+                if (Object.DirectoryType == DirectoryType.OnPremise)
                 {
                     ph = new PrimaryManagedByHandler(this, ph);
                 }

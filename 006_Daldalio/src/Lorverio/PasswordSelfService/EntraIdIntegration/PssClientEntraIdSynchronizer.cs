@@ -89,7 +89,7 @@ namespace Daldalio.Adaxes.PasswordSelfService.EntraIdIntegration
 
 		public void SyncDomain(ManagedDomain domain, bool seizeSyncRoot = true)
 		{
-			if (domain.DirectoryType != DirectoryType.ActiveDirectory)
+			if (domain.DirectoryType != DirectoryType.OnPremise)
 			{
 				return;
 			}
@@ -115,7 +115,7 @@ namespace Daldalio.Adaxes.PasswordSelfService.EntraIdIntegration
 		{
 			foreach (var domain in ManagedDomainServices.AllManagedDomains)
 			{
-				if (domain.DirectoryType != DirectoryType.ActiveDirectory)
+				if (domain.DirectoryType != DirectoryType.OnPremise)
 				{
 					continue;
 				}
@@ -132,7 +132,7 @@ namespace Daldalio.Adaxes.PasswordSelfService.EntraIdIntegration
 			IAdmSelfServiceClientSettings6 valueToSync
 			)
 		{
-			if (domain.DirectoryType != DirectoryType.ActiveDirectory)
+			if (domain.DirectoryType != DirectoryType.OnPremise)
 			{
 				return;
 			}
@@ -158,7 +158,7 @@ namespace Daldalio.Adaxes.PasswordSelfService.EntraIdIntegration
 
 		private void ManagedDomainServices_OnStatusChanged(object? sender, ManagedDomainStatusEventArgs e)
 		{
-			if (e.ManagedDomain.DirectoryType != DirectoryType.ActiveDirectory)
+			if (e.ManagedDomain.DirectoryType != DirectoryType.OnPremise)
 			{
 				return;
 			}
@@ -179,7 +179,7 @@ namespace Daldalio.Adaxes.PasswordSelfService.EntraIdIntegration
 
 		private void ManagedDomainServices_OnRegistration(object? sender, ManagedDomainRegistrationEventArgs e)
 		{
-			if (e.ManagedDomain.DirectoryType != DirectoryType.ActiveDirectory)
+			if (e.ManagedDomain.DirectoryType != DirectoryType.OnPremise)
 			{
 				return;
 			}
@@ -228,7 +228,7 @@ namespace Daldalio.Adaxes.PasswordSelfService.EntraIdIntegration
 
 			foreach (var domain in ManagedDomainServices.AllManagedDomains)
 			{
-				if (domain.DirectoryType != DirectoryType.ActiveDirectory)
+				if (domain.DirectoryType != DirectoryType.OnPremise)
 				{
 					continue;
 				}

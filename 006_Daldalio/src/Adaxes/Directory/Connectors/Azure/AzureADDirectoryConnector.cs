@@ -438,7 +438,7 @@ namespace Daldalio.Adaxes.Directory.Connectors.Azure
                 }
             }
 
-            if (domain.DirectoryType != DirectoryType.ActiveDirectory)
+            if (domain.DirectoryType != DirectoryType.OnPremise)
             {
                 return null;
             }

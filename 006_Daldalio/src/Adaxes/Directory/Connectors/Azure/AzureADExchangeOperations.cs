@@ -128,7 +128,7 @@ internal class AzureADExchangeOperations : DirectoryConnectorExchangeOperations<
 		{
 			return null;
 		}
-		if (managedDomain.DirectoryType != DirectoryType.ActiveDirectory)
+		if (managedDomain.DirectoryType != DirectoryType.OnPremise)
 		{
 			return null;
 		}

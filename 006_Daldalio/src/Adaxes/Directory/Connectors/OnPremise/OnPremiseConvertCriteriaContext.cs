@@ -42,11 +42,11 @@ namespace Daldalio.Adaxes.Directory.Connectors.OnPremise {
                 return Array.Empty<AzureADManagedDomain>();
             }
 
-            if (currentDomain.DirectoryType != DirectoryType.ActiveDirectory) {
+            if (currentDomain.DirectoryType != DirectoryType.OnPremise) {
                 return Array.Empty<AzureADManagedDomain>();
             }
 
-            var azureDomains = ManagedDomainServices.GetManagedDomains(DirectoryType.AzureActiveDirectory);
+            var azureDomains = ManagedDomainServices.GetManagedDomains(DirectoryType.AzureAD);
             if (azureDomains.Count == 0) {
                 return Array.Empty<AzureADManagedDomain>();
             }

@@ -62,7 +62,7 @@ namespace Daldalio.Adaxes.Directory.ExtendingObjects.Sync
             // A non-pipelined object is used so attribute reads return stored directory values.
             directoryObj = directoryObj.AsNonPipelined();
 
-            if (((IAdmTop)directoryObj).DirectoryType == DirectoryType.AdDirectory)
+            if (((IAdmTop)directoryObj).DirectoryType == DirectoryType.OnPremise)
             {
                 var managedDomain = ManagedDomainServices.GetManagedDomainFor(directoryObj);
                 string[] sourceAnchors = managedDomain?.Settings.GetSourceAnchors();
@@ -71,7 +71,7 @@ namespace Daldalio.Adaxes.Directory.ExtendingObjects.Sync
                 // configured.
                 return Get(directoryObj, sourceAnchors, directoryObj.ObjectInfo.ObjectGuid);
             }
-            else if (((IAdmTop)directoryObj).DirectoryType == DirectoryType.AzureActiveDirectory)
+            else if (((IAdmTop)directoryObj).DirectoryType == DirectoryType.AzureAD)
             {
                 return Get(directoryObj, azureSyncIdAttributes, primaryId: null);
             }

@@ -75,7 +75,7 @@ namespace Daldalio.Adaxes.Directory.ExtendingObjects.Sync
             {
                 var obj = objGroup[i];
 
-                if (GetDirectoryType(obj) == DirectoryType.AzureActiveDirectory)
+                if (GetDirectoryType(obj) == DirectoryType.AzureAD)
                 {
                     azureObjects.Add(obj);
                 }
@@ -123,11 +123,11 @@ namespace Daldalio.Adaxes.Directory.ExtendingObjects.Sync
 
             var directoryType = GetDirectoryType(obj);
 
-            if (directoryType == DirectoryType.AdDirectory)
+            if (directoryType == DirectoryType.OnPremise)
             {
-                criteria.Add(SimpleCriteriaItem.CreateEqual("adm-DirectoryType", (int)DirectoryType.AzureActiveDirectory));
+                criteria.Add(SimpleCriteriaItem.CreateEqual("adm-DirectoryType", (int)DirectoryType.AzureAD));
             }
-            else if (directoryType == DirectoryType.AzureActiveDirectory)
+            else if (directoryType == DirectoryType.AzureAD)
             {
                 // An on-premises object may have no directory type stored, because
                 // GetDirectoryType treats an empty value as on-premises.
@@ -136,7 +136,7 @@ namespace Daldalio.Adaxes.Directory.ExtendingObjects.Sync
                     LogicalOperator = LogicalOperator.And,
                     Items =
                     {
-                        SimpleCriteriaItem.CreateEqual("adm-DirectoryType", (int)DirectoryType.AdDirectory),
+                        SimpleCriteriaItem.CreateEqual("adm-DirectoryType", (int)DirectoryType.OnPremise),
                         SimpleCriteriaItem.CreateEmpty("adm-DirectoryType", inverseOperator: true)
                     }
                 });
@@ -166,7 +166,7 @@ namespace Daldalio.Adaxes.Directory.ExtendingObjects.Sync
                 return candidates[0];
             }
 
-            if (GetDirectoryType(obj) == DirectoryType.AzureActiveDirectory)
+            if (GetDirectoryType(obj) == DirectoryType.AzureAD)
             {
                 return SelectSyncPartnerForAzureAD(obj, candidates);
             }
@@ -283,7 +283,7 @@ namespace Daldalio.Adaxes.Directory.ExtendingObjects.Sync
         /// </summary>
         private static DirectoryType GetDirectoryType(IAdmObject obj)
         {
-            var val = AdsiHelper.GetAttributeValue(obj, "adm-DirectoryType", (int)DirectoryType.AdDirectory);
+            var val = AdsiHelper.GetAttributeValue(obj, "adm-DirectoryType", (int)DirectoryType.OnPremise);
 
             return (DirectoryType)val;
         }

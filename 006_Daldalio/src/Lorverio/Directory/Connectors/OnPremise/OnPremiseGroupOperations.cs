@@ -439,7 +439,7 @@ namespace Daldalio.Adaxes.Directory.Connectors.OnPremise
 			if (memberSid == null)
 				return member;
 
-			return InterForestQueries.GetObjectBySid(memberSid, properties, DirectoryTypes.Ntds, false, true);
+			return InterForestQueries.GetObjectBySid(memberSid, properties, DirectoryTypes.OnPremise, false, true);
 		}
 		#endregion
 
@@ -825,7 +825,7 @@ namespace Daldalio.Adaxes.Directory.Connectors.OnPremise
 						continue;
 
 					ManagedDomain md;
-					if (ManagedDomainServices.TryGetManagedDomain(domain, out md) && md.DirectoryType == DirectoryType.Ntds)
+					if (ManagedDomainServices.TryGetManagedDomain(domain, out md) && md.DirectoryType == DirectoryType.OnPremise)
 						domains.Add(domain);
 				}
 				// With no unmarked DN or no NTDS managed domain to search, no foreign SID can be
@@ -875,7 +875,7 @@ namespace Daldalio.Adaxes.Directory.Connectors.OnPremise
 
 				foreach (Sid sid in sids)
 				{
-					AdmSearchResult member = InterForestQueries.GetObjectBySid(sid, GetSearchRequiredProperties(), DirectoryTypes.Ntds, false, true);
+					AdmSearchResult member = InterForestQueries.GetObjectBySid(sid, GetSearchRequiredProperties(), DirectoryTypes.OnPremise, false, true);
 					if (member == null)
 						continue;
 

@@ -213,7 +213,7 @@ namespace Daldalio.Adaxes.Directory.Connectors.Azure.Executors
                         }
 
                         IAdmObject adaxesObj = AdmObjectBinder.BindToObject(new AdsPath("Adaxes:", null, dn));
-                        if (adaxesObj.DirectoryType == DirectoryType.AzureADObject)
+                        if (adaxesObj.DirectoryType == DirectoryType.AzureAD)
                         {
                             adaxesObj = adaxesObj.GetOnPremiseSyncSource(throwIfLost: true);
                             if (adaxesObj == null)
@@ -381,7 +381,7 @@ namespace Daldalio.Adaxes.Directory.Connectors.Azure.Executors
                         if (string.IsNullOrEmpty(domainObject))
                         {
                             ManagedDomain domainObj = ManagedDomainServices.GetManagedDomain(domainObject);
-                            if (domainObj.DirectoryType == DirectoryType.OnPremiseObject)
+                            if (domainObj.DirectoryType == DirectoryType.OnPremise)
                             {
                                 string domainObj2 = AdsiHelper.GetAttributeValue(data.Object, "onPremisesDomainName", string.Empty);
                                 if (!string.IsNullOrEmpty(domainObj2) && ManagedDomainServices.IsManagedDomain(domainObj2))
@@ -585,7 +585,7 @@ namespace Daldalio.Adaxes.Directory.Connectors.Azure.Executors
             private string GetOnPremisesDN(string dn)
             {
                 IAdmObject adaxesObj = AdmObjectBinder.BindToObject(new AdsPath("Adaxes:", null, dn));
-                if (adaxesObj.DirectoryType == DirectoryType.OnPremiseObject)
+                if (adaxesObj.DirectoryType == DirectoryType.OnPremise)
                 {
                     return adaxesObj.ObjectInfo.DN.ToString();
                 }

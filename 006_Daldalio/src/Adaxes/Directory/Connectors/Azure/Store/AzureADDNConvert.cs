@@ -527,7 +527,7 @@ namespace Daldalio.Adaxes.Directory.Connectors.Azure.Store
 			}
 
 			// Only Active Directory domains are looked up; other directory types give null.
-			if (managedDomain.DirectoryType != DirectoryType.ActiveDirectory)
+			if (managedDomain.DirectoryType != DirectoryType.OnPremise)
 			{
 				return null;
 			}
@@ -555,7 +555,7 @@ namespace Daldalio.Adaxes.Directory.Connectors.Azure.Store
 		{
 			var adsResult = InterForestQueries.GetObjectBySid(objectSid,
 											new[] {"objectGuid"},
-											DirectoryTypes.WithActiveDirectory,
+											DirectoryTypes.OnPremise,
 											false,
 											true);
 			if (adsResult == null)

@@ -41,7 +41,7 @@ internal class AzureADSyncedGroupMembershipTypeSynchronizer
     public static void TrySynchronizeFrom(IAdmObject admObject)
     {
         // Only on-premises AD groups carry the settings copied to their synced cloud counterparts.
-        if (admObject.DirectoryType != DirectoryType.ActiveDirectory)
+        if (admObject.DirectoryType != DirectoryType.OnPremise)
             return;
 
         IAdmObject azureObject = admObject.GetAzureADSyncedObject(false);

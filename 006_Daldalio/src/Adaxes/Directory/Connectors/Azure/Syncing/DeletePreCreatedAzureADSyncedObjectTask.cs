@@ -33,7 +33,7 @@ internal class DeletePreCreatedAzureADSyncedObjectTask : Task
         if (this.onPremisesDomains is null)
         {
             domains = ManagedDomainServices
-                .GetManagedDomains(DirectoryType.ActiveDirectory)
+                .GetManagedDomains(DirectoryType.OnPremise)
                 .Select((domain) => domain.Name)
                 .ToArray();
         }

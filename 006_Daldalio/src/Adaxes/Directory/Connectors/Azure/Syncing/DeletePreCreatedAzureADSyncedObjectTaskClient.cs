@@ -124,7 +124,7 @@ public class DeletePreCreatedAzureADSyncedObjectTaskClient : TaskManagerClient
     private void OnObjectDeleted(ObjectDeletedEvent e)
     {
         ManagedDomain? managedDomain = ManagedDomainServices.GetManagedDomainFor(e.ObjectInfo.Path);
-        if (managedDomain is null || managedDomain.DirectoryType != DirectoryType.ActiveDirectory)
+        if (managedDomain is null || managedDomain.DirectoryType != DirectoryType.OnPremise)
         {
             return;
         }

@@ -229,7 +229,7 @@ internal class NotSupportedByGraphApiGroupPropertiesSynchronizer
 				|| string.IsNullOrEmpty(group.OnPremisesDomainName)
 				|| !ManagedDomainServices.TryGetManagedDomain(group.OnPremisesDomainName, out var domain)
 				|| !domain.Status.IsOperating
-				|| domain.DirectoryType != DirectoryType.Ldap)
+				|| domain.DirectoryType != DirectoryType.OnPremise)
 			{
 				continue;
 			}

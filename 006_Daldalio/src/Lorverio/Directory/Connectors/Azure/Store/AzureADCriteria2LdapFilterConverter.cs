@@ -442,7 +442,7 @@ namespace Daldalio.Adaxes.Directory.Connectors.Azure.Store
 					var domain = context.GetObjectDomain(dn);
 					if (domain != null)
 					{
-						if (domain.DirectoryType == DirectoryType.Azure)
+						if (domain.DirectoryType == DirectoryType.AzureAD)
 						{
 							cloudDns.Add(dn);
 						}
@@ -524,7 +524,7 @@ namespace Daldalio.Adaxes.Directory.Connectors.Azure.Store
 			/// <summary>
 			/// Always <see cref="Directory.DirectoryType.Azure"/>.
 			/// </summary>
-			protected override DirectoryType DirectoryType => DirectoryType.Azure;
+			protected override DirectoryType DirectoryType => DirectoryType.AzureAD;
 
 			protected override void AddEmptyOperatorFilter(
 				string property, bool isEmpty, ContextObjectTypeInfo typeInfo, ConvertCriteriaContext context, StringBuilder result)
@@ -819,7 +819,7 @@ namespace Daldalio.Adaxes.Directory.Connectors.Azure.Store
 
 			provider.PropertySpecificBuilders.Add(
 				AdmProperties.SearchAttrDirectoryType,
-				new DirectoryTypePropertyFilterBuilder(DirectoryType.Azure));
+				new DirectoryTypePropertyFilterBuilder(DirectoryType.AzureAD));
 
 			// Lockout is never set for cloud objects: true matches nothing, false matches
 			// everything.
@@ -857,7 +857,7 @@ namespace Daldalio.Adaxes.Directory.Connectors.Azure.Store
 			// DNs from an on-premises AD domain stay unchanged unless that domain hides its synced
 			// objects; everything else is converted to the internal DN, falling back to the
 			// original if conversion returns null.
-			if (domain.DirectoryType == DirectoryType.AdDS &&
+			if (domain.DirectoryType == DirectoryType.OnPremise &&
 				!backendStore.ManagedDomain.DomainsToHideSyncedObjectsFrom.Contains(domain.Name))
 			{
 				return value;

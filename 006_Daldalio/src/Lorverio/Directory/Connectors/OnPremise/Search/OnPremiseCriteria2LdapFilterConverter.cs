@@ -121,7 +121,7 @@ internal class OnPremiseCriteria2LdapFilterConverter : Criteria2LdapFilterConver
     {
       OnPremiseConvertCriteriaContext onPremiseContext = (OnPremiseConvertCriteriaContext) context;
       ManagedDomain valueDomain = context.GetObjectDomain(dn);
-      if (valueDomain == null || valueDomain.DirectoryType == DirectoryType.ActiveDirectory)
+      if (valueDomain == null || valueDomain.DirectoryType == DirectoryType.OnPremise)
         return dn;
       AzureADManagedDomain azureADDomain = (AzureADManagedDomain) valueDomain;
       if (azureADDomain.DomainsToHideSyncedObjectsFrom.Count == 0)
@@ -220,7 +220,7 @@ internal class OnPremiseCriteria2LdapFilterConverter : Criteria2LdapFilterConver
       bprovider.PropertySpecificBuilders.Add("adm-SearchAttrRetentionHoldEnabled", (SimpleItemFilterBuilder)new MailboxFeatureStatusFilterBuilder("msExchELCMailboxFlags", 1, false));
       bprovider.PropertySpecificBuilders.Add("adm-SearchAttrUnifiedMessagingEnabled", (SimpleItemFilterBuilder)new MailboxFeatureStatusFilterBuilder("msExchUMEnabledFlags", 1, false));
       bprovider.PropertySpecificBuilders.Add("adm-O365ObjectId", (SimpleItemFilterBuilder)new M365ObjectIdFilterBuilder());
-      bprovider.PropertySpecificBuilders.Add("adm-SearchAttrDirectoryType", (SimpleItemFilterBuilder)new DirectoryTypePropertyFilterBuilder(DirectoryType.ActiveDirectory));
+      bprovider.PropertySpecificBuilders.Add("adm-SearchAttrDirectoryType", (SimpleItemFilterBuilder)new DirectoryTypePropertyFilterBuilder(DirectoryType.OnPremise));
       // int.MinValue sets only the highest bit of systemFlags.
       bprovider.PropertySpecificBuilders.Add("adm-SearchAttrDenyDelete", (SimpleItemFilterBuilder)new SystemFlagsAttributeFilterBuilder(int.MinValue));
       bprovider.PropertySpecificBuilders.Add("adm-SearchAttrDenyMove", (SimpleItemFilterBuilder)new SystemFlagsAttributeFilterBuilder(67108864));
@@ -766,7 +766,7 @@ internal class OnPremiseCriteria2LdapFilterConverter : Criteria2LdapFilterConver
         [DebuggerStepThrough]
         get
         {
-          return DirectoryType.ActiveDirectory;
+          return DirectoryType.OnPremise;
         }
       }
 
@@ -838,7 +838,7 @@ internal class OnPremiseCriteria2LdapFilterConverter : Criteria2LdapFilterConver
         Criteria.Criteria criteria = new Criteria.Criteria();
         criteria.AddType("*", new AdvancedCriteriaItem { LdapFilter = advancedFilter });
         // If no extending object matches, nothing matches.
-        if (!AddExtendingObjectGuidsFilter(DirectoryType.ActiveDirectory, criteria, false, context, result))
+        if (!AddExtendingObjectGuidsFilter(DirectoryType.OnPremise, criteria, false, context, result))
           result.Append("(!(objectClass=*))");
       }
 
@@ -855,7 +855,7 @@ internal class OnPremiseCriteria2LdapFilterConverter : Criteria2LdapFilterConver
         Criteria.Criteria criteria = new Criteria.Criteria();
         criteria.AddType("*", new AdvancedCriteriaItem { LdapFilter = advancedFilter });
         // If no extending object matches, everything matches.
-        if (!AddExtendingObjectGuidsFilter(DirectoryType.ActiveDirectory, criteria, true, context, result))
+        if (!AddExtendingObjectGuidsFilter(DirectoryType.OnPremise, criteria, true, context, result))
           result.Append("(objectClass=*)");
       }
 
@@ -1001,7 +1001,7 @@ internal class OnPremiseCriteria2LdapFilterConverter : Criteria2LdapFilterConver
           if (valueString != null)
           {
             ManagedDomain valueDomain = context.GetObjectDomain(valueString);
-            if (valueDomain != null && valueDomain.DirectoryType == DirectoryType.ActiveDirectory && (!StringComparer.OrdinalIgnoreCase.Equals(valueDomain.Name, currentDomain.Name) && StringComparer.OrdinalIgnoreCase.Equals(valueDomain.ForestName, currentDomain.ForestName)))
+            if (valueDomain != null && valueDomain.DirectoryType == DirectoryType.OnPremise && (!StringComparer.OrdinalIgnoreCase.Equals(valueDomain.Name, currentDomain.Name) && StringComparer.OrdinalIgnoreCase.Equals(valueDomain.ForestName, currentDomain.ForestName)))
               expandedValues.AddRange(ExpandValue(valueString, valueDomain, context));
           }
         }
@@ -1422,7 +1422,7 @@ internal class OnPremiseCriteria2LdapFilterConverter : Criteria2LdapFilterConver
           var dnValueDomain = context.GetObjectDomain(dnValue);
           if (dnValueDomain != null
               && dnValueDomain.Status.IsOperating
-              && dnValueDomain.DirectoryType == DirectoryType.ActiveDirectory
+              && dnValueDomain.DirectoryType == DirectoryType.OnPremise
               && !dnValueDomain.Name.Equals(currentDomain.Name, StringComparison.OrdinalIgnoreCase))
           {
             var groupData = context.FindObject(dnValue, new string[] {"groupType"});
@@ -1447,7 +1447,7 @@ internal class OnPremiseCriteria2LdapFilterConverter : Criteria2LdapFilterConver
         foreach(var group in groups)
         {
           var groupDomain = context.GetObjectDomain(group.GetObjectDN());
-          if (groupDomain != null && groupDomain.Status.IsOperating && groupDomain.DirectoryType == DirectoryType.ActiveDirectory && !groupDomain.Name.Equals(currentDomain.Name, StringComparison.OrdinalIgnoreCase))
+          if (groupDomain != null && groupDomain.Status.IsOperating && groupDomain.DirectoryType == DirectoryType.OnPremise && !groupDomain.Name.Equals(currentDomain.Name, StringComparison.OrdinalIgnoreCase))
           {
             // A group in the same forest lists members by DN. A group in another forest lists them
             // through foreign security principals.
