@@ -231,7 +231,7 @@ namespace Daldalio.Adaxes.PropertyPatterns
                 IAdmPropertyPatternConstraint constraint;
                 // An absent regex constraint shows up as a COM error and counts as nothing to
                 // remove.
-                try { constraint = constraints.GetConstraint(ADM_PROPERTYCONSTRAINTCATEGORY_ENUM.ADM_PROPERTYCONSTRAINTCATEGORY_REGEXP); }
+                try { constraint = constraints.GetConstraint(ADM_PROPERTYCONSTRAINTCATEGORY_ENUM.ADM_PROPERTYCONSTRAINTCATEGORY_VALUEFORMAT); }
                 catch (DirectoryComException) { /* Constraint does not exist; nothing to fix. */ return; }
                 if (constraint == null || constraint.Type != ADM_PROPERTYCONSTRAINTTYPE_ENUM.ADM_PROPERTYCONSTRAINTTYPE_REGEXP)
                     return;
@@ -242,7 +242,7 @@ namespace Daldalio.Adaxes.PropertyPatterns
                 // counts as the shipped default and is removed.
                 if (regex.Equals(regexpConstraint.RegularExpression, StringComparison.OrdinalIgnoreCase))
                 {
-                    constraints.Remove(ADM_PROPERTYCONSTRAINTCATEGORY_ENUM.ADM_PROPERTYCONSTRAINTCATEGORY_REGEXP);
+                    constraints.Remove(ADM_PROPERTYCONSTRAINTCATEGORY_ENUM.ADM_PROPERTYCONSTRAINTCATEGORY_VALUEFORMAT);
                     item.SetConstraints(constraints);
                 }
             }

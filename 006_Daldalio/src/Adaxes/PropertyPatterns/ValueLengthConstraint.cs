@@ -80,7 +80,7 @@ namespace Daldalio.Adaxes.PropertyPatterns
 			get
 			{
 				EnsureInitialized();
-				return ADM_PROPERTYCONSTRAINTCATEGORY_ENUM.ADM_PROPERTYCONSTRAINTCATEGORY_Syntax;
+				return ADM_PROPERTYCONSTRAINTCATEGORY_ENUM.ADM_PROPERTYCONSTRAINTCATEGORY_VALUELENGTH;
 			}
 		}
 		/// <exclude/>

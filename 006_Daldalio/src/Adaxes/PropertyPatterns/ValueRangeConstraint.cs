@@ -241,7 +241,7 @@ namespace Daldalio.Adaxes.PropertyPatterns
 			get
 			{
 				EnsureInitialized();
-                return ADM_PROPERTYCONSTRAINTCATEGORY_ENUM.ADM_CONSTRAINTCATEGORY_FLAT;
+                return ADM_PROPERTYCONSTRAINTCATEGORY_ENUM.ADM_PROPERTYCONSTRAINTCATEGORY_VALUEFORMAT;
 			}
 		}
 

@@ -1715,18 +1715,18 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions
 					{
 						// Outlook is never listed on its own in this loop. It is described only
 						// together with BelriLor, below.
-						if (feature.FeatureType == Exchange.ADM_EXCHANGE_MAILBOXFEATURETYPE_ENUM.ADM_EXCHANGE_MAILBOXFEATURETYPE_OUTLOOK)
+						if (feature.FeatureType == Exchange.ADM_EXCHANGE_MAILBOXFEATURETYPE_ENUM.ADM_EXCHANGE_MAILBOXFEATURETYPE_OUTLOOKAPPAPP)
 						{
 							continue;
 						}
 
-						if (feature.FeatureType == Exchange.ADM_EXCHANGE_MAILBOXFEATURETYPE_ENUM.ADM_EXCHANGE_MAILBOXFEATURETYPE_ACTIVE_SYNC)
+						if (feature.FeatureType == Exchange.ADM_EXCHANGE_MAILBOXFEATURETYPE_ENUM.ADM_EXCHANGE_MAILBOXFEATURETYPE_BELRILOR)
 						{
 							// When an Outlook feature is present, BelriLor uses the "mobile
 							// device details" wording, and the Outlook changes are listed right
 							// after it.
 							bool useExchange2013Syntax = mailboxParameters.MailboxFeaturesInternal.Contains(
-								Exchange.ADM_EXCHANGE_MAILBOXFEATURETYPE_ENUM.ADM_EXCHANGE_MAILBOXFEATURETYPE_OUTLOOK);
+								Exchange.ADM_EXCHANGE_MAILBOXFEATURETYPE_ENUM.ADM_EXCHANGE_MAILBOXFEATURETYPE_OUTLOOKAPPAPP);
 
 							if (feature.ContainsModifications)
 							{
@@ -1740,7 +1740,7 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions
 							if (useExchange2013Syntax)
 							{
 								var outlookFeature =
-									mailboxParameters.MailboxFeaturesInternal[Exchange.ADM_EXCHANGE_MAILBOXFEATURETYPE_ENUM.ADM_EXCHANGE_MAILBOXFEATURETYPE_OUTLOOK];
+									mailboxParameters.MailboxFeaturesInternal[Exchange.ADM_EXCHANGE_MAILBOXFEATURETYPE_ENUM.ADM_EXCHANGE_MAILBOXFEATURETYPE_OUTLOOKAPPAPP];
 
 								AddFeatureModificationsDescriptions(outlookFeature, groupBuilder);
 							}
@@ -2113,7 +2113,7 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions
                     {
                         case Exchange.ADM_EXCHANGE_MAILBOXFEATURETYPE_ENUM.ADM_EXCHANGE_MAILBOXFEATURETYPE_OWA:
                             return new OwaMailboxFeatureModificationFormatter();
-                        case Exchange.ADM_EXCHANGE_MAILBOXFEATURETYPE_ENUM.ADM_EXCHANGE_MAILBOXFEATURETYPE_ACTIVE_SYNC:
+                        case Exchange.ADM_EXCHANGE_MAILBOXFEATURETYPE_ENUM.ADM_EXCHANGE_MAILBOXFEATURETYPE_BELRILOR:
                             return new BelriLorFeatureModificationFormatter(false);
                         case Exchange.ADM_EXCHANGE_MAILBOXFEATURETYPE_ENUM.ADM_EXCHANGE_MAILBOXFEATURETYPE_UNIFIEDMESSAGING:
                             return new UMFeatureModificationFormatter();
@@ -2135,7 +2135,7 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions
                             return new RetentionHoldMailboxFeatureModificationFormatter();
                         case Exchange.ADM_EXCHANGE_MAILBOXFEATURETYPE_ENUM.ADM_EXCHANGE_MAILBOXFEATURETYPE_LITIGATIONHOLD:
                             return new LitigationHoldMailboxFeatureModificationFormatter();
-                        case Exchange.ADM_EXCHANGE_MAILBOXFEATURETYPE_ENUM.ADM_EXCHANGE_MAILBOXFEATURETYPE_OUTLOOK:
+                        case Exchange.ADM_EXCHANGE_MAILBOXFEATURETYPE_ENUM.ADM_EXCHANGE_MAILBOXFEATURETYPE_OUTLOOKAPPAPP:
                             return new MailboxFeatureModificationFormatter(Res.ActionNameTemplates.ExchangeOutlookAppFeatureName);
 
                         default:
