@@ -721,11 +721,11 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions
                 {
                     if (this.TargetContainer != null)
                     {
-                        context.ResultBuilder.AddRelatedObject((IAdmObject)this.TargetContainer, RelatedObjectType.TargetOrganizationalUnit);
+                        context.ResultBuilder.AddRelatedObject((IAdmObject)this.TargetContainer, RelatedObjectType.NewLocation);
                     }
                     else if (!string.IsNullOrEmpty(this.TargetContainerDnTemplate) && DN.IsValid(TargetContainerDnTemplate))
                     {
-                        context.ResultBuilder.AddRelatedObject(new DNDirectoryObjectKey(this.TargetContainerDnTemplate), RelatedObjectType.TargetOrganizationalUnit);
+                        context.ResultBuilder.AddRelatedObject(new DNDirectoryObjectKey(this.TargetContainerDnTemplate), RelatedObjectType.NewLocation);
                     }
                 }
             }

@@ -411,7 +411,7 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions
 				relatedPath.AddLeaf(context.TargetObject.ObjectInfo.DN.Leaf);
 				context.ResultBuilder.AddRelatedObject(
 					new DNDirectoryObjectKey(relatedPath),
-					RelatedObjectType.NewObject);
+					RelatedObjectType.Object);
 			}
 		}
 

@@ -360,7 +360,7 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions
 				if (context.RelatedObjectShouldBeAdded)
 				{
 					context.ResultBuilder.AddRelatedObject(
-						containerObjToShow, RelatedObjectType.ChildWasActedWith);
+						containerObjToShow, RelatedObjectType.Parent);
 				}
 				if (!IsNewNameNullOrEmpty)
 				{
@@ -390,7 +390,7 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions
 				if (context.RelatedObjectShouldBeAdded)
 				{
 					context.ResultBuilder.AddRelatedObject(
-						lastKnownParentAdsPath, RelatedObjectType.ChildWasActedWith);
+						lastKnownParentAdsPath, RelatedObjectType.Parent);
 				}
 				if (!IsNewNameNullOrEmpty)
 				{

@@ -920,7 +920,7 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions
 
                     AddRelatedObjects(
                         messageModeration.BypassModerationFromInternal,
-                        Models.DisplayData.RelatedObjectType.SenderWithoutApproval);
+                        Models.DisplayData.RelatedObjectType.Sender);
                 }
 
                 if (messageModeration.SendModerationNotificationTypeModificationEnabled)
@@ -1015,7 +1015,7 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions
 
                     AddSetPropertyNameValuesDescriptions(this.context, sendOnBehalfOf, group);
 
-                    AddRelatedObjects(mailParameters.GrantSendOnBehalfToInternal, Models.DisplayData.RelatedObjectType.DelegationPrivilegedTo);
+                    AddRelatedObjects(mailParameters.GrantSendOnBehalfToInternal, Models.DisplayData.RelatedObjectType.SendOnBehalf);
                 }
 
                 if (mailParameters.SendAsModificationEnabled)
@@ -1576,12 +1576,12 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions
 
 					if (addedRightsObjects.Count > 0)
 					{
-						this.context.ResultBuilder.AddRelatedObjects(addedRightsObjects.ToArray(), Models.DisplayData.RelatedObjectType.AddedPermissions);
+						this.context.ResultBuilder.AddRelatedObjects(addedRightsObjects.ToArray(), Models.DisplayData.RelatedObjectType.Trustee);
 					}
 
 					if (removedRightsObjects.Count > 0)
 					{
-						this.context.ResultBuilder.AddRelatedObjects(removedRightsObjects.ToArray(), Models.DisplayData.RelatedObjectType.RemovedPermissions);
+						this.context.ResultBuilder.AddRelatedObjects(removedRightsObjects.ToArray(), Models.DisplayData.RelatedObjectType.Trustee);
 					}
 				}
 			}
@@ -1715,7 +1715,7 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions
 					{
 						// Outlook is never listed on its own in this loop. It is described only
 						// together with BelriLor, below.
-						if (feature.FeatureType == Exchange.ADM_EXCHANGE_MAILBOXFEATURETYPE_ENUM.ADM_EXCHANGE_MAILBOXFEATURETYPE_OUTLOOKAPPAPP)
+						if (feature.FeatureType == Exchange.ADM_EXCHANGE_MAILBOXFEATURETYPE_ENUM.ADM_EXCHANGE_MAILBOXFEATURETYPE_OUTLOOKAPPAPPAPP)
 						{
 							continue;
 						}
@@ -1726,7 +1726,7 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions
 							// device details" wording, and the Outlook changes are listed right
 							// after it.
 							bool useExchange2013Syntax = mailboxParameters.MailboxFeaturesInternal.Contains(
-								Exchange.ADM_EXCHANGE_MAILBOXFEATURETYPE_ENUM.ADM_EXCHANGE_MAILBOXFEATURETYPE_OUTLOOKAPPAPP);
+								Exchange.ADM_EXCHANGE_MAILBOXFEATURETYPE_ENUM.ADM_EXCHANGE_MAILBOXFEATURETYPE_OUTLOOKAPPAPPAPP);
 
 							if (feature.ContainsModifications)
 							{
@@ -1740,7 +1740,7 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions
 							if (useExchange2013Syntax)
 							{
 								var outlookFeature =
-									mailboxParameters.MailboxFeaturesInternal[Exchange.ADM_EXCHANGE_MAILBOXFEATURETYPE_ENUM.ADM_EXCHANGE_MAILBOXFEATURETYPE_OUTLOOKAPPAPP];
+									mailboxParameters.MailboxFeaturesInternal[Exchange.ADM_EXCHANGE_MAILBOXFEATURETYPE_ENUM.ADM_EXCHANGE_MAILBOXFEATURETYPE_OUTLOOKAPPAPPAPP];
 
 								AddFeatureModificationsDescriptions(outlookFeature, groupBuilder);
 							}
@@ -2135,7 +2135,7 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions
                             return new RetentionHoldMailboxFeatureModificationFormatter();
                         case Exchange.ADM_EXCHANGE_MAILBOXFEATURETYPE_ENUM.ADM_EXCHANGE_MAILBOXFEATURETYPE_LITIGATIONHOLD:
                             return new LitigationHoldMailboxFeatureModificationFormatter();
-                        case Exchange.ADM_EXCHANGE_MAILBOXFEATURETYPE_ENUM.ADM_EXCHANGE_MAILBOXFEATURETYPE_OUTLOOKAPPAPP:
+                        case Exchange.ADM_EXCHANGE_MAILBOXFEATURETYPE_ENUM.ADM_EXCHANGE_MAILBOXFEATURETYPE_OUTLOOKAPPAPPAPP:
                             return new MailboxFeatureModificationFormatter(Res.ActionNameTemplates.ExchangeOutlookAppFeatureName);
 
                         default:
