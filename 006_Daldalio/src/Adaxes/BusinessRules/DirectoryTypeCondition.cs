@@ -134,7 +134,7 @@ namespace Daldalio.Adaxes.BusinessRules
             {
                 case DirectoryType.OnPremise:
                     return ConditionNameTemplates.DirectoryTypeConditionOnPremises;
-                case DirectoryType.M365:
+                case DirectoryType.AzureAD:
                     // This label is a literal string rather than a resource, so it is not
                     // localized.
                     return "Entra ID";

@@ -116,7 +116,7 @@ namespace Daldalio.Adaxes.BusinessRules
 			// The account counts as present if the object itself comes from the cloud directory,
 			// or if it has a non-empty linked cloud object ID.
 			var hasM365Account = 
-				((IAdmTop)command.TargetObject).DirectoryType == Directory.DirectoryType.M365Account
+				((IAdmTop)command.TargetObject).DirectoryType == Directory.DirectoryType.AzureAD
 				||
 				m365Account.M365ObjectId != Guid.Empty;
 			if (hasM365Account)

@@ -49,7 +49,7 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions
 			// Only for LDAP objects: a pending update that sets adm-CanNotChangePassword to false
 			// is dropped from the list before the command is built, so that value is never sent.
 			// Other operations, a true value or an unreadable value are kept.
-			if (targetObject.DirectoryType == DirectoryType.Ldap)
+			if (targetObject.DirectoryType == DirectoryType.OnPremise)
 			{
 				if (this.AdmPropertyList.ContainsEntry("adm-CanNotChangePassword"))
 				{
