@@ -74,7 +74,7 @@ namespace Daldalio.Adaxes.BusinessUnits
 			var searcher = DirectorySearcherBuilder.Default(buContainerPath)
 				.Scope(ADS_SCOPEENUM.ADS_SCOPE_SUBTREE)
 				.AddPropertiesToLoad("objectClass", "objectGuid")
-				.Criteria(new Directory.Criteria.Criteria().AddType("container", null)).Build();
+				.Criteria(new Directory.Criteria.Criteria().AddType("container", (Directory.Criteria.CriteriaItem)null)).Build();
 
 			foreach (var searchResult in searcher)
 			{

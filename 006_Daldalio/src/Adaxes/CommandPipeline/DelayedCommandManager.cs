@@ -186,7 +186,7 @@ namespace Daldalio.Adaxes.CommandPipeline
                 .Scope(ADS_SCOPEENUM.ADS_SCOPE_ONELEVEL)
                 .AddPropertiesToLoad("objectGuid", "objectClass",
                                      "adm-SerializedData", "adm-DelayedCommandGuid", "adm-DelayedCommandStartTime")
-                .Criteria(new Criteria().AddType("adm-DelayedCommand", null))
+                .Criteria(new Criteria().AddType("adm-DelayedCommand", (CriteriaItem)null))
                 .Build();
             foreach (AdmSearchResult searchResult in searchResults)
             {

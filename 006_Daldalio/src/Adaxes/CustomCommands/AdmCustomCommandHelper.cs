@@ -82,7 +82,7 @@ namespace Daldalio.Adaxes.CustomCommands
 		{
 			DirectorySearcher searcher = DirectorySearcherBuilder.Default(container.ObjectInfo.Path)
 				.AddPropertiesToLoad("adm-CustomCommandID")
-				.Criteria(new Criteria().AddType("adm-CustomCommand", null))
+				.Criteria(new Criteria().AddType("adm-CustomCommand", (CriteriaItem)null))
 				.Build();
 
 			var ids = new System.Collections.Generic.List<Guid>();

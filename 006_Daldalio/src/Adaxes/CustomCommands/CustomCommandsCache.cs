@@ -131,7 +131,7 @@ namespace Daldalio.Adaxes.CustomCommands
 
 		private static Dictionary<Guid, AdmCustomCommandInfo> LoadCustomCommands()
 		{
-			var criteria = new Criteria().AddType("adm-CustomCommand", null);
+			var criteria = new Criteria().AddType("adm-CustomCommand", (CriteriaItem)null);
 
 			AdsPath customCommandsContainerPath = BackendInfo.GetContainerPath("CustomCommands");
 			DirectorySearcher searcher = DirectorySearcherBuilder.Default(customCommandsContainerPath)

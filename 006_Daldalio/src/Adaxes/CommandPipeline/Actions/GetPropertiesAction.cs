@@ -267,7 +267,7 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions
                             string attributeName = PropertyNameHelper.GetDisplayName(entry.Name, 
                                                                                      AdsiHelper.GetObjectClassName(targetObject),
                                                                                      ServiceContext.Instance,
-                                                                                     cultureInfo: null);
+                                                                                     culture: null);
 
                             Logger.Log(controlCodeWarningLogCode,
                                         new object[]
