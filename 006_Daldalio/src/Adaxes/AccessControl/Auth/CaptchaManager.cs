@@ -4,6 +4,8 @@ using System.IO;
 using System.Security.Cryptography;
 using Daldalio.Adaxes.AccessControl.Captcha;
 using Daldalio.Adaxes.Utils;
+using MemoryProtectionScope = Daldalio.Adaxes.Utils.MemoryProtectionScope;
+using ProtectedMemory = Daldalio.Adaxes.Utils.ProtectedMemory;
 
 namespace Daldalio.Adaxes.AccessControl.Auth
 {
