@@ -268,7 +268,7 @@ namespace Daldalio.Adaxes.AccessControl
 						{
 							current = ConfigurationManager.GetSection(sectionName) as AccessControlConfig;
 							if (current == null)
-								throw new Configuration.ConfigurationSectionMissingException(sectionName);
+								throw new Daldalio.Adaxes.Configuration.ConfigurationSectionMissingException(sectionName);
 						}
 					}
 				}

@@ -122,7 +122,7 @@ namespace Daldalio.Adaxes.ApprovalRequests
 
                             if (current == null)
                             {
-                                throw new Configuration.ConfigurationSectionMissingException(SectionName);
+                                throw new Daldalio.Adaxes.Configuration.ConfigurationSectionMissingException(SectionName);
                             }
                         }
                     }

@@ -139,7 +139,7 @@ namespace Daldalio.Adaxes.Remoting
             string backgroundServiceName;
             status = ServiceStatusObservable.GetServiceStatus(out backgroundServiceName);
 
-            if (status != AdmAdsiInterop.ADM_SERVICE_STATUS_ENUM.ADM_SERVICE_RUNNING)
+            if (status != AdmAdsiInterop.ADM_SERVICE_STATUS_ENUM.ADM_SERVICE_STATUS_AVAILABLE)
             {
                 var ex = new ServiceUnavailableException(backgroundServiceName, status);
                 throw ex;

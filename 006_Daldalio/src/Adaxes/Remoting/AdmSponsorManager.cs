@@ -83,7 +83,7 @@ namespace Daldalio.Adaxes.Remoting
 				if (sponsor.CaosCount != 0)
 				{
 					// Warning: the client sponsor has expired
-					Logger.Log(2517, new object[] { clientCookie, sponsor.CaosCount }, (Utils.SystemLog.LogMessageOptions)null, null);
+					Logger.Log(2517, new object[] { clientCookie, sponsor.CaosCount }, (Utils.SystemLog.LogMessageOptions)null, (object)null);
 				}
 
 				sponsor.Cleanup();

@@ -77,7 +77,7 @@ namespace Daldalio.Adaxes.Utils {
 
             PasswordSettingsSection settingsSection = PasswordSettingsSection.Instance;
             if (settingsSection == null) {
-                var ex = new Configuration.ConfigurationSectionMissingException("daldalio.adaxes/passwordSettings");
+                var ex = new Daldalio.Adaxes.Configuration.ConfigurationSectionMissingException("daldalio.adaxes/passwordSettings");
                 Logger.Log(MessageType.Error, ex);
                 return;
             }

@@ -191,7 +191,7 @@ namespace Daldalio.Adaxes.Logging.MSSql
 
 				if (result.Count > 1)
 				{
-					throw new AmbiguousReplicationGroupException(database.ToString());
+					throw new AmbiguousReplicationGroupException(database);
 				}
 
 				return result[0];

@@ -312,7 +312,7 @@ namespace Daldalio.Adaxes.Reports.Charts
                 return false;
             }
 
-            if (chartItem.ValueCalculator.Type == ADM_REPORTCHARTITEMCALCULATORTYPE_ENUM.ADM_CHARTITEMCALC_SPECIFIC_VALUE)
+            if (chartItem.ValueCalculator.Type == ADM_REPORTCHARTITEMCALCULATORTYPE_ENUM.ADM_REPORTCHARTITEMCALCULATORTYPE_SPECFICVALUECOUNT)
             {
                 String column = chartItem.ValueCalculator.Column as String;
                 // The column name is compared without regard to case, because LDAP attribute names

@@ -104,22 +104,22 @@ namespace Daldalio.Adaxes.Reports.Charts
 
 			switch( Type )
 			{
-				case ADM_REPORTCHARTITEMCALCULATORTYPE_ENUM.ADM_CHARTITEMCALC_SPECIFICVALUE:
+				case ADM_REPORTCHARTITEMCALCULATORTYPE_ENUM.ADM_REPORTCHARTITEMCALCULATORTYPE_SPECFICVALUECOUNT:
 					return CalculateSpecificValueCount(itemsArg, columnId,
 						argumentsArg, logArg);
-				case ADM_REPORTCHARTITEMCALCULATORTYPE_ENUM.ADM_CHARTITEMCALC_COUNT:
+				case ADM_REPORTCHARTITEMCALCULATORTYPE_ENUM.ADM_REPORTCHARTITEMCALCULATORTYPE_TOTALCOUNT:
 					return itemsArg.Length;
-				case ADM_REPORTCHARTITEMCALCULATORTYPE_ENUM.ADM_CHARTITEMCALC_SUM:
+				case ADM_REPORTCHARTITEMCALCULATORTYPE_ENUM.ADM_REPORTCHARTITEMCALCULATORTYPE_SUM:
 					return CalculateSum(itemsArg, columnId);
-				case ADM_REPORTCHARTITEMCALCULATORTYPE_ENUM.ADM_CHARTITEMCALC_EMPTYVALUES:
+				case ADM_REPORTCHARTITEMCALCULATORTYPE_ENUM.ADM_REPORTCHARTITEMCALCULATORTYPE_EMPTYCOUNT:
 					return CalculateEmptyValues(itemsArg, columnId, true);
-				case ADM_REPORTCHARTITEMCALCULATORTYPE_ENUM.ADM_CHARTITEMCALC_NOTEMPTYVALUES:
+				case ADM_REPORTCHARTITEMCALCULATORTYPE_ENUM.ADM_REPORTCHARTITEMCALCULATORTYPE_NONEMPTYCOUNT:
 					return CalculateEmptyValues(itemsArg, columnId, false);
-				case ADM_REPORTCHARTITEMCALCULATORTYPE_ENUM.ADM_CHARTITEMCALC_UNIQUEVALUES:
+				case ADM_REPORTCHARTITEMCALCULATORTYPE_ENUM.ADM_REPORTCHARTITEMCALCULATORTYPE_UNIQUECOUNT:
 					return CalculateUniqueValues(itemsArg, columnId, true);
-				case ADM_REPORTCHARTITEMCALCULATORTYPE_ENUM.ADM_CHARTITEMCALC_NONUNIQUEVALUES:
+				case ADM_REPORTCHARTITEMCALCULATORTYPE_ENUM.ADM_REPORTCHARTITEMCALCULATORTYPE_NONUNIQUECOUNT:
 					return CalculateUniqueValues(itemsArg, columnId, false);
-				case ADM_REPORTCHARTITEMCALCULATORTYPE_ENUM.ADM_CHARTITEMCALC_VALUESINRANGE:
+				case ADM_REPORTCHARTITEMCALCULATORTYPE_ENUM.ADM_REPORTCHARTITEMCALCULATORTYPE_RANGE:
 					return CalculateValuesInRange(itemsArg, columnId,
 						argumentsArg, logArg);
 				default:
@@ -425,7 +425,7 @@ namespace Daldalio.Adaxes.Reports.Charts
 
 						switch( SpecificValueLogicalOperator )
 						{
-							case ADM_LOGICALOPERATION_ENUM.ADM_LOGOPER_AND:
+							case ADM_LOGICALOPERATION_ENUM.ADM_LOGICALOPERATION_AND:
 								// Every masked bit must agree: mask 0x6, wanted 0x2, value 0x3
 								// gives 0x2 == 0x2 and counts; value 0x4 gives 0x4 and does not.
 								if( (valToMask & SpecificValueMask) != (val & SpecificValueMask) )
@@ -437,7 +437,7 @@ namespace Daldalio.Adaxes.Reports.Charts
 								// loop, so each search result is counted at most once even when it
 								// has several values.
 								break; // break into first foreach
-							case ADM_LOGICALOPERATION_ENUM.ADM_LOGOPER_OR:
+							case ADM_LOGICALOPERATION_ENUM.ADM_LOGICALOPERATION_OR:
 							default:
 								// Walks every bit from 1 up to the sign bit; shifting past bit 31
 								// gives 0 and ends the loop. Counts the result if any single bit

@@ -108,12 +108,12 @@ namespace Daldalio.Adaxes.Reports.Overviews
                             chart = ReportConfig.Generator.Chart;
 
                             var item = overviewItem;
-                            if (item != null && item.Type == ADM_REPORTOVERVIEWITEMTYPE_ENUM.ADM_REPORTOVERVIEWITEMTYPE_TERMINAL)
+                            if (item != null && item.Type == ADM_REPORTOVERVIEWITEMTYPE_ENUM.ADM_REPORTOVERVIEWITEMTYPE_TOTALCOUNT)
                             {
                                 var aChart = chart;
-                                if (aChart == null || aChart.Type != ADM_REPORTCHARTTYPE_ENUM.ADM_REPORTCHARTTYPE_PRTG)
+                                if (aChart == null || aChart.Type != ADM_REPORTCHARTTYPE_ENUM.ADM_REPORTCHARTTYPE_TOTALCOUNT)
                                 {
-                                    chart = ReportConfig.CreateChart(ADM_REPORTCHARTTYPE_ENUM.ADM_REPORTCHARTTYPE_PRTG);
+                                    chart = ReportConfig.CreateChart(ADM_REPORTCHARTTYPE_ENUM.ADM_REPORTCHARTTYPE_TOTALCOUNT);
                                 }
                             }
                         }
@@ -180,7 +180,7 @@ namespace Daldalio.Adaxes.Reports.Overviews
                 {
                     // The count is only meaningful after a build has finished; reading it while
                     // fresh, busy or aborted throws.
-                    if (State != ADM_BUILDREPORTOVERVIEWITEMSTATUS_ENUM.ADM_BUILDREPORTOVERVIEWITEM_COMPLETED)
+                    if (State != ADM_BUILDREPORTOVERVIEWITEMSTATUS_ENUM.ADM_BUILDREPORTOVERVIEWITEMSTATUS_COMPLETED)
                     {
                         throw new InvalidOperationException(ReportStrings.ErrorReportOverviewItemNotCompleted);
                     }
@@ -210,10 +210,10 @@ namespace Daldalio.Adaxes.Reports.Overviews
             {
                 // Cancel only marks the state; the worker thread sees ABORTED at its next check,
                 // which can be up to 800 ms later. A completed build is left as it is.
-                if (state == ADM_BUILDREPORTOVERVIEWITEMSTATUS_ENUM.ADM_BUILDREPORTOVERVIEWITEM_BUSY
-                    || state == ADM_BUILDREPORTOVERVIEWITEMSTATUS_ENUM.ADM_BUILDREPORTOVERVIEWITEM_FRESH)
+                if (state == ADM_BUILDREPORTOVERVIEWITEMSTATUS_ENUM.ADM_BUILDREPORTOVERVIEWITEMSTATUS_PENDING
+                    || state == ADM_BUILDREPORTOVERVIEWITEMSTATUS_ENUM.ADM_BUILDREPORTOVERVIEWITEMSTATUS_NOTSTARTED)
                 {
-                    state = ADM_BUILDREPORTOVERVIEWITEMSTATUS_ENUM.ADM_BUILDREPORTOVERVIEWITEM_ABORTED;
+                    state = ADM_BUILDREPORTOVERVIEWITEMSTATUS_ENUM.ADM_BUILDREPORTOVERVIEWITEMSTATUS_CANCELLED;
                 }
             }
         }
@@ -226,7 +226,7 @@ namespace Daldalio.Adaxes.Reports.Overviews
 	    {
 	        lock (syncRoot)
 	        {
-	            if (State != ADM_BUILDREPORTOVERVIEWITEMSTATUS_ENUM.ADM_BUILDREPORTOVERVIEWITEM_COMPLETED)
+	            if (State != ADM_BUILDREPORTOVERVIEWITEMSTATUS_ENUM.ADM_BUILDREPORTOVERVIEWITEMSTATUS_COMPLETED)
 	            {
 	                throw new InvalidOperationException(ReportStrings.ErrorReportOverviewItemNotCompleted);
 	            }
@@ -290,7 +290,7 @@ namespace Daldalio.Adaxes.Reports.Overviews
 					{
 						if (!builder.IsAborted())
 						{
-							builder.state = ADM_BUILDREPORTOVERVIEWITEMSTATUS_ENUM.ADM_BUILDREPORTOVERVIEWITEM_COMPLETED;
+							builder.state = ADM_BUILDREPORTOVERVIEWITEMSTATUS_ENUM.ADM_BUILDREPORTOVERVIEWITEMSTATUS_COMPLETED;
 						}
 					}
 				}
@@ -326,7 +326,7 @@ namespace Daldalio.Adaxes.Reports.Overviews
 			{
 				// Only one build may run at a time. A builder that is COMPLETED or ABORTED can be
 				// built again, and ABORTED is overwritten by BUSY here.
-				if (state == ADM_BUILDREPORTOVERVIEWITEMSTATUS_ENUM.ADM_BUILDREPORTOVERVIEWITEM_BUSY)
+				if (state == ADM_BUILDREPORTOVERVIEWITEMSTATUS_ENUM.ADM_BUILDREPORTOVERVIEWITEMSTATUS_PENDING)
 				{
 					// Already running (sanity check).
 					throw new InvalidOperationException();
@@ -334,7 +334,7 @@ namespace Daldalio.Adaxes.Reports.Overviews
 
 				// Results from the previous run are cleared while the state becomes BUSY, under
 				// one lock, so readers never see old data alongside the new state.
-				state = ADM_BUILDREPORTOVERVIEWITEMSTATUS_ENUM.ADM_BUILDREPORTOVERVIEWITEM_BUSY;
+				state = ADM_BUILDREPORTOVERVIEWITEMSTATUS_ENUM.ADM_BUILDREPORTOVERVIEWITEMSTATUS_PENDING;
 				// Reset the cached data.
 				this.chartData = null;
 				reportItemCount = 0;
@@ -364,7 +364,7 @@ namespace Daldalio.Adaxes.Reports.Overviews
 			}
 
 			// Chart items need data preloaded for the chart; terminal items only need a count.
-			if (overviewItem.Type != ADM_REPORTOVERVIEWITEMTYPE_ENUM.ADM_REPORTOVERVIEWITEMTYPE_TERMINAL)
+			if (overviewItem.Type != ADM_REPORTOVERVIEWITEMTYPE_ENUM.ADM_REPORTOVERVIEWITEMTYPE_TOTALCOUNT)
 			{
 				args.PreloadDataForChart = true;
 			}
@@ -402,7 +402,7 @@ namespace Daldalio.Adaxes.Reports.Overviews
 			}
 
 			object chartData;
-			if (overviewItem.Type == ADM_REPORTOVERVIEWITEMTYPE_ENUM.ADM_REPORTOVERVIEWITEMTYPE_TERMINAL)
+			if (overviewItem.Type == ADM_REPORTOVERVIEWITEMTYPE_ENUM.ADM_REPORTOVERVIEWITEMTYPE_TOTALCOUNT)
 			{
 				chartData = generationResult.GetCount(true);
 			}
@@ -421,11 +421,11 @@ namespace Daldalio.Adaxes.Reports.Overviews
                         chartData = ((IAdmReportChartMultiItem) aChart).CalculateChartItemValues(generationResult, args);
 						break;
 
-					case ADM_REPORTCHARTTYPE_ENUM.ADM_REPORTCHARTTYPE_PRTG:
+					case ADM_REPORTCHARTTYPE_ENUM.ADM_REPORTCHARTTYPE_TOTALCOUNT:
 						chartData = generationResult.GetCount(true);
 						break;
 
-					case ADM_REPORTCHARTTYPE_ENUM.ADM_REPORTCHARTTYPE_TOP:
+					case ADM_REPORTCHARTTYPE_ENUM.ADM_REPORTCHARTTYPE_TOPRECORDS:
 						// Top-record charts also fetch objectClass and adspath for each record
 						// returned.
 						chartData = ((IAdmReportChartTopRecords) aChart).GetRecords(generationResult, new object[] { "objectClass", "adspath" });
@@ -455,7 +455,7 @@ namespace Daldalio.Adaxes.Reports.Overviews
 				if (!IsAborted())
 				{
 					// Done.
-					state = ADM_BUILDREPORTOVERVIEWITEMSTATUS_ENUM.ADM_BUILDREPORTOVERVIEWITEM_COMPLETED;
+					state = ADM_BUILDREPORTOVERVIEWITEMSTATUS_ENUM.ADM_BUILDREPORTOVERVIEWITEMSTATUS_COMPLETED;
 				}
 			}
 		}
@@ -464,7 +464,7 @@ namespace Daldalio.Adaxes.Reports.Overviews
 		{
 			lock (syncRoot)
 			{
-				return state == ADM_BUILDREPORTOVERVIEWITEMSTATUS_ENUM.ADM_BUILDREPORTOVERVIEWITEM_ABORTED;
+				return state == ADM_BUILDREPORTOVERVIEWITEMSTATUS_ENUM.ADM_BUILDREPORTOVERVIEWITEMSTATUS_CANCELLED;
 			}
 		}
 
@@ -599,7 +599,7 @@ namespace Daldalio.Adaxes.Reports.Overviews
 				if (!baseObjectIsSpecified)
 				{
 					// Otherwise, if scope type is Container, use a newly created base object.
-					if (scope.Type == ADM_REPORTSCOPETYPE_ENUM.ADM_REPORTSCOPETYPE_CONTAINER)
+					if (scope.Type == ADM_REPORTSCOPETYPE_ENUM.ADM_REPORTSCOPETYPE_LOCATION)
 					{
 						var baseObject = scope.CreateBaseObject();
 						scope.BaseObjects = new[] {baseObject};
