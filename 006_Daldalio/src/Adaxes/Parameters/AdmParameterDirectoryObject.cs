@@ -221,7 +221,7 @@ namespace Daldalio.Adaxes.Parameters
                     if (obj != null)
                     {
                         writer.WriteStartElement(xmlElementPredefinedObject);
-                        Utils.AdmPredefinedObject.WriteXml(writer, obj);
+                        Utils.AdmPredefinedObject.WriteXml(writer, obj, false);
                         writer.WriteEndElement();
                     }
                 }
@@ -249,7 +249,7 @@ namespace Daldalio.Adaxes.Parameters
                 do
                 {
                     var predefObj = CreatePredefinedObject();
-                    Utils.AdmPredefinedObject.ReadXml(reader, predefObj);
+                    Utils.AdmPredefinedObject.ReadXml(reader, predefObj, false);
                     predefinedObjects.Add(predefObj);
                 }
                 while (reader.ReadToNextSibling(xmlElementPredefinedObject));

@@ -367,7 +367,7 @@ namespace Daldalio.Adaxes.PropertyPatterns
 
                     // The single value is read as an option and expanded into the actual flags
                     // plus related password settings, and this replaces the plain value.
-                    UserAccountControlModifications modifications = UserAccountControlHelper.GetModifications((ADS_USER_FLAG_ENUM)option);
+                    UserAccountControlModifications modifications = UserAccountControlHelper.GetModifications((ADS_USER_FLAG_ENUM)option, null);
 
                     AdsPropertyEntry propertyEntry = new AdsPropertyEntry(
                         Daldalio.Adaxes.Ldap.AttributeNames.UserAccountControl, ADSTYPEENUM.ADSTYPE_INTEGER, ADS_PROPERTY_OPERATION_ENUM.ADS_PROPERTY_UPDATE, new object[] { (int)modifications.UserAccountControlValue });
