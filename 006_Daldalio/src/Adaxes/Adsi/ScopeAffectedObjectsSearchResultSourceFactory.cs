@@ -14,10 +14,10 @@ namespace Daldalio.Adaxes.Adsi
 	{
 		private readonly List<ActivityScope.ActivityScope> _higherPriorityScopes;
 		private readonly ActivityScope.ActivityScope _policyScope;
-		private readonly Criteria.Criteria _extraCriteria;
+		private readonly Directory.Criteria.Criteria _extraCriteria;
 
 		public ScopeAffectedObjectsSearchResultSourceFactory(ActivityScope.ActivityScope policyScope,
-			ICollection<ActivityScope.ActivityScope> higherPriorityScopes, Criteria.Criteria extraCriteria)
+			ICollection<ActivityScope.ActivityScope> higherPriorityScopes, Directory.Criteria.Criteria extraCriteria)
 		{
 			_policyScope = policyScope;
 			// Copies the caller's collection, so later changes to it do not alter which scopes are
@@ -36,12 +36,12 @@ namespace Daldalio.Adaxes.Adsi
 		{
 			private readonly ActivityScope.ActivityScope _policyScope;
 			private readonly List<ActivityScope.ActivityScope> _higherPriorityScopes;
-			private readonly Criteria.Criteria _extraCriteria;
+			private readonly Directory.Criteria.Criteria _extraCriteria;
 			private ISearchResultIterator _policyScopeIterator;
 
 
 			public ScopeAffectedObjectsSearchResultSource(ActivityScope.ActivityScope policyScope, List<ActivityScope.ActivityScope> higherPriorityScopes,
-				Criteria.Criteria extraCriteria, ClientContext clientContext) : base(clientContext)
+				Directory.Criteria.Criteria extraCriteria, ClientContext clientContext) : base(clientContext)
 			{
 				_policyScope = policyScope;
 				_higherPriorityScopes = higherPriorityScopes;

@@ -496,7 +496,7 @@ namespace Daldalio.Adaxes.Adsi.ListItems
                         path = new AdsPath(domainName, mDomain.DefaultNamingContext);
                     }
 
-                    IAdmDirectorySearcher searcher = DirectorySearcherBuilder.Default(path)
+                    DirectorySearcher searcher = DirectorySearcherBuilder.Default(path)
                         .Criteria(CreateCriteria(guid2ItemIdMap.Keys, maxUsn, false))
                         .AddPropertiesToLoad("objectGuid")
                         .Build();
@@ -540,7 +540,7 @@ namespace Daldalio.Adaxes.Adsi.ListItems
 
                     // Tombstone search is needed because deleted objects are hidden from normal
                     // searches.
-                    IAdmDirectorySearcher searcher = DirectorySearcherBuilder.Default(path)
+                    DirectorySearcher searcher = DirectorySearcherBuilder.Default(path)
                         .Criteria(CreateCriteria(guid2ItemIdMap.Keys, maxUsn, true))
                         .AddPropertiesToLoad("objectGuid")
                         .Tombstone(true)
@@ -615,7 +615,7 @@ namespace Daldalio.Adaxes.Adsi.ListItems
                         criteria2.AddType(objType, criteria);
                     }
 
-                    IAdmDirectorySearcher searcher = DirectorySearcherBuilder.Default(path)
+                    DirectorySearcher searcher = DirectorySearcherBuilder.Default(path)
                         .Criteria(criteria2)
                         .PropertiesToLoad("objectGuid")
                         .Build();
@@ -683,7 +683,7 @@ namespace Daldalio.Adaxes.Adsi.ListItems
                         criteria2.AddType(objType, criteria);
                     }
 
-                    IAdmDirectorySearcher searcher = DirectorySearcherBuilder.Default(path)
+                    DirectorySearcher searcher = DirectorySearcherBuilder.Default(path)
                         .Criteria(criteria2)
                         .PropertiesToLoad("objectGuid")
                         .Tombstone(true)

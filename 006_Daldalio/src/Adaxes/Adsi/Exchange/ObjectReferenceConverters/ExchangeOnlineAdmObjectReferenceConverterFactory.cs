@@ -279,7 +279,7 @@ namespace Daldalio.Adaxes.Adsi.Exchange.ObjectReferenceConverters
 				if (criteriaItem.Values.Count == 0)
 					return;
 
-				Criteria.Criteria criteria = new Criteria.Criteria();
+				Directory.Criteria.Criteria criteria = new Directory.Criteria.Criteria();
 				criteria.AddType("*", criteriaItem);
 
 				List<ManagedDomain> domainsToSearch = new List<ManagedDomain>();
@@ -365,7 +365,7 @@ namespace Daldalio.Adaxes.Adsi.Exchange.ObjectReferenceConverters
 				if (criteriaItem.Values.Count == 0)
 					return;
 
-				Criteria.Criteria criteria = new Criteria.Criteria();
+				Directory.Criteria.Criteria criteria = new Directory.Criteria.Criteria();
 				criteria.AddType("*", criteriaItem);
 
 				ManagedDomain managedDomain = null;
