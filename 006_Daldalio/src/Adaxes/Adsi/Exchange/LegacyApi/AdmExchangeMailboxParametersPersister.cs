@@ -252,7 +252,7 @@ namespace Daldalio.Adaxes.Adsi.Exchange.LegacyApi
                         SaveBelriLorMailboxFeature((AdmExchangeMailboxBelriLorFeature)mailboxFeature);
                     }
                     break;
-                case ADM_EXCHANGE_MAILBOXFEATURETYPE_ENUM.ADM_EXCHANGE_MAILBOXFEATURETYPE_UM:
+                case ADM_EXCHANGE_MAILBOXFEATURETYPE_ENUM.ADM_EXCHANGE_MAILBOXFEATURETYPE_UNIFIEDMESSAGING:
                     {
                         SaveUMMailboxFeature((AdmExchangeMailboxUnifiedMessagingFeature)mailboxFeature);
                     }
@@ -305,7 +305,7 @@ namespace Daldalio.Adaxes.Adsi.Exchange.LegacyApi
                     }
 
                     break;
-                case ADM_EXCHANGE_MAILBOXFEATURETYPE_ENUM.ADM_EXCHANGE_MAILBOXFEATURETYPE_ExchangeOutlookApp:
+                case ADM_EXCHANGE_MAILBOXFEATURETYPE_ENUM.ADM_EXCHANGE_MAILBOXFEATURETYPE_OUTLOOKAPP:
                     {
                         throw new NotSupportedException(
                             string.Format(

@@ -370,9 +370,9 @@ namespace Daldalio.Adaxes.Adsi.Exchange.PowerShellApi
             }
 
             //IMAP feature
-            if (mbxMailParams.MailboxFeaturesInternal.Contains(ADM_EXCHANGE_MAILBOXFEATURETYPE_ENUM.ADM_EXCHANGE_MAILBOXFEATURETYPE_IMAP4))
+            if (mbxMailParams.MailboxFeaturesInternal.Contains(ADM_EXCHANGE_MAILBOXFEATURETYPE_ENUM.ADM_EXCHANGE_MAILBOXFEATURETYPE_IMAP))
             {
-                AdmExchangeMailboxImapFeature imap4Feature = (AdmExchangeMailboxImapFeature)mbxMailParams.MailboxFeaturesInternal[ADM_EXCHANGE_MAILBOXFEATURETYPE_ENUM.ADM_EXCHANGE_MAILBOXFEATURETYPE_IMAP4];
+                AdmExchangeMailboxImapFeature imap4Feature = (AdmExchangeMailboxImapFeature)mbxMailParams.MailboxFeaturesInternal[ADM_EXCHANGE_MAILBOXFEATURETYPE_ENUM.ADM_EXCHANGE_MAILBOXFEATURETYPE_IMAP];
                 imap4Feature.Enabled = casMbxProperties.ImapEnabled;
                 imap4Feature.UseProtocolDefault = casMbxProperties.ImapUseProtocolDefaults;
 

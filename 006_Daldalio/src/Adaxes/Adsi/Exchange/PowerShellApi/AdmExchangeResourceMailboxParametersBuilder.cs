@@ -115,7 +115,7 @@ namespace Daldalio.Adaxes.Adsi.Exchange.PowerShellApi
 			// as custom.
 			if (calendarPropertySet.AllBookInPolicy)
 			{
-				mailParams.InPolicyRequestsProcessingMode = ADM_EXCHANGE_INPOLICYREQUEST_PROC_MODE_ENUM.ADM_EXCHANGE_IPRPM_AUTOACCEPT_ALL;
+				mailParams.InPolicyRequestsProcessingMode = ADM_EXCHANGE_INPOLICYREQUEST_PROC_MODE_ENUM.ADM_EXCHANGE_INPOLICYREQUEST_PROC_MODE_ALLACCEPT;
 			}
 			else if (calendarPropertySet.AllRequestInPolicy && calendarPropertySet.BookInPolicy.Length == 0)
 			{
@@ -123,21 +123,21 @@ namespace Daldalio.Adaxes.Adsi.Exchange.PowerShellApi
 			}
 			else
 			{
-				mailParams.InPolicyRequestsProcessingMode = ADM_EXCHANGE_INPOLICYREQUEST_PROC_MODE_ENUM.ADM_EXCHANGE_IPRPM_CUSTOM;
+				mailParams.InPolicyRequestsProcessingMode = ADM_EXCHANGE_INPOLICYREQUEST_PROC_MODE_ENUM.ADM_EXCHANGE_INPOLICYREQUEST_PROC_MODE_CUSTOM;
 
 				// This test is always false inside the custom branch, because AllBookInPolicy was
 				// already handled above.
 				if (calendarPropertySet.AllBookInPolicy)
 				{
-					mailParams.InPolicyBookFromMode = ADM_EXCHANGE_SELECTITEMSMODE_ENUM.ADM_EXCHANGE_SELECTMODE_SELECTALL;
+					mailParams.InPolicyBookFromMode = ADM_EXCHANGE_SELECTITEMSMODE_ENUM.ADM_EXCHANGE_SELECTITEMSMODE_ALL;
 				}
 				else if (calendarPropertySet.BookInPolicy.Length == 0)
 				{
-					mailParams.InPolicyBookFromMode = ADM_EXCHANGE_SELECTITEMSMODE_ENUM.ADM_EXCHANGE_SELECTMODE_EMPTY;
+					mailParams.InPolicyBookFromMode = ADM_EXCHANGE_SELECTITEMSMODE_ENUM.ADM_EXCHANGE_SELECTITEMSMODE_NONE;
 				}
 				else
 				{
-					mailParams.InPolicyBookFromMode = ADM_EXCHANGE_SELECTITEMSMODE_ENUM.ADM_EXCHANGE_SELECTMODE_SELECTED;
+					mailParams.InPolicyBookFromMode = ADM_EXCHANGE_SELECTITEMSMODE_ENUM.ADM_EXCHANGE_SELECTITEMSMODE_SPECIFIC;
 					mailParams.InPolicyBookFromInternal = ConvertToObjectReferences(calendarPropertySet.BookInPolicy);
 				}
 
@@ -147,15 +147,15 @@ namespace Daldalio.Adaxes.Adsi.Exchange.PowerShellApi
 
 				if (calendarPropertySet.AllRequestInPolicy)
 				{
-					mailParams.InPolicyRequestFromMode = ADM_EXCHANGE_SELECTITEMSMODE_ENUM.ADM_EXCHANGE_SELECTMODE_SELECTALL;
+					mailParams.InPolicyRequestFromMode = ADM_EXCHANGE_SELECTITEMSMODE_ENUM.ADM_EXCHANGE_SELECTITEMSMODE_ALL;
 				}
 				else if (calendarPropertySet.RequestInPolicy.Length == 0)
 				{
-					mailParams.InPolicyRequestFromMode = ADM_EXCHANGE_SELECTITEMSMODE_ENUM.ADM_EXCHANGE_SELECTMODE_EMPTY;
+					mailParams.InPolicyRequestFromMode = ADM_EXCHANGE_SELECTITEMSMODE_ENUM.ADM_EXCHANGE_SELECTITEMSMODE_NONE;
 				}
 				else
 				{
-					mailParams.InPolicyRequestFromMode = ADM_EXCHANGE_SELECTITEMSMODE_ENUM.ADM_EXCHANGE_SELECTMODE_SELECTED;
+					mailParams.InPolicyRequestFromMode = ADM_EXCHANGE_SELECTITEMSMODE_ENUM.ADM_EXCHANGE_SELECTITEMSMODE_SPECIFIC;
 					mailParams.InPolicyRequestFromInternal = ConvertToObjectReferences(calendarPropertySet.RequestInPolicy);
 				}
 
@@ -166,15 +166,15 @@ namespace Daldalio.Adaxes.Adsi.Exchange.PowerShellApi
 
 			if (calendarPropertySet.AllRequestOutOfPolicy)
 			{
-				mailParams.OutPolicyRequestFromMode = ADM_EXCHANGE_SELECTITEMSMODE_ENUM.ADM_EXCHANGE_SELECTMODE_SELECTALL;
+				mailParams.OutPolicyRequestFromMode = ADM_EXCHANGE_SELECTITEMSMODE_ENUM.ADM_EXCHANGE_SELECTITEMSMODE_ALL;
 			}
 			else if (calendarPropertySet.RequestOutOfPolicy.Length == 0)
 			{
-				mailParams.OutPolicyRequestFromMode = ADM_EXCHANGE_SELECTITEMSMODE_ENUM.ADM_EXCHANGE_SELECTMODE_EMPTY;
+				mailParams.OutPolicyRequestFromMode = ADM_EXCHANGE_SELECTITEMSMODE_ENUM.ADM_EXCHANGE_SELECTITEMSMODE_NONE;
 			}
 			else
 			{
-				mailParams.OutPolicyRequestFromMode = ADM_EXCHANGE_SELECTITEMSMODE_ENUM.ADM_EXCHANGE_SELECTMODE_SELECTED;
+				mailParams.OutPolicyRequestFromMode = ADM_EXCHANGE_SELECTITEMSMODE_ENUM.ADM_EXCHANGE_SELECTITEMSMODE_SPECIFIC;
 				mailParams.OutPolicyRequestFromInternal = ConvertToObjectReferences(calendarPropertySet.RequestOutOfPolicy);
 			}
 

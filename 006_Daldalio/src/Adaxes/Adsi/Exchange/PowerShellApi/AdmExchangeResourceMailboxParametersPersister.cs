@@ -90,7 +90,7 @@ namespace Daldalio.Adaxes.Adsi.Exchange.PowerShellApi
 				{
 					switch (parameters.InPolicyRequestsProcessingMode)
 					{
-						case ADM_EXCHANGE_INPOLICYREQUEST_PROC_MODE_ENUM.ADM_EXCHANGE_IPRPM_AUTOACCEPT_ALL:
+						case ADM_EXCHANGE_INPOLICYREQUEST_PROC_MODE_ENUM.ADM_EXCHANGE_INPOLICYREQUEST_PROC_MODE_ALLACCEPT:
 							propertySet.AllBookInPolicy = true;
 							propertySet.BookInPolicy = System.Array.Empty<string>();
 							propertySet.AllRequestInPolicy = false;
@@ -104,7 +104,7 @@ namespace Daldalio.Adaxes.Adsi.Exchange.PowerShellApi
 							propertySet.RequestInPolicy = System.Array.Empty<string>();
 							break;
 
-						case ADM_EXCHANGE_INPOLICYREQUEST_PROC_MODE_ENUM.ADM_EXCHANGE_IPRPM_CUSTOM:
+						case ADM_EXCHANGE_INPOLICYREQUEST_PROC_MODE_ENUM.ADM_EXCHANGE_INPOLICYREQUEST_PROC_MODE_CUSTOM:
 							propertySet.AllBookInPolicy = false;
 							propertySet.BookInPolicy = System.Array.Empty<string>();
 							propertySet.AllRequestInPolicy = false;
@@ -117,31 +117,31 @@ namespace Daldalio.Adaxes.Adsi.Exchange.PowerShellApi
 
 				// This reads the current mode, not only a changed one, so per-list edits still
 				// apply when only the lists were modified.
-				if (parameters.InPolicyRequestsProcessingMode == ADM_EXCHANGE_INPOLICYREQUEST_PROC_MODE_ENUM.ADM_EXCHANGE_IPRPM_CUSTOM)
+				if (parameters.InPolicyRequestsProcessingMode == ADM_EXCHANGE_INPOLICYREQUEST_PROC_MODE_ENUM.ADM_EXCHANGE_INPOLICYREQUEST_PROC_MODE_CUSTOM)
 				{
 					if (parameters.InPolicyBookFromModeModificationEnabled)
 					{
 						switch (parameters.InPolicyBookFromMode)
 						{
-							case ADM_EXCHANGE_SELECTITEMSMODE_ENUM.ADM_EXCHANGE_SELECTMODE_EMPTY:
+							case ADM_EXCHANGE_SELECTITEMSMODE_ENUM.ADM_EXCHANGE_SELECTITEMSMODE_NONE:
 								propertySet.AllBookInPolicy = false;
 								propertySet.BookInPolicy = System.Array.Empty<string>();
 								break;
 
-							case ADM_EXCHANGE_SELECTITEMSMODE_ENUM.ADM_EXCHANGE_SELECTMODE_SELECTALL:
+							case ADM_EXCHANGE_SELECTITEMSMODE_ENUM.ADM_EXCHANGE_SELECTITEMSMODE_ALL:
 								propertySet.AllBookInPolicy = true;
 								propertySet.BookInPolicy = System.Array.Empty<string>();
 								break;
 
 							// Choosing Selected keeps the existing list. The list is replaced only
 							// when InPolicyBookFromModificationEnabled is also set.
-							case ADM_EXCHANGE_SELECTITEMSMODE_ENUM.ADM_EXCHANGE_SELECTMODE_SELECTED:
+							case ADM_EXCHANGE_SELECTITEMSMODE_ENUM.ADM_EXCHANGE_SELECTITEMSMODE_SPECIFIC:
 								propertySet.AllBookInPolicy = false;
 								break;
 						}
 					}
 
-					if (parameters.InPolicyBookFromMode == ADM_EXCHANGE_SELECTITEMSMODE_ENUM.ADM_EXCHANGE_SELECTMODE_SELECTED &&
+					if (parameters.InPolicyBookFromMode == ADM_EXCHANGE_SELECTITEMSMODE_ENUM.ADM_EXCHANGE_SELECTITEMSMODE_SPECIFIC &&
 						parameters.InPolicyBookFromModificationEnabled)
 					{
 						propertySet.BookInPolicy = ConvertAdmObjectReferencesToStrings(parameters.InPolicyBookFromInternal,
@@ -152,23 +152,23 @@ namespace Daldalio.Adaxes.Adsi.Exchange.PowerShellApi
 					{
 						switch (parameters.InPolicyRequestFromMode)
 						{
-							case ADM_EXCHANGE_SELECTITEMSMODE_ENUM.ADM_EXCHANGE_SELECTMODE_EMPTY:
+							case ADM_EXCHANGE_SELECTITEMSMODE_ENUM.ADM_EXCHANGE_SELECTITEMSMODE_NONE:
 								propertySet.AllRequestInPolicy = false;
 								propertySet.RequestInPolicy = System.Array.Empty<string>();
 								break;
 
-							case ADM_EXCHANGE_SELECTITEMSMODE_ENUM.ADM_EXCHANGE_SELECTMODE_SELECTALL:
+							case ADM_EXCHANGE_SELECTITEMSMODE_ENUM.ADM_EXCHANGE_SELECTITEMSMODE_ALL:
 								propertySet.AllRequestInPolicy = true;
 								propertySet.RequestInPolicy = System.Array.Empty<string>();
 								break;
 
-							case ADM_EXCHANGE_SELECTITEMSMODE_ENUM.ADM_EXCHANGE_SELECTMODE_SELECTED:
+							case ADM_EXCHANGE_SELECTITEMSMODE_ENUM.ADM_EXCHANGE_SELECTITEMSMODE_SPECIFIC:
 								propertySet.AllRequestInPolicy = false;
 								break;
 						}
 					}
 
-					if (parameters.InPolicyRequestFromMode == ADM_EXCHANGE_SELECTITEMSMODE_ENUM.ADM_EXCHANGE_SELECTMODE_SELECTED &&
+					if (parameters.InPolicyRequestFromMode == ADM_EXCHANGE_SELECTITEMSMODE_ENUM.ADM_EXCHANGE_SELECTITEMSMODE_SPECIFIC &&
 						parameters.InPolicyRequestFromModificationEnabled)
 					{
 						propertySet.RequestInPolicy = ConvertAdmObjectReferencesToStrings(parameters.InPolicyRequestFromInternal,
@@ -181,17 +181,17 @@ namespace Daldalio.Adaxes.Adsi.Exchange.PowerShellApi
 			{
 				switch (parameters.OutPolicyRequestFromMode)
 				{
-					case ADM_EXCHANGE_SELECTITEMSMODE_ENUM.ADM_EXCHANGE_SELECTMODE_EMPTY:
+					case ADM_EXCHANGE_SELECTITEMSMODE_ENUM.ADM_EXCHANGE_SELECTITEMSMODE_NONE:
 						propertySet.AllRequestOutOfPolicy = false;
 						propertySet.RequestOutOfPolicy = System.Array.Empty<string>();
 						break;
 
-					case ADM_EXCHANGE_SELECTITEMSMODE_ENUM.ADM_EXCHANGE_SELECTMODE_SELECTALL:
+					case ADM_EXCHANGE_SELECTITEMSMODE_ENUM.ADM_EXCHANGE_SELECTITEMSMODE_ALL:
 						propertySet.AllRequestOutOfPolicy = true;
 						propertySet.RequestOutOfPolicy = System.Array.Empty<string>();
 						break;
 
-					case ADM_EXCHANGE_SELECTITEMSMODE_ENUM.ADM_EXCHANGE_SELECTMODE_SELECTED:
+					case ADM_EXCHANGE_SELECTITEMSMODE_ENUM.ADM_EXCHANGE_SELECTITEMSMODE_SPECIFIC:
 						propertySet.AllRequestOutOfPolicy = false;
 						break;
 				}

@@ -115,7 +115,7 @@ internal static class MailboxParametersHelper
         switch (accessRights)
         {
             case MailboxFolderAccessRight.None:
-                return ADM_EXCHANGE_CALENDAR_RIGHT_ENUM.ADM_RIGHT_EXCHANGE_CALENDAR_NONE;
+                return ADM_EXCHANGE_CALENDAR_RIGHT_ENUM.ADM_EXCHANGE_CALENDAR_RIGHT_NONE;
             case MailboxFolderAccessRight.AvailabilityOnly:
                 return ADM_EXCHANGE_CALENDAR_RIGHT_ENUM
                     .ADM_RIGHT_EXCHANGE_CALENDAR_FREE_BUSY_TIME;
@@ -145,7 +145,7 @@ internal static class MailboxParametersHelper
                 }
             case MailboxFolderAccessRight.Custom:
             default:
-                return ADM_EXCHANGE_CALENDAR_RIGHT_ENUM.ADM_RIGHT_EXCHANGE_CALENDAR_CUSTOM;
+                return ADM_EXCHANGE_CALENDAR_RIGHT_ENUM.ADM_EXCHANGE_CALENDAR_RIGHT_CUSTOM;
         }
     }
 

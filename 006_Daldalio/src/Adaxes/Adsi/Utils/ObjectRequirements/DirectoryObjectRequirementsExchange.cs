@@ -88,7 +88,7 @@ namespace Daldalio.Adaxes.Adsi.Utils.ObjectRequirements
 					// Online, which wins over OnPremise; no flag falls back to Both.
 					if((orgType & ADM_EXCHANGE_ORGTYPE_ENUM.ADM_EXCHANGE_ORGTYPE_EXTERNAL) != 0)
 						curLocation = ADM_EXCHANGERECIPIENTLOCATION_ENUM.ADM_EXCHANGERECIPIENTLOCATION_BOTH;
-					else if((orgType & ADM_EXCHANGE_ORGTYPE_ENUM.ADM_EXCHANGE_ORGTYPE_ONLINE) != 0)
+					else if((orgType & ADM_EXCHANGE_ORGTYPE_ENUM.ADM_EXCHANGE_ORGTYPE_EXCHANGEONLINE) != 0)
 						curLocation = ADM_EXCHANGERECIPIENTLOCATION_ENUM.ADM_EXCHANGERECIPIENTLOCATION_EXCHANGEONLINE;
 					else if((orgType & ADM_EXCHANGE_ORGTYPE_ENUM.ADM_EXCHANGE_ORGTYPE_ONPREMISE) != 0)
 						curLocation = ADM_EXCHANGERECIPIENTLOCATION_ENUM.ADM_EXCHANGERECIPIENTLOCATION_ONPREMISE;
@@ -324,7 +324,7 @@ namespace Daldalio.Adaxes.Adsi.Utils.ObjectRequirements
 			// no-Exchange criteria: Azure AD domains and on-premises-located recipients keep full
 			// mailbox criteria, otherwise the domain is treated as synced to the cloud and only
 			// mail attributes are checked.
-			if((orgType & ADM_EXCHANGE_ORGTYPE_ENUM.ADM_EXCHANGE_ORGTYPE_ONLINE) != 0)
+			if((orgType & ADM_EXCHANGE_ORGTYPE_ENUM.ADM_EXCHANGE_ORGTYPE_EXCHANGEONLINE) != 0)
 			{
 				if(ManagedDomains.GetDomainType(domain) == DirectoryType.AzureAD)
 					onPremises = true;
@@ -362,7 +362,7 @@ namespace Daldalio.Adaxes.Adsi.Utils.ObjectRequirements
 					return ADM_EXCHANGE_ORGTYPE_ENUM.ADM_EXCHANGE_ORGTYPE_ONPREMISE;
 
 				case ADM_EXCHANGERECIPIENTLOCATION_ENUM.ADM_EXCHANGERECIPIENTLOCATION_EXCHANGEONLINE:
-					return ADM_EXCHANGE_ORGTYPE_ENUM.ADM_EXCHANGE_ORGTYPE_ONLINE;
+					return ADM_EXCHANGE_ORGTYPE_ENUM.ADM_EXCHANGE_ORGTYPE_EXCHANGEONLINE;
 
 				// A recipient located in both places is mapped to the external org type, which
 				// later allows both on-premises and Azure domains.
@@ -398,7 +398,7 @@ namespace Daldalio.Adaxes.Adsi.Utils.ObjectRequirements
 			out IList<string> resultOnPrem,
 			out IList<string> resultAzure)
 		{
-			bool isOnline = (orgType & ADM_EXCHANGE_ORGTYPE_ENUM.ADM_EXCHANGE_ORGTYPE_ONLINE) != 0;
+			bool isOnline = (orgType & ADM_EXCHANGE_ORGTYPE_ENUM.ADM_EXCHANGE_ORGTYPE_EXCHANGEONLINE) != 0;
 			bool isExternal = (orgType & ADM_EXCHANGE_ORGTYPE_ENUM.ADM_EXCHANGE_ORGTYPE_EXTERNAL) != 0;
 
 			string azureDomain = isOnline ? GetAzureDomainForExchangeOnlineObject() : null;
@@ -413,7 +413,7 @@ namespace Daldalio.Adaxes.Adsi.Utils.ObjectRequirements
 					// so later CreateCriteriaForDomain calls treat them as online even if their
 					// own settings say otherwise; this must run before the criteria are built.
 					if(!resultOnPrem.IsNullOrEmpty())
-						organizationTypes.Set(resultOnPrem, ADM_EXCHANGE_ORGTYPE_ENUM.ADM_EXCHANGE_ORGTYPE_ONLINE);
+						organizationTypes.Set(resultOnPrem, ADM_EXCHANGE_ORGTYPE_ENUM.ADM_EXCHANGE_ORGTYPE_EXCHANGEONLINE);
 				}
 				else
 					resultOnPrem = GetOnPremDomainsWithExchangeOnline();
@@ -497,7 +497,7 @@ namespace Daldalio.Adaxes.Adsi.Utils.ObjectRequirements
 			List<string> lst = null;
 
 			foreach(var di in ManagedDomains.Domains.Values)
-				if(di.DomainType == DirectoryType.OnPremise && (di.AvailableExchangeOrganizationTypes & ADM_EXCHANGE_ORGTYPE_ENUM.ADM_EXCHANGE_ORGTYPE_ONLINE) != 0)
+				if(di.DomainType == DirectoryType.OnPremise && (di.AvailableExchangeOrganizationTypes & ADM_EXCHANGE_ORGTYPE_ENUM.ADM_EXCHANGE_ORGTYPE_EXCHANGEONLINE) != 0)
 				{
 					if(lst == null)
 						lst = new List<string>();

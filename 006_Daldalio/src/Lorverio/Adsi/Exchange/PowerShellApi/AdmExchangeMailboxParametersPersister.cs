@@ -1215,13 +1215,13 @@ namespace Daldalio.Adaxes.Adsi.Exchange.PowerShellApi
                         {
                             // When the organization entry already has None, nothing is queued, so
                             // saving the same state again adds no command.
-                            if (currentValuePair.Value.AccessRight != ADM_EXCHANGE_CALENDAR_RIGHT_ENUM.ADM_EXCHANGE_RIGHT_PER_NONE)
+                            if (currentValuePair.Value.AccessRight != ADM_EXCHANGE_CALENDAR_RIGHT_ENUM.ADM_EXCHANGE_CALENDAR_RIGHT_NONE)
                             {
                                 var cmd = new SetMailboxFolderPermissionCommand();
                                 cmd.Identity = identity;
                                 SaveCalendarPermissionToPropertySet(
                                     cmd.PropertySet,
-                                    new AdmExchangeCalendarPermission(currentValuePair.Key, ADM_EXCHANGE_CALENDAR_RIGHT_ENUM.ADM_EXCHANGE_RIGHT_PER_NONE));
+                                    new AdmExchangeCalendarPermission(currentValuePair.Key, ADM_EXCHANGE_CALENDAR_RIGHT_ENUM.ADM_EXCHANGE_CALENDAR_RIGHT_NONE));
                                 psCommands.Add(cmd);
                             }
                         }
@@ -1262,24 +1262,24 @@ namespace Daldalio.Adaxes.Adsi.Exchange.PowerShellApi
 
             switch (permission.AccessRight)
             {
-                case ADM_EXCHANGE_CALENDAR_RIGHT_ENUM.ADM_EXCHANGE_RIGHT_PER_NONE:
+                case ADM_EXCHANGE_CALENDAR_RIGHT_ENUM.ADM_EXCHANGE_CALENDAR_RIGHT_NONE:
                     propertySet.AccessRights = MailboxFolderAccessRight.None;
                     break;
-                case ADM_EXCHANGE_CALENDAR_RIGHT_ENUM.ADM_EXCHANGE_RIGHT_PER_AVAILABILITY:
+                case ADM_EXCHANGE_CALENDAR_RIGHT_ENUM.ADM_EXCHANGE_CALENDAR_RIGHT_AVAILABILITYONLY:
                     propertySet.AccessRights = MailboxFolderAccessRight.AvailabilityOnly;
                     break;
-                case ADM_EXCHANGE_CALENDAR_RIGHT_ENUM.ADM_EXCHANGE_RIGHT_PER_LIMITED:
+                case ADM_EXCHANGE_CALENDAR_RIGHT_ENUM.ADM_EXCHANGE_CALENDAR_RIGHT_LIMITEDDETAILS:
                     propertySet.AccessRights = MailboxFolderAccessRight.LimitedDetails;
                     break;
-                case ADM_EXCHANGE_CALENDAR_RIGHT_ENUM.ADM_EXCHANGE_RIGHT_PER_VIEW:
+                case ADM_EXCHANGE_CALENDAR_RIGHT_ENUM.ADM_EXCHANGE_CALENDAR_RIGHT_REVIEWER:
                     propertySet.AccessRights = MailboxFolderAccessRight.Reviewer;
                     break;
-                case ADM_EXCHANGE_CALENDAR_RIGHT_ENUM.ADM_EXCHANGE_RIGHT_PER_EDIT:
+                case ADM_EXCHANGE_CALENDAR_RIGHT_ENUM.ADM_EXCHANGE_CALENDAR_RIGHT_EDITOR:
                     propertySet.AccessRights = MailboxFolderAccessRight.Editor;
                     break;
                 // Delegate and delegate-with-private-items both map to Editor. They are told apart
                 // only by the sharing flags set below.
-                case ADM_EXCHANGE_CALENDAR_RIGHT_ENUM.ADM_EXCHANGE_RIGHT_PER_DELEGATE:
+                case ADM_EXCHANGE_CALENDAR_RIGHT_ENUM.ADM_EXCHANGE_CALENDAR_RIGHT_DELEGATE:
                     propertySet.AccessRights = MailboxFolderAccessRight.Editor;
                     delegateFlags = MailboxFolderSharingPermissionFlags.Delegate;
                     break;
@@ -1287,7 +1287,7 @@ namespace Daldalio.Adaxes.Adsi.Exchange.PowerShellApi
                     propertySet.AccessRights = MailboxFolderAccessRight.Editor;
                     delegateFlags = MailboxFolderSharingPermissionFlags.Delegate | MailboxFolderSharingPermissionFlags.CanViewPrivateItems;
                     break;
-                case ADM_EXCHANGE_CALENDAR_RIGHT_ENUM.ADM_EXCHANGE_RIGHT_PER_NOT_RECOGNIZED:
+                case ADM_EXCHANGE_CALENDAR_RIGHT_ENUM.ADM_EXCHANGE_CALENDAR_RIGHT_CUSTOM:
                 default:
                     // can't set any arbitrary calendar name
                     return false;
