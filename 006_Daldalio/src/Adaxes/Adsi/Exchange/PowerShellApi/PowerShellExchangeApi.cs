@@ -303,10 +303,10 @@ namespace Daldalio.Adaxes.Adsi.Exchange.PowerShellApi
 				case ADM_EXCHANGE_MAILPARAMSTYPE_ENUM.ADM_EXCHANGE_MAILPARAMSTYPE_MAILBOX:
 					builder = new AdmExchangeMailboxParametersBuilder(operation, apiAdapter);
 					break;
-				case ADM_EXCHANGE_MAILPARAMSTYPE_ENUM.ADM_EXCHANGE_MAILPARAMSTYPE_MAILCONTACT:
+				case ADM_EXCHANGE_MAILPARAMSTYPE_ENUM.ADM_EXCHANGE_MAILPARAMSTYPE_MAILENABLEDCONTACT:
 					builder = new AdmExchangeMailContactParametersBuilder(operation, apiAdapter);
 					break;
-				case ADM_EXCHANGE_MAILPARAMSTYPE_ENUM.ADM_EXCHANGE_MAILPARAMSTYPE_MAILGROUP:
+				case ADM_EXCHANGE_MAILPARAMSTYPE_ENUM.ADM_EXCHANGE_MAILPARAMSTYPE_MAILENABLEDGROUP:
 					if (operation.RecipientInfo.RecipientType == ExchangeRecipientType.UnifiedGroup)
 					{
 						builder = new AdmExchangeUnifiedGroupParametersBuilder(operation, apiAdapter);
@@ -386,11 +386,11 @@ namespace Daldalio.Adaxes.Adsi.Exchange.PowerShellApi
 					persister = new AdmExchangeMailboxParametersPersister(operation,
 						AdmObjectReferenceResolver.Instance, apiAdapter);
 					break;
-				case ADM_EXCHANGE_MAILPARAMSTYPE_ENUM.ADM_EXCHANGE_MAILPARAMSTYPE_MAILCONTACT:
+				case ADM_EXCHANGE_MAILPARAMSTYPE_ENUM.ADM_EXCHANGE_MAILPARAMSTYPE_MAILENABLEDCONTACT:
 					persister = new AdmExchangeMailContactParametersPersister(operation,
 						AdmObjectReferenceResolver.Instance, apiAdapter);
 					break;
-				case ADM_EXCHANGE_MAILPARAMSTYPE_ENUM.ADM_EXCHANGE_MAILPARAMSTYPE_MAILGROUP:
+				case ADM_EXCHANGE_MAILPARAMSTYPE_ENUM.ADM_EXCHANGE_MAILPARAMSTYPE_MAILENABLEDGROUP:
 					if (operation.RecipientInfo.RecipientType == ExchangeRecipientType.UnifiedGroup)
 					{
 						persister = new AdmExchangeUnifiedGroupParametersPersister(operation,
@@ -1117,7 +1117,7 @@ namespace Daldalio.Adaxes.Adsi.Exchange.PowerShellApi
 				mailboxAcePropertySet.User = PrincipalReferenceConverter.ConvertToApiSpecificObjectId(mailboxAce.User,
 					ConversionType.General);
 				mailboxAcePropertySet.Deny = mailboxAce.Deny;
-				mailboxAcePropertySet.AccessRights = mailboxAce.AccessRights;
+				mailboxAcePropertySet.AccessRights = (MailboxRights)mailboxAce.AccessRights;
 			}
 
 			private void CopyToADAcePropertySet(ADAce adAce, ADAcePropertySet adAcePropertySet)
@@ -1125,7 +1125,7 @@ namespace Daldalio.Adaxes.Adsi.Exchange.PowerShellApi
 				adAcePropertySet.User = PrincipalReferenceConverter.ConvertToApiSpecificObjectId(adAce.User,
 					ConversionType.General);
 				adAcePropertySet.Deny = adAce.Deny;
-				adAcePropertySet.AccessRights = adAce.AccessRights;
+				adAcePropertySet.AccessRights = (ActiveDirectoryRights)adAce.AccessRights;
 				// Writing supports only SendAs; any other non-null extended right, including
 				// Unsupported from a read, throws NotSupportedException.
 				if (adAce.ExtendedRight != null)
