@@ -19,7 +19,7 @@ namespace Daldalio.Adaxes.Backend
 	/// <see cref="Instance"/> (also reached as <see cref="Current"/>), built from the
 	/// "daldalio.adaxes/backendInfo" section of the configuration file.
 	/// </summary>
-	public sealed class BackendInfo
+	public sealed partial class BackendInfo
 	{
 		#region Variables
 
@@ -32,12 +32,10 @@ namespace Daldalio.Adaxes.Backend
 		/// <summary>
 		/// These are read from the backend on first use and cached for the life of the process.
 		/// </summary>
-		private AdamInstance adamInstance;
 		private NtdsBasicInfo ntdsBasicInfo;
 		private Guid? serviceInstanceId;
 		private Guid? configurationSetId;
 		private Guid? configurationSetImmutableId;
-		private Guid? adamConfigurationSetId;
 
 		#endregion
 
@@ -111,14 +109,6 @@ namespace Daldalio.Adaxes.Backend
 		internal NtdsBasicInfo NtdsBasicInfo
 		{
 			get { return ntdsBasicInfo ?? (ntdsBasicInfo = new NtdsBasicInfo(directoryIdentifier)); }
-		}
-
-		/// <summary>
-		/// Gets the backend directory instance.
-		/// </summary>
-		internal AdamInstance AdamInstance
-		{
-			get { return adamInstance ?? (adamInstance = new AdamInstance(server)); }
 		}
 
 		/// <summary>
@@ -204,139 +194,9 @@ namespace Daldalio.Adaxes.Backend
 			}
 		}
 
-		/// <summary>
-		/// Gets the id of the backend directory's configuration set: the GUID of its configuration
-		/// naming context.
-		/// </summary>
-		public Guid AdamConfigurationSetId
-		{
-			get
-			{
-				if (adamConfigurationSetId == null)
-				{
-					adamConfigurationSetId = ReadObjectGuid(AdamInstance.RootDse.ConfigurationNamingContext);
-				}
-				return adamConfigurationSetId.Value;
-			}
-		}
-
-		#endregion
-
-		#region Public methods
-
-		/// <summary>
-		/// Gets the path of a configuration container by its alias. Containers that lie at a fixed
-		/// place below the partitions are resolved without the directory; any other alias must
-		/// have been registered with <see cref="WellKnownContainerManager"/>.
-		/// </summary>
-		/// <exception cref="ArgumentException">No container has this alias.</exception>
-		public static AdsPath GetContainerPath(string alias)
-		{
-			ExceptionHelper.ThrowIfNullOrEmpty(alias, "alias");
-
-			AdsPath path = Instance.FindContainerPath(alias);
-			if (path != null)
-			{
-				return path;
-			}
-
-			WellKnownContainerInfo info = WellKnownContainerManager.GetWellKnownContainer(alias);
-			if (info == null)
-			{
-				throw new ArgumentException(ExceptionHelper.FormatMessage("Unknown container alias '{0}'.", alias), "alias");
-			}
-			return info.ObjectPath;
-		}
-
-		/// <summary>
-		/// Gets the path of a registered well-known container; an alias that is not registered
-		/// is resolved as <see cref="GetContainerPath"/> does.
-		/// </summary>
-		public AdsPath GetWellKnownContainerPath(string alias)
-		{
-			ExceptionHelper.ThrowIfNullOrEmpty(alias, "alias");
-
-			WellKnownContainerInfo info = WellKnownContainerManager.GetWellKnownContainer(alias);
-			return info != null ? info.ObjectPath : GetContainerPath(alias);
-		}
-
-		/// <summary>
-		/// Gets the time a change in the replicated partition may take to reach every instance of
-		/// the backend's configuration set: the longest replication interval of its site links.
-		/// With a single instance nothing replicates and <paramref name="minimumMinutes"/> is
-		/// returned; the result is never shorter than that.
-		/// </summary>
-		public TimeSpan CalculateReplicationInterval(int minimumMinutes = 0)
-		{
-			int minutes = 0;
-
-			if (AdamInstance.ConfigurationSet.FindInstances().Count > 1)
-			{
-				string sitesDN = "CN=Sites," + AdamInstance.RootDse.ConfigurationNamingContext;
-				using (LdapConnection connection = new LdapConnectionBuilder(directoryIdentifier).Build())
-				{
-					try
-					{
-						var searchHelper = new LdapSearchHelper(connection);
-						foreach (SearchResultEntry entry in searchHelper.FetchSubtree(sitesDN, "(objectClass=siteLink)", false, replIntervalAttribute))
-						{
-							if (entry.Attributes.Contains(replIntervalAttribute))
-							{
-								minutes = Math.Max(minutes, int.Parse((string)entry.Attributes[replIntervalAttribute][0], System.Globalization.CultureInfo.InvariantCulture));
-							}
-						}
-					}
-					catch (DirectoryException exc)
-					{
-						throw new DirectoryErrorExceptionBuilder(exc, connection).CreateException();
-					}
-				}
-			}
-
-			return TimeSpan.FromMinutes(Math.Max(minutes, minimumMinutes));
-		}
-
 		#endregion
 
 		#region Private methods
-
-		private const string replIntervalAttribute = "replInterval";
-
-		/// <summary>
-		/// Resolves the aliases of the containers that lie at a fixed place: the partitions, the
-		/// containers their configuration elements name, and the containers below
-		/// <see cref="BackendRdns"/> gives names for. Returns null for any other alias.
-		/// </summary>
-		private AdsPath FindContainerPath(string alias)
-		{
-			ReplicatedPartitionConfigurationElement replicated = ReplicatedPartition;
-			BackendPartitionConfigurationElement local = LocalPartition;
-
-			switch (alias)
-			{
-				case "ReplicatedPartition": return replicated.PartitionPath;
-				case "ReplicatedPartitionRootContainer": return replicated.RootContainerPath;
-				case "LocalPartition": return local.PartitionPath;
-				case "ConfigurationRoot": return replicated.ConfigurationContainerPath;
-				case "ExtendingObjects": return replicated.ExtendingObjectsContainerPath;
-				case "ManagedDomains": return replicated.ManagedDomainsContainerPath;
-				case "BusinessUnits": return replicated.BusinessUnitsContainerPath;
-				case "WebUISetting": return replicated.WebUISettingsPath;
-				case "SmsSettings": return replicated.SmsSettingsPath;
-				case "SelfServiceClientSettings": return replicated.SelfServiceClientSettingsPath;
-				case "CloudServices": return replicated.CloudServicesPath;
-				case "ConfigurationSetSettings": return replicated.PartitionPath.CreateChildPath(BackendRdns.ConfigurationSetSettings);
-				case "ServiceSettings": return local.PartitionPath.CreateChildPath("CN=ServiceSettings");
-				case "CommandQueue": return local.RootContainerPath.CreateChildPath(BackendRdns.PipelineProcessor).CreateChildPath(BackendRdns.CommandQueue);
-			}
-
-			KeyValuePair<string, string> parentAndRdn;
-			if (!childContainers.TryGetValue(alias, out parentAndRdn))
-			{
-				return null;
-			}
-			return FindContainerPath(parentAndRdn.Key).CreateChildPath(parentAndRdn.Value);
-		}
 
 		/// <summary>
 		/// Reads the objectGUID of an object in the backend.
@@ -364,34 +224,6 @@ namespace Daldalio.Adaxes.Backend
 				}
 			}
 		}
-
-		/// <summary>
-		/// Alias to (alias of the parent container, RDN) of the containers below the fixed ones.
-		/// </summary>
-		private static readonly Dictionary<string, KeyValuePair<string, string>> childContainers =
-			new Dictionary<string, KeyValuePair<string, string>>(StringComparer.Ordinal)
-			{
-				{ "AccessControl", new KeyValuePair<string, string>("ConfigurationRoot", BackendRdns.AccessControl) },
-				{ "AccessControlRoles", new KeyValuePair<string, string>("AccessControl", BackendRdns.SecurityRoles) },
-				{ "BusinessRules", new KeyValuePair<string, string>("ConfigurationRoot", BackendRdns.BusinessRules) },
-				{ "CustomCommands", new KeyValuePair<string, string>("ConfigurationRoot", BackendRdns.CustomCommands) },
-				{ BackendContainerPaths.ScheduledTasks, new KeyValuePair<string, string>("ConfigurationRoot", BackendRdns.ScheduledTasks) },
-				{ "ApprovalRequests", new KeyValuePair<string, string>("ConfigurationRoot", BackendRdns.ApprovalRequests) },
-				{ "PropertyPatterns", new KeyValuePair<string, string>("ConfigurationRoot", BackendRdns.PropertyPatterns) },
-				{ "ServiceLog", new KeyValuePair<string, string>("ConfigurationRoot", BackendRdns.ServiceLog) },
-				{ "ClientAppsContainer", new KeyValuePair<string, string>("ConfigurationRoot", BackendRdns.ClientApps) },
-				{ "WebUIConfigurationContainer", new KeyValuePair<string, string>("ConfigurationRoot", BackendRdns.WebUIConfiguration) },
-				{ "BusinessUnitQueries", new KeyValuePair<string, string>("BusinessUnits", BackendRdns.BusinessUnitQueries) },
-				{ "CloudServicesO365", new KeyValuePair<string, string>("CloudServices", BackendRdns.Microsoft365) },
-				{ "PasswordSelfService", new KeyValuePair<string, string>("ConfigurationRoot", BackendRdns.PasswordSelfService) },
-				{ "PasswordSelfServicePolicies", new KeyValuePair<string, string>("PasswordSelfService", BackendRdns.PasswordSelfServicePolicies) },
-				{ "PasswordSelfServiceStatistics", new KeyValuePair<string, string>("PasswordSelfService", BackendRdns.PasswordSelfServiceStatistics) },
-				{ "ReportsRoot", new KeyValuePair<string, string>("ConfigurationRoot", BackendRdns.ReportsRoot) },
-				{ BackendContainerPaths.Reports, new KeyValuePair<string, string>("ReportsRoot", BackendRdns.Reports) },
-				{ BackendContainerPaths.ReportOverviews, new KeyValuePair<string, string>("ReportsRoot", BackendRdns.ReportOverviews) },
-				{ BackendContainerPaths.ReportCategories, new KeyValuePair<string, string>("ReportsRoot", BackendRdns.ReportCategories) },
-				{ "ReportSchedule", new KeyValuePair<string, string>("ReportsRoot", BackendRdns.ReportSchedule) },
-			};
 
 		#endregion
 	}
