@@ -46,9 +46,9 @@ namespace Daldalio.Adaxes.PasswordSelfService
                 // throwing, so building the operation name never fails.
                 switch (reportOperation)
                 {
-                    case ADM_PSSREPORTOPERATION_ENUM.ADM_PSS_REPORTOP_GET:
+                    case ADM_PSSREPORTOPERATION_ENUM.ADM_PSSREPORTOPERATION_GETREPORT:
                         return ActionNameTemplates.GetPssReportPresentGeneralCapitalized;
-                    case ADM_PSSREPORTOPERATION_ENUM.ADM_PSS_REPORTOP_RESET_CACHE:
+                    case ADM_PSSREPORTOPERATION_ENUM.ADM_PSSREPORTOPERATION_RESETCACHE:
                         return ActionNameTemplates.ResetPssReportCachePresentGeneralCapitalized;
                     default:
                         return Strings.NotAvailable;
@@ -85,7 +85,7 @@ namespace Daldalio.Adaxes.PasswordSelfService
 
                 base.ProcessResult(command);
 
-                if (reportOperation == ADM_PSSREPORTOPERATION_ENUM.ADM_PSS_REPORTOP_GET)
+                if (reportOperation == ADM_PSSREPORTOPERATION_ENUM.ADM_PSSREPORTOPERATION_GETREPORT)
                 {
                     resultReport = (IAdmPasswordSelfServiceReport)command.Result;
                 }
@@ -116,7 +116,7 @@ namespace Daldalio.Adaxes.PasswordSelfService
         public IAdmPasswordSelfServiceReport GetReport(ADM_PSSREPORTTYPE_ENUM reportTypeArg)
         {
             PssReportOperation operation =
-                new PssReportOperation(this, ADM_PSSREPORTOPERATION_ENUM.ADM_PSS_REPORTOP_GET, reportTypeArg);
+                new PssReportOperation(this, ADM_PSSREPORTOPERATION_ENUM.ADM_PSSREPORTOPERATION_GETREPORT, reportTypeArg);
 
             ExecuteOperation(operation, false);
 
@@ -126,7 +126,7 @@ namespace Daldalio.Adaxes.PasswordSelfService
         public void ResetReportCache(ADM_PSSREPORTTYPE_ENUM reportTypeArg)
         {
             PssReportOperation operation =
-                new PssReportOperation(this, ADM_PSSREPORTOPERATION_ENUM.ADM_PSS_REPORTOP_RESET_CACHE,
+                new PssReportOperation(this, ADM_PSSREPORTOPERATION_ENUM.ADM_PSSREPORTOPERATION_RESETCACHE,
                 reportTypeArg);
 
             ExecuteOperation(operation, false);

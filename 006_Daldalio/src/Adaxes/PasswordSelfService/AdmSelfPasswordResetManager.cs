@@ -134,7 +134,7 @@ public sealed class AdmSelfPasswordResetManager : AdmMarshalByRefObject,
                 {
                     string message = string.Format(CultureInfo.CurrentCulture,
                         PasswordSelfServiceStrings.ErrorUserNotExistTemplate, username.NormalizedName);
-                    throw new SelfPasswordResetException(SelfPasswordResetExceptionReason.ErrorUserNotExist, message);
+                    throw new SelfPasswordResetException(SelfPasswordResetExceptionReason.UserDoesNotExist, message);
                 }
 
                 throw;
@@ -1067,7 +1067,7 @@ public sealed class AdmSelfPasswordResetManager : AdmMarshalByRefObject,
         catch (SelfPasswordResetException e)
         {
             // The same bypass rule as for SMS applies when no e-mail address resolves.
-            if (e.Reason == SelfPasswordResetExceptionReason.NoEmailAddress
+            if (e.Reason == SelfPasswordResetExceptionReason.NoEmailAddressesForVerification
                 && policy.EmailVerificationInfo.EmptyAddressBypassed
                 && (IsQuestionsAndAnswersConfigured() || IsTotpVerificationConfigured()))
             {
@@ -1117,14 +1117,14 @@ public sealed class AdmSelfPasswordResetManager : AdmMarshalByRefObject,
         if (user.AccountDisabled)
         {
             throw new SelfPasswordResetException(
-                SelfPasswordResetExceptionReason.TargetUserAccountIsDisabled,
+                SelfPasswordResetExceptionReason.AccountIsDisabled,
                 PasswordSelfServiceStrings.ErrorAccountIsDisabled);
         }
 
         if (AdsiHelper.IsAccountExpired(user))
         {
             throw new SelfPasswordResetException(
-                SelfPasswordResetExceptionReason.TargetUserAccountIsExpired,
+                SelfPasswordResetExceptionReason.AccountIsExpired,
                 PasswordSelfServiceStrings.ErrorAccountIsExpired);
         }
     }
@@ -1671,7 +1671,7 @@ public sealed class AdmSelfPasswordResetManager : AdmMarshalByRefObject,
             }
             catch (Exception exc)
             {
-                throw new SelfPasswordResetException(SelfPasswordResetExceptionReason.NoMailServer, exc.Message);
+                throw new SelfPasswordResetException(SelfPasswordResetExceptionReason.EmailSettingsNotConfigured, exc.Message);
             }
 
             addresses = ResolveAddresses(addressesTemplate, targetUser);
@@ -1694,7 +1694,7 @@ public sealed class AdmSelfPasswordResetManager : AdmMarshalByRefObject,
 
             if (addresses.Count == 0)
             {
-                throw new SelfPasswordResetException(SelfPasswordResetExceptionReason.NoEmailAddress,
+                throw new SelfPasswordResetException(SelfPasswordResetExceptionReason.NoEmailAddressesForVerification,
                     PasswordSelfServiceStrings.ErrorNoEmailAddressForVerification);
             }
         }

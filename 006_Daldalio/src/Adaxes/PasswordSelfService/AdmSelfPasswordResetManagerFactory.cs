@@ -131,7 +131,7 @@ public class AdmSelfPasswordResetManagerFactory : MarshalByRefObjectBase,
         ExceptionHelper.ThrowIfNullOrEmpty(cookieArg, "cookieArg");
         if (!registeredManagers.TryGet(cookieArg, out PssManagerHolder holder))
         {
-            throw new SelfPasswordResetException(SelfPasswordResetExceptionReason.ResetExpired,
+            throw new SelfPasswordResetException(SelfPasswordResetExceptionReason.CookieExpired,
                 PasswordSelfServiceStrings.SelfPwdResetSessionExpired);
         }
 
@@ -205,7 +205,7 @@ public class AdmSelfPasswordResetManagerFactory : MarshalByRefObjectBase,
         AuthConfigurationProvider configProvider = configProviderFactory.CreateByApplicationName(createParams.AppName);
         if (!configProvider.SelfPasswordResetEnabled)
         {
-            throw new SelfPasswordResetException(SelfPasswordResetExceptionReason.IsNotEnable);
+            throw new SelfPasswordResetException(SelfPasswordResetExceptionReason.PssDisabled);
         }
 
         ResolveUsernameOptions options = ResolveUsernameOptions.Create(configProvider.UsernameSettings);
@@ -294,7 +294,7 @@ public class AdmSelfPasswordResetManagerFactory : MarshalByRefObjectBase,
             // An unknown or expired id is delayed before the error, to slow down guessing of
             // session ids.
             await BruteForceProtector.Instance.Delay().ConfigureAwait(false);
-            throw new SelfPasswordResetException(SelfPasswordResetExceptionReason.ResetExpired,
+            throw new SelfPasswordResetException(SelfPasswordResetExceptionReason.CookieExpired,
                 PasswordSelfServiceStrings.SelfPwdResetSessionExpired);
         }
 
@@ -307,7 +307,7 @@ public class AdmSelfPasswordResetManagerFactory : MarshalByRefObjectBase,
         if (!registeredManagers.TryGet(id, out PssManagerHolder holder))
         {
             await BruteForceProtector.Instance.Delay().ConfigureAwait(false);
-            throw new SelfPasswordResetException(SelfPasswordResetExceptionReason.ResetExpired,
+            throw new SelfPasswordResetException(SelfPasswordResetExceptionReason.CookieExpired,
                 PasswordSelfServiceStrings.SelfPwdResetSessionExpired);
         }
 

@@ -62,11 +62,11 @@ namespace Daldalio.Adaxes.PasswordSelfService
         {
             switch (reportType)
             {
-                case Interop.ADM_PSSREPORTTYPE_ENUM.ADM_PSSREPORTTYPE_ENROLLMENTS:
+                case Interop.ADM_PSSREPORTTYPE_ENUM.ADM_PSSREPORTTYPE_ENROLLMENT:
                     return PasswordSelfServiceStrings.EnrollmentReportName;
-                case Interop.ADM_PSSREPORTTYPE_ENUM.ADM_PSSREPORTTYPE_RESETS:
+                case Interop.ADM_PSSREPORTTYPE_ENUM.ADM_PSSREPORTTYPE_RESETPWD:
                     return PasswordSelfServiceStrings.PasswordResetsReportName;
-                case Interop.ADM_PSSREPORTTYPE_ENUM.ADM_PSSREPORTTYPE_BLOCKED:
+                case Interop.ADM_PSSREPORTTYPE_ENUM.ADM_PSSREPORTTYPE_BLOCKEDUSERS:
                     return PasswordSelfServiceStrings.BlockedUsersReportName;
                 // Unknown report types get a "not available" name instead of an error, so ToString
                 // never throws.

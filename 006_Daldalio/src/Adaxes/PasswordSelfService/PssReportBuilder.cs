@@ -48,11 +48,11 @@ namespace Daldalio.Adaxes.PasswordSelfService
         {
             switch (reportType)
             {
-                case ADM_PSSREPORTTYPE_ENUM.ADM_PSSREPORTTYPE_SELFSERVICE_ENROLLMENT:
+                case ADM_PSSREPORTTYPE_ENUM.ADM_PSSREPORTTYPE_ENROLLMENT:
                     return new EnrollmentPssReportBuilder(isAbortedCallback);
-                case ADM_PSSREPORTTYPE_ENUM.ADM_PSSREPORTTYPE_SELFSERVICE_PASSWORD_RESET:
+                case ADM_PSSREPORTTYPE_ENUM.ADM_PSSREPORTTYPE_RESETPWD:
                     return new PasswordResetPssReportBuilder(isAbortedCallback);
-                case ADM_PSSREPORTTYPE_ENUM.ADM_PSSREPORTTYPE_SELFSERVICE_BLOCKED_USERS:
+                case ADM_PSSREPORTTYPE_ENUM.ADM_PSSREPORTTYPE_BLOCKEDUSERS:
                     return new BlockedUsersPssReportBuilder(isAbortedCallback);
                 default:
                     // Only the three report types above are supported. Any other value throws.
@@ -78,7 +78,7 @@ namespace Daldalio.Adaxes.PasswordSelfService
 
             public override ADM_PSSREPORTTYPE_ENUM ReportType
             {
-                get { return ADM_PSSREPORTTYPE_ENUM.ADM_PSSREPORTTYPE_SELFSERVICE_ENROLLMENT; }
+                get { return ADM_PSSREPORTTYPE_ENUM.ADM_PSSREPORTTYPE_ENROLLMENT; }
             }
 
             public override AdmPasswordSelfServiceReport BuildReport()
@@ -87,7 +87,7 @@ namespace Daldalio.Adaxes.PasswordSelfService
 
                 BuildPropertiesToFetch();
 
-                var report = new AdmPasswordSelfServiceReport(ADM_PSSREPORTTYPE_ENUM.ADM_PSSREPORTTYPE_SELFSERVICE_ENROLLMENT);
+                var report = new AdmPasswordSelfServiceReport(ADM_PSSREPORTTYPE_ENUM.ADM_PSSREPORTTYPE_ENROLLMENT);
                 var allUsersSearcher = CreateAllUsersSearcher();
 
                 List<AdmSearchResult> results = new List<AdmSearchResult>();
@@ -680,7 +680,7 @@ namespace Daldalio.Adaxes.PasswordSelfService
 
             public override ADM_PSSREPORTTYPE_ENUM ReportType
             {
-                get { return ADM_PSSREPORTTYPE_ENUM.ADM_PSSREPORTTYPE_SELFSERVICE_PASSWORD_RESET; }
+                get { return ADM_PSSREPORTTYPE_ENUM.ADM_PSSREPORTTYPE_RESETPWD; }
             }
 
             protected override Criteria GetFetchExtendingObjectCriteria()
@@ -737,7 +737,7 @@ namespace Daldalio.Adaxes.PasswordSelfService
 
             public override ADM_PSSREPORTTYPE_ENUM ReportType
             {
-                get { return ADM_PSSREPORTTYPE_ENUM.ADM_PSSREPORTTYPE_SELFSERVICE_BLOCKED_USERS; }
+                get { return ADM_PSSREPORTTYPE_ENUM.ADM_PSSREPORTTYPE_BLOCKEDUSERS; }
             }
 
             protected override Criteria GetFetchExtendingObjectCriteria()

@@ -43,7 +43,7 @@ namespace Daldalio.Adaxes.PasswordSelfService
 				case Interop.Adsi.PasswordSelfService.ADM_PSSREPORTTYPE_ENUM.ADM_PSSREPORTTYPE_ENROLLMENT:
 					return "EnrollmentReport.SerializedObject";
 
-				case Interop.Adsi.PasswordSelfService.ADM_PSSREPORTTYPE_ENUM.ADM_PSSREPORTTYPE_PASSWORDRESET:
+				case Interop.Adsi.PasswordSelfService.ADM_PSSREPORTTYPE_ENUM.ADM_PSSREPORTTYPE_RESETPWD:
 					return "PasswordResetReport.SerializedObject";
 
 				case Interop.Adsi.PasswordSelfService.ADM_PSSREPORTTYPE_ENUM.ADM_PSSREPORTTYPE_BLOCKEDUSERS:

@@ -487,7 +487,7 @@ namespace Daldalio.Adaxes.PasswordSelfService
 		private bool DoesInvitationFrequencyPeriodRunOut(DateTime? invitationLastSendTime)
 		{
 			// Never suppresses every invitation, even to users who have never received one.
-			if (this.policy.EnrollmentInvitationInfo.Frequency == ADM_ENROLLINVITATIONFREQUENCY_ENUM.ADM_ENROLL_FREQ_NEVER)
+			if (this.policy.EnrollmentInvitationInfo.Frequency == ADM_ENROLLINVITATIONFREQUENCY_ENUM.ADM_ENROLLINVITATIONFREQUENCY_NEVER)
 				return false;
 
 			// A user who has never been invited always qualifies, including under Once.
@@ -496,15 +496,15 @@ namespace Daldalio.Adaxes.PasswordSelfService
 
 			switch (this.policy.EnrollmentInvitationInfo.Frequency)
 			{
-				case ADM_ENROLLINVITATIONFREQUENCY_ENUM.ADM_ENROLL_FREQ_ONCE:
+				case ADM_ENROLLINVITATIONFREQUENCY_ENUM.ADM_ENROLLINVITATIONFREQUENCY_ONCE:
 					return false;
-				case ADM_ENROLLINVITATIONFREQUENCY_ENUM.ADM_ENROLL_FREQ_DAILY:
+				case ADM_ENROLLINVITATIONFREQUENCY_ENUM.ADM_ENROLLINVITATIONFREQUENCY_DAILY:
 					// DateTime.Now is local time, so the interval assumes InvitationLastSendTime
 					// is stored in local time as well.
 					return invitationLastSendTime.Value.AddDays(1) < DateTime.Now;
-				case ADM_ENROLLINVITATIONFREQUENCY_ENUM.ADM_ENROLL_FREQ_WEEKLY:
+				case ADM_ENROLLINVITATIONFREQUENCY_ENUM.ADM_ENROLLINVITATIONFREQUENCY_WEEKLY:
 					return invitationLastSendTime.Value.AddDays(7) < DateTime.Now;
-				case ADM_ENROLLINVITATIONFREQUENCY_ENUM.ADM_ENROLL_FREQ_MONTHLY:
+				case ADM_ENROLLINVITATIONFREQUENCY_ENUM.ADM_ENROLLINVITATIONFREQUENCY_MONTHLY:
 					// AddMonths clamps to the end of the month: a send on January 31 becomes due
 					// after February 28 or 29.
 					return invitationLastSendTime.Value.AddMonths(1) < DateTime.Now;

@@ -92,7 +92,7 @@ namespace Daldalio.Adaxes.PasswordSelfService
 									{
 										Property = "adm-EnrollmentInvitationFrequency",
 										Operator = "ne",
-										Values = { (Int32)ADM_ENROLLINVITATIONFREQUENCY_ENUM.ADM_ENROLL_FREQ_NEVER }
+										Values = { (Int32)ADM_ENROLLINVITATIONFREQUENCY_ENUM.ADM_ENROLLINVITATIONFREQUENCY_NEVER }
 									}
 								}
 							}

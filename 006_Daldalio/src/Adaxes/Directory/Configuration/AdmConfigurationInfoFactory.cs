@@ -18,7 +18,7 @@ namespace Daldalio.Adaxes.Directory.Configuration
 		{
 			get
 			{
-				return ManagedDomainsOpsManager.Instance.GetRegisteredDomains(Daldalio.Adaxes.Interop.Adsi.PersistentObjects.GetDomainInfoOptions.RequestAll);
+				return ManagedDomainsOpsManager.Instance.GetRegisteredDomains(Daldalio.Adaxes.Interop.Adsi.PersistentObjects.GetDomainInfoOptions.ReturnAll);
 			}
 		}
 

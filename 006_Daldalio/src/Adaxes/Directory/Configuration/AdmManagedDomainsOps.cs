@@ -59,7 +59,7 @@ namespace Daldalio.Adaxes.Directory.Configuration
 
 		public IAdmManagedDomainInfo[] GetRegisteredDomains()
 		{
-			return this.GetRegisteredDomains(GetDomainInfoOptions.RequestAll);
+			return this.GetRegisteredDomains(GetDomainInfoOptions.ReturnAll);
 		}
 
 		internal void Startup()

@@ -248,7 +248,7 @@ namespace Daldalio.Adaxes.Directory.Configuration
         private static HashSet<string> BuildDomainsToHideSyncedObjectsFrom(IAdmDomainSyncedObjectManagementOptions options)
         {
             HashSet<string> domainsToExclude;
-            if (options.ManagementType == ADM_SYNCHRONIZATIONMANAGEMENT_TYPE_ENUM.ADM_SYNCHRONIZATIONMANAGEMENT_TYPE_NONE)
+            if (options.ManagementType == ADM_SYNCHRONIZATIONMANAGEMENT_TYPE_ENUM.ADM_SYNCHRONIZATIONMANAGEMENT_TYPE_MANAGENOTHING)
             {
                 return new HashSet<string>(StringComparer.OrdinalIgnoreCase);
             }

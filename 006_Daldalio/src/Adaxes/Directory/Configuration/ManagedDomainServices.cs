@@ -239,7 +239,7 @@ namespace Daldalio.Adaxes.Directory.Configuration
 				}
 				return null;
 			}
-			if (objectPath.PathType == AdsPathType.Wkgu)
+			if (objectPath.PathType == AdsPathType.WellKnownGuid)
 			{
 				// Only the account domain part of the SID is compared, so any account SID maps to
 				// the domain that issued it.
@@ -684,7 +684,7 @@ namespace Daldalio.Adaxes.Directory.Configuration
 				{
 					// A forced shutdown returns at once and skips all events for changes already
 					// made in this pass.
-					if (ServiceStatusObservable.GetServiceStatus() == Interop.Adsi.ADM_SERVICE_STATUS_ENUM.admServiceStatus_ForceShutDown)
+					if (ServiceStatusObservable.GetServiceStatus() == Interop.Adsi.ADM_SERVICE_STATUS_ENUM.ADM_SERVICE_STATUS_SHUTINGDOWN)
 					{
 						return;
 					}
@@ -876,7 +876,7 @@ namespace Daldalio.Adaxes.Directory.Configuration
 			// start. An exception here ends the startup.
 			UpdateManagedDomains();
 
-			if (ServiceStatusObservable.GetServiceStatus() == Interop.Adsi.ADM_SERVICE_STATUS_ENUM.admServiceStatus_ForceShutDown)
+			if (ServiceStatusObservable.GetServiceStatus() == Interop.Adsi.ADM_SERVICE_STATUS_ENUM.ADM_SERVICE_STATUS_SHUTINGDOWN)
 			{
 				// On forced shutdown isInitialized stays false, so Shutdown does nothing and the
 				// timer is never created.
@@ -1297,7 +1297,7 @@ namespace Daldalio.Adaxes.Directory.Configuration
 
 			foreach (Interop.Adsi.IADs obj in managedDomainsContainer)
 			{
-				if (ServiceStatusObservable.GetServiceStatus() == Interop.Adsi.ADM_SERVICE_STATUS_ENUM.admServiceStatus_ForceShutDown)
+				if (ServiceStatusObservable.GetServiceStatus() == Interop.Adsi.ADM_SERVICE_STATUS_ENUM.ADM_SERVICE_STATUS_SHUTINGDOWN)
 				{
 					// Null signals a forced shutdown, and callers skip the update.
 					return null;

@@ -50,7 +50,7 @@ namespace Daldalio.Adaxes.Directory.Configuration
 				}
 				catch (Daldalio.Remoting.RemotingException ex)
 				{
-					Logger.Log(MessageType.SoftwareError, ex);
+					Logger.Log(MessageType.Error, ex);
 					// After one failure the client is dropped, and later notifications are
 					// silently skipped.
 					realCallback = null;
@@ -69,7 +69,7 @@ namespace Daldalio.Adaxes.Directory.Configuration
 				}
 				catch (Daldalio.Remoting.RemotingException ex)
 				{
-					Logger.Log(MessageType.SoftwareError, ex);
+					Logger.Log(MessageType.Error, ex);
 					realCallback = null;
 				}
 			}

@@ -73,7 +73,7 @@ namespace Daldalio.Adaxes.Directory.Configuration
 			{
 				// Stops early once the service is shutting down, because each domain costs a
 				// writable-controller lookup and LDAP round trips.
-				if (ServiceStatusObservable.GetServiceStatus() == Interop.Adsi.ADM_SERVICE_STATUS_ENUM.ADM_SERVICE_EXIT_PENDING)
+				if (ServiceStatusObservable.GetServiceStatus() == Interop.Adsi.ADM_SERVICE_STATUS_ENUM.ADM_SERVICE_STATUS_SHUTINGDOWN)
 				{
 					return;
 				}

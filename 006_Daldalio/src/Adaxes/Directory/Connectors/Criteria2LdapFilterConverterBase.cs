@@ -470,7 +470,7 @@ namespace Daldalio.Adaxes.Directory.Connectors
 				// contains operators add their own "*", so any "*" in the user's value is escaped.
 				bool equalOrNotEqual = CriteriaOperators.Comparer.Equals(operatorArg, "eq")
 					|| CriteriaOperators.Comparer.Equals(operatorArg, "ne");
-				return syntax.ToLdapFilter(value, equalOrNotEqual ? EscapeLdapFilterOptions.AllowWildcards : EscapeLdapFilterOptions.None);
+				return syntax.ToLdapFilter(value, equalOrNotEqual ? EscapeLdapFilterOptions.SkipAsterisk : EscapeLdapFilterOptions.None);
 			}
 
 			protected virtual void AddStartsWithOperatorFilter(SimpleCriteriaItem item, ConvertCriteriaContext context, StringBuilder result)

@@ -202,7 +202,7 @@ namespace Daldalio.Adaxes.Directory.Connectors
             // To check deleted object we should search directly
             // in deleted object DN because even if we SetControl(LDAP_SERVER_SHOW_DELETED_OID...
             // we will get normal object instead of deleted one if SID was XOR-ed.
-            if (objectPath.PathType == AdsPathType.ADS_FORMAT_X500_DN &&
+            if (objectPath.PathType == AdsPathType.DN &&
                 DeletedObjectsHelper.IsDeletedObjectDN(objectPath.DN))
             {
                 // Tombstone lets the search read the deleted object at this DN instead of a live
@@ -276,7 +276,7 @@ namespace Daldalio.Adaxes.Directory.Connectors
 
         protected string GetObjectDN(AdsPath objectPath, DirectoryConnectorOperationContext context)
         {
-            if (objectPath.PathType == AdsPathType.ADS_FORMAT_X500_DN)
+            if (objectPath.PathType == AdsPathType.DN)
             {
                 return objectPath.DN;
             }
@@ -299,11 +299,11 @@ namespace Daldalio.Adaxes.Directory.Connectors
             // Information messages get code 0, warnings 1 and errors the generic failure HRESULT
             // 0x80004005.
             int errorCode = 0;
-            if (messageType == MessageType.ADM_MESSAGE_WARNING)
+            if (messageType == MessageType.Warning)
             {
                 errorCode = 1;
             }
-            else if (messageType == MessageType.ADM_MESSAGE_ERROR)
+            else if (messageType == MessageType.Error)
             {
                 errorCode = unchecked((int)0x80004005);
             }

@@ -118,7 +118,7 @@ namespace Daldalio.Adaxes.Directory.Connectors
             dnRecover?.NotifyDNChanged(originalDN, newDN);
 
             // If base path is DN, update its value
-            if (BaseObjectPath.PathType == AdsPathType.DistinguishedName &&
+            if (BaseObjectPath.PathType == AdsPathType.DN &&
                         StringComparer.OrdinalIgnoreCase.Equals(originalDN, BaseObjectPath.DN))
             {
                 BaseObjectPath = new AdsPath(BaseObjectPath.Server, newDN);

@@ -515,7 +515,7 @@ namespace Daldalio.Adaxes.Directory.Criteria
 
                         if (resultGuid.HasValue &&
                             !result.ContainsKey(resultGuid.Value) &&
-                            result2.AdsPath.PathType == AdsPathType.DistinguishedName) // other path type cannot have a GUID
+                            result2.AdsPath.PathType == AdsPathType.DN) // other path type cannot have a GUID
                         {
                             result.Add(resultGuid.Value, result2.AdsPath.DN);
                         }

@@ -170,12 +170,12 @@ namespace Daldalio.Adaxes.Directory.Ldap
                 case AdsPathType.LDAP:
                 case AdsPathType.DomainDNS:
                     return "";
-                case AdsPathType.ObjectSid:
+                case AdsPathType.Sid:
                     Sid sid = adsPath.Sid;
                     byte[] sidBytes = new byte[sid.BinaryLength];
                     sid.GetBinaryForm(sidBytes, 0);
                     return "<SID=" + Transform.ToHexString(sidBytes) + ">";
-                case AdsPathType.DistinguishedName:
+                case AdsPathType.DN:
                     return adsPath.DN;
             }
             return adsPath.Path;

@@ -112,7 +112,7 @@ namespace Daldalio.Adaxes.Microsoft365.Configuration
 					.ConfigureAwait(continueOnCapturedContext: false);
 				// Every validation failure surfaces as a bad username or password, so the sign-in
 				// is handled like any other failed logon.
-				throw new LogonFailureException(Adsi.LogonFailureReason.UnknownUsernameOrBadPassword,
+				throw new LogonFailureException(Adsi.LogonFailureReason.InvalidCredentials,
 					errorMessage, innerException: null);
 			}
 

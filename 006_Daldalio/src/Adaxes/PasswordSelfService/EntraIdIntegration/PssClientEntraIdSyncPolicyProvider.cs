@@ -79,8 +79,8 @@ namespace Daldalio.Adaxes.PasswordSelfService.EntraIdIntegration
         {
             return type switch
             {
-                ADM_PSSCLIENTENTRASYNCTYPE_ENUM.ADM_PSSCLIENT_ENTRA_SYNC_TYPE_WIN_GPO => new WinGroupPolicyConfigurationsProvider(domain, customServiceClient),
-                ADM_PSSCLIENTENTRASYNCTYPE_ENUM.ADM_PSSCLIENT_ENTRA_SYNC_TYPE_MAC_JSON => new MacOSCustomAppConfigurationsProvider(domain, customServiceClient),
+                ADM_PSSCLIENTENTRASYNCTYPE_ENUM.ADM_PSSCLIENTENTRASYNCTYPE_WIN => new WinGroupPolicyConfigurationsProvider(domain, customServiceClient),
+                ADM_PSSCLIENTENTRASYNCTYPE_ENUM.ADM_PSSCLIENTENTRASYNCTYPE_MAC => new MacOSCustomAppConfigurationsProvider(domain, customServiceClient),
                 _ => throw new ArgumentOutOfRangeException(nameof(type)),
             };
         }
@@ -174,7 +174,7 @@ namespace Daldalio.Adaxes.PasswordSelfService.EntraIdIntegration
             {
             }
 
-            public override ADM_PSSCLIENTENTRASYNCTYPE_ENUM Type => ADM_PSSCLIENTENTRASYNCTYPE_ENUM.ADM_PSSCLIENT_ENTRA_SYNC_TYPE_WIN_GPO;
+            public override ADM_PSSCLIENTENTRASYNCTYPE_ENUM Type => ADM_PSSCLIENTENTRASYNCTYPE_ENUM.ADM_PSSCLIENTENTRASYNCTYPE_WIN;
 
             /// <summary>
             /// Returns an empty array when Graph sends no value, and leaves out entries without an
@@ -291,7 +291,7 @@ namespace Daldalio.Adaxes.PasswordSelfService.EntraIdIntegration
             {
             }
 
-            public override ADM_PSSCLIENTENTRASYNCTYPE_ENUM Type => ADM_PSSCLIENTENTRASYNCTYPE_ENUM.ADM_PSSCLIENT_ENTRA_SYNC_TYPE_MAC_JSON;
+            public override ADM_PSSCLIENTENTRASYNCTYPE_ENUM Type => ADM_PSSCLIENTENTRASYNCTYPE_ENUM.ADM_PSSCLIENTENTRASYNCTYPE_MAC;
 
             public override IAdmEntraIdDomainPolicy[] GetAll()
             {

@@ -144,7 +144,7 @@ namespace Daldalio.Adaxes.Directory.EditValues
                         dto.MaxRange = Range.Value.Max.Value;
                 }
 
-                var lengthConstraint = Constraints?.FirstOrDefault(x => x.Type == ADM_PROPERTYCONSTRAINTTYPE_ENUM.ADM_PROPERTYCONSTRAINTTYPE_LENGTH)
+                var lengthConstraint = Constraints?.FirstOrDefault(x => x.Type == ADM_PROPERTYCONSTRAINTTYPE_ENUM.ADM_PROPERTYCONSTRAINTTYPE_VALUELENGTH)
                     as IAdmValueLengthConstraint;
 
                 if (lengthConstraint != null)
@@ -177,7 +177,7 @@ namespace Daldalio.Adaxes.Directory.EditValues
 
                 foreach (var constraint in Constraints)
                 {
-                    if (constraint.Type == ADM_PROPERTYCONSTRAINTTYPE_ENUM.ADM_PROPERTYCONSTRAINTTYPE_RANGE)
+                    if (constraint.Type == ADM_PROPERTYCONSTRAINTTYPE_ENUM.ADM_PROPERTYCONSTRAINTTYPE_VALUERANGE)
                     {
                         var rcnstr = (IAdmValueRangeConstraint)constraint;
 
@@ -2091,27 +2091,27 @@ namespace Daldalio.Adaxes.Directory.EditValues
                 {
                     switch (options.Mode)
                     {
-                        case UsernameDomainSelectionMode.DefaultSuffix:
+                        case UsernameDomainSelectionMode.AlwaysUseDefault:
                             extraData.DefaultSuffix = domain.DefaultUpnSuffix;
                             extraData.Suffixes = new string[] { domain.DefaultUpnSuffix };
 
                             break;
-                        case UsernameDomainSelectionMode.FixedSuffix:
+                        case UsernameDomainSelectionMode.AlwaysUseSpecific:
                             extraData.DefaultSuffix = options.DefaultDomain!;
                             extraData.Suffixes = new string[] { options.DefaultDomain! };
                             break;
 
-                        case UsernameDomainSelectionMode.AllDomains:
+                        case UsernameDomainSelectionMode.ShowAll:
                             extraData.DefaultSuffix = options.DefaultDomain ?? domain.DefaultUpnSuffix;
                             extraData.Suffixes = (string[])domain.UpnSuffixes.Clone();
                             break;
 
-                        case UsernameDomainSelectionMode.SpecificDomains:
+                        case UsernameDomainSelectionMode.ShowSpecific:
                             extraData.DefaultSuffix = options.DefaultDomain ?? domain.DefaultUpnSuffix;
                             extraData.Suffixes = (string[]?)options.SpecificDomains?.Clone() ?? Array.Empty<string>();
                             break;
 
-                        case UsernameDomainSelectionMode.AllDomainsExceptSpecific:
+                        case UsernameDomainSelectionMode.HideSpecific:
                             {
                                 extraData.DefaultSuffix = options.DefaultDomain ?? domain.DefaultUpnSuffix;
 
@@ -2940,7 +2940,7 @@ namespace Daldalio.Adaxes.Directory.EditValues
                 {
                     var visibility = (GroupVisibility)AdsiHelper.GetAttributeValue<int>(copyFrom, "visibility", 0, false);
 
-                    if (visibility != GroupVisibility.None)
+                    if (visibility != GroupVisibility.Unknown)
                     {
                         values.Add("visibility", new object[] { (int)visibility });
                     }
@@ -3016,14 +3016,14 @@ namespace Daldalio.Adaxes.Directory.EditValues
 
                 // Secret is offered only when the group already is Secret. It is never offered as
                 // a new choice.
-                if ((GroupVisibility)value == GroupVisibility.Secret)
+                if ((GroupVisibility)value == GroupVisibility.HiddenMembership)
                 {
                     // Hidden membership
                     predefinedValues =
                     [
                         (int)GroupVisibility.Public,
                         (int)GroupVisibility.Private,
-                        (int)GroupVisibility.Secret
+                        (int)GroupVisibility.HiddenMembership
                     ];
                 }
                 else
@@ -3038,7 +3038,7 @@ namespace Daldalio.Adaxes.Directory.EditValues
 
                 var rangeCtrtIndex = Array.FindIndex(
                     constraints,
-                    c => c.Type == ADM_PROPERTYCONSTRAINTTYPE_ENUM.ADM_PROPERTYCONSTRAINTTYPE_RANGE);
+                    c => c.Type == ADM_PROPERTYCONSTRAINTTYPE_ENUM.ADM_PROPERTYCONSTRAINTTYPE_VALUERANGE);
 
                 if (rangeCtrtIndex >= 0)
                 {
@@ -3230,7 +3230,7 @@ namespace Daldalio.Adaxes.Directory.EditValues
                 var currentExtraData = state.ExtraData as BooleanExtraDataDto;
 
                 var groupType = GetGroupType();
-                var visibility = (GroupVisibility?)GetPropertyValue("visibility") ?? GroupVisibility.None;
+                var visibility = (GroupVisibility?)GetPropertyValue("visibility") ?? GroupVisibility.Unknown;
 
                 // Role assignment can be set to true only on private Microsoft 365 groups. The
                 // reason id tells the client why the option is blocked.

@@ -50,7 +50,7 @@ internal class PssClientEntraIdSyncTask : TaskAsync
 					// inside the sync and be recorded as a failure.
 					await service.SyncWinPolicy(policyId, valueToSync!, token);
 					break;
-				case ADM_PSSCLIENTENTRASYNCTYPE_ENUM.ADM_PSSCLIENTENTRASYNCTYPE_MacOS:
+				case ADM_PSSCLIENTENTRASYNCTYPE_ENUM.ADM_PSSCLIENTENTRASYNCTYPE_MAC:
 					await service.SyncMacPolicy(policyId, valueToSync!, token);
 					break;
 				// Unknown types do nothing and still record success, yet logging that result
@@ -116,7 +116,7 @@ internal class PssClientEntraIdSyncTask : TaskAsync
 		{
 			ADM_PSSCLIENTENTRASYNCTYPE_ENUM.ADM_PSSCLIENTENTRASYNCTYPE_WIN => PasswordSelfServiceStrings
 				.EntraSyncronizationTaskNameWin,
-			ADM_PSSCLIENTENTRASYNCTYPE_ENUM.ADM_PSSCLIENTENTRASYNCTYPE_MacOS => PasswordSelfServiceStrings
+			ADM_PSSCLIENTENTRASYNCTYPE_ENUM.ADM_PSSCLIENTENTRASYNCTYPE_MAC => PasswordSelfServiceStrings
 				.EntraSyncronizationTaskNameMacOS,
 			_ => throw new ArgumentOutOfRangeException(nameof(Type)),
 		};

@@ -139,7 +139,7 @@ namespace Daldalio.Adaxes.PasswordSelfService.EntraIdIntegration
 
 			if (integration.WinDevicePolicyEnabled)
 			{
-				ADM_PSSCLIENTENTRASYNCTYPE_ENUM syncType = ADM_PSSCLIENTENTRASYNCTYPE_ENUM.ADM_PSSCLIENTENTRA_SYNCTYPE_WINPOLICY;
+				ADM_PSSCLIENTENTRASYNCTYPE_ENUM syncType = ADM_PSSCLIENTENTRASYNCTYPE_ENUM.ADM_PSSCLIENTENTRASYNCTYPE_WIN;
 				string entraPolId = integration.WinDevicePolicyId;
 
 				// One task per enabled platform; a domain with neither policy enabled schedules
@@ -149,7 +149,7 @@ namespace Daldalio.Adaxes.PasswordSelfService.EntraIdIntegration
 
 			if (integration.MacDevicePolicyEnabled)
 			{
-				ADM_PSSCLIENTENTRASYNCTYPE_ENUM syncType = ADM_PSSCLIENTENTRASYNCTYPE_ENUM.ADM_PSSCLIENTENTRA_SYNCTYPE_MACPOLICY;
+				ADM_PSSCLIENTENTRASYNCTYPE_ENUM syncType = ADM_PSSCLIENTENTRASYNCTYPE_ENUM.ADM_PSSCLIENTENTRASYNCTYPE_MAC;
 				string entraPolId = integration.MacDevicePolicyId;
 
 				tasksClient!.ScheduleTask(new PssClientEntraIdSyncTask(syncType, domain, entraPolId, valueToSync));
@@ -198,7 +198,7 @@ namespace Daldalio.Adaxes.PasswordSelfService.EntraIdIntegration
 
 				if (domainIntegration.WinDevicePolicyEnabled)
 				{
-					ADM_PSSCLIENTENTRASYNCTYPE_ENUM syncType = ADM_PSSCLIENTENTRASYNCTYPE_ENUM.ADM_PSSCLIENTENTRA_SYNCTYPE_WINPOLICY;
+					ADM_PSSCLIENTENTRASYNCTYPE_ENUM syncType = ADM_PSSCLIENTENTRASYNCTYPE_ENUM.ADM_PSSCLIENTENTRASYNCTYPE_WIN;
 					string entraPolId = domainIntegration.WinDevicePolicyId;
 
 					RemoveLastSyncResult(syncType, e.ManagedDomain);
@@ -210,7 +210,7 @@ namespace Daldalio.Adaxes.PasswordSelfService.EntraIdIntegration
 
 				if (domainIntegration.MacDevicePolicyEnabled)
 				{
-					ADM_PSSCLIENTENTRASYNCTYPE_ENUM syncType = ADM_PSSCLIENTENTRASYNCTYPE_ENUM.ADM_PSSCLIENTENTRA_SYNCTYPE_MACPOLICY;
+					ADM_PSSCLIENTENTRASYNCTYPE_ENUM syncType = ADM_PSSCLIENTENTRASYNCTYPE_ENUM.ADM_PSSCLIENTENTRASYNCTYPE_MAC;
 					string entraPolId = domainIntegration.MacDevicePolicyId;
 
 					RemoveLastSyncResult(syncType, e.ManagedDomain);
@@ -237,7 +237,7 @@ namespace Daldalio.Adaxes.PasswordSelfService.EntraIdIntegration
 				IAdmEntraIdIntegrationDomainSettings newDomainIntegration = AdmSelfServiceClientSettingsHelper.GetEntraDomainIntegrationSettings((IAdmObject)newIntegration, domain.Name);
 
 				//Win
-				ADM_PSSCLIENTENTRASYNCTYPE_ENUM syncWinType = ADM_PSSCLIENTENTRASYNCTYPE_ENUM.ADM_PSSCLIENTENTRA_SYNCTYPE_WINPOLICY;
+				ADM_PSSCLIENTENTRASYNCTYPE_ENUM syncWinType = ADM_PSSCLIENTENTRASYNCTYPE_ENUM.ADM_PSSCLIENTENTRASYNCTYPE_WIN;
 				// Win and Mac are handled the same way: if the policy is enabled now, push current
 				// settings; if it was enabled and no longer is, clear the last result and schedule
 				// a clearing task with the old policy id.
@@ -270,7 +270,7 @@ namespace Daldalio.Adaxes.PasswordSelfService.EntraIdIntegration
 				}
 
 				//Mac
-				ADM_PSSCLIENTENTRASYNCTYPE_ENUM syncMacType = ADM_PSSCLIENTENTRASYNCTYPE_ENUM.ADM_PSSCLIENTENTRA_SYNCTYPE_MACPOLICY;
+				ADM_PSSCLIENTENTRASYNCTYPE_ENUM syncMacType = ADM_PSSCLIENTENTRASYNCTYPE_ENUM.ADM_PSSCLIENTENTRASYNCTYPE_MAC;
 				if (newIntegration.EntraIdEnabled)
 				{
 					if (newDomainIntegration.MacDevicePolicyEnabled)

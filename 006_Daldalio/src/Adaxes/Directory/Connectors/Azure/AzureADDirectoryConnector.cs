@@ -289,7 +289,7 @@ namespace Daldalio.Adaxes.Directory.Connectors.Azure
                 "group",
                 new CompoundCriteriaItem()
                 {
-                    LogicalOperator = LogicalOperator.AND,
+                    LogicalOperator = LogicalOperator.And,
                     Items =
                     {
                         new SimpleCriteriaItem()

@@ -75,7 +75,7 @@ internal class AzureADExchangeOperations : DirectoryConnectorExchangeOperations<
 		}
 		// Version is online for any detected type and none for None. The organization is the
 		// online one even when the object is mastered on premises.
-		return new ExchangeRecipientInfo(exchangeRecipientType, (exchangeRecipientType != ExchangeRecipientType.None) ? ADM_EXCHANGE_VERSION.ADM_EXCHANGE_VERSION_ONLINE : ADM_EXCHANGE_VERSION.ADM_EXCHANGE_VERSION_NONE, organization, null)
+		return new ExchangeRecipientInfo(exchangeRecipientType, (exchangeRecipientType != ExchangeRecipientType.None) ? ADM_EXCHANGE_VERSION.ADM_EXCHANGE_ONLINE : ADM_EXCHANGE_VERSION.ADM_EXCHANGE_UNKNOWN, organization, null)
 		{
 			SyncSourceOptions = exchangeRecipientSyncSourceOptions
 		};
@@ -185,11 +185,11 @@ internal class AzureADExchangeOperations : DirectoryConnectorExchangeOperations<
 			// Only distribution lists and mail-enabled security groups are mail groups, and
 			// Office365Group maps to UnifiedGroup. Every other group type gives None.
 			AzureADGroupType groupType = (AzureADGroupType)recipient.GetValue<int>("adm-AzureGroupType");
-			if (groupType == AzureADGroupType.DistributionList || groupType == AzureADGroupType.MailEnabledSecurityGroup)
+			if (groupType == AzureADGroupType.Distribution || groupType == AzureADGroupType.MailEnabledSecurity)
 			{
 				return ExchangeRecipientType.MailGroup;
 			}
-			if (groupType == AzureADGroupType.Office365Group)
+			if (groupType == AzureADGroupType.Microsoft365)
 			{
 				return ExchangeRecipientType.UnifiedGroup;
 			}

@@ -26,7 +26,7 @@ internal class AzureADPasswordOperations : DirectoryConnectorPasswordOperations<
     /// </summary>
     public override CanChangePasswordResult CanChangePassword(AdsPath objectPath, DirectoryConnectorOperationContext context)
     {
-        return new CanChangePasswordResult(CanChangePasswordResultType.AllowedToChange);
+        return new CanChangePasswordResult(CanChangePasswordResultType.Allowed);
     }
 
     /// <summary>
@@ -34,7 +34,7 @@ internal class AzureADPasswordOperations : DirectoryConnectorPasswordOperations<
     /// </summary>
     public override ConfirmPasswordResult ConfirmPassword(AdsPath objectPath, string password, DirectoryConnectorOperationContext context)
     {
-        return new ConfirmPasswordResult(ConfirmPasswordResultType.AllowedToChange);
+        return new ConfirmPasswordResult(ConfirmPasswordResultType.Valid);
     }
 
     public override void ChangePassword(AdsPath objectPath, string oldPassword, string newPassword, DirectoryConnectorOperationContext context)

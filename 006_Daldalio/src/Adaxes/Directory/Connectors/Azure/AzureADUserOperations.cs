@@ -179,7 +179,7 @@ internal class AzureADUserOperations
         if ((uac & 2) != 0)
         {
             // Azure account is disabled.
-            return AuthTicketRevokeReason.AccountIsDisabled;
+            return AuthTicketRevokeReason.AccountDisabled;
         }
 
         var managedDomain = ManagedDomainServices.GetManagedDomainFor(
@@ -225,7 +225,7 @@ internal class AzureADUserOperations
             if (azureUser.LastPasswordChangeDateTime is { } lastPasswordChange
                 && lastPasswordChange.UtcDateTime.Add(delta) > ticket.IssuedAtUtc)
             {
-                return AuthTicketRevokeReason.PasswordWasChanged;
+                return AuthTicketRevokeReason.PasswordReset;
             }
 
             return AuthTicketRevokeReason.OtherReason;

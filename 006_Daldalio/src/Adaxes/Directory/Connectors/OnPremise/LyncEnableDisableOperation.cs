@@ -133,7 +133,7 @@ namespace Daldalio.Adaxes.Directory.Connectors.OnPremise
 
             // With ADM_LYNC_NONE no Set-CsUser is added, and the user keeps the defaults that
             // Enable-CsUser gives.
-            if (telephonyOptions != ADM_LYNCTELEPHONYMODE_ENUM.ADM_LYNC_NONE)
+            if (telephonyOptions != ADM_LYNCTELEPHONYMODE_ENUM.ADM_LYNCTELEPHONYMODE_NONE)
             {
                 // All three flags are always sent explicitly, so any mode not matched below ends
                 // up with every feature off and audio/video enabled.
@@ -143,18 +143,18 @@ namespace Daldalio.Adaxes.Directory.Connectors.OnPremise
 
                 switch (telephonyOptions)
                 {
-                    case ADM_LYNCTELEPHONYMODE_ENUM.ADM_LYNC_AUDIO_VIDEO:
+                    case ADM_LYNCTELEPHONYMODE_ENUM.ADM_LYNCTELEPHONYMODE_PC2PC:
                         // In this mode the switch sets AudioVideoDisabled, while enterprise voice
                         // and remote call control stay false.
                         audioVideoDisabled = true;
                         break;
-                    case ADM_LYNCTELEPHONYMODE_ENUM.ADM_LYNC_ENTERPRISEVOICE:
+                    case ADM_LYNCTELEPHONYMODE_ENUM.ADM_LYNCTELEPHONYMODE_ENTVOICE:
                         enterpriceVoiceEnabled = true;
                         break;
-                    case ADM_LYNCTELEPHONYMODE_ENUM.ADM_LYNC_REMOTECALLCONTROL:
+                    case ADM_LYNCTELEPHONYMODE_ENUM.ADM_LYNCTELEPHONYMODE_REMOTECALLCONTROLONLY:
                         rccEnabled = true;
                         break;
-                    case ADM_LYNCTELEPHONYMODE_ENUM.ADM_LYNC_REMOTECALLCONTROL_AUDIOVIDEO:
+                    case ADM_LYNCTELEPHONYMODE_ENUM.ADM_LYNCTELEPHONYMODE_REMOTECALLCONTROL:
                         rccEnabled = true;
                         audioVideoDisabled = true;
                         break;
@@ -181,7 +181,7 @@ namespace Daldalio.Adaxes.Directory.Connectors.OnPremise
 
             // Voice and dial plan grants only apply to enterprise voice; a null policy sends an
             // empty PolicyName.
-            if (telephonyOptions == ADM_LYNCTELEPHONYMODE_ENUM.ADM_LYNC_ENTERPRISEVOICE)
+            if (telephonyOptions == ADM_LYNCTELEPHONYMODE_ENUM.ADM_LYNCTELEPHONYMODE_ENTVOICE)
             {
                 string voicePolicyName = (voicePolicy != null) ? EscapeSpecialSymbols(voicePolicy.Identity) : string.Empty;
                 command.AddCommand("Grant-CsVoicePolicy");

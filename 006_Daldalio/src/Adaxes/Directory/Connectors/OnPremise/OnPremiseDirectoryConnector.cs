@@ -326,7 +326,7 @@ namespace Daldalio.Adaxes.Directory.Connectors.OnPremise
 			{
 				// Objects in Deleted Objects are only addressable with the show-deleted control,
 				// which restore relies on.
-				if (objectPath.PathType == AdsPathType.ADS_PATH_LDAPDN && DeletedObjectsHelper.IsDeletedObjectDN(objectPath.DN))
+				if (objectPath.PathType == AdsPathType.DN && DeletedObjectsHelper.IsDeletedObjectDN(objectPath.DN))
 				{
 					modifyRequest.Controls.Add(new ShowDeletedControl());
 				}
@@ -379,7 +379,7 @@ namespace Daldalio.Adaxes.Directory.Connectors.OnPremise
 		public override AdsPath MoveObject(AdsPath objectPath, AdsPath newContainerPath, string newRdn, DirectoryConnectorOperationContext context)
 		{
 			// Moving into a domain synced to Azure AD is refused up front with Win32 8216.
-			if (newContainerPath.PathType == AdsPathType.ADS_PATH_LDAPDN)
+			if (newContainerPath.PathType == AdsPathType.DN)
 			{
 				string newContainerDomain = Transform.ExtractDomainNameFromDN(new DN(newContainerPath.DN));
 				if (!string.IsNullOrEmpty(newContainerDomain) &&
@@ -959,7 +959,7 @@ namespace Daldalio.Adaxes.Directory.Connectors.OnPremise
 		public AdmSearchResult GetAzureADSyncedObject(AdsPath objectPath, string[] requiredAttributes, bool returnHiddenObjects, DirectoryConnectorOperationContext context)
 		{
 			Guid objectGuid;
-			if (objectPath.PathType == AdsPathType.ADS_PATH_LDAPGUID)
+			if (objectPath.PathType == AdsPathType.Guid)
 			{
 				objectGuid = objectPath.Guid;
 			}
@@ -1177,14 +1177,14 @@ namespace Daldalio.Adaxes.Directory.Connectors.OnPremise
 				case AdsPathType.ADS_PATH_WINNT:
 				case AdsPathType.ADS_PATH_ADSI:
 					return "";
-				case AdsPathType.ADS_PATH_LDAPSID:
+				case AdsPathType.Sid:
 					{
 						Sid sid = adsPath.Sid;
 						byte[] bytes = new byte[sid.BinaryLength];
 						sid.GetBinaryForm(bytes, 0);
 						return "<SID=" + Transform.ToHexString(bytes) + ">";
 					}
-				case AdsPathType.ADS_PATH_LDAPDN:
+				case AdsPathType.DN:
 					return adsPath.DN;
 				default:
 					return adsPath.Path;
@@ -1392,7 +1392,7 @@ namespace Daldalio.Adaxes.Directory.Connectors.OnPremise
 			// The direct attribute limits the result to immediate membership; the other includes
 			// nested membership.
 			string parentAttribute = directOnly ? "adm-SearchAttrDirectMembers" : "adm-SearchAttrMembers";
-			string objectDN = objectPath.PathType == AdsPathType.ADS_PATH_LDAPDN ? objectPath.DN : objectPath.Path;
+			string objectDN = objectPath.PathType == AdsPathType.DN ? objectPath.DN : objectPath.Path;
 
 			var parentGroupsCondition = new CompoundCriteriaItem()
 			{

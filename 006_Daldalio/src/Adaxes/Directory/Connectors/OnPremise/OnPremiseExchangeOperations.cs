@@ -524,7 +524,7 @@ namespace Daldalio.Adaxes.Directory.Connectors.OnPremise
 
             var organization = new ExchangeOnlineOrganization(new ExchangeOnlineOrganizationBuilder());
             return new ExchangeRecipientInfo(recipientType,
-                ADM_EXCHANGE_VERSION.ADM_EXCHANGE_VERSION_O365, organization, target: null);
+                ADM_EXCHANGE_VERSION.ADM_EXCHANGE_ONLINE, organization, target: null);
         }
 
         /// <summary>
@@ -587,7 +587,7 @@ namespace Daldalio.Adaxes.Directory.Connectors.OnPremise
                     break;
             }
 
-            var onlineVersion = ADM_EXCHANGE_VERSION.ADM_EXCHANGE_VERSION_O365;
+            var onlineVersion = ADM_EXCHANGE_VERSION.ADM_EXCHANGE_ONLINE;
             // MailboxDisabled or other types leave None, and None is given the default version
             // rather than the cloud version.
             if (recipientType == ExchangeRecipientType.None)

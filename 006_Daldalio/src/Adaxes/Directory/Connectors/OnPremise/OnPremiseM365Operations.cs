@@ -511,7 +511,7 @@ namespace Daldalio.Adaxes.Directory.Connectors.OnPremise
                     {
                         accountInfo = api.CreateUserAccount(createProperties);
                     }
-                    catch (M365Exception e) when (e.Code == M365ErrorCode.UserNameConflict)
+                    catch (M365Exception e) when (e.Code == M365ErrorCode.ObjectConflict)
                     {
                         accountInfo = ResolveUserNameConflictAndCreateUserAccount(createProperties, api);
                         if (accountInfo == null)
@@ -600,7 +600,7 @@ namespace Daldalio.Adaxes.Directory.Connectors.OnPremise
                 {
                     return api.CreateUserAccount(createProperties);
                 }
-                catch (M365Exception e) when (e.Code == M365ErrorCode.UserNameConflict)
+                catch (M365Exception e) when (e.Code == M365ErrorCode.ObjectConflict)
                 {
                     continue;
                 }

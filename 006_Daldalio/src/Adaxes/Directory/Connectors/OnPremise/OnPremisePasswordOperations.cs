@@ -73,7 +73,7 @@ namespace Daldalio.Adaxes.Directory.Connectors.OnPremise
             DirectoryConnectorOperationContext context)
         {
             if (GetCanNotChangePassword(objectPath, context))
-                return new CanChangePasswordResult(CanChangePasswordResultType.CannotChangePassword);
+                return new CanChangePasswordResult(CanChangePasswordResultType.DisabledInAccountOptions);
 
             var passwordPolicy = GetPasswordPolicy(objectPath, false, context);
             //  NOTE: we cannot use value supplied in search results as it is often older of what we
@@ -88,7 +88,7 @@ namespace Daldalio.Adaxes.Directory.Connectors.OnPremise
                 var pwdLastSet = AdsiConvert.ToDateTimeUtc(timestamp);
                 if (pwdLastSet.AddSeconds(passwordPolicy.MinPasswordAgeSec) > DateTime.UtcNow)
                 {
-                    return new CanChangePasswordResult(CanChangePasswordResultType.CannotChangePasswordYet,
+                    return new CanChangePasswordResult(CanChangePasswordResultType.MinAgeViolation,
                                                        passwordPolicy.MinPasswordAgeSec);
                 }
             }
@@ -101,7 +101,7 @@ namespace Daldalio.Adaxes.Directory.Connectors.OnPremise
                 if (passwordPolicy.LockoutDuration == null)
                 {
                     //  User account is locked and cannot be unlocked.
-                    return new CanChangePasswordResult(CanChangePasswordResultType.UserAccountIsLocked);
+                    return new CanChangePasswordResult(CanChangePasswordResultType.AccountLocked);
                 }
 
                 var lockoutExpired = AdsiConvert.ToDateTimeUtc(lockoutTime).Add(passwordPolicy.LockoutDuration.Value);
@@ -110,12 +110,12 @@ namespace Daldalio.Adaxes.Directory.Connectors.OnPremise
                     //  User account is locked.
                     //  User account will automatically be unlocked at the specified time.
                     return new CanChangePasswordResult(
-                        CanChangePasswordResultType.UserAccountIsLocked, lockoutExpired);
+                        CanChangePasswordResultType.AccountLocked, lockoutExpired);
                 }
 
             }
 
-            return new CanChangePasswordResult(CanChangePasswordResultType.CanChangePassword);
+            return new CanChangePasswordResult(CanChangePasswordResultType.Allowed);
         }
 
 
@@ -152,12 +152,12 @@ namespace Daldalio.Adaxes.Directory.Connectors.OnPremise
             }
             catch (LogonFailureException ex)
             {
-                if (ex.Reason == LogonFailureReason.PasswordMustChange ||
+                if (ex.Reason == LogonFailureReason.PasswordMustBeChanged ||
                     ex.Reason == LogonFailureReason.PasswordExpired)
                 {
                     return new ConfirmPasswordResult(ConfirmPasswordResultType.Valid);
                 }
-                if (ex.Reason == LogonFailureReason.LogonFailure)
+                if (ex.Reason == LogonFailureReason.InvalidCredentials)
                 {
                     return new ConfirmPasswordResult(ConfirmPasswordResultType.Invalid, ex.AdditionalInfo);
                 }
@@ -1220,7 +1220,7 @@ namespace Daldalio.Adaxes.Directory.Connectors.OnPremise
                                         usri1003_password = newPassword
                                     };
 
-                uint error = UserSetInfo(SetInfoLevel.Level1003, structure, out _);
+                uint error = UserSetInfo(SetInfoLevel.UserPassword, structure, out _);
                 if (error != Errors.Success)
                 {
                     //  The caller must ignore this exception if there are other way of resetting
@@ -1247,7 +1247,7 @@ namespace Daldalio.Adaxes.Directory.Connectors.OnPremise
 
             private uint UserSetInfo(SetInfoLevel level, object bufptr, out int? errorParam)
             {
-                if (level != SetInfoLevel.Level1003)
+                if (level != SetInfoLevel.UserPassword)
                 {
                     throw new NotSupportedException(string.Format(CultureInfo.CurrentCulture,
                         Strings.NotSupportedInformationLevelTemplate, level));
@@ -1261,7 +1261,7 @@ namespace Daldalio.Adaxes.Directory.Connectors.OnPremise
                 //  Get one of the UserSetStructure types.
                 Type structureType;
 
-                if (level == SetInfoLevel.Level1003)
+                if (level == SetInfoLevel.UserPassword)
                 {
                     if (bufptr is USER_INFO_1003)
                         structureType = typeof(USER_INFO_1003);

@@ -304,7 +304,7 @@ namespace Daldalio.Adaxes.Directory.Connectors.OnPremise
 				{
 					if ((userAccountControl & ADS_USER_FLAG_ENUM.ADS_UF_DONT_EXPIRE_PASSWD) == 0)
 					{
-						return AuthTicketRevokeReason.PasswordIsNotSet;
+						return AuthTicketRevokeReason.PasswordMustBeChanged;
 					}
 				}
 				else if (!AdsLargeInteger.IsUnspecified(pwdLastSet) && !AdsLargeInteger.IsNever(pwdLastSet)) 
@@ -318,7 +318,7 @@ namespace Daldalio.Adaxes.Directory.Connectors.OnPremise
 					// compare directly.
 					if (pwdLastSet + skew.Ticks > ticketDateTime.Value.ToFileTime())
 					{
-						return AuthTicketRevokeReason.PasswordChanged;
+						return AuthTicketRevokeReason.PasswordReset;
 					}
 				}
 			}

@@ -564,7 +564,7 @@ namespace Daldalio.Adaxes.Directory.Criteria.CriteriaParsing
 		{
 			switch (originalCriteriaItem.ItemType)
 			{
-				case CriteriaItemType.Complex:
+				case CriteriaItemType.Compound:
 					return NegateComplexCriteriaItem((CompoundCriteriaItem)originalCriteriaItem);
 				case CriteriaItemType.Simple:
 					return NegateSimpleCriteriaItem((SimpleCriteriaItem)originalCriteriaItem);

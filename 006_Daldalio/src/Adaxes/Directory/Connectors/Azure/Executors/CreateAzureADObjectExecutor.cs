@@ -127,7 +127,7 @@ namespace Daldalio.Adaxes.Directory.Connectors.Azure.Executors
 
                 // A role-assignable Microsoft 365 group is given adm-AzureSecurityEnabled = true
                 // unless the caller supplied that property explicitly, whatever value they gave.
-                if (groupType == AzureADGroupType.Microsoft_365 && isAssignableToRole && !hasSecurityEnabled)
+                if (groupType == AzureADGroupType.Microsoft365 && isAssignableToRole && !hasSecurityEnabled)
                 {
                     mods.Add(new PropertyModification("adm-AzureSecurityEnabled", ADSTYPEENUM.ADSTYPE_BOOLEAN, ADS_PROPERTY_OPERATION_ENUM.ADS_PROPERTY_UPDATE, true));
                 }
@@ -492,7 +492,7 @@ namespace Daldalio.Adaxes.Directory.Connectors.Azure.Executors
                 ExceptionHelper.ThrowIfNullOrEmpty(objectType, "objectType");
 
                 if (objectType.Equals("group", StringComparison.OrdinalIgnoreCase)
-                    && FindGroupType(mods) == AzureADGroupType.Microsoft_365)
+                    && FindGroupType(mods) == AzureADGroupType.Microsoft365)
                 {
                     extraPropertiesToSync = m365GroupSyncProperties.Value;
                 }

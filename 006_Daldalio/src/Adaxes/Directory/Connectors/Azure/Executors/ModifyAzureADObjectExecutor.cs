@@ -195,7 +195,7 @@ namespace Daldalio.Adaxes.Directory.Connectors.Azure.Executors
                     Group objToUpdate = null;
                     // For unified groups the primary address goes through a shell command, and
                     // Mail is kept out of the Graph patch.
-                    if (GroupType == AzureADGroupType.Unified && obj.Mail != null)
+                    if (GroupType == AzureADGroupType.Microsoft365 && obj.Mail != null)
                     {
                         // Mail address must be the primary one and must be updated with a PowerShell command.
                         // Let's strip Mail from the obj if present

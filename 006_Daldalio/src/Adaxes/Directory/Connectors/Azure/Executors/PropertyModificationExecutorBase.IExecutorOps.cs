@@ -316,7 +316,7 @@ namespace Daldalio.Adaxes.Directory.Connectors.Azure.Executors
                 {
                     if (groupType == null)
                     {
-                        groupType = AdsiHelper.GetAttributeValue<AzureADGroupType>(Data.Object, "adm-AzureGroupType", AzureADGroupType.None);
+                        groupType = AdsiHelper.GetAttributeValue<AzureADGroupType>(Data.Object, "adm-AzureGroupType", AzureADGroupType.Unknown);
                     }
                     return groupType.Value;
                 }
@@ -327,8 +327,8 @@ namespace Daldalio.Adaxes.Directory.Connectors.Azure.Executors
                 get
                 {
                     AzureADGroupType type = GroupType;
-                    return type == AzureADGroupType.UniversalDistributionGroup ||
-                           type == AzureADGroupType.UniversalSecurityGroup;
+                    return type == AzureADGroupType.Distribution ||
+                           type == AzureADGroupType.Security;
                 }
             }
 
@@ -366,7 +366,7 @@ namespace Daldalio.Adaxes.Directory.Connectors.Azure.Executors
                 MailEnabledGroupPropertySet pset;
                 if (create)
                 {
-                    newDistrGroupCmd = new NewDistributionGroupCommand { Security = GroupType == AzureADGroupType.UniversalSecurityGroup };
+                    newDistrGroupCmd = new NewDistributionGroupCommand { Security = GroupType == AzureADGroupType.Security };
                     command = newDistrGroupCmd;
                     pset = newDistrGroupCmd.PropertySet;
                 }
@@ -743,8 +743,8 @@ namespace Daldalio.Adaxes.Directory.Connectors.Azure.Executors
                         backendStore.GetObjectPathByAzureId(memberId),
                         attributeNamesToLoad: new[] { "adm-AzureGroupType" });
                     var targetMemberGroup = (AzureADGroupType)AdsiHelper.GetAttributeValue((IADsPropertyList)memberObj, "adm-AzureGroupType", 0);
-                    if (targetMemberGroup == AzureADGroupType.MicrosoftMailEnabledSecurityGroup ||
-                        targetMemberGroup == AzureADGroupType.MicrosoftDistributionGroup)
+                    if (targetMemberGroup == AzureADGroupType.MailEnabledSecurity ||
+                        targetMemberGroup == AzureADGroupType.Distribution)
                     {
                         throw new DirectoryComException(DirectoryStrings.ErrorUnableToAddMember, ComHresult.FromWin32(8245));
                     }
@@ -823,8 +823,8 @@ namespace Daldalio.Adaxes.Directory.Connectors.Azure.Executors
                     IADsPropertyList obj = AdmObjectBinder.BindToObject(
                         new AdsPath("Adaxes:", null, dn), attributeNamesToLoad: new[] { "adm-AzureGroupType", "whenCreated" });
                     var groupType = (AzureADGroupType)AdsiHelper.GetAttributeValue<int>(obj, "adm-AzureGroupType", 0);
-                    if (groupType != AzureADGroupType.UniversalDistributionGroup &&
-                        groupType != AzureADGroupType.UniversalSecurityGroup)
+                    if (groupType != AzureADGroupType.Distribution &&
+                        groupType != AzureADGroupType.Security)
                     {
                         return false;
                     }

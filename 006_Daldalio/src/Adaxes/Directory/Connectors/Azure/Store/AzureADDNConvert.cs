@@ -252,7 +252,7 @@ namespace Daldalio.Adaxes.Directory.Connectors.Azure.Store
 				return new AdsPath(BackendInfo.Instance.Server, store.DomainDnsDN);
 			}
 
-			if (adsPath.PathType == AdsPathType.DistinguishedName)
+			if (adsPath.PathType == AdsPathType.DN)
 			{
 				string dn = ToInternalDN(adsPath.DN);
 				return dn == null ? null : new AdsPath(BackendInfo.Instance.Server, dn);

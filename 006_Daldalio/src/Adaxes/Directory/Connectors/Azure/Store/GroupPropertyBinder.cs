@@ -126,9 +126,9 @@ namespace Daldalio.Adaxes.Directory.Connectors.Azure.Store
                 if (String.Equals(adsiPropertyName, "adm-AzureGroupType", StringComparison.OrdinalIgnoreCase))
                 {
                     // An empty value counts as Other, which clears both mail and security flags.
-                    switch (values.IsNullOrEmpty() ? AzureADGroupType.AzureADGroupTypeOther : (AzureADGroupType)(int)values.ElementAt(0))
+                    switch (values.IsNullOrEmpty() ? AzureADGroupType.Unknown : (AzureADGroupType)(int)values.ElementAt(0))
                     {
-                        case AzureADGroupType.AzureADGroupTypeOffice365:
+                        case AzureADGroupType.Microsoft365:
                             AddGroupType(obj, "Unified");
                             obj.MailEnabled = true;
                             // Keeps SecurityEnabled if it was already set, so a unified group
@@ -136,22 +136,22 @@ namespace Daldalio.Adaxes.Directory.Connectors.Azure.Store
                             if (obj.SecurityEnabled == null)
                                 obj.SecurityEnabled = false;
                             break;
-                        case AzureADGroupType.AzureADGroupTypeMailEnabledSecurity:
+                        case AzureADGroupType.MailEnabledSecurity:
                             RemoveGroupType(obj, "Unified");
                             obj.SecurityEnabled = true;
                             obj.MailEnabled = true;
                             break;
-                        case AzureADGroupType.AzureADGroupTypeSecurity:
+                        case AzureADGroupType.Security:
                             RemoveGroupType(obj, "Unified");
                             obj.SecurityEnabled = true;
                             obj.MailEnabled = false;
                             break;
-                        case AzureADGroupType.AzureADGroupTypeDistribution:
+                        case AzureADGroupType.Distribution:
                             RemoveGroupType(obj, "Unified");
                             obj.SecurityEnabled = false;
                             obj.MailEnabled = true;
                             break;
-                        case AzureADGroupType.AzureADGroupTypeOther:
+                        case AzureADGroupType.Unknown:
                             RemoveGroupType(obj, "Unified");
                             obj.SecurityEnabled = false;
                             obj.MailEnabled = false;
@@ -236,13 +236,13 @@ namespace Daldalio.Adaxes.Directory.Connectors.Azure.Store
                 AzureADGroupType groupType;
 
                 if (isUnifiedType)
-                    groupType = AzureADGroupType.AzureADGroupTypeOffice365;
+                    groupType = AzureADGroupType.Microsoft365;
                 else if (securityEnabled == true)
-                    groupType = mailEnabled == true ? AzureADGroupType.AzureADGroupTypeMailEnabledSecurity : AzureADGroupType.AzureADGroupTypeSecurity;
+                    groupType = mailEnabled == true ? AzureADGroupType.MailEnabledSecurity : AzureADGroupType.Security;
                 else if (mailEnabled == true)
-                    groupType = AzureADGroupType.AzureADGroupTypeDistribution;
+                    groupType = AzureADGroupType.Distribution;
                 else
-                    groupType = AzureADGroupType.AzureADGroupTypeOther;
+                    groupType = AzureADGroupType.Unknown;
                     
                 backendObj.Put("adm-AzureGroupType", (int)groupType);
                 
@@ -264,11 +264,11 @@ namespace Daldalio.Adaxes.Directory.Connectors.Azure.Store
             {
                 switch(groupType)
                 {
-                    case AzureADGroupType.AzureADGroupTypeOffice365:
+                    case AzureADGroupType.Microsoft365:
                         return 1099511627776L;
-                    case AzureADGroupType.AzureADGroupTypeDistribution:
+                    case AzureADGroupType.Distribution:
                         return 256L;
-                    case AzureADGroupType.AzureADGroupTypeMailEnabledSecurity:
+                    case AzureADGroupType.MailEnabledSecurity:
                         return 1024L;
 
                     default:

@@ -265,7 +265,7 @@ namespace Daldalio.Adaxes.Directory.Connectors.Azure.Syncing
 
 			foreach (AdmSearchResult sr in searcher)
 			{
-				if (sr.AdsPath.PathType == AdsPathType.fullDN)
+				if (sr.AdsPath.PathType == AdsPathType.DN)
 				{
 					DN dn = new DN(sr.AdsPath.DN);
 					Rdn dnLeaf = dn.Leaf;

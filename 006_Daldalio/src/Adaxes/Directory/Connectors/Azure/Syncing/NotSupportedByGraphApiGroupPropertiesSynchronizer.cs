@@ -95,8 +95,8 @@ internal class NotSupportedByGraphApiGroupPropertiesSynchronizer
 		{
 			GroupTypes = new[]
 			{
-				AzureADGroupType.UniversalDistribution,
-				AzureADGroupType.UniversalSecurityGroup,
+				AzureADGroupType.Distribution,
+				AzureADGroupType.Security,
 			},
 			SyncPendingProperties = new[] { "adm-ManagedByList", "allowExternalSenders" },
 		};
@@ -110,8 +110,8 @@ internal class NotSupportedByGraphApiGroupPropertiesSynchronizer
 		{
 			GroupTypes = new[]
 			{
-				AzureADGroupType.UniversalDistribution,
-				AzureADGroupType.UniversalSecurityGroup,
+				AzureADGroupType.Distribution,
+				AzureADGroupType.Security,
 			},
 		};
 		var groups = this.store.GetAzureGroups(query, requiredProperties);

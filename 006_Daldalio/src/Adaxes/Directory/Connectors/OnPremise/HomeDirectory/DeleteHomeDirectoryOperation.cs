@@ -107,7 +107,7 @@ internal class DeleteHomeDirectoryOperation : HomeDirectoryOperationBase
             // other value throws before anything is changed.
             switch (homeDirectoryDeleteCondition)
             {
-                case ADM_USERHOMEDIRECTORYDELETECONDITION_ENUM.ADM_USERHOMEDIRECTORYDELETECONDITION_DONTDELETE:
+                case ADM_USERHOMEDIRECTORYDELETECONDITION_ENUM.ADM_USERHOMEDIRECTORYDELETECONDITION_NONE:
                     break;
 
                 case ADM_USERHOMEDIRECTORYDELETECONDITION_ENUM.ADM_USERHOMEDIRECTORYDELETECONDITION_EVENIFSHARED:

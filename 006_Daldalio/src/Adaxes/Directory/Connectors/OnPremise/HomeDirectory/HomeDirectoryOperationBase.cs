@@ -64,7 +64,7 @@ namespace Daldalio.Adaxes.Directory.Connectors.OnPremise.HomeDirectory
 			// A user SID is required only when a user rule will be built; with setUserAsOwner and
 			// UNDEFINED permissions, a null userSid reaches SetOwner.
 			if (
-				userAccessPermissions != ADM_USERACCESSPERMISSION_ENUM.ADS_ACCESS_SECTION_UNDEFINED && userSid == null )
+				userAccessPermissions != ADM_USERACCESSPERMISSION_ENUM.ADM_USERACCESSPERMISSION_NONE && userSid == null )
 			{
 				throw new ArgumentNullException( "userSid" );
 			}
@@ -96,20 +96,20 @@ namespace Daldalio.Adaxes.Directory.Connectors.OnPremise.HomeDirectory
 				}
 			}
 
-			if ( everyoneAccessPermissions != ADM_USERACCESSPERMISSION_ENUM.ADS_ACCESS_SECTION_UNDEFINED )
+			if ( everyoneAccessPermissions != ADM_USERACCESSPERMISSION_ENUM.ADM_USERACCESSPERMISSION_NONE )
 			{
 				int rights = 0;
-				if ( ( everyoneAccessPermissions & ADM_USERACCESSPERMISSION_ENUM.ADS_ACCESS_SECTION_READ ) != 0 )
+				if ( ( everyoneAccessPermissions & ADM_USERACCESSPERMISSION_ENUM.ADM_USERACCESSPERMISSION_READ ) != 0 )
 				{
 					rights |= ( int ) FileSystemRights.ReadAndExecute;
 				}
 
-				if ( ( everyoneAccessPermissions & ADM_USERACCESSPERMISSION_ENUM.ADS_ACCESS_SECTION_CHANGE ) != 0 )
+				if ( ( everyoneAccessPermissions & ADM_USERACCESSPERMISSION_ENUM.ADM_USERACCESSPERMISSION_CHANGE ) != 0 )
 				{
 					rights |= ( int ) FileSystemRights.Modify;
 				}
 
-				if ( ( everyoneAccessPermissions & ADM_USERACCESSPERMISSION_ENUM.ADS_ACCESS_SECTION_FULL_CONTROL ) != 0 )
+				if ( ( everyoneAccessPermissions & ADM_USERACCESSPERMISSION_ENUM.ADM_USERACCESSPERMISSION_FULL ) != 0 )
 				{
 					rights |= ( int ) FileSystemRights.FullControl;
 				}
@@ -130,17 +130,17 @@ namespace Daldalio.Adaxes.Directory.Connectors.OnPremise.HomeDirectory
 				directorySecurity.AddAccessRule( everyoneAccessRule );
 			}
 
-			if ( userAccessPermissions != ADM_USERACCESSPERMISSION_ENUM.ADS_ACCESS_SECTION_UNDEFINED )
+			if ( userAccessPermissions != ADM_USERACCESSPERMISSION_ENUM.ADM_USERACCESSPERMISSION_NONE )
 			{
 				// There is no read-only mapping for the user; a value carrying only the read bit
 				// throws NotSupportedException.
 				int rights = 0;
-				if ( ( userAccessPermissions & ADM_USERACCESSPERMISSION_ENUM.ADS_ACCESS_SECTION_CHANGE ) != 0 )
+				if ( ( userAccessPermissions & ADM_USERACCESSPERMISSION_ENUM.ADM_USERACCESSPERMISSION_CHANGE ) != 0 )
 				{
 					rights |= ( int ) FileSystemRights.Modify;
 				}
 
-				if ( ( userAccessPermissions & ADM_USERACCESSPERMISSION_ENUM.ADS_ACCESS_SECTION_FULL_CONTROL ) != 0 )
+				if ( ( userAccessPermissions & ADM_USERACCESSPERMISSION_ENUM.ADM_USERACCESSPERMISSION_FULL ) != 0 )
 				{
 					rights |= ( int ) FileSystemRights.FullControl;
 				}

@@ -111,7 +111,7 @@ namespace Daldalio.Adaxes.Directory.Connectors.OnPremise.Search
         {
             // A GUID-based base path has to be converted to the backend's native GUID form before
             // formatting; otherwise the server would be asked for a GUID it does not store.
-            if (context.BaseObjectPath.PathType == AdsPathType.ObjectGuid)
+            if (context.BaseObjectPath.PathType == AdsPathType.Guid)
             {
                 return AdsPath.FormatGuid(
                     ObjectGuidBackendHandler.ToNativeObjectGuid(context.BaseObjectPath.Guid)

@@ -43,7 +43,7 @@ namespace Daldalio.Adaxes.Directory.Connectors.OnPremise.Search
 
 			// The extended DN format follows the ExtendedDN setting; Undefined attaches no
 			// control.
-			if (ExtendedDN != AdmExtendedDN.Undefined)
+			if (ExtendedDN != AdmExtendedDN.None)
 			{
 				ExtendedDNControl extendedDNControl = new ExtendedDNControl(ExtendedDN == AdmExtendedDN.HexString ? ExtendedDNFlag.HexString : ExtendedDNFlag.StandardString);
 				AttachControlToRequest(request, extendedDNControl);
@@ -84,7 +84,7 @@ namespace Daldalio.Adaxes.Directory.Connectors.OnPremise.Search
 
 			// Phantom root is used only for DN-based paths searched one level or subtree;
 			// base-scope searches do not get it.
-			if (BaseObjectPath.PathType == AdsPathType.Distinguished
+			if (BaseObjectPath.PathType == AdsPathType.DN
 				|| BaseObjectPath.PathType == AdsPathType.LdapClassic)
 			{
 				if (SearchScope == ADS_SCOPEENUM.ADS_SCOPE_ONELEVEL

@@ -170,7 +170,7 @@ namespace Daldalio.Adaxes.Directory.Connectors.Azure.Store
 				result.Append(FilterBuilder.Create("msExchRecipientTypeDetails", 128L.ToString(CultureInfo.InvariantCulture)));
 
 				/// For all newer groups with non-null azure group different azure attributes
-				result.Append(FilterBuilder.Create("adm-AzureGroupType", ((int)Interop.Adsi.AzureADGroupType.MicrosoftOffice).ToString(CultureInfo.InvariantCulture)));
+				result.Append(FilterBuilder.Create("adm-AzureGroupType", ((int)Interop.Adsi.AzureADGroupType.Microsoft365).ToString(CultureInfo.InvariantCulture)));
 				result.Append(FilterBuilder.Create("adm-AzureGroupType", ((int)Interop.Adsi.AzureADGroupType.AzureActiveDirectoryRoleAssignable).ToString(CultureInfo.InvariantCulture)));
 				result.Append(FilterBuilder.Create("adm-AzureGroupType", ((int)Interop.Adsi.AzureADGroupType.Distribution).ToString(CultureInfo.InvariantCulture)));
 				result.Append(")");
@@ -242,14 +242,14 @@ namespace Daldalio.Adaxes.Directory.Connectors.Azure.Store
 					// Distribution matches group type Distribution, or Microsoft 365 groups that
 					// are not security-enabled.
 					var twoAzureTypesQuery = FilterBuilder.Create("adm-AzureGroupType", ((int)Interop.Adsi.AzureADGroupType.Distribution).ToString("D"));
-					var threeAzureTypesQuery = FilterBuilder.CombineWithAnd(FilterBuilder.Create("adm-AzureGroupType", ((int)Interop.Adsi.AzureADGroupType.MicrosoftOffice).ToString("D")),
+					var threeAzureTypesQuery = FilterBuilder.CombineWithAnd(FilterBuilder.Create("adm-AzureGroupType", ((int)Interop.Adsi.AzureADGroupType.Microsoft365).ToString("D")),
 						FilterBuilder.CreateNegation(FilterBuilder.Create("adm-AzureSecurityEnabled", "TRUE")));
 					return FilterBuilder.CombineWithOr(twoAzureTypesQuery, threeAzureTypesQuery);
 				}
 
 				if (comparer.Equals(value, "microsoft 365"))
 				{
-					return FilterBuilder.Create("adm-AzureGroupType", ((int)Interop.Adsi.AzureADGroupType.MicrosoftOffice).ToString("D"));
+					return FilterBuilder.Create("adm-AzureGroupType", ((int)Interop.Adsi.AzureADGroupType.Microsoft365).ToString("D"));
 				}
 
 				/// Group is system when the group is synced; msExchRecipientTypeDetails is null and adm-AzureGroupType is null
@@ -310,7 +310,7 @@ namespace Daldalio.Adaxes.Directory.Connectors.Azure.Store
 					/// See MailEnabledFilterBuilder enabler logic for the short description
 					var builder = new StringBuilder();
 					builder.Append("(|");
-					builder.Append(FilterBuilder.Create("adm-AzureGroupType", ((int)Interop.Adsi.AzureADGroupType.MicrosoftOffice).ToString("D")));
+					builder.Append(FilterBuilder.Create("adm-AzureGroupType", ((int)Interop.Adsi.AzureADGroupType.Microsoft365).ToString("D")));
 					builder.Append(FilterBuilder.Create("adm-AzureGroupType", ((int)Interop.Adsi.AzureADGroupType.Distribution).ToString("D")));
 					builder.Append(FilterBuilder.Create("adm-AzureGroupType", ((int)Interop.Adsi.AzureADGroupType.AzureActiveDirectoryRoleAssignable).ToString("D")));
 					builder.Append(")");
@@ -324,7 +324,7 @@ namespace Daldalio.Adaxes.Directory.Connectors.Azure.Store
 					var builder = new StringBuilder();
 					builder.Append("(|");
 					builder.Append("(&");
-					builder.Append(FilterBuilder.Create("adm-AzureGroupType", ((int)Interop.Adsi.AzureADGroupType.MicrosoftOffice).ToString("D")));
+					builder.Append(FilterBuilder.Create("adm-AzureGroupType", ((int)Interop.Adsi.AzureADGroupType.Microsoft365).ToString("D")));
 					builder.Append(FilterBuilder.Create("adm-AzureSecurityEnabled", "TRUE"));
 					builder.Append(")");
 					builder.Append(FilterBuilder.Create("adm-AzureGroupType", ((int)Interop.Adsi.AzureADGroupType.AzureActiveDirectoryRoleAssignable).ToString("D")));

@@ -327,7 +327,7 @@ namespace Daldalio.Adaxes.Directory.Connectors.Azure.Store {
 
 		protected override void Fetch(SearchFetchingResultBuilder resultBuilder) {
 			// RootDSE is not sent to the backend; it is built locally from server info.
-			if (BaseObjectPath.PathType == AdsPathType.RootDseObject) {
+			if (BaseObjectPath.PathType == AdsPathType.RootDse) {
 				FetchRootDse(resultBuilder);
 			}
 			else {
@@ -336,7 +336,7 @@ namespace Daldalio.Adaxes.Directory.Connectors.Azure.Store {
 		}
 
 		protected override Task FetchAsync(SearchFetchingResultBuilder resultBuilder, CancellationToken cancellationToken) {
-			if (BaseObjectPath.PathType == AdsPathType.RootDseObject) {
+			if (BaseObjectPath.PathType == AdsPathType.RootDse) {
 				FetchRootDse(resultBuilder);
 				return Task.FromResult(0);
 			}
