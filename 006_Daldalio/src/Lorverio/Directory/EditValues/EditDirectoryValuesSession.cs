@@ -4492,7 +4492,7 @@ namespace Daldalio.Adaxes.Directory.EditValues
             // permissions.
             initContext.RequiredProps = queries.CollectAttributes(
                 Object.ObjectClass.Name,
-                QueryAttributeOptions.IncludeMayAndMust | QueryAttributeOptions.EnsureSuitableForCreate);
+                (QueryAttributeOptions.GetRequiredAttributes | QueryAttributeOptions.GetOptionalAttributes) | QueryAttributeOptions.EnsureSuitableForCreate);
 
             ISet<string>? suitableProps = null;
 
@@ -4500,7 +4500,7 @@ namespace Daldalio.Adaxes.Directory.EditValues
             {
                 suitableProps = queries.CollectAttributes(
                     Object.ObjectClass.Name,
-                    QueryAttributeOptions.IncludeMayAndMust);
+                    (QueryAttributeOptions.GetRequiredAttributes | QueryAttributeOptions.GetOptionalAttributes));
             }
 
             if (mode == EditDirectoryValuesMode.UpdateObject)
@@ -4631,11 +4631,11 @@ namespace Daldalio.Adaxes.Directory.EditValues
             var schema = ServiceDirectorySchemaProvider.Schema;
             var queries = schema.GetQueries(forestName);
 
-            var allowedProps = queries.CollectAttributes(Object.ObjectClass.Name, QueryAttributeOptions.IncludeMayAndMust);
+            var allowedProps = queries.CollectAttributes(Object.ObjectClass.Name, (QueryAttributeOptions.GetRequiredAttributes | QueryAttributeOptions.GetOptionalAttributes));
 
             var requiredProps = queries.CollectAttributes(
                 Object.ObjectClass.Name,
-                QueryAttributeOptions.IncludeMayAndMust | QueryAttributeOptions.EnsureSuitableForCreate);
+                (QueryAttributeOptions.GetRequiredAttributes | QueryAttributeOptions.GetOptionalAttributes) | QueryAttributeOptions.EnsureSuitableForCreate);
 
             // Required means required by the schema for creation or marked required by a property
             // pattern. A property counts as missing only if the class allows it, it is writable on

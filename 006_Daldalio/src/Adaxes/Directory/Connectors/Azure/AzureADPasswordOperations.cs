@@ -26,7 +26,7 @@ internal class AzureADPasswordOperations : DirectoryConnectorPasswordOperations<
     /// </summary>
     public override CanChangePasswordResult CanChangePassword(AdsPath objectPath, DirectoryConnectorOperationContext context)
     {
-        return new CanChangePasswordResult(CanChangePasswordResultType.Allowed);
+        return new CanChangePasswordResult(CanChangePasswordResultType.Allowed, null);
     }
 
     /// <summary>
@@ -34,7 +34,7 @@ internal class AzureADPasswordOperations : DirectoryConnectorPasswordOperations<
     /// </summary>
     public override ConfirmPasswordResult ConfirmPassword(AdsPath objectPath, string password, DirectoryConnectorOperationContext context)
     {
-        return new ConfirmPasswordResult(ConfirmPasswordResultType.Valid);
+        return new ConfirmPasswordResult(ConfirmPasswordResultType.Valid, null);
     }
 
     public override void ChangePassword(AdsPath objectPath, string oldPassword, string newPassword, DirectoryConnectorOperationContext context)

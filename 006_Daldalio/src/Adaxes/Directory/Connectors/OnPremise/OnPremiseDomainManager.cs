@@ -598,7 +598,7 @@ namespace Daldalio.Adaxes.Directory.Connectors.OnPremise
                             throw;
                         }
 
-                        return dcCollection.GetFirstAvailableDC(NtdsDirectoryIdentifier.SSL_PORT);
+                        return dcCollection.GetFirstAvailableDC(LdapConstants.DefaultSecurePort);
                     }
                 }
                 else
@@ -620,7 +620,7 @@ namespace Daldalio.Adaxes.Directory.Connectors.OnPremise
                 }
                 else // forceSsl
                 {
-                    return dcCollection.GetFirstAvailableDC(NtdsDirectoryIdentifier.SSL_PORT);
+                    return dcCollection.GetFirstAvailableDC(LdapConstants.DefaultSecurePort);
                 }
             }
             else
@@ -631,7 +631,7 @@ namespace Daldalio.Adaxes.Directory.Connectors.OnPremise
                 }
                 else // forceSsl
                 {
-                    return new NtdsDirectoryIdentifier(domainName, NtdsDirectoryIdentifier.SSL_PORT);
+                    return new NtdsDirectoryIdentifier(domainName, LdapConstants.DefaultSecurePort);
                 }
             }
         }

@@ -307,7 +307,7 @@ namespace Daldalio.Adaxes.Directory.Connectors.OnPremise
             DirectoryConnectorOperationContext context)
         {
             AdmSearchResult masterAccount = Connector.GetObject(objectPath, ["objectClass", "objectSid"],
-                suppressError: true, context);
+                suppressNotFoundException: true, context);
             if (masterAccount == null)
             {
                 return null;
@@ -336,7 +336,7 @@ namespace Daldalio.Adaxes.Directory.Connectors.OnPremise
         {
             var attributesToLoad = new[] { "objectClass", "objectGuid", "adm-O365ExchangeRecipientType" };
             AdmSearchResult searchResult = Connector.GetObject(objectPath, attributesToLoad,
-                suppressError: true, context);
+                suppressNotFoundException: true, context);
 
             if (searchResult == null)
             {

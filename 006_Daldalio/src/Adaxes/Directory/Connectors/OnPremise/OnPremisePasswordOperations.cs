@@ -73,7 +73,7 @@ namespace Daldalio.Adaxes.Directory.Connectors.OnPremise
             DirectoryConnectorOperationContext context)
         {
             if (GetCanNotChangePassword(objectPath, context))
-                return new CanChangePasswordResult(CanChangePasswordResultType.DisabledInAccountOptions);
+                return new CanChangePasswordResult(CanChangePasswordResultType.DisabledInAccountOptions, null);
 
             var passwordPolicy = GetPasswordPolicy(objectPath, false, context);
             //  NOTE: we cannot use value supplied in search results as it is often older of what we
@@ -101,7 +101,7 @@ namespace Daldalio.Adaxes.Directory.Connectors.OnPremise
                 if (passwordPolicy.LockoutDuration == null)
                 {
                     //  User account is locked and cannot be unlocked.
-                    return new CanChangePasswordResult(CanChangePasswordResultType.AccountLocked);
+                    return new CanChangePasswordResult(CanChangePasswordResultType.AccountLocked, null);
                 }
 
                 var lockoutExpired = AdsiConvert.ToDateTimeUtc(lockoutTime).Add(passwordPolicy.LockoutDuration.Value);
@@ -115,7 +115,7 @@ namespace Daldalio.Adaxes.Directory.Connectors.OnPremise
 
             }
 
-            return new CanChangePasswordResult(CanChangePasswordResultType.Allowed);
+            return new CanChangePasswordResult(CanChangePasswordResultType.Allowed, null);
         }
 
 
@@ -128,7 +128,7 @@ namespace Daldalio.Adaxes.Directory.Connectors.OnPremise
             if ((Connector.GetObject(objectPath, new[] { "userAccountControl" }, false, context)
                     .GetValue<int>("userAccountControl") & 262144) != 0)
             {
-                return new ConfirmPasswordResult(ConfirmPasswordResultType.Valid);
+                return new ConfirmPasswordResult(ConfirmPasswordResultType.Valid, null);
             }
 				
             var serverInfo = Connector.GetServerInfo(objectPath.Server);
@@ -144,18 +144,18 @@ namespace Daldalio.Adaxes.Directory.Connectors.OnPremise
             try
             {
                 verifier.VerifyPassword(password);
-                return new ConfirmPasswordResult(ConfirmPasswordResultType.Valid);
+                return new ConfirmPasswordResult(ConfirmPasswordResultType.Valid, null);
             }
             catch (DomainIsNotTrustedException)
             {
-                return new ConfirmPasswordResult(ConfirmPasswordResultType.Valid);
+                return new ConfirmPasswordResult(ConfirmPasswordResultType.Valid, null);
             }
             catch (LogonFailureException ex)
             {
                 if (ex.Reason == LogonFailureReason.PasswordMustBeChanged ||
                     ex.Reason == LogonFailureReason.PasswordExpired)
                 {
-                    return new ConfirmPasswordResult(ConfirmPasswordResultType.Valid);
+                    return new ConfirmPasswordResult(ConfirmPasswordResultType.Valid, null);
                 }
                 if (ex.Reason == LogonFailureReason.InvalidCredentials)
                 {
@@ -170,9 +170,9 @@ namespace Daldalio.Adaxes.Directory.Connectors.OnPremise
                             ConfirmPasswordResultType.AccountLocked,
                             DateTime.UtcNow.Add(lockoutTimeSpan.Value));
                     }
-                    return new ConfirmPasswordResult(ConfirmPasswordResultType.AccountLocked);
+                    return new ConfirmPasswordResult(ConfirmPasswordResultType.AccountLocked, null);
                 }
-                return new ConfirmPasswordResult(ConfirmPasswordResultType.Unknown);
+                return new ConfirmPasswordResult(ConfirmPasswordResultType.Unknown, null);
             }
         }
 
