@@ -476,14 +476,14 @@ namespace Daldalio.Adaxes.PasswordSelfService
 					.Criteria(new Daldalio.Adaxes.Directory.Criteria.Criteria(
 						new Dictionary<string, CompoundCriteriaItem>
 						{
-							{ AdmPropertyNames.MsDSAppData, new CompoundCriteriaItem
+							{ ObjectClassNames.MsDSAppData, new CompoundCriteriaItem
 								{
 									LogicalOperator = LogicalOperator.And,
 									Items =
 									{
 										new SimpleCriteriaItem
 										{
-											Property = AdmPropertyNames.Keywords,
+											Property = AttributeNames.Keywords,
 											Operator = SimpleCriteriaItem.OperatorEquals,
 											Values =
 											{

@@ -1221,7 +1221,7 @@ namespace Daldalio.Adaxes.Directory.Connectors.OnPremise
                                     };
 
                 uint error = UserSetInfo(SetInfoLevel.UserPassword, structure, out _);
-                if (error != Errors.Success)
+                if (error != HomeDirectory.WinErrors.NERR_Success)
                 {
                     //  The caller must ignore this exception if there are other way of resetting
                     //  password.
@@ -1236,7 +1236,7 @@ namespace Daldalio.Adaxes.Directory.Connectors.OnPremise
                 //  snap-in.
                 uint error =
                     UserChangePassword(oldPassword, newPassword);
-                if (error != Errors.Success)
+                if (error != HomeDirectory.WinErrors.NERR_Success)
                 {
                     //  The caller must ignore this exception if there are other way of resetting
                     //  password.
@@ -1293,7 +1293,7 @@ namespace Daldalio.Adaxes.Directory.Connectors.OnPremise
 
                     try
                     {
-                        int error = Errors.Success;
+                        int error = HomeDirectory.WinErrors.NERR_Success;
                         if (handle == null)
                         {
                             retVal = UnsafeNativeMethods.NetUserSetInfo(
