@@ -18,6 +18,7 @@ using Daldalio.Adaxes.Interop.Adsi;
 using Daldalio.Adaxes.Interop.Adsi.Cache;
 using Daldalio.Adaxes.Interop.Adsi.Exchange;
 using Daldalio.Adaxes.Interop.Adsi.PersistentObjects;
+using Daldalio.Adaxes.Ldap;
 
 namespace Daldalio.Adaxes.Directory.Connectors.OnPremise
 {
@@ -274,7 +275,7 @@ namespace Daldalio.Adaxes.Directory.Connectors.OnPremise
 			/// </summary>
 			protected string GetEmailAddress()
 			{
-				var proxyAddresses = AdsiHelper.GetAttributeValues<string>(Context.TargetObject, AdmPropertyNames.ProxyAddresses, false);
+				var proxyAddresses = AdsiHelper.GetAttributeValues<string>(Context.TargetObject, AttributeNames.ProxyAddresses, false);
 				if (proxyAddresses != null)
 				{
 					foreach (string proxyAddress in proxyAddresses)
@@ -287,7 +288,7 @@ namespace Daldalio.Adaxes.Directory.Connectors.OnPremise
 					}
 				}
 
-				string primarySmtpAddressAttr = AdsiHelper.GetAttributeValue<string>(Context.TargetObject, AdmPropertyNames.Mail, null, false);
+				string primarySmtpAddressAttr = AdsiHelper.GetAttributeValue<string>(Context.TargetObject, AttributeNames.Mail, null, false);
 				if (!string.IsNullOrEmpty(primarySmtpAddressAttr))
 				{
 					return primarySmtpAddressAttr;
@@ -303,7 +304,7 @@ namespace Daldalio.Adaxes.Directory.Connectors.OnPremise
 
 			private static IList<string> GetX500ProxyAddresses(IAdmObject obj)
 			{
-				var proxyAddresses = AdsiHelper.GetAttributeValues<string>(obj, AdmPropertyNames.ProxyAddresses, false);
+				var proxyAddresses = AdsiHelper.GetAttributeValues<string>(obj, AttributeNames.ProxyAddresses, false);
 				if (proxyAddresses == null)
 				{
 					return Array.Empty<string>();
@@ -386,7 +387,7 @@ namespace Daldalio.Adaxes.Directory.Connectors.OnPremise
 				// An X500 proxy address equal to the recipient's legacy DN is the strongest sign
 				// that an object is the original of the cloud recipient.
 				bool legacyExchangeIdMatched = GetX500ProxyAddresses().Any(address => StringComparer.OrdinalIgnoreCase.Equals(address, recipient.LegacyExchangeDN));
-				var whenCreated = AdsiHelper.GetAttributeValue<DateTime>(Context.TargetObject, AdmPropertyNames.WhenCreated, DateTime.MinValue, false);
+				var whenCreated = AdsiHelper.GetAttributeValue<DateTime>(Context.TargetObject, AttributeNames.WhenCreated, DateTime.MinValue, false);
 
 				foreach (AdmSearchResult result in results)
 				{
@@ -406,7 +407,7 @@ namespace Daldalio.Adaxes.Directory.Connectors.OnPremise
 					IAdmObject extendingObj;
 					try
 					{
-						extendingObj = AdmObjectBinder.BindToObject(extendingObjectGuid.Value, null, false, new [] { AdmPropertyNames.ProxyAddresses, AdmPropertyNames.WhenCreated });
+						extendingObj = AdmObjectBinder.BindToObject(extendingObjectGuid.Value, null, false, new [] { AttributeNames.ProxyAddresses, AttributeNames.WhenCreated });
 					}
 					catch (COMException)
 					{
@@ -430,7 +431,7 @@ namespace Daldalio.Adaxes.Directory.Connectors.OnPremise
 					}
 					else
 					{
-						var existingExtendingObjWhenCreated = AdsiHelper.GetAttributeValue<DateTime>(extendingObj, AdmPropertyNames.WhenCreated, DateTime.MinValue, false);
+						var existingExtendingObjWhenCreated = AdsiHelper.GetAttributeValue<DateTime>(extendingObj, AttributeNames.WhenCreated, DateTime.MinValue, false);
 						// The earlier created object wins. On equal times the other claim is
 						// cleared, so this object wins the tie. A missing whenCreated reads as
 						// DateTime.MinValue and so counts as oldest.
@@ -468,7 +469,7 @@ namespace Daldalio.Adaxes.Directory.Connectors.OnPremise
 					object m365Value = m365Object.GetPropertyValue(pair.Value);
 					// An empty on-premises display name counts as a match, so only a differing
 					// non-empty name rules a candidate out.
-					if (StringComparer.OrdinalIgnoreCase.Equals(pair.Key, AdmPropertyNames.DisplayName))
+					if (StringComparer.OrdinalIgnoreCase.Equals(pair.Key, AttributeNames.DisplayName))
 					{
 						string onPremiseDisplayName = (string)onPremiseValue;
 						if (string.IsNullOrEmpty(onPremiseDisplayName) || AreValuesEqual(onPremiseDisplayName, (string)m365Value))
@@ -646,7 +647,7 @@ namespace Daldalio.Adaxes.Directory.Connectors.OnPremise
 		{
 			private static readonly Dictionary<string, string> propertiesToCompare = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase)
 				{
-					{ AdmPropertyNames.DisplayName, nameof(MailEnabledRecipientPropertySet.DisplayName) },
+					{ AttributeNames.DisplayName, nameof(MailEnabledRecipientPropertySet.DisplayName) },
 				};
 
 
@@ -759,7 +760,7 @@ namespace Daldalio.Adaxes.Directory.Connectors.OnPremise
 		{
 			private static readonly Dictionary<string, string> propertiesToCompare = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase)
 				{
-					{ AdmPropertyNames.DisplayName, nameof(MailEnabledRecipientPropertySet.DisplayName) },
+					{ AttributeNames.DisplayName, nameof(MailEnabledRecipientPropertySet.DisplayName) },
 				};
 
 
