@@ -73,7 +73,7 @@ namespace Daldalio.Adaxes.Directory.Connectors.OnPremise
             DirectoryConnectorOperationContext context)
         {
             if (GetCanNotChangePassword(objectPath, context))
-                return new CanChangePasswordResult(CanChangePasswordResultType.CannotChangePassword);
+                return new CanChangePasswordResult(CanChangePasswordResultType.DisabledInAccountOptions, null);
 
             var passwordPolicy = GetPasswordPolicy(objectPath, false, context);
             //  NOTE: we cannot use value supplied in search results as it is often older of what we
@@ -88,7 +88,7 @@ namespace Daldalio.Adaxes.Directory.Connectors.OnPremise
                 var pwdLastSet = AdsiConvert.ToDateTimeUtc(timestamp);
                 if (pwdLastSet.AddSeconds(passwordPolicy.MinPasswordAgeSec) > DateTime.UtcNow)
                 {
-                    return new CanChangePasswordResult(CanChangePasswordResultType.CannotChangePasswordYet,
+                    return new CanChangePasswordResult(CanChangePasswordResultType.MinAgeViolation,
                                                        passwordPolicy.MinPasswordAgeSec);
                 }
             }
@@ -101,7 +101,7 @@ namespace Daldalio.Adaxes.Directory.Connectors.OnPremise
                 if (passwordPolicy.LockoutDuration == null)
                 {
                     //  User account is locked and cannot be unlocked.
-                    return new CanChangePasswordResult(CanChangePasswordResultType.UserAccountIsLocked);
+                    return new CanChangePasswordResult(CanChangePasswordResultType.AccountLocked, null);
                 }
 
                 var lockoutExpired = AdsiConvert.ToDateTimeUtc(lockoutTime).Add(passwordPolicy.LockoutDuration.Value);
@@ -110,12 +110,12 @@ namespace Daldalio.Adaxes.Directory.Connectors.OnPremise
                     //  User account is locked.
                     //  User account will automatically be unlocked at the specified time.
                     return new CanChangePasswordResult(
-                        CanChangePasswordResultType.UserAccountIsLocked, lockoutExpired);
+                        CanChangePasswordResultType.AccountLocked, lockoutExpired);
                 }
 
             }
 
-            return new CanChangePasswordResult(CanChangePasswordResultType.CanChangePassword);
+            return new CanChangePasswordResult(CanChangePasswordResultType.Allowed, null);
         }
 
 
@@ -128,7 +128,7 @@ namespace Daldalio.Adaxes.Directory.Connectors.OnPremise
             if ((Connector.GetObject(objectPath, new[] { "userAccountControl" }, false, context)
                     .GetValue<int>("userAccountControl") & 262144) != 0)
             {
-                return new ConfirmPasswordResult(ConfirmPasswordResultType.Valid);
+                return new ConfirmPasswordResult(ConfirmPasswordResultType.Valid, null);
             }
 				
             var serverInfo = Connector.GetServerInfo(objectPath.Server);
@@ -144,20 +144,20 @@ namespace Daldalio.Adaxes.Directory.Connectors.OnPremise
             try
             {
                 verifier.VerifyPassword(password);
-                return new ConfirmPasswordResult(ConfirmPasswordResultType.Valid);
+                return new ConfirmPasswordResult(ConfirmPasswordResultType.Valid, null);
             }
             catch (DomainIsNotTrustedException)
             {
-                return new ConfirmPasswordResult(ConfirmPasswordResultType.Valid);
+                return new ConfirmPasswordResult(ConfirmPasswordResultType.Valid, null);
             }
             catch (LogonFailureException ex)
             {
-                if (ex.Reason == LogonFailureReason.PasswordMustChange ||
+                if (ex.Reason == LogonFailureReason.PasswordMustBeChanged ||
                     ex.Reason == LogonFailureReason.PasswordExpired)
                 {
-                    return new ConfirmPasswordResult(ConfirmPasswordResultType.Valid);
+                    return new ConfirmPasswordResult(ConfirmPasswordResultType.Valid, null);
                 }
-                if (ex.Reason == LogonFailureReason.LogonFailure)
+                if (ex.Reason == LogonFailureReason.InvalidCredentials)
                 {
                     return new ConfirmPasswordResult(ConfirmPasswordResultType.Invalid, ex.AdditionalInfo);
                 }
@@ -170,9 +170,9 @@ namespace Daldalio.Adaxes.Directory.Connectors.OnPremise
                             ConfirmPasswordResultType.AccountLocked,
                             DateTime.UtcNow.Add(lockoutTimeSpan.Value));
                     }
-                    return new ConfirmPasswordResult(ConfirmPasswordResultType.AccountLocked);
+                    return new ConfirmPasswordResult(ConfirmPasswordResultType.AccountLocked, null);
                 }
-                return new ConfirmPasswordResult(ConfirmPasswordResultType.Unknown);
+                return new ConfirmPasswordResult(ConfirmPasswordResultType.Unknown, null);
             }
         }
 
@@ -1220,8 +1220,8 @@ namespace Daldalio.Adaxes.Directory.Connectors.OnPremise
                                         usri1003_password = newPassword
                                     };
 
-                uint error = UserSetInfo(SetInfoLevel.Level1003, structure, out _);
-                if (error != Errors.Success)
+                uint error = UserSetInfo(SetInfoLevel.UserPassword, structure, out _);
+                if (error != HomeDirectory.WinErrors.NERR_Success)
                 {
                     //  The caller must ignore this exception if there are other way of resetting
                     //  password.
@@ -1236,7 +1236,7 @@ namespace Daldalio.Adaxes.Directory.Connectors.OnPremise
                 //  snap-in.
                 uint error =
                     UserChangePassword(oldPassword, newPassword);
-                if (error != Errors.Success)
+                if (error != HomeDirectory.WinErrors.NERR_Success)
                 {
                     //  The caller must ignore this exception if there are other way of resetting
                     //  password.
@@ -1247,7 +1247,7 @@ namespace Daldalio.Adaxes.Directory.Connectors.OnPremise
 
             private uint UserSetInfo(SetInfoLevel level, object bufptr, out int? errorParam)
             {
-                if (level != SetInfoLevel.Level1003)
+                if (level != SetInfoLevel.UserPassword)
                 {
                     throw new NotSupportedException(string.Format(CultureInfo.CurrentCulture,
                         Strings.NotSupportedInformationLevelTemplate, level));
@@ -1261,7 +1261,7 @@ namespace Daldalio.Adaxes.Directory.Connectors.OnPremise
                 //  Get one of the UserSetStructure types.
                 Type structureType;
 
-                if (level == SetInfoLevel.Level1003)
+                if (level == SetInfoLevel.UserPassword)
                 {
                     if (bufptr is USER_INFO_1003)
                         structureType = typeof(USER_INFO_1003);
@@ -1293,7 +1293,7 @@ namespace Daldalio.Adaxes.Directory.Connectors.OnPremise
 
                     try
                     {
-                        int error = Errors.Success;
+                        int error = HomeDirectory.WinErrors.NERR_Success;
                         if (handle == null)
                         {
                             retVal = UnsafeNativeMethods.NetUserSetInfo(
