@@ -4,6 +4,7 @@ using Daldalio.Adaxes.Adsi;
 using Daldalio.Adaxes.Adsi.Search;
 using Daldalio.Adaxes.Backend;
 using Daldalio.Adaxes.Interop.Adsi;
+using Daldalio.Adaxes.Adsi.Utils;
 
 namespace Daldalio.Adaxes.BusinessRules
 {

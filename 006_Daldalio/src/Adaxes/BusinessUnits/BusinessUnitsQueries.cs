@@ -11,6 +11,7 @@ namespace Daldalio.Adaxes.BusinessUnits {
     using Daldalio.Adaxes.Interop.Adsi.BusinessUnits;
     using Daldalio.Adaxes.Resources;
     using Daldalio.Adaxes.Utils;
+    using Daldalio.Adaxes.Adsi.Utils;
 
     /// <summary>
     /// Directory searches over business unit objects in the replicated partition.

@@ -37,7 +37,7 @@ namespace Daldalio.Adaxes.PropertyPatterns
 				// for a bad pattern.
 				if (value < 0)
 				{
-					throw new Adsi.Utils.ComExceptionBuilder(
+					throw new Adsi.ComExceptionBuilder(
 						unchecked((int)0x80004008), null).CreateException();
 				}
 				maxLength = value;
@@ -57,7 +57,7 @@ namespace Daldalio.Adaxes.PropertyPatterns
 				EnsureInitialized();
 				if (value < 0)
 				{
-					throw new Adsi.Utils.ComExceptionBuilder(
+					throw new Adsi.ComExceptionBuilder(
 						unchecked((int)0x80004008), null).CreateException();
 				}
 				minLength = value;

@@ -135,7 +135,7 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions
 			// than an empty string.
 			if ( !string.IsNullOrEmpty( ShareName ) )
 			{
-				writer.WriteElementString( tagShareName, AdaxesSchema.targetNamespace, ShareName );
+				writer.WriteElementString( tagShareName, XmlSerializationHelper.AdaxesNamespace, ShareName );
 			}
 		}
 
@@ -178,7 +178,7 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions
 				return true;
 			}
 
-			if ( reader.IsStartElement( tagShareName, AdaxesSchema.targetNamespace ) )
+			if ( reader.IsStartElement( tagShareName, XmlSerializationHelper.AdaxesNamespace ) )
 			{
 				// An empty element leaves the share name null, matching how WriteXml omits it.
 				if ( !reader.IsEmptyElement )
@@ -517,7 +517,7 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions
 		private const string tagShareName = "shareName";
 
 		private static readonly XmlQualifiedName xsdTypeQualifiedName
-			= new XmlQualifiedName( name, AdaxesSchema.targetNamespace );
+			= new XmlQualifiedName( name, XmlSerializationHelper.AdaxesNamespace );
 
 		#endregion
 

@@ -260,7 +260,7 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions
 		private const string currentVersion = "1.0";
 		private const string xsdType = "PasswordSelfServiceReportAction";
 		private static readonly XmlQualifiedName xsdTypeQualifiedName
-			= new XmlQualifiedName( xsdType, AdaxesSchema.targetNamespace );
+			= new XmlQualifiedName( xsdType, XmlSerializationHelper.AdaxesNamespace );
 
 		private const string attrReportType = "reportType";
 		private const string attrReportOperation = "reportOperation";

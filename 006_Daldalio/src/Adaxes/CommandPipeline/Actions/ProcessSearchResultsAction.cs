@@ -117,7 +117,7 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions
 			base.WriteXml( writer );
 
 			// Results are always wrapped in this element, even when the collection is empty.
-			writer.WriteStartElement( tagSearchResults, AdaxesSchema.targetNamespace );
+			writer.WriteStartElement( tagSearchResults, XmlSerializationHelper.AdaxesNamespace );
 			// results may not be null at this point, because WriteXml method is called only
 			// from the SerializeObject< T >, which requires non null serializable object.
 			( (IXmlSerializable)Results ).WriteXml( writer );
@@ -159,7 +159,7 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions
 				return true;
 			}
 
-			if ( reader.IsStartElement( tagSearchResults, AdaxesSchema.targetNamespace ) )
+			if ( reader.IsStartElement( tagSearchResults, XmlSerializationHelper.AdaxesNamespace ) )
 			{
 				( (IXmlSerializable)Results ).ReadXml( reader );
 				return true;
@@ -212,7 +212,7 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions
 
 		private const string xsdType = "ProcessSearchResultsAction";
 		private static readonly XmlQualifiedName xsdTypeQualifiedName
-			= new XmlQualifiedName( xsdType, AdaxesSchema.targetNamespace );
+			= new XmlQualifiedName( xsdType, XmlSerializationHelper.AdaxesNamespace );
 
 		#endregion
 	}

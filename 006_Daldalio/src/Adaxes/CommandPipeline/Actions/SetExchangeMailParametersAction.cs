@@ -55,7 +55,7 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions
 
                 if (exchangeParams == null)
                 {
-                    throw new SDK.Utils.ComExceptionBuilder(WrongParametersTypeErrorCode).CreateException();
+                    throw new SDK.ComExceptionBuilder(WrongParametersTypeErrorCode).CreateException();
                 }
 
                 return exchangeParams;
