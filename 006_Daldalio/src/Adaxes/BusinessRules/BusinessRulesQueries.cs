@@ -5,6 +5,7 @@ using Daldalio.Adaxes.Adsi.Search;
 using Daldalio.Adaxes.Backend;
 using Daldalio.Adaxes.Interop.Adsi;
 using Daldalio.Adaxes.Adsi.Utils;
+using Daldalio.Adaxes.Adsi.ActivityScope;
 
 namespace Daldalio.Adaxes.BusinessRules
 {

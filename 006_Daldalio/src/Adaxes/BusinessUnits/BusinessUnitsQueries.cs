@@ -12,6 +12,7 @@ namespace Daldalio.Adaxes.BusinessUnits {
     using Daldalio.Adaxes.Resources;
     using Daldalio.Adaxes.Utils;
     using Daldalio.Adaxes.Adsi.Utils;
+    using Daldalio.Adaxes.Adsi.Exceptions;
 
     /// <summary>
     /// Directory searches over business unit objects in the replicated partition.

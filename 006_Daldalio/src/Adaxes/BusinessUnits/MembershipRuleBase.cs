@@ -13,6 +13,7 @@ using Daldalio.Adaxes.Remoting;
 using Daldalio.Adaxes.Resources;
 using Daldalio.Adaxes.Utils;
 using Daldalio.Adaxes.Utils.ValueReferences;
+using Daldalio.Adaxes.Ldap;
 
 namespace Daldalio.Adaxes.BusinessUnits
 {

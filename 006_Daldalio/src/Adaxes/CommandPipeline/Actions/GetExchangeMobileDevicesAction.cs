@@ -16,6 +16,7 @@ using System.Collections.Generic;
 using System.Runtime.InteropServices;
 using System.Xml.Schema;
 using System.Xml.Serialization;
+using Daldalio.Adaxes.Utils;
 namespace Daldalio.Adaxes.CommandPipeline.Actions
 {
     [DirectorySerializable]
