@@ -12,6 +12,7 @@ namespace Daldalio.Adaxes.BusinessRules
     using Daldalio.Adaxes.Interop.Adsi.Cache;
     using Daldalio.Adaxes.Remoting;
     using Daldalio.Adaxes.Utils;
+    using Daldalio.Adaxes.Interop.Adsi.BusinessRules;
 
     /// <summary>
     /// <para>A base class for business rule condition classes.</para>

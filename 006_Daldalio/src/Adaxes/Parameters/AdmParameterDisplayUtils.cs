@@ -8,6 +8,7 @@ using Daldalio.Adaxes.Interop.Adsi;
 using Daldalio.Adaxes.Interop.Adsi.Parameters;
 using Daldalio.Adaxes.Ldap;
 using Daldalio.Adaxes.Utils;
+using Daldalio.Adaxes.Adsi;
 using Strings = Daldalio.Adaxes.Adsi.Resources.Strings;
 
 namespace Daldalio.Adaxes.Parameters

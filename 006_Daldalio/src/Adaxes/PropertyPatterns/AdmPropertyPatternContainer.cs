@@ -8,6 +8,7 @@ using Daldalio.Adaxes.Adsi;
 using Daldalio.Adaxes.Adsi.Utils;
 using Daldalio.Adaxes.Adsi.Search;
 using Daldalio.Adaxes.Adsi.Metadata;
+using Daldalio.Adaxes.Interop.Adsi.PropertyPatterns;
 
 namespace Daldalio.Adaxes.PropertyPatterns
 {

@@ -3,6 +3,7 @@ using Daldalio.Adaxes.Interop;
 using Daldalio.Adaxes.Interop.Adsi;
 using Daldalio.Adaxes.Adsi;
 using Daldalio.Adaxes.Utils;
+using Daldalio.Adaxes.Interop.Adsi.PropertyPatterns;
 
 namespace Daldalio.Adaxes.PropertyPatterns
 {

@@ -18,6 +18,7 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.Runtime.InteropServices;
 using System.Text;
+using Daldalio.Adaxes.Interop.Adsi.PropertyPatterns;
 
 namespace Daldalio.Adaxes.PropertyPatterns
 {

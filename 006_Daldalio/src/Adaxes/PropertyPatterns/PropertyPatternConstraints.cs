@@ -16,6 +16,7 @@ using Daldalio.Adaxes.Interop.Adsi.PropertyPatterns;
 using Daldalio.Adaxes.Remoting;
 using Daldalio.Adaxes.Utils.SystemLog;
 using Daldalio.Adaxes.Resources;
+using Daldalio.Adaxes.Adsi;
 
 namespace Daldalio.Adaxes.PropertyPatterns
 {

@@ -125,7 +125,7 @@ namespace Daldalio.Adaxes.Parameters {
 					// An int is an index into Values, so it must fall within 0 to Length-1; a null
 					// entry at that index yields an empty string.
 					if( values == null || index < 0 || index >= values.Length ) {
-						throw new ArgumentException( Strings.ErrorIndexOutOfArrayBounds, nameof( valueArg ) );
+						throw new ArgumentException( Resources.Strings.ErrorIndexOutOfArrayBounds, nameof( valueArg ) );
 					}
 					IAdmParameterPredefinedValue predefValue = values[ index ];
 					if( predefValue != null ) {

@@ -70,7 +70,7 @@ public class ArchiveHomeDirectoryAction : ActionBase, IAdmArchiveHomeDirectoryAc
 	/// Formats resolved property values for the archive path so that each substituted value is
 	/// usable as a file name component.
 	/// </summary>
-	private class ResolveArchiveFolderValueFormatter : PropertyValueFormatter
+	private class ResolveArchiveFolderValueFormatter : Utils.ValueReferences.PropertyValueFormatter
 	{
 		public override string ConvertToString(string propertyName, object val, IPropertySyntaxDetector syntaxDetector)
 		{
