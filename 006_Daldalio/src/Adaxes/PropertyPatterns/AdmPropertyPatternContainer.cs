@@ -36,7 +36,7 @@ namespace Daldalio.Adaxes.PropertyPatterns
 				throw new ArgumentNullException("targetObjectArg");
 
 			return ConvertSearchResultsToObjectGuids(
-				PropertyPatternsQueries.GetEffectivePropertyPatterns(targetObjectArg.AsNonPipelined(), new string[] { "objectGuid" }));
+				PropertyPatternsQueries.GetEffectivePropertyPatterns(((IAdmObject)targetObjectArg).AsNonPipelined(), new string[] { "objectGuid" }));
 		}
 
 		/// <summary>
@@ -66,7 +66,7 @@ namespace Daldalio.Adaxes.PropertyPatterns
 			ExceptionHelper.ThrowIfNullOrEmpty(propertyNameArg, "propertyNameArg");
 
 			PropertyPatternItem item;
-			if (!PropertyPatternItem.LoadFor(admObjectArg.AsNonPipelined(), false).TryGetValue(propertyNameArg, out item))
+			if (!PropertyPatternItem.LoadFor(((IAdmObject)admObjectArg).AsNonPipelined(), false).TryGetValue(propertyNameArg, out item))
 				return null;
 
 			return item.Constraints.ToArray();

@@ -292,7 +292,7 @@ namespace Daldalio.Adaxes.PropertyPatterns
             // always pass whatever the list holds.
             if (propertyEntry.ControlCode == ADS_PROPERTY_OPERATION_ENUM.ADS_PROPERTY_CLEAR ||
                 propertyEntry.ControlCode == ADS_PROPERTY_OPERATION_ENUM.ADS_PROPERTY_DELETE ||
-                propertyEntry.ControlCode == ADS_PROPERTY_OPERATION_ENUM.ADS_PROPERTY_UNKNOWN)
+                propertyEntry.ControlCode == ADS_PROPERTY_OPERATION_ENUM.ADS_PROPERTY_NONE)
             {
                 errorMessageArg = null;
                 return true;

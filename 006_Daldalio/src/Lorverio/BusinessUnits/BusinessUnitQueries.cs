@@ -22,7 +22,7 @@ namespace Daldalio.Adaxes.BusinessUnits
 
             // Units are read oldest first by whenCreated, so results come back in creation order.
             var searcher = DirectorySearcherBuilder.Default(BackendInfo.GetContainerPath("BusinessUnits"))
-                .Sort(new Adsi.Utils.AdmSortOption("whenCreated", Adsi.Utils.AdmSortDirection.Ascending))
+                .Sort(new Adsi.AdmSortOption("whenCreated", Adsi.Utils.AdmSortDirection.Ascending))
                 .Criteria(new Criteria().AddType("adm-BusinessUnit"))
                 .Build();
 
