@@ -55,7 +55,7 @@ namespace Daldalio.Adaxes.Adsi.Exchange.PowerShellApi
                 }
             }
 
-            if (IsModeAllOrSpecified(GetExchangeParameterMode.MailboxUsage))
+            if (IsModeAllOrSpecified(GetExchangeParameterMode.MailboxUsageOnly))
             {
                 // The property set is fetched here only when the mailbox-parameters section was
                 // not requested. When both sections run, one Get-Mailbox call serves both.
@@ -67,31 +67,31 @@ namespace Daldalio.Adaxes.Adsi.Exchange.PowerShellApi
                 BuildMailboxUsageInfo(mbxPropertySet);
             }
 
-            if (IsModeAllOrSpecified(GetExchangeParameterMode.MailboxRights)
+            if (IsModeAllOrSpecified(GetExchangeParameterMode.MailboxRightsOnly)
                 && MailboxType != ExchangeMailboxType.PublicFolderMailbox)
             {
                 BuildMailboxRights();
             }
 
-            if (IsModeAllOrSpecified(GetExchangeParameterMode.SendAsParameter)
+            if (IsModeAllOrSpecified(GetExchangeParameterMode.SendAsOnly)
                 && MailboxType != ExchangeMailboxType.PublicFolderMailbox)
             {
                 BuildSendAsParameter();
             }
 
-            if (IsModeAllOrSpecified(GetExchangeParameterMode.CalendarSettings)
+            if (IsModeAllOrSpecified(GetExchangeParameterMode.CalendarSettingsOnly)
                 && MailboxType != ExchangeMailboxType.PublicFolderMailbox)
             {
                 BuildCalendarSettings();
             }
 
-            if (IsModeAllOrSpecified(GetExchangeParameterMode.AutoReplySettings)
+            if (IsModeAllOrSpecified(GetExchangeParameterMode.AutoRelpyOnly)
                 && MailboxType != ExchangeMailboxType.PublicFolderMailbox)
             {
                 BuildAutomaticRepliesSettings();
             }
 
-            if (IsModeAllOrSpecified(GetExchangeParameterMode.CalendarPermissions)
+            if (IsModeAllOrSpecified(GetExchangeParameterMode.CalendarPermissionsOnly)
                 && MailboxType != ExchangeMailboxType.PublicFolderMailbox)
             {
                 BuildCalendarPermissions();
@@ -197,7 +197,7 @@ namespace Daldalio.Adaxes.Adsi.Exchange.PowerShellApi
                 // Only Active Directory domains are on-premises managed domains. The cast below
                 // depends on this check. For any other directory type, the trusted-domain list is
                 // not set.
-                if (linkedMbxManagedDomain.DirectoryType == Directory.DirectoryType.Ad)
+                if (linkedMbxManagedDomain.DirectoryType == Directory.DirectoryType.OnPremise)
                 {
                     Directory.Configuration.OnPremiseManagedDomain domain = (Directory.Configuration.OnPremiseManagedDomain)linkedMbxManagedDomain;
                     // Only outbound trusts are listed, and only by name. For example, a domain
@@ -370,9 +370,9 @@ namespace Daldalio.Adaxes.Adsi.Exchange.PowerShellApi
             }
 
             //IMAP feature
-            if (mbxMailParams.MailboxFeaturesInternal.Contains(ADM_EXCHANGE_MAILBOXFEATURETYPE_ENUM.ADM_EXCHANGE_MAILBOXFEATURETYPE_IMAP4))
+            if (mbxMailParams.MailboxFeaturesInternal.Contains(ADM_EXCHANGE_MAILBOXFEATURETYPE_ENUM.ADM_EXCHANGE_MAILBOXFEATURETYPE_IMAP))
             {
-                AdmExchangeMailboxImapFeature imap4Feature = (AdmExchangeMailboxImapFeature)mbxMailParams.MailboxFeaturesInternal[ADM_EXCHANGE_MAILBOXFEATURETYPE_ENUM.ADM_EXCHANGE_MAILBOXFEATURETYPE_IMAP4];
+                AdmExchangeMailboxImapFeature imap4Feature = (AdmExchangeMailboxImapFeature)mbxMailParams.MailboxFeaturesInternal[ADM_EXCHANGE_MAILBOXFEATURETYPE_ENUM.ADM_EXCHANGE_MAILBOXFEATURETYPE_IMAP];
                 imap4Feature.Enabled = casMbxProperties.ImapEnabled;
                 imap4Feature.UseProtocolDefault = casMbxProperties.ImapUseProtocolDefaults;
 
@@ -530,7 +530,7 @@ namespace Daldalio.Adaxes.Adsi.Exchange.PowerShellApi
                 // combined mode it is stored, and the remaining sections still run. The same rule
                 // is applied to rights, calendar settings, automatic replies and calendar
                 // permissions below.
-                if (Operation.Mode == GetExchangeParameterMode.MailboxUsage)
+                if (Operation.Mode == GetExchangeParameterMode.MailboxUsageOnly)
                 {
                     throw exception;
                 }
@@ -563,7 +563,7 @@ namespace Daldalio.Adaxes.Adsi.Exchange.PowerShellApi
             catch (Exception ex)
             {
                 Adsi.Exceptions.DirectoryComException exception = ExchangeApi.CreateGetParameterException(Adaxes.Resources.AdsiStrings.ErrorGetMailboxRights, ex);
-                if (Operation.Mode == GetExchangeParameterMode.MailboxRights)
+                if (Operation.Mode == GetExchangeParameterMode.MailboxRightsOnly)
                 {
                     throw exception;
                 }
@@ -609,7 +609,7 @@ namespace Daldalio.Adaxes.Adsi.Exchange.PowerShellApi
             catch (Exception ex)
             {
                 Adsi.Exceptions.DirectoryComException exception = ExchangeApi.CreateGetParameterException(Adaxes.Resources.AdsiStrings.ErrorReadCalendarSettings, ex);
-                if (Operation.Mode == GetExchangeParameterMode.CalendarSettings)
+                if (Operation.Mode == GetExchangeParameterMode.CalendarSettingsOnly)
                 {
                     throw exception;
                 }
@@ -631,7 +631,7 @@ namespace Daldalio.Adaxes.Adsi.Exchange.PowerShellApi
             catch (Exception ex)
             {
                 Adsi.Exceptions.DirectoryComException exception = ExchangeApi.CreateGetParameterException(Adaxes.Resources.AdsiStrings.ErrorGetAutomaticRepliesSettings, ex);
-                if (Operation.Mode == GetExchangeParameterMode.AutoReplySettings)
+                if (Operation.Mode == GetExchangeParameterMode.AutoRelpyOnly)
                 {
                     throw exception;
                 }
@@ -667,7 +667,7 @@ namespace Daldalio.Adaxes.Adsi.Exchange.PowerShellApi
             catch (Exception ex)
             {
                 Adsi.Exceptions.DirectoryComException exception = ExchangeApi.CreateGetParameterException(Adaxes.Resources.AdsiStrings.ErrorReadCalendarPermissions, ex);
-                if (Operation.Mode == GetExchangeParameterMode.CalendarPermissions)
+                if (Operation.Mode == GetExchangeParameterMode.CalendarPermissionsOnly)
                 {
                     throw exception;
                 }

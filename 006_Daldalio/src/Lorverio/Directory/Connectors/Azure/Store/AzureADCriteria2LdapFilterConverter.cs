@@ -170,7 +170,7 @@ namespace Daldalio.Adaxes.Directory.Connectors.Azure.Store
 				result.Append(FilterBuilder.Create("msExchRecipientTypeDetails", 128L.ToString(CultureInfo.InvariantCulture)));
 
 				/// For all newer groups with non-null azure group different azure attributes
-				result.Append(FilterBuilder.Create("adm-AzureGroupType", ((int)Interop.Adsi.AzureADGroupType.MicrosoftOffice).ToString(CultureInfo.InvariantCulture)));
+				result.Append(FilterBuilder.Create("adm-AzureGroupType", ((int)Interop.Adsi.AzureADGroupType.Microsoft365).ToString(CultureInfo.InvariantCulture)));
 				result.Append(FilterBuilder.Create("adm-AzureGroupType", ((int)Interop.Adsi.AzureADGroupType.AzureActiveDirectoryRoleAssignable).ToString(CultureInfo.InvariantCulture)));
 				result.Append(FilterBuilder.Create("adm-AzureGroupType", ((int)Interop.Adsi.AzureADGroupType.Distribution).ToString(CultureInfo.InvariantCulture)));
 				result.Append(")");
@@ -242,14 +242,14 @@ namespace Daldalio.Adaxes.Directory.Connectors.Azure.Store
 					// Distribution matches group type Distribution, or Microsoft 365 groups that
 					// are not security-enabled.
 					var twoAzureTypesQuery = FilterBuilder.Create("adm-AzureGroupType", ((int)Interop.Adsi.AzureADGroupType.Distribution).ToString("D"));
-					var threeAzureTypesQuery = FilterBuilder.CombineWithAnd(FilterBuilder.Create("adm-AzureGroupType", ((int)Interop.Adsi.AzureADGroupType.MicrosoftOffice).ToString("D")),
+					var threeAzureTypesQuery = FilterBuilder.CombineWithAnd(FilterBuilder.Create("adm-AzureGroupType", ((int)Interop.Adsi.AzureADGroupType.Microsoft365).ToString("D")),
 						FilterBuilder.CreateNegation(FilterBuilder.Create("adm-AzureSecurityEnabled", "TRUE")));
 					return FilterBuilder.CombineWithOr(twoAzureTypesQuery, threeAzureTypesQuery);
 				}
 
 				if (comparer.Equals(value, "microsoft 365"))
 				{
-					return FilterBuilder.Create("adm-AzureGroupType", ((int)Interop.Adsi.AzureADGroupType.MicrosoftOffice).ToString("D"));
+					return FilterBuilder.Create("adm-AzureGroupType", ((int)Interop.Adsi.AzureADGroupType.Microsoft365).ToString("D"));
 				}
 
 				/// Group is system when the group is synced; msExchRecipientTypeDetails is null and adm-AzureGroupType is null
@@ -310,7 +310,7 @@ namespace Daldalio.Adaxes.Directory.Connectors.Azure.Store
 					/// See MailEnabledFilterBuilder enabler logic for the short description
 					var builder = new StringBuilder();
 					builder.Append("(|");
-					builder.Append(FilterBuilder.Create("adm-AzureGroupType", ((int)Interop.Adsi.AzureADGroupType.MicrosoftOffice).ToString("D")));
+					builder.Append(FilterBuilder.Create("adm-AzureGroupType", ((int)Interop.Adsi.AzureADGroupType.Microsoft365).ToString("D")));
 					builder.Append(FilterBuilder.Create("adm-AzureGroupType", ((int)Interop.Adsi.AzureADGroupType.Distribution).ToString("D")));
 					builder.Append(FilterBuilder.Create("adm-AzureGroupType", ((int)Interop.Adsi.AzureADGroupType.AzureActiveDirectoryRoleAssignable).ToString("D")));
 					builder.Append(")");
@@ -324,7 +324,7 @@ namespace Daldalio.Adaxes.Directory.Connectors.Azure.Store
 					var builder = new StringBuilder();
 					builder.Append("(|");
 					builder.Append("(&");
-					builder.Append(FilterBuilder.Create("adm-AzureGroupType", ((int)Interop.Adsi.AzureADGroupType.MicrosoftOffice).ToString("D")));
+					builder.Append(FilterBuilder.Create("adm-AzureGroupType", ((int)Interop.Adsi.AzureADGroupType.Microsoft365).ToString("D")));
 					builder.Append(FilterBuilder.Create("adm-AzureSecurityEnabled", "TRUE"));
 					builder.Append(")");
 					builder.Append(FilterBuilder.Create("adm-AzureGroupType", ((int)Interop.Adsi.AzureADGroupType.AzureActiveDirectoryRoleAssignable).ToString("D")));
@@ -442,7 +442,7 @@ namespace Daldalio.Adaxes.Directory.Connectors.Azure.Store
 					var domain = context.GetObjectDomain(dn);
 					if (domain != null)
 					{
-						if (domain.DirectoryType == DirectoryType.Azure)
+						if (domain.DirectoryType == DirectoryType.AzureAD)
 						{
 							cloudDns.Add(dn);
 						}
@@ -524,7 +524,7 @@ namespace Daldalio.Adaxes.Directory.Connectors.Azure.Store
 			/// <summary>
 			/// Always <see cref="Directory.DirectoryType.Azure"/>.
 			/// </summary>
-			protected override DirectoryType DirectoryType => DirectoryType.Azure;
+			protected override DirectoryType DirectoryType => DirectoryType.AzureAD;
 
 			protected override void AddEmptyOperatorFilter(
 				string property, bool isEmpty, ContextObjectTypeInfo typeInfo, ConvertCriteriaContext context, StringBuilder result)
@@ -819,7 +819,7 @@ namespace Daldalio.Adaxes.Directory.Connectors.Azure.Store
 
 			provider.PropertySpecificBuilders.Add(
 				AdmProperties.SearchAttrDirectoryType,
-				new DirectoryTypePropertyFilterBuilder(DirectoryType.Azure));
+				new DirectoryTypePropertyFilterBuilder(DirectoryType.AzureAD));
 
 			// Lockout is never set for cloud objects: true matches nothing, false matches
 			// everything.
@@ -857,7 +857,7 @@ namespace Daldalio.Adaxes.Directory.Connectors.Azure.Store
 			// DNs from an on-premises AD domain stay unchanged unless that domain hides its synced
 			// objects; everything else is converted to the internal DN, falling back to the
 			// original if conversion returns null.
-			if (domain.DirectoryType == DirectoryType.AdDS &&
+			if (domain.DirectoryType == DirectoryType.OnPremise &&
 				!backendStore.ManagedDomain.DomainsToHideSyncedObjectsFrom.Contains(domain.Name))
 			{
 				return value;
