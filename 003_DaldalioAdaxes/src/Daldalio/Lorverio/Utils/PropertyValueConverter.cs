@@ -596,7 +596,7 @@ namespace Daldalio.Adaxes.Utils
 
                 try
                 {
-                    return FormattedMessageUtils.BuildFullObjectNameFromDN(dn);
+                    return CanonicalNameBuilder.BuildObjectName(dn, false);
                 }
                 catch (InvalidDNException)
                 {
@@ -1029,7 +1029,7 @@ namespace Daldalio.Adaxes.Utils
 				var parser = new MimeParser();
 				// The content type is guessed from the bytes. Unknown content is shown as generic
 				// binary data with its size.
-				var description = GetTypeString(parser.Detect(value));
+				var description = GetTypeString(MimeParser.Detect(value));
 
 				var size = GetSize(value.Length);
 
@@ -2740,7 +2740,7 @@ namespace Daldalio.Adaxes.Utils
 			protected override string ConvertToStringCore(object value)
 			{
 				// Formatting is delegated to the ADSI type that matches the runtime value.
-				return AdsType.GetAdsType(value).ToString(value);
+				return AdsType.GetAdsType(value).Serialize(value);
 			}
 		}
 
