@@ -449,7 +449,7 @@ namespace Daldalio.Adaxes.PasswordSelfService
 				using(ISearchResultIterator bsri = DirectorySearcherBuilder
 					.Default(new AdsPath(managedDomain.Name, managedDomain.DefaultNamingContext))
 					.DoNotLoadProperties()
-					.Criteria(Directory.Criteria.Criteria.Create(sid, AdmObjectTypes.Computer))
+					.Criteria(Directory.Criteria.Criteria.Create(sid, ObjectClassNames.Computer))
 					.Build()
 					.ExecuteSearch())
 				{
@@ -476,14 +476,14 @@ namespace Daldalio.Adaxes.PasswordSelfService
 					.Criteria(new Daldalio.Adaxes.Directory.Criteria.Criteria(
 						new Dictionary<string, CompoundCriteriaItem>
 						{
-							{ AdmPropertyNames.MsDSAppData, new CompoundCriteriaItem
+							{ ObjectClassNames.MsDSAppData, new CompoundCriteriaItem
 								{
 									LogicalOperator = LogicalOperator.And,
 									Items =
 									{
 										new SimpleCriteriaItem
 										{
-											Property = AdmPropertyNames.Keywords,
+											Property = AttributeNames.Keywords,
 											Operator = SimpleCriteriaItem.OperatorEquals,
 											Values =
 											{

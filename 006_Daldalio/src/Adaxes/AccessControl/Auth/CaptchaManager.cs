@@ -4,6 +4,8 @@ using System.IO;
 using System.Security.Cryptography;
 using Daldalio.Adaxes.AccessControl.Captcha;
 using Daldalio.Adaxes.Utils;
+using MemoryProtectionScope = Daldalio.Adaxes.Utils.MemoryProtectionScope;
+using ProtectedMemory = Daldalio.Adaxes.Utils.ProtectedMemory;
 
 namespace Daldalio.Adaxes.AccessControl.Auth
 {
@@ -97,7 +99,7 @@ namespace Daldalio.Adaxes.AccessControl.Auth
             // layout.
             using var stream = new MemoryStream(buffer);
             var writer = new BinaryWriter(stream);
-            puzzle.WriteTo(writer, includeSignature: false);
+            puzzle.WriteTo(writer, skipSignature: true);
 
             // fill the buffer end with all available seeds and count the hash for each buffer state
             foreach (byte[] seed in solutions)

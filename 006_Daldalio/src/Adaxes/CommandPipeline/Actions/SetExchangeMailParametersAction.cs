@@ -55,7 +55,7 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions
 
                 if (exchangeParams == null)
                 {
-                    throw new SDK.Utils.ComExceptionBuilder(WrongParametersTypeErrorCode).CreateException();
+                    throw new SDK.ComExceptionBuilder(WrongParametersTypeErrorCode).CreateException();
                 }
 
                 return exchangeParams;
@@ -920,7 +920,7 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions
 
                     AddRelatedObjects(
                         messageModeration.BypassModerationFromInternal,
-                        Models.DisplayData.RelatedObjectType.SenderWithoutApproval);
+                        Models.DisplayData.RelatedObjectType.Sender);
                 }
 
                 if (messageModeration.SendModerationNotificationTypeModificationEnabled)
@@ -1015,7 +1015,7 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions
 
                     AddSetPropertyNameValuesDescriptions(this.context, sendOnBehalfOf, group);
 
-                    AddRelatedObjects(mailParameters.GrantSendOnBehalfToInternal, Models.DisplayData.RelatedObjectType.DelegationPrivilegedTo);
+                    AddRelatedObjects(mailParameters.GrantSendOnBehalfToInternal, Models.DisplayData.RelatedObjectType.SendOnBehalf);
                 }
 
                 if (mailParameters.SendAsModificationEnabled)
@@ -1576,12 +1576,12 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions
 
 					if (addedRightsObjects.Count > 0)
 					{
-						this.context.ResultBuilder.AddRelatedObjects(addedRightsObjects.ToArray(), Models.DisplayData.RelatedObjectType.AddedPermissions);
+						this.context.ResultBuilder.AddRelatedObjects(addedRightsObjects.ToArray(), Models.DisplayData.RelatedObjectType.Trustee);
 					}
 
 					if (removedRightsObjects.Count > 0)
 					{
-						this.context.ResultBuilder.AddRelatedObjects(removedRightsObjects.ToArray(), Models.DisplayData.RelatedObjectType.RemovedPermissions);
+						this.context.ResultBuilder.AddRelatedObjects(removedRightsObjects.ToArray(), Models.DisplayData.RelatedObjectType.Trustee);
 					}
 				}
 			}
@@ -1715,18 +1715,18 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions
 					{
 						// Outlook is never listed on its own in this loop. It is described only
 						// together with BelriLor, below.
-						if (feature.FeatureType == Exchange.ADM_EXCHANGE_MAILBOXFEATURETYPE_ENUM.ADM_EXCHANGE_MAILBOXFEATURETYPE_OUTLOOK)
+						if (feature.FeatureType == Exchange.ADM_EXCHANGE_MAILBOXFEATURETYPE_ENUM.ADM_EXCHANGE_MAILBOXFEATURETYPE_OUTLOOKAPPAPPAPP)
 						{
 							continue;
 						}
 
-						if (feature.FeatureType == Exchange.ADM_EXCHANGE_MAILBOXFEATURETYPE_ENUM.ADM_EXCHANGE_MAILBOXFEATURETYPE_ACTIVE_SYNC)
+						if (feature.FeatureType == Exchange.ADM_EXCHANGE_MAILBOXFEATURETYPE_ENUM.ADM_EXCHANGE_MAILBOXFEATURETYPE_BELRILOR)
 						{
 							// When an Outlook feature is present, BelriLor uses the "mobile
 							// device details" wording, and the Outlook changes are listed right
 							// after it.
 							bool useExchange2013Syntax = mailboxParameters.MailboxFeaturesInternal.Contains(
-								Exchange.ADM_EXCHANGE_MAILBOXFEATURETYPE_ENUM.ADM_EXCHANGE_MAILBOXFEATURETYPE_OUTLOOK);
+								Exchange.ADM_EXCHANGE_MAILBOXFEATURETYPE_ENUM.ADM_EXCHANGE_MAILBOXFEATURETYPE_OUTLOOKAPPAPPAPP);
 
 							if (feature.ContainsModifications)
 							{
@@ -1740,7 +1740,7 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions
 							if (useExchange2013Syntax)
 							{
 								var outlookFeature =
-									mailboxParameters.MailboxFeaturesInternal[Exchange.ADM_EXCHANGE_MAILBOXFEATURETYPE_ENUM.ADM_EXCHANGE_MAILBOXFEATURETYPE_OUTLOOK];
+									mailboxParameters.MailboxFeaturesInternal[Exchange.ADM_EXCHANGE_MAILBOXFEATURETYPE_ENUM.ADM_EXCHANGE_MAILBOXFEATURETYPE_OUTLOOKAPPAPPAPP];
 
 								AddFeatureModificationsDescriptions(outlookFeature, groupBuilder);
 							}
@@ -1904,13 +1904,13 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions
 
 				switch (value.ExternalAudience)
 				{
-					case Exchange.ADM_EXCHANGE_EXTERNALAUDIENCETYPE_ENUM.ADM_EXCHANGE_EXTERNALAUDIENCE_NONE:
+					case Exchange.ADM_EXCHANGE_EXTERNALAUDIENCETYPE_ENUM.ADM_EXCHANGE_EXTERNALAUDIENCETYPE_NONE:
 						externalMessageOption = Res.ActionNameTemplates.NoSenders;
 						break;
-					case Exchange.ADM_EXCHANGE_EXTERNALAUDIENCETYPE_ENUM.ADM_EXCHANGE_EXTERNALAUDIENCE_CONTACTSONLY:
+					case Exchange.ADM_EXCHANGE_EXTERNALAUDIENCETYPE_ENUM.ADM_EXCHANGE_EXTERNALAUDIENCETYPE_KNOWN:
 						externalMessageOption = Res.ActionNameTemplates.SenderFromContactsList;
 						break;
-					case Exchange.ADM_EXCHANGE_EXTERNALAUDIENCETYPE_ENUM.ADM_EXCHANGE_EXTERNALAUDIENCE_ALL:
+					case Exchange.ADM_EXCHANGE_EXTERNALAUDIENCETYPE_ENUM.ADM_EXCHANGE_EXTERNALAUDIENCETYPE_ALL:
 						externalMessageOption = Res.ActionNameTemplates.AllSenders;
 						break;
 					default:
@@ -1924,7 +1924,7 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions
 					this.Context.Formatter));
 
 				// The external message is omitted when no external audience is selected.
-				if (value.ExternalAudience != Exchange.ADM_EXCHANGE_EXTERNALAUDIENCETYPE_ENUM.ADM_EXCHANGE_EXTERNALAUDIENCE_NONE)
+				if (value.ExternalAudience != Exchange.ADM_EXCHANGE_EXTERNALAUDIENCETYPE_ENUM.ADM_EXCHANGE_EXTERNALAUDIENCETYPE_NONE)
 				{
 					groupBuilder.AddItem(FormatSetPropertyNameValue(
                         Daldalio.Adaxes.Adsi.Resources.ExchangeParameterNames.OutsideOrganizationMessage,
@@ -1950,10 +1950,10 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions
 
 						switch (value.CancelMeetingMessageType)
 						{
-							case Exchange.ADM_EXCHANGE_CANCELMEETINGMESSAGETYPE_ENUM.ADM_EXCHANGE_CANCELMEETINGMSGTYPE_INSIDE:
+							case Exchange.ADM_EXCHANGE_CANCELMEETINGMESSAGETYPE_ENUM.ADM_EXCHANGE_CANCELMEETINGMESSAGETYPE_INTERNAL:
 								replyType = Res.ActionNameTemplates.InsideMyOrganizationReply;
 								break;
-							case Exchange.ADM_EXCHANGE_CANCELMEETINGMESSAGETYPE_ENUM.ADM_EXCHANGE_CANCELMEETINGMSGTYPE_OUTSIDE:
+							case Exchange.ADM_EXCHANGE_CANCELMEETINGMESSAGETYPE_ENUM.ADM_EXCHANGE_CANCELMEETINGMESSAGETYPE_EXTERNAL:
 								replyType = Res.ActionNameTemplates.OutsideMyOrganizationReply;
 								break;
 							case Exchange.ADM_EXCHANGE_CANCELMEETINGMESSAGETYPE_ENUM.ADM_EXCHANGE_CANCELMEETINGMSGTYPE_BOTH:
@@ -2113,7 +2113,7 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions
                     {
                         case Exchange.ADM_EXCHANGE_MAILBOXFEATURETYPE_ENUM.ADM_EXCHANGE_MAILBOXFEATURETYPE_OWA:
                             return new OwaMailboxFeatureModificationFormatter();
-                        case Exchange.ADM_EXCHANGE_MAILBOXFEATURETYPE_ENUM.ADM_EXCHANGE_MAILBOXFEATURETYPE_ACTIVE_SYNC:
+                        case Exchange.ADM_EXCHANGE_MAILBOXFEATURETYPE_ENUM.ADM_EXCHANGE_MAILBOXFEATURETYPE_BELRILOR:
                             return new BelriLorFeatureModificationFormatter(false);
                         case Exchange.ADM_EXCHANGE_MAILBOXFEATURETYPE_ENUM.ADM_EXCHANGE_MAILBOXFEATURETYPE_UNIFIEDMESSAGING:
                             return new UMFeatureModificationFormatter();
@@ -2135,7 +2135,7 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions
                             return new RetentionHoldMailboxFeatureModificationFormatter();
                         case Exchange.ADM_EXCHANGE_MAILBOXFEATURETYPE_ENUM.ADM_EXCHANGE_MAILBOXFEATURETYPE_LITIGATIONHOLD:
                             return new LitigationHoldMailboxFeatureModificationFormatter();
-                        case Exchange.ADM_EXCHANGE_MAILBOXFEATURETYPE_ENUM.ADM_EXCHANGE_MAILBOXFEATURETYPE_OUTLOOK:
+                        case Exchange.ADM_EXCHANGE_MAILBOXFEATURETYPE_ENUM.ADM_EXCHANGE_MAILBOXFEATURETYPE_OUTLOOKAPPAPPAPP:
                             return new MailboxFeatureModificationFormatter(Res.ActionNameTemplates.ExchangeOutlookAppFeatureName);
 
                         default:
@@ -3360,7 +3360,7 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions
                     {
 						// The mode itself is reported only when the mode flag is modifiable. The
 						// custom mode always defers to the detailed description.
-						case Exchange.ADM_EXCHANGE_INPOLICYREQUEST_PROC_MODE_ENUM.ADM_EXCHANGE_INPOLICYREQUEST_AUTOACCEPT:
+						case Exchange.ADM_EXCHANGE_INPOLICYREQUEST_PROC_MODE_ENUM.ADM_EXCHANGE_INPOLICYREQUEST_PROC_MODE_ALLACCEPT:
 							if (parameters.InPolicyRequestsProcessingModeModificationEnabled)
 							{
 								groupBuilder.AddItem(
@@ -3382,7 +3382,7 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions
 							}
 							break;
 
-						case Exchange.ADM_EXCHANGE_INPOLICYREQUEST_PROC_MODE_ENUM.ADM_EXCHANGE_INPOLICYREQUEST_CUSTOM:
+						case Exchange.ADM_EXCHANGE_INPOLICYREQUEST_PROC_MODE_ENUM.ADM_EXCHANGE_INPOLICYREQUEST_PROC_MODE_CUSTOM:
 							BuildInPolicyRequestsOptionsCustomModeDescription(parameters, groupBuilder, requesterList);
 							break;
                     }
@@ -3865,10 +3865,10 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions
 					case Exchange.ADM_EXCHANGE_CALENDAR_RIGHT_ENUM.ADM_EXCHANGE_CALENDAR_RIGHT_NONE:
 						permissionDescriptionTemplate = Res.ActionNameTemplates.CalendarPermissionNoneTemplate;
 						break;
-					case Exchange.ADM_EXCHANGE_CALENDAR_RIGHT_ENUM.ADM_EXCHANGE_CALENDAR_RIGHT_REVIEWERAVAILABILITY:
+					case Exchange.ADM_EXCHANGE_CALENDAR_RIGHT_ENUM.ADM_EXCHANGE_CALENDAR_RIGHT_AVAILABILITYONLY:
 						permissionDescriptionTemplate = Res.ActionNameTemplates.CalendarPermissionReviewerAvailabilityOnlyTemplate;
 						break;
-					case Exchange.ADM_EXCHANGE_CALENDAR_RIGHT_ENUM.ADM_EXCHANGE_CALENDAR_RIGHT_REVIEWERLIMITED:
+					case Exchange.ADM_EXCHANGE_CALENDAR_RIGHT_ENUM.ADM_EXCHANGE_CALENDAR_RIGHT_LIMITEDDETAILS:
 						permissionDescriptionTemplate = Res.ActionNameTemplates.CalendarPermissionReviewerLimitedDetailsTemplate;
 						break;
 					case Exchange.ADM_EXCHANGE_CALENDAR_RIGHT_ENUM.ADM_EXCHANGE_CALENDAR_RIGHT_REVIEWER:
@@ -3880,7 +3880,7 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions
 					case Exchange.ADM_EXCHANGE_CALENDAR_RIGHT_ENUM.ADM_EXCHANGE_CALENDAR_RIGHT_DELEGATE:
 						permissionDescriptionTemplate = Res.ActionNameTemplates.CalendarPermissionDelegateTemplate;
 						break;
-					case Exchange.ADM_EXCHANGE_CALENDAR_RIGHT_ENUM.ADM_EXCHANGE_CALENDAR_RIGHT_DELEGATEWITHPRIVATEEVENTS:
+					case Exchange.ADM_EXCHANGE_CALENDAR_RIGHT_ENUM.ADM_EXCHANGE_CALENDAR_RIGHT_DELEGATEANDPRIVATEEVENTS:
 						permissionDescriptionTemplate = Res.ActionNameTemplates.CalendarPermissionDelegatePrivateEventsTemplate;
 						break;
 					case Exchange.ADM_EXCHANGE_CALENDAR_RIGHT_ENUM.ADM_EXCHANGE_CALENDAR_RIGHT_CUSTOM:

@@ -50,7 +50,7 @@ namespace Daldalio.Adaxes.Adsi.Exchange.PowerShellApi
                 new ExchangeOnlineAdmObjectReferenceConverterFactory(),
                 ExchangeOperationCredentialProvider.Instance,
                 M365ConfigurationSettings.Instance,
-                new OnPremisePowerShellCommandExecutorFactory(ADM_EXCHANGE_VERSION.ADM_EXCHANGE_VERSION_UNKNOWN),
+                new OnPremisePowerShellCommandExecutorFactory(ADM_EXCHANGE_VERSION.ADM_EXCHANGE_UNKNOWN),
                 M365TenantManager.Instance)
         {
         }
@@ -63,7 +63,7 @@ namespace Daldalio.Adaxes.Adsi.Exchange.PowerShellApi
             IPowerShellCommandExecutorFactory onPremiseExecutorFactory,
             IM365TenantManager tenantManager)
             : base(
-                ADM_EXCHANGE_VERSION.ADM_EXCHANGE_VERSION_O365,
+                ADM_EXCHANGE_VERSION.ADM_EXCHANGE_ONLINE,
                 executorFactory,
                 objectRefConverterFactory,
                 credentialProvider)
@@ -142,7 +142,7 @@ namespace Daldalio.Adaxes.Adsi.Exchange.PowerShellApi
                 //Rethrow exception unless the mail parameters type of the target has changed.
                 ((IExchangeRecipient)operation.TargetObject).UpdateRecipientInfoCache();
 
-                if (((IAdmExchangeMailOps2)operation.TargetObject).RecipientLocation == ADM_EXCHANGERECIPIENTLOCATION_ENUM.ADM_EXCHANGERECIPIENTLOCATION_CLOUD)
+                if (((IAdmExchangeMailOps2)operation.TargetObject).RecipientLocation == ADM_EXCHANGERECIPIENTLOCATION_ENUM.ADM_EXCHANGERECIPIENTLOCATION_EXCHANGEONLINE)
                 {
                     //Check if the mail parameters type of the target has changed
                     ADM_EXCHANGE_MAILPARAMSTYPE_ENUM mailParamsType = operation.MailParametersType;
@@ -167,7 +167,7 @@ namespace Daldalio.Adaxes.Adsi.Exchange.PowerShellApi
                     }
 
                     //Check if new created group (it has created date in last 30 min)
-                    if (mailParamsType == ADM_EXCHANGE_MAILPARAMSTYPE_ENUM.ADM_EXCHANGE_MAILPARAMSTYPE_DISTRIBUTIONLISTORSECURITYGROUP
+                    if (mailParamsType == ADM_EXCHANGE_MAILPARAMSTYPE_ENUM.ADM_EXCHANGE_MAILPARAMSTYPE_MAILENABLEDGROUP
                         && IsNewM365Group(operation.TargetObject))
                     {
                         throw new NotReadyException(AdsiStrings.ErrorExchangeOnlineGroupNotCreatedYet);
@@ -290,7 +290,7 @@ namespace Daldalio.Adaxes.Adsi.Exchange.PowerShellApi
                 //Rethrow exception unless the mail parameters type of the target has changed.
                 ((IExchangeRecipient)operation.TargetObject).UpdateRecipientInfoCache();
 
-                if (((IAdmExchangeMailOps2)operation.TargetObject).RecipientLocation == ADM_EXCHANGERECIPIENTLOCATION_ENUM.ADM_EXCHANGERECIPIENTLOCATION_CLOUD)
+                if (((IAdmExchangeMailOps2)operation.TargetObject).RecipientLocation == ADM_EXCHANGERECIPIENTLOCATION_ENUM.ADM_EXCHANGERECIPIENTLOCATION_EXCHANGEONLINE)
                 {
                     //Check if the mail parameters type of the target has changed
                     ADM_EXCHANGE_MAILPARAMSTYPE_ENUM mailParamsType = operation.MailParametersType;
@@ -313,7 +313,7 @@ namespace Daldalio.Adaxes.Adsi.Exchange.PowerShellApi
                     }
 
                     //Check if new created group (it has created date in last 30 min)
-                    if (mailParamsType == ADM_EXCHANGE_MAILPARAMSTYPE_ENUM.ADM_EXCHANGE_MAILPARAMSTYPE_DISTRIBUTIONLISTORSECURITYGROUP
+                    if (mailParamsType == ADM_EXCHANGE_MAILPARAMSTYPE_ENUM.ADM_EXCHANGE_MAILPARAMSTYPE_MAILENABLEDGROUP
                         && IsNewM365Group(operation.TargetObject))
                     {
                         throw new NotReadyException(AdsiStrings.ErrorExchangeOnlineGroupNotCreatedYet);
@@ -652,7 +652,7 @@ namespace Daldalio.Adaxes.Adsi.Exchange.PowerShellApi
                         string message = ex.Message;
                         // When a conversion to shared fails because the Type parameter is invalid,
                         // a more specific message is used. Other failures keep the raw message.
-                        if (operation.MailboxType == ADM_MAILBOXTYPEFORCONVERSION_ENUM.ADM_MAILBOXTYPE_SHARED
+                        if (operation.MailboxType == ADM_MAILBOXTYPEFORCONVERSION_ENUM.ADM_MAILBOXTYPEFORCONVERSION_SHARED
                             && PowerShellHelper.IsInvalidParameterException(ex.SerializedRemoteException, "Type"))
                         {
                             string templ = AdsiStrings.ErrorConvertMailboxNotSupportedWithoutUpdatesTemplate;
@@ -680,28 +680,28 @@ namespace Daldalio.Adaxes.Adsi.Exchange.PowerShellApi
             long typeDetailsFlags;
             switch (mailboxType)
             {
-                case ADM_MAILBOXTYPEFORCONVERSION_ENUM.ADM_MAILBOXTYPE_REGULAR:
+                case ADM_MAILBOXTYPEFORCONVERSION_ENUM.ADM_MAILBOXTYPEFORCONVERSION_REGULAR:
                     admObj.Put(
                         "msExchRecipientTypeDetails",
                         2147483648L); // RemoteUserMailbox
                     admObj.Put("msExchRecipientDisplayType", -2147483642); // 0x80000006
                     typeDetailsFlags = 0;
                     break;
-                case ADM_MAILBOXTYPEFORCONVERSION_ENUM.ADM_MAILBOXTYPE_SHARED:
+                case ADM_MAILBOXTYPEFORCONVERSION_ENUM.ADM_MAILBOXTYPEFORCONVERSION_SHARED:
                     admObj.Put(
                         "msExchRecipientTypeDetails",
                         34359738368L); // RemoteSharedMailbox
                     admObj.Put("msExchRecipientDisplayType", -2147483642); // 0x80000006
                     typeDetailsFlags = 0x60;
                     break;
-                case ADM_MAILBOXTYPEFORCONVERSION_ENUM.ADM_MAILBOXTYPE_ROOM:
+                case ADM_MAILBOXTYPEFORCONVERSION_ENUM.ADM_MAILBOXTYPEFORCONVERSION_ROOM:
                     admObj.Put(
                         "msExchRecipientTypeDetails",
                         8589934592L); // RemoteRoomMailbox
                     admObj.Put("msExchRecipientDisplayType", -2147481850); // 0x80000706
                     typeDetailsFlags = 0x20;
                     break;
-                case ADM_MAILBOXTYPEFORCONVERSION_ENUM.ADM_MAILBOXTYPE_EQUIPMENT:
+                case ADM_MAILBOXTYPEFORCONVERSION_ENUM.ADM_MAILBOXTYPEFORCONVERSION_EQUIPMENT:
                     admObj.Put(
                         "msExchRecipientTypeDetails",
                         17179869184L); // RemoteEquipmentMailbox
@@ -937,7 +937,7 @@ namespace Daldalio.Adaxes.Adsi.Exchange.PowerShellApi
             foreach (string proxyAddress in proxyAddresses)
             {
                 var proxy = AdmExchangeProxyAddress.Parse(proxyAddress);
-                if (proxy.AddressType == ADM_EXCHANGE_ADDRTYPE_ENUM.ADM_EXCHANGEADDRTYPE_SMTP && proxy.IsPrimary)
+                if (proxy.AddressType == ADM_EXCHANGE_ADDRTYPE_ENUM.ADM_EXCHANGE_ADDRTYPE_SMTP && proxy.IsPrimary)
                 {
                     return proxy.Address;
                 }

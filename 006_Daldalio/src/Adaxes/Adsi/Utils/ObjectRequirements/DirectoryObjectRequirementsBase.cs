@@ -206,14 +206,14 @@ namespace Daldalio.Adaxes.Adsi.Utils.ObjectRequirements
 
             public IEnumerable<string> GetOnPremDomains()
             {
-                return Domains.Values.Where(d => d.DomainType == DirectoryType.ActiveDirectory).Select(d => d.Name);
+                return Domains.Values.Where(d => d.DomainType == DirectoryType.OnPremise).Select(d => d.Name);
             }
 
             /// <summary>
             /// Returns every managed domain sharing the given domain's forest, including the domain
             /// itself unless excludeGivenDomain is set; an unmanaged domain gives an empty result.
             /// </summary>
-            public IEnumerable<string> GetDomainsFromSameForest(string domain, bool excludeGivenDomain)
+            public IEnumerable<string> GetDomainsFromSameForest(string domain, bool excludeGivenDomain = false)
             {
                 ExceptionHelper.ThrowIfNullOrEmpty(domain, nameof(domain));
                 if (!Domains.TryGetValue(domain, out IAdmManagedDomainInfo? domainInfo))
@@ -242,7 +242,7 @@ namespace Daldalio.Adaxes.Adsi.Utils.ObjectRequirements
 
                 return Domains.Values
                     .Where(d =>
-                        d.DomainType == DirectoryType.ActiveDirectory &&
+                        d.DomainType == DirectoryType.OnPremise &&
                         d.Status == ADM_MANAGEDDOMAINSTATUS_ENUM.ADM_MDS_ENABLED &&
                         !d.Forest.Equals(domainInfo.Forest, StringComparison.OrdinalIgnoreCase))
                     .Select(d => d.Name);

@@ -289,7 +289,7 @@ namespace Daldalio.Adaxes.Directory.Connectors.Azure
                 "group",
                 new CompoundCriteriaItem()
                 {
-                    LogicalOperator = LogicalOperator.AND,
+                    LogicalOperator = LogicalOperator.And,
                     Items =
                     {
                         new SimpleCriteriaItem()
@@ -438,7 +438,7 @@ namespace Daldalio.Adaxes.Directory.Connectors.Azure
                 }
             }
 
-            if (domain.DirectoryType != DirectoryType.ActiveDirectory)
+            if (domain.DirectoryType != DirectoryType.OnPremise)
             {
                 return null;
             }

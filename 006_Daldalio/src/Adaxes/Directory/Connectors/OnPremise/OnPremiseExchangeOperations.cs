@@ -307,7 +307,7 @@ namespace Daldalio.Adaxes.Directory.Connectors.OnPremise
             DirectoryConnectorOperationContext context)
         {
             AdmSearchResult masterAccount = Connector.GetObject(objectPath, ["objectClass", "objectSid"],
-                suppressError: true, context);
+                suppressNotFoundException: true, context);
             if (masterAccount == null)
             {
                 return null;
@@ -336,7 +336,7 @@ namespace Daldalio.Adaxes.Directory.Connectors.OnPremise
         {
             var attributesToLoad = new[] { "objectClass", "objectGuid", "adm-O365ExchangeRecipientType" };
             AdmSearchResult searchResult = Connector.GetObject(objectPath, attributesToLoad,
-                suppressError: true, context);
+                suppressNotFoundException: true, context);
 
             if (searchResult == null)
             {
@@ -524,7 +524,7 @@ namespace Daldalio.Adaxes.Directory.Connectors.OnPremise
 
             var organization = new ExchangeOnlineOrganization(new ExchangeOnlineOrganizationBuilder());
             return new ExchangeRecipientInfo(recipientType,
-                ADM_EXCHANGE_VERSION.ADM_EXCHANGE_VERSION_O365, organization, target: null);
+                ADM_EXCHANGE_VERSION.ADM_EXCHANGE_ONLINE, organization, target: null);
         }
 
         /// <summary>
@@ -587,7 +587,7 @@ namespace Daldalio.Adaxes.Directory.Connectors.OnPremise
                     break;
             }
 
-            var onlineVersion = ADM_EXCHANGE_VERSION.ADM_EXCHANGE_VERSION_O365;
+            var onlineVersion = ADM_EXCHANGE_VERSION.ADM_EXCHANGE_ONLINE;
             // MailboxDisabled or other types leave None, and None is given the default version
             // rather than the cloud version.
             if (recipientType == ExchangeRecipientType.None)
@@ -869,7 +869,7 @@ namespace Daldalio.Adaxes.Directory.Connectors.OnPremise
         {
             // A missing msExchVersion is read as 0 by GetValue<long>, and that 0 is then
             // converted.
-            Version msExchVersion = ExchangeVersionHelper.ConvertBuildNumberToVersion(
+            var msExchVersion = ExchangeVersionHelper.ConvertBuildNumberToVersion(
                 recipient.GetValue<long>("msExchVersion"));
 
             return ExchangeVersionHelper.GetMaxPossibleExchangeVersion(msExchVersion, organization);

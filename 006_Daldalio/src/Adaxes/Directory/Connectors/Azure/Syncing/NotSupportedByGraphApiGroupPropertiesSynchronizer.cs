@@ -95,8 +95,8 @@ internal class NotSupportedByGraphApiGroupPropertiesSynchronizer
 		{
 			GroupTypes = new[]
 			{
-				AzureADGroupType.UniversalDistribution,
-				AzureADGroupType.UniversalSecurityGroup,
+				AzureADGroupType.Distribution,
+				AzureADGroupType.Security,
 			},
 			SyncPendingProperties = new[] { "adm-ManagedByList", "allowExternalSenders" },
 		};
@@ -110,8 +110,8 @@ internal class NotSupportedByGraphApiGroupPropertiesSynchronizer
 		{
 			GroupTypes = new[]
 			{
-				AzureADGroupType.UniversalDistribution,
-				AzureADGroupType.UniversalSecurityGroup,
+				AzureADGroupType.Distribution,
+				AzureADGroupType.Security,
 			},
 		};
 		var groups = this.store.GetAzureGroups(query, requiredProperties);
@@ -229,7 +229,7 @@ internal class NotSupportedByGraphApiGroupPropertiesSynchronizer
 				|| string.IsNullOrEmpty(group.OnPremisesDomainName)
 				|| !ManagedDomainServices.TryGetManagedDomain(group.OnPremisesDomainName, out var domain)
 				|| !domain.Status.IsOperating
-				|| domain.DirectoryType != DirectoryType.Ldap)
+				|| domain.DirectoryType != DirectoryType.OnPremise)
 			{
 				continue;
 			}
