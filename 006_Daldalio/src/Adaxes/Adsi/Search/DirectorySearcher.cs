@@ -706,7 +706,7 @@ namespace Daldalio.Adaxes.Adsi.Search
             // With no criteria yet, merging starts from an empty Criteria, so adding always leaves
             // a non-null result.
             Directory.Criteria.Criteria resultCriteria = this.SearchParameters.Criteria ?? new Directory.Criteria.Criteria();
-            resultCriteria = resultCriteria.MergeWith(criteria);
+            resultCriteria = resultCriteria.MergeWith(criteria, Directory.Criteria.LogicalOperator.And);
             this.SearchParameters.Criteria = resultCriteria;
         }
 
