@@ -246,20 +246,20 @@ namespace Daldalio.Adaxes.Adsi.ActivityScope
 				{
 					return null;
 				}
-				return AdmObjectBinder.BindToObject(this.baseObjectSearchResult, clientContext: null, isPipelined: false);
+				return AdmObjectBinder.BindToObject(this.baseObjectSearchResult, clientContext: null, pipelined: false);
 			}
 
 			private static AdmSearchResult CreateSearchResult(IAdmObject baseObject)
 			{
 				AdmSearchResult searchResult = new AdmSearchResult(baseObject.ObjectInfo.Path);
 				searchResult.Properties.Add(new AdmSearchResultProperty(
-					"objectGuid", ADSTYPEENUM.ADSTYPE_OCTET_STRING, baseObject.ObjectInfo.ObjectGuid.ToByteArray()));
+					"objectGuid", ADSTYPEENUM.ADSTYPE_OCTET_STRING, new object[] { baseObject.ObjectInfo.ObjectGuid.ToByteArray() }));
 
 				string objectClassName = AdsiHelper.GetObjectClassName(baseObject);
 				if (!String.IsNullOrEmpty(objectClassName))
 				{
 					searchResult.Properties.Add(new AdmSearchResultProperty(
-						"objectClass", ADSTYPEENUM.ADSTYPE_CASE_IGNORE_STRING, objectClassName));
+						"objectClass", ADSTYPEENUM.ADSTYPE_CASE_IGNORE_STRING, new object[] { objectClassName }));
 				}
 
 				return searchResult;

@@ -379,7 +379,7 @@ namespace Daldalio.Adaxes.Adsi.Exchange.Configuration
 		{
 			foreach (AdmSearchResult serverSearchResult
 				in DirectorySearcherBuilder.Default(context.ExchangeConfigurationContainerPath)
-					.PageSize(AdsiHelper.GetServerMaxPageSize(null))
+					.PageSize(AdsiHelper.GetServerMaxPageSize((string)null))
 					.AddPropertiesToLoad(new[]
 						{
 							"objectGuid",
@@ -461,7 +461,7 @@ namespace Daldalio.Adaxes.Adsi.Exchange.Configuration
 		{
 			foreach (AdmSearchResult mailboxDatabaseSearchResult
 				in DirectorySearcherBuilder.Default(context.ExchangeConfigurationContainerPath)
-					.PageSize(AdsiHelper.GetServerMaxPageSize(null))
+					.PageSize(AdsiHelper.GetServerMaxPageSize((string)null))
 					.AddPropertiesToLoad(new[]
 						{
 							"objectGuid",

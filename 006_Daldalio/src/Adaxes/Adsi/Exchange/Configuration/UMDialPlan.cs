@@ -37,7 +37,7 @@ namespace Daldalio.Adaxes.Adsi.Exchange.Configuration {
 			result.SearchResult.Properties.Add(
 				new AdmSearchResultProperty( "msExchUMNumberingPlanDigits",
 					ADSTYPEENUM.ADSTYPE_INTEGER,
-					numberOfDigitsInExtension));
+					new object[] { numberOfDigitsInExtension }));
 
 			// Phone context is omitted when null or empty, so no empty string attribute is
 			// emitted.
@@ -46,7 +46,7 @@ namespace Daldalio.Adaxes.Adsi.Exchange.Configuration {
 				result.SearchResult.Properties.Add(
 					new AdmSearchResultProperty( "msExchUMPhoneContext",
 						ADSTYPEENUM.ADSTYPE_CASE_IGNORE_STRING,
-						phoneContext));
+						new object[] { phoneContext }));
 
 			}
 
@@ -55,12 +55,12 @@ namespace Daldalio.Adaxes.Adsi.Exchange.Configuration {
 			result.SearchResult.Properties.Add(
 				new AdmSearchResultProperty( "msExchUMDialPlanURIType",
 					ADSTYPEENUM.ADSTYPE_INTEGER,
-					( int) uriType));
+					new object[] { ( int) uriType }));
 
 			result.SearchResult.Properties.Add(
 				new AdmSearchResultProperty( "msExchUMDialPlanVoipSecurity",
 					ADSTYPEENUM.ADSTYPE_INTEGER,
-					( int) voIPSecurity));
+					new object[] { ( int) voIPSecurity }));
 
 			return result;
 		}

@@ -36,28 +36,28 @@ namespace Daldalio.Adaxes.Adsi.Exchange.Configuration {
 				AdmSearchResultProperty property =
 					new AdmSearchResultProperty( "msExchUMMailboxPolicyDialPlanLink",
 						ADSTYPEENUM.ADSTYPE_DN_STRING,
-						dialPlan.DN.ToString());
+						new object[] { dialPlan.DN.ToString() });
 
 				result.SearchResult.Properties.Add( property);
 
 				AdmSearchResultProperty numberOfDigitsProperty =
 					new AdmSearchResultProperty( "msExchUMNumberingPlanDigits",
 						ADSTYPEENUM.ADSTYPE_INTEGER,
-						dialPlan.NumberOfDigitsInExtension);
+						new object[] { dialPlan.NumberOfDigitsInExtension });
 
 				result.SearchResult.Properties.Add( numberOfDigitsProperty);
 
 				AdmSearchResultProperty uriTypeProperty =
 					new AdmSearchResultProperty( "msExchUMDialPlanURIType",
 						ADSTYPEENUM.ADSTYPE_INTEGER,
-						( int) dialPlan.UriType);
+						new object[] { ( int) dialPlan.UriType });
 
 				result.SearchResult.Properties.Add( uriTypeProperty);
 
 				AdmSearchResultProperty voIPSecurityProperty =
 					new AdmSearchResultProperty( "msExchUMDialPlanVoipSecurity",
 						ADSTYPEENUM.ADSTYPE_INTEGER,
-						( int) dialPlan.VoIPSecurity);
+						new object[] { ( int) dialPlan.VoIPSecurity });
 
 				result.SearchResult.Properties.Add( voIPSecurityProperty);
 			}
@@ -67,7 +67,7 @@ namespace Daldalio.Adaxes.Adsi.Exchange.Configuration {
 				AdmSearchResultProperty property =
 					new AdmSearchResultProperty( "msExchUMPinPolicyMinPasswordLength",
 						ADSTYPEENUM.ADSTYPE_INTEGER,
-						minPinLength);
+						new object[] { minPinLength });
 
 				result.SearchResult.Properties.Add( property);
 			}

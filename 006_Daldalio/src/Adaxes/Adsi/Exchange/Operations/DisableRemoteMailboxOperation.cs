@@ -58,7 +58,7 @@ namespace Daldalio.Adaxes.Adsi.Exchange.Operations
                 throw CreateExchangeNotAvailableInDomain(targetObject);
 
             return new ExchangeRecipientInfo(
-                ExchangeRecipientType.None, ADM_EXCHANGE_VERSION.ADM_EXCHANGE_VERSION_NONE, organization, mailbox: null);
+                ExchangeRecipientType.None, ADM_EXCHANGE_VERSION.ADM_EXCHANGE_VERSION_NONE, organization, linkedMailboxPath: null);
         }
     }
 }
