@@ -161,7 +161,7 @@ namespace Daldalio.Adaxes.Adsi
 
                 if (result != null)
                 {
-                    adsObjPath = new AdsPath(result.AdsPath);
+                    adsObjPath = new AdsPath(result.AdsPath.ToString());
                 }
             }
 

@@ -232,7 +232,7 @@ namespace Daldalio.Adaxes.Adsi
             string server,
             Criteria criteria,
             bool oneObjectExpected,
-            string[] requestedAttributes)
+            params string[] requestedAttributes)
         {
             // The connector is chosen from the server name, and the forest is then resolved
             // through that connector's server info.

@@ -92,7 +92,7 @@ namespace Daldalio.Adaxes.Adsi.Exchange.Operations
                     break;
             }
 
-            AdmExecutionLogEntry logEntry = new AdmExecutionLogEntry(resultCode, msgType, message, functionName: null);
+            AdmExecutionLogEntry logEntry = new AdmExecutionLogEntry(resultCode, msgType, message, source: null);
             logEntries.Add(logEntry);
         }
 
