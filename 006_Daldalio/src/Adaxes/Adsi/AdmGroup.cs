@@ -32,6 +32,7 @@ using Daldalio.Adaxes.Resources;
 using Daldalio.Adaxes.Utils;
 using Daldalio.Adaxes.Utils.EventBus;
 using Daldalio.Adaxes.Utils.SystemLog;
+using Daldalio.Adaxes.Interop.Adsi.Search;
 
 using SearchResult = Daldalio.Adaxes.Adsi.Search.AdmSearchResult;
 

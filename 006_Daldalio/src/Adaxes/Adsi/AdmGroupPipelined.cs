@@ -10,6 +10,8 @@ namespace Daldalio.Adaxes.Adsi {
   using Daldalio.Adaxes.Ldap;
   using System.Runtime.InteropServices;
   using System;
+  using Daldalio.Adaxes.Interop.Adsi.BusinessUnits;
+  using Daldalio.Adaxes.Interop.Adsi.ScheduledTasks;
 
   [ComVisible(true)]
   public partial class AdmGroupPipelined

@@ -8,6 +8,7 @@ using Daldalio.Adaxes.Directory.Connectors;
 using Daldalio.Adaxes.Directory.Connectors.OnPremise;
 using Daldalio.Adaxes.Interop.Adsi.PersistentObjects;
 using Daldalio.Adaxes.Utils;
+using Daldalio.Adaxes.Directory.Connectors.Azure;
 
 namespace Daldalio.Adaxes.Adsi {
     /// <summary>

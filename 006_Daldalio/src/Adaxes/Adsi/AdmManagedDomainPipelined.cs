@@ -10,6 +10,7 @@ using Daldalio.Adaxes.Interop.Adsi.DataTypes;
 using Daldalio.Adaxes.Interop.Adsi.PersistentObjects;
 using Daldalio.Adaxes.Utils;
 using Daldalio.Adaxes.Utils.Security;
+using Daldalio.Adaxes.Directory.Connectors.Azure;
 
 namespace Daldalio.Adaxes.Adsi
 {

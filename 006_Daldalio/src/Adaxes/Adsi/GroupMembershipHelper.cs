@@ -16,6 +16,7 @@ using Daldalio.Adaxes.Interop.Adsi;
 using Daldalio.Adaxes.Ldap;
 using Daldalio.Adaxes.Utils;
 using Daldalio.Adaxes.Adsi.Utils;
+using Daldalio.Adaxes.Adsi.Exceptions;
 
 namespace Daldalio.Adaxes.Adsi
 {

@@ -13,6 +13,7 @@ using Daldalio.Adaxes.Directory.Configuration;
 using Daldalio.Adaxes.Directory.ServerInfo;
 using Daldalio.Adaxes.Interop.Adsi;
 using Daldalio.Adaxes.Adsi.Utils;
+using Daldalio.Adaxes.Adsi.Search;
 namespace Daldalio.Adaxes.Adsi
 {
 	/// <summary>

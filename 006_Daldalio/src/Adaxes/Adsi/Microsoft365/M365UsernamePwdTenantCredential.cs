@@ -3,6 +3,7 @@ using Daldalio.Adaxes.Adsi;
 using Daldalio.Adaxes.Interop.Adsi.Microsoft365;
 using Daldalio.Adaxes.Resources;
 using Daldalio.Adaxes.Utils;
+using Daldalio.Adaxes.Adsi.CloudServices;
 
 namespace Daldalio.Adaxes.Adsi.Microsoft365;
 

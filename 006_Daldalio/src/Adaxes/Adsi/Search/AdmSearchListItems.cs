@@ -7,6 +7,7 @@ using Daldalio.Adaxes.Interop;
 using Daldalio.Adaxes.Interop.Adsi.ListItems;
 using Daldalio.Adaxes.Interop.Adsi.Search;
 using Daldalio.Adaxes.Resources;
+using Daldalio.Adaxes.Adsi.ListItems;
 
 namespace Daldalio.Adaxes.Adsi.Search
 {

@@ -5,6 +5,7 @@ using Daldalio.Adaxes.Interop.Adsi;
 using Daldalio.Adaxes.Interop.Adsi.CloudServices.Office365;
 using Daldalio.Adaxes.Utils;
 using System.Net;
+using Daldalio.Adaxes.Adsi.Search;
 
 namespace Daldalio.Adaxes.Adsi.CloudServices.Office365
 {

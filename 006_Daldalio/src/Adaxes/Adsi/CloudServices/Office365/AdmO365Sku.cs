@@ -1,5 +1,6 @@
 using Daldalio.Adaxes.Adsi.CloudServices.Office365;
 using Daldalio.Adaxes.Interop.Adsi.CloudServices.Office365;
+using Daldalio.Adaxes.Adsi.Search;
 
 namespace Daldalio.Adaxes.Adsi.CloudServices.Office365
 {

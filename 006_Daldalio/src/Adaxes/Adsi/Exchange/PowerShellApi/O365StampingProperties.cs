@@ -3,6 +3,7 @@ using System.Collections.Generic;
 
 using Daldalio.Adaxes.Interop.Adsi;
 using Daldalio.Adaxes.Adsi.Utils;
+using Daldalio.Adaxes.Adsi.Search;
 
 namespace Daldalio.Adaxes.Adsi.Exchange.PowerShellApi
 {

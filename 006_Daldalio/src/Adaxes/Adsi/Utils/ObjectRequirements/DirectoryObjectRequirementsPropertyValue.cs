@@ -7,6 +7,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
+using Daldalio.Adaxes.Interop.Adsi.PersistentObjects;
 using SaAttributeNames = Daldalio.Adaxes.Schema.AttributeNames;
 using SaClassNames = Daldalio.Adaxes.Schema.ClassNames;
 using StringComparison = System.StringComparison;
