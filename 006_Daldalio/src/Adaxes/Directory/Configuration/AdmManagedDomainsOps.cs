@@ -482,7 +482,7 @@ namespace Daldalio.Adaxes.Directory.Configuration
 				{
 					// Failures are logged and the previous cache stays in place; the next change
 					// or query with a different sequence number retries.
-					Logger.Log(1300, new SystemLog.LogMessageOptions() { Exception = exc });
+					Logger.Log(1300, new Utils.SystemLog.LogMessageOptions() { Exception = exc });
 				}
 				finally
 				{

@@ -88,7 +88,7 @@ namespace Daldalio.Adaxes.Directory.Configuration
 			}
 			else
 			{
-				OnStop((int)HResults.E_FAIL, e.Message);
+				OnStop((int)Interop.ComHresult.E_FAIL, e.Message);
 			}
 		}
 

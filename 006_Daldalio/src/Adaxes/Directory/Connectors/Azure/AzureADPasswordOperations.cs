@@ -62,7 +62,7 @@ internal class AzureADPasswordOperations : DirectoryConnectorPasswordOperations<
         var onPremPasswordNeverExpires = Connector.GetObject(objectPath, ["userAccountControl"], true, context)?.GetValue<int?>("userAccountControl");
         // Only the "password never expires" flag gives an answer, and that answer is
         // long.MaxValue.
-        if (onPremPasswordNeverExpires is {} && ((onPremPasswordNeverExpires.Value & (int)ADS_USER_FLAG_ENUM.ADS_UF_DONT_EXPIRE_PASSWD) != 0))
+        if (onPremPasswordNeverExpires is {} && ((onPremPasswordNeverExpires.Value & (int)Interop.Adsi.PersistentObjects.ADS_USER_FLAG_ENUM.ADS_UF_DONT_EXPIRE_PASSWD) != 0))
         {
             return long.MaxValue;
         }

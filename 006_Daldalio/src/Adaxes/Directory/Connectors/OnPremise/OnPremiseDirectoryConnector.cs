@@ -656,7 +656,7 @@ namespace Daldalio.Adaxes.Directory.Connectors.OnPremise
 			// userAccountControl does not.
 			long value = GetPropertyValue<int>(objectPath, "msDS-User-Account-Control-Computed", context);
 
-			return (value & (long)UserAccountControl.ADS_UF_LOCKOUT) != 0;
+			return (value & (long)ADS_USER_FLAG_ENUM.ADS_UF_LOCKOUT) != 0;
 		}
 
 		/// <summary>

@@ -293,7 +293,7 @@ namespace Daldalio.Adaxes.Directory.Connectors.OnPremise.HomeDirectory
 							AdsiStrings.ErrorFailedToMoveFollowingFilesTemplate, sb);
 					}
 
-					Logger.Log(filesNotMoved.Count == 1 ? 1110 : 1111, sb, (SystemLog.LogMessageOptions)null);
+					Logger.Log(filesNotMoved.Count == 1 ? 1110 : 1111, sb, (Utils.SystemLog.LogMessageOptions)null);
 					// When some objects did move, the result is only a warning so that the new
 					// location is still recorded.
 					if (fileSystemObjectPaths.Count == filesNotMoved.Count)
@@ -320,7 +320,7 @@ namespace Daldalio.Adaxes.Directory.Connectors.OnPremise.HomeDirectory
 						sourceDirectoryInfo.FullName, e.Message);
 					//.Net doesn't specify results to be localized.
 					message = FormattedMessageUtils.EnsureAccuracy(message);
-					Logger.Log(1112, new object[] { sourceDirectoryInfo.FullName, e.Message }, new SystemLog.LogMessageOptions { Exception = e }, null);
+					Logger.Log(1112, new object[] { sourceDirectoryInfo.FullName, e.Message }, new Utils.SystemLog.LogMessageOptions { Exception = e }, null);
 					AdmExecutionLogEntry logEntry = new AdmExecutionLogEntry(1, MessageType.Warning, message, null);
 					LogEntries.Add(logEntry);
 				}

@@ -136,8 +136,8 @@ namespace Daldalio.Adaxes.Directory.Connectors.OnPremise.HomeDirectory
 					return false;
 				}
 
-				DirectoryComException e = new ComExceptionBuilder(ComHresult.FromWin32(res), null).CreateException();
-				Logger.Log(1106, res, new SystemLog.LogMessageOptions { Exception = e });
+				DirectoryComException e = new Adsi.ComExceptionBuilder(ComHresult.FromWin32(res), null).CreateException();
+				Logger.Log(1106, res, new Utils.SystemLog.LogMessageOptions { Exception = e });
 				throw e;
 			}
 			finally
@@ -211,7 +211,7 @@ namespace Daldalio.Adaxes.Directory.Connectors.OnPremise.HomeDirectory
 				}
 				else
 				{
-					throw new ComExceptionBuilder(ComHresult.FromWin32(res), null).CreateException();
+					throw new Adsi.ComExceptionBuilder(ComHresult.FromWin32(res), null).CreateException();
 				}
 			}
 			finally
@@ -273,7 +273,7 @@ namespace Daldalio.Adaxes.Directory.Connectors.OnPremise.HomeDirectory
 			}
 			else
 			{
-				return new ComExceptionBuilder(ComHresult.FromWin32(winErrorCode), null).CreateException();
+				return new Adsi.ComExceptionBuilder(ComHresult.FromWin32(winErrorCode), null).CreateException();
 			}
 		}
 	}
