@@ -116,7 +116,7 @@ namespace Daldalio.Adaxes.Directory.Configuration
 				{
 					foreach (ManagedDomain domain in managedDomains.Values)
 					{
-						types |= domain.DirectoryType;
+						types |= (DirectoryTypes)domain.DirectoryType;
 
 						// Stops early once both directory types are seen, because no later domain
 						// can add another flag.

@@ -4273,7 +4273,7 @@ namespace Daldalio.Adaxes.Directory.EditValues
                 new ServiceSchemaPropertySyntaxDetector(ServiceDirectorySchemaProvider.Schema))
             {
                 ObjectClass = objectClassName,
-                DirectoryTypes = parameters.DirectoryObject.DirectoryType
+                DirectoryTypes = (DirectoryTypes)parameters.DirectoryObject.DirectoryType
             };
 
             var defaultValueMap = new Dictionary<string, object?[]>(

@@ -88,7 +88,7 @@ namespace Daldalio.Adaxes.Directory.Connectors.Azure.Executors
                         {
                             AddAllowExternalSendersModification(onPremObj, mod);
                         }
-                        else if (AzureADDirectorySchema.Instance.GetAttributeType(mod.PropertyName).Syntax.Type == ADSTYPEENUM.ADSTYPE_DN_STRING)
+                        else if (AzureADDirectorySchema.Instance.GetAttributeType(mod.PropertyName).Syntax.Type == SyntaxType.DN)
                         {
                             AddDNModification(onPremObj, mod, mod.PropertyName);
                         }

@@ -5,6 +5,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading;
 
+using Daldalio.Adaxes.Adsi;
 using Daldalio.Adaxes.Adsi.Search;
 using Daldalio.Adaxes.Adsi.Utils;
 using Daldalio.Adaxes.Directory.Configuration;

@@ -77,7 +77,7 @@ namespace Daldalio.Adaxes.Directory.Connectors.Azure.Executors
             }
             catch (Exception e)
             {
-                throw e.ToComException();
+                throw AzureADExceptionHelper.ToComException(e);
             }
 
             // A new RDN whose readable value equals the current leaf is treated as no rename, so
@@ -155,7 +155,7 @@ namespace Daldalio.Adaxes.Directory.Connectors.Azure.Executors
                 throw new Adsi.Exceptions.DirectoryComException(message, Interop.ComHresult.FromWin32(Interop.COMConstants.ERROR_DS_UNWILLING_TO_PERFORM));
             }
 
-            throw e.ToComException();
+            throw AzureADExceptionHelper.ToComException(e);
         }
 
         /// <summary>
@@ -474,7 +474,7 @@ namespace Daldalio.Adaxes.Directory.Connectors.Azure.Executors
             }
             catch (Exception e)
             {
-                throw e.ToComException();
+                throw AzureADExceptionHelper.ToComException(e);
             }
         }
     }
