@@ -14,7 +14,7 @@ internal static class ExchangeRecipientInfoExtensions
     {
         if (recipientInfo == null)
         {
-            return ADM_EXCHANGERECIPIENTTYPE_ENUM.ADMEXCHANGERECIPIENTTYPE_ENUM_NONE;
+            return ADM_EXCHANGERECIPIENTTYPE_ENUM.ADM_EXCHANGERECIPIENTTYPE_NONE;
         }
 
         // The INTERNAL list must stay in step with IsMailboxEnabled and the EXTERNAL list with
@@ -22,7 +22,7 @@ internal static class ExchangeRecipientInfoExtensions
         switch (recipientInfo.RecipientType)
         {
         case ExchangeRecipientType.None:
-            return ADM_EXCHANGERECIPIENTTYPE_ENUM.ADMEXCHANGERECIPIENTTYPE_ENUM_NONE;
+            return ADM_EXCHANGERECIPIENTTYPE_ENUM.ADM_EXCHANGERECIPIENTTYPE_NONE;
 
         case ExchangeRecipientType.MailGroup:
         case ExchangeRecipientType.UnifiedGroup:
@@ -53,7 +53,7 @@ internal static class ExchangeRecipientInfoExtensions
     {
         if (recipientInfo == null || recipientInfo.RecipientType == ExchangeRecipientType.None)
         {
-            return ADM_EXCHANGERECIPIENTLOCATION_ENUM.ADMEXCHANGERECIPIENTLOCATION_ENUM_NONE;
+            return ADM_EXCHANGERECIPIENTLOCATION_ENUM.ADM_EXCHANGERECIPIENTLOCATION_NONE;
         }
 
         // A master account is checked before the organization is read, so its location is reported
@@ -66,10 +66,10 @@ internal static class ExchangeRecipientInfoExtensions
         // Any location other than ExchangeOnline is reported as on-premises.
         if (recipientInfo.Organization.Location == ExchangeLocation.ExchangeOnline)
         {
-            return ADM_EXCHANGERECIPIENTLOCATION_ENUM.ADMEXCHANGERECIPIENTLOCATION_ENUM_EXCHANGE_ONLINE;
+            return ADM_EXCHANGERECIPIENTLOCATION_ENUM.ADM_EXCHANGERECIPIENTLOCATION_EXCHANGEONLINE;
         }
 
-        return ADM_EXCHANGERECIPIENTLOCATION_ENUM.ADMEXCHANGERECIPIENTLOCATION_ENUM_ONPREMISE;
+        return ADM_EXCHANGERECIPIENTLOCATION_ENUM.ADM_EXCHANGERECIPIENTLOCATION_ONPREMISE;
     }
 
     /// <summary>
@@ -95,25 +95,25 @@ internal static class ExchangeRecipientInfoExtensions
         // A linked mailbox master account is reported as an ordinary user mailbox, not as a linked
         // mailbox.
         case ExchangeRecipientType.LinkedMailboxMasterAccount:
-            return ADM_EXCHANGE_MAILBOXTYPE_ENUM.ADM_EXCHANGE_MAILBOXTYPE_USERMAILBOX;
+            return ADM_EXCHANGE_MAILBOXTYPE_ENUM.ADM_EXCHANGE_MAILBOXTYPE_USER;
 
         case ExchangeRecipientType.SharedMailbox:
-            return ADM_EXCHANGE_MAILBOXTYPE_ENUM.ADM_EXCHANGE_MAILBOXTYPE_SHAREDMAILBOX;
+            return ADM_EXCHANGE_MAILBOXTYPE_ENUM.ADM_EXCHANGE_MAILBOXTYPE_SHARED;
 
         case ExchangeRecipientType.RoomMailbox:
-            return ADM_EXCHANGE_MAILBOXTYPE_ENUM.ADM_EXCHANGE_MAILBOXTYPE_ROOMMAILBOX;
+            return ADM_EXCHANGE_MAILBOXTYPE_ENUM.ADM_EXCHANGE_MAILBOXTYPE_ROOM;
 
         case ExchangeRecipientType.EquipmentMailbox:
-            return ADM_EXCHANGE_MAILBOXTYPE_ENUM.ADM_EXCHANGE_MAILBOXTYPE_EQUIPMENTMAILBOX;
+            return ADM_EXCHANGE_MAILBOXTYPE_ENUM.ADM_EXCHANGE_MAILBOXTYPE_EQUIPMENT;
 
         case ExchangeRecipientType.LinkedMailbox:
-            return ADM_EXCHANGE_MAILBOXTYPE_ENUM.ADM_EXCHANGE_MAILBOXTYPE_LINKEDMAILBOX;
+            return ADM_EXCHANGE_MAILBOXTYPE_ENUM.ADM_EXCHANGE_MAILBOXTYPE_LINKED;
 
         case ExchangeRecipientType.PublicFolderMailbox:
-            return ADM_EXCHANGE_MAILBOXTYPE_ENUM.ADM_EXCHANGE_MAILBOXTYPE_PUBLICFOLDERMAILBOX;
+            return ADM_EXCHANGE_MAILBOXTYPE_ENUM.ADM_EXCHANGE_MAILBOXTYPE_PUBLICFOLDER;
 
         case ExchangeRecipientType.SystemMailbox:
-            return ADM_EXCHANGE_MAILBOXTYPE_ENUM.ADM_EXCHANGE_MAILBOXTYPE_SYSTEMMAILBOX;
+            return ADM_EXCHANGE_MAILBOXTYPE_ENUM.ADM_EXCHANGE_MAILBOXTYPE_SYSTEM;
 
         default:
             return ADM_EXCHANGE_MAILBOXTYPE_ENUM.ADM_EXCHANGE_MAILBOXTYPE_NONE;

@@ -37,7 +37,7 @@ namespace Daldalio.Adaxes.Adsi.Exchange.Operations
         {
             // For a cloud directory object the flags are written to its on-premises sync source.
             // The argument false lets a missing source give null, which skips the update.
-            IAdmObject unlinkTarget = this.PureRecipient.DirectoryType == Directory.DirectoryType.AzureActiveDirectory ?
+            IAdmObject unlinkTarget = this.PureRecipient.DirectoryType == Directory.DirectoryType.AzureAD ?
                 PureRecipient.GetOnPremiseSyncSource(false) :
                 PureRecipient;
 
@@ -82,19 +82,19 @@ namespace Daldalio.Adaxes.Adsi.Exchange.Operations
 
             switch (this.mailboxType)
             {
-                case ADM_MAILBOXTYPEFORCONVERSION_ENUM.ADM_MAILBOXTYPE_REGULAR:
+                case ADM_MAILBOXTYPEFORCONVERSION_ENUM.ADM_MAILBOXTYPEFORCONVERSION_REGULAR:
                     actionName = ActionNameTemplates.ConvertToRegularMailboxPresentCapitalized;
                     break;
 
-                case ADM_MAILBOXTYPEFORCONVERSION_ENUM.ADM_MAILBOXTYPE_SHARED:
+                case ADM_MAILBOXTYPEFORCONVERSION_ENUM.ADM_MAILBOXTYPEFORCONVERSION_SHARED:
                     actionName = ActionNameTemplates.ConvertToSharedMailboxPresentCapitalized;
                     break;
 
-                case ADM_MAILBOXTYPEFORCONVERSION_ENUM.ADM_MAILBOXTYPE_ROOM:
+                case ADM_MAILBOXTYPEFORCONVERSION_ENUM.ADM_MAILBOXTYPEFORCONVERSION_ROOM:
                     actionName = ActionNameTemplates.ConvertToRoomMailboxPresentCapitalized;
                     break;
 
-                case ADM_MAILBOXTYPEFORCONVERSION_ENUM.ADM_MAILBOXTYPE_EQUIPMENT:
+                case ADM_MAILBOXTYPEFORCONVERSION_ENUM.ADM_MAILBOXTYPEFORCONVERSION_EQUIPMENT:
                     actionName = ActionNameTemplates.ConvertToEquipmentrMailboxPresentCapitalized;
                     break;
 
