@@ -527,7 +527,7 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions
             }
 
             return context.DisplayDataHelper.GetObjectDisplayName(
-                group, 
+                (IAdmObject)group, 
                 objectDisplayNameOptions);
         }
 
