@@ -149,7 +149,7 @@ namespace Daldalio.Adaxes
 			}
 			catch (Exception ex)
 			{
-				Logger.Log(LogMessageId.ConfigurationParameterCacheUpdate, 
+				Logger.Log(Utils.SystemLog.LogMessagesService.ErrorReloadConfigParamCache, 
 					new LogMessageOptions { Exception = ex }, null);
 			}
 		}

@@ -347,7 +347,7 @@ namespace Daldalio.Adaxes.ApprovalRequests
       {
         // Failures are logged and swallowed; the request keeps adm-RequestProcessed unset and is
         // retried later.
-        Logger.Log(LogMessageId.UnableToProcessApprovalRequest,
+        Logger.Log(LogMessagesService.ErrorProcessApprovalRequest,
           new object[] { requestObject.ObjectInfo.ObjectGuid, approvalRequest.DescriptionOfOperationToApprove },
           new LogMessageOptions { Exception = e }, null);
       }

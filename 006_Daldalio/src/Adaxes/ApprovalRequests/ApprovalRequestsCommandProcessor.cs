@@ -370,11 +370,11 @@ namespace Daldalio.Adaxes.ApprovalRequests
                     if (ex.ErrorCode == ComHresult.E_ADS_PROPERTY_NOT_FOUND)
                     {
                         string objectName = ObjectNameHelper.GetObjectNameForErrorMessage((IADs)approver);
-                        Logger.Log(LogMessageId.ApprovalRequestNoRequestorEmail, objectName);
+                        Logger.Log(SystemLog.LogMessagesService.ErrorEmailForApproverIsNotSpecified, objectName);
                         continue;
                     }
 
-                    Logger.Log(LogMessageId.ApproverNotEmailReadError, new SystemLog.LogMessageOptions() { Exception = ex });
+                    Logger.Log(SystemLog.LogMessagesService.ErrorEmailForApproverIsNotSpecified, new SystemLog.LogMessageOptions() { Exception = ex });
                     continue;
                 }
 
@@ -515,7 +515,7 @@ namespace Daldalio.Adaxes.ApprovalRequests
             }
             catch (Exception ex)
             {
-                Logger.Log(LogMessageId.MailNotificationNotSent, new SystemLog.LogMessageOptions() { Exception = ex });
+                Logger.Log(SystemLog.LogMessagesService.ErrorFailedToSendApprovalInvitation, new SystemLog.LogMessageOptions() { Exception = ex });
             }
         }
 
@@ -532,7 +532,7 @@ namespace Daldalio.Adaxes.ApprovalRequests
             }
             catch (Exception ex)
             {
-                Logger.Log(LogMessageId.MailNotificationNotSent, new SystemLog.LogMessageOptions() { Exception = ex });
+                Logger.Log(SystemLog.LogMessagesService.ErrorFailedToSendApprovalRequestProcessedNotification, new SystemLog.LogMessageOptions() { Exception = ex });
             }
         }
 
@@ -615,11 +615,11 @@ namespace Daldalio.Adaxes.ApprovalRequests
                 string objectName = ObjectNameHelper.GetObjectNameForErrorMessage((IADs)requestor);
                 if (ex.ErrorCode == ComHresult.E_ADS_PROPERTY_NOT_FOUND)
                 {
-                    Logger.Log(LogMessageId.RequestorNoEmail, objectName);
+                    Logger.Log(SystemLog.LogMessagesService.ErrorEmailForApprovalRequestorIsNotSpecified, objectName);
                 }
                 else
                 {
-                    Logger.Log(LogMessageId.RequestorEmailReadError, objectName, new SystemLog.LogMessageOptions() { Exception = ex });
+                    Logger.Log(SystemLog.LogMessagesService.ErrorEmailForApprovalRequestorIsNotSpecified, objectName, new SystemLog.LogMessageOptions() { Exception = ex });
                 }
                 return;
             }
@@ -824,11 +824,11 @@ namespace Daldalio.Adaxes.ApprovalRequests
                 string objectName = ObjectNameHelper.GetObjectNameForErrorMessage((IADs)requestor);
                 if (ex.ErrorCode == ComHresult.E_ADS_PROPERTY_NOT_FOUND)
                 {
-                    Logger.Log(LogMessageId.RequestorNoEmailError, objectName);
+                    Logger.Log(SystemLog.LogMessagesService.ErrorEmailForRequestorOfFailedOperationIsNotSpecified, objectName);
                 }
                 else
                 {
-                    Logger.Log(LogMessageId.RequestorEmailErrorReadError, objectName, new SystemLog.LogMessageOptions() { Exception = ex });
+                    Logger.Log(SystemLog.LogMessagesService.ErrorEmailForRequestorOfFailedOperationIsNotSpecified, objectName, new SystemLog.LogMessageOptions() { Exception = ex });
                 }
                 return;
             }
@@ -1034,7 +1034,7 @@ namespace Daldalio.Adaxes.ApprovalRequests
             {
                 if (exception != null)
                 {
-                    Logger.Log(LogMessageId.NotificationUndelivered, args.Message.To, new SystemLog.LogMessageOptions() { Exception = exception });
+                    Logger.Log(SystemLog.LogMessagesService.ErrorFailedToSendApprovalRequestNotificationTo, args.Message.To, new SystemLog.LogMessageOptions() { Exception = exception });
                 }
                 else if (args.OnSuccessfulSend != null)
                 {
@@ -1422,7 +1422,7 @@ namespace Daldalio.Adaxes.ApprovalRequests
 
                 SetDefaultNotificationTemplateSettings(requestsContainerCom);
 
-                Logger.Log(LogMessageId.SetDefaultNotificationTemplateSettings);
+                Logger.Log(SystemLog.LogMessagesService.DefaultApprovalNotificationSettingsApplied);
             }
         }
 
@@ -1514,7 +1514,7 @@ namespace Daldalio.Adaxes.ApprovalRequests
             }
             catch (Exception ex)
             {
-                Logger.Log(LogMessageId.ApprovalRequestCreationAdditionalStepError, new SystemLog.LogMessageOptions() { Exception = ex });
+                Logger.Log(SystemLog.LogMessagesService.ErrorUpdateDescriptionOfOperationToApprove, new SystemLog.LogMessageOptions() { Exception = ex });
             }
 
             IAdmApprovalRequest4 request = (IAdmApprovalRequest4)RequestsContainer.Create("adm-ApprovalRequest", AdsiHelper.GenerateRdn("adm-ApprovalRequest"));
@@ -2452,7 +2452,7 @@ namespace Daldalio.Adaxes.ApprovalRequests
                     }
                     catch (Exception ex)
                     {
-                        Logger.Log(LogMessageId.MailNotificationNotSent, new SystemLog.LogMessageOptions() { Exception = ex });
+                        Logger.Log(SystemLog.LogMessagesService.UnhandledExceptionId, new SystemLog.LogMessageOptions() { Exception = ex });
                         name = Strings.NotAvailable;
                     }
                 }
@@ -3270,7 +3270,7 @@ namespace Daldalio.Adaxes.ApprovalRequests
                         context = null;
 
                         string initiatorName = ObjectNameHelper.GetObjectNameForErrorMessage((IADs)initiator);
-                        Logger.Log(LogMessageId.FailedToCreateInitiatorContext, initiatorName, new SystemLog.LogMessageOptions() { Exception = ex });
+                        Logger.Log(SystemLog.LogMessagesService.ErrorFailedToCreateClientContextForUser, initiatorName, new SystemLog.LogMessageOptions() { Exception = ex });
                     }
                 }
 
@@ -3293,7 +3293,7 @@ namespace Daldalio.Adaxes.ApprovalRequests
                 string[] warnings = this.valueReferencesResolver.Warnings;
                 if ((warnings != null) && (warnings.Length > 0))
                 {
-                    Logger.Log(LogMessageId.ApprovalRequestWarningOnResolvingValRefs, new SystemLog.LogMessageOptions() { AdditionalInfo = string.Join(Environment.NewLine, warnings) });
+                    Logger.Log(SystemLog.LogMessagesService.WarningApprovalRequestNotificationValueReferences, new SystemLog.LogMessageOptions() { AdditionalInfo = string.Join(Environment.NewLine, warnings) });
                 }
 
                 if (html)
