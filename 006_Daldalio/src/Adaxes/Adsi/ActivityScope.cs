@@ -329,7 +329,7 @@ namespace Daldalio.Adaxes.Adsi
             {
                 // Results whose path is not DN-based are never added to the map, so neither
                 // operation returns them.
-                if (searchResult.AdsPath.PathType == AdsPathType.AdsPathTypeDN)
+                if (searchResult.AdsPath.PathType == AdsPathType.DN)
                 {
                     // When DNs repeat, ignoring case, only the first result is kept and the rest
                     // are dropped.
@@ -412,13 +412,13 @@ namespace Daldalio.Adaxes.Adsi
             {
                 switch (type)
                 {
-                    case ADM_SCOPEBASEOBJECTTYPE_ENUM.ADM_SCOPE_CONTAINER:
+                    case ADM_SCOPEBASEOBJECTTYPE_ENUM.ADM_SCOPEBASEOBJECTTYPE_CONTAINER:
                         return 1;
                     case ADM_SCOPEBASEOBJECTTYPE_ENUM.ADM_SCOPE_DOMAIN:
                         return 2;
                     case ADM_SCOPEBASEOBJECTTYPE_ENUM.ADM_SCOPE_OU:
                         return 3;
-                    case ADM_SCOPEBASEOBJECTTYPE_ENUM.ADM_SCOPE_GROUP:
+                    case ADM_SCOPEBASEOBJECTTYPE_ENUM.ADM_SCOPEBASEOBJECTTYPE_GROUP:
                         return 4;
                     case ADM_SCOPEBASEOBJECTTYPE_ENUM.ADM_SCOPE_USER:
                         return 5;

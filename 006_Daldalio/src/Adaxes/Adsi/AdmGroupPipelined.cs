@@ -146,7 +146,7 @@ namespace Daldalio.Adaxes.Adsi {
           return null;
         }
 
-        if (groupDomain.DirectoryType == DirectoryType.ActiveDirectory) {
+        if (groupDomain.DirectoryType == DirectoryType.OnPremise) {
           if (!StringComparer.OrdinalIgnoreCase.Equals(memberDomain.ForestName, groupDomain.ForestName)) {
             //  Members from another forest are stored as foreign security principals
             var memberSid = GetObjectSid(memberPath);
@@ -163,7 +163,7 @@ namespace Daldalio.Adaxes.Adsi {
           // Across domains in the same forest the member attribute holds a DN, so a non-DN path is
           // bound to get its DN.
           if (!StringComparer.OrdinalIgnoreCase.Equals(memberDomain.Name, groupDomain.Name)) {
-            if (memberPath.PathType == AdsPathType.Dn) {
+            if (memberPath.PathType == AdsPathType.DN) {
               return Compare("member", memberPath.DN);
             }
             var memberObject = AdmObjectBinder.BindToObject(memberPath, null, false, null);

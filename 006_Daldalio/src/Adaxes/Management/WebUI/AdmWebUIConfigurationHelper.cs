@@ -12,6 +12,7 @@ using Daldalio.Adaxes.Reports;
 using System.Xml.Linq;
 using Daldalio.Adaxes.Backend;
 using Daldalio.Adaxes.Utils;
+using Daldalio.Adaxes.Adsi.Exceptions;
 
 namespace Daldalio.Adaxes.Management.WebUI
 {
@@ -556,7 +557,7 @@ namespace Daldalio.Adaxes.Management.WebUI
             AdmReportArguments reportArguments = new AdmReportArguments(reportId, null);
 
             AdmReportScope reportScope = new AdmReportScope(
-                Interop.Adsi.Reports.ADM_REPORTSCOPETYPE_ENUM.ADM_REPORTSCOPETYPE_CONTAINER);
+                Interop.Adsi.Reports.ADM_REPORTSCOPETYPE_ENUM.ADM_REPORTSCOPETYPE_LOCATION);
             Interop.Adsi.Reports.IAdmReportPredefinedObject obj = reportScope.CreateBaseObject();
             reportScope.BaseObjects = new Interop.Adsi.Reports.IAdmReportPredefinedObject[] { obj };
 

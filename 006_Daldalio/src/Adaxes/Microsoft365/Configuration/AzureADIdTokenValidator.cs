@@ -112,7 +112,7 @@ namespace Daldalio.Adaxes.Microsoft365.Configuration
 					.ConfigureAwait(continueOnCapturedContext: false);
 				// Every validation failure surfaces as a bad username or password, so the sign-in
 				// is handled like any other failed logon.
-				throw new LogonFailureException(Adsi.LogonFailureReason.UnknownUsernameOrBadPassword,
+				throw new LogonFailureException(Adsi.LogonFailureReason.InvalidCredentials,
 					errorMessage, innerException: null);
 			}
 
@@ -129,7 +129,7 @@ namespace Daldalio.Adaxes.Microsoft365.Configuration
 
 		private void ManagedDomainServices_Registration(object sender, ManagedDomainRegistrationEventArgs e)
 		{
-			if (e.ManagedDomain.DirectoryType != Directory.DirectoryType.AzureActiveDirectory)
+			if (e.ManagedDomain.DirectoryType != Directory.DirectoryType.AzureAD)
 			{
 				return;
 			}

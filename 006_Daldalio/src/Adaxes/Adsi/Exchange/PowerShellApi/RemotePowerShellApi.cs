@@ -458,7 +458,7 @@ namespace Daldalio.Adaxes.Adsi.Exchange.PowerShellApi
             // request.
             cmd.BadItemLimit = operation.BadItemLimit;
             // LargeItemLimit is sent only to Exchange 2013 and later.
-            if (ExchangeVersion >= ADM_EXCHANGE_VERSION.ADM_EXCHVER_2013)
+            if (ExchangeVersion >= ADM_EXCHANGE_VERSION.ADM_EXCHANGE_2013)
             {
                 cmd.LargeItemLimit = operation.LargeItemLimit;
             }
@@ -750,15 +750,15 @@ namespace Daldalio.Adaxes.Adsi.Exchange.PowerShellApi
             switch (psValue)
             {
                 case DevicePolicyApplicationStatus.NotApplied:
-                    return ADM_MOBILE_DEVICE_POLICY_APPSTATUS_ENUM.ADM_EXCHANGE_MOBILE_DEVICE_POLICY_APPSTATUS_NOTAPPLIED;
+                    return ADM_MOBILE_DEVICE_POLICY_APPSTATUS_ENUM.ADM_MOBILE_DEVICE_POLICY_APPSTATUS_NOTAPPLIED;
                 case DevicePolicyApplicationStatus.AppliedInFull:
-                    return ADM_MOBILE_DEVICE_POLICY_APPSTATUS_ENUM.ADM_EXCHANGE_MOBILE_DEVICE_POLICY_APPSTATUS_FULLYAPPLIED;
+                    return ADM_MOBILE_DEVICE_POLICY_APPSTATUS_ENUM.ADM_MOBILE_DEVICE_POLICY_APPSTATUS_APPLIEDINFULL;
                 case DevicePolicyApplicationStatus.PartiallyApplied:
-                    return ADM_MOBILE_DEVICE_POLICY_APPSTATUS_ENUM.ADM_EXCHANGE_MOBILE_DEVICE_POLICY_APPSTATUS_PARTIALLYAPPLIED;
+                    return ADM_MOBILE_DEVICE_POLICY_APPSTATUS_ENUM.ADM_MOBILE_DEVICE_POLICY_APPSTATUS_PARTIALLYAPPLIED;
                 case DevicePolicyApplicationStatus.ExternallyManaged:
-                    return ADM_MOBILE_DEVICE_POLICY_APPSTATUS_ENUM.ADM_EXCHANGE_MOBILE_DEVICE_POLICY_APPSTATUS_EXTERNALLYMANAGED;
+                    return ADM_MOBILE_DEVICE_POLICY_APPSTATUS_ENUM.ADM_MOBILE_DEVICE_POLICY_APPSTATUS_EXTERNALLYMANAGED;
                 default:
-                    return ADM_MOBILE_DEVICE_POLICY_APPSTATUS_ENUM.ADM_EXCHANGE_MOBILE_DEVICE_POLICY_APPSTATUS_UNKNOWN;
+                    return ADM_MOBILE_DEVICE_POLICY_APPSTATUS_ENUM.ADM_MOBILE_DEVICE_POLICY_APPSTATUS_UNKNWON;
             }
         }
 
@@ -767,18 +767,18 @@ namespace Daldalio.Adaxes.Adsi.Exchange.PowerShellApi
             switch (psStatus)
             {
                 case DeviceRemoteWipeStatus.DeviceOk:
-                    return ADM_MOBILE_DEVICE_WIPE_STATUS_ENUM.ADM_EXCHANGE_MOBILE_DEVICE_WIPE_STATUS_STATE_DEVICEOK;
+                    return ADM_MOBILE_DEVICE_WIPE_STATUS_ENUM.ADM_MOBILE_DEVICE_WIPE_STATUS_OK;
                 case DeviceRemoteWipeStatus.DeviceWipePending:
-                    return ADM_MOBILE_DEVICE_WIPE_STATUS_ENUM.ADM_EXCHANGE_MOBILE_DEVICE_WIPE_STATUS_STATE_DEVICEWIPEPENDING;
+                    return ADM_MOBILE_DEVICE_WIPE_STATUS_ENUM.ADM_MOBILE_DEVICE_WIPE_STATUS_WIPEPENDING;
                 case DeviceRemoteWipeStatus.DeviceWipeSucceeded:
-                    return ADM_MOBILE_DEVICE_WIPE_STATUS_ENUM.ADM_EXCHANGE_MOBILE_DEVICE_WIPE_STATUS_STATE_DEVICEWIPESUCCESSFUL;
+                    return ADM_MOBILE_DEVICE_WIPE_STATUS_ENUM.ADM_MOBILE_DEVICE_WIPE_STATUS_WIPESUCCEEDED;
                 case DeviceRemoteWipeStatus.AccountOnlyDeviceWipePending:
-                    return ADM_MOBILE_DEVICE_WIPE_STATUS_ENUM.ADM_EXCHANGE_MOBILE_DEVICE_WIPE_STATUS_STATE_ACCOUNTONLYWIPEPENDING;
+                    return ADM_MOBILE_DEVICE_WIPE_STATUS_ENUM.ADM_MOBILE_DEVICE_WIPE_STATUS_ACCOUNTWIPEPENDING;
                 case DeviceRemoteWipeStatus.AccountOnlyDeviceWipeSucceeded:
-                    return ADM_MOBILE_DEVICE_WIPE_STATUS_ENUM.ADM_EXCHANGE_MOBILE_DEVICE_WIPE_STATUS_STATE_ACCOUNTONLYWIPESUCCESSFUL;
+                    return ADM_MOBILE_DEVICE_WIPE_STATUS_ENUM.ADM_MOBILE_DEVICE_WIPE_STATUS_ACCOUNTWIPESUCCEEDED;
 
                 default:
-                    return ADM_MOBILE_DEVICE_WIPE_STATUS_ENUM.ADM_EXCHANGE_MOBILE_DEVICE_WIPE_STATUS_STATE_UNKNOWN;
+                    return ADM_MOBILE_DEVICE_WIPE_STATUS_ENUM.ADM_MOBILE_DEVICE_WIPE_STATUS_UNKNOWN;
             }
         }
 
@@ -793,7 +793,7 @@ namespace Daldalio.Adaxes.Adsi.Exchange.PowerShellApi
                 case DeviceAccessState.Quarantined:
                     return ADM_MOBILE_DEVICE_ACCESS_STATE_ENUM.ADM_MOBILE_DEVICE_ACCESS_STATE_QUARANTINED;
                 case DeviceAccessState.DeviceDiscovery:
-                    return ADM_MOBILE_DEVICE_ACCESS_STATE_ENUM.ADM_MOBILE_DEVICE_ACCESS_STATE_DEVICE_DISCOVERY;
+                    return ADM_MOBILE_DEVICE_ACCESS_STATE_ENUM.ADM_MOBILE_DEVICE_ACCESS_STATE_DEVICEDISCOVERY;
                 default:
                     return ADM_MOBILE_DEVICE_ACCESS_STATE_ENUM.ADM_MOBILE_DEVICE_ACCESS_STATE_UNKNOWN;
             }
@@ -1121,7 +1121,7 @@ namespace Daldalio.Adaxes.Adsi.Exchange.PowerShellApi
         {
             // Meeting cancellation needs Exchange 2019 or later, or Exchange Online. This check
             // throws before the common checks run.
-            if (ExchangeVersion < ADM_EXCHANGE_VERSION.ADM_EXCHVER_2019 && ExchangeVersion != ADM_EXCHANGE_VERSION.ADM_EXCHVER_ONLINE)
+            if (ExchangeVersion < ADM_EXCHANGE_VERSION.ADM_EXCHANGE_2019 && ExchangeVersion != ADM_EXCHANGE_VERSION.ADM_EXCHANGE_ONLINE)
             {
                 throw new PowerlessExchangeApiException(AdsiStrings.ErrorOperationSupportedStartingExchange2019);
             }
