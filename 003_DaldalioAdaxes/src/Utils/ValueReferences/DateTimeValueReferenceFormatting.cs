@@ -97,7 +97,7 @@ namespace Daldalio.Adaxes.Utils.ValueReferences
 					// first turned into text by the converter for the property's syntax.
 					if (string.IsNullOrEmpty(stringValue))
 					{
-						PropertyValueConverter converter = PropertyValueConverter.GetConverter(propertyName,
+						Utils.PropertyValueConverter converter = Utils.PropertyValueConverter.GetConverter(propertyName,
 							context.SyntaxDetector.DetectPropertySyntax(propertyName));
 						stringValue = converter.ConvertToString(propertyValue);
 					}
@@ -107,7 +107,7 @@ namespace Daldalio.Adaxes.Utils.ValueReferences
 						resultValue = DateTime.MaxValue;
 					else if (isTimestamp && StringComparer.OrdinalIgnoreCase.Equals(stringValue, "unspecified"))
 						resultValue = DateTime.MinValue;
-					else if(!PropertyValueConverter.TryParseDateTimeString(stringValue, out resultValue))
+					else if(!Utils.PropertyValueConverter.TryParseDateTimeString(stringValue, out resultValue))
 						return stringValue;
 				}
 			}

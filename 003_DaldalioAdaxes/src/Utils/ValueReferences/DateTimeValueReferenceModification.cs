@@ -122,8 +122,8 @@ namespace Daldalio.Adaxes.Utils.ValueReferences
 			// The property syntax decides how the value is read: as a file time, as a directory
 			// time value, or as a local date.
 			NtdsSyntax propertySyntax = context.SyntaxDetector.DetectPropertySyntax(propertyName);
-			PropertyValueConverter propertyConverter =
-				PropertyValueConverter.GetConverter(propertyName, propertySyntax);
+			Utils.PropertyValueConverter propertyConverter =
+				Utils.PropertyValueConverter.GetConverter(propertyName, propertySyntax);
 			
 			DateTime propertyValueDateTime;
 			bool convertFromLocalTime = false;

@@ -74,7 +74,7 @@ namespace Daldalio.Adaxes.Utils.ValueReferences
 			if (context == null)
 				throw new ArgumentNullException("context");
 
-			PropertyValueConverter converter = PropertyValueConverter.GetConverter(propertyName,
+			Utils.PropertyValueConverter converter = Utils.PropertyValueConverter.GetConverter(propertyName,
 				context.SyntaxDetector.DetectPropertySyntax(propertyName));
 			string resultValue = converter.ConvertToString(propertyValue);
 
