@@ -749,8 +749,8 @@ namespace Daldalio.Adaxes.Ldap.Filter
 					// For byte arrays the schema syntax is checked. A GUID rendering needs both
 					// octet-string syntax and a well-known GUID property name; a property that
 					// meets only one of these falls through to logonHours or hex.
-					ServiceSchemaPropertySyntaxDetector detector = new ServiceSchemaPropertySyntaxDetector(context.GetNtdsServiceSchema());
-					NtdsSyntax attributeSyntax = detector.DetectPropertySyntax(propertyName);
+					var attributeTypes = context.GetNtdsServiceSchema().GetAttributeTypesByName(propertyName);
+					NtdsSyntax attributeSyntax = attributeTypes.Count > 0 ? attributeTypes[0].NtdsAttributeSyntax.NtdsSyntax : default(NtdsSyntax);
 					if (attributeSyntax == NtdsSyntax.OctetString && PropertyValueConverter.IsWellKnownGuidProperty(propertyName))
 					{
 						stringValue = PropertyValueConverter.GuidConverter.ConvertToDisplayString(value);
