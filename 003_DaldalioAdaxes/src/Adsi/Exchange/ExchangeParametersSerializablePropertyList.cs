@@ -91,10 +91,23 @@ namespace Daldalio.Adaxes.Adsi.Exchange
             if (reader == null)
                 throw new ArgumentNullException("reader");
 
+            // Each element is read up to its own end tag, where the reading loop of the base class
+            // goes on from.
             if (reader.NamespaceURI == XmlSerializationHelper.AdaxesCoreNs && reader.LocalName == elementMailParametersType)
             {
-                this.mailParametersType = (ADM_EXCHANGE_MAILPARAMSTYPE_ENUM)int.Parse(
-                    reader.ReadElementContentAsString(), CultureInfo.InvariantCulture);
+                if (!reader.IsEmptyElement)
+                {
+                    int depth = reader.Depth;
+                    string text = string.Empty;
+                    while (reader.Read() && !(reader.NodeType == XmlNodeType.EndElement && reader.Depth == depth))
+                    {
+                        if (reader.NodeType == XmlNodeType.Text)
+                            text += reader.Value;
+                    }
+
+                    this.mailParametersType = (ADM_EXCHANGE_MAILPARAMSTYPE_ENUM)int.Parse(text, CultureInfo.InvariantCulture);
+                }
+
                 return;
             }
 
@@ -102,9 +115,17 @@ namespace Daldalio.Adaxes.Adsi.Exchange
             {
                 if (!reader.IsEmptyElement)
                 {
-                    reader.ReadStartElement();
+                    int depth = reader.Depth;
+                    reader.Read();
                     reader.MoveToContent();
-                    this.additionalData = XmlSerializationHelper.DeserializeObject(reader);
+                    if (reader.NodeType == XmlNodeType.Element)
+                    {
+                        this.additionalData = XmlSerializationHelper.DeserializeObject(reader, false);
+                    }
+
+                    while (!(reader.NodeType == XmlNodeType.EndElement && reader.Depth == depth) && reader.Read())
+                    {
+                    }
                 }
 
                 return;
