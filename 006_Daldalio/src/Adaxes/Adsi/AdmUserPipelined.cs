@@ -29,6 +29,7 @@ using Daldalio.Adaxes.Utils;
 using Daldalio.Adaxes.Logging;
 using Daldalio.Adaxes.Resources;
 using AdmLyncHelper = Daldalio.Adaxes.Adsi.Utils.AdmLyncHelper;
+using AdsiHResult = Daldalio.Adaxes.Interop.ComHresult;
 
 namespace Daldalio.Adaxes.Adsi
 {
