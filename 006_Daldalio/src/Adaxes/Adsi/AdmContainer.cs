@@ -757,7 +757,7 @@ namespace Daldalio.Adaxes.Adsi
         {
 			// Deletes the whole subtree of the named child.
 			IAdmTop result = (IAdmTop)container.GetObject(className, relativeName);
-			((IADsDeleteOps)result).DeleteObject(ADM_DELETEOBJECTFLAGS_ENUM.ADM_SUBTREE_DELETE);
+			((IADsDeleteOps)result).DeleteObject(ADM_DELETEOBJECTFLAGS_ENUM.ADM_DELETEOBJECTFLAGS_SUBTREE);
 		}
 
         /// <summary>

@@ -73,7 +73,7 @@ namespace Daldalio.Adaxes.Adsi
 
 		public IAdmExchangeMailParameters GetMailParameters( )
 		{
-			return GetMailParameters( ADM_GET_EXCHANGE_PARAMS_FLAGS_ENUM.ADM_GET_EXCHANGE_PARAMS_INCLUDE_ALL );
+			return GetMailParameters( ADM_GET_EXCHANGE_PARAMS_FLAGS_ENUM.ADM_GET_EXCHANGE_PARAMS_FLAGS_FETCHALL );
 		}
 
 
@@ -99,7 +99,7 @@ namespace Daldalio.Adaxes.Adsi
 			// Fast binding is the default, and only the INCLUDE_ALL bit switches to fetching the
 			// entire info.
 			GetExchangeParameterMode mode = GetExchangeParameterMode.Initial;
-			if ( ( flagsArg & ADM_GET_EXCHANGE_PARAMS_FLAGS_ENUM.ADM_GET_EXCHANGE_PARAMS_INCLUDE_ALL ) != 0 )
+			if ( ( flagsArg & ADM_GET_EXCHANGE_PARAMS_FLAGS_ENUM.ADM_GET_EXCHANGE_PARAMS_FLAGS_FETCHALL ) != 0 )
 			{
 				mode = GetExchangeParameterMode.All;
 			}

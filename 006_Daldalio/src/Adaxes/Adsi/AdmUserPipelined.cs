@@ -1839,7 +1839,7 @@ namespace Daldalio.Adaxes.Adsi
                 int largeItemLimit)
                 : base(parentObject)
             {
-                this.mode = ADM_MOVEMAILBOXACTION_MODE_ENUM.ADM_MODE_ADDREQUEST;
+                this.mode = ADM_MOVEMAILBOXACTION_MODE_ENUM.ADM_MOVEMAILBOXACTION_MODE_CREATEREQUEST;
                 this.primaryMailboxTargetDatabasePath = primaryMailboxTargetDatabasePath;
                 this.archiveMailboxTargetDatabasePath = archiveMailboxTargetDatabasePath;
                 this.badItemLimit = badItemLimit;
@@ -1853,7 +1853,7 @@ namespace Daldalio.Adaxes.Adsi
                 AdmObjectPipelined parentObject, bool includeReport)
                 : base(parentObject)
             {
-                this.mode = ADM_MOVEMAILBOXACTION_MODE_ENUM.ADM_MODE_GETREQUEST;
+                this.mode = ADM_MOVEMAILBOXACTION_MODE_ENUM.ADM_MOVEMAILBOXACTION_MODE_GETREQUEST;
                 this.includeReport = includeReport;
             }
 
@@ -1872,19 +1872,19 @@ namespace Daldalio.Adaxes.Adsi
                 string template;
                 switch (mode)
                 {
-                    case ADM_MOVEMAILBOXACTION_MODE_ENUM.ADM_MODE_ADDREQUEST:
+                    case ADM_MOVEMAILBOXACTION_MODE_ENUM.ADM_MOVEMAILBOXACTION_MODE_CREATEREQUEST:
                         template = ActionNameTemplates.ExchangeMoveMailboxPresentCapitalizedTemplate;
                         break;
 
-                    case ADM_MOVEMAILBOXACTION_MODE_ENUM.ADM_MODE_GETREQUEST:
+                    case ADM_MOVEMAILBOXACTION_MODE_ENUM.ADM_MOVEMAILBOXACTION_MODE_GETREQUEST:
                         template = ActionNameTemplates.ExchangeGetMoveMailboxRequestPresentCapitalizedTemplate;
                         break;
 
-                    case ADM_MOVEMAILBOXACTION_MODE_ENUM.ADM_MODE_CANCELREQUEST:
+                    case ADM_MOVEMAILBOXACTION_MODE_ENUM.ADM_MOVEMAILBOXACTION_MODE_CANCELREQUEST:
                         template = ActionNameTemplates.ExchangeCancelMoveMailboxRequestPresentCapitalizedTemplate;
                         break;
 
-                    case ADM_MOVEMAILBOXACTION_MODE_ENUM.ADM_MODE_REMOVEREQEUST:
+                    case ADM_MOVEMAILBOXACTION_MODE_ENUM.ADM_MOVEMAILBOXACTION_MODE_DELETEREQUEST:
                         template = ActionNameTemplates.ExchangeDeleteMoveMailboxRequestPresentCapitalizedTemplate;
                         break;
 
@@ -1909,7 +1909,7 @@ namespace Daldalio.Adaxes.Adsi
 
                 // An empty or null database path leaves that target unset, so a move can target
                 // only the primary or only the archive mailbox.
-                if (mode == ADM_MOVEMAILBOXACTION_MODE_ENUM.ADM_MODE_ADDREQUEST)
+                if (mode == ADM_MOVEMAILBOXACTION_MODE_ENUM.ADM_MOVEMAILBOXACTION_MODE_CREATEREQUEST)
                 {
                     if (!string.IsNullOrEmpty(primaryMailboxTargetDatabasePath))
                     {
@@ -1930,7 +1930,7 @@ namespace Daldalio.Adaxes.Adsi
                     action.BadItemLimit = badItemLimit;
                     action.LargeItemLimit = largeItemLimit;
                 }
-                else if (mode == ADM_MOVEMAILBOXACTION_MODE_ENUM.ADM_MODE_GETREQUEST)
+                else if (mode == ADM_MOVEMAILBOXACTION_MODE_ENUM.ADM_MOVEMAILBOXACTION_MODE_GETREQUEST)
                 {
                     action.IncludeReport = includeReport;
                 }
@@ -1977,13 +1977,13 @@ namespace Daldalio.Adaxes.Adsi
 
         public void CancelMoveMailboxRequest()
         {
-            var operation = new MoveExchangeMailboxOperation(this, ADM_MOVEMAILBOXACTION_MODE_ENUM.ADM_MODE_CANCELREQUEST);
+            var operation = new MoveExchangeMailboxOperation(this, ADM_MOVEMAILBOXACTION_MODE_ENUM.ADM_MOVEMAILBOXACTION_MODE_CANCELREQUEST);
             ExecuteOperation(operation, false);
         }
 
         public void DeleteMoveMailboxRequest()
         {
-            var operation = new MoveExchangeMailboxOperation(this, ADM_MOVEMAILBOXACTION_MODE_ENUM.ADM_MODE_REMOVEREQEUST);
+            var operation = new MoveExchangeMailboxOperation(this, ADM_MOVEMAILBOXACTION_MODE_ENUM.ADM_MOVEMAILBOXACTION_MODE_DELETEREQUEST);
             ExecuteOperation(operation, false);
         }
 
@@ -2030,19 +2030,19 @@ namespace Daldalio.Adaxes.Adsi
                 string template;
                 switch (actionMode)
                 {
-                    case ADM_EXPORTMAILBOXACTION_MODE_ENUM.ADM_EXPORTMAILBOXACTION_MODE_CREATE:
+                    case ADM_EXPORTMAILBOXACTION_MODE_ENUM.ADM_EXPORTMAILBOXACTION_MODE_CREATEREQUEST:
                         template = ActionNameTemplates.CreateExportMailboxRequestPresentGeneralCapitalizedTemplate;
                         break;
 
-                    case ADM_EXPORTMAILBOXACTION_MODE_ENUM.ADM_EXPORTMAILBOXACTION_MODE_GETINFO:
+                    case ADM_EXPORTMAILBOXACTION_MODE_ENUM.ADM_EXPORTMAILBOXACTION_MODE_GETSTATUS:
                         template = ActionNameTemplates.GetExportMailboxRequestStatusPresentCapitalizedTemplate;
                         break;
 
-                    case ADM_EXPORTMAILBOXACTION_MODE_ENUM.ADM_EXPORTMAILBOXACTION_MODE_CANCEL:
+                    case ADM_EXPORTMAILBOXACTION_MODE_ENUM.ADM_EXPORTMAILBOXACTION_MODE_CANCELREQUEST:
                         template = ActionNameTemplates.CancelExportMailboxRequestPresentCapitalizedTemplate;
                         break;
 
-                    case ADM_EXPORTMAILBOXACTION_MODE_ENUM.ADM_EXPORTMAILBOXACTION_MODE_DELETE:
+                    case ADM_EXPORTMAILBOXACTION_MODE_ENUM.ADM_EXPORTMAILBOXACTION_MODE_DELETEREQUEST:
                         template = ActionNameTemplates.DeleteExportMailboxRequestPresentCapitalizedTemplate;
                         break;
 
@@ -2065,19 +2065,19 @@ namespace Daldalio.Adaxes.Adsi
 
                 switch (actionMode)
                 {
-                    case ADM_EXPORTMAILBOXACTION_MODE_ENUM.ADM_EXPORTMAILBOXACTION_MODE_CREATE:
+                    case ADM_EXPORTMAILBOXACTION_MODE_ENUM.ADM_EXPORTMAILBOXACTION_MODE_CREATEREQUEST:
                         action.FilePath = filePath;
                         action.BadItemLimit = badItemsLimit;
                         action.LargeItemLimit = largeItemsLimit;
                         break;
 
-                    case ADM_EXPORTMAILBOXACTION_MODE_ENUM.ADM_EXPORTMAILBOXACTION_MODE_GETINFO:
+                    case ADM_EXPORTMAILBOXACTION_MODE_ENUM.ADM_EXPORTMAILBOXACTION_MODE_GETSTATUS:
                         action.RequestId = requestId;
                         action.IncludeReport = includeReport;
                         break;
 
-                    case ADM_EXPORTMAILBOXACTION_MODE_ENUM.ADM_EXPORTMAILBOXACTION_MODE_CANCEL:
-                    case ADM_EXPORTMAILBOXACTION_MODE_ENUM.ADM_EXPORTMAILBOXACTION_MODE_DELETE:
+                    case ADM_EXPORTMAILBOXACTION_MODE_ENUM.ADM_EXPORTMAILBOXACTION_MODE_CANCELREQUEST:
+                    case ADM_EXPORTMAILBOXACTION_MODE_ENUM.ADM_EXPORTMAILBOXACTION_MODE_DELETEREQUEST:
                         action.RequestId = requestId;
                         break;
 
@@ -2115,7 +2115,7 @@ namespace Daldalio.Adaxes.Adsi
             ExceptionHelper.ThrowIfNullOrEmpty(filePathArg, "filePathArg");
 
             var operation = new ExportExchangeMailboxOperation(
-                this, ADM_EXPORTMAILBOXACTION_MODE_ENUM.ADM_EXPORTMAILBOXACTION_MODE_CREATE,
+                this, ADM_EXPORTMAILBOXACTION_MODE_ENUM.ADM_EXPORTMAILBOXACTION_MODE_CREATEREQUEST,
                 filePathArg, badItemLimitArg, largeItemLimitArg, null, false);
             ExecuteOperation(operation, false);
             return (string)operation.Result;
@@ -2127,7 +2127,7 @@ namespace Daldalio.Adaxes.Adsi
             ExceptionHelper.ThrowIfNullOrEmpty(requestIdArg, "requestIdArg");
 
             var operation = new ExportExchangeMailboxOperation(
-                this, ADM_EXPORTMAILBOXACTION_MODE_ENUM.ADM_EXPORTMAILBOXACTION_MODE_GETINFO,
+                this, ADM_EXPORTMAILBOXACTION_MODE_ENUM.ADM_EXPORTMAILBOXACTION_MODE_GETSTATUS,
                 null, 0, 0, requestIdArg, includeReportArg);
             ExecuteOperation(operation, false);
             return (IAdmExportExchangeMailboxRequestInfo)operation.Result;
@@ -2138,7 +2138,7 @@ namespace Daldalio.Adaxes.Adsi
             ExceptionHelper.ThrowIfNullOrEmpty(requestIdArg, "requestIdArg");
 
             var operation = new ExportExchangeMailboxOperation(
-                this, ADM_EXPORTMAILBOXACTION_MODE_ENUM.ADM_EXPORTMAILBOXACTION_MODE_CANCEL,
+                this, ADM_EXPORTMAILBOXACTION_MODE_ENUM.ADM_EXPORTMAILBOXACTION_MODE_CANCELREQUEST,
                 null, 0, 0, requestIdArg, false);
             ExecuteOperation(operation, false);
         }
@@ -2148,7 +2148,7 @@ namespace Daldalio.Adaxes.Adsi
             ExceptionHelper.ThrowIfNullOrEmpty(requestIdArg, "requestIdArg");
 
             var operation = new ExportExchangeMailboxOperation(
-                this, ADM_EXPORTMAILBOXACTION_MODE_ENUM.ADM_EXPORTMAILBOXACTION_MODE_DELETE,
+                this, ADM_EXPORTMAILBOXACTION_MODE_ENUM.ADM_EXPORTMAILBOXACTION_MODE_DELETEREQUEST,
                 null, 0, 0, requestIdArg, false);
             ExecuteOperation(operation, false);
         }

@@ -70,15 +70,15 @@ namespace Daldalio.Adaxes.Adsi
 				{
 					Dictionary<ADM_FSMO_ROLE_ENUM, FsmoRoleInfo> roleInfos =
 						new Dictionary<ADM_FSMO_ROLE_ENUM, FsmoRoleInfo>();
-					roleInfos.Add(ADM_FSMO_ROLE_ENUM.ADM_ROLE_INFRASTRUCTURE_MASTER,
+					roleInfos.Add(ADM_FSMO_ROLE_ENUM.ADM_FSMO_ROLE_INFRASTRUCTURE,
 						new InfrastructureMasterRoleInfo());
-					roleInfos.Add(ADM_FSMO_ROLE_ENUM.ADM_ROLE_NAMING_MASTER,
+					roleInfos.Add(ADM_FSMO_ROLE_ENUM.ADM_FSMO_ROLE_NAMING,
 						new NamingMasterRoleInfo());
-					roleInfos.Add(ADM_FSMO_ROLE_ENUM.ADM_ROLE_PDC_OWNER,
+					roleInfos.Add(ADM_FSMO_ROLE_ENUM.ADM_FSMO_ROLE_PDC,
 						new PdcRoleInfo());
-					roleInfos.Add(ADM_FSMO_ROLE_ENUM.ADM_ROLE_RID_MASTER,
+					roleInfos.Add(ADM_FSMO_ROLE_ENUM.ADM_FSMO_ROLE_RID,
 						new RidMasterRoleInfo());
-					roleInfos.Add(ADM_FSMO_ROLE_ENUM.ADM_ROLE_SCHEMA_MASTER,
+					roleInfos.Add(ADM_FSMO_ROLE_ENUM.ADM_FSMO_ROLE_SCHEMA,
 						new SchemaMasterRoleInfo());
 					Interlocked.CompareExchange(ref roles, roleInfos, null);
 				}
@@ -132,7 +132,7 @@ namespace Daldalio.Adaxes.Adsi
 		{
 			public InfrastructureMasterRoleInfo()
 				:
-				base(ADM_FSMO_ROLE_ENUM.ADM_ROLE_INFRASTRUCTURE_MASTER,
+				base(ADM_FSMO_ROLE_ENUM.ADM_FSMO_ROLE_INFRASTRUCTURE,
 					"becomeInfrastructureMaster",
 					ExtendedRights.ChangeInfrastructureMaster)
 			{
@@ -149,7 +149,7 @@ namespace Daldalio.Adaxes.Adsi
 		{
 			public NamingMasterRoleInfo()
 				:
-				base(ADM_FSMO_ROLE_ENUM.ADM_ROLE_NAMING_MASTER,
+				base(ADM_FSMO_ROLE_ENUM.ADM_FSMO_ROLE_NAMING,
 					"becomeDomainMaster",
 					ExtendedRights.ChangeDomainMaster)
 			{
@@ -166,7 +166,7 @@ namespace Daldalio.Adaxes.Adsi
 		{
 			public PdcRoleInfo()
 				:
-				base(ADM_FSMO_ROLE_ENUM.ADM_ROLE_PDC_OWNER,
+				base(ADM_FSMO_ROLE_ENUM.ADM_FSMO_ROLE_PDC,
 					"becomePdc",
 					ExtendedRights.ChangePdc)
 			{
@@ -185,7 +185,7 @@ namespace Daldalio.Adaxes.Adsi
 		{
 			public RidMasterRoleInfo()
 				:
-				base(ADM_FSMO_ROLE_ENUM.ADM_ROLE_RID_MASTER,
+				base(ADM_FSMO_ROLE_ENUM.ADM_FSMO_ROLE_RID,
 					"becomeRidMaster",
 					ExtendedRights.ChangeRidMaster)
 			{
@@ -201,7 +201,7 @@ namespace Daldalio.Adaxes.Adsi
 		{
 			public SchemaMasterRoleInfo()
 				:
-				base(ADM_FSMO_ROLE_ENUM.ADM_ROLE_SCHEMA_MASTER,
+				base(ADM_FSMO_ROLE_ENUM.ADM_FSMO_ROLE_SCHEMA,
 					"becomeSchemaMaster",
 					ExtendedRights.ChangeSchemaMaster)
 			{

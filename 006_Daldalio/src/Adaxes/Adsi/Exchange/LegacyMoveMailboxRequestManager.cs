@@ -137,7 +137,7 @@ namespace Daldalio.Adaxes.Adsi.Exchange
                     // An unknown mailbox is reported as not started rather than as an error,
                     // including after its finished request was cleaned up or deleted.
                     requestInfo = new AdmMoveExchangeMailboxRequestInfo(false, false);
-                    requestInfo.Status = ADM_MOVEMAILBOXREQUESTSTATUS_ENUM.ADM_MOVE_MAILBOX_REQUEST_STATUS_NOT_STARTED;
+                    requestInfo.Status = ADM_MOVEMAILBOXREQUESTSTATUS_ENUM.ADM_MOVEMAILBOXREQUESTSTATUS_NONE;
                 }
             }
 
@@ -262,7 +262,7 @@ namespace Daldalio.Adaxes.Adsi.Exchange
                 this.targetDatabase = targetDatabase;
                 this.badItemLimit = badItemLimit;
                 this.executor = executor;
-                Status = ADM_MOVEMAILBOXREQUESTSTATUS_ENUM.ADM_MOVE_MAILBOX_REQUEST_STATUS_QUEUED;
+                Status = ADM_MOVEMAILBOXREQUESTSTATUS_ENUM.ADM_MOVEMAILBOXREQUESTSTATUS_QUEUED;
                 queuedTimestamp = DateTime.Now;
                 LastUpdateTimestamp = DateTime.Now;
                 // Size is captured once at creation; a failure yields null and the size fields are
@@ -274,21 +274,21 @@ namespace Daldalio.Adaxes.Adsi.Exchange
             {
                 try
                 {
-                    Status = ADM_MOVEMAILBOXREQUESTSTATUS_ENUM.ADM_MOVE_MAILBOX_REQUEST_STATUS_IN_PROGRESS;
+                    Status = ADM_MOVEMAILBOXREQUESTSTATUS_ENUM.ADM_MOVEMAILBOXREQUESTSTATUS_INPROGRESS;
                     StartTimestamp = DateTime.Now;
                     LastUpdateTimestamp = DateTime.Now;
 
                     // Cloned again so the move works on its own copy, separate from the object
                     // held for reporting.
                     executor.MoveMailbox(AdsiHelper.CloneAdmObject(mailboxOwner), targetDatabase, badItemLimit);
-                    Status = ADM_MOVEMAILBOXREQUESTSTATUS_ENUM.ADM_MOVE_MAILBOX_REQUEST_STATUS_COMPLETED;
+                    Status = ADM_MOVEMAILBOXREQUESTSTATUS_ENUM.ADM_MOVEMAILBOXREQUESTSTATUS_COMPLETED;
                 }
                 catch (Exception ex)
                 {
                     // Stored before the status becomes FAILED, so a reader seeing FAILED also
                     // finds the exception.
                     Interlocked.Exchange(ref exception, ex);
-                    Status = ADM_MOVEMAILBOXREQUESTSTATUS_ENUM.ADM_MOVE_MAILBOX_REQUEST_STATUS_FAILED;
+                    Status = ADM_MOVEMAILBOXREQUESTSTATUS_ENUM.ADM_MOVEMAILBOXREQUESTSTATUS_FAILED;
                 }
                 finally
                 {
@@ -315,9 +315,9 @@ namespace Daldalio.Adaxes.Adsi.Exchange
 
             private static bool IsStatusCompleted(ADM_MOVEMAILBOXREQUESTSTATUS_ENUM status)
             {
-                return status == ADM_MOVEMAILBOXREQUESTSTATUS_ENUM.ADM_MOVE_MAILBOX_REQUEST_STATUS_COMPLETED
+                return status == ADM_MOVEMAILBOXREQUESTSTATUS_ENUM.ADM_MOVEMAILBOXREQUESTSTATUS_COMPLETED
                     || status == ADM_MOVEMAILBOXREQUESTSTATUS_ENUM.ADM_MOVE_MAILBOX_REQUEST_STATUS_COMPLETEDWITHERRORS
-                    || status == ADM_MOVEMAILBOXREQUESTSTATUS_ENUM.ADM_MOVE_MAILBOX_REQUEST_STATUS_FAILED;
+                    || status == ADM_MOVEMAILBOXREQUESTSTATUS_ENUM.ADM_MOVEMAILBOXREQUESTSTATUS_FAILED;
             }
 
             public bool Completed => IsStatusCompleted(Status);

@@ -428,7 +428,7 @@ internal sealed class M365Tenant
         // Removed SKU objects are deleted only after the tenant no longer references them.
         foreach (KeyValuePair<DN, IAdmObject> skuEntry in skusOldMap)
         {
-            ((IADsDeleteOps)skuEntry.Value).DeleteObject(ADM_DELETEOBJECTFLAGS_ENUM.ADM_DELETEFLAG_TREE_DELETE);
+            ((IADsDeleteOps)skuEntry.Value).DeleteObject(ADM_DELETEOBJECTFLAGS_ENUM.ADM_DELETEOBJECTFLAGS_SUBTREE);
         }
         if (saveCredential)
         {

@@ -427,7 +427,7 @@ namespace Daldalio.Adaxes.Adsi.CloudServices.Office365
             foreach (var skuKeyValuePair in currentSkusByDn)
             {
                 var skuAdsi = (IADsDeleteOps)skuKeyValuePair.Value;
-                skuAdsi.DeleteObject(ADM_DELETEOBJECTFLAGS_ENUM.ADM_DELETEOBJECTFLAG_DELETE_TREE);
+                skuAdsi.DeleteObject(ADM_DELETEOBJECTFLAGS_ENUM.ADM_DELETEOBJECTFLAGS_SUBTREE);
             }
 
             if (saveCredential)

@@ -739,7 +739,7 @@ namespace Daldalio.Adaxes.Adsi.Exchange.PowerShellApi
             // The desired Send As list is read from the recipient's own mail parameters. The
             // current list is read next from the cloud recipient permissions.
             IAdmObjectReferenceModificationCollection currSendAs =
-                ((IAdmExchangeMailParametersOps2)operation.PureRecipient).GetMailParameters(ADM_GET_EXCHANGE_PARAMS_FLAGS_ENUM.ADM_GET_DEFAULT_PARMAS).SendAs;
+                ((IAdmExchangeMailParametersOps2)operation.PureRecipient).GetMailParameters(ADM_GET_EXCHANGE_PARAMS_FLAGS_ENUM.ADM_GET_EXCHANGE_PARAMS_FLAGS_NONE).SendAs;
 
             List<AdmObjectReference> resolvedRefs = new List<AdmObjectReference>(currSendAs.Count);
             for (int i = 0; i < currSendAs.Count; i++)
