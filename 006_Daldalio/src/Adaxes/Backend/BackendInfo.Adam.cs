@@ -4,7 +4,9 @@ using System;
 using System.DirectoryServices.Protocols;
 
 using Daldalio.Adaxes.Adsi;
+using Daldalio.Adaxes.Directory.ServerInfo;
 using Daldalio.Adaxes.Ldap;
+using Daldalio.Adaxes.Utils;
 
 #endregion
 
