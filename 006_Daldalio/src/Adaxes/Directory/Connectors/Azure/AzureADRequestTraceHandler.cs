@@ -1,3 +1,4 @@
+using System.Net.Http;
 using Daldalio.Adaxes.Utils.Tracing;
 
 namespace Daldalio.Adaxes.Directory.Connectors.Azure;
@@ -16,7 +17,7 @@ internal class AzureADRequestTraceHandler : DelegatingHandler
     /// </summary>
     protected override async Task<HttpResponseMessage> SendAsync(HttpRequestMessage request, CancellationToken cancellationToken)
     {
-        ArgumentNullException.ThrowIfNull(request);
+        Utils.ExceptionHelper.ThrowIfNull(request, nameof(request));
 
         var responseTrace = new HttpRequestTraceRecord(request);
         try
