@@ -150,7 +150,7 @@ namespace Daldalio.Adaxes
 			catch (Exception ex)
 			{
 				Logger.Log(Utils.SystemLog.LogMessagesService.ErrorReloadConfigParamCache, 
-					new LogMessageOptions { Exception = ex }, null);
+					new LogMessageOptions { Exception = ex }, (object)null);
 			}
 		}
 

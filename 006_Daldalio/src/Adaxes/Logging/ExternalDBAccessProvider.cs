@@ -59,7 +59,7 @@ internal abstract class ExternalDBAccessProvider : DBAccessProvider, IExternalDB
 			result = true;
 			if (!checkOnly)
 			{
-				QueryExecutor.ExecuteNonQuery(CreateInitiatorsTableQuery);
+				QueryExecutor.ExecuteNonQuery(CreateInitiatorsTableQuery, null);
 			}
 		}
 		if (!IsTableExist("TargetObjects"))
@@ -67,7 +67,7 @@ internal abstract class ExternalDBAccessProvider : DBAccessProvider, IExternalDB
 			result = true;
 			if (!checkOnly)
 			{
-				QueryExecutor.ExecuteNonQuery(CreateTargetObjectsTableQuery);
+				QueryExecutor.ExecuteNonQuery(CreateTargetObjectsTableQuery, null);
 			}
 		}
 		if (!IsTableExist("Services"))
@@ -75,7 +75,7 @@ internal abstract class ExternalDBAccessProvider : DBAccessProvider, IExternalDB
 			result = true;
 			if (!checkOnly)
 			{
-				QueryExecutor.ExecuteNonQuery(CreateServicesTableQuery);
+				QueryExecutor.ExecuteNonQuery(CreateServicesTableQuery, null);
 			}
 		}
 		if (!IsTableExist("Operations"))
@@ -83,7 +83,7 @@ internal abstract class ExternalDBAccessProvider : DBAccessProvider, IExternalDB
 			result = true;
 			if (!checkOnly)
 			{
-				QueryExecutor.ExecuteNonQuery(CreateOperationsTableQuery);
+				QueryExecutor.ExecuteNonQuery(CreateOperationsTableQuery, null);
 			}
 		}
 		if (!IsTableExist("OperationTypes"))
@@ -91,7 +91,7 @@ internal abstract class ExternalDBAccessProvider : DBAccessProvider, IExternalDB
 			result = true;
 			if (!checkOnly)
 			{
-				QueryExecutor.ExecuteNonQuery(CreateOperationTypesTableQuery);
+				QueryExecutor.ExecuteNonQuery(CreateOperationTypesTableQuery, null);
 			}
 		}
 		if (!IsTableExist("Operations2OperationTypes"))
@@ -99,7 +99,7 @@ internal abstract class ExternalDBAccessProvider : DBAccessProvider, IExternalDB
 			result = true;
 			if (!checkOnly)
 			{
-				QueryExecutor.ExecuteNonQuery(CreateOperations2OperationTypesTableQuery);
+				QueryExecutor.ExecuteNonQuery(CreateOperations2OperationTypesTableQuery, null);
 			}
 		}
 		return result;

@@ -189,21 +189,21 @@ namespace Daldalio.Adaxes.Logging
             string sortColumn = "OperationID";
             switch (requestParams.Sort.PropertyName)
             {
-                case ADM_SORTPROPERTYNAME_ENUM.ADM_SORT_BY_TIME:
+                case ADM_SORTPROPERTYNAME_ENUM.ADM_SORTPROPERTYNAME_TIME:
                     sortColumn = "OperationStartTime";
                     break;
-                case ADM_SORTPROPERTYNAME_ENUM.ADM_SORT_BY_COMMAND_SENDER:
+                case ADM_SORTPROPERTYNAME_ENUM.ADM_SORTPROPERTYNAME_COMMANDSENDER:
                     sortColumn = "OperationCommandSender";
                     break;
-                case ADM_SORTPROPERTYNAME_ENUM.ADM_SORT_BY_RESULT:
+                case ADM_SORTPROPERTYNAME_ENUM.ADM_SORTPROPERTYNAME_RESULT:
                     sortColumn = "OperationResult";
                     break;
-                case ADM_SORTPROPERTYNAME_ENUM.ADM_SORT_BY_INITIATOR_NAME:
+                case ADM_SORTPROPERTYNAME_ENUM.ADM_SORTPROPERTYNAME_INITIATOR:
                     sortColumn = "InitiatorName";
                     break;
             }
 
-            string sortDirection = requestParams.Sort.Direction == ADM_SORTDIRECTION_ENUM.ADM_SORT_ASC
+            string sortDirection = requestParams.Sort.Direction == ADM_SORTDIRECTION_ENUM.ADM_SORTDIRECTION_ASCENDING
                 ? Asc
                 : Desc;
             string hostName = AdaxesEnvironment.CurrentComputerDnsFullyQualifiedName;
@@ -775,9 +775,9 @@ namespace Daldalio.Adaxes.Logging
 
         private static void EnsureDataFilesDirectoryExist()
         {
-            if (!Directory.Exists(DataFilesDirectoryPath))
+            if (!System.IO.Directory.Exists(DataFilesDirectoryPath))
             {
-                Directory.CreateDirectory(DataFilesDirectoryPath);
+                System.IO.Directory.CreateDirectory(DataFilesDirectoryPath);
             }
         }
 
@@ -1340,11 +1340,11 @@ namespace Daldalio.Adaxes.Logging
                 var queryExecutor = new SingleConnectionSqlQueryExecutor(connection, false);
                 using (queryExecutor)
                 {
-                    queryExecutor.ExecuteNonQuery("DROP TABLE Operation2OperationType");
-                    queryExecutor.ExecuteNonQuery("DROP TABLE OperationType");
-                    queryExecutor.ExecuteNonQuery("DROP TABLE Operation");
-                    queryExecutor.ExecuteNonQuery("DROP TABLE Initiator");
-                    queryExecutor.ExecuteNonQuery("DROP TABLE TargetObject");
+                    queryExecutor.ExecuteNonQuery("DROP TABLE Operation2OperationType", null);
+                    queryExecutor.ExecuteNonQuery("DROP TABLE OperationType", null);
+                    queryExecutor.ExecuteNonQuery("DROP TABLE Operation", null);
+                    queryExecutor.ExecuteNonQuery("DROP TABLE Initiator", null);
+                    queryExecutor.ExecuteNonQuery("DROP TABLE TargetObject", null);
                 }
             }
 

@@ -90,7 +90,7 @@ internal class ServiceApiDispatcher<T> : AdmMarshalByRefObject, IServiceApiDispa
 		// DispatchCore runs synchronously; the invoked method must return a Task, or the cast
 		// below throws before any continuation is attached.
 		var result = DispatchCore(request);
-		((Task)result.Result).ContinueWith(prevTask =>
+		((System.Threading.Tasks.Task)result.Result).ContinueWith(prevTask =>
 		{
 			if (prevTask.IsCanceled)
 			{

@@ -249,11 +249,11 @@ namespace Daldalio.Adaxes.Logging.MSSql
             string orderColumn = "OperationStartTime";
             switch (requestParams.Sort.PropertyName)
             {
-                case ADM_SORTPROPERTYNAME_ENUM.ADM_SORTPROPERTYNAME_DATE:
+                case ADM_SORTPROPERTYNAME_ENUM.ADM_SORTPROPERTYNAME_TIME:
                     orderColumn = "OperationStartTime";
                     break;
 
-                case ADM_SORTPROPERTYNAME_ENUM.ADM_SORTPROPERTYNAME_USER:
+                case ADM_SORTPROPERTYNAME_ENUM.ADM_SORTPROPERTYNAME_COMMANDSENDER:
                     orderColumn = "OperationCommandSender";
                     break;
 
