@@ -238,7 +238,7 @@ namespace Daldalio.Adaxes.Directory
             string[] namingContexts = null;
             try
             {
-                namingContexts = Adsi.AdsiConvert.ToArray<string>(rootDse.GetEx("namingContexts"));
+                namingContexts = Adsi.Utils.AdsiConvert.ToArray<string>(rootDse.GetEx("namingContexts"));
             }
             catch (System.Runtime.InteropServices.COMException)
             {

@@ -16,7 +16,7 @@ namespace Daldalio.Adaxes.Directory.Schema
     /// Holds one process-wide combined schema in static state, so every instance of this provider
     /// shares the same schema and the same update counter.
     /// </summary>
-    public sealed class ServiceDirectorySchemaProvider : MarshalByRefObjectBase, IServiceDirectorySchemaProvider
+    public sealed class ServiceDirectorySchemaProvider : Daldalio.Remoting.MarshalByRefObjectBase, IServiceDirectorySchemaProvider
     {
         private const int isInitializedCode = 1;
         private static readonly object objectLock = new object();
