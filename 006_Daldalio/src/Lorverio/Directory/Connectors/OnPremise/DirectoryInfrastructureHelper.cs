@@ -65,7 +65,7 @@ internal class DirectoryInfrastructureHelper
             {
                 // Loaded lazily on first use and kept for the lifetime of this helper; later
                 // RootDSE changes are not seen.
-                rootDse = NtdsRootDse.GetRootDse(connection.Directory);
+                rootDse = NtdsRootDse.GetRootDse((LdapDirectoryIdentifier)connection.Directory);
             }
 
             return rootDse;
