@@ -167,8 +167,8 @@ namespace Daldalio.Adaxes.Directory.Ldap
         {
             switch (adsPath.PathType)
             {
-                case AdsPathType.LDAP:
-                case AdsPathType.DomainDNS:
+                case AdsPathType.NamespaceRoot:
+                case AdsPathType.ServerRoot:
                     return "";
                 case AdsPathType.Sid:
                     Sid sid = adsPath.Sid;

@@ -113,7 +113,7 @@ namespace Daldalio.Adaxes.Microsoft365.Configuration
 				// Every validation failure surfaces as a bad username or password, so the sign-in
 				// is handled like any other failed logon.
 				throw new LogonFailureException(Adsi.LogonFailureReason.InvalidCredentials,
-					errorMessage, innerException: null);
+					errorMessage, inner: null);
 			}
 
 			// Missing claims leave the result values null rather than failing.

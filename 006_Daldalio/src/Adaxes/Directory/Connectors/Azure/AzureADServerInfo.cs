@@ -71,7 +71,7 @@ internal class AzureADServerInfo : IDirectoryServerInfo
         public long FetchHighestCommittedUsn()
         {
             BackendInfo backendInfo = BackendInfo.Instance;
-            using (ILdapConnection conn = LdapConnectionPool.Instance.GetConnection(backendInfo.DirectoryIdentifier, ADS_AUTHENTICATION_ENUM.ADS_AUTHENTICATION_ENUM_UNDEFINED, nameof(AzureADDirectoryRootDse)))
+            using (ILdapConnection conn = LdapConnectionPool.Instance.GetConnection(backendInfo.DirectoryIdentifier, (ADS_AUTHENTICATION_ENUM)0, nameof(AzureADDirectoryRootDse)))
             {
                 return NtdsRootDse.GetRootDse(conn).HighestCommittedUsn;
             }
