@@ -497,7 +497,7 @@ internal sealed class LdapConnectionPool : IDisposable
         {
             // Exceptions are logged rather than rethrown, because an unhandled exception in a
             // timer callback would end the process.
-            Logger.Log(Logger.Message.AccessRequest, new SystemLog.LogMessageOptions { Exception = exc });
+            Logger.Log(Utils.SystemLog.LogMessagesService.ErrorUpdateLdapConnectionPoolCache, new Utils.SystemLog.LogMessageOptions { Exception = exc });
         }
     }
 
@@ -509,7 +509,7 @@ internal sealed class LdapConnectionPool : IDisposable
         }
         catch (Exception exc)
         {
-            Logger.Log(Logger.Message.AccessRequest, new SystemLog.LogMessageOptions { Exception = exc });
+            Logger.Log(Utils.SystemLog.LogMessagesService.ErrorUpdateLdapConnectionPoolCache, new Utils.SystemLog.LogMessageOptions { Exception = exc });
         }
     }
 
