@@ -1,0 +1,16 @@
+using System;
+using System.Runtime.Serialization;
+
+namespace Daldalio.Adaxes {
+    /// <summary>
+    /// An error the service cannot go on after: the service logs an unhandled exception of the
+    /// process as this exception, with a message describing the original one.
+    /// </summary>
+    [Serializable]
+    public class FatalException : Exception {
+        public FatalException() { }
+        public FatalException(String message) : base(message) { }
+        public FatalException(String message, Exception innerException) : base(message, innerException) { }
+        protected FatalException(SerializationInfo info, StreamingContext context) : base(info, context) { }
+    }
+}
