@@ -8,9 +8,7 @@ namespace Daldalio.Adaxes {
     /// </summary>
     [Serializable]
     public class FatalException : Exception {
-        public FatalException() { }
         public FatalException(String message) : base(message) { }
-        public FatalException(String message, Exception innerException) : base(message, innerException) { }
         protected FatalException(SerializationInfo info, StreamingContext context) : base(info, context) { }
     }
 }

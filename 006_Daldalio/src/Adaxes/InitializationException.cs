@@ -10,7 +10,6 @@ namespace Daldalio.Adaxes {
     /// </summary>
     [Serializable]
     public class InitializationException : Exception {
-        public InitializationException() { }
         public InitializationException(String message) : base(message) { }
         public InitializationException(String message, Exception innerException) : base(message, innerException) { }
         /// <summary>Takes the message of the exception that stopped the initialization.</summary>
