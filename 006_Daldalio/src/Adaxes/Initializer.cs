@@ -230,7 +230,7 @@ namespace Daldalio.Adaxes
 			catch (Exception ex)
 			{
 				string error = String.Format(CultureInfo.CurrentCulture, Strings.ErrorServiceTerminatedWithErrorTemplate, ex.ToString());
-				Logger.Log((int)EventID.ServiceTerminated, ex.ToString(), new LogMessageOptions() { Exception = ex });
+				Logger.Log((int)LogMessagesService.ErrorServiceTerminatedWithError, ex.ToString(), new LogMessageOptions() { Exception = ex });
 			}
 			finally
 			{
@@ -364,7 +364,7 @@ namespace Daldalio.Adaxes
 			}
 			catch (Exception ex)
 			{
-				Logger.Log((int)EventID.FailedToSetBackendVersion, new LogMessageOptions { Exception = ex }, null);
+				Logger.Log((int)LogMessagesService.ErrorUpdateMaxVersionInConfigSet, new LogMessageOptions { Exception = ex }, null);
 			}
 		}
 
@@ -501,7 +501,7 @@ namespace Daldalio.Adaxes
 			}
 			catch (Exception ex)
 			{
-				Logger.Log((int)EventID.FailedToCreateDefaultServiceAdminDomain, new LogMessageOptions() { Exception = ex }, null);
+				Logger.Log((int)LogMessagesService.ErrorRegisterDefaultAdminDomain, new LogMessageOptions() { Exception = ex }, null);
 			}
 		}
 
@@ -549,7 +549,7 @@ namespace Daldalio.Adaxes
 			}
 			catch (ServiceConnectionPointException ex)
 			{
-				Logger.Log((int)EventID.FailedToCreateComputerScp, new LogMessageOptions { Exception = ex });
+				Logger.Log((int)LogMessagesService.ErrorUpdateScpCurrentComputer, new LogMessageOptions { Exception = ex });
 			}
 		}
 
@@ -560,7 +560,7 @@ namespace Daldalio.Adaxes
 				try
 				{
 					BackendInfo.Instance.AdamInstance.DeletePartition(BackendInfo.Instance.LocalPartition.PartitionDN);
-					Logger.Log((int)EventID.BackendUninstalled);
+					Logger.Log((int)LogMessagesService.LocalPartitionWasDeleted);
 				}
 				catch (COMException ex)
 				{
@@ -571,12 +571,12 @@ namespace Daldalio.Adaxes
 					DeleteRequest delRequest = new DeleteRequest(BackendInfo.Instance.LocalPartition.PartitionDN);
 					delRequest.Controls.Add(new TreeDeleteControl());
 					conn.SendRequest(delRequest);
-					Logger.Log((int)EventID.BackendLocalPartitionDeletedWorkaround, partitonDisplayPath);
+					Logger.Log((int)LogMessagesService.LocalPartitionWasDeleted, partitonDisplayPath);
 				}
 			}
 			catch (COMException ex)
 			{
-				Logger.Log((int)EventID.BackendUninstallationFailed, new LogMessageOptions { Exception = ex });
+				Logger.Log((int)LogMessagesService.FailedDeleteLocalPartition, new LogMessageOptions { Exception = ex });
 			}
 
 			////Uninstall the AD LDS instance
@@ -592,11 +592,11 @@ namespace Daldalio.Adaxes
 					// remove call (no need to call set.remove too).
 					BackendInfo.Instance.AdamInstance.ConfigurationSet.RemoveInstance(BackendInfo.Instance.AdamInstance);
 				}
-				Logger.Log((int)EventID.BackendInstanceUninstalled);
+				Logger.Log((int)LogMessagesService.AdamWasUninstalled);
 			}
 			catch (COMException ex)
 			{
-				Logger.Log((int)EventID.BackendInstanceUninstallationFailed, new object[] { BackendInfo.Instance.AdamInstance.DsServiceName, ex.Message }, new LogMessageOptions { Exception = ex });
+				Logger.Log((int)LogMessagesService.ErrorRemoveAdam, new object[] { BackendInfo.Instance.AdamInstance.DsServiceName, ex.Message }, new LogMessageOptions { Exception = ex });
 			}
 		}
 
@@ -674,7 +674,7 @@ namespace Daldalio.Adaxes
 			}
 			catch (Exception ex)
 			{
-				Logger.Log((int)EventID.FailedSetWebInterfaceUrl, new LogMessageOptions { Exception = ex });
+				Logger.Log((int)LogMessagesService.ErrorRegisterWebUI, new LogMessageOptions { Exception = ex });
 			}
 		}
 
@@ -734,7 +734,7 @@ namespace Daldalio.Adaxes
 			}
 			catch (Exception ex)
 			{
-				Logger.Log((int)EventID.FailedToGetMailSettings, new LogMessageOptions { Exception = ex });
+				Logger.Log((int)LogMessagesService.ErrorReadMailSettingsFromConfig, new LogMessageOptions { Exception = ex });
 			}
 			if (mailSettingsConfigSection != null)
 			{
@@ -752,7 +752,7 @@ namespace Daldalio.Adaxes
 					catch (Exception ex)
 					{
 						failed = true;
-						Logger.Log((int)EventID.FailedToSaveMailSettings, new LogMessageOptions { Exception = ex });
+						Logger.Log((int)LogMessagesService.ErrorMigrateMailSettingsFromConfig, new LogMessageOptions { Exception = ex });
 					}
 				}
 				if (failed == false) // conservative deleting without a new secure storage copy
@@ -763,7 +763,7 @@ namespace Daldalio.Adaxes
 					}
 					catch (Exception ex)
 					{
-						Logger.Log((int)EventID.FailedToDeleteMailSettings, new LogMessageOptions { Exception = ex });
+						Logger.Log((int)LogMessagesService.ErrorDeleteMailSettingsFromConfig, new LogMessageOptions { Exception = ex });
 					}
 				}
 			}
@@ -806,7 +806,7 @@ namespace Daldalio.Adaxes
 			}
 			catch (Exception ex)
 			{
-				Logger.Log((int)EventID.FailedToLoadLocalConfig, ex.Message, new LogMessageOptions { Exception = ex });
+				Logger.Log((int)LogMessagesService.ErrorLoadLocalConfigurationData, ex.Message, new LogMessageOptions { Exception = ex });
 			}
 		}
 
@@ -818,14 +818,14 @@ namespace Daldalio.Adaxes
 			}
 			catch (Exception ex)
 			{
-				Logger.Log((int)EventID.FailedToSaveLocalConfig, ex.Message, new LogMessageOptions { Exception = ex });
+				Logger.Log((int)LogMessagesService.ErrorSaveLocalConfigurationData, ex.Message, new LogMessageOptions { Exception = ex });
 			}
 		}
 
 		private static void CurrentDomain_UnhandledException(object sender, UnhandledExceptionEventArgs e)
 		{
 			FatalException fatalEx = new FatalException(Strings.UnhandledExceptionTemplate.FormatMessage(e.ExceptionObject == null ? Strings.NotAvailable : e.ExceptionObject.ToString()));
-			Logger.Log((int)EventID.UnhandledExceptionHasOccurred, new LogMessageOptions { Exception = fatalEx });
+			Logger.Log((int)LogMessagesService.UnhandledExceptionId, new LogMessageOptions { Exception = fatalEx });
 		}
 	}
 }
