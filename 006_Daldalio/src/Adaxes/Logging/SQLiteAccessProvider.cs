@@ -429,7 +429,7 @@ namespace Daldalio.Adaxes.Logging
                 // saved.
                 if (stream.Length > ExecutionLogMaxLength)
                 {
-                    Logger.Log(ServerMessages.AO_OPERATION_EXECUTION_LOG_TOO_LARGE, record.Description);
+                    Logger.Log(Utils.SystemLog.LogMessagesService.ExecutionLogExceedSizeWarn, record.Description);
                     queryParameters.Add(new SqlQueryParameter(DbType.Byte, null));
                 }
                 else
@@ -834,7 +834,7 @@ namespace Daldalio.Adaxes.Logging
                     }
                     catch (Exception exc)
                     {
-                        Logger.Log(ServerMessages.APE_SQLITE_DECRYPT_FAILED, exc);
+                        Logger.Log(Utils.SystemLog.LogMessagesService.ErrorRemovePasswordFromLogDb, exc);
                         // If removing the password fails, the provider keeps working on the
                         // protected file: every later connection uses this password-bearing
                         // connection string instead of the plain one.
@@ -1266,7 +1266,7 @@ namespace Daldalio.Adaxes.Logging
                     }
                     catch (Exception exc)
                     {
-                        Logger.Log(ServerMessages.APE_FAILED_TO_MOVE_SQLITE_DATA_TO_NEW_TABLES, exc);
+                        Logger.Log(Utils.SystemLog.LogMessagesService.ErrorMigrateLogRecordsToNewDb, exc);
                     }
                 }
             }
@@ -1705,7 +1705,7 @@ namespace Daldalio.Adaxes.Logging
                     }
                     catch (DbException exc)
                     {
-                        Logger.Log(ServerMessages.APE_IDISPOSABLE_FAILED, exc);
+                        Logger.Log(Utils.SystemLog.LogMessagesService.ErrorDisposeConnection, exc);
                     }
                     finally
                     {

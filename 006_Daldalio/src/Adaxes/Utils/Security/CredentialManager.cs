@@ -373,7 +373,7 @@ internal abstract class CredentialManager<TKey>
                 catch (Exception ex)
                 {
                     this.cacheIsBeingUpdated = false;                    
-                    Logger.Log(SystemLogEvents.CredentialCache_UpdatingCacheFailed, this.Name, new()
+                    Logger.Log(LogMessagesService.ErrorUpdateCredentialCache, this.Name, new()
                         { Exception = ex });
                 }
             }
@@ -481,7 +481,7 @@ internal abstract class CredentialManager<TKey>
         }
         catch (Exception e)
         {
-            Logger.Log(SystemLogEvents.CredentialCache_UpdatingCacheFailed, credentialManager.Name, new() { Exception = e } );
+            Logger.Log(LogMessagesService.ErrorUpdateCredentialCache, credentialManager.Name, new() { Exception = e } );
         }
     }
 
@@ -558,7 +558,7 @@ internal abstract class CredentialManager<TKey>
         }
         catch (Exception e)
         {
-            Logger.Log(SystemLogEvents.CredentialCache_NotifyCredentialAddedFailed, this.Name, new(){Exception = e});
+            Logger.Log(LogMessagesService.ErrorHandleCredentialAdded, this.Name, new(){Exception = e});
         }
     }
 
@@ -575,7 +575,7 @@ internal abstract class CredentialManager<TKey>
         }
         catch (Exception e)
         {
-            Logger.Log(SystemLogEvents.CredentialCache_NotifyCredentialChangedFailed, this.Name, new(){Exception = e});
+            Logger.Log(LogMessagesService.ErrorHandleCredentialChanged, this.Name, new(){Exception = e});
         }
     }
 
@@ -592,7 +592,7 @@ internal abstract class CredentialManager<TKey>
         }
         catch (Exception e)
         {
-            Logger.Log(SystemLogEvents.CredentialCache_NotifyCredentialDeletedFailed, this.Name, new(){Exception = e});
+            Logger.Log(LogMessagesService.ErrorHandleCredentialDeleted, this.Name, new(){Exception = e});
         }
     }
     

@@ -213,7 +213,7 @@ internal abstract class DirectoryPropertyDependentCredentialManager : Credential
         }
         catch (Exception e)
         {
-            Logger.Log(SystemLogEvents.CredentialCache_CleanupUnusedCredentialsFailed, this.Name, new(){Exception = e});
+            Logger.Log(LogMessagesService.ErrorCleanOrphanedCredentials, this.Name, new(){Exception = e});
         }
     }
 
