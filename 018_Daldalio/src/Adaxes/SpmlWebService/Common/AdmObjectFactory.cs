@@ -35,7 +35,7 @@ public static class AdmObjectFactory
     {
         return credential == null
             ? AdaxesNamespace.GetNearestService(null, null, null)
-            : AdaxesNamespace.GetNearestService(null, credential.ExtractUserName(), credential.Password);
+            : AdaxesNamespace.GetNearestService(null, NetworkCredentialHelper.ExtractUserName(credential), credential.Password);
     }
 
     /// <summary>
@@ -82,7 +82,7 @@ public static class AdmObjectFactory
                 }
                 else
                 {
-                    string userName = credential.ExtractUserName();
+                    string userName = NetworkCredentialHelper.ExtractUserName(credential);
                     return (T)provider.OpenDSObject(path.ToString(), userName, credential.Password, (int)flags);
                 }
             }

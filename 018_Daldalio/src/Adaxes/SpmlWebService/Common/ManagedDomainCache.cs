@@ -1,7 +1,6 @@
 using System.Net;
 using Daldalio.Adaxes.Adsi.Exceptions;
 using Daldalio.Adaxes.Interop.Adsi.PersistentObjects;
-using Daldalio.Adaxes.Interop.Adsi.ServiceConnection;
 using Daldalio.Adaxes.Utils;
 
 namespace Daldalio.Adaxes.SpmlWebService.Common;
@@ -20,12 +19,12 @@ public class ManagedDomain : IComparable<ManagedDomain>
     public ManagedDomain(string name, ADM_MANAGEDDOMAINSTATUS_ENUM status, string? defaultNamingContext,
         ADM_DOMAIN_FUNCTIONAL_LEVEL_ENUM mode)
     {
-        name.ThrowIfNullOrEmpty(nameof(name));
+        ExceptionHelper.ThrowIfNullOrEmpty(name, nameof(name));
 
         // Only operational domains must carry a naming context. Other statuses may pass null.
-        if (status == ADM_MANAGEDDOMAINSTATUS_ENUM.ADM_MGD_DOMAIN_OPERATIONAL)
+        if (status == ADM_MANAGEDDOMAINSTATUS_ENUM.ADM_MANAGEDDOMAINSTATUS_OPERATING)
         {
-            defaultNamingContext.ThrowIfNullOrEmpty(nameof(defaultNamingContext));
+            ExceptionHelper.ThrowIfNullOrEmpty(defaultNamingContext, nameof(defaultNamingContext));
         }
 
         this.name = name;
@@ -166,7 +165,7 @@ public sealed class ManagedDomainCache
                 {
                     foreach (var domain in forest.Domains)
                     {
-                        if (domain.Status == ADM_MANAGEDDOMAINSTATUS_ENUM.ADM_MGD_DOMAIN_OPERATIONAL)
+                        if (domain.Status == ADM_MANAGEDDOMAINSTATUS_ENUM.ADM_MANAGEDDOMAINSTATUS_OPERATING)
                         {
                             result.Add(domain);
                         }
@@ -180,7 +179,7 @@ public sealed class ManagedDomainCache
 
     public ICollection<ManagedDomain> GetDomainsFromTheSameForest(string domainName)
     {
-        domainName.ThrowIfNullOrEmpty(nameof(domainName));
+        ExceptionHelper.ThrowIfNullOrEmpty(domainName, nameof(domainName));
 
         lock (cacheInfo)
         {
@@ -199,13 +198,13 @@ public sealed class ManagedDomainCache
 
             // Thrown when no cached domain matches, even if the domain was added since the last
             // refresh.
-            throw new InvalidDomainException(ADM_MANAGEDDOMAINSTATUS_ENUM.ADM_MGD_DOMAIN_DOES_NOT_EXIST);
+            throw new InvalidDomainException(ADM_MANAGEDDOMAINSTATUS_ENUM.ADM_MANAGEDDOMAINSTATUS_UNREGISTERED);
         }
     }
 
     public ManagedDomain GetDomain(string domainName)
     {
-        domainName.ThrowIfNullOrEmpty(nameof(domainName));
+        ExceptionHelper.ThrowIfNullOrEmpty(domainName, nameof(domainName));
 
         lock (cacheInfo)
         {
@@ -223,7 +222,7 @@ public sealed class ManagedDomainCache
             }
         }
 
-        throw new InvalidDomainException(ADM_MANAGEDDOMAINSTATUS_ENUM.ADM_MGD_DOMAIN_DOES_NOT_EXIST);
+        throw new InvalidDomainException(ADM_MANAGEDDOMAINSTATUS_ENUM.ADM_MANAGEDDOMAINSTATUS_UNREGISTERED);
     }
 
     /// <summary>
@@ -273,7 +272,7 @@ public sealed class ManagedDomainCache
 
             // Non-operational domains get no naming context or mode and are grouped under the
             // empty forest key.
-            if (domainInfo.Status == ADM_MANAGEDDOMAINSTATUS_ENUM.ADM_MGD_DOMAIN_OPERATIONAL)
+            if (domainInfo.Status == ADM_MANAGEDDOMAINSTATUS_ENUM.ADM_MANAGEDDOMAINSTATUS_OPERATING)
             {
                 domain = new ManagedDomain(domainInfo.Name!, domainInfo.Status, domainInfo.DefaultNamingContext, domainInfo.Mode);
                 forestName = domainInfo.Forest!;

@@ -120,7 +120,7 @@ namespace Daldalio.Adaxes.SpmlWebService.Configuration
 
         public static bool IsExecutionModeSupported(ExecutionMode executionMode)
         {
-            return executionMode == ExecutionMode.asynchronous || executionMode == ExecutionMode.synchronous;
+            return executionMode == ExecutionMode.Asynchronous || executionMode == ExecutionMode.Synchronous;
         }
 
         /// <summary>
@@ -220,7 +220,7 @@ namespace Daldalio.Adaxes.SpmlWebService.Configuration
             {
                 // Domains are read with the current caller's credential, so the target list can
                 // differ between callers.
-                ManagedDomainCache cache = new ManagedDomainCache(ExecutionContext.Current.UserCredential);
+                ManagedDomainCache cache = new ManagedDomainCache(Common.ExecutionContext.Current.UserCredential);
 
                 foreach (ManagedDomain domain in cache.GetDomains(true))
                 {

@@ -80,8 +80,8 @@ namespace Daldalio.Adaxes.SpmlWebService.Controllers
 				Request = request,
 				SelectedRequestFile = selectedRequestFile,
 				ProductName = AdaxesEnvironment.GetProductNameAndVersion(
-					multiLine: true,
-					includeVendorName: true),
+					includeCommercialVersion: true,
+					includeAppVersion: false),
 				ProductSiteUrl = AdaxesEnvironment.WebsiteUrl
 			};
 

@@ -1,3 +1,4 @@
+using Microsoft.AspNetCore.Http;
 using Microsoft.AspNetCore.Mvc;
 using Daldalio.Adaxes.SpmlWebService.Common;
 using Daldalio.Adaxes.SpmlWebService.Utils;

@@ -32,7 +32,7 @@ public class DeleteRequestExecutor : BaseExecutor
 			if (concrete.Recursive)
 			{
 				IADsDeleteOps deleteOps = (IADsDeleteOps)obj;
-				deleteOps.DeleteObject(ADM_DELETEOBJECTFLAGS_ENUM.ADM_NONE);
+				deleteOps.DeleteObject(ADM_DELETEOBJECTFLAGS_ENUM.ADM_DELETEOBJECTFLAGS_SUBTREE);
 
 				return new DeleteResponse(StatusCode.Success, concrete.RequestId);
 			}

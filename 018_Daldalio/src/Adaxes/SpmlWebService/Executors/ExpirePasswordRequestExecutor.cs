@@ -1,5 +1,6 @@
 using System.Runtime.InteropServices;
 using Daldalio.Adaxes.Interop.Adsi;
+using Daldalio.Adaxes.Interop.Adsi.PersistentObjects;
 using Daldalio.Adaxes.Interop.Adsi.Utils;
 using Daldalio.Adaxes.SpmlWebService.Configuration;
 using Daldalio.Adaxes.SpmlWebService.Resources;
@@ -40,11 +41,11 @@ public class ExpirePasswordRequestExecutor : BaseExecutor
 		try
 		{
 			if (!SpmlTargetsInfo.Instance.IsCapabilitySupportedForObjectClass(
-				CapabilityCode.ExpirePassword, obj.Class))
+				CapabilityCode.Password, obj.Class))
 			{
 				var message = ExceptionHelper.FormatMessage(
 					Strings.ErrorCapabilityIsNotSupportedForObjectClassTemplate,
-					CapabilityCode.ExpirePassword, obj.Class);
+					CapabilityCode.Password, obj.Class);
 
 				return CreateFailureResponse(ErrorCode.UnsupportedExecutionMode, message, concrete.RequestId);
 			}

@@ -20,7 +20,7 @@ public class SearchRequestExecutor : BaseExecutor
 			return null;
 		}
 
-		SpmlLogger.Log(MessageType.Debug, "Handle search request.");
+		SpmlLogger.Debug(Spml2Library.Utils.MessageType.Information, "Handle search request.");
 
 		// Both nulls give an empty result set, not an error.
 		return new SearchResponse(null, null, request.RequestId);

@@ -50,7 +50,7 @@ namespace Daldalio.Adaxes.SpmlWebService.Models
         /// </summary>
         public SpmlRequestGroupInfo(SampleSpmlRequestGroup group, string selectedRequest)
         {
-            Utils.ExceptionHelper.ThrowIfNull(group, nameof(group));
+            Adaxes.Utils.ExceptionHelper.ThrowIfNull(group, nameof(group));
 
             Name = group.Name;
             foreach (SampleSpmlRequest request in group.Requests)
@@ -80,7 +80,7 @@ namespace Daldalio.Adaxes.SpmlWebService.Models
 
         public SpmlRequestInfo(SampleSpmlRequest request)
         {
-            Utils.ExceptionHelper.ThrowIfNull(request, nameof(request));
+            Adaxes.Utils.ExceptionHelper.ThrowIfNull(request, nameof(request));
 
             Value = request.FileName;
             Text = request.Name;
@@ -91,7 +91,7 @@ namespace Daldalio.Adaxes.SpmlWebService.Models
     {
         protected override ValidationResult IsValid(object value, ValidationContext validationContext)
         {
-            Utils.ExceptionHelper.ThrowIfNull(validationContext, nameof(validationContext));
+            Adaxes.Utils.ExceptionHelper.ThrowIfNull(validationContext, nameof(validationContext));
 
             // Validation runs per property, so the auth type is read from the whole model. The
             // casts assume this attribute sits only on a string property of SendRequestModel.

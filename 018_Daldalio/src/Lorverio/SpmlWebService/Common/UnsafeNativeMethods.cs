@@ -2,13 +2,13 @@ using System;
 using System.Security;
 using System.Runtime.InteropServices;
 
-using Daldalio.Adaxes.Adsi.Utils;
+using Daldalio.Adaxes.Adsi;
 using Daldalio.Adaxes.Interop;
 
-using Adsi = Daldalio.Adaxes.Interop.Adsi;
 
 namespace Daldalio.Adaxes.SpmlWebService.Common
 {
+	using Adsi = Daldalio.Adaxes.Interop.Adsi;
 	[SuppressUnmanagedCodeSecurity]
 	internal static class UnsafeNativeMethods
 	{

@@ -63,13 +63,13 @@ namespace Daldalio.Adaxes.SpmlWebService.Executors
                         Strings.ErrorTargetIdsOfAddRequestAndContainerIdNotEqualTemplate,
                         addRequest.TargetId,
                         addRequest.ContainerId.TargetId);
-                    return this.CreateFailureResponse(ErrorCode.noSuchIdentifier, message, addRequest.RequestId);
+                    return this.CreateFailureResponse(ErrorCode.NoSuchIdentifier, message, addRequest.RequestId);
                 }
             }
 
             if (addRequest.Data == null)
             {
-                return this.CreateFailureResponse(ErrorCode.malformedRequest,
+                return this.CreateFailureResponse(ErrorCode.MalformedRequest,
                     Strings.ErrorDataMustBeSpecified,
                     addRequest.RequestId);
             }
@@ -81,7 +81,7 @@ namespace Daldalio.Adaxes.SpmlWebService.Executors
             IList<DsmlAttribute> attributes = psoData.GetOpenContentElements<DsmlAttribute>(false);
             if (attributes.Count == 0)
             {
-                return this.CreateFailureResponse(ErrorCode.malformedRequest,
+                return this.CreateFailureResponse(ErrorCode.MalformedRequest,
                     Strings.ErrorAttributesAreNotSpecified,
                     addRequest.RequestId);
             }
@@ -98,7 +98,7 @@ namespace Daldalio.Adaxes.SpmlWebService.Executors
 
             if (!attrDictionary.ContainsKey("objectclass"))
             {
-                return this.CreateFailureResponse(ErrorCode.malformedRequest,
+                return this.CreateFailureResponse(ErrorCode.MalformedRequest,
                     Strings.ErrorThereIsNoObjectClassAttrDefinedInRequest,
                     addRequest.RequestId);
             }
@@ -110,7 +110,7 @@ namespace Daldalio.Adaxes.SpmlWebService.Executors
             if (psoObjectClassDefinition == null)
             {
                 string message = Spml2Library.Utils.ExceptionHelper.FormatMessage(Strings.ErrorObjectClassIsNotDefinedInSchemaTemplate, psoObjectClass);
-                return this.CreateFailureResponse(ErrorCode.malformedRequest, message, addRequest.RequestId);
+                return this.CreateFailureResponse(ErrorCode.MalformedRequest, message, addRequest.RequestId);
             }
 
             try
@@ -140,13 +140,13 @@ namespace Daldalio.Adaxes.SpmlWebService.Executors
                 // returned before the already-exists check.
                 if (!string.IsNullOrEmpty(message))
                 {
-                    return CreateFailureResponse(ErrorCode.invalidContainment, message, addRequest.RequestId);
+                    return CreateFailureResponse(ErrorCode.InvalidContainment, message, addRequest.RequestId);
                 }
 
                 // Object already exists
                 if (e.ErrorCode == ComHresult.FromWin32(5010))
                 {
-                    return CreateFailureResponse(ErrorCode.alreadyExists, e.Message, addRequest.RequestId);
+                    return CreateFailureResponse(ErrorCode.AlreadyExists, e.Message, addRequest.RequestId);
                 }
 
                 // Any other COM error is rethrown so the base Execute maps it to noSuchIdentifier
@@ -188,7 +188,7 @@ namespace Daldalio.Adaxes.SpmlWebService.Executors
             if (!attributes.ContainsKey(rdnType))
             {
                 throw new Spml2RequestExecutionException(
-                    ErrorCode.malformedRequest,
+                    ErrorCode.MalformedRequest,
                     Strings.ErrorRdnTypeAttributeIsNotSpecified);
             }
 
@@ -217,10 +217,10 @@ namespace Daldalio.Adaxes.SpmlWebService.Executors
                 // through to be tried as a plain DN.
                 if (!string.IsNullOrEmpty(psoIdString) && AdsPath.TryParse(psoIdString, out psoDN))
                 {
-                    if (psoDN.PathType != AdsPathType.DS)
+                    if (psoDN.PathType != AdsPathType.DN)
                     {
                         // ADSI path type isn't DS, throw exception
-                        throw new Spml2RequestExecutionException(ErrorCode.unsupportedIdentifierType,
+                        throw new Spml2RequestExecutionException(ErrorCode.UnsupportedIdentifierType,
                             Strings.ErrorUnsupportedPsoIdType);
                     }
                 }
@@ -263,7 +263,7 @@ namespace Daldalio.Adaxes.SpmlWebService.Executors
                                 Strings.ErrorPsoIdIsNotChildTemplate,
                                 psoIdString,
                                 containerIdString);
-                            throw new Spml2RequestExecutionException(ErrorCode.invalidIdentifier, message);
+                            throw new Spml2RequestExecutionException(ErrorCode.InvalidIdentifier, message);
                         }
                     }
                     else
@@ -352,7 +352,7 @@ namespace Daldalio.Adaxes.SpmlWebService.Executors
                             Strings.ErrorAttributeIsNotDefinedForObjectClassTemplate,
                             attribute.Key,
                             psoObjectClassDefinition.Name);
-                        throw new Spml2RequestExecutionException(ErrorCode.malformedRequest, message);
+                        throw new Spml2RequestExecutionException(ErrorCode.MalformedRequest, message);
                     }
 
                     object[] values = new object[attribute.Value.Count];
@@ -404,7 +404,7 @@ namespace Daldalio.Adaxes.SpmlWebService.Executors
                 // it is refused when no mapping exists.
                 if (targetId.Equals("all domains", StringComparison.Ordinal))
                 {
-                    throw new Spml2RequestExecutionException(ErrorCode.unsupportedIdentifierType);
+                    throw new Spml2RequestExecutionException(ErrorCode.UnsupportedIdentifierType);
                 }
             }
             else if (!ConfigurationProvider.WebServiceSection.LdapProvider.Disabled &&

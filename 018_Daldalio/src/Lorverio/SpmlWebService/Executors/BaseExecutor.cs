@@ -42,7 +42,7 @@ namespace Daldalio.Adaxes.SpmlWebService.Executors
                 if (!IsAuthenticationTypeAppropriate())
                 {
                     return CreateFailureResponse(
-                        ErrorCode.customError,
+                        ErrorCode.CustomError,
                         Strings.ErrorNtlmAuthenticationTypeIsNotAppropriate,
                         request.RequestId);
                 }
@@ -63,19 +63,19 @@ namespace Daldalio.Adaxes.SpmlWebService.Executors
                     ex.ErrorCode == unchecked((int)0x80005001) || // invalid ADSI path
                     ex.ErrorCode == ComHresult.FromWin32(8235))
                 {
-                    return CreateFailureResponse(ErrorCode.noSuchIdentifier, ex.Message, request.RequestId);
+                    return CreateFailureResponse(ErrorCode.NoSuchIdentifier, ex.Message, request.RequestId);
                 }
                 else
                 {
                     // Treat all other Com exceptions as failures.
                     Spml2Library.Utils.SpmlLogger.Log(Spml2Library.Utils.MessageType.Error, ex);
-                    return CreateFailureResponse(ErrorCode.customError, ex.Message, request.RequestId);
+                    return CreateFailureResponse(ErrorCode.CustomError, ex.Message, request.RequestId);
                 }
             }
             catch (Exception ex)
             {
                 Spml2Library.Utils.SpmlLogger.Log(Spml2Library.Utils.MessageType.Error, ex);
-                return CreateFailureResponse(ErrorCode.customError, ex.Message, request.RequestId);
+                return CreateFailureResponse(ErrorCode.CustomError, ex.Message, request.RequestId);
             }
         }
 
@@ -101,7 +101,7 @@ namespace Daldalio.Adaxes.SpmlWebService.Executors
         {
             if (string.IsNullOrEmpty(id))
             {
-                throw new Spml2RequestExecutionException(ErrorCode.invalidIdentifier);
+                throw new Spml2RequestExecutionException(ErrorCode.InvalidIdentifier);
             }
 
             // TargetId for all-domains is "all domains", while in ADSI it is null
@@ -171,7 +171,7 @@ namespace Daldalio.Adaxes.SpmlWebService.Executors
             if (odPath == null)
             {
                 // Identifier could not be recognized
-                throw new Spml2RequestExecutionException(ErrorCode.noSuchIdentifier);
+                throw new Spml2RequestExecutionException(ErrorCode.NoSuchIdentifier);
             }
 
             // Binds with the caller's credential from the execution context, which may be null.
@@ -200,7 +200,7 @@ namespace Daldalio.Adaxes.SpmlWebService.Executors
             Pso pso = new Pso(psoId);
 
             // Load data of new object. Only return attributes from the object's schema
-            if (returnData == ReturnData.data || returnData == ReturnData.everything)
+            if (returnData == ReturnData.Data || returnData == ReturnData.Everything)
             {
                 ObjectClassDefinition psoClassDefinition = SpmlTargetsInfo.Instance.GetObjectClassDefinition(psoObjectClass);
                 Extensible propertyPsoData = new Extensible();
@@ -235,12 +235,12 @@ namespace Daldalio.Adaxes.SpmlWebService.Executors
 
             if (!request.IsValid())
             {
-                throw new Spml2RequestExecutionException(ErrorCode.malformedRequest);
+                throw new Spml2RequestExecutionException(ErrorCode.MalformedRequest);
             }
 
             if (!SpmlTargetsInfo.IsExecutionModeSupported(request.ExecutionMode))
             {
-                throw new Spml2RequestExecutionException(ErrorCode.unsupportedExecutionMode);
+                throw new Spml2RequestExecutionException(ErrorCode.UnsupportedExecutionMode);
             }
         }
 
@@ -255,7 +255,7 @@ namespace Daldalio.Adaxes.SpmlWebService.Executors
 
             if (request.PsoId is null || string.IsNullOrEmpty(request.PsoId.Id))
             {
-                throw new Spml2RequestExecutionException(ErrorCode.noSuchIdentifier);
+                throw new Spml2RequestExecutionException(ErrorCode.NoSuchIdentifier);
             }
 
             ValidateTargetId(request.PsoId.TargetId);
@@ -269,7 +269,7 @@ namespace Daldalio.Adaxes.SpmlWebService.Executors
                     Strings.ErrorTargetIdDoesNotIdentifyTargetThatProviderSupportsTemplate,
                     targetId);
                 throw new Spml2RequestExecutionException(
-                    ErrorCode.noSuchIdentifier,
+                    ErrorCode.NoSuchIdentifier,
                     message);
             }
         }

@@ -30,7 +30,7 @@ namespace Daldalio.Adaxes.SpmlWebService.Executors
 
             if (listTargetsRequest.ExecutionMode == ExecutionMode.Asynchronous)
             {
-                return CreateFailureResponse(ErrorCode.AsynchronousSpmlRequestNotSupported, null, listTargetsRequest.RequestId);
+                return CreateFailureResponse(ErrorCode.UnsupportedExecutionMode, null, listTargetsRequest.RequestId);
             }
 
             // A request without a profile is accepted; only a profile that differs from the
@@ -45,7 +45,7 @@ namespace Daldalio.Adaxes.SpmlWebService.Executors
             // An empty target list is reported as a failure, not as a successful empty response.
             if (targets.Count == 0)
             {
-                return CreateFailureResponse(ErrorCode.NoTargetsAreAvailable, Strings.ErrorNoTargetsAreAvailable, listTargetsRequest.RequestId);
+                return CreateFailureResponse(ErrorCode.CustomError, Strings.ErrorNoTargetsAreAvailable, listTargetsRequest.RequestId);
             }
 
             return new ListTargetsResponse(targets, listTargetsRequest.RequestId);

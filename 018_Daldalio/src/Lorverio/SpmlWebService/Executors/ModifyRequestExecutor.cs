@@ -108,7 +108,7 @@ namespace Daldalio.Adaxes.SpmlWebService.Executors
                 {
                     operation = ADS_PROPERTY_OPERATION_ENUM.ADS_PROPERTY_APPEND;
                 }
-                else if (modification.Operation == ModificationMode.Remove)
+                else if (modification.Operation == ModificationMode.Delete)
                 {
                     operation = ADS_PROPERTY_OPERATION_ENUM.ADS_PROPERTY_DELETE;
                 }

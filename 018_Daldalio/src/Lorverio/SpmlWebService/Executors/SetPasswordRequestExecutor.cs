@@ -36,11 +36,11 @@ namespace Daldalio.Adaxes.SpmlWebService.Executors
             try
             {
                 // Placed inside the try so the object is also released on this early return.
-                if (!SpmlTargetsInfo.Instance.IsCapabilitySupportedForObjectClass(CapabilityCode.PerformPasswordManagementOperation, user.Class))
+                if (!SpmlTargetsInfo.Instance.IsCapabilitySupportedForObjectClass(CapabilityCode.Password, user.Class))
                 {
                     var errorMessage = ExceptionHelper.FormatMessage(
                         Strings.ErrorCapabilityIsNotSupportedForObjectClassTemplate,
-                        CapabilityCode.PerformPasswordManagementOperation,
+                        CapabilityCode.Password,
                         user.Class);
                     return CreateFailureResponse(ErrorCode.UnsupportedOperation, errorMessage, passwordRequest.RequestId);
                 }
