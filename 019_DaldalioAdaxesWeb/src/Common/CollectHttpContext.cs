@@ -3,6 +3,7 @@ using System.Collections;
 using System.Diagnostics.CodeAnalysis;
 using System.Web;
 using Daldalio.Adaxes.Web.Authentication;
+using Daldalio.Adaxes.Web.Security;
 
 namespace Daldalio.Adaxes.Web.Common
 {

@@ -4,6 +4,7 @@ using System.Web.Caching;
 using System.Web.Security;
 using System.Web.SessionState;
 using Daldalio.Adaxes.Web.Authentication;
+using Daldalio.Adaxes.Web.Security;
 
 namespace Daldalio.Adaxes.Web.Common
 {

@@ -1,5 +1,6 @@
 using System.Collections;
 using Daldalio.Adaxes.Web.Authentication;
+using Daldalio.Adaxes.Web.Security;
 
 namespace Daldalio.Adaxes.Web.Common {
 	/// <summary>
