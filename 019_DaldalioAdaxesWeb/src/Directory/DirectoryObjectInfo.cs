@@ -2,6 +2,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using Daldalio.Adaxes.Adsi;
+using Daldalio.Adaxes.Adsi.Search;
 using Daldalio.Adaxes.Ldap;
 using Daldalio.Adaxes.Utils;
 using Daldalio.Adaxes.Web.Utils;

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Globalization;
 using Daldalio.Adaxes.Utils;
 using Daldalio.Adaxes.Adsi;
+using Daldalio.Adaxes.Adsi.Search;
 using Daldalio.Adaxes.Interop;
 using Daldalio.Adaxes.Interop.Adsi;
 using Daldalio.Adaxes.Ldap;

@@ -1,0 +1,24 @@
+namespace Daldalio.Adaxes.Web.Configuration.Home
+{
+    /// <summary>
+    /// Configures the home action for changing a user's password.
+    /// </summary>
+    public class ChangePasswordHomeActionElement : TargetObjectHomeActionElement
+    {
+        #region HomeActionElement overrides
+
+        /// <summary>
+        /// Override this in a derived class to return the name of the XML element
+        /// representing the particular home action.
+        /// </summary>
+        /// <returns>The name of the XML element corresponding to the home action.</returns>
+        public override string ElementName
+        {
+            // Must match the XML element name of this action. This action adds no settings beyond
+            // its base class.
+            get { return "changePassword"; }
+        }
+
+        #endregion 
+    }
+}
