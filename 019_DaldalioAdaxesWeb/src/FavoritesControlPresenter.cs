@@ -6,7 +6,6 @@ using Daldalio.Adaxes.Adsi;
 using Daldalio.Adaxes.Interop;
 using Daldalio.Adaxes.Interop.Adsi.PersistentObjects;
 using Daldalio.Adaxes.Utils;
-using Daldalio.Adaxes.Web.Controls;
 using Daldalio.Adaxes.Web.Common;
 using Daldalio.Adaxes.Web.Resources;
 using Daldalio.Adaxes.Web.Utils;

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using Daldalio.Adaxes.Web.Propagation;
 
 namespace Daldalio.Adaxes.Web
 {

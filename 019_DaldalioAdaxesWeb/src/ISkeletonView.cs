@@ -1,4 +1,3 @@
-using Daldalio.Adaxes.Web.Propagation;
 
 namespace Daldalio.Adaxes.Web
 {

@@ -4,7 +4,6 @@ using System.Web.Configuration;
 using System.Security.Permissions;
 using System.Xml.Schema;
 using System.Xml.Serialization;
-using Daldalio.Adaxes.Web.Propagation;
 using Daldalio.Adaxes.Web.Resources;
 using Daldalio.Adaxes.Web.Security;
 using Daldalio.Adaxes.Utils;

@@ -3,7 +3,6 @@ namespace Daldalio.Adaxes.Web.Common
 			using System;
 
 using Daldalio.Adaxes.Utils;
-	using Daldalio.Adaxes.Web.Css;
 
 	/// <summary>
 	/// Represents directory object icons. Can be cast to string type.

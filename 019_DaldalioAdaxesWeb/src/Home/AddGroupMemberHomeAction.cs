@@ -6,7 +6,6 @@ using Daldalio.Adaxes.Web.Resources;
 using Daldalio.Adaxes.Web.Utils;
 using Daldalio.Adaxes.Ldap;
 using Daldalio.Adaxes.Interop.Adsi.PersistentObjects;
-using Daldalio.Adaxes.Interop.Adsi.RemoteControl;
 using IAdmService = Daldalio.Adaxes.Interop.Adsi.PersistentObjects.IAdmService;
 
 

@@ -1,7 +1,6 @@
 using System;
 
 using Daldalio.Adaxes.Web.Configuration.Home;
-using Daldalio.Adaxes.Web.Interfaces;
 using Daldalio.Adaxes.Web.Resources;
 using Daldalio.Adaxes.Web.Utils;
 using Daldalio.Adaxes.Web.Common;

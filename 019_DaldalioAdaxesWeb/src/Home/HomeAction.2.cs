@@ -6,7 +6,6 @@ using Daldalio.Adaxes.Utils;
 using Daldalio.Adaxes.Web.Common;
 using Daldalio.Adaxes.Web.Configuration;
 using Daldalio.Adaxes.Web.Configuration.Home;
-using Daldalio.Adaxes.Web.Controls;
 using Daldalio.Adaxes.Web.Resources;
 
 namespace Daldalio.Adaxes.Web.Home

@@ -5,7 +5,6 @@ using System.Configuration;
 using System.Globalization;
 
 using Daldalio.Adaxes.Interop.Adsi.PersistentObjects;
-using Daldalio.Adaxes.Collections;
 using Daldalio.Adaxes.Ldap;
 using Daldalio.Adaxes.Web.Common;
 using Daldalio.Adaxes.Web.Configuration;

@@ -8,7 +8,6 @@ using Daldalio.Adaxes.Interop.Adsi;
 using Daldalio.Adaxes.Ldap;
 using Daldalio.Adaxes.Utils;
 
-using Daldalio.Adaxes.Web.ApprovalRequests.Helpers;
 using Daldalio.Adaxes.Web.Common;
 using Daldalio.Adaxes.Web.Script;
 

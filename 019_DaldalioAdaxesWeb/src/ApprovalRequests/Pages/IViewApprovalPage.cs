@@ -12,9 +12,6 @@ namespace Daldalio.Adaxes.Web.ApprovalRequests.Pages
 	using Daldalio.Adaxes.Directory.ServerInfo;
 	using Daldalio.Adaxes.Interop.Adsi;
 	using Daldalio.Adaxes.Interop.Adsi.ApprovalRequests;
-	using Daldalio.Adaxes.Net.Snmp;
-	using Daldalio.Adaxes.PropertySet;
-	using Daldalio.Adaxes.ProtocolExtensions.Adsi;
 	using Daldalio.Adaxes.Utils;
 
 	using Daldalio.Adaxes.Web.ApprovalRequests.Controls;
@@ -24,8 +21,6 @@ namespace Daldalio.Adaxes.Web.ApprovalRequests.Pages
 	using Daldalio.Adaxes.Web.Common.Controls;
 	using Daldalio.Adaxes.Web.Common.Controls.ListView;
 	using Daldalio.Adaxes.Web.Common.Pages;
-	using Daldalio.Adaxes.Web.Objects.Operations;
-	using Daldalio.Adaxes.Web.Objects.Operations.CommonOperations;
 	using Daldalio.Adaxes.Web.Resources;
 
 	/// <summary>

@@ -10,8 +10,6 @@ using System.Web;
 using Daldalio.Adaxes.Adsi;
 using Daldalio.Adaxes.Adsi.Exceptions;
 using Daldalio.Adaxes.Adsi.PasswordSelfService;
-using Daldalio.Adaxes.Adsi.Session;
-using Daldalio.Adaxes.Adsi.Session.Service;
 using Daldalio.Adaxes.Interop;
 using Daldalio.Adaxes.Interop.Adsi;
 using Daldalio.Adaxes.Interop.Adsi.PasswordSelfService;

@@ -10,8 +10,6 @@ using Daldalio.Adaxes.Interop;
 using Daldalio.Adaxes.Web.Common;
 using Daldalio.Adaxes.Web.Common.Controls;
 using Daldalio.Adaxes.Web.Common.Controls.GridView;
-using Daldalio.Adaxes.Web.Common.Navigation;
-using Daldalio.Adaxes.Web.Common.Views;
 using Daldalio.Adaxes.Web.Resources;
 using WebStrings = Daldalio.Adaxes.Web.Resources.Strings;
 

@@ -7,7 +7,6 @@ using System.Collections;
 using Daldalio.Adaxes.Interop;
 using Daldalio.Adaxes.Interop.Adsi;
 using Daldalio.Adaxes.Interop.Adsi.PersistentObjects;
-using Daldalio.Adaxes.Web.TreeView;
 using Adxs = Daldalio.Adaxes.Adsi;
 using Ldap = Daldalio.Adaxes.Ldap;
 using Resources = Daldalio.Adaxes.Web.Resources;

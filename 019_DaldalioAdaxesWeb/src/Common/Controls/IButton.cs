@@ -1,7 +1,6 @@
 using System.Security.Permissions;
 using System.Web;
 using System.Web.UI.WebControls;
-using Daldalio.Adaxes.PropertySet;
 using System.Web.UI;
 using System;
 

@@ -10,7 +10,6 @@ namespace Daldalio.Adaxes.Web.Common.Controls
 	using Daldalio.Adaxes.Interop.Adsi.Management;
 	using Daldalio.Adaxes.Interop.Adsi.PersistentObjects;
 	using Daldalio.Adaxes.Utils;
-	using Daldalio.Adaxes.Web.Css;
 	using Daldalio.Adaxes.Web.Resources;
 
 	/// <summary>

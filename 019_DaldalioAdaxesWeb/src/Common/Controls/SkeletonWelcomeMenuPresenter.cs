@@ -5,7 +5,6 @@ using System.Globalization;
 using System.Web;
 
 using Daldalio.Adaxes.Web.Configuration;
-using Daldalio.Adaxes.Web.Security.Authentication;
 using Daldalio.Adaxes.Web.Utils;
 
 #endregion

@@ -3,7 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Web;
 using Daldalio.Adaxes.Adsi;
-using Daldalio.Adaxes.Caching.Providers;
 using Daldalio.Adaxes.Interop.Adsi;
 using Daldalio.Adaxes.Utils;
 using Daldalio.Adaxes.Web.Resources;

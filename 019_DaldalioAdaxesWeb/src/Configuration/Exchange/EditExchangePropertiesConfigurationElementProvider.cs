@@ -1,7 +1,6 @@
 using System;
 using System.Configuration;
 using Daldalio.Adaxes.Web.Common;
-using Daldalio.Adaxes.Web.Exchange;
 using Daldalio.Adaxes.Web.Home;
 using Daldalio.Adaxes.Web.ManageDirectory;
 

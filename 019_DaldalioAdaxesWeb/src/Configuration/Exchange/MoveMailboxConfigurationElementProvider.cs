@@ -3,7 +3,6 @@ using System.Configuration;
 using Daldalio.Adaxes.Web.Common;
 using Daldalio.Adaxes.Web.Configuration.Home;
 using Daldalio.Adaxes.Web.Configuration.Home.Base;
-using Daldalio.Adaxes.Web.Exchange;
 using Daldalio.Adaxes.Web.Home;
 using Daldalio.Adaxes.Web.ManageDirectory;
 

@@ -5,7 +5,6 @@ using System.Runtime.InteropServices;
 using Daldalio.Adaxes.Adsi;
 using Daldalio.Adaxes.Interop.Adsi;
 using Daldalio.Adaxes.Web.Common;
-using Daldalio.Adaxes.Web.Controls;
 using Daldalio.Adaxes.Web.Utils;
 using Daldalio.Adaxes.Web.Common.Controls;
 

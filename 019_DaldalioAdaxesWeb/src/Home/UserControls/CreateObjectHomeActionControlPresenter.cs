@@ -6,7 +6,6 @@ using Daldalio.Adaxes.Adsi;
 using Daldalio.Adaxes.Interop.Adsi;
 using Daldalio.Adaxes.Web.Common;
 using Daldalio.Adaxes.Web.Common.Controls;
-using Daldalio.Adaxes.Web.Common.Editors;
 using Daldalio.Adaxes.Web.Configuration.ManageDirectory;
 using Daldalio.Adaxes.Web.ManageDirectory.UserControls;
 using Daldalio.Adaxes.Web.Resources;

@@ -9,7 +9,6 @@ using Daldalio.Adaxes.Interop.Adsi.PersistentObjects;
 using Daldalio.Adaxes.Ldap;
 using Daldalio.Adaxes.Utils;
 using Daldalio.Adaxes.Web.Common;
-using Daldalio.Adaxes.Web.Common.Managers;
 using Daldalio.Adaxes.Web.Configuration;
 using Daldalio.Adaxes.Web.Configuration.Home;
 using Daldalio.Adaxes.Web.Resources;

@@ -10,7 +10,6 @@ using Daldalio.Adaxes.Interop.Adsi.Cache;
 using Daldalio.Adaxes.Interop.Adsi.DataTypes;
 using Daldalio.Adaxes.Interop.Adsi.PersistentObjects;
 using Daldalio.Adaxes.Web.Common;
-using Daldalio.Adaxes.Web.Common.AdsiProxy;
 using Daldalio.Adaxes.Web.Common.Controls;
 using Daldalio.Adaxes.Web.Configuration;
 using Daldalio.Adaxes.Web.Configuration.ManageDirectory;

@@ -20,8 +20,6 @@ using Daldalio.Adaxes.Utils;
 using Daldalio.Adaxes.Utils.ValueReferences;
 using Daldalio.Adaxes.Web.Common;
 using Daldalio.Adaxes.Web.Common.Controls;
-using Daldalio.Adaxes.Web.Common.UICommand;
-using Daldalio.Adaxes.Web.ManageDirectory.ObjectProperties;
 using Daldalio.Adaxes.Web.Utils;
 
 namespace Daldalio.Adaxes.Web.ManageDirectory.Controls

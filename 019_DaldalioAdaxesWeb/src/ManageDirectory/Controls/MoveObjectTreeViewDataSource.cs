@@ -5,7 +5,6 @@ using Daldalio.Adaxes.Ldap;
 using Daldalio.Adaxes.Web.Common;
 using Daldalio.Adaxes.Web.Common.Controls;
 using Daldalio.Adaxes.Web.Utils;
-using Daldalio.Adaxes.Web.Common.FeatureScopes;
 using Daldalio.Adaxes.Utils;
 
 namespace Daldalio.Adaxes.Web.ManageDirectory.Controls

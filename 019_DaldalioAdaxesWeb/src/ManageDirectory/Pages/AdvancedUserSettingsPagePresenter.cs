@@ -1,5 +1,4 @@
 using Daldalio.Adaxes.Web.Configuration.ManageDirectory;
-using Daldalio.Adaxes.Web.ManageDirectory.BackChannel;
 using Daldalio.Adaxes.Web.ManageDirectory.UserControls;
 using Daldalio.Adaxes.Web.Resources;
 

@@ -4,7 +4,6 @@ using Daldalio.Adaxes.Interop;
 using Daldalio.Adaxes.Web.Common;
 using Daldalio.Adaxes.Web.Configuration;
 using Daldalio.Adaxes.Web.Configuration.ManageDirectory;
-using Daldalio.Adaxes.Web.ManageDirectory.BackChannel;
 using Daldalio.Adaxes.Web.ManageDirectory.UserControls;
 using Daldalio.Adaxes.Web.Resources;
 

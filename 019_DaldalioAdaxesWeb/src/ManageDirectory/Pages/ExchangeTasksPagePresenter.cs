@@ -2,7 +2,6 @@ using System;
 using System.Globalization;
 using Daldalio.Adaxes.Web.Common;
 using Daldalio.Adaxes.Web.Configuration.Exchange;
-using Daldalio.Adaxes.Web.ManageDirectory.BackChannel;
 using Daldalio.Adaxes.Web.ManageDirectory.UserControls;
 using Daldalio.Adaxes.Web.Resources;
 using Daldalio.Adaxes.Web.Utils;

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using Daldalio.Adaxes.Web.Common.Controls;
 using Daldalio.Adaxes.Web.Common;
-using Daldalio.Adaxes.Common;
 using Daldalio.Adaxes.Interop.Adsi;
 
 namespace Daldalio.Adaxes.Web.ManageDirectory.Pages

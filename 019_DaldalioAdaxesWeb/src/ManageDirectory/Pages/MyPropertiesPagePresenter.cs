@@ -1,4 +1,3 @@
-using Daldalio.Adaxes.Web.ManageDirectory.BackChannel;
 using Daldalio.Adaxes.Adsi;
 
 namespace Daldalio.Adaxes.Web.ManageDirectory.Pages

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Globalization;
 using Daldalio.Adaxes.Web.Common;
 using Daldalio.Adaxes.Web.Configuration.ManageDirectory;
-using Daldalio.Adaxes.Web.ManageDirectory.BackChannel;
 using Daldalio.Adaxes.Web.ManageDirectory.UserControls;
 using Daldalio.Adaxes.Web.Resources;
 using Daldalio.Adaxes.Web.Utils;

@@ -5,7 +5,6 @@ namespace Daldalio.Adaxes.Web.ManageDirectory.UserControls
 	using System.Web.UI;
 
 	using Daldalio.Adaxes.Web.Common;
-	using Daldalio.Adaxes.Web.Controls;
 
 	/// <summary>
 	/// Carries the result of an operation on a single object together with that object; neither

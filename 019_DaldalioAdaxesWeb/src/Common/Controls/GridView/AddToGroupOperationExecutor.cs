@@ -8,7 +8,6 @@ using Daldalio.Adaxes.Adsi;
 using Daldalio.Adaxes.Interop.Adsi;
 using Daldalio.Adaxes.Interop.Adsi.PersistentObjects;
 using Daldalio.Adaxes.Web;
-using Daldalio.Adaxes.Web.Base;
 using Daldalio.Adaxes.Web.Home;
 using Daldalio.Adaxes.Web.Resources;
 using Daldalio.Adaxes.Web.Utils;

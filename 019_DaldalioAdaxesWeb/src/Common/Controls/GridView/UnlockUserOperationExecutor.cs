@@ -4,9 +4,7 @@
 using Daldalio.Adaxes.Interop.Adsi;
 using Daldalio.Adaxes.Interop.Adsi.PersistentObjects;
 using Daldalio.Adaxes.Utils;
-using Daldalio.Adaxes.Web.Controls;
 using Daldalio.Adaxes.Web.Resources;
-using Daldalio.Adaxes.Web.Security.Authentication;
 using Daldalio.Adaxes.Web.Utils;
 
 #endregion

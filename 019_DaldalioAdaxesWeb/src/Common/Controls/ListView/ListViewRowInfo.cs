@@ -1,7 +1,5 @@
 using System;
 
-using Daldalio.Adaxes.PropertySet;
-using Daldalio.Adaxes.Web.Common.Collections;
 
 namespace Daldalio.Adaxes.Web.Common.Controls.ListView {
 	/// <summary>

@@ -8,8 +8,6 @@ using Daldalio.Adaxes.Interop.Adsi.Exchange;
 using Daldalio.Adaxes.Web.Common;
 using Daldalio.Adaxes.Web.Common.Controls;
 using Daldalio.Adaxes.Web.Configuration.Exchange;
-using Daldalio.Adaxes.Web.Extensions;
-using Daldalio.Adaxes.Web.ManageDirectory.Views.Exchange;
 using Daldalio.Adaxes.Web.Resources;
 
 

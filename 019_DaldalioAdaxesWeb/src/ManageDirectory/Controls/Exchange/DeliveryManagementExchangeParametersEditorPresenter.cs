@@ -3,13 +3,9 @@ using System.Collections.Generic;
 
 
 using Daldalio.Adaxes.Interop.Adsi.Exchange;
-using Daldalio.Adaxes.Web.ManageDirectory.Controls.Exchange.Recipients.Editors;
 using Daldalio.Adaxes.Web.Common;
 using Daldalio.Adaxes.Web.Common.Controls;
 using Daldalio.Adaxes.Web.Configuration.Exchange;
-using Daldalio.Adaxes.Web.ManageDirectory.Extensions;
-using Daldalio.Adaxes.Web.ManageDirectory.Views.Exchange;
-using Daldalio.Adaxes.Web.ManageDirectory.Controls.Exchange.Recipients;
 
 
 namespace Daldalio.Adaxes.Web.ManageDirectory.Controls.Exchange

@@ -4,7 +4,6 @@ using Daldalio.Adaxes.Web.Common;
 using Daldalio.Adaxes.Web.Resources;
 using Daldalio.Adaxes.Web.Common.Controls;
 using Daldalio.Adaxes.Web.Utils;
-using Daldalio.Adaxes.Web.Global;
 using Daldalio.Adaxes.Ldap;
 using Daldalio.Adaxes.Interop.Adsi;
 using Daldalio.Adaxes.Interop.Adsi.Exchange;

@@ -2,7 +2,6 @@ using System.Linq;
 using Daldalio.Adaxes.Web.Common.Controls;
 using Daldalio.Adaxes.Interop.Adsi;
 using Daldalio.Adaxes.Adsi;
-using Daldalio.Adaxes.Common;
 
 namespace Daldalio.Adaxes.Web.ManageDirectory.Controls.Exchange
 {

@@ -3,7 +3,6 @@ using Daldalio.Adaxes.Web.Common.Controls;
 using Daldalio.Adaxes.Interop.Adsi;
 using Daldalio.Adaxes.Adsi;
 using Daldalio.Adaxes.Web.Common;
-using Daldalio.Adaxes.Common;
 
 namespace Daldalio.Adaxes.Web.ManageDirectory.Controls.Exchange
 {

@@ -9,7 +9,6 @@ using Daldalio.Adaxes.Web.Common;
 using Daldalio.Adaxes.Web.Resources;
 using Daldalio.Adaxes.Web.Script;
 using Daldalio.Adaxes.Web.Utils;
-using Daldalio.Adaxes.Web.Common.FeatureScopes;
 using Daldalio.Adaxes.Ldap;
 
 namespace Daldalio.Adaxes.Web.ManageDirectory.Controls.O365
