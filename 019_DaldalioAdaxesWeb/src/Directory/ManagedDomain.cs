@@ -2,6 +2,7 @@ using System;
 using Daldalio.Adaxes.Directory;
 using Daldalio.Adaxes.Interop.Adsi.PersistentObjects;
 using Daldalio.Adaxes.Utils;
+using ServerInfo = Daldalio.Adaxes.Directory.ServerInfo;
 
 namespace Daldalio.Adaxes.Web.Directory
 {

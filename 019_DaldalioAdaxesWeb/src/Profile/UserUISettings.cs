@@ -20,7 +20,7 @@ namespace Daldalio.Adaxes.Web.Profile
         private string startPage;
         private int pageSize;
         private string colorTheme;
-        private Basket basket;
+        private Basket.Basket basket;
 
         private const string xsdTypeUISettings = "UISettings";
         private const string elementCultureName = "cultureName";
@@ -239,7 +239,7 @@ namespace Daldalio.Adaxes.Web.Profile
             get { return colorTheme; }
             set { colorTheme = value; }
         }
-        public Basket Basket
+        public Basket.Basket Basket
         {
             get
             {

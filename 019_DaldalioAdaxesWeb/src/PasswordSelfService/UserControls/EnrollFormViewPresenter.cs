@@ -5,6 +5,7 @@ using Daldalio.Adaxes.Web.Common;
 using Daldalio.Adaxes.Web.Common.Controls;
 using Daldalio.Adaxes.Web.ManageDirectory.Controls;
 using Daldalio.Adaxes.Web.ManageDirectory;
+using IDirectoryObjectFormView = Daldalio.Adaxes.Web.ManageDirectory.Controls.IDirectoryObjectFormView;
 using Daldalio.Adaxes.Web.Resources;
 using Daldalio.Adaxes.Web.Utils;
 using System.Globalization;
