@@ -7,9 +7,7 @@ namespace Daldalio.Adaxes.PowerShellModule.Commands
     using System.Security;
     using System.Text;
     using Daldalio.Adaxes.Adsi;
-    using Daldalio.Adaxes.Adsi.Schema;
     using Daldalio.Adaxes.Interop.Adsi.PersistentObjects;
-    using Daldalio.Adaxes.PowerShellModule.Data;
     using Daldalio.Adaxes.PowerShellModule.Directory;
     using Daldalio.Adaxes.PowerShellModule.Directory.TypeDescriptors;
     using Daldalio.Adaxes.PowerShellModule.Provider;

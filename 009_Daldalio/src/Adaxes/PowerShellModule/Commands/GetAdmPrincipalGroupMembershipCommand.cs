@@ -9,7 +9,6 @@ using Daldalio.Adaxes.PowerShellModule;
 using Daldalio.Adaxes.PowerShellModule.Directory;
 using Daldalio.Adaxes.PowerShellModule.Directory.IdentityResolvers;
 using Daldalio.Adaxes.PowerShellModule.Directory.TypeDescriptors;
-using Daldalio.Adaxes.PowerShellModule.Exceptions;
 using Daldalio.Adaxes.PowerShellModule.Resources;
 using Daldalio.Adaxes.PowerShellModule.Utils;
 using Daldalio.Adaxes.Utils;

@@ -1,7 +1,5 @@
 using System.Management.Automation;
-using Daldalio.Adaxes.Adsi.ActiveDirectory;
 using Daldalio.Adaxes.Adsi.Utils;
-using Daldalio.Adaxes.PowerShellModule.ActiveDirectory;
 using Daldalio.Adaxes.PowerShellModule.Core;
 using Daldalio.Adaxes.PowerShellModule.Directory;
 using Daldalio.Adaxes.PowerShellModule.Directory.TypeDescriptors;

@@ -1,6 +1,4 @@
 using System.Management.Automation;
-using Daldalio.Adaxes.Adsi.ActiveDirectory;
-using Daldalio.Adaxes.PowerShellModule.ActiveDirectory;
 using Daldalio.Adaxes.PowerShellModule.Core;
 using Daldalio.Adaxes.PowerShellModule.Directory;
 using Daldalio.Adaxes.PowerShellModule.Resources;

@@ -1,7 +1,6 @@
 using System.Management.Automation;
 using Daldalio.Adaxes.AccessControl;
 using Daldalio.Adaxes.PowerShellModule.Directory;
-using Daldalio.Adaxes.PowerShellModule.Directory.Search;
 using Daldalio.Adaxes.PowerShellModule.Utils;
 using Daldalio.Adaxes.Utils;
 

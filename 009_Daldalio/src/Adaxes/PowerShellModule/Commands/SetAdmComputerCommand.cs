@@ -2,7 +2,6 @@ using System.Management.Automation;
 
 using Daldalio.Adaxes.PowerShellModule.Directory;
 using Daldalio.Adaxes.PowerShellModule.Directory.TypeDescriptors;
-using Daldalio.Adaxes.PowerShellModule.Directory.Searching;
 using Daldalio.Adaxes.Adsi.Utils;
 using Daldalio.Adaxes.PowerShellModule.Core;
 

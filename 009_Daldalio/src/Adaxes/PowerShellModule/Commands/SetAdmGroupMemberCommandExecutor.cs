@@ -9,7 +9,6 @@ using Daldalio.Adaxes.PowerShellModule.Utils;
 using Daldalio.Adaxes.PowerShellModule.Resources;
 using Daldalio.Adaxes.PowerShellModule.Directory.TypeDescriptors;
 using Daldalio.Adaxes.PowerShellModule.Directory.IdentityResolvers;
-using Daldalio.Adaxes.PowerShellModule.Directory.Searching;
 
 namespace Daldalio.Adaxes.PowerShellModule.Commands 
 {

@@ -5,7 +5,6 @@ using Daldalio.Adaxes.PowerShellModule.Directory;
 using System.Security.Principal;
 using Daldalio.Adaxes.PowerShellModule.Directory.TypeDescriptors;
 using Daldalio.Adaxes.PowerShellModule.Directory.IdentityResolvers;
-using Daldalio.Adaxes.PowerShellModule.Directory.Searching;
 
 namespace Daldalio.Adaxes.PowerShellModule.Commands 
 {

@@ -8,6 +8,7 @@ using Daldalio.Adaxes.PowerShellModule.Core;
 
 namespace Daldalio.Adaxes.PowerShellModule.Utils
 {
+	using Logger = NLog.Logger;
 	/// <summary>
 	/// Represents an instrument for getting logger instances.
 	/// </summary>

@@ -8,6 +8,7 @@ using Daldalio.Adaxes.Utils;
 
 namespace Daldalio.Adaxes.PowerShellModule.Utils
 {
+	using Logger = NLog.Logger;
 	/// <summary>
 	/// Defines generic methods for logging.
 	/// </summary>

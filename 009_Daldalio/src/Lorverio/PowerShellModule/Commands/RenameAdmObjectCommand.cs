@@ -1,5 +1,4 @@
 using System.Management.Automation;
-using Daldalio.Adaxes.PowerShellModule.API;
 using Daldalio.Adaxes.PowerShellModule.Core;
 
 namespace Daldalio.Adaxes.PowerShellModule.Commands

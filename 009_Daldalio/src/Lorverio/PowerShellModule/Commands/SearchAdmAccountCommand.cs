@@ -1,6 +1,5 @@
 using System;
 using System.Management.Automation;
-using Daldalio.Adaxes.PowerShellModule.API;
 using Daldalio.Adaxes.PowerShellModule.Core;
 using Daldalio.Adaxes.PowerShellModule.Directory;
 

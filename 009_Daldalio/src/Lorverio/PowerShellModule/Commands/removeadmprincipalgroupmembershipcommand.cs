@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.Management.Automation;
-using Daldalio.Adaxes.PowerShellModule.API;
 using Daldalio.Adaxes.PowerShellModule.Core;
 
 namespace Daldalio.Adaxes.PowerShellModule.Commands

@@ -1,6 +1,5 @@
 using System;
 using System.Globalization;
-using Daldalio.Adaxes.Adsi.Interfaces;
 using Daldalio.Adaxes.Directory;
 using Daldalio.Adaxes.Interop.Adsi;
 using Daldalio.Adaxes.Ldap;

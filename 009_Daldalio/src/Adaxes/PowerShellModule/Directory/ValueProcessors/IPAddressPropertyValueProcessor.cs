@@ -1,7 +1,6 @@
 using System;
 using System.Globalization;
 using System.Net;
-using Daldalio.Adaxes.Adsi.Interfaces;
 using Daldalio.Adaxes.PowerShellModule.Directory.Filter;
 using Daldalio.Adaxes.PowerShellModule.Resources;
 

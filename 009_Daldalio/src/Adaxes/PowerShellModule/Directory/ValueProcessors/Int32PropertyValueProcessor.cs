@@ -1,6 +1,5 @@
 using System;
 using System.Globalization;
-using Daldalio.Adaxes.Adsi.Interfaces;
 using Daldalio.Adaxes.PowerShellModule.Resources;
 
 namespace Daldalio.Adaxes.PowerShellModule.Directory.ValueProcessors

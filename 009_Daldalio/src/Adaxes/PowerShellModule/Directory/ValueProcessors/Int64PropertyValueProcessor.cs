@@ -1,7 +1,6 @@
 using System;
 using System.Globalization;
 using Daldalio.Adaxes.Adsi;
-using Daldalio.Adaxes.Adsi.Interfaces;
 using Daldalio.Adaxes.Interop.Adsi.DataTypes;
 using Daldalio.Adaxes.PowerShellModule.Resources;
 

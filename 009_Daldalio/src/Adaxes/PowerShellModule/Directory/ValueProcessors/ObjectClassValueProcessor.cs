@@ -1,4 +1,3 @@
-using Daldalio.Adaxes.Adsi.Interfaces;
 using Daldalio.Adaxes.Adsi.Search;
 
 namespace Daldalio.Adaxes.PowerShellModule.Directory.ValueProcessors

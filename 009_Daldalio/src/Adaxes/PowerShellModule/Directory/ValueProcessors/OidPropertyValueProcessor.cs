@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using Daldalio.Adaxes.Adsi.Interfaces;
 using Daldalio.Adaxes.PowerShellModule.Utils;
 
 namespace Daldalio.Adaxes.PowerShellModule.Directory.ValueProcessors

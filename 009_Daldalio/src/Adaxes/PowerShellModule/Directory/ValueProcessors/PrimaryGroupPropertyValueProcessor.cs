@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.Security.Principal;
-using Daldalio.Adaxes.Adsi.Interfaces;
 using Daldalio.Adaxes.Adsi.Search;
 using Daldalio.Adaxes.PowerShellModule.Directory.Filter;
 using Daldalio.Adaxes.PowerShellModule.Directory.IdentityResolvers;
@@ -29,7 +28,7 @@ namespace Daldalio.Adaxes.PowerShellModule.Directory.ValueProcessors
         /// </summary>
         public override void AddModificationToAdsObject(
             ADEntity entity,
-            Interop.Adsi.IADs adsObject,
+            Daldalio.Adaxes.Interop.Adsi.IADs adsObject,
             AdsConnection connection)
         {
         }
