@@ -189,21 +189,21 @@ namespace Daldalio.Adaxes.Logging
             string sortColumn = "OperationID";
             switch (requestParams.Sort.PropertyName)
             {
-                case ADM_SORTPROPERTYNAME_ENUM.ADM_SORT_BY_TIME:
+                case ADM_SORTPROPERTYNAME_ENUM.ADM_SORTPROPERTYNAME_TIME:
                     sortColumn = "OperationStartTime";
                     break;
-                case ADM_SORTPROPERTYNAME_ENUM.ADM_SORT_BY_COMMAND_SENDER:
+                case ADM_SORTPROPERTYNAME_ENUM.ADM_SORTPROPERTYNAME_COMMANDSENDER:
                     sortColumn = "OperationCommandSender";
                     break;
-                case ADM_SORTPROPERTYNAME_ENUM.ADM_SORT_BY_RESULT:
+                case ADM_SORTPROPERTYNAME_ENUM.ADM_SORTPROPERTYNAME_RESULT:
                     sortColumn = "OperationResult";
                     break;
-                case ADM_SORTPROPERTYNAME_ENUM.ADM_SORT_BY_INITIATOR_NAME:
+                case ADM_SORTPROPERTYNAME_ENUM.ADM_SORTPROPERTYNAME_INITIATOR:
                     sortColumn = "InitiatorName";
                     break;
             }
 
-            string sortDirection = requestParams.Sort.Direction == ADM_SORTDIRECTION_ENUM.ADM_SORT_ASC
+            string sortDirection = requestParams.Sort.Direction == ADM_SORTDIRECTION_ENUM.ADM_SORTDIRECTION_ASCENDING
                 ? Asc
                 : Desc;
             string hostName = AdaxesEnvironment.CurrentComputerDnsFullyQualifiedName;
@@ -429,7 +429,7 @@ namespace Daldalio.Adaxes.Logging
                 // saved.
                 if (stream.Length > ExecutionLogMaxLength)
                 {
-                    Logger.Log(ServerMessages.AO_OPERATION_EXECUTION_LOG_TOO_LARGE, record.Description);
+                    Logger.Log(Utils.SystemLog.LogMessagesService.ExecutionLogExceedSizeWarn, record.Description);
                     queryParameters.Add(new SqlQueryParameter(DbType.Byte, null));
                 }
                 else
@@ -775,9 +775,9 @@ namespace Daldalio.Adaxes.Logging
 
         private static void EnsureDataFilesDirectoryExist()
         {
-            if (!Directory.Exists(DataFilesDirectoryPath))
+            if (!System.IO.Directory.Exists(DataFilesDirectoryPath))
             {
-                Directory.CreateDirectory(DataFilesDirectoryPath);
+                System.IO.Directory.CreateDirectory(DataFilesDirectoryPath);
             }
         }
 
@@ -834,7 +834,7 @@ namespace Daldalio.Adaxes.Logging
                     }
                     catch (Exception exc)
                     {
-                        Logger.Log(ServerMessages.APE_SQLITE_DECRYPT_FAILED, exc);
+                        Logger.Log(Utils.SystemLog.LogMessagesService.ErrorRemovePasswordFromLogDb, exc);
                         // If removing the password fails, the provider keeps working on the
                         // protected file: every later connection uses this password-bearing
                         // connection string instead of the plain one.
@@ -1266,7 +1266,7 @@ namespace Daldalio.Adaxes.Logging
                     }
                     catch (Exception exc)
                     {
-                        Logger.Log(ServerMessages.APE_FAILED_TO_MOVE_SQLITE_DATA_TO_NEW_TABLES, exc);
+                        Logger.Log(Utils.SystemLog.LogMessagesService.ErrorMigrateLogRecordsToNewDb, exc);
                     }
                 }
             }
@@ -1340,11 +1340,11 @@ namespace Daldalio.Adaxes.Logging
                 var queryExecutor = new SingleConnectionSqlQueryExecutor(connection, false);
                 using (queryExecutor)
                 {
-                    queryExecutor.ExecuteNonQuery("DROP TABLE Operation2OperationType");
-                    queryExecutor.ExecuteNonQuery("DROP TABLE OperationType");
-                    queryExecutor.ExecuteNonQuery("DROP TABLE Operation");
-                    queryExecutor.ExecuteNonQuery("DROP TABLE Initiator");
-                    queryExecutor.ExecuteNonQuery("DROP TABLE TargetObject");
+                    queryExecutor.ExecuteNonQuery("DROP TABLE Operation2OperationType", null);
+                    queryExecutor.ExecuteNonQuery("DROP TABLE OperationType", null);
+                    queryExecutor.ExecuteNonQuery("DROP TABLE Operation", null);
+                    queryExecutor.ExecuteNonQuery("DROP TABLE Initiator", null);
+                    queryExecutor.ExecuteNonQuery("DROP TABLE TargetObject", null);
                 }
             }
 
@@ -1705,7 +1705,7 @@ namespace Daldalio.Adaxes.Logging
                     }
                     catch (DbException exc)
                     {
-                        Logger.Log(ServerMessages.APE_IDISPOSABLE_FAILED, exc);
+                        Logger.Log(Utils.SystemLog.LogMessagesService.ErrorDisposeConnection, exc);
                     }
                     finally
                     {
