@@ -38,13 +38,13 @@ namespace Daldalio.Adaxes.PowerShellModule.Directory
 			// mapped here before such domains can be listed.
 			switch (managedDomainInfo.Status)
 			{
-				case ADM_MANAGEDDOMAINSTATUS_ENUM.ADM_MANAGEDDOMAIN_INACTIVE:
+				case ADM_MANAGEDDOMAINSTATUS_ENUM.ADM_MANAGEDDOMAINSTATUS_INACTIVE:
 					statusValue = ADManagedDomainStatus.Inactive;
 					break;
-				case ADM_MANAGEDDOMAINSTATUS_ENUM.ADM_MANAGEDDOMAIN_UNREGISTERED:
+				case ADM_MANAGEDDOMAINSTATUS_ENUM.ADM_MANAGEDDOMAINSTATUS_UNREGISTERED:
 					statusValue = ADManagedDomainStatus.Unregistered;
 					break;
-				case ADM_MANAGEDDOMAINSTATUS_ENUM.ADM_MANAGEDDOMAIN_OPERATING:
+				case ADM_MANAGEDDOMAINSTATUS_ENUM.ADM_MANAGEDDOMAINSTATUS_OPERATING:
 					statusValue = ADManagedDomainStatus.Operating;
 					break;
 				default:

@@ -50,7 +50,7 @@ namespace Daldalio.Adaxes.PowerShellModule.Directory.ValueProcessors
                 userAccountControl = (ADS_USER_FLAG_ENUM)searchResult.Properties["userAccountControl"].Value;
             }
 
-            if ((int)(userAccountControl & ADS_USER_FLAG_ENUM.ADS_UF_PASSWORD_NEVER_EXPIRES) == (int)ADS_USER_FLAG_ENUM.ADS_UF_PASSWORD_NEVER_EXPIRES)
+            if ((int)(userAccountControl & ADS_USER_FLAG_ENUM.ADS_UF_DONT_EXPIRE_PASSWD) == (int)ADS_USER_FLAG_ENUM.ADS_UF_DONT_EXPIRE_PASSWD)
             {
                 // The never-expires flag overrides every other check.
                 return 0;
