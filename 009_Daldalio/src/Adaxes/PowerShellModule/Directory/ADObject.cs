@@ -98,7 +98,7 @@ namespace Daldalio.Adaxes.PowerShellModule.Directory
 			{
 				var value = GetPropertyValue(DirectoryTypePropertyName);
 				if (value == null)
-					return DirectoryType.ActiveDirectory;
+					return DirectoryType.OnPremise;
 				else
 					return (DirectoryType)value;
 			}

@@ -93,7 +93,7 @@ namespace Daldalio.Adaxes.PowerShellModule.Directory
 
 		public AdsObjectAdapter OpenObject(string objectPath)
 		{
-			return OpenObject(objectPath, (int)Adaxes.Interop.Adsi.AdsConstants.ADS_OPEN_OBJECT_FLAGS.ADS_SECURE_AUTHENTICATION);
+			return OpenObject(objectPath, (int)Adaxes.Interop.Adsi.ADS_AUTHENTICATION_ENUM.ADS_SECURE_AUTHENTICATION);
 		}
 
 		public abstract AdsObjectAdapter OpenObject(string objectPath, int flags);

@@ -3,6 +3,7 @@ using System.Runtime.InteropServices;
 using System.Security;
 
 using Daldalio.Adaxes.Adsi.Utils;
+using Daldalio.Adaxes.Adsi;
 using Daldalio.Adaxes.Interop;
 using Daldalio.Adaxes.Interop.Adsi;
 

@@ -50,7 +50,7 @@ namespace Daldalio.Adaxes.PowerShellModule.Directory.ValueProcessors
                 return;
             }
 
-            if (modification.ControlCode != ADModificationControlCode.Assign)
+            if (modification.ControlCode != ADModificationControlCode.Update)
             {
                 return;
             }
