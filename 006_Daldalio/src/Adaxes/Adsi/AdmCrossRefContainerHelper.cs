@@ -23,7 +23,7 @@ namespace Daldalio.Adaxes.Adsi
             if (level == ADM_FOREST_FUNCTIONAL_LEVEL_ENUM.ADM_FOREST_FUNCTIONAL_LEVEL_2003INTERIM)
             {
                 // E_ADS_BAD_PARAMETER
-                throw new Utils.ComExceptionBuilder(unchecked((int)0x80005008)).CreateException();
+                throw new ComExceptionBuilder(unchecked((int)0x80005008)).CreateException();
             }
 
             ((IADs)obj).Put("msDS-Behavior-Version",

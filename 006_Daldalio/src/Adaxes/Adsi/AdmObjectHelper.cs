@@ -57,7 +57,7 @@ internal static class AdmObjectHelper
             return "RootDSE";
         }
 
-        throw new Utils.ComExceptionBuilder(ComHresult.E_ADS_PROPERTY_NOT_SUPPORTED).CreateException();
+        throw new ComExceptionBuilder(ComHresult.E_ADS_PROPERTY_NOT_SUPPORTED).CreateException();
     }
 
     public static string GetClass(IAdmObject obj)
@@ -124,7 +124,7 @@ internal static class AdmObjectHelper
                 throw;
             }
 
-            throw new Utils.ComExceptionBuilder(ComHresult.E_ADS_PROPERTY_NOT_SUPPORTED)
+            throw new ComExceptionBuilder(ComHresult.E_ADS_PROPERTY_NOT_SUPPORTED)
                 .CreateException();
         }
     }
@@ -164,7 +164,7 @@ internal static class AdmObjectHelper
             }
         }
 
-        throw new Utils.ComExceptionBuilder(ComHresult.E_ADS_PROPERTY_NOT_SUPPORTED)
+        throw new ComExceptionBuilder(ComHresult.E_ADS_PROPERTY_NOT_SUPPORTED)
                 .CreateException();
     }
 
@@ -653,7 +653,7 @@ internal static class AdmObjectHelper
             string[] objClasses = AdsiConvert.ToArray<string>(((IADs)obj).GetEx("objectClass"));
             if (objClasses == null || objClasses.Length == 0)
             {
-                throw new Utils.ComExceptionBuilder(ComHresult.E_ADS_PROPERTY_NOT_SUPPORTED).CreateException();
+                throw new ComExceptionBuilder(ComHresult.E_ADS_PROPERTY_NOT_SUPPORTED).CreateException();
             }
             // The last value of objectClass is taken as the object's class; for example, {"top",
             // "person", "user"} gives "user".
@@ -668,7 +668,7 @@ internal static class AdmObjectHelper
             // A missing objectClass is reported as "property not supported" with the original
             // exception kept as the inner cause, matching how the other getters report missing
             // attributes.
-            throw new Utils.ComExceptionBuilder(ComHresult.E_ADS_PROPERTY_NOT_SUPPORTED, e).CreateException();
+            throw new ComExceptionBuilder(ComHresult.E_ADS_PROPERTY_NOT_SUPPORTED, e).CreateException();
         }
         catch (DirectorySchemaItemNotFoundException e)
         {

@@ -22,6 +22,7 @@ using Daldalio.Adaxes.Directory;
 using Daldalio.Adaxes.Directory.Configuration;
 using Daldalio.Adaxes.Directory.Connectors;
 using Daldalio.Adaxes.Directory.Criteria;
+using Daldalio.Adaxes.Interop;
 using Daldalio.Adaxes.Interop.Adsi;
 using Daldalio.Adaxes.Interop.Adsi.ApprovalRequests;
 using Daldalio.Adaxes.Interop.Adsi.Cache;

@@ -6,6 +6,7 @@ namespace Daldalio.Adaxes.Adsi.Exchange.PowerShellApi
     using System.Security.Principal;
     using Interop.Adsi;
     using Interop.Adsi.Exchange;
+    using Interop;
     using Daldalio.Adaxes.Adsi.Exchange.Configuration;
     using Daldalio.Adaxes.Adsi.Exchange.Operations;
     using Daldalio.Adaxes.Adsi.Exchange.PowerShellApi.Commands;
