@@ -1329,7 +1329,7 @@ namespace Daldalio.Adaxes.Adsi
       {
         if (PropertyList.ContainsEntry(modification.PropertyName))
         {
-          if (PropertyList.GetEntryWithoutCloning(modification.PropertyName).ControlCode == ADS_PROPERTY_OPERATION_ENUM.ADS_PROPERTY_NOT_MODIFIED)
+          if (PropertyList.GetEntryWithoutCloning(modification.PropertyName).ControlCode == ADS_PROPERTY_OPERATION_ENUM.ADS_PROPERTY_INIT)
             PropertyList.ResetPropertyItem(modification.PropertyName);
         }
       }
@@ -1735,7 +1735,7 @@ namespace Daldalio.Adaxes.Adsi
             values[i] = adsType.PrepareForPropertyCache(property.Values[i]);
               }
 
-          PropertyList.SetEntryWithoutCloning(new AdsPropertyEntry(property.Name, property.AdsType, ADS_PROPERTY_OPERATION_ENUM.ADS_PROPERTY_NOT_MODIFIED, values));
+          PropertyList.SetEntryWithoutCloning(new AdsPropertyEntry(property.Name, property.AdsType, ADS_PROPERTY_OPERATION_ENUM.ADS_PROPERTY_INIT, values));
         }
       }
 
@@ -1749,7 +1749,7 @@ namespace Daldalio.Adaxes.Adsi
         {
           // No need to store the result, because later we query entire directory and do not use
           // PropertyList.GetEntryWithoutCloning() as required properties' source.
-          PropertyList.SetEntryWithoutCloning(new AdsPropertyEntry(propertyPair.Key, ADSTYPEENUM.ADSTYPE_UNKNOWN, ADS_PROPERTY_OPERATION_ENUM.ADS_PROPERTY_NOT_MODIFIED, Array.Empty<object>()));
+          PropertyList.SetEntryWithoutCloning(new AdsPropertyEntry(propertyPair.Key, ADSTYPEENUM.ADSTYPE_UNKNOWN, ADS_PROPERTY_OPERATION_ENUM.ADS_PROPERTY_INIT, Array.Empty<object>()));
         }
       }
     }
@@ -2161,7 +2161,7 @@ namespace Daldalio.Adaxes.Adsi
         if (loadNow.Contains(AdaxesSchema.Attributes.Adm.InitiatorSid))
         {
           string strSid = context.TargetObject.ObjectInfo.ClientContext.AccessToken.UserSid.ToString();
-          AdsPropertyEntry entry = new AdsPropertyEntry(AdaxesSchema.Attributes.Adm.InitiatorSid, ADSTYPEENUM.ADSTYPE_CASE_IGNORE_STRING, ADS_PROPERTY_OPERATION_ENUM.ADS_PROPERTY_NOT_MODIFIED, strSid);
+          AdsPropertyEntry entry = new AdsPropertyEntry(AdaxesSchema.Attributes.Adm.InitiatorSid, ADSTYPEENUM.ADSTYPE_CASE_IGNORE_STRING, ADS_PROPERTY_OPERATION_ENUM.ADS_PROPERTY_INIT, strSid);
           context.TargetObject.PropertyList.SetEntryWithoutCloning(entry);
         }
 
@@ -2201,14 +2201,14 @@ namespace Daldalio.Adaxes.Adsi
         if (loadNow.Contains(AdaxesSchema.Attributes.Adm.InitiatorGuid))
         {
           string strGUID = initiator.ObjectInfo.ObjectGuid.ToString("B", CultureInfo.InvariantCulture);
-          AdsPropertyEntry entry = new AdsPropertyEntry(AdaxesSchema.Attributes.Adm.InitiatorGuid, ADSTYPEENUM.ADSTYPE_CASE_IGNORE_STRING, ADS_PROPERTY_OPERATION_ENUM.ADS_PROPERTY_NOT_MODIFIED, strGUID);
+          AdsPropertyEntry entry = new AdsPropertyEntry(AdaxesSchema.Attributes.Adm.InitiatorGuid, ADSTYPEENUM.ADSTYPE_CASE_IGNORE_STRING, ADS_PROPERTY_OPERATION_ENUM.ADS_PROPERTY_INIT, strGUID);
           context.TargetObject.PropertyList.SetEntryWithoutCloning(entry);
         }
 
         if (loadNow.Contains(AdaxesSchema.Attributes.Adm.InitiatorDN))
         {
           string strDN = initiator.ObjectInfo.DN.ToString();
-          AdsPropertyEntry entry = new AdsPropertyEntry(AdaxesSchema.Attributes.Adm.InitiatorDN, ADSTYPEENUM.ADSTYPE_CASE_IGNORE_STRING, ADS_PROPERTY_OPERATION_ENUM.ADS_PROPERTY_NOT_MODIFIED, strDN);
+          AdsPropertyEntry entry = new AdsPropertyEntry(AdaxesSchema.Attributes.Adm.InitiatorDN, ADSTYPEENUM.ADSTYPE_CASE_IGNORE_STRING, ADS_PROPERTY_OPERATION_ENUM.ADS_PROPERTY_INIT, strDN);
           context.TargetObject.PropertyList.SetEntryWithoutCloning(entry);
         }
 
@@ -2220,21 +2220,21 @@ namespace Daldalio.Adaxes.Adsi
           if (string.IsNullOrEmpty(username))
             username = context.TargetObject.ObjectInfo.ClientContext.Username;
 
-          AdsPropertyEntry entry = new AdsPropertyEntry(AdaxesSchema.Attributes.Adm.InitiatorUserName, ADSTYPEENUM.ADSTYPE_CASE_IGNORE_STRING, ADS_PROPERTY_OPERATION_ENUM.ADS_PROPERTY_NOT_MODIFIED, username);
+          AdsPropertyEntry entry = new AdsPropertyEntry(AdaxesSchema.Attributes.Adm.InitiatorUserName, ADSTYPEENUM.ADSTYPE_CASE_IGNORE_STRING, ADS_PROPERTY_OPERATION_ENUM.ADS_PROPERTY_INIT, username);
           context.TargetObject.PropertyList.SetEntryWithoutCloning(entry);
         }
 
         if (loadNow.Contains(AdaxesSchema.Attributes.Adm.InitiatorParentDN))
         {
           string strParentDN = AdsiHelper.GetObjectParent(initiator.ObjectInfo.DN).ToString();
-          AdsPropertyEntry entry = new AdsPropertyEntry(AdaxesSchema.Attributes.Adm.InitiatorParentDN, ADSTYPEENUM.ADSTYPE_CASE_IGNORE_STRING, ADS_PROPERTY_OPERATION_ENUM.ADS_PROPERTY_NOT_MODIFIED, strParentDN);
+          AdsPropertyEntry entry = new AdsPropertyEntry(AdaxesSchema.Attributes.Adm.InitiatorParentDN, ADSTYPEENUM.ADSTYPE_CASE_IGNORE_STRING, ADS_PROPERTY_OPERATION_ENUM.ADS_PROPERTY_INIT, strParentDN);
           context.TargetObject.PropertyList.SetEntryWithoutCloning(entry);
         }
 
         if (loadNow.Contains(AdaxesSchema.Attributes.Adm.InitiatorDomainDN))
         {
           string strPartitionDN = AdsiHelper.GetObjectPartitionDN(initiator.ObjectInfo.DN).ToString();
-          AdsPropertyEntry entry = new AdsPropertyEntry(AdaxesSchema.Attributes.Adm.InitiatorDomainDN, ADSTYPEENUM.ADSTYPE_CASE_IGNORE_STRING, ADS_PROPERTY_OPERATION_ENUM.ADS_PROPERTY_NOT_MODIFIED, strPartitionDN);
+          AdsPropertyEntry entry = new AdsPropertyEntry(AdaxesSchema.Attributes.Adm.InitiatorDomainDN, ADSTYPEENUM.ADSTYPE_CASE_IGNORE_STRING, ADS_PROPERTY_OPERATION_ENUM.ADS_PROPERTY_INIT, strPartitionDN);
           context.TargetObject.PropertyList.SetEntryWithoutCloning(entry);
         }
 
@@ -2370,7 +2370,7 @@ namespace Daldalio.Adaxes.Adsi
 
           string strPartitionDN = priorComponentDN.ToString();
 
-          AdsPropertyEntry entry = new AdsPropertyEntry(AdaxesSchema.Attributes.Adm.DomainDN, ADSTYPEENUM.ADSTYPE_CASE_IGNORE_STRING, ADS_PROPERTY_OPERATION_ENUM.ADS_PROPERTY_NOT_MODIFIED,
+          AdsPropertyEntry entry = new AdsPropertyEntry(AdaxesSchema.Attributes.Adm.DomainDN, ADSTYPEENUM.ADSTYPE_CASE_IGNORE_STRING, ADS_PROPERTY_OPERATION_ENUM.ADS_PROPERTY_INIT,
             !string.IsNullOrEmpty(strPartitionDN) ? new object[] { strPartitionDN } : Array.Empty<object>());
 
           context.TargetObject.PropertyList.SetEntryWithoutCloning(entry);
@@ -2386,7 +2386,7 @@ namespace Daldalio.Adaxes.Adsi
           // A domain parent is shown by its domain name; any other parent is shown by its RDN
           // value. For example, "OU=Sales,DC=corp,DC=com" gives "Sales".
           string parentName = AdsiHelper.IsDomainDN(parentDN) ? Transform.ExtractDomainNameFromDN(parentDN) : parentDN.Leaf.Value;
-          AdsPropertyEntry entry = new AdsPropertyEntry(AdaxesSchema.Attributes.Adm.ParentName, ADSTYPEENUM.ADSTYPE_CASE_IGNORE_STRING, ADS_PROPERTY_OPERATION_ENUM.ADS_PROPERTY_NOT_MODIFIED, parentName);
+          AdsPropertyEntry entry = new AdsPropertyEntry(AdaxesSchema.Attributes.Adm.ParentName, ADSTYPEENUM.ADSTYPE_CASE_IGNORE_STRING, ADS_PROPERTY_OPERATION_ENUM.ADS_PROPERTY_INIT, parentName);
           context.TargetObject.PropertyList.SetEntryWithoutCloning(entry);
         }
 
@@ -2424,13 +2424,13 @@ namespace Daldalio.Adaxes.Adsi
             parentDisplayName = DisplayNameBuilder.GetNameOnly(parentDN, ServiceContext.Instance);
           }
 
-          AdsPropertyEntry entry = new AdsPropertyEntry(AdaxesSchema.Attributes.Adm.ParentDisplayName, ADSTYPEENUM.ADSTYPE_CASE_IGNORE_STRING, ADS_PROPERTY_OPERATION_ENUM.ADS_PROPERTY_NOT_MODIFIED, parentDisplayName);
+          AdsPropertyEntry entry = new AdsPropertyEntry(AdaxesSchema.Attributes.Adm.ParentDisplayName, ADSTYPEENUM.ADSTYPE_CASE_IGNORE_STRING, ADS_PROPERTY_OPERATION_ENUM.ADS_PROPERTY_INIT, parentDisplayName);
           context.TargetObject.PropertyList.SetEntryWithoutCloning(entry);
         }
 
         if (loadNow.Contains(AdaxesSchema.Attributes.Adm.ParentDN))
         {
-          AdsPropertyEntry entry = new AdsPropertyEntry(AdaxesSchema.Attributes.Adm.ParentDN, ADSTYPEENUM.ADSTYPE_CASE_IGNORE_STRING, ADS_PROPERTY_OPERATION_ENUM.ADS_PROPERTY_NOT_MODIFIED, parentDN.ToString());
+          AdsPropertyEntry entry = new AdsPropertyEntry(AdaxesSchema.Attributes.Adm.ParentDN, ADSTYPEENUM.ADSTYPE_CASE_IGNORE_STRING, ADS_PROPERTY_OPERATION_ENUM.ADS_PROPERTY_INIT, parentDN.ToString());
           context.TargetObject.PropertyList.SetEntryWithoutCloning(entry);
         }
       }

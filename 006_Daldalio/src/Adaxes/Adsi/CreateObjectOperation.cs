@@ -81,7 +81,7 @@ namespace Daldalio.Adaxes.Adsi
 			{
 
 				AdsPropertyEntry entry = ParentObject.PropertyList.GetEntryWithoutCloning(i);
-				if (entry.ControlCode == ADS_PROPERTY_OPERATION_ENUM.ADS_PROPERTY_UNKNOWN)
+				if (entry.ControlCode == ADS_PROPERTY_OPERATION_ENUM.ADS_PROPERTY_NONE)
 				{
 					continue;
 				}

@@ -28,7 +28,7 @@ namespace Daldalio.Adaxes.Adsi.PropertyHandlers
             foreach (PropertyModification modification in modifications)
             {
                 // Unknown operations are skipped and never committed.
-                if (modification.ControlCode == ADS_PROPERTY_OPERATION_ENUM.ADS_PROPERTY_UNKNOWN)
+                if (modification.ControlCode == ADS_PROPERTY_OPERATION_ENUM.ADS_PROPERTY_NONE)
                 {
                     continue;
                 }

@@ -39,7 +39,7 @@ namespace Daldalio.Adaxes.Adsi.PropertyHandlers
             return new AdsPropertyEntry(
                 searchResultProperty.Name,
                 searchResultProperty.AdsType,
-                ADS_PROPERTY_OPERATION_ENUM.ADS_PROPERTY_UNKNOWN,
+                ADS_PROPERTY_OPERATION_ENUM.ADS_PROPERTY_NONE,
                 values.ToArray());
         }
     }

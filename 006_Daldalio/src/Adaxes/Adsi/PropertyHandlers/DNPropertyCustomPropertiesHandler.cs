@@ -145,7 +145,7 @@ namespace Daldalio.Adaxes.Adsi.PropertyHandlers
                 {
                     entry = new AdsPropertyEntry(externalObjectPropertyName,
                         ADSTYPEENUM.ADSTYPE_CASE_IGNORE_STRING,
-                        ADS_PROPERTY_OPERATION_ENUM.ADS_PROPERTY_UNKNOWN,
+                        ADS_PROPERTY_OPERATION_ENUM.ADS_PROPERTY_NONE,
                         new string[] { externalObject.ObjectInfo.DN.Leaf.Value });
                 }
             }

@@ -133,7 +133,7 @@ public class ExecuteScriptContextActionConditionBase : ExecuteScriptContextBase
             // Any COM failure counts as "not modified", including failures other than a missing
             // property.
             return ((IADsPropertyEntry)((IADsPropertyList)setPropertiesAction.PropertyList).Item(propertyName)).ControlCode !=
-                ADS_PROPERTY_OPERATION_ENUM.ADS_PROPERTY_UNKNOWN;
+                ADS_PROPERTY_OPERATION_ENUM.ADS_PROPERTY_NONE;
         }
         catch (COMException)
         {
