@@ -290,7 +290,7 @@ namespace Daldalio.Adaxes.Adsi
         /// </summary>
         private static int GetIntervalPropertyValue (Interop.Adsi.IAdmTop obj, string attributeName)
         {
-            long value = AdsLargeInteger.ToInt64 ((Interop.DataTypes.IADsLargeInteger)((Interop.Adsi.IADs) obj).Get (attributeName));
+            long value = AdsLargeInteger.ToInt64 ((Interop.Adsi.DataTypes.IADsLargeInteger)((Interop.Adsi.IADs) obj).Get (attributeName));
 
             return (int) (value / convertCoefficient);
         }

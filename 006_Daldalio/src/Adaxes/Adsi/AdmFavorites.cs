@@ -78,7 +78,7 @@ namespace Daldalio.Adaxes.Adsi
                 if( value == null )
                 {
                     ((Interop.Adsi.IADs) loParentObject).PutEx(
-                        Interop.Cache.ADS_PROPERTY_OPERATION_ENUM.CLEAR_PROPERTY,
+                        Interop.Adsi.Cache.ADS_PROPERTY_OPERATION_ENUM.ADS_PROPERTY_CLEAR,
                         property,
                         null
                     );
@@ -186,7 +186,7 @@ namespace Daldalio.Adaxes.Adsi
                     if (map.ContainsKey(guid))
                     {
                         Interop.Adsi.PersistentObjects.IAdmFavoriteObject favorite = map[guid];
-                        favorite.SearchResult = (Interop.Search.IAdmSearchResult)entry;
+                        favorite.SearchResult = (Interop.Adsi.Search.IAdmSearchResult)entry;
 
                         string name = GetObjectName(entry);
                         // Uses an ordinal comparison, so a case-only rename still counts as a

@@ -423,7 +423,7 @@ namespace Daldalio.Adaxes.Adsi
         /// <param name="pipelined">Determines whether pipelined update should be performed to save changes.</param>
         /// <param name="requiredAttributes">Array of attributes required by the caller.</param>
         /// <returns>A list of bound objects corresponding to the passed <paramref name="objPaths"/>.</returns>
-        public static IList<IAdmObject> BindToObjects(ICollection<AdsPath> objPaths, ClientContext clientContext, bool pipelined, string[] requiredAttributes)
+        public static IList<IAdmObject> BindToObjects(ICollection<AdsPath> objPaths, ClientContext clientContext = null, bool pipelined = false, params string[] requiredAttributes)
         {
             if (objPaths == null)
             {

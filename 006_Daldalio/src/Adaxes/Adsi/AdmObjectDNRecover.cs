@@ -19,7 +19,7 @@ namespace Daldalio.Adaxes.Adsi
         public AdmObjectDNRecover(IAdmObject admObject)
         {
             this.admObject = admObject;
-            if(this.admObject.ObjectInfo.Path.PathType == Interop.Adsi.AdsPathType.DN)
+            if(this.admObject.ObjectInfo.Path.PathType == AdsPathType.DN)
             {
                 initObjDn = this.admObject.ObjectInfo.Path.DN;
             }
@@ -27,7 +27,7 @@ namespace Daldalio.Adaxes.Adsi
 
         public Guid? GetObjectIdForDN(string dn)
         {
-            if (this.admObject.ObjectInfo.Path.PathType != Interop.Adsi.AdsPathType.DN)
+            if (this.admObject.ObjectInfo.Path.PathType != AdsPathType.DN)
             {
                 return null;
             }
@@ -55,7 +55,7 @@ namespace Daldalio.Adaxes.Adsi
 
         public void NotifyDNChanged(string originalDN, string newDN)
         {
-            if (this.admObject.ObjectInfo.Path.PathType == Interop.Adsi.AdsPathType.DN)
+            if (this.admObject.ObjectInfo.Path.PathType == AdsPathType.DN)
             {
                 // Only a rename of this object's own current DN is tracked; notices about other
                 // objects are ignored.

@@ -90,7 +90,7 @@ namespace Daldalio.Adaxes.Adsi
 
             if (currentLogonSession.IsExpired())
             {
-                throw new Exceptions.LogonFailureException(Daldalio.Adaxes.Interop.Adsi.LogonFailureReason.Expired,
+                throw new Exceptions.LogonFailureException(Daldalio.Adaxes.Adsi.LogonFailureReason.Expired,
                     Adaxes.Resources.Strings.ErrorLogonSessionIsExpired, null);
             }
 

@@ -33,7 +33,7 @@ internal static class ExchangeVersionHelper
         }
         catch (System.Runtime.InteropServices.COMException ex)
         {
-            if (ex.ErrorCode == (int)Interop.Adsi.HRESULT.E_ADS_PROPERTY_NOT_FOUND)
+            if (ex.ErrorCode == (int)Interop.ComHresult.E_ADS_PROPERTY_NOT_FOUND)
             {
                 // msExchVersion is still null here, so this returns the 6.5.6944.0 default.
                 return ConvertBuildNumberToVersion(msExchVersion);

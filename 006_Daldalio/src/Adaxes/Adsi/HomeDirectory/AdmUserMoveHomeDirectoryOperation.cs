@@ -188,7 +188,7 @@ namespace Daldalio.Adaxes.Adsi.HomeDirectory
 				{
 					try
 					{
-						Directory.Move(sourcePath, destinationPath);
+						System.IO.Directory.Move(sourcePath, destinationPath);
 						return;
 					}
 					catch (Exception) { }
@@ -301,9 +301,9 @@ namespace Daldalio.Adaxes.Adsi.HomeDirectory
 			private static void EnsureParentDirectoryCreated(string path)
 			{
 				string parentDirectoryPath = Path.GetDirectoryName(path);
-				if (!String.IsNullOrEmpty(parentDirectoryPath) && !Directory.Exists(parentDirectoryPath))
+				if (!String.IsNullOrEmpty(parentDirectoryPath) && !System.IO.Directory.Exists(parentDirectoryPath))
 				{
-					Directory.CreateDirectory(parentDirectoryPath);
+					System.IO.Directory.CreateDirectory(parentDirectoryPath);
 				}
 			}
 			private abstract class FileSystemObjectMover

@@ -83,7 +83,7 @@ namespace Daldalio.Adaxes.Adsi.HomeDirectory
 			}
 			public override void Execute(AdmUserHomeDirectoryOperation.ExecuteIOOperationContext context)
 			{
-				if (!Directory.Exists(newShareUncPath.ToString()))
+				if (!System.IO.Directory.Exists(newShareUncPath.ToString()))
 				{
 					throw new DirectoryNotFoundException(
 						string.Format(

@@ -382,9 +382,9 @@ namespace Daldalio.Adaxes.Adsi.PostponedOperations
 
         private string BuildBackupLdifFilePath()
         {
-            if (!Directory.Exists(backupDirPath))
+            if (!System.IO.Directory.Exists(backupDirPath))
             {
-                Directory.CreateDirectory(backupDirPath);
+                System.IO.Directory.CreateDirectory(backupDirPath);
             }
 
             return Path.Combine(backupDirPath, "PostponedOperations.ldif");

@@ -44,7 +44,7 @@ namespace Daldalio.Adaxes.Adsi.Scripting
             set { runAs = value; }
         }
 
-        private static int MaxExecutionTimeMs => (int)Management.ConfigurationParameterCache.Instance.GetParameter("Adsi.ScriptExecutionTimeout");
+        private static int MaxExecutionTimeMs => (int)ConfigurationParameterCache.Instance.GetParameter("Adsi.ScriptExecutionTimeout");
 
         #endregion Properties
 

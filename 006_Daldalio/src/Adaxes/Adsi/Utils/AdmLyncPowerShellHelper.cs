@@ -133,7 +133,7 @@ namespace Daldalio.Adaxes.Adsi.Utils
       {
         try
         {
-          using (var pipeline = PowerShell.Create())
+          using (var pipeline = System.Management.Automation.PowerShell.Create())
           {
             pipeline.Runspace = runspace;
             pipeline.Commands = command;

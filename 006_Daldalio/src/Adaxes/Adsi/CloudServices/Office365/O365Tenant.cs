@@ -509,7 +509,7 @@ namespace Daldalio.Adaxes.Adsi.CloudServices.Office365
             // The sync root is seized only when the tenant has a credential.
             if (this.credential != null)
             {
-                Utils.CrossServiceSyncRoot syncRoot = new CrossServiceSyncRoot(stampingTaskObject);
+                CrossServiceSyncRoot syncRoot = new CrossServiceSyncRoot(stampingTaskObject);
                 syncRoot.SeizeSyncRoot();
             }
 
