@@ -156,7 +156,7 @@ namespace Daldalio.Adaxes.Directory.Connectors.OnPremise
 			Criteria.Criteria criteria,
 			string baseDN,
 			string[] requiredAttributes,
-			bool skipGC
+			bool skipGC = false
 			)
 		{
 			ManagedForest forest;
@@ -179,7 +179,7 @@ namespace Daldalio.Adaxes.Directory.Connectors.OnPremise
 			Criteria.Criteria criteria,
 			string baseDN,
 			string[] requiredAttributes,
-			bool skipGC)
+			bool skipGC = false)
 		{
 			return FindObjectsCore(
 				forests,

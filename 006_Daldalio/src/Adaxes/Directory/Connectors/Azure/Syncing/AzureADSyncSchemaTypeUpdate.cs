@@ -22,7 +22,7 @@ internal class AzureADSyncSchemaTypeUpdate
     /// </summary>
     public string[] Properties { get; }
 
-    public AzureADSyncSchemaTypeUpdate(AzureADResource resource, IEnumerable<string> properties)
+    public AzureADSyncSchemaTypeUpdate(AzureADResource resource, params IEnumerable<string> properties)
     {
         Resource = resource;
         Properties = properties.ToArray();
