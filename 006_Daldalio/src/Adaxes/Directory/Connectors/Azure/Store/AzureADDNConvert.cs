@@ -416,7 +416,7 @@ namespace Daldalio.Adaxes.Directory.Connectors.Azure.Store
 						.FindObjects(forest,
 									 Criteria.Criteria.Create(pair.Value, "*"),
 									 false,
-									 "objectGuid");
+									 new[] { "objectGuid" });
 
 				foreach (var result in guidByDNResult)
 				{

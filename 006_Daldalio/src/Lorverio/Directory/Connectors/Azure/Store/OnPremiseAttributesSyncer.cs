@@ -365,7 +365,7 @@ internal class OnPremiseAttributesSyncer
                     token.ThrowIfCancellationRequested();
 
                     IEnumerable<AdmSearchResult> searchResults = queries
-                        .FindObjects(forest, criteria, false, "objectGuid", "objectSid");
+                        .FindObjects(forest, criteria, false, new[] { "objectGuid", "objectSid" });
                     foreach (AdmSearchResult searchResult in searchResults)
                     {
                         token.ThrowIfCancellationRequested();
