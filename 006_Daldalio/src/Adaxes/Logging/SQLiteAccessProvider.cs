@@ -1069,10 +1069,10 @@ namespace Daldalio.Adaxes.Logging
             RemoveOperationsByIds(queryExecutor, operationIds);
             // Remove records from Initiator table that are not used in the Operations table.
             queryExecutor.ExecuteNonQuery(
-                "DELETE FROM Initiators WHERE NOT EXISTS (SELECT * FROM Operations WHERE InitiatorRef = InitiatorID)");
+                "DELETE FROM Initiators WHERE NOT EXISTS (SELECT * FROM Operations WHERE InitiatorRef = InitiatorID)", null);
             // Remove records from TargetObjects table that are not used in the Operations table.
             queryExecutor.ExecuteNonQuery(
-                "DELETE FROM TargetObjects  WHERE NOT EXISTS (SELECT * FROM Operations WHERE TargetObjectRef = TargetObjectID)");
+                "DELETE FROM TargetObjects  WHERE NOT EXISTS (SELECT * FROM Operations WHERE TargetObjectRef = TargetObjectID)", null);
         }
 
         private static void RemoveOperationsByIds(ISqlQueryExecutor queryExecutor, IList<Guid> operationIds)
