@@ -9,6 +9,7 @@ using Daldalio.Adaxes.Ldap;
 using Daldalio.Adaxes.Models;
 using Daldalio.Adaxes.Models.Directory;
 using Daldalio.Adaxes.Web.Core.Common.Dto;
+using DirectoryObjectDto = Daldalio.Adaxes.Web.Core.Common.Dto.DirectoryObjectDto;
 
 namespace Daldalio.Adaxes.Web.Core.Common
 {

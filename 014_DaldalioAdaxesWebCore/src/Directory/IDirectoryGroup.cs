@@ -6,6 +6,7 @@ using Daldalio.Adaxes.Models.Directory.MembershipRules;
 using Daldalio.Adaxes.Web.Core.Common;
 using Daldalio.Adaxes.Web.Core.Directory.Dto;
 using Daldalio.Adaxes.Web.Core.OperationExecution;
+using GroupMembershipType = Daldalio.Adaxes.Web.Core.Directory.Dto.GroupMembershipType;
 
 namespace Daldalio.Adaxes.Web.Core.Directory
 {

@@ -8,6 +8,7 @@ using Daldalio.Adaxes.Utils;
 using Daldalio.Adaxes.Web.Core.Common;
 using Daldalio.Adaxes.Web.Core.Common.Dto;
 using Daldalio.Adaxes.Web.Core.Utils;
+using DirectoryObjectDto = Daldalio.Adaxes.Web.Core.Common.Dto.DirectoryObjectDto;
 
 namespace Daldalio.Adaxes.Web.Core.Directory;
 

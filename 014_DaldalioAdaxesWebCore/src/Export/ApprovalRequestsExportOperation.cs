@@ -14,6 +14,7 @@ using Daldalio.Adaxes.Web.Core.ListItems;
 using Daldalio.Adaxes.Web.Core.OperationExecution;
 using Daldalio.Adaxes.Web.Core.Utils.Binary;
 using Daldalio.Adaxes.Web.Core.Utils.DI;
+using ApprovalRequestState = Daldalio.Adaxes.Web.Core.AdaxesConfiguration.ApprovalRequests.ApprovalRequestState;
 
 namespace Daldalio.Adaxes.Web.Core.Export
 {

@@ -9,6 +9,7 @@ using Daldalio.Adaxes.Web.Core.Export.Dto;
 using Daldalio.Adaxes.Web.Core.ListItems;
 using Daldalio.Adaxes.Web.Core.ListView.DataProviders;
 using Daldalio.Adaxes.Web.Core.Utils.DI;
+using ColumnsDto = Daldalio.Adaxes.Models.Common.ColumnsDto;
 
 namespace Daldalio.Adaxes.Web.Core.Reports;
 

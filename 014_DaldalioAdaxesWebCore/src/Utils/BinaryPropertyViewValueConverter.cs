@@ -6,6 +6,7 @@ using Daldalio.Adaxes.Utils.Mime;
 using Daldalio.Adaxes.Web.Core.Common;
 using Daldalio.Adaxes.Web.Core.ListView.Columns;
 using Daldalio.Adaxes.Web.Core.Utils.DI;
+using Daldalio.Adaxes.Models;
 
 namespace Daldalio.Adaxes.Web.Core.Utils
 {

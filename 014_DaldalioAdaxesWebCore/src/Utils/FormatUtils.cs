@@ -3,6 +3,7 @@ using Daldalio.Adaxes.Utils;
 using Daldalio.Adaxes.Web.Core.Common;
 using Daldalio.Adaxes.Web.Core.Utils.DI;
 using LdapDN = Daldalio.Adaxes.Ldap.DN;
+using Daldalio.Adaxes.Models;
 
 namespace Daldalio.Adaxes.Web.Core.Utils
 {

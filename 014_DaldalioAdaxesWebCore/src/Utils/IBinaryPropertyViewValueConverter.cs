@@ -2,6 +2,7 @@ using System.Drawing.Imaging;
 using Daldalio.Adaxes.Ldap;
 using Daldalio.Adaxes.Web.Core.Common;
 using Daldalio.Adaxes.Web.Core.ListView.Columns;
+using Daldalio.Adaxes.Models;
 
 namespace Daldalio.Adaxes.Web.Core.Utils
 {

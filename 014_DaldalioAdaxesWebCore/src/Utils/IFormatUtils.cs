@@ -1,5 +1,6 @@
 using Daldalio.Adaxes.Ldap;
 using Daldalio.Adaxes.Web.Core.Common;
+using Daldalio.Adaxes.Models;
 
 namespace Daldalio.Adaxes.Web.Core.Utils
 {

@@ -7,6 +7,7 @@ using Daldalio.Adaxes.Web.Core.Directory.Schema;
 using Daldalio.Adaxes.Web.Core.Exceptions;
 using Daldalio.Adaxes.Web.Core.Localization;
 using Daldalio.Adaxes.Web.Core.OperationExecution;
+using DirectoryObjectDto = Daldalio.Adaxes.Web.Core.Common.Dto.DirectoryObjectDto;
 
 namespace Daldalio.Adaxes.Web.Core.Directory.Api
 {

@@ -10,6 +10,7 @@ using Daldalio.Adaxes.Web.Core.Directory.Search;
 
 namespace Daldalio.Adaxes.Web.Core.Directory.ObjectRequirements
 {
+    using Criteria = Daldalio.Adaxes.Directory.Criteria;
     /// <summary>
     /// Base for the requirement factories. It holds the shared logic that merges request criteria
     /// with admin-configured criteria settings and reads typed values from a request's additional

@@ -20,6 +20,7 @@ using Daldalio.Adaxes.Interop.Adsi;
 
 namespace Daldalio.Adaxes.Web.Core.Directory.ObjectRequirements
 {
+    using Criteria = Daldalio.Adaxes.Directory.Criteria;
     /// <summary>
     /// Requirement factory backed by the Adaxes service. It maps each selectable target to a
     /// service-side requirements target and then applies the request's criteria on top.

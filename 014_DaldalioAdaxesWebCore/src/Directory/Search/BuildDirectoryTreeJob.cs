@@ -15,6 +15,7 @@ using Daldalio.Adaxes.Web.Core.Directory.Search.Api.Tree;
 using Daldalio.Adaxes.Web.Core.Directory.Search.Dto;
 using Daldalio.Adaxes.Web.Core.Directory.Search.Scopes;
 using Daldalio.Adaxes.Web.Core.Utils.DI;
+using DirectoryObjectDto = Daldalio.Adaxes.Web.Core.Common.Dto.DirectoryObjectDto;
 
 namespace Daldalio.Adaxes.Web.Core.Directory.Search;
 
@@ -129,7 +130,7 @@ public sealed class BuildDirectoryTreeJob : IDisposable
                 rootNode.DirectoryObject = rootObject;
             }
 
-            var criteria = new Criteria(new SimpleCriteriaItem
+            var criteria = new Adaxes.Directory.Criteria.Criteria(new SimpleCriteriaItem
             {
                 Property = "name",
                 Operator = "contains",
@@ -146,7 +147,7 @@ public sealed class BuildDirectoryTreeJob : IDisposable
             {
                 if (StringComparer.OrdinalIgnoreCase.Equals(rootDN.Leaf.Type, "dc"))
                 {
-                    foundObjects = await FindDirectoryObjects(root, Criteria.CreateForDNs(new[] { rootDN.ToString() }, "domainDns"));
+                    foundObjects = await FindDirectoryObjects(root, Adaxes.Directory.Criteria.Criteria.CreateForDNs(new[] { rootDN.ToString() }, "domainDns"));
                     if (foundObjects.Length > 0)
                     {
                         var domainRoot = foundObjects[0];
@@ -185,7 +186,7 @@ public sealed class BuildDirectoryTreeJob : IDisposable
             return rootNode;
         }
 
-        private async Task<DirectoryObjectDto[]> FindDirectoryObjects(ChildObjectsScopeDto scope, Criteria criteria)
+        private async Task<DirectoryObjectDto[]> FindDirectoryObjects(ChildObjectsScopeDto scope, Adaxes.Directory.Criteria.Criteria criteria)
         {
             var searcher = context.SearcherFactory.CreateSearcher(scope, GetCreateObjectDtoParams(), null, CreateSearcherOptions.SkipSortingDesiredObjects);
             // ANDs the caller's criteria with whatever criteria the factory already put on the
@@ -260,7 +261,7 @@ public sealed class BuildDirectoryTreeJob : IDisposable
             if (missingDns.Count == 0)
                 return;
 
-            var criteria = Criteria.CreateForDNs(missingDns, "*");
+            var criteria = Adaxes.Directory.Criteria.Criteria.CreateForDNs(missingDns, "*");
 
             var scope = new ChildObjectsScopeDto()
             {

@@ -23,7 +23,7 @@ public class CriteriaUtils : ICriteriaUtils
     /// criteria when no type is enabled, so matching nothing is kept distinct from not filtering at
     /// all.
     /// </summary>
-    public Criteria ToCriteria(CriteriaSettingsDto criteriaSettings)
+    public Adaxes.Directory.Criteria.Criteria ToCriteria(CriteriaSettingsDto criteriaSettings)
     {
         if (criteriaSettings == null)
             return null;
@@ -33,7 +33,7 @@ public class CriteriaUtils : ICriteriaUtils
             if (!criteriaSettings.Default.Enabled)
                 return null;
             
-            var criteria = new Criteria().AddType("*", CriteriaItem.CreateFromDto(criteriaSettings.Default.Item));
+            var criteria = new Adaxes.Directory.Criteria.Criteria().AddType("*", CriteriaItem.CreateFromDto(criteriaSettings.Default.Item));
             return valueReferenceUtils.ResolveOnAuthUser(criteria, out _);
         }
 
@@ -42,7 +42,7 @@ public class CriteriaUtils : ICriteriaUtils
         if (criteriaSettings.Specific.CommonCriteria.Enabled)
             commonCriteria = CriteriaItem.CreateFromDto(criteriaSettings.Specific.CommonCriteria.Item);
 
-        var resultCriteria = new Criteria();
+        var resultCriteria = new Adaxes.Directory.Criteria.Criteria();
             
         if (criteriaSettings.Specific.ObjectTypes == null)
             return null;
@@ -68,7 +68,7 @@ public class CriteriaUtils : ICriteriaUtils
         }
 
         if (resultCriteria.ObjectTypes.Length == 0)
-            return Criteria.CreateVoid();
+            return Adaxes.Directory.Criteria.Criteria.CreateVoid();
         
         return valueReferenceUtils.ResolveOnAuthUser(resultCriteria, out _);
     }

@@ -20,6 +20,7 @@ using System.Runtime.CompilerServices;
 using System.Security.Principal;
 using System.Threading;
 using System.Threading.Tasks;
+using DirectoryObjectDto = Daldalio.Adaxes.Web.Core.Common.Dto.DirectoryObjectDto;
 
 namespace Daldalio.Adaxes.Web.Core.Directory.Search
 {

@@ -6,6 +6,6 @@ namespace Daldalio.Adaxes.Web.Core.Directory.Search
 {
     public interface ICriteriaUtils
     {
-        Criteria ToCriteria(CriteriaSettingsDto criteriaSettings);
+        Adaxes.Directory.Criteria.Criteria ToCriteria(CriteriaSettingsDto criteriaSettings);
     }
 }

@@ -15,7 +15,7 @@ public interface IDirectorySearcher
     /// <summary>
     /// The criteria that decide which objects the search returns.
     /// </summary>
-    Criteria Criteria { get; set; }
+    Adaxes.Directory.Criteria.Criteria Criteria { get; set; }
 
     /// <summary>
     /// Gets or sets the page size to retrieve the results.

@@ -1,3 +1,6 @@
+using MediatR;
+using Daldalio.Adaxes.Web.Core.Utils.DI;
+using Daldalio.Adaxes.Web.Core.OperationExecution;
 namespace Daldalio.Adaxes.Web.Core.AccessControl.Auth.Api;
 
 [ServiceRegistration(typeof(IRequestHandler<CreateAuthSessionPreCheckRequest, AuthSessionResponse>))]

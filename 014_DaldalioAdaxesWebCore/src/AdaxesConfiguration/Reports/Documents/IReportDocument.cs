@@ -5,6 +5,7 @@ using Daldalio.Adaxes.Web.Core.ListItems;
 using Daldalio.Adaxes.Web.Core.OperationExecution;
 using Daldalio.Adaxes.Web.Core.Export;
 using Daldalio.Adaxes.Web.Core.Export.Dto;
+using ColumnsDto = Daldalio.Adaxes.Models.Common.ColumnsDto;
 
 namespace Daldalio.Adaxes.Web.Core.AdaxesConfiguration.Reports.Documents
 {

@@ -2,6 +2,7 @@ using System.ComponentModel.DataAnnotations;
 using Daldalio.Adaxes.Models.Common;
 using Daldalio.Adaxes.Models.WebApp;
 using Daldalio.Adaxes.Web.Core.Export.Dto;
+using ColumnsDto = Daldalio.Adaxes.Models.Common.ColumnsDto;
 
 namespace Daldalio.Adaxes.Web.Core.AdaxesConfiguration.Reports.Dto;
 

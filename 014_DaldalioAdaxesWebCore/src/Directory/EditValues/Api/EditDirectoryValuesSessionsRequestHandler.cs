@@ -19,6 +19,7 @@ using System.IO;
 using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
+using IEditDirectoryValuesSessionProvider = Daldalio.Adaxes.Web.Core.Directory.PropertyValues.IEditDirectoryValuesSessionProvider;
 
 namespace Daldalio.Adaxes.Web.Core.Directory.EditValues.Api
 {

@@ -11,6 +11,7 @@ using Daldalio.Adaxes.Web.Core.Directory.Exchange.Dto;
 using Daldalio.Adaxes.Web.Core.Resources;
 using Daldalio.Adaxes.Web.Core.Utils;
 using Daldalio.Adaxes.Web.Core.Utils.DI;
+using MediatR;
 
 namespace Daldalio.Adaxes.Web.Core.Directory.Exchange.Api;
 

@@ -10,6 +10,7 @@ using Daldalio.Adaxes.Web.Core.Directory.Exchange.Dto.Properties;
 using Daldalio.Adaxes.Web.Core.Directory.Exchange.Operations;
 using Daldalio.Adaxes.Web.Core.OperationExecution;
 using Daldalio.Adaxes.Web.Core.Utils.DI;
+using MediatR;
 
 namespace Daldalio.Adaxes.Web.Core.Directory.Exchange.Api;
 

@@ -3,6 +3,7 @@ using Daldalio.Adaxes.Http.Swagger;
 using Daldalio.Adaxes.Web.Core.Directory.Api;
 using Daldalio.Adaxes.Web.Core.Directory.Exchange.Dto;
 using Daldalio.Adaxes.Web.Core.Directory.Exchange.Dto.Properties;
+using MediatR;
 
 namespace Daldalio.Adaxes.Web.Core.Directory.Exchange.Api;
 

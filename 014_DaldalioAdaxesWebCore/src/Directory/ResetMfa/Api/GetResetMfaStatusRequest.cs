@@ -2,6 +2,7 @@ namespace Daldalio.Adaxes.Web.Core.Directory.ResetMfa.Api;
 
 using Daldalio.Adaxes.Web.Core.Directory.Api;
 using Daldalio.Adaxes.Web.Core.Directory.ResetMfa.Dto;
+using MediatR;
 
 /// <summary>
 /// Requests the MFA reset status of directory objects.

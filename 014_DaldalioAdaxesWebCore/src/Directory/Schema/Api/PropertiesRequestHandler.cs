@@ -5,6 +5,7 @@ using Daldalio.Adaxes.Utils;
 using Daldalio.Adaxes.Web.Core.Common.Settings;
 using Daldalio.Adaxes.Web.Core.Directory.Schema.Dto;
 using Daldalio.Adaxes.Web.Core.Utils.DI;
+using MediatR;
 
 namespace Daldalio.Adaxes.Web.Core.Directory.Schema.Api;
 

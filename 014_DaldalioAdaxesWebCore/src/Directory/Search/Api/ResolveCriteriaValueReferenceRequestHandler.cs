@@ -12,6 +12,7 @@ using Daldalio.Adaxes.Web.Core.Utils.DI;
 using Daldalio.Adaxes.Web.Core.Utils.ValueReferences;
 
 namespace Daldalio.Adaxes.Web.Core.Directory.Search.Api;
+using Criteria = Daldalio.Adaxes.Directory.Criteria.Criteria;
 
 /// <summary>
 /// Returns the resolved criteria together with any warnings produced while resolving.

@@ -16,6 +16,7 @@ using System.Threading.Tasks;
 
 namespace Daldalio.Adaxes.Web.Core.Directory.Search.Api
 {
+    using Criteria = Daldalio.Adaxes.Directory.Criteria.Criteria;
     /// <summary>
     /// Implements a MediatR request handler for the <see cref="TreeViewSearchRequest"/> request.
     /// </summary>

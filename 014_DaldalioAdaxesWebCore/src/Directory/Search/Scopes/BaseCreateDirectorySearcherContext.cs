@@ -8,6 +8,7 @@ using System.Collections.Generic;
 
 namespace Daldalio.Adaxes.Web.Core.Directory.Search.Scopes
 {
+	using Criteria = Daldalio.Adaxes.Directory.Criteria.Criteria;
 	public abstract class BaseCreateDirectorySearcherContext : ICreateDirectorySearcherContext
 	{
 		private readonly IEnumerable<IDirectorySearchScopeHandler> createSearcherHandlers;

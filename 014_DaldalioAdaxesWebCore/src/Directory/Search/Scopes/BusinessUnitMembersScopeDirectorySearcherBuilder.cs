@@ -8,6 +8,7 @@ using System;
 
 namespace Daldalio.Adaxes.Web.Core.Directory.Search.Scopes
 {
+	using Criteria = Daldalio.Adaxes.Directory.Criteria.Criteria;
 	[ServiceRegistration]
 	public class BusinessUnitMembersScopeDirectorySearcherBuilder
 		: ScopeDirectorySearcherBuilder<BusinessUnitMembersScopeDto>

@@ -1,5 +1,6 @@
 using Newtonsoft.Json;
 using Daldalio.Adaxes.Web.Core.Common;
+using Daldalio.Adaxes.Models;
 
 namespace Daldalio.Adaxes.Web.Core.Directory.Search.Scopes
 {

@@ -7,7 +7,7 @@ namespace Daldalio.Adaxes.Web.Core.Directory.Search.Scopes
 
     using Resources;
 
-    using Directory.Criteria;
+    using Adaxes.Directory.Criteria;
     using Directory.Search;
     using Directory.Search.Dto;
 
@@ -137,7 +137,7 @@ namespace Daldalio.Adaxes.Web.Core.Directory.Search.Scopes
         }
 
         /// <inheritdoc/>
-        protected override IDirectorySearcher BuildSearcherCore(Directory.Criteria.Criteria criteriaUnsafe)
+        protected override IDirectorySearcher BuildSearcherCore(Adaxes.Directory.Criteria.Criteria criteriaUnsafe)
         {
             ExceptionHelper.ThrowIfNull(criteriaUnsafe, nameof(criteriaUnsafe));
 
@@ -152,7 +152,7 @@ namespace Daldalio.Adaxes.Web.Core.Directory.Search.Scopes
                 // OR-ing lets the extra parents through whatever the user's criteria, so they
                 // still show up in the one-level view.
                 criteria = criteria.MergeWith(
-                    Directory.Criteria.Criteria.CreateForDNs(this.notSuitableParentDNs, "*"),
+                    Adaxes.Directory.Criteria.Criteria.CreateForDNs(this.notSuitableParentDNs, "*"),
                     LogicalOperator.Or);
             }
 
@@ -176,7 +176,7 @@ namespace Daldalio.Adaxes.Web.Core.Directory.Search.Scopes
                     // A "ne" filter on distinguishedName drops the base object from the subtree
                     // results.
                     searcher.Criteria = criteria.MergeWith(
-                        new Directory.Criteria.Criteria().AddType("*", new SimpleCriteriaItem
+                        new Adaxes.Directory.Criteria.Criteria().AddType("*", new SimpleCriteriaItem
                         {
                             Property = "distinguishedName",
                             Operator = "ne",

@@ -3,7 +3,7 @@ namespace Daldalio.Adaxes.Web.Core.Directory.Search.Scopes
     using System;
     using System.Collections.Generic;
 
-    using Directory.Criteria;
+    using Adaxes.Directory.Criteria;
 
     using Utils;
 

@@ -3,7 +3,7 @@ namespace Daldalio.Adaxes.Web.Core.Directory.Search.Scopes
     using System;
     using System.Collections.Generic;
     using Daldalio.Adaxes.Web.Core.Common;
-    using Directory.Criteria;
+    using Adaxes.Directory.Criteria;
     using Directory.Search.Dto;
 
     public abstract class CriteriaAwareScopeDirectorySearcherBuilder<T> : ScopeDirectorySearcherBuilder<T>

@@ -3,8 +3,8 @@ namespace Daldalio.Adaxes.Web.Core.Directory.Search.Scopes
     using System;
     using System.Collections.Generic;
 
-    using Directory.Criteria;
-    using Directory.Criteria.PostFilters;
+    using Adaxes.Directory.Criteria;
+    using Adaxes.Directory.Criteria.PostFilters;
     using Directory.Search.Dto;
 
     using Ldap;
@@ -37,7 +37,7 @@ namespace Daldalio.Adaxes.Web.Core.Directory.Search.Scopes
         }
 
         /// <inheritdoc/>
-        protected override IDirectorySearcher BuildSearcherCore(Directory.Criteria.Criteria criteriaUnsafe)
+        protected override IDirectorySearcher BuildSearcherCore(Adaxes.Directory.Criteria.Criteria criteriaUnsafe)
         {
             ExceptionHelper.ThrowIfNull(criteriaUnsafe, nameof(criteriaUnsafe));
 

@@ -5,7 +5,7 @@ namespace Daldalio.Adaxes.Web.Core.Directory.Search.Scopes
 
     using Common;
 
-    using Directory.Criteria;
+    using Adaxes.Directory.Criteria;
     using Directory.Search;
     using Directory.Search.Dto;
     using Directory.TopLevelObjects;
@@ -89,7 +89,7 @@ namespace Daldalio.Adaxes.Web.Core.Directory.Search.Scopes
         }
 
         /// <inheritdoc/>
-        protected override IDirectorySearcher BuildSearcherCore(Directory.Criteria.Criteria criteriaUnsafe)
+        protected override IDirectorySearcher BuildSearcherCore(Adaxes.Directory.Criteria.Criteria criteriaUnsafe)
         {
             ExceptionHelper.ThrowIfNull(criteriaUnsafe, nameof(criteriaUnsafe));
 

@@ -5,6 +5,7 @@ using Daldalio.Adaxes.Web.Core.Utils;
 
 namespace Daldalio.Adaxes.Web.Core.Directory.Search.Scopes
 {
+    using Criteria = Daldalio.Adaxes.Directory.Criteria.Criteria;
     /// <summary>
     /// What a scope handler needs in order to build a searcher.
     /// </summary>

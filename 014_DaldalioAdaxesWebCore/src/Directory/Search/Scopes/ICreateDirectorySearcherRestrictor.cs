@@ -3,6 +3,7 @@ using Daldalio.Adaxes.Directory.Criteria;
 
 namespace Daldalio.Adaxes.Web.Core.Directory.Search.Scopes
 {
+    using Criteria = Daldalio.Adaxes.Directory.Criteria.Criteria;
     public interface ICreateDirectorySearcherRestrictor
     {
         /// <summary>

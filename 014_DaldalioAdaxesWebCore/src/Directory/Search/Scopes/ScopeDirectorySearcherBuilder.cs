@@ -5,6 +5,7 @@ using Daldalio.Adaxes.Web.Core.Directory.Search.Dto;
 
 namespace Daldalio.Adaxes.Web.Core.Directory.Search.Scopes
 {
+    using Criteria = Daldalio.Adaxes.Directory.Criteria;
     /// <summary>
     /// Base for scope-specific searcher builders. Set the object name, session and options before
     /// calling Build, since AddInnerSearchers reads them then; a derived type only supplies

@@ -1,4 +1,5 @@
 using Daldalio.Adaxes.Web.Core.AdaxesConfiguration.WebUI.Base;
+using JetBrains.Annotations;
 
 namespace Daldalio.Adaxes.Web.Core.AdaxesConfiguration.WebUI.Actions.Parts
 {

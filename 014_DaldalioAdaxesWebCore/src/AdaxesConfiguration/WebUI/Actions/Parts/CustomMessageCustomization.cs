@@ -1,5 +1,6 @@
 using System;
 using Daldalio.Adaxes.Web.Core.AdaxesConfiguration.WebUI.Base;
+using JetBrains.Annotations;
 
 namespace Daldalio.Adaxes.Web.Core.AdaxesConfiguration.WebUI.Actions.Parts
 {

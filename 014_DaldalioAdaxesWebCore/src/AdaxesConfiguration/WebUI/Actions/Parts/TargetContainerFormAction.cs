@@ -1,6 +1,7 @@
 using System;
 using Daldalio.Adaxes.Web.Core.AdaxesConfiguration.WebUI.Base;
 using Daldalio.Adaxes.Web.Core.AdaxesConfiguration.WebUI.Sections;
+using JetBrains.Annotations;
 
 namespace Daldalio.Adaxes.Web.Core.AdaxesConfiguration.WebUI.Actions.Parts
 {

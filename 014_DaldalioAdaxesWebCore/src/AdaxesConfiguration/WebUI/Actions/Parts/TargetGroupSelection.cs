@@ -1,6 +1,7 @@
 using Daldalio.Adaxes.Interop.Adsi.Management.WebUI.Actions;
 using Daldalio.Adaxes.Web.Core.AdaxesConfiguration.WebUI.Base;
 using Daldalio.Adaxes.Web.Core.Directory;
+using JetBrains.Annotations;
 
 namespace Daldalio.Adaxes.Web.Core.AdaxesConfiguration.WebUI.Actions.Parts
 {
