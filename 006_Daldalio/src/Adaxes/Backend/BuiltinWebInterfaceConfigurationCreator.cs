@@ -301,7 +301,7 @@ namespace Daldalio.Adaxes.Backend
             {
                 switch (component)
                 {
-                    case GridViewComponent.None:
+                    case GridViewComponent.Unspecified:
                     case GridViewComponent.DomainObjects:
                     case GridViewComponent.Users:
                         // skip the above types - they are not used, or use their own column set

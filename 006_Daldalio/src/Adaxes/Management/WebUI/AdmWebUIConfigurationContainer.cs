@@ -26,12 +26,12 @@ namespace Daldalio.Adaxes.Management.WebUI
         {
             // Only changes to these three object types are reported, within the subtree at this
             // container's path.
-            var filter = FilterBuilder.CreateObjectTypesFilter(new[]
+            var filter = new[]
             {
                 "adm-WebUIConfigurationContainer",
                 "adm-WebUITypeConfiguration",
                 "adm-WebUICommonSignInConfiguration"
-            });
+            };
             return new AdmDirectoryChangesTracker(admObject.ObjectInfo.Path, filter);
         }
 

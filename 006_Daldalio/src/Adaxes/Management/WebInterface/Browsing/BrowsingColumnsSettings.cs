@@ -235,7 +235,7 @@ namespace Daldalio.Adaxes.Management.WebInterface.Browsing
 				switch (component)
 				{
 					// These components never get a column entry in the DTO.
-					case GridViewComponent.None:
+					case GridViewComponent.Unspecified:
 					case GridViewComponent.Properties:
 					case GridViewComponent.SecurityGridView:
 						break;
@@ -313,7 +313,7 @@ namespace Daldalio.Adaxes.Management.WebInterface.Browsing
 			{
 				switch (component)
 				{
-					case GridViewComponent.None:
+					case GridViewComponent.Unspecified:
 					case GridViewComponent.Properties:
 					case GridViewComponent.SecurityGridView:
 						break;
@@ -477,7 +477,7 @@ namespace Daldalio.Adaxes.Management.WebInterface.Browsing
 		public void SetSettingsFor(GridViewComponent componentArg, IAdmColumnSettings settingsArg)
 		{
 			// None is rejected because it names no real component.
-			if (componentArg == GridViewComponent.None)
+			if (componentArg == GridViewComponent.Unspecified)
 			{
 				throw new ArgumentOutOfRangeException("componentArg");
 			}

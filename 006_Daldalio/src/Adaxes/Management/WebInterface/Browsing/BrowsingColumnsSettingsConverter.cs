@@ -84,7 +84,7 @@ namespace Daldalio.Adaxes.Management.WebInterface.Browsing
 			{
 				switch (component)
 				{
-					case GridViewComponent.None:
+					case GridViewComponent.Unspecified:
 					case GridViewComponent.Properties:
 					case GridViewComponent.SecurityGridView:
 						break;
