@@ -241,7 +241,7 @@ namespace Daldalio.Adaxes.Backend
 
                     // Distribution lists and mail-enabled security groups share the same settings
                     // on every form, so changing one changes both.
-                    case AzureADGroupType.DistributionList:
+                    case AzureADGroupType.Distribution:
                     case AzureADGroupType.MailEnabledSecurity:
                         switch (type)
                         {
