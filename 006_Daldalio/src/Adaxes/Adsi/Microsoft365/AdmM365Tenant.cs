@@ -279,7 +279,7 @@ namespace Daldalio.Adaxes.Adsi.Microsoft365
                 .Scope(ADS_SCOPEENUM.ADS_SCOPE_ONELEVEL)
                 .SizeLimit(1).Sort(new AdmSortOption(AttrNamePriority, AdmSortDirection.Descending))
                 .AddPropertiesToLoad(new[] { AttrNamePriority })
-                .Criteria(new Directory.Criteria.Criteria().AddType("adm-O365Tenant", null))
+                .Criteria(new Directory.Criteria.Criteria().AddType("adm-O365Tenant"))
                 .Build();
 
             try

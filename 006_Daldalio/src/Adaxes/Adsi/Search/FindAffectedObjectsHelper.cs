@@ -57,7 +57,7 @@ namespace Daldalio.Adaxes.Adsi.Search
                 // User
 
                 Criteria criteria = new Criteria();
-                criteria.AddType("user", null);
+                criteria.AddType("user");
 
                 if (treatArtificialMbxAsUser)
                 {
@@ -75,7 +75,7 @@ namespace Daldalio.Adaxes.Adsi.Search
 
                     if (!string.IsNullOrEmpty(additionalObjectType))
                     {
-                        criteria.AddType(additionalObjectType, null);
+                        criteria.AddType(additionalObjectType);
                     }
                 }
 

@@ -139,7 +139,7 @@ internal class ExchangeServer : ExchangeConfigurationObject
         using (ISearchResultIterator it = DirectorySearcherBuilder.Default(BuildAdsPath()).
             ReferralChasing(Interop.Adsi.ADS_CHASE_REFERRALS_ENUM.ADS_CHASE_REFERRALS_SUBORDINATE | Interop.Adsi.ADS_CHASE_REFERRALS_ENUM.ADS_CHASE_REFERRALS_EXTERNAL).
             AddPropertiesToLoad(new[] { "msExchInternalHostName", "msExchExternalHostName" }).
-            Criteria(new Criteria().AddType("msExchWebServicesVirtualDirectory", null)).
+            Criteria(new Criteria().AddType("msExchWebServicesVirtualDirectory")).
             Build().
             ExecuteSearch())
         {
