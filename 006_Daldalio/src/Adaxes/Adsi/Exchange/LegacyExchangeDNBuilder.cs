@@ -88,7 +88,7 @@ internal static class LegacyExchangeDNBuilder
                 legacyDNCommonName + GenerateRandomString(8) : BuildRandomLegacyDNCommonName(user);
         }
 
-        Logger.Log(UniqueLegacyDNNotFoundEventId, (LogMessageOptions?)null, null);
+        Logger.Log(UniqueLegacyDNNotFoundEventId);
         return null;
     }
 

@@ -240,7 +240,7 @@ internal sealed class M365TenantCache : IDisposable, IM365TenantCache
             if (!shouldStop)
             {
                 Logger.Log(1303,
-                    new SystemLog.LogMessageOptions { Exception = ex }, null);
+                    new SystemLog.LogMessageOptions { Exception = ex });
             }
         }
     }

@@ -177,7 +177,7 @@ namespace Daldalio.Adaxes.Adsi.Scripting
                         // The log entry is written before any exception, so a failing or timed-out
                         // program still leaves its output, error text and timeout reason in the
                         // system log.
-                        Logger.Log(logMessageId, logMessageParams, new LogMessageOptions { AdditionalInfo = extErr.Length == 0 ? null : extErr }, null);
+                        Logger.Log(logMessageId, logMessageParams, new LogMessageOptions { AdditionalInfo = extErr.Length == 0 ? null : extErr });
 
                         // Error output takes precedence: if both error text and a timeout
                         // occurred, the error text is thrown and the timeout reason only appears
@@ -582,7 +582,7 @@ namespace Daldalio.Adaxes.Adsi.Scripting
                             {
                                 timeoutReason = new StringBuilder(string.Format(CultureInfo.CurrentCulture, Strings.PsScriptExecutionTookLongerAndTerminatedTemplate, MaxExecutionTimeMs));
                             }
-                            Logger.Log(2111, new object[] { executedScriptNameFormatted, outputs }, new LogMessageOptions { AdditionalInfo = timeoutReason }, null);
+                            Logger.Log(2111, new object[] { executedScriptNameFormatted, outputs }, new LogMessageOptions { AdditionalInfo = timeoutReason });
                         }
                         else if (!isFinishedSuccessfully)
                         {

@@ -147,7 +147,7 @@ namespace Daldalio.Adaxes.Adsi.Exchange.Configuration
 			}
 			catch (Exception exception)
 			{
-				Logger.Log(1314, new SystemLog.LogMessageOptions() { Exception = exception });
+				Logger.Log(1314, new Daldalio.Adaxes.Utils.SystemLog.LogMessageOptions() { Exception = exception });
 			}
 		}
 
@@ -311,7 +311,7 @@ namespace Daldalio.Adaxes.Adsi.Exchange.Configuration
 				}
 				catch (Exception exception)
 				{
-					Logger.Log(1315, new SystemLog.LogMessageOptions() { Exception = exception });
+					Logger.Log(1315, new Daldalio.Adaxes.Utils.SystemLog.LogMessageOptions() { Exception = exception });
 				}
 			}
 

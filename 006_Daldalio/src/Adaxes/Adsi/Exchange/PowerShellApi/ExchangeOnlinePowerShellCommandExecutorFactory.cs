@@ -190,7 +190,7 @@ internal class ExchangeOnlinePowerShellCommandExecutorFactory : PowerShellComman
                     Logger.Log(1316, new object[] {ExchangeOnlinePowerShellCommandExecutor.ExchangeModuleName, ex.Message}, new LogMessageOptions
                     {
                         Exception = ex,
-                    }, null);
+                    });
                 }
             }
 
@@ -278,7 +278,7 @@ internal class ExchangeOnlinePowerShellCommandExecutorFactory : PowerShellComman
                 Adaxes.Logger.Log(2999, new LogMessageOptions
                 {
                     Exception = ex,
-                }, null);
+                });
             }
         });
     }

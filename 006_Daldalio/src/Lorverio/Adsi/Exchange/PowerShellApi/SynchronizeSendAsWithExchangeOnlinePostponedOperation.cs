@@ -66,7 +66,7 @@ namespace Daldalio.Adaxes.Adsi.Exchange.PowerShellApi
 				Logger.Log(
 					1312,
 					ObjectNameHelper.GetObjectNameForErrorMessage((IADs)admObject),
-					new SystemLog.LogMessageOptions
+					new Daldalio.Adaxes.Utils.SystemLog.LogMessageOptions
 					{
 						Exception = e
 					});
