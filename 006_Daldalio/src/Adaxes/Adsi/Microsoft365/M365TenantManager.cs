@@ -73,7 +73,7 @@ internal sealed class M365TenantManager : IM365TenantManager, IDisposable
 		// Containers that do not report allowed operations are not checked here.
 		if (m365Container is IAdmAllowedOperationsInfo allowedInfo)
 		{
-			bool canCreateTenant = Array.Exists(allowedInfo.ObjectTypesAllowedToCreate,
+			bool canCreateTenant = Array.Exists((string[])allowedInfo.ObjectTypesAllowedToCreate,
 				x => StringComparer.OrdinalIgnoreCase.Equals(x, "adm-O365Tenant"));
 			if (!canCreateTenant)
 			{
@@ -382,7 +382,7 @@ internal sealed class M365TenantManager : IM365TenantManager, IDisposable
 		                                   skus: newSkus,
 		                                   domains: newTenant.Domains,
 										   enableRemoteMailboxes: existentTenant.EnableRemoteMailboxes,
-		                                   remoteMailboxRoutingAddress: existentTenant.RemoteMailboxesRemoteRoutingAddress,
+		                                   remoteMailboxesRemoteRoutingAddress: existentTenant.RemoteMailboxesRemoteRoutingAddress,
 		                                   disableRemoteMailboxes: existentTenant.DisableRemoteMailboxes,
 		                                   sourceAnchor: existentTenant.SourceAnchor,
 		                                   nationalCloud: existentTenant.NationalCloud,

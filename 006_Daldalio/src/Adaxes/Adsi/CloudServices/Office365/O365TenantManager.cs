@@ -106,7 +106,7 @@ namespace Daldalio.Adaxes.Adsi.CloudServices.Office365
 
             if (allowedOperationsInfo != null)
             {
-                if (Array.Exists(allowedOperationsInfo.ObjectTypesAllowedToCreate, x => StringComparer.OrdinalIgnoreCase.Equals(x, ObjectTypeNames.O365Tenant)))
+                if (Array.Exists((string[])allowedOperationsInfo.ObjectTypesAllowedToCreate, x => StringComparer.OrdinalIgnoreCase.Equals(x, ObjectTypeNames.O365Tenant)))
                     return;
 
                 throw new ComExceptionBuilder(ComHresult.E_ACCESSDENIED, null).CreateException();
@@ -191,7 +191,7 @@ namespace Daldalio.Adaxes.Adsi.CloudServices.Office365
             // within the container.
             IAdmObject tenantDirectoryObject = (IAdmObject)office365Container.Create(
                 ObjectTypeNames.O365Tenant, 
-                new Rdn(LdapNames.Cn, loadedTenant.Name).ToString()
+                new Rdn("cn", loadedTenant.Name).ToString()
             );
             // The object is saved before the stamping task object is created, which may depend on
             // the saved tenant.
