@@ -9,7 +9,8 @@ using Daldalio.Adaxes.Ldap;
 using Daldalio.Adaxes.Models;
 using Daldalio.Adaxes.Models.Directory;
 using Daldalio.Adaxes.Web.Core.Common.Dto;
-using DirectoryObjectDto = Daldalio.Adaxes.Web.Core.Common.Dto.DirectoryObjectDto;
+using DirectoryObjectDto = Daldalio.Adaxes.Models.Directory.DirectoryObjectDto;
+using ServerInfo = Daldalio.Adaxes.Directory.ServerInfo;
 
 namespace Daldalio.Adaxes.Web.Core.Common
 {

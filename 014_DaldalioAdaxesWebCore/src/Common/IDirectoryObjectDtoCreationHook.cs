@@ -2,7 +2,7 @@ using Daldalio.Adaxes.Models.Directory;
 using Daldalio.Adaxes.Models.Utils.DirectoryNotifications;
 using Daldalio.Adaxes.Web.Core.Common.Dto;
 using Daldalio.Adaxes.Web.Core.Directory.Notifications;
-using DirectoryObjectDto = Daldalio.Adaxes.Web.Core.Common.Dto.DirectoryObjectDto;
+using DirectoryObjectDto = Daldalio.Adaxes.Models.Directory.DirectoryObjectDto;
 
 namespace Daldalio.Adaxes.Web.Core.Common
 {

@@ -8,7 +8,7 @@ using Daldalio.Adaxes.Web.Core.Utils.DI;
 using Daldalio.Adaxes.Web.Core.Utils.ValueReferences;
 using System;
 using System.Collections.Generic;
-using DirectoryObjectDto = Daldalio.Adaxes.Web.Core.Common.Dto.DirectoryObjectDto;
+using DirectoryObjectDto = Daldalio.Adaxes.Models.Directory.DirectoryObjectDto;
 
 namespace Daldalio.Adaxes.Web.Core.Directory
 {

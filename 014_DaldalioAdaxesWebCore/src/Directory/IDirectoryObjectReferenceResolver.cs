@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using Daldalio.Adaxes.Models.Directory;
 using Daldalio.Adaxes.Models.Directory.DirectoryObjectReference;
 using Daldalio.Adaxes.Web.Core.Common.Dto;
-using DirectoryObjectDto = Daldalio.Adaxes.Web.Core.Common.Dto.DirectoryObjectDto;
+using DirectoryObjectDto = Daldalio.Adaxes.Models.Directory.DirectoryObjectDto;
 
 namespace Daldalio.Adaxes.Web.Core.Directory
 {

@@ -8,7 +8,7 @@ using Daldalio.Adaxes.Utils;
 using Daldalio.Adaxes.Web.Core.Common;
 using Daldalio.Adaxes.Web.Core.Common.Dto;
 using Daldalio.Adaxes.Web.Core.Utils;
-using DirectoryObjectDto = Daldalio.Adaxes.Web.Core.Common.Dto.DirectoryObjectDto;
+using DirectoryObjectDto = Daldalio.Adaxes.Models.Directory.DirectoryObjectDto;
 
 namespace Daldalio.Adaxes.Web.Core.Directory;
 

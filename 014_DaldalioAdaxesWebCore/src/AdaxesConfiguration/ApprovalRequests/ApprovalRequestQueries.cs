@@ -11,7 +11,7 @@ using Daldalio.Adaxes.Web.Core.Utils.DI;
 using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
-using DirectoryObjectDto = Daldalio.Adaxes.Web.Core.Common.Dto.DirectoryObjectDto;
+using DirectoryObjectDto = Daldalio.Adaxes.Models.Directory.DirectoryObjectDto;
 
 namespace Daldalio.Adaxes.Web.Core.AdaxesConfiguration.ApprovalRequests
 {

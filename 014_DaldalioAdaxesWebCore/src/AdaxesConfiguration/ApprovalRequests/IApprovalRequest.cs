@@ -7,7 +7,7 @@ using Daldalio.Adaxes.Web.Core.AdaxesConfiguration.ApprovalRequests.Dto;
 using Daldalio.Adaxes.Web.Core.Common;
 using Daldalio.Adaxes.Web.Core.Common.Dto;
 using Daldalio.Adaxes.Web.Core.Directory;
-using DirectoryObjectDto = Daldalio.Adaxes.Web.Core.Common.Dto.DirectoryObjectDto;
+using DirectoryObjectDto = Daldalio.Adaxes.Models.Directory.DirectoryObjectDto;
 
 namespace Daldalio.Adaxes.Web.Core.AdaxesConfiguration.ApprovalRequests
 {

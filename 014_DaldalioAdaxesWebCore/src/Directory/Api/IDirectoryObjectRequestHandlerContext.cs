@@ -4,10 +4,9 @@ using Daldalio.Adaxes.Web.Core.Common;
 using Daldalio.Adaxes.Web.Core.Common.Dto;
 using Daldalio.Adaxes.Web.Core.Common.Settings;
 using Daldalio.Adaxes.Web.Core.Directory.Schema;
-using Daldalio.Adaxes.Web.Core.Exceptions;
 using Daldalio.Adaxes.Web.Core.Localization;
 using Daldalio.Adaxes.Web.Core.OperationExecution;
-using DirectoryObjectDto = Daldalio.Adaxes.Web.Core.Common.Dto.DirectoryObjectDto;
+using DirectoryObjectDto = Daldalio.Adaxes.Models.Directory.DirectoryObjectDto;
 
 namespace Daldalio.Adaxes.Web.Core.Directory.Api
 {

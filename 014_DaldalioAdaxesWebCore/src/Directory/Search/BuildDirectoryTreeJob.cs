@@ -15,7 +15,7 @@ using Daldalio.Adaxes.Web.Core.Directory.Search.Api.Tree;
 using Daldalio.Adaxes.Web.Core.Directory.Search.Dto;
 using Daldalio.Adaxes.Web.Core.Directory.Search.Scopes;
 using Daldalio.Adaxes.Web.Core.Utils.DI;
-using DirectoryObjectDto = Daldalio.Adaxes.Web.Core.Common.Dto.DirectoryObjectDto;
+using DirectoryObjectDto = Daldalio.Adaxes.Models.Directory.DirectoryObjectDto;
 
 namespace Daldalio.Adaxes.Web.Core.Directory.Search;
 

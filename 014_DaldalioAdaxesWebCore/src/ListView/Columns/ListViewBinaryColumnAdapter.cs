@@ -10,7 +10,7 @@ using Daldalio.Adaxes.Web.Core.ListItems;
 using Daldalio.Adaxes.Web.Core.ListView.DataSource;
 using Daldalio.Adaxes.Web.Core.Utils.Binary;
 using Daldalio.Adaxes.Web.Core.Utils.DI;
-using DirectoryObjectDto = Daldalio.Adaxes.Web.Core.Common.Dto.DirectoryObjectDto;
+using DirectoryObjectDto = Daldalio.Adaxes.Models.Directory.DirectoryObjectDto;
 
 namespace Daldalio.Adaxes.Web.Core.ListView.Columns
 {

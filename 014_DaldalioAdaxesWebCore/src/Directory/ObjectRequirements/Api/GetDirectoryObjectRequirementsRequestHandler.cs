@@ -28,7 +28,7 @@ using Daldalio.Adaxes.Web.Core.Utils;
 using Daldalio.Adaxes.Web.Core.Utils.DI;
 using System.Collections;
 using ServiceRequirementsTarget = Daldalio.Adaxes.Interop.Adsi.Utils.ObjectRequirements.DirectoryObjectRequirementsTarget;
-using DirectoryObjectDto = Daldalio.Adaxes.Web.Core.Common.Dto.DirectoryObjectDto;
+using DirectoryObjectDto = Daldalio.Adaxes.Models.Directory.DirectoryObjectDto;
 using DirectoryObjectRequirementsDto = Daldalio.Adaxes.Web.Core.Directory.ObjectRequirements.Dto.DirectoryObjectRequirementsDto;
 
 namespace Daldalio.Adaxes.Web.Core.Directory.ObjectRequirements.Api;
