@@ -1,4 +1,3 @@
-using Daldalio.Adaxes.Web.Migration.Controls.WebControls;
 using System.Configuration;
 
 namespace Daldalio.Adaxes.Web.Migration.LegacyConfiguration

@@ -3,7 +3,6 @@ using System.Web.Configuration;
 
 using Daldalio.Adaxes.Interop.Adsi.Management.WebUI;
 
-using SourceLocaleSettings = Daldalio.Adaxes.Web.Migration.LegacyConfiguration.LocaleSettings;
 using SourceWebInterfaceSection = Daldalio.Adaxes.Web.Migration.LegacyConfiguration.WebInterfaceSection;
 using Daldalio.Adaxes.Web.Migration.Migrators.FormsAndViews;
 using Daldalio.Adaxes.Web.Migration.Utils;

@@ -4,6 +4,7 @@ using System;
 
 namespace Daldalio.Adaxes.Web.Migration.Utils
 {
+	using Configuration = System.Configuration.Configuration;
 	/// <summary>
 	/// An immutable holder of everything read from the legacy portal folder. The logo and favicon
 	/// may be null.

@@ -15,7 +15,6 @@ using Daldalio.Adaxes.Management.WebUI.Operations;
 using Daldalio.Adaxes.Management.WebUI.Actions;
 using Daldalio.Adaxes.Management.WebUI.Exchange;
 using Daldalio.Adaxes.Management.WebUI.Search;
-using Daldalio.Adaxes.Management.WebUI.Sections;
 using Daldalio.Adaxes.Management.WebUI.Base;
 
 namespace Daldalio.Adaxes.Web.Migration.Utils

@@ -1,6 +1,5 @@
 using System;
 using System.Configuration;
-using Daldalio.Adaxes.Web.Migration.LegacyConfiguration.Serialization;
 
 namespace Daldalio.Adaxes.Web.Migration.LegacyConfiguration.Exchange
 {

@@ -20,6 +20,8 @@ namespace Daldalio.Adaxes.Web.Migration.Migrators.FormsAndViews.Sections.Fields
             this.isDetailsView = isDetailsView;
         }
 
+        protected override void MigrateCore(object source) { }
+
         protected override void SetDefaultsCore()
         {
             using (var mark = new SectionMark("DisplaySecondaryPropertyEnabled"))

@@ -1,7 +1,6 @@
 using Daldalio.Adaxes.Interop.Adsi.Management.WebUI.Operations;
 using Daldalio.Adaxes.Web.Migration.LegacyConfiguration;
 using Daldalio.Adaxes.Web.Migration.LegacyConfiguration.ManageDirectory;
-using Daldalio.Adaxes.Web.Migration.LegacyHelpers;
 using System;
 
 namespace Daldalio.Adaxes.Web.Migration.Migrators.Operations

@@ -3,7 +3,6 @@ using Daldalio.Adaxes.Interop.Adsi.Management.WebUI.Operations;
 using Daldalio.Adaxes.Management.WebUI.Operations;
 using Daldalio.Adaxes.Web.Migration.LegacyConfiguration;
 using Daldalio.Adaxes.Web.Migration.LegacyConfiguration.ManageDirectory;
-using Daldalio.Adaxes.Web.Migration.LegacyHelpers;
 using System;
 using System.Collections.Generic;
 using System.Linq;
