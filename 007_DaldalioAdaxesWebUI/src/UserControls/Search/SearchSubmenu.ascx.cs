@@ -1,6 +1,7 @@
 using System;
 using System.Web.UI;
 using System.Web.UI.WebControls;
+using Daldalio.Adaxes.Web.UI.Search.UserControls;
 
 /// <summary>
 /// SearchSubmenu controller.
