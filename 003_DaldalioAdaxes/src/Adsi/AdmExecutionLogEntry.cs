@@ -18,12 +18,26 @@ namespace Daldalio.Adaxes.Adsi
         }
 
         public AdmExecutionLogEntry(int errorCode, MessageType type, string message, string source)
+            : this(Guid.NewGuid(), errorCode, type, message, source)
         {
+        }
+
+        /// <summary>
+        /// Restores an entry with the id it had when it was written.
+        /// </summary>
+        internal AdmExecutionLogEntry(Guid id, int errorCode, MessageType type, string message, string source)
+        {
+            this.id = id;
             this.errorCode = errorCode;
             this.type = type;
             this.message = message;
             this.source = source;
         }
+
+        /// <summary>
+        /// Identifies the entry; a sub-command's log is later written under the entry with this id.
+        /// </summary>
+        public Guid Id => id;
 
         public int ErrorCode => errorCode;
 
@@ -94,6 +108,8 @@ namespace Daldalio.Adaxes.Adsi
         {
             return message;
         }
+
+        private readonly Guid id;
 
         private readonly int errorCode;
 

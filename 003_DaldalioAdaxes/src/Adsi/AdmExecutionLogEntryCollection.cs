@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.IO;
 using System.Runtime.InteropServices;
 using Daldalio.Adaxes.Interop;
 
@@ -74,6 +75,92 @@ namespace Daldalio.Adaxes.Adsi
             }
 
             return false;
+        }
+
+        /// <summary>
+        /// Writes the entries, with their sub-entries at any depth, to <paramref name="stream"/>;
+        /// <see cref="Deserialize"/> reads them back. The stream is left open.
+        /// </summary>
+        public void Serialize(Stream stream)
+        {
+            if (stream == null)
+            {
+                throw new ArgumentNullException(nameof(stream));
+            }
+
+            using (BinaryWriter writer = new BinaryWriter(stream, System.Text.Encoding.UTF8, true))
+            {
+                Write(writer, this);
+            }
+        }
+
+        /// <summary>
+        /// Adds the entries that <see cref="Serialize"/> wrote to <paramref name="stream"/>.
+        /// </summary>
+        public void Deserialize(Stream stream)
+        {
+            if (stream == null)
+            {
+                throw new ArgumentNullException(nameof(stream));
+            }
+
+            using (BinaryReader reader = new BinaryReader(stream, System.Text.Encoding.UTF8, true))
+            {
+                Read(reader, this);
+            }
+        }
+
+        private static void Write(BinaryWriter writer, IAdmExecutionLogEntryCollection collection)
+        {
+            writer.Write(collection.Count);
+            foreach (IAdmExecutionLogEntry entry in collection)
+            {
+                AdmExecutionLogEntry admEntry = entry as AdmExecutionLogEntry;
+                writer.Write((admEntry != null ? admEntry.Id : Guid.NewGuid()).ToByteArray());
+                writer.Write(admEntry != null ? admEntry.ErrorCode : 0);
+                writer.Write((int)entry.Type);
+                WriteString(writer, entry.Message);
+                WriteString(writer, entry.Source);
+                IAdmExecutionLogEntryCollection subEntries = entry.SubEntries;
+                if (subEntries != null)
+                {
+                    Write(writer, subEntries);
+                }
+                else
+                {
+                    writer.Write(0);
+                }
+            }
+        }
+
+        private static void Read(BinaryReader reader, AdmExecutionLogEntryCollection target)
+        {
+            int count = reader.ReadInt32();
+            for (int i = 0; i < count; i++)
+            {
+                Guid id = new Guid(reader.ReadBytes(16));
+                int errorCode = reader.ReadInt32();
+                MessageType type = (MessageType)reader.ReadInt32();
+                string message = ReadString(reader);
+                string source = ReadString(reader);
+                AdmExecutionLogEntry entry = new AdmExecutionLogEntry(id, errorCode, type, message, source);
+                Read(reader, entry.SubEntries);
+                target.Add(entry);
+            }
+        }
+
+        private static void WriteString(BinaryWriter writer, string value)
+        {
+            writer.Write(value != null);
+            if (value != null)
+            {
+                writer.Write(value);
+            }
+        }
+
+        private static string ReadString(BinaryReader reader)
+        {
+            return reader.ReadBoolean() ? reader.ReadString() : null;
         }
 
         public IEnumerator GetEnumerator()

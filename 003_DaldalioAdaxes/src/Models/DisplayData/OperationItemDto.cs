@@ -6,5 +6,10 @@ namespace Daldalio.Adaxes.Models.DisplayData
 	public class OperationItemDto
 	{
 		public string Xml { get; set; }
+
+		/// <summary>
+		/// The property modification the item shows; null where none is added.
+		/// </summary>
+		public OperationItemDataDto Data { get; set; }
 	}
 }
