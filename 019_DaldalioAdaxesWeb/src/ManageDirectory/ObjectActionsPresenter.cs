@@ -9,7 +9,7 @@ using Daldalio.Adaxes.Web.Directory;
 using Daldalio.Adaxes.Web.Export;
 using Daldalio.Adaxes.Web.Resources;
 using Daldalio.Adaxes.Web.Utils;
-using AdsiConvert=Daldalio.Adaxes.Adsi.AdsiConvert;
+using AdsiConvert=Daldalio.Adaxes.Adsi.Utils.AdsiConvert;
 
 namespace Daldalio.Adaxes.Web.ManageDirectory
 {

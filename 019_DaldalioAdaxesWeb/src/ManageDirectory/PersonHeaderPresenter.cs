@@ -13,7 +13,7 @@ using Daldalio.Adaxes.Web.Profile;
 using Daldalio.Adaxes.Web.Resources;
 using Daldalio.Adaxes.Web.Security;
 using Daldalio.Adaxes.Web.Utils;
-using AdsiConvert=Daldalio.Adaxes.Adsi.AdsiConvert;
+using AdsiConvert=Daldalio.Adaxes.Adsi.Utils.AdsiConvert;
 using FormsAuthenticationTicket=System.Web.Security.FormsAuthenticationTicket;
 
 namespace Daldalio.Adaxes.Web.ManageDirectory

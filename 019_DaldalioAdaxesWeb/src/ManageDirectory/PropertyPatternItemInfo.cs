@@ -330,7 +330,7 @@ namespace Daldalio.Adaxes.Web.ManageDirectory
                 var value = defaultValue as byte[];
                 if (value != null)
                 {
-                    return Adsi.AdsiConvert.ConvertPasswordFromUnicodePwd(value);
+                    return Adsi.Utils.AdsiConvert.ConvertPasswordFromUnicodePwd(value);
                 }
             }
 
