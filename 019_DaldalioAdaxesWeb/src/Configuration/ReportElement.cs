@@ -18,7 +18,7 @@ namespace Daldalio.Adaxes.Web.Configuration
 		/// makes loading fail. The collection keys entries by Key alone.
 		/// </summary>
 		[ConfigurationProperty("type", IsKey = true)]
-		[TypeConverter(typeof(TypeTypeConverter))]
+		[TypeConverter(typeof(AdaxesTypeNameConverter))]
 		public Type Type
 		{
 			get { return (Type)this["type"]; }

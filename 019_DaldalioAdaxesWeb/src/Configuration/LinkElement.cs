@@ -1,0 +1,39 @@
+using System.Configuration;
+
+namespace Daldalio.Adaxes.Web.Configuration
+{
+    /// <summary>
+    /// Configuration element of a link shown in the Web interface: whether it is shown, its text
+    /// and its alternate text.
+    /// </summary>
+    public class LinkElement : ConfigurationElement
+    {
+        /// <summary>
+        /// Gets or sets a value indicating whether the link is shown.
+        /// </summary>
+        [ConfigurationProperty("visible", IsRequired = false, DefaultValue = true)]
+        public bool Visible
+        {
+            get { return (bool)this["visible"]; }
+            set { this["visible"] = value; }
+        }
+
+        /// <summary>
+        /// Gets the text of the link.
+        /// </summary>
+        [ConfigurationProperty("text")]
+        public ResourceStringElement Text
+        {
+            get { return (ResourceStringElement)this["text"]; }
+        }
+
+        /// <summary>
+        /// Gets the alternate text of the link.
+        /// </summary>
+        [ConfigurationProperty("altText")]
+        public ResourceStringElement AltText
+        {
+            get { return (ResourceStringElement)this["altText"]; }
+        }
+    }
+}
