@@ -23,7 +23,7 @@ namespace Daldalio.Adaxes.Adsi.HomeDirectory
 			IAdmObjectOperationCredentialProvider credentialProvider)
 			: base(user, credentialProvider)
 		{
-			HomeDirectoryArgumentValidator.CheckDestinationFolderPathArg(destinationDirectoryPath, "destinationDirectoryPath");
+			HomeDirectoryArgumentValidator.CheckDestinationFolderPathArg(destinationDirectoryPath, "destinationDirectoryPath", false);
 			this.destinationDirectoryPath = destinationDirectoryPath;
 			this.shareName = shareName;
 		}

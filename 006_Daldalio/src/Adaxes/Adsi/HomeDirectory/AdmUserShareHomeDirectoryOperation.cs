@@ -26,7 +26,7 @@ namespace Daldalio.Adaxes.Adsi.HomeDirectory
 			ADM_USERACCESSPERMISSION_ENUM permissionsForEveryone, ADM_USERACCESSPERMISSION_ENUM permissionsForUser, IAdmObjectOperationCredentialProvider credentialProvider) 
 			: base(user, credentialProvider)
 		{
-			HomeDirectoryArgumentValidator.CheckShareNameArg(shareName, "shareName");
+			HomeDirectoryArgumentValidator.CheckShareNameArg(shareName, "shareName", false);
 			HomeDirectoryArgumentValidator.CheckUserLimitArg(concurrentConnectionsLimit, "concurrentConnectionsLimit");
 			this.shareName = shareName;
 			this.shareComment = shareComment;

@@ -179,7 +179,7 @@ namespace Daldalio.Adaxes.Adsi.Search
                 source.Sort = Owner.Sort;
 
                 // The iterator takes ownership of the source and disposes it with itself.
-                return new SearchResultIteratorImpl(source, false, disposeSource: true);
+                return new SearchResultIteratorImpl(source, false, closeSource: true);
             }
 
             protected static void CopyCompletedSearchInfo(SearchResultIteratorImpl iterator, SearchFetchingResultBuilder resultBuilder)
