@@ -543,7 +543,7 @@ namespace Daldalio.Adaxes.Adsi
                   errorsRow.AppendLine(str);
                 }
 
-                Logger.Log(LogEventSmsSendErrors, new object[] { sendSmsInfo.SmsText, mobileNumber, errorsRow }, null, null);
+                Logger.Log(LogEventSmsSendErrors, new object[] { sendSmsInfo.SmsText, mobileNumber, errorsRow });
               }
               else
               {

@@ -727,7 +727,7 @@ namespace Daldalio.Adaxes.Adsi.HomeDirectory
             IAdmObjectOperationCredentialProvider credentialProvider)
             : base(user, credentialProvider)
         {
-            HomeDirectoryArgumentValidator.CheckHomeDirectoryArg(directoryPath, "directoryPath");
+            HomeDirectoryArgumentValidator.CheckHomeDirectoryArg(directoryPath, "directoryPath", false);
 
             // A drive letter is required only for UNC home directories, because only those are
             // mapped to a drive.

@@ -245,7 +245,7 @@ namespace Daldalio.Adaxes.Adsi.PostponedOperations
                                                                                           "adm-PostponedOperationNotAfter",
                                                                                           "adm-SerializedXmlData")
                                                                      .Criteria(
-                                                                         new Criteria().AddType("adm-PostponedOperation", null))
+                                                                         new Criteria().AddType("adm-PostponedOperation"))
                                                                      .Build())
             {
                 var dn = new DN(item.AdsPath.DN);
@@ -333,7 +333,7 @@ namespace Daldalio.Adaxes.Adsi.PostponedOperations
             {
                 // An import failure is logged and initialization continues with whatever the
                 // container holds.
-                Logger.Log(LogEvents.ID.EVENT_2123_LDIFDE_FAILED_TO_EXECUTE, new() { Exception = e });
+                Logger.Log(LogEvents.ID.EVENT_2123_LDIFDE_FAILED_TO_EXECUTE, new Daldalio.Adaxes.Utils.SystemLog.LogMessageOptions { Exception = e });
             }
         }
 
@@ -376,7 +376,7 @@ namespace Daldalio.Adaxes.Adsi.PostponedOperations
             }
             catch (Exception e)
             {
-                Logger.Log(LogEvents.ID.EVENT_2999_SAVE_POSTPONED_OPERATIONS_FAILED, new() { Exception = e });
+                Logger.Log(LogEvents.ID.EVENT_2999_SAVE_POSTPONED_OPERATIONS_FAILED, new Daldalio.Adaxes.Utils.SystemLog.LogMessageOptions { Exception = e });
             }
         }
 
@@ -397,7 +397,7 @@ namespace Daldalio.Adaxes.Adsi.PostponedOperations
                                                           .Scope(ADS_SCOPEENUM.ADS_SCOPE_ONELEVEL)
                                                           .AddPropertiesToLoad("objectGuid", "objectClass")
                                                           .Criteria(
-                                                              new Criteria().AddType("adm-PostponedOperation", null))
+                                                              new Criteria().AddType("adm-PostponedOperation"))
                                                           .Build()
                                                           .ExecuteSearch())
             {

@@ -629,9 +629,9 @@ namespace Daldalio.Adaxes.Adsi.Utils.ObjectRequirements
 
 				criteria.AddType("group", new SimpleCriteriaItem {Property = "adm-SearchAttrGroupType", Operator = "eq", Values = {"mail-enabled"}});
 				AddMailEnabledContacts(criteria);
-				criteria.AddType("adm-RoomMailbox", null);
-				criteria.AddType("adm-EquipmentMailbox", null);
-				criteria.AddType("adm-LinkedMailbox", null);
+				criteria.AddType("adm-RoomMailbox");
+				criteria.AddType("adm-EquipmentMailbox");
+				criteria.AddType("adm-LinkedMailbox");
 				criteria.AddType("msExchDynamicDistributionList", new SimpleCriteriaItem {Property = "adm-SearchAttrMailEnabled", Operator = "eq", Values = {true}});
 
 				return criteria;
@@ -715,7 +715,7 @@ namespace Daldalio.Adaxes.Adsi.Utils.ObjectRequirements
 
 			public static Criteria ExternalExchange()
 			{
-				return new Criteria().AddType("user", null);
+				return new Criteria().AddType("user");
 			}
 
 			public static Criteria ObjectsWithEmail()

@@ -341,7 +341,7 @@ namespace Daldalio.Adaxes.Adsi.Exchange.Configuration
 			}
 			catch (Exception e)
 			{
-				Logger.Log(1310, ForestName, new SystemLog.LogMessageOptions {
+				Logger.Log(1310, ForestName, new Daldalio.Adaxes.Utils.SystemLog.LogMessageOptions {
 					Exception = e
 				});
 			}
@@ -437,7 +437,7 @@ namespace Daldalio.Adaxes.Adsi.Exchange.Configuration
 			}
 			catch (Exception e)
 			{
-				Logger.Log(1309, DisplayName, new SystemLog.LogMessageOptions {
+				Logger.Log(1309, DisplayName, new Daldalio.Adaxes.Utils.SystemLog.LogMessageOptions {
 					Exception = e
 				});
 			}
