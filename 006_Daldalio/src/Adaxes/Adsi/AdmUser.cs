@@ -443,14 +443,14 @@ namespace Daldalio.Adaxes.Adsi
 		/// <exclude />
 		public void CancelMeetings(object startTimeArg, object endTimeArg)
 		{
-			ExceptionHelper.ThrowIfNotTypeOf<DateTime>(startTimeArg);
+			ExceptionHelper.ThrowIfNotTypeOf<DateTime>(startTimeArg, isRequired: false);
 			DateTime? startTimeNN = null;
 			if (startTimeArg != null)
 			{
 				startTimeNN = (DateTime)startTimeArg;
 			}
 
-			ExceptionHelper.ThrowIfNotTypeOf<DateTime>(endTimeArg);
+			ExceptionHelper.ThrowIfNotTypeOf<DateTime>(endTimeArg, isRequired: false);
 			DateTime? endTimeNN = null;
 			if (endTimeArg != null)
 			{
