@@ -149,7 +149,7 @@ namespace Daldalio.Adaxes.Adsi
                     // Guid(bytes), so both sides use the same byte order.
                     _ = guidItem.AddValue(kvp.Key.ToByteArray());
                 }
-                _ = mainItem.Items.Add(guidItem);
+                mainItem.Items.Add(guidItem);
             }
             if (context.ReferencedBySidMap.Count != 0)
             {
@@ -164,7 +164,7 @@ namespace Daldalio.Adaxes.Adsi
                     _ = sidItem.AddValue(kvp.Key.GetBinaryForm());
                 }
                 _ = sidCompoundItem.Add(sidItem);
-                _ = mainItem.Items.Add(sidCompoundItem);
+                mainItem.Items.Add(sidCompoundItem);
             }
             if (context.ReferencedByDnMap.Count != 0)
             {
@@ -173,7 +173,7 @@ namespace Daldalio.Adaxes.Adsi
                 {
                     _ = dnItem.AddValue(kvp.Key.ToString());
                 }
-                _ = mainItem.Items.Add(dnItem);
+                mainItem.Items.Add(dnItem);
             }
             Criteria criteria = new();
             _ = criteria.AddType("*", mainItem);

@@ -143,7 +143,7 @@ namespace Daldalio.Adaxes.Adsi.Exchange.ObjectReferenceConverters
                     // Only a custom id of type "ExternalSmtpAddress" is handled as an address. Any
                     // other unknown id, or one that fails to parse, goes through normal delegation
                     // conversion.
-                    if (!AdmObjectReferenceCustomId.TryParse(objectReference.UnknownObjectId, ref objRefCustomId) ||
+                    if (!AdmObjectReferenceCustomId.TryParse(objectReference.UnknownObjectId, out objRefCustomId) ||
                         objRefCustomId.IdType != "ExternalSmtpAddress")
                     {
                         return ConvertToApiSpecificObjectId(
