@@ -32,9 +32,9 @@ internal sealed class M365Tenant
     public M365Tenant(Guid id, string name, ActivityScope.ActivityScope associatedObjectsScope, IAdmM365TenantCompanyInfo companyInfo,
         int priority, bool synchronizePasswords, bool displayTemporaryPasswords, bool emailTemporaryPasswords,
         string temporaryPasswordsRecipients, IEnumerable<M365Sku> skus,
-        IEnumerable<M365Domain> domains, bool? enableRemoteMailboxes,
-        string remoteMailboxesRemoteRoutingAddress, bool? disableRemoteMailboxes, string sourceAnchor,
-        ADM_M365NATIONALCLOUD_ENUM nationalCloud, bool? preCreateSyncedObjectEnabled)
+        IEnumerable<M365Domain> domains, bool? enableRemoteMailboxes = null,
+        string remoteMailboxesRemoteRoutingAddress = null, bool? disableRemoteMailboxes = null, string sourceAnchor = null,
+        ADM_M365NATIONALCLOUD_ENUM nationalCloud = ADM_M365NATIONALCLOUD_ENUM.ADM_M365NATIONALCLOUD_DEFAULT, bool? preCreateSyncedObjectEnabled = null)
     {
         this.id = id;
         // A null scope becomes an empty scope, so AssociatedObjectsScope is never null.

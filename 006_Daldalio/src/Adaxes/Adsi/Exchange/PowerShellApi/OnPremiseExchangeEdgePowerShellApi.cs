@@ -120,8 +120,8 @@ internal class OnPremiseExchangeEdgePowerShellApi : ExchangeEdgePowerShellApi
             // The error is logged instead of thrown because the mail parameter change has already
             // succeeded on premises.
             Logger.Log(
-                message: 1312,
-                parameters: ObjectNameHelper.GetObjectNameForErrorMessage(operation.PureRecipient),
+                id: 1312,
+                arg1: ObjectNameHelper.GetObjectNameForErrorMessage(operation.PureRecipient),
                 options: new LogMessageOptions() { Exception = ex }
             );
         }

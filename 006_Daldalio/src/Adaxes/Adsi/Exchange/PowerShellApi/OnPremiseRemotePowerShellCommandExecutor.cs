@@ -184,8 +184,8 @@ internal class OnPremiseRemotePowerShellCommandExecutor : RemotePowerShellComman
                 if (!string.IsNullOrEmpty(logErrorMessage))
                 {
                     Logger.Log(
-                        message: 1317,
-                        parameters: serverErrorText,
+                        id: 1317,
+                        arg1: serverErrorText,
                         options: new LogMessageOptions { MessageType = MessageType.Warning }
                     );
                 }
@@ -195,8 +195,8 @@ internal class OnPremiseRemotePowerShellCommandExecutor : RemotePowerShellComman
             if (!string.IsNullOrEmpty(logErrorMessage))
             {
                 Logger.Log(
-                    message: 1317,
-                    parameters: serverErrorText,
+                    id: 1317,
+                    arg1: serverErrorText,
                     options: null
                 );
             }
