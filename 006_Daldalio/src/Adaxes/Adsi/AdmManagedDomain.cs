@@ -211,7 +211,7 @@ namespace Daldalio.Adaxes.Adsi
 			var result = VerifyOnPremiseCredentialCore(usernameArg, passwordArg);
 			if (!result.Succeeded)
 			{
-				throw result.ToException(callInfo: true);
+				throw result.ToException(forLegacy: true);
 			}
 		}
 
@@ -318,7 +318,7 @@ namespace Daldalio.Adaxes.Adsi
 			var result = VerifyEntraCredentialCore(tenantIdArg, applicationIdArg, secretArg, nationCloudArg);
 			if (!result.Succeeded)
 			{
-				throw result.ToException(callInfo: true);
+				throw result.ToException(forLegacy: true);
 			}
 		}
 

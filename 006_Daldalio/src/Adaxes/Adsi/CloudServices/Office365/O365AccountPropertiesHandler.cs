@@ -453,7 +453,7 @@ namespace Daldalio.Adaxes.Adsi.CloudServices.Office365
                 {
                     var sku = Enumerable.FirstOrDefault(tenant.Skus, x => x.SkuPartNumber == license.Sku.SkuPartNumber);
 
-                    if (sku != null && sku.HasExchangeService(assignedOnly: true))
+                    if (sku != null && sku.HasExchangeService(checkEnabledOnlyServices: true))
                     {
                         if (license.Assigned)
                         {

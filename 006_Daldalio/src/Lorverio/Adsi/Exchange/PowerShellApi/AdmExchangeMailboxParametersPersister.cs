@@ -1159,7 +1159,7 @@ namespace Daldalio.Adaxes.Adsi.Exchange.PowerShellApi
 
                 // the value will not be returned by the API, so add it directly
                 newPermissionTrustees.Add(AdmObjectReference.CreateFromSid(
-                    new Sid(WellKnownSidType.WorldSid, sidToFilterTheObjectDomain: null)));
+                    new Sid(WellKnownSidType.WorldSid, domainSid: null)));
 
                 // A trustee already present with the same access right is skipped. A present
                 // trustee with a different right gets a Set command, and a new trustee gets an Add
