@@ -390,7 +390,7 @@ namespace Daldalio.Adaxes.Adsi
 			stringBuilder.Append(FilterBuilder.CreateBitAndMatch("systemFlags", 5));
 			stringBuilder.Append(")");
 			directorySearcher.SearchParameters.Filter = stringBuilder.ToString();
-			directorySearcher.SearchParameters.PageSize = Daldalio.Adaxes.Adsi.AdsiHelper.GetServerMaxPageSize(serverInfo);
+			directorySearcher.SearchParameters.PageSize = Daldalio.Adaxes.Adsi.Utils.AdsiHelper.GetServerMaxPageSize(serverInfo);
 			directorySearcher.SearchParameters.PropertiesToLoad.Add("nCName");
 			directorySearcher.SearchParameters.PropertiesToLoad.Add("dnsRoot");
 			directorySearcher.SearchParameters.PropertiesToLoad.Add("msDS-NC-Replica-Locations");
@@ -469,7 +469,7 @@ namespace Daldalio.Adaxes.Adsi
 				}
 				stringBuilder.Append(")");
 				directorySearcher.SearchParameters.Filter = stringBuilder.ToString();
-				directorySearcher.SearchParameters.PageSize = Daldalio.Adaxes.Adsi.AdsiHelper.GetServerMaxPageSize(serverInfo);
+				directorySearcher.SearchParameters.PageSize = Daldalio.Adaxes.Adsi.Utils.AdsiHelper.GetServerMaxPageSize(serverInfo);
 				directorySearcher.SearchParameters.PropertiesToLoad.Add("dnsHostName");
 				directorySearcher.SearchParameters.ReferralChasing = Daldalio.Adaxes.Interop.Adsi.ADS_CHASE_REFERRALS_ENUM.ADS_CHASE_REFERRALS_NEVER;
 				directorySearcher.SearchParameters.SearchScope = Daldalio.Adaxes.Interop.Adsi.ADS_SCOPEENUM.ADS_SCOPE_SUBTREE;
