@@ -1355,7 +1355,7 @@ namespace Daldalio.Adaxes.Adsi.Utils
       {
          try
          {
-            T[] result = AdsPropertyEntry.ExtractRawValues<T>(propertyList.Item(attributeName));
+            T[] result = AdsPropertyEntry.ExtractRawValues<T>((IADsPropertyEntry)propertyList.Item(attributeName));
             // An entry with no values is reported as null, the same as a missing attribute.
             return (result.Length == 0) ? null : result;
          }
@@ -1385,7 +1385,7 @@ namespace Daldalio.Adaxes.Adsi.Utils
       {
          try
          {
-            T[] result = AdsPropertyEntry.ExtractRawValues<T>(propertyList.Item(attributeName));
+            T[] result = AdsPropertyEntry.ExtractRawValues<T>((IADsPropertyEntry)propertyList.Item(attributeName));
             return (result.Length == 0) ? defaultValue : result[0];
          }
          catch (COMException comEx)
@@ -1524,7 +1524,7 @@ namespace Daldalio.Adaxes.Adsi.Utils
       /// </param>
       /// <returns>The <b>GUID</b> retrieved from the attribute.</returns>
       public static Guid? GetGuidAttributeValue(
-         this IAdmObject admObject, string attributeName, bool reloadFromDirectory)
+         this IAdmObject admObject, string attributeName, bool reloadFromDirectory = false)
       {
          byte[] rawAttributeValue = GetAttributeValue<byte[]>(
             admObject, attributeName, null, reloadFromDirectory);
@@ -1572,7 +1572,7 @@ namespace Daldalio.Adaxes.Adsi.Utils
       /// </param>
       /// <returns>The <b>SID</b> retrieved from the attribute.</returns>
       public static Sid GetSidAttributeValue(
-         this IAdmObject admObject, string attributeName, bool reloadFromDirectory)
+         this IAdmObject admObject, string attributeName, bool reloadFromDirectory = false)
       {
          byte[] attributeValue = GetAttributeValue<byte[]>(
             admObject, attributeName, null, reloadFromDirectory);
