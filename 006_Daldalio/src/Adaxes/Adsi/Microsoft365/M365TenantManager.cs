@@ -386,7 +386,7 @@ internal sealed class M365TenantManager : IM365TenantManager, IDisposable
 		                                   disableRemoteMailboxes: existentTenant.DisableRemoteMailboxes,
 		                                   sourceAnchor: existentTenant.SourceAnchor,
 		                                   nationalCloud: existentTenant.NationalCloud,
-		                                   premodificationEnabled: existentTenant.PreCreateSyncedObjectEnabled)
+		                                   preCreateSyncedObjectEnabled: existentTenant.PreCreateSyncedObjectEnabled)
 		                 {
 			                 Credential = newTenant.Credential
 		                 };
