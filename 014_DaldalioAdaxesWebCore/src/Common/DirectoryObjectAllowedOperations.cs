@@ -1,6 +1,5 @@
 using Daldalio.Adaxes.Interop.Adsi.Exchange;
 using Daldalio.Adaxes.Web.Core.Directory;
-using Daldalio.Adaxes.Web.Core.Directory.AccessControl;
 
 namespace Daldalio.Adaxes.Web.Core.Common;
 

@@ -1,7 +1,5 @@
 using Daldalio.Adaxes.Models.Directory;
-using Daldalio.Adaxes.Models.Utils.DirectoryNotifications;
 using Daldalio.Adaxes.Web.Core.Common.Dto;
-using Daldalio.Adaxes.Web.Core.Directory.Notifications;
 using DirectoryObjectDto = Daldalio.Adaxes.Models.Directory.DirectoryObjectDto;
 
 namespace Daldalio.Adaxes.Web.Core.Common

@@ -4,7 +4,6 @@ using Daldalio.Adaxes.Models;
 using Daldalio.Adaxes.Models.Directory;
 using Daldalio.Adaxes.Web.Core.Common.Dto;
 using Daldalio.Adaxes.Web.Core.Common.Settings;
-using Daldalio.Adaxes.Web.Core.Exchange.Detection;
 using DirectoryObjectDto = Daldalio.Adaxes.Models.Directory.DirectoryObjectDto;
 
 namespace Daldalio.Adaxes.Web.Core.Directory

@@ -1,5 +1,4 @@
 using System;
-using Daldalio.Adaxes.Adsi.Directory.Search;
 using Daldalio.Adaxes.Interop.Adsi;
 using Daldalio.Adaxes.Adsi.ListItems;
 using Daldalio.Adaxes.Utils;

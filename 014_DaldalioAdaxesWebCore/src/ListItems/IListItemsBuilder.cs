@@ -1,6 +1,5 @@
 using System;
 using Daldalio.Adaxes.Interop.Adsi;
-using Daldalio.Adaxes.Adsi.Directory.Search;
 using Daldalio.Adaxes.Adsi.ListItems;
 using Daldalio.Adaxes.Web.Core.Directory.Search;
 

@@ -1,8 +1,6 @@
 using System;
 using Newtonsoft.Json;
 using Daldalio.Adaxes.Utils;
-using Daldalio.Adaxes.Web.Core.Directory.Actions.Translations;
-using Daldalio.Adaxes.Web.Core.Directory.Managers;
 
 namespace Daldalio.Adaxes.Web.Core.Localization
 {

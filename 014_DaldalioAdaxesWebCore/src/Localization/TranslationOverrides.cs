@@ -1,5 +1,4 @@
 using Daldalio.Adaxes.Web.Core.Common;
-using Daldalio.Adaxes.Web.Core.Directory.Actions.Translations;
 
 namespace Daldalio.Adaxes.Web.Core.Localization
 {

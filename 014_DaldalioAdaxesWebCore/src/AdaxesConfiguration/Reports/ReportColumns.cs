@@ -1,6 +1,5 @@
 using Daldalio.Adaxes.Models.Common;
 using Daldalio.Adaxes.Utils;
-using Daldalio.Serialization.CamelCase;
 using System;
 using System.Collections.Generic;
 using Sft = Daldalio.Adaxes.Interop.Adsi.Reports;

@@ -1,5 +1,4 @@
 using Daldalio.Adaxes.Utils;
-using Daldalio.Serialization.CamelCase;
 using System;
 using Sft = Daldalio.Adaxes.Interop.Adsi.Reports;
 

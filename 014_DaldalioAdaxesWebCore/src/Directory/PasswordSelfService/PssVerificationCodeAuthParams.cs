@@ -1,5 +1,4 @@
 using Daldalio.Adaxes.Utils;
-using Daldalio.Adaxes.Web.Core.Directory.PasswordSelfService.Metadata;
 
 namespace Daldalio.Adaxes.Web.Core.Directory.PasswordSelfService
 {

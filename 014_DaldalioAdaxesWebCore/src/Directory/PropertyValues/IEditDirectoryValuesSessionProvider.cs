@@ -1,6 +1,5 @@
 using System.Threading.Tasks;
 using Daldalio.Adaxes.Directory.EditValues;
-using Daldalio.Adaxes.Interop.Adsi.PropertyValues;
 
 namespace Daldalio.Adaxes.Web.Core.Directory.PropertyValues
 {

@@ -1,4 +1,3 @@
-using Daldalio.Adaxes.Web.Core.Utils.Validation;
 using System;
 using System.ComponentModel.DataAnnotations;
 

@@ -1,4 +1,3 @@
-using Daldalio.Adaxes.Web.Core.Utils.ColumnValues;
 using Daldalio.Adaxes.Web.Core.ListItems;
 using Daldalio.Adaxes.Utils.ColumnValues;
 

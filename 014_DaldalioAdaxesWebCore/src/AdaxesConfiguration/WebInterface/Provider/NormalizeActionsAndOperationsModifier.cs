@@ -16,7 +16,7 @@ using Daldalio.Adaxes.Web.Core.Utils;
 using Ilogger = Daldalio.Adaxes.Web.Core.Utils.Logging.ILogger;
 using Daldalio.Adaxes.Web.Core.AdaxesConfiguration.CustomCommands;
 using Daldalio.Adaxes.Models.WebApp;
-using CustomCommandDto = Daldalio.Adaxes.Web.Core.AdaxesConfiguration.CustomCommands.CustomCommandDto;
+using CustomCommandDto = Daldalio.Adaxes.Models.WebApp.CustomCommandDto;
 
 namespace Daldalio.Adaxes.Web.Core.AdaxesConfiguration.WebInterface.Provider
 {

@@ -1,4 +1,3 @@
-using Daldalio.Adaxes.Interop.Adsi.Directory;
 using Daldalio.Adaxes.Interop.Adsi.Management;
 using Daldalio.Adaxes.Interop.Adsi.Management.WebUI.Sections;
 using Daldalio.Adaxes.Interop.Adsi.PersistentObjects;

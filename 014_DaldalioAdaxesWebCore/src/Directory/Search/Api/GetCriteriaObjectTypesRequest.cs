@@ -3,7 +3,6 @@ using System.Linq;
 using MediatR;
 using Daldalio.Adaxes.Utils;
 using Daldalio.Adaxes.Web.Core.Directory.Search.Dto;
-using Daldalio.Adaxes.Web.Core.Directory.Search.Utils;
 using Daldalio.Adaxes.Web.Core.Utils.DI;
 
 namespace Daldalio.Adaxes.Web.Core.Directory.Search.Api;

@@ -1,7 +1,6 @@
 using Daldalio.Adaxes.Models;
 using Daldalio.Adaxes.Models.Directory.Exchange;
 using Daldalio.Adaxes.Web.Core.Common.Dto;
-using Daldalio.Adaxes.Web.Core.Directory.Exchange.Dto.Properties.EmailAddressExtended;
 namespace Daldalio.Adaxes.Web.Core.Directory.Exchange.Api.Operations
 {
 }

@@ -1,5 +1,4 @@
 using Daldalio.Adaxes.Models;
-using Daldalio.Adaxes.Models.Paging;
 using Daldalio.Adaxes.Web.Core.Common.Dto;
 namespace Daldalio.Adaxes.Web.Core.Directory.Exchange.Api.Operations
 {

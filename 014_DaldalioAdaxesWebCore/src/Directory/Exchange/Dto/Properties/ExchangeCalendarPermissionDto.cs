@@ -1,7 +1,5 @@
 using Daldalio.Adaxes.Models;
 using Daldalio.Adaxes.Models.Directory.DirectoryObjectReference;
-using Daldalio.Adaxes.Models.Exchange;
-using Daldalio.Adaxes.Web.Core.Validation;
 using System.ComponentModel.DataAnnotations;
 
 namespace Daldalio.Adaxes.Web.Core.Directory.Exchange.Dto.Properties

@@ -1,5 +1,4 @@
 using Daldalio.Adaxes.Models.Directory.DirectoryObjectReference;
-using Daldalio.Adaxes.Validation;
 using System.ComponentModel.DataAnnotations;
 
 namespace Daldalio.Adaxes.Web.Core.Directory.Exchange.Dto.Properties

@@ -1,5 +1,3 @@
-using Daldalio.Adaxes.Models.Directory.Objects.Exchange;
-using Daldalio.Adaxes.Validation;
 using System.ComponentModel.DataAnnotations;
 
 namespace Daldalio.Adaxes.Web.Core.Directory.Exchange.Dto.Properties

@@ -1,6 +1,4 @@
 using System.Text.Json.Serialization;
-using Daldalio.Adaxes.Validation;
-using Daldalio.Adaxes.Web.Core.Validation;
 using System.ComponentModel.DataAnnotations;
 
 namespace Daldalio.Adaxes.Web.Core.Directory.Exchange.Dto.Properties

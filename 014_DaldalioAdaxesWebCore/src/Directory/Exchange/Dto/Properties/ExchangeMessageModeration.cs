@@ -1,7 +1,6 @@
 using System.Text.Json.Serialization;
 using Daldalio.Adaxes.Interop.Adsi.Exchange;
 using Daldalio.Adaxes.Models.Directory.DirectoryObjectReference;
-using Daldalio.Adaxes.Utils.Introspection;
 
 namespace Daldalio.Adaxes.Web.Core.Directory.Exchange.Dto.Properties
 {

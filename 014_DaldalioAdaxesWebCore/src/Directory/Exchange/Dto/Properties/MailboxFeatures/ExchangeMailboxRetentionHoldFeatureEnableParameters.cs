@@ -1,4 +1,3 @@
-using Daldalio.Adaxes.Utils.Introspection;
 
 namespace Daldalio.Adaxes.Web.Core.Directory.Exchange.Dto.Properties.MailboxFeatures
 {
