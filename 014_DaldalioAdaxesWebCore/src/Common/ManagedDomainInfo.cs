@@ -2,6 +2,7 @@ using Daldalio.Adaxes.Directory;
 using Daldalio.Adaxes.Models.Directory;
 using Daldalio.Adaxes.Models.Directory.Exchange;
 using Daldalio.Adaxes.Models.ServiceConfiguration.ManagedDomains;
+using Daldalio.Adaxes.Web.Core.Directory.Dto;
 
 namespace Daldalio.Adaxes.Web.Core.Common;
 

@@ -1,6 +1,7 @@
 using System;
 using System.Text.Json.Serialization;
 using Daldalio.Adaxes.Models.Directory;
+using Daldalio.Adaxes.Web.Core.Directory.Dto;
 
 namespace Daldalio.Adaxes.Web.Core.Common.Dto
 {

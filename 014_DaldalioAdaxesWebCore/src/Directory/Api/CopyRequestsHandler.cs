@@ -13,6 +13,7 @@ using Daldalio.Adaxes.Web.Core.Directory.Search;
 using Daldalio.Adaxes.Web.Core.Directory.Search.Dto;
 using Daldalio.Adaxes.Web.Core.Directory.Search.Scopes;
 using Daldalio.Adaxes.Web.Core.Utils.DI;
+using Daldalio.Adaxes.Web.Core.Directory.Dto;
 
 namespace Daldalio.Adaxes.Web.Core.Directory.Api
 {

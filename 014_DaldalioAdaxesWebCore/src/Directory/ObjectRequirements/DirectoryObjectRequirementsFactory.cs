@@ -7,6 +7,7 @@ using Daldalio.Adaxes.Utils;
 using Daldalio.Adaxes.Web.Core.Common.Errors;
 using Daldalio.Adaxes.Web.Core.Directory.ObjectRequirements.Api;
 using Daldalio.Adaxes.Web.Core.Directory.Search;
+using Daldalio.Adaxes.Models.Directory.Criteria;
 
 namespace Daldalio.Adaxes.Web.Core.Directory.ObjectRequirements
 {

@@ -11,6 +11,8 @@ using Daldalio.Adaxes.Web.Core.OperationExecution;
 using Daldalio.Adaxes.Web.Core.Resources;
 using Daldalio.Adaxes.Models;
 using Daldalio.Adaxes.Models.Directory;
+using Daldalio.Adaxes.Web.Core.Directory.Api;
+using Daldalio.Adaxes.Web.Core.Common.Api;
 
 namespace Daldalio.Adaxes.Web.Core.Directory.Operations;
 

@@ -1,6 +1,13 @@
 using MediatR;
 using Daldalio.Adaxes.Web.Core.Utils.DI;
 using Daldalio.Adaxes.Web.Core.OperationExecution;
+using Daldalio.Adaxes.AccessControl.Auth;
+using Daldalio.Adaxes.Models.Directory.Password;
+using Daldalio.Adaxes.Web.Core.AccessControl.Auth.Dto;
+using Daldalio.Adaxes.Web.Core.Common;
+using Daldalio.Adaxes.Web.Core.Directory.AuthApps.Dto;
+using Daldalio.Adaxes.Web.Core.Directory.Dto;
+using Daldalio.Adaxes.Web.Core.Utils;
 namespace Daldalio.Adaxes.Web.Core.AccessControl.Auth.Api;
 
 [ServiceRegistration(typeof(IRequestHandler<CreateAuthSessionPreCheckRequest, AuthSessionResponse>))]

@@ -1,6 +1,7 @@
 using Daldalio.Adaxes.Adsi;
 using Daldalio.Adaxes.Web.Core.Common;
 using Daldalio.Adaxes.Web.Core.Utils.DI;
+using Daldalio.Adaxes.Adsi.Search;
 
 namespace Daldalio.Adaxes.Web.Core.Directory.Search.Scopes.Filters
 {
