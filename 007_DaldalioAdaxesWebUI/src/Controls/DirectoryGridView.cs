@@ -6,6 +6,7 @@ using Daldalio.Adaxes.Web.UI.Core;
 
 using System.Web.UI;
 using System.Web.UI.WebControls;
+using System.Web;
 
 namespace Daldalio.Adaxes.Web.UI.Controls
 {

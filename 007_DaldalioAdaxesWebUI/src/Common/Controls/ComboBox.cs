@@ -5,6 +5,7 @@ using System.Security.Permissions;
 using System.Text;
 using System.Web.UI;
 using System.Web.UI.WebControls;
+using System.Web;
 using Daldalio.Adaxes.Web.Common;
 using Daldalio.Adaxes.Web.Common.Controls;
 using Daldalio.Adaxes.Web.Common.Pages;

@@ -1,5 +1,6 @@
 using System;
 using System.Security.Permissions;
+using System.Web;
 
 using Daldalio.Adaxes.Web.Common;
 

@@ -5,6 +5,7 @@ using Daldalio.Adaxes.Utils;
 using Daldalio.Adaxes.Web.ManageDirectory;
 using Resources;
 using System.Web.UI;
+using System.Web;
 
 namespace Daldalio.Adaxes.Web.UI.Controls.ManageDirectory
 {

@@ -8,6 +8,7 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls
     using System.Web.UI;
     using System.Web.UI.WebControls;
     using System.Diagnostics.CodeAnalysis;
+    using System.Web;
     using Daldalio.Adaxes.Interop.Adsi.Cache;
     using Daldalio.Adaxes.Interop.Adsi.PersistentObjects;
     using Daldalio.Adaxes.Interop.Adsi.Schema;

@@ -2,6 +2,7 @@ using System;
 using System.Globalization;
 using System.Web.UI;
 using System.Web.UI.WebControls;
+using System.Web;
 
 using Daldalio.Adaxes.Web.Directory;
 using Daldalio.Adaxes.Web.ManageDirectory;

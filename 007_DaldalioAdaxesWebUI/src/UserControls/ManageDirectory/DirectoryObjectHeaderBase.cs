@@ -1,5 +1,6 @@
 using System;
 using System.Web.UI;
+using System.Web;
 
 using Daldalio.Adaxes.Interop.Adsi;
 using Daldalio.Adaxes.Interop.Adsi.PersistentObjects;
