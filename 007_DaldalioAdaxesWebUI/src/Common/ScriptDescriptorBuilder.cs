@@ -62,7 +62,7 @@ namespace Daldalio.Adaxes.Web.UI.Common
                         (!prop.ShouldSerializeValue(Control)))
                     {
                         string errorMessage = ExceptionHelper.FormatMessage(
-                            Resources.Strings.ErrorRequiredPropertyEmptyTemplate,
+                            global::Resources.Strings.ErrorRequiredPropertyEmptyTemplate,
                             prop.Name, control.GetType());
                         throw new InvalidOperationException(errorMessage);
                     }
@@ -139,7 +139,7 @@ namespace Daldalio.Adaxes.Web.UI.Common
             if (attr == null)
             {
                 string errorMessage = ExceptionHelper.FormatMessage(
-                    Resources.Strings.ErrorAttributeMustAppliedTemplate,
+                    global::Resources.Strings.ErrorAttributeMustAppliedTemplate,
                     typeof(ClientScriptComponentTypeAttribute).FullName, Control.GetType().FullName);
                 throw new InvalidOperationException(errorMessage);
             }

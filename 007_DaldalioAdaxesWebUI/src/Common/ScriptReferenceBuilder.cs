@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Reflection;
 using System.Web.UI;
+using Daldalio.Adaxes.Web.UI.Utils;
 
 namespace Daldalio.Adaxes.Web.UI.Common
 {

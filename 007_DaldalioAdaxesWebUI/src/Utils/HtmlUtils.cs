@@ -1,4 +1,5 @@
 using System;
+using System.Reflection;
 using System.Text;
 using Daldalio.Adaxes.Utils;
 
@@ -53,6 +54,18 @@ namespace Daldalio.Adaxes.Web.UI.Utils
             }
 
             return sb.ToString();
+        }
+
+        /// <summary>
+        /// Appends the assembly version as a query parameter ("v=..."), so browsers fetch script
+        /// and style files again after an upgrade.
+        /// </summary>
+        public static string CreateVersionedUrl(string url)
+        {
+            ExceptionHelper.ThrowIfNullOrEmpty(url, "url");
+
+            string versionParameter = "v=" + Assembly.GetExecutingAssembly().GetName().Version.ToString();
+            return url + (url.IndexOf('?') >= 0 ? "&" : "?") + versionParameter;
         }
     }
 }
