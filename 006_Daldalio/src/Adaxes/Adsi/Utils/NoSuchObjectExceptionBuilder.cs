@@ -44,7 +44,7 @@ public class NoSuchObjectExceptionBuilder : ComExceptionBuilder
 		}
 		else
 		{
-			objectName = FormattedMessageUtils.EncloseObjectName(this.objectPath.ToString());
+			objectName = FormattedMessageUtils.EncloseObjectName(this.objectPath.ToString(), false);
 		}
 
 		return ExceptionHelper.FormatMessage(Adaxes.Resources.AdsiStrings.ErrorObjectNotExistTemplate,

@@ -39,7 +39,7 @@ namespace Daldalio.Adaxes.Adsi.Utils
             }
             else
             {
-                objectName = this.objectPath.ToString().EncloseObjectName();
+                objectName = FormattedMessageUtils.EncloseObjectName(this.objectPath.ToString(), false);
             }
 
             return ExceptionHelper.FormatMessage(AdsiStrings.ErrorObjectIsUnboundTemplate, objectName);
