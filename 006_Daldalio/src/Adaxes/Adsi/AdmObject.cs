@@ -1514,7 +1514,7 @@ namespace Daldalio.Adaxes.Adsi
         if (e.ErrorCode != ComHresult.FromWin32(8240))
           throw;
 
-        var serverInfo = ServerInfoFactory.GetServerInfo(ObjectInfo.Path.Server) as NtdsServerInfo;
+        var serverInfo = ServerInfoFactory.GetServerInfo(ObjectInfo.Path.Server) as Daldalio.Adaxes.Directory.Connectors.OnPremise.NtdsServerInfo;
         if (serverInfo == null || serverInfo.RootDse.ServerKind != NtdsServerKind.LightweightDirectoryServices)
           throw new NoSuchObjectExceptionBuilder(ObjectInfo.Path).CreateException();
 
