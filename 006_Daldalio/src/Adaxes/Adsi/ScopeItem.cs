@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using Daldalio.Adaxes.Adsi.ActivityScope;
 using Daldalio.Adaxes.Adsi.Search;
+using Daldalio.Adaxes.Adsi.Utils;
 using Daldalio.Adaxes.Interop.Adsi;
 using Daldalio.Adaxes.Ldap;
 using Daldalio.Adaxes.Utils;
