@@ -1,4 +1,5 @@
 using System.Configuration;
+using Daldalio.Adaxes.Web.Configuration;
 
 namespace Daldalio.Adaxes.Web.Migration.LegacyConfiguration
 {

@@ -1,5 +1,6 @@
 using System;
 using System.Configuration;
+using Daldalio.Adaxes.Web.Configuration;
 
 namespace Daldalio.Adaxes.Web.Migration.LegacyConfiguration.ManageDirectory
 {
