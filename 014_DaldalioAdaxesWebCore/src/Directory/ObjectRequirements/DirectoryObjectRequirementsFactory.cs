@@ -7,9 +7,11 @@ using Daldalio.Adaxes.Utils;
 using Daldalio.Adaxes.Web.Core.Common.Errors;
 using Daldalio.Adaxes.Web.Core.Directory.ObjectRequirements.Api;
 using Daldalio.Adaxes.Web.Core.Directory.Search;
+using Daldalio.Adaxes.Models.Directory.Criteria;
 
 namespace Daldalio.Adaxes.Web.Core.Directory.ObjectRequirements
 {
+    using Criteria = Daldalio.Adaxes.Directory.Criteria;
     /// <summary>
     /// Base for the requirement factories. It holds the shared logic that merges request criteria
     /// with admin-configured criteria settings and reads typed values from a request's additional
