@@ -21,7 +21,6 @@ using Daldalio.Adaxes.Web.UI.Common.Controls;
 using Daldalio.Adaxes.Web.UI.Common.MasterPages;
 using Daldalio.Adaxes.Web.UI.Common.Pages;
 using Daldalio.Adaxes.Web.UI.Common.UserControls;
-using Daldalio.Adaxes.Web.UI.Common.Wrappers;
 using Daldalio.Adaxes.Web.UI.Common.WrapperTypes;
 using Daldalio.Adaxes.Web.UI.ApprovalRequests.Controls;
 using Daldalio.Adaxes.Web.Utils;

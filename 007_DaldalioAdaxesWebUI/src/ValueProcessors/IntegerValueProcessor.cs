@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 
 using Daldalio.Adaxes.Utils;
-using Daldalio.Adaxes.TypedObject;
 using Daldalio.Adaxes.Web.Search;
 
 namespace Daldalio.Adaxes.Web.UI.ValueProcessors

@@ -3,7 +3,6 @@ using System.Configuration;
 using System.Web.UI;
 using System.Web.UI.WebControls;
 
-using Daldalio.Adaxes.TypedObject;
 using Daldalio.Adaxes.Web.Configuration;
 using Daldalio.Adaxes.Web.UI.ManageDirectory.Controls;
 using Daldalio.Adaxes.Web.Search;

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 
-using Daldalio.Adaxes.TypedObject;
 using Daldalio.Adaxes.Utils;
 
 namespace Daldalio.Adaxes.Web.UI.ValueProcessors

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System.Web.UI.WebControls;
 
-using Daldalio.Adaxes.TypedObject;
 
 namespace Daldalio.Adaxes.Web.UI.ValueProcessors
 {

@@ -15,7 +15,6 @@ using Daldalio.Adaxes.Utils;
 using Daldalio.Adaxes.Web.Common;
 using Daldalio.Adaxes.Web.Configuration;
 using Daldalio.Adaxes.Web.UI.Common.Controls;
-using Daldalio.Adaxes.Web.UI.Common.Wrappers;
 using Daldalio.Adaxes.Web.Utils;
 
 namespace Daldalio.Adaxes.Web.UI.ValueProcessors

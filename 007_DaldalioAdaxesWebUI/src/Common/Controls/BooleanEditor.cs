@@ -2,7 +2,6 @@ using System;
 using System.Collections.Specialized;
 using System.Web.UI;
 using Daldalio.Adaxes.Web.ManageDirectory;
-using Daldalio.Adaxes.Web.UI.ClientSide;
 
 namespace Daldalio.Adaxes.Web.UI.Common.Controls
 {

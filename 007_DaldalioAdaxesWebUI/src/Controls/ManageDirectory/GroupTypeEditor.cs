@@ -4,7 +4,6 @@ using System.Web;
 using System.Web.UI;
 using System.Web.UI.WebControls;
 using Daldalio.Adaxes.Interop.Adsi;
-using Daldalio.Adaxes.Web.UI.ClientSide;
 using System.Security.Permissions;
 
 namespace Daldalio.Adaxes.Web.UI.Controls.ManageDirectory

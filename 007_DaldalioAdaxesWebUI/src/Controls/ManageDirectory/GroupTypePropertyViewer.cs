@@ -6,7 +6,6 @@ using AdsiInterop=Daldalio.Adaxes.Interop.Adsi;
 using AdsiCache=Daldalio.Adaxes.Interop.Adsi.Cache;
 using Daldalio.Adaxes.Web.Utils;
 using System.Web.UI.WebControls;
-using Daldalio.Adaxes.Web.UI.ClientSide;
 using System;
 using Res = Resources.Strings;
 using Daldalio.Adaxes.Utils;

@@ -1,5 +1,4 @@
 using Daldalio.Adaxes.Web.ManageDirectory;
-using Daldalio.Adaxes.Web.UI.ClientSide;
 using AdsiInterop = Daldalio.Adaxes.Interop.Adsi;
 using AdsiCache = Daldalio.Adaxes.Interop.Adsi.Cache;
 using Daldalio.Adaxes.Web.Utils;

@@ -7,7 +7,6 @@ using Daldalio.Adaxes.Adsi;
 using System.Diagnostics.CodeAnalysis;
 using Daldalio.Adaxes.Web.UI.Core;
 using Daldalio.Adaxes.Web.Utils;
-using Daldalio.Adaxes.Web.UI.ClientSide;
 
 namespace Daldalio.Adaxes.Web.UI.Controls.ManageDirectory
 {

@@ -1,6 +1,5 @@
 using System.Web.UI.WebControls;
 using System.ComponentModel;
-using Daldalio.Adaxes.Web.UI.ClientSide;
 using Daldalio.Adaxes.Web.Utils;
 using Daldalio.Adaxes.Web.UI.ValueProcessors;
 using Daldalio.Adaxes.Web.Directory;

@@ -7,7 +7,6 @@ using System.Text;
 using System.Web;
 using System.Web.UI;
 using System.Web.UI.WebControls;
-using Daldalio.Adaxes.Web.UI.ClientSide;
 using Daldalio.Adaxes.Web.UI.Core;
 using Daldalio.Adaxes.Web.Search;
 

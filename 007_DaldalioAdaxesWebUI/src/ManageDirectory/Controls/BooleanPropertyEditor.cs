@@ -1,6 +1,5 @@
 using System;
 using Daldalio.Adaxes.Web.UI.Common;
-using Daldalio.Adaxes.Web.UI.Common.Data;
 using Daldalio.Adaxes.Web.UI.Common.Controls;
 
 

@@ -3,7 +3,6 @@ using System.ComponentModel;
 using System.Web.UI;
 using Daldalio.Adaxes.Web.UI.Common;
 using Daldalio.Adaxes.Web.UI.Common.Controls;
-using Daldalio.Adaxes.Web.UI.Common.Data;
 
 
 namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls

@@ -16,7 +16,6 @@ using Daldalio.Adaxes.Web.Home;
 using Daldalio.Adaxes.Web.ManageDirectory;
 using Daldalio.Adaxes.Web.ManageDirectory.UserControls;
 using Daldalio.Adaxes.Web.UI.Common;
-using Daldalio.Adaxes.Web.UI.Common.Data;
 using Daldalio.Adaxes.Web.UI.Common.Controls;
 using Daldalio.Adaxes.Web.UI.ManageDirectory.UserControls;
 using Daldalio.Adaxes.Web.UI.ManageDirectory.Pages;

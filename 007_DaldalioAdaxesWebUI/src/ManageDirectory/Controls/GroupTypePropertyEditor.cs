@@ -9,7 +9,6 @@ using Daldalio.Adaxes.Utils;
 using Daldalio.Adaxes.Web.Common;
 using Daldalio.Adaxes.Web.Common.Inheritance;
 using Daldalio.Adaxes.Web.ManageDirectory;
-using Daldalio.Adaxes.Web.UI.ClientSide;
 using Daldalio.Adaxes.Web.Utils;
 using ADM = Daldalio.Adaxes.Interop.Adsi.PersistentObjects;
 using PropertyInfo = Daldalio.Adaxes.Web.ManageDirectory.PropertyInfo;

@@ -10,7 +10,6 @@ using Daldalio.Adaxes.Web.ManageDirectory.UserControls;
 using Daldalio.Adaxes.Web.UI.Common.Controls;
 using Daldalio.Adaxes.Web.UI.ManageDirectory.Controls;
 using Daldalio.Adaxes.Web.UI.ManageDirectory.UserControls;
-using Daldalio.Adaxes.Web.UI.ClientSide;
 using Daldalio.Adaxes.Web.UI.Common.MasterPages;
 using Daldalio.Adaxes.Web.Utils;
 using WebControls = System.Web.UI.WebControls;

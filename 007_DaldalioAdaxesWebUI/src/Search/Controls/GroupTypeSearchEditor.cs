@@ -3,7 +3,6 @@ using System.Text;
 using System.Web;
 using System.Web.UI;
 using Daldalio.Adaxes.Web.Search;
-using Daldalio.Adaxes.Web.UI.ClientSide;
 using Daldalio.Adaxes.Web.UI.Common;
 
 namespace Daldalio.Adaxes.Web.UI.Search.Controls

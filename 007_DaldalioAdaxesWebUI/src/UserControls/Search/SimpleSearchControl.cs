@@ -18,7 +18,6 @@ using Daldalio.Adaxes.Ldap;
 using Daldalio.Adaxes.Web.Configuration;
 using Daldalio.Adaxes.Web.Directory;
 using Daldalio.Adaxes.Web.Search;
-using Daldalio.Adaxes.Web.UI.ClientSide;
 using Daldalio.Adaxes.Web.UI.Controls;
 using Daldalio.Adaxes.Web.UI.Core;
 using Daldalio.Adaxes.Web.UI.Directory;
