@@ -15,7 +15,6 @@ using Daldalio.Adaxes.Web.UI.ManageDirectory.Pages;
 
 using Daldalio.Adaxes.Web.UI.Common.Controls.BruteForceProtection;
 using System.Web.UI.WebControls;
-using Daldalio.Adaxes.Web.UI.Common.HelpProviders;
 
 namespace Daldalio.Adaxes.Web.UI
 {

@@ -3,7 +3,6 @@ using System.Web.UI;
 using System.Web.UI.WebControls;
 using System.Security.Principal;
 using System.Collections.Generic;
-using Daldalio.Adaxes.EventLogger;
 using Daldalio.Adaxes.Web.Common;
 using Daldalio.Adaxes.Web.Common.Controls;
 using Daldalio.Adaxes.Web.Common.Pages;
@@ -16,7 +15,6 @@ using Daldalio.Adaxes.Web.UI.Common.Controls;
 using Daldalio.Adaxes.Web.UI.Common.UserControls;
 using Daldalio.Adaxes.Web.UI.ManageDirectory.UserControls;
 using Daldalio.Adaxes.Web.UI.ManageDirectory.Pages;
-using Daldalio.Adaxes.Web.UI.Log.GUI;
 using Daldalio.Adaxes.Web.Utils;
 
 using ManageDirectoryStrings = global::Resources.ManageDirectoryStrings;

@@ -13,7 +13,6 @@ namespace Daldalio.Adaxes.Web.UI
 	using Daldalio.Adaxes.Web.Common.Pages;
 	using Daldalio.Adaxes.Web.Common.UserControls;
 	using Daldalio.Adaxes.Web.Configuration;
-	using Daldalio.Adaxes.Web.Messages;
 	using System.Configuration;
 	using System.Text;
 	using Daldalio.Adaxes.Ldap;

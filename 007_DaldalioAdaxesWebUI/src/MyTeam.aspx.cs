@@ -14,7 +14,6 @@ namespace Daldalio.Adaxes.Web.UI
 	using Daldalio.Adaxes.Web.Common.Pages;
 	using Daldalio.Adaxes.Web.Common.UserControls;
 	using Daldalio.Adaxes.Web.Configuration;
-	using Daldalio.Adaxes.Web.Messages;
 	using Daldalio.Adaxes.Web.Utils;
 	using System.Configuration;
 	using System.Text;

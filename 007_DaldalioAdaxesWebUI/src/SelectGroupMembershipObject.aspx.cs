@@ -8,9 +8,7 @@ using Daldalio.Adaxes.Web.UI.Common.MasterPages;
 using Daldalio.Adaxes.Web.UI.Common.Pages;
 using Daldalio.Adaxes.Web.UI.ManageDirectory.Controls;
 using Daldalio.Adaxes.Web.Utils;
-using Daldalio.Adaxes.Web.Base;
 using Daldalio.Adaxes.Interop.Adsi;
-using Daldalio.Adaxes.Structures;
 using System.Web;
 
 namespace Daldalio.Adaxes.Web.UI

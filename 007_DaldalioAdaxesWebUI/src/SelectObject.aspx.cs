@@ -6,9 +6,7 @@ using Daldalio.Adaxes.Web.ManageDirectory.Pages;
 using Daldalio.Adaxes.Web.UI.Common.Controls;
 using Daldalio.Adaxes.Web.UI.Common.MasterPages;
 using Daldalio.Adaxes.Web.UI.Common.Pages;
-using Daldalio.Adaxes.Web.Base;
 using Daldalio.Adaxes.Interop.Adsi;
-using Daldalio.Adaxes.Structures;
 
 namespace Daldalio.Adaxes.Web.UI
 {

@@ -7,7 +7,6 @@ using Daldalio.Adaxes.Web.UI.Common.MasterPages;
 using Daldalio.Adaxes.Web.UI.Common.Pages;
 using Daldalio.Adaxes.Web.UI.Common.UserControls;
 using Daldalio.Adaxes.Web.Utils;
-using Daldalio.Adaxes.Web.Base;
 using System.Collections.Generic;
 using Daldalio.Adaxes.Web.ApprovalRequests.UserControls;
 

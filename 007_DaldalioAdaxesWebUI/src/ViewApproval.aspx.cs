@@ -9,7 +9,6 @@ using System.Web.UI.WebControls;
 using Daldalio.Adaxes.Interop.Adsi.ApprovalRequests;
 using Daldalio.Adaxes.Interop.Adsi.PersistentObjects;
 using Daldalio.Adaxes.Utils;
-using Daldalio.Adaxes.Utils.Formatting;
 using Daldalio.Adaxes.Web.ApprovalRequests;
 using Daldalio.Adaxes.Web.ApprovalRequests.Controls;
 using Daldalio.Adaxes.Web.ApprovalRequests.Pages;
@@ -21,7 +20,6 @@ using Daldalio.Adaxes.Web.UI.Common.Controls;
 using Daldalio.Adaxes.Web.UI.Common.MasterPages;
 using Daldalio.Adaxes.Web.UI.Common.Pages;
 using Daldalio.Adaxes.Web.UI.Common.UserControls;
-using Daldalio.Adaxes.Web.UI.Common.WrapperTypes;
 using Daldalio.Adaxes.Web.UI.ApprovalRequests.Controls;
 using Daldalio.Adaxes.Web.Utils;
 

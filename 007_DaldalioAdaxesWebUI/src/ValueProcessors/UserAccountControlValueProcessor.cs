@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 
-using Daldalio.Adaxes.Web.UserAccountControlTransformation;
 
 namespace Daldalio.Adaxes.Web.UI.ValueProcessors
 {

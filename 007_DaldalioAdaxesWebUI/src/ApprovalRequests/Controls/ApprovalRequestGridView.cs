@@ -1,8 +1,6 @@
 using System;
 using Resources;
-using Daldalio.Adaxes.Utils.Search;
 using Daldalio.Adaxes.Web.ApprovalRequests.Controls;
-using Daldalio.Adaxes.Web.ApprovalRequests.DataAccess;
 using Daldalio.Adaxes.Web.Common.Controls.GridView;
 using Daldalio.Adaxes.Web.UI;
 using Daldalio.Adaxes.Web.UI.ApprovalRequests.UserControls;
@@ -12,7 +10,6 @@ using System.ComponentModel;
 using Daldalio.Adaxes.Interop.Adsi.ApprovalRequests;
 using System.Web.UI.WebControls;
 using Daldalio.Adaxes.Utils;
-using Daldalio.Adaxes.Web.Common.DataAccess;
 using Daldalio.Adaxes.Web.ApprovalRequests.UserControls;
 
 namespace Daldalio.Adaxes.Web.UI.ApprovalRequests.Controls

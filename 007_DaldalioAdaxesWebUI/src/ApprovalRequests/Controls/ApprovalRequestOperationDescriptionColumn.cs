@@ -7,7 +7,6 @@ using Daldalio.Adaxes.Web.Common.Controls.GridView;
 using Daldalio.Adaxes.Web.UI.ApprovalRequests.UserControls;
 using Daldalio.Adaxes.Web.UI.Common.Controls.GridView;
 using Daldalio.Adaxes.Web.UI.Common.Controls;
-using Daldalio.Adaxes.Web.ApprovalRequests.DataAccess;
 using Daldalio.Adaxes.Web.Utils;
 using Daldalio.Adaxes.Interop.Adsi.ApprovalRequests;
 using System.Web;

@@ -9,7 +9,6 @@ using System.Web.UI.WebControls;
 using Daldalio.Adaxes.Web.Common;
 using Daldalio.Adaxes.Web.Common.Controls;
 using Daldalio.Adaxes.Web.Common.Pages;
-using Daldalio.Adaxes.Web.Configuration.UI;
 using Daldalio.Adaxes.Web.Utils;
 
 namespace Daldalio.Adaxes.Web.UI.Common.Controls

@@ -4,7 +4,6 @@ using System.Text;
 using System.Web.UI;
 using System.Web.UI.WebControls;
 using Daldalio.Adaxes.Web.Common.Controls;
-using Daldalio.Adaxes.Web.Collections;
 using Daldalio.Adaxes.Web.Script;
 using Daldalio.Adaxes.Web.Utils;
 using Daldalio.Adaxes.Utils;

@@ -4,7 +4,6 @@ using System.Text;
 
 using Daldalio.Adaxes.Adsi;
 using Daldalio.Adaxes.Web.Common;
-using Daldalio.Adaxes.Web.UI.WebControls;
 using Daldalio.Adaxes.Web.Utils;
 
 using Resources;

@@ -6,7 +6,6 @@ using System.Text;
 using System.Web.UI;
 using System.Web.UI.WebControls;
 
-using Daldalio.Adaxes.Web.UI.WebControls;
 using Daldalio.Adaxes.Web.Utils;
 
 namespace Daldalio.Adaxes.Web.UI.Common.Controls

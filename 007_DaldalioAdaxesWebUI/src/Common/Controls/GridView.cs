@@ -17,7 +17,6 @@ using Daldalio.Adaxes.Web.Apm;
 using Daldalio.Adaxes.Web.Common.Pages;
 using Daldalio.Adaxes.Web.Configuration;
 using Daldalio.Adaxes.Web.Script;
-using Daldalio.Adaxes.Web.UI.Common.Script;
 using Daldalio.Adaxes.Web.UI.Common.MasterPages;
 using Daldalio.Adaxes.Web.Utils;
 using Resources;

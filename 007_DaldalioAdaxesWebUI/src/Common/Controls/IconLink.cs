@@ -6,7 +6,6 @@ using System.Web.UI.WebControls;
 using Daldalio.Adaxes.Adsi;
 using Daldalio.Adaxes.Web.Common;
 using Daldalio.Adaxes.Web.Common.Controls;
-using Daldalio.Adaxes.Web.ObjectManagement;
 using Daldalio.Adaxes.Web.Utils;
 
 using Res = Resources;

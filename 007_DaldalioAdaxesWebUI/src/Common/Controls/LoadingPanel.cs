@@ -2,7 +2,6 @@ using System;
 using System.Web.UI;
 using System.Web.UI.WebControls;
 using Daldalio.Adaxes.Web.Script;
-using Daldalio.Adaxes.Web.UI.Script;
 using Daldalio.Adaxes.Web.Utils;
 
 namespace Daldalio.Adaxes.Web.UI.Common.Controls

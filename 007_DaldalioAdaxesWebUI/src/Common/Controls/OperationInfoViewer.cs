@@ -8,7 +8,6 @@ using System.Web.UI;
 using System.Web.UI.WebControls;
 
 using Daldalio.Adaxes.Utils;
-using Daldalio.Adaxes.Web.Collections;
 using Daldalio.Adaxes.Web.Common;
 using Daldalio.Adaxes.Web.Common.Pages;
 using Daldalio.Adaxes.Web.Utils;

@@ -5,8 +5,6 @@ using Resources;
 
 using Daldalio.Adaxes.Web.Common;
 using Daldalio.Adaxes.Web.Common.Controls;
-using Daldalio.Adaxes.Web.Common.Controls.Base;
-using Daldalio.Adaxes.Web.UI.Common.Controls.Accessibility.Links;
 using Daldalio.Adaxes.Web.Utils;
 
 namespace Daldalio.Adaxes.Web.UI.Common.Controls

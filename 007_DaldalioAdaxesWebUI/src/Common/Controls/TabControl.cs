@@ -12,11 +12,8 @@ using Resources;
 
 using Daldalio.Adaxes.Web.Common;
 using Daldalio.Adaxes.Web.Common.Controls;
-using Daldalio.Adaxes.Web.Common.Controls.Base;
 using Daldalio.Adaxes.Web.Common.Pages;
 using Daldalio.Adaxes.Web.Script;
-using Daldalio.Adaxes.Web.UI.Common.Controls.InlineMessages;
-using Daldalio.Adaxes.Web.UI.Common.Controls.Accessibility.Links;
 using Daldalio.Adaxes.Web.Utils;
 
 #endregion

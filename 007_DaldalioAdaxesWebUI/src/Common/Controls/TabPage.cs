@@ -4,7 +4,6 @@ using System.Web.UI;
 using System.Web.UI.WebControls;
 using Daldalio.Adaxes.Web.Common;
 using Daldalio.Adaxes.Web.Common.Controls;
-using Daldalio.Adaxes.Web.Common.Controls.Base;
 using Daldalio.Adaxes.Web.Common.Pages;
 using Daldalio.Adaxes.Web.Utils;
 

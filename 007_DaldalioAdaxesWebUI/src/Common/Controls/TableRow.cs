@@ -4,7 +4,6 @@ using System.Web;
 using System.Web.UI;
 using Daldalio.Adaxes.Web.Common;
 using Daldalio.Adaxes.Web.Common.Controls;
-using Daldalio.Adaxes.Web.Common.Controls.Base;
 
 namespace Daldalio.Adaxes.Web.UI.Common.Controls
 {

@@ -3,7 +3,6 @@
 using System.Web.UI;
 using System.Web.UI.WebControls;
 using Daldalio.Adaxes.Web.Utils;
-using Daldalio.Adaxes.Web.Common.Controls.Base;
 using Daldalio.Adaxes.Web.Script;
 using Resources;
 

@@ -2,7 +2,6 @@ using System;
 using System.ComponentModel;
 using System.Text;
 using System.Web.UI;
-using Daldalio.Adaxes.Web.Common.Controls.Base;
 using Daldalio.Adaxes.Web.Script;
 using Daldalio.Adaxes.Web.Utils;
 

@@ -8,7 +8,6 @@ namespace Daldalio.Adaxes.Web.UI.Common.MasterPages
 	using System.Web.UI.WebControls.WebParts;
 	using Daldalio.Adaxes.Web.UI.Common.Controls;
 	using Daldalio.Adaxes.Web.UI.Common.UserControls;
-	using Daldalio.Adaxes.Web.Messages;
 
 	/// <summary>
 	/// Contains methods and properties to manipulate the print master page.

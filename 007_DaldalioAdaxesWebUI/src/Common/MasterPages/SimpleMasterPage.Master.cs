@@ -5,7 +5,6 @@ using Daldalio.Adaxes.Web.Configuration;
 using Daldalio.Adaxes.Web.UI.Common.Controls;
 using Daldalio.Adaxes.Web.UI.Common.UserControls;
 using Daldalio.Adaxes.Web.Utils;
-using Daldalio.Adaxes.Web.Base;
 
 namespace Daldalio.Adaxes.Web.UI.Common.MasterPages
 {

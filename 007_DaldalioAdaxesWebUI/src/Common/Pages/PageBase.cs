@@ -22,7 +22,6 @@ namespace Daldalio.Adaxes.Web.UI.Common.Pages
     using Daldalio.Adaxes.Web.Common.Controls;
     using Daldalio.Adaxes.Web.Common.Pages;
     using Daldalio.Adaxes.Web.Configuration;
-    using Daldalio.Adaxes.Web.Navigation;
     using Daldalio.Adaxes.Web.Script;
     using Daldalio.Adaxes.Web.UI.Common.MasterPages;
     using Daldalio.Adaxes.Web.Utils;

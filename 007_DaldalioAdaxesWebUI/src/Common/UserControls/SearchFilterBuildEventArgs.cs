@@ -1,9 +1,6 @@
 using System;
 
-using Daldalio.Adaxes.Controls.StringBuilders.ParamTypes;
 using Daldalio.Adaxes.Web.Common;
-using Daldalio.Adaxes.Web.UI.ManageDirectory.AdmObjectModel;
-using Daldalio.Adaxes.Web.UI.ManageDirectory.ContextSensitive;
 
 namespace Daldalio.Adaxes.Web.UI.Common.UserControls
 {

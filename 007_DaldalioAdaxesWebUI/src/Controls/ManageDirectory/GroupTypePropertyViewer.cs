@@ -1,6 +1,5 @@
 using Daldalio.Adaxes.Directory.ServerInfo;
 using Daldalio.Adaxes.Web.ManageDirectory;
-using Daldalio.Adaxes.Web.MasterDetailsView;
 using Adsi=Daldalio.Adaxes.Adsi;
 using AdsiInterop=Daldalio.Adaxes.Interop.Adsi;
 using AdsiCache=Daldalio.Adaxes.Interop.Adsi.Cache;

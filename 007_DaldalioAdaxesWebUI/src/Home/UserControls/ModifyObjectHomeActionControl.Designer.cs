@@ -10,7 +10,6 @@ using Daldalio.Adaxes.Web.Common.Controls;
 using Daldalio.Adaxes.Web.Common.UserControls;
 using Daldalio.Adaxes.Web.UI.Common.Controls;
 
-using Daldalio.Adaxes.Web.UI.Common.ClientHandlers;
 
 using Daldalio.Adaxes.Web.UI.Home.UserControls;
 using Daldalio.Adaxes.Web.Home.Controls;
@@ -18,7 +17,6 @@ using Daldalio.Adaxes.Web.Home.UserControls;
 using Control = System.Web.UI.Control;
 using Panel = Daldalio.Adaxes.Web.UI.Common.Controls.Panel;
 using HyperLink = Daldalio.Adaxes.Web.UI.Common.Controls.HyperLink;
-using Daldalio.Adaxes.Web.UI.OnTaskObject;
 
 namespace Daldalio.Adaxes.Web.UI.Home.UserControls
 {

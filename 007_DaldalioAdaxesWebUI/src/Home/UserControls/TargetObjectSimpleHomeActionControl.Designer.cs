@@ -10,7 +10,6 @@ using Daldalio.Adaxes.Web.Common.Controls;
 using Daldalio.Adaxes.Web.Common.UserControls;
 using Daldalio.Adaxes.Web.UI.Common.Controls;
 
-using Daldalio.Adaxes.Web.UI.Common.ClientHandlers;
 
 using Daldalio.Adaxes.Web.UI.Home.UserControls;
 using Daldalio.Adaxes.Web.Home.Controls;

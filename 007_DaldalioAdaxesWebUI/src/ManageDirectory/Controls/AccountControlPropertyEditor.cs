@@ -11,7 +11,6 @@ using Daldalio.Adaxes.Interop.Adsi.PersistentObjects;
 using Daldalio.Adaxes.Utils;
 using Daldalio.Adaxes.Web.ManageDirectory;
 using Daldalio.Adaxes.Web.UI.Common.Controls;
-using Daldalio.Adaxes.Web.UI.Common.Controls.Validation;
 using Daldalio.Adaxes.Web.Common;
 using Daldalio.Adaxes.Web.Configuration;
 using Daldalio.Adaxes.Web.Utils;

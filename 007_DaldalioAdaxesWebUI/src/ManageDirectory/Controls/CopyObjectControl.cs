@@ -6,9 +6,7 @@ using System.Web.UI;
 using System.ComponentModel.Design;
 using Daldalio.Adaxes.Web.Common;
 using Daldalio.Adaxes.Web.Common.Controls;
-using Daldalio.Adaxes.Web.Common.Data;
 using Daldalio.Adaxes.Web.Common.Pages;
-using Daldalio.Adaxes.Web.Applications;
 using Daldalio.Adaxes.Web.Utils;
 using Daldalio.Adaxes.Web.Configuration;
 using Daldalio.Adaxes.Web.Configuration.ManageDirectory;
@@ -21,8 +19,6 @@ using Daldalio.Adaxes.Web.UI.ManageDirectory.UserControls;
 using Daldalio.Adaxes.Web.UI.ManageDirectory.Pages;
 using Daldalio.Adaxes.Web.Security;
 using Daldalio.Adaxes.Web.Search;
-using Daldalio.Adaxes.Web.WebServices;
-using Daldalio.Adaxes.Web.UI.PropertyPages;
 using Daldalio.Adaxes.Web.UI.Search;
 using Daldalio.Adaxes.Web.ManageDirectory.Controls;
 

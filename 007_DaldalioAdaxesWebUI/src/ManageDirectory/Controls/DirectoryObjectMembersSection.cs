@@ -2,7 +2,6 @@ using System;
 
 using Daldalio.Adaxes.Web.Configuration.ManageDirectory;
 using Daldalio.Adaxes.Web.Common;
-using Daldalio.Adaxes.Web.Queries;
 using Daldalio.Adaxes.Web.Utils;
 using Daldalio.Adaxes.Web.Settings;
 

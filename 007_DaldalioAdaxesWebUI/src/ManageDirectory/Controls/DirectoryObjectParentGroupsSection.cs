@@ -4,7 +4,6 @@ using Daldalio.Adaxes.Web.Common;
 using Daldalio.Adaxes.Web.Common.Controls.GridView;
 using Daldalio.Adaxes.Web.Configuration.ManageDirectory;
 using Daldalio.Adaxes.Web.ManageDirectory.UserControls;
-using Daldalio.Adaxes.Web.Queries;
 using Daldalio.Adaxes.Web.Search;
 using Daldalio.Adaxes.Web.Settings;
 using Daldalio.Adaxes.Web.Utils;

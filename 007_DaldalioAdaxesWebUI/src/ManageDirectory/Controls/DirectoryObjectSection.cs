@@ -10,7 +10,6 @@ using System.Security.Permissions;
 using Daldalio.Adaxes.Web.Common;
 using Daldalio.Adaxes.Web.Configuration;
 using Daldalio.Adaxes.Web.Configuration.ManageDirectory;
-using Daldalio.Adaxes.Web.Interop;
 using Daldalio.Adaxes.Web.Common.Controls;
 using Daldalio.Adaxes.Web.Common.Pages;
 using Daldalio.Adaxes.Web.ManageDirectory;

@@ -7,7 +7,6 @@ using Resources;
 using Daldalio.Adaxes.Interop.Adsi;
 using Daldalio.Adaxes.Utils;
 using Daldalio.Adaxes.Web.Common;
-using Daldalio.Adaxes.Web.Common.Inheritance;
 using Daldalio.Adaxes.Web.ManageDirectory;
 using Daldalio.Adaxes.Web.Utils;
 using ADM = Daldalio.Adaxes.Interop.Adsi.PersistentObjects;

@@ -7,21 +7,17 @@ using System.Web.UI;
 using System.Web.UI.WebControls;
 using Daldalio.Adaxes.Interop.Adsi;
 using Daldalio.Adaxes.Ldap;
-using Daldalio.Adaxes.Ldap.Folding;
 using Daldalio.Adaxes.Utils;
 using Daldalio.Adaxes.Web.Common;
 using Daldalio.Adaxes.Web.Common.Controls;
 using Daldalio.Adaxes.Web.Common.Controls.GridView;
 using Daldalio.Adaxes.Web.ManageDirectory.UserControls;
-using Daldalio.Adaxes.Web.Queries;
 using Daldalio.Adaxes.Web.Search;
 using Daldalio.Adaxes.Web.Script;
 using Daldalio.Adaxes.Web.Settings;
 using Daldalio.Adaxes.Web.UI.Common;
 using Daldalio.Adaxes.Web.UI.Common.Controls.GridView;
-using Daldalio.Adaxes.Web.UI.Common.Extenders;
 using Daldalio.Adaxes.Web.Utils;
-using Daldalio.Adaxes.Web.Utils.Xml;
 
 namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls
 {

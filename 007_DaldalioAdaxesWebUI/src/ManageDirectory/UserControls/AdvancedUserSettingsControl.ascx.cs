@@ -14,7 +14,6 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.UserControls
 	using System.Web.UI.WebControls;
 
 	using Daldalio.Adaxes.Web.Common;
-	using Daldalio.Adaxes.Web.Common.Extensions;
 	using Daldalio.Adaxes.Web.Configuration.ManageDirectory;
 	using Daldalio.Adaxes.Web.ManageDirectory;
 	using Daldalio.Adaxes.Web.ManageDirectory.UserControls;

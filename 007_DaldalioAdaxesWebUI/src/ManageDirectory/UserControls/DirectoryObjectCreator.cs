@@ -5,7 +5,6 @@ using Daldalio.Adaxes.Web.Common;
 using Resources;
 using Daldalio.Adaxes.Web.UI.ManageDirectory.Controls;
 using Daldalio.Adaxes.Web.UI.Common.UserControls;
-using Daldalio.Adaxes.Web.UI.HtmlControls;
 using Daldalio.Adaxes.Web.ManageDirectory.UserControls;
 
 namespace Daldalio.Adaxes.Web.UI.ManageDirectory.UserControls

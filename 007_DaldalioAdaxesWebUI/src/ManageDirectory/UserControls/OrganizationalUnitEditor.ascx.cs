@@ -3,11 +3,6 @@ using System.Web.UI;
 using System.Web.UI.WebControls;
 
 using Daldalio.Adaxes.Ldap;
-using Daldalio.Adaxes.Web.Interfaces;
-using Daldalio.Adaxes.Web.DataLayer;
-using Daldalio.Adaxes.Web.ManageDirectory.AdmObjects;
-using Daldalio.Adaxes.Web.UI.Common.Utils;
-using Daldalio.Adaxes.Web.UI.ManageDirectory.Utils;
 using Daldalio.Adaxes.Web.ManageDirectory.UserControls;
 using Daldalio.Adaxes.Web.Common;
 

@@ -5,13 +5,8 @@ using System.Web.UI;
 using System.Web.UI.WebControls;
 
 using Daldalio.Adaxes.Ldap;
-using Daldalio.Adaxes.Web.Interfaces;
-using Daldalio.Adaxes.Web.DataLayer;
 using Daldalio.Adaxes.Web.Common;
-using Daldalio.Adaxes.Web.UI.Common.Utils;
-using Daldalio.Adaxes.Web.UI.Properties;
 using Daldalio.Adaxes.Web.UI.ManageDirectory.Controls;
-using Daldalio.Adaxes.Web.UI.ManageDirectory.Utils;
 using Daldalio.Adaxes.Web.UI.Utils;
 using Daldalio.Adaxes.Web.UI.ValueProcessors;
 using Daldalio.Adaxes.Web.ManageDirectory.UserControls;

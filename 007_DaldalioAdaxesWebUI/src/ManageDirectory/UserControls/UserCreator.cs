@@ -9,14 +9,11 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.UserControls
 	using Daldalio.Adaxes.Web.Common.Pages;
 	using Daldalio.Adaxes.Web.ManageDirectory.UserControls;
 	using Daldalio.Adaxes.Web.UI.ManageDirectory.Controls;
-	using Daldalio.Adaxes.Web.ManageDirectory.ManageMail.Tasks;
-	using Daldalio.Adaxes.Web.ManageDirectory.Tasks;
 	using Daldalio.Adaxes.Web.UI.Common.MasterPages;
 	using Daldalio.Adaxes.Web.Configuration;
 	using Daldalio.Adaxes.Web.Common;
 	using Daldalio.Adaxes.Interop.Adsi.Cache;
 	using Daldalio.Adaxes.Interop.Adsi.PersistentObjects;
-	using Daldalio.Adaxes.Configuration.Dynamic.ObjectCreation;
 	using Daldalio.Adaxes.Interop.Adsi;
 	using Daldalio.Adaxes.Web.UI.Common.Controls;
 

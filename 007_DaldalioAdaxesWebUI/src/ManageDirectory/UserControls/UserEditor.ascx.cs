@@ -1,9 +1,5 @@
 using Daldalio.Adaxes.Web.Common;
-using Daldalio.Adaxes.Web.Interfaces;
-using Daldalio.Adaxes.Web.DataLayer;
-using Daldalio.Adaxes.Web.UI.Common.Utils;
 using Daldalio.Adaxes.Web.UI.ManageDirectory.Controls;
-using Daldalio.Adaxes.Web.UI.ManageDirectory.Utils;
 using Daldalio.Adaxes.Web.ManageDirectory.UserControls;
 
 namespace Daldalio.Adaxes.Web.UI.ManageDirectory.UserControls

@@ -2,9 +2,7 @@ using System;
 using System.ComponentModel;
 
 using Daldalio.Adaxes.Web.Common;
-using Daldalio.Adaxes.Web.DataLayer;
 using Daldalio.Adaxes.Web.UI.ManageDirectory.Controls;
-using Daldalio.Adaxes.Web.UI.ManageDirectory.Utils;
 using Daldalio.Adaxes.Web.ManageDirectory.UserControls;
 
 namespace Daldalio.Adaxes.Web.UI.ManageDirectory.UserControls

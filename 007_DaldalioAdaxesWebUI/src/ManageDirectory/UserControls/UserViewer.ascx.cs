@@ -5,13 +5,9 @@ using System.Web.UI.WebControls;
 
 using Daldalio.Adaxes.Interop.Adsi;
 using Daldalio.Adaxes.Web.Common;
-using Daldalio.Adaxes.Web.Interfaces;
-using Daldalio.Adaxes.Web.DataLayer;
-using Daldalio.Adaxes.Web.UI.Common.Utils;
 using Daldalio.Adaxes.Web.UI.Common.MasterPages;
 using Daldalio.Adaxes.Web.UI.Common.UserControls;
 using Daldalio.Adaxes.Web.UI.ManageDirectory.Controls;
-using Daldalio.Adaxes.Web.UI.ManageDirectory.Utils;
 using Daldalio.Adaxes.Web.UI.Utils;
 using Daldalio.Adaxes.Web.UI.ValueProcessors;
 using Daldalio.Adaxes.Web.ManageDirectory.UserControls;

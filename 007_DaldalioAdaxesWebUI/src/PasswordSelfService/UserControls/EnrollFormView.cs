@@ -10,8 +10,6 @@ using System.Text;
 using Daldalio.Adaxes.Ldap;
 using Daldalio.Adaxes.Web.Common;
 using Daldalio.Adaxes.Web.Common.Controls;
-using Daldalio.Adaxes.Web.Common.WebServices;
-using Daldalio.Adaxes.Web.DataTypes;
 using Daldalio.Adaxes.Web.ManageDirectory.Controls;
 using Daldalio.Adaxes.Web.PasswordSelfService.UserControls;
 using Daldalio.Adaxes.Web.Utils;

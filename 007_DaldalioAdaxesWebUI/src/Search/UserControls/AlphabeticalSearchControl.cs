@@ -8,7 +8,6 @@ using System.Web.UI;
 using System.Web.UI.WebControls;
 using Daldalio.Adaxes.Adsi;
 using Daldalio.Adaxes.Ldap;
-using Daldalio.Adaxes.Web.Collections;
 using Daldalio.Adaxes.Web.Common;
 using Daldalio.Adaxes.Web.Configuration;
 using Daldalio.Adaxes.Web.UI.Common;

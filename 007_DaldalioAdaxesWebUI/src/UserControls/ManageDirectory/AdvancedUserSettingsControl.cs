@@ -12,7 +12,6 @@ using Resources;
 using Daldalio.Adaxes.Web.Directory;
 using Daldalio.Adaxes.Web.ManageDirectory;
 using Daldalio.Adaxes.Web.UI;
-using Daldalio.Adaxes.Web.UI.Categories;
 using Daldalio.Adaxes.Web.UI.Controls;
 using Daldalio.Adaxes.Web.UI.Core;
 using BaseValidator = Daldalio.Adaxes.Web.UI.Core.BaseValidator;

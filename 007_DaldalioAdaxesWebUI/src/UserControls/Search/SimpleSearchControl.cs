@@ -20,7 +20,6 @@ using Daldalio.Adaxes.Web.Directory;
 using Daldalio.Adaxes.Web.Search;
 using Daldalio.Adaxes.Web.UI.Controls;
 using Daldalio.Adaxes.Web.UI.Core;
-using Daldalio.Adaxes.Web.UI.Directory;
 using Daldalio.Adaxes.Web.UI.Search;
 using Daldalio.Adaxes.Web.UI.ValueProcessors;
 using Daldalio.Adaxes.Web.Utils;

@@ -14,7 +14,6 @@ using Daldalio.Adaxes.Web.Common.Controls.BruteForceProtection;
 using Daldalio.Adaxes.Web.Configuration;
 using Daldalio.Adaxes.Web.Configuration.BruteForceProtection;
 using Daldalio.Adaxes.Web.Utils;
-using Daldalio.Adaxes.WebApplication;
 
 namespace Daldalio.Adaxes.Web.UI.Common.Controls.BruteForceProtection
 {

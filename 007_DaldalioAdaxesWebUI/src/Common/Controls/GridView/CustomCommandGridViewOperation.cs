@@ -7,7 +7,6 @@ namespace Daldalio.Adaxes.Web.UI.Common.Controls.GridView
 
 	using Daldalio.Adaxes.Web.Common;
 	using Daldalio.Adaxes.Web.Common.Controls.GridView;
-	using Daldalio.Adaxes.Web.UI.WebControls;
 
 	public class CustomCommandGridViewOperation : LinkGridViewOperation
 	{

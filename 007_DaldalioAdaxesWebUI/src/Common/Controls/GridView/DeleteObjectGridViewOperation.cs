@@ -7,8 +7,6 @@ namespace Daldalio.Adaxes.Web.UI.Common.Controls.GridView
 	using Daldalio.Adaxes.Adsi;
 	using Daldalio.Adaxes.Web.Common;
 	using Daldalio.Adaxes.Web.Common.Controls.GridView;
-	using Daldalio.Adaxes.Web.DirectoryServices.Coders;
-	using Daldalio.Adaxes.Web.UI.WebControls;
 	using Resources;
 
 	public class DeleteObjectGridViewOperation : LinkGridViewOperation

@@ -1,7 +1,6 @@
 using System;
 using System.Web.UI;
 
-using Daldalio.Adaxes.Common;
 using Daldalio.Adaxes.Web.Common;
 using Daldalio.Adaxes.Web.ManageDirectory.Controls.AdditionalOperations;
 using Daldalio.Adaxes.Web.UI.Common.Controls;

@@ -2,7 +2,6 @@ using System;
 using System.Web.UI;
 using System.Web.UI.WebControls;
 
-using Daldalio.Adaxes.Common;
 using Daldalio.Adaxes.Web.Common;
 using Daldalio.Adaxes.Web.ManageDirectory.Controls.AdditionalOperations;
 using Daldalio.Adaxes.Web.UI.Common.Controls;

@@ -5,7 +5,6 @@ using System.Text;
 using System.Web.UI;
 using System.Web.UI.WebControls;
 
-using Daldalio.Adaxes.Exchange;
 using Daldalio.Adaxes.Interop.Adsi;
 using Daldalio.Adaxes.Interop.Adsi.Exchange;
 using Daldalio.Adaxes.Web.Common;

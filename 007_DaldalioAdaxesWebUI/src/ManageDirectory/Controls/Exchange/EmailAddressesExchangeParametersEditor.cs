@@ -7,25 +7,16 @@ using System.Web.UI.WebControls;
 
 
 using Daldalio.Adaxes.Adsi;
-using Daldalio.Adaxes.Interop.Adsi.Attributes;
-using Daldalio.Adaxes.Interop.Adsi.Authorization;
-using Daldalio.Adaxes.Interop.Wtypes;
 using Daldalio.Adaxes.Interop.Adsi.Cache;
 using Daldalio.Adaxes.Interop.Adsi.Exchange;
-using Daldalio.Adaxes.ManipulatorProxy;
-using Daldalio.Adaxes.ManipulatorProxy.Data;
 using Daldalio.Adaxes.Web.Common;
 using Daldalio.Adaxes.Web.Common.Controls;
 using Daldalio.Adaxes.Web.ManageDirectory;
 using Daldalio.Adaxes.Web.ManageDirectory.Controls.Exchange;
-using Daldalio.Adaxes.Web.ManageDirectory.Data;
-using Daldalio.Adaxes.Web.NewObjectWizard;
 using Daldalio.Adaxes.Web.Utils;
 using Daldalio.Adaxes.Web.UI.Common;
 using Daldalio.Adaxes.Web.UI.Common.Controls;
-using Daldalio.Adaxes.Web.UI.Editors;
 using Daldalio.Adaxes.Web.UI.ManageDirectory.Controls.Exchange;
-using Daldalio.Adaxes.Web.UI.Wizards;
 
 using CheckBox = Daldalio.Adaxes.Web.UI.Common.Controls.CheckBox;
 using CustomValidator = Daldalio.Adaxes.Web.UI.Common.Controls.CustomValidator;

@@ -14,7 +14,6 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls.Exchange
 	using Daldalio.Adaxes.Web.Script;
 	using Daldalio.Adaxes.Web.UI.Common;
 	using Daldalio.Adaxes.Web.UI.Common.Controls;
-	using Daldalio.Adaxes.Web.UI.Common.Controls.Resources;
 	using Daldalio.Adaxes.Web.Utils;
 
 

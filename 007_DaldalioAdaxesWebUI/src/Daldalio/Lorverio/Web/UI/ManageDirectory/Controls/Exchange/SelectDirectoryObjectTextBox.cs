@@ -5,7 +5,6 @@ using System.Web.UI;
 using System.Web.UI.WebControls;
 
 using Daldalio.Adaxes.Adsi;
-using Daldalio.Adaxes.Cts;
 using Daldalio.Adaxes.Web.Common;
 using Daldalio.Adaxes.Web.UI.Common;
 using Daldalio.Adaxes.Web.UI.Common.Controls;
