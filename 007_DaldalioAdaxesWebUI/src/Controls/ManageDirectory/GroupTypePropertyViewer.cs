@@ -1,12 +1,10 @@
 using Daldalio.Adaxes.Directory.ServerInfo;
 using Daldalio.Adaxes.Web.ManageDirectory;
-using Daldalio.Adaxes.Web.MasterDetailsView;
 using Adsi=Daldalio.Adaxes.Adsi;
 using AdsiInterop=Daldalio.Adaxes.Interop.Adsi;
 using AdsiCache=Daldalio.Adaxes.Interop.Adsi.Cache;
 using Daldalio.Adaxes.Web.Utils;
 using System.Web.UI.WebControls;
-using Daldalio.Adaxes.Web.UI.ClientSide;
 using System;
 using Res = Resources.Strings;
 using Daldalio.Adaxes.Utils;
