@@ -5,7 +5,13 @@ namespace Daldalio.Adaxes.Interop
 	/// </summary>
 	public static class Win32Error
 	{
+		public const int ERROR_ACCESS_DENIED = 5;
 		public const int ERROR_NOT_READY = 21;
+		public const int ERROR_LOGON_FAILURE = 1326;
+		public const int ERROR_DS_UNAVAILABLE = 8207;
 		public const int ERROR_DS_NO_SUCH_OBJECT = 8240;
+		public const int ERROR_DS_UNWILLING_TO_PERFORM = 8245;
+		public const int ERROR_DS_SERVER_DOWN = 8250;
+		public const int ERROR_DS_OBJ_NOT_FOUND = 8333;
 	}
 }
