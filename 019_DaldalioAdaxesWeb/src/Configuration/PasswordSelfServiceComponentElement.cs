@@ -1,4 +1,5 @@
 using System.Configuration;
+using Daldalio.Adaxes.Web.Common;
 
 namespace Daldalio.Adaxes.Web.Configuration
 {

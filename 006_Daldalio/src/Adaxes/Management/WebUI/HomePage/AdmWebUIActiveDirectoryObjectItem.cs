@@ -1,3 +1,4 @@
+using Daldalio.Adaxes.Management.WebInterface;
 using System;
 using Daldalio.Adaxes.Adsi;
 using Daldalio.Adaxes.Interop.Adsi;

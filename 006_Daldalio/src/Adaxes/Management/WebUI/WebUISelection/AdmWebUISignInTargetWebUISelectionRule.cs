@@ -1,3 +1,4 @@
+using Daldalio.Adaxes.Management.WebInterface;
 using System;
 using System.Collections.Generic;
 using System.Xml.Serialization;

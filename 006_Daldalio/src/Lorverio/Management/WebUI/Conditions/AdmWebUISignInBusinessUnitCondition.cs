@@ -1,3 +1,4 @@
+using Daldalio.Adaxes.Management.WebInterface;
 using System;
 using System.Runtime.InteropServices;
 using System.Xml;
