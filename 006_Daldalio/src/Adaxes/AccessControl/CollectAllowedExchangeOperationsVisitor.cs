@@ -1,5 +1,5 @@
 using Daldalio.Adaxes.Interop.Adsi.Exchange;
-using RolePermissionAccessMask = Daldalio.Adaxes.Interop.Adsi.ADS_RIGHTS_ENUM;
+using RolePermissionAccessMask = Daldalio.Adaxes.Interop.Adsi.AccessControl.ADS_RIGHTS_ENUM;
 
 namespace Daldalio.Adaxes.AccessControl;
 

@@ -1,4 +1,4 @@
-using RolePermissionAccessMask = Daldalio.Adaxes.Interop.Adsi.ADS_RIGHTS_ENUM;
+using RolePermissionAccessMask = Daldalio.Adaxes.Interop.Adsi.AccessControl.ADS_RIGHTS_ENUM;
 
 namespace Daldalio.Adaxes.AccessControl;
 

@@ -12,6 +12,7 @@ namespace Daldalio.Adaxes.Adsi
         IAdmExchangeMailParametersOps2, 
         IAdmExchangeMailOps2,
         IAdmExchangeAllowedOperationsInfo,
+        IAdmExchangeRecipientVersion,
         IExchangeParametersLoader
     {
 
@@ -19,7 +20,7 @@ namespace Daldalio.Adaxes.Adsi
         /// Read-only recipient details are taken from the non-pipelined object, not routed through
         /// the operation pipeline.
         /// </summary>
-        ADM_EXCHANGERECIPIENTTYPE_ENUM IAdmExchangeMailOps2.RecipientType
+        ADM_EXCHANGERECIPIENTTYPE_ENUM IAdmExchangeMailOps.RecipientType
         {
             get { return ((IAdmExchangeMailOps)NonPipelinedObject).RecipientType; }
         }
@@ -52,7 +53,7 @@ namespace Daldalio.Adaxes.Adsi
             AdmExchangeHelper.RemoveExchangeAttributes(this);
         }
 
-        void IAdmExchangeMailParametersOps.Ping()
+        void IAdmExchangeMailParametersOps.PingIAdmExchangeMailParametersOps()
         { }
 
         IAdmExchangeMailParameters IAdmExchangeMailParametersOps.GetMailParameters()
@@ -81,7 +82,7 @@ namespace Daldalio.Adaxes.Adsi
             ExecuteOperation(op, forceSecurityComplianceCheck);
         }
 
-        void IAdmExchangeMailParametersOps2.Ping()
+        void IAdmExchangeMailParametersOps2.PingIAdmExchangeMailParametersOps2()
         { }
 
         IAdmExchangeMailParameters IAdmExchangeMailParametersOps2.GetMailParameters(
@@ -108,7 +109,7 @@ namespace Daldalio.Adaxes.Adsi
         return AdmExchangeAllowedOperationsInfoHelper.GetAllowedExchangeOperations(this);
         }
 
-        void IAdmExchangeAllowedOperationsInfo.Ping()
+        void IAdmExchangeAllowedOperationsInfo.PingIAdmExchangeAllowedOperationsInfo()
         { }
 
         ADM_EXCHANGERECIPIENTLOCATION_ENUM IAdmExchangeMailOps2.RecipientLocation
@@ -121,7 +122,7 @@ namespace Daldalio.Adaxes.Adsi
             get { return ((IAdmExchangeMailOps2)NonPipelinedObject).SyncSourceInfo; }
         }
 
-        void IAdmExchangeMailOps2.Ping()
+        void IAdmExchangeMailOps2.PingIAdmExchangeMailOps2()
         {}
 
         ADM_EXCHANGE_VERSION IAdmExchangeRecipientVersion.ExchangeVersion
@@ -129,7 +130,7 @@ namespace Daldalio.Adaxes.Adsi
             get { return ((IAdmExchangeRecipientVersion)NonPipelinedObject).ExchangeVersion; }
         }
 
-        void IAdmExchangeRecipientVersion.Ping()
+        void IAdmExchangeRecipientVersion.PingIAdmExchangeRecipientVersion()
         {
         }
 

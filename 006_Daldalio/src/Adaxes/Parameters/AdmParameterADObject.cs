@@ -14,6 +14,7 @@ using Daldalio.Adaxes.Interop.Adsi;
 using Daldalio.Adaxes.Interop.Adsi.Parameters;
 using Daldalio.Adaxes.Interop;
 using Daldalio.Adaxes.Interop.Adsi.Search;
+using Daldalio.Adaxes.Adsi.Utils;
 
 namespace Daldalio.Adaxes.Parameters
 {

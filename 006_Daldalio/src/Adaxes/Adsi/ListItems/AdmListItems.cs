@@ -1874,10 +1874,6 @@ namespace Daldalio.Adaxes.Adsi.ListItems
             {
                 index = 0;
             }
-
-            protected int Index => index;
-
-            protected AdmListItems Owner => owner;
         }
 
         /// <summary>

@@ -20,6 +20,7 @@ using Daldalio.Adaxes.Interop.Adsi.Cache;
 using Daldalio.Adaxes.Interop.Adsi.ListItems;
 using Daldalio.Adaxes.Interop.Adsi.Reports;
 using Daldalio.Adaxes.Interop.Adsi.Reports.Document;
+using Daldalio.Adaxes.Interop.Adsi.Search;
 using Daldalio.Adaxes.Ldap;
 using Daldalio.Adaxes.Remoting;
 using Daldalio.Adaxes.Utils;

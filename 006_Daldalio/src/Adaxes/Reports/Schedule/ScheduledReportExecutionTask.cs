@@ -19,6 +19,7 @@ using Daldalio.Adaxes.Utils;
 using Daldalio.Adaxes.Utils.SystemLog;
 using ListItemsAdsi = Daldalio.Adaxes.Interop.Adsi.ListItems;
 using Daldalio.Adaxes.Interop;
+using Daldalio.Adaxes.Interop.Adsi;
 using System.IO;
 
 namespace Daldalio.Adaxes.Reports.Schedule
