@@ -2038,7 +2038,7 @@ namespace Daldalio.Adaxes.Adsi
 
         Interop.Adsi.IADsContainer parent = (Interop.Adsi.IADsContainer)AdmObjectBinder.BindToObject(parentPath);
                 
-        string rdnAttrName = context.TargetObject.ObjectTypeInfo.RdnAttribute;
+        string rdnAttrName = ServiceDirectorySchemaProvider.Schema.GetObjectClass(context.TargetObject.Class).RdnAttribute.ItemName;
         Rdn newRdn = new Rdn(rdnAttrName, newName);
         parent.MoveHere(context.TargetObject.ObjectInfo.Path.ToString(), newRdn.ToString());
       }

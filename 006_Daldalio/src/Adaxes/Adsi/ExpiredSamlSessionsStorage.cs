@@ -1,6 +1,7 @@
 using System;
 using Daldalio.Adaxes.Interop;
 using Daldalio.Adaxes.Interop.Adsi.Cache;
+using Daldalio.Adaxes.Adsi.Exceptions;
 using Daldalio.Adaxes.Resources;
 using Daldalio.Adaxes.Utils;
 

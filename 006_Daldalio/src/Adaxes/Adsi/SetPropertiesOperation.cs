@@ -49,7 +49,7 @@ internal class SetPropertiesOperation : PipelinedObjectOperation
                 AdsPropertyEntry entryWithoutCloning = propertyList.GetEntryWithoutCloning("member");
                 if (entryWithoutCloning.ControlCode == ADS_PROPERTY_OPERATION_ENUM.ADS_PROPERTY_APPEND || entryWithoutCloning.ControlCode == ADS_PROPERTY_OPERATION_ENUM.ADS_PROPERTY_UPDATE || entryWithoutCloning.ControlCode == ADS_PROPERTY_OPERATION_ENUM.ADS_PROPERTY_DELETE)
                 {
-                    string[] array = entryWithoutCloning.ExtractRawValues<string>(returnCopy: false);
+                    string[] array = entryWithoutCloning.ExtractRawValues<string>(useCloning: false);
                     if (array.Length == 1)
                     {
                         string path = array[0];

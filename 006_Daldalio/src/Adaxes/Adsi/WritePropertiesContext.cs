@@ -104,7 +104,7 @@ public class WritePropertiesContext : PropertiesOperationContextBase
                 AdsPropertyEntry entryWithoutCloning = admObject.PropertyList.GetEntryWithoutCloning(i);
                 if (entryWithoutCloning.ControlCode != 0)
                 {
-                    PropertyModification value = new PropertyModification(entryWithoutCloning.Name, entryWithoutCloning.ADsType, entryWithoutCloning.ControlCode, entryWithoutCloning.ExtractRawValues<object>(returnCopy: false));
+                    PropertyModification value = new PropertyModification(entryWithoutCloning.Name, entryWithoutCloning.ADsType, entryWithoutCloning.ControlCode, entryWithoutCloning.ExtractRawValues<object>(useCloning: false));
                     dictionary.Add(entryWithoutCloning.Name, value);
                 }
             }
@@ -121,7 +121,7 @@ public class WritePropertiesContext : PropertiesOperationContextBase
                 AdsPropertyEntry entryWithoutCloning2 = admObject.PropertyList.GetEntryWithoutCloning(name);
                 if (entryWithoutCloning2.ControlCode != 0)
                 {
-                    PropertyModification value2 = new PropertyModification(entryWithoutCloning2.Name, entryWithoutCloning2.ADsType, entryWithoutCloning2.ControlCode, entryWithoutCloning2.ExtractRawValues<object>(returnCopy: false));
+                    PropertyModification value2 = new PropertyModification(entryWithoutCloning2.Name, entryWithoutCloning2.ADsType, entryWithoutCloning2.ControlCode, entryWithoutCloning2.ExtractRawValues<object>(useCloning: false));
                     // The caller's spelling of the name is the key here. A name listed twice in
                     // different case throws, because the dictionary ignores case.
                     dictionary.Add(name, value2);

@@ -161,7 +161,7 @@ namespace Daldalio.Adaxes.Adsi.ActivityScope
 				.Everywhere()
 				.AddPropertiesToLoad("objectGuid")
 				.Build();
-			searcher.SearchParameters.SearchResultSourceFactory = new ObjectGuidSearchResultSourceFactory(searchedItemGuids, matchesReturned: true);
+			searcher.SearchParameters.SearchResultSourceFactory = new ObjectGuidSearchResultSourceFactory(searchedItemGuids, searchInBackend: true);
 
 			foreach (AdmSearchResult searchResult in searcher)
 			{

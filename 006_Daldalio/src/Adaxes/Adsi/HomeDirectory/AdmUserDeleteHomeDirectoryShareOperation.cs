@@ -1,5 +1,6 @@
 namespace Daldalio.Adaxes.Adsi.HomeDirectory
 {
+	using Daldalio.Adaxes.Adsi.Exceptions;
 	using Daldalio.Adaxes.Resources;
 
 	using System;

@@ -57,7 +57,7 @@ namespace Daldalio.Adaxes.Adsi.Search
 
                 // Each chunk is ANDed with the source's own criteria, with duplicate parts
                 // removed.
-                criteria[i] = MergeCriteriaExtensions.And(Criteria, partCriteria, removeDuplicates: true);
+                criteria[i] = MergeCriteriaExtensions.And(Criteria, partCriteria, forceCloneIfNotMerged: true);
             }
 
             List<SearchInfoItem> items;

@@ -102,7 +102,7 @@ namespace Daldalio.Adaxes.Adsi.Search
 			if (searchParameters.BaseObjectPath != null)
 			{
 				// A null path stays null here, since the copy is made only when one is set.
-				this.baseObjectPath = new AdsPath(searchParameters.BaseObjectPath);
+				this.baseObjectPath = new AdsPath(searchParameters.BaseObjectPath.ToString());
 			}
 			this.cacheResults = searchParameters.CacheResults;
 			this.clientTimeout = searchParameters.ClientTimeout;

@@ -2030,7 +2030,7 @@ namespace Daldalio.Adaxes.Adsi.Utils
       {
          // An entry with no values is returned unchanged, since there is no first value to take a
          // type from.
-         object[] values = source.ExtractRawValues<object>(readonlyMode: false);
+         object[] values = source.ExtractRawValues<object>(useCloning: true);
          if (values.Length == 0)
          {
             return source;

@@ -67,7 +67,7 @@ namespace Daldalio.Adaxes.Adsi.Utils
                 case ADM_SERVICEOBJECTID_ENUM.ADM_SERVICEOBJECTID_NOTICEBOARD:    return Management.AdmServiceNoticeBoardManager.GetInstance().NoticeBoard;
                 case ADM_SERVICEOBJECTID_ENUM.ADM_SERVICEOBJECTID_CONFIGQUERIES:  return Management.QueriesObjectsFactory.Instance.ConfigurationQueries;
                 case ADM_SERVICEOBJECTID_ENUM.ADM_SERVICEOBJECTID_EXCHANGEQUERIES:  return Management.QueriesObjectsFactory.Instance.ExchangeQueries;
-                case ADM_SERVICEOBJECTID_ENUM.ADM_SERVICEOBJECTID_SELFRESET:      return PasswordSelfService.AdmSelfPasswordResetManagerFactory.GetInstance();
+                case ADM_SERVICEOBJECTID_ENUM.ADM_SERVICEOBJECTID_SELFRESET:      return Adaxes.PasswordSelfService.AdmSelfPasswordResetManagerFactory.GetInstance();
                 case ADM_SERVICEOBJECTID_ENUM.ADM_SERVICEOBJECTID_USERNAMEOPS:    return Adaxes.Utils.AdmUsernameOpsManager.GetInstance();
                 case ADM_SERVICEOBJECTID_ENUM.ADM_SERVICEOBJECTID_MFAQUERIES:     return Management.QueriesObjectsFactory.Instance.MultifactorAuthenticationQueries;
                 case ADM_SERVICEOBJECTID_ENUM.ADM_SERVICEOBJECTID_AUTHMANAGER: return Adaxes.AccessControl.Auth.AuthenticationManager.Instance;
