@@ -55,6 +55,22 @@ namespace Daldalio.Adaxes.Adsi
         }
 
         /// <summary>
+        /// Adds at most the first <paramref name="count"/> of this log's entries to <paramref name="target"/>.
+        /// </summary>
+        public void CopyTo(IAdmExecutionLogEntryCollection target, int count)
+        {
+            if (target == null)
+            {
+                throw new ArgumentNullException(nameof(target));
+            }
+
+            for (int i = 0; i < entries.Count && i < count; i++)
+            {
+                target.Add(entries[i]);
+            }
+        }
+
+        /// <summary>
         /// Whether an entry of the given type is here; with <paramref name="recursive"/>, at any depth
         /// of the sub-entries too.
         /// </summary>

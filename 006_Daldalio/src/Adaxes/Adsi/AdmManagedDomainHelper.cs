@@ -76,7 +76,7 @@ namespace Daldalio.Adaxes.Adsi {
                         userName = string.Empty;
                         password = string.Empty;
                     } else {
-                        userName = onPremcredential.NetworkCredential.ExtractUserName();
+                        userName = NetworkCredentialHelper.ExtractUserName(onPremcredential.NetworkCredential);
                         password = onPremcredential.NetworkCredential.Password;
                     }
                     break;

@@ -115,7 +115,7 @@ internal static class AdmObjectHelper
         {
             // The GUID bytes are returned as lowercase hex in their stored byte order.
             byte[] bytes = (byte[])((IADs)obj).Get("objectGuid");
-            return bytes.ToHexString().ToLowerInvariant();
+            return Transform.ToHexString(bytes).ToLowerInvariant();
         }
         catch (COMException e)
         {
@@ -639,7 +639,7 @@ internal static class AdmObjectHelper
             // An object with no number raises "property not found", and the message uses the
             // attribute's display name for the object's class.
             throw new DirectoryComException(
-                string.Format(CultureInfo.CurrentCulture, AdsiStrings.ErrorMobileNotSpecifiedForObjectTemplate, mobileNumberName.GetDisplayName(((IADs)obj).Class, (IAdmServiceContext)ServiceContext.Instance)),
+                string.Format(CultureInfo.CurrentCulture, AdsiStrings.ErrorMobileNotSpecifiedForObjectTemplate, PropertyNameHelper.GetDisplayName(mobileNumberName, ((IADs)obj).Class, (IAdmServiceContext)ServiceContext.Instance)),
                 ComHresult.FromWin32(ComHresult.E_ADS_PROPERTY_NOT_FOUND));
         }
 

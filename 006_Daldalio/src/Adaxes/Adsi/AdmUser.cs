@@ -2699,7 +2699,7 @@ namespace Daldalio.Adaxes.Adsi
 			}
 
 
-			var fullname = ObjectNameHelper.GetObjectName(this);
+			var fullname = ObjectNameHelper.GetObjectName(this, ObjectNameFormattingOptions.None);
 			var subject = string.Format(
 				CultureInfo.CurrentCulture,
 				PasswordSelfServiceStrings.SendVerificationCodeSubjTemplate,
@@ -3741,7 +3741,7 @@ namespace Daldalio.Adaxes.Adsi
 				var octetString = value as byte[];
 				if (octetString != null)
 				{
-					return new Sid(octetString);
+					return new Sid(octetString, 0);
 				}
 
 				var str = value as string;
@@ -3778,7 +3778,7 @@ namespace Daldalio.Adaxes.Adsi
 						ComHresult.FromWin32(ComErrorCode.ERROR_DS_UNWILLING_TO_PERFORM));
 				}
 
-				return new Sid(objectSidArray);
+				return new Sid(objectSidArray, 0);
 			}
 		}
 
@@ -4100,7 +4100,7 @@ namespace Daldalio.Adaxes.Adsi
 
 					var result = connector.UserOperations.PasswordOperations.GetPasswordPolicy(
 						context.TargetObject.ObjectInfo.Path,
-						doNotResolveBuiltinDomain: true,
+						isNewObject: true,
 						connectorContext);
 
 					// A minimum length of 0 is the only value taken to mean that empty passwords
@@ -4853,7 +4853,7 @@ namespace Daldalio.Adaxes.Adsi
 					return;
 				}
 
-				IAdmExchangeConfiguration exchConfig = ExchangeConfigurationCache.Instance.ExchangeConfiguration;
+				ExchangeConfiguration exchConfig = ExchangeConfigurationCache.Instance.ExchangeConfiguration;
 				OnPremiseExchangeOrganization exchOrg;
 				if (!exchConfig.Queries.TryGetOnPremiseOrganization(itemWithRemoteMailbox, out exchOrg))
 				{
@@ -4929,7 +4929,7 @@ namespace Daldalio.Adaxes.Adsi
 					return;
 				}
 
-				IAdmExchangeConfiguration exchConfig = ExchangeConfigurationCache.Instance.ExchangeConfiguration;
+				ExchangeConfiguration exchConfig = ExchangeConfigurationCache.Instance.ExchangeConfiguration;
 				OnPremiseExchangeOrganization exchOrg;
 				if (!exchConfig.Queries.TryGetOnPremiseOrganization(itemWithoutRemoteMailbox, out exchOrg))
 				{

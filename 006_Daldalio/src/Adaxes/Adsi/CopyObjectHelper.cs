@@ -71,7 +71,7 @@ namespace Daldalio.Adaxes.Adsi
 						!directGroup.GetValue<bool>("adm-AzureDynamicMembership"))
 					{
 						if (directGroup.GetValue<int>("adm-GroupMembershipType") ==
-							(int)GroupMembershipType.RuleBased)
+							(int)Interop.Adsi.PersistentObjects.ADM_GROUPMEMBERSHIPTYPE_ENUM.ADM_GROUPMEMBERSHIPTYPE_RULEBASED)
 						{
 							continue;
 						}

@@ -408,7 +408,7 @@ namespace Daldalio.Adaxes.Adsi
                         ManagedDomainServices.GetManagedDomain(objectDomainName);
                     // A universal group is checked only while its domain is operating. An unknown
                     // or inactive domain gives false.
-                    if (managedDomain.Status != ManagedDomainStatus.Operating)
+                    if (!managedDomain.Status.IsOperating)
                         return false;
                 }
                 catch (InvalidDomainException)
@@ -419,7 +419,7 @@ namespace Daldalio.Adaxes.Adsi
                 // A universal group accepts members from every domain in its forest. The name is
                 // compared without regard to case.
                 foreach (var otherDomainName in
-                    managedDomain.InfrastructureInfo.ForestInfo.DomainNames)
+                    ManagedDomainServices.GetManagedForest(managedDomain.ForestName).AllDomainNames)
                 {
                     if (StringComparer.OrdinalIgnoreCase.Equals(
                         domainName, otherDomainName))
@@ -905,7 +905,7 @@ namespace Daldalio.Adaxes.Adsi
                 // skipped without error.
                 if (!ManagedDomainServices.TryGetManagedDomain(pair.Key, out domain))
                     continue;
-                if (domain.Status != ManagedDomainStatus.Operating)
+                if (!domain.Status.IsOperating)
                     continue;
 
                 var filter = CreateFilterForSearchReferences(pathList, pair.Key);
@@ -1507,7 +1507,7 @@ namespace Daldalio.Adaxes.Adsi
                 throw;
             }
 
-            var entryServer = ServerInfoFactory.GetServerInfo(group.ObjectInfo.Path.Server);
+            var entryServer = ServerInfoFactory.GetOnPremiseServerInfo(group.ObjectInfo.Path.Server);
 
             // add members of primary group by searching entire domain and
             // comparing primaryGroupID and groupToken

@@ -63,7 +63,7 @@ namespace Daldalio.Adaxes.Adsi
                     // The first operating domain whose directory type is in the filter and whose
                     // SID matches wins; later matches are ignored.
                     if (domain.Status.IsOperating
-                        && ((domain.DirectoryType & directoryTypes) != 0)
+                        && (((DirectoryTypes)domain.DirectoryType & directoryTypes) != 0)
                         && domain.SecurityIdentifier.Equals(accountDomainSid))
                     {
                         accountDomain = domain;
@@ -203,7 +203,7 @@ namespace Daldalio.Adaxes.Adsi
                     }
                 }
                 catch (System.Runtime.InteropServices.COMException comException)
-                    when (comException.HResult == ComHresult.FromWin32((int)Win32Errors.ERROR_DS_NO_SUCH_OBJECT))
+                    when (comException.HResult == ComHresult.FromWin32(Win32Error.ERROR_DS_NO_SUCH_OBJECT))
                 {
                     // Object does not exist.
                 }
@@ -353,8 +353,8 @@ namespace Daldalio.Adaxes.Adsi
                 catch (System.Runtime.InteropServices.COMException e)
                 {
                     // Skip servers that are down or unavailable.
-                    if (e.ErrorCode == ComHresult.FromWin32((int)Win32Errors.ERROR_DS_SERVER_DOWN)
-                        || e.ErrorCode == ComHresult.FromWin32((int)Win32Errors.ERROR_DS_UNAVAILABLE))
+                    if (e.ErrorCode == ComHresult.FromWin32(Win32Error.ERROR_DS_SERVER_DOWN)
+                        || e.ErrorCode == ComHresult.FromWin32(Win32Error.ERROR_DS_UNAVAILABLE))
                     {
                         continue;
                     }
@@ -620,7 +620,7 @@ namespace Daldalio.Adaxes.Adsi
             var managedForestList = new List<ManagedForest>(managedForests.Length);
             foreach (ManagedForest managedForest in managedForests)
             {
-                if ((managedForest.DirectoryType & directoryTypes) != 0
+                if (((DirectoryTypes)managedForest.DirectoryType & directoryTypes) != 0
                     && managedForest.HasOperatingDomains)
                 {
                     managedForestList.Add(managedForest);

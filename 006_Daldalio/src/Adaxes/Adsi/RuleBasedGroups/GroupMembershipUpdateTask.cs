@@ -86,7 +86,7 @@ namespace Daldalio.Adaxes.Adsi.RuleBasedGroups
 
           // The rules are evaluated to GUIDs as byte arrays. The directory query is given the
           // cancellation token, so a timeout can interrupt it.
-          object[] currentMemberGuids = groupAsAdmObject.GetMemberListBuilder(rules, cancellationToken).BuildMemberGuids();
+          object[] currentMemberGuids = AdmBusinessUnitHelper.GetMemberListBuilder(groupAsAdmObject, rules, cancellationToken).BuildMemberGuids();
           cancellationToken.ThrowIfCancellationRequested();
 
           // Current members are read through the pipelined object. Only their GUIDs and paths are
@@ -184,7 +184,7 @@ namespace Daldalio.Adaxes.Adsi.RuleBasedGroups
           {
             DateTime currentDateTimeUtc = context.FinishTime.ToUniversalTime();
 
-            GroupExtendingObject.Put("adm-GroupMembershipLastUpdateDate", currentDateTimeUtc.ToAdsLargeInteger());
+            GroupExtendingObject.Put("adm-GroupMembershipLastUpdateDate", AdsiConvert.ToAdsLargeInteger(currentDateTimeUtc));
             GroupExtendingObject.Put("adm-GroupMembershipLastUpdateDuration", new AdsLargeInteger(context.ExecutionDuration.Ticks));
             GroupExtendingObject.SetInfo();
 
@@ -306,7 +306,7 @@ namespace Daldalio.Adaxes.Adsi.RuleBasedGroups
           catch (Exception exception)
           {
             AdmOperationInfo operationInfo = operation.OperationInfo;
-            var error = new AdmExecutionLogEntry(exception.ExtractHResult(), MessageType.Error, operationInfo.OperationName, string.Empty);
+            var error = new AdmExecutionLogEntry(ExceptionHelper.ExtractHResult(exception), MessageType.Error, operationInfo.OperationName, string.Empty);
             operationInfo.ExecutionLog.CopyTo(error.SubEntries);
             updatingResult.ErrorResults.Add(error);
           }
@@ -345,7 +345,7 @@ namespace Daldalio.Adaxes.Adsi.RuleBasedGroups
           catch (Exception exception)
           {
             AdmOperationInfo operationInfo = operation.OperationInfo;
-            var error = new AdmExecutionLogEntry(exception.ExtractHResult(), MessageType.Error, operationInfo.OperationName, string.Empty);
+            var error = new AdmExecutionLogEntry(ExceptionHelper.ExtractHResult(exception), MessageType.Error, operationInfo.OperationName, string.Empty);
             operationInfo.ExecutionLog.CopyTo(error.SubEntries);
             updatingResult.ErrorResults.Add(error);
           }

@@ -70,7 +70,7 @@ namespace Daldalio.Adaxes.Adsi.Utils.ObjectRequirements
                     directoryTypes = 0;
                     foreach (var domain in Domains)
                     {
-                        directoryTypes |= ManagedDomains.GetDomainType(domain);
+                        directoryTypes |= (DirectoryTypes)ManagedDomains.GetDomainType(domain);
                     }
                 }
                 return directoryTypes.Value;
@@ -130,7 +130,7 @@ namespace Daldalio.Adaxes.Adsi.Utils.ObjectRequirements
                     continue;
                 }
 
-                string domain = new DN(adsPath.DN).ExtractDomainNameFromDN();
+                string domain = Transform.ExtractDomainNameFromDN(new DN(adsPath.DN));
                 // A DN with no domain components yields an empty name, which is not added.
                 if (!string.IsNullOrEmpty(domain))
                 {
@@ -156,7 +156,7 @@ namespace Daldalio.Adaxes.Adsi.Utils.ObjectRequirements
                         var managedDomainInfos = ManagedDomainsOpsManager.Instance.GetRegisteredDomains(GetDomainInfoOptions.GET_SLAVESERVERS | GetDomainInfoOptions.GET_CREDENTIALS);
                         foreach (IManagedDomainInfo managedDomainInfo in managedDomainInfos)
                         {
-                            if (managedDomainInfo.DomainStatus == ManagedDomainStatus.Enabled)
+                            if (managedDomainInfo.DomainStatus == Models.ServiceConfiguration.ManagedDomains.ManagedDomainStatus.Running)
                             {
                                 // The indexer rather than Add means a second registration with the
                                 // same name, in any case, replaces the first instead of throwing.
@@ -193,7 +193,7 @@ namespace Daldalio.Adaxes.Adsi.Utils.ObjectRequirements
                 {
                     if (Domains.TryGetValue(domain, out var domainInfo))
                     {
-                        rs |= domainInfo.DomainType;
+                        rs |= (DirectoryTypes)domainInfo.DomainType;
                     }
                 }
                 return rs;

@@ -68,7 +68,7 @@ namespace Daldalio.Adaxes.Adsi.Utils.ObjectRequirements
 			get
 			{
 				// Null when no domain is known; callers then store criteria under a null key.
-				if (Domains.IsNullOrEmpty<string>())
+				if (Domains.IsNullOrEmpty())
 				{
 					return null;
 				}
@@ -229,7 +229,7 @@ namespace Daldalio.Adaxes.Adsi.Utils.ObjectRequirements
 				result.DefaultCriteria = criteria5;
 				result.DomainCriteria[Domain] = criteria5;
 				string[] array2 = GetSyncedOnPremDomains(Object, Domain)?.ToArray<string>();
-				if (!array2.IsNullOrEmpty<string>())
+				if (!array2.IsNullOrEmpty())
 				{
 					Criteria criteria6 = criteria4.Clone();
 					DirectoryObjectRequirementsGroupMembership.AddType.Groups(criteria6, false, DirectoryObjectRequirementsGroupMembership.GroupTypes.Include, Array.Empty<string>());
@@ -314,7 +314,7 @@ namespace Daldalio.Adaxes.Adsi.Utils.ObjectRequirements
 					result.DefaultCriteria = criteria;
 					result.DomainCriteria[text] = criteria;
 					string[] array = ManagedDomains.GetDomainsFromSameForest(text, true)?.ToArray<string>();
-					if (!array.IsNullOrEmpty<string>())
+					if (!array.IsNullOrEmpty())
 					{
 						Criteria criteria2 = new Criteria();
 						DirectoryObjectRequirementsGroupMembership.AddType.Accounts(criteria2);
@@ -773,7 +773,7 @@ namespace Daldalio.Adaxes.Adsi.Utils.ObjectRequirements
 				{
 					return AzureADGroupType.None;
 				}
-				bool flag = !string.IsNullOrEmpty(AdsiHelper.GetAttributeValue<string>(obj, "mail", null, false)) || !AdsiHelper.GetAttributeValues<object>(obj, "proxyAddresses", false).IsNullOrEmpty<object>();
+				bool flag = !string.IsNullOrEmpty(AdsiHelper.GetAttributeValue<string>(obj, "mail", null, false)) || !AdsiHelper.GetAttributeValues<object>(obj, "proxyAddresses", false).IsNullOrEmpty();
 				int num;
 				try
 				{
@@ -828,7 +828,7 @@ namespace Daldalio.Adaxes.Adsi.Utils.ObjectRequirements
 				return null;
 			}
 			string[] syncedDomainNames = admManagedDomainInfo.SyncedDomainNames;
-			if (syncedDomainNames.IsNullOrEmpty<string>())
+			if (syncedDomainNames.IsNullOrEmpty())
 			{
 				return null;
 			}
@@ -859,7 +859,7 @@ namespace Daldalio.Adaxes.Adsi.Utils.ObjectRequirements
 
 		private void MergeCriteriaForOnPremDomains(Dictionary<string, Criteria> from, Dictionary<string, Criteria> to)
 		{
-			if (from.IsNullOrEmpty<string, Criteria>() || to.IsNullOrEmpty<string, Criteria>())
+			if (from.IsNullOrEmpty() || to.IsNullOrEmpty())
 			{
 				return;
 			}
@@ -1009,13 +1009,13 @@ namespace Daldalio.Adaxes.Adsi.Utils.ObjectRequirements
 				CompoundCriteriaItem compoundCriteriaItem = null;
 				// With no type filter and no builtin exclusion, the group type is added with no
 				// item, so any group matches.
-				if (excludeBuiltin || !groupTypes.IsNullOrEmpty<string>())
+				if (excludeBuiltin || !groupTypes.IsNullOrEmpty())
 				{
 					CompoundCriteriaItem compoundCriteriaItem2 = new CompoundCriteriaItem
 					{
 						LogicalOperator = LogicalOperator.And
 					};
-					if (!groupTypes.IsNullOrEmpty<string>())
+					if (!groupTypes.IsNullOrEmpty())
 					{
 						// In Exclude mode every listed type must differ (AND of "ne"). In Include
 						// mode any listed type may match (OR of "eq").

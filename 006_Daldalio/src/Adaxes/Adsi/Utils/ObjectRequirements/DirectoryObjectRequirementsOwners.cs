@@ -192,7 +192,7 @@ namespace Daldalio.Adaxes.Adsi.Utils.ObjectRequirements
 			// Passing silent: false means a failed read of the attribute is not suppressed by this
 			// call.
 			syncedDomain = AdsiHelper.GetAttributeValue<string>(
-				obj, "onPremisesDomainName", null, silent: false);
+				obj, "onPremisesDomainName", null, reloadValue: false);
 			// The out value stays set even when the domain is not managed, but the method returns
 			// false in that case.
 			return (!string.IsNullOrEmpty(syncedDomain))

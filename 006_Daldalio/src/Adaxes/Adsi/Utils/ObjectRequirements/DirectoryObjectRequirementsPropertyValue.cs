@@ -8,8 +8,8 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using Daldalio.Adaxes.Interop.Adsi.PersistentObjects;
-using SaAttributeNames = Daldalio.Adaxes.Schema.AttributeNames;
-using SaClassNames = Daldalio.Adaxes.Schema.ClassNames;
+using SaAttributeNames = Daldalio.Adaxes.Ldap.AttributeNames;
+using SaClassNames = Daldalio.Adaxes.Ldap.ObjectClassNames;
 using StringComparison = System.StringComparison;
 
 namespace Daldalio.Adaxes.Adsi.Utils.ObjectRequirements
@@ -421,8 +421,8 @@ namespace Daldalio.Adaxes.Adsi.Utils.ObjectRequirements
                 PropertyCriteria result;
 
                 if (propertyName.Equals(StandardPropertyNames.Member, StringComparison.OrdinalIgnoreCase) ||
-                    propertyName.Equals(Adm.AttributeNames.Directory.SearchAttrDirectMembers, StringComparison.OrdinalIgnoreCase) ||
-                    propertyName.Equals(Adm.AttributeNames.Directory.SearchAttrMembers, StringComparison.OrdinalIgnoreCase))
+                    propertyName.Equals(CriteriaProperties.DirectMembers, StringComparison.OrdinalIgnoreCase) ||
+                    propertyName.Equals(CriteriaProperties.Members, StringComparison.OrdinalIgnoreCase))
                 {
                     result = new PropertyCriteria();
                     result.Criteria = new Criteria()
@@ -434,8 +434,8 @@ namespace Daldalio.Adaxes.Adsi.Utils.ObjectRequirements
                         });
                     return result;
                 }
-                if (propertyName.Equals(Adm.AttributeNames.Directory.SearchAttrMemberOf, StringComparison.OrdinalIgnoreCase) ||
-                    propertyName.Equals(Adm.AttributeNames.Directory.SearchAttrDirectMemberOf, StringComparison.OrdinalIgnoreCase) ||
+                if (propertyName.Equals(CriteriaProperties.MemberOf, StringComparison.OrdinalIgnoreCase) ||
+                    propertyName.Equals(CriteriaProperties.DirectMemberOf, StringComparison.OrdinalIgnoreCase) ||
                     propertyName.Equals(StandardPropertyNames.MemberOf, StringComparison.OrdinalIgnoreCase) ||
                     propertyName.Equals(StandardPropertyNames.DefaultGroup, StringComparison.OrdinalIgnoreCase))
                 {
@@ -450,15 +450,15 @@ namespace Daldalio.Adaxes.Adsi.Utils.ObjectRequirements
                     // SearchFromRoot makes the search start at the root instead of the domain.
                     result.SearchFromRoot = true;
                     result.Criteria = new Criteria()
-                        .AddTypes(new[] { SaClassNames.Container, SaClassNames.OrgUnit });
+                        .AddTypes(new[] { SaClassNames.Container, SaClassNames.OrganizationalUnit });
                     return result;
                 }
                 if (propertyName.Equals(SaAttributeNames.Assistant, StringComparison.OrdinalIgnoreCase) ||
                     propertyName.Equals("manager", StringComparison.OrdinalIgnoreCase) ||
                     propertyName.Equals(SaAttributeNames.Secretary, StringComparison.OrdinalIgnoreCase) ||
                     propertyName.Equals(SaAttributeNames.DirectReports, StringComparison.OrdinalIgnoreCase) ||
-                    propertyName.Equals(Adm.AttributeNames.Directory.SearchAttrSubordinates, StringComparison.OrdinalIgnoreCase) ||
-                    propertyName.Equals(SaAttributeNames.SEApplications_DocumentAuthor, StringComparison.OrdinalIgnoreCase) ||
+                    propertyName.Equals(CriteriaProperties.Subordinates, StringComparison.OrdinalIgnoreCase) ||
+                    propertyName.Equals(SaAttributeNames.DocumentAuthor, StringComparison.OrdinalIgnoreCase) ||
                     propertyName.Equals(StandardPropertyNames.NonSecurityMember, StringComparison.OrdinalIgnoreCase) ||
                     propertyName.Equals("uniqueMember", StringComparison.OrdinalIgnoreCase) ||
                     propertyName.Equals("adm-SearchAttrAllManagers", StringComparison.OrdinalIgnoreCase))
@@ -469,28 +469,28 @@ namespace Daldalio.Adaxes.Adsi.Utils.ObjectRequirements
                     return result;
                 }
                 if (propertyName.Equals(SaAttributeNames.ManagedBy, StringComparison.OrdinalIgnoreCase) ||
-                    propertyName.Equals(SaAttributeNames.MicrosoftExchangeCoManagedByLink, StringComparison.OrdinalIgnoreCase) ||
-                    propertyName.Equals(Adm.AttributeNames.Directory.SearchAttrOwners, StringComparison.OrdinalIgnoreCase) ||
-                    propertyName.Equals(Adm.AttributeNames.Directory.SearchAttrDirectOwners, StringComparison.OrdinalIgnoreCase) ||
-                    propertyName.Equals(Adm.AttributeNames.Directory.SearchAttrManagedByPrimary, StringComparison.OrdinalIgnoreCase) ||
-                    propertyName.Equals(Adm.AttributeNames.Directory.SearchAttrDirectManagedByPrimary, StringComparison.OrdinalIgnoreCase))
+                    propertyName.Equals(SaAttributeNames.MsExchCoManagedByLink, StringComparison.OrdinalIgnoreCase) ||
+                    propertyName.Equals(CriteriaProperties.Owners, StringComparison.OrdinalIgnoreCase) ||
+                    propertyName.Equals(CriteriaProperties.DirectOwners, StringComparison.OrdinalIgnoreCase) ||
+                    propertyName.Equals(CriteriaProperties.ManagedByPrimary, StringComparison.OrdinalIgnoreCase) ||
+                    propertyName.Equals(CriteriaProperties.DirectManagedByPrimary, StringComparison.OrdinalIgnoreCase))
                 {
                     result = new PropertyCriteria();
                     result.Criteria = new Criteria()
                         .AddTypes(new[] { SaClassNames.User, SaClassNames.Group });
                     return result;
                 }
-                if (propertyName.Equals(Adm.AttributeNames.Directory.SearchAttrManagedObjects, StringComparison.OrdinalIgnoreCase) ||
-                    propertyName.Equals(Adm.AttributeNames.Directory.SearchAttrManagedObjectsPrimary, StringComparison.OrdinalIgnoreCase) ||
-                    propertyName.Equals(Adm.AttributeNames.Directory.SearchAttrDirectManagedObjects, StringComparison.OrdinalIgnoreCase) ||
-                    propertyName.Equals(Adm.AttributeNames.Directory.SearchAttrDirectManagedObjectsPrimary, StringComparison.OrdinalIgnoreCase))
+                if (propertyName.Equals(CriteriaProperties.ManagedObjects, StringComparison.OrdinalIgnoreCase) ||
+                    propertyName.Equals(CriteriaProperties.ManagedObjectsPrimary, StringComparison.OrdinalIgnoreCase) ||
+                    propertyName.Equals(CriteriaProperties.DirectManagedObjects, StringComparison.OrdinalIgnoreCase) ||
+                    propertyName.Equals(CriteriaProperties.DirectManagedObjectsPrimary, StringComparison.OrdinalIgnoreCase))
                 {
                     result = new PropertyCriteria();
                     result.Criteria = new Criteria()
-                        .AddTypes(new[] { SaClassNames.Computer, SaClassNames.Group, SaClassNames.OrgUnit, SaClassNames.Volume, "domain" });
+                        .AddTypes(new[] { SaClassNames.Computer, SaClassNames.Group, SaClassNames.OrganizationalUnit, SaClassNames.Volume, "domain" });
                     return result;
                 }
-                if (propertyName.Equals(SaAttributeNames.DomainId, StringComparison.OrdinalIgnoreCase))
+                if (propertyName.Equals(SaAttributeNames.DomainID, StringComparison.OrdinalIgnoreCase))
                 {
                     result = new PropertyCriteria();
                     result.SearchFromRoot = true;
@@ -502,7 +502,7 @@ namespace Daldalio.Adaxes.Adsi.Utils.ObjectRequirements
                 {
                     result = new PropertyCriteria();
                     result.Criteria = new Criteria()
-                        .AddTypes(new[] { SaClassNames.OrgUnit });
+                        .AddTypes(new[] { SaClassNames.OrganizationalUnit });
                     return result;
                 }
                 if (propertyName.Equals(SaAttributeNames.PhysicalLocationObject, StringComparison.OrdinalIgnoreCase))
@@ -522,12 +522,12 @@ namespace Daldalio.Adaxes.Adsi.Utils.ObjectRequirements
                     };
                 }
                 if (propertyName.Equals(SaAttributeNames.HomeMDB, StringComparison.OrdinalIgnoreCase) ||
-                    propertyName.Equals(SaAttributeNames.MicrosoftExchangeArchiveDatabaseLink, StringComparison.OrdinalIgnoreCase))
+                    propertyName.Equals(SaAttributeNames.MsExchArchiveDatabaseLink, StringComparison.OrdinalIgnoreCase))
                 {
                     result = new PropertyCriteria();
                     result.SearchFromRoot = true;
                     result.Criteria = new Criteria()
-                        .AddTypes(new[] { SaClassNames.MicrosoftExchangePrivateMdb });
+                        .AddTypes(new[] { SaClassNames.MsExchPrivateMDB });
                     return result;
                 }
                 if (propertyName.Equals(StandardPropertyNames.PrincipalsAllowedToRetrieveManagedPassword, StringComparison.OrdinalIgnoreCase) ||
@@ -538,18 +538,18 @@ namespace Daldalio.Adaxes.Adsi.Utils.ObjectRequirements
                         .AddTypes(new[] { SaClassNames.User, SaClassNames.Group, SaClassNames.Computer });
                     return result;
                 }
-                if (propertyName.Equals(SaAttributeNames.ManagedAccountPrecededByLink, StringComparison.OrdinalIgnoreCase))
+                if (propertyName.Equals(SaAttributeNames.MsDsManagedAccountPrecededByLink, StringComparison.OrdinalIgnoreCase))
                 {
                     result = new PropertyCriteria();
                     result.Criteria = new Criteria()
                         .AddTypes(new[] { SaClassNames.User });
                     return result;
                 }
-                if (propertyName.Equals(SaAttributeNames.SupersededManagedServiceAccountLink, StringComparison.OrdinalIgnoreCase))
+                if (propertyName.Equals(SaAttributeNames.MsDsSupersededManagedServiceAccountLink, StringComparison.OrdinalIgnoreCase))
                 {
                     result = new PropertyCriteria();
                     result.Criteria = new Criteria()
-                        .AddTypes(new[] { SaClassNames.DelegatedManagedServiceAccount });
+                        .AddTypes(new[] { SaClassNames.MsDsDelegatedManagedServiceAccount });
                     return result;
                 }
 
@@ -561,13 +561,13 @@ namespace Daldalio.Adaxes.Adsi.Utils.ObjectRequirements
             {
                 var criteria = new Criteria();
 
-                criteria.AddType(Daldalio.Adaxes.Schema.ClassNames.User,
+                criteria.AddType(SaClassNames.User,
                     Daldalio.Adaxes.Directory.Criteria.SimpleCriteriaItem.CreateNotEqual(
-                        Daldalio.Adm.AttributeNames.Directory.SearchAttrMailboxType, "shared"));
+                        CriteriaProperties.MailboxType, "shared"));
 
-                criteria.AddType(Daldalio.Adaxes.Schema.ClassNames.Group,
+                criteria.AddType(SaClassNames.Group,
                     Daldalio.Adaxes.Directory.Criteria.SimpleCriteriaItem.CreateEqual(
-                        Daldalio.Adm.AttributeNames.Directory.SearchAttrGroupType, "security"));
+                        CriteriaProperties.GroupType, "security"));
 
                 return criteria;
             }
