@@ -42,7 +42,7 @@ namespace Daldalio.Adaxes.Adsi.PropertyHandlers
         /// Returns null for an unbound object or a missing descriptor or DACL, so an empty
         /// descriptor reads as no value instead of an empty array.
         /// </summary>
-        protected override string[] FetchPropertyValues(ReadPropertiesContext context)
+        protected override object[] FetchPropertyValues(ReadPropertiesContext context)
         {
             if (context == null)
             {
