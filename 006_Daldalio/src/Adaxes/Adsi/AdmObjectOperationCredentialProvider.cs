@@ -17,7 +17,7 @@ namespace Daldalio.Adaxes.Adsi
             }
 
             return ((OnPremiseManagedDomain)ManagedDomainServices
-                .GetManagedDomain(DirectoryObjectInfo
+                .GetManagedDomain(Utils.AdsiHelper
                     .GetObjectDomain(targetObject.ObjectInfo.DN)))
                 .NetworkCredential;
         }

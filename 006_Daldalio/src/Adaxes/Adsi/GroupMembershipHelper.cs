@@ -395,7 +395,7 @@ namespace Daldalio.Adaxes.Adsi
             }
 
             var objectDomainName =
-                DirectoryObjectInfo.GetObjectDomain(group.ObjectInfo.DN);
+                AdsiHelper.GetObjectDomain(group.ObjectInfo.DN);
 
             // universal is available at forest level
             if ((groupType &
@@ -751,7 +751,7 @@ namespace Daldalio.Adaxes.Adsi
                 if (pair.Key.Length == 0)
                     continue;
 
-                string server = DirectoryObjectInfo.GetObjectReplicaServerName(
+                string server = AdsiHelper.GetObjectReplicaServerName(
                     new DN(pair.Key));
                 if (server != null && !servers.ContainsKey(server))
                     servers.Add(server, false);

@@ -32,7 +32,7 @@ namespace Daldalio.Adaxes.Adsi.Exchange
 				throw new ArgumentNullException(nameof(path));
 			}
 
-			return GetDomainCredential(DirectoryObjectInfo.GetObjectDomain(path));
+			return GetDomainCredential(Utils.AdsiHelper.GetObjectDomain(path));
 		}
 
 		public NetworkCredential GetCredential(ExchangeOperation operation)
@@ -52,7 +52,7 @@ namespace Daldalio.Adaxes.Adsi.Exchange
 				throw new ArgumentNullException(nameof(exchangeOrganization));
 			}
 
-			return GetDomainCredential(DirectoryObjectInfo.GetObjectDomain(exchangeOrganization.DN));
+			return GetDomainCredential(Utils.AdsiHelper.GetObjectDomain(exchangeOrganization.DN));
 		}
 
 		private static NetworkCredential GetDomainCredential(string domainName)
