@@ -1355,7 +1355,7 @@ namespace Daldalio.Adaxes.Adsi
                 return true;
 
             // boundary conditions
-            if (entryFromDirectory == null || entryFromDirectory.Values == null || entryFromDirectory.Values.Length == 0)
+            if (entryFromDirectory == null || entryFromDirectory.Values == null || ((object[])entryFromDirectory.Values).Length == 0)
             {
                 // When the directory has no value, clearing or deleting changes nothing. Any other
                 // control code sets something, so it counts as essential.

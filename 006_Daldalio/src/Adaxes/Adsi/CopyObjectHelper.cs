@@ -222,7 +222,7 @@ namespace Daldalio.Adaxes.Adsi
 				}
 
 				Daldalio.Adaxes.Adsi.CloudServices.AdmM365License license = new Daldalio.Adaxes.Adsi.CloudServices.AdmM365License
-					(destinationSku.ToAdmSkuInfo())
+					(destinationSku.ToAdmSkuInfo(), null)
 				{
 					Assigned = true,
 					AssignedModificationEnabled = false

@@ -72,7 +72,7 @@ internal class SetPropertiesOperation : PipelinedObjectOperation
         // so it reflects the properties actually written.
         if (propertyList != null)
         {
-            ICommand command = new SetPropertiesAction(propertyList, base.ParentObject.ObjectInfo.ClientContext).ToCommand(base.ParentObject.NonPipelinedObject, CommandSender.Client, base.ParentObject.ObjectInfo.ClientContext);
+            ICommand command = new SetPropertiesAction(propertyList, base.ParentObject.ObjectInfo.ClientContext, false).ToCommand(base.ParentObject.NonPipelinedObject, CommandSender.Client, base.ParentObject.ObjectInfo.ClientContext);
             return BuildOperationName(command);
         }
         return string.Format(CultureInfo.CurrentCulture, global::Daldalio.Adaxes.Resources.ActionNameTemplates.UpdatePropertiesCapitalized, ObjectNameForOperationName);
@@ -145,7 +145,7 @@ internal class SetPropertiesOperation : PipelinedObjectOperation
         // Checked only after it is known that something will be written, so a no-op never fails on
         // a fast-bound object.
         base.ParentObject.NonPipelinedObject.EnsureObjectIsNotFastBound();
-        return new SetPropertiesAction(propertyList, base.ParentObject.ObjectInfo.ClientContext);
+        return new SetPropertiesAction(propertyList, base.ParentObject.ObjectInfo.ClientContext, false);
     }
 
     /// <summary>

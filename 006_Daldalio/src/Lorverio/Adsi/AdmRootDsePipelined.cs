@@ -63,7 +63,7 @@ namespace Daldalio.Adaxes.Adsi
          ExceptionHelper.ThrowIfNullOrEmpty(usernameArg, "usernameArg");
          // Clears any earlier result so that a failure before the finally block cannot leave stale
          // info from a previous call.
-         this.SetLastOperationInfo((IAdmOperationInfo) null);
+         this.SetLastOperationInfo((AdmOperationInfo) null);
          IAdmOperationInfo admOperationInfo = (IAdmOperationInfo) null;
          Exception ex = (Exception) null;
          try
@@ -77,7 +77,7 @@ namespace Daldalio.Adaxes.Adsi
             // context means the check runs before the user's own session is set up.
             if (!string.IsNullOrEmpty(securityAnswerTemplateArg))
             {
-               IAdmADsObject admAdsObject = clientLogonSession.BindToObject((IClientContext) null, false, (IConnector) null);
+               IAdmObject admAdsObject = clientLogonSession.BindToObject((ClientContext) null, false, (string[]) null);
                if (!new SecurityAnswerVerifier(admAdsObject).IsAnswerCorrect(securityAnswerTemplateArg, securityUserAnswerArg))
                   throw new InvalidSecurityAnswerException(Strings.ErrorSecurityAnswerIsIncorrect);
             }
@@ -87,7 +87,7 @@ namespace Daldalio.Adaxes.Adsi
             });
             // The change runs through the user's own client context, so the user's permissions and
             // the operation log apply.
-            IAdmUser admUser1 = (IAdmUser) clientLogonSession.BindToObject((IClientContext) clientContext, true, (IConnector) null);
+            IAdmUser admUser1 = (IAdmUser) clientLogonSession.BindToObject(clientContext, true, (string[]) null);
             try
             {
                try
@@ -230,7 +230,7 @@ namespace Daldalio.Adaxes.Adsi
          if (databasePaths.IsNullOrEmpty())
             return (IAdmObjects) new AdmObjects();
          // A null exception catcher leaves binding failures to AdmObjectBinder's default handling.
-         ICollection<IAdmObject> objects = AdmObjectBinder.BindToObjects(databasePaths, this.ObjectInfo.ClientContext, true, (IExceptionCatcher) null);
+         ICollection<IAdmObject> objects = AdmObjectBinder.BindToObjects(databasePaths, this.ObjectInfo.ClientContext, true);
          if (objects.IsNullOrEmpty())
             return (IAdmObjects) new AdmObjects();
          AdmObjects admObjects = new AdmObjects();

@@ -6,7 +6,6 @@ using System.Security.AccessControl;
 using System.Security.Principal;
 using Daldalio.Adaxes.Interop;
 using Daldalio.Adaxes.Interop.Adsi;
-using Daldalio.Adaxes.Adsi.Exceptions;
 using Daldalio.Adaxes.Resources;
 using Daldalio.Adaxes.Utils;
 

@@ -1,6 +1,5 @@
 namespace Daldalio.Adaxes.Adsi.HomeDirectory
 {
-	using Daldalio.Adaxes.Adsi.Exceptions;
 	using Daldalio.Adaxes.Resources;
 
 	using System;

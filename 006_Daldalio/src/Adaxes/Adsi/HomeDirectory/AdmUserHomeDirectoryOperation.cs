@@ -333,7 +333,7 @@ namespace Daldalio.Adaxes.Adsi.HomeDirectory
 					SecurityIdentifier accountSid = sidTranslationCache.GetSid( accountName );
 					if( accountSid == null )
 					{
-						string objectDomain = Utils.AdsiHelper.GetObjectDomain( user.ObjectInfo.DN );
+						string objectDomain = DirectoryObjectInfo.GetObjectDomain( user.ObjectInfo.DN );
 						// A failed lookup is not cached, so it is tried again next time.
 						accountSid = ObjectNameTranslator.TranslateAccountNameToSid( accountName, networkCredential, objectDomain ).SecurityIdentifier;
 						sidTranslationCache.SetSid( accountName, accountSid );

@@ -4,7 +4,6 @@ using System.Globalization;
 using System.IO;
 using System.Runtime.InteropServices;
 using System.Text;
-using Daldalio.Adaxes.Adsi.Exceptions;
 using Daldalio.Adaxes.Resources;
 using Daldalio.Adaxes.Utils;
 

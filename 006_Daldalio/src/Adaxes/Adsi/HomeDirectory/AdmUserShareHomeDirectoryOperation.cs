@@ -5,7 +5,6 @@ using System.Runtime.InteropServices;
 using System.Security.Principal;
 using Daldalio.Adaxes.Interop;
 using Daldalio.Adaxes.Interop.Adsi;
-using Daldalio.Adaxes.Adsi.Exceptions;
 using Daldalio.Adaxes.Resources;
 
 namespace Daldalio.Adaxes.Adsi.HomeDirectory

@@ -48,9 +48,9 @@ internal abstract class AdmExchangeMailboxParametersPersisterBase : AdmExchangeM
 
         // Both SourceForest and SoftLinked flags must be set; either one alone is not enough to
         // route the change to the on-premises side.
-        if ((mailOps2.SyncSourceInfo & (AdmExchangeSyncSourceInfo.SourceForest |
-                                        AdmExchangeSyncSourceInfo.SoftLinked)) !=
-            (AdmExchangeSyncSourceInfo.SourceForest | AdmExchangeSyncSourceInfo.SoftLinked))
+        if ((mailOps2.SyncSourceInfo & (ExchangeRecipientSyncSourceOptions.SourceForest |
+                                        ExchangeRecipientSyncSourceOptions.SoftLinked)) !=
+            (ExchangeRecipientSyncSourceOptions.SourceForest | ExchangeRecipientSyncSourceOptions.SoftLinked))
         {
             return false;
         }
@@ -209,7 +209,7 @@ internal abstract class AdmExchangeMailboxParametersPersisterBase : AdmExchangeM
     private static void AddAutoMappingModification(Dictionary<AdmObjectReference, bool> autoMappingModifications,
         AdmExchangeMailboxRights mailboxRights, AdmExchangeMailboxPermission permission)
     {
-        if ((permission.AllowedRights & AdmExchangeMailboxRight.FullAccess) == 0)
+        if ((permission.AllowedRights & ADM_EXCHANGE_MAILBOX_RIGHTS_ENUM.ADM_EXCHANGE_MAILBOX_RIGHTS_FULL_ACCESS) == 0)
         {
             return;
         }

@@ -1,9 +1,11 @@
 using System;
+using Daldalio.Adaxes.Interop;
 
-namespace Daldalio.Adaxes.Interop
+namespace Daldalio.Adaxes
 {
     /// <summary>
-    /// Copying between execution logs known only by their COM interface.
+    /// Copying between execution logs known only by their COM interface. In the root namespace, so
+    /// that every caller under it finds it without a using directive.
     /// </summary>
     public static class AdmExecutionLogEntryCollectionExtensions
     {
