@@ -1017,7 +1017,7 @@ namespace Daldalio.Adaxes.Adsi
                     foreach (var warningMessage in warningMessages)
                     {
                         cmd.ExecutionLog.Add(new AdmExecutionLogEntry(
-                            ADM_EXECUTIONLOGENTRYTYPE_ENUM.ADM_EXECUTIONLOGENTRYTYPE_WARNING, MessageType.Warning,
+                            1, MessageType.Warning,
                             warningMessage, null));
                     }
                 }
@@ -1194,7 +1194,7 @@ namespace Daldalio.Adaxes.Adsi
                     foreach (var warningMessage in warningMessages)
                     {
                         cmd.ExecutionLog.Add(new AdmExecutionLogEntry(
-                            ADM_EXECUTIONLOGENTRYTYPE_ENUM.ADM_EXECUTIONLOGENTRYTYPE_WARNING, MessageType.Warning, 
+                            1, MessageType.Warning, 
                             warningMessage, null));
                     }
                 }

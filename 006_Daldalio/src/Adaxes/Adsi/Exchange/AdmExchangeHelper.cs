@@ -371,7 +371,7 @@ namespace Daldalio.Adaxes.Adsi.Exchange
         /// </summary>
         public static AdsPath GetExchangeConfigurationContainerPath(string domainName)
         {
-            IServerInfo serverInfo = ServerInfoFactory.GetOnPremiseServerInfo(domainName);
+            var serverInfo = ServerInfoFactory.GetOnPremiseServerInfo(domainName);
             DN configContainerDN = new DN(serverInfo.RootDse.ConfigurationNamingContext);
             configContainerDN.AddLeaf("CN=Services");
             configContainerDN.AddLeaf("CN=Microsoft Exchange");

@@ -218,7 +218,7 @@ namespace Daldalio.Adaxes.Adsi.Exchange
 					throw new ArgumentNullException(nameof(targetObject));
 
 				IAdmObject targetAdmObj = (IAdmObject)targetObject;
-				if (targetAdmObj.DirectoryType == DirectoryType.AzureAD)
+				if (targetAdmObj.DirectoryType == Directory.DirectoryType.AzureAD)
 					throw new NotSupportedException(DirectoryStrings.OperationNotSupportedAzureAD);
 
 				string domain = Utils.AdsiHelper.GetObjectDomain(targetAdmObj.ObjectInfo.Path);

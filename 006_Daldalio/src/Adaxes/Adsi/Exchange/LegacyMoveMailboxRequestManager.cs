@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Threading;
+using Daldalio.Adaxes.Adsi.Exceptions;
 using Daldalio.Adaxes.Adsi.Exchange.Configuration;
 using Daldalio.Adaxes.Interop;
 using Daldalio.Adaxes.Interop.Adsi;

@@ -612,7 +612,7 @@ namespace Daldalio.Adaxes.Adsi.Microsoft365
       const string numbers = "23456789";
 
       // Minimum and maximum length are both set to length, so the result is exactly that long.
-      string res = PasswordGenerator.Generate(length, length, upperCase, lowercase, special, numbers);
+      string res = PasswordGenerator.Generate(length, length, upperCase, lowercase, special, numbers, null);
       return res;
     }
 
@@ -1016,7 +1016,7 @@ namespace Daldalio.Adaxes.Adsi.Microsoft365
     {
       AzureADObjectBackendStore store = new AzureADObjectBackendStore(azureDomain);
       SaveAzureADUserContext irContext = new SaveAzureADUserContext(azureDomain,
-        selectExpression)
+        selectExpression, false, false, System.Threading.CancellationToken.None)
       {
         WhenChangedToSet = DateTime.Now
       };
@@ -1110,7 +1110,7 @@ namespace Daldalio.Adaxes.Adsi.Microsoft365
             // A plan is disabled only when its status is exactly "Disabled"; any other status,
             // including null, counts as enabled.
             bool enabled = provisioningStatusDisabled != info.ProvisioningStatus;
-            AdmM365Service service = new AdmM365Service(info.ServicePlanName, enabled);
+            AdmM365Service service = new AdmM365Service(info.ServicePlanName, enabled, false);
             services.Add(service);
           }
         }

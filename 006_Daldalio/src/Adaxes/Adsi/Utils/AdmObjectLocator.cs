@@ -784,14 +784,14 @@ namespace Daldalio.Adaxes.Adsi.Utils
 			{
 				if (!serverlessOnly)
 					SetIfNotResolved(searchResult.AdsPath, searchResult);
-				string objectDN = searchResult.GetObjectDN();
+				string objectDN = Search.AdmSearchResultExtensions.GetObjectDN(searchResult);
 				AdsPath adsPath;
 				if (objectDN != null)
 				{
 					adsPath = new AdsPath((string)null, objectDN);
 					SetIfNotResolved(adsPath, searchResult);
 				}
-				Guid? objectGuid = searchResult.GetObjectGuid();
+				Guid? objectGuid = Search.AdmSearchResultExtensions.GetObjectGuid(searchResult);
 				if (objectGuid.HasValue)
 				{
 					if (!serverlessOnly)

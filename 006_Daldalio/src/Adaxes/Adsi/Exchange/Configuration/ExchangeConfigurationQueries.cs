@@ -167,7 +167,7 @@ internal class ExchangeConfigurationQueries
 
     private static string GetObjectForest(IAdmObject admObject)
     {
-        ServerInfo serverInfo = ServerInfoFactory.GetServerInfo(admObject.ObjectInfo.Path.Server);
+        var serverInfo = ServerInfoFactory.GetServerInfo(admObject.ObjectInfo.Path.Server);
         return serverInfo.ForestName;
     }
 

@@ -266,7 +266,7 @@ namespace Daldalio.Adaxes.Adsi.Exchange.PowerShellApi
                     archiveFeature.ArchiveQuotaInternal = ConvertToAdmByteQuantifiedSize(mailboxPropertySet.ArchiveQuota);
                     archiveFeature.ArchiveWarningQuotaInternal = ConvertToAdmByteQuantifiedSize(mailboxPropertySet.ArchiveWarningQuota);
                     archiveFeature.DatabaseNameInternal = mailboxPropertySet.ArchiveDatabase;
-                    archiveFeature.StateInternal = mailboxPropertySet.ArchiveState;
+                    archiveFeature.StateInternal = (ADM_EXCHANGE_ARCHIVEMAILBOX_STATE_ENUM)mailboxPropertySet.ArchiveState;
 
                     //load archive size
                     try
@@ -597,7 +597,7 @@ namespace Daldalio.Adaxes.Adsi.Exchange.PowerShellApi
                 Commands.CalendarConfigurationPropertySet calendarConfigRs = cmd.ResultPropertySet;
 
                 AdmExchangeMailboxCalendarSettings mbxCalendarSettings = new AdmExchangeMailboxCalendarSettings();
-                mbxCalendarSettings.AutomateProcessing = calendarConfigRs.AutomateProcessing;
+                mbxCalendarSettings.AutomateProcessing = (ADM_EXCHANGE_AUTOMATECALENDARPROCESSINGTYPE_ENUM)calendarConfigRs.AutomateProcessing;
 
                 mbxCalendarSettings.RemoveForwardedMeetingNotifications = calendarConfigRs.RemoveForwardedMeetingNotifications;
                 mbxCalendarSettings.RemoveOldMeetingMessages = calendarConfigRs.RemoveOldMeetingMessages;

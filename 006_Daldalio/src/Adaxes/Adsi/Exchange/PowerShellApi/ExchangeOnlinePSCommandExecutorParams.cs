@@ -38,7 +38,7 @@ namespace Daldalio.Adaxes.Adsi.Exchange.PowerShellApi
         {
             // The cast throws InvalidCastException if the domain's credential is not an
             // AzureAppDomainCredential.
-            AzureAppDomainCredential credential = (AzureAppDomainCredential)domain.GetCredential(credValidation:true);
+            AzureAppDomainCredential credential = (AzureAppDomainCredential)domain.GetCredential(throwIfNotSet: true);
 
             this.tenantId = domain.Guid;
             this.tenantInitialDomain = domain.Name;

@@ -270,7 +270,7 @@ internal class OnPremiseRemotePowerShellCommandExecutor : RemotePowerShellComman
         string connectionUriText = string.Format(CultureInfo.InvariantCulture, connectionUriTemplate, serverFqdn);
 
         AuthenticationMechanism authenticationMechanism;
-        if (settings.AuthenticationType == AuthenticationMechanism.Default)
+        if (settings.AuthenticationType == RemotePowerShellAuthMechanism.Default)
         {
             if (isFromCurrentForest)
             {
@@ -284,7 +284,7 @@ internal class OnPremiseRemotePowerShellCommandExecutor : RemotePowerShellComman
         }
         else
         {
-            authenticationMechanism = settings.AuthenticationType;
+            authenticationMechanism = (AuthenticationMechanism)settings.AuthenticationType;
         }
 
         // A null credential leaves psCredential null, so the session runs under the current

@@ -1073,7 +1073,7 @@ namespace Daldalio.Adaxes.Adsi.Exchange.PowerShellApi
 
 				MailboxAce mailboxAce = new MailboxAce(
 					trustee,
-					acePropertySet.AccessRights,
+					(ADM_EXCHANGE_MAILBOX_RIGHTS_ENUM)acePropertySet.AccessRights,
 					acePropertySet.Deny,
 					acePropertySet.IsInherited);
 				return mailboxAce;
@@ -1089,7 +1089,7 @@ namespace Daldalio.Adaxes.Adsi.Exchange.PowerShellApi
 
 				ADAce adAce = new ADAce(
 					trustee,
-					acePropertySet.AccessRights,
+					(Interop.Adsi.AccessControl.ADS_RIGHTS_ENUM)acePropertySet.AccessRights,
 					acePropertySet.Deny,
 					acePropertySet.IsInherited);
 				string[] extendedRights = acePropertySet.ExtendedRights;

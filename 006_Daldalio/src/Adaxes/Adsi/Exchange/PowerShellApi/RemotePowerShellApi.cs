@@ -330,7 +330,7 @@ namespace Daldalio.Adaxes.Adsi.Exchange.PowerShellApi
 
             operation.Result = new AdmMoveExchangeMailboxRequestInfo(moveAllowed, canceled);
 
-            operation.Result.Status = psResult.Status;
+            operation.Result.Status = (ADM_MOVEMAILBOXREQUESTSTATUS_ENUM)psResult.Status;
             FillCommonRequestInfo(psResult, operation.Result);
             operation.Result.TargetVersion = psResult.TargetVersion;
             operation.Result.TargetDatabase = psResult.TargetDatabase;
@@ -637,7 +637,7 @@ namespace Daldalio.Adaxes.Adsi.Exchange.PowerShellApi
                 MailboxAutoReplyConfigurationPropertySet psrResult = cmd.ResultPropertySet;
 
                 AdmExchangeMailboxAutoReplyConfiguration result = new AdmExchangeMailboxAutoReplyConfiguration();
-                result.AutoReplyState = psrResult.AutoReplyState;
+                result.AutoReplyState = (ADM_EXCHANGE_OOFSTATETYPE_ENUM)psrResult.AutoReplyState;
                 if (psrResult.StartTime != null)
                 {
                     result.StartTime = psrResult.StartTime.Value;
@@ -647,7 +647,7 @@ namespace Daldalio.Adaxes.Adsi.Exchange.PowerShellApi
                     result.EndTime = psrResult.EndTime.Value;
                 }
                 result.InternalMessage = psrResult.InternalMessage;
-                result.ExternalAudience = psrResult.ExternalAudience;
+                result.ExternalAudience = (ADM_EXCHANGE_EXTERNALAUDIENCETYPE_ENUM)psrResult.ExternalAudience;
                 result.ExternalMessage = psrResult.ExternalMessage;
                 result.AutoDeclineNewRequests = psrResult.AutoDeclineFutureRequestsWhenOOF;
 

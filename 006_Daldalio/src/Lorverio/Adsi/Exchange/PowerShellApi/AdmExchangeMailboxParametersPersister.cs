@@ -950,7 +950,7 @@ namespace Daldalio.Adaxes.Adsi.Exchange.PowerShellApi
             }
 
             calendarConfigurationPropertySet.AddNewRequestsTentatively = calSettings.AddNewRequestsTentatively;
-            calendarConfigurationPropertySet.AutomateProcessing = calSettings.AutomateProcessing;
+            calendarConfigurationPropertySet.AutomateProcessing = (CalendarProcessingFlags)calSettings.AutomateProcessing;
             calendarConfigurationPropertySet.ProcessExternalMeetingMessages = calSettings.ProcessExternalMeetingMessages;
             calendarConfigurationPropertySet.RemoveForwardedMeetingNotifications = calSettings.RemoveForwardedMeetingNotifications;
             calendarConfigurationPropertySet.RemoveOldMeetingMessages = calSettings.RemoveOldMeetingMessages;
@@ -983,7 +983,7 @@ namespace Daldalio.Adaxes.Adsi.Exchange.PowerShellApi
             var cmd = new SetMailboxAutoReplyConfigurationCommand();
             psCommands.Add(cmd);
 
-            cmd.PropertySet.AutoReplyState = autoReplyConfiguration.AutoReplyState;
+            cmd.PropertySet.AutoReplyState = (OofState)autoReplyConfiguration.AutoReplyState;
 
             // When auto-replies are disabled, only the state is sent and the messages and schedule
             // are left as they are.
@@ -993,7 +993,7 @@ namespace Daldalio.Adaxes.Adsi.Exchange.PowerShellApi
             }
 
             cmd.PropertySet.InternalMessage = autoReplyConfiguration.InternalMessage;
-            cmd.PropertySet.ExternalAudience = autoReplyConfiguration.ExternalAudience;
+            cmd.PropertySet.ExternalAudience = (ExternalAudience)autoReplyConfiguration.ExternalAudience;
             if (autoReplyConfiguration.ExternalAudience != ADM_EXCHANGE_EXTERNALAUDIENCETYPE_ENUM.ADM_EXCHANGE_EXTERNAL_DISABLED)
             {
                 cmd.PropertySet.ExternalMessage = autoReplyConfiguration.ExternalMessage;
