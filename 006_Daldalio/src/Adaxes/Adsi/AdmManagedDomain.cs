@@ -40,7 +40,7 @@ namespace Daldalio.Adaxes.Adsi
 	/// </summary>
 	[DirectoryObjectType("adm-ManagedDomain")]
 	public class AdmManagedDomain : AdmContainer,
-		IAdmManagedDomain,
+		IAdmManagedDomain, IAdmManagedDomainExchangeOps, IAdmManagedDomainLyncOps,
 		IManagedDomain
 	{
 		internal const string SyncRootRdn = "CN=Sync Root";

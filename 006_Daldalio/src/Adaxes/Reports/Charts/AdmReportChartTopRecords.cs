@@ -5,7 +5,6 @@ using Daldalio.Adaxes.Adsi;
 using Daldalio.Adaxes.Adsi.Reports;
 using Daldalio.Adaxes.Utils;
 
-using IAdmReportColumn = Daldalio.Adaxes.Interop.Adsi.Reports.IAdmReportColumn;
 using IAdmReportColumns = Daldalio.Adaxes.Interop.Adsi.Reports.IAdmReportColumns;
 using IAdmReportTopRecordsChartColumnInfo =
 	Daldalio.Adaxes.Interop.Adsi.Reports.IAdmReportTopRecordsChartColumnInfo;
