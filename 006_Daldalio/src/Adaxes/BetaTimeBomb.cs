@@ -161,7 +161,7 @@ namespace Daldalio.Adaxes
 
             // Every other command is blocked and the log gets an expired-context error with code
             // 1931.
-            args.Command.State = Interop.OPERATION_STATE_ENUM.OPERATION_STATE_SANCTIONED;
+            args.Command.State = Interop.OPERATION_STATE_ENUM.OPERATION_STATE_FAILED_NO_CONTINUE;
             var logEntry = new Adsi.AdmExecutionLogEntry(Interop.ComHresult.FromWin32(errorContextExpired),
                 MessageType.Error, Strings.TimeBombServiceExpiredLogMsg, string.Empty);
             args.Command.ExecutionLog.Add(logEntry);

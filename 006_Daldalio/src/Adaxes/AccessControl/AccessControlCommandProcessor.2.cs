@@ -256,7 +256,7 @@ public abstract class BaseCommandChecker : ICommandChecker {
         }
         // The state is set before the log entry is added, so the command is marked failed even if
         // adding the log entry throws.
-        command.State = Interop.OPERATION_STATE_ENUM.OPERATION_STATE_FAILED;
+        command.State = Interop.OPERATION_STATE_ENUM.OPERATION_STATE_FAILED_NO_CONTINUE;
         command.ExecutionLog.Add(new AdmExecutionLogEntry(
             exception.ErrorCode,
             MessageType.Error,

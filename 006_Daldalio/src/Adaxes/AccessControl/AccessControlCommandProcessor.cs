@@ -101,7 +101,7 @@ namespace Daldalio.Adaxes.AccessControl
 							Rm.AccessControlStrings.ErrorNoCheckerAssign,
 							Name));
 
-					command.State = Interop.OPERATION_STATE_ENUM.OPERATION_STATE_FAILED;
+					command.State = Interop.OPERATION_STATE_ENUM.OPERATION_STATE_FAILED_NO_CONTINUE;
 				}
 
 				// With no checker, the command is left in its current state for the rest of the
@@ -121,14 +121,14 @@ namespace Daldalio.Adaxes.AccessControl
 
 				// A failed state stops the loop, so the checkers that follow do not run and cannot
 				// overturn the refusal.
-				if (command.State == Interop.OPERATION_STATE_ENUM.OPERATION_STATE_FAILED)
+				if (command.State == Interop.OPERATION_STATE_ENUM.OPERATION_STATE_FAILED_NO_CONTINUE)
 				{
 					return;
 				}
 
 				// A succeeded state also ends checking, so the order of registeredCheckers decides
 				// which checker can settle the command first.
-				if (command.State == Interop.OPERATION_STATE_ENUM.OPERATION_STATE_SUCCEEDED)
+				if (command.State == Interop.OPERATION_STATE_ENUM.OPERATION_STATE_COMPLETED)
 				{
 					return;
 				}

@@ -104,9 +104,9 @@ internal class CollectAllowedExchangeOperationsVisitor : CollectGrantedPermissio
 		}
 		// Checked after both branches, so any grant that yields the primary SIP address operation
 		// also yields ADM_EXOP_MOD_SIP_WITH_SL.
-		if (allowedOperations.Contains(ADM_EXCHANGEOPS_ENUM.ADM_EXOP_SL_PRIMARY_SIP_ADDR))
+		if (allowedOperations.Contains(ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_SL_PRIMARY_SIP_ADDR))
 		{
-			allowedOperations.Add(ADM_EXCHANGEOPS_ENUM.ADM_EXOP_MOD_SIP_WITH_SL);
+			allowedOperations.Add(ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_MOD_SIP_WITH_SL);
 		}
 	}
 
@@ -119,34 +119,34 @@ internal class CollectAllowedExchangeOperationsVisitor : CollectGrantedPermissio
 			// Exchange Extended Rights (can be applied only to user objects).
 			if (rolePermission.InheritedObjectType == Guid.Empty)
 			{
-				allowedOperations.Add(ADM_EXCHANGEOPS_ENUM.ADM_EXOP_ESTABLISH_SMTP_ADDR);
-				allowedOperations.Add(ADM_EXCHANGEOPS_ENUM.ADM_EXOP_DELETE_SMTP_ADDR);
-				allowedOperations.Add(ADM_EXCHANGEOPS_ENUM.ADM_EXOP_CREATE_MAILBOX);
-				allowedOperations.Add(ADM_EXCHANGEOPS_ENUM.ADM_EXOP_DELETE_MAILBOX);
-				allowedOperations.Add(ADM_EXCHANGEOPS_ENUM.ADM_EXOP_MOVE_MAILBOX);
-				allowedOperations.Add(ADM_EXCHANGEOPS_ENUM.ADM_EXOP_CONVERT_TO_REGULAR);
-				allowedOperations.Add(ADM_EXCHANGEOPS_ENUM.ADM_EXOP_CONVERT_TO_SHARED);
-				allowedOperations.Add(ADM_EXCHANGEOPS_ENUM.ADM_EXOP_CONVERT_TO_ROOM);
-				allowedOperations.Add(ADM_EXCHANGEOPS_ENUM.ADM_EXOP_CONVERT_TO_EQUIPMENT);
+				allowedOperations.Add(ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_MAILENABLE);
+				allowedOperations.Add(ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_MAILDISABLE);
+				allowedOperations.Add(ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_CREATE_MAILBOX);
+				allowedOperations.Add(ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_DELETE_MAILBOX);
+				allowedOperations.Add(ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_MOVE_MAILBOX);
+				allowedOperations.Add(ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_CONVERT_TO_REGULARMAILBOX);
+				allowedOperations.Add(ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_CONVERT_TO_SHAREDMAILBOX);
+				allowedOperations.Add(ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_CONVERT_TO_ROOMMAILBOX);
+				allowedOperations.Add(ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_CONVERT_TO_EQUIPMENTMAILBOX);
 			}
 			// Exchange Limited Access Extended Rights.
 			else if (rolePermission.InheritedObjectType == Ldap.ObjectClassGuids.Group || rolePermission.InheritedObjectType == Ldap.ObjectClassGuids.Contact)
 			{
-				allowedOperations.Add(ADM_EXCHANGEOPS_ENUM.ADM_EXOP_ESTABLISH_SMTP_ADDR);
-				allowedOperations.Add(ADM_EXCHANGEOPS_ENUM.ADM_EXOP_DELETE_SMTP_ADDR);
+				allowedOperations.Add(ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_MAILENABLE);
+				allowedOperations.Add(ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_MAILDISABLE);
 			}
 			// Exchange Me-Only Extended Rights.
 			else if (rolePermission.InheritedObjectType == Ldap.ObjectClassGuids.User || rolePermission.InheritedObjectType == Ldap.ObjectClassGuids.InetOrgPerson)
 			{
-				allowedOperations.Add(ADM_EXCHANGEOPS_ENUM.ADM_EXOP_ESTABLISH_SMTP_ADDR);
-				allowedOperations.Add(ADM_EXCHANGEOPS_ENUM.ADM_EXOP_DELETE_SMTP_ADDR);
-				allowedOperations.Add(ADM_EXCHANGEOPS_ENUM.ADM_EXOP_CREATE_MAILBOX);
-				allowedOperations.Add(ADM_EXCHANGEOPS_ENUM.ADM_EXOP_DELETE_MAILBOX);
-				allowedOperations.Add(ADM_EXCHANGEOPS_ENUM.ADM_EXOP_MOVE_MAILBOX);
-				allowedOperations.Add(ADM_EXCHANGEOPS_ENUM.ADM_EXOP_CONVERT_TO_REGULAR);
-				allowedOperations.Add(ADM_EXCHANGEOPS_ENUM.ADM_EXOP_CONVERT_TO_SHARED);
-				allowedOperations.Add(ADM_EXCHANGEOPS_ENUM.ADM_EXOP_CONVERT_TO_ROOM);
-				allowedOperations.Add(ADM_EXCHANGEOPS_ENUM.ADM_EXOP_CONVERT_TO_EQUIPMENT);
+				allowedOperations.Add(ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_MAILENABLE);
+				allowedOperations.Add(ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_MAILDISABLE);
+				allowedOperations.Add(ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_CREATE_MAILBOX);
+				allowedOperations.Add(ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_DELETE_MAILBOX);
+				allowedOperations.Add(ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_MOVE_MAILBOX);
+				allowedOperations.Add(ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_CONVERT_TO_REGULARMAILBOX);
+				allowedOperations.Add(ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_CONVERT_TO_SHAREDMAILBOX);
+				allowedOperations.Add(ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_CONVERT_TO_ROOMMAILBOX);
+				allowedOperations.Add(ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_CONVERT_TO_EQUIPMENTMAILBOX);
 			}
 			// Exchange Me-Only Limited Access Extended Rights.
 			else if
@@ -156,12 +156,12 @@ internal class CollectAllowedExchangeOperationsVisitor : CollectGrantedPermissio
 				|| rolePermission.InheritedObjectType == Ldap.ObjectClassGuids.AdmRoomMailbox
 			)
 			{
-				allowedOperations.Add(ADM_EXCHANGEOPS_ENUM.ADM_EXOP_DELETE_MAILBOX);
-				allowedOperations.Add(ADM_EXCHANGEOPS_ENUM.ADM_EXOP_MOVE_MAILBOX);
-				allowedOperations.Add(ADM_EXCHANGEOPS_ENUM.ADM_EXOP_CONVERT_TO_REGULAR);
-				allowedOperations.Add(ADM_EXCHANGEOPS_ENUM.ADM_EXOP_CONVERT_TO_SHARED);
-				allowedOperations.Add(ADM_EXCHANGEOPS_ENUM.ADM_EXOP_CONVERT_TO_ROOM);
-				allowedOperations.Add(ADM_EXCHANGEOPS_ENUM.ADM_EXOP_CONVERT_TO_EQUIPMENT);
+				allowedOperations.Add(ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_DELETE_MAILBOX);
+				allowedOperations.Add(ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_MOVE_MAILBOX);
+				allowedOperations.Add(ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_CONVERT_TO_REGULARMAILBOX);
+				allowedOperations.Add(ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_CONVERT_TO_SHAREDMAILBOX);
+				allowedOperations.Add(ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_CONVERT_TO_ROOMMAILBOX);
+				allowedOperations.Add(ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_CONVERT_TO_EQUIPMENTMAILBOX);
 			}
 			// Exchange Me-Only Limited Access Extended Rights without the Establish SMTP Address right.
 			else if
@@ -170,8 +170,8 @@ internal class CollectAllowedExchangeOperationsVisitor : CollectGrantedPermissio
 				|| rolePermission.InheritedObjectType == Ldap.ObjectClassGuids.AdmSystemMailbox
 			)
 			{
-				allowedOperations.Add(ADM_EXCHANGEOPS_ENUM.ADM_EXOP_DELETE_MAILBOX);
-				allowedOperations.Add(ADM_EXCHANGEOPS_ENUM.ADM_EXOP_MOVE_MAILBOX);
+				allowedOperations.Add(ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_DELETE_MAILBOX);
+				allowedOperations.Add(ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_MOVE_MAILBOX);
 			}
 		}
 		else
@@ -180,53 +180,53 @@ internal class CollectAllowedExchangeOperationsVisitor : CollectGrantedPermissio
 			// nothing.
 			if (rolePermission.ObjectType == Ldap.ExtendedRights.CreateMailbox)
 			{
-				allowedOperations.Add(ADM_EXCHANGEOPS_ENUM.ADM_EXOP_CREATE_MAILBOX);
+				allowedOperations.Add(ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_CREATE_MAILBOX);
 			}
 			else if (rolePermission.ObjectType == Ldap.ExtendedRights.DeleteMailbox)
 			{
-				allowedOperations.Add(ADM_EXCHANGEOPS_ENUM.ADM_EXOP_DELETE_MAILBOX);
+				allowedOperations.Add(ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_DELETE_MAILBOX);
 			}
 			else if (rolePermission.ObjectType == Ldap.ExtendedRights.MoveMailbox)
 			{
-				allowedOperations.Add(ADM_EXCHANGEOPS_ENUM.ADM_EXOP_MOVE_MAILBOX);
+				allowedOperations.Add(ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_MOVE_MAILBOX);
 			}
 			else if (rolePermission.ObjectType == Ldap.ExtendedRights.EstablishEmailAddress)
 			{
-				allowedOperations.Add(ADM_EXCHANGEOPS_ENUM.ADM_EXOP_ESTABLISH_SMTP_ADDR);
+				allowedOperations.Add(ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_MAILENABLE);
 			}
 			else if (rolePermission.ObjectType == Ldap.ExtendedRights.DeleteEmailAddress)
 			{
-				allowedOperations.Add(ADM_EXCHANGEOPS_ENUM.ADM_EXOP_DELETE_SMTP_ADDR);
+				allowedOperations.Add(ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_MAILDISABLE);
 			}
 			else if (rolePermission.ObjectType == Ldap.ExtendedRights.ConvertToAnyMailboxType)
 			{
-				allowedOperations.Add(ADM_EXCHANGEOPS_ENUM.ADM_EXOP_CONVERT_TO_REGULAR);
-				allowedOperations.Add(ADM_EXCHANGEOPS_ENUM.ADM_EXOP_CONVERT_TO_SHARED);
-				allowedOperations.Add(ADM_EXCHANGEOPS_ENUM.ADM_EXOP_CONVERT_TO_ROOM);
-				allowedOperations.Add(ADM_EXCHANGEOPS_ENUM.ADM_EXOP_CONVERT_TO_EQUIPMENT);
+				allowedOperations.Add(ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_CONVERT_TO_REGULARMAILBOX);
+				allowedOperations.Add(ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_CONVERT_TO_SHAREDMAILBOX);
+				allowedOperations.Add(ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_CONVERT_TO_ROOMMAILBOX);
+				allowedOperations.Add(ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_CONVERT_TO_EQUIPMENTMAILBOX);
 			}
 			else if (rolePermission.ObjectType == Ldap.ExtendedRights.ConvertToRegularMailbox)
 			{
-				allowedOperations.Add(ADM_EXCHANGEOPS_ENUM.ADM_EXOP_CONVERT_TO_REGULAR);
+				allowedOperations.Add(ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_CONVERT_TO_REGULARMAILBOX);
 			}
 			else if (rolePermission.ObjectType == Ldap.ExtendedRights.ConvertToSharedMailbox)
 			{
-				allowedOperations.Add(ADM_EXCHANGEOPS_ENUM.ADM_EXOP_CONVERT_TO_SHARED);
+				allowedOperations.Add(ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_CONVERT_TO_SHAREDMAILBOX);
 			}
 			else if (rolePermission.ObjectType == Ldap.ExtendedRights.ConvertToRoomMailbox)
 			{
-				allowedOperations.Add(ADM_EXCHANGEOPS_ENUM.ADM_EXOP_CONVERT_TO_ROOM);
+				allowedOperations.Add(ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_CONVERT_TO_ROOMMAILBOX);
 			}
 			else if (rolePermission.ObjectType == Ldap.ExtendedRights.ConvertToEquipmentMailbox)
 			{
-				allowedOperations.Add(ADM_EXCHANGEOPS_ENUM.ADM_EXOP_CONVERT_TO_EQUIPMENT);
+				allowedOperations.Add(ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_CONVERT_TO_EQUIPMENTMAILBOX);
 			}
 		}
 	}
 
 	private void AddExchangeOperationsForAllExchangeProperties()
 	{
-		allowedOperations.Add(ADM_EXCHANGEOPS_ENUM.ADM_EXOP_MOD_EXCHANGE_PROPERTIES);
+		allowedOperations.Add(ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_MOD_EXCHANGE_PROPERTIES);
 		allowedOperations.UnionWith(Adsi.Exchange.AdmExchangeAllowedOperationsInfoHelper.PropertyNames2OperationsMap.Values);
 	}
 

@@ -60,7 +60,7 @@ namespace Daldalio.Adaxes.AccessControl
                 throw new ArgumentNullException(nameof(command));
 
             CommandProcessingContext context = CreateContext(command);
-            if (command.State == OPERATION_STATE_ENUM.CS_FAILED)
+            if (command.State == OPERATION_STATE_ENUM.OPERATION_STATE_FAILED_NO_CONTINUE)
                 return;
 
             if (context.TargetContainer == null)
@@ -68,7 +68,7 @@ namespace Daldalio.Adaxes.AccessControl
             else
                 GetAccessInfoForMoving(context);
 
-            if (command.State == OPERATION_STATE_ENUM.CS_FAILED)
+            if (command.State == OPERATION_STATE_ENUM.OPERATION_STATE_FAILED_NO_CONTINUE)
                 return;
 
             if (context.IsNameBeingChanged && !AccessControlHelper.CanNamePropertiesBeChanged(context.TargetObjectAccessInfo, context.TargetObject))

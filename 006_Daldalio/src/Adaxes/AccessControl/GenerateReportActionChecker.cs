@@ -87,7 +87,7 @@ namespace Daldalio.Adaxes.AccessControl
 			if (actionInstance != null)
 			{
 				//The configuration stage is not checked.
-				if (actionInstance.Stage == ADM_GENERATEREPORTACTIONSTAGE_ENUM.Configuration)
+				if (actionInstance.Stage == ADM_GENERATEREPORTACTIONSTAGE_ENUM.ADM_GENERATEREPORTACTIONSTAGE_CONFIGURATION)
 				{
 					return;
 				}

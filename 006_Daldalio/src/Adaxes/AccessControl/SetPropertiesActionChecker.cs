@@ -311,7 +311,7 @@ public class SetPropertiesActionChecker : BaseCommandChecker
         // The state check below stops the access lookup from running on a zero rights mask.
         ADS_RIGHTS_ENUM desiredRights = GetDesiredRightsForSetProperties(action, command);
 
-        if (command.State == OPERATION_STATE_ENUM.ADM_OPERATION_STATE_FAILED)
+        if (command.State == OPERATION_STATE_ENUM.OPERATION_STATE_FAILED_NO_CONTINUE)
         {
             return;
         }
@@ -529,7 +529,7 @@ public class SetPropertiesActionChecker : BaseCommandChecker
                 (IADsPropertyEntry)((IADsPropertyList)action.PropertyList).Item("ntSecurityDescriptor"),
                 command);
 
-            if (command.State == OPERATION_STATE_ENUM.ADM_OPERATION_STATE_FAILED)
+            if (command.State == OPERATION_STATE_ENUM.OPERATION_STATE_FAILED_NO_CONTINUE)
             {
                 return 0;
             }

@@ -245,7 +245,7 @@ namespace Daldalio.Adaxes.Adsi
         /// <see cref="IAdmExchangeMailParametersOps.GetMailParameters()"/>
         public IAdmExchangeMailParameters GetMailParameters()
         {
-            return this.GetMailParameters(ADM_GET_EXCHANGE_PARAMS_FLAGS_ENUM.ADM_GET_EXCHANGE_PARAMS_FLAG_RETURN_ONLY_LOCAL_PARAMS);
+            return this.GetMailParameters(ADM_GET_EXCHANGE_PARAMS_FLAGS_ENUM.ADM_GET_EXCHANGE_PARAMS_FLAGS_RETURN_ONLY_LOCAL_PARAMS);
         }
 
         /// <see cref="IAdmExchangeMailParametersOps.SetMailParameters(IAdmExchangeMailParameters,ADM_SET_EXCHANGE_PARAMS_FLAGS_ENUM)"/>
@@ -259,7 +259,7 @@ namespace Daldalio.Adaxes.Adsi
             var parametersInternal = (AdmExchangeMailParameters)parametersArg;
 
             // Do not accept the flag. The group in the Exchange recipient, its target does not make sense.
-            if ((flagsArg & ADM_SET_EXCHANGE_PARAMS_FLAGS_ENUM.ADM_SET_EXCHANGE_PARAMS_FLAG_UPDATE_TARGET) != 0)
+            if ((flagsArg & ADM_SET_EXCHANGE_PARAMS_FLAGS_ENUM.ADM_SET_EXCHANGE_PARAMS_FLAGS_UPDATE_TARGET) != 0)
             {
                 throw new NotSupportedException();
             }
@@ -280,7 +280,7 @@ namespace Daldalio.Adaxes.Adsi
 
             // Asking for local parameters only switches to the fast load. In that mode no loader
             // is attached to the result, so later on-demand loading is not available.
-            if ((flagsArg & ADM_GET_EXCHANGE_PARAMS_FLAGS_ENUM.ADM_GET_EXCHANGE_PARAMS_FLAG_RETURN_ONLY_LOCAL_PARAMS) != 0)
+            if ((flagsArg & ADM_GET_EXCHANGE_PARAMS_FLAGS_ENUM.ADM_GET_EXCHANGE_PARAMS_FLAGS_RETURN_ONLY_LOCAL_PARAMS) != 0)
             {
                 mode = GetExchangeParameterMode.Initial;
             }

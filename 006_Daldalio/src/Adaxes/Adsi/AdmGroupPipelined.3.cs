@@ -61,7 +61,7 @@ namespace Daldalio.Adaxes.Adsi
             // The version without flags always returns effective values, not direct ones.
             return
                 ((IAdmExchangeMailParametersOps2)this).GetMailParameters(
-                    ADM_GET_EXCHANGE_PARAMS_FLAGS_ENUM.ADM_GET_EXCH_EFFECTIVE);
+                    ADM_GET_EXCHANGE_PARAMS_FLAGS_ENUM.ADM_GET_EXCHANGE_PARAMS_FLAGS_EFFECTIVE);
         }
 
         void IAdmExchangeMailParametersOps.SetMailParameters(
@@ -77,7 +77,7 @@ namespace Daldalio.Adaxes.Adsi
             // The compliance check is forced only when the caller sets that flag; otherwise
             // ExecuteOperation gets false.
             bool forceSecurityComplianceCheck = 
-                ((flagsArg & ADM_SET_EXCHANGE_PARAMS_FLAGS_ENUM.ADM_SET_EXCH_SECURITY_COMPLIANCE_CHECK) != 0);
+                ((flagsArg & ADM_SET_EXCHANGE_PARAMS_FLAGS_ENUM.ADM_SET_EXCHANGE_PARAMS_FLAGS_SECURITY_COMPLIANCE_CHECK) != 0);
                 
             ExecuteOperation(op, forceSecurityComplianceCheck);
         }
@@ -89,7 +89,7 @@ namespace Daldalio.Adaxes.Adsi
             ADM_GET_EXCHANGE_PARAMS_FLAGS_ENUM flagsArg)
         {
             var mode = GetExchangeParameterMode.DirectValueMode;
-            if((flagsArg & ADM_GET_EXCHANGE_PARAMS_FLAGS_ENUM.ADM_GET_EXCH_EFFECTIVE) != 0) {
+            if((flagsArg & ADM_GET_EXCHANGE_PARAMS_FLAGS_ENUM.ADM_GET_EXCHANGE_PARAMS_FLAGS_EFFECTIVE) != 0) {
                 mode = GetExchangeParameterMode.EffectiveValueMode;
             }
             return FetchParameters(mode);

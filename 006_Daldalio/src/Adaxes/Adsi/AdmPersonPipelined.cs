@@ -89,7 +89,7 @@ namespace Daldalio.Adaxes.Adsi
 				this, parametersArg );
 			// Only the IGNORE_INVALID_PROPS bit lets the operation continue past invalid
 			// properties; any other flag value stops on the first error.
-			bool continueOnError = ( flagsArg & ADM_SET_EXCHANGE_PARAMS_FLAGS_ENUM.ADM_SET_EXCHANGE_PARAMS_IGNORE_INVALID_PROPS ) != 0;
+			bool continueOnError = ( flagsArg & ADM_SET_EXCHANGE_PARAMS_FLAGS_ENUM.ADM_SET_EXCHANGE_PARAMS_FLAGS_IGNORE_INVALID_PROPS ) != 0;
 			ExecuteOperation( operation, continueOnError );
 		}
 

@@ -168,7 +168,7 @@ namespace Daldalio.Adaxes.ApprovalRequests
 
             // A suspended command is waiting for approval; postprocessing happens when it finishes
             // later.
-            if (command.State == OPERATION_STATE_ENUM.SUSPENDED)
+            if (command.State == OPERATION_STATE_ENUM.OPERATION_STATE_SUSPENDED)
             {
                 return;
             }
@@ -570,7 +570,7 @@ namespace Daldalio.Adaxes.ApprovalRequests
             }
 
             // Calling this for a request that is still pending is a programming error.
-            if (request.ApprovalState == ADM_APPROVALSTATE_ENUM.ADM_APPROVALSTATE_UNKNOWN)
+            if (request.ApprovalState == ADM_APPROVALSTATE_ENUM.ADM_APPROVALSTATE_PENDING)
             {
                 throw new InvalidOperationException();
             }
@@ -595,7 +595,7 @@ namespace Daldalio.Adaxes.ApprovalRequests
                 }
             }
 
-            if (request.ApprovalState == ADM_APPROVALSTATE_ENUM.ADM_APPROVALSTATE_APPROVE &&
+            if (request.ApprovalState == ADM_APPROVALSTATE_ENUM.ADM_APPROVALSTATE_APPROVED &&
                 approver != null &&
                 AdsiHelper.IsEqualObject(requestor, approver))
             {
@@ -646,15 +646,15 @@ namespace Daldalio.Adaxes.ApprovalRequests
                 }
 
                 string action;
-                if (request.ApprovalState == ADM_APPROVALSTATE_ENUM.ADM_APPROVALSTATE_APPROVE)
+                if (request.ApprovalState == ADM_APPROVALSTATE_ENUM.ADM_APPROVALSTATE_APPROVED)
                 {
                     action = MailStrings.ApprovalRequestApprovedBy;
                 }
-                else if (request.ApprovalState == ADM_APPROVALSTATE_ENUM.ADM_APPROVALSTATE_DENY)
+                else if (request.ApprovalState == ADM_APPROVALSTATE_ENUM.ADM_APPROVALSTATE_DENIED)
                 {
                     action = MailStrings.ApprovalRequestDeniedBy;
                 }
-                else if (request.ApprovalState == ADM_APPROVALSTATE_ENUM.ADM_APPROVALSTATE_CANCEL)
+                else if (request.ApprovalState == ADM_APPROVALSTATE_ENUM.ADM_APPROVALSTATE_CANCELED)
                 {
                     action = MailStrings.ApprovalRequestCanceledBy;
                 }
@@ -701,8 +701,8 @@ namespace Daldalio.Adaxes.ApprovalRequests
 
                 string reason;
                 if (
-                    request.ApprovalState == ADM_APPROVALSTATE_ENUM.ADM_APPROVALSTATE_DENY ||
-                    request.ApprovalState == ADM_APPROVALSTATE_ENUM.ADM_APPROVALSTATE_CANCEL)
+                    request.ApprovalState == ADM_APPROVALSTATE_ENUM.ADM_APPROVALSTATE_DENIED ||
+                    request.ApprovalState == ADM_APPROVALSTATE_ENUM.ADM_APPROVALSTATE_CANCELED)
                 {
                     try
                     {
@@ -978,7 +978,7 @@ namespace Daldalio.Adaxes.ApprovalRequests
         private void OnCommandQuit(object sender, CommandEventArgs e)
         {
             ICommand command = e.Command;
-            if (command.State == OPERATION_STATE_ENUM.SUSPENDED)
+            if (command.State == OPERATION_STATE_ENUM.OPERATION_STATE_SUSPENDED)
             {
                 return;
             }
@@ -1527,7 +1527,7 @@ namespace Daldalio.Adaxes.ApprovalRequests
             request.TypeNamesOfOperationToApprove = action.TypeNamesOfOperationToApprove;
             // A new request starts as UNKNOWN; HandleApprovalRequestProcessing accepts a decision
             // only while the state is still UNKNOWN.
-            request.ApprovalState = ADM_APPROVALSTATE_ENUM.ADM_APPROVALSTATE_UNKNOWN;
+            request.ApprovalState = ADM_APPROVALSTATE_ENUM.ADM_APPROVALSTATE_PENDING;
 
             // The id of this command, not of the command being approved, is stored, because this
             // is the command that is suspended and later resumed.
@@ -1602,7 +1602,7 @@ namespace Daldalio.Adaxes.ApprovalRequests
 
             // Suspending the command makes Postprocess and OnCommandQuit return early for it until
             // it is resumed.
-            command.State = OPERATION_STATE_ENUM.SUSPENDED;
+            command.State = OPERATION_STATE_ENUM.OPERATION_STATE_SUSPENDED;
 
             IList<Guid> commandChain = PipelineProcessor.CommandQueue.GetWaitingCommandChain(waitingCommandGuid);
             // The command chain is moved under the request container only after every command
@@ -1684,8 +1684,8 @@ namespace Daldalio.Adaxes.ApprovalRequests
         {
             // Only terminal states are expected here; any other state means the pipeline called
             // Postprocess out of order.
-            if (command.State != OPERATION_STATE_ENUM.COMPLETED &&
-                command.State != OPERATION_STATE_ENUM.EXEC_FAILED && command.State != OPERATION_STATE_ENUM.QUIT)
+            if (command.State != OPERATION_STATE_ENUM.OPERATION_STATE_COMPLETED &&
+                command.State != OPERATION_STATE_ENUM.OPERATION_STATE_FAILED_NO_CONTINUE && command.State != OPERATION_STATE_ENUM.OPERATION_STATE_FAILED_CAN_CONTINUE)
             {
                 throw new InvalidOperationException();
             }
@@ -1703,13 +1703,13 @@ namespace Daldalio.Adaxes.ApprovalRequests
                 return;
             }
 
-            if (request.ApprovalState == ADM_APPROVALSTATE_ENUM.ADM_APPROVALSTATE_UNKNOWN)
+            if (request.ApprovalState == ADM_APPROVALSTATE_ENUM.ADM_APPROVALSTATE_PENDING)
             {
                 string denyReason;
                 switch (command.State)
                 {
-                    case OPERATION_STATE_ENUM.EXEC_FAILED:
-                    case OPERATION_STATE_ENUM.QUIT:
+                    case OPERATION_STATE_ENUM.OPERATION_STATE_FAILED_NO_CONTINUE:
+                    case OPERATION_STATE_ENUM.OPERATION_STATE_FAILED_CAN_CONTINUE:
                         if (command.ExecutionLog.FirstErrorEntry != null)
                         {
                             string message = command.ExecutionLog.FirstErrorEntry.Message;
@@ -1740,7 +1740,7 @@ namespace Daldalio.Adaxes.ApprovalRequests
 
             // Only approved requests are tracked for error mails. If the approved operation later
             // logs errors, OnCommandQuit mails them to the requestor.
-            if (request.ApprovalState == ADM_APPROVALSTATE_ENUM.ADM_APPROVALSTATE_APPROVE)
+            if (request.ApprovalState == ADM_APPROVALSTATE_ENUM.ADM_APPROVALSTATE_APPROVED)
             {
                 this.SaveInfoForErrorNotification(command, request);
             }
@@ -1765,7 +1765,7 @@ namespace Daldalio.Adaxes.ApprovalRequests
             {
                 if (ex.ErrorCode == ComHresult.E_ADS_PROPERTY_NOT_FOUND)
                 {
-                    requestState = ADM_APPROVALSTATE_ENUM.ADM_APPROVALSTATE_UNKNOWN;
+                    requestState = ADM_APPROVALSTATE_ENUM.ADM_APPROVALSTATE_PENDING;
                 }
                 else
                 {
@@ -1775,10 +1775,10 @@ namespace Daldalio.Adaxes.ApprovalRequests
 
             // A decided request is final; a second decision is rejected with the directory's
             // "unwilling to perform" code, and the message names who decided first.
-            if (requestState != ADM_APPROVALSTATE_ENUM.ADM_APPROVALSTATE_UNKNOWN)
+            if (requestState != ADM_APPROVALSTATE_ENUM.ADM_APPROVALSTATE_PENDING)
             {
                 string message = BuildApprovalRequestProcessedMessage(requestState, AdsiHelper.GetGuidAttributeValue(command.TargetObject, "adm-ProcessedByGuid"));
-                command.State = OPERATION_STATE_ENUM.EXEC_FAILED;
+                command.State = OPERATION_STATE_ENUM.OPERATION_STATE_FAILED_NO_CONTINUE;
                 command.ExecutionLog.Add(new AdmExecutionLogEntry(ComHresult.FromWin32(errorDsUnwillingToPerform), MessageType.ERROR, message, this.Name));
                 return;
             }
@@ -1794,26 +1794,26 @@ namespace Daldalio.Adaxes.ApprovalRequests
             ADM_APPROVALSTATE_ENUM newApprovalState = (ADM_APPROVALSTATE_ENUM)newApprovalStateInt;
             // Setting a request back to UNKNOWN is refused outright, because that would reopen a
             // decided request.
-            if (newApprovalState == ADM_APPROVALSTATE_ENUM.ADM_APPROVALSTATE_UNKNOWN)
+            if (newApprovalState == ADM_APPROVALSTATE_ENUM.ADM_APPROVALSTATE_PENDING)
             {
                 throw new ComExceptionBuilder(ComHresult.FromWin32(errorDsUnwillingToPerform), null).CreateException();
             }
 
-            bool isOperationOfApprove = newApprovalState == ADM_APPROVALSTATE_ENUM.ADM_APPROVALSTATE_APPROVE;
-            bool isOperationOfDeny = newApprovalState == ADM_APPROVALSTATE_ENUM.ADM_APPROVALSTATE_DENY;
-            bool isOperationOfCancel = newApprovalState == ADM_APPROVALSTATE_ENUM.ADM_APPROVALSTATE_CANCEL;
+            bool isOperationOfApprove = newApprovalState == ADM_APPROVALSTATE_ENUM.ADM_APPROVALSTATE_APPROVED;
+            bool isOperationOfDeny = newApprovalState == ADM_APPROVALSTATE_ENUM.ADM_APPROVALSTATE_DENIED;
+            bool isOperationOfCancel = newApprovalState == ADM_APPROVALSTATE_ENUM.ADM_APPROVALSTATE_CANCELED;
 
             // Approve and deny share one permission check and differ only in the logged message.
             if (isOperationOfApprove && !CanApproveOrDeny(command.ClientContext, approvalRequest))
             {
-                command.State = OPERATION_STATE_ENUM.EXEC_FAILED;
+                command.State = OPERATION_STATE_ENUM.OPERATION_STATE_FAILED_NO_CONTINUE;
                 command.ExecutionLog.Add(new AdmExecutionLogEntry(ComHresult.FromWin32(ComHresult.ERROR_ACCESS_DENIED), MessageType.ERROR, Strings.ErrorNotAllowedToApproveRequest, this.Name));
                 return;
             }
 
             if (isOperationOfDeny && !CanApproveOrDeny(command.ClientContext, approvalRequest))
             {
-                command.State = OPERATION_STATE_ENUM.EXEC_FAILED;
+                command.State = OPERATION_STATE_ENUM.OPERATION_STATE_FAILED_NO_CONTINUE;
                 command.ExecutionLog.Add(new AdmExecutionLogEntry(ComHresult.FromWin32(ComHresult.ERROR_ACCESS_DENIED), MessageType.ERROR, Strings.ErrorNotAllowedToDenyRequest, this.Name));
                 return;
             }
@@ -1821,7 +1821,7 @@ namespace Daldalio.Adaxes.ApprovalRequests
             // Cancel has its own rule: only the requestor may cancel (see CanCancel).
             if (isOperationOfCancel && !CanCancel(command.ClientContext, approvalRequest))
             {
-                command.State = OPERATION_STATE_ENUM.EXEC_FAILED;
+                command.State = OPERATION_STATE_ENUM.OPERATION_STATE_FAILED_NO_CONTINUE;
                 command.ExecutionLog.Add(new AdmExecutionLogEntry(ComHresult.FromWin32(ComHresult.ERROR_ACCESS_DENIED), MessageType.ERROR, Strings.ErrorNotAllowedToCancelRequest, this.Name));
                 return;
             }
@@ -1880,7 +1880,7 @@ namespace Daldalio.Adaxes.ApprovalRequests
             ModifyActionToApproveAction action = command.Action as ModifyActionToApproveAction;
             if (action == null)
             {
-                command.State = OPERATION_STATE_ENUM.EXEC_FAILED;
+                command.State = OPERATION_STATE_ENUM.OPERATION_STATE_FAILED_NO_CONTINUE;
                 command.ExecutionLog.Add(new AdmExecutionLogEntry(ComHresult.FromWin32(ComHresult.ERROR_ACCESS_DENIED), MessageType.ERROR, Strings.AccessDenied, this.Name));
                 return;
             }
@@ -1888,7 +1888,7 @@ namespace Daldalio.Adaxes.ApprovalRequests
             ActionToApproveModificationApplier modifir = new ActionToApproveModificationApplier(command.TargetObject);
             if (!modifir.CanApplyModifications(action.Modifications, command.ClientContext))
             {
-                command.State = OPERATION_STATE_ENUM.EXEC_FAILED;
+                command.State = OPERATION_STATE_ENUM.OPERATION_STATE_FAILED_NO_CONTINUE;
                 command.ExecutionLog.Add(new AdmExecutionLogEntry(ComHresult.FromWin32(ComHresult.ERROR_ACCESS_DENIED), MessageType.ERROR, Strings.AccessDenied, this.Name));
                 return;
             }
@@ -1899,13 +1899,13 @@ namespace Daldalio.Adaxes.ApprovalRequests
             string template;
             switch (requestState)
             {
-                case ADM_APPROVALSTATE_ENUM.ADM_APPROVALSTATE_APPROVE:
+                case ADM_APPROVALSTATE_ENUM.ADM_APPROVALSTATE_APPROVED:
                     template = Strings.RequestApprovedTemplate;
                     break;
-                case ADM_APPROVALSTATE_ENUM.ADM_APPROVALSTATE_DENY:
+                case ADM_APPROVALSTATE_ENUM.ADM_APPROVALSTATE_DENIED:
                     template = Strings.RequestDeniedTemplate;
                     break;
-                case ADM_APPROVALSTATE_ENUM.ADM_APPROVALSTATE_CANCEL:
+                case ADM_APPROVALSTATE_ENUM.ADM_APPROVALSTATE_CANCELED:
                     template = Strings.RequestCancelledTemplate;
                     break;
                 default:
@@ -1946,7 +1946,7 @@ namespace Daldalio.Adaxes.ApprovalRequests
                 AdmPropertyList.IsEntryInCache(action.PropertyList, "adm-ActionToApprove"))
             {
                 Adsi.Exceptions.DirectoryComException exception = new ComExceptionBuilder(ComHresult.FromWin32(ComHresult.ERROR_ACCESS_DENIED), null).CreateException();
-                command.State = OPERATION_STATE_ENUM.EXEC_FAILED;
+                command.State = OPERATION_STATE_ENUM.OPERATION_STATE_FAILED_NO_CONTINUE;
                 command.ExecutionLog.Add(new AdmExecutionLogEntry(exception.ErrorCode, MessageType.ERROR, exception.Message, this.Name));
             }
         }
@@ -3151,13 +3151,13 @@ namespace Daldalio.Adaxes.ApprovalRequests
                 bool stateEnabled = false;
                 switch (state)
                 {
-                    case ADM_APPROVALSTATE_ENUM.ADM_APPROVALSTATE_APPROVE:
+                    case ADM_APPROVALSTATE_ENUM.ADM_APPROVALSTATE_APPROVED:
                         stateEnabled = !this.notificationApproved.Enabled;
                         break;
-                    case ADM_APPROVALSTATE_ENUM.ADM_APPROVALSTATE_DENY:
+                    case ADM_APPROVALSTATE_ENUM.ADM_APPROVALSTATE_DENIED:
                         stateEnabled = !this.notificationDenied.Enabled;
                         break;
-                    case ADM_APPROVALSTATE_ENUM.ADM_APPROVALSTATE_CANCEL:
+                    case ADM_APPROVALSTATE_ENUM.ADM_APPROVALSTATE_CANCELED:
                         stateEnabled = !this.notificationCanceled.Enabled;
                         break;
                 }
@@ -3177,11 +3177,11 @@ namespace Daldalio.Adaxes.ApprovalRequests
             {
                 switch (state)
                 {
-                    case ADM_APPROVALSTATE_ENUM.ADM_APPROVALSTATE_APPROVE:
+                    case ADM_APPROVALSTATE_ENUM.ADM_APPROVALSTATE_APPROVED:
                         return this.notificationApproved.Subject;
-                    case ADM_APPROVALSTATE_ENUM.ADM_APPROVALSTATE_DENY:
+                    case ADM_APPROVALSTATE_ENUM.ADM_APPROVALSTATE_DENIED:
                         return this.notificationDenied.Subject;
-                    case ADM_APPROVALSTATE_ENUM.ADM_APPROVALSTATE_CANCEL:
+                    case ADM_APPROVALSTATE_ENUM.ADM_APPROVALSTATE_CANCELED:
                         return this.notificationCanceled.Subject;
                     default:
                         return string.Empty;
@@ -3192,11 +3192,11 @@ namespace Daldalio.Adaxes.ApprovalRequests
             {
                 switch (state)
                 {
-                    case ADM_APPROVALSTATE_ENUM.ADM_APPROVALSTATE_APPROVE:
+                    case ADM_APPROVALSTATE_ENUM.ADM_APPROVALSTATE_APPROVED:
                         return this.notificationApproved.Header;
-                    case ADM_APPROVALSTATE_ENUM.ADM_APPROVALSTATE_DENY:
+                    case ADM_APPROVALSTATE_ENUM.ADM_APPROVALSTATE_DENIED:
                         return this.notificationDenied.Header;
-                    case ADM_APPROVALSTATE_ENUM.ADM_APPROVALSTATE_CANCEL:
+                    case ADM_APPROVALSTATE_ENUM.ADM_APPROVALSTATE_CANCELED:
                         return this.notificationCanceled.Header;
                     default:
                         return string.Empty;
@@ -3207,11 +3207,11 @@ namespace Daldalio.Adaxes.ApprovalRequests
             {
                 switch (state)
                 {
-                    case ADM_APPROVALSTATE_ENUM.ADM_APPROVALSTATE_APPROVE:
+                    case ADM_APPROVALSTATE_ENUM.ADM_APPROVALSTATE_APPROVED:
                         return this.notificationApproved.Footer;
-                    case ADM_APPROVALSTATE_ENUM.ADM_APPROVALSTATE_DENY:
+                    case ADM_APPROVALSTATE_ENUM.ADM_APPROVALSTATE_DENIED:
                         return this.notificationDenied.Footer;
-                    case ADM_APPROVALSTATE_ENUM.ADM_APPROVALSTATE_CANCEL:
+                    case ADM_APPROVALSTATE_ENUM.ADM_APPROVALSTATE_CANCELED:
                         return this.notificationCanceled.Footer;
                     default:
                         return string.Empty;

@@ -542,7 +542,7 @@ namespace Daldalio.Adaxes.Backend
 				// itself. It is set explicitly because the preset arguments carry the scope for
 				// the item.
 				AdmReportScope defaultScope =
-					new AdmReportScope(ADM_REPORTSCOPETYPE_ENUM.REPORTSCOPETYPE_ENTERPRISE);
+					new AdmReportScope(ADM_REPORTSCOPETYPE_ENUM.ADM_REPORTSCOPETYPE_LOCATION);
 				defaultScope.BaseObjects = new[] { defaultScope.CreateBaseObject() };
 				argsEnabledGuests.Scope = defaultScope;
 

@@ -62,7 +62,7 @@ namespace Daldalio.Adaxes.Backend
 						Title = "Configuration.Exchange",
 						Operations = new OperationRefDto[]
                         {
-                            new OperationRefDto{OperationType=OperationType.ExchangeConfigureProperties},
+                            new OperationRefDto{OperationType=OperationType.EditExchangeProperties},
                             new OperationRefDto{OperationType=OperationType.ExchangeEnableBelriLor},
                             new OperationRefDto{OperationType=OperationType.ExchangeDisableBelriLor},
                             new OperationRefDto{OperationType=OperationType.ExchangeEnableOWA},
@@ -339,8 +339,8 @@ namespace Daldalio.Adaxes.Backend
                 ExchangePropertiesRecipientType.LinkedMailbox,
                 ExchangePropertiesRecipientType.RoomMailbox,
                 ExchangePropertiesRecipientType.EquipmentMailbox,
-                ExchangePropertiesRecipientType.Contact,
-                ExchangePropertiesRecipientType.Group
+                ExchangePropertiesRecipientType.MailEnabledContact,
+                ExchangePropertiesRecipientType.MailEnabledGroup
             };
         }
 

@@ -114,7 +114,7 @@ return reportArguments.ToDto(true, ServiceContext.Instance);
 /// </summary>
 protected static Interop.Adsi.Reports.IAdmReportScope CreateReportScopeEverywhere(string id)
 {
-var scope = new AdmReportScope(Interop.Adsi.Reports.ADM_REPORTSCOPETYPE_ENUM.ADM_SCOPETYPE_EVERYWHERE)
+var scope = new AdmReportScope(Interop.Adsi.Reports.ADM_REPORTSCOPETYPE_ENUM.ADM_REPORTSCOPETYPE_LOCATION)
 {
 ID = id
 };

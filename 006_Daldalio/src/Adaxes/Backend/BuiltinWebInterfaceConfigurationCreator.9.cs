@@ -69,7 +69,7 @@ internal abstract partial class BuiltinWebInterfaceConfigurationCreator : Builti
 				SendOofMsgToOriginatorEnabled = true,
 				SendDeliveryReportsEnabled = true,
 			},
-			EmailAddresses = CreateExchangeEmailAddresses(ExchangePropertiesRecipientType.Group),
+			EmailAddresses = CreateExchangeEmailAddresses(ExchangePropertiesRecipientType.MailEnabledGroup),
 			MailFlow = new ExchangeMailFlowSettingsDto
 			{
 				MessageSizeRestrictions = new ExchangeMessageSizeRestrictionsSettingsDto

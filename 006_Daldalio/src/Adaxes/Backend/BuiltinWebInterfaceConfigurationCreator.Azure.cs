@@ -157,8 +157,8 @@ namespace Daldalio.Adaxes.Backend
                 },
                 CreateExchangePropertiesSection(
                     [
-                        ExchangePropertiesRecipientType.Mailbox,
-                        ExchangePropertiesRecipientType.MailUser,
+                        ExchangePropertiesRecipientType.UserMailbox,
+                        ExchangePropertiesRecipientType.MailEnabledUser,
                         ExchangePropertiesRecipientType.MailUniversalSecurityGroup,
                     ], null),
                 CreateMicrosoft365PropertiesSection(),

@@ -520,18 +520,18 @@ namespace Daldalio.Adaxes.Backend
             // adm-VirtualColumnType, which is not one of its displayed columns.
             switch (component)
             {
-                case GridViewComponent.DomainObjectsLookup:
+                case GridViewComponent.ObjectSelection:
                     return new ColumnsDto(new[] { "name", "adm-VirtualColumnParent", "description" }, new SortByDto("name", SortDirection.Asc));
                 case GridViewComponent.ProfilesManagersLookup:
                     // ProfilesManagersLookup shows only the name column and, unlike most other
                     // lookups, passes no sort.
                     return new ColumnsDto(new[] { "name" });
-                case GridViewComponent.ContainersLookup:
+                case GridViewComponent.LocationSelection:
                     return new ColumnsDto(new[] { "name", "adm-VirtualColumnParent", "description" }, new SortByDto("adm-VirtualColumnType", SortDirection.Asc));
-                case GridViewComponent.UsersLookupDlg:
+                case GridViewComponent.UserSelection:
                 case GridViewComponent.UsersLookupPage:
                     return new ColumnsDto(new[] { "name", "title", "mail", "telephoneNumber", "mobile" }, new SortByDto("name", SortDirection.Asc));
-                case GridViewComponent.ComputersLookup:
+                case GridViewComponent.ComputerSelection:
                 case GridViewComponent.ContactsLookup:
                     return new ColumnsDto(new[] { "name", "description" }, new SortByDto("name", SortDirection.Asc));
                 default:
@@ -650,29 +650,29 @@ namespace Daldalio.Adaxes.Backend
                 },
                 new QuickSelectFilterItemDto
                 {
-                    Id = QuickSelectQuickFilterItem.DisabledObjects,
-                    Enabled = GetQuickSelectAndFilterItemValue(QuickSelectQuickFilterItem.DisabledObjects, enableItems, checkStates),
+                    Id = QuickSelectQuickFilterItem.DisabledUsers,
+                    Enabled = GetQuickSelectAndFilterItemValue(QuickSelectQuickFilterItem.DisabledUsers, enableItems, checkStates),
                     Priority = 90,
                     InMore = true,
                 },
                 new QuickSelectFilterItemDto
                 {
-                    Id = QuickSelectQuickFilterItem.LockedOutObjects,
-                    Enabled = GetQuickSelectAndFilterItemValue(QuickSelectQuickFilterItem.LockedOutObjects, enableItems, checkStates),
+                    Id = QuickSelectQuickFilterItem.LockedUsers,
+                    Enabled = GetQuickSelectAndFilterItemValue(QuickSelectQuickFilterItem.LockedUsers, enableItems, checkStates),
                     Priority = 100,
                     InMore = true,
                 },
                 new QuickSelectFilterItemDto
                 {
-                    Id = QuickSelectQuickFilterItem.ExpiredAccounts,
-                    Enabled = GetQuickSelectAndFilterItemValue(QuickSelectQuickFilterItem.ExpiredAccounts, enableItems, checkStates),
+                    Id = QuickSelectQuickFilterItem.ExpiredUserAccounts,
+                    Enabled = GetQuickSelectAndFilterItemValue(QuickSelectQuickFilterItem.ExpiredUserAccounts, enableItems, checkStates),
                     Priority = 110,
                     InMore = true,
                 },
                 new QuickSelectFilterItemDto
                 {
-                    Id = QuickSelectQuickFilterItem.ExpiredPasswords,
-                    Enabled = GetQuickSelectAndFilterItemValue(QuickSelectQuickFilterItem.ExpiredPasswords, enableItems, checkStates),
+                    Id = QuickSelectQuickFilterItem.ExpiredUserPasswords,
+                    Enabled = GetQuickSelectAndFilterItemValue(QuickSelectQuickFilterItem.ExpiredUserPasswords, enableItems, checkStates),
                     Priority = 120,
                     InMore = true,
                 },

@@ -298,7 +298,7 @@ namespace Daldalio.Adaxes.Backend
 				},
 
 				// "Exchange" section
-				CreateExchangePropertiesSection(new ExchangePropertiesRecipientType[] { ExchangePropertiesRecipientType.Mailbox, ExchangePropertiesRecipientType.MailUser, ExchangePropertiesRecipientType.User }, null),
+				CreateExchangePropertiesSection(new ExchangePropertiesRecipientType[] { ExchangePropertiesRecipientType.UserMailbox, ExchangePropertiesRecipientType.MailEnabledUser, ExchangePropertiesRecipientType.User }, null),
 
 				// "Microsoft 365" section
 				CreateMicrosoft365PropertiesSection(),

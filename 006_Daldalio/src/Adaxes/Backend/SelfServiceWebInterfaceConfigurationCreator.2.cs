@@ -59,7 +59,7 @@ namespace Daldalio.Adaxes.Backend
 					}
 				},
 				CreateExchangePropertiesSection(
-					new[] { ExchangePropertiesRecipientType.Mailbox, ExchangePropertiesRecipientType.MailUser },
+					new[] { ExchangePropertiesRecipientType.UserMailbox, ExchangePropertiesRecipientType.MailEnabledUser },
 					"Configuration.ExchangePropertiesOofSectionTitle"),
 				new DirectoryPropertiesSectionDto
 				{

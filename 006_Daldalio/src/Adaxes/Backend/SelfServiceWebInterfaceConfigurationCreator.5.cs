@@ -124,7 +124,7 @@ namespace Daldalio.Adaxes.Backend
 					        GroupSettings = CreateAzureGroupSettings(FormViewType.View),
                             Editable = true,
 				        },
-				        CreateExchangePropertiesSection(new[] { Model.Exchange.ExchangePropertiesRecipientType.DistributionGroup }),
+				        CreateExchangePropertiesSection(new[] { Model.Exchange.ExchangePropertiesRecipientType.MailEnabledGroup }),
 				        new DirectoryPropertiesSectionDto
 				        {
 					        Title = "Configuration.OtherSectionTitle",

@@ -54,7 +54,7 @@ namespace Daldalio.Adaxes.Backend
             // Exchange property settings are off only for mailboxes and shared mailboxes. Every
             // other recipient type, including any added to the enum later, stays enabled.
             return recipientType != ExchangePropertiesRecipientType.SharedMailbox &&
-                   recipientType != ExchangePropertiesRecipientType.Mailbox;
+                   recipientType != ExchangePropertiesRecipientType.UserMailbox;
         }
 
         protected override MemberOfSectionDto CreateContactMemberOfSection()
@@ -73,7 +73,7 @@ namespace Daldalio.Adaxes.Backend
         {
             // This is a deny list. Any operation type not named here is enabled, so a new
             // OperationType value becomes visible in the portal unless it is added to this chain.
-            return operation.Type != OperationType.UndoDeletion &&
+            return operation.Type != OperationType.RestoreDeletedObject &&
                    operation.Type != OperationType.Deprovision &&
                    operation.Type != OperationType.DeletePermanently &&
                    operation.Type != OperationType.UnlockAccount &&
@@ -245,8 +245,8 @@ namespace Daldalio.Adaxes.Backend
             return new[]
             {
                 ExchangePropertiesRecipientType.All,
-                ExchangePropertiesRecipientType.Contact,
-                ExchangePropertiesRecipientType.Mailbox,
+                ExchangePropertiesRecipientType.MailEnabledContact,
+                ExchangePropertiesRecipientType.UserMailbox,
                 ExchangePropertiesRecipientType.MailEnabledGroup,
             };
         }

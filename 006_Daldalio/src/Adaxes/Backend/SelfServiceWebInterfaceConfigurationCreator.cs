@@ -127,7 +127,7 @@ namespace Daldalio.Adaxes.Backend
 				CreateExchangePropertiesSection(
 					new ExchangePropertiesRecipientType[]{
 						ExchangePropertiesRecipientType.User,
-						ExchangePropertiesRecipientType.Contact,
+						ExchangePropertiesRecipientType.MailEnabledContact,
 					},
 					"Configuration.ExchangePropertiesOofSectionTitle"),
 				new DirectoryPropertiesSectionDto {

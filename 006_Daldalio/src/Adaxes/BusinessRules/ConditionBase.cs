@@ -221,7 +221,7 @@ namespace Daldalio.Adaxes.BusinessRules
 
             // After a successful create, userAccountControl is resolved differently: the stored
             // object value wins over the action's.
-            if (command.ExecutionStage == CommandExecutionStage.Executed && command.State == OPERATION_STATE_ENUM.OPERATION_STATE_SUCCESS)
+            if (command.ExecutionStage == CommandExecutionStage.Executed && command.State == OPERATION_STATE_ENUM.OPERATION_STATE_COMPLETED)
             {
                 if (((IAdmAction)command.Action).IsOperationOfType(command.TargetObject, "create"))
                 {

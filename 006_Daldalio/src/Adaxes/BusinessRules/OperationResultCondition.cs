@@ -139,19 +139,19 @@ namespace Daldalio.Adaxes.BusinessRules
             if (OperationResult == ADM_OPERATIONRESULT_ENUM.ADM_OPERATIONRESULT_FAILED)
             {
                 // A canceled operation counts as a failure for this condition.
-                return (command.State == OPERATION_STATE_ENUM.ADM_OPERATION_FAILED ||
-                        command.State == OPERATION_STATE_ENUM.ADM_OPERATION_CANCELED);
+                return (command.State == OPERATION_STATE_ENUM.OPERATION_STATE_FAILED_NO_CONTINUE ||
+                        command.State == OPERATION_STATE_ENUM.OPERATION_STATE_CANCELED);
             }
             else if (OperationResult == ADM_OPERATIONRESULT_ENUM.ADM_OPERATIONRESULT_SUCCEEDED)
             {
                 // "Succeeded" is anything neither failed nor canceled. So a suspended command also
                 // passes here, and it passes the SUSPENDED setting as well.
-                return (command.State != OPERATION_STATE_ENUM.ADM_OPERATION_FAILED &&
-                       !(command.State == OPERATION_STATE_ENUM.ADM_OPERATION_CANCELED));
+                return (command.State != OPERATION_STATE_ENUM.OPERATION_STATE_FAILED_NO_CONTINUE &&
+                       !(command.State == OPERATION_STATE_ENUM.OPERATION_STATE_CANCELED));
             }
             else if (OperationResult == ADM_OPERATIONRESULT_ENUM.ADM_OPERATIONRESULT_SUSPENDED)
             {
-                return command.State == OPERATION_STATE_ENUM.ADM_OPERATION_SUSPENDED;
+                return command.State == OPERATION_STATE_ENUM.OPERATION_STATE_SUSPENDED;
             }
             else
             {

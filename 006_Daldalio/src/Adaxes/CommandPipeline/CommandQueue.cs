@@ -364,11 +364,11 @@ namespace Daldalio.Adaxes.CommandPipeline
 				// The first command is written to the directory as suspended and the rest as
 				// delayed. The assignment after the loop runs once the first command is cached, so
 				// the handler then writes NOT_EXECUTING to its object.
-				command.State = (i == 0 ? OPERATION_STATE_ENUM.ADM_OS_SUSPENDED : OPERATION_STATE_ENUM.ADM_OS_DELAYED);
+				command.State = (i == 0 ? OPERATION_STATE_ENUM.OPERATION_STATE_SUSPENDED : OPERATION_STATE_ENUM.OPERATION_STATE_WAITING);
 				Enqueue(command, expectedCommand, Guid.Empty, parentCommand.Id);
 				expectedCommand = command.Id;
 			}
-			commands[0].State = OPERATION_STATE_ENUM.ADM_OS_NOT_EXECUTING;
+			commands[0].State = OPERATION_STATE_ENUM.OPERATION_STATE_READY;
 
 			// The parent runs only after the last command completes. SetExpectedCommandId also
 			// sets the parent's state to delayed.
@@ -394,7 +394,7 @@ namespace Daldalio.Adaxes.CommandPipeline
 				// left unchanged.
 				if (chainResult.Succeeded)
 				{
-					parentCommand.State = OPERATION_STATE_ENUM.ADM_OS_EXECUTING;
+					parentCommand.State = OPERATION_STATE_ENUM.OPERATION_STATE_PROCESSING;
 				}
                 else if (chainResult.LastProcessedCommand != null)
                 {
@@ -437,8 +437,8 @@ namespace Daldalio.Adaxes.CommandPipeline
 				throw new ArgumentNullException("expectedCommand");
 			}
 			// A completed or delayed command cannot be waited for.
-			if (expectedCommand.State == OPERATION_STATE_ENUM.ADM_OS_COMPLETED || 
-				expectedCommand.State == OPERATION_STATE_ENUM.ADM_OS_DELAYED)
+			if (expectedCommand.State == OPERATION_STATE_ENUM.OPERATION_STATE_COMPLETED || 
+				expectedCommand.State == OPERATION_STATE_ENUM.OPERATION_STATE_WAITING)
 			{
 				throw new InvalidOperationException();
 			}
@@ -458,10 +458,10 @@ namespace Daldalio.Adaxes.CommandPipeline
 			// states. It is then enqueued so the chain has an object to wait for.
 			if (!Contains(expectedCommand.Id))
 			{
-				if (expectedCommand.State != OPERATION_STATE_ENUM.ADM_OS_EXECUTING &&
-					expectedCommand.State != OPERATION_STATE_ENUM.ADM_OS_SUSPENDED &&
-					expectedCommand.State != OPERATION_STATE_ENUM.ADM_OS_QUIT &&
-					expectedCommand.State != OPERATION_STATE_ENUM.ADM_OS_FAILED)
+				if (expectedCommand.State != OPERATION_STATE_ENUM.OPERATION_STATE_PROCESSING &&
+					expectedCommand.State != OPERATION_STATE_ENUM.OPERATION_STATE_SUSPENDED &&
+					expectedCommand.State != OPERATION_STATE_ENUM.OPERATION_STATE_FAILED_CAN_CONTINUE &&
+					expectedCommand.State != OPERATION_STATE_ENUM.OPERATION_STATE_FAILED_NO_CONTINUE)
 				{
 					throw new ArgumentException();
 				}
@@ -482,7 +482,7 @@ namespace Daldalio.Adaxes.CommandPipeline
 			// one waits for the previous one.
 			foreach (ICommand command in commands)
 			{
-				command.State = OPERATION_STATE_ENUM.ADM_OS_DELAYED;
+				command.State = OPERATION_STATE_ENUM.OPERATION_STATE_WAITING;
 				Enqueue(command, expectedCommandId, Guid.Empty, parentCommand.Id);
 				expectedCommandId = command.Id;
 			}
@@ -565,7 +565,7 @@ namespace Daldalio.Adaxes.CommandPipeline
 				// Setting FAILED persists the state through the state handler for a queued
 				// command. Passing the command twice makes it both the root and the failed
 				// command, so all its waiters are dequeued and a waiting chain caller is resumed.
-				command.State = OPERATION_STATE_ENUM.ADM_OS_FAILED;
+				command.State = OPERATION_STATE_ENUM.OPERATION_STATE_FAILED_NO_CONTINUE;
 				
 				try
 				{
@@ -606,7 +606,7 @@ namespace Daldalio.Adaxes.CommandPipeline
 			}
 			// Only suspended commands can be resumed. Unlike the retry path, this starts a pool
 			// thread without checking the busy counter.
-			if (command.State != OPERATION_STATE_ENUM.ADM_OS_SUSPENDED)
+			if (command.State != OPERATION_STATE_ENUM.OPERATION_STATE_SUSPENDED)
 			{
 				throw new ArgumentException(
 					string.Format(CultureInfo.CurrentCulture,
@@ -745,7 +745,7 @@ namespace Daldalio.Adaxes.CommandPipeline
 			// Guid.Empty leaves the state to the caller.
 			if (expectedCommandId != Guid.Empty)
 			{
-				commandObject.Put("adm-CommandState", (int)OPERATION_STATE_ENUM.ADM_OS_DELAYED);
+				commandObject.Put("adm-CommandState", (int)OPERATION_STATE_ENUM.OPERATION_STATE_WAITING);
 			}
 			commandObject.Put("adm-ExpectedCommandGuid", expectedCommandId.ToByteArray());
 			commandObject.SetInfo();
@@ -754,7 +754,7 @@ namespace Daldalio.Adaxes.CommandPipeline
 			{
 				// The in-memory state is set after the write. For a cached command the state
 				// handler then writes the same value again.
-				command.State = OPERATION_STATE_ENUM.ADM_OS_DELAYED;
+				command.State = OPERATION_STATE_ENUM.OPERATION_STATE_WAITING;
 			}
 		}
 		#endregion
@@ -851,7 +851,7 @@ namespace Daldalio.Adaxes.CommandPipeline
 			PrepareToRestartProcessingCommands();
 			// Returns both the waiters released from completed or quit commands and the executing
 			// commands reset for a rerun.
-			return GetCommands(OPERATION_STATE_ENUM.ADM_OS_NOT_EXECUTING);
+			return GetCommands(OPERATION_STATE_ENUM.OPERATION_STATE_READY);
 		}
 		#endregion
 
@@ -1097,13 +1097,13 @@ namespace Daldalio.Adaxes.CommandPipeline
 
 		private void PrepareToRestartProcessingCommands()
 		{
-			foreach (ICommand command in GetCommands(OPERATION_STATE_ENUM.ADM_OS_EXECUTING))
+			foreach (ICommand command in GetCommands(OPERATION_STATE_ENUM.OPERATION_STATE_PROCESSING))
 			{
 				// Prepare for rerun. Remove child commands that was, of cause, not completed.
 				DequeueChildCommands(command.Id);
 				// The command is cached, so the handler persists NOT_EXECUTING and RecoverCommands
 				// returns this command for execution.
-				command.State = OPERATION_STATE_ENUM.ADM_OS_NOT_EXECUTING;
+				command.State = OPERATION_STATE_ENUM.OPERATION_STATE_READY;
 			}
 		}
 
@@ -1122,8 +1122,8 @@ namespace Daldalio.Adaxes.CommandPipeline
 
 		private void PrepareCommandsWaitingForCompleted()
 		{
-			IList<ICommand> commands = GetCommands(OPERATION_STATE_ENUM.ADM_OS_COMPLETED);
-		    IList<ICommand> quitCommands = GetCommands(OPERATION_STATE_ENUM.ADM_OS_QUIT);
+			IList<ICommand> commands = GetCommands(OPERATION_STATE_ENUM.OPERATION_STATE_COMPLETED);
+		    IList<ICommand> quitCommands = GetCommands(OPERATION_STATE_ENUM.OPERATION_STATE_FAILED_CAN_CONTINUE);
 
             List<ICommand> allCommands = new List<ICommand>(commands.Count + quitCommands.Count);
             allCommands.AddRange(commands);
@@ -1135,7 +1135,7 @@ namespace Daldalio.Adaxes.CommandPipeline
 				{
 					// The state is set before the expected id is cleared, because
 					// SetExpectedCommandId leaves the state unchanged when given Guid.Empty.
-					waitingCommand.State = OPERATION_STATE_ENUM.ADM_OS_NOT_EXECUTING;
+					waitingCommand.State = OPERATION_STATE_ENUM.OPERATION_STATE_READY;
 					SetExpectedCommandId(waitingCommand, Guid.Empty);
 				}
 
@@ -1148,7 +1148,7 @@ namespace Daldalio.Adaxes.CommandPipeline
 
 		private void DequeueCommandsWaitingForFailed()
 		{
-			foreach (ICommand command in GetCommands(OPERATION_STATE_ENUM.ADM_OS_FAILED))
+			foreach (ICommand command in GetCommands(OPERATION_STATE_ENUM.OPERATION_STATE_FAILED_NO_CONTINUE))
 			{
 				DequeueCommandsWaitingForCommand(command.Id);
 				Dequeue(command);
@@ -1500,7 +1500,7 @@ namespace Daldalio.Adaxes.CommandPipeline
 		{
 			try
 			{
-				IList<ICommand> suspendedCommands = GetCommands(OPERATION_STATE_ENUM.ADM_OS_SUSPENDED);
+				IList<ICommand> suspendedCommands = GetCommands(OPERATION_STATE_ENUM.OPERATION_STATE_SUSPENDED);
 
 				// Retrieve only "adm-WaitingCommandGuid" from not processed approval requests.
 				IEnumerable<AdmSearchResult> notProcessedRequests =
@@ -1627,7 +1627,7 @@ namespace Daldalio.Adaxes.CommandPipeline
                 Guid parentCommandId = GetParentCommandId(args.Command.Id);
                 Dequeue(args.Command);
 			    ICommand suspendingCommand = args.Command.Clone(CloneCommandOptions.None);
-			    suspendingCommand.State = OPERATION_STATE_ENUM.ADM_OS_SUSPENDED;
+			    suspendingCommand.State = OPERATION_STATE_ENUM.OPERATION_STATE_SUSPENDED;
 			    Enqueue(suspendingCommand, expectedCommandId, PipelineProcessor.EndOfPipelinedId, parentCommandId);
 				ChangeExecutionStage(suspendingCommand.Id, CommandExecutionStage.Executed);
 
@@ -1636,7 +1636,7 @@ namespace Daldalio.Adaxes.CommandPipeline
 				return;
 			}
 
-			if (args.Command.State == OPERATION_STATE_ENUM.ADM_OS_SUSPENDED)
+			if (args.Command.State == OPERATION_STATE_ENUM.OPERATION_STATE_SUSPENDED)
 			{
 				// Sync command state change.
 				UpdateCommand(args.Command);
@@ -1646,14 +1646,14 @@ namespace Daldalio.Adaxes.CommandPipeline
 				return;
 			}
 
-			if (args.Command.State == OPERATION_STATE_ENUM.ADM_OS_FAILED)
+			if (args.Command.State == OPERATION_STATE_ENUM.OPERATION_STATE_FAILED_NO_CONTINUE)
 			{
 				ProcessIndirectlyAffectedCommands(args.Command, args.Command);
 				return;
 			}
 
-			if (args.Command.State == OPERATION_STATE_ENUM.ADM_OS_COMPLETED ||
-				args.Command.State == OPERATION_STATE_ENUM.ADM_OS_QUIT)
+			if (args.Command.State == OPERATION_STATE_ENUM.OPERATION_STATE_COMPLETED ||
+				args.Command.State == OPERATION_STATE_ENUM.OPERATION_STATE_FAILED_CAN_CONTINUE)
 			{
 				ProcessWaitingCommands(args.Command);
 				return;
@@ -1674,7 +1674,7 @@ namespace Daldalio.Adaxes.CommandPipeline
 			// Only a failure removes the downstream commands. A suspended command leaves its
 			// waiters queued but still ends any waiting ExecuteChain call with Succeeded set to
 			// false.
-			if (lastProcessedCommand.State == OPERATION_STATE_ENUM.ADM_OS_FAILED)
+			if (lastProcessedCommand.State == OPERATION_STATE_ENUM.OPERATION_STATE_FAILED_NO_CONTINUE)
 			{
 				Dequeue(command);
 			}
@@ -1694,7 +1694,7 @@ namespace Daldalio.Adaxes.CommandPipeline
 			foreach (ICommand command in waitingCommands)
 			{
 				// This will prevent changing Expected commands when current command goes to QUIT state.
-				command.State = OPERATION_STATE_ENUM.ADM_OS_NOT_EXECUTING;
+				command.State = OPERATION_STATE_ENUM.OPERATION_STATE_READY;
 			}
 
 			// Waiters are set to NOT_EXECUTING before this command leaves the queue. A waiter that
@@ -1720,7 +1720,7 @@ namespace Daldalio.Adaxes.CommandPipeline
 		private bool NeedToProcessCommandAsSuspended(ICommand command)
 		{
 			// Create approval request command.
-			if (command.State != OPERATION_STATE_ENUM.ADM_OS_QUIT)
+			if (command.State != OPERATION_STATE_ENUM.OPERATION_STATE_FAILED_CAN_CONTINUE)
 			{
 				return false;
 			}

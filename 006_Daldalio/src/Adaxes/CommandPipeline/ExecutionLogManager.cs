@@ -483,16 +483,16 @@ namespace Daldalio.Adaxes.CommandPipeline
         private void ProcessAsyncCommandQuit(ICommand command, AsyncCommandExecutionInfo executionInfo)
         {
             string commandResultMessage;
-            if (command.State == OPERATION_STATE_ENUM.stateSuccessInternal)
+            if (command.State == OPERATION_STATE_ENUM.OPERATION_STATE_COMPLETED)
             {
                 commandResultMessage = Strings.AsyncCommandExecutedLogSuccessfullyPerformed;
             }
-            else if (command.State == OPERATION_STATE_ENUM.stateInProgressSuspended)
+            else if (command.State == OPERATION_STATE_ENUM.OPERATION_STATE_SUSPENDED)
             {
                 commandResultMessage = Strings.AsyncCommandExecutedLogSuspended;
             }
-            else if (command.State == OPERATION_STATE_ENUM.stateInProgressTimedOut
-                || command.State == OPERATION_STATE_ENUM.stateFailureFatal)
+            else if (command.State == OPERATION_STATE_ENUM.OPERATION_STATE_WAITING
+                || command.State == OPERATION_STATE_ENUM.OPERATION_STATE_FAILED_NO_CONTINUE)
             {
                 commandResultMessage = Strings.AsyncCommandExecutedLogFailed;
             }
@@ -561,8 +561,8 @@ namespace Daldalio.Adaxes.CommandPipeline
                 // and the parents must stay tracked. needRemoveParentCommand is false only in that
                 // case.
                 bool needRemoveParentCommand = !(command.Action is IAdmApprovalRequestInfoAction
-                    && command.State == OPERATION_STATE_ENUM.stateInProgressSuspended);
-                bool needUpdateSyncParentCommands = command.State == OPERATION_STATE_ENUM.stateFailureFatal
+                    && command.State == OPERATION_STATE_ENUM.OPERATION_STATE_SUSPENDED);
+                bool needUpdateSyncParentCommands = command.State == OPERATION_STATE_ENUM.OPERATION_STATE_FAILED_NO_CONTINUE
                     || !needRemoveParentCommand;
 
                 

@@ -509,25 +509,25 @@ namespace Daldalio.Adaxes.CommandPipeline {
 
             OnCommandEvent(SanctionProcessCommand, command);
 
-            if (command.State != OPERATION_STATE_ENUM.ADM_OPERATION_STATE_PROCESSED &&
-                command.State != OPERATION_STATE_ENUM.ADM_OPERATION_STATE_DECLINED) {
+            if (command.State != OPERATION_STATE_ENUM.OPERATION_STATE_FAILED_CAN_CONTINUE &&
+                command.State != OPERATION_STATE_ENUM.OPERATION_STATE_FAILED_NO_CONTINUE) {
                 ProcessCommandImpl(command, Guid.Empty);
             }
 
             if (throwExceptionIfFailed) {
-                if (command.State == OPERATION_STATE_ENUM.ADM_OPERATION_STATE_SUCCESSFULLY_EXECUTED) {
+                if (command.State == OPERATION_STATE_ENUM.OPERATION_STATE_COMPLETED) {
                     return;
                 }
                 // A suspension counts as success only when the command has already executed;
                 // suspension before execution is reported as pending.
-                if (command.State == OPERATION_STATE_ENUM.ADM_OPERATION_STATE_SUSPENDED) {
+                if (command.State == OPERATION_STATE_ENUM.OPERATION_STATE_SUSPENDED) {
                     if (command.ExecutionStage == CommandExecutionStage.Executed) {
                         return;
                     }
                     throw new DirectoryComException(Strings.OperationProcessingSuspendedMsg, ComHresult.E_PENDING);
                 }
-                if (command.State == OPERATION_STATE_ENUM.ADM_OPERATION_STATE_DECLINED ||
-                    command.State == OPERATION_STATE_ENUM.ADM_OPERATION_STATE_PROCESSED) {
+                if (command.State == OPERATION_STATE_ENUM.OPERATION_STATE_FAILED_NO_CONTINUE ||
+                    command.State == OPERATION_STATE_ENUM.OPERATION_STATE_FAILED_CAN_CONTINUE) {
                     if (command.ExecutionStage == CommandExecutionStage.Executed) {
                         return;
                     }
@@ -587,9 +587,9 @@ namespace Daldalio.Adaxes.CommandPipeline {
             }
 
             // Commands that already reached a final state cannot go through the pipeline again.
-            if (command.State == OPERATION_STATE_ENUM.ADM_OPERATION_STATE_SUCCESSFULLY_EXECUTED ||
-                command.State == OPERATION_STATE_ENUM.ADM_OPERATION_STATE_PROCESSED ||
-                command.State == OPERATION_STATE_ENUM.ADM_OPERATION_STATE_DECLINED) {
+            if (command.State == OPERATION_STATE_ENUM.OPERATION_STATE_COMPLETED ||
+                command.State == OPERATION_STATE_ENUM.OPERATION_STATE_FAILED_CAN_CONTINUE ||
+                command.State == OPERATION_STATE_ENUM.OPERATION_STATE_FAILED_NO_CONTINUE) {
                 string stateStr = string.Format(CultureInfo.CurrentCulture, Strings.ErrorExecLogCommandStateIsIncorrectTemplate, command.State);
                 command.ExecutionLog.Add(new AdmExecutionLogEntry(ComHresult.E_INVALIDARG, MessageType.Error, stateStr, Strings.PipelineProcessorName));
                 throw new ArgumentException(string.Format(CultureInfo.CurrentCulture, Strings.ErrorCommandStateIsIncorrectTemplate, command, command.State));
@@ -654,7 +654,7 @@ namespace Daldalio.Adaxes.CommandPipeline {
 
                         // State is reset to new on every entry; a resumed suspended command
                         // therefore starts again as new.
-                        command.State = OPERATION_STATE_ENUM.ADM_OPERATION_STATE_NEW;
+                        command.State = OPERATION_STATE_ENUM.OPERATION_STATE_PROCESSING;
 
                         command.CommandExecuting += commandProcessingDenyingHandler;
 
@@ -673,19 +673,19 @@ namespace Daldalio.Adaxes.CommandPipeline {
                                 // Suspension is handled only when this processor set it, so a
                                 // command that was already suspended does not have its queue
                                 // position moved again.
-                                if (command.State == OPERATION_STATE_ENUM.ADM_OPERATION_STATE_SUSPENDED && oldState != OPERATION_STATE_ENUM.ADM_OPERATION_STATE_SUSPENDED) {
+                                if (command.State == OPERATION_STATE_ENUM.OPERATION_STATE_SUSPENDED && oldState != OPERATION_STATE_ENUM.OPERATION_STATE_SUSPENDED) {
                                     HandleCommandSuspension(command, processorIter.Current);
                                 }
 
-                                if (command.State == OPERATION_STATE_ENUM.ADM_OPERATION_STATE_DECLINED ||
-                                    command.State == OPERATION_STATE_ENUM.ADM_OPERATION_STATE_PROCESSED ||
-                                   command.State == OPERATION_STATE_ENUM.ADM_OPERATION_STATE_SUSPENDED) {
+                                if (command.State == OPERATION_STATE_ENUM.OPERATION_STATE_FAILED_NO_CONTINUE ||
+                                    command.State == OPERATION_STATE_ENUM.OPERATION_STATE_FAILED_CAN_CONTINUE ||
+                                   command.State == OPERATION_STATE_ENUM.OPERATION_STATE_SUSPENDED) {
                                     break;
                                 }
                             }
-                            if (!(command.State == OPERATION_STATE_ENUM.ADM_OPERATION_STATE_DECLINED ||
-                                command.State == OPERATION_STATE_ENUM.ADM_OPERATION_STATE_PROCESSED ||
-                               command.State == OPERATION_STATE_ENUM.ADM_OPERATION_STATE_SUSPENDED)) {
+                            if (!(command.State == OPERATION_STATE_ENUM.OPERATION_STATE_FAILED_NO_CONTINUE ||
+                                command.State == OPERATION_STATE_ENUM.OPERATION_STATE_FAILED_CAN_CONTINUE ||
+                               command.State == OPERATION_STATE_ENUM.OPERATION_STATE_SUSPENDED)) {
                                 try {
                                     command.CommandExecuting -= commandProcessingDenyingHandler;
 
@@ -694,8 +694,8 @@ namespace Daldalio.Adaxes.CommandPipeline {
                                     // A processed or declined state after Execute means nothing
                                     // was applied, so the stage goes back to NotExecuted and
                                     // post-processors are checked against that stage.
-                                    if (command.State == OPERATION_STATE_ENUM.ADM_OPERATION_STATE_PROCESSED ||
-                                        command.State == OPERATION_STATE_ENUM.ADM_OPERATION_STATE_DECLINED) {
+                                    if (command.State == OPERATION_STATE_ENUM.OPERATION_STATE_FAILED_CAN_CONTINUE ||
+                                        command.State == OPERATION_STATE_ENUM.OPERATION_STATE_FAILED_NO_CONTINUE) {
                                         command.ExecutionStage = CommandExecutionStage.NotExecuted;
                                     } else {
                                         command.ExecutionStage = CommandExecutionStage.Executed;
@@ -718,16 +718,16 @@ namespace Daldalio.Adaxes.CommandPipeline {
                                 HandleCommandProcessingException(e, command, processorIter.Current);
                             }
 
-                            if (command.State == OPERATION_STATE_ENUM.ADM_OPERATION_STATE_SUSPENDED && oldState != OPERATION_STATE_ENUM.ADM_OPERATION_STATE_SUSPENDED) {
+                            if (command.State == OPERATION_STATE_ENUM.OPERATION_STATE_SUSPENDED && oldState != OPERATION_STATE_ENUM.OPERATION_STATE_SUSPENDED) {
                                 HandleCommandSuspension(command, processorIter.Current);
                             }
 
                             // Post-processing may not undo a declined, processed or suspended
                             // state set earlier; such a change is logged and reverted to the state
                             // before this processor ran.
-                            if ((oldState == OPERATION_STATE_ENUM.ADM_OPERATION_STATE_DECLINED && command.State != OPERATION_STATE_ENUM.ADM_OPERATION_STATE_DECLINED) ||
-                                (oldState == OPERATION_STATE_ENUM.ADM_OPERATION_STATE_PROCESSED && command.State != OPERATION_STATE_ENUM.ADM_OPERATION_STATE_PROCESSED) ||
-                                (oldState == OPERATION_STATE_ENUM.ADM_OPERATION_STATE_SUSPENDED && command.State != OPERATION_STATE_ENUM.ADM_OPERATION_STATE_SUSPENDED)) {
+                            if ((oldState == OPERATION_STATE_ENUM.OPERATION_STATE_FAILED_NO_CONTINUE && command.State != OPERATION_STATE_ENUM.OPERATION_STATE_FAILED_NO_CONTINUE) ||
+                                (oldState == OPERATION_STATE_ENUM.OPERATION_STATE_FAILED_CAN_CONTINUE && command.State != OPERATION_STATE_ENUM.OPERATION_STATE_FAILED_CAN_CONTINUE) ||
+                                (oldState == OPERATION_STATE_ENUM.OPERATION_STATE_SUSPENDED && command.State != OPERATION_STATE_ENUM.OPERATION_STATE_SUSPENDED)) {
                                 Logger.Log(LogMessagesService.WarningProcessorSetIncorrectCommandState, new object[] { processorIter.Current.Name, command.State, command, oldState });
                                 command.State = oldState;
                             }
@@ -736,17 +736,17 @@ namespace Daldalio.Adaxes.CommandPipeline {
                         }
                         // A command no processor stopped and that executed ends as successfully
                         // executed; declined, processed and suspended states are kept.
-                        if (command.State == OPERATION_STATE_ENUM.ADM_OPERATION_STATE_NEW) {
-                            command.State = OPERATION_STATE_ENUM.ADM_OPERATION_STATE_SUCCESSFULLY_EXECUTED;
+                        if (command.State == OPERATION_STATE_ENUM.OPERATION_STATE_PROCESSING) {
+                            command.State = OPERATION_STATE_ENUM.OPERATION_STATE_COMPLETED;
                         }
                     } catch (DelayCommandException e) {
                         command.ExecutionLog.Add(new AdmExecutionLogEntry(ComHresult.S_OK, MessageType.Information, e.Message, null));
-                        if (command.State == OPERATION_STATE_ENUM.ADM_OPERATION_STATE_NEW) {
-                            command.State = OPERATION_STATE_ENUM.ADM_OPERATION_STATE_SUCCESSFULLY_EXECUTED;
+                        if (command.State == OPERATION_STATE_ENUM.OPERATION_STATE_PROCESSING) {
+                            command.State = OPERATION_STATE_ENUM.OPERATION_STATE_COMPLETED;
                         }
                         throw;
                     } catch (Exception e) {
-                        command.State = OPERATION_STATE_ENUM.ADM_OPERATION_STATE_DECLINED;
+                        command.State = OPERATION_STATE_ENUM.OPERATION_STATE_FAILED_NO_CONTINUE;
                         Logger.Log(LogMessagesService.ErrorUnhandledExceptionThrownWhileProcessingCommand, new LogMessageOptions() { Exception = e });
                         string message = string.Format(CultureInfo.CurrentCulture, Strings.ExecutionLogErrorUnhandledExceptionThrownWhileProcessingCommandTemplate, e);
                         command.ExecutionLog.Add(new AdmExecutionLogEntry(ComHresult.E_UNEXPECTED, MessageType.Error, message, Strings.PipelineProcessorName));
@@ -778,12 +778,12 @@ namespace Daldalio.Adaxes.CommandPipeline {
         /// them.
         /// </summary>
         private static void CorrectCommandAfterProcessing(ICommand command, ICommandProcessor processor, CommandExecutionStage expectedExecStage) {
-            if ( command.State == OPERATION_STATE_ENUM.ADM_OPERATION_STATE_SCHEDULED ||
-                 command.State == OPERATION_STATE_ENUM.ADM_OPERATION_STATE_SUCCESSFULLY_EXECUTED ||
-                 command.State == OPERATION_STATE_ENUM.ADM_OPERATION_STATE_UNINITIALIZED) {
+            if ( command.State == OPERATION_STATE_ENUM.OPERATION_STATE_WAITING ||
+                 command.State == OPERATION_STATE_ENUM.OPERATION_STATE_COMPLETED ||
+                 command.State == OPERATION_STATE_ENUM.OPERATION_STATE_READY) {
 
-                Logger.Log(LogMessagesService.WarningProcessorSetIncorrectCommandState, new object[] { processor.Name, command.State, command, OPERATION_STATE_ENUM.ADM_OPERATION_STATE_NEW });
-                command.State = OPERATION_STATE_ENUM.ADM_OPERATION_STATE_NEW;
+                Logger.Log(LogMessagesService.WarningProcessorSetIncorrectCommandState, new object[] { processor.Name, command.State, command, OPERATION_STATE_ENUM.OPERATION_STATE_PROCESSING });
+                command.State = OPERATION_STATE_ENUM.OPERATION_STATE_PROCESSING;
             }
 
             if (command.ExecutionStage != expectedExecStage) {
@@ -797,8 +797,8 @@ namespace Daldalio.Adaxes.CommandPipeline {
         /// it is already declined.
         /// </summary>
         private static void HandleCommandProcessingException(Exception e, ICommand command, ICommandProcessor processor) {
-            if (command.State != OPERATION_STATE_ENUM.ADM_OPERATION_STATE_DECLINED) {
-                command.State = OPERATION_STATE_ENUM.ADM_OPERATION_STATE_PROCESSED;
+            if (command.State != OPERATION_STATE_ENUM.OPERATION_STATE_FAILED_NO_CONTINUE) {
+                command.State = OPERATION_STATE_ENUM.OPERATION_STATE_FAILED_CAN_CONTINUE;
             }
 
             COMException e1 = e as COMException;

@@ -91,7 +91,7 @@ namespace Daldalio.Adaxes.CommandPipeline
         {
             if (e.Command.Id == this.command.Id)
             {
-                if (e.Command.State == OPERATION_STATE_ENUM.ADS_ADMINOPS_SUSPENDED)
+                if (e.Command.State == OPERATION_STATE_ENUM.OPERATION_STATE_SUSPENDED)
                 {
                     // Recorded so a later quit of the same command can tell it was resumed after
                     // suspension and complete asynchronously.
@@ -133,7 +133,7 @@ namespace Daldalio.Adaxes.CommandPipeline
                     }
                 }
 
-                if (e.Command.State == OPERATION_STATE_ENUM.ADS_ADMINOPS_FAILED)
+                if (e.Command.State == OPERATION_STATE_ENUM.OPERATION_STATE_FAILED_NO_CONTINUE)
                 {
                     // If one of the expected commands failed, then
                     // the parent command should be signalled as faled too.
@@ -144,7 +144,7 @@ namespace Daldalio.Adaxes.CommandPipeline
 
                     this.SetCommandResult(operationInfo, executeCompleteAsync: true);
                 }
-                else if (e.Command.State == OPERATION_STATE_ENUM.ADS_ADMINOPS_SUSPENDED)
+                else if (e.Command.State == OPERATION_STATE_ENUM.OPERATION_STATE_SUSPENDED)
                 {
                     // Suspended command could be in the cache.
                     var expectedIds = GetExpectedCommandIds(e.Command.Id);

@@ -136,7 +136,7 @@ namespace Daldalio.Adaxes.CustomCommands
             MessageType.Error,
             exc.Message,
             String.Empty));
-        command.State = OPERATION_STATE_ENUM.OS_FAILED;
+        command.State = OPERATION_STATE_ENUM.OPERATION_STATE_FAILED_NO_CONTINUE;
         return;
       }
       IAdmCustomCommand customCommand = 
@@ -167,7 +167,7 @@ namespace Daldalio.Adaxes.CustomCommands
               MessageType.Error,
               exc.Message,
               String.Empty));
-          command.State = OPERATION_STATE_ENUM.OS_FAILED;
+          command.State = OPERATION_STATE_ENUM.OPERATION_STATE_FAILED_NO_CONTINUE;
 
           return;
         }

@@ -913,7 +913,7 @@ namespace Daldalio.Adaxes.Licensing
 
 			// Denies the client command and adds the termination reason to its execution log as an
 			// error.
-			args.Command.State = Daldalio.Adaxes.Interop.OPERATION_STATE_ENUM.ADM_OPERATION_STATE_DENIED;
+			args.Command.State = Daldalio.Adaxes.Interop.OPERATION_STATE_ENUM.OPERATION_STATE_FAILED_NO_CONTINUE;
 
 			AdmExecutionLogEntry execLogEntry = new AdmExecutionLogEntry(
 				unchecked((int)0x80004025), MessageType.Error, reason, string.Empty);

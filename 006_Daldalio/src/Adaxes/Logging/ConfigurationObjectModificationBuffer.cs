@@ -295,19 +295,19 @@ internal class ConfigurationObjectModificationBuffer
 
         public AdmLogRecord ToLogRecord()
         {
-            OPERATION_STATE_ENUM state = OPERATION_STATE_ENUM.ADM_OPERATION_STATE_SUCCEEDED;
+            OPERATION_STATE_ENUM state = OPERATION_STATE_ENUM.OPERATION_STATE_COMPLETED;
 
             var executionLog = new AdmExecutionLogEntryCollection();
             foreach (var commandInfo in modificationCommands)
             {
                 // Once the combined state leaves Succeeded, later commands no longer change it, so
                 // the first non-success state in insertion order wins.
-                if (state == OPERATION_STATE_ENUM.ADM_OPERATION_STATE_SUCCEEDED)
+                if (state == OPERATION_STATE_ENUM.OPERATION_STATE_COMPLETED)
                 {
                     // Combined state is overridden with more significant state of the modifications
-                    if (commandInfo.State == OPERATION_STATE_ENUM.ADM_OPERATION_STATE_FAILED
-                        || commandInfo.State == OPERATION_STATE_ENUM.ADM_OPERATION_STATE_WARNINGS
-                        || commandInfo.State == OPERATION_STATE_ENUM.ADM_OPERATION_STATE_INFORM)
+                    if (commandInfo.State == OPERATION_STATE_ENUM.OPERATION_STATE_FAILED_NO_CONTINUE
+                        || commandInfo.State == OPERATION_STATE_ENUM.OPERATION_STATE_FAILED_CAN_CONTINUE
+                        || commandInfo.State == OPERATION_STATE_ENUM.OPERATION_STATE_SUSPENDED)
                     {
                         state = commandInfo.State;
                     }
@@ -345,16 +345,16 @@ internal class ConfigurationObjectModificationBuffer
 			// state gets code 1 with Success type.
 			switch (commandInfo.State)
             {
-				case OPERATION_STATE_ENUM.ADM_OPERATION_STATE_INFORM:
+				case OPERATION_STATE_ENUM.OPERATION_STATE_SUSPENDED:
                     errCode = unchecked((int)0x8000000A);
                     msgType = MessageType.Information;
 					break;
-				case OPERATION_STATE_ENUM.ADM_OPERATION_STATE_SUCCEEDED:
+				case OPERATION_STATE_ENUM.OPERATION_STATE_COMPLETED:
                     errCode = 0;
 					msgType = MessageType.Success;
 					break;
-                case OPERATION_STATE_ENUM.ADM_OPERATION_STATE_WARNINGS:
-				case OPERATION_STATE_ENUM.ADM_OPERATION_STATE_FAILED:
+                case OPERATION_STATE_ENUM.OPERATION_STATE_FAILED_CAN_CONTINUE:
+				case OPERATION_STATE_ENUM.OPERATION_STATE_FAILED_NO_CONTINUE:
                     errCode = unchecked((int)0x80004005);
 					msgType = MessageType.Error;
 					break;

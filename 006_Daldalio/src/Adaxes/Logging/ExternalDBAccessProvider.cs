@@ -149,6 +149,6 @@ internal abstract class ExternalDBAccessProvider : DBAccessProvider, IExternalDB
 		// An all-zero initiator Guid marks this initiator as not fully described for the initiator
 		// cache.
 		AdmInitiator initiator = new AdmInitiator(new AdsPath("Adaxes", null, initiatorSid).ToString(), initiatorSid.ToString(), null, array, Guid.Empty.ToByteArray());
-		return new AdmLogRecord(DateTime.Today, DateTime.Today.AddMinutes(1.0), newGuid.ToByteArray(), initiator, CommandSender.Service.ToString(), new string[1] { "set properties" }, "<root>Fake Description</root>", OPERATION_STATE_ENUM.ADM_OPERATION_STATE_DIAGNOSTIC, new AdmExecutionLogEntryCollection(), newGuid.ToString(), null, AdaxesEnvironment.CurrentComputerDnsFullyQualifiedName, new OperationReasonInfo("Fake operation reason", "Fake operation reason label"));
+		return new AdmLogRecord(DateTime.Today, DateTime.Today.AddMinutes(1.0), newGuid.ToByteArray(), initiator, CommandSender.Service.ToString(), new string[1] { "set properties" }, "<root>Fake Description</root>", OPERATION_STATE_ENUM.OPERATION_STATE_COMPLETED, new AdmExecutionLogEntryCollection(), newGuid.ToString(), null, AdaxesEnvironment.CurrentComputerDnsFullyQualifiedName, new OperationReasonInfo("Fake operation reason", "Fake operation reason label"));
 	}
 }

@@ -499,14 +499,14 @@ namespace Daldalio.Adaxes.Logging
                 state = command.State;
                 // Cancelled commands are logged as failed, since the log record only distinguishes
                 // the remaining states.
-                if (state == OPERATION_STATE_ENUM.OPERATION_STATE_CANCELLED)
+                if (state == OPERATION_STATE_ENUM.OPERATION_STATE_CANCELED)
                 {
-                    state = OPERATION_STATE_ENUM.OPERATION_STATE_FAILED;
+                    state = OPERATION_STATE_ENUM.OPERATION_STATE_FAILED_NO_CONTINUE;
                 }
                 else if (state == OPERATION_STATE_ENUM.OPERATION_STATE_COMPLETED &&
                          command.ExecutionStage == CommandExecutionStage.Executed)
                 {
-                    state = OPERATION_STATE_ENUM.OPERATION_STATE_FAILED;
+                    state = OPERATION_STATE_ENUM.OPERATION_STATE_FAILED_NO_CONTINUE;
                 }
             }
 

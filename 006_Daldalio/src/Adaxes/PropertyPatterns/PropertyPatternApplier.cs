@@ -1142,7 +1142,7 @@ namespace Daldalio.Adaxes.PropertyPatterns
         {
             // Failure is recorded as a state plus a log entry and not as an exception. Checking
             // continues, so all violations are reported together.
-            command.State = OPERATION_STATE_ENUM.OPERATION_STATE_FAILED_TO_EXEC;
+            command.State = OPERATION_STATE_ENUM.OPERATION_STATE_FAILED_NO_CONTINUE;
             AdmExecutionLogEntry logEntry = new AdmExecutionLogEntry(
                 ComHresult.FromWin32(8239), MessageType.Error, message, PropertyPatternsCommandProcessor.Name);
 

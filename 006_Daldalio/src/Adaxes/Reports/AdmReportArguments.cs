@@ -606,7 +606,7 @@ public class AdmReportArguments : AdmMarshalByRefObject, IReportArguments
         // null scope.
         if (!reader.IsEmptyElement)
         {
-            var s = new AdmReportScope(ADM_REPORTSCOPETYPE_ENUM.ADM_REPORTSCOPETYPE_DIRECTORYSUBTREE);
+            var s = new AdmReportScope(ADM_REPORTSCOPETYPE_ENUM.ADM_REPORTSCOPETYPE_LOCATION);
             s.ReadXml(reader);
             scope = s;
         }

@@ -133,18 +133,18 @@ namespace Daldalio.Adaxes.Reports
             // to be set before a chart is created.
             switch (typeArg)
             {
-                case ADM_REPORTCHARTTYPE_ENUM.ADM_REPORTCHART_OneItem:
-                case ADM_REPORTCHARTTYPE_ENUM.ADM_REPORTCHART_IncrementalItems:
+                case ADM_REPORTCHARTTYPE_ENUM.ADM_REPORTCHARTTYPE_PIE:
+                case ADM_REPORTCHARTTYPE_ENUM.ADM_REPORTCHARTTYPE_BAR:
                     return new AdmReportChartMultiItem(
                         typeArg,
                         this.Generator.Columns,
                         this.clientContext,
                         this.pipelined);
-                case ADM_REPORTCHARTTYPE_ENUM.ADM_REPORTCHART_StackedBar:
+                case ADM_REPORTCHARTTYPE_ENUM.ADM_REPORTCHARTTYPE_TOPRECORDS:
                     return new AdmReportChartTopRecords(this.Generator.Columns,
                                                         this.clientContext,
                                                         this.pipelined);
-                case ADM_REPORTCHARTTYPE_ENUM.ADM_REPORTCHART_Count:
+                case ADM_REPORTCHARTTYPE_ENUM.ADM_REPORTCHARTTYPE_TOTALCOUNT:
                     return new AdmReportChartTotalCount(this.Generator.Columns,
                                                         this.clientContext, this.pipelined);
                 default:
@@ -157,11 +157,11 @@ namespace Daldalio.Adaxes.Reports
         {
             switch (typeArg)
             {
-                case ADM_REPORTGENERATORTYPE_ENUM.ADM_REPORTGEN_Search:
+                case ADM_REPORTGENERATORTYPE_ENUM.ADM_REPORTGENERATORTYPE_SEARCH:
                     return new AdmReportGeneratorSearch(this);
-                case ADM_REPORTGENERATORTYPE_ENUM.ADM_REPORTGEN_Script:
+                case ADM_REPORTGENERATORTYPE_ENUM.ADM_REPORTGENERATORTYPE_SCRIPT:
                     return new AdmReportGeneratorScript(this);
-                case ADM_REPORTGENERATORTYPE_ENUM.ADM_REPORTGEN_Event:
+                case ADM_REPORTGENERATORTYPE_ENUM.ADM_REPORTGENERATORTYPE_PROXY:
                     return new AdmReportGeneratorProxy(this);
                 default:
                     throw new System.ArgumentOutOfRangeException(nameof(typeArg));
@@ -187,7 +187,7 @@ namespace Daldalio.Adaxes.Reports
                 AdmReportGeneratorBase.ReadType(reportArg);
 
             if (generatorType !=
-                ADM_REPORTGENERATORTYPE_ENUM.ADM_REPORTGEN_UseDefault)
+                ADM_REPORTGENERATORTYPE_ENUM.ADM_REPORTGENERATORTYPE_UNDEFINED)
             {
                 generator = ((IAdmReportConfiguration)this).CreateGenerator(generatorType);
                 ((ISerializableReportConfigSection)generator).Deserialize(reportArg);
@@ -210,7 +210,7 @@ namespace Daldalio.Adaxes.Reports
             // chart from an earlier Load.
             this.chart = null;
             ADM_REPORTCHARTTYPE_ENUM chartType = AdmReportChartBase.ReadType(reportArg);
-            if (chartType != ADM_REPORTCHARTTYPE_ENUM.ADM_REPORTCHART_UseDefault)
+            if (chartType != ADM_REPORTCHARTTYPE_ENUM.ADM_REPORTCHARTTYPE_UNDEFINED)
             {
                 this.chart = ((IAdmReportConfiguration)this).CreateChart(chartType);
                 ((ISerializableReportConfigSection)this.chart).Deserialize(reportArg);

@@ -111,7 +111,7 @@ namespace Daldalio.Adaxes.Reports
 			}
 		}
 
-		private ADM_REPORTCUSTOMCOLUMNGENERATIONTYPE_ENUM valueGenerationType = ADM_REPORTCUSTOMCOLUMNGENERATIONTYPE_ENUM.ADM_REPORTCUSTOMCOLUMNGENERATIONTYPE_CONFIGURATION_ITEM;
+		private ADM_REPORTCUSTOMCOLUMNGENERATIONTYPE_ENUM valueGenerationType = ADM_REPORTCUSTOMCOLUMNGENERATIONTYPE_ENUM.ADM_REPORTCUSTOMCOLUMNGENERATIONTYPE_TEMPLATE;
 
 		/// <inheritdoc/>
 		public String Template
@@ -358,9 +358,9 @@ namespace Daldalio.Adaxes.Reports
 
 				return GenerateValuesBasedOnScript(itemIDsArg, itemsArg, argumentsArg, throwExceptionArg);
 			}
-			else if (this.ValueGenerationType == ADM_REPORTCUSTOMCOLUMNGENERATIONTYPE_ENUM.ADM_REPORTCUSTOMCOLUMNGENERATIONTYPE_CONFIGURATION_ITEM)
+			else if (this.ValueGenerationType == ADM_REPORTCUSTOMCOLUMNGENERATIONTYPE_ENUM.ADM_REPORTCUSTOMCOLUMNGENERATIONTYPE_TEMPLATE)
 				return GenerateValuesBasedOnTemplate(itemIDsArg, itemsArg, argumentsArg);
-			else if (this.ValueGenerationType == ADM_REPORTCUSTOMCOLUMNGENERATIONTYPE_ENUM.ADM_REPORTCUSTOMCOLUMNGENERATIONTYPE_HARDCODED)
+			else if (this.ValueGenerationType == ADM_REPORTCUSTOMCOLUMNGENERATIONTYPE_ENUM.ADM_REPORTCUSTOMCOLUMNGENERATIONTYPE_NONE)
 				return new object[itemIDsArg.Length];
 			else
 				throw new ArgumentException(ReportStrings.ErrorUnknownColumnValueGenerationType);
@@ -666,17 +666,17 @@ namespace Daldalio.Adaxes.Reports
 					type = typeof(int);
 					break;
 					
-				case ADM_REPORTCUSTOMCOLUMNTYPE_ENUM.ADM_REPORTCUSTOMCOLUMNTYPE_DATE:
+				case ADM_REPORTCUSTOMCOLUMNTYPE_ENUM.ADM_REPORTCUSTOMCOLUMNTYPE_DATETIME:
 					syntax = Syntax.Date;
 					type = typeof(DateTime);
 					break;
 					
-				case ADM_REPORTCUSTOMCOLUMNTYPE_ENUM.ADM_REPORTCUSTOMCOLUMNTYPE_TIMESPAN:
+				case ADM_REPORTCUSTOMCOLUMNTYPE_ENUM.ADM_REPORTCUSTOMCOLUMNTYPE_TIMESTAMP:
 					syntax = Syntax.Timestamp;
 					type = typeof(long);
 					break;
 					
-				case ADM_REPORTCUSTOMCOLUMNTYPE_ENUM.ADM_REPORTCUSTOMCOLUMNTYPE_YESNO:
+				case ADM_REPORTCUSTOMCOLUMNTYPE_ENUM.ADM_REPORTCUSTOMCOLUMNTYPE_BOOL:
 					syntax = Syntax.Boolean;
 					type = typeof(bool);
 					break;

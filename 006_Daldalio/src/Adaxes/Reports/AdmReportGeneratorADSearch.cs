@@ -472,7 +472,7 @@ namespace Daldalio.Adaxes.Reports
         {
             get
             {
-                return ADM_REPORTGENERATORTYPE_ENUM.ADM_REPORTGENERATOR_ADSSEARCH;
+                return ADM_REPORTGENERATORTYPE_ENUM.ADM_REPORTGENERATORTYPE_SEARCH;
             }
         }
 

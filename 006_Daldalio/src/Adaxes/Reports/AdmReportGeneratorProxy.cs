@@ -50,7 +50,7 @@ namespace Daldalio.Adaxes.Reports
             baseReportGenerator = null;
             baseReportId = string.Empty;
 
-            components = ADM_REPORTGENERATORPROXYCOMPONENT_ENUM.adm_None;
+            components = ADM_REPORTGENERATORPROXYCOMPONENT_ENUM.ADM_REPORTGENERATORPROXYCOMPONENT_NONE;
             parameterOverrideOptions = null;
         }
 
@@ -190,7 +190,7 @@ namespace Daldalio.Adaxes.Reports
 
         internal static ADM_REPORTGENERATORPROXYCOMPONENT_ENUM ReadComponents(IAdmObject report)
         {
-            return AdsiHelper.GetAttributeValue<ADM_REPORTGENERATORPROXYCOMPONENT_ENUM>(report, "adm-ProxyReportComponents", ADM_REPORTGENERATORPROXYCOMPONENT_ENUM.adm_None, false);
+            return AdsiHelper.GetAttributeValue<ADM_REPORTGENERATORPROXYCOMPONENT_ENUM>(report, "adm-ProxyReportComponents", ADM_REPORTGENERATORPROXYCOMPONENT_ENUM.ADM_REPORTGENERATORPROXYCOMPONENT_NONE, false);
         }
 
         internal static string ReadBaseReportId(IAdmObject report)
@@ -266,7 +266,7 @@ namespace Daldalio.Adaxes.Reports
         {
             get
             {
-                return ADM_REPORTGENERATORTYPE_ENUM.adm_Proxy;
+                return ADM_REPORTGENERATORTYPE_ENUM.ADM_REPORTGENERATORTYPE_PROXY;
             }
         }
 
@@ -277,8 +277,8 @@ namespace Daldalio.Adaxes.Reports
                 // Each flag in Components says this proxy supplies that part itself. When the flag
                 // is cleared, the part comes from the base report, or is null if the base report
                 // cannot be resolved.
-                if ((Components & ADM_REPORTGENERATORPROXYCOMPONENT_ENUM.adm_Scopes) ==
-                        ADM_REPORTGENERATORPROXYCOMPONENT_ENUM.adm_Scopes)
+                if ((Components & ADM_REPORTGENERATORPROXYCOMPONENT_ENUM.ADM_REPORTGENERATORPROXYCOMPONENT_SCOPE) ==
+                        ADM_REPORTGENERATORPROXYCOMPONENT_ENUM.ADM_REPORTGENERATORPROXYCOMPONENT_SCOPE)
                 {
                     return base.Scopes;
                 }
@@ -303,8 +303,8 @@ namespace Daldalio.Adaxes.Reports
                 // written onto them in place.
                 Interop.Adsi.Reports.IAdmReportParameter[] parameters = generator.Parameters;
 
-                if ((Components & ADM_REPORTGENERATORPROXYCOMPONENT_ENUM.adm_Parameters) ==
-                    ADM_REPORTGENERATORPROXYCOMPONENT_ENUM.adm_Parameters)
+                if ((Components & ADM_REPORTGENERATORPROXYCOMPONENT_ENUM.ADM_REPORTGENERATORPROXYCOMPONENT_PARAMETERS) ==
+                    ADM_REPORTGENERATORPROXYCOMPONENT_ENUM.ADM_REPORTGENERATORPROXYCOMPONENT_PARAMETERS)
                 {
                     Interop.Adsi.Parameters.IAdmParameterOverrideOptions[] options = this.parameterOverrideOptions;
                     // Overrides apply only when the Parameters flag is set and both arrays are
@@ -339,8 +339,8 @@ namespace Daldalio.Adaxes.Reports
         {
             get
             {
-                if ((Components & ADM_REPORTGENERATORPROXYCOMPONENT_ENUM.adm_ResultColumns) ==
-                        ADM_REPORTGENERATORPROXYCOMPONENT_ENUM.adm_ResultColumns)
+                if ((Components & ADM_REPORTGENERATORPROXYCOMPONENT_ENUM.ADM_REPORTGENERATORPROXYCOMPONENT_COLUMNS) ==
+                        ADM_REPORTGENERATORPROXYCOMPONENT_ENUM.ADM_REPORTGENERATORPROXYCOMPONENT_COLUMNS)
                 {
                     return base.Columns;
                 }
@@ -355,8 +355,8 @@ namespace Daldalio.Adaxes.Reports
         {
             get
             {
-                if ((Components & ADM_REPORTGENERATORPROXYCOMPONENT_ENUM.adm_ResultChart) ==
-                        ADM_REPORTGENERATORPROXYCOMPONENT_ENUM.adm_ResultChart)
+                if ((Components & ADM_REPORTGENERATORPROXYCOMPONENT_ENUM.ADM_REPORTGENERATORPROXYCOMPONENT_CHART) ==
+                        ADM_REPORTGENERATORPROXYCOMPONENT_ENUM.ADM_REPORTGENERATORPROXYCOMPONENT_CHART)
                 {
                     return base.Chart;
                 }
@@ -371,8 +371,8 @@ namespace Daldalio.Adaxes.Reports
         {
             get
             {
-                if ((Components & ADM_REPORTGENERATORPROXYCOMPONENT_ENUM.adm_RelatedReports) ==
-                        ADM_REPORTGENERATORPROXYCOMPONENT_ENUM.adm_RelatedReports)
+                if ((Components & ADM_REPORTGENERATORPROXYCOMPONENT_ENUM.ADM_REPORTGENERATORPROXYCOMPONENT_RELATEDREPORTS) ==
+                        ADM_REPORTGENERATORPROXYCOMPONENT_ENUM.ADM_REPORTGENERATORPROXYCOMPONENT_RELATEDREPORTS)
                 {
                     return base.RelatedReports;
                 }
@@ -387,8 +387,8 @@ namespace Daldalio.Adaxes.Reports
         {
             get
             {
-                if ((Components & ADM_REPORTGENERATORPROXYCOMPONENT_ENUM.adm_RelatedReports) ==
-                        ADM_REPORTGENERATORPROXYCOMPONENT_ENUM.adm_RelatedReports)
+                if ((Components & ADM_REPORTGENERATORPROXYCOMPONENT_ENUM.ADM_REPORTGENERATORPROXYCOMPONENT_RELATEDREPORTS) ==
+                        ADM_REPORTGENERATORPROXYCOMPONENT_ENUM.ADM_REPORTGENERATORPROXYCOMPONENT_RELATEDREPORTS)
                 {
                     return base.GenerateOnOpen;
                 }
@@ -638,7 +638,7 @@ namespace Daldalio.Adaxes.Reports
                     {
                         // A match that is not a proxy report does not reuse another report's
                         // definition, so it does not count as a loop.
-                        if (AdsiHelper.GetAttributeValue<ADM_REPORTGENERATORTYPE_ENUM>(dependentReport, "adm-ReportGeneratorType", default(ADM_REPORTGENERATORTYPE_ENUM), false) == ADM_REPORTGENERATORTYPE_ENUM.adm_Proxy)
+                        if (AdsiHelper.GetAttributeValue<ADM_REPORTGENERATORTYPE_ENUM>(dependentReport, "adm-ReportGeneratorType", default(ADM_REPORTGENERATORTYPE_ENUM), false) == ADM_REPORTGENERATORTYPE_ENUM.ADM_REPORTGENERATORTYPE_PROXY)
                         {
                             string reportName = ((Interop.Adsi.Reports.IAdmReport)(object)Config.Report).ReportName;
                             string baseReportName = ((Interop.Adsi.Reports.IAdmReport)(object)baseReportCandidate).ReportName;

@@ -448,14 +448,14 @@ namespace Daldalio.Adaxes.Reports
           case ADM_REPORTSCOPETYPE_ENUM.ADM_REPORTSCOPETYPE_LOCATION:
             InitLocationSearcher(searcher, baseObjectsInfo);
             break;
-          case ADM_REPORTSCOPETYPE_ENUM.ADM_REPORTSCOPETYPE_SPECIFIC_OBJECTS:
+          case ADM_REPORTSCOPETYPE_ENUM.ADM_REPORTSCOPETYPE_SPECIFICOBJECTS:
             InitSpecificObjectsSearcher(searcher, baseObjectsInfo);
             break;
-          case ADM_REPORTSCOPETYPE_ENUM.ADM_REPORTSCOPETYPE_MANAGED_OBJECTS:
+          case ADM_REPORTSCOPETYPE_ENUM.ADM_REPORTSCOPETYPE_MANAGEDOBJECTS:
             InitGuidAttributeBasedSearcher(
               searcher, arguments, baseObjectsInfo, "adm-ManagedObjectsGuid");
             break;
-          case ADM_REPORTSCOPETYPE_ENUM.ADM_REPORTSCOPETYPE_USER_SUBORDINATES:
+          case ADM_REPORTSCOPETYPE_ENUM.ADM_REPORTSCOPETYPE_SUBORDINATES:
             InitGuidAttributeBasedSearcher(
               searcher,
               arguments,
@@ -463,7 +463,7 @@ namespace Daldalio.Adaxes.Reports
               "adm-SubordinatesGuid",
               "adm-DirectSubordinatesGuid");
             break;
-          case ADM_REPORTSCOPETYPE_ENUM.ADM_REPORTSCOPETYPE_GROUP_MEMBERS:
+          case ADM_REPORTSCOPETYPE_ENUM.ADM_REPORTSCOPETYPE_GROUPMEMBERS:
             InitGuidAttributeBasedSearcher(
               searcher,
               arguments,
@@ -471,7 +471,7 @@ namespace Daldalio.Adaxes.Reports
               "adm-MembersGuid",
               "adm-DirectMembersGuid");
             break;
-          case ADM_REPORTSCOPETYPE_ENUM.ADM_REPORTSCOPETYPE_BUSINESSUNIT:
+          case ADM_REPORTSCOPETYPE_ENUM.ADM_REPORTSCOPETYPE_BUSINESSUNITMEMBERS:
             InitGuidAttributeBasedSearcher(
               searcher, arguments, baseObjectsInfo, "adm-BusinessUnitMembersGuid");
             break;
@@ -538,7 +538,7 @@ namespace Daldalio.Adaxes.Reports
       this.useSpecificBaseObject = false;
 
       bool isBusinessUnit =
-        (this.Type == ADM_REPORTSCOPETYPE_ENUM.ADM_REPORTSCOPETYPE_BUSINESSUNIT);
+        (this.Type == ADM_REPORTSCOPETYPE_ENUM.ADM_REPORTSCOPETYPE_BUSINESSUNITMEMBERS);
 
       if (reader.ReadToDescendant(xmlElementSpecificBaseObject))
       {
@@ -593,7 +593,7 @@ namespace Daldalio.Adaxes.Reports
       this.selectObjectParams = SelectObjectParametersSerializer.Deserialize(reader);
       // A business unit scope always narrows selection to business unit objects. The stored
       // criteria are combined with AND, whatever was saved.
-      if (this.Type == ADM_REPORTSCOPETYPE_ENUM.ADM_REPORTSCOPETYPE_BUSINESSUNIT)
+      if (this.Type == ADM_REPORTSCOPETYPE_ENUM.ADM_REPORTSCOPETYPE_BUSINESSUNITMEMBERS)
       {
         var businessUnitCriteria = (IAdmCriteria)new Criteria()
           .AddType("adm-BusinessUnit", null);
@@ -646,7 +646,7 @@ namespace Daldalio.Adaxes.Reports
                                     ObjectReference = this.specificBaseObject
                                   };
 
-      bool isBusinessUnit = (this.Type == ADM_REPORTSCOPETYPE_ENUM.ADM_REPORTSCOPETYPE_BUSINESSUNIT);
+      bool isBusinessUnit = (this.Type == ADM_REPORTSCOPETYPE_ENUM.ADM_REPORTSCOPETYPE_BUSINESSUNITMEMBERS);
       AdmPredefinedObject.WriteXml(writer, wrappedSpecificObject, isBusinessUnit);
       writer.WriteEndElement();
 
@@ -943,7 +943,7 @@ namespace Daldalio.Adaxes.Reports
 
         // For a business unit, membership rules may contain per-user references; giving the
         // recipient first makes the member GUIDs resolve for that user.
-        if (this.Type == ADM_REPORTSCOPETYPE_ENUM.ADM_REPORTSCOPETYPE_BUSINESSUNIT &&
+        if (this.Type == ADM_REPORTSCOPETYPE_ENUM.ADM_REPORTSCOPETYPE_BUSINESSUNITMEMBERS &&
           args != null && args.Recipient != null)
         {
           var businessUnit = obj as IAdmBusinessUnit;
@@ -1183,7 +1183,7 @@ namespace Daldalio.Adaxes.Reports
               .AddType("organizationalUnit", null));
           break;
 
-        case ADM_REPORTSCOPETYPE_ENUM.ADM_REPORTSCOPETYPE_SPECIFIC_OBJECTS:
+        case ADM_REPORTSCOPETYPE_ENUM.ADM_REPORTSCOPETYPE_SPECIFICOBJECTS:
           selectObjectParams.SetCriteria(
             new Criteria()
               .AddType("user", null)
@@ -1193,24 +1193,24 @@ namespace Daldalio.Adaxes.Reports
               .AddType("organizationalUnit", null));
           break;
 
-        case ADM_REPORTSCOPETYPE_ENUM.ADM_REPORTSCOPETYPE_MANAGED_OBJECTS:
+        case ADM_REPORTSCOPETYPE_ENUM.ADM_REPORTSCOPETYPE_MANAGEDOBJECTS:
           selectObjectParams.SetCriteria(
             new Criteria()
               .AddType("user", null)
               .AddType("group", null));
           break;
 
-        case ADM_REPORTSCOPETYPE_ENUM.ADM_REPORTSCOPETYPE_USER_SUBORDINATES:
+        case ADM_REPORTSCOPETYPE_ENUM.ADM_REPORTSCOPETYPE_SUBORDINATES:
           selectObjectParams.SetCriteria(
             new Criteria().AddType("user", null));
           break;
 
-        case ADM_REPORTSCOPETYPE_ENUM.ADM_REPORTSCOPETYPE_GROUP_MEMBERS:
+        case ADM_REPORTSCOPETYPE_ENUM.ADM_REPORTSCOPETYPE_GROUPMEMBERS:
           selectObjectParams.SetCriteria(
             new Criteria().AddType("group", null));
           break;
 
-        case ADM_REPORTSCOPETYPE_ENUM.ADM_REPORTSCOPETYPE_BUSINESSUNIT:
+        case ADM_REPORTSCOPETYPE_ENUM.ADM_REPORTSCOPETYPE_BUSINESSUNITMEMBERS:
           selectObjectParams.SetCriteria(
             new Criteria().AddType("adm-BusinessUnit", null));
           break;

@@ -412,11 +412,11 @@ namespace Daldalio.Adaxes.Reports
 
 			public Guid[] GetReportIDs()
 			{
-				return ConvertStringsToGuids(reportCategory.GetAssignedObjectIDs(ADM_REPORTCATEGORYASSIGNEETYPE_ENUM.ADM_REPORTCATEGORYASSIGNEE_REPORT));
+				return ConvertStringsToGuids(reportCategory.GetAssignedObjectIDs(ADM_REPORTCATEGORYASSIGNEETYPE_ENUM.ADM_REPORTCATEGORYASSIGNEETYPE_REPORT));
 			}
             public Guid[] GetOverviewIDs()
             {
-                return ConvertStringsToGuids(reportCategory.GetAssignedObjectIDs(ADM_REPORTCATEGORYASSIGNEETYPE_ENUM.ADM_REPORTCATEGORYASSIGNEE_REPORTOVERVIEW));
+                return ConvertStringsToGuids(reportCategory.GetAssignedObjectIDs(ADM_REPORTCATEGORYASSIGNEETYPE_ENUM.ADM_REPORTCATEGORYASSIGNEETYPE_OVERVIEW));
 
             }
 			/// <summary>
@@ -467,7 +467,7 @@ namespace Daldalio.Adaxes.Reports
 				throw new ArgumentNullException("reportArguments");
 			}
 			this.reportArguments = reportArguments;
-			stage = ADM_GENERATEREPORTACTIONSTAGE_ENUM.ADM_GENERATEREPORTACTIONSTAGE_Start;
+			stage = ADM_GENERATEREPORTACTIONSTAGE_ENUM.ADM_GENERATEREPORTACTIONSTAGE_START;
 		}
 
 		private GenerateReportOperation(AdmObjectPipelined parentObject, IAdmExecutionLogEntryCollection generationLog, Exception exception, IAdmReportArguments reportArguments)
@@ -475,7 +475,7 @@ namespace Daldalio.Adaxes.Reports
 		{
 			this.generationLog = generationLog;
 			this.exception = exception;
-			stage = ADM_GENERATEREPORTACTIONSTAGE_ENUM.ADM_GENERATEREPORTACTIONSTAGE_Finish;
+			stage = ADM_GENERATEREPORTACTIONSTAGE_ENUM.ADM_GENERATEREPORTACTIONSTAGE_FINISH;
 			this.reportArguments = reportArguments;
 		}
 

@@ -224,7 +224,7 @@ namespace Daldalio.Adaxes.Reports {
         if (ReportArguments.Scope == null) {
           // With no scope set, a GETSCOPE scope is built, and its base path and result source are
           // then cleared so the search runs through ADSI with no base object.
-          AdmReportScope scope = new AdmReportScope(ADM_REPORTSCOPETYPE_ENUM.ADM_REPORTSCOPETYPE_GETSCOPE/* Needed for backward compatibility */);
+          AdmReportScope scope = new AdmReportScope(ADM_REPORTSCOPETYPE_ENUM.ADM_REPORTSCOPETYPE_LOCATION/* Needed for backward compatibility */);
           searcher = scope.CreateSearcher(ReportArguments, false);
           searcher.SearchParameters.BaseObjectPath = null;
           searcher.SearchParameters.SearchResultSourceFactory = null; // Use ADsi as a default

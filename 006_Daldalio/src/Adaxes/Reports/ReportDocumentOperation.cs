@@ -28,7 +28,7 @@ namespace Daldalio.Adaxes.Reports {
 
     public static ReportDocumentOperation CreateBuildDocumentOperation(ADM_REPORTDOCUMENTTYPE_ENUM documentType,
       string documentName, IAdmExecutionLogEntryCollection log, Exception exception, IAdmTop recipient, AdmObjectPipelined parentObject) {
-      return new ReportDocumentOperation(ADM_REPORTDOCUMENTACTIONTYPE_ENUM.ADM_REPORTDOCUMENTACTIONTYPE_BUILD, parentObject) {
+      return new ReportDocumentOperation(ADM_REPORTDOCUMENTACTIONTYPE_ENUM.ADM_REPORTDOCUMENTACTIONTYPE_CREATE, parentObject) {
         documentType = documentType,
         documentName = documentName,
         log = log,

@@ -369,11 +369,11 @@ namespace Daldalio.Adaxes.Reports
             // The stored type selects which generator's directory data survives; every other
             // generator kind clears its own properties from the object.
             ADM_REPORTGENERATORTYPE_ENUM genType = ReadType(report);
-            if (genType != ADM_REPORTGENERATORTYPE_ENUM.ADM_RT_SEARCH)
+            if (genType != ADM_REPORTGENERATORTYPE_ENUM.ADM_REPORTGENERATORTYPE_SEARCH)
                 AdmReportGeneratorSearch.CleanupDirectoryObject(report);
-            if (genType != ADM_REPORTGENERATORTYPE_ENUM.ADM_RT_PROXY)
+            if (genType != ADM_REPORTGENERATORTYPE_ENUM.ADM_REPORTGENERATORTYPE_PROXY)
                 AdmReportGeneratorProxy.CleanupDirectoryObject(report);
-            if (genType != ADM_REPORTGENERATORTYPE_ENUM.ADM_RT_SCRIPT)
+            if (genType != ADM_REPORTGENERATORTYPE_ENUM.ADM_REPORTGENERATORTYPE_SCRIPT)
                 AdmReportGeneratorScript.CleanupDirectoryObject(report);
         }
 

@@ -91,7 +91,7 @@ namespace Daldalio.Adaxes.Reports {
             do {
               // Each scope reads from its own subtree, so the reader is on the scope's end tag
               // afterwards, wherever the scope's own reading stopped.
-              AdmReportScope scope = new AdmReportScope(ADM_REPORTSCOPETYPE_ENUM.ADM_REPORTSCOPETYPE_DIRECTORYSUBTREE);
+              AdmReportScope scope = new AdmReportScope(ADM_REPORTSCOPETYPE_ENUM.ADM_REPORTSCOPETYPE_LOCATION);
               using (XmlReader scopeReader = xmlReader.ReadSubtree()) {
                 scopeReader.MoveToContent();
                 scope.ReadXml(scopeReader);

@@ -137,7 +137,7 @@ namespace Daldalio.Adaxes.ScheduledTasks
 					Interop.ComHresult.FromWin32(8240 //ERROR_DS_NO_SUCH_OBJECT
 						),
 					MessageType.Error, e.Message, string.Empty));
-				command.State = Interop.OPERATION_STATE_ENUM.E_ADS_OPERATION_FAILED;
+				command.State = Interop.OPERATION_STATE_ENUM.OPERATION_STATE_FAILED_NO_CONTINUE;
 				return;
 			}
 

@@ -310,7 +310,7 @@ namespace Daldalio.Adaxes.Backend
         {
             var types = new[]
             {
-                ExchangePropertiesRecipientType.MailContact,
+                ExchangePropertiesRecipientType.MailEnabledContact,
             };
             // Only MailContact settings are included, so a contact's section has at most one
             // recipient-type entry, and zero if an override of CreateExchangePropertiesSettings
@@ -327,13 +327,13 @@ namespace Daldalio.Adaxes.Backend
             {
                 case ExchangePropertiesRecipientType.UserMailbox:
                     return CreateExchangePropertiesSettingsForMailbox();
-                case ExchangePropertiesRecipientType.MailUser:
-                    return CreateExchangePropertiesSettingsForUserAndContact(ExchangePropertiesRecipientType.MailUser);
-                case ExchangePropertiesRecipientType.MailContact:
-                    return CreateExchangePropertiesSettingsForUserAndContact(ExchangePropertiesRecipientType.MailContact);
+                case ExchangePropertiesRecipientType.MailEnabledUser:
+                    return CreateExchangePropertiesSettingsForUserAndContact(ExchangePropertiesRecipientType.MailEnabledUser);
+                case ExchangePropertiesRecipientType.MailEnabledContact:
+                    return CreateExchangePropertiesSettingsForUserAndContact(ExchangePropertiesRecipientType.MailEnabledContact);
                 case ExchangePropertiesRecipientType.PublicFolder:
                     return CreateExchangePropertiesSettingsForUserAndContact(ExchangePropertiesRecipientType.PublicFolder);
-                case ExchangePropertiesRecipientType.Group:
+                case ExchangePropertiesRecipientType.MailEnabledGroup:
                     return CreateExchangePropertiesSettingsForGroup();
                 case ExchangePropertiesRecipientType.SharedMailbox:
                     return CreateExchangePropertiesSettingsForSharedMailbox();

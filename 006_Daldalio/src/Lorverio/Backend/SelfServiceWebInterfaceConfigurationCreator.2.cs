@@ -295,7 +295,7 @@ namespace Daldalio.Adaxes.Backend
         {
             var fields = new Dictionary<QuickSelectQuickFilterItem, bool>
             {
-                { QuickSelectQuickFilterItem.VirtualColumnDisabled, true },
+                { QuickSelectQuickFilterItem.DisabledUsers, true },
                 { QuickSelectQuickFilterItem.VirtualColumnVisibility, true },
                 { QuickSelectQuickFilterItem.VirtualColumnGuest, true },
             };

@@ -136,7 +136,7 @@ internal partial class SelfServiceWebInterfaceConfigurationCreator
             },
             CreateExchangePropertiesSection(
             [
-                ExchangePropertiesRecipientType.DistributionLists,
+                ExchangePropertiesRecipientType.MailUniversalDistributionGroup,
             ]),
             new DirectoryPropertiesSectionDto
             {

@@ -132,9 +132,9 @@ namespace Daldalio.Adaxes.BusinessRules
             ExceptionHelper.ThrowIfNull(command, "command");
 
             // Only completed, cancelled or already complete commands are processed.
-            if (command.State != OPERATION_STATE_ENUM.OPERATION_COMPLETED
-                && command.State != OPERATION_STATE_ENUM.OPERATION_CANCELLED
-                && command.State != OPERATION_STATE_ENUM.OPERATION_ALREADY_COMPLETE)
+            if (command.State != OPERATION_STATE_ENUM.OPERATION_STATE_COMPLETED
+                && command.State != OPERATION_STATE_ENUM.OPERATION_STATE_CANCELED
+                && command.State != OPERATION_STATE_ENUM.OPERATION_STATE_COMPLETED)
             {
                 return;
             }

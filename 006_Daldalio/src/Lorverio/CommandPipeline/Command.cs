@@ -240,7 +240,7 @@ namespace Daldalio.Adaxes.CommandPipeline
 				this.clientContext = clientContext;
 			}
 
-			state = OPERATION_STATE_ENUM.STATE_UNDEFINED;
+			state = OPERATION_STATE_ENUM.OPERATION_STATE_READY;
 			executionLog = new AdmExecutionLogEntryCollection();
 			executionStage = CommandExecutionStage.NotExecuted;
 		}
@@ -638,7 +638,7 @@ namespace Daldalio.Adaxes.CommandPipeline
 	{
 		public static AdmOperationInfo ToOperationInfo(this ICommand command)
 		{
-			var info = new AdmOperationInfo(command.ToString(), command.TargetObject.ADsPath, command.State == OPERATION_STATE_ENUM.STATE_SUCCESS);
+			var info = new AdmOperationInfo(command.ToString(), command.TargetObject.ADsPath, command.State == OPERATION_STATE_ENUM.OPERATION_STATE_COMPLETED);
 			command.ExecutionLog.CopyTo(info.ExecutionLog);
 
 			return info;

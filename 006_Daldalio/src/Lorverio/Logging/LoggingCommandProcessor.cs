@@ -597,8 +597,8 @@ namespace Daldalio.Adaxes.Logging
         {
             switch (logRecord.State)
             {
-                case OPERATION_STATE_ENUM.POSTPONED:
-                case OPERATION_STATE_ENUM.ERROR:
+                case OPERATION_STATE_ENUM.OPERATION_STATE_FAILED_CAN_CONTINUE:
+                case OPERATION_STATE_ENUM.OPERATION_STATE_FAILED_NO_CONTINUE:
                     return SyslogSeverities.Error;
                 default:
                     return SyslogSeverities.Information;
@@ -609,14 +609,14 @@ namespace Daldalio.Adaxes.Logging
         {
             switch (logRecord.State)
             {
-                case OPERATION_STATE_ENUM.PENDING:
+                case OPERATION_STATE_ENUM.OPERATION_STATE_SUSPENDED:
                     return LoggingStrings.Pending;
 
-                case OPERATION_STATE_ENUM.EXECUTED:
+                case OPERATION_STATE_ENUM.OPERATION_STATE_COMPLETED:
                     return LoggingStrings.Success;
 
-                case OPERATION_STATE_ENUM.POSTPONED:
-                case OPERATION_STATE_ENUM.ERROR:
+                case OPERATION_STATE_ENUM.OPERATION_STATE_FAILED_CAN_CONTINUE:
+                case OPERATION_STATE_ENUM.OPERATION_STATE_FAILED_NO_CONTINUE:
                     try
                     {
                         // For failed or postponed operations the first error message is preferred

@@ -578,6 +578,9 @@ namespace Daldalio.Adaxes.Interop.Adsi.Exchange
 		/// The trailing comma allows new members to be appended at 132 and beyond.
 		/// </summary>
 		ADM_EXCHANGEOPS_CONVERT_TO_EQUIPMENTMAILBOX = 131,
+		ADM_EXCHANGEOPS_MOD_EXCHANGE_PROPERTIES = 132,
+		ADM_EXCHANGEOPS_SL_PRIMARY_SIP_ADDR = 133,
+		ADM_EXCHANGEOPS_MOD_SIP_WITH_SL = 134,
 	}
 
 	#endregion

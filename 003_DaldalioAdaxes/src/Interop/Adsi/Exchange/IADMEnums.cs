@@ -61,6 +61,7 @@ namespace Daldalio.Adaxes.Interop.Adsi.Exchange
         /// Litigation hold.
         /// </summary>
         ADM_EXCHANGE_MAILBOXFEATURETYPE_LITIGATIONHOLD = 13,
+        ADM_EXCHANGE_MAILBOXFEATURETYPE_OWAFORDEVICES = 14,
     }
 
     /// <summary>
@@ -141,6 +142,8 @@ namespace Daldalio.Adaxes.Interop.Adsi.Exchange
         /// Exchange Online.
         /// </summary>
         ADM_EXCHANGE_ONLINE = 1000,
+        ADM_EXCHANGE_VERSION_ANY = 1001,
+        ADM_EXCHANGE_VERSION_NOT_SET = -1,
     }
 
     /// <summary>
@@ -202,7 +205,10 @@ namespace Daldalio.Adaxes.Interop.Adsi.Exchange
         /// <summary>
         /// The AdmExchangeResourceMailboxParameters object represents settings supplied when moving resource mailboxes.
         /// </summary>
-        ADM_EXCHANGE_MAILPARAMSTYPE_RESOURCEMAILBOX = 4
+        ADM_EXCHANGE_MAILPARAMSTYPE_RESOURCEMAILBOX = 4,
+        ADM_EXCHANGE_MAILPARAMSTYPE_EXTENDEDMAILBOX = 5,
+        ADM_EXCHANGE_MAILPARAMSTYPE_CALENDAR = 6,
+        ADM_EXCHANGE_MAILPARAMSTYPE_FORCE_ADJUST = 7
     }
 
     /// <summary>
@@ -303,6 +309,7 @@ namespace Daldalio.Adaxes.Interop.Adsi.Exchange
         /// Send as TNEF with no conversion (clients must understand Outlook rich content).
         /// </summary>
         ADM_EXCHANGE_MESSAGESRETRIEVALTYPE_TNEF = 6,
+        ADM_EXCHANGE_MESSAGESRETRIEVALTYPE_UNKNOWN = 7,
     }
 
     /// <summary>
@@ -473,6 +480,9 @@ namespace Daldalio.Adaxes.Interop.Adsi.Exchange
         /// Specifies that parameters for installed administration objects of non-published Windows services are to be retrieved.
         /// </summary>
         ADM_GET_EXCHANGE_PARAMS_FLAGS_FETCHALL = 0x0001,
+        ADM_GET_EXCHANGE_PARAMS_FLAGS_USE_CACHE = 0x0002,
+        ADM_GET_EXCHANGE_PARAMS_FLAGS_RETURN_ONLY_LOCAL_PARAMS = 0x0004,
+        ADM_GET_EXCHANGE_PARAMS_FLAGS_EFFECTIVE = 0x0008,
     }
 
     /// <summary>
@@ -787,6 +797,10 @@ namespace Daldalio.Adaxes.Interop.Adsi.Exchange
         /// Specifies that AdmObjectReference automation objects will by resolved into the corresponding distinguished names.
         /// </summary>
         ADM_SET_EXCHANGE_PARAMS_FLAGS_RESOLVEVALUEREFERENCES = 0x0001,
+        ADM_SET_EXCHANGE_PARAMS_FLAGS_DELETE = 0x0002,
+        ADM_SET_EXCHANGE_PARAMS_FLAGS_UPDATE_TARGET = 0x0004,
+        ADM_SET_EXCHANGE_PARAMS_FLAGS_IGNORE_INVALID_PROPS = 0x0008,
+        ADM_SET_EXCHANGE_PARAMS_FLAGS_SECURITY_COMPLIANCE_CHECK = 0x0010,
     }
 
     /// <summary>
@@ -847,6 +861,10 @@ namespace Daldalio.Adaxes.Interop.Adsi.Exchange
         /// <summary>
         /// Organization.
         /// </summary>
-        Organization = 0x0002
+        Organization = 0x0002,
+        ActiveDirectory = 0x0004,
+        EntraId = 0x0008,
+        SyncedObject = 0x0010,
+        MasterOnPremise = 0x0020
     }
 }

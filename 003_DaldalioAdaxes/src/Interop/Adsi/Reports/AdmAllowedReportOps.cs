@@ -70,7 +70,8 @@ namespace Daldalio.Adaxes.Interop.Adsi.Reports
 		/// or reordering members changes the numbers that callers already use.
 		/// </summary>
 		ADM_GENERATEREPORTACTIONSTAGE_START,	//!< The action has not completed running the configured report, script or proxy yet
-		ADM_GENERATEREPORTACTIONSTAGE_FINISH	//!< The action has written a result
+		ADM_GENERATEREPORTACTIONSTAGE_FINISH,	//!< The action has written a result
+		ADM_GENERATEREPORTACTIONSTAGE_CONFIGURATION = 2
 	}
 
 	/// <summary>
@@ -179,7 +180,9 @@ namespace Daldalio.Adaxes.Interop.Adsi.Reports
 		ADM_REPORTCUSTOMCOLUMNTYPE_BOOL,		//!< Boolean
 		ADM_REPORTCUSTOMCOLUMNTYPE_ADOBJECT,		//!< Object (AD objects, metabase items, etc.)
 		ADM_REPORTCUSTOMCOLUMNTYPE_URL,
-		ADM_REPORTCUSTOMCOLUMNTYPE_EXPRESSION	//!< Expression (after URL, as new types go)
+		ADM_REPORTCUSTOMCOLUMNTYPE_EXPRESSION,	//!< Expression (after URL, as new types go)
+		ADM_REPORTCUSTOMCOLUMNTYPE_OCTETSTRING = 9,
+		ADM_REPORTCUSTOMCOLUMNTYPE_IA5STRING = 10
 	}
 
 	/// <summary>
@@ -216,7 +219,8 @@ namespace Daldalio.Adaxes.Interop.Adsi.Reports
 		ADM_REPORTGENERATORPROXYCOMPONENT_PARAMETERS = (1 << 1),	//!< 'Parameters' tab
 		ADM_REPORTGENERATORPROXYCOMPONENT_COLUMNS = (1 << 2),	//!< 'Columns' tab
 		ADM_REPORTGENERATORPROXYCOMPONENT_CHART = (1 << 3),	//!< 'Chart' tab
-		ADM_REPORTGENERATORPROXYCOMPONENT_MISC = (1 << 4)	//!< 'Misc' tab
+		ADM_REPORTGENERATORPROXYCOMPONENT_MISC = (1 << 4),	//!< 'Misc' tab
+		ADM_REPORTGENERATORPROXYCOMPONENT_RELATEDREPORTS = (1 << 5)
 	}
 
 	/// <summary>
@@ -256,6 +260,8 @@ namespace Daldalio.Adaxes.Interop.Adsi.Reports
 		ADM_REPORTSCOPETYPE_MANAGEDOBJECTS,	//!< Managed objects scope
 		ADM_REPORTSCOPETYPE_SUBORDINATES,	//!< Subordinates scope
 		ADM_REPORTSCOPETYPE_GROUPMEMBERS,		//!< Members of [a] group scope
-		ADM_REPORTSCOPETYPE_BUSINESSUNITMEMBERS	//!< Members of unit scope
+		ADM_REPORTSCOPETYPE_BUSINESSUNITMEMBERS,	//!< Members of unit scope
+		ADM_REPORTSCOPETYPE_STATIC = 8,
+		ADM_REPORTSCOPETYPE_CUSTOM = 9
 	}
 }

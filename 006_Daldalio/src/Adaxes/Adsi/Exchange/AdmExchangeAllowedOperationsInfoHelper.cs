@@ -67,53 +67,53 @@ internal class AdmExchangeAllowedOperationsInfoHelper
 
 		if (objAccessInfo.ExtendedRightsInfo.IsObjectRightGranted(ExtendedRights.EstablishEmailAddress))
 		{
-			result.Add(ADM_EXCHANGEOPS_ENUM.ADM_EXCHOPS_ADD_EMAIL_ADDRESS);
+			result.Add(ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_MAILENABLE);
 		}
 
 		if (objAccessInfo.ExtendedRightsInfo.IsObjectRightGranted(ExtendedRights.DeleteEmailAddress))
 		{
-			result.Add(ADM_EXCHANGEOPS_ENUM.ADM_EXCHOPS_REMOVE_EMAIL_ADDRESS);
+			result.Add(ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_MAILDISABLE);
 		}
 
 		// The "any type" grant turns on all four conversion targets at once. The per-type grants
 		// are checked only when it is absent, since they could add nothing more.
 		if (objAccessInfo.ExtendedRightsInfo.IsObjectRightGranted(ExtendedRights.ConvertToAnyMailboxType))
 		{
-			result.Add(ADM_EXCHANGEOPS_ENUM.ADM_EXCHOPS_REGULAR_MAILBOX);
-			result.Add(ADM_EXCHANGEOPS_ENUM.ADM_EXCHOPS_SHARED_MAILBOX);
-			result.Add(ADM_EXCHANGEOPS_ENUM.ADM_EXCHOPS_ROOM_MAILBOX);
-			result.Add(ADM_EXCHANGEOPS_ENUM.ADM_EXCHOPS_EQUIPMENT_MAILBOX);
+			result.Add(ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_CONVERT_TO_REGULARMAILBOX);
+			result.Add(ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_CONVERT_TO_SHAREDMAILBOX);
+			result.Add(ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_CONVERT_TO_ROOMMAILBOX);
+			result.Add(ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_CONVERT_TO_EQUIPMENTMAILBOX);
 		}
 		else
 		{
 			if (objAccessInfo.ExtendedRightsInfo.IsObjectRightGranted(ExtendedRights.ConvertToRegularMailbox))
 			{
-				result.Add(ADM_EXCHANGEOPS_ENUM.ADM_EXCHOPS_REGULAR_MAILBOX);
+				result.Add(ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_CONVERT_TO_REGULARMAILBOX);
 			}
 
 			if (objAccessInfo.ExtendedRightsInfo.IsObjectRightGranted(ExtendedRights.ConvertToSharedMailbox))
 			{
-				result.Add(ADM_EXCHANGEOPS_ENUM.ADM_EXCHOPS_SHARED_MAILBOX);
+				result.Add(ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_CONVERT_TO_SHAREDMAILBOX);
 			}
 
 			if (objAccessInfo.ExtendedRightsInfo.IsObjectRightGranted(ExtendedRights.ConvertToRoomMailbox))
 			{
-				result.Add(ADM_EXCHANGEOPS_ENUM.ADM_EXCHOPS_ROOM_MAILBOX);
+				result.Add(ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_CONVERT_TO_ROOMMAILBOX);
 			}
 
 			if (objAccessInfo.ExtendedRightsInfo.IsObjectRightGranted(ExtendedRights.ConvertToEquipmentMailbox))
 			{
-				result.Add(ADM_EXCHANGEOPS_ENUM.ADM_EXCHOPS_EQUIPMENT_MAILBOX);
+				result.Add(ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_CONVERT_TO_EQUIPMENTMAILBOX);
 			}
 		}
 
 		// Check deny to convert mailbox rights:
 		if (objAccessInfo.ExtendedRightsInfo.IsObjectRightDenied(ExtendedRights.ConvertToAnyMailboxType))
 		{
-			result.Remove(ADM_EXCHANGEOPS_ENUM.ADM_EXCHOPS_REGULAR_MAILBOX);
-			result.Remove(ADM_EXCHANGEOPS_ENUM.ADM_EXCHOPS_SHARED_MAILBOX);
-			result.Remove(ADM_EXCHANGEOPS_ENUM.ADM_EXCHOPS_ROOM_MAILBOX);
-			result.Remove(ADM_EXCHANGEOPS_ENUM.ADM_EXCHOPS_EQUIPMENT_MAILBOX);
+			result.Remove(ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_CONVERT_TO_REGULARMAILBOX);
+			result.Remove(ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_CONVERT_TO_SHAREDMAILBOX);
+			result.Remove(ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_CONVERT_TO_ROOMMAILBOX);
+			result.Remove(ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_CONVERT_TO_EQUIPMENTMAILBOX);
 		}
 		else
 		{
@@ -122,22 +122,22 @@ internal class AdmExchangeAllowedOperationsInfoHelper
 			// regular, room and equipment.
 			if (objAccessInfo.ExtendedRightsInfo.IsObjectRightDenied(ExtendedRights.ConvertToRegularMailbox))
 			{
-				result.Remove(ADM_EXCHANGEOPS_ENUM.ADM_EXCHOPS_REGULAR_MAILBOX);
+				result.Remove(ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_CONVERT_TO_REGULARMAILBOX);
 			}
 
 			if (objAccessInfo.ExtendedRightsInfo.IsObjectRightDenied(ExtendedRights.ConvertToSharedMailbox))
 			{
-				result.Remove(ADM_EXCHANGEOPS_ENUM.ADM_EXCHOPS_SHARED_MAILBOX);
+				result.Remove(ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_CONVERT_TO_SHAREDMAILBOX);
 			}
 
 			if (objAccessInfo.ExtendedRightsInfo.IsObjectRightDenied(ExtendedRights.ConvertToRoomMailbox))
 			{
-				result.Remove(ADM_EXCHANGEOPS_ENUM.ADM_EXCHOPS_ROOM_MAILBOX);
+				result.Remove(ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_CONVERT_TO_ROOMMAILBOX);
 			}
 
 			if (objAccessInfo.ExtendedRightsInfo.IsObjectRightDenied(ExtendedRights.ConvertToEquipmentMailbox))
 			{
-				result.Remove(ADM_EXCHANGEOPS_ENUM.ADM_EXCHOPS_EQUIPMENT_MAILBOX);
+				result.Remove(ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_CONVERT_TO_EQUIPMENTMAILBOX);
 			}
 		}
 
@@ -154,13 +154,13 @@ internal class AdmExchangeAllowedOperationsInfoHelper
 		// writable, not just some of them.
 		if (IsAllExchangePropertiesAllowedToModify(objAccessInfo))
 		{
-			result.Add(ADM_EXCHANGEOPS_ENUM.ADM_EXCHOPS_MODIFY_PROPERTIES);
+			result.Add(ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_MOD_EXCHANGE_PROPERTIES);
 		}
 
 		// Setting the mailbox template also provides the related operation.
-		if ((result.Contains(ADM_EXCHANGEOPS_ENUM.ADM_EXCHOPS_SET_MAILBOX_TEMPLATE)))
+		if ((result.Contains(ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_SET_MAILBOX_MANAGED_FOLDER_POLICY)))
 		{
-			result.Add(ADM_EXCHANGEOPS_ENUM.ADM_EXCHOPS_ENABLE_MAILBOX);
+			result.Add(ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_SET_MAILBOX_RETENTION_POLICY);
 		}
 
 		// The array is sized from the set's count, so CopyTo fills it exactly. Element order
@@ -204,186 +204,186 @@ internal class AdmExchangeAllowedOperationsInfoHelper
 	public static readonly Dictionary<Guid, ADM_EXCHANGEOPS_ENUM> PropertyNames2OperationsMap = new Dictionary<Guid, ADM_EXCHANGEOPS_ENUM>()
 	{
 				// 6 operations names
-				{ AttributeGuids.MailNickname, ADM_EXCHANGEOPS_ENUM.ADM_EXCHOPS_SET_MAILNICKNAME},
+				{ AttributeGuids.MailNickname, ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_SET_ALIAS},
 				// 7, 8, 9, 10, 11, 12, 13, 14, 15, 16, 17, 18, 19, 20, 21 operations names
-				{ AttributeGuids.ExtensionAttribute1, ADM_EXCHANGEOPS_ENUM.ADM_EXCHOPS_SET_EXCHEXTENSIONATTRIBUTE1 },
-				{ AttributeGuids.ExtensionAttribute2, ADM_EXCHANGEOPS_ENUM.ADM_EXCHOPS_SET_EXCHEXTENSIONATTRIBUTE2 },
-				{ AttributeGuids.ExtensionAttribute3, ADM_EXCHANGEOPS_ENUM.ADM_EXCHOPS_SET_EXCHEXTENSIONATTRIBUTE3 },
-				{ AttributeGuids.ExtensionAttribute4, ADM_EXCHANGEOPS_ENUM.ADM_EXCHOPS_SET_EXCHEXTENSIONATTRIBUTE4 },
-				{ AttributeGuids.ExtensionAttribute5, ADM_EXCHANGEOPS_ENUM.ADM_EXCHOPS_SET_EXCHEXTENSIONATTRIBUTE5 },
-				{ AttributeGuids.ExtensionAttribute6, ADM_EXCHANGEOPS_ENUM.ADM_EXCHOPS_SET_EXCHEXTENSIONATTRIBUTE6 },
-				{ AttributeGuids.ExtensionAttribute7, ADM_EXCHANGEOPS_ENUM.ADM_EXCHOPS_SET_EXCHEXTENSIONATTRIBUTE7 },
-				{ AttributeGuids.ExtensionAttribute8, ADM_EXCHANGEOPS_ENUM.ADM_EXCHOPS_SET_EXCHEXTENSIONATTRIBUTE8 },
-				{ AttributeGuids.ExtensionAttribute9, ADM_EXCHANGEOPS_ENUM.ADM_EXCHOPS_SET_EXCHEXTENSIONATTRIBUTE9 },
-				{ AttributeGuids.ExtensionAttribute10, ADM_EXCHANGEOPS_ENUM.ADM_EXCHOPS_SET_EXCHEXTENSIONATTRIBUTE10 },
-				{ AttributeGuids.ExtensionAttribute11, ADM_EXCHANGEOPS_ENUM.ADM_EXCHOPS_SET_EXCHEXTENSIONATTRIBUTE11 },
-				{ AttributeGuids.ExtensionAttribute12, ADM_EXCHANGEOPS_ENUM.ADM_EXCHOPS_SET_EXCHEXTENSIONATTRIBUTE12 },
-				{ AttributeGuids.ExtensionAttribute13, ADM_EXCHANGEOPS_ENUM.ADM_EXCHOPS_SET_EXCHEXTENSIONATTRIBUTE13 },
-				{ AttributeGuids.ExtensionAttribute14, ADM_EXCHANGEOPS_ENUM.ADM_EXCHOPS_SET_EXCHEXTENSIONATTRIBUTE14 },
-				{ AttributeGuids.ExtensionAttribute15, ADM_EXCHANGEOPS_ENUM.ADM_EXCHOPS_SET_EXCHEXTENSIONATTRIBUTE15 },
+				{ AttributeGuids.ExtensionAttribute1, ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_SET_CUSTOMATTR1 },
+				{ AttributeGuids.ExtensionAttribute2, ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_SET_CUSTOMATTR2 },
+				{ AttributeGuids.ExtensionAttribute3, ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_SET_CUSTOMATTR3 },
+				{ AttributeGuids.ExtensionAttribute4, ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_SET_CUSTOMATTR4 },
+				{ AttributeGuids.ExtensionAttribute5, ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_SET_CUSTOMATTR5 },
+				{ AttributeGuids.ExtensionAttribute6, ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_SET_CUSTOMATTR6 },
+				{ AttributeGuids.ExtensionAttribute7, ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_SET_CUSTOMATTR7 },
+				{ AttributeGuids.ExtensionAttribute8, ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_SET_CUSTOMATTR8 },
+				{ AttributeGuids.ExtensionAttribute9, ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_SET_CUSTOMATTR9 },
+				{ AttributeGuids.ExtensionAttribute10, ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_SET_CUSTOMATTR10 },
+				{ AttributeGuids.ExtensionAttribute11, ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_SET_CUSTOMATTR11 },
+				{ AttributeGuids.ExtensionAttribute12, ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_SET_CUSTOMATTR12 },
+				{ AttributeGuids.ExtensionAttribute13, ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_SET_CUSTOMATTR13 },
+				{ AttributeGuids.ExtensionAttribute14, ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_SET_CUSTOMATTR14 },
+				{ AttributeGuids.ExtensionAttribute15, ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_SET_CUSTOMATTR15 },
 				// 22 operations names
-				{ AttributeGuids.ProxyAddresses, ADM_EXCHANGEOPS_ENUM.ADM_EXCHOPS_SET_EXCHENABLERECIPIENTCUSTOMATTRIBUTES },
+				{ AttributeGuids.ProxyAddresses, ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_SET_PROXY_ADDRESSES },
 				// 23 operations names
-				{ AttributeGuids.AdmMsExchSendAs, ADM_EXCHANGEOPS_ENUM.ADM_EXCHOPS_ADD_SEND_AS_RIGHTS },
+				{ AttributeGuids.AdmMsExchSendAs, ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_SET_SEND_AS },
 				// 24 operations names
-				{ AttributeGuids.MsExchSenderHintTranslations, ADM_EXCHANGEOPS_ENUM.ADM_EXCHOPS_SET_EXCHENABLERECIPIENTHINTTRANSLATIONS },
+				{ AttributeGuids.MsExchSenderHintTranslations, ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_SET_MAIL_TIP },
 				// 25 operations names
-				{ AttributeGuids.PublicDelegates, ADM_EXCHANGEOPS_ENUM.ADM_EXCHOPS_ADD_DELEGATES },
+				{ AttributeGuids.PublicDelegates, ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_SET_GRANT_SEND_ON_BEHALF_TO },
 				// 26 operations names
-				{ AttributeGuids.AltRecipient, ADM_EXCHANGEOPS_ENUM.ADM_EXCHOPS_SET_EXCHALTRECIPIENT },
+				{ AttributeGuids.AltRecipient, ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_SET_FORWARDING_ADDRESS },
 				// 27 operations names
-				{ AttributeGuids.DeliverAndRedirect, ADM_EXCHANGEOPS_ENUM.ADM_EXCHOPS_DELIVER_AND_REDIRECT },
+				{ AttributeGuids.DeliverAndRedirect, ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_SET_DELIVER_TO_MAILBOX_AND_FORWARD },
 				// 28 operations names
-				{ AttributeGuids.MsExchRecipLimit, ADM_EXCHANGEOPS_ENUM.ADM_EXCHOPS_SET_EXCH_RECIP_LIMIT },
+				{ AttributeGuids.MsExchRecipLimit, ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_SET_RECIPIENT_LIMITS },
 				// 29 operations names
-				{ AttributeGuids.AuthOrig, ADM_EXCHANGEOPS_ENUM.ADM_EXCHOPS_ADD_AUTH_ORIG },
+				{ AttributeGuids.AuthOrig, ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_SET_ACCEPT_MESSAGES_ONLY_FROM },
 				// 30 operations names
-				{ AttributeGuids.UnauthOrig, ADM_EXCHANGEOPS_ENUM.ADM_EXCHOPS_ADD_UNAUTH_ORIG },
+				{ AttributeGuids.UnauthOrig, ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_SET_REJECT_MESSAGES_FROM },
 				// 31 operations names
-				{ AttributeGuids.MsExchRequireAuthToSendTo, ADM_EXCHANGEOPS_ENUM.ADM_EXCHOPS_SET_REQUIRE_AUTH_TO_SEND_TO},
+				{ AttributeGuids.MsExchRequireAuthToSendTo, ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_SET_REQUIRE_SENDER_AUTHENTICATION},
 				// 32 operations names
-				{ AttributeGuids.MsExchBypassModerationLink, ADM_EXCHANGEOPS_ENUM.ADM_EXCHOPS_ADD_BYPASS_MODERATION},
+				{ AttributeGuids.MsExchBypassModerationLink, ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_SET_BYPASS_MODERATION_FROM},
 				// 33 operations names
-				{ AttributeGuids.MsExchEnableModeration, ADM_EXCHANGEOPS_ENUM.ADM_EXCHOPS_SET_ENABLE_MODERATION},
+				{ AttributeGuids.MsExchEnableModeration, ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_SET_MODERATION_ENABLED},
 				// 34 operations names
-				{ AttributeGuids.MsExchModeratedByLink, ADM_EXCHANGEOPS_ENUM.ADM_EXCHOPS_ADD_MODERATED_BY},
+				{ AttributeGuids.MsExchModeratedByLink, ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_SET_MODERATED_BY},
 				// 35 operations names
-				{ AttributeGuids.MsExchModerationFlags, ADM_EXCHANGEOPS_ENUM.ADM_EXCHOPS_SET_MODERATION_FLAGS},
+				{ AttributeGuids.MsExchModerationFlags, ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_SET_SEND_MODERATION_NOTIFICATION_TYPE},
 				// 36 operations names
-				{ AttributeGuids.DelivContLength, ADM_EXCHANGEOPS_ENUM.ADM_EXCHOPS_SET_DELIV_CONT_LENGTH },
+				{ AttributeGuids.DelivContLength, ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_SET_MESSAGE_MAX_RECEIVE_SIZE },
 				// 37 operations names
-				{ AttributeGuids.SubmissionContLength, ADM_EXCHANGEOPS_ENUM.ADM_EXCHOPS_SET_SUBMISSION_CONT_LENGTH},
+				{ AttributeGuids.SubmissionContLength, ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_SET_MESSAGE_MAX_SEND_SIZE},
 				// 38, 39 operations names
-				{ AttributeGuids.AdmMsExchEmailAddressPolicyEnabled, ADM_EXCHANGEOPS_ENUM.ADM_EXCHOPS_EMAIL_ADDRESS_POLICY_ENABLED},
-				{ AttributeGuids.MsExchHideFromAddressLists, ADM_EXCHANGEOPS_ENUM.ADM_EXCHOPS_HIDE_FROM_ADDRESS_LISTS },
+				{ AttributeGuids.AdmMsExchEmailAddressPolicyEnabled, ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_SET_EMAIL_ADDRESS_POLICY_ENABLED},
+				{ AttributeGuids.MsExchHideFromAddressLists, ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_SET_HIDDEN_FROM_EXCHANGE_ADDRESS_LIST },
 				// 40 operations names
-				{ AttributeGuids.DisplayNamePrintable, ADM_EXCHANGEOPS_ENUM.ADM_EXCHOPS_SET_DISPLAY_NAME},
+				{ AttributeGuids.DisplayNamePrintable, ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_SET_SIMPLE_DISPLAY_NAME},
 				// 41, 42 operations names
-				{ AttributeGuids.MsExchArchiveQuota, ADM_EXCHANGEOPS_ENUM.ADM_EXCHOPS_SET_ARCH_QUOTA},
-				{ AttributeGuids.MsExchArchiveWarnQuota, ADM_EXCHANGEOPS_ENUM.ADM_EXCHOPS_SET_ARCH_WARN_QUOTA},
+				{ AttributeGuids.MsExchArchiveQuota, ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_SET_MAILBOX_ARCHIVE_QUOTA},
+				{ AttributeGuids.MsExchArchiveWarnQuota, ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_SET_MAILBOX_ARCHIVE_WARNING_QUOTA},
 
 				//43 operations names
-				{ AttributeGuids.MsExchSharingPolicyLink, ADM_EXCHANGEOPS_ENUM.ADM_EXCHOPS_SET_SHARING_POLICY},
+				{ AttributeGuids.MsExchSharingPolicyLink, ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_SET_MAILBOX_SHARING_POLICY},
 				//44 operations names
-				{ AttributeGuids.MsExchMailboxTemplateLink, ADM_EXCHANGEOPS_ENUM.ADM_EXCHOPS_SET_MAILBOX_TEMPLATE},
+				{ AttributeGuids.MsExchMailboxTemplateLink, ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_SET_MAILBOX_MANAGED_FOLDER_POLICY},
 				//45 operations names
-				{ AttributeGuids.MDBUseDefaults, ADM_EXCHANGEOPS_ENUM.ADM_EXCHOPS_SET_MDB_USE_DEFAULTS},
+				{ AttributeGuids.MDBUseDefaults, ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_SET_MAILBOX_USE_DATABASE_QUOTA_DEFAULTS},
 				//46 operations names
-				{ AttributeGuids.MDBStorageQuota, ADM_EXCHANGEOPS_ENUM.ADM_EXCHOPS_SET_MDB_STORAGE_QUOTA},
+				{ AttributeGuids.MDBStorageQuota, ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_SET_MAILBOX_ISSUE_WARNING_QUOTA},
 				//47 operations names
-				{ AttributeGuids.MDBOverQuotaLimit, ADM_EXCHANGEOPS_ENUM.ADM_EXCHOPS_SET_MDB_OVER_QUOTA_LIMIT},
+				{ AttributeGuids.MDBOverQuotaLimit, ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_SET_MAILBOX_PROHIBIT_SEND_QUOTA},
 				//48 operations names
-				{ AttributeGuids.MDBOverHardQuotaLimit, ADM_EXCHANGEOPS_ENUM.ADM_EXCHOPS_SET_MDB_OVER_HARD_QUOTA_LIMIT },
+				{ AttributeGuids.MDBOverHardQuotaLimit, ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_SET_MAILBOX_PROHIBIT_SEND_RECEIVE_QUOTA },
 				//49 operations names
-				{ AttributeGuids.GarbageCollPeriod, ADM_EXCHANGEOPS_ENUM.ADM_EXCHOPS_SET_GARBAGE_COLLECTION_PERIOD},
+				{ AttributeGuids.GarbageCollPeriod, ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_SET_MAILBOX_RETAIN_DELETED_ITEMS_FOR},
 				//50 operations names
-				{ AttributeGuids.DeletedItemFlags, ADM_EXCHANGEOPS_ENUM.ADM_EXCHOPS_SET_DELETED_ITEM_FLAGS},
+				{ AttributeGuids.DeletedItemFlags, ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_SET_MAILBOX_DELETED_ITEM_RETENTION},
 				//51 operations names
-				{ AttributeGuids.MsExchRBACPolicyLink, ADM_EXCHANGEOPS_ENUM.ADM_EXCHOPS_SET_ROLE_ASSIGNMENT_POLICY},
+				{ AttributeGuids.MsExchRBACPolicyLink, ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_SET_MAILBOX_ROLE_ASSIGNMENT_POLICY},
 				//52 operations names
-				{ AttributeGuids.MsExchAddressBookPolicyLink, ADM_EXCHANGEOPS_ENUM.ADM_EXCHOPS_SET_ADDRESS_BOOK_POLICY},
+				{ AttributeGuids.MsExchAddressBookPolicyLink, ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_SET_MAILBOX_ADDRESS_BOOK_POLICY},
 				//54 operations names
-				{ AttributeGuids.AdmMsExchUMEnabled, ADM_EXCHANGEOPS_ENUM.ADM_EXCHOPS_UM_ENABLED},
+				{ AttributeGuids.AdmMsExchUMEnabled, ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_ENABLE_MAILBOX_FEATURE_UM},
 				//55 operations names
-				{ AttributeGuids.AdmMsExchUMResetPinParams, ADM_EXCHANGEOPS_ENUM.ADM_EXCHOPS_UM_RESETPIN},
+				{ AttributeGuids.AdmMsExchUMResetPinParams, ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_MAILBOX_FEATURE_UM_RESETPIN},
 				//56 operations names
-				{ AttributeGuids.MsExchUMTemplateLink, ADM_EXCHANGEOPS_ENUM.ADM_EXCHOPS_UM_SET_UM_TEMPLATE},
+				{ AttributeGuids.MsExchUMTemplateLink, ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_SET_MAILBOX_FEATURE_UM_POLICY},
 				//57 operations names
-				{ AttributeGuids.MsExchUMOperatorNumber, ADM_EXCHANGEOPS_ENUM.ADM_EXCHOPS_UM_SET_UMOPERATOR_NUMBER},
+				{ AttributeGuids.MsExchUMOperatorNumber, ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_SET_MAILBOX_FEATURE_UM_OPERATORNUMBER},
 				//58 operations names
-				{ AttributeGuids.AdmMsExchUMExtentions, ADM_EXCHANGEOPS_ENUM.ADM_EXCHOPS_UM_EXTENTIONS},
+				{ AttributeGuids.AdmMsExchUMExtentions, ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_SET_MAILBOX_FEATURE_UM_EXTENTIONS},
 				//59 operations names
-				{ AttributeGuids.AdmMsExchUMAutoSpeechRecognitionEnabled, ADM_EXCHANGEOPS_ENUM.ADM_EXCHOPS_UM_SET_ASR_ENABLED},
+				{ AttributeGuids.AdmMsExchUMAutoSpeechRecognitionEnabled, ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_SET_MAILBOX_FEATURE_UM_AUTOSPEECH},
 				//60 operations names
-				{ AttributeGuids.MsExchUMListInDirectorySearch, ADM_EXCHANGEOPS_ENUM.ADM_EXCHOPS_UM_SET_UMLIST_IN_DIR_SEARCH},
+				{ AttributeGuids.MsExchUMListInDirectorySearch, ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_SET_MAILBOX_FEATURE_UM_ALLOWUMCALLSFROMNONUSERS},
 				//61 operations names
-				{ AttributeGuids.AdmMsExchUMFaxEnabled, ADM_EXCHANGEOPS_ENUM.ADM_EXCHOPS_UM_SET_FAX_ENABLED},
+				{ AttributeGuids.AdmMsExchUMFaxEnabled, ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_SET_MAILBOX_FEATURE_UM_FAXENABLE},
 				//62 operations names
-				{ AttributeGuids.AdmMsExchUMAnonymousCanLeaveMessages, ADM_EXCHANGEOPS_ENUM.ADM_EXCHOPS_UM_SET_ANONYM_CALLERS_CAN_LEAVE_MESSAGES},
+				{ AttributeGuids.AdmMsExchUMAnonymousCanLeaveMessages, ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_SET_MAILBOX_FEATURE_UM_ANONYMOUSCANLEAVEMESSAGES},
 				//63 operations names
-				{ AttributeGuids.AdmMsExchUMCallAnswerRulesEnabled, ADM_EXCHANGEOPS_ENUM.ADM_EXCHOPS_UM_UCA_ENABLED},
+				{ AttributeGuids.AdmMsExchUMCallAnswerRulesEnabled, ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_SET_MAILBOX_FEATURE_UM_CALLANSWERRULESENABLE},
 				//64 operations names
-				{ AttributeGuids.AdmMsExchBelriLorEnabled, ADM_EXCHANGEOPS_ENUM.ADM_EXCHOPS_MA_ACTIVE_SYNC_ENABLED},
+				{ AttributeGuids.AdmMsExchBelriLorEnabled, ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_ENABLE_MAILBOX_FEATURE_BELRILOR},
 				//65 operations names
-				{ AttributeGuids.MsExchMobileMailboxPolicyLink, ADM_EXCHANGEOPS_ENUM.ADM_EXCHOPS_SET_MOBILE_DEVICE_POLICY},
+				{ AttributeGuids.MsExchMobileMailboxPolicyLink, ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_SET_MAILBOX_FEATURE_BELRILOR_POLICY},
 				//66 operations names
-				{ AttributeGuids.AdmMsExchArchiveEnabled, ADM_EXCHANGEOPS_ENUM.ADM_EXCHOPS_ARCHIVE_ENABLED},
+				{ AttributeGuids.AdmMsExchArchiveEnabled, ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_ENABLE_MAILBOX_FEATURE_ARCHIVE},
 				//67 operations names
-				{ AttributeGuids.MsExchArchiveName, ADM_EXCHANGEOPS_ENUM.ADM_EXCHOPS_ARCHIVE_SET_NAME },
+				{ AttributeGuids.MsExchArchiveName, ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_SET_MAILBOX_FEATURE_ARCHIVE_NAME },
 				//68 operations names
-				{ AttributeGuids.AdmMsExchMapiEnabled, ADM_EXCHANGEOPS_ENUM.ADM_EXCHOPS_SERVICES_MAPI},
+				{ AttributeGuids.AdmMsExchMapiEnabled, ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_ENABLE_MAILBOX_FEATURE_MAPI},
 				//69 operations names
-				{ AttributeGuids.AdmMsExchOmaEnabled, ADM_EXCHANGEOPS_ENUM.ADM_EXCHOPS_SERVICES_OMA},
+				{ AttributeGuids.AdmMsExchOmaEnabled, ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_ENABLE_MAILBOX_FEATURE_OMA},
 				//70 operations names
-				{ AttributeGuids.AdmMsExchOwaEnabled, ADM_EXCHANGEOPS_ENUM.ADM_EXCHOPS_SERVICES_OWA},
+				{ AttributeGuids.AdmMsExchOwaEnabled, ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_ENABLE_MAILBOX_FEATURE_OWA},
 				//71 operations names
-				{ AttributeGuids.MsExchOWAPolicy, ADM_EXCHANGEOPS_ENUM.ADM_EXCHOPS_OWA_POLICY},
+				{ AttributeGuids.MsExchOWAPolicy, ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_SET_MAILBOX_FEATURE_OWA_POLICY},
 				//72 operations names
-				{ AttributeGuids.AdmMsExchUisEnabled, ADM_EXCHANGEOPS_ENUM.ADM_EXCHOPS_SERVICES_UIS},
+				{ AttributeGuids.AdmMsExchUisEnabled, ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_ENABLE_MAILBOX_FEATURE_UIS},
 				//73 operations names
-				{ AttributeGuids.AdmMsExchUdnEnabled, ADM_EXCHANGEOPS_ENUM.ADM_EXCHOPS_SERVICES_UDN},
+				{ AttributeGuids.AdmMsExchUdnEnabled, ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_ENABLE_MAILBOX_FEATURE_UDN},
 				//74 operations names
-				{ AttributeGuids.AdmMsExchRetentionHoldEnabled, ADM_EXCHANGEOPS_ENUM.ADM_EXCHOPS_RETENTION_HOLD},
+				{ AttributeGuids.AdmMsExchRetentionHoldEnabled, ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_ENABLE_MAILBOX_FEATURE_RETENTIONHOLD},
 				//75 operations names
-				{ AttributeGuids.MsExchELCExpirySuspensionStart, ADM_EXCHANGEOPS_ENUM.ADM_EXCHOPS_ELC_START_SUSPENSION},
+				{ AttributeGuids.MsExchELCExpirySuspensionStart, ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_SET_MAILBOX_FEATURE_RETENTIONHOLD_STARTDATE},
 				//76 operations names
-				{ AttributeGuids.MsExchELCExpirySuspensionEnd, ADM_EXCHANGEOPS_ENUM.ADM_EXCHOPS_ELC_END_SUSPENSION},
+				{ AttributeGuids.MsExchELCExpirySuspensionEnd, ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_SET_MAILBOX_FEATURE_RETENTIONHOLD_ENDDATE},
 				//77 operations names
-				{ AttributeGuids.AdmMsExchLitigationHoldEnabled, ADM_EXCHANGEOPS_ENUM.ADM_EXCHOPS_LITIGATION_HOLD},
+				{ AttributeGuids.AdmMsExchLitigationHoldEnabled, ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_ENABLE_MAILBOX_FEATURE_LITIGATIONHOLD},
 				//78 operations names
-				{ AttributeGuids.MsExchRetentionComment, ADM_EXCHANGEOPS_ENUM.ADM_EXCHOPS_RETENTION_COMMENT},
+				{ AttributeGuids.MsExchRetentionComment, ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_SET_MAILBOX_FEATURE_LITIGATIONHOLD_COMMENTS},
 				//79 operations names
-				{ AttributeGuids.MsExchRetentionURL, ADM_EXCHANGEOPS_ENUM.ADM_EXCHOPS_RETENTION_URL },
+				{ AttributeGuids.MsExchRetentionURL, ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_SET_MAILBOX_FEATURE_LITIGATIONHOLD_URL },
 				//80 operations names
-				{ AttributeGuids.AdmMsExchOutlookAppEnabled, ADM_EXCHANGEOPS_ENUM.ADM_EXCHOPS_SERVICES_OUTLOOK_APP },
+				{ AttributeGuids.AdmMsExchOutlookAppEnabled, ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_ENABLE_MAILBOX_FEATURE_OUTLOOKAPP },
 				//81 operations names
-				{ AttributeGuids.AdmMsExchPop3Enabled, ADM_EXCHANGEOPS_ENUM.ADM_EXCHOPS_SERVICES_POP3 },
+				{ AttributeGuids.AdmMsExchPop3Enabled, ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_ENABLE_MAILBOX_FEATURE_POP3 },
 				//82 operations names
-				{ AttributeGuids.AdmMsExchPop3UseProtocolDefaults, ADM_EXCHANGEOPS_ENUM.ADM_EXCHOPS_POP3_USE_PROTOCOL_DEFAULTS },
+				{ AttributeGuids.AdmMsExchPop3UseProtocolDefaults, ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_SET_MAILBOX_FEATURE_POP3_USEDEFAULTS },
 				//83 operations names
-				{ AttributeGuids.AdmMsExchPop3MsgRetrievalMimeFormat, ADM_EXCHANGEOPS_ENUM.ADM_EXCHOPS_POP3_MSG_MIME_CONTENT},
+				{ AttributeGuids.AdmMsExchPop3MsgRetrievalMimeFormat, ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_SET_MAILBOX_FEATURE_POP3_RETMSGMIMEFORMAT},
 				//84 operations names
-				{ AttributeGuids.AdmMsExchPop3LegacyParameters, ADM_EXCHANGEOPS_ENUM.ADM_EXCHOPS_POP3_LEGACY_PARAMETERS },
+				{ AttributeGuids.AdmMsExchPop3LegacyParameters, ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_SET_MAILBOX_FEATURE_POP3_LEGACYPARAMS },
 				//85 operations names
-				{ AttributeGuids.AdmMsExchImapEnabled, ADM_EXCHANGEOPS_ENUM.ADM_EXCHOPS_SERVICES_IMAP },
+				{ AttributeGuids.AdmMsExchImapEnabled, ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_ENABLE_MAILBOX_FEATURE_IMAP },
 				//86 operations names
-				{ AttributeGuids.AdmMsExchImapUseProtocolDefaults, ADM_EXCHANGEOPS_ENUM.ADM_EXCHOPS_IMAP_USE_PROTOCOL_DEFAULTS },
+				{ AttributeGuids.AdmMsExchImapUseProtocolDefaults, ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_SET_MAILBOX_FEATURE_IMAP_USEDEFAULTS },
 				//87 operations names
-				{ AttributeGuids.AdmMsExchImapMsgRetrievalMimeFormat, ADM_EXCHANGEOPS_ENUM.ADM_EXCHOPS_IMAP_MSG_MIME_CONTENT},
+				{ AttributeGuids.AdmMsExchImapMsgRetrievalMimeFormat, ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_SET_MAILBOX_FEATURE_IMAP_RETMSGMIMEFORMAT},
 				//88 operations names
-				{ AttributeGuids.AdmMsExchImapLegacyParameters, ADM_EXCHANGEOPS_ENUM.ADM_EXCHOPS_IMAP_LEGACY_PARAMETERS },
+				{ AttributeGuids.AdmMsExchImapLegacyParameters, ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_SET_MAILBOX_FEATURE_IMAP_LEGACYPARAMS },
 				//89 operations names
-				{ AttributeGuids.AdmMsExchMailboxAutoReplyConfiguration, ADM_EXCHANGEOPS_ENUM.ADM_EXCHOPS_MAILBOX_AUTO_REPLY_CONFIGURATION},
+				{ AttributeGuids.AdmMsExchMailboxAutoReplyConfiguration, ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_SET_MAILBOX_AUTOREPLY_CONFIG},
 				//90 operations names
-				{ AttributeGuids.AdmMsExchMailboxCalendarSettings, ADM_EXCHANGEOPS_ENUM.ADM_EXCHOPS_MAILBOX_CALENDAR_SETTINGS},
+				{ AttributeGuids.AdmMsExchMailboxCalendarSettings, ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_SET_MAILBOX_CALENDAR_SETTINGS},
 				//91 operations names
-				{ AttributeGuids.MsExchMailboxSecurityDescriptor, ADM_EXCHANGEOPS_ENUM.ADM_EXCHOPS_MAILBOX_MSG_SECURITY_DESCRIPTOR},
+				{ AttributeGuids.MsExchMailboxSecurityDescriptor, ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_SET_MAILBOX_RIGHTS},
 				//92 operations names
-				{ AttributeGuids.MAPIRecipient, ADM_EXCHANGEOPS_ENUM.ADM_EXCHOPS_SET_MAPI_RECIPIENT},
+				{ AttributeGuids.MAPIRecipient, ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_SET_MAILUSER_USE_MAPI_RICHTEXT_FORMAT},
 				//93 operations names
-				{ AttributeGuids.TargetAddress, ADM_EXCHANGEOPS_ENUM.ADM_EXCHOPS_SET_TARGET_ADDRESS},
+				{ AttributeGuids.TargetAddress, ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_SET_MAILUSER_EXTERNAL_ADDRESS},
 				//94 operations names
-				{ AttributeGuids.MsExchGroupDepartRestriction, ADM_EXCHANGEOPS_ENUM.ADM_EXCHOPS_GRP_DEPART_RESTRICTION},
+				{ AttributeGuids.MsExchGroupDepartRestriction, ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_SET_MAILGROUP_MEMBER_DEPART_RESTRICTION},
 				//95 operations names
-				{ AttributeGuids.MsExchGroupJoinRestriction, ADM_EXCHANGEOPS_ENUM.ADM_EXCHOPS_GRP_JOIN_RESTRICTION},
+				{ AttributeGuids.MsExchGroupJoinRestriction, ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_SET_MAILGROUP_MEMBER_JOIN_RESTRICTION},
 				//96 operations names
-				{ AttributeGuids.ReportToOwner, ADM_EXCHANGEOPS_ENUM.ADM_EXCHOPS_SET_EXCH_ENABLE_RTF_TO_OWNER},
+				{ AttributeGuids.ReportToOwner, ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_SET_MAILGROUP_REPORT_TO_MANAGER},
 				//97 operations names
-				{ AttributeGuids.ReportToOriginator, ADM_EXCHANGEOPS_ENUM.ADM_EXCHOPS_SET_EXCH_ENABLE_RTF_TO_ORIGINATOR},
+				{ AttributeGuids.ReportToOriginator, ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_SET_MAILGROUP_REPORT_TO_ORIGINATOR},
 				//98 operations names
-				{ AttributeGuids.OOFReplyToOriginator, ADM_EXCHANGEOPS_ENUM.ADM_EXCHOPS_SET_OOF_REPLY_TO_ORIGINATOR},
+				{ AttributeGuids.OOFReplyToOriginator, ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_SET_MAILGROUP_OOF_MESSAGE_TO_ORIGINATOR},
 				//99 operations names
-				{ AttributeGuids.MsExchExpansionServerName, ADM_EXCHANGEOPS_ENUM.ADM_EXCHOPS_SET_DL_EXPANSION_SERVER},
+				{ AttributeGuids.MsExchExpansionServerName, ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_SET_MAILGROUP_EXPANSION_SERVER},
 				//100 operations names
-				{ AttributeGuids.AdmMsExchLitigationHoldDuration, ADM_EXCHANGEOPS_ENUM.ADM_EXCHOPS_HOLD_FOR_DURATION},
+				{ AttributeGuids.AdmMsExchLitigationHoldDuration, ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_SET_MAILBOX_FEATURE_LITIGATIONHOLD_DURATION},
 				//101 operations names
 				{ AttributeGuids.MsExchResourceCapacity, ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_SET_RESOURCE_CAPACITY},
 				//102 operations names
-				{ AttributeGuids.AdmMsExchResourceDelegates, ADM_EXCHANGEOPS_ENUM.ADM_EXCHOPS_SET_RESOURCE_DELEGATES},
+				{ AttributeGuids.AdmMsExchResourceDelegates, ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_SET_RESOURCE_DELEGATE},
 				//103 operations names
-				{ AttributeGuids.AdmMsExchForwardRequestsToDelegates, ADM_EXCHANGEOPS_ENUM.ADM_EXCHOPS_SET_FORWARD_REQUESTS_TO_DELEGATES},
+				{ AttributeGuids.AdmMsExchForwardRequestsToDelegates, ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_SET_FORWARD_REQUESTS_DELEGATES},
 				//104 operations names
-				{ AttributeGuids.AdmMsExchInPolicyRequestsProcessingMode, ADM_EXCHANGEOPS_ENUM.ADM_EXCHOPS_SET_POLICY_REQUEST_PROCESSING_MODE},
+				{ AttributeGuids.AdmMsExchInPolicyRequestsProcessingMode, ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_SET_INPOLICY_REQUESTS_PROCESSING_MODE},
 				//105 operations names
 				{ AttributeGuids.AdmMsExchInPolicyBookFromMode, ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_SET_INPOLICY_BOOK_FROM_MODE},
 				//106 operations names

@@ -415,7 +415,7 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions
             // A cancelled command ends in the canceled state, not the error state. Its log entry
             // carries the Win32 request-aborted code converted to an HRESULT, and nothing is
             // written to the system log.
-            command.State = Daldalio.Adaxes.Interop.OPERATION_STATE_ENUM.ADM_OPERATIONSTATE_CANCELED;
+            command.State = Daldalio.Adaxes.Interop.OPERATION_STATE_ENUM.OPERATION_STATE_CANCELED;
             int hr = Daldalio.Adaxes.Interop.ComHresult.FromWin32(Daldalio.Adaxes.Interop.ComHresult.ERROR_REQUEST_ABORTED);
             command.ExecutionLog.Add(new Daldalio.Adaxes.Adsi.AdmExecutionLogEntry(
                 hr,
@@ -496,7 +496,7 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions
             {
                 // The state is set to error even when DoNotAddToExecutionLog suppresses the log
                 // entry.
-                command.State = Daldalio.Adaxes.Interop.OPERATION_STATE_ENUM.ADM_OPERATIONSTATE_ERROR;
+                command.State = Daldalio.Adaxes.Interop.OPERATION_STATE_ENUM.OPERATION_STATE_FAILED_NO_CONTINUE;
 
                 if ((exceptionOptions & ExecuteActionWrapperExceptionOptions.DoNotAddToExecutionLog)
                     == ExecuteActionWrapperExceptionOptions.None)

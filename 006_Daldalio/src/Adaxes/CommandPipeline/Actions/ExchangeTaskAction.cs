@@ -1061,7 +1061,7 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions
 				// Without an explicit database, AUTOSELECT leaves storageDN null so the mailbox
 				// operation chooses one. Every other selection type picks a database from the
 				// allowed list here.
-				if (MailboxStorageSelectionType != ADM_MAILBOXSTORAGESELECTIONTYPE_ENUM.adm2EXT_AUTOSELECT)
+				if (MailboxStorageSelectionType != ADM_MAILBOXSTORAGESELECTIONTYPE_ENUM.ADM_MAILBOXSTORAGESELECTIONTYPE_NONE)
 				{
 					// selection type of storage is not auto, select storage automatically
 					Adsi.Exchange.ExchangeMailboxStorageSelector selector;
@@ -1394,7 +1394,7 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions
 					return Strings.ExchangeMailboxSelectionTypeLeastNumberOfMailboxes;
 				}
 				
-				if (this.MailboxStorageSelectionType == ADM_MAILBOXSTORAGESELECTIONTYPE_ENUM.adm2EXT_AUTOSELECT)
+				if (this.MailboxStorageSelectionType == ADM_MAILBOXSTORAGESELECTIONTYPE_ENUM.ADM_MAILBOXSTORAGESELECTIONTYPE_NONE)
 				{
 					return Strings.ExchangeMailboxSelectionTypeAuto;
 				}

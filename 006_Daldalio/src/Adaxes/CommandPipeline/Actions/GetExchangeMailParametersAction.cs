@@ -145,7 +145,7 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions
 			}
 			ExchangeParametersPropertyList result = (ExchangeParametersPropertyList)command.Result;
 
-			AdmExchangeMailParameters mp = AdmExchangeMailParameters.Create(result.MailParametersType, ADM_EXCHANGE_VERSION.ADM_EXCHANGEVER_2000);
+			AdmExchangeMailParameters mp = AdmExchangeMailParameters.Create(result.MailParametersType, ADM_EXCHANGE_VERSION.ADM_EXCHANGE_2003);
 			PropertyListSerializationContext psc = new PropertyListSerializationContext(result);
 			((IExchangeParametersContainer)mp).LoadFromPropertyList(psc);
 			AdmObjectReferenceResolver.Instance.ResolveObjectReferences(psc.DeserializedObjectReferences);

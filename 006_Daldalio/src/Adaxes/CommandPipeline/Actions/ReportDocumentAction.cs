@@ -59,7 +59,7 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions
             new XmlQualifiedName(xsdType, XmlSerializationHelper.AdaxesXmlNamespace);
 
         private ADM_REPORTDOCUMENTACTIONTYPE_ENUM actionType = ADM_REPORTDOCUMENTACTIONTYPE_ENUM.ADM_REPORTDOCUMENTACTIONTYPE_CREATE;
-        private ADM_REPORTDOCUMENTTYPE_ENUM documentType = ADM_REPORTDOCUMENTTYPE_ENUM.ADM_REPORTDOCUMENT_TYPE_DETAIL;
+        private ADM_REPORTDOCUMENTTYPE_ENUM documentType = ADM_REPORTDOCUMENTTYPE_ENUM.ADM_REPORTDOCUMENTTYPE_UNDEFINED;
         private string documentName;
         private Guid recipientGuid = Guid.Empty;
         private IAdmExecutionLogEntryCollection log;
@@ -410,7 +410,7 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions
                 if (string.IsNullOrEmpty(value))
                 {
                     actionType = ADM_REPORTDOCUMENTACTIONTYPE_ENUM.ADM_REPORTDOCUMENTACTIONTYPE_CREATE;
-                    documentType = ADM_REPORTDOCUMENTTYPE_ENUM.ADM_REPORTDOCUMENT_TYPE_DETAIL;
+                    documentType = ADM_REPORTDOCUMENTTYPE_ENUM.ADM_REPORTDOCUMENTTYPE_UNDEFINED;
                     documentName = null;
                     log = null;
                     exception = null;

@@ -931,14 +931,14 @@ namespace Daldalio.Adaxes.Management.WebInterface
 			{
 				return new[]
 				{
-					ExchangePropertiesRecipientType.MailContact
+					ExchangePropertiesRecipientType.MailEnabledContact
 				};
 			}
 			if (objectType.Equals("group", StringComparison.OrdinalIgnoreCase))
 			{
 				return new[]
 				{
-					ExchangePropertiesRecipientType.Group
+					ExchangePropertiesRecipientType.MailEnabledGroup
 				};
 			}
 			return Array.Empty<ExchangePropertiesRecipientType>();

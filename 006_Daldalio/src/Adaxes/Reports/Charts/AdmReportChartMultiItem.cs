@@ -43,8 +43,8 @@ namespace Daldalio.Adaxes.Reports.Charts
 			// Only the absolute-values and percentages types are accepted, because this class
 			// serializes and reports whatever type it is given; any other chart type has its own
 			// class.
-			if( chartType != Interop.Adsi.Reports.ADM_REPORTCHARTTYPE_ENUM.ADM_REPORTCHARTTYPE_ABSOLUTE_VALUES
-				&& chartType != Interop.Adsi.Reports.ADM_REPORTCHARTTYPE_ENUM.ADM_REPORTCHARTTYPE_PERCENTAGES
+			if( chartType != Interop.Adsi.Reports.ADM_REPORTCHARTTYPE_ENUM.ADM_REPORTCHARTTYPE_BAR
+				&& chartType != Interop.Adsi.Reports.ADM_REPORTCHARTTYPE_ENUM.ADM_REPORTCHARTTYPE_PIE
 				)
 			{
 				throw new ArgumentOutOfRangeException( ReportXmlAttrChartType );

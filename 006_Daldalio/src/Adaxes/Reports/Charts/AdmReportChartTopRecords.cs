@@ -189,7 +189,7 @@ namespace Daldalio.Adaxes.Reports.Charts
 		{
 			get
 			{
-				return Interop.Adsi.Reports.ADM_REPORTCHARTTYPE_ENUM.ADM_REPORTCHARTTYPE_TOP_RECORDS;
+				return Interop.Adsi.Reports.ADM_REPORTCHARTTYPE_ENUM.ADM_REPORTCHARTTYPE_TOPRECORDS;
 			}
 		}
 

@@ -74,7 +74,7 @@ namespace Daldalio.Adaxes.Reports.Charts
 		{
 			get
 			{
-				return Interop.Adsi.Reports.ADM_REPORTCHARTTYPE_ENUM.ADM_REPORTCHARTTYPE_TOTAL_COUNT;
+				return Interop.Adsi.Reports.ADM_REPORTCHARTTYPE_ENUM.ADM_REPORTCHARTTYPE_TOTALCOUNT;
 			}
 		}
 

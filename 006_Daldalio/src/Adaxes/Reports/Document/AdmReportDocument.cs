@@ -600,23 +600,23 @@ namespace Daldalio.Adaxes.Reports.Document
 			IAdmReport report)
 		{
 			switch (type) {
-				case ADM_REPORTDOCUMENTTYPE_ENUM.ADM_RDT_NONE:
+				case ADM_REPORTDOCUMENTTYPE_ENUM.ADM_REPORTDOCUMENTTYPE_UNDEFINED:
 					// A document cannot be created for the "none" type.
 					throw new InvalidOperationException();
 
-				case ADM_REPORTDOCUMENTTYPE_ENUM.ADM_RDT_PDF:
+				case ADM_REPORTDOCUMENTTYPE_ENUM.ADM_REPORTDOCUMENTTYPE_PDF:
 					return new AdmReportDocumentPdf(report);
 
-				case ADM_REPORTDOCUMENTTYPE_ENUM.ADM_RDT_CSV:
+				case ADM_REPORTDOCUMENTTYPE_ENUM.ADM_REPORTDOCUMENTTYPE_CSV:
 					return new AdmReportDocumentCsv(report);
 
-				case ADM_REPORTDOCUMENTTYPE_ENUM.ADM_RDT_HTML:
+				case ADM_REPORTDOCUMENTTYPE_ENUM.ADM_REPORTDOCUMENTTYPE_HTML:
 					return new AdmReportDocumentHtml(report);
 
-				case ADM_REPORTDOCUMENTTYPE_ENUM.ADM_RDT_XLSX:
+				case ADM_REPORTDOCUMENTTYPE_ENUM.ADM_REPORTDOCUMENTTYPE_XLSX:
 					return new AdmReportDocumentXlsx(report);
 
-				case ADM_REPORTDOCUMENTTYPE_ENUM.ADM_RDT_RTF:
+				case ADM_REPORTDOCUMENTTYPE_ENUM.ADM_REPORTDOCUMENTTYPE_RTF:
 					return new AdmReportDocumentRtf(report);
 
 				default:
@@ -632,19 +632,19 @@ namespace Daldalio.Adaxes.Reports.Document
 		internal static string GetFileExtension(ADM_REPORTDOCUMENTTYPE_ENUM type)
 		{
 			switch (type) {
-				case ADM_REPORTDOCUMENTTYPE_ENUM.ADM_RDT_PDF:
+				case ADM_REPORTDOCUMENTTYPE_ENUM.ADM_REPORTDOCUMENTTYPE_PDF:
 					return "pdf";
 
-				case ADM_REPORTDOCUMENTTYPE_ENUM.ADM_RDT_CSV:
+				case ADM_REPORTDOCUMENTTYPE_ENUM.ADM_REPORTDOCUMENTTYPE_CSV:
 					return "csv";
 
-				case ADM_REPORTDOCUMENTTYPE_ENUM.ADM_RDT_HTML:
+				case ADM_REPORTDOCUMENTTYPE_ENUM.ADM_REPORTDOCUMENTTYPE_HTML:
 					return "html";
 
-				case ADM_REPORTDOCUMENTTYPE_ENUM.ADM_RDT_XLSX:
+				case ADM_REPORTDOCUMENTTYPE_ENUM.ADM_REPORTDOCUMENTTYPE_XLSX:
 					return "xlsx";
 
-				case ADM_REPORTDOCUMENTTYPE_ENUM.ADM_RDT_RTF:
+				case ADM_REPORTDOCUMENTTYPE_ENUM.ADM_REPORTDOCUMENTTYPE_RTF:
 					return "rtf";
 
 				default:

@@ -190,7 +190,7 @@ namespace Daldalio.Adaxes.Reports.Document
 
 			// Content is a flag set; result rows are written only when the result flag is
 			// included.
-			if ((this.Content & ADM_REPORTDOCUMENTCONTENT_ENUM.ADM_RDC_RESULT) == ADM_REPORTDOCUMENTCONTENT_ENUM.ADM_REPORTDOCUMENTCONTENT_NONE)
+			if ((this.Content & ADM_REPORTDOCUMENTCONTENT_ENUM.ADM_REPORTDOCUMENTCONTENT_TABLE) == ADM_REPORTDOCUMENTCONTENT_ENUM.ADM_REPORTDOCUMENTCONTENT_NONE)
 				return;
 
 			// get all item IDs

@@ -101,7 +101,7 @@ namespace Daldalio.Adaxes.Reports.Document
 			}
 			else
 			{
-				this.orientation = ADM_DOCUMENTORIENTATION_ENUM.ADM_DOR_AUTO;
+				this.orientation = ADM_DOCUMENTORIENTATION_ENUM.ADM_DOCUMENTORIENTATION_AUTO;
 			}
 		}
 		#endregion

@@ -568,7 +568,7 @@ namespace Daldalio.Adaxes.Reports.Document
 				if ((Content & ADM_REPORTDOCUMENTCONTENT_ENUM.ADM_REPORTDOCUMENTCONTENT_CHART) != 0)
 				{
 					IAdmReportChart chart = context.ReportConfiguration.Generator.Chart;
-					if (chart != null && chart.Enabled && chart.Type != ADM_REPORTCHARTTYPE_ENUM.ADM_REPORTCHARTTYPE_NONE)
+					if (chart != null && chart.Enabled && chart.Type != ADM_REPORTCHARTTYPE_ENUM.ADM_REPORTCHARTTYPE_UNDEFINED)
 					{
 						chartLog = this.InsertChart(section, chart, context.ListItems, context.GetReportArguments(true));
 					}
@@ -1149,7 +1149,7 @@ namespace Daldalio.Adaxes.Reports.Document
 
 					// A missing reference stands for the whole directory only for that scope type.
 					// Otherwise InsertObjectName writes nothing for it.
-					if ((curObjInfo == null || curObjInfo.ObjectReference == null) && scope.Type == ADM_REPORTSCOPETYPE_ENUM.ADM_REPORTSCOPETYPE_WHOLE_DIRECTORY)
+					if ((curObjInfo == null || curObjInfo.ObjectReference == null) && scope.Type == ADM_REPORTSCOPETYPE_ENUM.ADM_REPORTSCOPETYPE_LOCATION)
 						// Whole directory
 						para.AddText(Resources.ReportStrings.ReportDocumentScopeAllDomains);
 					else

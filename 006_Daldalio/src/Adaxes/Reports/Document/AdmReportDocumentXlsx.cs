@@ -567,7 +567,7 @@ namespace Daldalio.Adaxes.Reports.Document {
 			if (0 != (Content & ADM_REPORTDOCUMENTCONTENT_ENUM.ADM_REPORTDOCUMENTCONTENT_CHART)) {
 				IAdmReportChart chart = context.ReportConfiguration.Generator.Chart;
 				if ((chart != null && chart.Enabled) &&
-					(chart.Type != ADM_REPORTCHARTTYPE_ENUM.ADM_REPORTCHARTTYPE_NONE)) {
+					(chart.Type != ADM_REPORTCHARTTYPE_ENUM.ADM_REPORTCHARTTYPE_UNDEFINED)) {
 					chartLog = InsertChart(ws, chart,
 						context.ListItems, context.GetReportArguments(true));
 				}
@@ -804,7 +804,7 @@ namespace Daldalio.Adaxes.Reports.Document {
 					if ((scopeObj == null) || (scopeObj.ObjectReference == null)
 						|| !string.IsNullOrEmpty(scopeObj.ObjectReference.Identifier)) {
 						if (((scopeObj == null) || (scopeObj.ObjectReference == null))
-							&& (scope.Type == ADM_REPORTSCOPETYPE_ENUM.ADM_REPORTSCOPETYPE_DOMAINS)) {
+							&& (scope.Type == ADM_REPORTSCOPETYPE_ENUM.ADM_REPORTSCOPETYPE_LOCATION)) {
 							bbbValue.Value = ReportStrings.ReportDocumentScopeAllDomains;
 						} else {
 							InsertObjectName(bbbValue, scopeObj, clientContext, pipelined);

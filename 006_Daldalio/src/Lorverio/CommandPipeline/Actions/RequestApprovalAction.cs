@@ -514,11 +514,11 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions
 			{
 				var returnObject = base.HandleExecutionException(exception, command);
 
-				command.State = OPERATION_STATE_ENUM.ADM_OPERATION_FAILED;
+				command.State = OPERATION_STATE_ENUM.OPERATION_STATE_FAILED_NO_CONTINUE;
 				return returnObject;
 			}
 
-			command.State = OPERATION_STATE_ENUM.ADM_OPERATION_FAILED;
+			command.State = OPERATION_STATE_ENUM.OPERATION_STATE_FAILED_NO_CONTINUE;
 
 			int errorCode = ExceptionHelper.ExtractHResult(exception);
 			command.ExecutionLog.Add(new AdmExecutionLogEntry(errorCode, MessageType.Error, exception.Message, Strings.PipelineProcessorName));

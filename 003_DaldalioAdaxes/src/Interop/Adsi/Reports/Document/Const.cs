@@ -32,7 +32,8 @@ namespace Daldalio.Adaxes.Interop.Adsi.Reports.Document
 		/// PORTRAIT is 0, so it is the value of an orientation that was never set.
 		/// </summary>
 		ADM_DOCUMENTORIENTATION_PORTRAIT,	//!< Portrait
-		ADM_DOCUMENTORIENTATION_LANDSCAPE	//!< Landscape
+		ADM_DOCUMENTORIENTATION_LANDSCAPE,	//!< Landscape
+		ADM_DOCUMENTORIENTATION_AUTO = 2
 	}
 
 	/// <summary>

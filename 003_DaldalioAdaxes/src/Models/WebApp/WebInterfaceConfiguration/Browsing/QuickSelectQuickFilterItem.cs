@@ -16,6 +16,20 @@ namespace Daldalio.Adaxes.Models.WebApp.WebInterfaceConfiguration.Browsing
     ExpiredUserAccounts,
     ExpiredUserPasswords,
     SecurityGroups,
-    DistributionGroups
+    DistributionGroups,
+    Containers = 12,
+    PrinterQueues = 13,
+    YourManagedObjects = 14,
+    Type = 15,
+    Path = 16,
+    ModifyDate = 17,
+    IsMembershipUpdateInProgress = 18,
+    LockoutDetected = 19,
+    IsRecentlyCreated = 20,
+    IsRecentlyDeleted = 21,
+    IsRecentlyModified = 22,
+    PasswordMustBeChanged = 23,
+    VirtualColumnVisibility = 24,
+    VirtualColumnGuest = 25
   }
 }

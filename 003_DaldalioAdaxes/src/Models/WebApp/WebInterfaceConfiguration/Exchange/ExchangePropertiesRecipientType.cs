@@ -15,5 +15,15 @@ namespace Daldalio.Adaxes.Models.WebApp.WebInterfaceConfiguration.Exchange
 		EquipmentMailbox,
 		SharedMailbox,
 		LinkedMailbox,
+		User = 9,
+		UserMailboxErrors = 10,
+		DynamicDistributionGroup = 11,
+		MailUniversalDistributionGroup = 12,
+		MailUniversalSecurityGroup = 13,
+		GroupMailbox = 14,
+		PublicFolder = 15,
+		OrganizationalUnit = 16,
+		None = 17,
+		All = 18,
 	}
 }

@@ -273,7 +273,7 @@ namespace Daldalio.Adaxes.Adsi.Exchange.Configuration
 				{
 					// If no organization qualifies, null is returned even though organizations
 					// were found.
-					if (exchangeOrganization.ContainsServerOfVersionOrLater(ADM_EXCHANGE_VERSION.Exchange2000))
+					if (exchangeOrganization.ContainsServerOfVersionOrLater(ADM_EXCHANGE_VERSION.ADM_EXCHANGE_2003))
 					{
 						organization = exchangeOrganization;
 						break;

@@ -226,7 +226,7 @@ namespace Daldalio.Adaxes.Adsi.Exchange.Operations
 
 				  // The returned info has recipient type None and no Exchange version, because the
 				  // user has no mailbox yet.
-				  return new ExchangeRecipientInfo(ExchangeRecipientType.None, ADM_EXCHANGE_VERSION.ADM_EXCHANGE_NONE, organization, null);
+				  return new ExchangeRecipientInfo(ExchangeRecipientType.None, ADM_EXCHANGE_VERSION.ADM_EXCHANGE_VERSION_NOT_SET, organization, null);
 			  };
 		}
 

@@ -138,7 +138,7 @@ namespace Daldalio.Adaxes.Adsi.Exchange.Operations
                 throw CreateExchangeNotAvailableInDomain(targetObject);
 
             return new ExchangeRecipientInfo(
-                ExchangeRecipientType.None, ADM_EXCHANGE_VERSION.ADM_EXCHANGE_VERSION_NONE, organization, linkedMailboxPath: null);
+                ExchangeRecipientType.None, ADM_EXCHANGE_VERSION.ADM_EXCHANGE_VERSION_NOT_SET, organization, linkedMailboxPath: null);
         }
     }
 }

@@ -82,7 +82,7 @@ namespace Daldalio.Adaxes.Adsi.Exchange.Operations
 
         case ExchangeRecipientType.MailUser:
         case ExchangeRecipientType.MailContact:
-          return Interop.Adsi.Exchange.ADM_EXCHANGE_MAILPARAMSTYPE_ENUM.ADM_EXCHANGE_MAIL_USER;
+          return Interop.Adsi.Exchange.ADM_EXCHANGE_MAILPARAMSTYPE_ENUM.ADM_EXCHANGE_MAILPARAMSTYPE_MAILENABLEDCONTACT;
 
         case ExchangeRecipientType.UserMailbox:
         case ExchangeRecipientType.SharedMailbox:

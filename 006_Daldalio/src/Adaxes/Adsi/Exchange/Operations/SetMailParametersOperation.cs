@@ -55,11 +55,11 @@ namespace Daldalio.Adaxes.Adsi.Exchange.Operations
     {
       // check if parameters match recipient type
       if (mailParameters.ParametersType == Interop.Adsi.Exchange.ADM_EXCHANGE_MAILPARAMSTYPE_ENUM.ADM_EXCHANGE_MAILPARAMSTYPE_MAILBOX && 
-          this.MailParametersType == Interop.Adsi.Exchange.ADM_EXCHANGE_MAILPARAMSTYPE_ENUM.ADM_EXCHANGE_MAIL_USER)
+          this.MailParametersType == Interop.Adsi.Exchange.ADM_EXCHANGE_MAILPARAMSTYPE_ENUM.ADM_EXCHANGE_MAILPARAMSTYPE_MAILENABLEDCONTACT)
       {
         throw new NotExchangeRecipientException(Adaxes.Resources.Strings.ErrorUserHasNoMailbox);
       }
-      if (mailParameters.ParametersType == Interop.Adsi.Exchange.ADM_EXCHANGE_MAILPARAMSTYPE_ENUM.ADM_EXCHANGE_MAIL_USER && 
+      if (mailParameters.ParametersType == Interop.Adsi.Exchange.ADM_EXCHANGE_MAILPARAMSTYPE_ENUM.ADM_EXCHANGE_MAILPARAMSTYPE_MAILENABLEDCONTACT && 
           this.MailParametersType == Interop.Adsi.Exchange.ADM_EXCHANGE_MAILPARAMSTYPE_ENUM.ADM_EXCHANGE_MAILPARAMSTYPE_MAILBOX)
       {
         throw new NotExchangeRecipientException(Adaxes.Resources.Strings.ErrorOperationParametersIsSupportedForMailEnabledUsersNotMailboxUsers);

@@ -293,7 +293,7 @@ namespace Daldalio.Adaxes.Adsi.Exchange.PowerShellApi
             }
 
             //UM mailbox settings
-            if (mbxMailParams.MailboxFeaturesInternal.Contains(ADM_EXCHANGE_MAILBOXFEATURETYPE_ENUM.ADM_EXCHANGE_MAILBOXFEATURETYPE_MESSAGING))
+            if (mbxMailParams.MailboxFeaturesInternal.Contains(ADM_EXCHANGE_MAILBOXFEATURETYPE_ENUM.ADM_EXCHANGE_MAILBOXFEATURETYPE_UNIFIEDMESSAGING))
             {
                 if (mailboxPropertySet.UMEnabled)
                 {
@@ -395,12 +395,12 @@ namespace Daldalio.Adaxes.Adsi.Exchange.PowerShellApi
         {
             AdmExchangeMailboxParameters mbxMailParams = (AdmExchangeMailboxParameters)MailParameters;
 
-            if (!mbxMailParams.MailboxFeaturesInternal.Contains(ADM_EXCHANGE_MAILBOXFEATURETYPE_ENUM.ADM_EXCHANGE_MAILBOXFEATURETYPE_MESSAGING))
+            if (!mbxMailParams.MailboxFeaturesInternal.Contains(ADM_EXCHANGE_MAILBOXFEATURETYPE_ENUM.ADM_EXCHANGE_MAILBOXFEATURETYPE_UNIFIEDMESSAGING))
             {
                 return;
             }
 
-            AdmExchangeMailboxUnifiedMessagingFeature umFeature = (AdmExchangeMailboxUnifiedMessagingFeature)mbxMailParams.MailboxFeaturesInternal[ADM_EXCHANGE_MAILBOXFEATURETYPE_ENUM.ADM_EXCHANGE_MAILBOXFEATURETYPE_MESSAGING];
+            AdmExchangeMailboxUnifiedMessagingFeature umFeature = (AdmExchangeMailboxUnifiedMessagingFeature)mbxMailParams.MailboxFeaturesInternal[ADM_EXCHANGE_MAILBOXFEATURETYPE_ENUM.ADM_EXCHANGE_MAILBOXFEATURETYPE_UNIFIEDMESSAGING];
 
             // A disabled UM feature has its flags and options reset explicitly, so they don't keep
             // values from an earlier state. The operator number, policy and addresses are not
@@ -460,7 +460,7 @@ namespace Daldalio.Adaxes.Adsi.Exchange.PowerShellApi
                 {
                     switch (mailboxUMPolicy.DialPlan.UriType)
                     {
-                        case ADM_UM_URI_TYPE_ENUM.ADM_UM_URI_TYPE_EXTENSION:
+                        case ADM_UM_URI_TYPE_ENUM.ADM_UM_URI_TYPE_TELEXTN:
                             umFeature.ExtensionNumberInternal = umAddress.Extension;
                             break;
 
@@ -491,12 +491,12 @@ namespace Daldalio.Adaxes.Adsi.Exchange.PowerShellApi
                 if (umMailboxPinPropertySet != null)
                 {
                     umFeature.LockedOutInternal = umMailboxPinPropertySet.LockedOut
-                        ? ADM_EXCHANGE_UMLOCKOUTSTATUS_ENUM.ADM_EXCHANGE_UMLOCKOUTSTATUS_TRUE
-                        : ADM_EXCHANGE_UMLOCKOUTSTATUS_ENUM.ADM_EXCHANGE_UMLOCKOUTSTATUS_FALSE;
+                        ? ADM_EXCHANGE_UMLOCKOUTSTATUS_ENUM.ADM_EXCHANGE_UMLOCKOUTSTATUS_LOCKEDOUT
+                        : ADM_EXCHANGE_UMLOCKOUTSTATUS_ENUM.ADM_EXCHANGE_UMLOCKOUTSTATUS_NOTLOCKEDOUT;
                 }
                 else
                 {
-                    umFeature.LockedOutInternal = ADM_EXCHANGE_UMLOCKOUTSTATUS_ENUM.ADM_EXCHANGE_UMLOCKOUTSTATUS_NONE;
+                    umFeature.LockedOutInternal = ADM_EXCHANGE_UMLOCKOUTSTATUS_ENUM.ADM_EXCHANGE_UMLOCKOUTSTATUS_UNKNOWN;
                 }
             }
 

@@ -37,8 +37,8 @@ namespace Daldalio.Adaxes.Adsi.Exchange.PowerShellApi
 			AdmExchangeMailGroupParameters mailParams = (AdmExchangeMailGroupParameters)MailParameters;
 			// These settings are not read from the group here. They are fixed to closed membership
 			// and no reporting, so callers always see these values.
-			mailParams.MemberDepartRestriction = ADM_EXCHANGE_MEMBERDEPARTTYPE_ENUM.ADM_EXCHANGE_MDT_CLOSED;
-			mailParams.MemberJoinRestriction = ADM_EXCHANGE_MEMBERJOINTYPE_ENUM.ADM_EXCHANGE_MJT_CLOSED;
+			mailParams.MemberDepartRestriction = ADM_EXCHANGE_MEMBERDEPARTTYPE_ENUM.ADM_EXCHANGE_MEMBERDEPARTTYPE_CLOSED;
+			mailParams.MemberJoinRestriction = ADM_EXCHANGE_MEMBERJOINTYPE_ENUM.ADM_EXCHANGE_MEMBERJOINTYPE_CLOSED;
 			mailParams.ReportToManager = false;
 			mailParams.ReportToOriginator = false;
 			mailParams.SendOofMessageToOriginator = false;

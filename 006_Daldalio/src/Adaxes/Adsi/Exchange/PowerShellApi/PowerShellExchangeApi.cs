@@ -283,7 +283,7 @@ namespace Daldalio.Adaxes.Adsi.Exchange.PowerShellApi
 				return false;
 			}
 
-			if (operation.RecipientVersion < ADM_EXCHANGE_VERSION.ADM_EXCHANGE_VERSION_2000)
+			if (operation.RecipientVersion < ADM_EXCHANGE_VERSION.ADM_EXCHANGE_2003)
 			{
 				return false;
 			}
@@ -354,16 +354,16 @@ namespace Daldalio.Adaxes.Adsi.Exchange.PowerShellApi
 				return false;
 			}
 
-			if (operation.RecipientVersion < ADM_EXCHANGE_VERSION.ADM_EXCHANGE_VERSION_2000)
+			if (operation.RecipientVersion < ADM_EXCHANGE_VERSION.ADM_EXCHANGE_2003)
 			{
 				return false;
 			}
 
 			// A 2000 recipient can be written only by the 2000 API, while any API at or above it
 			// may read it.
-			if (operation.RecipientVersion == ADM_EXCHANGE_VERSION.ADM_EXCHANGE_VERSION_2000)
+			if (operation.RecipientVersion == ADM_EXCHANGE_VERSION.ADM_EXCHANGE_2003)
 			{
-				return ExchangeVersion == ADM_EXCHANGE_VERSION.ADM_EXCHANGE_VERSION_2000;
+				return ExchangeVersion == ADM_EXCHANGE_VERSION.ADM_EXCHANGE_2003;
 			}
 
 			return operation.RecipientVersion <= ExchangeVersion ||
@@ -546,9 +546,9 @@ namespace Daldalio.Adaxes.Adsi.Exchange.PowerShellApi
 		{
 			// UM list operations run only on the three 2010 service pack versions; every other
 			// version returns false from TryExecuteOperation.
-			return ExchangeVersion == ADM_EXCHANGE_VERSION.ADM_EXCHANGE_VERSION_2010_SP1 ||
-				ExchangeVersion == ADM_EXCHANGE_VERSION.ADM_EXCHANGE_VERSION_2010_SP2 ||
-				ExchangeVersion == ADM_EXCHANGE_VERSION.ADM_EXCHANGE_VERSION_2010_SP3;
+			return ExchangeVersion == ADM_EXCHANGE_VERSION.ADM_EXCHANGE_2010 ||
+				ExchangeVersion == ADM_EXCHANGE_VERSION.ADM_EXCHANGE_2010 ||
+				ExchangeVersion == ADM_EXCHANGE_VERSION.ADM_EXCHANGE_2010;
 		}
 
 		#endregion GetUMDialPlans
@@ -571,7 +571,7 @@ namespace Daldalio.Adaxes.Adsi.Exchange.PowerShellApi
 		{
 			// Versions below 2010 SP3 list policies with the BelriLor command and cast each
 			// result to the mobile policy set; 2010 SP3 and later use the mobile device command.
-			if (ExchangeVersion < ADM_EXCHANGE_VERSION.ADM_EXCHANGE_VERSION_2010_SP3)
+			if (ExchangeVersion < ADM_EXCHANGE_VERSION.ADM_EXCHANGE_2010)
 			{
 				GetBelriLorMailboxPolicyCommand psCommand = new GetBelriLorMailboxPolicyCommand();
 				ExecutePSCommand(psCommand, context);

@@ -236,7 +236,7 @@ namespace Daldalio.Adaxes.Adsi.Exchange.PowerShellApi
             {
                 cmd.ArchiveTargetDatabase = operation.ArchiveMailboxTargetDatabase.DN.ToString();
             }
-            else if (operation.MailboxDatabase.Server.Version >= ADM_EXCHANGE_VERSION.ADM_EXCHVER_2010SP1)
+            else if (operation.MailboxDatabase.Server.Version >= ADM_EXCHANGE_VERSION.ADM_EXCHANGE_2010)
             {
                 cmd.PrimaryOnly = true;
             }
@@ -265,7 +265,7 @@ namespace Daldalio.Adaxes.Adsi.Exchange.PowerShellApi
             {
                 // On 2010 SP1, a parameter binding failure is reported as moves being unsupported.
                 // On any other version the same error is rethrown as it is.
-                if (e.SerializedRemoteException != null && PowerShellHelper.IsInstanceOfType(e.SerializedRemoteException, "System.Management.Automation.ParameterBindingException") && ExchangeVersion == ADM_EXCHANGE_VERSION.ADM_EXCHVER_2010SP1)
+                if (e.SerializedRemoteException != null && PowerShellHelper.IsInstanceOfType(e.SerializedRemoteException, "System.Management.Automation.ParameterBindingException") && ExchangeVersion == ADM_EXCHANGE_VERSION.ADM_EXCHANGE_2010)
                 {
                     throw new NotSupportedException(AdsiStrings.ErrorMoveMailboxIsSupportedForExchange2010SP1);
                 }
@@ -510,7 +510,7 @@ namespace Daldalio.Adaxes.Adsi.Exchange.PowerShellApi
                     case RequestStatus.CompletionInProgress:
                     case RequestStatus.Suspended:
                         {
-                            status = ADM_EXPORTMAILBOXSTATUS_ENUM.ADM_EXPORTMAILBOXSTATUS_INPROGRESS;
+                            status = ADM_EXPORTMAILBOXSTATUS_ENUM.ADM_EXPORTMAILBOXSTATUS_INPROCESS;
                             inProgress = true;
                             completed = false;
                             break;
@@ -518,7 +518,7 @@ namespace Daldalio.Adaxes.Adsi.Exchange.PowerShellApi
                     case RequestStatus.Completed:
                     case RequestStatus.CompletedWithWarning:
                         {
-                            status = ADM_EXPORTMAILBOXSTATUS_ENUM.ADM_EXPORTMAILBOXSTATUS_COMPLETED;
+                            status = ADM_EXPORTMAILBOXSTATUS_ENUM.ADM_EXPORTMAILBOXSTATUS_SUCCEEDED;
                             inProgress = false;
                             completed = true;
                             break;
@@ -1255,7 +1255,7 @@ namespace Daldalio.Adaxes.Adsi.Exchange.PowerShellApi
         protected sealed override bool TryExecuteOperation(ConvertMailboxExchangeOperation operation)
         {
             // Conversion is refused below 2010 SP1, and the error message names 2010.
-            if (ExchangeVersion < ADM_EXCHANGE_VERSION.ADM_EXCHVER_2010SP1)
+            if (ExchangeVersion < ADM_EXCHANGE_VERSION.ADM_EXCHANGE_2010)
             {
                 string errorTemplate = AdsiStrings.ErrorExchangeOperationNotSupportedTemplate;
                 throw new PowerlessExchangeApiException(String.Format(CultureInfo.CurrentCulture, errorTemplate, "2010"));

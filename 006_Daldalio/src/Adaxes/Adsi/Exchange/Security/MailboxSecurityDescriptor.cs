@@ -268,16 +268,16 @@ namespace Daldalio.Adaxes.Adsi.Exchange.Security
 				if (pair.Value.AutoMapping != null)
 				{
 					// remove explicit allow "Read" right if any
-					if ((pair.Value.AllowedRightsAlreadySet & ADM_EXCHANGE_MAILBOX_RIGHTS_ENUM.ADM_EXCHANGE_READ_ACCESS) != 0)
+					if ((pair.Value.AllowedRightsAlreadySet & ADM_EXCHANGE_MAILBOX_RIGHTS_ENUM.ADM_EXCHANGE_MAILBOX_RIGHTS_FULL_ACCESS) != 0)
 					{
 						// The existing explicit Read allow is removed and recreated below so the
 						// new entry carries the auto-mapping flag.
-						pair.Value.AllowedRightsToBeRemoved |= ADM_EXCHANGE_MAILBOX_RIGHTS_ENUM.ADM_EXCHANGE_READ_ACCESS;
-						pair.Value.AllowedRightsAlreadySet &= ~ADM_EXCHANGE_MAILBOX_RIGHTS_ENUM.ADM_EXCHANGE_READ_ACCESS;
+						pair.Value.AllowedRightsToBeRemoved |= ADM_EXCHANGE_MAILBOX_RIGHTS_ENUM.ADM_EXCHANGE_MAILBOX_RIGHTS_FULL_ACCESS;
+						pair.Value.AllowedRightsAlreadySet &= ~ADM_EXCHANGE_MAILBOX_RIGHTS_ENUM.ADM_EXCHANGE_MAILBOX_RIGHTS_FULL_ACCESS;
 					}
 
 					// set "Read" right in order to save autoMapping info
-					pair.Value.AllowedRights |= ADM_EXCHANGE_MAILBOX_RIGHTS_ENUM.ADM_EXCHANGE_READ_ACCESS;
+					pair.Value.AllowedRights |= ADM_EXCHANGE_MAILBOX_RIGHTS_ENUM.ADM_EXCHANGE_MAILBOX_RIGHTS_FULL_ACCESS;
 				}
 
 				if (pair.Value.AllowedRightsToBeRemoved != 0)
@@ -331,7 +331,7 @@ namespace Daldalio.Adaxes.Adsi.Exchange.Security
 					if (modification.PermissionInternal.AllowedRights != 0)
 					{
 						MailboxAce dummyAce = new MailboxAce(modification.PermissionInternal.TrusteeInternal, modification.PermissionInternal.AllowedRights, false, false);
-                        if ((modification.PermissionInternal.AllowedRights & ADM_EXCHANGE_MAILBOX_RIGHTS_ENUM.ADM_EXCHANGE_READ_ACCESS) != 0
+                        if ((modification.PermissionInternal.AllowedRights & ADM_EXCHANGE_MAILBOX_RIGHTS_ENUM.ADM_EXCHANGE_MAILBOX_RIGHTS_FULL_ACCESS) != 0
                             && autoMappingModifications.ContainsKey(modification.PermissionInternal.TrusteeInternal))
 						{
 							// Auto-mapping is attached only when the added allow includes Read,

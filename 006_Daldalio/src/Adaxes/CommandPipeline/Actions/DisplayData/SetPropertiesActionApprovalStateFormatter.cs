@@ -35,7 +35,7 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions.DisplayData
                 return false;
             }
 
-            if (state == ADM_APPROVALSTATE_ENUM.ADM_APPROVALSTATE_UNDEFINED)
+            if (state == ADM_APPROVALSTATE_ENUM.ADM_APPROVALSTATE_PENDING)
             {
                 return false;
             }
@@ -114,7 +114,7 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions.DisplayData
 
         private static bool TryGetApprovalState(SetPropertiesAction action, out ADM_APPROVALSTATE_ENUM result)
         {
-            result = ADM_APPROVALSTATE_ENUM.ADM_APPROVALSTATE_UNDEFINED;
+            result = ADM_APPROVALSTATE_ENUM.ADM_APPROVALSTATE_PENDING;
 
             if (!action.AdmPropertyList.ContainsEntry("adm-ApprovalState"))
             {

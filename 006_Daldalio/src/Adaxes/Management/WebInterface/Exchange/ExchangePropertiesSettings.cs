@@ -506,7 +506,7 @@ namespace Daldalio.Adaxes.Management.WebInterface.Exchange
 		{
 			switch (recipientType)
 			{
-				case ExchangePropertiesRecipientType.MailboxUser:
+				case ExchangePropertiesRecipientType.UserMailbox:
 				case ExchangePropertiesRecipientType.RoomMailbox:
 					return IsExchangeSettingsMailboxUserEnabled(propertiesSettings);
 				// Equipment mailboxes count the mailbox sections plus Members. Plain mailbox users
@@ -517,7 +517,7 @@ namespace Daldalio.Adaxes.Management.WebInterface.Exchange
 				// Mail-enabled users and external contacts count Calendar and the booking
 				// sections, but no mailbox usage, features or automatic replies.
 				case ExchangePropertiesRecipientType.MailEnabledUser:
-				case ExchangePropertiesRecipientType.ExternalContact:
+				case ExchangePropertiesRecipientType.MailEnabledContact:
 					return propertiesSettings.General.IsAtLeastOneSettingsEnabled()
 						|| propertiesSettings.EmailAddresses.IsAtLeastOneSettingsEnabled()
 						|| propertiesSettings.Calendar.IsAtLeastOneSettingsEnabled()
@@ -525,7 +525,7 @@ namespace Daldalio.Adaxes.Management.WebInterface.Exchange
 						|| propertiesSettings.Delegation.IsAtLeastOneSettingsEnabled()
 						|| propertiesSettings.BookingDelegates.IsAtLeastOneSettingsEnabled()
 						|| propertiesSettings.BookingPolicies.IsAtLeastOneSettingsEnabled();
-				case ExchangePropertiesRecipientType.DistributionGroup:
+				case ExchangePropertiesRecipientType.MailEnabledGroup:
 				case ExchangePropertiesRecipientType.DynamicDistributionGroup:
 				case ExchangePropertiesRecipientType.MailUniversalDistributionGroup:
 					return propertiesSettings.General.IsAtLeastOneSettingsEnabled()
@@ -534,7 +534,7 @@ namespace Daldalio.Adaxes.Management.WebInterface.Exchange
 						|| propertiesSettings.MailTip.IsAtLeastOneSettingsEnabled();
 				// Security groups add delegation, delivery restrictions and approval to the
 				// sections that distribution groups use.
-				case ExchangePropertiesRecipientType.SecurityGroup:
+				case ExchangePropertiesRecipientType.MailUniversalSecurityGroup:
 					return propertiesSettings.General.IsAtLeastOneSettingsEnabled()
 						|| propertiesSettings.EmailAddresses.IsAtLeastOneSettingsEnabled()
 						|| propertiesSettings.MailFlow.IsAtLeastOneSettingsEnabled()

@@ -34,9 +34,9 @@ namespace Daldalio.Adaxes.Management.WebInterface.TopLevelElements
         /// </summary>
         internal static readonly ExchangePropertiesRecipientType[] ExchangeRecipientTypes =
         {
-            ExchangePropertiesRecipientType.User, ExchangePropertiesRecipientType.UserWithMailbox,
-            ExchangePropertiesRecipientType.MailContact, ExchangePropertiesRecipientType.UserWithExternalAddress,
-            ExchangePropertiesRecipientType.Group, ExchangePropertiesRecipientType.OrganizationalUnit
+            ExchangePropertiesRecipientType.User, ExchangePropertiesRecipientType.UserMailbox,
+            ExchangePropertiesRecipientType.MailEnabledContact, ExchangePropertiesRecipientType.MailEnabledUser,
+            ExchangePropertiesRecipientType.MailEnabledGroup, ExchangePropertiesRecipientType.OrganizationalUnit
         };
 
         /// <summary>

@@ -284,7 +284,7 @@ public class QuickSelectFilterSettings : ConfigurationSettingsContainer
             },
             new QuickSelectFilterItemDto
             {
-                Id = QuickSelectQuickFilterItem.IsDisabled,
+                Id = QuickSelectQuickFilterItem.DisabledUsers,
                 Enabled = true,
                 Priority = 50,
                 InMore = false
@@ -298,7 +298,7 @@ public class QuickSelectFilterSettings : ConfigurationSettingsContainer
             },
             new QuickSelectFilterItemDto
             {
-                Id = QuickSelectQuickFilterItem.IsExpired,
+                Id = QuickSelectQuickFilterItem.ExpiredUserAccounts,
                 Enabled = true,
                 Priority = 70,
                 InMore = true
@@ -333,7 +333,7 @@ public class QuickSelectFilterSettings : ConfigurationSettingsContainer
             },
             new QuickSelectFilterItemDto
             {
-                Id = QuickSelectQuickFilterItem.AccountIsLocked,
+                Id = QuickSelectQuickFilterItem.LockedUsers,
                 Enabled = true,
                 Priority = 120,
                 InMore = true

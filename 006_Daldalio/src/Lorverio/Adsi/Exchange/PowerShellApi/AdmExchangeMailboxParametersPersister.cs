@@ -268,49 +268,49 @@ namespace Daldalio.Adaxes.Adsi.Exchange.PowerShellApi
 
                 switch (feature.FeatureType)
                 {
-                    case ADM_EXCHANGE_MAILBOXFEATURETYPE_ENUM.ADM_EXCHANGE_MBX_FEATURE_OWA:
+                    case ADM_EXCHANGE_MAILBOXFEATURETYPE_ENUM.ADM_EXCHANGE_MAILBOXFEATURETYPE_OWA:
                         var owaFeature = (AdmExchangeMailboxOwaFeature)feature;
                         SaveOwaFeatureModifications(owaFeature, setCasMailboxCmd.PropertySet);
                         break;
-                    case ADM_EXCHANGE_MAILBOXFEATURETYPE_ENUM.ADM_EXCHANGE_MBX_FEATURE_EAS:
+                    case ADM_EXCHANGE_MAILBOXFEATURETYPE_ENUM.ADM_EXCHANGE_MAILBOXFEATURETYPE_BELRILOR:
                         var belriLorFeature = (AdmExchangeMailboxBelriLorFeature)feature;
                         SaveBelriLorFeatureModifications(belriLorFeature, setCasMailboxCmd.PropertySet, psCommands);
                         break;
-                    case ADM_EXCHANGE_MAILBOXFEATURETYPE_ENUM.ADM_EXCHANGE_MBX_FEATURE_UMS:
+                    case ADM_EXCHANGE_MAILBOXFEATURETYPE_ENUM.ADM_EXCHANGE_MAILBOXFEATURETYPE_UNIFIEDMESSAGING:
                         var umFeature = (AdmExchangeMailboxUnifiedMessagingFeature)feature;
                         SaveUMFeatureModifications(umFeature, mailboxPropertySet, psCommands);
                         break;
-                    case ADM_EXCHANGE_MAILBOXFEATURETYPE_ENUM.ADM_EXCHANGE_MBX_FEATURE_MAPI:
+                    case ADM_EXCHANGE_MAILBOXFEATURETYPE_ENUM.ADM_EXCHANGE_MAILBOXFEATURETYPE_MAPI:
                         SaveMapiFeatureModifications((AdmExchangeMailboxMapiFeature)feature, setCasMailboxCmd.PropertySet);
                         break;
-                    case ADM_EXCHANGE_MAILBOXFEATURETYPE_ENUM.ADM_EXCHANGE_MBX_FEATURE_POP3:
+                    case ADM_EXCHANGE_MAILBOXFEATURETYPE_ENUM.ADM_EXCHANGE_MAILBOXFEATURETYPE_POP3:
                         SavePop3FeatureModifications((AdmExchangeMailboxPop3Feature)feature, setCasMailboxCmd.PropertySet);
                         break;
-                    case ADM_EXCHANGE_MAILBOXFEATURETYPE_ENUM.ADM_EXCHANGE_MBX_FEATURE_IMAP:
+                    case ADM_EXCHANGE_MAILBOXFEATURETYPE_ENUM.ADM_EXCHANGE_MAILBOXFEATURETYPE_IMAP:
                         SaveImapFeatureModifications((AdmExchangeMailboxImapFeature)feature, setCasMailboxCmd.PropertySet);
                         break;
-                    case ADM_EXCHANGE_MAILBOXFEATURETYPE_ENUM.ADM_EXCHANGE_MBX_FEATURE_ARCHIVE:
+                    case ADM_EXCHANGE_MAILBOXFEATURETYPE_ENUM.ADM_EXCHANGE_MAILBOXFEATURETYPE_ARCHIVE:
                         // The archive feature is looked up again from the collection by type, not
                         // taken from the loop variable.
-                        var archiveFeature = (AdmExchangeMailboxArchiveFeature)mailboxParameters.MailboxFeaturesInternal[ADM_EXCHANGE_MAILBOXFEATURETYPE_ENUM.ADM_EXCHANGE_MBX_FEATURE_ARCHIVE];
+                        var archiveFeature = (AdmExchangeMailboxArchiveFeature)mailboxParameters.MailboxFeaturesInternal[ADM_EXCHANGE_MAILBOXFEATURETYPE_ENUM.ADM_EXCHANGE_MAILBOXFEATURETYPE_ARCHIVE];
                         SaveArchiveFeatureModifications(archiveFeature, mailboxPropertySet, psCommands);
                         break;
-                    case ADM_EXCHANGE_MAILBOXFEATURETYPE_ENUM.ADM_EXCHANGE_MBX_FEATURE_OMA:
+                    case ADM_EXCHANGE_MAILBOXFEATURETYPE_ENUM.ADM_EXCHANGE_MAILBOXFEATURETYPE_OMA:
                         throw new NotSupportedException(string.Format(
                             CultureInfo.CurrentCulture, AdsiStrings.ErrorFeatureNotSupportedTemplate, ActionNameTemplates.OmaFeature));
-                    case ADM_EXCHANGE_MAILBOXFEATURETYPE_ENUM.ADM_EXCHANGE_MBX_FEATURE_UIS:
+                    case ADM_EXCHANGE_MAILBOXFEATURETYPE_ENUM.ADM_EXCHANGE_MAILBOXFEATURETYPE_UIS:
                         throw new NotSupportedException(string.Format(
                             CultureInfo.CurrentCulture, AdsiStrings.ErrorFeatureNotSupportedTemplate, ActionNameTemplates.UisFeatureName));
-                    case ADM_EXCHANGE_MAILBOXFEATURETYPE_ENUM.ADM_EXCHANGE_MBX_FEATURE_UDN:
+                    case ADM_EXCHANGE_MAILBOXFEATURETYPE_ENUM.ADM_EXCHANGE_MAILBOXFEATURETYPE_UDN:
                         throw new NotSupportedException(string.Format(
                             CultureInfo.CurrentCulture, AdsiStrings.ErrorFeatureNotSupportedTemplate, ActionNameTemplates.UdnFeatureName));
-                    case ADM_EXCHANGE_MAILBOXFEATURETYPE_ENUM.ADM_EXCHANGE_MBX_FEATURE_OUTLOOK_APP:
+                    case ADM_EXCHANGE_MAILBOXFEATURETYPE_ENUM.ADM_EXCHANGE_MAILBOXFEATURETYPE_OUTLOOKAPP:
                         SaveOutlookAppFeatureModifications(feature, setCasMailboxCmd.PropertySet);
                         break;
-                    case ADM_EXCHANGE_MAILBOXFEATURETYPE_ENUM.ADM_EXCHANGE_MBX_FEATURE_RETENTION_HOLD:
+                    case ADM_EXCHANGE_MAILBOXFEATURETYPE_ENUM.ADM_EXCHANGE_MAILBOXFEATURETYPE_RETENTIONHOLD:
                         SaveRetentionHoldFeatureModifications((AdmExchangeMailboxRetentionHoldFeature)feature, mailboxPropertySet);
                         break;
-                    case ADM_EXCHANGE_MAILBOXFEATURETYPE_ENUM.ADM_EXCHANGE_MBX_FEATURE_LITIGATION_HOLD:
+                    case ADM_EXCHANGE_MAILBOXFEATURETYPE_ENUM.ADM_EXCHANGE_MAILBOXFEATURETYPE_LITIGATIONHOLD:
                         var lhFeature = (AdmExchangeMailboxLitigationHoldFeature)feature;
                         SaveLitigationHoldFeatureModifications(lhFeature, mailboxPropertySet);
                         break;
@@ -396,11 +396,11 @@ namespace Daldalio.Adaxes.Adsi.Exchange.PowerShellApi
                 {
                     // Allow and block are kept mutually exclusive. Adding a device ID to one list
                     // also removes it from the other in the same property set.
-                    case ADM_MOBILE_DEVICE_ACCESS_STATE_ENUM.ADM_MOBILE_DEVICE_ACCESS_STATE_ALLOW:
+                    case ADM_MOBILE_DEVICE_ACCESS_STATE_ENUM.ADM_MOBILE_DEVICE_ACCESS_STATE_ALLOWED:
                         casMailboxPropertySet.AddBelriLorAllowedDeviceID(mobileDevice.DeviceId);
                         casMailboxPropertySet.RemoveBelriLorBlockedDeviceID(mobileDevice.DeviceId);
                         break;
-                    case ADM_MOBILE_DEVICE_ACCESS_STATE_ENUM.ADM_MOBILE_DEVICE_ACCESS_STATE_BLOCK:
+                    case ADM_MOBILE_DEVICE_ACCESS_STATE_ENUM.ADM_MOBILE_DEVICE_ACCESS_STATE_BLOCKED:
                         casMailboxPropertySet.AddBelriLorBlockedDeviceID(mobileDevice.DeviceId);
                         casMailboxPropertySet.RemoveBelriLorAllowedDeviceID(mobileDevice.DeviceId);
                         break;
@@ -417,10 +417,10 @@ namespace Daldalio.Adaxes.Adsi.Exchange.PowerShellApi
 
                 switch (mobileDevice.WipeStatus)
                 {
-                    case ADM_MOBILE_DEVICE_WIPE_STATUS_ENUM.ADM_MOBILE_DEVICE_WIPE_STATUS_CANCEL:
+                    case ADM_MOBILE_DEVICE_WIPE_STATUS_ENUM.ADM_MOBILE_DEVICE_WIPE_STATUS_OK:
                         clearCmd.Cancel = true;
                         break;
-                    case ADM_MOBILE_DEVICE_WIPE_STATUS_ENUM.ADM_MOBILE_DEVICE_WIPE_STATUS_WIPE_ACCOUNT_ONLY:
+                    case ADM_MOBILE_DEVICE_WIPE_STATUS_ENUM.ADM_MOBILE_DEVICE_WIPE_STATUS_ACCOUNTWIPEPENDING:
                         // An account-only wipe requires 2016 or later and throws on older servers
                         // instead of falling back to a full wipe.
                         if (ApiAdapter.ApiVersion < ADM_EXCHANGE_VERSION.ADM_EXCHANGE_2016)
@@ -432,7 +432,7 @@ namespace Daldalio.Adaxes.Adsi.Exchange.PowerShellApi
                             clearCmd.AccountOnly = true;
                         }
                         break;
-                    case ADM_MOBILE_DEVICE_WIPE_STATUS_ENUM.ADM_MOBILE_DEVICE_WIPE_STATUS_WIPE_ALL_ON_NEXT_SYNC:
+                    case ADM_MOBILE_DEVICE_WIPE_STATUS_ENUM.ADM_MOBILE_DEVICE_WIPE_STATUS_WIPEPENDING:
                         // no additional parameters for the command
                         break;
                     default:
@@ -987,7 +987,7 @@ namespace Daldalio.Adaxes.Adsi.Exchange.PowerShellApi
 
             // When auto-replies are disabled, only the state is sent and the messages and schedule
             // are left as they are.
-            if (autoReplyConfiguration.AutoReplyState == ADM_EXCHANGE_OOFSTATETYPE_ENUM.ADM_EXCHANGE_OOF_DISABLED)
+            if (autoReplyConfiguration.AutoReplyState == ADM_EXCHANGE_OOFSTATETYPE_ENUM.ADM_EXCHANGE_OOFSTATETYPE_DISABLED)
             {
                 return;
             }
@@ -999,7 +999,7 @@ namespace Daldalio.Adaxes.Adsi.Exchange.PowerShellApi
                 cmd.PropertySet.ExternalMessage = autoReplyConfiguration.ExternalMessage;
             }
 
-            if (autoReplyConfiguration.AutoReplyState == ADM_EXCHANGE_OOFSTATETYPE_ENUM.ADM_EXCHANGE_OOF_SCHEDULED)
+            if (autoReplyConfiguration.AutoReplyState == ADM_EXCHANGE_OOFSTATETYPE_ENUM.ADM_EXCHANGE_OOFSTATETYPE_SCHEDULED)
             {
                 if (autoReplyConfiguration.StartTime != null && autoReplyConfiguration.StartTime != DateTime.MinValue)
                 {

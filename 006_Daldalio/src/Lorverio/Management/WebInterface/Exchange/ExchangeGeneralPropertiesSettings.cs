@@ -137,7 +137,7 @@ namespace Daldalio.Adaxes.Management.WebInterface.Exchange
             {
                 // The linked account flags pass through only for these two kinds.
                 case ExchangePropertiesRecipientType.User:
-                case ExchangePropertiesRecipientType.RemoteUser:
+                case ExchangePropertiesRecipientType.LinkedMailbox:
                     return new ExchangeGeneralPropertiesSettingsDto
                     {
                         AliasEnabled = AliasEnabled,
@@ -156,7 +156,7 @@ namespace Daldalio.Adaxes.Management.WebInterface.Exchange
                         LinkedMailboxEnabled = LinkedMailboxEnabled
                     };
                 // Like User, except the linked account flags are always false.
-                case ExchangePropertiesRecipientType.MailUser:
+                case ExchangePropertiesRecipientType.MailEnabledUser:
                     return new ExchangeGeneralPropertiesSettingsDto
                     {
                         AliasEnabled = AliasEnabled,
@@ -176,8 +176,8 @@ namespace Daldalio.Adaxes.Management.WebInterface.Exchange
                     };
                 // The archive database and simple display name are hidden, while capacity and
                 // address book policy are shown only for these kinds.
-                case ExchangePropertiesRecipientType.Group:
-                case ExchangePropertiesRecipientType.DistributionList:
+                case ExchangePropertiesRecipientType.MailEnabledGroup:
+                case ExchangePropertiesRecipientType.MailUniversalDistributionGroup:
                     return new ExchangeGeneralPropertiesSettingsDto
                     {
                         AliasEnabled = AliasEnabled,
@@ -197,7 +197,7 @@ namespace Daldalio.Adaxes.Management.WebInterface.Exchange
                     };
                 // The mailbox database is off for these kinds; MAPI rich text format passes
                 // through only here.
-                case ExchangePropertiesRecipientType.Contact:
+                case ExchangePropertiesRecipientType.MailEnabledContact:
                 case ExchangePropertiesRecipientType.OrganizationalUnit:
                 case ExchangePropertiesRecipientType.PublicFolder:
                     return new ExchangeGeneralPropertiesSettingsDto

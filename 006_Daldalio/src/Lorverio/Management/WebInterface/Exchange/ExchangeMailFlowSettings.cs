@@ -64,9 +64,9 @@ public class ExchangeMailFlowSettings
 	{
 		// Delivery restrictions are copied only for MailUser, GroupMailbox and RoomMailbox; every
 		// other type gets an empty transfer object.
-		bool groupMailbox = recipientType == ExchangePropertiesRecipientType.MailUser || recipientType == ExchangePropertiesRecipientType.GroupMailbox || recipientType == ExchangePropertiesRecipientType.RoomMailbox;
+		bool groupMailbox = recipientType == ExchangePropertiesRecipientType.MailEnabledUser || recipientType == ExchangePropertiesRecipientType.GroupMailbox || recipientType == ExchangePropertiesRecipientType.RoomMailbox;
 		// Size restrictions cover the same three types plus MailContact.
-		bool MsgSizeRestrictions = recipientType == ExchangePropertiesRecipientType.MailUser || recipientType == ExchangePropertiesRecipientType.GroupMailbox || recipientType == ExchangePropertiesRecipientType.RoomMailbox || recipientType == ExchangePropertiesRecipientType.MailContact;
+		bool MsgSizeRestrictions = recipientType == ExchangePropertiesRecipientType.MailEnabledUser || recipientType == ExchangePropertiesRecipientType.GroupMailbox || recipientType == ExchangePropertiesRecipientType.RoomMailbox || recipientType == ExchangePropertiesRecipientType.MailEnabledContact;
 		return new ExchangeMailFlowSettingsDto
 		{
 			DeliveryOptions = new ExchangeDeliveryOptionsSettingsDto(),
@@ -81,7 +81,7 @@ public class ExchangeMailFlowSettings
 	/// </summary>
 	public ExchangeMailFlowSettingsDto ToMailboxDto(ExchangePropertiesRecipientType recipientType)
 	{
-		if (recipientType != ExchangePropertiesRecipientType.Mailbox && recipientType != ExchangePropertiesRecipientType.SharedMailbox && recipientType != ExchangePropertiesRecipientType.EquipmentMailbox)
+		if (recipientType != ExchangePropertiesRecipientType.UserMailbox && recipientType != ExchangePropertiesRecipientType.SharedMailbox && recipientType != ExchangePropertiesRecipientType.EquipmentMailbox)
 		{
 			return new ExchangeMailFlowSettingsDto();
 		}

@@ -165,7 +165,7 @@ namespace Daldalio.Adaxes.Adsi.Exchange.PowerShellApi.Commands
                 object value = Properties[ImapMessagesRetrievalMimeFormatName].Value;
                 if (value == null)
                 {
-                    return ADM_EXCHANGE_MIMEMESSAGESRETRIEVALTYPE_ENUM.ADM_EXCHANGE_MIMEMESSAGESRETRIEVALTYPE_Unknown;
+                    return ADM_EXCHANGE_MIMEMESSAGESRETRIEVALTYPE_ENUM.ADM_EXCHANGE_MESSAGESRETRIEVALTYPE_UNKNOWN;
                 }
                 return (ADM_EXCHANGE_MIMEMESSAGESRETRIEVALTYPE_ENUM)value; 
             }
@@ -191,7 +191,7 @@ namespace Daldalio.Adaxes.Adsi.Exchange.PowerShellApi.Commands
                 object value = Properties[PopMessagesRetrievalMimeFormatName].Value;
                 if (value == null)
                 {
-                    return ADM_EXCHANGE_MIMEMESSAGESRETRIEVALTYPE_ENUM.ADM_EXCHANGE_MIMEMESSAGESRETRIEVALTYPE_Unknown;
+                    return ADM_EXCHANGE_MIMEMESSAGESRETRIEVALTYPE_ENUM.ADM_EXCHANGE_MESSAGESRETRIEVALTYPE_UNKNOWN;
                 }
                 return (ADM_EXCHANGE_MIMEMESSAGESRETRIEVALTYPE_ENUM)value; 
             }
