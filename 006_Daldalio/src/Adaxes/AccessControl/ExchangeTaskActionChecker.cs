@@ -92,11 +92,11 @@ namespace Daldalio.Adaxes.AccessControl
                     taskGuid = ExtendedRights.DeleteMailbox;
                     break;
 
-                case IadsExchange.ADM_EXCHANGETASKTYPE_ENUM.ADM_EXCHANGETASKTYPE_ASSIGNEMAILADDRESS:
+                case IadsExchange.ADM_EXCHANGETASKTYPE_ENUM.ADM_EXCHANGETASKTYPE_MAILENABLE:
                     taskGuid = ExtendedRights.EstablishEmailAddress;
                     break;
 
-                case IadsExchange.ADM_EXCHANGETASKTYPE_ENUM.ADM_EXCHANGETASKTYPE_REMOVEEMAILADDRESS:
+                case IadsExchange.ADM_EXCHANGETASKTYPE_ENUM.ADM_EXCHANGETASKTYPE_MAILDISABLE:
                     taskGuid = ExtendedRights.DeleteEmailAddress;
                     break;
 

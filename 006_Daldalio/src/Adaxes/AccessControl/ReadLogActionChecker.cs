@@ -81,7 +81,7 @@ namespace Daldalio.Adaxes.AccessControl
 
             // The summary log needs ReadSummaryLog; every other log type falls to
             // ReadLoggingInformation.
-            if (logAction.LogType == ADM_LOG_TYPE_ENUM.ADM_LOG_SUMMARY)
+            if (logAction.LogType == ADM_LOG_TYPE_ENUM.ADM_LOG_TYPE_SUMMARYLOG)
             {
                 if (!accessInfoEntry.ExtendedRightsInfo.IsObjectRightGranted(ExtendedRights.ReadSummaryLog))
                 {

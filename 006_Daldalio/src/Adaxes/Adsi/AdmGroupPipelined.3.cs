@@ -88,9 +88,9 @@ namespace Daldalio.Adaxes.Adsi
         IAdmExchangeMailParameters IAdmExchangeMailParametersOps2.GetMailParameters(
             ADM_GET_EXCHANGE_PARAMS_FLAGS_ENUM flagsArg)
         {
-            var mode = GetExchangeParameterMode.DirectValueMode;
+            var mode = GetExchangeParameterMode.All;
             if((flagsArg & ADM_GET_EXCHANGE_PARAMS_FLAGS_ENUM.ADM_GET_EXCHANGE_PARAMS_FLAGS_EFFECTIVE) != 0) {
-                mode = GetExchangeParameterMode.EffectiveValueMode;
+                mode = GetExchangeParameterMode.Initial;
             }
             return FetchParameters(mode);
         }
@@ -142,7 +142,7 @@ namespace Daldalio.Adaxes.Adsi
             var result = op.ResultMailParameters;
             // Only direct-value results get this object as their loader, so effective-value
             // results are never reloaded through it.
-            if (mode == GetExchangeParameterMode.DirectValueMode)
+            if (mode == GetExchangeParameterMode.All)
             {
                 result.Loader = this;
             }

@@ -140,12 +140,12 @@ namespace Daldalio.Adaxes.Adsi
         /// <include file="doc/AdmPerson.xdoc" path="/doc/member[@name='IAdmExchangeMailParametersOps.GetMailParameters2']/*" />
         public IAdmExchangeMailParameters GetMailParameters(ADM_GET_EXCHANGE_PARAMS_FLAGS_ENUM flagsArg)
         {
-            GetExchangeParameterMode mode = GetExchangeParameterMode.FetchForObject;
+            GetExchangeParameterMode mode = GetExchangeParameterMode.All;
             // Cache mode is chosen whenever the cache bit is set, regardless of other bits.
             // Otherwise the parameters are fetched for this object.
             if ((flagsArg & ADM_GET_EXCHANGE_PARAMS_FLAGS_ENUM.ADM_GET_EXCHANGE_PARAMS_FLAGS_USE_CACHE) != 0)
             {
-                mode = GetExchangeParameterMode.Cache;
+                mode = GetExchangeParameterMode.Initial;
             }
             return FetchParameters(mode);
         }
@@ -221,7 +221,7 @@ namespace Daldalio.Adaxes.Adsi
             AdmExchangeMailParameters parameters = getParametersOp.MailParameters;
             // The loader is attached only to parameters fetched for the object itself, not to
             // cached ones.
-            if (mode == GetExchangeParameterMode.FetchForObject)
+            if (mode == GetExchangeParameterMode.All)
             {
                 parameters.Loader = this;
             }

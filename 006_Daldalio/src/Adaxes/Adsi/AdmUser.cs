@@ -2128,7 +2128,7 @@ namespace Daldalio.Adaxes.Adsi
 		public void DeleteMailbox()
 		{
 			// Deletion is refused for the master-account location.
-			if (RecipientLocation == ADM_EXCHANGERECIPIENTLOCATION_ENUM.ADM_EXCHRL_HOSTED_UI_AND_HOSTED_EXCHANGE)
+			if (RecipientLocation == ADM_EXCHANGERECIPIENTLOCATION_ENUM.ADM_EXCHANGERECIPIENTLOCATION_MASTERACCOUNT)
 			{
 				var message = AdsiStrings.ErrorDeleteMailboxOperationNotSupportedMasterAccount;
 				throw new DirectoryComException(message, ComHresult.FromWin32(ComErrorCode.ERROR_DS_UNWILLING_TO_PERFORM));
@@ -2624,7 +2624,7 @@ namespace Daldalio.Adaxes.Adsi
 
 			try
 			{
-				if (GetEnrollmentParameters(ADM_PSSPOLICYTYPE_ENUM.ADM_PSSPOLICYTYPE_ADMINISTRATOR).SmsVerificationEnabled)
+				if (GetEnrollmentParameters(ADM_PSSPOLICYTYPE_ENUM.ADM_PSSPOLICYTYPE_EFFECTIVE).SmsVerificationEnabled)
 				{
 					isSmsVerificationEnabled = true;
 				}
@@ -2636,7 +2636,7 @@ namespace Daldalio.Adaxes.Adsi
 			{
 				try
 				{
-					if (GetEnrollmentParameters(ADM_PSSPOLICYTYPE_ENUM.ADM_PSSPOLICYTYPE_USER).SmsVerificationEnabled)
+					if (GetEnrollmentParameters(ADM_PSSPOLICYTYPE_ENUM.ADM_PSSPOLICYTYPE_ENROLLMENT).SmsVerificationEnabled)
 					{
 						isSmsVerificationEnabled = true;
 					}
@@ -2672,7 +2672,7 @@ namespace Daldalio.Adaxes.Adsi
 
 			try
 			{
-				if (((IAdmPasswordSelfServiceEnrollmentParameters2)GetEnrollmentParameters(ADM_PSSPOLICYTYPE_ENUM.ADM_PSSPOLICYTYPE_ADMINISTRATOR)).EmailVerificationEnabled)
+				if (((IAdmPasswordSelfServiceEnrollmentParameters2)GetEnrollmentParameters(ADM_PSSPOLICYTYPE_ENUM.ADM_PSSPOLICYTYPE_EFFECTIVE)).EmailVerificationEnabled)
 				{
 					isEmailVerificationEnabled = true;
 				}
@@ -2684,7 +2684,7 @@ namespace Daldalio.Adaxes.Adsi
 			{
 				try
 				{
-					if (((IAdmPasswordSelfServiceEnrollmentParameters2)GetEnrollmentParameters(ADM_PSSPOLICYTYPE_ENUM.ADM_PSSPOLICYTYPE_USER)).EmailVerificationEnabled)
+					if (((IAdmPasswordSelfServiceEnrollmentParameters2)GetEnrollmentParameters(ADM_PSSPOLICYTYPE_ENUM.ADM_PSSPOLICYTYPE_ENROLLMENT)).EmailVerificationEnabled)
 					{
 						isEmailVerificationEnabled = true;
 					}

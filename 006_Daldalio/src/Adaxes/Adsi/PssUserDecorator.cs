@@ -521,7 +521,7 @@ namespace Daldalio.Adaxes.Adsi
 			}
 
 			PssReportsCache cache = new PssReportsCache();
-			cache.Revoke(ADM_PSSREPORTTYPE_ENUM.ADM_PSSREPORTTYPE_PASSWORDRESET);
+			cache.Revoke(ADM_PSSREPORTTYPE_ENUM.ADM_PSSREPORTTYPE_RESETPWD);
 		}
 
 		/// <summary>

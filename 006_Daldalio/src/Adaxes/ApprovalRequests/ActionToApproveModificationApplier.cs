@@ -180,8 +180,8 @@ namespace Daldalio.Adaxes.ApprovalRequests
         private string GetRdnType()
         {
             string targetObjectType = AdsiHelper.GetAttributeValue<string>(approvalRequest,
-                                                                           AdmApprovalRequestHelper.
-                                                                               OperationAttributeTargetObjectType,
+                                                                           Ldap.AttributeNames.
+                                                                               AdmTargetObjectType,
                                                                            null, false);
             if (String.IsNullOrEmpty(targetObjectType))
             {

@@ -3031,19 +3031,19 @@ namespace Daldalio.Adaxes.ApprovalRequests
                 {
                     switch (notificationSettings.Type)
                     {
-                        case ApprovalSettingsNotificationType.NotificationSubmitted:
+                        case ApprovalSettingsNotificationType.Submitted:
                             this.notificationSubmitted = notificationSettings;
                             continue;
-                        case ApprovalSettingsNotificationType.NotificationApproved:
+                        case ApprovalSettingsNotificationType.Approved:
                             this.notificationApproved = notificationSettings;
                             continue;
-                        case ApprovalSettingsNotificationType.NotificationDenied:
+                        case ApprovalSettingsNotificationType.Denied:
                             this.notificationDenied = notificationSettings;
                             continue;
-                        case ApprovalSettingsNotificationType.NotificationCanceled:
+                        case ApprovalSettingsNotificationType.Canceled:
                             this.notificationCanceled = notificationSettings;
                             continue;
-                        case ApprovalSettingsNotificationType.NotificationFailed:
+                        case ApprovalSettingsNotificationType.Failed:
                             this.notificationFailed = notificationSettings;
                             continue;
                     }

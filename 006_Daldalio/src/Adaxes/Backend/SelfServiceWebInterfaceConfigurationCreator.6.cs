@@ -107,7 +107,7 @@ namespace Daldalio.Adaxes.Backend
                 new OperationObjectTypeCustomizationDto
                 {
                     ObjectType = "user",
-                    DisplayMode = OperationDisplayMode.ShowOnContextSpecificTab,
+                    DisplayMode = OperationDisplayMode.Other,
                 },
             };
         }
@@ -133,32 +133,32 @@ namespace Daldalio.Adaxes.Backend
                 new OperationObjectTypeCustomizationDto
                 {
                     ObjectType = "user",
-                    DisplayMode = OperationDisplayMode.ShowOnContextSpecificTab,
+                    DisplayMode = OperationDisplayMode.Other,
                 },
                 new OperationObjectTypeCustomizationDto
                 {
                     ObjectType = "computer",
-                    DisplayMode = OperationDisplayMode.ShowOnContextSpecificTab,
+                    DisplayMode = OperationDisplayMode.Other,
                 },
                 new OperationObjectTypeCustomizationDto
                 {
                     ObjectType = "container",
-                    DisplayMode = OperationDisplayMode.ShowOnContextSpecificTab,
+                    DisplayMode = OperationDisplayMode.Other,
                 },
                 new OperationObjectTypeCustomizationDto
                 {
                     ObjectType = "domainDns",
-                    DisplayMode = OperationDisplayMode.ShowOnContextSpecificTab,
+                    DisplayMode = OperationDisplayMode.Other,
                 },
                 new OperationObjectTypeCustomizationDto
                 {
                     ObjectType = "organizationalUnit",
-                    DisplayMode = OperationDisplayMode.ShowOnContextSpecificTab,
+                    DisplayMode = OperationDisplayMode.Other,
                 },
                 new OperationObjectTypeCustomizationDto
                 {
                     ObjectType = "printQueue",
-                    DisplayMode = OperationDisplayMode.ShowOnContextSpecificTab,
+                    DisplayMode = OperationDisplayMode.Other,
                 },
             };
         }
@@ -174,42 +174,42 @@ namespace Daldalio.Adaxes.Backend
                 new OperationObjectTypeCustomizationDto
                 {
                     ObjectType = "user",
-                    DisplayMode = OperationDisplayMode.ShowOnContextSpecificTab,
+                    DisplayMode = OperationDisplayMode.Other,
                 },
                 new OperationObjectTypeCustomizationDto
                 {
                     ObjectType = "computer",
-                    DisplayMode = OperationDisplayMode.ShowOnContextSpecificTab,
+                    DisplayMode = OperationDisplayMode.Other,
                 },
                 new OperationObjectTypeCustomizationDto
                 {
                     ObjectType = "container",
-                    DisplayMode = OperationDisplayMode.ShowOnContextSpecificTab,
+                    DisplayMode = OperationDisplayMode.Other,
                 },
                 new OperationObjectTypeCustomizationDto
                 {
                     ObjectType = "domainDns",
-                    DisplayMode = OperationDisplayMode.ShowOnContextSpecificTab,
+                    DisplayMode = OperationDisplayMode.Other,
                 },
                 new OperationObjectTypeCustomizationDto
                 {
                     ObjectType = "organizationalUnit",
-                    DisplayMode = OperationDisplayMode.ShowOnContextSpecificTab,
+                    DisplayMode = OperationDisplayMode.Other,
                 },
                 new OperationObjectTypeCustomizationDto
                 {
                     ObjectType = "printQueue",
-                    DisplayMode = OperationDisplayMode.ShowOnContextSpecificTab,
+                    DisplayMode = OperationDisplayMode.Other,
                 },
                 new OperationObjectTypeCustomizationDto
                 {
                     ObjectType = "builtinDomain",
-                    DisplayMode = OperationDisplayMode.ShowOnContextSpecificTab,
+                    DisplayMode = OperationDisplayMode.Other,
                 },
                 new OperationObjectTypeCustomizationDto
                 {
                     ObjectType = "adm-BusinessUnit",
-                    DisplayMode = OperationDisplayMode.ShowOnContextSpecificTab,
+                    DisplayMode = OperationDisplayMode.Other,
                 },
             };
         }
@@ -224,12 +224,12 @@ namespace Daldalio.Adaxes.Backend
                 new OperationObjectTypeCustomizationDto
                 {
                     ObjectType = "user",
-                    DisplayMode = OperationDisplayMode.ShowOnContextSpecificTab,
+                    DisplayMode = OperationDisplayMode.Other,
                 },
                 new OperationObjectTypeCustomizationDto
                 {
                     ObjectType = "adm-WebUIMyAccount",
-                    DisplayMode = OperationDisplayMode.HideFromSummaryCommandsMenu,
+                    DisplayMode = OperationDisplayMode.Other,
                 },
             };
 

@@ -205,7 +205,7 @@ namespace Daldalio.Adaxes.Logging
 				var inspectedObject = AdmObjectBinder.BindToObject(
 					new Guid((byte[])ParentObject.NonPipelinedObject.Get("adm-InspectedObjectGuid")),
 					ParentObject.ObjectInfo.ClientContext, false, null);
-				var action = new ReadLogAction(ParentObject.ObjectInfo.ClientContext, false) { LogType = ADM_LOG_TYPE_ENUM.ADM_LOG_TYPE_ACTIONS };
+				var action = new ReadLogAction(ParentObject.ObjectInfo.ClientContext, false) { LogType = ADM_LOG_TYPE_ENUM.ADM_LOG_TYPE_ACTIONLOG };
 				return action.ToCommand(inspectedObject, Daldalio.Adaxes.CommandPipeline.CommandSender.Client, ParentObject.ObjectInfo.ClientContext);
 			}
 

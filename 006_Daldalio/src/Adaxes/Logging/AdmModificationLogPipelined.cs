@@ -101,7 +101,7 @@ namespace Daldalio.Adaxes.Logging
                 // Requests the modification log type, sent with the client as the command sender.
                 return new ReadLogAction(ParentObject.ObjectInfo.ClientContext, false)
                 {
-                    LogType = ADM_LOG_TYPE_ENUM.ADM_LOG_TYPE_MOD
+                    LogType = ADM_LOG_TYPE_ENUM.ADM_LOG_TYPE_MODIFICATIONLOG
                 }.ToCommand(adab, CommandSender.Client, ParentObject.ObjectInfo.ClientContext);
             }
 

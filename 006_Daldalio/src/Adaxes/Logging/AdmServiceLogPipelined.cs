@@ -244,7 +244,7 @@ public class AdmServiceLogPipelined : AdmContainerPipelined, IAdmServiceLog
     {
         // Database info may be null only when logging to a database is turned off by choosing
         // NONE.
-        if (dbTypeArg != ADM_LOGDATABASETYPE_ENUM.ADM_LOGDATABASETYPE_NONE && dbInfoArg == null)
+        if (dbTypeArg != ADM_LOGDATABASETYPE_ENUM.ADM_LOGDATABASETYPE_LOCAL && dbInfoArg == null)
         {
             throw new ArgumentNullException(nameof(dbInfoArg));
         }
@@ -325,7 +325,7 @@ public class AdmServiceLogPipelined : AdmContainerPipelined, IAdmServiceLog
 		{
 			var action = new ReadLogAction(ParentObject.ObjectInfo.ClientContext)
 			{
-				LogType = ADM_LOG_TYPE_ENUM.ADM_LOG_TYPE_GENERAL
+				LogType = ADM_LOG_TYPE_ENUM.ADM_LOG_TYPE_GENERALLOG
 			};
 			
 			return action.ToCommand(
@@ -355,7 +355,7 @@ public class AdmServiceLogPipelined : AdmContainerPipelined, IAdmServiceLog
 
 			// With NONE, the database info and credentials are dropped even if the caller supplied
 			// them, so the action never carries them.
-			if (this.databaseType != ADM_LOGDATABASETYPE_ENUM.ADM_LOGDATABASETYPE_NONE)
+			if (this.databaseType != ADM_LOGDATABASETYPE_ENUM.ADM_LOGDATABASETYPE_LOCAL)
 			{
 				this.databaseInfo = databaseInfo;
 				this.username = username;

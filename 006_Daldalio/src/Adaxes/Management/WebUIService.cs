@@ -234,7 +234,7 @@ namespace Daldalio.Adaxes.Management
                     }
                     catch (Exception ex)
                     {
-                        Logger.Log(Logger.LogEventId.DefaultWebUIDiscoveryFailed, new LogMessageOptions()
+                        Logger.Log(LogMessagesService.ErrorRetrieveWebUIInfo, new LogMessageOptions()
                         {
                             Exception = ex
                         });
@@ -242,7 +242,7 @@ namespace Daldalio.Adaxes.Management
                 }
             }
 
-            Logger.Log(Logger.LogEventId.DefaultWebUINotFound);
+            Logger.Log(LogMessagesService.ErrorCantFindWebUI);
 
             // Null means no usable WebUI setting; DefaultService returns it as is.
             return null;

@@ -42,7 +42,7 @@ namespace Daldalio.Adaxes.PasswordSelfService
         /// </summary>
         public IAdmPasswordSelfServiceReport GetReport(ADM_PSSREPORTTYPE_ENUM reportTypeArg)
         {
-            if (reportTypeArg == ADM_PSSREPORTTYPE_ENUM.ADM_REPORT_ADMINS)
+            if (reportTypeArg == ADM_PSSREPORTTYPE_ENUM.ADM_PSSREPORTTYPE_ADMINS)
             {
                 var reportBuilder =
                     PssReportBuilder.CreateReportBuilder(reportTypeArg, null);

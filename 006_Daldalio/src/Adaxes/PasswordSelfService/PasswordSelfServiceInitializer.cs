@@ -91,7 +91,7 @@ namespace Daldalio.Adaxes.PasswordSelfService
             // Revoking both cached reports makes the next start treat them as missing, so they are
             // rebuilt on the first poll.
             PssReportsCache pssReportsCache = new PssReportsCache();
-            pssReportsCache.Revoke(ADM_PSSREPORTTYPE_ENUM.ADM_PSSREPORTTYPE_USERSENROLLMENTSTATUS);
+            pssReportsCache.Revoke(ADM_PSSREPORTTYPE_ENUM.ADM_PSSREPORTTYPE_ENROLLMENT);
             pssReportsCache.Revoke(ADM_PSSREPORTTYPE_ENUM.ADM_PSSREPORTTYPE_INACTIVEUSERS);
 
             PssClientEntraIdSynchronizer.Instance.Dispose();

@@ -26,7 +26,7 @@ namespace Daldalio.Adaxes.Reports
         // exclude these conditions
         private bool exclude = true;
         private ADM_LOGICALOPERATION_ENUM
-            logicalOperator = ADM_LOGICALOPERATION_ENUM.ADM_LO_And;
+            logicalOperator = ADM_LOGICALOPERATION_ENUM.ADM_LOGICALOPERATION_AND;
         private IAdmConditionSet[] conditions;
 
         private readonly string holderId;

@@ -189,7 +189,7 @@ namespace Daldalio.Adaxes.Reports
                 }
             }
 
-            ScriptExecutor executor = ScriptExecutor.GetExecutor(ADM_SCRIPTTYPE_ENUM.ADM_SCRIPT_PS1ASYNC);
+            ScriptExecutor executor = ScriptExecutor.GetExecutor(ADM_SCRIPTTYPE_ENUM.ADM_SCRIPTTYPE_POWERSHELL);
             // This converts the optional run-as settings into network credentials for the
             // executor.
             executor.RunAs = AdmRunScriptAs.GetNetworkCredential(this.runAs);

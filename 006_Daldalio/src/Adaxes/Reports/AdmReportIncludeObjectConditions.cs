@@ -27,7 +27,7 @@ namespace Daldalio.Adaxes.Reports
 		private bool exclude = true;
 
 		private ADM_LOGICALOPERATION_ENUM logicalOperator =
-			ADM_LOGICALOPERATION_ENUM.ADM_LOGICAL_OPERATION_OR;
+			ADM_LOGICALOPERATION_ENUM.ADM_LOGICALOPERATION_OR;
 
 		/// <summary>
 		/// Initializes the new instance

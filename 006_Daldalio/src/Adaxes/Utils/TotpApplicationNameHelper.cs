@@ -12,13 +12,13 @@ namespace Daldalio.Adaxes.Utils
 		/// </summary>
 		public static string GetApplicationName(ADM_TOTPENROLLMENTAPPLICATION_ENUM application) => application switch
 		{
-			ADM_TOTPENROLLMENTAPPLICATION_ENUM.GoogleAuthenticator => Strings.GoogleAuthenticatorApplicationName,
-			ADM_TOTPENROLLMENTAPPLICATION_ENUM.Authy => Strings.AuthyApplicationName,
-			ADM_TOTPENROLLMENTAPPLICATION_ENUM.MicrosoftAuthenticator => Strings.MicrosoftAuthenticatorApplicationName,
-			ADM_TOTPENROLLMENTAPPLICATION_ENUM.OktaVerify => Strings.OktaVerifyApplicationName,
-			ADM_TOTPENROLLMENTAPPLICATION_ENUM.OneLoginProtect => Strings.OneloginProtectApplicationName,
-			ADM_TOTPENROLLMENTAPPLICATION_ENUM.DuoMobile => Strings.DuoMobileApplicationName,
-			ADM_TOTPENROLLMENTAPPLICATION_ENUM.Auth0Guardian => Strings.Auth0GuardianApplicationName,
+			ADM_TOTPENROLLMENTAPPLICATION_ENUM.ADM_TOTPENROLLMENTAPPLICATION_GOOGLE => Strings.GoogleAuthenticatorApplicationName,
+			ADM_TOTPENROLLMENTAPPLICATION_ENUM.ADM_TOTPENROLLMENTAPPLICATION_AUTHY => Strings.AuthyApplicationName,
+			ADM_TOTPENROLLMENTAPPLICATION_ENUM.ADM_TOTPENROLLMENTAPPLICATION_MICROSOFT => Strings.MicrosoftAuthenticatorApplicationName,
+			ADM_TOTPENROLLMENTAPPLICATION_ENUM.ADM_TOTPENROLLMENTAPPLICATION_OKTA => Strings.OktaVerifyApplicationName,
+			ADM_TOTPENROLLMENTAPPLICATION_ENUM.ADM_TOTPENROLLMENTAPPLICATION_ONELOGIN => Strings.OneloginProtectApplicationName,
+			ADM_TOTPENROLLMENTAPPLICATION_ENUM.ADM_TOTPENROLLMENTAPPLICATION_DUO => Strings.DuoMobileApplicationName,
+			ADM_TOTPENROLLMENTAPPLICATION_ENUM.ADM_TOTPENROLLMENTAPPLICATION_AUTH0 => Strings.Auth0GuardianApplicationName,
 			_ => string.Empty,
 		};
 

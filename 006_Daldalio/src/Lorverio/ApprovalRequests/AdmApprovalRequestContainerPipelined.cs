@@ -99,7 +99,7 @@ namespace Daldalio.Adaxes.ApprovalRequests
             // Only the RequestToApprove query type requires administrator rights here. Other query
             // types are passed on for everyone, so any restriction on them has to come from the
             // search parameters or the directory.
-            if (parameters.Type == ApprovalRequestQueryType.RequestToApprove &&
+            if (parameters.Type == ApprovalRequestQueryType.MyApprovals &&
                 !AdmConfigurationSetAdmistratorManager.IsAdministrator(ObjectInfo.ClientContext.AccessToken) &&
                 !ObjectInfo.ClientContext.AccessToken.IsInternalTrustee)
             {

@@ -491,8 +491,8 @@ namespace Daldalio.Adaxes.ApprovalRequests
                 LogicalOperator = LogicalOperator.And,
             };
 
-            if ( parameters.Type == ApprovalRequestQueryType.MyApprovalRequests ||
-                 parameters.Type == ApprovalRequestQueryType.ApprovalsForMe )
+            if ( parameters.Type == ApprovalRequestQueryType.MyRequests ||
+                 parameters.Type == ApprovalRequestQueryType.MyApprovals )
             {
                 // Queries about the current user need an authenticated token; otherwise a void
                 // criteria is returned so the search matches nothing.
@@ -510,16 +510,16 @@ namespace Daldalio.Adaxes.ApprovalRequests
                     guids.Add( syncPartner.ObjectInfo.ObjectGuid );
                 }
                 
-                if ( parameters.Type == ApprovalRequestQueryType.MyApprovalRequests )
+                if ( parameters.Type == ApprovalRequestQueryType.MyRequests )
                 {
                     criteria.Add( SimpleCriteriaItem.CombineWithOr( "adm-ApprovalRequestorGuid", guids ) );
                 }
-                else if ( parameters.Type == ApprovalRequestQueryType.ApprovalsForMe )
+                else if ( parameters.Type == ApprovalRequestQueryType.MyApprovals )
                 {
                     // Both pending states match on stamped approvers; every other state matches on
                     // the processor.
                     if ( parameters.RequestState == ApprovalRequestState.Pending ||
-                         parameters.RequestState == ApprovalRequestState.PendingByTimeoutUserChanged )
+                         parameters.RequestState == ApprovalRequestState.Pending )
                     {
                         criteria.Add( SimpleCriteriaItem.CombineWithOr( "adm-ApproversGuidStamped", guids ) );
                     }

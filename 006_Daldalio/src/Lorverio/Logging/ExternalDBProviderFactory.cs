@@ -21,7 +21,7 @@ namespace Daldalio.Adaxes.Logging
         {
             switch (dbType)
             {
-                case ADM_LOGDATABASETYPE_ENUM.ADM_LOGDATABASETYPE_NONE:
+                case ADM_LOGDATABASETYPE_ENUM.ADM_LOGDATABASETYPE_LOCAL:
                     // NONE has no provider, so callers must check for it before asking.
                     throw new NotSupportedException();
                 case ADM_LOGDATABASETYPE_ENUM.ADM_LOGDATABASETYPE_MSSQL:

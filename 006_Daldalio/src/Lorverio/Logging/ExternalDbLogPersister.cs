@@ -122,7 +122,7 @@ namespace Daldalio.Adaxes.Logging
             var admServiceLog = AdmObjectBinder.BindToObject(BackendInfo.GetContainerPath("ServiceLog"), null, false,
                                                              new[] { "adm-ServiceLogDBType", "adm-ServiceLogDBInfo", "adm-ServiceLogDBAdditionalInfo" });
             ADM_LOGDATABASETYPE_ENUM databaseType = ((IAdmServiceLog)admServiceLog).DatabaseType;
-            if (databaseType == ADM_LOGDATABASETYPE_ENUM.ADM_LOGDATABASETYPE_NONE)
+            if (databaseType == ADM_LOGDATABASETYPE_ENUM.ADM_LOGDATABASETYPE_LOCAL)
             {
                 // Type NONE means no external logging, so any running thread is stopped and no
                 // provider is created; the factory throws for NONE.

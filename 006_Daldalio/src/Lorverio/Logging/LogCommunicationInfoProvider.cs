@@ -40,7 +40,7 @@ namespace Daldalio.Adaxes.Logging
             {
                 statusInfo = currentCommunicationStatusInfo;
             }
-            if (databaseType == ADM_LOGDATABASETYPE_ENUM.ADM_LOGDATABASETYPE_NONE)
+            if (databaseType == ADM_LOGDATABASETYPE_ENUM.ADM_LOGDATABASETYPE_LOCAL)
             {
                 // Once the type is NONE, a status that still belongs to an external database is
                 // stale.

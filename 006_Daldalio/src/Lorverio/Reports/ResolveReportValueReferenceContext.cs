@@ -81,17 +81,17 @@ namespace Daldalio.Adaxes.Reports
                     {
                         switch (parameter.Type)
                         {
-                            case Interop.Adsi.Parameters.ADM_PARAMETERTYPE_ENUM.ADM_PRMT_STRING:
-                            case Interop.Adsi.Parameters.ADM_PARAMETERTYPE_ENUM.ADM_PRMT_INT:
+                            case Interop.Adsi.Parameters.ADM_PARAMETERTYPE_ENUM.ADM_PARAMETERTYPE_TEXT:
+                            case Interop.Adsi.Parameters.ADM_PARAMETERTYPE_ENUM.ADM_PARAMETERTYPE_INTEGER:
                             // Integer, boolean and user-defined parameters are treated as strings,
                             // so their values are substituted as text.
-                            case Interop.Adsi.Parameters.ADM_PARAMETERTYPE_ENUM.ADM_PRMT_USER_DEFINED:
-                            case Interop.Adsi.Parameters.ADM_PARAMETERTYPE_ENUM.ADM_PRMT_STRING_INDEXED:
-                            case Interop.Adsi.Parameters.ADM_PARAMETERTYPE_ENUM.ADM_PRMT_BOOLEAN:
+                            case Interop.Adsi.Parameters.ADM_PARAMETERTYPE_ENUM.ADM_PARAMETERTYPE_USERDEFINED:
+                            case Interop.Adsi.Parameters.ADM_PARAMETERTYPE_ENUM.ADM_PARAMETERTYPE_LIST:
+                            case Interop.Adsi.Parameters.ADM_PARAMETERTYPE_ENUM.ADM_PARAMETERTYPE_CHECK:
                                 return Syntax.String;
-                            case Interop.Adsi.Parameters.ADM_PARAMETERTYPE_ENUM.ADM_PRMT_DATE:
+                            case Interop.Adsi.Parameters.ADM_PARAMETERTYPE_ENUM.ADM_PARAMETERTYPE_DATETIME:
                                 return Syntax.Date;
-                            case Interop.Adsi.Parameters.ADM_PARAMETERTYPE_ENUM.ADM_PRMT_DN_OBJECT:
+                            case Interop.Adsi.Parameters.ADM_PARAMETERTYPE_ENUM.ADM_PARAMETERTYPE_DIRECTORYOBJECT:
                                 // DN parameters use collection syntax, so one parameter can yield
                                 // several distinguished names.
                                 return new DNSyntax(SyntaxType.Collection, ServiceContext.Instance);

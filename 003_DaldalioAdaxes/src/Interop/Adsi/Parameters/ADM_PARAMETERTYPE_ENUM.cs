@@ -49,6 +49,10 @@ namespace Daldalio.Adaxes.Interop.Adsi.Parameters
         /// This parameter type is no longer supported.
         /// </summary>
         [Obsolete("The LDAP Filter parameter is not supported anymore.")]
-        ADM_PARAMETERTYPE_LDAPFILTER = 7
+        ADM_PARAMETERTYPE_LDAPFILTER = 7,
+        ADM_PARAMETERTYPE_ENCRYPTEDTEXT = 8,
+        ADM_PARAMETERTYPE_LOWERCASETEXT = 9,
+        ADM_PARAMETERTYPE_INTEGER = 10,
+        ADM_PARAMETERTYPE_USERDEFINED = 11
     }
 }

@@ -10,6 +10,8 @@ namespace Daldalio.Adaxes.Interop.Adsi.PasswordSelfService
         /// </summary>
         ADM_PSSREPORTTYPE_ENROLLMENT,
         ADM_PSSREPORTTYPE_RESETPWD,
-        ADM_PSSREPORTTYPE_BLOCKEDUSERS
+        ADM_PSSREPORTTYPE_BLOCKEDUSERS,
+        ADM_PSSREPORTTYPE_INACTIVEUSERS = 3,
+        ADM_PSSREPORTTYPE_ADMINS = 4
     }
 }

@@ -88,7 +88,7 @@ namespace Daldalio.Adaxes.AccessControl.Auth
                 {
                     // Windows logon is tried first; LDAP bind is the fallback only when the domain
                     // is not trusted by this machine.
-                    NetworkCredentialHelper.LogonUser(usernameArg, domain, password, LOGON32_LOGON.NETWORK, LOGON32_PROVIDER.DEFAULT);
+                    NetworkCredentialHelper.LogonUser(usernameArg, domain, password, LOGON32_LOGON.LOGON32_LOGON_NETWORK, LOGON32_PROVIDER.LOGON32_PROVIDER_DEFAULT);
                 }
                 catch (DomainIsNotTrustedException)
                 {

@@ -234,14 +234,14 @@ namespace Daldalio.Adaxes.AccessControl.Auth
                 if(condition.IsConditionMet(accessToken))
                 {
                     hasConditionMet = true;
-                    if(logicalOperator == ADM_LOGICALOPERATION_ENUM.ADM_OR)
+                    if(logicalOperator == ADM_LOGICALOPERATION_ENUM.ADM_LOGICALOPERATION_OR)
                     {
                         return true;//make no sense to check if only one condition
                     }
                 }
                 else
                 {
-                    if(logicalOperator == ADM_LOGICALOPERATION_ENUM.ADM_AND)
+                    if(logicalOperator == ADM_LOGICALOPERATION_ENUM.ADM_LOGICALOPERATION_AND)
                     {
                         return false; //one failed - whole check failed
                     }

@@ -28,7 +28,7 @@ internal static class ExchangeRecipientInfoExtensions
         case ExchangeRecipientType.UnifiedGroup:
         case ExchangeRecipientType.MailUser:
         case ExchangeRecipientType.MailContact:
-            return ADM_EXCHANGERECIPIENTTYPE_ENUM.ADMEXCHANGERECIPIENTTYPE_ENUM_EXTERNAL;
+            return ADM_EXCHANGERECIPIENTTYPE_ENUM.ADM_EXCHANGERECIPIENTTYPE_MAILENABLED;
 
         case ExchangeRecipientType.UserMailbox:
         case ExchangeRecipientType.SharedMailbox:
@@ -38,10 +38,10 @@ internal static class ExchangeRecipientInfoExtensions
         case ExchangeRecipientType.LinkedMailboxMasterAccount:
         case ExchangeRecipientType.PublicFolderMailbox:
         case ExchangeRecipientType.SystemMailbox:
-            return ADM_EXCHANGERECIPIENTTYPE_ENUM.ADMEXCHANGERECIPIENTTYPE_ENUM_INTERNAL;
+            return ADM_EXCHANGERECIPIENTTYPE_ENUM.ADM_EXCHANGERECIPIENTTYPE_MAILBOXENABLED;
 
         default:
-            return ADM_EXCHANGERECIPIENTTYPE_ENUM.ADMEXCHANGERECIPIENTTYPE_ENUM_UNKNOWN;
+            return ADM_EXCHANGERECIPIENTTYPE_ENUM.ADM_EXCHANGERECIPIENTTYPE_CORRUPTED;
         }
     }
 
@@ -60,7 +60,7 @@ internal static class ExchangeRecipientInfoExtensions
         // as UNKNOWN whatever organization it holds.
         if (recipientInfo.RecipientType == ExchangeRecipientType.LinkedMailboxMasterAccount)
         {
-            return ADM_EXCHANGERECIPIENTLOCATION_ENUM.ADMEXCHANGERECIPIENTLOCATION_ENUM_UNKNOWN;
+            return ADM_EXCHANGERECIPIENTLOCATION_ENUM.ADM_EXCHANGERECIPIENTLOCATION_MASTERACCOUNT;
         }
 
         // Any location other than ExchangeOnline is reported as on-premises.

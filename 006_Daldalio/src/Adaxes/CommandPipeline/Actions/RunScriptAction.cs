@@ -24,7 +24,7 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions
     {
         private static readonly XmlQualifiedName xsdTypeQualifiedName = new XmlQualifiedName("RunScriptAction", XmlSerializationHelper.AdaxesNamespace);
 
-        private ADM_SCRIPTTYPE_ENUM type = ADM_SCRIPTTYPE_ENUM.ADM_SCRIPTTYPE_VBSCRIPT;
+        private ADM_SCRIPTTYPE_ENUM type = ADM_SCRIPTTYPE_ENUM.ADM_SCRIPTTYPE_PROGRAM;
         private string description;
         private string script;
 
@@ -574,7 +574,7 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions
         {
             if (ScriptType == ADM_SCRIPTTYPE_ENUM.ADM_SCRIPTTYPE_POWERSHELL)
                 return ActionNameTemplates.RunPowerShellScriptPresentCapitalized;
-            if (ScriptType == ADM_SCRIPTTYPE_ENUM.ADM_SCRIPTTYPE_VBSCRIPT)
+            if (ScriptType == ADM_SCRIPTTYPE_ENUM.ADM_SCRIPTTYPE_PROGRAM)
                 return ActionNameTemplates.RunProgramPresentCapitalized;
 
             // Only PowerShell and VBScript have display templates; any other script type fails

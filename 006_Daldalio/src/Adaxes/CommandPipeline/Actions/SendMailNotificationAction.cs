@@ -452,7 +452,7 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions
                 {
                     IAdmExchangeProxyAddress proxyAddr = proxyAddresses.GetAddress (i,
                         out ADS_PROPERTY_OPERATION_ENUM _);
-                    if (proxyAddr.AddressType == ADM_EXCHANGE_ADDRTYPE_ENUM.ADM_ADDRTYPE_SMTP && proxyAddr.IsPrimary)
+                    if (proxyAddr.AddressType == ADM_EXCHANGE_ADDRTYPE_ENUM.ADM_EXCHANGE_ADDRTYPE_SMTP && proxyAddr.IsPrimary)
                         return proxyAddr.Address;
                 }
 

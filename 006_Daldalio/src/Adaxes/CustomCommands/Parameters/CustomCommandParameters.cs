@@ -29,7 +29,7 @@ namespace Daldalio.Adaxes.CustomCommands.Parameters
           return new AdmCustomCommandParameterCheck();
         case ADM_PARAMETERTYPE_ENUM.ADM_PARAMETERTYPE_TEXT:
         // Lowercase text shares the plain text parameter class.
-        case ADM_PARAMETERTYPE_ENUM.PARAM_TYPE_LCASE_TEXT:
+        case ADM_PARAMETERTYPE_ENUM.ADM_PARAMETERTYPE_LOWERCASETEXT:
           return new AdmCustomCommandParameterText();
         case ADM_PARAMETERTYPE_ENUM.ADM_PARAMETERTYPE_DATETIME:
           return new AdmCustomCommandParameterDateTime();

@@ -545,7 +545,7 @@ namespace Daldalio.Adaxes.Directory.Configuration
 
 					if (!OnPremiseExchangeOperations.GetForestsPossibleForLinkedMailboxes(onPremiseDomain).IsNullOrEmpty())
 					{
-						orgType |= ADM_EXCHANGE_ORGTYPE_ENUM.ADM_EXCHANGE_LEGACY;
+						orgType |= ADM_EXCHANGE_ORGTYPE_ENUM.ADM_EXCHANGE_ORGTYPE_EXTERNAL;
 					}
 				}
 

@@ -411,7 +411,7 @@ namespace Daldalio.Adaxes.Reports.Document
 			string value = args.GetParameterValue(param.Name, ADM_VALUETARGET_ENUM.ADM_NATIVE);
 			object valueObj = args.GetParameterValueAsIs(param.Name);
 
-			if (param.Type == ADM_PARAMETERTYPE_ENUM.ADM_PARAMETERTYPE_ADOBJECT)
+			if (param.Type == ADM_PARAMETERTYPE_ENUM.ADM_PARAMETERTYPE_DIRECTORYOBJECT)
 			{
 				// Additional processing is needed to handle AD object parameters.
 				return GetADObjectParameterValues(value, valueObj, param, clientContext, pipelined);

@@ -64,9 +64,9 @@ namespace Daldalio.Adaxes.Reports.Document
 
 			MigraDoc.Paragraph para = section.AddParagraph();
 			para.Format.Alignment = MigraDoc.ParagraphAlignment.Center;
-			para.Format.Font.Color = MigraDoc.Color.FromRgb(LightGreyColor.R, LightGreyColor.G, LightGreyColor.B);
+			para.Format.Font.Color = new MigraDoc.Color(LightGreyColor.R, LightGreyColor.G, LightGreyColor.B);
 			para.Format.Borders.Top.Visible = true;
-			para.Format.Borders.Top.Color = MigraDoc.Color.FromRgb(LightGreyColor.R, LightGreyColor.G, LightGreyColor.B);
+			para.Format.Borders.Top.Color = new MigraDoc.Color(LightGreyColor.R, LightGreyColor.G, LightGreyColor.B);
 			para.AddLineBreak();
 			para.AddLineBreak();
 			para.AddText(Resources.ReportStrings.ReportDocumentNoItems);
@@ -115,7 +115,7 @@ namespace Daldalio.Adaxes.Reports.Document
 
 			table.Borders.Visible = false;
 			table.Borders.Width = 0.25d;
-			table.Borders.Color = MigraDoc.Color.FromRgb(VeryDarkGreyColor.R, VeryDarkGreyColor.G, VeryDarkGreyColor.B);
+			table.Borders.Color = new MigraDoc.Color(VeryDarkGreyColor.R, VeryDarkGreyColor.G, VeryDarkGreyColor.B);
 
 			table.Rows.LeftIndent = 0;
 			table.Rows.VerticalAlignment = MigraDoc.Tables.VerticalAlignment.Center;
@@ -206,7 +206,7 @@ namespace Daldalio.Adaxes.Reports.Document
 							string sortDirText = sortDescending ? "\u2193" : "\u2191";
 							string sortText = " " + sortDirText;
 							var textRun = para.AddFormattedText(sortText);
-							textRun.Color = MigraDoc.Color.FromRgb(VeryLightGreyColor.R, VeryLightGreyColor.G, VeryLightGreyColor.B);
+							textRun.Color = new MigraDoc.Color(VeryLightGreyColor.R, VeryLightGreyColor.G, VeryLightGreyColor.B);
 							textRun.Font.Size = styleReportTableHeader.Font.Size - 1;
 							textRun.Bold = false;
 						}
@@ -341,7 +341,7 @@ namespace Daldalio.Adaxes.Reports.Document
 				pageWidth / 4 : pageWidth / 5.8;
 
 			MigraDoc.Unit infoColWidth = pageWidth - headerColWidth - imageColumnWidth;
-			MigraDoc.Color lightGreyColor = MigraDoc.Color.FromRgb(LightGreyColor.R, LightGreyColor.G, LightGreyColor.B);
+			MigraDoc.Color lightGreyColor = new MigraDoc.Color(LightGreyColor.R, LightGreyColor.G, LightGreyColor.B);
 			MigraDoc.Unit rowHeightUnit = (MigraDoc.Unit)GetTableRowHeight();
 			MigraDoc.Unit namerowHeightUnit = rowHeightUnit + MigraDoc.Unit.FromCentimeter(.3);
 			MigraDoc.Tables.Table nextTable = null;
@@ -477,7 +477,7 @@ namespace Daldalio.Adaxes.Reports.Document
 						bool cellBold = nameColumnIndex == iColumn;
 						AddValuesText(cell, columnInfo, valuesList, searchResult, cellTextWidth, cellBold);
 
-						cell.Format.Font.Color = MigraDoc.Color.FromRgb(VeryDarkGreyColor.R, VeryDarkGreyColor.G, VeryDarkGreyColor.B);
+						cell.Format.Font.Color = new MigraDoc.Color(VeryDarkGreyColor.R, VeryDarkGreyColor.G, VeryDarkGreyColor.B);
 						ApplyItemStyle(cell, searchResult);
 
 						if (valuesList.Length > 1)
@@ -524,7 +524,7 @@ namespace Daldalio.Adaxes.Reports.Document
 
 			// The default page setup is cloned so that setting the orientation does not change the
 			// shared default object.
-			MigraDoc.PageSetup newSetup = MigraDoc.PageSetup.DefaultPageSetup.Clone();
+			MigraDoc.PageSetup newSetup = mdoc.DefaultPageSetup.Clone();
 			newSetup.ResetPageSize();
 			newSetup.Orientation = landscape ? MigraDoc.Orientation.Landscape : MigraDoc.Orientation.Portrait;
 			section.PageSetup = newSetup;
@@ -549,7 +549,7 @@ namespace Daldalio.Adaxes.Reports.Document
 				if (GeneralSettings.TitleColor != -1)
 				{
 					Color titleColor = Color.FromArgb(GeneralSettings.TitleColor);
-					para.Format.Font.Color = MigraDoc.Color.FromArgb(0xff, titleColor.R, titleColor.G, titleColor.B);
+					para.Format.Font.Color = new MigraDoc.Color(0xff, titleColor.R, titleColor.G, titleColor.B);
 				}
 
 				if ((Content & ADM_REPORTDOCUMENTCONTENT_ENUM.ADM_REPORTDOCUMENTCONTENT_REPORTDESCRIPTION) != 0 && !string.IsNullOrEmpty(description))
@@ -627,46 +627,46 @@ namespace Daldalio.Adaxes.Reports.Document
 			styleTitle.Font.Size = 24;
 
 			this.styleLightGrey = document.Styles.AddStyle("LightGreyText", "Normal");
-			this.styleLightGrey.Font.Color = MigraDoc.Color.FromRgb(LightGreyColor.R, LightGreyColor.G, LightGreyColor.B);
+			this.styleLightGrey.Font.Color = new MigraDoc.Color(LightGreyColor.R, LightGreyColor.G, LightGreyColor.B);
 			this.styleLightGrey.Font.Size = reportTableFontSize;
 
 			this.styleLightGreySmall = document.Styles.AddStyle("LightGreyTextSmall", this.styleLightGrey.Name);
 			this.styleLightGreySmall.Font.Size = 8;
 
 			this.styleDarkGrey = document.Styles.AddStyle("DarkGreyText", "Normal");
-			this.styleDarkGrey.Font.Color = MigraDoc.Color.FromRgb(DarkGreyColor.R, DarkGreyColor.G, DarkGreyColor.B);
+			this.styleDarkGrey.Font.Color = new MigraDoc.Color(DarkGreyColor.R, DarkGreyColor.G, DarkGreyColor.B);
 			this.styleDarkGrey.Font.Size = reportTableFontSize;
 
 			this.styleVeryDarkGrey = document.Styles.AddStyle("VeryDarkGreyText", "Normal");
-			this.styleVeryDarkGrey.Font.Color = MigraDoc.Color.FromRgb(VeryDarkGreyColor.R, VeryDarkGreyColor.G, VeryDarkGreyColor.B);
+			this.styleVeryDarkGrey.Font.Color = new MigraDoc.Color(VeryDarkGreyColor.R, VeryDarkGreyColor.G, VeryDarkGreyColor.B);
 			this.styleVeryDarkGrey.Font.Size = reportTableFontSize;
 
 			this.styleReportTable = document.Styles.AddStyle("Table", "Normal");
-			this.styleReportTable.Font.Color = MigraDoc.Color.FromRgb(DarkGreyColor.R, DarkGreyColor.G, DarkGreyColor.B);
+			this.styleReportTable.Font.Color = new MigraDoc.Color(DarkGreyColor.R, DarkGreyColor.G, DarkGreyColor.B);
 			this.styleReportTable.Font.Size = reportTableFontSize;
 			// This sets the font again on the table style. If fontName is empty, the empty name is
 			// set here as well.
 			this.styleReportTable.Font.Name = fontName;
 
 			this.styleReportTableHeader = document.Styles.AddStyle("TableHeader", "Normal");
-			this.styleReportTableHeader.Font.Color = MigraDoc.Color.FromRgb(DarkGreyColor.R, DarkGreyColor.G, DarkGreyColor.B);
+			this.styleReportTableHeader.Font.Color = new MigraDoc.Color(DarkGreyColor.R, DarkGreyColor.G, DarkGreyColor.B);
 			this.styleReportTableHeader.Font.Size = ReportTableHeaderFontSize;
 			this.styleReportTableHeader.Font.Bold = true;
 
 			this.styleReportTableGroup = document.Styles.AddStyle("TableGroup", "Normal");
-			this.styleReportTableGroup.Font.Color = MigraDoc.Color.FromRgb(VeryDarkGreyColor.R, VeryDarkGreyColor.G, VeryDarkGreyColor.B);
+			this.styleReportTableGroup.Font.Color = new MigraDoc.Color(VeryDarkGreyColor.R, VeryDarkGreyColor.G, VeryDarkGreyColor.B);
 			// The group style is half a point larger than the header style, which is 8.5 pt by
 			// default.
 			this.styleReportTableGroup.Font.Size = ReportTableHeaderFontSize + 0.5;
 			this.styleReportTableGroup.Font.Bold = true;
 
 			this.styleReportMultiTableHeader = document.Styles.AddStyle("MultiTableHeader", "Normal");
-			this.styleReportMultiTableHeader.Font.Color = MigraDoc.Color.FromRgb(LightGreyColor.R, LightGreyColor.G, LightGreyColor.B);
+			this.styleReportMultiTableHeader.Font.Color = new MigraDoc.Color(LightGreyColor.R, LightGreyColor.G, LightGreyColor.B);
 			this.styleReportMultiTableHeader.Font.Size = ReportTableHeaderFontSize;
 			this.styleReportMultiTableHeader.Font.Bold = true;
 
 			this.styleFooter = document.Styles.AddStyle("DocumentFooter", "Normal");
-			this.styleFooter.Font.Color = MigraDoc.Color.FromRgb(VeryLightGreyColor.R, VeryLightGreyColor.G, VeryLightGreyColor.B);
+			this.styleFooter.Font.Color = new MigraDoc.Color(VeryLightGreyColor.R, VeryLightGreyColor.G, VeryLightGreyColor.B);
 			this.styleFooter.Font.Size = 7;
 		}
 
@@ -788,7 +788,7 @@ namespace Daldalio.Adaxes.Reports.Document
 			if (values == null || values.Count == 0)
 			{
 				MigraDoc.FormattedText emptyText = para.AddFormattedText(Resources.ParameterStrings.EmptyParamValue);
-				emptyText.Color = MigraDoc.Color.FromRgb(LightGreyColor.R, LightGreyColor.G, LightGreyColor.B);
+				emptyText.Color = new MigraDoc.Color(LightGreyColor.R, LightGreyColor.G, LightGreyColor.B);
 				return;
 			}
 
@@ -1254,13 +1254,13 @@ namespace Daldalio.Adaxes.Reports.Document
 			if (objectStyle.TextColor != -1)
 			{
 				Color color = Color.FromArgb(objectStyle.TextColor);
-				cell.Format.Font.Color = MigraDoc.Color.FromArgb(0xff, color.R, color.G, color.B);
+				cell.Format.Font.Color = new MigraDoc.Color(0xff, color.R, color.G, color.B);
 			}
 
 			if (objectStyle.BackgroundColor != -1)
 			{
 				Color color = Color.FromArgb(objectStyle.BackgroundColor);
-				cell.Shading.Color = MigraDoc.Color.FromArgb(0xff, color.R, color.G, color.B);
+				cell.Shading.Color = new MigraDoc.Color(0xff, color.R, color.G, color.B);
 			}
 
 			// Bold and italic can only be turned on here, never off. A bold name cell stays bold

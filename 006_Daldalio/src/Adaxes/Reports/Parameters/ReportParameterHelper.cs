@@ -21,17 +21,17 @@ public static class ReportParameterHelper
 			case ADM_PARAMETERTYPE_ENUM.ADM_PARAMETERTYPE_TEXT:
 			// Encrypted text has no separate class here. Both text types map to the same parameter
 			// class.
-			case ADM_PARAMETERTYPE_ENUM.ADM_PARAMETERTYPE_TEXT_ENCRYPT:
+			case ADM_PARAMETERTYPE_ENUM.ADM_PARAMETERTYPE_ENCRYPTEDTEXT:
 				return new AdmReportParameterText();
 			case ADM_PARAMETERTYPE_ENUM.ADM_PARAMETERTYPE_DATETIME:
 				return new AdmReportParameterDateTime();
-			case ADM_PARAMETERTYPE_ENUM.ADM_PARAMETERTYPE_LIST_OF_VALUES:
+			case ADM_PARAMETERTYPE_ENUM.ADM_PARAMETERTYPE_LIST:
 				return new AdmReportParameterListOfValues();
-			case ADM_PARAMETERTYPE_ENUM.ADM_PARAMETERTYPE_CHECK_LIST:
+			case ADM_PARAMETERTYPE_ENUM.ADM_PARAMETERTYPE_CHECKLIST:
 				return new AdmReportParameterCheckList();
-			case ADM_PARAMETERTYPE_ENUM.ADM_PARAMETERTYPE_DIRECTORY_OBJECT:
+			case ADM_PARAMETERTYPE_ENUM.ADM_PARAMETERTYPE_DIRECTORYOBJECT:
 				return new AdmReportParameterDirectoryObject();
-			case ADM_PARAMETERTYPE_ENUM.ADM_PARAMETERTYPE_PROPERTY_NAME:
+			case ADM_PARAMETERTYPE_ENUM.ADM_PARAMETERTYPE_PROPERTYNAME:
 				return new AdmReportParameterPropertyName();
 			default:
 				// Any new parameter type has to be added here, or deserializing it will throw.

@@ -8,6 +8,7 @@ namespace Daldalio.Adaxes.Models.WebApp.WebInterfaceConfiguration.TopLevelElemen
 	{
 		Always,
 		ErrorOrWarning,
-		Never
+		Never,
+		ShowForCurrentUser = 3
 	}
 }

@@ -7,6 +7,8 @@ namespace Daldalio.Adaxes.Models.WebApp.WebInterfaceConfiguration.TopLevelElemen
 	{
 		Always,
 		ErrorOrWarning,
-		Never
+		Never,
+		ExpandLastOperation = 3,
+		PreviewPane = 4
 	}
 }

@@ -110,7 +110,7 @@ namespace Daldalio.Adaxes.Adsi.Exchange.Operations
             // Recipient types that are not listed here pass the check without an exception.
             switch (parentRecipientType)
             {
-                case ADM_EXCHANGERECIPIENTTYPE_ENUM.ADM_EXCHANGERECIPIENTTYPE_USERMAILBOX:
+                case ADM_EXCHANGERECIPIENTTYPE_ENUM.ADM_EXCHANGERECIPIENTTYPE_MAILBOXENABLED:
                 case ADM_EXCHANGERECIPIENTTYPE_ENUM.ADM_EXCHANGERECIPIENTTYPE_SHAREDMAILBOX:
 
                     if (exchangeRecipient.RecipientLocation == ADM_EXCHANGERECIPIENTLOCATION_ENUM.ADM_EXCHANGERECIPIENTLOCATION_EXCHANGEONLINE)
@@ -123,7 +123,7 @@ namespace Daldalio.Adaxes.Adsi.Exchange.Operations
                     return;
                 // Plain users and room mailboxes are refused with the same error used for
                 // recipients that are not mail objects at all.
-                case ADM_EXCHANGERECIPIENTTYPE_ENUM.ADM_EXCHANGERECIPIENTTYPE_USER:
+                case ADM_EXCHANGERECIPIENTTYPE_ENUM.ADM_EXCHANGERECIPIENTTYPE_NONE:
                 case ADM_EXCHANGERECIPIENTTYPE_ENUM.ADM_EXCHANGERECIPIENTTYPE_ROOMMAILBOX:
                     throw new DirectoryComException(
                         Strings.ErrorExchangeRecipientTypeDoesntHaveMailbox, ComHresult.FromWin32(8245), null);

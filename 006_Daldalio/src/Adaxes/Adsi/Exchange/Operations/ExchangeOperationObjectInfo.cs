@@ -18,7 +18,7 @@ namespace Daldalio.Adaxes.Adsi.Exchange.Operations
 			// Only on-premise linked recipients are redirected. For every other object the target
 			// is the mailbox account and MasterAccount stays null.
 			if (linkedExchangeObject == null
-				|| linkedExchangeObject.RecipientLocation != Interop.Adsi.Exchange.ADM_EXCHANGERECIPIENTLOCATION_ENUM.ADM_EXCHANGERECIPIENTLOCATION_ON_PREMISE_LINKED)
+				|| linkedExchangeObject.RecipientLocation != Interop.Adsi.Exchange.ADM_EXCHANGERECIPIENTLOCATION_ENUM.ADM_EXCHANGERECIPIENTLOCATION_MASTERACCOUNT)
 			{
 				return;
 			}

@@ -45,7 +45,7 @@ internal class AdmExchangeMailContactParametersBuilder : AdmExchangeMailParamete
 
         // Send-As is read from the directory object's security descriptor, so it is fetched only
         // in All or Tasks mode.
-        if (IsModeAllOrSpecified(GetExchangeParameterMode.Tasks))
+        if (IsModeAllOrSpecified(GetExchangeParameterMode.SendAsOnly))
         {
             BuildSendAsParameter();
         }

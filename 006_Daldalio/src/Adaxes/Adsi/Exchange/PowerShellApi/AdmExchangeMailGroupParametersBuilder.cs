@@ -29,7 +29,7 @@ internal class AdmExchangeMailGroupParametersBuilder : AdmExchangeMailParameters
         BuildFromMailEnabledGroupProperties(
             (MailEnabledGroupPropertySet) getDistributionGroupCommand.ResultPropertySet);
 
-        if (IsModeAllOrSpecified(GetExchangeParameterMode.Tasks))
+        if (IsModeAllOrSpecified(GetExchangeParameterMode.SendAsOnly))
         {
             BuildSendAsParameter();
         }
@@ -53,7 +53,7 @@ internal class AdmExchangeMailGroupParametersBuilder : AdmExchangeMailParameters
         mailGroupParameters.ExpansionServerInternal =
             (Adaxes.Adsi.AdmObjectReference) ConvertToObjectReference(
                 mailEnabledGroupPropertySet.ExpansionServer,
-                ExchangeConfigurationObjectReferenceType.MailEnabledRecipient);
+                ExchangeConfigurationObjectReferenceType.ExpansionServer);
         mailGroupParameters.MemberDepartRestriction = mailEnabledGroupPropertySet.MemberDepartRestriction;
         mailGroupParameters.MemberJoinRestriction = mailEnabledGroupPropertySet.MemberJoinRestriction;
         mailGroupParameters.ReportToManager = mailEnabledGroupPropertySet.ReportToManager;

@@ -76,7 +76,7 @@ internal abstract class AdmExchangeMailParametersBuilder
         mailParameters.SimpleDisplayName = mailRecipientPropertySet.SimpleDisplayName;
 
         //Get Custom Attributes 
-        for (int i = 1; i <= AdmExchangeCustomAttributes.CustomAttributeCount; i++)
+        for (int i = 1; i <= AdmExchangeCustomAttributes.MaxIndexInternal; i++)
         {
             string customAttributeValue = mailRecipientPropertySet.GetCustomAttributeValue(i);
             mailParameters.CustomAttributesInternal.SetCustomAttribute(i, customAttributeValue);
@@ -126,7 +126,7 @@ internal abstract class AdmExchangeMailParametersBuilder
                 ExchangeApi.CreateGetParameterException(AdsiStrings.ErrorReadSendAsParameter, ex);
             // In Tasks mode Send-As is the point of the read, so the failure is thrown. In All
             // mode it is stored on MailParameters and the other values are still returned.
-            if (Operation.Mode == GetExchangeParameterMode.Tasks)
+            if (Operation.Mode == GetExchangeParameterMode.SendAsOnly)
             {
                 throw exception;
             }

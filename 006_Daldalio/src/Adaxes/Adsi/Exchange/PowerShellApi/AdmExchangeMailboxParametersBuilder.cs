@@ -33,7 +33,7 @@ namespace Daldalio.Adaxes.Adsi.Exchange.PowerShellApi
         {
             Commands.MailboxPropertySet mbxPropertySet = null;
 
-            if (IsModeAllOrSpecified(GetExchangeParameterMode.MailboxParameters))
+            if (IsModeAllOrSpecified(GetExchangeParameterMode.Initial))
             {
                 mbxPropertySet = GetMailboxPropertySet();
                 BuildFromMailboxProperties(mbxPropertySet);

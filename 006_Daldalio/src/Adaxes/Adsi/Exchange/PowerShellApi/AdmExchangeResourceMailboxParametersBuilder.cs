@@ -29,7 +29,7 @@ namespace Daldalio.Adaxes.Adsi.Exchange.PowerShellApi
 			// and the MailboxParameters branches need it.
 			MailboxPropertySet mailboxPropertySet = null;
 
-			if (IsModeAllOrSpecified(GetExchangeParameterMode.Recipient))
+			if (IsModeAllOrSpecified(GetExchangeParameterMode.Initial))
 			{
 				mailboxPropertySet = GetMailboxPropertySet();
 				BuildFromMailboxProperties(mailboxPropertySet);
@@ -48,7 +48,7 @@ namespace Daldalio.Adaxes.Adsi.Exchange.PowerShellApi
 				BuildFromCalendarProcessing(cmdGetCalendarProcessing.ResultPropertySet);
 			}
 
-			if (IsModeAllOrSpecified(GetExchangeParameterMode.MailboxParameters))
+			if (IsModeAllOrSpecified(GetExchangeParameterMode.Initial))
 			{
 				// This branch reuses the set fetched in Recipient mode and fetches it only when
 				// that branch did not run.
@@ -75,7 +75,7 @@ namespace Daldalio.Adaxes.Adsi.Exchange.PowerShellApi
 			BuildFromMailRecipientProperties(mailboxPropertySet);
 			AdmExchangeResourceMailboxParameters mailParams = (AdmExchangeResourceMailboxParameters)MailParameters;
 			mailParams.ResourceCapacityInternal = mailboxPropertySet.ResourceCapacity;
-			mailParams.AddressBookPolicyInternal = ConvertToObjectReference(mailboxPropertySet.AddressBookPolicy, ExchangeConfigurationObjectReferenceType.AddrrBkPolicyMailbox);
+			mailParams.AddressBookPolicyInternal = ConvertToObjectReference(mailboxPropertySet.AddressBookPolicy, ExchangeConfigurationObjectReferenceType.AddressBookPolicy);
 			mailParams.StorageDatabaseInternal = mailboxPropertySet.Database;
 		}
 
@@ -119,7 +119,7 @@ namespace Daldalio.Adaxes.Adsi.Exchange.PowerShellApi
 			}
 			else if (calendarPropertySet.AllRequestInPolicy && calendarPropertySet.BookInPolicy.Length == 0)
 			{
-				mailParams.InPolicyRequestsProcessingMode = ADM_EXCHANGE_INPOLICYREQUEST_PROC_MODE_ENUM.ADM_EXCHANGE_IPRPM_AUTOREJECT_ALL;
+				mailParams.InPolicyRequestsProcessingMode = ADM_EXCHANGE_INPOLICYREQUEST_PROC_MODE_ENUM.ADM_EXCHANGE_INPOLICYREQUEST_PROC_MODE_ALLREQUEST;
 			}
 			else
 			{

@@ -97,7 +97,7 @@ namespace Daldalio.Adaxes.Adsi.Exchange.PowerShellApi
 							propertySet.RequestInPolicy = System.Array.Empty<string>();
 							break;
 
-						case ADM_EXCHANGE_INPOLICYREQUEST_PROC_MODE_ENUM.ADM_EXCHANGE_IPRPM_AUTOREJECT_ALL:
+						case ADM_EXCHANGE_INPOLICYREQUEST_PROC_MODE_ENUM.ADM_EXCHANGE_INPOLICYREQUEST_PROC_MODE_ALLREQUEST:
 							propertySet.AllBookInPolicy = false;
 							propertySet.BookInPolicy = System.Array.Empty<string>();
 							propertySet.AllRequestInPolicy = true;

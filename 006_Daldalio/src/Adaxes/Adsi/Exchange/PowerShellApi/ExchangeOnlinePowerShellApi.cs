@@ -113,7 +113,7 @@ namespace Daldalio.Adaxes.Adsi.Exchange.PowerShellApi
 
         protected override string GetTargetObjectIdentity(IAdmObject targetObject)
         {
-            string recipientId = ExchangeRecipientInfoExtensions.GetExchangeOnlineRecipientId((IExchangeRecipient)targetObject);
+            string recipientId = ((IExchangeRecipient)targetObject).GetExchangeOnlineRecipientId();
             // A null id means the object is not a cloud recipient, and this is always reported as
             // NotExchangeRecipientException.
             if (recipientId == null)

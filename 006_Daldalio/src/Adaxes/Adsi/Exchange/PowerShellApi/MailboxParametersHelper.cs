@@ -118,30 +118,30 @@ internal static class MailboxParametersHelper
                 return ADM_EXCHANGE_CALENDAR_RIGHT_ENUM.ADM_EXCHANGE_CALENDAR_RIGHT_NONE;
             case MailboxFolderAccessRight.AvailabilityOnly:
                 return ADM_EXCHANGE_CALENDAR_RIGHT_ENUM
-                    .ADM_RIGHT_EXCHANGE_CALENDAR_FREE_BUSY_TIME;
+                    .ADM_EXCHANGE_CALENDAR_RIGHT_AVAILABILITYONLY;
             case MailboxFolderAccessRight.LimitedDetails:
                 return ADM_EXCHANGE_CALENDAR_RIGHT_ENUM
-                    .ADM_RIGHT_EXCHANGE_CALENDAR_FREE_BUSY_TIME_SUBJECT_LOCATION;
+                    .ADM_EXCHANGE_CALENDAR_RIGHT_LIMITEDDETAILS;
             case MailboxFolderAccessRight.Reviewer:
                 return ADM_EXCHANGE_CALENDAR_RIGHT_ENUM
-                    .ADM_RIGHT_EXCHANGE_CALENDAR_FREE_BUSY_TIME_SUBJECT_LOCATION_PRIVATE_NC;
+                    .ADM_EXCHANGE_CALENDAR_RIGHT_REVIEWER;
             case MailboxFolderAccessRight.Editor:
                 // Editor without the Delegate flag maps to folder owner; with Delegate, the
                 // private-items flag picks between the two delegate rights.
                 if ((sharingPermissionFlags & MailboxFolderSharingPermissionFlags.Delegate) == 0)
                 {
                     return ADM_EXCHANGE_CALENDAR_RIGHT_ENUM
-                        .ADM_RIGHT_EXCHANGE_CALENDAR_OWNER_OF_THE_FOLDER;
+                        .ADM_EXCHANGE_CALENDAR_RIGHT_EDITOR;
                 }
                 else if ((sharingPermissionFlags & sharingWithoutPrivate) == 0)
                 {
                     return ADM_EXCHANGE_CALENDAR_RIGHT_ENUM
-                        .ADM_RIGHT_EXCHANGE_CALENDAR_DELEGATE_PRIVATE_VISIBLE;
+                        .ADM_EXCHANGE_CALENDAR_RIGHT_DELEGATE;
                 }
                 else
                 {
                     return ADM_EXCHANGE_CALENDAR_RIGHT_ENUM
-                        .ADM_RIGHT_EXCHANGE_CALENDAR_DELEGATE_PRIVATE_VISIBLE_OWNER_REDUCED;
+                        .ADM_EXCHANGE_CALENDAR_RIGHT_DELEGATEANDPRIVATEEVENTS;
                 }
             case MailboxFolderAccessRight.Custom:
             default:

@@ -929,18 +929,18 @@ namespace Daldalio.Adaxes.Adsi.Exchange.PowerShellApi
 						{
 							continue;
 						}
-						if (adsiPureRecipient.RecipientType != ADM_EXCHANGERECIPIENTTYPE_ENUM.ADM_EXCHANGE_RECIPIENTTYPE_MAILBOX)
+						if (adsiPureRecipient.RecipientType != ADM_EXCHANGERECIPIENTTYPE_ENUM.ADM_EXCHANGERECIPIENTTYPE_MAILBOXENABLED)
 						{
 							continue;
 						}
 						ADM_EXCHANGERECIPIENTLOCATION_ENUM recipientLocation = adsiPureRecipient.RecipientLocation;
-						if (recipientLocation == ADM_EXCHANGERECIPIENTLOCATION_ENUM.ADM_EXCHANGE_RECIPIENTLOCATION_LOCAL_ARCHIVE)
+						if (recipientLocation == ADM_EXCHANGERECIPIENTLOCATION_ENUM.ADM_EXCHANGERECIPIENTLOCATION_LOCALARCHIVE)
 						{
 							continue;
 						}
 						// For a remote recipient the linked mailbox object is what appears in the
 						// delegate list, so its DN is compared instead of the recipient's own DN.
-						if (recipientLocation == ADM_EXCHANGERECIPIENTLOCATION_ENUM.ADM_EXCHANGE_RECIPIENTLOCATION_REMOTE)
+						if (recipientLocation == ADM_EXCHANGERECIPIENTLOCATION_ENUM.ADM_EXCHANGERECIPIENTLOCATION_MASTERACCOUNT)
 						{
 							AdmSearchResult linkedMailbox = AdmExchangeHelper.SearchLinkedMailbox(pureRecipient,
 								new string[] { "objectSid" });

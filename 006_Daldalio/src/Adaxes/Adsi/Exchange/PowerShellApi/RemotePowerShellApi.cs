@@ -697,7 +697,7 @@ namespace Daldalio.Adaxes.Adsi.Exchange.PowerShellApi
                 if (!string.IsNullOrEmpty(psrResultItem.DevicePolicyApplied))
                 {
                     IAdmObjectReference admRef = new AdmExchangeConfigurationObjectReference(
-                        ExchangeConfigurationObjectReferenceType.ExchangeMobileDeviceMobileDevicePolicy
+                        ExchangeConfigurationObjectReferenceType.BelriLorMailboxPolicy
                     );
 
                     admRef.UnknownObjectId = psrResultItem.DevicePolicyApplied;

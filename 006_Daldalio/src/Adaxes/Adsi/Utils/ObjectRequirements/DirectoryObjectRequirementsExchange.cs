@@ -87,13 +87,13 @@ namespace Daldalio.Adaxes.Adsi.Utils.ObjectRequirements
 					// The checks go from the widest to the narrowest flag: External wins over
 					// Online, which wins over OnPremise; no flag falls back to Both.
 					if((orgType & ADM_EXCHANGE_ORGTYPE_ENUM.ADM_EXCHANGE_ORGTYPE_EXTERNAL) != 0)
-						curLocation = ADM_EXCHANGERECIPIENTLOCATION_ENUM.ADM_EXCHANGERECIPIENTLOCATION_BOTH;
+						curLocation = ADM_EXCHANGERECIPIENTLOCATION_ENUM.ADM_EXCHANGERECIPIENTLOCATION_EXTERNAL;
 					else if((orgType & ADM_EXCHANGE_ORGTYPE_ENUM.ADM_EXCHANGE_ORGTYPE_EXCHANGEONLINE) != 0)
 						curLocation = ADM_EXCHANGERECIPIENTLOCATION_ENUM.ADM_EXCHANGERECIPIENTLOCATION_EXCHANGEONLINE;
 					else if((orgType & ADM_EXCHANGE_ORGTYPE_ENUM.ADM_EXCHANGE_ORGTYPE_ONPREMISE) != 0)
 						curLocation = ADM_EXCHANGERECIPIENTLOCATION_ENUM.ADM_EXCHANGERECIPIENTLOCATION_ONPREMISE;
 					else
-						curLocation = ADM_EXCHANGERECIPIENTLOCATION_ENUM.ADM_EXCHANGERECIPIENTLOCATION_BOTH;
+						curLocation = ADM_EXCHANGERECIPIENTLOCATION_ENUM.ADM_EXCHANGERECIPIENTLOCATION_EXTERNAL;
 
 					var defaultCriteria = CreateCriteriaForDomain(targetDomain, DirectoryType.OnPremise, curLocation, true);
 					result.DefaultCriteria = defaultCriteria;
@@ -145,7 +145,7 @@ namespace Daldalio.Adaxes.Adsi.Utils.ObjectRequirements
 					// An empty or null forest name makes every domain count as a different forest,
 					// which turns on the external branch for external organizations.
 					bool sameForest = !string.IsNullOrEmpty(targetForest) && di.Forest.Equals(targetForest, StringComparison.OrdinalIgnoreCase);
-					var criteria = CreateCriteriaForDomain(di.Name, DirectoryType.Any, ADM_EXCHANGERECIPIENTLOCATION_ENUM.ADM_EXCHANGERECIPIENTLOCATION_UNAVAILABLE, sameForest);
+					var criteria = CreateCriteriaForDomain(di.Name, DirectoryType.Any, ADM_EXCHANGERECIPIENTLOCATION_ENUM.ADM_EXCHANGERECIPIENTLOCATION_NONE, sameForest);
 					result.DomainCriteria[di.Name] = criteria;
 				}
 			}
@@ -317,7 +317,7 @@ namespace Daldalio.Adaxes.Adsi.Utils.ObjectRequirements
 			// its own; a same-forest domain with on-premises Exchange keeps only its mailbox
 			// criteria.
 			if((orgType & ADM_EXCHANGE_ORGTYPE_ENUM.ADM_EXCHANGE_ORGTYPE_EXTERNAL) != 0)
-				external = location == ADM_EXCHANGERECIPIENTLOCATION_ENUM.ADM_EXCHANGERECIPIENTLOCATION_BOTH || // Object picker is not used default value is "Both"
+				external = location == ADM_EXCHANGERECIPIENTLOCATION_ENUM.ADM_EXCHANGERECIPIENTLOCATION_EXTERNAL || // Object picker is not used default value is "Both"
 					!sameForest || (orgType & ADM_EXCHANGE_ORGTYPE_ENUM.ADM_EXCHANGE_ORGTYPE_ONPREMISE) == 0;
 
 			// An online org type decides between the object's own mailbox criteria and the
@@ -366,12 +366,12 @@ namespace Daldalio.Adaxes.Adsi.Utils.ObjectRequirements
 
 				// A recipient located in both places is mapped to the external org type, which
 				// later allows both on-premises and Azure domains.
-				case ADM_EXCHANGERECIPIENTLOCATION_ENUM.ADM_EXCHANGERECIPIENTLOCATION_BOTH:
+				case ADM_EXCHANGERECIPIENTLOCATION_ENUM.ADM_EXCHANGERECIPIENTLOCATION_EXTERNAL:
 					return ADM_EXCHANGE_ORGTYPE_ENUM.ADM_EXCHANGE_ORGTYPE_EXTERNAL;
 
 				// Without a known location the domain's own org types are used, which may combine
 				// several flags.
-				case ADM_EXCHANGERECIPIENTLOCATION_ENUM.ADM_EXCHANGERECIPIENTLOCATION_UNAVAILABLE:
+				case ADM_EXCHANGERECIPIENTLOCATION_ENUM.ADM_EXCHANGERECIPIENTLOCATION_NONE:
 					return organizationTypes.Get(domain);
 			}
 
@@ -385,11 +385,11 @@ namespace Daldalio.Adaxes.Adsi.Utils.ObjectRequirements
 			// Location can only be read for exactly one object that supports the Exchange mail
 			// interface; everything else is reported as unavailable.
 			if(!SingleObject || Object == null)
-				return ADM_EXCHANGERECIPIENTLOCATION_ENUM.ADM_EXCHANGERECIPIENTLOCATION_UNAVAILABLE;
+				return ADM_EXCHANGERECIPIENTLOCATION_ENUM.ADM_EXCHANGERECIPIENTLOCATION_NONE;
 
 			var ops = Object as IAdmExchangeMailOps2;
 			if(ops == null)
-				return ADM_EXCHANGERECIPIENTLOCATION_ENUM.ADM_EXCHANGERECIPIENTLOCATION_UNAVAILABLE;
+				return ADM_EXCHANGERECIPIENTLOCATION_ENUM.ADM_EXCHANGERECIPIENTLOCATION_NONE;
 
 			return ops.RecipientLocation;
 		}

@@ -262,10 +262,10 @@ namespace Daldalio.Adaxes.Directory.Connectors.OnPremise
                     cmdName = "Grant-CsMobilityPolicy";
                     break;
                 // UCS maps to the persistent chat policy cmdlet.
-                case ADM_LYNCPOLICY_ENUM.ADM_LYNCPOLICY_UCS:
+                case ADM_LYNCPOLICY_ENUM.ADM_LYNCPOLICY_PERSISTENTCHAT:
                     cmdName = "Grant-CsPersistentChatPolicy";
                     break;
-                case ADM_LYNCPOLICY_ENUM.ADM_LYNCPOLICY_POLICYLIST:
+                case ADM_LYNCPOLICY_ENUM.ADM_LYNCPOLICY_CLIENT:
                     cmdName = "Grant-CsClientPolicy";
                     break;
                 default:

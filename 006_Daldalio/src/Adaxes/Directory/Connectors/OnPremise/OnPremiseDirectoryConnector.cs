@@ -273,7 +273,7 @@ namespace Daldalio.Adaxes.Directory.Connectors.OnPremise
 			foreach (PropertyModification modification in modifications)
 			{
 				// Unknown operations are skipped; if nothing is left no request is sent at all.
-				if (modification.ControlCode == ADS_PROPERTY_OPERATION_ENUM.ADS_PROPERTY_UNKNOWN)
+				if (modification.ControlCode == ADS_PROPERTY_OPERATION_ENUM.ADS_PROPERTY_NONE)
 				{
 					continue;
 				}

@@ -87,7 +87,7 @@ internal class ExtendingObjectSyncDecorator
         {
             // ADS_PROPERTY_UNKNOWN entries are neither written nor logged. When all entries are
             // unknown, SetInfoEx is never called.
-            if (mod.ControlCode == ADS_PROPERTY_OPERATION_ENUM.ADS_PROPERTY_UNKNOWN)
+            if (mod.ControlCode == ADS_PROPERTY_OPERATION_ENUM.ADS_PROPERTY_NONE)
                 continue;
 
             string prop = mod.Name;

@@ -98,7 +98,7 @@ namespace Daldalio.Adaxes.Management.WebInterface.Upgrades {
 			settingsCustomization.OverrideDefaults = true;
 			settingsCustomization.CustomizedValue.AllTypes = false;
 			var mailboxType = config.MailboxType;
-			if (mailboxType != ADM_MAILBOXTYPEFORCONVERSION_ENUM.admmailbox_NotARemoteMailbox)
+			if (mailboxType != ADM_MAILBOXTYPEFORCONVERSION_ENUM.ADM_MAILBOXTYPEFORCONVERSION_NOTAREMOTEMAILBOX)
 			{
 				settingsCustomization.CustomizedValue.SpecificTypes = [ConvertMailboxType.Regular];
 			}

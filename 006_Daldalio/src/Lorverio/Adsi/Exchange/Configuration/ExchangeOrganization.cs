@@ -303,7 +303,7 @@ internal abstract class ExchangeOrganization : ExchangeConfigurationObject
                         candidates = GetSharingPolicies(true);
                         break;
 
-                    case ExchangeConfigurationObjectReferenceType.MobileDevicesMailboxPolicy:
+                    case ExchangeConfigurationObjectReferenceType.BelriLorMailboxPolicy:
                         candidates = GetMobileDevicesPolicies(true);
                         break;
 

@@ -653,7 +653,7 @@ namespace Daldalio.Adaxes.Adsi.Exchange.ObjectReferenceConverters
                 {
                     // Remote recipients are represented by their linked master account. Mail
                     // delegation needs the master's DN, while other uses need its SID as a string.
-                    if (mailOps2.RecipientLocation == Interop.Adsi.Exchange.ADM_EXCHANGERECIPIENTLOCATION_ENUM.ADM_RL_REMOTE)
+                    if (mailOps2.RecipientLocation == Interop.Adsi.Exchange.ADM_EXCHANGERECIPIENTLOCATION_ENUM.ADM_EXCHANGERECIPIENTLOCATION_MASTERACCOUNT)
                     {
                         var mailMaster = AdmExchangeHelper.SearchLinkedMailbox(obj, "objectSid");
                         if (type == ConversionType.ForMailDelegation)
@@ -790,7 +790,7 @@ namespace Daldalio.Adaxes.Adsi.Exchange.ObjectReferenceConverters
                     obj = null;
                 }
                 if (obj is Interop.Adsi.Exchange.IAdmExchangeMailOps2 mailOps2 &&
-                    mailOps2.RecipientLocation == Interop.Adsi.Exchange.ADM_EXCHANGERECIPIENTLOCATION_ENUM.ADM_RL_REMOTE)
+                    mailOps2.RecipientLocation == Interop.Adsi.Exchange.ADM_EXCHANGERECIPIENTLOCATION_ENUM.ADM_EXCHANGERECIPIENTLOCATION_MASTERACCOUNT)
                 {
                     var mailMaster = AdmExchangeHelper.SearchLinkedMailbox(obj, "objectSid");
                     // Here calendar permissions take the master account's DN, and every other use

@@ -994,7 +994,7 @@ namespace Daldalio.Adaxes.Adsi.Exchange.PowerShellApi
 
             cmd.PropertySet.InternalMessage = autoReplyConfiguration.InternalMessage;
             cmd.PropertySet.ExternalAudience = autoReplyConfiguration.ExternalAudience;
-            if (autoReplyConfiguration.ExternalAudience != ADM_EXCHANGE_EXTERNALAUDIENCETYPE_ENUM.ADM_EXCHANGE_EXTERNAL_DISABLED)
+            if (autoReplyConfiguration.ExternalAudience != ADM_EXCHANGE_EXTERNALAUDIENCETYPE_ENUM.ADM_EXCHANGE_EXTERNALAUDIENCETYPE_NONE)
             {
                 cmd.PropertySet.ExternalMessage = autoReplyConfiguration.ExternalMessage;
             }
@@ -1075,11 +1075,11 @@ namespace Daldalio.Adaxes.Adsi.Exchange.PowerShellApi
         {
             switch (autoReplyConfiguration.CancelMeetingMessageType)
             {
-                case ADM_EXCHANGE_CANCELMEETINGMESSAGETYPE_ENUM.ADM_EXCHANGE_CANCELMEETINGMESSAGE_EXTERNAL:
+                case ADM_EXCHANGE_CANCELMEETINGMESSAGETYPE_ENUM.ADM_EXCHANGE_CANCELMEETINGMESSAGETYPE_EXTERNAL:
                     return autoReplyConfiguration.ExternalMessage;
-                case ADM_EXCHANGE_CANCELMEETINGMESSAGETYPE_ENUM.ADM_EXCHANGE_CANCELMEETINGMESSAGE_INTERNAL:
+                case ADM_EXCHANGE_CANCELMEETINGMESSAGETYPE_ENUM.ADM_EXCHANGE_CANCELMEETINGMESSAGETYPE_INTERNAL:
                     return autoReplyConfiguration.InternalMessage;
-                case ADM_EXCHANGE_CANCELMEETINGMESSAGETYPE_ENUM.ADM_EXCHANGE_CANCELMEETINGMESSAGE_CUSTOM:
+                case ADM_EXCHANGE_CANCELMEETINGMESSAGETYPE_ENUM.ADM_EXCHANGE_CANCELMEETINGMESSAGETYPE_CUSTOM:
                     return autoReplyConfiguration.CancelMeetingMessage;
                 default:
                     throw new NotSupportedException();
@@ -1284,7 +1284,7 @@ namespace Daldalio.Adaxes.Adsi.Exchange.PowerShellApi
                     propertySet.AccessRights = MailboxFolderAccessRight.Editor;
                     delegateFlags = MailboxFolderSharingPermissionFlags.Delegate;
                     break;
-                case ADM_EXCHANGE_CALENDAR_RIGHT_ENUM.ADM_EXCHANGE_RIGHT_PER_DELEGATE_EDIT:
+                case ADM_EXCHANGE_CALENDAR_RIGHT_ENUM.ADM_EXCHANGE_CALENDAR_RIGHT_DELEGATEANDPRIVATEEVENTS:
                     propertySet.AccessRights = MailboxFolderAccessRight.Editor;
                     delegateFlags = MailboxFolderSharingPermissionFlags.Delegate | MailboxFolderSharingPermissionFlags.CanViewPrivateItems;
                     break;

@@ -98,7 +98,7 @@ internal class AdmCustomCommandArgumentsFormatter : IDisposable
         // Directory object parameters are shown by short object name only in short-name mode; any
         // failure there drops the partial list and falls back to the generic display text.
         if (valObj != null &&
-            parameter.Type == ADM_PARAMETERTYPE_ENUM.ADM_PARAMETERTYPE_ID &&
+            parameter.Type == ADM_PARAMETERTYPE_ENUM.ADM_PARAMETERTYPE_DIRECTORYOBJECT &&
             isShortObjNameFormat)
         {
             try
