@@ -195,7 +195,7 @@ namespace Daldalio.Adaxes.BusinessRules
             {
                 // A single ignoring operation type makes the whole command skip rules, even if the
                 // other types would match.
-                if (OperationTypeNames.IgnoreBusinessRules.Contains(opType))
+                if (BusinessRulesConfig.Current.IgnoredOperationTypes.Contains(opType))
                 {
                     return;
                 }

@@ -386,7 +386,7 @@ namespace Daldalio.Adaxes.Logging
                         obj = (IAdmServiceLog)parent.Create("adm-ServiceLog", "CN=ServiceLog");
                         obj.Enabled = true;
                         obj.LogHoldTime = DefaultLogHoldDays;
-                        obj.ExcludedActionTypes = OperationTypeNames.IgnoreActivityLogDefault;
+                        obj.ExcludedActionTypes = LoggingConfig.Current.ExcludedOperationTypes;
                         ((IADs)obj).Put("description", BackendStrings.BackendContainerDescriptionLogging);
                     }
 
