@@ -311,6 +311,14 @@ public enum ADM_ACTIONNAMEFORMAT_ENUM
   ADM_ACTIONNAMEFORMAT_SHORTNAME = 16,
   // Use object type name format.
   ADM_ACTIONNAMEFORMAT_OBJECTTYPE = 32,
+  // Use the specific form (names the target object).
+  ADM_ACTIONNAMEFORMAT_SPECIFIC = 1,
+  // Use the continuous tense form.
+  ADM_ACTIONNAMEFORMAT_CONTINUOUS = 2,
+  // Capitalize the first letter.
+  ADM_ACTIONNAMEFORMAT_CAPITALIZED = 4,
+  // Use the form for objects in the Recycle Bin.
+  ADM_ACTIONNAMEFORMAT_FOR_RECYCLE_BIN = 64,
 }
 ;
 

@@ -156,7 +156,7 @@ namespace Daldalio.Adaxes
                 return;
 
             if (args.Command.TargetObject != null &&
-                args.Command.TargetObject.ObjectInfo.Path.PathType == Adsi.AdsPathType.DomainDN)
+                args.Command.TargetObject.ObjectInfo.Path.PathType == Adsi.AdsPathType.RootDse)
                 return;
 
             // Every other command is blocked and the log gets an expired-context error with code

@@ -605,7 +605,7 @@ namespace Daldalio.Adaxes.AccessControl
 		{
 			// Only an object addressed by SID can stand in unbound. Any other path type gives
 			// null, which the caller turns into false.
-			if (admObject.ObjectInfo.Path.PathType != AdsPathType.SID)
+			if (admObject.ObjectInfo.Path.PathType != AdsPathType.Sid)
 			{
 				return null;
 			}

@@ -358,7 +358,7 @@ public class AllowedOperationsInfoProvider : IAllowedOperationsInfoProvider {
     private static DN GetObjectDN(IAdmObject targetObject) {
         // LDAP paths already hold the DN; for other providers it is read from the object's "dn"
         // property, which requires the object to expose IADs.
-        if (targetObject.ObjectInfo.Path.PathType == AdsPathType.LdapProvider) {
+        if (targetObject.ObjectInfo.Path.PathType == AdsPathType.DN) {
             return new DN(targetObject.ObjectInfo.Path.DN);
         }
         else {
@@ -385,7 +385,7 @@ public class AllowedOperationsInfoProvider : IAllowedOperationsInfoProvider {
     /// without subtree; otherwise, false.</returns>
     private static bool CanBeDeletedAsLeaf(IAdmObject targetObject, Sid trusteeSid) {
         // Currently, this operation is supported only for objects stored in Active Directory.
-        if (targetObject.ObjectInfo.Path.PathType != AdsPathType.LdapProvider) {
+        if (targetObject.ObjectInfo.Path.PathType != AdsPathType.DN) {
             return false;
         }
         // Retrieving the object's parent path. If parent object cannot be determined,

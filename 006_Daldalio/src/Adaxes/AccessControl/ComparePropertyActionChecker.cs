@@ -55,8 +55,8 @@ namespace Daldalio.Adaxes.AccessControl
 			{
 				// Only LDAP and GC paths are supported; any other path fails as if the attribute
 				// were missing.
-				if (targetObject.ObjectInfo.Path.PathType != AdsPathType.LDAP
-					&& targetObject.ObjectInfo.Path.PathType != AdsPathType.GC)
+				if (targetObject.ObjectInfo.Path.PathType != AdsPathType.DN
+					&& targetObject.ObjectInfo.Path.PathType != AdsPathType.Guid)
 				{
 					FailCommandWithNoAttributeException(command, null);
 					return;
@@ -64,7 +64,7 @@ namespace Daldalio.Adaxes.AccessControl
 
 				// Global catalog targets are not checked further and the command is allowed to
 				// proceed.
-				if (targetObject.ObjectInfo.Path.PathType == AdsPathType.GC)
+				if (targetObject.ObjectInfo.Path.PathType == AdsPathType.Guid)
 					return;
 
 				DN targetObjectDN = new DN(targetObject.ObjectInfo.Path.DN);

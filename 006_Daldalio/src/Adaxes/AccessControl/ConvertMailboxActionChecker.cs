@@ -35,7 +35,7 @@ namespace Daldalio.Adaxes.AccessControl
 			IAdmObject targetObject = command.TargetObject.AsNonPipelined();
 			// Only LDAP paths can carry the extended rights this check needs; anything else is
 			// denied.
-			if (targetObject.ObjectInfo.Path.PathType != AdsPathType.LDAP)
+			if (targetObject.ObjectInfo.Path.PathType != AdsPathType.DN)
 			{
 				FailCommandWithAccessDenied(command);
 				return;

@@ -119,7 +119,7 @@ namespace Daldalio.Adaxes.AccessControl
                 return null;
             }
 
-            if (context.TargetObject.ObjectInfo.Path.PathType != AdsPathType.ADS_PATH_SERVER)
+            if (context.TargetObject.ObjectInfo.Path.PathType != AdsPathType.DN)
             {
                 FailCommand(command, new ComExceptionBuilder(ComHresult.FromWin32(ErrorDsUnwillingToPerform), null).CreateException());
                 return null;
@@ -134,7 +134,7 @@ namespace Daldalio.Adaxes.AccessControl
             context.TargetObjectDN = new DN(context.TargetObject.ObjectInfo.Path.DN);
             if (context.TargetContainer != null)
             {
-                if (context.TargetContainer.ObjectInfo.Path.PathType == AdsPathType.ADS_PATH_SERVER)
+                if (context.TargetContainer.ObjectInfo.Path.PathType == AdsPathType.DN)
                 {
                     context.TargetContainerDN = new DN(context.TargetContainer.ObjectInfo.Path.DN);
                 }

@@ -47,7 +47,7 @@ namespace Daldalio.Adaxes.AccessControl
 
             IAdmObject admObject = command.TargetObject.AsNonPipelined();
 
-            if (admObject.ObjectInfo.Path.PathType != AdsPathType.ADS_PATH_SERVER)
+            if (admObject.ObjectInfo.Path.PathType != AdsPathType.DN)
             {
                 FailCommandWithAccessDenied(command);
                 return;

@@ -45,7 +45,7 @@ namespace Daldalio.Adaxes.AccessControl
             var deleteAction = (Iads.IAdmDeleteObjectAction)command.Action;
             IAdmObject admObject = command.TargetObject.AsNonPipelined();
 
-            if (admObject.ObjectInfo.Path.PathType != AdsPathType.ADS_PATH_SERVER)
+            if (admObject.ObjectInfo.Path.PathType != AdsPathType.DN)
             {
                 FailCommand(command, new ComExceptionBuilder(ComHresult.FromWin32(ErrorDsUnwillingToPerform), null).CreateException());
                 return;

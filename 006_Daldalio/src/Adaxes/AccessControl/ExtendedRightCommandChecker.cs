@@ -41,7 +41,7 @@ namespace Daldalio.Adaxes.AccessControl
             if (targetObjectPath == null)
                 throw new ArgumentNullException(nameof(targetObjectPath));
 
-            if (targetObjectPath.PathType != AdsPathType.ADS_PATH_SERVER)
+            if (targetObjectPath.PathType != AdsPathType.DN)
             {
                 FailCommandWithAccessDenied(command);
                 return;

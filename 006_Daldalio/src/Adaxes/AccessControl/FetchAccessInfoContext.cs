@@ -91,7 +91,7 @@ namespace Daldalio.Adaxes.AccessControl
 				resolvedObjects.Count, StringComparer.OrdinalIgnoreCase);
 			foreach (Daldalio.Adaxes.Adsi.Search.AdmSearchResult searchResult in resolvedObjects)
 			{
-				if (searchResult.AdsPath.PathType != AdsPathType.Ldap)
+				if (searchResult.AdsPath.PathType != AdsPathType.DN)
 				{
 					continue;
 				}

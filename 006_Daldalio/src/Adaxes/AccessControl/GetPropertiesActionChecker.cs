@@ -81,14 +81,14 @@ namespace Daldalio.Adaxes.AccessControl
 			try
 			{
 				//Properties of objects with a path other than LDAP or unspecified are not returned.
-				if (command.TargetObject.ObjectInfo.Path.PathType != AdsPathType.Ldap &&
-					command.TargetObject.ObjectInfo.Path.PathType != AdsPathType.AdmNotSpecified)
+				if (command.TargetObject.ObjectInfo.Path.PathType != AdsPathType.DN &&
+					command.TargetObject.ObjectInfo.Path.PathType != AdsPathType.RootDse)
 				{
 					ldapProperties.PurgePropertyList();
 					return;
 				}
 
-				if (command.TargetObject.ObjectInfo.Path.PathType == AdsPathType.AdmNotSpecified)
+				if (command.TargetObject.ObjectInfo.Path.PathType == AdsPathType.RootDse)
 				{
 					return;
 				}

@@ -54,7 +54,7 @@ namespace Daldalio.Adaxes.AccessControl
 
             // Rights are read from the LDAP security descriptor, so a target with any other path
             // type is always refused.
-            if (command.TargetObject.ObjectInfo.Path.PathType != AdsPathType.LDAP)
+            if (command.TargetObject.ObjectInfo.Path.PathType != AdsPathType.DN)
             {
                 FailCommandWithAccessDenied(command);
                 return;

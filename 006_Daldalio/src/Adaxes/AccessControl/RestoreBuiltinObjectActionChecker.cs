@@ -178,7 +178,7 @@ namespace Daldalio.Adaxes.AccessControl
             // the command pipeline.
             IAdmObject op = container.AsNonPipelined();
 
-            if (op.ObjectInfo.Path.PathType != AdsPathType.LDAP)
+            if (op.ObjectInfo.Path.PathType != AdsPathType.DN)
             {
                 throw new ComExceptionBuilder(ComHresult.FromWin32(ErrorDsUnwillingToPerform), null).CreateException();
             }

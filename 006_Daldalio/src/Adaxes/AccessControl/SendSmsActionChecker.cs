@@ -39,7 +39,7 @@ namespace Daldalio.Adaxes.AccessControl
 
             // A domain target is checked against the SMS settings container instead of the domain
             // itself.
-            if (objectToSendSms.PathType == AdsPathType.Domain)
+            if (objectToSendSms.PathType == AdsPathType.ServerRoot)
             {
                 // check if user has the extended right to send out SMS
                 // on "SMS Settings" in Adaxes container.

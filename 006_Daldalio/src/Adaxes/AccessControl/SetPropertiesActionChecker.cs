@@ -95,16 +95,16 @@ public class SetPropertiesActionChecker : BaseCommandChecker
 
         // Only RootDSE, AdsObjectInfo and directory-object paths are supported. Any other path
         // type is denied outright rather than passed on.
-        if (targetObject.ObjectInfo.Path.PathType != AdsPathType.AdsPathTypeRootDSE &&
-            targetObject.ObjectInfo.Path.PathType != AdsPathType.AdsPathTypeAdsObjectInfo &&
-            targetObject.ObjectInfo.Path.PathType != AdsPathType.AdsPathTypeDirectoryObject)
+        if (targetObject.ObjectInfo.Path.PathType != AdsPathType.RootDse &&
+            targetObject.ObjectInfo.Path.PathType != AdsPathType.NamespaceRoot &&
+            targetObject.ObjectInfo.Path.PathType != AdsPathType.DN)
         {
             FailCommandWithAccessDenied(command);
             return;
         }
 
-        if (targetObject.ObjectInfo.Path.PathType == AdsPathType.AdsPathTypeRootDSE ||
-            targetObject.ObjectInfo.Path.PathType == AdsPathType.AdsPathTypeAdsObjectInfo)
+        if (targetObject.ObjectInfo.Path.PathType == AdsPathType.RootDse ||
+            targetObject.ObjectInfo.Path.PathType == AdsPathType.NamespaceRoot)
         {
             ProcessModifyingRootDse(command);
             return;
@@ -654,7 +654,7 @@ public class SetPropertiesActionChecker : BaseCommandChecker
     private static void ProcessCreateActionCommand(ICommand command)
     {
         IAdmObject targetObject = command.TargetObject.AsNonPipelined();
-        if (targetObject.ObjectInfo.Path.PathType != AdsPathType.AdsPathTypeDirectoryObject)
+        if (targetObject.ObjectInfo.Path.PathType != AdsPathType.DN)
         {
             DirectoryComException exception = new ComExceptionBuilder(
                 ComHresult.FromWin32(ErrorDsUnwillingToPerform)).CreateException();

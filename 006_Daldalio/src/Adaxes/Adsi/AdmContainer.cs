@@ -81,7 +81,7 @@ namespace Daldalio.Adaxes.Adsi
 			// not changed. For any other path type the container itself is bound first.
 			if (bindContext != null && ObjectInfo.IsFastBound)
             {
-                if (ObjectInfo.Path.PathType == AdsPathType.Uuid)
+                if (ObjectInfo.Path.PathType == AdsPathType.Guid)
                 {
                     bindContext = bindContext.Clone();
                     bindContext.AuthOptions &= ~ADS_AUTHENTICATION_ENUM.ADS_FAST_BIND;

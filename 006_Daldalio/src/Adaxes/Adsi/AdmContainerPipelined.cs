@@ -167,7 +167,7 @@ namespace Daldalio.Adaxes.Adsi
 
             // A GUID path that matched no deleted object keeps its GUID type and is rejected here,
             // as is any other non-ADSI path.
-            if (adsObjPath.PathType != AdsPathType.Adsi)
+            if (adsObjPath.PathType != AdsPathType.DN)
             {
                 throw new DirectoryComException(AdsiStrings.NotSupportedAdsPathType,
                     ComHresult.FromWin32(8245));

@@ -209,7 +209,7 @@ namespace Daldalio.Adaxes.Adsi
             // message-store paths, then the full path.
             if (result.Properties.Contains("name"))
                 return (string)result.Properties["name"].Values[0];
-            else if (result.AdsPath.PathType == AdsPathType.MsgVStoreObject)
+            else if (result.AdsPath.PathType == AdsPathType.DN)
                 return new Ldap.DN(result.AdsPath.DN).Leaf.Value;
             else
                 return result.AdsPath.Path;

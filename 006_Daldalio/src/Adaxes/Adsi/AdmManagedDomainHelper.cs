@@ -135,7 +135,7 @@ namespace Daldalio.Adaxes.Adsi {
         /// <param name="managedDomainObj">The managed domain object.</param>
         internal static string GetDomainName(IAdmObject managedDomainObj) {
             // A leaf path carries the domain name in its DN, so no attribute read is needed.
-            if (managedDomainObj.ObjectInfo.Path.PathType == AdsPathType.Leaf) {
+            if (managedDomainObj.ObjectInfo.Path.PathType == AdsPathType.DN) {
                 DN dn = new DN(managedDomainObj.ObjectInfo.Path.DN);
                 return dn.Leaf.Value;
             }

@@ -140,10 +140,10 @@ namespace Daldalio.Adaxes.Adsi
 
       // Fast-bound objects skip the path-type check; only LDAP and WinNT paths are accepted
       // otherwise. The real binding happens later, in EnsureObjectIsNotFastBound.
-      if (!objectInfo.IsFastBound && objectInfo.Path.PathType != AdsPathType.DN && objectInfo.Path.PathType != AdsPathType.WinNT)
+      if (!objectInfo.IsFastBound && objectInfo.Path.PathType != AdsPathType.DN && objectInfo.Path.PathType != AdsPathType.Guid)
       {
         throw new ArgumentException(ExceptionHelper.FormatMessage(
-          Adaxes.Resources.AdsiStrings.ErrorIncorrectPathTypeTemplate, new object[] { AdsPathType.DN, AdsPathType.WinNT }), nameof(objectInfo));
+          Adaxes.Resources.AdsiStrings.ErrorIncorrectPathTypeTemplate, new object[] { AdsPathType.DN, AdsPathType.Guid }), nameof(objectInfo));
       }
 
       ObjectInfo = objectInfo;
@@ -1581,7 +1581,7 @@ namespace Daldalio.Adaxes.Adsi
       context.AuthOptions = ObjectInfo.ClientContext.AuthOptions & ~ADS_AUTHENTICATION_ENUM.ADS_FAST_BIND;
       var result = AdmObjectLocator.Instance.Locate(ObjectInfo.Path, context, pipelinedObject != null, "objectGuid", ActiveDirectorySchema.Attributes.ObjectClass);
 
-      if (result.AdsPath.PathType == AdsPathType.Adaxes)
+      if (result.AdsPath.PathType == AdsPathType.RootDse)
       {
         // Non-directory objects keep their namespace and server but point at RootDSE instead of
         // the located path.
@@ -2348,7 +2348,7 @@ namespace Daldalio.Adaxes.Adsi
         if (adsPath == null)
           return;
 
-        if (adsPath.PathType == AdsPathType.WinNT)
+        if (adsPath.PathType == AdsPathType.Guid)
           return; // can not handle nonLDAP paths 
 
         if (adsPath.PathType != AdsPathType.DN)

@@ -206,7 +206,7 @@ namespace Daldalio.Adaxes.Adsi
                 }
             }
             // The DN map is consulted only when the result path is an LDAP DN path.
-            if (searchResult.AdsPath.PathType == AdsPathType.LdapDN)
+            if (searchResult.AdsPath.PathType == AdsPathType.DN)
             {
                 DN dn = new(searchResult.AdsPath.DN);
                 if (context.ReferencedByDnMap.TryGetValue(dn, out List<AdmObjectReference>? referencesByDn))

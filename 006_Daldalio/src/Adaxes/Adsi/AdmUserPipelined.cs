@@ -3002,7 +3002,7 @@ namespace Daldalio.Adaxes.Adsi
 			/// </summary>
 			protected override string BuildOperationNameWithoutCommand()
 			{
-				return CreateAction().GetOperationName(ParentObject.NonPipelinedObject, ADM_ACTIONNAMEFORMAT_ENUM.ADM_ACTIONNAMEFORMAT_PRESENT_GENERAL_CAPITALIZED);
+				return CreateAction().GetOperationName(ParentObject.NonPipelinedObject, ADM_ACTIONNAMEFORMAT_ENUM.ADM_ACTIONNAMEFORMAT_CAPITALIZED);
 			}
 
 			protected override ICommand CreateCommand(bool resolveValueRefs)
@@ -3060,7 +3060,7 @@ namespace Daldalio.Adaxes.Adsi
 
 			protected override string BuildOperationNameWithoutCommand()
 			{
-				return CreateAction().GetOperationName(ParentObject.NonPipelinedObject, ADM_ACTIONNAMEFORMAT_ENUM.ADM_ACTIONNAMEFORMAT_PRESENT_GENERAL_CAPITALIZED);
+				return CreateAction().GetOperationName(ParentObject.NonPipelinedObject, ADM_ACTIONNAMEFORMAT_ENUM.ADM_ACTIONNAMEFORMAT_CAPITALIZED);
 			}
 
 			protected override ICommand CreateCommand(bool resolveValueRefs)
@@ -3109,7 +3109,7 @@ namespace Daldalio.Adaxes.Adsi
 
 			protected override string BuildOperationNameWithoutCommand()
 			{
-				return CreateAction().GetOperationName(ParentObject.NonPipelinedObject, ADM_ACTIONNAMEFORMAT_ENUM.ADM_ACTIONNAMEFORMAT_PRESENT_GENERAL_CAPITALIZED);
+				return CreateAction().GetOperationName(ParentObject.NonPipelinedObject, ADM_ACTIONNAMEFORMAT_ENUM.ADM_ACTIONNAMEFORMAT_CAPITALIZED);
 			}
 
 			protected override ICommand CreateCommand(bool resolveValueRefs)

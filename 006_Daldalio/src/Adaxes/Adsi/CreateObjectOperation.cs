@@ -99,7 +99,7 @@ namespace Daldalio.Adaxes.Adsi
 
 			// RDN parts missing from the list are added from the path, so the naming attribute is
 			// always written even if never set explicitly.
-			if (ParentObject.ObjectInfo.Path.PathType == AdsPathType.LdapAdmPath)
+			if (ParentObject.ObjectInfo.Path.PathType == AdsPathType.DN)
 			{
 				foreach (RdnPart rdnPart in ParentObject.ObjectInfo.DN.Leaf.Parts)
 				{
@@ -167,7 +167,7 @@ namespace Daldalio.Adaxes.Adsi
 		/// </summary>
 		private void EnsureObjectNameIsNotEmpty()
 		{
-			if (ParentObject.ObjectInfo.Path.PathType != AdsPathType.LdapAdmPath)
+			if (ParentObject.ObjectInfo.Path.PathType != AdsPathType.DN)
 			{
 				return;
 			}

@@ -49,9 +49,9 @@ namespace Daldalio.Adaxes.Adsi
             {
                 return ObjectNameHelper.GetObjectName(
                                     ParentObject.AsNonPipelined(),
-                                    (ObjectNameFormattingOptions.FavorDnOnError
-                                        | ObjectNameFormattingOptions.UseSam
-                                        | ObjectNameFormattingOptions.IfErrorUseAdsPath));
+                                    (ObjectNameFormattingOptions.IncludeParentPath
+                                        | ObjectNameFormattingOptions.None
+                                        | ObjectNameFormattingOptions.SurroundWithEnclosingSymbols));
             }
         }
 
@@ -156,7 +156,7 @@ namespace Daldalio.Adaxes.Adsi
             catch (System.Exception e)
             {
                 string operationName = command.Action.GetOperationName(
-                    command.TargetObject, ADM_ACTIONNAMEFORMAT_ENUM.ADM_ACTIONNAMEFORMAT_MESSAGE);
+                    command.TargetObject, ADM_ACTIONNAMEFORMAT_ENUM.ADM_ACTIONNAMEFORMAT_NONE);
                 Logger.Log(
                     2209,
                     operationName,

@@ -72,8 +72,8 @@ namespace Daldalio.Adaxes.Adsi
                 // The sign bit of groupType marks a security group, so a negative value maps to
                 // Security plus MailEnabled and a non-negative one to MailEnabled only.
                 AzureADGroupType azureGroupType = (groupType & int.MinValue) == 0
-                    ? AzureADGroupType.MailEnabled
-                    : AzureADGroupType.Security | AzureADGroupType.MailEnabled
+                    ? AzureADGroupType.Distribution
+                    : AzureADGroupType.MailEnabledSecurity
                     ;
 
                 return new PreCreateAzureADGroupInfo(

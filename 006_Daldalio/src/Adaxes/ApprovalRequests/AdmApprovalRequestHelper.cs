@@ -342,7 +342,7 @@ namespace Daldalio.Adaxes.ApprovalRequests
 			{
 				return null;
 			}
-			ADM_ACTIONNAMEFORMAT_ENUM formatOptions = ADM_ACTIONNAMEFORMAT_ENUM.ADM_ACTIONNAMEFORMAT_XML;
+			ADM_ACTIONNAMEFORMAT_ENUM formatOptions = ADM_ACTIONNAMEFORMAT_ENUM.ADM_ACTIONNAMEFORMAT_NONE;
 
 			if (formatForXml)
 			{
@@ -414,7 +414,7 @@ namespace Daldalio.Adaxes.ApprovalRequests
 				return FormattedMessageXml.BuildDocument(encoder.XmlElementTextEncode(((IAdmAction2) action).CustomDescription));
 			}
 
-			return action.GetOperationNameXml(obj, ADM_ACTIONNAMEFORMAT_ENUM.ADM_ACTIONNAMEFORMAT_XML_EXTENDED);
+			return action.GetOperationNameXml(obj, ADM_ACTIONNAMEFORMAT_ENUM.ADM_ACTIONNAMEFORMAT_NONE);
 		}
 
 		public static IAdmObject GetTargetObject(IAdmObject request)

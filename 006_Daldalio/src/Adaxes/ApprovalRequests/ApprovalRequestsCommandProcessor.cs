@@ -2443,11 +2443,11 @@ namespace Daldalio.Adaxes.ApprovalRequests
                     {
                         if (formatForXml)
                         {
-                            name = command.Action.GetOperationNameXml(command.TargetObject, ADM_ACTIONNAMEFORMAT_ENUM.ADM_ACTIONNAMEFORMAT_INCLUDECLASS_INCLUDENAME);
+                            name = command.Action.GetOperationNameXml(command.TargetObject, ADM_ACTIONNAMEFORMAT_ENUM.ADM_ACTIONNAMEFORMAT_OBJECTTYPE);
                         }
                         else
                         {
-                            name = command.Action.GetOperationName(command.TargetObject, ADM_ACTIONNAMEFORMAT_ENUM.ADM_ACTIONNAMEFORMAT_INCLUDECLASS_INCLUDENAME);
+                            name = command.Action.GetOperationName(command.TargetObject, ADM_ACTIONNAMEFORMAT_ENUM.ADM_ACTIONNAMEFORMAT_OBJECTTYPE);
                         }
                     }
                     catch (Exception ex)

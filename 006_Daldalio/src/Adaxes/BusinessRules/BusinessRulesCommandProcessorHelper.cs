@@ -162,7 +162,7 @@ namespace Daldalio.Adaxes.BusinessRules
                     {
                         string ruleName = ObjectNameHelper.GetConfigObjectNameForErrorMessage(efficientActionInfo.BusinessRule);
                         string actionDescription = action.GetOperationName(parentCommand.TargetObject,
-                                                                          ADM_ACTIONNAMEFORMAT_ENUM.ADM_ACTIONNAME_NAME);
+                                                                          ADM_ACTIONNAMEFORMAT_ENUM.ADM_ACTIONNAMEFORMAT_NONE);
 
                         string logMessage = stringManager.BuildExecuteActionNoSuchObjectError(ruleName, actionDescription);
 
@@ -280,8 +280,8 @@ namespace Daldalio.Adaxes.BusinessRules
                     {
                         commandDescription =
                             command.Command.Action.GetOperationName(command.Command.TargetObject,
-                                                                    ADM_ACTIONNAMEFORMAT_ENUM.ADM_ACTIONNAME_DISPLAY_NAME |
-                                                     ADM_ACTIONNAMEFORMAT_ENUM.ADM_ACTIONNAME_ALLOW_CUSTOM_DESCRIPTION);
+                                                                    ADM_ACTIONNAMEFORMAT_ENUM.ADM_ACTIONNAMEFORMAT_NONE |
+                                                     ADM_ACTIONNAMEFORMAT_ENUM.ADM_ACTIONNAMEFORMAT_NONE);
                     }
                 }
             } catch (Exception ex)
@@ -493,7 +493,7 @@ namespace Daldalio.Adaxes.BusinessRules
             {
                 string ruleName = rule == null ? Strings.NotAvailable : ObjectNameHelper.GetConfigObjectNameForErrorMessage(rule);
                 string actionDescription = action.GetOperationName(targetObject,
-                                                                   ADM_ACTIONNAMEFORMAT_ENUM.ADM_ACTIONNAME_NAME);
+                                                                   ADM_ACTIONNAMEFORMAT_ENUM.ADM_ACTIONNAMEFORMAT_NONE);
 
                 Logger.Log(stringManager.ProcessActionValRefsLoggerErrorMessageId, new object[] {ruleName, actionDescription},
                            new LogMessageOptions {Exception = ex}, sender: null
@@ -531,8 +531,8 @@ namespace Daldalio.Adaxes.BusinessRules
                 {
                     objectName =
                         ObjectNameHelper.GetObjectName(targetObject,
-                                ObjectNameFormattingOptions.Literal | ObjectNameFormattingOptions.Name |
-                                ObjectNameFormattingOptions.Class | ObjectNameFormattingOptions.ParentContainer);
+                                ObjectNameFormattingOptions.SurroundWithEnclosingSymbols | ObjectNameFormattingOptions.None |
+                                ObjectNameFormattingOptions.UseObjectTypeName | ObjectNameFormattingOptions.IncludeParentPath);
                 }
                 else
                 {

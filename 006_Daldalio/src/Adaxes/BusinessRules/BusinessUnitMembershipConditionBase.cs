@@ -393,12 +393,12 @@ namespace Daldalio.Adaxes.BusinessRules
                 return null;
             }
 
-            ObjectNameFormattingOptions options = ObjectNameFormattingOptions.ObjectClass | ObjectNameFormattingOptions.Domain;
+            ObjectNameFormattingOptions options = ObjectNameFormattingOptions.UseObjectTypeName | ObjectNameFormattingOptions.IncludeParentPath;
             if (forXml)
             {
                 // XML encoding is requested from the formatter here, so callers must not encode
                 // the name again.
-                options |= ObjectNameFormattingOptions.EncodeUnsafeXmlChars;
+                options |= ObjectNameFormattingOptions.FormattedMessageXml;
             }
 
             return ObjectNameHelper.GetConfigObjectName(businessUnit, options, "BusinessUnits");

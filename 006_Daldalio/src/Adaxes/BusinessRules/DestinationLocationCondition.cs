@@ -457,16 +457,16 @@ namespace Daldalio.Adaxes.BusinessRules
             else
             {
                 AdsPath locationPath = AdmObjectReference.ToAdsPath(location);
-                ObjectNameFormattingOptions options = ObjectNameFormattingOptions.DoNotShowIdentifier;
+                ObjectNameFormattingOptions options = ObjectNameFormattingOptions.IncludeParentPath;
                 // The XML form omits the object class, and the plain form shows the DN instead.
                 // Both forms omit the identifier.
                 if (forXml)
                 {
-                    options |= ObjectNameFormattingOptions.DoNotShowClass;
+                    options |= ObjectNameFormattingOptions.FormattedMessageXml;
                 }
                 else
                 {
-                    options |= ObjectNameFormattingOptions.UseDN;
+                    options |= ObjectNameFormattingOptions.SurroundWithEnclosingSymbols;
                 }
 
                 locationName = ObjectNameHelper.GetObjectName(locationPath, options);

@@ -482,14 +482,14 @@ namespace Daldalio.Adaxes.BusinessRules
 		private string GetGroupDisplayName(bool formatForXml)
 		{
 			ObjectNameFormattingOptions options =
-				ObjectNameFormattingOptions.LeadingName;
+				ObjectNameFormattingOptions.UseObjectTypeName;
 			if (formatForXml)
 			{
-				options |= ObjectNameFormattingOptions.XmlEncoded;
+				options |= ObjectNameFormattingOptions.FormattedMessageXml;
 			}
 			else
 			{
-				options |= ObjectNameFormattingOptions.Quoted;
+				options |= ObjectNameFormattingOptions.SurroundWithEnclosingSymbols;
 			}
 
 			// A template that still holds value references cannot be bound without a target
@@ -563,8 +563,8 @@ namespace Daldalio.Adaxes.BusinessRules
 					{
 						string conditionDescriptionTemplate =
 							GetDescription(ObjectNameHelper.GetObjectName((IADs)
-								command.TargetObject, ObjectNameFormattingOptions.LeadingName |
-								ObjectNameFormattingOptions.Quoted));
+								command.TargetObject, ObjectNameFormattingOptions.UseObjectTypeName |
+								ObjectNameFormattingOptions.SurroundWithEnclosingSymbols));
 
 						Logger.Log(2102,
 							ex.Message, conditionDescriptionTemplate);

@@ -714,15 +714,15 @@ namespace Daldalio.Adaxes.BusinessRules
       private string GetContainerDisplayName (bool formatForXml)
       {
          ObjectNameFormattingOptions nameFormatting =
-            ObjectNameFormattingOptions.NoDefaults;
+            ObjectNameFormattingOptions.IncludeParentPath;
 
          if (formatForXml)
          {
-            nameFormatting |= ObjectNameFormattingOptions.EscapeForXml;
+            nameFormatting |= ObjectNameFormattingOptions.FormattedMessageXml;
          }
          else
          {
-            nameFormatting |= ObjectNameFormattingOptions.TagsForBoldText;
+            nameFormatting |= ObjectNameFormattingOptions.SurroundWithEnclosingSymbols;
          }
          
          if (!string.IsNullOrEmpty (ContainerDnTemplate))
@@ -800,7 +800,7 @@ namespace Daldalio.Adaxes.BusinessRules
                   string conditionDescription =
                      GetDescription (
                         ObjectNameHelper.GetObjectName ((IADs) command.TargetObject,
-                           ObjectNameFormattingOptions.Defaults));
+                           ObjectNameFormattingOptions.None));
 
                   // Do not print the whole DN, it can contain
                   // sequence "%{...}" which will be replaced by templates.

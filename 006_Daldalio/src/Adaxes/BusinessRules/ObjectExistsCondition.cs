@@ -465,7 +465,7 @@ namespace Daldalio.Adaxes.BusinessRules
                 // This path may contact the directory to format the name from the reference's ADS
                 // path.
                 return ObjectNameHelper.GetObjectName(
-                    AdmObjectReference.ToAdsPath(objectToCheck), ObjectNameFormattingOptions.IncludeObjectClass);
+                    AdmObjectReference.ToAdsPath(objectToCheck), ObjectNameFormattingOptions.UseObjectTypeName);
             }
         }
 

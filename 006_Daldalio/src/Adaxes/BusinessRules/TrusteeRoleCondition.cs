@@ -170,7 +170,7 @@ namespace Daldalio.Adaxes.BusinessRules
             }
 
             string roleName = ObjectNameHelper.GetConfigObjectName(
-                testRole, ObjectNameFormattingOptions.DomainPrefixed, "AccessControlRoles");
+                testRole, ObjectNameFormattingOptions.IncludeParentPath, "AccessControlRoles");
 
             return string.Format(System.Globalization.CultureInfo.CurrentCulture, 
                 ConditionNameTemplates.TrusteeRoleConditionDescriptionTemplate, OperatorName, roleName);
@@ -216,7 +216,7 @@ namespace Daldalio.Adaxes.BusinessRules
             else
             {
                 string roleName = ObjectNameHelper.GetConfigObjectName(
-                    testRole, ObjectNameFormattingOptions.DomainPrefixed | ObjectNameFormattingOptions.ObjectTypeName,
+                    testRole, ObjectNameFormattingOptions.IncludeParentPath | ObjectNameFormattingOptions.UseObjectTypeName,
                     "AccessControlRoles");
 
                 name = string.Format(System.Globalization.CultureInfo.CurrentCulture, 

@@ -254,8 +254,8 @@ namespace Daldalio.Adaxes.BusinessRules
 						string conditionDescription =
 							GetDescription(
 								ObjectNameHelper.GetObjectName( command.TargetObject,
-									ObjectNameFormattingOptions.FullPath
-									| ObjectNameFormattingOptions.AttachObjectClassIfAvailable ) );
+									ObjectNameFormattingOptions.IncludeParentPath
+									| ObjectNameFormattingOptions.UseObjectTypeName ) );
 
 						Logger.Log( 2102,
 							ex.Message, conditionDescription );
@@ -502,14 +502,14 @@ namespace Daldalio.Adaxes.BusinessRules
 
 		private string GetUserDisplayName( bool formatForXml )
 		{
-			ObjectNameFormattingOptions nameOptions = ObjectNameFormattingOptions.AttachObjectClassIfAvailable;
+			ObjectNameFormattingOptions nameOptions = ObjectNameFormattingOptions.UseObjectTypeName;
 			if (formatForXml)
 			{
-				nameOptions |= ObjectNameFormattingOptions.XmlEncode;
+				nameOptions |= ObjectNameFormattingOptions.FormattedMessageXml;
 			}
 			else
 			{
-				nameOptions |= ObjectNameFormattingOptions.PossessiveNameForm;
+				nameOptions |= ObjectNameFormattingOptions.SurroundWithEnclosingSymbols;
 			}
 			if (!string.IsNullOrEmpty( UserDnTemplate ))
 			{

@@ -537,7 +537,7 @@ namespace Daldalio.Adaxes.BusinessUnits
 			// failed bind returns null.
 			if (string.IsNullOrEmpty(result.Server))
 			{
-				if (result.PathType == AdsPathType.Linked)
+				if (result.PathType == AdsPathType.DN)
 				{
 					result = new AdsPath(AdsiHelper.GetObjectReplicaServerName(
 						new DN(result.DN)), result.Path);

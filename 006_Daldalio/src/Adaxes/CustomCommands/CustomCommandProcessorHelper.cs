@@ -47,7 +47,7 @@ namespace Daldalio.Adaxes.CustomCommands
 				// arguments.
 				if (args != null && !string.IsNullOrEmpty(propertyName) && propertyName.StartsWith("param-", StringComparison.OrdinalIgnoreCase))
 				{
-					string value = ((IAdmArguments)args).GetParameterValue(propertyName, ADM_VALUETARGET_ENUM.ADM_VALUETARGET_COMMANDACTIONARGUMENTS);
+					string value = ((IAdmArguments)args).GetParameterValue(propertyName, ADM_VALUETARGET_ENUM.ADM_VALUETARGET_REGULAR);
 					// A parameter with no value falls through to normal property resolution rather
 					// than yielding an empty result.
 					if (value != null)

@@ -869,7 +869,7 @@ namespace Daldalio.Adaxes.Licensing
 
 			if (args.Command.TargetObject != null)
 			{
-				if (args.Command.TargetObject.ObjectInfo.Path.PathType == AdsPathType.LDAP)
+				if (args.Command.TargetObject.ObjectInfo.Path.PathType == AdsPathType.RootDse)
 				{
 					return;
 				}

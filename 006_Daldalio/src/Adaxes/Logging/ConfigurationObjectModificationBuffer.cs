@@ -46,7 +46,7 @@ internal class ConfigurationObjectModificationBuffer
             return false;
         }
 
-        if (commandInfo.TargetObjectPath.PathType != AdsPathType.ADS_PATH_LDAP)
+        if (commandInfo.TargetObjectPath.PathType != AdsPathType.DN)
         {
             return false;
         }

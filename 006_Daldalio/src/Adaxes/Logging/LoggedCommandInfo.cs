@@ -65,7 +65,7 @@ namespace Daldalio.Adaxes.Logging
                 if (command.Action != null)
                 {
                     commandDescriptionXml = command.Action.GetOperationNameXml(
-                        command.TargetObject, ADM_ACTIONNAMEFORMAT_ENUM.ADM_ACTIONNAMEFORMAT_FULL);
+                        command.TargetObject, ADM_ACTIONNAMEFORMAT_ENUM.ADM_ACTIONNAMEFORMAT_NONE);
                 }
                 else
                 {
@@ -453,7 +453,7 @@ namespace Daldalio.Adaxes.Logging
         {
             // Only DN-based paths can be compared with the configuration container. GUID, SID and
             // other path types are reported as not configuration.
-            if (obj.ObjectInfo.Path.PathType != AdsPathType.Distinguished)
+            if (obj.ObjectInfo.Path.PathType != AdsPathType.DN)
             {
                 return false;
             }

@@ -275,7 +275,7 @@ namespace Daldalio.Adaxes.Parameters
             // For any target other than NONE the joined value is escaped as an LDAP filter value,
             // since a DN may contain characters such as '*' or '(' that would otherwise change the
             // filter.
-            if (valueTargetArg != ADM_VALUETARGET_ENUM.ADM_VALUETARGET_NONE)
+            if (valueTargetArg != ADM_VALUETARGET_ENUM.ADM_VALUETARGET_REGULAR)
             {
                 //escape the returned value because it may contain LDAP wildcards
                 return Transform.EscapeLdapFilterValue(iValue);
@@ -404,7 +404,7 @@ namespace Daldalio.Adaxes.Parameters
             if (!string.IsNullOrEmpty(single))
             {
                 resolvedParam.DefaultValue = ResolveValueReferenceInParameterConfig(
-                    single, contextFactory, ADM_VALUETARGET_ENUM.ADM_VALUETARGET_NONE, null, warningsList);
+                    single, contextFactory, ADM_VALUETARGET_ENUM.ADM_VALUETARGET_REGULAR, null, warningsList);
             }
             else
             {
@@ -417,7 +417,7 @@ namespace Daldalio.Adaxes.Parameters
                     {
                         //Resolve every value
                         multiValued[i] = ResolveValueReferenceInParameterConfig(
-                            multiValued[i], contextFactory, ADM_VALUETARGET_ENUM.ADM_VALUETARGET_NONE,
+                            multiValued[i], contextFactory, ADM_VALUETARGET_ENUM.ADM_VALUETARGET_REGULAR,
                             null, warningsList);
                     }
                     resolvedParam.DefaultValue = multiValued;
@@ -592,7 +592,7 @@ namespace Daldalio.Adaxes.Parameters
                 {
                     string dn = ResolveValueReferenceInParameterConfig(
                         resSelObj.BaseObject.Template, contextFactory,
-                        ADM_VALUETARGET_ENUM.ADM_VALUETARGET_NONE,
+                        ADM_VALUETARGET_ENUM.ADM_VALUETARGET_REGULAR,
                         Resources.Strings.ErrorEmptyBasePathAfterResolvingReferencesTemplate, warnings);
 
                     // A template that resolves to empty removes the base object, which widens the
@@ -621,7 +621,7 @@ namespace Daldalio.Adaxes.Parameters
 
             //Resolve filter
             resSelObj.Filter = ResolveValueReferenceInParameterConfig(
-                srcParams.Filter, contextFactory, ADM_VALUETARGET_ENUM.ADM_VALUETARGET_LDAPQUERY,
+                srcParams.Filter, contextFactory, ADM_VALUETARGET_ENUM.ADM_VALUETARGET_SEARCHFILTER,
                 null, warnings);
 
             return resSelObj;

@@ -214,7 +214,7 @@ namespace Daldalio.Adaxes.Parameters
 
             switch (valueTargetArg)
             {
-                case ADM_VALUETARGET_ENUM.ADM_VALUE_FOR_SCRIPTS:
+                case ADM_VALUETARGET_ENUM.ADM_VALUETARGET_REGULAR:
                     return value;
 
                 // Every target other than scripts gets the value escaped for an LDAP filter.

@@ -171,7 +171,7 @@ namespace Daldalio.Adaxes.Parameters
             // joined string is escaped again here.
             switch (valueTargetArg)
             {
-                case ADM_VALUETARGET_ENUM.ADM_VALUE_FOR_SCRIPTS:
+                case ADM_VALUETARGET_ENUM.ADM_VALUETARGET_REGULAR:
                     return sb.ToString();
                 default: //.ADM_VALUE_FOR_LDAP
                     return Transform.EscapeLdapFilterValue(sb.ToString());

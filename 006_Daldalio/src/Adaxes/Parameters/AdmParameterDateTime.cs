@@ -119,7 +119,7 @@ namespace Daldalio.Adaxes.Parameters
             {
                 switch (valueTargetArg)
                 {
-                    case ADM_VALUETARGET_ENUM.ADM_VALUE_FOR_LDAP:
+                    case ADM_VALUETARGET_ENUM.ADM_VALUETARGET_SEARCHFILTER:
                         return Transform.EscapeLdapFilterValue(strVal);
                     default:
                         return strVal;
@@ -136,7 +136,7 @@ namespace Daldalio.Adaxes.Parameters
                     // MaxDate is set.
                     if (StringComparer.OrdinalIgnoreCase.Equals(sval, "never") || StringComparer.OrdinalIgnoreCase.Equals(sval, "unspecified"))
                     {
-                        if (valueTargetArg == ADM_VALUETARGET_ENUM.ADM_VALUE_FOR_SCRIPTS)
+                        if (valueTargetArg == ADM_VALUETARGET_ENUM.ADM_VALUETARGET_REGULAR)
                         {
                             return sval;
                         }
@@ -194,7 +194,7 @@ namespace Daldalio.Adaxes.Parameters
 
                 switch (valueTargetArg)
                 {
-                    case ADM_VALUETARGET_ENUM.ADM_VALUE_FOR_LDAP:
+                    case ADM_VALUETARGET_ENUM.ADM_VALUETARGET_SEARCHFILTER:
                         // For LDAP output, local time is turned back into UTC before being written
                         // as generalized time.
                         return Transform.ToGeneralizedTime( val.Value.Kind == DateTimeKind.Local ? val.Value.ToUniversalTime() : val.Value );

@@ -193,7 +193,7 @@ namespace Daldalio.Adaxes.Parameters
 
             // Every target except SOURCE gets the result escaped for use inside an LDAP filter;
             // SOURCE keeps the raw DNs.
-            return valueTargetArg != ADM_VALUETARGET_ENUM.ADM_VALUETARGET_SOURCE
+            return valueTargetArg != ADM_VALUETARGET_ENUM.ADM_VALUETARGET_REGULAR
                     ? Utils.Transform.EscapeLdapFilterValue(result) : result;
         }
 

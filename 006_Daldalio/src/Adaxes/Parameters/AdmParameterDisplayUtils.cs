@@ -179,7 +179,7 @@ namespace Daldalio.Adaxes.Parameters
                     {
                         // The SOURCE target keeps the DN unescaped; when that fails or gives
                         // nothing, the raw string is shown instead.
-                        originalValue = param.ValueToString(valueItem, ADM_VALUETARGET_ENUM.ADM_VALUETARGET_SOURCE);
+                        originalValue = param.ValueToString(valueItem, ADM_VALUETARGET_ENUM.ADM_VALUETARGET_REGULAR);
                         if (string.IsNullOrEmpty(originalValue))
                         {
                             valuesDisplayText.Add(str);
@@ -198,7 +198,7 @@ namespace Daldalio.Adaxes.Parameters
                     {
                         originalValue = ObjectNameHelper.GetObjectName(
                             new AdsPath("Adaxes", null, originalValue),
-                            ObjectNameFormattingOptions.NoTag);
+                            ObjectNameFormattingOptions.None);
                     }
 
                     valuesDisplayText.Add(originalValue);
@@ -245,7 +245,7 @@ namespace Daldalio.Adaxes.Parameters
                 }
                 catch (Exception)
                 {
-                    var serializedVal = param.ValueToString(arrValue, ADM_VALUETARGET_ENUM.ADM_VALUETARGET_SOURCE);
+                    var serializedVal = param.ValueToString(arrValue, ADM_VALUETARGET_ENUM.ADM_VALUETARGET_REGULAR);
                     state = param.GetStateByValue(serializedVal);
                 }
 

@@ -132,7 +132,7 @@ namespace Daldalio.Adaxes.Parameters
             if (!string.IsNullOrEmpty(single))
             {
                 resolvedParam.DefaultValue = ResolveValueReferenceInParameterConfig(
-                    single, contextFactory, ADM_VALUETARGET_ENUM.ADM_VALUETARGET_LDAPQUERY, null, warningsList);
+                    single, contextFactory, ADM_VALUETARGET_ENUM.ADM_VALUETARGET_SEARCHFILTER, null, warningsList);
             }
             if (warningsList.Count > 0)
                 warnings = warningsList.ToArray();

@@ -257,7 +257,7 @@ namespace Daldalio.Adaxes.Parameters
 
 			// Only values meant for an LDAP filter are escaped. Every other target gets the
 			// validated text unchanged.
-			if (ADM_VALUETARGET_ENUM.ADM_VALUETARGET_FILTER != valueTargetArg)
+			if (ADM_VALUETARGET_ENUM.ADM_VALUETARGET_SEARCHFILTER != valueTargetArg)
 			{
 				return value;
 			}

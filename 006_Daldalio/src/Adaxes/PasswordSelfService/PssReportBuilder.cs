@@ -188,7 +188,7 @@ namespace Daldalio.Adaxes.PasswordSelfService
                     // A user is added only once per objectGuid, and only when the path is a user
                     // path. Results without a GUID, duplicates and non-user objects get no record.
                     if (objectGuid != null && !result.ContainsKey(objectGuid.Value) &&
-                        searchResult.AdsPath.PathType == AdsPathType.User)
+                        searchResult.AdsPath.PathType == AdsPathType.DN)
                     {
                         var builder = new EnrollmentReportRecordBuilder(searchResult)
                         {
@@ -545,7 +545,7 @@ namespace Daldalio.Adaxes.PasswordSelfService
                 }
 
                 // Objects that are not users get null, and callers then add no record for them.
-                if (directoryObjResult.AdsPath.PathType != AdsPathType.User)
+                if (directoryObjResult.AdsPath.PathType != AdsPathType.DN)
                 {
                     return null;
                 }
@@ -643,7 +643,7 @@ namespace Daldalio.Adaxes.PasswordSelfService
                         catch (System.Exception ex)
                         {
                             string name = ObjectNameHelper.GetObjectName(directoryObjResult.AdsPath,
-                                ObjectNameFormattingOptions.ShortFormat);
+                                ObjectNameFormattingOptions.None);
                             Logger.Log(1407, new object[] { name, ex.Message },
                                 new LogMessageOptions { Exception = ex }, sender: null);
                         }

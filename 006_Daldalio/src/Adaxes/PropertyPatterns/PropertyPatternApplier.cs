@@ -56,7 +56,7 @@ namespace Daldalio.Adaxes.PropertyPatterns
                             AdsiHelper.GetAttributeValue(
                                 action.PropertyList,
                                 "adm-AzureGroupType",
-                                AzureADGroupType.NotAzureADGroup),
+                                AzureADGroupType.Unknown),
                             directoryType)
                         :
                     objectClassName.Equals("user", StringComparison.OrdinalIgnoreCase) ||
@@ -79,7 +79,7 @@ namespace Daldalio.Adaxes.PropertyPatterns
             public override void Do(IDictionary<string, PropertyPatternItem> items)
             {
                 if (DirectoryType == DirectoryType.AzureAD
-                    && azureGroupType != AzureADGroupType.NotAzureADGroup)
+                    && azureGroupType != AzureADGroupType.Unknown)
                 {
                     PropertyPatternItem item;
 
@@ -95,7 +95,7 @@ namespace Daldalio.Adaxes.PropertyPatterns
                     if (items.TryGetValue("allowExternalSenders", out item)
                         && item.DefaultValue != null
                         && azureGroupType != AzureADGroupType.Distribution
-                        && azureGroupType != AzureADGroupType.DynamicDistribution
+                        && azureGroupType != AzureADGroupType.Microsoft365
                         )
                     {
                         item.ResetDefaultValue();

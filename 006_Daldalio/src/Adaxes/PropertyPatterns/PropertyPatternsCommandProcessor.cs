@@ -56,8 +56,8 @@ namespace Daldalio.Adaxes.PropertyPatterns
             // apply patterns to.
             switch (command.TargetObject.AsNonPipelined().ObjectInfo.Path.PathType)
             {
-                case AdsPathType.ADS_PATHTYPE_SYNTAX:
-                case AdsPathType.ADS_PATHTYPE_CONTAINERS:
+                case AdsPathType.Schema:
+                case AdsPathType.RootDse:
                     return;
             }
             var applier = new PropertyPatternApplier(command);

@@ -198,7 +198,7 @@ namespace Daldalio.Adaxes.PropertyPatterns
 			{
 				// Only results with distinguished paths count. If none of them do, objectsInfo
 				// stays null, and callers treat that the same as no objects.
-				if (item.AdsPath.PathType == AdsPathType.Distinguished)
+				if (item.AdsPath.PathType == AdsPathType.DN)
 				{
 					string objectType = NormalizeObjectType(item.ObjectType);
 					if (objectsInfo == null)

@@ -452,7 +452,7 @@ public class AdmReportArguments : AdmMarshalByRefObject, IReportArguments
 
                     // This goes through GetParameterValue on the copy, which throws if the copy's
                     // resolved parameters do not define the name.
-                    var curValue = result.GetParameterValue(options.ParameterName, ADM_VALUETARGET_ENUM.ADM_VALUETARGET_CONSOLE);
+                    var curValue = result.GetParameterValue(options.ParameterName, ADM_VALUETARGET_ENUM.ADM_VALUETARGET_REGULAR);
                     if (curValue != null)
                     {
                         // value already resolved

@@ -366,7 +366,7 @@ namespace Daldalio.Adaxes.Reports
                 ValueReferenceExpression.ContainsValueReferencesDelimiter(resolvedFilter) &&
                 resolvedArgs.Recipient != null)
             {
-                var resolveCtx = new ResolveReportValueReferenceContext(resolvedArgs, ADM_VALUETARGET_ENUM.ADM_VALUETARGET_REPORTPARAMETERS);
+                var resolveCtx = new ResolveReportValueReferenceContext(resolvedArgs, ADM_VALUETARGET_ENUM.ADM_VALUETARGET_REGULAR);
                 var helper = new ValueReferencesHelper(
                     Strings.ErrorInvalidReferenceInFilterTemplate,
                     Strings.ErrorInvalidReferencesInFilterTemplate,
@@ -566,7 +566,7 @@ namespace Daldalio.Adaxes.Reports
 
             var resolveCtx = new ResolveReportValueReferenceContext(
                                 argumentsArg,
-                                ADM_VALUETARGET_ENUM.ADM_VALUETARGET_REPORTPARAMETERS);
+                                ADM_VALUETARGET_ENUM.ADM_VALUETARGET_REGULAR);
             var helper = new ValueReferencesHelper(
                                 Strings.ErrorInvalidReferenceInFilterTemplate,
                                 Strings.ErrorInvalidReferencesInFilterTemplate,

@@ -203,7 +203,7 @@ namespace Daldalio.Adaxes.Reports
 					string[] retrievalWarnings;
 					// A fresh context is built for each condition; all of them use the same args
 					// and the GET value target.
-					ResolveValueReferenceContext context = new ResolveReportValueReferenceContext(args, ADM_VALUETARGET_ENUM.ADM_VALUETARGET_GET);
+					ResolveValueReferenceContext context = new ResolveReportValueReferenceContext(args, ADM_VALUETARGET_ENUM.ADM_VALUETARGET_REGULAR);
 					valueReferenceHolder.ResolveContainedValueReferences(
 						args.Recipient,
 						context.ValueRetriever,

@@ -793,7 +793,7 @@ namespace Daldalio.Adaxes.Reports
         }
         else if (string.IsNullOrEmpty(baseObject.Path.Server))
         {
-          if (baseObject.Path.PathType != AdsPathType.ADS_PATHTYPE_UNC)
+          if (baseObject.Path.PathType != AdsPathType.DN)
           {
             // Bind to the object to get its server name if it's not set.
             IAdmObject rootObject = AdmObjectBinder.BindToObject(

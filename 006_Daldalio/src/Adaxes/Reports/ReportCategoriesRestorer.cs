@@ -76,9 +76,9 @@ namespace Daldalio.Adaxes.Reports {
           string objType = AdsiHelper.GetObjectClassName(admObject);
           string reportOrReportOverviewObjectName;
           if (StringComparer.OrdinalIgnoreCase.Equals(AdmReport.Const.ObjectClassName, objType)) {
-            reportOrReportOverviewObjectName = ObjectNameHelper.GetConfigObjectName(admObject, ObjectNameFormattingOptions.UseDisplayName, BackendContainerPaths.Reports);
+            reportOrReportOverviewObjectName = ObjectNameHelper.GetConfigObjectName(admObject, ObjectNameFormattingOptions.None, BackendContainerPaths.Reports);
           } else if (StringComparer.OrdinalIgnoreCase.Equals(AdmReportOverview.Const.ObjectClassName, objType)) {
-            reportOrReportOverviewObjectName = ObjectNameHelper.GetConfigObjectName(admObject, ObjectNameFormattingOptions.UseDisplayName, BackendContainerPaths.ReportOverviews);
+            reportOrReportOverviewObjectName = ObjectNameHelper.GetConfigObjectName(admObject, ObjectNameFormattingOptions.None, BackendContainerPaths.ReportOverviews);
           } else {
             reportOrReportOverviewObjectName = ObjectNameHelper.GetConfigObjectNameForErrorMessage(admObject);
           }

@@ -37,7 +37,7 @@ namespace Daldalio.Adaxes.ScheduledTasks
 		public override String ToString()
 		{
 			return ObjectNameHelper.GetConfigObjectName((Interop.Adsi.IADs)scheduledTask,
-				ObjectNameFormattingOptions.DisplayName, "ScheduledTasks");
+				ObjectNameFormattingOptions.SurroundWithEnclosingSymbols, "ScheduledTasks");
 		}
 
 		public override DateTime CalculateNextExecutionTime()

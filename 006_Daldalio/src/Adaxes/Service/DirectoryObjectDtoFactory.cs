@@ -227,7 +227,7 @@ public class DirectoryObjectDtoFactory : IDirectoryObjectDtoFactory
 			int value = GetValue<int>(searchResult, "groupType");
 			groupType = AdsiConvert.ExtractGroupType(value);
 			groupScope = AdsiConvert.ExtractGroupScope(value);
-			azureGroupType = AzureADGroupType.AssignedSecurity;
+			azureGroupType = AzureADGroupType.Unknown;
 			isSystem = (value & 0x1) != 0;
 		}
 

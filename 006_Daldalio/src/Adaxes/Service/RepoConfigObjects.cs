@@ -73,7 +73,7 @@ internal abstract class RepoConfigObjects<TObj, TConfig>(ClientContext clientCon
                 if (actualDNProvider == null)
                 {
                     ((IAdmTop)obj).UpdateAdsPath();
-                    if (obj.ObjectInfo.Path.PathType == AdsPathType.Dn)
+                    if (obj.ObjectInfo.Path.PathType == AdsPathType.DN)
                     {
                         dn = obj.ObjectInfo.Path.DN;
                     }

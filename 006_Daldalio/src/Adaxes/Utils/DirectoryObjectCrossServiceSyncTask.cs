@@ -41,7 +41,7 @@ public abstract class DirectoryObjectCrossServiceSyncTask : CrossServiceSyncTask
 			}
 			catch (Exception ex)
 			{
-				string reportingObjectName = ObjectNameHelper.GetObjectName(element.AdsPath, ObjectNameFormattingOptions.Name);
+				string reportingObjectName = ObjectNameHelper.GetObjectName(element.AdsPath, ObjectNameFormattingOptions.None);
 				Logger.Log(LogId.TaskWasNotExecuted, this, reportingObjectName, new LogMessageOptions { Exception = ex });
 			}
 		}

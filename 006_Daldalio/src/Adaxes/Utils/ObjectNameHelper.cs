@@ -43,7 +43,7 @@ public static class ObjectNameHelper
 
         return GetObjectName(
             AdsiHelper.GetPipelined(obj),
-            ObjectNameFormattingOptions.EnclosedInApostrophes);
+            ObjectNameFormattingOptions.SurroundWithEnclosingSymbols);
     }
 
     /// <summary>
@@ -59,7 +59,7 @@ public static class ObjectNameHelper
 
         return GetObjectName(
             path,
-            ObjectNameFormattingOptions.EnclosedInApostrophes);
+            ObjectNameFormattingOptions.SurroundWithEnclosingSymbols);
     }
 
     /// <summary>
@@ -83,7 +83,7 @@ public static class ObjectNameHelper
 
             // Names are built only for objects that resolve to an LDAP path. Any other path type
             // falls back to the SID string.
-            if (admObject.ObjectInfo.Path.PathType != AdsPathType.Ldap)
+            if (admObject.ObjectInfo.Path.PathType != AdsPathType.DN)
                 return sid.ToString();
 
             // Without the userPrincipalName there is nothing to pair with the display name, so the
@@ -153,8 +153,8 @@ public static class ObjectNameHelper
 
         return GetObjectName(
             AdsiHelper.GetPipelined(obj),
-            ObjectNameFormattingOptions.EnclosedInApostrophes |
-            ObjectNameFormattingOptions.WithPath);
+            ObjectNameFormattingOptions.SurroundWithEnclosingSymbols |
+            ObjectNameFormattingOptions.IncludeParentPath);
     }
 
     /// <summary>
@@ -209,8 +209,8 @@ public static class ObjectNameHelper
 
         return GetObjectName(
             new DN(dn),
-            ObjectNameFormattingOptions.EnclosedInApostrophes |
-            ObjectNameFormattingOptions.WithPath);
+            ObjectNameFormattingOptions.SurroundWithEnclosingSymbols |
+            ObjectNameFormattingOptions.IncludeParentPath);
     }
 
     /// <summary>
@@ -229,8 +229,8 @@ public static class ObjectNameHelper
 
         return GetObjectName(
             objectPath,
-            ObjectNameFormattingOptions.EnclosedInApostrophes |
-            ObjectNameFormattingOptions.WithPath);
+            ObjectNameFormattingOptions.SurroundWithEnclosingSymbols |
+            ObjectNameFormattingOptions.IncludeParentPath);
     }
 
     /// <summary>
@@ -288,7 +288,7 @@ public static class ObjectNameHelper
             // For WinNT paths, the generic "no such object" COM error is replaced with a clearer
             // "object doesn't exist" message before it is formatted.
             if (comException != null && comException.HResult == ComHresult.FromWin32(ErrorDsNoSuchObject)
-                && objectPath.PathType == AdsPathType.WinNT)
+                && objectPath.PathType == AdsPathType.Guid)
             {
                 e = new DirectoryComException(AdsiStrings.ErrorObjectDoesntExist, comException.HResult);
             }
@@ -390,14 +390,14 @@ public static class ObjectNameHelper
         if (objectNamesAccessor == null)
             throw new ArgumentNullException(nameof(objectNamesAccessor));
 
-        if ((options & ObjectNameFormattingOptions.WithPath) != 0 &&
-            (options & ObjectNameFormattingOptions.WithType) != 0)
+        if ((options & ObjectNameFormattingOptions.IncludeParentPath) != 0 &&
+            (options & ObjectNameFormattingOptions.UseObjectTypeName) != 0)
         {
             throw new ArgumentException(Strings.ErrorGetObjectNameInvalidFormattingOptions, nameof(options));
         }
 
-        if ((options & ObjectNameFormattingOptions.WithSpecificType) != 0 &&
-            (options & ObjectNameFormattingOptions.WithType) == 0)
+        if ((options & ObjectNameFormattingOptions.TypeNameOfSpecificObject) != 0 &&
+            (options & ObjectNameFormattingOptions.UseObjectTypeName) == 0)
         {
             throw new ArgumentException(Strings.ErrorGetObjectNameInvalidFormattingOptions, nameof(options));
         }
@@ -405,12 +405,12 @@ public static class ObjectNameHelper
         var objectName = GetObjectRawName(objectNamesAccessor, options, backendContainerAlias);
 
         // build node-set
-        if ((options & ObjectNameFormattingOptions.XmlNodeSet) != 0)
+        if ((options & ObjectNameFormattingOptions.FormattedMessageXml) != 0)
         {
             // In XmlNodeSet mode the apostrophes are dropped; the encoded name is wrapped in an
             // XML element instead.
-            if ((options & ObjectNameFormattingOptions.EnclosedInApostrophes) != 0)
-                options &= ~ObjectNameFormattingOptions.EnclosedInApostrophes;
+            if ((options & ObjectNameFormattingOptions.SurroundWithEnclosingSymbols) != 0)
+                options &= ~ObjectNameFormattingOptions.SurroundWithEnclosingSymbols;
 
             var encoder = new XmlEncoder();
             // The name is XML-encoded before it is placed inside the element markup, so characters
@@ -418,10 +418,10 @@ public static class ObjectNameHelper
             objectName = encoder.XmlElementTextEncode(objectName);
             encoder.Close();
 
-            if ((options & ObjectNameFormattingOptions.WithType) != 0)
+            if ((options & ObjectNameFormattingOptions.UseObjectTypeName) != 0)
             {
                 var typeNode = $"<objectType>{objectName}</objectType>";
-                var format = (options & ObjectNameFormattingOptions.WithSpecificType) != 0
+                var format = (options & ObjectNameFormattingOptions.TypeNameOfSpecificObject) != 0
                                  ? Strings.GetObjectNameSpecificTypeNameTemplate
                                  : Strings.GetObjectNameTypeNameTemplate;
 
@@ -431,15 +431,15 @@ public static class ObjectNameHelper
             return "<objectName>" + objectName + "</objectName>";
         }
 
-        var enclosedInApostrophes = (options & ObjectNameFormattingOptions.EnclosedInApostrophes) != 0;
+        var enclosedInApostrophes = (options & ObjectNameFormattingOptions.SurroundWithEnclosingSymbols) != 0;
 
-        if ((options & ObjectNameFormattingOptions.WithType) != 0)
+        if ((options & ObjectNameFormattingOptions.UseObjectTypeName) != 0)
         {
             var openingApostrophe = enclosedInApostrophes ? "'," : string.Empty;
             var closingApostrophe = enclosedInApostrophes ? "'," : string.Empty;
 
             var nameWithType = openingApostrophe + objectName + closingApostrophe;
-            var format = (options & ObjectNameFormattingOptions.WithSpecificType) != 0
+            var format = (options & ObjectNameFormattingOptions.TypeNameOfSpecificObject) != 0
                              ? Strings.GetObjectNameSpecificTypeNameTemplate
                              : Strings.GetObjectNameTypeNameTemplate;
 
@@ -462,7 +462,7 @@ public static class ObjectNameHelper
 
         // WithType takes priority over every other naming rule. The class display name comes from
         // the service schema.
-        if ((options & ObjectNameFormattingOptions.WithType) != 0)
+        if ((options & ObjectNameFormattingOptions.UseObjectTypeName) != 0)
         {
             return ObjectClassNameHelper.GetObjectClassDisplayName(
                 objectNamesAccessor.ObjectType,
@@ -489,7 +489,7 @@ public static class ObjectNameHelper
         if (objectNamesAccessor.IsRootDse)
             return "RootDSE";
 
-        if ((options & ObjectNameFormattingOptions.WithPath) == 0)
+        if ((options & ObjectNameFormattingOptions.IncludeParentPath) == 0)
         {
             return DisplayNameBuilder.GetNameOnly(objectNamesAccessor.DN, Adsi.Utils.ServiceContext.Instance);
         }
@@ -594,7 +594,7 @@ public static class ObjectNameHelper
                         {
                             // A non-LDAP path is refreshed to an LDAP path first, so that
                             // ObjectInfo.DN describes a directory DN.
-                            if (obj.ObjectInfo.Path.PathType != AdsPathType.Ldap)
+                            if (obj.ObjectInfo.Path.PathType != AdsPathType.DN)
                                 ((IAdmTop)obj).UpdateAdsPath();
 
                             dn = obj.ObjectInfo.DN;
@@ -602,7 +602,7 @@ public static class ObjectNameHelper
                     }
                     else if (path != null)
                     {
-                        if (path.PathType == AdsPathType.Ldap)
+                        if (path.PathType == AdsPathType.DN)
                         {
                             dn = new DN(path.DN);
                         }
@@ -611,7 +611,7 @@ public static class ObjectNameHelper
                             // A non-LDAP path has to be bound to find its DN. If the bound object
                             // is neither LDAP nor RootDSE, dn stays null and is returned as null.
                             obj = AdmObjectBinder.BindToObject(path, null);
-                            if (obj.ObjectInfo.Path.PathType == AdsPathType.Ldap)
+                            if (obj.ObjectInfo.Path.PathType == AdsPathType.DN)
                             {
                                 dn = obj.ObjectInfo.DN;
                             }
@@ -648,7 +648,7 @@ public static class ObjectNameHelper
                     if (!string.IsNullOrEmpty(objDN))
                         return objDN;
                 }
-                else if (path != null && path.PathType == AdsPathType.Ldap)
+                else if (path != null && path.PathType == AdsPathType.DN)
                 {
                     return path.DN;
                 }
@@ -712,7 +712,7 @@ public static class ObjectNameHelper
             {
                 var adsPath = path ?? obj?.ObjectInfo?.Path;
 
-                return adsPath != null && adsPath.PathType == AdsPathType.RootDSE;
+                return adsPath != null && adsPath.PathType == AdsPathType.RootDse;
             }
         }
 

@@ -88,7 +88,7 @@ namespace Daldalio.Adaxes.Adsi
 			AdsPath path;
 			// Only DN, domain and file paths are used as they are; any other path form is first
 			// resolved to an object path.
-			if (objectPath.PathType != AdsPathType.DN && objectPath.PathType != AdsPathType.ADS_PATH_DOMAIN && objectPath.PathType != AdsPathType.ADS_PATH_FILE)
+			if (objectPath.PathType != AdsPathType.DN && objectPath.PathType != AdsPathType.ServerRoot && objectPath.PathType != AdsPathType.NamespaceRoot)
 			{
 				path = Daldalio.Adaxes.Adsi.AdmObjectLocator.Locate(objectPath, null, false, null).AdsPath;
 			}

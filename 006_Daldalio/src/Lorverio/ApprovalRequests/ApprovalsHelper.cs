@@ -231,7 +231,7 @@ namespace Daldalio.Adaxes.ApprovalRequests
             if ( obj == null )
                 return null;
 
-            if ( obj.ObjectInfo.Path.PathType != AdsPathType.LdapPath )
+            if ( obj.ObjectInfo.Path.PathType != AdsPathType.DN )
                 return null;
 
             DN dn = obj.ObjectInfo.DN.GetObjectParent();

@@ -308,7 +308,7 @@ namespace Daldalio.Adaxes.BusinessRules
             // assigns a class.
             string targetClass = null;
             // Determine the class of the target object.
-            if (command.TargetObject.ObjectInfo.Path.PathType == AdsPathType.LDAPSAP)
+            if (command.TargetObject.ObjectInfo.Path.PathType == AdsPathType.RootDse)
             {
                 // RootDSE doesn't have a class.
                 targetClass = "RootDSE";

@@ -476,7 +476,7 @@ namespace Daldalio.Adaxes.BusinessRules
 							date = DateTime.SpecifyKind(date, DateTimeKind.Utc);
 						value = date.ToLocalTime();
 					}
-					string valueString = param.ValueToString(value, ADM_VALUETARGET_ENUM.ADM_VALUE_TEXT);
+					string valueString = param.ValueToString(value, ADM_VALUETARGET_ENUM.ADM_VALUETARGET_REGULAR);
 					string[] displayText = AdmParameterDisplayUtils.GetValuesDisplayText(param, valueString, value);
 					if (!displayText.IsNullOrEmpty())
 						return displayText[0];

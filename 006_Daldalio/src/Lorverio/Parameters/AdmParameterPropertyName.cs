@@ -94,7 +94,7 @@ namespace Daldalio.Adaxes.Parameters {
 			}
 			// Any known target gets LDAP filter escaping; only the unknown target returns the raw
 			// text.
-			return valueTargetArg != ADM_VALUETARGET_ENUM.ADM_VALUETARGET_UNKNOWN ? Transform.EscapeLdapFilterValue( valueStr ) : valueStr;
+			return valueTargetArg != ADM_VALUETARGET_ENUM.ADM_VALUETARGET_REGULAR ? Transform.EscapeLdapFilterValue( valueStr ) : valueStr;
 		}
 
 		protected override void WriteXmlTypeSpecific( XmlWriter writer ) {

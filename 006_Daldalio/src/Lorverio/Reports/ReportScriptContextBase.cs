@@ -50,7 +50,7 @@ public abstract class ReportScriptContextBase : ExecuteScriptContextBase
     public string GetParameterValue(string paramName, bool valueForLdapFilter)
     {
         return ReportArguments.GetParameterValue(paramName,
-            valueForLdapFilter ? ADM_VALUETARGET_ENUM.ADM_VT_LDAP_FILTER : ADM_VALUETARGET_ENUM.ADM_VT_NATIVE);
+            valueForLdapFilter ? ADM_VALUETARGET_ENUM.ADM_VALUETARGET_SEARCHFILTER : ADM_VALUETARGET_ENUM.ADM_VALUETARGET_REGULAR);
     }
 
     public bool IsProtectedFromDeletion(object securityDescriptor, object parentSecurityDescriptor)

@@ -996,7 +996,7 @@ namespace Daldalio.Adaxes.Adsi.ListItems
                         else
                         {
                             adsPath = ObjectNameHelper.GetObjectName(new AdsPath(searchResult.AdsPath),
-                                                                     ObjectNameFormattingOptions.AdsPath);
+                                                                     ObjectNameFormattingOptions.IncludeParentPath);
                         }
 
                         var message = string.Format(System.Globalization.CultureInfo.CurrentCulture,

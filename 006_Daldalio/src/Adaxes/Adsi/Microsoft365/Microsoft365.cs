@@ -659,7 +659,7 @@ namespace Daldalio.Adaxes.Adsi.Microsoft365
 
 			protected override string BuildOperationNameWithoutCommand()
 			{
-				return CreateAction().GetOperationName(this.ParentObject.AsNonPipelined(), ADM_ACTIONNAMEFORMAT_ENUM.ADM_ACTIONNAMEFORMAT_DEFAULT);
+				return CreateAction().GetOperationName(this.ParentObject.AsNonPipelined(), ADM_ACTIONNAMEFORMAT_ENUM.ADM_ACTIONNAMEFORMAT_NONE);
 			}
 
 			protected override ICommand CreateCommand(bool resolveValueRefs)

@@ -78,11 +78,11 @@ namespace Daldalio.Adaxes.Adsi.PropertyHandlers
 
                 // Domain-prefixed paths are pointed at a replica server holding the DN when one is
                 // found; otherwise the path is bound as given.
-                if (adsPath.PathType == AdsPathType.DomainObject)
+                if (adsPath.PathType == AdsPathType.Guid)
                 {
                     referenceList.Add(adsPath);
                 }
-                else if (adsPath.PathType == AdsPathType.DomainOrForestPrefixedObject)
+                else if (adsPath.PathType == AdsPathType.DN)
                 {
                     var dnServer = AdsiHelper.GetObjectReplicaServerName(new DN(adsPath.DN));
                     if (!string.IsNullOrEmpty(dnServer))
@@ -92,7 +92,7 @@ namespace Daldalio.Adaxes.Adsi.PropertyHandlers
 
                     referenceList.Add(adsPath);
                 }
-                else if (adsPath.PathType == AdsPathType.OtherServerObject)
+                else if (adsPath.PathType == AdsPathType.Sid)
                 {
                     referenceList.Add(adsPath);
                 }

@@ -617,7 +617,7 @@ namespace Daldalio.Adaxes.Adsi.RuleBasedGroups
                     }
                     catch (Exception err)
                     {
-                        var name = ObjectNameHelper.GetObjectName(task.Group, ObjectNameFormattingOptions.Dn);
+                        var name = ObjectNameHelper.GetObjectName(task.Group, ObjectNameFormattingOptions.IncludeParentPath);
 
                         string.Format(
                             CultureInfo.CurrentCulture,
@@ -656,7 +656,7 @@ namespace Daldalio.Adaxes.Adsi.RuleBasedGroups
                     }
                     catch (Exception err)
                     {
-                        var name = ObjectNameHelper.GetObjectName(task.Group, ObjectNameFormattingOptions.Dn);
+                        var name = ObjectNameHelper.GetObjectName(task.Group, ObjectNameFormattingOptions.IncludeParentPath);
 
                         string.Format(
                             CultureInfo.CurrentCulture,

@@ -276,7 +276,7 @@ namespace Daldalio.Adaxes.Adsi.Scripting
             ExceptionHelper.ThrowIfNullOrEmpty(adsPath, "adsPath");
 
             var flags = includePath
-                            ? ObjectNameFormattingOptions.Path
+                            ? ObjectNameFormattingOptions.IncludeParentPath
                             : ObjectNameFormattingOptions.None;
 
             return ObjectNameHelper.GetObjectName(new AdsPath(adsPath), flags);

@@ -148,8 +148,8 @@ internal abstract class SearchResultSourceFactoryBase : ISearchResultSourceFacto
     // A base path must be neither an unknown type nor a leaf element, and it must name a server.
     if (searchParameters.BaseObjectPath != null) {
       bool wrongPathType =
-        searchParameters.BaseObjectPath.PathType == AdsPathType.Unknown ||
-        searchParameters.BaseObjectPath.PathType == AdsPathType.LeafElement;
+        searchParameters.BaseObjectPath.PathType == AdsPathType.NamespaceRoot ||
+        searchParameters.BaseObjectPath.PathType == AdsPathType.Schema;
       if (wrongPathType) {
         throw new InvalidSearchBaseException(
           string.Format(CultureInfo.CurrentCulture,

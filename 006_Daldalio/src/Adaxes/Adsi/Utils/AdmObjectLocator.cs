@@ -29,15 +29,15 @@ namespace Daldalio.Adaxes.Adsi.Utils
 		{
 			switch (bindPath.PathType)
 			{
-				case AdsPathType.EscapedDN:
-					return LocateByDN(bindPath, clientContext, pipelined, requestedAttributes);
-				case AdsPathType.HexADsPath:
-					return LocateByGuid(bindPath, clientContext, pipelined, requestedAttributes);
 				case AdsPathType.DN:
+					return LocateByDN(bindPath, clientContext, pipelined, requestedAttributes);
+				case AdsPathType.Guid:
+					return LocateByGuid(bindPath, clientContext, pipelined, requestedAttributes);
+				case AdsPathType.RootDse:
 					return LocateRootDse(bindPath, clientContext, pipelined, requestedAttributes);
 				case AdsPathType.ServerRoot:
 					return LocateServerRoot(bindPath, clientContext, pipelined, requestedAttributes);
-				case AdsPathType.NameServerRoot:
+				case AdsPathType.NamespaceRoot:
 					throw new NoSuchObjectExceptionBuilder(bindPath).CreateException();
 				case AdsPathType.Sid:
 					return LocateBySid(bindPath, clientContext, pipelined, requestedAttributes);
@@ -258,7 +258,7 @@ namespace Daldalio.Adaxes.Adsi.Utils
 
 		private static bool IsInDeletedObjectsContainer(AdsPath adsPath)
 		{
-			if (adsPath.PathType != AdsPathType.EscapedDN)
+			if (adsPath.PathType != AdsPathType.DN)
 				return false;
 			Ldap.Rdn deletedObjectsContainer = new Ldap.Rdn("cn=Deleted Objects");
 			Ldap.DN root = new Ldap.DN();
@@ -533,7 +533,7 @@ namespace Daldalio.Adaxes.Adsi.Utils
 
 						switch (x.Key.PathType)
 						{
-							case AdsPathType.HexADsPath:
+							case AdsPathType.Guid:
 								if (server == null)
 								{
 									server = Locator.objectGuidLocations.GetServer(adsPath.Guid);
@@ -573,7 +573,7 @@ namespace Daldalio.Adaxes.Adsi.Utils
 									sids.Add(adsPath.Sid);
 								}
 								break;
-							case AdsPathType.EscapedDN:
+							case AdsPathType.DN:
 								if (server == null)
 								{
 									server = GetServerForDN(adsPath.DN);
@@ -630,7 +630,7 @@ namespace Daldalio.Adaxes.Adsi.Utils
 				{
 					foreach (var resultPair in Results)
 					{
-						if (resultPair.Key.PathType == AdsPathType.HexADsPath)
+						if (resultPair.Key.PathType == AdsPathType.Guid)
 						{
 							propertiesToFetch.Add("objectGuid");
 							break;
@@ -681,7 +681,7 @@ namespace Daldalio.Adaxes.Adsi.Utils
 				}
 				foreach (var key in unresolvedKeys)
 				{
-					if (key.PathType == AdsPathType.HexADsPath || key.PathType == AdsPathType.EscapedDN || key.PathType == AdsPathType.Sid)
+					if (key.PathType == AdsPathType.Guid || key.PathType == AdsPathType.DN || key.PathType == AdsPathType.Sid)
 						continue;
 					try
 					{
@@ -711,7 +711,7 @@ namespace Daldalio.Adaxes.Adsi.Utils
 					{
 						switch (key.PathType)
 						{
-							case AdsPathType.HexADsPath:
+							case AdsPathType.Guid:
 								if (guids == null)
 									guids = new List<Guid>();
 								guids.Add(key.Guid);
@@ -723,7 +723,7 @@ namespace Daldalio.Adaxes.Adsi.Utils
 								sids.Add(key.Sid);
 								propertiesToFetch.Add("objectSid");
 								break;
-							case AdsPathType.EscapedDN:
+							case AdsPathType.DN:
 								if (dns == null)
 									dns = new List<string>();
 								dns.Add(key.DN);
@@ -851,7 +851,7 @@ namespace Daldalio.Adaxes.Adsi.Utils
 				if (Results.TryGetValue(path, out var existingResult) && existingResult == null)
 				{
 					Results[path] = result;
-					if (path.PathType == AdsPathType.HexADsPath && string.IsNullOrEmpty(path.Server))
+					if (path.PathType == AdsPathType.Guid && string.IsNullOrEmpty(path.Server))
 					{
 						Locator.objectGuidLocations.SetServer(path.Guid, result.AdsPath.Server);
 					}
@@ -862,7 +862,7 @@ namespace Daldalio.Adaxes.Adsi.Utils
 			{
 				if (input == null)
 					return null;
-				if (input.PathType == AdsPathType.EscapedDN)
+				if (input.PathType == AdsPathType.DN)
 				{
 					try
 					{

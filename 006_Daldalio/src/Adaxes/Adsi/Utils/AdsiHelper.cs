@@ -402,7 +402,7 @@ namespace Daldalio.Adaxes.Adsi.Utils
       public static Guid GetObjectSchemaGuid(IAdmObject obj)
       {
          // Objects addressed by a bare AdsPath get no schema GUID.
-         if (GetPipelined(obj, false).ObjectInfo.Path.PathType == AdsPathType.AdsPath)
+         if (GetPipelined(obj, false).ObjectInfo.Path.PathType == AdsPathType.RootDse)
          {
             return Guid.Empty;
          }
@@ -629,8 +629,8 @@ namespace Daldalio.Adaxes.Adsi.Utils
          AdsPath adsPath;
          // These path types already carry a DN or a server and need no bind. Other types are
          // located first, which costs a directory round trip.
-         if (objectPath.PathType == AdsPathType.LdapObject
-             || objectPath.PathType == AdsPathType.AdsPath
+         if (objectPath.PathType == AdsPathType.DN
+             || objectPath.PathType == AdsPathType.RootDse
              || objectPath.PathType == AdsPathType.DN)
          {
             // The most of the paths are already of that type
@@ -647,7 +647,7 @@ namespace Daldalio.Adaxes.Adsi.Utils
 
          // Only LDAP object paths are resolved through the DN. Other paths use the server's
          // domain, with an empty string when that is unknown.
-         return (adsPath.PathType == AdsPathType.LdapObject)
+         return (adsPath.PathType == AdsPathType.DN)
             ? GetObjectDomain(new DN(adsPath.DN))
             : ServerInfoFactory.GetServerInfo(adsPath.Server).DomainName ?? string.Empty;
       }
@@ -708,8 +708,8 @@ namespace Daldalio.Adaxes.Adsi.Utils
          AdsPath locatedPath = objectPath;
          // Also locates the object when the server is missing, since the parent path must carry
          // the server of the located object.
-         if (locatedPath.PathType != AdsPathType.AdsPath
-            && locatedPath.PathType != AdsPathType.LdapObject
+         if (locatedPath.PathType != AdsPathType.RootDse
+            && locatedPath.PathType != AdsPathType.DN
             || (objectPath.Server == null))
          {
             // Bind the object to locate it in the directory and find out it's path
@@ -722,7 +722,7 @@ namespace Daldalio.Adaxes.Adsi.Utils
          {
             // These path types carry no DN to walk up, so they have no parent.
             case AdsPathType.DN:
-            case AdsPathType.AdsPath:
+            case AdsPathType.RootDse:
                // No parent is resolved for paths of those types
                return null;
          }

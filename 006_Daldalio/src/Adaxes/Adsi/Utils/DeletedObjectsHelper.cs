@@ -36,7 +36,7 @@ internal static class DeletedObjectsHelper
 			return null;
 		}
 
-		if (obj.ObjectInfo.Path.PathType != AdsPathType.Tombstone)
+		if (obj.ObjectInfo.Path.PathType != AdsPathType.Guid)
 		{
 			// Empty string, unlike null, means the object exists but is not deleted.
 			return string.Empty;

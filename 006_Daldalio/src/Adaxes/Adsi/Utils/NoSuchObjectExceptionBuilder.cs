@@ -38,7 +38,7 @@ public class NoSuchObjectExceptionBuilder : ComExceptionBuilder
 		string objectName;
 		// Tombstone paths carry a deletion suffix, so a readable name is built for them instead of
 		// the raw path.
-		if (this.objectPath.PathType == AdsPathType.Tombstone)
+		if (this.objectPath.PathType == AdsPathType.Guid)
 		{
 			objectName = ObjectNameHelper.GetObjectNameForErrorMessage(this.objectPath);
 		}

@@ -365,7 +365,7 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions
 
             // Global catalog paths are bound with a cloned context plus fast bind. This keeps the
             // caller's context free of the added option.
-            if (locationPath.PathType == AdsPathType.GlobalCatalogDN)
+            if (locationPath.PathType == AdsPathType.DN)
             {
                 ClientContext localContext = context.Clone();
                 localContext.AuthOptions |= ADS_AUTHENTICATION_ENUM.ADS_FAST_BIND;

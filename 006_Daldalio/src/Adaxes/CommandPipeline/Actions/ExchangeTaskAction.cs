@@ -1287,7 +1287,7 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions
 					{
 						dn = new DN(reference.ObjectDN);
 					}
-					else if (reference.SearchResult != null && reference.SearchResult.AdsPath.PathType == AdsPathType.Ldap)
+					else if (reference.SearchResult != null && reference.SearchResult.AdsPath.PathType == AdsPathType.DN)
 					{
 						dn = new DN(reference.SearchResult.AdsPath.DN);
 					}
@@ -1424,7 +1424,7 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions
 
 			ObjectNameFormattingOptions flags = (ObjectNameFormattingOptions)0;
 			if (!objectNamesInShortFormat)
-				flags |= ObjectNameFormattingOptions.IncludeContainerNames;
+				flags |= ObjectNameFormattingOptions.IncludeParentPath;
 
 			string displayItemName = ObjectNameHelper.GetObjectName(storage, flags);
 			displayItemName = formatter.EnclosePropertyValue(displayItemName);

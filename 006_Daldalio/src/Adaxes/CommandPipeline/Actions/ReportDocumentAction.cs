@@ -648,14 +648,14 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions
             {
                 return Strings.NotAvailable;
             }
-            var options = ObjectNameFormattingOptions.FirstNameFirst;
+            var options = ObjectNameFormattingOptions.UseObjectTypeName;
             if (formatForXml)
             {
-                options |= ObjectNameFormattingOptions.XmlFormat;
+                options |= ObjectNameFormattingOptions.FormattedMessageXml;
             }
             else
             {
-                options |= ObjectNameFormattingOptions.DisplayName;
+                options |= ObjectNameFormattingOptions.SurroundWithEnclosingSymbols;
             }
 
             string recipientDisplayName = ObjectNameHelper.GetObjectName(

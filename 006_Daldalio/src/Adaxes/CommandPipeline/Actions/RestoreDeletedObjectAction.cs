@@ -489,17 +489,17 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions
 			}
 
 			ObjectNameFormattingOptions targetObjectNameOptions =
-				ObjectNameFormattingOptions.NameOnly;
+				ObjectNameFormattingOptions.None;
 
 			// An empty string is needed for empty attribute elements.
 			if ((context.Options & BuildDisplayDataOptions.Xml) != 0)
 			{
-				targetObjectNameOptions |= ObjectNameFormattingOptions.EmptyIfNotSet;
+				targetObjectNameOptions |= ObjectNameFormattingOptions.FormattedMessageXml;
 			}
 			else
 			{
 				// Object type is already prepended.
-				targetObjectNameOptions |= ObjectNameFormattingOptions.EncloseAsPropertyValue;
+				targetObjectNameOptions |= ObjectNameFormattingOptions.SurroundWithEnclosingSymbols;
 			}
 
 			return

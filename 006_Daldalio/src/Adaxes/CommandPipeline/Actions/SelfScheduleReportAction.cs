@@ -299,16 +299,16 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions
             }
             else
             {
-                ObjectNameFormattingOptions options = ObjectNameFormattingOptions.OmitUnknownObjectClass;
+                ObjectNameFormattingOptions options = ObjectNameFormattingOptions.UseObjectTypeName;
                 // XML output gets the full path under "Reports"; plain text omits the first
                 // folder.
                 if (context.IsXmlFormat)
                 {
-                    options |= ObjectNameFormattingOptions.IncludeFullPath;
+                    options |= ObjectNameFormattingOptions.FormattedMessageXml;
                 }
                 else
                 {
-                    options |= ObjectNameFormattingOptions.OmitFirstFolderInPath;
+                    options |= ObjectNameFormattingOptions.SurroundWithEnclosingSymbols;
                 }
                 reportName = ObjectNameHelper.GetConfigObjectName ((IADs) ScheduleData.Report, options, "Reports");
             }

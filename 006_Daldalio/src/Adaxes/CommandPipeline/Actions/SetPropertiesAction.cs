@@ -2065,7 +2065,7 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions
 				(IAdmObject)admObject;
 
 			// Only relative paths carry a DN leaf whose type names the RDN attribute.
-			if (candidateAdmObject.ObjectInfo.Path.PathType != AdsPathType.Relative)
+			if (candidateAdmObject.ObjectInfo.Path.PathType != AdsPathType.DN)
 				return null;
 
 			return candidateAdmObject.ObjectInfo.DN.Leaf.Type;

@@ -217,7 +217,7 @@ namespace Daldalio.Adaxes.Directory.Configuration
 					return managedDomain;
 				}
 			}
-			if (objectPath.PathType == AdsPathType.Ldap)
+			if (objectPath.PathType == AdsPathType.DN)
 			{
 				DN objectDn = new DN(objectPath.DN);
 				string objectDomain = AdsiHelper.GetObjectDomain(objectDn);

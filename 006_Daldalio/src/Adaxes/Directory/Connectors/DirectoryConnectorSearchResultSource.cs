@@ -1081,7 +1081,7 @@ namespace Daldalio.Adaxes.Directory.Connectors
                 {
                     // Objects addressed in parent-entry format have no extending object, so they
                     // are skipped.
-                    if (searchResult.AdsPath?.PathType == AdsPathType.InParentEntryFormat)
+                    if (searchResult.AdsPath?.PathType == AdsPathType.RootDse)
                     {
                         // Extending attributes do not exist
                         continue;

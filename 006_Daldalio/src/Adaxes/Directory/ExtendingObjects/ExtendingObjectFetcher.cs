@@ -417,7 +417,7 @@ namespace Daldalio.Adaxes.Directory.ExtendingObjects
         {
             // Only LDAP DN paths carry a DN that can be checked for a conflict marker; any other
             // path kind is treated as having no conflict.
-            if (searchResult.AdsPath.PathType != AdsPathType.LdapDnWithBinding)
+            if (searchResult.AdsPath.PathType != AdsPathType.DN)
                 return false;
 
             string dn = searchResult.AdsPath.DN;

@@ -408,7 +408,7 @@ namespace Daldalio.Adaxes.Reports.Document
 				return null;
 			}
 
-			string value = args.GetParameterValue(param.Name, ADM_VALUETARGET_ENUM.ADM_NATIVE);
+			string value = args.GetParameterValue(param.Name, ADM_VALUETARGET_ENUM.ADM_VALUETARGET_REGULAR);
 			object valueObj = args.GetParameterValueAsIs(param.Name);
 
 			if (param.Type == ADM_PARAMETERTYPE_ENUM.ADM_PARAMETERTYPE_ADOBJECT)
@@ -458,7 +458,7 @@ namespace Daldalio.Adaxes.Reports.Document
 						continue;
 					}
 
-					string s = param.ValueToString(item, ADM_VALUETARGET_ENUM.ADM_NATIVE);
+					string s = param.ValueToString(item, ADM_VALUETARGET_ENUM.ADM_VALUETARGET_REGULAR);
 					valueStrings.Add(s);
 				}
 

@@ -55,7 +55,7 @@ namespace Daldalio.Adaxes.Reports.Schedule
 
 		public override string ToString()
 		{
-			return ObjectNameHelper.GetConfigObjectName(this.scheduledTask, ObjectNameFormattingOptions.IncludeName, "ReportSchedule");
+			return ObjectNameHelper.GetConfigObjectName(this.scheduledTask, ObjectNameFormattingOptions.None, "ReportSchedule");
 		}
 
 
@@ -164,7 +164,7 @@ namespace Daldalio.Adaxes.Reports.Schedule
 						string reportName = GetReportName(item);
 						string caption = ToString();
 						string recipientPath = ObjectNameHelper.GetObjectName(recipientSearchResult.AdsPath,
-							ObjectNameFormattingOptions.IncludePath);
+							ObjectNameFormattingOptions.IncludeParentPath);
 
 						Logger.Log(LogMessagesService.ErrorGenerateReportByScheduledTask,
 							new object[] { caption, reportName, recipientPath },
@@ -455,7 +455,7 @@ namespace Daldalio.Adaxes.Reports.Schedule
 					return reportItem.ReportData.CustomTitle;
 				if (reportItem.ReportData.Report != null)
 					return ObjectNameHelper.GetConfigObjectName(reportItem.ReportData.Report,
-						ObjectNameFormattingOptions.IncludeName, "Reports");
+						ObjectNameFormattingOptions.None, "Reports");
 			}
 
 			return Strings.NotAvailable;

@@ -110,7 +110,7 @@ namespace Daldalio.Adaxes.Utils.ValueReferences
 		{
 			if (this.command == null || this.command.Action == null)
 				return Strings.NotAvailable;
-			return this.command.Action.GetOperationName(this.command.TargetObject, ADSI.ADM_ACTIONNAMEFORMAT_ENUM.ADM_ACTIONNAMEFORMAT_INITIAL_TENSE);
+			return this.command.Action.GetOperationName(this.command.TargetObject, ADSI.ADM_ACTIONNAMEFORMAT_ENUM.ADM_ACTIONNAMEFORMAT_NONE);
 		}
 
 		private string GetOperationError()

@@ -376,7 +376,7 @@ public class ExecuteScriptContextActionConditionBase : ExecuteScriptContextBase
             return String.Empty;
         }
         return this.args.GetParameterValue(
-            paramName, valueForLdapFilter ? ADM_VALUETARGET_ENUM.ADM_VALUETARGET_LDAPFILTER : ADM_VALUETARGET_ENUM.ADM_VALUETARGET_DEFAULT);
+            paramName, valueForLdapFilter ? ADM_VALUETARGET_ENUM.ADM_VALUETARGET_SEARCHFILTER : ADM_VALUETARGET_ENUM.ADM_VALUETARGET_REGULAR);
     }
 
     /// <summary>

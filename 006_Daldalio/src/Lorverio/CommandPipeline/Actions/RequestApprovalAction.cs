@@ -596,8 +596,8 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions
 			}
 			else if (commandToApprove.Action != null)
 			{
-				action.DescriptionOfOperationToApprove = commandToApprove.Action.GetOperationName(commandToApprove.TargetObject, ADM_ACTIONNAMEFORMAT_ENUM.ADM_ACTIONNAMEFORMAT_PRESENT_INFINITIVE);
-				action.DescriptionOfOperationToApproveXml = commandToApprove.Action.GetOperationNameXml(commandToApprove.TargetObject, ADM_ACTIONNAMEFORMAT_ENUM.ADM_ACTIONNAMEFORMAT_PRESENT_INFINITIVE);
+				action.DescriptionOfOperationToApprove = commandToApprove.Action.GetOperationName(commandToApprove.TargetObject, ADM_ACTIONNAMEFORMAT_ENUM.ADM_ACTIONNAMEFORMAT_NONE);
+				action.DescriptionOfOperationToApproveXml = commandToApprove.Action.GetOperationNameXml(commandToApprove.TargetObject, ADM_ACTIONNAMEFORMAT_ENUM.ADM_ACTIONNAMEFORMAT_NONE);
 			}
 			else
 			{

@@ -2984,7 +2984,7 @@ namespace Daldalio.Adaxes.Directory.EditValues
                 // type carries no mail. It is remembered so it can be restored if the type changes
                 // again.
                 if (propertyState.Is("mail") &&
-                    GetGroupType() == AzureADGroupType.CloudNonSecurity
+                    GetGroupType() == AzureADGroupType.Security
                     && generatedValues.TryGetValue("mail", out var generatedMail))
                 {
                     UpdateLastRemovedMailValueWithGenerated(generatedMail);
@@ -3068,8 +3068,8 @@ namespace Daldalio.Adaxes.Directory.EditValues
             /// </summary>
             private EmailFormatExtraDataDto? GetEmailExtraDataFor(AzureADGroupType groupType)
             {
-                if (groupType == AzureADGroupType.NotApplicable ||
-                    groupType == AzureADGroupType.CloudNonSecurity)
+                if (groupType == AzureADGroupType.Unknown ||
+                    groupType == AzureADGroupType.Security)
                 {
                     return null;
                 }
@@ -3123,7 +3123,7 @@ namespace Daldalio.Adaxes.Directory.EditValues
                     return;
                 }
 
-                if (prevGroupType == AzureADGroupType.CloudNonSecurity
+                if (prevGroupType == AzureADGroupType.Security
                     && lastRemovedMailValue is not null)
                 {
                     // Goes through this handler's ModifyValues at the same USN, so the mail edit
@@ -3144,7 +3144,7 @@ namespace Daldalio.Adaxes.Directory.EditValues
                     return;
                 }
 
-                if (newGroupType == AzureADGroupType.CloudNonSecurity)
+                if (newGroupType == AzureADGroupType.Security)
                 {
                     lastRemovedMailValue = currentMailValue;
 
@@ -3282,12 +3282,12 @@ namespace Daldalio.Adaxes.Directory.EditValues
 
                 if (groupType is null)
                 {
-                    return AzureADGroupType.NotApplicable;
+                    return AzureADGroupType.Unknown;
                 }
 
                 if (groupType is not int value)
                 {
-                    return AzureADGroupType.NotApplicable;
+                    return AzureADGroupType.Unknown;
                 }
 
                 return (AzureADGroupType)value;

@@ -148,5 +148,70 @@ namespace Daldalio.Adaxes.Directory.ServerInfo
 			InitializeItems(schemas);
 		}
 		#endregion
+
+		#region Schema names
+
+		/// <summary>
+		/// Names of the attributes of the composite schema.
+		/// </summary>
+		public static class Attributes
+		{
+			/// <summary>
+			/// Attributes of the service's own schema extension (the "adm-" prefix).
+			/// </summary>
+			public static class Adm
+			{
+				public const string AncestorsGuid = "adm-AncestorsGuid";
+				public const string BuiltinObjectGuid = "adm-BuiltinObjectGuid";
+				public const string ConfigurationSetAdministratorsSid = "adm-ConfigurationSetAdministratorsSid";
+				public const string CurrentDateTime = "adm-CurrentDateTime";
+				public const string DomainDN = "adm-DomainDN";
+				public const string EffectiveBusinessRules = "adm-EffectiveBusinessRules";
+				public const string EffectivePropertyPatterns = "adm-EffectivePropertyPatterns";
+				public const string EffectiveRoleAssignments = "adm-EffectiveRoleAssignments";
+				public const string EffectiveScheduledTasks = "adm-EffectiveScheduledTasks";
+				public const string InitiatorDN = "adm-InitiatorDN";
+				public const string InitiatorDisplayName = "adm-InitiatorDisplayName";
+				public const string InitiatorDomainDN = "adm-InitiatorDomainDN";
+				public const string InitiatorEmail = "adm-InitiatorEmail";
+				public const string InitiatorFirstName = "adm-InitiatorFirstName";
+				public const string InitiatorFullName = "adm-InitiatorFullName";
+				public const string InitiatorGuid = "adm-InitiatorGuid";
+				public const string InitiatorLastName = "adm-InitiatorLastName";
+				public const string InitiatorMobile = "adm-InitiatorMobile";
+				public const string InitiatorParentDN = "adm-InitiatorParentDN";
+				public const string InitiatorPhone = "adm-InitiatorPhone";
+				public const string InitiatorSid = "adm-InitiatorSid";
+				public const string InitiatorUserName = "adm-InitiatorUserName";
+				public const string ManagedObjectsGuid = "adm-ManagedObjectsGuid";
+				public const string MemberOfBusinessUnits = "adm-MemberOfBusinessUnits";
+				public const string ParentDN = "adm-ParentDN";
+				public const string ParentDisplayName = "adm-ParentDisplayName";
+				public const string ParentName = "adm-ParentName";
+				public const string ProtectedFromDeletion = "adm-ProtectedFromDeletion";
+				public const string RandomInteger = "adm-RandomInteger";
+				public const string RandomString = "adm-RandomString";
+				public const string SearchAttrOwners = "adm-SearchAttrOwners";
+				public const string ServiceAdministratorSid = "adm-ServiceAdministratorSid";
+				public const string WebInterfaceUrl = "adm-WebInterfaceUrl";
+			}
+		}
+
+		/// <summary>
+		/// Names of the classes of the composite schema.
+		/// </summary>
+		public static class Classes
+		{
+			/// <summary>
+			/// Classes of the service's own schema extension (the "adm-" prefix).
+			/// </summary>
+			public static class Adm
+			{
+				public const string AzureOrganizationalUnit = "adm-AzureOrganizationalUnit";
+				public const string AzureSyncedGroup = "adm-AzureSyncedGroup";
+				public const string AzureSyncedUser = "adm-AzureSyncedUser";
+			}
+		}
+		#endregion
 	}
 }

@@ -101,7 +101,7 @@ namespace Daldalio.Adaxes.Adsi.Exchange.Operations
     {
       return ObjectNameHelper.GetObjectName(
         (IADs)PureRecipient, 
-        ObjectNameFormattingOptions.Directory | ObjectNameFormattingOptions.Domain
+        ObjectNameFormattingOptions.UseObjectTypeName | ObjectNameFormattingOptions.IncludeParentPath
       );
     }
 

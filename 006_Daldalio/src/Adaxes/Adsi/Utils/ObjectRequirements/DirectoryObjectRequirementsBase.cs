@@ -125,7 +125,7 @@ namespace Daldalio.Adaxes.Adsi.Utils.ObjectRequirements
             {
                 // Only DN-style paths carry a domain; GUID or other path types are skipped, so
                 // such objects add no domain to the set.
-                if (adsPath.PathType != AdsPathType.ADS_PATHTYPE_DN)
+                if (adsPath.PathType != AdsPathType.DN)
                 {
                     continue;
                 }

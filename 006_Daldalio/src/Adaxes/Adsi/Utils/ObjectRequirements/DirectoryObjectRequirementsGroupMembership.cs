@@ -197,8 +197,8 @@ namespace Daldalio.Adaxes.Adsi.Utils.ObjectRequirements
 
 		private void CreateAddMemberAzure(AdmDirectoryObjectRequirements result)
 		{
-			AzureADGroupType attributeValue = AdsiHelper.GetAttributeValue<AzureADGroupType>(Object, "adm-AzureGroupType", AzureADGroupType.None, false);
-			if (attributeValue == AzureADGroupType.M365AllGroupTypes)
+			AzureADGroupType attributeValue = AdsiHelper.GetAttributeValue<AzureADGroupType>(Object, "adm-AzureGroupType", AzureADGroupType.Unknown, false);
+			if (attributeValue == AzureADGroupType.Microsoft365)
 			{
 				Criteria criteria = new Criteria().AddTypes(new string[] { "user", "adm-RoomMailbox", "adm-EquipmentMailbox" });
 				Criteria criteria2 = DirectoryObjectRequirementsGroupMembership.Exclude.Self(Object, criteria.Clone());
@@ -246,7 +246,7 @@ namespace Daldalio.Adaxes.Adsi.Utils.ObjectRequirements
 					result.AllowedDomains.AddRange(array2);
 				}
 			}
-			else if (attributeValue == AzureADGroupType.M365MailEnabled || attributeValue == AzureADGroupType.Both)
+			else if (attributeValue == AzureADGroupType.Distribution || attributeValue == AzureADGroupType.MailEnabledSecurity)
 			{
 				Criteria criteria7 = new Criteria().AddTypes(new string[] { "adm-RoomMailbox", "adm-EquipmentMailbox" });
 				DirectoryObjectRequirementsGroupMembership.AddType.ExchangeRecipientUsers(criteria7);
@@ -561,7 +561,7 @@ namespace Daldalio.Adaxes.Adsi.Utils.ObjectRequirements
 			bool flag4 = ((Object.ObjectInfo.ObjectGuid == Guid.Empty) ? WillBeExchangeOnlineRecipient(Object) : (flag3 || (flag2 && IsUserMailboxOrMailUser(Object))));
 			if (flag)
 			{
-				AzureADGroupType attributeValue = AdsiHelper.GetAttributeValue<AzureADGroupType>(Object, "adm-AzureGroupType", AzureADGroupType.None, false);
+				AzureADGroupType attributeValue = AdsiHelper.GetAttributeValue<AzureADGroupType>(Object, "adm-AzureGroupType", AzureADGroupType.Unknown, false);
 				if (attributeValue == AzureADGroupType.Security)
 				{
 					Criteria criteria = new Criteria();
@@ -576,7 +576,7 @@ namespace Daldalio.Adaxes.Adsi.Utils.ObjectRequirements
 					result.AllowedDomains.Add(Domain);
 					return;
 				}
-				if (attributeValue == AzureADGroupType.M365MailEnabled || attributeValue == AzureADGroupType.Both)
+				if (attributeValue == AzureADGroupType.Distribution || attributeValue == AzureADGroupType.MailEnabledSecurity)
 				{
 					Criteria criteria2 = new Criteria();
 					DirectoryObjectRequirementsGroupMembership.AddType.SecurityMailEnabledNotM365Groups(criteria2);
@@ -695,12 +695,12 @@ namespace Daldalio.Adaxes.Adsi.Utils.ObjectRequirements
 			if (flag)
 			{
 				AzureADGroupType groupTypeWhenSyncedToAzure = GetGroupTypeWhenSyncedToAzure(Object);
-				if (groupTypeWhenSyncedToAzure == AzureADGroupType.None)
+				if (groupTypeWhenSyncedToAzure == AzureADGroupType.Unknown)
 				{
 					return;
 				}
 				criteria = new Criteria();
-				if (groupTypeWhenSyncedToAzure == AzureADGroupType.M365MailEnabled || groupTypeWhenSyncedToAzure == AzureADGroupType.Both)
+				if (groupTypeWhenSyncedToAzure == AzureADGroupType.Distribution || groupTypeWhenSyncedToAzure == AzureADGroupType.MailEnabledSecurity)
 				{
 					DirectoryObjectRequirementsGroupMembership.AddType.SecurityMailEnabledNotM365Groups(criteria);
 				}
@@ -760,7 +760,7 @@ namespace Daldalio.Adaxes.Adsi.Utils.ObjectRequirements
 		{
 			if (obj == null)
 			{
-				return AzureADGroupType.None;
+				return AzureADGroupType.Unknown;
 			}
 			if (obj.ObjectInfo.ObjectGuid != Guid.Empty)
 			{
@@ -771,7 +771,7 @@ namespace Daldalio.Adaxes.Adsi.Utils.ObjectRequirements
 				criteria = DirectoryObjectRequirementsBase.CriteriaOps.ExcludeNotSyncedToAzure(criteria);
 				if (!DirectoryObjectRequirementsBase.DoesObjectMeetCriteria(obj, criteria))
 				{
-					return AzureADGroupType.None;
+					return AzureADGroupType.Unknown;
 				}
 				bool flag = !string.IsNullOrEmpty(AdsiHelper.GetAttributeValue<string>(obj, "mail", null, false)) || !AdsiHelper.GetAttributeValues<object>(obj, "proxyAddresses", false).IsNullOrEmpty<object>();
 				int num;
@@ -783,7 +783,7 @@ namespace Daldalio.Adaxes.Adsi.Utils.ObjectRequirements
 				}
 				catch (Exception)
 				{
-					return AzureADGroupType.None;
+					return AzureADGroupType.Unknown;
 				}
 				// int.MinValue is the top bit of groupType, the security-group flag in Active
 				// Directory. A security group becomes Security, or Both if it has mail or proxy
@@ -795,13 +795,13 @@ namespace Daldalio.Adaxes.Adsi.Utils.ObjectRequirements
 					{
 						return AzureADGroupType.Security;
 					}
-					return AzureADGroupType.Both;
+					return AzureADGroupType.MailEnabledSecurity;
 				}
 				else if (!flag)
 				{
-					return AzureADGroupType.None;
+					return AzureADGroupType.Unknown;
 				}
-				return AzureADGroupType.M365MailEnabled;
+				return AzureADGroupType.Distribution;
 			}
 			else
 			{
@@ -811,7 +811,7 @@ namespace Daldalio.Adaxes.Adsi.Utils.ObjectRequirements
 				PreCreateAzureADGroupInfo preCreateAzureADGroupInfo = ((@for != null) ? (@for as PreCreateAzureADGroupInfo) : null);
 				if (preCreateAzureADGroupInfo == null)
 				{
-					return AzureADGroupType.None;
+					return AzureADGroupType.Unknown;
 				}
 				return preCreateAzureADGroupInfo.GroupType;
 			}

@@ -215,13 +215,13 @@ namespace Daldalio.Adaxes.Adsi.Utils.ObjectRequirements
 			var groupType = groupTypeParam.HasValue
 				? (AzureADGroupType)groupTypeParam.Value
 				: group == null
-					? AzureADGroupType.None
+					? AzureADGroupType.Unknown
 					: AdsiHelper.GetAttributeValue(
-						group, "adm-AzureGroupType", AzureADGroupType.None, silent: false);
+						group, "adm-AzureGroupType", AzureADGroupType.Unknown, silent: false);
 			// The Exchange and Office365 types limit the results to mailboxes, mail-enabled users,
 			// mail-enabled security groups and room mailboxes.
-			if ((groupType == AzureADGroupType.MicrosoftExchange)
-				|| (groupType == AzureADGroupType.Office365))
+			if ((groupType == AzureADGroupType.Distribution)
+				|| (groupType == AzureADGroupType.Microsoft365))
 			{
 				originalExchCriteria = CriteriaFor.ExchangeGroups();
 

@@ -381,7 +381,7 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions.DisplayData
             else
             {
                 //For configuration objects use specific configuration formatting
-                var nameFormatOptions = ObjectNameFormattingOptions.IncludeContainer;
+                var nameFormatOptions = ObjectNameFormattingOptions.IncludeParentPath;
 
                 if (!TryGetConfigurationObjDisplayName(path, nameFormatOptions, out upn))
                 {

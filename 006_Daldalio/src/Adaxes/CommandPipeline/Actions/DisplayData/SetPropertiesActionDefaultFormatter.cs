@@ -1321,7 +1321,7 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions.DisplayData
 
                 return ObjectNameHelper.GetConfigObjectName(
                     new AdsPath(Backend.BackendInfo.Instance.Server, parentRoleDn), 
-                    ObjectNameFormattingOptions.FormatAlwaysWithAlias,
+                    ObjectNameFormattingOptions.IncludeParentPath,
                     cont.Alias);
             }
         }

@@ -1174,8 +1174,8 @@ namespace Daldalio.Adaxes.Directory.Connectors.OnPremise
 		{
 			switch (adsPath.PathType)
 			{
-				case AdsPathType.ADS_PATH_WINNT:
-				case AdsPathType.ADS_PATH_ADSI:
+				case AdsPathType.NamespaceRoot:
+				case AdsPathType.ServerRoot:
 					return "";
 				case AdsPathType.Sid:
 					{

@@ -645,7 +645,7 @@ namespace Daldalio.Adaxes.Directory.Connectors.OnPremise
             }
             catch (Exception ex)
             {
-                string objectName = ObjectNameHelper.GetObjectName(objectPath, ObjectNameFormattingOptions.Adsi);
+                string objectName = ObjectNameHelper.GetObjectName(objectPath, ObjectNameFormattingOptions.None);
                 Daldalio.Adaxes.Logger.Log(1307, objectName, 
                     new LogMessageOptions
                     {

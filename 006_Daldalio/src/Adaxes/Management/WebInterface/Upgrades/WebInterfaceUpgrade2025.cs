@@ -629,7 +629,7 @@ namespace Daldalio.Adaxes.Management.WebInterface.Upgrades {
 						groupSetting.IsAssignableToRole = true;
 						upgraded = true;
 					}
-					else if (groupSetting.GroupType == AzureADGroupType.DynamicGroup)
+					else if (groupSetting.GroupType == AzureADGroupType.Microsoft365)
 					{
 						groupSetting.IsAssignableToRole = true;
 						upgraded = true;
@@ -648,7 +648,7 @@ namespace Daldalio.Adaxes.Management.WebInterface.Upgrades {
 							upgraded = true;
 						}
 					}
-					else if (groupSetting.GroupType == AzureADGroupType.DynamicGroup)
+					else if (groupSetting.GroupType == AzureADGroupType.Microsoft365)
 					{
 						groupSetting.IsAssignableToRole = true;
 						upgraded = true;

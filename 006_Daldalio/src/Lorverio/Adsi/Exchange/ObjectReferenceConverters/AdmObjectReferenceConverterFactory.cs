@@ -100,7 +100,7 @@ namespace Daldalio.Adaxes.Adsi.Exchange.ObjectReferenceConverters
                 {
                     return AdmObjectReference.ExtractObjectDN(objectReference);
                 }
-                if(objectReference.SearchResult != null && objectReference.SearchResult.AdsPath.PathType == AdsPathType.WorldWide)
+                if(objectReference.SearchResult != null && objectReference.SearchResult.AdsPath.PathType == AdsPathType.DN)
                 {
                     return objectReference.SearchResult.AdsPath.DN;
                 }

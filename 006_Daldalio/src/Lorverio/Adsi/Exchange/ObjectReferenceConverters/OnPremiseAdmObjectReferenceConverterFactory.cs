@@ -399,7 +399,7 @@ namespace Daldalio.Adaxes.Adsi.Exchange.ObjectReferenceConverters
                                        0).ToString();
                     }
                     if (objectReference.SearchResult.AdsPath.PathType ==
-                        AdsPathType.NativeLDAP_SamAccountName)
+                        AdsPathType.DN)
                     {
                         return objectReference.SearchResult.AdsPath.DN;
                     }

@@ -91,14 +91,14 @@ internal static class MembershipRulesDescriptionBuilder
 
         // The unique-identifier and NetBIOS name forms are stripped so the object is shown by its
         // ordinary name form; the same masking is repeated in every rule builder below.
-        if ((objectNameFormat & ObjectNameFormattingOptions.Uid) != 0)
+        if ((objectNameFormat & ObjectNameFormattingOptions.SurroundWithEnclosingSymbols) != 0)
         {
-            objectNameFormat &= ~(ObjectNameFormattingOptions.Uid);
+            objectNameFormat &= ~(ObjectNameFormattingOptions.SurroundWithEnclosingSymbols);
         }
 
-        if ((objectNameFormat & ObjectNameFormattingOptions.NetBios) != 0)
+        if ((objectNameFormat & ObjectNameFormattingOptions.FormattedMessageXml) != 0)
         {
-            objectNameFormat &= ~(ObjectNameFormattingOptions.NetBios);
+            objectNameFormat &= ~(ObjectNameFormattingOptions.FormattedMessageXml);
         }
 
         string objectName;
@@ -126,14 +126,14 @@ internal static class MembershipRulesDescriptionBuilder
     {
         var objectNameFormat = context.Formatter.GetObjectNameFormattingOptions(false);
 
-        if ((objectNameFormat & ObjectNameFormattingOptions.Uid) != 0)
+        if ((objectNameFormat & ObjectNameFormattingOptions.SurroundWithEnclosingSymbols) != 0)
         {
-            objectNameFormat &= ~(ObjectNameFormattingOptions.Uid);
+            objectNameFormat &= ~(ObjectNameFormattingOptions.SurroundWithEnclosingSymbols);
         }
 
-        if ((objectNameFormat & ObjectNameFormattingOptions.NetBios) != 0)
+        if ((objectNameFormat & ObjectNameFormattingOptions.FormattedMessageXml) != 0)
         {
-            objectNameFormat &= ~(ObjectNameFormattingOptions.NetBios);
+            objectNameFormat &= ~(ObjectNameFormattingOptions.FormattedMessageXml);
         }
 
         string resultObjName;
@@ -178,14 +178,14 @@ internal static class MembershipRulesDescriptionBuilder
             {
                 var objectNameFormat = context.Formatter.GetObjectNameFormattingOptions(false);
 
-                if ((objectNameFormat & ObjectNameFormattingOptions.Uid) != 0)
+                if ((objectNameFormat & ObjectNameFormattingOptions.SurroundWithEnclosingSymbols) != 0)
                 {
-                    objectNameFormat &= ~(ObjectNameFormattingOptions.Uid);
+                    objectNameFormat &= ~(ObjectNameFormattingOptions.SurroundWithEnclosingSymbols);
                 }
 
-                if ((objectNameFormat & ObjectNameFormattingOptions.NetBios) != 0)
+                if ((objectNameFormat & ObjectNameFormattingOptions.FormattedMessageXml) != 0)
                 {
-                    objectNameFormat &= ~(ObjectNameFormattingOptions.NetBios);
+                    objectNameFormat &= ~(ObjectNameFormattingOptions.FormattedMessageXml);
                 }
 
                 resultObjName = ObjectNameHelper.GetObjectName(
@@ -265,14 +265,14 @@ internal static class MembershipRulesDescriptionBuilder
             {
                 var objectNameFormat = context.Formatter.GetObjectNameFormattingOptions(false);
 
-                if ((objectNameFormat & ObjectNameFormattingOptions.Uid) != 0)
+                if ((objectNameFormat & ObjectNameFormattingOptions.SurroundWithEnclosingSymbols) != 0)
                 {
-                    objectNameFormat &= ~(ObjectNameFormattingOptions.Uid);
+                    objectNameFormat &= ~(ObjectNameFormattingOptions.SurroundWithEnclosingSymbols);
                 }
 
-                if ((objectNameFormat & ObjectNameFormattingOptions.NetBios) != 0)
+                if ((objectNameFormat & ObjectNameFormattingOptions.FormattedMessageXml) != 0)
                 {
-                    objectNameFormat &= ~(ObjectNameFormattingOptions.NetBios);
+                    objectNameFormat &= ~(ObjectNameFormattingOptions.FormattedMessageXml);
                 }
 
                 queryStartPoint = ObjectNameHelper.GetObjectName(new AdsPath(queryRule.BaseObjectPath),

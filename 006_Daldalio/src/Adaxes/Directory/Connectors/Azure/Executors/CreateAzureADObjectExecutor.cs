@@ -117,7 +117,7 @@ namespace Daldalio.Adaxes.Directory.Connectors.Azure.Executors
                     throw new Adsi.Exceptions.DirectoryComException(message, Interop.ComHresult.FromWin32(8316), null);
                 }
 
-                if (groupType == AzureADGroupType.Dynamic && !addMailNickname)
+                if (groupType == AzureADGroupType.Security && !addMailNickname)
                 {
                     // A dynamic group without an explicit mail nickname gets the all-zero GUID in
                     // "D" format, which is 36 characters with hyphens, as its nickname value.

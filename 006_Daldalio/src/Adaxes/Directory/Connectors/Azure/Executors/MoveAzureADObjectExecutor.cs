@@ -32,7 +32,7 @@ namespace Daldalio.Adaxes.Directory.Connectors.Azure.Executors
 
             // Domain matching applies only when both paths are cloud paths; other path types go
             // straight to the move.
-            if (objectPath.PathType == AdsPathType.Azure && targetPath.PathType == AdsPathType.Azure)
+            if (objectPath.PathType == AdsPathType.DN && targetPath.PathType == AdsPathType.DN)
             {
                 string oldDomainName = Transform.ExtractDomainNameFromDN(new DN(objectPath.DN));
                 string targetDomainName = Transform.ExtractDomainNameFromDN(new DN(targetPath.DN));

@@ -247,7 +247,7 @@ namespace Daldalio.Adaxes.Directory.Connectors.Azure.Store
 				return null;
 			}
 
-			if (adsPath.PathType == AdsPathType.DnsDomain)
+			if (adsPath.PathType == AdsPathType.ServerRoot)
 			{
 				return new AdsPath(BackendInfo.Instance.Server, store.DomainDnsDN);
 			}
@@ -258,7 +258,7 @@ namespace Daldalio.Adaxes.Directory.Connectors.Azure.Store
 				return dn == null ? null : new AdsPath(BackendInfo.Instance.Server, dn);
 			}
 
-			if (adsPath.PathType == AdsPathType.Windows || adsPath.PathType == AdsPathType.LDAP)
+			if (adsPath.PathType == AdsPathType.WellKnownGuid || adsPath.PathType == AdsPathType.DN)
 			{
 				string dn = ToInternalDN(adsPath.Path);
 				return dn == null ? null : new AdsPath("Adaxes", BackendInfo.Instance.Server, dn);

@@ -253,7 +253,7 @@ namespace Daldalio.Adaxes.Directory.Connectors.OnPremise.Search
 					// counts; any other thumbnailPhoto is left in place.
 					if (thumbprintByteValue != null
 						&& thumbprintByteValue.Length == 32
-						&& searchResult.AdsPath.PathType == AdsPathType.LdapClassic
+						&& searchResult.AdsPath.PathType == AdsPathType.DN
 						&& AdfsDkmKeysHelper.IsUnderAdfsDkmContainer(new DN(searchResult.AdsPath.DN)))
 					{
 						searchResult.Properties.Remove("thumbnailPhoto");

@@ -85,7 +85,7 @@ namespace Daldalio.Adaxes.Directory.Connectors.OnPremise.Search
 			// Phantom root is used only for DN-based paths searched one level or subtree;
 			// base-scope searches do not get it.
 			if (BaseObjectPath.PathType == AdsPathType.DN
-				|| BaseObjectPath.PathType == AdsPathType.LdapClassic)
+				|| BaseObjectPath.PathType == AdsPathType.DN)
 			{
 				if (SearchScope == ADS_SCOPEENUM.ADS_SCOPE_ONELEVEL
 					|| SearchScope == ADS_SCOPEENUM.ADS_SCOPE_SUBTREE)

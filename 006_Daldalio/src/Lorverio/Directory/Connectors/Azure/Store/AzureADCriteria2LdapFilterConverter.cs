@@ -171,7 +171,7 @@ namespace Daldalio.Adaxes.Directory.Connectors.Azure.Store
 
 				/// For all newer groups with non-null azure group different azure attributes
 				result.Append(FilterBuilder.Create("adm-AzureGroupType", ((int)Interop.Adsi.AzureADGroupType.Microsoft365).ToString(CultureInfo.InvariantCulture)));
-				result.Append(FilterBuilder.Create("adm-AzureGroupType", ((int)Interop.Adsi.AzureADGroupType.AzureActiveDirectoryRoleAssignable).ToString(CultureInfo.InvariantCulture)));
+				result.Append(FilterBuilder.Create("adm-AzureGroupType", ((int)Interop.Adsi.AzureADGroupType.MailEnabledSecurity).ToString(CultureInfo.InvariantCulture)));
 				result.Append(FilterBuilder.Create("adm-AzureGroupType", ((int)Interop.Adsi.AzureADGroupType.Distribution).ToString(CultureInfo.InvariantCulture)));
 				result.Append(")");
 			}
@@ -312,7 +312,7 @@ namespace Daldalio.Adaxes.Directory.Connectors.Azure.Store
 					builder.Append("(|");
 					builder.Append(FilterBuilder.Create("adm-AzureGroupType", ((int)Interop.Adsi.AzureADGroupType.Microsoft365).ToString("D")));
 					builder.Append(FilterBuilder.Create("adm-AzureGroupType", ((int)Interop.Adsi.AzureADGroupType.Distribution).ToString("D")));
-					builder.Append(FilterBuilder.Create("adm-AzureGroupType", ((int)Interop.Adsi.AzureADGroupType.AzureActiveDirectoryRoleAssignable).ToString("D")));
+					builder.Append(FilterBuilder.Create("adm-AzureGroupType", ((int)Interop.Adsi.AzureADGroupType.MailEnabledSecurity).ToString("D")));
 					builder.Append(")");
 					return builder.ToString();
 				}
@@ -327,7 +327,7 @@ namespace Daldalio.Adaxes.Directory.Connectors.Azure.Store
 					builder.Append(FilterBuilder.Create("adm-AzureGroupType", ((int)Interop.Adsi.AzureADGroupType.Microsoft365).ToString("D")));
 					builder.Append(FilterBuilder.Create("adm-AzureSecurityEnabled", "TRUE"));
 					builder.Append(")");
-					builder.Append(FilterBuilder.Create("adm-AzureGroupType", ((int)Interop.Adsi.AzureADGroupType.AzureActiveDirectoryRoleAssignable).ToString("D")));
+					builder.Append(FilterBuilder.Create("adm-AzureGroupType", ((int)Interop.Adsi.AzureADGroupType.MailEnabledSecurity).ToString("D")));
 					builder.Append(")");
 					return builder.ToString();
 				}
