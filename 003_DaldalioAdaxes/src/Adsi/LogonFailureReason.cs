@@ -49,6 +49,11 @@ namespace Daldalio.Adaxes.Adsi
 		/// <summary>
 		/// The user doesn't have access to Adaxes or specific Adaxes managed domain.
 		/// </summary>
-		AccessDenied
+		AccessDenied,
+
+		/// <summary>
+		/// The logon session has expired.
+		/// </summary>
+		Expired
 	}
 }

@@ -4,7 +4,7 @@ using System.Runtime.InteropServices;
 namespace Daldalio.Adaxes.Interop
 {
 	/// <summary>
-	/// The Windows API functions of logon and user profiles that the impersonation code calls.
+	/// The Windows API functions of logon, user profiles, network shares and user accounts that the code calls.
 	/// </summary>
 	internal static class UnsafeNativeMethods
 	{
@@ -26,6 +26,55 @@ namespace Daldalio.Adaxes.Interop
 		[DllImport("userenv.dll", SetLastError = true)]
 		[return: MarshalAs(UnmanagedType.Bool)]
 		public static extern bool UnloadUserProfile(IntPtr hToken, IntPtr hProfile);
+
+		/// <summary>
+		/// Frees a buffer that a network management function allocated (lmapibuf.h).
+		/// </summary>
+		[DllImport("netapi32.dll", SetLastError = true)]
+		public static extern int NetApiBufferFree(IntPtr Buffer);
+
+		/// <summary>
+		/// Shares a server resource (lmshare.h); returns NERR_Success (0) or an error code.
+		/// </summary>
+		[DllImport("netapi32.dll", CharSet = CharSet.Unicode)]
+		public static extern int NetShareAdd(string servername, int level, IntPtr buf, out int parm_err);
+
+		/// <summary>
+		/// Deletes a share name from a server (lmshare.h); the last argument is reserved, zero.
+		/// </summary>
+		[DllImport("netapi32.dll", CharSet = CharSet.Unicode)]
+		public static extern int NetShareDel(string servername, string netname, int reserved);
+
+		/// <summary>
+		/// Lists the shared resources of a server (lmshare.h); the buffer is freed with NetApiBufferFree.
+		/// </summary>
+		[DllImport("netapi32.dll", CharSet = CharSet.Unicode)]
+		public static extern int NetShareEnum(string servername, int level, out IntPtr bufptr, uint prefmaxlen,
+			out int entriesread, out int totalentries, ref int resume_handle);
+
+		/// <summary>
+		/// Reads one share of a server (lmshare.h); the buffer is freed with NetApiBufferFree.
+		/// </summary>
+		[DllImport("netapi32.dll", CharSet = CharSet.Unicode)]
+		public static extern int NetShareGetInfo(string servername, string netname, int level, out IntPtr bufptr);
+
+		/// <summary>
+		/// Length in bytes of a valid security descriptor (securitybaseapi.h).
+		/// </summary>
+		[DllImport("advapi32.dll")]
+		public static extern int GetSecurityDescriptorLength(IntPtr pSecurityDescriptor);
+
+		/// <summary>
+		/// Changes a user's password on a server or domain (lmaccess.h); returns NERR_Success (0) or an error code.
+		/// </summary>
+		[DllImport("netapi32.dll", CharSet = CharSet.Unicode)]
+		public static extern uint NetUserChangePassword(string domainname, string username, string oldpassword, string newpassword);
+
+		/// <summary>
+		/// Sets the parameters of a user account (lmaccess.h); returns NERR_Success (0) or an error code.
+		/// </summary>
+		[DllImport("netapi32.dll", CharSet = CharSet.Unicode)]
+		public static extern uint NetUserSetInfo(string servername, string username, uint level, IntPtr buf, out int parm_err);
 
 		/// <summary>
 		/// The user profile to load (userenv.h PROFILEINFO).

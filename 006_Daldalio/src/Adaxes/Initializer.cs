@@ -79,7 +79,7 @@ namespace Daldalio.Adaxes
 
 			try
 			{
-				ServiceStatusObservable.SetServiceStatusIfEqual(ADM_SERVICE_STATUS_ENUM.ADMS_STARTING, ADM_SERVICE_STATUS_ENUM.ADMS_STOPPED);
+				ServiceStatusObservable.SetServiceStatusIfEqual(ADM_SERVICE_STATUS_ENUM.ADM_SERVICE_STATUS_INITIALIZING, ADM_SERVICE_STATUS_ENUM.ADM_SERVICE_STATUS_UNAVAILABLE);
 				waitInitializationEvent.Reset();
 
 				// Top-level operations
@@ -150,7 +150,7 @@ namespace Daldalio.Adaxes
 				{
 					m(context);
 
-					if (ServiceStatusObservable.GetServiceStatus() == ADM_SERVICE_STATUS_ENUM.ADMS_STOPPING)
+					if (ServiceStatusObservable.GetServiceStatus() == ADM_SERVICE_STATUS_ENUM.ADM_SERVICE_STATUS_SHUTINGDOWN)
 						return;
 				}
 
@@ -178,7 +178,7 @@ namespace Daldalio.Adaxes
 					SecurityProtocolType.Tls12 |
 					SecurityProtocolType.Tls13;
 
-				ServiceStatusObservable.SetServiceStatusIfEqual(ADM_SERVICE_STATUS_ENUM.ADMS_STARTED, ADM_SERVICE_STATUS_ENUM.ADMS_STARTING);
+				ServiceStatusObservable.SetServiceStatusIfEqual(ADM_SERVICE_STATUS_ENUM.ADM_SERVICE_STATUS_AVAILABLE, ADM_SERVICE_STATUS_ENUM.ADM_SERVICE_STATUS_INITIALIZING);
 			}
 			finally
 			{
@@ -190,7 +190,7 @@ namespace Daldalio.Adaxes
 		{
 			try
 			{
-				ServiceStatusObservable.SetServiceStatus(ADM_SERVICE_STATUS_ENUM.ADMS_STOPPING);
+				ServiceStatusObservable.SetServiceStatus(ADM_SERVICE_STATUS_ENUM.ADM_SERVICE_STATUS_SHUTINGDOWN);
 				waitInitializationEvent.WaitOne();
 
 				OnServiceShuttingDown(EventArgs.Empty);
@@ -234,7 +234,7 @@ namespace Daldalio.Adaxes
 			}
 			finally
 			{
-				ServiceStatusObservable.SetServiceStatus(ADM_SERVICE_STATUS_ENUM.ADMS_STOPPED);
+				ServiceStatusObservable.SetServiceStatus(ADM_SERVICE_STATUS_ENUM.ADM_SERVICE_STATUS_UNAVAILABLE);
 			}
 		}
 

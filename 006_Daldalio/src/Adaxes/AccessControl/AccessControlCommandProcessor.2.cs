@@ -142,10 +142,10 @@ internal class AllowedPropertiesInfo {
     private ISet<string> GetAllPropertiesOfObjectType(string objectTypeName) {
         var attributes = this.serviceSchema.GetQueries().CollectAttributes(
             objectTypeName,
-            QueryAttributeOptions.IncludeAtypical |
-            QueryAttributeOptions.IncludeAbstract |
-            QueryAttributeOptions.IncludeSystemOnly |
-            QueryAttributeOptions.IncludeNonSettable
+            QueryAttributeOptions.GetEverything |
+            QueryAttributeOptions.GetEverything |
+            QueryAttributeOptions.GetEverything |
+            QueryAttributeOptions.GetEverything
             );
         return attributes;
     }

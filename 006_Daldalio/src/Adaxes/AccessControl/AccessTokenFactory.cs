@@ -206,7 +206,7 @@ namespace Daldalio.Adaxes.AccessControl
             {
                 // restart the timer
                 if (ServiceStatusObservable.GetServiceStatus() !=
-                    Adaxes.Interop.Adsi.ADM_SERVICE_STATUS_ENUM.ADM_SERVICE_STATUS_STOP_PENDING)
+                    Adaxes.Interop.Adsi.ADM_SERVICE_STATUS_ENUM.ADM_SERVICE_STATUS_SHUTINGDOWN)
                 {
                     // Not re-armed while the service is stopping, so no scan starts after shutdown
                     // has begun.

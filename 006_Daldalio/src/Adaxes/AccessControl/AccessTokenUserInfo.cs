@@ -217,7 +217,7 @@ namespace Daldalio.Adaxes.AccessControl
                 principalName,
                 this.accessToken,
                 AdaxesEnvironment.CurrentComputerDnsFullyQualifiedName,
-                Adaxes.Interop.Adsi.ADS_AUTHENTICATION_ENUM.ADS_AUTHENTICATION_ENUM_IGNORE,
+                Adaxes.Interop.Adsi.ADS_AUTHENTICATION_ENUM.ADS_SECURE_AUTHENTICATION,
                 TimeZoneInfo.Local);
         }
 

@@ -407,7 +407,7 @@ namespace Daldalio.Adaxes.AccessControl
             OnTokenDeleted(new AccountTokenDeletedArgs(
                 tokenObject.GetAttributeValue<byte[]>("adm-TokenHash", null)));
 
-            ((IADsDeleteOps)tokenObject).DeleteObject(ADM_DELETEOBJECTFLAGS_ENUM.ADM_DO_GARBAGE);
+            ((IADsDeleteOps)tokenObject).DeleteObject(ADM_DELETEOBJECTFLAGS_ENUM.ADM_DELETEOBJECTFLAGS_SUBTREE);
         }
 
         #endregion
@@ -458,7 +458,7 @@ namespace Daldalio.Adaxes.AccessControl
 
                         try
                         {
-                            ((IADsDeleteOps)tokenObj).DeleteObject(ADM_DELETEOBJECTFLAGS_ENUM.ADM_DO_GARBAGE);
+                            ((IADsDeleteOps)tokenObj).DeleteObject(ADM_DELETEOBJECTFLAGS_ENUM.ADM_DELETEOBJECTFLAGS_SUBTREE);
                         }
                         catch (Exception ex)
                         {

@@ -165,10 +165,10 @@ public class AllowedOperationsInfoProvider : IAllowedOperationsInfoProvider {
         // so that no attribute is skipped here; the CanWrite check below filters out the ones that
         // cannot be written.
         ISet<string> attributes = ServiceDirectorySchemaProvider.Schema.GetQueries(serverInfo.ForestName).CollectAttributes(objectClassName,
-            QueryAttributeOptions.IncludeAtypical |
-            QueryAttributeOptions.IncludeAbstract |
-            QueryAttributeOptions.IncludeSystemOnly |
-            QueryAttributeOptions.IncludeNonSettable
+            QueryAttributeOptions.GetEverything |
+            QueryAttributeOptions.GetEverything |
+            QueryAttributeOptions.GetEverything |
+            QueryAttributeOptions.GetEverything
         );
         foreach (string attribute in attributes) {
             // Each attribute comes from the schema's own attribute list, so the lookup is assumed

@@ -40,7 +40,7 @@ namespace Daldalio.Adaxes.Adsi
 				try
 				{
 					IADsDeleteOps deleteOps = (IADsDeleteOps)BindToObject(CachedItemDNs[i]);
-					deleteOps.DeleteObject(ADM_DELETEOBJECTFLAGS_ENUM.ADM_DELETEOBJECTFLAG_LAZYDELETE);
+					deleteOps.DeleteObject(ADM_DELETEOBJECTFLAGS_ENUM.ADM_DELETEOBJECTFLAGS_SUBTREE);
 				}
 				catch (System.Runtime.InteropServices.COMException)
 				{ }
@@ -73,7 +73,7 @@ namespace Daldalio.Adaxes.Adsi
 			}
 
 			// Lazy delete is used, the same flag as in Clear and UpdateItems.
-			deleteOps.DeleteObject(ADM_DELETEOBJECTFLAGS_ENUM.ADM_DELETEOBJECTFLAG_LAZYDELETE);
+			deleteOps.DeleteObject(ADM_DELETEOBJECTFLAGS_ENUM.ADM_DELETEOBJECTFLAGS_SUBTREE);
 		}
 
 		/// <summary>
@@ -138,7 +138,7 @@ namespace Daldalio.Adaxes.Adsi
 				if (!kvp.Value)
 				{
 					IADsDeleteOps deleteOps = (IADsDeleteOps)BindToObject(kvp.Key.ToString());
-					deleteOps.DeleteObject(ADM_DELETEOBJECTFLAGS_ENUM.ADM_DELETEOBJECTFLAG_LAZYDELETE);
+					deleteOps.DeleteObject(ADM_DELETEOBJECTFLAGS_ENUM.ADM_DELETEOBJECTFLAGS_SUBTREE);
 				}
 			}
 

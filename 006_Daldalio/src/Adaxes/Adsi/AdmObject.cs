@@ -711,7 +711,7 @@ namespace Daldalio.Adaxes.Adsi
     {
       switch (flags)
       {
-        case ADM_DELETEOBJECTFLAGS_ENUM.ADM_DELETEOBJECTFLAGS_ALL:
+        case ADM_DELETEOBJECTFLAGS_ENUM.ADM_DELETEOBJECTFLAGS_SUBTREE:
           DeleteEntry(true);
           return;
         case ADM_DELETEOBJECTFLAGS_ENUM.ADM_DELETEOBJECTFLAGS_LEAF:

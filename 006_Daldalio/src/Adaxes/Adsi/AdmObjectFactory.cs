@@ -137,7 +137,7 @@ namespace Daldalio.Adaxes.Adsi
         /// <returns>The logon session.</returns>
         public Interop.Adsi.IAdmLogonSession CreateLogonSession(string username, string password)
         {
-            return new AdmLogonSession(CreateLogonSession(username, password, Interop.Adsi.ADS_AUTHENTICATION_ENUM.ADS_AUTHENTICATION_UNDEFINED));
+            return new AdmLogonSession(CreateLogonSession(username, password, Interop.Adsi.ADS_AUTHENTICATION_ENUM.ADS_SECURE_AUTHENTICATION));
         }
 
         /// <summary>

@@ -413,7 +413,7 @@ internal static class AdmObjectHelper
             }
 
             // Convert the property entry for cross-dir copy
-            if (targetType != sourceType && targetType != DirectoryType.Unknown && sourceType != DirectoryType.Unknown)
+            if (targetType != sourceType && targetType != DirectoryType.None && sourceType != DirectoryType.None)
             {
                 switch (targetType)
                 {
@@ -427,7 +427,7 @@ internal static class AdmObjectHelper
             }
 
             // Copy attribute only if it's allowed for the object class
-            if (!schemaQueries.IsInAttributes(((IADs)obj).Class, entry.Name, QueryAttributeOptions.All))
+            if (!schemaQueries.IsInAttributes(((IADs)obj).Class, entry.Name, QueryAttributeOptions.GetEverything))
             {
                 continue;
             }

@@ -345,9 +345,9 @@ namespace Daldalio.Adaxes.Adsi
 
         public void DeleteObject([In] ADM_DELETEOBJECTFLAGS_ENUM flags)
         {
-            if (flags == ADM_DELETEOBJECTFLAGS_ENUM.ADM_RECYCLE_OBJECT || flags == ADM_DELETEOBJECTFLAGS_ENUM.ADM_DELETE_OBJECT)
+            if (flags == ADM_DELETEOBJECTFLAGS_ENUM.ADM_DELETEOBJECTFLAGS_LEAF || flags == ADM_DELETEOBJECTFLAGS_ENUM.ADM_DELETEOBJECTFLAGS_SUBTREE)
             {
-                this.ProcessDeleteObjectCommand(flags == ADM_DELETEOBJECTFLAGS_ENUM.ADM_DELETE_OBJECT);
+                this.ProcessDeleteObjectCommand(flags == ADM_DELETEOBJECTFLAGS_ENUM.ADM_DELETEOBJECTFLAGS_SUBTREE);
                 return;
             }
 

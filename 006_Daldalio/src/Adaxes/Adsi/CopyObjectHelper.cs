@@ -40,7 +40,7 @@ namespace Daldalio.Adaxes.Adsi
 				.GetAttributeValue<int?>("primaryGroupID", null, false);
 			DirectoryObjectRequirementsGroupMembership requirements =
 				new DirectoryObjectRequirementsGroupMembership
-					(DirectoryObjectRequirementsTarget.GroupMembership, parameter);
+					(DirectoryObjectRequirementsTarget.MemberOf, parameter);
 			string[] propertiesToLoad = new string[]
 			{
 				"objectGuid",
@@ -104,7 +104,7 @@ namespace Daldalio.Adaxes.Adsi
 			}
 			IAdmDirectoryObjectRequirements requirements =
 				new DirectoryObjectRequirementsGroupMembership
-					(DirectoryObjectRequirementsTarget.GroupMembers, parameter)
+					(DirectoryObjectRequirementsTarget.Members, parameter)
 					.Create();
 			List<Guid> memberGuids = new List<Guid>(members.Length);
 			CompoundCriteriaItem distinguishedNameCriteria = new

@@ -205,7 +205,7 @@ namespace Daldalio.Adaxes.Adsi
 				// Domains that are not operating, ADAM instances, and servers whose read throws a
 				// COMException are left out of the map.
 				if (!domain.Status.IsOperating) continue;
-				if (domain.DirectoryType == DirectoryType.ADAM)
+				if (domain.DirectoryType == DirectoryType.AzureAD)
 					continue;
 
 				long highestCommittedUsn;

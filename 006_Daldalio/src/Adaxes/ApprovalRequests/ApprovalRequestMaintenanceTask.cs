@@ -61,7 +61,7 @@ namespace Daldalio.Adaxes.ApprovalRequests
             Logger.Log(2601, new LogMessageOptions
             {
                 AdditionalInfo = log,
-                MessageType = anyErrors ? MessageType.Error : MessageType.Success,
+                MessageType = anyErrors ? MessageType.Error : MessageType.Information,
             });
         }
 

@@ -1232,12 +1232,12 @@ namespace Daldalio.Adaxes.ApprovalRequests
                 // they are, with no descent into their subentries.
                 if (shouldAddErrors)
                 {
-                    if (logEntry.Type == MessageType.ERROR)
+                    if (logEntry.Type == MessageType.Error)
                     {
                         errorLogersEntries.Add(BuildLogEntry(logEntry));
                         continue;
                     }
-                    if (logEntry.Type == MessageType.WARNING)
+                    if (logEntry.Type == MessageType.Warning)
                     {
                         errorLogersEntries.Add(BuildLogEntry(logEntry));
                         continue;
@@ -1270,12 +1270,12 @@ namespace Daldalio.Adaxes.ApprovalRequests
             NotificationLogEntry builtLogEntry = BuildLogEntry(logEntry);
             foreach (AdmExecutionLogEntry subEntry in logEntry.SubEntries)
             {
-                if (subEntry.Type == MessageType.ERROR && shouldAddErrors)
+                if (subEntry.Type == MessageType.Error && shouldAddErrors)
                 {
                     builtLogEntry.SubEntries.Add(BuildLogEntry(subEntry));
                     hasErrorAdded = true;
                 }
-                else if (subEntry.Type == MessageType.WARNING && shouldAddErrors)
+                else if (subEntry.Type == MessageType.Warning && shouldAddErrors)
                 {
                     builtLogEntry.SubEntries.Add(BuildLogEntry(subEntry));
                 }
@@ -1590,14 +1590,14 @@ namespace Daldalio.Adaxes.ApprovalRequests
                 ((IADs)requestNonPipelined).SetInfo();
 
                 string message = Strings.ExecutionLogApprovedAutomatically;
-                AdmExecutionLogEntry logEntry = new AdmExecutionLogEntry(0, MessageType.INFO, message, string.Empty);
+                AdmExecutionLogEntry logEntry = new AdmExecutionLogEntry(0, MessageType.Information, message, string.Empty);
                 command.ExecutionLog.Add(logEntry);
 
                 return;
             }
 
             string waitForApprovalMessage = Strings.ExecutionLogSuspendedUntilApproved;
-            AdmExecutionLogEntry waitForApprovalLogEntry = new AdmExecutionLogEntry(1, MessageType.SUSPENDED, waitForApprovalMessage, string.Empty);
+            AdmExecutionLogEntry waitForApprovalLogEntry = new AdmExecutionLogEntry(1, MessageType.ApprovalRequired, waitForApprovalMessage, string.Empty);
             command.ExecutionLog.Add(waitForApprovalLogEntry);
 
             // Suspending the command makes Postprocess and OnCommandQuit return early for it until
@@ -1779,7 +1779,7 @@ namespace Daldalio.Adaxes.ApprovalRequests
             {
                 string message = BuildApprovalRequestProcessedMessage(requestState, AdsiHelper.GetGuidAttributeValue(command.TargetObject, "adm-ProcessedByGuid"));
                 command.State = OPERATION_STATE_ENUM.EXEC_FAILED;
-                command.ExecutionLog.Add(new AdmExecutionLogEntry(ComHresult.FromWin32(errorDsUnwillingToPerform), MessageType.ERROR, message, this.Name));
+                command.ExecutionLog.Add(new AdmExecutionLogEntry(ComHresult.FromWin32(errorDsUnwillingToPerform), MessageType.Error, message, this.Name));
                 return;
             }
 
@@ -1807,14 +1807,14 @@ namespace Daldalio.Adaxes.ApprovalRequests
             if (isOperationOfApprove && !CanApproveOrDeny(command.ClientContext, approvalRequest))
             {
                 command.State = OPERATION_STATE_ENUM.EXEC_FAILED;
-                command.ExecutionLog.Add(new AdmExecutionLogEntry(ComHresult.FromWin32(ComHresult.ERROR_ACCESS_DENIED), MessageType.ERROR, Strings.ErrorNotAllowedToApproveRequest, this.Name));
+                command.ExecutionLog.Add(new AdmExecutionLogEntry(ComHresult.FromWin32(ComHresult.ERROR_ACCESS_DENIED), MessageType.Error, Strings.ErrorNotAllowedToApproveRequest, this.Name));
                 return;
             }
 
             if (isOperationOfDeny && !CanApproveOrDeny(command.ClientContext, approvalRequest))
             {
                 command.State = OPERATION_STATE_ENUM.EXEC_FAILED;
-                command.ExecutionLog.Add(new AdmExecutionLogEntry(ComHresult.FromWin32(ComHresult.ERROR_ACCESS_DENIED), MessageType.ERROR, Strings.ErrorNotAllowedToDenyRequest, this.Name));
+                command.ExecutionLog.Add(new AdmExecutionLogEntry(ComHresult.FromWin32(ComHresult.ERROR_ACCESS_DENIED), MessageType.Error, Strings.ErrorNotAllowedToDenyRequest, this.Name));
                 return;
             }
 
@@ -1822,7 +1822,7 @@ namespace Daldalio.Adaxes.ApprovalRequests
             if (isOperationOfCancel && !CanCancel(command.ClientContext, approvalRequest))
             {
                 command.State = OPERATION_STATE_ENUM.EXEC_FAILED;
-                command.ExecutionLog.Add(new AdmExecutionLogEntry(ComHresult.FromWin32(ComHresult.ERROR_ACCESS_DENIED), MessageType.ERROR, Strings.ErrorNotAllowedToCancelRequest, this.Name));
+                command.ExecutionLog.Add(new AdmExecutionLogEntry(ComHresult.FromWin32(ComHresult.ERROR_ACCESS_DENIED), MessageType.Error, Strings.ErrorNotAllowedToCancelRequest, this.Name));
                 return;
             }
 
@@ -1881,7 +1881,7 @@ namespace Daldalio.Adaxes.ApprovalRequests
             if (action == null)
             {
                 command.State = OPERATION_STATE_ENUM.EXEC_FAILED;
-                command.ExecutionLog.Add(new AdmExecutionLogEntry(ComHresult.FromWin32(ComHresult.ERROR_ACCESS_DENIED), MessageType.ERROR, Strings.AccessDenied, this.Name));
+                command.ExecutionLog.Add(new AdmExecutionLogEntry(ComHresult.FromWin32(ComHresult.ERROR_ACCESS_DENIED), MessageType.Error, Strings.AccessDenied, this.Name));
                 return;
             }
 
@@ -1889,7 +1889,7 @@ namespace Daldalio.Adaxes.ApprovalRequests
             if (!modifir.CanApplyModifications(action.Modifications, command.ClientContext))
             {
                 command.State = OPERATION_STATE_ENUM.EXEC_FAILED;
-                command.ExecutionLog.Add(new AdmExecutionLogEntry(ComHresult.FromWin32(ComHresult.ERROR_ACCESS_DENIED), MessageType.ERROR, Strings.AccessDenied, this.Name));
+                command.ExecutionLog.Add(new AdmExecutionLogEntry(ComHresult.FromWin32(ComHresult.ERROR_ACCESS_DENIED), MessageType.Error, Strings.AccessDenied, this.Name));
                 return;
             }
         }
@@ -1947,7 +1947,7 @@ namespace Daldalio.Adaxes.ApprovalRequests
             {
                 Adsi.Exceptions.DirectoryComException exception = new ComExceptionBuilder(ComHresult.FromWin32(ComHresult.ERROR_ACCESS_DENIED), null).CreateException();
                 command.State = OPERATION_STATE_ENUM.EXEC_FAILED;
-                command.ExecutionLog.Add(new AdmExecutionLogEntry(exception.ErrorCode, MessageType.ERROR, exception.Message, this.Name));
+                command.ExecutionLog.Add(new AdmExecutionLogEntry(exception.ErrorCode, MessageType.Error, exception.Message, this.Name));
             }
         }
 
@@ -3884,14 +3884,14 @@ namespace Daldalio.Adaxes.ApprovalRequests
 
             private static string BuildMessage(NotificationLogEntry logEntry, int depth, bool html)
             {
-                if (logEntry.Type == MessageType.ERROR)
+                if (logEntry.Type == MessageType.Error)
                 {
                     // Top-level errors carry no [Error] prefix, since the section title already
                     // says so; nested ones are flagged.
                     bool addErrorFlag = depth != 0;
                     return BuildMessage(BuildErrorMessage(logEntry, html, addErrorFlag), depth, html);
                 }
-                else if (logEntry.Type == MessageType.WARNING)
+                else if (logEntry.Type == MessageType.Warning)
                 {
                     return BuildMessage(BuildWarningMessage(logEntry, html), depth, html);
                 }

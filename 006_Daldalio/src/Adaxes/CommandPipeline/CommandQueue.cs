@@ -957,7 +957,7 @@ namespace Daldalio.Adaxes.CommandPipeline
                     }
 
                     ((IADs)((IADsContainer)containerToMove).CopyHere(commandObject.ADsPath, null)).SetInfo();
-                    commandObject.DeleteObject(ADM_DELETEOBJECTFLAGS_ENUM.ADM_DELETEOBJ_NO_SECURITY_CLEANUP);
+                    commandObject.DeleteObject(ADM_DELETEOBJECTFLAGS_ENUM.ADM_DELETEOBJECTFLAGS_SUBTREE);
                 }
 
                 // Commands are removed from the cache and unsubscribed only after their objects
@@ -1005,7 +1005,7 @@ namespace Daldalio.Adaxes.CommandPipeline
                         enqueuedCommands.Add(command.Id, command);
                     }
                     SubscribeQueueToCommandEvents(command);
-                    commandObject.DeleteObject(ADM_DELETEOBJECTFLAGS_ENUM.ADM_DELETEOBJ_NO_SECURITY_CLEANUP);
+                    commandObject.DeleteObject(ADM_DELETEOBJECTFLAGS_ENUM.ADM_DELETEOBJECTFLAGS_SUBTREE);
                 }
             }
         }

@@ -198,7 +198,7 @@ namespace Daldalio.Adaxes.CommandPipeline
                     try
                     {
                         IADsDeleteOps deleteOps = (IADsDeleteOps)AdmObjectBinder.BindToObject(searchResult);
-                        deleteOps.DeleteObject(ADM_DELETEOBJECTFLAGS_ENUM.DELOBJ_RESTORE_INFO_OPTIONAL);
+                        deleteOps.DeleteObject(ADM_DELETEOBJECTFLAGS_ENUM.ADM_DELETEOBJECTFLAGS_SUBTREE);
                     }
                     catch (System.Runtime.InteropServices.COMException)
                     {
@@ -261,7 +261,7 @@ namespace Daldalio.Adaxes.CommandPipeline
             try
             {
                 IADsDeleteOps deleteOps = (IADsDeleteOps)AdmObjectBinder.BindToObject(commandObjectPath);
-                deleteOps.DeleteObject(ADM_DELETEOBJECTFLAGS_ENUM.DELOBJ_RESTORE_INFO_OPTIONAL);
+                deleteOps.DeleteObject(ADM_DELETEOBJECTFLAGS_ENUM.ADM_DELETEOBJECTFLAGS_SUBTREE);
             }
             catch (System.Runtime.InteropServices.COMException comException)
             {

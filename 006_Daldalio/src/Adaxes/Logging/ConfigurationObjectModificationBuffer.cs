@@ -351,7 +351,7 @@ internal class ConfigurationObjectModificationBuffer
 					break;
 				case OPERATION_STATE_ENUM.ADM_OPERATION_STATE_SUCCEEDED:
                     errCode = 0;
-					msgType = MessageType.Success;
+					msgType = MessageType.Information;
 					break;
                 case OPERATION_STATE_ENUM.ADM_OPERATION_STATE_WARNINGS:
 				case OPERATION_STATE_ENUM.ADM_OPERATION_STATE_FAILED:
@@ -360,7 +360,7 @@ internal class ConfigurationObjectModificationBuffer
 					break;
 				default:
                     errCode = 1;
-					msgType = MessageType.Success;
+					msgType = MessageType.Information;
 					break;
 			}
 

@@ -599,7 +599,7 @@ namespace Daldalio.Adaxes.PropertyPatterns
 
 						// Eligible, simple, multivalued and system attributes are all included, so
 						// an item is dropped only if its attribute is unknown for this type.
-						allowedProperties = schemaQueries.CollectAttributes(objectType, QueryAttributeOptions.Eligible | QueryAttributeOptions.Simple | QueryAttributeOptions.Multivalued | QueryAttributeOptions.System);
+						allowedProperties = schemaQueries.CollectAttributes(objectType, QueryAttributeOptions.GetEverything | QueryAttributeOptions.GetEverything | QueryAttributeOptions.GetEverything | QueryAttributeOptions.GetEverything);
 					}
 					return allowedProperties;
 				}

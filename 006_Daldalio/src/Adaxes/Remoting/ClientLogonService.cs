@@ -66,7 +66,7 @@ namespace Daldalio.Adaxes.Remoting
 			{
 				// An unknown name is reported with the same reason as a wrong password, so callers
 				// cannot tell which one failed.
-				throw new LogonFailureException(LogonFailureReason.UsernameDoesNotExistOrWrongPassword);
+				throw new LogonFailureException(LogonFailureReason.InvalidCredentials);
 			}
 			catch (LogonFailureException)
 			{
@@ -180,12 +180,12 @@ namespace Daldalio.Adaxes.Remoting
 				// same account, so both get the same failure reason.
 				if (entry == null)
 				{
-					throw new LogonFailureException(LogonFailureReason.SIDModifiedOrAccountDeleted);
+					throw new LogonFailureException(LogonFailureReason.InvalidCredentials);
 				}
 
 				if (!entry.Attributes.Contains("objectSid") || entry.Attributes["objectSid"].Count == 0)
 				{
-					throw new LogonFailureException(LogonFailureReason.SIDModifiedOrAccountDeleted);
+					throw new LogonFailureException(LogonFailureReason.InvalidCredentials);
 				}
 
 				Sid objectSid = new Sid(

@@ -218,7 +218,7 @@ public class AdmReportCategory : AdmGroup, IAdmReportCategory
         {
             var delItem = (IADsDeleteOps)AdmObjectBinder.BindToObject(aceContainer);
             // Each matching permission is deleted without its own log entry.
-            delItem.DeleteObject(ADM_DELETEOBJECTFLAGS_ENUM.ADM_DELETEOBJECTFLAGS_NOLOGGING);
+            delItem.DeleteObject(ADM_DELETEOBJECTFLAGS_ENUM.ADM_DELETEOBJECTFLAGS_SUBTREE);
         }
     }
 

@@ -286,7 +286,7 @@ namespace Daldalio.Adaxes.Reports
                     try
                     {
                         ((IADsDeleteOps)nonPipelinedAdmObject).DeleteObject(
-                            ADM_DELETEOBJECTFLAGS_ENUM.ADM_DELETE_Server);
+                            ADM_DELETEOBJECTFLAGS_ENUM.ADM_DELETEOBJECTFLAGS_SUBTREE);
                     }
                     catch (System.Exception)
                     {
@@ -306,7 +306,7 @@ namespace Daldalio.Adaxes.Reports
                 try
                 {
                     ((IADsDeleteOps)nonPipelinedAdmObject).DeleteObject(
-                        ADM_DELETEOBJECTFLAGS_ENUM.ADM_DELETE_Server);
+                        ADM_DELETEOBJECTFLAGS_ENUM.ADM_DELETEOBJECTFLAGS_SUBTREE);
                 }
                 catch (System.Exception)
                 {

@@ -604,7 +604,7 @@ namespace Daldalio.Adaxes.Reports
             {
                 try
                 {
-                    ((IADsDeleteOps)conditionSet).DeleteObject(ADM_DELETEOBJECTFLAGS_ENUM.ADM_DELETEOBJECTFLAG_SubTree);
+                    ((IADsDeleteOps)conditionSet).DeleteObject(ADM_DELETEOBJECTFLAGS_ENUM.ADM_DELETEOBJECTFLAGS_SUBTREE);
                 }
                 catch (Exception)
                 {

@@ -537,7 +537,7 @@ namespace Daldalio.Adaxes.Reports
             {
                 try
                 {
-                    ((IADsDeleteOps)condition).DeleteObject(ADM_DELETEOBJECTFLAGS_ENUM.ADM_DELETEOBJECT_PREVENTDELETEINPIPELINE);
+                    ((IADsDeleteOps)condition).DeleteObject(ADM_DELETEOBJECTFLAGS_ENUM.ADM_DELETEOBJECTFLAGS_SUBTREE);
                 }
                 catch (Exception)
                 {

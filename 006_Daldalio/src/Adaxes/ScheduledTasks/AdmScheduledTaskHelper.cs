@@ -215,7 +215,7 @@ namespace Daldalio.Adaxes.ScheduledTasks
                 taskName, 
                 taskAccessToken,
                 "localhost",
-                ADS_AUTHENTICATION_ENUM.ADS_AUTHENTICATION_DEFAULT,
+                ADS_AUTHENTICATION_ENUM.ADS_SECURE_AUTHENTICATION,
                 TimeZoneInfo.Local);
         }
 
@@ -283,7 +283,7 @@ namespace Daldalio.Adaxes.ScheduledTasks
                 AdsiHelper.GetAttributeValue(taskObj, "adm-SchedulePeriodType", ADM_RECURRENCEPATTERNTYPE_ENUM.ADM_RECURRENCEPATTERNTYPE_NONE) ==
                 ADM_RECURRENCEPATTERNTYPE_ENUM.ADM_RECURRENCEPATTERNTYPE_ONCE)
             {
-                ((IADsDeleteOps)scheduledTask).DeleteObject(ADM_DELETEOBJECTFLAGS_ENUM.ADM_FLAG_RECURSIVE);
+                ((IADsDeleteOps)scheduledTask).DeleteObject(ADM_DELETEOBJECTFLAGS_ENUM.ADM_DELETEOBJECTFLAGS_SUBTREE);
 
                 Logger.Log(1003, scheduledTaskName);
             }

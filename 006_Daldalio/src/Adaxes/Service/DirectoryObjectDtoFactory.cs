@@ -113,7 +113,7 @@ public class DirectoryObjectDtoFactory : IDirectoryObjectDtoFactory
 		Guid guid = searchResult.GetObjectGuid() ?? Guid.Empty;
 
 		Directory.DirectoryType directoryType =
-			GetValue(searchResult, "adm-DirectoryType", Directory.DirectoryType.Ad);
+			GetValue(searchResult, "adm-DirectoryType", Directory.DirectoryType.OnPremise);
 
 		DirectoryObjectDto? result = null;
 		string[] objectClasses = searchResult.GetPropertyValues<string>("objectClass") ?? [objectType];
@@ -214,7 +214,7 @@ public class DirectoryObjectDtoFactory : IDirectoryObjectDtoFactory
 		// Groups from the cloud directory carry no groupType value: scope is always Global and the
 		// type comes from the security-enabled flag. Directory groups take type and scope from
 		// groupType bits, and bit 0x1 marks a system group.
-		if (directoryType == Directory.DirectoryType.Azure)
+		if (directoryType == Directory.DirectoryType.AzureAD)
 		{
 			groupType = GetValue<bool>(searchResult, "adm-AzureSecurityEnabled")
 				? DirectoryGroupType.Security : DirectoryGroupType.Distribution;

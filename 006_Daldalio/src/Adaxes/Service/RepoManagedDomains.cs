@@ -176,7 +176,7 @@ internal partial class RepoManagedDomains : RepoConfigObjects<ManagedDomainDto, 
 		}
 		return ExecuteOperation(delegate
 		{
-			((IADsDeleteOps)admObj).DeleteObject(ADM_DELETEOBJECTFLAGS_ENUM.ADM_DELETEOBJ_DOMAIN_REMOVE);
+			((IADsDeleteOps)admObj).DeleteObject(ADM_DELETEOBJECTFLAGS_ENUM.ADM_DELETEOBJECTFLAGS_SUBTREE);
 		}, admObj, () => GetDomainActualDN(admObj));
 	}
 
@@ -315,7 +315,7 @@ internal partial class RepoManagedDomains : RepoConfigObjects<ManagedDomainDto, 
 			}
 			if (forCreation)
 			{
-				((IAdmManagedDomain)azureAdmDomain).DomainType = DirectoryType.Entra;
+				((IAdmManagedDomain)azureAdmDomain).DomainType = DirectoryType.AzureAD;
 				if (azureConfig.AppCredentials == null || !ApplyCredentials(azureAdmDomain, azureConfig.AppCredentials, azureConfig.Cloud))
 				{
 					((IADs)azureAdmDomain).SetInfo();
@@ -400,7 +400,7 @@ internal partial class RepoManagedDomains : RepoConfigObjects<ManagedDomainDto, 
 			{
 				return false;
 			}
-			AzureAppDomainCredential credential = (AzureAppDomainCredential)(object)DomainCredentialManager.Instance.GetDomainCredential(appCredential.Id.Value, DirectoryType.Entra);
+			AzureAppDomainCredential credential = (AzureAppDomainCredential)(object)DomainCredentialManager.Instance.GetDomainCredential(appCredential.Id.Value, DirectoryType.AzureAD);
 			if (credential == null)
 			{
 				// An unknown or expired stored credential id is rejected instead of leaving the
@@ -457,7 +457,7 @@ internal partial class RepoManagedDomains : RepoConfigObjects<ManagedDomainDto, 
 
 		public ManagedDomainConfigDto BuildConfig()
 		{
-			if (admDomain.DomainType == DirectoryType.Entra)
+			if (admDomain.DomainType == DirectoryType.AzureAD)
 			{
 				IAdmAzureManagedDomain azureAdmDomain = (IAdmAzureManagedDomain)(object)admDomain;
 				EntraDomainConfigDto azureConfig = new EntraDomainConfigDto

@@ -38,7 +38,7 @@ namespace Daldalio.Adaxes.Service
 			}
 			else
 			{
-				innerLogonSession = logonService.CreateForCurrentUser(ADS_AUTHENTICATION_ENUM.ADS_AUTHENTICATION_SECURE_SERVER);
+				innerLogonSession = logonService.CreateForCurrentUser(ADS_AUTHENTICATION_ENUM.ADS_SECURE_AUTHENTICATION);
 			}
 
 			// Every store created below shares this client context, so they all act with the

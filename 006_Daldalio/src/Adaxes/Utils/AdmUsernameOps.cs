@@ -183,11 +183,11 @@ namespace Daldalio.Adaxes.Utils
 			}
 			catch( UsernameIsAmbiguousException )
 			{
-				throw new LogonFailureException( LogonFailureReason.UnknownUserName );
+				throw new LogonFailureException( LogonFailureReason.UsernameIsAmbiguous );
 			}
 			catch( InvalidUsernameException )
 			{
-				throw new LogonFailureException( LogonFailureReason.InvalidUserName );
+				throw new LogonFailureException( LogonFailureReason.InvalidCredentials );
 			}
 
 			// The security answer is checked only when a template is given. It is checked before

@@ -445,7 +445,7 @@ namespace Daldalio.Adaxes.AccessControl
 			{
 				// Only operating domains of the Ad directory type are searched; other domains get
 				// no entry in the result.
-				if (managedDomain.Status.IsOperating && managedDomain.DirectoryType == DirectoryType.Ad)
+				if (managedDomain.Status.IsOperating && managedDomain.DirectoryType == DirectoryType.OnPremise)
 				{
 					try
 					{

@@ -41,7 +41,7 @@ namespace Daldalio.Adaxes.AccessControl.Auth
                 return new UnmanagedDomainCredentialVerifier(username);
             }
 
-            if (username.Domain.DirectoryType == DirectoryType.Entra)
+            if (username.Domain.DirectoryType == DirectoryType.AzureAD)
             {
                 // Entra domains cannot verify passwords here.
                 throw new ServiceNotSupportFeatureException(AccessControlStrings.ErrorSignInEntraNotSupported);
@@ -68,7 +68,7 @@ namespace Daldalio.Adaxes.AccessControl.Auth
             }
             if (user == null)
             {
-                throw new LogonFailureException(LogonFailureReason.UnknownUsernameOrBadPassword);
+                throw new LogonFailureException(LogonFailureReason.InvalidCredentials);
             }
 
             var answerVerifier = new SecurityAnswerVerifier(user);
@@ -97,7 +97,7 @@ namespace Daldalio.Adaxes.AccessControl.Auth
             }
             catch (LogonFailureException ex)
             {
-                if (ex.Reason == LogonFailureReason.UnknownUsernameOrBadPassword)
+                if (ex.Reason == LogonFailureReason.InvalidCredentials)
                 {
                     // After a bad-password failure the account is looked up to tell the user
                     // whether it is now locked and, if not, how many attempts remain.
@@ -105,7 +105,7 @@ namespace Daldalio.Adaxes.AccessControl.Auth
                     if (admUser != null && admUser.IsAccountLocked)
                     {
                         TimeSpan? timeLockAccount = CalculateLockAccountTimeSpan(admUser);
-                        throw new LogonFailureException(LogonFailureReason.AccountLocked, timeLockAccount);
+                        throw new LogonFailureException(LogonFailureReason.AccountLockedOut, timeLockAccount);
                     }
 
                     if (admUser != null)
@@ -115,7 +115,7 @@ namespace Daldalio.Adaxes.AccessControl.Auth
                     }
                 }
 
-                if (ex.Reason == LogonFailureReason.AccountLocked)
+                if (ex.Reason == LogonFailureReason.AccountLockedOut)
                 {
                     var admUser = this.BindToUser(null) as IAdmUser;
                     if (admUser != null)
@@ -215,7 +215,7 @@ namespace Daldalio.Adaxes.AccessControl.Auth
                 message = admException.Message;
             }
 
-            throw new LogonFailureException(LogonFailureReason.UnknownUsernameOrBadPassword, message, null);
+            throw new LogonFailureException(LogonFailureReason.InvalidCredentials, message, null);
         }
 
         private IAdmObject? BindToUser(string[]? requiredAttributes)

@@ -191,7 +191,7 @@ namespace Daldalio.Adaxes.AccessControl.Auth
                     {
                         // Objects that are not users (for example containers) are reported as an
                         // invalid username.
-                        throw new LogonFailureException(LogonFailureReason.InvalidUsername);
+                        throw new LogonFailureException(LogonFailureReason.InvalidCredentials);
                     }
 
                     // Read from the search result, not through a user bind; see the note above.
@@ -218,7 +218,7 @@ namespace Daldalio.Adaxes.AccessControl.Auth
                     {
                         // Locked accounts report the remaining lock time and whether self-service
                         // unlock is offered, so the UI can suggest unlocking.
-                        throw new LogonFailureException(LogonFailureReason.AccountLocked,
+                        throw new LogonFailureException(LogonFailureReason.AccountLockedOut,
                             new LockedAccountErrorData()
                             {
                                 TimeLeft = CredentialVerifier.CalculateLockAccountTimeSpan(user),
@@ -244,9 +244,9 @@ namespace Daldalio.Adaxes.AccessControl.Auth
                 // only used for the access check below.
                 IClientLogonSession logonSession = verifier.Username.Domain != null
                     ? Parent.ClientLogonService.CreateFor(verifier.Username,
-                        ADS_AUTHENTICATION_ENUM.ADS_AUTHENTICATION_ENUM_DEFAULT)
+                        ADS_AUTHENTICATION_ENUM.ADS_SECURE_AUTHENTICATION)
                     : Parent.ClientLogonService.CreateForUnmanagedDomainAccount(
-                        verifier.Username, null, ADS_AUTHENTICATION_ENUM.ADS_AUTHENTICATION_ENUM_DEFAULT);
+                        verifier.Username, null, ADS_AUTHENTICATION_ENUM.ADS_SECURE_AUTHENTICATION);
 
                 // The access check here is not recorded as a failed attempt. SetUsernameAsync
                 // counts the exception.
@@ -374,9 +374,9 @@ namespace Daldalio.Adaxes.AccessControl.Auth
                             throw;
                         }
                         // Add data to LockAccount exception
-                        if (e.Reason == LogonFailureReason.AccountLocked)
+                        if (e.Reason == LogonFailureReason.AccountLockedOut)
                         {
-                            throw new LogonFailureException(LogonFailureReason.AccountLocked,
+                            throw new LogonFailureException(LogonFailureReason.AccountLockedOut,
                                 new LockedAccountErrorData()
                                 {
                                     TimeLeft = e.AdditionalInfo as TimeSpan?,
@@ -673,14 +673,14 @@ namespace Daldalio.Adaxes.AccessControl.Auth
                 if (verifier.Username.Domain != null)
                 {
                     return Parent.ClientLogonService.CreateFor(verifier.Username,
-                        ADS_AUTHENTICATION_ENUM.ADS_AUTHENTICATION_ENUM_DEFAULT);
+                        ADS_AUTHENTICATION_ENUM.ADS_SECURE_AUTHENTICATION);
                 }
                 // Accounts outside managed domains need the stored password for their session.
                 // Calling this before a password is verified dereferences null.
                 return Parent.ClientLogonService.CreateForUnmanagedDomainAccount(
                     verifier.Username,
                     pwdVerification.Password,
-                    ADS_AUTHENTICATION_ENUM.ADS_AUTHENTICATION_ENUM_DEFAULT);
+                    ADS_AUTHENTICATION_ENUM.ADS_SECURE_AUTHENTICATION);
             }
 
             private static SelfServiceOperations DetermineSelfServiceOperations(AuthConfigurationProvider configProvider, ResolvedUsername username)
@@ -730,7 +730,7 @@ namespace Daldalio.Adaxes.AccessControl.Auth
                 if (canNotChangePassword &&
                     ((msUserAccountControlComputed & ADS_USER_FLAG_ENUM.ADS_UF_PASSWORD_EXPIRED) != 0))
                 {
-                    throw new LogonFailureException(LogonFailureReason.InvalidUsernameOrPassword, Strings.ErrorNotAllowedToChangePwd, null);
+                    throw new LogonFailureException(LogonFailureReason.InvalidCredentials, Strings.ErrorNotAllowedToChangePwd, null);
                 }
 
                 IADsLargeInteger pwdLastSet = obj.GetAttributeValue<IADsLargeInteger>("pwdLastSet", null, false);
@@ -858,7 +858,7 @@ namespace Daldalio.Adaxes.AccessControl.Auth
                 userInfo = new UserInfo(username);
 
                 IClientLogonSession logonSession = Parent.ClientLogonService.CreateFor(
-                    username, ADS_AUTHENTICATION_ENUM.ADS_AUTHENTICATION_ENUM_DEFAULT);
+                    username, ADS_AUTHENTICATION_ENUM.ADS_SECURE_AUTHENTICATION);
 
                 // The access check happens when the username is set, before any token is supplied.
                 if (!Parent.CanSignIn(logonSession, Parent.ConfigProvider.AdmObject))
@@ -952,7 +952,7 @@ namespace Daldalio.Adaxes.AccessControl.Auth
                     if (string.IsNullOrEmpty(validationResult.UserId) ||
                         !StringComparer.OrdinalIgnoreCase.Equals(validationResult.UserId, userInfo.AzureObjectId))
                     {
-                        throw new LogonFailureException(LogonFailureReason.InvalidUsernameOrPassword,
+                        throw new LogonFailureException(LogonFailureReason.InvalidCredentials,
                             AccessControlStrings.ErrorIdTokenDifferentUser, null);
                     }
 
@@ -986,7 +986,7 @@ namespace Daldalio.Adaxes.AccessControl.Auth
             {
                 // A new session is created on every call rather than cached.
                 return Parent.ClientLogonService.CreateFor(
-                    userInfo.Username, ADS_AUTHENTICATION_ENUM.ADS_AUTHENTICATION_ENUM_DEFAULT);
+                    userInfo.Username, ADS_AUTHENTICATION_ENUM.ADS_SECURE_AUTHENTICATION);
             }
 
             public override DateTime? GetPasswordVerifiedAtUtc()

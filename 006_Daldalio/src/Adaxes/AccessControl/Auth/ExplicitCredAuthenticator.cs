@@ -458,11 +458,11 @@ namespace Daldalio.Adaxes.AccessControl.Auth
                 {
                     // Username resolution errors are mapped to LogonFailureException so callers
                     // see one exception type for sign-in failures.
-                    throw new LogonFailureException(LogonFailureReason.AmbiguousUsername);
+                    throw new LogonFailureException(LogonFailureReason.UsernameIsAmbiguous);
                 }
                 catch (InvalidUsernameException)
                 {
-                    throw new LogonFailureException(LogonFailureReason.InvalidUsername);
+                    throw new LogonFailureException(LogonFailureReason.InvalidCredentials);
                 }
 
                 try
@@ -493,7 +493,7 @@ namespace Daldalio.Adaxes.AccessControl.Auth
                         if (verifier.Username.Domain == null)
                         {
                             // Only domain-based accounts are supported for the password expiration scenario
-                            throw new LogonFailureException(LogonFailureReason.InvalidUsernameOrPassword, e.Message);
+                            throw new LogonFailureException(LogonFailureReason.InvalidCredentials, e.Message);
                         }
                         AuthenticationChangePasswordReason changePasswordReason = e.Reason == LogonFailureReason.PasswordExpired
                             ? AuthenticationChangePasswordReason.Expired

@@ -441,13 +441,13 @@ namespace Daldalio.Adaxes.AccessControl.Auth
 				{
 					translatedName = resolver.Translate(
 							PrincipalCracker.ToNetbiosName(usernameCracker.Username, usernameCracker.Domain),
-							ObjectNameType.NetbiosUserPrincipal, ObjectNameType.NetbiosUserPrincipal);
+							ObjectNameType.NT4, ObjectNameType.NT4);
 				}
 				else
 				{
 					translatedName = resolver.Translate(
 							PrincipalCracker.ToKerberosStyleName(usernameCracker.Username, usernameCracker.Domain),
-							ObjectNameType.CanonicalUserPrincipal, ObjectNameType.NetbiosUserPrincipal);
+							ObjectNameType.UserPrincipalName, ObjectNameType.NT4);
 				}
 				var netbiosPrincipal = new PrincipalCracker(translatedName);
 				// The translator may answer with a trusted domain's name, so the managed domains
@@ -471,7 +471,7 @@ namespace Daldalio.Adaxes.AccessControl.Auth
 					}
 				}
 
-				var dn = resolver.Translate(translatedName, ObjectNameType.NetbiosUserPrincipal, ObjectNameType.DistinguishedName);
+				var dn = resolver.Translate(translatedName, ObjectNameType.NT4, ObjectNameType.Rfc1779);
 				var domainNameFromDn = Transform.ExtractDomainNameFromDN(new DN(dn));
 				if (ManagedDomainServices.TryGetManagedDomain(domainNameFromDn, out var domain2)
 					&& domain2.DirectoryType == DirectoryType.OnPremise && domain2.Status.IsOperating)
@@ -481,7 +481,7 @@ namespace Daldalio.Adaxes.AccessControl.Auth
 				var unmanagedAccountDnGuid = new UnmanagedAccountInfo
 				{
 					DN = dn,
-					ObjectGuid = Guid.Parse(resolver.Translate(originalUsername, ObjectNameType.Unknown, ObjectNameType.UniqueIdentifier))
+					ObjectGuid = Guid.Parse(resolver.Translate(originalUsername, ObjectNameType.Unknown, ObjectNameType.Guid))
 				};
 				return new ResolvedUsername(originalUsername, PrincipalCracker.ToKerberosStyleName(netbiosPrincipal.Username, domainNameFromDn), null)
 				{
@@ -503,11 +503,11 @@ namespace Daldalio.Adaxes.AccessControl.Auth
 				// reaches only accounts visible from there.
 				var resolver = new ObjectNameTranslator(AdaxesEnvironment.CurrentDomain, null);
 
-				var principalName = resolver.Translate(username, ObjectNameType.Unknown, ObjectNameType.NetbiosUserPrincipal);
+				var principalName = resolver.Translate(username, ObjectNameType.Unknown, ObjectNameType.NT4);
 				var dnGuid = new UnmanagedAccountInfo
 				{
-					DN = resolver.Translate(username, ObjectNameType.Unknown, ObjectNameType.DistinguishedName),
-					ObjectGuid = Guid.Parse(resolver.Translate(username, ObjectNameType.Unknown, ObjectNameType.UniqueIdentifier))
+					DN = resolver.Translate(username, ObjectNameType.Unknown, ObjectNameType.Rfc1779),
+					ObjectGuid = Guid.Parse(resolver.Translate(username, ObjectNameType.Unknown, ObjectNameType.Guid))
 				};
 
 				var principal = new PrincipalCracker(principalName);

@@ -438,7 +438,7 @@ namespace Daldalio.Adaxes.Adsi.Exchange
         public static void ResetObjectProperties(IAdmObject obj, IEnumerable<string> propsToReset, HashSet<string> keepProps)
         {
             ISet<string> classAttrs = ServiceDirectorySchemaProvider.Schema.GetQueries(obj.ObjectInfo.GetServerInfo().ForestName).
-                CollectAttributes(((IADs)obj).Class, QueryAttributeOptions.Default);
+                CollectAttributes(((IADs)obj).Class, QueryAttributeOptions.GetEverything);
 
             foreach (string attrName in propsToReset)
             {

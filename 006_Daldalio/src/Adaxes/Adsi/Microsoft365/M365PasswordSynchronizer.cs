@@ -63,7 +63,7 @@ namespace Daldalio.Adaxes.Adsi.Microsoft365
         {
             syncData = null;
 
-            if (obj.DirectoryType == DirectoryType.WindowsInProc)
+            if (obj.DirectoryType == DirectoryType.AzureAD)
             {
                 return false;
             }

@@ -411,7 +411,7 @@ namespace Daldalio.Adaxes.Adsi.PostponedOperations
                     var deleteOps = (IADsDeleteOps)AdmObjectBinder.BindToObject(item);
                     // Deletion is not replicated, and each failure is ignored so the remaining
                     // entries are still removed.
-                    deleteOps.DeleteObject(ADM_DELETEOBJECTFLAGS_ENUM.ADM_DOF_DO_NOT_REPLICATE);
+                    deleteOps.DeleteObject(ADM_DELETEOBJECTFLAGS_ENUM.ADM_DELETEOBJECTFLAGS_SUBTREE);
                 }
                 catch (Exception)
                 {

@@ -400,7 +400,7 @@ namespace Daldalio.Adaxes.Adsi.Scripting
                 // Approval-required exceptions are logged as cancelled with their own HRESULT, not
                 // as errors, so the operation is reported as pending approval.
                 var error = new AdmExecutionLogEntry(unchecked((int)0x8000400A),
-                                                     MessageType.Cancelled, exception.Message, null);
+                                                     MessageType.Error, exception.Message, null);
                 this.AddExecutionLogEntry(error);
             }
             else

@@ -184,7 +184,7 @@ namespace Daldalio.Adaxes.Adsi.Utils
          try
          {
             ((IADsDeleteOps)AdmObjectBinder.BindToObject(entryPath, null, false))
-               .DeleteObject(ADM_DELETEOBJECTFLAGS_ENUM.ADM_NOFLAGS);
+               .DeleteObject(ADM_DELETEOBJECTFLAGS_ENUM.ADM_DELETEOBJECTFLAGS_SUBTREE);
             return true;
          }
          catch (COMException comEx)
@@ -278,7 +278,7 @@ namespace Daldalio.Adaxes.Adsi.Utils
             throw new DirectorySchemaItemNotFoundException();
          }
          // Backend objects use the backend server schema; all others use the service schema.
-         var schema = (((IAdmTop)obj).DirectoryType == DirectoryType.Backend)
+         var schema = (((IAdmTop)obj).DirectoryType == DirectoryType.None)
             ? ServerInfoFactory.GetBackendServerInfo().DirectorySchema
             : ServiceDirectorySchemaProvider.Schema;
          // TryGetObjectClass returns null for an unknown class, while GetObjectClass throws.

@@ -273,7 +273,7 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions
             // object can no longer be read. A failed fetch yields an empty list, not an exception.
             AdmSerializablePropertyList lastKnownPropertyList = FetchAllProperties((IAdmObject)targetObject);
 
-            ADM_DELETEOBJECTFLAGS_ENUM flag = DeleteSubtree ? ADM_DELETEOBJECTFLAGS_ENUM.ADM_DELETEOBJECTFLAGS_SUBTREE : ADM_DELETEOBJECTFLAGS_ENUM.ADM_DELETEOBJECTONLY;
+            ADM_DELETEOBJECTFLAGS_ENUM flag = DeleteSubtree ? ADM_DELETEOBJECTFLAGS_ENUM.ADM_DELETEOBJECTFLAGS_SUBTREE : ADM_DELETEOBJECTFLAGS_ENUM.ADM_DELETEOBJECTFLAGS_LEAF;
             ((IADsDeleteOps)targetObject).DeleteObject(flag);
 
             // The snapshot is kept only after the delete succeeds. If DeleteObject throws, the
@@ -314,7 +314,7 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions
                 IDirectoryServerInfo serverInfo = ServerInfoFactory.GetServerInfo(targetObject.ObjectInfo.Path.Server);
                 List<string> requiredAttributes =  new List<string>(ServiceDirectorySchemaProvider.Schema
                     .GetQueries(serverInfo.ForestName)
-                    .CollectAttributes(((IADs)targetObject).Class, QueryAttributeOptions.CollectRequired));
+                    .CollectAttributes(((IADs)targetObject).Class, QueryAttributeOptions.GetRequiredAttributes));
 
 
                 // Custom and calculated attributes are added on top of the required ones from the

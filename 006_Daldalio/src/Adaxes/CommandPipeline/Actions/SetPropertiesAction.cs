@@ -1139,7 +1139,7 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions
 					if (action.propertyList == null)
 						return null;
 
-					if (((IAdmTop)targetObject).DirectoryType == Directory.DirectoryType.ServiceDirectory &&
+					if (((IAdmTop)targetObject).DirectoryType == Directory.DirectoryType.OnPremise &&
 						Adsi.Utils.CountryPropertyHelper.IsCountrySpecificProperty(propertyName))
 					{
 						return this.GetPropertyValueForCountrySpecificProperty(propertyName);
@@ -1306,7 +1306,7 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions
 					// Countries work specially for defaultRetriever. It can retrieve corresponding country code/name
 					// from the directory object itself because there is a special directory property 'c' existing which represent English name of the country.
 
-					if (((IAdmTop)targetObject).DirectoryType == Directory.DirectoryType.ServiceDirectory &&
+					if (((IAdmTop)targetObject).DirectoryType == Directory.DirectoryType.OnPremise &&
 						Adsi.Utils.CountryPropertyHelper.IsCountrySpecificProperty(propertyName))
 					{
 						return GetPropertyValueForCountrySpecificProperty(propertyName);

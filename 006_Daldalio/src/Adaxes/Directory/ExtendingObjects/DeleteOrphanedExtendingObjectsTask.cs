@@ -250,7 +250,7 @@ namespace Daldalio.Adaxes.Directory.ExtendingObjects
                 if (isDeletionTimeReached)
                 {
                     // A due record is deleted outright and not saved.
-                    admObject.DeleteObject(ADM_DELETEOBJECTFLAGS_ENUM.ADM_DELETEOBJECT_IGNORE_SUBTREE);
+                    admObject.DeleteObject(ADM_DELETEOBJECTFLAGS_ENUM.ADM_DELETEOBJECTFLAGS_LEAF);
                     continue;
                 }
 

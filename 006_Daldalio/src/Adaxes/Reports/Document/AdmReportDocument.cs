@@ -740,18 +740,18 @@ namespace Daldalio.Adaxes.Reports.Document
 				"{0} - {1}", reportTitle, typeText);
 
 			AdmExecutionLogEntry generationLog = new AdmExecutionLogEntry(0,
-				MessageType.Info,
+				MessageType.Information,
 				generationLogTitle,
 				string.Empty);
 
 			if (hasDataRetrievalLog) {
 				AddLogEntries(items.DataRetrievalLog, generationLog.SubEntries,
-					MessageType.Info, ReportStrings.DataRetrievalLog);
+					MessageType.Information, ReportStrings.DataRetrievalLog);
 			}
 
 			if (hasChartLog) {
 				AddLogEntries(chartLog, generationLog.SubEntries,
-					MessageType.Info, ReportStrings.ChartBuildLog);
+					MessageType.Information, ReportStrings.ChartBuildLog);
 			}
 
 			// The root entry takes the most severe type found among its direct sub-entries. These

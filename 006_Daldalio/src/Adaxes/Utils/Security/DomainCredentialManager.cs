@@ -113,7 +113,7 @@ namespace Daldalio.Adaxes.Utils.Security
 
 				// Leaves the loop without cleaning up if the service shuts down before domains
 				// finish loading, so this pool thread does not spin forever.
-				if (ServiceStatusObservable.GetServiceStatus() == Interop.Adsi.ADM_SERVICE_STATUS_ENUM.ADM_SERVICE_STATUS_SHUTDOWN)
+				if (ServiceStatusObservable.GetServiceStatus() == Interop.Adsi.ADM_SERVICE_STATUS_ENUM.ADM_SERVICE_STATUS_SHUTINGDOWN)
 					return;
 			}
 

@@ -172,7 +172,7 @@ namespace Daldalio.Adaxes.Utils.Security
       private static AppSecretSnapshot[] CollectCurrentSecretsSnapshot()
       {
           var snapshot = new HashSet<AppSecretSnapshot>();
-          foreach (var managedDomain in ManagedDomainServices.GetManagedDomains(DirectoryType.AzureBeta).Where(d => d.Status.IsOperating))
+          foreach (var managedDomain in ManagedDomainServices.GetManagedDomains(DirectoryType.AzureAD).Where(d => d.Status.IsOperating))
           {
               var domainCredential = (AzureAppDomainCredential)managedDomain.GetCredential(false);
               
@@ -228,7 +228,7 @@ namespace Daldalio.Adaxes.Utils.Security
       {
           // Only an Entra domain that becomes operational triggers a rerun. A domain that stops
           // operating is picked up at the next scheduled check.
-          if (e.ManagedDomain.DirectoryType != DirectoryType.AzureBeta || !e.NewStatus.IsOperating)
+          if (e.ManagedDomain.DirectoryType != DirectoryType.AzureAD || !e.NewStatus.IsOperating)
           {
               return;
           }
@@ -238,7 +238,7 @@ namespace Daldalio.Adaxes.Utils.Security
 
       private void OnManagedDomainRegistration(object sender, ManagedDomainRegistrationEventArgs e)
       {
-          if (e.ManagedDomain.DirectoryType != DirectoryType.AzureBeta)
+          if (e.ManagedDomain.DirectoryType != DirectoryType.AzureAD)
           {
               return;
           }
@@ -397,7 +397,7 @@ namespace Daldalio.Adaxes.Utils.Security
 
           private async Task CollectExpirationInfoInDomains(Dictionary<AppSecretId, AppSecretExpirationInfo> result, CancellationToken cancellationToken)
           {
-              var domains = ManagedDomainServices.GetManagedDomains(DirectoryType.AzureBeta).Where(d => d.Status.IsOperating);
+              var domains = ManagedDomainServices.GetManagedDomains(DirectoryType.AzureAD).Where(d => d.Status.IsOperating);
               foreach (var domain in domains)
               {
                   var domainCredential = (AzureAppDomainCredential)domain.GetCredential(false);

@@ -193,7 +193,7 @@ namespace Daldalio.Adaxes.Utils.Security
 
 			// сервис мог стать отключенным во время ожидания мастер-ключа; проверяем
 			// если сервис остановлен, таймеры не запускаем - при его старте они будут пересозданы во вызване Init
-			if( ServiceStatusObservable.GetServiceStatus() == Adsi.ADM_SERVICE_STATUS_ENUM.ADM_SERVICE_UNKNOWN )
+			if( ServiceStatusObservable.GetServiceStatus() == Adsi.ADM_SERVICE_STATUS_ENUM.ADM_SERVICE_STATUS_SHUTINGDOWN )
 			{
 				return;
 			}
@@ -631,7 +631,7 @@ namespace Daldalio.Adaxes.Utils.Security
 			}
 
 			Adsi.ADM_SERVICE_STATUS_ENUM lastServiceState =
-				ServiceStatusObservable.SetServiceStatus( Adsi.ADM_SERVICE_STATUS_ENUM.ADM_SERVICE_WAITMASTERKEY );
+				ServiceStatusObservable.SetServiceStatus( Adsi.ADM_SERVICE_STATUS_ENUM.ADM_SERVICE_STATUS_WAITINGAUTH );
 
 			try
 			{
@@ -645,7 +645,7 @@ namespace Daldalio.Adaxes.Utils.Security
 			{
 				// The status is restored only if it is still the waiting status, so a stop during
 				// the wait is not overwritten.
-				ServiceStatusObservable.SetServiceStatusIfEqual( lastServiceState, Adsi.ADM_SERVICE_STATUS_ENUM.ADM_SERVICE_WAITMASTERKEY );
+				ServiceStatusObservable.SetServiceStatusIfEqual( lastServiceState, Adsi.ADM_SERVICE_STATUS_ENUM.ADM_SERVICE_STATUS_WAITINGAUTH );
 				CancelResetStorageRequest();
 			}
 		}
@@ -663,7 +663,7 @@ namespace Daldalio.Adaxes.Utils.Security
 
 			while( true )
 			{
-				if( ServiceStatusObservable.GetServiceStatus() == Adsi.ADM_SERVICE_STATUS_ENUM.ADM_SERVICE_UNKNOWN )
+				if( ServiceStatusObservable.GetServiceStatus() == Adsi.ADM_SERVICE_STATUS_ENUM.ADM_SERVICE_STATUS_SHUTINGDOWN )
 				{
 					//Работа сервиса останавливается. Мы не смогли получить ключи шифрования, но это не проблема - инициализация сервиса будет прервана
 					return;
@@ -738,7 +738,7 @@ namespace Daldalio.Adaxes.Utils.Security
 					}
 				}
 
-				if( ServiceStatusObservable.GetServiceStatus() == Adsi.ADM_SERVICE_STATUS_ENUM.ADM_SERVICE_UNKNOWN )
+				if( ServiceStatusObservable.GetServiceStatus() == Adsi.ADM_SERVICE_STATUS_ENUM.ADM_SERVICE_STATUS_SHUTINGDOWN )
 				{
 					// работа сервиса останавливается. Мы не смогли получить ключи шифрования, но это не проблема - инициализация сервиса будет прервана
 					return;

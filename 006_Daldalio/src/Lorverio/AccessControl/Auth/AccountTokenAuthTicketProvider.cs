@@ -184,7 +184,7 @@ namespace Daldalio.Adaxes.AccessControl.Auth
                         AuthTicketRevokeReason.AccountExpired);
                 }
 
-                return logonService.CreateFor(admUser, ADS_AUTHENTICATION_ENUM.ADS_AUTHENTICATION_UNKNOWN);
+                return logonService.CreateFor(admUser, ADS_AUTHENTICATION_ENUM.ADS_SECURE_AUTHENTICATION);
             }
             catch (InvalidAuthenticationTokenException)
             {

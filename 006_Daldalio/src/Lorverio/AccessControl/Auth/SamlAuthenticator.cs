@@ -121,7 +121,7 @@ namespace Daldalio.Adaxes.AccessControl.Auth
                         {
                             ThrowIfNotFound = true
                         }),
-                        ADS_AUTHENTICATION_ENUM.ADS_AUTH_NORMAL);
+                        ADS_AUTHENTICATION_ENUM.ADS_SECURE_AUTHENTICATION);
 
                     // Assigned last, so the session is only set when every earlier step succeeded.
                     this.logonSession = logonSession;

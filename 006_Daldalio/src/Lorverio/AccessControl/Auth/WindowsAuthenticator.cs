@@ -38,7 +38,7 @@ namespace Daldalio.Adaxes.AccessControl.Auth
 
             // No password is checked on this path, which is why GetPasswordVerifiedAtUtc returns
             // null without credentials.
-            var logonSession = ClientLogonService.CreateForCurrentUser(ADS_AUTHENTICATION_ENUM.ADS_AUTH_NORMAL);
+            var logonSession = ClientLogonService.CreateForCurrentUser(ADS_AUTHENTICATION_ENUM.ADS_SECURE_AUTHENTICATION);
 
             return AuthenticateCore(
                 logonSession,

@@ -147,7 +147,7 @@ namespace Daldalio.Adaxes.Directory.Configuration
                         .Criteria(serachCriteria)
                         .Build())
                 {
-                    ((Daldalio.Adaxes.Interop.Adsi.Utils.IADsDeleteOps)Daldalio.Adaxes.Adsi.AdmObjectBinder.BindToObject(result, (ClientContext)null, false)).DeleteObject(Daldalio.Adaxes.Interop.Adsi.ADM_DELETEOBJECTFLAGS_ENUM.DOF_PSEUDO_DELETE);
+                    ((Daldalio.Adaxes.Interop.Adsi.Utils.IADsDeleteOps)Daldalio.Adaxes.Adsi.AdmObjectBinder.BindToObject(result, (ClientContext)null, false)).DeleteObject(Daldalio.Adaxes.Interop.Adsi.ADM_DELETEOBJECTFLAGS_ENUM.ADM_DELETEOBJECTFLAGS_SUBTREE);
                 }
             }
             catch (Exception e)

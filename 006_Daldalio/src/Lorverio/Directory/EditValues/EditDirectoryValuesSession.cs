@@ -4492,7 +4492,7 @@ namespace Daldalio.Adaxes.Directory.EditValues
             // permissions.
             initContext.RequiredProps = queries.CollectAttributes(
                 Object.ObjectClass.Name,
-                (QueryAttributeOptions.GetRequiredAttributes | QueryAttributeOptions.GetOptionalAttributes) | QueryAttributeOptions.EnsureSuitableForCreate);
+                (QueryAttributeOptions.GetRequiredAttributes | QueryAttributeOptions.GetOptionalAttributes) | QueryAttributeOptions.TreatRdnAsRequired);
 
             ISet<string>? suitableProps = null;
 
@@ -4635,7 +4635,7 @@ namespace Daldalio.Adaxes.Directory.EditValues
 
             var requiredProps = queries.CollectAttributes(
                 Object.ObjectClass.Name,
-                (QueryAttributeOptions.GetRequiredAttributes | QueryAttributeOptions.GetOptionalAttributes) | QueryAttributeOptions.EnsureSuitableForCreate);
+                (QueryAttributeOptions.GetRequiredAttributes | QueryAttributeOptions.GetOptionalAttributes) | QueryAttributeOptions.TreatRdnAsRequired);
 
             // Required means required by the schema for creation or marked required by a property
             // pattern. A property counts as missing only if the class allows it, it is writable on

@@ -71,7 +71,7 @@ namespace Daldalio.Adaxes.Adsi.Exchange.Configuration
 			{
 				cancellationToken.ThrowIfCancellationRequested();
 
-				if (managedForest.DirectoryType == DirectoryType.OnPremisesLdap)
+				if (managedForest.DirectoryType == DirectoryType.OnPremise)
 				{
 					OnPremiseExchangeOrganization exchangeOrganization = BuildOnPremiseOrganization((OnPremiseManagedForest)managedForest);
 

@@ -302,7 +302,7 @@ namespace Daldalio.Adaxes.Adsi.Exchange.Operations
 		{
 			string userDomain = Transform.ExtractDomainNameFromDN(user.ObjectInfo.DN);
 			ManagedDomain userManagedDomain = ManagedDomainServices.GetManagedDomain(userDomain);
-			if (userManagedDomain.DirectoryType != DirectoryType.Adsi)
+			if (userManagedDomain.DirectoryType != DirectoryType.OnPremise)
 			{
 				throw CreateCanNotCreateLinkedMailboxException(userDomain, linkedMailboxDomain);
 			}

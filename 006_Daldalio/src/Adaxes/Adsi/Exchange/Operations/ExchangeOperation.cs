@@ -84,7 +84,7 @@ namespace Daldalio.Adaxes.Adsi.Exchange.Operations
                     // E_FAIL.
                     resultCode = 1;
                     break;
-                case MessageType.Success:
+                case MessageType.Information:
                     resultCode = 0;
                     break;
                 default:

@@ -18,7 +18,7 @@ namespace Daldalio.Adaxes.Adsi.Exchange.PowerShellApi
 
 		public Exchange2010PowerShellApi() :
 			this(new OnPremisePowerShellCommandExecutorFactory(ADM_EXCHANGE_VERSION.ADM_EXCHANGE_2010),
-				new OnPremiseAdmObjectReferenceConverterFactory(ObjectNameType.Sid, ExchangeOperationCredentialProvider.Instance),
+				new OnPremiseAdmObjectReferenceConverterFactory(ObjectNameType.SidOrSidHistoryName, ExchangeOperationCredentialProvider.Instance),
 				ExchangeOperationCredentialProvider.Instance)
 		{
 		}

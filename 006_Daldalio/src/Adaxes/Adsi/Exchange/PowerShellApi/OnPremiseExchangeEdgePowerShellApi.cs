@@ -34,7 +34,7 @@ internal class OnPremiseExchangeEdgePowerShellApi : ExchangeEdgePowerShellApi
             version,
             new OnPremisePowerShellCommandExecutorFactory(version),
             new OnPremiseAdmObjectReferenceConverterFactory(
-                ObjectNameType.SamAccountName,
+                ObjectNameType.NT4,
                 ExchangeOperationCredentialProvider.Instance
             ),
             ExchangeOperationCredentialProvider.Instance,

@@ -41,26 +41,26 @@ namespace Daldalio.Adaxes.Adsi.Utils.ObjectRequirements
 					}
 					break;
 
-				case DirectoryObjectRequirementsTarget.GroupMembership:
+				case DirectoryObjectRequirementsTarget.MemberOf:
 				// Both membership directions share one implementation, which reads the target from
 				// the args.
-				case DirectoryObjectRequirementsTarget.GroupMember:
+				case DirectoryObjectRequirementsTarget.Members:
 					implementation = new DirectoryObjectRequirementsGroupMembership(admArgs);
 					break;
 
-				case DirectoryObjectRequirementsTarget.ExchangeForwardTo:
+				case DirectoryObjectRequirementsTarget.ExchangeDeliveryOptionsForwardTo:
 					implementation = new DirectoryObjectRequirementsExchangeForwardTo(admArgs);
 					break;
 
-				case DirectoryObjectRequirementsTarget.ExchangeDLManageBy:
-				case DirectoryObjectRequirementsTarget.ExchangeDLMemberOf:
-				case DirectoryObjectRequirementsTarget.ExchangeDLMember:
-				case DirectoryObjectRequirementsTarget.ExchangeMasterDBRedundancy:
-				case DirectoryObjectRequirementsTarget.ExchangeSendOnBehalfOf:
-				case DirectoryObjectRequirementsTarget.ExchangeAcceptMessagesFrom:
-				case DirectoryObjectRequirementsTarget.ExchangeRejectMessagesFrom:
-				case DirectoryObjectRequirementsTarget.ExchangeGrantSendOnBehalfOf:
-				case DirectoryObjectRequirementsTarget.ExchangeGrantSendOnBehalfTo:
+				case DirectoryObjectRequirementsTarget.ExchangeMessageApprovalModerator:
+				case DirectoryObjectRequirementsTarget.ExchangeBookingDelegatesPolicyUsers:
+				case DirectoryObjectRequirementsTarget.ExchangeCalendarPermissions:
+				case DirectoryObjectRequirementsTarget.ExchangeBookingDelegates:
+				case DirectoryObjectRequirementsTarget.ExchangeDelegationSendOnBehalf:
+				case DirectoryObjectRequirementsTarget.ExchangeDeliveryRestrictionsSender:
+				case DirectoryObjectRequirementsTarget.ExchangeMessageApprovalSender:
+				case DirectoryObjectRequirementsTarget.ExchangeDelegationSendAs:
+				case DirectoryObjectRequirementsTarget.ExchangeDelegationMailboxRights:
 					implementation = new DirectoryObjectRequirementsExchange(admArgs);
 					break;
 

@@ -172,7 +172,7 @@ namespace Daldalio.Adaxes.Adsi.Utils.ObjectRequirements
             {
                 if (!Domains.TryGetValue(domain, out var domainInfo))
                 {
-                    return DirectoryType.Unknown;
+                    return DirectoryType.None;
                 }
                 return domainInfo.DomainType;
             }

@@ -145,7 +145,7 @@ namespace Daldalio.Adaxes.Adsi.Utils.ObjectRequirements
 					// An empty or null forest name makes every domain count as a different forest,
 					// which turns on the external branch for external organizations.
 					bool sameForest = !string.IsNullOrEmpty(targetForest) && di.Forest.Equals(targetForest, StringComparison.OrdinalIgnoreCase);
-					var criteria = CreateCriteriaForDomain(di.Name, DirectoryType.Any, ADM_EXCHANGERECIPIENTLOCATION_ENUM.ADM_EXCHANGERECIPIENTLOCATION_UNAVAILABLE, sameForest);
+					var criteria = CreateCriteriaForDomain(di.Name, DirectoryType.None, ADM_EXCHANGERECIPIENTLOCATION_ENUM.ADM_EXCHANGERECIPIENTLOCATION_UNAVAILABLE, sameForest);
 					result.DomainCriteria[di.Name] = criteria;
 				}
 			}

@@ -27,12 +27,12 @@ namespace Daldalio.Adaxes.Adsi.Utils.ObjectRequirements
 		{
 			ExceptionHelper.ThrowIfNull<AdmDirectoryObjectRequirementsArgs>(args, "args");
 			// Only AddMember and AddToGroup are supported. Any other target throws.
-			if (args.Target == DirectoryObjectRequirementsTarget.AddMember)
+			if (args.Target == DirectoryObjectRequirementsTarget.Members)
 			{
 				this.type = DirectoryObjectRequirementsGroupMembership.OperationType.AddMember;
 				return;
 			}
-			if (args.Target != DirectoryObjectRequirementsTarget.AddToGroup)
+			if (args.Target != DirectoryObjectRequirementsTarget.MemberOf)
 			{
 				throw new InvalidOperationException();
 			}
@@ -42,12 +42,12 @@ namespace Daldalio.Adaxes.Adsi.Utils.ObjectRequirements
 		internal DirectoryObjectRequirementsGroupMembership(DirectoryObjectRequirementsTarget target, IAdmObject @object)
 			: base(@object)
 		{
-			if (target == DirectoryObjectRequirementsTarget.AddMember)
+			if (target == DirectoryObjectRequirementsTarget.Members)
 			{
 				this.type = DirectoryObjectRequirementsGroupMembership.OperationType.AddMember;
 				return;
 			}
-			if (target != DirectoryObjectRequirementsTarget.AddToGroup)
+			if (target != DirectoryObjectRequirementsTarget.MemberOf)
 			{
 				throw new InvalidOperationException();
 			}
@@ -283,7 +283,7 @@ namespace Daldalio.Adaxes.Adsi.Utils.ObjectRequirements
 			if (syncedOnPremObject != null)
 			{
 				AdmDirectoryObjectRequirementsArgs onPremArgs = new AdmDirectoryObjectRequirementsArgs();
-				onPremArgs.Target = DirectoryObjectRequirementsTarget.AddMember;
+				onPremArgs.Target = DirectoryObjectRequirementsTarget.Members;
 				onPremArgs.ObjectPaths = new AdsPath[] { syncedOnPremObject.ObjectInfo.Path };
 				// For a synced cloud group, the rules of its on-premises source are worked out
 				// recursively and AND-ed in. On-premises domains then only offer members that the
@@ -508,7 +508,7 @@ namespace Daldalio.Adaxes.Adsi.Utils.ObjectRequirements
 			// Lazy, so the schema is asked at most once, and only when other domains exist. The
 			// check is whether the object type carries objectSid, meaning it can be a member
 			// across domains.
-			Lazy<bool> lazy = new Lazy<bool>(() => ((IDirectorySchema)ServiceDirectorySchemaProvider.Schema).GetQueries().IsInAttributes(ObjectType, "objectSid", QueryAttributeOptions.AllObjects));
+			Lazy<bool> lazy = new Lazy<bool>(() => ((IDirectorySchema)ServiceDirectorySchemaProvider.Schema).GetQueries().IsInAttributes(ObjectType, "objectSid", QueryAttributeOptions.GetEverything));
 			string[] array = ManagedDomains.GetDomainsFromSameForest(Domain, true)?.ToArray<string>();
 			if (array != null)
 			{

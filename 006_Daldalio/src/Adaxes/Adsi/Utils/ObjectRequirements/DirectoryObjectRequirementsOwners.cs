@@ -87,7 +87,7 @@ namespace Daldalio.Adaxes.Adsi.Utils.ObjectRequirements
 			else
 			{
 				var requirementsArgs = new AdmDirectoryObjectRequirementsArgs {
-					Target = DirectoryObjectRequirementsTarget.ItemValue,
+					Target = DirectoryObjectRequirementsTarget.PropertyValue,
 					ObjectPaths = objectPaths,
 					ObjectType = ObjectType
 				};

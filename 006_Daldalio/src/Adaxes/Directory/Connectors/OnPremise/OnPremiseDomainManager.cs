@@ -361,7 +361,7 @@ namespace Daldalio.Adaxes.Directory.Connectors.OnPremise
             {
                 using (ILdapConnection connection
                     = LdapConnectionPool.Instance.GetConnection(directoryIdentifier,
-                    ADS_AUTHENTICATION_ENUM.ADS_AUTHENTICATION_NORMAL, "OnPremiseDomainManager"))
+                    ADS_AUTHENTICATION_ENUM.ADS_SECURE_AUTHENTICATION, "OnPremiseDomainManager"))
                 {
                     DirectoryInfrastructureHelper helper = new DirectoryInfrastructureHelper(connection);
 

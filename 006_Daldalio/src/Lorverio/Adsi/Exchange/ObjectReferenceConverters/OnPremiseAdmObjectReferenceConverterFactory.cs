@@ -237,7 +237,7 @@ namespace Daldalio.Adaxes.Adsi.Exchange.ObjectReferenceConverters
                 try
                 {
                     var canonicalNames = objectNameTranslator.Translate(originalNames.ToArray(), originalType,
-                                                                        ObjectNameType.ObjectGuid);
+                                                                        ObjectNameType.Guid);
                     // A length mismatch means the batch results cannot be paired with the inputs
                     // by index, so every name is retried one at a time. The loop below still
                     // indexes the batch array and throws if it is shorter, so a later name can
@@ -267,7 +267,7 @@ namespace Daldalio.Adaxes.Adsi.Exchange.ObjectReferenceConverters
                     try
                     {
                         var canonicalName = objectNameTranslator.Translate(originalName, originalType,
-                                                                           ObjectNameType.ObjectGuid);
+                                                                           ObjectNameType.Guid);
                         Guid objectGuid = new Guid(canonicalName);
                         ResolvingMap[originalName] = AdmObjectReference.CreateFromGuid(objectGuid);
                     }

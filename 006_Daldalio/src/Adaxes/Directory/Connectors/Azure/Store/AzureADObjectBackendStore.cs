@@ -1820,7 +1820,7 @@ namespace Daldalio.Adaxes.Directory.Connectors.Azure.Store
 			{
 				try
 				{
-					((IADsDeleteOps)AdmObjectBinder.BindToObject(searchResult)).DeleteObject(ADM_DELETEOBJECTFLAGS_ENUM.ADM_DELOBJ_ADAXES);
+					((IADsDeleteOps)AdmObjectBinder.BindToObject(searchResult)).DeleteObject(ADM_DELETEOBJECTFLAGS_ENUM.ADM_DELETEOBJECTFLAGS_SUBTREE);
 				}
 				catch (Exception e)
 				{
@@ -1875,7 +1875,7 @@ namespace Daldalio.Adaxes.Directory.Connectors.Azure.Store
 
 				try
 				{
-					((IADsDeleteOps)obj).DeleteObject(ADM_DELETEOBJECTFLAGS_ENUM.ADM_DELOBJ_ADAXES);
+					((IADsDeleteOps)obj).DeleteObject(ADM_DELETEOBJECTFLAGS_ENUM.ADM_DELETEOBJECTFLAGS_SUBTREE);
 				}
 				catch (COMException e) when (e.HResult == ComHresult.FromWin32(errorDsNoSuchObject))
 				{
@@ -2994,7 +2994,7 @@ namespace Daldalio.Adaxes.Directory.Connectors.Azure.Store
 			{
 				try
 				{
-					((IADsDeleteOps)objectsToResolve[i]).DeleteObject(ADM_DELETEOBJECTFLAGS_ENUM.ADM_DELOBJ_ADAXES);
+					((IADsDeleteOps)objectsToResolve[i]).DeleteObject(ADM_DELETEOBJECTFLAGS_ENUM.ADM_DELETEOBJECTFLAGS_SUBTREE);
 				}
 				catch (COMException e) when (e.HResult == ComHresult.FromWin32(errorDsNoSuchObject))
 				{

@@ -153,7 +153,7 @@ internal class OnPremiseCriteria2LdapFilterConverter : Criteria2LdapFilterConver
       // A custom filter not supported for Backend falls through to the generic objectClass or
       // objectCategory filter.
       if (customObjectTypeFilters.TryGetValue(objectType, out ObjectTypeCustomFilters filters))
-        if (context.DirectoryType != DirectoryType.Backend || filters.SupportedForBackend)
+        if (context.DirectoryType != DirectoryType.None || filters.SupportedForBackend)
         {
           result.Append(context.SearchInTombstone ? filters.TombstoneFilter : filters.Filter);
           return;
@@ -1699,7 +1699,7 @@ internal class OnPremiseCriteria2LdapFilterConverter : Criteria2LdapFilterConver
       {
         // For the Backend directory type, GUIDs are matched by the backend handler. An equality or
         // inequality without any valid GUID is rejected.
-        if (context.DirectoryType != DirectoryType.Backend)
+        if (context.DirectoryType != DirectoryType.None)
         {
           base.AddEqualOperatorFilter(item, context, result);
                 }
@@ -1713,7 +1713,7 @@ internal class OnPremiseCriteria2LdapFilterConverter : Criteria2LdapFilterConver
             }
 
       protected override void AddNotEqualOperatorFilter(SimpleCriteriaItem item, ConvertCriteriaContext context, StringBuilder result) {
-        if (context.DirectoryType != DirectoryType.Backend)
+        if (context.DirectoryType != DirectoryType.None)
         {
           base.AddNotEqualOperatorFilter(item, context, result);
                 }
