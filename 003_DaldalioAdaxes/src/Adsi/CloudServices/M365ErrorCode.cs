@@ -8,5 +8,8 @@ namespace Daldalio.Adaxes.Adsi.CloudServices
         General = 0,
         ObjectConflict,
         InvalidResource,
+        ExchangeOnlineMailboxServiceDisabled = 3,
+        NotBoundToTenant = 4,
+        ConnectionTimeout = 5,
     }
 }

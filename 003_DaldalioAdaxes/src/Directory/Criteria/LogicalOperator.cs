@@ -9,6 +9,7 @@ namespace Daldalio.Adaxes.Directory.Criteria
         /// Or is 0, so an unset value means Or.
         /// </summary>
         Or   = 0,
-        And  = 1
+        And  = 1,
+        Not  = 2
     }
 }

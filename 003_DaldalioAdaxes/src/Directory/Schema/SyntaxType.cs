@@ -77,5 +77,8 @@ namespace Daldalio.Adaxes.Directory.Schema
       SecurityDescriptor = 0x0A00,
 
       Sid = 0x0B00,
+
+      // A URL string (string group, after ObjectClassPath).
+      Url = 0x0511,
    }
 }

@@ -65,7 +65,7 @@ public class CleanupWaitingForDeletionPermissionTask : Utils.Task
 							"adm-RolePermission",
 							new Directory.Criteria.CompoundCriteriaItem
 							{
-								LogicalOperator = Directory.Criteria.LogicalOperator.AND,
+								LogicalOperator = Directory.Criteria.LogicalOperator.And,
 								Items = {
 									new Directory.Criteria.SimpleCriteriaItem
 									{
@@ -185,7 +185,7 @@ public class CleanupWaitingForDeletionPermissionTask : Utils.Task
 										// remaining ID.
 										Property = "adm-CustomCommandID",
 										Operator = "eq",
-										ValueLogicalOperator = Directory.Criteria.LogicalOperator.OR
+										ValueLogicalOperator = Directory.Criteria.LogicalOperator.Or
 										}.AddValues(commandIDs)
 								}
 							} 
@@ -221,7 +221,7 @@ public class CleanupWaitingForDeletionPermissionTask : Utils.Task
 					{
 						{ "adm-CustomCommand", new Directory.Criteria.CompoundCriteriaItem
 							{
-								LogicalOperator = Directory.Criteria.LogicalOperator.AND,
+								LogicalOperator = Directory.Criteria.LogicalOperator.And,
 								Items = {
 									new Directory.Criteria.SimpleCriteriaItem
 									{
@@ -232,7 +232,7 @@ public class CleanupWaitingForDeletionPermissionTask : Utils.Task
 									new Directory.Criteria.SimpleCriteriaItem {
 										Property = "adm-CustomCommandID",
 										Operator = "eq",
-										ValueLogicalOperator = Directory.Criteria.LogicalOperator.OR
+										ValueLogicalOperator = Directory.Criteria.LogicalOperator.Or
 									}.AddValues(commandIDs)
 								}
 							} 

@@ -124,7 +124,7 @@ namespace Daldalio.Adaxes.Adsi
 
             string[] win2003MixedDomains = GetDomainsInSpecifiedMode(managedForest,
                 ADM_DOMAIN_FUNCTIONAL_LEVEL_ENUM.
-                    ADM_DOMAIN_FUNCTIONAL_LEVEL_2003_INTERIM);
+                    ADM_DOMAIN_FUNCTIONAL_LEVEL_2003INTERIM);
 
             // Any blocking domain controller or domain makes the method return false with the
             // maximum left at the current level and the blockers reported.
@@ -145,7 +145,7 @@ namespace Daldalio.Adaxes.Adsi
             {
                 ADM_DOMAIN_FUNCTIONAL_LEVEL_ENUM.ADM_DOMAIN_FUNCTIONAL_LEVEL_2000MIXED
                     => ADM_FOREST_FUNCTIONAL_LEVEL_ENUM.ADM_FOREST_FUNCTIONAL_LEVEL_2000,
-                ADM_DOMAIN_FUNCTIONAL_LEVEL_ENUM.ADM_DOMAIN_FUNCTIONAL_LEVEL_2000
+                ADM_DOMAIN_FUNCTIONAL_LEVEL_ENUM.ADM_DOMAIN_FUNCTIONAL_LEVEL_2000NATIVE
                     => ADM_FOREST_FUNCTIONAL_LEVEL_ENUM.ADM_FOREST_FUNCTIONAL_LEVEL_2000,
                 ADM_DOMAIN_FUNCTIONAL_LEVEL_ENUM.ADM_DOMAIN_FUNCTIONAL_LEVEL_2003INTERIM
                     => ADM_FOREST_FUNCTIONAL_LEVEL_ENUM.ADM_FOREST_FUNCTIONAL_LEVEL_2003INTERIM,
@@ -241,11 +241,11 @@ namespace Daldalio.Adaxes.Adsi
             {
                 case ADM_FOREST_FUNCTIONAL_LEVEL_ENUM.ADM_FOREST_FUNCTIONAL_LEVEL_2000:
                     return ADM_DOMAIN_FUNCTIONAL_LEVEL_ENUM
-                        .ADM_DOMAIN_FUNCTIONAL_LEVEL_2000;
+                        .ADM_DOMAIN_FUNCTIONAL_LEVEL_2000NATIVE;
                 case ADM_FOREST_FUNCTIONAL_LEVEL_ENUM.
-                    ADM_FOREST_FUNCTIONAL_LEVEL_2003_INTERIM:
+                    ADM_FOREST_FUNCTIONAL_LEVEL_2003INTERIM:
                     return ADM_DOMAIN_FUNCTIONAL_LEVEL_ENUM
-                        .ADM_DOMAIN_FUNCTIONAL_LEVEL_2003_INTERIM;
+                        .ADM_DOMAIN_FUNCTIONAL_LEVEL_2003INTERIM;
                 case ADM_FOREST_FUNCTIONAL_LEVEL_ENUM.ADM_FOREST_FUNCTIONAL_LEVEL_2003:
                     return ADM_DOMAIN_FUNCTIONAL_LEVEL_ENUM
                         .ADM_DOMAIN_FUNCTIONAL_LEVEL_2003;
@@ -254,13 +254,13 @@ namespace Daldalio.Adaxes.Adsi
                         .ADM_DOMAIN_FUNCTIONAL_LEVEL_2008;
                 case ADM_FOREST_FUNCTIONAL_LEVEL_ENUM.ADM_FOREST_FUNCTIONAL_LEVEL_2008R2:
                     return ADM_DOMAIN_FUNCTIONAL_LEVEL_ENUM
-                        .ADM_DOMAIN_FUNCTIONAL_LEVEL_2008_R2;
+                        .ADM_DOMAIN_FUNCTIONAL_LEVEL_2008R2;
                 case ADM_FOREST_FUNCTIONAL_LEVEL_ENUM.ADM_FOREST_FUNCTIONAL_LEVEL_2012:
                     return ADM_DOMAIN_FUNCTIONAL_LEVEL_ENUM
                         .ADM_DOMAIN_FUNCTIONAL_LEVEL_2012;
                 case ADM_FOREST_FUNCTIONAL_LEVEL_ENUM.ADM_FOREST_FUNCTIONAL_LEVEL_2012R2:
                     return ADM_DOMAIN_FUNCTIONAL_LEVEL_ENUM
-                        .ADM_DOMAIN_FUNCTIONAL_LEVEL_2012_R2;
+                        .ADM_DOMAIN_FUNCTIONAL_LEVEL_2012R2;
                 case ADM_FOREST_FUNCTIONAL_LEVEL_ENUM.ADM_FOREST_FUNCTIONAL_LEVEL_2016:
                     return ADM_DOMAIN_FUNCTIONAL_LEVEL_ENUM.
                         ADM_DOMAIN_FUNCTIONAL_LEVEL_2016;

@@ -184,8 +184,8 @@ namespace Daldalio.Adaxes.Adsi
             // These two levels are rejected as bad parameters before anything is written, so no
             // partial change is staged.
             if (
-                level == PersistentObjects.ADM_DOMAIN_FUNCTIONAL_LEVEL_ENUM.ADM_DOMAIN_FUNCTIONAL_LEVEL_WIN_SERVER_2003_INTERIM ||
-                level == PersistentObjects.ADM_DOMAIN_FUNCTIONAL_LEVEL_ENUM.ADM_DOMAIN_FUNCTIONAL_LEVEL_WIN_SERVER_2008
+                level == PersistentObjects.ADM_DOMAIN_FUNCTIONAL_LEVEL_ENUM.ADM_DOMAIN_FUNCTIONAL_LEVEL_2003INTERIM ||
+                level == PersistentObjects.ADM_DOMAIN_FUNCTIONAL_LEVEL_ENUM.ADM_DOMAIN_FUNCTIONAL_LEVEL_2008
             )
                 throw new ComExceptionBuilder(E_ADS_BAD_PARAMETER, null).CreateException ();
 

@@ -136,7 +136,7 @@ namespace Daldalio.Adaxes.Adsi
                 .Criteria(new Directory.Criteria.Criteria(new Dictionary<string, CompoundCriteriaItem> { { "*", new CompoundCriteriaItem
                 {
                     Items = { new SimpleCriteriaItem { Property = "objectGuid", Operator = "eq",
-                        ValueLogicalOperator = LogicalOperator.OR}.AddValues(favoriteObjectMap.Keys) }
+                        ValueLogicalOperator = LogicalOperator.Or}.AddValues(favoriteObjectMap.Keys) }
                 } } }))
                 .Build();
 

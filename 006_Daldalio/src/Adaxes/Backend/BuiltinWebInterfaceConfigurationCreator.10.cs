@@ -107,7 +107,7 @@ namespace Daldalio.Adaxes.Backend
 		{
 			operation.CriteriaSettings = new CriteriaSettingsDto
 			{
-				Mode = CriteriaSettingsMode.SpecificByObjectType,
+				Mode = CriteriaSettingsMode.Specific,
 				Default = new CriteriaItemSettingsDto
 				{
 					Enabled = false
@@ -130,7 +130,7 @@ namespace Daldalio.Adaxes.Backend
 		{
 			operation.CriteriaSettings = new CriteriaSettingsDto
 			{
-				Mode = CriteriaSettingsMode.SpecificByObjectType,
+				Mode = CriteriaSettingsMode.Specific,
 				Default = new CriteriaItemSettingsDto
 				{
 					Enabled = false

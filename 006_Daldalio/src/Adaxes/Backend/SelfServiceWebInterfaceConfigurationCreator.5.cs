@@ -49,7 +49,7 @@ namespace Daldalio.Adaxes.Backend
 								        HideManagerCanUpdateMembership = true,
 								        CriteriaSettings = new CriteriaSettingsDto
 								        {
-									        Mode = CriteriaSettingsMode.Custom,
+									        Mode = CriteriaSettingsMode.Specific,
 									        Default = new CriteriaItemSettingsDto
 									        {
 									        },
@@ -229,7 +229,7 @@ namespace Daldalio.Adaxes.Backend
 								        HideManagerCanUpdateMembership = true,
 								        CriteriaSettings = new CriteriaSettingsDto
 								        {
-									        Mode = CriteriaSettingsMode.Custom,
+									        Mode = CriteriaSettingsMode.Specific,
 									        Default = new CriteriaItemSettingsDto(),
 									        Specific = new ObjectTypesCriteriaSettingsDto
 									        {

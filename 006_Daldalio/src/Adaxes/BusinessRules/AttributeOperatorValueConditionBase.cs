@@ -726,8 +726,8 @@ namespace Daldalio.Adaxes.BusinessRules
 		// Scheduler attributes are treated as dates too, so Equal compares their calendar day.
 		return !string.IsNullOrEmpty(AttributeName)
 			&& detector.DetectSyntax(AttributeName).Type is SyntaxType.DateTime
-					or SyntaxType.U8_DateTime
-					or SyntaxType.SchedulerAttributeType;
+					or SyntaxType.Timestamp
+					or SyntaxType.AccountExpires;
 	}
 	
 	}

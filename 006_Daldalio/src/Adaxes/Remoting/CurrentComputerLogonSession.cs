@@ -51,7 +51,7 @@ namespace Daldalio.Adaxes.Remoting
 			// In an unmanaged domain the SID and user name are still set, but any later bind
 			// throws InvalidDomainException.
 			objectBinder = new UnmanagedDomainObjectBinder(
-				currentComputerDomainName, ADM_MANAGEDDOMAINSTATUS_ENUM.ADM_MANAGEDDOMAIN_STATUS_NOTMANAGED);
+				currentComputerDomainName, ADM_MANAGEDDOMAINSTATUS_ENUM.ADM_MANAGEDDOMAINSTATUS_UNREGISTERED);
 		}
 
 		public override Sid ClientSid

@@ -48,7 +48,7 @@ namespace Daldalio.Adaxes.Remoting
 				    clientUserData.ManagedDomain == null && !string.IsNullOrEmpty(clientUserData.IdentityDomainName))
 				{
 					throw new InvalidDomainException(
-						clientUserData.IdentityDomainName, ADM_MANAGEDDOMAINSTATUS_ENUM.ADM_MDS_STATUS_NOT_FOUND);
+						clientUserData.IdentityDomainName, ADM_MANAGEDDOMAINSTATUS_ENUM.ADM_MANAGEDDOMAINSTATUS_UNREGISTERED);
 				}
 
 				throw;
@@ -63,7 +63,7 @@ namespace Daldalio.Adaxes.Remoting
 				cracker = new PrincipalCracker(identityName);
 				// Names that already carry a fixed domain are kept unchanged; only NetBIOS-style
 				// names are looked up against managed domains.
-				if (cracker.Style != PrincipalStyle.VariableDomain)
+				if (cracker.Style != PrincipalStyle.Ntlm)
 				{
 					return new ClientUserData(cracker.Domain, null, identityName);
 				}

@@ -41,7 +41,7 @@ namespace Daldalio.Adaxes.Remoting
 				domainName = null;
 			}
 
-			throw new InvalidDomainException(domainName, ADM_MANAGEDDOMAINSTATUS_ENUM.ADM_MDS_STATUS_NOT_FOUND);
+			throw new InvalidDomainException(domainName, ADM_MANAGEDDOMAINSTATUS_ENUM.ADM_MANAGEDDOMAINSTATUS_UNREGISTERED);
 		}
 	}
 }

@@ -186,7 +186,7 @@ public class AdmReportCategory : AdmGroup, IAdmReportCategory
                 {
                     "adm-RolePermission", new CompoundCriteriaItem
                     {
-                        LogicalOperator = LogicalOperator.AND,
+                        LogicalOperator = LogicalOperator.And,
                         Items =
                         {
                             new SimpleCriteriaItem

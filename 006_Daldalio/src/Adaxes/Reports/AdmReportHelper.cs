@@ -378,7 +378,7 @@ internal static class AdmReportHelper
             return false;
 
         var syntax = GetColumnSyntax(col);
-        return (syntax.Type == SyntaxType.Timestamp) || (syntax.Type == SyntaxType.Interval);
+        return (syntax.Type == SyntaxType.Timestamp) || (syntax.Type == SyntaxType.AccountExpires);
     }
 
     public static Syntax GetColumnSyntax(object? col)
@@ -430,22 +430,22 @@ internal static class AdmReportHelper
         return type switch
         {
             ADM_REPORTCUSTOMCOLUMNTYPE_ENUM.ADM_REPORTCUSTOMCOLUMNTYPE_TIMESPAN
-                => SyntaxType.LargeInteger,
+                => SyntaxType.Int64,
 
             ADM_REPORTCUSTOMCOLUMNTYPE_ENUM.ADM_REPORTCUSTOMCOLUMNTYPE_GENERALIZEDTIME
                 => SyntaxType.Timestamp,
 
             ADM_REPORTCUSTOMCOLUMNTYPE_ENUM.ADM_REPORTCUSTOMCOLUMNTYPE_OCTETSTRING
-                => SyntaxType.OctetString,
+                => SyntaxType.Binary,
 
             ADM_REPORTCUSTOMCOLUMNTYPE_ENUM.ADM_REPORTCUSTOMCOLUMNTYPE_BOOLEAN
                 => SyntaxType.Boolean,
 
             ADM_REPORTCUSTOMCOLUMNTYPE_ENUM.ADM_REPORTCUSTOMCOLUMNTYPE_OBJECT
-                => SyntaxType.Dn,
+                => SyntaxType.DN,
 
             ADM_REPORTCUSTOMCOLUMNTYPE_ENUM.ADM_REPORTCUSTOMCOLUMNTYPE_IA5STRING
-                => SyntaxType.IA5String,
+                => SyntaxType.String,
 
             _ => SyntaxType.CaseExactString,
         };

@@ -392,7 +392,7 @@ public class DirectoryObjectDtoFactory : IDirectoryObjectDtoFactory
 		// Values that are neither timestamps nor dates are treated as large integers and converted
 		// to a timestamp.
 		return (TimestampDto)DirectoryPropertyValueConverter.ToDtoValue(
-			value, SyntaxType.LargeInteger);
+			value, SyntaxType.Timestamp);
 	}
 
 	private static DateTime? ToDateTime(TimestampDto? timestamp)

@@ -51,14 +51,14 @@ namespace Daldalio.Adaxes.Service
 			// limits the dispatcher to that interface's methods.
 			return id switch
 			{
-				ServiceApiDispatcherId.RepoManagedDomains => CreateCore((IRepoManagedDomains)new RepoManagedDomains(clientContext, null)),
-				ServiceApiDispatcherId.EmailSettingsStore => CreateCore((IEmailSettingsStore)new EmailSettingsStore(clientContext)),
-				ServiceApiDispatcherId.LicensingSettingsStore => CreateCore((ILicensingSettingsStore)new LicensingSettingsStore(clientContext)),
-				ServiceApiDispatcherId.ApprovalSettingsStore => CreateCore((IApprovalSettingsStore)new ApprovalSettingsStore(clientContext)),
-				ServiceApiDispatcherId.UnmanagedAccountsStore => CreateCore((IUnmanagedAccountsStore)new UnmanagedAccountsStore(clientContext)),
-				ServiceApiDispatcherId.AdmcSettingsStore => CreateCore((IAdmcSettingsStore)new AdmcSettingsStore(clientContext)),
-				ServiceApiDispatcherId.DocumentSettingsStore => CreateCore((IDocumentSettingsStore)new DocumentSettingsStore(clientContext)),
-				ServiceApiDispatcherId.CheckForUpdatesStore => CreateCore((ICheckForUpdatesStore)new CheckForUpdatesStore(clientContext)),
+				ServiceApiDispatcherId.ConfigRootManagedDomains => CreateCore((IRepoManagedDomains)new RepoManagedDomains(clientContext, null)),
+				ServiceApiDispatcherId.ConfigEmailSettings => CreateCore((IEmailSettingsStore)new EmailSettingsStore(clientContext)),
+				ServiceApiDispatcherId.ConfigLicensingSettings => CreateCore((ILicensingSettingsStore)new LicensingSettingsStore(clientContext)),
+				ServiceApiDispatcherId.ConfigApprovalSettings => CreateCore((IApprovalSettingsStore)new ApprovalSettingsStore(clientContext)),
+				ServiceApiDispatcherId.ConfigUnmanagedAccounts => CreateCore((IUnmanagedAccountsStore)new UnmanagedAccountsStore(clientContext)),
+				ServiceApiDispatcherId.ConfigAdmcSettings => CreateCore((IAdmcSettingsStore)new AdmcSettingsStore(clientContext)),
+				ServiceApiDispatcherId.ConfigDocumentSettings => CreateCore((IDocumentSettingsStore)new DocumentSettingsStore(clientContext)),
+				ServiceApiDispatcherId.ConfigCheckForUpdates => CreateCore((ICheckForUpdatesStore)new CheckForUpdatesStore(clientContext)),
 				_ => throw new ServiceNotSupportFeatureException(),
 			};
 		}

@@ -219,7 +219,7 @@ namespace Daldalio.Adaxes.AccessControl
 			// A non-empty name must be a managed domain that is operating; the empty name skips
 			// the check and selects the backend.
 			if (domainName.Length != 0 && !ManagedDomainServices.GetManagedDomain(domainName).Status.IsOperating)
-				throw new InvalidDomainException(domainName, ADM_MANAGEDDOMAINSTATUS_ENUM.ADM_MANAGEDDOMAINSTATUS_NOTOPERATING);
+				throw new InvalidDomainException(domainName, ADM_MANAGEDDOMAINSTATUS_ENUM.ADM_MANAGEDDOMAINSTATUS_INACTIVE);
 
 			return new List<Sid>(GetLocalGroupsForDomain(domainName));
 		}

@@ -54,7 +54,7 @@ internal partial class SelfServiceWebInterfaceConfigurationCreator
                             HideManagerCanUpdateMembership = true,
                             CriteriaSettings = new CriteriaSettingsDto
                             {
-                                Mode = CriteriaSettingsMode.UnionWithCommonCriteria,
+                                Mode = CriteriaSettingsMode.Specific,
                                 Default = new CriteriaItemSettingsDto(),
                                 Specific = new ObjectTypesCriteriaSettingsDto
                                 {
@@ -221,7 +221,7 @@ internal partial class SelfServiceWebInterfaceConfigurationCreator
                             HideManagerCanUpdateMembership = true,
                             CriteriaSettings = new CriteriaSettingsDto
                             {
-                                Mode = CriteriaSettingsMode.UnionWithCommonCriteria,
+                                Mode = CriteriaSettingsMode.Specific,
                                 Default = new CriteriaItemSettingsDto(),
                                 Specific = new ObjectTypesCriteriaSettingsDto
                                 {
@@ -300,7 +300,7 @@ internal partial class SelfServiceWebInterfaceConfigurationCreator
                             HideManagerCanUpdateMembership = true,
                             CriteriaSettings = new CriteriaSettingsDto
                             {
-                                Mode = CriteriaSettingsMode.UnionWithCommonCriteria,
+                                Mode = CriteriaSettingsMode.Specific,
                                 Default = new CriteriaItemSettingsDto(),
                                 Specific = new ObjectTypesCriteriaSettingsDto
                                 {

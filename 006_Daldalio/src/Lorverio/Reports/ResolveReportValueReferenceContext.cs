@@ -94,7 +94,7 @@ namespace Daldalio.Adaxes.Reports
                             case Interop.Adsi.Parameters.ADM_PARAMETERTYPE_ENUM.ADM_PRMT_DN_OBJECT:
                                 // DN parameters use collection syntax, so one parameter can yield
                                 // several distinguished names.
-                                return new DNSyntax(SyntaxType.Collection, ServiceContext.Instance);
+                                return new DNSyntax(SyntaxType.DN, ServiceContext.Instance);
                         }
                     }
                 }

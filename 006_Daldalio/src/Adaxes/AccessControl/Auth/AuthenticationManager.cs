@@ -95,11 +95,11 @@ namespace Daldalio.Adaxes.AccessControl.Auth
             var configProvider = CreateConfigurationProvider(createParams.ApplicationName);
             switch (configProvider.LogonType)
             {
-                case AutoLogonType.Credentials:
+                case AutoLogonType.Disabled:
                     return new ExplicitCredAuthenticator(configProvider, createParams.ClientHost,
                         createParams.AppHost, clientLogonService, this, authConfigurationProviderFactory);
 
-                case AutoLogonType.WindowsAccount:
+                case AutoLogonType.Windows:
                     return new WindowsAuthenticator(configProvider, createParams.ClientHost, createParams.AppHost,
                         clientLogonService, this, authConfigurationProviderFactory);
 
@@ -410,7 +410,7 @@ namespace Daldalio.Adaxes.AccessControl.Auth
 
             switch (configProvider.LogonType)
             {
-                case AutoLogonType.Credentials:
+                case AutoLogonType.Disabled:
                     ADM_TOTPENROLLMENTAPPLICATION_ENUM? totpApplication = null;
                     if (configProvider.SignInTotpSettings != null && configProvider.SignInTotpSettings.Enabled)
                     {
@@ -418,7 +418,7 @@ namespace Daldalio.Adaxes.AccessControl.Auth
                     }
                     return new CredentialsAuthTicketApplicationInfo(appName, totpApplication);
 
-                case AutoLogonType.WindowsAccount:
+                case AutoLogonType.Windows:
                     return new WindowsAuthTicketApplicationInfo(appName);
 
                 case AutoLogonType.Saml:

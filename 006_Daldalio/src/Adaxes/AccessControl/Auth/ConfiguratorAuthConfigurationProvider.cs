@@ -36,8 +36,8 @@ namespace Daldalio.Adaxes.AccessControl.Auth
         /// account when enabled.
         /// </summary>
         public override AutoLogonType LogonType => this.webUIConfigContainer.ConfiguratorConfig.AutoLogonEnabled
-                                                                 ? AutoLogonType.ConfiguratorAccount
-                                                                 : AutoLogonType.None;
+                                                                 ? AutoLogonType.Windows
+                                                                 : AutoLogonType.Disabled;
 
         public override SignInUsernameSettings? UsernameSettings => null;
 

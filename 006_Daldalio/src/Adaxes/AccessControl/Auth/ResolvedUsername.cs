@@ -57,7 +57,7 @@ namespace Daldalio.Adaxes.AccessControl.Auth
 			try
 			{
 				principal = new PrincipalCracker(username);
-				if (principal.Style == PrincipalStyle.Domain && principal.Username.Contains('@'))
+				if (principal.Style == PrincipalStyle.Ntlm && principal.Username.Contains('@'))
 					// A DOMAIN\username style name whose username part is UPN style is resolved by that UPN.
 					principal = new PrincipalCracker(principal.Username);
 			}
@@ -354,7 +354,7 @@ namespace Daldalio.Adaxes.AccessControl.Auth
 				}
 			}
 			if (domain == null)
-				throw new InvalidDomainException(domainName, ADM_MANAGEDDOMAINSTATUS_ENUM.ADM_MANAGEDDOMAIN_STATUS_NOTLOADED);
+				throw new InvalidDomainException(domainName, ADM_MANAGEDDOMAINSTATUS_ENUM.ADM_MANAGEDDOMAINSTATUS_UNREGISTERED);
 
 			// Whichever name form is used, the domain must be operating before any search is run.
 			domain.Status.EnsureOperating();
@@ -437,7 +437,7 @@ namespace Daldalio.Adaxes.AccessControl.Auth
 				string translatedName;
 				// A domain part without a dot is taken as a NetBIOS name and translated as-is.
 				// Anything else is translated from its principal-name form.
-				if (usernameCracker.Style == PrincipalStyle.Domain && !usernameCracker.Domain.Contains("."))
+				if (usernameCracker.Style == PrincipalStyle.Ntlm && !usernameCracker.Domain.Contains("."))
 				{
 					translatedName = resolver.Translate(
 							PrincipalCracker.ToNetbiosName(usernameCracker.Username, usernameCracker.Domain),
@@ -606,7 +606,7 @@ namespace Daldalio.Adaxes.AccessControl.Auth
 						{
 							ret.MainOnPremises.Insert(0, onPremiseDomain);
 						}
-						else if (principal.Style == PrincipalStyle.Upn)
+						else if (principal.Style == PrincipalStyle.Kerberos)
 						{
 							if (Array.Exists(onPremiseDomain.UpnSuffixes, suffix => suffix.Equals(principalDomain, StringComparison.OrdinalIgnoreCase)))
 								ret.MainOnPremises.Add(onPremiseDomain);
@@ -614,7 +614,7 @@ namespace Daldalio.Adaxes.AccessControl.Auth
 								ret.OtherOnPremises.Add(onPremiseDomain);
 						}
 					}
-					else if (d is AzureADManagedDomain azureDomain && principal.Style == PrincipalStyle.Upn)
+					else if (d is AzureADManagedDomain azureDomain && principal.Style == PrincipalStyle.Kerberos)
 					{
 						if (Array.Exists(azureDomain.VerifiedDomains.AllDomains, x => x.Equals(principalDomain, StringComparison.OrdinalIgnoreCase))
 							&& ret.Azure == null)

@@ -21,7 +21,7 @@ namespace Daldalio.Adaxes.AccessControl.Auth
         public override TimeSpan SignSessionLifetime => TimeSpan.FromMinutes(GetIntAdvancedParamValue("Security.SignInSessionLifeTime", 10, 1));
 
         /// <inheritdoc/>
-        public override AutoLogonType LogonType => AutoLogonType.None;
+        public override AutoLogonType LogonType => AutoLogonType.Disabled;
 
         /// <inheritdoc/>
         public override SignInUsernameSettings UsernameSettings => null;

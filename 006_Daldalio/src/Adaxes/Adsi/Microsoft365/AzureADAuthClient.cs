@@ -344,9 +344,9 @@ namespace Daldalio.Adaxes.Adsi.Microsoft365
 				{
 					// For transport failures, the message of the inner WebException is preferred
 					// when one is present.
-					return new M365Exception(inner.Message, M365ErrorCode.None);
+					return new M365Exception(inner.Message, M365ErrorCode.General);
 				}
-				return new M365Exception(exception.Message, M365ErrorCode.None);
+				return new M365Exception(exception.Message, M365ErrorCode.General);
 			}
 			if(exception is MsalServiceException adfsEx)
 			{
@@ -364,12 +364,12 @@ namespace Daldalio.Adaxes.Adsi.Microsoft365
 				{
 					return new M365Exception(string.Format(CultureInfo.CurrentCulture,
 						Microsoft365Strings.ErrorUseAccountWithMfaTemplate,
-						(object) credential.Username), M365ErrorCode.None);
+						(object) credential.Username), M365ErrorCode.General);
 				}
 
-				return new M365Exception(comEx.Message, M365ErrorCode.None);
+				return new M365Exception(comEx.Message, M365ErrorCode.General);
 			}
-			return new M365Exception(exception.Message, M365ErrorCode.None);
+			return new M365Exception(exception.Message, M365ErrorCode.General);
 		}
 
 		private static string[] CreateScopes(string resource)

@@ -771,7 +771,7 @@ namespace Daldalio.Adaxes.Adsi.Microsoft365
             {
               // This throws from inside the factory, so callers writing "throw
               // CreateM365Exception(e)" still get the AlreadyExists code.
-              throw new M365Exception(graphServiceException.Error.Message, M365ErrorCode.AlreadyExists);
+              throw new M365Exception(graphServiceException.Error.Message, M365ErrorCode.ObjectConflict);
             }
           }
         }

@@ -40,7 +40,7 @@ internal class M365UsernamePwdTenantCredential : M365TenantCredential
 	public override string ExtractTenantId()
 	{
 		PrincipalCracker cracker = new PrincipalCracker(username);
-		if (cracker.Style != PrincipalStyle.UserPrincipalName || string.IsNullOrEmpty(cracker.Domain))
+		if (cracker.Style != PrincipalStyle.Kerberos || string.IsNullOrEmpty(cracker.Domain))
 		{
 			throw new InvalidOperationException(Microsoft365Strings.ErrorUsernameFormat);
 		}

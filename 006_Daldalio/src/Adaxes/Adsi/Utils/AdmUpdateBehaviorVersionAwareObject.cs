@@ -93,10 +93,10 @@ namespace Daldalio.Adaxes.Adsi.Utils
 			ADM_DOMAIN_FUNCTIONAL_LEVEL_ENUM currentFunctionalLevel)
 		{
 			// exclusive
-			var maxLevel = ADM_DOMAIN_FUNCTIONAL_LEVEL_ENUM.ADM_DOMAIN_FUNCTIONAL_LEVEL_WINDOWS_2000;
+			var maxLevel = ADM_DOMAIN_FUNCTIONAL_LEVEL_ENUM.ADM_DOMAIN_FUNCTIONAL_LEVEL_2000MIXED;
 			// These start values are inverted bounds, so the first DC value replaces each. With no
 			// DCs they stay inverted and the current level matches neither.
-			var minLevel = ADM_DOMAIN_FUNCTIONAL_LEVEL_ENUM.ADM_DOMAIN_FUNCTIONAL_LEVEL_WINDOWS_SERVER_2012_R2;
+			var minLevel = ADM_DOMAIN_FUNCTIONAL_LEVEL_ENUM.ADM_DOMAIN_FUNCTIONAL_LEVEL_2012R2;
 
 			Dictionary<string, ADM_DOMAIN_FUNCTIONAL_LEVEL_ENUM> dc2MaxSupportedLevelMap = GetDc2MaxSupportedLevelMap(ntdsObjectsDNs);
 			foreach (var kvp in dc2MaxSupportedLevelMap)

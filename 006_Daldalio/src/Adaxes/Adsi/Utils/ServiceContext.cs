@@ -65,18 +65,18 @@ namespace Daldalio.Adaxes.Adsi.Utils
             switch (objectIdArg)
             {
                 case ADM_SERVICEOBJECTID_ENUM.ADM_SERVICEOBJECTID_NOTICEBOARD:    return Management.AdmServiceNoticeBoardManager.GetInstance().NoticeBoard;
-                case ADM_SERVICEOBJECTID_ENUM.ADM_SERVICEOBJECTID_CONFIGQUERIES:  return Management.QueriesObjectsFactory.Instance.ConfigurationQueries;
+                case ADM_SERVICEOBJECTID_ENUM.ADM_SERVICEOBJECTID_ADAXESCONFIGQUERIES:  return Management.QueriesObjectsFactory.Instance.ConfigurationQueries;
                 case ADM_SERVICEOBJECTID_ENUM.ADM_SERVICEOBJECTID_EXCHANGEQUERIES:  return Management.QueriesObjectsFactory.Instance.ExchangeQueries;
-                case ADM_SERVICEOBJECTID_ENUM.ADM_SERVICEOBJECTID_SELFRESET:      return PasswordSelfService.AdmSelfPasswordResetManagerFactory.GetInstance();
+                case ADM_SERVICEOBJECTID_ENUM.ADM_SERVICEOBJECTID_SPRMANAGERFACTORY:      return PasswordSelfService.AdmSelfPasswordResetManagerFactory.GetInstance();
                 case ADM_SERVICEOBJECTID_ENUM.ADM_SERVICEOBJECTID_USERNAMEOPS:    return Adaxes.Utils.AdmUsernameOpsManager.GetInstance();
-                case ADM_SERVICEOBJECTID_ENUM.ADM_SERVICEOBJECTID_MFAQUERIES:     return Management.QueriesObjectsFactory.Instance.MultifactorAuthenticationQueries;
-                case ADM_SERVICEOBJECTID_ENUM.ADM_SERVICEOBJECTID_AUTHMANAGER: return Adaxes.AccessControl.Auth.AuthenticationManager.Instance;
-                case ADM_SERVICEOBJECTID_ENUM.ADM_SERVICEOBJECTID_REQUESTOPS: return Adaxes.ApprovalRequests.ApprovalRequestOpsManager.GetInstance();
+                case ADM_SERVICEOBJECTID_ENUM.ADM_SERVICEOBJECTID_MULTIFACTORAUTHQUERIES:     return Management.QueriesObjectsFactory.Instance.MultifactorAuthenticationQueries;
+                case ADM_SERVICEOBJECTID_ENUM.ADM_SERVICEOBJECTID_AUTHPROVIDER: return Adaxes.AccessControl.Auth.AuthenticationManager.Instance;
+                case ADM_SERVICEOBJECTID_ENUM.ADM_SERVICEOBJECTID_APPROVALREQUESTOPS: return Adaxes.ApprovalRequests.ApprovalRequestOpsManager.GetInstance();
                 case ADM_SERVICEOBJECTID_ENUM.ADM_SERVICEOBJECTID_SELFPROFILE: throw new ServiceNotSupportFeatureException();
                 case ADM_SERVICEOBJECTID_ENUM.ADM_SERVICEOBJECTID_RULEBASEDGROUPQUERIES: return Management.QueriesObjectsFactory.Instance.RuleBasedGroupQueries;
-                case ADM_SERVICEOBJECTID_ENUM.ADM_SERVICEOBJECTID_MANAGEDDOMAINOPS: return Directory.Configuration.ManagedDomainsOpsManager.Instance;
-                case ADM_SERVICEOBJECTID_ENUM.ADM_SERVICEOBJECTID_FRIENDLYNAMECACHE: return Management.AttributeFriendlyNamesCache.Instance;
-                case ADM_SERVICEOBJECTID_ENUM.ADM_SERVICEOBJECTID_OREX_REQUIREMENT_MANAGER: return Adsi.Utils.ObjectRequirements.DirectoryObjectRequirementsProvider.Instance;
+                case ADM_SERVICEOBJECTID_ENUM.ADM_SERVICEOBJECTID_MANAGEDDOMAINSOPS: return Directory.Configuration.ManagedDomainsOpsManager.Instance;
+                case ADM_SERVICEOBJECTID_ENUM.ADM_SERVICEOBJECTID_ATTRFRIENDLYNAMES: return Management.AttributeFriendlyNamesCache.Instance;
+                case ADM_SERVICEOBJECTID_ENUM.ADM_SERVICEOBJECTID_DIRECTORYOBJECTREQUIREMENTSFACTORY: return Adsi.Utils.ObjectRequirements.DirectoryObjectRequirementsProvider.Instance;
                 default: throw new ServiceNotSupportFeatureException();
             }
         }

@@ -188,7 +188,7 @@ namespace Daldalio.Adaxes.Directory.Configuration
 					domainInfo.NetbiosName = onPremDom.NetbiosName;
 					// Domains without infrastructure info report the lowest functional level.
 					domainInfo.Mode = onPremDom.InfrastructureInfo?.FunctionalLevel
-						?? ADM_DOMAIN_FUNCTIONAL_LEVEL_ENUM.ADM_DOMAIN_MODE_NT;
+						?? ADM_DOMAIN_FUNCTIONAL_LEVEL_ENUM.ADM_DOMAIN_FUNCTIONAL_LEVEL_2000MIXED;
 
 					// Forest mode is filled only when the forest is known and is itself
 					// on-premises; otherwise it keeps its default.

@@ -93,7 +93,7 @@ namespace Daldalio.Adaxes.AccessControl.Auth
                 
                 // Only SAML-assertion auto logon can match; a leftover provider id under another
                 // logon type is ignored.
-                if (autoLogonSettings.AutoLogonType != AutoLogonType.SamlAssertion)
+                if (autoLogonSettings.AutoLogonType != AutoLogonType.Saml)
                 {
                     return false;
                 }

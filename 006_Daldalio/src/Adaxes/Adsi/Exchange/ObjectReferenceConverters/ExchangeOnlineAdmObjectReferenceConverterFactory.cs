@@ -1510,7 +1510,7 @@ namespace Daldalio.Adaxes.Adsi.Exchange.ObjectReferenceConverters
 				// UPN-style matching is tried only when canHaveKerberosStyle is set. Group lookups
 				// pass false, so for them a name like a@b is always matched against Name.
 				if (canHaveKerberosStyle && PrincipalCracker.TryParse(name, out nameParsed) &&
-					nameParsed.Style == PrincipalStyle.UserPrincipalName)
+					nameParsed.Style == PrincipalStyle.Kerberos)
 				{
 					resultBuilder.AppendFormat(CultureInfo.InvariantCulture, "UserPrincipalName -eq '{0}'",
 						PowerShellHelper.EncodeString(name));

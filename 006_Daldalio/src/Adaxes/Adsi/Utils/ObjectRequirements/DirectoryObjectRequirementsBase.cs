@@ -243,7 +243,7 @@ namespace Daldalio.Adaxes.Adsi.Utils.ObjectRequirements
                 return Domains.Values
                     .Where(d =>
                         d.DomainType == DirectoryType.OnPremise &&
-                        d.Status == ADM_MANAGEDDOMAINSTATUS_ENUM.ADM_MDS_ENABLED &&
+                        d.Status == ADM_MANAGEDDOMAINSTATUS_ENUM.ADM_MANAGEDDOMAINSTATUS_OPERATING &&
                         !d.Forest.Equals(domainInfo.Forest, StringComparison.OrdinalIgnoreCase))
                     .Select(d => d.Name);
             }

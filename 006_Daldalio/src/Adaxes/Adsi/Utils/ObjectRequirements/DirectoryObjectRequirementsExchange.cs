@@ -480,7 +480,7 @@ namespace Daldalio.Adaxes.Adsi.Utils.ObjectRequirements
 			var azureDomainTenant = ManagedDomains.Domains.Values.FirstOrDefault(
 				di => di.DomainType == DirectoryType.AzureAD &&
 					tenantId == new Guid(di.Guid) &&
-					di.Status == ADM_MANAGEDDOMAINSTATUS_ENUM.ADM_MANAGEDDOMAINSTATUS_VERIFIED);
+					di.Status == ADM_MANAGEDDOMAINSTATUS_ENUM.ADM_MANAGEDDOMAINSTATUS_OPERATING);
 
 			if(azureDomainTenant == null)
 				return null;

@@ -228,7 +228,7 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions.DisplayData
                 }
                 catch
                 {
-                    valueDto = DirectoryPropertyValueConverter.ToDto(values[valueIndex], SyntaxType.None);
+                    valueDto = DirectoryPropertyValueConverter.ToDto(values[valueIndex], SyntaxType.Unknown);
                 }
                 if (valueDto.Value is BinaryBlobDto blob)
                 {

@@ -53,10 +53,10 @@ namespace Daldalio.Adaxes.Directory.Connectors.Azure
 		/// </summary>
 		public static M365Exception CreateM365Exception(Exception exception, M365UsernamePwdTenantCredential credential)
 		{
-			var errorCode = M365ErrorCode.None;
+			var errorCode = M365ErrorCode.General;
 			if (exception is MsalException msalException && msalException.ErrorCode == invalidResourceErrorCode)
 			{
-				errorCode = M365ErrorCode.MicrosoftAppNotExist;
+				errorCode = M365ErrorCode.InvalidResource;
 			}
 
 			return new M365Exception(
