@@ -124,7 +124,7 @@ namespace Daldalio.Adaxes.Adsi
             if (favoriteObjectMap.Count == 0)
             {
                 // Nothing to fetch.
-                return Interop.Adsi.PersistentObjects.ADM_FETCHPROPERTIESSTATUS_ENUM.ADM_FETCHPROPERTIESSTATUS_NOCHANGES;
+                return Interop.Adsi.PersistentObjects.ADM_FETCHPROPERTIESSTATUS_ENUM.ADM_FETCHPROPERTIESSTATUS_UPTODATE;
             }
 
             // Fetch DCT.
@@ -151,8 +151,8 @@ namespace Daldalio.Adaxes.Adsi
             try
             {
                 using (IEnumerator<AdmSearchResult> enumerator = directorySearcher.GetEnumerator())
-                    if (FetchProperties(enumerator, favoriteObjectMap) == Interop.Adsi.PersistentObjects.ADM_FETCHPROPERTIESSTATUS_ENUM.ADM_FETCHPROPERTIESSTATUS_OK)
-                        result = Interop.Adsi.PersistentObjects.ADM_FETCHPROPERTIESSTATUS_ENUM.ADM_FETCHPROPERTIESSTATUS_OK;
+                    if (FetchProperties(enumerator, favoriteObjectMap) == Interop.Adsi.PersistentObjects.ADM_FETCHPROPERTIESSTATUS_ENUM.ADM_FETCHPROPERTIESSTATUS_EXPIRED)
+                        result = Interop.Adsi.PersistentObjects.ADM_FETCHPROPERTIESSTATUS_ENUM.ADM_FETCHPROPERTIESSTATUS_EXPIRED;
             }
             catch (COMException e)
             {
@@ -173,7 +173,7 @@ namespace Daldalio.Adaxes.Adsi
 
         private static Interop.Adsi.PersistentObjects.ADM_FETCHPROPERTIESSTATUS_ENUM FetchProperties(IEnumerator<AdmSearchResult> enumerator, Dictionary<byte[], Interop.Adsi.PersistentObjects.IAdmFavoriteObject> map)
         {
-            Interop.Adsi.PersistentObjects.ADM_FETCHPROPERTIESSTATUS_ENUM result = Interop.Adsi.PersistentObjects.ADM_FETCHPROPERTIESSTATUS_ENUM.ADM_FETCHPROPERTIESSTATUS_NOCHANGES;
+            Interop.Adsi.PersistentObjects.ADM_FETCHPROPERTIESSTATUS_ENUM result = Interop.Adsi.PersistentObjects.ADM_FETCHPROPERTIESSTATUS_ENUM.ADM_FETCHPROPERTIESSTATUS_UPTODATE;
 
             while (enumerator.MoveNext())
             {
@@ -194,7 +194,7 @@ namespace Daldalio.Adaxes.Adsi
                         if (!StringComparer.Ordinal.Equals(favorite.Name, name))
                         {
                             favorite.Name = name;
-                            result = Interop.Adsi.PersistentObjects.ADM_FETCHPROPERTIESSTATUS_ENUM.ADM_FETCHPROPERTIESSTATUS_OK;
+                            result = Interop.Adsi.PersistentObjects.ADM_FETCHPROPERTIESSTATUS_ENUM.ADM_FETCHPROPERTIESSTATUS_EXPIRED;
                         }
                     }
                 }

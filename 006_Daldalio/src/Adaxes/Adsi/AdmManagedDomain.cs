@@ -694,7 +694,7 @@ namespace Daldalio.Adaxes.Adsi
 		{
 			// The connector is picked from the credential type alone: an Azure app credential goes
 			// to the Azure connector and anything else to the on-premises one.
-			var connector = DirectoryConnectorProvider.Instance.GetConnector(connectionInfo.DomainCredential.Type == DomainCredentialType.AzureApp ? DirectoryType.AzureAD : DirectoryType.OnPremise);
+			var connector = DirectoryConnectorProvider.Instance.GetConnector(connectionInfo.DomainCredential.Type == DomainCredentialType.AzureApplicationCredential ? DirectoryType.AzureAD : DirectoryType.OnPremise);
 			return connector.DomainManager.ValidateServiceAccount(connectionInfo);
 		}
 		#endregion

@@ -66,7 +66,7 @@ namespace Daldalio.Adaxes.Adsi {
             // store null name and password.
             DomainCredentialBase credential = connectionInfo.DomainCredential;
             switch (credential.Type) {
-                case DomainCredentialType.OnPremise:
+                case DomainCredentialType.OnPremiseNetworkCredential:
                     SetDomainType(obj, Directory.DirectoryType.OnPremise);
 
                     OnPremiseDomainCredential onPremcredential = (OnPremiseDomainCredential) credential;
@@ -81,7 +81,7 @@ namespace Daldalio.Adaxes.Adsi {
                     }
                     break;
 
-                case DomainCredentialType.Azure:
+                case DomainCredentialType.AzureApplicationCredential:
                     SetDomainType(obj, Directory.DirectoryType.AzureAD);
 
                     // For cloud domains the application Id is kept in userPrincipalName and the

@@ -534,7 +534,7 @@ namespace Daldalio.Adaxes.Adsi
             filter.Append("(&(" + "primaryGroupID" + "=" + groupToken + ")");
             // The DN clause is limited to unmarked objects, so the result holds only the
             // candidates that still matter.
-            filter.Append(FilterBuilder.CreateOrred("distinguishedName", unmarkedObjects));
+            filter.Append(FilterBuilder.CombineWithOr("distinguishedName", unmarkedObjects));
             filter.Append(")");
             searcher.SearchParameters.Filter = filter.ToString();
             searcher.SearchParameters.PageSize =
@@ -583,7 +583,7 @@ namespace Daldalio.Adaxes.Adsi
             if (!onlyDirectMembers)
                 filter.Append("(" + "objectCategory" + "=" + "group" + ")");
 
-            filter.Append(FilterBuilder.CreateOrred("distinguishedName", unmarkedObjects));
+            filter.Append(FilterBuilder.CombineWithOr("distinguishedName", unmarkedObjects));
             filter.Append(")");
 
             var searcher = new DirectorySearcher(null, false);
@@ -773,7 +773,7 @@ namespace Daldalio.Adaxes.Adsi
                     Transform.ToRfc2254HexString(sid) + ")");
             }
             filter.Append(")");
-            filter.Append(FilterBuilder.CreateOrred("distinguishedName", dns));
+            filter.Append(FilterBuilder.CombineWithOr("distinguishedName", dns));
             filter.Append(")");
 
             var searcher = new DirectorySearcher(null, false);
@@ -1221,7 +1221,7 @@ namespace Daldalio.Adaxes.Adsi
                     "=" + "group" + ")");
                 // Only the principal's own memberOf DNs are matched. Objects that are not groups
                 // among them are filtered out.
-                filter.Append(FilterBuilder.CreateOrred(
+                filter.Append(FilterBuilder.CombineWithOr(
                     "distinguishedName", parentGroups));
                 filter.Append(")");
                 searcher.SearchParameters.Filter = filter.ToString();

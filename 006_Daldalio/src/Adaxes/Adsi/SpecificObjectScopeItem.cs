@@ -20,7 +20,7 @@ internal class SpecificObjectScopeItem : ScopeItem
 
     public override ADS_SCOPEENUM Inheritance => ADS_SCOPEENUM.ADS_SCOPE_BASE;
 
-    public override ADM_SCOPEBASEOBJECTTYPE_ENUM Type => ADM_SCOPEBASEOBJECTTYPE_ENUM.ADM_SCOPEBASEOBJECT_SPECIFIC;
+    public override ADM_SCOPEBASEOBJECTTYPE_ENUM Type => ADM_SCOPEBASEOBJECTTYPE_ENUM.ADM_SCOPEBASEOBJECTTYPE_CONTAINER;
 
     public SpecificObjectScopeItem(DN objectDN, bool exclude)
         : base(exclude)

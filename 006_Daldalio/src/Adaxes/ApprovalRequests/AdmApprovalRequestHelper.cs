@@ -367,7 +367,7 @@ namespace Daldalio.Adaxes.ApprovalRequests
 				builder.SetPrimaryItem(request4.DescriptionOfOperationToApproveXml);
 				if (targetObject != null)
 				{
-					builder.AddRelatedObject(targetObject, RelatedObjectType.Target);
+					builder.AddRelatedObject(targetObject, RelatedObjectType.TargetObject);
 				}
 
 				return builder.GetResult();
@@ -388,7 +388,7 @@ namespace Daldalio.Adaxes.ApprovalRequests
 				// parent is bound from the path and shown instead.
 				if (obj.ObjectInfo.Bound)
 				{
-					builder.AddRelatedObject(obj, RelatedObjectType.Target);
+					builder.AddRelatedObject(obj, RelatedObjectType.TargetObject);
 				}
 				else
 				{

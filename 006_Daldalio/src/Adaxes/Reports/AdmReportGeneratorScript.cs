@@ -499,7 +499,7 @@ namespace Daldalio.Adaxes.Reports
                 // Directory items that carry a search result are queued for the access check and
                 // reported as added right away. All other items go straight into the list.
                 if (item != null && searchResult != null &&
-                    (item.Type == ADM_LISTITEMTYPE_ENUM.ADM_LISTITEM_AD || item.Type == ADM_LISTITEMTYPE_ENUM.ADM_LISTITEM_ADAX))
+                    (item.Type == ADM_LISTITEMTYPE_ENUM.ADM_LISTITEMTYPE_ADOBJECT || item.Type == ADM_LISTITEMTYPE_ENUM.ADM_LISTITEMTYPE_APPROVALREQUEST))
                 {
                     // search result to check access for will be removed later
                     lock (objectsToCheck)

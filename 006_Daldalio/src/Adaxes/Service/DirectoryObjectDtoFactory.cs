@@ -303,22 +303,22 @@ public class DirectoryObjectDtoFactory : IDirectoryObjectDtoFactory
 		// pwdLastSet of the never-expires kind means the password must be changed now.
 		if ((flags & ADS_USER_FLAG_ENUM.ADS_UF_DONT_EXPIRE_PASSWD) != 0)
 		{
-			expirationStatus = DirectoryPasswordExpirationStatus.Never;
+			expirationStatus = DirectoryPasswordExpirationStatus.NeverExpires;
 			expirationDate = null;
 		}
 		else if ((flags & ADS_USER_FLAG_ENUM.ADS_UF_SMARTCARD_REQUIRED) != 0)
 		{
-			expirationStatus = DirectoryPasswordExpirationStatus.Expired;
+			expirationStatus = DirectoryPasswordExpirationStatus.NoExpirySmartCardRequired;
 			expirationDate = null;
 		}
 		else if ((flags & ADS_USER_FLAG_ENUM.ADS_UF_INTERDOMAIN_TRUST_ACCOUNT) != 0)
 		{
-			expirationStatus = DirectoryPasswordExpirationStatus.Session;
+			expirationStatus = DirectoryPasswordExpirationStatus.NoExpiryInterdomainTrustAccount;
 			expirationDate = null;
 		}
 		else if (lastChange != null && lastChange.Value.Kind == TimestampKind.DoesNotExpire)
 		{
-			expirationStatus = DirectoryPasswordExpirationStatus.MustExpireNow;
+			expirationStatus = DirectoryPasswordExpirationStatus.NoExpiryMustBeChanged;
 			expirationDate = null;
 		}
 		else
@@ -326,8 +326,8 @@ public class DirectoryObjectDtoFactory : IDirectoryObjectDtoFactory
 			expirationDate = ToDateTime(GetTimestamp(searchResult, "msDS-UserPasswordExpiryTimeComputed"));
 			// No specific computed expiry time means the password never expires.
 			expirationStatus = expirationDate is null
-				? DirectoryPasswordExpirationStatus.Never
-				: DirectoryPasswordExpirationStatus.ProperValue;
+				? DirectoryPasswordExpirationStatus.NeverExpires
+				: DirectoryPasswordExpirationStatus.Expires;
 		}
 		return new DirectoryPasswordStatusDto(lastChangeDate, expirationStatus, expirationDate);
 	}

@@ -45,11 +45,11 @@ namespace Daldalio.Adaxes.Utils
                 return;
             }
 
-            if (smtpAuth.AuthType == SmtpAuthType.BasicAuth)
+            if (smtpAuth.AuthType == SmtpAuthType.Basic)
             {
                 ValidatePlainAuth(mailSettings);
             }
-            else if (smtpAuth.AuthType == SmtpAuthType.EntraIdAuth)
+            else if (smtpAuth.AuthType == SmtpAuthType.EntraId)
             {
                 Daldalio.Adaxes.Management.GraphApiMailHelper.ValidateEntraIdAuth(
                     (IAdmSmtpEntraIdAuth)smtpAuth);
@@ -68,7 +68,7 @@ namespace Daldalio.Adaxes.Utils
             }
 
             // The sender is checked only for EntraIdAuth. Other auth types return without a check.
-            if (mailSettings.SmtpAuth != null && mailSettings.SmtpAuth.AuthType == SmtpAuthType.EntraIdAuth)
+            if (mailSettings.SmtpAuth != null && mailSettings.SmtpAuth.AuthType == SmtpAuthType.EntraId)
             {
                 // The rights check runs first. isMailToAppEx selects which message replaces any
                 // TryAuth failure, and the original exception is not kept.

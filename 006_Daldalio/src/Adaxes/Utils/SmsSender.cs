@@ -370,7 +370,7 @@ namespace Daldalio.Adaxes.Utils
                     }
 
                     // act depending of HTTP method
-                    if ((ADM_HTTP2SMSGATEWAYMETHOD_ENUM)gatewaySettings.Method == ADM_HTTP2SMSGATEWAYMETHOD_ENUM.ADM_HTTP2SMSGATEWAYMETHOD_GET)
+                    if ((ADM_HTTP2SMSGATEWAYMETHOD_ENUM)gatewaySettings.Method == ADM_HTTP2SMSGATEWAYMETHOD_ENUM.ADM_SMS2HTTPGATEWAYMETHOD_GET)
                     {
                         context.TraceRecord.SetHttpRequest("GET", url, requestHeaders, null);
                         byte[] responseBinary = webClient.DownloadData(url);
@@ -539,11 +539,11 @@ namespace Daldalio.Adaxes.Utils
             {
                 switch ((ADM_HTTP2SMSGATEWAYMETHOD_ENUM)gatewaySettings.Method)
                 {
-                    case ADM_HTTP2SMSGATEWAYMETHOD_ENUM.ADM_HTTP2SMSGATEWAYMETHOD_POST:
+                    case ADM_HTTP2SMSGATEWAYMETHOD_ENUM.ADM_SMS2HTTPGATEWAYMETHOD_POST:
                         return "POST";
-                    case ADM_HTTP2SMSGATEWAYMETHOD_ENUM.ADM_HTTP2SMSGATEWAYMETHOD_PUT:
+                    case ADM_HTTP2SMSGATEWAYMETHOD_ENUM.ADM_SMS2HTTPGATEWAYMETHOD_PUT:
                         return "PUT";
-                    case ADM_HTTP2SMSGATEWAYMETHOD_ENUM.ADM_HTTP2SMSGATEWAYMETHOD_PATCH:
+                    case ADM_HTTP2SMSGATEWAYMETHOD_ENUM.ADM_SMS2HTTPGATEWAYMETHOD_PATCH:
                         return "PATCH";
                     default:
                         throw new NotSupportedException(ManagementStrings.ErrorHttpMethodNotSupported);

@@ -88,7 +88,7 @@ public class SmtpClientsPool : IDisposable
         IAdmSmtpAuth? auth = settings.SmtpAuth;
         MailPoolEntry newPool;
 
-        if (auth?.AuthType == SmtpAuthType.EntraID)
+        if (auth?.AuthType == SmtpAuthType.EntraId)
         {
             newPool = new EntraIdMailPoolEntry(settings);
         }

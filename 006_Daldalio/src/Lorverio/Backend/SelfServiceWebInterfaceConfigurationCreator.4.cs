@@ -50,7 +50,7 @@ internal partial class SelfServiceWebInterfaceConfigurationCreator
                         Name = "adm-ManagedByList",
                         Parameters = new DirectoryPropertiesSectionItemManagedByParamsDto
                         {
-                            OwnersTypes = ManagedByParamsOwnersTypes.Users | ManagedByParamsOwnersTypes.Groups,
+                            OwnersTypes = ManagedByParamsOwnersTypes.Primary | ManagedByParamsOwnersTypes.Secondary,
                             HideManagerCanUpdateMembership = true,
                             CriteriaSettings = new CriteriaSettingsDto
                             {
@@ -217,7 +217,7 @@ internal partial class SelfServiceWebInterfaceConfigurationCreator
                         Name = "adm-ManagedByList",
                         Parameters = new DirectoryPropertiesSectionItemManagedByParamsDto
                         {
-                            OwnersTypes = ManagedByParamsOwnersTypes.Users | ManagedByParamsOwnersTypes.Groups,
+                            OwnersTypes = ManagedByParamsOwnersTypes.Primary | ManagedByParamsOwnersTypes.Secondary,
                             HideManagerCanUpdateMembership = true,
                             CriteriaSettings = new CriteriaSettingsDto
                             {
@@ -296,7 +296,7 @@ internal partial class SelfServiceWebInterfaceConfigurationCreator
                         Name = "adm-ManagedByList",
                         Parameters = new DirectoryPropertiesSectionItemManagedByParamsDto
                         {
-                            OwnersTypes = ManagedByParamsOwnersTypes.Users | ManagedByParamsOwnersTypes.Groups,
+                            OwnersTypes = ManagedByParamsOwnersTypes.Primary | ManagedByParamsOwnersTypes.Secondary,
                             HideManagerCanUpdateMembership = true,
                             CriteriaSettings = new CriteriaSettingsDto
                             {

@@ -95,9 +95,9 @@ namespace Daldalio.Adaxes.AccessControl.Auth
                 // AllowedOnly and DeniedOnly only build their ID filter and then share the
                 // AllAvailable path; AllAvailable leaves both filters null, which disables ID
                 // filtering.
-                case AvailableWebInterfacesMode.AllowedOnly: allowedOnly = CreateConfigurationIdsSet(setting.AllowedOnly); goto case AvailableWebInterfacesMode.AllAvailable;
-                case AvailableWebInterfacesMode.DeniedOnly: denied = CreateConfigurationIdsSet(setting.DeniedOnly); goto case AvailableWebInterfacesMode.AllAvailable;
-                case AvailableWebInterfacesMode.AllAvailable:
+                case AvailableWebInterfacesMode.AllowSpecific: allowedOnly = CreateConfigurationIdsSet(setting.AllowedOnly); goto case AvailableWebInterfacesMode.All;
+                case AvailableWebInterfacesMode.DenySpecific: denied = CreateConfigurationIdsSet(setting.DeniedOnly); goto case AvailableWebInterfacesMode.All;
+                case AvailableWebInterfacesMode.All:
                 {
                     var container = WebUIConfigurationHelper.GetConfigurationContainer();
                     string defaultWebInterface = null;

@@ -912,7 +912,7 @@ namespace Daldalio.Adaxes.Adsi.HomeDirectory
                 // Create(directorySecurity) applies it at creation time. With inheritance on,
                 // ownership is set separately below.
                 DirectorySecurity directorySecurity = CreateDirectorySecurity(true,
-                    ADM_USERACCESSPERMISSION_ENUM.ADS_UF_AP_NONE, userAccessPermissions,
+                    ADM_USERACCESSPERMISSION_ENUM.ADM_USERACCESSPERMISSION_NONE, userAccessPermissions,
                     userSid, currentAccountSid, setUserAsOwner && !inheritPermissionsFromParent);
 
                 // Call is different because user expects that the created directory
@@ -925,7 +925,7 @@ namespace Daldalio.Adaxes.Adsi.HomeDirectory
 
                     // With no user permissions there are no rules to add, so the merge step is
                     // skipped.
-                    if (userAccessPermissions != ADM_USERACCESSPERMISSION_ENUM.ADS_UF_AP_NONE)
+                    if (userAccessPermissions != ADM_USERACCESSPERMISSION_ENUM.ADM_USERACCESSPERMISSION_NONE)
                     {
                         try
                         {

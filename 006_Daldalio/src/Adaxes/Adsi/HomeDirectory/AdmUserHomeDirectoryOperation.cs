@@ -100,7 +100,7 @@ namespace Daldalio.Adaxes.Adsi.HomeDirectory
 
 				if( ( everyoneAccessPermissions & ADM_USERACCESSPERMISSION_ENUM.ADM_USERACCESSPERMISSION_READ ) != 0 )
 					fileSystemRights |= ( int )FileSystemRights.ReadAndExecute;
-				if( ( everyoneAccessPermissions & ADM_USERACCESSPERMISSION_ENUM.ADM_USERACCESSPERMISSION_WRITE ) != 0 )
+				if( ( everyoneAccessPermissions & ADM_USERACCESSPERMISSION_ENUM.ADM_USERACCESSPERMISSION_CHANGE ) != 0 )
 					fileSystemRights |= ( int )FileSystemRights.Modify;
 				if( ( everyoneAccessPermissions & ADM_USERACCESSPERMISSION_ENUM.ADM_USERACCESSPERMISSION_FULL ) != 0 )
 					fileSystemRights |= ( int )FileSystemRights.FullControl;
@@ -118,7 +118,7 @@ namespace Daldalio.Adaxes.Adsi.HomeDirectory
 				int fileSystemRights = 0;
 
 				// READ is not mapped for the user, so READ alone throws NotSupportedException.
-				if( ( userAccessPermissions & ADM_USERACCESSPERMISSION_ENUM.ADM_USERACCESSPERMISSION_WRITE ) != 0 )
+				if( ( userAccessPermissions & ADM_USERACCESSPERMISSION_ENUM.ADM_USERACCESSPERMISSION_CHANGE ) != 0 )
 					fileSystemRights |= ( int )FileSystemRights.Modify;
 				if( ( userAccessPermissions & ADM_USERACCESSPERMISSION_ENUM.ADM_USERACCESSPERMISSION_FULL ) != 0 )
 					fileSystemRights |= ( int )FileSystemRights.FullControl;

@@ -327,8 +327,8 @@ namespace Daldalio.Adaxes.Adsi.ListItems
             /// </summary>
             private static bool CanProcessItem(IAdmListItem item)
             {
-                return item.Type == Interop.Adsi.ListItems.ADM_LISTITEMTYPE_ENUM.ADM_LISTITEMTYPE_OBJECT ||
-                    item.Type == Interop.Adsi.ListItems.ADM_LISTITEMTYPE_ENUM.ADM_LISTITEMTYPE_CONTAINER;
+                return item.Type == Interop.Adsi.ListItems.ADM_LISTITEMTYPE_ENUM.ADM_LISTITEMTYPE_ADOBJECT ||
+                    item.Type == Interop.Adsi.ListItems.ADM_LISTITEMTYPE_ENUM.ADM_LISTITEMTYPE_ADOBJECT;
             }
         }
 

@@ -869,7 +869,7 @@ namespace Daldalio.Adaxes.Adsi.Utils
 						// DNs are rewritten with ADSI escaping so that differently escaped forms
 						// of the same DN map to one key; an invalid DN is kept as is and will
 						// simply fail to resolve.
-						var normalizedDn = new DN(input.DN).ToString(Ldap.EscapeAttributeValueOptions.EscapeForAdsi);
+						var normalizedDn = new DN(input.DN).ToString(Ldap.EscapeAttributeValueOptions.AlwaysEscapeNumberSign);
 						return new AdsPath(input.Server, normalizedDn);
 					}
 					catch (Ldap.InvalidDNException)

@@ -1244,7 +1244,7 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions
 						ObjectDisplayNameOptions.EncloseAsPropertyValue);
 					if (context.RelatedObjectShouldBeAdded)
 					{
-						context.ResultBuilder.AddRelatedObject(admPath, Models.DisplayData.RelatedObjectType.OrganizationalUnit);
+						context.ResultBuilder.AddRelatedObject(admPath, Models.DisplayData.RelatedObjectType.NewLocation);
 					}
 				}
 

@@ -147,7 +147,7 @@ public class AdmReportScheduledTask : AdmScheduledTask, IAdmReportScheduledTask,
             activityScopeItem.BaseObject = (IAdmTop)currentUser;
             activityScopeItem.Exclude = false;
             activityScopeItem.Inheritance = ADS_SCOPEENUM.ADS_SCOPE_BASE;
-            activityScopeItem.Type = ADM_SCOPEBASEOBJECTTYPE_ENUM.ADM_SOTYPE_GENERIC;
+            activityScopeItem.Type = ADM_SCOPEBASEOBJECTTYPE_ENUM.ADM_SCOPEBASEOBJECTTYPE_CONTAINER;
             activityScopeItem.SetInfo();
             scopeItemsColl.Add (activityScopeItem);
 

@@ -123,7 +123,7 @@ namespace Daldalio.Adaxes.Utils.DisplayData
     public OperationDisplayDataBuilder AddRelatedObjects(DirectoryObjectKey[] ids, string displayName)
     {
       // Several ids become one related entry of unknown type, named by displayName.
-      relatedObjects.Add(new RelatedObjectDto { ObjectIds = ids, Type = RelatedObjectType.Unknown, DisplayName = displayName });
+      relatedObjects.Add(new RelatedObjectDto { ObjectIds = ids, Type = RelatedObjectType.Object, DisplayName = displayName });
       return this;
     }
 

@@ -157,8 +157,8 @@ namespace Daldalio.Adaxes.Utils.Security
 			// to null.
 			return credential.Type switch
 			{
-				DomainCredentialType.OnPremise => ToNetworkCredential((OnPremiseDomainCredential)credential),
-				DomainCredentialType.AzureApp => ToNetworkCredential((AzureAppDomainCredential)credential),
+				DomainCredentialType.OnPremiseNetworkCredential => ToNetworkCredential((OnPremiseDomainCredential)credential),
+				DomainCredentialType.AzureApplicationCredential => ToNetworkCredential((AzureAppDomainCredential)credential),
 				_ => null,
 			};
 		}

@@ -195,7 +195,7 @@ namespace Daldalio.Adaxes.Utils.Security
           }
 
           var mailSettings = MailSettings.Load();
-          if (mailSettings != null && mailSettings.SmtpAuth?.AuthType == SmtpAuthType.ApplicationEntraId)
+          if (mailSettings != null && mailSettings.SmtpAuth?.AuthType == SmtpAuthType.EntraId)
           {
               var entraIdAuth = (AdmSmtpEntraIdAuth)mailSettings.SmtpAuth;
               if (!string.IsNullOrEmpty(entraIdAuth?.ClientSecret) && !string.IsNullOrEmpty(entraIdAuth?.ClientId))
@@ -449,7 +449,7 @@ namespace Daldalio.Adaxes.Utils.Security
           {
               MailSettings mailSettings = MailSettings.Load();
               
-              if (mailSettings == null || mailSettings.SmtpAuth?.AuthType != SmtpAuthType.ApplicationEntraId)
+              if (mailSettings == null || mailSettings.SmtpAuth?.AuthType != SmtpAuthType.EntraId)
               {
                   return;
               }

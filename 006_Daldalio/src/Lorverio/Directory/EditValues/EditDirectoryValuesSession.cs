@@ -607,7 +607,7 @@ namespace Daldalio.Adaxes.Directory.EditValues
                     // Return empty DTO on conversion failure
                     return new DirectoryValueDto
                     {
-                        Type = DirectoryValueType.Null,
+                        Type = DirectoryValueType.Unknown,
                         Value = null
                     };
                 }
@@ -723,7 +723,7 @@ namespace Daldalio.Adaxes.Directory.EditValues
                 {
                     return new DirectoryValueDto
                     {
-                        Type = DirectoryValueType.Null,
+                        Type = DirectoryValueType.Unknown,
                         Value = null
                     };
                 }

@@ -669,7 +669,7 @@ namespace Daldalio.Adaxes.Adsi.Exchange.PowerShellApi
 
 		protected static string GetTargetObjectOnPremiseIdentity(IAdmObject targetObject)
 		{
-			return targetObject.ObjectInfo.DN.ToString(EscapeAttributeValueOptions.Default);
+			return targetObject.ObjectInfo.DN.ToString(EscapeAttributeValueOptions.None);
 		}
 
 		protected static string GetDomainControllerParameterValue(IAdmObject admObject)

@@ -60,7 +60,7 @@ internal static class AdmObjectReferenceExtender
         {
             return AdmObjectReference.ExtractObjectDN(
                 objectReference,
-                EscapeAttributeValueOptions.EscapeForLdapFilter);
+                EscapeAttributeValueOptions.None);
         }
 
         if (!string.IsNullOrEmpty(objectReference.ObjectGuid))

@@ -371,7 +371,7 @@ namespace Daldalio.Adaxes.Adsi.Exchange.Configuration
 			// Queries a domain controller for the local computer's forest, so it needs a reachable
 			// directory service.
 			DomainControllerInfo info = SafeNativeMethods.GetDomainControllerInfo(null, null, null, 
-				LookupDCFlags.DS_RETURN_DNS_NAME | LookupDCFlags.DS_DIRECTORY_SERVICE_REQUIRED);
+				LookupDCFlags.ReturnDnsName | LookupDCFlags.DirectoryServiceRequired);
 			
 			return StringComparer.OrdinalIgnoreCase.Equals(info.DnsForestName, this.ForestName);
 		}

@@ -118,12 +118,12 @@ namespace Daldalio.Adaxes.Adsi.Exchange.ObjectReferenceConverters
                     if (!string.IsNullOrEmpty(objectReference.ObjectDN))
                     {
                         return AdmObjectReference.ExtractObjectDN(
-                            objectReference, EscapeAttributeValueOptions.Escape);
+                            objectReference, EscapeAttributeValueOptions.None);
                     }
                     IAdmObject obj = AdmObjectBinder.BindToObject(objectReference, null, false);
                     if (obj != null)
                     {
-                        return obj.ObjectInfo.DN.ToString(EscapeAttributeValueOptions.Escape);
+                        return obj.ObjectInfo.DN.ToString(EscapeAttributeValueOptions.None);
                     }
                 }
                 return base.ConvertToApiSpecificObjectId(objectReference, type);
@@ -407,7 +407,7 @@ namespace Daldalio.Adaxes.Adsi.Exchange.ObjectReferenceConverters
                 if (!string.IsNullOrEmpty(objectReference.ObjectDN))
                 {
                     return AdmObjectReference.ExtractObjectDN(
-                        objectReference, EscapeAttributeValueOptions.Escape);
+                        objectReference, EscapeAttributeValueOptions.None);
                 }
                 if (!string.IsNullOrEmpty(objectReference.ObjectGuid))
                 {
@@ -515,7 +515,7 @@ namespace Daldalio.Adaxes.Adsi.Exchange.ObjectReferenceConverters
                                 {
                                     baseDomainNetbiosName = SafeNativeMethods.GetDomainControllerInfo(
                                         null, baseDomainDnsName, null,
-                                        LookupDCFlags.DS_DIRECTORY_SERVICE_REQUIRED | LookupDCFlags.DS_RETURN_FLAT_NAME)
+                                        LookupDCFlags.DirectoryServiceRequired | LookupDCFlags.ReturnFlatName)
                                                                        .DomainName;
                                     cachedNetbiosNameByFqdn.Add(
                                         baseDomainDnsName, baseDomainNetbiosName);

@@ -172,7 +172,7 @@ public class FormCustomization : ViewCustomization {
 			if (propValue is string referenceText && ValueReferenceExpression.ContainsValueReferences(referenceText))
 				return new DirectoryValueDto {
 					Value = referenceText,
-					Type  = DirectoryValueType.ParameterizedString
+					Type  = DirectoryValueType.String
 				};
 			try {
 				// On an invalid cast, the value is first coerced through the syntax and then
@@ -193,7 +193,7 @@ public class FormCustomization : ViewCustomization {
 	private static DirectoryValueDto? CreatePredefinedFieldDtoValue(Syntax syntax, string valueAsString) {
 		if (ValueReferenceExpression.ContainsValueReferences(valueAsString))
 			return new DirectoryValueDto {
-				Type  = DirectoryValueType.ParameterizedString,
+				Type  = DirectoryValueType.String,
 				Value = valueAsString
 			};
 		try {
