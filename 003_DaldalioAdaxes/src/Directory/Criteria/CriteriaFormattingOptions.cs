@@ -22,5 +22,7 @@ namespace Daldalio.Adaxes.Directory.Criteria
         // UID attribute will be omitted for compound filters.
         // Ignored when argument is CriteriaXmlDocument
         WithoutXmlDocument  = 0x0004,
+        ApplyConversionExpressionsForDlgSign = 0x0008,
+        IsDlgSignPositive = 0x0010,
     }
 }

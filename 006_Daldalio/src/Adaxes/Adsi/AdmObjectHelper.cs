@@ -601,7 +601,7 @@ internal static class AdmObjectHelper
     {
         // Membership settings are copied only for dynamic groups; other groups keep the target's
         // defaults.
-        if (sourceGroup.MembershipType == ADM_GROUPMEMBERSHIPTYPE_ENUM.ADM_GROUPMEMBERSHIPTYPE_DYNAMIC)
+        if (sourceGroup.MembershipType == ADM_GROUPMEMBERSHIPTYPE_ENUM.ADM_GROUPMEMBERSHIPTYPE_RULEBASED)
         {
             //  Load extending attributes
             ((IADsGroup)sourceGroup).GetInfoEx(

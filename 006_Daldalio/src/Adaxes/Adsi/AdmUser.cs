@@ -258,7 +258,7 @@ namespace Daldalio.Adaxes.Adsi
 
         public IAdmFavorites Favorites
         {
-            get { return GetFavorites(FavoritesStorageId.UserFavorites); }
+            get { return GetFavorites(FavoritesStorageId.Webui); }
         }
 
 

@@ -195,7 +195,7 @@ namespace Daldalio.Adaxes.Adsi
         /// </summary>
         public IAdmFavorites Favorites
         {
-            get { return GetFavorites(FavoritesStorageId.Primary); }
+            get { return GetFavorites(FavoritesStorageId.Webui); }
         }
 
         public IAdmActionLog GetActionLog()

@@ -134,8 +134,9 @@ namespace Daldalio.Adaxes.Adsi
         {
             // The lookup uses the normalized form, and that form is also the one shown in the
             // not-found error.
-            var normalizedUsername = AdmUsernameOps.NormalizeUsername(userPrincipalName);
-            var admSearchResult = AdmUsernameOps.FindByNormalizedUsername(normalizedUsername);
+            var resolvedUsername = Daldalio.Adaxes.AccessControl.Auth.ResolvedUsername.Resolve(userPrincipalName);
+            var normalizedUsername = resolvedUsername.NormalizedName;
+            var admSearchResult = resolvedUsername.GetProperties(null);
 
             if (admSearchResult == null)
             {

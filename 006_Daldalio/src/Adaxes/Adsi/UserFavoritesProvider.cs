@@ -30,7 +30,7 @@ internal class UserFavoritesProvider
     {
         switch (storageId)
         {
-            case FavoritesStorageId.ConsoleSettings:
+            case FavoritesStorageId.Admc:
                 return "adm-AdmcFavoriteObjects";
             default:
                 return "adm-FavoriteObjects";

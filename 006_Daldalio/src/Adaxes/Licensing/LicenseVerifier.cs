@@ -184,13 +184,13 @@ namespace Daldalio.Adaxes.Licensing
 			ServiceTerminationInfo termInfo = new ServiceTerminationInfo();
 			termInfo.SetInfo( false, string.Empty );
 
-			LicensingStatus licensingStatus = LicensingStatus.Valid;
+			LicensingStatus licensingStatus = LicensingStatus.Ok;
 			if ( license != null )
 			{
 				CheckLicenseViolation( license, allowSaveSensitiveInfo, termInfo );
 				if ( termInfo.Terminate )
 				{
-					licensingStatus = LicensingStatus.Invalid;
+					licensingStatus = LicensingStatus.Violation;
 				}
 			}
 			else
@@ -209,7 +209,7 @@ namespace Daldalio.Adaxes.Licensing
 					// reason given is the license error, not the evaluation expiry.
 					if ( !string.IsNullOrEmpty( licenseSoftErrorMessage ) )
 					{
-						licensingStatus = LicensingStatus.Invalid;
+						licensingStatus = LicensingStatus.Violation;
 						termInfo.SetInfo( true, licenseSoftErrorMessage );
 					}
 					else

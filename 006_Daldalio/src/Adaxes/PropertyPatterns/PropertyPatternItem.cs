@@ -280,8 +280,8 @@ namespace Daldalio.Adaxes.PropertyPatterns
 
                     AttributeTypeOptions attributeOptions = attribute.GetOptionsFor(directoryType);
                     bool mayExist = isNew
-                        ? (attributeOptions & AttributeTypeOptions.CreateInteractive) != 0
-                        : (attributeOptions & AttributeTypeOptions.ModifyInteractive) != 0;
+                        ? (attributeOptions & AttributeTypeOptions.CanWriteOnCreate) != 0
+                        : (attributeOptions & AttributeTypeOptions.CanWrite) != 0;
                     // With filtering on, a property is kept only if the schema allows interactive
                     // use for this operation and the object class has the attribute.
                     if (!mayExist || !directorySchemaAttributes.Contains(item.PropertyName))

@@ -29,7 +29,7 @@ namespace Daldalio.Adaxes.Remoting
 
 			// Only objectSid is requested from the search; the search result's AdsPath is also
 			// read below, so the lookup must still return the object's path.
-			AdmSearchResult personSearchResult = AdmUsernameOps.FindByNormalizedUsername(normalizedUsername, new string[] { "objectSid" });
+			AdmSearchResult personSearchResult = Daldalio.Adaxes.AccessControl.Auth.ResolvedUsername.Resolve(normalizedUsername).GetProperties(new string[] { "objectSid" });
 			if (personSearchResult == null)
 			{
 				// A missing account fails construction with a COM-style exception built from Win32

@@ -397,7 +397,7 @@ namespace Daldalio.Adaxes.AccessControl.Auth
                         {
                             pwdVerification = new PasswordVerificationInfo(password);
                             changePassword = new ChangePasswordOperation(
-                                AuthenticationChangePasswordReason.MustChange, this);
+                                AuthenticationChangePasswordReason.MustBeChanged, this);
                             return;
                         }
 
@@ -738,7 +738,7 @@ namespace Daldalio.Adaxes.AccessControl.Auth
                 // and that reason is checked before expiry.
                 if (pwdLastSet != null && AdsLargeInteger.IsUnspecified(pwdLastSet))
                 {
-                    return AuthenticationChangePasswordReason.MustChange;
+                    return AuthenticationChangePasswordReason.MustBeChanged;
                 }
 
                 if ((msUserAccountControlComputed & ADS_USER_FLAG_ENUM.ADS_UF_PASSWORD_EXPIRED) != 0)

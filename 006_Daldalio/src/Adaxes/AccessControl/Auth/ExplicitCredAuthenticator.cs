@@ -497,7 +497,7 @@ namespace Daldalio.Adaxes.AccessControl.Auth
                         }
                         AuthenticationChangePasswordReason changePasswordReason = e.Reason == LogonFailureReason.PasswordExpired
                             ? AuthenticationChangePasswordReason.Expired
-                            : AuthenticationChangePasswordReason.MustChange;
+                            : AuthenticationChangePasswordReason.MustBeChanged;
                         currentBehavior = new CredentialsAuthenticatorBehavior(
                             this,
                             verifier,
@@ -671,7 +671,7 @@ namespace Daldalio.Adaxes.AccessControl.Auth
             // other kind only provides the username for a fresh credential sign-in.
             foreach (KeyValuePair<string, AuthTicketApplicationInfo> appInfo in ticketInfo.Applications)
             {
-                if (appInfo.Value.AuthType == AuthenticationType.CredentialBased)
+                if (appInfo.Value.AuthType == AuthenticationType.Credentials)
                 {
                     ticketSignsInDirectly = true;
                     CredentialsAuthTicketApplicationInfo credAppInfo = (CredentialsAuthTicketApplicationInfo)appInfo.Value;
@@ -689,7 +689,7 @@ namespace Daldalio.Adaxes.AccessControl.Auth
                         }
                     }
                 }
-                else if (appInfo.Value.AuthType == AuthenticationType.TicketBased)
+                else if (appInfo.Value.AuthType == AuthenticationType.Windows)
                 {
                     ticketSignsInDirectly = true;
                 }

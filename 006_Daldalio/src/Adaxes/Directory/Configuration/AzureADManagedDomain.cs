@@ -253,7 +253,7 @@ namespace Daldalio.Adaxes.Directory.Configuration
                 return new HashSet<string>(StringComparer.OrdinalIgnoreCase);
             }
 
-            if (options.ManagementType == ADM_SYNCHRONIZATIONMANAGEMENT_TYPE_ENUM.ADM_SYNCHRONIZATIONMANAGEMENT_TYPE_EXCLUDE)
+            if (options.ManagementType == ADM_SYNCHRONIZATIONMANAGEMENT_TYPE_ENUM.ADM_SYNCHRONIZATIONMANAGEMENT_TYPE_MANAGESPECIFICDOMAINS)
             {
                 var excludeDomains = options.ManagedDomains;
                 domainsToExclude = new HashSet<string>(StringComparer.OrdinalIgnoreCase);

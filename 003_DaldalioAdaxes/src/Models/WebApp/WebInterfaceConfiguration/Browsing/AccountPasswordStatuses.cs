@@ -16,5 +16,8 @@ namespace Daldalio.Adaxes.Models.WebApp.WebInterfaceConfiguration.Browsing
 		PasswordExpired = 0x10,
 		PasswordExpiresInDays = 0x20,
 		PasswordMustBeChanged = 0x40,
+		NeverExpires = 0x80,
+		SelfServeCapable = 0x100,
+		All = AccountDisabled | AccountLocked | AccountExpired | AccountExpiresInDays | PasswordExpired | PasswordExpiresInDays | PasswordMustBeChanged | NeverExpires | SelfServeCapable,
 	}
 }

@@ -544,11 +544,11 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions.DisplayData
                 if (action.AdmPropertyList.ContainsEntry(AdmProperties.GroupMembershipType))
                 {
                     return AdmGroupHelper.GetMembershipType(action.AdmPropertyList)
-                                         == ADM_GROUPMEMBERSHIPTYPE_ENUM.ADM_GROUPMEMBERSHIPTYPE_ROLE;
+                                         == ADM_GROUPMEMBERSHIPTYPE_ENUM.ADM_GROUPMEMBERSHIPTYPE_RULEBASED;
                 }
 
                 return AdmGroupHelper.GetMembershipType(ParentContext.TargetObject)
-                                     == ADM_GROUPMEMBERSHIPTYPE_ENUM.ADM_GROUPMEMBERSHIPTYPE_ROLE;
+                                     == ADM_GROUPMEMBERSHIPTYPE_ENUM.ADM_GROUPMEMBERSHIPTYPE_RULEBASED;
             }
         }
 

@@ -43,14 +43,14 @@ internal class AzureADSearchResultSourceFactory : SearchResultSourceFactoryBase
     public static AzureADSearchResultSourceFactory CreateAllSyncedObjectVisible(AzureADManagedDomain domain)
     {
         // The domain already performs a full sync, so its settings need no override.
-        if (domain.Settings.SyncedObjectManagementOptions.ManagementType == ADM_SYNCHRONIZATIONMANAGEMENT_TYPE_ENUM.ADM_SYNCHRONIZATIONMANAGEMENT_TYPE_PERFORMFULLSYNC)
+        if (domain.Settings.SyncedObjectManagementOptions.ManagementType == ADM_SYNCHRONIZATIONMANAGEMENT_TYPE_ENUM.ADM_SYNCHRONIZATIONMANAGEMENT_TYPE_MANAGEALLDOMAINS)
         {
             return new AzureADSearchResultSourceFactory(domain, null);
         }
 
         var managementOptions = new AdmDomainSyncedObjectManagementOptions
         {
-            ManagementType = ADM_SYNCHRONIZATIONMANAGEMENT_TYPE_ENUM.ADM_SYNCHRONIZATIONMANAGEMENT_TYPE_PERFORMFULLSYNC
+            ManagementType = ADM_SYNCHRONIZATIONMANAGEMENT_TYPE_ENUM.ADM_SYNCHRONIZATIONMANAGEMENT_TYPE_MANAGEALLDOMAINS
         };
         // Only the management type is overridden. The domain's stored settings are not changed.
         return new AzureADSearchResultSourceFactory(domain, domain.Settings.SetSyncedObjectManagementOptions(managementOptions));

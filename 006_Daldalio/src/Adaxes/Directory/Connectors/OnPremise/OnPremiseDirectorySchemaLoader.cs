@@ -266,7 +266,7 @@ internal static class OnPremiseDirectorySchemaLoader
         // The attribute type is built from the parsed subentry item, then refined with the flags
         // of its schema partition entry.
         schemaItem.OptionsOnPremise =
-            AttributeTypeOptions.IsValidForSchemaVersion;
+            AttributeTypeOptions.CanRead;
         DirectoryAttribute attr = entry.Attributes["adminDisplayName"];
         if (attr != null)
         {

@@ -289,7 +289,7 @@ namespace Daldalio.Adaxes.Directory.Connectors.OnPremise
 				// Without a password-verification time, the issue time stands in only when every
 				// application on the ticket used Adaxes authentication; otherwise the password
 				// checks are skipped.
-				if (ticket.Applications.All(x => x.Value.AuthType == AuthenticationType.Adaxes))
+				if (ticket.Applications.All(x => x.Value.AuthType == AuthenticationType.Credentials))
 				{
 					ticketDateTime = ticket.IssuedAtUtc;
 				}

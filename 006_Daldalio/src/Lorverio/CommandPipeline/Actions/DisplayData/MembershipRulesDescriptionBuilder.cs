@@ -234,7 +234,7 @@ internal static class MembershipRulesDescriptionBuilder
 
         if (context.IsXmlFormat)
         {
-            criteriaFormattingOptions |= CriteriaFormattingOptions.UseXmlEntityReferences;
+            criteriaFormattingOptions |= CriteriaFormattingOptions.XmlFormat;
         }
 
         var queryDescription = criteriaFormatter.GetDescription(rootCriteria,
