@@ -523,7 +523,7 @@ namespace Daldalio.Adaxes
 			if (!context.IsFirstStart)
 				return;
 
-			var scp = new ServiceConnectionPointBuilder() { CreateIncomplete = true}.Create(ServiceConnectionPointLocation.CurrentService);
+			var scp = new ServiceConnectionPointBuilder() { CreateIncomplete = true}.Create(ServiceConnectionPointLocation.ComputerObject);
 
 			string currentDomainName = SafeNativeMethods.GetComputerDomainName(null);
 			NtdsDirectoryIdentifier domainId = new NtdsDirectoryIdentifier(currentDomainName);
@@ -542,7 +542,7 @@ namespace Daldalio.Adaxes
 					{
 						// Hmm... Most likely there's an SCP with this name, but with other IP address.
 						// Try to remove it and create our new one.
-						scpManager.Remove(scpManager.CreateDistinguishedName(scp.CommonName, ServiceConnectionPointLocation.CurrentService));
+						scpManager.Remove(scpManager.CreateDistinguishedName(scp.CommonName, ServiceConnectionPointLocation.ComputerObject));
 						scpManager.Create(scp);
 					}
 				}

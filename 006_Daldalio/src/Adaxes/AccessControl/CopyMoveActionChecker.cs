@@ -234,7 +234,7 @@ namespace Daldalio.Adaxes.AccessControl
         {
             if (!context.TargetObjectAccessInfo.Move.HasValue)
                 return false;
-            if (context.TargetObjectAccessInfo.Move.Value == Iads.AccessControl.ADM_PERMISSION_TYPE_ENUM.ADM_PERMISSION_TYPE_DISABLED)
+            if (context.TargetObjectAccessInfo.Move.Value == Iads.AccessControl.ADM_PERMISSION_TYPE_ENUM.ADM_PERMISSION_TYPE_DENY)
                 return false;
 
             var schemaGuid = AdsiHelper.GetObjectSchemaGuid(context.TargetObject);

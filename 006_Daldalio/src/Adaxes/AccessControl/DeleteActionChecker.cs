@@ -79,7 +79,7 @@ namespace Daldalio.Adaxes.AccessControl
 
                 if (accessInfo.DeleteObject.HasValue)
                 {
-                    if (accessInfo.DeleteObject.Value == Iads.AccessControl.ADM_PERMISSION_TYPE_ENUM.ADM_PERMISSION_TYPE_DISABLED)
+                    if (accessInfo.DeleteObject.Value == Iads.AccessControl.ADM_PERMISSION_TYPE_ENUM.ADM_PERMISSION_TYPE_DENY)
                     {
                         FailCommandWithAccessDenied(command);
                         return;

@@ -228,11 +228,11 @@ namespace Daldalio.Adaxes.Adsi
             // other value throws E_ADS_BAD_PARAMETER.
             switch (findParam)
             {
-                case PersistentObjects.ADM_FIND_DC_PARAM_ENUM.ADM_FIND_DC_OBJECT:
+                case PersistentObjects.ADM_FIND_DC_PARAM_ENUM.ADM_FIND_DC_PARAM_DOMAIN:
                     ntdsDsaObjects = GetObjectMasteredBy (obj);
                     break;
 
-                case PersistentObjects.ADM_FIND_DC_PARAM_ENUM.ADM_FIND_DC_CONFIGURATION_OBJECT:
+                case PersistentObjects.ADM_FIND_DC_PARAM_ENUM.ADM_FIND_DC_PARAM_FOREST:
                     ntdsDsaObjects = GetConfigurationMasteredBy (obj);
                     break;
 

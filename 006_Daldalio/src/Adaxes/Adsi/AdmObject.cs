@@ -1515,7 +1515,7 @@ namespace Daldalio.Adaxes.Adsi
           throw;
 
         var serverInfo = ServerInfoFactory.GetServerInfo(ObjectInfo.Path.Server) as Daldalio.Adaxes.Directory.Connectors.OnPremise.NtdsServerInfo;
-        if (serverInfo == null || serverInfo.RootDse.ServerKind != NtdsServerKind.LightweightDirectoryServices)
+        if (serverInfo == null || serverInfo.RootDse.ServerKind != NtdsServerKind.ActiveDirectoryApplicationMode)
           throw new NoSuchObjectExceptionBuilder(ObjectInfo.Path).CreateException();
 
         var userSpecifiedServer = new NtdsDirectoryIdentifier(ObjectInfo.Path.Server);

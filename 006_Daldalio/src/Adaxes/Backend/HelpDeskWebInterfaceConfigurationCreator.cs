@@ -441,9 +441,9 @@ internal class HelpDeskWebInterfaceConfigurationCreator : BuiltinWebInterfaceCon
         {
             Overviews = false,
             SpecificOverviews = [],
-            OverviewsMode = ReportVisibilityMode.BuiltIn,
+            OverviewsMode = ReportVisibilityMode.All,
             Reports = true,
-            ReportsMode = ReportVisibilityMode.UserDefined,
+            ReportsMode = ReportVisibilityMode.ShowSpecific,
             ScheduledReports = false,
             SelfScheduling = false,
             RecentReports = true,

@@ -109,8 +109,8 @@ namespace Daldalio.Adaxes.BusinessRules
 		{
 			// IsChecked and IsNotChecked take no operand, so their templates leave out the value
 			// placeholder and the configured value is formatted but not used.
-			bool isUnary = ComparisonOperator == ADM_COMPARISONOPERATOR_ENUM.AdmCompareOperatorIsChecked ||
-							ComparisonOperator == ADM_COMPARISONOPERATOR_ENUM.AdmCompareOperatorIsNotChecked;
+			bool isUnary = ComparisonOperator == ADM_COMPARISONOPERATOR_ENUM.ADM_COMPARISONOPERATOR_NOTEMPTY ||
+							ComparisonOperator == ADM_COMPARISONOPERATOR_ENUM.ADM_COMPARISONOPERATOR_EMPTY;
 
 			string propertyName = AttributeName;
 

@@ -516,8 +516,8 @@ namespace Daldalio.Adaxes.Reports
 			return generateReportAction.ToCommand(
 				ParentObject.NonPipelinedObject,
 				clientContext.AccessToken.IsInternalTrustee
-					? CommandSender.InternalTrustee
-					: CommandSender.PipelineClient,
+					? CommandSender.Service
+					: CommandSender.Client,
 				clientContext);
 		}
 

@@ -133,7 +133,7 @@ public class DirectoryObjectDtoFactory : IDirectoryObjectDtoFactory
 		// instead of failing.
 		if (result is null)
 		{
-			result = new DirectoryObjectDto(guid, dn, objectType, DirectoryObjectTypeCode.Default);
+			result = new DirectoryObjectDto(guid, dn, objectType, DirectoryObjectTypeCode.General);
 		}
 
 		result.DisplayName = searchResult.GetPropertyValue<string?>("displayName");
@@ -175,7 +175,7 @@ public class DirectoryObjectDtoFactory : IDirectoryObjectDtoFactory
 					|| GetValue<bool>(searchResult, "msDS-isRODC");
 
 				return SetAccountStatus(
-					new DirectoryComputerDto(guid, dn) { ComputerType = isRODC ? DirectoryComputerType.Rodc : DirectoryComputerType.Member },
+					new DirectoryComputerDto(guid, dn) { ComputerType = isRODC ? DirectoryComputerType.DomainController : DirectoryComputerType.WorkstationOrServer },
 					searchResult);
 
 			case DirectoryObjectTypeCode.Group:
@@ -337,7 +337,7 @@ public class DirectoryObjectDtoFactory : IDirectoryObjectDtoFactory
 		if (objectType == null
 			|| !objectTypesMap.TryGetValue(objectType, out DirectoryObjectTypeCode typeCode))
 		{
-			typeCode = DirectoryObjectTypeCode.Default;
+			typeCode = DirectoryObjectTypeCode.General;
 		}
 		return typeCode;
 	}

@@ -544,7 +544,7 @@ internal partial class RepoManagedDomains : RepoConfigObjects<ManagedDomainDto, 
 			{
 				// No runtime domain means it was never registered, or that registration is not yet
 				// known to the service.
-				return Models.ServiceConfiguration.ManagedDomains.ManagedDomainStatus.NotRegistered;
+				return Models.ServiceConfiguration.ManagedDomains.ManagedDomainStatus.Unavailable;
 			}
 			return managedDomain.Status.ToStatusEnum();
 		}

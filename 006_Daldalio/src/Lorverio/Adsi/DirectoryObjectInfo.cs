@@ -101,7 +101,7 @@ namespace Daldalio.Adaxes.Adsi
 				return Daldalio.Adaxes.Adsi.DirectoryObjectInfo.GetObjectDomain(new Daldalio.Adaxes.Ldap.DN(path.DN));
 			}
 			NtdsServerInfo serverInfo = ServerInfoFactory.GetServerInfo(path.Server);
-			if (serverInfo.RootDse.ServerKind == NtdsServerKind.Domain)
+			if (serverInfo.RootDse.ServerKind == NtdsServerKind.ActiveDirectory)
 			{
 				return serverInfo.RootDse.DomainName;
 			}
@@ -276,7 +276,7 @@ namespace Daldalio.Adaxes.Adsi
 				{
 					// Unknown domains are skipped, and so are inactive ones that have no default
 					// naming context to build a DN from.
-					if (current2.Status != Daldalio.Adaxes.Directory.Configuration.ManagedDomainStatus.Unknown && (current2.Status != Daldalio.Adaxes.Directory.Configuration.ManagedDomainStatus.Inactive || current2.DefaultNamingContext != null))
+					if (current2.Status != Daldalio.Adaxes.Directory.Configuration.ManagedDomainStatus.WaitingForInitialization && (current2.Status != Daldalio.Adaxes.Directory.Configuration.ManagedDomainStatus.Inactive || current2.DefaultNamingContext != null))
 					{
 						try
 						{

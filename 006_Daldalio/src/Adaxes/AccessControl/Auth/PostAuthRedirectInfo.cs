@@ -150,14 +150,14 @@ namespace Daldalio.Adaxes.AccessControl.Auth
         private PostAuthRedirectInfoState GetStateForAutoSelect(WebInterfaceSelectionSettingsAuto settings)
         {
             var container = WebUIConfigurationHelper.GetConfigurationContainer();
-            if (settings.AutoSelectionType == AutoRedirectionType.DefaultIfAvailable)
+            if (settings.AutoSelectionType == AutoRedirectionType.FirstAllowed)
             {
                 // Takes the first interface in priority order that is enabled, sign-in permitted
                 // and allowed for the app host; if none qualifies, the state carries an empty list
                 // rather than an error.
                 return PostAuthRedirectInfoState.CreateAutoRedirect(GetAllowedWebInterfaces(container, null, null).FirstOrDefault());
             }
-            else if (settings.AutoSelectionType == AutoRedirectionType.SpecificByCondition)
+            else if (settings.AutoSelectionType == AutoRedirectionType.Rules)
             {
                 // Rules are tried in order and the first one whose conditions pass and whose
                 // interface is reachable wins; a matching rule whose interface fails sign-in or
@@ -197,9 +197,9 @@ namespace Daldalio.Adaxes.AccessControl.Auth
                 // Reached only when no rule produced a redirect, including when Rules is empty.
                 switch (settings.WhenAutoSelectionFails)
                 {
-                    case RedirectionFallbackType.DefaultIfAvailable:
+                    case RedirectionFallbackType.FirstAllowed:
                         return PostAuthRedirectInfoState.CreateAutoRedirect(GetAllowedWebInterfaces(container, null, null).FirstOrDefault());
-                    case RedirectionFallbackType.ShowList:
+                    case RedirectionFallbackType.Manual:
                         return new PostAuthRedirectInfoState() { AllowedWebInterfaces = GetAllowedWebInterfaces(container, null, null).ToArray() };
                     case RedirectionFallbackType.Error:
                         return PostAuthRedirectInfoState.CreateError(settings.AutoSelectionErrorMessage);

@@ -443,11 +443,11 @@ namespace Daldalio.Adaxes.Adsi.Microsoft365
 		{
 			switch (type)
 			{
-				case ADM_M365TENANT_CREDTYPE_ENUM.ADM_M365TENCRED_USERNAMEPWD:
+				case ADM_M365TENANT_CREDTYPE_ENUM.ADM_M365TENANT_CREDTYPE_USERNAMEPWD:
 					{
 						return new AdmM365UsernamePwdTenantCredential();
 					}
-				case ADM_M365TENANT_CREDTYPE_ENUM.ADM_M365TENCRED_APPSECRET:
+				case ADM_M365TENANT_CREDTYPE_ENUM.ADM_M365TENANT_CREDTYPE_APPSECRET:
 					{
 						return new AdmM365AppSecretTenantCredential();
 					}

@@ -141,7 +141,7 @@ namespace Daldalio.Adaxes.Management.WebInterface
 						CultureInfo.CurrentCulture,
 						ManagementStrings.ErrorWebInterfaceNotExistTemplate,
 						nameOrId),
-					ComHresult.FromWin32(Win32Error.NSE_NO_SUCH_OBJECT));
+					ComHresult.FromWin32(Win32Error.ERROR_DS_NO_SUCH_OBJECT));
 			}
 
 			IAdmObject configObject = AdmObjectBinder.BindToObject(configSearchResult, clientContext, pipelined);
@@ -152,7 +152,7 @@ namespace Daldalio.Adaxes.Management.WebInterface
 						CultureInfo.CurrentCulture,
 						ManagementStrings.ErrorWebInterfaceNotExistTemplate,
 						nameOrId),
-					ComHresult.FromWin32(Win32Error.NSE_NO_SUCH_OBJECT));
+					ComHresult.FromWin32(Win32Error.ERROR_DS_NO_SUCH_OBJECT));
 			}
 
 			return configObject;

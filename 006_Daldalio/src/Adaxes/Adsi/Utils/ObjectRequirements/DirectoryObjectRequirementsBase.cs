@@ -153,7 +153,7 @@ namespace Daldalio.Adaxes.Adsi.Utils.ObjectRequirements
                     if (domains == null)
                     {
                         domains = new Dictionary<string, IAdmManagedDomainInfo>(StringComparer.OrdinalIgnoreCase);
-                        var managedDomainInfos = ManagedDomainsOpsManager.Instance.GetRegisteredDomains(GetDomainInfoOptions.GET_SLAVESERVERS | GetDomainInfoOptions.GET_CREDENTIALS);
+                        var managedDomainInfos = ManagedDomainsOpsManager.Instance.GetRegisteredDomains(GetDomainInfoOptions.None);
                         foreach (IManagedDomainInfo managedDomainInfo in managedDomainInfos)
                         {
                             if (managedDomainInfo.DomainStatus == ManagedDomainStatus.Enabled)

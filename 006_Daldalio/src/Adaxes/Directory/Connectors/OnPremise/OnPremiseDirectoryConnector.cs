@@ -520,14 +520,14 @@ namespace Daldalio.Adaxes.Directory.Connectors.OnPremise
 			// The helper may change the parent's DACL as well (the parent must deny deleting its
 			// children), so the parent is written first and the object second, each only when the
 			// helper reports a change.
-			if ((appliedChanges & SetProtectedFromDeletionChanges.bProtectedFromDeletionSetOnParent) != 0)
+			if ((appliedChanges & SetProtectedFromDeletionChanges.ParentModified) != 0)
 			{
 				// Update security descriptor of parent.
 				AdsPath parentPath = DirectoryConnector<OnPremiseDirectoryConnectorQueries, OnPremiseGroupOperations, OnPremiseDomainManager, OnPremiseUserOperations, OnPremiseManagedByOperations, OnPremiseExchangeOperations>.GetParentPath(objectPath);
 				SetSecurityDescriptorValue(parentPath, SecurityMasks.Dacl, parentSecDescriptor, context);
 			}
 
-			if ((appliedChanges & SetProtectedFromDeletionChanges.lProtectedFromDeletion) != 0)
+			if ((appliedChanges & SetProtectedFromDeletionChanges.ObjectModified) != 0)
 			{
 				// Update security descriptor of the object.
 				SetSecurityDescriptorValue(objectPath, SecurityMasks.Dacl, objectSecDescriptor, context);
