@@ -1,14 +1,18 @@
 using System;
+using System.Collections.Generic;
 using System.ComponentModel;
 using System.Runtime.InteropServices;
 using System.Runtime.InteropServices.ComTypes;
+using System.Security.Principal;
 using System.Text;
+using Daldalio.Adaxes.Adsi;
 
 namespace Daldalio.Adaxes.Interop
 {
 	/// <summary>
 	/// The Windows API functions the client core calls: computer, user and domain names, domain
-	/// controller and site lookup, the ADSI last error and pointer monikers.
+	/// controller and site lookup, the local Administrators group members, the ADSI last error and
+	/// pointer monikers.
 	/// </summary>
 	internal static class SafeNativeMethods
 	{
@@ -142,6 +146,49 @@ namespace Daldalio.Adaxes.Interop
 			}
 		}
 
+		/// <summary>
+		/// The members of the local Administrators group of the local computer (NetLocalGroupGetMembers).
+		/// </summary>
+		/// <exception cref="Win32Exception">The call failed.</exception>
+		public static ICollection<Sid> GetLocalAdministratorMembers()
+		{
+			// The group is found by its well-known SID, so a localized group name works too.
+			string groupName = ((NTAccount)new SecurityIdentifier(WellKnownSidType.BuiltinAdministratorsSid, null)
+				.Translate(typeof(NTAccount))).Value;
+			int separator = groupName.IndexOf('\\');
+			if (separator >= 0)
+			{
+				groupName = groupName.Substring(separator + 1);
+			}
+
+			IntPtr buffer;
+			int entriesRead;
+			int totalEntries;
+			IntPtr resumeHandle = IntPtr.Zero;
+			int error = NetLocalGroupGetMembers(null, groupName, 0, out buffer, MaxPreferredLength,
+				out entriesRead, out totalEntries, ref resumeHandle);
+			if (error != 0)
+			{
+				throw new Win32Exception(error);
+			}
+
+			try
+			{
+				// Level 0 returns LOCALGROUP_MEMBERS_INFO_0 entries, each holding only a SID pointer.
+				var members = new List<Sid>(entriesRead);
+				for (int i = 0; i < entriesRead; i++)
+				{
+					members.Add(new Sid(Marshal.ReadIntPtr(buffer, i * IntPtr.Size)));
+				}
+
+				return members;
+			}
+			finally
+			{
+				NetApiBufferFree(buffer);
+			}
+		}
+
 		[DllImport("activeds.dll", CharSet = CharSet.Unicode)]
 		public static extern int ADsGetLastError(out int lpError, StringBuilder lpErrorBuf, int dwErrorBufLen,
 			StringBuilder lpNameBuf, int dwNameBufLen);
@@ -176,6 +223,13 @@ namespace Daldalio.Adaxes.Interop
 
 		[DllImport("netapi32.dll")]
 		private static extern int NetApiBufferFree(IntPtr buffer);
+
+		// MAX_PREFERRED_LENGTH: the function allocates as much as the data needs.
+		private const int MaxPreferredLength = -1;
+
+		[DllImport("netapi32.dll", CharSet = CharSet.Unicode)]
+		private static extern int NetLocalGroupGetMembers(string servername, string localgroupname, int level,
+			out IntPtr bufptr, int prefmaxlen, out int entriesread, out int totalentries, ref IntPtr resumehandle);
 
 		private static DomainControllerInfo ReadDomainControllerInfo(IntPtr info)
 		{

@@ -14,5 +14,6 @@ namespace Daldalio.Adaxes.Utils
         ERROR_ACCOUNT_LOCKED_OUT = 1909,
         ERROR_DS_UNAVAILABLE = 8207,
         ERROR_DS_NO_SUCH_OBJECT = 8240,
+        ERROR_OBJECT_ALREADY_EXISTS = 5010,
     }
 }

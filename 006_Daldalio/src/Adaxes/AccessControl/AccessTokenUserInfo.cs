@@ -38,7 +38,7 @@ namespace Daldalio.Adaxes.AccessControl
             this.user = InterForestQueries.GetObjectBySid(
                 this.userSid,
                 new[]{"objectClass", "objectGuid", "objectSid", "sAMAccountName", "userPrincipalName"},
-                Directory.DirectoryTypes.Domain,
+                Directory.DirectoryTypes.OnPremise,
                 true,
                 true);
 

@@ -300,7 +300,7 @@ public class AllowedOperationsInfoProvider : IAllowedOperationsInfoProvider {
         // rather than resolved from the path's server name.
         IDirectoryServerInfo serverInfo = targetObject.ObjectInfo.GetServerInfo();
         ObjectAccessInfo targetObjectInfo = AllowedOperationsInfoProvider.GetAccessInfo(
-            targetObject, trusteeSid, serverInfo, ADS_RIGHTS_ENUM.ADS_RIGHT_DS_RESTORE);
+            targetObject, trusteeSid, serverInfo, ADS_RIGHTS_ENUM.ADS_RIGHT_DS_RESTORE_TO);
         if (targetObjectInfo == null) {
             return new string[] {};
         }

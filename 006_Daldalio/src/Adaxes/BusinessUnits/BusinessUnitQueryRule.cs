@@ -633,7 +633,7 @@ namespace Daldalio.Adaxes.BusinessUnits
 			ResolveValueReferenceContext resolveValRefContext = contextBuilder.BuildResult();
 
 			Criteria result = criteriaToResolve.ResolveValueReferences(resolveValRefContext,
-				CriteriaResolveValueReferenceOptions.UseAttributeSyntax, out string[] warningsTmp);
+				CriteriaResolveValueReferenceOptions.ResolveInPlace, out string[] warningsTmp);
 			if (warnings != null && warningsTmp != null)
 				foreach (string warning in warningsTmp)
 					warnings.Add(warning);

@@ -811,7 +811,7 @@ namespace Daldalio.Adaxes.CommandPipeline {
 
             Logger.Log(LogMessagesService.ErrorCommandProcessorThrewException, processor.Name, command, new LogMessageOptions() { Exception = e });
 
-            string message = FormattedMessageUtils.Format(new CommandProcessingException(string.Format(CultureInfo.CurrentCulture, Strings.ErrorExecLogCmmandProcessorThrewExceptionTemplate, processor.Name), e), FormattedMessageContent.BriefStackTrace);
+            string message = FormattedMessageUtils.Format(new CommandProcessingException(string.Format(CultureInfo.CurrentCulture, Strings.ErrorExecLogCmmandProcessorThrewExceptionTemplate, processor.Name), e), FormattedMessageContent.PrimaryAndFirstInner);
             command.ExecutionLog.Add(new AdmExecutionLogEntry((int)ComHresult.E_FAIL, MessageType.Error, message, processor.Name));
         }
 

@@ -484,7 +484,7 @@ namespace Daldalio.Adaxes.PasswordSelfService
 										new SimpleCriteriaItem
 										{
 											Property = AttributeNames.Keywords,
-											Operator = SimpleCriteriaItem.OperatorEquals,
+											Operator = "eq",
 											Values =
 											{
 												"1.3.6.1.4.1.15741.2.3.3",

@@ -29,7 +29,7 @@ namespace Daldalio.Adaxes.Remoting
 		{
 			string currentComputerDomainName = SafeNativeMethods.GetComputerDomainName(null);
 			// A computer account's sAMAccountName is its NetBIOS name followed by "$".
-			string currentComputerSamAccountName = SafeNativeMethods.GetComputerName(ComputerNameFormat.NetbiosComputerName) + "$";
+			string currentComputerSamAccountName = SafeNativeMethods.GetComputerName(ComputerNameFormat.Netbios) + "$";
 
 			try
 			{

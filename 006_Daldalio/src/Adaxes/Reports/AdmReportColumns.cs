@@ -845,7 +845,7 @@ namespace Daldalio.Adaxes.Reports
 
             using (ISearchResultIterator customColumnsSearchIterator =
                 DirectorySearcherBuilder.Default(baseObject.ObjectInfo.ClientContext, false, baseObject.ObjectInfo.Path)
-                    .Scope(ADS_SCOPEENUM.Onelevel)
+                    .Scope(ADS_SCOPEENUM.ADS_SCOPE_ONELEVEL)
                     .Criteria(new Criteria().AddType("adm-ReportCustomColumn", null))
                     .Build()
                     .ExecuteSearch())

@@ -31,7 +31,7 @@ namespace Daldalio.Adaxes.Reports {
       // GUIDs. Stored GUIDs are used instead of DNs, so restore keeps working after a category is
       // renamed or moved.
       DirectorySearcher searcher = DirectorySearcherBuilder.Default(admObject.ObjectInfo.Path)
-        .AttributeScope(AdmObject.PropertyNames.MemberOf)
+        .AttributeScope(Ldap.AttributeNames.MemberOf)
         .AddPropertiesToLoad("objectGuid")
         .Build();
 
@@ -75,9 +75,9 @@ namespace Daldalio.Adaxes.Reports {
         } catch (Exception e) {
           string objType = AdsiHelper.GetObjectClassName(admObject);
           string reportOrReportOverviewObjectName;
-          if (StringComparer.OrdinalIgnoreCase.Equals(AdmReport.Const.ObjectClassName, objType)) {
+          if (StringComparer.OrdinalIgnoreCase.Equals(Ldap.ObjectClassNames.AdmReport, objType)) {
             reportOrReportOverviewObjectName = ObjectNameHelper.GetConfigObjectName(admObject, ObjectNameFormattingOptions.None, BackendContainerPaths.Reports);
-          } else if (StringComparer.OrdinalIgnoreCase.Equals(AdmReportOverview.Const.ObjectClassName, objType)) {
+          } else if (StringComparer.OrdinalIgnoreCase.Equals(Ldap.ObjectClassNames.AdmReportOverview, objType)) {
             reportOrReportOverviewObjectName = ObjectNameHelper.GetConfigObjectName(admObject, ObjectNameFormattingOptions.None, BackendContainerPaths.ReportOverviews);
           } else {
             reportOrReportOverviewObjectName = ObjectNameHelper.GetConfigObjectNameForErrorMessage(admObject);
@@ -96,7 +96,7 @@ namespace Daldalio.Adaxes.Reports {
 
     public static bool IsReportsOrReportOverviewsContainer(IAdmObject containerObj) {
       string objectClassName = AdsiHelper.GetObjectClassName(containerObj);
-      if (!StringComparer.OrdinalIgnoreCase.Equals(objectClassName, AdmContainer.Const.ObjectClassName)) {
+      if (!StringComparer.OrdinalIgnoreCase.Equals(objectClassName, Ldap.ObjectClassNames.Container)) {
         return false;
       }
 
@@ -120,7 +120,7 @@ namespace Daldalio.Adaxes.Reports {
     public static void SaveForChildObjects(IAdmObject containerObj) {
       DirectorySearcher searcher = DirectorySearcherBuilder.Default(containerObj.ObjectInfo.Path)
         .AddPropertiesToLoad("objectGuid", Ldap.AttributeNames.ObjectClass)
-        .Criteria(new Criteria().AddTypes(new[] { AdmReport.Const.ObjectClassName, AdmReportOverview.Const.ObjectClassName }))
+        .Criteria(new Criteria().AddTypes(new[] { Ldap.ObjectClassNames.AdmReport, Ldap.ObjectClassNames.AdmReportOverview }))
         .Build();
 
       // Use the same search parameters of searcher.FindAll() for enumeration below using foreach loop

@@ -1205,6 +1205,12 @@ namespace Daldalio.Adaxes.Resources {
             }
         }
         
+        internal static string ErrorEqualProcessorsIdDetected {
+            get {
+                return ResourceManager.GetString("ErrorEqualProcessorsIdDetected", resourceCulture);
+            }
+        }
+        
         internal static string ErrorExchangeConnectionTimeout {
             get {
                 return ResourceManager.GetString("ErrorExchangeConnectionTimeout", resourceCulture);

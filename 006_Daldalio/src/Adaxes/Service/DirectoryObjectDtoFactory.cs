@@ -316,7 +316,7 @@ public class DirectoryObjectDtoFactory : IDirectoryObjectDtoFactory
 			expirationStatus = DirectoryPasswordExpirationStatus.NoExpiryInterdomainTrustAccount;
 			expirationDate = null;
 		}
-		else if (lastChange != null && lastChange.Value.Kind == TimestampKind.DoesNotExpire)
+		else if (lastChange != null && lastChange.Value.Kind == TimestampKind.Unspecified)
 		{
 			expirationStatus = DirectoryPasswordExpirationStatus.NoExpiryMustBeChanged;
 			expirationDate = null;

@@ -43,8 +43,8 @@ namespace Daldalio.Adaxes.Adsi
 						if (Daldalio.Adaxes.Adsi.DirectoryObjectInfo.partitions == null)
 						{
 							Daldalio.Adaxes.Adsi.DirectoryObjectInfo.partitions = Daldalio.Adaxes.Adsi.DirectoryObjectInfo.GetPartitions();
-							ManagedDomain.Registration += Daldalio.Adaxes.Adsi.DirectoryObjectInfo.ManagedDomain_Registration;
-							ManagedDomain.StatusChanged += Daldalio.Adaxes.Adsi.DirectoryObjectInfo.ManagedDomain_StatusChanged;
+							ManagedDomainServices.Registration += Daldalio.Adaxes.Adsi.DirectoryObjectInfo.ManagedDomain_Registration;
+							ManagedDomainServices.StatusChanged += Daldalio.Adaxes.Adsi.DirectoryObjectInfo.ManagedDomain_StatusChanged;
 							Daldalio.Adaxes.Adsi.DirectoryObjectInfo.refreshPartitionsTimer = new System.Timers.Timer(Daldalio.Adaxes.Adsi.DirectoryObjectInfo.refreshTimeout.TotalMilliseconds);
 							Daldalio.Adaxes.Adsi.DirectoryObjectInfo.refreshPartitionsTimer.Elapsed += Daldalio.Adaxes.Adsi.DirectoryObjectInfo.RefreshPartitionsTimer_Elapsed;
 							// AutoReset is off and the Elapsed handler turns the timer back on
@@ -267,7 +267,7 @@ namespace Daldalio.Adaxes.Adsi
 					Daldalio.Adaxes.Adsi.DirectoryObjectInfo.AddDirectoryPartition(dictionary, directoryPartition);
 				}
 			}
-			foreach (Daldalio.Adaxes.Directory.Configuration.ManagedForest current in Daldalio.Adaxes.Directory.Configuration.ManagedDomainServices.RegisteredForests)
+			foreach (Daldalio.Adaxes.Directory.Configuration.ManagedForest current in Daldalio.Adaxes.Directory.Configuration.ManagedDomainServices.AllManagedForests)
 			{
 				System.Collections.Generic.List<string> list = new System.Collections.Generic.List<string>();
 				Daldalio.Adaxes.Adsi.DirectoryObjectInfo.DirectoryPartition configurationPartition = null;

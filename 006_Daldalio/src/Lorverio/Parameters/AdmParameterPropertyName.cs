@@ -201,7 +201,7 @@ namespace Daldalio.Adaxes.Parameters {
 			}
 			// Any mode other than specific, or a specific mode with no list set, allows every
 			// name.
-			if( availableProperties != ADM_AVAILABLEPROPERTIES_ENUM.ADM_AVAILABLEPROPERTIES_SPECIFIC ) {
+			if( availableProperties != ADM_AVAILABLEPROPERTIES_ENUM.ADM_AVAILABLEPROPERTIES_SPECIFICPROPERTIES ) {
 				return true;
 			}
 			if( specificProperties == null ) {

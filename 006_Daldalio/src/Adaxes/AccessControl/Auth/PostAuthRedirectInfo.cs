@@ -81,7 +81,7 @@ namespace Daldalio.Adaxes.AccessControl.Auth
             switch(this.configSettings.SelectionType)
             {
                 case WebInterfaceRedirectionType.Manual: return GetStateForManualSelect(this.configSettings.ManualSelection);
-                case WebInterfaceRedirectionType.Auto: return GetStateForAutoSelect(this.configSettings.AutoSelection);
+                case WebInterfaceRedirectionType.Automatic: return GetStateForAutoSelect(this.configSettings.AutoSelection);
                 default: throw new NotSupportedException();
             }
         }

@@ -75,7 +75,7 @@ namespace Daldalio.Adaxes.Adsi.PropertyHandlers
 				catch (System.Runtime.InteropServices.COMException err)
 				{
 					// Any error other than "already exists" is rethrown unchanged.
-					if (err.HResult != ComHresult.FromWin32(ErrorCode.ObjectAlreadyExists))
+					if (err.HResult != ComHresult.FromWin32((int)ErrorCode.ERROR_OBJECT_ALREADY_EXISTS))
 					{
 						throw;
 					}

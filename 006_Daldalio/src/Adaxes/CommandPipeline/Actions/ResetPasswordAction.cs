@@ -288,7 +288,7 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions
 
             // Only a fixed password can contain value references; random passwords are built later
             // by GeneratePassword and are left untouched here.
-            if (PasswordGenerationType != ADM_PASSWORDGENERATIONTYPE_ENUM.ADM_PASSWORDGENERATIONTYPE_PASSWORD)
+            if (PasswordGenerationType != ADM_PASSWORDGENERATIONTYPE_ENUM.ADM_PASSWORDGENERATIONTYPE_TEMPLATE)
             {
                 return;
             }

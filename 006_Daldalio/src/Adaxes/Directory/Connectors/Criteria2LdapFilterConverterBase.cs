@@ -1466,7 +1466,7 @@ namespace Daldalio.Adaxes.Directory.Connectors
 				{
 					strValue = this.valueConverter(strValue, context);
 				}
-				return syntax.ToLdapFilter(strValue, EscapeLdapFilterOptions.InChainMatchingRule);
+				return syntax.ToLdapFilter(strValue, EscapeLdapFilterOptions.None);
 			}
 		}
 

@@ -1501,7 +1501,7 @@ namespace Daldalio.Adaxes.Directory.EditValues
                 propertyState.Required |= ppItem.IsPropertyRequired;
                 propertyState.Constraints = ppItem.Constraints.ToArray();
                 propertyState.Hint = ppItem.Hint;
-                propertyState.Help = ppItem.PropertyInfoMode == ADM_PROPERTYPATTERNINFOMODE_ENUM.ADM_PROPERTYPATTERNINFOMODE_CUSTOMTEXT
+                propertyState.Help = ppItem.PropertyInfoMode == ADM_PROPERTYPATTERNINFOMODE_ENUM.ADM_PROPERTYPATTERNINFOMODE_HELP
                     ? ppItem.CustomHelpText
                     : null;
             }

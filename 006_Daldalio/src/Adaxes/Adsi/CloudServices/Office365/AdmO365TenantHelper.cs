@@ -32,7 +32,7 @@ namespace Daldalio.Adaxes.Adsi.CloudServices.Office365
 					CanManageItems = true,
 					Sorted = false,
 				};
-			return AdmCollectionBase.CreateAdmCollection(collectionSettings);
+			return AdmCollectionBase.Create(collectionSettings);
 		}
 
 

@@ -379,7 +379,7 @@ namespace Daldalio.Adaxes.Adsi.CloudServices.Office365
                 }
                 catch (Exception ex)
                 {
-                    var entry = new AdmExecutionLogEntry(ExceptionHelper.ExtractHResultFromException(ex), MessageType.Warning, ex.Message, null);
+                    var entry = new AdmExecutionLogEntry(ExceptionHelper.ExtractHResult(ex), MessageType.Warning, ex.Message, null);
                     this.executionLogEntries.Add(entry);
                 }
             }

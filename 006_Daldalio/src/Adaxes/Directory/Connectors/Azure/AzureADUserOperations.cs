@@ -228,7 +228,7 @@ internal class AzureADUserOperations
                 return AuthTicketRevokeReason.PasswordReset;
             }
 
-            return AuthTicketRevokeReason.OtherReason;
+            return AuthTicketRevokeReason.ExplicitRevoke;
         }
 
         // There is no reason to revoke the ticket
