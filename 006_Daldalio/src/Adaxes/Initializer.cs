@@ -79,7 +79,7 @@ namespace Daldalio.Adaxes
 
 			try
 			{
-				ServiceStatusObservable.SetServiceStatusIfEqual(ADM_SERVICE_STATUS_ENUM.ADMS_STARTING, ADM_SERVICE_STATUS_ENUM.ADMS_STOPPED);
+				ServiceStatusObservable.SetServiceStatusIfEqual(ADM_SERVICE_STATUS_ENUM.ADM_SERVICE_STATUS_INITIALIZING, ADM_SERVICE_STATUS_ENUM.ADM_SERVICE_STATUS_UNAVAILABLE);
 				waitInitializationEvent.Reset();
 
 				// Top-level operations
@@ -150,7 +150,7 @@ namespace Daldalio.Adaxes
 				{
 					m(context);
 
-					if (ServiceStatusObservable.GetServiceStatus() == ADM_SERVICE_STATUS_ENUM.ADMS_STOPPING)
+					if (ServiceStatusObservable.GetServiceStatus() == ADM_SERVICE_STATUS_ENUM.ADM_SERVICE_STATUS_SHUTINGDOWN)
 						return;
 				}
 
@@ -178,7 +178,7 @@ namespace Daldalio.Adaxes
 					SecurityProtocolType.Tls12 |
 					SecurityProtocolType.Tls13;
 
-				ServiceStatusObservable.SetServiceStatusIfEqual(ADM_SERVICE_STATUS_ENUM.ADMS_STARTED, ADM_SERVICE_STATUS_ENUM.ADMS_STARTING);
+				ServiceStatusObservable.SetServiceStatusIfEqual(ADM_SERVICE_STATUS_ENUM.ADM_SERVICE_STATUS_AVAILABLE, ADM_SERVICE_STATUS_ENUM.ADM_SERVICE_STATUS_INITIALIZING);
 			}
 			finally
 			{
@@ -190,7 +190,7 @@ namespace Daldalio.Adaxes
 		{
 			try
 			{
-				ServiceStatusObservable.SetServiceStatus(ADM_SERVICE_STATUS_ENUM.ADMS_STOPPING);
+				ServiceStatusObservable.SetServiceStatus(ADM_SERVICE_STATUS_ENUM.ADM_SERVICE_STATUS_SHUTINGDOWN);
 				waitInitializationEvent.WaitOne();
 
 				OnServiceShuttingDown(EventArgs.Empty);
@@ -234,7 +234,7 @@ namespace Daldalio.Adaxes
 			}
 			finally
 			{
-				ServiceStatusObservable.SetServiceStatus(ADM_SERVICE_STATUS_ENUM.ADMS_STOPPED);
+				ServiceStatusObservable.SetServiceStatus(ADM_SERVICE_STATUS_ENUM.ADM_SERVICE_STATUS_UNAVAILABLE);
 			}
 		}
 
@@ -523,7 +523,7 @@ namespace Daldalio.Adaxes
 			if (!context.IsFirstStart)
 				return;
 
-			var scp = new ServiceConnectionPointBuilder() { CreateIncomplete = true}.Create(ServiceConnectionPointLocation.CurrentService);
+			var scp = new ServiceConnectionPointBuilder() { CreateIncomplete = true}.Create(ServiceConnectionPointLocation.ComputerObject);
 
 			string currentDomainName = SafeNativeMethods.GetComputerDomainName(null);
 			NtdsDirectoryIdentifier domainId = new NtdsDirectoryIdentifier(currentDomainName);
@@ -542,7 +542,7 @@ namespace Daldalio.Adaxes
 					{
 						// Hmm... Most likely there's an SCP with this name, but with other IP address.
 						// Try to remove it and create our new one.
-						scpManager.Remove(scpManager.CreateDistinguishedName(scp.CommonName, ServiceConnectionPointLocation.CurrentService));
+						scpManager.Remove(scpManager.CreateDistinguishedName(scp.CommonName, ServiceConnectionPointLocation.ComputerObject));
 						scpManager.Create(scp);
 					}
 				}

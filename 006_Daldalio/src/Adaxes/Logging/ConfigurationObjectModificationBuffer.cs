@@ -46,7 +46,7 @@ internal class ConfigurationObjectModificationBuffer
             return false;
         }
 
-        if (commandInfo.TargetObjectPath.PathType != AdsPathType.ADS_PATH_LDAP)
+        if (commandInfo.TargetObjectPath.PathType != AdsPathType.DN)
         {
             return false;
         }
@@ -351,7 +351,7 @@ internal class ConfigurationObjectModificationBuffer
 					break;
 				case OPERATION_STATE_ENUM.OPERATION_STATE_COMPLETED:
                     errCode = 0;
-					msgType = MessageType.Success;
+					msgType = MessageType.Information;
 					break;
                 case OPERATION_STATE_ENUM.OPERATION_STATE_FAILED_CAN_CONTINUE:
 				case OPERATION_STATE_ENUM.OPERATION_STATE_FAILED_NO_CONTINUE:
@@ -360,7 +360,7 @@ internal class ConfigurationObjectModificationBuffer
 					break;
 				default:
                     errCode = 1;
-					msgType = MessageType.Success;
+					msgType = MessageType.Information;
 					break;
 			}
 

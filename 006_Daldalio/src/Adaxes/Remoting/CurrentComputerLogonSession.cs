@@ -29,7 +29,7 @@ namespace Daldalio.Adaxes.Remoting
 		{
 			string currentComputerDomainName = SafeNativeMethods.GetComputerDomainName(null);
 			// A computer account's sAMAccountName is its NetBIOS name followed by "$".
-			string currentComputerSamAccountName = SafeNativeMethods.GetComputerName(ComputerNameFormat.NetbiosComputerName) + "$";
+			string currentComputerSamAccountName = SafeNativeMethods.GetComputerName(ComputerNameFormat.Netbios) + "$";
 
 			try
 			{
@@ -51,7 +51,7 @@ namespace Daldalio.Adaxes.Remoting
 			// In an unmanaged domain the SID and user name are still set, but any later bind
 			// throws InvalidDomainException.
 			objectBinder = new UnmanagedDomainObjectBinder(
-				currentComputerDomainName, ADM_MANAGEDDOMAINSTATUS_ENUM.ADM_MANAGEDDOMAIN_STATUS_NOTMANAGED);
+				currentComputerDomainName, ADM_MANAGEDDOMAINSTATUS_ENUM.ADM_MANAGEDDOMAINSTATUS_UNREGISTERED);
 		}
 
 		public override Sid ClientSid

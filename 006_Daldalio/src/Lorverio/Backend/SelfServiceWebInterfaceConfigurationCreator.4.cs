@@ -50,11 +50,11 @@ internal partial class SelfServiceWebInterfaceConfigurationCreator
                         Name = "adm-ManagedByList",
                         Parameters = new DirectoryPropertiesSectionItemManagedByParamsDto
                         {
-                            OwnersTypes = ManagedByParamsOwnersTypes.Users | ManagedByParamsOwnersTypes.Groups,
+                            OwnersTypes = ManagedByParamsOwnersTypes.Primary | ManagedByParamsOwnersTypes.Secondary,
                             HideManagerCanUpdateMembership = true,
                             CriteriaSettings = new CriteriaSettingsDto
                             {
-                                Mode = CriteriaSettingsMode.UnionWithCommonCriteria,
+                                Mode = CriteriaSettingsMode.Specific,
                                 Default = new CriteriaItemSettingsDto(),
                                 Specific = new ObjectTypesCriteriaSettingsDto
                                 {
@@ -217,11 +217,11 @@ internal partial class SelfServiceWebInterfaceConfigurationCreator
                         Name = "adm-ManagedByList",
                         Parameters = new DirectoryPropertiesSectionItemManagedByParamsDto
                         {
-                            OwnersTypes = ManagedByParamsOwnersTypes.Users | ManagedByParamsOwnersTypes.Groups,
+                            OwnersTypes = ManagedByParamsOwnersTypes.Primary | ManagedByParamsOwnersTypes.Secondary,
                             HideManagerCanUpdateMembership = true,
                             CriteriaSettings = new CriteriaSettingsDto
                             {
-                                Mode = CriteriaSettingsMode.UnionWithCommonCriteria,
+                                Mode = CriteriaSettingsMode.Specific,
                                 Default = new CriteriaItemSettingsDto(),
                                 Specific = new ObjectTypesCriteriaSettingsDto
                                 {
@@ -296,11 +296,11 @@ internal partial class SelfServiceWebInterfaceConfigurationCreator
                         Name = "adm-ManagedByList",
                         Parameters = new DirectoryPropertiesSectionItemManagedByParamsDto
                         {
-                            OwnersTypes = ManagedByParamsOwnersTypes.Users | ManagedByParamsOwnersTypes.Groups,
+                            OwnersTypes = ManagedByParamsOwnersTypes.Primary | ManagedByParamsOwnersTypes.Secondary,
                             HideManagerCanUpdateMembership = true,
                             CriteriaSettings = new CriteriaSettingsDto
                             {
-                                Mode = CriteriaSettingsMode.UnionWithCommonCriteria,
+                                Mode = CriteriaSettingsMode.Specific,
                                 Default = new CriteriaItemSettingsDto(),
                                 Specific = new ObjectTypesCriteriaSettingsDto
                                 {

@@ -607,7 +607,7 @@ namespace Daldalio.Adaxes.Directory.EditValues
                     // Return empty DTO on conversion failure
                     return new DirectoryValueDto
                     {
-                        Type = DirectoryValueType.Null,
+                        Type = DirectoryValueType.Unknown,
                         Value = null
                     };
                 }
@@ -723,7 +723,7 @@ namespace Daldalio.Adaxes.Directory.EditValues
                 {
                     return new DirectoryValueDto
                     {
-                        Type = DirectoryValueType.Null,
+                        Type = DirectoryValueType.Unknown,
                         Value = null
                     };
                 }
@@ -1501,7 +1501,7 @@ namespace Daldalio.Adaxes.Directory.EditValues
                 propertyState.Required |= ppItem.IsPropertyRequired;
                 propertyState.Constraints = ppItem.Constraints.ToArray();
                 propertyState.Hint = ppItem.Hint;
-                propertyState.Help = ppItem.PropertyInfoMode == ADM_PROPERTYPATTERNINFOMODE_ENUM.ADM_PROPERTYPATTERNINFOMODE_CUSTOMTEXT
+                propertyState.Help = ppItem.PropertyInfoMode == ADM_PROPERTYPATTERNINFOMODE_ENUM.ADM_PROPERTYPATTERNINFOMODE_HELP
                     ? ppItem.CustomHelpText
                     : null;
             }
@@ -2984,7 +2984,7 @@ namespace Daldalio.Adaxes.Directory.EditValues
                 // type carries no mail. It is remembered so it can be restored if the type changes
                 // again.
                 if (propertyState.Is("mail") &&
-                    GetGroupType() == AzureADGroupType.CloudNonSecurity
+                    GetGroupType() == AzureADGroupType.Security
                     && generatedValues.TryGetValue("mail", out var generatedMail))
                 {
                     UpdateLastRemovedMailValueWithGenerated(generatedMail);
@@ -3068,8 +3068,8 @@ namespace Daldalio.Adaxes.Directory.EditValues
             /// </summary>
             private EmailFormatExtraDataDto? GetEmailExtraDataFor(AzureADGroupType groupType)
             {
-                if (groupType == AzureADGroupType.NotApplicable ||
-                    groupType == AzureADGroupType.CloudNonSecurity)
+                if (groupType == AzureADGroupType.Unknown ||
+                    groupType == AzureADGroupType.Security)
                 {
                     return null;
                 }
@@ -3123,7 +3123,7 @@ namespace Daldalio.Adaxes.Directory.EditValues
                     return;
                 }
 
-                if (prevGroupType == AzureADGroupType.CloudNonSecurity
+                if (prevGroupType == AzureADGroupType.Security
                     && lastRemovedMailValue is not null)
                 {
                     // Goes through this handler's ModifyValues at the same USN, so the mail edit
@@ -3144,7 +3144,7 @@ namespace Daldalio.Adaxes.Directory.EditValues
                     return;
                 }
 
-                if (newGroupType == AzureADGroupType.CloudNonSecurity)
+                if (newGroupType == AzureADGroupType.Security)
                 {
                     lastRemovedMailValue = currentMailValue;
 
@@ -3282,12 +3282,12 @@ namespace Daldalio.Adaxes.Directory.EditValues
 
                 if (groupType is null)
                 {
-                    return AzureADGroupType.NotApplicable;
+                    return AzureADGroupType.Unknown;
                 }
 
                 if (groupType is not int value)
                 {
-                    return AzureADGroupType.NotApplicable;
+                    return AzureADGroupType.Unknown;
                 }
 
                 return (AzureADGroupType)value;
@@ -4492,7 +4492,7 @@ namespace Daldalio.Adaxes.Directory.EditValues
             // permissions.
             initContext.RequiredProps = queries.CollectAttributes(
                 Object.ObjectClass.Name,
-                (QueryAttributeOptions.GetRequiredAttributes | QueryAttributeOptions.GetOptionalAttributes) | QueryAttributeOptions.EnsureSuitableForCreate);
+                (QueryAttributeOptions.GetRequiredAttributes | QueryAttributeOptions.GetOptionalAttributes) | QueryAttributeOptions.TreatRdnAsRequired);
 
             ISet<string>? suitableProps = null;
 
@@ -4635,7 +4635,7 @@ namespace Daldalio.Adaxes.Directory.EditValues
 
             var requiredProps = queries.CollectAttributes(
                 Object.ObjectClass.Name,
-                (QueryAttributeOptions.GetRequiredAttributes | QueryAttributeOptions.GetOptionalAttributes) | QueryAttributeOptions.EnsureSuitableForCreate);
+                (QueryAttributeOptions.GetRequiredAttributes | QueryAttributeOptions.GetOptionalAttributes) | QueryAttributeOptions.TreatRdnAsRequired);
 
             // Required means required by the schema for creation or marked required by a property
             // pattern. A property counts as missing only if the class allows it, it is writable on

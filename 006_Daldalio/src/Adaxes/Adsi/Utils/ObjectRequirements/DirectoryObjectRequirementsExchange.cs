@@ -145,7 +145,7 @@ namespace Daldalio.Adaxes.Adsi.Utils.ObjectRequirements
 					// An empty or null forest name makes every domain count as a different forest,
 					// which turns on the external branch for external organizations.
 					bool sameForest = !string.IsNullOrEmpty(targetForest) && di.Forest.Equals(targetForest, StringComparison.OrdinalIgnoreCase);
-					var criteria = CreateCriteriaForDomain(di.Name, DirectoryType.Any, ADM_EXCHANGERECIPIENTLOCATION_ENUM.ADM_EXCHANGERECIPIENTLOCATION_NONE, sameForest);
+					var criteria = CreateCriteriaForDomain(di.Name, DirectoryType.None, ADM_EXCHANGERECIPIENTLOCATION_ENUM.ADM_EXCHANGERECIPIENTLOCATION_NONE, sameForest);
 					result.DomainCriteria[di.Name] = criteria;
 				}
 			}
@@ -480,7 +480,7 @@ namespace Daldalio.Adaxes.Adsi.Utils.ObjectRequirements
 			var azureDomainTenant = ManagedDomains.Domains.Values.FirstOrDefault(
 				di => di.DomainType == DirectoryType.AzureAD &&
 					tenantId == new Guid(di.Guid) &&
-					di.Status == ADM_MANAGEDDOMAINSTATUS_ENUM.ADM_MANAGEDDOMAINSTATUS_VERIFIED);
+					di.Status == ADM_MANAGEDDOMAINSTATUS_ENUM.ADM_MANAGEDDOMAINSTATUS_OPERATING);
 
 			if(azureDomainTenant == null)
 				return null;
