@@ -846,7 +846,7 @@ namespace Daldalio.Adaxes.Reports
             using (ISearchResultIterator customColumnsSearchIterator =
                 DirectorySearcherBuilder.Default(baseObject.ObjectInfo.ClientContext, false, baseObject.ObjectInfo.Path)
                     .Scope(ADS_SCOPEENUM.Onelevel)
-                    .Criteria(new Criteria().AddType("adm-ReportCustomColumn", null))
+                    .Criteria(new Criteria().AddType("adm-ReportCustomColumn"))
                     .Build()
                     .ExecuteSearch())
             {

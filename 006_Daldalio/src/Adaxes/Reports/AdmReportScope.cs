@@ -596,7 +596,7 @@ namespace Daldalio.Adaxes.Reports
       if (this.Type == ADM_REPORTSCOPETYPE_ENUM.ADM_REPORTSCOPETYPE_BUSINESSUNIT)
       {
         var businessUnitCriteria = (IAdmCriteria)new Criteria()
-          .AddType("adm-BusinessUnit", null);
+          .AddType("adm-BusinessUnit");
         businessUnitCriteria = businessUnitCriteria
           .MergeWith(this.selectObjectParams.GetCriteria(), LogicalOperator.And);
         this.selectObjectParams.SetCriteria(businessUnitCriteria);
@@ -1179,40 +1179,40 @@ namespace Daldalio.Adaxes.Reports
           selectObjectParams.AllowMultipleSelection = false;
           selectObjectParams.SetCriteria(
             new Criteria()
-              .AddType("domainDns", null)
-              .AddType("organizationalUnit", null));
+              .AddType("domainDns")
+              .AddType("organizationalUnit"));
           break;
 
         case ADM_REPORTSCOPETYPE_ENUM.ADM_REPORTSCOPETYPE_SPECIFIC_OBJECTS:
           selectObjectParams.SetCriteria(
             new Criteria()
-              .AddType("user", null)
-              .AddType("group", null)
-              .AddType("computer", null)
-              .AddType("contact", null)
-              .AddType("organizationalUnit", null));
+              .AddType("user")
+              .AddType("group")
+              .AddType("computer")
+              .AddType("contact")
+              .AddType("organizationalUnit"));
           break;
 
         case ADM_REPORTSCOPETYPE_ENUM.ADM_REPORTSCOPETYPE_MANAGED_OBJECTS:
           selectObjectParams.SetCriteria(
             new Criteria()
-              .AddType("user", null)
-              .AddType("group", null));
+              .AddType("user")
+              .AddType("group"));
           break;
 
         case ADM_REPORTSCOPETYPE_ENUM.ADM_REPORTSCOPETYPE_USER_SUBORDINATES:
           selectObjectParams.SetCriteria(
-            new Criteria().AddType("user", null));
+            new Criteria().AddType("user"));
           break;
 
         case ADM_REPORTSCOPETYPE_ENUM.ADM_REPORTSCOPETYPE_GROUP_MEMBERS:
           selectObjectParams.SetCriteria(
-            new Criteria().AddType("group", null));
+            new Criteria().AddType("group"));
           break;
 
         case ADM_REPORTSCOPETYPE_ENUM.ADM_REPORTSCOPETYPE_BUSINESSUNIT:
           selectObjectParams.SetCriteria(
-            new Criteria().AddType("adm-BusinessUnit", null));
+            new Criteria().AddType("adm-BusinessUnit"));
           break;
       }
 

@@ -103,7 +103,7 @@ namespace Daldalio.Adaxes.Reports {
                   // Reports that have been deleted are skipped silently. Every other COM error is
                   // rethrown. The continue still moves to the next sibling through the while
                   // condition.
-                  if (e.ErrorCode == ComHresult.FromWin32(NativeErrorCode.ERROR_DS_OBJ_NOT_FOUND)) {
+                  if (e.ErrorCode == ComHresult.FromWin32(Win32Error.ERROR_DS_OBJ_NOT_FOUND)) {
                     // ignore if doesn't exist
                     continue;
                   } else {
@@ -145,7 +145,7 @@ namespace Daldalio.Adaxes.Reports {
             try {
               report = (IAdmReport)(AdmObjectBinder.BindToObject(ReportQueries.FindReportById(reportId, true), this.clientContext, this.pipelined));
             } catch (COMException e) {
-              if (e.ErrorCode == ComHresult.FromWin32(NativeErrorCode.ERROR_DS_OBJ_NOT_FOUND)) {
+              if (e.ErrorCode == ComHresult.FromWin32(Win32Error.ERROR_DS_OBJ_NOT_FOUND)) {
                 continue; // ignore if doesn't exist
               } else {
                 throw;

@@ -16,6 +16,7 @@ using Daldalio.Adaxes.Interop.Adsi.Reports;
 using Daldalio.Adaxes.Interop.Adsi.Cache;
 using Daldalio.Adaxes.Interop.Adsi.BusinessRules;
 using Daldalio.Adaxes.Interop.Adsi.DataTypes;
+using Daldalio.Adaxes.Interop.Adsi.PersistentObjects;
 using Daldalio.Adaxes.Interop.Adsi.Search;
 using Daldalio.Adaxes.Remoting;
 using Daldalio.Adaxes.Utils;
@@ -377,9 +378,9 @@ namespace Daldalio.Adaxes.Reports.Charts
 			int fixFlags = 0;
 			if( isUac )
 			{
-				if( (SpecificValueMask & ADS_USER_FLAG.ADS_UF_PASSWD_CANT_CHANGE) != 0 )
+				if( (SpecificValueMask & (int)ADS_USER_FLAG_ENUM.ADS_UF_PASSWD_CANT_CHANGE) != 0 )
 				{
-					fixFlags |= ADS_USER_FLAG.ADS_UF_PASSWD_CANT_CHANGE;
+					fixFlags |= (int)ADS_USER_FLAG_ENUM.ADS_UF_PASSWD_CANT_CHANGE;
 				}
 				if( (SpecificValueMask & userMustChangePasswordFlag) != 0 )
 				{
@@ -930,7 +931,7 @@ namespace Daldalio.Adaxes.Reports.Charts
 			IAdmSearchResult searchResult, int flagsToFix)
 		{
 			bool fixPasswordCanNotChange =
-				(flagsToFix & ADS_USER_FLAG.ADS_UF_PASSWD_CANT_CHANGE) != 0;
+				(flagsToFix & (int)ADS_USER_FLAG_ENUM.ADS_UF_PASSWD_CANT_CHANGE) != 0;
 			bool fixUserMustChangePassword =
 				(flagsToFix & userMustChangePasswordFlag) != 0;
 
@@ -957,11 +958,11 @@ namespace Daldalio.Adaxes.Reports.Charts
 					bool canNotChange = (bool)((IADs)user).Get("adm-CanNotChangePassword");
 					if( canNotChange )
 					{
-						val |= ADS_USER_FLAG.ADS_UF_PASSWD_CANT_CHANGE;
+						val |= (int)ADS_USER_FLAG_ENUM.ADS_UF_PASSWD_CANT_CHANGE;
 					}
 					else
 					{
-						val &= ~ADS_USER_FLAG.ADS_UF_PASSWD_CANT_CHANGE;
+						val &= ~(int)ADS_USER_FLAG_ENUM.ADS_UF_PASSWD_CANT_CHANGE;
 					}
 				}
 				catch( COMException x )
@@ -980,7 +981,7 @@ namespace Daldalio.Adaxes.Reports.Charts
 				bool userMustChangePassword = false;
 				// A password set to never expire never counts as "must change", whatever
 				// pwdLastSet holds.
-				if( (val & ADS_USER_FLAG.ADS_UF_DONT_EXPIRE_PASSWD) == 0 )
+				if( (val & (int)ADS_USER_FLAG_ENUM.ADS_UF_DONT_EXPIRE_PASSWD) == 0 )
 				{
 					// If password is not set to 'never expires', we need to check the pwdLastSet
 					// attribute of the user and if it is equal to zero (which means that password

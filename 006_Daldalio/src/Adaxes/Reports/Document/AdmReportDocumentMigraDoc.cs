@@ -1173,7 +1173,7 @@ namespace Daldalio.Adaxes.Reports.Document
 					para.AddText(checkTitle + ": ");
 
 					bool check = AdmReportDocumentExtended.GetScopeIncludeOptionsCheckState(scope);
-					string checkValueText = AdmParameterDisplayUtils.GetCheckParamValueText(check ? ADM_REPORTPARAMCHECKSTATE_ENUM.ADM_REPORTPARAMCHECKSTATE_SELECTED : ADM_REPORTPARAMCHECKSTATE_ENUM.ADM_REPORTPARAMCHECKSTATE_UNSELECTED);
+					string checkValueText = AdmParameterDisplayUtils.GetCheckParamValueText(check ? 1 : 0);
 					para.AddText(checkValueText);
 				}
 			}

@@ -290,7 +290,7 @@ public class AdmReportScheduledTask : AdmScheduledTask, IAdmReportScheduledTask,
     {
         string reportTasksContainerPath = BackendInfo.GetContainerPath ("ReportSchedule");
 
-        Criteria reportTaskCriteria = new Criteria().AddType ("adm-ReportScheduledTask", null);
+        Criteria reportTaskCriteria = new Criteria().AddType("adm-ReportScheduledTask");
 
         foreach (var scheduleMeta in DirectorySearcherBuilder.Default (reportTasksContainerPath)
                                                              .Criteria (reportTaskCriteria)
@@ -481,7 +481,7 @@ internal static class AdmReportScheduledTaskHelper
         parameters.PageSize = 500;
 
         // Specify the persons due to we send reports to users only
-        parameters.SearchResultSourceFactory.ExtraCriteria = new Criteria().AddType ("user", null);
+        parameters.SearchResultSourceFactory.ExtraCriteria = new Criteria().AddType("user");
 
         // We need objectClass to check for virtual containers
         parameters.PropertiesToLoad.Add ("objectClass");

@@ -338,7 +338,7 @@ namespace Daldalio.Adaxes.Reports.Schedule
 			var doc = reportData.Document as ReportsDocument.IAdmReportDocumentExtended;
 			// Chart data is preloaded only when the document content includes a chart.
 			if (doc != null)
-				preloadDataForChart = (doc.Content & ReportsDocument.ADM_REPORTCONTENT_ENUM.ADM_REPORTCONTENT_CHART) != 0;
+				preloadDataForChart = (doc.Content & ReportsDocument.ADM_REPORTDOCUMENTCONTENT_ENUM.ADM_REPORTDOCUMENTCONTENT_CHART) != 0;
 
 			args.PreloadDataForChart = preloadDataForChart;
 
