@@ -273,7 +273,7 @@ namespace Daldalio.Adaxes.Utils
 		/// <remarks>
 		/// If <i>reader</i> is not specified to the first element node exception is thrown.
 		/// </remarks>
-		public static string ReadStringAttribute(XmlReader reader, string localName, string ns, bool throwIfNotFound)
+		public static string ReadStringAttribute(this XmlReader reader, string localName, string ns, bool throwIfNotFound)
 		{
 			if (reader.NodeType != XmlNodeType.Element)
 				throw new ArgumentException(Strings.ErrorCurrentNodeMustBeElement, "reader");
@@ -300,7 +300,7 @@ namespace Daldalio.Adaxes.Utils
 		/// <remarks>
 		/// If <i>reader</i> is not specified to the first element node exception is thrown.
 		/// </remarks>
-		public static int ReadIntAttribute(XmlReader reader, string localName, string ns, bool throwIfNotFound)
+		public static int ReadIntAttribute(this XmlReader reader, string localName, string ns, bool throwIfNotFound)
 		{
 			string valueString = ReadStringAttribute(reader, localName, ns, throwIfNotFound);
 			if (valueString == null)
@@ -365,7 +365,7 @@ namespace Daldalio.Adaxes.Utils
 		/// <param name="localName">Local name of the attribute.</param>
 		/// <param name="ns">The namespace URI of the attribute.</param>
 		/// <param name="value">The value to write.</param>
-		public static void WriteIntAttribute(XmlWriter writer, string localName, string ns, int value)
+		public static void WriteIntAttribute(this XmlWriter writer, string localName, string ns, int value)
 		{
 			writer.WriteAttributeString(localName, ns, value.ToString(CultureInfo.InvariantCulture));
 		}
@@ -399,7 +399,7 @@ namespace Daldalio.Adaxes.Utils
 		/// If <i>reader</i> is not specified to the first element node exception is thrown.<br/>
 		/// Integer 0 is read as <b>false</b> and any integer that is not 0 as <b>true</b>.
 		/// </remarks>
-		public static bool ReadBoolAttribute(XmlReader reader, string localName, string ns, bool throwIfNotFound)
+		public static bool ReadBoolAttribute(this XmlReader reader, string localName, string ns, bool throwIfNotFound)
 		{
 			return ReadIntAttribute(reader, localName, ns, throwIfNotFound) != 0;
 		}
@@ -412,7 +412,7 @@ namespace Daldalio.Adaxes.Utils
 		/// <param name="ns">The namespace URI of the attribute.</param>
 		/// <param name="value">The value to write.</param>
 		/// <remarks><b>false</b> is written as 0 and <b>true</b> as 1.</remarks>
-		public static void WriteBoolAttribute(XmlWriter writer, string localName, string ns, bool value)
+		public static void WriteBoolAttribute(this XmlWriter writer, string localName, string ns, bool value)
 		{
 			WriteIntAttribute(writer, localName, ns, value ? 1 : 0);
 		}
@@ -601,7 +601,7 @@ namespace Daldalio.Adaxes.Utils
 		/// This method can be used if a type have different versions of serialized data
 		/// on server and client, actual only for local service.
 		/// </remarks>
-		public static void WriteVersionAttribute(XmlWriter writer, string version)
+		public static void WriteVersionAttribute(this XmlWriter writer, string version)
 		{
 			writer.WriteAttributeString(attributeVersion, version);
 		}

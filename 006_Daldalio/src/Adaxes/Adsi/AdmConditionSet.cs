@@ -71,6 +71,14 @@ namespace Daldalio.Adaxes.Adsi
             this.pipelined = pipelined;
         }
 
+        /// <summary>
+        /// A set with no holder id: its conditions resolve no holder-bound value references.
+        /// </summary>
+        public AdmConditionSet(ClientContext clientContext, bool pipelined)
+            : this(null, clientContext, pipelined)
+        {
+        }
+
         #endregion
 
         #region ICloneable Members

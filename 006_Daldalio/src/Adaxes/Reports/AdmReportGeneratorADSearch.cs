@@ -9,9 +9,11 @@ namespace Daldalio.Adaxes.Reports
     using System.Threading;
     using System.Xml;
     using Daldalio.Adaxes.Adsi;
+    using Daldalio.Adaxes.Adsi.Exceptions;
     using Daldalio.Adaxes.Adsi.ListItems;
     using Daldalio.Adaxes.Adsi.Resources;
     using Daldalio.Adaxes.Adsi.Search;
+    using Daldalio.Adaxes.Adsi.Utils;
     using Daldalio.Adaxes.BusinessRules;
     using Daldalio.Adaxes.CommandPipeline;
     using Daldalio.Adaxes.CommandPipeline.Actions;
@@ -147,7 +149,7 @@ namespace Daldalio.Adaxes.Reports
                     IAdmBusinessRuleConditionedActions serSet =
                         (IAdmBusinessRuleConditionedActions)reportTyped.Create(
                             "adm-ConditionedActionsContainer",
-                            AdsiHelper.GenerateRdn(reportTyped, "adm-ConditionedActionsContainer"));
+                            AdsiHelper.GenerateRdn("adm-ConditionedActionsContainer"));
                     // The set object has to be committed with SetInfo before its objectClass can
                     // be read back and extended below.
                     serSet.ConditionsLogicalOperation = conditionSet.LogicalOperator;

@@ -10,6 +10,7 @@ using Daldalio.Adaxes.Directory.Criteria;
 using Daldalio.Adaxes.Interop.Adsi;
 using Daldalio.Adaxes.Interop.Adsi.Cache;
 using Daldalio.Adaxes.Ldap;
+using Daldalio.Adaxes.Reports.Overviews;
 using Daldalio.Adaxes.Utils;
 
 namespace Daldalio.Adaxes.Reports {

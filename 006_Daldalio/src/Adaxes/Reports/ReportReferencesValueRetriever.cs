@@ -16,6 +16,7 @@ namespace Daldalio.Adaxes.Reports
     class ReportReferencesValueRetriever : PropertyValueRetriever
     {
         private readonly IAdmReportArguments arguments;
+        private readonly ADM_VALUETARGET_ENUM? valueTarget;
 
         public ReportReferencesValueRetriever(IAdmReportArguments args)
         {
@@ -24,6 +25,16 @@ namespace Daldalio.Adaxes.Reports
                 throw new ArgumentNullException("args");
             }
             this.arguments = args;
+        }
+
+        /// <summary>
+        /// Parameters give their values as text for <paramref name="valueTarget"/>
+        /// (<see cref="IAdmReportArguments.GetParameterValue"/>) instead of as stored.
+        /// </summary>
+        public ReportReferencesValueRetriever(IAdmReportArguments args, ADM_VALUETARGET_ENUM valueTarget)
+            : this(args)
+        {
+            this.valueTarget = valueTarget;
         }
 
         /// <summary>
@@ -44,6 +55,10 @@ namespace Daldalio.Adaxes.Reports
 
             if (propertyName.StartsWith(ParameterConstants.Prefix, StringComparison.OrdinalIgnoreCase))
             {
+                if (this.valueTarget.HasValue)
+                {
+                    return ToValues(this.arguments.GetParameterValue(propertyName, this.valueTarget.Value));
+                }
                 return ToValues(this.arguments.GetParameterValueAsIs(propertyName));
             }
 

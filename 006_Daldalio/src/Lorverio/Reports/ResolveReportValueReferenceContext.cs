@@ -28,6 +28,16 @@ namespace Daldalio.Adaxes.Reports
                 CreateSyntaxDetector(args));
         }
 
+        /// <summary>
+        /// As the default constructor, but report parameters give their values as text for
+        /// <paramref name="valueTarget"/>.
+        /// </summary>
+        public ResolveReportValueReferenceContext(IAdmReportArguments args, Interop.Adsi.ADM_VALUETARGET_ENUM valueTarget)
+            : this(args, PropertyListAliasResolver.Create(args.Recipient as IAdmObject),
+                new ReportReferencesValueRetriever(args, valueTarget))
+        {
+        }
+
         public ResolveReportValueReferenceContext(IAdmReportArguments args,
             IPropertyAliasResolver aliasResolver, IPropertyValueRetriever valueRetriever)
         {
