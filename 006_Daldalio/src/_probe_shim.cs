@@ -50,27 +50,16 @@ public interface IAdmUnmanagedAccountsInfo {}
 public interface IAdmUsernamePropertyPatternItem {}
 public interface IAdmWebUIDirectoryPropertiesSectionItemDNParams2 {}
 public interface IWindowsAuthenticator {}
-public class PolicyProvider {}
-public class PolicyProviderAttribute {}
 namespace Daldalio.Adaxes.Models.WebApp.WebInterfaceConfiguration.Actions.ActionParameters { class ProbeShim {} }
 namespace Daldalio.Adaxes.Models.WebApp.WebInterfaceConfiguration.Actions.ActionParametersSourceProviders { class ProbeShim {} }
-namespace Daldalio.Adaxes.Models.WebApp.WebInterfaceConfiguration.Apps { class ProbeShim {} }
-namespace Daldalio.Adaxes.Models.WebApp.WebInterfaceConfiguration.Attributes { class ProbeShim {} }
-namespace Daldalio.Adaxes.Models.WebApp.WebInterfaceConfiguration.CollectionsAndSearch { class ProbeShim {} }
-namespace Daldalio.Adaxes.Contracts { class ProbeShim {} }
-namespace Daldalio.Adaxes.Models.WebApp.WebInterfaceConfiguration.GuidesAndCheckins { class ProbeShim {} }
 namespace Daldalio.Adaxes.Interop.Adsi.Management.WebUI.Header { class ProbeShim {} }
 namespace Daldalio.Adaxes.Interop.Adsi.Management { public interface IAdmAttributeAliasesOps {} }
 namespace Daldalio.Adaxes.Interop.Adsi.Reports { public interface IAdmReportColumn {} }
 namespace Daldalio.Adaxes.Interop.Adsi.Reports.Schedule { public interface IAdmReportScheduledTaskSelfService {} }
 namespace Daldalio.Adaxes.Interop.Adsi { public interface IAdmRestoreDeletedObjectAction {} }
 namespace Daldalio.Adaxes.Interop.Adsi.Exchange { public interface IAdmSetExchangeMailParametersAction {} }
-namespace Daldalio.Adaxes.Models.WebApp.LinkedAccounts { class ProbeShim {} }
 namespace Daldalio.Adaxes.Models.Common.Metadirectory { class ProbeShim {} }
 namespace Daldalio.Adaxes.Adsi.Schemas { class ProbeShim {} }
 namespace Daldalio.Adaxes.Models.Directory.Search { class ProbeShim {} }
 namespace Daldalio.Adaxes.Models.WebApp.WebInterfaceConfiguration.Search { class ProbeShim {} }
-namespace Daldalio.Adaxes.Models.WebApp.TargetAccounts { class ProbeShim {} }
-namespace Daldalio.Adaxes.Models.WebApp.WebInterfaceConfiguration.Toolbar { class ProbeShim {} }
-namespace Daldalio.Adaxes.Models.WebApp.ToolsAdministration { class ProbeShim {} }
 public interface IAdmChangeGroupMembershipAction2 {}

@@ -36,7 +36,7 @@ namespace Daldalio.Adaxes.Backend
 
     protected override Guid BuiltInObjectId => WebInterfaceConstants.AdminBuiltInConfigurationId;
 
-    protected override string Description => Configuration.DescriptionBuiltinAdmin;
+    protected override string Description => "Configuration.DescriptionBuiltinAdmin";
 
 
     //---------------------- Override
@@ -70,21 +70,21 @@ namespace Daldalio.Adaxes.Backend
           new ManagedDomainsHomePageContentItemDto
           {
             Enabled = true,
-            Title = Configuration.ActiveDirectory,
+            Title = "Configuration.ActiveDirectory",
             ColumnsCustomization = new ColumnsCustomizationDto(),
           },
 
           new BusinessUnitsHomePageContentItemDto
           {
             Enabled = true,
-            Title = Configuration.BusinessUnits,
+            Title = "Configuration.BusinessUnits",
             ColumnsCustomization = new ColumnsCustomizationDto(),
           },
 
           new ReportHomePageContentItemDto
           {
             Enabled = true,
-            Title = Configuration.RecentlyCreatedReportTitle,
+            Title = "Configuration.RecentlyCreatedReportTitle",
             ReportId = WellKnownBuiltinConfigObjects.ReportGuidRecentlyCreatedObjects,
             ReportArguments = CreateReportArguments(
               WellKnownBuiltinConfigObjects.ReportGuidRecentlyCreatedObjects,
@@ -97,7 +97,7 @@ namespace Daldalio.Adaxes.Backend
           new ReportHomePageContentItemDto
           {
             Enabled = true,
-            Title = Configuration.RecentlyDeletedReportTitle,
+            Title = "Configuration.RecentlyDeletedReportTitle",
             ReportId = WellKnownBuiltinConfigObjects.ReportGuidRecentlyDeletedObjects,
             ReportArguments = CreateReportArguments(
               WellKnownBuiltinConfigObjects.ReportGuidRecentlyDeletedObjects,
@@ -110,7 +110,7 @@ namespace Daldalio.Adaxes.Backend
           new MyManagedObjectsHomePageContentItemDto
           {
             Enabled = true,
-            Title = Configuration.MyManagedObjectsPaneTitle, // Область "Объекты, которыми я управляю"
+            Title = "Configuration.MyManagedObjectsPaneTitle", // Область "Объекты, которыми я управляю"
             ColumnsCustomization = new ColumnsCustomizationDto(),
           },
         },
@@ -136,7 +136,7 @@ namespace Daldalio.Adaxes.Backend
             ReportId = WellKnownBuiltinConfigObjects.ReportGuidUsers,
             Enabled = true,
             ForceUseTotalCountChart = false,
-            Title = Configuration.UsersChartTitle,
+            Title = "Configuration.UsersChartTitle",
             ReportArguments = CreateReportArguments(
               WellKnownBuiltinConfigObjects.ReportGuidUsers,
               true,
@@ -149,7 +149,7 @@ namespace Daldalio.Adaxes.Backend
             ReportId = WellKnownBuiltinConfigObjects.ReportGuidGroups,
             Enabled = true,
             ForceUseTotalCountChart = false,
-            Title = Configuration.GroupsChartTitle,
+            Title = "Configuration.GroupsChartTitle",
             ReportArguments = CreateReportArguments(
               WellKnownBuiltinConfigObjects.ReportGuidGroups,
               true,
@@ -162,7 +162,7 @@ namespace Daldalio.Adaxes.Backend
             ReportId = WellKnownBuiltinConfigObjects.ReportGuidAllComputers,
             Enabled = true,
             ForceUseTotalCountChart = false,
-            Title = Configuration.ComputersChartTitle,
+            Title = "Configuration.ComputersChartTitle",
             ReportArguments = CreateReportArguments(
               WellKnownBuiltinConfigObjects.ReportGuidAllComputers,
               true,
@@ -175,7 +175,7 @@ namespace Daldalio.Adaxes.Backend
             ReportId = WellKnownBuiltinConfigObjects.ReportGuidInactiveUsersAllowedToLogIn,
             Enabled = true,
             ForceUseTotalCountChart = true,
-            Title = Configuration.InactiveUsersAllowedToLogInChartTitle,
+            Title = "Configuration.InactiveUsersAllowedToLogInChartTitle",
             ReportArguments = CreateReportArguments(
               WellKnownBuiltinConfigObjects.ReportGuidInactiveUsersAllowedToLogIn,
               true,
@@ -188,7 +188,7 @@ namespace Daldalio.Adaxes.Backend
             ReportId = WellKnownBuiltinConfigObjects.ReportGuidPasswordExpiration,
             Enabled = true,
             ForceUseTotalCountChart = false,
-            Title = Configuration.PasswordExpirationChartTitle,
+            Title = "Configuration.PasswordExpirationChartTitle",
             ReportArguments = CreateReportArguments(
               WellKnownBuiltinConfigObjects.ReportGuidPasswordExpiration,
               true,
@@ -201,7 +201,7 @@ namespace Daldalio.Adaxes.Backend
             ReportId = WellKnownBuiltinConfigObjects.ReportGuidNoPasswordComplexity,
             Enabled = true,
             ForceUseTotalCountChart = true,
-            Title = Configuration.NoPasswordComplexityChartTitle,
+            Title = "Configuration.NoPasswordComplexityChartTitle",
             ReportArguments = CreateReportArguments(
               WellKnownBuiltinConfigObjects.ReportGuidNoPasswordComplexity,
               true,
@@ -214,7 +214,7 @@ namespace Daldalio.Adaxes.Backend
             ReportId = WellKnownBuiltinConfigObjects.ReportGuidReversiblePasswords,
             Enabled = true,
             ForceUseTotalCountChart = true,
-            Title = Configuration.ReversiblePasswordsChartTitle,
+            Title = "Configuration.ReversiblePasswordsChartTitle",
             ReportArguments = CreateReportArguments(
               WellKnownBuiltinConfigObjects.ReportGuidReversiblePasswords,
               true,
@@ -227,7 +227,7 @@ namespace Daldalio.Adaxes.Backend
             ReportId = WellKnownBuiltinConfigObjects.ReportGuidGuestAccounts,
             Enabled = true,
             ForceUseTotalCountChart = true,
-            Title = Configuration.EnabledGuestAccountsChartTitle,
+            Title = "Configuration.EnabledGuestAccountsChartTitle",
             ReportArguments = CreateReportArguments(
               WellKnownBuiltinConfigObjects.ReportGuidGuestAccounts,
               true,
@@ -240,7 +240,7 @@ namespace Daldalio.Adaxes.Backend
             ReportId = WellKnownBuiltinConfigObjects.ReportGuidLogonHours,
             Enabled = true,
             ForceUseTotalCountChart = false,
-            Title = Configuration.LogonHoursChartTitle,
+            Title = "Configuration.LogonHoursChartTitle",
             ReportArguments = CreateReportArguments(
               WellKnownBuiltinConfigObjects.ReportGuidLogonHours,
               true,
@@ -253,7 +253,7 @@ namespace Daldalio.Adaxes.Backend
             ReportId = WellKnownBuiltinConfigObjects.ReportGuidLastLogon,
             Enabled = true,
             ForceUseTotalCountChart = false,
-            Title = Configuration.LastLogonChartTitle,
+            Title = "Configuration.LastLogonChartTitle",
             ReportArguments = CreateReportArguments(
               WellKnownBuiltinConfigObjects.ReportGuidLastLogon,
               true,
@@ -266,7 +266,7 @@ namespace Daldalio.Adaxes.Backend
             ReportId = WellKnownBuiltinConfigObjects.ReportGuidInactiveComputers,
             Enabled = true,
             ForceUseTotalCountChart = true,
-            Title = Configuration.InactiveComputersChartTitle,
+            Title = "Configuration.InactiveComputersChartTitle",
             ReportArguments = CreateReportArguments(
               WellKnownBuiltinConfigObjects.ReportGuidInactiveComputers,
               true,
@@ -279,7 +279,7 @@ namespace Daldalio.Adaxes.Backend
             ReportId = WellKnownBuiltinConfigObjects.ReportGuidComputersTrustedForDelegation,
             Enabled = true,
             ForceUseTotalCountChart = true,
-            Title = Configuration.ComputersTrustedForDelegationChartTitle,
+            Title = "Configuration.ComputersTrustedForDelegationChartTitle",
             ReportArguments = CreateReportArguments(
               WellKnownBuiltinConfigObjects.ReportGuidComputersTrustedForDelegation,
               true,
@@ -292,7 +292,7 @@ namespace Daldalio.Adaxes.Backend
             ReportId = WellKnownBuiltinConfigObjects.ReportGuidEmptyGroups,
             Enabled = true,
             ForceUseTotalCountChart = false,
-            Title = Configuration.EmptyGroupsChartTitle,
+            Title = "Configuration.EmptyGroupsChartTitle",
             ReportArguments = CreateReportArguments(
               WellKnownBuiltinConfigObjects.ReportGuidEmptyGroups,
               true,
@@ -305,7 +305,7 @@ namespace Daldalio.Adaxes.Backend
             ReportId = WellKnownBuiltinConfigObjects.ReportGuidEmptyOUs,
             Enabled = true,
             ForceUseTotalCountChart = true,
-            Title = Configuration.EmptyOUsChartTitle,
+            Title = "Configuration.EmptyOUsChartTitle",
             ReportArguments = CreateReportArguments(
               WellKnownBuiltinConfigObjects.ReportGuidEmptyOUs,
               true,
@@ -449,7 +449,7 @@ namespace Daldalio.Adaxes.Backend
 
       sections.Add(new DirectoryPropertiesSectionDto
       {
-        Title = Configuration.GeneralSectionTitle,
+        Title = "Configuration.GeneralSectionTitle",
         Editable = true,
         Items = generalProperties.ToArray(),
       });
@@ -480,7 +480,7 @@ namespace Daldalio.Adaxes.Backend
 
       sections.Add(new DirectoryPropertiesSectionDto
       {
-        Title = Configuration.AccountSectionTitle,
+        Title = "Configuration.AccountSectionTitle",
         Editable = true,
         Items = accountProperties.ToArray(),
       });
@@ -489,7 +489,7 @@ namespace Daldalio.Adaxes.Backend
       // groups may be selected, and indirect membership can be shown.
       sections.Add(new MemberOfSectionDto
       {
-        Title = Configuration.MemberOfSectionTitle,
+        Title = "Configuration.MemberOfSectionTitle",
         ManageMemberOfSettings = new ManageMemberOfSettingsDto
         {
           AddGroupEnabled = true,
@@ -504,7 +504,7 @@ namespace Daldalio.Adaxes.Backend
 
       sections.Add(new DirectoryPropertiesSectionDto
       {
-        Title = Configuration.OtherSectionTitle,
+        Title = "Configuration.OtherSectionTitle",
         Editable = true,
         Items = new[]
         {
@@ -551,7 +551,7 @@ namespace Daldalio.Adaxes.Backend
 
       sections.Add(new DirectoryPropertiesSectionDto
       {
-        Title = Configuration.GeneralSectionTitle,
+        Title = "Configuration.GeneralSectionTitle",
         Items = generalProperties.ToArray(),
       });
 
@@ -559,7 +559,7 @@ namespace Daldalio.Adaxes.Backend
       // inside General.
       sections.Add(new DirectoryPropertiesSectionDto
       {
-        Title = Configuration.OwnersSectionTitle,
+        Title = "Configuration.OwnersSectionTitle",
         Items = new[]
         {
           new DirectoryPropertiesSectionItemDto { Name = AttributeNames.AdmManagedByList },
@@ -583,7 +583,7 @@ namespace Daldalio.Adaxes.Backend
 
       sections.Add(new DirectoryPropertiesSectionDto
       {
-        Title = Configuration.AccountSectionTitle,
+        Title = "Configuration.AccountSectionTitle",
         Items = accountProperties.ToArray(),
       });
 
@@ -591,7 +591,7 @@ namespace Daldalio.Adaxes.Backend
       // only the required parts.
       sections.Add(new DirectoryPropertiesSectionDto
       {
-        Title = Configuration.OtherSectionTitle,
+        Title = "Configuration.OtherSectionTitle",
         HiddenByDefault = true,
         Items = new[]
         {
@@ -601,7 +601,7 @@ namespace Daldalio.Adaxes.Backend
 
       sections.Add(new AdditionalPropertiesSectionDto
       {
-        Title = Configuration.AdditionalPropertiesSectionTitle,
+        Title = "Configuration.AdditionalPropertiesSectionTitle",
         Description = null,
         HiddenByDefault = true,
       });
@@ -637,7 +637,7 @@ namespace Daldalio.Adaxes.Backend
 
       sections.Add(new DirectoryPropertiesSectionDto
       {
-        Title = Configuration.GeneralSectionTitle,
+        Title = "Configuration.GeneralSectionTitle",
         Items = generalProperties.ToArray(),
       });
 
@@ -657,7 +657,7 @@ namespace Daldalio.Adaxes.Backend
 
       sections.Add(new DirectoryPropertiesSectionDto
       {
-        Title = Configuration.AccountSectionTitle,
+        Title = "Configuration.AccountSectionTitle",
         Items = accountProperties.ToArray(),
       });
 
@@ -667,7 +667,7 @@ namespace Daldalio.Adaxes.Backend
 
       sections.Add(new DirectoryPropertiesSectionDto
       {
-        Title = Configuration.OtherSectionTitle,
+        Title = "Configuration.OtherSectionTitle",
         Items = otherSectionItems.ToArray(),
       });
 
@@ -694,7 +694,7 @@ namespace Daldalio.Adaxes.Backend
           {
             new DirectoryPropertiesSectionDto
             {
-              Title = Configuration.RenameSectionTitle,
+              Title = "Configuration.RenameSectionTitle",
               Items = new[]
               {
                 new DirectoryPropertiesSectionItemDto
@@ -706,7 +706,7 @@ namespace Daldalio.Adaxes.Backend
 
             new DirectoryPropertiesSectionDto
             {
-              Title = Configuration.RelatedPropertiesSectionTitle,
+              Title = "Configuration.RelatedPropertiesSectionTitle",
               Items = new[]
               {
                 new DirectoryPropertiesSectionItemDto
@@ -795,7 +795,7 @@ namespace Daldalio.Adaxes.Backend
       // The section is built the same way whether isCreateForm is true or false.
       var membershipType = new MembershipTypeSectionDto();
 
-      membershipType.Title = Configuration.MembershipTypeSectionTitle;
+      membershipType.Title = "Configuration.MembershipTypeSectionTitle";
       membershipType.Description = null;
       membershipType.HiddenByDefault = false;
       membershipType.Editable = true;
@@ -924,7 +924,7 @@ namespace Daldalio.Adaxes.Backend
 
       return new ActionGroupDto
       {
-        DisplayName = Configuration.UserManagementActionGroupTitle,
+        DisplayName = "Configuration.UserManagementActionGroupTitle",
         Enabled = true,
         Actions = new ActionDtoBase[]
         {
@@ -933,7 +933,7 @@ namespace Daldalio.Adaxes.Backend
             // Action ids are fixed literals, so every run produces the same ids for these default
             // actions. Each id must stay distinct within the configuration.
             Id = "ae2b31b8-210f-4f93-af39-23683ffe43fc",
-            DisplayName = Configuration.ResetPasswordActionTitle,
+            DisplayName = "Configuration.ResetPasswordActionTitle",
             Enabled = true,
             IconIndex = -1,
             ObjectSelection = targetAllUsers,
@@ -950,7 +950,7 @@ namespace Daldalio.Adaxes.Backend
           new UnlockAccountActionDto
           {
             Id = "a3da046b-5e5a-4d64-9f4d-a48fe1348ce3",
-            DisplayName = Configuration.UnlockAccountActionTitle,
+            DisplayName = "Configuration.UnlockAccountActionTitle",
             Enabled = true,
             IconIndex = -1,
             ObjectSelection = new TargetObjectSelectionDto
@@ -964,7 +964,7 @@ namespace Daldalio.Adaxes.Backend
           new ModifyObjectActionDto
           {
             Id = "366c3fb2-f754-450c-a27a-f8c8f4118c49",
-            DisplayName = Configuration.UpdateUser,
+            DisplayName = "Configuration.UpdateUser",
             Enabled = true,
             IconIndex = -1,
             ObjectType = ObjectClassNames.User,
@@ -982,7 +982,7 @@ namespace Daldalio.Adaxes.Backend
           new AddGroupMemberActionDto
           {
             Id = "84c4a750-3511-4ba7-b5b1-51884d400b16",
-            DisplayName = Configuration.AddToGroupActionTitle,
+            DisplayName = "Configuration.AddToGroupActionTitle",
             Enabled = true,
             IconIndex = -1,
             GroupSelection = new TargetGroupSelectionDto
@@ -1015,7 +1015,7 @@ namespace Daldalio.Adaxes.Backend
           new RemoveGroupMemberActionDto
           {
             Id = "a33efd08-8780-472c-949c-185653597dd9",
-            DisplayName = Configuration.RemoveFromGroupActionTitle,
+            DisplayName = "Configuration.RemoveFromGroupActionTitle",
             Enabled = true,
             IconIndex = -1,
             GroupSelection = new TargetGroupSelectionDto
@@ -1048,7 +1048,7 @@ namespace Daldalio.Adaxes.Backend
           new EnableAccountActionDto
           {
             Id = "26b52701-9946-45cb-a4f9-0acce655ec9f",
-            DisplayName = Configuration.EnableUserActionTitle,
+            DisplayName = "Configuration.EnableUserActionTitle",
             Enabled = true,
             IconIndex = -1,
             ObjectSelection = new TargetObjectSelectionDto
@@ -1075,7 +1075,7 @@ namespace Daldalio.Adaxes.Backend
           new DisableAccountActionDto()
           {
             Id = "45f13fc8-83ed-4c2e-9938-d46f2c982a04",
-            DisplayName = Configuration.DisableUserActionTitle,
+            DisplayName = "Configuration.DisableUserActionTitle",
             Enabled = true,
             IconIndex = -1,
             ObjectSelection = new TargetObjectSelectionDto
@@ -1121,7 +1121,7 @@ namespace Daldalio.Adaxes.Backend
 
       return new ActionGroupDto
       {
-        DisplayName = Configuration.ObjectCreationActionGroupTitle,
+        DisplayName = "Configuration.ObjectCreationActionGroupTitle",
         Enabled = true,
         Actions = new ActionDtoBase[]
         {
@@ -1129,7 +1129,7 @@ namespace Daldalio.Adaxes.Backend
           {
             // All four create actions open the new object after creation.
             Id = "00a2ece7-5d6e-4d88-b5b1-270914f821de",
-            DisplayName = Configuration.CreateUserActionTitle,
+            DisplayName = "Configuration.CreateUserActionTitle",
             Enabled = true,
             IconIndex = -1,
             ObjectType = ObjectClassNames.User,
@@ -1141,7 +1141,7 @@ namespace Daldalio.Adaxes.Backend
           new CreateObjectActionDto
           {
             Id = "f543c5b3-d828-4dcb-9373-de880ce32cad",
-            DisplayName = Configuration.CreateGroupActionTitle,
+            DisplayName = "Configuration.CreateGroupActionTitle",
             Enabled = true,
             IconIndex = -1,
             ObjectType = ObjectClassNames.Group,
@@ -1153,7 +1153,7 @@ namespace Daldalio.Adaxes.Backend
           new CreateObjectActionDto
           {
             Id = "DD8220B9-A455-4012-88E5-50AE0375B4D4",
-            DisplayName = Configuration.CreateComputerActionTitle,
+            DisplayName = "Configuration.CreateComputerActionTitle",
             Enabled = true,
             IconIndex = -1,
             ObjectType = ObjectClassNames.Computer,
@@ -1165,7 +1165,7 @@ namespace Daldalio.Adaxes.Backend
           new CreateObjectActionDto
           {
             Id = "cefb99d1-953b-4cb8-a6fe-0ddc8becdc7a",
-            DisplayName = Configuration.CreateOrganizationalUnitActionTitle,
+            DisplayName = "Configuration.CreateOrganizationalUnitActionTitle",
             Enabled = true,
             IconIndex = -1,
             ObjectType = ObjectClassNames.OrganizationalUnit,

@@ -1,12 +1,8 @@
 using Daldalio.Adaxes.Models.WebApp.WebInterfaceConfiguration;
 using Daldalio.Adaxes.Models.WebApp.WebInterfaceConfiguration.Common;
 using Daldalio.Adaxes.Models.WebApp.WebInterfaceConfiguration.FormsAndViews;
-using Daldalio.Adaxes.Models.WebApp.WebInterfaceConfiguration.CollectionsAndSearch;
-using Daldalio.Adaxes.Models.WebApp.WebInterfaceConfiguration.Attributes;
 using Daldalio.Adaxes.Models.WebApp.WebInterfaceConfiguration.Exchange;
-using Daldalio.Adaxes.Models.WebApp.WebInterfaceConfiguration.CollectionsAndSearch.TreeView;
 using Daldalio.Adaxes.Models.WebApp.WebInterfaceConfiguration.Actions;
-using Daldalio.Adaxes.Models.WebApp.WebInterfaceConfiguration.GuidesAndCheckins;
 
 
 namespace Daldalio.Adaxes.Backend

@@ -1,12 +1,6 @@
 using System;
-using Daldalio.Adaxes.Models.WebApp.LinkedAccounts;
-using Daldalio.Adaxes.Models.WebApp.TargetAccounts;
-using Daldalio.Adaxes.Models.WebApp.ToolsAdministration;
-using Daldalio.Adaxes.Models.WebApp.WebInterfaceConfiguration.Apps;
 using Daldalio.Adaxes.Models.WebApp.WebInterfaceConfiguration.Common;
 using Daldalio.Adaxes.Models.WebApp.WebInterfaceConfiguration.FormsAndViews;
-using Daldalio.Adaxes.Models.WebApp.WebInterfaceConfiguration.Toolbar;
-using Daldalio.Adaxes.Models.WebApp.WebInterfaceConfiguration.Apps.App;
 
 namespace Daldalio.Adaxes.Backend
 {

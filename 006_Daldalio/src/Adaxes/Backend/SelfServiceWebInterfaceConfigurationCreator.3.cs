@@ -1,7 +1,6 @@
 using Daldalio.Adaxes.Models.WebApp.WebInterfaceConfiguration;
 using Daldalio.Adaxes.Models.WebApp.WebInterfaceConfiguration.Common;
 using Daldalio.Adaxes.Models.WebApp.WebInterfaceConfiguration.FormsAndViews;
-using Daldalio.Adaxes.Models.WebApp.WebInterfaceConfiguration.Toolbar;
 
 namespace Daldalio.Adaxes.Backend
 {

@@ -870,7 +870,7 @@ namespace Daldalio.Adaxes.Reports.Schedule
 		/// Escapes only the substituted values, so markup written directly in the template is kept
 		/// as HTML.
 		/// </summary>
-		private class ReportDeliveryDataFormatter : PropertyValueFormatter
+		private class ReportDeliveryDataFormatter : Utils.ValueReferences.PropertyValueFormatter
 		{
 			private bool escapeValuesForHtml;
 
