@@ -164,11 +164,12 @@ namespace Daldalio.Adaxes.Adsi
         }
 
         /// <summary>
-        /// Key preference order is GUID, then SID, then DN; returns null when none is available.
+        /// Key preference order is GUID, then SID, then DN; returns null when none is available,
+        /// or with <paramref name="throwOnNotFound"/> throws ERROR_DS_OBJ_NOT_FOUND.
         /// </summary>
         public static DirectoryObjectKey ToDirectoryObjectKey(
             this Interop.Adsi.IAdmObjectReference reference,
-            bool skipSearchResult = false)
+            bool skipSearchResult = false, bool throwOnNotFound = false)
         {
             if (reference == null)
             {
@@ -198,6 +199,11 @@ namespace Daldalio.Adaxes.Adsi
             if (objectDn != null)
             {
                 return new DNDirectoryObjectKey(objectDn);
+            }
+
+            if (throwOnNotFound)
+            {
+                throw new ComExceptionBuilder(Interop.ComHresult.FromWin32(Interop.Win32Error.ERROR_DS_OBJ_NOT_FOUND)).CreateException();
             }
 
             return null;

@@ -24,7 +24,7 @@ namespace Daldalio.Adaxes.Models.Common
         public int? TagHash { get; set; }
 
         [JsonConstructor]
-        public ColumnsDto(string[] visibleColumns, SortByDto sortBy, string groupBy)
+        public ColumnsDto(string[] visibleColumns, SortByDto sortBy = null, string groupBy = null)
         {
             // A null column list is normalized to empty, so CalculateHash can iterate without a
             // null check.

@@ -2098,6 +2098,98 @@ namespace Daldalio.Adaxes.Adsi.Utils
          return null;
       }
 
+      /// <summary>
+      /// Gets the adm-ObjectID of a configuration object. A missing ID is generated and stored
+      /// when <paramref name="generateIfEmpty"/> is set; otherwise the COM error propagates.
+      /// </summary>
+      internal static Guid GetConfigObjectId(IADs obj, bool generateIfEmpty)
+      {
+         if (obj == null)
+            throw new ArgumentNullException("obj");
+
+         IAdmTop adm = (IAdmTop)GetPipelined(obj, false);
+         try
+         {
+            return new Guid((byte[])((IADs)adm).Get("adm-ObjectID"));
+         }
+         catch (COMException ex)
+         {
+            // A missing ID is generated only when generateIfEmpty is set; any other error, or
+            // a missing ID without the flag, propagates.
+            if (ex.ErrorCode != AdsPropertyNotFound || !generateIfEmpty)
+               throw;
+         }
+
+         // A plain container first gets the auxiliary class attached, so that the ID attribute
+         // can be stored on it.
+         if (StringComparer.OrdinalIgnoreCase.Equals(adm.Class, "container"))
+            EnsureConfigObjectWithIDObjectClassIsAttached(adm);
+
+         Guid newGuid = Guid.NewGuid();
+         ((IADs)adm).Put("adm-ObjectID", newGuid.ToByteArray());
+         // Only the ID attribute is committed, leaving other pending changes on the object
+         // unsaved.
+         adm.SetInfoEx(new object[] { "adm-ObjectID" });
+         return newGuid;
+      }
+
+      /// <summary>
+      /// Finds the configuration object of the given category with the given adm-ObjectID under
+      /// a well-known container.
+      /// </summary>
+      /// <exception cref="DirectoryObjectNotFoundException" />
+      public static AdmSearchResult FindConfigObjectById(Guid objectId, string objectCategory,
+         string wellKnownContainerAlias)
+      {
+         ExceptionHelper.ThrowIfNullOrEmpty(wellKnownContainerAlias, "wellKnownContainerAlias");
+         ExceptionHelper.ThrowIfNullOrEmpty(objectCategory, "objectCategory");
+
+         string filter = "(&(objectCategory=" + objectCategory + ")(adm-ObjectID=" +
+            Transform.ToRfc2254HexString(objectId.ToByteArray()) + "))";
+
+         var objectsSearcher = new DirectorySearcher(null, false);
+         objectsSearcher.SearchParameters.BaseObjectPath =
+            Backend.BackendInfo.Current.GetWellKnownContainerPath(wellKnownContainerAlias);
+         objectsSearcher.SearchParameters.Filter = filter;
+         objectsSearcher.SearchParameters.PageSize = GetServerMaxPageSize(Backend.BackendInfo.Current.Server);
+         objectsSearcher.SearchParameters.ReferralChasing = ADS_CHASE_REFERRALS_ENUM.ADS_CHASE_REFERRALS_NEVER;
+         objectsSearcher.SearchParameters.SearchScope = ADS_SCOPEENUM.ADS_SCOPE_SUBTREE;
+         // Only the first match is returned; if there are none,
+         // DirectoryObjectNotFoundException is thrown.
+         foreach (AdmSearchResult item in objectsSearcher)
+            return item;
+
+         throw new DirectoryObjectNotFoundException();
+      }
+
+      private static void EnsureConfigObjectWithIDObjectClassIsAttached(IAdmTop obj)
+      {
+         IAdmTop adm = GetPipelined(obj, false);
+         bool objectClassExists = false;
+         try
+         {
+            foreach (string value in (object[])((IADs)adm).GetEx("objectClass"))
+            {
+               if (StringComparer.OrdinalIgnoreCase.Equals("adm-ConfigObjectWithId", value))
+               {
+                  objectClassExists = true;
+                  break;
+               }
+            }
+         }
+         catch (COMException ex)
+         {
+            if (ex.ErrorCode != AdsPropertyNotFound)
+               throw;
+         }
+         if (!objectClassExists)
+         {
+            ((IADs)adm).PutEx(ADS_PROPERTY_OPERATION_ENUM.ADS_PROPERTY_APPEND, "objectClass",
+               new object[] { "adm-ConfigObjectWithId" });
+            adm.SetInfoEx(new object[] { "objectClass" });
+         }
+      }
+
       #endregion Static methods
    }
 }

@@ -584,7 +584,7 @@ internal static class WebInterfaceCommonConfigHelper
 		}
 		if (context.IsElementRequested("initialBuiltInId"))
 		{
-			context.Config.InitialBuiltInId = context.Object.GetGuidAttributeValue("adm-BuiltinObjectGuid", throwException: false);
+			context.Config.InitialBuiltInId = context.Object.GetGuidAttributeValue("adm-BuiltinObjectGuid");
 		}
 		if (context.IsElementRequested("autoLogon"))
 		{
@@ -639,7 +639,7 @@ internal static class WebInterfaceCommonConfigHelper
 		Dictionary<Guid, AdmCustomCommandInfo> customCommands = null;
 		if (context.IsElementRequested("id"))
 		{
-			context.Config.Id = context.Object.GetGuidAttributeValue("adm-WebUITypeID", throwException: false);
+			context.Config.Id = context.Object.GetGuidAttributeValue("adm-WebUITypeID");
 		}
 		if (context.IsElementRequested("displayName"))
 		{
@@ -1173,7 +1173,7 @@ internal static class WebInterfaceCommonConfigHelper
 			{
 				return displayName;
 			}
-			Guid? guidAttributeValue = obj.GetGuidAttributeValue("adm-WebUITypeID", throwException: false);
+			Guid? guidAttributeValue = obj.GetGuidAttributeValue("adm-WebUITypeID");
 			Guid? guid = guidAttributeValue;
 			Guid adminConfigurationId = WebInterfaceConstants.AdminConfigurationId;
 			if (guid.HasValue && guid.GetValueOrDefault() == adminConfigurationId)
@@ -1217,7 +1217,7 @@ internal static class WebInterfaceCommonConfigHelper
 
 	public static Translation[] GetTranslations(IAdmObject obj)
 	{
-		string[] attributeValues = obj.GetAttributeValues<string>("adm-WebUITranslations", throwException: false);
+		string[] attributeValues = obj.GetAttributeValues<string>("adm-WebUITranslations");
 		if (attributeValues == null)
 		{
 			return Array.Empty<Translation>();

@@ -862,7 +862,6 @@ namespace Daldalio.Adaxes.Management.WebUI
                 {
                     AdmObjectReferenceResolver.Instance.ResolveObjectReferences(
                         BackendInfo.Current.ReplicatedPartition.BusinessUnitsContainerPath,
-                        false,
                         unresolvedReferences);
 
                     unresolvedReferences.Clear();

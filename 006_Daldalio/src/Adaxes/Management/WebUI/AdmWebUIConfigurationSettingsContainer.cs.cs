@@ -134,7 +134,7 @@ namespace Daldalio.Adaxes.Management.WebUI
 				{
 					// Throws if the GUID string is malformed or if no configuration object with
 					// that id is found; either way the catch returns the reference unchanged.
-					IAdsAdmin config = AdsiHelper.FindConfigObjectById(new Guid(objGuid), objectCategory,
+					var config = AdsiHelper.FindConfigObjectById(new Guid(objGuid), objectCategory,
 						wellKnownContainerAlias);
 					// The restored reference is built from the DN of the object that was found.
 					return AdmObjectReference.CreateFromDN(config.AdsPath.DN);

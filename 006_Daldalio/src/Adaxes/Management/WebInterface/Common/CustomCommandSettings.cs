@@ -162,7 +162,7 @@ namespace Daldalio.Adaxes.Management.WebInterface.Common
                         admParameter.DefaultValue, parameter, true, ServiceContext.Instance);
                     // Name and type come from the command's current parameter definition, not from
                     // the stored settings.
-                    ParameterValueDtoBase defaultValueDto = new ParameterValueDto<object>(parameter.Type, parameter.Name, val);
+                    ParameterValueDtoBase defaultValueDto = new ParameterValueDto<object>((ParameterType)parameter.Type, parameter.Name, val);
 
                     admParameters.Add(
                         new CustomCommandParameterSettingsDto

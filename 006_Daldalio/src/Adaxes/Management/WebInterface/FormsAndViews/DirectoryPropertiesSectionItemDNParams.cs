@@ -379,7 +379,7 @@ namespace Daldalio.Adaxes.Management.WebInterface.FormsAndViews
 			// old settings does not fail the conversion.
 			if (LdapFilterEnabled && !String.IsNullOrWhiteSpace(LdapFilter))
 			{
-				ldapCriteria = CriteriaParser.ParseSafe(LdapFilter, new CriteriaParsingContext(isPredefined: false, isLdapFilter: true, ServiceContext.Instance));
+				ldapCriteria = CriteriaParser.ParseSafe(LdapFilter, new CriteriaParsingContext(false, true, ServiceContext.Instance));
 			}
 
 			criteria.FromLegacySettings(objectTypesCriteriaItems, ldapCriteria);

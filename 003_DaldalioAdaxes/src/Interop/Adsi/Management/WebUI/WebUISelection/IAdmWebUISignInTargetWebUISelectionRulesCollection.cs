@@ -8,7 +8,7 @@ namespace Daldalio.Adaxes.Interop.Adsi.Management.WebUI.WebUISelection
     [ComVisible(true)]
     [Guid("B29A24F0-BD78-5BB3-A8D2-80C5F747F356")]
     [InterfaceType(ComInterfaceType.InterfaceIsDual)]
-    public interface IAdmWebUISignInTargetWebUISelectionRulesCollection
+    public interface IAdmWebUISignInTargetWebUISelectionRulesCollection : System.Collections.IEnumerable
     {
         int Count { get; }
 
