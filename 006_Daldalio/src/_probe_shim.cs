@@ -4,21 +4,10 @@ public interface IAdmRolePermissionEntry {}
 public interface IAdmUsernamePropertyPatternItem {}
 public interface IAdmWebUIDirectoryPropertiesSectionItemDNParams2 {}
 public interface IWindowsAuthenticator {}
-public class PolicyProvider {}
-public class PolicyProviderAttribute {}
 namespace Daldalio.Adaxes.Models.WebApp.WebInterfaceConfiguration.Actions.ActionParameters { class ProbeShim {} }
 namespace Daldalio.Adaxes.Models.WebApp.WebInterfaceConfiguration.Actions.ActionParametersSourceProviders { class ProbeShim {} }
-namespace Daldalio.Adaxes.Models.WebApp.WebInterfaceConfiguration.Apps { class ProbeShim {} }
-namespace Daldalio.Adaxes.Models.WebApp.WebInterfaceConfiguration.Attributes { class ProbeShim {} }
-namespace Daldalio.Adaxes.Models.WebApp.WebInterfaceConfiguration.CollectionsAndSearch { class ProbeShim {} }
-namespace Daldalio.Adaxes.Contracts { class ProbeShim {} }
-namespace Daldalio.Adaxes.Models.WebApp.WebInterfaceConfiguration.GuidesAndCheckins { class ProbeShim {} }
 namespace Daldalio.Adaxes.Interop.Adsi.Management.WebUI.Header { class ProbeShim {} }
-namespace Daldalio.Adaxes.Models.WebApp.LinkedAccounts { class ProbeShim {} }
 namespace Daldalio.Adaxes.Models.Common.Metadirectory { class ProbeShim {} }
 namespace Daldalio.Adaxes.Adsi.Schemas { class ProbeShim {} }
 namespace Daldalio.Adaxes.Models.Directory.Search { class ProbeShim {} }
 namespace Daldalio.Adaxes.Models.WebApp.WebInterfaceConfiguration.Search { class ProbeShim {} }
-namespace Daldalio.Adaxes.Models.WebApp.TargetAccounts { class ProbeShim {} }
-namespace Daldalio.Adaxes.Models.WebApp.WebInterfaceConfiguration.Toolbar { class ProbeShim {} }
-namespace Daldalio.Adaxes.Models.WebApp.ToolsAdministration { class ProbeShim {} }
