@@ -130,6 +130,16 @@ namespace Daldalio.Adaxes
             OnLoggerEvent(null, type, msg);
         }
 
+        /// <summary>
+        /// Writes an exception with specified type to log.
+        /// </summary>
+        /// <param name="type">Message type.</param>
+        /// <param name="exception">Exception to be logged.</param>
+        public static void Log(MessageType type, Exception exception)
+        {
+            OnLoggerEvent(null, type, exception);
+        }
+
         #endregion
 
         #region Predefined messages

@@ -121,7 +121,7 @@ internal class OnPremiseManagedDomain : ManagedDomain
 		partitionsDn.AddLeaf("CN=Partitions");
 		AdsPath path = new AdsPath("Adaxes:", base.Name, partitionsDn.ToString());
 		// Only msDS-EnabledFeature is loaded, because GetEx reads nothing else.
-		IADs partitions = AdmObjectBinder.BindToObject(path, null, retrieveAsRefreshable: false, new string[] { "msDS-EnabledFeature" });
+		IADs partitions = AdmObjectBinder.BindToObject(path, null, pipelined: false, new string[] { "msDS-EnabledFeature" });
 		object[] enabledFeatures;
 		try
 		{

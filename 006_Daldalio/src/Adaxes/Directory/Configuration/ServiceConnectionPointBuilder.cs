@@ -158,7 +158,7 @@ internal class ServiceConnectionPointBuilder
 	{
 		try
 		{
-			IADs admSettings = AdmObjectBinder.BindToObject(BackendInfo.GetContainerPath("SelfServiceClientSettings"), null, retrieveAsRefreshable: false, null);
+			IAdmObject admSettings = AdmObjectBinder.BindToObject(BackendInfo.GetContainerPath("SelfServiceClientSettings"), null, pipelined: false, null);
 			AdmSelfServiceClientSettingsHelper.AddKeywordsForSelfServiceClient(admSettings, keywords);
 			using RSACryptoServiceProvider cryptoProvider = ConfigurationSetSecureKeyStorage.GetCryptoProvider();
 			// Only the public key is exported.

@@ -259,7 +259,7 @@ namespace Daldalio.Adaxes.Directory.Connectors
             {
                 parameters.DNRecover = context.DNRecover;
             }
-            var builder = new DirectorySearcherBuilder(parameters, context?.ClientContext);
+            var builder = new DirectorySearcherBuilder(parameters, context?.ClientContext, false);
             return builder;
         }
 

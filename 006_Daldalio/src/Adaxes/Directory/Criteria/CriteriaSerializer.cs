@@ -11,7 +11,6 @@ using Daldalio.Adaxes.Directory.Configuration;
 using Daldalio.Adaxes.Ldap;
 using Daldalio.Adaxes.Utils;
 using Daldalio.Adaxes.Utils.ValueReferences;
-using Schemas = Daldalio.Adaxes.Adsi.Schemas;
 
 namespace Daldalio.Adaxes.Directory.Criteria
 {
@@ -181,7 +180,7 @@ namespace Daldalio.Adaxes.Directory.Criteria
         {
             CriteriaProperty p = CriteriaSchema.Value.GetProperty(item.Property);
 
-            return p != null && p.Syntax == Schemas.AdsType.DNString;
+            return p != null && p.Syntax == Schema.SyntaxType.DN;
         }
 
         private static DN GetDN(object value, bool valRefsAllowed)

@@ -123,7 +123,7 @@ namespace Daldalio.Adaxes.Directory.EditValues
             }
             else
             {
-                return this.obj.GetAttributeValue<T>(name, defaultValue, fromAdmCacheOnly: false);
+                return this.obj.GetAttributeValue<T>(name, defaultValue, false);
             }
         }
 
@@ -139,7 +139,7 @@ namespace Daldalio.Adaxes.Directory.EditValues
             }
             else
             {
-                return this.obj.GetAttributeValues<object>(name, fromAdmCacheOnly: false);
+                return this.obj.GetAttributeValues<object>(name, false);
             }
         }
 
@@ -160,7 +160,7 @@ namespace Daldalio.Adaxes.Directory.EditValues
             // Read from the non-pipelined object so the pending list reflects the stored state.
             return this.obj.AsNonPipelined().GetAttributeValues<string>(
                 "adm-SyncPendingProperties",
-                fromAdmCacheOnly: false);
+                false);
         }
 
         public string[] GetAllowedToModifyProperties()

@@ -102,7 +102,7 @@ namespace Daldalio.Adaxes.Directory.Connectors.Azure
 				// Graph property names are mapped to backend attributes for display, so users see
 				// the same property names as elsewhere.
 				List<string> propertyDisplayNames = backendProperties.Select(p =>
-						PropertyNameHelper.GetDisplayName(p, objectType: objectType,
+						PropertyNameHelper.GetDisplayName(p, objectClass: objectType,
 							serviceContext: Adsi.Utils.ServiceContext.Instance))
 					.ToList();
 
@@ -211,7 +211,7 @@ namespace Daldalio.Adaxes.Directory.Connectors.Azure
 			else
 			{
 				string propDisplayName = PropertyNameHelper.GetDisplayName(propertyName,
-					objectType: objectType, serviceContext: Adsi.Utils.ServiceContext.Instance);
+					objectClass: objectType, serviceContext: Adsi.Utils.ServiceContext.Instance);
 
 				errMessage = ExceptionHelper.FormatMessage(DirectoryStrings.ErrorUnableToSetPropertyTemplate,
 					FormattedMessageUtils.EnclosePropertyName(propDisplayName, false), e.Message);

@@ -151,7 +151,7 @@ internal static class AzureADUtils
             obj
             , "onPremisesSyncEnabled"
             , null
-            , throwADsError: false
+            , false
         );
 
         return syncedWithOnPrem;

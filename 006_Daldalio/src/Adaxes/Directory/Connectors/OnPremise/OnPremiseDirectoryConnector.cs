@@ -822,7 +822,7 @@ namespace Daldalio.Adaxes.Directory.Connectors.OnPremise
 				AdsPath domainPath = new AdsPath(server, serverInfo.RootDse.DefaultNamingContext);
 				IAdmDomain domain = (IAdmDomain)AdmObjectBinder.BindToObject(domainPath);
 
-				var ridMasterDN = new DN(AdsiHelper.GetAttributeValue<string>(domain.GetFsmoRoleObject(ADM_FSMO_ROLE_ENUM.ADM_FSMO_ROLE_RID), "fSMORoleOwner"));
+				var ridMasterDN = new DN(AdsiHelper.GetAttributeValue<string>((IAdmObject)domain.GetFsmoRoleObject(ADM_FSMO_ROLE_ENUM.ADM_FSMO_ROLE_RID), "fSMORoleOwner"));
 				string dnsHostName = AdsiHelper.GetAttributeValue<string>(AdmObjectBinder.BindToObject(new AdsPath(server, ridMasterDN.Parent.ToString()), null, false, ["dnsHostName"]), "dnsHostName");
 				if (string.IsNullOrEmpty(dnsHostName))
 				{
@@ -1363,7 +1363,7 @@ namespace Daldalio.Adaxes.Directory.Connectors.OnPremise
 				DirectorySearcher searcher = this.BuildSearcher(context)
 					.BaseObjectPath(new AdsPath(fsp.AdsPath.Server, string.Empty))
 					.Scope(ADS_SCOPEENUM.ADS_SCOPE_SUBTREE)
-					.PageSize(fsp.AdsPath.Server.GetServerMaxPageSize())
+					.PageSize(AdsiHelper.GetServerMaxPageSize(fsp.AdsPath.Server))
 					.AddPropertiesToLoad(PrepareRequiredAttributes(attributesToFetch))
 					.Criteria(Criteria.Create("distinguishedName", memberOf, "group"))
 					.Build();

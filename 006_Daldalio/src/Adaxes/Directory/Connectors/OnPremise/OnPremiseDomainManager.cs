@@ -156,7 +156,7 @@ namespace Daldalio.Adaxes.Directory.Connectors.OnPremise
                 }
                 catch (Exception ex)
                 {
-                    Logger.Log(SystemMessageConstants.LogonToAdaxesServerDomainSidRetrievalErrorMsg, new object[] { username, domainName },
+                    Logger.Log(LogMessagesService.ErrorValidateDomainServiceAccount, new object[] { username, domainName },
                         new LogMessageOptions
                         {
                             Exception = ex
@@ -229,7 +229,7 @@ namespace Daldalio.Adaxes.Directory.Connectors.OnPremise
                 }
                 catch (Exception ex)
                 {
-                    Logger.Log(SystemMessageConstants.LogonToAdaxesServerAdminCheckErrorMsg, new object[] { username, domainName },
+                    Logger.Log(LogMessagesService.ErrorValidateDomainServiceAccount, new object[] { username, domainName },
                         new LogMessageOptions
                         {
                             Exception = ex

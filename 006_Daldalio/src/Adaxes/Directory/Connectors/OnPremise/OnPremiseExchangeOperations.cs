@@ -55,7 +55,7 @@ namespace Daldalio.Adaxes.Directory.Connectors.OnPremise
 
             var recipientId =
                 DirectoryConnectorProvider.Instance.AzureADConnector.ExchangeOperations.GetExchangeOnlineRecipientId(
-                    requiredAttributes => Connector.GetAzureADSyncedObject(objectPath, requiredAttributes, suppressError: true, context), context);
+                    requiredAttributes => Connector.GetAzureADSyncedObject(objectPath, requiredAttributes, true, context), context);
             if (recipientId != null)
             {
                 return recipientId;
@@ -134,7 +134,7 @@ namespace Daldalio.Adaxes.Directory.Connectors.OnPremise
 
                 // This info is kept even when its type is None, so the final fallback can prefer
                 // it over a cloud result.
-                onPremiseRecipientInfo = new ExchangeRecipientInfo(recipientType, exchangeVersion, exchangeOrganization, target: null);
+                onPremiseRecipientInfo = new ExchangeRecipientInfo(recipientType, exchangeVersion, exchangeOrganization, null);
                 if (onPremiseRecipientInfo.RecipientType != ExchangeRecipientType.None)
                 {
                     return onPremiseRecipientInfo;
@@ -243,7 +243,7 @@ namespace Daldalio.Adaxes.Directory.Connectors.OnPremise
                 stampingProperties.RecipientType = ExchangeOnlineRecipientType.None;
                 stampingProperties.Save(recipient);
 
-                AdmSearchResult searchResult = Connector.GetAzureADSyncedObject(objectPath, ["adm-AzureId"], suppressError: true, context);
+                AdmSearchResult searchResult = Connector.GetAzureADSyncedObject(objectPath, ["adm-AzureId"], true, context);
                 if (searchResult == null)
                 {
                     return null;
@@ -524,7 +524,7 @@ namespace Daldalio.Adaxes.Directory.Connectors.OnPremise
 
             var organization = new ExchangeOnlineOrganization(new ExchangeOnlineOrganizationBuilder());
             return new ExchangeRecipientInfo(recipientType,
-                ADM_EXCHANGE_VERSION.ADM_EXCHANGE_ONLINE, organization, target: null);
+                ADM_EXCHANGE_VERSION.ADM_EXCHANGE_ONLINE, organization, null);
         }
 
         /// <summary>
@@ -606,7 +606,7 @@ namespace Daldalio.Adaxes.Directory.Connectors.OnPremise
                 syncSources |= ExchangeRecipientSyncSourceOptions.ActiveDirectory;
             }
 
-            var recipientInfo = new ExchangeRecipientInfo(recipientType, onlineVersion, organization, target: null)
+            var recipientInfo = new ExchangeRecipientInfo(recipientType, onlineVersion, organization, null)
             {
                 SyncSourceOptions = syncSources
             };

@@ -137,7 +137,7 @@ namespace Daldalio.Adaxes.Directory.ExtendingObjects.Sync
                     Items =
                     {
                         SimpleCriteriaItem.CreateEqual("adm-DirectoryType", (int)DirectoryType.OnPremise),
-                        SimpleCriteriaItem.CreateEmpty("adm-DirectoryType", inverseOperator: true)
+                        SimpleCriteriaItem.CreateEmpty("adm-DirectoryType", isEmpty: false)
                     }
                 });
             }
@@ -260,7 +260,7 @@ namespace Daldalio.Adaxes.Directory.ExtendingObjects.Sync
                     {
                         // Binds the cloud object itself to read onPremisesObjectGuid, which may
                         // throw when the object is gone.
-                        var onPremisesObjectGuid = AdsiHelper.GetGuidAttributeValue(AdmObjectBinder.BindToObject(candidateId.Value, properties: ["onPremisesObjectGuid"]), "onPremisesObjectGuid");
+                        var onPremisesObjectGuid = AdsiHelper.GetGuidAttributeValue(AdmObjectBinder.BindToObject(candidateId.Value, requiredAttributes: ["onPremisesObjectGuid"]), "onPremisesObjectGuid");
 
                         if (onPremisesObjectGuid != null && onPremisesObjectGuid.Equals(secondaryId.Value))
                         {

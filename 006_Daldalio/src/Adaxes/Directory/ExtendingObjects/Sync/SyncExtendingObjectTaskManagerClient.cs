@@ -90,7 +90,7 @@ namespace Daldalio.Adaxes.Directory.ExtendingObjects.Sync
                 {
                     // A successor takes over as soon as the owner is not alive; the others wait
                     // for the deadline below.
-                    syncRoot.SeizeSyncRoot(force: false);
+                    syncRoot.SeizeSyncRoot(false);
 
                     syncRoot.SetSuccessor(); // re-choose a successor
 
@@ -110,7 +110,7 @@ namespace Daldalio.Adaxes.Directory.ExtendingObjects.Sync
 
             if (syncRoot.LastAccessTime.Add(deadlineTimeSpan) < now)
             {
-                syncRoot.SeizeSyncRoot(force: false);
+                syncRoot.SeizeSyncRoot(false);
 
                 syncRoot.SetSuccessor(); // re-choose a successor
             }
@@ -167,7 +167,7 @@ namespace Daldalio.Adaxes.Directory.ExtendingObjects.Sync
         {
             var syncRoot = GetCrossServiceSyncRoot();
 
-            syncRoot.SeizeSyncRoot(force: false);
+            syncRoot.SeizeSyncRoot(false);
 
             syncRoot.SetSuccessor(); // re-choose a successor
         }
@@ -181,7 +181,7 @@ namespace Daldalio.Adaxes.Directory.ExtendingObjects.Sync
         {
             AdsPath path = BackendInfo.Instance.ExtendingObjectsContainerPath;
 
-            var obj = AdmObjectBinder.BindToObject(path, properties: CrossServiceSyncRoot.AllAttributes);
+            var obj = AdmObjectBinder.BindToObject(path, requiredAttributes: CrossServiceSyncRoot.AllAttributes);
 
             return new CrossServiceSyncRoot(obj);
         }
@@ -288,7 +288,7 @@ namespace Daldalio.Adaxes.Directory.ExtendingObjects.Sync
         {
             try
             {
-                string tempAppDataDir = AdaxesEnvironment.GetTempApplicationDataDirectory(create: true);
+                string tempAppDataDir = AdaxesEnvironment.GetTempApplicationDataDirectory(true);
 
                 string tempDir = Path.Combine(tempAppDataDir, "ExtendingObjectSync");
 

@@ -24,7 +24,7 @@ internal class ChangePasswordAzureADExecutor
         // service.
         if (string.IsNullOrEmpty(newPassword))
         {
-            throw new DirectoryComException(DirectoryStrings.ErrorEmptyPassword, ComHresult.FromWin32(WinErrorCode.ERROR_ILL_FORMED_PASSWORD));
+            throw new DirectoryComException(DirectoryStrings.ErrorEmptyPassword, ComHresult.FromWin32(Win32Error.ERROR_ILL_FORMED_PASSWORD));
         }
 
         AzureADOperationData data = new(objectPath, connector, context);

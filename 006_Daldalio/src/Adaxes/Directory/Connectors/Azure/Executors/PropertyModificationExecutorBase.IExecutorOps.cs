@@ -741,7 +741,7 @@ namespace Daldalio.Adaxes.Directory.Connectors.Azure.Executors
                 {
                     IAdmObject memberObj = AdmObjectBinder.BindToObject(
                         backendStore.GetObjectPathByAzureId(memberId),
-                        attributeNamesToLoad: new[] { "adm-AzureGroupType" });
+                        requiredAttributes: new[] { "adm-AzureGroupType" });
                     var targetMemberGroup = (AzureADGroupType)AdsiHelper.GetAttributeValue((IADsPropertyList)memberObj, "adm-AzureGroupType", 0);
                     if (targetMemberGroup == AzureADGroupType.MailEnabledSecurity ||
                         targetMemberGroup == AzureADGroupType.Distribution)
@@ -821,7 +821,7 @@ namespace Daldalio.Adaxes.Directory.Connectors.Azure.Executors
                 try
                 {
                     IADsPropertyList obj = AdmObjectBinder.BindToObject(
-                        new AdsPath("Adaxes:", null, dn), attributeNamesToLoad: new[] { "adm-AzureGroupType", "whenCreated" });
+                        new AdsPath("Adaxes:", null, dn), requiredAttributes: new[] { "adm-AzureGroupType", "whenCreated" });
                     var groupType = (AzureADGroupType)AdsiHelper.GetAttributeValue<int>(obj, "adm-AzureGroupType", 0);
                     if (groupType != AzureADGroupType.Distribution &&
                         groupType != AzureADGroupType.Security)

@@ -55,7 +55,7 @@ namespace Daldalio.Adaxes.Directory.Connectors.Azure.Executors
                             // With throwIfLost the lookup throws if the source is gone. A null
                             // result means there is no source, which is treated as an error so
                             // that changes to a synced object are never silently dropped.
-                            onPremObj = data.Object.GetOnPremiseSyncSource(throwIfLost: true);
+                            onPremObj = data.Object.GetOnPremiseSyncSource(true);
                         }
                         if (onPremObj == null)
                         {
@@ -215,7 +215,7 @@ namespace Daldalio.Adaxes.Directory.Connectors.Azure.Executors
                         IAdmObject adaxesObj = AdmObjectBinder.BindToObject(new AdsPath("Adaxes:", null, dn));
                         if (adaxesObj.DirectoryType == DirectoryType.AzureAD)
                         {
-                            adaxesObj = adaxesObj.GetOnPremiseSyncSource(throwIfLost: true);
+                            adaxesObj = adaxesObj.GetOnPremiseSyncSource(true);
                             if (adaxesObj == null)
                             {
                                 continue;
@@ -590,7 +590,7 @@ namespace Daldalio.Adaxes.Directory.Connectors.Azure.Executors
                     return adaxesObj.ObjectInfo.DN.ToString();
                 }
 
-                IAdmObject onPremSource = adaxesObj.GetOnPremiseSyncSource(throwIfLost: true);
+                IAdmObject onPremSource = adaxesObj.GetOnPremiseSyncSource(true);
                 if (onPremSource == null)
                 {
                     // It is not expected to be here but just in case

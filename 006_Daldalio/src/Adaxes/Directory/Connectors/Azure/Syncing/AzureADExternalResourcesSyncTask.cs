@@ -488,8 +488,8 @@ internal class AzureADExternalResourcesSyncTask : AzureADSyncTaskBase
         // disposed.
         using var queries = new ExchangePowerShellQueries(
             ExchangeOnlinePowerShellCommandExecutorFactory.Singleton.CreateExecutor(
-                Domain, closeConnectionWhenOperationCompletes: false),
-            isDirectExchangeConnection: true);
+                Domain),
+            disposeExecutor: true);
 
         ProcessInBatches(userIds, token, (batch, ct) => ExecuteExchangeBatch(
             queries, batch, ct,
@@ -519,8 +519,8 @@ internal class AzureADExternalResourcesSyncTask : AzureADSyncTaskBase
 
         using var queries = new ExchangePowerShellQueries(
             ExchangeOnlinePowerShellCommandExecutorFactory.Singleton.CreateExecutor(
-                Domain, closeConnectionWhenOperationCompletes: false),
-            isDirectExchangeConnection: true);
+                Domain),
+            disposeExecutor: true);
 
         ProcessInBatches(resourceUserIds, token, (batch, ct) => ExecuteExchangeBatch(
             queries, batch, ct,
@@ -1033,7 +1033,7 @@ internal class AzureADExternalResourcesSyncTask : AzureADSyncTaskBase
                 }
             }
 
-            Logger.Log(LogCode.SyncFailure, new LogMessageOptions { AdditionalInfo = additionalInfo });
+            Logger.Log(LogMessagesService.SyncStopped, new LogMessageOptions { AdditionalInfo = additionalInfo });
         }
 
 
@@ -1057,7 +1057,7 @@ internal class AzureADExternalResourcesSyncTask : AzureADSyncTaskBase
                 additionalInfo.AppendLine(failure.Failure.ToString());
             }
 
-            Logger.Log(LogCode.SyncFailure, new LogMessageOptions { AdditionalInfo = additionalInfo });
+            Logger.Log(LogMessagesService.SyncStopped, new LogMessageOptions { AdditionalInfo = additionalInfo });
         }
 
         private string GetStringByProcess(AzureADSyncProcess process)

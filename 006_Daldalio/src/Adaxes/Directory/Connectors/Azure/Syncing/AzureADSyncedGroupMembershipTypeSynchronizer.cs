@@ -111,7 +111,7 @@ internal class AzureADSyncedGroupMembershipTypeSynchronizer
         // settings changed here.
         criteria = criteria.And(
             Criteria.Criteria.Create("onPremisesSyncEnabled", true, "group"),
-            includeSubcontainers: false);
+            false);
 
         DirectorySearcher directorySearcher = DirectorySearcherBuilder.Default(azureDomain)
           .Criteria(criteria)

@@ -12,6 +12,7 @@ using Configuration;
 using Store;
 
 using Utils.EventBus;
+using Utils.SystemLog;
 
 /// <summary>
 /// Singleton that pushes a resource mailbox's capacity to the cloud directory store whenever mail
@@ -54,7 +55,7 @@ internal class AzureBackendMailParamsSyncHandler
         }
         catch (Exception ex)
         {
-            Logger.Log(LogMessageId.ApplySettingsChangesOnBackendError, eventArgs.ObjectInfo.Path, new()
+            Logger.Log(LogMessagesService.ErrorSyncResourceCapacityToBackend, eventArgs.ObjectInfo.Path, new()
             {
                 Exception = ex,
             });

@@ -144,7 +144,7 @@ namespace Daldalio.Adaxes.Directory.Connectors.Azure.Syncing
 						// window.
 						if (!this.IsMultiServerEnvironment || (startup && !this.IsOwnerAlive(syncRoot)))
 						{
-							syncRoot.SeizeSyncRoot(isOwnerPermanent: false);
+							syncRoot.SeizeSyncRoot(false);
 							syncRoot.SetSuccessor();
 
 							modifiedManagedDomains.Add(managedDomain);
@@ -168,7 +168,7 @@ namespace Daldalio.Adaxes.Directory.Connectors.Azure.Syncing
 							// here.
 							if (lastDomainTrackTime.Add(maxTrackInterval) < DateTime.Now)
 							{
-								syncRoot.SeizeSyncRoot(isOwnerPermanent: false);
+								syncRoot.SeizeSyncRoot(false);
 								syncRoot.SetSuccessor();
 
 								modifiedManagedDomains.Add(managedDomain);
@@ -219,7 +219,7 @@ namespace Daldalio.Adaxes.Directory.Connectors.Azure.Syncing
 						else if (syncRoot.IsCurrentServiceSuccessor() || (isDomainOwnerIdleFor > maxServiceStartTime))
 						{
 							// The current service is a successor or the owner has been idle for too long.
-							syncRoot.SeizeSyncRoot(isOwnerPermanent: false);
+							syncRoot.SeizeSyncRoot(false);
 							syncRoot.SetSuccessor();
 
 							modifiedManagedDomains.Add(managedDomain);

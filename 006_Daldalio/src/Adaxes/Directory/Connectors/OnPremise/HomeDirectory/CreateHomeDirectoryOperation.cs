@@ -32,18 +32,18 @@ internal class CreateHomeDirectoryOperation : HomeDirectoryOperationBase
         bool setUserAsOwner)
         : base(userPath, context, credentialProvider)
     {
-        HomeDirectoryArgumentValidator.CheckHomeDirectoryArg(directoryPath, "directoryPath");
+        HomeDirectoryArgumentValidator.CheckHomeDirectoryArg(directoryPath, "directoryPath", false);
 
         // A drive letter is checked only for UNC paths, because only a UNC home folder is mapped
         // to a drive.
-        if (UncPath.IsUncPath(directoryPath))
+        if (UncPath.IsUncPath(directoryPath, false))
         {
             HomeDirectoryArgumentValidator.CheckHomeDriveArg(driveLetter, "driveLetter");
         }
 
         // A drive letter with a non-UNC path is rejected, so homeDrive is never written without a
         // share path.
-        if (!string.IsNullOrEmpty(driveLetter) && !UncPath.IsUncPath(directoryPath))
+        if (!string.IsNullOrEmpty(driveLetter) && !UncPath.IsUncPath(directoryPath, false))
         {
             throw new ArgumentException(Strings.ErrorHomeDirectoryPathHasInvalidFormat);
         }
@@ -61,7 +61,7 @@ internal class CreateHomeDirectoryOperation : HomeDirectoryOperationBase
 
         // The folder is created before the attributes are written, so a failed creation leaves the
         // directory record unchanged.
-        if (UncPath.IsUncPath(directoryPath))
+        if (UncPath.IsUncPath(directoryPath, false))
         {
             // The SID is read from objectSid, so the access rules and ownership name the user
             // account itself.

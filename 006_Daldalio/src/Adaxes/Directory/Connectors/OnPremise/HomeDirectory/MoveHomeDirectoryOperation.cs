@@ -320,7 +320,7 @@ namespace Daldalio.Adaxes.Directory.Connectors.OnPremise.HomeDirectory
 						sourceDirectoryInfo.FullName, e.Message);
 					//.Net doesn't specify results to be localized.
 					message = FormattedMessageUtils.EnsureAccuracy(message);
-					Logger.Log(1112, new object[] { sourceDirectoryInfo.FullName, e.Message }, new Utils.SystemLog.LogMessageOptions { Exception = e }, null);
+					Logger.Log(1112, new object[] { sourceDirectoryInfo.FullName, e.Message }, new Utils.SystemLog.LogMessageOptions { Exception = e }, sender: null);
 					AdmExecutionLogEntry logEntry = new AdmExecutionLogEntry(1, MessageType.Warning, message, null);
 					LogEntries.Add(logEntry);
 				}

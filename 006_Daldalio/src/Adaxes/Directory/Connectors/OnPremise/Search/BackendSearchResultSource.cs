@@ -45,7 +45,7 @@ namespace Daldalio.Adaxes.Directory.Connectors.OnPremise.Search
                 // because the value cannot be computed without them.
                 context.AddAttributesToLoad(
                     ObjectGuidBackendHandler.PropertiesRequiredForCalculate,
-                    loadExceptionOnError: true
+                    true
                 );
             }
             /// <inheritdoc/>

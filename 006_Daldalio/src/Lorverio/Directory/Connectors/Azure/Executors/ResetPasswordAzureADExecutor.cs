@@ -22,7 +22,7 @@ namespace Daldalio.Adaxes.Directory.Connectors.Azure.Executors
             if (string.IsNullOrEmpty(newPassword))
             {
                 throw new Adsi.Exceptions.DirectoryComException(DirectoryStrings.ErrorEmptyPassword,
-                    Interop.ComHresult.FromWin32(Interop.WinError.ERROR_PASSWORD_RESTRICTION));
+                    Interop.ComHresult.FromWin32(Interop.Win32Error.ERROR_PASSWORD_RESTRICTION));
             }
 
             // Hidden objects are allowed so that their password can be reset as well.
