@@ -527,7 +527,7 @@ namespace Daldalio.Adaxes.PasswordSelfService
 		/// </summary>
 		public object FindAffectedUsers()
 		{
-			DirectorySearcherParameters parameters = AdmPasswordSelfServicePolicyHelper.GetFindAffectedUsersSearchParameters(this);
+			SearchParameters parameters = AdmPasswordSelfServicePolicyHelper.GetFindAffectedUsersSearchParameters(this);
 			// The searcher runs under the caller's client context, so the users it returns depend
 			// on who is asking.
 			return DirectorySearcherBuilder.WithParameters(parameters, this.ObjectInfo.ClientContext, false).Build();

@@ -245,7 +245,7 @@ namespace Daldalio.Adaxes.PasswordSelfService
         /// </summary>
         public object FindAffectedUsers()
         {
-            AdmDirectorySearchParameters parameters =
+            SearchParameters parameters =
                 AdmPasswordSelfServicePolicyHelper.GetFindAffectedUsersSearchParameters(this);
 
             return new AdmDirectorySearchPipelined(parameters, ObjectInfo.ClientContext);

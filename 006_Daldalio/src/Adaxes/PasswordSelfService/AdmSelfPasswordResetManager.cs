@@ -1241,7 +1241,7 @@ public sealed class AdmSelfPasswordResetManager : AdmMarshalByRefObject,
 
             string body = valueReferencesHelper.ResolveValueReference(
                 policy.PasswordResetNotificationInfo.Text, targetUser);
-            mailerFactory.Create().Send(address, subject, body);
+            mailerFactory.Create().Send(address, subject, body, null);
 
             // Unresolved value references in the body do not stop sending. They are logged after
             // the mail goes out.
@@ -1723,7 +1723,7 @@ public sealed class AdmSelfPasswordResetManager : AdmMarshalByRefObject,
             IMailer mailer = mailerFactory.Create();
             // Every resolved address receives one message, joined by commas into a single
             // recipient string.
-            mailer.Send(string.Join(",", addressesToSendTo), subject, Message);
+            mailer.Send(string.Join(",", addressesToSendTo), subject, Message, null);
         }
 
         private static string HidePartlyAddress(string str)

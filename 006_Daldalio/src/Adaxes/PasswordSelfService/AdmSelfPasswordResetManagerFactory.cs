@@ -360,7 +360,7 @@ public class AdmSelfPasswordResetManagerFactory : MarshalByRefObjectBase,
     {
         // ensureExists requires a client context to be present on the calling thread. The manager
         // records that context's DNS host name.
-        var clientContextId = ClientContextIdHolder.Get(ensureExists: true);
+        var clientContextId = ClientContextIdHolder.Get(true);
 
         return new AdmSelfPasswordResetManager(
             ResolvedUsername.Resolve(username, resolveUsernameOptions),

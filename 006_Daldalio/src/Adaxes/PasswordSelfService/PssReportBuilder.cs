@@ -263,7 +263,7 @@ namespace Daldalio.Adaxes.PasswordSelfService
                         // policy, and that policy reports no outstanding not-enrolled
                         // verifications. Otherwise the user stays not enrolled here, though the
                         // effective policy may still enroll it later.
-                        if (whenEnrolled != null && policy != null && policy.GetNotEnrolledVerifications(builder.SearchResult, extendingObjResult) == ADM_PSSNOTENROLLEDVERIF_ENUM.ADM_PSSNOTENROLLEDVERIF_NONE)
+                        if (whenEnrolled != null && policy != null && policy.GetNotEnrolledVerifications(builder.SearchResult, extendingObjResult) == PssVerificationTypes.None)
                         {
                             builder.UserInfo.Enrolled = true;
                             // Enrollment times are normalised to UTC, matching the report's
@@ -371,7 +371,7 @@ namespace Daldalio.Adaxes.PasswordSelfService
                                 // EventDate is not set on this path, so such records carry no
                                 // enrollment date.
                                 if (!builder.UserInfo.Enrolled &&
-                                    policy.GetNotEnrolledVerifications(builder.SearchResult, builder.ExtendingSearchResult) == ADM_PSSNOTENROLLEDVERIF_ENUM.ADM_PSSNOTENROLLEDVERIF_NONE)
+                                    policy.GetNotEnrolledVerifications(builder.SearchResult, builder.ExtendingSearchResult) == PssVerificationTypes.None)
                                 {
                                     // The user passes all enrollment verifications of the effective policy.
                                     builder.UserInfo.Enrolled = true;

@@ -70,7 +70,7 @@ namespace Daldalio.Adaxes.PasswordSelfService
 			IAllowedOperationsInfoProvider allowedOperationsInfoProvider,
 			IExtendingObjectFetcher extendingObjectFetcher
 		)
-			: base(admObject)
+			: base((IAdmObject)admObject)
 		{
 			if (admObject == null)
 				throw new ArgumentNullException("admObject");

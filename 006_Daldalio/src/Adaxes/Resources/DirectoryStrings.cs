@@ -728,6 +728,18 @@ namespace Daldalio.Adaxes.Resources;
         /// translation falls back through parent cultures to the neutral resources before yielding
         /// null.
         /// </summary>
+        internal static string InvalidDNValue {
+            get {
+                return ResourceManager.GetString("InvalidDNValue", resourceCulture);
+            }
+        }
+        
+        internal static string InvalidGuid {
+            get {
+                return ResourceManager.GetString("InvalidGuid", resourceCulture);
+            }
+        }
+        
         internal static string Message {
             get {
                 return ResourceManager.GetString("Message", resourceCulture);

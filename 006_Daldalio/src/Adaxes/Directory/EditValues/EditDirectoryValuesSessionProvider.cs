@@ -33,7 +33,7 @@ namespace Daldalio.Adaxes.Directory.EditValues
 
             // The trustee SID comes from the object's client context; without one the session
             // cannot be tied to a user and creation fails.
-            Sid sid = GetTrusteeSid(parameters.DirectoryObject);
+            Sid sid = GetTrusteeSid((IAdmObject)parameters.DirectoryObject);
 
             var session = new EditDirectoryValuesSession(parameters);
 

@@ -615,7 +615,7 @@ namespace Daldalio.Adaxes.Directory.EditValues
 
             public object? FromDto(DirectoryValueDto dto)
             {
-                return DirectoryPropertyValueConverter.FromDto(dto, syntaxType);
+                return DirectoryPropertyValueConverter.FromDto(dto, syntaxType, null);
             }
 
             public object? ToStateValue(object? value)
@@ -1643,11 +1643,11 @@ namespace Daldalio.Adaxes.Directory.EditValues
                         }
                     }
                 }
-                else if (attributeType.Syntax.Type is SyntaxType.AdsGroupType)
+                else if (attributeType.Syntax.Type is SyntaxType.GroupType)
                 {
                     state.ExtraData = CreateGroupTypeExtraData();
                 }
-                else if (attributeType.Syntax.Type is SyntaxType.AdsUserFlag && !state.NoPermissions)
+                else if (attributeType.Syntax.Type is SyntaxType.UserAccountControl && !state.NoPermissions)
                 {
                     state.ExtraData = CreateUserAccountControlExtraData(context);
                 }
@@ -1955,7 +1955,7 @@ namespace Daldalio.Adaxes.Directory.EditValues
 
                 // In create mode userAccountControl starts empty. In update mode it is computed
                 // from the loaded property list.
-                if (schema.Type is SyntaxType.AdsUserFlag)
+                if (schema.Type is SyntaxType.UserAccountControl)
                 {
                     if (Session.mode is EditDirectoryValuesMode.CreateObject)
                         return Array.Empty<object>();
@@ -1975,7 +1975,7 @@ namespace Daldalio.Adaxes.Directory.EditValues
             {
                 var schema = ServiceDirectorySchemaProvider.Schema.GetAttributeSyntax(propEntry.Name);
 
-                if (schema.Type is SyntaxType.AdsUserFlag)
+                if (schema.Type is SyntaxType.UserAccountControl)
                 {
                     return new object[] { (int)UserAccountControlHelper.LoadValue(propList) };
                 }
@@ -2033,7 +2033,7 @@ namespace Daldalio.Adaxes.Directory.EditValues
                 {
                     context.RegisterValueModifier(
                         "userPrincipalName",
-                        new UsernameGeneratedValueModifier(Session.Object.DirectoryType, property, this));
+                        new UsernameGeneratedValueModifier((DirectoryTypes)Session.Object.DirectoryType, property, this));
                 }
             }
 
@@ -3497,7 +3497,7 @@ namespace Daldalio.Adaxes.Directory.EditValues
 
                 if ((propsToFetch & MembershipProperties.UpdateSchedule) != 0)
                 {
-                    var schedule = group.MembershipUpdateSchedule.ToDto(Session.Object.ClientContext?.TimeZone);
+                    var schedule = AdmRecurrencePattern.ToDto(group.MembershipUpdateSchedule, Session.Object.ClientContext?.TimeZone);
 
                     container["adm-GroupMembershipUpdateScheduleXml"] = new object[] { schedule };
                 }

@@ -355,7 +355,7 @@ namespace Daldalio.Adaxes.Directory.Connectors.OnPremise
 				filterBuilder.Append(")");
 
 				SearchResultEntryCollection foundedEntries =
-					targetDomainSearchHelper.FetchSubtree(localRootDSE, filterBuilder.ToString(), false, requiredAttributes: null);
+					targetDomainSearchHelper.FetchSubtree(localRootDSE, filterBuilder.ToString(), false, attributes: null);
 
 				if ( foundedEntries != null )
 				{

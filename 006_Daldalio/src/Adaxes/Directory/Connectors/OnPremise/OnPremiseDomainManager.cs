@@ -213,7 +213,7 @@ namespace Daldalio.Adaxes.Directory.Connectors.OnPremise
                         new Sid(WellKnownSidType.AccountEnterpriseAdminsSid, domainSid)
                     };
 
-                    Sid[] groups = membershipHelper.GetParentGroups(username);
+                    IList<Sid> groups = membershipHelper.GetParentGroups(username);
                     foreach (Sid groupSid in groups)
                     {
                         foreach (Sid targetSid in targetGroups)

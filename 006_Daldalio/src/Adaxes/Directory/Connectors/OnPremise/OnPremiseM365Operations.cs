@@ -438,7 +438,7 @@ namespace Daldalio.Adaxes.Directory.Connectors.OnPremise
 
         private static void SetM365ObjectId(AdmSearchResult searchResult, string objectId, Guid tenantId)
         {
-            IAdmObject admObject = searchResult.BindToObject(null, false);
+            IAdmObject admObject = AdmObjectBinder.BindToObject(searchResult, null, false);
 
             var stampingProperties = new M365StampingProperties(admObject)
             {
@@ -452,7 +452,7 @@ namespace Daldalio.Adaxes.Directory.Connectors.OnPremise
 
         private static void ResetM365ObjectId(AdmSearchResult searchResult)
         {
-            IAdmObject admObject = searchResult.BindToObject(null, false);
+            IAdmObject admObject = AdmObjectBinder.BindToObject(searchResult, null, false);
 
             var stampingProperties = new M365StampingProperties(admObject)
             {
@@ -683,7 +683,7 @@ namespace Daldalio.Adaxes.Directory.Connectors.OnPremise
                 // Recipients are resolved from value references against the user object, and
                 // unresolved references become warnings.
                 string recipientsString = valueReferencesHelper.ResolveValueReference(tenant.TemporaryPasswordsRecipients,
-                    (IAdmTop)searchResult.BindToObject(null, false));
+                    (IAdmTop)AdmObjectBinder.BindToObject(searchResult, null, false));
 
                 foreach (string warning in valueReferencesHelper.Warnings)
                 {

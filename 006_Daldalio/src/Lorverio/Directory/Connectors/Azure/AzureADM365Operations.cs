@@ -57,7 +57,7 @@ namespace Daldalio.Adaxes.Directory.Connectors.Azure
 			}
 
 			M365ApiParameters parameters = new M365ApiParameters(
-				new M365AppSecretTenantCredential(credential.ApplicationId, Adsi.Utils.AdsiConvert.ConvertToSecureString(credential.Secret), credential.TenantId),
+				new M365AppSecretTenantCredential(credential.ApplicationId, Adsi.Utils.AdsiConvert.ConvertToSecureString(credential.Secret), credential.TenantId, null),
 				M365NationalCloudInfo.ToM365Enum(azureADManagedDomain.Settings.NationalCloud),
 				CreateM365ApiOptions.None
 			);

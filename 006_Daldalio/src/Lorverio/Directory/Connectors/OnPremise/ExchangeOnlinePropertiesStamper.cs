@@ -350,7 +350,7 @@ namespace Daldalio.Adaxes.Directory.Connectors.OnPremise
 			/// </summary>
 			protected bool EnsureNoOtherExtendingObjectWithSameIdExist(MailRecipientPropertySet recipient)
 			{
-				var criteria = new Criteria();
+				var criteria = new Criteria.Criteria();
 				criteria.AddType(
 					"*",
 					new CompoundCriteriaItem
@@ -647,7 +647,7 @@ namespace Daldalio.Adaxes.Directory.Connectors.OnPremise
 		{
 			private static readonly Dictionary<string, string> propertiesToCompare = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase)
 				{
-					{ AttributeNames.DisplayName, nameof(MailEnabledRecipientPropertySet.DisplayName) },
+					{ AttributeNames.DisplayName, nameof(MailRecipientPropertySet.DisplayName) },
 				};
 
 
@@ -760,7 +760,7 @@ namespace Daldalio.Adaxes.Directory.Connectors.OnPremise
 		{
 			private static readonly Dictionary<string, string> propertiesToCompare = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase)
 				{
-					{ AttributeNames.DisplayName, nameof(MailEnabledRecipientPropertySet.DisplayName) },
+					{ AttributeNames.DisplayName, nameof(MailRecipientPropertySet.DisplayName) },
 				};
 
 

@@ -820,7 +820,7 @@ namespace Daldalio.Adaxes.Directory.Connectors.Azure.Executors
 
                 try
                 {
-                    IADsPropertyList obj = AdmObjectBinder.BindToObject(
+                    IADsPropertyList obj = (IADsPropertyList)AdmObjectBinder.BindToObject(
                         new AdsPath("Adaxes:", null, dn), requiredAttributes: new[] { "adm-AzureGroupType", "whenCreated" });
                     var groupType = (AzureADGroupType)AdsiHelper.GetAttributeValue<int>(obj, "adm-AzureGroupType", 0);
                     if (groupType != AzureADGroupType.Distribution &&

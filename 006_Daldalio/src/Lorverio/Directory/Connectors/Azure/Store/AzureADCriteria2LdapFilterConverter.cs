@@ -533,7 +533,7 @@ namespace Daldalio.Adaxes.Directory.Connectors.Azure.Store
 				// rely on the backend owners list and match nothing if it has no filter.
 				if (typeInfo.IsForSingleType())
 				{
-					if (typeInfo.ForType(Schema.ObjectClasses.Group))
+					if (typeInfo.ForType(ObjectClassNames.Group))
 					{
 						AddPropertyOperatorValueFilter("adm-AzureManagedBy", "=", "*", isEmpty, result);
 						return;
@@ -583,7 +583,7 @@ namespace Daldalio.Adaxes.Directory.Connectors.Azure.Store
 
 				result.Append("(|");
 				bool filterCreated = false;
-				if (typeInfo.ForType(Schema.ObjectClasses.Group))
+				if (typeInfo.ForType(ObjectClassNames.Group))
 				{
 					var ownerSyntax = ServiceDirectorySchemaProvider.Schema.GetSyntax(SyntaxType.DN);
 					foreach (var pair in ownerGuid2DNs)
@@ -596,7 +596,7 @@ namespace Daldalio.Adaxes.Directory.Connectors.Azure.Store
 
 				// The owners list is also checked for non-group types or when groups are mixed
 				// with other types.
-				if (!typeInfo.ForType(ObjectClasses.Group) || !typeInfo.IsForSingleType())
+				if (!typeInfo.ForType(ObjectClassNames.Group) || !typeInfo.IsForSingleType())
 				{
 					filterCreated |= AddEqualAdmManagedByListGuidsFilter(ownerGuid2DNs, context, result);
 				}
@@ -659,25 +659,25 @@ namespace Daldalio.Adaxes.Directory.Connectors.Azure.Store
 
 			// Users exclude accounts that are room or equipment mailboxes, which have their own
 			// object types below.
-			dict.Add(ObjectClasses.User, "(&"
-				+ FilterBuilder.CreateObjectTypeFilter(Schema.ObjectClasses.UserAzureSyncedUser)
-				+ "(!" + FilterBuilder.CreateBitOrMatch("msExchRecipientTypeDetails", (long)(Interop.Adsi.Constants.MsExchRecipientTypeDetails.RoomMailbox | Interop.Adsi.Constants.MsExchRecipientTypeDetails.EquipmentMailbox)) + "))");
+			dict.Add(ObjectClassNames.User, "(&"
+				+ FilterBuilder.CreateObjectTypeFilter(ObjectClassNames.AdmAzureSyncedUser)
+				+ "(!" + FilterBuilder.CreateBitOrMatch("msExchRecipientTypeDetails", (long)(Adsi.Exchange.RecipientTypeDetails.RoomMailbox | Adsi.Exchange.RecipientTypeDetails.EquipmentMailbox)) + "))");
 
 			dict.Add("adm-RoomMailbox", "(&"
-				+ FilterBuilder.CreateObjectTypeFilter(Schema.ObjectClasses.UserAzureSyncedUser)
-				+ FilterBuilder.CreateBitOrMatch("msExchRecipientTypeDetails", (long)Interop.Adsi.Constants.MsExchRecipientTypeDetails.RoomMailbox) + ")");
+				+ FilterBuilder.CreateObjectTypeFilter(ObjectClassNames.AdmAzureSyncedUser)
+				+ FilterBuilder.CreateBitOrMatch("msExchRecipientTypeDetails", (long)Adsi.Exchange.RecipientTypeDetails.RoomMailbox) + ")");
 				
 			dict.Add("adm-EquipmentMailbox", "(&"
-				+ FilterBuilder.CreateObjectTypeFilter(Schema.ObjectClasses.UserAzureSyncedUser)
-				+ FilterBuilder.CreateBitOrMatch("msExchRecipientTypeDetails", (long)Interop.Adsi.Constants.MsExchRecipientTypeDetails.EquipmentMailbox) + ")");
+				+ FilterBuilder.CreateObjectTypeFilter(ObjectClassNames.AdmAzureSyncedUser)
+				+ FilterBuilder.CreateBitOrMatch("msExchRecipientTypeDetails", (long)Adsi.Exchange.RecipientTypeDetails.EquipmentMailbox) + ")");
 
-			dict.Add(ObjectClasses.Group, FilterBuilder.CreateObjectTypeFilter(Schema.ObjectClasses.GroupAzureSyncedGroup));
-			dict.Add(ObjectClasses.OrganizationalUnit, FilterBuilder.CreateObjectTypeFilter(Schema.ObjectClasses.OrganizationalUnitAzureOU));
-			dict.Add(ObjectClasses.DomainDns, FilterBuilder.CreateObjectTypeFilter(Schema.ObjectClasses.DomainDnsAzureDomainDns));
+			dict.Add(ObjectClassNames.Group, FilterBuilder.CreateObjectTypeFilter(ObjectClassNames.AdmAzureSyncedGroup));
+			dict.Add(ObjectClassNames.OrganizationalUnit, FilterBuilder.CreateObjectTypeFilter(ObjectClassNames.AdmAzureOrganizationalUnit));
+			dict.Add(ObjectClassNames.DomainDns, FilterBuilder.CreateObjectTypeFilter(ObjectClassNames.AdmAzureDomainDns));
 
 			// Domain and domainDNS both map to the cloud domain object class.
-			dict.Add(ObjectClasses.Domain,
-				FilterBuilder.CreateObjectTypeFilter(Schema.ObjectClasses.DomainDnsAzureDomainDns));
+			dict.Add(ObjectClassNames.Domain,
+				FilterBuilder.CreateObjectTypeFilter(ObjectClassNames.AdmAzureDomainDns));
 
 			return dict;
 		}
@@ -748,9 +748,9 @@ namespace Daldalio.Adaxes.Directory.Connectors.Azure.Store
 
 			provider.PropertySpecificBuilders.Add("pwdLastSet", new PwdLastSetFilterBuilder(ConvertPropertyName));
 
-			provider.PropertySpecificBuilders.Add(Schema.Constants.Properties.CN,
+			provider.PropertySpecificBuilders.Add(AttributeNames.CN,
 				new NameFilterBuilder(ConvertPropertyName));
-			provider.PropertySpecificBuilders.Add(Schema.Constants.Properties.Name,
+			provider.PropertySpecificBuilders.Add(AttributeNames.Name,
 				new NameFilterBuilder(ConvertPropertyName));
 
 			// Change password at logon reads the sign bit of userAccountControl.

@@ -398,7 +398,7 @@ namespace Daldalio.Adaxes.Directory.Connectors.Azure.Store
             {
                 return jsonAttr.Name;
             }
-            return memberInfo.Name.ConvertIdentifierToLowerCamelCase();
+            return StringHelper.ConvertIdentifierToLowerCamelCase(memberInfo.Name);
         }
 
         /// <summary>

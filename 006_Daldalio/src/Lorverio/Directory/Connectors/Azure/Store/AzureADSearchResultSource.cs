@@ -306,7 +306,7 @@ namespace Daldalio.Adaxes.Directory.Connectors.Azure.Store {
 
 				var value = userType.Value == UserType.Guest;
 
-				searchResult.Properties.Add(new AdmSearchResultProperty("adm-Guest", ADSTYPEENUM.ADSTYPE_BOOLEAN, value));
+				searchResult.Properties.Add(new AdmSearchResultProperty("adm-Guest", ADSTYPEENUM.ADSTYPE_BOOLEAN, new object[] { value }));
 			}
 		}
 
@@ -647,11 +647,11 @@ namespace Daldalio.Adaxes.Directory.Connectors.Azure.Store {
 
 			bool retrieveAll = context.RequestedAttributes.ContainsKey("*");
 			if (retrieveAll || context.RequestedAttributes.ContainsKey("defaultNamingContext")) {
-				searchResult.Properties.Add(new AdmSearchResultProperty("defaultNamingContext", ADSTYPEENUM.ADSTYPE_CASE_IGNORE_STRING, serverInfo.RootDse.DefaultNamingContext));
+				searchResult.Properties.Add(new AdmSearchResultProperty("defaultNamingContext", ADSTYPEENUM.ADSTYPE_CASE_IGNORE_STRING, new object[] { serverInfo.RootDse.DefaultNamingContext }));
 			}
 
 			if (retrieveAll || context.RequestedAttributes.ContainsKey("dnsHostName")) {
-				searchResult.Properties.Add(new AdmSearchResultProperty("dnsHostName", ADSTYPEENUM.ADSTYPE_CASE_IGNORE_STRING, serverInfo.RootDse.DnsHostname));
+				searchResult.Properties.Add(new AdmSearchResultProperty("dnsHostName", ADSTYPEENUM.ADSTYPE_CASE_IGNORE_STRING, new object[] { serverInfo.RootDse.DnsHostname }));
 			}
 
 			if (retrieveAll || context.RequestedAttributes.ContainsKey("namingContexts")) {
@@ -661,7 +661,7 @@ namespace Daldalio.Adaxes.Directory.Connectors.Azure.Store {
 			// Unlike the other attributes, adm-DirectoryType is returned only when it is requested
 			// by name, not through "*".
 			if (context.RequestedAttributes.ContainsKey("adm-DirectoryType")) {
-				searchResult.Properties.Add(new AdmSearchResultProperty("adm-DirectoryType", ADSTYPEENUM.ADSTYPE_INTEGER, (int)DirectoryType.AzureAD));
+				searchResult.Properties.Add(new AdmSearchResultProperty("adm-DirectoryType", ADSTYPEENUM.ADSTYPE_INTEGER, new object[] { (int)DirectoryType.AzureAD }));
 			}
 
 			resultBuilder.AddSearchResult(searchResult);

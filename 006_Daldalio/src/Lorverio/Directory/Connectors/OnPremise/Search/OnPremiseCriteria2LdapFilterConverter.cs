@@ -595,7 +595,7 @@ internal class OnPremiseCriteria2LdapFilterConverter : Criteria2LdapFilterConver
         foreach (object v in values) {
           string value = v as string;
           if (value == null)
-            throw CreateInvalidCriteriaException(StringResources.InvalidDNValue, null);
+            throw CreateInvalidCriteriaException(DirectoryStrings.InvalidDNValue, null);
           value = ConvertDNValue(value, context);
           AddEqualValueFilter(value, addNegation, context, result);
         }
@@ -654,7 +654,7 @@ internal class OnPremiseCriteria2LdapFilterConverter : Criteria2LdapFilterConver
         foreach (object v in values) {
           string value = v as string;
           if (value == null)
-            throw CreateInvalidCriteriaException(StringResources.InvalidDNValue, null);
+            throw CreateInvalidCriteriaException(DirectoryStrings.InvalidDNValue, null);
           value = ConvertDNValue(value, context);
           AddEqualValueOperatorFilter(value, addNegation, context, result);
         }
@@ -709,7 +709,7 @@ internal class OnPremiseCriteria2LdapFilterConverter : Criteria2LdapFilterConver
         foreach (object v in values) {
           string value = v as string;
           if (value == null)
-            throw CreateInvalidCriteriaException(StringResources.InvalidDNValue, null);
+            throw CreateInvalidCriteriaException(DirectoryStrings.InvalidDNValue, null);
           value = ConvertDNValue(value, context);
           AddEqualValueOperatorFilter(value, addNegation, context, result);
         }
@@ -1187,7 +1187,7 @@ internal class OnPremiseCriteria2LdapFilterConverter : Criteria2LdapFilterConver
             {
               string dnValue = v as string;
               if (dnValue == null)
-                throw CreateInvalidCriteriaException(StringResources.InvalidDNValue, null);
+                throw CreateInvalidCriteriaException(DirectoryStrings.InvalidDNValue, null);
               ManagedDomain dnValueDomain = context.GetObjectDomain(dnValue);
               AzureADManagedDomain valueAzureADDomain = dnValueDomain as AzureADManagedDomain;
               // Values not in a cloud domain stay as DN matches. A cloud value from a domain that
@@ -1418,7 +1418,7 @@ internal class OnPremiseCriteria2LdapFilterConverter : Criteria2LdapFilterConver
         {
           string dnValue = v as string;
           if (dnValue == null)
-            throw CreateInvalidCriteriaException(StringResources.InvalidDNValue, null);
+            throw CreateInvalidCriteriaException(DirectoryStrings.InvalidDNValue, null);
           var dnValueDomain = context.GetObjectDomain(dnValue);
           if (dnValueDomain != null
               && dnValueDomain.Status.IsOperating
@@ -1707,7 +1707,7 @@ internal class OnPremiseCriteria2LdapFilterConverter : Criteria2LdapFilterConver
         {
           IList<string> valueFilters = GetItemValues(item, null, context);
           if (valueFilters.Count == 0)
-            throw CreateInvalidCriteriaException(StringResources.InvalidGuid, null);
+            throw CreateInvalidCriteriaException(DirectoryStrings.InvalidGuid, null);
           ObjectGuidBackendHandler.BuildEqualSearchFilter(valueFilters, false, result);
                 }
             }
@@ -1721,7 +1721,7 @@ internal class OnPremiseCriteria2LdapFilterConverter : Criteria2LdapFilterConver
         {
           IList<string> valueFilters = GetItemValues(item, null, context);
           if (valueFilters.Count == 0)
-            throw CreateInvalidCriteriaException(StringResources.InvalidGuid, null);
+            throw CreateInvalidCriteriaException(DirectoryStrings.InvalidGuid, null);
           ObjectGuidBackendHandler.BuildEqualSearchFilter(valueFilters, true, result);
                 }
             }
