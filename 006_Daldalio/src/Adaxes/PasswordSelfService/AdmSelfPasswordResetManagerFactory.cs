@@ -117,7 +117,7 @@ public class AdmSelfPasswordResetManagerFactory : MarshalByRefObjectBase,
         // The container is checked at half the idle period, so an expired session may linger up to
         // about half a period past ExpiresAt. For example, a 20-minute idle period gives a
         // 10-minute check interval.
-        registeredManagers = new TempItemContainer<PssManagerHolder>(idlePeriod / 2);
+        registeredManagers = new TempItemContainer<PssManagerHolder>(TimeSpan.FromTicks(idlePeriod.Ticks / 2));
     }
 
     public Interop.IAdmSelfPasswordResetManager CreateManager(string userNameArg,

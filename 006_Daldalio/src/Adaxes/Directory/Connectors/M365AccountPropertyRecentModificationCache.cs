@@ -91,7 +91,7 @@ internal class M365AccountPropertyRecentModificationCache
             // when the cache becomes empty, and the next save recreates it.
             if (activeTimer == null)
             {
-                activeTimer = timerFactory.Create(CleanupModifications, itemLifetime * 2, false);
+                activeTimer = timerFactory.Create(CleanupModifications, TimeSpan.FromTicks(itemLifetime.Ticks * 2), false);
             }
         }
     }

@@ -965,7 +965,7 @@ internal sealed class LdapConnectionPool : IDisposable
                 // LDAP acquisition operations take place quite frequently
                 // and we need to detect idle LDAP connections reliably on faster machines.
                 // This technique gives a high resolution, at least ~100ns
-                var value = Interlocked.Read(in lastAccess);
+                var value = Interlocked.Read(ref lastAccess);
                 if (value == 0)
                     return DateTime.MinValue;
 

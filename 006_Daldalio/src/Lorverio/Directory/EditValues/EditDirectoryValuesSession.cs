@@ -211,7 +211,7 @@ namespace Daldalio.Adaxes.Directory.EditValues
             /// </summary>
             public void ValidateAll(IReadOnlyList<object?> values, DirectoryValueFormatErrorDto[] errors)
             {
-                Array.Fill(errors, null);
+                Array.Clear(errors, 0, errors.Length);
 
                 for (int i = 0; i < values.Count; i++)
                 {
@@ -355,7 +355,7 @@ namespace Daldalio.Adaxes.Directory.EditValues
                 int usn)
                 : this(valueConverter, values, null, null)
             {
-                Array.Fill(Usns, usn);
+                for (int i = 0; i < Usns.Length; i++) Usns[i] = usn;
             }
 
             #region IReadOnlyList<object?>
@@ -513,7 +513,7 @@ namespace Daldalio.Adaxes.Directory.EditValues
 
             public void ClearErrors()
             {
-                Array.Fill(Errors, null);
+                Array.Clear(Errors, 0, Errors.Length);
             }
 
             /// <summary>
@@ -901,7 +901,7 @@ namespace Daldalio.Adaxes.Directory.EditValues
                 var bytes = new byte[binarySize];
 
                 BitConverter.TryWriteBytes(bytes.AsSpan(0), ValueHash);
-                Id.TryWriteBytes(bytes.AsSpan(valueHashSize));
+                Id.ToByteArray().CopyTo(bytes, valueHashSize);
 
                 return bytes;
             }
@@ -916,7 +916,7 @@ namespace Daldalio.Adaxes.Directory.EditValues
                 }
 
                 long valueHash = BitConverter.ToInt64(bytes, 0);
-                Guid id = new Guid(bytes.AsSpan(8));
+                Guid id = new Guid(bytes.AsSpan(8).ToArray());
 
                 result = new BlobId(valueHash, id);
 
@@ -1723,7 +1723,7 @@ namespace Daldalio.Adaxes.Directory.EditValues
                 }
 
                 var valuesUsns = new int[valuesArr!.Length];
-                Array.Fill(valuesUsns, usn);
+                for (int i = 0; i < valuesUsns.Length; i++) valuesUsns[i] = usn;
 
                 var options = ApplyModificationOptions.None;
 
@@ -4418,7 +4418,7 @@ namespace Daldalio.Adaxes.Directory.EditValues
                     {
                         var usns = new int[kvp.Value.Length];
 
-                        Array.Fill(usns, usn);
+                        for (int i = 0; i < usns.Length; i++) usns[i] = usn;
 
                         propertyHandler.ModifyValues(propertyState, kvp.Value, usns, null);
                     }

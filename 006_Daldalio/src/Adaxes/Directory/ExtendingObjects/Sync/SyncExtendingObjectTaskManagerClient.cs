@@ -105,7 +105,7 @@ namespace Daldalio.Adaxes.Directory.ExtendingObjects.Sync
                 // live service
                 deadlineTimeSpan = syncRoot.IsCurrentServiceSuccessor()
                     ? settings.SeizeIdleSyncRootInterval // successor is waiting
-                    : settings.SeizeIdleSyncRootInterval * 2; // is a service in the given order
+                    : TimeSpan.FromTicks(settings.SeizeIdleSyncRootInterval.Ticks * 2); // is a service in the given order
             }
 
             if (syncRoot.LastAccessTime.Add(deadlineTimeSpan) < now)
@@ -151,13 +151,13 @@ namespace Daldalio.Adaxes.Directory.ExtendingObjects.Sync
             // Fallback option - if any of the services is older, double the execution frequency.
             if (seventhPreRelease)
             {
-                syncInterval = syncInterval.Divide(2);
+                syncInterval = TimeSpan.FromTicks(syncInterval.Ticks / 2);
             }
 
             return new SyncExtendingObjectTaskManagerClient(new SyncExtendingObjectTaskManagerClientSettings
             {
                 SyncInterval = syncInterval,
-                CheckOwnerInterval = syncInterval.Multiply(2),
+                CheckOwnerInterval = TimeSpan.FromTicks(syncInterval.Ticks * 2),
                 SetSuccessorInterval = TimeSpan.FromHours(1),
                 SeizeIdleSyncRootInterval = TimeSpan.FromHours(1).Add(syncInterval),
             }, CurrentDateTime.Instance);
