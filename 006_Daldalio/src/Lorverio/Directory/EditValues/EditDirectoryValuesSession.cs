@@ -4112,7 +4112,7 @@ namespace Daldalio.Adaxes.Directory.EditValues
 
         public Task<SetPropertyValuesResultDto> ResetModifications(string[] properties)
         {
-            ArgumentNullException.ThrowIfNull(properties);
+            ExceptionHelper.ThrowIfNull(properties, nameof(properties));
 
             lock (state)
             {

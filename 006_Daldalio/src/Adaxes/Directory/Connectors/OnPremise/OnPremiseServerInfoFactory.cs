@@ -39,7 +39,7 @@ internal static class OnPremiseServerInfoFactory
 
     public static void EnsureServerIsAlive(NtdsDirectoryIdentifier directoryId)
     {
-        ArgumentNullException.ThrowIfNull(directoryId);
+        ExceptionHelper.ThrowIfNull(directoryId, nameof(directoryId));
 
         _ = LookupServerInfoInCache(directoryId);
     }
@@ -51,7 +51,7 @@ internal static class OnPremiseServerInfoFactory
 
     public static NtdsServerInfo? GetServerInfo(string identifier)
     {
-        ArgumentNullException.ThrowIfNull(identifier);
+        ExceptionHelper.ThrowIfNull(identifier, nameof(identifier));
 
         ThrowIfNotInitialized();
 
@@ -60,7 +60,7 @@ internal static class OnPremiseServerInfoFactory
 
     public static NtdsServerInfo GetServerInfo(NtdsDirectoryIdentifier directoryId)
     {
-        ArgumentNullException.ThrowIfNull(directoryId);
+        ExceptionHelper.ThrowIfNull(directoryId, nameof(directoryId));
 
         ThrowIfNotInitialized();
 
