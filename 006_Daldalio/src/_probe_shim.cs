@@ -67,7 +67,6 @@ namespace Daldalio.Adaxes.Interop.Adsi { public interface IAdmRestoreDeletedObje
 namespace Daldalio.Adaxes.Interop.Adsi.Exchange { public interface IAdmSetExchangeMailParametersAction {} }
 namespace Daldalio.Adaxes.Models.WebApp.LinkedAccounts { class ProbeShim {} }
 namespace Daldalio.Adaxes.Models.Common.Metadirectory { class ProbeShim {} }
-namespace Daldalio.Adaxes.Adsi.Schemas { class ProbeShim {} }
 namespace Daldalio.Adaxes.Models.Directory.Search { class ProbeShim {} }
 namespace Daldalio.Adaxes.Models.WebApp.WebInterfaceConfiguration.Search { class ProbeShim {} }
 namespace Daldalio.Adaxes.Models.WebApp.TargetAccounts { class ProbeShim {} }
