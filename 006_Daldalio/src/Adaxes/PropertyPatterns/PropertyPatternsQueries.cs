@@ -198,7 +198,7 @@ namespace Daldalio.Adaxes.PropertyPatterns
 			{
 				// Only results with distinguished paths count. If none of them do, objectsInfo
 				// stays null, and callers treat that the same as no objects.
-				if (item.AdsPath.PathType == AdsPathType.Distinguished)
+				if (item.AdsPath.PathType == AdsPathType.DN)
 				{
 					string objectType = NormalizeObjectType(item.ObjectType);
 					if (objectsInfo == null)
@@ -599,7 +599,7 @@ namespace Daldalio.Adaxes.PropertyPatterns
 
 						// Eligible, simple, multivalued and system attributes are all included, so
 						// an item is dropped only if its attribute is unknown for this type.
-						allowedProperties = schemaQueries.CollectAttributes(objectType, QueryAttributeOptions.Eligible | QueryAttributeOptions.Simple | QueryAttributeOptions.Multivalued | QueryAttributeOptions.System);
+						allowedProperties = schemaQueries.CollectAttributes(objectType, QueryAttributeOptions.GetEverything | QueryAttributeOptions.GetEverything | QueryAttributeOptions.GetEverything | QueryAttributeOptions.GetEverything);
 					}
 					return allowedProperties;
 				}

@@ -118,12 +118,12 @@ namespace Daldalio.Adaxes.Adsi.Exchange.ObjectReferenceConverters
                     if (!string.IsNullOrEmpty(objectReference.ObjectDN))
                     {
                         return AdmObjectReference.ExtractObjectDN(
-                            objectReference, EscapeAttributeValueOptions.Escape);
+                            objectReference, EscapeAttributeValueOptions.None);
                     }
                     IAdmObject obj = AdmObjectBinder.BindToObject(objectReference, null, false);
                     if (obj != null)
                     {
-                        return obj.ObjectInfo.DN.ToString(EscapeAttributeValueOptions.Escape);
+                        return obj.ObjectInfo.DN.ToString(EscapeAttributeValueOptions.None);
                     }
                 }
                 return base.ConvertToApiSpecificObjectId(objectReference, type);
@@ -237,7 +237,7 @@ namespace Daldalio.Adaxes.Adsi.Exchange.ObjectReferenceConverters
                 try
                 {
                     var canonicalNames = objectNameTranslator.Translate(originalNames.ToArray(), originalType,
-                                                                        ObjectNameType.ObjectGuid);
+                                                                        ObjectNameType.Guid);
                     // A length mismatch means the batch results cannot be paired with the inputs
                     // by index, so every name is retried one at a time. The loop below still
                     // indexes the batch array and throws if it is shorter, so a later name can
@@ -267,7 +267,7 @@ namespace Daldalio.Adaxes.Adsi.Exchange.ObjectReferenceConverters
                     try
                     {
                         var canonicalName = objectNameTranslator.Translate(originalName, originalType,
-                                                                           ObjectNameType.ObjectGuid);
+                                                                           ObjectNameType.Guid);
                         Guid objectGuid = new Guid(canonicalName);
                         ResolvingMap[originalName] = AdmObjectReference.CreateFromGuid(objectGuid);
                     }
@@ -399,7 +399,7 @@ namespace Daldalio.Adaxes.Adsi.Exchange.ObjectReferenceConverters
                                        0).ToString();
                     }
                     if (objectReference.SearchResult.AdsPath.PathType ==
-                        AdsPathType.NativeLDAP_SamAccountName)
+                        AdsPathType.DN)
                     {
                         return objectReference.SearchResult.AdsPath.DN;
                     }
@@ -407,7 +407,7 @@ namespace Daldalio.Adaxes.Adsi.Exchange.ObjectReferenceConverters
                 if (!string.IsNullOrEmpty(objectReference.ObjectDN))
                 {
                     return AdmObjectReference.ExtractObjectDN(
-                        objectReference, EscapeAttributeValueOptions.Escape);
+                        objectReference, EscapeAttributeValueOptions.None);
                 }
                 if (!string.IsNullOrEmpty(objectReference.ObjectGuid))
                 {
@@ -515,7 +515,7 @@ namespace Daldalio.Adaxes.Adsi.Exchange.ObjectReferenceConverters
                                 {
                                     baseDomainNetbiosName = SafeNativeMethods.GetDomainControllerInfo(
                                         null, baseDomainDnsName, null,
-                                        LookupDCFlags.DS_DIRECTORY_SERVICE_REQUIRED | LookupDCFlags.DS_RETURN_FLAT_NAME)
+                                        LookupDCFlags.DirectoryServiceRequired | LookupDCFlags.ReturnFlatName)
                                                                        .DomainName;
                                     cachedNetbiosNameByFqdn.Add(
                                         baseDomainDnsName, baseDomainNetbiosName);
@@ -653,7 +653,7 @@ namespace Daldalio.Adaxes.Adsi.Exchange.ObjectReferenceConverters
                 {
                     // Remote recipients are represented by their linked master account. Mail
                     // delegation needs the master's DN, while other uses need its SID as a string.
-                    if (mailOps2.RecipientLocation == Interop.Adsi.Exchange.ADM_EXCHANGERECIPIENTLOCATION_ENUM.ADM_RL_REMOTE)
+                    if (mailOps2.RecipientLocation == Interop.Adsi.Exchange.ADM_EXCHANGERECIPIENTLOCATION_ENUM.ADM_EXCHANGERECIPIENTLOCATION_MASTERACCOUNT)
                     {
                         var mailMaster = AdmExchangeHelper.SearchLinkedMailbox(obj, "objectSid");
                         if (type == ConversionType.ForMailDelegation)
@@ -790,7 +790,7 @@ namespace Daldalio.Adaxes.Adsi.Exchange.ObjectReferenceConverters
                     obj = null;
                 }
                 if (obj is Interop.Adsi.Exchange.IAdmExchangeMailOps2 mailOps2 &&
-                    mailOps2.RecipientLocation == Interop.Adsi.Exchange.ADM_EXCHANGERECIPIENTLOCATION_ENUM.ADM_RL_REMOTE)
+                    mailOps2.RecipientLocation == Interop.Adsi.Exchange.ADM_EXCHANGERECIPIENTLOCATION_ENUM.ADM_EXCHANGERECIPIENTLOCATION_MASTERACCOUNT)
                 {
                     var mailMaster = AdmExchangeHelper.SearchLinkedMailbox(obj, "objectSid");
                     // Here calendar permissions take the master account's DN, and every other use
