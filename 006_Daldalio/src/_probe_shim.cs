@@ -8,6 +8,5 @@ namespace Daldalio.Adaxes.Models.WebApp.WebInterfaceConfiguration.Actions.Action
 namespace Daldalio.Adaxes.Models.WebApp.WebInterfaceConfiguration.Actions.ActionParametersSourceProviders { class ProbeShim {} }
 namespace Daldalio.Adaxes.Interop.Adsi.Management.WebUI.Header { class ProbeShim {} }
 namespace Daldalio.Adaxes.Models.Common.Metadirectory { class ProbeShim {} }
-namespace Daldalio.Adaxes.Adsi.Schemas { class ProbeShim {} }
 namespace Daldalio.Adaxes.Models.Directory.Search { class ProbeShim {} }
 namespace Daldalio.Adaxes.Models.WebApp.WebInterfaceConfiguration.Search { class ProbeShim {} }
