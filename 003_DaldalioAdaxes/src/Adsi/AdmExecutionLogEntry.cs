@@ -58,6 +58,12 @@ namespace Daldalio.Adaxes.Adsi
         public string Source => source;
 
         /// <summary>
+        /// Whether the entry reports that the operation was suspended until approved (the entry the
+        /// approval processor adds when it holds an operation back for approval).
+        /// </summary>
+        public bool IsSuspendedOperation => type == MessageType.ApprovalRequired;
+
+        /// <summary>
         /// Created lazily, so an entry without sub-entries carries no collection.
         /// </summary>
         public AdmExecutionLogEntryCollection SubEntries

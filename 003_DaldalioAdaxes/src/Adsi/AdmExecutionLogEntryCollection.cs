@@ -1,8 +1,10 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Runtime.InteropServices;
+using System.Xml;
 using Daldalio.Adaxes.Interop;
 
 namespace Daldalio.Adaxes.Adsi
@@ -109,6 +111,92 @@ namespace Daldalio.Adaxes.Adsi
                 Read(reader, this);
             }
         }
+
+        /// <summary>
+        /// Reads the entries that <see cref="WriteXml"/> wrote. The reader stands on the element that
+        /// holds them and is left on its end tag (on the element itself when it is empty).
+        /// </summary>
+        public void ReadXml(XmlReader reader)
+        {
+            if (reader == null)
+            {
+                throw new ArgumentNullException(nameof(reader));
+            }
+
+            if (reader.NodeType != XmlNodeType.Element)
+            {
+                throw new ArgumentException(reader.NodeType.ToString(), nameof(reader));
+            }
+
+            if (reader.IsEmptyElement)
+            {
+                return;
+            }
+
+            reader.Read();
+            reader.MoveToContent();
+            while (reader.IsStartElement(XmlElementEntry, XmlNamespace))
+            {
+                Guid id = new Guid(reader.GetAttribute(XmlAttributeId));
+                int errorCode = int.Parse(reader.GetAttribute(XmlAttributeErrorCode), CultureInfo.InvariantCulture);
+                MessageType type = (MessageType)int.Parse(reader.GetAttribute(XmlAttributeType), CultureInfo.InvariantCulture);
+                string message = reader.GetAttribute(XmlAttributeMessage);
+                string source = reader.GetAttribute(XmlAttributeSource);
+                AdmExecutionLogEntry entry = new AdmExecutionLogEntry(id, errorCode, type, message, source);
+                // The entry's own element holds its sub-entries.
+                entry.SubEntries.ReadXml(reader);
+                reader.Read();
+                reader.MoveToContent();
+                Add(entry);
+            }
+        }
+
+        /// <summary>
+        /// Writes the entries, with their sub-entries at any depth, into the element the caller has
+        /// opened; <see cref="ReadXml"/> reads them back.
+        /// </summary>
+        public void WriteXml(XmlWriter writer)
+        {
+            if (writer == null)
+            {
+                throw new ArgumentNullException(nameof(writer));
+            }
+
+            WriteXml(writer, this);
+        }
+
+        private static void WriteXml(XmlWriter writer, IAdmExecutionLogEntryCollection collection)
+        {
+            foreach (IAdmExecutionLogEntry entry in collection)
+            {
+                AdmExecutionLogEntry admEntry = entry as AdmExecutionLogEntry;
+                writer.WriteStartElement(XmlElementEntry, XmlNamespace);
+                writer.WriteAttributeString(XmlAttributeId, (admEntry != null ? admEntry.Id : Guid.NewGuid()).ToString());
+                writer.WriteAttributeString(XmlAttributeErrorCode, (admEntry != null ? admEntry.ErrorCode : 0).ToString(CultureInfo.InvariantCulture));
+                writer.WriteAttributeString(XmlAttributeType, ((int)entry.Type).ToString(CultureInfo.InvariantCulture));
+                if (entry.Message != null)
+                {
+                    writer.WriteAttributeString(XmlAttributeMessage, entry.Message);
+                }
+                if (entry.Source != null)
+                {
+                    writer.WriteAttributeString(XmlAttributeSource, entry.Source);
+                }
+                if (entry.SubEntries != null)
+                {
+                    WriteXml(writer, entry.SubEntries);
+                }
+                writer.WriteEndElement();
+            }
+        }
+
+        private const string XmlNamespace = "http://daldalio.com/adaxes";
+        private const string XmlElementEntry = "entry";
+        private const string XmlAttributeId = "id";
+        private const string XmlAttributeErrorCode = "errorCode";
+        private const string XmlAttributeType = "type";
+        private const string XmlAttributeMessage = "message";
+        private const string XmlAttributeSource = "source";
 
         private static void Write(BinaryWriter writer, IAdmExecutionLogEntryCollection collection)
         {

@@ -94,6 +94,14 @@ namespace Daldalio.Adaxes.Adsi
         /// <summary>
         /// Constructor
         /// </summary>
+        /// <param name="binaryForm">Binary representation of the SID, read from its start</param>
+        public Sid(byte[] binaryForm) : this(binaryForm, 0)
+        {
+        }
+
+        /// <summary>
+        /// Constructor
+        /// </summary>
         /// <param name="sidType">One of the values in the WellKnownSidType enumeration</param>
         /// <param name="domainSid">The domain SID relative to which the new SidIdentifier has to be created</param>
         public Sid(WellKnownSidType sidType, Sid domainSid)
@@ -101,6 +109,14 @@ namespace Daldalio.Adaxes.Adsi
             securityIdentifier = new SecurityIdentifier(sidType, domainSid == null
                 ? null
                 : domainSid.SecurityIdentifier);
+        }
+
+        /// <summary>
+        /// Constructor
+        /// </summary>
+        /// <param name="sidType">One of the values in the WellKnownSidType enumeration that needs no domain SID</param>
+        public Sid(WellKnownSidType sidType) : this(sidType, null)
+        {
         }
 
         /// <summary>

@@ -18,6 +18,11 @@ namespace Daldalio.Adaxes.Interop
         /// </summary>
         IAdmExecutionLogEntry this[int index] { get; }
 
+        /// <summary>
+        /// The first entry of type <see cref="MessageType.Error"/>, or null if there is none.
+        /// </summary>
+        IAdmExecutionLogEntry FirstErrorEntry { get; }
+
         void Add([In] IAdmExecutionLogEntry entry);
 
         void Clear();

@@ -5,6 +5,7 @@ using System.Timers;
 
 using Daldalio.Adaxes.CommandPipeline;
 using Daldalio.Adaxes.Resources;
+using Daldalio.Adaxes.Management;
 using Timer = System.Timers.Timer;
 
 namespace Daldalio.Adaxes

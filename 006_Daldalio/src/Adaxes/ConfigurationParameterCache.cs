@@ -7,6 +7,7 @@ using Daldalio.Adaxes.Adsi.Utils;
 using Daldalio.Adaxes.CommandPipeline;
 using Daldalio.Adaxes.Utils;
 using Daldalio.Adaxes.Utils.SystemLog;
+using Daldalio.Adaxes.Management;
 using Task = Daldalio.Adaxes.Utils.Task;
 
 namespace Daldalio.Adaxes

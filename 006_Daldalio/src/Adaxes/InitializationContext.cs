@@ -10,6 +10,7 @@ namespace Daldalio.Adaxes
 	using Daldalio.Adaxes.Interop.Adsi;
 	using Daldalio.Adaxes.Ldap;
 	using Daldalio.Adaxes.Management;
+	using Daldalio.Adaxes.Interop.Adsi.Cache;
 
 	/// <summary>
 	/// What the start-up steps of the service (see Initializer) need to know about this start:

@@ -15,6 +15,7 @@ namespace Daldalio.Adaxes
 	using System.IO;
 
 	using Daldalio.Adaxes.Adsi;
+	using Daldalio.Adaxes.Adsi.Exchange;
 	using Daldalio.Adaxes.Adsi.Exchange.Configuration;
 	using Daldalio.Adaxes.Adsi.Exchange.PowerShellApi;
 	using Daldalio.Adaxes.Adsi.Microsoft365;
@@ -36,6 +37,7 @@ namespace Daldalio.Adaxes
 	using Daldalio.Adaxes.Interop;
 	using Daldalio.Adaxes.Interop.Adsi;
 	using Daldalio.Adaxes.Interop.Adsi.PersistentObjects;
+	using Daldalio.Adaxes.Interop.Adsi.Management.WebInterface;
 	using Daldalio.Adaxes.Interop.PowerShell;
 	using Daldalio.Adaxes.Utils;
 	using Daldalio.Adaxes.Utils.Json;
@@ -364,7 +366,7 @@ namespace Daldalio.Adaxes
 			}
 			catch (Exception ex)
 			{
-				Logger.Log((int)LogMessagesService.ErrorUpdateMaxVersionInConfigSet, new LogMessageOptions { Exception = ex }, null);
+				Logger.Log((int)LogMessagesService.ErrorUpdateMaxVersionInConfigSet, new LogMessageOptions { Exception = ex }, (object)null);
 			}
 		}
 
@@ -411,7 +413,7 @@ namespace Daldalio.Adaxes
 				throw new InitializationException(
 					String.Format(CultureInfo.CurrentCulture,
 						Strings.ErrorFailedToCreateContainerTemplate,
-						"CN=Client Apps".EncloseConfigObjectName()),
+						FormattedMessageUtils.EncloseConfigObjectName("CN=Client Apps")),
 					ex);
 			}
 
@@ -484,7 +486,7 @@ namespace Daldalio.Adaxes
 
 					try
 					{
-						managedDomain.Register();
+						managedDomain.Register(null, null);
 					}
 					catch (Exception)
 					{
@@ -501,7 +503,7 @@ namespace Daldalio.Adaxes
 			}
 			catch (Exception ex)
 			{
-				Logger.Log((int)LogMessagesService.ErrorRegisterDefaultAdminDomain, new LogMessageOptions() { Exception = ex }, null);
+				Logger.Log((int)LogMessagesService.ErrorRegisterDefaultAdminDomain, new LogMessageOptions() { Exception = ex }, (object)null);
 			}
 		}
 
@@ -536,14 +538,14 @@ namespace Daldalio.Adaxes
 				{
 					try
 					{
-						scpManager.Create(scp);
+						scpManager.Create(scp, ServiceConnectionPointLocation.ComputerObject);
 					}
 					catch (ServiceConnectionPointException)
 					{
 						// Hmm... Most likely there's an SCP with this name, but with other IP address.
 						// Try to remove it and create our new one.
 						scpManager.Remove(scpManager.CreateDistinguishedName(scp.CommonName, ServiceConnectionPointLocation.CurrentService));
-						scpManager.Create(scp);
+						scpManager.Create(scp, ServiceConnectionPointLocation.ComputerObject);
 					}
 				}
 			}
@@ -567,7 +569,7 @@ namespace Daldalio.Adaxes
 					if (ex.ErrorCode != ComHresult.FromWin32(ErrorDsNoSuchObject))
 						throw;
 					using LdapConnection conn = new LdapConnectionBuilder(BackendInfo.Instance.Server).Build();
-					string partitonDisplayPath = BackendInfo.Instance.LocalPartition.PartitionPath.GetObjectNameForErrorMessage();
+					string partitonDisplayPath = ObjectNameHelper.GetObjectNameForErrorMessage(BackendInfo.Instance.LocalPartition.PartitionPath);
 					DeleteRequest delRequest = new DeleteRequest(BackendInfo.Instance.LocalPartition.PartitionDN);
 					delRequest.Controls.Add(new TreeDeleteControl());
 					conn.SendRequest(delRequest);
@@ -696,7 +698,7 @@ namespace Daldalio.Adaxes
 			}
 			catch (Exception ex)
 			{
-				throw new InitializationException(Resources.AccessControlStrings.ErrorFailedToCreateContainerTemplate.FormatMessage("CN=Cloud Services".EncloseConfigObjectName()), ex);
+				throw new InitializationException(ExceptionHelper.FormatMessage(Resources.AccessControlStrings.ErrorFailedToCreateContainerTemplate, FormattedMessageUtils.EncloseConfigObjectName("CN=Cloud Services")), ex);
 			}
 
 			M365Initializer.Init(context);
@@ -824,7 +826,7 @@ namespace Daldalio.Adaxes
 
 		private static void CurrentDomain_UnhandledException(object sender, UnhandledExceptionEventArgs e)
 		{
-			FatalException fatalEx = new FatalException(Strings.UnhandledExceptionTemplate.FormatMessage(e.ExceptionObject == null ? Strings.NotAvailable : e.ExceptionObject.ToString()));
+			FatalException fatalEx = new FatalException(ExceptionHelper.FormatMessage(Strings.UnhandledExceptionTemplate, e.ExceptionObject == null ? Strings.NotAvailable : e.ExceptionObject.ToString()));
 			Logger.Log((int)LogMessagesService.UnhandledExceptionId, new LogMessageOptions { Exception = fatalEx });
 		}
 	}

@@ -9,6 +9,7 @@ using Daldalio.Adaxes.Management;
 using Daldalio.Adaxes.Resources;
 using Daldalio.Adaxes.Utils;
 using Daldalio.Adaxes.Utils.SystemLog;
+using Daldalio.Adaxes.Adsi;
 using Task = Daldalio.Adaxes.Utils.Task;
 
 namespace Daldalio.Adaxes
@@ -73,7 +74,7 @@ namespace Daldalio.Adaxes
 			string additionalInfo = string.Format(System.Globalization.CultureInfo.CurrentCulture,
 				Strings.RevokeUnusedAuthenticatorApplicationsTaskRevokedAppsTemplate, removedApps);
 			Logger.Log(TaskSuccessfullyCompletedEventId,
-				new LogMessageOptions { AdditionalInfo = additionalInfo }, null);
+				new LogMessageOptions { AdditionalInfo = additionalInfo }, (object)null);
 		}
 
 		public override string ToString()

@@ -270,7 +270,7 @@ public abstract class BaseCommandChecker : ICommandChecker {
     /// <param name="command">The command to be failed.</param>
     protected static void FailCommandWithAccessDenied(ICommand command) {
         Adsi.Exceptions.DirectoryComException accessDeniedComException =
-            new Adsi.Utils.ComExceptionBuilder(Interop.ComHresult.FromWin32(5), null).CreateException();
+            new Adsi.ComExceptionBuilder(Interop.ComHresult.FromWin32(5), null).CreateException();
         BaseCommandChecker.FailCommand(command, accessDeniedComException);
     }
     /// <summary>

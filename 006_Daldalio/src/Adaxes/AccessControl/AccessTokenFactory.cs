@@ -200,7 +200,7 @@ namespace Daldalio.Adaxes.AccessControl
 
                 Logger.Log(Adaxes.Utils.SystemLog.LogMessagesService.ErrorUpdateAccessTokenCache,
                     new Adaxes.Utils.SystemLog.LogMessageOptions { Exception = exception },
-                    null);
+                    (object)null);
             }
             finally
             {

@@ -462,13 +462,13 @@ namespace Daldalio.Adaxes.AccessControl
                         }
                         catch (Exception ex)
                         {
-                            Logger.Log(1506, new SystemLog.LogMessageOptions { Exception = ex }, null);
+                            Logger.Log(1506, new SystemLog.LogMessageOptions { Exception = ex }, (object)null);
                         }
                     }
                 }
                 catch (Exception ex)
                 {
-                    Logger.Log(1506, new SystemLog.LogMessageOptions { Exception = ex }, null);
+                    Logger.Log(1506, new SystemLog.LogMessageOptions { Exception = ex }, (object)null);
                 }
             }
         }

@@ -15,6 +15,9 @@ namespace Daldalio.Adaxes.AccessControl
 	/// </summary>
 	internal class CollectExtendedRightsPermissionVisitor : CollectGrantedPermissionVisitor
 	{
+		/// <summary>The access mask bit (ADS_RIGHT_DS_CONTROL_ACCESS) that the permissions this visitor collects carry.</summary>
+		private const int ExtendedRightAccessMask = 0x100;
+
 		public CollectExtendedRightsPermissionVisitor(AccessToken accessToken,
 													  IEnumerable<string> acceptableObjectTypes,
 													  IServiceDirectorySchema serviceSchema)
@@ -101,7 +104,7 @@ namespace Daldalio.Adaxes.AccessControl
 		{
 			var compatibleGuids = new List<Guid>();
 			compatibleGuids.AddRange(ExtendedRights.AllExtendedRights);
-			var customCommandGuids = CustomCommandQueries.GetCommandsIDs(isUserCommand: true, objectTypes);
+			var customCommandGuids = CustomCommandQueries.GetCommandsIDs(true, objectTypes);
 			compatibleGuids.AddRange(customCommandGuids);
 			return compatibleGuids.ToArray();
 		}
@@ -221,7 +224,7 @@ namespace Daldalio.Adaxes.AccessControl
 			try
 			{
 				infos = CustomCommandQueries.GetCommandsInfo(
-					isUserCommand: true,
+					true,
 					AcceptableObjectTypes);
 			}
 			catch (System.Runtime.InteropServices.COMException)

@@ -11,6 +11,9 @@ namespace Daldalio.Adaxes.AccessControl
 	/// </summary>
 	internal class CollectWritePropertyPermissionVisitor : CollectGrantedPermissionVisitor
 	{
+		/// <summary>The access mask bit (ADS_RIGHT_DS_WRITE_PROP) that the permissions this visitor collects carry.</summary>
+		private const int WritePropertyAccessMask = 0x20;
+
 		public CollectWritePropertyPermissionVisitor(AccessToken accessToken
 													 , IEnumerable<string> acceptableObjectTypes
 													 , IServiceDirectorySchema serviceSchema)

@@ -523,7 +523,7 @@ namespace Daldalio.Adaxes.AccessControl
                 // Errors after disposal are expected while shutting down and are not logged.
                 if (!disposed)
                 {
-                    Logger.Log(LogMessagesService.ErrorRefreshRolesCache, new LogMessageOptions { Exception = exc }, null);
+                    Logger.Log(LogMessagesService.ErrorRefreshRolesCache, new LogMessageOptions { Exception = exc }, (object)null);
                 }
             }
             finally

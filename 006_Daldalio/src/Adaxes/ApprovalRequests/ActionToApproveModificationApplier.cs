@@ -485,7 +485,7 @@ namespace Daldalio.Adaxes.ApprovalRequests
         /// </summary>
         private static IADsPropertyEntry ConvertToCountryNameModification(IADsPropertyEntry cModification)
         {
-            object[] codes = AdsPropertyEntry.ExtractRawValues<object>(cModification, loadObjectFromByteArrays: false);
+            object[] codes = AdsPropertyEntry.ExtractRawValues<object>(cModification, false);
             var names = new object[codes.Length];
 
             for (int i = 0; i < codes.Length; i++)
@@ -536,7 +536,7 @@ namespace Daldalio.Adaxes.ApprovalRequests
             {
                 // Names that do not map to a numeric code are dropped. If none map, 0 is written
                 // so the entry is never empty. The entry keeps the pending entry's control code.
-                object[] names = AdsPropertyEntry.ExtractRawValues<object>(cModification, loadObjectFromByteArrays: false);
+                object[] names = AdsPropertyEntry.ExtractRawValues<object>(cModification, false);
                 var codes = new List<object>(names.Length);
                 foreach (object name in names)
                 {

@@ -124,7 +124,7 @@ namespace Daldalio.Adaxes.ApprovalRequests
 			if (!ApprovalRequestsCommandProcessor.CanApproveOrDeny(clientContext, request) &&
 			    !ApprovalRequestsCommandProcessor.CanCancel(clientContext, request))
 			{
-				throw new Adsi.Utils.ComExceptionBuilder(ComHresult.FromWin32(5)).CreateException();
+				throw new Adsi.ComExceptionBuilder(ComHresult.FromWin32(5)).CreateException();
 			}
 
 			ApprovalRequestsCommandProcessor.NotifyApprovers(request);
@@ -154,7 +154,7 @@ namespace Daldalio.Adaxes.ApprovalRequests
 		{
 			get
 			{
-				object bytes = AdsiHelper.GetAttributeValue<object>(this, "adm-ActionToApprove");
+				object bytes = AdsiHelper.GetAttributeValue<object>((IAdmObject)this, "adm-ActionToApprove");
 				if (bytes == null)
 				{
 					return null;

@@ -7,6 +7,7 @@ using Daldalio.Adaxes.Interop.Adsi.ApprovalRequests;
 using Daldalio.Adaxes.Interop.Adsi.Cache;
 using Daldalio.Adaxes.Interop.Adsi.DataTypes;
 using Daldalio.Adaxes.Utils;
+using Daldalio.Adaxes.Adsi.Search;
 
 namespace Daldalio.Adaxes.ApprovalRequests
 {
@@ -91,7 +92,7 @@ namespace Daldalio.Adaxes.ApprovalRequests
             requestToReference.Add(requestorReference);
             
             // The creation time is read without a fallback, so the request must have one.
-            DateTime creationTime = DateTime.FromFileTimeUtc(data.GetAttributeValue<IADsLargeInteger>("adm-ApprovalRequestCreationTime", null).ToInt64());
+            DateTime creationTime = DateTime.FromFileTimeUtc(AdsLargeInteger.ToInt64(data.GetAttributeValue<IADsLargeInteger>("adm-ApprovalRequestCreationTime", null)));
             ADM_APPROVALSTATE_ENUM state = (ADM_APPROVALSTATE_ENUM)data.GetAttributeValue("adm-ApprovalState", (int)ADM_APPROVALSTATE_ENUM.ADM_APPROVALSTATE_PENDING);
 
             // Target and processed-by are optional; only those present are resolved and returned.
@@ -155,7 +156,7 @@ namespace Daldalio.Adaxes.ApprovalRequests
                     Daldalio.Adaxes.Interop.ComHresult.E_ACCESSDENIED);
             }
 
-            ClientContext clientContext = approver.CreateUserClientContext();
+            ClientContext clientContext = AdsiHelper.CreateUserClientContext(approver);
 
             IAdmObject iAdmObject = (IAdmObject)request;
             iAdmObject.ObjectInfo.ClientContext = clientContext;

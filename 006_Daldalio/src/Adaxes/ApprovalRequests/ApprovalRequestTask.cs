@@ -349,7 +349,7 @@ namespace Daldalio.Adaxes.ApprovalRequests
         // retried later.
         Logger.Log(LogMessagesService.ErrorProcessApprovalRequest,
           new object[] { requestObject.ObjectInfo.ObjectGuid, approvalRequest.DescriptionOfOperationToApprove },
-          new LogMessageOptions { Exception = e }, null);
+          new LogMessageOptions { Exception = e }, (object)null);
       }
     }
 

@@ -868,7 +868,7 @@ namespace Daldalio.Adaxes.ApprovalRequests
                     return;
                 }
 
-                string targetObjectClassName = initialCommand.TargetObject.GetObjectClassName();
+                string targetObjectClassName = AdsiHelper.GetObjectClassName(initialCommand.TargetObject);
                 EmailNotificationAttachments notificationAttachments = GetNotificationAttachments(initialCommand.Action, targetObjectClassName);
 
                 OperationDescriptionBuilder operationDescriptionBuilder = OperationDescriptionBuilder.CreateFromCommand(initialCommand);
@@ -907,7 +907,7 @@ namespace Daldalio.Adaxes.ApprovalRequests
                 if (item.ADsType == ADSTYPEENUM.ADSTYPE_OCTET_STRING)
                 {
                     Daldalio.Adaxes.Directory.Schema.Syntax syntax = ServiceDirectorySchemaProvider.Schema.GetAttributeSyntax(item.Name);
-                    if (syntax.Type == PropertyType.IMAGE || syntax.Type == PropertyType.CDATA)
+                    if (syntax.Type == SyntaxType.Image || syntax.Type == SyntaxType.Binary)
                     {
                         notificationAttachments.Add(item, objectType);
                     }
@@ -1557,7 +1557,7 @@ namespace Daldalio.Adaxes.ApprovalRequests
             request.ActionToApprove = commandToApprove.Action;
 
             var displayData = AdmApprovalRequestHelper.BuildOperationDisplayData(commandToApprove.Action, commandToApprove.TargetObject);
-            AdmApprovalRequestHelper.SetDisplayData(request, displayData);
+            AdmApprovalRequestHelper.SetDisplayData((IAdmObject)request, displayData);
 
             var nameXml2 = AdmApprovalRequestHelper.GetOperationNameXml2(commandToApprove.Action, commandToApprove.TargetObject);
             ((IADs)request).Put("adm-DescriptionOfOperationToApproveXml2", nameXml2);
@@ -1567,7 +1567,7 @@ namespace Daldalio.Adaxes.ApprovalRequests
             OperationReasonInfo operationReason = ((IActionWithReason)commandToApprove.Action).OperationReason;
             if (operationReason != null)
             {
-                AdmApprovalRequestHelper.SetOperationReason(request, operationReason);
+                AdmApprovalRequestHelper.SetOperationReason((IAdmObject)request, operationReason);
             }
 
             ((IADs)request).SetInfo();
@@ -2135,7 +2135,7 @@ namespace Daldalio.Adaxes.ApprovalRequests
             // If object is available
             if (targetObject != null)
             {
-                return targetObject.GetObjectClassName();
+                return AdsiHelper.GetObjectClassName(targetObject);
             }
 
             IAdmAction actionToApprove = request.ActionToApprove;
@@ -2900,7 +2900,7 @@ namespace Daldalio.Adaxes.ApprovalRequests
 
             private static string GetObjectTypeTitle(IAdmTop targetObject)
             {
-                var targetObjectClass = targetObject.GetObjectClassName();
+                var targetObjectClass = AdsiHelper.GetObjectClassName(targetObject);
                 if (StringComparer.OrdinalIgnoreCase.Equals(targetObjectClass, "user"))
                 {
                     return Daldalio.Adaxes.Adsi.Resources.Strings.ObjectTypeUser;

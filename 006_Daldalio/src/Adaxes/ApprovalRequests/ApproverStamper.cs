@@ -121,7 +121,7 @@ internal class ApproverStamper
 						LogicalOperator = LogicalOperator.Or,
 						Items = 
 						{
-							SimpleCriteriaItem.CreateEmpty("adm-WhenApproversStamped", negated: true),
+							SimpleCriteriaItem.CreateEmpty("adm-WhenApproversStamped", true),
 							new SimpleCriteriaItem
 							{
 								Property = "adm-WhenApproversStamped",
@@ -185,7 +185,7 @@ internal class ApproverStamper
 			}
 			// Re-reads the stamp time from the store, since the search result may be out of date
 			// if another instance has stamped it since.
-			return approvalInfo.GetApprovalRequest().GetAttributeValue("adm-WhenApproversStamped", DateTime.MinValue, refreshBeforeRead: true) > context.StampMaxTime;
+			return approvalInfo.GetApprovalRequest().GetAttributeValue("adm-WhenApproversStamped", DateTime.MinValue, reloadValue: true) > context.StampMaxTime;
 		}
 	}
 

@@ -68,7 +68,7 @@ public sealed class ApproverTrusteeCollection : AdmMarshalByRefObject, IAdmAppro
 		{
 			throw new ArgumentNullException("obj");
 		}
-		IAdmTop pipelined = obj.GetPipelined(forceRefresh: false);
+		IAdmTop pipelined = obj.GetPipelined();
 		Guid objectGuid = ((IAdmObject)pipelined).ObjectInfo.ObjectGuid;
 		AddByGuid(objectGuid);
 	}
@@ -84,7 +84,7 @@ public sealed class ApproverTrusteeCollection : AdmMarshalByRefObject, IAdmAppro
 		{
 			throw new ArgumentNullException("obj");
 		}
-		IAdmTop pipelined = obj.GetPipelined(forceRefresh: false);
+		IAdmTop pipelined = obj.GetPipelined();
 		ObjectGuidList.Remove(((IAdmObject)pipelined).ObjectInfo.ObjectGuid);
 	}
 

@@ -47,7 +47,7 @@ namespace Daldalio.Adaxes.Remoting
 			// then the current one, supplies it.
 			string clientHostname = parameters?.CustomClientDnsHostName;
 			if (string.IsNullOrEmpty(clientHostname)) {
-				clientHostname = (ClientContextIdHolder.Get() ?? ClientContextId.Current).DnsHostName;
+				clientHostname = (ClientContextIdHolder.Get(false) ?? ClientContextId.Current).DnsHostName;
 			}
 
 			return new ClientContext(ClientUsername, accessToken, clientHostname, authOptions, GetTimeZone())
@@ -81,6 +81,22 @@ namespace Daldalio.Adaxes.Remoting
 
 	internal static class ClientLogonSessionExtensions
 	{
+		/// <summary>
+		/// Binds to the session's user object without a client context, not pipelined, loading the default properties.
+		/// </summary>
+		public static IAdmObject BindToObject(this IClientLogonSession instance)
+		{
+			return instance.BindToObject(null, false, null);
+		}
+
+		/// <summary>
+		/// Builds the client context of the session with no custom parameters (host name and client version come from the ambient client context id).
+		/// </summary>
+		public static ClientContext GetClientContext(this IClientLogonSession instance)
+		{
+			return instance.GetClientContext(null);
+		}
+
 		public static AdmUserInfo GetUserInfo(this IClientLogonSession instance)
 		{
 			AccessToken accessToken = instance.GetAccessToken();

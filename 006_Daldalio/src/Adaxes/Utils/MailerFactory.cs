@@ -82,7 +82,7 @@ namespace Daldalio.Adaxes.Utils
                     Logger.Log(2617, new LogMessageOptions
                     {
                         Exception = e
-                    }, null);
+                    }, (object)null);
                 }
             }
         }

@@ -234,6 +234,16 @@ public static class ObjectNameHelper
     }
 
     /// <summary>
+    /// Gets the display name of the object, with no formatting options.
+    /// </summary>
+    /// <param name="obj">The IADs-interface implemented object.</param>
+    /// <returns>The name of the object.</returns>
+    public static string GetObjectName(IADs obj)
+    {
+        return GetObjectName(obj, ObjectNameFormattingOptions.None);
+    }
+
+    /// <summary>
     /// Gets the display name of the object
     /// </summary>
     /// <param name="obj">The IADs-interface implemented object.</param>

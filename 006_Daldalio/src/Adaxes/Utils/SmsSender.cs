@@ -721,7 +721,7 @@ namespace Daldalio.Adaxes.Utils
                     var encoding = Encoding.GetEncoding(responseEncoding);
                     sendSmsContext.Response = encoding.GetString(responseBinary);
 
-                    Logger.Log(smsSentLogMessageId, new object[] { sendSmsContext.MobileNumber, sendSmsContext.Response }, null, null);
+                    Logger.Log(smsSentLogMessageId, new object[] { sendSmsContext.MobileNumber, sendSmsContext.Response }, null, (object)null);
                 }
                 catch (Exception e)
                 {

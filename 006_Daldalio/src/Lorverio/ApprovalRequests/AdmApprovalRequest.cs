@@ -179,14 +179,14 @@ namespace Daldalio.Adaxes.ApprovalRequests
         {
             get
             {
-                return this.GetObjectByGuidAndDomainAttributes(
+                return AdsiHelper.GetObjectByGuidAndDomainAttributes(this,
                     "adm-ApprovalRequestorGuid",
                     "adm-ApprovalRequestorDomain");
             }
 
             set
             {
-                this.SetObjectGuidAndDomainAttributes(
+                AdsiHelper.SetObjectGuidAndDomainAttributes(this,
                     value,
                     "adm-ApprovalRequestorGuid",
                     "adm-ApprovalRequestorDomain");
@@ -203,14 +203,14 @@ namespace Daldalio.Adaxes.ApprovalRequests
         {
             get
             {
-                return this.GetObjectByGuidAndDomainAttributes(
+                return AdsiHelper.GetObjectByGuidAndDomainAttributes(this,
                     "adm-ProcessedByGuid",
                     "adm-ProcessedByObjectDomain");
             }
 
             set
             {
-                this.SetObjectGuidAndDomainAttributes(
+                AdsiHelper.SetObjectGuidAndDomainAttributes(this,
                     value,
                     "adm-ProcessedByGuid",
                     "adm-ProcessedByObjectDomain");

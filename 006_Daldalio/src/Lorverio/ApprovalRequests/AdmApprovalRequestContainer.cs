@@ -110,7 +110,7 @@ namespace Daldalio.Adaxes.ApprovalRequests
             SearchParameters searchParams = ApprovalsHelper.GetParamsToFindApprovalRequest(this, parameters);
             // The searcher runs with the caller's client context, so directory permissions still
             // apply to the results.
-            return new DirectorySearcher(searchParams, this.ObjectInfo.ClientContext);
+            return new DirectorySearcher(searchParams, this.ObjectInfo.ClientContext, this.Pipelined);
         }
 
         #endregion

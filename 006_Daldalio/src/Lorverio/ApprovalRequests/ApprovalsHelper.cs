@@ -174,7 +174,7 @@ namespace Daldalio.Adaxes.ApprovalRequests
 				.Build()
 				.SearchParameters;
 
-		    AggregateSearchResultSourceFactory multisearchFactory = new AggregateSearchResultSourceFactory( new List<SearchParameters> { paramsToFind } );
+		    AggregateSearchResultSourceFactory multisearchFactory = new AggregateSearchResultSourceFactory( new List<SearchParameters> { paramsToFind }, false );
 	        SearchParameters parameterForfining = new SearchParameters
 	        {
 		        BaseObjectPath = container.ObjectInfo.Path,
@@ -195,7 +195,7 @@ namespace Daldalio.Adaxes.ApprovalRequests
             // An empty string default lets a missing manager attribute fall into the same early
             // return as an empty one.
             string managerPath = AdsiHelper.GetAttributeValue( ( IAdmObject ) obj, "manager", string.Empty );
-            if ( CollectionExtensions.IsNullOrEmpty( managerPath ) )
+            if ( Utils.CollectionExtensions.IsNullOrEmpty( managerPath ) )
                 return null;
 
             try
@@ -218,7 +218,7 @@ namespace Daldalio.Adaxes.ApprovalRequests
             if ( obj == null )
                 return Array.Empty<IAdmObject>();
 
-            return AdsiHelper.GetObjectOwners( ( IAdmObject ) obj, clientContext );
+            return AdsiHelper.GetObjectOwners( ( IAdmObject ) obj, clientContext, false, null );
         }
 
         /// <summary>
@@ -234,7 +234,7 @@ namespace Daldalio.Adaxes.ApprovalRequests
             if ( obj.ObjectInfo.Path.PathType != AdsPathType.LdapPath )
                 return null;
 
-            DN dn = obj.ObjectInfo.DN.GetObjectParent();
+            DN dn = AdsiHelper.GetObjectParent( obj.ObjectInfo.DN );
             if ( dn == null )
                 return null;
 
@@ -431,7 +431,7 @@ namespace Daldalio.Adaxes.ApprovalRequests
                 if ( item.Properties.Contains( "objectGuid" ) )
                 {
                     var value = item.Properties[ "objectGuid" ].Values;
-                    if ( !CollectionExtensions.IsNullOrEmpty( value ) )
+                    if ( !Utils.CollectionExtensions.IsNullOrEmpty( value ) )
                         typedResult.Add( value[ 0 ] );
                 }
             }

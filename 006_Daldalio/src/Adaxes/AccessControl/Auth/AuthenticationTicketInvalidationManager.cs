@@ -214,7 +214,7 @@ internal sealed class AuthenticationTicketInvalidationManager : IAuthenticationT
 		{
 			try
 			{
-				AdsiHelper.EnsureObjectExists(baseObjectPath, "adm-AuthTicketInvalidationContainer");
+				AdsiHelper.EnsureObjectExists(baseObjectPath, "adm-AuthTicketInvalidationContainer", null);
 			}
 			catch (Exception ex)
 			{

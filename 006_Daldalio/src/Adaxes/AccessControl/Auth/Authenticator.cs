@@ -259,9 +259,9 @@ namespace Daldalio.Adaxes.AccessControl.Auth
 
 			var clientContext = innerSession.GetClientContext();
 			PipelineProcessor.ProcessCommand(
-				new SignInAction(clientContext, toPerformRetroactively: false) { ClientHost = this.clientHost }
+				new SignInAction(clientContext, false) { ClientHost = this.clientHost }
 					.ToCommand(this.configProvider.AdmObject, CommandSender.Client, clientContext),
-				toLogOnFailure: true);
+				true);
 		}
 
 		protected void ProcessFailedSignInAttemptAction(Exception exception,
@@ -280,7 +280,7 @@ namespace Daldalio.Adaxes.AccessControl.Auth
 			}
 
 			var clientContext = clientSession.GetClientContext();
-			var action = new SignInAction(exception, clientContext, toPerformRetroactively: false);
+			var action = new SignInAction(exception, clientContext, false);
 			action.ClientHost = this.ClientHost;
 			// An empty username leaves the action's own default in place.
 			if (!string.IsNullOrEmpty(username))
@@ -293,7 +293,7 @@ namespace Daldalio.Adaxes.AccessControl.Auth
 			// rather than the logging error.
 			try
 			{
-				PipelineProcessor.ProcessCommand(command, toLogOnFailure: true);
+				PipelineProcessor.ProcessCommand(command, true);
 			}
 			catch (Exception)
 			{

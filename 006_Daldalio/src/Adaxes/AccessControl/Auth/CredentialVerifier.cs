@@ -143,13 +143,13 @@ namespace Daldalio.Adaxes.AccessControl.Auth
         /// </summary>
         internal static TimeSpan? CalculateLockAccountTimeSpan(IAdmUser admUser)
         {
-            PasswordPolicyInfo passwordPolicyInfo = PasswordPolicyHelper.GetPasswordPolicyInfo(admUser);
+            PasswordPolicyInfo passwordPolicyInfo = PasswordPolicyHelper.GetPasswordPolicyInfo((IAdmObject)admUser);
             if (!passwordPolicyInfo.LockoutDuration.HasValue)
             {
                 return null;
             }
 
-            var lockoutTime = AdsiHelper.GetAttributeValue<IADsLargeInteger?>(admUser, "lockoutTime", null);
+            var lockoutTime = AdsiHelper.GetAttributeValue<IADsLargeInteger?>((IAdmObject)admUser, "lockoutTime", null);
             if (lockoutTime == null || AdsLargeInteger.IsUnspecified(lockoutTime) || AdsLargeInteger.IsNever(lockoutTime))
             {
                 return null;
@@ -241,14 +241,14 @@ namespace Daldalio.Adaxes.AccessControl.Auth
 
         private static int? CalculateCountInvalidAttemptsLeft(IAdmUser admUser)
         {
-            PasswordPolicyInfo passwordPolicyInfo = PasswordPolicyHelper.GetPasswordPolicyInfo(admUser);
+            PasswordPolicyInfo passwordPolicyInfo = PasswordPolicyHelper.GetPasswordPolicyInfo((IAdmObject)admUser);
             // A threshold of 0 means accounts never lock, so no attempt count is reported.
             if (passwordPolicyInfo.LockoutThreshold == 0)
             {
                 return null;
             }
 
-            int badPwdCount = AdsiHelper.GetAttributeValue<int>(admUser, "badPwdCount", 0);
+            int badPwdCount = AdsiHelper.GetAttributeValue<int>((IAdmObject)admUser, "badPwdCount", 0);
             // Null when the count is already at or over the threshold; e.g. threshold 5 with 3 bad
             // attempts leaves 2.
             if (badPwdCount >= passwordPolicyInfo.LockoutThreshold)

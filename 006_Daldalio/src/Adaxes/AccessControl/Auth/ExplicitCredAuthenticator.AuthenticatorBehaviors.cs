@@ -25,6 +25,8 @@ using Daldalio.Adaxes.Remoting;
 using Daldalio.Adaxes.Resources;
 using Daldalio.Adaxes.Utils;
 using Daldalio.Adaxes.Utils.SystemLog;
+using Daldalio.Adaxes.Directory.Connectors.Azure;
+using Daldalio.Adaxes.Microsoft365.Configuration;
 using Task = System.Threading.Tasks.Task;
 
 namespace Daldalio.Adaxes.AccessControl.Auth
@@ -209,7 +211,7 @@ namespace Daldalio.Adaxes.AccessControl.Auth
                         // msExchRecipientDisplayType renders AccountDisabled unaccessible
                     }
 
-                    if (user.IsAccountExpired())
+                    if (AdsiHelper.IsAccountExpired(user))
                     {
                         throw new LogonFailureException(LogonFailureReason.AccountExpired);
                     }
@@ -496,7 +498,7 @@ namespace Daldalio.Adaxes.AccessControl.Auth
                     // The error message is built from the Win32 code that matches the pending
                     // change reason.
                     throw new InvalidOperationException(ComExceptionBuilder.GetErrorMessage(
-                        ComHresult.FromWin32(changePassword.Reason == AuthenticationChangePasswordReason.Expired ? Constants.ERROR_PASSWORD_EXPIRED : Constants.ERROR_PASSWORD_MUST_CHANGE)));
+                        ComHresult.FromWin32(changePassword.Reason == AuthenticationChangePasswordReason.Expired ? COMConstants.ERROR_PASSWORD_EXPIRED : COMConstants.ERROR_PASSWORD_MUST_CHANGE)));
                 }
 
                 EnsureTotpVerificationPassed();
@@ -597,7 +599,7 @@ namespace Daldalio.Adaxes.AccessControl.Auth
                     }
                     IAdmObject obj = AdmObjectBinder.BindToObject(searchResult, context);
 
-                    ICommand command = new ChangePasswordAction(context)
+                    ICommand command = new ChangePasswordAction(context, false)
                     {
                         OldPassword = owner.pwdVerification.Password,
                         Password = newPassword

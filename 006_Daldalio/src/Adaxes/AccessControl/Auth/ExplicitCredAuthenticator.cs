@@ -836,7 +836,7 @@ namespace Daldalio.Adaxes.AccessControl.Auth
             AdmSearchResult searchResult = username.GetProperties("objectClass", "objectGuid");
             if (searchResult == null)
             {
-                throw new ComExceptionBuilder(ComHresult.FromWin32(Constants.ERROR_DS_NO_SUCH_OBJECT)).CreateException();
+                throw new ComExceptionBuilder(ComHresult.FromWin32(Win32ErrorCode.ERROR_DS_NO_SUCH_OBJECT)).CreateException();
             }
             return AdmObjectBinder.BindToObject(searchResult);
         }

@@ -162,7 +162,7 @@ namespace Daldalio.Adaxes.AccessControl.Auth
                 // Rules are tried in order and the first one whose conditions pass and whose
                 // interface is reachable wins; a matching rule whose interface fails sign-in or
                 // host checks falls through to the next rule.
-                foreach (var rule in settings.Rules)
+                foreach (WebInterfaceSelectionRule rule in settings.Rules)
                 {
                     if (!TestConditions(rule.LogicalOperator, rule.Conditions))
                     {

@@ -118,7 +118,7 @@ namespace Daldalio.Adaxes.AccessControl.Auth
 		/// </summary>
 		/// <param name="props">The properties to load.</param>
 		/// <returns>The search result, or null if not found.</returns>
-		public AdmSearchResult GetProperties(string[] props)
+		public AdmSearchResult GetProperties(params string[] props)
 		{
 			if (domain == null)
 				return null;

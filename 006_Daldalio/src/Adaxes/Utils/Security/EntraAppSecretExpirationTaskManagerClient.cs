@@ -490,7 +490,7 @@ namespace Daldalio.Adaxes.Utils.Security
                       SecretUsageKind.SmtpSettings => FormatUsage(new AppSecretUsageInfo{Kind = SecretUsageKind.SmtpSettings}),
                       _ => Strings.NotAvailable
                   };
-                  Logger.Log(2609, new object[] { message, e.Message }, new LogMessageOptions{Exception = e}, null);
+                  Logger.Log(2609, new object[] { message, e.Message }, new LogMessageOptions{Exception = e}, (object)null);
 
                   return null;
               }

@@ -145,7 +145,7 @@ namespace Daldalio.Adaxes.AccessControl.Auth
             try
             {
                 var admUser = AdmObjectBinder.BindToObject(accountToken.AccountSid,
-                    additionalPropertyNames: ["userAccountControl",
+                    requiredAttributes: ["userAccountControl",
                         "msDS-User-Account-Control-Computed",
                         "accountExpires"]) as IADsUser;
 
@@ -153,7 +153,7 @@ namespace Daldalio.Adaxes.AccessControl.Auth
                 {
                     // ERROR_DS_NO_SUCH_OBJECT
                     throw new InvalidAuthenticationTokenException(
-                        Adsi.Utils.ComExceptionBuilder.GetErrorMessage(
+                        Adsi.ComExceptionBuilder.GetErrorMessage(
                             Interop.ComHresult.FromWin32(8240)));
                 }
 
@@ -165,8 +165,8 @@ namespace Daldalio.Adaxes.AccessControl.Auth
                     if (admUser.AccountDisabled)
                     {
                         throw new InvalidAuthenticationTokenException(
-                            Adsi.Utils.ComExceptionBuilder.GetErrorMessage(
-                                Interop.ComHresult.FromWin32(WinErrorCode.AccountDisabled)),
+                            Adsi.ComExceptionBuilder.GetErrorMessage(
+                                Interop.ComHresult.FromWin32(Interop.COMConstants.ERROR_ACCOUNT_DISABLED)),
                             AuthTicketRevokeReason.AccountDisabled);
                     }
                 }
@@ -179,8 +179,8 @@ namespace Daldalio.Adaxes.AccessControl.Auth
                 if (AdsiHelper.IsAccountExpired(admUser))
                 {
                     throw new InvalidAuthenticationTokenException(
-                        Adsi.Utils.ComExceptionBuilder.GetErrorMessage(
-                            Interop.ComHresult.FromWin32(WinErrorCode.AccountExpired)),
+                        Adsi.ComExceptionBuilder.GetErrorMessage(
+                            Interop.ComHresult.FromWin32(Interop.COMConstants.ERROR_ACCOUNT_EXPIRED)),
                         AuthTicketRevokeReason.AccountExpired);
                 }
 

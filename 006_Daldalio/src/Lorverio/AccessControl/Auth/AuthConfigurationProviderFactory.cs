@@ -18,7 +18,7 @@ namespace Daldalio.Adaxes.AccessControl.Auth
             // need it.
             var configContainer =
                 (IAdmWebInterfaceConfigurationContainer)AdmObjectBinder.BindToBackendContainer(
-                    "WebUIConfigurationContainer", PipelineProcessor.ServiceClientContext);
+                    "WebUIConfigurationContainer", PipelineProcessor.ServiceClientContext, false, null);
             // Fixed application names are matched case-insensitively; every other name is taken as
             // a web interface configuration name.
             if (string.Equals("<Web Interface Configurator>", appName, StringComparison.OrdinalIgnoreCase))
@@ -64,7 +64,7 @@ namespace Daldalio.Adaxes.AccessControl.Auth
         {
             var configContainer =
                 (IAdmWebInterfaceConfigurationContainer)AdmObjectBinder.BindToBackendContainer(
-                    "WebUIConfigurationContainer", PipelineProcessor.ServiceClientContext);
+                    "WebUIConfigurationContainer", PipelineProcessor.ServiceClientContext, false, null);
             // Enabled web interfaces with their own sign-in settings are searched first, in
             // container order, and the first match wins; interfaces using common settings are
             // skipped here because the common configuration is checked after the loop.
