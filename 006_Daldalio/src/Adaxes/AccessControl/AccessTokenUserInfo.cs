@@ -38,7 +38,7 @@ namespace Daldalio.Adaxes.AccessControl
             this.user = InterForestQueries.GetObjectBySid(
                 this.userSid,
                 new[]{"objectClass", "objectGuid", "objectSid", "sAMAccountName", "userPrincipalName"},
-                Directory.DirectoryTypes.Domain,
+                Directory.DirectoryTypes.OnPremise,
                 true,
                 true);
 
@@ -217,7 +217,7 @@ namespace Daldalio.Adaxes.AccessControl
                 principalName,
                 this.accessToken,
                 AdaxesEnvironment.CurrentComputerDnsFullyQualifiedName,
-                Adaxes.Interop.Adsi.ADS_AUTHENTICATION_ENUM.ADS_AUTHENTICATION_ENUM_IGNORE,
+                Adaxes.Interop.Adsi.ADS_AUTHENTICATION_ENUM.ADS_SECURE_AUTHENTICATION,
                 TimeZoneInfo.Local);
         }
 

@@ -184,13 +184,13 @@ namespace Daldalio.Adaxes.Licensing
 			ServiceTerminationInfo termInfo = new ServiceTerminationInfo();
 			termInfo.SetInfo( false, string.Empty );
 
-			LicensingStatus licensingStatus = LicensingStatus.Valid;
+			LicensingStatus licensingStatus = LicensingStatus.Ok;
 			if ( license != null )
 			{
 				CheckLicenseViolation( license, allowSaveSensitiveInfo, termInfo );
 				if ( termInfo.Terminate )
 				{
-					licensingStatus = LicensingStatus.Invalid;
+					licensingStatus = LicensingStatus.Violation;
 				}
 			}
 			else
@@ -209,7 +209,7 @@ namespace Daldalio.Adaxes.Licensing
 					// reason given is the license error, not the evaluation expiry.
 					if ( !string.IsNullOrEmpty( licenseSoftErrorMessage ) )
 					{
-						licensingStatus = LicensingStatus.Invalid;
+						licensingStatus = LicensingStatus.Violation;
 						termInfo.SetInfo( true, licenseSoftErrorMessage );
 					}
 					else
@@ -869,7 +869,7 @@ namespace Daldalio.Adaxes.Licensing
 
 			if (args.Command.TargetObject != null)
 			{
-				if (args.Command.TargetObject.ObjectInfo.Path.PathType == AdsPathType.LDAP)
+				if (args.Command.TargetObject.ObjectInfo.Path.PathType == AdsPathType.RootDse)
 				{
 					return;
 				}
@@ -913,7 +913,7 @@ namespace Daldalio.Adaxes.Licensing
 
 			// Denies the client command and adds the termination reason to its execution log as an
 			// error.
-			args.Command.State = Daldalio.Adaxes.Interop.OPERATION_STATE_ENUM.ADM_OPERATION_STATE_DENIED;
+			args.Command.State = Daldalio.Adaxes.Interop.OPERATION_STATE_ENUM.OPERATION_STATE_FAILED_NO_CONTINUE;
 
 			AdmExecutionLogEntry execLogEntry = new AdmExecutionLogEntry(
 				unchecked((int)0x80004025), MessageType.Error, reason, string.Empty);

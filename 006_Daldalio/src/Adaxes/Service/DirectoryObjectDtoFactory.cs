@@ -113,7 +113,7 @@ public class DirectoryObjectDtoFactory : IDirectoryObjectDtoFactory
 		Guid guid = searchResult.GetObjectGuid() ?? Guid.Empty;
 
 		Directory.DirectoryType directoryType =
-			GetValue(searchResult, "adm-DirectoryType", Directory.DirectoryType.Ad);
+			GetValue(searchResult, "adm-DirectoryType", Directory.DirectoryType.OnPremise);
 
 		DirectoryObjectDto? result = null;
 		string[] objectClasses = searchResult.GetPropertyValues<string>("objectClass") ?? [objectType];
@@ -133,7 +133,7 @@ public class DirectoryObjectDtoFactory : IDirectoryObjectDtoFactory
 		// instead of failing.
 		if (result is null)
 		{
-			result = new DirectoryObjectDto(guid, dn, objectType, DirectoryObjectTypeCode.Default);
+			result = new DirectoryObjectDto(guid, dn, objectType, DirectoryObjectTypeCode.General);
 		}
 
 		result.DisplayName = searchResult.GetPropertyValue<string?>("displayName");
@@ -175,7 +175,7 @@ public class DirectoryObjectDtoFactory : IDirectoryObjectDtoFactory
 					|| GetValue<bool>(searchResult, "msDS-isRODC");
 
 				return SetAccountStatus(
-					new DirectoryComputerDto(guid, dn) { ComputerType = isRODC ? DirectoryComputerType.Rodc : DirectoryComputerType.Member },
+					new DirectoryComputerDto(guid, dn) { ComputerType = isRODC ? DirectoryComputerType.DomainController : DirectoryComputerType.WorkstationOrServer },
 					searchResult);
 
 			case DirectoryObjectTypeCode.Group:
@@ -214,7 +214,7 @@ public class DirectoryObjectDtoFactory : IDirectoryObjectDtoFactory
 		// Groups from the cloud directory carry no groupType value: scope is always Global and the
 		// type comes from the security-enabled flag. Directory groups take type and scope from
 		// groupType bits, and bit 0x1 marks a system group.
-		if (directoryType == Directory.DirectoryType.Azure)
+		if (directoryType == Directory.DirectoryType.AzureAD)
 		{
 			groupType = GetValue<bool>(searchResult, "adm-AzureSecurityEnabled")
 				? DirectoryGroupType.Security : DirectoryGroupType.Distribution;
@@ -227,7 +227,7 @@ public class DirectoryObjectDtoFactory : IDirectoryObjectDtoFactory
 			int value = GetValue<int>(searchResult, "groupType");
 			groupType = AdsiConvert.ExtractGroupType(value);
 			groupScope = AdsiConvert.ExtractGroupScope(value);
-			azureGroupType = AzureADGroupType.AssignedSecurity;
+			azureGroupType = AzureADGroupType.Unknown;
 			isSystem = (value & 0x1) != 0;
 		}
 
@@ -303,22 +303,22 @@ public class DirectoryObjectDtoFactory : IDirectoryObjectDtoFactory
 		// pwdLastSet of the never-expires kind means the password must be changed now.
 		if ((flags & ADS_USER_FLAG_ENUM.ADS_UF_DONT_EXPIRE_PASSWD) != 0)
 		{
-			expirationStatus = DirectoryPasswordExpirationStatus.Never;
+			expirationStatus = DirectoryPasswordExpirationStatus.NeverExpires;
 			expirationDate = null;
 		}
 		else if ((flags & ADS_USER_FLAG_ENUM.ADS_UF_SMARTCARD_REQUIRED) != 0)
 		{
-			expirationStatus = DirectoryPasswordExpirationStatus.Expired;
+			expirationStatus = DirectoryPasswordExpirationStatus.NoExpirySmartCardRequired;
 			expirationDate = null;
 		}
 		else if ((flags & ADS_USER_FLAG_ENUM.ADS_UF_INTERDOMAIN_TRUST_ACCOUNT) != 0)
 		{
-			expirationStatus = DirectoryPasswordExpirationStatus.Session;
+			expirationStatus = DirectoryPasswordExpirationStatus.NoExpiryInterdomainTrustAccount;
 			expirationDate = null;
 		}
-		else if (lastChange != null && lastChange.Value.Kind == TimestampKind.DoesNotExpire)
+		else if (lastChange != null && lastChange.Value.Kind == TimestampKind.Unspecified)
 		{
-			expirationStatus = DirectoryPasswordExpirationStatus.MustExpireNow;
+			expirationStatus = DirectoryPasswordExpirationStatus.NoExpiryMustBeChanged;
 			expirationDate = null;
 		}
 		else
@@ -326,8 +326,8 @@ public class DirectoryObjectDtoFactory : IDirectoryObjectDtoFactory
 			expirationDate = ToDateTime(GetTimestamp(searchResult, "msDS-UserPasswordExpiryTimeComputed"));
 			// No specific computed expiry time means the password never expires.
 			expirationStatus = expirationDate is null
-				? DirectoryPasswordExpirationStatus.Never
-				: DirectoryPasswordExpirationStatus.ProperValue;
+				? DirectoryPasswordExpirationStatus.NeverExpires
+				: DirectoryPasswordExpirationStatus.Expires;
 		}
 		return new DirectoryPasswordStatusDto(lastChangeDate, expirationStatus, expirationDate);
 	}
@@ -337,7 +337,7 @@ public class DirectoryObjectDtoFactory : IDirectoryObjectDtoFactory
 		if (objectType == null
 			|| !objectTypesMap.TryGetValue(objectType, out DirectoryObjectTypeCode typeCode))
 		{
-			typeCode = DirectoryObjectTypeCode.Default;
+			typeCode = DirectoryObjectTypeCode.General;
 		}
 		return typeCode;
 	}
@@ -392,7 +392,7 @@ public class DirectoryObjectDtoFactory : IDirectoryObjectDtoFactory
 		// Values that are neither timestamps nor dates are treated as large integers and converted
 		// to a timestamp.
 		return (TimestampDto)DirectoryPropertyValueConverter.ToDtoValue(
-			value, SyntaxType.LargeInteger);
+			value, SyntaxType.Timestamp);
 	}
 
 	private static DateTime? ToDateTime(TimestampDto? timestamp)

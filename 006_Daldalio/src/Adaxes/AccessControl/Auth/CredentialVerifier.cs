@@ -41,7 +41,7 @@ namespace Daldalio.Adaxes.AccessControl.Auth
                 return new UnmanagedDomainCredentialVerifier(username);
             }
 
-            if (username.Domain.DirectoryType == DirectoryType.Entra)
+            if (username.Domain.DirectoryType == DirectoryType.AzureAD)
             {
                 // Entra domains cannot verify passwords here.
                 throw new ServiceNotSupportFeatureException(AccessControlStrings.ErrorSignInEntraNotSupported);
@@ -68,7 +68,7 @@ namespace Daldalio.Adaxes.AccessControl.Auth
             }
             if (user == null)
             {
-                throw new LogonFailureException(LogonFailureReason.UnknownUsernameOrBadPassword);
+                throw new LogonFailureException(LogonFailureReason.InvalidCredentials);
             }
 
             var answerVerifier = new SecurityAnswerVerifier(user);
@@ -88,7 +88,7 @@ namespace Daldalio.Adaxes.AccessControl.Auth
                 {
                     // Windows logon is tried first; LDAP bind is the fallback only when the domain
                     // is not trusted by this machine.
-                    NetworkCredentialHelper.LogonUser(usernameArg, domain, password, LOGON32_LOGON.NETWORK, LOGON32_PROVIDER.DEFAULT);
+                    NetworkCredentialHelper.LogonUser(usernameArg, domain, password, LOGON32_LOGON.LOGON32_LOGON_NETWORK, LOGON32_PROVIDER.LOGON32_PROVIDER_DEFAULT);
                 }
                 catch (DomainIsNotTrustedException)
                 {
@@ -97,7 +97,7 @@ namespace Daldalio.Adaxes.AccessControl.Auth
             }
             catch (LogonFailureException ex)
             {
-                if (ex.Reason == LogonFailureReason.UnknownUsernameOrBadPassword)
+                if (ex.Reason == LogonFailureReason.InvalidCredentials)
                 {
                     // After a bad-password failure the account is looked up to tell the user
                     // whether it is now locked and, if not, how many attempts remain.
@@ -105,7 +105,7 @@ namespace Daldalio.Adaxes.AccessControl.Auth
                     if (admUser != null && admUser.IsAccountLocked)
                     {
                         TimeSpan? timeLockAccount = CalculateLockAccountTimeSpan(admUser);
-                        throw new LogonFailureException(LogonFailureReason.AccountLocked, timeLockAccount);
+                        throw new LogonFailureException(LogonFailureReason.AccountLockedOut, timeLockAccount);
                     }
 
                     if (admUser != null)
@@ -115,7 +115,7 @@ namespace Daldalio.Adaxes.AccessControl.Auth
                     }
                 }
 
-                if (ex.Reason == LogonFailureReason.AccountLocked)
+                if (ex.Reason == LogonFailureReason.AccountLockedOut)
                 {
                     var admUser = this.BindToUser(null) as IAdmUser;
                     if (admUser != null)
@@ -143,13 +143,13 @@ namespace Daldalio.Adaxes.AccessControl.Auth
         /// </summary>
         internal static TimeSpan? CalculateLockAccountTimeSpan(IAdmUser admUser)
         {
-            PasswordPolicyInfo passwordPolicyInfo = PasswordPolicyHelper.GetPasswordPolicyInfo(admUser);
+            PasswordPolicyInfo passwordPolicyInfo = PasswordPolicyHelper.GetPasswordPolicyInfo((IAdmObject)admUser);
             if (!passwordPolicyInfo.LockoutDuration.HasValue)
             {
                 return null;
             }
 
-            var lockoutTime = AdsiHelper.GetAttributeValue<IADsLargeInteger?>(admUser, "lockoutTime", null);
+            var lockoutTime = AdsiHelper.GetAttributeValue<IADsLargeInteger?>((IAdmObject)admUser, "lockoutTime", null);
             if (lockoutTime == null || AdsLargeInteger.IsUnspecified(lockoutTime) || AdsLargeInteger.IsNever(lockoutTime))
             {
                 return null;
@@ -215,7 +215,7 @@ namespace Daldalio.Adaxes.AccessControl.Auth
                 message = admException.Message;
             }
 
-            throw new LogonFailureException(LogonFailureReason.UnknownUsernameOrBadPassword, message, null);
+            throw new LogonFailureException(LogonFailureReason.InvalidCredentials, message, null);
         }
 
         private IAdmObject? BindToUser(string[]? requiredAttributes)
@@ -241,14 +241,14 @@ namespace Daldalio.Adaxes.AccessControl.Auth
 
         private static int? CalculateCountInvalidAttemptsLeft(IAdmUser admUser)
         {
-            PasswordPolicyInfo passwordPolicyInfo = PasswordPolicyHelper.GetPasswordPolicyInfo(admUser);
+            PasswordPolicyInfo passwordPolicyInfo = PasswordPolicyHelper.GetPasswordPolicyInfo((IAdmObject)admUser);
             // A threshold of 0 means accounts never lock, so no attempt count is reported.
             if (passwordPolicyInfo.LockoutThreshold == 0)
             {
                 return null;
             }
 
-            int badPwdCount = AdsiHelper.GetAttributeValue<int>(admUser, "badPwdCount", 0);
+            int badPwdCount = AdsiHelper.GetAttributeValue<int>((IAdmObject)admUser, "badPwdCount", 0);
             // Null when the count is already at or over the threshold; e.g. threshold 5 with 3 bad
             // attempts leaves 2.
             if (badPwdCount >= passwordPolicyInfo.LockoutThreshold)

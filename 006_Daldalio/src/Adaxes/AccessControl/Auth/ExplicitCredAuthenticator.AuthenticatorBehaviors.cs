@@ -25,6 +25,8 @@ using Daldalio.Adaxes.Remoting;
 using Daldalio.Adaxes.Resources;
 using Daldalio.Adaxes.Utils;
 using Daldalio.Adaxes.Utils.SystemLog;
+using Daldalio.Adaxes.Directory.Connectors.Azure;
+using Daldalio.Adaxes.Microsoft365.Configuration;
 using Task = System.Threading.Tasks.Task;
 
 namespace Daldalio.Adaxes.AccessControl.Auth
@@ -191,7 +193,7 @@ namespace Daldalio.Adaxes.AccessControl.Auth
                     {
                         // Objects that are not users (for example containers) are reported as an
                         // invalid username.
-                        throw new LogonFailureException(LogonFailureReason.InvalidUsername);
+                        throw new LogonFailureException(LogonFailureReason.InvalidCredentials);
                     }
 
                     // Read from the search result, not through a user bind; see the note above.
@@ -209,7 +211,7 @@ namespace Daldalio.Adaxes.AccessControl.Auth
                         // msExchRecipientDisplayType renders AccountDisabled unaccessible
                     }
 
-                    if (user.IsAccountExpired())
+                    if (AdsiHelper.IsAccountExpired(user))
                     {
                         throw new LogonFailureException(LogonFailureReason.AccountExpired);
                     }
@@ -218,7 +220,7 @@ namespace Daldalio.Adaxes.AccessControl.Auth
                     {
                         // Locked accounts report the remaining lock time and whether self-service
                         // unlock is offered, so the UI can suggest unlocking.
-                        throw new LogonFailureException(LogonFailureReason.AccountLocked,
+                        throw new LogonFailureException(LogonFailureReason.AccountLockedOut,
                             new LockedAccountErrorData()
                             {
                                 TimeLeft = CredentialVerifier.CalculateLockAccountTimeSpan(user),
@@ -244,9 +246,9 @@ namespace Daldalio.Adaxes.AccessControl.Auth
                 // only used for the access check below.
                 IClientLogonSession logonSession = verifier.Username.Domain != null
                     ? Parent.ClientLogonService.CreateFor(verifier.Username,
-                        ADS_AUTHENTICATION_ENUM.ADS_AUTHENTICATION_ENUM_DEFAULT)
+                        ADS_AUTHENTICATION_ENUM.ADS_SECURE_AUTHENTICATION)
                     : Parent.ClientLogonService.CreateForUnmanagedDomainAccount(
-                        verifier.Username, null, ADS_AUTHENTICATION_ENUM.ADS_AUTHENTICATION_ENUM_DEFAULT);
+                        verifier.Username, null, ADS_AUTHENTICATION_ENUM.ADS_SECURE_AUTHENTICATION);
 
                 // The access check here is not recorded as a failed attempt. SetUsernameAsync
                 // counts the exception.
@@ -374,9 +376,9 @@ namespace Daldalio.Adaxes.AccessControl.Auth
                             throw;
                         }
                         // Add data to LockAccount exception
-                        if (e.Reason == LogonFailureReason.AccountLocked)
+                        if (e.Reason == LogonFailureReason.AccountLockedOut)
                         {
-                            throw new LogonFailureException(LogonFailureReason.AccountLocked,
+                            throw new LogonFailureException(LogonFailureReason.AccountLockedOut,
                                 new LockedAccountErrorData()
                                 {
                                     TimeLeft = e.AdditionalInfo as TimeSpan?,
@@ -397,7 +399,7 @@ namespace Daldalio.Adaxes.AccessControl.Auth
                         {
                             pwdVerification = new PasswordVerificationInfo(password);
                             changePassword = new ChangePasswordOperation(
-                                AuthenticationChangePasswordReason.MustChange, this);
+                                AuthenticationChangePasswordReason.MustBeChanged, this);
                             return;
                         }
 
@@ -496,7 +498,7 @@ namespace Daldalio.Adaxes.AccessControl.Auth
                     // The error message is built from the Win32 code that matches the pending
                     // change reason.
                     throw new InvalidOperationException(ComExceptionBuilder.GetErrorMessage(
-                        ComHresult.FromWin32(changePassword.Reason == AuthenticationChangePasswordReason.Expired ? Constants.ERROR_PASSWORD_EXPIRED : Constants.ERROR_PASSWORD_MUST_CHANGE)));
+                        ComHresult.FromWin32(changePassword.Reason == AuthenticationChangePasswordReason.Expired ? COMConstants.ERROR_PASSWORD_EXPIRED : COMConstants.ERROR_PASSWORD_MUST_CHANGE)));
                 }
 
                 EnsureTotpVerificationPassed();
@@ -597,7 +599,7 @@ namespace Daldalio.Adaxes.AccessControl.Auth
                     }
                     IAdmObject obj = AdmObjectBinder.BindToObject(searchResult, context);
 
-                    ICommand command = new ChangePasswordAction(context)
+                    ICommand command = new ChangePasswordAction(context, false)
                     {
                         OldPassword = owner.pwdVerification.Password,
                         Password = newPassword
@@ -673,14 +675,14 @@ namespace Daldalio.Adaxes.AccessControl.Auth
                 if (verifier.Username.Domain != null)
                 {
                     return Parent.ClientLogonService.CreateFor(verifier.Username,
-                        ADS_AUTHENTICATION_ENUM.ADS_AUTHENTICATION_ENUM_DEFAULT);
+                        ADS_AUTHENTICATION_ENUM.ADS_SECURE_AUTHENTICATION);
                 }
                 // Accounts outside managed domains need the stored password for their session.
                 // Calling this before a password is verified dereferences null.
                 return Parent.ClientLogonService.CreateForUnmanagedDomainAccount(
                     verifier.Username,
                     pwdVerification.Password,
-                    ADS_AUTHENTICATION_ENUM.ADS_AUTHENTICATION_ENUM_DEFAULT);
+                    ADS_AUTHENTICATION_ENUM.ADS_SECURE_AUTHENTICATION);
             }
 
             private static SelfServiceOperations DetermineSelfServiceOperations(AuthConfigurationProvider configProvider, ResolvedUsername username)
@@ -730,7 +732,7 @@ namespace Daldalio.Adaxes.AccessControl.Auth
                 if (canNotChangePassword &&
                     ((msUserAccountControlComputed & ADS_USER_FLAG_ENUM.ADS_UF_PASSWORD_EXPIRED) != 0))
                 {
-                    throw new LogonFailureException(LogonFailureReason.InvalidUsernameOrPassword, Strings.ErrorNotAllowedToChangePwd, null);
+                    throw new LogonFailureException(LogonFailureReason.InvalidCredentials, Strings.ErrorNotAllowedToChangePwd, null);
                 }
 
                 IADsLargeInteger pwdLastSet = obj.GetAttributeValue<IADsLargeInteger>("pwdLastSet", null, false);
@@ -738,7 +740,7 @@ namespace Daldalio.Adaxes.AccessControl.Auth
                 // and that reason is checked before expiry.
                 if (pwdLastSet != null && AdsLargeInteger.IsUnspecified(pwdLastSet))
                 {
-                    return AuthenticationChangePasswordReason.MustChange;
+                    return AuthenticationChangePasswordReason.MustBeChanged;
                 }
 
                 if ((msUserAccountControlComputed & ADS_USER_FLAG_ENUM.ADS_UF_PASSWORD_EXPIRED) != 0)
@@ -858,7 +860,7 @@ namespace Daldalio.Adaxes.AccessControl.Auth
                 userInfo = new UserInfo(username);
 
                 IClientLogonSession logonSession = Parent.ClientLogonService.CreateFor(
-                    username, ADS_AUTHENTICATION_ENUM.ADS_AUTHENTICATION_ENUM_DEFAULT);
+                    username, ADS_AUTHENTICATION_ENUM.ADS_SECURE_AUTHENTICATION);
 
                 // The access check happens when the username is set, before any token is supplied.
                 if (!Parent.CanSignIn(logonSession, Parent.ConfigProvider.AdmObject))
@@ -952,7 +954,7 @@ namespace Daldalio.Adaxes.AccessControl.Auth
                     if (string.IsNullOrEmpty(validationResult.UserId) ||
                         !StringComparer.OrdinalIgnoreCase.Equals(validationResult.UserId, userInfo.AzureObjectId))
                     {
-                        throw new LogonFailureException(LogonFailureReason.InvalidUsernameOrPassword,
+                        throw new LogonFailureException(LogonFailureReason.InvalidCredentials,
                             AccessControlStrings.ErrorIdTokenDifferentUser, null);
                     }
 
@@ -986,7 +988,7 @@ namespace Daldalio.Adaxes.AccessControl.Auth
             {
                 // A new session is created on every call rather than cached.
                 return Parent.ClientLogonService.CreateFor(
-                    userInfo.Username, ADS_AUTHENTICATION_ENUM.ADS_AUTHENTICATION_ENUM_DEFAULT);
+                    userInfo.Username, ADS_AUTHENTICATION_ENUM.ADS_SECURE_AUTHENTICATION);
             }
 
             public override DateTime? GetPasswordVerifiedAtUtc()

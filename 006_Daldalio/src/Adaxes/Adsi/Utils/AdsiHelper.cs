@@ -184,7 +184,7 @@ namespace Daldalio.Adaxes.Adsi.Utils
          try
          {
             ((IADsDeleteOps)AdmObjectBinder.BindToObject(entryPath, null, false))
-               .DeleteObject(ADM_DELETEOBJECTFLAGS_ENUM.ADM_NOFLAGS);
+               .DeleteObject(ADM_DELETEOBJECTFLAGS_ENUM.ADM_DELETEOBJECTFLAGS_SUBTREE);
             return true;
          }
          catch (COMException comEx)
@@ -278,7 +278,7 @@ namespace Daldalio.Adaxes.Adsi.Utils
             throw new DirectorySchemaItemNotFoundException();
          }
          // Backend objects use the backend server schema; all others use the service schema.
-         var schema = (((IAdmTop)obj).DirectoryType == DirectoryType.Backend)
+         var schema = (((IAdmTop)obj).DirectoryType == DirectoryType.None)
             ? ServerInfoFactory.GetBackendServerInfo().DirectorySchema
             : ServiceDirectorySchemaProvider.Schema;
          // TryGetObjectClass returns null for an unknown class, while GetObjectClass throws.
@@ -402,7 +402,7 @@ namespace Daldalio.Adaxes.Adsi.Utils
       public static Guid GetObjectSchemaGuid(IAdmObject obj)
       {
          // Objects addressed by a bare AdsPath get no schema GUID.
-         if (GetPipelined(obj, false).ObjectInfo.Path.PathType == AdsPathType.AdsPath)
+         if (GetPipelined(obj, false).ObjectInfo.Path.PathType == AdsPathType.RootDse)
          {
             return Guid.Empty;
          }
@@ -629,8 +629,8 @@ namespace Daldalio.Adaxes.Adsi.Utils
          AdsPath adsPath;
          // These path types already carry a DN or a server and need no bind. Other types are
          // located first, which costs a directory round trip.
-         if (objectPath.PathType == AdsPathType.LdapObject
-             || objectPath.PathType == AdsPathType.AdsPath
+         if (objectPath.PathType == AdsPathType.DN
+             || objectPath.PathType == AdsPathType.RootDse
              || objectPath.PathType == AdsPathType.DN)
          {
             // The most of the paths are already of that type
@@ -647,7 +647,7 @@ namespace Daldalio.Adaxes.Adsi.Utils
 
          // Only LDAP object paths are resolved through the DN. Other paths use the server's
          // domain, with an empty string when that is unknown.
-         return (adsPath.PathType == AdsPathType.LdapObject)
+         return (adsPath.PathType == AdsPathType.DN)
             ? GetObjectDomain(new DN(adsPath.DN))
             : ServerInfoFactory.GetServerInfo(adsPath.Server).DomainName ?? string.Empty;
       }
@@ -708,8 +708,8 @@ namespace Daldalio.Adaxes.Adsi.Utils
          AdsPath locatedPath = objectPath;
          // Also locates the object when the server is missing, since the parent path must carry
          // the server of the located object.
-         if (locatedPath.PathType != AdsPathType.AdsPath
-            && locatedPath.PathType != AdsPathType.LdapObject
+         if (locatedPath.PathType != AdsPathType.RootDse
+            && locatedPath.PathType != AdsPathType.DN
             || (objectPath.Server == null))
          {
             // Bind the object to locate it in the directory and find out it's path
@@ -722,7 +722,7 @@ namespace Daldalio.Adaxes.Adsi.Utils
          {
             // These path types carry no DN to walk up, so they have no parent.
             case AdsPathType.DN:
-            case AdsPathType.AdsPath:
+            case AdsPathType.RootDse:
                // No parent is resolved for paths of those types
                return null;
          }
@@ -2096,6 +2096,98 @@ namespace Daldalio.Adaxes.Adsi.Utils
          }
 
          return null;
+      }
+
+      /// <summary>
+      /// Gets the adm-ObjectID of a configuration object. A missing ID is generated and stored
+      /// when <paramref name="generateIfEmpty"/> is set; otherwise the COM error propagates.
+      /// </summary>
+      internal static Guid GetConfigObjectId(IADs obj, bool generateIfEmpty)
+      {
+         if (obj == null)
+            throw new ArgumentNullException("obj");
+
+         IAdmTop adm = (IAdmTop)GetPipelined(obj, false);
+         try
+         {
+            return new Guid((byte[])((IADs)adm).Get("adm-ObjectID"));
+         }
+         catch (COMException ex)
+         {
+            // A missing ID is generated only when generateIfEmpty is set; any other error, or
+            // a missing ID without the flag, propagates.
+            if (ex.ErrorCode != AdsPropertyNotFound || !generateIfEmpty)
+               throw;
+         }
+
+         // A plain container first gets the auxiliary class attached, so that the ID attribute
+         // can be stored on it.
+         if (StringComparer.OrdinalIgnoreCase.Equals(adm.Class, "container"))
+            EnsureConfigObjectWithIDObjectClassIsAttached(adm);
+
+         Guid newGuid = Guid.NewGuid();
+         ((IADs)adm).Put("adm-ObjectID", newGuid.ToByteArray());
+         // Only the ID attribute is committed, leaving other pending changes on the object
+         // unsaved.
+         adm.SetInfoEx(new object[] { "adm-ObjectID" });
+         return newGuid;
+      }
+
+      /// <summary>
+      /// Finds the configuration object of the given category with the given adm-ObjectID under
+      /// a well-known container.
+      /// </summary>
+      /// <exception cref="DirectoryObjectNotFoundException" />
+      public static AdmSearchResult FindConfigObjectById(Guid objectId, string objectCategory,
+         string wellKnownContainerAlias)
+      {
+         ExceptionHelper.ThrowIfNullOrEmpty(wellKnownContainerAlias, "wellKnownContainerAlias");
+         ExceptionHelper.ThrowIfNullOrEmpty(objectCategory, "objectCategory");
+
+         string filter = "(&(objectCategory=" + objectCategory + ")(adm-ObjectID=" +
+            Transform.ToRfc2254HexString(objectId.ToByteArray()) + "))";
+
+         var objectsSearcher = new DirectorySearcher(null, false);
+         objectsSearcher.SearchParameters.BaseObjectPath =
+            Backend.BackendInfo.Current.GetWellKnownContainerPath(wellKnownContainerAlias);
+         objectsSearcher.SearchParameters.Filter = filter;
+         objectsSearcher.SearchParameters.PageSize = GetServerMaxPageSize(Backend.BackendInfo.Current.Server);
+         objectsSearcher.SearchParameters.ReferralChasing = ADS_CHASE_REFERRALS_ENUM.ADS_CHASE_REFERRALS_NEVER;
+         objectsSearcher.SearchParameters.SearchScope = ADS_SCOPEENUM.ADS_SCOPE_SUBTREE;
+         // Only the first match is returned; if there are none,
+         // DirectoryObjectNotFoundException is thrown.
+         foreach (AdmSearchResult item in objectsSearcher)
+            return item;
+
+         throw new DirectoryObjectNotFoundException();
+      }
+
+      private static void EnsureConfigObjectWithIDObjectClassIsAttached(IAdmTop obj)
+      {
+         IAdmTop adm = GetPipelined(obj, false);
+         bool objectClassExists = false;
+         try
+         {
+            foreach (string value in (object[])((IADs)adm).GetEx("objectClass"))
+            {
+               if (StringComparer.OrdinalIgnoreCase.Equals("adm-ConfigObjectWithId", value))
+               {
+                  objectClassExists = true;
+                  break;
+               }
+            }
+         }
+         catch (COMException ex)
+         {
+            if (ex.ErrorCode != AdsPropertyNotFound)
+               throw;
+         }
+         if (!objectClassExists)
+         {
+            ((IADs)adm).PutEx(ADS_PROPERTY_OPERATION_ENUM.ADS_PROPERTY_APPEND, "objectClass",
+               new object[] { "adm-ConfigObjectWithId" });
+            adm.SetInfoEx(new object[] { "objectClass" });
+         }
       }
 
       #endregion Static methods

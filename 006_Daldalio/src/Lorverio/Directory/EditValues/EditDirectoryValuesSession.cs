@@ -211,7 +211,7 @@ namespace Daldalio.Adaxes.Directory.EditValues
             /// </summary>
             public void ValidateAll(IReadOnlyList<object?> values, DirectoryValueFormatErrorDto[] errors)
             {
-                Array.Fill(errors, null);
+                Array.Clear(errors, 0, errors.Length);
 
                 for (int i = 0; i < values.Count; i++)
                 {
@@ -355,7 +355,7 @@ namespace Daldalio.Adaxes.Directory.EditValues
                 int usn)
                 : this(valueConverter, values, null, null)
             {
-                Array.Fill(Usns, usn);
+                for (int i = 0; i < Usns.Length; i++) Usns[i] = usn;
             }
 
             #region IReadOnlyList<object?>
@@ -513,7 +513,7 @@ namespace Daldalio.Adaxes.Directory.EditValues
 
             public void ClearErrors()
             {
-                Array.Fill(Errors, null);
+                Array.Clear(Errors, 0, Errors.Length);
             }
 
             /// <summary>
@@ -607,7 +607,7 @@ namespace Daldalio.Adaxes.Directory.EditValues
                     // Return empty DTO on conversion failure
                     return new DirectoryValueDto
                     {
-                        Type = DirectoryValueType.Null,
+                        Type = DirectoryValueType.Unknown,
                         Value = null
                     };
                 }
@@ -615,7 +615,7 @@ namespace Daldalio.Adaxes.Directory.EditValues
 
             public object? FromDto(DirectoryValueDto dto)
             {
-                return DirectoryPropertyValueConverter.FromDto(dto, syntaxType);
+                return DirectoryPropertyValueConverter.FromDto(dto, syntaxType, null);
             }
 
             public object? ToStateValue(object? value)
@@ -723,7 +723,7 @@ namespace Daldalio.Adaxes.Directory.EditValues
                 {
                     return new DirectoryValueDto
                     {
-                        Type = DirectoryValueType.Null,
+                        Type = DirectoryValueType.Unknown,
                         Value = null
                     };
                 }
@@ -901,7 +901,7 @@ namespace Daldalio.Adaxes.Directory.EditValues
                 var bytes = new byte[binarySize];
 
                 BitConverter.TryWriteBytes(bytes.AsSpan(0), ValueHash);
-                Id.TryWriteBytes(bytes.AsSpan(valueHashSize));
+                Id.ToByteArray().CopyTo(bytes, valueHashSize);
 
                 return bytes;
             }
@@ -916,7 +916,7 @@ namespace Daldalio.Adaxes.Directory.EditValues
                 }
 
                 long valueHash = BitConverter.ToInt64(bytes, 0);
-                Guid id = new Guid(bytes.AsSpan(8));
+                Guid id = new Guid(bytes.AsSpan(8).ToArray());
 
                 result = new BlobId(valueHash, id);
 
@@ -1501,7 +1501,7 @@ namespace Daldalio.Adaxes.Directory.EditValues
                 propertyState.Required |= ppItem.IsPropertyRequired;
                 propertyState.Constraints = ppItem.Constraints.ToArray();
                 propertyState.Hint = ppItem.Hint;
-                propertyState.Help = ppItem.PropertyInfoMode == ADM_PROPERTYPATTERNINFOMODE_ENUM.ADM_PROPERTYPATTERNINFOMODE_CUSTOMTEXT
+                propertyState.Help = ppItem.PropertyInfoMode == ADM_PROPERTYPATTERNINFOMODE_ENUM.ADM_PROPERTYPATTERNINFOMODE_HELP
                     ? ppItem.CustomHelpText
                     : null;
             }
@@ -1643,11 +1643,11 @@ namespace Daldalio.Adaxes.Directory.EditValues
                         }
                     }
                 }
-                else if (attributeType.Syntax.Type is SyntaxType.AdsGroupType)
+                else if (attributeType.Syntax.Type is SyntaxType.GroupType)
                 {
                     state.ExtraData = CreateGroupTypeExtraData();
                 }
-                else if (attributeType.Syntax.Type is SyntaxType.AdsUserFlag && !state.NoPermissions)
+                else if (attributeType.Syntax.Type is SyntaxType.UserAccountControl && !state.NoPermissions)
                 {
                     state.ExtraData = CreateUserAccountControlExtraData(context);
                 }
@@ -1723,7 +1723,7 @@ namespace Daldalio.Adaxes.Directory.EditValues
                 }
 
                 var valuesUsns = new int[valuesArr!.Length];
-                Array.Fill(valuesUsns, usn);
+                for (int i = 0; i < valuesUsns.Length; i++) valuesUsns[i] = usn;
 
                 var options = ApplyModificationOptions.None;
 
@@ -1955,7 +1955,7 @@ namespace Daldalio.Adaxes.Directory.EditValues
 
                 // In create mode userAccountControl starts empty. In update mode it is computed
                 // from the loaded property list.
-                if (schema.Type is SyntaxType.AdsUserFlag)
+                if (schema.Type is SyntaxType.UserAccountControl)
                 {
                     if (Session.mode is EditDirectoryValuesMode.CreateObject)
                         return Array.Empty<object>();
@@ -1975,7 +1975,7 @@ namespace Daldalio.Adaxes.Directory.EditValues
             {
                 var schema = ServiceDirectorySchemaProvider.Schema.GetAttributeSyntax(propEntry.Name);
 
-                if (schema.Type is SyntaxType.AdsUserFlag)
+                if (schema.Type is SyntaxType.UserAccountControl)
                 {
                     return new object[] { (int)UserAccountControlHelper.LoadValue(propList) };
                 }
@@ -2033,7 +2033,7 @@ namespace Daldalio.Adaxes.Directory.EditValues
                 {
                     context.RegisterValueModifier(
                         "userPrincipalName",
-                        new UsernameGeneratedValueModifier(Session.Object.DirectoryType, property, this));
+                        new UsernameGeneratedValueModifier((DirectoryTypes)Session.Object.DirectoryType, property, this));
                 }
             }
 
@@ -2984,7 +2984,7 @@ namespace Daldalio.Adaxes.Directory.EditValues
                 // type carries no mail. It is remembered so it can be restored if the type changes
                 // again.
                 if (propertyState.Is("mail") &&
-                    GetGroupType() == AzureADGroupType.CloudNonSecurity
+                    GetGroupType() == AzureADGroupType.Security
                     && generatedValues.TryGetValue("mail", out var generatedMail))
                 {
                     UpdateLastRemovedMailValueWithGenerated(generatedMail);
@@ -3068,8 +3068,8 @@ namespace Daldalio.Adaxes.Directory.EditValues
             /// </summary>
             private EmailFormatExtraDataDto? GetEmailExtraDataFor(AzureADGroupType groupType)
             {
-                if (groupType == AzureADGroupType.NotApplicable ||
-                    groupType == AzureADGroupType.CloudNonSecurity)
+                if (groupType == AzureADGroupType.Unknown ||
+                    groupType == AzureADGroupType.Security)
                 {
                     return null;
                 }
@@ -3123,7 +3123,7 @@ namespace Daldalio.Adaxes.Directory.EditValues
                     return;
                 }
 
-                if (prevGroupType == AzureADGroupType.CloudNonSecurity
+                if (prevGroupType == AzureADGroupType.Security
                     && lastRemovedMailValue is not null)
                 {
                     // Goes through this handler's ModifyValues at the same USN, so the mail edit
@@ -3144,7 +3144,7 @@ namespace Daldalio.Adaxes.Directory.EditValues
                     return;
                 }
 
-                if (newGroupType == AzureADGroupType.CloudNonSecurity)
+                if (newGroupType == AzureADGroupType.Security)
                 {
                     lastRemovedMailValue = currentMailValue;
 
@@ -3282,12 +3282,12 @@ namespace Daldalio.Adaxes.Directory.EditValues
 
                 if (groupType is null)
                 {
-                    return AzureADGroupType.NotApplicable;
+                    return AzureADGroupType.Unknown;
                 }
 
                 if (groupType is not int value)
                 {
-                    return AzureADGroupType.NotApplicable;
+                    return AzureADGroupType.Unknown;
                 }
 
                 return (AzureADGroupType)value;
@@ -3497,7 +3497,7 @@ namespace Daldalio.Adaxes.Directory.EditValues
 
                 if ((propsToFetch & MembershipProperties.UpdateSchedule) != 0)
                 {
-                    var schedule = group.MembershipUpdateSchedule.ToDto(Session.Object.ClientContext?.TimeZone);
+                    var schedule = AdmRecurrencePattern.ToDto(group.MembershipUpdateSchedule, Session.Object.ClientContext?.TimeZone);
 
                     container["adm-GroupMembershipUpdateScheduleXml"] = new object[] { schedule };
                 }
@@ -4112,7 +4112,7 @@ namespace Daldalio.Adaxes.Directory.EditValues
 
         public Task<SetPropertyValuesResultDto> ResetModifications(string[] properties)
         {
-            ArgumentNullException.ThrowIfNull(properties);
+            ExceptionHelper.ThrowIfNull(properties, nameof(properties));
 
             lock (state)
             {
@@ -4418,7 +4418,7 @@ namespace Daldalio.Adaxes.Directory.EditValues
                     {
                         var usns = new int[kvp.Value.Length];
 
-                        Array.Fill(usns, usn);
+                        for (int i = 0; i < usns.Length; i++) usns[i] = usn;
 
                         propertyHandler.ModifyValues(propertyState, kvp.Value, usns, null);
                     }
@@ -4492,7 +4492,7 @@ namespace Daldalio.Adaxes.Directory.EditValues
             // permissions.
             initContext.RequiredProps = queries.CollectAttributes(
                 Object.ObjectClass.Name,
-                (QueryAttributeOptions.GetRequiredAttributes | QueryAttributeOptions.GetOptionalAttributes) | QueryAttributeOptions.EnsureSuitableForCreate);
+                (QueryAttributeOptions.GetRequiredAttributes | QueryAttributeOptions.GetOptionalAttributes) | QueryAttributeOptions.TreatRdnAsRequired);
 
             ISet<string>? suitableProps = null;
 
@@ -4635,7 +4635,7 @@ namespace Daldalio.Adaxes.Directory.EditValues
 
             var requiredProps = queries.CollectAttributes(
                 Object.ObjectClass.Name,
-                (QueryAttributeOptions.GetRequiredAttributes | QueryAttributeOptions.GetOptionalAttributes) | QueryAttributeOptions.EnsureSuitableForCreate);
+                (QueryAttributeOptions.GetRequiredAttributes | QueryAttributeOptions.GetOptionalAttributes) | QueryAttributeOptions.TreatRdnAsRequired);
 
             // Required means required by the schema for creation or marked required by a property
             // pattern. A property counts as missing only if the class allows it, it is writable on

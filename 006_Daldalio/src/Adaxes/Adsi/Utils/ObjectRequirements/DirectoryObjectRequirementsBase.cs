@@ -125,7 +125,7 @@ namespace Daldalio.Adaxes.Adsi.Utils.ObjectRequirements
             {
                 // Only DN-style paths carry a domain; GUID or other path types are skipped, so
                 // such objects add no domain to the set.
-                if (adsPath.PathType != AdsPathType.ADS_PATHTYPE_DN)
+                if (adsPath.PathType != AdsPathType.DN)
                 {
                     continue;
                 }
@@ -153,7 +153,7 @@ namespace Daldalio.Adaxes.Adsi.Utils.ObjectRequirements
                     if (domains == null)
                     {
                         domains = new Dictionary<string, IAdmManagedDomainInfo>(StringComparer.OrdinalIgnoreCase);
-                        var managedDomainInfos = ManagedDomainsOpsManager.Instance.GetRegisteredDomains(GetDomainInfoOptions.GET_SLAVESERVERS | GetDomainInfoOptions.GET_CREDENTIALS);
+                        var managedDomainInfos = ManagedDomainsOpsManager.Instance.GetRegisteredDomains(GetDomainInfoOptions.None);
                         foreach (IManagedDomainInfo managedDomainInfo in managedDomainInfos)
                         {
                             if (managedDomainInfo.DomainStatus == Models.ServiceConfiguration.ManagedDomains.ManagedDomainStatus.Running)
@@ -172,7 +172,7 @@ namespace Daldalio.Adaxes.Adsi.Utils.ObjectRequirements
             {
                 if (!Domains.TryGetValue(domain, out var domainInfo))
                 {
-                    return DirectoryType.Unknown;
+                    return DirectoryType.None;
                 }
                 return domainInfo.DomainType;
             }
@@ -243,7 +243,7 @@ namespace Daldalio.Adaxes.Adsi.Utils.ObjectRequirements
                 return Domains.Values
                     .Where(d =>
                         d.DomainType == DirectoryType.OnPremise &&
-                        d.Status == ADM_MANAGEDDOMAINSTATUS_ENUM.ADM_MDS_ENABLED &&
+                        d.Status == ADM_MANAGEDDOMAINSTATUS_ENUM.ADM_MANAGEDDOMAINSTATUS_OPERATING &&
                         !d.Forest.Equals(domainInfo.Forest, StringComparison.OrdinalIgnoreCase))
                     .Select(d => d.Name);
             }

@@ -273,7 +273,7 @@ namespace Daldalio.Adaxes.Directory.Connectors.OnPremise
 			foreach (PropertyModification modification in modifications)
 			{
 				// Unknown operations are skipped; if nothing is left no request is sent at all.
-				if (modification.ControlCode == ADS_PROPERTY_OPERATION_ENUM.ADS_PROPERTY_UNKNOWN)
+				if (modification.ControlCode == ADS_PROPERTY_OPERATION_ENUM.ADS_PROPERTY_NONE)
 				{
 					continue;
 				}
@@ -520,14 +520,14 @@ namespace Daldalio.Adaxes.Directory.Connectors.OnPremise
 			// The helper may change the parent's DACL as well (the parent must deny deleting its
 			// children), so the parent is written first and the object second, each only when the
 			// helper reports a change.
-			if ((appliedChanges & SetProtectedFromDeletionChanges.bProtectedFromDeletionSetOnParent) != 0)
+			if ((appliedChanges & SetProtectedFromDeletionChanges.ParentModified) != 0)
 			{
 				// Update security descriptor of parent.
 				AdsPath parentPath = DirectoryConnector<OnPremiseDirectoryConnectorQueries, OnPremiseGroupOperations, OnPremiseDomainManager, OnPremiseUserOperations, OnPremiseManagedByOperations, OnPremiseExchangeOperations>.GetParentPath(objectPath);
 				SetSecurityDescriptorValue(parentPath, SecurityMasks.Dacl, parentSecDescriptor, context);
 			}
 
-			if ((appliedChanges & SetProtectedFromDeletionChanges.lProtectedFromDeletion) != 0)
+			if ((appliedChanges & SetProtectedFromDeletionChanges.ObjectModified) != 0)
 			{
 				// Update security descriptor of the object.
 				SetSecurityDescriptorValue(objectPath, SecurityMasks.Dacl, objectSecDescriptor, context);
@@ -822,7 +822,7 @@ namespace Daldalio.Adaxes.Directory.Connectors.OnPremise
 				AdsPath domainPath = new AdsPath(server, serverInfo.RootDse.DefaultNamingContext);
 				IAdmDomain domain = (IAdmDomain)AdmObjectBinder.BindToObject(domainPath);
 
-				var ridMasterDN = new DN(AdsiHelper.GetAttributeValue<string>(domain.GetFsmoRoleObject(ADM_FSMO_ROLE_ENUM.ADM_FSMO_ROLE_RID), "fSMORoleOwner"));
+				var ridMasterDN = new DN(AdsiHelper.GetAttributeValue<string>((IAdmObject)domain.GetFsmoRoleObject(ADM_FSMO_ROLE_ENUM.ADM_FSMO_ROLE_RID), "fSMORoleOwner"));
 				string dnsHostName = AdsiHelper.GetAttributeValue<string>(AdmObjectBinder.BindToObject(new AdsPath(server, ridMasterDN.Parent.ToString()), null, false, ["dnsHostName"]), "dnsHostName");
 				if (string.IsNullOrEmpty(dnsHostName))
 				{
@@ -1174,8 +1174,8 @@ namespace Daldalio.Adaxes.Directory.Connectors.OnPremise
 		{
 			switch (adsPath.PathType)
 			{
-				case AdsPathType.ADS_PATH_WINNT:
-				case AdsPathType.ADS_PATH_ADSI:
+				case AdsPathType.NamespaceRoot:
+				case AdsPathType.ServerRoot:
 					return "";
 				case AdsPathType.Sid:
 					{
@@ -1363,7 +1363,7 @@ namespace Daldalio.Adaxes.Directory.Connectors.OnPremise
 				DirectorySearcher searcher = this.BuildSearcher(context)
 					.BaseObjectPath(new AdsPath(fsp.AdsPath.Server, string.Empty))
 					.Scope(ADS_SCOPEENUM.ADS_SCOPE_SUBTREE)
-					.PageSize(fsp.AdsPath.Server.GetServerMaxPageSize())
+					.PageSize(AdsiHelper.GetServerMaxPageSize(fsp.AdsPath.Server))
 					.AddPropertiesToLoad(PrepareRequiredAttributes(attributesToFetch))
 					.Criteria(Criteria.Create("distinguishedName", memberOf, "group"))
 					.Build();

@@ -156,7 +156,7 @@ namespace Daldalio.Adaxes.Directory.Connectors.OnPremise
                 }
                 catch (Exception ex)
                 {
-                    Logger.Log(SystemMessageConstants.LogonToAdaxesServerDomainSidRetrievalErrorMsg, new object[] { username, domainName },
+                    Logger.Log(LogMessagesService.ErrorValidateDomainServiceAccount, new object[] { username, domainName },
                         new LogMessageOptions
                         {
                             Exception = ex
@@ -213,7 +213,7 @@ namespace Daldalio.Adaxes.Directory.Connectors.OnPremise
                         new Sid(WellKnownSidType.AccountEnterpriseAdminsSid, domainSid)
                     };
 
-                    Sid[] groups = membershipHelper.GetParentGroups(username);
+                    IList<Sid> groups = membershipHelper.GetParentGroups(username);
                     foreach (Sid groupSid in groups)
                     {
                         foreach (Sid targetSid in targetGroups)
@@ -229,7 +229,7 @@ namespace Daldalio.Adaxes.Directory.Connectors.OnPremise
                 }
                 catch (Exception ex)
                 {
-                    Logger.Log(SystemMessageConstants.LogonToAdaxesServerAdminCheckErrorMsg, new object[] { username, domainName },
+                    Logger.Log(LogMessagesService.ErrorValidateDomainServiceAccount, new object[] { username, domainName },
                         new LogMessageOptions
                         {
                             Exception = ex
@@ -361,7 +361,7 @@ namespace Daldalio.Adaxes.Directory.Connectors.OnPremise
             {
                 using (ILdapConnection connection
                     = LdapConnectionPool.Instance.GetConnection(directoryIdentifier,
-                    ADS_AUTHENTICATION_ENUM.ADS_AUTHENTICATION_NORMAL, "OnPremiseDomainManager"))
+                    ADS_AUTHENTICATION_ENUM.ADS_SECURE_AUTHENTICATION, "OnPremiseDomainManager"))
                 {
                     DirectoryInfrastructureHelper helper = new DirectoryInfrastructureHelper(connection);
 
