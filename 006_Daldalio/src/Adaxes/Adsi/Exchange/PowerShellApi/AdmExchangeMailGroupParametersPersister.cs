@@ -90,7 +90,7 @@ internal class AdmExchangeMailGroupParametersPersister :
         {
             // Join and depart restrictions are refused below Exchange 2010 SP2, and the whole save
             // stops with NotSupportedException.
-            if (ApiAdapter.ApiVersion < ADM_EXCHANGE_VERSION.ADM_EXCHANGE_2010)
+            if (ApiAdapter.ApiVersion < Interop.Adsi.Exchange.ADM_EXCHANGE_VERSION.ADM_EXCHANGE_2010)
             {
                 throw new NotSupportedException(string.Format(CultureInfo.CurrentCulture,
                     AdsiStrings.ErrorParameterNotSupportedExchange2007Template,
@@ -102,7 +102,7 @@ internal class AdmExchangeMailGroupParametersPersister :
 
         if (mailGroupParameters.MemberDepartRestrictionModificationEnabled)
         {
-            if (ApiAdapter.ApiVersion < ADM_EXCHANGE_VERSION.ADM_EXCHANGE_2010)
+            if (ApiAdapter.ApiVersion < Interop.Adsi.Exchange.ADM_EXCHANGE_VERSION.ADM_EXCHANGE_2010)
             {
                 throw new NotSupportedException(string.Format(CultureInfo.CurrentCulture,
                     AdsiStrings.ErrorParameterNotSupportedExchange2007Template,

@@ -217,7 +217,7 @@ namespace Daldalio.Adaxes.Adsi.Utils.ObjectRequirements
 				: group == null
 					? AzureADGroupType.Unknown
 					: AdsiHelper.GetAttributeValue(
-						group, "adm-AzureGroupType", AzureADGroupType.Unknown, silent: false);
+						group, "adm-AzureGroupType", AzureADGroupType.Unknown, reloadValue: false);
 			// The Exchange and Office365 types limit the results to mailboxes, mail-enabled users,
 			// mail-enabled security groups and room mailboxes.
 			if ((groupType == AzureADGroupType.Distribution)

@@ -259,7 +259,7 @@ namespace Daldalio.Adaxes.Adsi.Exchange.PowerShellApi
 
             var setCasMailboxCmd = new SetCasMailboxCommand();
 
-            foreach (var feature in mailboxParameters.MailboxFeaturesInternal)
+            foreach (AdmExchangeMailboxFeature feature in mailboxParameters.MailboxFeaturesInternal)
             {
                 if (!feature.ContainsModifications)
                 {
@@ -737,13 +737,13 @@ namespace Daldalio.Adaxes.Adsi.Exchange.PowerShellApi
                     var abbProps = (AdmExchangeEnableRetentionHoldParams)retentionHoldFeature.EnableParameters;
                     // Null and DateTime.MinValue both mean no date. On enable, such dates are left
                     // unset, while the parameter path below clears them to null.
-                    if (abbProps.StartDate != null && abbProps.StartDate != DateTime.MinValue)
+                    if (abbProps.StartDate != null && (DateTime)abbProps.StartDate != DateTime.MinValue)
                     {
-                        mailboxPropertySet.StartDateForRetentionHold = abbProps.StartDate.Value;
+                        mailboxPropertySet.StartDateForRetentionHold = (DateTime)abbProps.StartDate;
                     }
-                    if (abbProps.EndDate != null && abbProps.EndDate != DateTime.MinValue)
+                    if (abbProps.EndDate != null && (DateTime)abbProps.EndDate != DateTime.MinValue)
                     {
-                        mailboxPropertySet.EndDateForRetentionHold = abbProps.EndDate.Value;
+                        mailboxPropertySet.EndDateForRetentionHold = (DateTime)abbProps.EndDate;
                     }
                 }
             }
@@ -752,9 +752,9 @@ namespace Daldalio.Adaxes.Adsi.Exchange.PowerShellApi
             {
                 if (retentionHoldFeature.StartDateModificationEnabled)
                 {
-                    if (retentionHoldFeature.StartDate != null && retentionHoldFeature.StartDate != DateTime.MinValue)
+                    if (retentionHoldFeature.StartDate != null && (DateTime)retentionHoldFeature.StartDate != DateTime.MinValue)
                     {
-                        mailboxPropertySet.StartDateForRetentionHold = retentionHoldFeature.StartDate.Value;
+                        mailboxPropertySet.StartDateForRetentionHold = (DateTime)retentionHoldFeature.StartDate;
                     }
                     else
                     {
@@ -763,9 +763,9 @@ namespace Daldalio.Adaxes.Adsi.Exchange.PowerShellApi
                 }
                 if (retentionHoldFeature.EndDateModificationEnabled)
                 {
-                    if (retentionHoldFeature.EndDate != null && retentionHoldFeature.EndDate != DateTime.MinValue)
+                    if (retentionHoldFeature.EndDate != null && (DateTime)retentionHoldFeature.EndDate != DateTime.MinValue)
                     {
-                        mailboxPropertySet.EndDateForRetentionHold = retentionHoldFeature.EndDate.Value;
+                        mailboxPropertySet.EndDateForRetentionHold = (DateTime)retentionHoldFeature.EndDate;
                     }
                     else
                     {
@@ -1001,18 +1001,18 @@ namespace Daldalio.Adaxes.Adsi.Exchange.PowerShellApi
 
             if (autoReplyConfiguration.AutoReplyState == ADM_EXCHANGE_OOFSTATETYPE_ENUM.ADM_EXCHANGE_OOFSTATETYPE_SCHEDULED)
             {
-                if (autoReplyConfiguration.StartTime != null && autoReplyConfiguration.StartTime != DateTime.MinValue)
+                if (autoReplyConfiguration.StartTime != null && (DateTime)autoReplyConfiguration.StartTime != DateTime.MinValue)
                 {
-                    cmd.PropertySet.StartTime = autoReplyConfiguration.StartTime.Value;
+                    cmd.PropertySet.StartTime = (DateTime)autoReplyConfiguration.StartTime;
                 }
                 else
                 {
                     cmd.PropertySet.StartTime = null;
                 }
 
-                if (autoReplyConfiguration.EndTime != null && autoReplyConfiguration.EndTime != DateTime.MinValue)
+                if (autoReplyConfiguration.EndTime != null && (DateTime)autoReplyConfiguration.EndTime != DateTime.MinValue)
                 {
-                    cmd.PropertySet.EndTime = autoReplyConfiguration.EndTime.Value;
+                    cmd.PropertySet.EndTime = (DateTime)autoReplyConfiguration.EndTime;
                 }
                 else
                 {
@@ -1144,7 +1144,7 @@ namespace Daldalio.Adaxes.Adsi.Exchange.PowerShellApi
             // and its CurrentValuesMap is the baseline that decides between Add, Set and Remove
             // below, so the current state must be fetched before any commands are built.
             var permissionsModificationApplier = new CalendarPermissionsModificationApplier(
-                MailboxParametersHelper.GetCalendarPermissions(Operation.PureRecipient, ApiAdapter));
+                MailboxParametersHelper.GetCalendarPermissions(Operation.PureRecipient, ApiAdapter, true));
 
             // combine collections
             var combinedValues = permissionsModificationApplier.ApplyModifications(permissionModifications);
