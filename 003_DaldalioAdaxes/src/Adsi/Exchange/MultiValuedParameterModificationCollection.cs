@@ -1,5 +1,6 @@
 using System;
 using System.Collections.ObjectModel;
+using Daldalio.Adaxes.Interop.Adsi.Cache;
 
 namespace Daldalio.Adaxes.Adsi.Exchange
 {
@@ -37,6 +38,24 @@ namespace Daldalio.Adaxes.Adsi.Exchange
 			foreach (var modification in modifications)
 			{
 				this.Add(modification);
+			}
+		}
+
+		/// <summary>
+		/// Replaces the content of the collection with the given values, each one to be appended
+		/// (with <see cref="OverrideOldValues"/>, the values that replace the old ones).
+		/// </summary>
+		public void Init(T[] values)
+		{
+			this.Clear();
+			if (values == null)
+			{
+				return;
+			}
+
+			foreach (T value in values)
+			{
+				this.Add(new MultiValuedParameterModification<T>(ADS_PROPERTY_OPERATION_ENUM.ADS_PROPERTY_APPEND, value));
 			}
 		}
 

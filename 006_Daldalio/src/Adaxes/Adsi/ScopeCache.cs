@@ -34,7 +34,7 @@ namespace Daldalio.Adaxes.Adsi
 			// time.
 			LastResetTime = DateTime.Now;
 			_domainHighestCommittedUsnMap = ReadAllHighestCommittedUsns();
-			_eventsSubscription = EventBus.EventBus.Instance.Subscribe<ObjectModifiedEvent, ObjectMovedEvent>(OnObjectModified, OnObjectMoved);
+			_eventsSubscription = Daldalio.Adaxes.Utils.EventBus.EventBus.Instance.Subscribe<ObjectModifiedEvent, ObjectMovedEvent>(OnObjectModified, OnObjectMoved);
 			_timer = new Timer(TimerCallback, null, checkHighestCommittedUsnInterval, checkHighestCommittedUsnInterval);
 		}
 
