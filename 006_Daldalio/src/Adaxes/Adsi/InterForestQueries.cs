@@ -256,7 +256,7 @@ namespace Daldalio.Adaxes.Adsi
         /// <param name="requestedAttributes">The object attributes to return from search.</param>
         /// <returns>The list of found objects or empty list.</returns>
         public static IList<AdmSearchResult> FindObjects(
-            Criteria criteria, bool oneObjectExpected, string[] requestedAttributes)
+            Criteria criteria, bool oneObjectExpected, params string[] requestedAttributes)
         {
             return FindObjects(
                 ManagedDomainServices.AllManagedForests,

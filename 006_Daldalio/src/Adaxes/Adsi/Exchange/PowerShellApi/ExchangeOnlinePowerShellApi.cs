@@ -1040,8 +1040,8 @@ namespace Daldalio.Adaxes.Adsi.Exchange.PowerShellApi
 
             if (operation.PureRecipient.DirectoryType == DirectoryType.AzureAD)
             {
-                AzureADManagedDomain managedDomain = (AzureADManagedDomain)ManagedDomainServices.GetManagedDomainFor(operation.PureRecipient);
-                if (!managedDomain.OnPremiseSyncEnabled)
+                AzureADManagedDomain recipientDomain = (AzureADManagedDomain)ManagedDomainServices.GetManagedDomainFor(operation.PureRecipient);
+                if (!recipientDomain.OnPremiseSyncEnabled)
                 {
                     return false;
                 }
@@ -1936,7 +1936,7 @@ namespace Daldalio.Adaxes.Adsi.Exchange.PowerShellApi
 
                     public override void EnsurePropertiesExist(IDirectorySchema schema)
                     {
-                        IDirectoryAttributeType exchAttributeType = schema.TryGetAttributeType(this.ldapPropertyName);
+                        var exchAttributeType = schema.TryGetAttributeType(this.ldapPropertyName);
                         if (exchAttributeType == null)
                         {
                             throw new UnwillingToPerformException(
@@ -2241,8 +2241,8 @@ namespace Daldalio.Adaxes.Adsi.Exchange.PowerShellApi
 
                     public override void EnsurePropertiesExist(IDirectorySchema schema)
                     {
-                        IDirectoryAttributeType exchAttributeType = schema.TryGetAttributeType(usersLdapPropertyName);
-                        IDirectoryAttributeType exchAttributeType2 = schema.TryGetAttributeType(groupsLdapPropertyName);
+                        var exchAttributeType = schema.TryGetAttributeType(usersLdapPropertyName);
+                        var exchAttributeType2 = schema.TryGetAttributeType(groupsLdapPropertyName);
                         if (exchAttributeType == null || exchAttributeType2 == null)
                         {
                             throw new UnwillingToPerformException(
@@ -2536,7 +2536,7 @@ namespace Daldalio.Adaxes.Adsi.Exchange.PowerShellApi
                         ExchangeRecipientInfo recipientInfo = recipient.GetRecipientInfo(GetExchangeRecipientInfoOptions.FastResult);
 
                         // throw 'not recipient' exception if the target is not a recipient
-                        if (recipientInfo == null || recipientInfo.RecipientType == ADM_EXCHAGE_RECIPIENTTYPE_ENUM.ADM_EXCHAGE_RECIPIENTTYPE_NONE)
+                        if (recipientInfo == null || recipientInfo.RecipientType == ExchangeRecipientType.None)
                         {
                             throw new NotExchangeRecipientException(
                                 string.Format(

@@ -685,7 +685,7 @@ namespace Daldalio.Adaxes.Adsi.Exchange.PowerShellApi
 		{
 			// On premises the organization must hold a server of this API's version; any other
 			// location is served only by the online API version.
-			if (operation.ExchangeOrganization.Location == ExchangeOrganizationLocation.OnPremise)
+			if (operation.ExchangeOrganization.Location == ExchangeLocation.OnPremise)
 			{
 				if (!((OnPremiseExchangeOrganization)operation.ExchangeOrganization)
 						.ContainsServerOfVersion(ExchangeVersion))

@@ -696,7 +696,7 @@ namespace Daldalio.Adaxes.Adsi.Exchange.PowerShellApi
                 // is empty, no reference is set.
                 if (!string.IsNullOrEmpty(psrResultItem.DevicePolicyApplied))
                 {
-                    IAdmObjectReference admRef = new AdmExchangeConfigurationObjectReference(
+                    var admRef = new AdmExchangeConfigurationObjectReference(
                         ExchangeConfigurationObjectReferenceType.BelriLorMailboxPolicy
                     );
 
@@ -1152,7 +1152,7 @@ namespace Daldalio.Adaxes.Adsi.Exchange.PowerShellApi
             int cancelDayWindow = 1825;
             if (operation.EndTime != null)
             {
-                int queryWindowInDays = Actions.CancelMeetingsAction.CalculateQueryWindowInDays(cmd.QueryStartTime, operation.EndTime.Value);
+                int queryWindowInDays = CommandPipeline.Actions.CancelMeetingsAction.CalculateQueryWindowInDays(cmd.QueryStartTime, operation.EndTime.Value);
                 // A range shorter than one window is covered by a single call, and no background
                 // task is created.
                 if (queryWindowInDays < cancelDayWindow)
