@@ -43,7 +43,7 @@ namespace Daldalio.Adaxes.Adsi.Exchange.Operations
 
             if (unlinkTarget != null)
             {
-                long enumValue = AdmExchangeHelper.GetLargeIntegerValue(unlinkTarget, ADSI_RECIPIENT_PROPERTIES.msExchRemoteRecipientType);
+                long enumValue = AdmExchangeHelper.GetLargeIntegerValue(unlinkTarget, Ldap.AttributeNames.MsExchRemoteRecipientType);
 
                 // Only recipients already flagged as unlinked are changed here; for any other
                 // state the stored value stays as it is.
@@ -66,7 +66,7 @@ namespace Daldalio.Adaxes.Adsi.Exchange.Operations
                     if ((!hasUserProxyFlag) || (!hasMailboxFlag))
                     {
                         AdsLargeInteger lintValue = new AdsLargeInteger(enumValue);
-                        unlinkTarget.Put(ADSI_RECIPIENT_PROPERTIES.msExchRemoteRecipientType, lintValue);
+                        unlinkTarget.Put(Ldap.AttributeNames.MsExchRemoteRecipientType, lintValue);
                         // These flags are saved before base.Execute runs the conversion itself.
                         unlinkTarget.SetInfo();
                     }

@@ -56,10 +56,10 @@ namespace Daldalio.Adaxes.Adsi.Exchange.PowerShellApi
 		{
 			// Moderation bypass lists and moderation notification options are rejected only when
 			// both the mail flow settings and the moderation block are marked for modification.
-			if (Operation.MailParameters.MailFlowSettings.IsModificationEnabled)
+			if (((IExchangeParametersContainer)Operation.MailParameters.MailFlowSettings).IsModificationEnabled)
 			{
 				IAdmExchangeMessageModeration messageModeration = Operation.MailParameters.MailFlowSettings.MessageModeration;
-				if (messageModeration.IsModificationEnabled)
+				if (((IExchangeParametersContainer)messageModeration).IsModificationEnabled)
 				{
 					if (messageModeration.BypassModerationFromModificationEnabled)
 					{

@@ -23,7 +23,7 @@ namespace Daldalio.Adaxes.Adsi.Exchange.PowerShellApi
 				return ExchangeOnlineRecipientSyncStatus.NotReplicated;
 			}
 
-			var stampingProperties = new Directory.Connectors.OnPremise.M365StampingProperties(
+			var stampingProperties = new Directory.Connectors.M365StampingProperties(
 				admObj);
 			// Restamping happens when the tenant changed or no cloud object id is known yet, then
 			// the properties are reread so the check below sees the new values.
@@ -35,7 +35,7 @@ namespace Daldalio.Adaxes.Adsi.Exchange.PowerShellApi
 					tenant,
 					StampExchangeOnlinePropertiesOptions.None);
 
-				stampingProperties = new Directory.Connectors.OnPremise.M365StampingProperties(
+				stampingProperties = new Directory.Connectors.M365StampingProperties(
 					admObj);
 			}
 
