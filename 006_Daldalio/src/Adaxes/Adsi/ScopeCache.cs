@@ -164,7 +164,7 @@ namespace Daldalio.Adaxes.Adsi
 				// Errors are logged and not thrown, because an exception on a timer thread would
 				// otherwise go unhandled.
 				Logger.Log(
-					LogMessageId.ScopeAffectedObjectCacheGetCurHighestCommittedUsnsError,
+					LogMessagesService.UnhandledExceptionId,
 					_clientName,
 					new LogMessageOptions
 					{

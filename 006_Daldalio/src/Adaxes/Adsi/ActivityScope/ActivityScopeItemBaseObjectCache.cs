@@ -124,7 +124,7 @@ namespace Daldalio.Adaxes.Adsi.ActivityScope
 			}
 			catch (Exception ex)
 			{
-				Logger.Log(LogMessage.ComponentOperationFailed, this.clientName,
+				Logger.Log(LogMessagesService.UnhandledExceptionId, this.clientName,
 					new LogMessageOptions()
 					{
 						Exception = ex

@@ -98,7 +98,7 @@ namespace Daldalio.Adaxes.Adsi.RuleBasedGroups
             }
             catch (Exception e)
             {
-                Logger.Log(ClassicLoggingCode.SystemError, new LogMessageOptions { Exception = e }, null);
+                Logger.Log(LogMessagesService.UnhandledExceptionId, new LogMessageOptions { Exception = e });
             }
         }
 

@@ -259,7 +259,7 @@ namespace Daldalio.Adaxes.Adsi.RuleBasedGroups
             }
             catch (Exception exception)
             {
-                Logger.Log(AuditLoggingCode.SystemError, exception.Message, 
+                Logger.Log(LogMessagesService.UnhandledExceptionId, exception.Message, 
                    new LogMessageOptions { Exception = exception });
             }
         }

@@ -213,7 +213,7 @@ internal class MaintainM365ExchangePropertiesTaskManagerClient : TaskManagerClie
                     }
                     catch (COMException e)
                     {
-                        Logger.Log(LogID.ScheduleStampExchangePropertiesError,
+                        Logger.Log(LogMessagesService.ErrorSaveTask,
                             typeof(StampM365ExchangePropertiesTaskManagerClient).FullName,
                             new LogMessageOptions { Exception = e });
                     }
@@ -254,18 +254,18 @@ internal class MaintainM365ExchangePropertiesTaskManagerClient : TaskManagerClie
                 // per-object loop.
                 searchResults = result.FetchAll();
             }
-            Logger.Log(LogID.ScheduleStampExchangePropertiesTask, tenant.Name, searchResults.Length);
+            Logger.Log(LogMessagesService.ExchangeStampTaskStarted, tenant.Name, searchResults.Length);
             int i;
             for (i = 0; i < searchResults.Length; i++)
             {
                 if (Aborted)
                 {
-                    Logger.Log(LogID.ExchangeStampingStopped, tenant.Name, i);
+                    Logger.Log(LogMessagesService.ExchangeStampTaskAborted, tenant.Name, i);
                     return;
                 }
 
                 var searchResult = searchResults[i];
-                if (searchResult.GetValue<int>("adm-DirectoryType") != (int)AdmDirectoryType.Exchange)
+                if (searchResult.GetValue<int>("adm-DirectoryType") != (int)Directory.DirectoryType.OnPremise)
                 {
                     // The 400 ms wait between objects spaces out calls, so 1,000 objects take at
                     // least about 6.7 minutes.
@@ -276,7 +276,7 @@ internal class MaintainM365ExchangePropertiesTaskManagerClient : TaskManagerClie
                     StampProperties(stamper, adminObject, tenant);
                 }
             }
-            Logger.Log(LogID.ScheduleStampExchangePropertiesTaskCompleted, tenant.Name, i);
+            Logger.Log(LogMessagesService.ExchangeStampTaskFinished, tenant.Name, i);
         }
 
         public override DateTime CalculateNextExecutionTime()
@@ -308,7 +308,7 @@ internal class MaintainM365ExchangePropertiesTaskManagerClient : TaskManagerClie
             catch (Exception e)
             {
                 var adsObject = (IADs)targetObject;
-                Logger.Log(LogID.ExchangeStampingError, ObjectNameHelper.GetObjectNameForErrorMessage(adsObject),
+                Logger.Log(LogMessagesService.ErrorStampExchangeOnlineProperties, ObjectNameHelper.GetObjectNameForErrorMessage(adsObject),
                     new LogMessageOptions { Exception = e });
             }
         }
