@@ -228,7 +228,7 @@ namespace Daldalio.Adaxes.Adsi.Exchange.PowerShellApi
                 // When the override reports failure, turning the policy off is silently skipped,
                 // while turning it on raises an error using the override's message or a default
                 // one.
-                if (Operation.RecipientVersion == ApiVersion.VER_0009100)
+                if (Operation.RecipientVersion == ADM_EXCHANGE_VERSION.ADM_EXCHANGE_ONLINE)
                 {
                     if (!TrySaveEmailAddressPolicyEnabledForM365(Operation.MailParameters.EmailAddressPolicyEnabled,
                             out var customError))
@@ -412,7 +412,7 @@ namespace Daldalio.Adaxes.Adsi.Exchange.PowerShellApi
                     // For a unified group, the current entries are read and removed explicitly; if
                     // there is not exactly one result or it holds no entries, the empty list is
                     // sent. For other recipients, both legacy properties are set to empty instead.
-                    if (converted.IsNullOrEmpty() && apiAdapter.ApiVersion == ApiVersion.VER_0009100)
+                    if (converted.IsNullOrEmpty() && apiAdapter.ApiVersion == ADM_EXCHANGE_VERSION.ADM_EXCHANGE_ONLINE)
                     {
                         if (propertySet is UnifiedGroupPropertySet)
                         {
