@@ -15,7 +15,7 @@ namespace Daldalio.Adaxes.Adsi.Search
         private readonly IList<object> objectGuids;
         private readonly AdsPath baseObjectPath;
 
-        public ObjectGuidSearchResultSource(IList<object> objectGuids, bool searchInBackend, AdsPath baseObjectPath, ClientContext clientContext)
+        public ObjectGuidSearchResultSource(IList<object> objectGuids, bool searchInBackend, AdsPath baseObjectPath = null, ClientContext clientContext = null)
             : base(searchInBackend, clientContext)
         {
             this.objectGuids = objectGuids;

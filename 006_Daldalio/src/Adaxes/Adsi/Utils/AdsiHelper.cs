@@ -235,7 +235,7 @@ namespace Daldalio.Adaxes.Adsi.Utils
       /// </summary>
       /// <param name="obj">An object that implements the <see cref="IADs"/> interface.</param>
       /// <returns>The object class name.</returns>
-      public static string GetObjectClassName(IADs obj)
+      public static string GetObjectClassName(this IADs obj)
       {
          ExceptionHelper.ThrowIfNull(obj, "obj");
 
@@ -361,7 +361,7 @@ namespace Daldalio.Adaxes.Adsi.Utils
       /// <returns>
       /// <b>true</b> if the object under the reference is still exists, otherwise <b>false</b>.
       /// </returns>
-      public static bool IsAlive(IADs obj)
+      public static bool IsAlive(this IADs obj)
       {
          if (obj == null)
          {
