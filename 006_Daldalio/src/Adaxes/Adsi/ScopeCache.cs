@@ -56,7 +56,7 @@ namespace Daldalio.Adaxes.Adsi
 			{
 				// Stored as a file-time long so it can be read and written atomically from the
 				// timer and event threads; 0 means never set.
-				var lastResetTimestamp = Interlocked.Read(in _lastResetTimestamp);
+				var lastResetTimestamp = Interlocked.Read(ref _lastResetTimestamp);
 
 				if (lastResetTimestamp == 0) 
 				{

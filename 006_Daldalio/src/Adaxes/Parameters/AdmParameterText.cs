@@ -389,7 +389,11 @@ namespace Daldalio.Adaxes.Parameters
 
 			// Check binary
 			if (value.StartsWith("0b", StringComparison.OrdinalIgnoreCase) &&
+#if NET
 				int.TryParse(value.AsSpan("0b".Length), System.Globalization.NumberStyles.BinaryNumber, System.Globalization.CultureInfo.CurrentCulture, out i))
+#else
+				value.Substring("0b".Length).Trim(' ', '\t', '\n', '\v', '\f', '\r') is { Length: > 0 and <= 32 } binary && binary.All(c => c == '0' || c == '1'))
+#endif
 			{
 				return true;
 			}

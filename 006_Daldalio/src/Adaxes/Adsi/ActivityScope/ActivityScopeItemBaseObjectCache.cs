@@ -230,7 +230,7 @@ namespace Daldalio.Adaxes.Adsi.ActivityScope
 			{
 				get
 				{
-					return DateTime.FromFileTime(Interlocked.Read(in this.lastAccessTime));
+					return DateTime.FromFileTime(Interlocked.Read(ref this.lastAccessTime));
 				}
 				private set
 				{

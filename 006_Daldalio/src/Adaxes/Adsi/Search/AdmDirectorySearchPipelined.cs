@@ -503,7 +503,7 @@ namespace Daldalio.Adaxes.Adsi.Search
 			// without a filter.
 			this.searcher.SearchParameters.Criteria = criteriaArg as Daldalio.Adaxes.Directory.Criteria.Criteria;
 
-			return this.ExecuteSearch(propertiesToLoadArg);
+			return (long)this.ExecuteSearch(propertiesToLoadArg);
 		}
 
 		public int GetNextPage(long searchHandleArg, out IAdmSearchResult[] searchResultArgs)
