@@ -8,6 +8,7 @@ namespace Daldalio.Adaxes.Models.Directory
     public class DirectoryMailboxDto : DirectoryPersonDto
     {
         public DirectoryAccountStatusDto AccountStatus { get; set; }
+        public DirectoryPasswordStatusDto PasswordStatus { get; set; }
 
         public DirectoryMailboxDto(string objectType, DirectoryObjectTypeCode objectTypeCode)
             : base(objectType, objectTypeCode) { }
