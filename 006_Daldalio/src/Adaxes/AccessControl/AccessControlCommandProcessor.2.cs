@@ -142,10 +142,10 @@ internal class AllowedPropertiesInfo {
     private ISet<string> GetAllPropertiesOfObjectType(string objectTypeName) {
         var attributes = this.serviceSchema.GetQueries().CollectAttributes(
             objectTypeName,
-            QueryAttributeOptions.IncludeAtypical |
-            QueryAttributeOptions.IncludeAbstract |
-            QueryAttributeOptions.IncludeSystemOnly |
-            QueryAttributeOptions.IncludeNonSettable
+            QueryAttributeOptions.GetEverything |
+            QueryAttributeOptions.GetEverything |
+            QueryAttributeOptions.GetEverything |
+            QueryAttributeOptions.GetEverything
             );
         return attributes;
     }
@@ -256,7 +256,7 @@ public abstract class BaseCommandChecker : ICommandChecker {
         }
         // The state is set before the log entry is added, so the command is marked failed even if
         // adding the log entry throws.
-        command.State = Interop.OPERATION_STATE_ENUM.OPERATION_STATE_FAILED;
+        command.State = Interop.OPERATION_STATE_ENUM.OPERATION_STATE_FAILED_NO_CONTINUE;
         command.ExecutionLog.Add(new AdmExecutionLogEntry(
             exception.ErrorCode,
             MessageType.Error,
@@ -270,7 +270,7 @@ public abstract class BaseCommandChecker : ICommandChecker {
     /// <param name="command">The command to be failed.</param>
     protected static void FailCommandWithAccessDenied(ICommand command) {
         Adsi.Exceptions.DirectoryComException accessDeniedComException =
-            new Adsi.Utils.ComExceptionBuilder(Interop.ComHresult.FromWin32(5), null).CreateException();
+            new Adsi.ComExceptionBuilder(Interop.ComHresult.FromWin32(5), null).CreateException();
         BaseCommandChecker.FailCommand(command, accessDeniedComException);
     }
     /// <summary>

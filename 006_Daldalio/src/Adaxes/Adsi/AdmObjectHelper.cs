@@ -115,7 +115,7 @@ internal static class AdmObjectHelper
         {
             // The GUID bytes are returned as lowercase hex in their stored byte order.
             byte[] bytes = (byte[])((IADs)obj).Get("objectGuid");
-            return bytes.ToHexString().ToLowerInvariant();
+            return Transform.ToHexString(bytes).ToLowerInvariant();
         }
         catch (COMException e)
         {
@@ -413,7 +413,7 @@ internal static class AdmObjectHelper
             }
 
             // Convert the property entry for cross-dir copy
-            if (targetType != sourceType && targetType != DirectoryType.Unknown && sourceType != DirectoryType.Unknown)
+            if (targetType != sourceType && targetType != DirectoryType.None && sourceType != DirectoryType.None)
             {
                 switch (targetType)
                 {
@@ -427,7 +427,7 @@ internal static class AdmObjectHelper
             }
 
             // Copy attribute only if it's allowed for the object class
-            if (!schemaQueries.IsInAttributes(((IADs)obj).Class, entry.Name, QueryAttributeOptions.All))
+            if (!schemaQueries.IsInAttributes(((IADs)obj).Class, entry.Name, QueryAttributeOptions.GetEverything))
             {
                 continue;
             }
@@ -601,7 +601,7 @@ internal static class AdmObjectHelper
     {
         // Membership settings are copied only for dynamic groups; other groups keep the target's
         // defaults.
-        if (sourceGroup.MembershipType == ADM_GROUPMEMBERSHIPTYPE_ENUM.ADM_GROUPMEMBERSHIPTYPE_DYNAMIC)
+        if (sourceGroup.MembershipType == ADM_GROUPMEMBERSHIPTYPE_ENUM.ADM_GROUPMEMBERSHIPTYPE_RULEBASED)
         {
             //  Load extending attributes
             ((IADsGroup)sourceGroup).GetInfoEx(
@@ -639,7 +639,7 @@ internal static class AdmObjectHelper
             // An object with no number raises "property not found", and the message uses the
             // attribute's display name for the object's class.
             throw new DirectoryComException(
-                string.Format(CultureInfo.CurrentCulture, AdsiStrings.ErrorMobileNotSpecifiedForObjectTemplate, mobileNumberName.GetDisplayName(((IADs)obj).Class, (IAdmServiceContext)ServiceContext.Instance)),
+                string.Format(CultureInfo.CurrentCulture, AdsiStrings.ErrorMobileNotSpecifiedForObjectTemplate, PropertyNameHelper.GetDisplayName(mobileNumberName, ((IADs)obj).Class, (IAdmServiceContext)ServiceContext.Instance)),
                 ComHresult.FromWin32(ComHresult.E_ADS_PROPERTY_NOT_FOUND));
         }
 

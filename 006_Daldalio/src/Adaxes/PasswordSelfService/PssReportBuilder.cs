@@ -188,7 +188,7 @@ namespace Daldalio.Adaxes.PasswordSelfService
                     // A user is added only once per objectGuid, and only when the path is a user
                     // path. Results without a GUID, duplicates and non-user objects get no record.
                     if (objectGuid != null && !result.ContainsKey(objectGuid.Value) &&
-                        searchResult.AdsPath.PathType == AdsPathType.User)
+                        searchResult.AdsPath.PathType == AdsPathType.DN)
                     {
                         var builder = new EnrollmentReportRecordBuilder(searchResult)
                         {
@@ -263,7 +263,7 @@ namespace Daldalio.Adaxes.PasswordSelfService
                         // policy, and that policy reports no outstanding not-enrolled
                         // verifications. Otherwise the user stays not enrolled here, though the
                         // effective policy may still enroll it later.
-                        if (whenEnrolled != null && policy != null && policy.GetNotEnrolledVerifications(builder.SearchResult, extendingObjResult) == ADM_PSSNOTENROLLEDVERIF_ENUM.ADM_PSSNOTENROLLEDVERIF_NONE)
+                        if (whenEnrolled != null && policy != null && policy.GetNotEnrolledVerifications(builder.SearchResult, extendingObjResult) == PssVerificationTypes.None)
                         {
                             builder.UserInfo.Enrolled = true;
                             // Enrollment times are normalised to UTC, matching the report's
@@ -371,7 +371,7 @@ namespace Daldalio.Adaxes.PasswordSelfService
                                 // EventDate is not set on this path, so such records carry no
                                 // enrollment date.
                                 if (!builder.UserInfo.Enrolled &&
-                                    policy.GetNotEnrolledVerifications(builder.SearchResult, builder.ExtendingSearchResult) == ADM_PSSNOTENROLLEDVERIF_ENUM.ADM_PSSNOTENROLLEDVERIF_NONE)
+                                    policy.GetNotEnrolledVerifications(builder.SearchResult, builder.ExtendingSearchResult) == PssVerificationTypes.None)
                                 {
                                     // The user passes all enrollment verifications of the effective policy.
                                     builder.UserInfo.Enrolled = true;
@@ -545,7 +545,7 @@ namespace Daldalio.Adaxes.PasswordSelfService
                 }
 
                 // Objects that are not users get null, and callers then add no record for them.
-                if (directoryObjResult.AdsPath.PathType != AdsPathType.User)
+                if (directoryObjResult.AdsPath.PathType != AdsPathType.DN)
                 {
                     return null;
                 }
@@ -643,7 +643,7 @@ namespace Daldalio.Adaxes.PasswordSelfService
                         catch (System.Exception ex)
                         {
                             string name = ObjectNameHelper.GetObjectName(directoryObjResult.AdsPath,
-                                ObjectNameFormattingOptions.ShortFormat);
+                                ObjectNameFormattingOptions.None);
                             Logger.Log(1407, new object[] { name, ex.Message },
                                 new LogMessageOptions { Exception = ex }, sender: null);
                         }

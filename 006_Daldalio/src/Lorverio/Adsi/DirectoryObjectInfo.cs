@@ -43,8 +43,8 @@ namespace Daldalio.Adaxes.Adsi
 						if (Daldalio.Adaxes.Adsi.DirectoryObjectInfo.partitions == null)
 						{
 							Daldalio.Adaxes.Adsi.DirectoryObjectInfo.partitions = Daldalio.Adaxes.Adsi.DirectoryObjectInfo.GetPartitions();
-							ManagedDomain.Registration += Daldalio.Adaxes.Adsi.DirectoryObjectInfo.ManagedDomain_Registration;
-							ManagedDomain.StatusChanged += Daldalio.Adaxes.Adsi.DirectoryObjectInfo.ManagedDomain_StatusChanged;
+							ManagedDomainServices.Registration += Daldalio.Adaxes.Adsi.DirectoryObjectInfo.ManagedDomain_Registration;
+							ManagedDomainServices.StatusChanged += Daldalio.Adaxes.Adsi.DirectoryObjectInfo.ManagedDomain_StatusChanged;
 							Daldalio.Adaxes.Adsi.DirectoryObjectInfo.refreshPartitionsTimer = new System.Timers.Timer(Daldalio.Adaxes.Adsi.DirectoryObjectInfo.refreshTimeout.TotalMilliseconds);
 							Daldalio.Adaxes.Adsi.DirectoryObjectInfo.refreshPartitionsTimer.Elapsed += Daldalio.Adaxes.Adsi.DirectoryObjectInfo.RefreshPartitionsTimer_Elapsed;
 							// AutoReset is off and the Elapsed handler turns the timer back on
@@ -88,7 +88,7 @@ namespace Daldalio.Adaxes.Adsi
 			AdsPath path;
 			// Only DN, domain and file paths are used as they are; any other path form is first
 			// resolved to an object path.
-			if (objectPath.PathType != AdsPathType.DN && objectPath.PathType != AdsPathType.ADS_PATH_DOMAIN && objectPath.PathType != AdsPathType.ADS_PATH_FILE)
+			if (objectPath.PathType != AdsPathType.DN && objectPath.PathType != AdsPathType.ServerRoot && objectPath.PathType != AdsPathType.NamespaceRoot)
 			{
 				path = Daldalio.Adaxes.Adsi.AdmObjectLocator.Locate(objectPath, null, false, null).AdsPath;
 			}
@@ -101,7 +101,7 @@ namespace Daldalio.Adaxes.Adsi
 				return Daldalio.Adaxes.Adsi.DirectoryObjectInfo.GetObjectDomain(new Daldalio.Adaxes.Ldap.DN(path.DN));
 			}
 			NtdsServerInfo serverInfo = ServerInfoFactory.GetServerInfo(path.Server);
-			if (serverInfo.RootDse.ServerKind == NtdsServerKind.Domain)
+			if (serverInfo.RootDse.ServerKind == NtdsServerKind.ActiveDirectory)
 			{
 				return serverInfo.RootDse.DomainName;
 			}
@@ -267,7 +267,7 @@ namespace Daldalio.Adaxes.Adsi
 					Daldalio.Adaxes.Adsi.DirectoryObjectInfo.AddDirectoryPartition(dictionary, directoryPartition);
 				}
 			}
-			foreach (Daldalio.Adaxes.Directory.Configuration.ManagedForest current in Daldalio.Adaxes.Directory.Configuration.ManagedDomainServices.RegisteredForests)
+			foreach (Daldalio.Adaxes.Directory.Configuration.ManagedForest current in Daldalio.Adaxes.Directory.Configuration.ManagedDomainServices.AllManagedForests)
 			{
 				System.Collections.Generic.List<string> list = new System.Collections.Generic.List<string>();
 				Daldalio.Adaxes.Adsi.DirectoryObjectInfo.DirectoryPartition configurationPartition = null;
@@ -276,7 +276,7 @@ namespace Daldalio.Adaxes.Adsi
 				{
 					// Unknown domains are skipped, and so are inactive ones that have no default
 					// naming context to build a DN from.
-					if (current2.Status != Daldalio.Adaxes.Directory.Configuration.ManagedDomainStatus.Unknown && (current2.Status != Daldalio.Adaxes.Directory.Configuration.ManagedDomainStatus.Inactive || current2.DefaultNamingContext != null))
+					if (current2.Status != Daldalio.Adaxes.Directory.Configuration.ManagedDomainStatus.WaitingForInitialization && (current2.Status != Daldalio.Adaxes.Directory.Configuration.ManagedDomainStatus.Inactive || current2.DefaultNamingContext != null))
 					{
 						try
 						{

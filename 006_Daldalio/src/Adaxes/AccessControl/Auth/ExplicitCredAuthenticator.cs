@@ -458,11 +458,11 @@ namespace Daldalio.Adaxes.AccessControl.Auth
                 {
                     // Username resolution errors are mapped to LogonFailureException so callers
                     // see one exception type for sign-in failures.
-                    throw new LogonFailureException(LogonFailureReason.AmbiguousUsername);
+                    throw new LogonFailureException(LogonFailureReason.UsernameIsAmbiguous);
                 }
                 catch (InvalidUsernameException)
                 {
-                    throw new LogonFailureException(LogonFailureReason.InvalidUsername);
+                    throw new LogonFailureException(LogonFailureReason.InvalidCredentials);
                 }
 
                 try
@@ -493,11 +493,11 @@ namespace Daldalio.Adaxes.AccessControl.Auth
                         if (verifier.Username.Domain == null)
                         {
                             // Only domain-based accounts are supported for the password expiration scenario
-                            throw new LogonFailureException(LogonFailureReason.InvalidUsernameOrPassword, e.Message);
+                            throw new LogonFailureException(LogonFailureReason.InvalidCredentials, e.Message);
                         }
                         AuthenticationChangePasswordReason changePasswordReason = e.Reason == LogonFailureReason.PasswordExpired
                             ? AuthenticationChangePasswordReason.Expired
-                            : AuthenticationChangePasswordReason.MustChange;
+                            : AuthenticationChangePasswordReason.MustBeChanged;
                         currentBehavior = new CredentialsAuthenticatorBehavior(
                             this,
                             verifier,
@@ -671,7 +671,7 @@ namespace Daldalio.Adaxes.AccessControl.Auth
             // other kind only provides the username for a fresh credential sign-in.
             foreach (KeyValuePair<string, AuthTicketApplicationInfo> appInfo in ticketInfo.Applications)
             {
-                if (appInfo.Value.AuthType == AuthenticationType.CredentialBased)
+                if (appInfo.Value.AuthType == AuthenticationType.Credentials)
                 {
                     ticketSignsInDirectly = true;
                     CredentialsAuthTicketApplicationInfo credAppInfo = (CredentialsAuthTicketApplicationInfo)appInfo.Value;
@@ -689,7 +689,7 @@ namespace Daldalio.Adaxes.AccessControl.Auth
                         }
                     }
                 }
-                else if (appInfo.Value.AuthType == AuthenticationType.TicketBased)
+                else if (appInfo.Value.AuthType == AuthenticationType.Windows)
                 {
                     ticketSignsInDirectly = true;
                 }
@@ -836,7 +836,7 @@ namespace Daldalio.Adaxes.AccessControl.Auth
             AdmSearchResult searchResult = username.GetProperties("objectClass", "objectGuid");
             if (searchResult == null)
             {
-                throw new ComExceptionBuilder(ComHresult.FromWin32(Constants.ERROR_DS_NO_SUCH_OBJECT)).CreateException();
+                throw new ComExceptionBuilder(ComHresult.FromWin32(Win32ErrorCode.ERROR_DS_NO_SUCH_OBJECT)).CreateException();
             }
             return AdmObjectBinder.BindToObject(searchResult);
         }

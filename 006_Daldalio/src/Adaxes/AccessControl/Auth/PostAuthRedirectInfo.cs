@@ -81,7 +81,7 @@ namespace Daldalio.Adaxes.AccessControl.Auth
             switch(this.configSettings.SelectionType)
             {
                 case WebInterfaceRedirectionType.Manual: return GetStateForManualSelect(this.configSettings.ManualSelection);
-                case WebInterfaceRedirectionType.Auto: return GetStateForAutoSelect(this.configSettings.AutoSelection);
+                case WebInterfaceRedirectionType.Automatic: return GetStateForAutoSelect(this.configSettings.AutoSelection);
                 default: throw new NotSupportedException();
             }
         }
@@ -95,9 +95,9 @@ namespace Daldalio.Adaxes.AccessControl.Auth
                 // AllowedOnly and DeniedOnly only build their ID filter and then share the
                 // AllAvailable path; AllAvailable leaves both filters null, which disables ID
                 // filtering.
-                case AvailableWebInterfacesMode.AllowedOnly: allowedOnly = CreateConfigurationIdsSet(setting.AllowedOnly); goto case AvailableWebInterfacesMode.AllAvailable;
-                case AvailableWebInterfacesMode.DeniedOnly: denied = CreateConfigurationIdsSet(setting.DeniedOnly); goto case AvailableWebInterfacesMode.AllAvailable;
-                case AvailableWebInterfacesMode.AllAvailable:
+                case AvailableWebInterfacesMode.AllowSpecific: allowedOnly = CreateConfigurationIdsSet(setting.AllowedOnly); goto case AvailableWebInterfacesMode.All;
+                case AvailableWebInterfacesMode.DenySpecific: denied = CreateConfigurationIdsSet(setting.DeniedOnly); goto case AvailableWebInterfacesMode.All;
+                case AvailableWebInterfacesMode.All:
                 {
                     var container = WebUIConfigurationHelper.GetConfigurationContainer();
                     string defaultWebInterface = null;
@@ -150,19 +150,19 @@ namespace Daldalio.Adaxes.AccessControl.Auth
         private PostAuthRedirectInfoState GetStateForAutoSelect(WebInterfaceSelectionSettingsAuto settings)
         {
             var container = WebUIConfigurationHelper.GetConfigurationContainer();
-            if (settings.AutoSelectionType == AutoRedirectionType.DefaultIfAvailable)
+            if (settings.AutoSelectionType == AutoRedirectionType.FirstAllowed)
             {
                 // Takes the first interface in priority order that is enabled, sign-in permitted
                 // and allowed for the app host; if none qualifies, the state carries an empty list
                 // rather than an error.
                 return PostAuthRedirectInfoState.CreateAutoRedirect(GetAllowedWebInterfaces(container, null, null).FirstOrDefault());
             }
-            else if (settings.AutoSelectionType == AutoRedirectionType.SpecificByCondition)
+            else if (settings.AutoSelectionType == AutoRedirectionType.Rules)
             {
                 // Rules are tried in order and the first one whose conditions pass and whose
                 // interface is reachable wins; a matching rule whose interface fails sign-in or
                 // host checks falls through to the next rule.
-                foreach (var rule in settings.Rules)
+                foreach (WebInterfaceSelectionRule rule in settings.Rules)
                 {
                     if (!TestConditions(rule.LogicalOperator, rule.Conditions))
                     {
@@ -197,9 +197,9 @@ namespace Daldalio.Adaxes.AccessControl.Auth
                 // Reached only when no rule produced a redirect, including when Rules is empty.
                 switch (settings.WhenAutoSelectionFails)
                 {
-                    case RedirectionFallbackType.DefaultIfAvailable:
+                    case RedirectionFallbackType.FirstAllowed:
                         return PostAuthRedirectInfoState.CreateAutoRedirect(GetAllowedWebInterfaces(container, null, null).FirstOrDefault());
-                    case RedirectionFallbackType.ShowList:
+                    case RedirectionFallbackType.Manual:
                         return new PostAuthRedirectInfoState() { AllowedWebInterfaces = GetAllowedWebInterfaces(container, null, null).ToArray() };
                     case RedirectionFallbackType.Error:
                         return PostAuthRedirectInfoState.CreateError(settings.AutoSelectionErrorMessage);
@@ -234,14 +234,14 @@ namespace Daldalio.Adaxes.AccessControl.Auth
                 if(condition.IsConditionMet(accessToken))
                 {
                     hasConditionMet = true;
-                    if(logicalOperator == ADM_LOGICALOPERATION_ENUM.ADM_OR)
+                    if(logicalOperator == ADM_LOGICALOPERATION_ENUM.ADM_LOGICALOPERATION_OR)
                     {
                         return true;//make no sense to check if only one condition
                     }
                 }
                 else
                 {
-                    if(logicalOperator == ADM_LOGICALOPERATION_ENUM.ADM_AND)
+                    if(logicalOperator == ADM_LOGICALOPERATION_ENUM.ADM_LOGICALOPERATION_AND)
                     {
                         return false; //one failed - whole check failed
                     }

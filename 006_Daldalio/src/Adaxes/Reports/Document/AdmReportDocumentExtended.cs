@@ -190,7 +190,7 @@ namespace Daldalio.Adaxes.Reports.Document
 
 			// Content is a flag set; result rows are written only when the result flag is
 			// included.
-			if ((this.Content & ADM_REPORTDOCUMENTCONTENT_ENUM.ADM_RDC_RESULT) == ADM_REPORTDOCUMENTCONTENT_ENUM.ADM_REPORTDOCUMENTCONTENT_NONE)
+			if ((this.Content & ADM_REPORTDOCUMENTCONTENT_ENUM.ADM_REPORTDOCUMENTCONTENT_TABLE) == ADM_REPORTDOCUMENTCONTENT_ENUM.ADM_REPORTDOCUMENTCONTENT_NONE)
 				return;
 
 			// get all item IDs
@@ -408,10 +408,10 @@ namespace Daldalio.Adaxes.Reports.Document
 				return null;
 			}
 
-			string value = args.GetParameterValue(param.Name, ADM_VALUETARGET_ENUM.ADM_NATIVE);
+			string value = args.GetParameterValue(param.Name, ADM_VALUETARGET_ENUM.ADM_VALUETARGET_REGULAR);
 			object valueObj = args.GetParameterValueAsIs(param.Name);
 
-			if (param.Type == ADM_PARAMETERTYPE_ENUM.ADM_PARAMETERTYPE_ADOBJECT)
+			if (param.Type == ADM_PARAMETERTYPE_ENUM.ADM_PARAMETERTYPE_DIRECTORYOBJECT)
 			{
 				// Additional processing is needed to handle AD object parameters.
 				return GetADObjectParameterValues(value, valueObj, param, clientContext, pipelined);
@@ -458,7 +458,7 @@ namespace Daldalio.Adaxes.Reports.Document
 						continue;
 					}
 
-					string s = param.ValueToString(item, ADM_VALUETARGET_ENUM.ADM_NATIVE);
+					string s = param.ValueToString(item, ADM_VALUETARGET_ENUM.ADM_VALUETARGET_REGULAR);
 					valueStrings.Add(s);
 				}
 

@@ -70,7 +70,7 @@ namespace Daldalio.Adaxes.Adsi.Utils.ObjectRequirements
                     directoryTypes = 0;
                     foreach (var domain in Domains)
                     {
-                        directoryTypes |= ManagedDomains.GetDomainType(domain);
+                        directoryTypes |= (DirectoryTypes)ManagedDomains.GetDomainType(domain);
                     }
                 }
                 return directoryTypes.Value;
@@ -125,12 +125,12 @@ namespace Daldalio.Adaxes.Adsi.Utils.ObjectRequirements
             {
                 // Only DN-style paths carry a domain; GUID or other path types are skipped, so
                 // such objects add no domain to the set.
-                if (adsPath.PathType != AdsPathType.ADS_PATHTYPE_DN)
+                if (adsPath.PathType != AdsPathType.DN)
                 {
                     continue;
                 }
 
-                string domain = new DN(adsPath.DN).ExtractDomainNameFromDN();
+                string domain = Transform.ExtractDomainNameFromDN(new DN(adsPath.DN));
                 // A DN with no domain components yields an empty name, which is not added.
                 if (!string.IsNullOrEmpty(domain))
                 {
@@ -153,10 +153,10 @@ namespace Daldalio.Adaxes.Adsi.Utils.ObjectRequirements
                     if (domains == null)
                     {
                         domains = new Dictionary<string, IAdmManagedDomainInfo>(StringComparer.OrdinalIgnoreCase);
-                        var managedDomainInfos = ManagedDomainsOpsManager.Instance.GetRegisteredDomains(GetDomainInfoOptions.GET_SLAVESERVERS | GetDomainInfoOptions.GET_CREDENTIALS);
+                        var managedDomainInfos = ManagedDomainsOpsManager.Instance.GetRegisteredDomains(GetDomainInfoOptions.None);
                         foreach (IManagedDomainInfo managedDomainInfo in managedDomainInfos)
                         {
-                            if (managedDomainInfo.DomainStatus == ManagedDomainStatus.Enabled)
+                            if (managedDomainInfo.DomainStatus == Models.ServiceConfiguration.ManagedDomains.ManagedDomainStatus.Running)
                             {
                                 // The indexer rather than Add means a second registration with the
                                 // same name, in any case, replaces the first instead of throwing.
@@ -172,7 +172,7 @@ namespace Daldalio.Adaxes.Adsi.Utils.ObjectRequirements
             {
                 if (!Domains.TryGetValue(domain, out var domainInfo))
                 {
-                    return DirectoryType.Unknown;
+                    return DirectoryType.None;
                 }
                 return domainInfo.DomainType;
             }
@@ -193,7 +193,7 @@ namespace Daldalio.Adaxes.Adsi.Utils.ObjectRequirements
                 {
                     if (Domains.TryGetValue(domain, out var domainInfo))
                     {
-                        rs |= domainInfo.DomainType;
+                        rs |= (DirectoryTypes)domainInfo.DomainType;
                     }
                 }
                 return rs;
@@ -243,7 +243,7 @@ namespace Daldalio.Adaxes.Adsi.Utils.ObjectRequirements
                 return Domains.Values
                     .Where(d =>
                         d.DomainType == DirectoryType.OnPremise &&
-                        d.Status == ADM_MANAGEDDOMAINSTATUS_ENUM.ADM_MDS_ENABLED &&
+                        d.Status == ADM_MANAGEDDOMAINSTATUS_ENUM.ADM_MANAGEDDOMAINSTATUS_OPERATING &&
                         !d.Forest.Equals(domainInfo.Forest, StringComparison.OrdinalIgnoreCase))
                     .Select(d => d.Name);
             }
