@@ -9,7 +9,7 @@ namespace Daldalio.Adaxes.Interop.Adsi
 	/// </summary>
 	[InterfaceType(ComInterfaceType.InterfaceIsDual)]
 	[ComVisible(true)]
-	public interface IAdmComparePropertyAction : IAdmAction
+	public interface IAdmComparePropertyAction : IAdmGetPropertiesAction
 	{
 		ADSTYPEENUM AdsType { get; set; }
 
