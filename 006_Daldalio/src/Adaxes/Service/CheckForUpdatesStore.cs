@@ -86,7 +86,7 @@ internal class CheckForUpdatesStore : SettingsStoreBase<AdaxesUpdateSettingsDto>
 			{
 				Name = AdaxesEnvironment.GetProductNameAndVersion(hideBeta: true, hideRevision: false)
 			},
-			ReleaseDate = AdaxesLicense.GetReleaseDate(),
+			ReleaseDate = LicenseVerifierConstants.ReleaseDate,
 			SupportEnded = false
 		};
 		return current;

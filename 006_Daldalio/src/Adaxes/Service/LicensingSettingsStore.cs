@@ -252,7 +252,7 @@ internal class LicensingSettingsStore(ClientContext clientContext)
                 UsersRequiringLicense = UsersRequiringLicense.Instance.GetCount(),
                 VersionCurrent = version,
                 ReleaseDateCurrent = license.UpgradeProtectionEndDate ?? license.IssueDate ?? DateTime.MinValue,
-                ReleaseDateLatest = AdaxesLicense.GetReleaseDate(),
+                ReleaseDateLatest = LicenseVerifierConstants.ReleaseDate,
             };
         }
 

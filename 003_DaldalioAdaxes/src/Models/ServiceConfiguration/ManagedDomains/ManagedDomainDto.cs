@@ -1,3 +1,4 @@
+using Daldalio.Adaxes.Directory;
 using Daldalio.Adaxes.Models.Directory;
 using System;
 using System.Text.Json.Serialization;
@@ -16,6 +17,11 @@ namespace Daldalio.Adaxes.Models.ServiceConfiguration.ManagedDomains
         public ManagedDomainConfigDto Config { get; set; }
 
         public ManagedDomainInfoDto Info { get; set; }
+
+        /// <summary>
+        /// The directory type of the managed domain.
+        /// </summary>
+        public DirectoryType DirectoryType { get; set; }
 
         public ManagedDomainDto()
             : base("adm-ManagedDomain", DirectoryObjectTypeCode.ManagedDomain)

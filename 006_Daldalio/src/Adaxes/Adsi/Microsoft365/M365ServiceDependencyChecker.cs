@@ -158,7 +158,7 @@ internal static class M365ServiceDependencyChecker
             if( dependOnService is not null && !dependOnService.Enabled )
             {
                 message = string.Format( CultureInfo.CurrentCulture,
-                    Resources.Microsoft365Strings.ErrorWillAssignLicenseWithoutRequiredServiceTemplate,
+                    Daldalio.Adaxes.Resources.Microsoft365Strings.ErrorWillAssignLicenseWithoutRequiredServiceTemplate,
                     sku.DisplayName, service.ServiceDisplayName, dependOnService.ServiceDisplayName );
 
                 return false;
@@ -327,7 +327,7 @@ internal static class M365ServiceDependencyChecker
                             otherService.ServiceName ) )
                     {
                         return string.Format( CultureInfo.CurrentCulture,
-                            Resources.Microsoft365Strings.ErrorAssignLicenseWithSameServiceTemplate,
+                            Daldalio.Adaxes.Resources.Microsoft365Strings.ErrorAssignLicenseWithSameServiceTemplate,
                             sku.DisplayName, licenseModification.Sku.DisplayName, service.ServiceDisplayName );
                     }
 
@@ -341,7 +341,7 @@ internal static class M365ServiceDependencyChecker
                         && serviceInfo.ServiceGroup == otherServiceInfo.ServiceGroup )
                     {
                         return string.Format( CultureInfo.CurrentCulture,
-                            Resources.Microsoft365Strings.ErrorAssignLicenseWithConflictingServicesTemplate,
+                            Daldalio.Adaxes.Resources.Microsoft365Strings.ErrorAssignLicenseWithConflictingServicesTemplate,
                             sku.DisplayName, licenseModification.Sku.DisplayName, service.ServiceDisplayName,
                             otherService.ServiceDisplayName );
                     }
@@ -358,7 +358,7 @@ internal static class M365ServiceDependencyChecker
                 if( disabledRequiredServicesArr.Length == 1 )
                 {
                     return string.Format( CultureInfo.CurrentCulture,
-                        Resources.Microsoft365Strings.ErrorAssignLicenseWithoutRequiredServiceTemplate,
+                        Daldalio.Adaxes.Resources.Microsoft365Strings.ErrorAssignLicenseWithoutRequiredServiceTemplate,
                         sku.DisplayName, service.ServiceDisplayName,
                         Adsi.CloudServices.ServiceDisplayNameProvider.GetServiceDisplayName( disabledRequiredServicesArr[0] ) );
                 }
@@ -366,7 +366,7 @@ internal static class M365ServiceDependencyChecker
                 if( disabledRequiredServicesArr.Length > 1 )
                 {
                     return string.Format( CultureInfo.CurrentCulture,
-                        Resources.Microsoft365Strings.ErrorAssignLicenseWithoutRequiredServicesTemplate,
+                        Daldalio.Adaxes.Resources.Microsoft365Strings.ErrorAssignLicenseWithoutRequiredServicesTemplate,
                         sku.DisplayName, service.ServiceDisplayName,
                         JoinServiceNamesWithOr( disabledRequiredServicesArr ) );
                 }
@@ -446,7 +446,7 @@ internal static class M365ServiceDependencyChecker
 
             if( !hasDependentService && dependMsService is not null && dependMsSku is not null )
             {
-                return string.Format( CultureInfo.CurrentCulture, Resources.Microsoft365Strings.ErrorRevokeLicenseWithRequiredServiceTemplate,
+                return string.Format( CultureInfo.CurrentCulture, Daldalio.Adaxes.Resources.Microsoft365Strings.ErrorRevokeLicenseWithRequiredServiceTemplate,
                     sku.DisplayName, service.ServiceDisplayName, dependMsService.ServiceDisplayName, dependMsSku.DisplayName );
             }
         }

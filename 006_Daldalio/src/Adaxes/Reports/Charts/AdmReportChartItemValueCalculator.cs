@@ -705,7 +705,7 @@ namespace Daldalio.Adaxes.Reports.Charts
 #pragma warning disable CS0618
 			// Timestamp and date columns share the large-integer timestamp comparer; other
 			// syntaxes use their own ordering.
-			if( syntax.Type == Syntax.Timestamp.Type || syntax.Type == Syntax.DateTime.Type )
+			if( syntax.Type == Syntax.Timestamp.Type || syntax.Type == Syntax.Date.Type )
 #pragma warning restore CS0618
 			{
 				comparer = AdsLargeIntegerComparer.InstanceTimestamp;

@@ -1088,7 +1088,7 @@ namespace Daldalio.Adaxes.Directory.Connectors.OnPremise
 					object directoryValue = obj;
 
 					if (serverHasBackendHierarchy &&
-						syntax.Type.GetBaseSyntax() == Directory.Schema.Syntax.DataType.DN &&
+						syntax.Type.GetBaseSyntax() == Directory.Schema.SyntaxType.DN &&
 						obj is string dnValue)
 					{
 						directoryValue = EnsureBackendDNValueSafe(dnValue);
