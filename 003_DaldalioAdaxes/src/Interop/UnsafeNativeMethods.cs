@@ -4,7 +4,8 @@ using System.Runtime.InteropServices;
 namespace Daldalio.Adaxes.Interop
 {
 	/// <summary>
-	/// The Windows API functions of logon, user profiles, network shares and user accounts that the code calls.
+	/// The Windows API functions of logon, user profiles, network shares, user accounts and shell file
+	/// operations that the code calls.
 	/// </summary>
 	internal static class UnsafeNativeMethods
 	{
@@ -75,6 +76,12 @@ namespace Daldalio.Adaxes.Interop
 		/// </summary>
 		[DllImport("netapi32.dll", CharSet = CharSet.Unicode)]
 		public static extern uint NetUserSetInfo(string servername, string username, uint level, IntPtr buf, out int parm_err);
+
+		/// <summary>
+		/// Copies or moves file system objects (shellapi.h); returns 0 on success.
+		/// </summary>
+		[DllImport("shell32.dll", CharSet = CharSet.Unicode)]
+		public static extern int SHFileOperation(ref SHFILEOPSTRUCT lpFileOp);
 
 		/// <summary>
 		/// The user profile to load (userenv.h PROFILEINFO).
