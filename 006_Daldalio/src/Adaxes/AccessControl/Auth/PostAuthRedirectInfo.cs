@@ -162,7 +162,7 @@ namespace Daldalio.Adaxes.AccessControl.Auth
                 // Rules are tried in order and the first one whose conditions pass and whose
                 // interface is reachable wins; a matching rule whose interface fails sign-in or
                 // host checks falls through to the next rule.
-                foreach (var rule in settings.Rules)
+                foreach (WebInterfaceSelectionRule rule in settings.Rules)
                 {
                     if (!TestConditions(rule.LogicalOperator, rule.Conditions))
                     {
@@ -234,14 +234,14 @@ namespace Daldalio.Adaxes.AccessControl.Auth
                 if(condition.IsConditionMet(accessToken))
                 {
                     hasConditionMet = true;
-                    if(logicalOperator == ADM_LOGICALOPERATION_ENUM.ADM_OR)
+                    if(logicalOperator == ADM_LOGICALOPERATION_ENUM.ADM_LOGICALOPERATION_OR)
                     {
                         return true;//make no sense to check if only one condition
                     }
                 }
                 else
                 {
-                    if(logicalOperator == ADM_LOGICALOPERATION_ENUM.ADM_AND)
+                    if(logicalOperator == ADM_LOGICALOPERATION_ENUM.ADM_LOGICALOPERATION_AND)
                     {
                         return false; //one failed - whole check failed
                     }

@@ -190,7 +190,7 @@ namespace Daldalio.Adaxes.Reports.Document
 
 			// Content is a flag set; result rows are written only when the result flag is
 			// included.
-			if ((this.Content & ADM_REPORTDOCUMENTCONTENT_ENUM.ADM_RDC_RESULT) == ADM_REPORTDOCUMENTCONTENT_ENUM.ADM_REPORTDOCUMENTCONTENT_NONE)
+			if ((this.Content & ADM_REPORTDOCUMENTCONTENT_ENUM.ADM_REPORTDOCUMENTCONTENT_TABLE) == ADM_REPORTDOCUMENTCONTENT_ENUM.ADM_REPORTDOCUMENTCONTENT_NONE)
 				return;
 
 			// get all item IDs
@@ -411,7 +411,7 @@ namespace Daldalio.Adaxes.Reports.Document
 			string value = args.GetParameterValue(param.Name, ADM_VALUETARGET_ENUM.ADM_VALUETARGET_REGULAR);
 			object valueObj = args.GetParameterValueAsIs(param.Name);
 
-			if (param.Type == ADM_PARAMETERTYPE_ENUM.ADM_PARAMETERTYPE_ADOBJECT)
+			if (param.Type == ADM_PARAMETERTYPE_ENUM.ADM_PARAMETERTYPE_DIRECTORYOBJECT)
 			{
 				// Additional processing is needed to handle AD object parameters.
 				return GetADObjectParameterValues(value, valueObj, param, clientContext, pipelined);

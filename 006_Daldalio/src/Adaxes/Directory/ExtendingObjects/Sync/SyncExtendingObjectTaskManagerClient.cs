@@ -90,7 +90,7 @@ namespace Daldalio.Adaxes.Directory.ExtendingObjects.Sync
                 {
                     // A successor takes over as soon as the owner is not alive; the others wait
                     // for the deadline below.
-                    syncRoot.SeizeSyncRoot(force: false);
+                    syncRoot.SeizeSyncRoot(false);
 
                     syncRoot.SetSuccessor(); // re-choose a successor
 
@@ -105,12 +105,12 @@ namespace Daldalio.Adaxes.Directory.ExtendingObjects.Sync
                 // live service
                 deadlineTimeSpan = syncRoot.IsCurrentServiceSuccessor()
                     ? settings.SeizeIdleSyncRootInterval // successor is waiting
-                    : settings.SeizeIdleSyncRootInterval * 2; // is a service in the given order
+                    : TimeSpan.FromTicks(settings.SeizeIdleSyncRootInterval.Ticks * 2); // is a service in the given order
             }
 
             if (syncRoot.LastAccessTime.Add(deadlineTimeSpan) < now)
             {
-                syncRoot.SeizeSyncRoot(force: false);
+                syncRoot.SeizeSyncRoot(false);
 
                 syncRoot.SetSuccessor(); // re-choose a successor
             }
@@ -151,13 +151,13 @@ namespace Daldalio.Adaxes.Directory.ExtendingObjects.Sync
             // Fallback option - if any of the services is older, double the execution frequency.
             if (seventhPreRelease)
             {
-                syncInterval = syncInterval.Divide(2);
+                syncInterval = TimeSpan.FromTicks(syncInterval.Ticks / 2);
             }
 
             return new SyncExtendingObjectTaskManagerClient(new SyncExtendingObjectTaskManagerClientSettings
             {
                 SyncInterval = syncInterval,
-                CheckOwnerInterval = syncInterval.Multiply(2),
+                CheckOwnerInterval = TimeSpan.FromTicks(syncInterval.Ticks * 2),
                 SetSuccessorInterval = TimeSpan.FromHours(1),
                 SeizeIdleSyncRootInterval = TimeSpan.FromHours(1).Add(syncInterval),
             }, CurrentDateTime.Instance);
@@ -167,7 +167,7 @@ namespace Daldalio.Adaxes.Directory.ExtendingObjects.Sync
         {
             var syncRoot = GetCrossServiceSyncRoot();
 
-            syncRoot.SeizeSyncRoot(force: false);
+            syncRoot.SeizeSyncRoot(false);
 
             syncRoot.SetSuccessor(); // re-choose a successor
         }
@@ -181,7 +181,7 @@ namespace Daldalio.Adaxes.Directory.ExtendingObjects.Sync
         {
             AdsPath path = BackendInfo.Instance.ExtendingObjectsContainerPath;
 
-            var obj = AdmObjectBinder.BindToObject(path, properties: CrossServiceSyncRoot.AllAttributes);
+            var obj = AdmObjectBinder.BindToObject(path, requiredAttributes: CrossServiceSyncRoot.AllAttributes);
 
             return new CrossServiceSyncRoot(obj);
         }
@@ -288,7 +288,7 @@ namespace Daldalio.Adaxes.Directory.ExtendingObjects.Sync
         {
             try
             {
-                string tempAppDataDir = AdaxesEnvironment.GetTempApplicationDataDirectory(create: true);
+                string tempAppDataDir = AdaxesEnvironment.GetTempApplicationDataDirectory(true);
 
                 string tempDir = Path.Combine(tempAppDataDir, "ExtendingObjectSync");
 

@@ -98,7 +98,7 @@ namespace Daldalio.Adaxes.Management.WebInterface.Upgrades {
 			settingsCustomization.OverrideDefaults = true;
 			settingsCustomization.CustomizedValue.AllTypes = false;
 			var mailboxType = config.MailboxType;
-			if (mailboxType != ADM_MAILBOXTYPEFORCONVERSION_ENUM.admmailbox_NotARemoteMailbox)
+			if (mailboxType != ADM_MAILBOXTYPEFORCONVERSION_ENUM.ADM_MAILBOXTYPEFORCONVERSION_NOTAREMOTEMAILBOX)
 			{
 				settingsCustomization.CustomizedValue.SpecificTypes = [ConvertMailboxType.Regular];
 			}
@@ -843,7 +843,7 @@ namespace Daldalio.Adaxes.Management.WebInterface.Upgrades {
 					if (componentColumnsSettings.Columns.VisibleColumns.Length != 1
 						|| componentColumnsSettings.Columns.VisibleColumns[0] != "name")
 					{
-						componentColumnsSettings.Columns = new ColumnsDto(["name"], componentColumnsSettings.Columns.SortBy, componentColumnsSettings.Columns.GroupBy);
+						componentColumnsSettings.Columns = new Models.Common.ColumnsDto(["name"], componentColumnsSettings.Columns.SortBy, componentColumnsSettings.Columns.GroupBy);
 						upgraded = true;
 					}
 				}
