@@ -904,7 +904,7 @@ namespace Daldalio.Adaxes.Backend
         MultipleSelectionEnabled = true,
         CriteriaSettings = new CriteriaSettingsDto
         {
-          Mode = CriteriaSettingsMode.UseConfigured,
+          Mode = CriteriaSettingsMode.Specific,
           Default = new CriteriaItemSettingsDto(),
           Specific = new ObjectTypesCriteriaSettingsDto
           {
@@ -996,7 +996,7 @@ namespace Daldalio.Adaxes.Backend
               MultipleSelectionEnabled = true,
               CriteriaSettings = new CriteriaSettingsDto
               {
-                Mode = CriteriaSettingsMode.UseConfigured,
+                Mode = CriteriaSettingsMode.Specific,
                 Specific = new ObjectTypesCriteriaSettingsDto
                 {
                   ObjectTypes = new[]
@@ -1029,7 +1029,7 @@ namespace Daldalio.Adaxes.Backend
               MultipleSelectionEnabled = true,
               CriteriaSettings = new CriteriaSettingsDto
               {
-                Mode = CriteriaSettingsMode.UseConfigured,
+                Mode = CriteriaSettingsMode.Specific,
                 Specific = new ObjectTypesCriteriaSettingsDto
                 {
                   ObjectTypes = new[]
@@ -1056,7 +1056,7 @@ namespace Daldalio.Adaxes.Backend
               MultipleSelectionEnabled = true,
               CriteriaSettings = new CriteriaSettingsDto
               {
-                Mode = CriteriaSettingsMode.UseConfigured,
+                Mode = CriteriaSettingsMode.Specific,
                 Specific = new ObjectTypesCriteriaSettingsDto
                 {
                   ObjectTypes = new[]
@@ -1083,7 +1083,7 @@ namespace Daldalio.Adaxes.Backend
               MultipleSelectionEnabled = true,
               CriteriaSettings = new CriteriaSettingsDto
               {
-                Mode = CriteriaSettingsMode.UseConfigured,
+                Mode = CriteriaSettingsMode.Specific,
                 Specific = new ObjectTypesCriteriaSettingsDto
                 {
                   ObjectTypes = new[]

@@ -313,7 +313,7 @@ namespace Daldalio.Adaxes.Reports.Schedule
 				string logMsg = ReportStrings.NoDeliveryEmptyDocument;
 
 				AdmExecutionLogEntry entry = new AdmExecutionLogEntry(1,
-					MessageType.InformationMessage, logMsg, null);
+					MessageType.Information, logMsg, null);
 				log.Add(entry);
 				return;
 			}
@@ -384,7 +384,7 @@ namespace Daldalio.Adaxes.Reports.Schedule
 
 					AdmExecutionLogEntry entry = new AdmExecutionLogEntry(
 						ExceptionHelper.ExtractHResult(detailedException),
-						MessageType.ErrorMessage, logMsg, null);
+						MessageType.Error, logMsg, null);
 					log.Add(entry);
 				}
 
@@ -508,7 +508,7 @@ namespace Daldalio.Adaxes.Reports.Schedule
 				{
 					string msg = ReportStrings.ErrorHtmlDocumentCannotBeEmberredIntoTextEmail;
 
-					log.Add(new AdmExecutionLogEntry(-2147467259, MessageType.ErrorMessage, msg,
+					log.Add(new AdmExecutionLogEntry(-2147467259, MessageType.Error, msg,
 						string.Empty));
 
 					return BuildEmailBodyErrorString(msg, deliveryInfo.FormatAsHtml);
@@ -569,7 +569,7 @@ namespace Daldalio.Adaxes.Reports.Schedule
 						ReportStrings.ErrorDocumentCannotBeEmberredIntoEmailBodyTemplate,
 						AdmReportDocument.GetTypeText(docType));
 
-					log.Add(new AdmExecutionLogEntry(-2147467259, MessageType.ErrorMessage, msg,
+					log.Add(new AdmExecutionLogEntry(-2147467259, MessageType.Error, msg,
 						string.Empty));
 
 					bodyBuilder.Append(BuildEmailBodyErrorString(msg, deliveryInfo.FormatAsHtml));
@@ -615,7 +615,7 @@ namespace Daldalio.Adaxes.Reports.Schedule
 						fileNoteLabel = Strings.NotAvailable;
 					}
 
-					log.Add(new AdmExecutionLogEntry(-2147467259, MessageType.ErrorMessage,
+					log.Add(new AdmExecutionLogEntry(-2147467259, MessageType.Error,
 						ReportStrings.ErrorCannotInsertDocumentLinkPathEmpty,
 						string.Empty));
 				}
@@ -746,7 +746,7 @@ namespace Daldalio.Adaxes.Reports.Schedule
 
 					case ADM_FILEOVERWRITEOPTIONS_ENUM.ADM_FILE_NO_OVERWRITE:
 						log.Add(new AdmExecutionLogEntry(1,
-							MessageType.InformationMessage,
+							MessageType.Information,
 							ReportStrings.DocumentNotSavedAsItAlreadyExists, string.Empty));
 						// The existing file is left untouched. Its path is still returned so the
 						// email link points to it.
@@ -858,7 +858,7 @@ namespace Daldalio.Adaxes.Reports.Schedule
 				foreach (string warning in resolver.Warnings)
 				{
 					AdmExecutionLogEntry entry = new AdmExecutionLogEntry(1,
-						MessageType.WarningMessage, warning, null);
+						MessageType.Warning, warning, null);
 					log.Add(entry);
 				}
 			}

@@ -129,7 +129,7 @@ namespace Daldalio.Adaxes.Directory.Connectors.OnPremise
 			if ( userSid == null ) throw new ArgumentNullException("userSid");
 
 			String userDN = new ObjectNameTranslator(targetDomainIdentifier.Server, credential)
-				.Translate(userSid.ToString(), ObjectNameType.TrustedDomainSIDandRID, ObjectNameType.FQDN);
+				.Translate(userSid.ToString(), ObjectNameType.SidOrSidHistoryName, ObjectNameType.Rfc1779);
 
 			var userDomainIdentifier = DirectoryIdentifierPortResolver.Resolve(Transform.ExtractDomainNameFromDN(new DN(userDN)));
 
