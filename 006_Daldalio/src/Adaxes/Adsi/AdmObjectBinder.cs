@@ -196,7 +196,7 @@ namespace Daldalio.Adaxes.Adsi
             // An LDAP or ADSI path type in a search result stands for the directory root, which
             // has no GUID or class to read; it is wrapped as RootDSE on the same namespace and
             // server.
-            if (searchResult.AdsPath.PathType == AdsPathType.DN || searchResult.AdsPath.PathType == AdsPathType.RootDse)
+            if (searchResult.AdsPath.PathType == AdsPathType.ServerRoot || searchResult.AdsPath.PathType == AdsPathType.RootDse)
             {
                 // binding to RootDSE
                 objAdsPath = new AdsPath(searchResult.AdsPath.Namespace, searchResult.AdsPath.Server, "RootDSE");

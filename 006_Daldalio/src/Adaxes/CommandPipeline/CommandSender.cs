@@ -7,5 +7,7 @@ namespace Daldalio.Adaxes.CommandPipeline;
 public enum CommandSender
 {
     Client,
-    Service
+    Service,
+    // A command sent under the service's internal trustee account.
+    InternalTrustee
 }

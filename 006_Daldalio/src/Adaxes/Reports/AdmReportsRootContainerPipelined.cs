@@ -516,7 +516,7 @@ namespace Daldalio.Adaxes.Reports
 			return generateReportAction.ToCommand(
 				ParentObject.NonPipelinedObject,
 				clientContext.AccessToken.IsInternalTrustee
-					? CommandSender.Service
+					? CommandSender.InternalTrustee
 					: CommandSender.Client,
 				clientContext);
 		}
