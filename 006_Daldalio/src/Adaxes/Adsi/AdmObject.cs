@@ -277,7 +277,7 @@ namespace Daldalio.Adaxes.Adsi
       get
       {
         ManagedDomain managedDomain = ManagedDomainServices.GetManagedDomainFor((IAdmObject)this);
-        return managedDomain == null ? DirectoryType.Unknown : managedDomain.DirectoryType;
+        return managedDomain == null ? DirectoryType.None : managedDomain.DirectoryType;
       }
     }
 

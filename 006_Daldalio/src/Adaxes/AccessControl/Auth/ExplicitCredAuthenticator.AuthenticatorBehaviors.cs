@@ -313,7 +313,7 @@ namespace Daldalio.Adaxes.AccessControl.Auth
             /// A user with no GUID is treated as a DirectoryType.GAL entry rather than an AD
             /// account.
             /// </summary>
-            public override DirectoryType DirectoryType => userGuid.HasValue ? DirectoryType.AD : DirectoryType.GAL;
+            public override DirectoryType DirectoryType => userGuid.HasValue ? DirectoryType.OnPremise : DirectoryType.None;
 
             public override string GetQuestionToAnswer()
             {
@@ -773,7 +773,7 @@ namespace Daldalio.Adaxes.AccessControl.Auth
                 // The user can be null when binding failed; the GUID is then null and the type is
                 // DirectoryType.GAL.
                 this.userGuid = user?.ObjectInfo.ObjectGuid;
-                this.directoryType = user != null ? user.DirectoryType : DirectoryType.GAL;
+                this.directoryType = user != null ? user.DirectoryType : DirectoryType.None;
             }
             public override bool CredentialRequired => false;
 

@@ -562,7 +562,7 @@ namespace Daldalio.Adaxes.AccessControl.Auth
                 {
                     // With no behavior the type is reported as DirectoryType.GAL, the same value
                     // CredentialsAuthenticatorBehavior reports for a user without a GUID.
-                    return GetBehavior(false)?.DirectoryType ?? DirectoryType.GAL;
+                    return GetBehavior(false)?.DirectoryType ?? DirectoryType.None;
                 }
             }
         }

@@ -257,7 +257,7 @@ namespace Daldalio.Adaxes.Directory.EditValues
 
             // For mail-enabled objects, a mail nickname pattern that has a default is always
             // regenerated, both on create and on edit.
-            if (((IAdmTop)nonPipelinedObject).DirectoryType == DirectoryType.MailEnabled &&
+            if (((IAdmTop)nonPipelinedObject).DirectoryType == DirectoryType.AzureAD &&
                 propertyPatternItems.TryGetValue("mailNickname", out var mailNicknameItem) &&
                 mailNicknameItem.DefaultValue != null)
             {

@@ -185,10 +185,10 @@ namespace Daldalio.Adaxes.Adsi.Utils.ObjectRequirements
             {
                 if (domainList == null)
                 {
-                    return DirectoryTypes.Unknown;
+                    return DirectoryTypes.None;
                 }
 
-                DirectoryTypes rs = DirectoryTypes.Unknown;
+                DirectoryTypes rs = DirectoryTypes.None;
                 foreach (var domain in domainList)
                 {
                     if (Domains.TryGetValue(domain, out var domainInfo))

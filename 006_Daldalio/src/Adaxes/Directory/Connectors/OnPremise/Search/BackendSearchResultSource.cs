@@ -134,7 +134,7 @@ namespace Daldalio.Adaxes.Directory.Connectors.OnPremise.Search
             }
 
             /// <inheritdoc/>
-            public override DirectoryType DirectoryType { get { return DirectoryType.Backend; } }
+            public override DirectoryType DirectoryType { get { return DirectoryType.None; } }
         }
     }
 }
