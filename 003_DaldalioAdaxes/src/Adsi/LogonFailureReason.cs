@@ -54,6 +54,6 @@ namespace Daldalio.Adaxes.Adsi
 		/// <summary>
 		/// The logon session has expired.
 		/// </summary>
-		Expired
+		Expired = 10
 	}
 }

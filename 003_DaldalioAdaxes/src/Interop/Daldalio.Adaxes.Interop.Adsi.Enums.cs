@@ -317,13 +317,13 @@ public enum ADM_ACTIONNAMEFORMAT_ENUM
   // Use object type name format.
   ADM_ACTIONNAMEFORMAT_OBJECTTYPE = 32,
   // Use the specific form (names the target object).
-  ADM_ACTIONNAMEFORMAT_SPECIFIC = 1,
+  ADM_ACTIONNAMEFORMAT_SPECIFIC = 64,
   // Use the continuous tense form.
-  ADM_ACTIONNAMEFORMAT_CONTINUOUS = 2,
+  ADM_ACTIONNAMEFORMAT_CONTINUOUS = 128,
   // Capitalize the first letter.
-  ADM_ACTIONNAMEFORMAT_CAPITALIZED = 4,
+  ADM_ACTIONNAMEFORMAT_CAPITALIZED = 256,
   // Use the form for objects in the Recycle Bin.
-  ADM_ACTIONNAMEFORMAT_FOR_RECYCLE_BIN = 64,
+  ADM_ACTIONNAMEFORMAT_FOR_RECYCLE_BIN = 512,
 }
 ;
 

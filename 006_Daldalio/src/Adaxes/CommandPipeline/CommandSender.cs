@@ -9,5 +9,5 @@ public enum CommandSender
     Client,
     Service,
     // A command sent under the service's internal trustee account.
-    InternalTrustee
+    InternalTrustee = 2
 }
