@@ -534,7 +534,7 @@ namespace Daldalio.Adaxes.Backend
 				// ID is passed in "B" format, which is braces with hyphens, for example
 				// "{6f9619ff-8b86-d011-b42d-00cf4fc964ff}".
 				AdmReportArguments argsEnabledGuests =
-					new AdmReportArguments(WellKnownBuiltinConfigObjects.ReportGuidGuestAccounts.ToString("B"));
+					new AdmReportArguments(WellKnownBuiltinConfigObjects.ReportGuidGuestAccounts.ToString("B"), null);
 				// A value of 1 for param-EnabledOnly limits the result to enabled guest accounts,
 				// matching the custom title below.
 				argsEnabledGuests.SetParameterValue("param-EnabledOnly", 1);

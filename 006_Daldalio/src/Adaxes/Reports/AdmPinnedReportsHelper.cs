@@ -198,7 +198,7 @@ namespace Daldalio.Adaxes.Reports
 			catch (COMException e) {
 				// Only "no such object" means the container is absent; any other COM error is
 				// rethrown.
-				if (e.ErrorCode != ComHresult.FromWin32((uint)WinErrorCode.ERROR_DS_NO_SUCH_OBJECT)) {
+				if (e.ErrorCode != ComHresult.FromWin32(Win32Error.ERROR_DS_NO_SUCH_OBJECT)) {
 					throw;
 				}
 			}

@@ -112,7 +112,7 @@ public class AdmReportArguments : AdmMarshalByRefObject, IReportArguments
         // configuration never reaches the next line.
         Init(configuration);
 
-        reportId = configuration.Report.ReportId;
+        reportId = ((IAdmReport)configuration.Report).ReportId;
     }
 
     #region IAdmReportArguments Members

@@ -649,7 +649,7 @@ namespace Daldalio.Adaxes.Reports
                 // one, every queued item is added.
                 if (this.recipient != null)
                 {
-                    IAdmCommand command = new ProcessSearchResultsAction(this.recipient.ObjectInfo.ClientContext, false, items).ToCommand(this.recipient, CommandSender.Client, this.recipient.ObjectInfo.ClientContext);
+                    ICommand command = new ProcessSearchResultsAction(this.recipient.ObjectInfo.ClientContext, false, items).ToCommand(this.recipient, CommandSender.Client, this.recipient.ObjectInfo.ClientContext);
                     PipelineProcessor.ProcessCommand(command, true);
                 }
 

@@ -820,7 +820,7 @@ internal static class AdmReportHelper
 
             if (x.ContainsProperty(columnId))
             {
-                object?[] values = x.GetPropertyByName(columnId).Values;
+                object?[] values = (object?[])x.GetPropertyByName(columnId).Values;
                 if (!values.IsNullOrEmpty())
                 {
                     // Only the first value of a multi-valued column is used for ordering.
@@ -830,7 +830,7 @@ internal static class AdmReportHelper
 
             if (y.ContainsProperty(columnId))
             {
-                object?[] values = y.GetPropertyByName(columnId).Values;
+                object?[] values = (object?[])y.GetPropertyByName(columnId).Values;
                 if (!values.IsNullOrEmpty())
                 {
                     yValue = values[0];

@@ -233,7 +233,7 @@ namespace Daldalio.Adaxes.Reports.Charts
 				{
 					string propertyName =
 						GetAdPropertyNameForColumn(
-							item.ValueCalculator.Column, useColumnNameAsProperty: true );
+							item.ValueCalculator.Column, excludeAdaxesCalculatedProperties: false );
 
 					if( !String.IsNullOrEmpty( propertyName ) )
 					{

@@ -203,11 +203,11 @@ namespace Daldalio.Adaxes.Reports.Charts
 		{
 			string firstColumnAdProperty =
 				AdmReportChartBase.GetAdPropertyNameForColumn(
-					FirstColumn.Column, useColumnNameAsProperty: true );
+					FirstColumn.Column, excludeAdaxesCalculatedProperties: false );
 
 			string sortColumnAdProperty =
 				AdmReportChartBase.GetAdPropertyNameForColumn(
-					SortByColumn.Column, useColumnNameAsProperty: true );
+					SortByColumn.Column, excludeAdaxesCalculatedProperties: false );
 
 			if( String.IsNullOrEmpty( firstColumnAdProperty ) && String.IsNullOrEmpty( sortColumnAdProperty ) )
 			{

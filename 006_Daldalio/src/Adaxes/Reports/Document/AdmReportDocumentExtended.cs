@@ -194,7 +194,7 @@ namespace Daldalio.Adaxes.Reports.Document
 				return;
 
 			// get all item IDs
-			int[] itemIDs = reportItems.GetAllItemIDs(conditionalItemsToo: true);
+			int[] itemIDs = reportItems.GetAllItemIDs(true);
 
 			if (itemIDs == null || itemIDs.Length == 0)
 			{

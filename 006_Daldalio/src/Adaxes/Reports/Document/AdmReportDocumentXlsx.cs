@@ -757,7 +757,7 @@ namespace Daldalio.Adaxes.Reports.Document {
 			bool hasScopeBase = (scopeBaseObjs != null) && (scopeBaseObjs.Length > 0);
 
 			// Other parameters
-			string[] paramNames = args.GetAllParameterNames(includeHidden: true);
+			string[] paramNames = args.GetAllParameterNames(visibleOnlyArg: false);
 			bool hasParams = paramNames.Length > 0;
 
 			if (!hasScopeBase && !hasParams)

@@ -288,7 +288,7 @@ public class AdmReportScheduledTask : AdmScheduledTask, IAdmReportScheduledTask,
     /// </summary>
     private void UnscheduleAllTasksForCurrentUser (IAdmReport report)
     {
-        string reportTasksContainerPath = BackendInfo.GetContainerPath ("ReportSchedule");
+        AdsPath reportTasksContainerPath = BackendInfo.GetContainerPath ("ReportSchedule");
 
         Criteria reportTaskCriteria = new Criteria().AddType("adm-ReportScheduledTask");
 
@@ -429,7 +429,7 @@ internal static class AdmReportScheduledTaskHelper
             throw new ArgumentNullException ("obj");
         }
 
-        byte[] propertyValue = AdmScheduledReportData.ConvertToPropertyValue (data, saveCredentials:true);
+        byte[] propertyValue = AdmScheduledReportData.ConvertToPropertyValue (data, true);
 
         // Null from conversion clears the attribute rather than writing an empty value.
         if (propertyValue == null)
