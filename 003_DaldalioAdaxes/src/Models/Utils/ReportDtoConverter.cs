@@ -20,7 +20,7 @@ namespace Daldalio.Adaxes.Models.Utils
 		/// references are resolved first, so the DTO holds plain values.
 		/// </summary>
 		public static ReportArgumentsDto ToDto(
-			IAdmReportArguments reportArgs, bool valRefsAllowed, IAdmServiceContext context)
+			this IAdmReportArguments reportArgs, bool valRefsAllowed, IAdmServiceContext context)
 		{
 			if (reportArgs == null)
 				throw new ArgumentNullException(nameof(reportArgs));

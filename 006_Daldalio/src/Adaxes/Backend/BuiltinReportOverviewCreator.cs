@@ -36,7 +36,7 @@ namespace Daldalio.Adaxes.Backend
 			}
 			catch (Exception e)
 			{
-				LogCreateBuiltinObjectError(e, AdmObjectType.ReportOverview, Name);
+				LogCreateBuiltinObjectError(e, Utils.SystemLog.LogMessagesService.ErrorCreateReportOverview, Name);
 			}
 		}
 

@@ -47,7 +47,7 @@ CreateBuiltinObject(container, configObjectGuid, Name, null);
 }
 catch (Exception ex)
 {
-LogCreateBuiltinObjectError(ex, (int)ADMExceptionDescription.ADM_W_FAILED_INIT_BUILTIN_WEBUIOBJ, Name);
+LogCreateBuiltinObjectError(ex, Utils.SystemLog.LogMessagesService.ErrorCreateWebUiType, Name);
 }
 }
 

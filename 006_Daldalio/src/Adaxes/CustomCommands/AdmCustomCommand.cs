@@ -615,7 +615,7 @@ namespace Daldalio.Adaxes.CustomCommands
 							Resources.Strings.ErrorInvalidReferencesInParameterTemplate,
 							originalParamName
 						);
-						var helper = new Utils.ValueReferences.ValueReferencesHelper( errorTemplate, errorArrayTemplate );
+						var helper = new Utils.ValueReferences.ValueReferencesHelper( errorTemplate, errorArrayTemplate, null );
 						originalValues[i] = helper.ResolveValueReference( stringValue, targetObject, customRetriever );
 						if ( helper.Warnings.Length > 0 )
 						{

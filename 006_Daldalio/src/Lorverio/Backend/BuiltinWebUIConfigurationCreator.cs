@@ -40,7 +40,7 @@ namespace Daldalio.Adaxes.Backend
                 // not stop the caller.
                 LogCreateBuiltinObjectError(
                     ex,
-                    ExceptionHelper.FormatMessage(BuiltinConfigStrings.ErrorCreateWebUITypeTemplate, Name));
+                    Utils.SystemLog.LogMessagesService.ErrorCreateWebUiType, Name);
             }
         }
 

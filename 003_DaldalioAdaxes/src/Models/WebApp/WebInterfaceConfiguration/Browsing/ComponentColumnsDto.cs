@@ -22,6 +22,6 @@ namespace Daldalio.Adaxes.Models.WebApp.WebInterfaceConfiguration.Browsing
 		/// Column settings
 		/// </summary>
 		[DataMember]
-		public ColumnsDto Columns { get; set; }
+		public Models.Common.ColumnsDto Columns { get; set; }
 	}
 }

@@ -12,7 +12,7 @@ namespace Daldalio.Adaxes.Management.WebInterface.Browsing
 	using Daldalio.Adaxes.Utils;
 
 	using Models = Models.WebApp.WebInterfaceConfiguration.Browsing;
-	using Common = Models.WebApp;
+	using Common = Models.Common;
 	using BrowsingColumnsSettingsDto = Models.WebApp.WebInterfaceConfiguration.Browsing.BrowsingColumnsSettingsDto;
 	using ComponentColumnsDto = Models.WebApp.WebInterfaceConfiguration.Browsing.ComponentColumnsDto;
 	using GridViewComponent = Models.WebApp.WebInterfaceConfiguration.Common.GridViewComponent;

@@ -6,11 +6,11 @@ namespace Daldalio.Adaxes.Management.WebInterface.Browsing
 	using Daldalio.Adaxes.Utils;
 
 	using BrowsingColumnsSettingsDto = Models.WebApp.WebInterfaceConfiguration.Browsing.BrowsingColumnsSettingsDto;
-	using ColumnsDto = Models.WebApp.ColumnsDto;
+	using ColumnsDto = Models.Common.ColumnsDto;
 	using ComponentColumnsDto = Models.WebApp.WebInterfaceConfiguration.Browsing.ComponentColumnsDto;
 	using GridViewComponent = Models.WebApp.WebInterfaceConfiguration.Common.GridViewComponent;
-	using SortByDto = Models.WebApp.SortByDto;
-	using SortDirection = Models.WebApp.SortDirection;
+	using SortByDto = Models.Common.SortByDto;
+	using SortDirection = Models.Common.SortDirection;
 
 	/// <summary>
 	/// Defines methods for converting settings from one model to another.

@@ -843,7 +843,7 @@ namespace Daldalio.Adaxes.Management.WebInterface.Upgrades {
 					if (componentColumnsSettings.Columns.VisibleColumns.Length != 1
 						|| componentColumnsSettings.Columns.VisibleColumns[0] != "name")
 					{
-						componentColumnsSettings.Columns = new Models.WebApp.ColumnsDto(["name"], componentColumnsSettings.Columns.SortBy, componentColumnsSettings.Columns.GroupBy);
+						componentColumnsSettings.Columns = new Models.Common.ColumnsDto(["name"], componentColumnsSettings.Columns.SortBy, componentColumnsSettings.Columns.GroupBy);
 						upgraded = true;
 					}
 				}
