@@ -5,6 +5,7 @@ using System.Timers;
 
 using Daldalio.Adaxes.CommandPipeline;
 using Daldalio.Adaxes.Resources;
+using Daldalio.Adaxes.Management;
 using Timer = System.Timers.Timer;
 
 namespace Daldalio.Adaxes
@@ -156,12 +157,12 @@ namespace Daldalio.Adaxes
                 return;
 
             if (args.Command.TargetObject != null &&
-                args.Command.TargetObject.ObjectInfo.Path.PathType == Adsi.AdsPathType.DomainDN)
+                args.Command.TargetObject.ObjectInfo.Path.PathType == Adsi.AdsPathType.RootDse)
                 return;
 
             // Every other command is blocked and the log gets an expired-context error with code
             // 1931.
-            args.Command.State = Interop.OPERATION_STATE_ENUM.OPERATION_STATE_SANCTIONED;
+            args.Command.State = Interop.OPERATION_STATE_ENUM.OPERATION_STATE_FAILED_NO_CONTINUE;
             var logEntry = new Adsi.AdmExecutionLogEntry(Interop.ComHresult.FromWin32(errorContextExpired),
                 MessageType.Error, Strings.TimeBombServiceExpiredLogMsg, string.Empty);
             args.Command.ExecutionLog.Add(logEntry);

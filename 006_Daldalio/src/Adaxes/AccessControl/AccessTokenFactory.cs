@@ -200,13 +200,13 @@ namespace Daldalio.Adaxes.AccessControl
 
                 Logger.Log(Adaxes.Utils.SystemLog.LogMessagesService.ErrorUpdateAccessTokenCache,
                     new Adaxes.Utils.SystemLog.LogMessageOptions { Exception = exception },
-                    null);
+                    (object)null);
             }
             finally
             {
                 // restart the timer
                 if (ServiceStatusObservable.GetServiceStatus() !=
-                    Adaxes.Interop.Adsi.ADM_SERVICE_STATUS_ENUM.ADM_SERVICE_STATUS_STOP_PENDING)
+                    Adaxes.Interop.Adsi.ADM_SERVICE_STATUS_ENUM.ADM_SERVICE_STATUS_SHUTINGDOWN)
                 {
                     // Not re-armed while the service is stopping, so no scan starts after shutdown
                     // has begun.

@@ -40,7 +40,7 @@ namespace Daldalio.Adaxes.Adsi
 				.GetAttributeValue<int?>("primaryGroupID", null, false);
 			DirectoryObjectRequirementsGroupMembership requirements =
 				new DirectoryObjectRequirementsGroupMembership
-					(DirectoryObjectRequirementsTarget.GroupMembership, parameter);
+					(DirectoryObjectRequirementsTarget.MemberOf, parameter);
 			string[] propertiesToLoad = new string[]
 			{
 				"objectGuid",
@@ -71,7 +71,7 @@ namespace Daldalio.Adaxes.Adsi
 						!directGroup.GetValue<bool>("adm-AzureDynamicMembership"))
 					{
 						if (directGroup.GetValue<int>("adm-GroupMembershipType") ==
-							(int)GroupMembershipType.RuleBased)
+							(int)Interop.Adsi.PersistentObjects.ADM_GROUPMEMBERSHIPTYPE_ENUM.ADM_GROUPMEMBERSHIPTYPE_RULEBASED)
 						{
 							continue;
 						}
@@ -104,7 +104,7 @@ namespace Daldalio.Adaxes.Adsi
 			}
 			IAdmDirectoryObjectRequirements requirements =
 				new DirectoryObjectRequirementsGroupMembership
-					(DirectoryObjectRequirementsTarget.GroupMembers, parameter)
+					(DirectoryObjectRequirementsTarget.Members, parameter)
 					.Create();
 			List<Guid> memberGuids = new List<Guid>(members.Length);
 			CompoundCriteriaItem distinguishedNameCriteria = new
@@ -222,7 +222,7 @@ namespace Daldalio.Adaxes.Adsi
 				}
 
 				Daldalio.Adaxes.Adsi.CloudServices.AdmM365License license = new Daldalio.Adaxes.Adsi.CloudServices.AdmM365License
-					(destinationSku.ToAdmSkuInfo())
+					(destinationSku.ToAdmSkuInfo(), null)
 				{
 					Assigned = true,
 					AssignedModificationEnabled = false

@@ -57,7 +57,7 @@ namespace Daldalio.Adaxes.AccessControl.Auth
 			try
 			{
 				principal = new PrincipalCracker(username);
-				if (principal.Style == PrincipalStyle.Domain && principal.Username.Contains('@'))
+				if (principal.Style == PrincipalStyle.Ntlm && principal.Username.Contains('@'))
 					// A DOMAIN\username style name whose username part is UPN style is resolved by that UPN.
 					principal = new PrincipalCracker(principal.Username);
 			}
@@ -118,7 +118,7 @@ namespace Daldalio.Adaxes.AccessControl.Auth
 		/// </summary>
 		/// <param name="props">The properties to load.</param>
 		/// <returns>The search result, or null if not found.</returns>
-		public AdmSearchResult GetProperties(string[] props)
+		public AdmSearchResult GetProperties(params string[] props)
 		{
 			if (domain == null)
 				return null;
@@ -354,7 +354,7 @@ namespace Daldalio.Adaxes.AccessControl.Auth
 				}
 			}
 			if (domain == null)
-				throw new InvalidDomainException(domainName, ADM_MANAGEDDOMAINSTATUS_ENUM.ADM_MANAGEDDOMAIN_STATUS_NOTLOADED);
+				throw new InvalidDomainException(domainName, ADM_MANAGEDDOMAINSTATUS_ENUM.ADM_MANAGEDDOMAINSTATUS_UNREGISTERED);
 
 			// Whichever name form is used, the domain must be operating before any search is run.
 			domain.Status.EnsureOperating();
@@ -437,17 +437,17 @@ namespace Daldalio.Adaxes.AccessControl.Auth
 				string translatedName;
 				// A domain part without a dot is taken as a NetBIOS name and translated as-is.
 				// Anything else is translated from its principal-name form.
-				if (usernameCracker.Style == PrincipalStyle.Domain && !usernameCracker.Domain.Contains("."))
+				if (usernameCracker.Style == PrincipalStyle.Ntlm && !usernameCracker.Domain.Contains("."))
 				{
 					translatedName = resolver.Translate(
 							PrincipalCracker.ToNetbiosName(usernameCracker.Username, usernameCracker.Domain),
-							ObjectNameType.NetbiosUserPrincipal, ObjectNameType.NetbiosUserPrincipal);
+							ObjectNameType.NT4, ObjectNameType.NT4);
 				}
 				else
 				{
 					translatedName = resolver.Translate(
 							PrincipalCracker.ToKerberosStyleName(usernameCracker.Username, usernameCracker.Domain),
-							ObjectNameType.CanonicalUserPrincipal, ObjectNameType.NetbiosUserPrincipal);
+							ObjectNameType.UserPrincipalName, ObjectNameType.NT4);
 				}
 				var netbiosPrincipal = new PrincipalCracker(translatedName);
 				// The translator may answer with a trusted domain's name, so the managed domains
@@ -471,7 +471,7 @@ namespace Daldalio.Adaxes.AccessControl.Auth
 					}
 				}
 
-				var dn = resolver.Translate(translatedName, ObjectNameType.NetbiosUserPrincipal, ObjectNameType.DistinguishedName);
+				var dn = resolver.Translate(translatedName, ObjectNameType.NT4, ObjectNameType.Rfc1779);
 				var domainNameFromDn = Transform.ExtractDomainNameFromDN(new DN(dn));
 				if (ManagedDomainServices.TryGetManagedDomain(domainNameFromDn, out var domain2)
 					&& domain2.DirectoryType == DirectoryType.OnPremise && domain2.Status.IsOperating)
@@ -481,7 +481,7 @@ namespace Daldalio.Adaxes.AccessControl.Auth
 				var unmanagedAccountDnGuid = new UnmanagedAccountInfo
 				{
 					DN = dn,
-					ObjectGuid = Guid.Parse(resolver.Translate(originalUsername, ObjectNameType.Unknown, ObjectNameType.UniqueIdentifier))
+					ObjectGuid = Guid.Parse(resolver.Translate(originalUsername, ObjectNameType.Unknown, ObjectNameType.Guid))
 				};
 				return new ResolvedUsername(originalUsername, PrincipalCracker.ToKerberosStyleName(netbiosPrincipal.Username, domainNameFromDn), null)
 				{
@@ -503,11 +503,11 @@ namespace Daldalio.Adaxes.AccessControl.Auth
 				// reaches only accounts visible from there.
 				var resolver = new ObjectNameTranslator(AdaxesEnvironment.CurrentDomain, null);
 
-				var principalName = resolver.Translate(username, ObjectNameType.Unknown, ObjectNameType.NetbiosUserPrincipal);
+				var principalName = resolver.Translate(username, ObjectNameType.Unknown, ObjectNameType.NT4);
 				var dnGuid = new UnmanagedAccountInfo
 				{
-					DN = resolver.Translate(username, ObjectNameType.Unknown, ObjectNameType.DistinguishedName),
-					ObjectGuid = Guid.Parse(resolver.Translate(username, ObjectNameType.Unknown, ObjectNameType.UniqueIdentifier))
+					DN = resolver.Translate(username, ObjectNameType.Unknown, ObjectNameType.Rfc1779),
+					ObjectGuid = Guid.Parse(resolver.Translate(username, ObjectNameType.Unknown, ObjectNameType.Guid))
 				};
 
 				var principal = new PrincipalCracker(principalName);
@@ -606,7 +606,7 @@ namespace Daldalio.Adaxes.AccessControl.Auth
 						{
 							ret.MainOnPremises.Insert(0, onPremiseDomain);
 						}
-						else if (principal.Style == PrincipalStyle.Upn)
+						else if (principal.Style == PrincipalStyle.Kerberos)
 						{
 							if (Array.Exists(onPremiseDomain.UpnSuffixes, suffix => suffix.Equals(principalDomain, StringComparison.OrdinalIgnoreCase)))
 								ret.MainOnPremises.Add(onPremiseDomain);
@@ -614,7 +614,7 @@ namespace Daldalio.Adaxes.AccessControl.Auth
 								ret.OtherOnPremises.Add(onPremiseDomain);
 						}
 					}
-					else if (d is AzureADManagedDomain azureDomain && principal.Style == PrincipalStyle.Upn)
+					else if (d is AzureADManagedDomain azureDomain && principal.Style == PrincipalStyle.Kerberos)
 					{
 						if (Array.Exists(azureDomain.VerifiedDomains.AllDomains, x => x.Equals(principalDomain, StringComparison.OrdinalIgnoreCase))
 							&& ret.Azure == null)

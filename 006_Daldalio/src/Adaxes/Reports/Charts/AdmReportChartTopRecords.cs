@@ -5,7 +5,6 @@ using Daldalio.Adaxes.Adsi;
 using Daldalio.Adaxes.Adsi.Reports;
 using Daldalio.Adaxes.Utils;
 
-using IAdmReportColumn = Daldalio.Adaxes.Interop.Adsi.Reports.IAdmReportColumn;
 using IAdmReportColumns = Daldalio.Adaxes.Interop.Adsi.Reports.IAdmReportColumns;
 using IAdmReportTopRecordsChartColumnInfo =
 	Daldalio.Adaxes.Interop.Adsi.Reports.IAdmReportTopRecordsChartColumnInfo;
@@ -189,7 +188,7 @@ namespace Daldalio.Adaxes.Reports.Charts
 		{
 			get
 			{
-				return Interop.Adsi.Reports.ADM_REPORTCHARTTYPE_ENUM.ADM_REPORTCHARTTYPE_TOP_RECORDS;
+				return Interop.Adsi.Reports.ADM_REPORTCHARTTYPE_ENUM.ADM_REPORTCHARTTYPE_TOPRECORDS;
 			}
 		}
 

@@ -98,7 +98,7 @@ namespace Daldalio.Adaxes.Management.WebInterface.Upgrades {
 			settingsCustomization.OverrideDefaults = true;
 			settingsCustomization.CustomizedValue.AllTypes = false;
 			var mailboxType = config.MailboxType;
-			if (mailboxType != ADM_MAILBOXTYPEFORCONVERSION_ENUM.admmailbox_NotARemoteMailbox)
+			if (mailboxType != ADM_MAILBOXTYPEFORCONVERSION_ENUM.ADM_MAILBOXTYPEFORCONVERSION_NOTAREMOTEMAILBOX)
 			{
 				settingsCustomization.CustomizedValue.SpecificTypes = [ConvertMailboxType.Regular];
 			}
@@ -629,7 +629,7 @@ namespace Daldalio.Adaxes.Management.WebInterface.Upgrades {
 						groupSetting.IsAssignableToRole = true;
 						upgraded = true;
 					}
-					else if (groupSetting.GroupType == AzureADGroupType.DynamicGroup)
+					else if (groupSetting.GroupType == AzureADGroupType.Microsoft365)
 					{
 						groupSetting.IsAssignableToRole = true;
 						upgraded = true;
@@ -648,7 +648,7 @@ namespace Daldalio.Adaxes.Management.WebInterface.Upgrades {
 							upgraded = true;
 						}
 					}
-					else if (groupSetting.GroupType == AzureADGroupType.DynamicGroup)
+					else if (groupSetting.GroupType == AzureADGroupType.Microsoft365)
 					{
 						groupSetting.IsAssignableToRole = true;
 						upgraded = true;

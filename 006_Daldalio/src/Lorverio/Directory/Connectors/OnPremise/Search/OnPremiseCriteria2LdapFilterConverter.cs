@@ -153,7 +153,7 @@ internal class OnPremiseCriteria2LdapFilterConverter : Criteria2LdapFilterConver
       // A custom filter not supported for Backend falls through to the generic objectClass or
       // objectCategory filter.
       if (customObjectTypeFilters.TryGetValue(objectType, out ObjectTypeCustomFilters filters))
-        if (context.DirectoryType != DirectoryType.Backend || filters.SupportedForBackend)
+        if (context.DirectoryType != DirectoryType.None || filters.SupportedForBackend)
         {
           result.Append(context.SearchInTombstone ? filters.TombstoneFilter : filters.Filter);
           return;
@@ -595,7 +595,7 @@ internal class OnPremiseCriteria2LdapFilterConverter : Criteria2LdapFilterConver
         foreach (object v in values) {
           string value = v as string;
           if (value == null)
-            throw CreateInvalidCriteriaException(StringResources.InvalidDNValue, null);
+            throw CreateInvalidCriteriaException(DirectoryStrings.InvalidDNValue, null);
           value = ConvertDNValue(value, context);
           AddEqualValueFilter(value, addNegation, context, result);
         }
@@ -654,7 +654,7 @@ internal class OnPremiseCriteria2LdapFilterConverter : Criteria2LdapFilterConver
         foreach (object v in values) {
           string value = v as string;
           if (value == null)
-            throw CreateInvalidCriteriaException(StringResources.InvalidDNValue, null);
+            throw CreateInvalidCriteriaException(DirectoryStrings.InvalidDNValue, null);
           value = ConvertDNValue(value, context);
           AddEqualValueOperatorFilter(value, addNegation, context, result);
         }
@@ -709,7 +709,7 @@ internal class OnPremiseCriteria2LdapFilterConverter : Criteria2LdapFilterConver
         foreach (object v in values) {
           string value = v as string;
           if (value == null)
-            throw CreateInvalidCriteriaException(StringResources.InvalidDNValue, null);
+            throw CreateInvalidCriteriaException(DirectoryStrings.InvalidDNValue, null);
           value = ConvertDNValue(value, context);
           AddEqualValueOperatorFilter(value, addNegation, context, result);
         }
@@ -1187,7 +1187,7 @@ internal class OnPremiseCriteria2LdapFilterConverter : Criteria2LdapFilterConver
             {
               string dnValue = v as string;
               if (dnValue == null)
-                throw CreateInvalidCriteriaException(StringResources.InvalidDNValue, null);
+                throw CreateInvalidCriteriaException(DirectoryStrings.InvalidDNValue, null);
               ManagedDomain dnValueDomain = context.GetObjectDomain(dnValue);
               AzureADManagedDomain valueAzureADDomain = dnValueDomain as AzureADManagedDomain;
               // Values not in a cloud domain stay as DN matches. A cloud value from a domain that
@@ -1418,7 +1418,7 @@ internal class OnPremiseCriteria2LdapFilterConverter : Criteria2LdapFilterConver
         {
           string dnValue = v as string;
           if (dnValue == null)
-            throw CreateInvalidCriteriaException(StringResources.InvalidDNValue, null);
+            throw CreateInvalidCriteriaException(DirectoryStrings.InvalidDNValue, null);
           var dnValueDomain = context.GetObjectDomain(dnValue);
           if (dnValueDomain != null
               && dnValueDomain.Status.IsOperating
@@ -1699,7 +1699,7 @@ internal class OnPremiseCriteria2LdapFilterConverter : Criteria2LdapFilterConver
       {
         // For the Backend directory type, GUIDs are matched by the backend handler. An equality or
         // inequality without any valid GUID is rejected.
-        if (context.DirectoryType != DirectoryType.Backend)
+        if (context.DirectoryType != DirectoryType.None)
         {
           base.AddEqualOperatorFilter(item, context, result);
                 }
@@ -1707,13 +1707,13 @@ internal class OnPremiseCriteria2LdapFilterConverter : Criteria2LdapFilterConver
         {
           IList<string> valueFilters = GetItemValues(item, null, context);
           if (valueFilters.Count == 0)
-            throw CreateInvalidCriteriaException(StringResources.InvalidGuid, null);
+            throw CreateInvalidCriteriaException(DirectoryStrings.InvalidGuid, null);
           ObjectGuidBackendHandler.BuildEqualSearchFilter(valueFilters, false, result);
                 }
             }
 
       protected override void AddNotEqualOperatorFilter(SimpleCriteriaItem item, ConvertCriteriaContext context, StringBuilder result) {
-        if (context.DirectoryType != DirectoryType.Backend)
+        if (context.DirectoryType != DirectoryType.None)
         {
           base.AddNotEqualOperatorFilter(item, context, result);
                 }
@@ -1721,7 +1721,7 @@ internal class OnPremiseCriteria2LdapFilterConverter : Criteria2LdapFilterConver
         {
           IList<string> valueFilters = GetItemValues(item, null, context);
           if (valueFilters.Count == 0)
-            throw CreateInvalidCriteriaException(StringResources.InvalidGuid, null);
+            throw CreateInvalidCriteriaException(DirectoryStrings.InvalidGuid, null);
           ObjectGuidBackendHandler.BuildEqualSearchFilter(valueFilters, true, result);
                 }
             }
