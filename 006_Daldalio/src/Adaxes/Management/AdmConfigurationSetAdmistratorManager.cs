@@ -413,7 +413,7 @@ namespace Daldalio.Adaxes.Management
                 }
                 catch (Exception exc)
                 {
-                    Logger.Log(LogEvent.FailedToDetermineIfObjectIsServiceAdmin, new Daldalio.Adaxes.Utils.SystemLog.LogMessageOptions { Exception = exc });
+                    Logger.Log(Daldalio.Adaxes.Utils.SystemLog.LogMessagesService.ErrorFaildUpdateServiceAdminCache, new Daldalio.Adaxes.Utils.SystemLog.LogMessageOptions { Exception = exc });
                 }
                 finally
                 {

@@ -110,7 +110,7 @@ namespace Daldalio.Adaxes.Management
 			try
 			{
 				object encryptedData = Adsi.AdmObjectBinder.BindToObject(
-					keyContainer, requestedProperties: "adm-SerializedData").Get("adm-SerializedData");
+					keyContainer, null, false, "adm-SerializedData").Get("adm-SerializedData");
 				return DecryptDataLegacy((byte[])encryptedData, configSettingsGuid.ToByteArray());
 			}
 			catch (Exception)
@@ -128,7 +128,7 @@ namespace Daldalio.Adaxes.Management
 
 			// The object is created first and updated on "already exists", so the first write and
 			// later writes both end in the same stored value.
-			Adsi.IAdmObject keyObject = (Adsi.IAdmObject)cfgSettings.Create("adm-SerializedObject", containerRdn);
+			Adsi.IAdmObject keyObject = (Adsi.IAdmObject)((Interop.Adsi.IADsContainer)cfgSettings).Create("adm-SerializedObject", containerRdn);
 			keyObject.Put("adm-SerializedData", EncryptDataLegacy(data, configSettingsGuid.ToByteArray()));
 			try
 			{
@@ -144,7 +144,7 @@ namespace Daldalio.Adaxes.Management
 					// object already exist, update it
 					keyObject = Adsi.AdmObjectBinder.BindToObject(
 						AdmConfigurationSetSettings.ConfigurationSetSettingsPath.CreateChildPath(containerRdn),
-						requestedProperties: "adm-SerializedData");
+						null, false, "adm-SerializedData");
 					keyObject.Put("adm-SerializedData", EncryptDataLegacy(data, configSettingsGuid.ToByteArray()));
 					keyObject.SetInfo();
 				}

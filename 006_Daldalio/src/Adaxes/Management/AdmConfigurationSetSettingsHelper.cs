@@ -191,7 +191,7 @@ namespace Daldalio.Adaxes.Management {
          // A fresh GUID as the cn keeps holder names unique under the same container.
          string cn = new Rdn("cn", Guid.NewGuid().ToString("", CultureInfo.CurrentCulture)).ToString();
 
-         IADs holder = (IADs)container.Create("adm-UnmanagedAccountsHolder", cn);
+         IADs holder = (IADs)((IADsContainer)container).Create("adm-UnmanagedAccountsHolder", cn);
          holder.Put("adm-UnmanagedAccountsSid", unmanagedAccountSids.ToArray());
          holder.SetInfo();
       }
@@ -636,7 +636,7 @@ namespace Daldalio.Adaxes.Management {
             // The exception object is only constructed, never thrown; the failure is only logged,
             // so initialization continues.
             new InitializationException(string.Format(CultureInfo.CurrentCulture, Strings.ErrorFailedToMigrateFromTemplate, "SpellOutDictionary.xml"), ex);
-            Logger.Log(LogMessage.InitExFailedToMigrate, new Utils.SystemLog.LogMessageOptions { Exception = ex });
+            Logger.Log(Utils.SystemLog.LogMessagesService.ErrorFailedToMigrateFromTemplate, "SpellOutDictionary.xml", new Utils.SystemLog.LogMessageOptions { Exception = ex });
          }
       }
 

@@ -182,7 +182,7 @@ namespace Daldalio.Adaxes.Management
                     {
                         Exception = exception
                     };
-                    Logger.Log(SDKLogEvent.InvalidConfigParameterValue, parameterName, options);
+                    Logger.Log(Utils.SystemLog.LogMessagesService.ErrorParseConfigurationParameterTemplate, parameterName, options);
                     continue;
                 }
 

@@ -243,7 +243,7 @@ namespace Daldalio.Adaxes.Management
             }
             catch (Exception ex)
             {
-                Log(LogEventId.EnterpriseSettingsQueryFailed, new LogMessageOptions()
+                Log(LogMessagesService.ErrorRefreshUnmanagedAccountCache, new LogMessageOptions()
                 {
                     Exception = ex
                 });
@@ -346,7 +346,7 @@ namespace Daldalio.Adaxes.Management
                 }
                 catch (Exception ex)
                 {
-                    Log(LogEventId.EnterpriseSettingsQueryFailed, new LogMessageOptions()
+                    Log(LogMessagesService.ErrorFetchUnmanagedUserAccounts, new LogMessageOptions()
                     {
                         Exception = ex
                     });

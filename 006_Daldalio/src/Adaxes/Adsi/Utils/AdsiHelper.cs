@@ -1502,7 +1502,7 @@ namespace Daldalio.Adaxes.Adsi.Utils
       /// <param name="attributeName">A name of the attribute.</param>
       /// <param name="value">A string value to be set.</param>
       public static void SetStringValue(
-         IAdmObject admObject, string attributeName, string value)
+         this IAdmObject admObject, string attributeName, string value)
       {
          if (string.IsNullOrEmpty(value))
          {
