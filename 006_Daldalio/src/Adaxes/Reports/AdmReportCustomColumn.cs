@@ -187,7 +187,7 @@ namespace Daldalio.Adaxes.Reports
 			// The report is bound with the caller's context, so PropertiesAllowedToModify reflects
 			// what this caller may change.
 			IAdmReport report = (IAdmReport) AdmObjectBinder.BindToObject(AdmSearchResult.ToAdmSearchResult(ReportQueries.FindReportById(argumentsArg.ReportId, true)), currentAccount, true);
-			object[] allowedProperties = (object[]) report.PropertiesAllowedToModify;
+			object[] allowedProperties = (object[]) ((IAdmAllowedOperationsInfo)report).PropertiesAllowedToModify;
 			
 			const string modifyScriptPermissionName = "adm-ReportCustomColumns";
 			bool hasModifyReportPermission = false;

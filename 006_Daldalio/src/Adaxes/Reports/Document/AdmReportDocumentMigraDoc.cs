@@ -69,7 +69,7 @@ namespace Daldalio.Adaxes.Reports.Document
 			para.Format.Borders.Top.Color = new MigraDoc.Color(LightGreyColor.R, LightGreyColor.G, LightGreyColor.B);
 			para.AddLineBreak();
 			para.AddLineBreak();
-			para.AddText(Resources.ReportStrings.ReportDocumentNoItems);
+			para.AddText(Adsi.Resources.ReportStrings.ReportDocumentNoItems);
 			para.AddLineBreak();
 			para.AddLineBreak();
 		}
@@ -257,7 +257,7 @@ namespace Daldalio.Adaxes.Reports.Document
 									cell.Format.Alignment = MigraDoc.ParagraphAlignment.Center;
 
 									cell.VerticalAlignment = MigraDoc.Tables.VerticalAlignment.Center;
-									MigraDoc.Shapes.Image image = cell.AddParagraph().AddImage(imageFileName);
+									MigraDoc.Shapes.Image image = cell.AddParagraph().AddImage(ToImageSource(imageFileName));
 									image.Height = MigraDoc.Unit.FromCentimeter(imageWidthInCm);
 									image.LockAspectRatio = true;
 								}
@@ -446,7 +446,7 @@ namespace Daldalio.Adaxes.Reports.Document
 								cell.Format.Alignment = MigraDoc.ParagraphAlignment.Center;
 
 								cell.VerticalAlignment = MigraDoc.Tables.VerticalAlignment.Center;
-								MigraDoc.Shapes.Image image = cell.AddParagraph().AddImage(imageFileName);
+								MigraDoc.Shapes.Image image = cell.AddParagraph().AddImage(ToImageSource(imageFileName));
 								image.Height = MigraDoc.Unit.FromCentimeter(imageWidthInCm);
 								image.LockAspectRatio = true;
 								showImage = true;
@@ -525,7 +525,9 @@ namespace Daldalio.Adaxes.Reports.Document
 			// The default page setup is cloned so that setting the orientation does not change the
 			// shared default object.
 			MigraDoc.PageSetup newSetup = mdoc.DefaultPageSetup.Clone();
-			newSetup.ResetPageSize();
+			MigraDoc.PageSetup.GetPageSize(newSetup.PageFormat, out MigraDoc.Unit pageWidth, out MigraDoc.Unit pageHeight);
+			newSetup.PageWidth = pageWidth;
+			newSetup.PageHeight = pageHeight;
 			newSetup.Orientation = landscape ? MigraDoc.Orientation.Landscape : MigraDoc.Orientation.Portrait;
 			section.PageSetup = newSetup;
 
@@ -587,7 +589,7 @@ namespace Daldalio.Adaxes.Reports.Document
 				if ((Content & ADM_REPORTDOCUMENTCONTENT_ENUM.ADM_REPORTDOCUMENTCONTENT_TOTALCOUNT) != 0)
 				{
 					int totalCount = context.ListItems.GetCount(true);
-					string totalCountText = string.Format(CultureInfo.CurrentCulture, Resources.ReportStrings.DocumentTotalCountTemplate, totalCount);
+					string totalCountText = string.Format(CultureInfo.CurrentCulture, Adsi.Resources.ReportStrings.DocumentTotalCountTemplate, totalCount);
 					para.AddText(totalCountText);
 				}
 			}
@@ -713,7 +715,7 @@ namespace Daldalio.Adaxes.Reports.Document
 			}
 			catch (COMException)
 			{
-				string stringPath = ObjectNameHelper.GetObjectName(path);
+				string stringPath = ObjectNameHelper.GetObjectName(path, ObjectNameFormattingOptions.None);
 				para.AddText(stringPath);
 			}
 		}
@@ -728,7 +730,7 @@ namespace Daldalio.Adaxes.Reports.Document
 				return;
 
 			// Without object links, or when no URL can be built, only the plain name is written.
-			string name = ObjectNameHelper.GetObjectName(obj.ObjectInfo.Path);
+			string name = ObjectNameHelper.GetObjectName(obj.ObjectInfo.Path, ObjectNameFormattingOptions.None);
 
 			if (EnableObjectLinks)
 			{
@@ -787,7 +789,7 @@ namespace Daldalio.Adaxes.Reports.Document
 			// label with nothing after it.
 			if (values == null || values.Count == 0)
 			{
-				MigraDoc.FormattedText emptyText = para.AddFormattedText(Resources.ParameterStrings.EmptyParamValue);
+				MigraDoc.FormattedText emptyText = para.AddFormattedText(Adsi.Resources.ParameterStrings.EmptyParamValue);
 				emptyText.Color = new MigraDoc.Color(LightGreyColor.R, LightGreyColor.G, LightGreyColor.B);
 				return;
 			}
@@ -997,7 +999,7 @@ namespace Daldalio.Adaxes.Reports.Document
 
 				if (headerImageBytes != null)
 				{
-					MigraDoc.Shapes.Image headerImage = section.AddImage(GetImageFileName(headerImageBytes));
+					MigraDoc.Shapes.Image headerImage = section.AddImage(ToImageSource(GetImageFileName(headerImageBytes)));
 					headerImage.Height = headerHeight;
 					headerImage.LockAspectRatio = true;
 					headerImage.RelativeVertical = MigraDoc.Shapes.RelativeVertical.Line;
@@ -1053,7 +1055,7 @@ namespace Daldalio.Adaxes.Reports.Document
 				string formattedDate = DateTime.Now.ToString("D", CultureInfo.CurrentCulture);
 
 				MigraDoc.Shapes.TextFrame datePlaceHolder = cell.AddTextFrame();
-				datePlaceHolder.Margin = MigraDoc.Unit.FromCentimeter(0);
+				datePlaceHolder.MarginLeft = datePlaceHolder.MarginRight = MigraDoc.Unit.FromCentimeter(0);
 				datePlaceHolder.MarginTop = MigraDoc.Unit.FromCentimeter(0);
 				datePlaceHolder.MarginBottom = MigraDoc.Unit.FromCentimeter(0);
 				datePlaceHolder.MarginLeft = MigraDoc.Unit.FromCentimeter(0);
@@ -1128,7 +1130,7 @@ namespace Daldalio.Adaxes.Reports.Document
 			{
 				string scopeTitle = scope.Title;
 				if (string.IsNullOrEmpty(scopeTitle))
-					scopeTitle = Resources.ReportStrings.ReportDocumentScopeTitle;
+					scopeTitle = Adsi.Resources.ReportStrings.ReportDocumentScopeTitle;
 
 				scopeTitle = scopeTitle + ": ";
 				MigraDoc.FormattedText scopeText = para.AddFormattedText(scopeTitle);
@@ -1151,7 +1153,7 @@ namespace Daldalio.Adaxes.Reports.Document
 					// Otherwise InsertObjectName writes nothing for it.
 					if ((curObjInfo == null || curObjInfo.ObjectReference == null) && scope.Type == ADM_REPORTSCOPETYPE_ENUM.ADM_REPORTSCOPETYPE_LOCATION)
 						// Whole directory
-						para.AddText(Resources.ReportStrings.ReportDocumentScopeAllDomains);
+						para.AddText(Adsi.Resources.ReportStrings.ReportDocumentScopeAllDomains);
 					else
 						// Object bound from ref
 						InsertObjectName(para, curObjInfo, clientContext, pipelined);
@@ -1219,7 +1221,7 @@ namespace Daldalio.Adaxes.Reports.Document
 				para.Format.Alignment = MigraDoc.ParagraphAlignment.Left;
 				para.Format.SpaceBefore = MigraDoc.Unit.FromCentimeter(.45);
 
-				MigraDoc.Shapes.Image chartImage = para.AddImage(GetImageFileName(imageBytes));
+				MigraDoc.Shapes.Image chartImage = para.AddImage(ToImageSource(GetImageFileName(imageBytes)));
 
 				MigraDoc.Unit pageWidth = GetPageWidth(Orientation);
 				chartImage.Width = pageWidth;
@@ -1275,6 +1277,24 @@ namespace Daldalio.Adaxes.Reports.Document
 			{
 				cell.Format.Font.Italic = true;
 			}
+		}
+
+		/// <summary>
+		/// MigraDocCore takes images as image sources, not as file names: a "base64:" name (the
+		/// inline data GetImageFileName gives for PDF) is decoded, any other name is read from its
+		/// file.
+		/// </summary>
+		private static MigraDoc.MigraDoc.DocumentObjectModel.Shapes.ImageSource.IImageSource ToImageSource(string imageFileName)
+		{
+			const string base64Prefix = "base64:";
+			if (imageFileName != null && imageFileName.StartsWith(base64Prefix, StringComparison.Ordinal))
+			{
+				byte[] imageBytes = Convert.FromBase64String(imageFileName.Substring(base64Prefix.Length));
+				return MigraDoc.MigraDoc.DocumentObjectModel.Shapes.ImageSource.FromBinary(
+					Guid.NewGuid().ToString("N"), () => imageBytes, null);
+			}
+
+			return MigraDoc.MigraDoc.DocumentObjectModel.Shapes.ImageSource.FromFile(imageFileName, null);
 		}
 	}
 }
