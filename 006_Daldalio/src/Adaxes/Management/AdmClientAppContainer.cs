@@ -267,7 +267,7 @@ namespace Daldalio.Adaxes.Management
             }
             catch (Exception ex)
             {
-                Logger.Log(LogEvent.FailedToCreateRestApiClientApp, new LogMessageOptions { Exception = ex });
+                Logger.Log(Utils.SystemLog.LogMessagesService.UnhandledExceptionId, new LogMessageOptions { Exception = ex });
             }
         }
 
@@ -293,7 +293,7 @@ namespace Daldalio.Adaxes.Management
             }
             catch (Exception ex)
             {
-                Logger.Log(LogEvent.FailedToCreateAdmcClientApp, new LogMessageOptions { Exception = ex });
+                Logger.Log(Utils.SystemLog.LogMessagesService.UnhandledExceptionId, new LogMessageOptions { Exception = ex });
             }
         }
 

@@ -114,7 +114,7 @@ namespace Daldalio.Adaxes.Management {
                   }
                   catch (Exception exc) {
                      //not a big deal in case of errors here. just logging it
-                     Logger.Log(LogMessage.DebugGetDeletedAccountsTimeoutError, new Utils.SystemLog.LogMessageOptions {
+                     Logger.Log(Utils.SystemLog.LogMessagesService.UnhandledExceptionId, new Utils.SystemLog.LogMessageOptions {
                         Exception = exc
                      });
                   }
