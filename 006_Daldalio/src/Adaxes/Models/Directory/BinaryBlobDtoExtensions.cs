@@ -18,8 +18,8 @@ namespace Daldalio.Adaxes.Models.Directory
 
 		/// <summary>
 		/// Returns a copy with the same id, size and type. Of the bytes it keeps only what a client
-		/// shows: a 64x64 thumbnail of a raster image, or the full bytes of an OLE object; any
-		/// other content is left out (the client fetches it by id).
+		/// shows: a 64x64 thumbnail of a raster image; any other content is left out (the client
+		/// fetches it by id).
 		/// </summary>
 		public static BinaryBlobDto ToPreview(this BinaryBlobDto value)
 		{
@@ -39,11 +39,7 @@ namespace Daldalio.Adaxes.Models.Directory
 
 			// The type is detected from content, not taken from the stored MIME type.
 			MimeTypeEnum type = MimeParser.Detect(value.Data);
-			if (type == MimeTypeEnum.OleObject)
-			{
-				preview.Data = value.Data;
-			}
-			else if (type == MimeTypeEnum.Bitmap ||
+			if (type == MimeTypeEnum.Bmp ||
 				type == MimeTypeEnum.Gif ||
 				type == MimeTypeEnum.Jpeg ||
 				type == MimeTypeEnum.Png ||
