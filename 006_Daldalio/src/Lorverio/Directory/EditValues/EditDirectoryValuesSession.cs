@@ -2233,7 +2233,7 @@ namespace Daldalio.Adaxes.Directory.EditValues
 
                 protected override bool IsSuffixAllowed(string suffix)
                 {
-                    ArgumentException.ThrowIfNullOrEmpty(suffix);
+                    ExceptionHelper.ThrowIfNullOrEmpty(suffix, nameof(suffix));
 
                     return IsSuffixAllowed(suffix, false);
                 }
