@@ -41,6 +41,11 @@ namespace Daldalio.Adaxes.Adsi
 
         public int ErrorCode => errorCode;
 
+        /// <summary>
+        /// The error code as the HRESULT the entry reports.
+        /// </summary>
+        public int HResult => errorCode;
+
         public MessageType Type
         {
             get

@@ -19,6 +19,11 @@ namespace Daldalio.Adaxes.Interop
         /// </summary>
         string Source { get; }
 
+        /// <summary>
+        /// The HRESULT the entry reports (0 for entries that stand for no error).
+        /// </summary>
+        int HResult { get; }
+
         IAdmExecutionLogEntryCollection SubEntries { get; }
     }
 }

@@ -41,6 +41,20 @@ namespace Daldalio.Adaxes.Adsi.Exchange
 		}
 
 		/// <summary>
+		/// Returns the values of the changes, in the order of the collection.
+		/// </summary>
+		public T[] ToItems()
+		{
+			var items = new T[this.Count];
+			for (int i = 0; i < this.Count; i++)
+			{
+				items[i] = this[i].Value;
+			}
+
+			return items;
+		}
+
+		/// <summary>
 		/// Creates a copy that holds copies of the values that can be cloned.
 		/// </summary>
 		public virtual MultiValuedParameterModificationCollection<T> Clone()

@@ -40,7 +40,7 @@ internal class SetExchangeMailParametersOperation : PipelinedObjectOperation
         {
             return null;
         }
-        return new SetExchangeMailParametersAction(base.ParentObject.ObjectInfo.ClientContext, bulkMode: false)
+        return new SetExchangeMailParametersAction(base.ParentObject.ObjectInfo.ClientContext, false)
         {
             MailParameters = mailParameters
         }.ToCommand(base.ParentObject.NonPipelinedObject, CommandSender.Client, base.ParentObject.ObjectInfo.ClientContext);

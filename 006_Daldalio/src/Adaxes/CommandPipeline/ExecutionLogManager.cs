@@ -12,6 +12,7 @@ using Daldalio.Adaxes.Interop.Adsi;
 using Daldalio.Adaxes.Interop.Adsi.Utils;
 using Daldalio.Adaxes.Adsi.Utils;
 using Daldalio.Adaxes.Resources;
+using Daldalio.Adaxes.Utils.SystemLog;
 
 namespace Daldalio.Adaxes.CommandPipeline
 {
@@ -525,7 +526,7 @@ namespace Daldalio.Adaxes.CommandPipeline
             string executionLog = command.ExecutionLog.ToString();
 
             Logger.Log(
-                EntryType.asyncCommandExecuted,
+                LogMessagesService.AsyncCommandExecutedLogMsgTemplate,
                 new object[]
                     {
                         commandResultMessage,
@@ -828,7 +829,7 @@ namespace Daldalio.Adaxes.CommandPipeline
             {
                 try
                 {
-                    string parentPath = AdsiHelper.GetPipelined(parentContainer, false).ObjectInfo.Path;
+                    AdsPath parentPath = AdsiHelper.GetPipelined(parentContainer, false).ObjectInfo.Path;
 
                     return AdmObjectBinder.BindToObject(parentPath.CreateChildPath(storageObjectRdn), null, false);
                 }

@@ -804,7 +804,7 @@ namespace Daldalio.Adaxes.CommandPipeline {
             COMException e1 = e as COMException;
             // A missing-object error is logged only in the execution log, without the service log,
             // when the target object no longer exists.
-            if (e1 != null && e1.ErrorCode == ComHresult.FromWin32(ErrorDsNoSuchObject) && !command.TargetObject.IsAlive()) {
+            if (e1 != null && e1.ErrorCode == ComHresult.FromWin32(ErrorDsNoSuchObject) && !AdsiHelper.IsAlive(command.TargetObject)) {
                 command.ExecutionLog.Add(new AdmExecutionLogEntry(e1.ErrorCode, MessageType.Error, e1.Message, Strings.PipelineProcessorName));
                 return;
             }
@@ -864,7 +864,7 @@ namespace Daldalio.Adaxes.CommandPipeline {
             object[] processorOrder = container.GetEx("adm-LastProcessorsOrder") as object[];
 
             if (processorOrder.Length != 1) {
-                Logger.Log(LogEvent.TooManyValuesSpecifiedForPipelineConfigurationProperty, FormattedMessageUtils.EnclosePropertyName("adm-LastProcessorsOrder", false));
+                Logger.Log(LogMessagesService.WarningInvalidLastProcessorsOrderAttribute, FormattedMessageUtils.EnclosePropertyName("adm-LastProcessorsOrder", false));
                 return true;
             }
             

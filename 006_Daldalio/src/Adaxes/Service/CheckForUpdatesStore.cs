@@ -84,7 +84,7 @@ internal class CheckForUpdatesStore : SettingsStoreBase<AdaxesUpdateSettingsDto>
 			Version = AdaxesEnvironment.Version.ToString(),
 			CommercialVersion = new CheckForUpdatesCommercialVersionDto
 			{
-				Name = AdaxesEnvironment.GetProductNameAndVersion(hideBeta: true, hideRevision: false)
+				Name = AdaxesEnvironment.GetProductNameAndVersion(true, false)
 			},
 			ReleaseDate = AdaxesLicense.GetReleaseDate(),
 			SupportEnded = false

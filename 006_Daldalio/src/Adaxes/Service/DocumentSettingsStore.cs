@@ -32,7 +32,7 @@ internal class DocumentSettingsStore : SettingsStoreBase<DocumentSettingsDto>, I
 		{
 			Enabled = documentSettings.IsHeaderImageEnabled,
 			ImageBase64 = GetImage(documentSettings),
-			Alignment = documentSettings.HeaderImageAlignment
+			Alignment = (DocumentHeaderImageAlignment)documentSettings.HeaderImageAlignment
 		};
 		return new DocumentSettingsDto
 		{
@@ -52,7 +52,7 @@ internal class DocumentSettingsStore : SettingsStoreBase<DocumentSettingsDto>, I
 		// anything is saved.
 		documentSettings.HeaderImage = value.HeaderImage.ImageBase64 == null
 			? null : Convert.FromBase64String(value.HeaderImage.ImageBase64);
-		documentSettings.HeaderImageAlignment = value.HeaderImage.Alignment;
+		documentSettings.HeaderImageAlignment = (ADM_DOCUMENTIMAGEALIGNMENT_ENUM)value.HeaderImage.Alignment;
 		documentSettings.FontName = value.Font;
 		// Colours are kept as integers; anything that is not in #rrggbb form is stored as -1.
 		documentSettings.TitleColor = ParseTitleColor(value.TitleColor);

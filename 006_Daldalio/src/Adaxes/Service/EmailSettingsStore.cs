@@ -17,7 +17,7 @@ internal class EmailSettingsStore(ClientContext context)
 {
     public void ValidateServer(string host, int port)
     {
-        ExceptionHelper.ThrowIfNullOrEmpty(host);
+        ExceptionHelper.ThrowIfNullOrEmpty(host, nameof(host));
 
         var mailSettings = GetServiceMailSettings();
         mailSettings.ValidateSmtpServer(host, port);
@@ -29,7 +29,7 @@ internal class EmailSettingsStore(ClientContext context)
     /// </summary>
     public void ValidateAuth(EmailSettingsAuthDto value)
     {
-        ExceptionHelper.ThrowIfNull(value);
+        ExceptionHelper.ThrowIfNull(value, nameof(value));
 
         var mailSettings = GetServiceMailSettings();
         
@@ -53,7 +53,7 @@ internal class EmailSettingsStore(ClientContext context)
 
     public void ValidateFrom(string value)
     {
-        ExceptionHelper.ThrowIfNullOrEmpty(value);
+        ExceptionHelper.ThrowIfNullOrEmpty(value, nameof(value));
 
         var mailSettings = GetServiceMailSettings();
         mailSettings.ValidateFromMail(value);
@@ -95,7 +95,7 @@ internal class EmailSettingsStore(ClientContext context)
                         ApplicationId = entraIdAuth.ClientId,
                         TenantId = entraIdAuth.TenantId,
                     },
-                    NationalCloud = entraIdAuth.NationalCloud,
+                    NationalCloud = (EntraNationalCloud)entraIdAuth.NationalCloud,
                 };
             }
         }
@@ -109,7 +109,7 @@ internal class EmailSettingsStore(ClientContext context)
     /// </summary>
     public override void Set(EmailSettingsDto value)
     {
-        ExceptionHelper.ThrowIfNull(value);
+        ExceptionHelper.ThrowIfNull(value, nameof(value));
 
         var mailSettings = GetServiceMailSettings();
 
@@ -176,7 +176,7 @@ internal class EmailSettingsStore(ClientContext context)
             ClientId = dto.Credential!.ApplicationId,
             TenantId = dto.Credential.TenantId,
             ClientSecret = dto.Credential.Secret,
-            NationalCloud = dto.NationalCloud,
+            NationalCloud = (Interop.Adsi.PersistentObjects.AzureNationalCloud)dto.NationalCloud,
         };
     }
 }

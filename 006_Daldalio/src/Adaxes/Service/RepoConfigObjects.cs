@@ -55,8 +55,8 @@ internal abstract class RepoConfigObjects<TObj, TConfig>(ClientContext clientCon
         Action action,
         IAdmObject obj, Func<string>? actualDNProvider)
     {
-        ExceptionHelper.ThrowIfNull(action);
-        ExceptionHelper.ThrowIfNull(obj);
+        ExceptionHelper.ThrowIfNull(action, nameof(action));
+        ExceptionHelper.ThrowIfNull(obj, nameof(obj));
 
         try
         {

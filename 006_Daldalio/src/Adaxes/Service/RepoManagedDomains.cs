@@ -75,7 +75,7 @@ internal partial class RepoManagedDomains : RepoConfigObjects<ManagedDomainDto, 
 		{
 			return new ManagedDomainInitialInfoDto
 			{
-				DomainName = adamContainer.GetAzureInitialDomainName(credential.TenantId, credential.ApplicationId, credential.Secret, nationalCloud)
+				DomainName = adamContainer.GetAzureInitialDomainName(credential.TenantId, credential.ApplicationId, credential.Secret, (AzureNationalCloud)nationalCloud)
 			};
 		}
 		catch (Exception)
@@ -91,7 +91,7 @@ internal partial class RepoManagedDomains : RepoConfigObjects<ManagedDomainDto, 
 	{
 		ExceptionHelper.ThrowIfNullOrEmpty(id, "id");
 		ExceptionHelper.ThrowIfNull(credential, "credential");
-		return ((IManagedDomain)(BindToDomain(id, suppressException: true) ?? CreateUnboundDomain(id))).VerifyEntraCredential(credential.TenantId, credential.ApplicationId, credential.Secret, nationalCloud).ToErrorDto();
+		return ((IManagedDomain)(BindToDomain(id, suppressException: true) ?? CreateUnboundDomain(id))).VerifyEntraCredential(credential.TenantId, credential.ApplicationId, credential.Secret, (AzureNationalCloud)nationalCloud).ToErrorDto();
 	}
 
 	public override ManagedDomainDto? Get(string id)
@@ -144,7 +144,7 @@ internal partial class RepoManagedDomains : RepoConfigObjects<ManagedDomainDto, 
 				ApplyModifications(admDomain, config, forCreation: true);
 			}, admDomainAsObj, () => GetDomainActualDN(admDomainAsObj));
 		}
-		catch (COMException e) when (e.ErrorCode == ComHresult.FromWin32(5010u))
+		catch (COMException e) when (e.ErrorCode == ComHresult.FromWin32(5010))
 		{
 			throw new DirectoryObjectAlreadyExistsException();
 		}
@@ -190,7 +190,7 @@ internal partial class RepoManagedDomains : RepoConfigObjects<ManagedDomainDto, 
 		IAdmObject? domain = null;
 		return ExecuteOperation(delegate
 		{
-			domain = (IAdmObject)(object)container.RestoreHere(((object)domainPath).ToString(), null, bSameContainerOnly: true);
+			domain = (IAdmObject)(object)container.RestoreHere(((object)domainPath).ToString(), null, true);
 		}, (IAdmObject)(object)container, () => (domain != null) ? GetDomainActualDN(domain) : null);
 	}
 
@@ -223,7 +223,7 @@ internal partial class RepoManagedDomains : RepoConfigObjects<ManagedDomainDto, 
 		{
 			return (IAdmManagedDomain)(object)BindToObject(domainPath);
 		}
-		catch (COMException e) when (e.HResult == ComHresult.FromWin32(8240u))
+		catch (COMException e) when (e.HResult == ComHresult.FromWin32(8240))
 		{
 			if (suppressException)
 			{
@@ -252,7 +252,7 @@ internal partial class RepoManagedDomains : RepoConfigObjects<ManagedDomainDto, 
 		admObj.DisplayName = config.DisplayName;
 		if (config is OnPremiseDomainConfigDto onPremConfig)
 		{
-			admObj.SslUsage = onPremConfig.SslUsage;
+			admObj.SslUsage = (ADM_MANAGEDDOMAIN_SSLUSAGE_ENUM)onPremConfig.SslUsage;
 			if (forCreation)
 			{
 				admObj.DomainType = DirectoryType.OnPremise;
@@ -311,7 +311,7 @@ internal partial class RepoManagedDomains : RepoConfigObjects<ManagedDomainDto, 
 			}
 			if (azureConfig.SyncedObjects != null)
 			{
-				azureAdmDomain.SyncedObjectManagementOptions = new AdmDomainSyncedObjectManagementOptions(azureConfig.SyncedObjects.ManagementType, azureConfig.SyncedObjects.ManageFromSpecificDomains);
+				azureAdmDomain.SyncedObjectManagementOptions = new AdmDomainSyncedObjectManagementOptions((ADM_SYNCHRONIZATIONMANAGEMENT_TYPE_ENUM)azureConfig.SyncedObjects.ManagementType, azureConfig.SyncedObjects.ManageFromSpecificDomains);
 			}
 			if (forCreation)
 			{
@@ -389,7 +389,7 @@ internal partial class RepoManagedDomains : RepoConfigObjects<ManagedDomainDto, 
 	{
 		if (appCredential.Secret != null)
 		{
-			admObj.Register(appCredential.TenantId, appCredential.ApplicationId, appCredential.Secret, cloud);
+			admObj.Register(appCredential.TenantId, appCredential.ApplicationId, appCredential.Secret, (AzureNationalCloud)cloud);
 			return true;
 		}
 		if (appCredential.Id.HasValue)
@@ -407,7 +407,7 @@ internal partial class RepoManagedDomains : RepoConfigObjects<ManagedDomainDto, 
 				// domain unregistered.
 				throw new UnwillingToPerformException(Strings.ErrorCredentialExpired);
 			}
-			admObj.Register(credential.TenantId, credential.ApplicationId, credential.Secret, cloud);
+			admObj.Register(credential.TenantId, credential.ApplicationId, credential.Secret, (AzureNationalCloud)cloud);
 			return true;
 		}
 		return false;
@@ -474,7 +474,7 @@ internal partial class RepoManagedDomains : RepoConfigObjects<ManagedDomainDto, 
 							ServiceHost = azureAdmDomain.SyncOwnerServiceDnsHostName
 						}
 					},
-					Cloud = azureAdmDomain.NationalCloud,
+					Cloud = (EntraNationalCloud)azureAdmDomain.NationalCloud,
 					SyncedObjects = GetSyncedObjectsSettings(azureAdmDomain.SyncedObjectManagementOptions),
 					Locations = GetDomainDefaultLocations(azureAdmDomain)
 				};
@@ -500,7 +500,7 @@ internal partial class RepoManagedDomains : RepoConfigObjects<ManagedDomainDto, 
 				Id = id,
 				Name = domainName,
 				DisplayName = admDomain.DisplayName,
-				SslUsage = admDomain.SslUsage
+				SslUsage = (OnPremiseDomainSslUsage)admDomain.SslUsage
 			};
 			// As with Entra, only the logon name and credential id are returned, never the
 			// password.
@@ -533,7 +533,7 @@ internal partial class RepoManagedDomains : RepoConfigObjects<ManagedDomainDto, 
 		{
 			return new EntraDomainSyncedObjectsSettingsDto
 			{
-				ManagementType = admOptions.ManagementType,
+				ManagementType = (EntraDomainSyncManagementType)admOptions.ManagementType,
 				ManageFromSpecificDomains = admOptions.ManagedDomains
 			};
 		}

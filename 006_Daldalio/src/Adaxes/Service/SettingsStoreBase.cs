@@ -26,11 +26,11 @@ namespace Daldalio.Adaxes.Service
 		}
 
 		/// <summary>
-		/// onlyObject is passed as true for every bind made through this store's client context.
+		/// Every bind made through this store uses its client context and is not pipelined.
 		/// </summary>
 		protected IAdmObject BindToObject(AdsPath path)
 		{
-			return AdmObjectBinder.BindToObject(adsPath: path, clientContext: clientContext, onlyObject: true);
+			return AdmObjectBinder.BindToObject(adsPath: path, clientContext: clientContext);
 		}
 
 		/// <summary>

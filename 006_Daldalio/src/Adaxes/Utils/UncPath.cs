@@ -157,7 +157,7 @@ namespace Daldalio.Adaxes.Utils
 		/// <param name="str">The string to check.</param>
 		/// <param name="validatePath">If true, also checks if it is a valid path</param>
 		/// <returns>True if specified path is UNC path or false otherwise.</returns>
-		public static bool IsUncPath(string? str, bool validatePath)
+		public static bool IsUncPath(string? str, bool validatePath = false)
 		{
 			if (string.IsNullOrEmpty(str))
 			{

@@ -182,7 +182,7 @@ namespace Daldalio.Adaxes.BusinessRules
             }
 
             // Get the operation types of the action for the target object.
-            string[] operationTypes = ((ADSI.IAdmAction)command.Action).GetOperationTypes((ADSI.IAdmTop)command.TargetObject);
+            string[] operationTypes = (string[])((ADSI.IAdmAction)command.Action).GetOperationTypes((ADSI.IAdmTop)command.TargetObject);
 
             // No need to process such command.
             if (operationTypes.Length == 0)

@@ -51,7 +51,7 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions
 					if (targetObject != null)
 					{
 						ObjectNameFormattingOptions options =
-							formatter.GetObjectNameFormattingOptions();
+							formatter.GetObjectNameFormattingOptions(false);
 
 						return ObjectNameHelper.GetObjectName(targetObject, options);
 					}
@@ -106,7 +106,7 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions
 					if (this.targetObject != null)
 					{
 						ObjectNameFormattingOptions options =
-							formatter.GetObjectNameFormattingOptions();
+							formatter.GetObjectNameFormattingOptions(false);
 						this.objectName =
 							ObjectNameHelper.GetObjectName(this.targetObject, options);
 					}

@@ -70,7 +70,7 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions
             }
             set
             {
-                HomeDirectoryArgumentValidator.CheckHomeDirectoryArg(value, nameof(value), isUncPathMandatoryForAzureAdObjects: true);
+                HomeDirectoryArgumentValidator.CheckHomeDirectoryArg(value, nameof(value), true);
                 AddValueToPropertyList("homeDirectory", ADSTYPEENUM.ADSTYPE_CASE_IGNORE_STRING, value);
             }
         }

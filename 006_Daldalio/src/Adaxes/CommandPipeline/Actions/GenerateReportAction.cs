@@ -608,7 +608,7 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions
 			}
 			catch (Exception e)
 			{
-				Logger.Log(LogEvent.E_GENERATE_REPORT_FAIL, new LogMessageOptions { Exception = e });
+				Logger.Log(LogMessagesService.ErrorGenerateReportByScheduledTask, new LogMessageOptions { Exception = e });
 			}
 		}
 

@@ -106,7 +106,7 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions
             {
                 ServiceSchemaPropertySyntaxDetector syntaxDetector =
                     new ServiceSchemaPropertySyntaxDetector(
-                    AdmServiceSchemaFactory.Schema);
+                    Directory.Schema.ServiceDirectorySchemaProvider.Schema);
                 strValue = PropertyValueFormatter.ConvertValueToString(
                     attributeName, entryValue, syntaxDetector);
             }

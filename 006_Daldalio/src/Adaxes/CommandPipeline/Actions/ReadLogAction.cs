@@ -137,7 +137,7 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions
 
             public override object Execute(IAdmTop targetObject)
             {
-                return targetObject.GetModificationLog();
+                return AdmObjectHelper.GetModificationLog((IAdmObject)targetObject);
             }
 
             public override void BuildOperationDisplayData(BuildDisplayDataContext context)

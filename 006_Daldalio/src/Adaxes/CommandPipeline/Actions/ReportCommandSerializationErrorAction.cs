@@ -22,6 +22,11 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions
     /// </summary>
     public class ReportCommandSerializationErrorAction : ActionBase
     {
+        /// <summary>
+        /// The operation type name of the action.
+        /// </summary>
+        private const string OperationTypeCommandSerializationError = "command serialization error";
+
         private readonly Exception thrownException;
         private readonly byte[] serializationDataXml;
 

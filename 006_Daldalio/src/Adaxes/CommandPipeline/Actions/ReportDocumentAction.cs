@@ -35,6 +35,12 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions
     public class ReportDocumentAction : ActionBase, IAdmReportDocumentAction
     {
         /// <summary>
+        /// The operation type names of the two action types, creating and delivering a report document.
+        /// </summary>
+        private const string OperationTypeCreateReportDocument = "create report document";
+        private const string OperationTypeDeliverReportDocument = "deliver report document";
+
+        /// <summary>
         /// Document and delivery fields travel as one serialized XML string, so the outer format
         /// stays at version 1.0 when inner fields change.
         /// </summary>

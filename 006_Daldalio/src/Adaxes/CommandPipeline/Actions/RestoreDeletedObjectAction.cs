@@ -469,7 +469,7 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions
 				ObjectClassNameHelper.GetObjectClassDisplayName(
 					objectTypeDisplayName, 
 					ServiceDirectorySchemaProvider.Schema, 
-					plural: true)
+					true)
 				: Strings.GetObjectNameObjectTypeIfNoClass;
 
 			// When a DN before deletion can be worked out, the object is named by that DN rather

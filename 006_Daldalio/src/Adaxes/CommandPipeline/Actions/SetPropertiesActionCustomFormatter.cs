@@ -8,6 +8,7 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions
     using Daldalio.Adaxes.Interop.Adsi.ApprovalRequests;
     using Daldalio.Adaxes.Interop.Adsi.Cache;
     using Daldalio.Adaxes.Resources;
+    using Daldalio.Adaxes.Utils;
 
     /// <summary>
     /// A chain of special-case formatters for SetPropertiesAction. The first one that returns true

@@ -7,6 +7,8 @@ using System.Xml.Serialization;
 
 namespace Daldalio.Adaxes.Utils.Backup
 {
+  using Directory = System.IO.Directory;
+
   /// <summary>
   /// Backs up and restores the local service configuration in two places: a machine-wide copy
   /// without passwords and a per-user copy with passwords encrypted for the current user.

@@ -612,7 +612,7 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions
 			action.TypeNamesOfOperationToApprove = null;
 			if (commandToApprove.TargetObject != null && commandToApprove.Action != null)
 			{
-				action.TypeNamesOfOperationToApprove = commandToApprove.Action.GetOperationTypes(commandToApprove.TargetObject);
+				action.TypeNamesOfOperationToApprove = (string[])commandToApprove.Action.GetOperationTypes(commandToApprove.TargetObject);
 			}
 		}
 

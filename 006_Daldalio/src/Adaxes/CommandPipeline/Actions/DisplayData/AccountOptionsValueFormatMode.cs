@@ -7,5 +7,10 @@ internal enum AccountOptionsValueFormatMode
 	/// Account options are formatted differently for modifying an object and for creating one.
 	/// </summary>
 	ModifyObject,
-	CreateObject
+	CreateObject,
+
+	/// <summary>
+	/// A single account option, described with the "set property" template.
+	/// </summary>
+	SingleAccountOption = 2
 }

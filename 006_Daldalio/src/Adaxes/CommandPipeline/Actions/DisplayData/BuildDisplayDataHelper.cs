@@ -376,7 +376,7 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions.DisplayData
             string upn;
             if (objectNamesInShortFormat)
             {
-                upn = ObjectNameHelper.GetObjectName(path);
+                upn = ObjectNameHelper.GetObjectName(path, ObjectNameFormattingOptions.None);
             }
             else
             {

@@ -78,7 +78,7 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions.DisplayData
             // not-available text is shown instead.
             try
             {
-                operationToApproveDescription = ((IApprovalRequestInternal)request).BuildDescriptionOfOperationToApprove(enclose: false);
+                operationToApproveDescription = ((IApprovalRequestInternal)request).BuildDescriptionOfOperationToApprove(false);
             }
             catch (Exception)
             {

@@ -6,6 +6,7 @@ using Daldalio.Adaxes.Adsi;
 using Daldalio.Adaxes.Adsi.Utils;
 using Daldalio.Adaxes.BusinessUnits;
 using Daldalio.Adaxes.Directory;
+using Daldalio.Adaxes.Directory.Schema;
 using Daldalio.Adaxes.Interop.Adsi;
 using Daldalio.Adaxes.Interop.Adsi.ApprovalRequests;
 using Daldalio.Adaxes.Interop.Adsi.BusinessUnits;
@@ -177,15 +178,15 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions.DisplayData
 
             // Only binary-valued entries can hold a photo, so string-syntax entries whose values
             // are not octet strings skip the image check.
-            if (syntax.Type == ADS_SYNTAXID_ENUM.Octet || syntax.Type == ADS_SYNTAXID_ENUM.CaseExactString)
+            if (syntax.Type.IsBinaryBlob() || syntax.Type == SyntaxType.CaseExactString)
             {
                 if (entry.ADsType == ADSTYPEENUM.ADSTYPE_OCTET_STRING)
                 {
-                    if (syntax.Type == ADS_SYNTAXID_ENUM.Octet) // for Octet that is only one way how we can modify value - using image byte array
+                    if (syntax.Type.IsBinaryBlob()) // for Octet that is only one way how we can modify value - using image byte array
                     {
                         return new PhotoModificationFormatter(entry.Name);
                     }
-                    else if (syntax.Type == ADS_SYNTAXID_ENUM.CaseExactString) // in some cases we can detect image data - so formatting is still applicable
+                    else if (syntax.Type == SyntaxType.CaseExactString) // in some cases we can detect image data - so formatting is still applicable
                     {
                         var values = AdsPropertyEntry.ExtractRawValues<byte[]>(entry);
 
@@ -567,9 +568,9 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions.DisplayData
             public virtual string GetModificationDescriptionXml([NotNull] IADsPropertyEntry entry, int mask = 0)
             {
                 using var formatter = OperationNameFormatter.Create(true);
-                var helper = new BuildDisplayDataHelper(formatter);
+                var helper = new BuildDisplayDataHelper(formatter, false);
 
-                string propDisplayName = helper.GetPropertyDisplayName(entry.Name);
+                string propDisplayName = helper.GetPropertyDisplayName(entry.Name, null);
 
                 string values = string.Empty;
 
@@ -1478,7 +1479,7 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions.DisplayData
                     if (entry.ControlCode == ADS_PROPERTY_OPERATION_ENUM.ADS_PROPERTY_UPDATE 
                         && AdsPropertyEntry.TryExtractValue<IADsLargeInteger>(entry, out var value))
                     {
-                        long valueAsInt64 = value.ToInt64();
+                        long valueAsInt64 = AdsLargeInteger.ToInt64(value);
 
                         bool? mustChangePassword = null;
 
@@ -1593,7 +1594,7 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions.DisplayData
                     && entry.ControlCode == ADS_PROPERTY_OPERATION_ENUM.ADS_PROPERTY_UPDATE 
                     && AdsPropertyEntry.TryExtractValue<IADsLargeInteger>(entry, out var pwdLastSet))
                 {
-                    long valueAsInt64 = pwdLastSet.ToInt64();
+                    long valueAsInt64 = AdsLargeInteger.ToInt64(pwdLastSet);
 
                     bool? mustChangePassword = null;
 
@@ -1966,7 +1967,7 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions.DisplayData
                     return null;
                 }
 
-                var objClass = context.ParentContext.TargetObject.GetObjectClass();
+                var objClass = AdsiHelper.GetObjectClass(context.ParentContext.TargetObject, true);
 
                 // Null when the object's class cannot be found, in which case only the name
                 // property counts as the rename.
@@ -2012,7 +2013,7 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions.DisplayData
             public override string GetModificationDescriptionXml(IADsPropertyEntry entry, int mask = 0)
             {
                 using var formatter = OperationNameFormatter.Create(true);
-                var helper = new BuildDisplayDataHelper(formatter);
+                var helper = new BuildDisplayDataHelper(formatter, false);
 
                 string resultXml = GetModificationDescription(entry, true, helper);
 
@@ -2028,7 +2029,7 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions.DisplayData
             private string GetModificationDescription(IADsPropertyEntry entry,
                 bool isCapitalized, [NotNull] BuildDisplayDataHelper displayDataHelper)
             {
-                string propDisplayName = displayDataHelper.GetPropertyDisplayName(entry.Name);
+                string propDisplayName = displayDataHelper.GetPropertyDisplayName(entry.Name, null);
 
                 string template;
 
@@ -2381,7 +2382,7 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions.DisplayData
             public override string GetModificationDescriptionXml(IADsPropertyEntry entry, int mask = 0)
             {
                 using var formatter = OperationNameFormatter.Create(true);
-                var helper = new BuildDisplayDataHelper(formatter);
+                var helper = new BuildDisplayDataHelper(formatter, false);
 
                 return GetModificationDescription(entry, true, helper);
             }

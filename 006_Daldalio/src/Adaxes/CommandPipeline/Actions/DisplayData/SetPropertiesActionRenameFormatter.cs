@@ -135,7 +135,7 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions.DisplayData
 
 			var xml = String.Format(
 				System.Globalization.CultureInfo.CurrentCulture,
-				ActionDescriptionHelper.GetRenameTemplate(showObject: true, isStringAttribute: true),
+				ActionDescriptionHelper.GetRenameTemplate(true, true),
 				context.GetTargetObjectDisplayName(),
 				context.Formatter.EnclosePropertyValue(nameValue));
 

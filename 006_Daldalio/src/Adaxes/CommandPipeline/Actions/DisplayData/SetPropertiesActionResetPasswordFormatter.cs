@@ -282,7 +282,7 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions.DisplayData
 					context.Formatter.EnclosePropertyName(displayName),
 					context.Formatter.EnclosePropertyValue(strValue)
 				),
-				itemData: itemData
+				data: itemData
 			);
 	    }
 	}

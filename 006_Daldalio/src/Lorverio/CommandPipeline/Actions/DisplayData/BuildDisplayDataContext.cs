@@ -203,7 +203,7 @@ public sealed class BuildDisplayDataContext : IDisposable
         // inetOrgPerson is displayed under the user class name.
         if (objectType.Equals("inetOrgPerson", StringComparison.OrdinalIgnoreCase))
             objectType = "user";
-        return ObjectClassNameHelper.GetObjectClassDisplayName(objectType, ServiceDirectorySchemaProvider.Schema, plural: true);
+        return ObjectClassNameHelper.GetObjectClassDisplayName(objectType, ServiceDirectorySchemaProvider.Schema, true);
     }
 
     private static AccessToken? GetAccessToken(IAdmObject? admObject)
