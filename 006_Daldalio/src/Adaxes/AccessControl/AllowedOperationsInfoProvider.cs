@@ -165,10 +165,10 @@ public class AllowedOperationsInfoProvider : IAllowedOperationsInfoProvider {
         // so that no attribute is skipped here; the CanWrite check below filters out the ones that
         // cannot be written.
         ISet<string> attributes = ServiceDirectorySchemaProvider.Schema.GetQueries(serverInfo.ForestName).CollectAttributes(objectClassName,
-            QueryAttributeOptions.IncludeAtypical |
-            QueryAttributeOptions.IncludeAbstract |
-            QueryAttributeOptions.IncludeSystemOnly |
-            QueryAttributeOptions.IncludeNonSettable
+            QueryAttributeOptions.GetEverything |
+            QueryAttributeOptions.GetEverything |
+            QueryAttributeOptions.GetEverything |
+            QueryAttributeOptions.GetEverything
         );
         foreach (string attribute in attributes) {
             // Each attribute comes from the schema's own attribute list, so the lookup is assumed
@@ -300,7 +300,7 @@ public class AllowedOperationsInfoProvider : IAllowedOperationsInfoProvider {
         // rather than resolved from the path's server name.
         IDirectoryServerInfo serverInfo = targetObject.ObjectInfo.GetServerInfo();
         ObjectAccessInfo targetObjectInfo = AllowedOperationsInfoProvider.GetAccessInfo(
-            targetObject, trusteeSid, serverInfo, ADS_RIGHTS_ENUM.ADS_RIGHT_DS_RESTORE);
+            targetObject, trusteeSid, serverInfo, ADS_RIGHTS_ENUM.ADS_RIGHT_DS_RESTORE_TO);
         if (targetObjectInfo == null) {
             return new string[] {};
         }
@@ -358,7 +358,7 @@ public class AllowedOperationsInfoProvider : IAllowedOperationsInfoProvider {
     private static DN GetObjectDN(IAdmObject targetObject) {
         // LDAP paths already hold the DN; for other providers it is read from the object's "dn"
         // property, which requires the object to expose IADs.
-        if (targetObject.ObjectInfo.Path.PathType == AdsPathType.LdapProvider) {
+        if (targetObject.ObjectInfo.Path.PathType == AdsPathType.DN) {
             return new DN(targetObject.ObjectInfo.Path.DN);
         }
         else {
@@ -385,7 +385,7 @@ public class AllowedOperationsInfoProvider : IAllowedOperationsInfoProvider {
     /// without subtree; otherwise, false.</returns>
     private static bool CanBeDeletedAsLeaf(IAdmObject targetObject, Sid trusteeSid) {
         // Currently, this operation is supported only for objects stored in Active Directory.
-        if (targetObject.ObjectInfo.Path.PathType != AdsPathType.LdapProvider) {
+        if (targetObject.ObjectInfo.Path.PathType != AdsPathType.DN) {
             return false;
         }
         // Retrieving the object's parent path. If parent object cannot be determined,

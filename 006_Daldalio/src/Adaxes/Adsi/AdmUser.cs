@@ -258,7 +258,7 @@ namespace Daldalio.Adaxes.Adsi
 
         public IAdmFavorites Favorites
         {
-            get { return GetFavorites(FavoritesStorageId.UserFavorites); }
+            get { return GetFavorites(FavoritesStorageId.Webui); }
         }
 
 
@@ -2128,7 +2128,7 @@ namespace Daldalio.Adaxes.Adsi
 		public void DeleteMailbox()
 		{
 			// Deletion is refused for the master-account location.
-			if (RecipientLocation == ADM_EXCHANGERECIPIENTLOCATION_ENUM.ADM_EXCHRL_HOSTED_UI_AND_HOSTED_EXCHANGE)
+			if (RecipientLocation == ADM_EXCHANGERECIPIENTLOCATION_ENUM.ADM_EXCHANGERECIPIENTLOCATION_MASTERACCOUNT)
 			{
 				var message = AdsiStrings.ErrorDeleteMailboxOperationNotSupportedMasterAccount;
 				throw new DirectoryComException(message, ComHresult.FromWin32(ComErrorCode.ERROR_DS_UNWILLING_TO_PERFORM));
@@ -2624,7 +2624,7 @@ namespace Daldalio.Adaxes.Adsi
 
 			try
 			{
-				if (GetEnrollmentParameters(ADM_PSSPOLICYTYPE_ENUM.ADM_PSSPOLICYTYPE_ADMINISTRATOR).SmsVerificationEnabled)
+				if (GetEnrollmentParameters(ADM_PSSPOLICYTYPE_ENUM.ADM_PSSPOLICYTYPE_EFFECTIVE).SmsVerificationEnabled)
 				{
 					isSmsVerificationEnabled = true;
 				}
@@ -2636,7 +2636,7 @@ namespace Daldalio.Adaxes.Adsi
 			{
 				try
 				{
-					if (GetEnrollmentParameters(ADM_PSSPOLICYTYPE_ENUM.ADM_PSSPOLICYTYPE_USER).SmsVerificationEnabled)
+					if (GetEnrollmentParameters(ADM_PSSPOLICYTYPE_ENUM.ADM_PSSPOLICYTYPE_ENROLLMENT).SmsVerificationEnabled)
 					{
 						isSmsVerificationEnabled = true;
 					}
@@ -2672,7 +2672,7 @@ namespace Daldalio.Adaxes.Adsi
 
 			try
 			{
-				if (((IAdmPasswordSelfServiceEnrollmentParameters2)GetEnrollmentParameters(ADM_PSSPOLICYTYPE_ENUM.ADM_PSSPOLICYTYPE_ADMINISTRATOR)).EmailVerificationEnabled)
+				if (((IAdmPasswordSelfServiceEnrollmentParameters2)GetEnrollmentParameters(ADM_PSSPOLICYTYPE_ENUM.ADM_PSSPOLICYTYPE_EFFECTIVE)).EmailVerificationEnabled)
 				{
 					isEmailVerificationEnabled = true;
 				}
@@ -2684,7 +2684,7 @@ namespace Daldalio.Adaxes.Adsi
 			{
 				try
 				{
-					if (((IAdmPasswordSelfServiceEnrollmentParameters2)GetEnrollmentParameters(ADM_PSSPOLICYTYPE_ENUM.ADM_PSSPOLICYTYPE_USER)).EmailVerificationEnabled)
+					if (((IAdmPasswordSelfServiceEnrollmentParameters2)GetEnrollmentParameters(ADM_PSSPOLICYTYPE_ENUM.ADM_PSSPOLICYTYPE_ENROLLMENT)).EmailVerificationEnabled)
 					{
 						isEmailVerificationEnabled = true;
 					}
@@ -2699,7 +2699,7 @@ namespace Daldalio.Adaxes.Adsi
 			}
 
 
-			var fullname = ObjectNameHelper.GetObjectName(this);
+			var fullname = ObjectNameHelper.GetObjectName(this, ObjectNameFormattingOptions.None);
 			var subject = string.Format(
 				CultureInfo.CurrentCulture,
 				PasswordSelfServiceStrings.SendVerificationCodeSubjTemplate,
@@ -3741,7 +3741,7 @@ namespace Daldalio.Adaxes.Adsi
 				var octetString = value as byte[];
 				if (octetString != null)
 				{
-					return new Sid(octetString);
+					return new Sid(octetString, 0);
 				}
 
 				var str = value as string;
@@ -3778,7 +3778,7 @@ namespace Daldalio.Adaxes.Adsi
 						ComHresult.FromWin32(ComErrorCode.ERROR_DS_UNWILLING_TO_PERFORM));
 				}
 
-				return new Sid(objectSidArray);
+				return new Sid(objectSidArray, 0);
 			}
 		}
 
@@ -4100,7 +4100,7 @@ namespace Daldalio.Adaxes.Adsi
 
 					var result = connector.UserOperations.PasswordOperations.GetPasswordPolicy(
 						context.TargetObject.ObjectInfo.Path,
-						doNotResolveBuiltinDomain: true,
+						isNewObject: true,
 						connectorContext);
 
 					// A minimum length of 0 is the only value taken to mean that empty passwords
@@ -4853,7 +4853,7 @@ namespace Daldalio.Adaxes.Adsi
 					return;
 				}
 
-				IAdmExchangeConfiguration exchConfig = ExchangeConfigurationCache.Instance.ExchangeConfiguration;
+				ExchangeConfiguration exchConfig = ExchangeConfigurationCache.Instance.ExchangeConfiguration;
 				OnPremiseExchangeOrganization exchOrg;
 				if (!exchConfig.Queries.TryGetOnPremiseOrganization(itemWithRemoteMailbox, out exchOrg))
 				{
@@ -4929,7 +4929,7 @@ namespace Daldalio.Adaxes.Adsi
 					return;
 				}
 
-				IAdmExchangeConfiguration exchConfig = ExchangeConfigurationCache.Instance.ExchangeConfiguration;
+				ExchangeConfiguration exchConfig = ExchangeConfigurationCache.Instance.ExchangeConfiguration;
 				OnPremiseExchangeOrganization exchOrg;
 				if (!exchConfig.Queries.TryGetOnPremiseOrganization(itemWithoutRemoteMailbox, out exchOrg))
 				{

@@ -395,7 +395,7 @@ namespace Daldalio.Adaxes.Adsi
             }
 
             var objectDomainName =
-                DirectoryObjectInfo.GetObjectDomain(group.ObjectInfo.DN);
+                AdsiHelper.GetObjectDomain(group.ObjectInfo.DN);
 
             // universal is available at forest level
             if ((groupType &
@@ -408,7 +408,7 @@ namespace Daldalio.Adaxes.Adsi
                         ManagedDomainServices.GetManagedDomain(objectDomainName);
                     // A universal group is checked only while its domain is operating. An unknown
                     // or inactive domain gives false.
-                    if (managedDomain.Status != ManagedDomainStatus.Operating)
+                    if (!managedDomain.Status.IsOperating)
                         return false;
                 }
                 catch (InvalidDomainException)
@@ -419,7 +419,7 @@ namespace Daldalio.Adaxes.Adsi
                 // A universal group accepts members from every domain in its forest. The name is
                 // compared without regard to case.
                 foreach (var otherDomainName in
-                    managedDomain.InfrastructureInfo.ForestInfo.DomainNames)
+                    ManagedDomainServices.GetManagedForest(managedDomain.ForestName).AllDomainNames)
                 {
                     if (StringComparer.OrdinalIgnoreCase.Equals(
                         domainName, otherDomainName))
@@ -534,7 +534,7 @@ namespace Daldalio.Adaxes.Adsi
             filter.Append("(&(" + "primaryGroupID" + "=" + groupToken + ")");
             // The DN clause is limited to unmarked objects, so the result holds only the
             // candidates that still matter.
-            filter.Append(FilterBuilder.CreateOrred("distinguishedName", unmarkedObjects));
+            filter.Append(FilterBuilder.CombineWithOr("distinguishedName", unmarkedObjects));
             filter.Append(")");
             searcher.SearchParameters.Filter = filter.ToString();
             searcher.SearchParameters.PageSize =
@@ -583,7 +583,7 @@ namespace Daldalio.Adaxes.Adsi
             if (!onlyDirectMembers)
                 filter.Append("(" + "objectCategory" + "=" + "group" + ")");
 
-            filter.Append(FilterBuilder.CreateOrred("distinguishedName", unmarkedObjects));
+            filter.Append(FilterBuilder.CombineWithOr("distinguishedName", unmarkedObjects));
             filter.Append(")");
 
             var searcher = new DirectorySearcher(null, false);
@@ -751,7 +751,7 @@ namespace Daldalio.Adaxes.Adsi
                 if (pair.Key.Length == 0)
                     continue;
 
-                string server = DirectoryObjectInfo.GetObjectReplicaServerName(
+                string server = AdsiHelper.GetObjectReplicaServerName(
                     new DN(pair.Key));
                 if (server != null && !servers.ContainsKey(server))
                     servers.Add(server, false);
@@ -773,7 +773,7 @@ namespace Daldalio.Adaxes.Adsi
                     Transform.ToRfc2254HexString(sid) + ")");
             }
             filter.Append(")");
-            filter.Append(FilterBuilder.CreateOrred("distinguishedName", dns));
+            filter.Append(FilterBuilder.CombineWithOr("distinguishedName", dns));
             filter.Append(")");
 
             var searcher = new DirectorySearcher(null, false);
@@ -905,7 +905,7 @@ namespace Daldalio.Adaxes.Adsi
                 // skipped without error.
                 if (!ManagedDomainServices.TryGetManagedDomain(pair.Key, out domain))
                     continue;
-                if (domain.Status != ManagedDomainStatus.Operating)
+                if (!domain.Status.IsOperating)
                     continue;
 
                 var filter = CreateFilterForSearchReferences(pathList, pair.Key);
@@ -1221,7 +1221,7 @@ namespace Daldalio.Adaxes.Adsi
                     "=" + "group" + ")");
                 // Only the principal's own memberOf DNs are matched. Objects that are not groups
                 // among them are filtered out.
-                filter.Append(FilterBuilder.CreateOrred(
+                filter.Append(FilterBuilder.CombineWithOr(
                     "distinguishedName", parentGroups));
                 filter.Append(")");
                 searcher.SearchParameters.Filter = filter.ToString();
@@ -1507,7 +1507,7 @@ namespace Daldalio.Adaxes.Adsi
                 throw;
             }
 
-            var entryServer = ServerInfoFactory.GetServerInfo(group.ObjectInfo.Path.Server);
+            var entryServer = ServerInfoFactory.GetOnPremiseServerInfo(group.ObjectInfo.Path.Server);
 
             // add members of primary group by searching entire domain and
             // comparing primaryGroupID and groupToken

@@ -65,7 +65,7 @@ namespace Daldalio.Adaxes.Logging
                 if (command.Action != null)
                 {
                     commandDescriptionXml = command.Action.GetOperationNameXml(
-                        command.TargetObject, ADM_ACTIONNAMEFORMAT_ENUM.ADM_ACTIONNAMEFORMAT_FULL);
+                        command.TargetObject, ADM_ACTIONNAMEFORMAT_ENUM.ADM_ACTIONNAMEFORMAT_NONE);
                 }
                 else
                 {
@@ -453,7 +453,7 @@ namespace Daldalio.Adaxes.Logging
         {
             // Only DN-based paths can be compared with the configuration container. GUID, SID and
             // other path types are reported as not configuration.
-            if (obj.ObjectInfo.Path.PathType != AdsPathType.Distinguished)
+            if (obj.ObjectInfo.Path.PathType != AdsPathType.DN)
             {
                 return false;
             }
@@ -499,14 +499,14 @@ namespace Daldalio.Adaxes.Logging
                 state = command.State;
                 // Cancelled commands are logged as failed, since the log record only distinguishes
                 // the remaining states.
-                if (state == OPERATION_STATE_ENUM.OPERATION_STATE_CANCELLED)
+                if (state == OPERATION_STATE_ENUM.OPERATION_STATE_CANCELED)
                 {
-                    state = OPERATION_STATE_ENUM.OPERATION_STATE_FAILED;
+                    state = OPERATION_STATE_ENUM.OPERATION_STATE_FAILED_NO_CONTINUE;
                 }
                 else if (state == OPERATION_STATE_ENUM.OPERATION_STATE_COMPLETED &&
                          command.ExecutionStage == CommandExecutionStage.Executed)
                 {
-                    state = OPERATION_STATE_ENUM.OPERATION_STATE_FAILED;
+                    state = OPERATION_STATE_ENUM.OPERATION_STATE_FAILED_NO_CONTINUE;
                 }
             }
 

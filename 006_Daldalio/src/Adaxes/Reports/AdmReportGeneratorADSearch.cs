@@ -9,9 +9,11 @@ namespace Daldalio.Adaxes.Reports
     using System.Threading;
     using System.Xml;
     using Daldalio.Adaxes.Adsi;
+    using Daldalio.Adaxes.Adsi.Exceptions;
     using Daldalio.Adaxes.Adsi.ListItems;
     using Daldalio.Adaxes.Adsi.Resources;
     using Daldalio.Adaxes.Adsi.Search;
+    using Daldalio.Adaxes.Adsi.Utils;
     using Daldalio.Adaxes.BusinessRules;
     using Daldalio.Adaxes.CommandPipeline;
     using Daldalio.Adaxes.CommandPipeline.Actions;
@@ -147,7 +149,7 @@ namespace Daldalio.Adaxes.Reports
                     IAdmBusinessRuleConditionedActions serSet =
                         (IAdmBusinessRuleConditionedActions)reportTyped.Create(
                             "adm-ConditionedActionsContainer",
-                            AdsiHelper.GenerateRdn(reportTyped, "adm-ConditionedActionsContainer"));
+                            AdsiHelper.GenerateRdn("adm-ConditionedActionsContainer"));
                     // The set object has to be committed with SetInfo before its objectClass can
                     // be read back and extended below.
                     serSet.ConditionsLogicalOperation = conditionSet.LogicalOperator;
@@ -366,7 +368,7 @@ namespace Daldalio.Adaxes.Reports
                 ValueReferenceExpression.ContainsValueReferencesDelimiter(resolvedFilter) &&
                 resolvedArgs.Recipient != null)
             {
-                var resolveCtx = new ResolveReportValueReferenceContext(resolvedArgs, ADM_VALUETARGET_ENUM.ADM_VALUETARGET_REPORTPARAMETERS);
+                var resolveCtx = new ResolveReportValueReferenceContext(resolvedArgs, ADM_VALUETARGET_ENUM.ADM_VALUETARGET_REGULAR);
                 var helper = new ValueReferencesHelper(
                     Strings.ErrorInvalidReferenceInFilterTemplate,
                     Strings.ErrorInvalidReferencesInFilterTemplate,
@@ -472,7 +474,7 @@ namespace Daldalio.Adaxes.Reports
         {
             get
             {
-                return ADM_REPORTGENERATORTYPE_ENUM.ADM_REPORTGENERATOR_ADSSEARCH;
+                return ADM_REPORTGENERATORTYPE_ENUM.ADM_REPORTGENERATORTYPE_SEARCH;
             }
         }
 
@@ -566,7 +568,7 @@ namespace Daldalio.Adaxes.Reports
 
             var resolveCtx = new ResolveReportValueReferenceContext(
                                 argumentsArg,
-                                ADM_VALUETARGET_ENUM.ADM_VALUETARGET_REPORTPARAMETERS);
+                                ADM_VALUETARGET_ENUM.ADM_VALUETARGET_REGULAR);
             var helper = new ValueReferencesHelper(
                                 Strings.ErrorInvalidReferenceInFilterTemplate,
                                 Strings.ErrorInvalidReferencesInFilterTemplate,
@@ -604,7 +606,7 @@ namespace Daldalio.Adaxes.Reports
             {
                 try
                 {
-                    ((IADsDeleteOps)conditionSet).DeleteObject(ADM_DELETEOBJECTFLAGS_ENUM.ADM_DELETEOBJECTFLAG_SubTree);
+                    ((IADsDeleteOps)conditionSet).DeleteObject(ADM_DELETEOBJECTFLAGS_ENUM.ADM_DELETEOBJECTFLAGS_SUBTREE);
                 }
                 catch (Exception)
                 {

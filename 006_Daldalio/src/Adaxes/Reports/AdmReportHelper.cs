@@ -378,7 +378,7 @@ internal static class AdmReportHelper
             return false;
 
         var syntax = GetColumnSyntax(col);
-        return (syntax.Type == SyntaxType.Timestamp) || (syntax.Type == SyntaxType.Interval);
+        return (syntax.Type == SyntaxType.Timestamp) || (syntax.Type == SyntaxType.AccountExpires);
     }
 
     public static Syntax GetColumnSyntax(object? col)
@@ -429,23 +429,23 @@ internal static class AdmReportHelper
     {
         return type switch
         {
-            ADM_REPORTCUSTOMCOLUMNTYPE_ENUM.ADM_REPORTCUSTOMCOLUMNTYPE_TIMESPAN
-                => SyntaxType.LargeInteger,
+            ADM_REPORTCUSTOMCOLUMNTYPE_ENUM.ADM_REPORTCUSTOMCOLUMNTYPE_TIMESTAMP
+                => SyntaxType.Int64,
 
-            ADM_REPORTCUSTOMCOLUMNTYPE_ENUM.ADM_REPORTCUSTOMCOLUMNTYPE_GENERALIZEDTIME
+            ADM_REPORTCUSTOMCOLUMNTYPE_ENUM.ADM_REPORTCUSTOMCOLUMNTYPE_DATETIME
                 => SyntaxType.Timestamp,
 
             ADM_REPORTCUSTOMCOLUMNTYPE_ENUM.ADM_REPORTCUSTOMCOLUMNTYPE_OCTETSTRING
-                => SyntaxType.OctetString,
+                => SyntaxType.Binary,
 
-            ADM_REPORTCUSTOMCOLUMNTYPE_ENUM.ADM_REPORTCUSTOMCOLUMNTYPE_BOOLEAN
+            ADM_REPORTCUSTOMCOLUMNTYPE_ENUM.ADM_REPORTCUSTOMCOLUMNTYPE_BOOL
                 => SyntaxType.Boolean,
 
-            ADM_REPORTCUSTOMCOLUMNTYPE_ENUM.ADM_REPORTCUSTOMCOLUMNTYPE_OBJECT
-                => SyntaxType.Dn,
+            ADM_REPORTCUSTOMCOLUMNTYPE_ENUM.ADM_REPORTCUSTOMCOLUMNTYPE_ADOBJECT
+                => SyntaxType.DN,
 
             ADM_REPORTCUSTOMCOLUMNTYPE_ENUM.ADM_REPORTCUSTOMCOLUMNTYPE_IA5STRING
-                => SyntaxType.IA5String,
+                => SyntaxType.String,
 
             _ => SyntaxType.CaseExactString,
         };
@@ -567,7 +567,7 @@ internal static class AdmReportHelper
         if (obj is IAdmReport &&
             generatorType == ADM_REPORTGENERATORTYPE_ENUM.ADM_REPORTGENERATORTYPE_PROXY &&
             (AdmReportGeneratorProxy.ReadComponents(obj) &
-             ADM_PROXYREPORTCOMPONENTS_ENUM.ADM_PROXYCOMPONENT_ID) == 0)
+             ADM_REPORTGENERATORPROXYCOMPONENT_ENUM.ADM_PROXYCOMPONENT_ID) == 0)
         {
             // is linked to existing report
             string id = AdmReportGeneratorProxy.ReadBaseReportId(obj);
@@ -629,10 +629,10 @@ internal static class AdmReportHelper
             .Build();
 
         bool hasReportsAsAssignees
-            = ((assigneeType & ADM_REPORTCATEGORYASSIGNEETYPE_ENUM.ADM_REPORTCATEGORYASSIGNEETYPE_REPORTS) != 0);
+            = ((assigneeType & ADM_REPORTCATEGORYASSIGNEETYPE_ENUM.ADM_REPORTCATEGORYASSIGNEETYPE_REPORT) != 0);
         // main object + BASE subobjects, also proxies pointing to these reports
         bool hasReportOverviewsAsAssignees
-            = ((assigneeType & ADM_REPORTCATEGORYASSIGNEETYPE_ENUM.ADM_REPORTCATEGORYASSIGNEETYPE_OVERVIEWS) != 0);
+            = ((assigneeType & ADM_REPORTCATEGORYASSIGNEETYPE_ENUM.ADM_REPORTCATEGORYASSIGNEETYPE_OVERVIEW) != 0);
 
         string? reportCriteria = null;
         if (hasReportsAsAssignees)
@@ -645,7 +645,7 @@ internal static class AdmReportHelper
                 "adm-ReportGeneratorType",
                 (int)ADM_REPORTGENERATORTYPE_ENUM.ADM_REPORTGENERATORTYPE_PROXY,
                 "adm-ProxyReportComponents",
-                (int)ADM_PROXYREPORTCOMPONENTS_ENUM.ADM_PROXYCOMPONENT_ID);
+                (int)ADM_REPORTGENERATORPROXYCOMPONENT_ENUM.ADM_PROXYCOMPONENT_ID);
 
             reportCriteria = String.Format(CultureInfo.InvariantCulture,
                             "(&({0}={1}){2})",
@@ -759,7 +759,7 @@ internal static class AdmReportHelper
                         "adm-ReportGeneratorType",
                         (int)ADM_REPORTGENERATORTYPE_ENUM.ADM_REPORTGENERATORTYPE_PROXY,
                         "adm-ProxyReportComponents",
-                        (int)ADM_PROXYREPORTCOMPONENTS_ENUM.ADM_PROXYCOMPONENT_ID,
+                        (int)ADM_REPORTGENERATORPROXYCOMPONENT_ENUM.ADM_PROXYCOMPONENT_ID,
                         "adm-BaseReportID",
                         Transform.ToRfc2254HexString(baseReportGuid));
         var relatedSearcher = DirectorySearcherBuilder.Default(clientContext,

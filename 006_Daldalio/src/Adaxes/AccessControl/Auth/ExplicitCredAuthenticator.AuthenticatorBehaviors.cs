@@ -193,7 +193,7 @@ namespace Daldalio.Adaxes.AccessControl.Auth
                     {
                         // Objects that are not users (for example containers) are reported as an
                         // invalid username.
-                        throw new LogonFailureException(LogonFailureReason.InvalidUsername);
+                        throw new LogonFailureException(LogonFailureReason.InvalidCredentials);
                     }
 
                     // Read from the search result, not through a user bind; see the note above.
@@ -220,7 +220,7 @@ namespace Daldalio.Adaxes.AccessControl.Auth
                     {
                         // Locked accounts report the remaining lock time and whether self-service
                         // unlock is offered, so the UI can suggest unlocking.
-                        throw new LogonFailureException(LogonFailureReason.AccountLocked,
+                        throw new LogonFailureException(LogonFailureReason.AccountLockedOut,
                             new LockedAccountErrorData()
                             {
                                 TimeLeft = CredentialVerifier.CalculateLockAccountTimeSpan(user),
@@ -246,9 +246,9 @@ namespace Daldalio.Adaxes.AccessControl.Auth
                 // only used for the access check below.
                 IClientLogonSession logonSession = verifier.Username.Domain != null
                     ? Parent.ClientLogonService.CreateFor(verifier.Username,
-                        ADS_AUTHENTICATION_ENUM.ADS_AUTHENTICATION_ENUM_DEFAULT)
+                        ADS_AUTHENTICATION_ENUM.ADS_SECURE_AUTHENTICATION)
                     : Parent.ClientLogonService.CreateForUnmanagedDomainAccount(
-                        verifier.Username, null, ADS_AUTHENTICATION_ENUM.ADS_AUTHENTICATION_ENUM_DEFAULT);
+                        verifier.Username, null, ADS_AUTHENTICATION_ENUM.ADS_SECURE_AUTHENTICATION);
 
                 // The access check here is not recorded as a failed attempt. SetUsernameAsync
                 // counts the exception.
@@ -376,9 +376,9 @@ namespace Daldalio.Adaxes.AccessControl.Auth
                             throw;
                         }
                         // Add data to LockAccount exception
-                        if (e.Reason == LogonFailureReason.AccountLocked)
+                        if (e.Reason == LogonFailureReason.AccountLockedOut)
                         {
-                            throw new LogonFailureException(LogonFailureReason.AccountLocked,
+                            throw new LogonFailureException(LogonFailureReason.AccountLockedOut,
                                 new LockedAccountErrorData()
                                 {
                                     TimeLeft = e.AdditionalInfo as TimeSpan?,
@@ -399,7 +399,7 @@ namespace Daldalio.Adaxes.AccessControl.Auth
                         {
                             pwdVerification = new PasswordVerificationInfo(password);
                             changePassword = new ChangePasswordOperation(
-                                AuthenticationChangePasswordReason.MustChange, this);
+                                AuthenticationChangePasswordReason.MustBeChanged, this);
                             return;
                         }
 
@@ -675,14 +675,14 @@ namespace Daldalio.Adaxes.AccessControl.Auth
                 if (verifier.Username.Domain != null)
                 {
                     return Parent.ClientLogonService.CreateFor(verifier.Username,
-                        ADS_AUTHENTICATION_ENUM.ADS_AUTHENTICATION_ENUM_DEFAULT);
+                        ADS_AUTHENTICATION_ENUM.ADS_SECURE_AUTHENTICATION);
                 }
                 // Accounts outside managed domains need the stored password for their session.
                 // Calling this before a password is verified dereferences null.
                 return Parent.ClientLogonService.CreateForUnmanagedDomainAccount(
                     verifier.Username,
                     pwdVerification.Password,
-                    ADS_AUTHENTICATION_ENUM.ADS_AUTHENTICATION_ENUM_DEFAULT);
+                    ADS_AUTHENTICATION_ENUM.ADS_SECURE_AUTHENTICATION);
             }
 
             private static SelfServiceOperations DetermineSelfServiceOperations(AuthConfigurationProvider configProvider, ResolvedUsername username)
@@ -732,7 +732,7 @@ namespace Daldalio.Adaxes.AccessControl.Auth
                 if (canNotChangePassword &&
                     ((msUserAccountControlComputed & ADS_USER_FLAG_ENUM.ADS_UF_PASSWORD_EXPIRED) != 0))
                 {
-                    throw new LogonFailureException(LogonFailureReason.InvalidUsernameOrPassword, Strings.ErrorNotAllowedToChangePwd, null);
+                    throw new LogonFailureException(LogonFailureReason.InvalidCredentials, Strings.ErrorNotAllowedToChangePwd, null);
                 }
 
                 IADsLargeInteger pwdLastSet = obj.GetAttributeValue<IADsLargeInteger>("pwdLastSet", null, false);
@@ -740,7 +740,7 @@ namespace Daldalio.Adaxes.AccessControl.Auth
                 // and that reason is checked before expiry.
                 if (pwdLastSet != null && AdsLargeInteger.IsUnspecified(pwdLastSet))
                 {
-                    return AuthenticationChangePasswordReason.MustChange;
+                    return AuthenticationChangePasswordReason.MustBeChanged;
                 }
 
                 if ((msUserAccountControlComputed & ADS_USER_FLAG_ENUM.ADS_UF_PASSWORD_EXPIRED) != 0)
@@ -860,7 +860,7 @@ namespace Daldalio.Adaxes.AccessControl.Auth
                 userInfo = new UserInfo(username);
 
                 IClientLogonSession logonSession = Parent.ClientLogonService.CreateFor(
-                    username, ADS_AUTHENTICATION_ENUM.ADS_AUTHENTICATION_ENUM_DEFAULT);
+                    username, ADS_AUTHENTICATION_ENUM.ADS_SECURE_AUTHENTICATION);
 
                 // The access check happens when the username is set, before any token is supplied.
                 if (!Parent.CanSignIn(logonSession, Parent.ConfigProvider.AdmObject))
@@ -954,7 +954,7 @@ namespace Daldalio.Adaxes.AccessControl.Auth
                     if (string.IsNullOrEmpty(validationResult.UserId) ||
                         !StringComparer.OrdinalIgnoreCase.Equals(validationResult.UserId, userInfo.AzureObjectId))
                     {
-                        throw new LogonFailureException(LogonFailureReason.InvalidUsernameOrPassword,
+                        throw new LogonFailureException(LogonFailureReason.InvalidCredentials,
                             AccessControlStrings.ErrorIdTokenDifferentUser, null);
                     }
 
@@ -988,7 +988,7 @@ namespace Daldalio.Adaxes.AccessControl.Auth
             {
                 // A new session is created on every call rather than cached.
                 return Parent.ClientLogonService.CreateFor(
-                    userInfo.Username, ADS_AUTHENTICATION_ENUM.ADS_AUTHENTICATION_ENUM_DEFAULT);
+                    userInfo.Username, ADS_AUTHENTICATION_ENUM.ADS_SECURE_AUTHENTICATION);
             }
 
             public override DateTime? GetPasswordVerifiedAtUtc()

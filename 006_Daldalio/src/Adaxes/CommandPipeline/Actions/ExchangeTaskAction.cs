@@ -1061,7 +1061,7 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions
 				// Without an explicit database, AUTOSELECT leaves storageDN null so the mailbox
 				// operation chooses one. Every other selection type picks a database from the
 				// allowed list here.
-				if (MailboxStorageSelectionType != ADM_MAILBOXSTORAGESELECTIONTYPE_ENUM.adm2EXT_AUTOSELECT)
+				if (MailboxStorageSelectionType != ADM_MAILBOXSTORAGESELECTIONTYPE_ENUM.ADM_MAILBOXSTORAGESELECTIONTYPE_NONE)
 				{
 					// selection type of storage is not auto, select storage automatically
 					Adsi.Exchange.ExchangeMailboxStorageSelector selector;
@@ -1244,7 +1244,7 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions
 						ObjectDisplayNameOptions.EncloseAsPropertyValue);
 					if (context.RelatedObjectShouldBeAdded)
 					{
-						context.ResultBuilder.AddRelatedObject(admPath, Models.DisplayData.RelatedObjectType.OrganizationalUnit);
+						context.ResultBuilder.AddRelatedObject(admPath, Models.DisplayData.RelatedObjectType.NewLocation);
 					}
 				}
 
@@ -1287,7 +1287,7 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions
 					{
 						dn = new DN(reference.ObjectDN);
 					}
-					else if (reference.SearchResult != null && reference.SearchResult.AdsPath.PathType == AdsPathType.Ldap)
+					else if (reference.SearchResult != null && reference.SearchResult.AdsPath.PathType == AdsPathType.DN)
 					{
 						dn = new DN(reference.SearchResult.AdsPath.DN);
 					}
@@ -1394,7 +1394,7 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions
 					return Strings.ExchangeMailboxSelectionTypeLeastNumberOfMailboxes;
 				}
 				
-				if (this.MailboxStorageSelectionType == ADM_MAILBOXSTORAGESELECTIONTYPE_ENUM.adm2EXT_AUTOSELECT)
+				if (this.MailboxStorageSelectionType == ADM_MAILBOXSTORAGESELECTIONTYPE_ENUM.ADM_MAILBOXSTORAGESELECTIONTYPE_NONE)
 				{
 					return Strings.ExchangeMailboxSelectionTypeAuto;
 				}
@@ -1424,7 +1424,7 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions
 
 			ObjectNameFormattingOptions flags = (ObjectNameFormattingOptions)0;
 			if (!objectNamesInShortFormat)
-				flags |= ObjectNameFormattingOptions.IncludeContainerNames;
+				flags |= ObjectNameFormattingOptions.IncludeParentPath;
 
 			string displayItemName = ObjectNameHelper.GetObjectName(storage, flags);
 			displayItemName = formatter.EnclosePropertyValue(displayItemName);

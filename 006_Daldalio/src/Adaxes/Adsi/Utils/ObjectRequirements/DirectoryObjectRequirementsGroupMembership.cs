@@ -27,12 +27,12 @@ namespace Daldalio.Adaxes.Adsi.Utils.ObjectRequirements
 		{
 			ExceptionHelper.ThrowIfNull<AdmDirectoryObjectRequirementsArgs>(args, "args");
 			// Only AddMember and AddToGroup are supported. Any other target throws.
-			if (args.Target == DirectoryObjectRequirementsTarget.AddMember)
+			if (args.Target == DirectoryObjectRequirementsTarget.Members)
 			{
 				this.type = DirectoryObjectRequirementsGroupMembership.OperationType.AddMember;
 				return;
 			}
-			if (args.Target != DirectoryObjectRequirementsTarget.AddToGroup)
+			if (args.Target != DirectoryObjectRequirementsTarget.MemberOf)
 			{
 				throw new InvalidOperationException();
 			}
@@ -42,12 +42,12 @@ namespace Daldalio.Adaxes.Adsi.Utils.ObjectRequirements
 		internal DirectoryObjectRequirementsGroupMembership(DirectoryObjectRequirementsTarget target, IAdmObject @object)
 			: base(@object)
 		{
-			if (target == DirectoryObjectRequirementsTarget.AddMember)
+			if (target == DirectoryObjectRequirementsTarget.Members)
 			{
 				this.type = DirectoryObjectRequirementsGroupMembership.OperationType.AddMember;
 				return;
 			}
-			if (target != DirectoryObjectRequirementsTarget.AddToGroup)
+			if (target != DirectoryObjectRequirementsTarget.MemberOf)
 			{
 				throw new InvalidOperationException();
 			}
@@ -68,7 +68,7 @@ namespace Daldalio.Adaxes.Adsi.Utils.ObjectRequirements
 			get
 			{
 				// Null when no domain is known; callers then store criteria under a null key.
-				if (Domains.IsNullOrEmpty<string>())
+				if (Domains.IsNullOrEmpty())
 				{
 					return null;
 				}
@@ -197,8 +197,8 @@ namespace Daldalio.Adaxes.Adsi.Utils.ObjectRequirements
 
 		private void CreateAddMemberAzure(AdmDirectoryObjectRequirements result)
 		{
-			AzureADGroupType attributeValue = AdsiHelper.GetAttributeValue<AzureADGroupType>(Object, "adm-AzureGroupType", AzureADGroupType.None, false);
-			if (attributeValue == AzureADGroupType.M365AllGroupTypes)
+			AzureADGroupType attributeValue = AdsiHelper.GetAttributeValue<AzureADGroupType>(Object, "adm-AzureGroupType", AzureADGroupType.Unknown, false);
+			if (attributeValue == AzureADGroupType.Microsoft365)
 			{
 				Criteria criteria = new Criteria().AddTypes(new string[] { "user", "adm-RoomMailbox", "adm-EquipmentMailbox" });
 				Criteria criteria2 = DirectoryObjectRequirementsGroupMembership.Exclude.Self(Object, criteria.Clone());
@@ -229,7 +229,7 @@ namespace Daldalio.Adaxes.Adsi.Utils.ObjectRequirements
 				result.DefaultCriteria = criteria5;
 				result.DomainCriteria[Domain] = criteria5;
 				string[] array2 = GetSyncedOnPremDomains(Object, Domain)?.ToArray<string>();
-				if (!array2.IsNullOrEmpty<string>())
+				if (!array2.IsNullOrEmpty())
 				{
 					Criteria criteria6 = criteria4.Clone();
 					DirectoryObjectRequirementsGroupMembership.AddType.Groups(criteria6, false, DirectoryObjectRequirementsGroupMembership.GroupTypes.Include, Array.Empty<string>());
@@ -246,7 +246,7 @@ namespace Daldalio.Adaxes.Adsi.Utils.ObjectRequirements
 					result.AllowedDomains.AddRange(array2);
 				}
 			}
-			else if (attributeValue == AzureADGroupType.M365MailEnabled || attributeValue == AzureADGroupType.Both)
+			else if (attributeValue == AzureADGroupType.Distribution || attributeValue == AzureADGroupType.MailEnabledSecurity)
 			{
 				Criteria criteria7 = new Criteria().AddTypes(new string[] { "adm-RoomMailbox", "adm-EquipmentMailbox" });
 				DirectoryObjectRequirementsGroupMembership.AddType.ExchangeRecipientUsers(criteria7);
@@ -283,7 +283,7 @@ namespace Daldalio.Adaxes.Adsi.Utils.ObjectRequirements
 			if (syncedOnPremObject != null)
 			{
 				AdmDirectoryObjectRequirementsArgs onPremArgs = new AdmDirectoryObjectRequirementsArgs();
-				onPremArgs.Target = DirectoryObjectRequirementsTarget.AddMember;
+				onPremArgs.Target = DirectoryObjectRequirementsTarget.Members;
 				onPremArgs.ObjectPaths = new AdsPath[] { syncedOnPremObject.ObjectInfo.Path };
 				// For a synced cloud group, the rules of its on-premises source are worked out
 				// recursively and AND-ed in. On-premises domains then only offer members that the
@@ -314,7 +314,7 @@ namespace Daldalio.Adaxes.Adsi.Utils.ObjectRequirements
 					result.DefaultCriteria = criteria;
 					result.DomainCriteria[text] = criteria;
 					string[] array = ManagedDomains.GetDomainsFromSameForest(text, true)?.ToArray<string>();
-					if (!array.IsNullOrEmpty<string>())
+					if (!array.IsNullOrEmpty())
 					{
 						Criteria criteria2 = new Criteria();
 						DirectoryObjectRequirementsGroupMembership.AddType.Accounts(criteria2);
@@ -508,7 +508,7 @@ namespace Daldalio.Adaxes.Adsi.Utils.ObjectRequirements
 			// Lazy, so the schema is asked at most once, and only when other domains exist. The
 			// check is whether the object type carries objectSid, meaning it can be a member
 			// across domains.
-			Lazy<bool> lazy = new Lazy<bool>(() => ((IDirectorySchema)ServiceDirectorySchemaProvider.Schema).GetQueries().IsInAttributes(ObjectType, "objectSid", QueryAttributeOptions.AllObjects));
+			Lazy<bool> lazy = new Lazy<bool>(() => ((IDirectorySchema)ServiceDirectorySchemaProvider.Schema).GetQueries().IsInAttributes(ObjectType, "objectSid", QueryAttributeOptions.GetEverything));
 			string[] array = ManagedDomains.GetDomainsFromSameForest(Domain, true)?.ToArray<string>();
 			if (array != null)
 			{
@@ -561,7 +561,7 @@ namespace Daldalio.Adaxes.Adsi.Utils.ObjectRequirements
 			bool flag4 = ((Object.ObjectInfo.ObjectGuid == Guid.Empty) ? WillBeExchangeOnlineRecipient(Object) : (flag3 || (flag2 && IsUserMailboxOrMailUser(Object))));
 			if (flag)
 			{
-				AzureADGroupType attributeValue = AdsiHelper.GetAttributeValue<AzureADGroupType>(Object, "adm-AzureGroupType", AzureADGroupType.None, false);
+				AzureADGroupType attributeValue = AdsiHelper.GetAttributeValue<AzureADGroupType>(Object, "adm-AzureGroupType", AzureADGroupType.Unknown, false);
 				if (attributeValue == AzureADGroupType.Security)
 				{
 					Criteria criteria = new Criteria();
@@ -576,7 +576,7 @@ namespace Daldalio.Adaxes.Adsi.Utils.ObjectRequirements
 					result.AllowedDomains.Add(Domain);
 					return;
 				}
-				if (attributeValue == AzureADGroupType.M365MailEnabled || attributeValue == AzureADGroupType.Both)
+				if (attributeValue == AzureADGroupType.Distribution || attributeValue == AzureADGroupType.MailEnabledSecurity)
 				{
 					Criteria criteria2 = new Criteria();
 					DirectoryObjectRequirementsGroupMembership.AddType.SecurityMailEnabledNotM365Groups(criteria2);
@@ -695,12 +695,12 @@ namespace Daldalio.Adaxes.Adsi.Utils.ObjectRequirements
 			if (flag)
 			{
 				AzureADGroupType groupTypeWhenSyncedToAzure = GetGroupTypeWhenSyncedToAzure(Object);
-				if (groupTypeWhenSyncedToAzure == AzureADGroupType.None)
+				if (groupTypeWhenSyncedToAzure == AzureADGroupType.Unknown)
 				{
 					return;
 				}
 				criteria = new Criteria();
-				if (groupTypeWhenSyncedToAzure == AzureADGroupType.M365MailEnabled || groupTypeWhenSyncedToAzure == AzureADGroupType.Both)
+				if (groupTypeWhenSyncedToAzure == AzureADGroupType.Distribution || groupTypeWhenSyncedToAzure == AzureADGroupType.MailEnabledSecurity)
 				{
 					DirectoryObjectRequirementsGroupMembership.AddType.SecurityMailEnabledNotM365Groups(criteria);
 				}
@@ -760,7 +760,7 @@ namespace Daldalio.Adaxes.Adsi.Utils.ObjectRequirements
 		{
 			if (obj == null)
 			{
-				return AzureADGroupType.None;
+				return AzureADGroupType.Unknown;
 			}
 			if (obj.ObjectInfo.ObjectGuid != Guid.Empty)
 			{
@@ -771,9 +771,9 @@ namespace Daldalio.Adaxes.Adsi.Utils.ObjectRequirements
 				criteria = DirectoryObjectRequirementsBase.CriteriaOps.ExcludeNotSyncedToAzure(criteria);
 				if (!DirectoryObjectRequirementsBase.DoesObjectMeetCriteria(obj, criteria))
 				{
-					return AzureADGroupType.None;
+					return AzureADGroupType.Unknown;
 				}
-				bool flag = !string.IsNullOrEmpty(AdsiHelper.GetAttributeValue<string>(obj, "mail", null, false)) || !AdsiHelper.GetAttributeValues<object>(obj, "proxyAddresses", false).IsNullOrEmpty<object>();
+				bool flag = !string.IsNullOrEmpty(AdsiHelper.GetAttributeValue<string>(obj, "mail", null, false)) || !AdsiHelper.GetAttributeValues<object>(obj, "proxyAddresses", false).IsNullOrEmpty();
 				int num;
 				try
 				{
@@ -783,7 +783,7 @@ namespace Daldalio.Adaxes.Adsi.Utils.ObjectRequirements
 				}
 				catch (Exception)
 				{
-					return AzureADGroupType.None;
+					return AzureADGroupType.Unknown;
 				}
 				// int.MinValue is the top bit of groupType, the security-group flag in Active
 				// Directory. A security group becomes Security, or Both if it has mail or proxy
@@ -795,13 +795,13 @@ namespace Daldalio.Adaxes.Adsi.Utils.ObjectRequirements
 					{
 						return AzureADGroupType.Security;
 					}
-					return AzureADGroupType.Both;
+					return AzureADGroupType.MailEnabledSecurity;
 				}
 				else if (!flag)
 				{
-					return AzureADGroupType.None;
+					return AzureADGroupType.Unknown;
 				}
-				return AzureADGroupType.M365MailEnabled;
+				return AzureADGroupType.Distribution;
 			}
 			else
 			{
@@ -811,7 +811,7 @@ namespace Daldalio.Adaxes.Adsi.Utils.ObjectRequirements
 				PreCreateAzureADGroupInfo preCreateAzureADGroupInfo = ((@for != null) ? (@for as PreCreateAzureADGroupInfo) : null);
 				if (preCreateAzureADGroupInfo == null)
 				{
-					return AzureADGroupType.None;
+					return AzureADGroupType.Unknown;
 				}
 				return preCreateAzureADGroupInfo.GroupType;
 			}
@@ -828,7 +828,7 @@ namespace Daldalio.Adaxes.Adsi.Utils.ObjectRequirements
 				return null;
 			}
 			string[] syncedDomainNames = admManagedDomainInfo.SyncedDomainNames;
-			if (syncedDomainNames.IsNullOrEmpty<string>())
+			if (syncedDomainNames.IsNullOrEmpty())
 			{
 				return null;
 			}
@@ -859,7 +859,7 @@ namespace Daldalio.Adaxes.Adsi.Utils.ObjectRequirements
 
 		private void MergeCriteriaForOnPremDomains(Dictionary<string, Criteria> from, Dictionary<string, Criteria> to)
 		{
-			if (from.IsNullOrEmpty<string, Criteria>() || to.IsNullOrEmpty<string, Criteria>())
+			if (from.IsNullOrEmpty() || to.IsNullOrEmpty())
 			{
 				return;
 			}
@@ -1009,13 +1009,13 @@ namespace Daldalio.Adaxes.Adsi.Utils.ObjectRequirements
 				CompoundCriteriaItem compoundCriteriaItem = null;
 				// With no type filter and no builtin exclusion, the group type is added with no
 				// item, so any group matches.
-				if (excludeBuiltin || !groupTypes.IsNullOrEmpty<string>())
+				if (excludeBuiltin || !groupTypes.IsNullOrEmpty())
 				{
 					CompoundCriteriaItem compoundCriteriaItem2 = new CompoundCriteriaItem
 					{
 						LogicalOperator = LogicalOperator.And
 					};
-					if (!groupTypes.IsNullOrEmpty<string>())
+					if (!groupTypes.IsNullOrEmpty())
 					{
 						// In Exclude mode every listed type must differ (AND of "ne"). In Include
 						// mode any listed type may match (OR of "eq").

@@ -228,7 +228,7 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions.DisplayData
                 }
                 catch
                 {
-                    valueDto = DirectoryPropertyValueConverter.ToDto(values[valueIndex], SyntaxType.None);
+                    valueDto = DirectoryPropertyValueConverter.ToDto(values[valueIndex], SyntaxType.Unknown);
                 }
                 if (valueDto.Value is BinaryBlobDto blob)
                 {
@@ -381,7 +381,7 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions.DisplayData
             else
             {
                 //For configuration objects use specific configuration formatting
-                var nameFormatOptions = ObjectNameFormattingOptions.IncludeContainer;
+                var nameFormatOptions = ObjectNameFormattingOptions.IncludeParentPath;
 
                 if (!TryGetConfigurationObjDisplayName(path, nameFormatOptions, out upn))
                 {
