@@ -193,7 +193,7 @@ namespace Daldalio.Adaxes.BusinessRules
 				else
 				{
 					return FormattedMessageXml.BuildDocument(
-						xmlEncoder.EncodeString(description));
+						xmlEncoder.XmlElementTextEncode(description));
 				}
 			}
 			finally

@@ -155,7 +155,7 @@ namespace Daldalio.Adaxes.BusinessRules
                 // attribute, so that dates and similar values read naturally; with no value an
                 // empty string is shown.
                 ServiceSchemaPropertySyntaxDetector syntaxDetector = new ServiceSchemaPropertySyntaxDetector(Daldalio.Adaxes.Directory.Schema.ServiceDirectorySchemaProvider.Schema);
-                stringValue = PropertyValueFormatter.ConvertValueToString(this.AttributeName, AdsPropertyValue.ExtractValue(propertyValue), syntaxDetector);
+                stringValue = PropertyValueFormatter.ConvertValueToString(this.AttributeName, AdsPropertyValue.ExtractValue(propertyValue, true), syntaxDetector);
             }
             else
             {

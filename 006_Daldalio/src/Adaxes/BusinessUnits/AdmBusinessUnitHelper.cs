@@ -354,7 +354,7 @@ internal static class AdmBusinessUnitHelper
         }
 
         Sid userSid = new Sid((byte[])((IADs)(IAdmObject)AdsiHelper.GetPipelined(user, false)).Get("objectSid"), 0);
-        IAccessToken accessToken =
+        AccessToken accessToken =
             AccessTokenFactory.Instance.GetAccessToken(userSid);
 
         return accessToken.GetUser();

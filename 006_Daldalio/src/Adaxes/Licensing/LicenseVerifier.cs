@@ -7,6 +7,7 @@ using System.Threading;
 using Daldalio.Adaxes.Adsi;
 using Daldalio.Adaxes.Adsi.Search;
 using Daldalio.Adaxes.Adsi.Utils;
+using Daldalio.Adaxes.CommandPipeline;
 using Daldalio.Adaxes.Directory.Criteria;
 using Daldalio.Adaxes.Interop;
 using Daldalio.Adaxes.Interop.Adsi;

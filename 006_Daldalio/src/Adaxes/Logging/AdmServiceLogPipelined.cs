@@ -112,7 +112,7 @@ public class AdmServiceLogPipelined : AdmContainerPipelined, IAdmServiceLog
 		get
 		{
 			var operation = new ReadGeneralLogOperation(this);
-			ExecuteOperation(operation);
+			ExecuteOperation(operation, false);
 			return operation.Result;
 		}
 	}
@@ -252,7 +252,7 @@ public class AdmServiceLogPipelined : AdmContainerPipelined, IAdmServiceLog
         // The change runs through the pipeline so that it produces an action name and a log entry
         // like any other command.
         var operation = new SetLogDbTypeOperation(this, dbTypeArg, dbInfoArg, usernameArg, passwordArg);
-        ExecuteOperation(operation);
+        ExecuteOperation(operation, false);
     }
 
     /// <summary>
@@ -323,7 +323,7 @@ public class AdmServiceLogPipelined : AdmContainerPipelined, IAdmServiceLog
 
 		protected override CommandPipeline.ICommand CreateCommand(bool resolveValueRefs)
 		{
-			var action = new ReadLogAction(ParentObject.ObjectInfo.ClientContext)
+			var action = new ReadLogAction(ParentObject.ObjectInfo.ClientContext, false)
 			{
 				LogType = ADM_LOG_TYPE_ENUM.ADM_LOG_TYPE_GENERALLOG
 			};
@@ -378,7 +378,7 @@ public class AdmServiceLogPipelined : AdmContainerPipelined, IAdmServiceLog
 
 		private SetLoggingDatabaseTypeAction CreateAction()
 		{
-			return new SetLoggingDatabaseTypeAction(ParentObject.ObjectInfo.ClientContext)
+			return new SetLoggingDatabaseTypeAction(ParentObject.ObjectInfo.ClientContext, false)
 			{
 				DatabaseType = databaseType,
 				DatabaseInfo = databaseInfo,

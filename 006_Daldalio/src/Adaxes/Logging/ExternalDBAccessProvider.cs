@@ -131,7 +131,7 @@ internal abstract class ExternalDBAccessProvider : DBAccessProvider, IExternalDB
 			{
 				newTransaction.RollbackCurrentTransaction();
 			}
-			return new AdmServiceLogDatabaseServerCommunicationInfo(AdaxesEnvironment.CurrentComputerDnsFullyQualifiedName, QueryExecutor.UserName, QueryExecutor.Database.ToAdmObject());
+			return new AdmServiceLogDatabaseServerCommunicationInfo(AdaxesEnvironment.CurrentComputerDnsFullyQualifiedName, QueryExecutor.UserName, QueryExecutor.Database.ToAdmObject(), ADM_COMUNICATIONSTATUS_ENUM.ADM_COMUNICATIONSTATUS_SUCCESS, null);
 		}
 		catch (Exception ex)
 		{
@@ -148,7 +148,7 @@ internal abstract class ExternalDBAccessProvider : DBAccessProvider, IExternalDB
 		initiatorSid.GetBinaryForm(array, 0);
 		// An all-zero initiator Guid marks this initiator as not fully described for the initiator
 		// cache.
-		AdmInitiator initiator = new AdmInitiator(new AdsPath("Adaxes", null, initiatorSid).ToString(), initiatorSid.ToString(), null, array, Guid.Empty.ToByteArray());
+		AdmInitiator initiator = new AdmInitiator(new AdsPath("Adaxes", null, initiatorSid).ToString(), initiatorSid.ToString(), null, array, Guid.Empty.ToByteArray(), null);
 		return new AdmLogRecord(DateTime.Today, DateTime.Today.AddMinutes(1.0), newGuid.ToByteArray(), initiator, CommandSender.Service.ToString(), new string[1] { "set properties" }, "<root>Fake Description</root>", OPERATION_STATE_ENUM.OPERATION_STATE_COMPLETED, new AdmExecutionLogEntryCollection(), newGuid.ToString(), null, AdaxesEnvironment.CurrentComputerDnsFullyQualifiedName, new OperationReasonInfo("Fake operation reason", "Fake operation reason label"));
 	}
 }

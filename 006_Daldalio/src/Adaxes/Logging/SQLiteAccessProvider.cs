@@ -422,7 +422,7 @@ namespace Daldalio.Adaxes.Logging
 
             using (var stream = new MemoryStream())
             {
-                record.GetExecutionLog().Serialize(stream);
+                ((AdmExecutionLogEntryCollection)record.GetExecutionLog()).Serialize(stream);
 
                 // Serialized execution logs larger than about 9.5 MB are not stored. A message is
                 // logged and the column is set to NULL, but the operation row itself is still
@@ -830,7 +830,12 @@ namespace Daldalio.Adaxes.Logging
                     {
                         // Passing null as the new password removes the encryption in place. From
                         // then on the plain connection string built in Init works.
+#if NETFRAMEWORK
                         connection.ChangePassword((string)null);
+#else
+                        // The netstandard build of System.Data.SQLite has no encryption support.
+                        throw new PlatformNotSupportedException();
+#endif
                     }
                     catch (Exception exc)
                     {

@@ -83,21 +83,21 @@ namespace Daldalio.Adaxes.Parameters
             // several state values are equal (for example all empty), that text maps to unchecked.
             if (StringComparer.Ordinal.Equals(strValue, this.ValueWhenUnchecked))
             {
-                return (int)ADM_CHECK_STATE_ENUM.ADM_CHECK_STATE_UNCHECK;
+                return (int)ADM_PARAMETERCHECKSTATE_ENUM.ADM_PARAMETERCHECKSTATE_UNCHECKED;
             }
             else if (StringComparer.Ordinal.Equals(strValue, this.ValueWhenChecked))
             {
-                return (int)ADM_CHECK_STATE_ENUM.ADM_CHECK_STATE_CHECK;
+                return (int)ADM_PARAMETERCHECKSTATE_ENUM.ADM_PARAMETERCHECKSTATE_CHECKED;
             }
             else if (StringComparer.Ordinal.Equals(strValue, this.ValueWhenUndetermined))
             {
-                return (int)ADM_CHECK_STATE_ENUM.ADM_CHECK_STATE_UNDETERMINED;
+                return (int)ADM_PARAMETERCHECKSTATE_ENUM.ADM_PARAMETERCHECKSTATE_UNDETERMINED;
             }
             else
             {
                 // Text matching none of the three configured values falls back to unchecked rather
                 // than failing.
-                return (int)ADM_CHECK_STATE_ENUM.ADM_CHECK_STATE_UNCHECK;
+                return (int)ADM_PARAMETERCHECKSTATE_ENUM.ADM_PARAMETERCHECKSTATE_UNCHECKED;
             }
         }
 
@@ -142,7 +142,7 @@ namespace Daldalio.Adaxes.Parameters
 
                     if (defaultState == null)
                     {
-                        return (int)ADM_CHECK_STATE_ENUM.ADM_CHECK_STATE_UNCHECK;
+                        return (int)ADM_PARAMETERCHECKSTATE_ENUM.ADM_PARAMETERCHECKSTATE_UNCHECKED;
                     }
                 }
 
@@ -184,17 +184,17 @@ namespace Daldalio.Adaxes.Parameters
             int state = ConvertToInt32(valueArg);
 
             string value;
-            switch ((ADM_CHECK_STATE_ENUM)state)
+            switch ((ADM_PARAMETERCHECKSTATE_ENUM)state)
             {
-                case ADM_CHECK_STATE_ENUM.ADM_CHECK_STATE_UNCHECK:
+                case ADM_PARAMETERCHECKSTATE_ENUM.ADM_PARAMETERCHECKSTATE_UNCHECKED:
                     value = this.ValueWhenUnchecked;
                     break;
 
-                case ADM_CHECK_STATE_ENUM.ADM_CHECK_STATE_CHECK:
+                case ADM_PARAMETERCHECKSTATE_ENUM.ADM_PARAMETERCHECKSTATE_CHECKED:
                     value = this.ValueWhenChecked;
                     break;
 
-                case ADM_CHECK_STATE_ENUM.ADM_CHECK_STATE_UNDETERMINED:
+                case ADM_PARAMETERCHECKSTATE_ENUM.ADM_PARAMETERCHECKSTATE_UNDETERMINED:
                     // The undetermined state is only accepted when the checkbox is three-state.
                     if (!this.ThreeStateCheck)
                     {
@@ -344,7 +344,7 @@ namespace Daldalio.Adaxes.Parameters
             {
                 if (string.IsNullOrEmpty(strVal))
                 {
-                    return (int)ADM_CHECK_STATE_ENUM.ADM_CHECK_STATE_UNCHECK;
+                    return (int)ADM_PARAMETERCHECKSTATE_ENUM.ADM_PARAMETERCHECKSTATE_UNCHECKED;
                 }
             }
 

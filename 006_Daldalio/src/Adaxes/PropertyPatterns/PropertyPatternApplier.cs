@@ -178,7 +178,7 @@ namespace Daldalio.Adaxes.PropertyPatterns
                     if (entry.ControlCode != ADS_PROPERTY_OPERATION_ENUM.ADS_PROPERTY_DELETE
                         && entry.ControlCode != ADS_PROPERTY_OPERATION_ENUM.ADS_PROPERTY_CLEAR)
                     {
-                        return AdsPropertyEntry.ExtractRawValues<object>(entry, normalizeNewLines: false);
+                        return AdsPropertyEntry.ExtractRawValues<object>(entry, false);
                     }
                 }
 
@@ -999,7 +999,7 @@ namespace Daldalio.Adaxes.PropertyPatterns
             IAdmObject nonPipelinedTargetObject = command.TargetObject.AsNonPipelined();
 
             string propDisplayName = PropertyNameHelper.GetDisplayName(
-                propertyName, nonPipelinedTargetObject.GetObjectClassName(), ServiceContext.Instance);
+                propertyName, AdsiHelper.GetObjectClassName(nonPipelinedTargetObject), ServiceContext.Instance);
 
             string messageTemplate = DirectoryStrings.ErrorPropertyIsRequiredTemplate;
 

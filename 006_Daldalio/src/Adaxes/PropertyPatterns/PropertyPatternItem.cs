@@ -247,7 +247,7 @@ namespace Daldalio.Adaxes.PropertyPatterns
             {
                 string forestName = ServerInfoFactory.GetServerInfo(admObject.ObjectInfo.Path.Server).ForestName;
                 string objectClass = AdsiHelper.GetObjectClassName(admObject);
-                directorySchemaAttributes = schema.GetQueries(forestName).CollectAttributes(objectClass);
+                directorySchemaAttributes = schema.GetQueries(forestName).CollectAttributes(objectClass, QueryAttributeOptions.GetEverything);
             }
 
             var directoryType = admObject.DirectoryType;

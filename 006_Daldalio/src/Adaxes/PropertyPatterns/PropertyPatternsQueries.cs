@@ -267,7 +267,7 @@ namespace Daldalio.Adaxes.PropertyPatterns
 
 			return DirectorySearcherBuilder
 				.Default(BackendInfo.GetContainerPath("PropertyPatterns"))
-				.Sort(new AdmSortOption("whenCreated"))
+				.Sort(new AdmSortOption("whenCreated", AdmSortDirection.Ascending))
 				.AddPropertiesToLoad(requiredAttributes)
 				.Criteria(criteria)
 				.Build()

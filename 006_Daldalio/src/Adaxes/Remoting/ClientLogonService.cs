@@ -48,7 +48,7 @@ namespace Daldalio.Adaxes.Remoting
 			{
 				// Password verification runs before any session is built, so a wrong password
 				// never yields a session for either managed or unmanaged domains.
-				CredentialVerifier credsVerifier = CredentialVerifier.Create(username);
+				CredentialVerifier credsVerifier = CredentialVerifier.Create(username, null);
 				credsVerifier.VerifyPassword(password);
 
 				// A resolved domain means the account lives in a managed domain; a null domain

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.DirectoryServices.Protocols;
 using Daldalio.Adaxes.Adsi;
+using Daldalio.Adaxes.Adsi.Exceptions;
 using Daldalio.Adaxes.Adsi.Search;
 using Daldalio.Adaxes.Directory.Configuration;
 using Daldalio.Adaxes.Directory.ServerInfo;
@@ -37,7 +38,7 @@ namespace Daldalio.Adaxes.Remoting
 				// operating, falls through to the unmanaged path.
 				ManagedDomain managedDomain = ManagedDomainServices.GetManagedDomain(currentComputerDomainName);
 
-				if (managedDomain.Status == ManagedDomainStatus.Operating)
+				if (managedDomain.Status.IsOperating)
 				{
 					InitFromManagedDomain(managedDomain, currentComputerSamAccountName);
 					return;
@@ -89,7 +90,7 @@ namespace Daldalio.Adaxes.Remoting
 			if (searchResult.Length == 0)
 			{
 				// "Cannot find object"
-				throw new ComExceptionBuilder(ComHresult.FromWin32(ErrorCode.ERROR_DS_NO_SUCH_OBJECT), null).CreateException();
+				throw new ComExceptionBuilder(ComHresult.FromWin32((int)ErrorCode.ERROR_DS_NO_SUCH_OBJECT), null).CreateException();
 			}
 
 			// Only the first match is used; any further matches are ignored.
@@ -97,7 +98,7 @@ namespace Daldalio.Adaxes.Remoting
 
 			// Managed domains give a NETBIOS\name form, while the unmanaged path gives a
 			// Kerberos-style name.
-			clientUsername = PrincipalCracker.ToNetbiosName(currentComputerSamAccountName, managedDomain.NetbiosName);
+			clientUsername = PrincipalCracker.ToNetbiosName(currentComputerSamAccountName, ((OnPremiseManagedDomain)managedDomain).NetbiosName);
 			if (!admSearchResult.Properties.Contains("objectSid"))
 			{
 				throw new PropertyNotInCacheExceptionBuilder("objectSid").CreateException();
@@ -134,7 +135,7 @@ namespace Daldalio.Adaxes.Remoting
 					if (results.Count == 0)
 					{
 						// "Cannot find object"
-						throw new ComExceptionBuilder(ComHresult.FromWin32(ErrorCode.ERROR_DS_NO_SUCH_OBJECT), null).CreateException();
+						throw new ComExceptionBuilder(ComHresult.FromWin32((int)ErrorCode.ERROR_DS_NO_SUCH_OBJECT), null).CreateException();
 					}
 
 					byte[] objectSid = LdapSearchHelper.GetBinaryValue(results[0], "objectSid", false);

@@ -166,8 +166,8 @@ internal class CrossServiceSyncRoot
 		targetObject.Put("adm-SyncRootOwnerPermanent", null);
 
 		//Only clear information about owning instance target object object is to be transferred to other instance.
-		targetObject.SetInfoEx("adm-SyncRootOwnerDnsHostName", "adm-SyncRootOwnerDN",
-				"adm-SyncRootLastAccessTime", "adm-SyncRootOwnerPermanent");
+		targetObject.SetInfoEx(new[] { "adm-SyncRootOwnerDnsHostName", "adm-SyncRootOwnerDN",
+				"adm-SyncRootLastAccessTime", "adm-SyncRootOwnerPermanent" });
 	}
 
 	public bool IsOwnerAlive()
@@ -217,13 +217,13 @@ internal class CrossServiceSyncRoot
 			targetObject.Put("adm-SyncRootLastChangeOwnerTime", DateTime.UtcNow);
 		}
 
-		targetObject.SetInfoEx(
+		targetObject.SetInfoEx(new[] {
 			"adm-SyncRootOwnerDnsHostName",
 			"adm-SyncRootOwnerDN",
 			"adm-SyncRootLastAccessTime",
 			"adm-SyncRootLastChangeOwnerTime",
 			"adm-SyncRootOwnerPermanent"
-		);
+		});
 	}
 
 	//Sets successor to target object based on current monitoring data.

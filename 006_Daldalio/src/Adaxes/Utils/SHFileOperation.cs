@@ -90,10 +90,10 @@ namespace Daldalio.Adaxes.Utils
             // An aborted operation takes priority over the returned code.
             if (operationAborted)
             {
-                return ErrorHelper.FormatSystemMessage(NativeErrors.ERROR_CANCELLED, IntPtr.Zero);
+                return ErrorHelper.FormatSystemMessage(Win32Error.ERROR_CANCELLED, IntPtr.Zero);
             }
 
-            if (error == NativeErrors.ERROR_CANCELLED)
+            if (error == Win32Error.ERROR_CANCELLED)
             {
                 return SHFileOperationStrings.ErrorOperationWasCanceledDueToUnspecifiedError;
             }

@@ -50,7 +50,7 @@ namespace Daldalio.Adaxes.Utils
 
             ResolveValueReferenceContext context = new ResolveValueReferenceContext(
                 aliasResolver, retriever, syntaxDetector);
-            SingleValueReferenceResolver resolver = new SingleValueReferenceResolver(context);
+            SingleValueReferenceResolver resolver = new SingleValueReferenceResolver(context, null, null, null);
 
             string answerProcessed = resolver.ResolveValueReference(answerTemplate);
             // The comparison is ordinal and ignores case. Two null values count as equal.

@@ -108,7 +108,7 @@ namespace Daldalio.Adaxes.BusinessUnits
                     ruleGuids = ruleGuids.Where(guidBinary => !objectsToExclude.Contains(new Guid((byte[])guidBinary))).ToArray();
                 }
                 if (ruleGuids.Length > 0)
-                    return new ObjectGuidSearchResultSource(ruleGuids, false, clientContext: clientContext);
+                    return new ObjectGuidSearchResultSource(ruleGuids, false, null, clientContext);
             }
 
             return null;

@@ -36,7 +36,7 @@ namespace Daldalio.Adaxes.Logging
 
         public IExternalDBAccessProvider GetDBAccessProvider(ExternalDatabase database)
         {
-            return dbAccessProviderFactory.GetProvider(DatabaseType, database, credential);
+            return (IExternalDBAccessProvider)dbAccessProviderFactory.GetProvider(DatabaseType, database, credential);
         }
 
 

@@ -461,7 +461,7 @@ namespace Daldalio.Adaxes.Logging
                     }
                     try
                     {
-                        mailer.Send(mailAddress, subject, text);
+                        mailer.Send(mailAddress, subject, text, null);
                     }
                     catch (Exception ex)
                     {

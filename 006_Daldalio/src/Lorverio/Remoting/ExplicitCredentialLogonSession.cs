@@ -1,5 +1,6 @@
 using Daldalio.Adaxes;
 using Daldalio.Adaxes.Adsi;
+using Daldalio.Adaxes.Adsi.Search;
 using Daldalio.Adaxes.Interop.Adsi;
 using Daldalio.Adaxes.Utils;
 

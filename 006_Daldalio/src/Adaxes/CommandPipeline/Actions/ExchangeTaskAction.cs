@@ -1077,7 +1077,7 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions
 					}
 
 					IAdmExchangeStorageDatabase storage = selector.SelectMailboxStorage(targetObject, AllowedMailboxStorageDatabaseGuids);
-					storageDN = storage.ADsPath;
+					storageDN = ((IADs)storage).ADsPath;
 					// The selector is told which database was used only after the selection, so
 					// round-robin or load-based selectors can update their state for the next
 					// mailbox.

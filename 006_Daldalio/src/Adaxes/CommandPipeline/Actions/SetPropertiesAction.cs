@@ -722,7 +722,7 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions
 				{
 					throw new DirectoryComException(string.Format(CultureInfo.CurrentCulture,
 						Strings.ErrorGetPropNameFromParamIdNotExistsTemplate, AdaxesParameterAttributeOptions.ExtractParameterId(name)),
-						ComHresult.FromWin32(WinError.ERROR_NOT_FOUND));
+						ComHresult.FromWin32(Win32Error.ERROR_NOT_FOUND));
 				}
 			}
 			return ExecuteAction(targetObject, propListCopy);
@@ -790,7 +790,7 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions
 				{
 					throw new DirectoryComException(
 						addsMembers ? AdsiStrings.ErrorCanNotAddMemberRuleBasedGroup : AdsiStrings.ErrorCanNotRemoveMemberRuleBasedGroup,
-						ComHresult.FromWin32(WinError.ERROR_DS_UNWILLING_TO_PERFORM));
+						ComHresult.FromWin32(Win32Error.ERROR_DS_UNWILLING_TO_PERFORM));
 				}
 			}
 
@@ -808,8 +808,8 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions
 				// When adding, "already exists" means the member is already there. When removing,
 				// "unwilling to perform" is taken to mean it was already gone. Only these pairs
 				// count as done.
-				bool alreadyMember = ex.ErrorCode == ComHresult.FromWin32(WinError.ERROR_OBJECT_ALREADY_EXISTS);
-				bool notMember = ex.ErrorCode == ComHresult.FromWin32(WinError.ERROR_DS_UNWILLING_TO_PERFORM);
+				bool alreadyMember = ex.ErrorCode == ComHresult.FromWin32(Win32Error.ERROR_OBJECT_ALREADY_EXISTS);
+				bool notMember = ex.ErrorCode == ComHresult.FromWin32(Win32Error.ERROR_DS_UNWILLING_TO_PERFORM);
 				if (!(notMember && removesMembers) && !(alreadyMember && addsMembers))
 					throw;
 			}
@@ -2103,7 +2103,7 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions
 			if (throwOnError)
 			{
 				throw new DirectoryComException(string.Format(CultureInfo.CurrentCulture,
-					Strings.ErrorGetPropNameFromParamIdNotExistsTemplate, parameterId), ComHresult.FromWin32(WinError.ERROR_NOT_FOUND));
+					Strings.ErrorGetPropNameFromParamIdNotExistsTemplate, parameterId), ComHresult.FromWin32(Win32Error.ERROR_NOT_FOUND));
 			}
 
 			return null;

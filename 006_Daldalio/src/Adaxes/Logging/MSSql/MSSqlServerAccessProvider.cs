@@ -439,7 +439,7 @@ namespace Daldalio.Adaxes.Logging.MSSql
             // The execution log is stored as a serialized binary blob in OperationExecutionLog.
             using (var stream = new MemoryStream())
             {
-                record.GetExecutionLog().Serialize(stream);
+                ((AdmExecutionLogEntryCollection)record.GetExecutionLog()).Serialize(stream);
                 parameters.Add(new SqlQueryParameter("ExecutionLog", stream.ToArray()));
             }
 

@@ -231,7 +231,7 @@ internal class MSSqlServerProvider : ExternalDBProvider
                     CultureInfo.CurrentCulture,
                     Strings.ErrorObjectNotImplementInterfaceTemplate,
                     typeof(IAdmServiceLogMSSqlServerDatabaseInfo).FullName),
-                DS_ERRORCODE.DS_BAD_OBJECT);
+                Interop.ComHresult.E_ADS_BAD_PARAMETER);
         }
         return dbInfo;
     }

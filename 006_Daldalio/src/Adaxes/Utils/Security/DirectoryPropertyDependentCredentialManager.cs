@@ -112,7 +112,7 @@ internal abstract class DirectoryPropertyDependentCredentialManager : Credential
             throw new ArgumentNullException("admObject");
         }
 
-        var keyString = AdsiHelper.GetGuidAttributeValue(admObject, this.PropertyName, showNullForEmptyArray: true);
+        var keyString = AdsiHelper.GetGuidAttributeValue(admObject, this.PropertyName);
         if (!keyString.HasValue)
         {
             return false;
@@ -135,7 +135,7 @@ internal abstract class DirectoryPropertyDependentCredentialManager : Credential
 
         // An existing Guid on the object is kept, so a credential that is set again replaces the
         // same storage entry; a new Guid is made only when the property is empty.
-        var key = (AdsiHelper.GetGuidAttributeValue(AdsiHelper.GetPipelined(admObject), this.PropertyName, showNullForEmptyArray: true) ?? Guid.NewGuid());
+        var key = (AdsiHelper.GetGuidAttributeValue(AdsiHelper.GetPipelined(admObject), this.PropertyName) ?? Guid.NewGuid());
         // The property is cleared and committed before the new value is written, so the write
         // always reaches the directory as a change.
         admObject.Put(this.PropertyName, null);
@@ -156,7 +156,7 @@ internal abstract class DirectoryPropertyDependentCredentialManager : Credential
             throw new ArgumentNullException("admObject");
         }
 
-        var key = AdsiHelper.GetGuidAttributeValue(AdsiHelper.GetPipelined(admObject), this.PropertyName, showNullForEmptyArray: true);
+        var key = AdsiHelper.GetGuidAttributeValue(AdsiHelper.GetPipelined(admObject), this.PropertyName);
         if (!key.HasValue)
         {
             return false;
@@ -175,7 +175,7 @@ internal abstract class DirectoryPropertyDependentCredentialManager : Credential
     
     public NetworkCredential GetCredential(IAdmObject obj)
     {
-        var key = AdsiHelper.GetGuidAttributeValue(obj, this.PropertyName, showNullForEmptyArray: true);
+        var key = AdsiHelper.GetGuidAttributeValue(obj, this.PropertyName);
         return key.HasValue ? this.GetCredential(key.Value) : null;
     }
 

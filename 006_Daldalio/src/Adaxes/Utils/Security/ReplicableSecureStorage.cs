@@ -926,7 +926,7 @@ namespace Daldalio.Adaxes.Utils.Security
 						}
 						catch( Exception e )
 						{
-							var name = ObjectNameHelper.GetObjectName( searchResult.AdsPath );
+							var name = ObjectNameHelper.GetObjectName( searchResult.AdsPath, ObjectNameFormattingOptions.None );
 							Logger.Log( 2405, name, new LogMessageOptions { Exception = e } );
 						}
 					}
@@ -942,7 +942,7 @@ namespace Daldalio.Adaxes.Utils.Security
 		{
 			return DirectorySearcherBuilder.Default( DataContainerPath )
 				.Criteria( new Daldalio.Adaxes.Directory.Criteria.Criteria()
-				.AddType( "adm-EncryptedData", null ) )
+				.AddType( "adm-EncryptedData" ) )
 				.Build();
 		}
 
@@ -1991,7 +1991,7 @@ namespace Daldalio.Adaxes.Utils.Security
 				var currentPath = new DN( Path.DN );
 				AdsiHelper.EnsureContainerExists( new AdsPath( Path.Server, currentPath.Parent.ToString() ), null );
 
-				AdsiHelper.EnsureObjectExists( Path, "adm-EncryptedData" );
+				AdsiHelper.EnsureObjectExists( Path, "adm-EncryptedData", null );
 			}
 		}
 

@@ -446,14 +446,14 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions
                     if (PrimaryMailboxTargetDatabase != null)
                     {
                         primaryMailboxTargetDatabasePath =
-                            PrimaryMailboxTargetDatabase.ADsPath;
+                            ((IADs)PrimaryMailboxTargetDatabase).ADsPath;
                     }
 
                     string archiveMailboxTargetDatabasePath = null;
                     if (ArchiveMailboxTargetDatabase != null)
                     {
                         archiveMailboxTargetDatabasePath =
-                            ArchiveMailboxTargetDatabase.ADsPath;
+                            ((IADs)ArchiveMailboxTargetDatabase).ADsPath;
                     }
 
                     // Both paths may be null. Limits are passed as stored, including zero.
