@@ -13,11 +13,13 @@ using Daldalio.Adaxes.Directory.Configuration;
 using Daldalio.Adaxes.Directory.Criteria;
 using Daldalio.Adaxes.Interop;
 using Daldalio.Adaxes.Interop.Adsi;
+using Daldalio.Adaxes.Interop.Adsi.DataTypes;
 using Daldalio.Adaxes.Interop.Adsi.PersistentObjects;
 using Daldalio.Adaxes.Interop.Adsi.Utils;
 using Daldalio.Adaxes.Ldap;
 using Daldalio.Adaxes.Management;
 using Daldalio.Adaxes.Models.Common;
+using Daldalio.Adaxes.Models.Directory;
 using Daldalio.Adaxes.Models.OperationExecution;
 using Daldalio.Adaxes.Models.ServiceConfiguration;
 using Daldalio.Adaxes.Models.ServiceConfiguration.ManagedDomains;
@@ -517,6 +519,63 @@ internal partial class RepoManagedDomains : RepoConfigObjects<ManagedDomainDto, 
 				}
 			}
 			return onPremConfig;
+		}
+
+		/// <summary>
+		/// The runtime state of the domain: its status with the reason, and what the service
+		/// learned of it when it connected (levels and forest of an on-premises domain, tenant and
+		/// cache times of an Entra domain). A domain the service has not loaded has only its status.
+		/// </summary>
+		public ManagedDomainInfoDto BuildInfo()
+		{
+			ManagedDomainInfoDto info;
+			if (admDomain.DomainType == DirectoryType.AzureAD)
+			{
+				IAdmAzureManagedDomain azureAdmDomain = (IAdmAzureManagedDomain)(object)admDomain;
+				info = new EntraDomainInfoDto
+				{
+					TenantId = azureAdmDomain.TenantId,
+					TenantName = (managedDomain as AzureADManagedDomain)?.TenantName,
+					Cache = new EntraDomainCacheStatusDto
+					{
+						LastCheckUtc = ToUtcTime(azureAdmDomain.LastSyncTime),
+						LastUpdateUtc = ToUtcTime(azureAdmDomain.LastSyncUpdateTime)
+					}
+				};
+			}
+			else
+			{
+				OnPremiseDomainInfoDto onPremInfo = new OnPremiseDomainInfoDto();
+				if (managedDomain is OnPremiseManagedDomain onPremDomain && onPremDomain.Status.IsOperating)
+				{
+					onPremInfo.NetbiosName = onPremDomain.NetbiosName;
+					onPremInfo.ForestName = onPremDomain.ForestName;
+					onPremInfo.DomainLevel = (DomainFunctionalLevel)onPremDomain.InfrastructureInfo.FunctionalLevel;
+					if (ManagedDomainServices.TryGetManagedForest(onPremDomain.ForestName, out ManagedForest managedForest)
+						&& managedForest is OnPremiseManagedForest onPremForest)
+					{
+						onPremInfo.ForestLevel = (ForestFunctionalLevel)onPremForest.InfrastructureInfo.FunctionalLevel;
+					}
+				}
+				info = onPremInfo;
+			}
+
+			info.Status = GetDomainStatus();
+			info.StatusReason = managedDomain?.Status.Reason;
+			return info;
+		}
+
+		/// <summary>
+		/// Null for a time that was never set.
+		/// </summary>
+		private static DateTime? ToUtcTime(IADsLargeInteger value)
+		{
+			if (value == null || AdsLargeInteger.IsUnspecified(value) || AdsLargeInteger.IsNever(value))
+			{
+				return null;
+			}
+
+			return DateTime.FromFileTimeUtc(AdsLargeInteger.ToInt64(value));
 		}
 
 		private EntraDomainLocations GetDomainDefaultLocations(IAdmAzureManagedDomain azureAdmDomain)
