@@ -392,6 +392,22 @@ namespace Daldalio.Adaxes.Parameters
             string emptyResultWarning,
             List<string> warnings)
         {
+            return ResolveValueReferenceInParameterConfig(
+                template, contextFactory, ADM_VALUETARGET_ENUM.ADM_VALUETARGET_REGULAR, emptyResultWarning, warnings);
+        }
+
+        /// <summary>
+        ///  Resolves value references in the parameter configuration template whose result is used
+        ///  as <paramref name="valueTarget"/>: for a search filter the values are written in LDAP
+        ///  filter form.
+        /// </summary>
+        internal string ResolveValueReferenceInParameterConfig(
+            string template,
+            IResolveValueReferenceContextFactory contextFactory,
+            ADM_VALUETARGET_ENUM valueTarget,
+            string emptyResultWarning,
+            List<string> warnings)
+        {
             if (contextFactory == null)
                 throw new ArgumentNullException(nameof(contextFactory));
 
@@ -405,6 +421,10 @@ namespace Daldalio.Adaxes.Parameters
                 return template;
 
             ResolveValueReferenceContext context = contextFactory.CreateContext();
+            if (valueTarget == ADM_VALUETARGET_ENUM.ADM_VALUETARGET_SEARCHFILTER)
+            {
+                context.ValueFormatter = LdapFilterPropertyValueFormatter.Instance;
+            }
 
             // Braces are doubled so the display name stays literal if the resulting messages are
             // formatted again, e.g. "A{0}" becomes "A{{0}}".
