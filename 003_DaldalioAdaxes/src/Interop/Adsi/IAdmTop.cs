@@ -55,5 +55,10 @@ namespace Daldalio.Adaxes.Interop.Adsi
         /// Re-reads the distinguished name and updates ADsPath when the object was renamed or moved.
         /// </summary>
         void UpdateAdsPath();
+
+        /// <summary>
+        /// Gets the log of the modifications made to the object.
+        /// </summary>
+        Logging.IAdmModificationLog GetModificationLog();
     }
 }

@@ -8,7 +8,7 @@ namespace Daldalio.Adaxes.Interop.Adsi.Exchange
     /// </summary>
     [ComVisible(true)]
     [InterfaceType(ComInterfaceType.InterfaceIsDual)]
-    public interface IAdmExchangeStorageDatabase
+    public interface IAdmExchangeStorageDatabase : IAdmTop
     {
         string DatabaseName { get; }
 

@@ -11,5 +11,10 @@ namespace Daldalio.Adaxes.Interop.Adsi.PersistentObjects
     public interface IAdmUser3 : IAdmUser2
     {
         IAdmFavorites Favorites { get; }
+
+        /// <summary>
+        /// Archives the user's home directory to a file, at the given compression level.
+        /// </summary>
+        void ArchiveHomeDirectory(string archiveFilePathArg, int compressionLevelArg);
     }
 }
