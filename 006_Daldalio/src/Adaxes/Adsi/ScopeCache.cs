@@ -34,7 +34,7 @@ namespace Daldalio.Adaxes.Adsi
 			// time.
 			LastResetTime = DateTime.Now;
 			_domainHighestCommittedUsnMap = ReadAllHighestCommittedUsns();
-			_eventsSubscription = EventBus.EventBus.Instance.Subscribe<ObjectModifiedEvent, ObjectMovedEvent>(OnObjectModified, OnObjectMoved);
+			_eventsSubscription = Daldalio.Adaxes.Utils.EventBus.EventBus.Instance.Subscribe<ObjectModifiedEvent, ObjectMovedEvent>(OnObjectModified, OnObjectMoved);
 			_timer = new Timer(TimerCallback, null, checkHighestCommittedUsnInterval, checkHighestCommittedUsnInterval);
 		}
 
@@ -56,7 +56,7 @@ namespace Daldalio.Adaxes.Adsi
 			{
 				// Stored as a file-time long so it can be read and written atomically from the
 				// timer and event threads; 0 means never set.
-				var lastResetTimestamp = Interlocked.Read(in _lastResetTimestamp);
+				var lastResetTimestamp = Interlocked.Read(ref _lastResetTimestamp);
 
 				if (lastResetTimestamp == 0) 
 				{
@@ -164,7 +164,7 @@ namespace Daldalio.Adaxes.Adsi
 				// Errors are logged and not thrown, because an exception on a timer thread would
 				// otherwise go unhandled.
 				Logger.Log(
-					LogMessageId.ScopeAffectedObjectCacheGetCurHighestCommittedUsnsError,
+					LogMessagesService.UnhandledExceptionId,
 					_clientName,
 					new LogMessageOptions
 					{

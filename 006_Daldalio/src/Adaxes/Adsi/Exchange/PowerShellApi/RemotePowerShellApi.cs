@@ -330,7 +330,7 @@ namespace Daldalio.Adaxes.Adsi.Exchange.PowerShellApi
 
             operation.Result = new AdmMoveExchangeMailboxRequestInfo(moveAllowed, canceled);
 
-            operation.Result.Status = psResult.Status;
+            operation.Result.Status = (ADM_MOVEMAILBOXREQUESTSTATUS_ENUM)psResult.Status;
             FillCommonRequestInfo(psResult, operation.Result);
             operation.Result.TargetVersion = psResult.TargetVersion;
             operation.Result.TargetDatabase = psResult.TargetDatabase;
@@ -637,7 +637,7 @@ namespace Daldalio.Adaxes.Adsi.Exchange.PowerShellApi
                 MailboxAutoReplyConfigurationPropertySet psrResult = cmd.ResultPropertySet;
 
                 AdmExchangeMailboxAutoReplyConfiguration result = new AdmExchangeMailboxAutoReplyConfiguration();
-                result.AutoReplyState = psrResult.AutoReplyState;
+                result.AutoReplyState = (ADM_EXCHANGE_OOFSTATETYPE_ENUM)psrResult.AutoReplyState;
                 if (psrResult.StartTime != null)
                 {
                     result.StartTime = psrResult.StartTime.Value;
@@ -647,7 +647,7 @@ namespace Daldalio.Adaxes.Adsi.Exchange.PowerShellApi
                     result.EndTime = psrResult.EndTime.Value;
                 }
                 result.InternalMessage = psrResult.InternalMessage;
-                result.ExternalAudience = psrResult.ExternalAudience;
+                result.ExternalAudience = (ADM_EXCHANGE_EXTERNALAUDIENCETYPE_ENUM)psrResult.ExternalAudience;
                 result.ExternalMessage = psrResult.ExternalMessage;
                 result.AutoDeclineNewRequests = psrResult.AutoDeclineFutureRequestsWhenOOF;
 
@@ -696,7 +696,7 @@ namespace Daldalio.Adaxes.Adsi.Exchange.PowerShellApi
                 // is empty, no reference is set.
                 if (!string.IsNullOrEmpty(psrResultItem.DevicePolicyApplied))
                 {
-                    IAdmObjectReference admRef = new AdmExchangeConfigurationObjectReference(
+                    var admRef = new AdmExchangeConfigurationObjectReference(
                         ExchangeConfigurationObjectReferenceType.BelriLorMailboxPolicy
                     );
 
@@ -1152,7 +1152,7 @@ namespace Daldalio.Adaxes.Adsi.Exchange.PowerShellApi
             int cancelDayWindow = 1825;
             if (operation.EndTime != null)
             {
-                int queryWindowInDays = Actions.CancelMeetingsAction.CalculateQueryWindowInDays(cmd.QueryStartTime, operation.EndTime.Value);
+                int queryWindowInDays = CommandPipeline.Actions.CancelMeetingsAction.CalculateQueryWindowInDays(cmd.QueryStartTime, operation.EndTime.Value);
                 // A range shorter than one window is covered by a single call, and no background
                 // task is created.
                 if (queryWindowInDays < cancelDayWindow)
