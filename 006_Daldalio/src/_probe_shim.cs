@@ -2,9 +2,3 @@
 public class DirectoryGroupDto {}
 public interface IAdmRolePermissionEntry {}
 public interface IWindowsAuthenticator {}
-namespace Daldalio.Adaxes.Models.WebApp.WebInterfaceConfiguration.Actions.ActionParameters { class ProbeShim {} }
-namespace Daldalio.Adaxes.Models.WebApp.WebInterfaceConfiguration.Actions.ActionParametersSourceProviders { class ProbeShim {} }
-namespace Daldalio.Adaxes.Interop.Adsi.Management.WebUI.Header { class ProbeShim {} }
-namespace Daldalio.Adaxes.Models.Common.Metadirectory { class ProbeShim {} }
-namespace Daldalio.Adaxes.Models.Directory.Search { class ProbeShim {} }
-namespace Daldalio.Adaxes.Models.WebApp.WebInterfaceConfiguration.Search { class ProbeShim {} }

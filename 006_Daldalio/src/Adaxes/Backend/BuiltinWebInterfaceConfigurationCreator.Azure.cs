@@ -1,10 +1,7 @@
 using Daldalio.Adaxes.Models.WebApp.WebInterfaceConfiguration.Actions;
-using Daldalio.Adaxes.Models.WebApp.WebInterfaceConfiguration.Actions.ActionParameters;
-using Daldalio.Adaxes.Models.WebApp.WebInterfaceConfiguration.Actions.ActionParametersSourceProviders;
 using Daldalio.Adaxes.Models.WebApp.WebInterfaceConfiguration.Common;
 using Daldalio.Adaxes.Models.WebApp.WebInterfaceConfiguration.Exchange;
 using Daldalio.Adaxes.Models.WebApp.WebInterfaceConfiguration.FormsAndViews;
-using Daldalio.Adaxes.Models.WebApp.WebInterfaceConfiguration.Search;
 
 namespace Daldalio.Adaxes.Backend
 {

@@ -5,7 +5,6 @@ using Daldalio.Adaxes.Directory.Criteria;
 using Daldalio.Adaxes.Ldap;
 using Daldalio.Adaxes.Models.Common;
 using Daldalio.Adaxes.Models.Directory.Criteria;
-using Daldalio.Adaxes.Models.Directory.Search;
 using Daldalio.Adaxes.Models.WebApp.WebInterfaceConfiguration;
 using Daldalio.Adaxes.Models.WebApp.WebInterfaceConfiguration.Browsing;
 using Daldalio.Adaxes.Models.WebApp.WebInterfaceConfiguration.Common;

@@ -1,5 +1,4 @@
 using System.Text.Json;
-using Daldalio.Adaxes.Models.Common.Metadirectory;
 using Daldalio.Adaxes.Models.WebApp.WebInterfaceConfiguration;
 using Daldalio.Adaxes.Models.WebApp.WebInterfaceConfiguration.Common;
 using Daldalio.Adaxes.Models.WebApp.WebInterfaceConfiguration.Exchange;

@@ -3,7 +3,6 @@ namespace Daldalio.Adaxes.Management.WebUI.Sections {
 	using System.Collections.Generic;
 	using System.Xml.Serialization;
 
-	using Interop.Adsi.Management.WebUI.Header;
 	using Interop.Adsi.Management.WebUI.Sections;
 	using Interop.Adsi.Utils;
 

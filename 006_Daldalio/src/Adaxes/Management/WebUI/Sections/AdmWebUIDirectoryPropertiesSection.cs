@@ -4,7 +4,6 @@ namespace Daldalio.Adaxes.Management.WebUI.Sections {
 	using System.Linq;
 	using System.Xml.Serialization;
 
-	using Interop.Adsi.Management.WebUI.Header;
 	using Interop.Adsi.Management.WebUI.Sections;
 
 	/// <summary>
