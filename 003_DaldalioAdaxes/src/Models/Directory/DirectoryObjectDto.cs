@@ -36,6 +36,8 @@ namespace Daldalio.Adaxes.Models.Directory
         public string ObjectType { get; set; }
         public string DomainName { get; set; }
         public DirectoryObjectTypeCode ObjectTypeCode { get; set; }
+        public global::Daldalio.Adaxes.Directory.DirectoryType DirectoryType { get; set; }
+        public DeletedObjectInfo DeletedObjectInfo { get; set; }
 
         /// <summary>
         /// Keys are case-insensitive; the collection is created per instance.
