@@ -37,11 +37,11 @@ namespace Daldalio.Adaxes.Adsi.CloudServices.Office365
 
 
 		/// <summary>
-		/// Gets <see cref="AdmM365TenantCompanyInfo"/> instance.
+		/// Gets <see cref="AdmO365TenantCompanyInfo"/> instance.
 		/// </summary>
 		/// <param name="admObject">The object associated with the provider.</param>
 		/// <returns>Single value of information about the company.</returns>
-		public static AdmM365TenantCompanyInfo GetCompanyInfo(IAdmObject admObject)
+		public static AdmO365TenantCompanyInfo GetCompanyInfo(IAdmObject admObject)
 		{
 			if (admObject == null)
 			{
@@ -52,19 +52,19 @@ namespace Daldalio.Adaxes.Adsi.CloudServices.Office365
 			// A null or empty stored value gives an empty info object, never null.
 			if (string.IsNullOrEmpty(serializedValue))
 			{
-				return new AdmM365TenantCompanyInfo();
+				return new AdmO365TenantCompanyInfo();
 			}
 			// Each call deserializes a fresh object, so changes to the returned object are not
 			// stored back.
-			return XmlSerializationHelper.DeserializeObjectByXmlSerializer<AdmM365TenantCompanyInfo>(serializedValue);
+			return XmlSerializationHelper.DeserializeObjectByXmlSerializer<AdmO365TenantCompanyInfo>(serializedValue);
 		}
 
 		/// <summary>
-		/// Sets <see cref="AdmM365TenantCompanyInfo"/> instance.
+		/// Sets <see cref="AdmO365TenantCompanyInfo"/> instance.
 		/// </summary>
 		/// <param name="admObject">The object associated with the provider.</param>
 		/// <param name="companyInfo">Single value of information about the company.</param>
-		public static void SetCompanyInfo(IAdmObject admObject, AdmM365TenantCompanyInfo companyInfo)
+		public static void SetCompanyInfo(IAdmObject admObject, AdmO365TenantCompanyInfo companyInfo)
 		{
 			if (admObject == null)
 			{

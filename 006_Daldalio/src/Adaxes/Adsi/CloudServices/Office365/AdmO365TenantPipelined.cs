@@ -48,7 +48,7 @@ namespace Daldalio.Adaxes.Adsi.CloudServices.Office365
 		/// <summary>
 		/// Single value of information about the company.
 		/// </summary>
-		public Daldalio.Adaxes.Interop.Adsi.Microsoft365.IAdmM365TenantCompanyInfo CompanyInfo
+		public IAdmO365TenantCompanyInfo CompanyInfo
 		{
 			get { return AdmO365TenantHelper.GetCompanyInfo(this); }
 		}

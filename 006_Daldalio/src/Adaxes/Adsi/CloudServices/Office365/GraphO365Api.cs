@@ -478,7 +478,7 @@ namespace Daldalio.Adaxes.Adsi.CloudServices.Office365
 			Guid tenantGuid = new Guid(companyInfo.Id);
 			// The display name goes through GetTenantNameSafe before use.
 			string tenantName = GetTenantNameSafe(companyInfo.DisplayName);
-			AdmM365TenantCompanyInfo admCompanyInfo = CreateCompanyInfo(companyInfo);
+			AdmO365TenantCompanyInfo admCompanyInfo = CreateCompanyInfo(companyInfo);
 			List<O365Sku> skuList = FetchSubscribedSkus();
 			List<O365Domain> domains = CreateDomains(companyInfo);
 
@@ -685,9 +685,9 @@ namespace Daldalio.Adaxes.Adsi.CloudServices.Office365
 			}
 		}
 
-		private static AdmM365TenantCompanyInfo CreateCompanyInfo(Organization organization)
+		private static AdmO365TenantCompanyInfo CreateCompanyInfo(Organization organization)
 		{
-			AdmM365TenantCompanyInfo admCompanyInfo = new AdmM365TenantCompanyInfo();
+			AdmO365TenantCompanyInfo admCompanyInfo = new AdmO365TenantCompanyInfo();
 			admCompanyInfo.City = organization.City;
 			admCompanyInfo.Country = organization.Country;
 			admCompanyInfo.CountryLetterCode = organization.CountryLetterCode;

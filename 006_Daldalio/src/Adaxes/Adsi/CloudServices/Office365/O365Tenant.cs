@@ -31,7 +31,7 @@ namespace Daldalio.Adaxes.Adsi.CloudServices.Office365
         /// A null scope becomes an empty scope, so AssociatedObjectsScope is never null; skus and
         /// domains must not be null because they are copied into new lists.
         /// </summary>
-        public O365Tenant(Guid id, string name, ActivityScope.ActivityScope associatedObjectsScope, Daldalio.Adaxes.Interop.Adsi.Microsoft365.IAdmM365TenantCompanyInfo companyInfo, int priority, bool synchronizePasswords, bool displayTemporaryPasswords, bool emailTemporaryPasswords, string temporaryPasswordsRecipients, IEnumerable<O365Sku> skus, IEnumerable<O365Domain> domains, bool? enableRemoteMailboxes, string remoteMailboxesRemoteRoutingAddress, bool? disableRemoteMailboxes, string sourceAnchor)
+        public O365Tenant(Guid id, string name, ActivityScope.ActivityScope associatedObjectsScope, IAdmO365TenantCompanyInfo companyInfo, int priority, bool synchronizePasswords, bool displayTemporaryPasswords, bool emailTemporaryPasswords, string temporaryPasswordsRecipients, IEnumerable<O365Sku> skus, IEnumerable<O365Domain> domains, bool? enableRemoteMailboxes, string remoteMailboxesRemoteRoutingAddress, bool? disableRemoteMailboxes, string sourceAnchor)
         {
             this.id = id;
             if (associatedObjectsScope != null)
@@ -45,7 +45,7 @@ namespace Daldalio.Adaxes.Adsi.CloudServices.Office365
 
             // The company info is wrapped in a new object so this instance does not share the
             // caller's copy.
-            this.companyInfo = new AdmM365TenantCompanyInfo(companyInfo);
+            this.companyInfo = new AdmO365TenantCompanyInfo(companyInfo);
             this.name = name;
             this.priority = priority;
             this.synchronizePasswords = synchronizePasswords;
@@ -125,7 +125,7 @@ namespace Daldalio.Adaxes.Adsi.CloudServices.Office365
         {
             this.id = prototype.id;
             this.associatedObjectsScope = prototype.associatedObjectsScope;
-            this.companyInfo = new AdmM365TenantCompanyInfo(prototype.CompanyInfo);
+            this.companyInfo = new AdmO365TenantCompanyInfo(prototype.CompanyInfo);
             this.name = prototype.name;
             this.priority = prototype.priority;
             this.synchronizePasswords = prototype.synchronizePasswords;
@@ -166,7 +166,7 @@ namespace Daldalio.Adaxes.Adsi.CloudServices.Office365
         }
 
 
-        public Daldalio.Adaxes.Interop.Adsi.Microsoft365.IAdmM365TenantCompanyInfo CompanyInfo
+        public IAdmO365TenantCompanyInfo CompanyInfo
         {
             get { return this.companyInfo; }
         }
@@ -285,7 +285,7 @@ namespace Daldalio.Adaxes.Adsi.CloudServices.Office365
                 admObjectChanged = true;
             }
 
-            if (!AdmM365TenantCompanyInfo.AreEqual(AdmO365TenantHelper.GetCompanyInfo(pipelinedTenant), this.companyInfo))
+            if (!AdmO365TenantCompanyInfo.AreEqual(AdmO365TenantHelper.GetCompanyInfo(pipelinedTenant), this.companyInfo))
             {
                 AdmO365TenantHelper.SetCompanyInfo(admObject, this.companyInfo);
                 admObjectChanged = true;
@@ -552,7 +552,7 @@ namespace Daldalio.Adaxes.Adsi.CloudServices.Office365
 
         private readonly Guid id;
         private readonly ActivityScope.ActivityScope associatedObjectsScope;
-        private readonly AdmM365TenantCompanyInfo companyInfo;
+        private readonly AdmO365TenantCompanyInfo companyInfo;
         private readonly string name;
         private readonly int priority;
         private readonly bool synchronizePasswords;
