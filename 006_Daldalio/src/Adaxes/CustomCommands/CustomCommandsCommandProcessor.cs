@@ -143,7 +143,7 @@ namespace Daldalio.Adaxes.CustomCommands
         (IAdmCustomCommand)AdmObjectBinder.BindToObject(customCommandSearchResult, null, false);
 
       // check is command disabled or not!
-      if (customCommand.Disabled && command.Sender == CommandSender.CommandSenderScript)
+      if (customCommand.Disabled && command.Sender == CommandSender.Client)
       {
         string errMessage = string.Format(
           System.Globalization.CultureInfo.CurrentCulture, Strings.ErrorExecuteDisabledCommandTemplate, customCommand.CommandName);
