@@ -368,6 +368,129 @@ namespace Daldalio.Adaxes.Adsi
             return allResults;
         }
 
+        /// <summary>
+        /// Searches the operating managed domains of the forest that <paramref name="server"/>
+        /// belongs to with an LDAP filter.
+        /// </summary>
+        /// <param name="server">Any domain controller in the domain forest.</param>
+        /// <param name="filter">The LDAP search filter.</param>
+        /// <param name="baseDN">The DN to search under in each domain, or <c>null</c> to search
+        /// each domain from its root.</param>
+        /// <param name="oneObjectExpected">Pass <c>true</c> to stop at the first domain that
+        /// yields results; otherwise, pass <c>false</c>.</param>
+        /// <param name="requestedAttributes">The object attributes to return from search.</param>
+        /// <returns>The list of found objects or empty list.</returns>
+        public static IList<AdmSearchResult> CurrentForestSearch(
+            string server,
+            string filter,
+            string baseDN,
+            bool oneObjectExpected,
+            string[] requestedAttributes)
+        {
+            IDirectoryConnector directoryConnector = DirectoryConnectorProvider.Instance.GetConnector(server);
+            ManagedForest searchForest = ManagedDomainServices.GetManagedForest(
+                directoryConnector.GetServerInfo(server).ForestName);
+
+            var results = new List<AdmSearchResult>();
+            if (searchForest == null)
+            {
+                return results;
+            }
+
+            foreach (ManagedDomain domain in searchForest.ManagedDomains)
+            {
+                if (!domain.Status.IsOperating)
+                {
+                    continue;
+                }
+
+                SearchDomain(domain.Name, baseDN, filter, requestedAttributes, results);
+                if (oneObjectExpected && results.Count > 0)
+                {
+                    break;
+                }
+            }
+
+            return results;
+        }
+
+        /// <summary>
+        /// Finds the foreign security principals that stand for the SID in the operating
+        /// on-premises managed domains outside the forest of <paramref name="server"/>.
+        /// </summary>
+        /// <param name="server">Any domain controller in the forest of the object.</param>
+        /// <param name="objectSid">The SID of the object, in binary form.</param>
+        /// <param name="requestedAttributes">The object attributes to return from search.</param>
+        /// <returns>The found principals, or <c>null</c> when there are none.</returns>
+        public static IList<AdmSearchResult> FindObjectFsp(
+            string server,
+            byte[] objectSid,
+            string[] requestedAttributes)
+        {
+            string objectForest = DirectoryConnectorProvider.Instance.GetConnector(server)
+                .GetServerInfo(server).ForestName;
+            string filter = FilterBuilder.CombineWithAnd(
+                FilterBuilder.Create("objectClass", ObjectClassNames.ForeignSecurityPrincipal),
+                FilterBuilder.Create("objectSid", objectSid));
+
+            var results = new List<AdmSearchResult>();
+            foreach (ManagedForest forest in ManagedDomainServices.GetManagedForests(DirectoryType.OnPremise))
+            {
+                // Principals for the object's own forest do not exist; only other forests hold them.
+                if (StringComparer.OrdinalIgnoreCase.Equals(forest.Name, objectForest))
+                {
+                    continue;
+                }
+
+                foreach (ManagedDomain domain in forest.ManagedDomains)
+                {
+                    if (domain.Status.IsOperating)
+                    {
+                        SearchDomain(domain.Name, null, filter, requestedAttributes, results);
+                    }
+                }
+            }
+
+            return results.Count > 0 ? results : null;
+        }
+
+        /// <summary>
+        /// Adds the objects under <paramref name="baseDN"/> (the domain root when null) of the
+        /// domain that match the filter. Domains whose servers are down or unavailable are skipped.
+        /// </summary>
+        private static void SearchDomain(string domainName, string baseDN, string filter,
+            string[] requestedAttributes, List<AdmSearchResult> results)
+        {
+            var searcher = new DirectorySearcher(null, false);
+            searcher.SearchParameters.BaseObjectPath = new AdsPath(domainName, baseDN ?? string.Empty);
+            // Results are read once, so caching them would only cost memory.
+            searcher.SearchParameters.CacheResults = false;
+            searcher.SearchParameters.Filter = filter;
+            if (requestedAttributes != null)
+            {
+                searcher.SearchParameters.PropertiesToLoad.AddRange(requestedAttributes);
+            }
+            searcher.SearchParameters.ReferralChasing = ADS_CHASE_REFERRALS_ENUM.ADS_CHASE_REFERRALS_NEVER;
+            searcher.SearchParameters.SearchScope = ADS_SCOPEENUM.ADS_SCOPE_SUBTREE;
+            searcher.SearchParameters.PageSize = AdsiHelper.GetServerMaxPageSize(domainName);
+
+            try
+            {
+                foreach (AdmSearchResult result in searcher)
+                {
+                    results.Add(result);
+                }
+            }
+            catch (System.Runtime.InteropServices.COMException e)
+            {
+                if (e.ErrorCode != ComHresult.FromWin32(Win32Error.ERROR_DS_SERVER_DOWN)
+                    && e.ErrorCode != ComHresult.FromWin32(Win32Error.ERROR_DS_UNAVAILABLE))
+                {
+                    throw;
+                }
+            }
+        }
+
         #endregion
 
         private static AdmSearchResult FindObjectInBackend(Sid sid, string[] requestedAttributes)
