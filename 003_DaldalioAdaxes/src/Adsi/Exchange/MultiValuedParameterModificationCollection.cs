@@ -1,5 +1,6 @@
 using System;
 using System.Collections.ObjectModel;
+using Daldalio.Adaxes.Interop.Adsi.Cache;
 
 namespace Daldalio.Adaxes.Adsi.Exchange
 {
@@ -38,6 +39,38 @@ namespace Daldalio.Adaxes.Adsi.Exchange
 			{
 				this.Add(modification);
 			}
+		}
+
+		/// <summary>
+		/// Replaces the content of the collection with the given values, each one to be appended
+		/// (with <see cref="OverrideOldValues"/>, the values that replace the old ones).
+		/// </summary>
+		public void Init(T[] values)
+		{
+			this.Clear();
+			if (values == null)
+			{
+				return;
+			}
+
+			foreach (T value in values)
+			{
+				this.Add(new MultiValuedParameterModification<T>(ADS_PROPERTY_OPERATION_ENUM.ADS_PROPERTY_APPEND, value));
+			}
+		}
+
+		/// <summary>
+		/// Returns the values of the changes, in the order of the collection.
+		/// </summary>
+		public T[] ToItems()
+		{
+			var items = new T[this.Count];
+			for (int i = 0; i < this.Count; i++)
+			{
+				items[i] = this[i].Value;
+			}
+
+			return items;
 		}
 
 		/// <summary>
