@@ -198,31 +198,7 @@ namespace Daldalio.Adaxes.PasswordSelfService
 
 				hash = md4.ComputeHash(hash);
 
-#if NETFRAMEWORK
-				// .NET Framework has no static Pbkdf2, and its Rfc2898DeriveBytes rejects salts under
-				// 8 bytes (user names under 4 characters), so PBKDF2-HMAC-SHA1 is computed here: the
-				// 16 bytes asked for fit in the first 20-byte block.
-				using (var hmac = new HMACSHA1(hash))
-				{
-					byte[] saltBlock = new byte[username_bytes.Length + 4];
-					Buffer.BlockCopy(username_bytes, 0, saltBlock, 0, username_bytes.Length);
-					saltBlock[saltBlock.Length - 1] = 1;
-					byte[] u = hmac.ComputeHash(saltBlock);
-					byte[] result = (byte[])u.Clone();
-					for (int i = 1; i < nIterationCount; i++)
-					{
-						u = hmac.ComputeHash(u);
-						for (int j = 0; j < result.Length; j++)
-						{
-							result[j] ^= u[j];
-						}
-					}
-					Array.Resize(ref result, 128 / 8);
-					return result;
-				}
-#else
 				return Rfc2898DeriveBytes.Pbkdf2(hash, username_bytes, nIterationCount, HashAlgorithmName.SHA1, 128 / 8);
-#endif
 			}
 		}
 

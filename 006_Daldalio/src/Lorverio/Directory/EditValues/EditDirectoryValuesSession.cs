@@ -2233,7 +2233,7 @@ namespace Daldalio.Adaxes.Directory.EditValues
 
                 protected override bool IsSuffixAllowed(string suffix)
                 {
-                    ExceptionHelper.ThrowIfNullOrEmpty(suffix, nameof(suffix));
+                    ArgumentException.ThrowIfNullOrEmpty(suffix);
 
                     return IsSuffixAllowed(suffix, false);
                 }
@@ -4112,7 +4112,7 @@ namespace Daldalio.Adaxes.Directory.EditValues
 
         public Task<SetPropertyValuesResultDto> ResetModifications(string[] properties)
         {
-            ExceptionHelper.ThrowIfNull(properties, nameof(properties));
+            ArgumentNullException.ThrowIfNull(properties);
 
             lock (state)
             {

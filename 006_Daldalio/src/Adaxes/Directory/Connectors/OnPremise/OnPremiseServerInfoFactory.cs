@@ -39,7 +39,7 @@ internal static class OnPremiseServerInfoFactory
 
     public static void EnsureServerIsAlive(NtdsDirectoryIdentifier directoryId)
     {
-        ExceptionHelper.ThrowIfNull(directoryId, nameof(directoryId));
+        ArgumentNullException.ThrowIfNull(directoryId);
 
         _ = LookupServerInfoInCache(directoryId);
     }
@@ -60,7 +60,7 @@ internal static class OnPremiseServerInfoFactory
 
     public static NtdsServerInfo GetServerInfo(NtdsDirectoryIdentifier directoryId)
     {
-        ExceptionHelper.ThrowIfNull(directoryId, nameof(directoryId));
+        ArgumentNullException.ThrowIfNull(directoryId);
 
         ThrowIfNotInitialized();
 

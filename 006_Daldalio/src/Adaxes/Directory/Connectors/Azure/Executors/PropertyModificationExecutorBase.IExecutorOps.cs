@@ -409,14 +409,7 @@ namespace Daldalio.Adaxes.Directory.Connectors.Azure.Executors
                         }
                         else if (string.IsNullOrEmpty(pset.Alias))
                         {
-#if NETFRAMEWORK
-                            // .NET Framework has no MailAddress.TryCreate: an empty or malformed address gives no alias.
-                            MailAddress mailAddress = null;
-                            try { mailAddress = string.IsNullOrEmpty(group.Mail) ? null : new MailAddress(group.Mail); } catch (FormatException) { }
-                            if (mailAddress != null)
-#else
                             if (MailAddress.TryCreate(group.Mail, out MailAddress mailAddress))
-#endif
                             {
                                 pset.Alias = mailAddress.User;
                             }
