@@ -106,7 +106,7 @@ public class DirectoryObjectDtoFactory : IDirectoryObjectDtoFactory
 	/// <inheritdoc/>
 	public DirectoryObjectDto CreateObject(AdmSearchResult searchResult)
 	{
-		ArgumentNullException.ThrowIfNull(searchResult, nameof(searchResult));
+		Utils.ExceptionHelper.ThrowIfNull(searchResult, nameof(searchResult));
 
 		string dn = searchResult.GetObjectDN();
 		string objectType = searchResult.ObjectType;

@@ -165,7 +165,7 @@ internal class ServiceApiDispatcher<T> : AdmMarshalByRefObject, IServiceApiDispa
 		}
 		// The lookup goes by name and exact argument types, so an overload is picked only when
 		// every ArgType matches its parameter.
-		var methodInfo = request.Type.GetMethod(request.Action, BindingFlags.Instance | BindingFlags.Public, argTypes);
+		var methodInfo = request.Type.GetMethod(request.Action, BindingFlags.Instance | BindingFlags.Public, null, argTypes, null);
 
 		if (methodInfo == null)
 		{

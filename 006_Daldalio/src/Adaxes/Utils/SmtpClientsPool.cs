@@ -57,7 +57,7 @@ public class SmtpClientsPool : IDisposable
             // disconnected when returned, through the fallback branch.
             if (pool.Value.NeedBeRemoved())
             {
-                pools.TryRemove(pool);
+                ((ICollection<KeyValuePair<string, MailPoolEntry>>)pools).Remove(pool);
                 pool.Value.Dispose();
             }
             else
