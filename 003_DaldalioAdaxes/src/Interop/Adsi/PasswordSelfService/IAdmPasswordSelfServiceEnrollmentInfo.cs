@@ -10,8 +10,8 @@ namespace Daldalio.Adaxes.Interop.Adsi.PasswordSelfService
     [InterfaceType(ComInterfaceType.InterfaceIsDual)]
     public interface IAdmPasswordSelfServiceEnrollmentInfo
     {
-        IAdmPasswordSelfServiceQuestionWithAnswer[] QuestionsWithAnswers { get; }
+        IAdmPasswordSelfServiceQuestionWithAnswer[] QuestionsWithAnswers { get; set; }
 
-        string PolicyGuid { get; }
+        string PolicyGuid { get; set; }
     }
 }
