@@ -58,7 +58,7 @@ namespace Daldalio.Adaxes.AccessControl
         {
             ExceptionHelper.ThrowIfNullOrEmpty(configurationName, nameof(configurationName));
 
-            var configurationContainer = WebUIConfigurationHelper.GetConfigurationContainer();
+            var configurationContainer = (IAdmWebUIConfigurationContainer)WebUIConfigurationHelper.GetConfigurationContainer();
             var configuration = configurationContainer.GetConfiguration(configurationName);
 
             return GetSignInSamlSettingsFrom(configuration, throwIfEmpty);
@@ -73,7 +73,7 @@ namespace Daldalio.Adaxes.AccessControl
             // sign-in page. SAML settings then come from that page, not from the passed
             // configuration.
             if (typeConfiguration != null && typeConfiguration.SignInUseCommonSettingsEnabled)
-                configuration = WebUIConfigurationHelper.GetConfigurationContainer().GetCommonSignInPage();
+                configuration = ((IAdmWebUIConfigurationContainer)WebUIConfigurationHelper.GetConfigurationContainer()).GetCommonSignInPage();
 
             // The cast throws InvalidCastException if the auto-logon settings object does not
             // implement the second interface.
