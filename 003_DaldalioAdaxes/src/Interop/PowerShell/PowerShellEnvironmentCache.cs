@@ -277,7 +277,12 @@ namespace Daldalio.Adaxes.Interop.PowerShell
             );
         }
 
+#if NET
         private static string GetModuleFileName(PSSnapInInfo psSnapin, string executionPolicy)
+#else
+        // net48 builds against PowerShellStandard.Library, which has no PSSnapInInfo: the snap-in is read late-bound.
+        private static string GetModuleFileName(dynamic psSnapin, string executionPolicy)
+#endif
         {
             return GetCacheFileName(psSnapin.Name, psSnapin.Version, executionPolicy);
         }
@@ -700,7 +705,11 @@ namespace Daldalio.Adaxes.Interop.PowerShell
                         continue;
                     }
 
+#if NET
                     PSSnapInInfo psSnapin = snapinObject.ImmediateBaseObject as PSSnapInInfo;
+#else
+                    dynamic psSnapin = snapinObject.ImmediateBaseObject.GetType().FullName == "System.Management.Automation.PSSnapInInfo" ? snapinObject.ImmediateBaseObject : null;
+#endif
                     if (psSnapin == null)
                     {
                         continue;
