@@ -84,9 +84,9 @@ internal class CheckForUpdatesStore : SettingsStoreBase<AdaxesUpdateSettingsDto>
 			Version = AdaxesEnvironment.Version.ToString(),
 			CommercialVersion = new CheckForUpdatesCommercialVersionDto
 			{
-				Name = AdaxesEnvironment.GetProductNameAndVersion(hideBeta: true, hideRevision: false)
+				Name = AdaxesEnvironment.GetProductNameAndVersion(true, false)
 			},
-			ReleaseDate = AdaxesLicense.GetReleaseDate(),
+			ReleaseDate = LicenseVerifierConstants.ReleaseDate,
 			SupportEnded = false
 		};
 		return current;

@@ -13,11 +13,13 @@ using Daldalio.Adaxes.Directory.Configuration;
 using Daldalio.Adaxes.Directory.Criteria;
 using Daldalio.Adaxes.Interop;
 using Daldalio.Adaxes.Interop.Adsi;
+using Daldalio.Adaxes.Interop.Adsi.DataTypes;
 using Daldalio.Adaxes.Interop.Adsi.PersistentObjects;
 using Daldalio.Adaxes.Interop.Adsi.Utils;
 using Daldalio.Adaxes.Ldap;
 using Daldalio.Adaxes.Management;
 using Daldalio.Adaxes.Models.Common;
+using Daldalio.Adaxes.Models.Directory;
 using Daldalio.Adaxes.Models.OperationExecution;
 using Daldalio.Adaxes.Models.ServiceConfiguration;
 using Daldalio.Adaxes.Models.ServiceConfiguration.ManagedDomains;
@@ -75,7 +77,7 @@ internal partial class RepoManagedDomains : RepoConfigObjects<ManagedDomainDto, 
 		{
 			return new ManagedDomainInitialInfoDto
 			{
-				DomainName = adamContainer.GetAzureInitialDomainName(credential.TenantId, credential.ApplicationId, credential.Secret, nationalCloud)
+				DomainName = adamContainer.GetAzureInitialDomainName(credential.TenantId, credential.ApplicationId, credential.Secret, (AzureNationalCloud)nationalCloud)
 			};
 		}
 		catch (Exception)
@@ -91,7 +93,7 @@ internal partial class RepoManagedDomains : RepoConfigObjects<ManagedDomainDto, 
 	{
 		ExceptionHelper.ThrowIfNullOrEmpty(id, "id");
 		ExceptionHelper.ThrowIfNull(credential, "credential");
-		return ((IManagedDomain)(BindToDomain(id, suppressException: true) ?? CreateUnboundDomain(id))).VerifyEntraCredential(credential.TenantId, credential.ApplicationId, credential.Secret, nationalCloud).ToErrorDto();
+		return ((IManagedDomain)(BindToDomain(id, suppressException: true) ?? CreateUnboundDomain(id))).VerifyEntraCredential(credential.TenantId, credential.ApplicationId, credential.Secret, (AzureNationalCloud)nationalCloud).ToErrorDto();
 	}
 
 	public override ManagedDomainDto? Get(string id)
@@ -144,7 +146,7 @@ internal partial class RepoManagedDomains : RepoConfigObjects<ManagedDomainDto, 
 				ApplyModifications(admDomain, config, forCreation: true);
 			}, admDomainAsObj, () => GetDomainActualDN(admDomainAsObj));
 		}
-		catch (COMException e) when (e.ErrorCode == ComHresult.FromWin32(5010u))
+		catch (COMException e) when (e.ErrorCode == ComHresult.FromWin32(5010))
 		{
 			throw new DirectoryObjectAlreadyExistsException();
 		}
@@ -190,7 +192,7 @@ internal partial class RepoManagedDomains : RepoConfigObjects<ManagedDomainDto, 
 		IAdmObject? domain = null;
 		return ExecuteOperation(delegate
 		{
-			domain = (IAdmObject)(object)container.RestoreHere(((object)domainPath).ToString(), null, bSameContainerOnly: true);
+			domain = (IAdmObject)(object)container.RestoreHere(((object)domainPath).ToString(), null, true);
 		}, (IAdmObject)(object)container, () => (domain != null) ? GetDomainActualDN(domain) : null);
 	}
 
@@ -223,7 +225,7 @@ internal partial class RepoManagedDomains : RepoConfigObjects<ManagedDomainDto, 
 		{
 			return (IAdmManagedDomain)(object)BindToObject(domainPath);
 		}
-		catch (COMException e) when (e.HResult == ComHresult.FromWin32(8240u))
+		catch (COMException e) when (e.HResult == ComHresult.FromWin32(8240))
 		{
 			if (suppressException)
 			{
@@ -252,7 +254,7 @@ internal partial class RepoManagedDomains : RepoConfigObjects<ManagedDomainDto, 
 		admObj.DisplayName = config.DisplayName;
 		if (config is OnPremiseDomainConfigDto onPremConfig)
 		{
-			admObj.SslUsage = onPremConfig.SslUsage;
+			admObj.SslUsage = (ADM_MANAGEDDOMAIN_SSLUSAGE_ENUM)onPremConfig.SslUsage;
 			if (forCreation)
 			{
 				admObj.DomainType = DirectoryType.OnPremise;
@@ -311,7 +313,7 @@ internal partial class RepoManagedDomains : RepoConfigObjects<ManagedDomainDto, 
 			}
 			if (azureConfig.SyncedObjects != null)
 			{
-				azureAdmDomain.SyncedObjectManagementOptions = new AdmDomainSyncedObjectManagementOptions(azureConfig.SyncedObjects.ManagementType, azureConfig.SyncedObjects.ManageFromSpecificDomains);
+				azureAdmDomain.SyncedObjectManagementOptions = new AdmDomainSyncedObjectManagementOptions((ADM_SYNCHRONIZATIONMANAGEMENT_TYPE_ENUM)azureConfig.SyncedObjects.ManagementType, azureConfig.SyncedObjects.ManageFromSpecificDomains);
 			}
 			if (forCreation)
 			{
@@ -389,7 +391,7 @@ internal partial class RepoManagedDomains : RepoConfigObjects<ManagedDomainDto, 
 	{
 		if (appCredential.Secret != null)
 		{
-			admObj.Register(appCredential.TenantId, appCredential.ApplicationId, appCredential.Secret, cloud);
+			admObj.Register(appCredential.TenantId, appCredential.ApplicationId, appCredential.Secret, (AzureNationalCloud)cloud);
 			return true;
 		}
 		if (appCredential.Id.HasValue)
@@ -407,7 +409,7 @@ internal partial class RepoManagedDomains : RepoConfigObjects<ManagedDomainDto, 
 				// domain unregistered.
 				throw new UnwillingToPerformException(Strings.ErrorCredentialExpired);
 			}
-			admObj.Register(credential.TenantId, credential.ApplicationId, credential.Secret, cloud);
+			admObj.Register(credential.TenantId, credential.ApplicationId, credential.Secret, (AzureNationalCloud)cloud);
 			return true;
 		}
 		return false;
@@ -474,7 +476,7 @@ internal partial class RepoManagedDomains : RepoConfigObjects<ManagedDomainDto, 
 							ServiceHost = azureAdmDomain.SyncOwnerServiceDnsHostName
 						}
 					},
-					Cloud = azureAdmDomain.NationalCloud,
+					Cloud = (EntraNationalCloud)azureAdmDomain.NationalCloud,
 					SyncedObjects = GetSyncedObjectsSettings(azureAdmDomain.SyncedObjectManagementOptions),
 					Locations = GetDomainDefaultLocations(azureAdmDomain)
 				};
@@ -500,7 +502,7 @@ internal partial class RepoManagedDomains : RepoConfigObjects<ManagedDomainDto, 
 				Id = id,
 				Name = domainName,
 				DisplayName = admDomain.DisplayName,
-				SslUsage = admDomain.SslUsage
+				SslUsage = (OnPremiseDomainSslUsage)admDomain.SslUsage
 			};
 			// As with Entra, only the logon name and credential id are returned, never the
 			// password.
@@ -519,6 +521,63 @@ internal partial class RepoManagedDomains : RepoConfigObjects<ManagedDomainDto, 
 			return onPremConfig;
 		}
 
+		/// <summary>
+		/// The runtime state of the domain: its status with the reason, and what the service
+		/// learned of it when it connected (levels and forest of an on-premises domain, tenant and
+		/// cache times of an Entra domain). A domain the service has not loaded has only its status.
+		/// </summary>
+		public ManagedDomainInfoDto BuildInfo()
+		{
+			ManagedDomainInfoDto info;
+			if (admDomain.DomainType == DirectoryType.AzureAD)
+			{
+				IAdmAzureManagedDomain azureAdmDomain = (IAdmAzureManagedDomain)(object)admDomain;
+				info = new EntraDomainInfoDto
+				{
+					TenantId = azureAdmDomain.TenantId,
+					TenantName = (managedDomain as AzureADManagedDomain)?.TenantName,
+					Cache = new EntraDomainCacheStatusDto
+					{
+						LastCheckUtc = ToUtcTime(azureAdmDomain.LastSyncTime),
+						LastUpdateUtc = ToUtcTime(azureAdmDomain.LastSyncUpdateTime)
+					}
+				};
+			}
+			else
+			{
+				OnPremiseDomainInfoDto onPremInfo = new OnPremiseDomainInfoDto();
+				if (managedDomain is OnPremiseManagedDomain onPremDomain && onPremDomain.Status.IsOperating)
+				{
+					onPremInfo.NetbiosName = onPremDomain.NetbiosName;
+					onPremInfo.ForestName = onPremDomain.ForestName;
+					onPremInfo.DomainLevel = (DomainFunctionalLevel)onPremDomain.InfrastructureInfo.FunctionalLevel;
+					if (ManagedDomainServices.TryGetManagedForest(onPremDomain.ForestName, out ManagedForest managedForest)
+						&& managedForest is OnPremiseManagedForest onPremForest)
+					{
+						onPremInfo.ForestLevel = (ForestFunctionalLevel)onPremForest.InfrastructureInfo.FunctionalLevel;
+					}
+				}
+				info = onPremInfo;
+			}
+
+			info.Status = GetDomainStatus();
+			info.StatusReason = managedDomain?.Status.Reason;
+			return info;
+		}
+
+		/// <summary>
+		/// Null for a time that was never set.
+		/// </summary>
+		private static DateTime? ToUtcTime(IADsLargeInteger value)
+		{
+			if (value == null || AdsLargeInteger.IsUnspecified(value) || AdsLargeInteger.IsNever(value))
+			{
+				return null;
+			}
+
+			return DateTime.FromFileTimeUtc(AdsLargeInteger.ToInt64(value));
+		}
+
 		private EntraDomainLocations GetDomainDefaultLocations(IAdmAzureManagedDomain azureAdmDomain)
 		{
 			return new EntraDomainLocations
@@ -533,7 +592,7 @@ internal partial class RepoManagedDomains : RepoConfigObjects<ManagedDomainDto, 
 		{
 			return new EntraDomainSyncedObjectsSettingsDto
 			{
-				ManagementType = admOptions.ManagementType,
+				ManagementType = (EntraDomainSyncManagementType)admOptions.ManagementType,
 				ManageFromSpecificDomains = admOptions.ManagedDomains
 			};
 		}

@@ -685,7 +685,7 @@ namespace Daldalio.Adaxes.Adsi.Exchange.PowerShellApi
 		{
 			// On premises the organization must hold a server of this API's version; any other
 			// location is served only by the online API version.
-			if (operation.ExchangeOrganization.Location == ExchangeOrganizationLocation.OnPremise)
+			if (operation.ExchangeOrganization.Location == ExchangeLocation.OnPremise)
 			{
 				if (!((OnPremiseExchangeOrganization)operation.ExchangeOrganization)
 						.ContainsServerOfVersion(ExchangeVersion))
@@ -1073,7 +1073,7 @@ namespace Daldalio.Adaxes.Adsi.Exchange.PowerShellApi
 
 				MailboxAce mailboxAce = new MailboxAce(
 					trustee,
-					acePropertySet.AccessRights,
+					(ADM_EXCHANGE_MAILBOX_RIGHTS_ENUM)acePropertySet.AccessRights,
 					acePropertySet.Deny,
 					acePropertySet.IsInherited);
 				return mailboxAce;
@@ -1089,7 +1089,7 @@ namespace Daldalio.Adaxes.Adsi.Exchange.PowerShellApi
 
 				ADAce adAce = new ADAce(
 					trustee,
-					acePropertySet.AccessRights,
+					(Interop.Adsi.AccessControl.ADS_RIGHTS_ENUM)acePropertySet.AccessRights,
 					acePropertySet.Deny,
 					acePropertySet.IsInherited);
 				string[] extendedRights = acePropertySet.ExtendedRights;
