@@ -23,6 +23,12 @@ internal static class LogEvents
 	public const int UnexpectedCannotStartScheduleTask = LogMessagesService.UnhandledExceptionId;
 
 	/// <summary>
+	/// Attributes written to the on-premises sync source after an Exchange Online change could not
+	/// be saved: the changes to the mailbox were not synchronized.
+	/// </summary>
+	public const int WarningO365ObjectAttributesWerenNotPut = LogMessagesService.ErrorChangesToMailboxWereNotSync;
+
+	/// <summary>
 	/// IDs named after their number.
 	/// </summary>
 	public static class ID

@@ -48,9 +48,9 @@ internal abstract class AdmExchangeMailboxParametersPersisterBase : AdmExchangeM
 
         // Both SourceForest and SoftLinked flags must be set; either one alone is not enough to
         // route the change to the on-premises side.
-        if ((mailOps2.SyncSourceInfo & (ExchangeRecipientSyncSourceOptions.SourceForest |
-                                        ExchangeRecipientSyncSourceOptions.SoftLinked)) !=
-            (ExchangeRecipientSyncSourceOptions.SourceForest | ExchangeRecipientSyncSourceOptions.SoftLinked))
+        if ((mailOps2.SyncSourceInfo & (ExchangeRecipientSyncSourceOptions.MasterOnPremise |
+                                        ExchangeRecipientSyncSourceOptions.SyncedObject)) !=
+            (ExchangeRecipientSyncSourceOptions.MasterOnPremise | ExchangeRecipientSyncSourceOptions.SyncedObject))
         {
             return false;
         }

@@ -555,7 +555,7 @@ namespace Daldalio.Adaxes.Adsi.Exchange.PowerShellApi
             catch (System.Runtime.InteropServices.COMException ex)
             {
                 string objectName = ObjectNameHelper.GetObjectNameForErrorMessage((IADs)admObj);
-                Logger.Log(LogEvent.WarningO365ObjectAttributesWerenNotPut, objectName, new LogMessageOptions { Exception = ex });
+                Logger.Log(LogEvents.WarningO365ObjectAttributesWerenNotPut, objectName, new LogMessageOptions { Exception = ex });
             }
         }
 
