@@ -744,11 +744,9 @@ namespace Daldalio.Adaxes.Backend
         // Federated addresses are added only for these five recipient types. Every other type,
         // public folders included, keeps the four common types. For example, Mailbox gets SMTP |
         // X500 | X400 | EUM | Federated, while a public folder gets SMTP | X500 | X400 | EUM.
-        case ExchangePropertiesRecipientType.Mailbox:
-        case ExchangePropertiesRecipientType.LinkedUser:
-        case ExchangePropertiesRecipientType.RemoteUserMailbox:
-        case ExchangePropertiesRecipientType.RemoteMailbox:
-        case ExchangePropertiesRecipientType.RemoteUser:
+        case ExchangePropertiesRecipientType.UserMailbox:
+        case ExchangePropertiesRecipientType.LinkedMailbox:
+        case ExchangePropertiesRecipientType.MailEnabledUser:
           addressTypes |= ExchangeEmailAddressTypes.Federated;
           break;
       }

@@ -92,7 +92,7 @@ namespace Daldalio.Adaxes.Backend
 					},
 				},
 				CreateExchangePropertiesSection(
-					new[] { ExchangePropertiesRecipientType.Group }, null),
+					new[] { ExchangePropertiesRecipientType.MailEnabledGroup }, null),
 				new DirectoryPropertiesSectionDto
 				{
 					Title = "Configuration.OtherSectionTitle",

@@ -567,7 +567,7 @@ internal static class AdmReportHelper
         if (obj is IAdmReport &&
             generatorType == ADM_REPORTGENERATORTYPE_ENUM.ADM_REPORTGENERATORTYPE_PROXY &&
             (AdmReportGeneratorProxy.ReadComponents(obj) &
-             ADM_REPORTGENERATORPROXYCOMPONENT_ENUM.ADM_PROXYCOMPONENT_ID) == 0)
+             ADM_REPORTGENERATORPROXYCOMPONENT_ENUM.ADM_REPORTGENERATORPROXYCOMPONENT_ID) == 0)
         {
             // is linked to existing report
             string id = AdmReportGeneratorProxy.ReadBaseReportId(obj);
@@ -645,7 +645,7 @@ internal static class AdmReportHelper
                 "adm-ReportGeneratorType",
                 (int)ADM_REPORTGENERATORTYPE_ENUM.ADM_REPORTGENERATORTYPE_PROXY,
                 "adm-ProxyReportComponents",
-                (int)ADM_REPORTGENERATORPROXYCOMPONENT_ENUM.ADM_PROXYCOMPONENT_ID);
+                (int)ADM_REPORTGENERATORPROXYCOMPONENT_ENUM.ADM_REPORTGENERATORPROXYCOMPONENT_ID);
 
             reportCriteria = String.Format(CultureInfo.InvariantCulture,
                             "(&({0}={1}){2})",
@@ -759,7 +759,7 @@ internal static class AdmReportHelper
                         "adm-ReportGeneratorType",
                         (int)ADM_REPORTGENERATORTYPE_ENUM.ADM_REPORTGENERATORTYPE_PROXY,
                         "adm-ProxyReportComponents",
-                        (int)ADM_REPORTGENERATORPROXYCOMPONENT_ENUM.ADM_PROXYCOMPONENT_ID,
+                        (int)ADM_REPORTGENERATORPROXYCOMPONENT_ENUM.ADM_REPORTGENERATORPROXYCOMPONENT_ID,
                         "adm-BaseReportID",
                         Transform.ToRfc2254HexString(baseReportGuid));
         var relatedSearcher = DirectorySearcherBuilder.Default(clientContext,

@@ -220,7 +220,8 @@ namespace Daldalio.Adaxes.Interop.Adsi.Reports
 		ADM_REPORTGENERATORPROXYCOMPONENT_COLUMNS = (1 << 2),	//!< 'Columns' tab
 		ADM_REPORTGENERATORPROXYCOMPONENT_CHART = (1 << 3),	//!< 'Chart' tab
 		ADM_REPORTGENERATORPROXYCOMPONENT_MISC = (1 << 4),	//!< 'Misc' tab
-		ADM_REPORTGENERATORPROXYCOMPONENT_RELATEDREPORTS = (1 << 5)
+		ADM_REPORTGENERATORPROXYCOMPONENT_RELATEDREPORTS = (1 << 5),
+		ADM_REPORTGENERATORPROXYCOMPONENT_ID = (1 << 6)	//!< The proxy keeps its own ID; without it the proxy only links to its base report
 	}
 
 	/// <summary>

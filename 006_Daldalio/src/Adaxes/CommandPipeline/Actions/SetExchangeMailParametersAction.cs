@@ -426,7 +426,7 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions
             }
 
             var mailParams = SDK.Exchange.AdmExchangeMailParameters.Create(
-                propertyList.MailParametersType, Exchange.ADM_EXCHANGE_VERSION.ADM_EXCHANGE_VERSION_DEFAULT);
+                propertyList.MailParametersType, Exchange.ADM_EXCHANGE_VERSION.ADM_EXCHANGE_UNKNOWN);
 
             var serializationContext = new PropertyListSerializationContext(propertyList);
 
@@ -1715,7 +1715,7 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions
 					{
 						// Outlook is never listed on its own in this loop. It is described only
 						// together with BelriLor, below.
-						if (feature.FeatureType == Exchange.ADM_EXCHANGE_MAILBOXFEATURETYPE_ENUM.ADM_EXCHANGE_MAILBOXFEATURETYPE_OUTLOOKAPPAPPAPP)
+						if (feature.FeatureType == Exchange.ADM_EXCHANGE_MAILBOXFEATURETYPE_ENUM.ADM_EXCHANGE_MAILBOXFEATURETYPE_OUTLOOKAPP)
 						{
 							continue;
 						}
@@ -1726,7 +1726,7 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions
 							// device details" wording, and the Outlook changes are listed right
 							// after it.
 							bool useExchange2013Syntax = mailboxParameters.MailboxFeaturesInternal.Contains(
-								Exchange.ADM_EXCHANGE_MAILBOXFEATURETYPE_ENUM.ADM_EXCHANGE_MAILBOXFEATURETYPE_OUTLOOKAPPAPPAPP);
+								Exchange.ADM_EXCHANGE_MAILBOXFEATURETYPE_ENUM.ADM_EXCHANGE_MAILBOXFEATURETYPE_OUTLOOKAPP);
 
 							if (feature.ContainsModifications)
 							{
@@ -1740,7 +1740,7 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions
 							if (useExchange2013Syntax)
 							{
 								var outlookFeature =
-									mailboxParameters.MailboxFeaturesInternal[Exchange.ADM_EXCHANGE_MAILBOXFEATURETYPE_ENUM.ADM_EXCHANGE_MAILBOXFEATURETYPE_OUTLOOKAPPAPPAPP];
+									mailboxParameters.MailboxFeaturesInternal[Exchange.ADM_EXCHANGE_MAILBOXFEATURETYPE_ENUM.ADM_EXCHANGE_MAILBOXFEATURETYPE_OUTLOOKAPP];
 
 								AddFeatureModificationsDescriptions(outlookFeature, groupBuilder);
 							}
@@ -1956,7 +1956,7 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions
 							case Exchange.ADM_EXCHANGE_CANCELMEETINGMESSAGETYPE_ENUM.ADM_EXCHANGE_CANCELMEETINGMESSAGETYPE_EXTERNAL:
 								replyType = Res.ActionNameTemplates.OutsideMyOrganizationReply;
 								break;
-							case Exchange.ADM_EXCHANGE_CANCELMEETINGMESSAGETYPE_ENUM.ADM_EXCHANGE_CANCELMEETINGMSGTYPE_BOTH:
+							case Exchange.ADM_EXCHANGE_CANCELMEETINGMESSAGETYPE_ENUM.ADM_EXCHANGE_CANCELMEETINGMESSAGETYPE_CUSTOM:
 								replyType = Utils.FormattedMessageUtils.RemoveHtmlTags(value.CancelMeetingMessage);
 								break;
 							default:
@@ -1993,7 +1993,7 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions
 			{
 				var groupBuilder = this.Context.ResultBuilder.CreateItemGroup(Res.ActionNameTemplates.CalendarSettings);
 
-				if (value == null || value.AutomateProcessing == Exchange.ADM_EXCHANGE_AUTOMATECALENDARPROCESSINGTYPE_ENUM.ADM_EXCHANGE_AUTOMATEPROCESSING_NONE)
+				if (value == null || value.AutomateProcessing == Exchange.ADM_EXCHANGE_AUTOMATECALENDARPROCESSINGTYPE_ENUM.ADM_EXCHANGE_AUTOMATECALENDARPROCESSINGTYPE_NONE)
 				{
 					string desc = String.Format(CultureInfo.CurrentCulture,
 						Res.ActionNameTemplates.DisableTemplate,
@@ -2135,7 +2135,7 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions
                             return new RetentionHoldMailboxFeatureModificationFormatter();
                         case Exchange.ADM_EXCHANGE_MAILBOXFEATURETYPE_ENUM.ADM_EXCHANGE_MAILBOXFEATURETYPE_LITIGATIONHOLD:
                             return new LitigationHoldMailboxFeatureModificationFormatter();
-                        case Exchange.ADM_EXCHANGE_MAILBOXFEATURETYPE_ENUM.ADM_EXCHANGE_MAILBOXFEATURETYPE_OUTLOOKAPPAPPAPP:
+                        case Exchange.ADM_EXCHANGE_MAILBOXFEATURETYPE_ENUM.ADM_EXCHANGE_MAILBOXFEATURETYPE_OUTLOOKAPP:
                             return new MailboxFeatureModificationFormatter(Res.ActionNameTemplates.ExchangeOutlookAppFeatureName);
 
                         default:
@@ -2393,7 +2393,7 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions
 					{
 						switch (device.WipeStatus)
 						{
-                            case Exchange.ADM_MOBILE_DEVICE_WIPE_STATUS_ENUM.ADM_MOBILE_DEVICE_WIPE_ECH_STATUS_CANCELREMOTEWIPE:
+                            case Exchange.ADM_MOBILE_DEVICE_WIPE_STATUS_ENUM.ADM_MOBILE_DEVICE_WIPE_STATUS_OK:
 								groupBuilder.AddItem(
 									String.Format(
 										CultureInfo.CurrentCulture,
@@ -2401,7 +2401,7 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions
 										formattedDeviceValue));
 								break;
 
-                            case Exchange.ADM_MOBILE_DEVICE_WIPE_STATUS_ENUM.ADM_MOBILE_DEVICE_WIPE_ECH_STATUS_ACCOUNTONLYWIPE:
+                            case Exchange.ADM_MOBILE_DEVICE_WIPE_STATUS_ENUM.ADM_MOBILE_DEVICE_WIPE_STATUS_ACCOUNTWIPEPENDING:
 								groupBuilder.AddItem(
 									String.Format(
 										CultureInfo.CurrentCulture,
@@ -2409,7 +2409,7 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions
 										formattedDeviceValue));
 								break;
 
-                            case Exchange.ADM_MOBILE_DEVICE_WIPE_STATUS_ENUM.ADM_MOBILE_DEVICE_WIPE_ECH_STATUS_FULLWIPE:
+                            case Exchange.ADM_MOBILE_DEVICE_WIPE_STATUS_ENUM.ADM_MOBILE_DEVICE_WIPE_STATUS_WIPEPENDING:
 								groupBuilder.AddItem(
 									String.Format(
 										CultureInfo.CurrentCulture,
@@ -3371,7 +3371,7 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions
 							}
 							break;
 
-						case Exchange.ADM_EXCHANGE_INPOLICYREQUEST_PROC_MODE_ENUM.ADM_EXCHANGE_INPOLICYREQUEST_DELEGATES_ONLY:
+						case Exchange.ADM_EXCHANGE_INPOLICYREQUEST_PROC_MODE_ENUM.ADM_EXCHANGE_INPOLICYREQUEST_PROC_MODE_ALLREQUEST:
 							if (parameters.InPolicyRequestsProcessingModeModificationEnabled)
 							{
 								groupBuilder.AddItem(

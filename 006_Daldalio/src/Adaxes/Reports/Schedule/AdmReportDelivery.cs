@@ -502,7 +502,7 @@ namespace Daldalio.Adaxes.Reports.Schedule
 			// An HTML document is embedded as the entire body, with no greeting or footer. It can
 			// only go into an HTML mail; in a text mail only an error text is sent.
 			if (deliveryInfo.EmbedIntoEmailBody &&
-					docType == ADM_REPORTDOCUMENTTYPE_ENUM.ADM_HTML)
+					docType == ADM_REPORTDOCUMENTTYPE_ENUM.ADM_REPORTDOCUMENTTYPE_HTML)
 			{
 				if (!deliveryInfo.FormatAsHtml)
 				{
@@ -544,7 +544,7 @@ namespace Daldalio.Adaxes.Reports.Schedule
 
 			if (deliveryInfo.EmbedIntoEmailBody)
 			{
-				if (docType == ADM_REPORTDOCUMENTTYPE_ENUM.ADM_CSV)
+				if (docType == ADM_REPORTDOCUMENTTYPE_ENUM.ADM_REPORTDOCUMENTTYPE_CSV)
 				{
 					string intro = string.Format(CultureInfo.CurrentCulture,
 						ReportStrings.ReportEmailEmbeddedDocIntroTemplate, reportTitle);
@@ -741,10 +741,10 @@ namespace Daldalio.Adaxes.Reports.Schedule
 			{
 				switch (deliveryInfo.OverwriteOptions)
 				{
-					case ADM_FILEOVERWRITEOPTIONS_ENUM.ADM_FILE_OVERWRITE:
+					case ADM_FILEOVERWRITEOPTIONS_ENUM.ADM_FILEOVERWRITEOPTIONS_OVERWRITE:
 						break;
 
-					case ADM_FILEOVERWRITEOPTIONS_ENUM.ADM_FILE_NO_OVERWRITE:
+					case ADM_FILEOVERWRITEOPTIONS_ENUM.ADM_FILEOVERWRITEOPTIONS_DONTSAVE:
 						log.Add(new AdmExecutionLogEntry(1,
 							MessageType.Information,
 							ReportStrings.DocumentNotSavedAsItAlreadyExists, string.Empty));
@@ -752,7 +752,7 @@ namespace Daldalio.Adaxes.Reports.Schedule
 						// email link points to it.
 						return fullPath;
 
-					case ADM_FILEOVERWRITEOPTIONS_ENUM.ADM_FILE_OVERWRITE_INCREMENT:
+					case ADM_FILEOVERWRITEOPTIONS_ENUM.ADM_FILEOVERWRITEOPTIONS_INCREMENTFILENAME:
 						// Tries numbered names next to the original, for example report.csv, then
 						// report1.csv, report2.csv.
 						file = GenerateUniqueFileName(networkPath, fileName);

@@ -14,5 +14,7 @@ namespace Daldalio.Adaxes.Models.WebApp.WebInterfaceConfiguration.Exchange
 		X500 = 0x4,
 		Eum = 0x8,
 		Other = 0x10,
+		X400 = 0x20,
+		Federated = 0x40,
 	}
 }

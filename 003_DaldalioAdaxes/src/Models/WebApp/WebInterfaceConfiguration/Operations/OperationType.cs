@@ -90,6 +90,10 @@ namespace Daldalio.Adaxes.Models.WebApp.WebInterfaceConfiguration.Operations
 		HoldPlacedByUsers = 77,
 		DisconnectMailbox = 78,
 		ChangeIndexingType = 79,
-		SetProperties = 80
+		SetProperties = 80,
+		WebAP = 81,
+		Throttle = 82,
+		ApprovalScenario = 83,
+		AddOperationsFromBackup = 84
 	}
 }
