@@ -9,12 +9,12 @@ namespace Daldalio.Adaxes.Adsi.Utils.ObjectRequirements
 	/// </summary>
 	internal enum ExchangeObjectRequirementsTarget
 	{
-		Default = DirectoryObjectRequirementsTarget.Unknown,
-		DeliveryRestrictionsSenderOrApprover = DirectoryObjectRequirementsTarget.ExchangeDeliveryRestrictionsSender,
-		TrusteeSendAs = DirectoryObjectRequirementsTarget.ExchangeDelegationSendAs,
-		DelegationSendOnBehalf = DirectoryObjectRequirementsTarget.ExchangeDelegationSendOnBehalf,
-		TrusteeFullMailboxAccess = DirectoryObjectRequirementsTarget.ExchangeDelegationMailboxRights,
-		MessageApprovalModerator = DirectoryObjectRequirementsTarget.ExchangeMessageApprovalModerator,
+		Default = (int)DirectoryObjectRequirementsTarget.Unknown,
+		DeliveryRestrictionsSenderOrApprover = (int)DirectoryObjectRequirementsTarget.ExchangeDeliveryRestrictionsSender,
+		TrusteeSendAs = (int)DirectoryObjectRequirementsTarget.ExchangeDelegationSendAs,
+		DelegationSendOnBehalf = (int)DirectoryObjectRequirementsTarget.ExchangeDelegationSendOnBehalf,
+		TrusteeFullMailboxAccess = (int)DirectoryObjectRequirementsTarget.ExchangeDelegationMailboxRights,
+		MessageApprovalModerator = (int)DirectoryObjectRequirementsTarget.ExchangeMessageApprovalModerator,
 		RecipientType = 14,
 		Photo = 15,
 		TrusteeSendOnBehalf = 16,
