@@ -1,9 +1,9 @@
 using System;
 using System.IO;
 using System.Runtime.InteropServices;
-using MigraDoc.DocumentObjectModel;
-using MigraDoc.DocumentObjectModel.Shapes;
-using MigraDoc.Rendering;
+using MigraDocCore.DocumentObjectModel;
+using MigraDocCore.DocumentObjectModel.Shapes;
+using MigraDocCore.Rendering;
 using MigraDoc.RtfRendering;
 using Daldalio.Adaxes.Interop;
 using Daldalio.Adaxes.Interop.Adsi.Reports;
@@ -32,7 +32,7 @@ namespace Daldalio.Adaxes.Reports.Document
 				throw new ArgumentNullException("context");
 			}
 
-			MigraDoc.DocumentObjectModel.Document document = (MigraDoc.DocumentObjectModel.Document)CreateMigraDocDocument(context, out chartLog);
+			MigraDocCore.DocumentObjectModel.Document document = (MigraDocCore.DocumentObjectModel.Document)CreateMigraDocDocument(context, out chartLog);
 
 			RtfDocumentRenderer renderer = new RtfDocumentRenderer();
 			using (MemoryStream ms = new MemoryStream())
