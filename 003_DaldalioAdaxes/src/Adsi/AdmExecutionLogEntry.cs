@@ -41,6 +41,11 @@ namespace Daldalio.Adaxes.Adsi
 
         public int ErrorCode => errorCode;
 
+        /// <summary>
+        /// The error code as the HRESULT the entry reports.
+        /// </summary>
+        public int HResult => errorCode;
+
         public MessageType Type
         {
             get
@@ -56,6 +61,12 @@ namespace Daldalio.Adaxes.Adsi
         public string Message => message;
 
         public string Source => source;
+
+        /// <summary>
+        /// Whether the entry reports that the operation was suspended until approved (the entry the
+        /// approval processor adds when it holds an operation back for approval).
+        /// </summary>
+        public bool IsSuspendedOperation => type == MessageType.ApprovalRequired;
 
         /// <summary>
         /// Created lazily, so an entry without sub-entries carries no collection.

@@ -60,7 +60,7 @@ namespace Daldalio.Adaxes.AccessControl
                 throw new ArgumentNullException(nameof(command));
 
             CommandProcessingContext context = CreateContext(command);
-            if (command.State == OPERATION_STATE_ENUM.CS_FAILED)
+            if (command.State == OPERATION_STATE_ENUM.OPERATION_STATE_FAILED_NO_CONTINUE)
                 return;
 
             if (context.TargetContainer == null)
@@ -68,7 +68,7 @@ namespace Daldalio.Adaxes.AccessControl
             else
                 GetAccessInfoForMoving(context);
 
-            if (command.State == OPERATION_STATE_ENUM.CS_FAILED)
+            if (command.State == OPERATION_STATE_ENUM.OPERATION_STATE_FAILED_NO_CONTINUE)
                 return;
 
             if (context.IsNameBeingChanged && !AccessControlHelper.CanNamePropertiesBeChanged(context.TargetObjectAccessInfo, context.TargetObject))
@@ -119,7 +119,7 @@ namespace Daldalio.Adaxes.AccessControl
                 return null;
             }
 
-            if (context.TargetObject.ObjectInfo.Path.PathType != AdsPathType.ADS_PATH_SERVER)
+            if (context.TargetObject.ObjectInfo.Path.PathType != AdsPathType.DN)
             {
                 FailCommand(command, new ComExceptionBuilder(ComHresult.FromWin32(ErrorDsUnwillingToPerform), null).CreateException());
                 return null;
@@ -134,7 +134,7 @@ namespace Daldalio.Adaxes.AccessControl
             context.TargetObjectDN = new DN(context.TargetObject.ObjectInfo.Path.DN);
             if (context.TargetContainer != null)
             {
-                if (context.TargetContainer.ObjectInfo.Path.PathType == AdsPathType.ADS_PATH_SERVER)
+                if (context.TargetContainer.ObjectInfo.Path.PathType == AdsPathType.DN)
                 {
                     context.TargetContainerDN = new DN(context.TargetContainer.ObjectInfo.Path.DN);
                 }
@@ -234,7 +234,7 @@ namespace Daldalio.Adaxes.AccessControl
         {
             if (!context.TargetObjectAccessInfo.Move.HasValue)
                 return false;
-            if (context.TargetObjectAccessInfo.Move.Value == Iads.AccessControl.ADM_PERMISSION_TYPE_ENUM.ADM_PERMISSION_TYPE_DISABLED)
+            if (context.TargetObjectAccessInfo.Move.Value == Iads.AccessControl.ADM_PERMISSION_TYPE_ENUM.ADM_PERMISSION_TYPE_DENY)
                 return false;
 
             var schemaGuid = AdsiHelper.GetObjectSchemaGuid(context.TargetObject);

@@ -124,7 +124,7 @@ namespace Daldalio.Adaxes.Adsi
             if (favoriteObjectMap.Count == 0)
             {
                 // Nothing to fetch.
-                return Interop.Adsi.PersistentObjects.ADM_FETCHPROPERTIESSTATUS_ENUM.ADM_FETCHPROPERTIESSTATUS_NOCHANGES;
+                return Interop.Adsi.PersistentObjects.ADM_FETCHPROPERTIESSTATUS_ENUM.ADM_FETCHPROPERTIESSTATUS_UPTODATE;
             }
 
             // Fetch DCT.
@@ -136,7 +136,7 @@ namespace Daldalio.Adaxes.Adsi
                 .Criteria(new Directory.Criteria.Criteria(new Dictionary<string, CompoundCriteriaItem> { { "*", new CompoundCriteriaItem
                 {
                     Items = { new SimpleCriteriaItem { Property = "objectGuid", Operator = "eq",
-                        ValueLogicalOperator = LogicalOperator.OR}.AddValues(favoriteObjectMap.Keys) }
+                        ValueLogicalOperator = LogicalOperator.Or}.AddValues(favoriteObjectMap.Keys) }
                 } } }))
                 .Build();
 
@@ -151,8 +151,8 @@ namespace Daldalio.Adaxes.Adsi
             try
             {
                 using (IEnumerator<AdmSearchResult> enumerator = directorySearcher.GetEnumerator())
-                    if (FetchProperties(enumerator, favoriteObjectMap) == Interop.Adsi.PersistentObjects.ADM_FETCHPROPERTIESSTATUS_ENUM.ADM_FETCHPROPERTIESSTATUS_OK)
-                        result = Interop.Adsi.PersistentObjects.ADM_FETCHPROPERTIESSTATUS_ENUM.ADM_FETCHPROPERTIESSTATUS_OK;
+                    if (FetchProperties(enumerator, favoriteObjectMap) == Interop.Adsi.PersistentObjects.ADM_FETCHPROPERTIESSTATUS_ENUM.ADM_FETCHPROPERTIESSTATUS_EXPIRED)
+                        result = Interop.Adsi.PersistentObjects.ADM_FETCHPROPERTIESSTATUS_ENUM.ADM_FETCHPROPERTIESSTATUS_EXPIRED;
             }
             catch (COMException e)
             {
@@ -173,7 +173,7 @@ namespace Daldalio.Adaxes.Adsi
 
         private static Interop.Adsi.PersistentObjects.ADM_FETCHPROPERTIESSTATUS_ENUM FetchProperties(IEnumerator<AdmSearchResult> enumerator, Dictionary<byte[], Interop.Adsi.PersistentObjects.IAdmFavoriteObject> map)
         {
-            Interop.Adsi.PersistentObjects.ADM_FETCHPROPERTIESSTATUS_ENUM result = Interop.Adsi.PersistentObjects.ADM_FETCHPROPERTIESSTATUS_ENUM.ADM_FETCHPROPERTIESSTATUS_NOCHANGES;
+            Interop.Adsi.PersistentObjects.ADM_FETCHPROPERTIESSTATUS_ENUM result = Interop.Adsi.PersistentObjects.ADM_FETCHPROPERTIESSTATUS_ENUM.ADM_FETCHPROPERTIESSTATUS_UPTODATE;
 
             while (enumerator.MoveNext())
             {
@@ -194,7 +194,7 @@ namespace Daldalio.Adaxes.Adsi
                         if (!StringComparer.Ordinal.Equals(favorite.Name, name))
                         {
                             favorite.Name = name;
-                            result = Interop.Adsi.PersistentObjects.ADM_FETCHPROPERTIESSTATUS_ENUM.ADM_FETCHPROPERTIESSTATUS_OK;
+                            result = Interop.Adsi.PersistentObjects.ADM_FETCHPROPERTIESSTATUS_ENUM.ADM_FETCHPROPERTIESSTATUS_EXPIRED;
                         }
                     }
                 }
@@ -209,7 +209,7 @@ namespace Daldalio.Adaxes.Adsi
             // message-store paths, then the full path.
             if (result.Properties.Contains("name"))
                 return (string)result.Properties["name"].Values[0];
-            else if (result.AdsPath.PathType == AdsPathType.MsgVStoreObject)
+            else if (result.AdsPath.PathType == AdsPathType.DN)
                 return new Ldap.DN(result.AdsPath.DN).Leaf.Value;
             else
                 return result.AdsPath.Path;

@@ -12,6 +12,7 @@ namespace Daldalio.Adaxes.Adsi
         IAdmExchangeMailParametersOps2, 
         IAdmExchangeMailOps2,
         IAdmExchangeAllowedOperationsInfo,
+        IAdmExchangeRecipientVersion,
         IExchangeParametersLoader
     {
 
@@ -19,7 +20,7 @@ namespace Daldalio.Adaxes.Adsi
         /// Read-only recipient details are taken from the non-pipelined object, not routed through
         /// the operation pipeline.
         /// </summary>
-        ADM_EXCHANGERECIPIENTTYPE_ENUM IAdmExchangeMailOps2.RecipientType
+        ADM_EXCHANGERECIPIENTTYPE_ENUM IAdmExchangeMailOps.RecipientType
         {
             get { return ((IAdmExchangeMailOps)NonPipelinedObject).RecipientType; }
         }
@@ -52,7 +53,7 @@ namespace Daldalio.Adaxes.Adsi
             AdmExchangeHelper.RemoveExchangeAttributes(this);
         }
 
-        void IAdmExchangeMailParametersOps.Ping()
+        void IAdmExchangeMailParametersOps.PingIAdmExchangeMailParametersOps()
         { }
 
         IAdmExchangeMailParameters IAdmExchangeMailParametersOps.GetMailParameters()
@@ -60,7 +61,7 @@ namespace Daldalio.Adaxes.Adsi
             // The version without flags always returns effective values, not direct ones.
             return
                 ((IAdmExchangeMailParametersOps2)this).GetMailParameters(
-                    ADM_GET_EXCHANGE_PARAMS_FLAGS_ENUM.ADM_GET_EXCH_EFFECTIVE);
+                    ADM_GET_EXCHANGE_PARAMS_FLAGS_ENUM.ADM_GET_EXCHANGE_PARAMS_FLAGS_EFFECTIVE);
         }
 
         void IAdmExchangeMailParametersOps.SetMailParameters(
@@ -76,20 +77,20 @@ namespace Daldalio.Adaxes.Adsi
             // The compliance check is forced only when the caller sets that flag; otherwise
             // ExecuteOperation gets false.
             bool forceSecurityComplianceCheck = 
-                ((flagsArg & ADM_SET_EXCHANGE_PARAMS_FLAGS_ENUM.ADM_SET_EXCH_SECURITY_COMPLIANCE_CHECK) != 0);
+                ((flagsArg & ADM_SET_EXCHANGE_PARAMS_FLAGS_ENUM.ADM_SET_EXCHANGE_PARAMS_FLAGS_SECURITY_COMPLIANCE_CHECK) != 0);
                 
             ExecuteOperation(op, forceSecurityComplianceCheck);
         }
 
-        void IAdmExchangeMailParametersOps2.Ping()
+        void IAdmExchangeMailParametersOps2.PingIAdmExchangeMailParametersOps2()
         { }
 
         IAdmExchangeMailParameters IAdmExchangeMailParametersOps2.GetMailParameters(
             ADM_GET_EXCHANGE_PARAMS_FLAGS_ENUM flagsArg)
         {
-            var mode = GetExchangeParameterMode.DirectValueMode;
-            if((flagsArg & ADM_GET_EXCHANGE_PARAMS_FLAGS_ENUM.ADM_GET_EXCH_EFFECTIVE) != 0) {
-                mode = GetExchangeParameterMode.EffectiveValueMode;
+            var mode = GetExchangeParameterMode.All;
+            if((flagsArg & ADM_GET_EXCHANGE_PARAMS_FLAGS_ENUM.ADM_GET_EXCHANGE_PARAMS_FLAGS_EFFECTIVE) != 0) {
+                mode = GetExchangeParameterMode.Initial;
             }
             return FetchParameters(mode);
         }
@@ -108,7 +109,7 @@ namespace Daldalio.Adaxes.Adsi
         return AdmExchangeAllowedOperationsInfoHelper.GetAllowedExchangeOperations(this);
         }
 
-        void IAdmExchangeAllowedOperationsInfo.Ping()
+        void IAdmExchangeAllowedOperationsInfo.PingIAdmExchangeAllowedOperationsInfo()
         { }
 
         ADM_EXCHANGERECIPIENTLOCATION_ENUM IAdmExchangeMailOps2.RecipientLocation
@@ -121,7 +122,7 @@ namespace Daldalio.Adaxes.Adsi
             get { return ((IAdmExchangeMailOps2)NonPipelinedObject).SyncSourceInfo; }
         }
 
-        void IAdmExchangeMailOps2.Ping()
+        void IAdmExchangeMailOps2.PingIAdmExchangeMailOps2()
         {}
 
         ADM_EXCHANGE_VERSION IAdmExchangeRecipientVersion.ExchangeVersion
@@ -129,7 +130,7 @@ namespace Daldalio.Adaxes.Adsi
             get { return ((IAdmExchangeRecipientVersion)NonPipelinedObject).ExchangeVersion; }
         }
 
-        void IAdmExchangeRecipientVersion.Ping()
+        void IAdmExchangeRecipientVersion.PingIAdmExchangeRecipientVersion()
         {
         }
 
@@ -141,7 +142,7 @@ namespace Daldalio.Adaxes.Adsi
             var result = op.ResultMailParameters;
             // Only direct-value results get this object as their loader, so effective-value
             // results are never reloaded through it.
-            if (mode == GetExchangeParameterMode.DirectValueMode)
+            if (mode == GetExchangeParameterMode.All)
             {
                 result.Loader = this;
             }

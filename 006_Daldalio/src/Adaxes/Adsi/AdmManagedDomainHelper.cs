@@ -66,7 +66,7 @@ namespace Daldalio.Adaxes.Adsi {
             // store null name and password.
             DomainCredentialBase credential = connectionInfo.DomainCredential;
             switch (credential.Type) {
-                case DomainCredentialType.OnPremise:
+                case DomainCredentialType.OnPremiseNetworkCredential:
                     SetDomainType(obj, Directory.DirectoryType.OnPremise);
 
                     OnPremiseDomainCredential onPremcredential = (OnPremiseDomainCredential) credential;
@@ -76,12 +76,12 @@ namespace Daldalio.Adaxes.Adsi {
                         userName = string.Empty;
                         password = string.Empty;
                     } else {
-                        userName = onPremcredential.NetworkCredential.ExtractUserName();
+                        userName = NetworkCredentialHelper.ExtractUserName(onPremcredential.NetworkCredential);
                         password = onPremcredential.NetworkCredential.Password;
                     }
                     break;
 
-                case DomainCredentialType.Azure:
+                case DomainCredentialType.AzureApplicationCredential:
                     SetDomainType(obj, Directory.DirectoryType.AzureAD);
 
                     // For cloud domains the application Id is kept in userPrincipalName and the
@@ -135,7 +135,7 @@ namespace Daldalio.Adaxes.Adsi {
         /// <param name="managedDomainObj">The managed domain object.</param>
         internal static string GetDomainName(IAdmObject managedDomainObj) {
             // A leaf path carries the domain name in its DN, so no attribute read is needed.
-            if (managedDomainObj.ObjectInfo.Path.PathType == AdsPathType.Leaf) {
+            if (managedDomainObj.ObjectInfo.Path.PathType == AdsPathType.DN) {
                 DN dn = new DN(managedDomainObj.ObjectInfo.Path.DN);
                 return dn.Leaf.Value;
             }

@@ -345,9 +345,9 @@ namespace Daldalio.Adaxes.Adsi
 
         public void DeleteObject([In] ADM_DELETEOBJECTFLAGS_ENUM flags)
         {
-            if (flags == ADM_DELETEOBJECTFLAGS_ENUM.ADM_RECYCLE_OBJECT || flags == ADM_DELETEOBJECTFLAGS_ENUM.ADM_DELETE_OBJECT)
+            if (flags == ADM_DELETEOBJECTFLAGS_ENUM.ADM_DELETEOBJECTFLAGS_LEAF || flags == ADM_DELETEOBJECTFLAGS_ENUM.ADM_DELETEOBJECTFLAGS_SUBTREE)
             {
-                this.ProcessDeleteObjectCommand(flags == ADM_DELETEOBJECTFLAGS_ENUM.ADM_DELETE_OBJECT);
+                this.ProcessDeleteObjectCommand(flags == ADM_DELETEOBJECTFLAGS_ENUM.ADM_DELETEOBJECTFLAGS_SUBTREE);
                 return;
             }
 
@@ -1017,7 +1017,7 @@ namespace Daldalio.Adaxes.Adsi
                     foreach (var warningMessage in warningMessages)
                     {
                         cmd.ExecutionLog.Add(new AdmExecutionLogEntry(
-                            ADM_EXECUTIONLOGENTRYTYPE_ENUM.ADM_EXECUTIONLOGENTRYTYPE_WARNING, MessageType.Warning,
+                            1, MessageType.Warning,
                             warningMessage, null));
                     }
                 }
@@ -1194,7 +1194,7 @@ namespace Daldalio.Adaxes.Adsi
                     foreach (var warningMessage in warningMessages)
                     {
                         cmd.ExecutionLog.Add(new AdmExecutionLogEntry(
-                            ADM_EXECUTIONLOGENTRYTYPE_ENUM.ADM_EXECUTIONLOGENTRYTYPE_WARNING, MessageType.Warning, 
+                            1, MessageType.Warning, 
                             warningMessage, null));
                     }
                 }
@@ -1355,7 +1355,7 @@ namespace Daldalio.Adaxes.Adsi
                 return true;
 
             // boundary conditions
-            if (entryFromDirectory == null || entryFromDirectory.Values == null || entryFromDirectory.Values.Length == 0)
+            if (entryFromDirectory == null || entryFromDirectory.Values == null || ((object[])entryFromDirectory.Values).Length == 0)
             {
                 // When the directory has no value, clearing or deleting changes nothing. Any other
                 // control code sets something, so it counts as essential.

@@ -342,7 +342,7 @@ namespace Daldalio.Adaxes.ApprovalRequests
 			{
 				return null;
 			}
-			ADM_ACTIONNAMEFORMAT_ENUM formatOptions = ADM_ACTIONNAMEFORMAT_ENUM.ADM_ACTIONNAMEFORMAT_XML;
+			ADM_ACTIONNAMEFORMAT_ENUM formatOptions = ADM_ACTIONNAMEFORMAT_ENUM.ADM_ACTIONNAMEFORMAT_NONE;
 
 			if (formatForXml)
 			{
@@ -367,7 +367,7 @@ namespace Daldalio.Adaxes.ApprovalRequests
 				builder.SetPrimaryItem(request4.DescriptionOfOperationToApproveXml);
 				if (targetObject != null)
 				{
-					builder.AddRelatedObject(targetObject, RelatedObjectType.Target);
+					builder.AddRelatedObject(targetObject, RelatedObjectType.TargetObject);
 				}
 
 				return builder.GetResult();
@@ -388,7 +388,7 @@ namespace Daldalio.Adaxes.ApprovalRequests
 				// parent is bound from the path and shown instead.
 				if (obj.ObjectInfo.Bound)
 				{
-					builder.AddRelatedObject(obj, RelatedObjectType.Target);
+					builder.AddRelatedObject(obj, RelatedObjectType.TargetObject);
 				}
 				else
 				{
@@ -414,7 +414,7 @@ namespace Daldalio.Adaxes.ApprovalRequests
 				return FormattedMessageXml.BuildDocument(encoder.XmlElementTextEncode(((IAdmAction2) action).CustomDescription));
 			}
 
-			return action.GetOperationNameXml(obj, ADM_ACTIONNAMEFORMAT_ENUM.ADM_ACTIONNAMEFORMAT_XML_EXTENDED);
+			return action.GetOperationNameXml(obj, ADM_ACTIONNAMEFORMAT_ENUM.ADM_ACTIONNAMEFORMAT_NONE);
 		}
 
 		public static IAdmObject GetTargetObject(IAdmObject request)

@@ -62,7 +62,7 @@ namespace Daldalio.Adaxes.Backend
 						Title = "Configuration.Exchange",
 						Operations = new OperationRefDto[]
                         {
-                            new OperationRefDto{OperationType=OperationType.ExchangeConfigureProperties},
+                            new OperationRefDto{OperationType=OperationType.EditExchangeProperties},
                             new OperationRefDto{OperationType=OperationType.ExchangeEnableBelriLor},
                             new OperationRefDto{OperationType=OperationType.ExchangeDisableBelriLor},
                             new OperationRefDto{OperationType=OperationType.ExchangeEnableOWA},
@@ -107,7 +107,7 @@ namespace Daldalio.Adaxes.Backend
 		{
 			operation.CriteriaSettings = new CriteriaSettingsDto
 			{
-				Mode = CriteriaSettingsMode.SpecificByObjectType,
+				Mode = CriteriaSettingsMode.Specific,
 				Default = new CriteriaItemSettingsDto
 				{
 					Enabled = false
@@ -130,7 +130,7 @@ namespace Daldalio.Adaxes.Backend
 		{
 			operation.CriteriaSettings = new CriteriaSettingsDto
 			{
-				Mode = CriteriaSettingsMode.SpecificByObjectType,
+				Mode = CriteriaSettingsMode.Specific,
 				Default = new CriteriaItemSettingsDto
 				{
 					Enabled = false
@@ -339,8 +339,8 @@ namespace Daldalio.Adaxes.Backend
                 ExchangePropertiesRecipientType.LinkedMailbox,
                 ExchangePropertiesRecipientType.RoomMailbox,
                 ExchangePropertiesRecipientType.EquipmentMailbox,
-                ExchangePropertiesRecipientType.Contact,
-                ExchangePropertiesRecipientType.Group
+                ExchangePropertiesRecipientType.MailEnabledContact,
+                ExchangePropertiesRecipientType.MailEnabledGroup
             };
         }
 
@@ -480,82 +480,82 @@ namespace Daldalio.Adaxes.Backend
 
             all.AddRange(new[]
             {
-                Daldalio.Adaxes.Directory.Schema.AccountExpires.Name,
-                Daldalio.Adaxes.Directory.Schema.Assistant.Name,
-                Daldalio.Adaxes.Directory.Schema.BusinessCategory.Name,
-                Daldalio.Adaxes.Directory.Schema.CarLicense.Name,
-                Daldalio.Adaxes.Directory.Schema.City.Name,
-                Daldalio.Adaxes.Directory.Schema.CodePage.Name,
-                Daldalio.Adaxes.Directory.Schema.Company.Name,
-                Daldalio.Adaxes.Directory.Schema.CountryCode.Name,
-                Daldalio.Adaxes.Directory.Schema.Country.Name,
-                Daldalio.Adaxes.Directory.Schema.Department.Name,
-                Daldalio.Adaxes.Directory.Schema.DepartmentNumber.Name,
-                Daldalio.Adaxes.Directory.Schema.Description.Name,
-                Daldalio.Adaxes.Directory.Schema.DisplayName.Name,
-                Daldalio.Adaxes.Directory.Schema.Division.Name,
-                Daldalio.Adaxes.Directory.Schema.Email.Name,
-                Daldalio.Adaxes.Directory.Schema.EmployeeID.Name,
-                Daldalio.Adaxes.Directory.Schema.EmployeeNumber.Name,
-                Daldalio.Adaxes.Directory.Schema.EmployeeType.Name,
-                Daldalio.Adaxes.Directory.Schema.Fax.Name,
-                Daldalio.Adaxes.Directory.Schema.OtherFax.Name,
-                Daldalio.Adaxes.Directory.Schema.GivenName.Name,
-                Daldalio.Adaxes.Directory.Schema.GenerationQualifier.Name,
-                Daldalio.Adaxes.Directory.Schema.HideFromAL.Name,
-                Daldalio.Adaxes.Directory.Schema.HomePostalAddresses.Name,
-                Daldalio.Adaxes.Directory.Schema.HomeDirectory.Name,
-                Daldalio.Adaxes.Directory.Schema.HomeDrive.Name,
-                Daldalio.Adaxes.Directory.Schema.HomePhone.Name,
-                Daldalio.Adaxes.Directory.Schema.OtherPhone.Name,
-                Daldalio.Adaxes.Directory.Schema.HouseIdentifier.Name,
-                Daldalio.Adaxes.Directory.Schema.Initials.Name,
-                Daldalio.Adaxes.Directory.Schema.ISDN.Name,
-                Daldalio.Adaxes.Directory.Schema.IPPhone.Name,
-                Daldalio.Adaxes.Directory.Schema.OtherIPPhone.Name,
-                Daldalio.Adaxes.Directory.Schema.JobTitle.Name,
-                Daldalio.Adaxes.Directory.Schema.LastLogonTimestamp.Name,
-                Daldalio.Adaxes.Directory.Schema.Surname.Name,
-                Daldalio.Adaxes.Directory.Schema.Location.Name,
-                Daldalio.Adaxes.Directory.Schema.UPN.Name,
-                Daldalio.Adaxes.Directory.Schema.MachineRole.Name,
-                Daldalio.Adaxes.Directory.Schema.Manager.Name,
-                Daldalio.Adaxes.Directory.Schema.MiddleName.Name,
-                Daldalio.Adaxes.Directory.Schema.Mobile.Name,
-                Daldalio.Adaxes.Directory.Schema.OtherMailbox.Name,
-                Daldalio.Adaxes.Directory.Schema.OtherMobile.Name,
-                Daldalio.Adaxes.Directory.Schema.Name.Name,
-                Daldalio.Adaxes.Directory.Schema.Notes.Name,
-                Daldalio.Adaxes.Directory.Schema.OfficeLocation.Name,
-                Daldalio.Adaxes.Directory.Schema.OperatingSystem.Name,
-                Daldalio.Adaxes.Directory.Schema.OperatingSystemHotfix.Name,
-                Daldalio.Adaxes.Directory.Schema.OperatingSystemServicePack.Name,
-                Daldalio.Adaxes.Directory.Schema.OperatingSystemVersion.Name,
-                Daldalio.Adaxes.Directory.Schema.Organization.Name,
-                Daldalio.Adaxes.Directory.Schema.OU.Name,
-                Daldalio.Adaxes.Directory.Schema.PostOfficeBox.Name,
-                Daldalio.Adaxes.Directory.Schema.Pager.Name,
-                Daldalio.Adaxes.Directory.Schema.OtherPager.Name,
-                Daldalio.Adaxes.Directory.Schema.PersonalTitle.Name,
-                Daldalio.Adaxes.Directory.Schema.PhysicalLocationObject.Name,
-                Daldalio.Adaxes.Directory.Schema.PostalAddress.Name,
-                Daldalio.Adaxes.Directory.Schema.PreferredLanguage.Name,
-                Daldalio.Adaxes.Directory.Schema.RoomNumber.Name,
-                Daldalio.Adaxes.Directory.Schema.AccountName.Name,
-                Daldalio.Adaxes.Directory.Schema.Secretary.Name,
-                Daldalio.Adaxes.Directory.Schema.SeeAlso.Name,
-                Daldalio.Adaxes.Directory.Schema.State.Name,
-                Daldalio.Adaxes.Directory.Schema.Street.Name,
-                Daldalio.Adaxes.Directory.Schema.StreetAddress.Name,
-                Daldalio.Adaxes.Directory.Schema.Landline.Name,
-                Daldalio.Adaxes.Directory.Schema.OtherLandline.Name,
-                Daldalio.Adaxes.Directory.Schema.Comment.Name,
-                Daldalio.Adaxes.Directory.Schema.SharedFolder.Name,
-                Daldalio.Adaxes.Directory.Schema.OtherSharedFolder.Name,
-                Daldalio.Adaxes.Directory.Schema.WebPage.Name,
-                Daldalio.Adaxes.Directory.Schema.Created.Name,
-                Daldalio.Adaxes.Directory.Schema.URL.Name,
-                Daldalio.Adaxes.Directory.Schema.PostalCode.Name
+                Daldalio.Adaxes.Ldap.AttributeNames.AccountExpires,
+                Daldalio.Adaxes.Ldap.AttributeNames.Assistant,
+                Daldalio.Adaxes.Ldap.AttributeNames.BusinessCategory,
+                Daldalio.Adaxes.Ldap.AttributeNames.CarLicense,
+                Daldalio.Adaxes.Ldap.AttributeNames.L,
+                Daldalio.Adaxes.Ldap.AttributeNames.CodePage,
+                Daldalio.Adaxes.Ldap.AttributeNames.Company,
+                Daldalio.Adaxes.Ldap.AttributeNames.CountryCode,
+                Daldalio.Adaxes.Ldap.AttributeNames.C,
+                Daldalio.Adaxes.Ldap.AttributeNames.Department,
+                Daldalio.Adaxes.Ldap.AttributeNames.DepartmentNumber,
+                Daldalio.Adaxes.Ldap.AttributeNames.Description,
+                Daldalio.Adaxes.Ldap.AttributeNames.DisplayName,
+                Daldalio.Adaxes.Ldap.AttributeNames.Division,
+                Daldalio.Adaxes.Ldap.AttributeNames.Mail,
+                Daldalio.Adaxes.Ldap.AttributeNames.EmployeeId,
+                Daldalio.Adaxes.Ldap.AttributeNames.EmployeeNumber,
+                Daldalio.Adaxes.Ldap.AttributeNames.EmployeeType,
+                Daldalio.Adaxes.Ldap.AttributeNames.FacsimileTelephoneNumber,
+                Daldalio.Adaxes.Ldap.AttributeNames.OtherFacsimileTelephoneNumber,
+                Daldalio.Adaxes.Ldap.AttributeNames.GivenName,
+                Daldalio.Adaxes.Ldap.AttributeNames.GenerationQualifier,
+                Daldalio.Adaxes.Ldap.AttributeNames.MsExchHideFromAddressLists,
+                Daldalio.Adaxes.Ldap.AttributeNames.HomePostalAddress,
+                Daldalio.Adaxes.Ldap.AttributeNames.HomeDirectory,
+                Daldalio.Adaxes.Ldap.AttributeNames.HomeDrive,
+                Daldalio.Adaxes.Ldap.AttributeNames.HomePhone,
+                Daldalio.Adaxes.Ldap.AttributeNames.OtherHomePhone,
+                Daldalio.Adaxes.Ldap.AttributeNames.HouseIdentifier,
+                Daldalio.Adaxes.Ldap.AttributeNames.Initials,
+                Daldalio.Adaxes.Ldap.AttributeNames.InternationalIsdnNumber,
+                Daldalio.Adaxes.Ldap.AttributeNames.IPPhone,
+                Daldalio.Adaxes.Ldap.AttributeNames.OtherIPPhone,
+                Daldalio.Adaxes.Ldap.AttributeNames.Title,
+                Daldalio.Adaxes.Ldap.AttributeNames.LastLogonTimestamp,
+                Daldalio.Adaxes.Ldap.AttributeNames.SN,
+                Daldalio.Adaxes.Ldap.AttributeNames.Location,
+                Daldalio.Adaxes.Ldap.AttributeNames.UserPrincipalName,
+                Daldalio.Adaxes.Ldap.AttributeNames.MachineRole,
+                Daldalio.Adaxes.Ldap.AttributeNames.Manager,
+                Daldalio.Adaxes.Ldap.AttributeNames.MiddleName,
+                Daldalio.Adaxes.Ldap.AttributeNames.Mobile,
+                Daldalio.Adaxes.Ldap.AttributeNames.OtherMailbox,
+                Daldalio.Adaxes.Ldap.AttributeNames.OtherMobile,
+                Daldalio.Adaxes.Ldap.AttributeNames.Name,
+                Daldalio.Adaxes.Ldap.AttributeNames.Notes,
+                Daldalio.Adaxes.Ldap.AttributeNames.PhysicalDeliveryOfficeName,
+                Daldalio.Adaxes.Ldap.AttributeNames.OperatingSystem,
+                Daldalio.Adaxes.Ldap.AttributeNames.OperatingSystemHotfix,
+                Daldalio.Adaxes.Ldap.AttributeNames.OperatingSystemServicePack,
+                Daldalio.Adaxes.Ldap.AttributeNames.OperatingSystemVersion,
+                Daldalio.Adaxes.Ldap.AttributeNames.O,
+                Daldalio.Adaxes.Ldap.AttributeNames.OU,
+                Daldalio.Adaxes.Ldap.AttributeNames.PostOfficeBox,
+                Daldalio.Adaxes.Ldap.AttributeNames.Pager,
+                Daldalio.Adaxes.Ldap.AttributeNames.OtherPager,
+                Daldalio.Adaxes.Ldap.AttributeNames.PersonalTitle,
+                Daldalio.Adaxes.Ldap.AttributeNames.PhysicalLocationObject,
+                Daldalio.Adaxes.Ldap.AttributeNames.PostalAddress,
+                Daldalio.Adaxes.Ldap.AttributeNames.PreferredLanguage,
+                Daldalio.Adaxes.Ldap.AttributeNames.RoomNumber,
+                Daldalio.Adaxes.Ldap.AttributeNames.SamAccountName,
+                Daldalio.Adaxes.Ldap.AttributeNames.Secretary,
+                Daldalio.Adaxes.Ldap.AttributeNames.SeeAlso,
+                Daldalio.Adaxes.Ldap.AttributeNames.St,
+                Daldalio.Adaxes.Ldap.AttributeNames.Street,
+                Daldalio.Adaxes.Ldap.AttributeNames.StreetAddress,
+                Daldalio.Adaxes.Ldap.AttributeNames.TelephoneNumber,
+                Daldalio.Adaxes.Ldap.AttributeNames.OtherTelephone,
+                Daldalio.Adaxes.Ldap.AttributeNames.Comment,
+                Daldalio.Adaxes.Ldap.AttributeNames.UserSharedFolder,
+                Daldalio.Adaxes.Ldap.AttributeNames.UserSharedFolderOther,
+                Daldalio.Adaxes.Ldap.AttributeNames.WwwHomePage,
+                Daldalio.Adaxes.Ldap.AttributeNames.WhenCreated,
+                Daldalio.Adaxes.Ldap.AttributeNames.Url,
+                Daldalio.Adaxes.Ldap.AttributeNames.PostalCode
             });
 
             // Every virtual attribute that CriteriaSchema exposes is offered, so new virtual
@@ -574,9 +574,9 @@ namespace Daldalio.Adaxes.Backend
             return new SearchObjectTypeDto
             {
                 ObjectTypes = new String[] {
-                    Daldalio.Adaxes.Directory.User.Schema.ObjectClassName,
-                    Daldalio.Adaxes.Directory.InetOrgPerson.Schema.ObjectClassName,
-                    Daldalio.Adaxes.Directory.Contact.Schema.ObjectClassName
+                    Daldalio.Adaxes.Ldap.ObjectClassNames.User,
+                    Daldalio.Adaxes.Ldap.ObjectClassNames.InetOrgPerson,
+                    Daldalio.Adaxes.Ldap.ObjectClassNames.Contact
                 },
                 Visible = visible,
                 Default = searchByDefault
@@ -587,7 +587,7 @@ namespace Daldalio.Adaxes.Backend
         {
             return new SearchObjectTypeDto
             {
-                ObjectTypes = new String[] { Daldalio.Adaxes.Directory.Group.Schema.ObjectClassName },
+                ObjectTypes = new String[] { Daldalio.Adaxes.Ldap.ObjectClassNames.Group },
                 Visible = visible,
                 Default = searchByDefault
             };
@@ -597,7 +597,7 @@ namespace Daldalio.Adaxes.Backend
         {
             return new SearchObjectTypeDto
             {
-                ObjectTypes = new String[] { Daldalio.Adaxes.Directory.Computer.Schema.ObjectClassName },
+                ObjectTypes = new String[] { Daldalio.Adaxes.Ldap.ObjectClassNames.Computer },
                 Visible = visible,
                 Default = searchByDefault
             };
@@ -607,7 +607,7 @@ namespace Daldalio.Adaxes.Backend
         {
             return new SearchObjectTypeDto
             {
-                ObjectTypes = new String[] { Daldalio.Adaxes.Directory.OrganizationalUnit.Schema.ObjectClassName },
+                ObjectTypes = new String[] { Daldalio.Adaxes.Ldap.ObjectClassNames.OrganizationalUnit },
                 Visible = visible,
                 Default = searchByDefault
             };

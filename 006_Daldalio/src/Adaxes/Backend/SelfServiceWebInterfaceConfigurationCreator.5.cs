@@ -49,7 +49,7 @@ namespace Daldalio.Adaxes.Backend
 								        HideManagerCanUpdateMembership = true,
 								        CriteriaSettings = new CriteriaSettingsDto
 								        {
-									        Mode = CriteriaSettingsMode.Custom,
+									        Mode = CriteriaSettingsMode.Specific,
 									        Default = new CriteriaItemSettingsDto
 									        {
 									        },
@@ -124,7 +124,7 @@ namespace Daldalio.Adaxes.Backend
 					        GroupSettings = CreateAzureGroupSettings(FormViewType.View),
                             Editable = true,
 				        },
-				        CreateExchangePropertiesSection(new[] { Model.Exchange.ExchangePropertiesRecipientType.DistributionGroup }),
+				        CreateExchangePropertiesSection(new[] { Model.Exchange.ExchangePropertiesRecipientType.MailEnabledGroup }),
 				        new DirectoryPropertiesSectionDto
 				        {
 					        Title = "Configuration.OtherSectionTitle",
@@ -229,7 +229,7 @@ namespace Daldalio.Adaxes.Backend
 								        HideManagerCanUpdateMembership = true,
 								        CriteriaSettings = new CriteriaSettingsDto
 								        {
-									        Mode = CriteriaSettingsMode.Custom,
+									        Mode = CriteriaSettingsMode.Specific,
 									        Default = new CriteriaItemSettingsDto(),
 									        Specific = new ObjectTypesCriteriaSettingsDto
 									        {

@@ -537,7 +537,7 @@ namespace Daldalio.Adaxes.BusinessUnits
 			// failed bind returns null.
 			if (string.IsNullOrEmpty(result.Server))
 			{
-				if (result.PathType == AdsPathType.Linked)
+				if (result.PathType == AdsPathType.DN)
 				{
 					result = new AdsPath(AdsiHelper.GetObjectReplicaServerName(
 						new DN(result.DN)), result.Path);
@@ -633,7 +633,7 @@ namespace Daldalio.Adaxes.BusinessUnits
 			ResolveValueReferenceContext resolveValRefContext = contextBuilder.BuildResult();
 
 			Criteria result = criteriaToResolve.ResolveValueReferences(resolveValRefContext,
-				CriteriaResolveValueReferenceOptions.UseAttributeSyntax, out string[] warningsTmp);
+				CriteriaResolveValueReferenceOptions.ResolveInPlace, out string[] warningsTmp);
 			if (warnings != null && warningsTmp != null)
 				foreach (string warning in warningsTmp)
 					warnings.Add(warning);

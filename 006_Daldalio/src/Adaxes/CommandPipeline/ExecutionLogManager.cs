@@ -12,6 +12,7 @@ using Daldalio.Adaxes.Interop.Adsi;
 using Daldalio.Adaxes.Interop.Adsi.Utils;
 using Daldalio.Adaxes.Adsi.Utils;
 using Daldalio.Adaxes.Resources;
+using Daldalio.Adaxes.Utils.SystemLog;
 
 namespace Daldalio.Adaxes.CommandPipeline
 {
@@ -483,16 +484,16 @@ namespace Daldalio.Adaxes.CommandPipeline
         private void ProcessAsyncCommandQuit(ICommand command, AsyncCommandExecutionInfo executionInfo)
         {
             string commandResultMessage;
-            if (command.State == OPERATION_STATE_ENUM.stateSuccessInternal)
+            if (command.State == OPERATION_STATE_ENUM.OPERATION_STATE_COMPLETED)
             {
                 commandResultMessage = Strings.AsyncCommandExecutedLogSuccessfullyPerformed;
             }
-            else if (command.State == OPERATION_STATE_ENUM.stateInProgressSuspended)
+            else if (command.State == OPERATION_STATE_ENUM.OPERATION_STATE_SUSPENDED)
             {
                 commandResultMessage = Strings.AsyncCommandExecutedLogSuspended;
             }
-            else if (command.State == OPERATION_STATE_ENUM.stateInProgressTimedOut
-                || command.State == OPERATION_STATE_ENUM.stateFailureFatal)
+            else if (command.State == OPERATION_STATE_ENUM.OPERATION_STATE_WAITING
+                || command.State == OPERATION_STATE_ENUM.OPERATION_STATE_FAILED_NO_CONTINUE)
             {
                 commandResultMessage = Strings.AsyncCommandExecutedLogFailed;
             }
@@ -525,7 +526,7 @@ namespace Daldalio.Adaxes.CommandPipeline
             string executionLog = command.ExecutionLog.ToString();
 
             Logger.Log(
-                EntryType.asyncCommandExecuted,
+                LogMessagesService.AsyncCommandExecutedLogMsgTemplate,
                 new object[]
                     {
                         commandResultMessage,
@@ -561,8 +562,8 @@ namespace Daldalio.Adaxes.CommandPipeline
                 // and the parents must stay tracked. needRemoveParentCommand is false only in that
                 // case.
                 bool needRemoveParentCommand = !(command.Action is IAdmApprovalRequestInfoAction
-                    && command.State == OPERATION_STATE_ENUM.stateInProgressSuspended);
-                bool needUpdateSyncParentCommands = command.State == OPERATION_STATE_ENUM.stateFailureFatal
+                    && command.State == OPERATION_STATE_ENUM.OPERATION_STATE_SUSPENDED);
+                bool needUpdateSyncParentCommands = command.State == OPERATION_STATE_ENUM.OPERATION_STATE_FAILED_NO_CONTINUE
                     || !needRemoveParentCommand;
 
                 
@@ -828,7 +829,7 @@ namespace Daldalio.Adaxes.CommandPipeline
             {
                 try
                 {
-                    string parentPath = AdsiHelper.GetPipelined(parentContainer, false).ObjectInfo.Path;
+                    AdsPath parentPath = AdsiHelper.GetPipelined(parentContainer, false).ObjectInfo.Path;
 
                     return AdmObjectBinder.BindToObject(parentPath.CreateChildPath(storageObjectRdn), null, false);
                 }

@@ -136,14 +136,14 @@ namespace Daldalio.Adaxes.CustomCommands
             MessageType.Error,
             exc.Message,
             String.Empty));
-        command.State = OPERATION_STATE_ENUM.OS_FAILED;
+        command.State = OPERATION_STATE_ENUM.OPERATION_STATE_FAILED_NO_CONTINUE;
         return;
       }
       IAdmCustomCommand customCommand = 
         (IAdmCustomCommand)AdmObjectBinder.BindToObject(customCommandSearchResult, null, false);
 
       // check is command disabled or not!
-      if (customCommand.Disabled && command.Sender == CommandSenderType.CommandSenderScript)
+      if (customCommand.Disabled && command.Sender == CommandSender.Client)
       {
         string errMessage = string.Format(
           System.Globalization.CultureInfo.CurrentCulture, Strings.ErrorExecuteDisabledCommandTemplate, customCommand.CommandName);
@@ -167,7 +167,7 @@ namespace Daldalio.Adaxes.CustomCommands
               MessageType.Error,
               exc.Message,
               String.Empty));
-          command.State = OPERATION_STATE_ENUM.OS_FAILED;
+          command.State = OPERATION_STATE_ENUM.OPERATION_STATE_FAILED_NO_CONTINUE;
 
           return;
         }

@@ -112,7 +112,7 @@ public class AdmServiceLogPipelined : AdmContainerPipelined, IAdmServiceLog
 		get
 		{
 			var operation = new ReadGeneralLogOperation(this);
-			ExecuteOperation(operation);
+			ExecuteOperation(operation, false);
 			return operation.Result;
 		}
 	}
@@ -244,7 +244,7 @@ public class AdmServiceLogPipelined : AdmContainerPipelined, IAdmServiceLog
     {
         // Database info may be null only when logging to a database is turned off by choosing
         // NONE.
-        if (dbTypeArg != ADM_LOGDATABASETYPE_ENUM.ADM_LOGDATABASETYPE_NONE && dbInfoArg == null)
+        if (dbTypeArg != ADM_LOGDATABASETYPE_ENUM.ADM_LOGDATABASETYPE_LOCAL && dbInfoArg == null)
         {
             throw new ArgumentNullException(nameof(dbInfoArg));
         }
@@ -252,7 +252,7 @@ public class AdmServiceLogPipelined : AdmContainerPipelined, IAdmServiceLog
         // The change runs through the pipeline so that it produces an action name and a log entry
         // like any other command.
         var operation = new SetLogDbTypeOperation(this, dbTypeArg, dbInfoArg, usernameArg, passwordArg);
-        ExecuteOperation(operation);
+        ExecuteOperation(operation, false);
     }
 
     /// <summary>
@@ -323,9 +323,9 @@ public class AdmServiceLogPipelined : AdmContainerPipelined, IAdmServiceLog
 
 		protected override CommandPipeline.ICommand CreateCommand(bool resolveValueRefs)
 		{
-			var action = new ReadLogAction(ParentObject.ObjectInfo.ClientContext)
+			var action = new ReadLogAction(ParentObject.ObjectInfo.ClientContext, false)
 			{
-				LogType = ADM_LOG_TYPE_ENUM.ADM_LOG_TYPE_GENERAL
+				LogType = ADM_LOG_TYPE_ENUM.ADM_LOG_TYPE_GENERALLOG
 			};
 			
 			return action.ToCommand(
@@ -355,7 +355,7 @@ public class AdmServiceLogPipelined : AdmContainerPipelined, IAdmServiceLog
 
 			// With NONE, the database info and credentials are dropped even if the caller supplied
 			// them, so the action never carries them.
-			if (this.databaseType != ADM_LOGDATABASETYPE_ENUM.ADM_LOGDATABASETYPE_NONE)
+			if (this.databaseType != ADM_LOGDATABASETYPE_ENUM.ADM_LOGDATABASETYPE_LOCAL)
 			{
 				this.databaseInfo = databaseInfo;
 				this.username = username;
@@ -378,7 +378,7 @@ public class AdmServiceLogPipelined : AdmContainerPipelined, IAdmServiceLog
 
 		private SetLoggingDatabaseTypeAction CreateAction()
 		{
-			return new SetLoggingDatabaseTypeAction(ParentObject.ObjectInfo.ClientContext)
+			return new SetLoggingDatabaseTypeAction(ParentObject.ObjectInfo.ClientContext, false)
 			{
 				DatabaseType = databaseType,
 				DatabaseInfo = databaseInfo,

@@ -257,7 +257,7 @@ namespace Daldalio.Adaxes.Parameters
 
 			// Only values meant for an LDAP filter are escaped. Every other target gets the
 			// validated text unchanged.
-			if (ADM_VALUETARGET_ENUM.ADM_VALUETARGET_FILTER != valueTargetArg)
+			if (ADM_VALUETARGET_ENUM.ADM_VALUETARGET_SEARCHFILTER != valueTargetArg)
 			{
 				return value;
 			}
@@ -389,7 +389,11 @@ namespace Daldalio.Adaxes.Parameters
 
 			// Check binary
 			if (value.StartsWith("0b", StringComparison.OrdinalIgnoreCase) &&
+#if NET
 				int.TryParse(value.AsSpan("0b".Length), System.Globalization.NumberStyles.BinaryNumber, System.Globalization.CultureInfo.CurrentCulture, out i))
+#else
+				value.Substring("0b".Length).Trim(' ', '\t', '\n', '\v', '\f', '\r') is { Length: > 0 and <= 32 } binary && binary.All(c => c == '0' || c == '1'))
+#endif
 			{
 				return true;
 			}

@@ -56,7 +56,7 @@ namespace Daldalio.Adaxes.PropertyPatterns
                             AdsiHelper.GetAttributeValue(
                                 action.PropertyList,
                                 "adm-AzureGroupType",
-                                AzureADGroupType.NotAzureADGroup),
+                                AzureADGroupType.Unknown),
                             directoryType)
                         :
                     objectClassName.Equals("user", StringComparison.OrdinalIgnoreCase) ||
@@ -79,7 +79,7 @@ namespace Daldalio.Adaxes.PropertyPatterns
             public override void Do(IDictionary<string, PropertyPatternItem> items)
             {
                 if (DirectoryType == DirectoryType.AzureAD
-                    && azureGroupType != AzureADGroupType.NotAzureADGroup)
+                    && azureGroupType != AzureADGroupType.Unknown)
                 {
                     PropertyPatternItem item;
 
@@ -95,7 +95,7 @@ namespace Daldalio.Adaxes.PropertyPatterns
                     if (items.TryGetValue("allowExternalSenders", out item)
                         && item.DefaultValue != null
                         && azureGroupType != AzureADGroupType.Distribution
-                        && azureGroupType != AzureADGroupType.DynamicDistribution
+                        && azureGroupType != AzureADGroupType.Microsoft365
                         )
                     {
                         item.ResetDefaultValue();
@@ -178,7 +178,7 @@ namespace Daldalio.Adaxes.PropertyPatterns
                     if (entry.ControlCode != ADS_PROPERTY_OPERATION_ENUM.ADS_PROPERTY_DELETE
                         && entry.ControlCode != ADS_PROPERTY_OPERATION_ENUM.ADS_PROPERTY_CLEAR)
                     {
-                        return AdsPropertyEntry.ExtractRawValues<object>(entry, normalizeNewLines: false);
+                        return AdsPropertyEntry.ExtractRawValues<object>(entry, false);
                     }
                 }
 
@@ -999,7 +999,7 @@ namespace Daldalio.Adaxes.PropertyPatterns
             IAdmObject nonPipelinedTargetObject = command.TargetObject.AsNonPipelined();
 
             string propDisplayName = PropertyNameHelper.GetDisplayName(
-                propertyName, nonPipelinedTargetObject.GetObjectClassName(), ServiceContext.Instance);
+                propertyName, AdsiHelper.GetObjectClassName(nonPipelinedTargetObject), ServiceContext.Instance);
 
             string messageTemplate = DirectoryStrings.ErrorPropertyIsRequiredTemplate;
 
@@ -1142,7 +1142,7 @@ namespace Daldalio.Adaxes.PropertyPatterns
         {
             // Failure is recorded as a state plus a log entry and not as an exception. Checking
             // continues, so all violations are reported together.
-            command.State = OPERATION_STATE_ENUM.OPERATION_STATE_FAILED_TO_EXEC;
+            command.State = OPERATION_STATE_ENUM.OPERATION_STATE_FAILED_NO_CONTINUE;
             AdmExecutionLogEntry logEntry = new AdmExecutionLogEntry(
                 ComHresult.FromWin32(8239), MessageType.Error, message, PropertyPatternsCommandProcessor.Name);
 

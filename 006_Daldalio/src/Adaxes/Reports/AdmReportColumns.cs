@@ -845,8 +845,8 @@ namespace Daldalio.Adaxes.Reports
 
             using (ISearchResultIterator customColumnsSearchIterator =
                 DirectorySearcherBuilder.Default(baseObject.ObjectInfo.ClientContext, false, baseObject.ObjectInfo.Path)
-                    .Scope(ADS_SCOPEENUM.Onelevel)
-                    .Criteria(new Criteria().AddType("adm-ReportCustomColumn", null))
+                    .Scope(ADS_SCOPEENUM.ADS_SCOPE_ONELEVEL)
+                    .Criteria(new Criteria().AddType("adm-ReportCustomColumn"))
                     .Build()
                     .ExecuteSearch())
             {

@@ -55,8 +55,8 @@ internal abstract class RepoConfigObjects<TObj, TConfig>(ClientContext clientCon
         Action action,
         IAdmObject obj, Func<string>? actualDNProvider)
     {
-        ExceptionHelper.ThrowIfNull(action);
-        ExceptionHelper.ThrowIfNull(obj);
+        ExceptionHelper.ThrowIfNull(action, nameof(action));
+        ExceptionHelper.ThrowIfNull(obj, nameof(obj));
 
         try
         {
@@ -73,7 +73,7 @@ internal abstract class RepoConfigObjects<TObj, TConfig>(ClientContext clientCon
                 if (actualDNProvider == null)
                 {
                     ((IAdmTop)obj).UpdateAdsPath();
-                    if (obj.ObjectInfo.Path.PathType == AdsPathType.Dn)
+                    if (obj.ObjectInfo.Path.PathType == AdsPathType.DN)
                     {
                         dn = obj.ObjectInfo.Path.DN;
                     }

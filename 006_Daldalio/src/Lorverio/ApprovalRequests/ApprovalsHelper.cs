@@ -174,7 +174,7 @@ namespace Daldalio.Adaxes.ApprovalRequests
 				.Build()
 				.SearchParameters;
 
-		    AggregateSearchResultSourceFactory multisearchFactory = new AggregateSearchResultSourceFactory( new List<SearchParameters> { paramsToFind } );
+		    AggregateSearchResultSourceFactory multisearchFactory = new AggregateSearchResultSourceFactory( new List<SearchParameters> { paramsToFind }, false );
 	        SearchParameters parameterForfining = new SearchParameters
 	        {
 		        BaseObjectPath = container.ObjectInfo.Path,
@@ -195,7 +195,7 @@ namespace Daldalio.Adaxes.ApprovalRequests
             // An empty string default lets a missing manager attribute fall into the same early
             // return as an empty one.
             string managerPath = AdsiHelper.GetAttributeValue( ( IAdmObject ) obj, "manager", string.Empty );
-            if ( CollectionExtensions.IsNullOrEmpty( managerPath ) )
+            if ( Utils.CollectionExtensions.IsNullOrEmpty( managerPath ) )
                 return null;
 
             try
@@ -218,7 +218,7 @@ namespace Daldalio.Adaxes.ApprovalRequests
             if ( obj == null )
                 return Array.Empty<IAdmObject>();
 
-            return AdsiHelper.GetObjectOwners( ( IAdmObject ) obj, clientContext );
+            return AdsiHelper.GetObjectOwners( ( IAdmObject ) obj, clientContext, false, null );
         }
 
         /// <summary>
@@ -231,10 +231,10 @@ namespace Daldalio.Adaxes.ApprovalRequests
             if ( obj == null )
                 return null;
 
-            if ( obj.ObjectInfo.Path.PathType != AdsPathType.LdapPath )
+            if ( obj.ObjectInfo.Path.PathType != AdsPathType.DN )
                 return null;
 
-            DN dn = obj.ObjectInfo.DN.GetObjectParent();
+            DN dn = AdsiHelper.GetObjectParent( obj.ObjectInfo.DN );
             if ( dn == null )
                 return null;
 
@@ -431,7 +431,7 @@ namespace Daldalio.Adaxes.ApprovalRequests
                 if ( item.Properties.Contains( "objectGuid" ) )
                 {
                     var value = item.Properties[ "objectGuid" ].Values;
-                    if ( !CollectionExtensions.IsNullOrEmpty( value ) )
+                    if ( !Utils.CollectionExtensions.IsNullOrEmpty( value ) )
                         typedResult.Add( value[ 0 ] );
                 }
             }
@@ -491,8 +491,8 @@ namespace Daldalio.Adaxes.ApprovalRequests
                 LogicalOperator = LogicalOperator.And,
             };
 
-            if ( parameters.Type == ApprovalRequestQueryType.MyApprovalRequests ||
-                 parameters.Type == ApprovalRequestQueryType.ApprovalsForMe )
+            if ( parameters.Type == ApprovalRequestQueryType.MyRequests ||
+                 parameters.Type == ApprovalRequestQueryType.MyApprovals )
             {
                 // Queries about the current user need an authenticated token; otherwise a void
                 // criteria is returned so the search matches nothing.
@@ -510,16 +510,16 @@ namespace Daldalio.Adaxes.ApprovalRequests
                     guids.Add( syncPartner.ObjectInfo.ObjectGuid );
                 }
                 
-                if ( parameters.Type == ApprovalRequestQueryType.MyApprovalRequests )
+                if ( parameters.Type == ApprovalRequestQueryType.MyRequests )
                 {
                     criteria.Add( SimpleCriteriaItem.CombineWithOr( "adm-ApprovalRequestorGuid", guids ) );
                 }
-                else if ( parameters.Type == ApprovalRequestQueryType.ApprovalsForMe )
+                else if ( parameters.Type == ApprovalRequestQueryType.MyApprovals )
                 {
                     // Both pending states match on stamped approvers; every other state matches on
                     // the processor.
                     if ( parameters.RequestState == ApprovalRequestState.Pending ||
-                         parameters.RequestState == ApprovalRequestState.PendingByTimeoutUserChanged )
+                         parameters.RequestState == ApprovalRequestState.Pending )
                     {
                         criteria.Add( SimpleCriteriaItem.CombineWithOr( "adm-ApproversGuidStamped", guids ) );
                     }

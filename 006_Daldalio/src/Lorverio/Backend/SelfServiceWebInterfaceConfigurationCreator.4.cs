@@ -1,5 +1,4 @@
 using System.Text.Json;
-using Daldalio.Adaxes.Models.Common.Metadirectory;
 using Daldalio.Adaxes.Models.WebApp.WebInterfaceConfiguration;
 using Daldalio.Adaxes.Models.WebApp.WebInterfaceConfiguration.Common;
 using Daldalio.Adaxes.Models.WebApp.WebInterfaceConfiguration.Exchange;
@@ -50,11 +49,11 @@ internal partial class SelfServiceWebInterfaceConfigurationCreator
                         Name = "adm-ManagedByList",
                         Parameters = new DirectoryPropertiesSectionItemManagedByParamsDto
                         {
-                            OwnersTypes = ManagedByParamsOwnersTypes.Users | ManagedByParamsOwnersTypes.Groups,
+                            OwnersTypes = ManagedByParamsOwnersTypes.Primary | ManagedByParamsOwnersTypes.Secondary,
                             HideManagerCanUpdateMembership = true,
                             CriteriaSettings = new CriteriaSettingsDto
                             {
-                                Mode = CriteriaSettingsMode.UnionWithCommonCriteria,
+                                Mode = CriteriaSettingsMode.Specific,
                                 Default = new CriteriaItemSettingsDto(),
                                 Specific = new ObjectTypesCriteriaSettingsDto
                                 {
@@ -136,7 +135,7 @@ internal partial class SelfServiceWebInterfaceConfigurationCreator
             },
             CreateExchangePropertiesSection(
             [
-                ExchangePropertiesRecipientType.DistributionLists,
+                ExchangePropertiesRecipientType.MailUniversalDistributionGroup,
             ]),
             new DirectoryPropertiesSectionDto
             {
@@ -217,11 +216,11 @@ internal partial class SelfServiceWebInterfaceConfigurationCreator
                         Name = "adm-ManagedByList",
                         Parameters = new DirectoryPropertiesSectionItemManagedByParamsDto
                         {
-                            OwnersTypes = ManagedByParamsOwnersTypes.Users | ManagedByParamsOwnersTypes.Groups,
+                            OwnersTypes = ManagedByParamsOwnersTypes.Primary | ManagedByParamsOwnersTypes.Secondary,
                             HideManagerCanUpdateMembership = true,
                             CriteriaSettings = new CriteriaSettingsDto
                             {
-                                Mode = CriteriaSettingsMode.UnionWithCommonCriteria,
+                                Mode = CriteriaSettingsMode.Specific,
                                 Default = new CriteriaItemSettingsDto(),
                                 Specific = new ObjectTypesCriteriaSettingsDto
                                 {
@@ -296,11 +295,11 @@ internal partial class SelfServiceWebInterfaceConfigurationCreator
                         Name = "adm-ManagedByList",
                         Parameters = new DirectoryPropertiesSectionItemManagedByParamsDto
                         {
-                            OwnersTypes = ManagedByParamsOwnersTypes.Users | ManagedByParamsOwnersTypes.Groups,
+                            OwnersTypes = ManagedByParamsOwnersTypes.Primary | ManagedByParamsOwnersTypes.Secondary,
                             HideManagerCanUpdateMembership = true,
                             CriteriaSettings = new CriteriaSettingsDto
                             {
-                                Mode = CriteriaSettingsMode.UnionWithCommonCriteria,
+                                Mode = CriteriaSettingsMode.Specific,
                                 Default = new CriteriaItemSettingsDto(),
                                 Specific = new ObjectTypesCriteriaSettingsDto
                                 {

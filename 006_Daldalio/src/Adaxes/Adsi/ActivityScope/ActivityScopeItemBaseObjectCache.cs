@@ -124,7 +124,7 @@ namespace Daldalio.Adaxes.Adsi.ActivityScope
 			}
 			catch (Exception ex)
 			{
-				Logger.Log(LogMessage.ComponentOperationFailed, this.clientName,
+				Logger.Log(LogMessagesService.UnhandledExceptionId, this.clientName,
 					new LogMessageOptions()
 					{
 						Exception = ex
@@ -161,7 +161,7 @@ namespace Daldalio.Adaxes.Adsi.ActivityScope
 				.Everywhere()
 				.AddPropertiesToLoad("objectGuid")
 				.Build();
-			searcher.SearchParameters.SearchResultSourceFactory = new ObjectGuidSearchResultSourceFactory(searchedItemGuids, matchesReturned: true);
+			searcher.SearchParameters.SearchResultSourceFactory = new ObjectGuidSearchResultSourceFactory(searchedItemGuids, searchInBackend: true);
 
 			foreach (AdmSearchResult searchResult in searcher)
 			{
@@ -230,7 +230,7 @@ namespace Daldalio.Adaxes.Adsi.ActivityScope
 			{
 				get
 				{
-					return DateTime.FromFileTime(Interlocked.Read(in this.lastAccessTime));
+					return DateTime.FromFileTime(Interlocked.Read(ref this.lastAccessTime));
 				}
 				private set
 				{

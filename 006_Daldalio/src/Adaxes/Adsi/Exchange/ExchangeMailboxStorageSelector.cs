@@ -33,10 +33,10 @@ namespace Daldalio.Adaxes.Adsi.Exchange
 		{
 			switch (selectionType)
 			{
-				case ADM_MAILBOXSTORAGESELECTIONTYPE_ENUM.ADM_MB_SELECTION_ROUND_ROBIN:
+				case ADM_MAILBOXSTORAGESELECTIONTYPE_ENUM.ADM_MAILBOXSTORAGESELECTIONTYPE_ROUNDROBIN:
 					return roundRobinSelector;
 
-				case ADM_MAILBOXSTORAGESELECTIONTYPE_ENUM.ADM_MB_SELECTION_LEAST_MAILBOXES:
+				case ADM_MAILBOXSTORAGESELECTIONTYPE_ENUM.ADM_MAILBOXSTORAGESELECTIONTYPE_LEASTMAILBOXNUMBER:
 					return leastMailboxesSelector;
 
 				default:
@@ -218,7 +218,7 @@ namespace Daldalio.Adaxes.Adsi.Exchange
 					throw new ArgumentNullException(nameof(targetObject));
 
 				IAdmObject targetAdmObj = (IAdmObject)targetObject;
-				if (targetAdmObj.DirectoryType == DirectoryType.AzureAD)
+				if (targetAdmObj.DirectoryType == Directory.DirectoryType.AzureAD)
 					throw new NotSupportedException(DirectoryStrings.OperationNotSupportedAzureAD);
 
 				string domain = Utils.AdsiHelper.GetObjectDomain(targetAdmObj.ObjectInfo.Path);

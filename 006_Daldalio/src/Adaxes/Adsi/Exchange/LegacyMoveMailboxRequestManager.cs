@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Threading;
+using Daldalio.Adaxes.Adsi.Exceptions;
 using Daldalio.Adaxes.Adsi.Exchange.Configuration;
 using Daldalio.Adaxes.Interop;
 using Daldalio.Adaxes.Interop.Adsi;
@@ -316,7 +317,7 @@ namespace Daldalio.Adaxes.Adsi.Exchange
             private static bool IsStatusCompleted(ADM_MOVEMAILBOXREQUESTSTATUS_ENUM status)
             {
                 return status == ADM_MOVEMAILBOXREQUESTSTATUS_ENUM.ADM_MOVEMAILBOXREQUESTSTATUS_COMPLETED
-                    || status == ADM_MOVEMAILBOXREQUESTSTATUS_ENUM.ADM_MOVE_MAILBOX_REQUEST_STATUS_COMPLETEDWITHERRORS
+                    || status == ADM_MOVEMAILBOXREQUESTSTATUS_ENUM.ADM_MOVEMAILBOXREQUESTSTATUS_COMPLETEDWITHWARNING
                     || status == ADM_MOVEMAILBOXREQUESTSTATUS_ENUM.ADM_MOVEMAILBOXREQUESTSTATUS_FAILED;
             }
 

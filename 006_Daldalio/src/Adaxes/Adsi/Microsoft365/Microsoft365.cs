@@ -443,11 +443,11 @@ namespace Daldalio.Adaxes.Adsi.Microsoft365
 		{
 			switch (type)
 			{
-				case ADM_M365TENANT_CREDTYPE_ENUM.ADM_M365TENCRED_USERNAMEPWD:
+				case ADM_M365TENANT_CREDTYPE_ENUM.ADM_M365TENANT_CREDTYPE_USERNAMEPWD:
 					{
 						return new AdmM365UsernamePwdTenantCredential();
 					}
-				case ADM_M365TENANT_CREDTYPE_ENUM.ADM_M365TENCRED_APPSECRET:
+				case ADM_M365TENANT_CREDTYPE_ENUM.ADM_M365TENANT_CREDTYPE_APPSECRET:
 					{
 						return new AdmM365AppSecretTenantCredential();
 					}
@@ -659,7 +659,7 @@ namespace Daldalio.Adaxes.Adsi.Microsoft365
 
 			protected override string BuildOperationNameWithoutCommand()
 			{
-				return CreateAction().GetOperationName(this.ParentObject.AsNonPipelined(), ADM_ACTIONNAMEFORMAT_ENUM.ADM_ACTIONNAMEFORMAT_DEFAULT);
+				return CreateAction().GetOperationName(this.ParentObject.AsNonPipelined(), ADM_ACTIONNAMEFORMAT_ENUM.ADM_ACTIONNAMEFORMAT_NONE);
 			}
 
 			protected override ICommand CreateCommand(bool resolveValueRefs)

@@ -15,7 +15,7 @@ namespace Daldalio.Adaxes.Adsi.Search
         private readonly IList<object> objectGuids;
         private readonly AdsPath baseObjectPath;
 
-        public ObjectGuidSearchResultSource(IList<object> objectGuids, bool searchInBackend, AdsPath baseObjectPath, ClientContext clientContext)
+        public ObjectGuidSearchResultSource(IList<object> objectGuids, bool searchInBackend, AdsPath baseObjectPath = null, ClientContext clientContext = null)
             : base(searchInBackend, clientContext)
         {
             this.objectGuids = objectGuids;
@@ -57,7 +57,7 @@ namespace Daldalio.Adaxes.Adsi.Search
 
                 // Each chunk is ANDed with the source's own criteria, with duplicate parts
                 // removed.
-                criteria[i] = MergeCriteriaExtensions.And(Criteria, partCriteria, removeDuplicates: true);
+                criteria[i] = MergeCriteriaExtensions.And(Criteria, partCriteria, forceCloneIfNotMerged: true);
             }
 
             List<SearchInfoItem> items;

@@ -35,6 +35,12 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions
     public class ReportDocumentAction : ActionBase, IAdmReportDocumentAction
     {
         /// <summary>
+        /// The operation type names of the two action types, creating and delivering a report document.
+        /// </summary>
+        private const string OperationTypeCreateReportDocument = "create report document";
+        private const string OperationTypeDeliverReportDocument = "deliver report document";
+
+        /// <summary>
         /// Document and delivery fields travel as one serialized XML string, so the outer format
         /// stays at version 1.0 when inner fields change.
         /// </summary>
@@ -59,7 +65,7 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions
             new XmlQualifiedName(xsdType, XmlSerializationHelper.AdaxesXmlNamespace);
 
         private ADM_REPORTDOCUMENTACTIONTYPE_ENUM actionType = ADM_REPORTDOCUMENTACTIONTYPE_ENUM.ADM_REPORTDOCUMENTACTIONTYPE_CREATE;
-        private ADM_REPORTDOCUMENTTYPE_ENUM documentType = ADM_REPORTDOCUMENTTYPE_ENUM.ADM_REPORTDOCUMENT_TYPE_DETAIL;
+        private ADM_REPORTDOCUMENTTYPE_ENUM documentType = ADM_REPORTDOCUMENTTYPE_ENUM.ADM_REPORTDOCUMENTTYPE_UNDEFINED;
         private string documentName;
         private Guid recipientGuid = Guid.Empty;
         private IAdmExecutionLogEntryCollection log;
@@ -410,7 +416,7 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions
                 if (string.IsNullOrEmpty(value))
                 {
                     actionType = ADM_REPORTDOCUMENTACTIONTYPE_ENUM.ADM_REPORTDOCUMENTACTIONTYPE_CREATE;
-                    documentType = ADM_REPORTDOCUMENTTYPE_ENUM.ADM_REPORTDOCUMENT_TYPE_DETAIL;
+                    documentType = ADM_REPORTDOCUMENTTYPE_ENUM.ADM_REPORTDOCUMENTTYPE_UNDEFINED;
                     documentName = null;
                     log = null;
                     exception = null;
@@ -648,14 +654,14 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions
             {
                 return Strings.NotAvailable;
             }
-            var options = ObjectNameFormattingOptions.FirstNameFirst;
+            var options = ObjectNameFormattingOptions.UseObjectTypeName;
             if (formatForXml)
             {
-                options |= ObjectNameFormattingOptions.XmlFormat;
+                options |= ObjectNameFormattingOptions.FormattedMessageXml;
             }
             else
             {
-                options |= ObjectNameFormattingOptions.DisplayName;
+                options |= ObjectNameFormattingOptions.SurroundWithEnclosingSymbols;
             }
 
             string recipientDisplayName = ObjectNameHelper.GetObjectName(

@@ -469,7 +469,7 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions
 				ObjectClassNameHelper.GetObjectClassDisplayName(
 					objectTypeDisplayName, 
 					ServiceDirectorySchemaProvider.Schema, 
-					plural: true)
+					true)
 				: Strings.GetObjectNameObjectTypeIfNoClass;
 
 			// When a DN before deletion can be worked out, the object is named by that DN rather
@@ -489,17 +489,17 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions
 			}
 
 			ObjectNameFormattingOptions targetObjectNameOptions =
-				ObjectNameFormattingOptions.NameOnly;
+				ObjectNameFormattingOptions.None;
 
 			// An empty string is needed for empty attribute elements.
 			if ((context.Options & BuildDisplayDataOptions.Xml) != 0)
 			{
-				targetObjectNameOptions |= ObjectNameFormattingOptions.EmptyIfNotSet;
+				targetObjectNameOptions |= ObjectNameFormattingOptions.FormattedMessageXml;
 			}
 			else
 			{
 				// Object type is already prepended.
-				targetObjectNameOptions |= ObjectNameFormattingOptions.EncloseAsPropertyValue;
+				targetObjectNameOptions |= ObjectNameFormattingOptions.SurroundWithEnclosingSymbols;
 			}
 
 			return

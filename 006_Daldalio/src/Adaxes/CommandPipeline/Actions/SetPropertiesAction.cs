@@ -722,7 +722,7 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions
 				{
 					throw new DirectoryComException(string.Format(CultureInfo.CurrentCulture,
 						Strings.ErrorGetPropNameFromParamIdNotExistsTemplate, AdaxesParameterAttributeOptions.ExtractParameterId(name)),
-						ComHresult.FromWin32(WinError.ERROR_NOT_FOUND));
+						ComHresult.FromWin32(Win32Error.ERROR_NOT_FOUND));
 				}
 			}
 			return ExecuteAction(targetObject, propListCopy);
@@ -790,7 +790,7 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions
 				{
 					throw new DirectoryComException(
 						addsMembers ? AdsiStrings.ErrorCanNotAddMemberRuleBasedGroup : AdsiStrings.ErrorCanNotRemoveMemberRuleBasedGroup,
-						ComHresult.FromWin32(WinError.ERROR_DS_UNWILLING_TO_PERFORM));
+						ComHresult.FromWin32(Win32Error.ERROR_DS_UNWILLING_TO_PERFORM));
 				}
 			}
 
@@ -808,8 +808,8 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions
 				// When adding, "already exists" means the member is already there. When removing,
 				// "unwilling to perform" is taken to mean it was already gone. Only these pairs
 				// count as done.
-				bool alreadyMember = ex.ErrorCode == ComHresult.FromWin32(WinError.ERROR_OBJECT_ALREADY_EXISTS);
-				bool notMember = ex.ErrorCode == ComHresult.FromWin32(WinError.ERROR_DS_UNWILLING_TO_PERFORM);
+				bool alreadyMember = ex.ErrorCode == ComHresult.FromWin32(Win32Error.ERROR_OBJECT_ALREADY_EXISTS);
+				bool notMember = ex.ErrorCode == ComHresult.FromWin32(Win32Error.ERROR_DS_UNWILLING_TO_PERFORM);
 				if (!(notMember && removesMembers) && !(alreadyMember && addsMembers))
 					throw;
 			}
@@ -1139,7 +1139,7 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions
 					if (action.propertyList == null)
 						return null;
 
-					if (((IAdmTop)targetObject).DirectoryType == Directory.DirectoryType.ServiceDirectory &&
+					if (((IAdmTop)targetObject).DirectoryType == Directory.DirectoryType.OnPremise &&
 						Adsi.Utils.CountryPropertyHelper.IsCountrySpecificProperty(propertyName))
 					{
 						return this.GetPropertyValueForCountrySpecificProperty(propertyName);
@@ -1306,7 +1306,7 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions
 					// Countries work specially for defaultRetriever. It can retrieve corresponding country code/name
 					// from the directory object itself because there is a special directory property 'c' existing which represent English name of the country.
 
-					if (((IAdmTop)targetObject).DirectoryType == Directory.DirectoryType.ServiceDirectory &&
+					if (((IAdmTop)targetObject).DirectoryType == Directory.DirectoryType.OnPremise &&
 						Adsi.Utils.CountryPropertyHelper.IsCountrySpecificProperty(propertyName))
 					{
 						return GetPropertyValueForCountrySpecificProperty(propertyName);
@@ -2065,7 +2065,7 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions
 				(IAdmObject)admObject;
 
 			// Only relative paths carry a DN leaf whose type names the RDN attribute.
-			if (candidateAdmObject.ObjectInfo.Path.PathType != AdsPathType.Relative)
+			if (candidateAdmObject.ObjectInfo.Path.PathType != AdsPathType.DN)
 				return null;
 
 			return candidateAdmObject.ObjectInfo.DN.Leaf.Type;
@@ -2103,7 +2103,7 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions
 			if (throwOnError)
 			{
 				throw new DirectoryComException(string.Format(CultureInfo.CurrentCulture,
-					Strings.ErrorGetPropNameFromParamIdNotExistsTemplate, parameterId), ComHresult.FromWin32(WinError.ERROR_NOT_FOUND));
+					Strings.ErrorGetPropNameFromParamIdNotExistsTemplate, parameterId), ComHresult.FromWin32(Win32Error.ERROR_NOT_FOUND));
 			}
 
 			return null;

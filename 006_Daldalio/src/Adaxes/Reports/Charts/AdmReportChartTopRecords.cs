@@ -5,7 +5,6 @@ using Daldalio.Adaxes.Adsi;
 using Daldalio.Adaxes.Adsi.Reports;
 using Daldalio.Adaxes.Utils;
 
-using IAdmReportColumn = Daldalio.Adaxes.Interop.Adsi.Reports.IAdmReportColumn;
 using IAdmReportColumns = Daldalio.Adaxes.Interop.Adsi.Reports.IAdmReportColumns;
 using IAdmReportTopRecordsChartColumnInfo =
 	Daldalio.Adaxes.Interop.Adsi.Reports.IAdmReportTopRecordsChartColumnInfo;
@@ -189,7 +188,7 @@ namespace Daldalio.Adaxes.Reports.Charts
 		{
 			get
 			{
-				return Interop.Adsi.Reports.ADM_REPORTCHARTTYPE_ENUM.ADM_REPORTCHARTTYPE_TOP_RECORDS;
+				return Interop.Adsi.Reports.ADM_REPORTCHARTTYPE_ENUM.ADM_REPORTCHARTTYPE_TOPRECORDS;
 			}
 		}
 
@@ -203,11 +202,11 @@ namespace Daldalio.Adaxes.Reports.Charts
 		{
 			string firstColumnAdProperty =
 				AdmReportChartBase.GetAdPropertyNameForColumn(
-					FirstColumn.Column, useColumnNameAsProperty: true );
+					FirstColumn.Column, excludeAdaxesCalculatedProperties: false );
 
 			string sortColumnAdProperty =
 				AdmReportChartBase.GetAdPropertyNameForColumn(
-					SortByColumn.Column, useColumnNameAsProperty: true );
+					SortByColumn.Column, excludeAdaxesCalculatedProperties: false );
 
 			if( String.IsNullOrEmpty( firstColumnAdProperty ) && String.IsNullOrEmpty( sortColumnAdProperty ) )
 			{

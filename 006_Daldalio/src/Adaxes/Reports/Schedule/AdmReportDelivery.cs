@@ -313,7 +313,7 @@ namespace Daldalio.Adaxes.Reports.Schedule
 				string logMsg = ReportStrings.NoDeliveryEmptyDocument;
 
 				AdmExecutionLogEntry entry = new AdmExecutionLogEntry(1,
-					MessageType.InformationMessage, logMsg, null);
+					MessageType.Information, logMsg, null);
 				log.Add(entry);
 				return;
 			}
@@ -384,7 +384,7 @@ namespace Daldalio.Adaxes.Reports.Schedule
 
 					AdmExecutionLogEntry entry = new AdmExecutionLogEntry(
 						ExceptionHelper.ExtractHResult(detailedException),
-						MessageType.ErrorMessage, logMsg, null);
+						MessageType.Error, logMsg, null);
 					log.Add(entry);
 				}
 
@@ -502,13 +502,13 @@ namespace Daldalio.Adaxes.Reports.Schedule
 			// An HTML document is embedded as the entire body, with no greeting or footer. It can
 			// only go into an HTML mail; in a text mail only an error text is sent.
 			if (deliveryInfo.EmbedIntoEmailBody &&
-					docType == ADM_REPORTDOCUMENTTYPE_ENUM.ADM_HTML)
+					docType == ADM_REPORTDOCUMENTTYPE_ENUM.ADM_REPORTDOCUMENTTYPE_HTML)
 			{
 				if (!deliveryInfo.FormatAsHtml)
 				{
 					string msg = ReportStrings.ErrorHtmlDocumentCannotBeEmberredIntoTextEmail;
 
-					log.Add(new AdmExecutionLogEntry(-2147467259, MessageType.ErrorMessage, msg,
+					log.Add(new AdmExecutionLogEntry(-2147467259, MessageType.Error, msg,
 						string.Empty));
 
 					return BuildEmailBodyErrorString(msg, deliveryInfo.FormatAsHtml);
@@ -544,7 +544,7 @@ namespace Daldalio.Adaxes.Reports.Schedule
 
 			if (deliveryInfo.EmbedIntoEmailBody)
 			{
-				if (docType == ADM_REPORTDOCUMENTTYPE_ENUM.ADM_CSV)
+				if (docType == ADM_REPORTDOCUMENTTYPE_ENUM.ADM_REPORTDOCUMENTTYPE_CSV)
 				{
 					string intro = string.Format(CultureInfo.CurrentCulture,
 						ReportStrings.ReportEmailEmbeddedDocIntroTemplate, reportTitle);
@@ -569,7 +569,7 @@ namespace Daldalio.Adaxes.Reports.Schedule
 						ReportStrings.ErrorDocumentCannotBeEmberredIntoEmailBodyTemplate,
 						AdmReportDocument.GetTypeText(docType));
 
-					log.Add(new AdmExecutionLogEntry(-2147467259, MessageType.ErrorMessage, msg,
+					log.Add(new AdmExecutionLogEntry(-2147467259, MessageType.Error, msg,
 						string.Empty));
 
 					bodyBuilder.Append(BuildEmailBodyErrorString(msg, deliveryInfo.FormatAsHtml));
@@ -615,7 +615,7 @@ namespace Daldalio.Adaxes.Reports.Schedule
 						fileNoteLabel = Strings.NotAvailable;
 					}
 
-					log.Add(new AdmExecutionLogEntry(-2147467259, MessageType.ErrorMessage,
+					log.Add(new AdmExecutionLogEntry(-2147467259, MessageType.Error,
 						ReportStrings.ErrorCannotInsertDocumentLinkPathEmpty,
 						string.Empty));
 				}
@@ -741,18 +741,18 @@ namespace Daldalio.Adaxes.Reports.Schedule
 			{
 				switch (deliveryInfo.OverwriteOptions)
 				{
-					case ADM_FILEOVERWRITEOPTIONS_ENUM.ADM_FILE_OVERWRITE:
+					case ADM_FILEOVERWRITEOPTIONS_ENUM.ADM_FILEOVERWRITEOPTIONS_OVERWRITE:
 						break;
 
-					case ADM_FILEOVERWRITEOPTIONS_ENUM.ADM_FILE_NO_OVERWRITE:
+					case ADM_FILEOVERWRITEOPTIONS_ENUM.ADM_FILEOVERWRITEOPTIONS_DONTSAVE:
 						log.Add(new AdmExecutionLogEntry(1,
-							MessageType.InformationMessage,
+							MessageType.Information,
 							ReportStrings.DocumentNotSavedAsItAlreadyExists, string.Empty));
 						// The existing file is left untouched. Its path is still returned so the
 						// email link points to it.
 						return fullPath;
 
-					case ADM_FILEOVERWRITEOPTIONS_ENUM.ADM_FILE_OVERWRITE_INCREMENT:
+					case ADM_FILEOVERWRITEOPTIONS_ENUM.ADM_FILEOVERWRITEOPTIONS_INCREMENTFILENAME:
 						// Tries numbered names next to the original, for example report.csv, then
 						// report1.csv, report2.csv.
 						file = GenerateUniqueFileName(networkPath, fileName);
@@ -858,7 +858,7 @@ namespace Daldalio.Adaxes.Reports.Schedule
 				foreach (string warning in resolver.Warnings)
 				{
 					AdmExecutionLogEntry entry = new AdmExecutionLogEntry(1,
-						MessageType.WarningMessage, warning, null);
+						MessageType.Warning, warning, null);
 					log.Add(entry);
 				}
 			}
@@ -870,7 +870,7 @@ namespace Daldalio.Adaxes.Reports.Schedule
 		/// Escapes only the substituted values, so markup written directly in the template is kept
 		/// as HTML.
 		/// </summary>
-		private class ReportDeliveryDataFormatter : PropertyValueFormatter
+		private class ReportDeliveryDataFormatter : Utils.ValueReferences.PropertyValueFormatter
 		{
 			private bool escapeValuesForHtml;
 

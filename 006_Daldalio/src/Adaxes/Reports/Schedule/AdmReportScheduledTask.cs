@@ -147,7 +147,7 @@ public class AdmReportScheduledTask : AdmScheduledTask, IAdmReportScheduledTask,
             activityScopeItem.BaseObject = (IAdmTop)currentUser;
             activityScopeItem.Exclude = false;
             activityScopeItem.Inheritance = ADS_SCOPEENUM.ADS_SCOPE_BASE;
-            activityScopeItem.Type = ADM_SCOPEBASEOBJECTTYPE_ENUM.ADM_SOTYPE_GENERIC;
+            activityScopeItem.Type = ADM_SCOPEBASEOBJECTTYPE_ENUM.ADM_SCOPEBASEOBJECTTYPE_CONTAINER;
             activityScopeItem.SetInfo();
             scopeItemsColl.Add (activityScopeItem);
 
@@ -288,9 +288,9 @@ public class AdmReportScheduledTask : AdmScheduledTask, IAdmReportScheduledTask,
     /// </summary>
     private void UnscheduleAllTasksForCurrentUser (IAdmReport report)
     {
-        string reportTasksContainerPath = BackendInfo.GetContainerPath ("ReportSchedule");
+        AdsPath reportTasksContainerPath = BackendInfo.GetContainerPath ("ReportSchedule");
 
-        Criteria reportTaskCriteria = new Criteria().AddType ("adm-ReportScheduledTask", null);
+        Criteria reportTaskCriteria = new Criteria().AddType("adm-ReportScheduledTask");
 
         foreach (var scheduleMeta in DirectorySearcherBuilder.Default (reportTasksContainerPath)
                                                              .Criteria (reportTaskCriteria)
@@ -429,7 +429,7 @@ internal static class AdmReportScheduledTaskHelper
             throw new ArgumentNullException ("obj");
         }
 
-        byte[] propertyValue = AdmScheduledReportData.ConvertToPropertyValue (data, saveCredentials:true);
+        byte[] propertyValue = AdmScheduledReportData.ConvertToPropertyValue (data, true);
 
         // Null from conversion clears the attribute rather than writing an empty value.
         if (propertyValue == null)
@@ -481,7 +481,7 @@ internal static class AdmReportScheduledTaskHelper
         parameters.PageSize = 500;
 
         // Specify the persons due to we send reports to users only
-        parameters.SearchResultSourceFactory.ExtraCriteria = new Criteria().AddType ("user", null);
+        parameters.SearchResultSourceFactory.ExtraCriteria = new Criteria().AddType("user");
 
         // We need objectClass to check for virtual containers
         parameters.PropertiesToLoad.Add ("objectClass");

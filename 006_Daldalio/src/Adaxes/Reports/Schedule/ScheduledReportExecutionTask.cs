@@ -19,6 +19,7 @@ using Daldalio.Adaxes.Utils;
 using Daldalio.Adaxes.Utils.SystemLog;
 using ListItemsAdsi = Daldalio.Adaxes.Interop.Adsi.ListItems;
 using Daldalio.Adaxes.Interop;
+using Daldalio.Adaxes.Interop.Adsi;
 using System.IO;
 
 namespace Daldalio.Adaxes.Reports.Schedule
@@ -54,7 +55,7 @@ namespace Daldalio.Adaxes.Reports.Schedule
 
 		public override string ToString()
 		{
-			return ObjectNameHelper.GetConfigObjectName(this.scheduledTask, ObjectNameFormattingOptions.IncludeName, "ReportSchedule");
+			return ObjectNameHelper.GetConfigObjectName(this.scheduledTask, ObjectNameFormattingOptions.None, "ReportSchedule");
 		}
 
 
@@ -163,7 +164,7 @@ namespace Daldalio.Adaxes.Reports.Schedule
 						string reportName = GetReportName(item);
 						string caption = ToString();
 						string recipientPath = ObjectNameHelper.GetObjectName(recipientSearchResult.AdsPath,
-							ObjectNameFormattingOptions.IncludePath);
+							ObjectNameFormattingOptions.IncludeParentPath);
 
 						Logger.Log(LogMessagesService.ErrorGenerateReportByScheduledTask,
 							new object[] { caption, reportName, recipientPath },
@@ -337,7 +338,7 @@ namespace Daldalio.Adaxes.Reports.Schedule
 			var doc = reportData.Document as ReportsDocument.IAdmReportDocumentExtended;
 			// Chart data is preloaded only when the document content includes a chart.
 			if (doc != null)
-				preloadDataForChart = (doc.Content & ReportsDocument.ADM_REPORTCONTENT_ENUM.ADM_REPORTCONTENT_CHART) != 0;
+				preloadDataForChart = (doc.Content & ReportsDocument.ADM_REPORTDOCUMENTCONTENT_ENUM.ADM_REPORTDOCUMENTCONTENT_CHART) != 0;
 
 			args.PreloadDataForChart = preloadDataForChart;
 
@@ -454,7 +455,7 @@ namespace Daldalio.Adaxes.Reports.Schedule
 					return reportItem.ReportData.CustomTitle;
 				if (reportItem.ReportData.Report != null)
 					return ObjectNameHelper.GetConfigObjectName(reportItem.ReportData.Report,
-						ObjectNameFormattingOptions.IncludeName, "Reports");
+						ObjectNameFormattingOptions.None, "Reports");
 			}
 
 			return Strings.NotAvailable;

@@ -193,7 +193,7 @@ namespace Daldalio.Adaxes.Utils.Security
 
 			// сервис мог стать отключенным во время ожидания мастер-ключа; проверяем
 			// если сервис остановлен, таймеры не запускаем - при его старте они будут пересозданы во вызване Init
-			if( ServiceStatusObservable.GetServiceStatus() == Adsi.ADM_SERVICE_STATUS_ENUM.ADM_SERVICE_UNKNOWN )
+			if( ServiceStatusObservable.GetServiceStatus() == Adsi.ADM_SERVICE_STATUS_ENUM.ADM_SERVICE_STATUS_SHUTINGDOWN )
 			{
 				return;
 			}
@@ -631,7 +631,7 @@ namespace Daldalio.Adaxes.Utils.Security
 			}
 
 			Adsi.ADM_SERVICE_STATUS_ENUM lastServiceState =
-				ServiceStatusObservable.SetServiceStatus( Adsi.ADM_SERVICE_STATUS_ENUM.ADM_SERVICE_WAITMASTERKEY );
+				ServiceStatusObservable.SetServiceStatus( Adsi.ADM_SERVICE_STATUS_ENUM.ADM_SERVICE_STATUS_WAITINGAUTH );
 
 			try
 			{
@@ -645,7 +645,7 @@ namespace Daldalio.Adaxes.Utils.Security
 			{
 				// The status is restored only if it is still the waiting status, so a stop during
 				// the wait is not overwritten.
-				ServiceStatusObservable.SetServiceStatusIfEqual( lastServiceState, Adsi.ADM_SERVICE_STATUS_ENUM.ADM_SERVICE_WAITMASTERKEY );
+				ServiceStatusObservable.SetServiceStatusIfEqual( lastServiceState, Adsi.ADM_SERVICE_STATUS_ENUM.ADM_SERVICE_STATUS_WAITINGAUTH );
 				CancelResetStorageRequest();
 			}
 		}
@@ -663,7 +663,7 @@ namespace Daldalio.Adaxes.Utils.Security
 
 			while( true )
 			{
-				if( ServiceStatusObservable.GetServiceStatus() == Adsi.ADM_SERVICE_STATUS_ENUM.ADM_SERVICE_UNKNOWN )
+				if( ServiceStatusObservable.GetServiceStatus() == Adsi.ADM_SERVICE_STATUS_ENUM.ADM_SERVICE_STATUS_SHUTINGDOWN )
 				{
 					//Работа сервиса останавливается. Мы не смогли получить ключи шифрования, но это не проблема - инициализация сервиса будет прервана
 					return;
@@ -738,7 +738,7 @@ namespace Daldalio.Adaxes.Utils.Security
 					}
 				}
 
-				if( ServiceStatusObservable.GetServiceStatus() == Adsi.ADM_SERVICE_STATUS_ENUM.ADM_SERVICE_UNKNOWN )
+				if( ServiceStatusObservable.GetServiceStatus() == Adsi.ADM_SERVICE_STATUS_ENUM.ADM_SERVICE_STATUS_SHUTINGDOWN )
 				{
 					// работа сервиса останавливается. Мы не смогли получить ключи шифрования, но это не проблема - инициализация сервиса будет прервана
 					return;
@@ -926,7 +926,7 @@ namespace Daldalio.Adaxes.Utils.Security
 						}
 						catch( Exception e )
 						{
-							var name = ObjectNameHelper.GetObjectName( searchResult.AdsPath );
+							var name = ObjectNameHelper.GetObjectName( searchResult.AdsPath, ObjectNameFormattingOptions.None );
 							Logger.Log( 2405, name, new LogMessageOptions { Exception = e } );
 						}
 					}
@@ -942,7 +942,7 @@ namespace Daldalio.Adaxes.Utils.Security
 		{
 			return DirectorySearcherBuilder.Default( DataContainerPath )
 				.Criteria( new Daldalio.Adaxes.Directory.Criteria.Criteria()
-				.AddType( "adm-EncryptedData", null ) )
+				.AddType( "adm-EncryptedData" ) )
 				.Build();
 		}
 
@@ -1991,7 +1991,7 @@ namespace Daldalio.Adaxes.Utils.Security
 				var currentPath = new DN( Path.DN );
 				AdsiHelper.EnsureContainerExists( new AdsPath( Path.Server, currentPath.Parent.ToString() ), null );
 
-				AdsiHelper.EnsureObjectExists( Path, "adm-EncryptedData" );
+				AdsiHelper.EnsureObjectExists( Path, "adm-EncryptedData", null );
 			}
 		}
 

@@ -226,7 +226,7 @@ namespace Daldalio.Adaxes.Adsi.Exchange.Operations
 
 				  // The returned info has recipient type None and no Exchange version, because the
 				  // user has no mailbox yet.
-				  return new ExchangeRecipientInfo(ExchangeRecipientType.None, ADM_EXCHANGE_VERSION.ADM_EXCHANGE_NONE, organization, null);
+				  return new ExchangeRecipientInfo(ExchangeRecipientType.None, ADM_EXCHANGE_VERSION.ADM_EXCHANGE_VERSION_NOT_SET, organization, null);
 			  };
 		}
 
@@ -302,7 +302,7 @@ namespace Daldalio.Adaxes.Adsi.Exchange.Operations
 		{
 			string userDomain = Transform.ExtractDomainNameFromDN(user.ObjectInfo.DN);
 			ManagedDomain userManagedDomain = ManagedDomainServices.GetManagedDomain(userDomain);
-			if (userManagedDomain.DirectoryType != DirectoryType.Adsi)
+			if (userManagedDomain.DirectoryType != DirectoryType.OnPremise)
 			{
 				throw CreateCanNotCreateLinkedMailboxException(userDomain, linkedMailboxDomain);
 			}

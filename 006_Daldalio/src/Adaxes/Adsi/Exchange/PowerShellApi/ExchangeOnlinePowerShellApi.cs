@@ -113,7 +113,7 @@ namespace Daldalio.Adaxes.Adsi.Exchange.PowerShellApi
 
         protected override string GetTargetObjectIdentity(IAdmObject targetObject)
         {
-            string recipientId = ExchangeRecipientInfoExtensions.GetExchangeOnlineRecipientId((IExchangeRecipient)targetObject);
+            string recipientId = ((IExchangeRecipient)targetObject).GetExchangeOnlineRecipientId();
             // A null id means the object is not a cloud recipient, and this is always reported as
             // NotExchangeRecipientException.
             if (recipientId == null)
@@ -555,7 +555,7 @@ namespace Daldalio.Adaxes.Adsi.Exchange.PowerShellApi
             catch (System.Runtime.InteropServices.COMException ex)
             {
                 string objectName = ObjectNameHelper.GetObjectNameForErrorMessage((IADs)admObj);
-                Logger.Log(LogEvent.WarningO365ObjectAttributesWerenNotPut, objectName, new LogMessageOptions { Exception = ex });
+                Logger.Log(LogEvents.WarningO365ObjectAttributesWerenNotPut, objectName, new LogMessageOptions { Exception = ex });
             }
         }
 
@@ -1040,8 +1040,8 @@ namespace Daldalio.Adaxes.Adsi.Exchange.PowerShellApi
 
             if (operation.PureRecipient.DirectoryType == DirectoryType.AzureAD)
             {
-                AzureADManagedDomain managedDomain = (AzureADManagedDomain)ManagedDomainServices.GetManagedDomainFor(operation.PureRecipient);
-                if (!managedDomain.OnPremiseSyncEnabled)
+                AzureADManagedDomain recipientDomain = (AzureADManagedDomain)ManagedDomainServices.GetManagedDomainFor(operation.PureRecipient);
+                if (!recipientDomain.OnPremiseSyncEnabled)
                 {
                     return false;
                 }
@@ -1936,7 +1936,7 @@ namespace Daldalio.Adaxes.Adsi.Exchange.PowerShellApi
 
                     public override void EnsurePropertiesExist(IDirectorySchema schema)
                     {
-                        IDirectoryAttributeType exchAttributeType = schema.TryGetAttributeType(this.ldapPropertyName);
+                        var exchAttributeType = schema.TryGetAttributeType(this.ldapPropertyName);
                         if (exchAttributeType == null)
                         {
                             throw new UnwillingToPerformException(
@@ -2241,8 +2241,8 @@ namespace Daldalio.Adaxes.Adsi.Exchange.PowerShellApi
 
                     public override void EnsurePropertiesExist(IDirectorySchema schema)
                     {
-                        IDirectoryAttributeType exchAttributeType = schema.TryGetAttributeType(usersLdapPropertyName);
-                        IDirectoryAttributeType exchAttributeType2 = schema.TryGetAttributeType(groupsLdapPropertyName);
+                        var exchAttributeType = schema.TryGetAttributeType(usersLdapPropertyName);
+                        var exchAttributeType2 = schema.TryGetAttributeType(groupsLdapPropertyName);
                         if (exchAttributeType == null || exchAttributeType2 == null)
                         {
                             throw new UnwillingToPerformException(
@@ -2536,7 +2536,7 @@ namespace Daldalio.Adaxes.Adsi.Exchange.PowerShellApi
                         ExchangeRecipientInfo recipientInfo = recipient.GetRecipientInfo(GetExchangeRecipientInfoOptions.FastResult);
 
                         // throw 'not recipient' exception if the target is not a recipient
-                        if (recipientInfo == null || recipientInfo.RecipientType == ADM_EXCHAGE_RECIPIENTTYPE_ENUM.ADM_EXCHAGE_RECIPIENTTYPE_NONE)
+                        if (recipientInfo == null || recipientInfo.RecipientType == ExchangeRecipientType.None)
                         {
                             throw new NotExchangeRecipientException(
                                 string.Format(

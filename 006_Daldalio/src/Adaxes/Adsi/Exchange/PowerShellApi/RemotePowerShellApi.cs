@@ -236,7 +236,7 @@ namespace Daldalio.Adaxes.Adsi.Exchange.PowerShellApi
             {
                 cmd.ArchiveTargetDatabase = operation.ArchiveMailboxTargetDatabase.DN.ToString();
             }
-            else if (operation.MailboxDatabase.Server.Version >= ADM_EXCHANGE_VERSION.ADM_EXCHVER_2010SP1)
+            else if (operation.MailboxDatabase.Server.Version >= ADM_EXCHANGE_VERSION.ADM_EXCHANGE_2010)
             {
                 cmd.PrimaryOnly = true;
             }
@@ -265,7 +265,7 @@ namespace Daldalio.Adaxes.Adsi.Exchange.PowerShellApi
             {
                 // On 2010 SP1, a parameter binding failure is reported as moves being unsupported.
                 // On any other version the same error is rethrown as it is.
-                if (e.SerializedRemoteException != null && PowerShellHelper.IsInstanceOfType(e.SerializedRemoteException, "System.Management.Automation.ParameterBindingException") && ExchangeVersion == ADM_EXCHANGE_VERSION.ADM_EXCHVER_2010SP1)
+                if (e.SerializedRemoteException != null && PowerShellHelper.IsInstanceOfType(e.SerializedRemoteException, "System.Management.Automation.ParameterBindingException") && ExchangeVersion == ADM_EXCHANGE_VERSION.ADM_EXCHANGE_2010)
                 {
                     throw new NotSupportedException(AdsiStrings.ErrorMoveMailboxIsSupportedForExchange2010SP1);
                 }
@@ -330,7 +330,7 @@ namespace Daldalio.Adaxes.Adsi.Exchange.PowerShellApi
 
             operation.Result = new AdmMoveExchangeMailboxRequestInfo(moveAllowed, canceled);
 
-            operation.Result.Status = psResult.Status;
+            operation.Result.Status = (ADM_MOVEMAILBOXREQUESTSTATUS_ENUM)psResult.Status;
             FillCommonRequestInfo(psResult, operation.Result);
             operation.Result.TargetVersion = psResult.TargetVersion;
             operation.Result.TargetDatabase = psResult.TargetDatabase;
@@ -510,7 +510,7 @@ namespace Daldalio.Adaxes.Adsi.Exchange.PowerShellApi
                     case RequestStatus.CompletionInProgress:
                     case RequestStatus.Suspended:
                         {
-                            status = ADM_EXPORTMAILBOXSTATUS_ENUM.ADM_EXPORTMAILBOXSTATUS_INPROGRESS;
+                            status = ADM_EXPORTMAILBOXSTATUS_ENUM.ADM_EXPORTMAILBOXSTATUS_INPROCESS;
                             inProgress = true;
                             completed = false;
                             break;
@@ -518,7 +518,7 @@ namespace Daldalio.Adaxes.Adsi.Exchange.PowerShellApi
                     case RequestStatus.Completed:
                     case RequestStatus.CompletedWithWarning:
                         {
-                            status = ADM_EXPORTMAILBOXSTATUS_ENUM.ADM_EXPORTMAILBOXSTATUS_COMPLETED;
+                            status = ADM_EXPORTMAILBOXSTATUS_ENUM.ADM_EXPORTMAILBOXSTATUS_SUCCEEDED;
                             inProgress = false;
                             completed = true;
                             break;
@@ -637,7 +637,7 @@ namespace Daldalio.Adaxes.Adsi.Exchange.PowerShellApi
                 MailboxAutoReplyConfigurationPropertySet psrResult = cmd.ResultPropertySet;
 
                 AdmExchangeMailboxAutoReplyConfiguration result = new AdmExchangeMailboxAutoReplyConfiguration();
-                result.AutoReplyState = psrResult.AutoReplyState;
+                result.AutoReplyState = (ADM_EXCHANGE_OOFSTATETYPE_ENUM)psrResult.AutoReplyState;
                 if (psrResult.StartTime != null)
                 {
                     result.StartTime = psrResult.StartTime.Value;
@@ -647,7 +647,7 @@ namespace Daldalio.Adaxes.Adsi.Exchange.PowerShellApi
                     result.EndTime = psrResult.EndTime.Value;
                 }
                 result.InternalMessage = psrResult.InternalMessage;
-                result.ExternalAudience = psrResult.ExternalAudience;
+                result.ExternalAudience = (ADM_EXCHANGE_EXTERNALAUDIENCETYPE_ENUM)psrResult.ExternalAudience;
                 result.ExternalMessage = psrResult.ExternalMessage;
                 result.AutoDeclineNewRequests = psrResult.AutoDeclineFutureRequestsWhenOOF;
 
@@ -696,8 +696,8 @@ namespace Daldalio.Adaxes.Adsi.Exchange.PowerShellApi
                 // is empty, no reference is set.
                 if (!string.IsNullOrEmpty(psrResultItem.DevicePolicyApplied))
                 {
-                    IAdmObjectReference admRef = new AdmExchangeConfigurationObjectReference(
-                        ExchangeConfigurationObjectReferenceType.ExchangeMobileDeviceMobileDevicePolicy
+                    var admRef = new AdmExchangeConfigurationObjectReference(
+                        ExchangeConfigurationObjectReferenceType.BelriLorMailboxPolicy
                     );
 
                     admRef.UnknownObjectId = psrResultItem.DevicePolicyApplied;
@@ -1152,7 +1152,7 @@ namespace Daldalio.Adaxes.Adsi.Exchange.PowerShellApi
             int cancelDayWindow = 1825;
             if (operation.EndTime != null)
             {
-                int queryWindowInDays = Actions.CancelMeetingsAction.CalculateQueryWindowInDays(cmd.QueryStartTime, operation.EndTime.Value);
+                int queryWindowInDays = CommandPipeline.Actions.CancelMeetingsAction.CalculateQueryWindowInDays(cmd.QueryStartTime, operation.EndTime.Value);
                 // A range shorter than one window is covered by a single call, and no background
                 // task is created.
                 if (queryWindowInDays < cancelDayWindow)
@@ -1255,7 +1255,7 @@ namespace Daldalio.Adaxes.Adsi.Exchange.PowerShellApi
         protected sealed override bool TryExecuteOperation(ConvertMailboxExchangeOperation operation)
         {
             // Conversion is refused below 2010 SP1, and the error message names 2010.
-            if (ExchangeVersion < ADM_EXCHANGE_VERSION.ADM_EXCHVER_2010SP1)
+            if (ExchangeVersion < ADM_EXCHANGE_VERSION.ADM_EXCHANGE_2010)
             {
                 string errorTemplate = AdsiStrings.ErrorExchangeOperationNotSupportedTemplate;
                 throw new PowerlessExchangeApiException(String.Format(CultureInfo.CurrentCulture, errorTemplate, "2010"));

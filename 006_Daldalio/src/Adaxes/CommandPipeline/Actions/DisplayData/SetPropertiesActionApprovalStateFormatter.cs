@@ -35,7 +35,7 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions.DisplayData
                 return false;
             }
 
-            if (state == ADM_APPROVALSTATE_ENUM.ADM_APPROVALSTATE_UNDEFINED)
+            if (state == ADM_APPROVALSTATE_ENUM.ADM_APPROVALSTATE_PENDING)
             {
                 return false;
             }
@@ -78,7 +78,7 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions.DisplayData
             // not-available text is shown instead.
             try
             {
-                operationToApproveDescription = ((IApprovalRequestInternal)request).BuildDescriptionOfOperationToApprove(enclose: false);
+                operationToApproveDescription = ((IApprovalRequestInternal)request).BuildDescriptionOfOperationToApprove(false);
             }
             catch (Exception)
             {
@@ -114,7 +114,7 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions.DisplayData
 
         private static bool TryGetApprovalState(SetPropertiesAction action, out ADM_APPROVALSTATE_ENUM result)
         {
-            result = ADM_APPROVALSTATE_ENUM.ADM_APPROVALSTATE_UNDEFINED;
+            result = ADM_APPROVALSTATE_ENUM.ADM_APPROVALSTATE_PENDING;
 
             if (!action.AdmPropertyList.ContainsEntry("adm-ApprovalState"))
             {

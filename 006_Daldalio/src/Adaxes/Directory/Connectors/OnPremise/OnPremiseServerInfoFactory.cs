@@ -51,7 +51,7 @@ internal static class OnPremiseServerInfoFactory
 
     public static NtdsServerInfo? GetServerInfo(string identifier)
     {
-        ArgumentNullException.ThrowIfNull(identifier);
+        ExceptionHelper.ThrowIfNull(identifier, nameof(identifier));
 
         ThrowIfNotInitialized();
 

@@ -45,7 +45,7 @@ namespace Daldalio.Adaxes.Directory.Connectors.OnPremise.Search
                 // because the value cannot be computed without them.
                 context.AddAttributesToLoad(
                     ObjectGuidBackendHandler.PropertiesRequiredForCalculate,
-                    loadExceptionOnError: true
+                    true
                 );
             }
             /// <inheritdoc/>
@@ -134,7 +134,7 @@ namespace Daldalio.Adaxes.Directory.Connectors.OnPremise.Search
             }
 
             /// <inheritdoc/>
-            public override DirectoryType DirectoryType { get { return DirectoryType.Backend; } }
+            public override DirectoryType DirectoryType { get { return DirectoryType.None; } }
         }
     }
 }
