@@ -33,6 +33,19 @@ namespace Daldalio.Adaxes.Reports.Document
 		private const double descriptionColumnWidthWeight = 2.0d;
 		public const int ReportTableHeaderFontSize = 8;
 
+		/// <summary>
+		/// MigraDocCore makes image sources through the implementation registered here: the ImageSharp
+		/// one of PdfSharpCore, the package that renders the documents.
+		/// </summary>
+		static AdmReportDocumentMigraDoc()
+		{
+			if (MigraDoc.MigraDoc.DocumentObjectModel.Shapes.ImageSource.ImageSourceImpl == null)
+			{
+				MigraDoc.MigraDoc.DocumentObjectModel.Shapes.ImageSource.ImageSourceImpl =
+					new PdfSharpCore.Utils.ImageSharpImageSource<SixLabors.ImageSharp.PixelFormats.Rgba32>();
+			}
+		}
+
 		private MigraDoc.Style styleTitle;
 		private MigraDoc.Style styleLightGrey;
 		private MigraDoc.Style styleLightGreySmall;
@@ -1291,10 +1304,10 @@ namespace Daldalio.Adaxes.Reports.Document
 			{
 				byte[] imageBytes = Convert.FromBase64String(imageFileName.Substring(base64Prefix.Length));
 				return MigraDoc.MigraDoc.DocumentObjectModel.Shapes.ImageSource.FromBinary(
-					Guid.NewGuid().ToString("N"), () => imageBytes, null);
+					Guid.NewGuid().ToString("N"), () => imageBytes, 100);
 			}
 
-			return MigraDoc.MigraDoc.DocumentObjectModel.Shapes.ImageSource.FromFile(imageFileName, null);
+			return MigraDoc.MigraDoc.DocumentObjectModel.Shapes.ImageSource.FromFile(imageFileName, 100);
 		}
 	}
 }
