@@ -1,0 +1,60 @@
+using System.Linq;
+using Daldalio.Adaxes.Adsi.Exchange;
+using Daldalio.Adaxes.Utils;
+using Xunit;
+
+namespace Security.Tests.Server
+{
+    /// <summary>
+    /// Issues 8-11: jobs of the service core (006) that need no directory.
+    /// </summary>
+    public class ServerCoreTests
+    {
+        // Issue 8: Exchange reports mailbox quotas as "2 GB (2,147,483,648 bytes)" or "50GB".
+        [Fact]
+        public void ByteQuantifiedSize_ReadsExchangeQuotaStrings()
+        {
+            Assert.True(ByteQuantifiedSize.TryParse("2 GB (2,147,483,648 bytes)", out var withBytes));
+            Assert.Equal(2147483648UL, withBytes.ToBytes());
+
+            Assert.True(ByteQuantifiedSize.TryParse("50MB", out var scalar));
+            Assert.Equal(50UL << 20, scalar.ToBytes());
+
+            Assert.False(ByteQuantifiedSize.TryParse("Unlimited", out _));
+        }
+
+        // Issue 10: home directories are given as UNC paths; the share root and bad forms matter.
+        [Fact]
+        public void UncPath_SplitsServerShareAndPath_AndRejectsEmptyParts()
+        {
+            Assert.True(UncPath.TryParse(@"\\fs01\home$\users\jdoe\", out var path));
+            Assert.Equal("fs01", path!.ServerName);
+            Assert.Equal("home$", path.ShareName);
+            Assert.Equal(@"users\jdoe", path.Path);
+
+            Assert.True(UncPath.TryParse(@"\\fs01\home$", out var root));
+            Assert.True(root!.IsRoot);
+
+            Assert.False(UncPath.TryParse(@"\\fs01", out _));
+            Assert.False(UncPath.TryParse(@"\\\home$", out _));
+            Assert.False(UncPath.TryParse(@"C:\home", out _));
+        }
+
+        // Issue 11: generated passwords take a character from every set once the length allows it.
+        [Fact]
+        public void PasswordGenerator_UsesEverySetWithinTheLengthRange()
+        {
+            for (int i = 0; i < 50; i++)
+            {
+                string password = PasswordGenerator.Generate(8, 12, "ABC", "abc", "!#", "123", null);
+
+                Assert.InRange(password.Length, 8, 12);
+                Assert.Contains(password, c => "ABC".Contains(c));
+                Assert.Contains(password, c => "abc".Contains(c));
+                Assert.Contains(password, c => "!#".Contains(c));
+                Assert.Contains(password, c => "123".Contains(c));
+                Assert.All(password, c => Assert.Contains(c, "ABCabc!#123"));
+            }
+        }
+    }
+}
