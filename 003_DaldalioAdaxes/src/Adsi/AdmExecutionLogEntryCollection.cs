@@ -25,6 +25,27 @@ namespace Daldalio.Adaxes.Adsi
         /// </summary>
         public IAdmExecutionLogEntry FirstErrorEntry => entries.Find(entry => entry.Type == MessageType.Error);
 
+        public bool HasSuspendedOperations => HasSubentriesOfType(MessageType.ApprovalRequired, true);
+
+        public int GetEntryCount(MessageType type)
+        {
+            int count = 0;
+            foreach (IAdmExecutionLogEntry entry in entries)
+            {
+                if (entry.Type == type)
+                {
+                    count++;
+                }
+
+                if (entry.SubEntries != null)
+                {
+                    count += entry.SubEntries.GetEntryCount(type);
+                }
+            }
+
+            return count;
+        }
+
         public void Add(IAdmExecutionLogEntry entry)
         {
             if (entry == null)

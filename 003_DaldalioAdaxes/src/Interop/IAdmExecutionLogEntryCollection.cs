@@ -23,6 +23,16 @@ namespace Daldalio.Adaxes.Interop
         /// </summary>
         IAdmExecutionLogEntry FirstErrorEntry { get; }
 
+        /// <summary>
+        /// The number of entries of the given type, sub-entries at any depth included.
+        /// </summary>
+        int GetEntryCount([In] MessageType type);
+
+        /// <summary>
+        /// Whether an entry at any depth is a suspended operation (one that waits for approval).
+        /// </summary>
+        bool HasSuspendedOperations { get; }
+
         void Add([In] IAdmExecutionLogEntry entry);
 
         void Clear();

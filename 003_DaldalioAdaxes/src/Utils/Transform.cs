@@ -375,7 +375,7 @@ namespace Daldalio.Adaxes.Utils
 		/// <summary>
 		/// Extracts the domain name from the trailing DC components of a DN.
 		/// </summary>
-		public static string ExtractDomainNameFromDN(DN dn)
+		public static string ExtractDomainNameFromDN(this DN dn)
 		{
 			if (dn == null)
 			{

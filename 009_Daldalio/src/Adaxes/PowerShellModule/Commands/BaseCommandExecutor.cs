@@ -290,7 +290,7 @@ namespace Daldalio.Adaxes.PowerShellModule.Commands
                 adaxesService = Command.AdaxesService;
             }
             else if (this.AdaxesProviderCurrentPath != null
-                && this.AdaxesProviderCurrentPath.Root == AdaxesRoot.Service)
+                && this.AdaxesProviderCurrentPath.Root == ProviderRoot.Adaxes)
             {
                 adaxesService = this.AdaxesProviderCurrentPath.AdaxesService;
             }

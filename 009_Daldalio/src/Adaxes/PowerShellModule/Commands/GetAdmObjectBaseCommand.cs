@@ -2,6 +2,7 @@ using System;
 using System.Management.Automation;
 using Daldalio.Adaxes.PowerShellModule;
 using Daldalio.Adaxes.PowerShellModule.Directory;
+using Daldalio.Adaxes.PowerShellModule.Directory.TypeDescriptors;
 
 namespace Daldalio.Adaxes.PowerShellModule.Commands
 {
@@ -269,6 +270,10 @@ namespace Daldalio.Adaxes.PowerShellModule.Commands
                 Command.WriteObject(adObject, false);
 			}
 		}
+
+        public override void BeginProcessing()
+        {
+        }
 
         public override void EndProcessing()
         {

@@ -7,6 +7,7 @@ using Daldalio.Adaxes.Interop.Adsi.Cache;
 using Daldalio.Adaxes.PowerShellModule.Directory.IdentityResolvers;
 using Daldalio.Adaxes.PowerShellModule.Directory;
 using Daldalio.Adaxes.PowerShellModule.Directory.TypeDescriptors;
+using Daldalio.Adaxes.PowerShellModule.Core;
 using Daldalio.Adaxes.PowerShellModule.Utils;
 
 namespace Daldalio.Adaxes.PowerShellModule.Commands

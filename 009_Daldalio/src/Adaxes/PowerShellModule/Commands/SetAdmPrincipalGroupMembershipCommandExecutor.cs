@@ -8,6 +8,7 @@ using Daldalio.Adaxes.Ldap;
 using Daldalio.Adaxes.PowerShellModule.Directory;
 using Daldalio.Adaxes.PowerShellModule.Directory.IdentityResolvers;
 using Daldalio.Adaxes.PowerShellModule.Directory.TypeDescriptors;
+using Daldalio.Adaxes.PowerShellModule.Core;
 using Daldalio.Adaxes.PowerShellModule.Utils;
 using Daldalio.Adaxes.Utils;
 using DN = Daldalio.Adaxes.Ldap.DN;
@@ -26,7 +27,7 @@ namespace Daldalio.Adaxes.PowerShellModule.Commands
 			{
 				switch (operation)
 				{
-					case ChangeGroupMembershipOperation.AddMember:
+					case ChangeGroupMembershipOperation.Add:
 						operationControlCode = ADS_PROPERTY_OPERATION_ENUM.ADS_PROPERTY_APPEND;
 						sidUnavailableErrorMessage = Resources.Strings.ErrorAddObjectToGroupNoSidTemplate;
 						shouldProcessCaption = Resources.Strings.AddMemberShouldProcessCaption;

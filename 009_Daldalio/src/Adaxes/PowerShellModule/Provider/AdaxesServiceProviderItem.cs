@@ -131,7 +131,7 @@ namespace Daldalio.Adaxes.PowerShellModule.Provider
           ADRootDse rootDse = null;
           // The root DSE is read only for available domains and only when properties were
           // requested, so a plain listing opens no extra connections.
-          if (rawManagedDomain.Status == ADM_MANAGEDDOMAINSTATUS_ENUM.ADM_MDS_AVAILABLE
+          if (rawManagedDomain.Status == ADM_MANAGEDDOMAINSTATUS_ENUM.ADM_MANAGEDDOMAINSTATUS_OPERATING
               && parameters != null && parameters.Properties != null && parameters.Properties.Length != 0)
             rootDse = CreateConnection(rawManagedDomain.Name).FetchRootDse(parameters.Properties);
           Directory.ADManagedDomain managedDomain = new Directory.ADManagedDomain(rawManagedDomain, rootDse);
@@ -172,17 +172,17 @@ namespace Daldalio.Adaxes.PowerShellModule.Provider
     {
       switch (status)
       {
-        case ADM_SERVICE_STATUS_ENUM.ADM_SS_UNAVAILABLE:
+        case ADM_SERVICE_STATUS_ENUM.ADM_SERVICE_STATUS_UNAVAILABLE:
           return AdaxesServiceStatus.Unavailable;
-        case ADM_SERVICE_STATUS_ENUM.ADM_SS_INITIALIZING:
+        case ADM_SERVICE_STATUS_ENUM.ADM_SERVICE_STATUS_INITIALIZING:
           return AdaxesServiceStatus.Initializing;
-        case ADM_SERVICE_STATUS_ENUM.ADM_SS_AVAILABLE:
+        case ADM_SERVICE_STATUS_ENUM.ADM_SERVICE_STATUS_AVAILABLE:
           return AdaxesServiceStatus.Available;
-        case ADM_SERVICE_STATUS_ENUM.ADM_SS_SHUTTINGDOWN:
+        case ADM_SERVICE_STATUS_ENUM.ADM_SERVICE_STATUS_SHUTINGDOWN:
           return AdaxesServiceStatus.ShuttingDown;
-        case ADM_SERVICE_STATUS_ENUM.ADM_SS_REPLICATING:
+        case ADM_SERVICE_STATUS_ENUM.ADM_SERVICE_STATUS_REPLICATING:
           return AdaxesServiceStatus.Replicating;
-        case ADM_SERVICE_STATUS_ENUM.ADM_SS_WAITINGAUTHORIZATION:
+        case ADM_SERVICE_STATUS_ENUM.ADM_SERVICE_STATUS_WAITINGAUTH:
           return AdaxesServiceStatus.WaitingAuthorization;
       }
       throw new ArgumentOutOfRangeException("status");

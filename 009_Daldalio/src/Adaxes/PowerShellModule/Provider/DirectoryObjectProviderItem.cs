@@ -130,8 +130,8 @@ namespace Daldalio.Adaxes.PowerShellModule.Provider
 				// Without recurse the server's delete procedure is used, so a container with
 				// children fails and the error is reported rather than thrown.
 				ADM_DELETEOBJECTFLAGS_ENUM flag = recurse
-				                                  	? ADM_DELETEOBJECTFLAGS_ENUM.ADM_RECURSIVE
-				                                  	: ADM_DELETEOBJECTFLAGS_ENUM.ADM_USEDELETE_PROCEDURE;
+				                                  	? ADM_DELETEOBJECTFLAGS_ENUM.ADM_DELETEOBJECTFLAGS_SUBTREE
+				                                  	: ADM_DELETEOBJECTFLAGS_ENUM.ADM_DELETEOBJECTFLAGS_LEAF;
 				try
 				{
 					ads.DeleteObject(flag);

@@ -79,7 +79,7 @@ namespace Daldalio.Adaxes.PowerShellModule.Utils
 
             // Exactly one entry of type failure counts as empty; one entry of any other type is
             // printed.
-            if (info.ExecutionLog[0].Type == MessageType.admMessageFailure)
+            if (info.ExecutionLog[0].Type == MessageType.Error)
             {
                 return true;
             }
@@ -131,10 +131,10 @@ namespace Daldalio.Adaxes.PowerShellModule.Utils
             {
                 // A successful operation is titled Warning if the log has any failure entry or any
                 // warning entry.
-                int warningsCount = info.ExecutionLog.GetEntryCount(MessageType.admMessageFailure);
+                int warningsCount = info.ExecutionLog.GetEntryCount(MessageType.Error);
                 if (warningsCount == 0)
                 {
-                    warningsCount = info.ExecutionLog.GetEntryCount(MessageType.admMessageWarning);
+                    warningsCount = info.ExecutionLog.GetEntryCount(MessageType.Warning);
                 }
 
                 if (warningsCount != 0)
@@ -159,19 +159,19 @@ namespace Daldalio.Adaxes.PowerShellModule.Utils
         {
             switch (entry.Type)
             {
-                case (MessageType.admMessageFailure):
+                case (MessageType.Error):
                     return Strings.TitleError;
 
-                case (MessageType.admMessageWarning):
+                case (MessageType.Warning):
                     return Strings.TitleWarning;
 
-                case (MessageType.admMessageInformation):
+                case (MessageType.Information):
                     return Strings.TitleInformation;
 
-                case (MessageType.admMessageTriggeredOperation):
+                case (MessageType.TriggeredOperation):
                     return Strings.TitleTriggeredOperation;
 
-                case (MessageType.admMessageSuspended):
+                case (MessageType.ApprovalRequired):
                     return Strings.TitleSuspended;
 
                 default:

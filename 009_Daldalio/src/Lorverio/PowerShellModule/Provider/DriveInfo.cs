@@ -130,7 +130,7 @@ namespace Daldalio.Adaxes.PowerShellModule.Provider
                 }
 
                 return translator.Translate(canonicalName,
-                    ObjectNameType.CanonicalName, ObjectNameType.Dn);
+                    ObjectNameType.Canonical, ObjectNameType.Rfc1779);
             }
             catch (Exception)
             {

@@ -111,7 +111,7 @@ namespace Daldalio.Adaxes.PowerShellModule.Provider
             // A managed domain that is not available is shown from its service record alone,
             // without contacting the server.
             if (domainInfo != null && domainInfo.Status !=
-                ADM_MANAGEDDOMAINSTATUS_ENUM.ADM_MANAGEDDOMAINSTATUS_Available)
+                ADM_MANAGEDDOMAINSTATUS_ENUM.ADM_MANAGEDDOMAINSTATUS_OPERATING)
             {
                 ADManagedDomain managedDomain = new ADManagedDomain(domainInfo);
                 return new ServerRootProviderItem(path.Server, managedDomain, adaxesService, provider, credential);
