@@ -291,14 +291,23 @@ namespace Daldalio.Adaxes.PowerShellModule.Directory
 				bool includeIndirectMembers, ICollection<string> propertiesToFetch)
 			{
 				string attribute = includeIndirectMembers ? "memberOf" + InChainMatchingRule : "memberOf";
-				return Search(FilterBuilder.Create(attribute, groupPath), propertiesToFetch);
+				return Search(FilterBuilder.Create(attribute, GetDistinguishedName(groupPath)), propertiesToFetch);
 			}
 
 			public override IEnumerable<AdmSearchResult> GetParentGroups(string principalPath,
 				bool includeIndirectParentGroups, ICollection<string> propertiesToFetch)
 			{
 				string attribute = includeIndirectParentGroups ? "member" + InChainMatchingRule : "member";
-				return Search(FilterBuilder.Create(attribute, principalPath), propertiesToFetch);
+				return Search(FilterBuilder.Create(attribute, GetDistinguishedName(principalPath)), propertiesToFetch);
+			}
+
+			/// <summary>
+			/// The path may be a GUID or SID form, so the DN the filter needs is read from the object.
+			/// </summary>
+			private string GetDistinguishedName(string objectPath)
+			{
+				using (AdsObjectAdapter adsObject = Connection.OpenObject(objectPath))
+				{ return (string)adsObject.Get("distinguishedName"); }
 			}
 
 			private IEnumerable<AdmSearchResult> Search(string filter, ICollection<string> propertiesToFetch)
