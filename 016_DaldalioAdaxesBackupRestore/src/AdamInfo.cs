@@ -7,7 +7,6 @@ namespace Daldalio.Adaxes.BackupRestore
 	using Daldalio.Adaxes.Interop.Adsi;
 	using Daldalio.Adaxes.Interop.Adsi.PersistentObjects;
 	using Daldalio.Adaxes.Utils.Adam;
-	using Daldalio.Adaxes.WinForms.Common.AdsiSupport;
 
 	#region AdamInfo
 

@@ -66,7 +66,7 @@ namespace Daldalio.Adaxes.BackupRestore
 				}
 				catch (Exception exception)
 				{
-					Logger.Log(Messages.OperationFailed, new LogMessageOptions
+					Logger.Log(LogMessagesBackupRestore.UnhandledException, new LogMessageOptions
 					{
 						Exception = exception
 					});
@@ -80,7 +80,7 @@ namespace Daldalio.Adaxes.BackupRestore
 				}
 				catch (BackupRestoreException exception)
 				{
-					Logger.Log(Messages.OperationFailed, new LogMessageOptions
+					Logger.Log(LogMessagesBackupRestore.UnhandledException, new LogMessageOptions
 					{
 						Exception = exception
 					});
@@ -100,7 +100,7 @@ namespace Daldalio.Adaxes.BackupRestore
 					}
 					catch (Exception exception)
 					{
-						Logger.Log(Messages.OperationFailed, new LogMessageOptions
+						Logger.Log(LogMessagesBackupRestore.UnhandledException, new LogMessageOptions
 						{
 							Exception = exception
 						});
@@ -112,7 +112,7 @@ namespace Daldalio.Adaxes.BackupRestore
 					}
 					catch (BackupRestoreException exception)
 					{
-						Logger.Log(Messages.OperationFailed, new LogMessageOptions
+						Logger.Log(LogMessagesBackupRestore.UnhandledException, new LogMessageOptions
 						{
 							Exception = exception
 						});
@@ -146,7 +146,7 @@ namespace Daldalio.Adaxes.BackupRestore
 			}
 			catch (BackupRestoreException exception)
 			{
-				Logger.Log(Messages.OperationFailed, new LogMessageOptions
+				Logger.Log(LogMessagesBackupRestore.UnhandledException, new LogMessageOptions
 				{
 					Exception = exception
 				});
@@ -154,7 +154,7 @@ namespace Daldalio.Adaxes.BackupRestore
 			}
 			catch (Exception exception)
 			{
-				Logger.Log(Messages.OperationFailed, new LogMessageOptions
+				Logger.Log(LogMessagesBackupRestore.UnhandledException, new LogMessageOptions
 				{
 					Exception = exception
 				});

@@ -74,7 +74,7 @@ namespace Daldalio.Adaxes.BackupRestore
 			}
 			catch (BackupRestoreException exception)
 			{
-				Logger.Log(Messages.OperationFailed, new LogMessageOptions
+				Logger.Log(LogMessagesBackupRestore.UnhandledException, new LogMessageOptions
 				{
 					Exception = exception
 				});
@@ -82,7 +82,7 @@ namespace Daldalio.Adaxes.BackupRestore
 			}
 			catch (Exception exception)
 			{
-				Logger.Log(Messages.OperationFailed, new LogMessageOptions
+				Logger.Log(LogMessagesBackupRestore.UnhandledException, new LogMessageOptions
 				{
 					Exception = exception
 				});
@@ -109,7 +109,7 @@ namespace Daldalio.Adaxes.BackupRestore
 			}
 			catch (System.IO.IOException exception)
 			{
-				Logger.Log(Messages.FailedToDeleteTmpDir, context.TmpDirectory, new LogMessageOptions
+				Logger.Log(LogMessagesBackupRestore.ErrorDeleteDir, context.TmpDirectory, new LogMessageOptions
 				{
 					Exception = exception
 				});

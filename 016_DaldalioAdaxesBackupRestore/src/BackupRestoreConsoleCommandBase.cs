@@ -325,7 +325,7 @@ namespace Daldalio.Adaxes.BackupRestore
 			try
 			{
 				string directory = Path.GetDirectoryName(path);
-				if (!string.IsNullOrEmpty(directory) && !Directory.Exists(directory))
+				if (!string.IsNullOrEmpty(directory) && !System.IO.Directory.Exists(directory))
 				{
 					throw new BackupRestoreException(ExceptionHelper.FormatMessage(Strings.ErrorDirectoryNotExistTemplate, directory));
 				}

@@ -16,7 +16,7 @@ namespace Daldalio.Adaxes.BackupRestore
 		{
 			try
 			{
-				Directory.CreateDirectory(directory);
+				System.IO.Directory.CreateDirectory(directory);
 			}
 			catch (IOException ex)
 			{

@@ -40,29 +40,29 @@ namespace Daldalio.Adaxes.BackupRestore
 		/// </summary>
 		public static void Initialize()
 		{
-			Logger.RegisterMessages(
+			Logger.RegisterMessages(new[] {
 				new LogMessageDef(UnhandledException, "Unhandled exception occurred.", MessageType.Error),
-				new LogMessageDef(Message, "{0}", MessageType.Message),
-				new LogMessageDef(StoppingService, Strings.StoppingServiceTemplate, MessageType.Message),
-				new LogMessageDef(ServiceStopped, Strings.ServiceStoppedTemplate, MessageType.Message),
-				new LogMessageDef(StartingService, Strings.StartingServiceTemplate, MessageType.Message),
-				new LogMessageDef(ServiceStarted, Strings.ServiceStartedTemplate, MessageType.Message),
-				new LogMessageDef(RunningExternalTool, Strings.RunningExternalToolTemplate, MessageType.Message),
-				new LogMessageDef(ServiceConfigFileBackedUp, Strings.ServiceConfigFileBackedUp, MessageType.Message),
-				new LogMessageDef(LogDBFileBackedUp, Strings.LogDBFileBackedUp, MessageType.Message),
-				new LogMessageDef(FileWasAdded, Strings.FileWasAddedTemplate, MessageType.Message),
-				new LogMessageDef(ServiceConfigFileRestored, Strings.ServiceConfigFileRestored, MessageType.Message),
-				new LogMessageDef(LogDBFileRestored, Strings.LogDBFileRestored, MessageType.Message),
-				new LogMessageDef(FileWasRestored, Strings.FileWasRestoredTemplate, MessageType.Message),
-				new LogMessageDef(ApprovalRequestContainerPropertiesRestored, Strings.ApprovalRequestContainerPropertiesRestored, MessageType.Message),
+				new LogMessageDef(Message, "{0}", MessageType.Information),
+				new LogMessageDef(StoppingService, Strings.StoppingServiceTemplate, MessageType.Information),
+				new LogMessageDef(ServiceStopped, Strings.ServiceStoppedTemplate, MessageType.Information),
+				new LogMessageDef(StartingService, Strings.StartingServiceTemplate, MessageType.Information),
+				new LogMessageDef(ServiceStarted, Strings.ServiceStartedTemplate, MessageType.Information),
+				new LogMessageDef(RunningExternalTool, Strings.RunningExternalToolTemplate, MessageType.Information),
+				new LogMessageDef(ServiceConfigFileBackedUp, Strings.ServiceConfigFileBackedUp, MessageType.Information),
+				new LogMessageDef(LogDBFileBackedUp, Strings.LogDBFileBackedUp, MessageType.Information),
+				new LogMessageDef(FileWasAdded, Strings.FileWasAddedTemplate, MessageType.Information),
+				new LogMessageDef(ServiceConfigFileRestored, Strings.ServiceConfigFileRestored, MessageType.Information),
+				new LogMessageDef(LogDBFileRestored, Strings.LogDBFileRestored, MessageType.Information),
+				new LogMessageDef(FileWasRestored, Strings.FileWasRestoredTemplate, MessageType.Information),
+				new LogMessageDef(ApprovalRequestContainerPropertiesRestored, Strings.ApprovalRequestContainerPropertiesRestored, MessageType.Information),
 				new LogMessageDef(ApprovalRequestsWillNotBeRestored, Strings.ApprovalRequestsWillNotBeRestored, MessageType.Warning),
 				new LogMessageDef(ErrorFailedToRestoreData, Strings.ErrorFailedToRestoreDataTemplate, MessageType.Warning),
 				new LogMessageDef(ErrorCorrectConfigObjectsGuids, Strings.ErrorCorrectConfigObjectsGuidsTemplate, MessageType.Error),
 				new LogMessageDef(ErrorCorrectConfigObjectGuidsObj, Strings.ErrorCorrectConfigObjectGuidsObjTemplate, MessageType.Error),
-				new LogMessageDef(RollingBackRestore, Strings.RollingBackRestore, MessageType.Message),
-				new LogMessageDef(RestoreRolledBack, Strings.RestoreRolledBack, MessageType.Message),
+				new LogMessageDef(RollingBackRestore, Strings.RollingBackRestore, MessageType.Information),
+				new LogMessageDef(RestoreRolledBack, Strings.RestoreRolledBack, MessageType.Information),
 				new LogMessageDef(ErrorDeleteDirectoryObject,  Strings.ErrorDeleteDirectoryObjectTemplate, MessageType.Error),
-				new LogMessageDef(ErrorDeleteDir, Strings.ErrorDeleteDirTemplate, MessageType.Error));
+				new LogMessageDef(ErrorDeleteDir, Strings.ErrorDeleteDirTemplate, MessageType.Error) });
 		}
 	}
 }

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using Daldalio.Adaxes.BackupRestore.Processors;
-using Daldalio.Adaxes.BackupRestore.Archivers;
 using Daldalio.Adaxes.Utils;
 using Daldalio.Adaxes.Utils.CommandLine;
 using System.IO;

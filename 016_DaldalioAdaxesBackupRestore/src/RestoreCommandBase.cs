@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using Daldalio.Adaxes.BackupRestore.Processors;
-using Daldalio.Adaxes.BackupRestore.Archivers;
 using Daldalio.Adaxes.Utils;
 using Daldalio.Adaxes.Utils.CommandLine;
 using Daldalio.Adaxes.Adsi;
@@ -57,7 +56,7 @@ namespace Daldalio.Adaxes.BackupRestore
             catch (BackupRestoreException ex)
             {
                Logger.Log(
-                  LogMessages.RestoreOfConfigurationFailed,
+                  LogMessagesBackupRestore.UnhandledException,
                   new LogMessageOptions() { Exception = ex });
                // When the stop fails, nothing is restored and the service is not restarted.
                throw;
@@ -77,7 +76,7 @@ namespace Daldalio.Adaxes.BackupRestore
                catch (BackupRestoreException ex)
                {
                   Logger.Log(
-                     LogMessages.RestoreOfConfigurationFailed,
+                     LogMessagesBackupRestore.UnhandledException,
                      new LogMessageOptions() { Exception = ex });
                   // An exception thrown here replaces any restore exception that is already
                   // propagating.
@@ -110,14 +109,14 @@ namespace Daldalio.Adaxes.BackupRestore
             catch (BackupRestoreException be)
             {
                Logger.Log(
-                  LogMessages.RestoreOfConfigurationFailed,
+                  LogMessagesBackupRestore.UnhandledException,
                   new LogMessageOptions() { Exception = be });
                ex = be;
             }
             catch (Exception e)
             {
                Logger.Log(
-                  LogMessages.RestoreOfConfigurationFailed,
+                  LogMessagesBackupRestore.UnhandledException,
                   new LogMessageOptions() { Exception = e });
                // Foreign exceptions are wrapped so that callers only ever see
                // BackupRestoreException; the original stack trace is not kept.
@@ -138,7 +137,7 @@ namespace Daldalio.Adaxes.BackupRestore
 
       private void RollbackRestore(BackupRestoreContext context, int processorIndex)
       {
-         Logger.Log(LogMessages.RollingBackRestore);
+         Logger.Log(LogMessagesBackupRestore.RollingBackRestore);
 
          // Example: with 4 processors and a failure at index 1, indexes 1, 2 and 3 are rolled
          // back, including the processor that failed.
@@ -147,7 +146,7 @@ namespace Daldalio.Adaxes.BackupRestore
             Processors[i].RollBackRestore(context);
          }
 
-         Logger.Log(LogMessages.RestoreRolledBack);
+         Logger.Log(LogMessagesBackupRestore.RestoreRolledBack);
       }
 
       private static ICollection<CommandLineOption> AddPossibleRestoreOptions(ICollection<CommandLineOption> options)

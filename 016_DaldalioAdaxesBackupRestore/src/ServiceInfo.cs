@@ -1,7 +1,6 @@
 using System;
 using Daldalio.Adaxes.Adsi;
 using Daldalio.Adaxes.Interop.Adsi.PersistentObjects;
-using Daldalio.Adaxes.Directory.Servers;
 using Daldalio.Adaxes.Directory.Schema;
 using Daldalio.Adaxes.Utils;
 using Daldalio.Adaxes.Directory;
@@ -20,7 +19,7 @@ using Daldalio.Adaxes.Utils.SystemLog;
 
 namespace Daldalio.Adaxes.BackupRestore
 {
-   public class ServiceInfo
+   public partial class ServiceInfo
    {
       public const string AdaxesServiceName = "Daldalio Adaxes Service";
       private const string ServiceFileName = "Daldalio.Adaxes.Service.dll";
@@ -37,21 +36,21 @@ namespace Daldalio.Adaxes.BackupRestore
          }
 
          // OnStart and OnFinish are called even when the service is already ready.
-         if (service.Status == Daldalio.Adaxes.Interop.Adsi.ADM_SERVICE_STATUS_ENUM.ADM_SS_INITIALIZING)
+         if (service.Status == Daldalio.Adaxes.Interop.Adsi.ADM_SERVICE_STATUS_ENUM.ADM_SERVICE_STATUS_INITIALIZING)
          {
             if (callBack != null)
             {
                callBack.OnMessage(Strings.WaitInitialization);
             }
          }
-         else if (service.Status == Daldalio.Adaxes.Interop.Adsi.ADM_SERVICE_STATUS_ENUM.ADM_SS_BACKUP_REPLICATION)
+         else if (service.Status == Daldalio.Adaxes.Interop.Adsi.ADM_SERVICE_STATUS_ENUM.ADM_SERVICE_STATUS_REPLICATING)
          {
             if (callBack != null)
             {
                callBack.OnMessage(Strings.WaitReplication);
             }
          }
-         else if (service.Status == Daldalio.Adaxes.Interop.Adsi.ADM_SERVICE_STATUS_ENUM.ADM_SS_WAIT_AUTHENTICATION)
+         else if (service.Status == Daldalio.Adaxes.Interop.Adsi.ADM_SERVICE_STATUS_ENUM.ADM_SERVICE_STATUS_WAITINGAUTH)
          {
             if (callBack != null)
             {
@@ -62,9 +61,9 @@ namespace Daldalio.Adaxes.BackupRestore
          {
             callBack.OnStart();
          }
-         while (service.Status == Daldalio.Adaxes.Interop.Adsi.ADM_SERVICE_STATUS_ENUM.ADM_SS_INITIALIZING ||
-            service.Status == Daldalio.Adaxes.Interop.Adsi.ADM_SERVICE_STATUS_ENUM.ADM_SS_BACKUP_REPLICATION ||
-            service.Status == Daldalio.Adaxes.Interop.Adsi.ADM_SERVICE_STATUS_ENUM.ADM_SS_WAIT_AUTHENTICATION)
+         while (service.Status == Daldalio.Adaxes.Interop.Adsi.ADM_SERVICE_STATUS_ENUM.ADM_SERVICE_STATUS_INITIALIZING ||
+            service.Status == Daldalio.Adaxes.Interop.Adsi.ADM_SERVICE_STATUS_ENUM.ADM_SERVICE_STATUS_REPLICATING ||
+            service.Status == Daldalio.Adaxes.Interop.Adsi.ADM_SERVICE_STATUS_ENUM.ADM_SERVICE_STATUS_WAITINGAUTH)
          {
             System.Threading.Thread.Sleep(new TimeSpan(0, 0, 1));
          }
@@ -84,7 +83,7 @@ namespace Daldalio.Adaxes.BackupRestore
          }
       }
 
-      public static Configuration OpenServiceConfiguration()
+      public static System.Configuration.Configuration OpenServiceConfiguration()
       {
          return ConfigurationManager.OpenExeConfiguration(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, ServiceFileName));
       }
@@ -111,7 +110,7 @@ namespace Daldalio.Adaxes.BackupRestore
 
          IServiceDirectorySchemaProvider schemaProvider = AdmServiceSchema.GetServiceSchemaProvider(this.service);
          this.backendSchema = schemaProvider.GetBackendSchema();
-         (this.backendSchema as IDirectorySchemaInternal).InitAfterDeserialization(this.service);
+         (this.backendSchema as IDirectorySchemaInternal).InitAfterDeserialization(this.service as IAdmServiceContext);
 
          // When stand-alone detection fails, IsStandAlong stays null, meaning unknown.
          try
@@ -177,7 +176,7 @@ namespace Daldalio.Adaxes.BackupRestore
             string cn = "cn=Sites" + "," + rootDse.ConfigurationNamingContext;
             using (LdapConnection connection = new LdapConnectionBuilder(identifier, credential).Build())
             {
-               IDirectoryObjectSet objectSet = new LdapSearchHelper(connection).FetchSubtree(cn, FilterBuilder.Create("objectCategory", "nTDSDSA"), true, "1.1");
+               SearchResultEntryCollection objectSet = new LdapSearchHelper(connection).FetchSubtree(cn, FilterBuilder.Create("objectCategory", "nTDSDSA"), true, "1.1");
                return objectSet.Count == 1;
             }
          }

@@ -19,7 +19,6 @@ using Daldalio.Adaxes.Interop;
 using Daldalio.Adaxes.Interop.Adsi;
 using Daldalio.Adaxes.Ldap;
 using Daldalio.Adaxes.Utils;
-using Daldalio.Adaxes.Utils.AccountTraits;
 using Daldalio.Adaxes.Utils.Adam;
 using Daldalio.Adaxes.Utils.Ldif;
 using Daldalio.Adaxes.Utils.SystemLog;
@@ -338,7 +337,7 @@ namespace Daldalio.Adaxes.BackupRestore.Processors
 					// Only Azure-type managed domains one level below the base get a content file,
 					// which is named after the domain's leaf RDN. RestoreAdditionalContent
 					// recovers the DN from that same name.
-					DirectoryType directoryType = DirectoryType.Azure;
+					DirectoryType directoryType = DirectoryType.AzureAD;
 					string filter = FilterBuilder.Create("adm-DirectoryType", ((int)directoryType).ToString(CultureInfo.InvariantCulture));
 					searchResultEntryCollection = new LdapSearchHelper(connection).FetchOneLevelChildren(context.ServiceInfo.BackendInfo.ManagedDomainsBaseContainerDN, filter, false, "1.1");
 				}
@@ -771,7 +770,7 @@ namespace Daldalio.Adaxes.BackupRestore.Processors
 						return true;
 					}
 				}
-				else if (ldifRecord.Content.ContentType == LdifContentType.Modify)
+				else if (ldifRecord.Content.ContentType == LdifContentType.Modification)
 				{
 					LdifModifyContent ldifModifyContent = (LdifModifyContent)ldifRecord.Content;
 					foreach (DirectoryAttributeModification modification in ldifModifyContent.Modifications)
@@ -881,7 +880,7 @@ namespace Daldalio.Adaxes.BackupRestore.Processors
 						}
 					}
 				}
-				else if (ldifRecord.Content.ContentType == LdifContentType.Modify)
+				else if (ldifRecord.Content.ContentType == LdifContentType.Modification)
 				{
 					foreach (DirectoryAttributeModification modification in ((LdifModifyContent)ldifRecord.Content).Modifications)
 					{
@@ -938,7 +937,7 @@ namespace Daldalio.Adaxes.BackupRestore.Processors
 					// and re-sent as follow-up modify records, so the objects they point to may
 					// already exist by then. Non-writable attributes and the two role attributes
 					// are dropped without being re-sent.
-					if (attributeType.Syntax.Type == DirectoryAttributeType.DN && !StringComparer.OrdinalIgnoreCase.Equals("distinguishedName", attribute.Name))
+					if (attributeType.Syntax.Type == SyntaxType.DN && !StringComparer.OrdinalIgnoreCase.Equals("distinguishedName", attribute.Name))
 					{
 						if (list == null)
 						{
@@ -1145,7 +1144,7 @@ namespace Daldalio.Adaxes.BackupRestore.Processors
 			{
 				throw new ArgumentNullException("context");
 			}
-			Directory.CreateDirectory(GetProcessorDirPath(context.ArchiveTmpDirectory));
+			System.IO.Directory.CreateDirectory(GetProcessorDirPath(context.ArchiveTmpDirectory));
 			configurationObjectGuidCorrector = new ConfigurationObjectGuidCorrector(context);
 			ExportObjects(context, ExportContext.GetContextForAccessControl(context));
 			ExportObjects(context, ExportContext.GetContextForBusinessRules(context));
@@ -1488,7 +1487,7 @@ namespace Daldalio.Adaxes.BackupRestore.Processors
 				System.IO.File.Delete(tempFileName);
 			}
 			configurationObjectGuidCorrector.ParseLdifFile(text);
-			Logger.Log(30006, exportContext.Caption, ldifdeWrapper.GetLaunchAppDisplayString(), stdout);
+			Logger.Log(30006, new object[] { exportContext.Caption, ldifdeWrapper.GetLaunchAppDisplayString(), stdout });
 		}
 
 		/// <summary>
@@ -1620,7 +1619,7 @@ namespace Daldalio.Adaxes.BackupRestore.Processors
 			{
 				using LdapConnection connection = new LdapConnectionBuilder(directoryIdentifier, context.ServiceAdministratorCredential).Build();
 				LdapSearchHelper ldapSearchHelper = new LdapSearchHelper(connection);
-				SearchResultEntry searchResultEntry = ldapSearchHelper.FetchSingleEntry(objectDN, fetchAttributeValues: false, "1.1");
+				SearchResultEntry searchResultEntry = ldapSearchHelper.FetchSingleEntry(objectDN, throwIfNotThere: false, "1.1");
 				return searchResultEntry != null;
 			}
 			catch (DirectoryException ex)

@@ -32,7 +32,7 @@ namespace Daldalio.Adaxes.BackupRestore.Processors
 
             string processorDirPath = GetProcessorDirPath(context.ArchiveTmpDirectory);
 
-            Directory.CreateDirectory(processorDirPath);
+            System.IO.Directory.CreateDirectory(processorDirPath);
             BackupCredentials(Path.Combine(processorDirPath, credentialsFileName), context);
         }
 
@@ -58,7 +58,7 @@ namespace Daldalio.Adaxes.BackupRestore.Processors
             // RollBackRestore can put them back.
             string processorDirPath = GetProcessorDirPath(context.TmpDirectory);
 
-            Directory.CreateDirectory(processorDirPath);
+            System.IO.Directory.CreateDirectory(processorDirPath);
             BackupCredentials(Path.Combine(processorDirPath, credentialsFileName), context);
             RestoreCredentials(archivedFilePath, context);
 
@@ -94,8 +94,8 @@ namespace Daldalio.Adaxes.BackupRestore.Processors
                 {
                     contentBytes = Impersonator.Instance.RunImpersonated(
                         context.ServiceAdministratorCredential,
-                        LOGON32_LOGON.Interactive,
-                        LOGON32_PROVIDER.Default,
+                        LOGON32_LOGON.LOGON32_LOGON_INTERACTIVE,
+                        LOGON32_PROVIDER.LOGON32_PROVIDER_DEFAULT,
                         true,
                         BackupCredentialsCore
                     );
@@ -153,8 +153,8 @@ namespace Daldalio.Adaxes.BackupRestore.Processors
                 {
                     Impersonator.Instance.RunImpersonated(
                         context.ServiceAdministratorCredential,
-                        LOGON32_LOGON.Interactive,
-                        LOGON32_PROVIDER.Default,
+                        LOGON32_LOGON.LOGON32_LOGON_INTERACTIVE,
+                        LOGON32_PROVIDER.LOGON32_PROVIDER_DEFAULT,
                         true,
                         delegate ()
                         {

@@ -40,12 +40,12 @@ namespace Daldalio.Adaxes.BackupRestore.Processors
                 }
 
                 string processorDir = GetProcessorDirPath(context.ArchiveTmpDirectory);
-                Directory.CreateDirectory(processorDir);
+                System.IO.Directory.CreateDirectory(processorDir);
 
                 // backup
                 BackupLogDB(Path.Combine(processorDir, LogDBFileName));
 
-                Logger.Log(Resources.MessageCode.LogDBFileIsBackedUp, null);
+                Logger.Log(LogMessagesBackupRestore.LogDBFileBackedUp);
             }
             catch (Exception e)
             {
@@ -82,7 +82,7 @@ namespace Daldalio.Adaxes.BackupRestore.Processors
             try
             {
                 string processorDir = GetProcessorDirPath(context.TmpDirectory);
-                Directory.CreateDirectory(processorDir);
+                System.IO.Directory.CreateDirectory(processorDir);
 
                 // backup current database file so we can rollback the changes if something goes wrong
                 BackupLogDB(Path.Combine(processorDir, LogDBFileName));
@@ -95,7 +95,7 @@ namespace Daldalio.Adaxes.BackupRestore.Processors
                     // but don't breach the operation - it's not critical
                     RestoreLogDB(sourcePath);
 
-                    Logger.Log(Resources.MessageCode.LogDBFileIsRestored, null);
+                    Logger.Log(LogMessagesBackupRestore.LogDBFileRestored);
                 }
             }
             catch (Exception e)

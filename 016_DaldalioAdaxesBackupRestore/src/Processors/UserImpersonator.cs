@@ -9,6 +9,7 @@ using Daldalio.Adaxes.Utils;
 using Daldalio.Adaxes.Adsi;
 using Daldalio.Adaxes.BackupRestore.Interop;
 using Daldalio.Adaxes.Interop;
+using UnsafeNativeMethods = Daldalio.Adaxes.BackupRestore.Interop.UnsafeNativeMethods;
 
 namespace Daldalio.Adaxes.BackupRestore.Processors
 {

@@ -1,7 +1,6 @@
 using System;
 using Daldalio.Adaxes.Utils.SystemLog;
 using Daldalio.Adaxes.WinForms.Common.Utils;
-using Logger=Daldalio.Adaxes.BackupRestore.SysUtils.Logger;
 
 namespace Daldalio.Adaxes.BackupRestore.Wizard
 {
@@ -42,7 +41,7 @@ namespace Daldalio.Adaxes.BackupRestore.Wizard
 			}
 			catch (Exception e)
 			{
-				Logger.Log(BackupRestoreProblemMessageId, new LogMessageOptions() {Exception = e}, null);
+				Logger.Log(BackupRestoreProblemMessageId, new LogMessageOptions() {Exception = e});
 				throw;
 			}
 
@@ -52,7 +51,7 @@ namespace Daldalio.Adaxes.BackupRestore.Wizard
 			}
 			catch (BackupRestoreException ex)
 			{
-				Logger.Log(BackupRestoreProblemMessageId, new LogMessageOptions() {Exception = ex}, null);
+				Logger.Log(BackupRestoreProblemMessageId, new LogMessageOptions() {Exception = ex});
 				throw;
 			}
 
@@ -72,7 +71,7 @@ namespace Daldalio.Adaxes.BackupRestore.Wizard
 				}
 				catch (Exception ex)
 				{
-					Logger.Log(BackupRestoreProblemMessageId, new LogMessageOptions() {Exception = ex}, null);
+					Logger.Log(BackupRestoreProblemMessageId, new LogMessageOptions() {Exception = ex});
 					throw;
 				}
 
@@ -82,7 +81,7 @@ namespace Daldalio.Adaxes.BackupRestore.Wizard
 				}
 				catch (BackupRestoreException ex)
 				{
-					Logger.Log(BackupRestoreProblemMessageId, new LogMessageOptions() {Exception = ex}, null);
+					Logger.Log(BackupRestoreProblemMessageId, new LogMessageOptions() {Exception = ex});
 					throw;
 				}
 			}
@@ -104,12 +103,12 @@ namespace Daldalio.Adaxes.BackupRestore.Wizard
 			}
 			catch (BackupRestoreException ex)
 			{
-				Logger.Log(BackupRestoreProblemMessageId, new LogMessageOptions() {Exception = ex}, null);
+				Logger.Log(BackupRestoreProblemMessageId, new LogMessageOptions() {Exception = ex});
 				throw;
 			}
 			catch (Exception ex)
 			{
-				Logger.Log(BackupRestoreProblemMessageId, new LogMessageOptions() {Exception = ex}, null);
+				Logger.Log(BackupRestoreProblemMessageId, new LogMessageOptions() {Exception = ex});
 				throw new BackupRestoreException(ex.Message, ex);
 			}
 		}

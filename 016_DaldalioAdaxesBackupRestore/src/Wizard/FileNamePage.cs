@@ -5,7 +5,6 @@ using System.Globalization;
 using System.IO;
 using System.Windows.Forms;
 using Daldalio.Adaxes.BackupRestore.Resources;
-using Daldalio.Adaxes.Utils.Disposable;
 using Daldalio.Adaxes.WinForms.Common.Utils;
 using Daldalio.Adaxes.WinForms.Common.Wizard;
 

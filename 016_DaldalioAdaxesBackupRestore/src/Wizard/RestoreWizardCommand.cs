@@ -1,6 +1,5 @@
 using System;
 using Daldalio.Adaxes.BackupRestore.Processors;
-using Daldalio.Adaxes.Utils.Common;
 using Daldalio.Adaxes.Utils.SystemLog;
 
 namespace Daldalio.Adaxes.BackupRestore.Wizard
@@ -39,7 +38,7 @@ namespace Daldalio.Adaxes.BackupRestore.Wizard
             }
             catch (BackupRestoreException ex)
             {
-                Logger.Log(BackupRestoreLogEvents.BackupRestoreError,
+                Logger.Log(LogMessagesBackupRestore.UnhandledException,
                     new LogMessageOptions { Exception = ex });
                 throw;
             }
@@ -58,7 +57,7 @@ namespace Daldalio.Adaxes.BackupRestore.Wizard
                 }
                 catch (BackupRestoreException ex)
                 {
-                    Logger.Log(BackupRestoreLogEvents.BackupRestoreError,
+                    Logger.Log(LogMessagesBackupRestore.UnhandledException,
                         new LogMessageOptions { Exception = ex });
                     throw;
                 }
@@ -79,13 +78,13 @@ namespace Daldalio.Adaxes.BackupRestore.Wizard
                 }
                 catch (BackupRestoreException ex)
                 {
-                    Logger.Log(BackupRestoreLogEvents.BackupRestoreError,
+                    Logger.Log(LogMessagesBackupRestore.UnhandledException,
                         new LogMessageOptions { Exception = ex });
                     error = ex;
                 }
                 catch (Exception ex)
                 {
-                    Logger.Log(BackupRestoreLogEvents.BackupRestoreError,
+                    Logger.Log(LogMessagesBackupRestore.UnhandledException,
                         new LogMessageOptions { Exception = ex });
                     // Other exceptions are wrapped so callers see only BackupRestoreException.
                     error = new BackupRestoreException(ex.Message, ex);
@@ -109,7 +108,7 @@ namespace Daldalio.Adaxes.BackupRestore.Wizard
 
         private void RollbackRestore(BackupRestoreContext context, int processorIndex)
         {
-            Logger.Log(BackupRestoreLogEvents.StartRollbackRestore);
+            Logger.Log(LogMessagesBackupRestore.RollingBackRestore);
 
             // Covers the failed index up to the end of the list, since restore runs in reverse
             // order.
@@ -118,7 +117,7 @@ namespace Daldalio.Adaxes.BackupRestore.Wizard
                 this.Processors[index].RollBackRestore(context);            
             }
 
-            Logger.Log(BackupRestoreLogEvents.FinishRollbackRestore);
+            Logger.Log(LogMessagesBackupRestore.RestoreRolledBack);
         }
     }
 }

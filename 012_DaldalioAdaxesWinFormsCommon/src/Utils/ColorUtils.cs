@@ -2,7 +2,7 @@ using System;
 using System.Drawing;
 using System.Windows.Forms;
 
-namespace Daldalio.Adaxes.Web.UI.Configuration.Utils
+namespace Daldalio.Adaxes.WinForms.Common.Utils
 {
 	/// <summary>
 	/// Helper methods that work with system colors.
