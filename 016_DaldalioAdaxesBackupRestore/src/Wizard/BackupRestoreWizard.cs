@@ -9,13 +9,12 @@ using Daldalio.Adaxes.WinForms.Common.Wizard;
 namespace Daldalio.Adaxes.BackupRestore.Wizard
 {
 	/// <summary>
-	/// The backup/restore wizard: the file name page, then the backup or restore command runs
-	/// when the user presses Next on it.
+	/// The backup/restore wizard: the action page (only when the action may be changed), the
+	/// file name page, then the completion page, which runs the backup or restore command.
 	/// </summary>
 	public class BackupRestoreWizard : WizardBase, IBackupRestoreWizard
 	{
 		private readonly ServiceInfo serviceInfo;
-		private readonly FileNamePage fileNamePage;
 
 		public BackupRestoreWizard(ServiceInfo serviceInfo)
 			: base(new Size(500, 360), false)
@@ -29,8 +28,6 @@ namespace Daldalio.Adaxes.BackupRestore.Wizard
 			this.Mode = WizardMode.Add;
 			this.BackupFileName = BackupFileNameHelper.GetRecentBackupFileName(string.Empty);
 			this.RestoreFileName = BackupFileNameHelper.RecentRestoreFileName;
-			this.fileNamePage = new FileNamePage(this);
-			this.AddWizardPage(this.fileNamePage);
 			this.UpdateCaption(false);
 		}
 
@@ -77,26 +74,29 @@ namespace Daldalio.Adaxes.BackupRestore.Wizard
 		}
 
 		/// <summary>
-		/// Leaving the file name page (its OnNextPage has validated it) runs the command; the
-		/// wizard closes when it succeeds and stays on the page when it fails.
+		/// The pages are added here, because CanChangeAction is set after construction.
 		/// </summary>
-		public override Type GetNextPageType()
+		protected override void OnLoad(EventArgs e)
 		{
-			if (this.CurrentPage == this.fileNamePage)
+			if (this.CanChangeAction)
 			{
-				this.fileNamePage.UpdateData(true);
-				if (this.RunCommand())
-				{
-					this.DialogResult = DialogResult.OK;
-					this.Close();
-				}
+				this.AddWizardPage(new ActionTypePage(this));
 			}
 
-			return base.GetNextPageType();
+			this.AddWizardPage(new FileNamePage(this));
+			this.AddWizardPage(new CompletionPage(this));
+			base.OnLoad(e);
 		}
 
-		private bool RunCommand()
+		/// <summary>
+		/// Runs the backup or restore command with the settings of the file name page; a failure
+		/// is shown in a message box and returns false.
+		/// </summary>
+		internal bool RunCommand()
 		{
+			// Called while the file name page is still current: it hands over its data only when
+			// its tab is left, which is after this.
+			this.CurrentPage.UpdateData(true);
 			IWizardCommand command;
 			if (this.ActionType == BackupRestoreActionType.Backup)
 			{
@@ -132,10 +132,6 @@ namespace Daldalio.Adaxes.BackupRestore.Wizard
 				this.UpdateCaption(false);
 			}
 
-			MessageBox.Show(
-				this.ActionType == BackupRestoreActionType.Backup ? Strings.ConfigurationBackedUp : Strings.ConfigurationRestored,
-				this.Caption, MessageBoxButtons.OK, MessageBoxIcon.Information,
-				MessageBoxDefaultButton.Button1, CurrentCultureMessageBoxOptions);
 			return true;
 		}
 	}

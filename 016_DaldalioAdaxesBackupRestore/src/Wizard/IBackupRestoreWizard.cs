@@ -9,7 +9,7 @@ namespace Daldalio.Adaxes.BackupRestore.Wizard
 	public interface IBackupRestoreWizard
 	{
 		string Caption { get; }
-		BackupRestoreActionType ActionType { get; }
+		BackupRestoreActionType ActionType { get; set; }
 		bool CanChangeAction { get; }
 		string BackupFileName { get; set; }
 		bool BackupCredentials { get; set; }
