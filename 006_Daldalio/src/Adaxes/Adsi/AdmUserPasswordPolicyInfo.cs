@@ -12,7 +12,7 @@ namespace Daldalio.Adaxes.Adsi
 	/// computes, and the requirements text, which comes from the third-party password policy
 	/// (Anixis PPE) when its support is enabled and it gives one.
 	/// </summary>
-	internal class AdmUserPasswordPolicyInfo : IAdmPasswordPolicyInfo
+	internal class AdmUserPasswordPolicyInfo : IAdmPasswordPolicyInfo3
 	{
 		private readonly IAdmObject user;
 		private readonly AdsPath newUserPath;
@@ -48,7 +48,22 @@ namespace Daldalio.Adaxes.Adsi
 
 		public int PasswordHistoryLength => policy?.PasswordHistoryLength ?? 0;
 
+		public int LockoutDurationSec => (int)(policy?.LockoutDuration?.TotalSeconds ?? 0);
+
+		public int LockoutThreshold => policy?.LockoutThreshold ?? 0;
+
 		public string GetPolicyRequirements(out bool thirdPartyPolicy)
+		{
+			return GetPolicyRequirements(false, out thirdPartyPolicy);
+		}
+
+		[Obsolete("Use the password requirements (PasswordRequirementDto) instead.")]
+		public string GetPolicyRequirementsHtml(out bool thirdPartyPolicy)
+		{
+			return GetPolicyRequirements(true, out thirdPartyPolicy);
+		}
+
+		private string GetPolicyRequirements(bool htmlFormat, out bool thirdPartyPolicy)
 		{
 			string username = user == null ? null : AdsiHelper.GetAttributeValue<string>(user, "userPrincipalName", null);
 			string thirdPartyMessage = AnixisPpeApi.GetInstance().GetPPEPolicyMessage(username);
@@ -59,8 +74,8 @@ namespace Daldalio.Adaxes.Adsi
 			}
 
 			return user != null
-				? PasswordPolicyHelper.GetPasswordPolicyDescription(user, false)
-				: PasswordPolicyHelper.GetPasswordPolicyDescriptionForNewUser(newUserPath, false);
+				? PasswordPolicyHelper.GetPasswordPolicyDescription(user, htmlFormat)
+				: PasswordPolicyHelper.GetPasswordPolicyDescriptionForNewUser(newUserPath, htmlFormat);
 		}
 	}
 }
