@@ -7,7 +7,7 @@ namespace Daldalio.Adaxes.Models;
 /// <summary>
 /// JSON converter that can read/write a string type using a type converter.
 /// </summary>
-internal class TypeDescriptorAdapterJsonConverter<T> : JsonConverter<T>
+public class TypeDescriptorAdapterJsonConverter<T> : JsonConverter<T>
 {
 	/// <summary>
 	/// Created once per T and shared by all instances.

@@ -3,6 +3,7 @@ using Daldalio.Adaxes.Models.Directory;
 using Daldalio.Adaxes.Models.Directory.Exchange;
 using Daldalio.Adaxes.Models.ServiceConfiguration.ManagedDomains;
 using Daldalio.Adaxes.Web.Core.Directory.Dto;
+using DirectoryDomainDnsDto = Daldalio.Adaxes.Models.Directory.DirectoryDomainDnsDto;
 
 namespace Daldalio.Adaxes.Web.Core.Common;
 

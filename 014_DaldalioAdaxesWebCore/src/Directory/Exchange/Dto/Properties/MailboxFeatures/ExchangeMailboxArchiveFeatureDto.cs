@@ -1,5 +1,4 @@
 using Daldalio.Adaxes.Interop.Adsi.Exchange;
-using Daldalio.Adaxes.Utils.Introspection;
 using Daldalio.Adaxes.Web.Core.Common.Dto;
 
 namespace Daldalio.Adaxes.Web.Core.Directory.Exchange.Dto.Properties.MailboxFeatures

@@ -1,4 +1,3 @@
-using Daldalio.Adaxes.Utils.Introspection;
 using Daldalio.Adaxes.Web.Core.Common.Dto;
 
 namespace Daldalio.Adaxes.Web.Core.Directory.Exchange.Dto.Properties.MailboxFeatures

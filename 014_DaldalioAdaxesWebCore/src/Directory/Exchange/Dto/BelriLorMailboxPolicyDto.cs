@@ -1,0 +1,21 @@
+using System;
+
+namespace Daldalio.Adaxes.Web.Core.Directory.Exchange.Dto
+{
+    /// <summary>
+    /// Mobile device mailbox policy.
+    /// </summary>
+    public class BelriLorMailboxPolicyDto : ExchangeConfigurationObjectDto
+    {
+        public BelriLorMailboxPolicyDto(Guid guid, string displayName)
+            : base(guid, displayName)
+        {
+        }
+
+        public bool NonProvisionableDeviceAllowed { get; set; }
+
+        public bool DevicePasswordRequired { get; set; }
+
+        public bool DefaultPolicy { get; set; }
+    }
+}
