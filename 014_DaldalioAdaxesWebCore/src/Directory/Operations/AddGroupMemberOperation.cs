@@ -4,7 +4,6 @@ using Daldalio.Adaxes.Web.Core.OperationExecution;
 using Daldalio.Adaxes.Web.Core.Resources;
 using Daldalio.Adaxes.Web.Core.Utils;
 using Daldalio.Adaxes.Web.Core.Utils.DI;
-using IDirectoryGroup = Daldalio.Adaxes.Api.Adsi.Entities.IDirectoryGroup;
 
 namespace Daldalio.Adaxes.Web.Core.Directory.Operations;
 

@@ -3,8 +3,7 @@ using Daldalio.Adaxes.Web.Core.Common.Api;
 using Daldalio.Adaxes.Web.Core.Directory.Api;
 using Daldalio.Adaxes.Web.Core.OperationExecution;
 using Daldalio.Adaxes.Web.Core.Utils.DI;
-using ADAM = Daldalio.Adaxes.Api.Adsi.ADAM;
-using IADObject = Daldalio.Adaxes.Api.Adsi.Entities.IADObject;
+using ADAM = Daldalio.Adaxes.Interop.Adsi.PersistentObjects;
 
 namespace Daldalio.Adaxes.Web.Core.Directory.Operations;
 
@@ -17,7 +16,7 @@ namespace Daldalio.Adaxes.Web.Core.Directory.Operations;
 public class ChangeAccountStatusOperation<TRequest>(TRequest request) : DirectoryRequestOperation<TRequest>(request)
     where TRequest : OperationRequest, IEnableAccountRequest
 {
-    private const int AccountDisabled = (int) ADAM.ADS_USER_FLAG.ADS_UF_ACCOUNTDISABLE;
+    private const int AccountDisabled = (int) ADAM.ADS_USER_FLAG_ENUM.ADS_UF_ACCOUNTDISABLE;
 
     protected override void EnsureOperationIsAllowed()
     {
