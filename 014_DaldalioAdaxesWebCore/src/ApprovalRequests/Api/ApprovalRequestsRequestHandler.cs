@@ -32,7 +32,7 @@ using System.Linq;
 using System.Runtime.InteropServices;
 using System.Threading;
 using System.Threading.Tasks;
-using ApprovalRequestDto = Daldalio.Adaxes.Web.Core.AdaxesConfiguration.ApprovalRequests.Dto.ApprovalRequestDto;
+using ApprovalRequestDto = Daldalio.Adaxes.Models.ServiceConfiguration.ApprovalRequests.ApprovalRequestDto;
 
 /// <summary>
 /// Provides request handling for operations on approval requests.

@@ -52,7 +52,7 @@ namespace Daldalio.Adaxes.Web.Core.Common.Errors
 		/// <summary>
 		/// Error code. Used to identify a type of error on the client side.
 		/// </summary>
-		public override string Code
+		protected override string Code
 		{
 			// Clients identify this error by this exact string, so renaming it breaks their
 			// handling. It is a constant, so every instance reports the same code whatever its

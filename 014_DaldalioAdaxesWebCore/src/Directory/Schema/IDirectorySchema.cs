@@ -1,7 +1,5 @@
 using System;
-using System.Runtime.Remoting.Messaging;
 using Daldalio.Adaxes.Adsi;
-using Daldalio.Adaxes.Adsi.Variant;
 using Daldalio.Adaxes.Configuration;
 
 namespace Daldalio.Adaxes.Web.Core.Directory.Schema {

@@ -1,7 +1,6 @@
 using System.ComponentModel.DataAnnotations;
 using System.Text.Json.Serialization;
 using MediatR;
-using Daldalio.Adaxes.Utils.Encryption;
 using Daldalio.Adaxes.Utils.Json;
 using Daldalio.Adaxes.Web.Core.Directory.Dto;
 

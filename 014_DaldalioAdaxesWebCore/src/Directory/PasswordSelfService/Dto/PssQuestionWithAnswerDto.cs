@@ -1,6 +1,5 @@
 using System.ComponentModel.DataAnnotations;
 using System.Text.Json.Serialization;
-using Daldalio.Adaxes.Utils.Encryption;
 using Daldalio.Adaxes.Utils.Json;
 
 namespace Daldalio.Adaxes.Web.Core.Directory.PasswordSelfService.Dto
