@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.Runtime.InteropServices;
+using Daldalio.Adaxes.Adsi;
 using Daldalio.Adaxes.Adsi.Exceptions;
 using Daldalio.Adaxes.Adsi.Utils;
 using Daldalio.Adaxes.Models.OperationExecution;
@@ -100,7 +101,7 @@ public class OperationResult
         var errEntry = operationInfo.ExecutionLog.FirstErrorEntry;
         var exception = errEntry != null
             ? new DirectoryComException(errEntry.Message, errEntry.HResult)
-            : new ComExceptionBuilder(HResult.E_FAIL).CreateException();
+            : new ComExceptionBuilder(ComHresult.E_FAIL).CreateException();
 
         return new OperationResult(OperationResultType.Error, exception, null, null);
     }
@@ -112,7 +113,7 @@ public class OperationResult
         COMException comException = source as COMException;
         // A COM E_PENDING means the operation was queued rather than failed, so it is reported as
         // Pending with no exception attached.
-        if (comException != null && comException.HResult == HResult.E_PENDING)
+        if (comException != null && comException.HResult == ComHresult.E_PENDING)
         {
             return new OperationResult(OperationResultType.Pending, null, null, null);
         }
