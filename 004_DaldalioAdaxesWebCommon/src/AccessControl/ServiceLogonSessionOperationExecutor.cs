@@ -1,6 +1,7 @@
 using System.Threading.Tasks;
 using Daldalio.Adaxes.Interop.Adsi;
 using Daldalio.Adaxes.Utils;
+using Task = System.Threading.Tasks.Task;
 
 namespace Daldalio.Adaxes.Web.Common.AccessControl
 {

@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using Daldalio.Adaxes.Interop.Adsi.Reports.Overviews;
 using Daldalio.Adaxes.Web.Common.Core;
+using Daldalio.Adaxes.Web.Core.OperationExecution;
 
 namespace Daldalio.Adaxes.Web.Common.Reports
 {

@@ -1,5 +1,6 @@
 using Daldalio.Adaxes.Adsi;
 using Daldalio.Adaxes.Interop.Adsi.Reports;
+using Daldalio.Adaxes.Adsi.Search;
 
 namespace Daldalio.Adaxes.Web.Common.Reports
 {

@@ -1,5 +1,6 @@
 using Daldalio.Adaxes.Web.Common.Core;
 using System.Collections.Generic;
+using Daldalio.Adaxes.Web.Core.OperationExecution;
 
 namespace Daldalio.Adaxes.Web.Common.Reports
 {

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using Daldalio.Adaxes.Utils;
 using Daldalio.Adaxes.Web.Common.Core.ListView;
+using Daldalio.Adaxes.Web.Core.ListView;
 
 namespace Daldalio.Adaxes.Web.Common.Reports
 {

@@ -1,6 +1,6 @@
 namespace Daldalio.Adaxes.Web.Common.Utils
 {
-    using Core.Utils;
+    using Daldalio.Adaxes.Web.Core.Utils;
     using Daldalio.Adaxes.Utils;
 
     /// <summary>

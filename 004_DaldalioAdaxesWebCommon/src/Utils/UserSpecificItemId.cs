@@ -2,7 +2,7 @@ namespace Daldalio.Adaxes.Web.Common.Utils
 {
     using System;
     using System.Globalization;
-    using Core.Utils;
+    using Daldalio.Adaxes.Web.Core.Utils;
 
     /// <summary>
     /// Represents an id for items in cache that are user specific.

@@ -4,6 +4,7 @@ using Newtonsoft.Json;
 
 using Daldalio.Adaxes.Utils;
 using Daldalio.Adaxes.Web.Common.Core.ListView;
+using Daldalio.Adaxes.Web.Core.ListView;
 
 namespace Daldalio.Adaxes.Web.Common.Configuration.Base
 {

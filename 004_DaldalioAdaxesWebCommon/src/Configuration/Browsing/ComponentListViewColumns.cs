@@ -1,6 +1,7 @@
 using System;
 using Daldalio.Adaxes.Interop.Adsi.Management.WebUI.Base;
 using Daldalio.Adaxes.Web.Common.Core.ListView;
+using Daldalio.Adaxes.Web.Core.ListView;
 
 namespace Daldalio.Adaxes.Web.Common.Configuration.Browsing
 {

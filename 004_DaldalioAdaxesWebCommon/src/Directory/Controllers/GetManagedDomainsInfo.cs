@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using Daldalio.Adaxes.Web.Common.Core;
+using Daldalio.Adaxes.Web.Core.Common;
 
 namespace Daldalio.Adaxes.Web.Common.Directory.Controllers
 {

@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using Newtonsoft.Json;
 using Daldalio.Adaxes.Interop.Adsi.Exchange;
 using Daldalio.Adaxes.Web.Common.Directory.Exchange.MailboxFeatures;
+using Daldalio.Adaxes.Web.Core.Directory.Exchange.Dto.Properties;
 
 namespace Daldalio.Adaxes.Web.Common.Directory.Exchange
 {

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using Daldalio.Adaxes.Web.Core.ListView;
 
 namespace Daldalio.Adaxes.Web.Common.Core.ListView.DataSource
 {

@@ -1,5 +1,6 @@
 using System;
 using Daldalio.Adaxes.Web.Common.Reports.Documents;
+using Daldalio.Adaxes.Web.Core.ListView;
 
 namespace Daldalio.Adaxes.Web.Common.Core.ListView.Export
 {

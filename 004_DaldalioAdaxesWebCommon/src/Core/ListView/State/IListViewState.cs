@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using Daldalio.Adaxes.Web.Core.ListView;
 
 namespace Daldalio.Adaxes.Web.Common.Core.ListView.State
 {

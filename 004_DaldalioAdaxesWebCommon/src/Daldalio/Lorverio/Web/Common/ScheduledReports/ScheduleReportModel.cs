@@ -2,6 +2,7 @@ using Daldalio.Adaxes.Interop.Adsi.Reports.Schedule;
 using Daldalio.Adaxes.Web.Common.Core.ListView;
 using Daldalio.Adaxes.Web.Common.Reports;
 using Daldalio.Adaxes.Web.Common.Reports.Documents;
+using Daldalio.Adaxes.Web.Core.ListView;
 namespace Daldalio.Adaxes.Web.Common.ScheduledReports
 {
 	/// <summary>
