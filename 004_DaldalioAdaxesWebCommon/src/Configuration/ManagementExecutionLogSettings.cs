@@ -2,7 +2,6 @@ using System;
 using Daldalio.Adaxes.Interop.Adsi.Management.WebUI;
 using Daldalio.Adaxes.Web.Common.Configuration.Base;
 using Daldalio.Adaxes.Web.Common.Configuration.Operations;
-using Daldalio.Adaxes.Web.Common.Configuration.Serialization;
 using Daldalio.Adaxes.Web.Common.Utils;
 
 namespace Daldalio.Adaxes.Web.Common.Configuration

@@ -1,6 +1,3 @@
-using Daldalio.Adaxes.Web.Common.Configuration.Management.FileBased;
-using Daldalio.Adaxes.Web.Common.Configuration.Management.Json;
-using Daldalio.Adaxes.Web.Common.Configuration.Serialization;
 using Daldalio.Adaxes.Web.Common.Utils.Localization;
 
 namespace Daldalio.Adaxes.Web.Common.Configuration

@@ -1,8 +1,5 @@
 using Daldalio.Adaxes.Directory.ServerInfo;
 using Daldalio.Adaxes.Web.Common.Core;
-using Daldalio.Adaxes.Common;
-using Daldalio.Adaxes.Exchange;
-using Daldalio.Adaxes.Web.Common.Directory.Attributes;
 
 
 namespace Daldalio.Adaxes.Web.Common.Directory

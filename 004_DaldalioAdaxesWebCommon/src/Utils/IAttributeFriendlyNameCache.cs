@@ -1,5 +1,4 @@
 using Newtonsoft.Json;
-using Daldalio.Adaxes.Web.Common.SignIn;
 using Daldalio.Adaxes.Web.Common.Configuration;
 using Daldalio.Adaxes.Web.Common.Core;
 

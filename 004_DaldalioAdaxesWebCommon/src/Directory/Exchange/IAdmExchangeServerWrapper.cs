@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using Daldalio.Adaxes.Adsi;
 using Daldalio.Adaxes.Interop.Adsi;
-using Daldalio.Adaxes.Interop.Adsi.Cache.Configuration;
 using Daldalio.Adaxes.Interop.Adsi.Exchange;
 using Adsi = Daldalio.Adaxes.Adsi;
 

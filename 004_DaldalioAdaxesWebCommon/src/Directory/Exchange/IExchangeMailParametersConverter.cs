@@ -1,8 +1,8 @@
 using Daldalio.Adaxes.Adsi;
 using Daldalio.Adaxes.Interop.Adsi;
-using Daldalio.Adaxes.Interop.Adsi.Data;
 using Daldalio.Adaxes.Interop.Adsi.Exchange;
 using Daldalio.Adaxes.Web.Common.Directory.Exchange.MailboxFeatures;
+using Daldalio.Adaxes.Web.Core.Directory.Exchange.Dto.Properties;
 
 namespace Daldalio.Adaxes.Web.Common.Directory.Exchange
 {

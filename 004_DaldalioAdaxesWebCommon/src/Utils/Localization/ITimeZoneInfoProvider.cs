@@ -1,5 +1,4 @@
 using System;
-using System.Web.Http.Filters;
 
 namespace Daldalio.Adaxes.Web.Common.Utils.Localization
 {
