@@ -10,6 +10,7 @@ using Daldalio.Adaxes.Interop.Adsi;
 using Daldalio.Adaxes.Interop.Adsi.Management;
 using Daldalio.Adaxes.Interop.Adsi.Schema;
 using Daldalio.Adaxes.Interop.Adsi.Utils;
+using Daldalio.Adaxes.Web.Core.Common;
 
 namespace Daldalio.Adaxes.Web.Common.Core
 {

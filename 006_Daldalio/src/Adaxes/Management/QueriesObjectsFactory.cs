@@ -36,7 +36,7 @@ namespace Daldalio.Adaxes.Management
 	/// most methods delegate to the static query helpers.
 	/// </summary>
 	[ComVisible(true)]
-    public class QueriesObjectsFactory : MarshalByRefObjectBase, IAdmConfigurationQueries3, IAdmExchangeQueries, IAdmMultifactorAuthenticationQueries2, IAdmRuleBasedGroupQueries, IQueriesObjectsFactory
+    public class QueriesObjectsFactory : MarshalByRefObjectBase, IAdmConfigurationQueries3, IAdmExchangeQueries2, IAdmMultifactorAuthenticationQueries2, IAdmRuleBasedGroupQueries, IQueriesObjectsFactory
     {
         private IAdmDirectoryChangesTracker customCommandsChangesTracker;
 
