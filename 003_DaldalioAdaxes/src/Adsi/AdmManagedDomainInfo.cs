@@ -9,7 +9,7 @@ namespace Daldalio.Adaxes.Adsi
 	/// Snapshot of one managed domain's properties, filled through internal setters.
 	/// </summary>
 	[Serializable]
-	internal class AdmManagedDomainInfo : IManagedDomainInfo, IAdmManagedDomainInfo
+	internal class AdmManagedDomainInfo : IManagedDomainInfo, IAdmManagedDomainInfo3
 	{
 		private string name;
 
@@ -187,6 +187,11 @@ namespace Daldalio.Adaxes.Adsi
 			{
 				this.exchangeInstalled = value;
 			}
+		}
+
+		// IAdmManagedDomainInfo2: answering at all proves the interface is served.
+		public void Ping()
+		{
 		}
 
 		public ADM_EXCHANGE_ORGTYPE_ENUM AvailableExchangeOrganizationTypes

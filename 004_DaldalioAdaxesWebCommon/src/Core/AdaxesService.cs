@@ -22,6 +22,8 @@ namespace Daldalio.Adaxes.Web.Common.Core
     using Daldalio.Adaxes.Web.Common.AccessControl.BruteForceProtection;
     using Daldalio.Adaxes.Web.Common.Resources;
     using Daldalio.Adaxes.Web.Common.Utils;
+    using Daldalio.Adaxes.Web.Core.Common;
+    using Task = System.Threading.Tasks.Task;
 
     /// <summary>
     /// Represents an instance of the Adaxes Service.
@@ -503,6 +505,9 @@ namespace Daldalio.Adaxes.Web.Common.Core
             }
         }
 
+        // IAdaxesService declares this overload; like the logon session form it binds without fast bind.
+        public Task<IAdmTop> OpenObjectAsync(string path, NetworkCredential credential) => Task.Run(() => OpenObject(path, credential, false));
+
         public Task<IAdmTop> OpenObjectAsync(string path, IAdmLogonSession logonSession)
         {
             if (path == null)
@@ -565,7 +570,7 @@ namespace Daldalio.Adaxes.Web.Common.Core
         {
             try
             {
-                var provider = (ISamlAuthenticationProvider)((IAdmServiceObjectProvider)this.admService).GetRemoteObject(ADM_SERVICEOBJECTID_ENUM.ADM_SAML_AUTH_PROVIDER_OBJ);
+                var provider = (ISamlAuthenticationProvider)((IAdmServiceObjectProvider)this.admService).GetServiceObject(ADM_SERVICEOBJECTID_ENUM.ADM_SERVICEOBJECTID_LEGACYSAMLAUTHPROVIDER);
                 provider.PingIAdmSamlAuthenticationProvider();
                 return provider;
             }
@@ -624,7 +629,7 @@ namespace Daldalio.Adaxes.Web.Common.Core
             {
                 // No ping method is passed, so only a missing remote object or a remoting error
                 // triggers the fallback below.
-                return this.GetRemoteObject<IAuthenticationManager>(ADM_SERVICEOBJECTID_ENUM.ADM_AUTHENTICATION_MANAGER_OBJ, null);
+                return this.GetRemoteObject<IAuthenticationManager>(ADM_SERVICEOBJECTID_ENUM.ADM_SERVICEOBJECTID_AUTHPROVIDER, null);
             }
             catch (ServiceNotSupportFeatureException)
             {
@@ -640,7 +645,7 @@ namespace Daldalio.Adaxes.Web.Common.Core
         /// <returns>Object with multifactor authentication queries.</returns>
         public IAdmMultifactorAuthenticationQueries GetMultifactorAuthenticationQueries()
         {
-            return this.GetRemoteObject<IAdmMultifactorAuthenticationQueries>(ADM_SERVICEOBJECTID_ENUM.ADM_MULTIFACTOR_AUTHENTICATION_QUERIES_OBJ, x => x.PingIAdmMultifactorAuthenticationQueries());
+            return this.GetRemoteObject<IAdmMultifactorAuthenticationQueries>(ADM_SERVICEOBJECTID_ENUM.ADM_SERVICEOBJECTID_MULTIFACTORAUTHQUERIES, x => x.PingIAdmMultifactorAuthenticationQueries());
         }
 
         private ReadOnlyCollection<ManagedDomain> CreateManagedDomains()
@@ -762,7 +767,7 @@ namespace Daldalio.Adaxes.Web.Common.Core
             {
                 try
                 {
-                    var remoteObject = (T)((IAdmServiceObjectProvider)this.admService).GetRemoteObject(objId);
+                    var remoteObject = (T)((IAdmServiceObjectProvider)this.admService).GetServiceObject(objId);
 
                     // The ping runs inside the same try, so an unsupported interface on the
                     // returned object becomes ServiceNotSupportFeatureException like a missing
@@ -775,7 +780,7 @@ namespace Daldalio.Adaxes.Web.Common.Core
                     this.logger.Trace("Exit {0}", methodName);
                     return remoteObject;
                 }
-                catch (RemotingException)
+                catch (Daldalio.Remoting.RemotingException)
                 {
                     // Remoting errors and the service's own not-supported errors are both mapped
                     // to one exception that names this host. The outer catch still traces it
