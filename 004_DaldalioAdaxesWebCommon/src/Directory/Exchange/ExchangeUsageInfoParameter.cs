@@ -1,3 +1,5 @@
+using Daldalio.Adaxes.Web.Core.Directory.Exchange.Dto.Properties;
+
 namespace Daldalio.Adaxes.Web.Common.Directory.Exchange
 {
     /// <summary>
