@@ -17,7 +17,6 @@ using Daldalio.Adaxes.Management;
 using Daldalio.Adaxes.Models;
 using Daldalio.Adaxes.Utils;
 using Daldalio.Adaxes.Web.Core.Common;
-using Daldalio.Adaxes.Web.Core.Ldap;
 using Daldalio.Adaxes.Web.Core.Resources;
 using Daldalio.Adaxes.Web.Core.Utils.DI;
 using Daldalio.Adaxes.Models.Directory;
@@ -27,7 +26,6 @@ using System.Threading.Tasks;
 using Daldalio.Adaxes.Interop.Adsi;
 using Daldalio.Adaxes.Interop.Adsi.Utils.ObjectRequirements;
 using Daldalio.Adaxes.AccessControl.Auth;
-using Daldalio.Adaxes.Utils.Attributes;
 
 namespace Daldalio.Adaxes.Web.Infrastructure.Common
 {

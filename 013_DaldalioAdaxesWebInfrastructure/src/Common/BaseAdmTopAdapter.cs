@@ -12,6 +12,7 @@ using Daldalio.Adaxes.Web.Infrastructure.Resources;
 using System;
 using System.Globalization;
 using System.Threading.Tasks;
+using Task = System.Threading.Tasks.Task;
 
 namespace Daldalio.Adaxes.Web.Infrastructure.Common
 {

@@ -16,8 +16,8 @@ using Daldalio.Adaxes.Web.Core.Common.Dto;
 using Daldalio.Adaxes.Web.Core.Directory.Search;
 using Daldalio.Adaxes.Web.Core.OperationExecution;
 using Daldalio.Adaxes.Web.Core.Utils.DI;
-using Daldalio.Adaxes.Web.Infrastructure.Common.Dto;
 using Daldalio.Adaxes.Web.Infrastructure.Utils;
+using DirectoryObjectDto = Daldalio.Adaxes.Models.Directory.DirectoryObjectDto;
 
 namespace Daldalio.Adaxes.Web.Infrastructure.Common
 {

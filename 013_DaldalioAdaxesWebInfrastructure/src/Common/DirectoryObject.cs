@@ -22,10 +22,10 @@ using Daldalio.Adaxes.Web.Core.Directory.Search;
 using Daldalio.Adaxes.Web.Core.OperationExecution;
 using Daldalio.Adaxes.Web.Core.Resources;
 using Daldalio.Adaxes.Web.Core.Utils.DI;
-using Daldalio.Adaxes.Web.Infrastructure.Common.Dto;
 using Daldalio.Adaxes.Web.Infrastructure.Resources;
 using Daldalio.Adaxes.Web.Infrastructure.Utils;
 using DirectoryObjectDto = Daldalio.Adaxes.Models.Directory.DirectoryObjectDto;
+using DirectoryPropertyCollection = Daldalio.Adaxes.Web.Core.Common.DirectoryPropertyCollection;
 
 namespace Daldalio.Adaxes.Web.Infrastructure.Common
 {

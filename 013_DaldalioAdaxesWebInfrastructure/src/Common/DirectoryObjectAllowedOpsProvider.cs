@@ -1,7 +1,6 @@
 using Daldalio.Adaxes.Interop.Adsi;
 using Daldalio.Adaxes.Interop.Adsi.Exchange;
 using Daldalio.Adaxes.Web.Core.Common;
-using Daldalio.Adaxes.Web.Core.Common.Adsi;
 using Daldalio.Adaxes.Web.Core.Utils.DI;
 using System;
 using Daldalio.Adaxes.Web.Core.Resources;

@@ -1,6 +1,5 @@
 using Daldalio.Adaxes.Interop.Adsi;
 using Daldalio.Adaxes.Web.Core.Common;
-using Daldalio.Adaxes.Web.Core.Common.Adsi;
 using Daldalio.Adaxes.Web.Core.Utils.DI;
 using System;
 using System.Collections;

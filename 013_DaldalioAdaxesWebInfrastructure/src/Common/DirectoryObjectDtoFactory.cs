@@ -37,6 +37,8 @@ using Daldalio.Adaxes.Web.Core.Resources;
 using Daldalio.Adaxes.Web.Core.Utils.Binary;
 using Daldalio.Adaxes.Web.Core.Utils.DI;
 using Daldalio.Adaxes.Web.Infrastructure.Utils;
+using DirectoryObjectDto = Daldalio.Adaxes.Models.Directory.DirectoryObjectDto;
+using DirectoryObjectTypeCode = Daldalio.Adaxes.Models.Directory.DirectoryObjectTypeCode;
 
 namespace Daldalio.Adaxes.Web.Infrastructure.Common
 {

@@ -8,8 +8,6 @@ using Daldalio.Adaxes.Utils;
 using Daldalio.Adaxes.Web.Core.Common;
 using Daldalio.Adaxes.Web.Infrastructure.Resources;
 using Daldalio.Adaxes.Web.Infrastructure.Utils;
-using BinaryPropertyValue = Daldalio.Adaxes.Interop.Adsi.BinaryPropertyValue;
-using DictionaryPropertyValue = Daldalio.Adaxes.Interop.Adsi.DictionaryPropertyValue; 
 
 namespace Daldalio.Adaxes.Web.Infrastructure.Common
 {

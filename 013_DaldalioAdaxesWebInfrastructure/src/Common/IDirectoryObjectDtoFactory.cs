@@ -4,6 +4,7 @@ using Daldalio.Adaxes.Interop;
 using Daldalio.Adaxes.Interop.Adsi;
 using Daldalio.Adaxes.Models.Directory;
 using Daldalio.Adaxes.Web.Core.Common.Dto;
+using DirectoryObjectDto = Daldalio.Adaxes.Models.Directory.DirectoryObjectDto;
 
 namespace Daldalio.Adaxes.Web.Infrastructure.Common
 {

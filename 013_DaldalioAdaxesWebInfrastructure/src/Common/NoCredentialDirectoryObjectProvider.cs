@@ -7,8 +7,6 @@ using Daldalio.Adaxes.Web.Infrastructure.Utils;
 using System.ComponentModel.Design;
 using System.Net;
 using System.Runtime.CompilerServices;
-using BinaryPropertyValue = Daldalio.Adaxes.Interop.Adsi.BinaryPropertyValue;
-using DictionaryPropertyValue = Daldalio.Adaxes.Interop.Adsi.DictionaryPropertyValue;
 
 namespace Daldalio.Adaxes.Web.Infrastructure.Common
 {

@@ -4,8 +4,6 @@ using Daldalio.Adaxes.Web.Core.Common;
 using Daldalio.Adaxes.Web.Core.Utils.DI;
 using Daldalio.Adaxes.Web.Core.Http;
 using Daldalio.Adaxes.Web.Infrastructure.Utils;
-using BinaryPropertyValue = Daldalio.Adaxes.Interop.Adsi.BinaryPropertyValue;
-using DictionaryPropertyValue = Daldalio.Adaxes.Interop.Adsi.DictionaryPropertyValue;
 
 namespace Daldalio.Adaxes.Web.Infrastructure.Common
 {

@@ -13,6 +13,7 @@ using Daldalio.Adaxes.Web.Core.Utils.DI;
 using Daldalio.Adaxes.Web.Core.Common.Dto;
 using Daldalio.Adaxes.Web.Core.OperationExecution;
 using Daldalio.Adaxes.Ldap;
+using DirectoryObjectDto = Daldalio.Adaxes.Models.Directory.DirectoryObjectDto;
 
 namespace Daldalio.Adaxes.Web.Infrastructure.ListItems
 {

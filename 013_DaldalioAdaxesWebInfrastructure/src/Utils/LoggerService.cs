@@ -3,6 +3,7 @@ using NLog;
 using NLog.Config;
 using NLog.Targets;
 using Daldalio.Adaxes.Web.Core.Utils.Logging;
+using ILogger = Daldalio.Adaxes.Web.Core.Utils.Logging.ILogger;
 
 namespace Daldalio.Adaxes.Web.Infrastructure.Utils
 {

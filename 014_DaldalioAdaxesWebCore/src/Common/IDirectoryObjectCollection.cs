@@ -1,4 +1,3 @@
-using Daldalio.Adaxes.Directory.Relationships;
 using Daldalio.Adaxes.Web.Core.ListItems;
 
 namespace Daldalio.Adaxes.Web.Core.Common

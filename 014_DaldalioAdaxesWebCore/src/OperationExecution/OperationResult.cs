@@ -6,6 +6,8 @@ using Daldalio.Adaxes.Models.OperationExecution;
 using Daldalio.Adaxes.Utils;
 using Daldalio.Adaxes.Interop;
 using System.Text.Json.Serialization;
+using Daldalio.Adaxes.Adsi;
+using HResult = Daldalio.Adaxes.Interop.ComHresult;
 
 namespace Daldalio.Adaxes.Web.Core.OperationExecution;
 

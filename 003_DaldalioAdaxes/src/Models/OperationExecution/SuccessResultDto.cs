@@ -21,6 +21,11 @@ namespace Daldalio.Adaxes.Models.OperationExecution
 		public string ActualObjectDN { get; set; }
 
 		/// <summary>
+		/// Gets or sets the messages of the operation (null when there are none).
+		/// </summary>
+		public OperationResultMessageDto[] Messages { get; set; }
+
+		/// <summary>
 		/// The result of the last operation done on <paramref name="obj"/>. NoChanges is the
 		/// operation's no-op flag (false when the object keeps no last-operation info); the DN comes
 		/// from <paramref name="actualDNProvider"/> when given, else from the object's refreshed

@@ -12,6 +12,7 @@ using Daldalio.Adaxes.Web.Core.AdaxesConfiguration.ApprovalRequests;
 using Daldalio.Adaxes.Web.Core.Common;
 using Daldalio.Adaxes.Web.Core.Common.Dto;
 using Daldalio.Adaxes.Web.Core.Utils.DI;
+using DirectoryObjectDto = Daldalio.Adaxes.Models.Directory.DirectoryObjectDto;
 
 namespace Daldalio.Adaxes.Web.Infrastructure.AdaxesConfiguration.ApprovalRequests;
 

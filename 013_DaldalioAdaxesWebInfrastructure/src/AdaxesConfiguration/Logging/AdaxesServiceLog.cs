@@ -21,6 +21,7 @@ using Daldalio.Adaxes.Web.Infrastructure.Resources;
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using DirectoryObjectDto = Daldalio.Adaxes.Models.Directory.DirectoryObjectDto;
 
 namespace Daldalio.Adaxes.Web.Infrastructure.AdaxesConfiguration.Logging
 {
