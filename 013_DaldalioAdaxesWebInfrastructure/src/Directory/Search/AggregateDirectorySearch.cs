@@ -1,3 +1,9 @@
+using Daldalio.Adaxes.Interop.Adsi;
+using Daldalio.Adaxes.Interop.Adsi.Search;
+using Daldalio.Adaxes.Web.Core.Directory.Search;
+using Daldalio.Adaxes.Web.Core.Utils.DI;
+using Daldalio.Adaxes.Web.Infrastructure.Common;
+
 namespace Daldalio.Adaxes.Web.Infrastructure.Directory.Search;
 
 /// <summary>
