@@ -235,7 +235,7 @@ namespace Daldalio.Adaxes.Adsi
 		/// <param name="entry">IADsPropertyEntry implementation.</param>
         /// <param name="useCloning">Need to clone object values.</param>
 		/// <returns>CLR value list.</returns>
-        internal static T[] ExtractRawValues<T>(IADsPropertyEntry entry, bool useCloning)
+        public static T[] ExtractRawValues<T>(IADsPropertyEntry entry, bool useCloning)
         {
             // Both null and an empty list give an empty array, never null.
             if (entry.Values == null || ((object[])entry.Values).Length == 0)

@@ -11,6 +11,9 @@ namespace Daldalio.Adaxes.Adsi
 	[Serializable]
 	public class AdsiError
 	{
+		/// <summary>The ADSI error code of a property that the object does not hold.</summary>
+		public const int E_ADS_PROPERTY_NOT_FOUND = ComHresult.E_ADS_PROPERTY_NOT_FOUND;
+
 		#region Private fields
 		private int errorCode;
 		private string errorMessage;

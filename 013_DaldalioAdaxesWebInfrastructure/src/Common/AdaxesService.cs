@@ -26,6 +26,7 @@ using System.Threading.Tasks;
 using Daldalio.Adaxes.Interop.Adsi;
 using Daldalio.Adaxes.Interop.Adsi.Utils.ObjectRequirements;
 using Daldalio.Adaxes.AccessControl.Auth;
+using Task = System.Threading.Tasks.Task;
 
 namespace Daldalio.Adaxes.Web.Infrastructure.Common
 {

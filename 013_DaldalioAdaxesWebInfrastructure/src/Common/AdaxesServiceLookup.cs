@@ -7,6 +7,7 @@ using Daldalio.Adaxes.Web.Core.Utils.DI;
 using System;
 using System.Linq;
 using System.Text;
+using LogStrings = Daldalio.Adaxes.Web.Core.Utils.LogStrings;
 
 namespace Daldalio.Adaxes.Web.Infrastructure.Common
 {

@@ -13,6 +13,7 @@ using System;
 using System.Globalization;
 using System.Threading.Tasks;
 using Task = System.Threading.Tasks.Task;
+using LogStrings = Daldalio.Adaxes.Web.Core.Utils.LogStrings;
 
 namespace Daldalio.Adaxes.Web.Infrastructure.Common
 {
@@ -282,11 +283,11 @@ namespace Daldalio.Adaxes.Web.Infrastructure.Common
             ExceptionHelper.ThrowIfNull(admObj, nameof(admObj));
 
             AdsPath adsPath = new AdsPath(((IADs)admObj).ADsPath);
-            if (adsPath.PathType == AdsPathType.Ldap)
+            if (adsPath.PathType == AdsPathType.DN)
             {
                 return adsPath.DN;
             }
-            if (adsPath.PathType == AdsPathType.Domain || adsPath.PathType == AdsPathType.Namespace)
+            if (adsPath.PathType == AdsPathType.ServerRoot || adsPath.PathType == AdsPathType.NamespaceRoot)
             {
                 return string.Empty;
             }

@@ -39,6 +39,10 @@ using Daldalio.Adaxes.Web.Core.Utils.DI;
 using Daldalio.Adaxes.Web.Infrastructure.Utils;
 using DirectoryObjectDto = Daldalio.Adaxes.Models.Directory.DirectoryObjectDto;
 using DirectoryObjectTypeCode = Daldalio.Adaxes.Models.Directory.DirectoryObjectTypeCode;
+using TimestampKind = Daldalio.Adaxes.Models.Directory.TimestampKind;
+using DeletedObjectInfo = Daldalio.Adaxes.Models.Directory.DeletedObjectInfo;
+using DirectoryGroupType = Daldalio.Adaxes.Models.DirectoryGroupType;
+using DirectoryGroupScope = Daldalio.Adaxes.Models.DirectoryGroupScope;
 
 namespace Daldalio.Adaxes.Web.Infrastructure.Common
 {
@@ -1535,7 +1539,7 @@ namespace Daldalio.Adaxes.Web.Infrastructure.Common
 			public override string DN
 			{
 				// Non-LDAP paths have no DN. The caller replaces a null DN with an empty string.
-				get { return searchResult.AdsPath.PathType == AdsPathType.Ldap ? searchResult.AdsPath.DN : null; }
+				get { return searchResult.AdsPath.PathType == AdsPathType.DN ? searchResult.AdsPath.DN : null; }
 			}
 
 			public override string ObjectType
@@ -1574,7 +1578,7 @@ namespace Daldalio.Adaxes.Web.Infrastructure.Common
 					throw new ArgumentNullException(nameof(snapshot));
 
 				var path = new AdsPath(snapshot.AdsPath);
-				dn = path.PathType == AdsPathType.Ldap ? path.DN : null;
+				dn = path.PathType == AdsPathType.DN ? path.DN : null;
 				try
 				{
 					// If the class cannot be read, "top" is used so the record can still be built.

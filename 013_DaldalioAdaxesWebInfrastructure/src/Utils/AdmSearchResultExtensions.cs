@@ -26,7 +26,7 @@ namespace Daldalio.Adaxes.Web.Infrastructure.Utils
 			// The DN is taken from the path only when the path is DN-based; a GUID-based path
 			// holds no DN, so the distinguishedName attribute is read instead.
 			if (searchResult.AdsPath != null && 
-				searchResult.AdsPath.PathType == AdsPathType.ADsDN)
+				searchResult.AdsPath.PathType == AdsPathType.DN)
 			{
 				return searchResult.AdsPath.DN;
 			}
@@ -59,7 +59,7 @@ namespace Daldalio.Adaxes.Web.Infrastructure.Utils
 			// A GUID-based path already holds the GUID; otherwise it comes from the objectGuid
 			// attribute.
 			if (searchResult.AdsPath != null && 
-				searchResult.AdsPath.PathType == AdsPathType.ADsGuid)
+				searchResult.AdsPath.PathType == AdsPathType.Guid)
 			{
 				return searchResult.AdsPath.Guid;
 			}
