@@ -1,3 +1,15 @@
+using Daldalio.Adaxes.Utils;
+using Daldalio.Adaxes.Interop;
+using Daldalio.Adaxes.Interop.Adsi;
+using Daldalio.Adaxes.Interop.Adsi.Utils;
+using Daldalio.Adaxes.Models;
+using Daldalio.Adaxes.Models.Directory.Password;
+using Daldalio.Adaxes.Web.Core.Common;
+using Daldalio.Adaxes.Web.Core.Directory;
+using Daldalio.Adaxes.Web.Core.Directory.Dto;
+using Daldalio.Adaxes.Web.Core.Utils.DI;
+using Daldalio.Adaxes.Web.Infrastructure.Common;
+
 namespace Daldalio.Adaxes.Web.Infrastructure.Directory;
 
 /// <summary>

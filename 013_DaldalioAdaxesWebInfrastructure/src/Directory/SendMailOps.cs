@@ -1,3 +1,9 @@
+using Daldalio.Adaxes.Interop.Adsi;
+using Daldalio.Adaxes.Web.Core.Directory;
+using Daldalio.Adaxes.Web.Core.OperationExecution;
+using Daldalio.Adaxes.Web.Core.Utils.DI;
+using Daldalio.Adaxes.Web.Infrastructure.Common;
+
 namespace Daldalio.Adaxes.Web.Infrastructure.Directory;
 
 [ServiceRegistration(typeof(ISendMailOps))]

@@ -1,3 +1,10 @@
+using Daldalio.Adaxes.Adsi.ValueReferences;
+using Daldalio.Adaxes.Interop.Adsi;
+using Daldalio.Adaxes.Web.Core.Directory;
+using Daldalio.Adaxes.Web.Core.OperationExecution;
+using Daldalio.Adaxes.Web.Core.Utils.DI;
+using Daldalio.Adaxes.Web.Infrastructure.Common;
+
 namespace Daldalio.Adaxes.Web.Infrastructure.Directory;
 
 [ServiceRegistration(typeof(ISendSmsOps))]

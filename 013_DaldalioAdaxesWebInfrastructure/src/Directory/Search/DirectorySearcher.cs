@@ -14,6 +14,7 @@ using Daldalio.Adaxes.Web.Core.Resources;
 using Daldalio.Adaxes.Web.Core.Utils.DI;
 using Daldalio.Adaxes.Web.Infrastructure.Common;
 using Daldalio.Adaxes.Web.Infrastructure.ListItems;
+using AdmSortOption = Daldalio.Adaxes.Adsi.AdmSortOption;
 
 namespace Daldalio.Adaxes.Web.Infrastructure.Directory.Search
 {
