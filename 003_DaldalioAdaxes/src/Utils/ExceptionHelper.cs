@@ -19,7 +19,7 @@ namespace Daldalio.Adaxes.Utils
                 throw new ArgumentNullException(valueName);
         }
 
-        public static void ThrowIfNullOrEmpty(string value, string valueName)
+        public static void ThrowIfNullOrEmpty(this string value, string valueName)
         {
             if (value == null)
             {

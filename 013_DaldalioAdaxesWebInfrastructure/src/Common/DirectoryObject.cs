@@ -538,10 +538,10 @@ namespace Daldalio.Adaxes.Web.Infrastructure.Common
                         case DirectoryPropertyOperationType.Replace:
                               return ADS_PROPERTY_OPERATION_ENUM.ADS_PROPERTY_UPDATE;
 
-                        case DirectoryPropertyOperationType.Add:
+                        case DirectoryPropertyOperationType.Append:
                               return ADS_PROPERTY_OPERATION_ENUM.ADS_PROPERTY_APPEND;
 
-                        case DirectoryPropertyOperationType.Remove:
+                        case DirectoryPropertyOperationType.Delete:
                               return ADS_PROPERTY_OPERATION_ENUM.ADS_PROPERTY_DELETE;
 
                         // Unknown operation types fall back to an update, the same as Replace.

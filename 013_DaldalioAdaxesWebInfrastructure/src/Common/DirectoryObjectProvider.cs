@@ -360,21 +360,21 @@ namespace Daldalio.Adaxes.Web.Infrastructure.Common
 		{
 			switch (alias)
 			{
-				case WellKnownDirectoryObject.RootDse:
+				case WellKnownDirectoryObject.BackendRootDse:
 					// RootDSE is built locally against the backend server; every other alias is
 					// looked up from the service by name.
 					return new AdsPath(adaxesService.BackendServer, "RootDSE").ToString();
-				case WellKnownDirectoryObject.PropertyPatterns:
+				case WellKnownDirectoryObject.PropertyPatternsContainer:
 					return adaxesService.GetWellKnowObjectPath("PropertyPatterns");
-				case WellKnownDirectoryObject.BusinessUnits:
+				case WellKnownDirectoryObject.BusinessUnitsContainer:
 					return adaxesService.GetWellKnowObjectPath("BusinessUnits");
 				case WellKnownDirectoryObject.BusinessUnitQueries:
 					return adaxesService.GetWellKnowObjectPath("BusinessUnitQueries");
-				case WellKnownDirectoryObject.WebConfigurationContainer:
+				case WellKnownDirectoryObject.WebUIConfigurationContainer:
 					return adaxesService.GetWellKnowObjectPath("WebUIConfigurationContainer");
 				case WellKnownDirectoryObject.ManagedDomains:
 					return adaxesService.GetWellKnowObjectPath("ManagedDomains");
-				case WellKnownDirectoryObject.CloudServicesO365:
+				case WellKnownDirectoryObject.CloudServicesM365:
 					return adaxesService.GetWellKnowObjectPath("CloudServicesO365");
 				case WellKnownDirectoryObject.ConfigurationSetSettings:
 					return adaxesService.GetWellKnowObjectPath("ConfigurationSetSettings");
@@ -386,7 +386,7 @@ namespace Daldalio.Adaxes.Web.Infrastructure.Common
 					return adaxesService.GetWellKnowObjectPath("Reports");
 				case WellKnownDirectoryObject.ReportOverviews:
 					return adaxesService.GetWellKnowObjectPath("ReportOverviews");
-				case WellKnownDirectoryObject.ReportsRoot:
+				case WellKnownDirectoryObject.ReportRoot:
 					return adaxesService.GetWellKnowObjectPath("ReportsRoot");
 				case WellKnownDirectoryObject.ReplicatedPartition:
 					return adaxesService.GetWellKnowObjectPath("ReplicatedPartition");
@@ -398,9 +398,9 @@ namespace Daldalio.Adaxes.Web.Infrastructure.Common
 					return adaxesService.GetWellKnowObjectPath("CustomCommands");
 				case WellKnownDirectoryObject.ServiceLog:
 					return adaxesService.GetWellKnowObjectPath("ServiceLog");
-				case WellKnownDirectoryObject.AccessControlRoles:
+				case WellKnownDirectoryObject.SecurityRoles:
 					return adaxesService.GetWellKnowObjectPath("AccessControlRoles");
-				case WellKnownDirectoryObject.ClientAppsContainer:
+				case WellKnownDirectoryObject.ClientAppContainer:
 					return adaxesService.GetWellKnowObjectPath("ClientAppsContainer");
 				// An unlisted enum value throws instead of producing an empty path; a new alias
 				// needs its own case here.
