@@ -1,4 +1,3 @@
-using Daldalio.Adaxes.Common;
 using Daldalio.Adaxes.Interop.Adsi.PersistentObjects;
 using Daldalio.Adaxes.Web.Core.Common;
 

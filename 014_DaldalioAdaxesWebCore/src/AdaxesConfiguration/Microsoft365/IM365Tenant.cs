@@ -1,7 +1,6 @@
 using System;
 using Daldalio.Adaxes.Models.Directory;
 using Daldalio.Adaxes.Web.Core.Common;
-using Daldalio.Adaxes.Web.Core.Helpers;
 
 namespace Daldalio.Adaxes.Web.Core.AdaxesConfiguration.Microsoft365
 {

@@ -1,5 +1,4 @@
 using Daldalio.Adaxes.Interop.Adsi;
-using Daldalio.Adaxes.Interop.Adsi.ResultSets;
 using Daldalio.Adaxes.Models.ServiceConfiguration.SecurityRoles;
 using Daldalio.Adaxes.Web.Core.Common;
 
