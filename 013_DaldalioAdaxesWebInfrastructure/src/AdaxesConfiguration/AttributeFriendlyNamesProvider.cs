@@ -8,10 +8,10 @@ using Daldalio.Adaxes.Utils;
 using Daldalio.Adaxes.Web.Core.AdaxesConfiguration;
 using Daldalio.Adaxes.Web.Core.AdaxesConfiguration.WebUI;
 using Daldalio.Adaxes.Web.Core.Directory;
-using Daldalio.Adaxes.Web.Core.UserSession.Security;
 using Daldalio.Adaxes.Web.Core.Utils.DI;
 using Daldalio.Adaxes.Web.Infrastructure.Common;
 using Adsi = Daldalio.Adaxes.Interop.Adsi.Management;
+using IAttributeFriendlyNamesProvider = Daldalio.Adaxes.Web.Core.AdaxesConfiguration.IAttributeFriendlyNamesProvider;
 
 namespace Daldalio.Adaxes.Web.Infrastructure.AdaxesConfiguration
 {

@@ -8,7 +8,7 @@ namespace Daldalio.Adaxes.Web.Infrastructure.Directory
     /// One instance serves every request, so all access to the dictionary goes through the lock on
     /// it.
     /// </summary>
-    [ServiceRegistration(typeof(IForestModeStorage), ServiceRegistrationScope.Singleton)]
+    [ServiceRegistration(typeof(IForestModeStorage), ServiceRegistrationScope.SingleInstance)]
     public class ForestModeStorage : IForestModeStorage
     {
         private readonly Dictionary<string, ADM_FOREST_FUNCTIONAL_LEVEL_ENUM> container;

@@ -28,7 +28,7 @@ namespace Daldalio.Adaxes.Web.Infrastructure.ListItems
 		public ListItemEntityFactory(
 			CreateDirectoryObjectDtoParametersFactory createObjParamsFactory,
 			Common.IDirectoryObjectDtoFactory directoryObjectFactory,
-			Directory.Schema.IServiceDirectorySchema schema,
+			Daldalio.Adaxes.Directory.Schema.IServiceDirectorySchema schema,
 			IManagedDomainsUtils managedDomains,
 			[CanBeNull] IListItemCustomEntityFactory customEntityFactory)
 		{
@@ -279,7 +279,7 @@ namespace Daldalio.Adaxes.Web.Infrastructure.ListItems
 
 		private readonly Common.IDirectoryObjectDtoFactory directoryObjectFactory;
 
-		private readonly Directory.Schema.IServiceDirectorySchema schema;
+		private readonly Daldalio.Adaxes.Directory.Schema.IServiceDirectorySchema schema;
 
 		private readonly IManagedDomainsUtils managedDomains;
 

@@ -24,6 +24,7 @@ using Daldalio.Adaxes.Web.Core.Utils.DI;
 using Daldalio.Adaxes.Web.Infrastructure.Common;
 using Daldalio.Adaxes.Web.Infrastructure.Directory;
 using Daldalio.Adaxes.Web.Infrastructure.Utils;
+using ApprovalRequestInfo = Daldalio.Adaxes.Web.Core.AdaxesConfiguration.ApprovalRequests.ApprovalRequestInfo;
 
 namespace Daldalio.Adaxes.Web.Infrastructure.AdaxesConfiguration.ApprovalRequests
 {
