@@ -34,7 +34,7 @@ namespace Daldalio.Adaxes.Utils
             :base(info, context)
         {}
 
-		internal static ServiceNotSupportFeatureException CreateFor(string serviceHost)
+		public static ServiceNotSupportFeatureException CreateFor(string serviceHost)
 		{
 			return new ServiceNotSupportFeatureException(string.Format(CultureInfo.CurrentCulture, Adsi.Resources.Strings.AdaxesServiceNotSupportFeatureTemplate, serviceHost));
 		}

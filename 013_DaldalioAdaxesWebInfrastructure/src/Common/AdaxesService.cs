@@ -330,18 +330,18 @@ namespace Daldalio.Adaxes.Web.Infrastructure.Common
 
         public IAdmMultifactorAuthenticationQueries GetMfaQueries()
         {
-            return GetServiceObject<IAdmMultifactorAuthenticationQueries>(ADM_SERVICEOBJECTID_ENUM.ADM_OBJID_MFA_QUERIES, null);
+            return GetServiceObject<IAdmMultifactorAuthenticationQueries>(ADM_SERVICEOBJECTID_ENUM.ADM_SERVICEOBJECTID_MULTIFACTORAUTHQUERIES, null);
         }
 
         public IAuthenticationManager GetAuthenticationManager()
         {
-            return GetServiceObject<IAuthenticationManager>(ADM_SERVICEOBJECTID_ENUM.ADM_OBJID_AUTHENTICATIONMANAGER, null);
+            return GetServiceObject<IAuthenticationManager>(ADM_SERVICEOBJECTID_ENUM.ADM_SERVICEOBJECTID_AUTHPROVIDER, null);
         }
 
         public IApprovalRequestOps2 GetApprovalRequestOps()
         {
             return GetServiceObject<IApprovalRequestOps2>(
-                ADM_SERVICEOBJECTID_ENUM.ADM_OBJID_APPROVALREQUESTOPS,
+                ADM_SERVICEOBJECTID_ENUM.ADM_SERVICEOBJECTID_APPROVALREQUESTOPS,
                 (IApprovalRequestOps2 x) => x.PingIWebUIApprovalRequestOps2()
                 );
         }
@@ -349,21 +349,21 @@ namespace Daldalio.Adaxes.Web.Infrastructure.Common
         public IAdmDirectoryObjectRequirementsFactory GetDirectoryObjectRequirementsFactory()
         {
             return GetServiceObject<IAdmDirectoryObjectRequirementsFactory>(
-                ADM_SERVICEOBJECTID_ENUM.ADM_OBJID_USERVALIDATIONPROVIDER, null
+                ADM_SERVICEOBJECTID_ENUM.ADM_SERVICEOBJECTID_DIRECTORYOBJECTREQUIREMENTSFACTORY, null
                 );
         }
 
         public IAttributeFriendlyNamesCache GetAttributeFriendlyNamesCache()
         {
             return GetServiceObject<IAttributeFriendlyNamesCache>(
-                ADM_SERVICEOBJECTID_ENUM.ADM_OBJID_ATTRIBUTE_FRIENDLY_NAMES_CACHE, null
+                ADM_SERVICEOBJECTID_ENUM.ADM_SERVICEOBJECTID_ATTRFRIENDLYNAMES, null
                 );
         }
 
         public IEditDirectoryValuesSessionProvider GetEditValuesSessionProvider()
         {
             return GetServiceObject<IEditDirectoryValuesSessionProvider>(
-                ADM_SERVICEOBJECTID_ENUM.ADM_OBJID_EDIT_DIR_VALUES_SESSION_PROVIDER, null
+                ADM_SERVICEOBJECTID_ENUM.ADM_SERVICEOBJECTID_EDITVALUESSESSIONPROVIDER, null
                 );
         }
 
@@ -374,7 +374,7 @@ namespace Daldalio.Adaxes.Web.Infrastructure.Common
 
         public AdaxesServiceStatus GetStatus()
         {
-            return Adaptee.Status;
+            return (AdaxesServiceStatus)Adaptee.Status;
         }
 
         private T GetServiceObject<T>(ADM_SERVICEOBJECTID_ENUM objId, Action<T> pingMethod)
@@ -463,7 +463,7 @@ namespace Daldalio.Adaxes.Web.Infrastructure.Common
                 get
                 {
                     return owner.GetServiceObject<IAdmManagedDomainsOps>(
-                        ADM_SERVICEOBJECTID_ENUM.ADM_OBJID_MANAGED_DOMAINS, null
+                        ADM_SERVICEOBJECTID_ENUM.ADM_SERVICEOBJECTID_MANAGEDDOMAINSOPS, null
                         );
                 }
             }
@@ -528,9 +528,9 @@ namespace Daldalio.Adaxes.Web.Infrastructure.Common
                         ForestName = ((IAdmManagedDomainInfo)admDomainInfo).Forest,
                         Status = admDomainInfo.DomainStatus,
                         DefaultNamingContext = ((IAdmManagedDomainInfo)admDomainInfo).DefaultNamingContext,
-                        Mode = ((IAdmManagedDomainInfo)admDomainInfo).Mode,
+                        Mode = (DomainFunctionalLevel)((IAdmManagedDomainInfo)admDomainInfo).Mode,
                         ForestMode = (ForestFunctionalLevel)((IAdmManagedDomainInfo)admDomainInfo).ForestMode,
-                        AvailableExchangeOrganizationTypes = ((IAdmManagedDomainInfo)admDomainInfo).AvailableExchangeOrganizationTypes,
+                        AvailableExchangeOrganizationTypes = (Daldalio.Adaxes.Models.Directory.Exchange.ExchangeOrgTypes)((IAdmManagedDomainInfo)admDomainInfo).AvailableExchangeOrganizationTypes,
                         IsRecycleBinEnabled = IsRecycleBinEnabled(((IAdmManagedDomainInfo)admDomainInfo).Name),
                         DomainType = ((IAdmManagedDomainInfo)admDomainInfo).DomainType,
                         DefaultUpnSuffix = ((IAdmManagedDomainInfo)admDomainInfo).DefaultUpnSuffix,
