@@ -16,6 +16,7 @@ using Daldalio.Adaxes.Web.Core.OperationExecution;
 using Daldalio.Adaxes.Web.Core.Resources;
 using Daldalio.Adaxes.Web.Core.Utils.DI;
 using Daldalio.Adaxes.Web.Infrastructure.Common;
+using GroupMembershipType = Daldalio.Adaxes.Web.Core.Directory.Dto.GroupMembershipType;
 
 namespace Daldalio.Adaxes.Web.Infrastructure.Directory;
 

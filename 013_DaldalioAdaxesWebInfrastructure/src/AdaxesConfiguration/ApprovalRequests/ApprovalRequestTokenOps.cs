@@ -13,6 +13,7 @@ using Daldalio.Adaxes.Web.Core.Utils.DI;
 using Daldalio.Adaxes.Web.Infrastructure.Common;
 using CoreModel = Daldalio.Adaxes.Models.DirectoryObjects;
 using Task = System.Threading.Tasks.Task;
+using ApprovalRequestInfo = Daldalio.Adaxes.Web.Core.AdaxesConfiguration.ApprovalRequests.ApprovalRequestInfo;
 
 namespace Daldalio.Adaxes.Web.Infrastructure.AdaxesConfiguration.ApprovalRequests
 {

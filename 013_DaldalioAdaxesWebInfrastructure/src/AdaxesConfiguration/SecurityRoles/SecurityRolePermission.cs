@@ -7,6 +7,8 @@ using System;
 using System.Collections.Generic;
 using System.Runtime.InteropServices;
 using IAdmRolePermissionEntry = Daldalio.Adaxes.Interop.Adsi.AccessControl.IAdmRolePermissionEntry;
+using SecurityRoleRight = Daldalio.Adaxes.Web.Core.AdaxesConfiguration.SecurityRoles.SecurityRoleRight;
+using SecurityRoleAccessType = Daldalio.Adaxes.Web.Core.AdaxesConfiguration.SecurityRoles.SecurityRoleAccessType;
 
 namespace Daldalio.Adaxes.Web.Infrastructure.AdaxesConfiguration.SecurityRoles;
 

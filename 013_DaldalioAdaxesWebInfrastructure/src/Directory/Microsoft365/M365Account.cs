@@ -12,6 +12,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Runtime.InteropServices;
 using System.Threading.Tasks;
+using Task = System.Threading.Tasks.Task;
 
 namespace Daldalio.Adaxes.Web.Infrastructure.Directory.Microsoft365
 {
