@@ -22,10 +22,11 @@ using Daldalio.Adaxes.Web.Core.Directory.Search;
 using Daldalio.Adaxes.Web.Core.OperationExecution;
 using Daldalio.Adaxes.Web.Core.Resources;
 using Daldalio.Adaxes.Web.Core.Utils.DI;
-using Daldalio.Adaxes.Web.Infrastructure.Common.Dto;
 using Daldalio.Adaxes.Web.Infrastructure.Resources;
 using Daldalio.Adaxes.Web.Infrastructure.Utils;
 using DirectoryObjectDto = Daldalio.Adaxes.Models.Directory.DirectoryObjectDto;
+using DirectoryPropertyCollection = Daldalio.Adaxes.Web.Core.Common.DirectoryPropertyCollection;
+using Task = System.Threading.Tasks.Task;
 
 namespace Daldalio.Adaxes.Web.Infrastructure.Common
 {
@@ -537,10 +538,10 @@ namespace Daldalio.Adaxes.Web.Infrastructure.Common
                         case DirectoryPropertyOperationType.Replace:
                               return ADS_PROPERTY_OPERATION_ENUM.ADS_PROPERTY_UPDATE;
 
-                        case DirectoryPropertyOperationType.Add:
+                        case DirectoryPropertyOperationType.Append:
                               return ADS_PROPERTY_OPERATION_ENUM.ADS_PROPERTY_APPEND;
 
-                        case DirectoryPropertyOperationType.Remove:
+                        case DirectoryPropertyOperationType.Delete:
                               return ADS_PROPERTY_OPERATION_ENUM.ADS_PROPERTY_DELETE;
 
                         // Unknown operation types fall back to an update, the same as Replace.

@@ -13,6 +13,7 @@ using Daldalio.Adaxes.Web.Core.Utils.DI;
 using Daldalio.Adaxes.Web.Core.Common.Dto;
 using Daldalio.Adaxes.Web.Core.OperationExecution;
 using Daldalio.Adaxes.Ldap;
+using DirectoryObjectDto = Daldalio.Adaxes.Models.Directory.DirectoryObjectDto;
 
 namespace Daldalio.Adaxes.Web.Infrastructure.ListItems
 {
@@ -27,7 +28,7 @@ namespace Daldalio.Adaxes.Web.Infrastructure.ListItems
 		public ListItemEntityFactory(
 			CreateDirectoryObjectDtoParametersFactory createObjParamsFactory,
 			Common.IDirectoryObjectDtoFactory directoryObjectFactory,
-			Directory.Schema.IServiceDirectorySchema schema,
+			Daldalio.Adaxes.Directory.Schema.IServiceDirectorySchema schema,
 			IManagedDomainsUtils managedDomains,
 			[CanBeNull] IListItemCustomEntityFactory customEntityFactory)
 		{
@@ -278,7 +279,7 @@ namespace Daldalio.Adaxes.Web.Infrastructure.ListItems
 
 		private readonly Common.IDirectoryObjectDtoFactory directoryObjectFactory;
 
-		private readonly Directory.Schema.IServiceDirectorySchema schema;
+		private readonly Daldalio.Adaxes.Directory.Schema.IServiceDirectorySchema schema;
 
 		private readonly IManagedDomainsUtils managedDomains;
 

@@ -3,6 +3,8 @@ using Daldalio.Adaxes.Adsi;
 using Daldalio.Adaxes.Ldap;
 using Daldalio.Adaxes.Utils;
 using Daldalio.Adaxes.Interop.Adsi;
+using Daldalio.Adaxes.Adsi.Search;
+using Daldalio.Adaxes.Interop.Adsi.Search;
 
 namespace Daldalio.Adaxes.Web.Infrastructure.Utils
 {
@@ -24,7 +26,7 @@ namespace Daldalio.Adaxes.Web.Infrastructure.Utils
 			// The DN is taken from the path only when the path is DN-based; a GUID-based path
 			// holds no DN, so the distinguishedName attribute is read instead.
 			if (searchResult.AdsPath != null && 
-				searchResult.AdsPath.PathType == AdsPathType.ADsDN)
+				searchResult.AdsPath.PathType == AdsPathType.DN)
 			{
 				return searchResult.AdsPath.DN;
 			}
@@ -57,7 +59,7 @@ namespace Daldalio.Adaxes.Web.Infrastructure.Utils
 			// A GUID-based path already holds the GUID; otherwise it comes from the objectGuid
 			// attribute.
 			if (searchResult.AdsPath != null && 
-				searchResult.AdsPath.PathType == AdsPathType.ADsGuid)
+				searchResult.AdsPath.PathType == AdsPathType.Guid)
 			{
 				return searchResult.AdsPath.Guid;
 			}
