@@ -2,6 +2,7 @@ using System.Threading.Tasks;
 using Daldalio.Adaxes.Adsi;
 using Daldalio.Adaxes.Ldap;
 using Daldalio.Adaxes.Web.Common.Core;
+using Daldalio.Adaxes.Web.Core.OperationExecution;
 
 namespace Daldalio.Adaxes.Web.Common.Directory
 {

@@ -5,7 +5,6 @@ using Daldalio.Adaxes.Adsi.Exchange;
 using Daldalio.Adaxes.Interop;
 using Daldalio.Adaxes.Interop.Adsi;
 using Daldalio.Adaxes.Interop.Adsi.Cache;
-using Daldalio.Adaxes.Interop.Adsi.Data;
 using Daldalio.Adaxes.Interop.Adsi.Exchange;
 using Daldalio.Adaxes.Interop.Adsi.Search;
 using Daldalio.Adaxes.Interop.Adsi.Utils;
@@ -13,6 +12,8 @@ using Daldalio.Adaxes.Ldap;
 using Daldalio.Adaxes.Web.Common.Core;
 using Daldalio.Adaxes.Web.Common.Core.ListView;
 using Daldalio.Adaxes.Web.Common.Directory.Exchange;
+using Daldalio.Adaxes.Web.Core.ListView;
+using Daldalio.Adaxes.Web.Core.OperationExecution;
 using Adsi = Daldalio.Adaxes.Adsi;
 
 namespace Daldalio.Adaxes.Web.Common.Directory

@@ -2,6 +2,8 @@ using System.Threading.Tasks;
 using Daldalio.Adaxes.Interop.Adsi.Exchange;
 using Daldalio.Adaxes.Web.Common.Core;
 using Daldalio.Adaxes.Web.Common.Directory.Exchange.MailboxFeatures;
+using Daldalio.Adaxes.Web.Core.Directory.Exchange.Dto.Properties;
+using Daldalio.Adaxes.Web.Core.OperationExecution;
 
 namespace Daldalio.Adaxes.Web.Common.Directory.Exchange
 {

@@ -5,6 +5,7 @@ namespace Daldalio.Adaxes.Web.Common.Directory.Operations
 
     using Daldalio.Adaxes.Adsi;
     using Daldalio.Adaxes.Web.Common.Core;
+    using Daldalio.Adaxes.Web.Core.OperationExecution;
 
     /// <summary>
     /// Stored entry for an operation being polled. The task is required. InitiatorSid is null when

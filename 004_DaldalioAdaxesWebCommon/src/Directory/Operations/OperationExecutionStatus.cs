@@ -1,6 +1,7 @@
 namespace Daldalio.Adaxes.Web.Common.Directory.Operations
 {
     using Daldalio.Adaxes.Web.Common.Core;
+    using Daldalio.Adaxes.Web.Core.OperationExecution;
 
     /// <summary>
     /// Poll response. Completed is true exactly when a result is present.
