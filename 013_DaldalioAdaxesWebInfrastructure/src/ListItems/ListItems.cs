@@ -451,7 +451,7 @@ namespace Daldalio.Adaxes.Web.Infrastructure.ListItems
 					{
 						TextColor = admItem.Style.TextColor == -1 ? null : $"#{admItem.Style.TextColor:X6}",
 						BackgroundColor = admItem.Style.BackgroundColor == -1 ? null : $"#{admItem.Style.BackgroundColor:X6}",
-						FontStyle = admItem.Style.FontStyle
+						FontStyle = (ListItemFontStyles)admItem.Style.FontStyle
 					};
 				}
 

@@ -36,6 +36,14 @@ public class OperationResult
     {
     }
 
+    /// <summary>
+    /// A result of the given type with no exception, messages or DN.
+    /// </summary>
+    public OperationResult(OperationResultType resultType)
+        : this(resultType, null, null, null)
+    {
+    }
+
     public OperationResult(OperationResultType resultType, Exception exception,
         IList<OperationResultMessageDto> innerMessages, string actualObjectDN)
     {

@@ -19,7 +19,7 @@ namespace Daldalio.Adaxes.Utils.Json
 	/// Caches one set of options per compatibility band, so output readable by older product
 	/// versions is produced on request.
 	/// </summary>
-	internal static class JsonSerializationHelper
+	public static class JsonSerializationHelper
 	{
 		#region API
 		public static string Serialize<T>(T obj)

@@ -233,7 +233,7 @@ namespace Daldalio.Adaxes.Web.Infrastructure.Directory.Search
 
             if (this.sortBy != null)
             {
-                Adaptee.Sort = new AdmSortOption(this.sortBy.Property, this.sortBy.Direction);
+                Adaptee.Sort = new AdmSortOption(this.sortBy.Property, (AdmSortDirection)this.sortBy.Direction);
             }
 
             // These two values are forced on every run, whatever the caller has set on the
