@@ -14,7 +14,7 @@ namespace Daldalio.Adaxes.Utils
 	/// <summary>
 	/// Provides helper methods for serializing and deserializing types to and from XML.
 	/// </summary>
-	internal static class XmlSerializationHelper
+	public static class XmlSerializationHelper
 	{
 		#region Public constants
 
