@@ -21,7 +21,7 @@ namespace Daldalio.Adaxes.Models.OperationExecution
 		public string ActualObjectDN { get; set; }
 
 		/// <summary>
-		/// Gets or sets the messages of the operation (null when there are none).
+		/// The messages (warnings, information) that the operation's execution log holds.
 		/// </summary>
 		public OperationResultMessageDto[] Messages { get; set; }
 
@@ -64,6 +64,7 @@ namespace Daldalio.Adaxes.Models.OperationExecution
 			{
 				NoChanges = info != null && info.Noop,
 				ActualObjectDN = dn,
+				Messages = info != null ? OperationResultMessageDto.Create(info.ExecutionLog, false) : null,
 			};
 		}
 	}
