@@ -2,7 +2,7 @@ using System;
 using System.Text.Json.Serialization;
 using Daldalio.Adaxes.Models.Directory;
 using Daldalio.Adaxes.Web.Core.Directory.Dto;
-using DirectoryDomainDnsDto = Daldalio.Adaxes.Web.Core.Directory.Dto.DirectoryDomainDnsDto;
+using DirectoryDomainDnsDto = Daldalio.Adaxes.Models.Directory.DirectoryDomainDnsDto;
 
 namespace Daldalio.Adaxes.Web.Core.Common.Dto
 {
