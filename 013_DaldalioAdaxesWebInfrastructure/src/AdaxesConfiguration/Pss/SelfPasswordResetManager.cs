@@ -202,7 +202,7 @@ namespace Daldalio.Adaxes.Web.Infrastructure.AdaxesConfiguration.Pss
                 Context.Logger.Trace(LogStrings.ExitMethodTemplate, "IAdmSelfPasswordResetManager.ResetPassword");
                 // Success is returned as an operation result built from the adaptee's
                 // last-operation state, not as a plain completed task.
-                return Task.FromResult(Context.AdsiConvert.CreateLastOperationResult(lastOperation, null));
+                return Task.FromResult(Context.AdsiConvert.CreateLastOperationResult(lastOperation, null, null));
             }
             catch (Exception e)
             {
@@ -211,7 +211,7 @@ namespace Daldalio.Adaxes.Web.Infrastructure.AdaxesConfiguration.Pss
                 {
                     // A failed reset is normally turned into a failed result rather than an
                     // exception.
-                    return Task.FromResult(Context.AdsiConvert.CreateLastOperationResult(lastOperation, e));
+                    return Task.FromResult(Context.AdsiConvert.CreateLastOperationResult(lastOperation, e, null));
                 }
                 catch (InvalidOperationException)
                 {

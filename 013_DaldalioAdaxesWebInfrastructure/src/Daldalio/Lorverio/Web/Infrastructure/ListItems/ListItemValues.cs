@@ -133,7 +133,7 @@ namespace Daldalio.Adaxes.Web.Infrastructure.ListItems
         private string GetDistinguishedNameValue()
         {
             // Only a path of DistinguishedName type yields a DN; other path forms give null.
-            if (adsPath != null && adsPath.PathType == AdsPathType.DistinguishedName)
+            if (adsPath != null && adsPath.PathType == AdsPathType.DN)
             {
                 return adsPath.DN;
             }
