@@ -109,8 +109,8 @@ namespace Daldalio.Adaxes.Web.Infrastructure.AdaxesConfiguration
 		/// </summary>
         public ActivityScopeInheritance Inheritance
         {
-            get { return Adaptee.Inheritance; }
-            set { Adaptee.Inheritance = value; }
+            get { return (ActivityScopeInheritance)Adaptee.Inheritance; }
+            set { Adaptee.Inheritance = (ADS_SCOPEENUM)value; }
 		}
 
 		/// <summary>
@@ -118,8 +118,8 @@ namespace Daldalio.Adaxes.Web.Infrastructure.AdaxesConfiguration
 		/// </summary>
         public ActivityScopeType Type
         {
-			get { return Adaptee.Type; }
-			set { Adaptee.Type = value; }
+			get { return (ActivityScopeType)Adaptee.Type; }
+			set { Adaptee.Type = (ADM_SCOPEBASEOBJECTTYPE_ENUM)value; }
 		}
 	}
 }

@@ -49,7 +49,7 @@ namespace Daldalio.Adaxes.Web.Infrastructure.Directory.AuthApps
 			for (int i = 0; i < admApps.Length; i++) {
 				results[i] = new AuthAppActivationDto
 				{
-					App = admApps[i],
+					App = (AuthApplication)admApps[i],
 					Date = admTotpEnrollmentOps.GetActivationTime(admApps[i])
 				};
 			}
@@ -58,7 +58,7 @@ namespace Daldalio.Adaxes.Web.Infrastructure.Directory.AuthApps
 
 		public bool VerifyOneTimePassword(AuthApplication application, string oneTimePassword)
 		{
-			return this.GetAdmTopAsEnrollmentOpsSafe().VerifyOneTimePassword(application, oneTimePassword);
+			return this.GetAdmTopAsEnrollmentOpsSafe().VerifyOneTimePassword((ADM_TOTPENROLLMENTAPPLICATION_ENUM)application, oneTimePassword);
 		}
 
 		public bool PreCheckSecretKey(string secretKey, string oneTimePassword)
@@ -77,7 +77,7 @@ namespace Daldalio.Adaxes.Web.Infrastructure.Directory.AuthApps
 			// The interface is fetched before the task starts, so an unsupported adaptee fails
 			// synchronously; enrollment errors are handled by ExecuteTaskSafe under the given
 			// operation name.
-			return this.ExecuteTaskSafe(() => admTotpEnrollmentOps.EnrollTotp(application, secretKey, oneTimePassword), "IAdmTotpEnrollmentOps.EnrollTotp");
+			return this.ExecuteTaskSafe(() => admTotpEnrollmentOps.EnrollTotp((ADM_TOTPENROLLMENTAPPLICATION_ENUM)application, secretKey, oneTimePassword), "IAdmTotpEnrollmentOps.EnrollTotp");
 		}
 
 		public Task<OperationResult> DeactivateApps(AuthApplication[] applications)
