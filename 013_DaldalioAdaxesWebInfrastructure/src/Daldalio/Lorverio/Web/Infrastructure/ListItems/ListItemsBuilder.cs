@@ -89,7 +89,7 @@ namespace Daldalio.Adaxes.Web.Infrastructure.ListItems
             }
             catch (System.Runtime.Serialization.SerializationException)
             {
-                var e = new DirectoryComException(exception.Message, AdsiErrorCodes.E_FAIL);
+                var e = new DirectoryComException(exception.Message, Daldalio.Adaxes.Interop.ComHresult.E_FAIL);
                 Adaptee.SetFailed(e);
             }
         }
