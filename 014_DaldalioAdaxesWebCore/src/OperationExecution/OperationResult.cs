@@ -7,8 +7,6 @@ using Daldalio.Adaxes.Models.OperationExecution;
 using Daldalio.Adaxes.Utils;
 using Daldalio.Adaxes.Interop;
 using System.Text.Json.Serialization;
-using Daldalio.Adaxes.Adsi;
-using HResult = Daldalio.Adaxes.Interop.ComHresult;
 
 namespace Daldalio.Adaxes.Web.Core.OperationExecution;
 
@@ -34,6 +32,14 @@ public class OperationResult
 
     public OperationResult(Exception exception)
         : this(OperationResultType.Error, exception, null, null)
+    {
+    }
+
+    /// <summary>
+    /// A result of the given type with no exception, messages or DN.
+    /// </summary>
+    public OperationResult(OperationResultType resultType)
+        : this(resultType, null, null, null)
     {
     }
 
