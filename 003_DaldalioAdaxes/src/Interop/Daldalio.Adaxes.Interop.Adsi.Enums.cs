@@ -278,10 +278,6 @@ public enum ADM_DELETEOBJECTFLAGS_ENUM
   ADM_DELETEOBJECTFLAGS_SUBTREE,
   ADM_DELETEOBJECTFLAGS_LEAF,
   ADM_DELETEOBJECTFLAGS_AUTO,
-  /// <summary>
-  /// The web layer's name for deleting the object alone and keeping its subtree (as LEAF).
-  /// </summary>
-  ADM_DELETEOBJECTFLAG_PRESERVE_SUBTREE = ADM_DELETEOBJECTFLAGS_LEAF,
 }
 ;
 

@@ -112,9 +112,9 @@ namespace Daldalio.Adaxes.Web.Infrastructure.Common
             public Task<OperationResult> DeleteAsync()
             {
                   var deleteOps = (IADsDeleteOps)Adaptee;
-                  // PRESERVE_SUBTREE is passed so the call runs through the logged ExecuteTaskSafe
+                  // LEAF (the object alone) is passed so the call runs through the logged ExecuteTaskSafe
                   // wrapper and reports its outcome as an OperationResult.
-                  return ExecuteTaskSafe(() => deleteOps.DeleteObject(ADM_DELETEOBJECTFLAGS_ENUM.ADM_DELETEOBJECTFLAG_PRESERVE_SUBTREE), 
+                  return ExecuteTaskSafe(() => deleteOps.DeleteObject(ADM_DELETEOBJECTFLAGS_ENUM.ADM_DELETEOBJECTFLAGS_LEAF), 
                         "AdmTopWrapper.DeleteAsync");
             }
 
