@@ -1,4 +1,5 @@
 using System;
+using System.Runtime.CompilerServices;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Globalization;
@@ -12,14 +13,14 @@ namespace Daldalio.Adaxes.Utils
 {
     public static class ExceptionHelper
     {
-        public static void ThrowIfNull<T>(T value, string valueName)
+        public static void ThrowIfNull<T>(T value, [CallerArgumentExpression(nameof(value))] string valueName = null)
            where T : class
         {
             if (value == null)
                 throw new ArgumentNullException(valueName);
         }
 
-        public static void ThrowIfNullOrEmpty(string value, string valueName)
+        public static void ThrowIfNullOrEmpty(string value, [CallerArgumentExpression(nameof(value))] string valueName = null)
         {
             if (value == null)
             {
@@ -32,7 +33,7 @@ namespace Daldalio.Adaxes.Utils
             }
         }
 
-        public static void ThrowIfNullOrEmpty<T>(ICollection<T> value, string valueName)
+        public static void ThrowIfNullOrEmpty<T>(ICollection<T> value, [CallerArgumentExpression(nameof(value))] string valueName = null)
         {
             if (value == null)
             {
@@ -45,7 +46,7 @@ namespace Daldalio.Adaxes.Utils
             }
         }
 
-        public static void ThrowIfNullOrEmpty<T1, T2>(IDictionary<T1, T2> value, string valueName)
+        public static void ThrowIfNullOrEmpty<T1, T2>(IDictionary<T1, T2> value, [CallerArgumentExpression(nameof(value))] string valueName = null)
         {
             if (value == null)
             {

@@ -41,7 +41,7 @@ namespace Daldalio.Adaxes.Web.Core.ListView.Filter
 					return true;
 				// This option matches only the Workstation computer type.
 				case ComputersListViewItemFilterRestriction.WorkstationsOrServersOnly:
-					return dto.ComputerType == DirectoryComputerType.Workstation;
+					return dto.ComputerType == DirectoryComputerType.WorkstationOrServer;
 				case ComputersListViewItemFilterRestriction.DomainControllersOnly:
 					return dto.ComputerType == DirectoryComputerType.DomainController;
 				default:

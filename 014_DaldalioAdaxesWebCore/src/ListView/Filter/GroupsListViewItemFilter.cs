@@ -41,9 +41,9 @@ namespace Daldalio.Adaxes.Web.Core.ListView.Filter
 				case GroupsListViewItemFilterRestriction.Any:
 					return true;
 				case GroupsListViewItemFilterRestriction.DistributionListsOnly:
-					return dto.GroupType == DirectoryGroupType.DistributionGroup;
+					return dto.GroupType == DirectoryGroupType.Distribution;
 				case GroupsListViewItemFilterRestriction.SecurityGroupsOnly:
-					return dto.GroupType == DirectoryGroupType.SecurityGroup;
+					return dto.GroupType == DirectoryGroupType.Security;
 				default:
 					// Restriction values not listed here throw NotSupportedException.
 					throw new NotSupportedException();

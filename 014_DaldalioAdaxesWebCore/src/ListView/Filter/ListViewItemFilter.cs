@@ -33,7 +33,7 @@ public class ObjectTypeListViewItemFilter : ListViewItemFilter
 
     public ObjectTypeListViewItemFilter(string objectType)
     {
-        Utils.ExceptionHelper.ThrowIfNullOrEmpty(objectType, nameof(objectType));
+        Daldalio.Adaxes.Utils.ExceptionHelper.ThrowIfNullOrEmpty(objectType, nameof(objectType));
 
         this.objectType = objectType;
     }
@@ -51,7 +51,7 @@ public class ObjectTypeListViewItemFilter : ListViewItemFilter
         if (item == null)
             throw new ArgumentNullException(nameof(item));
 
-        if (item.EntityType != ListItemType.DirectoryObject)
+        if (item.EntityType != ListItemEntityType.DirectoryObject)
             return false;
 
         var obj = (DirectoryObjectDto)item.Entity;
@@ -111,7 +111,7 @@ public class PathListViewItemFilter : ListViewItemFilter
         if (item == null)
             throw new ArgumentNullException(nameof(item));
 
-        if (item.EntityType != ListItemType.DirectoryObject)
+        if (item.EntityType != ListItemEntityType.DirectoryObject)
             return false;
 
         var obj = item.Entity as DirectoryObjectDto;
@@ -186,7 +186,7 @@ public class UsersListViewItemFilter : ListViewItemFilter
         if (item == null)
             throw new ArgumentNullException(nameof(item));
 
-        if (item.EntityType != ListItemType.DirectoryObject)
+        if (item.EntityType != ListItemEntityType.DirectoryObject)
             return false;
 
         var obj = item.Entity as DirectoryUserDto;
