@@ -661,5 +661,41 @@ namespace Daldalio.Adaxes.Web.Core.Resources {
                 return ResourceManager.GetString("UpdatedParametersCannotBeApplied", resourceCulture);
             }
         }
+        
+        /// <summary>
+        ///   Looks up a localized string named ErrorInstanceCannotBeModified (its text is not in this tree).
+        /// </summary>
+        internal static string ErrorInstanceCannotBeModified {
+            get {
+                return ResourceManager.GetString("ErrorInstanceCannotBeModified", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Invalid value for property &apos;{0}&apos;..
+        /// </summary>
+        internal static string ErrorInvalidPropertyValueTemplate {
+            get {
+                return ResourceManager.GetString("ErrorInvalidPropertyValueTemplate", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string named ErrorPropertyTypeNotSupportedTemplate (its text is not in this tree).
+        /// </summary>
+        internal static string ErrorPropertyTypeNotSupportedTemplate {
+            get {
+                return ResourceManager.GetString("ErrorPropertyTypeNotSupportedTemplate", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Required property &apos;{0}&apos; is not specified..
+        /// </summary>
+        internal static string ErrorRequiredPropertyNotSpecifiedTemplate {
+            get {
+                return ResourceManager.GetString("ErrorRequiredPropertyNotSpecifiedTemplate", resourceCulture);
+            }
+        }
     }
 }

@@ -1,6 +1,5 @@
 using System;
 using Newtonsoft.Json;
-using Daldalio.Adaxes.Interop.Adsi.Management.WebUI.Common;
 
 namespace Daldalio.Adaxes.Web.Core.AdaxesConfiguration.WebUI.Exchange.Parts
 {
