@@ -1,4 +1,3 @@
-using Daldalio.Adaxes.Directory.Search;
 using Daldalio.Adaxes.Directory.Criteria;
 using Daldalio.Adaxes.Utils;
 using Daldalio.Adaxes.Web.Core.Directory.Search.Dto;
