@@ -20,7 +20,7 @@ namespace Daldalio.Adaxes.Utils
                 throw new ArgumentNullException(valueName);
         }
 
-        public static void ThrowIfNullOrEmpty(string value, [CallerArgumentExpression(nameof(value))] string valueName = null)
+        public static void ThrowIfNullOrEmpty(this string value, [CallerArgumentExpression(nameof(value))] string valueName = null)
         {
             if (value == null)
             {
