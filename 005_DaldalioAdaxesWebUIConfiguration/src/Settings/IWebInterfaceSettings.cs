@@ -1,4 +1,3 @@
-using Daldalio.Adaxes.Web.Configuration.Fields;
 
 namespace Daldalio.Adaxes.Web.UI.Configuration.Settings
 {

@@ -2,11 +2,9 @@ using System.ComponentModel;
 using System.Windows.Forms;
 using Daldalio.Adaxes.Web.Configuration.ManageDirectory;
 using Daldalio.Adaxes.Web.Search;
-using Daldalio.Adaxes.Web.UI.Configuration.LdapBrowser;
 using Daldalio.Adaxes.Web.UI.Configuration.Utils;
 using Daldalio.Adaxes.Web.UI.Configuration.Utils.Extensions;
 using Daldalio.Adaxes.WinForms.Common.MVP;
-using Daldalio.Adaxes.WinForms.Common.Utils.Extensions;
 
 namespace Daldalio.Adaxes.Web.UI.Configuration.Controls.SectionParams.Members.Dialogs.CriteriaDialog
 {
