@@ -8,7 +8,6 @@ using Daldalio.Adaxes.Interop.Adsi.PersistentObjects;
 using Daldalio.Adaxes.Models;
 using Daldalio.Adaxes.Models.Directory;
 using Daldalio.Adaxes.Models.Directory.MembershipRules;
-using Daldalio.Adaxes.Processing.Adsi;
 using Daldalio.Adaxes.Web.Core.Common;
 using Daldalio.Adaxes.Web.Core.Directory;
 using Daldalio.Adaxes.Web.Core.Directory.Dto;

@@ -6,7 +6,6 @@ using Daldalio.Adaxes.Web.Core.AdaxesConfiguration.BusinessUnits;
 using Daldalio.Adaxes.Web.Core.Resources;
 using Daldalio.Adaxes.Web.Core.Utils.DI;
 using Daldalio.Adaxes.Web.Infrastructure.Common;
-using Daldalio.Adaxes.Web.Infrastructure.Properties;
 
 namespace Daldalio.Adaxes.Web.Infrastructure.AdaxesConfiguration.BusinessUnits
 {

@@ -9,7 +9,6 @@ using Daldalio.Adaxes.Web.Core.Directory.Search;
 using Daldalio.Adaxes.Web.Core.Resources;
 using Daldalio.Adaxes.Web.Core.Utils.DI;
 using Daldalio.Adaxes.Web.Infrastructure.Common;
-using Daldalio.Adaxes.Web.Infrastructure.Properties;
 using IAdmTop = Daldalio.Adaxes.Interop.Adsi.IAdmTop;
 
 namespace Daldalio.Adaxes.Web.Infrastructure.AdaxesConfiguration.BusinessUnits

@@ -2,8 +2,6 @@ using System.Diagnostics.CodeAnalysis;
 using Daldalio.Adaxes.Interop.Adsi;
 using Daldalio.Adaxes.Models.Parameters;
 using Daldalio.Adaxes.Utils;
-using Daldalio.Adaxes.Web.Core.AdaxesConfiguration.CommandConfigurations;
-using Daldalio.Adaxes.Web.Core.AdaxesConfiguration.CommandConfigurations.Dto;
 using Daldalio.Adaxes.Web.Infrastructure.AdaxesConfiguration.Parameters;
 using Daldalio.Adaxes.Web.Infrastructure.Common;
 

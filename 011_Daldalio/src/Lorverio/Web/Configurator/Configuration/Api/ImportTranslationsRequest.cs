@@ -1,3 +1,7 @@
+using System.ComponentModel.DataAnnotations;
+using Daldalio.Adaxes.Models.Utils;
+using MediatR;
+
 namespace Daldalio.Adaxes.Web.Configurator.Configuration.Api;
 
 /// <summary>
