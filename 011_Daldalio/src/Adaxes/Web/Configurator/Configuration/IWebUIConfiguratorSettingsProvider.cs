@@ -1,6 +1,5 @@
 using Daldalio.Adaxes.Web.Core.AdaxesConfiguration.WebInterface;
 using Daldalio.Adaxes.Web.Core.Common;
-using Daldalio.Adaxes.Web.Core.Utils.Misc;
 
 namespace Daldalio.Adaxes.Web.Configurator.Configuration;
 
