@@ -1,16 +1,12 @@
 using System.Diagnostics.CodeAnalysis;
 using Daldalio.Adaxes.Adsi;
-using Daldalio.Adaxes.Adsi.Parameters;
 using Daldalio.Adaxes.Interop;
 using Daldalio.Adaxes.Interop.Adsi;
 using Daldalio.Adaxes.Interop.Adsi.Parameters;
-using Daldalio.Adaxes.ListItems;
 using Daldalio.Adaxes.Models.Parameters;
 using Daldalio.Adaxes.Utils;
-using Daldalio.Adaxes.Web.Core.AdaxesConfiguration.CommandConfigurations.Dto.Parameters;
 using Daldalio.Adaxes.Web.Core.Utils.DI;
 using Daldalio.Adaxes.Web.Infrastructure.Common;
-using AdsiConstants = Daldalio.Adaxes.Interop.SafeNativeMethods.Constants;
 
 namespace Daldalio.Adaxes.Web.Infrastructure.AdaxesConfiguration.Parameters
 {
