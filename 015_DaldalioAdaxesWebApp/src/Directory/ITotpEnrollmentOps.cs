@@ -1,5 +1,6 @@
 using Daldalio.Adaxes.Interop.Adsi;
 using Daldalio.Adaxes.Web.Common.Core;
+using Daldalio.Adaxes.Web.Core.OperationExecution;
 using System;
 using System.Threading.Tasks;
 

@@ -1,4 +1,5 @@
 using System;
+using Daldalio.Adaxes.Web.Core.OperationExecution;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using Daldalio.Adaxes.Interop;

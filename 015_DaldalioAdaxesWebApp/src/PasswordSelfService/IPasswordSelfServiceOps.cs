@@ -1,4 +1,5 @@
 using Daldalio.Adaxes.Web.Common.Core;
+using Daldalio.Adaxes.Web.Core.OperationExecution;
 using System;
 using System.Threading.Tasks;
 

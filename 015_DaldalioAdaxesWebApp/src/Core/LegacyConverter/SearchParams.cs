@@ -1,3 +1,4 @@
+using Daldalio.Adaxes.Models;
 using Daldalio.Adaxes.Web.Core.Common;
 
 namespace Daldalio.Adaxes.Web.App.Core.LegacyConverter

@@ -1,5 +1,6 @@
 using System;
 using System.ComponentModel.DataAnnotations;
+using Daldalio.Adaxes.Models;
 using Daldalio.Adaxes.Web.Core.Common;
 
 namespace Daldalio.Adaxes.Web.App.Directory.Api

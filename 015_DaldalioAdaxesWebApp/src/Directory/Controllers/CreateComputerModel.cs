@@ -1,5 +1,6 @@
 using System.ComponentModel.DataAnnotations;
 
+using Daldalio.Adaxes.Models;
 using Daldalio.Adaxes.Web.Core.Common;
 using Daldalio.Adaxes.Web.App.Directory.Api;
 using Daldalio.Adaxes.Web.Core.Directory.GroupMembership;

@@ -1,4 +1,5 @@
 using Daldalio.Adaxes.Web.App.Directory.Api;
+using Daldalio.Adaxes.Models;
 using Daldalio.Adaxes.Web.Core.Common;
 
 namespace Daldalio.Adaxes.Web.App.Directory.Controllers

@@ -1,4 +1,5 @@
 using Daldalio.Adaxes.Web.Core.AdaxesConfiguration.PropertyPatterns;
+using Daldalio.Adaxes.Web.Common.Directory.PropertyPatterns;
 
 namespace Daldalio.Adaxes.Web.App.Directory.Dto
 {

@@ -1,4 +1,5 @@
 using Daldalio.Adaxes.Models;
+using Daldalio.Adaxes.Web.Common.Directory.Exchange;
 using Daldalio.Adaxes.Web.Common.Directory.Api;
 using Daldalio.Adaxes.Web.Core.Directory.Exchange.Dto.Properties;
 using System.ComponentModel.DataAnnotations;

@@ -1,4 +1,5 @@
 using Daldalio.Adaxes.Web.Core.ListItems;
+using Daldalio.Adaxes.Web.Common.Core.ListView.DataSource;
 using Daldalio.Adaxes.Web.Core.ListView.DataSource;
 
 namespace Daldalio.Adaxes.Web.App.Directory.ListView.Membership

@@ -1,5 +1,6 @@
 using System;
 
+using Daldalio.Adaxes.Models;
 using Daldalio.Adaxes.Web.Core.Common;
 using Daldalio.Adaxes.Web.Core.Directory.Search.Scopes;
 using Daldalio.Adaxes.Web.Core.Utils.DI;

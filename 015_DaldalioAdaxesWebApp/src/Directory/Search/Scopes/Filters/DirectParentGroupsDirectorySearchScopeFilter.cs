@@ -1,3 +1,4 @@
+using Daldalio.Adaxes.Models;
 using Daldalio.Adaxes.Web.Core.Common;
 using Daldalio.Adaxes.Web.Core.Directory.Search.Scopes.Filters;
 
