@@ -1,4 +1,5 @@
 using Daldalio.Adaxes.Models.WebApp.WebInterfaceConfiguration.Common;
+using Daldalio.Adaxes.Web.Common.AccessControl;
 using Daldalio.Adaxes.Web.Core.AccessControl;
 using Daldalio.Adaxes.Web.Core.AdaxesConfiguration.WebInterface;
 

@@ -1,4 +1,5 @@
 using Daldalio.Adaxes.Models;
+using Daldalio.Adaxes.Web.Common.AccessControl;
 using Daldalio.Adaxes.Web.Common.Directory.Api;
 using Daldalio.Adaxes.Web.Core.AccessControl;
 

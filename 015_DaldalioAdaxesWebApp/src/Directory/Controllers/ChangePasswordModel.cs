@@ -1,4 +1,5 @@
 using Daldalio.Adaxes.Web.Core.AccessControl;
+using Daldalio.Adaxes.Web.Common.AccessControl;
 
 namespace Daldalio.Adaxes.Web.App.Directory.Controllers
 {

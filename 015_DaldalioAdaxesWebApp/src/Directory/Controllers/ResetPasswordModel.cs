@@ -1,4 +1,5 @@
 using System.ComponentModel.DataAnnotations;
+using Daldalio.Adaxes.Web.Common.AccessControl;
 
 using Daldalio.Adaxes.Web.App.Directory.Api;
 using Daldalio.Adaxes.Web.Core.AccessControl;

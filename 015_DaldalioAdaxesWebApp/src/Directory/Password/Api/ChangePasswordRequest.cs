@@ -1,4 +1,5 @@
 using System.ComponentModel.DataAnnotations;
+using Daldalio.Adaxes.Web.Common.AccessControl;
 using MediatR;
 using Daldalio.Adaxes.Web.Core.AccessControl;
 using Daldalio.Adaxes.Web.Core.Directory.Api;

@@ -1,4 +1,5 @@
 using System.ComponentModel.DataAnnotations;
+using Daldalio.Adaxes.Web.Common.AccessControl;
 using MediatR;
 using Daldalio.Adaxes.Web.App.Directory.Password.Dto;
 using Daldalio.Adaxes.Web.Core.AccessControl;

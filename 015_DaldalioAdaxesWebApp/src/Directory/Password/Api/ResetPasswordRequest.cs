@@ -1,4 +1,5 @@
 using Newtonsoft.Json;
+using Daldalio.Adaxes.Web.Common.AccessControl;
 using Daldalio.Adaxes.Models;
 using Daldalio.Adaxes.Web.Core.AccessControl;
 using Daldalio.Adaxes.Web.Core.Directory.Api;
