@@ -423,7 +423,7 @@ namespace Daldalio.Adaxes.Parameters
             ResolveValueReferenceContext context = contextFactory.CreateContext();
             if (valueTarget == ADM_VALUETARGET_ENUM.ADM_VALUETARGET_SEARCHFILTER)
             {
-                context.ValueFormatter = LdapFilterPropertyValueFormatter.Instance;
+                context.ValueFormatter = new Daldalio.Adaxes.Directory.Criteria.CriteriaExtensions.LdapFilterPropertyValueFormatter(false);
             }
 
             // Braces are doubled so the display name stays literal if the resulting messages are

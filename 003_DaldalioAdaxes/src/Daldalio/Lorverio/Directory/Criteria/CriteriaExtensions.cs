@@ -195,7 +195,7 @@ namespace Daldalio.Adaxes.Directory.Criteria
 		/// <summary>
 		/// A property value formatter for LDAP filters.
 		/// </summary>
-		private class LdapFilterPropertyValueFormatter : Utils.ValueReferences.PropertyValueFormatter
+		internal class LdapFilterPropertyValueFormatter : Utils.ValueReferences.PropertyValueFormatter
 		{
 			private readonly bool skipEscaping;
 
