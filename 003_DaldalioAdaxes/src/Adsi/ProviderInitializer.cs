@@ -50,8 +50,11 @@ namespace Daldalio.Adaxes.Adsi
         private static void PrivateInitialize()
         {
             // The order matters: the platform check runs first, and the logger must exist before
-            // remoting, which logs while it initializes.
+            // remoting, which logs while it initializes. The platform check guards the .NET Framework
+            // build alone; the net10.0 build is made for the runtimes the check refuses.
+#if NETFRAMEWORK
             EnsureAssemblyCanBeLoaded();
+#endif
 
             InitializeLogger();
 
