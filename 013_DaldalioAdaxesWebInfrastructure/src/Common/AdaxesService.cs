@@ -27,6 +27,7 @@ using Daldalio.Adaxes.Interop.Adsi;
 using Daldalio.Adaxes.Interop.Adsi.Utils.ObjectRequirements;
 using Daldalio.Adaxes.AccessControl.Auth;
 using Task = System.Threading.Tasks.Task;
+using IAdaxesService = Daldalio.Adaxes.Web.Core.Common.IAdaxesService;
 
 namespace Daldalio.Adaxes.Web.Infrastructure.Common
 {

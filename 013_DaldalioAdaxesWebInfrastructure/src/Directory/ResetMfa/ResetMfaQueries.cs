@@ -9,6 +9,7 @@ namespace Daldalio.Adaxes.Web.Infrastructure.Directory.ResetMfa
     using Autofac;
     using Common;
     using Daldalio.Adaxes.Adsi;
+    using IAdaxesService = Daldalio.Adaxes.Web.Core.Common.IAdaxesService;
     /// <summary>
     /// Adapts the multi-factor authentication queries of the service, caching each answer for the
     /// lifetime of this instance and logging entry and exit of every call to the service.
