@@ -76,9 +76,9 @@ public class Program
       .As<IWebUIConfigurationModifier>();
     containerBuilder.RegisterType<MouseoverPopupSettingsModifier>()
       .As<IWebUIConfigurationModifier>();
-    // useAdaxesAccount is false, so report information is read through the no-credential object
-    // provider.
-    containerBuilder.Register(ctx => new ReportInfoConfigurationModifier(useAdaxesAccount: false, ctx.Resolve<NoCredentialDirectoryObjectProvider>()))
+    // fetchForEnabledOnly is false, so report information is attached to disabled configurations
+    // and items too; it is read through the no-credential object provider.
+    containerBuilder.Register(ctx => new ReportInfoConfigurationModifier(fetchForEnabledOnly: false, ctx.Resolve<NoCredentialDirectoryObjectProvider>()))
       .As<IWebUIConfigurationModifier>();
 
     //it has been initialized during registration of 'DefaultInitAdaxesServiceMiddleware' type, but explicit modifiers should also use same version

@@ -38,14 +38,14 @@ public class IndexMiddleware
     private static readonly Lazy<string> indexLegacyPssTemplate = new(ReadIndexLegacyPssTemplate);
     private readonly RequestDelegate next;
     private readonly Func<IWebUIConfigurationProvider> configProviderGetter;
-    private readonly Common.IAdaxesServiceProvider serviceProvider;
+    private readonly Daldalio.Adaxes.Web.Common.IAdaxesServiceProvider serviceProvider;
     private readonly ILogger logger;
     private readonly IResourceProvider resourceProvider;
 
     public IndexMiddleware(
         RequestDelegate next,
         Func<IWebUIConfigurationProvider> configProviderGetter,
-        Common.IAdaxesServiceProvider serviceProvider,
+        Daldalio.Adaxes.Web.Common.IAdaxesServiceProvider serviceProvider,
         ILogger logger,
         IResourceProvider resourceProvider)
     {

@@ -10,7 +10,6 @@ using Daldalio.Adaxes.Models.Directory;
 using Daldalio.Adaxes.Models.WebApp;
 using Daldalio.Adaxes.Web.App.Configuration;
 using Daldalio.Adaxes.Web.App.Directory.Search.Scopes;
-using Daldalio.Adaxes.Web.App.Http;
 using Daldalio.Adaxes.Web.App.Reports;
 using Daldalio.Adaxes.Web.App.Utils.Json;
 using Daldalio.Adaxes.Web.Common;
@@ -105,9 +104,9 @@ public class Program
                 containerBuilder.Register(ctx => new WebUIConfigurationProvider(
                     ctx.Resolve<NoCredentialDirectoryObjectProvider>(),
                     ctx.Resolve<IEnumerable<IWebUIConfigurationModifier>>(),
-                    ctx.Resolve<Core.Localization.IEmbeddedTranslationProvider>(),
+                    ctx.Resolve<Daldalio.Adaxes.Web.Core.Localization.IEmbeddedTranslationProvider>(),
                     ctx.Resolve<IWebUIConfigurationProviderCache>(),
-                    ctx.Resolve<Core.Utils.Logging.ILogger>(),
+                    ctx.Resolve<Daldalio.Adaxes.Web.Core.Utils.Logging.ILogger>(),
                     TimeSpan.FromSeconds(5)))
                     .As<IWebUIConfigurationProvider>();
 
@@ -118,7 +117,7 @@ public class Program
                 // and must tolerate concurrent use.
                 containerBuilder.Register(ctx => new UseCommonSignInSettingsModifier(
                     ctx.Resolve<NoCredentialDirectoryObjectProvider>(),
-                    ctx.Resolve<Core.Utils.Logging.ILogger>()))
+                    ctx.Resolve<Daldalio.Adaxes.Web.Core.Utils.Logging.ILogger>()))
                     .As<IWebUIConfigurationModifier>()
                     .SingleInstance();
 
@@ -128,9 +127,9 @@ public class Program
                     .As<IWebUIConfigurationModifier>()
                     .SingleInstance();
                 containerBuilder.Register(ctx => new AppNormalizeActionsAndOperationsModifier(
-                    ctx.Resolve<Core.Directory.ResetMfa.IResetMfaQueries>(),
-                    ctx.Resolve<Core.AdaxesConfiguration.IAdaxesConfigurationQueries>(),
-                    ctx.Resolve<Core.Utils.Logging.ILogger>()))
+                    ctx.Resolve<Daldalio.Adaxes.Web.Core.Directory.ResetMfa.IResetMfaQueries>(),
+                    ctx.Resolve<Daldalio.Adaxes.Web.Core.AdaxesConfiguration.IAdaxesConfigurationQueries>(),
+                    ctx.Resolve<Daldalio.Adaxes.Web.Core.Utils.Logging.ILogger>()))
                     .As<IWebUIConfigurationModifier>();
                 containerBuilder.RegisterType<MouseoverPopupSettingsModifier>()
                     .As<IWebUIConfigurationModifier>();

@@ -12,7 +12,7 @@ namespace Daldalio.Adaxes.Web.App.Configuration
 		public const string DefaultPropertyName = "thumbnailPhoto";
 		readonly Models.WebApp.WebInterfaceConfiguration.Browsing.UserImagesSettingsDto userImagesSettings;
 
-		public UserImageProperties(Core.AdaxesConfiguration.WebInterface.WebInterfaceConfigurationBase configuration)
+		public UserImageProperties(Daldalio.Adaxes.Web.Core.AdaxesConfiguration.WebInterface.WebInterfaceConfigurationBase configuration)
 		{
 			if (configuration == null)
 			{

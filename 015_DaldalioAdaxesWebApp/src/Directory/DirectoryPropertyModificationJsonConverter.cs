@@ -8,7 +8,7 @@ namespace Daldalio.Adaxes.Web.App.Directory
     using Newtonsoft.Json;
     using Newtonsoft.Json.Linq;
 
-    using Core.AccessControl;
+    using Daldalio.Adaxes.Web.Core.AccessControl;
 
     public class DirectoryPropertyModificationJsonConverter :
         DirectoryPropertyValueJsonConverterBase<DirectoryPropertyModificationDto>

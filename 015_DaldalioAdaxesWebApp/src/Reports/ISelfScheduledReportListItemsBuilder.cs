@@ -1,7 +1,7 @@
 namespace Daldalio.Adaxes.Web.App.Reports
 {
 	using System.Threading.Tasks;
-	using Core.ListItems;
+	using Daldalio.Adaxes.Web.Core.ListItems;
 
 	/// <summary>
 	/// Builds the list items for self-scheduled reports as a single asynchronous result.

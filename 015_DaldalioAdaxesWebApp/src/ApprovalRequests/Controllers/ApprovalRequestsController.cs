@@ -4,8 +4,8 @@ namespace Daldalio.Adaxes.Web.App.ApprovalRequests.Controllers
 	using System.Web.Http;
 
 	using Configuration.Restrictors;
-	using Core.Resources;
-	using Core.Utils;
+	using Daldalio.Adaxes.Web.Core.Resources;
+	using Daldalio.Adaxes.Web.Core.Utils;
 	using Models.WebApp.WebInterfaceConfiguration;
 	using Web.Core.OperationExecution;
 	using Utils;

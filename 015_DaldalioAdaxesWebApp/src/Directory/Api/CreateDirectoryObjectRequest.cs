@@ -54,7 +54,7 @@ public class CreateDirectoryObjectRequestHandler : AppDirectoryObjectRequestHand
     private const int ServerTrustAccountFlag = 0x2000;
 
     private readonly IDirectoryPropertyModificationPreparer modificationPreparer;
-    private readonly Core.AdaxesConfiguration.PropertyPatterns.IEffectivePropertyPatternProvider propertyPatternProvider;
+    private readonly Daldalio.Adaxes.Web.Core.AdaxesConfiguration.PropertyPatterns.IEffectivePropertyPatternProvider propertyPatternProvider;
 
     /// <summary>
     /// Initializes a new instance of the <see cref="CreateDirectoryObjectRequestHandler"/> class.
@@ -65,7 +65,7 @@ public class CreateDirectoryObjectRequestHandler : AppDirectoryObjectRequestHand
     public CreateDirectoryObjectRequestHandler(
         IDirectoryObjectRequestHandlerContext context,
         IDirectoryPropertyModificationPreparer modificationPreparer,
-        Core.AdaxesConfiguration.PropertyPatterns.IEffectivePropertyPatternProvider propertyPatternProvider)
+        Daldalio.Adaxes.Web.Core.AdaxesConfiguration.PropertyPatterns.IEffectivePropertyPatternProvider propertyPatternProvider)
         : base(context)
     {
         this.modificationPreparer = modificationPreparer;
@@ -81,7 +81,7 @@ public class CreateDirectoryObjectRequestHandler : AppDirectoryObjectRequestHand
         // error before the per-type one.
         if (!ConfigurationRestrictor.Create.IsAllowedFor(request.ObjectType))
         {
-            throw new Core.Common.Errors.ActionNotAllowedException(string.Format(
+            throw new Daldalio.Adaxes.Web.Core.Common.Errors.ActionNotAllowedException(string.Format(
                 CultureInfo.CurrentCulture, Resources.Strings.ErrorCreateObjectOfTypeTemplate, request.ObjectType));
         }
 
@@ -99,7 +99,7 @@ public class CreateDirectoryObjectRequestHandler : AppDirectoryObjectRequestHand
             // rejected.
             if (objClass.Kind != Adaxes.Directory.Schema.ObjectClassKind.Structural)
             {
-                throw new Core.Common.Errors.InvalidRequestException(string.Format(
+                throw new Daldalio.Adaxes.Web.Core.Common.Errors.InvalidRequestException(string.Format(
                     CultureInfo.CurrentCulture, Resources.Strings.ErrorCreateObjectTypeNotStructural, request.ObjectType));
             }
 
@@ -107,7 +107,7 @@ public class CreateDirectoryObjectRequestHandler : AppDirectoryObjectRequestHand
         }
         catch (Adaxes.Directory.Schema.DirectorySchemaItemNotFoundException ex)
         {
-            throw new Core.Common.Errors.InvalidRequestException(ex.Message);
+            throw new Daldalio.Adaxes.Web.Core.Common.Errors.InvalidRequestException(ex.Message);
         }
 
         // Stays empty if no property sets the RDN attribute or it has no values.
@@ -193,14 +193,14 @@ public class CreateDirectoryObjectRequestHandler : AppDirectoryObjectRequestHand
 
     private async ValueTask SetDefaultUserModificationsAsync(
         IList<Models.Directory.DirectoryPropertyModificationDto> properties,
-        Func<string, Task<Core.AdaxesConfiguration.PropertyPatterns.PropertyPatternItemMergeResult?>> ppItemProvider)
+        Func<string, Task<Daldalio.Adaxes.Web.Core.AdaxesConfiguration.PropertyPatterns.PropertyPatternItemMergeResult?>> ppItemProvider)
     {
         // A userAccountControl supplied by the caller, even with no values, is kept as is.
         var uacProp = properties.FirstOrDefault(x => x.PropertyName.Equals("userAccountControl", StringComparison.OrdinalIgnoreCase));
         if (uacProp == null)
         {
             var uacPatternItemResult = await ppItemProvider("userAccountControl");
-            var uacPatternItem = uacPatternItemResult?.MergedItem as Core.AdaxesConfiguration.PropertyPatterns.Dto.DefaultPropertyPatternItemDto;
+            var uacPatternItem = uacPatternItemResult?.MergedItem as Daldalio.Adaxes.Web.Core.AdaxesConfiguration.PropertyPatterns.Dto.DefaultPropertyPatternItemDto;
             // When no pattern gives an integer default, the account is created with a value of 0.
             var uacValue = uacPatternItem?.DefaultValue is int intUacValue ? intUacValue : 0;
             uacProp = new Models.Directory.DirectoryPropertyModificationDto(
@@ -385,7 +385,7 @@ public class CreateDirectoryObjectRequestHandler : AppDirectoryObjectRequestHand
         }
     }
 
-    private Task<Core.AdaxesConfiguration.PropertyPatterns.PropertyPatternItemMergeResult?> GetPropertyPatternItemAsync(
+    private Task<Daldalio.Adaxes.Web.Core.AdaxesConfiguration.PropertyPatterns.PropertyPatternItemMergeResult?> GetPropertyPatternItemAsync(
         IDirectoryObject container, string? objectType, string propName)
     {
         // A throwaway child of the container and type is made so the property patterns that would

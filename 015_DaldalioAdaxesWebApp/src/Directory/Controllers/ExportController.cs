@@ -56,7 +56,7 @@ namespace Daldalio.Adaxes.Web.App.Directory.Controllers
             exportDocument.Init(reportInfo);
 
             IDirectorySearcher searcher = directoryObject.FindSelf();
-            searcher.CreateObjectParameters = new Core.Common.Dto.CreateDirectoryObjectDtoParameters();
+            searcher.CreateObjectParameters = new Daldalio.Adaxes.Web.Core.Common.Dto.CreateDirectoryObjectDtoParameters();
 
             IListItems items = searcher.Execute2();
 

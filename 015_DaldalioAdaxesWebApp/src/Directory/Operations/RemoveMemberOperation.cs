@@ -21,7 +21,7 @@ public class RemoveMemberOperation : DirectoryOperation
 
 	public override Task<OperationResult> ExecuteAsync()
 	{
-		return DirectoryObject.As<Core.Directory.IDirectoryGroup>(Strings.ErrorSpecificDirectoryObjectIsNotGroupTemplate)
+		return DirectoryObject.As<Daldalio.Adaxes.Web.Core.Directory.IDirectoryGroup>(Strings.ErrorSpecificDirectoryObjectIsNotGroupTemplate)
 			.RemoveMemberAsync(member);
 	}
 }

@@ -113,7 +113,7 @@ namespace Daldalio.Adaxes.Web.App.Favorites.Controllers {
 
 			// The manager is resolved from the signed-in user only once, on the first call.
 			if ( favoritesManager == null ) {
-				Core.Common.IDirectoryObject currentUser = authUserInfoProvider.GetAuthUser ();
+				Daldalio.Adaxes.Web.Core.Common.IDirectoryObject currentUser = authUserInfoProvider.GetAuthUser ();
 				favoritesManager = currentUser.As < IUserFavoriteOps > ();
 			}
 

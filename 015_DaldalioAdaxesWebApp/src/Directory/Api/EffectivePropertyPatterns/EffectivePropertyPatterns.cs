@@ -72,7 +72,7 @@ namespace Daldalio.Adaxes.Web.App.Directory.Api.EffectivePropertyPatterns
 		/// results name the same property, only the first one in provider order is kept.
 		/// </summary>
 		protected async Task<IDictionary<string, EffectivePropertyPatternItemDto>> GetEffectivePropertyPatternItems
-			(Core.Common.IDirectoryObject directoryObject, bool isCreateObjectMode)
+			(Daldalio.Adaxes.Web.Core.Common.IDirectoryObject directoryObject, bool isCreateObjectMode)
 		{
 
 			if (directoryObject == null)
@@ -131,7 +131,7 @@ namespace Daldalio.Adaxes.Web.App.Directory.Api.EffectivePropertyPatterns
 		/// ignoring case; if several match, the last one wins, and if none match the options stay
 		/// null.
 		/// </summary>
-		private static UsernameEffectivePropertyPatternItemDto CreateUsernamePropertyPattern(PropertyPatternItemMergeResult mergeResult, UsernamePropertyPatternItemDto usernamePatternItem, Core.Common.IDirectoryObject directoryObject, object defaultValue)
+		private static UsernameEffectivePropertyPatternItemDto CreateUsernamePropertyPattern(PropertyPatternItemMergeResult mergeResult, UsernamePropertyPatternItemDto usernamePatternItem, Daldalio.Adaxes.Web.Core.Common.IDirectoryObject directoryObject, object defaultValue)
 		{
 			var domainName = Transform.ExtractDomainNameFromDN(new DN(directoryObject.GetObjectDN()));
 			UsernameDomainSelectionOptionsDto usernameDomainSelectionOptions = null;

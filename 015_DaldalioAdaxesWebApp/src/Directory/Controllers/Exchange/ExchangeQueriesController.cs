@@ -28,10 +28,10 @@ namespace Daldalio.Adaxes.Web.App.Directory.Controllers.Exchange
     private readonly IExchangeQueries exchangeQueries;
 
     public ExchangeQueriesController(
-      Core.Common.IDirectoryObjectProvider directoryObjectProvider,
+      Daldalio.Adaxes.Web.Core.Common.IDirectoryObjectProvider directoryObjectProvider,
       IConfigurationRestrictor configurationRestrictor,
       IExchangeQueries exchangeQueries,
-      Core.Common.IAdaxesService adaxesService,
+      Daldalio.Adaxes.Web.Core.Common.IAdaxesService adaxesService,
       IManagedDomainsUtils managedDomainsUtils)
       : base(directoryObjectProvider, configurationRestrictor, adaxesService, managedDomainsUtils)
     {
@@ -266,7 +266,7 @@ namespace Daldalio.Adaxes.Web.App.Directory.Controllers.Exchange
       var propertyNames = new string[] { "mail", "telephoneNumber" };
 
       var dto = await o.ToDtoAsync(
-        new Core.Common.Dto.CreateDirectoryObjectDtoParameters(
+        new Daldalio.Adaxes.Web.Core.Common.Dto.CreateDirectoryObjectDtoParameters(
           propertyNames));
 
       string email = null;
@@ -299,7 +299,7 @@ namespace Daldalio.Adaxes.Web.App.Directory.Controllers.Exchange
       {
         throw new ArgumentNullException("operations");
       }
-      Core.Common.Errors.ActionNotAllowedException actionNotAllowedException = null;
+      Daldalio.Adaxes.Web.Core.Common.Errors.ActionNotAllowedException actionNotAllowedException = null;
       for (int i = 0; i < operations.Length; i++)
       {
         try
@@ -309,7 +309,7 @@ namespace Daldalio.Adaxes.Web.App.Directory.Controllers.Exchange
           EnsureOperationIsAllowed(operations[i]);
           return;
         }
-        catch (Core.Common.Errors.ActionNotAllowedException anae)
+        catch (Daldalio.Adaxes.Web.Core.Common.Errors.ActionNotAllowedException anae)
         {
           actionNotAllowedException = anae;
         }
@@ -378,7 +378,7 @@ namespace Daldalio.Adaxes.Web.App.Directory.Controllers.Exchange
         if (o != null)
         {
           var dto = await o.ToDtoAsync(
-            new Core.Common.Dto.CreateDirectoryObjectDtoParameters());
+            new Daldalio.Adaxes.Web.Core.Common.Dto.CreateDirectoryObjectDtoParameters());
 
           domainNames.Add(dto.DomainName);
         }

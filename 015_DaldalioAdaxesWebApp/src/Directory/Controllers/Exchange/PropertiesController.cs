@@ -439,7 +439,7 @@ namespace Daldalio.Adaxes.Web.App.Directory.Controllers.Exchange
         /// <param name="parametersKey">Tab who initialized the load.</param>
         [HttpGet]
         [ActionName("MobileDevices")]
-        public async Task<Core.Directory.Exchange.Dto.Properties.MailboxFeatures.ExchangeMailboxMobileDevice[]> GetMobileDevices(
+        public async Task<Daldalio.Adaxes.Web.Core.Directory.Exchange.Dto.Properties.MailboxFeatures.ExchangeMailboxMobileDevice[]> GetMobileDevices(
             DirectoryObjectKey directoryObject,
             string parametersKey = null)
         {
@@ -452,7 +452,7 @@ namespace Daldalio.Adaxes.Web.App.Directory.Controllers.Exchange
 
             var operations = await GetExchangeRecipientOps(directoryObject);
 
-            Core.Directory.Exchange.Dto.Properties.MailboxFeatures.ExchangeMailboxMobileDevice[] mobileDevice = 
+            Daldalio.Adaxes.Web.Core.Directory.Exchange.Dto.Properties.MailboxFeatures.ExchangeMailboxMobileDevice[] mobileDevice = 
                 null;
             try
             {

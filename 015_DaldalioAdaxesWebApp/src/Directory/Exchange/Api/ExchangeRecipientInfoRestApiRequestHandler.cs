@@ -30,7 +30,7 @@ namespace Daldalio.Adaxes.Web.App.Directory.Exchange.Api
             var directoryObject = await GetDirectoryObjectAsync(request.DirectoryObject);
             // The loaded object is viewed through the recipient operations interface and asked for
             // its recipient info.
-            var exchangeOps = directoryObject.As<Core.Directory.Exchange.IExchangeRecipientOps>();
+            var exchangeOps = directoryObject.As<Daldalio.Adaxes.Web.Core.Directory.Exchange.IExchangeRecipientOps>();
             var info = exchangeOps.GetRecipientInfo();
             return new ExchangeRecipientInfoRestApiDto(info);
         }

@@ -317,7 +317,7 @@ namespace Daldalio.Adaxes.Web.App.ApprovalRequests.Controllers
 			// Every endpoint calls this first, so with approvals disabled no directory lookups
 			// happen.
 			if (!configurationRestrictor.ApprovalsEnabled)
-				throw ErrorUtils.CreateActionNotAllowedException(Core.Resources.Strings.ErrorApprovalsNotAvailable, null);
+				throw ErrorUtils.CreateActionNotAllowedException(Daldalio.Adaxes.Web.Core.Resources.Strings.ErrorApprovalsNotAvailable, null);
 		}
 
 		private static void EnsureIdIsNotEmpty(Guid id)

@@ -50,7 +50,7 @@ namespace Daldalio.Adaxes.Web.App.Directory.Search.Scopes.Filters
 		/// <summary>
 		/// No domain DNS setter for this filter; the base handler receives null here.
 		/// </summary>
-		protected override Core.Directory.Search.Scopes.Filters.IDirectorySearchScopeFilterSetter CreateDomainDnsFilterSetter(
+		protected override Daldalio.Adaxes.Web.Core.Directory.Search.Scopes.Filters.IDirectorySearchScopeFilterSetter CreateDomainDnsFilterSetter(
 			LockedOutAccountsDirectorySearchScopeFilter filter,
 			string resolvedLdapFilter,
 			ICreateDirectorySearcherContext context)
