@@ -1,3 +1,4 @@
+using Daldalio.Adaxes.Web.Core.AccessControl;
 namespace Daldalio.Adaxes.Web.Common.AccessControl
 {
 	using System;

@@ -2,6 +2,7 @@ using System.Net;
 using System.Threading.Tasks;
 using Daldalio.Adaxes.Web.Common.AccessControl.Controllers;
 using Daldalio.Adaxes.AccessControl.Auth;
+using RsaPublicKey = Daldalio.Adaxes.Web.Core.AccessControl.RsaPublicKey;
 
 namespace Daldalio.Adaxes.Web.Common.AccessControl
 {

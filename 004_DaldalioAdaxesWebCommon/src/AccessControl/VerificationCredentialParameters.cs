@@ -1,4 +1,5 @@
 using Daldalio.Adaxes.Web.Common.AccessControl.BruteForceProtection;
+using Daldalio.Adaxes.Web.Core.AccessControl;
 
 namespace Daldalio.Adaxes.Web.Common.AccessControl
 {

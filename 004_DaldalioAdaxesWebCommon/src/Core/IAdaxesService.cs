@@ -11,6 +11,7 @@ using Daldalio.Adaxes.Interop.Adsi.Management;
 using Daldalio.Adaxes.Interop.Adsi.Schema;
 using Daldalio.Adaxes.Interop.Adsi.Utils;
 using Daldalio.Adaxes.Web.Core.Common;
+using Daldalio.Adaxes.Web.Core.AccessControl;
 
 namespace Daldalio.Adaxes.Web.Common.Core
 {

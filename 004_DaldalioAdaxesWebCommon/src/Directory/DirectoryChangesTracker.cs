@@ -1,5 +1,6 @@
 using System.Threading.Tasks;
 using System;
+using Daldalio.Adaxes.Web.Core.Utils;
 
 namespace Daldalio.Adaxes.Web.Common.Directory
 {

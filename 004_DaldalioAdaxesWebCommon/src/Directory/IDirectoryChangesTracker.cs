@@ -1,4 +1,5 @@
 using System.Threading.Tasks;
+using Daldalio.Adaxes.Web.Core.Utils;
 
 namespace Daldalio.Adaxes.Web.Common.Directory
 {

@@ -11,7 +11,7 @@ namespace Daldalio.Adaxes.Web.Common.Directory
 	{
 		private AuthenticationParameters authenticationParameters;
 		private string newPassword;
-		private AccessControl.BruteForceProtection.SecurityQuestionParameters securityQuestionParameters;
+		private Web.Core.AccessControl.SecurityQuestionParameters securityQuestionParameters;
 		/// <summary>
 		/// SelfChangePasswordParameters constructor.
 		/// </summary>
@@ -26,7 +26,7 @@ namespace Daldalio.Adaxes.Web.Common.Directory
 		public SelfChangePasswordParameters(
 			AuthenticationParameters authenticationParameters,
 			string newPassword,
-			AccessControl.BruteForceProtection.SecurityQuestionParameters securityQuestionParameters)
+			Web.Core.AccessControl.SecurityQuestionParameters securityQuestionParameters)
 		{
 			if (authenticationParameters == null)
 				throw new ArgumentNullException("authenticationParameters");
@@ -78,7 +78,7 @@ namespace Daldalio.Adaxes.Web.Common.Directory
 		{
 			get { return newPassword; }
 		}
-		public AccessControl.BruteForceProtection.SecurityQuestionParameters SecurityQuestionParameters
+		public Web.Core.AccessControl.SecurityQuestionParameters SecurityQuestionParameters
 		{
 			get { return securityQuestionParameters; }
 		} 

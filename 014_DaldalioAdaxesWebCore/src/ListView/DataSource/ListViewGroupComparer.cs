@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using Daldalio.Adaxes.Web.Core.ListView;
 
-namespace Daldalio.Adaxes.Web.Common.Core.ListView.DataSource
+namespace Daldalio.Adaxes.Web.Core.ListView.DataSource
 {
 	/// <summary>
 	/// Orders groups by weight, then by display name with current-culture case-insensitive

@@ -1,4 +1,4 @@
-namespace Daldalio.Adaxes.Web.Common.AccessControl.Http
+namespace Daldalio.Adaxes.Web.Core.AccessControl.Http
 {
   using System;
 

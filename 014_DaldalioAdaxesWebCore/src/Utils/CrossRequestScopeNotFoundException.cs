@@ -1,7 +1,7 @@
 using System;
 using System.Runtime.Serialization;
 
-namespace Daldalio.Adaxes.Web.Common.Core
+namespace Daldalio.Adaxes.Web.Core.Utils
 {
     /// <summary>
     /// The exception that is thrown when a cross-request scope with required ID cannot be found.

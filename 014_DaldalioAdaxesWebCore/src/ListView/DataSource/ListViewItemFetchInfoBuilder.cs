@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using Daldalio.Adaxes.Utils;
 
-namespace Daldalio.Adaxes.Web.Common.Core.ListView.DataSource
+namespace Daldalio.Adaxes.Web.Core.ListView.DataSource
 {
 	/// <summary>
 	/// Collects fetch needs from several sources; field names are de-duplicated case-insensitively,

@@ -1,4 +1,4 @@
-namespace Daldalio.Adaxes.Web.Common.Core
+namespace Daldalio.Adaxes.Web.Core.Utils
 {
     /// <summary>
     /// Contains an object created by a cross-request scope.

@@ -1,6 +1,6 @@
 using System;
 
-namespace Daldalio.Adaxes.Web.Common.Directory
+namespace Daldalio.Adaxes.Web.Core.Utils
 {
 	///<summary>Represents the result of directory changes tracking.</summary>
 	public class TrackDirectoryChangesResult
