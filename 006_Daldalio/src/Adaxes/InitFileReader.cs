@@ -23,7 +23,7 @@ namespace Daldalio.Adaxes
 		private const string attributeWebInterfaceUrl = "webInterfaceUrl";
 		private const string attributeCulture = "culture";
 
-		private readonly Sid serviceAdminSid;
+		private readonly string serviceAdminSid;
 		private readonly string serviceInstallationId;
 		private readonly string backendReplicationSource;
 		private readonly string webInterfaceUrl;
@@ -49,8 +49,7 @@ namespace Daldalio.Adaxes
 				return;
 			}
 
-			string sid = GetAttribute(root, attributeServiceAdminSid);
-			serviceAdminSid = sid == null ? null : new Sid(sid);
+			serviceAdminSid = GetAttribute(root, attributeServiceAdminSid);
 			serviceInstallationId = GetAttribute(root, attributeInstallationId);
 			backendReplicationSource = GetAttribute(root, attributeReplicationSource);
 			webInterfaceUrl = GetAttribute(root, attributeWebInterfaceUrl);
@@ -58,9 +57,13 @@ namespace Daldalio.Adaxes
 			culture = cultureName == null ? null : CultureInfo.GetCultureInfo(cultureName);
 		}
 
+		/// <summary>
+		/// Made from its SDDL form when asked for (by the first start's backend step), not when the
+		/// file is read.
+		/// </summary>
 		public Sid ServiceAdminSid
 		{
-			get { return serviceAdminSid; }
+			get { return serviceAdminSid == null ? null : new Sid(serviceAdminSid); }
 		}
 
 		public string ServiceInstallationId

@@ -3,13 +3,14 @@ namespace Daldalio.Adaxes
 	using System;
 	using System.Collections.Generic;
 	using System.Globalization;
-	using System.Runtime.InteropServices;
+	using System.DirectoryServices.Protocols;
 
 	using Daldalio.Adaxes.Adsi;
-	using Daldalio.Adaxes.Adsi.Utils;
+	using Daldalio.Adaxes.Backend;
 	using Daldalio.Adaxes.Interop.Adsi;
 	using Daldalio.Adaxes.Ldap;
 	using Daldalio.Adaxes.Management;
+	using Daldalio.Adaxes.Utils;
 	using Daldalio.Adaxes.Interop.Adsi.Cache;
 
 	/// <summary>
@@ -47,18 +48,12 @@ namespace Daldalio.Adaxes
 			}
 			this.initFile = initFile;
 
-			IAdmObject serviceSettings = TryBind(AdmServiceSettings.ServiceSettingsObjectPath);
-			isFirstStart = serviceSettings == null
-				|| !AdsiHelper.GetAttributeValue(serviceSettings, AttributeNames.AdmFirstStartInitializationPerformed, false, true);
-			restoreConfigurationInfo = serviceSettings == null
-				? null
-				: InitRestoreConfigurationInfo.Deserialize(
-					AdsiHelper.GetAttributeValue<string>(serviceSettings, AttributeNames.AdmRestoreConfigurationInfo, null, true));
+			string firstStartPerformed = ReadBackendValue(AdmServiceSettings.ServiceSettingsObjectPath, AttributeNames.AdmFirstStartInitializationPerformed);
+			isFirstStart = !String.Equals(firstStartPerformed, "TRUE", StringComparison.OrdinalIgnoreCase);
+			restoreConfigurationInfo = InitRestoreConfigurationInfo.Deserialize(
+				ReadBackendValue(AdmServiceSettings.ServiceSettingsObjectPath, AttributeNames.AdmRestoreConfigurationInfo));
 
-			IAdmObject configurationSetSettings = TryBind(AdmConfigurationSetSettings.ConfigurationSetSettingsPath);
-			string maxVersion = configurationSetSettings == null
-				? null
-				: AdsiHelper.GetAttributeValue<string>(configurationSetSettings, AttributeNames.AdmServiceMaxVersion, null, true);
+			string maxVersion = ReadBackendValue(AdmConfigurationSetSettings.ConfigurationSetSettingsPath, AttributeNames.AdmServiceMaxVersion);
 			configurationSetMaxVersion = Version.TryParse(maxVersion, out Version version) ? version : null;
 		}
 
@@ -177,15 +172,21 @@ namespace Daldalio.Adaxes
 		}
 
 		/// <summary>
-		/// Null when the object cannot be bound (it does not exist yet).
+		/// Read straight from the backend, as the backup/restore tool writes these values: the
+		/// context is built before the start-up steps, so before the step that sets up the server
+		/// information (OnPremiseServerInfoFactory) that binding an object needs. Null when the
+		/// value cannot be read (the object does not exist yet).
 		/// </summary>
-		private static IAdmObject TryBind(AdsPath path)
+		private static string ReadBackendValue(AdsPath path, string attributeName)
 		{
 			try
 			{
-				return AdmObjectBinder.BindToObject(path, null, false, null);
+				using (LdapConnection connection = new LdapConnectionBuilder(BackendInfo.Instance.DirectoryIdentifier).Build())
+				{
+					return new LdapSearchHelper(connection).GetTextValue(path.DN, attributeName, false);
+				}
 			}
-			catch (COMException)
+			catch (DirectoryException)
 			{
 				return null;
 			}
