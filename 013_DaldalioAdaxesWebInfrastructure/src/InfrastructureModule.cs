@@ -1,6 +1,7 @@
 using System;
 using Autofac;
 using Daldalio.Adaxes.Adsi;
+using IAdaxesService = Daldalio.Adaxes.Web.Core.Common.IAdaxesService;
 using Daldalio.Adaxes.Directory.Schema;
 using Daldalio.Adaxes.Interop.Adsi;
 using Daldalio.Adaxes.Interop.Adsi.PersistentObjects;

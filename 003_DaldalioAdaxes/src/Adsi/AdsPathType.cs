@@ -6,7 +6,7 @@ namespace Daldalio.Adaxes.Adsi
     public enum AdsPathType
     {
         /// <summary>
-        /// Values run contiguously from 0 to 7, and a default value is NamespaceRoot.
+        /// Values run contiguously from 0 to 8, and a default value is NamespaceRoot.
         /// </summary>
         NamespaceRoot = 0,
         ServerRoot = 1,
@@ -16,5 +16,6 @@ namespace Daldalio.Adaxes.Adsi
         WellKnownGuid = 5,
         Sid = 6,
         DN = 7,
+        File = 8,
     }
 }

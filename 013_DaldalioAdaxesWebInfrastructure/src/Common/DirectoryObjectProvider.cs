@@ -1,5 +1,6 @@
 using System.Runtime.InteropServices;
 using Daldalio.Adaxes.Adsi;
+using IAdaxesService = Daldalio.Adaxes.Web.Core.Common.IAdaxesService;
 using Daldalio.Adaxes.Adsi.Exceptions;
 using Daldalio.Adaxes.Interop;
 using Daldalio.Adaxes.Interop.Adsi;

@@ -2,6 +2,7 @@ using System;
 using System.Globalization;
 using System.Net;
 using Daldalio.Adaxes.Adsi;
+using IAdaxesService = Daldalio.Adaxes.Web.Core.Common.IAdaxesService;
 using Daldalio.Adaxes.Utils;
 using Daldalio.Adaxes.Web.Core.AccessControl;
 using Daldalio.Adaxes.Web.Core.AccessControl.AuthLegacy;

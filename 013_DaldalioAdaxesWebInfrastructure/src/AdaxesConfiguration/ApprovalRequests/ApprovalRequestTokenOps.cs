@@ -1,6 +1,7 @@
 using System;
 using System.Threading.Tasks;
 using Daldalio.Adaxes.Adsi;
+using IAdaxesService = Daldalio.Adaxes.Web.Core.Common.IAdaxesService;
 using Daldalio.Adaxes.ApprovalRequests;
 using Daldalio.Adaxes.Models.ServiceConfiguration.ApprovalRequests;
 using Daldalio.Adaxes.Utils;

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
 using Daldalio.Adaxes.Adsi;
+using IAdaxesService = Daldalio.Adaxes.Web.Core.Common.IAdaxesService;
 using Daldalio.Adaxes.Directory.ServerInfo;
 using Daldalio.Adaxes.Interop.Adsi.PersistentObjects;
 using Daldalio.Adaxes.Ldap;
