@@ -12,7 +12,7 @@ using Daldalio.Adaxes.Web.Core.Utils.Logging;
 /// </summary>
 [ServiceRegistration(typeof(IListViewStateCache), ServiceRegistrationScope.SingleInstance)]
 public class ListViewStateCache
-    : SelfCleaningContainer<WeakReference<IListViewState>>,
+    : SelfCleaningContainer<System.WeakReference<IListViewState>>,
         IListViewStateCache
 {
     /// <summary>
@@ -45,7 +45,7 @@ public class ListViewStateCache
     {
         ExceptionHelper.ThrowIfNullOrEmpty(stateId, nameof(stateId));
 
-        WeakReference<IListViewState> reference;
+        System.WeakReference<IListViewState> reference;
         // A missing key and a collected target both give null, so the caller creates a new state.
         if (this.TryGetValue(stateId, out reference))
         {
@@ -82,7 +82,7 @@ public class ListViewStateCache
             {
                 if (item == null)
                 {
-                    return new WeakReference<IListViewState>(state);
+                    return new System.WeakReference<IListViewState>(state);
                 }
 
                 // A live instance wins over the new one, so unsaved changes already held in memory
@@ -111,7 +111,7 @@ public class ListViewStateCache
     /// </summary>
     /// <param name="value">The cached value.</param>
     /// <returns><c>true</c> if the item can be removed; otherwise, <c>false</c>.</returns>
-    protected override bool CanItemBeRemoved(WeakReference<IListViewState> value)
+    protected override bool CanItemBeRemoved(System.WeakReference<IListViewState> value)
     {
         if (value == null)
         {

@@ -2,8 +2,9 @@ using System;
 using System.Collections.Generic;
 
 using Daldalio.Adaxes.Utils;
+using Daldalio.Adaxes.Web.Core.Utils.Logging;
 
-namespace Daldalio.Adaxes.Web.Common.Utils
+namespace Daldalio.Adaxes.Web.Core.Utils
 {
     /// <summary>
     /// Stores items under string keys. Each item expires after its lifetime, counted from creation
@@ -375,7 +376,7 @@ namespace Daldalio.Adaxes.Web.Common.Utils
             }
             catch (Exception exception)
             {
-                logger.Error("SelfCleaningContainer failed to clean up. {0}", exception);
+                logger.Error(WebLogMessageIds.SelfCleaningContainerFailedCleanup, exception);
             }
         }
 

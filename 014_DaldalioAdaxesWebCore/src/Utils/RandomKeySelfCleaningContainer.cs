@@ -2,8 +2,9 @@ using System;
 using System.Security.Cryptography;
 
 using Daldalio.Adaxes.Utils;
+using Daldalio.Adaxes.Web.Core.Utils.Logging;
 
-namespace Daldalio.Adaxes.Web.Common.Utils
+namespace Daldalio.Adaxes.Web.Core.Utils
 {
     /// <summary>
     /// A self-cleaning container that generates its own random keys.

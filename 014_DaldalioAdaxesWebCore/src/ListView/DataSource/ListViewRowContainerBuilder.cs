@@ -3,16 +3,16 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
-using Daldalio.Adaxes.Web.Common.Core.ListView.DataProviders;
-using Daldalio.Adaxes.Web.Common.Core.ListView.Anchors;
-using Daldalio.Adaxes.Web.Common.Core.ListView.Selection;
-using Daldalio.Adaxes.Web.Common.Core.ListView.View;
+using Daldalio.Adaxes.Web.Core.ListView.DataProviders;
+using Daldalio.Adaxes.Web.Core.ListView.Anchors;
+using Daldalio.Adaxes.Web.Core.ListView.Selection;
+using Daldalio.Adaxes.Web.Core.ListView.View;
 using System.Collections;
-using Daldalio.Adaxes.Web.Common.Core.ListItems;
-using Daldalio.Adaxes.Web.Common.Utils;
-using Daldalio.Adaxes.Web.Common.Utils.Localization;
+using Daldalio.Adaxes.Web.Core.ListItems;
+using Daldalio.Adaxes.Web.Core.Utils;
+using Daldalio.Adaxes.Web.Core.Utils.Localization;
 
-namespace Daldalio.Adaxes.Web.Common.Core.ListView.DataSource
+namespace Daldalio.Adaxes.Web.Core.ListView.DataSource
 {
 	/// <summary>
 	/// Runs one background loop at a time that refilters, moves and adds rows, and wakes waiters

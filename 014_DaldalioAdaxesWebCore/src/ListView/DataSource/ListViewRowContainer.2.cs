@@ -2,17 +2,17 @@ using System.Collections.Generic;
 using System.Threading;
 using System.Threading.Tasks;
 using Daldalio.Adaxes.Adsi.Extensions;
-using Daldalio.Adaxes.Web.Common.Core.ListItems;
-using Daldalio.Adaxes.Web.Common.Core.ListView.Anchors;
-using Daldalio.Adaxes.Web.Common.Core.ListView.Columns;
-using Daldalio.Adaxes.Web.Common.Core.ListView.DataProviders;
-using Daldalio.Adaxes.Web.Common.Core.ListView.DataSource.Impl;
-using Daldalio.Adaxes.Web.Common.Core.ListView.Filter;
-using Daldalio.Adaxes.Web.Common.Core.ListView.Selection;
-using Daldalio.Adaxes.Web.Common.Core.ListView.State;
+using Daldalio.Adaxes.Web.Core.ListItems;
+using Daldalio.Adaxes.Web.Core.ListView.Anchors;
+using Daldalio.Adaxes.Web.Core.ListView.Columns;
+using Daldalio.Adaxes.Web.Core.ListView.DataProviders;
+using Daldalio.Adaxes.Web.Core.ListView.DataSource.Impl;
+using Daldalio.Adaxes.Web.Core.ListView.Filter;
+using Daldalio.Adaxes.Web.Core.ListView.Selection;
+using Daldalio.Adaxes.Web.Core.ListView.State;
 
 
-namespace Daldalio.Adaxes.Web.Common.Core.ListView.DataSource
+namespace Daldalio.Adaxes.Web.Core.ListView.DataSource
 {
     /// <summary>
     /// Rows of a list view in display order; containers wrap each other to add sorting, grouping

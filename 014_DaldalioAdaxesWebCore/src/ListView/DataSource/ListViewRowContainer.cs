@@ -2,13 +2,13 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
-using Daldalio.Adaxes.Web.Common.Core.ListView.Anchors;
-using Daldalio.Adaxes.Web.Common.Core.ListView.State;
-using Daldalio.Adaxes.Web.Common.Core.ListView.Filter;
-using Daldalio.Adaxes.Web.Common.Core.ListView.Selection;
-using Daldalio.Adaxes.Web.Common.Core.ListItems;
+using Daldalio.Adaxes.Web.Core.ListView.Anchors;
+using Daldalio.Adaxes.Web.Core.ListView.State;
+using Daldalio.Adaxes.Web.Core.ListView.Filter;
+using Daldalio.Adaxes.Web.Core.ListView.Selection;
+using Daldalio.Adaxes.Web.Core.ListItems;
 
-namespace Daldalio.Adaxes.Web.Common.Core.ListView.DataSource
+namespace Daldalio.Adaxes.Web.Core.ListView.DataSource
 {
 	/// <summary>
 	/// Keeps all rows and the rows passing the current filter; every public member locks on this

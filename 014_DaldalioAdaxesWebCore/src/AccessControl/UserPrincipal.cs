@@ -1,4 +1,4 @@
-namespace Daldalio.Adaxes.Web.Common.AccessControl
+namespace Daldalio.Adaxes.Web.Core.AccessControl
 {
   using System.Security.Principal;
   using Adsi;

@@ -1,10 +1,10 @@
 using System.Threading;
-using Daldalio.Adaxes.Web.Common.Core.ListView.Columns;
-using Daldalio.Adaxes.Web.Common.Core.ListView.DataProviders;
-using Daldalio.Adaxes.Web.Common.Core.ListView.Filter;
-using Daldalio.Adaxes.Web.Common.Utils.Localization;
+using Daldalio.Adaxes.Web.Core.ListView.Columns;
+using Daldalio.Adaxes.Web.Core.ListView.DataProviders;
+using Daldalio.Adaxes.Web.Core.ListView.Filter;
+using Daldalio.Adaxes.Web.Core.Utils.Localization;
 
-namespace Daldalio.Adaxes.Web.Common.Core.ListView.DataSource
+namespace Daldalio.Adaxes.Web.Core.ListView.DataSource
 {
 	//Not thread-safe
 	internal class LoadAllListViewRowContainerBuilder : ListViewRowContainerBuilder
