@@ -15,6 +15,7 @@ namespace Security.Tests.Spml2Library
     /// Issue 3: an SPML request goes through the library's own marshaller into the XML of the
     /// standard and back.
     /// </summary>
+    [Collection(SpmlWebService.SpmlWebServiceStartTests.SharedRegistrations)]
     public class SpmlMarshallingTests
     {
         private const string Spml = "urn:oasis:names:tc:SPML:2:0";

@@ -9,6 +9,7 @@ namespace Security.Tests.SpmlWebService
     /// The SPML web service reads DSML values typed xsd:long (accountExpires, pwdLastSet, ...)
     /// into directory large integers and writes them back as text.
     /// </summary>
+    [Collection(SpmlWebService.SpmlWebServiceStartTests.SharedRegistrations)]
     public class AdsiTypesValueConverterTests
     {
         [Fact]
