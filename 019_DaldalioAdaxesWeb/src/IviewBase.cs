@@ -7,6 +7,7 @@ using System.Xml.Serialization;
 using Daldalio.Adaxes.Web.Resources;
 using Daldalio.Adaxes.Web.Security;
 using Daldalio.Adaxes.Utils;
+using Daldalio.Adaxes.Web.Common;
 
 namespace Daldalio.Adaxes.Web
 {

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using Daldalio.Adaxes.Web.Common;
 
 namespace Daldalio.Adaxes.Web
 {

@@ -87,7 +87,7 @@ namespace Daldalio.Adaxes.Web.Common
             var comEx = exception as System.Runtime.InteropServices.COMException;
             if (comEx != null && comEx.ErrorCode == ErrorPendingCode)
             {
-                this.messageType = MessageType.Instruction;
+                this.messageType = MessageType.ApprovalRequired;
             }
             else
             {

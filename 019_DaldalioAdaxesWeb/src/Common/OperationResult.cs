@@ -188,7 +188,7 @@ namespace Daldalio.Adaxes.Web.Common
                 // nested message.
                 if (exception.InnerException != null)
                 {
-                    innerMessages.Add(new Message(MessageType.Message, exception.InnerException.Message));
+                    innerMessages.Add(new Message(MessageType.Information, exception.InnerException.Message));
                 }
             }
 

@@ -38,8 +38,8 @@ namespace Daldalio.Adaxes.Web.Configuration
 		public DirectoryObjectTypeElement UnknownObjectType
 		{
 			// Required: loading fails when the configuration has no unknownObjectType element.
-			get { return (DirectoryObjectTypeElement)this["unknownObjectType"]; }
-			set { this["unknownObjectType"] = value; }
+			get { return (DirectoryObjectTypeElement)base["unknownObjectType"]; }
+			set { base["unknownObjectType"] = value; }
 		}
 
 		/// <summary>

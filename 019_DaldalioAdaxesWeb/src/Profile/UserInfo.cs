@@ -6,7 +6,9 @@ using Daldalio.Adaxes.Utils;
 using Daldalio.Adaxes.Interop.Adsi.PersistentObjects;
 using Daldalio.Adaxes.Web.Resources;
 using System.Text;
+using Daldalio.Adaxes.Web.Common;
 using Daldalio.Adaxes.Web.Directory;
+using Daldalio.Adaxes.Web.Favorites;
 using Daldalio.Adaxes.Web.Utils;
 using System.Runtime.InteropServices;
 
