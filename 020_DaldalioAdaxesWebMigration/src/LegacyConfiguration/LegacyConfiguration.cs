@@ -92,7 +92,7 @@ namespace Daldalio.Adaxes.Web.Migration.LegacyConfiguration
             {
                 throw new ArgumentNullException("parameters");
             }
-            Utils.ExceptionHelper.ThrowIfNullOrEmpty(parameterName, "parameterName");
+            Daldalio.Adaxes.Utils.ExceptionHelper.ThrowIfNullOrEmpty(parameterName, "parameterName");
             // A generic constraint cannot require an enum here, so the check happens at run time.
             if (!typeof(T).IsEnum)
             {
@@ -127,7 +127,7 @@ namespace Daldalio.Adaxes.Web.Migration.LegacyConfiguration
             {
                 throw new ArgumentNullException("parameters");
             }
-            Utils.ExceptionHelper.ThrowIfNullOrEmpty(parameterName, "parameterName");
+            Daldalio.Adaxes.Utils.ExceptionHelper.ThrowIfNullOrEmpty(parameterName, "parameterName");
             var element = parameters[parameterName];
             if (element == null)
             {
@@ -146,7 +146,7 @@ namespace Daldalio.Adaxes.Web.Migration.LegacyConfiguration
             {
                 throw new ArgumentNullException("parameters");
             }
-            Utils.ExceptionHelper.ThrowIfNullOrEmpty(parameterName, "parameterName");
+            Daldalio.Adaxes.Utils.ExceptionHelper.ThrowIfNullOrEmpty(parameterName, "parameterName");
             var element = parameters[parameterName];
             if (element == null)
             {
@@ -170,7 +170,7 @@ namespace Daldalio.Adaxes.Web.Migration.LegacyConfiguration
             {
                 throw new ArgumentNullException("parameters");
             }
-            Utils.ExceptionHelper.ThrowIfNullOrEmpty(parameterName, "parameterName");
+            Daldalio.Adaxes.Utils.ExceptionHelper.ThrowIfNullOrEmpty(parameterName, "parameterName");
             var element = parameters[parameterName];
             if (element == null)
             {

@@ -160,45 +160,45 @@ namespace Daldalio.Adaxes.Web.Migration.Migrators {
 
          switch (operationName) {
             case "addMembers":
-               return ADM_WEBUI_OPERATION_TYPE_ENUM.ADM_WEBUI_OPERATION_ADDMEMBERS;
+               return ADM_WEBUI_OPERATION_TYPE_ENUM.ADM_WEBUI_OPERATION_TYPE_ADD_MEMBERS;
             case "addToGroup":
-               return ADM_WEBUI_OPERATION_TYPE_ENUM.ADM_WEBUI_OPERATION_ADDTOGROUP;
+               return ADM_WEBUI_OPERATION_TYPE_ENUM.ADM_WEBUI_OPERATION_TYPE_ADD_TO_GROUP;
             case ChangePasswordActionName:
-               return ADM_WEBUI_OPERATION_TYPE_ENUM.ADM_WEBUI_OPERATION_CHANGEPASSWORD;
+               return ADM_WEBUI_OPERATION_TYPE_ENUM.ADM_WEBUI_OPERATION_TYPE_CHANGE_PASSWORD;
             case "copy":
-               return ADM_WEBUI_OPERATION_TYPE_ENUM.ADM_WEBUI_OPERATION_COPY;
+               return ADM_WEBUI_OPERATION_TYPE_ENUM.ADM_WEBUI_OPERATION_TYPE_COPY;
             case "custom":
-               return ADM_WEBUI_OPERATION_TYPE_ENUM.ADM_WEBUI_OPERATION_CUSTOM;
+               return ADM_WEBUI_OPERATION_TYPE_ENUM.ADM_WEBUI_OPERATION_TYPE_CUSTOM;
             case "delete":
-               return ADM_WEBUI_OPERATION_TYPE_ENUM.ADM_WEBUI_OPERATION_DELETE;
+               return ADM_WEBUI_OPERATION_TYPE_ENUM.ADM_WEBUI_OPERATION_TYPE_DELETE;
             case DisableAccountActionName:
-               return ADM_WEBUI_OPERATION_TYPE_ENUM.ADM_WEBUI_OPERATION_DISABLEACCOUNT;
+               return ADM_WEBUI_OPERATION_TYPE_ENUM.ADM_WEBUI_OPERATION_TYPE_DISABLE_ACCOUNT;
             case "edit":
-               return ADM_WEBUI_OPERATION_TYPE_ENUM.ADM_WEBUI_OPERATION_EDIT;
+               return ADM_WEBUI_OPERATION_TYPE_ENUM.ADM_WEBUI_OPERATION_TYPE_EDIT;
             case "editUserAdvancedParameters":
-               return ADM_WEBUI_OPERATION_TYPE_ENUM.ADM_WEBUI_OPERATION_EDITUSERADVPARAMS;
+               return ADM_WEBUI_OPERATION_TYPE_ENUM.ADM_WEBUI_OPERATION_TYPE_EDIT_USER_ADVANCED_PARAMETERS;
             case EnableAccountActionName:
-               return ADM_WEBUI_OPERATION_TYPE_ENUM.ADM_WEBUI_OPERATION_ENABLEACCOUNT;
+               return ADM_WEBUI_OPERATION_TYPE_ENUM.ADM_WEBUI_OPERATION_TYPE_ENABLE_ACCOUNT;
             case "exchangeTasks":
-               return ADM_WEBUI_OPERATION_TYPE_ENUM.ADM_WEBUI_OPERATION_EXCHANGETASKS;
+               return ADM_WEBUI_OPERATION_TYPE_ENUM.ADM_WEBUI_OPERATION_TYPE_EXCHANGE_TASKS;
             case "export":
-               return ADM_WEBUI_OPERATION_TYPE_ENUM.ADM_WEBUI_OPERATION_EXPORT;
+               return ADM_WEBUI_OPERATION_TYPE_ENUM.ADM_WEBUI_OPERATION_TYPE_EXPORT;
             case "move":
-               return ADM_WEBUI_OPERATION_TYPE_ENUM.ADM_WEBUI_OPERATION_MOVE;
+               return ADM_WEBUI_OPERATION_TYPE_ENUM.ADM_WEBUI_OPERATION_TYPE_MOVE;
             case "print":
-               return ADM_WEBUI_OPERATION_TYPE_ENUM.ADM_WEBUI_OPERATION_PRINT;
+               return ADM_WEBUI_OPERATION_TYPE_ENUM.ADM_WEBUI_OPERATION_TYPE_PRINT;
             case "rename":
-               return ADM_WEBUI_OPERATION_TYPE_ENUM.ADM_WEBUI_OPERATION_RENAME;
+               return ADM_WEBUI_OPERATION_TYPE_ENUM.ADM_WEBUI_OPERATION_TYPE_RENAME;
             case "resetAccount":
-               return ADM_WEBUI_OPERATION_TYPE_ENUM.ADM_WEBUI_OPERATION_RESETACCOUNT;
+               return ADM_WEBUI_OPERATION_TYPE_ENUM.ADM_WEBUI_OPERATION_TYPE_RESET_ACCOUNT;
             case ResetPasswordActionName:
-               return ADM_WEBUI_OPERATION_TYPE_ENUM.ADM_WEBUI_OPERATION_RESETPASSWORD;
+               return ADM_WEBUI_OPERATION_TYPE_ENUM.ADM_WEBUI_OPERATION_TYPE_RESET_PASSWORD;
             case "sendMail":
-               return ADM_WEBUI_OPERATION_TYPE_ENUM.ADM_WEBUI_OPERATION_SENDMAIL;
+               return ADM_WEBUI_OPERATION_TYPE_ENUM.ADM_WEBUI_OPERATION_TYPE_SEND_MAIL;
             case SendSmsActionName:
-               return ADM_WEBUI_OPERATION_TYPE_ENUM.ADM_WEBUI_OPERATION_SENDSMS;
+               return ADM_WEBUI_OPERATION_TYPE_ENUM.ADM_WEBUI_OPERATION_TYPE_SEND_SMS;
             case UnlockAccountActionName:
-               return ADM_WEBUI_OPERATION_TYPE_ENUM.ADM_WEBUI_OPERATION_UNLOCKACCOUNT;
+               return ADM_WEBUI_OPERATION_TYPE_ENUM.ADM_WEBUI_OPERATION_TYPE_UNLOCK_ACCOUNT;
             default:
                throw new InvalidEnumArgumentException(
                    string.Format( CultureInfo.CurrentCulture, Strings.ErrorConvertEnumTemplate, operationName, typeof( ADM_WEBUI_OPERATION_TYPE_ENUM ).FullName ) );
@@ -291,51 +291,51 @@ namespace Daldalio.Adaxes.Web.Migration.Migrators {
       public static ADM_WEBUI_ACTION_TYPE_ENUM ConvertActionName(string actionName) {
          switch (actionName) {
             case CreateObjectActionName:
-               return ADM_WEBUI_ACTION_TYPE_ENUM.ADM_WEBUI_ACTION_CREATEOBJECT;
+               return ADM_WEBUI_ACTION_TYPE_ENUM.ADM_WEBUI_ACTION_TYPE_CREATE_OBJECT;
             case DisableAccountActionName:
-               return ADM_WEBUI_ACTION_TYPE_ENUM.ADM_WEBUI_ACTION_DISABLEACCOUNT;
+               return ADM_WEBUI_ACTION_TYPE_ENUM.ADM_WEBUI_ACTION_TYPE_DISABLE_ACCOUNT;
             case EnableAccountActionName:
-               return ADM_WEBUI_ACTION_TYPE_ENUM.ADM_WEBUI_ACTION_ENABLEACCOUNT;
+               return ADM_WEBUI_ACTION_TYPE_ENUM.ADM_WEBUI_ACTION_TYPE_ENABLE_ACCOUNT;
             case UnlockAccountActionName:
-               return ADM_WEBUI_ACTION_TYPE_ENUM.ADM_WEBUI_ACTION_UNLOCKACCOUNT;
+               return ADM_WEBUI_ACTION_TYPE_ENUM.ADM_WEBUI_ACTION_TYPE_UNLOCK_ACCOUNT;
             case AddGroupMemberActionName:
-               return ADM_WEBUI_ACTION_TYPE_ENUM.ADM_WEBUI_ACTION_ADDGROUPMEMBER;
+               return ADM_WEBUI_ACTION_TYPE_ENUM.ADM_WEBUI_ACTION_TYPE_ADD_GROUP_MEMBER;
             case RemoveGroupMemberActionName:
-               return ADM_WEBUI_ACTION_TYPE_ENUM.ADM_WEBUI_ACTION_REMOVEGROUPMEMBER;
+               return ADM_WEBUI_ACTION_TYPE_ENUM.ADM_WEBUI_ACTION_TYPE_REMOVE_GROUP_MEMBER;
             case ManageGroupMembershipActionName:
-               return ADM_WEBUI_ACTION_TYPE_ENUM.ADM_WEBUI_ACTION_MANAGEGROUPMEMBERSHIP;
+               return ADM_WEBUI_ACTION_TYPE_ENUM.ADM_WEBUI_ACTION_TYPE_MANAGE_GROUP_MEMBERS;
             case ModifyObjectActionName:
-               return ADM_WEBUI_ACTION_TYPE_ENUM.ADM_WEBUI_ACTION_MODIFYOBJECT;
+               return ADM_WEBUI_ACTION_TYPE_ENUM.ADM_WEBUI_ACTION_TYPE_MODIFY_OBJECT;
             case ResetPasswordActionName:
-               return ADM_WEBUI_ACTION_TYPE_ENUM.ADM_WEBUI_ACTION_RESETPASSWORD;
+               return ADM_WEBUI_ACTION_TYPE_ENUM.ADM_WEBUI_ACTION_TYPE_RESET_PASSWORD;
             case ChangePasswordActionName:
-               return ADM_WEBUI_ACTION_TYPE_ENUM.ADM_WEBUI_ACTION_CHANGEPASSWORD;
+               return ADM_WEBUI_ACTION_TYPE_ENUM.ADM_WEBUI_ACTION_TYPE_CHANGE_PASSWORD;
             case DeleteObjectActionName:
-               return ADM_WEBUI_ACTION_TYPE_ENUM.ADM_WEBUI_ACTION_DELETEOBJECT;
+               return ADM_WEBUI_ACTION_TYPE_ENUM.ADM_WEBUI_ACTION_TYPE_DELETE_OBJECT;
             case CustomCommandActionName:
-               return ADM_WEBUI_ACTION_TYPE_ENUM.ADM_WEBUI_ACTION_CUSTOMCOMMAND;
+               return ADM_WEBUI_ACTION_TYPE_ENUM.ADM_WEBUI_ACTION_TYPE_CUSTOM_COMMAND;
             case CreateExchangeMailboxActionName:
-               return ADM_WEBUI_ACTION_TYPE_ENUM.ADM_WEBUI_ACTION_CREATEEXCHANGEMAILBOX;
+               return ADM_WEBUI_ACTION_TYPE_ENUM.ADM_WEBUI_ACTION_TYPE_CREATE_EXCHANGE_MAILBOX;
             case MoveExchangeMailboxActionName:
-               return ADM_WEBUI_ACTION_TYPE_ENUM.ADM_WEBUI_ACTION_MOVEEXCHANGEMAILBOX;
+               return ADM_WEBUI_ACTION_TYPE_ENUM.ADM_WEBUI_ACTION_TYPE_MOVE_EXCHANGE_MAILBOX;
             case ModifyExchangePropertiesActionName:
-               return ADM_WEBUI_ACTION_TYPE_ENUM.ADM_WEBUI_ACTION_EXCHANGEPROPERTIES;
+               return ADM_WEBUI_ACTION_TYPE_ENUM.ADM_WEBUI_ACTION_TYPE_MODIFY_EXCHANGE_PROPERTIES;
             // The legacy move action becomes ADM_WEBUI_ACTION_MOVE, which has no OBJECT suffix,
             // unlike the copy and delete members.
             case MoveObjectActionName:
-               return ADM_WEBUI_ACTION_TYPE_ENUM.ADM_WEBUI_ACTION_MOVE;
+               return ADM_WEBUI_ACTION_TYPE_ENUM.ADM_WEBUI_ACTION_TYPE_MOVE_OBJECT;
             case CopyObjectActionName:
-               return ADM_WEBUI_ACTION_TYPE_ENUM.ADM_WEBUI_ACTION_COPYOBJECT;
+               return ADM_WEBUI_ACTION_TYPE_ENUM.ADM_WEBUI_ACTION_TYPE_COPY_OBJECT;
             case ExternalLinkActionName:
-               return ADM_WEBUI_ACTION_TYPE_ENUM.ADM_WEBUI_ACTION_EXTERNALLINK;
+               return ADM_WEBUI_ACTION_TYPE_ENUM.ADM_WEBUI_ACTION_TYPE_EXTERNAL_LINK;
             case SendSmsActionName:
-               return ADM_WEBUI_ACTION_TYPE_ENUM.ADM_WEBUI_ACTION_SENDSMS;
+               return ADM_WEBUI_ACTION_TYPE_ENUM.ADM_WEBUI_ACTION_TYPE_SEND_SMS;
             case ViewObjectActionName:
-               return ADM_WEBUI_ACTION_TYPE_ENUM.ADM_WEBUI_ACTION_VIEWOBJECT;
+               return ADM_WEBUI_ACTION_TYPE_ENUM.ADM_WEBUI_ACTION_TYPE_VIEW_OBJECT;
             // The legacy O365 action name maps to ADM_WEBUI_ACTION_0365, whose name is kept as
             // declared.
             case ModifyO365PropertiesActionName:
-               return ADM_WEBUI_ACTION_TYPE_ENUM.ADM_WEBUI_ACTION_0365;
+               return ADM_WEBUI_ACTION_TYPE_ENUM.ADM_WEBUI_ACTION_TYPE_MODIFY_O365_PROPERTIES;
             default:
                throw new InvalidEnumArgumentException(
                    string.Format( CultureInfo.CurrentCulture, Strings.ErrorConvertEnumTemplate, actionName, typeof( ADM_WEBUI_ACTION_TYPE_ENUM ).FullName ) );

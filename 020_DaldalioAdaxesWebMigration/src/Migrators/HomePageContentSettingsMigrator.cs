@@ -50,9 +50,9 @@ namespace Daldalio.Adaxes.Web.Migration.Migrators
                 // legacy home page's active directory pane
                 using (new SectionMark("ActiveDirectoryPane"))
                 {
-                    // Recently viewed content becomes a managed domains panel; the two
+                    // Domains content becomes a managed domains panel; the two
                     // content-type branches below are exclusive, so at most one of them runs.
-                    if (ActiveDirectoryPanelContentType.RecentCategory == typedSource.ActiveDirectoryPanel.ContentType)
+                    if (ActiveDirectoryPanelContentType.ActiveDirectoryDomains == typedSource.ActiveDirectoryPanel.ContentType)
                     {
                         // Create only builds the item; it is not part of the collection until the
                         // Add call after its properties are set.

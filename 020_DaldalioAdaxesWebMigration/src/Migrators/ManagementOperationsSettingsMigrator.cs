@@ -91,7 +91,7 @@ namespace Daldalio.Adaxes.Web.Migration.Migrators
 					// View is looked up straight from the enum rather than through
 					// ConvertOperationName, and its migrator is not given an old operation name.
 					new ViewOperationMigrator(
-						target.GetOperation(Daldalio.Adaxes.Interop.Adsi.Management.WebUI.Operations.ADM_WEBUI_OPERATION_TYPE_ENUM.ADM_WEBUI_VIEW))
+						target.GetOperation(Daldalio.Adaxes.Interop.Adsi.Management.WebUI.Operations.ADM_WEBUI_OPERATION_TYPE_ENUM.ADM_WEBUI_OPERATION_TYPE_VIEW))
 							.Migrate(oldSettings);
 				}
 				using (new SectionMark("Edit"))
@@ -133,7 +133,7 @@ namespace Daldalio.Adaxes.Web.Migration.Migrators
 
 					// The vCard export operation has no name of its own in the older
 					// configuration, so it is fetched directly by enum value.
-					IAdmWebUIOperation vCardOperation = target.GetOperation(Daldalio.Adaxes.Interop.Adsi.Management.WebUI.Operations.ADM_WEBUI_OPERATION_TYPE_ENUM.ADM_WEBUI_EXPORT_VCARD);
+					IAdmWebUIOperation vCardOperation = target.GetOperation(Daldalio.Adaxes.Interop.Adsi.Management.WebUI.Operations.ADM_WEBUI_OPERATION_TYPE_ENUM.ADM_WEBUI_OPERATION_TYPE_EXPORT_VCARD);
 					new ExportVCardOperationMigrator(
 						configurationName,
 						vCardOperation,
@@ -260,7 +260,7 @@ namespace Daldalio.Adaxes.Web.Migration.Migrators
 				using (new SectionMark("View"))
 				{
 					new ViewOperationMigrator(
-						target.GetOperation(Daldalio.Adaxes.Interop.Adsi.Management.WebUI.Operations.ADM_WEBUI_OPERATION_TYPE_ENUM.ADM_WEBUI_VIEW))
+						target.GetOperation(Daldalio.Adaxes.Interop.Adsi.Management.WebUI.Operations.ADM_WEBUI_OPERATION_TYPE_ENUM.ADM_WEBUI_OPERATION_TYPE_VIEW))
 							.SetDefaults();
 				}
 				using (new SectionMark("Edit"))
@@ -298,7 +298,7 @@ namespace Daldalio.Adaxes.Web.Migration.Migrators
 						"export")
 							.SetDefaults();
 
-					IAdmWebUIOperation vCardOperation = target.GetOperation(Daldalio.Adaxes.Interop.Adsi.Management.WebUI.Operations.ADM_WEBUI_OPERATION_TYPE_ENUM.ADM_WEBUI_EXPORT_VCARD);
+					IAdmWebUIOperation vCardOperation = target.GetOperation(Daldalio.Adaxes.Interop.Adsi.Management.WebUI.Operations.ADM_WEBUI_OPERATION_TYPE_ENUM.ADM_WEBUI_OPERATION_TYPE_EXPORT_VCARD);
 					new ExportVCardOperationMigrator(
 						configurationName,
 						vCardOperation,
@@ -368,7 +368,7 @@ namespace Daldalio.Adaxes.Web.Migration.Migrators
 			// The vCard, upload file and download file operations get values only here, in
 			// SetDefaultsCore, and not in MigrateCore. They are switched on and marked as
 			// persisted.
-			IAdmWebUIOperation vCardOp = target.GetOperation(Daldalio.Adaxes.Interop.Adsi.Management.WebUI.Operations.ADM_WEBUI_OPERATION_TYPE_ENUM.ADM_WEBUI_VCARD);
+			IAdmWebUIOperation vCardOp = target.GetOperation(Daldalio.Adaxes.Interop.Adsi.Management.WebUI.Operations.ADM_WEBUI_OPERATION_TYPE_ENUM.ADM_WEBUI_OPERATION_TYPE_VCARD);
 			vCardOp.Enabled = true;
 			// The object-type switch is set only when the operation also exposes the create
 			// interface; otherwise only Enabled and the visibility customizations are written.
@@ -380,11 +380,11 @@ namespace Daldalio.Adaxes.Web.Migration.Migrators
 			vCardOp.ObjectTypeVisibilityCustomizations = null;
 			SetOperationIsPersisted(vCardOp);
 
-			IAdmWebUIOperation uploadFileOp = target.GetOperation(Daldalio.Adaxes.Interop.Adsi.Management.WebUI.Operations.ADM_WEBUI_OPERATION_TYPE_ENUM.ADM_WEBUI_UPLOAD_FILE);
+			IAdmWebUIOperation uploadFileOp = target.GetOperation(Daldalio.Adaxes.Interop.Adsi.Management.WebUI.Operations.ADM_WEBUI_OPERATION_TYPE_ENUM.ADM_WEBUI_OPERATION_TYPE_UPLOAD_FILE);
 			uploadFileOp.Enabled = true;
 			SetOperationIsPersisted(uploadFileOp);
 
-			IAdmWebUIOperation downloadFileOp = target.GetOperation(Daldalio.Adaxes.Interop.Adsi.Management.WebUI.Operations.ADM_WEBUI_OPERATION_TYPE_ENUM.ADM_WEBUI_DOWNLOAD_FILE);
+			IAdmWebUIOperation downloadFileOp = target.GetOperation(Daldalio.Adaxes.Interop.Adsi.Management.WebUI.Operations.ADM_WEBUI_OPERATION_TYPE_ENUM.ADM_WEBUI_OPERATION_TYPE_DOWNLOAD_FILE);
 			downloadFileOp.Enabled = true;
 			SetOperationIsPersisted(downloadFileOp);
 		}

@@ -134,7 +134,7 @@ namespace Daldalio.Adaxes.Web.Migration.Utils
         {
             foreach (IAdmWebUIAction action in actions)
             {
-                if (action.ActionType == ADM_WEBUI_ACTION_TYPE_ENUM.ADM_WEBUI_ACTION_MODIFY_EXCHANGE_PROPERTIES)
+                if (action.ActionType == ADM_WEBUI_ACTION_TYPE_ENUM.ADM_WEBUI_ACTION_TYPE_MODIFY_EXCHANGE_PROPERTIES)
                 {
                     IAdmWebUIModifyExchangePropertiesAction modifyExchConfig = (IAdmWebUIModifyExchangePropertiesAction)action;
                     // Only Modify Exchange properties actions aimed at users are touched. Actions
@@ -551,7 +551,7 @@ namespace Daldalio.Adaxes.Web.Migration.Utils
             // normalized like the action and form settings.
             IAdmWebUIExchangeTasksOperation exchangeTasksOperation =
                 (IAdmWebUIExchangeTasksOperation)
-                operationsSettins.GetOperation(ADM_WEBUI_OPERATION_TYPE_ENUM.ADM_WEBUI_OPERATION_EXCHANGE_TASKS);
+                operationsSettins.GetOperation(ADM_WEBUI_OPERATION_TYPE_ENUM.ADM_WEBUI_OPERATION_TYPE_EXCHANGE_TASKS);
             IAdmWebUIExchangePropertiesSettings exchangePropertiesSettings =
                 exchangeTasksOperation.EditExchangePropertiesSettings;
             NormalizeExchangePropertiesSettings(exchangePropertiesSettings, isSelfServiceConfig);
@@ -653,7 +653,7 @@ namespace Daldalio.Adaxes.Web.Migration.Utils
         private static void UpgradeOperationsSettingsTo20192(IAdmWebUITypeConfiguration configuration, bool isSelfServiceConfig)
         {
             IAdmWebUIManagementOperationsSettings operationsSettings = configuration.ManagementOperationsSettings;
-            ADM_WEBUI_OPERATION_TYPE_ENUM operationTypeEnum = ADM_WEBUI_OPERATION_TYPE_ENUM.ADM_WEBUI_OPERATION_USER_ENROLL_AUTHENTICATOR_APPS;
+            ADM_WEBUI_OPERATION_TYPE_ENUM operationTypeEnum = ADM_WEBUI_OPERATION_TYPE_ENUM.ADM_WEBUI_OPERATION_TYPE_USER_ENROLL_AUTHENTICATOR_APPS;
             IAdmWebUIOperation enrollAuthenticatorAppsOperation = operationsSettings.GetOperation(operationTypeEnum);
             // The operation may be absent. Outside self-service it is enabled and marked
             // persisted, so the setting is kept. Nothing is assigned back when the branch is

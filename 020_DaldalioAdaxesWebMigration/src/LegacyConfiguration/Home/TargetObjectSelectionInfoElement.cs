@@ -125,8 +125,8 @@ namespace Daldalio.Adaxes.Web.Migration.LegacyConfiguration.Home {
 		}
 
 		private bool SelectSelf {
-			// true maps to ShowDefaultValue and false to AllowUserSelectObject.
-			set { SelectionType = value ? TargetObjectSelectionType.ShowDefaultValue : TargetObjectSelectionType.AllowUserSelectObject; }
+			// true maps to SelectSelf and false to AllowUserSelectObject.
+			set { SelectionType = value ? TargetObjectSelectionType.SelectSelf : TargetObjectSelectionType.AllowUserSelectObject; }
 		}
 
 		/// <summary>

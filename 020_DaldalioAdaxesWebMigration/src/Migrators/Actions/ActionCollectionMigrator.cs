@@ -117,71 +117,71 @@ namespace Daldalio.Adaxes.Web.Migration.Migrators.Actions
             // InvalidEnumArgumentException and stops the whole collection.
             switch (actionElement.ActionType)
             {
-                case ADM_WEBUI_ACTION_TYPE_ENUM.ADM_WEBUI_ACTION_TYPE_ENUM_CreateObject :
+                case ADM_WEBUI_ACTION_TYPE_ENUM.ADM_WEBUI_ACTION_TYPE_CREATE_OBJECT :
                     return new CreateObjectActionMigrator((IAdmWebUICreateObjectAction)actionElement, homePageDisabled);
 
-                case ADM_WEBUI_ACTION_TYPE_ENUM.ADM_WEBUI_ACTION_TYPE_ENUM_ModifyObject :
+                case ADM_WEBUI_ACTION_TYPE_ENUM.ADM_WEBUI_ACTION_TYPE_MODIFY_OBJECT :
                     return new ModifyObjectActionMigrator((IAdmWebUIModifyObjectAction)actionElement, homePageDisabled);
 
-                case ADM_WEBUI_ACTION_TYPE_ENUM.ADM_WEBUI_ACTION_TYPE_ENUM_CopyObject :
+                case ADM_WEBUI_ACTION_TYPE_ENUM.ADM_WEBUI_ACTION_TYPE_COPY_OBJECT :
                     return new CopyObjectActionMigrator((IAdmWebUICopyObjectAction)actionElement, homePageDisabled);
 
-                case ADM_WEBUI_ACTION_TYPE_ENUM.ADM_WEBUI_ACTION_TYPE_ENUM_ViewObject :
+                case ADM_WEBUI_ACTION_TYPE_ENUM.ADM_WEBUI_ACTION_TYPE_VIEW_OBJECT :
                     return new ViewObjectActionMigrator((IAdmWebUIViewObjectAction)actionElement, homePageDisabled);
 
-                case ADM_WEBUI_ACTION_TYPE_ENUM.ADM_WEBUI_ACTION_TYPE_ENUM_ResetPassword :
+                case ADM_WEBUI_ACTION_TYPE_ENUM.ADM_WEBUI_ACTION_TYPE_RESET_PASSWORD :
                     // Reset and change password are the only actions that receive a message
                     // element, each its own matching password message.
                     return new ResetPasswordActionMigrator((IAdmWebUIResetPasswordAction)actionElement,
                                                         resetPasswordCustomMessageElement, homePageDisabled);
 
-                case ADM_WEBUI_ACTION_TYPE_ENUM.ADM_WEBUI_ACTION_TYPE_ENUM_ChangePassword :
+                case ADM_WEBUI_ACTION_TYPE_ENUM.ADM_WEBUI_ACTION_TYPE_CHANGE_PASSWORD :
                     return new ChangePasswordActionMigrator((IAdmWebUIChangePasswordAction)actionElement,
                                                          changePasswordCustomMessageElement, homePageDisabled);
 
-                case ADM_WEBUI_ACTION_TYPE_ENUM.ADM_WEBUI_ACTION_TYPE_ENUM_EnableAccount :
+                case ADM_WEBUI_ACTION_TYPE_ENUM.ADM_WEBUI_ACTION_TYPE_ENABLE_ACCOUNT :
                     return new EnableAccountActionMigrator((IAdmWebUIEnableAccountAction)actionElement, homePageDisabled);
 
-                case ADM_WEBUI_ACTION_TYPE_ENUM.ADM_WEBUI_ACTION_TYPE_ENUM_DisableAccount :
+                case ADM_WEBUI_ACTION_TYPE_ENUM.ADM_WEBUI_ACTION_TYPE_DISABLE_ACCOUNT :
                     return new DisableAccountActionMigrator((IAdmWebUIDisableAccountAction)actionElement, homePageDisabled);
 
-                case ADM_WEBUI_ACTION_TYPE_ENUM.ADM_WEBUI_ACTION_TYPE_ENUM_UnlockAccount :
+                case ADM_WEBUI_ACTION_TYPE_ENUM.ADM_WEBUI_ACTION_TYPE_UNLOCK_ACCOUNT :
                     return new UnlockAccountActionMigrator((IAdmWebUIUnlockAccountAction)actionElement, homePageDisabled);
 
-                case ADM_WEBUI_ACTION_TYPE_ENUM.ADM_WEBUI_ACTION_TYPE_ENUM_MoveObject :
+                case ADM_WEBUI_ACTION_TYPE_ENUM.ADM_WEBUI_ACTION_TYPE_MOVE_OBJECT :
                     return new MoveObjectActionMigrator((IAdmWebUIMoveObjectAction)actionElement, homePageDisabled);
 
-                case ADM_WEBUI_ACTION_TYPE_ENUM.ADM_WEBUI_ACTION_TYPE_ENUM_AddGroupMember :
+                case ADM_WEBUI_ACTION_TYPE_ENUM.ADM_WEBUI_ACTION_TYPE_ADD_GROUP_MEMBER :
                     return new AddGroupMemberActionMigrator((IAdmWebUIAddGroupMemberAction)actionElement, homePageDisabled);
 
-                case ADM_WEBUI_ACTION_TYPE_ENUM.ADM_WEBUI_ACTION_TYPE_ENUM_RemoveGroupMember :
+                case ADM_WEBUI_ACTION_TYPE_ENUM.ADM_WEBUI_ACTION_TYPE_REMOVE_GROUP_MEMBER :
                     return new RemoveGroupMemberActionMigrator((IAdmWebUIRemoveGroupMemberAction)actionElement, homePageDisabled);
 
-                case ADM_WEBUI_ACTION_TYPE_ENUM.ADM_WEBUI_ACTION_TYPE_ENUM_ManageGroupMembers :
+                case ADM_WEBUI_ACTION_TYPE_ENUM.ADM_WEBUI_ACTION_TYPE_MANAGE_GROUP_MEMBERS :
                     return new ManageGroupMembersActionMigrator((IAdmWebUIManageGroupMembersAction)actionElement, homePageDisabled);
 
-                case ADM_WEBUI_ACTION_TYPE_ENUM.ADM_WEBUI_ACTION_TYPE_ENUM_DeleteObject :
+                case ADM_WEBUI_ACTION_TYPE_ENUM.ADM_WEBUI_ACTION_TYPE_DELETE_OBJECT :
                     return new DeleteObjectActionMigrator((IAdmWebUIDeleteObjectAction)actionElement, homePageDisabled);
 
-                case ADM_WEBUI_ACTION_TYPE_ENUM.ADM_WEBUI_ACTION_TYPE_ENUM_CreateExchangeMailbox :
+                case ADM_WEBUI_ACTION_TYPE_ENUM.ADM_WEBUI_ACTION_TYPE_CREATE_EXCHANGE_MAILBOX :
                     return new CreateExchangeMailboxActionMigrator((IAdmWebUICreateExchangeMailboxAction)actionElement, homePageDisabled);
 
-                case ADM_WEBUI_ACTION_TYPE_ENUM.ADM_WEBUI_ACTION_TYPE_ENUM_ModifyExchangeProperties :
+                case ADM_WEBUI_ACTION_TYPE_ENUM.ADM_WEBUI_ACTION_TYPE_MODIFY_EXCHANGE_PROPERTIES :
                     return new ModifyExchangePropertiesActionMigrator((IAdmWebUIModifyExchangePropertiesAction)actionElement, homePageDisabled);
 
-                case ADM_WEBUI_ACTION_TYPE_ENUM.ADM_WEBUI_ACTION_TYPE_ENUM_MoveExchangeMailbox :
+                case ADM_WEBUI_ACTION_TYPE_ENUM.ADM_WEBUI_ACTION_TYPE_MOVE_EXCHANGE_MAILBOX :
                     return new MoveExchangeMailboxActionMigrator((IAdmWebUIMoveExchangeMailboxAction)actionElement, homePageDisabled);
 
-                case ADM_WEBUI_ACTION_TYPE_ENUM.ADM_WEBUI_ACTION_TYPE_ENUM_ModifyO365Properties :
+                case ADM_WEBUI_ACTION_TYPE_ENUM.ADM_WEBUI_ACTION_TYPE_MODIFY_O365_PROPERTIES :
                     return new ModifyO365PropertiesActionMigrator((IAdmWebUIModifyO365PropertiesAction)actionElement, homePageDisabled);
 
-                case ADM_WEBUI_ACTION_TYPE_ENUM.ADM_WEBUI_ACTION_TYPE_ENUM_SendSms :
+                case ADM_WEBUI_ACTION_TYPE_ENUM.ADM_WEBUI_ACTION_TYPE_SEND_SMS :
                     return new SendSmsActionMigrator((IAdmWebUISendSmsAction)actionElement, homePageDisabled);
 
-                case ADM_WEBUI_ACTION_TYPE_ENUM.ADM_WEBUI_ACTION_TYPE_ENUM_CustomCommand :
+                case ADM_WEBUI_ACTION_TYPE_ENUM.ADM_WEBUI_ACTION_TYPE_CUSTOM_COMMAND :
                     return new CustomCommandActionMigrator((IAdmWebUICustomCommandAction)actionElement, homePageDisabled);
 
-                case ADM_WEBUI_ACTION_TYPE_ENUM.ADM_WEBUI_ACTION_TYPE_ENUM_ExternalLink :
+                case ADM_WEBUI_ACTION_TYPE_ENUM.ADM_WEBUI_ACTION_TYPE_EXTERNAL_LINK :
                     return new ExternalLinkActionMigrator((IAdmWebUIExternalLinkAction)actionElement, homePageDisabled);
 
                 default :

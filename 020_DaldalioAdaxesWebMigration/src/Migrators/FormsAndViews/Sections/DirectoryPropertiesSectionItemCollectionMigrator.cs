@@ -44,13 +44,13 @@ namespace Daldalio.Adaxes.Web.Migration.Migrators.FormsAndViews.Sections
                 var sourceField = collection[i];
                 // The normalized attribute name is used both as the mark and as the target field
                 // name, so both stay consistent.
-                using (var mark = new SectionMark(sm.NamesFormatHelper.NormalizeAttributeName(sourceField.Name)))
+                using (var mark = new SectionMark(sm.Migrators.NamesFormatHelper.NormalizeAttributeName(sourceField.Name)))
                 {
                     var targetField = target.Create();
 
                     using (var mark1 = new SectionMark("Name"))
                     {
-                        targetField.Name = sm.NamesFormatHelper.NormalizeAttributeName(sourceField.Name);
+                        targetField.Name = sm.Migrators.NamesFormatHelper.NormalizeAttributeName(sourceField.Name);
                     }
 
                     SectionMark.Reset();
@@ -58,7 +58,7 @@ namespace Daldalio.Adaxes.Web.Migration.Migrators.FormsAndViews.Sections
                     var parameterSectionType = GetParameterSectionType(sourceField);
 
                     // Fields with no parameter kind of their own get null Parameters.
-                    if (parameterSectionType == ADM_WEBUI_DIRPROPSSECTIONITEM_PARAMS_UNKNOWN)
+                    if (parameterSectionType == AdmWebUIDirPropsSectionItemParamsType_Unknown)
                     {
                         targetField.Parameters = null;
                     }
@@ -103,7 +103,7 @@ namespace Daldalio.Adaxes.Web.Migration.Migrators.FormsAndViews.Sections
         {
             switch (targetParams.ParametersType)
             {
-                case ADM_WEBUI_DIRPROPSSECTIONITEM_PARAMS_ACCOUNT:
+                case ADM_WEBUI_DIRPROPSSECTIONITEM_PARAMS_ACCOUNT_OPTIONS:
                     return new smfs.AccountOptionsParamsMigrator((sami.Sections.IAdmWebUIDirectoryPropertiesSectionItemAccountOptionsParams)targetParams);
                 case ADM_WEBUI_DIRPROPSSECTIONITEM_PARAMS_BOOL:
                     return new smfs.BooleanParamsMigrator((sami.Sections.IAdmWebUIDirectoryPropertiesSectionItemBoolParams)targetParams);
@@ -125,7 +125,7 @@ namespace Daldalio.Adaxes.Web.Migration.Migrators.FormsAndViews.Sections
             if ((fieldElement is null) ||
                     string.IsNullOrEmpty(fieldElement.Name))
             {
-                return ADM_WEBUI_DIRPROPSSECTIONITEM_PARAMS_UNKNOWN;
+                return AdmWebUIDirPropsSectionItemParamsType_Unknown;
             }
 
             var attrName = fieldElement.Name;
@@ -133,7 +133,7 @@ namespace Daldalio.Adaxes.Web.Migration.Migrators.FormsAndViews.Sections
             // Ordinal ignore-case comparison, so "UserAccountControl" also matches.
             if (StringComparer.OrdinalIgnoreCase.Equals("userAccountControl", attrName))
             {
-                return ADM_WEBUI_DIRPROPSSECTIONITEM_PARAMS_ACCOUNT;
+                return ADM_WEBUI_DIRPROPSSECTIONITEM_PARAMS_ACCOUNT_OPTIONS;
             }
 
             if (IsPrimarySecondaryField(attrName))
@@ -145,7 +145,7 @@ namespace Daldalio.Adaxes.Web.Migration.Migrators.FormsAndViews.Sections
             // like DN or boolean fields.
             if (IsWellKnownField(attrName))
             {
-                return ADM_WEBUI_DIRPROPSSECTIONITEM_PARAMS_UNKNOWN;
+                return AdmWebUIDirPropsSectionItemParamsType_Unknown;
             }
 
             // The DN check comes before the boolean check, so a field holding keys from both sets
@@ -160,7 +160,7 @@ namespace Daldalio.Adaxes.Web.Migration.Migrators.FormsAndViews.Sections
                 return ADM_WEBUI_DIRPROPSSECTIONITEM_PARAMS_BOOL;
             }
 
-            return ADM_WEBUI_DIRPROPSSECTIONITEM_PARAMS_UNKNOWN;
+            return AdmWebUIDirPropsSectionItemParamsType_Unknown;
         }
 
         private bool IsPrimarySecondaryField(string attributeName)

@@ -31,6 +31,8 @@ namespace Daldalio.Adaxes.Interop.Adsi.Management.WebUI
 
         IAdmWebUIHelpSupportLinkSettings HelpSupportLinkSettings { get; set; }
 
+        IAdmWebUIPageFooterSettings PageFooterSettings { get; set; }
+
         string InitialBuiltInConfigurationId { get; set; }
 
         IAdmWebUISignInAutoLogonSettings SignInAutoLogonSettings { get; set; }

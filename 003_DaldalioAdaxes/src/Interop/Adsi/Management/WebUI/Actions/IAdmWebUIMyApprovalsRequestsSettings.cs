@@ -11,5 +11,12 @@ namespace Daldalio.Adaxes.Interop.Adsi.Management.WebUI.Actions
     [InterfaceType(ComInterfaceType.InterfaceIsDual)]
     public interface IAdmWebUIMyApprovalsRequestsSettings
     {
+        bool MyApprovalsShowEnabled { get; set; }
+
+        bool MyApprovalsHideEmptyEnabled { get; set; }
+
+        bool MyRequestsShowEnabled { get; set; }
+
+        bool MyRequestsHideEmptyEnabled { get; set; }
     }
 }

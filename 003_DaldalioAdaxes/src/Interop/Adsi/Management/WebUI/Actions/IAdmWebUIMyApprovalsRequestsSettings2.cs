@@ -11,14 +11,6 @@ namespace Daldalio.Adaxes.Interop.Adsi.Management.WebUI.Actions
     [InterfaceType(ComInterfaceType.InterfaceIsDual)]
     public interface IAdmWebUIMyApprovalsRequestsSettings2 : IAdmWebUIMyApprovalsRequestsSettings
     {
-        bool MyApprovalsShowEnabled { get; set; }
-
-        bool MyApprovalsHideEmptyEnabled { get; set; }
-
-        bool MyRequestsShowEnabled { get; set; }
-
-        bool MyRequestsHideEmptyEnabled { get; set; }
-
         bool MyRequestsShowOnTopEnabled { get; set; }
 
         bool MyRequestsEnsureVisibleEnabled { get; set; }

@@ -11,6 +11,8 @@ namespace Daldalio.Adaxes.Interop.Adsi.Management.WebUI.Base
     [InterfaceType(ComInterfaceType.InterfaceIsDual)]
     public interface IAdmWebUIObjectTypeConfigurationsCollection
     {
+        System.Collections.IEnumerator GetEnumerator();
+
         void Add(IAdmWebUIObjectTypeConfiguration item);
 
         void Clear();

@@ -9,7 +9,7 @@ namespace Daldalio.Adaxes.Interop.Adsi.Management.WebUI.HomePage
     [ComVisible(true)]
     [Guid("4C5FA707-A824-5AEB-87B9-C8DB246C442C")]
     [InterfaceType(ComInterfaceType.InterfaceIsDual)]
-    public interface IAdmWebUIChangePasswordPaneSettings
+    public interface IAdmWebUIChangePasswordPaneSettings : IAdmWebUIHomePagePaneSettings
     {
         bool TimePeriodOfPasswordExpirationEnabled { get; set; }
 

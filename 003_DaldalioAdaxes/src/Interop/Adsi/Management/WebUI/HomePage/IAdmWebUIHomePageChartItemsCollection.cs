@@ -13,6 +13,8 @@ namespace Daldalio.Adaxes.Interop.Adsi.Management.WebUI.HomePage
     {
         int Count { get; }
 
+        void Clear();
+
         IAdmWebUIHomePageChartItem GetItem(int index);
     }
 }

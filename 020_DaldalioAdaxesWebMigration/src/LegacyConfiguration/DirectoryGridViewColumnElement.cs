@@ -1,0 +1,24 @@
+using System.Configuration;
+
+namespace Daldalio.Adaxes.Web.Migration.LegacyConfiguration
+{
+	/// <summary>
+	/// Legacy list column: the property it shows, its general settings and the overrides of
+	/// particular lists.
+	/// </summary>
+	public class DirectoryGridViewColumnElement : GridViewColumnBaseElement
+	{
+		[ConfigurationProperty("propertyName", IsRequired = true, IsKey = true)]
+		public string PropertyName
+		{
+			get { return (string)this["propertyName"]; }
+			set { this["propertyName"] = value; }
+		}
+
+		[ConfigurationProperty("overrides")]
+		public DirectoryGridViewColumnOverrideElementCollection Overrides
+		{
+			get { return (DirectoryGridViewColumnOverrideElementCollection)this["overrides"]; }
+		}
+	}
+}

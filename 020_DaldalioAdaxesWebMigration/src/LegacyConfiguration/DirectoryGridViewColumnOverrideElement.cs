@@ -1,0 +1,17 @@
+using System.Configuration;
+
+namespace Daldalio.Adaxes.Web.Migration.LegacyConfiguration
+{
+	/// <summary>
+	/// Column settings that replace the general ones in one list.
+	/// </summary>
+	public class DirectoryGridViewColumnOverrideElement : GridViewColumnBaseElement
+	{
+		[ConfigurationProperty("gridViewUsage", IsRequired = true, IsKey = true)]
+		public DirectoryGridViewUsage GridViewUsage
+		{
+			get { return (DirectoryGridViewUsage)this["gridViewUsage"]; }
+			set { this["gridViewUsage"] = value; }
+		}
+	}
+}
