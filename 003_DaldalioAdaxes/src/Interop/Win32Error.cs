@@ -21,6 +21,7 @@ namespace Daldalio.Adaxes.Interop
 		public const int ERROR_DS_NO_SUCH_OBJECT = 8240;
 		public const int ERROR_DS_UNWILLING_TO_PERFORM = 8245;
 		public const int ERROR_DS_SERVER_DOWN = 8250;
+		public const int ERROR_DS_ATT_VAL_ALREADY_EXISTS = 8323;
 		public const int ERROR_DS_OBJ_NOT_FOUND = 8333;
 	}
 }

@@ -16,6 +16,7 @@ using Daldalio.Adaxes.Web.Core.AdaxesConfiguration.Reports;
 using Daldalio.Adaxes.Web.Core.OperationExecution;
 using Daldalio.Adaxes.Web.Core.Utils.DI;
 using CoreAdsiConvert = Daldalio.Adaxes.Adsi.Utils.AdsiConvert;
+using ValueExistsException = Daldalio.Adaxes.Adsi.Exceptions.ValueExistsException;
 
 namespace Daldalio.Adaxes.Web.Infrastructure.Utils;
 
@@ -55,7 +56,7 @@ public class AdsiConvert : IAdsiConvert
             return exceptionCom;
         }
 
-        if (exceptionCom.HResult == ComHresult.FromWin32(EsdkAdsiExceptionErrorCodes.ERROR_DS_NO_SUCH_OBJECT))
+        if (exceptionCom.HResult == ComHresult.FromWin32(Win32Error.ERROR_DS_NO_SUCH_OBJECT))
         {
             return new DirectoryObjectNotFoundException(exceptionCom.Message, exceptionCom.InnerException);
         }
@@ -72,17 +73,17 @@ public class AdsiConvert : IAdsiConvert
             return new UnwillingToPerformException(exceptionCom.Message, exceptionCom.InnerException);
         }
 
-        if (exceptionCom.HResult == ComHresult.FromWin32(EsdkAdsiExceptionErrorCodes.ERROR_DS_ATT_VAL_ALREADY_EXISTS))
+        if (exceptionCom.HResult == ComHresult.FromWin32(Win32Error.ERROR_DS_ATT_VAL_ALREADY_EXISTS))
         {
             return new ValueExistsException(exceptionCom.Message, exceptionCom.InnerException);
         }
 
-        if (exceptionCom.HResult == ComHresult.FromWin32(EsdkAdsiExceptionErrorCodes.ERROR_NOT_READY))
+        if (exceptionCom.HResult == ComHresult.FromWin32(Win32Error.ERROR_NOT_READY))
         {
             return new NotReadyException(exceptionCom.Message, exceptionCom.InnerException);
         }
 
-        if (exceptionCom.HResult == ComHresult.FromWin32(EsdkAdsiExceptionErrorCodes.ERROR_PASSWORD_RESTRICTION))
+        if (exceptionCom.HResult == ComHresult.FromWin32(Win32Error.ERROR_PASSWORD_RESTRICTION))
         {
             return new PasswordRestrictionException(exceptionCom.Message, exceptionCom.InnerException);
         }
@@ -129,7 +130,7 @@ public class AdsiConvert : IAdsiConvert
 
         if (operationException == null)
         {
-            return new OperationResult(OperationResultType.Succeed, null, messages, actualObjectDN)
+            return new OperationResult(OperationResultType.Success, null, messages, actualObjectDN)
             {
                 NoChanges = info != null && info.Noop,
             };
@@ -151,10 +152,10 @@ public class AdsiConvert : IAdsiConvert
         var comException = operationException as COMException;
         if (comException != null && comException.ErrorCode == JobWaitingHresult)
         {
-            return new OperationResult(OperationResultType.Queued, null, messages, actualObjectDN);
+            return new OperationResult(OperationResultType.Pending, null, messages, actualObjectDN);
         }
 
-        return new OperationResult(OperationResultType.Failed, operationException, messages, actualObjectDN);
+        return new OperationResult(OperationResultType.Error, operationException, messages, actualObjectDN);
     }
 
     public IList<OperationResultMessageDto> CreateMessagesFromExecutionLog(IAdmExecutionLogEntryCollection executionLog)
@@ -168,24 +169,24 @@ public class AdsiConvert : IAdsiConvert
     }
 
     /// <summary>
-    /// Unknown states map to Succeed, the same as a completed operation.
+    /// Unknown states map to Success, the same as a completed operation.
     /// </summary>
     public OperationResultType ToResultType(OPERATION_STATE_ENUM operationState)
     {
         switch (operationState)
         {
-            case OPERATION_STATE_ENUM.ADMX_STATE_WAIT:
-                return OperationResultType.Queued;
+            case OPERATION_STATE_ENUM.OPERATION_STATE_WAITING:
+                return OperationResultType.Pending;
 
-            case OPERATION_STATE_ENUM.ADMX_STATE_COMPLETE:
-                return OperationResultType.Succeed;
+            case OPERATION_STATE_ENUM.OPERATION_STATE_COMPLETED:
+                return OperationResultType.Success;
 
-            case OPERATION_STATE_ENUM.ADMX_STATE_ERROR:
-            case OPERATION_STATE_ENUM.ADMX_STATE_CONNECTION_ERROR:
-                return OperationResultType.Failed;
+            case OPERATION_STATE_ENUM.OPERATION_STATE_FAILED_NO_CONTINUE:
+            case OPERATION_STATE_ENUM.OPERATION_STATE_FAILED_CAN_CONTINUE:
+                return OperationResultType.Error;
 
             default:
-                return OperationResultType.Succeed;
+                return OperationResultType.Success;
         }
     }
 
@@ -250,7 +251,7 @@ public class AdsiConvert : IAdsiConvert
 
         // The single error entry is dropped only when the caller asks for it; the public overload
         // never does.
-        if (executionLog.Count == 1 && executionLog[0].Type == MessageType.ADMX_MSG_ERROR && skipSingleError)
+        if (executionLog.Count == 1 && executionLog[0].Type == MessageType.Error && skipSingleError)
         {
             return Array.Empty<OperationResultMessageDto>();
         }
