@@ -7,6 +7,7 @@ using Daldalio.Adaxes.Web.Core.Localization;
 using Daldalio.Adaxes.Web.Core.OperationExecution;
 using System.Net;
 using System.Runtime.InteropServices;
+using SelectNearestServiceException = Daldalio.Adaxes.Adsi.Exceptions.SelectNearestServiceException;
 
 namespace Daldalio.Adaxes.Web.Core.Http;
 

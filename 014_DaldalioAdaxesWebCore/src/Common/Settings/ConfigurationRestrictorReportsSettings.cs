@@ -92,9 +92,9 @@ public class ConfigurationRestrictorReportsSettings : IConfigurationRestrictorRe
 		showReportsEnabled = false;
 		pinningOfReportsEnabled = false;
 		selfSchedulingOfReportsEnabled = false;
-		reportsMode = ReportVisibilityMode.Hide;
+		reportsMode = ReportVisibilityMode.ShowSpecific;
 		reportSet = [];
-		overviewsMode = ReportVisibilityMode.Hide;
+		overviewsMode = ReportVisibilityMode.ShowSpecific;
 		overviewSet = [];
 		homePageReports = [];
 
@@ -283,16 +283,16 @@ public class ConfigurationRestrictorReportsSettings : IConfigurationRestrictorRe
 
 		switch (reportsItemsMode)
 		{
-			case ReportVisibilityMode.Show:
+			case ReportVisibilityMode.All:
 				result = true;
 				break;
 
-			case ReportVisibilityMode.AllExcept:
+			case ReportVisibilityMode.HideSpecific:
 				// all items are visible, except specific items, so we need to check that item not in specific items
 				result = !reportItemsSet.Contains(reportId);
 				break;
 
-			case ReportVisibilityMode.Hide:
+			case ReportVisibilityMode.ShowSpecific:
 				// all items are hidden except specific items, so we need to check that specific items are visible
 				result = reportItemsSet.Contains(reportId);
 				break;
@@ -312,13 +312,13 @@ public class ConfigurationRestrictorReportsSettings : IConfigurationRestrictorRe
 
 		switch (overviewsMode)
 		{
-			case ReportVisibilityMode.Show:
+			case ReportVisibilityMode.All:
 				// Show returns the source instance itself rather than a copy, so changes by the
 				// caller reach the original tree.
 				newGroup = group;
 				break;
 			
-			case ReportVisibilityMode.AllExcept:
+			case ReportVisibilityMode.HideSpecific:
 				foreach (var itemInfo in group.Items)
 				{
 					if (!overviewSet.Contains(itemInfo.Id))
@@ -339,7 +339,7 @@ public class ConfigurationRestrictorReportsSettings : IConfigurationRestrictorRe
 				}
 				break;
 
-			case ReportVisibilityMode.Hide:
+			case ReportVisibilityMode.ShowSpecific:
 				foreach (var itemInfo in group.Items)
 				{
 					if (overviewSet.Contains(itemInfo.Id))
@@ -386,11 +386,11 @@ public class ConfigurationRestrictorReportsSettings : IConfigurationRestrictorRe
 
 		switch (reportsMode)
 		{
-			case ReportVisibilityMode.Show:
+			case ReportVisibilityMode.All:
 				newGroup = group;
 				break;
 
-			case ReportVisibilityMode.AllExcept:
+			case ReportVisibilityMode.HideSpecific:
 				foreach (var itemInfo in group.Items)
 				{
 					if (!reportSet.Contains(itemInfo.Id))
@@ -409,7 +409,7 @@ public class ConfigurationRestrictorReportsSettings : IConfigurationRestrictorRe
 				}
 				break;
 
-			case ReportVisibilityMode.Hide:
+			case ReportVisibilityMode.ShowSpecific:
 				foreach (var itemInfo in group.Items)
 				{
 					if (reportSet.Contains(itemInfo.Id))

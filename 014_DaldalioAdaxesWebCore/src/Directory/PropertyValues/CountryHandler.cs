@@ -84,7 +84,7 @@ public class CountryHandler(IDirectoryPropertyValueHandler next, IResourceProvid
 			mods.Add(new DirectoryPropertyModificationDto("c", (string?)null));
 			mods.Add(new DirectoryPropertyModificationDto("co", (string?)null));
 			// Entra ID has no countryCode attribute, so it is written only for other directories.
-			if (dirType != DirectoryType.EntraID)
+			if (dirType != DirectoryType.AzureAD)
 				mods.Add(new DirectoryPropertyModificationDto("countryCode", 0));
 			obj.PutModifications(mods);
 			
@@ -99,7 +99,7 @@ public class CountryHandler(IDirectoryPropertyValueHandler next, IResourceProvid
 		mods.Add(new DirectoryPropertyModificationDto(
 			"co", countryName) { Operation = modification.Operation });
 
-		if (dirType != DirectoryType.EntraID)
+		if (dirType != DirectoryType.AzureAD)
 		{
 			int countryId = GetCountryCode(countryCode);
 			// Deleting the country sets the numeric code to 0 rather than deleting the value.

@@ -245,7 +245,7 @@ namespace Daldalio.Adaxes.Web.Core.Directory.PropertyValues
         private static M365AccountPropertiesModification? ApplyLocationModification(
             M365AccountPropertiesModification? mods, DirectoryPropertyModificationDto modToApply)
         {
-            if (modToApply.Operation != DirectoryPropertyOperationType.Update)
+            if (modToApply.Operation != DirectoryPropertyOperationType.Replace)
                 throw new NotSupportedException();
 
             mods ??= new M365AccountPropertiesModification();
@@ -271,7 +271,7 @@ namespace Daldalio.Adaxes.Web.Core.Directory.PropertyValues
         private static M365AccountPropertiesModification? ApplyLicensesModification(
             M365AccountPropertiesModification? mods, DirectoryPropertyModificationDto modToApply)
         {
-            if (modToApply.Operation != DirectoryPropertyOperationType.Update)
+            if (modToApply.Operation != DirectoryPropertyOperationType.Replace)
                 throw new NotSupportedException();
 
             if (modToApply.Values == null || modToApply.Values.Length == 0)
@@ -295,7 +295,7 @@ namespace Daldalio.Adaxes.Web.Core.Directory.PropertyValues
         private static M365AccountPropertiesModification? ApplySignInBlockedModification(
             M365AccountPropertiesModification? mods, DirectoryPropertyModificationDto modToApply)
         {
-            if (modToApply.Operation != DirectoryPropertyOperationType.Update)
+            if (modToApply.Operation != DirectoryPropertyOperationType.Replace)
                 throw new NotSupportedException();
 
             mods ??= new M365AccountPropertiesModification();

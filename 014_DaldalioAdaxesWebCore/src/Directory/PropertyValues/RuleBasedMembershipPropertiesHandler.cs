@@ -5,6 +5,7 @@ using Daldalio.Adaxes.Web.Core.Common;
 using Daldalio.Adaxes.Web.Core.Directory.Dto;
 using Daldalio.Adaxes.Web.Core.Localization;
 using Daldalio.Adaxes.Web.Core.Utils.DI;
+using GroupMembershipType = Daldalio.Adaxes.Web.Core.Directory.Dto.GroupMembershipType;
 
 namespace Daldalio.Adaxes.Web.Core.Directory.PropertyValues
 {

@@ -83,7 +83,7 @@ namespace Daldalio.Adaxes.Web.Core.Directory.PropertyValues
                 return false;
             }
 
-            if (modification.PropertyType != DirectoryValueType.Int)
+            if (modification.PropertyType != DirectoryValueType.Integer)
             {
                 return false;
             }
@@ -121,20 +121,20 @@ namespace Daldalio.Adaxes.Web.Core.Directory.PropertyValues
                 if (initialPwdLastSet is null)
                 {
                     newModifications.Add(new DirectoryPropertyModificationDto(
-                        "pwdLastSet", DirectoryValueType.OctetString, [newPwdLastSetWin32Dto]));
+                        "pwdLastSet", DirectoryValueType.LargeInteger, [newPwdLastSetWin32Dto]));
                 }
                 else if (Adaxes.Adsi.AdsLargeInteger.IsUnspecified((IADsLargeInteger)pwdLastSet))
                 {
-                    if (initialPwdLastSet.Value.Kind != TimestampKind.Undefined)
+                    if (initialPwdLastSet.Value.Kind != TimestampKind.Unspecified)
                     {
                         newModifications.Add(new DirectoryPropertyModificationDto(
-                            "pwdLastSet", DirectoryValueType.OctetString, [newPwdLastSetWin32Dto]));
+                            "pwdLastSet", DirectoryValueType.LargeInteger, [newPwdLastSetWin32Dto]));
                     }
                 }
-                else if (initialPwdLastSet.Value.Kind == TimestampKind.Undefined)
+                else if (initialPwdLastSet.Value.Kind == TimestampKind.Unspecified)
                 {
                     newModifications.Add(new DirectoryPropertyModificationDto(
-                        "pwdLastSet", DirectoryValueType.OctetString, [newPwdLastSetWin32Dto]));
+                        "pwdLastSet", DirectoryValueType.LargeInteger, [newPwdLastSetWin32Dto]));
                 }
             }
 
@@ -154,7 +154,7 @@ namespace Daldalio.Adaxes.Web.Core.Directory.PropertyValues
             {
                 // With no mask the whole value replaces the current one.
                 newModifications.Add(new DirectoryPropertyModificationDto(
-                    "userAccountControl", DirectoryValueType.Int, [(int)modifications.UserAccountControlValue]));
+                    "userAccountControl", DirectoryValueType.Integer, [(int)modifications.UserAccountControlValue]));
             }
 
             obj.PutModifications(newModifications);

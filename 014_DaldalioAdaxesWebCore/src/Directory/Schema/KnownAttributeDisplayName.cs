@@ -78,8 +78,8 @@ public class KnownAttributeDisplayName : AttributeDisplayName
         {
             List<SpecificPropertyDisplayNameDto>? result = null;
 
-            var adGeneric = GetGenericName(DirectoryType.ActiveDirectory);
-            var ocdGeneric = GetGenericName(DirectoryType.OpenCloud);
+            var adGeneric = GetGenericName(DirectoryType.OnPremise);
+            var ocdGeneric = GetGenericName(DirectoryType.AzureAD);
 
             if (adGeneric != null || ocdGeneric != null || typeSpecificFriendlyNames != null)
             {
@@ -92,8 +92,8 @@ public class KnownAttributeDisplayName : AttributeDisplayName
                         // Each object type is tried for each directory. The base lookup yields
                         // nothing for a specific directory, so only a subclass produces
                         // per-directory entries.
-                        TryAddSpecificName(result, kvp.Key, DirectoryType.ActiveDirectory);
-                        TryAddSpecificName(result, kvp.Key, DirectoryType.OpenCloud);
+                        TryAddSpecificName(result, kvp.Key, DirectoryType.OnPremise);
+                        TryAddSpecificName(result, kvp.Key, DirectoryType.AzureAD);
                         TryAddSpecificName(result, kvp.Key, DirectoryType.None);
                     }
                 }
@@ -102,14 +102,14 @@ public class KnownAttributeDisplayName : AttributeDisplayName
                     result.Add(new SpecificPropertyDisplayNameDto
                     {
                         DisplayName = adGeneric,
-                        AppliesTo = new PropertyDisplayNameScopeDto { DirectoryType = DirectoryType.ActiveDirectory }
+                        AppliesTo = new PropertyDisplayNameScopeDto { DirectoryType = DirectoryType.OnPremise }
                     });
 
                 if (ocdGeneric != null)
                     result.Add(new SpecificPropertyDisplayNameDto
                     {
                         DisplayName = ocdGeneric,
-                        AppliesTo = new PropertyDisplayNameScopeDto { DirectoryType = DirectoryType.OpenCloud }
+                        AppliesTo = new PropertyDisplayNameScopeDto { DirectoryType = DirectoryType.AzureAD }
                     });
             }
 

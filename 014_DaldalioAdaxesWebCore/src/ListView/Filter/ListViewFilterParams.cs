@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Daldalio.Adaxes.Web.Core.ListView.Dto;
+using Daldalio.Adaxes.Utils;
 
 namespace Daldalio.Adaxes.Web.Core.ListView.Filter;
 

@@ -123,11 +123,11 @@ namespace Daldalio.Adaxes.Web.Core.Directory.Schema.Api
 
 				ISet<string> azureADProperties = null;
 				if ((requestedDirectoryType & DirectoryTypes.AzureAD) != 0)
-					azureADProperties = schemaOps.GetObjectClassAttributes (objectClass.Name, QueryAttributeOptions.AllAttributes, DirectoryTypes.AzureAD);
+					azureADProperties = schemaOps.GetObjectClassAttributes (objectClass.Name, QueryAttributeOptions.GetEverything, DirectoryTypes.AzureAD);
 				
 				ISet<string> onPremiseProperties = null;
 				if ((requestedDirectoryType & DirectoryTypes.OnPremise) != 0)
-					onPremiseProperties = schemaOps.GetObjectClassAttributes (objectClass.Name, QueryAttributeOptions.AllAttributes, DirectoryTypes.OnPremise);
+					onPremiseProperties = schemaOps.GetObjectClassAttributes (objectClass.Name, QueryAttributeOptions.GetEverything, DirectoryTypes.OnPremise);
 
 				// Merging both kinds' attribute sets means an attribute present in both is handled
 				// once per object type.

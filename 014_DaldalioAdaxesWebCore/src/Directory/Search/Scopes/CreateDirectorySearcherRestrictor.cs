@@ -1,3 +1,4 @@
+using Daldalio.Adaxes.Utils;
 namespace Daldalio.Adaxes.Web.Core.Directory.Search.Scopes
 {
     using System;
