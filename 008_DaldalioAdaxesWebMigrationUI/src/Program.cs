@@ -7,7 +7,7 @@ using System.Threading;
 using Daldalio.Adaxes.Web.Migration.UI.Forms.Wizards.RestoreConfiguration;
 using Daldalio.Adaxes.Web.Migration.UI.Resources;
 using Daldalio.Adaxes.Web.Migration.UI.Utils;
-using Daldalio.Adaxes.Web.Migration.UI.Utils.Interop;
+using Daldalio.Adaxes.Interop;
 using Daldalio.Adaxes.WinForms.Common.Wizard;
 
 using Strings = Daldalio.Adaxes.Web.Migration.UI.Resources.Strings;

@@ -189,6 +189,29 @@ namespace Daldalio.Adaxes.Interop
 			}
 		}
 
+		/// <summary>
+		/// Sends a message with a string parameter to a window (user32 SendMessage).
+		/// </summary>
+		[DllImport("user32.dll", CharSet = CharSet.Unicode)]
+		public static extern IntPtr SendMessage(IntPtr hWnd, uint msg, IntPtr wParam, string lParam);
+
+		/// <summary>
+		/// Sets a window's show state (user32 ShowWindow).
+		/// </summary>
+		[DllImport("user32.dll")]
+		[return: MarshalAs(UnmanagedType.Bool)]
+		public static extern bool ShowWindow(IntPtr hWnd, WindowShowStyle nCmdShow);
+
+		/// <summary>
+		/// The show states of ShowWindow (SW_*).
+		/// </summary>
+		public enum WindowShowStyle
+		{
+			Hide = 0,
+			ShowNormal = 1,
+			Show = 5,
+		}
+
 		[DllImport("activeds.dll", CharSet = CharSet.Unicode)]
 		public static extern int ADsGetLastError(out int lpError, StringBuilder lpErrorBuf, int dwErrorBufLen,
 			StringBuilder lpNameBuf, int dwNameBufLen);

@@ -5,3 +5,6 @@ using System.Runtime.CompilerServices;
 
 // The backup/restore tool (016) uses internal members too (LdapSearchHelper, LdapDeleteObjectHelper, AdmServiceSchema).
 [assembly: InternalsVisibleTo("Daldalio.Adaxes.BackupRestore")]
+
+// The migration wizard (008) calls the computer-name and window functions of Interop.SafeNativeMethods.
+[assembly: InternalsVisibleTo("Daldalio.Adaxes.Web.Migration.UI")]

@@ -36,14 +36,14 @@ namespace Daldalio.Adaxes.Web.Migration.UI.Utils
                     // parent folder, since archives need not list directories.
                     if (zipEntry.IsDirectory)
                     {
-                        Directory.CreateDirectory(newFilePath);
+                        System.IO.Directory.CreateDirectory(newFilePath);
                         continue;
                     }
 
                     string destinationFolderPath = Path.GetDirectoryName(newFilePath);
-                    if (!string.IsNullOrEmpty(destinationFolderPath) && !Directory.Exists(destinationFolderPath))
+                    if (!string.IsNullOrEmpty(destinationFolderPath) && !System.IO.Directory.Exists(destinationFolderPath))
                     {
-                        Directory.CreateDirectory(destinationFolderPath);
+                        System.IO.Directory.CreateDirectory(destinationFolderPath);
                     }
 
                     using (FileStream streamWriter = File.Create(newFilePath))
@@ -163,7 +163,7 @@ namespace Daldalio.Adaxes.Web.Migration.UI.Utils
         public static bool IsApplicationConfigurationFile(string fileName)
         {
             // Any exception counts as "not a configuration file".
-            Configuration configuration = null;
+            System.Configuration.Configuration configuration = null;
 
             try
             {

@@ -15,11 +15,11 @@ namespace Daldalio.Adaxes.Web.Migration.UI.Utils
         /// </summary>
         internal static void SafeDelete(string path)
         {
-            if (Directory.Exists(path))
+            if (System.IO.Directory.Exists(path))
             {
                 try
                 {
-                    Directory.Delete(path, true);
+                    System.IO.Directory.Delete(path, true);
                 }
                 catch
                 {
@@ -43,7 +43,7 @@ namespace Daldalio.Adaxes.Web.Migration.UI.Utils
             // Each call gets a new GUID-named folder under the user's temp path and returns its
             // full path.
             string tempDir =
-                Directory.CreateDirectory(Path.Combine(Path.GetTempPath(),
+                System.IO.Directory.CreateDirectory(Path.Combine(Path.GetTempPath(),
                         Guid.NewGuid().ToString(string.Empty, CultureInfo.InvariantCulture))).FullName;
 
             return tempDir;

@@ -9,8 +9,8 @@ using Daldalio.Adaxes.Ldap;
 using Daldalio.Adaxes.Interop.Adsi.Utils;
 using Daldalio.Adaxes.Interop;
 using Daldalio.Adaxes.Web.Migration.UI.Forms.Wizards.RestoreConfiguration;
+using RestoreProgressDialog = Daldalio.Adaxes.Web.Migration.UI.Forms.Wizards.RestoreConfiguration.RestoreProgressDialog;
 using Daldalio.Adaxes.Web.Migration.UI.Resources;
-using Daldalio.Adaxes.Web.Migration.UI.Utils.Interop;
 using Strings = Daldalio.Adaxes.Web.Migration.UI.Resources.Strings;
 using Daldalio.Adaxes.Web.Migration.Utils;
 
@@ -58,7 +58,7 @@ namespace Daldalio.Adaxes.Web.Migration.UI.Utils
                 }
 
                 string sourcePath = Path.Combine(context.BackupFolderPath, item.SourceConfigName);
-                if (!Directory.Exists(sourcePath))
+                if (!System.IO.Directory.Exists(sourcePath))
                 {
                     throw new InvalidOperationException(Strings.ErrorSourceConfigPathNotExists);
                 }
@@ -75,7 +75,7 @@ namespace Daldalio.Adaxes.Web.Migration.UI.Utils
                 {
                     try
                     {
-                        ((IADsDeleteOps)destConfig).DeleteObject(ADM_DELETEOBJECTFLAGS_ENUM.ADM_DELETEOBJECTFLAGS_AUXCLEANUP);
+                        ((IADsDeleteOps)destConfig).DeleteObject(ADM_DELETEOBJECTFLAGS_ENUM.ADM_DELETEOBJECTFLAGS_AUTO);
                     }
                     catch (Exception)
                     {
@@ -160,7 +160,7 @@ namespace Daldalio.Adaxes.Web.Migration.UI.Utils
                 AdmObjectReference computerReference = new AdmObjectReference();
                 // Limits the new configuration to this computer, identified by its directory
                 // object GUID.
-                computerReference.ObjectGuid = SafeNativeMethods.GetComputerObjectName(ExtendedNameFormat.UniqueId);
+                computerReference.ObjectGuid = SafeNativeMethods.GetComputerName(ExtendedNameFormat.UniqueId);
 
                 IAdmWebUIAccessControlSettings computerAccessSettings = webUITypeConfiguration.AccessControlForWebServers;
                 computerAccessSettings.AccessControlType = ADM_WEBUI_ACCESSCONTROLTYPE_ENUM.ADM_WEBUI_ACCESSCONTROLTYPE_SPECIFIED_ITEMS;

@@ -53,5 +53,32 @@ namespace Daldalio.Adaxes.WinForms.Common.Resources {
                 return ((System.Drawing.Bitmap)(obj));
             }
         }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Copy.
+        /// </summary>
+        internal static string Copy {
+            get {
+                return ResourceManager.GetString("Copy", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Select All.
+        /// </summary>
+        internal static string SelectAll {
+            get {
+                return ResourceManager.GetString("SelectAll", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Toggle Check State.
+        /// </summary>
+        internal static string ToggleCheckState {
+            get {
+                return ResourceManager.GetString("ToggleCheckState", resourceCulture);
+            }
+        }
     }
 }

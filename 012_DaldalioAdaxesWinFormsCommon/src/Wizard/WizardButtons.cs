@@ -12,5 +12,6 @@ namespace Daldalio.Adaxes.WinForms.Common.Wizard
         Back = 0x00000001,
         Next = 0x00000002,
         Finish = 0x00000004,
+        All = Back | Next | Finish,
     }
 }

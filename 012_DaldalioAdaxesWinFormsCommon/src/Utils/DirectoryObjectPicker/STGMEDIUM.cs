@@ -1,4 +1,5 @@
 using System;
+using System.Runtime.InteropServices;
 
 namespace Daldalio.Adaxes.WinForms.Common.Utils.DirectoryObjectPicker;
 
@@ -9,5 +10,6 @@ internal struct STGMEDIUM
 {
     public uint tymed;           // TYMED enum value
     public IntPtr hGlobal;       // Handle to global memory
+    [MarshalAs(UnmanagedType.IUnknown)]
     public object pUnkForRelease; // IUnknown pointer for release
 }

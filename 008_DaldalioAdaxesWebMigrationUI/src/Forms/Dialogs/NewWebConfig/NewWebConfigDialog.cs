@@ -6,7 +6,7 @@ using System.Text;
 using System.Windows.Forms;
 using Daldalio.Adaxes.Web.Migration.UI.Properties;
 using Daldalio.Adaxes.Web.Migration.UI.Resources;
-using Daldalio.Adaxes.Web.Migration.UI.Utils.Interop;
+using Daldalio.Adaxes.Interop;
 using Daldalio.Adaxes.WinForms.Common.Utils;
 
 namespace Daldalio.Adaxes.Web.Migration.UI.Forms.Dialogs.NewWebConfig

@@ -206,11 +206,11 @@ namespace Daldalio.Adaxes.Web.Migration.UI.Forms.Wizards.RestoreConfiguration
                 // stopped, failed or starting state. There is no time limit, so a service that
                 // never starts keeps the wizard waiting.
                 while (
-                    adaxesSrv.Status == ADM_SERVICE_STATUS_ENUM.ADM_SERVICE_STOPPED
+                    adaxesSrv.Status == ADM_SERVICE_STATUS_ENUM.ADM_SERVICE_STATUS_UNAVAILABLE
                     ||
-                    adaxesSrv.Status == ADM_SERVICE_STATUS_ENUM.ADM_SERVICE_STOPPED_FAILURE
+                    adaxesSrv.Status == ADM_SERVICE_STATUS_ENUM.ADM_SERVICE_STATUS_UNAVAILABLE
                     ||
-                    adaxesSrv.Status == ADM_SERVICE_STATUS_ENUM.ADM_SERVICE_STARTING)
+                    adaxesSrv.Status == ADM_SERVICE_STATUS_ENUM.ADM_SERVICE_STATUS_INITIALIZING)
                 {
                     System.Threading.Thread.Sleep(1000);
                 }
@@ -279,7 +279,7 @@ namespace Daldalio.Adaxes.Web.Migration.UI.Forms.Wizards.RestoreConfiguration
 
         private void UpdateControls()
         {
-            this.wizard.SetWizardButtons(WizardButtons.All);
+            this.wizard.SetWizardButtons((int)WizardButtons.All);
 
             this.OnAccountTypeChanged();
 
@@ -354,7 +354,7 @@ namespace Daldalio.Adaxes.Web.Migration.UI.Forms.Wizards.RestoreConfiguration
                 }
                 else
                 {
-                    string thisComputerAdaxesHost = Utils.Interop.SafeNativeMethods.GetComputerName(ComputerNameFormat.ComputerNameDnsFullyQualified);
+                    string thisComputerAdaxesHost = SafeNativeMethods.GetComputerName(ComputerNameFormat.DnsFullyQualified);
                     if (!string.IsNullOrEmpty(thisComputerAdaxesHost))
                     {
                         foreach (string item in this.serviceComboBox.Items)

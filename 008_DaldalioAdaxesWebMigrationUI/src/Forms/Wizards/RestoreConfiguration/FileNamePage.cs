@@ -65,7 +65,7 @@ namespace Daldalio.Adaxes.Web.Migration.UI.Forms.Wizards.RestoreConfiguration
 
         private void UpdateControls()
         {
-            wizard.SetWizardButtons(WizardButtonsFlags.Next);
+            wizard.SetWizardButtons((int)WizardButtons.Next);
             fileNameTextBox.Select();
         }
 

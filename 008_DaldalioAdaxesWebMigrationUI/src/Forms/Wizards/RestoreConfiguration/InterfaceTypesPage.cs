@@ -88,7 +88,7 @@ namespace Daldalio.Adaxes.Web.Migration.UI.Forms.Wizards.RestoreConfiguration
                 // This is the first page, so Back is left out and only Next and Cancel are
                 // enabled.
                 this.wizard.SetWizardButtons(
-                    PropertySheetButton.Next | PropertySheetButton.Cancel);
+                    (int)Daldalio.Adaxes.WinForms.Common.Wizard.WizardButtons.Next);
             }
         }
         #endregion
@@ -119,7 +119,7 @@ namespace Daldalio.Adaxes.Web.Migration.UI.Forms.Wizards.RestoreConfiguration
             this.contentPane = new Daldalio.Adaxes.Web.Migration.UI.Forms.Wizards.RestoreConfiguration.InterfaceTypesPageContent();
             this.interfaceListContextMenuStrip = new System.Windows.Forms.ContextMenuStrip(this.components);
             this.interfaceListCopyStripMenuItem = new Daldalio.Adaxes.WinForms.Common.Controls.ListViewCopyStripMenuItem();
-            this.interfaceListToggleStripMenuItem = new Daldalio.Adaxes.Web.Migration.UI.Controls.ListViewToggleStripMenuItem();
+            this.interfaceListToggleStripMenuItem = new Daldalio.Adaxes.WinForms.Common.Controls.ListViewToggleStripMenuItem();
             this.interfaceListSeparatorMenuItem = new System.Windows.Forms.ToolStripSeparator();
             this.interfaceListSelectAllStripMenuItem = new Daldalio.Adaxes.WinForms.Common.Controls.ListViewSelectAllStripMenuItem();
             this.pageTitle = new System.Windows.Forms.Label();
@@ -202,7 +202,7 @@ namespace Daldalio.Adaxes.Web.Migration.UI.Forms.Wizards.RestoreConfiguration
         private InterfaceTypesPageContent contentPane;
         private ContextMenuStrip interfaceListContextMenuStrip;
         private Daldalio.Adaxes.WinForms.Common.Controls.ListViewCopyStripMenuItem interfaceListCopyStripMenuItem;
-        private Daldalio.Adaxes.Web.Migration.UI.Controls.ListViewToggleStripMenuItem interfaceListToggleStripMenuItem;
+        private Daldalio.Adaxes.WinForms.Common.Controls.ListViewToggleStripMenuItem interfaceListToggleStripMenuItem;
         private ToolStripSeparator interfaceListSeparatorMenuItem;
         private Daldalio.Adaxes.WinForms.Common.Controls.ListViewSelectAllStripMenuItem interfaceListSelectAllStripMenuItem;
         private System.Windows.Forms.Label pageTitle;

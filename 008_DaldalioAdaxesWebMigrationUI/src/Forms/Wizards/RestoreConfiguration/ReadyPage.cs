@@ -6,7 +6,7 @@ using Daldalio.Adaxes.WinForms.Common.Utils;
 using Daldalio.Adaxes.WinForms.Common.Wizard;
 using Daldalio.Adaxes.Web.Migration.UI.Resources;
 using Daldalio.Adaxes.Web.Migration.UI.Utils;
-using Daldalio.Adaxes.Web.Migration.UI.Utils.Interop;
+using Daldalio.Adaxes.Interop;
 
 namespace Daldalio.Adaxes.Web.Migration.UI.Forms.Wizards.RestoreConfiguration
 {
@@ -43,7 +43,7 @@ namespace Daldalio.Adaxes.Web.Migration.UI.Forms.Wizards.RestoreConfiguration
             // leaving it.
             if (!fromControls)
             {
-                wizard.SetWizardButtons(WizardButtonsFlags.Back | WizardButtonsFlags.Finish);
+                wizard.SetWizardButtons((int)(WizardButtons.Back | WizardButtons.Finish));
                 // The icon and text are hidden before the summary is built and shown again only
                 // after it succeeds. If building throws, the page stays blank rather than showing
                 // the previous text.
@@ -133,7 +133,7 @@ namespace Daldalio.Adaxes.Web.Migration.UI.Forms.Wizards.RestoreConfiguration
                     // Web interfaces are filtered by whether they are allowed on this computer.
                     // The computer is identified by the unique ID of its computer object.
                     Adsi.AdmObjectReference adminObject = new Adsi.AdmObjectReference();
-                    adminObject.ObjectGuid = SafeNativeMethods.GetComputerObjectName(
+                    adminObject.ObjectGuid = SafeNativeMethods.GetComputerName(
                         Interop.ExtendedNameFormat.UniqueId);
                     foreach (var webConfig in webConfigs)
                     {

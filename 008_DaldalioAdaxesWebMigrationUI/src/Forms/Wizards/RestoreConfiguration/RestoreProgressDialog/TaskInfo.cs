@@ -1,5 +1,4 @@
 using System;
-using Daldalio.Adaxes.Web.Migration.UI.Interop;
 
 namespace Daldalio.Adaxes.Web.Migration.UI.Forms.Wizards.RestoreConfiguration.RestoreProgressDialog
 {

@@ -99,7 +99,7 @@ namespace Daldalio.Adaxes.Web.Migration.UI.Forms.Wizards.RestoreConfiguration.Re
 					case TaskStates.InProgress:
 						if (this.state != value)
 						{
-							stateImage.Image = Resources.InProgress16;
+							stateImage.Image = Properties.Resources.InProgress16;
 							stateLabel.Text = GetStateText(value);
 							elapsedLabel.Visible = true;
 						}
@@ -108,7 +108,7 @@ namespace Daldalio.Adaxes.Web.Migration.UI.Forms.Wizards.RestoreConfiguration.Re
 					case TaskStates.Cancelling:
 						if (this.state != value)
 						{
-							stateImage.Image = Resources.InProgress16;
+							stateImage.Image = Properties.Resources.InProgress16;
 							stateLabel.Text = GetStateText(value);
 							elapsedLabel.Visible = true;
 						}
@@ -123,7 +123,7 @@ namespace Daldalio.Adaxes.Web.Migration.UI.Forms.Wizards.RestoreConfiguration.Re
 					case TaskStates.Failed:
 						if (this.state != value)
 						{
-							stateImage.Image = Resources.Error16;
+							stateImage.Image = Properties.Resources.Error16;
 							stateLabel.Text = GetStateText(value);
 							// Makes the error label visible; its text comes from Error.
 							error1Label.Visible = true;
@@ -134,7 +134,7 @@ namespace Daldalio.Adaxes.Web.Migration.UI.Forms.Wizards.RestoreConfiguration.Re
                     case TaskStates.Success:
                         if (this.state != value)
                         {
-                            stateImage.Image = Resources.Success16;
+                            stateImage.Image = Properties.Resources.Success16;
                             stateLabel.Text = GetStateText(value);
                             elapsedLabel.Visible = true;
                         }

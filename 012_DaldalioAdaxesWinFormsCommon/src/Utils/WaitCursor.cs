@@ -1,6 +1,6 @@
 using System.Windows.Forms;
 
-namespace Daldalio.Adaxes.Web.UI.Configuration.Utils
+namespace Daldalio.Adaxes.WinForms.Common.Utils
 {
 	/// <summary>
 	/// Use in a using block. Dispose restores the Default cursor, not the one shown before.

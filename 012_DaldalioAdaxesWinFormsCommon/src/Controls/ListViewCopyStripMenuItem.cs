@@ -2,16 +2,14 @@ using System;
 using System.ComponentModel;
 using System.Text;
 using System.Windows.Forms;
-using Daldalio.Adaxes.Web.UI.Configuration.Forms;
-using Daldalio.Adaxes.Web.UI.Configuration.Resources;
-using Strings = Daldalio.Adaxes.Web.UI.Configuration.Resources.Strings;
+using Daldalio.Adaxes.WinForms.Common.Resources;
 
-namespace Daldalio.Adaxes.Web.UI.Configuration.Controls
+namespace Daldalio.Adaxes.WinForms.Common.Controls
 {
 	/// <summary>
 	/// Stip menu item that allows copy selected items in list view to clipboard.
 	/// </summary>
-	internal class ListViewCopyStripMenuItem : ToolStripMenuItemEx
+	public class ListViewCopyStripMenuItem : ToolStripMenuItemEx
 	{
 		/// <summary>
 		/// Initializes a new instance of the <see cref="ListViewCopyStripMenuItem"/> class.

@@ -1,14 +1,13 @@
 using System;
 using System.Windows.Forms;
-using Daldalio.Adaxes.Web.UI.Configuration.Resources;
-using Strings = Daldalio.Adaxes.Web.UI.Configuration.Resources.Strings;
+using Daldalio.Adaxes.WinForms.Common.Resources;
 
-namespace Daldalio.Adaxes.Web.UI.Configuration.Controls
+namespace Daldalio.Adaxes.WinForms.Common.Controls
 {
 	/// <summary>
 	/// Strip menu item that allows select all list items.
 	/// </summary>
-	internal class ListViewSelectAllStripMenuItem : ToolStripMenuItemEx
+	public class ListViewSelectAllStripMenuItem : ToolStripMenuItemEx
 	{
 		/// <summary>
 		/// Initializes a new instance of the <see cref="ListViewSelectAllStripMenuItem"/> class.

@@ -1,12 +1,12 @@
 using System;
 using System.Runtime.InteropServices;
 using System.Windows.Forms;
-namespace Daldalio.Adaxes.Web.UI.Configuration.Controls
+namespace Daldalio.Adaxes.WinForms.Common.Controls
 {
 	/// <summary>
 	/// <see cref="ToolStripMenuItem"/> that remembers the control that issued opening of menu.
 	/// </summary>
-	internal class ToolStripMenuItemEx : ToolStripMenuItem
+	public class ToolStripMenuItemEx : ToolStripMenuItem
 	{
 		#region Native methods
 
