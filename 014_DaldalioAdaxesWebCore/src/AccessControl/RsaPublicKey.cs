@@ -1,0 +1,68 @@
+namespace Daldalio.Adaxes.Web.Core.AccessControl
+{
+	using System.Security.Cryptography;
+
+	/// <summary>
+	/// Mutable RSA public key made of modulus and exponent bytes, serializable as a request or
+	/// response contract.
+	/// </summary>
+	public class RsaPublicKey
+	{
+		private byte[] exponent;
+		private byte[] modulus;
+
+		public RsaPublicKey()
+		{
+		}
+
+		/// <summary>
+		/// Exports the public parameters only; the private key never enters this object.
+		/// </summary>
+		public RsaPublicKey(RSA rsa)
+		{
+			var param = rsa.ExportParameters(false);
+
+			this.exponent = param.Exponent;
+			this.modulus = param.Modulus;
+		}
+
+		public byte[] Exponent
+		{
+			get { return this.exponent; }
+			set { this.exponent = value; }
+		}
+
+		public byte[] Modulus
+		{
+			get { return this.modulus; }
+			set { this.modulus = value; }
+		}
+
+		/// <summary>
+		/// Valid means the runtime accepts the modulus and exponent as an RSA key; no other
+		/// property is checked.
+		/// </summary>
+		public bool IsValid()
+		{
+			try
+			{
+				using (RSACryptoServiceProvider rsa = new RSACryptoServiceProvider())
+				{
+					var rsaKeyInfo = new RSAParameters
+					{
+						Modulus = this.modulus,
+						Exponent = this.exponent
+					};
+
+					rsa.ImportParameters(rsaKeyInfo);
+				}
+
+				return true;
+			}
+			catch (CryptographicException)
+			{
+				return false;
+			}
+		}
+	}
+}
