@@ -119,7 +119,7 @@ namespace Daldalio.Adaxes.Web.Core.AccessControl
 		{
 			PrincipalCracker principalCracker = new PrincipalCracker(userName);
 			PrincipalStyle style = principalCracker.Style;
-			if (style == PrincipalStyle.UserPrincipalName)
+			if (style == PrincipalStyle.Kerberos)
 			{
 				return principalCracker.NormalizedDomainName;
 			}

@@ -2,6 +2,8 @@ using Daldalio.Adaxes.Models.WebApp.WebInterfaceConfiguration.Common;
 using Daldalio.Adaxes.Web.Common.AccessControl;
 using Daldalio.Adaxes.Web.Core.AccessControl;
 using Daldalio.Adaxes.Web.Core.AdaxesConfiguration.WebInterface;
+using AccountInfo = Daldalio.Adaxes.Web.Core.AccessControl.AccountInfo;
+using ComputerAccountInfo = Daldalio.Adaxes.Web.Core.AccessControl.ComputerAccountInfo;
 
 namespace Daldalio.Adaxes.Web.App.AccessControl;
 

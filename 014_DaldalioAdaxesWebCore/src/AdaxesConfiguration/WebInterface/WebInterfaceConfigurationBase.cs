@@ -81,7 +81,7 @@ public abstract class WebInterfaceConfigurationBase
 
         // A missing auto-logon block becomes an explicit None type rather than null, so readers
         // need no null check.
-        autoLogon = dto.AutoLogon ?? new AutoLogonSettingsDto { LogonType = AutoLogonType.None };
+        autoLogon = dto.AutoLogon ?? new AutoLogonSettingsDto { LogonType = AutoLogonType.Disabled };
         bruteForceProtection = dto.BruteForceProtection ?? new BruteForceProtectionSettingsDto();
 
         signInUsernameSettings = dto.SignInUsernameSettings ?? new SignInUsernameSettingsDto();
@@ -97,7 +97,7 @@ public abstract class WebInterfaceConfigurationBase
             LanguageSelectionEnabled = true
         };
 
-        // When no access control is stored, the default has type None and no allow or deny lists.
+        // When no access control is stored, the default has type AllowAll and no allow or deny lists.
         if (dto.AccessControlForWebServers != null)
         {
             accessControlForWebServers = dto.AccessControlForWebServers;
@@ -106,7 +106,7 @@ public abstract class WebInterfaceConfigurationBase
         {
             accessControlForWebServers = new AccessControlForServersSettingsDto
             {
-                Type = AccessControlType.None,
+                Type = AccessControlType.AllowAll,
                 AllowedSpecificItems = null,
                 DeniedSpecificItems = null
             };

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 
-using Daldalio.Adaxes.Models.Service.ListView;
 using Daldalio.Adaxes.Web.Core.ListView.Anchors;
 using Daldalio.Adaxes.Web.Core.ListView.Filter;
 using Daldalio.Adaxes.Web.Core.ListView.State;
