@@ -39,14 +39,14 @@ namespace Daldalio.Adaxes.Web.Core.AdaxesConfiguration
 				throw new ArgumentNullException(nameof(key));
 			}
 
-			return BindToConfigurationObject<IBusinessUnit>(key, "adm-BusinessUnit", WellKnownDirectoryObject.BusinessUnits);
+			return BindToConfigurationObject<IBusinessUnit>(key, "adm-BusinessUnit", WellKnownDirectoryObject.BusinessUnitsContainer);
 		}
 
 		public Task<IBusinessUnit> GetBusinessUnitAsync(DirectoryObjectKey key)
 		{
 			// A null key reaches BuildCriteria, matches no case and throws
 			// DirectoryObjectNotFoundException.
-			return BindToConfigurationObjectAsync<IBusinessUnit>(key, "adm-BusinessUnit", WellKnownDirectoryObject.BusinessUnits);
+			return BindToConfigurationObjectAsync<IBusinessUnit>(key, "adm-BusinessUnit", WellKnownDirectoryObject.BusinessUnitsContainer);
 		}
 
 		/// <summary>

@@ -73,7 +73,7 @@ namespace Daldalio.Adaxes.Web.Core.Directory
                     }
                     else
                     {
-                        searchKey = new DNDirectoryObjectKey(_admObjectProvider.GetWellKnownObjectDN(WellKnownDirectoryObject.TrustedAuthenticatedDomainsContainer));
+                        searchKey = new DNDirectoryObjectKey(_admObjectProvider.GetWellKnownObjectDN(WellKnownDirectoryObject.ManagedDomains));
                     }
                     ResolveObjectKeys(searchKey, result, createObjectParams, searchTombstone);
                 }
@@ -114,7 +114,7 @@ namespace Daldalio.Adaxes.Web.Core.Directory
                     }
                     else
                     {
-                        searchKey = new DNDirectoryObjectKey(_admObjectProvider.GetWellKnownObjectDN(WellKnownDirectoryObject.TrustedAuthenticatedDomainsContainer));
+                        searchKey = new DNDirectoryObjectKey(_admObjectProvider.GetWellKnownObjectDN(WellKnownDirectoryObject.ManagedDomains));
                     }
                     await ResolveObjectKeysAsync(searchKey, result, createObjectParams, searchTombstone);
                 }
@@ -177,7 +177,7 @@ namespace Daldalio.Adaxes.Web.Core.Directory
             }
             else if (String.IsNullOrEmpty(commonDomainName))
             {
-                return new DNDirectoryObjectKey(_admObjectProvider.GetWellKnownObjectDN(WellKnownDirectoryObject.TrustedAuthenticatedDomainsContainer));
+                return new DNDirectoryObjectKey(_admObjectProvider.GetWellKnownObjectDN(WellKnownDirectoryObject.ManagedDomains));
             }
             else
             {
@@ -206,7 +206,7 @@ namespace Daldalio.Adaxes.Web.Core.Directory
             IDirectorySearcher search;
             if (baseObjectKey == null)
             {
-                search = _admObjectProvider.GetWellKnownObject(WellKnownDirectoryObject.Domains)
+                search = _admObjectProvider.GetWellKnownObject(WellKnownDirectoryObject.ManagedDomains)
                                             .As<ICrossDomainSearch>()
                                             .FindInAllDomains();
             }
@@ -241,7 +241,7 @@ namespace Daldalio.Adaxes.Web.Core.Directory
             IDirectorySearcher search;
             if (baseObjectKey == null)
             {
-                var searchRoot = await _admObjectProvider.GetWellKnownObjectAsync(WellKnownDirectoryObject.Domains);
+                var searchRoot = await _admObjectProvider.GetWellKnownObjectAsync(WellKnownDirectoryObject.ManagedDomains);
                 search = searchRoot.As<ICrossDomainSearch>().FindInAllDomains();
             }
             else

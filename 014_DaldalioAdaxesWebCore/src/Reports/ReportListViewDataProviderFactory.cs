@@ -56,7 +56,7 @@ namespace Daldalio.Adaxes.Web.Core.Reports
             }
 
             // Report lookups go through the RootDSE object, which exposes IReportQueries.
-            var reportQueries = (await this.admObjectProvider.GetWellKnownObjectAsync(WellKnownDirectoryObject.RootDSE)).As<IReportQueries>();
+            var reportQueries = (await this.admObjectProvider.GetWellKnownObjectAsync(WellKnownDirectoryObject.BackendRootDse)).As<IReportQueries>();
 
             IReport report;
             IGenerateReportResult generateResult;

@@ -47,7 +47,7 @@ namespace Daldalio.Adaxes.Web.Core.Reports
             {
                 if (this.reportContainerDN == null)
                 {
-                    var reportContainer = this.objectProvider.GetWellKnownObject(WellKnownDirectoryObject.ReportContainer);
+                    var reportContainer = this.objectProvider.GetWellKnownObject(WellKnownDirectoryObject.Reports);
                     this.reportContainerDN = reportContainer.GetObjectDN();
                 }
                 return this.reportContainerDN;
@@ -113,7 +113,7 @@ namespace Daldalio.Adaxes.Web.Core.Reports
         /// </summary>
         private async Task<IList<ScheduledTaskInfo>> GetScheduledTasks()
         {
-            IReportScheduledTask[] scheduledTasks = await (await this.objectProvider.GetWellKnownObjectAsync(WellKnownDirectoryObject.RootDSE).ConfigureAwait(false))
+            IReportScheduledTask[] scheduledTasks = await (await this.objectProvider.GetWellKnownObjectAsync(WellKnownDirectoryObject.BackendRootDse).ConfigureAwait(false))
                 .As<IReportScheduledTaskQueries>().GetScheduledTasksAsync().ConfigureAwait(false);
 
             var result = new List<ScheduledTaskInfo>(scheduledTasks.Length);

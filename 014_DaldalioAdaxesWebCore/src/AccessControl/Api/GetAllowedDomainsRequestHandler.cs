@@ -46,7 +46,7 @@ namespace Daldalio.Adaxes.Web.Core.AccessControl.Api
 
             // One combined search over every domain root is tried first. It costs a single search
             // instead of one lookup per domain.
-            IDirectorySearcherAggregator aggregator = (await objectProvider.GetWellKnownObjectAsync(WellKnownDirectoryObject.DomainsContainer))
+            IDirectorySearcherAggregator aggregator = (await objectProvider.GetWellKnownObjectAsync(WellKnownDirectoryObject.ManagedDomains))
                 .As<IAggregateDirectorySearch>()
                 .CreateAggregator(false);
 

@@ -38,7 +38,7 @@ namespace Daldalio.Adaxes.Web.Core.AdaxesConfiguration.ApprovalRequests
 		public async Task<DirectoryObjectDto[]> GetRequestorsAsync(ApprovalRequestQueryParamsDto parameters)
 		{
 			ExceptionHelper.ThrowIfNull(parameters, "parameters");
-			var approvalRequestsContainer = await objectProvider.GetWellKnownObjectAsync<IApprovalRequestContainer>(WellKnownDirectoryObject.ServiceApprovalRequestsContainer);
+			var approvalRequestsContainer = await objectProvider.GetWellKnownObjectAsync<IApprovalRequestContainer>(WellKnownDirectoryObject.ApprovalRequests);
 			var searchResult = approvalRequestsContainer.FindApprovalRequests(parameters);
 			// Only the requestor GUID attribute is loaded, because nothing else from each request
 			// is read here.
@@ -65,7 +65,7 @@ namespace Daldalio.Adaxes.Web.Core.AdaxesConfiguration.ApprovalRequests
 		public async Task<DirectoryObjectDto[]> GetProcessedByAsync(ApprovalRequestQueryParamsDto parameters)
 		{
 			ExceptionHelper.ThrowIfNull(parameters, "parameters");
-			var approvalRequestsContainer = await objectProvider.GetWellKnownObjectAsync<IApprovalRequestContainer>(WellKnownDirectoryObject.ServiceApprovalRequestsContainer);
+			var approvalRequestsContainer = await objectProvider.GetWellKnownObjectAsync<IApprovalRequestContainer>(WellKnownDirectoryObject.ApprovalRequests);
 			var searchResult = approvalRequestsContainer.FindApprovalRequests(parameters);
 			var results = searchResult.ExecuteAsSearchResults(new string[] { "adm-ProcessedByGuid" });
 			var processedByGuids = new HashSet<Guid>();

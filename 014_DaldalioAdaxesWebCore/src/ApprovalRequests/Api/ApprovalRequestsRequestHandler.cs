@@ -138,7 +138,7 @@ public class ApprovalRequestsRequestHandler
             return Task.FromResult(new ApprovalCountDto());
         }
 
-        var container = this.objectProvider.GetWellKnownObject<IApprovalRequestContainer>(WellKnownDirectoryObject.ContainerApprovalRequests);
+        var container = this.objectProvider.GetWellKnownObject<IApprovalRequestContainer>(WellKnownDirectoryObject.ApprovalRequests);
         var response = new ApprovalCountDto();
 
         var approveSearchArgs = new ApprovalRequestQueryParamsDto
@@ -180,7 +180,7 @@ public class ApprovalRequestsRequestHandler
             return Array.Empty<ApprovalRequestDto>();
         }
 
-        var container = this.objectProvider.GetWellKnownObject<IApprovalRequestContainer>(WellKnownDirectoryObject.ContainerApprovalRequests);
+        var container = this.objectProvider.GetWellKnownObject<IApprovalRequestContainer>(WellKnownDirectoryObject.ApprovalRequests);
 
         var searchArgs = new ApprovalRequestQueryParamsDto
         {
@@ -488,7 +488,7 @@ public class ApprovalRequestsRequestHandler
     /// <returns>A directory searcher.</returns>
     private IDirectorySearcher GetApprovalRequestsSearcher()
     {
-        var approvalRequestsContainer = this.objectProvider.GetWellKnownObjectFast(WellKnownDirectoryObject.ContainerApprovalRequests);
+        var approvalRequestsContainer = this.objectProvider.GetWellKnownObjectFast(WellKnownDirectoryObject.ApprovalRequests);
         var result = approvalRequestsContainer.FindChildObject(false);
         result.CreateObjectParameters = this.createObjParamsFactory(null, false);
 

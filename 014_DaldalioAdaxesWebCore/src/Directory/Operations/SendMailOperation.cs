@@ -37,7 +37,7 @@ public class SendMailOperation(SendMailRequest request)
 			}
 
 			var adaxesService = await Context.DirectoryObjectProvider
-				.GetWellKnownObjectAsync<IAdaxesServiceSettings>(WellKnownDirectoryObject.SettingsService);
+				.GetWellKnownObjectAsync<IAdaxesServiceSettings>(WellKnownDirectoryObject.ServiceSettings);
 			adaxesService.SendMail(null, toAddress, Request.Subject, Request.Text);
 			return OperationResult.Success;
 		}

@@ -868,7 +868,7 @@ namespace Daldalio.Adaxes.Web.Core.ListView.DataProviders {
 						}
 					}
 
-					if (((ExchangeOrgTypes)domainExchOrgTypeValue & ExchangeOrgTypes.Office365) > 0)
+					if (((ExchangeOrgTypes)domainExchOrgTypeValue & ExchangeOrgTypes.Online) > 0)
 					{
 						AdditionalData |= DirectoryObjectListItemTypeInfoFlags.HasExchangeOnlineRecipient;
 					}
@@ -1003,7 +1003,7 @@ namespace Daldalio.Adaxes.Web.Core.ListView.DataProviders {
 						}
 					}
 
-					if (((ExchangeOrgTypes)domainExchOrgTypeValue & ExchangeOrgTypes.Office365) > 0)
+					if (((ExchangeOrgTypes)domainExchOrgTypeValue & ExchangeOrgTypes.Online) > 0)
 					{
 						AdditionalData |= DirectoryObjectListItemTypeInfoFlags.HasExchangeOnlineRecipient;
 					}

@@ -38,7 +38,7 @@ namespace Daldalio.Adaxes.Web.Core.AccessControl.Permissions.Api
 				return Array.Empty<string>();
 			}
 
-			var rootDSE = await this.objectProvider.GetWellKnownObjectAsync(Models.WellKnownDirectoryObject.RootDSE);
+			var rootDSE = await this.objectProvider.GetWellKnownObjectAsync(Models.WellKnownDirectoryObject.BackendRootDse);
 
 			// All domain roots go into one aggregated search so a single round trip can replace
 			// one read per domain.

@@ -43,7 +43,7 @@ namespace Daldalio.Adaxes.Web.Core.AccessControl.Permissions.Api
 		{
 			// All permissions come from one aggregated snapshot of allowed operations over the
 			// readable object types.
-			var aggregateDirectoryService = (await objectProvider.GetWellKnownObjectAsync(Models.WellKnownDirectoryObject.RootDSE)).As<IAggregateAllowedOperationsProvider>();
+			var aggregateDirectoryService = (await objectProvider.GetWellKnownObjectAsync(Models.WellKnownDirectoryObject.BackendRootDse)).As<IAggregateAllowedOperationsProvider>();
 			var allowedOperations = aggregateDirectoryService.GetAggregateAllowedOperations(this.hostAppSettings.GetReadableObjectTypes());
 
 			var result = new List<OperationPermissionDto>();

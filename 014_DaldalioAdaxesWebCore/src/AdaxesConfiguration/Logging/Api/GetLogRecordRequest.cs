@@ -62,7 +62,7 @@ public class GetLogRecordRequestsHandler : IRequestHandler<GetLogRecordRequest, 
         }
 
         IAdaxesServiceLog logObject = await objectProvider.GetWellKnownObjectAsync<IAdaxesServiceLog>(
-            Models.WellKnownDirectoryObject.LogStoredProcedureProvider);
+            Models.WellKnownDirectoryObject.ServiceLog);
 
         // Both handlers call the factory with the same arguments, so single and multiple lookups
         // shape their object references the same way.
@@ -86,7 +86,7 @@ public class GetLogRecordRequestsHandler : IRequestHandler<GetLogRecordRequest, 
         }
 
         IAdaxesServiceLog logObject = await objectProvider.GetWellKnownObjectAsync<IAdaxesServiceLog>(
-            Models.WellKnownDirectoryObject.LogStoredProcedureProvider);
+            Models.WellKnownDirectoryObject.ServiceLog);
 
         var createObjectParams = createObjectParamsFactory(null, true);
         // Ids is marked Required for model validation. This handler does not check it again, so a

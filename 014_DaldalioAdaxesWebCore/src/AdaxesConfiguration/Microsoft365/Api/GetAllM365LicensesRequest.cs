@@ -36,7 +36,7 @@ public class M365RequestsHandler :
         // The well-known container is fetched again on every request and not cached, so tenant
         // changes show up on the next call.
         var m365Container = await objectProvider.GetWellKnownObjectAsync<IM365Container>(
-            Models.WellKnownDirectoryObject.AdaxesM365Domain
+            Models.WellKnownDirectoryObject.CloudServicesM365
         );
 
         // A null container would throw here, since nothing guards the result of the lookup.
@@ -48,7 +48,7 @@ public class M365RequestsHandler :
         // The licenses object from the container is returned directly, with no mapping or
         // filtering.
         var allLicensesInfo = (await objectProvider.GetWellKnownObjectAsync<IM365Container>(
-            Models.WellKnownDirectoryObject.AdaxesM365Domain))
+            Models.WellKnownDirectoryObject.CloudServicesM365))
             .GetAllLicensesInfo();
 
         return allLicensesInfo;

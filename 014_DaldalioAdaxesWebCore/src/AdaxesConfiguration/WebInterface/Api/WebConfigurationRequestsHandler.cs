@@ -58,7 +58,7 @@ public class WebConfigurationRequestsHandler :
         WebInterfaceConfigurationBase config;
         if (request.Initial)
         {
-            var configContainer = await objectProvider.GetWellKnownObjectAsync<IWebInterfaceConfigurationDirectoryContainer>(WellKnownDirectoryObject.WebInterfaceConfigsContainer);
+            var configContainer = await objectProvider.GetWellKnownObjectAsync<IWebInterfaceConfigurationDirectoryContainer>(WellKnownDirectoryObject.WebUIConfigurationContainer);
             IWebInterfaceConfigurationDirectoryObjectBase builtInConfigObj;
             // A missing directory object turns into the same not-found error as a null
             // configuration, so callers see one error type.
@@ -113,7 +113,7 @@ public class WebConfigurationRequestsHandler :
 
     private Task<IWebInterfaceConfigurationDirectoryContainer> GetConfigContainer()
     {
-        return objectProvider.GetWellKnownObjectAsync<IWebInterfaceConfigurationDirectoryContainer>(WellKnownDirectoryObject.WebInterfaceConfigsContainer);
+        return objectProvider.GetWellKnownObjectAsync<IWebInterfaceConfigurationDirectoryContainer>(WellKnownDirectoryObject.WebUIConfigurationContainer);
     }
 
     /// <summary>

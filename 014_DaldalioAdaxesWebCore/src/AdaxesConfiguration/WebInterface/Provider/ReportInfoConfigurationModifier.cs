@@ -37,7 +37,7 @@ public class ReportInfoConfigurationModifier : WebUIConfigurationModifier
     /// </summary>
     public override IDirectoryChangesTracker GetChangesTracker()
     {
-        return objectProvider.GetWellKnownObject(WellKnownDirectoryObject.ReportsContainer).As<IReportQueries>().
+        return objectProvider.GetWellKnownObject(WellKnownDirectoryObject.Reports).As<IReportQueries>().
             GetReportsChangesTracker();
     }
 
@@ -65,7 +65,7 @@ public class ReportInfoConfigurationModifier : WebUIConfigurationModifier
             }
         }
 
-        IReportQueries reportQueries = objectProvider.GetWellKnownObject(WellKnownDirectoryObject.ReportsContainer).As<IReportQueries>();
+        IReportQueries reportQueries = objectProvider.GetWellKnownObject(WellKnownDirectoryObject.Reports).As<IReportQueries>();
 
         FetchForHomePageContentItems(reportQueries, webUIConfig);
         FetchForHomePageCharts(reportQueries, webUIConfig);

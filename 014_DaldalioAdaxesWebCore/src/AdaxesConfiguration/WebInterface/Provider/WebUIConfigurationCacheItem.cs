@@ -46,11 +46,11 @@ public class WebUIConfigurationCacheItem
             // REST API object rather than to a web interface configuration.
             if (StringComparer.OrdinalIgnoreCase.Equals(configurationName, "<REST API>"))
             {
-                configObject = context.DirectoryObjectProvider.GetWellKnownObject<IClientAppDirectoryContainer>(WellKnownDirectoryObject.ClientAppsContainer).RestApi;
+                configObject = context.DirectoryObjectProvider.GetWellKnownObject<IClientAppDirectoryContainer>(WellKnownDirectoryObject.ClientAppContainer).RestApi;
             }
             else
             {
-                configObject = context.DirectoryObjectProvider.GetWellKnownObject<IWebInterfaceConfigurationDirectoryContainer>(WellKnownDirectoryObject.WebInterfaceConfigurationsContainer)
+                configObject = context.DirectoryObjectProvider.GetWellKnownObject<IWebInterfaceConfigurationDirectoryContainer>(WellKnownDirectoryObject.WebUIConfigurationContainer)
                 .GetConfiguration(configurationName);
                 if (configObject == null)
                 {

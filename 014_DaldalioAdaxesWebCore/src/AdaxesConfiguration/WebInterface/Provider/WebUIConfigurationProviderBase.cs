@@ -24,7 +24,7 @@ public abstract class WebUIConfigurationProviderBase : IWebUIConfigurationProvid
     public async Task<WebInterfaceConfigurationBase> GetBuiltInConfigurationAsync(Guid builtinConfigId)
     {
         var container = await directoryObjectProvider.GetWellKnownObjectAsync<IWebInterfaceConfigurationDirectoryContainer>(
-            WellKnownDirectoryObject.WebInterfaceConfigurationsContainer);
+            WellKnownDirectoryObject.WebUIConfigurationContainer);
         var configDto = container.GetBuiltInConfigurationDto(builtinConfigId);
         if (configDto == null)
         {

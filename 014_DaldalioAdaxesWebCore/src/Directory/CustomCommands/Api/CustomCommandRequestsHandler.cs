@@ -84,7 +84,7 @@ namespace Daldalio.Adaxes.Web.Core.Directory.CustomCommands.Api
 		{
 			ICustomCommandContainer container =
 				this.Context.DirectoryObjectProvider
-					.GetWellKnownObjectFast(WellKnownDirectoryObject.CustomCommandContainer)
+					.GetWellKnownObjectFast(WellKnownDirectoryObject.CustomCommands)
 					.As<ICustomCommandContainer>();
 
 			try

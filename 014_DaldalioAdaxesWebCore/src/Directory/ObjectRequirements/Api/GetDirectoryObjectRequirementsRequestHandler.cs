@@ -305,7 +305,7 @@ public class GetDirectoryObjectRequirementsRequestHandler(
 				// tied to Microsoft 365 plus the enabled cloud directory domains.
 				if (@params.CanResetInM365 && !@params.CanResetInAdaxes)
 				{
-					IM365Container m365Container = Context.DirectoryObjectProvider.GetWellKnownObject<IM365Container>(WellKnownDirectoryObject.Microsoft365);
+					IM365Container m365Container = Context.DirectoryObjectProvider.GetWellKnownObject<IM365Container>(WellKnownDirectoryObject.CloudServicesM365);
 					HashSet<string> allowedDomains = new(StringComparer.OrdinalIgnoreCase);
 					allowedDomains.UnionWith(m365Container.GetAllAssociatedDomains());
 					allowedDomains.UnionWith(managedDomains.GetDomains(DirectoryTypes.OutlookDotComAndOffice365, enabledOnly: true).Select(x => x.Name));
@@ -329,8 +329,8 @@ public class GetDirectoryObjectRequirementsRequestHandler(
 			if (backendContainers == null)
 			{
 				backendContainers = [
-					new(WellKnownDirectoryObject.BusinessUnitContainer, Context.DirectoryObjectProvider, ["adm-BusinessUnit"]),
-					new(WellKnownDirectoryObject.RolesContainer, Context.DirectoryObjectProvider, ["adm-Role"])
+					new(WellKnownDirectoryObject.BusinessUnitsContainer, Context.DirectoryObjectProvider, ["adm-BusinessUnit"]),
+					new(WellKnownDirectoryObject.SecurityRoles, Context.DirectoryObjectProvider, ["adm-Role"])
 					];
 			}
 			return backendContainers;
@@ -1295,7 +1295,7 @@ public class GetDirectoryObjectRequirementsRequestHandler(
 
 	private void BuildRequirementsForEditMicrosoft365Properties(DirectoryObjectRequirementsBuilder builder, GetDirectoryObjectRequirementsRequest request)
 	{
-		IM365Container m365Container = Context.DirectoryObjectProvider.GetWellKnownObject<IM365Container>(WellKnownDirectoryObject.Microsoft365);
+		IM365Container m365Container = Context.DirectoryObjectProvider.GetWellKnownObject<IM365Container>(WellKnownDirectoryObject.CloudServicesM365);
 		string[] m365Domains = m365Container.GetAllAssociatedDomains();
 
 		builder.DirectoryRoots.SetAllowedDomains(m365Domains);
@@ -1321,7 +1321,7 @@ public class GetDirectoryObjectRequirementsRequestHandler(
 			? Criteria.CreateVoid()
 			: Criteria.Create(reportIds, "adm-Report");
 
-		builder.BackendRoots.AddRoot(WellKnownDirectoryObject.ReportsContainer, getCriteria);
+		builder.BackendRoots.AddRoot(WellKnownDirectoryObject.Reports, getCriteria);
 		builder.DirectoryRoots.SetAllowedDomains([]);
 		builder.SetSubject(DirectoryObjectRequirementSubject.Report);
 	}
@@ -1386,7 +1386,7 @@ public class GetDirectoryObjectRequirementsRequestHandler(
 		Criteria criteria = new Criteria()
 			.AddType("adm-Role", roleCriteria);
 
-		builder.BackendRoots.AddRoot(WellKnownDirectoryObject.RolesContainer, criteria);
+		builder.BackendRoots.AddRoot(WellKnownDirectoryObject.SecurityRoles, criteria);
 		builder.DirectoryRoots.SetAllowedDomains([]);
 	}
 

@@ -37,7 +37,7 @@ namespace Daldalio.Adaxes.Web.Core.Directory.Search.Scopes
 			get
 			{
 				if (this.backendRootDse is null)
-					this.backendRootDse = this.directoryObjectProvider.GetWellKnownObject(WellKnownDirectoryObject.RootDse);
+					this.backendRootDse = this.directoryObjectProvider.GetWellKnownObject(WellKnownDirectoryObject.BackendRootDse);
 				return this.backendRootDse;
 			}
 		}

@@ -58,7 +58,7 @@ namespace Daldalio.Adaxes.Web.Core.Directory.Search.Scopes
 			else
 				criteria = Criteria.CreateVoid();
 
-			var searcher = Context.DirectoryObjectProvider.GetWellKnownObject(WellKnownDirectoryObject.RootDse)
+			var searcher = Context.DirectoryObjectProvider.GetWellKnownObject(WellKnownDirectoryObject.BackendRootDse)
 				.As<ICrossDomainSearch>().FindInAllDomains();
 			searcher.Criteria = criteria;
 			return searcher;
