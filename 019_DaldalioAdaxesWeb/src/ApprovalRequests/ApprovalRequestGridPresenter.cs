@@ -269,7 +269,7 @@ namespace Daldalio.Adaxes.Web.ApprovalRequests
                 guidValues.Add((byte[])objGuids[i]);
             }
 
-            return FilterBuilder.CreateOrred("objectGuid", guidValues);
+            return FilterBuilder.CombineWithOr("objectGuid", guidValues);
         }
 
         /// <summary>
@@ -300,7 +300,7 @@ namespace Daldalio.Adaxes.Web.ApprovalRequests
                 // Every selected object yields exactly one result.
                 try
                 {
-                    IAdmApprovalRequest request = AdmObjectFactory.GetObject<IAdmApprovalRequest>(objectInfo.Path, this.View.ExecutionContext.CurrentUser.Identity.Credential, Adsi.ADS_AUTHENTICATION_ENUM.ADS_AUTHENTICATION_ENUM_DEFAULT);
+                    IAdmApprovalRequest request = AdmObjectFactory.GetObject<IAdmApprovalRequest>(objectInfo.Path, this.View.ExecutionContext.CurrentUser.Identity.Credential, Adsi.ADS_AUTHENTICATION_ENUM.ADS_SECURE_AUTHENTICATION);
                     try
                     {
                         requestName = request.DescriptionOfOperationToApprove;

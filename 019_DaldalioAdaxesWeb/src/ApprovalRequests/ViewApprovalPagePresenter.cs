@@ -255,7 +255,7 @@ namespace Daldalio.Adaxes.Web.ApprovalRequests
             // One GetInfoEx call preloads every property the Set* methods read. Properties that
             // are not set still raise the property-not-set error when read, and those methods
             // handle it.
-            request = AdmObjectFactory.GetObject<IAdmApprovalRequest>(path, View.ExecutionContext.CurrentUser.Identity.Credential, Interop.Adsi.ADS_AUTHENTICATION_ENUM.ADS_AUTHENTICATION_ENUM_DEFAULT);
+            request = AdmObjectFactory.GetObject<IAdmApprovalRequest>(path, View.ExecutionContext.CurrentUser.Identity.Credential, Interop.Adsi.ADS_AUTHENTICATION_ENUM.ADS_SECURE_AUTHENTICATION);
             // Preload all props
             request.GetInfoEx(
                 new object[] {

@@ -9,6 +9,7 @@ using System.Web.Configuration;
 using System.Web.Security;
 
 using Daldalio.Adaxes.Adsi;
+using Daldalio.Adaxes.Adsi.Exceptions;
 using Daldalio.Adaxes.Ldap;
 using Daldalio.Adaxes.Web.Resources;
 using Daldalio.Adaxes.Web.Utils;
@@ -381,7 +382,7 @@ namespace Daldalio.Adaxes.Web.Authentication
 
 				StringBuilder filter = new StringBuilder("(&");
 				filter.Append(FilterBuilder.Create("objectCategory", "group"));
-				filter.Append(FilterBuilder.CreateOrred("objectSid", guids));
+				filter.Append(FilterBuilder.CombineWithOr("objectSid", guids));
 				filter.Append(")");
 
 				return filter.ToString();

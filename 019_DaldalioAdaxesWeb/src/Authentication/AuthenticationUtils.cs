@@ -8,6 +8,7 @@ using System.Web.Caching;
 using System.Web.Configuration;
 using System.Web.Security;
 using Daldalio.Adaxes.Adsi;
+using Daldalio.Adaxes.Adsi.Exceptions;
 using Daldalio.Adaxes.Interop.Adsi.PersistentObjects;
 using Daldalio.Adaxes.Utils;
 using Daldalio.Adaxes.Web.Common;
@@ -305,8 +306,8 @@ namespace Daldalio.Adaxes.Web.Authentication
             // Try to convert Netbios namespace to Kerberos namespace
             String netbiosStyleName = PrincipalCracker.ToNetbiosName(principalCracker.Username, principalCracker.Domain);
             ObjectNameTranslator translator = new ObjectNameTranslator(principalCracker.NormalizedDomainName, context.CurrentUser.Credential);
-            string translatedName = translator.Translate(netbiosStyleName, ObjectNameType.NetBios,
-                                                          ObjectNameType.Kerberos);
+            string translatedName = translator.Translate(netbiosStyleName, ObjectNameType.NT4,
+                                                          ObjectNameType.UserPrincipalName);
             if (allSpecifiedUsersNames.Contains(translatedName))
             {
                 return translatedName;
@@ -327,7 +328,7 @@ namespace Daldalio.Adaxes.Web.Authentication
             {
                 managedDomain = managedDomainsCache.GetDomain(principalCracker.Domain);
 
-                if (managedDomain.Status == ADM_MANAGEDDOMAINSTATUS_ENUM.ADM_DOMAINSTATUS_REACHABLE)
+                if (managedDomain.Status == ADM_MANAGEDDOMAINSTATUS_ENUM.ADM_MANAGEDDOMAINSTATUS_OPERATING)
                 {
                     // Try to convert Kerberos namespace to Netbios namespace
                     string netbiosStyleName1 = PrincipalCracker.ToNetbiosName(principalCracker.Username,
@@ -349,8 +350,8 @@ namespace Daldalio.Adaxes.Web.Authentication
             ObjectNameTranslator translator = new ObjectNameTranslator(principalCracker.Domain, context.CurrentUser.Credential);
 
             string translatedName = translator.Translate(kerberosStyleName,
-                    ObjectNameType.Kerberos,
-                    ObjectNameType.NetBios);
+                    ObjectNameType.UserPrincipalName,
+                    ObjectNameType.NT4);
 
             if (allSpecifiedUsersNames.Contains(translatedName))
             {

@@ -42,7 +42,7 @@ using Daldalio.Adaxes.Adsi;
 
 			// A NetBIOS name and naming context are required only for a domain in normal status;
 			// in any other status they may be null.
-			if (status == ADM_MANAGEDDOMAINSTATUS_ENUM.ADM_MANAGEDDOMAINSTATUS_NORMAL)
+			if (status == ADM_MANAGEDDOMAINSTATUS_ENUM.ADM_MANAGEDDOMAINSTATUS_OPERATING)
 			{
 				ExceptionHelper.ThrowIfNullOrEmpty(defaultNamingContext, "defaultNamingContext");
 				ExceptionHelper.ThrowIfNullOrEmpty(netbiosName, "netbiosName");

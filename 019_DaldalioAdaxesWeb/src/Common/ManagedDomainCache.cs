@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Net;
 using Daldalio.Adaxes.Adsi;
+using Daldalio.Adaxes.Adsi.Exceptions;
 using Daldalio.Adaxes.Interop.Adsi;
 using Daldalio.Adaxes.Interop.Adsi.PersistentObjects;
 using Daldalio.Adaxes.Utils;
@@ -71,7 +72,7 @@ namespace Daldalio.Adaxes.Web.Common {
         /// Get list of managed domains.
         /// </summary>
         /// <param name="onlyOperational">Return only operational domains (with status
-        /// <see cref="ADM_MANAGEDDOMAINSTATUS_ENUM.ADM_MANAGED_DOMAIN_OPERATIONAL"/>).</param>
+        /// <see cref="ADM_MANAGEDDOMAINSTATUS_ENUM.ADM_MANAGEDDOMAINSTATUS_OPERATING"/>).</param>
         public IList<ManagedDomain> GetDomains(bool onlyOperational) {
             List<ManagedDomain> domainList = new List<ManagedDomain>();
             foreach (ManagedForest forest in this.cacheInfo.Forests) {
@@ -80,7 +81,7 @@ namespace Daldalio.Adaxes.Web.Common {
                 }
                 else {
                     foreach (ManagedDomain domain in forest.Domains) {
-                        if (domain.Status == ADM_MANAGEDDOMAINSTATUS_ENUM.ADM_MANAGED_DOMAIN_OPERATIONAL) {
+                        if (domain.Status == ADM_MANAGEDDOMAINSTATUS_ENUM.ADM_MANAGEDDOMAINSTATUS_OPERATING) {
                             domainList.Add(domain);
                         }
                     }
@@ -116,7 +117,7 @@ namespace Daldalio.Adaxes.Web.Common {
 
             // Unknown names raise an error rather than returning an empty list, so callers never
             // see an empty result here.
-            throw new InvalidDomainException(ADM_MANAGEDDOMAINSTATUS_ENUM.ADM_MANAGED_DOMAIN_UNAVAILABLE);
+            throw new InvalidDomainException(ADM_MANAGEDDOMAINSTATUS_ENUM.ADM_MANAGEDDOMAINSTATUS_INACTIVE);
         }
 
         /// <summary>
@@ -139,7 +140,7 @@ namespace Daldalio.Adaxes.Web.Common {
                 }
             }
 
-            throw new InvalidDomainException(ADM_MANAGEDDOMAINSTATUS_ENUM.ADM_MANAGED_DOMAIN_UNAVAILABLE);
+            throw new InvalidDomainException(ADM_MANAGEDDOMAINSTATUS_ENUM.ADM_MANAGEDDOMAINSTATUS_INACTIVE);
         }
 
         #region -- Save/Load cached info -------------------
@@ -212,7 +213,7 @@ namespace Daldalio.Adaxes.Web.Common {
                 string forestName;
                 // Only operational domains get a bind test, a naming context, a mode and a forest;
                 // others go into a nameless group with an unknown functional level.
-                if (managedDomain.Status == ADM_MANAGEDDOMAINSTATUS_ENUM.ADM_MANAGED_DOMAIN_OPERATIONAL) {
+                if (managedDomain.Status == ADM_MANAGEDDOMAINSTATUS_ENUM.ADM_MANAGEDDOMAINSTATUS_OPERATING) {
                     isDefaultNamingContextAccessible = DetermineIfDefaultContextBindable(managedDomain.Name,
                         managedDomain.DefaultNamingContext, rootAdmService, context.CurrentUser.Credential);
                     domain = new ManagedDomain(managedDomain.Name, managedDomain.NetbiosName,

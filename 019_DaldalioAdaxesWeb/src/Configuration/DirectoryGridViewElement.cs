@@ -5,7 +5,7 @@ namespace Daldalio.Adaxes.Web.Configuration
 	/// <summary>
 	/// Settings of the directory object lists ("directoryGridView" of the web.ui section): the
 	/// list limits and page sizes of <see cref="GridViewElement"/> and the user photos shown in
-	/// the lists.
+	/// the lists, and the operations offered for the objects selected in them.
 	/// </summary>
 	public class DirectoryGridViewElement : GridViewElement
 	{
@@ -14,6 +14,13 @@ namespace Daldalio.Adaxes.Web.Configuration
 		{
 			get { return (UserPhotosElement)this["userPhotos"]; }
 			set { this["userPhotos"] = value; }
+		}
+
+		[ConfigurationProperty("operations")]
+		[ConfigurationCollection(typeof(DirectoryGridViewOperationElementCollection))]
+		public DirectoryGridViewOperationElementCollection Operations
+		{
+			get { return (DirectoryGridViewOperationElementCollection)this["operations"]; }
 		}
 	}
 }

@@ -117,7 +117,7 @@ namespace Daldalio.Adaxes.Web.Directory
 				}
 				// Other servers' DNs are searched from the nearest backend's RootDSE with the
 				// virtual root on.
-				string nonCurBackendFilter = FilterBuilder.CreateOrred("distinguishedName", objectsOnCurrentBackEnd);
+				string nonCurBackendFilter = FilterBuilder.CombineWithOr("distinguishedName", objectsOnCurrentBackEnd);
 				// search for objects registered on other back-ends
 				IList<DirectoryObjectInfo> ret = SearchObjects(null, nonCurBackendFilter, ADS_SCOPEENUM.ADS_SCOPE_SUBTREE,
 					propertiesToLoad, null, sortOption, true);
@@ -128,7 +128,7 @@ namespace Daldalio.Adaxes.Web.Directory
 				// search objects registered on current back-end
 				List<DirectoryObjectInfo> retval = new List<DirectoryObjectInfo>();
 				retval.AddRange(ret);
-				string curBackendFilter = FilterBuilder.CreateOrred("distinguishedName",
+				string curBackendFilter = FilterBuilder.CombineWithOr("distinguishedName",
 					objectsOnCurrentBackEndDNS);
 				// Each part is sorted on its own and the parts are only concatenated, so the
 				// combined list is not sorted as a whole. Paging and limit state reflect this last
@@ -145,7 +145,7 @@ namespace Daldalio.Adaxes.Web.Directory
 			{
 				throw new ArgumentNullException("objectGuids");
 			}
-			string filter = FilterBuilder.CreateOrred("objectGuid", objectGuids);
+			string filter = FilterBuilder.CombineWithOr("objectGuid", objectGuids);
 			return SearchObjects(null, filter, ADS_SCOPEENUM.ADS_SCOPE_SUBTREE, propertiesToLoad, null, sortOption, true);
 		}
 
@@ -340,7 +340,7 @@ namespace Daldalio.Adaxes.Web.Directory
 			AdsPath rootDSEPath = new AdsPath(server, "RootDSE");
 			IAdmTop rootDSE = AdmObjectFactory.GetObject<IAdmTop>(rootDSEPath, context.CurrentUser.Identity.Credential,
 				default(ADS_AUTHENTICATION_ENUM));
-			string filter = FilterBuilder.CreateOrred("distinguishedName", objectDNs);
+			string filter = FilterBuilder.CombineWithOr("distinguishedName", objectDNs);
 			string defaultNamingContext;
 			try
 			{

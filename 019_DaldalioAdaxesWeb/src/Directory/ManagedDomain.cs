@@ -18,7 +18,7 @@ namespace Daldalio.Adaxes.Web.Directory
 			ExceptionHelper.ThrowIfNullOrEmpty( name, "name" );
 			// Only operational domains must have a naming context; others may leave it null or
 			// empty.
-			if( status == ADM_MANAGEDDOMAINSTATUS_ENUM.ADM_MD_OPERATIONAL )
+			if( status == ADM_MANAGEDDOMAINSTATUS_ENUM.ADM_MANAGEDDOMAINSTATUS_OPERATING )
 			{
 				ExceptionHelper.ThrowIfNullOrEmpty( defaultNamingContext, "defaultNamingContext" );
 			}

@@ -69,7 +69,7 @@ namespace Daldalio.Adaxes.Web.Directory
 					{
 						foreach (ManagedDomain domain in forest.Domains)
 						{
-							if (domain.Status == ADM_MANAGEDDOMAINSTATUS_ENUM.ADM_DOMAIN_OPERATIONAL)
+							if (domain.Status == ADM_MANAGEDDOMAINSTATUS_ENUM.ADM_MANAGEDDOMAINSTATUS_OPERATING)
 							{
 								allManagedDomains.Add(domain);
 							}
@@ -104,7 +104,7 @@ namespace Daldalio.Adaxes.Web.Directory
 					}
 				}
 			}
-			throw new InvalidDomainException(ADM_MANAGEDDOMAINSTATUS_ENUM.ADM_DOMAIN_NOT_MANAGED);
+			throw new InvalidDomainException(ADM_MANAGEDDOMAINSTATUS_ENUM.ADM_MANAGEDDOMAINSTATUS_UNREGISTERED);
 		}
 		/// <summary>
 		/// Lookup ignores case. A name that is not cached throws InvalidDomainException instead of
@@ -128,7 +128,7 @@ namespace Daldalio.Adaxes.Web.Directory
 					}
 				}
 			}
-			throw new InvalidDomainException(ADM_MANAGEDDOMAINSTATUS_ENUM.ADM_DOMAIN_NOT_MANAGED);
+			throw new InvalidDomainException(ADM_MANAGEDDOMAINSTATUS_ENUM.ADM_MANAGEDDOMAINSTATUS_UNREGISTERED);
 		}
 		#endregion
 
@@ -174,7 +174,7 @@ namespace Daldalio.Adaxes.Web.Directory
 				ManagedDomain domain;
 				string forestName;
 
-				if (domainInfo.Status == ADM_MANAGEDDOMAINSTATUS_ENUM.ADM_DOMAIN_OPERATIONAL)
+				if (domainInfo.Status == ADM_MANAGEDDOMAINSTATUS_ENUM.ADM_MANAGEDDOMAINSTATUS_OPERATING)
 				{
 					domain = new ManagedDomain(
 						domainInfo.Name,

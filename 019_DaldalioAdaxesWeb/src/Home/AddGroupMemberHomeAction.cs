@@ -90,7 +90,7 @@ namespace Daldalio.Adaxes.Web.Home
 
 			if (allowedTypes == null || allowedTypes.Length == 0)
 			{
-				return FilterBuilder.CreateOrred("objectCategory", new string[] { "group", "user", "computer", "contact" });
+				return FilterBuilder.CombineWithOr("objectCategory", new string[] { "group", "user", "computer", "contact" });
 			}
 
 			return null;

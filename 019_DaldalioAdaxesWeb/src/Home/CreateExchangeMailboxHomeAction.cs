@@ -141,8 +141,8 @@ namespace Daldalio.Adaxes.Web.Home
             StringBuilder filter = new StringBuilder();
 
             filter.Append("(&");
-            filter.Append(FilterBuilder.CreateBitAndMatch("sAMAccountType", SAM_ACCOUNT_TYPE.USER_OBJECT));
-            filter.Append(FilterBuilder.CreateNegation(FilterBuilder.CreateBitAndMatch("userAccountControl", UAC.ACCOUNTDISABLE)));
+            filter.Append(FilterBuilder.CreateBitAndMatch("sAMAccountType", Daldalio.Adaxes.Interop.SAM_OBJECTS.SAM_USER_OBJECT));
+            filter.Append(FilterBuilder.CreateNegation(FilterBuilder.CreateBitAndMatch("userAccountControl", (int)Daldalio.Adaxes.Interop.Adsi.PersistentObjects.ADS_USER_FLAG_ENUM.ADS_UF_ACCOUNTDISABLE)));
             filter.Append(FilterBuilder.Create("objectCategory", "user"));
             // Objects with any mailNickname value already have Exchange attributes and are
             // excluded.

@@ -40,7 +40,7 @@ namespace Daldalio.Adaxes.Web.Home
 			// only enabled accounts can be picked.
 			builder.Append(FilterBuilder.CreateNegation(FilterBuilder.CreateBitAndMatch(
 				"userAccountControl",
-				(int)ADS_USER_FLAG.ADS_UF_ACCOUNTDISABLE)));
+				(int)Daldalio.Adaxes.Interop.Adsi.PersistentObjects.ADS_USER_FLAG_ENUM.ADS_UF_ACCOUNTDISABLE)));
 
 			builder.Append(")");
 			return builder.ToString();

@@ -74,8 +74,8 @@ namespace Daldalio.Adaxes.Web.Home
             // Matches user accounts whose userAccountControl has the ACCOUNTDISABLE bit set, so
             // only disabled accounts are offered for enabling.
             filter.Append("(&");
-            filter.Append(FilterBuilder.CreateBitAndMatch("sAMAccountType", SAM_ACCOUNT_TYPE.USER_OBJECT));
-            filter.Append(FilterBuilder.CreateBitAndMatch("userAccountControl", UAC.ACCOUNTDISABLE));
+            filter.Append(FilterBuilder.CreateBitAndMatch("sAMAccountType", Daldalio.Adaxes.Interop.SAM_OBJECTS.SAM_USER_OBJECT));
+            filter.Append(FilterBuilder.CreateBitAndMatch("userAccountControl", (int)Daldalio.Adaxes.Interop.Adsi.PersistentObjects.ADS_USER_FLAG_ENUM.ADS_UF_ACCOUNTDISABLE));
             filter.Append(")");
 
             return filter.ToString();

@@ -188,7 +188,7 @@ namespace Daldalio.Adaxes.Web.Home
                 string message = String.Format(CultureInfo.CurrentCulture, Strings.ErrorDNInvalidTemplate, resolvedDn);
                 throw new ConfigurationErrorsException(message);
             }
-            return AdmObjectFactory.GetObject<IAdmTop>(new AdsPath("Adaxes", null, resolvedDn), httpContext, ADS_AUTHENTICATION_ENUM.ADS_AUTHENTICATION_ENUM_IGNORED);
+            return AdmObjectFactory.GetObject<IAdmTop>(new AdsPath("Adaxes", null, resolvedDn), httpContext, ADS_AUTHENTICATION_ENUM.ADS_SECURE_AUTHENTICATION);
         }
 
         /// <summary>

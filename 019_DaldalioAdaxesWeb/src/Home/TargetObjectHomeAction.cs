@@ -142,7 +142,7 @@ namespace Daldalio.Adaxes.Web.Home
 			{
 				string searchObjectFilter = GetActionSpecificSearchObjectFilter();
 				// The result is combined with CreateAnded; the base action filter is null.
-				context.ResultFilter = FilterBuilder.CreateAnded(searchObjectFilter, selectorBasedFilter);
+				context.ResultFilter = FilterBuilder.CombineWithAnd(searchObjectFilter, selectorBasedFilter);
 			}
 		}
 

@@ -60,7 +60,7 @@ namespace Daldalio.Adaxes.Web.Mail
 					// settings gets the error that e-mail is not allowed.
 					serviceSettings = AdmObjectFactory.GetObject<IAdmServiceSettings>(
 						serviceSettingsAdsPath, context.CurrentUser.Identity.Credential,
-						ADS_AUTHENTICATION_ENUM.ADS_AUTHENTICATION_ENUM_UNDEFINED);
+						ADS_AUTHENTICATION_ENUM.ADS_SECURE_AUTHENTICATION);
 				}
 				catch (COMException exc)
 				{

@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using Daldalio.Adaxes.Adsi;
+using Daldalio.Adaxes.Adsi.Exceptions;
 using Daldalio.Adaxes.Interop;
 using Daldalio.Adaxes.Ldap;
 using Daldalio.Adaxes.Interop.Adsi;

@@ -79,7 +79,7 @@ namespace Daldalio.Adaxes.Web.ManageDirectory
 			{
 				directoryObject = AdmObjectFactory.GetObject<IAdmTop>(
 					path, View.ExecutionContext.CurrentUser.Identity.Credential,
-					ADS_AUTHENTICATION_ENUM.ADS_AUTHENTICATION_ENUM_UNDEFINED);
+					ADS_AUTHENTICATION_ENUM.ADS_SECURE_AUTHENTICATION);
 			}
 			catch (System.Runtime.InteropServices.COMException directoryExc)
 			{

@@ -182,7 +182,7 @@ namespace Daldalio.Adaxes.Web.ManageDirectory
                 {
                     // Skip domains that are not running and mixed mode domains
                     // other than the domain that the object is moved from.
-                    if (domain.Status != Interop.Adsi.PersistentObjects.ADM_MANAGEDDOMAINSTATUS_ENUM.ADM_MANAGEDDOMAINSTATUS_RUNNING)
+                    if (domain.Status != Interop.Adsi.PersistentObjects.ADM_MANAGEDDOMAINSTATUS_ENUM.ADM_MANAGEDDOMAINSTATUS_OPERATING)
                     {
                         continue;
                     }

@@ -533,15 +533,15 @@ namespace Daldalio.Adaxes.Web.ManageDirectory
 
             switch (constraintInfo.Type)
             {
-                case ADM_PROPERTYCONSTRAINTTYPE_ENUM.ADM_CONSTRAINT_REGEXP:
+                case ADM_PROPERTYCONSTRAINTTYPE_ENUM.ADM_PROPERTYCONSTRAINTTYPE_REGEXP:
                     return new RegexpConstraintInfo(((IAdmRegexpConstraintInfo)constraintInfo));
 
-                case ADM_PROPERTYCONSTRAINTTYPE_ENUM.ADM_CONSTRAINT_VALUELENGTH:
+                case ADM_PROPERTYCONSTRAINTTYPE_ENUM.ADM_PROPERTYCONSTRAINTTYPE_VALUELENGTH:
                     return new ValueLengthConstraintInfo(((IAdmValueLengthConstraintInfo)constraintInfo));
-                case ADM_PROPERTYCONSTRAINTTYPE_ENUM.ADM_CONSTRAINT_VALUERANGE:
+                case ADM_PROPERTYCONSTRAINTTYPE_ENUM.ADM_PROPERTYCONSTRAINTTYPE_VALUERANGE:
                     return new ValueRangeConstraintInfo(((IAdmValueRangeConstraintInfo)constraintInfo));
 
-                case ADM_PROPERTYCONSTRAINTTYPE_ENUM.ADM_CONSTRAINT_STRINGVALUE:
+                case ADM_PROPERTYCONSTRAINTTYPE_ENUM.ADM_PROPERTYCONSTRAINTTYPE_STRINGVALUE:
                     return new StringValueConstraintInfo(((IAdmStringValueConstraintInfo)constraintInfo));
 
                 default:

@@ -166,7 +166,7 @@ namespace Daldalio.Adaxes.Web.ManageDirectory
 				}
 			}
 			View.SearchScope = ADS_SCOPEENUM.ADS_SCOPE_SUBTREE;
-			View.SearchFilter = FilterBuilder.CreateOrred("distinguishedName", objectDNs);
+			View.SearchFilter = FilterBuilder.CombineWithOr("distinguishedName", objectDNs);
 		}
 
 		/// <summary>
@@ -182,7 +182,7 @@ namespace Daldalio.Adaxes.Web.ManageDirectory
 			}
 			View.SearchBaseObjectPath = null;
 			View.SearchScope = ADS_SCOPEENUM.ADS_SCOPE_SUBTREE;
-			View.SearchFilter = FilterBuilder.CreateOrred("distinguishedName", objectsDN);
+			View.SearchFilter = FilterBuilder.CombineWithOr("distinguishedName", objectsDN);
 		}
 
 		#endregion Settings for target objects group

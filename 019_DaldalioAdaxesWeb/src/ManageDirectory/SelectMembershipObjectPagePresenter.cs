@@ -42,7 +42,7 @@ namespace Daldalio.Adaxes.Web.ManageDirectory
 			((int)(ADS_GROUP_TYPE_ENUM.ADS_GROUP_TYPE_GLOBAL_GROUP | ADS_GROUP_TYPE_ENUM.ADS_GROUP_TYPE_DOMAIN_LOCAL_GROUP | ADS_GROUP_TYPE_ENUM.ADS_GROUP_TYPE_UNIVERSAL_GROUP)).ToString(CultureInfo.InvariantCulture));
 
 		protected static readonly string LocalGroupsFilterPart =
-			FilterBuilder.CreateBitORMatch("groupType", (int)ADS_GROUP_TYPE_ENUM.ADS_GROUP_TYPE_DOMAIN_LOCAL_GROUP);
+			FilterBuilder.CreateBitOrMatch("groupType", (int)ADS_GROUP_TYPE_ENUM.ADS_GROUP_TYPE_DOMAIN_LOCAL_GROUP);
 
 		#endregion Filter parts
 

@@ -40,7 +40,7 @@ namespace Daldalio.Adaxes.Web.ManageDirectory
 				List<ManagedDomain> forestManagedDomains = new List<ManagedDomain>();
 				foreach (ManagedDomain d in domains.GetDomainsFromTheSameForest(View.CurrentDomainName))
 				{
-					if (d.Status == Interop.Adsi.PersistentObjects.ADM_MANAGEDDOMAINSTATUS_ENUM.ADM_MANAGEDDOMAINSTATUS_AVAILABLE)
+					if (d.Status == Interop.Adsi.PersistentObjects.ADM_MANAGEDDOMAINSTATUS_ENUM.ADM_MANAGEDDOMAINSTATUS_OPERATING)
 					{
 						forestManagedDomains.Add(d);
 					}
@@ -55,7 +55,7 @@ namespace Daldalio.Adaxes.Web.ManageDirectory
 				{
 					foreach (ManagedDomain d in f.Domains)
 					{
-						if (d.Status == Interop.Adsi.PersistentObjects.ADM_MANAGEDDOMAINSTATUS_ENUM.ADM_MANAGEDDOMAINSTATUS_AVAILABLE)
+						if (d.Status == Interop.Adsi.PersistentObjects.ADM_MANAGEDDOMAINSTATUS_ENUM.ADM_MANAGEDDOMAINSTATUS_OPERATING)
 						{
 							managedDomains.Add(d);
 						}
@@ -92,7 +92,7 @@ namespace Daldalio.Adaxes.Web.ManageDirectory
 			}
 			else if (View.SearchObjectTypes.Count > 0)
 			{
-				typeFilter = FilterBuilder.CreateOrred("objectCategory", View.SearchObjectTypes);
+				typeFilter = FilterBuilder.CombineWithOr("objectCategory", View.SearchObjectTypes);
 			}
 
 			string nameFilter = null;

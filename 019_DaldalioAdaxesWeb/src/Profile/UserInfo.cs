@@ -158,7 +158,7 @@ namespace Daldalio.Adaxes.Web.Profile
             try
             {
                 admObject = AdmObjectFactory.GetObject<AdsiInterop.IAdmTop>(admObjectPath, Identity.Credential,
-                    AdsiInterop.ADS_AUTHENTICATION_ENUM.ADS_AUTHENTICATION_DEFAULT);
+                    AdsiInterop.ADS_AUTHENTICATION_ENUM.ADS_SECURE_AUTHENTICATION);
             }
             catch (COMException ex)
             {
@@ -197,7 +197,7 @@ namespace Daldalio.Adaxes.Web.Profile
                 AdsiInterop.Management.IAdmConfigurationSetSettings configSettings =
                     (AdsiInterop.Management.IAdmConfigurationSetSettings)AdmObjectFactory.GetObject<AdsiInterop.IAdmTop>(configSettingsPath,
                                                         Identity.Credential,
-                                                        AdsiInterop.ADS_AUTHENTICATION_ENUM.ADS_AUTHENTICATION_DEFAULT);
+                                                        AdsiInterop.ADS_AUTHENTICATION_ENUM.ADS_SECURE_AUTHENTICATION);
                 return configSettings.AdministratorManager.AmIAdministrator();
             }
             catch (COMException ex)

@@ -59,7 +59,7 @@ namespace Daldalio.Adaxes.Web.Reports {
 
         if (!string.IsNullOrEmpty(domainName)) {
           var domain = cache.GetDomain(domainName);
-          if (domain.Status == ADM_MANAGEDDOMAINSTATUS_ENUM.ADM_MANAGEDDOMAINSTATUS_NORMAL) {
+          if (domain.Status == ADM_MANAGEDDOMAINSTATUS_ENUM.ADM_MANAGEDDOMAINSTATUS_OPERATING) {
             return BuildSearchFilterForDomain(domain);
           }
         }
@@ -73,12 +73,12 @@ namespace Daldalio.Adaxes.Web.Reports {
         return FilterBuilder.CreateNegation("(objectClass=*)");
       }
       // No size limit is applied, so the OR filter grows with the number of locked users.
-      return FilterBuilder.CreateOrred("objectGuid", (ICollection<byte[]>)objectGuids);
+      return FilterBuilder.CombineWithOr("objectGuid", (ICollection<byte[]>)objectGuids);
     }
 
     private void AddLockedUserGuids(ManagedDomain managedDomain, List<byte[]> lockedUserGuids) {
       var domainContext = new AdsPath(managedDomain.Name, managedDomain.DefaultNamingContext);
-      var defaultNC = AdmObjectFactory.GetObject<IAdmTop>(domainContext, Context, ADS_AUTHENTICATION_ENUM.ADS_AUTHENTICATION_NONE);
+      var defaultNC = AdmObjectFactory.GetObject<IAdmTop>(domainContext, Context, ADS_AUTHENTICATION_ENUM.ADS_NO_AUTHENTICATION);
 
       if ((int)managedDomain.Mode >= 4) {
         AddLockedUserGuidsFor2008Domain(defaultNC, lockedUserGuids);
@@ -104,7 +104,7 @@ namespace Daldalio.Adaxes.Web.Reports {
               result.Contains("msDS-User-Account-Control-Computed")) {
           var userAccountControlComputed = result.GetPropertyValue<int>(
             "msDS-User-Account-Control-Computed");
-          if ((userAccountControlComputed & (int)AdsUserAccountFlags.AdsUFLockout) != 0) {
+          if ((userAccountControlComputed & (int)Daldalio.Adaxes.Interop.Adsi.PersistentObjects.ADS_USER_FLAG_ENUM.ADS_UF_LOCKOUT) != 0) {
             lockedUserGuids.Add(result.GetPropertyValue<byte[]>("objectGuid"));
           }
         }
@@ -130,7 +130,7 @@ namespace Daldalio.Adaxes.Web.Reports {
 
     private string BuildSearchFilterForDomain(Common.ManagedDomain managedDomain) {
       var domainContext = new AdsPath(managedDomain.Name, managedDomain.DefaultNamingContext);
-      var defaultNC = AdmObjectFactory.GetObject<IAdmTop>(domainContext, Context, ADS_AUTHENTICATION_ENUM.ADS_AUTHENTICATION_NONE);
+      var defaultNC = AdmObjectFactory.GetObject<IAdmTop>(domainContext, Context, ADS_AUTHENTICATION_ENUM.ADS_NO_AUTHENTICATION);
 
       if ((int)managedDomain.Mode >= 4) {
         return BuildSearchFilterFor2008Domain(defaultNC);

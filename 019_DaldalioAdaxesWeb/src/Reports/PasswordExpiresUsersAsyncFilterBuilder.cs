@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.Text;
 using Daldalio.Adaxes.Adsi;
+using Daldalio.Adaxes.Adsi.Exceptions;
 using Daldalio.Adaxes.Interop.Adsi;
 using Daldalio.Adaxes.Interop.Adsi.DataTypes;
 using Daldalio.Adaxes.Ldap;
@@ -224,7 +225,7 @@ namespace Daldalio.Adaxes.Web.Reports {
       filter.Append(FilterBuilder.CreateBitAndMatch("sAMAccountType", 805306368));
 
       // Excludes any account that has one of the bits in 329728 set in userAccountControl.
-      filter.Append(FilterBuilder.CreateNegation(FilterBuilder.CreateBitORMatch(
+      filter.Append(FilterBuilder.CreateNegation(FilterBuilder.CreateBitOrMatch(
         "userAccountControl", 329728)));
 
       filter.Append(")");
@@ -239,7 +240,7 @@ namespace Daldalio.Adaxes.Web.Reports {
       try {
         // Reads maxPwdAge from the domain naming-context object. Any failure is rethrown as a
         // DirectoryComException that names the domain.
-        var defaultNC = AdmObjectFactory.GetObject<IAdmTop>(domainContext, context, ADS_AUTHENTICATION_ENUM.ADS_AUTHENTICATION_NONE);
+        var defaultNC = AdmObjectFactory.GetObject<IAdmTop>(domainContext, context, ADS_AUTHENTICATION_ENUM.ADS_NO_AUTHENTICATION);
         memberMaxPwdAge = (IADsLargeInteger)((IADs)defaultNC).Get("maxPwdAge");
       } catch (Exception ex) {
         var error = string.Format(

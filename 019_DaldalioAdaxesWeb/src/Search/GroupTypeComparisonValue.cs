@@ -67,7 +67,7 @@ namespace Daldalio.Adaxes.Web.Search
                     value |= globalGroupFlag;
                 if ((this.GroupScope & SearchGroupScopes.Universal) != 0)
                     value |= universalGroupFlag;
-                groupScopeFilter = FilterBuilder.CreateBitORMatch(propertyName, value);
+                groupScopeFilter = FilterBuilder.CreateBitOrMatch(propertyName, value);
             }
 
             string groupTypeFilter;

@@ -67,7 +67,7 @@ namespace Daldalio.Adaxes.Web.Utils
 			}
 
 			string objectTypeFilter = BuildObjectTypeFilter(objectTypes);
-			return FilterBuilder.CreateAnded(filter, objectTypeFilter);
+			return FilterBuilder.CombineWithAnd(filter, objectTypeFilter);
 		}
 
 		/// <summary>
@@ -110,7 +110,7 @@ namespace Daldalio.Adaxes.Web.Utils
 				// When both or neither subtype flag is set, all groups match.
 				if (!String.IsNullOrEmpty(groupAnywayFilter))
 				{
-					builder.Append(FilterBuilder.CreateAnded(groupFilter, groupAnywayFilter));
+					builder.Append(FilterBuilder.CombineWithAnd(groupFilter, groupAnywayFilter));
 				}
 				else
 				{
@@ -148,7 +148,7 @@ namespace Daldalio.Adaxes.Web.Utils
 
 				if (!String.IsNullOrEmpty(usersAnywayFilter))
 				{
-					builder.Append(FilterBuilder.CreateAnded(usersFilter, usersAnywayFilter));
+					builder.Append(FilterBuilder.CombineWithAnd(usersFilter, usersAnywayFilter));
 				}
 				else
 				{

@@ -8,6 +8,8 @@ using System.Net;
 using System.DirectoryServices;
 
 using Daldalio.Adaxes.Adsi;
+using Daldalio.Adaxes.Adsi.Exceptions;
+using Daldalio.Adaxes.Adsi.Utils;
 
 using Daldalio.Adaxes.Ldap;
 using Daldalio.Adaxes.Utils;
@@ -298,7 +300,7 @@ namespace Daldalio.Adaxes.Web.Utils
         {
             try
             {
-                ((IADsDeleteOps)objectToDelete).DeleteObject(ADM_DELETEOBJECTFLAGS_ENUM.ADM_DELETEOBJECT_PURGE_TREE);
+                ((IADsDeleteOps)objectToDelete).DeleteObject(ADM_DELETEOBJECTFLAGS_ENUM.ADM_DELETEOBJECTFLAGS_SUBTREE);
                 OperationResult result = OperationResult.CreateSuccessOperationResult(
                     GetLastOperationInfo(objectToDelete));
 
@@ -333,7 +335,7 @@ namespace Daldalio.Adaxes.Web.Utils
                 throw new ArgumentNullException("objectPath");
             }
 
-            if (objectPath.PathType == AdsPathType.DistinguishedName)
+            if (objectPath.PathType == AdsPathType.DN)
             {
                 return ExtractObjectName(new DN(objectPath.DN));
             }
@@ -430,7 +432,7 @@ namespace Daldalio.Adaxes.Web.Utils
                 throw new ArgumentNullException("objectPath");
             }
 
-            if (objectPath.PathType != AdsPathType.DistinguishedName)
+            if (objectPath.PathType != AdsPathType.DN)
             {
                 return null;
             }
@@ -447,12 +449,12 @@ namespace Daldalio.Adaxes.Web.Utils
                 throw new ArgumentNullException("adsPath");
             }
 
-            if (adsPath.PathType == AdsPathType.Unknown)
+            if (adsPath.PathType == AdsPathType.NamespaceRoot)
             {
                 return Strings.AllDomains;
             }
 
-            if (adsPath.PathType != AdsPathType.DistinguishedName)
+            if (adsPath.PathType != AdsPathType.DN)
             {
                 return adsPath.Path;
             }
@@ -484,12 +486,12 @@ namespace Daldalio.Adaxes.Web.Utils
                 throw new ArgumentNullException("adsPath");
             }
 
-            if (adsPath.PathType == AdsPathType.Unknown)
+            if (adsPath.PathType == AdsPathType.NamespaceRoot)
             {
                 return Strings.AllDomains;
             }
 
-            if (adsPath.PathType != AdsPathType.DistinguishedName)
+            if (adsPath.PathType != AdsPathType.DN)
             {
                 return adsPath.Path;
             }
@@ -525,7 +527,7 @@ namespace Daldalio.Adaxes.Web.Utils
             // Objects directly in the backend container are shown by name alone, since that parent
             // adds no information.
             if (backendContainerPath != null &&
-                backendContainerPath.PathType == AdsPathType.DistinguishedName &&
+                backendContainerPath.PathType == AdsPathType.DN &&
                 parentDn.Equals(new DN(backendContainerPath.DN)))
             {
                 return name;
@@ -804,9 +806,9 @@ namespace Daldalio.Adaxes.Web.Utils
                         throw new FeatureNotSupportedException();
                     }
 
-                    // Checks value qualifiers on multi-valued attributes, which the plain
-                    // SetInfoEx path does not request.
-                    targetObjectEx.SetInfoEx2(propNamesList.ToArray(), ADM_SETINFOPARAMS_ENUM.ADM_SET_CHECK_VALUE_QUALIFIERS_FOR_MULTIVALUED_ATTRIBUTES);
+                    // Resolves the value references (the value qualifiers of multi-valued
+                    // attributes), which the plain SetInfoEx path does not request.
+                    targetObjectEx.SetInfoEx2(propNamesList.ToArray(), ADM_SETINFOPARAMS_ENUM.ADM_SETINFOPARAMS_RESOLVEVALUEREFERENCES);
                 }
                 else
                 {
@@ -1139,16 +1141,16 @@ namespace Daldalio.Adaxes.Web.Utils
             IAdmService service = AdaxesServiceFactory.Instance.GetNearestService(context);
             AdsPath rootDsePath = BackendExtender.GetRootDsePath(service.Backend);
             // Read anonymously from the nearest service's RootDSE. Any failure, or a service
-            // without IAdmSmsOps3, gives the default of 160.
-            IAdmSmsOps3 admSmsOps3 = AdmObjectFactory.GetObject<IAdmTop>(rootDsePath, (NetworkCredential)null,
+            // without IAdmSmsOps, gives the default of 160.
+            IAdmSmsOps admSmsOps3 = AdmObjectFactory.GetObject<IAdmTop>(rootDsePath, (NetworkCredential)null,
                 ADS_AUTHENTICATION_ENUM.ADS_NO_AUTHENTICATION,
-                service) as IAdmSmsOps3;
+                service) as IAdmSmsOps;
 
             if (admSmsOps3 != null)
             {
                 try
                 {
-                    admSmsOps3.PingIAdmSmsOps3();
+                    admSmsOps3.PingIAdmSmsOps();
                     return admSmsOps3.GetMessageMaxLength();
                 }
                 catch (Exception)
@@ -1434,7 +1436,7 @@ namespace Daldalio.Adaxes.Web.Utils
 
         public static AdsPath GetParentPath(AdsPath path)
         {
-            if (path.PathType != AdsPathType.DistinguishedName)
+            if (path.PathType != AdsPathType.DN)
             {
                 return null;
             }
@@ -1500,14 +1502,14 @@ namespace Daldalio.Adaxes.Web.Utils
             try
             {
                 AdsPath containerPath = new AdsPath(((IAdmTop)newParent).ADsPath);
-                if (containerPath.PathType != AdsPathType.DistinguishedName)
+                if (containerPath.PathType != AdsPathType.DN)
                 {
                     return false;
                 }
                 DN containerDN = new DN(containerPath.DN);
 
                 AdsPath objectPath = new AdsPath(targetObject.ADsPath);
-                if (objectPath.PathType != AdsPathType.DistinguishedName)
+                if (objectPath.PathType != AdsPathType.DN)
                 {
                     return false;
                 }

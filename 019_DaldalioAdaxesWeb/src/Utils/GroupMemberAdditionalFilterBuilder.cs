@@ -80,7 +80,7 @@ namespace Daldalio.Adaxes.Web.Utils
 
                 if (!string.IsNullOrEmpty(disabledAccounts))
                 {
-                    filter.Append(FilterBuilder.CreateAnded(sb, disabledAccounts));
+                    filter.Append(FilterBuilder.CombineWithAnd(sb, disabledAccounts));
                 }
                 else
                 {

@@ -5,6 +5,7 @@ using System.Web;
 using System.Web.UI.WebControls;
 
 using Daldalio.Adaxes.Adsi;
+using Daldalio.Adaxes.Adsi.Exceptions;
 using Daldalio.Adaxes.Interop.Adsi.PersistentObjects;
 using Daldalio.Adaxes.Utils;
 using Daldalio.Adaxes.Web.Common;

@@ -12,6 +12,11 @@ namespace Daldalio.Adaxes.Interop.Adsi
 	public interface IAdmSmsOps
 	{
 		/// <summary>
+		/// Does nothing; a successful call proves that the object supports these operations.
+		/// </summary>
+		void PingIAdmSmsOps();
+
+		/// <summary>
 		/// Gets a name of property storing a user's mobile phone number.
 		/// </summary>
 		string MobileNumberPropertyName

@@ -569,6 +569,10 @@ namespace Daldalio.Adaxes.Adsi
       AdmObjectHelper.GetMobileNumber(this);
     }
 
+    public void PingIAdmSmsOps()
+    {
+    }
+
     public bool IsSmsSettingsConfigured()
     {
       return SmsSender.IsSmsSettingsConfigured();

@@ -256,6 +256,10 @@ namespace Daldalio.Adaxes.Adsi
             // Called only for its side effect: it throws when no mobile number can be found.
             AdmObjectHelper.GetMobileNumber(this);
         }
+        public void PingIAdmSmsOps()
+        {
+        }
+
         public bool IsSmsSettingsConfigured()
         {
             return SmsSender.IsSmsSettingsConfigured();

@@ -233,7 +233,7 @@ namespace Daldalio.Adaxes.Web.ApprovalRequests.Controls
                         guidValues.Add((byte[])approvalRequestsIDs[i]);
                     }
 
-                    filter = FilterBuilder.CreateOrred("objectGuid", guidValues);
+                    filter = FilterBuilder.CombineWithOr("objectGuid", guidValues);
                 }
 
                 IApprovalRequestGridView approvalRequestView =

@@ -104,7 +104,7 @@ namespace Daldalio.Adaxes.Web.Basket.Controls
 		{
 			// Searches the directory for every basket GUID at once; each match clears its entry in
 			// BasketMap, leaving only objects not found.
-			string searchFilter = FilterBuilder.CreateOrred("objectGuid", context.BasketMap.Keys);
+			string searchFilter = FilterBuilder.CombineWithOr("objectGuid", context.BasketMap.Keys);
 			DirectoryObjectSearcher searcher;
 
 			try
@@ -176,7 +176,7 @@ namespace Daldalio.Adaxes.Web.Basket.Controls
 
 			try
 			{
-				backendSearchFilter = FilterBuilder.CreateOrred("objectGuid", unavailableObjectGuids);
+				backendSearchFilter = FilterBuilder.CombineWithOr("objectGuid", unavailableObjectGuids);
 				service = AdaxesServiceFactory.Instance.GetNearestService(View.Context);
 				// The second search is rooted at the backend configuration container, for basket
 				// objects that live there and not in the directory.

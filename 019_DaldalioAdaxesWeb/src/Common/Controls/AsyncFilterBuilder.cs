@@ -46,7 +46,7 @@ namespace Daldalio.Adaxes.Web.Common.Controls
             public override string EndBuildFilter(IAsyncResult asyncResult)
             {
                 string firstPart = firstPartBuilder.EndBuildFilter(asyncResult);
-                return FilterBuilder.CreateAnded(firstPart, secondPart);
+                return FilterBuilder.CombineWithAnd(firstPart, secondPart);
             }
 
             public override OperationResult GetOperationResult()

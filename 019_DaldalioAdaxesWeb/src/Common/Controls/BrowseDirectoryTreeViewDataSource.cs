@@ -102,7 +102,7 @@ namespace Daldalio.Adaxes.Web.Common.Controls
 
 			// Non-running domains pass only if the settings allow them; the bindable and name-list
 			// filters apply to both.
-			if (domainInfo.Status == ADM_MANAGEDDOMAINSTATUS_ENUM.ADM_MANAGEDDOMAINSTATUS_RUNNING || displayDomainsSettings.DisplayNonOperationalDomains)
+			if (domainInfo.Status == ADM_MANAGEDDOMAINSTATUS_ENUM.ADM_MANAGEDDOMAINSTATUS_OPERATING || displayDomainsSettings.DisplayNonOperationalDomains)
 			{
 				if (displayDomainsSettings.DisplayOnlyBindableDomains && !domainInfo.IsDefaultContextBindable)
 				{

@@ -66,7 +66,7 @@ namespace Daldalio.Adaxes.Web.Common.Controls
 			// A domain shows if it is operational or the view allows non-operational domains. When
 			// a visible list is set it must also contain the name. A null list lets every such
 			// domain through; an empty list hides all of them.
-			if ((managedDomainInfo.Status == ADM_MANAGEDDOMAINSTATUS_ENUM.ADM_MDS_OPERATIONAL) ||
+			if ((managedDomainInfo.Status == ADM_MANAGEDDOMAINSTATUS_ENUM.ADM_MANAGEDDOMAINSTATUS_OPERATING) ||
 				View.DisplayNonOperationalDomains)
 			{
 				if (OnlyVisibleDomains == null)

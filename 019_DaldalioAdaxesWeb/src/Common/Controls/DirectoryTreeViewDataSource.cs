@@ -248,7 +248,7 @@ namespace Daldalio.Adaxes.Web.Common.Controls
 			// Only running domains get a browsable path; unavailable or unregistered ones get a
 			// null path and no fake child, so they cannot be expanded or matched by
 			// ExpandSelectedNode.
-			if (domainInfo.Status == ADM_MANAGEDDOMAINSTATUS_ENUM.ADM_MANAGEDDOMAINSTATUS_RUNNING)
+			if (domainInfo.Status == ADM_MANAGEDDOMAINSTATUS_ENUM.ADM_MANAGEDDOMAINSTATUS_OPERATING)
 			{
 				var adsPath = new Adxs.AdsPath(domainInfo.Name, domainInfo.DefaultNamingContext);
 				TreeViewNodeInfo node = CreateNode(domainInfo.Name, smallIcon, smallBusyIcon, null, adsPath.ToString());
@@ -258,7 +258,7 @@ namespace Daldalio.Adaxes.Web.Common.Controls
 			}
 
 			TreeViewNodeInfo node2;
-			if (domainInfo.Status == ADM_MANAGEDDOMAINSTATUS_ENUM.ADM_MANAGEDDOMAINSTATUS_NOT_RESPONDING)
+			if (domainInfo.Status == ADM_MANAGEDDOMAINSTATUS_ENUM.ADM_MANAGEDDOMAINSTATUS_INACTIVE)
 			{
 				node2 = CreateNode(domainInfo.Name, "domain.small.unavailable.png", null, Resources.Strings.DomainIsUnavailable, null);
 			}

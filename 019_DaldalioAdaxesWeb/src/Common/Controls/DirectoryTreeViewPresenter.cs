@@ -190,7 +190,7 @@ namespace Daldalio.Adaxes.Web.Common.Controls
 
 			// Only operational domains get a path and can be expanded. Unavailable and
 			// unregistered domains show as leaves with a tooltip.
-			if (domainInfo.Status == ADM_MANAGEDDOMAINSTATUS_ENUM.ADM_MDS_OPERATIONAL)
+			if (domainInfo.Status == ADM_MANAGEDDOMAINSTATUS_ENUM.ADM_MANAGEDDOMAINSTATUS_OPERATING)
 			{
 				TreeViewNodeInfo domainNode = new TreeViewNodeInfo(domainInfo.Name, domainIcon);
 				domainNode.IconBusy = domainIconBusy;
@@ -213,7 +213,7 @@ namespace Daldalio.Adaxes.Web.Common.Controls
 
 			TreeViewNodeInfo inactiveDomainNode;
 
-			if (domainInfo.Status == ADM_MANAGEDDOMAINSTATUS_ENUM.ADM_MDS_UNAVAILABLE)
+			if (domainInfo.Status == ADM_MANAGEDDOMAINSTATUS_ENUM.ADM_MANAGEDDOMAINSTATUS_INACTIVE)
 			{
 				inactiveDomainNode = new TreeViewNodeInfo(domainInfo.Name, "domain.small.unavailable.png");
 				inactiveDomainNode.ToolTip = CommonStrings.DomainIsUnavailable;
@@ -290,7 +290,7 @@ namespace Daldalio.Adaxes.Web.Common.Controls
 
 				DirectoryObjectSearcher searcher = new DirectoryObjectSearcher(this.ParentObject);
 				searcher.SearchFilter = 
-					FilterBuilder.CreateOrred("objectCategory", this.Presenter.FetchingObjectTypes);
+					FilterBuilder.CombineWithOr("objectCategory", this.Presenter.FetchingObjectTypes);
 
 				// One level only, so each expansion lists direct children. Referrals are not
 				// chased, so results come only from the server that was bound.

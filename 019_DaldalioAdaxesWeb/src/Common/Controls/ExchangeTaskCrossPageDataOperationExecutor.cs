@@ -84,7 +84,7 @@ namespace Daldalio.Adaxes.Web.Common.Controls
 				return null;
 			}
 			
-			if (domainInfo.Status != ADM_MANAGEDDOMAINSTATUS_ENUM.ADM_MDS_OPERATIONAL ||
+			if (domainInfo.Status != ADM_MANAGEDDOMAINSTATUS_ENUM.ADM_MANAGEDDOMAINSTATUS_OPERATING ||
 				!domainInfo.IsExchangeSupported)
 			{
 				return null;

@@ -142,7 +142,7 @@ namespace Daldalio.Adaxes.Web.Common.UserControls
             }
             else
             {
-               filter = FilterBuilder.CreateOrred("objectGuid", guidValues);
+               filter = FilterBuilder.CombineWithOr("objectGuid", guidValues);
             }
          }
          catch (Exception e)
@@ -212,7 +212,7 @@ namespace Daldalio.Adaxes.Web.Common.UserControls
             }
             else
             {
-               filter = FilterBuilder.CreateOrred("managedBy", managerDNs);
+               filter = FilterBuilder.CombineWithOr("managedBy", managerDNs);
             }
          }
          catch (Exception e)

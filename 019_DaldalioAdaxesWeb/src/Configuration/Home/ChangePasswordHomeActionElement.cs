@@ -1,3 +1,6 @@
+using Daldalio.Adaxes.Web.Common;
+using Daldalio.Adaxes.Web.Home;
+
 namespace Daldalio.Adaxes.Web.Configuration.Home
 {
     /// <summary>
@@ -20,5 +23,13 @@ namespace Daldalio.Adaxes.Web.Configuration.Home
         }
 
         #endregion 
+
+        /// <summary>
+        /// Builds the home page action this element describes, for the given request.
+        /// </summary>
+        public override HomeAction CreateAction(IHttpContext context)
+        {
+            return new ChangePasswordHomeAction(this, context);
+        }
     }
 }

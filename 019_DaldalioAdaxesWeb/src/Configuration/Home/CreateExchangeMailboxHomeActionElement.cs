@@ -1,4 +1,6 @@
 using System.Configuration;
+using Daldalio.Adaxes.Web.Common;
+using Daldalio.Adaxes.Web.Home;
 
 namespace Daldalio.Adaxes.Web.Configuration.Home
 {
@@ -41,6 +43,14 @@ namespace Daldalio.Adaxes.Web.Configuration.Home
             {
                 this[parametersElementName] = value;
             }
+        }
+
+        /// <summary>
+        /// Builds the home page action this element describes, for the given request.
+        /// </summary>
+        public override HomeAction CreateAction(IHttpContext context)
+        {
+            return new CreateExchangeMailboxHomeAction(this, context);
         }
     }
 }

@@ -1,5 +1,7 @@
 using System.Configuration;
 using Daldalio.Adaxes.Web.Configuration.ManageDirectory;
+using Daldalio.Adaxes.Web.Common;
+using Daldalio.Adaxes.Web.Home;
 
 namespace Daldalio.Adaxes.Web.Configuration.Home
 {
@@ -111,6 +113,14 @@ namespace Daldalio.Adaxes.Web.Configuration.Home
                 // every new object that department.
                 return (KeyValueConfigurationCollection)this["defaultValues"];
             }
+        }
+
+        /// <summary>
+        /// Builds the home page action this element describes, for the given request.
+        /// </summary>
+        public override HomeAction CreateAction(IHttpContext context)
+        {
+            return new CreateObjectHomeAction(this, context);
         }
     }
 }

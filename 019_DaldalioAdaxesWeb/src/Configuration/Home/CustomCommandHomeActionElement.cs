@@ -1,6 +1,8 @@
 using System;
 using System.Configuration;
 using System.ComponentModel;
+using Daldalio.Adaxes.Web.Common;
+using Daldalio.Adaxes.Web.Home;
 
 namespace Daldalio.Adaxes.Web.Configuration.Home
 {
@@ -39,5 +41,13 @@ namespace Daldalio.Adaxes.Web.Configuration.Home
             this["customCommandId"] = value;
          }
       }
+
+       /// <summary>
+       /// Builds the home page action this element describes, for the given request.
+       /// </summary>
+       public override HomeAction CreateAction(IHttpContext context)
+       {
+           return new CustomCommandHomeAction(this, context);
+       }
    }
 }

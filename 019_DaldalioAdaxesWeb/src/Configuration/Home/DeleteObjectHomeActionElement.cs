@@ -1,3 +1,6 @@
+using Daldalio.Adaxes.Web.Common;
+using Daldalio.Adaxes.Web.Home;
+
 namespace Daldalio.Adaxes.Web.Configuration.Home
 {
    /// <summary>
@@ -16,5 +19,13 @@ namespace Daldalio.Adaxes.Web.Configuration.Home
          // base class.
          get { return "deleteObject"; }
       }
+
+       /// <summary>
+       /// Builds the home page action this element describes, for the given request.
+       /// </summary>
+       public override HomeAction CreateAction(IHttpContext context)
+       {
+           return new DeleteObjectHomeAction(this, context);
+       }
    }
 }

@@ -1,3 +1,6 @@
+using Daldalio.Adaxes.Web.Common;
+using Daldalio.Adaxes.Web.Home;
+
 namespace Daldalio.Adaxes.Web.Configuration.Home
 {
     /// <summary>
@@ -15,6 +18,14 @@ namespace Daldalio.Adaxes.Web.Configuration.Home
             // Must match the XML element name of this action. This action has no settings beyond
             // its base class.
             get { return "disableAccount"; }
+        }
+
+        /// <summary>
+        /// Builds the home page action this element describes, for the given request.
+        /// </summary>
+        public override HomeAction CreateAction(IHttpContext context)
+        {
+            return new DisableAccountHomeAction(this, context);
         }
     }
 }

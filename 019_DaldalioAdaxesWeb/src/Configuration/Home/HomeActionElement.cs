@@ -4,6 +4,8 @@ using System;
 using System.Configuration;
 using System.Xml;
 using System.ComponentModel;
+using Daldalio.Adaxes.Web.Common;
+using Daldalio.Adaxes.Web.Home;
 
 #endregion
 
@@ -45,6 +47,12 @@ namespace Daldalio.Adaxes.Web.Configuration.Home {
 		}
 
 		public abstract string ElementName { get; }
+
+		/// <summary>
+		/// Builds the home page action this element describes, for the given request (HomeActionManager
+		/// calls it for each configured action).
+		/// </summary>
+		public abstract HomeAction CreateAction(IHttpContext context);
 
 		public override string ToString() {
 			return ElementName;

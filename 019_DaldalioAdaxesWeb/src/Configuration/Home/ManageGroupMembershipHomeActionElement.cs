@@ -1,6 +1,8 @@
 #region Using directives
 
 using System.Configuration;
+using Daldalio.Adaxes.Web.Common;
+using Daldalio.Adaxes.Web.Home;
 
 #endregion
 
@@ -26,6 +28,14 @@ namespace Daldalio.Adaxes.Web.Configuration.Home {
 		public ManageGroupMembershipHomeActionParametersElement Parameters {
 			get { return (ManageGroupMembershipHomeActionParametersElement)this["parameters"]; }
 			set { this["parameters"] = value; }
+		}
+
+		/// <summary>
+		/// Builds the home page action this element describes, for the given request.
+		/// </summary>
+		public override HomeAction CreateAction(IHttpContext context)
+		{
+			return new ManageGroupMembershipHomeAction(this, context);
 		}
 	}
 }

@@ -1,6 +1,8 @@
 using System.Configuration;
 
 using Daldalio.Adaxes.Web.Configuration.Exchange;
+using Daldalio.Adaxes.Web.Common;
+using Daldalio.Adaxes.Web.Home;
 
 namespace Daldalio.Adaxes.Web.Configuration.Home {
 	/// <summary>
@@ -23,6 +25,14 @@ namespace Daldalio.Adaxes.Web.Configuration.Home {
 		public ExchangePropertiesElement ExchangeProperties {
 			get { return (ExchangePropertiesElement)this[exchangePropertiesElementName]; }
 			set { this[exchangePropertiesElementName] = value; }
+		}
+
+		/// <summary>
+		/// Builds the home page action this element describes, for the given request.
+		/// </summary>
+		public override HomeAction CreateAction(IHttpContext context)
+		{
+			return new ModifyExchangePropertiesHomeAction(this, context);
 		}
 	}
 }

@@ -1,6 +1,8 @@
 using System.Configuration;
 
 using Daldalio.Adaxes.Web.Configuration.O365;
+using Daldalio.Adaxes.Web.Common;
+using Daldalio.Adaxes.Web.Home;
 
 namespace Daldalio.Adaxes.Web.Configuration.Home {
 	/// <summary>
@@ -15,6 +17,14 @@ namespace Daldalio.Adaxes.Web.Configuration.Home {
 		public O365PropertiesElement Parameters {
 			get { return (O365PropertiesElement)this[parametersElementName]; }
 			set { this[parametersElementName] = value; }
+		}
+
+		/// <summary>
+		/// Builds the home page action this element describes, for the given request.
+		/// </summary>
+		public override HomeAction CreateAction(IHttpContext context)
+		{
+			return new ModifyO365PropertiesHomeAction(this, context);
 		}
 	}
 }

@@ -3,6 +3,8 @@
 using System.Configuration;
 
 using Daldalio.Adaxes.Web.Configuration.ManageDirectory;
+using Daldalio.Adaxes.Web.Common;
+using Daldalio.Adaxes.Web.Home;
 
 #endregion
 
@@ -49,6 +51,14 @@ namespace Daldalio.Adaxes.Web.Configuration.Home {
 		[ConfigurationProperty("values"), ConfigurationCollection(typeof(KeyValueConfigurationCollection))]
 		public KeyValueConfigurationCollection Values {
 			get { return (KeyValueConfigurationCollection)this["values"]; }
+		}
+
+		/// <summary>
+		/// Builds the home page action this element describes, for the given request.
+		/// </summary>
+		public override HomeAction CreateAction(IHttpContext context)
+		{
+			return new ModifyObjectHomeAction(this, context);
 		}
 	}
 }

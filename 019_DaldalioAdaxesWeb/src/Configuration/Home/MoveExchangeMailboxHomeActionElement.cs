@@ -1,4 +1,6 @@
 using System.Configuration;
+using Daldalio.Adaxes.Web.Common;
+using Daldalio.Adaxes.Web.Home;
 
 namespace Daldalio.Adaxes.Web.Configuration.Home {
 	/// <summary>
@@ -13,6 +15,14 @@ namespace Daldalio.Adaxes.Web.Configuration.Home {
 		public MoveExchangeMailboxHomeActionParametersElement Parameters {
 			get => this[parametersElementName] as MoveExchangeMailboxHomeActionParametersElement;
 			set => this[parametersElementName] = value;
+		}
+
+		/// <summary>
+		/// Builds the home page action this element describes, for the given request.
+		/// </summary>
+		public override HomeAction CreateAction(IHttpContext context)
+		{
+			return new MoveExchangeMailboxHomeAction(this, context);
 		}
 	}
 }

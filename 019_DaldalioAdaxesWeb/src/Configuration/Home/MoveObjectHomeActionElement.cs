@@ -1,6 +1,8 @@
 #region Using directives
 
 using System.Configuration;
+using Daldalio.Adaxes.Web.Common;
+using Daldalio.Adaxes.Web.Home;
 
 #endregion
 
@@ -19,6 +21,14 @@ namespace Daldalio.Adaxes.Web.Configuration.Home {
 		public ContainerSelectionElement TargetContainerSelectionInfo {
 			get { return (ContainerSelectionElement)this["targetContainerSelection"]; }
 			set { this["targetContainerSelection"] = value; }
+		}
+
+		/// <summary>
+		/// Builds the home page action this element describes, for the given request.
+		/// </summary>
+		public override HomeAction CreateAction(IHttpContext context)
+		{
+			return new MoveObjectHomeAction(this, context);
 		}
 	}
 }

@@ -1,6 +1,8 @@
 #region Using directives
 
 using System.Configuration;
+using Daldalio.Adaxes.Web.Common;
+using Daldalio.Adaxes.Web.Home;
 
 #endregion
 
@@ -31,6 +33,14 @@ namespace Daldalio.Adaxes.Web.Configuration.Home {
 		public bool ForceUseDefaultText {
 			get { return (bool)this["forceUseDefaultText"]; }
 			set { this["forceUseDefaultText"] = value; }
+		}
+
+		/// <summary>
+		/// Builds the home page action this element describes, for the given request.
+		/// </summary>
+		public override HomeAction CreateAction(IHttpContext context)
+		{
+			return new SendSmsHomeAction(this, context);
 		}
 	}
 }

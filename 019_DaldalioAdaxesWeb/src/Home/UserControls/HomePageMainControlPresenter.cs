@@ -96,7 +96,7 @@ namespace Daldalio.Adaxes.Web.Home.UserControls
 					{
 						// Unavailable and unregistered domains go, without a link, into one shared
 						// group after all forests. Statuses other than Registered are skipped.
-						case ADM_MANAGEDDOMAINSTATUS_ENUM.ADM_MANAGEDDOMAINSTATUS_Unavailable:
+						case ADM_MANAGEDDOMAINSTATUS_ENUM.ADM_MANAGEDDOMAINSTATUS_INACTIVE:
 						{
 							dataItem=new HomePageDirectoryObjectDataItem(domain.Name, "domain.big.unavailable.png");
 							dataItem.ToolTip=Strings.DomainUnavailableToolTip;
@@ -105,14 +105,14 @@ namespace Daldalio.Adaxes.Web.Home.UserControls
 							// link-building code below runs only for registered domains.
 							continue;
 						}
-						case ADM_MANAGEDDOMAINSTATUS_ENUM.ADM_MANAGEDDOMAINSTATUS_Unregistered:
+						case ADM_MANAGEDDOMAINSTATUS_ENUM.ADM_MANAGEDDOMAINSTATUS_UNREGISTERED:
 						{
 							dataItem=new HomePageDirectoryObjectDataItem(domain.Name, "domain.big.unregistered.png");
 							dataItem.ToolTip=Strings.DomainUnregisteredToolTip;
 							unnamedGroup.Items.Add(dataItem);
 							continue;
 						}
-						case ADM_MANAGEDDOMAINSTATUS_ENUM.ADM_MANAGEDDOMAINSTATUS_Registered:
+						case ADM_MANAGEDDOMAINSTATUS_ENUM.ADM_MANAGEDDOMAINSTATUS_OPERATING:
 						{
 							break;
 						}

@@ -52,7 +52,7 @@ namespace Daldalio.Adaxes.Web.ManageDirectory.Controls
             ManagedDomain domain = cache.GetDomain(View.DomainName);
             // An unavailable domain or one without mail support gets an empty list, so the view
             // shows no servers instead of stale ones.
-            if (domain.Status != ADM_MANAGEDDOMAINSTATUS_ENUM.ADM_MANAGEDDOMAINSTATUS_AVAILABLE
+            if (domain.Status != ADM_MANAGEDDOMAINSTATUS_ENUM.ADM_MANAGEDDOMAINSTATUS_OPERATING
                 || !domain.IsExchangeSupported)
             {
                 View.BindDataSource(new ExchangeServer[0]);

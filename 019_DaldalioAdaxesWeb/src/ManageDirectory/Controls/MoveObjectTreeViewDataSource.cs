@@ -27,7 +27,7 @@ namespace Daldalio.Adaxes.Web.ManageDirectory.Controls
         {
             // Child nodes are fetched through an objectCategory OR filter over the common
             // container types, so leaf objects never appear.
-            this.FetchChildNodesFilter = FilterBuilder.CreateOrred("objectCategory", GlobalConstants.CommonContainerObjectTypes);
+            this.FetchChildNodesFilter = FilterBuilder.CombineWithOr("objectCategory", GlobalConstants.CommonContainerObjectTypes);
         }
 
         public override string CallbackRequestHandlerKey
@@ -118,7 +118,7 @@ namespace Daldalio.Adaxes.Web.ManageDirectory.Controls
                 throw new ArgumentNullException("domainInfo");
             }
 
-            if (domainInfo.Status != Interop.Adsi.PersistentObjects.ADM_MANAGEDDOMAINSTATUS_ENUM.ADM_MDS_READY)
+            if (domainInfo.Status != Interop.Adsi.PersistentObjects.ADM_MANAGEDDOMAINSTATUS_ENUM.ADM_MANAGEDDOMAINSTATUS_OPERATING)
             {
                 return false;
             }

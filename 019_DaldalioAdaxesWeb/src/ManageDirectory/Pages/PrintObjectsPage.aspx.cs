@@ -162,7 +162,7 @@ namespace Daldalio.Adaxes.Web.ManageDirectory.Pages
             }
 
             View.SearchScope = Interop.Adsi.ADS_SCOPEENUM.ADS_SCOPE_SUBTREE;
-            View.SearchFilter = Daldalio.Adaxes.Ldap.FilterBuilder.CreateOrred(
+            View.SearchFilter = Daldalio.Adaxes.Ldap.FilterBuilder.CombineWithOr(
                 "distinguishedName", objectDNs);
         }
 
@@ -177,7 +177,7 @@ namespace Daldalio.Adaxes.Web.ManageDirectory.Pages
 
             View.SearchBaseObjectPath = null;
             View.SearchScope = Interop.Adsi.ADS_SCOPEENUM.ADS_SCOPE_SUBTREE;
-            View.SearchFilter = Daldalio.Adaxes.Ldap.FilterBuilder.CreateOrred(
+            View.SearchFilter = Daldalio.Adaxes.Ldap.FilterBuilder.CombineWithOr(
                 "distinguishedName", allObjectDNs);
         }
     }

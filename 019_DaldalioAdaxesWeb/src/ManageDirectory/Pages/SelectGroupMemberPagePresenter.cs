@@ -54,7 +54,7 @@ namespace Daldalio.Adaxes.Web.ManageDirectory.Pages
             string filter = DetermineAppropriateFilter();
             if (!String.IsNullOrEmpty(AdditionalFilter))
             {
-                return FilterBuilder.CreateAnded(filter, AdditionalFilter);
+                return FilterBuilder.CombineWithAnd(filter, AdditionalFilter);
             }
             return filter;
         }

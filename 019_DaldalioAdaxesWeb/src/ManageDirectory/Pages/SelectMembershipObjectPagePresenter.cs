@@ -319,7 +319,7 @@ namespace Daldalio.Adaxes.Web.ManageDirectory.Pages
         /// <summary>
         /// Represents a part of a filter used to search domain local groups.
         /// </summary>
-        protected static readonly string LocalGroupsFilterPart = FilterBuilder.CreateBitORMatch("groupType",
+        protected static readonly string LocalGroupsFilterPart = FilterBuilder.CreateBitOrMatch("groupType",
             (int)ADSI.ADS_GROUP_TYPE_ENUM.ADS_GROUP_TYPE_LOCAL_GROUP);
         #endregion
     }

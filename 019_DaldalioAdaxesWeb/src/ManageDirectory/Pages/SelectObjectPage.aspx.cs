@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Text;
 
 using Daldalio.Adaxes.Adsi;
+using Daldalio.Adaxes.Adsi.Exceptions;
 using Daldalio.Adaxes.Web.Common;
 using Daldalio.Adaxes.Web.Common.UserControls;
 using Daldalio.Adaxes.Web.Search;
@@ -156,7 +157,7 @@ namespace Daldalio.Adaxes.Web.ManageDirectory.Pages
                 List<string> domainsFromSameForest = new List<string>();
                 foreach (ManagedDomain managedDomain in managedDomainCache.GetDomainsFromTheSameForest(domain))
                 {
-                    if (managedDomain.Status != Interop.Adsi.PersistentObjects.ADM_MANAGEDDOMAINSTATUS_ENUM.ADM_MD_ENABLED)
+                    if (managedDomain.Status != Interop.Adsi.PersistentObjects.ADM_MANAGEDDOMAINSTATUS_ENUM.ADM_MANAGEDDOMAINSTATUS_OPERATING)
                     {
                         continue;
                     }
@@ -199,12 +200,12 @@ namespace Daldalio.Adaxes.Web.ManageDirectory.Pages
                 if (!string.IsNullOrEmpty(wellKnownFilter))
                 {
                     resultFilter =
-                        Ldap.FilterBuilder.CreateAnded(objectTypesFilter, wellKnownFilter);
+                        Ldap.FilterBuilder.CombineWithAnd(objectTypesFilter, wellKnownFilter);
                 }
                 else
                 {
                     resultFilter =
-                        Ldap.FilterBuilder.CreateAnded(objectTypesFilter, filterParameter);
+                        Ldap.FilterBuilder.CombineWithAnd(objectTypesFilter, filterParameter);
                 }
             }
             else

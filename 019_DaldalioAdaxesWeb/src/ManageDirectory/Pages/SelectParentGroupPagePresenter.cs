@@ -208,7 +208,7 @@ namespace Daldalio.Adaxes.Web.ManageDirectory.Pages
             }
             else
             {
-                CurrentForestFilter = FilterBuilder.CreateBitORMatch("groupType",
+                CurrentForestFilter = FilterBuilder.CreateBitOrMatch("groupType",
                     (int)(ADSI.ADS_GROUP_TYPE_ENUM.ADS_GROUP_TYPE_UNIVERSAL_GROUP |
                         ADSI.ADS_GROUP_TYPE_ENUM.ADS_GROUP_TYPE_DOMAIN_LOCAL_GROUP));
                 Filter = LocalGroupsFilterPart;
@@ -253,7 +253,7 @@ namespace Daldalio.Adaxes.Web.ManageDirectory.Pages
                 filterBuilder.Append("(|");
                 filterBuilder.Append("(&");
                 filterBuilder.Append("(!" + SecurityGroupsFilterPart + ")");
-                filterBuilder.Append(FilterBuilder.CreateBitORMatch("groupType", (int)
+                filterBuilder.Append(FilterBuilder.CreateBitOrMatch("groupType", (int)
                     (ADSI.ADS_GROUP_TYPE_ENUM.ADS_GROUP_TYPE_DOMAIN_LOCAL_GROUP |
                         ADSI.ADS_GROUP_TYPE_ENUM.ADS_GROUP_TYPE_UNIVERSAL_GROUP)));
                 filterBuilder.Append(")");
@@ -266,7 +266,7 @@ namespace Daldalio.Adaxes.Web.ManageDirectory.Pages
             }
             else
             {
-                CurrentDomainFilter = FilterBuilder.CreateBitORMatch(
+                CurrentDomainFilter = FilterBuilder.CreateBitOrMatch(
                     "groupType",
                     (int)(ADSI.ADS_GROUP_TYPE_ENUM.ADS_GROUP_TYPE_DOMAIN_LOCAL_GROUP |
                         ADSI.ADS_GROUP_TYPE_ENUM.ADS_GROUP_TYPE_UNIVERSAL_GROUP));

@@ -4,6 +4,7 @@ using System.Globalization;
 using System.Runtime.InteropServices;
 
 using Daldalio.Adaxes.Adsi;
+using Daldalio.Adaxes.Adsi.Exceptions;
 using Daldalio.Adaxes.Interop.Adsi;
 using Daldalio.Adaxes.Interop.Adsi.Schema;
 using Daldalio.Adaxes.Ldap;

@@ -109,7 +109,7 @@ namespace Daldalio.Adaxes.Web.ManageDirectory.UserControls
 					string objectDomainDNS = AdsiHelper.GetObjectDomain(objectInfo.Path);
 					ManagedDomain managedDomain = cache.GetDomain(objectDomainDNS);
 
-					if ((managedDomain.Status == ADM_MANAGEDDOMAINSTATUS_ENUM.ADM_MANAGEDDOMAINSTATUS_ACTIVE) && managedDomain.IsExchangeSupported)
+					if ((managedDomain.Status == ADM_MANAGEDDOMAINSTATUS_ENUM.ADM_MANAGEDDOMAINSTATUS_OPERATING) && managedDomain.IsExchangeSupported)
 					{
 						// Get operation interface.
 						try

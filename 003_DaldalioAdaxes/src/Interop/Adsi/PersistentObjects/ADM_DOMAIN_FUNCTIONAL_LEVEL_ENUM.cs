@@ -23,6 +23,10 @@ namespace Daldalio.Adaxes.Interop.Adsi.PersistentObjects
     /// <summary>
     /// The value 9 follows directly after 8. Compare the forest enum, where the 2025 level is 10.
     /// </summary>
-    ADM_DOMAIN_FUNCTIONAL_LEVEL_2025 = 9
+    ADM_DOMAIN_FUNCTIONAL_LEVEL_2025 = 9,
+    /// <summary>
+    /// The level of a domain that is not operating, which cannot be read (019 ManagedDomainCache).
+    /// </summary>
+    ADM_DOMAIN_FUNCTIONAL_LEVEL_UNKNOWN
   }
 }

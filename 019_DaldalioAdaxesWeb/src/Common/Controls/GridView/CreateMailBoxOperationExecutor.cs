@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Web;
 
 using Daldalio.Adaxes.Adsi;
+using Daldalio.Adaxes.Adsi.Exceptions;
 using Daldalio.Adaxes.Interop;
 using Daldalio.Adaxes.Interop.Adsi;
 using Daldalio.Adaxes.Interop.Adsi.Exchange;

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Collections.Specialized;
 
 using Daldalio.Adaxes.Adsi;
+using Daldalio.Adaxes.Adsi.Exceptions;
 using Daldalio.Adaxes.Interop.Adsi;
 using Daldalio.Adaxes.Interop.Adsi.Exchange;
 using Daldalio.Adaxes.Interop.Adsi.PersistentObjects;
@@ -103,7 +104,7 @@ namespace Daldalio.Adaxes.Web.Common.Controls.GridView
 				return false;
 			}
 
-			if (domain.Status != ADM_MANAGEDDOMAINSTATUS_ENUM.ADM_MANAGEDDOMAINSTATUS_OK || !domain.IsExchangeSupported)
+			if (domain.Status != ADM_MANAGEDDOMAINSTATUS_ENUM.ADM_MANAGEDDOMAINSTATUS_OPERATING || !domain.IsExchangeSupported)
 			{
 				return false;
 			}

@@ -586,7 +586,7 @@ namespace Daldalio.Adaxes.Web.ManageDirectory.Controls.Exchange
 						// Only active domains are returned here, and the server lookup checks the
 						// status again so cached domains from the empty-path branch are filtered
 						// too.
-						if (domain.Status == ADM_MANAGEDDOMAINSTATUS_ENUM.ADM_DOMAIN_ACTIVE)
+						if (domain.Status == ADM_MANAGEDDOMAINSTATUS_ENUM.ADM_MANAGEDDOMAINSTATUS_OPERATING)
 						{
 							result.Add(domain);
 						}
@@ -627,7 +627,7 @@ namespace Daldalio.Adaxes.Web.ManageDirectory.Controls.Exchange
 				{
 					// Inactive domains or ones without Exchange support have no servers to bind to
 					// and are skipped before binding.
-					if (domain.Status != ADM_MANAGEDDOMAINSTATUS_ENUM.ADM_DOMAIN_ACTIVE)
+					if (domain.Status != ADM_MANAGEDDOMAINSTATUS_ENUM.ADM_MANAGEDDOMAINSTATUS_OPERATING)
 					{
 						continue;
 					}

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Web.UI;
 
 using Daldalio.Adaxes.Adsi;
+using Daldalio.Adaxes.Adsi.Exceptions;
 using Daldalio.Adaxes.Web.Common;
 using Daldalio.Adaxes.Web.Configuration.Exchange;
 using Daldalio.Adaxes.Interop.Adsi;

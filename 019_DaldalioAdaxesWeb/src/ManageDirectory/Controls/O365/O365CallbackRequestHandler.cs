@@ -64,7 +64,7 @@ namespace Daldalio.Adaxes.Web.ManageDirectory.Controls.O365
                 try
                 {
                     targetObject =
-                        AdmObjectFactory.GetObject<IAdmTop>(adsTargetObjectPath, context, ADS_AUTHENTICATION_ENUM.ADS_AUTHENTICATION_DEFAULT);
+                        AdmObjectFactory.GetObject<IAdmTop>(adsTargetObjectPath, context, ADS_AUTHENTICATION_ENUM.ADS_SECURE_AUTHENTICATION);
                 }
                 catch (COMException comEx)
                 {
@@ -126,7 +126,7 @@ namespace Daldalio.Adaxes.Web.ManageDirectory.Controls.O365
                 try
                 {
                     IADsContainer parentContainer =
-                        AdmObjectFactory.GetObject<IADsContainer>(parentPath, context, ADS_AUTHENTICATION_ENUM.ADS_AUTHENTICATION_DEFAULT);
+                        AdmObjectFactory.GetObject<IADsContainer>(parentPath, context, ADS_AUTHENTICATION_ENUM.ADS_SECURE_AUTHENTICATION);
                     Rdn cn = dn.Leaf;
                     IAdmTop fakeUser = (IAdmTop)parentContainer.Create("user", cn.ToString());
                     return fakeUser;
@@ -164,7 +164,7 @@ namespace Daldalio.Adaxes.Web.ManageDirectory.Controls.O365
                 string targetObjectPath = GetArgument<string>(arguments, TargetObjectPathKey, true);
                 AdsPath adsTargetObjectPath = new AdsPath(targetObjectPath);
                 IAdmTop targetObject =
-                    AdmObjectFactory.GetObject<IAdmTop>(adsTargetObjectPath, context, ADS_AUTHENTICATION_ENUM.ADS_AUTHENTICATION_DEFAULT);
+                    AdmObjectFactory.GetObject<IAdmTop>(adsTargetObjectPath, context, ADS_AUTHENTICATION_ENUM.ADS_SECURE_AUTHENTICATION);
 
                 IAdmO365Account o365Account = CastToO365Account(targetObject, context);
                 // Current properties are read first, so any field the client does not send keeps

@@ -159,7 +159,7 @@ namespace Daldalio.Adaxes.Web.Home
 			if (dns.Count == 0)
 				return null;
 			else
-				return FilterBuilder.CreateOrred("member", dns);
+				return FilterBuilder.CombineWithOr("member", dns);
 		}
 
 		/// <summary>
