@@ -5,7 +5,6 @@ using Daldalio.Adaxes.Directory.Schema;
 using Daldalio.Adaxes.Models;
 using Daldalio.Adaxes.Models.WebApp.WebInterfaceConfiguration;
 using Daldalio.Adaxes.Utils;
-using Daldalio.Adaxes.Web.App.Configuration.WebInterface;
 using Daldalio.Adaxes.Web.Common;
 using Daldalio.Adaxes.Web.Core.AccessControl;
 using Daldalio.Adaxes.Web.Core.AdaxesConfiguration.WebInterface;

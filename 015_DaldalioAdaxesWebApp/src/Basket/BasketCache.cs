@@ -9,7 +9,7 @@ namespace Daldalio.Adaxes.Web.App.Basket;
 /// <summary>
 /// Registered per HTTP request, so entries live in this container for its lifetime.
 /// </summary>
-[ServiceRegistration(typeof(IBasketCache), ServiceRegistrationScope.HttpRequest)]
+[ServiceRegistration(typeof(IBasketCache), ServiceRegistrationScope.PerLifetimeScope)]
 public class BasketCache : SelfCleaningContainer<BasketContent>, IBasketCache
 {
     /// <summary>
