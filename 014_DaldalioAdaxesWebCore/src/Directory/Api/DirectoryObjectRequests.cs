@@ -8,7 +8,6 @@ using Daldalio.Adaxes.Web.Core.Common.Api;
 using Daldalio.Adaxes.Web.Core.Common.Errors;
 using Daldalio.Adaxes.Web.Core.Directory.Dto;
 using Daldalio.Adaxes.Web.Core.Directory.Operations;
-using Daldalio.Adaxes.Web.Core.DirectoryApi.Helpers;
 using Daldalio.Adaxes.Web.Core.OperationExecution;
 using Daldalio.Adaxes.Web.Core.Resources;
 using Daldalio.Adaxes.Web.Core.Utils.DI;

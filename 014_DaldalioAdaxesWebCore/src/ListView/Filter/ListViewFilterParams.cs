@@ -67,7 +67,7 @@ public sealed class ListViewFilterParams
     /// </summary>
     public static ListViewFilterParams FromDto(ListViewFilterParamsDto dto)
     {
-        Utils.ExceptionHelper.ThrowIfNull(dto, nameof(dto));
+        ExceptionHelper.ThrowIfNull(dto, nameof(dto));
 
         var itemFilters = dto.ItemFilters == null
             ? Array.Empty<ListViewItemFilter>()

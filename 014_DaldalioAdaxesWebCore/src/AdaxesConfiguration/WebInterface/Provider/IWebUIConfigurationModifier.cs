@@ -2,9 +2,7 @@ using System;
 using Microsoft.Extensions.Options;
 using Daldalio.Adaxes.Models.WebApp;
 using Daldalio.Adaxes.Web.Core.Common;
-using Daldalio.Adaxes.Web.Core.Options;
 using Daldalio.Adaxes.Web.Core.Utils;
-using Environment = Daldalio.Adaxes.Models.WebApp.Environment;
 
 namespace Daldalio.Adaxes.Web.Core.AdaxesConfiguration.WebInterface.Provider
 {

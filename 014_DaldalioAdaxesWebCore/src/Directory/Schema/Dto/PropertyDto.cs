@@ -66,7 +66,7 @@ namespace Daldalio.Adaxes.Web.Core.Directory.Schema.Dto
             // were requested.
             if (directoryType == DirectoryTypes.None)
             {
-                directoryType = DirectoryTypes.ActiveDirectory | DirectoryTypes.OpenCloud;
+                directoryType = DirectoryTypes.OnPremise | DirectoryTypes.AzureAD;
             }
 
             var dto = new PropertyDto

@@ -118,7 +118,7 @@ namespace Daldalio.Adaxes.Web.Core.Directory.Search.Scopes.Filters
 				// setters can narrow the same searcher one after another.
 				searcher.SearchFilter = Daldalio.Adaxes.Ldap.FilterBuilder.CreateAnded(searcher.SearchFilter, ldapFilter);
 
-				Daldalio.Adaxes.Adsi.DirectorySearchResultFilter resultFilter = this.GetSearchResultFilter();
+				Daldalio.Adaxes.Adsi.Search.DirectorySearchResultFilter resultFilter = this.GetSearchResultFilter();
 				if (resultFilter != null)
 				{
 					// The result filter is only set, never cleared, so a null here keeps any
@@ -153,7 +153,7 @@ namespace Daldalio.Adaxes.Web.Core.Directory.Search.Scopes.Filters
 
 			protected abstract string BuildLdapFilter(string baseObjectDN, IBuildLdapFilterContext buildFilterContext);
 
-			protected virtual Daldalio.Adaxes.Adsi.DirectorySearchResultFilter GetSearchResultFilter()
+			protected virtual Daldalio.Adaxes.Adsi.Search.DirectorySearchResultFilter GetSearchResultFilter()
 			{
 				return null;
 			}
