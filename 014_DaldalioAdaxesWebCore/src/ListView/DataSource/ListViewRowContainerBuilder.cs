@@ -6,11 +6,10 @@ using System.Threading.Tasks;
 using Daldalio.Adaxes.Web.Core.ListView.DataProviders;
 using Daldalio.Adaxes.Web.Core.ListView.Anchors;
 using Daldalio.Adaxes.Web.Core.ListView.Selection;
-using Daldalio.Adaxes.Web.Core.ListView.View;
 using System.Collections;
 using Daldalio.Adaxes.Web.Core.ListItems;
 using Daldalio.Adaxes.Web.Core.Utils;
-using Daldalio.Adaxes.Web.Core.Utils.Localization;
+using Daldalio.Adaxes.Web.Core.Localization;
 
 namespace Daldalio.Adaxes.Web.Core.ListView.DataSource
 {

@@ -2,7 +2,7 @@ using System.Threading;
 using Daldalio.Adaxes.Web.Core.ListView.Columns;
 using Daldalio.Adaxes.Web.Core.ListView.DataProviders;
 using Daldalio.Adaxes.Web.Core.ListView.Filter;
-using Daldalio.Adaxes.Web.Core.Utils.Localization;
+using Daldalio.Adaxes.Web.Core.Localization;
 
 namespace Daldalio.Adaxes.Web.Core.ListView.DataSource
 {
