@@ -3,13 +3,13 @@ namespace Daldalio.Adaxes.Web.Common
     using System;
     using System.Globalization;
     using Autofac;
-    using Core.AccessControl;
-    using Core.AdaxesConfiguration.WebInterface;
-    using Core.Common;
-    using Core.Http;
-    using Core.Localization;
-    using Core.Utils;
-    using Core.Utils.DI;
+    using Daldalio.Adaxes.Web.Core.AccessControl;
+    using Daldalio.Adaxes.Web.Core.AdaxesConfiguration.WebInterface;
+    using Daldalio.Adaxes.Web.Core.Common;
+    using Daldalio.Adaxes.Web.Core.Http;
+    using Daldalio.Adaxes.Web.Core.Localization;
+    using Daldalio.Adaxes.Web.Core.Utils;
+    using Daldalio.Adaxes.Web.Core.Utils.DI;
     using Interop.Adsi;
     using SystemAdsi = Adsi;
     using Configuration.Settings;
@@ -18,7 +18,7 @@ namespace Daldalio.Adaxes.Web.Common
     using AccessControl;
     using Common.Utils;
     using Core.ListView.State;
-    using Core.Common.Settings;
+    using Daldalio.Adaxes.Web.Core.Common.Settings;
     using Daldalio.Adaxes.Utils.Mime;
 
     /// <summary>

@@ -1,6 +1,7 @@
 using Daldalio.Adaxes.Models.WebApp.WebInterfaceConfiguration.Actions;
 using Daldalio.Adaxes.Web.Core.AccessControl;
 using Daldalio.Adaxes.Web.Core.AdaxesConfiguration.WebInterface;
+using Daldalio.Adaxes.Models.WebApp.WebInterfaceConfiguration.Common;
 
 namespace Daldalio.Adaxes.Web.Common.AccessControl
 {

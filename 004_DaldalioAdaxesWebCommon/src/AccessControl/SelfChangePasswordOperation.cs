@@ -9,6 +9,8 @@ using Daldalio.Adaxes.Web.Common.Configuration;
 using Daldalio.Adaxes.Web.Common.Core;
 using Daldalio.Adaxes.Web.Common.Directory;
 using Daldalio.Adaxes.Web.Common.Utils.Localization;
+using Task = System.Threading.Tasks.Task;
+using Daldalio.Adaxes.Web.Core.OperationExecution;
 
 namespace Daldalio.Adaxes.Web.Common.AccessControl
 {

@@ -4,6 +4,7 @@ using System.Threading.Tasks;
 using Daldalio.Adaxes.Web.Common.Configuration;
 using Daldalio.Adaxes.Web.Common.Core;
 using Daldalio.Adaxes.Web.Common.Directory;
+using Daldalio.Adaxes.Web.Core.OperationExecution;
 
 namespace Daldalio.Adaxes.Web.Common.AccessControl
 {

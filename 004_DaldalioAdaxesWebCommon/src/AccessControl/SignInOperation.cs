@@ -15,6 +15,7 @@ using Daldalio.Adaxes.Web.Common.Resources;
 using Daldalio.Adaxes.Web.Common.Utils.Localization;
 
 using ExecutionContext = Daldalio.Adaxes.Web.Common.Core.ExecutionContext;
+using Task = System.Threading.Tasks.Task;
 
 namespace Daldalio.Adaxes.Web.Common.AccessControl
 {

@@ -14,6 +14,7 @@ using Daldalio.Adaxes.Web.Common.Directory;
 using Daldalio.Adaxes.Web.Common.Resources;
 using Daldalio.Adaxes.Web.Common.Responses;
 using Daldalio.Adaxes.Web.Common.Utils.Http;
+using Daldalio.Adaxes.Web.Core.OperationExecution;
 
 namespace Daldalio.Adaxes.Web.Common.Configuration
 {

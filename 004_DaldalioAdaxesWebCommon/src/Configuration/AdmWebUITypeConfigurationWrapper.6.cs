@@ -27,6 +27,7 @@ using Daldalio.Adaxes.Web.Common.Reports;
 using Daldalio.Adaxes.Web.Common.Resources;
 using Daldalio.Adaxes.Web.Common.Search.Settings.Context;
 using Daldalio.Adaxes.Web.Common.Utils.Localization;
+using Daldalio.Adaxes.Web.Core.OperationExecution;
 
 namespace Daldalio.Adaxes.Web.Common.Configuration
 {

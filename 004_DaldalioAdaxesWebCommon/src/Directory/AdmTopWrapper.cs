@@ -19,6 +19,8 @@ using Daldalio.Adaxes.Utils;
 using Daldalio.Adaxes.Web.Common.Core;
 using Daldalio.Adaxes.Web.Common.Directory.Exchange;
 using Daldalio.Adaxes.Web.Common.Directory.Search;
+using Task = System.Threading.Tasks.Task;
+using Daldalio.Adaxes.Web.Core.OperationExecution;
 
 namespace Daldalio.Adaxes.Web.Common.Directory
 {

@@ -31,6 +31,7 @@ using Daldalio.Adaxes.Web.Common.Resources;
 using Daldalio.Adaxes.Web.Common.UISettings;
 using Daldalio.Adaxes.Web.Common.Utils.Http;
 using IADs = Daldalio.Adaxes.Interop.Adsi.IADs;
+using Daldalio.Adaxes.Web.Core.OperationExecution;
 
 namespace Daldalio.Adaxes.Web.Common.Directory
 {

@@ -17,6 +17,9 @@ using Daldalio.Adaxes.Utils.ColumnValues;
 using Daldalio.Adaxes.Web.Common.Core;
 using Daldalio.Adaxes.Web.Common.Core.ListView;
 using Daldalio.Adaxes.Web.Common.Directory.Exchange;
+using Daldalio.Adaxes.Interop.Adsi.Search;
+using Daldalio.Adaxes.Web.Core.ListView;
+using Daldalio.Adaxes.Web.Core.OperationExecution;
 
 namespace Daldalio.Adaxes.Web.Common.Directory
 {

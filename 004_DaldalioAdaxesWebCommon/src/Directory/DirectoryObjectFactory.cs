@@ -12,6 +12,7 @@ namespace Daldalio.Adaxes.Web.Common.Directory
     using Daldalio.Adaxes.Interop.Adsi.PersistentObjects;
     using Daldalio.Adaxes.Ldap;
     using Daldalio.Adaxes.Utils;
+    using Daldalio.Adaxes.Adsi.Search;
 
 
     public class DirectoryObjectFactory : IDirectoryObjectFactory

@@ -8,6 +8,7 @@ using Daldalio.Adaxes.Web.Common.Core;
 using Daldalio.Adaxes.Web.Common.Directory.Search;
 using Daldalio.Adaxes.Web.Common.Utils;
 using Daldalio.Adaxes.Ldap;
+using Task = System.Threading.Tasks.Task;
 
 
 namespace Daldalio.Adaxes.Web.Common.Directory

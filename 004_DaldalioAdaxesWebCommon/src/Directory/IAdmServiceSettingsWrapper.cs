@@ -1,5 +1,6 @@
 using Daldalio.Adaxes.Adsi;
 using Daldalio.Adaxes.Web.Common.Core;
+using Daldalio.Adaxes.Web.Core.OperationExecution;
 
 namespace Daldalio.Adaxes.Web.Common.Directory
 {

@@ -9,6 +9,7 @@ using Daldalio.Adaxes.Web.Common.Core;
 using Daldalio.Adaxes.Web.Common.Core.ListView.Selection;
 using Daldalio.Adaxes.Web.Common.Directory.Search;
 using Daldalio.Adaxes.Web.Common.Parameters;
+using Daldalio.Adaxes.Web.Core.OperationExecution;
 
 namespace Daldalio.Adaxes.Web.Common.Directory
 {

@@ -1,6 +1,7 @@
 using Daldalio.Adaxes.Adsi;
 using Daldalio.Adaxes.Directory.ServerInfo;
 using Daldalio.Adaxes.Interop.Adsi;
+using Daldalio.Adaxes.Adsi.Search;
 
 namespace Daldalio.Adaxes.Web.Common.Directory
 {

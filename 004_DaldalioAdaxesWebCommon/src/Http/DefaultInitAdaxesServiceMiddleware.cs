@@ -2,8 +2,8 @@ namespace Daldalio.Adaxes.Web.Common.Http
 {
     using System;
     using global::Microsoft.AspNetCore.Http;
-    using Core.Http;
-    using Core.Utils.Logging;
+    using Daldalio.Adaxes.Web.Core.Http;
+    using Daldalio.Adaxes.Web.Core.Utils.Logging;
 
     /// <summary>
     /// The middleware that defines whether the request passed to the Web Interface service and forwards it properly.

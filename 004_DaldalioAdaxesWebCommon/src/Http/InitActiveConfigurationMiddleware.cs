@@ -3,11 +3,12 @@ namespace Daldalio.Adaxes.Web.Common.Http
     using System.Threading.Tasks;
     using global::Microsoft.AspNetCore.Http;
     using Configuration;
-    using Core.Http;
-    using Core.Resources;
-    using Core.Utils;
-    using Core.Utils.Logging;
+    using Daldalio.Adaxes.Web.Core.Http;
+    using Daldalio.Adaxes.Web.Core.Resources;
+    using Daldalio.Adaxes.Web.Core.Utils;
+    using Daldalio.Adaxes.Web.Core.Utils.Logging;
     using Daldalio.Adaxes.Utils;
+    using Task = System.Threading.Tasks.Task;
 
     /// <summary>
     /// The middleware that defines the part of the application that should process the request.

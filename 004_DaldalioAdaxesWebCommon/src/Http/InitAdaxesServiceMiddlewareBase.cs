@@ -4,13 +4,14 @@ namespace Daldalio.Adaxes.Web.Common.Http
     using System.Globalization;
     using System.Threading.Tasks;
     using global::Microsoft.AspNetCore.Http;
-    using Core.Common;
-    using Core.Http;
-    using Core.Resources;
-    using Core.Utils;
-    using Core.Utils.Logging;
+    using Daldalio.Adaxes.Web.Core.Common;
+    using Daldalio.Adaxes.Web.Core.Http;
+    using Daldalio.Adaxes.Web.Core.Resources;
+    using Daldalio.Adaxes.Web.Core.Utils;
+    using Daldalio.Adaxes.Web.Core.Utils.Logging;
     using global::Microsoft.Extensions.Primitives;
     using Daldalio.Adaxes.Utils;
+    using Task = System.Threading.Tasks.Task;
 
     /// <summary>
     /// The middleware that defines whether the request passed to the Web Interface service and forwards it properly.

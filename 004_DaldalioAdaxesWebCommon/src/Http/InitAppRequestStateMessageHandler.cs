@@ -9,6 +9,7 @@ namespace Daldalio.Adaxes.Web.Common.Http
     using Daldalio.Adaxes.Web.Core.Utils.DI;
     using Daldalio.Adaxes.Web.Core.AccessControl;
     using Daldalio.Adaxes.Web.Common.Configuration;
+    using Daldalio.Adaxes.Web.Common.AccessControl;
 
 	/// <summary>
 	/// Implements <see cref="DelegatingHandler" /> to initialize 

@@ -10,6 +10,7 @@ using System.Collections.Generic;
 using System.Linq;
 using Daldalio.Adaxes.Web.Common.Configuration.Restrictors;
 using Daldalio.Adaxes.Web.Common.Parameters;
+using Daldalio.Adaxes.Web.Core.OperationExecution;
 
 namespace Daldalio.Adaxes.Web.Common.Reports
 {

@@ -4,6 +4,7 @@ using Daldalio.Adaxes.Interop.Adsi.Reports.Schedule;
 using Daldalio.Adaxes.Interop.Adsi.ScheduledTasks;
 using Daldalio.Adaxes.Web.Common.Core;
 using Daldalio.Adaxes.Web.Common.Directory;
+using Daldalio.Adaxes.Web.Core.OperationExecution;
 
 namespace Daldalio.Adaxes.Web.Common.Reports
 {

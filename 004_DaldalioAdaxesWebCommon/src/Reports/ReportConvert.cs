@@ -7,6 +7,7 @@ using Daldalio.Adaxes.Interop.Adsi.Parameters;
 using Daldalio.Adaxes.Interop.Adsi.Reports;
 using Daldalio.Adaxes.Web.Common.Directory;
 using Daldalio.Adaxes.Web.Common.Parameters;
+using Daldalio.Adaxes.Adsi.Search;
 
 namespace Daldalio.Adaxes.Web.Common.Reports
 {

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using Daldalio.Adaxes.Web.Common.Core;
+using Daldalio.Adaxes.Web.Core.OperationExecution;
 
 namespace Daldalio.Adaxes.Web.Common.Reports
 {

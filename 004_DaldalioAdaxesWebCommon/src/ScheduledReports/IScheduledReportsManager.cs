@@ -3,6 +3,7 @@ using System.Threading.Tasks;
 using Daldalio.Adaxes.Web.Common.Configuration;
 using Daldalio.Adaxes.Web.Common.Core;
 using System;
+using Daldalio.Adaxes.Web.Core.OperationExecution;
 
 namespace Daldalio.Adaxes.Web.Common.ScheduledReports
 {

@@ -25,6 +25,9 @@ using Daldalio.Adaxes.Web.Common.AccessControl;
 using Daldalio.Adaxes.Utils;
 using Daldalio.Adaxes.Web.Common.Reports.Documents;
 using Daldalio.Adaxes.Web.Common.Core;
+using Task = System.Threading.Tasks.Task;
+using Daldalio.Adaxes.Interop.Adsi.Search;
+using Daldalio.Adaxes.Web.Core.OperationExecution;
 
 namespace Daldalio.Adaxes.Web.Common.ScheduledReports {
     /// <summary>

@@ -9,6 +9,7 @@ using Daldalio.Adaxes.Web.Core.OperationExecution;
 using Daldalio.Adaxes.Web.Core.Utils.DI;
 using Daldalio.Adaxes.Models.WebApp.WebInterfaceConfiguration.TopLevelElements;
 using Daldalio.Adaxes.Utils;
+using Daldalio.Adaxes.Web.Common.AccessControl;
 
 namespace Daldalio.Adaxes.Web.Common.UISettings
 {

@@ -5,6 +5,7 @@ using System.Threading.Tasks;
 using System.Text;
 using System.Globalization;
 using System.Collections.Generic;
+using Task = System.Threading.Tasks.Task;
 
 namespace Daldalio.Adaxes.Web.Common.Utils {
     /// <summary>

@@ -2,9 +2,9 @@ namespace Daldalio.Adaxes.Web.Common.Utils
 {
     using System;
     using Autofac;
-    using Core.Http;
-    using Core.Utils;
-    using Core.Utils.DI;
+    using Daldalio.Adaxes.Web.Core.Http;
+    using Daldalio.Adaxes.Web.Core.Utils;
+    using Daldalio.Adaxes.Web.Core.Utils.DI;
 
     /// <summary>
     /// Creates cross-request scopes

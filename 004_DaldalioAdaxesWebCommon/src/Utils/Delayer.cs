@@ -1,5 +1,6 @@
 using System;
 using System.Threading.Tasks;
+using Daldalio.Adaxes.Web.Core.Utils;
 
 namespace Daldalio.Adaxes.Web.Common.Utils
 {

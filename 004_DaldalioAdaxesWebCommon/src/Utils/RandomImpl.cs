@@ -1,6 +1,7 @@
 using System;
 using System.Security.Cryptography;
 using System.Text;
+using Daldalio.Adaxes.Web.Core.Utils;
 
 namespace Daldalio.Adaxes.Web.Common.Utils
 {

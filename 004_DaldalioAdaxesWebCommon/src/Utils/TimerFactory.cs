@@ -2,8 +2,8 @@ namespace Daldalio.Adaxes.Web.Common.Utils
 {
     using System;
     using System.Threading;
-    using Core.Utils;
-    using Core.Utils.Logging;
+    using Daldalio.Adaxes.Web.Core.Utils;
+    using Daldalio.Adaxes.Web.Core.Utils.Logging;
     using Daldalio.Adaxes.Utils;
 
     /// <summary>

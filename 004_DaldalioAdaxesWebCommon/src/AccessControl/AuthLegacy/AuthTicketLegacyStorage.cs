@@ -3,6 +3,7 @@ using Daldalio.Adaxes.Utils;
 using Daldalio.Adaxes.Web.Core.AccessControl;
 using Daldalio.Adaxes.Web.Core.Utils;
 using Daldalio.Adaxes.Web.Core.Utils.Logging;
+using Daldalio.Adaxes.Web.Common.Utils;
 
 namespace Daldalio.Adaxes.Web.Common.AccessControl.AuthLegacy
 {

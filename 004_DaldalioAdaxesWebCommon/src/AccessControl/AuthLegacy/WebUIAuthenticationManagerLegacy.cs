@@ -9,6 +9,7 @@ namespace Daldalio.Adaxes.Web.Common.AccessControl.AuthLegacy
     using Daldalio.Adaxes.Web.Core.Utils.DI;
     using Daldalio.Adaxes.Utils;
     using System;
+    using Daldalio.Adaxes.Web.Common.Configuration.Provider;
 
     /// <summary>
     /// Legacy authentication manager: chooses an authenticator per portal configuration and keeps

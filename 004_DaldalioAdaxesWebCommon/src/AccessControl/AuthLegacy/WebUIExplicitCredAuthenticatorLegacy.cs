@@ -21,6 +21,7 @@ using Daldalio.Adaxes.Web.Core.Common;
 using Daldalio.Adaxes.Web.Core.Directory;
 using Daldalio.Adaxes.Web.Core.Localization;
 using Daldalio.Adaxes.Web.Infrastructure.Common;
+using Daldalio.Adaxes.Web.Common.AccessControl.BruteForceProtection;
 
 namespace Daldalio.Adaxes.Web.Common.AccessControl.AuthLegacy
 {

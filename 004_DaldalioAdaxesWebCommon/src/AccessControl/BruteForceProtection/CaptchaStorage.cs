@@ -3,6 +3,7 @@ using System;
 using Daldalio.Adaxes.Utils;
 using Daldalio.Adaxes.Web.Core.Utils;
 using Daldalio.Adaxes.Web.Core.Utils.Logging;
+using Daldalio.Adaxes.Web.Common.Utils;
 
 namespace Daldalio.Adaxes.Web.Common.AccessControl.BruteForceProtection
 {

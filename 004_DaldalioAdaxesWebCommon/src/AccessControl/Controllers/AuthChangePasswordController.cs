@@ -11,6 +11,7 @@ using Daldalio.Adaxes.Web.Core.Localization;
 using Daldalio.Adaxes.Web.Core.OperationExecution;
 using Daldalio.Adaxes.Web.Core.Utils.Logging;
 using Daldalio.Adaxes.Web.Infrastructure.Utils;
+using Daldalio.Adaxes.Web.Common.Directory;
 using SignInSettings =
     Daldalio.Adaxes.Models.WebApp.WebInterfaceConfiguration.SignIn.BruteForceProtectionSettingsDto;
 

@@ -13,6 +13,7 @@ using Daldalio.Adaxes.Web.Core.OperationExecution;
 
 using Microsoft.AspNetCore.Authorization;
 using Microsoft.AspNetCore.Mvc;
+using Task = System.Threading.Tasks.Task;
 
 namespace Daldalio.Adaxes.Web.Common.AccessControl.Controllers
 {

@@ -23,6 +23,7 @@ using Daldalio.Adaxes.Web.Core.Common.Errors;
 using Daldalio.Adaxes.Web.Core.Localization;
 using Daldalio.Adaxes.Web.Core.Utils;
 using Daldalio.Adaxes.Web.Core.Utils.Logging;
+using Task = System.Threading.Tasks.Task;
 
 namespace Daldalio.Adaxes.Web.Common.AccessControl.Controllers
 {

@@ -7,6 +7,7 @@ using Daldalio.Adaxes.Models.WebApp.WebInterfaceConfiguration;
 using Daldalio.Adaxes.Models.WebApp.WebInterfaceConfiguration.Browsing;
 using Daldalio.Adaxes.Models.WebApp.WebInterfaceConfiguration.TopLevelElements;
 using Daldalio.Adaxes.Models.WebApp.WebInterfaceConfiguration.Actions;
+using Daldalio.Adaxes.Models.WebApp.WebInterfaceConfiguration.Common;
 
 namespace Daldalio.Adaxes.Web.Common.Configuration.Bootstrap
 {

@@ -7,6 +7,7 @@ using Daldalio.Adaxes.Web.Common.Configuration.Actions.Parts;
 using Daldalio.Adaxes.Web.Common.Configuration.Base;
 using Daldalio.Adaxes.Web.Common.Configuration.Sections;
 using Daldalio.Adaxes.Web.Common.Core.ListView;
+using Daldalio.Adaxes.Web.Core.ListView;
 
 namespace Daldalio.Adaxes.Web.Common.Configuration.Browsing
 {

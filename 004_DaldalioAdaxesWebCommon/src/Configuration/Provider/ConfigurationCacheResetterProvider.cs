@@ -5,6 +5,7 @@ namespace Daldalio.Adaxes.Web.Common.Configuration.Provider
 	using System.Runtime.Remoting.Channels;
 	using System.Runtime.Remoting.Channels.Ipc;
 	using Daldalio.Adaxes.Web.Common.Utils;
+	using Daldalio.Remoting.Channels;
 
 	/// <summary>
 	/// Shares one cache resetter between processes over local remoting. The host process calls

@@ -14,6 +14,8 @@ using Daldalio.Adaxes.Interop.Adsi.ScheduledTasks;
 using Daldalio.Adaxes.Utils;
 using Daldalio.Adaxes.Web.Common.Directory;
 using Daldalio.Adaxes.Web.Common.Utils;
+using Daldalio.Adaxes.Adsi.Search;
+using Daldalio.Adaxes.Interop.Adsi.Search;
 
 namespace Daldalio.Adaxes.Web.Common.Core.ListItems
 {

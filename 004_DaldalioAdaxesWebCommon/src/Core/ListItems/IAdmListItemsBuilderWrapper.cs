@@ -2,6 +2,7 @@ using System;
 using Daldalio.Adaxes.Interop.Adsi;
 using Daldalio.Adaxes.Web.Common.Directory.Search;
 using Daldalio.Adaxes.Web.Common.Directory;
+using Daldalio.Adaxes.Interop.Adsi.Search;
 
 namespace Daldalio.Adaxes.Web.Common.Core.ListItems
 {

@@ -9,6 +9,7 @@ using Daldalio.Adaxes.Utils;
 using Daldalio.Adaxes.Web.Common.Directory.Exchange.MailboxFeatures;
 using Daldalio.Adaxes.Web.Common.Utils;
 using Daldalio.Adaxes.Web.Common.Utils.Http;
+using Daldalio.Adaxes.Web.Core.Directory.Exchange.Dto.Properties;
 
 namespace Daldalio.Adaxes.Web.Common.Directory.Exchange
 {

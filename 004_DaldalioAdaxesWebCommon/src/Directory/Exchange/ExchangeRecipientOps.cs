@@ -11,6 +11,9 @@ using Daldalio.Adaxes.Web.Common.Directory.Search;
 using Daldalio.Adaxes.Web.Common.Utils;
 using Daldalio.Adaxes.Web.Common.Utils.Http;
 using Daldalio.Adaxes.Web.Common.Utils.Localization;
+using Task = System.Threading.Tasks.Task;
+using Daldalio.Adaxes.Web.Core.Directory.Exchange.Dto.Properties;
+using Daldalio.Adaxes.Web.Core.OperationExecution;
 
 namespace Daldalio.Adaxes.Web.Common.Directory.Exchange
 {

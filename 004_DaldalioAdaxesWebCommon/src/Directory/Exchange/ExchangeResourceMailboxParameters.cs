@@ -1,4 +1,5 @@
 using Daldalio.Adaxes.Interop.Adsi.Exchange;
+using Daldalio.Adaxes.Web.Core.Directory.Exchange.Dto.Properties;
 
 namespace Daldalio.Adaxes.Web.Common.Directory.Exchange
 {

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using Daldalio.Adaxes.Web.Common.Core;
 using Daldalio.Adaxes.Web.Common.Core.ListItems;
+using Daldalio.Adaxes.Web.Core.OperationExecution;
 
 namespace Daldalio.Adaxes.Web.Common.Directory.Favorites
 {

@@ -4,6 +4,7 @@ namespace Daldalio.Adaxes.Web.Common.Directory.Operations
     using System.Threading.Tasks;
 
     using Daldalio.Adaxes.Web.Common.Core;
+    using Daldalio.Adaxes.Web.Core.OperationExecution;
 
     /// <summary>
     /// Base for operations on one wrapped directory object. The constructor rejects a null object,

@@ -11,6 +11,7 @@ namespace Daldalio.Adaxes.Web.Common.Directory.Operations
     using Daldalio.Adaxes.Web.Common.Utils.Http;
 
     using ExecutionContext = Daldalio.Adaxes.Web.Common.Core.ExecutionContext;
+    using Daldalio.Adaxes.Web.Core.OperationExecution;
 
     /// <summary>
     /// Runs an operation synchronously up to the configured limit. After that it hands the caller

@@ -1,5 +1,6 @@
 using System.Threading.Tasks;
 using Daldalio.Adaxes.Web.Common.Core;
+using Daldalio.Adaxes.Web.Core.OperationExecution;
 
 namespace Daldalio.Adaxes.Web.Common.Directory.PasswordSelfService
 {

@@ -3,6 +3,7 @@ using System.Threading.Tasks;
 using Daldalio.Adaxes.Adsi;
 using Daldalio.Adaxes.Web.Common.Utils;
 using Daldalio.Adaxes.Web.Common.Utils.Http;
+using Daldalio.Adaxes.Adsi.Search;
 
 namespace Daldalio.Adaxes.Web.Common.Directory.Search
 {

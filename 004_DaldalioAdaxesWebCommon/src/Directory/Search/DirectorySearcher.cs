@@ -17,6 +17,8 @@ using Daldalio.Adaxes.Web.Common.Core.ListView.DataProviders;
 using System.Threading.Tasks;
 using Daldalio.Adaxes.Web.Common.Core.ListView.DataSource;
 using Daldalio.Adaxes.Web.Common.Directory.Attributes;
+using Daldalio.Adaxes.Interop.Adsi.Search;
+using Daldalio.Adaxes.Web.Core.Common;
 
 namespace Daldalio.Adaxes.Web.Common.Directory.Search
 {

@@ -1,4 +1,5 @@
 using Daldalio.Adaxes.Interop.Adsi;
+using Daldalio.Adaxes.Interop.Adsi.Search;
 
 namespace Daldalio.Adaxes.Web.Common.Directory.Search
 {

@@ -4,6 +4,7 @@ using Daldalio.Adaxes.Web.Common.Core;
 using System.Globalization;
 using System.Linq;
 using System.Text;
+using Daldalio.Adaxes.Web.Core.Common;
 
 namespace Daldalio.Adaxes.Web.Common.Directory.Search
 {

@@ -7,6 +7,7 @@ using Daldalio.Adaxes.Web.Core.Common;
 using Daldalio.Adaxes.Web.Core.Directory.TopLevelObjects;
 using Daldalio.Adaxes.Web.Core.Utils;
 using Daldalio.Adaxes.Web.Core.Utils.DI;
+using Daldalio.Adaxes.Web.Common.AccessControl;
 
 
 namespace Daldalio.Adaxes.Web.Common.Directory.TopLevelObjects

@@ -2,6 +2,7 @@ using System.Threading.Tasks;
 using Daldalio.Adaxes.Interop.Adsi.Reports.Document;
 using Daldalio.Adaxes.Web.Common.Core;
 using Daldalio.Adaxes.Web.Common.Core.ListItems;
+using Daldalio.Adaxes.Web.Core.OperationExecution;
 
 namespace Daldalio.Adaxes.Web.Common.Reports.Documents
 {

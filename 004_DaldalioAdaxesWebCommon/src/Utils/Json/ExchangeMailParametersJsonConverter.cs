@@ -3,6 +3,7 @@ using Daldalio.Adaxes.Interop.Adsi.Exchange;
 using Daldalio.Adaxes.Models;
 using Daldalio.Adaxes.Web.Core.Directory.Exchange.Dto.Properties;
 using MailboxFeatures = Daldalio.Adaxes.Web.Core.Directory.Exchange.Dto.Properties.MailboxFeatures;
+using Daldalio.Adaxes.Web.Common.Directory.Exchange;
 
 namespace Daldalio.Adaxes.Web.Common.Utils.Json
 {

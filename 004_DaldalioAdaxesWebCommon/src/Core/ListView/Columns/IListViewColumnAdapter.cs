@@ -5,6 +5,7 @@ using Daldalio.Adaxes.Interop.Adsi.PersistentObjects;
 using Daldalio.Adaxes.Web.Common.Core.ListItems;
 using Daldalio.Adaxes.Web.Common.Core.ListView.DataSource;
 using Daldalio.Adaxes.Web.Common.Directory;
+using Daldalio.Adaxes.Web.Core.ListView;
 
 namespace Daldalio.Adaxes.Web.Common.Core.ListView.Columns
 {

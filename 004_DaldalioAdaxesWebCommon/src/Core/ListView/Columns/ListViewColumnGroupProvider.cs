@@ -1,5 +1,6 @@
 using Daldalio.Adaxes.Utils.ColumnValues;
 using Daldalio.Adaxes.Web.Common.Core.ListItems;
+using Daldalio.Adaxes.Web.Core.ListView;
 
 namespace Daldalio.Adaxes.Web.Common.Core.ListView.Columns
 {

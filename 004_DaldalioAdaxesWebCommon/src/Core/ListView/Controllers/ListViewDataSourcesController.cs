@@ -19,6 +19,8 @@ using Daldalio.Adaxes.Web.Common.Core.ListItems;
 using Newtonsoft.Json;
 using Daldalio.Adaxes.Web.Common.Core.ListView.Selection;
 using Daldalio.Adaxes.Web.Common.Configuration;
+using Daldalio.Adaxes.Web.Core.Http;
+using Daldalio.Adaxes.Web.Core.ListView;
 
 namespace Daldalio.Adaxes.Web.Common.Core.ListView.Controllers
 {

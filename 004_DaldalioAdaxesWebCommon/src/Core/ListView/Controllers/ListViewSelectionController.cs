@@ -7,6 +7,7 @@ using Daldalio.Adaxes.Web.Common.AccessControl.Http;
 using System;
 using System.Net;
 using System.Web.Http;
+using Daldalio.Adaxes.Web.Core.ListView.Selection;
 
 namespace Daldalio.Adaxes.Web.Common.Core.ListView.Controllers
 {

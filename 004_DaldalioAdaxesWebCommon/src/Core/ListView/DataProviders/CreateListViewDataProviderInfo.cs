@@ -1,5 +1,6 @@
 using Daldalio.Adaxes.Web.Common.Core.ListView.Columns;
 using Daldalio.Adaxes.Web.Common.Core.ListView.Filter;
+using Daldalio.Adaxes.Web.Core.ListView;
 
 namespace Daldalio.Adaxes.Web.Common.Core.ListView.DataProviders
 {

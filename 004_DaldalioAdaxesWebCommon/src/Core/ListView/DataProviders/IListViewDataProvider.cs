@@ -5,6 +5,7 @@ using System.Threading.Tasks;
 using Daldalio.Adaxes.Web.Common.Core.ListItems;
 using Daldalio.Adaxes.Web.Common.Core.ListView.DataSource;
 using Daldalio.Adaxes.Web.Common.Core.ListView.Export;
+using Daldalio.Adaxes.Web.Core.OperationExecution;
 
 namespace Daldalio.Adaxes.Web.Common.Core.ListView.DataProviders
 {

@@ -11,6 +11,8 @@ using Daldalio.Adaxes.Web.Common.Core.ListView.Selection;
 using Daldalio.Adaxes.Web.Common.Core.ListView.State;
 using Daldalio.Adaxes.Web.Common.Utils.Localization;
 using Daldalio.Adaxes.Web.Common.Core.ListView.Columns;
+using Daldalio.Adaxes.Web.Core.ListView.Selection;
+using Daldalio.Adaxes.Web.Core.ListView;
 
 namespace Daldalio.Adaxes.Web.Common.Core.ListView.DataSource
 {

@@ -2,6 +2,7 @@ using System;
 using Daldalio.Adaxes.Web.Common.Core.ListView.DataProviders;
 using Daldalio.Adaxes.Web.Common.Core.ListView.Filter;
 using Daldalio.Adaxes.Web.Common.Core.ListView.Columns;
+using Daldalio.Adaxes.Web.Core.ListView;
 
 namespace Daldalio.Adaxes.Web.Common.Core.ListView.DataSource
 {

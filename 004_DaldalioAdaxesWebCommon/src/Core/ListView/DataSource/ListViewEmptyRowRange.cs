@@ -2,6 +2,7 @@ using Daldalio.Adaxes.Web.Common.Core.ListView.Anchors;
 using Daldalio.Adaxes.Web.Common.Core.ListView.Selection;
 using Daldalio.Adaxes.Utils;
 using Daldalio.Adaxes.Web.Common.Core.ListView.State;
+using Daldalio.Adaxes.Web.Core.ListView;
 
 namespace Daldalio.Adaxes.Web.Common.Core.ListView.DataSource
 {

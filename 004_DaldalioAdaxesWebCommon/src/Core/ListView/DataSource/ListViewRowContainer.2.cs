@@ -10,6 +10,7 @@ using Daldalio.Adaxes.Web.Common.Core.ListView.DataSource.Impl;
 using Daldalio.Adaxes.Web.Common.Core.ListView.Filter;
 using Daldalio.Adaxes.Web.Common.Core.ListView.Selection;
 using Daldalio.Adaxes.Web.Common.Core.ListView.State;
+using Daldalio.Adaxes.Web.Core.ListView;
 
 
 namespace Daldalio.Adaxes.Web.Common.Core.ListView.DataSource

@@ -3,6 +3,7 @@ using Daldalio.Adaxes.Web.Common.Core.ListView.Columns;
 using Daldalio.Adaxes.Web.Common.Core.ListView.DataProviders;
 using Daldalio.Adaxes.Web.Common.Core.ListView.Filter;
 using Daldalio.Adaxes.Web.Common.Utils.Localization;
+using Daldalio.Adaxes.Web.Core.ListView;
 
 namespace Daldalio.Adaxes.Web.Common.Core.ListView.DataSource
 {

@@ -4,6 +4,7 @@ using Daldalio.Adaxes.Web.Common.Core.ListView.Columns;
 using Daldalio.Adaxes.Web.Common.Core.ListView.Filter;
 using Daldalio.Adaxes.Web.Common.Core.ListView.Selection;
 using Daldalio.Adaxes.Web.Common.Core.ListItems;
+using Daldalio.Adaxes.Web.Core.ListView;
 
 namespace Daldalio.Adaxes.Web.Common.Core.ListView.DataSource
 {

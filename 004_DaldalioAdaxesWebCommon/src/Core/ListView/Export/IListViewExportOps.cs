@@ -1,3 +1,4 @@
+using Daldalio.Adaxes.Web.Core.OperationExecution;
 namespace Daldalio.Adaxes.Web.Common.Core.ListView.Export
 {
     /// <summary>

@@ -6,6 +6,7 @@ using Daldalio.Adaxes.Web.Common.Core.ListView.DataProviders;
 using Daldalio.Adaxes.Web.Common.Core.ListView.DataSource;
 using Daldalio.Adaxes.Web.Common.Core.ListView.Filter;
 using Daldalio.Adaxes.Web.Common.Directory;
+using Daldalio.Adaxes.Web.Core.ListView.Selection;
 
 namespace Daldalio.Adaxes.Web.Common.Core.ListView.Selection
 {

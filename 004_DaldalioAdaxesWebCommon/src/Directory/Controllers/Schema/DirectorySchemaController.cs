@@ -16,6 +16,7 @@ using System.Net;
 using System.Net.Http;
 using System.Net.Http.Headers;
 using System.Web.Http;
+using Daldalio.Adaxes.Web.Common.Configuration.Provider;
 
 namespace Daldalio.Adaxes.Web.Common.Directory.Controllers.Schema
 {

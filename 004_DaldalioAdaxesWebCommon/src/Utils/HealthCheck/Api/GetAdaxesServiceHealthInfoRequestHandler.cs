@@ -4,9 +4,9 @@ namespace Daldalio.Adaxes.Web.Common.Utils.HealthCheck.Api
     using System.Threading;
     using System.Threading.Tasks;
     using global::MediatR;
-    using Core.Utils.DI;
-    using Core.Utils.HealthCheck.Api;
-    using Core.Utils.HealthCheck.Dto;
+    using Daldalio.Adaxes.Web.Core.Utils.DI;
+    using Daldalio.Adaxes.Web.Core.Utils.HealthCheck.Api;
+    using Daldalio.Adaxes.Web.Core.Utils.HealthCheck.Dto;
     using Models;
 
     /// <summary>

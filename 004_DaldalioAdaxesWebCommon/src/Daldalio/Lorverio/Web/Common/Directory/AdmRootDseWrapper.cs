@@ -18,6 +18,7 @@ using Daldalio.Adaxes.Web.Common.Directory.ListItems;
 using Daldalio.Adaxes.Web.Common.Directory.Search;
 using Daldalio.Adaxes.Web.Common.Interop;
 using Daldalio.Adaxes.Web.Common.Schema;
+using Daldalio.Adaxes.Interop.Adsi.Search;
 
 namespace Daldalio.Adaxes.Web.Common.Directory
 {
