@@ -15,7 +15,7 @@ namespace Daldalio.Adaxes.Web.Common
     using Daldalio.Adaxes.Web.Core.Utils.Logging;
 
     /// <inheritdoc cref="IAdaxesServiceProvider"/>
-    [ServiceRegistration(typeof(IAdaxesServiceProvider), ServiceRegistrationScope.LifetimeScope)]
+    [ServiceRegistration(typeof(IAdaxesServiceProvider), ServiceRegistrationScope.PerLifetimeScope)]
     public sealed class AdaxesServiceProvider : IAdaxesServiceProvider
     {
         /// <summary>

@@ -2,6 +2,7 @@ using System;
 using System.Net;
 using System.Security.Principal;
 using Daldalio.Adaxes.Utils;
+using Daldalio.Adaxes.Web.Core.AccessControl;
 
 namespace Daldalio.Adaxes.Web.Common.AccessControl
 {

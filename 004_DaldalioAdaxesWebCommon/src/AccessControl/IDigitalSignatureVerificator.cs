@@ -1,4 +1,5 @@
 using System.Web;
+using Daldalio.Adaxes.Web.Core.AccessControl;
 namespace Daldalio.Adaxes.Web.Common.AccessControl
 {
   /// <summary>

@@ -3,6 +3,7 @@ namespace Daldalio.Adaxes.Web.Common.AccessControl
   using Adsi;
   using Interop.Adsi;
   using System.Security.Principal;
+  using Daldalio.Adaxes.Web.Core.AccessControl;
 
   public interface IUserPrincipal : IPrincipal
   {

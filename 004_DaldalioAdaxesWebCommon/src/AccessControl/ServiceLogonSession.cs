@@ -2,6 +2,7 @@ using System;
 using System.Security.Principal;
 using Daldalio.Adaxes.Interop.Adsi;
 using Daldalio.Adaxes.Utils;
+using Daldalio.Adaxes.Web.Core.AccessControl;
 
 namespace Daldalio.Adaxes.Web.Common.AccessControl
 {

@@ -16,6 +16,7 @@ using Daldalio.Adaxes.Web.Common.Utils.Localization;
 
 using ExecutionContext = Daldalio.Adaxes.Web.Common.Core.ExecutionContext;
 using Task = System.Threading.Tasks.Task;
+using Daldalio.Adaxes.Web.Core.AccessControl;
 
 namespace Daldalio.Adaxes.Web.Common.AccessControl
 {

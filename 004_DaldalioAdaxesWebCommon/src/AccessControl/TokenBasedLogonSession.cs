@@ -1,6 +1,7 @@
 using System;
 using System.Security.Principal;
 using Daldalio.Adaxes.Web.Common.Directory;
+using Daldalio.Adaxes.Web.Core.AccessControl;
 
 namespace Daldalio.Adaxes.Web.Common.AccessControl
 {

@@ -4,6 +4,7 @@ namespace Daldalio.Adaxes.Web.Common.AccessControl
   using Adsi;
   using Interop.Adsi;
   using Adaxes.Utils;
+  using Daldalio.Adaxes.Web.Core.AccessControl;
 
   /// <summary>
   /// Principal for an authenticated portal user; roles are group SIDs.

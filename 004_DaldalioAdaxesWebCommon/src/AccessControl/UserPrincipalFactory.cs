@@ -12,6 +12,7 @@ using Daldalio.Adaxes.Web.Common.Core;
 using Daldalio.Adaxes.Web.Common.Resources;
 using Daldalio.Adaxes.Web.Common.Utils;
 using Daldalio.Adaxes.Web.Common.Utils.Http;
+using Daldalio.Adaxes.Web.Core.Utils;
 
 namespace Daldalio.Adaxes.Web.Common.AccessControl
 {

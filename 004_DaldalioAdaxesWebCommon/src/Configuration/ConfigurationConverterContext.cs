@@ -12,7 +12,7 @@ namespace Daldalio.Adaxes.Web.Common.Configuration
     public class ConfigurationConverterContext
     {
         private IAdsiConvert adsiConvert;
-        private IAdaxesServiceProvider serviceProvider;
+        private Core.IAdaxesServiceProvider serviceProvider;
 
         /// <summary>
         /// Initializes a new instance of the <see cref="ConfigurationConverterContext"/> class with the specified parameters.
@@ -24,7 +24,7 @@ namespace Daldalio.Adaxes.Web.Common.Configuration
         /// <exception cref="ArgumentNullException">
         /// If the <paramref name="adsiConvert"/> or <paramref name="serviceProvider"/> parameters are <see langword="null"/>.
         /// </exception>
-        public ConfigurationConverterContext(IAdsiConvert adsiConvert, IAdaxesServiceProvider serviceProvider)
+        public ConfigurationConverterContext(IAdsiConvert adsiConvert, Core.IAdaxesServiceProvider serviceProvider)
         {
             if (adsiConvert == null)
                 throw new ArgumentNullException("adsiConvert");

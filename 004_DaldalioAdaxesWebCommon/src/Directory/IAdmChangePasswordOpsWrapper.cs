@@ -2,6 +2,7 @@ using Daldalio.Adaxes.Ldap;
 using Daldalio.Adaxes.Web.Common.AccessControl;
 using Daldalio.Adaxes.Web.Common.Core;
 using Daldalio.Adaxes.Web.Common.Core.ListView.Selection;
+using Daldalio.Adaxes.Web.Core.AccessControl;
 
 namespace Daldalio.Adaxes.Web.Common.Directory
 {

@@ -28,7 +28,7 @@ namespace Daldalio.Adaxes.Web.Common.Http
         /// <returns>
         /// The adaxes service.
         /// </returns>
-        protected override Core.Common.IAdaxesService GetNextAvailableService(bool isForRetry)
+        protected override Daldalio.Adaxes.Web.Core.Common.IAdaxesService GetNextAvailableService(bool isForRetry)
         {
             // isForRetry is ignored here; initial selection and retry both take the provider's
             // next available service.

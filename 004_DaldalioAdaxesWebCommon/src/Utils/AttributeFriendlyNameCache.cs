@@ -13,7 +13,7 @@ namespace Daldalio.Adaxes.Web.Common.Utils {
         
         const string DefaultLanguage = "eng";
 
-        public AttributeFriendlyNameCache(IAdaxesServiceProvider serviceProvider) {
+        public AttributeFriendlyNameCache(Core.IAdaxesServiceProvider serviceProvider) {
             
             if (serviceProvider == null) {
                 throw new ArgumentNullException("serviceProvider");
@@ -111,6 +111,6 @@ namespace Daldalio.Adaxes.Web.Common.Utils {
         private Dictionary<string, AttributeFriendlyNameCacheItem> items = new Dictionary<string,AttributeFriendlyNameCacheItem>(StringComparer.OrdinalIgnoreCase);
 
         private long lastKnownUsnChanged;
-        private IAdaxesServiceProvider serviceProvider;
+        private Core.IAdaxesServiceProvider serviceProvider;
     }
 }

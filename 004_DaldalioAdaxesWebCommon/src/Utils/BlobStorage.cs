@@ -6,6 +6,7 @@ using System.Text;
 using System.Globalization;
 using System.Collections.Generic;
 using Task = System.Threading.Tasks.Task;
+using Daldalio.Adaxes.Web.Core.Utils;
 
 namespace Daldalio.Adaxes.Web.Common.Utils {
     /// <summary>

@@ -9,7 +9,7 @@ namespace Daldalio.Adaxes.Web.Common.Utils
     /// <summary>
     /// Creates cross-request scopes
     /// </summary>
-    [ServiceRegistration(typeof(ICrossRequestScopeFactory), ServiceRegistrationScope.Dependency)]
+    [ServiceRegistration(typeof(ICrossRequestScopeFactory), ServiceRegistrationScope.PerDependency)]
     public class CrossRequestScopeFactory : CrossRequestScopeFactoryBase
     {
         /// <summary>

@@ -8,6 +8,7 @@ using Daldalio.Adaxes.Web.Common.Configuration;
 using Daldalio.Adaxes.Web.Common.Utils;
 using Daldalio.Adaxes.Web.Common.Utils.Http;
 using Daldalio.Adaxes.Web.Common.Utils.Localization;
+using Daldalio.Adaxes.Web.Core.Utils;
 
 namespace Daldalio.Adaxes.Web.Common.AccessControl.BruteForceProtection
 {

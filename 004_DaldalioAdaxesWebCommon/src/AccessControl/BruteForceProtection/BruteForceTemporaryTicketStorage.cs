@@ -1,6 +1,7 @@
 using System;
 
 using Daldalio.Adaxes.Web.Common.Utils;
+using Daldalio.Adaxes.Utils;
 
 namespace Daldalio.Adaxes.Web.Common.AccessControl.BruteForceProtection
 {

@@ -2,6 +2,7 @@ namespace Daldalio.Adaxes.Web.Common.AccessControl.Controllers
 {
 	using System.ComponentModel.DataAnnotations;
 	using Resources;
+	using Daldalio.Adaxes.Web.Core.AccessControl;
 
 	/// <summary>
 	/// Sign-in parameters that may carry an RSA public key for signing later requests.

@@ -2,6 +2,7 @@ using System.ComponentModel.DataAnnotations;
 
 using Daldalio.Adaxes.Web.Common.AccessControl.BruteForceProtection;
 using Daldalio.Adaxes.Web.Common.Resources;
+using Daldalio.Adaxes.Web.Core.AccessControl;
 
 namespace Daldalio.Adaxes.Web.Common.AccessControl.Controllers
 {

@@ -12,6 +12,7 @@ namespace Daldalio.Adaxes.Web.Common.Directory.Operations
 
     using ExecutionContext = Daldalio.Adaxes.Web.Common.Core.ExecutionContext;
     using Daldalio.Adaxes.Web.Core.OperationExecution;
+    using Daldalio.Adaxes.Web.Core.Utils;
 
     /// <summary>
     /// Runs an operation synchronously up to the configured limit. After that it hands the caller

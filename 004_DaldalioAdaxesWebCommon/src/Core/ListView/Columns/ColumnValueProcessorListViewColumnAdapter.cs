@@ -8,6 +8,7 @@ using Daldalio.Adaxes.Web.Common.Core.ListItems;
 using Daldalio.Adaxes.Web.Common.Core.ListView.DataSource;
 using ExceptionHelper = Daldalio.Adaxes.Utils.ExceptionHelper;
 using Daldalio.Adaxes.Web.Core.ListView;
+using Daldalio.Adaxes.Web.Core.ListView.DataSource;
 
 namespace Daldalio.Adaxes.Web.Common.Core.ListView.Columns
 {

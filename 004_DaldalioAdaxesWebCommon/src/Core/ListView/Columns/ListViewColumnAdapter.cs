@@ -4,6 +4,7 @@ using System.Linq;
 using Daldalio.Adaxes.Utils;
 using Daldalio.Adaxes.Web.Common.Core.ListItems;
 using Daldalio.Adaxes.Web.Common.Core.ListView.DataSource;
+using Daldalio.Adaxes.Web.Core.ListView.DataSource;
 
 namespace Daldalio.Adaxes.Web.Common.Core.ListView.Columns
 {

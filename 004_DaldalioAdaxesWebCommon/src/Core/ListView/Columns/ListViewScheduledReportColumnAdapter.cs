@@ -9,6 +9,7 @@ using Daldalio.Adaxes.Web.Common.Core.ListView.DataSource;
 using Daldalio.Adaxes.Web.Common.Directory;
 using Daldalio.Adaxes.Web.Common.Utils.Localization;
 using Daldalio.Adaxes.Web.Core.ListView;
+using Daldalio.Adaxes.Web.Core.ListView.DataSource;
 
 namespace Daldalio.Adaxes.Web.Common.Core.ListView.Columns
 {

@@ -8,6 +8,7 @@ using Daldalio.Adaxes.Web.Common.Core.ListView.Filter;
 using Daldalio.Adaxes.Web.Common.Core.ListView.Selection;
 using Daldalio.Adaxes.Web.Common.Core.ListView.State;
 using Daldalio.Adaxes.Web.Core.ListView;
+using Daldalio.Adaxes.Web.Core.ListView.DataSource;
 
 namespace Daldalio.Adaxes.Web.Common.Core.ListView.DataSource
 {

@@ -11,6 +11,7 @@ using System.Collections;
 using Daldalio.Adaxes.Web.Common.Core.ListItems;
 using Daldalio.Adaxes.Web.Common.Utils;
 using Daldalio.Adaxes.Web.Common.Utils.Localization;
+using Daldalio.Adaxes.Web.Core.ListView.DataSource;
 
 namespace Daldalio.Adaxes.Web.Common.Core.ListView.DataSource
 {

@@ -1,5 +1,6 @@
 using Daldalio.Adaxes.Web.Common.Core.ListView.Anchors;
 using Daldalio.Adaxes.Web.Common.Core.ListView.Filter;
+using Daldalio.Adaxes.Web.Core.ListView.DataSource;
 
 namespace Daldalio.Adaxes.Web.Common.Core.ListView.DataSource
 {

@@ -4,6 +4,7 @@ using Daldalio.Adaxes.Web.Common.Core.ListView.Anchors;
 using Daldalio.Adaxes.Web.Common.Core.ListView.Columns;
 using Daldalio.Adaxes.Web.Common.Core.ListView.Filter;
 using Daldalio.Adaxes.Web.Common.Core.ListItems;
+using Daldalio.Adaxes.Web.Core.ListView.DataSource;
 
 namespace Daldalio.Adaxes.Web.Common.Core.ListView.DataSource
 {

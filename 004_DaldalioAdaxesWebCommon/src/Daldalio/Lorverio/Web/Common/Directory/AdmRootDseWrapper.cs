@@ -19,6 +19,7 @@ using Daldalio.Adaxes.Web.Common.Directory.Search;
 using Daldalio.Adaxes.Web.Common.Interop;
 using Daldalio.Adaxes.Web.Common.Schema;
 using Daldalio.Adaxes.Interop.Adsi.Search;
+using Daldalio.Adaxes.Web.Core.AccessControl;
 
 namespace Daldalio.Adaxes.Web.Common.Directory
 {

@@ -61,7 +61,7 @@ namespace Daldalio.Adaxes.Web.Common.AccessControl.Errors
         }
 
         /// <inheritdoc />
-        public override string Code { get { return ApiErrorCode; } }
+        protected override string Code { get { return ApiErrorCode; } }
 
         /// <summary>
         /// Error code returned to API.
