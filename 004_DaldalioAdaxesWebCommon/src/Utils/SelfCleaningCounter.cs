@@ -11,7 +11,7 @@ namespace Daldalio.Adaxes.Web.Common.Utils
     public abstract class SelfCleaningCounter : SelfCleaningContainer<int>
     {
         protected SelfCleaningCounter(
-            ITimerFactory timerFactory, TimeSpan cleanupInterval, ILogger logger) 
+            ITimerFactory timerFactory, TimeSpan cleanupInterval, Web.Core.Utils.Logging.ILogger logger) 
             : base(timerFactory, cleanupInterval, logger)
         {
         }

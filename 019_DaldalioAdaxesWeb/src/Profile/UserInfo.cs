@@ -6,7 +6,9 @@ using Daldalio.Adaxes.Utils;
 using Daldalio.Adaxes.Interop.Adsi.PersistentObjects;
 using Daldalio.Adaxes.Web.Resources;
 using System.Text;
+using Daldalio.Adaxes.Web.Common;
 using Daldalio.Adaxes.Web.Directory;
+using Daldalio.Adaxes.Web.Favorites;
 using Daldalio.Adaxes.Web.Utils;
 using System.Runtime.InteropServices;
 
@@ -156,7 +158,7 @@ namespace Daldalio.Adaxes.Web.Profile
             try
             {
                 admObject = AdmObjectFactory.GetObject<AdsiInterop.IAdmTop>(admObjectPath, Identity.Credential,
-                    AdsiInterop.ADS_AUTHENTICATION_ENUM.ADS_AUTHENTICATION_DEFAULT);
+                    AdsiInterop.ADS_AUTHENTICATION_ENUM.ADS_SECURE_AUTHENTICATION);
             }
             catch (COMException ex)
             {
@@ -195,7 +197,7 @@ namespace Daldalio.Adaxes.Web.Profile
                 AdsiInterop.Management.IAdmConfigurationSetSettings configSettings =
                     (AdsiInterop.Management.IAdmConfigurationSetSettings)AdmObjectFactory.GetObject<AdsiInterop.IAdmTop>(configSettingsPath,
                                                         Identity.Credential,
-                                                        AdsiInterop.ADS_AUTHENTICATION_ENUM.ADS_AUTHENTICATION_DEFAULT);
+                                                        AdsiInterop.ADS_AUTHENTICATION_ENUM.ADS_SECURE_AUTHENTICATION);
                 return configSettings.AdministratorManager.AmIAdministrator();
             }
             catch (COMException ex)

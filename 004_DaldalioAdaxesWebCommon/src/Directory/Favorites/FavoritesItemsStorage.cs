@@ -7,6 +7,8 @@ using Daldalio.Adaxes.Adsi;
 using Daldalio.Adaxes.Utils;
 using Daldalio.Adaxes.Web.Common.Utils;
 using Daldalio.Adaxes.Web.Common.AccessControl;
+using Daldalio.Adaxes.Web.Core.Utils;
+using ILogger = Daldalio.Adaxes.Web.Core.Utils.Logging.ILogger;
 
 namespace Daldalio.Adaxes.Web.Common.Directory.Favorites
 {
