@@ -3,6 +3,7 @@ using System.Linq;
 using System.Net;
 
 using Daldalio.Adaxes.Adsi;
+using Daldalio.Adaxes.Directory.ServerInfo;
 using Daldalio.Adaxes.Interop.Adsi;
 using Daldalio.Adaxes.Interop.Adsi.PersistentObjects;
 using Daldalio.Adaxes.Interop.Adsi.Utils;
@@ -84,7 +85,7 @@ namespace Daldalio.Adaxes.Web.Authentication
 					// The Adaxes service is not available (or the account has no right to connect to it), so validate the credentials using LDAP
 					PrincipalCracker principalCracker = new PrincipalCracker(username);
 					NetworkCredential ldapCredentials = principalCracker.ToNetworkCredential(password);
-					NetworkCredentialHelper.EnsureCredentialValid(ldapCredentials);
+					NetworkCredentialHelper.EnsureCredentialValid(new NtdsDirectoryIdentifier(principalCracker.NormalizedDomainName), ldapCredentials);
 					return ldapCredentials;
 				}
 
@@ -162,7 +163,7 @@ namespace Daldalio.Adaxes.Web.Authentication
 					PrincipalCracker principalCracker = new PrincipalCracker(username);
 
 					// Take care also of non-classic usernames
-					if (principalCracker.Style != PrincipalStyle.Classic)
+					if (principalCracker.Style != PrincipalStyle.Ntlm)
 						return networkCredential;
 
 					// Try to get the domain for this user
@@ -175,7 +176,7 @@ namespace Daldalio.Adaxes.Web.Authentication
 
 					ObjectNameTranslator translator = new ObjectNameTranslator(domainForTheUser, networkCredential);
 
-					string relativePath = translator.Translate(username, ObjectNameType.NT4_WITH_DOMAIN, ObjectNameType.DS_USER_OR_COMPUTER);
+					string relativePath = translator.Translate(username, ObjectNameType.NT4, ObjectNameType.NT4);
 					PrincipalCracker relativePrincipalCracker = new PrincipalCracker(relativePath);
 
 					// The credential is changed only after translation succeeds; a failure leaves

@@ -58,7 +58,7 @@ namespace Daldalio.Adaxes.Web.Common
 
 				try
 				{
-					return ObjectNameTranslator.TranslateAccountNameToPath(accountName, credential);
+					return ObjectNameTranslator.TranslateAccountNameToPath(accountName, credential, null);
 				}
 				finally
 				{

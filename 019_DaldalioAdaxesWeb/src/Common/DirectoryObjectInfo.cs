@@ -360,7 +360,7 @@ namespace Daldalio.Adaxes.Web.Common
 
             // Fallback when every name property is missing or blank: the leaf name for LDAP paths,
             // otherwise the whole path string.
-            if (this.path.PathType == AdsPathType.LDAP)
+            if (this.path.PathType == AdsPathType.DN)
             {
                 var dn = new DN(this.path.DN);
                 return AdsiHelper.ExtractObjectName(dn);
@@ -376,7 +376,7 @@ namespace Daldalio.Adaxes.Web.Common
                 return null;
             }
 
-            if (parentPath.PathType == AdsPathType.LDAP)
+            if (parentPath.PathType == AdsPathType.DN)
             {
                 var parentDN = new DN(parentPath.DN);
                 return AdsiHelper.GetObjectFullName(parentDN);
@@ -387,7 +387,7 @@ namespace Daldalio.Adaxes.Web.Common
 
         public AdsPath BuildParentAdsPath()
         {
-            if (this.Path.PathType != AdsPathType.LDAP)
+            if (this.Path.PathType != AdsPathType.DN)
             {
                 return null;
             }

@@ -59,7 +59,7 @@ namespace Daldalio.Adaxes.Web.Common
                     {
                         enrollmentPolicyParameters =
                            (IAdmPasswordSelfServiceEnrollmentParameters2)passwordSelfServiceOps.GetEnrollmentParameters(
-                                                                             ADM_PSSPOLICYTYPE_ENUM.ADM_PSSPOLICYTYPE_USER);
+                                                                             ADM_PSSPOLICYTYPE_ENUM.ADM_PSSPOLICYTYPE_EFFECTIVE);
                     }
                     catch (COMException)
                     {

@@ -59,7 +59,7 @@ namespace Daldalio.Adaxes.Web.Directory
 
 			// calculate object name and container
 			// for convenience
-			if( path.PathType == AdsPathType.LdapDN )
+			if( path.PathType == AdsPathType.DN )
 			{
 				DN dn = new DN( path.DN );
 				this.name = AdsiHelper.ExtractObjectName( dn );

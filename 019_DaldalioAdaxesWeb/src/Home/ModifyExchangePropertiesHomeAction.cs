@@ -121,7 +121,7 @@ namespace Daldalio.Adaxes.Web.Home
 			{
 				case RecipientType.MailboxEnabledUser:
 					filter.Append(
-						FilterBuilder.CreateObjectTypesFilter("user")
+						FilterBuilder.CreateObjectTypeFilter("user")
 					);
 
 					if (!o365TenantWithExchangeExist)
@@ -135,7 +135,7 @@ namespace Daldalio.Adaxes.Web.Home
 
 				case RecipientType.MailEnabledUser:
 					filter.Append(
-						FilterBuilder.CreateObjectTypesFilter("user")
+						FilterBuilder.CreateObjectTypeFilter("user")
 					);
 
 					// Mail-enabled users are told apart from mailbox users only by the missing
@@ -151,21 +151,21 @@ namespace Daldalio.Adaxes.Web.Home
 
 				case RecipientType.MailEnabledContact:
 					filter.Append(
-						FilterBuilder.CreateObjectTypesFilter("contact")
+						FilterBuilder.CreateObjectTypeFilter("contact")
 					);
 
 					break;
 
 				case RecipientType.MailEnabledGroup:
 					filter.Append(
-						FilterBuilder.CreateObjectTypesFilter("group")
+						FilterBuilder.CreateObjectTypeFilter("group")
 					);
 
 					break;
 
 				case RecipientType.MailEnabledUserAndContact:
 					filter.Append(
-						FilterBuilder.CreateObjectTypesFilter("user", "contact")
+						FilterBuilder.CreateObjectTypesFilter(new[] { "user", "contact" })
 					);
 
 					// Contacts never have homeMDB, so this condition excludes only mailbox users.

@@ -73,7 +73,7 @@ namespace Daldalio.Adaxes.Web.Home {
 
 			// Only the first path is checked; AllowMultipleSelection is false for this action.
 			AdsPath targetPath = new AdsPath(targetObjectPaths[0]);
-			IAdmTop targetObject = AdmObjectFactory.GetObject<IAdmTop>(targetPath, context);
+			IAdmTop targetObject = AdmObjectFactory.GetObject<IAdmTop>(targetPath, context, ADS_AUTHENTICATION_ENUM.ADS_SECURE_AUTHENTICATION);
 
 			// The search filter offers users, but a path can still come from elsewhere, so the
 			// class is checked again; inetOrgPerson is accepted as a user class.
@@ -107,7 +107,7 @@ namespace Daldalio.Adaxes.Web.Home {
 		}
 
 		protected override string GetActionSpecificSearchObjectFilter() {
-			return FilterBuilder.CreateObjectTypesFilter("user");
+			return FilterBuilder.CreateObjectTypeFilter("user");
 		}
 
 		public override string SelectTargetObjectControlTitle {

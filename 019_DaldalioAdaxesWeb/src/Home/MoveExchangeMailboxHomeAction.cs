@@ -105,7 +105,7 @@ namespace Daldalio.Adaxes.Web.Home
 			filter.Append("(&");
 
 			filter.Append(
-				FilterBuilder.CreateObjectTypesFilter("user")
+				FilterBuilder.CreateObjectTypeFilter("user")
 			);
 
 			filter.Append(

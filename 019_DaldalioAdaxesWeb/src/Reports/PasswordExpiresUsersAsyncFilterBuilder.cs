@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.Text;
 using Daldalio.Adaxes.Adsi;
+using Daldalio.Adaxes.Adsi.Utils;
 using Daldalio.Adaxes.Adsi.Exceptions;
 using Daldalio.Adaxes.Interop.Adsi;
 using Daldalio.Adaxes.Interop.Adsi.DataTypes;

@@ -3219,5 +3219,29 @@ namespace Daldalio.Adaxes.Web.Resources {
                 return ResourceManager.GetString("YouSureDisableAccount", resourceCulture);
             }
         }
+        
+        internal static string CultureNameIsNotValidTemplate {
+            get {
+                return ResourceManager.GetString("CultureNameIsNotValidTemplate", resourceCulture);
+            }
+        }
+        
+        internal static string ErrorExportProviderNotImplementTemlate {
+            get {
+                return ResourceManager.GetString("ErrorExportProviderNotImplementTemlate", resourceCulture);
+            }
+        }
+        
+        internal static string ErrorExportProviderNotLoadedTemplate {
+            get {
+                return ResourceManager.GetString("ErrorExportProviderNotLoadedTemplate", resourceCulture);
+            }
+        }
+        
+        internal static string ErrorExportProviderTypeNotFoundTemplate {
+            get {
+                return ResourceManager.GetString("ErrorExportProviderTypeNotFoundTemplate", resourceCulture);
+            }
+        }
     }
 }

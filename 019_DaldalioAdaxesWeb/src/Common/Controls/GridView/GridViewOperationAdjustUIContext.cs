@@ -80,7 +80,7 @@ namespace Daldalio.Adaxes.Web.Common.Controls.GridView
                 if (this.allowedExtendedRights == null && allowedOperations != null)
                 {
                     this.allowedExtendedRights = new HashSet<Guid>();
-                    string[] controlIdStrings = allowedOperations.GetGrantedExtendedRights();
+                    string[] controlIdStrings = ((IAdmAggregateAllowedOperationsInfo2)allowedOperations).GetGrantedExtendedRights();
                     Guid controlId;
                     foreach (string controlIdString in controlIdStrings)
                     {
@@ -287,7 +287,7 @@ namespace Daldalio.Adaxes.Web.Common.Controls.GridView
                 Daldalio.Adaxes.Adsi.AdsPath objectPath = new Daldalio.Adaxes.Adsi.AdsPath(dirInfo.BaseObjectPath);
                 // Paths that are not distinguished names cannot be mapped to a domain and are
                 // treated as supported.
-                if (objectPath.PathType != Daldalio.Adaxes.Adsi.AdsPathType.AdsPathTypeDistinguishedName)
+                if (objectPath.PathType != Daldalio.Adaxes.Adsi.AdsPathType.DN)
                 {
                     return true;
                 }
@@ -304,7 +304,7 @@ namespace Daldalio.Adaxes.Web.Common.Controls.GridView
                     var domain = manageDomainCache.GetDomain(domainName);
                     return domain.IsExchangeSupported;
                 }
-                catch (Daldalio.Adaxes.Adsi.InvalidDomainException)
+                catch (Daldalio.Adaxes.Adsi.Exceptions.InvalidDomainException)
                 {
                     return false;
                 }
