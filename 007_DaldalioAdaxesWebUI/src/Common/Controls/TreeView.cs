@@ -8,6 +8,8 @@ using Daldalio.Adaxes.Web.Common;
 using Daldalio.Adaxes.Web.Common.Controls;
 using Daldalio.Adaxes.Web.Utils;
 using ComponentArt.Web.UI;
+using TreeViewNode = ComponentArt.Web.UI.TreeViewNode;
+using TreeViewNodeCollection = ComponentArt.Web.UI.TreeViewNodeCollection;
 using Daldalio.Adaxes.Web.Script;
 using Resources;
 
