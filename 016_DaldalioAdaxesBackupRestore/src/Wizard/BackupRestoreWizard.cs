@@ -28,7 +28,6 @@ namespace Daldalio.Adaxes.BackupRestore.Wizard
 			this.Mode = WizardMode.Add;
 			this.BackupFileName = BackupFileNameHelper.GetRecentBackupFileName(string.Empty);
 			this.RestoreFileName = BackupFileNameHelper.RecentRestoreFileName;
-			this.UpdateCaption(false);
 		}
 
 		/// <summary>
@@ -85,6 +84,8 @@ namespace Daldalio.Adaxes.BackupRestore.Wizard
 
 			this.AddWizardPage(new FileNamePage(this));
 			this.AddWizardPage(new CompletionPage(this));
+			// The caption names the current page, so it is set once the pages exist.
+			this.UpdateCaption(false);
 			base.OnLoad(e);
 		}
 
