@@ -2,6 +2,8 @@ using System;
 using Daldalio.Adaxes.Interop.Adsi.Exchange;
 using Daldalio.Adaxes.Utils;
 using Daldalio.Adaxes.Web.Common.Utils;
+using Daldalio.Adaxes.Web.Core.Utils;
+using ILogger = Daldalio.Adaxes.Web.Core.Utils.Logging.ILogger;
 
 namespace Daldalio.Adaxes.Web.Common.Directory.Exchange
 {

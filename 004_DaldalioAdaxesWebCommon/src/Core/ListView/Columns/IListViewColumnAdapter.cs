@@ -5,6 +5,8 @@ using Daldalio.Adaxes.Interop.Adsi.PersistentObjects;
 using Daldalio.Adaxes.Web.Common.Core.ListItems;
 using Daldalio.Adaxes.Web.Common.Core.ListView.DataSource;
 using Daldalio.Adaxes.Web.Common.Directory;
+using Daldalio.Adaxes.Web.Core.ListView;
+using Daldalio.Adaxes.Web.Core.ListView.DataSource;
 
 namespace Daldalio.Adaxes.Web.Common.Core.ListView.Columns
 {
