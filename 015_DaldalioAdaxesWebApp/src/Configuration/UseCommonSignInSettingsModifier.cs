@@ -131,7 +131,7 @@ public class UseCommonSignInSettingsModifier : WebUIConfigurationModifier
     private ICommonSignInConfigurationDirectoryObject GetCommonSignInConfig()
     {
         IWebInterfaceConfigurationDirectoryContainer configurationContainer = 
-            objectProvider.GetWellKnownObject<IWebInterfaceConfigurationDirectoryContainer> (WellKnownDirectoryObject.AdaxesWebInterfaceConfigurationContainer);
+            objectProvider.GetWellKnownObject<IWebInterfaceConfigurationDirectoryContainer> (WellKnownDirectoryObject.WebUIConfigurationContainer);
 
         return configurationContainer.GetCommonSignInConfiguration();
     }

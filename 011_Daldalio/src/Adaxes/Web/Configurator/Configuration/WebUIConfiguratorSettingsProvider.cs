@@ -28,7 +28,7 @@ public class WebUIConfiguratorSettingsProvider : IWebUIConfiguratorSettingsProvi
 	{
 		lock (this)
 		{
-			var container = admObjectProvider.GetWellKnownObject<IWebInterfaceConfigurationDirectoryContainer>(Models.WellKnownDirectoryObject.WebInterfaceConfigurationContainer);
+			var container = admObjectProvider.GetWellKnownObject<IWebInterfaceConfigurationDirectoryContainer>(Models.WellKnownDirectoryObject.WebUIConfigurationContainer);
 			try
 			{
 				var currentUsnNumber = container.GetUsnNumber();

@@ -91,6 +91,6 @@ public class HasActionInConfigRequestHandler : IRequestHandler<HasActionInConfig
 
     private Task<IWebInterfaceConfigurationDirectoryContainer> GetConfigurationContainer()
     {
-        return this.admObjectProvider.GetWellKnownObjectAsync<IWebInterfaceConfigurationDirectoryContainer>(WellKnownDirectoryObject.AdaxesRootWebInterfaceConfigurationContainer);
+        return this.admObjectProvider.GetWellKnownObjectAsync<IWebInterfaceConfigurationDirectoryContainer>(WellKnownDirectoryObject.WebUIConfigurationContainer);
     }
 }
