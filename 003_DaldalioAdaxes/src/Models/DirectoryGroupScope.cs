@@ -8,5 +8,7 @@ namespace Daldalio.Adaxes.Models
 		Local = 0,
 		Global,
 		Universal,
+		// A group outside Active Directory (an Azure AD group) has no scope.
+		Unknown,
 	}
 }

@@ -22,6 +22,7 @@ using Daldalio.Adaxes.Web.Core.Utils.DI;
 using Daldalio.Adaxes.Models.Directory;
 using Daldalio.Adaxes.Remoting;
 using Daldalio.Adaxes.Web.Infrastructure.Resources;
+using Strings = Daldalio.Adaxes.Web.Infrastructure.Resources.Strings;
 using System.Threading.Tasks;
 using Daldalio.Adaxes.Interop.Adsi;
 using Daldalio.Adaxes.Interop.Adsi.Utils.ObjectRequirements;

@@ -9,6 +9,7 @@ using Daldalio.Adaxes.Web.Core.OperationExecution;
 using Daldalio.Adaxes.Web.Core.Resources;
 using Daldalio.Adaxes.Web.Core.Utils;
 using Daldalio.Adaxes.Web.Infrastructure.Resources;
+using Strings = Daldalio.Adaxes.Web.Infrastructure.Resources.Strings;
 using System;
 using System.Globalization;
 using System.Threading.Tasks;

@@ -177,7 +177,7 @@ namespace Daldalio.Adaxes.Web.Infrastructure.Common
 			ExceptionHelper.ThrowIfNullOrEmpty(objectClassName, nameof(objectClassName));
 			if (objectTypesMap.TryGetValue(objectClassName, out var result))
 				return result;
-			return DirectoryObjectTypeCode.DirectoryObject;
+			return DirectoryObjectTypeCode.General;
 		}
 
 		private DirectoryObjectDto CreateObject(
@@ -240,7 +240,7 @@ namespace Daldalio.Adaxes.Web.Infrastructure.Common
 					lastKnownRDN = context.FormatUtils.ToDisplayString(new DN(objectDNStr), false);
 			}
 
-			DirectoryType directoryType = DirectoryType.Unknown;
+			DirectoryType directoryType = DirectoryType.None;
 			object typeVal = propertiesSource.GetPropertyValue<object>("adm-DirectoryType");
 			// The raw value is cast straight to DirectoryType. A stored value of some other type
 			// would throw here.
@@ -458,7 +458,7 @@ namespace Daldalio.Adaxes.Web.Infrastructure.Common
 					objectGuid.Value,
 					objectDNStr,
 					propertiesSource.ObjectType,
-					DirectoryObjectTypeCode.DirectoryObject);
+					DirectoryObjectTypeCode.General);
 				directoryObjectDto.DisplayName = GetDisplayName(objectDNStr, displayName);
 				directoryObjectDto.DirectoryType = directoryType;
 			}
@@ -615,7 +615,7 @@ namespace Daldalio.Adaxes.Web.Infrastructure.Common
 			DirectoryType directoryType,
 			DirectoryObjectPropertiesSource properties)
 		{
-			DirectoryComputerType computerType = DirectoryComputerType.Workstation;
+			DirectoryComputerType computerType = DirectoryComputerType.WorkstationOrServer;
 			// Bit 0x2000 marks a server trust account. A computer with that bit set, or one
 			// flagged as a read-only domain controller, is reported as a domain controller.
 			int rawUpn = properties.GetPropertyValue<int>("userAccountControl");
@@ -669,7 +669,7 @@ namespace Daldalio.Adaxes.Web.Infrastructure.Common
 
 				// Mode, NetBIOS name and forest mode are copied only for internal directories. For
 				// other directory types they stay unset.
-				if (directoryType == DirectoryType.Internal)
+				if (directoryType == DirectoryType.OnPremise)
 				{
 					result.Mode = managedDomain.Mode;
 					result.NetbiosName = managedDomain.NetbiosName;
@@ -768,7 +768,7 @@ namespace Daldalio.Adaxes.Web.Infrastructure.Common
 			string displayName,
 			DirectoryType directoryType)
 		{
-			if (directoryType != DirectoryType.Unknown)
+			if (directoryType != DirectoryType.None)
 				return null;
 
 			var dnObj = new DN(dn);
@@ -781,7 +781,7 @@ namespace Daldalio.Adaxes.Web.Infrastructure.Common
 				var dname = new DN(new AdsPath(context.Service.GetWellKnowObjectPath(aliasName)).DN);
 				if (dnObj.Equals(dname))
 				{
-					var result =  new DirectoryObjectDto(guid, dn, objectType, DirectoryObjectTypeCode.DirectoryObject)
+					var result =  new DirectoryObjectDto(guid, dn, objectType, DirectoryObjectTypeCode.General)
 					{
 						DisplayName = displayName ?? ConfigContainerInfo.GetDisplayName(aliasName, context.ResourceProvider)
 					};
@@ -898,7 +898,7 @@ namespace Daldalio.Adaxes.Web.Infrastructure.Common
 									{
 										new GuidDirectoryObjectKey(parentGuid.Value)
 									},
-									Type = RelatedObjectType.ParentFolder
+									Type = RelatedObjectType.Parent
 								}
 							};
 						}
@@ -916,7 +916,7 @@ namespace Daldalio.Adaxes.Web.Infrastructure.Common
 									{
 										new GuidDirectoryObjectKey(targetGuid.Value)
 									},
-									Type = RelatedObjectType.ApproveObject
+									Type = RelatedObjectType.TargetObject
 								}
 							};
 						}
@@ -977,7 +977,7 @@ namespace Daldalio.Adaxes.Web.Infrastructure.Common
 				if (data.Value[i].Type == DirectoryValueType.BinaryBlob)
 				{
 					var binaryBlobDto = (BinaryBlobDto)data.Value[i].Value;
-					string provider = BinaryDataSourceApprovalValue.CreateProviderId(requestId, data.Property, i);
+					BinaryDataProviderId provider = BinaryDataSourceApprovalValue.CreateProviderId(requestId, data.Property, i);
 					data.Value[i].Value = (object)context.BinaryUtils.CreateBlobPreview(binaryBlobDto, provider);
 				}
 			}
@@ -1343,26 +1343,26 @@ namespace Daldalio.Adaxes.Web.Infrastructure.Common
 			// pwdLastSet examined.
 			if ((uac & ADS_USER_FLAG_ENUM.ADS_UF_DONT_EXPIRE_PASSWD) == ADS_USER_FLAG_ENUM.ADS_UF_DONT_EXPIRE_PASSWD)
 			{
-				passwordExpirationStatus = DirectoryPasswordExpirationStatus.DoNotExpire;
+				passwordExpirationStatus = DirectoryPasswordExpirationStatus.NeverExpires;
 				passwordExpirationDate = default;
 			}
 			else if ((uac & ADS_USER_FLAG_ENUM.ADS_UF_SMARTCARD_REQUIRED) == ADS_USER_FLAG_ENUM.ADS_UF_SMARTCARD_REQUIRED)
 			{
-				passwordExpirationStatus = DirectoryPasswordExpirationStatus.SmartCardRequired;
+				passwordExpirationStatus = DirectoryPasswordExpirationStatus.NoExpirySmartCardRequired;
 				passwordExpirationDate = default;
 			}
 			else if ((uac & ADS_USER_FLAG_ENUM.ADS_UF_INTERDOMAIN_TRUST_ACCOUNT) == ADS_USER_FLAG_ENUM.ADS_UF_INTERDOMAIN_TRUST_ACCOUNT)
 			{
-				passwordExpirationStatus = DirectoryPasswordExpirationStatus.NotApplicable;
+				passwordExpirationStatus = DirectoryPasswordExpirationStatus.NoExpiryInterdomainTrustAccount;
 				passwordExpirationDate = default;
 			}
 			else
 			{
-				// A pwdLastSet whose kind is NotSpecified means the user must change the password
+				// A pwdLastSet whose kind is Unspecified means the user must change the password
 				// at next sign-in.
-				if (pwdLastSet != null && pwdLastSet.Value.Kind == TimestampKind.NotSpecified)
+				if (pwdLastSet != null && pwdLastSet.Value.Kind == TimestampKind.Unspecified)
 				{
-					passwordExpirationStatus = DirectoryPasswordExpirationStatus.PasswordChangeRequired;
+					passwordExpirationStatus = DirectoryPasswordExpirationStatus.NoExpiryMustBeChanged;
 					passwordExpirationDate = default;
 				}
 				else
@@ -1370,13 +1370,13 @@ namespace Daldalio.Adaxes.Web.Infrastructure.Common
 					passwordExpirationDate = GetPasswordExpirationDate(properties);
 					if (passwordExpirationDate != null)
 					{
-						passwordExpirationStatus = DirectoryPasswordExpirationStatus.Constant;
+						passwordExpirationStatus = DirectoryPasswordExpirationStatus.Expires;
 					}
 					else
 					{
 						// When no expiration date can be found, the password is reported as not
 						// expiring.
-						passwordExpirationStatus = DirectoryPasswordExpirationStatus.DoNotExpire;
+						passwordExpirationStatus = DirectoryPasswordExpirationStatus.NeverExpires;
 					}
 				}
 			}
@@ -1410,11 +1410,11 @@ namespace Daldalio.Adaxes.Web.Infrastructure.Common
 					ManagedDomainInfo managedDomain = managedDomains.FirstOrDefault(
 						x =>
 							StringComparer.OrdinalIgnoreCase.Equals(objectDomain, x.Name) &&
-							x.Status == Models.ServiceConfiguration.ManagedDomains.ManagedDomainStatus.Ok);
+							x.Status == Models.ServiceConfiguration.ManagedDomains.ManagedDomainStatus.Running);
 					if (managedDomain == null)
 						return default;
 
-					if (managedDomain.Mode >= Models.Directory.DomainFunctionalLevel.WsrvWin2016DC)
+					if (managedDomain.Mode >= Models.Directory.DomainFunctionalLevel.Level2016)
 						return default;
 
 					var defaultMaxPwdAgeValueRaw = context.ObjectProvider.GetObject(
@@ -1452,8 +1452,8 @@ namespace Daldalio.Adaxes.Web.Infrastructure.Common
 			{
 				return null;
 			}
-			// Only constant timestamps become dates. Never and not-specified values become null.
-			if (timestamp.Value.Kind != TimestampKind.Constant)
+			// Only specific timestamps become dates. Never and unspecified values become null.
+			if (timestamp.Value.Kind != TimestampKind.Specific)
 			{
 				return null;
 			}
@@ -1505,7 +1505,7 @@ namespace Daldalio.Adaxes.Web.Infrastructure.Common
 				}
 				if (value is TimestampDto tsRaw)
 				{
-					if (tsRaw.Kind == TimestampKind.Constant)
+					if (tsRaw.Kind == TimestampKind.Specific)
 					{
 						return tsRaw.SpecificValue;
 					}
