@@ -37,7 +37,7 @@ namespace Daldalio.Adaxes.Web.Core.AdaxesConfiguration.Reports.Documents
 		/// <summary>
 		/// Get value indicating the desired document type.
 		/// </summary>
-		public override ADM_REPORTDOCUMENTTYPE_ENUM DocumentType => ADM_REPORTDOCUMENTTYPE_ENUM.ADM_REPORTTYPE_CSV;
+		public override ADM_REPORTDOCUMENTTYPE_ENUM DocumentType => ADM_REPORTDOCUMENTTYPE_ENUM.ADM_REPORTDOCUMENTTYPE_CSV;
 
 		/// <summary>
 		/// Gets the column separator that is used in the document (e.g., ",").

@@ -34,6 +34,6 @@ namespace Daldalio.Adaxes.Web.Core.AdaxesConfiguration.Reports.Documents
 		/// <summary>
 		/// Get value indicating the desired document type.
 		/// </summary>
-		public override ADM_REPORTDOCUMENTTYPE_ENUM DocumentType => ADM_REPORTDOCUMENTTYPE_ENUM.ADM_REPORTTYPE_HTML;
+		public override ADM_REPORTDOCUMENTTYPE_ENUM DocumentType => ADM_REPORTDOCUMENTTYPE_ENUM.ADM_REPORTDOCUMENTTYPE_HTML;
 	}
 }

@@ -57,16 +57,16 @@ namespace Daldalio.Adaxes.Web.Core.AdaxesConfiguration.Reports.Documents
             var reportDocumentType = typeToken.ToObject<ADM_REPORTDOCUMENTTYPE_ENUM>();
             switch (reportDocumentType)
             {
-                case ADM_REPORTDOCUMENTTYPE_ENUM.ADM_REPORTDOCUMENT_CSV:
+                case ADM_REPORTDOCUMENTTYPE_ENUM.ADM_REPORTDOCUMENTTYPE_CSV:
                     // Passing the serializer keeps the caller's settings for the concrete type.
                     return jObject.ToObject(typeof(CsvReportDocumentOptions), serializer);
-                case ADM_REPORTDOCUMENTTYPE_ENUM.ADM_REPORTDOCUMENT_PDF:
+                case ADM_REPORTDOCUMENTTYPE_ENUM.ADM_REPORTDOCUMENTTYPE_PDF:
                     return jObject.ToObject(typeof(PdfReportDocumentOptions), serializer);
-                case ADM_REPORTDOCUMENTTYPE_ENUM.ADM_REPORTDOCUMENT_HTML:
+                case ADM_REPORTDOCUMENTTYPE_ENUM.ADM_REPORTDOCUMENTTYPE_HTML:
                     return jObject.ToObject(typeof(HtmlReportDocumentOptions), serializer);
-                case ADM_REPORTDOCUMENTTYPE_ENUM.ADM_REPORTDOCUMENT_RTF:
+                case ADM_REPORTDOCUMENTTYPE_ENUM.ADM_REPORTDOCUMENTTYPE_RTF:
                     return jObject.ToObject(typeof(RtfReportDocumentOptions), serializer);
-                case ADM_REPORTDOCUMENTTYPE_ENUM.ADM_REPORTDOCUMENT_XLSX:
+                case ADM_REPORTDOCUMENTTYPE_ENUM.ADM_REPORTDOCUMENTTYPE_XLSX:
                     return jObject.ToObject(typeof(XlsxReportDocumentOptions), serializer);
                 default:
                     IJsonLineInfo lineInfo = jObject;

@@ -47,7 +47,7 @@ namespace Daldalio.Adaxes.Web.Core.AdaxesConfiguration.Reports.Documents
 		/// <summary>
 		/// Get value indicating the desired document type.
 		/// </summary>
-		public override ADM_REPORTDOCUMENTTYPE_ENUM DocumentType => ADM_REPORTDOCUMENTTYPE_ENUM.ADM_REPORTTYPE_RTF;
+		public override ADM_REPORTDOCUMENTTYPE_ENUM DocumentType => ADM_REPORTDOCUMENTTYPE_ENUM.ADM_REPORTDOCUMENTTYPE_RTF;
 
 		/// <summary>
 		/// Gets a value that indicates the document orientation.

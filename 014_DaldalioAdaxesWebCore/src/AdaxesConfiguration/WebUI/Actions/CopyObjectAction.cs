@@ -45,7 +45,7 @@ using Parts;
 
 	public override ADM_WEBUI_ACTION_TYPE_ENUM ActionType
 	{
-		get { return ADM_WEBUI_ACTION_TYPE_ENUM.ADM_WEBUI_ACTION_TYPE_COPY_ADSI_OBJECT; }
+		get { return ADM_WEBUI_ACTION_TYPE_ENUM.ADM_WEBUI_ACTION_TYPE_COPY_OBJECT; }
 	}
 
 	public string ObjectType

@@ -44,7 +44,7 @@ namespace Daldalio.Adaxes.Web.Core.AdaxesConfiguration.WebUI.Actions
         /// </summary>
         public override ADM_WEBUI_ACTION_TYPE_ENUM ActionType
         {
-            get { return ADM_WEBUI_ACTION_TYPE_ENUM.ADM_WEBUI_ACTION_CREATE_OBJECT; }
+            get { return ADM_WEBUI_ACTION_TYPE_ENUM.ADM_WEBUI_ACTION_TYPE_CREATE_OBJECT; }
         }
 
         public string ObjectType

@@ -44,7 +44,7 @@ namespace Daldalio.Adaxes.Web.Core.AdaxesConfiguration.WebUI.Actions
 
         public override ADM_WEBUI_ACTION_TYPE_ENUM ActionType
         {
-            get { return ADM_WEBUI_ACTION_TYPE_ENUM.ADM_WEBUI_ACTION_CUSTOM_COMMAND; }
+            get { return ADM_WEBUI_ACTION_TYPE_ENUM.ADM_WEBUI_ACTION_TYPE_CUSTOM_COMMAND; }
         }
 
         public Guid CustomCommandId

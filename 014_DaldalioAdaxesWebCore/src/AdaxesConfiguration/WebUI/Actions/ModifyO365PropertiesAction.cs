@@ -39,7 +39,7 @@ namespace Daldalio.Adaxes.Web.Core.AdaxesConfiguration.WebUI.Actions
 
         public override ADM_WEBUI_ACTION_TYPE_ENUM ActionType
         {
-            get { return ADM_WEBUI_ACTION_TYPE_ENUM.ADM_WEBUI_ACTION_MODIFY_O365_PROPERTIES; }
+            get { return ADM_WEBUI_ACTION_TYPE_ENUM.ADM_WEBUI_ACTION_TYPE_MODIFY_O365_PROPERTIES; }
         }
 
         public O365PropertiesSettingsCustomization ParametersCustomization

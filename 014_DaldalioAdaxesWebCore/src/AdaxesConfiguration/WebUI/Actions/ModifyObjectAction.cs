@@ -41,7 +41,7 @@ namespace Daldalio.Adaxes.Web.Core.AdaxesConfiguration.WebUI.Actions
 
         public override ADM_WEBUI_ACTION_TYPE_ENUM ActionType
         {
-            get { return ADM_WEBUI_ACTION_TYPE_ENUM.ADM_WEBUI_ACTION_MODIFY_OBJECT; }
+            get { return ADM_WEBUI_ACTION_TYPE_ENUM.ADM_WEBUI_ACTION_TYPE_MODIFY_OBJECT; }
         }
 
         public string ObjectType

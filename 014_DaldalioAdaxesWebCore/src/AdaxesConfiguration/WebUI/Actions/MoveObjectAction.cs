@@ -28,7 +28,7 @@ namespace Daldalio.Adaxes.Web.Core.AdaxesConfiguration.WebUI.Actions
 
         public override ADM_WEBUI_ACTION_TYPE_ENUM ActionType
         {
-            get { return ADM_WEBUI_ACTION_TYPE_ENUM.ADM_WEBUI_ACTION_MOVE_OBJECT; }
+            get { return ADM_WEBUI_ACTION_TYPE_ENUM.ADM_WEBUI_ACTION_TYPE_MOVE_OBJECT; }
         }
     }
 }

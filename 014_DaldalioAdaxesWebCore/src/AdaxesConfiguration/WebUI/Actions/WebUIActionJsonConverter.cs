@@ -24,27 +24,27 @@ namespace Daldalio.Adaxes.Web.Core.AdaxesConfiguration.WebUI.Actions
         {
             switch (typeId)
             {
-                case ADM_WEBUI_ACTION_TYPE_ENUM.ADM_WEBUI_ACTION_UNKNOWN:
+                case ADM_WEBUI_ACTION_TYPE_ENUM.ADM_WEBUI_ACTION_TYPE_UNKNOWN:
                     return typeof(UnknownAction);
-                case ADM_WEBUI_ACTION_TYPE_ENUM.ADM_WEBUI_ACTION_CREATE:
+                case ADM_WEBUI_ACTION_TYPE_ENUM.ADM_WEBUI_ACTION_TYPE_CREATE_OBJECT:
                     return typeof(CreateObjectAction);
-                case ADM_WEBUI_ACTION_TYPE_ENUM.ADM_WEBUI_ACTION_MODIFY:
+                case ADM_WEBUI_ACTION_TYPE_ENUM.ADM_WEBUI_ACTION_TYPE_MODIFY_OBJECT:
                     return typeof(ModifyObjectAction);
-                case ADM_WEBUI_ACTION_TYPE_ENUM.ADM_WEBUI_ACTION_COPY:
+                case ADM_WEBUI_ACTION_TYPE_ENUM.ADM_WEBUI_ACTION_TYPE_COPY_OBJECT:
                     return typeof(CopyObjectAction);
-                case ADM_WEBUI_ACTION_TYPE_ENUM.ADM_WEBUI_ACTION_VIEW:
+                case ADM_WEBUI_ACTION_TYPE_ENUM.ADM_WEBUI_ACTION_TYPE_VIEW_OBJECT:
                     return typeof(ViewObjectAction);
-                case ADM_WEBUI_ACTION_TYPE_ENUM.ADM_WEBUI_ACTION_RESET_PASSWORD:
+                case ADM_WEBUI_ACTION_TYPE_ENUM.ADM_WEBUI_ACTION_TYPE_RESET_PASSWORD:
                     return typeof(ResetPasswordAction);
-                case ADM_WEBUI_ACTION_TYPE_ENUM.ADM_WEBUI_ACTION_CHANGE_PASSWORD:
+                case ADM_WEBUI_ACTION_TYPE_ENUM.ADM_WEBUI_ACTION_TYPE_CHANGE_PASSWORD:
                     return typeof(ChangePasswordAction);
-                case ADM_WEBUI_ACTION_TYPE_ENUM.ADM_WEBUI_ACTION_ENABLE:
+                case ADM_WEBUI_ACTION_TYPE_ENUM.ADM_WEBUI_ACTION_TYPE_ENABLE_ACCOUNT:
                     return typeof(EnableAccountAction);
-                case ADM_WEBUI_ACTION_TYPE_ENUM.ADM_WEBUI_ACTION_DISABLE:
+                case ADM_WEBUI_ACTION_TYPE_ENUM.ADM_WEBUI_ACTION_TYPE_DISABLE_ACCOUNT:
                     return typeof(DisableAccountAction);
-                case ADM_WEBUI_ACTION_TYPE_ENUM.ADM_WEBUI_ACTION_UNLOCK:
+                case ADM_WEBUI_ACTION_TYPE_ENUM.ADM_WEBUI_ACTION_TYPE_UNLOCK_ACCOUNT:
                     return typeof(UnlockAccountAction);
-                case ADM_WEBUI_ACTION_TYPE_ENUM.ADM_WEBUI_ACTION_MOVE:
+                case ADM_WEBUI_ACTION_TYPE_ENUM.ADM_WEBUI_ACTION_TYPE_MOVE_OBJECT:
                     return typeof(MoveObjectAction);
                 case ADM_WEBUI_ACTION_TYPE_ENUM.ADM_WEBUI_ACTION_ADD_MEMBER_OF:
                     return typeof(AddGroupMemberAction);
@@ -52,27 +52,27 @@ namespace Daldalio.Adaxes.Web.Core.AdaxesConfiguration.WebUI.Actions
                     return typeof(RemoveGroupMemberAction);
                 case ADM_WEBUI_ACTION_TYPE_ENUM.ADM_WEBUI_ACTION_MODIFY_MEMBER_OF:
                     return typeof(ManageGroupMembersAction);
-                case ADM_WEBUI_ACTION_TYPE_ENUM.ADM_WEBUI_ACTION_DELETE:
+                case ADM_WEBUI_ACTION_TYPE_ENUM.ADM_WEBUI_ACTION_TYPE_DELETE_OBJECT:
                     return typeof(DeleteObjectAction);
-                case ADM_WEBUI_ACTION_TYPE_ENUM.ADM_WEBUI_ACTION_CREATE_EXCHANGE_MAILBOX:
+                case ADM_WEBUI_ACTION_TYPE_ENUM.ADM_WEBUI_ACTION_TYPE_CREATE_EXCHANGE_MAILBOX:
                     return typeof(CreateExchangeMailboxAction);
-                case ADM_WEBUI_ACTION_TYPE_ENUM.ADM_WEBUI_ACTION_MODIFY_EXCHANGE_PROPERTIES:
+                case ADM_WEBUI_ACTION_TYPE_ENUM.ADM_WEBUI_ACTION_TYPE_MODIFY_EXCHANGE_PROPERTIES:
                     return typeof(ModifyExchangePropertiesAction);
-                case ADM_WEBUI_ACTION_TYPE_ENUM.ADM_WEBUI_ACTION_MOVE_EXCHANGE_MAILBOX:
+                case ADM_WEBUI_ACTION_TYPE_ENUM.ADM_WEBUI_ACTION_TYPE_MOVE_EXCHANGE_MAILBOX:
                     return typeof(MoveExchangeMailboxAction);
-                case ADM_WEBUI_ACTION_TYPE_ENUM.ADM_WEBUI_ACTION_MODIFY_O365_PROPERTIES:
+                case ADM_WEBUI_ACTION_TYPE_ENUM.ADM_WEBUI_ACTION_TYPE_MODIFY_O365_PROPERTIES:
                     return typeof(ModifyO365PropertiesAction);
-                case ADM_WEBUI_ACTION_TYPE_ENUM.ADM_WEBUI_ACTION_SEND_SMS:
+                case ADM_WEBUI_ACTION_TYPE_ENUM.ADM_WEBUI_ACTION_TYPE_SEND_SMS:
                     return typeof(SendSmsAction);
-                case ADM_WEBUI_ACTION_TYPE_ENUM.ADM_WEBUI_ACTION_CUSTOM_COMMAND:
+                case ADM_WEBUI_ACTION_TYPE_ENUM.ADM_WEBUI_ACTION_TYPE_CUSTOM_COMMAND:
                     return typeof(CustomCommandAction);
-                case ADM_WEBUI_ACTION_TYPE_ENUM.ADM_WEBUI_ACTION_EXTERNAL_LINK:
+                case ADM_WEBUI_ACTION_TYPE_ENUM.ADM_WEBUI_ACTION_TYPE_EXTERNAL_LINK:
                     return typeof(ExternalLinkAction);
-                case ADM_WEBUI_ACTION_TYPE_ENUM.ADM_WEBUI_ACTION_RESTORE:
+                case ADM_WEBUI_ACTION_TYPE_ENUM.ADM_WEBUI_ACTION_TYPE_RESTORE_OBJECT:
                     return typeof(RestoreObjectAction);
-                case ADM_WEBUI_ACTION_TYPE_ENUM.ADM_WEBUI_ACTION_CONVERT_MAILBOX:
+                case ADM_WEBUI_ACTION_TYPE_ENUM.ADM_WEBUI_ACTION_TYPE_CONVERT_MAILBOX:
                     return typeof(ConvertMailboxAction);
-                case ADM_WEBUI_ACTION_TYPE_ENUM.ADM_WEBUI_ACTION_RESET_MULTIFACTOR_AUTHENTICATION:
+                case ADM_WEBUI_ACTION_TYPE_ENUM.ADM_WEBUI_ACTION_TYPE_RESET_MULTIFACTOR_AUTHENTICATION:
                     return typeof(ResetMultifactorAuthenticationAction);
             }
 

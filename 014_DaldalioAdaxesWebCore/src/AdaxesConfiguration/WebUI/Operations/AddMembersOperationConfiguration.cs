@@ -31,7 +31,7 @@ namespace Daldalio.Adaxes.Web.Core.AdaxesConfiguration.WebUI.Operations
 
 		public override ADM_WEBUI_OPERATION_TYPE_ENUM OperationType
 		{
-			get { return ADM_WEBUI_OPERATION_TYPE_ENUM.ADM_WEBUI_OPERATION_ADD_MEMBERS; }
+			get { return ADM_WEBUI_OPERATION_TYPE_ENUM.ADM_WEBUI_OPERATION_TYPE_ADD_MEMBERS; }
 		}
 
 		public override OperationConfiguration ReplaceCustomizations(

@@ -24,7 +24,7 @@ namespace Daldalio.Adaxes.Web.Core.AdaxesConfiguration.WebUI.Operations
 
 		public override ADM_WEBUI_OPERATION_TYPE_ENUM OperationType
 		{
-			get { return ADM_WEBUI_OPERATION_TYPE_ENUM.ADM_WEBUI_OPERATION_COPY_OBJECT; }
+			get { return ADM_WEBUI_OPERATION_TYPE_ENUM.ADM_WEBUI_OPERATION_TYPE_COPY; }
 		}
 
 		public override OperationConfiguration ReplaceCustomizations(

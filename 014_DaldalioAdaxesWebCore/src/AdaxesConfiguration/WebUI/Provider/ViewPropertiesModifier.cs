@@ -73,22 +73,22 @@ namespace Daldalio.Adaxes.Web.Core.AdaxesConfiguration.WebUI.Provider
 			// Other action types keep viewCustomization as null and are skipped below.
 			switch (action.ActionType)
 			{
-				case ADM_WEBUI_ACTION_TYPE_ENUM.ADM_WEBUI_ACTION_CREATE_OBJECT:
+				case ADM_WEBUI_ACTION_TYPE_ENUM.ADM_WEBUI_ACTION_TYPE_CREATE_OBJECT:
 					var createAction = (CreateObjectAction)action;
 					viewCustomization = createAction.FormCustomization;
 					objectType = createAction.ObjectType;
 					break;
-				case ADM_WEBUI_ACTION_TYPE_ENUM.ADM_WEBUI_ACTION_MODIFY_OBJECT:
+				case ADM_WEBUI_ACTION_TYPE_ENUM.ADM_WEBUI_ACTION_TYPE_MODIFY_OBJECT:
 					var modifyAction = (ModifyObjectAction)action;
 					viewCustomization = modifyAction.FormCustomization;
 					objectType = modifyAction.ObjectType;
 					break;
-				case ADM_WEBUI_ACTION_TYPE_ENUM.ADM_WEBUI_ACTION_COPY_OBJECT:
+				case ADM_WEBUI_ACTION_TYPE_ENUM.ADM_WEBUI_ACTION_TYPE_COPY_OBJECT:
 					var copyAction = (CopyObjectAction)action;
 					viewCustomization = copyAction.FormCustomization;
 					objectType = copyAction.ObjectType;
 					break;
-				case ADM_WEBUI_ACTION_TYPE_ENUM.ADM_WEBUI_ACTION_VIEW_OBJECT:
+				case ADM_WEBUI_ACTION_TYPE_ENUM.ADM_WEBUI_ACTION_TYPE_VIEW_OBJECT:
 					var viewAction = (ViewObjectAction)action;
 					viewCustomization = viewAction.ViewCustomization;
 					objectType = viewAction.ObjectType;

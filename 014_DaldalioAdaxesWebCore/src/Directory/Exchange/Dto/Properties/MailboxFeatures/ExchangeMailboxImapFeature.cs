@@ -9,7 +9,7 @@ namespace Daldalio.Adaxes.Web.Core.Directory.Exchange.Dto.Properties.MailboxFeat
 	{
 		public override ADM_EXCHANGE_MAILBOXFEATURETYPE_ENUM FeatureType
 		{
-			get { return ADM_EXCHANGE_MAILBOXFEATURETYPE_ENUM.adm_ExchangeMailboxIMAPFeature; }
+			get { return ADM_EXCHANGE_MAILBOXFEATURETYPE_ENUM.ADM_EXCHANGE_MAILBOXFEATURETYPE_IMAP; }
 		}
 	}
 }

@@ -13,7 +13,7 @@ namespace Daldalio.Adaxes.Web.Core.Directory.Exchange.Dto.Properties.MailboxFeat
 		/// </summary>
 		public override ADM_EXCHANGE_MAILBOXFEATURETYPE_ENUM FeatureType
 		{
-			get { return ADM_EXCHANGE_MAILBOXFEATURETYPE_ENUM.adm_ExchangeMailboxPOP3Feature; }
+			get { return ADM_EXCHANGE_MAILBOXFEATURETYPE_ENUM.ADM_EXCHANGE_MAILBOXFEATURETYPE_POP3; }
 		}
 	}
 }

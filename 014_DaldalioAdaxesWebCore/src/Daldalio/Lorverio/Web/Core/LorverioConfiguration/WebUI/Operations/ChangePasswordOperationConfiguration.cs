@@ -30,7 +30,7 @@ namespace Daldalio.Adaxes.Web.Core.AdaxesConfiguration.WebUI.Operations
       this.parameters = parameters;
     }
 
-    public override ADM_WEBUI_OPERATION_TYPE_ENUM OperationType => ADM_WEBUI_OPERATION_TYPE_ENUM.WEBUI_OPERATION_TYPE_CHANGEPASSWORD;
+    public override ADM_WEBUI_OPERATION_TYPE_ENUM OperationType => ADM_WEBUI_OPERATION_TYPE_ENUM.ADM_WEBUI_OPERATION_TYPE_CHANGE_PASSWORD;
 
     public override OperationConfiguration ReplaceCustomizations(
       OperationObjectTypeCustomization[] objectTypeVisibilityCustomizations, 

@@ -25,7 +25,7 @@ namespace Daldalio.Adaxes.Web.Core.AdaxesConfiguration.WebUI.Operations
       this.createMailboxSettings = createMailboxSettings;
     }
 
-    public override ADM_WEBUI_OPERATION_TYPE_ENUM OperationType => ADM_WEBUI_OPERATION_TYPE_ENUM.WEBUI_OPERATION_TYPE_CREATEMAILBOX;
+    public override ADM_WEBUI_OPERATION_TYPE_ENUM OperationType => ADM_WEBUI_OPERATION_TYPE_ENUM.ADM_WEBUI_OPERATION_TYPE_CREATE_MAILBOX;
 
     public override OperationConfiguration ReplaceCustomizations(OperationObjectTypeCustomization[] objectTypeVisibilityCustomizations, OperationGridViewCustomization[] gridViewVisibilityCustomizations, bool enabled)
     {

@@ -31,7 +31,7 @@ namespace Daldalio.Adaxes.Web.Core.AdaxesConfiguration.WebUI.Operations
       this.specificObjectTypes = new ReadOnlyCollection<string>(specificObjectTypes ?? new string[] {});
     }
 
-		public override ADM_WEBUI_OPERATION_TYPE_ENUM OperationType => ADM_WEBUI_OPERATION_TYPE_ENUM.WEBUI_OPERATION_TYPE_CREATE;
+		public override ADM_WEBUI_OPERATION_TYPE_ENUM OperationType => ADM_WEBUI_OPERATION_TYPE_ENUM.ADM_WEBUI_OPERATION_TYPE_CREATE;
 
 		public override OperationConfiguration ReplaceCustomizations(
       OperationObjectTypeCustomization[] objectTypeVisibilityCustomizations, 

@@ -27,7 +27,7 @@ namespace Daldalio.Adaxes.Web.Core.AdaxesConfiguration.WebUI.Operations
       this.recipientTypeSettings = recipientTypeSettings ?? new ExchangePropertiesSettingsRecipientType[] { };
     }
 
-    public override ADM_WEBUI_OPERATION_TYPE_ENUM OperationType => ADM_WEBUI_OPERATION_TYPE_ENUM.WEBUI_OPERATION_TYPE_EDITEXCHANGEPROPERTIES;
+    public override ADM_WEBUI_OPERATION_TYPE_ENUM OperationType => ADM_WEBUI_OPERATION_TYPE_ENUM.ADM_WEBUI_OPERATION_TYPE_EDIT_EXCHANGE_PROPERTIES;
     
     public override OperationConfiguration ReplaceCustomizations(
       OperationObjectTypeCustomization[] objectTypeVisibilityCustomizations, 

@@ -154,7 +154,7 @@ namespace Daldalio.Adaxes.Web.Core.AdaxesConfiguration.WebUI.Operations
       this.customMessage = customMessage;
     }
 
-    public override ADM_WEBUI_OPERATION_TYPE_ENUM OperationType => ADM_WEBUI_OPERATION_TYPE_ENUM.WEBUI_OPERATION_TYPE_RESETPASSWORD;
+    public override ADM_WEBUI_OPERATION_TYPE_ENUM OperationType => ADM_WEBUI_OPERATION_TYPE_ENUM.ADM_WEBUI_OPERATION_TYPE_RESET_PASSWORD;
 
     public override OperationConfiguration ReplaceCustomizations(
       OperationObjectTypeCustomization[] objectTypeVisibilityCustomizations, 
@@ -185,7 +185,7 @@ namespace Daldalio.Adaxes.Web.Core.AdaxesConfiguration.WebUI.Operations
       this.parameters = parameters;
     }
 
-    public override ADM_WEBUI_OPERATION_TYPE_ENUM OperationType => ADM_WEBUI_OPERATION_TYPE_ENUM.WEBUI_OPERATION_TYPE_RESTOREOBJECT;
+    public override ADM_WEBUI_OPERATION_TYPE_ENUM OperationType => ADM_WEBUI_OPERATION_TYPE_ENUM.ADM_WEBUI_OPERATION_TYPE_RESTORE_DELETED_OBJECT;
 
     public override OperationConfiguration ReplaceCustomizations(
       OperationObjectTypeCustomization[] objectTypeVisibilityCustomizations, 
@@ -248,31 +248,31 @@ namespace Daldalio.Adaxes.Web.Core.AdaxesConfiguration.WebUI.Operations
         case ADM_WEBUI_OPERATION_TYPE_ENUM.WEBUI_OPERATION_TYPE_PROPERTIES:
           return typeof(SimpleOperationConfiguration);
 
-        case ADM_WEBUI_OPERATION_TYPE_ENUM.WEBUI_OPERATION_TYPE_ADDMEMBERS:
+        case ADM_WEBUI_OPERATION_TYPE_ENUM.ADM_WEBUI_OPERATION_TYPE_ADD_MEMBERS:
           return typeof(AddMembersOperationConfiguration);
 
-        case ADM_WEBUI_OPERATION_TYPE_ENUM.WEBUI_OPERATION_TYPE_ADDTOGROUP:
+        case ADM_WEBUI_OPERATION_TYPE_ENUM.ADM_WEBUI_OPERATION_TYPE_ADD_TO_GROUP:
           return typeof(AddToGroupOperationConfiguration);
 
-        case ADM_WEBUI_OPERATION_TYPE_ENUM.WEBUI_OPERATION_TYPE_CHANGEPASSWORD:
+        case ADM_WEBUI_OPERATION_TYPE_ENUM.ADM_WEBUI_OPERATION_TYPE_CHANGE_PASSWORD:
           return typeof(ChangePasswordOperationConfiguration);
 
-        case ADM_WEBUI_OPERATION_TYPE_ENUM.WEBUI_OPERATION_TYPE_COPY:
+        case ADM_WEBUI_OPERATION_TYPE_ENUM.ADM_WEBUI_OPERATION_TYPE_COPY:
           return typeof(CopyOperationConfiguration);
 
-        case ADM_WEBUI_OPERATION_TYPE_ENUM.WEBUI_OPERATION_TYPE_CREATE:
+        case ADM_WEBUI_OPERATION_TYPE_ENUM.ADM_WEBUI_OPERATION_TYPE_CREATE:
           return typeof(CreateOperationConfiguration);
 
-        case ADM_WEBUI_OPERATION_TYPE_ENUM.WEBUI_OPERATION_TYPE_CUSTOMCOMMAND:
+        case ADM_WEBUI_OPERATION_TYPE_ENUM.ADM_WEBUI_OPERATION_TYPE_CUSTOM:
           return typeof(CustomCommandOperationConfiguration);
 
-        case ADM_WEBUI_OPERATION_TYPE_ENUM.WEBUI_OPERATION_TYPE_DELETE:
+        case ADM_WEBUI_OPERATION_TYPE_ENUM.ADM_WEBUI_OPERATION_TYPE_DELETE:
           return typeof(SimpleOperationConfiguration);
 
-        case ADM_WEBUI_OPERATION_TYPE_ENUM.WEBUI_OPERATION_TYPE_DISABLE:
+        case ADM_WEBUI_OPERATION_TYPE_ENUM.ADM_WEBUI_OPERATION_TYPE_DISABLE_ACCOUNT:
           return typeof(SimpleOperationConfiguration);
 
-        case ADM_WEBUI_OPERATION_TYPE_ENUM.WEBUI_OPERATION_TYPE_ENABLE:
+        case ADM_WEBUI_OPERATION_TYPE_ENUM.ADM_WEBUI_OPERATION_TYPE_ENABLE_ACCOUNT:
           return typeof(SimpleOperationConfiguration);
 
         case ADM_WEBUI_OPERATION_TYPE_ENUM.WEBUI_OPERATION_TYPE_GRANTADMINPERMISSIONS:
@@ -281,16 +281,16 @@ namespace Daldalio.Adaxes.Web.Core.AdaxesConfiguration.WebUI.Operations
         case ADM_WEBUI_OPERATION_TYPE_ENUM.WEBUI_OPERATION_TYPE_INITIALIZECONTAINER:
           return typeof(SimpleOperationConfiguration);
 
-        case ADM_WEBUI_OPERATION_TYPE_ENUM.WEBUI_OPERATION_TYPE_MOVE:
+        case ADM_WEBUI_OPERATION_TYPE_ENUM.ADM_WEBUI_OPERATION_TYPE_MOVE:
           return typeof(SimpleOperationConfiguration);
 
         case ADM_WEBUI_OPERATION_TYPE_ENUM.WEBUI_OPERATION_TYPE_REFRESH:
           return typeof(SimpleOperationConfiguration);
 
-        case ADM_WEBUI_OPERATION_TYPE_ENUM.WEBUI_OPERATION_TYPE_RENAME:
+        case ADM_WEBUI_OPERATION_TYPE_ENUM.ADM_WEBUI_OPERATION_TYPE_RENAME:
           return typeof(SimpleOperationConfiguration);
 
-        case ADM_WEBUI_OPERATION_TYPE_ENUM.WEBUI_OPERATION_TYPE_RESETACCOUNT:
+        case ADM_WEBUI_OPERATION_TYPE_ENUM.ADM_WEBUI_OPERATION_TYPE_RESET_ACCOUNT:
           return typeof(SimpleOperationConfiguration);
 
         case ADM_WEBUI_OPERATION_TYPE_ENUM.WEBUI_OPERATION_TYPE_RESETEXPIRATION:
@@ -299,7 +299,7 @@ namespace Daldalio.Adaxes.Web.Core.AdaxesConfiguration.WebUI.Operations
         case ADM_WEBUI_OPERATION_TYPE_ENUM.WEBUI_OPERATION_TYPE_RESETLOCKOUT:
           return typeof(SimpleOperationConfiguration);
 
-        case ADM_WEBUI_OPERATION_TYPE_ENUM.WEBUI_OPERATION_TYPE_RESETPASSWORD:
+        case ADM_WEBUI_OPERATION_TYPE_ENUM.ADM_WEBUI_OPERATION_TYPE_RESET_PASSWORD:
           return typeof(ResetPasswordOperationConfiguration);
 
         case ADM_WEBUI_OPERATION_TYPE_ENUM.WEBUI_OPERATION_TYPE_RESTARTMANAGEMENTSERVICE:
@@ -311,28 +311,28 @@ namespace Daldalio.Adaxes.Web.Core.AdaxesConfiguration.WebUI.Operations
         case ADM_WEBUI_OPERATION_TYPE_ENUM.WEBUI_OPERATION_TYPE_RESTARTSERVICES:
           return typeof(SimpleOperationConfiguration);
 
-        case ADM_WEBUI_OPERATION_TYPE_ENUM.WEBUI_OPERATION_TYPE_RESTOREOBJECT:
+        case ADM_WEBUI_OPERATION_TYPE_ENUM.ADM_WEBUI_OPERATION_TYPE_RESTORE_DELETED_OBJECT:
           return typeof(RestoreObjectOperationConfiguration);
 
         case ADM_WEBUI_OPERATION_TYPE_ENUM.WEBUI_OPERATION_TYPE_REVOKEADMINPERMISSIONS:
           return typeof(SimpleOperationConfiguration);
 
-        case ADM_WEBUI_OPERATION_TYPE_ENUM.WEBUI_OPERATION_TYPE_SENDEMAIL:
+        case ADM_WEBUI_OPERATION_TYPE_ENUM.ADM_WEBUI_OPERATION_TYPE_SEND_MAIL:
           return typeof(SimpleOperationConfiguration);
 
         case ADM_WEBUI_OPERATION_TYPE_ENUM.WEBUI_OPERATION_TYPE_SHOWDEPENDENCIES:
           return typeof(SimpleOperationConfiguration);
 
-        case ADM_WEBUI_OPERATION_TYPE_ENUM.WEBUI_OPERATION_TYPE_CREATEMAILBOX:
+        case ADM_WEBUI_OPERATION_TYPE_ENUM.ADM_WEBUI_OPERATION_TYPE_CREATE_MAILBOX:
           return typeof(CreateMailboxOperationConfiguration);
 
-        case ADM_WEBUI_OPERATION_TYPE_ENUM.WEBUI_OPERATION_TYPE_MOVEMAILBOX:
+        case ADM_WEBUI_OPERATION_TYPE_ENUM.ADM_WEBUI_OPERATION_TYPE_MOVE_MAILBOX:
           return typeof(MoveMailboxOperationConfiguration);
 
-        case ADM_WEBUI_OPERATION_TYPE_ENUM.WEBUI_OPERATION_TYPE_EDITEXCHANGEPROPERTIES:
+        case ADM_WEBUI_OPERATION_TYPE_ENUM.ADM_WEBUI_OPERATION_TYPE_EDIT_EXCHANGE_PROPERTIES:
           return typeof(EditExchangePropertiesOperationConfiguration);
 
-        case ADM_WEBUI_OPERATION_TYPE_ENUM.WEBUI_OPERATION_TYPE_DELETEMAILBOX:
+        case ADM_WEBUI_OPERATION_TYPE_ENUM.ADM_WEBUI_OPERATION_TYPE_DELETE_MAILBOX:
         case ADM_WEBUI_OPERATION_TYPE_ENUM.WEBUI_OPERATION_TYPE_DELETEMAILBOXANDUSER:
         case ADM_WEBUI_OPERATION_TYPE_ENUM.WEBUI_OPERATION_TYPE_ENABLEMAILBOX:
         case ADM_WEBUI_OPERATION_TYPE_ENUM.WEBUI_OPERATION_TYPE_DISABLEMAILBOX:
