@@ -204,7 +204,7 @@ namespace Daldalio.Adaxes.Web.UI.Common
             catch (Exception ex)
             {
                 // Write to log file
-                string message = string.Format(CultureInfo.CurrentCulture, Resources.CommonStrings.ErrorGetSelfServiceInfoTemplate, userName);
+                string message = string.Format(CultureInfo.CurrentCulture, global::Resources.CommonStrings.ErrorGetSelfServiceInfoTemplate, userName);
 
                 Logger.Log(MessageType.Error, message, ex);
 

@@ -432,8 +432,8 @@ namespace Daldalio.Adaxes.Web.UI.Controls
                 // appended to it.
                 membersInfo = new List<DirectoryObjectInfo>(membersInfo);
                 var errorInfo = DirectoryObjectInfo.CreateErrorInfo(
-                    Resources.Strings.SizeLimitExceeded,
-                    Resources.Strings.BusinessUnitSizeLimitDescription);
+                    global::Resources.Strings.SizeLimitExceeded,
+                    global::Resources.Strings.BusinessUnitSizeLimitDescription);
                 membersInfo.Add(errorInfo);
             }
 
@@ -463,13 +463,13 @@ namespace Daldalio.Adaxes.Web.UI.Controls
                 {
                     infos.Add(
                         DirectoryObjectInfo.CreateErrorInfo(
-                            Resources.Strings.SizeLimitExceeded,
-                            Resources.Strings.SizeLimitConfig));
+                            global::Resources.Strings.SizeLimitExceeded,
+                            global::Resources.Strings.SizeLimitConfig));
                 }
                 if (dalc.IsTimeLimitExceeded)
                 {
                     infos.Add(
-                        DirectoryObjectInfo.CreateErrorInfo(Resources.Strings.TimeLimitExceeded, null));
+                        DirectoryObjectInfo.CreateErrorInfo(global::Resources.Strings.TimeLimitExceeded, null));
                 }
                 return infos;
             }
@@ -482,7 +482,7 @@ namespace Daldalio.Adaxes.Web.UI.Controls
                     x.ErrorCode == ComHresult.FromWin32(8202))
                 {
                     collection.Add(
-                        DirectoryObjectInfo.CreateErrorInfo(Resources.Strings.ErrorBrowseObject, null));
+                        DirectoryObjectInfo.CreateErrorInfo(global::Resources.Strings.ErrorBrowseObject, null));
                 }
                 else
                 {

@@ -314,7 +314,7 @@ namespace Daldalio.Adaxes.Web.UI.Controls
             {
                 // ParentGrid is required; the exception names the property and this control's
                 // ClientID.
-                string message = Resources.Strings.RequiredPropertyIsNotSpecifiedTemplate;
+                string message = global::Resources.Strings.RequiredPropertyIsNotSpecifiedTemplate;
 
                 message = ExceptionHelper.FormatMessage(message, "ParentGrid", ClientID);
 
@@ -356,7 +356,7 @@ namespace Daldalio.Adaxes.Web.UI.Controls
             // passes to the client script.
             titlePanel = new Panel();
             titlePanel.ID = "titlePanel";
-            titlePanel.Controls.Add(new LiteralControl(Resources.Strings.AddRemoveColumn));
+            titlePanel.Controls.Add(new LiteralControl(global::Resources.Strings.AddRemoveColumn));
             this.ContentPanel.Controls.Add(titlePanel);
 
             checkBoxesPanel = new Panel();
@@ -368,7 +368,7 @@ namespace Daldalio.Adaxes.Web.UI.Controls
 
             okButton = new Button();
             okButton.ID = "OkBtn";
-            okButton.Text = Resources.Strings.Ok;
+            okButton.Text = global::Resources.Strings.Ok;
             this.okButton.Click += new EventHandler(this.OkButton_Click);
             footerPanel.Controls.Add(okButton);
 
@@ -376,7 +376,7 @@ namespace Daldalio.Adaxes.Web.UI.Controls
             // causes a postback from this button.
             cancelButton = new HtmlInputButton();
             cancelButton.ID = "CancelBtn";
-            cancelButton.Value = Resources.Strings.Cancel;
+            cancelButton.Value = global::Resources.Strings.Cancel;
             footerPanel.Controls.Add(cancelButton);
         }
 

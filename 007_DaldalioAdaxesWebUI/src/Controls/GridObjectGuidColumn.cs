@@ -576,7 +576,7 @@ namespace Daldalio.Adaxes.Web.UI.Controls
             // The server writes only a loading text and the raw GUID bytes as Base64 in a hidden
             // field; the client script then asks the service to fill in the real content.
             Label loadingLabel = new Label();
-            loadingLabel.Text = Resources.Strings.Loading;
+            loadingLabel.Text = global::Resources.Strings.Loading;
             cell.Controls.Add(loadingLabel);
 
             HiddenField objectGuidContainer = new HiddenField();

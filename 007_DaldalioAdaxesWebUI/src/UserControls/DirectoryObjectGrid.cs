@@ -242,7 +242,7 @@ namespace Daldalio.Adaxes.Web.UI.UserControls
                             AdsPath searchBase = new AdsPath(DataSource.SearchBaseObjectPath);
                             string objectFullName = AdsiHelper.GetObjectFullName(searchBase);
                             string strippedMessage = ExceptionHelper.FormatMessage(
-                                Resources.Strings.NotAllowedToSearchObjectTemplate,
+                                global::Resources.Strings.NotAllowedToSearchObjectTemplate,
                                 objectFullName);
                             DirectoryComException dce = new DirectoryComException(
                                 strippedMessage,

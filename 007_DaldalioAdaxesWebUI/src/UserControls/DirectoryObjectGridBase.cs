@@ -222,7 +222,7 @@ namespace Daldalio.Adaxes.Web.UI.UserControls
         protected override void InitLocalizationResources()
         {
             base.InitLocalizationResources();
-            ExportRollupButton.Title = Resources.Strings.ExportSelectedObjects;
+            ExportRollupButton.Title = global::Resources.Strings.ExportSelectedObjects;
         }
 
         protected override void MakeForPrintView()

@@ -28,7 +28,7 @@ namespace Daldalio.Adaxes.Web.UI.Utils
             string[] resParts = resourceId.Split(',');
             if (resParts.Length != 2)
             {
-                throw new FormatException(Resources.Strings.InvalidResourceId);
+                throw new FormatException(global::Resources.Strings.InvalidResourceId);
             }
 
             // The lookup uses the UI culture rather than the formatting culture, and the result is

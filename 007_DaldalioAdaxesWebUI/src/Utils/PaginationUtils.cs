@@ -86,7 +86,7 @@ namespace Daldalio.Adaxes.Web.UI.Utils
 				lb.CommandName = "Page";
 				// Points at the page right after the last one listed, which starts the next block.
 				lb.CommandArgument = (pageButtonCount + 1).ToString(CultureInfo.InvariantCulture);
-				lb.Controls.Add(new LiteralControl(Resources.Strings.NextItems));
+				lb.Controls.Add(new LiteralControl(global::Resources.Strings.NextItems));
 				    
 				Image imgLink = new Image();
 				imgLink.SkinID = "Grid.NextArrows";

@@ -44,7 +44,7 @@ namespace Daldalio.Adaxes.Web.UI.ValueProcessors
             /// </summary>
             protected override string GetUnspecifiedDisplayValue()
             {
-                return Resources.Strings.Never;
+                return global::Resources.Strings.Never;
             }
 
             #endregion

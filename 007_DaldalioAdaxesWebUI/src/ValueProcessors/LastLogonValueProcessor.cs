@@ -180,7 +180,7 @@ namespace Daldalio.Adaxes.Web.UI.ValueProcessors
 				// "Never" rather than converted to a date.
 				if ((value.HighPart == 0) && (value.LowPart == 0))
 				{
-					return Resources.Strings.Never;
+					return global::Resources.Strings.Never;
 				}
 				else
 				{

@@ -109,7 +109,7 @@ namespace Daldalio.Adaxes.Web.UI.ApprovalRequests.Controls
                     WidthWeight = 40,
                     IsSelective = false,
                     Visible = true,
-                    Title = Resources.ApprovalRequestsStrings.OperationToApprove,
+                    Title = global::Resources.ApprovalRequestsStrings.OperationToApprove,
                     DataCellCssClass = "descriptionCell"
                 });
             #endregion
@@ -131,7 +131,7 @@ namespace Daldalio.Adaxes.Web.UI.ApprovalRequests.Controls
                     ObjectTypeIconsDir = "~/Images/ObjectTypeIcons/",
                     UnavailableObjectIcon = "object.unavailable.png",
                     LinkUrlFormat = "~/ViewObject.aspx?path={0}",
-                    Title = Resources.ApprovalRequestsStrings.RequestInitiator,
+                    Title = global::Resources.ApprovalRequestsStrings.RequestInitiator,
                     DescriptionLabelCssClass = "userDescription",
                     DataCellCssClass = "initiator"
                 }
@@ -145,7 +145,7 @@ namespace Daldalio.Adaxes.Web.UI.ApprovalRequests.Controls
                     WidthWeight = 10,
                     IsSelective = true,
                     Visible = false,
-                    Title = Resources.ApprovalRequestsStrings.RequestDate
+                    Title = global::Resources.ApprovalRequestsStrings.RequestDate
                 };
             requestDateColumn.PopulatingDataCell += RequestDataColumn_PopulatingDataCell;
             columns.Add(requestDateColumn);
@@ -227,10 +227,10 @@ namespace Daldalio.Adaxes.Web.UI.ApprovalRequests.Controls
         /// Kept in view state. When it has never been set, the getter returns the same default the
         /// attribute declares, so the two defaults must be kept in sync.
         /// </summary>
-        [DefaultValue(ApprovalRequestGridType.PendingRequestsInitiatedByUser)]
+        [DefaultValue(ApprovalRequestGridType.Requests)]
         public ApprovalRequestGridType GridType
         {
-            get { return ViewStateAccessor.GetValue<ApprovalRequestGridType>("GridType", ApprovalRequestGridType.PendingRequestsInitiatedByUser); }
+            get { return ViewStateAccessor.GetValue<ApprovalRequestGridType>("GridType", ApprovalRequestGridType.Requests); }
             set { ViewStateAccessor.SetValue<ApprovalRequestGridType>("GridType", value); }
         }
 

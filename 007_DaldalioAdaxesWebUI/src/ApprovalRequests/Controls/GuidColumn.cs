@@ -234,7 +234,7 @@ namespace Daldalio.Adaxes.Web.UI.ApprovalRequests.Controls
             if (String.IsNullOrEmpty(propertyValue))
             {
                 string error = ExceptionHelper.FormatMessage(
-                    Resources.Strings.ErrorRequiredPropertyEmptyTemplate,
+                    global::Resources.Strings.ErrorRequiredPropertyEmptyTemplate,
                     propertyName, typeof(GuidColumn).FullName);
                 throw new InvalidOperationException(error);
             }

@@ -39,7 +39,7 @@ namespace Daldalio.Adaxes.Web.UI.ApprovalRequests.Controls
 			// tree before its child controls are built.
 			cell.Controls.Add(viewer);
 
-			viewer.Text = Resources.ApprovalRequestsStrings.View;
+			viewer.Text = global::Resources.ApprovalRequestsStrings.View;
 			viewer.ApprovalRequestId = dataItem.Key;
 
 			// When the parent grid is not an ApprovalRequestGridView its state is unknown, so the

@@ -148,7 +148,7 @@ namespace Daldalio.Adaxes.Web.UI.ApprovalRequests.Controls
 			dialog.DialogWidth = 570;
 			dialog.DialogHeight = 368;
 			dialog.CssClass = viewApproversDialogCssClass;
-			dialog.Title = Resources.ApprovalRequestsStrings.RequestApprovers;
+			dialog.Title = global::Resources.ApprovalRequestsStrings.RequestApprovers;
 
 			PopulateApproversDialog();
 		}
@@ -190,7 +190,7 @@ namespace Daldalio.Adaxes.Web.UI.ApprovalRequests.Controls
 			// client script to show while sending.
 			loadingPanel.Style.Add(HtmlTextWriterStyle.Visibility, "hidden");
 			loadingPanel.CssClass = loadingPanelCssClass + " loadingPanel";
-			loadingPanel.Text = Resources.Strings.Sending;
+			loadingPanel.Text = global::Resources.Strings.Sending;
 
 
 			// approversListBox
@@ -226,7 +226,7 @@ namespace Daldalio.Adaxes.Web.UI.ApprovalRequests.Controls
 			sendMailLink.ID = "SendMailLink";
 			sendMailLinkPanel.Controls.Add(sendMailLink);
 
-			sendMailLink.Text = Resources.ApprovalRequestsStrings.SendMailLinkText;
+			sendMailLink.Text = global::Resources.ApprovalRequestsStrings.SendMailLinkText;
 			sendMailLink.CssClass = sendMailLinkCssClass + " link";
 			sendMailLink.NavigateUrl = "javascript:{}";
 
@@ -244,7 +244,7 @@ namespace Daldalio.Adaxes.Web.UI.ApprovalRequests.Controls
 			sendNotifToApproversLink.ID = "SendNotifToApproversLink";
 			sendNotifToApproversLinkPanel.Controls.Add(sendNotifToApproversLink);
 
-			sendNotifToApproversLink.Text = Resources.ApprovalRequestsStrings.ResendNotificationToApproversLinkText;
+			sendNotifToApproversLink.Text = global::Resources.ApprovalRequestsStrings.ResendNotificationToApproversLinkText;
 			sendNotifToApproversLink.CssClass = sendNotificationLinkCssClass + " link";
 			sendNotifToApproversLink.NavigateUrl = "javascript:{}";
 		}

@@ -88,9 +88,9 @@ namespace Daldalio.Adaxes.Web.UI.Common.Controls
 
 			// The elapsed time paragraph and the cancel link are static markup; the client script
 			// is expected to find and drive them.
-			mainPanel.Controls.Add(new LiteralControl(String.Format(CultureInfo.CurrentCulture, "<p>{0}</p>", Resources.CommonStrings.ElapsedTime)));
+			mainPanel.Controls.Add(new LiteralControl(String.Format(CultureInfo.CurrentCulture, "<p>{0}</p>", global::Resources.CommonStrings.ElapsedTime)));
 			mainPanel.Controls.Add(new LiteralControl(
-				String.Format(CultureInfo.CurrentCulture, "<p><a href=\"javascript:{{}}\" class=\"link\">{0}</a></p>", Resources.Strings.Cancel)));
+				String.Format(CultureInfo.CurrentCulture, "<p><a href=\"javascript:{{}}\" class=\"link\">{0}</a></p>", global::Resources.Strings.Cancel)));
 		}
 
 		#endregion Overriden protected methods

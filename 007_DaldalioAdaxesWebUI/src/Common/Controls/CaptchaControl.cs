@@ -113,7 +113,7 @@ namespace Daldalio.Adaxes.Web.UI.Common.Controls
             refreshButton = new LinkButton();
             refreshButton.ID = "RefreshButton";
             imagePnl.Controls.Add(refreshButton);
-            refreshButton.Text = Resources.Strings.Refresh;
+            refreshButton.Text = global::Resources.Strings.Refresh;
             refreshButton.CssClass = linkButtonCssClass + " link";
 
             // inputTextBoxPnl
@@ -135,7 +135,7 @@ namespace Daldalio.Adaxes.Web.UI.Common.Controls
             validator.ControlToValidate = inputTextBox.ID;
             validator.Display = ValidatorDisplay.None;
             validator.SetFocusOnError = true;
-            validator.ErrorMessage = Resources.Strings.CaptchaRValError;
+            validator.ErrorMessage = global::Resources.Strings.CaptchaRValError;
             // The required check runs only on submit, so an empty box is not flagged while the
             // user is typing.
             validator.PerformValidationOnlyOnSubmit = true;
@@ -144,7 +144,7 @@ namespace Daldalio.Adaxes.Web.UI.Common.Controls
             ValidatorCalloutExtender validator_ValidatorCalloutExtender = new ValidatorCalloutExtender();
             validator_ValidatorCalloutExtender.ID = validator.ID + "_Ex";
             validator_ValidatorCalloutExtender.TargetControlID = validator.ID;
-            validator_ValidatorCalloutExtender.ErrorDescription = Resources.Strings.CaptchaRValErrorDescription;
+            validator_ValidatorCalloutExtender.ErrorDescription = global::Resources.Strings.CaptchaRValErrorDescription;
             validator_ValidatorCalloutExtender.Position = BoxSide.Right;
             this.Controls.Add(validator_ValidatorCalloutExtender);
 
@@ -153,13 +153,13 @@ namespace Daldalio.Adaxes.Web.UI.Common.Controls
             captchaInformValidator.ControlToValidate = inputTextBox.ID;
             captchaInformValidator.Display = ValidatorDisplay.None;
             captchaInformValidator.SetFocusOnError = false;
-            captchaInformValidator.ErrorMessage = Resources.Strings.WrongCaptchaTitle;
+            captchaInformValidator.ErrorMessage = global::Resources.Strings.WrongCaptchaTitle;
             Controls.Add(captchaInformValidator);
 
             ValidatorCalloutExtender captchaInformValidator_ValidatorCalloutExtender = new ValidatorCalloutExtender();
             captchaInformValidator_ValidatorCalloutExtender.ID = captchaInformValidator.ID + "_Ex";
             captchaInformValidator_ValidatorCalloutExtender.TargetControlID = captchaInformValidator.ID;
-            captchaInformValidator_ValidatorCalloutExtender.ErrorDescription = Resources.Strings.WrongCaptchaDescription;
+            captchaInformValidator_ValidatorCalloutExtender.ErrorDescription = global::Resources.Strings.WrongCaptchaDescription;
             captchaInformValidator_ValidatorCalloutExtender.Position = BoxSide.Right;
             this.Controls.Add(captchaInformValidator_ValidatorCalloutExtender);
         }

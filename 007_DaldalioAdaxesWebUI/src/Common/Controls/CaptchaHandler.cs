@@ -136,7 +136,7 @@ namespace Daldalio.Adaxes.Web.UI.Common.Controls
 				fontColor = DefaultForegroundColor;
 				noiseLinesCount = 5;
 				noiseLinesColor = DefaultForegroundColor;
-                noiseLevel = NoiseLevel.Med;
+                noiseLevel = NoiseLevel.Medium;
 				fontDistortionLevel = FontDistortionLevel.None;
 				noiseColor = DefaultNoiseColor;
 				verticalWaveAmplitude = 10;
@@ -323,7 +323,7 @@ namespace Daldalio.Adaxes.Web.UI.Common.Controls
 					case FontDistortionLevel.High:
 						loPixelsOffset = 8;
 						break;
-					case FontDistortionLevel.Med:
+					case FontDistortionLevel.Medium:
 						loPixelsOffset = 5;
 						break;
 					case FontDistortionLevel.Low:
@@ -429,16 +429,16 @@ namespace Daldalio.Adaxes.Web.UI.Common.Controls
             private void AddNoise(Graphics graphics, Rectangle rectangle)
 			{
 				int lokCount;
-				// Levels other than Few, Med and Many add no dots.
+				// Levels other than Low, Medium and High add no dots.
 				switch (noiseLevel)
 				{
-					case NoiseLevel.Few:
+					case NoiseLevel.Low:
 						lokCount = 250;
 						break;
-					case NoiseLevel.Med:
+					case NoiseLevel.Medium:
 						lokCount = 375;
 						break;
-					case NoiseLevel.Many:
+					case NoiseLevel.High:
 						lokCount = 500;
 						break;
                     default:

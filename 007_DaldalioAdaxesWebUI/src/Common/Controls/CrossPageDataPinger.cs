@@ -33,7 +33,7 @@ namespace Daldalio.Adaxes.Web.UI.Common.Controls
 			Guid[] dataIds = DataIds;
 			if (dataIds == null)
 				throw new InvalidOperationException(String.Format(
-					CultureInfo.CurrentCulture, Resources.Strings.RequiredPropertyIsNotSpecifiedTemplate, "DataIds", this.GetType().FullName));
+					CultureInfo.CurrentCulture, global::Resources.Strings.RequiredPropertyIsNotSpecifiedTemplate, "DataIds", this.GetType().FullName));
 
 			string[] dataIdsStr = new string[dataIds.Length];
 			for (int i = 0; i < dataIds.Length; i++)

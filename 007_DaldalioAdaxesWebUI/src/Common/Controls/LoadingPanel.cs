@@ -21,13 +21,13 @@ namespace Daldalio.Adaxes.Web.UI.Common.Controls
 			img.Width = new Unit(18, UnitType.Pixel);
 			img.Height = new Unit(18, UnitType.Pixel);
 			img.ImageUrl = CommonImages.BuildImageUrl("loading.gif");
-			img.AlternateText = Resources.Strings.Loading;
+			img.AlternateText = global::Resources.Strings.Loading;
 			this.Controls.Add(img);
 
 			this.Controls.Add(new LiteralControl("</td><td>"));
 
 			this.textLabel = new Label();
-			this.textLabel.Text = Resources.Strings.Loading;
+			this.textLabel.Text = global::Resources.Strings.Loading;
 			this.Controls.Add(this.textLabel);
 
 			this.Controls.Add(new LiteralControl("</td></tr></table>"));

@@ -267,7 +267,7 @@ namespace Daldalio.Adaxes.Web.UI.Common.Controls
             {
                 messageTypeImage.ImageUrl = WarningIconUrl;
             }
-            else if (Message.MessageType == MessageType.PendingOperation)
+            else if (Message.MessageType == MessageType.ApprovalRequired)
             {
                 messageTypeImage.ImageUrl = PendingIconUrl;
             }

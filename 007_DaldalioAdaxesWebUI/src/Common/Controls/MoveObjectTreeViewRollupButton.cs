@@ -33,7 +33,7 @@ namespace Daldalio.Adaxes.Web.UI.Common.Controls
 		/// The trigger link reads "Move" unless other link text is supplied.
 		/// </summary>
 		protected override string DefaultTriggerLinkText
-		{ get { return Resources.Strings.Move; } }
+		{ get { return global::Resources.Strings.Move; } }
 
 		/// <summary>
 		/// The move-specific presenter gets this control, so it can read the moving object path,

@@ -80,12 +80,12 @@ namespace Daldalio.Adaxes.Web.UI.Common.Controls
 
             InitOperationPanel(
                 6, 
-                Resources.Strings.SendMail,
+                global::Resources.Strings.SendMail,
                 operationsPanel, 
                 out sendMailOperationPanel, out sendMailOperationLink);
             InitOperationPanel(
                 7,
-                Resources.Strings.Print, 
+                global::Resources.Strings.Print, 
                 operationsPanel, 
                 out printOperationPanel, out printOperationLink);
             printOperationLink.Target = "_blank";
@@ -274,7 +274,7 @@ namespace Daldalio.Adaxes.Web.UI.Common.Controls
             var link = new HyperLink();
             iconPanel.Controls.Add(link);
             link.NavigateUrl = UrlBuilder.BuildUrl("~/ViewObject.aspx", "path", dataSource.Path.ToString());
-            link.ToolTip = Resources.Strings.ViewDetails;
+            link.ToolTip = global::Resources.Strings.ViewDetails;
 
             if (AdsiSchemaHelper.IsPerson(dataSource)) // use photo for Person objects
             {
@@ -308,9 +308,9 @@ namespace Daldalio.Adaxes.Web.UI.Common.Controls
                 AddPanelForPersonProperty("mail", null, viewContext);
                 AddPanelForPersonProperty("title", null, viewContext);
                 AddPanelForPersonProperty("l", null, viewContext);
-                AddPanelForPersonProperty("telephoneNumber", Resources.Strings.Work, viewContext);
-                AddPanelForPersonProperty("mobile", Resources.Strings.Mobile, viewContext);
-                AddPanelForPersonProperty("facsimileTelephoneNumber", Resources.Strings.Fax, viewContext);
+                AddPanelForPersonProperty("telephoneNumber", global::Resources.Strings.Work, viewContext);
+                AddPanelForPersonProperty("mobile", global::Resources.Strings.Mobile, viewContext);
+                AddPanelForPersonProperty("facsimileTelephoneNumber", global::Resources.Strings.Fax, viewContext);
             }
             else // for non-Person preview just show object's description
             {

@@ -31,10 +31,10 @@ namespace Daldalio.Adaxes.Web.UI.Common.Controls
             // When no type is set, only the default class is added.
             switch (IconType)
             {
-                case OperationIconType.StandardCommand:
+                case OperationIconType.Standard:
                     HtmlUtils.AddCssClass(sb, standardCommandIconCssClass);
                     break;
-                case OperationIconType.CustomCommand:
+                case OperationIconType.Custom:
                     HtmlUtils.AddCssClass(sb, customCommandIconCssClass);
                     break;
             }

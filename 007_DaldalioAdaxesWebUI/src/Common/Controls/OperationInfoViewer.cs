@@ -63,7 +63,7 @@ namespace Daldalio.Adaxes.Web.UI.Common.Controls
 			Button okButton = new Button();
 			this.buttonsPanel.Controls.Add(okButton);
 			okButton.CssClass = "button defaultButton";
-			okButton.Text = Resources.Strings.Ok;
+			okButton.Text = global::Resources.Strings.Ok;
 			okButton.Click += OkButton_Click;
 		}
 
@@ -128,15 +128,15 @@ namespace Daldalio.Adaxes.Web.UI.Common.Controls
 			}
 
 			this.totalElapsedTimeLabel.Text = String.Format(
-				CultureInfo.CurrentCulture, Resources.Strings.ElapsedTimeTemplate, TimeSpanFormatter.ConvertToString(totalElapsedTime));
+				CultureInfo.CurrentCulture, global::Resources.Strings.ElapsedTimeTemplate, TimeSpanFormatter.ConvertToString(totalElapsedTime));
 
 			if (finished)
-				this.taskStatusLabel.Text = Resources.CommonStrings.TaskFinished;
+				this.taskStatusLabel.Text = global::Resources.CommonStrings.TaskFinished;
 			else
-				this.taskStatusLabel.Text = Resources.CommonStrings.TaskCancelled;
+				this.taskStatusLabel.Text = global::Resources.CommonStrings.TaskCancelled;
 
 			this.summaryLabel.Text = String.Format(CultureInfo.CurrentCulture,
-				Resources.CommonStrings.OperationSummaryTemplate, successOperationCount, errorOperationCount, pendingOperationCount);
+				global::Resources.CommonStrings.OperationSummaryTemplate, successOperationCount, errorOperationCount, pendingOperationCount);
 
 			this.selectedObjectPanel.Controls.Clear();
 			// The selected count is hidden for a single object or when no template is set; the
@@ -262,7 +262,7 @@ namespace Daldalio.Adaxes.Web.UI.Common.Controls
 			{
 				string errorMessage = String.Format(
 					CultureInfo.CurrentCulture,
-					Resources.Strings.ErrorRequiredPropertyEmptyTemplate,
+					global::Resources.Strings.ErrorRequiredPropertyEmptyTemplate,
 					"TargetObjectVisualizer",
 					this.GetType().FullName);
 				throw new InvalidOperationException(errorMessage);

@@ -66,13 +66,13 @@ namespace Daldalio.Adaxes.Web.UI.Common.Controls
 				{
 					Panel errorInfo = new Panel();
 					errorInfo.Controls.Add(new LiteralControl(String.Format(
-						CultureInfo.CurrentCulture, Resources.CommonStrings.ErrorTemplate, operationInfo.Result.ResultMessage)));
+						CultureInfo.CurrentCulture, global::Resources.CommonStrings.ErrorTemplate, operationInfo.Result.ResultMessage)));
 					cell.Controls.Add(errorInfo);
 				}
 				else if (operationInfo.Result.ResultType == OperationResultType.Suspended)
 				{
 					Panel pendingOpInfo = new Panel();
-					pendingOpInfo.Controls.Add(new LiteralControl(Resources.Strings.OperationSuspended));
+					pendingOpInfo.Controls.Add(new LiteralControl(global::Resources.Strings.OperationSuspended));
 					cell.Controls.Add(pendingOpInfo);
 				}
 			}
@@ -112,7 +112,7 @@ namespace Daldalio.Adaxes.Web.UI.Common.Controls
 				}
 			}
 			else
-				operationStatus = Resources.CommonStrings.OperationStatusCancelled;
+				operationStatus = global::Resources.CommonStrings.OperationStatusCancelled;
 
 			if (!String.IsNullOrEmpty(cssClass))
 				operationStatusPanel.CssClass = cssClass;
@@ -125,24 +125,24 @@ namespace Daldalio.Adaxes.Web.UI.Common.Controls
 			label = new Label();
 			operationStatusPanel.Controls.Add(label);
 			label.Text = String.Format(
-				CultureInfo.CurrentCulture, Resources.Strings.ElapsedTimeTemplate, TimeSpanFormatter.ConvertToString(operationInfo.ElapsedTime));
+				CultureInfo.CurrentCulture, global::Resources.Strings.ElapsedTimeTemplate, TimeSpanFormatter.ConvertToString(operationInfo.ElapsedTime));
 
 			return row;
 		}
 
 		protected virtual string GetSuccessOperationStatusDisplayString()
 		{
-			return Resources.CommonStrings.OperationStatusCompleted;
+			return global::Resources.CommonStrings.OperationStatusCompleted;
 		}
 
 		protected virtual string GetErrorOperationStatusDisplayString()
 		{
-			return Resources.CommonStrings.OperationStatusFailed;
+			return global::Resources.CommonStrings.OperationStatusFailed;
 		}
 
 		protected virtual string GetSuspendedOperationStatusDisplayString()
 		{
-			return Resources.CommonStrings.OperationStatusSuspended;
+			return global::Resources.CommonStrings.OperationStatusSuspended;
 		}
 
 		/// <summary>

@@ -162,7 +162,7 @@ namespace Daldalio.Adaxes.Web.UI.Common.Controls
 
 		protected void EnsureScriptManager() {
 			if (ScriptManager.GetCurrent(Page) == null) {
-				string errorMessageTemplate = Resources.Strings.ErrorScriptManagerRequiredTemplate;
+				string errorMessageTemplate = global::Resources.Strings.ErrorScriptManagerRequiredTemplate;
 				string errorMessage = ExceptionHelper.FormatMessage(errorMessageTemplate, typeof(ScriptManager).FullName);
 				throw new System.InvalidOperationException(errorMessage);
 			}

@@ -535,11 +535,11 @@ namespace Daldalio.Adaxes.Web.UI.Common.Controls
             this.refreshButton = new ClientButton();
             this.refreshButton.ID = "RBtn";
             this.FooterPanel.Controls.Add(this.refreshButton);
-            this.refreshButton.Text = Resources.Strings.Refresh;
+            this.refreshButton.Text = global::Resources.Strings.Refresh;
             // The width comes from a resource string parsed with the invariant culture, so the
             // unit text reads the same whatever the UI culture.
             this.refreshButton.Width = new Unit(
-                Resources.Strings.RefreshButtonWidth,
+                global::Resources.Strings.RefreshButtonWidth,
                 CultureInfo.InvariantCulture);
             this.refreshButton.CssClass =
                 "button " +
@@ -548,7 +548,7 @@ namespace Daldalio.Adaxes.Web.UI.Common.Controls
             this.cancelButton = new ClientButton();
             this.cancelButton.ID = "CBtn";
             this.FooterPanel.Controls.Add(this.cancelButton);
-            this.cancelButton.Text = Resources.Strings.Cancel;
+            this.cancelButton.Text = global::Resources.Strings.Cancel;
             this.cancelButton.CssClass =
                 "button " +
                 cancelButtonCssClass;

@@ -25,7 +25,7 @@ namespace Daldalio.Adaxes.Web.UI.Common.Controls
             goImage.Height = new Unit(13, UnitType.Pixel);
             goImage.Style[HtmlTextWriterStyle.MarginRight] = "5px";
             goImage.Style[HtmlTextWriterStyle.VerticalAlign] = "middle";
-            goImage.AlternateText = Resources.Strings.HomePageIconAlt;
+            goImage.AlternateText = global::Resources.Strings.HomePageIconAlt;
             Controls.Add(goImage);
             link = new HyperLink();
             Controls.Add(link);
@@ -61,7 +61,7 @@ namespace Daldalio.Adaxes.Web.UI.Common.Controls
             link.NavigateUrl = fullUrl;
             link.Target = "blank";
             link.ToolTip = String.Format(CultureInfo.CurrentCulture, 
-                Resources.CommonStrings.GoToTemplate, fullUrl);
+                global::Resources.CommonStrings.GoToTemplate, fullUrl);
         }
 
         [DefaultValue("")]

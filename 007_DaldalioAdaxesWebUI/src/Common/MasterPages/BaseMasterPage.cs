@@ -104,7 +104,7 @@ namespace Daldalio.Adaxes.Web.UI.Common.MasterPages
 
                 if (sm == null)
                 {
-                    string message = ExceptionHelper.FormatMessage(Resources.Strings.ErrorScriptManagerRequiredTemplate, typeof(ScriptManager).FullName);
+                    string message = ExceptionHelper.FormatMessage(global::Resources.Strings.ErrorScriptManagerRequiredTemplate, typeof(ScriptManager).FullName);
                     throw new InvalidOperationException(message);
                 }
 

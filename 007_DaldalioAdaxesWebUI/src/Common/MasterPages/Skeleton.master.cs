@@ -311,7 +311,7 @@ namespace Daldalio.Adaxes.Web.UI.Common.MasterPages
                 MyRequestsCountLabel.Style[HtmlTextWriterStyle.Display] = String.Empty;
                 // With a count of 3 the label shows 3 in the bracket template from the resources.
                 MyRequestsCountLabel.Text = String.Format(CultureInfo.CurrentCulture,
-                    Resources.Strings.BracketsTemplate, count);
+                    global::Resources.Strings.BracketsTemplate, count);
             }
         }
 

@@ -188,7 +188,7 @@ namespace Daldalio.Adaxes.Web.UI.Common.UserControls
 		/// </summary>
 		private static ListItem CreateAllDirectoryItem()
 		{
-			return new ListItem( Resources.Strings.AllDomains, DirectoryObjectSearcher.RootAdsPath.ToString() );
+			return new ListItem( global::Resources.Strings.AllDomains, DirectoryObjectSearcher.RootAdsPath.ToString() );
 		}
 
 		private static bool IsAllDirectoryPath( string path )

@@ -172,7 +172,7 @@ namespace Daldalio.Adaxes.Web.UI.Common.UserControls
 
                 if (scriptManager == null)
                 {
-                    string message = ExceptionHelper.FormatMessage(Resources.Strings.ErrorScriptManagerRequiredTemplate, typeof(ScriptManager).FullName);
+                    string message = ExceptionHelper.FormatMessage(global::Resources.Strings.ErrorScriptManagerRequiredTemplate, typeof(ScriptManager).FullName);
                     throw new InvalidOperationException(message);
                 }
 

@@ -58,7 +58,7 @@ namespace Daldalio.Adaxes.Web.UI.Favorites.Controls
 		{
 			get
 			{
-				return Resources.Strings.MyFavorites;
+				return global::Resources.Strings.MyFavorites;
 			}
 		}
 
@@ -120,7 +120,7 @@ namespace Daldalio.Adaxes.Web.UI.Favorites.Controls
 			base.PopulateFooterPanel();
 			manageFavoritesButton = new System.Web.UI.WebControls.Button();
 			manageFavoritesButton.ID = "MFBtn";
-			manageFavoritesButton.Text = Resources.Strings.ManageFavorites;
+			manageFavoritesButton.Text = global::Resources.Strings.ManageFavorites;
 			// Renders a script postback instead of a submit input, so pressing Enter inside the
 			// panel does not fire this button.
 			manageFavoritesButton.UseSubmitBehavior = false;

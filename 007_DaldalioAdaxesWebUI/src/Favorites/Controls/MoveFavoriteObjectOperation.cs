@@ -58,7 +58,7 @@ namespace Daldalio.Adaxes.Web.UI.Favorites.Controls
 			moveFavoriteObjectRollupButton.LoadRootsOnlyAfterOpening = true;
 			moveFavoriteObjectRollupButton.Caption = Title;
 			moveFavoriteObjectRollupButton.CaptionLabelCssClass = "grid-operation-link";
-			moveFavoriteObjectRollupButton.SubmitButtonText = Resources.Strings.Move;
+			moveFavoriteObjectRollupButton.SubmitButtonText = global::Resources.Strings.Move;
 			moveFavoriteObjectRollupButton.TreeViewNodeSelected += FavoritesRollupButton_TreeViewNodeSelected;
 			return moveFavoriteObjectRollupButton;
 		}

@@ -191,27 +191,27 @@ namespace Daldalio.Adaxes.Web.UI.Favorites.UserControls
             base.InitLocalizationResources();
 
             Button createNewItemButton = CreateRollupButton.FindControl("CreateButton") as Button;
-            createNewItemButton.Text = Resources.Strings.Create;
+            createNewItemButton.Text = global::Resources.Strings.Create;
 
             Label enterNewNameLabel = (Label)RenameRollupButton.FindControl("EnterNewNameLabel");
-            enterNewNameLabel.Text = Resources.Strings.PleaseEnterNewName;
+            enterNewNameLabel.Text = global::Resources.Strings.PleaseEnterNewName;
 
             RequiredFieldValidator renameRequiredValidator = (RequiredFieldValidator)RenameRollupButton.FindControl("RenameRequiredValidator");
-            renameRequiredValidator.ErrorMessage = Resources.Strings.ObjectNameRequired;
+            renameRequiredValidator.ErrorMessage = global::Resources.Strings.ObjectNameRequired;
 
             ValidatorCalloutExtender renameRequiredValidatorEx = (ValidatorCalloutExtender)RenameRollupButton.FindControl("RenameRequiredValidatorEx");
-            renameRequiredValidatorEx.ErrorDescription = Resources.Strings.PleaseSpecifyObjectName;
+            renameRequiredValidatorEx.ErrorDescription = global::Resources.Strings.PleaseSpecifyObjectName;
 
             Button renameButton = this.FindRenameButton();
-            renameButton.Text = Resources.Strings.Rename;
+            renameButton.Text = global::Resources.Strings.Rename;
             // The width comes from the resource string so each language can size the button for
             // its own text; it is parsed with the invariant culture so the number format does not
             // depend on the request culture.
-            renameButton.Width = new Unit(Resources.Strings.RenameButtonWidth, CultureInfo.InvariantCulture);
+            renameButton.Width = new Unit(global::Resources.Strings.RenameButtonWidth, CultureInfo.InvariantCulture);
 
-            MoveContainerRollupButton.SubmitButtonText = Resources.Strings.Move;
+            MoveContainerRollupButton.SubmitButtonText = global::Resources.Strings.Move;
             // Same as the rename button: a localized width parsed culture-independently.
-            MoveContainerRollupButton.SubmitButtonWidth = new Unit(Resources.Strings.MoveButtonWidth, CultureInfo.InvariantCulture);
+            MoveContainerRollupButton.SubmitButtonWidth = new Unit(global::Resources.Strings.MoveButtonWidth, CultureInfo.InvariantCulture);
         }
 
         private Button FindRenameButton()

@@ -135,7 +135,7 @@ namespace Daldalio.Adaxes.Web.UI.Common.Controls.BruteForceProtection
 				// A wrong captcha counts as a failed attempt, so guessing captchas still raises
 				// the count.
 				IncrementCounter(username, password, userHostAddress);
-				throw new InvalidCaptchaException(Resources.Strings.CaptchaError);
+				throw new InvalidCaptchaException(global::Resources.Strings.CaptchaError);
 			}
 
 			// Null tells the client that no security answer is required.
@@ -294,7 +294,7 @@ namespace Daldalio.Adaxes.Web.UI.Common.Controls.BruteForceProtection
 			base.CreateChildControls();
 
 			Controls.Add(new LiteralControl(string.Format("<h1>{0}</h1>", 
-				Resources.Strings.BruteForceProtectionTitle)));
+				global::Resources.Strings.BruteForceProtectionTitle)));
 
 			Panel bruteForceProtectionPnl = new Panel();
 			bruteForceProtectionPnl.ID = "BruteForceProtectionPnl";
@@ -315,7 +315,7 @@ namespace Daldalio.Adaxes.Web.UI.Common.Controls.BruteForceProtection
 			captcha.ID = "CaptchaCtrl";
 			bruteForceProtectionElementPnl.Controls.Add( captcha );
 
-			captcha.Title = Resources.Strings.CaptchaDescription;
+			captcha.Title = global::Resources.Strings.CaptchaDescription;
 			// Starts hidden; OnPreRender sets the real visibility from the counter.
 			captcha.Visible = false;
 
@@ -342,13 +342,13 @@ namespace Daldalio.Adaxes.Web.UI.Common.Controls.BruteForceProtection
 			securityQuestionInformValidator.ControlToValidate = userAnswerTextBox.ID;
 			securityQuestionInformValidator.Display = ValidatorDisplay.None;
 			securityQuestionInformValidator.SetFocusOnError = false;
-			securityQuestionInformValidator.ErrorMessage = Resources.Strings.SecurityQuestionWrongAnswerTitle;
+			securityQuestionInformValidator.ErrorMessage = global::Resources.Strings.SecurityQuestionWrongAnswerTitle;
 			Controls.Add(securityQuestionInformValidator);
 
 			ValidatorCalloutExtender securityQuestionInformValidator_ValidatorCalloutExtender = new ValidatorCalloutExtender();
 			securityQuestionInformValidator_ValidatorCalloutExtender.ID = securityQuestionInformValidator.ID + "_Ex";
 			securityQuestionInformValidator_ValidatorCalloutExtender.TargetControlID = securityQuestionInformValidator.ID;
-			securityQuestionInformValidator_ValidatorCalloutExtender.ErrorDescription = Resources.Strings.SecurityQuestionWrongAnswerDescription;
+			securityQuestionInformValidator_ValidatorCalloutExtender.ErrorDescription = global::Resources.Strings.SecurityQuestionWrongAnswerDescription;
 			securityQuestionInformValidator_ValidatorCalloutExtender.Position = BoxSide.Right;
 			Controls.Add(securityQuestionInformValidator_ValidatorCalloutExtender);
 		}
@@ -478,7 +478,7 @@ namespace Daldalio.Adaxes.Web.UI.Common.Controls.BruteForceProtection
 				// "Portal", to name the server in the warning.
 				string serverName2 = System.IO.Path.GetFileName(System.IO.Path.GetDirectoryName(serverName));
 				messageBuilder.AppendLine(string.Format(
-					Resources.Strings.BruteForceAttackLogMessage, serverName2
+					global::Resources.Strings.BruteForceAttackLogMessage, serverName2
 					));
 				foreach (string s in maxAttemptAddresses)
 				{

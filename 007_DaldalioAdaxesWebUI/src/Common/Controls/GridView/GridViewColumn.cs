@@ -121,7 +121,7 @@ namespace Daldalio.Adaxes.Web.UI.Common.Controls.GridView
 			set {
 				if (name != null)
 				{
-					throw new InvalidOperationException(Resources.Strings.ErrorPropertySetOnce);
+					throw new InvalidOperationException(global::Resources.Strings.ErrorPropertySetOnce);
 				}
 				name = value;
 			}
@@ -266,7 +266,7 @@ namespace Daldalio.Adaxes.Web.UI.Common.Controls.GridView
 			// Throws if the column is already attached, so a column cannot belong to two grids.
 			if (parentGridView != null)
 			{
-				throw new InvalidOperationException(Resources.CommonStrings.ErrorColumnAlreadyUsed);
+				throw new InvalidOperationException(global::Resources.CommonStrings.ErrorColumnAlreadyUsed);
 			}
 			parentGridView = gridView;
 		}
@@ -303,7 +303,7 @@ namespace Daldalio.Adaxes.Web.UI.Common.Controls.GridView
 		protected void EnsureColumnIsUsedByGridView() {
 			if (parentGridView == null)
 			{
-				throw new InvalidOperationException(Resources.CommonStrings.ErrorColumnNotUsed);
+				throw new InvalidOperationException(global::Resources.CommonStrings.ErrorColumnNotUsed);
 			}
 		}
 	}
