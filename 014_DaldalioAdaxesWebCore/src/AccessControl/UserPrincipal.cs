@@ -1,0 +1,80 @@
+namespace Daldalio.Adaxes.Web.Core.AccessControl
+{
+  using System.Security.Principal;
+  using Adsi;
+  using Interop.Adsi;
+  using Adaxes.Utils;
+
+  /// <summary>
+  /// Principal for an authenticated portal user; roles are group SIDs.
+  /// </summary>
+  public class UserPrincipal : IUserPrincipal
+  {
+    private AuthenticatedUserAccountInfo accountInfo;
+    private IIdentity identity;
+    private IAdmLogonSession logonSession;
+    private RsaPublicKey requestSignatureVerificationKey;
+
+    public UserPrincipal(IIdentity identity, AuthenticatedUserAccountInfo accountInfo, IAdmLogonSession logonSession, RsaPublicKey requestSignatureVerificationKey)
+    {
+      this.accountInfo = accountInfo;
+      this.identity = identity;
+      this.logonSession = logonSession;
+      // A null key means no signature key is known for the user, so signed endpoints deny access.
+      this.requestSignatureVerificationKey = requestSignatureVerificationKey;
+    }
+
+    /// <summary>
+    /// The role string must be a SID in string form, and the check runs against the user's group
+    /// membership. An empty or null role throws.
+    /// </summary>
+    public bool IsInRole(string role)
+    {
+      ExceptionHelper.ThrowIfNullOrEmpty(role, "role");
+
+      var roleSid = new Sid(role);
+      return IsInGroup(roleSid);
+    }
+
+    /// <summary>
+    /// Gets the identity of the current principal.
+    /// </summary>
+    /// <value>
+    /// The <see cref="T:System.Security.Principal.IIdentity"/>
+    /// object associated with the current principal.
+    /// </value>
+    public IIdentity Identity
+    {
+      get
+      {
+        return this.identity;
+      }
+    }
+
+    /// <summary>
+    /// Gets Active Directory account info of the authenticated user.
+    /// </summary>
+    public AuthenticatedUserAccountInfo AccountInfo
+    {
+      get
+      {
+        return this.accountInfo;
+      }
+    }
+
+    public IAdmLogonSession LogonSession
+    {
+      get { return this.logonSession; }
+    }
+
+    public RsaPublicKey RequestSignatureVerificationKey
+    {
+      get { return this.requestSignatureVerificationKey; }
+    }
+
+    public bool IsInGroup(Sid sid)
+    {
+      return this.accountInfo.IsInGroup(sid);
+    }
+  }
+}
