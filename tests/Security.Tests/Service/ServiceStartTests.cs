@@ -62,6 +62,7 @@ namespace Security.Tests.Service
 
                 service.StandardInput.Close();
                 Assert.True(service.WaitForExit(30_000), "the service did not stop");
+                Assert.True(service.ExitCode == 0, log.Result);
             }
             finally
             {
