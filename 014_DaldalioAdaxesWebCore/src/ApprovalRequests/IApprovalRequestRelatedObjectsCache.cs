@@ -1,5 +1,4 @@
 using Microsoft.Extensions.Logging;
-using Daldalio.Adaxes.Directory.Search;
 using Daldalio.Adaxes.Ldap;
 using Daldalio.Adaxes.Models.Directory;
 using Daldalio.Adaxes.Models.ServiceConfiguration.ApprovalRequests;

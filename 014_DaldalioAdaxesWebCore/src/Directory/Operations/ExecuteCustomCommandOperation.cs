@@ -5,7 +5,6 @@ using Daldalio.Adaxes.Web.Core.Common;
 using Daldalio.Adaxes.Web.Core.Common.Api;
 using Daldalio.Adaxes.Web.Core.Common.Errors;
 using Daldalio.Adaxes.Web.Core.Directory.CustomCommands.Api;
-using Daldalio.Adaxes.Web.Core.Infrastructure;
 using Daldalio.Adaxes.Web.Core.OperationExecution;
 using Daldalio.Adaxes.Web.Core.Utils.DI;
 

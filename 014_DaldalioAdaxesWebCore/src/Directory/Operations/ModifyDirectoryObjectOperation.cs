@@ -6,8 +6,6 @@ using Daldalio.Adaxes.Web.Core.Common;
 using Daldalio.Adaxes.Web.Core.Common.Errors;
 using Daldalio.Adaxes.Web.Core.Common.Settings;
 using Daldalio.Adaxes.Web.Core.Directory.Api;
-using Daldalio.Adaxes.Web.Core.Microsoft365;
-using Daldalio.Adaxes.Web.Core.Microsoft365.LicenseManagement;
 using Daldalio.Adaxes.Web.Core.OperationExecution;
 using Daldalio.Adaxes.Web.Core.Resources;
 using Daldalio.Adaxes.Web.Core.Utils.DI;

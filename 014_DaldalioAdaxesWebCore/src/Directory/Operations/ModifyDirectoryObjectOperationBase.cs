@@ -6,7 +6,6 @@ using Daldalio.Adaxes.Web.Core.Common;
 using Daldalio.Adaxes.Web.Core.Common.Errors;
 using Daldalio.Adaxes.Web.Core.Directory.Microsoft365;
 using Daldalio.Adaxes.Web.Core.Directory.PropertyValues;
-using Daldalio.Adaxes.Web.Core.Microsoft365;
 using Daldalio.Adaxes.Web.Core.OperationExecution;
 using Daldalio.Adaxes.Web.Core.Resources;
 using Daldalio.Adaxes.Models;

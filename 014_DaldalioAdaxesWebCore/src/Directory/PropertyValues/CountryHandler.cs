@@ -73,7 +73,7 @@ public class CountryHandler(IDirectoryPropertyValueHandler next, IResourceProvid
 		{
 			// Adding or deleting nothing is a no-op, yet it still reports handled so the entry is
 			// dropped.
-			if (modification.Operation == DirectoryPropertyOperationType.Add ||
+			if (modification.Operation == DirectoryPropertyOperationType.Append ||
 				modification.Operation == DirectoryPropertyOperationType.Delete)
 			{
 				return true;

@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 using Daldalio.Adaxes.Ldap;
-using Daldalio.Adaxes.Logic.Json;
 using Daldalio.Adaxes.Models;
 using Daldalio.Adaxes.Web.Core.Common;
 using Daldalio.Adaxes.Web.Core.Common.Dto;
@@ -72,7 +71,7 @@ namespace Daldalio.Adaxes.Web.Core.Directory.PropertyValues
             bool fetchResourceCapacity = properties.Remove("msExchResourceCapacity");
             // The && short-circuits: for non-Azure objects "publicDelegates" stays in the set and
             // the next handler fetches it.
-            var fetchPublicDelegates = obj.DirectoryType == Adaxes.Directory.DirectoryType.Azure &&
+            var fetchPublicDelegates = obj.DirectoryType == Adaxes.Directory.DirectoryType.AzureAD &&
                 properties.Remove("publicDelegates");
 
             // Fetch all properties that haven't been retrieved yet from the core directory object implementation

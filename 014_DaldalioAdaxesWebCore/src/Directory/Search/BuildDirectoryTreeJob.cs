@@ -173,7 +173,7 @@ public sealed class BuildDirectoryTreeJob : IDisposable
             
             // The root may be missing from every search result; a placeholder built from the DN
             // keeps the tree's top from being dropped.
-            rootNode.DirectoryObject ??= new DirectoryObjectDto(Guid.Empty, rootDN.ToString(), "top", DirectoryObjectTypeCode.Unknown)
+            rootNode.DirectoryObject ??= new DirectoryObjectDto(Guid.Empty, rootDN.ToString(), "top", DirectoryObjectTypeCode.General)
             {
                 DisplayName = context.DisplayNameUtils.ToDisplayString(rootDN, false),
             };

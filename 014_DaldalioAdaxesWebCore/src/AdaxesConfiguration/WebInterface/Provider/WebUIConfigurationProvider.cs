@@ -9,6 +9,7 @@ using Daldalio.Adaxes.Web.Core.Localization;
 using Daldalio.Adaxes.Web.Core.Resources;
 using Daldalio.Adaxes.Web.Core.Utils;
 using Daldalio.Adaxes.Web.Core.Utils.Logging;
+using LogStrings = Daldalio.Adaxes.Web.Core.Utils.LogStrings;
 
 namespace Daldalio.Adaxes.Web.Core.AdaxesConfiguration.WebInterface.Provider;
 

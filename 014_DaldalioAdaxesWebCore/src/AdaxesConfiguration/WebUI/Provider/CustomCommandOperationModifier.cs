@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using Daldalio.Adaxes.Interop.Adsi.Management.WebUI.Base;
 using Daldalio.Adaxes.Interop.Adsi.Management.WebUI.Operations;
-using Daldalio.Adaxes.Interop.Adsi.Provider;
 using Daldalio.Adaxes.Web.Core.AdaxesConfiguration.CustomCommands;
 using Daldalio.Adaxes.Web.Core.AdaxesConfiguration.Parameters;
 using Daldalio.Adaxes.Web.Core.AdaxesConfiguration.WebUI.Actions;

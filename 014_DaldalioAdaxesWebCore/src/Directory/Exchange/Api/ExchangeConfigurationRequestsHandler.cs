@@ -1,5 +1,4 @@
 using Daldalio.Adaxes.Directory;
-using Daldalio.Adaxes.Directory.Extensions;
 using Daldalio.Adaxes.Ldap;
 using Daldalio.Adaxes.Models;
 using Daldalio.Adaxes.Models.ServiceConfiguration.ManagedDomains;
