@@ -2,8 +2,8 @@ namespace Daldalio.Adaxes.Web.Common.Http
 {
     using System;
     using global::Microsoft.AspNetCore.Http;
-    using Core.Http;
-    using Core.Utils.Logging;
+    using Daldalio.Adaxes.Web.Core.Http;
+    using Daldalio.Adaxes.Web.Core.Utils.Logging;
 
     /// <summary>
     /// The middleware that defines whether the request passed to the Web Interface service and forwards it properly.
@@ -28,7 +28,7 @@ namespace Daldalio.Adaxes.Web.Common.Http
         /// <returns>
         /// The adaxes service.
         /// </returns>
-        protected override Core.Common.IAdaxesService GetNextAvailableService(bool isForRetry)
+        protected override Daldalio.Adaxes.Web.Core.Common.IAdaxesService GetNextAvailableService(bool isForRetry)
         {
             // isForRetry is ignored here; initial selection and retry both take the provider's
             // next available service.

@@ -3,6 +3,8 @@ namespace Daldalio.Adaxes.Web.Common.Directory.Basket
     using System;
     using AccessControl;
     using Utils;
+    using Daldalio.Adaxes.Web.Core.Utils;
+    using ILogger = Daldalio.Adaxes.Web.Core.Utils.Logging.ILogger;
 
     /// <summary>
     /// Keeps each user's basket keyed by SID string; entries expire after cleanupInterval unless

@@ -4,6 +4,8 @@ namespace Daldalio.Adaxes.Web.Common.Directory.Operations
 
     using Daldalio.Adaxes.Utils;
     using Daldalio.Adaxes.Web.Common.Utils;
+    using Daldalio.Adaxes.Web.Core.Utils;
+    using ILogger = Daldalio.Adaxes.Web.Core.Utils.Logging.ILogger;
 
     /// <summary>
     /// Holds running operations under random 24-character keys. Entries expire after 5 minutes
