@@ -13,6 +13,7 @@ namespace Daldalio.Adaxes.Web.Common
     using Daldalio.Adaxes.Web.Core.Utils;
     using Daldalio.Adaxes.Web.Core.Utils.DI;
     using Daldalio.Adaxes.Web.Core.Utils.Logging;
+    using SelectNearestServiceException = Daldalio.Adaxes.Adsi.Exceptions.SelectNearestServiceException;
 
     /// <inheritdoc cref="IAdaxesServiceProvider"/>
     [ServiceRegistration(typeof(IAdaxesServiceProvider), ServiceRegistrationScope.PerLifetimeScope)]
@@ -630,12 +631,12 @@ namespace Daldalio.Adaxes.Web.Common
                     throw new SelectNearestServiceException();
                 }
 
-                // A single shared reason is reported as the message, and is marked as an access
-                // error only when all failures were version mismatches.
+                // A single shared reason is reported as the message, and is marked as a version
+                // incompatibility only when all failures were version mismatches.
                 if (!String.IsNullOrEmpty(reason))
                 {
                     String messageText = reason;
-                    var failureReasonCategory = allServicesVersionIncompatible ? SelectServiceFailureReason.ServiceAccessError : (SelectServiceFailureReason?)null;
+                    var failureReasonCategory = allServicesVersionIncompatible ? SelectServiceFailureReason.VersionIncompatible : (SelectServiceFailureReason?)null;
                     throw new SelectNearestServiceException(messageText, null, failureReasonCategory);
                 }
 
@@ -658,7 +659,7 @@ namespace Daldalio.Adaxes.Web.Common
                 }
 
                 String messages = builder.ToString();
-                var failureReason = allServicesVersionIncompatible ? SelectServiceFailureReason.ServiceAccessError : (SelectServiceFailureReason?)null;
+                var failureReason = allServicesVersionIncompatible ? SelectServiceFailureReason.VersionIncompatible : (SelectServiceFailureReason?)null;
                 throw new SelectNearestServiceException(null, messages, failureReason);
             } // public AdaxesServiceInfo GetNextAvailableService(Boolean throwException)
 

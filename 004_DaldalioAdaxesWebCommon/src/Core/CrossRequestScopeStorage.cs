@@ -3,6 +3,7 @@ using System.Globalization;
 using Autofac;
 using Daldalio.Adaxes.Web.Common.AccessControl;
 using Daldalio.Adaxes.Web.Common.Utils;
+using Daldalio.Adaxes.Web.Core.Utils;
 
 namespace Daldalio.Adaxes.Web.Common.Core
 {

@@ -9,6 +9,7 @@ namespace Daldalio.Adaxes.Web.Common.Http
     using Daldalio.Adaxes.Web.Core.Utils.Logging;
     using Daldalio.Adaxes.Utils;
     using Task = System.Threading.Tasks.Task;
+    using LogStrings = Daldalio.Adaxes.Web.Core.Utils.LogStrings;
 
     /// <summary>
     /// The middleware that defines the part of the application that should process the request.

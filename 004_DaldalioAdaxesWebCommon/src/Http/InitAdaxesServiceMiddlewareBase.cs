@@ -12,6 +12,7 @@ namespace Daldalio.Adaxes.Web.Common.Http
     using global::Microsoft.Extensions.Primitives;
     using Daldalio.Adaxes.Utils;
     using Task = System.Threading.Tasks.Task;
+    using LogStrings = Daldalio.Adaxes.Web.Core.Utils.LogStrings;
 
     /// <summary>
     /// The middleware that defines whether the request passed to the Web Interface service and forwards it properly.
