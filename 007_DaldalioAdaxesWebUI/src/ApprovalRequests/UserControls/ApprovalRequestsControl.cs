@@ -17,6 +17,10 @@ using Daldalio.Adaxes.Web.UI.Common;
 using Daldalio.Adaxes.Web.UI.Common.Controls;
 using Daldalio.Adaxes.Web.UI.Common.Controls.GridView;
 using Daldalio.Adaxes.Web.UI.Common.UserControls;
+using Button = Daldalio.Adaxes.Web.UI.Common.Controls.Button;
+using DropDownList = Daldalio.Adaxes.Web.UI.Common.Controls.DropDownList;
+using Panel = Daldalio.Adaxes.Web.UI.Common.Controls.Panel;
+using TextBox = Daldalio.Adaxes.Web.UI.Common.Controls.TextBox;
 
 namespace Daldalio.Adaxes.Web.UI.ApprovalRequests.UserControls
 {

@@ -8,6 +8,7 @@ namespace Daldalio.Adaxes.Web.UI.Common.MasterPages
 	using System.Web.UI.WebControls.WebParts;
 	using Daldalio.Adaxes.Web.UI.Common.Controls;
 	using Daldalio.Adaxes.Web.UI.Common.UserControls;
+	using UpdatePanel = Daldalio.Adaxes.Web.UI.Common.Controls.UpdatePanel;
 
 	/// <summary>
 	/// Contains methods and properties to manipulate the print master page.

@@ -15,6 +15,9 @@ using Daldalio.Adaxes.Web.UI.Common.Controls;
 using Daldalio.Adaxes.Web.UI.Common.UserControls;
 using Daldalio.Adaxes.Web.UI.Favorites.Controls;
 using Daldalio.Adaxes.Web.UI.PasswordSelfService.Controls;
+using Label = Daldalio.Adaxes.Web.UI.Common.Controls.Label;
+using Panel = Daldalio.Adaxes.Web.UI.Common.Controls.Panel;
+using UpdatePanel = Daldalio.Adaxes.Web.UI.Common.Controls.UpdatePanel;
 
 namespace Daldalio.Adaxes.Web.UI.Common.MasterPages
 {

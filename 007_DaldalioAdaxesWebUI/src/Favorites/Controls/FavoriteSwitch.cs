@@ -11,6 +11,7 @@ using System.Web.UI;
 using System.Web.UI.WebControls;
 using Daldalio.Adaxes.Web.Utils;
 using Daldalio.Adaxes.Web.Favorites.Controls;
+using Image = Daldalio.Adaxes.Web.UI.Common.Controls.Image;
 
 namespace Daldalio.Adaxes.Web.UI.Favorites.Controls
 {

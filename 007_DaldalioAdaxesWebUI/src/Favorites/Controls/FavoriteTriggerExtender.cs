@@ -9,6 +9,7 @@ namespace Daldalio.Adaxes.Web.UI.Favorites.Controls
     using Daldalio.Adaxes.Web.UI.Common;
 	using Daldalio.Adaxes.Web.UI.Common.Controls;
     using System;
+    using Image = Daldalio.Adaxes.Web.UI.Common.Controls.Image;
 
     /// <summary>
     /// Represents a trigger extender for 

@@ -11,6 +11,8 @@ using Daldalio.Adaxes.Web.UI.Common;
 using Daldalio.Adaxes.Web.UI.Common.Controls;
 using Daldalio.Adaxes.Web.UI.Common.UserControls;
 using Daldalio.Adaxes.Web.UI.Favorites.Controls;
+using Button = Daldalio.Adaxes.Web.UI.Common.Controls.Button;
+using TextBox = Daldalio.Adaxes.Web.UI.Common.Controls.TextBox;
 using View = Daldalio.Adaxes.Web.Favorites.UserControls.IFavoritesControl;
 using Presenter = Daldalio.Adaxes.Web.Favorites.UserControls.FavoritesControlPresenter;
 

@@ -11,6 +11,10 @@ using Daldalio.Adaxes.Web.Utils;
 using Daldalio.Adaxes.Web.Common;
 using System.Web.UI.WebControls;
 using Daldalio.Adaxes.Web.Common.Controls;
+using Button = Daldalio.Adaxes.Web.UI.Common.Controls.Button;
+using HyperLink = Daldalio.Adaxes.Web.UI.Common.Controls.HyperLink;
+using Label = Daldalio.Adaxes.Web.UI.Common.Controls.Label;
+using TextBox = Daldalio.Adaxes.Web.UI.Common.Controls.TextBox;
 
 namespace Daldalio.Adaxes.Web.UI.Mail.UserControls
 {

@@ -10,6 +10,7 @@ using Daldalio.Adaxes.Web.UI.Common;
 using Daldalio.Adaxes.Web.UI.Common.Controls;
 using Daldalio.Adaxes.Web.UI.ManageDirectory.Controls;
 using Daldalio.Adaxes.Web.Utils;
+using TableRow = Daldalio.Adaxes.Web.UI.Common.Controls.TableRow;
 using Label = Daldalio.Adaxes.Web.UI.Common.Controls.Label;
 using Panel = Daldalio.Adaxes.Web.UI.Common.Controls.Panel;
 using RadioButton = Daldalio.Adaxes.Web.UI.Common.Controls.RadioButton;

@@ -30,6 +30,12 @@ using Daldalio.Adaxes.Web.UI.Common.Pages;
 using Daldalio.Adaxes.Web.UI.Common.UserControls;
 using Daldalio.Adaxes.Web.UI.ValueProcessors;
 using Daldalio.Adaxes.Web.Utils;
+using Button = Daldalio.Adaxes.Web.UI.Common.Controls.Button;
+using DropDownList = Daldalio.Adaxes.Web.UI.Common.Controls.DropDownList;
+using HiddenField = Daldalio.Adaxes.Web.UI.Common.Controls.HiddenField;
+using HyperLink = Daldalio.Adaxes.Web.UI.Common.Controls.HyperLink;
+using Image = Daldalio.Adaxes.Web.UI.Common.Controls.Image;
+using Panel = Daldalio.Adaxes.Web.UI.Common.Controls.Panel;
 
 namespace Daldalio.Adaxes.Web.UI.Search.UserControls
 {

@@ -4,6 +4,8 @@ using System.Web.UI.WebControls;
 using Daldalio.Adaxes.Web.UI.Common;
 using Daldalio.Adaxes.Web.UI.Common.UserControls;
 using Daldalio.Adaxes.Web.UI.Common.Controls;
+using HyperLink = Daldalio.Adaxes.Web.UI.Common.Controls.HyperLink;
+using Label = Daldalio.Adaxes.Web.UI.Common.Controls.Label;
 
 namespace Daldalio.Adaxes.Web.UI.Search.UserControls
 {
