@@ -7,6 +7,7 @@ using Daldalio.Adaxes.Web.Common.Controls;
 using Daldalio.Adaxes.Web.Common.Pages;
 using Daldalio.Adaxes.Web.UI.Common.Controls;
 using Daldalio.Adaxes.Web.UI.Common.UserControls;
+using UpdatePanel = Daldalio.Adaxes.Web.UI.Common.Controls.UpdatePanel;
 
 namespace Daldalio.Adaxes.Web.UI.Common.MasterPages
 {
@@ -104,7 +105,7 @@ namespace Daldalio.Adaxes.Web.UI.Common.MasterPages
 
                 if (sm == null)
                 {
-                    string message = ExceptionHelper.FormatMessage(Resources.Strings.ErrorScriptManagerRequiredTemplate, typeof(ScriptManager).FullName);
+                    string message = ExceptionHelper.FormatMessage(global::Resources.Strings.ErrorScriptManagerRequiredTemplate, typeof(ScriptManager).FullName);
                     throw new InvalidOperationException(message);
                 }
 
