@@ -23,11 +23,11 @@ namespace Daldalio.Adaxes.Web.App.Configuration
             if (configuration == null)
                 throw new ArgumentNullException(nameof(configuration));
 
-            // non-AdminUI configurations use pre-defined browsing filter as it is not configurable
-            if (configuration.Type != WebInterfaceConfigurationType.AdminUI)
+            // non-WebInterface configurations use pre-defined browsing filter as it is not configurable
+            if (configuration.Type != WebInterfaceConfigurationType.WebInterface)
                 return;
 
-            // Only AdminUI configurations reach this cast, and they are expected to be
+            // Only WebInterface configurations reach this cast, and they are expected to be
             // WebInterfaceConfiguration.
             var config = (WebInterfaceConfiguration)configuration;
 

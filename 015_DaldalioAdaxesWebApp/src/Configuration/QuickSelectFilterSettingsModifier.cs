@@ -21,7 +21,7 @@ namespace Daldalio.Adaxes.Web.App.Configuration
             if (configuration == null)
                 throw new ArgumentNullException(nameof(configuration));
 
-            if (configuration.Type != WebInterfaceConfigurationType.AdaxesServicesManagement)
+            if (configuration.Type != WebInterfaceConfigurationType.WebInterface)
                 return;
 
             var webInterfaceConfiguration = (WebInterfaceConfiguration)configuration;

@@ -128,7 +128,7 @@ namespace Daldalio.Adaxes.Web.App.Configuration
             // writable; zero or several give null.
             foreach (ManagedDomainInfo domain in domains)
             {
-                if (domain.Status == ManagedDomainStatus.Writable)
+                if (domain.Status == ManagedDomainStatus.Running)
                     writableDomains.Add(domain);
             }
 
