@@ -6,7 +6,7 @@ namespace Daldalio.Adaxes.Web.UI
     using System.Web;
     using System.Web.Configuration;
     using System.Web.SessionState;
-    using Resources;
+    using global::Resources;
     using Daldalio.Adaxes;
     using Daldalio.Adaxes.Adsi;
     using Daldalio.Adaxes.Interop;

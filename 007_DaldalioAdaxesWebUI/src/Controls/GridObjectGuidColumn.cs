@@ -7,7 +7,7 @@ namespace Daldalio.Adaxes.Web.UI.Controls
     using System.Web.Script.Serialization;
     using System.Web.UI;
     using System.Web.UI.WebControls;
-    using Resources;
+    using global::Resources;
     using Daldalio.Adaxes.Utils;
     using Daldalio.Adaxes.Web.Directory;
     using Daldalio.Adaxes.Web.UI.Core;

@@ -1,6 +1,6 @@
 namespace Daldalio.Adaxes.Web.UI.Common.Controls
 {
-	using Resources;
+	using global::Resources;
 	using Daldalio.Adaxes.Web.Common;
 	using Daldalio.Adaxes.Web.Common.Controls;
 	

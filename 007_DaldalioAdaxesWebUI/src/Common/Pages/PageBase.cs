@@ -25,7 +25,7 @@ namespace Daldalio.Adaxes.Web.UI.Common.Pages
     using Daldalio.Adaxes.Web.Script;
     using Daldalio.Adaxes.Web.UI.Common.MasterPages;
     using Daldalio.Adaxes.Web.Utils;
-    using Resources;
+    using global::Resources;
     using Control = System.Web.UI.Control;
 
     /// <summary>

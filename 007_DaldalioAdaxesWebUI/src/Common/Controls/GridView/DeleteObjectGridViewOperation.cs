@@ -7,7 +7,7 @@ namespace Daldalio.Adaxes.Web.UI.Common.Controls.GridView
 	using Daldalio.Adaxes.Adsi;
 	using Daldalio.Adaxes.Web.Common;
 	using Daldalio.Adaxes.Web.Common.Controls.GridView;
-	using Resources;
+	using global::Resources;
 
 	public class DeleteObjectGridViewOperation : LinkGridViewOperation
 	{
