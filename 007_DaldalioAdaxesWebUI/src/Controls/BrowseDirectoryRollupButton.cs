@@ -293,11 +293,11 @@ namespace Daldalio.Adaxes.Web.UI.Controls
                 {
                     if (objectInfo.Disabled)
                     {
-                        icon = objectType.GetIcon(DirectoryObjectIconType.Disabled);
+                        icon = objectType.GetIcon(DirectoryObjectIconType.SmallDisabled);
                     }
                     else
                     {
-                        icon = objectType.GetIcon(DirectoryObjectIconType.Normal);
+                        icon = objectType.GetIcon(DirectoryObjectIconType.Small);
                     }
                     expandedIcon = objectType.GetIcon(DirectoryObjectIconType.Expanded);
                 }

@@ -89,14 +89,14 @@ namespace Daldalio.Adaxes.Web.UI.Controls
 			// client code must handle missing Icon and DisabledIcon keys.
 			result.Add(DirectoryObjectTypeConverter.fieldName, objectType.Name);
 
-			string icon = objectType.GetIcon(DirectoryObjectIconType.Normal);
+			string icon = objectType.GetIcon(DirectoryObjectIconType.Small);
 
 			if (!string.IsNullOrEmpty(icon))
 			{
 				result.Add(DirectoryObjectTypeConverter.fieldIcon, icon);
 			}
 
-			string disabledIcon = objectType.GetIcon(DirectoryObjectIconType.Disabled);
+			string disabledIcon = objectType.GetIcon(DirectoryObjectIconType.SmallDisabled);
 
 			if (!string.IsNullOrEmpty(disabledIcon))
 			{

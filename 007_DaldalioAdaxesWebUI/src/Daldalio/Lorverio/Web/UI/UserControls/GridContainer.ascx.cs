@@ -121,9 +121,9 @@ namespace Daldalio.Adaxes.Web.UI.UserControls
 					// A disabled object falls back to the normal icon when its type has no
 					// disabled icon, and to "unknown.small.png" when the type is not configured.
 					if (objectInfo.Disabled == true)
-						iconUrl = type.GetIcon(DirectoryObjectIconType.Disabled);
+						iconUrl = type.GetIcon(DirectoryObjectIconType.SmallDisabled);
 					if (iconUrl == null)
-						iconUrl = type.GetIcon(DirectoryObjectIconType.Normal);
+						iconUrl = type.GetIcon(DirectoryObjectIconType.Small);
 				}
 				if (iconUrl == null)
 					iconUrl = "unknown.small.png";
