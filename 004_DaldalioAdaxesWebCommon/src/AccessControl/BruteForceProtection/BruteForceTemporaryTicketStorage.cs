@@ -1,6 +1,9 @@
 using System;
 
 using Daldalio.Adaxes.Web.Common.Utils;
+using Daldalio.Adaxes.Utils;
+using Daldalio.Adaxes.Web.Core.Utils;
+using ILogger = Daldalio.Adaxes.Web.Core.Utils.Logging.ILogger;
 
 namespace Daldalio.Adaxes.Web.Common.AccessControl.BruteForceProtection
 {
