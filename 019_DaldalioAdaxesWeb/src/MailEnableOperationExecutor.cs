@@ -101,7 +101,7 @@ namespace Daldalio.Adaxes.Web
 
                 // Users with a mailbox are refused too, with a separate message so the reason is
                 // clear.
-                if (recipientType == ADM_EXCHANGERECIPIENTTYPE_ENUM.ADM_RECIPIENT_MAILBOX)
+                if (recipientType == ADM_EXCHANGERECIPIENTTYPE_ENUM.ADM_EXCHANGERECIPIENTTYPE_MAILBOXENABLED)
                 {
                     throw new DirectoryComException(Strings.UserAlreadyHasMailbox);
                 }            

@@ -320,7 +320,7 @@ namespace Daldalio.Adaxes.Web.ApprovalRequests
 
 			// The canonical-name tooltip is set only for LDAP DN parent paths. For other path
 			// types it stays unset.
-			if (parentPath.PathType == AdsPathType.LdapDN)
+			if (parentPath.PathType == AdsPathType.DN)
 			{
 				DN cn = new DN(parentPath.DN);
 				item.NameExtensionToolTip = CanonicalNameBuilder.BuildObjectName(cn, false);

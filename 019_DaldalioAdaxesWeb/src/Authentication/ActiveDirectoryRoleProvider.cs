@@ -221,7 +221,7 @@ namespace Daldalio.Adaxes.Web.Authentication
 			private bool IsUserFromManagedDomain()
 			{
 				// Paths that are not a DN cannot name a domain and count as unmanaged.
-				if (userPath.PathType == AdsPathType.Dn)
+				if (userPath.PathType == AdsPathType.DN)
 				{
 					DN dn = new DN(userPath.DN);
 					string domainName = Transform.ExtractDomainNameFromDN(dn);

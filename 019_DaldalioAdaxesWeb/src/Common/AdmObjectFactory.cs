@@ -77,6 +77,24 @@ namespace Daldalio.Adaxes.Web.Common
 		}
 
 		/// <summary>
+		/// Instantiates a COM object with specified type, bound with secure authentication as the
+		/// request's user.
+		/// </summary>
+		public static T GetObject<T>(AdsPath path, IHttpContext context)
+		{
+			return GetObject<T>(path, context, ADS_AUTHENTICATION_ENUM.ADS_SECURE_AUTHENTICATION);
+		}
+
+		/// <summary>
+		/// Instantiates a COM object with specified type, bound with secure authentication as the
+		/// request's user.
+		/// </summary>
+		public static T GetObject<T>(string path, IHttpContext context)
+		{
+			return GetObject<T>(path, context, ADS_AUTHENTICATION_ENUM.ADS_SECURE_AUTHENTICATION);
+		}
+
+		/// <summary>
 		/// Instantiates a COM object with specified type.
 		/// </summary>
 		/// <typeparam name="T">The type of COM object defined by Adaxes ADSI interface</typeparam>

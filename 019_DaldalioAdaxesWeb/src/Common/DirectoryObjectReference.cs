@@ -82,7 +82,7 @@ namespace Daldalio.Adaxes.Web.Common
             get
             {
                 // Use distinguishedName as fullName is always good.
-                if (objectInfo != null && objectInfo.Path.PathType == AdsPathType.DistinguishedName)
+                if (objectInfo != null && objectInfo.Path.PathType == AdsPathType.DN)
                 {
                     DN dn = new DN(objectInfo.Path.DN);
                     return AdsiHelper.GetObjectFullName(dn);

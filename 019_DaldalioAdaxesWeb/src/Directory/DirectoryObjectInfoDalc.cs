@@ -317,7 +317,7 @@ namespace Daldalio.Adaxes.Web.Directory
 			foreach (string path in objectPaths)
 			{
 				AdsPath ldp = new AdsPath(path);
-				if (ldp.PathType != AdsPathType.LDAP)
+				if (ldp.PathType != AdsPathType.DN)
 				{
 					continue;
 				}

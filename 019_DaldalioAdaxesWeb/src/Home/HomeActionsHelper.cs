@@ -240,7 +240,7 @@ namespace Daldalio.Adaxes.Web.Home
             // The nearest service schema detects each property syntax, so values are converted to
             // the attribute types.
             IAdmService adaxesService = AdaxesServiceFactory.Instance.GetNearestService(httpContext);
-            IPropertySyntaxDetector syntaxDetector = new ServiceSchemaPropertySyntaxDetector((INtdsServiceSchema)adaxesService.Schema);
+            IPropertySyntaxDetector syntaxDetector = new ServiceSchemaPropertySyntaxDetector((Daldalio.Adaxes.Directory.Schema.IServiceDirectorySchema)adaxesService.Schema);
             foreach (KeyValueConfigurationElement element in source)
             {
                 string key = element.Key;

@@ -36,14 +36,14 @@ namespace Daldalio.Adaxes.Web.ManageDirectory
 			AdsPath objAdsPath = new AdsPath(View.CurrentObjectContext.Snapshot.AdsPath);
 
 			// No path is built for LDAP or unknown path types.
-			if (objAdsPath.PathType == AdsPathType.AdsPath_LDAP ||
-			(objAdsPath.PathType == AdsPathType.AdsPath_Unknown))
+			if (objAdsPath.PathType == AdsPathType.DN ||
+			(objAdsPath.PathType == AdsPathType.NamespaceRoot))
 			{
 				return new DirectoryObjectInfo[0];
 			}
 
 			DN objDn;
-			if (objAdsPath.PathType == AdsPathType.AdsPath_DN)
+			if (objAdsPath.PathType == AdsPathType.DN)
 			{
 				objDn = new DN(objAdsPath.DN);
 			}

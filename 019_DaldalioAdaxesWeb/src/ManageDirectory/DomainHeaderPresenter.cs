@@ -192,7 +192,7 @@ namespace Daldalio.Adaxes.Web.ManageDirectory
 
             // The highest level this code can name cannot be raised further, so the permission
             // check is skipped.
-            if (domainFunctionalLevel == ADM_DOMAIN_FUNCTIONAL_LEVEL_ENUM.ADM_DOMAIN_FUNCTIONAL_LEVEL_WINDOWS_2008)
+            if (domainFunctionalLevel == ADM_DOMAIN_FUNCTIONAL_LEVEL_ENUM.ADM_DOMAIN_FUNCTIONAL_LEVEL_2008)
             {
                 View.CanRaiseDomainFunctionalLevel = false;
             }
@@ -221,8 +221,8 @@ namespace Daldalio.Adaxes.Web.ManageDirectory
                     {
                     // The mixed and interim levels are never offered as raise targets, even when
                     // they fall inside the range.
-                    case ADM_DOMAIN_FUNCTIONAL_LEVEL_ENUM.ADM_DOMAIN_FUNCTIONAL_LEVEL_WINDOWS_2000_MIXED:
-                    case ADM_DOMAIN_FUNCTIONAL_LEVEL_ENUM.ADM_DOMAIN_FUNCTIONAL_LEVEL_WINDOWS_2003_INTERIM:
+                    case ADM_DOMAIN_FUNCTIONAL_LEVEL_ENUM.ADM_DOMAIN_FUNCTIONAL_LEVEL_2000MIXED:
+                    case ADM_DOMAIN_FUNCTIONAL_LEVEL_ENUM.ADM_DOMAIN_FUNCTIONAL_LEVEL_2003INTERIM:
                         continue;
                     }
 
@@ -246,15 +246,15 @@ namespace Daldalio.Adaxes.Web.ManageDirectory
         {
             switch (level)
             {
-            case ADM_DOMAIN_FUNCTIONAL_LEVEL_ENUM.ADM_DOMAIN_FUNCTIONAL_LEVEL_WINDOWS_2000_MIXED:
+            case ADM_DOMAIN_FUNCTIONAL_LEVEL_ENUM.ADM_DOMAIN_FUNCTIONAL_LEVEL_2000MIXED:
                 return ManageDirectoryStrings.Windows2000Mixed;
-            case ADM_DOMAIN_FUNCTIONAL_LEVEL_ENUM.ADM_DOMAIN_FUNCTIONAL_LEVEL_WINDOWS_2000:
+            case ADM_DOMAIN_FUNCTIONAL_LEVEL_ENUM.ADM_DOMAIN_FUNCTIONAL_LEVEL_2000NATIVE:
                 return ManageDirectoryStrings.Windows2000Native;
-            case ADM_DOMAIN_FUNCTIONAL_LEVEL_ENUM.ADM_DOMAIN_FUNCTIONAL_LEVEL_WINDOWS_2003_INTERIM:
+            case ADM_DOMAIN_FUNCTIONAL_LEVEL_ENUM.ADM_DOMAIN_FUNCTIONAL_LEVEL_2003INTERIM:
                 return ManageDirectoryStrings.Windows2003Interim;
-            case ADM_DOMAIN_FUNCTIONAL_LEVEL_ENUM.ADM_DOMAIN_FUNCTIONAL_LEVEL_WINDOWS_2003:
+            case ADM_DOMAIN_FUNCTIONAL_LEVEL_ENUM.ADM_DOMAIN_FUNCTIONAL_LEVEL_2003:
                 return ManageDirectoryStrings.Windows2003;
-            case ADM_DOMAIN_FUNCTIONAL_LEVEL_ENUM.ADM_DOMAIN_FUNCTIONAL_LEVEL_WINDOWS_2008:
+            case ADM_DOMAIN_FUNCTIONAL_LEVEL_ENUM.ADM_DOMAIN_FUNCTIONAL_LEVEL_2008:
                 return ManageDirectoryStrings.Windows2008;
             default:
                 return Strings.Unknown;
@@ -313,7 +313,7 @@ namespace Daldalio.Adaxes.Web.ManageDirectory
                 return;
             }
 
-            if (forestFunctionalLevel == ADM_FOREST_FUNCTIONAL_LEVEL_ENUM.ADM_FOREST_FUNCTIONAL_LEVEL_WINDOWS_2008)
+            if (forestFunctionalLevel == ADM_FOREST_FUNCTIONAL_LEVEL_ENUM.ADM_FOREST_FUNCTIONAL_LEVEL_2008)
             {
                 View.CanRaiseForestFunctionalLevel = false;
             }
@@ -337,7 +337,7 @@ namespace Daldalio.Adaxes.Web.ManageDirectory
                 for (int level = currentLevel + 1; level <= canRaiseTo; ++level)
                 {
                     ADM_FOREST_FUNCTIONAL_LEVEL_ENUM enumLevel = (ADM_FOREST_FUNCTIONAL_LEVEL_ENUM)level;
-                    if (enumLevel == ADM_FOREST_FUNCTIONAL_LEVEL_ENUM.ADM_FOREST_FUNCTIONAL_LEVEL_WINDOWS_2003_INTERIM)
+                    if (enumLevel == ADM_FOREST_FUNCTIONAL_LEVEL_ENUM.ADM_FOREST_FUNCTIONAL_LEVEL_2003INTERIM)
                         continue;
                     items.Add(level, ConvertForestLevelToString(enumLevel));
                 }
@@ -357,13 +357,13 @@ namespace Daldalio.Adaxes.Web.ManageDirectory
         {
             switch (level)
             {
-                case ADM_FOREST_FUNCTIONAL_LEVEL_ENUM.ADM_FOREST_FUNCTIONAL_LEVEL_WINDOWS_2000:
+                case ADM_FOREST_FUNCTIONAL_LEVEL_ENUM.ADM_FOREST_FUNCTIONAL_LEVEL_2000:
                     return ManageDirectoryStrings.Windows2000;
-                case ADM_FOREST_FUNCTIONAL_LEVEL_ENUM.ADM_FOREST_FUNCTIONAL_LEVEL_WINDOWS_2003_INTERIM:
+                case ADM_FOREST_FUNCTIONAL_LEVEL_ENUM.ADM_FOREST_FUNCTIONAL_LEVEL_2003INTERIM:
                     return ManageDirectoryStrings.Windows2003Interim;
-                case ADM_FOREST_FUNCTIONAL_LEVEL_ENUM.ADM_FOREST_FUNCTIONAL_LEVEL_WINDOWS_2003:
+                case ADM_FOREST_FUNCTIONAL_LEVEL_ENUM.ADM_FOREST_FUNCTIONAL_LEVEL_2003:
                     return ManageDirectoryStrings.Windows2003;
-                case ADM_FOREST_FUNCTIONAL_LEVEL_ENUM.ADM_FOREST_FUNCTIONAL_LEVEL_WINDOWS_2008:
+                case ADM_FOREST_FUNCTIONAL_LEVEL_ENUM.ADM_FOREST_FUNCTIONAL_LEVEL_2008:
                     return ManageDirectoryStrings.Windows2008;
                 default:
                     return Strings.Unknown;

@@ -161,7 +161,7 @@ namespace Daldalio.Adaxes.Web.ManageDirectory
         /// </summary>
         public bool IsMailEnabledPerson()
         {
-            if (this.RecipientType != ADM_EXCHANGERECIPIENTTYPE_ENUM.ADM_EXCHANGE_RECIPIENT_MAILENABLED)
+            if (this.RecipientType != ADM_EXCHANGERECIPIENTTYPE_ENUM.ADM_EXCHANGERECIPIENTTYPE_MAILENABLED)
             {
                 return false;
             }
@@ -176,7 +176,7 @@ namespace Daldalio.Adaxes.Web.ManageDirectory
 
         public bool IsMailEnabledGroup()
         {
-            if (this.RecipientType != ADM_EXCHANGERECIPIENTTYPE_ENUM.ADM_EXCHANGE_RECIPIENT_MAILENABLED)
+            if (this.RecipientType != ADM_EXCHANGERECIPIENTTYPE_ENUM.ADM_EXCHANGERECIPIENTTYPE_MAILENABLED)
             {
                 return false;
             }

@@ -26,7 +26,7 @@ namespace Daldalio.Adaxes.Web.ManageDirectory
             // A domain can only be taken from a DN-style path; for other path forms
             // movingObjectsDomain stays null, which lets objects move to every domain.
             if (this.movingObjectPath != null &&
-                this.movingObjectPath.PathType == AdsPathType.EscapedDN)
+                this.movingObjectPath.PathType == AdsPathType.DN)
             {
                 DN dn = new DN(movingObjectPath.DN);
                 movingObjectsDomain = Transform.ExtractDomainNameFromDN(dn);
@@ -189,7 +189,7 @@ namespace Daldalio.Adaxes.Web.ManageDirectory
 
                     // Mixed mode domains are allowed only when they are the source domain.
                     if (domain.Mode ==
-                        Interop.Adsi.PersistentObjects.ADM_DOMAIN_FUNCTIONAL_LEVEL_ENUM.ADM_DOMAIN_FUNCTIONAL_LEVEL_MIXEDMODE &&
+                        Interop.Adsi.PersistentObjects.ADM_DOMAIN_FUNCTIONAL_LEVEL_ENUM.ADM_DOMAIN_FUNCTIONAL_LEVEL_2000MIXED &&
                         !StringComparer.OrdinalIgnoreCase.Equals(MovingObjectsDomain, domain.Name))
                     {
                         continue;

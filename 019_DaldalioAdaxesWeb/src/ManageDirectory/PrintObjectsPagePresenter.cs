@@ -97,7 +97,7 @@ namespace Daldalio.Adaxes.Web.ManageDirectory
 				AdsPath adsPath = objectPaths[i];
 				// Only LDAP DN paths carry a server and DN to search by; other path kinds are
 				// skipped.
-				if (adsPath.PathType != AdsPathType.LdapDN)
+				if (adsPath.PathType != AdsPathType.DN)
 				{
 					continue;
 				}

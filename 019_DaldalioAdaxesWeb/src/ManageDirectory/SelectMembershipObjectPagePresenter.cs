@@ -168,7 +168,7 @@ namespace Daldalio.Adaxes.Web.ManageDirectory
 			AdsPath searchAdsPath = new AdsPath(View.SearchBaseObjectPath);
 			// A RootDSE base means global catalog search across domains, so only the general
 			// filter applies.
-			if (searchAdsPath.PathType == AdsPathType.RootDSE)
+			if (searchAdsPath.PathType == AdsPathType.RootDse)
 			{
 				// global catalog, objects from all domains are available
 				return this.Filter;

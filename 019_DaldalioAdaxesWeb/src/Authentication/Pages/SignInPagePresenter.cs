@@ -261,22 +261,22 @@ namespace Daldalio.Adaxes.Web.Authentication.Pages
 		        {
 		            switch (ex.Reason)
 		            {
-		                case LogonFailureReason.PasswordNotMatch:
+		                case LogonFailureReason.InvalidCredentials:
 		                    message = BuildInvalidCredentialsErrorMessage(ex);
 		                    break;
 		                case LogonFailureReason.AccountDisabled:
                             message = Strings.AccountDisabledContactAdmin;
 		                    break;
-		                case LogonFailureReason.AccountLockOut:
+		                case LogonFailureReason.AccountLockedOut:
 		                    message = BuildLockedAccountErrorMessage(ex, username);
 		                    break;
 		                case LogonFailureReason.AccountExpired:
                             message = Strings.AccountExpiredContactAdmin;
                             break;
-		                case LogonFailureReason.AccountLogonRestricted:
+		                case LogonFailureReason.LogonTimeIncorrect:
 		                    message = Strings.YouNotAllowedLogonTime;
 		                    break;
-		            case LogonFailureReason.AccountIsAmbiguous:
+		            case LogonFailureReason.UsernameIsAmbiguous:
                         message = Strings.UsernameIsAmbiguous;
 		                    break;
                     default:
@@ -543,7 +543,7 @@ namespace Daldalio.Adaxes.Web.Authentication.Pages
                         case LogonFailureReason.PasswordExpired:
                             passwordExpired = true;
                             break;
-                        case LogonFailureReason.PasswordMustChange:
+                        case LogonFailureReason.PasswordMustBeChanged:
                             passwordMustBeChanged = true;
                             break;
                         default:

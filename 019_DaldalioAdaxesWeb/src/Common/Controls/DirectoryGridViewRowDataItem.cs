@@ -50,7 +50,7 @@ namespace Daldalio.Adaxes.Web.Common.Controls
 					return null;
 				}
 
-				if (parentPathObj.PathType == AdsPathType.Ldap)
+				if (parentPathObj.PathType == AdsPathType.DN)
 				{
 					var parentDN = new DN(parentPathObj.DN);
 					return AdsiHelper.GetObjectFullName(parentDN);
@@ -74,7 +74,7 @@ namespace Daldalio.Adaxes.Web.Common.Controls
 		{
 			get
 			{
-				if (DirectoryObject.Path.PathType != AdsPathType.Ldap)
+				if (DirectoryObject.Path.PathType != AdsPathType.DN)
 				{
 					return null;
 				}

@@ -76,7 +76,7 @@ namespace Daldalio.Adaxes.Web.Common.Controls
             AdsPath path;
             foreach(string rowKey in selectedRowKeys) {
                 if (AdsPath.TryParse(rowKey, out path)) {
-                    if (path.PathType == AdsPathType.ObjectGuid) {
+                    if (path.PathType == AdsPathType.Guid) {
                         filterBuilder.Append(FilterBuilder.Create("distinguishedName", path.DN));
                         hasFilter = true;
                     }

@@ -277,7 +277,7 @@ namespace Daldalio.Adaxes.Web.Common.Controls
 				return;
 
 			Adxs.AdsPath selectedNodeAdsPath = new Adxs.AdsPath(selectedNodePath);
-			if (selectedNodeAdsPath.PathType != Adxs.AdsPathType.LDAPDN)
+			if (selectedNodeAdsPath.PathType != Adxs.AdsPathType.DN)
 				return;
 
 			Ldap.DN selectedNodeDN = new Ldap.DN(selectedNodeAdsPath.DN);
@@ -298,7 +298,7 @@ namespace Daldalio.Adaxes.Web.Common.Controls
 					continue;
 
 				Adxs.AdsPath nodeAdsPath = new Adxs.AdsPath(nodePath);
-				if (nodeAdsPath.PathType != Adxs.AdsPathType.LDAPDN)
+				if (nodeAdsPath.PathType != Adxs.AdsPathType.DN)
 					continue;
 
 				Ldap.DN nodeDN = new Ldap.DN(nodeAdsPath.DN);

@@ -192,7 +192,7 @@ namespace Daldalio.Adaxes.Web.Common.UserControls
                {
                   // Only paths that carry a distinguished name can be used in a managedBy match,
                   // so the others are skipped.
-                  if (container.Path.PathType == AdsPathType.Distinguished)
+                  if (container.Path.PathType == AdsPathType.DN)
                   {
                      managerDNs.Add(container.Path.DN);
                   }
@@ -201,7 +201,7 @@ namespace Daldalio.Adaxes.Web.Common.UserControls
 
             // And check whether this server itself is a manager
             AdsPath targetObjectPath = new AdsPath(((Interop.Adsi.IADs)targetObject).ADsPath);
-            if (targetObjectPath.PathType == AdsPathType.Distinguished)
+            if (targetObjectPath.PathType == AdsPathType.DN)
             {
                managerDNs.Add(targetObjectPath.DN);
             }

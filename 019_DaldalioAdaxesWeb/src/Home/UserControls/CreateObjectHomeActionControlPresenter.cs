@@ -226,7 +226,7 @@ namespace Daldalio.Adaxes.Web.Home.UserControls
 				adsiPath = null;
 			}
 			//if the path is not valid then we show an error and don't try to redirect
-			if (adsiPath == null || adsiPath.PathType != AdsPathType.Domain)
+			if (adsiPath == null || adsiPath.PathType != AdsPathType.DN)
 			{
 				OperationResult result = new OperationResult(Strings.ErrorCreateObjLocationIsInvalid, OperationResultType.Error);
 				View.Page.DisplayResult(result);

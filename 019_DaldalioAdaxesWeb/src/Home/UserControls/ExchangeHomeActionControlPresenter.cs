@@ -155,7 +155,7 @@ namespace Daldalio.Adaxes.Web.Home.UserControls
                     obj as IAdmExchangeMailOps;
                 if (omObj != null)
                 {
-                    if ((omObj.RecipientType == ADM_EXCHANGERECIPIENTTYPE_ENUM.ADM_EXCHANGERECIPIENTTYPE_mailBox)
+                    if ((omObj.RecipientType == ADM_EXCHANGERECIPIENTTYPE_ENUM.ADM_EXCHANGERECIPIENTTYPE_MAILBOXENABLED)
                         || (omObj.RecipientType == ADM_EXCHANGERECIPIENTTYPE_ENUM.ADM_EXCHANGERECIPIENTTYPE_user))
                     {
                         result.Add(objInfo);

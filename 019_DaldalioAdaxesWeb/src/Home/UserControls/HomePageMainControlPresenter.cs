@@ -306,7 +306,7 @@ namespace Daldalio.Adaxes.Web.Home.UserControls
 				{
 					builder.AppendFormat("\n\"{0}\": {1}", pair.Key, pair.Value);
 				}
-				Logger.Log(MessageType.Info, builder.ToString());
+				Logger.Log(MessageType.Information, builder.ToString());
 			}
 		}
 

@@ -155,7 +155,7 @@ namespace Daldalio.Adaxes.Web.Home.UserControls
                 foreach (string targetObjectPath in SelectedTargetObjectPaths)
                 {
                     var adsPath = new AdsPath(targetObjectPath);
-                    if (adsPath.PathType != AdsPathType.LDAPDistinguishedName)
+                    if (adsPath.PathType != AdsPathType.DN)
                     {
                         // object from another domain - use default roots
                         objectDomain = null;

@@ -445,7 +445,7 @@ namespace Daldalio.Adaxes.Web.ManageDirectory.Controls
                                                                                         targetObjectPropertyValueRetriever,
                                                                                         syntaxDetector);
 
-                if (parentPresenter.ViewFacade.FormView.TargetObject.Path.PathType == AdsPathType.LDAP)
+                if (parentPresenter.ViewFacade.FormView.TargetObject.Path.PathType == AdsPathType.DN)
                 {
                     // A default UPN suffix is set only for LDAP paths. For other path types the
                     // context keeps its own default.

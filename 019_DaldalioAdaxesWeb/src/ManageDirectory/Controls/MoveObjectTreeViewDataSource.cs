@@ -145,7 +145,7 @@ namespace Daldalio.Adaxes.Web.ManageDirectory.Controls
             set 
             {
                 movingObjectPath = value;
-                if (movingObjectPath != null && movingObjectPath.PathType == AdsPathType.ADS_PATH_TYPE_LDAP)
+                if (movingObjectPath != null && movingObjectPath.PathType == AdsPathType.DN)
                 {
                     DN dn = new DN(movingObjectPath.DN);
                     movingObjectsDomain = Transform.ExtractDomainNameFromDN(dn);

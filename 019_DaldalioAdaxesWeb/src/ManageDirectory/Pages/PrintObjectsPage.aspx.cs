@@ -102,7 +102,7 @@ namespace Daldalio.Adaxes.Web.ManageDirectory.Pages
             for (int i = 0; i < objectPaths.Count; i++)
             {
                 AdsPath path = objectPaths[i];
-                if (path.PathType == AdsPathType.Ldap)
+                if (path.PathType == AdsPathType.DN)
                 {
                     string server = path.Server;
                     string dn = path.DN;

@@ -75,7 +75,7 @@ namespace Daldalio.Adaxes.Web.ManageDirectory.Pages
             bool excludeItself = true;
 
             bool isOwningDomainNative = TargetObjectDomain.Mode ==
-                ADSI.PersistentObjects.ADM_DOMAIN_FUNCTIONAL_LEVEL_ENUM.ADM_DOMAIN_FUNCTIONAL_LEVEL_NATIVE;
+                ADSI.PersistentObjects.ADM_DOMAIN_FUNCTIONAL_LEVEL_ENUM.ADM_DOMAIN_FUNCTIONAL_LEVEL_2000NATIVE;
             bool isSecurityGroup = (targetGroupType & ADSI.ADS_GROUP_TYPE_ENUM.ADS_GROUP_TYPE_SECURITY_ENABLED) != 0;
             string globalAndUniversalGroupsFilterPart = FilterBuilder.CreateExtensible("groupType", "1.2.840.113556.1.4.804",
                 ((int)(ADSI.ADS_GROUP_TYPE_ENUM.ADS_GROUP_TYPE_UNIVERSAL_GROUP |

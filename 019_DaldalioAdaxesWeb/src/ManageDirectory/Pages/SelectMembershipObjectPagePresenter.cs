@@ -128,7 +128,7 @@ namespace Daldalio.Adaxes.Web.ManageDirectory.Pages
         protected string DetermineAppropriateFilter()
         {
             AdsPath searchRoot = new AdsPath(View.SelectObjectControl.SearchBaseObjectPath);
-            if (searchRoot.PathType == AdsPathType.Default || TargetObjectDomain == null)
+            if (searchRoot.PathType == AdsPathType.NamespaceRoot || TargetObjectDomain == null)
             {
                 return Filter;
             }

@@ -180,7 +180,7 @@ namespace Daldalio.Adaxes.Web.ManageDirectory.Pages
         private void BuildFiltersForGlobalGroup()
         {
             bool isOwningDomainNative = TargetObjectDomain.Mode ==
-                ADSI.PersistentObjects.ADM_DOMAIN_FUNCTIONAL_LEVEL_ENUM.ADM_DOMAIN_FUNCTIONAL_LEVEL_NATIVE;
+                ADSI.PersistentObjects.ADM_DOMAIN_FUNCTIONAL_LEVEL_ENUM.ADM_DOMAIN_FUNCTIONAL_LEVEL_2000NATIVE;
 
             if (isOwningDomainNative)
             {
@@ -218,7 +218,7 @@ namespace Daldalio.Adaxes.Web.ManageDirectory.Pages
         private void BuildFiltersForLocalGroup()
         {
             bool isCurrentDomainNative = TargetObjectDomain.Mode ==
-                ADSI.PersistentObjects.ADM_DOMAIN_FUNCTIONAL_LEVEL_ENUM.ADM_DOMAIN_FUNCTIONAL_LEVEL_NATIVE;
+                ADSI.PersistentObjects.ADM_DOMAIN_FUNCTIONAL_LEVEL_ENUM.ADM_DOMAIN_FUNCTIONAL_LEVEL_2000NATIVE;
 
             if (isCurrentDomainNative)
             {
@@ -245,7 +245,7 @@ namespace Daldalio.Adaxes.Web.ManageDirectory.Pages
         private void BuildFiltersForUniversalGroup()
         {
             bool isOwningDomainNative = TargetObjectDomain.Mode ==
-                ADSI.PersistentObjects.ADM_DOMAIN_FUNCTIONAL_LEVEL_ENUM.ADM_DOMAIN_FUNCTIONAL_LEVEL_NATIVE;
+                ADSI.PersistentObjects.ADM_DOMAIN_FUNCTIONAL_LEVEL_ENUM.ADM_DOMAIN_FUNCTIONAL_LEVEL_2000NATIVE;
 
             if (isOwningDomainNative)
             {

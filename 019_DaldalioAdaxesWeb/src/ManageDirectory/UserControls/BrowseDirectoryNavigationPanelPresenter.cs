@@ -45,7 +45,7 @@ namespace Daldalio.Adaxes.Web.ManageDirectory.UserControls
             if (directoryObjectParentPage.CurrentObjectInfo != null) {
                 objectPath = directoryObjectParentPage.CurrentObjectInfo.Path;
 
-                if (objectPath.PathType != AdsPathType.Distinguished) {
+                if (objectPath.PathType != AdsPathType.DN) {
                     return pathItems;
                 }
             } else {
@@ -63,7 +63,7 @@ namespace Daldalio.Adaxes.Web.ManageDirectory.UserControls
                 } catch (FormatException) {
                 }
 
-                if (objectPath == null || objectPath.PathType != AdsPathType.Distinguished) {
+                if (objectPath == null || objectPath.PathType != AdsPathType.DN) {
                     pathItems.Add(new PathItem(null, Strings.UnavailableObject));
                     return pathItems;
                 }

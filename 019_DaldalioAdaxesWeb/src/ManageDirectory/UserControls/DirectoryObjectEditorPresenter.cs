@@ -98,7 +98,7 @@ namespace Daldalio.Adaxes.Web.ManageDirectory.UserControls
 
                 // The current name comes from the leaf RDN of the DN. For paths of other kinds it
                 // comes from parsing the ADSI Name property as an RDN.
-                if (View.TargetObject.Path.PathType == AdsPathType.Distinguished) {
+                if (View.TargetObject.Path.PathType == AdsPathType.DN) {
                     DN objectDN = new DN(View.TargetObject.Path.DN);
                     currentObjectName = objectDN.Leaf.Value;
                 } else {

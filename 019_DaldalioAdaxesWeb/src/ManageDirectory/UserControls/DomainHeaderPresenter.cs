@@ -167,7 +167,7 @@ using Daldalio.Adaxes.Web.Utils;
 			}
 
 			//manages the controls according to the current level
-			if (domainFunctionalLevel == ADM_DOMAIN_FUNCTIONAL_LEVEL_ENUM.ADM_DS_BEHAVIOR_2008)
+			if (domainFunctionalLevel == ADM_DOMAIN_FUNCTIONAL_LEVEL_ENUM.ADM_DOMAIN_FUNCTIONAL_LEVEL_2008)
 			{
 				View.CanRaiseDomainFunctionalLevel = false;
 			}
@@ -191,10 +191,10 @@ using Daldalio.Adaxes.Web.Utils;
 					ADM_DOMAIN_FUNCTIONAL_LEVEL_ENUM currentLevel = (ADM_DOMAIN_FUNCTIONAL_LEVEL_ENUM)level;
 
 					//the mixed mode is removed from the list
-					if (currentLevel != ADM_DOMAIN_FUNCTIONAL_LEVEL_ENUM.ADM_DS_BEHAVIOR_2000_MIXED)
+					if (currentLevel != ADM_DOMAIN_FUNCTIONAL_LEVEL_ENUM.ADM_DOMAIN_FUNCTIONAL_LEVEL_2000MIXED)
 					{
 						//skip the interim level
-						if (currentLevel == ADM_DOMAIN_FUNCTIONAL_LEVEL_ENUM.ADM_DS_BEHAVIOR_2003_INTERIM)
+						if (currentLevel == ADM_DOMAIN_FUNCTIONAL_LEVEL_ENUM.ADM_DOMAIN_FUNCTIONAL_LEVEL_2003INTERIM)
 							continue;
 
 						allowedLevels.Add(level, ConvertDomainFunctionalLevelToString(currentLevel));
@@ -215,11 +215,11 @@ using Daldalio.Adaxes.Web.Utils;
 		{
 			switch (level)
 			{
-				case ADM_DOMAIN_FUNCTIONAL_LEVEL_ENUM.ADM_DS_BEHAVIOR_2000_MIXED: return ManageDirectoryStrings.Windows2000Mixed;
-				case ADM_DOMAIN_FUNCTIONAL_LEVEL_ENUM.ADM_DS_BEHAVIOR_2000: return ManageDirectoryStrings.Windows2000Native;
-				case ADM_DOMAIN_FUNCTIONAL_LEVEL_ENUM.ADM_DS_BEHAVIOR_2003_INTERIM: return ManageDirectoryStrings.Windows2003Interim;
-				case ADM_DOMAIN_FUNCTIONAL_LEVEL_ENUM.ADM_DS_BEHAVIOR_2003: return ManageDirectoryStrings.Windows2003;
-				case ADM_DOMAIN_FUNCTIONAL_LEVEL_ENUM.ADM_DS_BEHAVIOR_2008: return ManageDirectoryStrings.Windows2008;
+				case ADM_DOMAIN_FUNCTIONAL_LEVEL_ENUM.ADM_DOMAIN_FUNCTIONAL_LEVEL_2000MIXED: return ManageDirectoryStrings.Windows2000Mixed;
+				case ADM_DOMAIN_FUNCTIONAL_LEVEL_ENUM.ADM_DOMAIN_FUNCTIONAL_LEVEL_2000NATIVE: return ManageDirectoryStrings.Windows2000Native;
+				case ADM_DOMAIN_FUNCTIONAL_LEVEL_ENUM.ADM_DOMAIN_FUNCTIONAL_LEVEL_2003INTERIM: return ManageDirectoryStrings.Windows2003Interim;
+				case ADM_DOMAIN_FUNCTIONAL_LEVEL_ENUM.ADM_DOMAIN_FUNCTIONAL_LEVEL_2003: return ManageDirectoryStrings.Windows2003;
+				case ADM_DOMAIN_FUNCTIONAL_LEVEL_ENUM.ADM_DOMAIN_FUNCTIONAL_LEVEL_2008: return ManageDirectoryStrings.Windows2008;
 				default: return Strings.Unknown;
 			}
 		}
@@ -276,7 +276,7 @@ using Daldalio.Adaxes.Web.Utils;
 			}
 
 			//manages the controls
-			if (forestFunctionalLevel == ADM_FOREST_FUNCTIONAL_LEVEL_ENUM.ADM_FOREST_BEHAVIOR_2008)
+			if (forestFunctionalLevel == ADM_FOREST_FUNCTIONAL_LEVEL_ENUM.ADM_FOREST_FUNCTIONAL_LEVEL_2008)
 			{
 				View.CanRaiseForestFunctionalLevel = false;
 			}
@@ -302,7 +302,7 @@ using Daldalio.Adaxes.Web.Utils;
 				for (int levelIndex = currentLevel + 1; levelIndex <= allowedLevelIndex; levelIndex++)
 				{
 					ADM_FOREST_FUNCTIONAL_LEVEL_ENUM level = (ADM_FOREST_FUNCTIONAL_LEVEL_ENUM)levelIndex;
-					if (level != ADM_FOREST_FUNCTIONAL_LEVEL_ENUM.ADM_FOREST_BEHAVIOR_2003_INTERIM)
+					if (level != ADM_FOREST_FUNCTIONAL_LEVEL_ENUM.ADM_FOREST_FUNCTIONAL_LEVEL_2003INTERIM)
 						allowedLevels.Add(levelIndex, ConvertForestLevelToString(level));
 				}
 
@@ -319,10 +319,10 @@ using Daldalio.Adaxes.Web.Utils;
 		{
 			switch (level)
 			{
-				case ADM_FOREST_FUNCTIONAL_LEVEL_ENUM.ADM_FOREST_BEHAVIOR_2000: return ManageDirectoryStrings.Windows2000;
-				case ADM_FOREST_FUNCTIONAL_LEVEL_ENUM.ADM_FOREST_BEHAVIOR_2003_INTERIM: return ManageDirectoryStrings.Windows2003Interim;
-				case ADM_FOREST_FUNCTIONAL_LEVEL_ENUM.ADM_FOREST_BEHAVIOR_2003: return ManageDirectoryStrings.Windows2003;
-				case ADM_FOREST_FUNCTIONAL_LEVEL_ENUM.ADM_FOREST_BEHAVIOR_2008: return ManageDirectoryStrings.Windows2008;
+				case ADM_FOREST_FUNCTIONAL_LEVEL_ENUM.ADM_FOREST_FUNCTIONAL_LEVEL_2000: return ManageDirectoryStrings.Windows2000;
+				case ADM_FOREST_FUNCTIONAL_LEVEL_ENUM.ADM_FOREST_FUNCTIONAL_LEVEL_2003INTERIM: return ManageDirectoryStrings.Windows2003Interim;
+				case ADM_FOREST_FUNCTIONAL_LEVEL_ENUM.ADM_FOREST_FUNCTIONAL_LEVEL_2003: return ManageDirectoryStrings.Windows2003;
+				case ADM_FOREST_FUNCTIONAL_LEVEL_ENUM.ADM_FOREST_FUNCTIONAL_LEVEL_2008: return ManageDirectoryStrings.Windows2008;
 				default: return Strings.Unknown;
 			}
 		}

@@ -201,16 +201,16 @@ namespace Daldalio.Adaxes.Web.ManageDirectory.UserControls
 				catch (FeatureNotSupportedException)
 				{
 					versions = new HashSet<ADM_EXCHANGE_VERSION>();
-					versions.Add(ADM_EXCHANGE_VERSION.ADM_EXCHANGE_VERSION_INVALID);
+					versions.Add(ADM_EXCHANGE_VERSION.ADM_EXCHANGE_UNKNOWN);
 				}
 
 				if (versions.Count == 0)
 				{
-					versions.Add(ADM_EXCHANGE_VERSION.ADM_EXCHANGE_VERSION_INVALID);
+					versions.Add(ADM_EXCHANGE_VERSION.ADM_EXCHANGE_UNKNOWN);
 				}
 
-				if (versions.Contains(ADM_EXCHANGE_VERSION.ADM_EXCHANGE_VERSION_2007) ||
-					versions.Contains(ADM_EXCHANGE_VERSION.ADM_EXCHANGE_VERSION_INVALID))
+				if (versions.Contains(ADM_EXCHANGE_VERSION.ADM_EXCHANGE_2007) ||
+					versions.Contains(ADM_EXCHANGE_VERSION.ADM_EXCHANGE_UNKNOWN))
 				{
 					view.AdministrativeGroupPropertyEditor.Visible = true;
 					view.AdministrativeGroupDropDownList.DataSource = GetAvailableAdministrativeGroups();

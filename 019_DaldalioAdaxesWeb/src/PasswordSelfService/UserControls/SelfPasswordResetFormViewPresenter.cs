@@ -1017,21 +1017,20 @@ namespace Daldalio.Adaxes.Web.PasswordSelfService.UserControls
 				string userName;
 				switch (pssException.Reason)
 				{
-					case SelfPasswordResetExceptionReason.AccountBlocked:
+					case SelfPasswordResetExceptionReason.AccountIsBlocked:
 						return PssResources.ErrorAccountBlocked;
-					case SelfPasswordResetExceptionReason.AccountNotEnrolled:
-					case SelfPasswordResetExceptionReason.AccountIsNotEnrolledAndSessionFinished:
+					case SelfPasswordResetExceptionReason.UserIsNotEnrolled:
 						return PssResources.ErrorAccountNotEnrolled;
 					case SelfPasswordResetExceptionReason.SmsSettingsNotConfigured:
 						return string.Format(CultureInfo.CurrentCulture, PssResources.ErrorSmsSettingsNotConfiguredTemplate, GetNearestServiceHostName());
-					case SelfPasswordResetExceptionReason.MobilePhoneNumberIsEmpty:
+					case SelfPasswordResetExceptionReason.MobileNumberIsNotSpecified:
 						return PssResources.ErrorNoMobileNumber;
-					case SelfPasswordResetExceptionReason.SessionIsExpired:
+					case SelfPasswordResetExceptionReason.CookieExpired:
 						// Side effect: an expired session sends the wizard back to the user name
 						// step even where the caller catches the error and returns.
 						currentState = SelfPasswordResetWizardState.UserNameRequired;
 						return PssResources.ErrorSelfPwdSessionExpired;
-					case SelfPasswordResetExceptionReason.UsernameNotFound:
+					case SelfPasswordResetExceptionReason.UserDoesNotExist:
 						userName = View.UserNameTextBox.Text;
 						if (!string.IsNullOrEmpty(userName))
 						{

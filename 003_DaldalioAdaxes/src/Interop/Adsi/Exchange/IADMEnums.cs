@@ -144,6 +144,13 @@ namespace Daldalio.Adaxes.Interop.Adsi.Exchange
         ADM_EXCHANGE_ONLINE = 1000,
         ADM_EXCHANGE_VERSION_ANY = 1001,
         ADM_EXCHANGE_VERSION_NOT_SET = -1,
+        /// <summary>
+        /// Exchange 5.5, Exchange 2000 and Exchange 2003 with its first feature pack, which the web
+        /// interface's Exchange property pages still tell apart.
+        /// </summary>
+        ADM_EXCHANGE_5_5 = 1002,
+        ADM_EXCHANGE_2000 = 1003,
+        ADM_EXCHANGE_2003_FP1 = 1004,
     }
 
     /// <summary>

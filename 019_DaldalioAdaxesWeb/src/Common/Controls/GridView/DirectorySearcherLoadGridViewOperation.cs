@@ -149,7 +149,7 @@ namespace Daldalio.Adaxes.Web.Common.Controls.GridView
             foreach (string rowKey in selectedRowKeys)
             {
                 if (AdsPath.TryParse(rowKey, out adsPath)
-                    && adsPath.PathType == AdsPathType.Dn)
+                    && adsPath.PathType == AdsPathType.DN)
                 {
                     // include selected row into filter
                     filterStringBuilder.Append(

@@ -108,7 +108,7 @@ public class EditExchangePropertiesOperationExecutor : ExchangeTaskCrossPageData
 		// qualify.
 		if (admExchangeMailOps.RecipientType == ADM_EXCHANGERECIPIENTTYPE_ENUM.
 			ADSI_MAILUSER || admExchangeMailOps.RecipientType == 
-			ADM_EXCHANGERECIPIENTTYPE_ENUM.ADSI_EXTEND_MAILBOX)
+			ADM_EXCHANGERECIPIENTTYPE_ENUM.ADM_EXCHANGERECIPIENTTYPE_MAILBOXENABLED)
 		{
 			return directoryObjectInfo;
 		}

@@ -291,7 +291,7 @@ namespace Daldalio.Adaxes.Web.Common.Controls.GridView
                 additionalMessage = string.Format(CultureInfo.InvariantCulture, Strings.ObjectsWillNotExported, sb, lastObjectName);
             }
 
-            result.InnerMessages.Add(new Message(MessageType.Unknown, additionalMessage));
+            result.InnerMessages.Add(new Message(MessageType.Information, additionalMessage));
             return result;
         }
         #endregion

@@ -146,14 +146,14 @@ namespace Daldalio.Adaxes.Web.ManageDirectory.Controls.AdditionalOperations
                             break;
                         }
 
-                    case ADM_EXCHANGERECIPIENTTYPE_ENUM.ADM_EXCHANGERECIPIENTTYPE_ENUM_MAILBOX:
+                    case ADM_EXCHANGERECIPIENTTYPE_ENUM.ADM_EXCHANGERECIPIENTTYPE_MAILBOXENABLED:
                         {
                             buttonControl.MailDisableVisible = true;
                             buttonControl.ExchangePropertiesVisible = true;
                             break;
                         }
 
-                    case ADM_EXCHANGERECIPIENTTYPE_ENUM.ADM_EXCHANGERECIPIENTTYPE_ENUM_USERMAILBOX:
+                    case ADM_EXCHANGERECIPIENTTYPE_ENUM.ADM_EXCHANGERECIPIENTTYPE_MAILBOXENABLED:
                         {
                             buttonControl.DeleteMailboxVisible = true;
                             buttonControl.MoveMailboxVisible = true;

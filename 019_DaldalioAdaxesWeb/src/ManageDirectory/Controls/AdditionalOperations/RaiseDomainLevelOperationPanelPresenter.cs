@@ -96,7 +96,7 @@ namespace Daldalio.Adaxes.Web.ManageDirectory.Controls.AdditionalOperations
             }
             // A domain already at this level gets no panel at all, so the raise list is never
             // shown empty.
-            if (domainLevel == ADM_DOMAIN_FUNCTIONAL_LEVEL_ENUM.ADM_DS_BEHAVIOR_LONGHORN)
+            if (domainLevel == ADM_DOMAIN_FUNCTIONAL_LEVEL_ENUM.ADM_DOMAIN_FUNCTIONAL_LEVEL_2008)
             {
                 View.Visible = false;
                 return;
@@ -130,10 +130,10 @@ namespace Daldalio.Adaxes.Web.ManageDirectory.Controls.AdditionalOperations
                 // Don't include MIXED and NATIVE domain functional levels in the list.
                 switch (level)
                 {
-                    case ADM_DOMAIN_FUNCTIONAL_LEVEL_ENUM.ADM_DS_BEHAVIOR_MIXED:
+                    case ADM_DOMAIN_FUNCTIONAL_LEVEL_ENUM.ADM_DOMAIN_FUNCTIONAL_LEVEL_2000MIXED:
                         continue;
 
-                    case ADM_DOMAIN_FUNCTIONAL_LEVEL_ENUM.ADM_DS_BEHAVIOR_NATIVE:
+                    case ADM_DOMAIN_FUNCTIONAL_LEVEL_ENUM.ADM_DOMAIN_FUNCTIONAL_LEVEL_2000NATIVE:
                         continue;
                 }
 

@@ -88,7 +88,7 @@ namespace Daldalio.Adaxes.Web.ManageDirectory.Controls.AdditionalOperations
                 return;
             }
             // A forest already at this level hides the panel entirely.
-            if (forestLevel == ADM_FOREST_FUNCTIONAL_LEVEL_ENUM.ADM_DS_BEHAVIOR_LONGHORN)
+            if (forestLevel == ADM_FOREST_FUNCTIONAL_LEVEL_ENUM.ADM_FOREST_FUNCTIONAL_LEVEL_2008)
             {
                 View.Visible = false;
                 return;
@@ -121,7 +121,7 @@ namespace Daldalio.Adaxes.Web.ManageDirectory.Controls.AdditionalOperations
                 ADM_FOREST_FUNCTIONAL_LEVEL_ENUM raiseLevel = (ADM_FOREST_FUNCTIONAL_LEVEL_ENUM)raiseLevelInt;
 
                 // The MIXED forest functional level is not offered in the list
-                if (raiseLevel != ADM_FOREST_FUNCTIONAL_LEVEL_ENUM.ADM_DS_BEHAVIOR_MIXED)
+                if (raiseLevel != ADM_FOREST_FUNCTIONAL_LEVEL_ENUM.ADM_FOREST_FUNCTIONAL_LEVEL_2000)
                 {
                     raiseLevelListItems.Add(raiseLevelInt, DomainInfoHelper.ConvertForestLevelToString(raiseLevel));
                 }

@@ -130,12 +130,12 @@ namespace Daldalio.Adaxes.Web.ManageDirectory.Controls.Exchange
 						bool containsArchive = ContainsArchive(mailboxParameters);
 						// The archive database is not reported as visible for Online mailboxes,
 						// even when an archive exists.
-						if (containsArchive && mailboxParameters.ExchangeVersion != ADM_EXCHANGE_VERSION.ADM_EXCHANGE_VERSION_ONLINE)
+						if (containsArchive && mailboxParameters.ExchangeVersion != ADM_EXCHANGE_VERSION.ADM_EXCHANGE_ONLINE)
 							return true;
 					}
 
 					// The administrative group exists only on 2003 servers.
-					if (mailboxParameters.ExchangeVersion == ADM_EXCHANGE_VERSION.ADM_EXCHANGE_VERSION_2003)
+					if (mailboxParameters.ExchangeVersion == ADM_EXCHANGE_VERSION.ADM_EXCHANGE_2003)
 						if (generalParams.AdministrativeGroupEnabled)
 							return true;
 				}
@@ -250,7 +250,7 @@ namespace Daldalio.Adaxes.Web.ManageDirectory.Controls.Exchange
 				// This relies on the version values being ordered so that earlier releases compare
 				// lower. Anything below 2010 is treated as having no archive without querying the
 				// features.
-				if (mailboxParameters.ExchangeVersion < ADM_EXCHANGE_VERSION.ADM_EXCHANGE_VERSION_2010)
+				if (mailboxParameters.ExchangeVersion < ADM_EXCHANGE_VERSION.ADM_EXCHANGE_2010)
 					return false;
 
 				// Any failure while reading the archive feature, including a failed cast or
@@ -302,7 +302,7 @@ namespace Daldalio.Adaxes.Web.ManageDirectory.Controls.Exchange
 
 					emailAddrssesParams.AutoUpdateBasedOnPolicyEnabled && IsOperationAllowed(allowedOperations,
 					ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_AUTO_UPDATE_PROXY_ADDRESSES) &&
-					MailParameters.ExchangeVersion != ADM_EXCHANGE_VERSION.ADM_EXCHANGE_VERSION_ONLINE)
+					MailParameters.ExchangeVersion != ADM_EXCHANGE_VERSION.ADM_EXCHANGE_ONLINE)
 				{
 					return true;
 				}
@@ -400,14 +400,14 @@ namespace Daldalio.Adaxes.Web.ManageDirectory.Controls.Exchange
 							return true;
 
 						if (mailboxUsageParams.DeletedItemsRetentionEnabled && MailParameters.ExchangeVersion !=
-							ADM_EXCHANGE_VERSION.ADM_EXCHANGE_VERSION_ONLINE)
+							ADM_EXCHANGE_VERSION.ADM_EXCHANGE_ONLINE)
 						{
 							return true;
 						}
 					}
 					else if (mailboxUsageParams.UsageInfoEnabled || mailboxUsageParams.LastLogonEnabled ||
 						mailboxUsageParams.StorageQuotasEnabled || mailboxUsageParams.DeletedItemsRetentionEnabled &&
-						MailParameters.ExchangeVersion != ADM_EXCHANGE_VERSION.ADM_EXCHANGE_VERSION_ONLINE)
+						MailParameters.ExchangeVersion != ADM_EXCHANGE_VERSION.ADM_EXCHANGE_ONLINE)
 					{
 						return true;
 					}
@@ -450,7 +450,7 @@ namespace Daldalio.Adaxes.Web.ManageDirectory.Controls.Exchange
 							IsOperationAllowed(allowedOperations,
 							ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_MAILBOX_KEEP_DELETED_ITEMS_UNTIL_BACKUP))
 
-							&& MailParameters.ExchangeVersion != ADM_EXCHANGE_VERSION.ADM_EXCHANGE_VERSION_ONLINE)
+							&& MailParameters.ExchangeVersion != ADM_EXCHANGE_VERSION.ADM_EXCHANGE_ONLINE)
 						{
 							return true;
 						}
@@ -473,9 +473,9 @@ namespace Daldalio.Adaxes.Web.ManageDirectory.Controls.Exchange
 			{
 				// Mail tips exist only on the listed versions, so 2003 and 2007 never show the
 				// page, whatever the configuration says.
-				return (MailParameters.ExchangeVersion == ADM_EXCHANGE_VERSION.ADM_EXCHANGE_VERSION_2010 ||
-					MailParameters.ExchangeVersion == ADM_EXCHANGE_VERSION.ADM_EXCHANGE_VERSION_2013 ||
-					MailParameters.ExchangeVersion == ADM_EXCHANGE_VERSION.ADM_EXCHANGE_VERSION_ONLINE) &&
+				return (MailParameters.ExchangeVersion == ADM_EXCHANGE_VERSION.ADM_EXCHANGE_2010 ||
+					MailParameters.ExchangeVersion == ADM_EXCHANGE_VERSION.ADM_EXCHANGE_2013 ||
+					MailParameters.ExchangeVersion == ADM_EXCHANGE_VERSION.ADM_EXCHANGE_ONLINE) &&
 					configElement.MailTip.Enabled;
 			}
 
@@ -558,9 +558,9 @@ namespace Daldalio.Adaxes.Web.ManageDirectory.Controls.Exchange
 				)
 			{
 				// Since 2010
-				if (MailParameters.ExchangeVersion == ADM_EXCHANGE_VERSION.ADM_EXCHANGE_VERSION_2010 ||
-					MailParameters.ExchangeVersion == ADM_EXCHANGE_VERSION.ADM_EXCHANGE_VERSION_2013 ||
-					MailParameters.ExchangeVersion == ADM_EXCHANGE_VERSION.ADM_EXCHANGE_VERSION_ONLINE)
+				if (MailParameters.ExchangeVersion == ADM_EXCHANGE_VERSION.ADM_EXCHANGE_2010 ||
+					MailParameters.ExchangeVersion == ADM_EXCHANGE_VERSION.ADM_EXCHANGE_2013 ||
+					MailParameters.ExchangeVersion == ADM_EXCHANGE_VERSION.ADM_EXCHANGE_ONLINE)
 				{
 					ExchangePropertyMessageApprovalElement messageApprovalParams = configElement.MessageApproval;
 
@@ -647,7 +647,7 @@ namespace Daldalio.Adaxes.Web.ManageDirectory.Controls.Exchange
 						mailFlowParams.MessageSizeRestrictions.MaxReceivingMessageSizeEnabled)
 					{
 						// Group size limits are not offered on Online.
-						if (MailParameters.ExchangeVersion != ADM_EXCHANGE_VERSION.ADM_EXCHANGE_VERSION_ONLINE)
+						if (MailParameters.ExchangeVersion != ADM_EXCHANGE_VERSION.ADM_EXCHANGE_ONLINE)
 							return true;
 					}
 				}
@@ -662,7 +662,7 @@ namespace Daldalio.Adaxes.Web.ManageDirectory.Controls.Exchange
 					if (((mailFlowParams.MessageSizeRestrictions.MaxSendingMessageSizeEnabled ||
 						mailFlowParams.MessageSizeRestrictions.MaxReceivingMessageSizeEnabled)
 
-						&& MailParameters.ExchangeVersion != ADM_EXCHANGE_VERSION.ADM_EXCHANGE_VERSION_ONLINE)
+						&& MailParameters.ExchangeVersion != ADM_EXCHANGE_VERSION.ADM_EXCHANGE_ONLINE)
 
 						|| (mailFlowParams.MessageDeliveryRestrictions.AcceptMessagesFromEnabled ||
 						mailFlowParams.MessageDeliveryRestrictions.RejectMessagesFromEnabled))
@@ -693,7 +693,7 @@ namespace Daldalio.Adaxes.Web.ManageDirectory.Controls.Exchange
 						allowedOperations, ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_SEND_LARGE_MESSAGES))
 					{
 						// Group size-limit operations never count on Online.
-						if (MailParameters.ExchangeVersion != ADM_EXCHANGE_VERSION.ADM_EXCHANGE_VERSION_ONLINE)
+						if (MailParameters.ExchangeVersion != ADM_EXCHANGE_VERSION.ADM_EXCHANGE_ONLINE)
 							return true;
 					}
 				}
@@ -712,7 +712,7 @@ namespace Daldalio.Adaxes.Web.ManageDirectory.Controls.Exchange
 						mailFlowParams.MessageSizeRestrictions.MaxSendingMessageSizeEnabled && IsOperationAllowed(
 						allowedOperations, ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_SEND_LARGE_MESSAGES))
 
-						&& MailParameters.ExchangeVersion != ADM_EXCHANGE_VERSION.ADM_EXCHANGE_VERSION_ONLINE
+						&& MailParameters.ExchangeVersion != ADM_EXCHANGE_VERSION.ADM_EXCHANGE_ONLINE
 
 						|| (mailFlowParams.MessageDeliveryRestrictions.AcceptMessagesFromEnabled &&
 						IsOperationAllowed(allowedOperations, ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_AUTH_ORIG) ||
@@ -746,7 +746,7 @@ namespace Daldalio.Adaxes.Web.ManageDirectory.Controls.Exchange
 
 					// This relies on the version order: any version comparing at least 2007
 					// qualifies.
-					if (MailParameters.ExchangeVersion >= ADM_EXCHANGE_VERSION.ADM_EXCHANGE_VERSION_2007 &&
+					if (MailParameters.ExchangeVersion >= ADM_EXCHANGE_VERSION.ADM_EXCHANGE_2007 &&
 						calendarSettingsParams.Enabled)
 					{
 						return true;
@@ -787,7 +787,7 @@ namespace Daldalio.Adaxes.Web.ManageDirectory.Controls.Exchange
 				// MailboxParameters specific since 2007
 
 				if (MailParameters is IAdmExchangeMailboxParameters &&
-					MailParameters.ExchangeVersion != ADM_EXCHANGE_VERSION.ADM_EXCHANGE_VERSION_2003)
+					MailParameters.ExchangeVersion != ADM_EXCHANGE_VERSION.ADM_EXCHANGE_2003)
 				{
 					ExchangePropertyAutomaticRepliesElement autoRepliesParams = configElement.AutomaticRepliesSettings;
 
@@ -859,7 +859,7 @@ namespace Daldalio.Adaxes.Web.ManageDirectory.Controls.Exchange
 				if (deliveryOptionsParams.ForwardingAddressEnabled || deliveryOptionsParams.RecipientsLimitsEnabled ||
 
 					(messageSizeParams.MaxReceivingMessageSizeEnabled || messageSizeParams.MaxSendingMessageSizeEnabled) &&
-					MailParameters.ExchangeVersion != ADM_EXCHANGE_VERSION.ADM_EXCHANGE_VERSION_ONLINE ||
+					MailParameters.ExchangeVersion != ADM_EXCHANGE_VERSION.ADM_EXCHANGE_ONLINE ||
 
 					messageDeliveryParams.AcceptMessagesFromEnabled || messageDeliveryParams.RejectMessagesFromEnabled)
 				{
@@ -870,7 +870,7 @@ namespace Daldalio.Adaxes.Web.ManageDirectory.Controls.Exchange
 				// checks above.
 				switch (MailParameters.ExchangeVersion)
 				{
-					case ADM_EXCHANGE_VERSION.ADM_EXCHANGE_VERSION_2003:
+					case ADM_EXCHANGE_VERSION.ADM_EXCHANGE_2003:
 						if (featuresParams.OutlookMobileAccessEnabled || featuresParams.UserInitiatedSynchEnabled ||
 							featuresParams.UpToDateNotificationsEnabled || featuresParams.OutlookWebAppEnabled ||
 							featuresParams.ImapEnabled || featuresParams.Pop3Enabled)
@@ -879,7 +879,7 @@ namespace Daldalio.Adaxes.Web.ManageDirectory.Controls.Exchange
 						}
 						break;
 
-					case ADM_EXCHANGE_VERSION.ADM_EXCHANGE_VERSION_2007:
+					case ADM_EXCHANGE_VERSION.ADM_EXCHANGE_2007:
 						if (policiesParams.ManagedFolderPolicyEnabled)
 							return true;
 
@@ -891,7 +891,7 @@ namespace Daldalio.Adaxes.Web.ManageDirectory.Controls.Exchange
 						}
 						break;
 
-					case ADM_EXCHANGE_VERSION.ADM_EXCHANGE_VERSION_2010:
+					case ADM_EXCHANGE_VERSION.ADM_EXCHANGE_2010:
 						if (policiesParams.SharingPolicyEnabled || policiesParams.RoleAssignmentPolicyEnabled ||
 							policiesParams.RetentionPolicyEnabled || policiesParams.AddressBookPolicyEnabled)
 							return true;
@@ -905,8 +905,8 @@ namespace Daldalio.Adaxes.Web.ManageDirectory.Controls.Exchange
 						}
 						break;
 
-					case ADM_EXCHANGE_VERSION.ADM_EXCHANGE_VERSION_2013:
-					case ADM_EXCHANGE_VERSION.ADM_EXCHANGE_VERSION_ONLINE:
+					case ADM_EXCHANGE_VERSION.ADM_EXCHANGE_2013:
+					case ADM_EXCHANGE_VERSION.ADM_EXCHANGE_ONLINE:
 						if (policiesParams.SharingPolicyEnabled || policiesParams.RoleAssignmentPolicyEnabled ||
 							policiesParams.RetentionPolicyEnabled || policiesParams.AddressBookPolicyEnabled)
 							return true;
@@ -962,7 +962,7 @@ namespace Daldalio.Adaxes.Web.ManageDirectory.Controls.Exchange
 
 						deliveryOptionsParams.RecipientsLimitsEnabled &&
 						IsOperationAllowed(allowedOperations, ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_RECIPIENT_LIMIT_SET) &&
-						MailParameters.ExchangeVersion != ADM_EXCHANGE_VERSION.ADM_EXCHANGE_VERSION_ONLINE)
+						MailParameters.ExchangeVersion != ADM_EXCHANGE_VERSION.ADM_EXCHANGE_ONLINE)
 					{
 						return true;
 					}
@@ -975,7 +975,7 @@ namespace Daldalio.Adaxes.Web.ManageDirectory.Controls.Exchange
 					{
 						// Mailbox size-limit operations never count on Online, even when they are
 						// allowed.
-						if (MailParameters.ExchangeVersion != ADM_EXCHANGE_VERSION.ADM_EXCHANGE_VERSION_ONLINE)
+						if (MailParameters.ExchangeVersion != ADM_EXCHANGE_VERSION.ADM_EXCHANGE_ONLINE)
 							return true;
 					}
 
@@ -990,7 +990,7 @@ namespace Daldalio.Adaxes.Web.ManageDirectory.Controls.Exchange
 					// to the feature checks.
 					switch (MailParameters.ExchangeVersion)
 					{
-						case ADM_EXCHANGE_VERSION.ADM_EXCHANGE_VERSION_2007:
+						case ADM_EXCHANGE_VERSION.ADM_EXCHANGE_2007:
 							if (policiesParams.ManagedFolderPolicyEnabled && IsOperationAllowed(allowedOperations,
 								ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_MAILBOX_MANAGED_FOLDER_POLICY_SET))
 							{
@@ -998,9 +998,9 @@ namespace Daldalio.Adaxes.Web.ManageDirectory.Controls.Exchange
 							}
 							break;
 
-						case ADM_EXCHANGE_VERSION.ADM_EXCHANGE_VERSION_2010:
-						case ADM_EXCHANGE_VERSION.ADM_EXCHANGE_VERSION_2013:
-						case ADM_EXCHANGE_VERSION.ADM_EXCHANGE_VERSION_ONLINE:
+						case ADM_EXCHANGE_VERSION.ADM_EXCHANGE_2010:
+						case ADM_EXCHANGE_VERSION.ADM_EXCHANGE_2013:
+						case ADM_EXCHANGE_VERSION.ADM_EXCHANGE_ONLINE:
 							if (policiesParams.SharingPolicyEnabled && IsOperationAllowed(allowedOperations,
 								ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_MAILBOX_SHARING_POLICY_SET) ||
 
@@ -1031,7 +1031,7 @@ namespace Daldalio.Adaxes.Web.ManageDirectory.Controls.Exchange
 					// adds nothing.
 					switch (MailParameters.ExchangeVersion)
 					{
-						case ADM_EXCHANGE_VERSION.ADM_EXCHANGE_VERSION_2003:
+						case ADM_EXCHANGE_VERSION.ADM_EXCHANGE_2003:
 							if (featuresParams.OutlookMobileAccessEnabled && IsOperationAllowed(allowedOperations,
 								ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_MAILBOX_OMA_SET) ||
 
@@ -1045,7 +1045,7 @@ namespace Daldalio.Adaxes.Web.ManageDirectory.Controls.Exchange
 							}
 							break;
 
-						case ADM_EXCHANGE_VERSION.ADM_EXCHANGE_VERSION_2007:
+						case ADM_EXCHANGE_VERSION.ADM_EXCHANGE_2007:
 							if (featuresParams.UnifiedMessagingEnabled && IsUMFeatureAllowedToModify(allowedOperations) ||
 								featuresParams.ExchangeBelriLorEnabled && IsBelriLorFeatureAllowedToModify(allowedOperations) ||
 								featuresParams.MapiEnabled && IsOperationAllowed(allowedOperations,
@@ -1056,7 +1056,7 @@ namespace Daldalio.Adaxes.Web.ManageDirectory.Controls.Exchange
 							}
 							break;
 
-						case ADM_EXCHANGE_VERSION.ADM_EXCHANGE_VERSION_2010:
+						case ADM_EXCHANGE_VERSION.ADM_EXCHANGE_2010:
 							if (featuresParams.UnifiedMessagingEnabled && IsUMFeatureAllowedToModify(allowedOperations) ||
 								featuresParams.ExchangeBelriLorEnabled && IsBelriLorFeatureAllowedToModify(allowedOperations) ||
 								featuresParams.MapiEnabled && IsOperationAllowed(allowedOperations,
@@ -1070,8 +1070,8 @@ namespace Daldalio.Adaxes.Web.ManageDirectory.Controls.Exchange
 							}
 							break;
 
-						case ADM_EXCHANGE_VERSION.ADM_EXCHANGE_VERSION_2013:
-						case ADM_EXCHANGE_VERSION.ADM_EXCHANGE_VERSION_ONLINE:
+						case ADM_EXCHANGE_VERSION.ADM_EXCHANGE_2013:
+						case ADM_EXCHANGE_VERSION.ADM_EXCHANGE_ONLINE:
 							if (featuresParams.UnifiedMessagingEnabled && IsUMFeatureAllowedToModify(allowedOperations) ||
 								featuresParams.ExchangeBelriLorEnabled && IsBelriLorFeatureAllowedToModify(allowedOperations) ||
 								featuresParams.OwaForDevicesEnabled && IsOwaForDevicesFatureAllowedToModify(allowedOperations) ||
@@ -1226,7 +1226,7 @@ namespace Daldalio.Adaxes.Web.ManageDirectory.Controls.Exchange
 
 				// The hold URL operation counts only for versions comparing at least 2013 in the
 				// version order. Earlier versions fall back to the hold and end-date operations.
-				if (exchangeVersion >= ADM_EXCHANGE_VERSION.ADM_EXCHANGE_VERSION_2013 &&
+				if (exchangeVersion >= ADM_EXCHANGE_VERSION.ADM_EXCHANGE_2013 &&
 					IsOperationAllowed(allowedOperations,
 						ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_MAILBOX_LITIGATION_HOLD_URL_SET))
 				{

@@ -74,14 +74,14 @@ namespace Daldalio.Adaxes.Web.ManageDirectory.Controls.Exchange
 				// version it stays hidden, even when the configuration enables it.
 				View.AdministrativeGroupRow.Visible = generalSettingsElement.AdministrativeGroupEnabled &&
 				                                      parameters.ExchangeVersion ==
-				                                      ADM_EXCHANGE_VERSION.ADM_EXCHANGE_VERSION_5_5;
+				                                      ADM_EXCHANGE_VERSION.ADM_EXCHANGE_5_5;
 
 
 				// The archive row keeps its default visibility unless the version is 2010 or 2013.
 				// GetItemByType is assumed to return an item here, because its Enabled is read
 				// without a null check.
-				if (parameters.ExchangeVersion == ADM_EXCHANGE_VERSION.ADM_EXCHANGE_VERSION_2010 ||
-				    parameters.ExchangeVersion == ADM_EXCHANGE_VERSION.ADM_EXCHANGE_VERSION_2013)
+				if (parameters.ExchangeVersion == ADM_EXCHANGE_VERSION.ADM_EXCHANGE_2010 ||
+				    parameters.ExchangeVersion == ADM_EXCHANGE_VERSION.ADM_EXCHANGE_2013)
 				{
 					IAdmExchangeMailboxFeatureCollection mailboxFeatures = mailboxParameters.MailboxFeatures;
 
@@ -355,7 +355,7 @@ namespace Daldalio.Adaxes.Web.ManageDirectory.Controls.Exchange
 		{
 			// Online mailboxes have no on-premises database. The view is flagged as online and the
 			// label shows the online service name instead.
-			if (parameters.ExchangeVersion == ADM_EXCHANGE_VERSION.ADM_EXCHANGE_VERSION_O365)
+			if (parameters.ExchangeVersion == ADM_EXCHANGE_VERSION.ADM_EXCHANGE_ONLINE)
 			{
 				View.HasOnlineMailbox = true;
 				View.MailboxDatabaseLabel.Text = Strings.Office365;
@@ -436,8 +436,8 @@ namespace Daldalio.Adaxes.Web.ManageDirectory.Controls.Exchange
 			IAdmExchangeMailboxParameters mailboxParameters = parameters as IAdmExchangeMailboxParameters;
 			if (mailboxParameters != null)
 			{
-				if (parameters.ExchangeVersion == ADM_EXCHANGE_VERSION.ADM_EXCHANGE_VERSION_2010 ||
-				    parameters.ExchangeVersion == ADM_EXCHANGE_VERSION.ADM_EXCHANGE_VERSION_2013)
+				if (parameters.ExchangeVersion == ADM_EXCHANGE_VERSION.ADM_EXCHANGE_2010 ||
+				    parameters.ExchangeVersion == ADM_EXCHANGE_VERSION.ADM_EXCHANGE_2013)
 				{
 					IAdmExchangeMailboxFeatureCollection mailboxFeatures = mailboxParameters.MailboxFeatures;
 

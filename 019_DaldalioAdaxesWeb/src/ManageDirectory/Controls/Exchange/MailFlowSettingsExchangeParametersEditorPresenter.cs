@@ -109,7 +109,7 @@ namespace Daldalio.Adaxes.Web.ManageDirectory.Controls.Exchange
 			base.ApplyExchangeVersionRestrictions(exchangeVersion);
 
 			// Size restrictions are hidden for Exchange 2000 whatever configuration says.
-			if (exchangeVersion == ADM_EXCHANGE_VERSION.ADM_EXCHANGE_VERSION_2000)
+			if (exchangeVersion == ADM_EXCHANGE_VERSION.ADM_EXCHANGE_2000)
 			{
 				View.MessageSizeRestrictionsEditor.Visible = false;
 			}

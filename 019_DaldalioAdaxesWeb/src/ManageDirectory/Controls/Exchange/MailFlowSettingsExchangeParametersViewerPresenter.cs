@@ -69,7 +69,7 @@ namespace Daldalio.Adaxes.Web.ManageDirectory.Controls.Exchange
 				View.MessageSizeRestrictionPanel.Visible =
 					(messageSizeRestrictionsConfig.MaxReceivingMessageSizeEnabled
 					|| messageSizeRestrictionsConfig.MaxSendingMessageSizeEnabled)
-					&& (parameters.ExchangeVersion != ADM_EXCHANGE_VERSION.ADM_EXCHANGE_VERSION_2000);
+					&& (parameters.ExchangeVersion != ADM_EXCHANGE_VERSION.ADM_EXCHANGE_2000);
 				// Delivery panel visibility comes from configuration alone, with no Exchange
 				// version check.
 				View.DeliveryRestrictionsPanel.Visible = messageDeliveryRestrictionsConfig.AcceptMessagesFromEnabled
@@ -84,7 +84,7 @@ namespace Daldalio.Adaxes.Web.ManageDirectory.Controls.Exchange
 				View.MessageSizeRestrictionPanel.Visible =
 					(messageSizeRestrictionsConfig.MaxReceivingMessageSizeEnabled
 					|| messageSizeRestrictionsConfig.MaxSendingMessageSizeEnabled)
-					&& (parameters.ExchangeVersion != ADM_EXCHANGE_VERSION.ADM_EXCHANGE_VERSION_2000);
+					&& (parameters.ExchangeVersion != ADM_EXCHANGE_VERSION.ADM_EXCHANGE_2000);
 			}
 		}
 	}

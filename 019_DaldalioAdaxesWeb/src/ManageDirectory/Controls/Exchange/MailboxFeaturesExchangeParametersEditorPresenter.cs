@@ -259,7 +259,7 @@ namespace Daldalio.Adaxes.Web.ManageDirectory.Controls.Exchange
             ExchangePropertyMessageSizeRestrictionsElement messageSizeRestrictionsElement = mailFlowSettingsElement.MessageSizeRestrictions;
             // The 2000 version has no message size restrictions here, so the editor is hidden and
             // its own configuration is not consulted at all.
-            if (exchangeVersion == ADM_EXCHANGE_VERSION.ADM_EXCHANGE_VERSION_2000)
+            if (exchangeVersion == ADM_EXCHANGE_VERSION.ADM_EXCHANGE_2000)
             {
                 View.MessageSizeRestrictionsEditor.Visible = false;
             }
@@ -307,7 +307,7 @@ namespace Daldalio.Adaxes.Web.ManageDirectory.Controls.Exchange
             // leaves these editors as configured.
             base.ApplyExchangeVersionRestrictions(exchangeVersion);
 
-            if (exchangeVersion == ADM_EXCHANGE_VERSION.ADM_EXCHANGE_VERSION_2000)
+            if (exchangeVersion == ADM_EXCHANGE_VERSION.ADM_EXCHANGE_2000)
             {
                 //delivery options
                 View.DeliveryOptionsEditor.ApplyExchangeVersionRestrictions(exchangeVersion);

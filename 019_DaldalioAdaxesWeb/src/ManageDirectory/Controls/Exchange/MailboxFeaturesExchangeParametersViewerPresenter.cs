@@ -267,7 +267,7 @@ namespace Daldalio.Adaxes.Web.ManageDirectory.Controls.Exchange
             // the section.
             bool messageSizeRestrictionsVisible = (messageSizeRestrictionsElement.MaxReceivingMessageSizeEnabled
                                                       || messageSizeRestrictionsElement.MaxSendingMessageSizeEnabled)
-                                                  && (exchangeVersion != ADM_EXCHANGE_VERSION.ADM_EXCHANGE_VERSION_2000);
+                                                  && (exchangeVersion != ADM_EXCHANGE_VERSION.ADM_EXCHANGE_2000);
             // The mail flow panel turns on if any field in the group is enabled. This check
             // ignores the version rule, so on the 2000 version a size-only configuration shows the
             // panel while its size container stays hidden.

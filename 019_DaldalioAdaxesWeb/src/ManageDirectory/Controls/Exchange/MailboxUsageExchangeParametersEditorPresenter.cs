@@ -317,11 +317,11 @@ namespace Daldalio.Adaxes.Web.ManageDirectory.Controls.Exchange
 
             // For the 2000 version the quota editor is marked as an online mailbox and retention
             // is hidden. Because of the enclosing check, the assignment below always sets true.
-            if (exchangeVersion == ADM_EXCHANGE_VERSION.ADM_EXCHANGE_VERSION_2000)
+            if (exchangeVersion == ADM_EXCHANGE_VERSION.ADM_EXCHANGE_2000)
             {
                 //storage
                 View.StorageQuotasEditor.IsOnlineMailbox
-                    = exchangeVersion == ADM_EXCHANGE_VERSION.ADM_EXCHANGE_VERSION_2000;
+                    = exchangeVersion == ADM_EXCHANGE_VERSION.ADM_EXCHANGE_2000;
                 View.DeletedItemRetentionPanel.Visible = false;
             }
         }

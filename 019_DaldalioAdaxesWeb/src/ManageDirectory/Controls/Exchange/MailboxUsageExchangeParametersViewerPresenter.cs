@@ -86,7 +86,7 @@ namespace Daldalio.Adaxes.Web.ManageDirectory.Controls.Exchange
 				// Deleted-item retention stays hidden for Exchange 2000 even when enabled in
 				// configuration.
 				View.DeletedItemRetentionPanel.Visible = mailboxUsageElement.DeletedItemsRetentionEnabled &&
-					parameters.ExchangeVersion != ADM_EXCHANGE_VERSION.ADM_EXCHANGE_VERSION_2000;
+					parameters.ExchangeVersion != ADM_EXCHANGE_VERSION.ADM_EXCHANGE_2000;
 			}
 		}
 

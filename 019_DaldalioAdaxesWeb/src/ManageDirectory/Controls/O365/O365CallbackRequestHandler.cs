@@ -76,7 +76,7 @@ namespace Daldalio.Adaxes.Web.ManageDirectory.Controls.O365
                     }
                     // The fallback needs an LDAP DN to find the parent container, so other path
                     // types throw the original error.
-                    if (adsTargetObjectPath.PathType == AdsPathType.ADS_PATH_TYPE_LDAP)
+                    if (adsTargetObjectPath.PathType == AdsPathType.DN)
                     {
                         // This looks like a fake user account. Try to create adapter to see if
                         // anything's wrong with O365 settings.

@@ -153,7 +153,7 @@ namespace Daldalio.Adaxes.Web.ManageDirectory.UserControls
 			// than hidden when the version is unknown.
 			if (recipientVersions.Count == 0)
 			{
-				recipientVersions.Add(ADM_EXCHANGE_VERSION.ADM_EXCHANGE_VERSION_UNSPECIFIED);
+				recipientVersions.Add(ADM_EXCHANGE_VERSION.ADM_EXCHANGE_VERSION_NOT_SET);
 			}
 
 			isArchiveSupported = DetermineIsArchiveSupported(recipientVersions);
@@ -179,12 +179,12 @@ namespace Daldalio.Adaxes.Web.ManageDirectory.UserControls
 		private static bool DetermineIsArchiveSupported(HashSet<ADM_EXCHANGE_VERSION> recipientVersions)
 		{
 			// The minimum is 3 for Exchange 2007.
-			const ADM_EXCHANGE_VERSION archiveSupportedFrom = ADM_EXCHANGE_VERSION.ADM_EXCHANGE_VERSION_2007;
+			const ADM_EXCHANGE_VERSION archiveSupportedFrom = ADM_EXCHANGE_VERSION.ADM_EXCHANGE_2007;
 
 			foreach (ADM_EXCHANGE_VERSION version in recipientVersions)
 			{
 				if (version >= archiveSupportedFrom ||
-					version == ADM_EXCHANGE_VERSION.ADM_EXCHANGE_VERSION_UNSPECIFIED)
+					version == ADM_EXCHANGE_VERSION.ADM_EXCHANGE_VERSION_NOT_SET)
 				{
 					return true;
 				}
@@ -195,12 +195,12 @@ namespace Daldalio.Adaxes.Web.ManageDirectory.UserControls
 		private static bool DetermineIsLargeItemLimitSupported(HashSet<ADM_EXCHANGE_VERSION> recipientVersions)
 		{
 			// The minimal is 4 for Exchange 2010.
-			const ADM_EXCHANGE_VERSION largeItemLimitSupportedFrom = ADM_EXCHANGE_VERSION.ADM_EXCHANGE_VERSION_2010;
+			const ADM_EXCHANGE_VERSION largeItemLimitSupportedFrom = ADM_EXCHANGE_VERSION.ADM_EXCHANGE_2010;
 
 			foreach (ADM_EXCHANGE_VERSION version in recipientVersions)
 			{
 				if (version >= largeItemLimitSupportedFrom ||
-					version == ADM_EXCHANGE_VERSION.ADM_EXCHANGE_VERSION_UNSPECIFIED)
+					version == ADM_EXCHANGE_VERSION.ADM_EXCHANGE_VERSION_NOT_SET)
 				{
 					return true;
 				}
