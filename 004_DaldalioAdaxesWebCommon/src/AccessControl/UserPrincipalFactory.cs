@@ -13,6 +13,7 @@ using Daldalio.Adaxes.Web.Common.Resources;
 using Daldalio.Adaxes.Web.Common.Utils;
 using Daldalio.Adaxes.Web.Common.Utils.Http;
 using Daldalio.Adaxes.Web.Core.Utils;
+using Daldalio.Adaxes.Web.Core.AccessControl;
 
 namespace Daldalio.Adaxes.Web.Common.AccessControl
 {

@@ -4,6 +4,7 @@ using Daldalio.Adaxes.Utils;
 using Daldalio.Adaxes.Web.Core.Utils;
 using Daldalio.Adaxes.Web.Core.Utils.Logging;
 using Daldalio.Adaxes.Web.Common.Utils;
+using ILogger = Daldalio.Adaxes.Web.Core.Utils.Logging.ILogger;
 
 namespace Daldalio.Adaxes.Web.Common.AccessControl.BruteForceProtection
 {

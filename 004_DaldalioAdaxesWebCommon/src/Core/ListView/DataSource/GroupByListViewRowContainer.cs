@@ -9,6 +9,7 @@ using Daldalio.Adaxes.Web.Common.Core.ListView.Selection;
 using Daldalio.Adaxes.Web.Common.Core.ListView.State;
 using Daldalio.Adaxes.Web.Core.ListView;
 using Daldalio.Adaxes.Web.Core.ListView.DataSource;
+using Daldalio.Adaxes.Web.Core.ListView.Filter;
 
 namespace Daldalio.Adaxes.Web.Common.Core.ListView.DataSource
 {

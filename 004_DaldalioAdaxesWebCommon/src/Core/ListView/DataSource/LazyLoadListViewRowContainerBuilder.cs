@@ -2,6 +2,8 @@ using System.Threading;
 using Daldalio.Adaxes.Web.Common.Core.ListView.DataProviders;
 using Daldalio.Adaxes.Web.Common.Core.ListView.Filter;
 using Daldalio.Adaxes.Web.Common.Utils.Localization;
+using Daldalio.Adaxes.Web.Core.ListView.DataSource;
+using Daldalio.Adaxes.Web.Core.ListView.Filter;
 
 namespace Daldalio.Adaxes.Web.Common.Core.ListView.DataSource
 {

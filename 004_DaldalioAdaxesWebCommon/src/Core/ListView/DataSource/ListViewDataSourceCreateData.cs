@@ -3,6 +3,7 @@ using Daldalio.Adaxes.Web.Common.Core.ListView.DataProviders;
 using Daldalio.Adaxes.Web.Common.Core.ListView.Filter;
 using Daldalio.Adaxes.Web.Common.Core.ListView.Columns;
 using Daldalio.Adaxes.Web.Core.ListView;
+using Daldalio.Adaxes.Web.Core.ListView.Filter;
 
 namespace Daldalio.Adaxes.Web.Common.Core.ListView.DataSource
 {

@@ -3,6 +3,7 @@ using Daldalio.Adaxes.Web.Common.Core.ListView.Selection;
 using Daldalio.Adaxes.Utils;
 using Daldalio.Adaxes.Web.Common.Core.ListView.State;
 using Daldalio.Adaxes.Web.Core.ListView;
+using Daldalio.Adaxes.Web.Core.ListView.DataSource;
 
 namespace Daldalio.Adaxes.Web.Common.Core.ListView.DataSource
 {

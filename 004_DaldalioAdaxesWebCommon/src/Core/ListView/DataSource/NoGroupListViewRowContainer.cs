@@ -5,6 +5,8 @@ using Daldalio.Adaxes.Web.Common.Core.ListView.Filter;
 using Daldalio.Adaxes.Web.Common.Core.ListView.Selection;
 using Daldalio.Adaxes.Web.Common.Core.ListItems;
 using Daldalio.Adaxes.Web.Core.ListView;
+using Daldalio.Adaxes.Web.Core.ListView.DataSource;
+using Daldalio.Adaxes.Web.Core.ListView.Filter;
 
 namespace Daldalio.Adaxes.Web.Common.Core.ListView.DataSource
 {

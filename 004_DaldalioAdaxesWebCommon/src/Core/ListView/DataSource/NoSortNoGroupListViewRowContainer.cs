@@ -1,6 +1,7 @@
 using Daldalio.Adaxes.Web.Common.Core.ListView.Anchors;
 using Daldalio.Adaxes.Web.Common.Core.ListView.Filter;
 using Daldalio.Adaxes.Web.Core.ListView.DataSource;
+using Daldalio.Adaxes.Web.Core.ListView.Filter;
 
 namespace Daldalio.Adaxes.Web.Common.Core.ListView.DataSource
 {
