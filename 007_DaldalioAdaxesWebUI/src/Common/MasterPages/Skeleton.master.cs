@@ -15,6 +15,9 @@ using Daldalio.Adaxes.Web.UI.Common.Controls;
 using Daldalio.Adaxes.Web.UI.Common.UserControls;
 using Daldalio.Adaxes.Web.UI.Favorites.Controls;
 using Daldalio.Adaxes.Web.UI.PasswordSelfService.Controls;
+using Label = Daldalio.Adaxes.Web.UI.Common.Controls.Label;
+using Panel = Daldalio.Adaxes.Web.UI.Common.Controls.Panel;
+using UpdatePanel = Daldalio.Adaxes.Web.UI.Common.Controls.UpdatePanel;
 
 namespace Daldalio.Adaxes.Web.UI.Common.MasterPages
 {
@@ -311,7 +314,7 @@ namespace Daldalio.Adaxes.Web.UI.Common.MasterPages
                 MyRequestsCountLabel.Style[HtmlTextWriterStyle.Display] = String.Empty;
                 // With a count of 3 the label shows 3 in the bracket template from the resources.
                 MyRequestsCountLabel.Text = String.Format(CultureInfo.CurrentCulture,
-                    Resources.Strings.BracketsTemplate, count);
+                    global::Resources.Strings.BracketsTemplate, count);
             }
         }
 
