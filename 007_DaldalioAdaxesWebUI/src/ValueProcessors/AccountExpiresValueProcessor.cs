@@ -75,7 +75,7 @@ namespace Daldalio.Adaxes.Web.UI.ValueProcessors
             /// half-open range of days relative to now.
             /// </summary>
             private static readonly SearchCondition[] allowedConditions = 
-                new[] { SearchCondition.InRange };
+                new[] { SearchCondition.Custom };
             private static readonly TimeStampSearchValueConverter valueConverter
                 = new TimeStampSearchValueConverter();
 

@@ -228,8 +228,8 @@ namespace Daldalio.Adaxes.Web.UI.ValueProcessors
             private static readonly BooleanConverter valueConverter = new BooleanConverter();
 
             private static readonly SearchCondition[] allowedConditions = new[] {
-            SearchCondition.Equal, SearchCondition.NotEqual, SearchCondition.Present,
-            SearchCondition.NotPresent
+            SearchCondition.Equals, SearchCondition.DoesNotEqual, SearchCondition.IsNotEmpty,
+            SearchCondition.IsEmpty
         };
 
             #endregion

@@ -21,7 +21,7 @@ namespace Daldalio.Adaxes.Web.UI.ValueProcessors
         /// Allowed conditions list.
         /// </summary>
         static private readonly SearchCondition[] allowedConditions =
-            new SearchCondition[] {SearchCondition.Equals, SearchCondition.Contains, SearchCondition.Begins, SearchCondition.Ends};
+            new SearchCondition[] {SearchCondition.Equals, SearchCondition.Contains, SearchCondition.StartWith, SearchCondition.EndsWith};
 
         /// <summary>
         /// Value converter.

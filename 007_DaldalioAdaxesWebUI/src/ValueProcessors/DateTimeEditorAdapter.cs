@@ -26,9 +26,9 @@ namespace Daldalio.Adaxes.Web.UI.ValueProcessors
         /// before or after a bound.
         /// </summary>
         private static readonly SearchCondition[] allowedConditions = new[] {
-            SearchCondition.Equal, SearchCondition.NotEqual, SearchCondition.Present,
-            SearchCondition.NotPresent, SearchCondition.LessThanOrEqual,
-            SearchCondition.GreaterThanOrEqual
+            SearchCondition.Equals, SearchCondition.DoesNotEqual, SearchCondition.IsNotEmpty,
+            SearchCondition.IsEmpty, SearchCondition.IsLessOrEqual,
+            SearchCondition.IsGreaterOrEqual
         };
 
         #endregion

@@ -160,7 +160,7 @@ namespace Daldalio.Adaxes.Web.UI.ValueProcessors
         private class FlagSearchEditorAdapter : IValueSearchAdapter
         {
             private static readonly SearchCondition[] allowedConditions =
-                new[] {SearchCondition.BitAllFlagsSet};
+                new[] {SearchCondition.Custom};
 
             private static readonly TypeConverter valueConverter =
                 new BitComparisonValueConverter();

@@ -180,7 +180,7 @@ namespace Daldalio.Adaxes.Web.UI.ValueProcessors
             /// Group search supports only the all-flags-set bit comparison.
             /// </summary>
             private static readonly SearchCondition[] allowedConditions =
-                new[] { SearchCondition.BitAllFlagsSet };
+                new[] { SearchCondition.Custom };
             private static GroupTypeComparisonValueConverter valueConverter =
                 new GroupTypeComparisonValueConverter();
 

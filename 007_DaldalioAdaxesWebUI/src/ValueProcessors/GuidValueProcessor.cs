@@ -79,10 +79,10 @@ namespace Daldalio.Adaxes.Web.UI.ValueProcessors
             /// substring conditions are left out.
             /// </summary>
             private static readonly SearchCondition[] allowedConditions = new SearchCondition[] {
-                SearchCondition.EqualTo,
-                SearchCondition.NotEqualTo,
-                SearchCondition.Begins,
-                SearchCondition.Present
+                SearchCondition.Equals,
+                SearchCondition.DoesNotEqual,
+                SearchCondition.StartWith,
+                SearchCondition.IsNotEmpty
             };
 
             private static readonly GuidByteArrayConverter searchValueConverter = new GuidByteArrayConverter();

@@ -14,10 +14,10 @@ namespace Daldalio.Adaxes.Web.UI.ValueProcessors
         private string editorCssClass;
 
         private static readonly SearchCondition[] allowedConditions = new SearchCondition[] {
-            SearchCondition.EqualTo,
-            SearchCondition.NotEqualTo,
-            SearchCondition.Begins,
-            SearchCondition.Present
+            SearchCondition.Equals,
+            SearchCondition.DoesNotEqual,
+            SearchCondition.StartWith,
+            SearchCondition.IsNotEmpty
         };
 
         public IntegerValueProcessor(string editorCssClass)

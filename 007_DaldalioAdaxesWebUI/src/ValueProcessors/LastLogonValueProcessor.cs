@@ -204,7 +204,7 @@ namespace Daldalio.Adaxes.Web.UI.ValueProcessors
 			/// Only the "specified days ago" condition is offered for this attribute.
 			/// </summary>
 			private static readonly SearchCondition[] allowedConditions =
-				new[] { SearchCondition.SpecifiedDaysAgo };
+				new[] { SearchCondition.Custom };
 			private static readonly DaysAgoSearchValueConverter valueConverter =
 				new DaysAgoSearchValueConverter();
 

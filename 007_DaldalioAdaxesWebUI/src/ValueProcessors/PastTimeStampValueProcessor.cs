@@ -58,7 +58,7 @@ namespace Daldalio.Adaxes.Web.UI.ValueProcessors
 
         private class DaysAgoSearchEditorAdapter : IValueSearchAdapter
         {
-            private static readonly SearchCondition[] allowedConditions = new SearchCondition[] { SearchCondition.DaysAgo };
+            private static readonly SearchCondition[] allowedConditions = new SearchCondition[] { SearchCondition.Custom };
             private static readonly DaysAgoSearchValueConverter valueConverter = new DaysAgoSearchValueConverter();
 
             private readonly int[] possibleValues;

@@ -22,16 +22,16 @@ namespace Daldalio.Adaxes.Web.UI.ValueProcessors
         /// The full set of conditions, used when a caller gives none.
         /// </summary>
         private static readonly SearchCondition[] defaultAllowedConditions = new SearchCondition[] {
-            SearchCondition.EqualTo,
+            SearchCondition.Equals,
             SearchCondition.Contains,
-            SearchCondition.NotContains,
-            SearchCondition.NotPresent,
-            SearchCondition.NotEqualTo,
-            SearchCondition.Begins,
-            SearchCondition.Ends,
-            SearchCondition.MoreThan,
-            SearchCondition.LessThan,
-            SearchCondition.Present,
+            SearchCondition.DoesNotContain,
+            SearchCondition.IsEmpty,
+            SearchCondition.DoesNotEqual,
+            SearchCondition.StartWith,
+            SearchCondition.EndsWith,
+            SearchCondition.IsGreaterOrEqual,
+            SearchCondition.IsLessOrEqual,
+            SearchCondition.IsNotEmpty,
         };
 
         private readonly IList<SearchCondition> allowedConditions;

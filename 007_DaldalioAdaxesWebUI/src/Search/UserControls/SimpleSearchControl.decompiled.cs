@@ -474,7 +474,7 @@ namespace Daldalio.Adaxes.Web.UI.Search.UserControls
 			{
 				// The empty and not-empty conditions take no values, so the editors are hidden and
 				// their validators disabled.
-				bool flag = Condition != SearchCondition.IsEmpty && Condition != SearchCondition.NotEmpty;
+				bool flag = Condition != SearchCondition.IsEmpty && Condition != SearchCondition.IsNotEmpty;
 				foreach (RequiredValidator validator in validators)
 				{
 					validator.Enabled = flag;
@@ -1159,7 +1159,7 @@ namespace Daldalio.Adaxes.Web.UI.Search.UserControls
 				}
 				else if (IsQuickSearch)
 				{
-					SearchCondition condition = SearchCondition.StartsWith;
+					SearchCondition condition = SearchCondition.StartWith;
 					string str = Request.QueryString["quickSearch"].Trim();
 					// A leading '*' turns the quick search into a contains match and all asterisks
 					// at both ends are stripped; otherwise it is a starts-with match. Example:
