@@ -23,5 +23,10 @@ namespace Daldalio.Adaxes.Adsi
 		/// Secure connection failed.
 		/// </summary>
 		FailedToEstablishSecureConnection,
+
+		/// <summary>
+		/// No service was found to connect to.
+		/// </summary>
+		NotFound,
 	}
 }

@@ -54,11 +54,11 @@ namespace Daldalio.Adaxes.Web.Core.AccessControl
 						code = "accountExpired";
 						break;
 
-					case AuthTicketRevokeReason.AccountPasswordChanged:
+					case AuthTicketRevokeReason.PasswordReset:
 						code = "accountPasswordChanged";
 						break;
 
-					case AuthTicketRevokeReason.AccountPasswordMustBeChanged:
+					case AuthTicketRevokeReason.PasswordMustBeChanged:
 						code = "accountPasswordMustBeChanged";
 						break;
 				}

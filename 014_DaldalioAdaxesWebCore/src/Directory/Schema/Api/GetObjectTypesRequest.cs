@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Threading;
 using System.Threading.Tasks;
 using MediatR;
+using Daldalio.Adaxes.Directory;
 using Daldalio.Adaxes.Directory.Schema;
 using Daldalio.Adaxes.Web.Core.Directory.Schema.Dto;
 using Daldalio.Adaxes.Web.Core.Utils.DI;
