@@ -3,7 +3,6 @@ using MediatR;
 using Daldalio.Adaxes.Interop.Adsi.PersistentObjects;
 using Daldalio.Adaxes.Utils;
 using Daldalio.Adaxes.Web.Core.AccessControl;
-using Daldalio.Adaxes.Web.Core.ClientFilters;
 using Daldalio.Adaxes.Web.Core.Favorites.Dto;
 using Daldalio.Adaxes.Web.Core.Utils.DI;
 
