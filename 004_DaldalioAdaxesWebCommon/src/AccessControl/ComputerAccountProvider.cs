@@ -4,7 +4,6 @@ namespace Daldalio.Adaxes.Web.Common.AccessControl
 	using System.DirectoryServices.Protocols;
 	using System.Globalization;
 	using Adsi;
-	using Directory.ServerInfo;
 	using Interop;
 	using Ldap;
 	using Resources;

@@ -12,7 +12,6 @@ using Daldalio.Adaxes.Utils;
 using Daldalio.Adaxes.Web.Common.Core;
 using Daldalio.Adaxes.Web.Common.Directory;
 using Daldalio.Adaxes.Web.Common.Resources;
-using Daldalio.Adaxes.Web.Common.Responses;
 using Daldalio.Adaxes.Web.Common.Utils.Http;
 using Daldalio.Adaxes.Web.Core.OperationExecution;
 

@@ -5,7 +5,6 @@ using System.Linq;
 using System.Runtime.InteropServices;
 using System.Security.Principal;
 using Daldalio.Adaxes.Adsi;
-using Daldalio.Adaxes.Directories;
 using Daldalio.Adaxes.Interop.Adsi;
 using Daldalio.Adaxes.Interop.Adsi.DataTypes;
 using Daldalio.Adaxes.Interop.Adsi.Management.WebUI;
@@ -21,7 +20,6 @@ using Daldalio.Adaxes.Management.WebUI.Search;
 using Daldalio.Adaxes.Web.Common.Configuration.Browsing;
 using Daldalio.Adaxes.Web.Common.Configuration.Search;
 using Daldalio.Adaxes.Web.Common.Directory;
-using Daldalio.Adaxes.Web.Common.Security;
 using Daldalio.Adaxes.Web.Common.Utils.Localization;
 
 namespace Daldalio.Adaxes.Web.Common.Configuration

@@ -1,32 +1,13 @@
 using System;
 using Daldalio.Adaxes.Interop.Adsi.Management.WebUI.Base;
 using Daldalio.Adaxes.Interop.Adsi.Management.WebUI.Exchange;
-using Daldalio.Adaxes.Interop.Adsi.Management.WebUI.CustomCommands;
-using Daldalio.Adaxes.Interop.Adsi.Management.WebUI.DirectoryObjectShortCuts;
-using Daldalio.Adaxes.Interop.Adsi.Management.WebUI.DirectoryShortCuts;
-using Daldalio.Adaxes.Interop.Adsi.Management.WebUI.MembersFilters;
-using Daldalio.Adaxes.Interop.Adsi.Management.WebUI.ObjectTypes;
 using Daldalio.Adaxes.Interop.Adsi.Management.WebUI.Operations;
 using Daldalio.Adaxes.Interop.Adsi.Management.WebUI.Sections;
-using Daldalio.Adaxes.Interop.Adsi.Management.WebUI.ShortCutGroups;
 using Daldalio.Adaxes.Web.Common.Configuration.Base;
 using Daldalio.Adaxes.Web.Common.Configuration.Exchange.Parts;
-using Daldalio.Adaxes.Web.Common.Configuration.Exchange.Recipients.Arbitration;
-using Daldalio.Adaxes.Web.Common.Configuration.Exchange.Recipients.Directory;
-using Daldalio.Adaxes.Web.Common.Configuration.Exchange.Recipients.Directory.Contacts;
-using Daldalio.Adaxes.Web.Common.Configuration.Exchange.Recipients.Directory.DynamicDLs;
-using Daldalio.Adaxes.Web.Common.Configuration.Exchange.Recipients.Directory.Mailboxes;
-using Daldalio.Adaxes.Web.Common.Configuration.Exchange.Recipients.Directory.Migration;
-using Daldalio.Adaxes.Web.Common.Configuration.Exchange.Recipients.Directory.Mailboxes.PublicFolders;
-using Daldalio.Adaxes.Web.Common.Configuration.Exchange.Recipients.Directory.DistributionGroups;
-using Daldalio.Adaxes.Web.Common.Configuration.Exchange.Recipients.Directory.NonMailEnabledUsers;
-using Daldalio.Adaxes.Web.Common.Configuration.Exchange.Recipients.Directory.Users;
-using Daldalio.Adaxes.Web.Common.Configuration.FolderRedirection;
 using Daldalio.Adaxes.Web.Common.Configuration.Operations;
 using Daldalio.Adaxes.Web.Common.Configuration.Sections;
-using Daldalio.Adaxes.Web.Common.Configuration.ShortCutGroupCategories;
 using Daldalio.Adaxes.Web.Common.Directory;
-using Daldalio.Adaxes.Web.Common.UI;
 using AdmConst = Daldalio.Adaxes.Interop.Adsi.Management.WebUI.AdmWebUIConst;
 using AdmExchBelriLorProps = Daldalio.Adaxes.Interop.Adsi.Management.WebUI.Exchange.IAdmWebUIExchangeFeaturesSettings2;
 using AdmExchArbitration = Daldalio.Adaxes.Interop.Adsi.Management.WebUI.Exchange.IAdmWebUIExchangeArbitrationMailboxesContainer;
@@ -45,8 +26,6 @@ using AdmExchOrgConfigContainer = Daldalio.Adaxes.Interop.Adsi.Management.WebUI.
 using AdmExchRemoteMailboxProps = Daldalio.Adaxes.Interop.Adsi.Management.WebUI.Exchange.IAdmWebUIExchangeRemoteMailboxPropsContainer;
 using AdmExchTransportRulesProps = Daldalio.Adaxes.Interop.Adsi.Management.WebUI.Exchange.IAdmWebUIExchangeTransportRulesContainer;
 using AdmExchTransportRuleProps = Daldalio.Adaxes.Interop.Adsi.Management.WebUI.Exchange.IAdmWebUIExchangeTransportRuleContainer;
-using Daldalio.Adaxes.Web.Common.Configuration.Exchange.Recipients.Directory.Mailboxes.Arbitration;
-using Daldalio.Adaxes.Web.Common.Configuration.Operations.Recipients.Directory.NonMailEnabledUsers;
 using Daldalio.Adaxes.Web.Common.Configuration.Exchange;
 
 namespace Daldalio.Adaxes.Web.Common.Configuration

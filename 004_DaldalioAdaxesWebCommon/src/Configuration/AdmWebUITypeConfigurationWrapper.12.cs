@@ -16,7 +16,6 @@ using Daldalio.Adaxes.Web.Common.Configuration.HomePage;
 using Daldalio.Adaxes.Web.Common.Configuration.Operations;
 using Daldalio.Adaxes.Web.Common.Configuration.Sections;
 using Daldalio.Adaxes.Web.Common.Directory;
-using Daldalio.Adaxes.Web.Common.Properties;
 using Daldalio.Adaxes.Web.Common.Reports;
 
 namespace Daldalio.Adaxes.Web.Common.Configuration

@@ -11,11 +11,9 @@ using Daldalio.Adaxes.Management.WebUI;
 using Daldalio.Adaxes.Management.WebUI.Exchange;
 using Daldalio.Adaxes.Web.Common.Configuration.Actions.Parts;
 using Daldalio.Adaxes.Web.Common.Configuration.Base;
-using Daldalio.Adaxes.Web.Common.Configuration.Common;
 using Daldalio.Adaxes.Web.Common.Configuration.Exchange;
 using Daldalio.Adaxes.Web.Common.Configuration.Exchange.Parts;
 using Daldalio.Adaxes.Web.Common.Configuration.Operations;
-using Daldalio.Adaxes.Web.Common.Configuration.Operations.MultiValAccessRules;
 using Daldalio.Adaxes.Web.Common.Directory;
 
 namespace Daldalio.Adaxes.Web.Common.Configuration

@@ -3,8 +3,6 @@ using System.Collections.Generic;
 using System.Diagnostics.CodeAnalysis;
 using System.Linq;
 using Newtonsoft.Json;
-using Daldalio.Adaxes.Web.Common.Cache;
-using Daldalio.Adaxes.Web.Common.Logging;
 using Daldalio.Adaxes.Web.Common.Parameters;
 namespace Daldalio.Adaxes.Web.Common.Configuration {
     using System.Runtime.InteropServices;
@@ -16,14 +14,8 @@ namespace Daldalio.Adaxes.Web.Common.Configuration {
     using Daldalio.Adaxes.Web.Common.Configuration.Base;
     using Daldalio.Adaxes.Web.Common.Configuration.Browsing;
     using Daldalio.Adaxes.Web.Common.Configuration.HomePage;
-    using Daldalio.Adaxes.Web.Common.Configuration.HomePage.Cards;
-    using Daldalio.Adaxes.Web.Common.Configuration.HomePage.Charts;
-    using Daldalio.Adaxes.Web.Common.Configuration.ListsViews;
     using Daldalio.Adaxes.Web.Common.Configuration.Sections;
     using Daldalio.Adaxes.Web.Common.Directory;
-    using Daldalio.Adaxes.Web.Common.Diagnostics;
-    using Daldalio.Adaxes.Web.Common.Diagnostics.Admin;
-    using Daldalio.Adaxes.Web.Common.Utility;
 
     public partial class AdmWebUITypeConfigurationWrapper : AdmWebUIConfigurationWrapper, IAdmWebUITypeConfigurationWrapper
     {

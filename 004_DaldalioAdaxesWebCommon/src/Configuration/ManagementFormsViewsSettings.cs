@@ -1,7 +1,6 @@
 using System;
 using System.Collections.ObjectModel;
 using Daldalio.Adaxes.Web.Common.Configuration.Base;
-using Daldalio.Adaxes.Web.Common.Configuration.Serialization;
 
 namespace Daldalio.Adaxes.Web.Common.Configuration
 {

@@ -5,7 +5,6 @@ using Daldalio.Adaxes.Interop.Adsi;
 using Daldalio.Adaxes.Interop.Adsi.Management.WebUI;
 using Daldalio.Adaxes.Utils;
 using Daldalio.Adaxes.Web.Common.Configuration.Bootstrap;
-using Daldalio.Adaxes.Web.Common.Configuration.Management;
 using Daldalio.Adaxes.Web.Common.Resources;
 using Daldalio.Adaxes.Web.Common.Utils.Localization;
 

@@ -5,7 +5,6 @@ using System.Threading.Tasks;
 
 using JetBrains.Annotations;
 
-using Microsoft.Ajax.Utilities;
 
 using Daldalio.Adaxes.Adsi;
 using Daldalio.Adaxes.Directory.ServerInfo;

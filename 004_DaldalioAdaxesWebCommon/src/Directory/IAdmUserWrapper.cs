@@ -6,7 +6,6 @@ using Daldalio.Adaxes.Web.Common.Core;
 using Daldalio.Adaxes.Web.Common.Directory.UserAdvancedParameters;
 using Daldalio.Adaxes.Web.Common.UISettings;
 using Daldalio.Adaxes.Interop.Adsi.ApprovalRequests;
-using Daldalio.Adaxes.Interop.Adsi.Data;
 using Daldalio.Adaxes.Interop.Adsi.Search;
 using Daldalio.Adaxes.Web.Core.OperationExecution;
 namespace Daldalio.Adaxes.Web.Common.Directory

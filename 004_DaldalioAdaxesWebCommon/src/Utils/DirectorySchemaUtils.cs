@@ -1,6 +1,5 @@
 using Daldalio.Adaxes.Adsi;
 using Daldalio.Adaxes.Web.Common.Directory;
-using Daldalio.Adaxes.Web.Common.Reflection;
 using Daldalio.Adaxes.Web.Common.Resources;
 using Daldalio.Adaxes.Interop.Adsi.Schema;
 using System;

@@ -5,8 +5,6 @@ using System.Linq;
 using Daldalio.Adaxes.Interop.Adsi.Management.WebUI.Base;
 using Daldalio.Adaxes.Interop.Adsi.Management.WebUI.Operations;
 using Daldalio.Adaxes.Web.Common.Configuration.Browsing;
-using Daldalio.Adaxes.Web.Common.Configuration.Management.Forms;
-using Daldalio.Adaxes.Web.Common.Configuration.Management.Views;
 using Daldalio.Adaxes.Web.Common.Configuration.Operations;
 
 namespace Daldalio.Adaxes.Web.Common.Configuration.Provider

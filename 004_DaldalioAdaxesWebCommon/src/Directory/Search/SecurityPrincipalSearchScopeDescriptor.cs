@@ -1,4 +1,3 @@
-using Daldalio.Adaxes.Interop.Adsi.Management.WebUI.Utilities;
 
 namespace Daldalio.Adaxes.Web.Common.Directory.Search
 {

@@ -1,5 +1,4 @@
 using System;
-using Daldalio.Adaxes.CommonTypes;
 using Daldalio.Adaxes.Interop.Adsi;
 using Daldalio.Adaxes.Interop.Adsi.PersistentObjects;
 using Daldalio.Adaxes.Web.Common.Core.ListItems;

@@ -1,6 +1,5 @@
 namespace Daldalio.Adaxes.Web.Common.Core.ListView.Columns
 {
-    using Daldalio.Adaxes.CommonTypes;
 
     public interface IListViewColumnAdapterProvider
     {

@@ -1,14 +1,12 @@
 using Daldalio.Adaxes.Web.Common.Core.ListView.Export;
 using Daldalio.Adaxes.Web.Common.Core.ListItems;
 using System;
-using Daldalio.Adaxes.Web.Common.Core.ListView.SearchColumns;
 using System.Collections.Generic;
 using Daldalio.Adaxes.Web.Common.Directory;
 using Daldalio.Adaxes.Web.Common.Reports;
 using Daldalio.Adaxes.Web.Common.Reports.Documents;
 using System.Threading.Tasks;
 using Daldalio.Adaxes.Adsi;
-using Daldalio.Adaxes.Web.Common.Directory.FavoriteObjects;
 using Daldalio.Adaxes.Web.Common.Directory.Search;
 using Daldalio.Adaxes.Web.Common.Utils.Localization;
 using Daldalio.Adaxes.Web.Common.Utils;

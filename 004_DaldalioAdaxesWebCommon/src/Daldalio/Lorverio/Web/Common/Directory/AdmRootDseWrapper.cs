@@ -8,16 +8,11 @@ using Daldalio.Adaxes.Interop.Adsi.AccessControl;
 using Daldalio.Adaxes.Interop.Adsi.Exchange;
 using Daldalio.Adaxes.Interop.Adsi.ListItems;
 using Daldalio.Adaxes.Interop.Adsi.Utils;
-using Daldalio.Adaxes.Interop.Common;
 using Daldalio.Adaxes.Utils;
 using Daldalio.Adaxes.Web.Common.AccessControl;
-using Daldalio.Adaxes.Web.Common.BinaryAttributes;
 using Daldalio.Adaxes.Web.Common.Core.ListItems;
 using Daldalio.Adaxes.Web.Common.Directory.Exchange;
-using Daldalio.Adaxes.Web.Common.Directory.ListItems;
 using Daldalio.Adaxes.Web.Common.Directory.Search;
-using Daldalio.Adaxes.Web.Common.Interop;
-using Daldalio.Adaxes.Web.Common.Schema;
 using Daldalio.Adaxes.Interop.Adsi.Search;
 using Daldalio.Adaxes.Web.Core.AccessControl;
 
