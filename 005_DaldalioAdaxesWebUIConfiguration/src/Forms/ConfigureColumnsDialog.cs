@@ -3,6 +3,7 @@ using System.ComponentModel;
 using System.Windows.Forms;
 using System.Collections.Generic;
 using System.Linq;
+using Daldalio.Adaxes.WinForms.Common.Controls;
 using Daldalio.Adaxes.Web.UI.Configuration.Forms.Dialogs.ConfigureColumns;
 using Daldalio.Adaxes.Web.UI.Configuration.Resources;
 using Daldalio.Adaxes.Web.UI.Configuration.Settings;

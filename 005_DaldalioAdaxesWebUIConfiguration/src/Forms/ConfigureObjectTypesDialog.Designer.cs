@@ -68,7 +68,7 @@ namespace Daldalio.Adaxes.Web.UI.Configuration.Forms
 			this.objectsGridLabel = new System.Windows.Forms.Label();
 			this.objectsGridListContextMenuStrip = new System.Windows.Forms.ContextMenuStrip();
 			this.objectsGridListCopyStripMenuItem = new Daldalio.Adaxes.WinForms.Common.Controls.ListViewCopyStripMenuItem();
-			this.objectsGridListToggleStripMenuItem = new Daldalio.Adaxes.Web.UI.Configuration.Controls.ListViewToggleStripMenuItem();
+			this.objectsGridListToggleStripMenuItem = new Daldalio.Adaxes.WinForms.Common.Controls.ListViewToggleStripMenuItem();
 			this.objectsGridListSeparatorMenuItem = new System.Windows.Forms.ToolStripSeparator();
 			this.objectsGridListSelectAllStripMenuItem = new Daldalio.Adaxes.WinForms.Common.Controls.ListViewSelectAllStripMenuItem();
 			this.browseDialogLabel = new System.Windows.Forms.Label();
@@ -76,7 +76,7 @@ namespace Daldalio.Adaxes.Web.UI.Configuration.Forms
 			this.browseDialogShowAllCheckBox = new System.Windows.Forms.CheckBox();
 			this.browseDialogListContextMenuStrip = new System.Windows.Forms.ContextMenuStrip();
 			this.browseDialogListCopyStripMenuItem = new Daldalio.Adaxes.WinForms.Common.Controls.ListViewCopyStripMenuItem();
-			this.browseDialogListToggleStripMenuItem = new Daldalio.Adaxes.Web.UI.Configuration.Controls.ListViewToggleStripMenuItem();
+			this.browseDialogListToggleStripMenuItem = new Daldalio.Adaxes.WinForms.Common.Controls.ListViewToggleStripMenuItem();
 			this.browseDialogListSeparatorMenuItem = new System.Windows.Forms.ToolStripSeparator();
 			this.browseDialogListSelectAllStripMenuItem = new Daldalio.Adaxes.WinForms.Common.Controls.ListViewSelectAllStripMenuItem();
 			this.objectsGridGroupBox.SuspendLayout();

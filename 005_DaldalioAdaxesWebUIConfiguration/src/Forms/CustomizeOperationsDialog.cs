@@ -4,6 +4,7 @@ using System.ComponentModel;
 using System.Drawing;
 using System.Windows.Forms;
 using System.Resources;
+using Daldalio.Adaxes.WinForms.Common.Controls;
 using Daldalio.Adaxes.Web.Common.Controls.GridView;
 using Daldalio.Adaxes.Web.UI.Configuration.Controls;
 using Daldalio.Adaxes.Web.UI.Configuration.Controls.Base;
@@ -791,7 +792,7 @@ namespace Daldalio.Adaxes.Web.UI.Configuration.Forms
 			this.operationsListView = new System.Windows.Forms.ListView();
 			this.operationsListContextMenuStrip = new System.Windows.Forms.ContextMenuStrip();
 			this.operationsListCopyStripMenuItem = new Daldalio.Adaxes.WinForms.Common.Controls.ListViewCopyStripMenuItem();
-			this.operationsListToggleStripMenuItem = new Daldalio.Adaxes.Web.UI.Configuration.Controls.ListViewToggleStripMenuItem();
+			this.operationsListToggleStripMenuItem = new Daldalio.Adaxes.WinForms.Common.Controls.ListViewToggleStripMenuItem();
 			this.selectOperationLabel = new System.Windows.Forms.Label();
 			this.customizeCheckBox = new System.Windows.Forms.CheckBox();
 			this.tabs = new System.Windows.Forms.TabControl();

@@ -128,7 +128,7 @@ namespace Daldalio.Adaxes.Web.UI.Configuration.Forms
         private System.Windows.Forms.Label simpleSearchObjectTypesTitleLabel;
         private System.Windows.Forms.ContextMenuStrip searchObjectTypesListContextMenuStrip;
         private Daldalio.Adaxes.WinForms.Common.Controls.ListViewSelectAllStripMenuItem searchListViewSelectAllStripMenuItem;
-        private Daldalio.Adaxes.Web.UI.Configuration.Controls.ListViewToggleStripMenuItem searchListViewToggleStripMenuItem;
+        private Daldalio.Adaxes.WinForms.Common.Controls.ListViewToggleStripMenuItem searchListViewToggleStripMenuItem;
         private Daldalio.Adaxes.WinForms.Common.Controls.ListViewCopyStripMenuItem searchListViewCopyStripMenuItem;
         private System.Windows.Forms.ContextMenuStrip searchPropertiesListContextMenuStrip;
         private System.Windows.Forms.ToolStripMenuItem listBoxAddStripMenuItem;
@@ -137,7 +137,7 @@ namespace Daldalio.Adaxes.Web.UI.Configuration.Forms
         private System.Windows.Forms.ToolStripMenuItem listBoxCopyStripMenuItem;
         private System.Windows.Forms.ContextMenuStrip myPanelListContextMenuStrip;
         private Daldalio.Adaxes.WinForms.Common.Controls.ListViewCopyStripMenuItem myPanelListViewCopyStripMenuItem;
-        private Daldalio.Adaxes.Web.UI.Configuration.Controls.ListViewToggleStripMenuItem myPanelListViewToggleStripMenuItem;
+        private Daldalio.Adaxes.WinForms.Common.Controls.ListViewToggleStripMenuItem myPanelListViewToggleStripMenuItem;
         private System.Windows.Forms.ToolStripSeparator myPanelSeparatorMenuItem;
         private Daldalio.Adaxes.WinForms.Common.Controls.ListViewSelectAllStripMenuItem myPanelListViewSelectAllStripMenuItem;
         private System.Windows.Forms.ToolStripSeparator separatorMenuItem;
@@ -2279,7 +2279,7 @@ namespace Daldalio.Adaxes.Web.UI.Configuration.Forms
             this.separatorMenuItem = new System.Windows.Forms.ToolStripSeparator();
             this.searchObjectTypesListContextMenuStrip = new System.Windows.Forms.ContextMenuStrip(this.components);
             this.searchListViewCopyStripMenuItem = new Daldalio.Adaxes.WinForms.Common.Controls.ListViewCopyStripMenuItem();
-            this.searchListViewToggleStripMenuItem = new Daldalio.Adaxes.Web.UI.Configuration.Controls.ListViewToggleStripMenuItem();
+            this.searchListViewToggleStripMenuItem = new Daldalio.Adaxes.WinForms.Common.Controls.ListViewToggleStripMenuItem();
             this.searchListViewSelectAllStripMenuItem = new Daldalio.Adaxes.WinForms.Common.Controls.ListViewSelectAllStripMenuItem();
             this.searchPropertiesListContextMenuStrip = new System.Windows.Forms.ContextMenuStrip(this.components);
             this.listBoxAddStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
@@ -2288,7 +2288,7 @@ namespace Daldalio.Adaxes.Web.UI.Configuration.Forms
             this.listBoxCopyStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
             this.myPanelListContextMenuStrip = new System.Windows.Forms.ContextMenuStrip(this.components);
             this.myPanelListViewCopyStripMenuItem = new Daldalio.Adaxes.WinForms.Common.Controls.ListViewCopyStripMenuItem();
-            this.myPanelListViewToggleStripMenuItem = new Daldalio.Adaxes.Web.UI.Configuration.Controls.ListViewToggleStripMenuItem();
+            this.myPanelListViewToggleStripMenuItem = new Daldalio.Adaxes.WinForms.Common.Controls.ListViewToggleStripMenuItem();
             this.myPanelSeparatorMenuItem = new System.Windows.Forms.ToolStripSeparator();
             this.myPanelListViewSelectAllStripMenuItem = new Daldalio.Adaxes.WinForms.Common.Controls.ListViewSelectAllStripMenuItem();
             this.simpleSearchObjectTypesTitleLabel = new System.Windows.Forms.Label();

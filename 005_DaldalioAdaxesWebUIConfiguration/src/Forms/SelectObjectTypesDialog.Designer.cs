@@ -49,7 +49,7 @@ namespace Daldalio.Adaxes.Web.UI.Configuration.Forms {
 			this.showAllCheckBox = new System.Windows.Forms.CheckBox();
 			this.objectsGridListContextMenuStrip = new System.Windows.Forms.ContextMenuStrip(this.components);
 			this.listCopyStripMenuItem = new Daldalio.Adaxes.WinForms.Common.Controls.ListViewCopyStripMenuItem();
-			this.listToggleStripMenuItem = new Daldalio.Adaxes.Web.UI.Configuration.Controls.ListViewToggleStripMenuItem();
+			this.listToggleStripMenuItem = new Daldalio.Adaxes.WinForms.Common.Controls.ListViewToggleStripMenuItem();
 			this.objectsGridListSeparatorMenuItem = new System.Windows.Forms.ToolStripSeparator();
 			this.listSelectAllStripMenuItem = new Daldalio.Adaxes.WinForms.Common.Controls.ListViewSelectAllStripMenuItem();
 			this.okButton = new System.Windows.Forms.Button();

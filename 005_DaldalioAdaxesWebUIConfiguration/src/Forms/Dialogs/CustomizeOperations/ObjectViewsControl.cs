@@ -264,8 +264,8 @@ namespace Daldalio.Adaxes.Web.UI.Configuration.Forms.Dialogs.CustomizeOperations
             System.ComponentModel.ComponentResourceManager resources = new System.ComponentModel.ComponentResourceManager(typeof(ObjectViewsControl));
             this.objectTypeListContextMenuStrip = new System.Windows.Forms.ContextMenuStrip(this.components);
             this.listViewCopyStripMenuItem1 = new Daldalio.Adaxes.WinForms.Common.Controls.ListViewCopyStripMenuItem();
-            this.objectTypeListToggleDontDisplayMenuItem = new Daldalio.Adaxes.Web.UI.Configuration.Controls.ListViewToggleStripMenuItem();
-            this.objectTypeListToggleDisplayInOtherMenuItem = new Daldalio.Adaxes.Web.UI.Configuration.Controls.ListViewToggleStripMenuItem();
+            this.objectTypeListToggleDontDisplayMenuItem = new Daldalio.Adaxes.WinForms.Common.Controls.ListViewToggleStripMenuItem();
+            this.objectTypeListToggleDisplayInOtherMenuItem = new Daldalio.Adaxes.WinForms.Common.Controls.ListViewToggleStripMenuItem();
             this.midPanel = new System.Windows.Forms.Panel();
             this.objectTypeListView = new Daldalio.Adaxes.Web.UI.Configuration.Controls.ObjectTypeListView();
             this.bottPanel = new System.Windows.Forms.Panel();
