@@ -2,6 +2,7 @@ using Daldalio.Adaxes.Models.Directory;
 using Daldalio.Adaxes.Web.Core.Common;
 using Daldalio.Adaxes.Web.Core.Utils.DI;
 using Daldalio.Adaxes.Utils;
+using DirectoryObjectTypeCode = Daldalio.Adaxes.Models.Directory.DirectoryObjectTypeCode;
 
 namespace Daldalio.Adaxes.Web.Core.ApprovalRequests;
 
