@@ -78,7 +78,7 @@ namespace Daldalio.Adaxes.Web.UI.Configuration.Controls.PropertyEditors.LogonHou
 
 			try
 			{
-				Utils.Transform.FromHexString(data);
+				Daldalio.Adaxes.Utils.Transform.FromHexString(data);
 				return true;
 			}
 			catch
@@ -99,7 +99,7 @@ namespace Daldalio.Adaxes.Web.UI.Configuration.Controls.PropertyEditors.LogonHou
 			Array.Copy(value, data, len);
 			try
 			{
-				string hexString = Utils.Transform.ToHexString(data);
+				string hexString = Daldalio.Adaxes.Utils.Transform.ToHexString(data);
 				return hexString;
 			}
 			catch (Exception)
@@ -120,7 +120,7 @@ namespace Daldalio.Adaxes.Web.UI.Configuration.Controls.PropertyEditors.LogonHou
 			}
 			try
 			{
-				byte[] byteArray = Utils.Transform.FromHexString(value);
+				byte[] byteArray = Daldalio.Adaxes.Utils.Transform.FromHexString(value);
 				byte[] data = new byte[TotalDataBytes];
 				int len = byteArray.Length;
 				if (len > TotalDataBytes)
