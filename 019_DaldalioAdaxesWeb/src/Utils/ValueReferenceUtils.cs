@@ -4,7 +4,9 @@ using System.Text;
 using System.Globalization;
 using Daldalio.Adaxes.Adsi;
 using Daldalio.Adaxes.Adsi.ValueReferences;
-using Daldalio.Adaxes.Directory.ServerInfo;
+using Daldalio.Adaxes.Directory.Schema;
+using Daldalio.Adaxes.Ldap;
+using Daldalio.Adaxes.Management;
 using Daldalio.Adaxes.Interop.Adsi;
 using Daldalio.Adaxes.Interop.Adsi.PersistentObjects;
 using Daldalio.Adaxes.Utils;
@@ -60,7 +62,7 @@ namespace Daldalio.Adaxes.Web.Utils {
 				throw new ResolveValueReferenceException( message );
 			}
 
-			return Resolve( expression, currentUser.AdmObject, httpContext, ignoreInvalidValueReferences );
+			return Resolve( expression, ( IAdmTop )currentUser.AdmObject, httpContext, ignoreInvalidValueReferences );
 		}
 
 		/// <summary>
@@ -137,19 +139,20 @@ namespace Daldalio.Adaxes.Web.Utils {
 		private static ResolveValueReferenceContext CreateContext( IAdmTop admObject, IHttpContext httpContext ) {
 			// Retrieve the service to read the schema.
 			IAdmService service = AdaxesServiceFactory.Instance.GetNearestService( httpContext );
-			INtdsServiceSchema serviceSchema = ( INtdsServiceSchema )service.Schema;
+			IServiceDirectorySchema serviceSchema = ( IServiceDirectorySchema )service.Schema;
 			// Initialize the value reference context.
 			// Aliases resolver is based on service schema.
 			IPropertyAliasResolver aliasesResolver = new SchemaBasedPropertyAliasResolver(
-				( ( IADs )admObject ).Class, serviceSchema );
+				( ( IADs )admObject ).Class, serviceSchema, new AdmAttributeAliasProvider().GetAliases( service ) );
 			// Values are read directly from the directory object.
 			IPropertyValueRetriever valueRetriever = new AdmTopPropertyValueRetriever( admObject );
 			// Property syntax is detected through the service schema.
 			IPropertySyntaxDetector syntaxDetector = new ServiceSchemaPropertySyntaxDetector( serviceSchema );
 
-			return new ResolveValueReferenceContext( aliasesResolver, valueRetriever, syntaxDetector ) {
-				DefaultUpnSuffix = AdsiHelper.GetObjectDomain( ( ( IADs )admObject ).ADsPath )
-			};
+			ResolveValueReferenceContext context = new ResolveValueReferenceContext( aliasesResolver, valueRetriever, syntaxDetector );
+			context.RegisterValueModifier( AttributeNames.UserPrincipalName, new UpnGeneratedValueModifier(
+				context.DirectoryTypes, AdsiHelper.GetObjectDomain( ( ( IADs )admObject ).ADsPath ), null ) );
+			return context;
 		}
 
 		private static void EnsureAllValueReferencesAreValid( PropertyValueWithValueReferences valueWithValueReferences ) {
