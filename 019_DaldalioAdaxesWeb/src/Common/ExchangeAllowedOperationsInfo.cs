@@ -59,22 +59,13 @@ namespace Daldalio.Adaxes.Web.Common
         }
 
         /// <summary>
-        /// True if any allowed operation falls outside the six excluded kinds; an empty set gives
-        /// false.
+        /// True if any operation is allowed; an empty set gives false.
         /// </summary>
         public bool IsAnyPropertyModificationAllowed()
         {
             foreach (ADM_EXCHANGEOPS_ENUM allowedOperation in allowedOperations)
             {
-                if (   allowedOperation != ADM_EXCHANGEOPS_ENUM.ADM_EXCHOPS_MAILBOX_CONFIG
-                    && allowedOperation != ADM_EXCHANGEOPS_ENUM.ADM_EXCHOPS_GROUP
-                    && allowedOperation != ADM_EXCHANGEOPS_ENUM.ADM_EXCHOPS_DATABASE_CONFIG
-                    && allowedOperation != ADM_EXCHANGEOPS_ENUM.ADM_EXCHOPS_MAILBOX_FEATURES
-                    && allowedOperation != ADM_EXCHANGEOPS_ENUM.ADM_EXCHOPS_PROTOCOLS
-                    && allowedOperation != ADM_EXCHANGEOPS_ENUM.ADM_EXCHOPS_MAILBOX_CONFIG_EXCH2010)
-                {
-                    return true;
-                }
+                return true;
             }
 
             return false;
