@@ -46,11 +46,11 @@ namespace Daldalio.Adaxes.Web.App.Controllers
 		/// <returns>An asynchronous result with the result of Exchange properties read.</returns>
 		/// <remarks>
 		/// A successful result contains a <see cref="ExchangePropertiesResultDto{T}"/> instance with value of
-		/// <see cref="ExchangeMailboxUsageDto"/>.
+		/// <see cref="ExchangeMailboxUsageInfo"/>.
 		/// </remarks>
 		[HttpGet("mailboxUsage")]
-		public Task<ExchangePropertiesResultDto<ExchangeMailboxUsageDto>> GetUsageInfo(
-			[FromQuery] GetExchangePropertiesRequest<ExchangeMailboxUsageDto> request) =>
+		public Task<ExchangePropertiesResultDto<ExchangeMailboxUsageInfo>> GetUsageInfo(
+			[FromQuery] GetExchangePropertiesRequest<ExchangeMailboxUsageInfo> request) =>
 			Mediator.Send(request);
 
 		/// <summary>

@@ -200,14 +200,14 @@ namespace Daldalio.Adaxes.Web.Infrastructure.Directory.Exchange
         /// The prohibit-send quota falls back to the prohibit send-and-receive quota when the
         /// former is absent. A missing size is shown as 0 KB, while missing quotas stay null.
         /// </summary>
-        public ExchangeMailboxUsageDto ConvertMailboxUsageInfo(IAdmExchangeMailboxUsageInfo admUsageInfo)
+        public ExchangeMailboxUsageInfo ConvertMailboxUsageInfo(IAdmExchangeMailboxUsageInfo admUsageInfo)
         {
             if (admUsageInfo is null)
             {
                 throw new ArgumentNullException(nameof(admUsageInfo));
             }
 
-            var result = new ExchangeMailboxUsageDto()
+            var result = new ExchangeMailboxUsageInfo()
             {
                 ProhibitSendQuota = admUsageInfo.ProhibitSendQuota?.GetKBytesSafe() ?? admUsageInfo.ProhibitSendReceiveQuota?.GetKBytesSafe(),
                 IssueWarningQuota = admUsageInfo.IssueWarningQuota?.GetKBytesSafe(),

@@ -153,13 +153,13 @@ namespace Daldalio.Adaxes.Web.Infrastructure.Directory.Exchange
 			}
 		}
 
-		public ExchangePropertiesResultDto<ExchangeMailboxUsageDto> GetUsageInfo()
+		public ExchangePropertiesResultDto<ExchangeMailboxUsageInfo> GetUsageInfo()
 		{
 			lock (syncRoot)
 			{
 				IAdmExchangeMailboxParameters mailboxParams = GetAdapteeAsMailboxParams();
 				var usageDto = exchangeConvert.ConvertMailboxUsageInfo(mailboxParams.UsageInfo);
-				return new ExchangePropertiesResultDto<ExchangeMailboxUsageDto>
+				return new ExchangePropertiesResultDto<ExchangeMailboxUsageInfo>
 				{
 					Value = usageDto,
 					Warnings = Adaptee.GetWarnings(GetExchangeParameterMode.UsageInfo),

@@ -31,7 +31,7 @@ namespace Daldalio.Adaxes.Web.Infrastructure.Directory.Exchange
 
 		ExchangePropertiesDto ConvertMailParameters(IAdmExchangeMailParameters admParameters, IConvertMailParametersContext context);
 
-		ExchangeMailboxUsageDto ConvertMailboxUsageInfo(IAdmExchangeMailboxUsageInfo admUsageInfo);
+		ExchangeMailboxUsageInfo ConvertMailboxUsageInfo(IAdmExchangeMailboxUsageInfo admUsageInfo);
 
 		ExchangeAutoReplyValueDto ConvertAutoReply(IAdmExchangeMailboxAutoReplyConfiguration admAutoReplyConfiguration);
 

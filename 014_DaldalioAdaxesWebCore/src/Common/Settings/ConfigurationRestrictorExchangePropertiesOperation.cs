@@ -48,7 +48,7 @@ public class ConfigurationRestrictorExchangePropertiesOperation : ConfigurationR
     }
 
     /// <inheritdoc/>
-    public void FilterMailboxUsageInfo(ExchangeMailboxUsageDto? usageInfo)
+    public void FilterMailboxUsageInfo(ExchangeMailboxUsageInfo? usageInfo)
     {
         if (usageInfo is null)
         {

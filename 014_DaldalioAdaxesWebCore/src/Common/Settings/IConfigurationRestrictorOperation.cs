@@ -1,7 +1,6 @@
 using System;
 using Daldalio.Adaxes.Models.Directory.Exchange;
 using Daldalio.Adaxes.Web.Core.Directory.Exchange.Dto.Properties;
-using Daldalio.Adaxes.Web.Core.Directory.Exchange.Dto.Properties.AccessControl;
 using Daldalio.Adaxes.Web.Core.Directory.Exchange.Dto.Properties.AutoReply;
 namespace Daldalio.Adaxes.Web.Core.Common.Settings
 {
@@ -57,7 +56,7 @@ namespace Daldalio.Adaxes.Web.Core.Common.Settings
     {
         void FilterExchangeProperties(ExchangePropertiesDto props);
 
-        void FilterMailboxUsageInfo(ExchangeMailboxUsageDto usageInfo);
+        void FilterMailboxUsageInfo(ExchangeMailboxUsageInfo usageInfo);
 
         void FilterAutoReplyConfiguration(ExchangeAutoReplyValueDto autoReplyConfiguration);
 

@@ -28,7 +28,7 @@ namespace Daldalio.Adaxes.Web.Core.Directory.Exchange
         /// Gets the usage information about the object's mailbox.
         /// </summary>
         /// <returns>Usage information about the object's mailbox.</returns>
-        ExchangePropertiesResultDto<ExchangeMailboxUsageDto> GetUsageInfo();
+        ExchangePropertiesResultDto<ExchangeMailboxUsageInfo> GetUsageInfo();
 
         /// <summary>
         /// Gets the auto-reply information about the object's mailbox.

@@ -24,7 +24,7 @@ namespace Daldalio.Adaxes.Web.Core.Directory.Exchange.Api
     // One handler class serves every mail property read and the save request, so all of them share
     // the same per-session properties cache.
     [ServiceRegistration(typeof(IRequestHandler<GetExchangePropertiesRequest<ExchangePropertiesDto>, ExchangePropertiesResultDto<ExchangePropertiesDto>>))]
-    [ServiceRegistration(typeof(IRequestHandler<GetExchangePropertiesRequest<ExchangeMailboxUsageDto>, ExchangePropertiesResultDto<ExchangeMailboxUsageDto>>))]
+    [ServiceRegistration(typeof(IRequestHandler<GetExchangePropertiesRequest<ExchangeMailboxUsageInfo>, ExchangePropertiesResultDto<ExchangeMailboxUsageInfo>>))]
     [ServiceRegistration(typeof(IRequestHandler<GetExchangePropertiesRequest<ExchangeAutoReplyValueDto>, ExchangePropertiesResultDto<ExchangeAutoReplyValueDto>>))]
     [ServiceRegistration(typeof(IRequestHandler<GetExchangePropertiesRequest<ExchangeCalendarAccessValueDto>, ExchangePropertiesResultDto<ExchangeCalendarAccessValueDto>>))]
     [ServiceRegistration(typeof(IRequestHandler<GetSendAsPropertyRequest, ExchangePropertiesResultDto<ExchangeDirectoryObjectsValueDto>>))]
@@ -36,7 +36,7 @@ namespace Daldalio.Adaxes.Web.Core.Directory.Exchange.Api
     [ServiceRegistration(typeof(IRequestHandler<SetExchangePropertiesRequest, OperationResult>))]
     public class ExchangePropertiesRequestHandler : DirectoryObjectRequestHandlerBase,
         IRequestHandler<GetExchangePropertiesRequest<ExchangePropertiesDto>, ExchangePropertiesResultDto<ExchangePropertiesDto>>,
-        IRequestHandler<GetExchangePropertiesRequest<ExchangeMailboxUsageDto>, ExchangePropertiesResultDto<ExchangeMailboxUsageDto>>,
+        IRequestHandler<GetExchangePropertiesRequest<ExchangeMailboxUsageInfo>, ExchangePropertiesResultDto<ExchangeMailboxUsageInfo>>,
         IRequestHandler<GetExchangePropertiesRequest<ExchangeAutoReplyValueDto>, ExchangePropertiesResultDto<ExchangeAutoReplyValueDto>>,
         IRequestHandler<GetExchangePropertiesRequest<ExchangeCalendarAccessValueDto>, ExchangePropertiesResultDto<ExchangeCalendarAccessValueDto>>,
         IRequestHandler<GetSendAsPropertyRequest, ExchangePropertiesResultDto<ExchangeDirectoryObjectsValueDto>>,
@@ -75,7 +75,7 @@ namespace Daldalio.Adaxes.Web.Core.Directory.Exchange.Api
             return result;
         }
 
-        public async Task<ExchangePropertiesResultDto<ExchangeMailboxUsageDto>> Handle(GetExchangePropertiesRequest<ExchangeMailboxUsageDto> request, CancellationToken cancellationToken)
+        public async Task<ExchangePropertiesResultDto<ExchangeMailboxUsageInfo>> Handle(GetExchangePropertiesRequest<ExchangeMailboxUsageInfo> request, CancellationToken cancellationToken)
         {
             ExceptionHelper.ThrowIfNull(request, nameof(request));
             var result = await GetExchangeProperties(request.DirectoryObject, request.SessionId, properties => properties.GetUsageInfo());
