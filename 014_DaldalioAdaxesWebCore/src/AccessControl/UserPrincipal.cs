@@ -1,5 +1,6 @@
 namespace Daldalio.Adaxes.Web.Core.AccessControl
 {
+  using System.Security.Claims;
   using System.Security.Principal;
   using Adsi;
   using Interop.Adsi;
@@ -9,15 +10,18 @@ namespace Daldalio.Adaxes.Web.Core.AccessControl
   /// <summary>
   /// Principal for an authenticated portal user; roles are group SIDs.
   /// </summary>
-  public class UserPrincipal : IUserPrincipal
+  public class UserPrincipal : ClaimsPrincipal, IUserPrincipal
   {
     private AuthenticatedUserAccountInfo accountInfo;
     private IIdentity identity;
     private IAdmLogonSession logonSession;
     private RsaPublicKey requestSignatureVerificationKey;
+    private string authTicketId;
 
-    public UserPrincipal(IIdentity identity, AuthenticatedUserAccountInfo accountInfo, IAdmLogonSession logonSession, RsaPublicKey requestSignatureVerificationKey)
+    public UserPrincipal(IIdentity identity, AuthenticatedUserAccountInfo accountInfo, IAdmLogonSession logonSession, RsaPublicKey requestSignatureVerificationKey, string authTicketId = null)
+      : base(identity)
     {
+      this.authTicketId = authTicketId;
       this.accountInfo = accountInfo;
       this.identity = identity;
       this.logonSession = logonSession;
@@ -29,7 +33,7 @@ namespace Daldalio.Adaxes.Web.Core.AccessControl
     /// The role string must be a SID in string form, and the check runs against the user's group
     /// membership. An empty or null role throws.
     /// </summary>
-    public bool IsInRole(string role)
+    public override bool IsInRole(string role)
     {
       ExceptionHelper.ThrowIfNullOrEmpty(role, "role");
 
@@ -44,7 +48,7 @@ namespace Daldalio.Adaxes.Web.Core.AccessControl
     /// The <see cref="T:System.Security.Principal.IIdentity"/>
     /// object associated with the current principal.
     /// </value>
-    public IIdentity Identity
+    public override IIdentity Identity
     {
       get
       {
@@ -66,6 +70,11 @@ namespace Daldalio.Adaxes.Web.Core.AccessControl
     public IAdmLogonSession LogonSession
     {
       get { return this.logonSession; }
+    }
+
+    public string AuthTicketId
+    {
+      get { return this.authTicketId; }
     }
 
     public RsaPublicKey RequestSignatureVerificationKey
