@@ -26,7 +26,7 @@ namespace Daldalio.Adaxes.Web.UI
     /// </summary>
     public class Approvals : PageBase, IQueryStringStateClient
     {
-        private const ApprovalRequestGridType defaultGridType = ApprovalRequestGridType.MyApprovals;
+        private const ApprovalRequestGridType defaultGridType = ApprovalRequestGridType.Approvals;
         private ApprovalRequestGridType gridType = defaultGridType;
 
         protected SimpleNavigationPanel NavPanel;
@@ -53,7 +53,7 @@ namespace Daldalio.Adaxes.Web.UI
                     try
                     {
                         // Enum.Parse also accepts numeric strings and names in the same case, such
-                        // as "MyRequests" or "1"; an unknown name throws ArgumentException, which
+                        // as "Requests" or "1"; an unknown name throws ArgumentException, which
                         // is swallowed so the page falls back to the default grid.
                         this.gridType = (ApprovalRequestGridType)Enum.Parse(typeof(ApprovalRequestGridType), typeStr);
                     }
@@ -83,10 +83,10 @@ namespace Daldalio.Adaxes.Web.UI
 
             // The grid type must be set on the control here, before its OnLoad fills the status
             // list, which depends on it.
-            if (this.gridType == ApprovalRequestGridType.MyApprovals)
+            if (this.gridType == ApprovalRequestGridType.Approvals)
             {
                 this.NavPanel.Name = Strings.MyApprovals;
-                approvalsControl.GridType = ApprovalRequestGridType.MyApprovals;
+                approvalsControl.GridType = ApprovalRequestGridType.Approvals;
                 approvalsControl.SetHeaderIconUrl(CommonImages.BuildImageUrl("myapprovals.big.png"));
                 this.Title = String.Format(CultureInfo.CurrentCulture, Strings.TitleTemplate, Strings.MyApprovals);
                 approvalsControl.Name = Strings.MyApprovals;
@@ -95,7 +95,7 @@ namespace Daldalio.Adaxes.Web.UI
             else
             {
                 this.NavPanel.Name = Strings.MyRequests;
-                approvalsControl.GridType = ApprovalRequestGridType.MyRequests;
+                approvalsControl.GridType = ApprovalRequestGridType.Requests;
                 approvalsControl.SetHeaderIconUrl(CommonImages.BuildImageUrl("myrequests.big.png"));
                 this.Title = String.Format(CultureInfo.CurrentCulture, Strings.TitleTemplate, Strings.MyRequests);
                 approvalsControl.Name = Strings.MyRequests;

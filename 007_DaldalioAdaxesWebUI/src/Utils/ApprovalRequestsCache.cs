@@ -5,7 +5,6 @@ namespace Daldalio.Adaxes.Web.UI.Utils
     using ComponentArt.Web.UI;
     using Daldalio.Adaxes.Interop.Adsi;
     using Daldalio.Adaxes.Interop.Adsi.ApprovalRequests;
-    using Daldalio.Adaxes.Interop.Adsi.Directory;
     using Daldalio.Adaxes.Interop.Adsi.PersistentObjects;
 
     /// <summary>

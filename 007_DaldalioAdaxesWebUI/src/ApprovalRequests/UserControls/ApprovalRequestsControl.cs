@@ -247,7 +247,7 @@ namespace Daldalio.Adaxes.Web.UI.ApprovalRequests.UserControls
 
                 this.Gr.DisplaySelectRowColumn = true;
 
-                if (this.Gr.GridType == ApprovalRequestGridType.MyApprovals)
+                if (this.Gr.GridType == ApprovalRequestGridType.Approvals)
                 {
                     this.ApproveDenyPanel.Visible = true;
                     this.CancelPanel.Visible = false;
@@ -285,7 +285,7 @@ namespace Daldalio.Adaxes.Web.UI.ApprovalRequests.UserControls
             // Only the sender of a request can cancel it, so the Cancelled filter is offered for
             // MyRequests only. GridType must therefore be set before this first runs, which the
             // page does in its OnInit.
-            if (this.GridType == ApprovalRequestGridType.MyRequests)
+            if (this.GridType == ApprovalRequestGridType.Requests)
                 this.StatusDropDown.Items.Add(CreateStatusListItem(ADM_APPROVALSTATE_ENUM.ADS_APPROVALSTATE_CANCELED));
         }
 
