@@ -7,6 +7,8 @@ using Daldalio.Adaxes.Web.Home.Controls;
 
 namespace Daldalio.Adaxes.Web.UI.Home.UserControls
 {
+    using HomeAction = Daldalio.Adaxes.Web.Home.HomeAction;
+
     public abstract class HomeActionControl : ViewUserControlBase, IHomeActionControl
     {
         /// <summary>
