@@ -18,7 +18,12 @@ namespace Daldalio.Adaxes.Web.Core.AccessControl
     private RsaPublicKey requestSignatureVerificationKey;
     private string authTicketId;
 
-    public UserPrincipal(IIdentity identity, AuthenticatedUserAccountInfo accountInfo, IAdmLogonSession logonSession, RsaPublicKey requestSignatureVerificationKey, string authTicketId = null)
+    public UserPrincipal(IIdentity identity, AuthenticatedUserAccountInfo accountInfo, IAdmLogonSession logonSession, RsaPublicKey requestSignatureVerificationKey)
+      : this(identity, accountInfo, logonSession, null, requestSignatureVerificationKey)
+    {
+    }
+
+    public UserPrincipal(IIdentity identity, AuthenticatedUserAccountInfo accountInfo, IAdmLogonSession logonSession, string authTicketId, RsaPublicKey requestSignatureVerificationKey)
       : base(identity)
     {
       this.authTicketId = authTicketId;

@@ -1,7 +1,6 @@
 using System;
 using Daldalio.Adaxes.Web.Common.AccessControl;
 using Daldalio.Adaxes.Web.Core.AccessControl;
-using IAuthenticationUtils = Daldalio.Adaxes.Web.Common.AccessControl.IAuthenticationUtils;
 
 namespace Daldalio.Adaxes.Web.App.AccessControl
 {
