@@ -1,5 +1,7 @@
 namespace Daldalio.Adaxes.Web.Common.AccessControl
 {
+	using Daldalio.Adaxes.Web.Core.AccessControl;
+
 	/// <summary>
 	/// Type must expose a method that determines whether an interaction 
 	/// with Adaxes Configurator is allowed.

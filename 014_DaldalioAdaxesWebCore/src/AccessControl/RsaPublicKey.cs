@@ -64,5 +64,17 @@ namespace Daldalio.Adaxes.Web.Core.AccessControl
 				return false;
 			}
 		}
+
+		/// <summary>
+		/// The key as the public CSP blob that the service keeps with the authentication ticket.
+		/// </summary>
+		public byte[] ToByteArray()
+		{
+			using (RSACryptoServiceProvider rsa = new RSACryptoServiceProvider())
+			{
+				rsa.ImportParameters(new RSAParameters { Modulus = this.modulus, Exponent = this.exponent });
+				return rsa.ExportCspBlob(false);
+			}
+		}
 	}
 }
