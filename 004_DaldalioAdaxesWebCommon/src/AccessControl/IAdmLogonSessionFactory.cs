@@ -1,3 +1,4 @@
+using Daldalio.Adaxes.Web.Core.AccessControl;
 using ADSI = Daldalio.Adaxes.Interop.Adsi;
 
 namespace Daldalio.Adaxes.Web.Common.AccessControl
