@@ -470,6 +470,8 @@ public enum ADM_TOTPENROLLMENTAPPLICATION_ENUM : int
     ADM_TOTPENROLLMENTAPPLICATION_DUO = 5,
     /// <summary>Auth0 Guardian</summary>
     ADM_TOTPENROLLMENTAPPLICATION_AUTH0 = 6,   
+    /// <summary>Any authenticator application</summary>
+    ADM_TOTPENROLLMENTAPPLICATION_ANY = 7,
 };
 
 }

@@ -313,7 +313,7 @@ namespace Daldalio.Adaxes.Ldap
 		/// operations; a new service account class must be added here as well as to
 		/// GroupMemberTypes below.
 		/// </summary>
-		internal static readonly ISet<string> ServiceAccountTypes = new HashSet<string>(StringComparer.OrdinalIgnoreCase)
+		public static readonly ISet<string> ServiceAccountTypes = new HashSet<string>(StringComparer.OrdinalIgnoreCase)
 		{
 			MsDsManagedServiceAccount,
 			MsDsGroupManagedServiceAccount,

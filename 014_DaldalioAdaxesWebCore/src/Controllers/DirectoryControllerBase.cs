@@ -250,7 +250,7 @@ namespace Daldalio.Adaxes.Web.Core.Controllers
             // not on the hidden root.
             return StringComparer.OrdinalIgnoreCase
                        .Equals(directoryObject.ObjectType, "container")
-                && directoryObject.DirectoryType == DirectoryType.Active;
+                && directoryObject.DirectoryType == DirectoryType.OnPremise;
         }
 
         protected static void EnsureThatNotNull(object? value, string name)

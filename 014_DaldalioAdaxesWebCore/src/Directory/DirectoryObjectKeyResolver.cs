@@ -149,7 +149,7 @@ namespace Daldalio.Adaxes.Web.Core.Directory
         private DirectoryObjectKey GetPossibleSearchRoot(IDictionary<DirectoryObjectKey, DirectoryObjectDto> map)
         {
             // The flag passed here comes from the shown code and is forwarded unchanged.
-            var domains = _managedDomainsUtils.GetDomains(DirectoryTypes.ActiveDirectory, true);
+            var domains = _managedDomainsUtils.GetDomains(global::Daldalio.Adaxes.Directory.DirectoryTypes.OnPremise, true);
             string commonDomainName = null;
             foreach (var entry in map)
             {

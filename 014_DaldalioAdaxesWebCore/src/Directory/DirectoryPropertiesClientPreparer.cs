@@ -63,7 +63,7 @@ namespace Daldalio.Adaxes.Web.Core.Directory
                 schemaOps.CanObjectClassContainAttribute(
                     context.ObjectType,
                     "logonHours",
-                    Daldalio.Adaxes.Directory.Schema.QueryAttributeOptions.Single | Daldalio.Adaxes.Directory.Schema.QueryAttributeOptions.Mandatory | Daldalio.Adaxes.Directory.Schema.QueryAttributeOptions.Optional,
+                    Daldalio.Adaxes.Directory.Schema.QueryAttributeOptions.GetRequiredAttributes | Daldalio.Adaxes.Directory.Schema.QueryAttributeOptions.GetOptionalAttributes,
                     context.DirectoryType))
             {
                 // One null element instead of an empty array, so the property is sent with one

@@ -15,6 +15,7 @@ using Daldalio.Adaxes.Web.Core.OperationExecution;
 using Daldalio.Adaxes.Web.Core.Utils.Binary;
 using Daldalio.Adaxes.Web.Core.Utils.DI;
 using ApprovalRequestState = Daldalio.Adaxes.Web.Core.AdaxesConfiguration.ApprovalRequests.ApprovalRequestState;
+using ApprovalRequestQueryType = Daldalio.Adaxes.Web.Core.AdaxesConfiguration.ApprovalRequests.ApprovalRequestQueryType;
 
 namespace Daldalio.Adaxes.Web.Core.Export
 {

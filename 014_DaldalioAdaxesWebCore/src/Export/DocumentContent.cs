@@ -16,5 +16,7 @@ namespace Daldalio.Adaxes.Web.Core.Export
         ScopeAndParams = 8,
         TotalCount = 16,
         ReportDescription = 32,
+        DirectoryObjects = 64,
+        ObjectTypeGroups = 128,
     }
 }

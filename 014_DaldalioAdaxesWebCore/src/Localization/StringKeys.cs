@@ -3,7 +3,7 @@ namespace Daldalio.Adaxes.Web.Core.Localization;
 /// <summary>
 /// Contains constants with resource strings keys.
 /// </summary>
-public static class StringKeys
+public static partial class StringKeys
 {
     #region ApprovalRequests
 

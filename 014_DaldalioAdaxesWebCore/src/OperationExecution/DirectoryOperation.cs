@@ -14,6 +14,10 @@ namespace Daldalio.Adaxes.Web.Core.OperationExecution
 
         public abstract Task<OperationResult> ExecuteAsync();
 
+        public void PrepareResultForClient(OperationResult result)
+        {
+        }
+
         protected DirectoryOperation(IDirectoryObject directoryObject)
         {
             if (directoryObject == null)
@@ -35,6 +39,10 @@ namespace Daldalio.Adaxes.Web.Core.OperationExecution
     public abstract class DirectoryOperationBase<TParams> : IDirectoryOperation
     {
         public abstract Task<OperationResult> ExecuteAsync();
+
+        public void PrepareResultForClient(OperationResult result)
+        {
+        }
 
         protected TParams Params { get; }
         

@@ -33,7 +33,7 @@ public static class ListItemsExtensions
         foreach (ListItemTypeInfo itemType in itemTypes)
         {
             // consider only directory objects, all other item types are treated as readable
-            if (itemType.EntityType != WebApp.Common.ObjectTypeId.DirectoryObject)
+            if (itemType.EntityType != ListItemEntityType.DirectoryObject)
             {
                 continue;
             }

@@ -1,6 +1,7 @@
 using Daldalio.Adaxes.Interop.Adsi.Exchange;
 using System.Collections.Generic;
 using System.Linq;
+using Daldalio.Adaxes.Web.Core.Directory.Exchange.Dto.Properties;
 
 namespace Daldalio.Adaxes.Web.Common.Directory.Exchange
 {

@@ -85,8 +85,7 @@ namespace Daldalio.Adaxes.Web.Core.AccessControl.Api
 				{
 					DirectoryObjectKey externalKey = new SidDirectoryObjectKey(authUserInfo.ObjectSid);
 					IDirectoryObject objectInfo = await objectProvider.GetObjectAsync(externalKey);
-					// isForOwnData is true because the object belongs to the caller.
-					var createDtoParams = createDirectoryObjectParamsFactory(null, isForOwnData: true);
+					var createDtoParams = createDirectoryObjectParamsFactory(null, fetchThumbnailPhoto: true);
 					account.User = (DirectoryUserDto)await objectInfo.ToDtoAsync(createDtoParams);
 				}
 				catch (DirectoryObjectNotFoundException)

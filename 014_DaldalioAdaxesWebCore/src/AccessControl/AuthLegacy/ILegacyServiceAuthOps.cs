@@ -1,7 +1,6 @@
 using Daldalio.Adaxes.Adsi;
 using Daldalio.Adaxes.Interop.Adsi;
 using Daldalio.Adaxes.Interop.Adsi.Utils;
-using Daldalio.Adaxes.Web.Core.AccessControl.AuthLegacy.Types;
 using System.Net;
 
 namespace Daldalio.Adaxes.Web.Core.AccessControl.AuthLegacy

@@ -86,7 +86,7 @@ namespace Daldalio.Adaxes.Web.Core.AdaxesConfiguration.ApprovalRequests
 		/// </summary>
 		private async Task<DirectoryObjectDto[]> GetObjectsByGuidsAsync(ICollection<Guid> objectIds)
 		{
-			IDirectoryObject domain = await objectProvider.GetWellKnownObjectAsync(WellKnownDirectoryObject.Domain);
+			IDirectoryObject domain = await objectProvider.GetWellKnownObjectAsync(WellKnownDirectoryObject.ManagedDomains);
 			IDirectorySearcher crossDomainSearch = domain.As<ICrossDomainSearch>().FindInAllDomains();
 
 			// Matches any object whose GUID is in the set.

@@ -40,8 +40,8 @@ namespace Daldalio.Adaxes.Web.Core.AdaxesConfiguration.BusinessUnits
                 sortBy = new SortByDto(
                     source.SortBy,
                     source.SortDescending
-                        ? SortDirection.Descending
-                        : SortDirection.Ascending);
+                        ? SortDirection.Desc
+                        : SortDirection.Asc);
             }
 
             // Grouping follows the same rule: when it is disabled or has an empty group column,

@@ -18,7 +18,7 @@ public class ManagedAccountsScopeDirectorySearcherBuilder : ScopeDirectorySearch
 
     protected override IDirectorySearcher BuildSearcherCore()
     {
-        var searcher = this.Context.DirectoryObjectProvider.GetWellKnownObject(Models.WellKnownDirectoryObject.Configuration).As<ICrossDomainSearch>().FindInAllDomains();
+        var searcher = this.Context.DirectoryObjectProvider.GetWellKnownObject(Models.WellKnownDirectoryObject.ManagedDomains).As<ICrossDomainSearch>().FindInAllDomains();
         // The well-known licensing criteria are combined with application-specific criteria; no
         // extra user criteria are passed.
         searcher.Criteria = ApplyAppSpecificCriteria(WellKnownCriteria.AccountsToBeLicensed, null);

@@ -55,7 +55,7 @@ namespace Daldalio.Adaxes.Web.Core.AdaxesConfiguration.WebInterface
 				// manual selection set.
 				WebInterfaceSelection = new WebInterfaceSelectionSettingsDto
 				{
-					Type = WebInterfaceRedirectionType.None,
+					Type = WebInterfaceRedirectionType.Manual,
 					AutoSelection = null,
 					ManualSelection = null
 				};
@@ -65,7 +65,7 @@ namespace Daldalio.Adaxes.Web.Core.AdaxesConfiguration.WebInterface
 		public PasswordSelfServiceSettingsDto SignInPasswordSelfService { get; }
 		public WebInterfaceSelectionSettingsDto WebInterfaceSelection { get; }
 
-		public override Models.WebApp.WebInterfaceConfiguration.WebInterfaceConfigurationType Type => Models.WebApp.WebInterfaceConfiguration.WebInterfaceConfigurationType.Common;
+		public override Models.WebApp.WebInterfaceConfiguration.WebInterfaceConfigurationType Type => Models.WebApp.WebInterfaceConfiguration.WebInterfaceConfigurationType.CommonSignIn;
 		public override string DisplayName => Web.Core.Resources.Strings.CommonSignIn;
 
 		/// <summary>

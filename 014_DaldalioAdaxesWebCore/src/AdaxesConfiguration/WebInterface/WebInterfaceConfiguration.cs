@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using Daldalio.Adaxes.Models.WebApp.WebInterfaceConfiguration;
 using Daldalio.Adaxes.Models.WebApp.WebInterfaceConfiguration.Browsing;
 using Daldalio.Adaxes.Models.WebApp.WebInterfaceConfiguration.Common;
@@ -46,7 +47,46 @@ namespace Daldalio.Adaxes.Web.Core.AdaxesConfiguration.WebInterface
 		private ThemeSettingsDto theme;
 		private IdleSignOutSettingsDto idleSignOut;
 
-		public override WebInterfaceConfigurationType Type => WebInterfaceConfigurationType.SingleInterface;
+		/// <summary>
+		/// Takes the sections from the DTO as they are; a missing flag counts as off.
+		/// </summary>
+		public WebInterfaceConfiguration(WebInterfaceConfigurationDto dto, TranslationCollection embeddedTranslations)
+			: base(dto, embeddedTranslations, dto?.InitialBuiltInId?.ToString("", CultureInfo.CurrentCulture))
+		{
+			id = dto.Id ?? Guid.Empty;
+			priority = dto.Priority ?? 0;
+			displayName = dto.DisplayName;
+
+			reportsEnabled = dto.ReportsEnabled ?? false;
+			searchEnabled = dto.SearchEnabled ?? false;
+			homePageEnabled = dto.HomePageEnabled ?? false;
+			useCommonSignInSettings = dto.UseCommonSignInSettings ?? false;
+
+			accessControlForUsers = dto.AccessControlForUsers;
+			components = dto.Components;
+			accountAndPasswordStatuses = dto.AccountAndPasswordStatuses;
+			userImages = dto.UserImages;
+			columns = dto.Columns;
+			navigation = dto.Navigation;
+			browsingFilter = dto.BrowsingFilter;
+			formsAndViews = dto.FormsAndViews;
+			operations = dto.Operations;
+			executionLog = dto.ExecutionLog;
+			homePageHeader = dto.HomePageHeader;
+			homePageContent = dto.HomePageContent;
+			homePageCards = dto.HomePageCards;
+			homePageCharts = dto.HomePageCharts;
+			actions = dto.Actions;
+			pageFooter = dto.PageFooter;
+			search = dto.Search;
+			reports = dto.Reports;
+			mouseoverPopups = dto.MouseoverPopups;
+			quickSelectAndFilter = dto.QuickSelectAndFilter;
+			theme = dto.Theme;
+			idleSignOut = dto.IdleSignOut;
+		}
+
+		public override WebInterfaceConfigurationType Type => WebInterfaceConfigurationType.WebInterface;
 		/// <summary>
 		/// Fallback order: the explicit display name, then the default name for this id, then Name.
 		/// Empty strings count as missing at each step.
@@ -128,10 +168,6 @@ namespace Daldalio.Adaxes.Web.Core.AdaxesConfiguration.WebInterface
 			get { return theme; }
 			set { theme = value; }
 		}
-		/// <summary>
-		/// The backing field is never assigned within this class, so this returns null unless it is
-		/// set elsewhere.
-		/// </summary>
 		public IdleSignOutSettingsDto IdleSignOut => idleSignOut;
 	}
 }

@@ -33,6 +33,9 @@ using System.Runtime.InteropServices;
 using System.Threading;
 using System.Threading.Tasks;
 using ApprovalRequestDto = Daldalio.Adaxes.Models.ServiceConfiguration.ApprovalRequests.ApprovalRequestDto;
+using ApprovalRequestQueryType = Daldalio.Adaxes.Web.Core.AdaxesConfiguration.ApprovalRequests.ApprovalRequestQueryType;
+using ApprovalRequestState = Daldalio.Adaxes.Web.Core.AdaxesConfiguration.ApprovalRequests.ApprovalRequestState;
+using DirectoryObjectDto = Daldalio.Adaxes.Models.Directory.DirectoryObjectDto;
 
 /// <summary>
 /// Provides request handling for operations on approval requests.
@@ -572,7 +575,7 @@ public class ApprovalRequestsRequestHandler
         // then attempted instead of being blocked by a settings lookup failure.
         try
         {
-            var serviceSettings = await this.objectProvider.GetWellKnownObjectAsync<IAdaxesServiceSettings>(WellKnownDirectoryObject.ContainerAdaxesService);
+            var serviceSettings = await this.objectProvider.GetWellKnownObjectAsync<IAdaxesServiceSettings>(WellKnownDirectoryObject.ServiceSettings);
             return serviceSettings.AreMailSettingsConfigured;
         }
         catch (Exception)

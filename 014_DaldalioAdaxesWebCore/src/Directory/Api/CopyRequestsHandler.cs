@@ -173,8 +173,8 @@ namespace Daldalio.Adaxes.Web.Core.Directory.Api
 							"adm-O365AccountLicenses",
 							new DirectoryPropertyModificationDto(
 								"adm-O365AccountLicenses",
-								DirectoryValueType.M365LicensesValue,
-								licenses));
+								DirectoryValueType.M365Licenses,
+								[licenses]));
 					}
 				}
 			}

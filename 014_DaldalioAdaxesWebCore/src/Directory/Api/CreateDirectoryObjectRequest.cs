@@ -9,17 +9,14 @@ using MediatR;
 
 using Microsoft.AspNetCore.Http;
 
-using Daldalio.Adaxes.Directory.ObjectAttributes;
 using Daldalio.Adaxes.Models;
 using Daldalio.Adaxes.Models.Directory;
 using Daldalio.Adaxes.Utils;
 using Daldalio.Adaxes.Web.Core.Common.Api;
 using Daldalio.Adaxes.Web.Core.Directory.Dto;
 using Daldalio.Adaxes.Web.Core.Directory.Operations;
-using Daldalio.Adaxes.Web.Core.Directory.PropertyValues.BuiltInHandlers;
 using Daldalio.Adaxes.Web.Core.OperationExecution;
 using Daldalio.Adaxes.Web.Core.Utils.DI;
-using Daldalio.Adaxes.Web.Core.Utils.Legacy;
 
 namespace Daldalio.Adaxes.Web.Core.Directory.Api
 {

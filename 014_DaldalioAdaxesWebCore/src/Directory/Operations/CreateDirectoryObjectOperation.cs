@@ -337,7 +337,7 @@ public class CreateDirectoryObjectOperation : ModifyDirectoryObjectOperationBase
         }
 
         var searcher = Context.DirectoryObjectProvider
-            .GetWellKnownObject(WellKnownDirectoryObject.Root)
+            .GetWellKnownObject(WellKnownDirectoryObject.ManagedDomains)
             .As<ICrossDomainSearch>()
             .FindInAllDomains();
         // Searches all domains because copied groups or members may live outside the new object's

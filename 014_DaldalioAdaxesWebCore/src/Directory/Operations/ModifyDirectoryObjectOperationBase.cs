@@ -65,7 +65,7 @@ public abstract class ModifyDirectoryObjectOperationBase<TParams>(TParams reques
 		if (Request.Photo != null)
 		{
 			var propertyModification = new DirectoryPropertyModificationDto(UserImageProperties.PropertyName,
-				DirectoryValueType.OctetString,
+				DirectoryValueType.Binary,
 				Request.Photo.Length != 0 ? [Request.Photo] : null);
 			directoryObject.PutModifications(
 				[propertyModification]);

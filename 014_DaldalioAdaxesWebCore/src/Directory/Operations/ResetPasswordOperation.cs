@@ -27,7 +27,7 @@ public class ResetPasswordOperation(ResetPasswordRequest request, IValueReferenc
 		// value is always written.
 		var actualPassword = Request.Password ?? valueReferenceUtils.Resolve(Request.PasswordTemplate, obj, null) ?? string.Empty;
 		var modifications = new List<DirectoryPropertyModificationDto>();
-		var modification = new DirectoryPropertyModificationDto("unicodePwd", DirectoryValueType.OctetString, actualPassword);
+		var modification = new DirectoryPropertyModificationDto("unicodePwd", DirectoryValueType.String, [actualPassword]);
 		modifications.Add(modification);
 
 		int controlsMask = 0, controlsValue = 0;

@@ -37,7 +37,7 @@ public class AccountExpiresHandler(IDirectoryPropertyValueHandler next) : Direct
 			// The empty replace is sent as an explicit Never timestamp, and the original entry is
 			// removed so the next handlers do not apply it a second time.
 			var legacyResetMod = new DirectoryPropertyModificationDto(
-				"accountExpires", new TimestampDto(TimestampKind.Never));
+				"accountExpires", new TimestampDto(global::Daldalio.Adaxes.Models.Directory.TimestampKind.Never));
 
 			obj.PutModifications([legacyResetMod]);
 			modifications.Remove("accountExpires");

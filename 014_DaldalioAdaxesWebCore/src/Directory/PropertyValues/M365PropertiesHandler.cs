@@ -184,7 +184,7 @@ namespace Daldalio.Adaxes.Web.Core.Directory.PropertyValues
                                     new TimestampDto(dirSyncTimeUtc));
                             else
                                 result.Values.SetValue("adm-O365AccountLastDirSyncTime",
-                                    new TimestampDto(TimestampKind.NeverSet));
+                                    new TimestampDto(global::Daldalio.Adaxes.Models.Directory.TimestampKind.Never));
                         }
 
                     }
@@ -306,7 +306,7 @@ namespace Daldalio.Adaxes.Web.Core.Directory.PropertyValues
                 return mods;
             }
 
-            if (modToApply.PropertyType != DirectoryValueType.Bool)
+            if (modToApply.PropertyType != DirectoryValueType.Boolean)
                 throw new InvalidRequestException();
 
             mods.SignInBlocked = (bool)modToApply.Values[0];

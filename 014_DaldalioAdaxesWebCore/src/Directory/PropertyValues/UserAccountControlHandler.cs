@@ -95,7 +95,7 @@ namespace Daldalio.Adaxes.Web.Core.Directory.PropertyValues
                 : null;
 
             // When no mask is given on AD, a fixed set of flags is used as the initial flags.
-            if (initialFlags is not { } && obj.DirectoryType == Adaxes.Directory.DirectoryType.Ad)
+            if (initialFlags is not { } && obj.DirectoryType == Adaxes.Directory.DirectoryType.OnPremise)
             {
                 initialFlags = ADS_USER_FLAG_ENUM.ADS_UF_ACCOUNTDISABLE | ADS_USER_FLAG_ENUM.ADS_UF_DONT_EXPIRE_PASSWD | unchecked((ADS_USER_FLAG_ENUM)0x80000000);
             }

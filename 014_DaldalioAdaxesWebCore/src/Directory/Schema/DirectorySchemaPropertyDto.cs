@@ -84,7 +84,7 @@ namespace Daldalio.Adaxes.Web.Core.Directory.Schema
 
             // Undefined is widened to All before options are resolved, so GetOptions always
             // receives a concrete scope.
-            if (directoryType == DirectoryTypes.Undefined)
+            if (directoryType == DirectoryTypes.None)
             {
                 directoryType = DirectoryTypes.All;
             }

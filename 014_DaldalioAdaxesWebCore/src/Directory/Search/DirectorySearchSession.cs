@@ -353,7 +353,7 @@ namespace Daldalio.Adaxes.Web.Core.Directory.Search
 			if (criteria.ObjectTypes.IsNullOrEmpty())
 				return true;
 
-			if (root.DirectoryType == DirectoryType.AD)
+			if (root.DirectoryType == DirectoryType.OnPremise)
 			{
 				// in AD "container" == organizationalUnit, so it just needs to be "container" for the criteria to be accepting all parents
 				var oc = criteria.ObjectTypes.FirstOrDefault(o =>

@@ -68,7 +68,7 @@ namespace Daldalio.Adaxes.Web.Core.ListView.Columns
 
         protected override DirectoryValueType GetClientValuesType()
         {
-            return DirectoryValueType.BinaryBlobPreview;
+            return DirectoryValueType.BinaryBlob;
         }
 
         public override object[] GetAllClientDataFieldValues(ListItem item, IListItemValues itemValues)

@@ -7,13 +7,10 @@ using Daldalio.Adaxes.Models.Directory;
 using Daldalio.Adaxes.Utils;
 using Daldalio.Adaxes.Utils.ColumnValues;
 using Daldalio.Adaxes.Ldap;
-using Daldalio.Adaxes.PersistentObjects.Attributes;
 using Daldalio.Adaxes.Web.Core.ListItems;
 using Daldalio.Adaxes.Web.Core.ListView.DataSource;
-using Daldalio.Adaxes.Utils.DirectoryObjects;
 using Daldalio.Adaxes.Web.Core.Utils;
 using Daldalio.Adaxes.Web.Core.Utils.DI;
-using Daldalio.Adaxes.Web.Core.Utils.Validation;
 
 namespace Daldalio.Adaxes.Web.Core.ListView.Columns
 {

@@ -1,6 +1,5 @@
 using Daldalio.Adaxes.Directory.Schema;
 using Daldalio.Adaxes.Interop.Adsi.Reports;
-using Daldalio.Adaxes.PersistentObjects.Attributes;
 using Daldalio.Adaxes.Utils;
 using Daldalio.Adaxes.Web.Core.ListItems;
 using Daldalio.Adaxes.Web.Core.ListView.DataSource;

@@ -475,7 +475,7 @@ namespace Daldalio.Adaxes.Web.Core.ListView.DataProviders
                     // This case should normally not happen.
                     return true;
                 }
-                if ((entitySubtype.DirectoryType & DirectoryType.ActiveDirectory) != 0)
+                if ((entitySubtype.DirectoryType & DirectoryType.OnPremise) != 0)
                 {
                     return true;
                 }

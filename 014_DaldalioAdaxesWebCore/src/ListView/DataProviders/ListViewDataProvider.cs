@@ -184,7 +184,7 @@ namespace Daldalio.Adaxes.Web.Core.ListView.DataProviders {
 
 			foreach (var item in result)
 			{
-				if (item.EntityType == Adaxes.Web.Core.ListItems.EntityType.Object)
+				if (item.EntityType == Adaxes.Web.Core.ListItems.ListItemEntityType.DirectoryObject)
 				{
 					if (item.Entity is DirectoryObjectDto o
 						&& customDisplayNames.TryGetValue(o.Guid, out string displayName))
@@ -523,7 +523,7 @@ namespace Daldalio.Adaxes.Web.Core.ListView.DataProviders {
 			var builders = new Dictionary<string, AdditionalDataBuilder>(StringComparer.OrdinalIgnoreCase);
 			foreach (ListItemTypeInfo itemType in itemTypes)
 			{
-				if (itemType.EntityType != Adaxes.Web.Core.ListItems.EntityType.Object || itemType.EntitySubtype == null)
+				if (itemType.EntityType != Adaxes.Web.Core.ListItems.ListItemEntityType.DirectoryObject || itemType.EntitySubtype == null)
 				{
 					continue;
 				}
@@ -873,7 +873,7 @@ namespace Daldalio.Adaxes.Web.Core.ListView.DataProviders {
 						AdditionalData |= DirectoryObjectListItemTypeInfoFlags.HasExchangeOnlineRecipient;
 					}
 
-					if (((ExchangeOrgTypes)domainExchOrgTypeValue & ExchangeOrgTypes.PublicFolders) > 0)
+					if (((ExchangeOrgTypes)domainExchOrgTypeValue & ExchangeOrgTypes.External) > 0)
 					{
 						AdditionalData |= DirectoryObjectListItemTypeInfoFlags.HasExchangeExternalRecipient;
 					}
@@ -1025,7 +1025,7 @@ namespace Daldalio.Adaxes.Web.Core.ListView.DataProviders {
 
 				// Only non Active Directory groups are checked further; Active Directory objects
 				// and non-groups can always be added to a group.
-				if ((subtype.DirectoryType & DomainTypes.ActiveDirectory) != 0)
+				if ((subtype.DirectoryType & global::Daldalio.Adaxes.Directory.DirectoryTypes.OnPremise) != 0)
 				{
 					return true;
 				}

@@ -54,7 +54,7 @@ namespace Daldalio.Adaxes.Web.Core.ListView.DataProviders
             {
                 // The report is looked up through the well-known reports configuration object,
                 // viewed as IReportQueries.
-                var reportQueries = (await ObjectProvider.GetWellKnownObjectAsync(WellKnownDirectoryObject.AdaxesConfigurationReports))
+                var reportQueries = (await ObjectProvider.GetWellKnownObjectAsync(WellKnownDirectoryObject.Reports))
                     .As<IReportQueries>();
 
                 this.report = reportQueries.GetReport(parameters.ReportId.Value);

@@ -93,13 +93,13 @@ namespace Daldalio.Adaxes.Web.Core.ListView.DataSource
 				ListViewItemFetchInfoBuilder infoBuilder = new ListViewItemFetchInfoBuilder();
 				if (filterParams != null)
 				{
-					if (filterParams.ItemFilter != null)
+					if (filterParams.ItemFilters.Length > 0)
 					{
 						infoBuilder.SetFetchItems();
 					}
 					foreach (var columnFilter in filterParams.ColumnFilters)
 					{
-						columnFilter.ColumnAdapter.AddRequiredFetchInfo(infoBuilder);
+						columnFilter.ColumnAdapter.AddRequiredFetchInfo(infoBuilder, AddRequiredFetchInfoPurpose.PrefetchFilter);
 					}
 				}
 				BuildAddItemsFetchParams(infoBuilder);
@@ -121,6 +121,14 @@ namespace Daldalio.Adaxes.Web.Core.ListView.DataSource
 			lock (this)
 			{
 				return Lists.GetAllFilteredItemIds();
+			}
+		}
+
+		public int? GetFirstFilteredItemId()
+		{
+			lock (this)
+			{
+				return Lists.GetFirstFilteredItemId();
 			}
 		}
 
@@ -159,6 +167,7 @@ namespace Daldalio.Adaxes.Web.Core.ListView.DataSource
 			{
 				ListViewFilterParams oldFilterParams = this.filterParams;
 				filterParams = newFilterParams;
+				OnFilterParamsSet(newFilterParams);
 
 				// An empty filter makes Filtered share All again and drops any refilter in
 				// progress.
@@ -223,34 +232,44 @@ namespace Daldalio.Adaxes.Web.Core.ListView.DataSource
 		}
 
 		/// <summary>
+		/// Called under the lock each time SetFilter stores new filter parameters.
+		/// </summary>
+		protected virtual void OnFilterParamsSet(ListViewFilterParams newFilterParams)
+		{
+		}
+
+		/// <summary>
 		/// Filters read filterParams without taking the lock themselves, so callers must already
 		/// hold it.
 		/// </summary>
-		internal bool DoesItemMatchFilter(ListItem item, ListItemValues itemValues)
+		internal bool DoesItemMatchFilter(ListItem item, IListItemValues itemValues)
 		{
 			if (filterParams == null)
 			{
 				return true;
 			}
 
-			if (filterParams.ItemFilter != null)
+			if (filterParams.ItemFilters.Length > 0)
 			{
 				// An item filter rejects rows whose item was not fetched.
 				if (item == null)
 				{
 					return false;
 				}
-				if (!filterParams.ItemFilter.DoesItemMeet(item))
+				foreach (var itemFilter in filterParams.ItemFilters)
 				{
-					return false;
+					if (!itemFilter.DoesItemMeet(item))
+					{
+						return false;
+					}
 				}
 			}
 
-			if (filterParams.ColumnFilters.Count != 0)
+			if (filterParams.ColumnFilters.Length != 0)
 			{
 				bool matchesAnyColumnFilter = false;
 				// Filter by column values.
-				for (int i = 0; i < filterParams.ColumnFilters.Count; ++i)
+				for (int i = 0; i < filterParams.ColumnFilters.Length; ++i)
 				{
 					var filter = filterParams.ColumnFilters[i];
 					if (filter.ColumnAdapter != null)
@@ -313,6 +332,7 @@ namespace Daldalio.Adaxes.Web.Core.ListView.DataSource
 
 			public abstract void AddItems(InsertListViewRowsData insertData);
 			public abstract ListViewRowInfo? GetRowByIndex(int rowIndex);
+			public abstract int? GetFirstFilteredItemId();
 
 			IList IListPair.All
 			{
@@ -465,6 +485,7 @@ namespace Daldalio.Adaxes.Web.Core.ListView.DataSource
 			void Reverse();
 
 			ListViewRowInfo? GetRowByIndex(int rowIndex);
+			int? GetFirstFilteredItemId();
 			int[] GetAllFilteredItemIds();
 		}
 
@@ -486,13 +507,13 @@ namespace Daldalio.Adaxes.Web.Core.ListView.DataSource
 				this.container = container;
 				ListViewItemFetchInfoBuilder infoBuilder =
 					new ListViewItemFetchInfoBuilder();                    
-				if (container.filterParams.ItemFilter != null)
+				if (container.filterParams.ItemFilters.Length > 0)
 				{
 					infoBuilder.SetFetchItems();
 				}
 				foreach (var columnFilter in container.filterParams.ColumnFilters)
 				{
-					columnFilter.ColumnAdapter.AddRequiredFetchInfo(infoBuilder);
+					columnFilter.ColumnAdapter.AddRequiredFetchInfo(infoBuilder, AddRequiredFetchInfoPurpose.PrefetchFilter);
 				}
 				fetchInfo = infoBuilder.GetResult();
 
@@ -523,7 +544,7 @@ namespace Daldalio.Adaxes.Web.Core.ListView.DataSource
 				}
 			}
 
-			public void FilterItems(Core.ListItems.ListItem[] items, Core.ListItems.ListItemValues[] itemValues)
+			public void FilterItems(Core.ListItems.ListItem[] items, Core.ListItems.IListItemValues[] itemValues)
 			{
 				lock (container)
 				{
@@ -551,7 +572,7 @@ namespace Daldalio.Adaxes.Web.Core.ListView.DataSource
 						{
 							item = items[i];
 						}
-						Core.ListItems.ListItemValues itemVal = null;
+						Core.ListItems.IListItemValues itemVal = null;
 						if (itemValues != null)
 						{
 							itemVal = itemValues[i];

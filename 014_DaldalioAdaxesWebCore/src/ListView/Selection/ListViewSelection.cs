@@ -540,7 +540,7 @@ namespace Daldalio.Adaxes.Web.Core.ListView.Selection
 				return null;
 			}
 
-			return new DirectoryObjectEntitySubtype(dto.ObjectTypeCode, dto.ObjectType, dto.DirectoryType);
+			return new DirectoryObjectEntitySubtype(dto.ObjectTypeCode, dto.ObjectType, (global::Daldalio.Adaxes.Directory.DirectoryTypes)dto.DirectoryType);
 		}
 
 		private class NewSelectionInfo

@@ -25,7 +25,7 @@ public abstract class NoticeBoardRequestsHandlerBase
             {
                 Id = notice.Id,
                 Text = notice.Text,
-                Type = notice.Type,
+                Type = (NoticeBoardMessageType)notice.Type,
                 ExtraData = notice.ExtraData,
             };
         }

@@ -172,7 +172,7 @@ public abstract class ReportsBaseRequestHandler
                 // The item keeps its label, tooltip and color but loses both the link and its
                 // arguments.
                 newItems[i] = new ReportChartItemInfo(item.Label, item.Tooltip, item.Color,
-                    linkedReport: null, linkedReportArgs: null);
+                    linkedReport: null, linkedReportArguments: null);
             }
 
             if (hasChanges)

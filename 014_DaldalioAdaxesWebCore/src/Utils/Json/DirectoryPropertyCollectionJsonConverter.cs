@@ -46,7 +46,7 @@ namespace Daldalio.Adaxes.Web.Core.Utils.Json
 						{
 							v = new Models.Directory.DirectoryValueDto
 							{
-								Type = Models.DirectoryValueType.BinaryBlobPreview,
+								Type = Models.DirectoryValueType.BinaryBlob,
 								Value = item
 							};
 						}

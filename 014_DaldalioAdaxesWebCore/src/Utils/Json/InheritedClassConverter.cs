@@ -7,7 +7,7 @@ using System.Reflection;
 using System.Globalization;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
-using Daldalio.Adaxes.Adsi.Resources;
+using Daldalio.Adaxes.Web.Core.Resources;
 using Daldalio.Adaxes.Utils;
 using Daldalio.Adaxes.Web.Core.Common.Errors;
 

@@ -2,6 +2,7 @@ using Daldalio.Adaxes.Models;
 using Daldalio.Adaxes.Web.Common.AccessControl;
 using Daldalio.Adaxes.Web.Common.Directory.Api;
 using Daldalio.Adaxes.Web.Core.AccessControl;
+using SecuritySensitiveData = Daldalio.Adaxes.Web.Common.AccessControl.SecuritySensitiveData;
 
 namespace Daldalio.Adaxes.Web.App.Directory.Api
 {

@@ -1,5 +1,6 @@
 using Daldalio.Adaxes.Web.Core.AccessControl;
 using Daldalio.Adaxes.Web.Common.AccessControl;
+using SecuritySensitiveData = Daldalio.Adaxes.Web.Common.AccessControl.SecuritySensitiveData;
 
 namespace Daldalio.Adaxes.Web.App.Directory.Controllers
 {

@@ -3,6 +3,7 @@ using Daldalio.Adaxes.Web.Common.AccessControl;
 
 using Daldalio.Adaxes.Web.App.Directory.Api;
 using Daldalio.Adaxes.Web.Core.AccessControl;
+using SecuritySensitiveData = Daldalio.Adaxes.Web.Common.AccessControl.SecuritySensitiveData;
 
 namespace Daldalio.Adaxes.Web.App.Directory.Controllers
 {

@@ -1,7 +1,7 @@
 using System;
 using System.Globalization;
 using System.Net;
-using Daldalio.Adaxes.Adsi.Resources;
+using Daldalio.Adaxes.Web.Core.Resources;
 using Daldalio.Adaxes.Interop.Adsi.Reports.Document;
 using Daldalio.Adaxes.Web.Core.Common.Errors;
 using Newtonsoft.Json;

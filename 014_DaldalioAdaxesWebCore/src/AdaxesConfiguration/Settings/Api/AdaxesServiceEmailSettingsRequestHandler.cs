@@ -29,7 +29,7 @@ public class AdaxesServiceEmailSettingsRequestHandler : IRequestHandler<GetEmpty
         bool enabled;
         try
         {
-            var settings = await this.objectProvider.GetWellKnownObjectAsync<IAdaxesServiceSettings>(WellKnownDirectoryObject.AdaxesService);
+            var settings = await this.objectProvider.GetWellKnownObjectAsync<IAdaxesServiceSettings>(WellKnownDirectoryObject.ServiceSettings);
 
             enabled = settings.AreMailSettingsConfigured;
         }

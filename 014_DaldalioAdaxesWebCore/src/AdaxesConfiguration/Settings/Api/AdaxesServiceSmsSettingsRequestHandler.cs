@@ -26,7 +26,7 @@ public class AdaxesServiceSmsSettingsRequestHandler : IRequestHandler<GetEmptyRe
     /// </summary>
     public async Task<SmsSettingsDto> Handle(GetEmptyRequest<SmsSettingsDto> request, CancellationToken cancellationToken)
     {
-        var settings = await this.objectProvider.GetWellKnownObjectAsync(WellKnownDirectoryObject.Configuration);
+        var settings = await this.objectProvider.GetWellKnownObjectAsync(WellKnownDirectoryObject.ServiceSettings);
         
         var sendSmsOps = settings.As<ISendSmsOps>();
 

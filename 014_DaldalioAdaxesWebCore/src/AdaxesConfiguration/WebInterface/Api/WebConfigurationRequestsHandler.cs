@@ -1,6 +1,5 @@
 using MediatR;
 using Daldalio.Adaxes.Adsi.Exceptions;
-using Daldalio.Adaxes.Adsi.Extensions;
 using Daldalio.Adaxes.Models;
 using Daldalio.Adaxes.Models.WebApp.WebInterfaceConfiguration;
 using Daldalio.Adaxes.Models.WebApp.WebInterfaceConfiguration.TopLevelElements;
@@ -13,7 +12,6 @@ using Daldalio.Adaxes.Web.Core.Common.Errors;
 using Daldalio.Adaxes.Web.Core.OperationExecution;
 using Daldalio.Adaxes.Web.Core.Resources;
 using Daldalio.Adaxes.Web.Core.Utils.DI;
-using Daldalio.Adaxes.Web.Core.Utils.Mvc;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -15,6 +15,7 @@ using Daldalio.Adaxes.Web.Core.Common;
 using Daldalio.Adaxes.Web.Core.Resources;
 using Daldalio.Adaxes.Web.Core.Utils;
 using Daldalio.Adaxes.Web.Core.Utils.Logging;
+using LogStrings = Daldalio.Adaxes.Web.Core.Utils.LogStrings;
 
 namespace Daldalio.Adaxes.Web.Core.AdaxesConfiguration.WebInterface.Provider
 {
@@ -194,20 +195,20 @@ namespace Daldalio.Adaxes.Web.Core.AdaxesConfiguration.WebInterface.Provider
                 // A variant is created only when it is missing, so variants already present in the
                 // configuration are kept as they are. The copy is taken from Default before
                 // Default is normalized.
-                if (objectClass.DirectoryType.HasFlag(DirectoryTypes.OnPremiseAD) && view.OnPrem == null)
+                if (objectClass.DirectoryType.HasFlag(DirectoryTypes.OnPremise) && view.OnPrem == null)
                 {
                     // The schema query sets are selected by directory name, and only the
                     // attributes they return for this class are kept in the copy.
                     var onpremObjectClassProps = context.Schema.GetQueries("OnPremiseAD")
-                        .CollectAttributes(objectClass.Name, QueryAttributeOptions.All);
+                        .CollectAttributes(objectClass.Name, QueryAttributeOptions.GetEverything);
                     view.OnPrem = CopyView(view.Default, onpremObjectClassProps, DirectoryType.OnPremise);
                 }
 
                 if (objectClass.DirectoryType.HasFlag(DirectoryTypes.AzureAD) && view.Azure == null)
                 {
                     var azureObjectClassProps = context.Schema.GetQueries("AzureAD")
-                        .CollectAttributes(objectClass.Name, QueryAttributeOptions.All);
-                    view.Azure = CopyView(view.Default, azureObjectClassProps, DirectoryType.Azure);
+                        .CollectAttributes(objectClass.Name, QueryAttributeOptions.GetEverything);
+                    view.Azure = CopyView(view.Default, azureObjectClassProps, DirectoryType.AzureAD);
                 }
             }
 
@@ -217,7 +218,7 @@ namespace Daldalio.Adaxes.Web.Core.AdaxesConfiguration.WebInterface.Provider
             InitViewCustomizationSections(view.Default.Sections, objectType, objectClass?.DirectoryType ?? DirectoryTypes.None);
 
             if (view.OnPrem != null)
-                InitViewCustomizationSections(view.OnPrem.Sections, objectType, DirectoryTypes.OnPremiseAD);
+                InitViewCustomizationSections(view.OnPrem.Sections, objectType, DirectoryTypes.OnPremise);
             if (view.Azure != null)
                 InitViewCustomizationSections(view.Azure.Sections, objectType, DirectoryTypes.AzureAD);
         }
@@ -272,15 +273,15 @@ namespace Daldalio.Adaxes.Web.Core.AdaxesConfiguration.WebInterface.Provider
 
         private static readonly Dictionary<string, DirectoryTypes> wkField2DirectoryTypeMap = new(StringComparer.OrdinalIgnoreCase)
         {
-            { "wkfield-address", DirectoryTypes.AzureAD | DirectoryTypes.OnPremiseAD },
-            { "wkfield-passwordExpiration", DirectoryTypes.AzureAD | DirectoryTypes.OnPremiseAD },
-            { "wkfield-showCreateMailboxForm", DirectoryTypes.OnPremiseAD },
-            { "wkfield-computerRole", DirectoryTypes.OnPremiseAD },
-            { "wkfield-principalCanJoinComputer", DirectoryTypes.OnPremiseAD },
-            { "wkfield-createComputerOptions", DirectoryTypes.OnPremiseAD },
-            { "wkfield-forestName", DirectoryTypes.OnPremiseAD },
-            { "wkfield-forestFunctionalLevel", DirectoryTypes.OnPremiseAD },
-            { "wkfield-domainFunctionalLevel", DirectoryTypes.OnPremiseAD },
+            { "wkfield-address", DirectoryTypes.AzureAD | DirectoryTypes.OnPremise },
+            { "wkfield-passwordExpiration", DirectoryTypes.AzureAD | DirectoryTypes.OnPremise },
+            { "wkfield-showCreateMailboxForm", DirectoryTypes.OnPremise },
+            { "wkfield-computerRole", DirectoryTypes.OnPremise },
+            { "wkfield-principalCanJoinComputer", DirectoryTypes.OnPremise },
+            { "wkfield-createComputerOptions", DirectoryTypes.OnPremise },
+            { "wkfield-forestName", DirectoryTypes.OnPremise },
+            { "wkfield-forestFunctionalLevel", DirectoryTypes.OnPremise },
+            { "wkfield-domainFunctionalLevel", DirectoryTypes.OnPremise },
         };
 
         private static bool IsItemSuitable(DirectoryPropertiesSectionItemDto item, ISet<string> objectClassProps, DirectoryType directoryType)
@@ -420,7 +421,7 @@ namespace Daldalio.Adaxes.Web.Core.AdaxesConfiguration.WebInterface.Provider
                         ? ConvertManagedByParametersToDn(parameters as DirectoryPropertiesSectionItemManagedByParamsDto)
                         : parameters;
 
-                case DirectoryTypes.OnPremiseAD:
+                case DirectoryTypes.OnPremise:
                 case DirectoryTypes.All:
                     return parameters.Type == PropertiesSectionItemType.DistinguishedNameParams
                         ? ConvertDnParametersToManagedBy(parameters as DirectoryPropertiesSectionItemDnParamsDto)

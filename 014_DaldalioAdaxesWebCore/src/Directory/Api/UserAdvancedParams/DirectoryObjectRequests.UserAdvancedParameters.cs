@@ -198,7 +198,7 @@ namespace Daldalio.Adaxes.Web.Core.Directory.Api.UserAdvancedParams
 		/// </summary>
 		private static void ValidateStaticRoute(StaticRouteInfo staticRouteInfo)
 		{
-			if (staticRouteInfo.Type == StaticRouteInfo.StaticRouteType.IPv4) {
+			if (staticRouteInfo.Type == StaticRouteType.IpV4) {
 				if (string.IsNullOrEmpty(staticRouteInfo.IpV4Destination)) {
 					throw InvalidRequestException.CreateFieldEmpty(nameof(staticRouteInfo.IpV4Destination));
 				}

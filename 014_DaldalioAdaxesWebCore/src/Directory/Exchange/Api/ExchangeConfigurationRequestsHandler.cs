@@ -118,7 +118,7 @@ public class ExchangeConfigurationRequestsHandler : DirectoryObjectRequestHandle
 		// as the second argument.
 		if (request.Domains.IsNullOrEmpty())
 		{
-			domains = managedDomains.GetDomains(DirectoryTypes.ActiveDirectory, true);
+			domains = managedDomains.GetDomains(DirectoryTypes.OnPremise, true);
 		}
 		else
 		{

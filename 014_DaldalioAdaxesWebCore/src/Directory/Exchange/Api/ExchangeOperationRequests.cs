@@ -4,7 +4,6 @@ using Daldalio.Adaxes.Http.Swagger;
 using Daldalio.Adaxes.Models.Directory.Exchange;
 using Daldalio.Adaxes.Web.Core.Common;
 using Daldalio.Adaxes.Web.Core.Directory.Api;
-using Daldalio.Adaxes.Web.Core.Directory.Common.Dto;
 using Daldalio.Adaxes.Web.Core.Directory.Exchange.Dto;
 using Daldalio.Adaxes.Web.Core.Directory.Exchange.Dto.Properties;
 using Daldalio.Adaxes.Web.Core.Directory.Exchange.Operations;

@@ -2,9 +2,6 @@
 
 using Newtonsoft.Json.Serialization;
 using Daldalio.Adaxes.Models;
-using Daldalio.Adaxes.Serialization;
-using Daldalio.Adaxes.Api.Exchange.MailboxDatabases;
-using Daldalio.Adaxes.Api.Exchange.RequestsResponses;
 using Daldalio.Adaxes.Directory;
 
 #endregion

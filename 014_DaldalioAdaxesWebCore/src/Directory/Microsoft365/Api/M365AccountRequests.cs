@@ -65,7 +65,7 @@ namespace Daldalio.Adaxes.Web.Core.Directory.Microsoft365.Api
                 return M365LicensesInfoDto.Empty;
             var m365Container =
                 await Context.DirectoryObjectProvider.GetWellKnownObjectAsync<AdaxesConfiguration.Microsoft365.IM365Container>(
-                    WellKnownDirectoryObject.M365Info);
+                    WellKnownDirectoryObject.CloudServicesM365);
             // The container lookup is tried first; a service that does not support it throws
             // ServiceNotSupportFeatureException, and the handler falls back to reading the tenant
             // object directly.

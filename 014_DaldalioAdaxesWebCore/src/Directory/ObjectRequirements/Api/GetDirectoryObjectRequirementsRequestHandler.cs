@@ -184,7 +184,7 @@ public class GetDirectoryObjectRequirementsRequestHandler(
 			case DirectoryObjectRequirementsTarget.CreateExchangeMailbox:
 				builder.SetSubject(DirectoryObjectRequirementSubject.User)
 					.SetDefaultCriteria(CreateCriteriaForCreateMailbox(), request.CriteriaSettings)
-					.DirectoryRoots.SetAllowedDomains(ExchangeOrgTypes.OnPremisesMailboxOrganization, DirectoryTypes.All);
+					.DirectoryRoots.SetAllowedDomains(ExchangeOrgTypes.OnPremise, DirectoryTypes.All);
 				break;
 			case DirectoryObjectRequirementsTarget.EditExchangeProperties:
 				{
@@ -210,7 +210,7 @@ public class GetDirectoryObjectRequirementsRequestHandler(
 							DirectoryObjectRequirementSubject.MailboxEquipment,
 							DirectoryObjectRequirementSubject.MailboxLinked]))
 						.DirectoryRoots.SetAllowedDomains(
-							ExchangeOrgTypes.OnPremisesMailboxOrganization | ExchangeOrgTypes.MailUser,
+							ExchangeOrgTypes.OnPremise | ExchangeOrgTypes.External,
 							DirectoryTypes.All)
 						.SetCriteriaForDomains(domain =>
 							CreateCriteriaForMoveMailbox(moveMailboxMode.Value, domain), request.CriteriaSettings);
@@ -238,7 +238,7 @@ public class GetDirectoryObjectRequirementsRequestHandler(
 			case DirectoryObjectRequirementsTarget.ConvertMailbox:
 				{
 					ConvertMailboxType[] mailboxConvertTypes = request.Payload?.MailboxConvertTypes ?? [];
-					builder.DirectoryRoots.SetAllowedDomains(ExchangeOrgTypes.OnPremisesMailboxOrganization | ExchangeOrgTypes.OnlineMailboxOrganization, DirectoryTypes.All)
+					builder.DirectoryRoots.SetAllowedDomains(ExchangeOrgTypes.OnPremise | ExchangeOrgTypes.Online, DirectoryTypes.All)
 						.SetCriteriaForDomains(domain => CreateCriteriaConvertMailbox(mailboxConvertTypes, domain), request.CriteriaSettings);
 					break;
 				}
@@ -456,7 +456,7 @@ public class GetDirectoryObjectRequirementsRequestHandler(
 
 		builder.SetSubject(DirectoryObjectRequirementSubject.User)
 			  .SetDefaultCriteria(Criteria.Create("adm-SearchAttrLockout", new[] { true }, "user"), request.CriteriaSettings)
-			  .DirectoryRoots.SetAllowedDomains(DirectoryTypes.ActiveDirectory);
+			  .DirectoryRoots.SetAllowedDomains(DirectoryTypes.OnPremise);
 	}
 
 	private static void SetAllowedDomainsForEditExchangeProperties(DirectoryObjectRequirementsBuilder builder,
@@ -469,17 +469,17 @@ public class GetDirectoryObjectRequirementsRequestHandler(
 		switch (recipientType)
 		{
 			case ExchangePropertiesRecipientType.User:
-				organizationType = ExchangeOrgTypes.OnPremisesMailboxOrganization | ExchangeOrgTypes.OnlineMailboxOrganization | ExchangeOrgTypes.MailUser;
+				organizationType = ExchangeOrgTypes.OnPremise | ExchangeOrgTypes.Online | ExchangeOrgTypes.External;
 				break;
 			case ExchangePropertiesRecipientType.LinkedMailbox:
-				organizationType = ExchangeOrgTypes.OnPremisesMailboxOrganization;
+				organizationType = ExchangeOrgTypes.OnPremise;
 				break;
 			case ExchangePropertiesRecipientType.MailEnabledContact:
-				organizationType = ExchangeOrgTypes.OnPremisesMailboxOrganization | ExchangeOrgTypes.OnlineMailboxOrganization;
-				directoryType = DirectoryTypes.ActiveDirectory;
+				organizationType = ExchangeOrgTypes.OnPremise | ExchangeOrgTypes.Online;
+				directoryType = DirectoryTypes.OnPremise;
 				break;
 			default:
-				organizationType = ExchangeOrgTypes.OnPremisesMailboxOrganization | ExchangeOrgTypes.OnlineMailboxOrganization;
+				organizationType = ExchangeOrgTypes.OnPremise | ExchangeOrgTypes.Online;
 				break;
 		}
 
@@ -612,8 +612,8 @@ public class GetDirectoryObjectRequirementsRequestHandler(
 		if (domain.DomainType == DirectoryType.OutlookDotComAndOffice365)
 			return Criteria.Create("adm-SearchAttrMailboxType", mailboxType, "*");
 
-		bool isExchangeOnline = (domain.AvailableExchangeOrganizationTypes & ExchangeOrgTypes.OnlineMailboxOrganization) > 0;
-		bool hasMailUsers = (domain.AvailableExchangeOrganizationTypes & ExchangeOrgTypes.MailUser) > 0;
+		bool isExchangeOnline = (domain.AvailableExchangeOrganizationTypes & ExchangeOrgTypes.Online) > 0;
+		bool hasMailUsers = (domain.AvailableExchangeOrganizationTypes & ExchangeOrgTypes.External) > 0;
 		if (isExchangeOnline || hasMailUsers)
 		{
 			return new Criteria(new CompoundCriteriaItem
@@ -641,7 +641,7 @@ public class GetDirectoryObjectRequirementsRequestHandler(
 
 		// In AD domains with Exchange Online, mail-enabled means a user with no local mailbox, or
 		// a contact or group with a non-empty mail attribute.
-		bool containsExchangeOnline = (domain.AvailableExchangeOrganizationTypes & ExchangeOrgTypes.OnlineMailboxOrganization) > 0;
+		bool containsExchangeOnline = (domain.AvailableExchangeOrganizationTypes & ExchangeOrgTypes.Online) > 0;
 		if (!containsExchangeOnline)
 		{
 			return CreateCriteria(objectTypes, mailEnableProperty);
@@ -690,8 +690,8 @@ public class GetDirectoryObjectRequirementsRequestHandler(
 	/// </summary>
 	private static Criteria CreateCriteriaForMoveMailbox(MoveMailboxMode mode, ManagedDomainInfo domain)
 	{
-		bool hasMailUsers = (domain.AvailableExchangeOrganizationTypes & ExchangeOrgTypes.MailUser) != 0;
-		bool isExchangeOn = (domain.AvailableExchangeOrganizationTypes & ExchangeOrgTypes.OnPremisesMailboxOrganization) != 0;
+		bool hasMailUsers = (domain.AvailableExchangeOrganizationTypes & ExchangeOrgTypes.External) != 0;
+		bool isExchangeOn = (domain.AvailableExchangeOrganizationTypes & ExchangeOrgTypes.OnPremise) != 0;
 		bool hasArchiveProp = mode == MoveMailboxMode.MailboxWithArchive;
 
 		// void criteria
@@ -789,8 +789,8 @@ public class GetDirectoryObjectRequirementsRequestHandler(
 				break;
 		}
 
-		if (domain.DomainType == DirectoryType.ActiveDirectory
-			&& (domain.AvailableExchangeOrganizationTypes & ExchangeOrgTypes.OnlineMailboxOrganization) != 0)
+		if (domain.DomainType == DirectoryType.OnPremise
+			&& (domain.AvailableExchangeOrganizationTypes & ExchangeOrgTypes.Online) != 0)
 		{
 			// In AD domains with Exchange Online, users that are not recipients yet are also
 			// offered.
@@ -807,7 +807,7 @@ public class GetDirectoryObjectRequirementsRequestHandler(
 			criteria.AddType("adm-EquipmentMailbox");
 		}
 
-		if (domain.DomainType == DirectoryType.ActiveDirectory)
+		if (domain.DomainType == DirectoryType.OnPremise)
 		{
 			criteria.AddType("adm-LinkedMailbox");
 		}

@@ -9,11 +9,9 @@ using System.Threading.Tasks;
 using MediatR;
 using Daldalio.Adaxes.Adsi.Exceptions;
 using Daldalio.Adaxes.Adsi.ChangePassword;
-using Daldalio.Adaxes.Adsi.Interop.ADsOpenDSObject;
 using Daldalio.Adaxes.Models;
 using Daldalio.Adaxes.Models.Directory.Password;
 using Daldalio.Adaxes.Utils;
-using Daldalio.Adaxes.Utils.Encryption;
 using Daldalio.Adaxes.Utils.Json;
 using Daldalio.Adaxes.Web.App.Directory.Operations;
 using Daldalio.Adaxes.Web.Core.AccessControl;
@@ -22,9 +20,7 @@ using Daldalio.Adaxes.Web.Core.Common.Errors;
 using Daldalio.Adaxes.Web.Core.Directory.Api;
 using Daldalio.Adaxes.Web.Core.Directory.Operations;
 using Daldalio.Adaxes.Web.Core.Directory.Password.Dto;
-using Daldalio.Adaxes.Web.Core.Directory.Queries;
 using Daldalio.Adaxes.Web.Core.OperationExecution;
-using Daldalio.Adaxes.Web.Core.Policies;
 using Daldalio.Adaxes.Web.Core.Resources;
 using Daldalio.Adaxes.Web.Core.Utils;
 using Daldalio.Adaxes.Web.Core.Utils.DI;
@@ -295,7 +291,7 @@ namespace Daldalio.Adaxes.Web.Core.Directory.Password.Api
 
         private async Task<IPasswordOps> GetPasswordOps()
         {
-            return (await Context.DirectoryObjectProvider.GetWellKnownObjectAsync(WellKnownDirectoryObject.PasswordSettingsObject))
+            return (await Context.DirectoryObjectProvider.GetWellKnownObjectAsync(WellKnownDirectoryObject.ServiceSettings))
                 .As<IPasswordOps>();
         }
 

@@ -1,5 +1,4 @@
 using System.Text.Json.Serialization;
-using Daldalio.Adaxes.Utils.Encryption;
 using Daldalio.Adaxes.Utils.Json;
 using Daldalio.Adaxes.Web.Core.Directory.Api;
 using Daldalio.Adaxes.Web.Core.Directory.Password.Dto;

@@ -23,7 +23,7 @@ namespace Daldalio.Adaxes.Web.Core.Directory.Password.Api
 
         public async Task<PasswordSpellOutItemDto[]> Handle(SpellOutPasswordRequest request, CancellationToken cancellationToken)
         {
-            var passwordOps = (await objProvider.GetWellKnownObjectAsync(WellKnownDirectoryObject.PasswordSettingsObject)).As<IPasswordOps>();
+            var passwordOps = (await objProvider.GetWellKnownObjectAsync(WellKnownDirectoryObject.ServiceSettings)).As<IPasswordOps>();
 
             return passwordOps.SpellOut(request.Password);
         }

@@ -89,7 +89,7 @@ public class ResetMfaRequestsHandler(IDirectoryObjectRequestHandlerContext conte
 					// The cast result is unused; it only makes non-user objects throw the
 					// exception caught below, skipping them.
 					dirObj.As<IDirectoryUser>();
-					if (dirObj.DirectoryType == DirectoryType.EntraID)
+					if (dirObj.DirectoryType == DirectoryType.AzureAD)
 					{
 						canResetInM365 = true;
 					}

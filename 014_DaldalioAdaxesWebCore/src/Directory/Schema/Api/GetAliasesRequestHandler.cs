@@ -86,7 +86,7 @@ namespace Daldalio.Adaxes.Web.Core.Directory.Schema.Api
 							if (schemaOps.CanObjectClassContainAttribute(
 								objectTypeName,
 								attrName,
-								QueryAttributeOptions.Required | QueryAttributeOptions.Optional,
+								QueryAttributeOptions.GetRequiredAttributes | QueryAttributeOptions.GetOptionalAttributes,
 								DirectoryTypes.All))
 							{
 								available = true;

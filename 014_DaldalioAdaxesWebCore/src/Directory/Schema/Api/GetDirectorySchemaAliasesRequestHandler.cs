@@ -58,7 +58,7 @@ namespace Daldalio.Adaxes.Web.Core.Directory.Schema.Api
 
 						foreach (string aliasProp in alias.Attributes)
 						{
-							if (this.schemaOps.CanObjectClassContainAttribute(objectType, aliasProp, QueryAttributeOptions.Default, Adaxes.Directory.DirectoryTypes.AllSupported))
+							if (this.schemaOps.CanObjectClassContainAttribute(objectType, aliasProp, QueryAttributeOptions.GetEverything, Adaxes.Directory.DirectoryTypes.All))
 							{
 								containsAlias = true;
 								break;

@@ -45,7 +45,7 @@ namespace Daldalio.Adaxes.Web.Core.Directory.Schema.Api
 			foreach (var name in request.Names)
 			{
 				// An unknown name throws, failing the whole request instead of being skipped.
-				var objectClass = this.schemaOps.GetObjectClass(name, throwIfDoesNotExist: true);
+				var objectClass = this.schemaOps.GetObjectClass(name, suppressNotFoundException: false);
 				if (objectClass != null)
 				{
 					result.Add(new DirectorySchemaObjectTypeDisplayNameDto(objectClass.Name, objectClass.DisplayName));

@@ -469,7 +469,7 @@ public class PropertiesRequestHandler :
 
         if (directoryTypes == DirectoryTypes.OnPremise)
         {
-            directoryType = Daldalio.Adaxes.Directory.DirectoryType.ActiveDirectory;
+            directoryType = Daldalio.Adaxes.Directory.DirectoryType.OnPremise;
         }
         else if (directoryTypes == DirectoryTypes.AzureAD)
         {

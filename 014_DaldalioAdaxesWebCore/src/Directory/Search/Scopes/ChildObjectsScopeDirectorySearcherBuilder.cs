@@ -52,7 +52,7 @@ namespace Daldalio.Adaxes.Web.Core.Directory.Search.Scopes
 					searcher = baseObject.FindChildObject(true);
 					filterSetter.SetFilters(searcher, baseObjectDN, buildLdapFilterContext);
 					string filter = FilterBuilder.CreateNegation(FilterBuilder.Create("distinguishedName", baseObjectDN));
-					searcher.SearchFilter = FilterBuilder.CreateAnded(searcher.SearchFilter, filter);
+					searcher.SearchFilter = FilterBuilder.CombineWithAnd(searcher.SearchFilter, filter);
 					break;
 
 				// Unlike Descendants, the base object itself is included.

@@ -14,12 +14,10 @@ namespace Daldalio.Adaxes.Web.Core.Directory.Search.Scopes
     using Ldap;
 
     using Models;
-    using Models.Adsi;
     using Models.Directory;
     using Utils.DI;
 
     using Utils;
-    using Utils.Xml;
 
     using Common;
     using Common.Errors;

@@ -7,7 +7,6 @@ using Daldalio.Adaxes.Web.Core.Directory.Search.Scopes;
 using Daldalio.Adaxes.Web.Core.Directory.TopLevelObjects;
 using Daldalio.Adaxes.Web.Core.ListItems;
 using Daldalio.Adaxes.Web.Core.Utils;
-using Daldalio.Adaxes.Web.Core.Utils.Enumerables;
 
 using System;
 using System.Collections.Generic;

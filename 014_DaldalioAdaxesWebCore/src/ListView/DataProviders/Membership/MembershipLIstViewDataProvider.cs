@@ -1,4 +1,3 @@
-using Daldalio.Adaxes.Directory.Commands;
 using Daldalio.Adaxes.Models.Directory;
 using Daldalio.Adaxes.Utils;
 using Daldalio.Adaxes.Web.Core.Directory.Search;

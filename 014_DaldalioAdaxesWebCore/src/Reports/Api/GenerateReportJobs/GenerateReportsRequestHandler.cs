@@ -23,7 +23,6 @@ using System.Collections.Generic;
 using System.Net;
 using System.Threading;
 using System.Threading.Tasks;
-using Daldalio.Adaxes.Web.Core.Adsi;
 using Daldalio.Adaxes.Web.Core.Directory.Api;
 using Daldalio.Adaxes.Web.Core.Common.Dto;
 

@@ -36,8 +36,8 @@ public class ReportsRequestHandler :
         // The tree is narrowed twice: first by the directory query, then by the host app settings
         // filter.
         ReportItemsGroup<ReportInfoDto> result = ReportRootContainer.As<IReportQueries>()
-            .GetReportsTree(browsableOnly: true, skipHidden: true,
-                options: FetchReportInfoOptions.None);
+            .GetReportsTree(skipDenied: true, skipDisabled: true,
+                fetchInfoOptions: FetchReportInfoOptions.None);
 
         return Task.FromResult(HostAppSettings.ReportsSettings.FilterReports(result));
     }

@@ -202,7 +202,7 @@ namespace Daldalio.Adaxes.Web.Core.Utils.ValueReferences.Api
 						var letterCaseFormatter = formatter as TextCaseValueReferenceFormatter;
 						if (letterCaseFormatter != null)
 						{
-							bool isLower = letterCaseFormatter.FormattingType == TextCaseValueReferenceFormatterType.ToLower;
+							bool isLower = letterCaseFormatter.FormattingType == TextCaseValueReferenceFormatterType.ToLowerCase;
 							result.LetterCase = isLower ? ValueReferenceLetterCase.Lower : ValueReferenceLetterCase.Upper;
 						}	
 					}

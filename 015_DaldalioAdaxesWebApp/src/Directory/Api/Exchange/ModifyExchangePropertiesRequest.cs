@@ -3,6 +3,7 @@ using Daldalio.Adaxes.Web.Common.Directory.Exchange;
 using Daldalio.Adaxes.Web.Common.Directory.Api;
 using Daldalio.Adaxes.Web.Core.Directory.Exchange.Dto.Properties;
 using System.ComponentModel.DataAnnotations;
+using ExchangeMailParameters = Daldalio.Adaxes.Web.Common.Directory.Exchange.ExchangeMailParameters;
 
 namespace Daldalio.Adaxes.Web.App.Directory.Api.Exchange
 {

@@ -4,6 +4,7 @@ using MediatR;
 using Daldalio.Adaxes.Web.App.Directory.Password.Dto;
 using Daldalio.Adaxes.Web.Core.AccessControl;
 using Daldalio.Adaxes.Web.Core.Directory.Api;
+using SecuritySensitiveData = Daldalio.Adaxes.Web.Common.AccessControl.SecuritySensitiveData;
 
 namespace Daldalio.Adaxes.Web.App.Directory.Password.Api;
 

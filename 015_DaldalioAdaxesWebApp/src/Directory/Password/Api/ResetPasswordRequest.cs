@@ -5,6 +5,7 @@ using Daldalio.Adaxes.Web.Core.AccessControl;
 using Daldalio.Adaxes.Web.Core.Directory.Api;
 using MediatR;
 using Daldalio.Adaxes.Web.Core.OperationExecution;
+using SecuritySensitiveData = Daldalio.Adaxes.Web.Common.AccessControl.SecuritySensitiveData;
 
 namespace Daldalio.Adaxes.Web.App.Directory.Password.Api
 {

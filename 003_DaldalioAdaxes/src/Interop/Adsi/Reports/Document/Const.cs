@@ -53,7 +53,8 @@ namespace Daldalio.Adaxes.Interop.Adsi.Reports.Document
 		/// </summary>
 		ADM_LINEBREAK_CRLF,					//!< CR+LF
 		ADM_LINEBREAK_LF,						//!< LF
-		ADM_LINEBREAK_CR						//!< CR
+		ADM_LINEBREAK_CR,						//!< CR
+		ADM_LINEBREAK_NOT_SET					//!< No line break chosen
 	}
 	#endregion
 }

@@ -1,6 +1,5 @@
 using Daldalio.Adaxes.Models;
 using Daldalio.Adaxes.Web.Core.Common.Dto;
-using Daldalio.Adaxes.Web.Core.Directory.Exchange.Api.Operations.Dto;
 namespace Daldalio.Adaxes.Web.Core.Directory.Exchange.Api.Operations
 {
  /// <summary>

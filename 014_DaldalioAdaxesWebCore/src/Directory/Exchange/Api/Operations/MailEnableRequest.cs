@@ -1,7 +1,5 @@
 using Daldalio.Adaxes.Models;
 using Daldalio.Adaxes.Web.Core.Common.Dto;
-using Daldalio.Adaxes.Web.Core.Directory.Exchange.Api.Operations.Dto;
-using Daldalio.Adaxes.Web.Core.Directory.Exchange.Dto.Properties.EmailAddresses;
 namespace Daldalio.Adaxes.Web.Core.Directory.Exchange.Api.Operations
 {
  /// <summary>

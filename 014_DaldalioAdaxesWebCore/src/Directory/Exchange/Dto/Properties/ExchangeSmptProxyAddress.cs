@@ -15,7 +15,7 @@ namespace Daldalio.Adaxes.Web.Core.Directory.Exchange.Dto.Properties
 
 		#region Properties
 
-		public override ADM_EXCHANGE_ADDRTYPE_ENUM AddressType { get { return ADM_EXCHANGE_ADDRTYPE_ENUM.EX_ADDRTYPE_SMTP; } }
+		public override ExchangeEmailAddressType AddressType { get { return ExchangeEmailAddressType.Smtp; } }
 
 		public string Address
 		{

@@ -113,10 +113,10 @@ namespace Daldalio.Adaxes.Web.Core.Directory.Search.Scopes.Filters
 					ldapFilter = buildFilterContext.CreateDefaultFilter();
 				}
 
-				ldapFilter = Daldalio.Adaxes.Ldap.FilterBuilder.CreateAnded(ldapFilter, this.additionalLdapFilter);
+				ldapFilter = Daldalio.Adaxes.Ldap.FilterBuilder.CombineWithAnd(ldapFilter, this.additionalLdapFilter);
 				// Filters are ANDed onto the searcher rather than replacing its filter, so several
 				// setters can narrow the same searcher one after another.
-				searcher.SearchFilter = Daldalio.Adaxes.Ldap.FilterBuilder.CreateAnded(searcher.SearchFilter, ldapFilter);
+				searcher.SearchFilter = Daldalio.Adaxes.Ldap.FilterBuilder.CombineWithAnd(searcher.SearchFilter, ldapFilter);
 
 				Daldalio.Adaxes.Adsi.Search.DirectorySearchResultFilter resultFilter = this.GetSearchResultFilter();
 				if (resultFilter != null)

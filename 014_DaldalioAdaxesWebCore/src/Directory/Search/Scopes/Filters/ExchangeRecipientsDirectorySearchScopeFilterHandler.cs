@@ -102,7 +102,7 @@ namespace Daldalio.Adaxes.Web.Core.Directory.Search.Scopes.Filters
 				ADM_EXCHANGE_ORGTYPE_ENUM exchangeOrganizationTypes = this.GetExchangeOrganizationTypes(baseObjectDN, this.Filter.RecipientLocation);
 				// A location of None, or a domain with no known Exchange organization, gives a
 				// filter that matches nothing.
-				if (exchangeOrganizationTypes == ADM_EXCHANGE_ORGTYPE_ENUM.EOT_UNKNOWN)
+				if (exchangeOrganizationTypes == ADM_EXCHANGE_ORGTYPE_ENUM.ADM_EXCHANGE_ORGTYPE_NONE)
 				{
 					return FilterBuilder.CreateNoObjectFilter();
 				}
@@ -233,7 +233,7 @@ namespace Daldalio.Adaxes.Web.Core.Directory.Search.Scopes.Filters
 
 				// AdditionalLdapFilter is ANDed here and again in SetFilters. The repeat does not
 				// change the result.
-				return FilterBuilder.CreateAnded(FilterBuilder.CreateFromParts("&", filters.ToArray()), this.AdditionalLdapFilter);
+				return FilterBuilder.CombineWithAnd(FilterBuilder.CreateFromParts("&", filters.ToArray()), this.AdditionalLdapFilter);
 			}
 
 			private ExchangeRecipientTypes GetRequiredRecipientTypes(IBuildLdapFilterContext context)
@@ -308,13 +308,13 @@ namespace Daldalio.Adaxes.Web.Core.Directory.Search.Scopes.Filters
 					switch (recipientLocation.GetValueOrDefault())
 					{
 						case ExchangeRecipientLocationType.Office365:
-							return ADM_EXCHANGE_ORGTYPE_ENUM.EOT_OFFICE365;
+							return ADM_EXCHANGE_ORGTYPE_ENUM.ADM_EXCHANGE_ORGTYPE_EXCHANGEONLINE;
 						case ExchangeRecipientLocationType.External:
-							return ADM_EXCHANGE_ORGTYPE_ENUM.EOT_OFFLINE;
+							return ADM_EXCHANGE_ORGTYPE_ENUM.ADM_EXCHANGE_ORGTYPE_EXTERNAL;
 						case ExchangeRecipientLocationType.OnPremise:
-							return ADM_EXCHANGE_ORGTYPE_ENUM.EOT_ONPREMISES;
+							return ADM_EXCHANGE_ORGTYPE_ENUM.ADM_EXCHANGE_ORGTYPE_ONPREMISE;
 						case ExchangeRecipientLocationType.None:
-							return ADM_EXCHANGE_ORGTYPE_ENUM.EOT_UNKNOWN;
+							return ADM_EXCHANGE_ORGTYPE_ENUM.ADM_EXCHANGE_ORGTYPE_NONE;
 					}
 				}
 
@@ -327,7 +327,7 @@ namespace Daldalio.Adaxes.Web.Core.Directory.Search.Scopes.Filters
 			{
 				// Any cloud organization takes precedence, even when on-premises is also
 				// available.
-				if ((exchangeOrganizationTypes & ADM_EXCHANGE_ORGTYPE_ENUM.EOT_OFFICE365) > ADM_EXCHANGE_ORGTYPE_ENUM.EOT_UNKNOWN)
+				if ((exchangeOrganizationTypes & ADM_EXCHANGE_ORGTYPE_ENUM.ADM_EXCHANGE_ORGTYPE_EXCHANGEONLINE) > ADM_EXCHANGE_ORGTYPE_ENUM.ADM_EXCHANGE_ORGTYPE_NONE)
 				{
 					return onlineFilter;
 				}
@@ -338,7 +338,7 @@ namespace Daldalio.Adaxes.Web.Core.Directory.Search.Scopes.Filters
 			private static string BuildSharedMailboxesFilter(ADM_EXCHANGE_ORGTYPE_ENUM exchangeOrganizationTypes)
 			{
 				string msExchRecipientTypeDetailsFilter;
-				if ((exchangeOrganizationTypes & ADM_EXCHANGE_ORGTYPE_ENUM.EOT_OFFICE365) > ADM_EXCHANGE_ORGTYPE_ENUM.EOT_UNKNOWN)
+				if ((exchangeOrganizationTypes & ADM_EXCHANGE_ORGTYPE_ENUM.ADM_EXCHANGE_ORGTYPE_EXCHANGEONLINE) > ADM_EXCHANGE_ORGTYPE_ENUM.ADM_EXCHANGE_ORGTYPE_NONE)
 				{
 					long recipientTypeDetails =
 						SharedMailboxRecipientType |
@@ -358,7 +358,7 @@ namespace Daldalio.Adaxes.Web.Core.Directory.Search.Scopes.Filters
 
 			private static string BuildResourceMailboxesFilter(ADM_EXCHANGE_ORGTYPE_ENUM exchangeOrganizationTypes, long recipientTypeDetails, long remoteRecipientTypeDetails)
 			{
-				bool isOffice365 = (exchangeOrganizationTypes & ADM_EXCHANGE_ORGTYPE_ENUM.EOT_OFFICE365) > ADM_EXCHANGE_ORGTYPE_ENUM.EOT_UNKNOWN;
+				bool isOffice365 = (exchangeOrganizationTypes & ADM_EXCHANGE_ORGTYPE_ENUM.ADM_EXCHANGE_ORGTYPE_EXCHANGEONLINE) > ADM_EXCHANGE_ORGTYPE_ENUM.ADM_EXCHANGE_ORGTYPE_NONE;
 
 				long recipientTypeDetailsFilterValue = recipientTypeDetails;
 				if (isOffice365)
@@ -375,7 +375,7 @@ namespace Daldalio.Adaxes.Web.Core.Directory.Search.Scopes.Filters
 			{
 				// Linked mailboxes are only produced when an on-premises organization is
 				// available. Otherwise an empty string is returned and the type is dropped.
-				if ((exchangeOrganizationTypes & ADM_EXCHANGE_ORGTYPE_ENUM.EOT_ONPREMISES) > ADM_EXCHANGE_ORGTYPE_ENUM.EOT_UNKNOWN)
+				if ((exchangeOrganizationTypes & ADM_EXCHANGE_ORGTYPE_ENUM.ADM_EXCHANGE_ORGTYPE_ONPREMISE) > ADM_EXCHANGE_ORGTYPE_ENUM.ADM_EXCHANGE_ORGTYPE_NONE)
 				{
 					long recipientTypeDetails =
 						LinkedMailboxRecipientType;
@@ -389,8 +389,8 @@ namespace Daldalio.Adaxes.Web.Core.Directory.Search.Scopes.Filters
 
 			private static string BuildUserMailboxesFilter(ADM_EXCHANGE_ORGTYPE_ENUM exchangeOrganizationTypes)
 			{
-				bool isOffice365 = (exchangeOrganizationTypes & ADM_EXCHANGE_ORGTYPE_ENUM.EOT_OFFICE365) > ADM_EXCHANGE_ORGTYPE_ENUM.EOT_UNKNOWN;
-				bool isOffline = (exchangeOrganizationTypes & ADM_EXCHANGE_ORGTYPE_ENUM.EOT_OFFLINE) > ADM_EXCHANGE_ORGTYPE_ENUM.EOT_UNKNOWN;
+				bool isOffice365 = (exchangeOrganizationTypes & ADM_EXCHANGE_ORGTYPE_ENUM.ADM_EXCHANGE_ORGTYPE_EXCHANGEONLINE) > ADM_EXCHANGE_ORGTYPE_ENUM.ADM_EXCHANGE_ORGTYPE_NONE;
+				bool isOffline = (exchangeOrganizationTypes & ADM_EXCHANGE_ORGTYPE_ENUM.ADM_EXCHANGE_ORGTYPE_EXTERNAL) > ADM_EXCHANGE_ORGTYPE_ENUM.ADM_EXCHANGE_ORGTYPE_NONE;
 
 				// External recipients are handled like cloud ones here. Example mask: 1 | 8 |
 				// 2147483648 = 2147483657.

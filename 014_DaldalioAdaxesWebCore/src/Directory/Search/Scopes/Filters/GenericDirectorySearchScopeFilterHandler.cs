@@ -203,7 +203,7 @@ public class GenericDirectorySearchScopeFilterHandler
 
             string? groupScopeFilter = null;
             if (scopeFlags != 0)
-                groupScopeFilter = FilterBuilder.CreateBitORMatch(GroupTypeProperty, scopeFlags);
+                groupScopeFilter = FilterBuilder.CreateBitOrMatch(GroupTypeProperty, scopeFlags);
 
             // The AND wrapper is added only when there is a restriction, so an unrestricted group
             // branch stays a plain object type filter.
@@ -246,7 +246,7 @@ public class GenericDirectorySearchScopeFilterHandler
             }
 
             if (!string.IsNullOrEmpty(accountStateFilter))
-                builder.Append(FilterBuilder.CreateAnded(objectTypeFilter, accountStateFilter));
+                builder.Append(FilterBuilder.CombineWithAnd(objectTypeFilter, accountStateFilter));
             else
                 builder.Append(objectTypeFilter);
         }

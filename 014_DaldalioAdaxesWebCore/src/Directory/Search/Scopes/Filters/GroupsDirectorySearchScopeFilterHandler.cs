@@ -61,7 +61,7 @@ namespace Daldalio.Adaxes.Web.Core.Directory.Search.Scopes.Filters
             // If no scope flag is set, groups of any scope match.
             if (groupTypes != 0)
             {
-                filterBuilder.Append(FilterBuilder.CreateBitORMatch(
+                filterBuilder.Append(FilterBuilder.CreateBitOrMatch(
                     "groupType", (int)groupTypes));
             }
 

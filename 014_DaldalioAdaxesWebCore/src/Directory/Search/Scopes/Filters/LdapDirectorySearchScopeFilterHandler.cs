@@ -20,7 +20,7 @@ namespace Daldalio.Adaxes.Web.Core.Directory.Search.Scopes.Filters
             }
 
             return new DummyDirectorySearcherFilterSetter(
-                FilterBuilder.CreateAnded(filter.LdapFilter, resolvedLdapFilter));
+                FilterBuilder.CombineWithAnd(filter.LdapFilter, resolvedLdapFilter));
         }
 
         protected override IDirectorySearchScopeFilterSetter[] CreateFilterSettersCore(LdapDirectorySearchScopeFilter filter, 
@@ -52,7 +52,7 @@ namespace Daldalio.Adaxes.Web.Core.Directory.Search.Scopes.Filters
                     throw new ArgumentNullException("buildFilterContext");
                 }
                 
-                return FilterBuilder.CreateAnded(Filter.LdapFilter, buildFilterContext.CreateDefaultFilter());
+                return FilterBuilder.CombineWithAnd(Filter.LdapFilter, buildFilterContext.CreateDefaultFilter());
             }
         }
     }

@@ -46,7 +46,7 @@ namespace Daldalio.Adaxes.Web.Core.Directory.Search.Scopes.Filters
 
                 // Applies the default filter, but always excludes the domain object itself from
                 // the results.
-                searcher.SearchFilter = FilterBuilder.CreateAnded(
+                searcher.SearchFilter = FilterBuilder.CombineWithAnd(
                     buildFilterContext.CreateDefaultFilter(),
                     FilterBuilder.CreateNegation(
                         buildFilterContext.CreateObjectTypeFilter(

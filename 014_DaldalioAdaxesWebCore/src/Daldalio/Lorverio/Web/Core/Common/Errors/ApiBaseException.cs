@@ -20,6 +20,12 @@ public abstract class ApiBaseException : Exception
     {
     }
 
+    protected ApiBaseException(System.Runtime.Serialization.SerializationInfo info,
+        System.Runtime.Serialization.StreamingContext context)
+        : base(info, context)
+    {
+    }
+
     public virtual ErrorDto ToDto()
     {
         return new ErrorDto

@@ -75,7 +75,7 @@ namespace Daldalio.Adaxes.Web.Core.Directory.Api
             {
                 // The second pass resolves all keys again with deleted objects allowed, but only
                 // fills gaps, so a live match always wins over a deleted one.
-                var resolvedDeletedObjectMap = await directoryObjectKeyResolver.ResolveObjectKeysAsync(request.Keys, createObjectParams, bindDeletedObjects: true);
+                var resolvedDeletedObjectMap = await directoryObjectKeyResolver.ResolveObjectKeysAsync(request.Keys, createObjectParams, searchTombstone: true);
                 foreach (var resolvedDeletedObject in resolvedDeletedObjectMap)
                 {
                     if (resolvedDeletedObject.Value != null)

@@ -1,4 +1,4 @@
-namespace Daldalio.Adaxes.Web.Common.Directory.Exchange {
+namespace Daldalio.Adaxes.Web.Core.Directory.Exchange.Dto.Properties {
 	/// <summary>
 	/// Class that provides mail flow properties of Exchange 2007/2010/2013 mail-enabled object.
 	/// </summary>

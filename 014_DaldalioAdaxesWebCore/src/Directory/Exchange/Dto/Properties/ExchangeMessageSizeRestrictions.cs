@@ -1,6 +1,6 @@
 using Daldalio.Adaxes.Interop.Adsi.Exchange;
 
-namespace Daldalio.Adaxes.Web.Common.Directory.Exchange {
+namespace Daldalio.Adaxes.Web.Core.Directory.Exchange.Dto.Properties {
 	/// <summary>
 	/// Represents maximum received or sent message size in the mail-enabled Exchange object.
 	/// </summary>

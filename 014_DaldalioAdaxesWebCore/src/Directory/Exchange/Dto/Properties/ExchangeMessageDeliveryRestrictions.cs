@@ -1,6 +1,6 @@
 using Newtonsoft.Json;
 
-namespace Daldalio.Adaxes.Web.Common.Directory.Exchange {
+namespace Daldalio.Adaxes.Web.Core.Directory.Exchange.Dto.Properties {
 	/// <summary>
 	/// Represents message delivery restrictions settings of Exchange 2007/2010/2013 mail-enabled object. 
 	/// </summary>
