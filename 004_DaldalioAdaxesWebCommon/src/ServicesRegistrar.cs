@@ -17,7 +17,7 @@ namespace Daldalio.Adaxes.Web.Common
     using ApplicationSettings;
     using AccessControl;
     using Common.Utils;
-    using Core.ListView.State;
+    using Daldalio.Adaxes.Web.Core.ListView.State;
     using Daldalio.Adaxes.Web.Core.Common.Settings;
     using Daldalio.Adaxes.Utils.Mime;
 

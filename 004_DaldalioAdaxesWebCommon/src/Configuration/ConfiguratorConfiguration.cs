@@ -32,7 +32,7 @@ namespace Daldalio.Adaxes.Web.Common.Configuration
 
         public override WebInterfaceConfigurationType Type
         {
-            get { return WebInterfaceConfigurationType.WebConfigSettings; }
+            get { return WebInterfaceConfigurationType.Configurator; }
         }
 
         public override string DisplayName

@@ -43,7 +43,7 @@ namespace Daldalio.Adaxes.Web.Common.Configuration
             };
         }
 
-        public override WebInterfaceConfigurationType Type => WebInterfaceConfigurationType.WebConfigSettings;
+        public override WebInterfaceConfigurationType Type => WebInterfaceConfigurationType.Configurator;
 
         /// <summary>
         /// The name is fixed so the configurator is always recognised by ConfigurationName; setting

@@ -57,7 +57,7 @@ namespace Daldalio.Adaxes.Web.Common.Configuration.Settings
 
         private static bool UseCache(WebInterfaceConfigurationBase configuration)
         {
-            return configuration.Type != Models.WebApp.WebInterfaceConfiguration.WebInterfaceConfigurationType.WebConfigSettings;
+            return configuration.Type != Models.WebApp.WebInterfaceConfiguration.WebInterfaceConfigurationType.Configurator;
         }
         #endregion
 

@@ -65,7 +65,7 @@ namespace Daldalio.Adaxes.Web.Core.AdaxesConfiguration.WebInterface
 		public PasswordSelfServiceSettingsDto SignInPasswordSelfService { get; }
 		public WebInterfaceSelectionSettingsDto WebInterfaceSelection { get; }
 
-		public override Models.WebApp.WebInterfaceConfiguration.WebInterfaceConfigurationType Type => Models.WebApp.WebInterfaceConfiguration.WebInterfaceConfigurationType.Common;
+		public override Models.WebApp.WebInterfaceConfiguration.WebInterfaceConfigurationType Type => Models.WebApp.WebInterfaceConfiguration.WebInterfaceConfigurationType.CommonSignIn;
 		public override string DisplayName => Web.Core.Resources.Strings.CommonSignIn;
 
 		/// <summary>

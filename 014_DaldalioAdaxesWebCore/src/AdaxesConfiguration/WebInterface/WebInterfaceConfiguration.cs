@@ -46,7 +46,41 @@ namespace Daldalio.Adaxes.Web.Core.AdaxesConfiguration.WebInterface
 		private ThemeSettingsDto theme;
 		private IdleSignOutSettingsDto idleSignOut;
 
-		public override WebInterfaceConfigurationType Type => WebInterfaceConfigurationType.SingleInterface;
+		public WebInterfaceConfiguration(WebInterfaceConfigurationDto dto, TranslationCollection embeddedTranslations)
+			: base(dto, embeddedTranslations, dto?.InitialBuiltInId?.ToString())
+		{
+			id = dto.Id ?? Guid.Empty;
+			priority = dto.Priority ?? 0;
+			displayName = dto.DisplayName;
+			reportsEnabled = dto.ReportsEnabled ?? false;
+			searchEnabled = dto.SearchEnabled ?? false;
+			homePageEnabled = dto.HomePageEnabled ?? false;
+			useCommonSignInSettings = dto.UseCommonSignInSettings ?? false;
+			accessControlForUsers = dto.AccessControlForUsers;
+			components = dto.Components;
+			accountAndPasswordStatuses = dto.AccountAndPasswordStatuses;
+			userImages = dto.UserImages;
+			columns = dto.Columns;
+			navigation = dto.Navigation;
+			browsingFilter = dto.BrowsingFilter;
+			formsAndViews = dto.FormsAndViews;
+			operations = dto.Operations;
+			executionLog = dto.ExecutionLog;
+			homePageHeader = dto.HomePageHeader;
+			homePageContent = dto.HomePageContent;
+			homePageCards = dto.HomePageCards;
+			homePageCharts = dto.HomePageCharts;
+			actions = dto.Actions;
+			pageFooter = dto.PageFooter;
+			search = dto.Search;
+			reports = dto.Reports;
+			mouseoverPopups = dto.MouseoverPopups;
+			quickSelectAndFilter = dto.QuickSelectAndFilter;
+			theme = dto.Theme;
+			idleSignOut = dto.IdleSignOut;
+		}
+
+		public override WebInterfaceConfigurationType Type => WebInterfaceConfigurationType.WebInterface;
 		/// <summary>
 		/// Fallback order: the explicit display name, then the default name for this id, then Name.
 		/// Empty strings count as missing at each step.

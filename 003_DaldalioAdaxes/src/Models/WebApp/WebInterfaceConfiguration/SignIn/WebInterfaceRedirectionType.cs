@@ -6,6 +6,7 @@ namespace Daldalio.Adaxes.Models.WebApp.WebInterfaceConfiguration.SignIn
 	public enum WebInterfaceRedirectionType
 	{
 		Manual = 0,
-		Automatic
+		Automatic,
+		None
 	}
 }
