@@ -10,10 +10,6 @@ using Daldalio.Adaxes.Web.ManageDirectory;
 using Daldalio.Adaxes.Web.Common;
 using Daldalio.Adaxes.Web.Apm;
 
-using OldAdmContentType = Daldalio.Adaxes.Interop.Adsi.PersistentObjects.ADMContentType;
-using AdmObject = Daldalio.Adaxes.Interop.Adsi.PersistentObjects.IAdmObject;
-using AdmContainer = Daldalio.Adaxes.Interop.Adsi.PersistentObjects.IAdmContainer;
-using AdmBranch = Daldalio.Adaxes.Interop.Adsi.PersistentObjects.IAdmBranch;
 using AdmService = Daldalio.Adaxes.Interop.Adsi.PersistentObjects.IAdmService;
 using AdmService4 = Daldalio.Adaxes.Interop.Adsi.PersistentObjects.IAdmService4;
 using AdmSelfPasswordResetManagerFactory = Daldalio.Adaxes.Adsi.PasswordSelfService.IAdmSelfPasswordResetManagerFactory;

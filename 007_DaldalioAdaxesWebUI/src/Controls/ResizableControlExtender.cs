@@ -4,7 +4,8 @@ using System.Web.UI;
 using System.Web.UI.WebControls;
 using System.Security.Permissions;
 using System.ComponentModel;
-using Daldalio.Adaxes.Web.UI.Core;
+using Daldalio.Adaxes.Web.UI.Common;
+using Daldalio.Adaxes.Web.UI.Common.Controls;
 using Resources;
 using Daldalio.Adaxes.Utils;
 

@@ -10,7 +10,7 @@ namespace Daldalio.Adaxes.Web.UI.Utils
 		public override string GetDisplayName(string name)
 		{
 			// Returns null when the resource table has no entry for the name.
-			return Resources.Countries.ResourceManager.GetString(name);
+			return global::Resources.Countries.ResourceManager.GetString(name);
 		}
 	}
 }

@@ -172,9 +172,9 @@ namespace Daldalio.Adaxes.Web.UI.ValueProcessors
                     var booleanValue = (bool)value;
                     if (booleanValue == true)
                     {
-                        return Resources.ValueProcessorStrings.Yes;
+                        return global::Resources.ValueProcessorStrings.Yes;
                     }
-                    return Resources.ValueProcessorStrings.No;
+                    return global::Resources.ValueProcessorStrings.No;
                 }
                 catch (InvalidCastException)
                 {
@@ -194,7 +194,7 @@ namespace Daldalio.Adaxes.Web.UI.ValueProcessors
                         return HttpUtility.HtmlEncode(configOptions.CustomTrueText);
                     }
 
-                    return Resources.ValueProcessorStrings.Yes;
+                    return global::Resources.ValueProcessorStrings.Yes;
                 }
 
                 if (!String.IsNullOrEmpty(configOptions.CustomFalseText))
@@ -202,7 +202,7 @@ namespace Daldalio.Adaxes.Web.UI.ValueProcessors
                     return HttpUtility.HtmlEncode(configOptions.CustomFalseText);
                 }
 
-                return Resources.ValueProcessorStrings.No;
+                return global::Resources.ValueProcessorStrings.No;
             }
             #endregion
         }

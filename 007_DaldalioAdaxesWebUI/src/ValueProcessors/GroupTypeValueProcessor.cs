@@ -148,26 +148,26 @@ namespace Daldalio.Adaxes.Web.UI.ValueProcessors
                 // then global, then universal. With no scope bit, the scope part stays empty.
                 if ((type & ADS_GROUP_TYPE_ENUM.ADS_GROUP_TYPE_LOCAL_GROUP) != 0)
                 {
-                    typeString = Resources.ManageDirectoryStrings.Local;
+                    typeString = global::Resources.ManageDirectoryStrings.Local;
                 }
                 else if ((type & ADS_GROUP_TYPE_ENUM.ADS_GROUP_TYPE_GLOBAL_GROUP) != 0)
                 {
-                    typeString = Resources.ManageDirectoryStrings.Global;
+                    typeString = global::Resources.ManageDirectoryStrings.Global;
                 }
                 else if ((type & ADS_GROUP_TYPE_ENUM.ADS_GROUP_TYPE_UNIVERSAL_GROUP) != 0)
                 {
-                    typeString = Resources.ManageDirectoryStrings.Universal;
+                    typeString = global::Resources.ManageDirectoryStrings.Universal;
                 }
 
                 // The security text is prefixed with a space. With no scope, the result begins
                 // with that space.
                 if ((type & ADS_GROUP_TYPE_ENUM.ADS_GROUP_TYPE_SECURITY_ENABLED) != 0)
                 {
-                    typeString += " " + Resources.ManageDirectoryStrings.Security;
+                    typeString += " " + global::Resources.ManageDirectoryStrings.Security;
                 }
 
                 return String.Format(CultureInfo.CurrentCulture,
-                    Resources.ManageDirectoryStrings.GroupTypeTemplate, typeString);
+                    global::Resources.ManageDirectoryStrings.GroupTypeTemplate, typeString);
             }
         }
 

@@ -131,7 +131,7 @@ namespace Daldalio.Adaxes.Web.UI.ValueProcessors
 			catch (FormatException fe)
 			{
 				string excMsg = Daldalio.Adaxes.Utils.ExceptionHelper.FormatMessage(
-					Resources.ValueProcessorStrings.InvalidNumberStringTemplate, str);
+					global::Resources.ValueProcessorStrings.InvalidNumberStringTemplate, str);
 				throw new ConfigurationErrorsException(excMsg, fe);
 			}
 

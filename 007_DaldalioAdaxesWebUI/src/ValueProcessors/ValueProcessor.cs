@@ -124,7 +124,7 @@ namespace Daldalio.Adaxes.Web.UI.ValueProcessors
 				if (throwIfNotFound)
 				{
 					string message = Daldalio.Adaxes.Utils.ExceptionHelper.FormatMessage(
-						Resources.ValueProcessorStrings.MissingRequiredParameterTemplate,
+						global::Resources.ValueProcessorStrings.MissingRequiredParameterTemplate,
 						key, this.GetType(), "daldalio.adaxes/web.ui");
 					throw new ConfigurationErrorsException(message);
 				}

@@ -6,7 +6,6 @@ using System.Web.UI;
 using System.Web.UI.WebControls;
 
 using Daldalio.Adaxes.Web.Common.Controls;
-using Daldalio.Adaxes.Web.Common.Utils;
 using Daldalio.Adaxes.Web.Script;
 using Daldalio.Adaxes.Web.Utils;
 

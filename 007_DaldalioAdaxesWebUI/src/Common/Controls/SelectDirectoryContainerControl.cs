@@ -4,7 +4,6 @@ using System.ComponentModel;
 using System.Text;
 using System.Web.UI;
 
-using Daldalio.Adaxes.Web.Common.Configuration;
 using ADsPathCommon = Daldalio.Adaxes.Adsi.AdsPath;
 using Daldalio.Adaxes.Adsi;
 using Daldalio.Adaxes.Utils;

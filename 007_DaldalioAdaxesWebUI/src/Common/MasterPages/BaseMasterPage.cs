@@ -7,7 +7,7 @@ using Daldalio.Adaxes.Web.Common.Controls;
 using Daldalio.Adaxes.Web.Common.Pages;
 using Daldalio.Adaxes.Web.UI.Common.Controls;
 using Daldalio.Adaxes.Web.UI.Common.UserControls;
-using UpdatePanel = Daldalio.Adaxes.Web.UI.Common.Controls.UpdatePanel;
+using UpdatePanel = System.Web.UI.UpdatePanel;
 
 namespace Daldalio.Adaxes.Web.UI.Common.MasterPages
 {

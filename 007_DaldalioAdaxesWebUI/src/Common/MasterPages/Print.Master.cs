@@ -36,7 +36,7 @@ namespace Daldalio.Adaxes.Web.UI.Common.MasterPages
 		/// Gets the operation result update panel.
 		/// </summary>
 		/// <value>The operation result update panel.</value>
-		protected override UpdatePanel OperationResultUpdatePanel
+		protected override System.Web.UI.UpdatePanel OperationResultUpdatePanel
 		{
 			get { return InfoMessageUpdatePanel; }
 		}

@@ -384,7 +384,7 @@ namespace Daldalio.Adaxes.Web.UI.Common.MasterPages
             get { return ORViewer; }
         }
 
-        protected override UpdatePanel OperationResultUpdatePanel
+        protected override System.Web.UI.UpdatePanel OperationResultUpdatePanel
         {
             get { return InfoMessageUpdatePanel; }
         }

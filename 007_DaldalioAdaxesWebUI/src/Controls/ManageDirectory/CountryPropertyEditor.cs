@@ -6,7 +6,7 @@ using Daldalio.Adaxes.Interop.Adsi.PropertyPatterns;
 using Daldalio.Adaxes.Utils;
 using Daldalio.Adaxes.Web.ManageDirectory;
 
-namespace Daldalio.Adaxes.Web.UI.Controls.ManageDirectory
+namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls
 {
   /// <summary>
   /// Represents a country property editor control.

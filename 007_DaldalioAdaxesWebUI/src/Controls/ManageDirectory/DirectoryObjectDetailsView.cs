@@ -12,7 +12,7 @@ using Daldalio.Adaxes.Interop.Adsi.PropertyPatterns;
 using Daldalio.Adaxes.Web.UI;
 using Daldalio.Adaxes.Web.UI.ValueProcessors;
 
-namespace Daldalio.Adaxes.Web.UI.Controls.ManageDirectory
+namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls
 {
 	/// <summary>
 	/// A control for viewing details about a directory object.

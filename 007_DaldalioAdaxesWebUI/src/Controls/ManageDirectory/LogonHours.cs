@@ -1,13 +1,14 @@
 using System;
 using System.Web.UI;
 using System.Globalization;
-using Daldalio.Adaxes.Web.UI.Core;
+using Daldalio.Adaxes.Web.UI.Common;
+using Daldalio.Adaxes.Web.UI.Common.Controls;
 using System.Web.UI.WebControls;
 using System.ComponentModel;
 using System.Text;
 using Resources;
 
-namespace Daldalio.Adaxes.Web.UI.Controls.ManageDirectory
+namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls
 {
     /// <summary>
     /// Renders a weekly grid of sign-in hours held as 21 bytes, one bit per hour (21 * 8 = 168 = 7

@@ -73,11 +73,11 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls.Exchange
 
             TitlePanel titlePanel = new TitlePanel();
             textAreaPanel.Controls.Add(titlePanel);
-            titlePanel.Title = Resources.ManageDirectoryStrings.MailTip;
+            titlePanel.Title = global::Resources.ManageDirectoryStrings.MailTip;
             // Produces the title tip, e.g. "(" + MaxChars formatted with 175 + ")", so the
             // displayed limit always follows the constant.
             titlePanel.Tip = "("
-                + String.Format(Resources.ManageDirectoryStrings.MaxChars, MailTipMaxDisplayedChars)
+                + String.Format(global::Resources.ManageDirectoryStrings.MaxChars, MailTipMaxDisplayedChars)
                 + ")";
 
             mailTipTextBox = new TextBox();
@@ -90,8 +90,8 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls.Exchange
             Label exampleLabel = new Label();
             textAreaPanel.Controls.Add(exampleLabel);
             exampleLabel.CssClass = "inline-block helpTipLabel";
-            exampleLabel.Text = String.Format("{0} {1}", Resources.ManageDirectoryStrings.Example,
-                Resources.ManageDirectoryStrings.MailTipExample);
+            exampleLabel.Text = String.Format("{0} {1}", global::Resources.ManageDirectoryStrings.Example,
+                global::Resources.ManageDirectoryStrings.MailTipExample);
 
             mailTipValidator = new MailTipValidator();
             mailTipValidator.ID = mailTipTextBox.ID + "Val";
@@ -105,7 +105,7 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls.Exchange
             mailTipValidator.MaxChars = MailTipMaxChars;
             mailTipValidator.MaxDisplayedChars = MailTipMaxDisplayedChars;
             mailTipValidator.SetFocusOnError = true;
-            mailTipValidator.ErrorMessage = Resources.ManageDirectoryStrings.InvalidLength;
+            mailTipValidator.ErrorMessage = global::Resources.ManageDirectoryStrings.InvalidLength;
             mailTipPanel.Controls.Add(mailTipValidator);
 
             ValidatorCalloutExtender valCalloutEx = new ValidatorCalloutExtender();
@@ -127,7 +127,7 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls.Exchange
             Label helpLabel = new Label();
             helpPanel.Controls.Add(helpLabel);
             helpLabel.CssClass = "inline-block helpTipLabel";
-            helpLabel.Text = Resources.ManageDirectoryStrings.MailTipHelp;
+            helpLabel.Text = global::Resources.ManageDirectoryStrings.MailTipHelp;
         }
 
         protected override void BuildCssClass(System.Text.StringBuilder cssClassBuilder)

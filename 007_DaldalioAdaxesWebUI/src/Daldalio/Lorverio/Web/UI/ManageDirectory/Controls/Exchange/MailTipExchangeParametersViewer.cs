@@ -84,7 +84,7 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls.Exchange
             // Added straight to this control, unlike the editor, which nests its content in
             // ContentPanel.
             this.Controls.Add(disabledMailTipPanel);
-            disabledMailTipPanel.Message = Resources.ManageDirectoryStrings.MailTipDisabled;
+            disabledMailTipPanel.Message = global::Resources.ManageDirectoryStrings.MailTipDisabled;
 
             enabledMailTipPanel = new Panel();
             this.Controls.Add(enabledMailTipPanel);
@@ -104,7 +104,7 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls.Exchange
             Label helpLabel = new Label();
             helpPanel.Controls.Add(helpLabel);
             helpLabel.CssClass = "helpTipLabel";
-            helpLabel.Text = Resources.ManageDirectoryStrings.MailTipHelp;
+            helpLabel.Text = global::Resources.ManageDirectoryStrings.MailTipHelp;
 
             // Called last so the edit button renders after the help text.
             AddEditButton();
