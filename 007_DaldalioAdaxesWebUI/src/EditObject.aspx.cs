@@ -15,6 +15,7 @@ using System.Diagnostics.CodeAnalysis;
 using Daldalio.Adaxes.Web.Utils;
 using Daldalio.Adaxes.Web.UI.ManageDirectory.UserControls;
 using Daldalio.Adaxes.Adsi;
+using Panel = Daldalio.Adaxes.Web.UI.Common.Controls.Panel;
 
 namespace Daldalio.Adaxes.Web.UI
 {

@@ -16,6 +16,7 @@ using Daldalio.Adaxes.Web.UI.Common.UserControls;
 using Daldalio.Adaxes.Web.UI.ManageDirectory.UserControls;
 using Daldalio.Adaxes.Web.UI.ManageDirectory.Pages;
 using Daldalio.Adaxes.Web.Utils;
+using Panel = Daldalio.Adaxes.Web.UI.Common.Controls.Panel;
 
 using ManageDirectoryStrings = global::Resources.ManageDirectoryStrings;
 

@@ -5,6 +5,7 @@ using Daldalio.Adaxes.Web.Configuration;
 using Daldalio.Adaxes.Web.UI.Reports.UserControls;
 using Daldalio.Adaxes.Web.UI.Common.Pages;
 using Daldalio.Adaxes.Web.UI.Common.Controls;
+using Panel = Daldalio.Adaxes.Web.UI.Common.Controls.Panel;
 
 namespace Daldalio.Adaxes.Web.UI
 {

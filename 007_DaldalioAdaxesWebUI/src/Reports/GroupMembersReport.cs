@@ -11,6 +11,7 @@ using Daldalio.Adaxes.Web.Utils;
 
 using AdsHelper = Daldalio.Adaxes.Web.Utils.AdsiHelper;
 using Globalization = System.Globalization;
+using CheckBox = Daldalio.Adaxes.Web.UI.Common.Controls.CheckBox;
 
 namespace Daldalio.Adaxes.Web.UI.Reports
 {

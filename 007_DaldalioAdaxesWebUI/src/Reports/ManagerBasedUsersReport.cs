@@ -9,6 +9,7 @@ using Daldalio.Adaxes.Web.Common.Controls.GridView;
 using Daldalio.Adaxes.Web.UI.Common.Controls;
 using Daldalio.Adaxes.Web.UI.Resources;
 using Daldalio.Adaxes.Web.Utils;
+using Label = Daldalio.Adaxes.Web.UI.Common.Controls.Label;
 
 namespace Daldalio.Adaxes.Web.UI.Reports
 {

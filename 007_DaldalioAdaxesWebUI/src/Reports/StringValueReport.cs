@@ -1,6 +1,8 @@
 using Daldalio.Adaxes.Web.UI.Common.Controls;
 using System.Web.UI.WebControls;
 using System.Web.UI;
+using Label = Daldalio.Adaxes.Web.UI.Common.Controls.Label;
+using TextBox = Daldalio.Adaxes.Web.UI.Common.Controls.TextBox;
 
 namespace Daldalio.Adaxes.Web.UI.Reports
 {

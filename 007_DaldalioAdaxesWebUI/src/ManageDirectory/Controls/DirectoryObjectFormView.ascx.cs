@@ -25,6 +25,7 @@ using Daldalio.Adaxes.Web.Utils;
 using Panel = System.Web.UI.WebControls.Panel;
 using Image = System.Web.UI.WebControls.Image;
 using HyperLink = System.Web.UI.WebControls.HyperLink;
+using UpdatePanel = Daldalio.Adaxes.Web.UI.Common.Controls.UpdatePanel;
 
 namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls
 {

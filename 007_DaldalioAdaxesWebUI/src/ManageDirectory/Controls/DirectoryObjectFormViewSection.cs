@@ -7,12 +7,9 @@ using System.Web;
 using Daldalio.Adaxes.Web.Common;
 using Daldalio.Adaxes.Web.Common.Controls;
 using Daldalio.Adaxes.Web.UI.Common.Controls;
-using LenientDetailsView = Daldalio.Adaxes.Web.UI.Controls.LenientDetailsView;
-using ClientScript = Daldalio.Adaxes.Web.UI.ClientSide.ClientStrings;
 
 using Daldalio.Adaxes.Adsi;
-using Reflector = Daldalio.Adaxes.Web.Utils.Reflector;
-using schema = Daldalio.Adaxes.Web.UI.SchemaExtensions.SchemaHelper;
+using Label = Daldalio.Adaxes.Web.UI.Common.Controls.Label;
 
 namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls
 {

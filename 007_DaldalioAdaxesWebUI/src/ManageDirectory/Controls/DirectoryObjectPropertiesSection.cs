@@ -7,6 +7,7 @@ using System.Web.UI.WebControls;
 using Daldalio.Adaxes.Web.UI.Common.Controls;
 using Daldalio.Adaxes.Web.Utils;
 using Panel = System.Web.UI.WebControls.Panel;
+using Table = Daldalio.Adaxes.Web.UI.Common.Controls.Table;
 
 namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls
 {

@@ -6,12 +6,8 @@ using System.Web;
 
 using Daldalio.Adaxes.Web.Common;
 using Daldalio.Adaxes.Web.Common.Controls;
-using LenientDetailsView = Daldalio.Adaxes.Web.UI.Controls.LenientDetailsView;
-using ClientScript = Daldalio.Adaxes.Web.UI.ClientSide.ClientStrings;
 
 using Daldalio.Adaxes.Adsi;
-using Reflector = Daldalio.Adaxes.Web.Utils.Reflector;
-using schema = Daldalio.Adaxes.Web.UI.SchemaExtensions.SchemaHelper;
 
 namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls
 {

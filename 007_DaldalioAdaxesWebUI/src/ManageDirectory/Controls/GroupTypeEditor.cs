@@ -7,6 +7,7 @@ using System.Web.UI.WebControls;
 using Daldalio.Adaxes.Interop.Adsi;
 using Daldalio.Adaxes.Web.UI.Common;
 using Daldalio.Adaxes.Web.UI.Common.Controls;
+using Table = Daldalio.Adaxes.Web.UI.Common.Controls.Table;
 
 namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls
 {

@@ -10,6 +10,7 @@ using Daldalio.Adaxes.Web.UI.Common.Controls;
 using Daldalio.Adaxes.Web.UI.Common.UserControls;
 using WebControl = Daldalio.Adaxes.Web.UI.Common.Controls.WebControl;
 using Daldalio.Adaxes.Web.Utils;
+using Table = Daldalio.Adaxes.Web.UI.Common.Controls.Table;
 
 namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls
 {

@@ -17,6 +17,8 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls
     using Panel = Daldalio.Adaxes.Web.UI.Common.Controls.Panel;
     using Label = Daldalio.Adaxes.Web.UI.Common.Controls.Label;
     using CompareValidator = Daldalio.Adaxes.Web.UI.Common.Controls.CompareValidator;
+    using HyperLink = Daldalio.Adaxes.Web.UI.Common.Controls.HyperLink;
+    using TextBox = Daldalio.Adaxes.Web.UI.Common.Controls.TextBox;
 
     /// <summary>
     /// Represents a password editor control.

@@ -16,6 +16,7 @@ using SfRes = Resources.ManageDirectoryStrings;
 using SfRes2 = Resources.Strings;
 using SfRes3 = Resources.AccountOptionsStrings;
 using Daldalio.Adaxes.Web.Configuration.ResetPassword;
+using Table = Daldalio.Adaxes.Web.UI.Common.Controls.Table;
 
 namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls
 {

@@ -9,6 +9,7 @@ using Daldalio.Adaxes.Web.Common;
 using Daldalio.Adaxes.Web.UI.Common;
 using Daldalio.Adaxes.Web.UI.Common.Controls;
 using Daldalio.Adaxes.Web.Utils;
+using TextBox = Daldalio.Adaxes.Web.UI.Common.Controls.TextBox;
 
 namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls
 {

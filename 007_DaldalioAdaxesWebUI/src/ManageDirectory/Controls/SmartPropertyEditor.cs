@@ -34,6 +34,10 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls
 	using Web.UI.Common.Controls;
 	using Web.UI.ValueProcessors;
 	using Web.Utils;
+	using DropDownList = Daldalio.Adaxes.Web.UI.Common.Controls.DropDownList;
+	using HyperLink = Daldalio.Adaxes.Web.UI.Common.Controls.HyperLink;
+	using Label = Daldalio.Adaxes.Web.UI.Common.Controls.Label;
+	using Panel = Daldalio.Adaxes.Web.UI.Common.Controls.Panel;
 
 	#endregion
 

@@ -8,6 +8,7 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls
     using System.Web.UI.WebControls;
     using Daldalio.Adaxes.Web.UI.Common;
     using Daldalio.Adaxes.Web.UI.Common.Controls;
+    using TextBox = Daldalio.Adaxes.Web.UI.Common.Controls.TextBox;
 
     /// <summary>
     /// Binds this control to the client-side component of that name in UpnEditor.js.

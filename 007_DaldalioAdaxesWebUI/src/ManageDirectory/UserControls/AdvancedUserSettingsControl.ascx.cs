@@ -24,6 +24,14 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.UserControls
 
 	using BaseValidator = Daldalio.Adaxes.Web.UI.Common.Controls.BaseValidator;
 	using CustomValidator = Daldalio.Adaxes.Web.UI.Common.Controls.CustomValidator;
+	using Button = Daldalio.Adaxes.Web.UI.Common.Controls.Button;
+	using CheckBox = Daldalio.Adaxes.Web.UI.Common.Controls.CheckBox;
+	using DropDownList = Daldalio.Adaxes.Web.UI.Common.Controls.DropDownList;
+	using HiddenField = Daldalio.Adaxes.Web.UI.Common.Controls.HiddenField;
+	using HyperLink = Daldalio.Adaxes.Web.UI.Common.Controls.HyperLink;
+	using Label = Daldalio.Adaxes.Web.UI.Common.Controls.Label;
+	using Panel = Daldalio.Adaxes.Web.UI.Common.Controls.Panel;
+	using TextBox = Daldalio.Adaxes.Web.UI.Common.Controls.TextBox;
 
 	/// <summary>
 	/// View for the 'Advanced Terminal Server User Settings' dialog.

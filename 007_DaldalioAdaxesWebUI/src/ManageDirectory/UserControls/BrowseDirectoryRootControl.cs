@@ -8,6 +8,9 @@ using Daldalio.Adaxes.Web.ManageDirectory.UserControls;
 using Daldalio.Adaxes.Web.UI.Common.Controls;
 using Daldalio.Adaxes.Web.UI.Common.UserControls;
 using Daldalio.Adaxes.Web.Utils;
+using HyperLink = Daldalio.Adaxes.Web.UI.Common.Controls.HyperLink;
+using Label = Daldalio.Adaxes.Web.UI.Common.Controls.Label;
+using Panel = Daldalio.Adaxes.Web.UI.Common.Controls.Panel;
 
 namespace Daldalio.Adaxes.Web.UI.ManageDirectory.UserControls
 {

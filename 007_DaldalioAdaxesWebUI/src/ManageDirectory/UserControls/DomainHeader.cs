@@ -13,6 +13,7 @@ using Daldalio.Adaxes.Utils;
 using Daldalio.Adaxes.Web.ManageDirectory.UserControls;
 using Daldalio.Adaxes.Web.UI.Common.Controls;
 using Daldalio.Adaxes.Web.Utils;
+using DropDownList = Daldalio.Adaxes.Web.UI.Common.Controls.DropDownList;
 
 namespace Daldalio.Adaxes.Web.UI.ManageDirectory.UserControls
 {

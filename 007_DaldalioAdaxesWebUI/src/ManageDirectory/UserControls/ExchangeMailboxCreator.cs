@@ -18,7 +18,6 @@ using Daldalio.Adaxes.Web.UI.ManageDirectory.Pages;
 using Daldalio.Adaxes.Web.UI.Common.Controls;
 using Daldalio.Adaxes.Web.Common.Controls;
 using Daldalio.Adaxes.Web.UI.ManageDirectory.UserControls;
-using Daldalio.Adaxes.Web.Common.Exchange;
 using Daldalio.Adaxes.Web.Common;
 
 namespace Daldalio.Adaxes.Web.UI.ManageDirectory.UserControls

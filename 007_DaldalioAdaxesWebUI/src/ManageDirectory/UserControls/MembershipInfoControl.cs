@@ -18,6 +18,9 @@ using Daldalio.Adaxes.Web.UI.Common.UserControls;
 using Daldalio.Adaxes.Web.UI.ManageDirectory.Controls;
 using Daldalio.Adaxes.Web.Utils;
 using Daldalio.Adaxes.Utils;
+using Button = Daldalio.Adaxes.Web.UI.Common.Controls.Button;
+using CheckBox = Daldalio.Adaxes.Web.UI.Common.Controls.CheckBox;
+using Panel = Daldalio.Adaxes.Web.UI.Common.Controls.Panel;
 
 #endregion
 

@@ -18,7 +18,6 @@ using Daldalio.Adaxes.Web.ManageDirectory;
 using Daldalio.Adaxes.Web.ManageDirectory.Controls;
 using Daldalio.Adaxes.Web.ManageDirectory.UserControls;
 using Daldalio.Adaxes.Web.Favorites.Controls;
-using Daldalio.Adaxes.Web.UI.Common.Interfaces;
 
 namespace Daldalio.Adaxes.Web.UI.ManageDirectory.UserControls
 {

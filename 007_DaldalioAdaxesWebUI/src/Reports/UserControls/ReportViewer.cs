@@ -22,6 +22,11 @@ namespace Daldalio.Adaxes.Web.UI.Reports.UserControls
     using Daldalio.Adaxes.Web.UI.Common.Pages;
     using Daldalio.Adaxes.Web.UI.Common.UserControls;
     using Daldalio.Adaxes.Web.Utils;
+    using Button = Daldalio.Adaxes.Web.UI.Common.Controls.Button;
+    using HyperLink = Daldalio.Adaxes.Web.UI.Common.Controls.HyperLink;
+    using Label = Daldalio.Adaxes.Web.UI.Common.Controls.Label;
+    using Panel = Daldalio.Adaxes.Web.UI.Common.Controls.Panel;
+    using UpdatePanel = Daldalio.Adaxes.Web.UI.Common.Controls.UpdatePanel;
 
     /// <summary>
     /// Provides methods for manipulating report viewer.

@@ -10,6 +10,7 @@ using Daldalio.Adaxes.Web.UI.ValueProcessors;
 using Daldalio.Adaxes.Web.Utils;
 using Label = System.Web.UI.WebControls.Label;
 using Panel = Daldalio.Adaxes.Web.UI.Common.Controls.Panel;
+using TableRow = Daldalio.Adaxes.Web.UI.Common.Controls.TableRow;
 
 namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls.AdditionalOperations
 {

@@ -19,6 +19,7 @@ using TextBox = Daldalio.Adaxes.Web.UI.Common.Controls.TextBox;
 using Panel = Daldalio.Adaxes.Web.UI.Common.Controls.Panel;
 using HyperLink = Daldalio.Adaxes.Web.UI.Common.Controls.HyperLink;
 using Image = Daldalio.Adaxes.Web.UI.Common.Controls.Image;
+using Table = Daldalio.Adaxes.Web.UI.Common.Controls.Table;
 
 namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls.Exchange
 {
