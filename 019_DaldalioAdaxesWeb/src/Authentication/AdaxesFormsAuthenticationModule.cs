@@ -43,6 +43,10 @@ namespace Daldalio.Adaxes.Web.Authentication
 			if (context == null)
 				throw new ArgumentNullException("context");
 
+			// The web interface has no Global.asax: its settings are initialized here, once for the
+			// application (Init returns at once when they already are).
+			Initializer.Init();
+
 			// ensure the configuration is loaded (only needs to be done once)
 			if (!authChecked)
 			{

@@ -40,11 +40,12 @@ namespace Daldalio.Adaxes.Web.Configuration.BruteForceProtection
         /// </summary>
         public BruteForceProtectionElement()
         {
-            // The order of these calls matters only in that each one adds its property to
-            // Properties before its own getter is used.
+            // All three properties are added to Properties before any getter is used: Mono's
+            // ConfigurationElement takes its property list once, at the first read.
             InitDelayResponseInfo();
             InitCaptchaInfo();
             InitSecurityQuestionInfo();
+            CopyDefaults();
         }
 
         /// <summary>
@@ -178,10 +179,6 @@ namespace Daldalio.Adaxes.Web.Configuration.BruteForceProtection
             // The property must be added before CaptchaInfo is read, because the getter looks it
             // up by this property object.
             Properties.Add(captchaInfoProp);
-            // The default element passed to the property is not applied to the live element, so
-            // its values are copied across explicitly: enabled, after 2 attempts.
-            CaptchaInfo.Enabled = settings.Enabled;
-            CaptchaInfo.AttemptCount = settings.AttemptCount;
         }
 
         private void InitDelayResponseInfo()
@@ -190,11 +187,9 @@ namespace Daldalio.Adaxes.Web.Configuration.BruteForceProtection
             delayResponseInfoProp = new ConfigurationProperty(delayResponseInfoPropName,
                 typeof(BruteForceProtectionStepElement), settings, ConfigurationPropertyOptions.None);
 
-            // Same pattern as the CAPTCHA step: register the property, then copy the defaults of
-            // enabled and 2 attempts into the live element.
+            // Same pattern as the CAPTCHA step: register the property; CopyDefaults copies the
+            // defaults of enabled and 2 attempts into the live element.
             Properties.Add(delayResponseInfoProp);
-            DelayResponseInfo.Enabled = settings.Enabled;
-            DelayResponseInfo.AttemptCount = settings.AttemptCount;
         }
 
         private void InitSecurityQuestionInfo()
@@ -215,13 +210,30 @@ namespace Daldalio.Adaxes.Web.Configuration.BruteForceProtection
             sequrityQuestionProp = new ConfigurationProperty(sequrityQuestionPropName,
                 typeof (BruteForceProtectionQuestionStepElement), settings, ConfigurationPropertyOptions.None);
             
-            // The property is registered before SecurityQuestionInfo is read, and the nested
-            // Question element receives the resource key directly.
+            // The property is registered before SecurityQuestionInfo is read.
             Properties.Add(sequrityQuestionProp);
-            SecurityQuestionInfo.Enabled = settings.Enabled;
-            SecurityQuestionInfo.Answer = settings.Answer;
-            SecurityQuestionInfo.AttemptCount = settings.AttemptCount;
-            SecurityQuestionInfo.Question.ResourceKey = settings.Question.ResourceKey;
+        }
+
+        /// <summary>
+        /// The default elements passed to the properties are not applied to the live elements, so
+        /// their values are copied across explicitly; the nested Question element receives the
+        /// resource key directly.
+        /// </summary>
+        private void CopyDefaults()
+        {
+            var settings = (BruteForceProtectionStepElement)captchaInfoProp.DefaultValue;
+            CaptchaInfo.Enabled = settings.Enabled;
+            CaptchaInfo.AttemptCount = settings.AttemptCount;
+
+            settings = (BruteForceProtectionStepElement)delayResponseInfoProp.DefaultValue;
+            DelayResponseInfo.Enabled = settings.Enabled;
+            DelayResponseInfo.AttemptCount = settings.AttemptCount;
+
+            var question = (BruteForceProtectionQuestionStepElement)sequrityQuestionProp.DefaultValue;
+            SecurityQuestionInfo.Enabled = question.Enabled;
+            SecurityQuestionInfo.Answer = question.Answer;
+            SecurityQuestionInfo.AttemptCount = question.AttemptCount;
+            SecurityQuestionInfo.Question.ResourceKey = question.Question.ResourceKey;
         }
         #endregion Private methods
     }
