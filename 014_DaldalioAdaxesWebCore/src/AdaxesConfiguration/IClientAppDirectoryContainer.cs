@@ -3,7 +3,7 @@ using Daldalio.Adaxes.Web.Core.Common;
 namespace Daldalio.Adaxes.Web.Core.AdaxesConfiguration
 {
 	/// <summary>
-	/// The service's container of client application settings.
+	/// The client application container, giving access to the REST API configuration.
 	/// </summary>
 	public interface IClientAppDirectoryContainer : IDirectoryObject
 	{

@@ -1,12 +1,11 @@
-using Daldalio.Adaxes.Web.Core.AdaxesConfiguration.WebInterface;
+using Daldalio.Adaxes.Web.Core.Common;
 
 namespace Daldalio.Adaxes.Web.Core.AdaxesConfiguration
 {
 	/// <summary>
-	/// The REST API configuration of the service, read like a web interface configuration under
-	/// the name "&lt;REST API&gt;".
+	/// The REST API configuration object, read in the DTO shape of a web interface configuration.
 	/// </summary>
-	public interface IRestApiConfigurationDirectoryObject : IAdaxesConfigurationObject, IWebInterfaceConfigurationDtoReader
+	public interface IRestApiConfigurationDirectoryObject : IDirectoryObject
 	{
 	}
 }

@@ -55,7 +55,7 @@ namespace Daldalio.Adaxes.Web.Core.AdaxesConfiguration.WebInterface
 				// manual selection set.
 				WebInterfaceSelection = new WebInterfaceSelectionSettingsDto
 				{
-					Type = WebInterfaceRedirectionType.Manual,
+					Type = WebInterfaceRedirectionType.None,
 					AutoSelection = null,
 					ManualSelection = null
 				};

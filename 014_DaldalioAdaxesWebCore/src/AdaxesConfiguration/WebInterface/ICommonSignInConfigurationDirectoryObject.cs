@@ -6,15 +6,13 @@ using Daldalio.Adaxes.Web.Core.OperationExecution;
 namespace Daldalio.Adaxes.Web.Core.AdaxesConfiguration.WebInterface
 {
 	/// <summary>
-	/// The common sign-in configuration, shared by all web interfaces.
+	/// The shared sign-in configuration, written back in full; it also tests its redirection
+	/// conditions against the current domain controller.
 	/// </summary>
 	public interface ICommonSignInConfigurationDirectoryObject : IWebInterfaceConfigurationDirectoryObjectBase
 	{
 		Task<OperationResult> SetConfiguration(CommonSignInConfigurationDto configDto);
 
-		/// <summary>
-		/// Whether the signed-in user meets a redirection condition of the sign-in configuration.
-		/// </summary>
 		bool IsConditionMet(RedirectionConditionDtoBase condition);
 	}
 }

@@ -1,5 +1,4 @@
 using System;
-using System.Globalization;
 using Daldalio.Adaxes.Models.WebApp.WebInterfaceConfiguration;
 using Daldalio.Adaxes.Models.WebApp.WebInterfaceConfiguration.Browsing;
 using Daldalio.Adaxes.Models.WebApp.WebInterfaceConfiguration.Common;
@@ -47,21 +46,16 @@ namespace Daldalio.Adaxes.Web.Core.AdaxesConfiguration.WebInterface
 		private ThemeSettingsDto theme;
 		private IdleSignOutSettingsDto idleSignOut;
 
-		/// <summary>
-		/// Takes the sections from the DTO as they are; a missing flag counts as off.
-		/// </summary>
 		public WebInterfaceConfiguration(WebInterfaceConfigurationDto dto, TranslationCollection embeddedTranslations)
-			: base(dto, embeddedTranslations, dto?.InitialBuiltInId?.ToString("", CultureInfo.CurrentCulture))
+			: base(dto, embeddedTranslations, dto?.InitialBuiltInId?.ToString())
 		{
 			id = dto.Id ?? Guid.Empty;
 			priority = dto.Priority ?? 0;
 			displayName = dto.DisplayName;
-
 			reportsEnabled = dto.ReportsEnabled ?? false;
 			searchEnabled = dto.SearchEnabled ?? false;
 			homePageEnabled = dto.HomePageEnabled ?? false;
 			useCommonSignInSettings = dto.UseCommonSignInSettings ?? false;
-
 			accessControlForUsers = dto.AccessControlForUsers;
 			components = dto.Components;
 			accountAndPasswordStatuses = dto.AccountAndPasswordStatuses;
@@ -168,6 +162,10 @@ namespace Daldalio.Adaxes.Web.Core.AdaxesConfiguration.WebInterface
 			get { return theme; }
 			set { theme = value; }
 		}
+		/// <summary>
+		/// The backing field is never assigned within this class, so this returns null unless it is
+		/// set elsewhere.
+		/// </summary>
 		public IdleSignOutSettingsDto IdleSignOut => idleSignOut;
 	}
 }

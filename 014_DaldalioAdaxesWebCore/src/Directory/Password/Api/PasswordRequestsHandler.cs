@@ -309,7 +309,7 @@ namespace Daldalio.Adaxes.Web.Core.Directory.Password.Api
             bool mustChangePassword = false;
             if (!passwordNeverExpires && directoryProperties.TryGetFirstValue("pwdLastSet", out TimestampDto dateTime))
             {
-                mustChangePassword = dateTime.Kind == TimestampKind.TimestampWithZero;
+                mustChangePassword = dateTime.Kind == global::Daldalio.Adaxes.Models.Directory.TimestampKind.Unspecified;
             }
 
             directoryProperties.TryGetFirstValue("adm-CanNotChangePassword", out bool cannotChangePassword);
