@@ -73,7 +73,7 @@ public class SidDirectoryObjectKey : DirectoryObjectKey
 		return AdsPath.FormatSid(this.objectSid);
 	}
 
-	internal Sid ObjectSid => this.objectSid;
+	public Sid ObjectSid => this.objectSid;
 
 	private readonly Sid objectSid;
 }

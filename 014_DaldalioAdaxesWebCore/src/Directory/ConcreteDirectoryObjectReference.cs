@@ -89,7 +89,7 @@ namespace Daldalio.Adaxes.Web.Core.Directory
 			if (key != null)
 			{
 				// ok, we have this property as explicitly specified object key
-				return key.DN;
+				return key.GetDN();
 			}
 
 			// otherwise use ref object info

@@ -61,15 +61,15 @@ namespace Daldalio.Adaxes.Web.Core.Directory
             else
             {
                 // The first pass covers all managed domains. Keys still null afterwards get a
-                // second pass under the tombstones container when deleted objects are wanted, or
-                // under the trusted authenticated domains container otherwise.
+                // second pass under the configuration root (deleted objects included) when deleted
+                // objects are wanted, or under the managed domains container otherwise.
                 ResolveObjectKeys(null, result, createObjectParams, searchTombstone);
                 if (result.Any(x => x.Value == null))
                 {
                     DirectoryObjectKey searchKey;
                     if (searchTombstone)
                     {
-                        searchKey = new DNDirectoryObjectKey(_admObjectProvider.GetWellKnownObjectDN(WellKnownDirectoryObject.TombstonesContainer));
+                        searchKey = new DNDirectoryObjectKey(_admObjectProvider.GetWellKnownObjectDN(WellKnownDirectoryObject.ConfigurationRoot));
                     }
                     else
                     {
@@ -110,7 +110,7 @@ namespace Daldalio.Adaxes.Web.Core.Directory
                     DirectoryObjectKey searchKey;
                     if (searchTombstone)
                     {
-                        searchKey = new DNDirectoryObjectKey(_admObjectProvider.GetWellKnownObjectDN(WellKnownDirectoryObject.TombstonesContainer));
+                        searchKey = new DNDirectoryObjectKey(_admObjectProvider.GetWellKnownObjectDN(WellKnownDirectoryObject.ConfigurationRoot));
                     }
                     else
                     {

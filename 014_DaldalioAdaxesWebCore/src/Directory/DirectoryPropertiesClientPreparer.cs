@@ -64,7 +64,7 @@ namespace Daldalio.Adaxes.Web.Core.Directory
                     context.ObjectType,
                     "logonHours",
                     Daldalio.Adaxes.Directory.Schema.QueryAttributeOptions.GetRequiredAttributes | Daldalio.Adaxes.Directory.Schema.QueryAttributeOptions.GetOptionalAttributes,
-                    context.DirectoryType))
+                    (global::Daldalio.Adaxes.Directory.DirectoryTypes)context.DirectoryType))
             {
                 // One null element instead of an empty array, so the property is sent with one
                 // value slot rather than as having no values.

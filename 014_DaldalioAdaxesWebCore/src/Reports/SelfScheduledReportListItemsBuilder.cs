@@ -61,7 +61,7 @@ namespace Daldalio.Adaxes.Web.Core.Reports
         /// </summary>
         public async Task<IListItems> BuildListItems()
         {
-            var listItemsBuilderFactory = (await this.objectProvider.GetWellKnownObjectAsync(WellKnownDirectoryObject.ServiceConfiguration).ConfigureAwait(false)).As<IListItemsBuilderFactory>();
+            var listItemsBuilderFactory = (await this.objectProvider.GetWellKnownObjectAsync(WellKnownDirectoryObject.BackendRootDse).ConfigureAwait(false)).As<IListItemsBuilderFactory>();
             var listItemsBuilder = listItemsBuilderFactory.CreateListItemsBuilder();
             listItemsBuilder.CustomEntityFactory = new ScheduledReportDtoFactory();
 

@@ -1,3 +1,4 @@
+using Daldalio.Adaxes.Web.Core.Common;
 using Daldalio.Adaxes.Models.Directory;
 using Daldalio.Adaxes.Web.Core.Directory.Group.Api;
 using Daldalio.Adaxes.Web.Core.OperationExecution;

@@ -216,6 +216,20 @@ namespace Daldalio.Adaxes.Web.Core.ListView.DataSource
 
 		#endregion
 
+		/// <summary>
+		/// Whether the provider has reported that no more rows will be added.
+		/// </summary>
+		protected bool AllItemsAdded
+		{
+			get
+			{
+				lock (this)
+				{
+					return allItemsAdded;
+				}
+			}
+		}
+
 		protected bool IsBeingFiltered
 		{
 			get

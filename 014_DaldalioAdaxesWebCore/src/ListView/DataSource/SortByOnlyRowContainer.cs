@@ -44,13 +44,13 @@ namespace Daldalio.Adaxes.Web.Core.ListView.DataSource
 
         public void ReverseSortOrder()
         {
-            if (this.sortDirection == Models.Common.SortDirection.Ascending)
+            if (this.sortDirection == Models.Common.SortDirection.Asc)
             {
-                this.sortDirection = Models.Common.SortDirection.Descending;
+                this.sortDirection = Models.Common.SortDirection.Desc;
             }
             else
             {
-                this.sortDirection = Models.Common.SortDirection.Ascending;
+                this.sortDirection = Models.Common.SortDirection.Asc;
             }
 
             // Reversing the stored lists in place keeps the rows matching the new direction
@@ -138,7 +138,7 @@ namespace Daldalio.Adaxes.Web.Core.ListView.DataSource
 
                 // The negation comes after the tie-break, so descending order also reverses the id
                 // order among equal values.
-                if (this.sortDirection == Models.Common.SortDirection.Descending)
+                if (this.sortDirection == Models.Common.SortDirection.Desc)
                 {
                     comparisonResult = -comparisonResult;
                 }

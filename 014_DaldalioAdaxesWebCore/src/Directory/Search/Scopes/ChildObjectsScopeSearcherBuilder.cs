@@ -18,6 +18,7 @@ namespace Daldalio.Adaxes.Web.Core.Directory.Search.Scopes
     using Utils.DI;
 
     using Utils;
+    using Daldalio.Adaxes.Utils;
 
     using Common;
     using Common.Errors;

@@ -93,7 +93,7 @@ namespace Daldalio.Adaxes.Web.Core.Reports.Api.GenerateReportJobs
                     var objectProvider = scope.Resolve<IDirectoryObjectProvider>();
 
                     var containerSetings = objectProvider.GetWellKnownObject(
-                        WellKnownDirectoryObject.Container).As<IReportQueries>();
+                        WellKnownDirectoryObject.Reports).As<IReportQueries>();
                     var report = containerSetings.GetReport(request.ReportId);
 
                     if (report.Disabled)

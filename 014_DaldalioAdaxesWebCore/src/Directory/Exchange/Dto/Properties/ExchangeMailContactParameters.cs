@@ -9,7 +9,7 @@ namespace Daldalio.Adaxes.Web.Core.Directory.Exchange.Dto.Properties
     /// </summary>
     public class ExchangeMailContactParameters : ExchangeMailParameters
 	{
-		public override ADM_EXCHANGE_MAILPARAMSTYPE_ENUM ParametersType => ADM_EXCHANGE_MAILPARAMSTYPE_ENUM.ADM_EXCH_MAILPARAMS_MAILCONTACT;
+		public override ADM_EXCHANGE_MAILPARAMSTYPE_ENUM ParametersType => ADM_EXCHANGE_MAILPARAMSTYPE_ENUM.ADM_EXCHANGE_MAILPARAMSTYPE_MAILENABLEDCONTACT;
 
 		private ExchangeProxyAddress                      externalEmailAddress               = default;
 		private bool                                      externalEmailAddressModificationEnabled = default;

@@ -10,7 +10,7 @@ namespace Daldalio.Adaxes.Web.Core.Directory.Exchange.Dto.Properties
     public class ExchangeMailGroupParameters : ExchangeMailParameters
 	{
 		public override ADM_EXCHANGE_MAILPARAMSTYPE_ENUM ParametersType =>
-			ADM_EXCHANGE_MAILPARAMSTYPE_ENUM.ADM_EXCH_MAILPARAMS_MAILGROUP;
+			ADM_EXCHANGE_MAILPARAMSTYPE_ENUM.ADM_EXCHANGE_MAILPARAMSTYPE_MAILENABLEDGROUP;
 
 		private ExchangeConfigurationObjectIdentifier expansionServer                       = default;
 		private bool expansionServerModificationEnabled = default ;

@@ -15,7 +15,7 @@ namespace Daldalio.Adaxes.Web.Core.Directory.Exchange.Dto.Properties
 		/// Identifies the concrete kind so a consumer holding only the base type can tell a mailbox
 		/// from a contact or group.
 		/// </summary>
-		public override ADM_EXCHANGE_MAILPARAMSTYPE_ENUM ParametersType => ADM_EXCHANGE_MAILPARAMSTYPE_ENUM.ADM_EXCH_MAILPARAMS_MAILBOX;
+		public override ADM_EXCHANGE_MAILPARAMSTYPE_ENUM ParametersType => ADM_EXCHANGE_MAILPARAMSTYPE_ENUM.ADM_EXCHANGE_MAILPARAMSTYPE_MAILBOX;
 
 		private ExchangeMailboxAutoReplyConfiguration autoReplyConfiguration                 = default;
 

@@ -140,7 +140,7 @@ namespace Daldalio.Adaxes.Web.Core.Directory.Exchange.Dto.Properties
         /// Tells callers which concrete parameter type this is, so a base reference can be told
         /// apart from other mail parameter kinds.
         /// </summary>
-        public override ADM_EXCHANGE_MAILPARAMSTYPE_ENUM ParametersType => ADM_EXCHANGE_MAILPARAMSTYPE_ENUM.ADM_EXCH_RESOURCEMAILPARAMSTYPE;
+        public override ADM_EXCHANGE_MAILPARAMSTYPE_ENUM ParametersType => ADM_EXCHANGE_MAILPARAMSTYPE_ENUM.ADM_EXCHANGE_MAILPARAMSTYPE_RESOURCEMAILBOX;
 
         #region public properties
 

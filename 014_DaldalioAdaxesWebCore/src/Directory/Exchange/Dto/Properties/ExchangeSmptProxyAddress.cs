@@ -52,7 +52,7 @@ namespace Daldalio.Adaxes.Web.Core.Directory.Exchange.Dto.Properties
 				return false;
 			}
 
-			return this.IsPrimary == other.IsPrimary;
+			return this.Primary == other.Primary;
 		}
 
 		public override int GetHashCode()
@@ -61,7 +61,7 @@ namespace Daldalio.Adaxes.Web.Core.Directory.Exchange.Dto.Properties
 			{
 				var result = 776397253;
 
-				result ^= this.IsPrimary ? 397 : 0;
+				result ^= this.Primary ? 397 : 0;
 				// AddressType is constant for this class, so mixing it in adds no spread.
 				result ^= this.AddressType.GetHashCode();
 

@@ -318,9 +318,9 @@ namespace Daldalio.Adaxes.Web.Core.Directory.Search.Scopes.Filters
 					}
 				}
 
-				// With no explicit location, the domain's available organization types are used. A
-				// null value becomes zero, which is EOT_UNKNOWN.
-				return this.CreateSearcherContext.ManagedDomainsUtils.GetObjectDomain(baseObjectDN).AvailableExchangeOrganizationTypes.GetValueOrDefault();
+				// With no explicit location, the domain's available organization types are used (the
+				// two enums share their values).
+				return (ADM_EXCHANGE_ORGTYPE_ENUM)this.CreateSearcherContext.ManagedDomainsUtils.GetObjectDomain(baseObjectDN).AvailableExchangeOrganizationTypes;
 			}
 
 			private static string BuildMailEnabledFilter(ADM_EXCHANGE_ORGTYPE_ENUM exchangeOrganizationTypes, string onlineFilter, string onPremiseFilter)

@@ -66,7 +66,7 @@ public class GroupMembersListViewDataProviderFactory : ListViewDataProviderFacto
         
         ListViewItemFetchInfo fetchInfo = ListViewDataProviderFactory<MembershipListViewDataProviderCreateParams, GroupMembersListViewDataProvider>.BuildFetchInfo(request, columnProvider);
 
-        IListItemsBuilderFactory itemsBuilderFactory = (await objectProvider.GetWellKnownObjectAsync(WellKnownDirectoryObject.TopLevelAdaxesProfile))
+        IListItemsBuilderFactory itemsBuilderFactory = (await objectProvider.GetWellKnownObjectAsync(WellKnownDirectoryObject.BackendRootDse))
             .As<IListItemsBuilderFactory>();
         return new(itemsBuilderFactory.CreateListItemsBuilder(), fetchInfo)
         {

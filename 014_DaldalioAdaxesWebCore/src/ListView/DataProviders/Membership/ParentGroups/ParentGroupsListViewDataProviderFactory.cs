@@ -61,7 +61,7 @@ public class ParentGroupsListViewDataProviderFactory : ListViewDataProviderFacto
         ListViewItemFetchInfo fetchInfo = ListViewDataProviderFactory<MembershipListViewDataProviderCreateParams, ParentGroupsListViewDataProvider>.BuildFetchInfo(request, columnProvider);
 
         // The list items builder comes from the top-level profile object.
-        IListItemsBuilderFactory itemsBuilderFactory = (await objectProvider.GetWellKnownObjectAsync(WellKnownDirectoryObject.TopLevelAdaxesProfile))
+        IListItemsBuilderFactory itemsBuilderFactory = (await objectProvider.GetWellKnownObjectAsync(WellKnownDirectoryObject.BackendRootDse))
             .As<IListItemsBuilderFactory>();
         return new(itemsBuilderFactory.CreateListItemsBuilder(), fetchInfo)
         {

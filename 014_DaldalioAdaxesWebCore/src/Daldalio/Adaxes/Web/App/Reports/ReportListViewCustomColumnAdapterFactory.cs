@@ -79,7 +79,7 @@ namespace Daldalio.Adaxes.Web.App.Reports {
 
 			// Offset DN columns get a DN adapter, called with false, instead of the generic custom
 			// column adapter. Every other type goes to the custom adapter along with its type.
-			if (customColumnType == ADM_REPORTCUSTOMCOLUMNTYPE_ENUM.ADM_REPORTCOLUMTYPE_OFFSETDN) {
+			if (customColumnType == ADM_REPORTCUSTOMCOLUMNTYPE_ENUM.ADM_REPORTCUSTOMCOLUMNTYPE_ADOBJECT) {
 				return dnColumnAdapterCreator(columnName, false);
 			}
 
