@@ -11,6 +11,8 @@ namespace Daldalio.Adaxes.Models
 		Available = 2,
 		ShuttingDown = 3,
 		Replicating = 4,
-		WaitingAuth = 5
+		WaitingAuth = 5,
+		Paused = 6,
+		Unknown = 7
 	}
 }

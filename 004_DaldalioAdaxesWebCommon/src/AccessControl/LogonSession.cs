@@ -1,5 +1,6 @@
 using System;
 using System.Security.Principal;
+using Daldalio.Adaxes.Web.Core.AccessControl;
 
 namespace Daldalio.Adaxes.Web.Common.AccessControl
 {

@@ -34,7 +34,7 @@ namespace Daldalio.Adaxes.Web.Common.Directory.Controllers
         {
             // The message length and mobile number property name are read even when settings are
             // not configured, so the client always receives them.
-            var sendSmsOpsWrapper = (await this.admObjectProvider.GetWellKnownObjectAsync(WellKnownDirectoryObject.SmsSettings)).As<ISendSmsOps>();
+            var sendSmsOpsWrapper = (await this.admObjectProvider.GetWellKnownObjectAsync(Adaxes.Models.WellKnownDirectoryObject.ServiceSettings)).As<ISendSmsOps>();
             bool isConfigured = sendSmsOpsWrapper.IsSmsSettingsConfigured();
             int messageMaxLength = sendSmsOpsWrapper.GetMessageMaxLength();
             string mobileNumberPropertyName = sendSmsOpsWrapper.MobileNumberPropertyName;
@@ -48,7 +48,7 @@ namespace Daldalio.Adaxes.Web.Common.Directory.Controllers
             bool isConfigured;
             try
             {
-                var adaxesSettings = (await this.admObjectProvider.GetWellKnownObjectAsync<IAdaxesServiceSettings>(WellKnownDirectoryObject.ServiceSettings));
+                var adaxesSettings = (await this.admObjectProvider.GetWellKnownObjectAsync<IAdaxesServiceSettings>(Adaxes.Models.WellKnownDirectoryObject.ServiceSettings));
                 isConfigured = adaxesSettings.AreMailSettingsConfigured;
             }
             catch (System.Exception)
@@ -68,10 +68,10 @@ namespace Daldalio.Adaxes.Web.Common.Directory.Controllers
             try
             {
 
-                IDirectoryObject webApplicationsContainer = (await this.admObjectProvider.GetWellKnownObjectAsync(WellKnownDirectoryObject.WebUISettings));
+                IDirectoryObject webApplicationsContainer = (await this.admObjectProvider.GetWellKnownObjectAsync(Adaxes.Models.WellKnownDirectoryObject.WebUISetting));
                 IDirectorySearcher webApplicationSearcher = webApplicationsContainer.FindChildObject(false);
                 webApplicationSearcher.Criteria = new Adaxes.Directory.Criteria.Criteria()
-                    .AddType("adm-WebUISettings", null);
+                    .AddType("adm-WebUISettings", (CriteriaItem)null);
                 // One match is enough to prove a Web UI configuration exists.
                 webApplicationSearcher.SizeLimit = 1;
                 webApplicationSearcher.CreateObjectParameters = new CreateDirectoryObjectDtoParameters();

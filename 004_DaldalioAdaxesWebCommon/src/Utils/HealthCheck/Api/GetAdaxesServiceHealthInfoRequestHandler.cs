@@ -58,13 +58,13 @@ namespace Daldalio.Adaxes.Web.Common.Utils.HealthCheck.Api
                 {
                     switch (allServices[0].GetStatus())
                     {
-                        case AdaxesServiceStatus.Disconnected:
-                            status = AdaxesServiceHealthHealthStatus.ConnectionError;
+                        case AdaxesServiceStatus.Unavailable:
+                            status = AdaxesServiceHealthHealthStatus.Unavailable;
                             break;
 
-                        // The single service may still report Connected even though selection
+                        // The single service may still report Available even though selection
                         // failed; it is then treated as available and pinned for the request.
-                        case AdaxesServiceStatus.Connected:
+                        case AdaxesServiceStatus.Available:
                             status = AdaxesServiceHealthHealthStatus.Available;
                             this.requestState.AdaxesService = allServices[0];
                             break;

@@ -9,6 +9,9 @@ namespace Daldalio.Adaxes.Web.Core.Utils.HealthCheck.Dto
         Unavailable,
         Initializing,
         Replicating,
-        WaitingAuth
+        WaitingAuth,
+        NotConfigured,
+        Paused,
+        Unknown
     }
 }
