@@ -63,7 +63,7 @@ namespace Daldalio.Adaxes.Web.Common.UISettings
         /// <summary>
         /// Read-only compatibility input: the getter always returns null, so with
         /// DefaultValue(null) the element is never written, but a stored value still sets the
-        /// expand mode. False maps to Always, true to ErrorWarning.
+        /// expand mode. False maps to Always, true to ErrorOrWarning.
         /// </summary>
         [XmlElement("doNotShowExecutionLogForSucceededOperation")]
         [DefaultValue(null)]
@@ -75,7 +75,7 @@ namespace Daldalio.Adaxes.Web.Common.UISettings
                 if (value != null)
                     expandMode = value == false
                         ? ExecutionLogExpandMode.Always
-                        : ExecutionLogExpandMode.ErrorWarning;
+                        : ExecutionLogExpandMode.ErrorOrWarning;
             }
         }
 
@@ -112,7 +112,7 @@ namespace Daldalio.Adaxes.Web.Common.UISettings
                 case "ADM_WEBUI_EXECUTIONLOGEXPANDMODE_ALWAYS":
                     return ExecutionLogExpandMode.Always;
                 case "ADM_WEBUI_EXECUTIONLOGEXPANDMODE_ERRORWARNING":
-                    return ExecutionLogExpandMode.ErrorWarning;
+                    return ExecutionLogExpandMode.ErrorOrWarning;
                 case "ADM_WEBUI_EXECUTIONLOGEXPANDMODE_NEVER":
                     return ExecutionLogExpandMode.Never;
                 default: return ExecutionLogExpandMode.Always;

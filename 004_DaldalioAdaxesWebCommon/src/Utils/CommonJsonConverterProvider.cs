@@ -25,7 +25,7 @@ namespace Daldalio.Adaxes.Web.Common.Utils
         {
             ExceptionHelper.ThrowIfNull(container, nameof(container));
 
-            container.Add(new ExceptionJsonConverter());
+            container.Add(new Daldalio.Adaxes.Web.Common.Http.ExceptionJsonConverter());
             container.Add(new ExchangeEmailAddressConverter());
 
             // Application converters are added after the shared ones; a null registrar leaves only

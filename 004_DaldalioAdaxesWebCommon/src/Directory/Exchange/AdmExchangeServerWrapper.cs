@@ -117,7 +117,7 @@ namespace Daldalio.Adaxes.Web.Common.Directory.Exchange
 				var adsPath = new AdsPath(mailboxStorage.ADsPath);
 
 				// DN is set only for distinguished paths; for other path types it stays null.
-				if (adsPath.PathType == AdsPathType.Distinguished)
+				if (adsPath.PathType == AdsPathType.DN)
 				{
 					exchangeStorageDatabase.DN = adsPath.DN;
 				}

@@ -25,7 +25,7 @@ namespace Daldalio.Adaxes.Web.Common.Utils.Json
                     return typeof (BusinessUnitContainerRule);
                 case ADM_BUSINESSUNITMEMBERSHIPTYPE_ENUM.ADM_BUSINESSUNITMEMBERSHIPTYPE_GROUP:
                     return typeof (BusinessUnitGroupRule);
-                case ADM_BUSINESSUNITMEMBERSHIPTYPE_ENUM.ADM_BUSINESSUNITMEMBERSHIPTYPE_SPECIFIC_OBJECT:
+                case ADM_BUSINESSUNITMEMBERSHIPTYPE_ENUM.ADM_BUSINESSUNITMEMBERSHIPTYPE_SPECIFIC:
                     return typeof (BusinessUnitSpecificObjectRule);
                 case ADM_BUSINESSUNITMEMBERSHIPTYPE_ENUM.ADM_BUSINESSUNITMEMBERSHIPTYPE_OWNER:
                     return typeof (BusinessUnitOwnerRule);

@@ -18,11 +18,11 @@ namespace Daldalio.Adaxes.Web.Common.Utils.Json
             switch (typeId)
             {
                 // SIP addresses have no dedicated class and are read as custom proxy addresses.
-                case ExchangeEmailAddressType.SIP:
+                case ExchangeEmailAddressType.Sip:
                     return typeof(ExchangeCustomProxyAddress);
-                case ExchangeEmailAddressType.UM:
+                case ExchangeEmailAddressType.Eum:
                     return typeof(ExchangeUMProxyAddress);
-                case ExchangeEmailAddressType.SMTP:
+                case ExchangeEmailAddressType.Smtp:
                 // These three types share one plain address shape.
                 case ExchangeEmailAddressType.X500:
                 case ExchangeEmailAddressType.X400:

@@ -10,6 +10,7 @@ namespace Daldalio.Adaxes.Web.Core.Directory.Exchange.Dto.Properties
         Custom,
 
         Sip,
-        X500
+        X500,
+        X400
     }
 }
