@@ -330,7 +330,7 @@ namespace Daldalio.Adaxes.Web.Common.AccessControl.BruteForceProtection
 
                         // The configured font colour applies only to the strict light theme; every
                         // other mode uses the fixed grey.
-                        using (Brush brush = new SolidBrush(themeMode == ADM_THEMING_MODE_ENUM.ADM_THEMING_STRICT_LIGHT ? fontColor : darkThemeColor))
+                        using (Brush brush = new SolidBrush(themeMode == ADM_THEMING_MODE_ENUM.ADM_LIGHT ? fontColor : darkThemeColor))
                         {
                             DistortText(graphicsPath);
                             graphics.FillPath(brush, graphicsPath);
@@ -487,7 +487,7 @@ namespace Daldalio.Adaxes.Web.Common.AccessControl.BruteForceProtection
                 return;
             }
 
-            using (var linesPen = new Pen(themeMode == ADM_THEMING_MODE_ENUM.ADM_THEMING_STRICT_LIGHT ? noiseLinesColor : darkThemeColor, NoiseLineWidth))
+            using (var linesPen = new Pen(themeMode == ADM_THEMING_MODE_ENUM.ADM_LIGHT ? noiseLinesColor : darkThemeColor, NoiseLineWidth))
             {
                 // Each line starts inside the central half of the canvas; each next point moves up
                 // to 1/12 of the width and 1/3 of the height.

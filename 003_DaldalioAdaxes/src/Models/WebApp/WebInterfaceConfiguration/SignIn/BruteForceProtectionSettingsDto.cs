@@ -9,6 +9,9 @@ public class BruteForceProtectionSettingsDto
     /// <summary>Gets or sets a value indicating whether CAPTCHA human authentication test is enabled.</summary>
     public bool? CaptchaEnabled { get; set; }
 
+    /// <summary>Gets or sets the look of the CAPTCHA image; the defaults until the configuration sets it.</summary>
+    public TopLevelElements.CaptchaSettingsDto CaptchaSettings { get; set; } = TopLevelElements.CaptchaSettingsDto.CreateDefault();
+
     /// <summary>Gets or sets a value indicating whether the sign-in system responds slower to users' actions after a specific number of failed sign-in attempts.</summary>
     public bool? DelayResponseEnabled { get; set; }
 
