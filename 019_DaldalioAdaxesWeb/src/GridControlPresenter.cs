@@ -3,6 +3,8 @@ using System.Collections.Generic;
 using Daldalio.Adaxes.Web.Profile;
 using Daldalio.Adaxes.Web.Configuration;
 
+using Daldalio.Adaxes.Web.Common;
+
 namespace Daldalio.Adaxes.Web
 {
 	/// <summary>
@@ -73,7 +75,7 @@ namespace Daldalio.Adaxes.Web
                 View.ExecutionContext.CurrentUser.UISettings.SetGridVisibleColumns(View.ParentViewName, View.GetVisibleColumns());
                 OperationResult operationResult = View.ExecutionContext.CurrentUser.SaveCurrentUserUISettings();
                 // The new columns are already set on the view; a save failure is only reported.
-                if (operationResult.ResultType != OperationResultType.Successful)
+                if (operationResult.ResultType != OperationResultType.Success)
                 {
                     View.DisplayResult(operationResult);
                 }

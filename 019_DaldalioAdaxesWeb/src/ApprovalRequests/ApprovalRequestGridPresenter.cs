@@ -13,6 +13,8 @@ using Daldalio.Adaxes.Web.Resources;
 using Daldalio.Adaxes.Web.Utils;
 using Daldalio.Adaxes.Web.Profile;
 
+using Daldalio.Adaxes.Web.Common;
+
 namespace Daldalio.Adaxes.Web.ApprovalRequests
 {
     /// <summary>
@@ -41,7 +43,7 @@ namespace Daldalio.Adaxes.Web.ApprovalRequests
             // Returning here also keeps GetSearchFilter from casting a null object.
             if (View.ExecutionContext.CurrentUser.AdmObject == null)
             {
-                OperationResult operationResult = new OperationResult(Strings.NotAllowedToReadProperties, OperationResultType.Erroneous);
+                OperationResult operationResult = new OperationResult(Strings.NotAllowedToReadProperties, OperationResultType.Error);
                 View.DisplayResult(operationResult);
 
                 View.DisplayRequestTypeDropDownList = false;
@@ -178,7 +180,7 @@ namespace Daldalio.Adaxes.Web.ApprovalRequests
             // Anything not Successful counts as an error here, including Pending results.
             foreach (OperationResult result in results)
             {
-                if (result.ResultType != OperationResultType.Successful)
+                if (result.ResultType != OperationResultType.Success)
                 {
                     errorCount++;
                 }
@@ -334,7 +336,7 @@ namespace Daldalio.Adaxes.Web.ApprovalRequests
                         CultureInfo.CurrentCulture, ApprovalRequestsStrings.FailedToProcessApprovalRequestTemplate, requestName);
                     result = FormattedMessageUtils.EnsureAccuracy(result);
 
-                    OperationResult failureResult = new OperationResult(null, result, OperationResultType.Erroneous);
+                    OperationResult failureResult = new OperationResult(null, result, OperationResultType.Error);
                     failureResult.Messages.Add(new OperationMessage(ex));
                     results.Add(failureResult);
                 }
@@ -383,7 +385,7 @@ namespace Daldalio.Adaxes.Web.ApprovalRequests
             foreach (OperationResult operationResult in operationResults)
             {
                 // Pending and erroneous results are both left out of the count.
-                if (operationResult.ResultType == OperationResultType.Successful)
+                if (operationResult.ResultType == OperationResultType.Success)
                 {
                     count++;
                 }

@@ -12,6 +12,8 @@ using Daldalio.Adaxes.Web.Directory;
 using Daldalio.Adaxes.Web.Resources;
 using Daldalio.Adaxes.Web.Utils;
 
+using Daldalio.Adaxes.Web.Common;
+
 namespace Daldalio.Adaxes.Web.ApprovalRequests
 {
     /// <summary>
@@ -103,7 +105,7 @@ namespace Daldalio.Adaxes.Web.ApprovalRequests
 
                 // If no errors - update page
                 // else - display message about errors that occured
-                if (operationResult.ResultType == OperationResultType.Successful)
+                if (operationResult.ResultType == OperationResultType.Success)
                 {
                     View.Reload();
                 }
@@ -145,7 +147,7 @@ namespace Daldalio.Adaxes.Web.ApprovalRequests
 
                 // If no errors - update page
                 // else - display message about errors that occured
-                if (operationResult.ResultType == OperationResultType.Successful)
+                if (operationResult.ResultType == OperationResultType.Success)
                 {
                     View.Reload();
                 }
@@ -185,7 +187,7 @@ namespace Daldalio.Adaxes.Web.ApprovalRequests
 
                 // If no errors - update page
                 // else - display message about errors that occured
-                if (operationResult.ResultType == OperationResultType.Successful)
+                if (operationResult.ResultType == OperationResultType.Success)
                 {
                     View.Reload();
                 }
@@ -393,7 +395,7 @@ namespace Daldalio.Adaxes.Web.ApprovalRequests
             // be checked.
             if (View.ExecutionContext.CurrentUser.AdmObject == null)
             {
-                OperationResult operationResult = new OperationResult(Strings.NotAllowedToReadProperties, OperationResultType.Erroneous);
+                OperationResult operationResult = new OperationResult(Strings.NotAllowedToReadProperties, OperationResultType.Error);
                 View.DisplayResult(operationResult);
 
                 View.DisplayApproveDenyPanel = false;

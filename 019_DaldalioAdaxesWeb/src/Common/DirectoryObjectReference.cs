@@ -9,6 +9,7 @@ using Daldalio.Adaxes.Ldap;
 using Daldalio.Adaxes.Utils;
 using Daldalio.Adaxes.Web.Utils;
 using Daldalio.Adaxes.Web.Common;
+using Daldalio.Adaxes.Interop.Adsi.Search;
 
 namespace Daldalio.Adaxes.Web.Common
 {

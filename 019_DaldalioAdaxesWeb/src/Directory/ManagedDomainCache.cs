@@ -9,7 +9,7 @@ using IAdmService =
 	Daldalio.Adaxes.Interop.Adsi.PersistentObjects.IAdmService;
 using IADsCollection =
 	Daldalio.Adaxes.Interop.Adsi.PersistentObjects.IADsCollection;
-using InvalidDomainException = Daldalio.Adaxes.Adsi.InvalidDomainException;
+using InvalidDomainException = Daldalio.Adaxes.Adsi.Exceptions.InvalidDomainException;
 using ExceptionHelper = Daldalio.Adaxes.Utils.ExceptionHelper;
 using DomainFunctionality = Daldalio.Adaxes.Directory.ServerInfo.DomainFunctionality;
 

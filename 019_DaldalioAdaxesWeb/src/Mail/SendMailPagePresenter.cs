@@ -10,6 +10,8 @@ using Daldalio.Adaxes.Web.Directory;
 using Daldalio.Adaxes.Web.Resources;
 using Daldalio.Adaxes.Web.Utils;
 
+using Daldalio.Adaxes.Web.Common;
+
 namespace Daldalio.Adaxes.Web.Mail
 {
 	public class SendMailPagePresenter
@@ -64,7 +66,7 @@ namespace Daldalio.Adaxes.Web.Mail
 				}
 				catch (COMException exc)
 				{
-					throw new Daldalio.Adaxes.Adsi.DirectoryComException(
+					throw new Daldalio.Adaxes.Adsi.Exceptions.DirectoryComException(
 						Strings.ErrorNotAllowedEmail, exc);
 				}
 
@@ -85,7 +87,7 @@ namespace Daldalio.Adaxes.Web.Mail
 					View.Text, null, from, cc, bcc);
 
 				OperationResult result = new OperationResult(
-					Strings.EmailWasSent, OperationResultType.Successful);
+					Strings.EmailWasSent, OperationResultType.Success);
 				View.DisplayResult(result);
 			}
 			catch (InvalidMailSettingsException exc)

@@ -7,6 +7,8 @@ using Daldalio.Adaxes.Interop.Adsi.PersistentObjects;
 using Daldalio.Adaxes.Web.Directory;
 using Daldalio.Adaxes.Web.Utils;
 
+using Daldalio.Adaxes.Web.Common;
+
 namespace Daldalio.Adaxes.Web.ManageDirectory
 {
 	/// <summary>
@@ -69,7 +71,7 @@ namespace Daldalio.Adaxes.Web.ManageDirectory
 
 			View.DisplayResult(result);
 
-			if (result.ResultType != OperationResultType.Erroneous)
+			if (result.ResultType != OperationResultType.Error)
 			{
 				View.DisplayObject(modifiedObjectSp);
 			}

@@ -2,6 +2,8 @@ using Daldalio.Adaxes.Ldap;
 using Daldalio.Adaxes.Web.Directory;
 using Daldalio.Adaxes.Web.Resources;
 
+using Daldalio.Adaxes.Web.Common;
+
 namespace Daldalio.Adaxes.Web.ManageDirectory
 {
 	/// <summary>
@@ -25,7 +27,7 @@ namespace Daldalio.Adaxes.Web.ManageDirectory
 			if (View.NewObjectType == null || View.NewObjectType.Length == 0)
 			{
 				OperationResult operationResult = new OperationResult(ManageDirectoryStrings.ErrorNewObjectNoType, 
-					OperationResultType.Erroneous);
+					OperationResultType.Error);
 				View.DisplayResult(operationResult);
 				return;
 			}

@@ -10,6 +10,8 @@ using Daldalio.Adaxes.Web.Directory;
 using Daldalio.Adaxes.Web.Resources;
 using Daldalio.Adaxes.Web.Utils;
 
+using Daldalio.Adaxes.Web.Common;
+
 namespace Daldalio.Adaxes.Web.ManageDirectory
 {
 	/// <summary>
@@ -110,7 +112,7 @@ namespace Daldalio.Adaxes.Web.ManageDirectory
 				dirtyValues, View.GetNewObjectPropertyMasks(), out newPath);
 			View.DisplayResult(operationResult);
 
-			if (operationResult.ResultType == OperationResultType.Erroneous) return;
+			if (operationResult.ResultType == OperationResultType.Error) return;
 
 			// A pending creation, waiting for approval, has no object to show yet, so the parent
 			// container is displayed instead.

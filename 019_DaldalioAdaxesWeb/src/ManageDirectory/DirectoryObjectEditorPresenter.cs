@@ -3,6 +3,8 @@ using System.Collections.Generic;
 using Daldalio.Adaxes.Interop.Adsi;
 using Daldalio.Adaxes.Web.Resources;
 
+using Daldalio.Adaxes.Web.Common;
+
 namespace Daldalio.Adaxes.Web.ManageDirectory
 {
 	/// <summary>
@@ -107,7 +109,7 @@ namespace Daldalio.Adaxes.Web.ManageDirectory
                     // With one result the operation name is cleared, so the result is shown
                     // without the batch label.
                     results[0].OperationName = null;
-                    refreshForm = (results[0].ResultType != OperationResultType.Erroneous);
+                    refreshForm = (results[0].ResultType != OperationResultType.Error);
                     View.DisplayResult(results[0]);
                 }
                 else
@@ -115,7 +117,7 @@ namespace Daldalio.Adaxes.Web.ManageDirectory
                     BatchOperationResult operationResult = new BatchOperationResult(results);
                     View.DisplayResult(operationResult);
 
-                    refreshForm = (operationResult.ResultType != OperationResultType.Erroneous);
+                    refreshForm = (operationResult.ResultType != OperationResultType.Error);
                 }
 
                 // After a failure the form is not redisplayed, so the user's entered values stay

@@ -12,6 +12,8 @@ using Daldalio.Adaxes.Interop.Adsi;
 using Daldalio.Adaxes.Interop.Adsi.Utils;
 using Daldalio.Adaxes.Interop;
 
+using Daldalio.Adaxes.Web.Common;
+
 namespace Daldalio.Adaxes.Web.ManageDirectory
 {
     /// <summary>
@@ -60,7 +62,7 @@ namespace Daldalio.Adaxes.Web.ManageDirectory
                 {
                     string operation = String.Format(CultureInfo.CurrentCulture, ManageDirectoryStrings.AddObjectToBasketTemplate, AdsiHelper.GetObjectFullName(dor.Path));
                     string result = String.Format(CultureInfo.CurrentCulture, ManageDirectoryStrings.ObjectUnavailable, AdsiHelper.GetObjectFullName(dor.Path));
-                    OperationResult unavailableObjectResult = new OperationResult(operation, result, OperationResultType.Erroneous);
+                    OperationResult unavailableObjectResult = new OperationResult(operation, result, OperationResultType.Error);
                     operationResults.Add(unavailableObjectResult);
                     continue;
                 }
@@ -86,7 +88,7 @@ namespace Daldalio.Adaxes.Web.ManageDirectory
                 saveSettingsResult.OperationName = ManageDirectoryStrings.AddObjectsToBasket;
                 // The success text is replaced with a count message; a failed save keeps its own
                 // error text.
-                if (saveSettingsResult.ResultType == OperationResultType.Successful)
+                if (saveSettingsResult.ResultType == OperationResultType.Success)
                 {
                     if (addedObjectsCount == 1)
                         saveSettingsResult.Result = ManageDirectoryStrings.ObjectAddedToBasket;
@@ -118,7 +120,7 @@ namespace Daldalio.Adaxes.Web.ManageDirectory
             {
                 OperationResult delResult = DeleteObject(dor);
                 operationResults.Add(delResult);
-                if (delResult.ResultType == OperationResultType.Successful)
+                if (delResult.ResultType == OperationResultType.Success)
                     ++deletedObjectsCount;
             }
             // If every row on the current page was deleted, the page would be empty after a

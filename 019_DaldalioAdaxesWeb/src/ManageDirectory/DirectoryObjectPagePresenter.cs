@@ -9,6 +9,8 @@ using Daldalio.Adaxes.Utils;
 using Daldalio.Adaxes.Ldap;
 using Daldalio.Adaxes.Interop.Adsi.Cache;
 
+using Daldalio.Adaxes.Web.Common;
+
 namespace Daldalio.Adaxes.Web.ManageDirectory
 {
 	public abstract class DirectoryObjectPagePresenter<T> : SkeletonPresenter<T>
@@ -49,7 +51,7 @@ namespace Daldalio.Adaxes.Web.ManageDirectory
 			{
 				OperationResult result = new OperationResult(
 					ManageDirectoryStrings.ErrorObjectNotFoundPathInvalid,
-					OperationResultType.Erroneous);
+					OperationResultType.Error);
 				page = View;
 				page.DisplayResult(result);
 				return null;
@@ -67,7 +69,7 @@ namespace Daldalio.Adaxes.Web.ManageDirectory
 			{
 				OperationResult result = new OperationResult(
 					ManageDirectoryStrings.ErrorObjectNotFoundPathInvalid,
-					OperationResultType.Erroneous);
+					OperationResultType.Error);
 				result.Messages.Add(new OperationMessage(exc));
 				page = View;
 				page.DisplayResult(result);
@@ -95,7 +97,7 @@ namespace Daldalio.Adaxes.Web.ManageDirectory
 
 				OperationResult result = new OperationResult(
 					ManageDirectoryStrings.ErrorObjectNotAvailable,
-					OperationResultType.Erroneous);
+					OperationResultType.Error);
 				result.Messages.Add(new OperationMessage(directoryExc));
 				View.DisplayResult(result);
 				return null;

@@ -1,3 +1,4 @@
+using Daldalio.Adaxes.Adsi.Exceptions;
 namespace Daldalio.Adaxes.Web.ManageDirectory
 {
     using System;

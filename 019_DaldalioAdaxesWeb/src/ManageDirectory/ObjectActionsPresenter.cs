@@ -11,6 +11,8 @@ using Daldalio.Adaxes.Web.Resources;
 using Daldalio.Adaxes.Web.Utils;
 using AdsiConvert=Daldalio.Adaxes.Adsi.Utils.AdsiConvert;
 
+using Daldalio.Adaxes.Web.Common;
+
 namespace Daldalio.Adaxes.Web.ManageDirectory
 {
 	/// <summary>
@@ -132,7 +134,7 @@ namespace Daldalio.Adaxes.Web.ManageDirectory
 				if(guid == null)
 				{
 					OperationResult resultEmptyGuid = new OperationResult(ManageDirectoryStrings.ErrorAddToBasketObjectId,
-						OperationResultType.Erroneous);
+						OperationResultType.Error);
 					View.DisplayResult(resultEmptyGuid);
 					return;
 				}

@@ -16,6 +16,8 @@ using Daldalio.Adaxes.Web.Utils;
 using AdsiConvert=Daldalio.Adaxes.Adsi.Utils.AdsiConvert;
 using FormsAuthenticationTicket=System.Web.Security.FormsAuthenticationTicket;
 
+using Daldalio.Adaxes.Web.Common;
+
 namespace Daldalio.Adaxes.Web.ManageDirectory
 {
 	/// <summary>
@@ -48,7 +50,7 @@ namespace Daldalio.Adaxes.Web.ManageDirectory
 			FileFormat format = FileFormat.GetFileFormat(photoBinary);
 			if(!FileFormat.Gif.Equals(format) && !FileFormat.Jpg.Equals(format) && !FileFormat.Png.Equals(format))
 			{
-				result = new OperationResult(ManageDirectoryStrings.ErrorImageFormatInvalid, OperationResultType.Erroneous);
+				result = new OperationResult(ManageDirectoryStrings.ErrorImageFormatInvalid, OperationResultType.Error);
 				View.DisplayResult(result);
 				return;
 			}
@@ -62,7 +64,7 @@ namespace Daldalio.Adaxes.Web.ManageDirectory
 					CultureInfo.CurrentCulture,
 					ManageDirectoryStrings.ErrorFileToBigTemplate, 
 					maxPhotoSize / 1024);
-				result = new OperationResult(error, OperationResultType.Erroneous);
+				result = new OperationResult(error, OperationResultType.Error);
 				View.DisplayResult(result);
 				return;
 			}

@@ -153,7 +153,7 @@ namespace Daldalio.Adaxes.Web.ManageDirectory
             // and standard help mode until they fill their own data.
             ExceptionHelper.ThrowIfNullOrEmpty(propertyPatternDisplayName, "propertyPatternDisplayName");
 
-            this.propertyInfoMode = ADM_PROPERTYPATTERNINFOMODE_ENUM.ADM_PROPERTYPATTERNINFOMODE_STANDARD;
+            this.propertyInfoMode = ADM_PROPERTYPATTERNINFOMODE_ENUM.ADM_PROPERTYPATTERNINFOMODE_PATTERNINFO;
 
             this.propertyPatternDisplayNames.Add(propertyPatternDisplayName);
         }
@@ -418,7 +418,7 @@ namespace Daldalio.Adaxes.Web.ManageDirectory
                 {
                     this.hint = item2.Hint;
                     this.propertyInfoMode = item2.PropertyInfoMode;
-                    if (this.propertyInfoMode == ADM_PROPERTYPATTERNINFOMODE_ENUM.ADM_PROPERTYPATTERNINFOMODE_CUSTOM)
+                    if (this.propertyInfoMode == ADM_PROPERTYPATTERNINFOMODE_ENUM.ADM_PROPERTYPATTERNINFOMODE_HELP)
                     {
                         this.customHelpText = item2.CustomHelpText;
                     }
@@ -537,13 +537,13 @@ namespace Daldalio.Adaxes.Web.ManageDirectory
 
             // Custom help wins over standard help: the mode only changes away from standard, never
             // back.
-            if (this.propertyInfoMode != newPropertyInfoMode && this.propertyInfoMode == ADM_PROPERTYPATTERNINFOMODE_ENUM.ADM_PROPERTYPATTERNINFOMODE_STANDARD)
+            if (this.propertyInfoMode != newPropertyInfoMode && this.propertyInfoMode == ADM_PROPERTYPATTERNINFOMODE_ENUM.ADM_PROPERTYPATTERNINFOMODE_PATTERNINFO)
             {
                 this.propertyInfoMode = newPropertyInfoMode;
             }
 
             // The first non-empty custom help text is kept once custom mode is in effect.
-            if (this.propertyInfoMode == ADM_PROPERTYPATTERNINFOMODE_ENUM.ADM_PROPERTYPATTERNINFOMODE_CUSTOM && string.IsNullOrEmpty(customHelpText))
+            if (this.propertyInfoMode == ADM_PROPERTYPATTERNINFOMODE_ENUM.ADM_PROPERTYPATTERNINFOMODE_HELP && string.IsNullOrEmpty(customHelpText))
             {
                 this.customHelpText = newCustomHelpText;
             }
@@ -585,7 +585,7 @@ namespace Daldalio.Adaxes.Web.ManageDirectory
             // be added later.
             similarValueRangeConstraint = (null != GetConstraintByType(newConstraints, ADM_PROPERTYCONSTRAINTTYPE_ENUM.ADM_PROPERTYCONSTRAINTTYPE_VALUERANGE));
             similarValueLengthConstraint = (null != GetConstraintByType(newConstraints, ADM_PROPERTYCONSTRAINTTYPE_ENUM.ADM_PROPERTYCONSTRAINTTYPE_VALUELENGTH));
-            similarStringConstraint = (null != GetConstraintByType(newConstraints, ADM_PROPERTYCONSTRAINTTYPE_ENUM.ADM_PROPERTYCONSTRAINTTYPE_STRING));
+            similarStringConstraint = (null != GetConstraintByType(newConstraints, ADM_PROPERTYCONSTRAINTTYPE_ENUM.ADM_PROPERTYCONSTRAINTTYPE_STRINGVALUE));
         }
 
         /// <summary>
@@ -610,7 +610,7 @@ namespace Daldalio.Adaxes.Web.ManageDirectory
                 ref similarValueLengthConstraint);
             MergeConstraint(
                 newConstraints,
-                ADM_PROPERTYCONSTRAINTTYPE_ENUM.ADM_PROPERTYCONSTRAINTTYPE_STRING,
+                ADM_PROPERTYCONSTRAINTTYPE_ENUM.ADM_PROPERTYCONSTRAINTTYPE_STRINGVALUE,
                 ref similarStringConstraint);
         }
 

@@ -125,7 +125,7 @@ namespace Daldalio.Adaxes.Web.Profile
             try
             {
                 userOwnProperties.WriteProperties();
-                return new OperationResult(Strings.OperationSucceed, OperationResultType.Successful);
+                return new OperationResult(Strings.OperationSucceed, OperationResultType.Success);
             }
             catch (COMException ex)
             {

@@ -19,8 +19,6 @@ namespace Daldalio.Adaxes.Web.Script
 				new CallbackRequestScriptConverter(),
 				new TreeViewNodeInfoConverter(),
 				new PageRangeConverter(),
-				new PropertyValueWithValueReferencesConverter(),
-				new ValueReferenceConverter(),
 				new ValueReferenceExpressionConverter(),
 				new ValueReferenceModificationConverter(),
 				new PropertyInfoConverter()

@@ -91,7 +91,7 @@ namespace Daldalio.Adaxes.Web.Script
                 }
 
                 // The None mode is left out, so a missing PropertyInfoMode means None.
-                if (info.PropertyPatternItemInfo.PropertyInfoMode != ADM_PROPERTYPATTERNINFOMODE_ENUM.ADM_PROPERTYPATTERNINFOMODE_ENUM_None)
+                if (info.PropertyPatternItemInfo.PropertyInfoMode != ADM_PROPERTYPATTERNINFOMODE_ENUM.ADM_PROPERTYPATTERNINFOMODE_NONE)
                 {
                     result.Add(fieldPropertyInfoMode, info.PropertyPatternItemInfo.PropertyInfoMode);
                 }
@@ -105,7 +105,7 @@ namespace Daldalio.Adaxes.Web.Script
                     PropertyPatternGenerateDefaultValueMode generatingMode = info.PropertyPatternItemInfo.DefaultValueInfo.GeneratingMode;
                     // A generating mode of None is left out, so a missing GeneratingMode means
                     // None.
-                    if (generatingMode != PropertyPatternGenerateDefaultValueMode.None)
+                    if (generatingMode != PropertyPatternGenerateDefaultValueMode.Normal)
                     {
                         result.Add(fieldGeneratingMode, generatingMode);
                     }

@@ -99,8 +99,10 @@ namespace Daldalio.Adaxes.Web.Script
                         {
                             var setTimeHours = DeserializeItem<int>(dictionary, fieldSetTimeHours, false, serializer);
                             var setTimeMinutes = DeserializeItem<int>(dictionary, fieldSetTimeMinutes, false, serializer);
-                            return new DateTimeValueReferenceModification
-                                (addYears, addMonths, addDays, addHours, addMinutes, addSeconds, setTimeHours, setTimeMinutes);
+                            var modification = new DateTimeValueReferenceModification
+                                (addYears, addMonths, addDays, addHours, addMinutes, addSeconds);
+                            modification.SetTimeModification(setTimeHours, setTimeMinutes);
+                            return modification;
                         }
                         return new DateTimeValueReferenceModification(addYears, addMonths, addDays, addHours, addMinutes, addSeconds);
                     }

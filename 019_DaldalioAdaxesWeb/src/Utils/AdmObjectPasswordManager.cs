@@ -6,6 +6,7 @@ using Daldalio.Adaxes.Utils;
 using Daldalio.Adaxes.Web.Authentication;
 using Daldalio.Adaxes.Web.Common;
 using Daldalio.Adaxes.Web.ManageDirectory;
+using Daldalio.Adaxes.Adsi.Utils;
 
 namespace Daldalio.Adaxes.Web.Utils
 {

@@ -3,7 +3,10 @@ using System.Collections.Generic;
 using System.Text;
 using System.Globalization;
 using Daldalio.Adaxes.Adsi;
-using Daldalio.Adaxes.Directory.ServerInfo;
+using Daldalio.Adaxes.Adsi.ValueReferences;
+using Daldalio.Adaxes.Directory.Schema;
+using Daldalio.Adaxes.Ldap;
+using Daldalio.Adaxes.Management;
 using Daldalio.Adaxes.Interop.Adsi;
 using Daldalio.Adaxes.Interop.Adsi.PersistentObjects;
 using Daldalio.Adaxes.Utils;
@@ -45,11 +48,11 @@ namespace Daldalio.Adaxes.Web.Utils {
 
 			// Retrieve the service to read the schema.
 			IAdmService service = AdaxesServiceFactory.Instance.GetNearestService( httpContext );
-			INtdsServiceSchema serviceSchema = ( INtdsServiceSchema )service.Schema;
+			IServiceDirectorySchema serviceSchema = ( IServiceDirectorySchema )service.Schema;
 			// Initialize the value reference context.
 			// Aliases resolver is based on service schema.
 			IPropertyAliasResolver aliasesResolver = new SchemaBasedPropertyAliasResolver(
-				( ( IADs )admObject ).Class, serviceSchema );
+				( ( IADs )admObject ).Class, serviceSchema, new AdmAttributeAliasProvider().GetAliases( service ) );
 			// Values are read directly from the directory object.
 			IPropertyValueRetriever valueRetriever = new AdmTopPropertyValueRetriever( admObject );
 			// Property syntax is detected through the service schema.
@@ -59,7 +62,8 @@ namespace Daldalio.Adaxes.Web.Utils {
 			// values come from admObject itself.
 			this.context = new ResolveValueReferenceContext( aliasesResolver, valueRetriever, syntaxDetector );
 			// Unqualified UPN values resolve against the domain taken from the object's ADsPath.
-			this.context.DefaultUpnSuffix = AdsiHelper.GetObjectDomain( ( ( IADs )admObject ).ADsPath );
+			this.context.RegisterValueModifier( AttributeNames.UserPrincipalName, new UpnGeneratedValueModifier(
+				this.context.DirectoryTypes, AdsiHelper.GetObjectDomain( ( ( IADs )admObject ).ADsPath ), null ) );
 		}
 
 		/// <summary>
@@ -167,7 +171,7 @@ namespace Daldalio.Adaxes.Web.Utils {
 
 				// Add circular value references warning.
 				List<string> circularValueReferences = new List<string>();
-				List<ValueReference> valueReferences = value.FindAllValueReferences();
+				IList<ValueReference> valueReferences = value.FindAllValueReferences();
 				foreach ( ValueReference valueReference in valueReferences ) {
 					if ( valueReferenceResolver.IsValueReferenceCircular( valueReference ) ) {
 						circularValueReferences.Add( valueReference.ToString() );

@@ -8,6 +8,8 @@ using Ldap = Daldalio.Adaxes.Ldap;
 using AdmAdsi = Daldalio.Adaxes.Interop.Adsi;
 using Daldalio.Adaxes.Interop.Adsi.PersistentObjects;
 using Daldalio.Adaxes.Web.Utils;
+using Daldalio.Adaxes.Adsi.Utils;
+using Daldalio.Adaxes.Adsi;
 
 namespace Daldalio.Adaxes.Web.Common.Controls
 {

@@ -7,6 +7,8 @@ using System.Collections;
 using Daldalio.Adaxes.Interop;
 using Daldalio.Adaxes.Interop.Adsi;
 using Daldalio.Adaxes.Interop.Adsi.PersistentObjects;
+using Daldalio.Adaxes.Adsi.Utils;
+using Daldalio.Adaxes.Adsi;
 using Adxs = Daldalio.Adaxes.Adsi;
 using Ldap = Daldalio.Adaxes.Ldap;
 using Resources = Daldalio.Adaxes.Web.Resources;

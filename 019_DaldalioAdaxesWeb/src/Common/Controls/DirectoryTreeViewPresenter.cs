@@ -1,3 +1,4 @@
+using Daldalio.Adaxes.Adsi.Utils;
 namespace Daldalio.Adaxes.Web.Common.Controls
 {
 	using Daldalio.Adaxes.Adsi;

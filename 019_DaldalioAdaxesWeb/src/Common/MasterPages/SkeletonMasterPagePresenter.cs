@@ -213,7 +213,7 @@ namespace Daldalio.Adaxes.Web.Common.MasterPages
 				View.PssSpecifyPropertyDialog.Title = Strings.SpecifyMobileDlgTitle;
 				View.PssSpecifyPropertyDialog.DescriptionHtml = Strings.SpecifyMobileDlgText;
 				MobileNumberFormViewInitializer initializer
-					= new MobileNumberFormViewInitializer(CurrentUserInfo.AdmObject,
+					= new MobileNumberFormViewInitializer((IAdmTop)CurrentUserInfo.AdmObject,
 					displayedParameters, View.PssSpecifyPropertyDialog.FormView);
 				try
 				{
@@ -235,7 +235,7 @@ namespace Daldalio.Adaxes.Web.Common.MasterPages
 				View.PssSpecifyPropertyDialog.Title = Strings.SpecifyEmailDlgTitle;
 				View.PssSpecifyPropertyDialog.DescriptionHtml = Strings.SpecifyEmailDlgText;
 				EmailAddressFormViewInitializer initializer
-					= new EmailAddressFormViewInitializer(CurrentUserInfo.AdmObject,
+					= new EmailAddressFormViewInitializer((IAdmTop)CurrentUserInfo.AdmObject,
 					displayedParameters, View.PssSpecifyPropertyDialog.FormView);
 				try
 				{
@@ -381,7 +381,7 @@ namespace Daldalio.Adaxes.Web.Common.MasterPages
 		{
 			var modifications = View.PssSpecifyPropertyDialog.FormView.GetModifications();
 			string errorPropertyName;
-			OperationResult result = AdsiHelper.ModifyObject(CurrentUserInfo.AdmObject,
+			OperationResult result = AdsiHelper.ModifyObject((IAdmTop)CurrentUserInfo.AdmObject,
 				modifications.Values, out errorPropertyName);
 			View.Page.DisplayResult(result);
 			// Reloading the same URL rebuilds the panels from the updated user object.

@@ -305,7 +305,7 @@ namespace Daldalio.Adaxes.Web.Favorites.Controls
 					// is shown by its stored name with an unavailable icon.
 					if (childObject.SearchResult != null)
 					{
-						Adsi.AdmSearchResult searchResult = new Daldalio.Adaxes.Adsi.AdmSearchResult(childObject.SearchResult);
+						Adsi.AdmSearchResult searchResult = new Daldalio.Adaxes.Adsi.Search.AdmSearchResult(childObject.SearchResult);
 						DirectoryObjectInfo info = new DirectoryObjectInfo(searchResult);
 						node = CreateNode(info);
 					}

@@ -109,7 +109,7 @@ namespace Daldalio.Adaxes.Web.Favorites.Controls
 					GridViewRowDataItem itemInfo;
 					if (childObject.SearchResult != null)
 					{
-						AdmSearchResult searchResult = new Daldalio.Adaxes.Adsi.AdmSearchResult(childObject.SearchResult);
+						AdmSearchResult searchResult = new Daldalio.Adaxes.Adsi.Search.AdmSearchResult(childObject.SearchResult);
 						DirectoryObjectInfo objectInfo = new DirectoryObjectInfo(searchResult);
 						itemInfo = new DirectoryGridViewRowDataItem(objectInfo);
 					}

@@ -13,6 +13,7 @@ using Daldalio.Adaxes.Web.Configuration;
 using Daldalio.Adaxes.Web.Configuration.Home;
 using Daldalio.Adaxes.Web.Resources;
 using Daldalio.Adaxes.Web.Utils;
+using Daldalio.Adaxes.Adsi.Utils;
 
 namespace Daldalio.Adaxes.Web.Home.UserControls
 {

@@ -8,6 +8,7 @@ using Daldalio.Adaxes.Web.Common;
 using Daldalio.Adaxes.Web.Configuration.ManageDirectory;
 using Daldalio.Adaxes.Web.ManageDirectory.UserControls;
 using Daldalio.Adaxes.Web.Utils;
+using Daldalio.Adaxes.Interop.Adsi;
 
 namespace Daldalio.Adaxes.Web.Home.UserControls
 {

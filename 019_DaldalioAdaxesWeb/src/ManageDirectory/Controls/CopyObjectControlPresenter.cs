@@ -363,7 +363,7 @@ namespace Daldalio.Adaxes.Web.ManageDirectory.Controls
 				{
 					// A source with no memberships reports property-not-found. That is treated as
 					// nothing to copy, not as an error.
-					if(e.ErrorCode == AdsiHelper.E_ADS_PROPERTY_NOT_FOUND)
+					if(e.ErrorCode == AdsiError.E_ADS_PROPERTY_NOT_FOUND)
 						return null;
 
 					throw;
@@ -474,7 +474,7 @@ namespace Daldalio.Adaxes.Web.ManageDirectory.Controls
 				}
 				catch (COMException e)
 				{
-					if (e.ErrorCode != AdsiHelper.E_ADS_PROPERTY_NOT_FOUND)
+					if (e.ErrorCode != AdsiError.E_ADS_PROPERTY_NOT_FOUND)
 						throw;
 
 					return null;

@@ -9,6 +9,7 @@ using Daldalio.Adaxes.Ldap;
 using Daldalio.Adaxes.Web.Common;
 using Daldalio.Adaxes.Web.Configuration;
 using Daldalio.Adaxes.Web.Resources;
+using Daldalio.Adaxes.Adsi.Utils;
 
 namespace Daldalio.Adaxes.Web.ManageDirectory.UserControls
 {

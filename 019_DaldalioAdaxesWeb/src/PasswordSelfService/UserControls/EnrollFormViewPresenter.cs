@@ -13,6 +13,7 @@ using Daldalio.Adaxes.Adsi;
 using Daldalio.Adaxes.Adsi.PasswordSelfService;
 using Daldalio.Adaxes.Interop.Adsi.PasswordSelfService;
 using Daldalio.Adaxes.Utils;
+using Daldalio.Adaxes.Interop.Adsi;
 
 namespace Daldalio.Adaxes.Web.PasswordSelfService.UserControls
 {
@@ -72,7 +73,7 @@ namespace Daldalio.Adaxes.Web.PasswordSelfService.UserControls
                     View.GeneralDescriptionLabel.Text = Strings.PssEnrollFormSpecifyMobileDescription;
                 }
                 MobileNumberFormViewInitializer initializer =
-                    new MobileNumberFormViewInitializer(CurrentUserInfo.AdmObject, enrollmentParams, View.MobileNumberFormView);
+                    new MobileNumberFormViewInitializer((IAdmTop)CurrentUserInfo.AdmObject, enrollmentParams, View.MobileNumberFormView);
                 try
                 {
                     TryAddFieldOptions flags = TryAddFieldOptions.None;
@@ -136,7 +137,7 @@ namespace Daldalio.Adaxes.Web.PasswordSelfService.UserControls
                 {
                     View.GeneralDescriptionLabel.Text = Strings.PssEnrollFormSpecifyEmailDescription;
                 }
-                var emailInitializer = new EmailAddressFormViewInitializer(CurrentUserInfo.AdmObject, 
+                var emailInitializer = new EmailAddressFormViewInitializer((IAdmTop)CurrentUserInfo.AdmObject, 
                     paramsEx2, View.EmailFormView);
                 try
                 {
@@ -443,7 +444,7 @@ namespace Daldalio.Adaxes.Web.PasswordSelfService.UserControls
                 if (modifications.Count != 0)
                 {
                     string objectShortDescriptionTemplate;
-                    OperationResult setMobileResult = AdsiHelper.ModifyObject(CurrentUserInfo.AdmObject,
+                    OperationResult setMobileResult = AdsiHelper.ModifyObject((IAdmTop)CurrentUserInfo.AdmObject,
                         modifications.Values, false, Strings.SetMobileNumber,
                         out objectShortDescriptionTemplate);
                     operationResultsList.Add(setMobileResult);
@@ -456,7 +457,7 @@ namespace Daldalio.Adaxes.Web.PasswordSelfService.UserControls
                 if (modifications.Count != 0)
                 {
                     string objectShortDescriptionTemplate;
-                    OperationResult setEmailResult = AdsiHelper.ModifyObject(CurrentUserInfo.AdmObject,
+                    OperationResult setEmailResult = AdsiHelper.ModifyObject((IAdmTop)CurrentUserInfo.AdmObject,
                         modifications.Values, false, Strings.SetEmailAddress,
                         out objectShortDescriptionTemplate);
                     operationResultsList.Add(setEmailResult);

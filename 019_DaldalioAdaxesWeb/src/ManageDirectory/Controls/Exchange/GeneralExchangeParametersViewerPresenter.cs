@@ -4,6 +4,7 @@ using Daldalio.Adaxes.Interop.Adsi.Exchange;
 using Daldalio.Adaxes.Web.Common.Controls;
 using Daldalio.Adaxes.Web.Configuration.Exchange;
 using Daldalio.Adaxes.Web.Resources;
+using Daldalio.Adaxes.Interop.Adsi.Search;
 using AdsiHelper = Daldalio.Adaxes.Web.Utils.AdsiHelper;
 using AdsiSchemaHelper = Daldalio.Adaxes.Web.Utils.AdsiSchemaHelper;
 

@@ -12,6 +12,8 @@ using Daldalio.Adaxes.Web.Directory;
 using Daldalio.Adaxes.Web.ManageDirectory;
 using Daldalio.Adaxes.Web.Resources;
 
+using Daldalio.Adaxes.Web.Common;
+
 namespace Daldalio.Adaxes.Web.Profile
 {
     /// <summary>
@@ -74,7 +76,7 @@ namespace Daldalio.Adaxes.Web.Profile
             {
                 OperationResult result = new OperationResult(
                     ProfileStrings.FavoritesFolderNotExist,
-                    OperationResultType.Erroneous);
+                    OperationResultType.Error);
                 control.DisplayResult(result);
 
                 control.DisplayContainer(new string[0]);
@@ -89,7 +91,7 @@ namespace Daldalio.Adaxes.Web.Profile
             {
                 OperationResult result = new OperationResult(
                     ProfileStrings.FavoritesFolderExist,
-                    OperationResultType.Erroneous);
+                    OperationResultType.Error);
                 control.DisplayResult(result);
 
                 return;
@@ -110,7 +112,7 @@ namespace Daldalio.Adaxes.Web.Profile
 
                 OperationResult result = new OperationResult(
                     Strings.OperationSucceed,
-                    OperationResultType.Successful);
+                    OperationResultType.Success);
                 control.DisplayResult(result);
             }
             catch (COMException e)
@@ -159,7 +161,7 @@ namespace Daldalio.Adaxes.Web.Profile
             {
                 OperationResult result = new OperationResult(
                     ProfileStrings.RootFolderCanNotBeDeleted,
-                    OperationResultType.Erroneous);
+                    OperationResultType.Error);
                 control.DisplayResult(result);
 
                 DataBindFavoritesGrid();
@@ -175,7 +177,7 @@ namespace Daldalio.Adaxes.Web.Profile
             {
                 OperationResult result = new OperationResult(
                     ProfileStrings.FavoritesFolderNotExist,
-                    OperationResultType.Erroneous);
+                    OperationResultType.Error);
                 control.DisplayResult(result);
 
                 control.DisplayContainer(new string[0]);
@@ -204,7 +206,7 @@ namespace Daldalio.Adaxes.Web.Profile
 
                 OperationResult result = new OperationResult(
                     Strings.OperationSucceed,
-                    OperationResultType.Successful);
+                    OperationResultType.Success);
                 control.DisplayResult(result);
             }
             catch (COMException e)
@@ -240,7 +242,7 @@ namespace Daldalio.Adaxes.Web.Profile
             {
                 OperationResult result = new OperationResult(
                     ProfileStrings.FavoritesFolderNotExist,
-                    OperationResultType.Erroneous);
+                    OperationResultType.Error);
                 control.DisplayResult(result);
 
                 DataBindFavoritesGrid();
@@ -289,7 +291,7 @@ namespace Daldalio.Adaxes.Web.Profile
                         operationResults.Add(result);
 
                         if (result.ResultType ==
-                            OperationResultType.Erroneous)
+                            OperationResultType.Error)
                         {
                             continue;
                         }
@@ -347,7 +349,7 @@ namespace Daldalio.Adaxes.Web.Profile
 
                 View.DisplayResult(new OperationResult(
                     Strings.NotAllowedToReadProperties,
-                    OperationResultType.Erroneous));
+                    OperationResultType.Error));
 
                 return;
             }
@@ -396,7 +398,7 @@ namespace Daldalio.Adaxes.Web.Profile
                 out errorMessage) == false)
             {
                 OperationResult result = new OperationResult(
-                    errorMessage, OperationResultType.Erroneous);
+                    errorMessage, OperationResultType.Error);
                 control.DisplayResult(result);
 
                 DataBindFavoritesGrid();
@@ -411,7 +413,7 @@ namespace Daldalio.Adaxes.Web.Profile
 
                 OperationResult result = new OperationResult(
                     Strings.OperationSucceed,
-                    OperationResultType.Successful);
+                    OperationResultType.Success);
                 control.DisplayResult(result);
             }
             catch (COMException e)
@@ -481,7 +483,7 @@ namespace Daldalio.Adaxes.Web.Profile
             {
                 OperationResult result = new OperationResult(
                     ProfileStrings.FavoritesFolderNotExist,
-                    OperationResultType.Erroneous);
+                    OperationResultType.Error);
                 control.DisplayResult(result);
 
                 DataBindFavoritesGrid();
@@ -496,7 +498,7 @@ namespace Daldalio.Adaxes.Web.Profile
             {
                 OperationResult result = new OperationResult(
                     ProfileStrings.FavoritesFolderNotExist,
-                    OperationResultType.Erroneous);
+                    OperationResultType.Error);
                 control.DisplayResult(result);
 
                 DataBindFavoritesGrid();
@@ -546,7 +548,7 @@ namespace Daldalio.Adaxes.Web.Profile
                             out errorMessage) == false)
                         {
                             OperationResult result = new OperationResult(
-                                errorMessage, OperationResultType.Erroneous);
+                                errorMessage, OperationResultType.Error);
                             operationResults.Add(result);
                         }
                         else
@@ -604,7 +606,7 @@ namespace Daldalio.Adaxes.Web.Profile
                     {
                         operationResults.Add(new OperationResult(
                             Strings.OperationSucceed,
-                            OperationResultType.Successful));
+                            OperationResultType.Success));
                     }
                 }
                 catch (COMException e)
@@ -648,7 +650,7 @@ namespace Daldalio.Adaxes.Web.Profile
             {
                 OperationResult result = new OperationResult(
                     ProfileStrings.RootFolderCanNotBeRenamed,
-                    OperationResultType.Erroneous);
+                    OperationResultType.Error);
                 control.DisplayResult(result);
 
                 DataBindFavoritesGrid();
@@ -666,7 +668,7 @@ namespace Daldalio.Adaxes.Web.Profile
             {
                 OperationResult result = new OperationResult(
                     ProfileStrings.FavoritesFolderNotExist,
-                    OperationResultType.Erroneous);
+                    OperationResultType.Error);
                 control.DisplayResult(result);
 
                 control.DisplayContainer(new string[0]);
@@ -695,7 +697,7 @@ namespace Daldalio.Adaxes.Web.Profile
             {
                 OperationResult result = new OperationResult(
                     ProfileStrings.FavoritesFolderExist,
-                    OperationResultType.Erroneous);
+                    OperationResultType.Error);
                 control.DisplayResult(result);
 
                 DataBindFavoritesGrid();
@@ -712,7 +714,7 @@ namespace Daldalio.Adaxes.Web.Profile
 
                 OperationResult result = new OperationResult(
                     Strings.OperationSucceed,
-                    OperationResultType.Successful);
+                    OperationResultType.Success);
                 control.DisplayResult(result);
             }
             catch (COMException e)
@@ -754,7 +756,7 @@ namespace Daldalio.Adaxes.Web.Profile
             {
                 OperationResult result = new OperationResult(
                     ProfileStrings.FavoritesFolderNotExist,
-                    OperationResultType.Erroneous);
+                    OperationResultType.Error);
                 control.DisplayResult(result);
 
                 control.DisplayContainer(new string[0]);
