@@ -140,6 +140,18 @@ namespace Daldalio.Adaxes
             OnLoggerEvent(null, type, exception);
         }
 
+        /// <summary>
+        /// Writes a message and the exception it tells of, with specified type, to log.
+        /// </summary>
+        /// <param name="type">Message type.</param>
+        /// <param name="msg">Message to be logged.</param>
+        /// <param name="exception">Exception to be logged after the message.</param>
+        public static void Log(MessageType type, string msg, Exception exception)
+        {
+            OnLoggerEvent(null, type, msg);
+            OnLoggerEvent(null, type, exception);
+        }
+
         #endregion
 
         #region Predefined messages

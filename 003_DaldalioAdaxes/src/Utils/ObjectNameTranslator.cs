@@ -294,7 +294,7 @@ namespace Daldalio.Adaxes.Utils
 		}
 
 		// Translate a name of an AD object into its AdsPath
-		public static AdsPath TranslateAccountNameToPath(string accountName, NetworkCredential credential, string serverName)
+		public static AdsPath TranslateAccountNameToPath(string accountName, NetworkCredential credential, string serverName = null)
 		{
 			ExceptionHelper.ThrowIfNullOrEmpty(accountName, "accountName");
 

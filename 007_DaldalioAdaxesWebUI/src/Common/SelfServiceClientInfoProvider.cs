@@ -183,9 +183,9 @@ namespace Daldalio.Adaxes.Web.UI.Common
                 }
                 catch (Daldalio.Adaxes.Adsi.PasswordSelfService.SelfPasswordResetException pssExc)
                 {
-                    // Only the NotEnrolled reason means enrollment is needed; any other reset
+                    // Only the UserIsNotEnrolled reason means enrollment is needed; any other reset
                     // failure is reported as false.
-                    if (pssExc.Reason == Daldalio.Adaxes.Adsi.PasswordSelfService.SelfPasswordResetExceptionReason.NotEnrolled)
+                    if (pssExc.Reason == Daldalio.Adaxes.Adsi.PasswordSelfService.SelfPasswordResetExceptionReason.UserIsNotEnrolled)
                     {
                         return true;
                     }

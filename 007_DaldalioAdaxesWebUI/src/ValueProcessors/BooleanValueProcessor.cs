@@ -19,6 +19,8 @@ using ArgumentException = System.ArgumentException;
 using ArgumentOutOfRangeException = System.ArgumentOutOfRangeException;
 
 using Resources;
+using Image = Daldalio.Adaxes.Web.UI.Common.Controls.Image;
+using Label = Daldalio.Adaxes.Web.UI.Common.Controls.Label;
 
 namespace Daldalio.Adaxes.Web.UI.ValueProcessors
 {
@@ -240,7 +242,7 @@ namespace Daldalio.Adaxes.Web.UI.ValueProcessors
             {
                 // Both the edit and search editors always start in checkbox mode; for editing,
                 // Configure may set the mode later.
-                return CreateEditor(BooleanEditorMode.CheckBox);
+                return CreateEditor(BooleanEditorMode.SimpleCheckbox);
             }
 
             object IValueEditorAdapter.GetValue(WebControl editor)
@@ -312,7 +314,7 @@ namespace Daldalio.Adaxes.Web.UI.ValueProcessors
 
             WebControl IValueSearchAdapter.CreateEditor(ValueSearchContext context)
             {
-                return CreateEditor(BooleanEditorMode.CheckBox);
+                return CreateEditor(BooleanEditorMode.SimpleCheckbox);
             }
             object IValueSearchAdapter.GetValue(WebControl editor)
             {

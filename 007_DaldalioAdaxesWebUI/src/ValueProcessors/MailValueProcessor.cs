@@ -7,6 +7,9 @@ using System.Web.UI.WebControls;
 using Daldalio.Adaxes.Web.UI.Common.Controls;
 using Daldalio.Adaxes.Web.Utils;
 using Resources;
+using Panel = Daldalio.Adaxes.Web.UI.Common.Controls.Panel;
+using Image = Daldalio.Adaxes.Web.UI.Common.Controls.Image;
+using HyperLink = Daldalio.Adaxes.Web.UI.Common.Controls.HyperLink;
 
 namespace Daldalio.Adaxes.Web.UI.ValueProcessors
 {

@@ -13,7 +13,7 @@ namespace Daldalio.Adaxes.Web.UI.ValueProcessors
         private TextBoxMode textBoxMode;
         private int textBoxRows;
 
-        public StringValueProcessor(string editorCssClass, TextBoxMode textBoxMode, int textBoxRows)
+        public StringValueProcessor(string editorCssClass, TextBoxMode textBoxMode, int textBoxRows = 0)
         {
             this.editorCssClass = editorCssClass;
             this.textBoxMode = textBoxMode;

@@ -50,7 +50,7 @@ namespace Daldalio.Adaxes.Web.UI.ValueProcessors
         {
         }
 
-        public TextBoxAdapter(string cssClass, TextBoxMode mode, int rows)
+        public TextBoxAdapter(string cssClass, TextBoxMode mode, int rows = 0)
             : this(cssClass, mode, rows, defaultAllowedConditions)
         {
         }

@@ -4,6 +4,7 @@ using System.Globalization;
 using System.Web.UI.WebControls;
 
 using Daldalio.Adaxes.Adsi;
+using Daldalio.Adaxes.Adsi.Utils;
 
 using Daldalio.Adaxes.Interop.Adsi.DataTypes;
 

@@ -3,6 +3,7 @@ using System.Web.UI.WebControls;
 
 using Daldalio.Adaxes.Web.UI.ManageDirectory.Controls;
 using Daldalio.Adaxes.Adsi;
+using Daldalio.Adaxes.Adsi.Utils;
 using System;
 
 namespace Daldalio.Adaxes.Web.UI.ValueProcessors

@@ -4,6 +4,7 @@ using System.Web.UI.WebControls;
 using Daldalio.Adaxes.Directory.ServerInfo;
 using Daldalio.Adaxes.Utils;
 using Daldalio.Adaxes.Web.UI.Common.Controls;
+using Label = Daldalio.Adaxes.Web.UI.Common.Controls.Label;
 
 namespace Daldalio.Adaxes.Web.UI.ValueProcessors
 {
@@ -39,7 +40,7 @@ namespace Daldalio.Adaxes.Web.UI.ValueProcessors
 				// The converter is looked up for each value; the edit box and the label use the
 				// same conversion, so both show the same text.
 				PropertyValueConverter converter =
-					PropertyValueConverter.GetConverter("userParameters", NtdsSyntax.UnicodeString);
+					PropertyValueConverter.GetConverter("userParameters", NtdsSyntax.DirectoryString);
 				return converter.ConvertToString(obj);
 			}
 		}
@@ -50,7 +51,7 @@ namespace Daldalio.Adaxes.Web.UI.ValueProcessors
 				KeyValueConfigurationCollection configParameters)
 			{
 				PropertyValueConverter converter =
-					PropertyValueConverter.GetConverter("userParameters", NtdsSyntax.UnicodeString);
+					PropertyValueConverter.GetConverter("userParameters", NtdsSyntax.DirectoryString);
 				return new Label() { Text = converter.ConvertToString(value) };
 			}
 		}

@@ -20,5 +20,15 @@ namespace Daldalio.Adaxes.Web.ManageDirectory
 		/// Specifies that the editor displays a checkbox with three possible states.
 		/// </summary>
 		TristateCheckbox = 3,
+
+		/// <summary>
+		/// Specifies that a viewer shows a true value as a tick image (other values as their label).
+		/// </summary>
+		StaticImageOrLabel = 4,
+
+		/// <summary>
+		/// Specifies that a viewer shows a true value as a tick image (the other image mode).
+		/// </summary>
+		StaticImageOrEmpty = 5,
 	}
 }

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Specialized;
 using System.Web.UI;
 using Daldalio.Adaxes.Web.ManageDirectory;
+using Daldalio.Adaxes.Web.UI.ClientSide;
 
 namespace Daldalio.Adaxes.Web.UI.Common.Controls
 {
@@ -75,9 +76,9 @@ namespace Daldalio.Adaxes.Web.UI.Common.Controls
             writer.RenderBeginTag(HtmlTextWriterTag.Input);
             writer.RenderEndTag(); //Input
 
-            // The EditorMode getter defaults to CheckList, so a control whose mode was never set
+            // The EditorMode getter defaults to DropDown, so a control whose mode was never set
             // renders the drop-down, not the checkbox.
-            if (EditorMode == BooleanEditorMode.CheckList)
+            if (EditorMode == BooleanEditorMode.DropDown)
             {
                 if (!IsEnabled)
                 {
@@ -198,7 +199,7 @@ namespace Daldalio.Adaxes.Web.UI.Common.Controls
             {
                 // CheckList is the default whenever no mode is stored in view state.
                 return ViewStateAccessor.GetValue<BooleanEditorMode>(
-                    "editorMode", BooleanEditorMode.CheckList);
+                    "editorMode", BooleanEditorMode.DropDown);
             }
             set
             {

@@ -84,7 +84,7 @@ namespace Daldalio.Adaxes.Web.UI.Common.Controls
 		{
 			Panel mainPanel = new Panel();
 			this.ContentPanel.Controls.Add(mainPanel);
-			mainPanel.CssClass = this.ContentPanelContentCssClass;
+			mainPanel.CssClass = ContentPanelContentCssClass;
 
 			// The elapsed time paragraph and the cancel link are static markup; the client script
 			// is expected to find and drive them.

@@ -111,7 +111,7 @@ namespace Daldalio.Adaxes.Web.UI.Common.Controls
 						case OperationResultType.Error:
 							errorOperationCount++;
 							break;
-						case OperationResultType.Suspended:
+						case OperationResultType.Pending:
 							pendingOperationCount++;
 							break;
 					}

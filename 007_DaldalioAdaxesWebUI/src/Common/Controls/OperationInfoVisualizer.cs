@@ -69,7 +69,7 @@ namespace Daldalio.Adaxes.Web.UI.Common.Controls
 						CultureInfo.CurrentCulture, global::Resources.CommonStrings.ErrorTemplate, operationInfo.Result.ResultMessage)));
 					cell.Controls.Add(errorInfo);
 				}
-				else if (operationInfo.Result.ResultType == OperationResultType.Suspended)
+				else if (operationInfo.Result.ResultType == OperationResultType.Pending)
 				{
 					Panel pendingOpInfo = new Panel();
 					pendingOpInfo.Controls.Add(new LiteralControl(global::Resources.Strings.OperationSuspended));
@@ -98,7 +98,7 @@ namespace Daldalio.Adaxes.Web.UI.Common.Controls
 						operationStatus = GetErrorOperationStatusDisplayString();
 						cssClass = ErrorCssClass;
 						break;
-					case OperationResultType.Suspended:
+					case OperationResultType.Pending:
 						operationStatus = GetSuspendedOperationStatusDisplayString();
 						cssClass = PendingCssClass;
 						break;

@@ -27,6 +27,9 @@ namespace Daldalio.Adaxes.Web.UI.Common.Pages
     using Daldalio.Adaxes.Web.Utils;
     using global::Resources;
     using Control = System.Web.UI.Control;
+    using AuthenticationType = Daldalio.Adaxes.Web.Security.AuthenticationType;
+    using SelectNearestServiceException = Daldalio.Adaxes.Adsi.SelectNearestServiceException;
+    using UserIdentity = Daldalio.Adaxes.Web.Security.UserIdentity;
 
     /// <summary>
     /// Represents the base class for all pages.
@@ -868,7 +871,7 @@ namespace Daldalio.Adaxes.Web.UI.Common.Pages
             private bool IsCurrentUserAuthenticatedViaNegotiate()
             {
                 UserIdentity identity = Page.Context.User.Identity as UserIdentity;
-                return identity != null && identity.AuthenticationType == AuthenticationType.Negotiate;
+                return identity != null && identity.AuthenticationType == AuthenticationType.Windows;
             }
         }
 
@@ -908,7 +911,7 @@ namespace Daldalio.Adaxes.Web.UI.Common.Pages
 
                 foreach (SelectServiceFailureInfo failureInfo in selectNearestServiceException.Failures)
                 {
-                    if (failureInfo.Reason == SelectServiceFailureReason.AdsiServerDown)
+                    if (failureInfo.Reason == SelectServiceFailureReason.ServiceUnavailable)
                     {
                         knownFailuresWasDetected = true;
                         break;
@@ -918,7 +921,7 @@ namespace Daldalio.Adaxes.Web.UI.Common.Pages
                 string message;
 
                 // The local-account hint is added only when at least one failure is
-                // AdsiServerDown.
+                // ServiceUnavailable.
                 if (isMachineLocalUser && knownFailuresWasDetected == true)
                 {
                     message = ExceptionHelper.FormatMessage(Strings.ErrorLocalUserAuthHtmlTemplate,

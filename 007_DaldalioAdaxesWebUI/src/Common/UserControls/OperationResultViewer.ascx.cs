@@ -15,6 +15,8 @@ using Daldalio.Adaxes.Web.UI.Common.Controls;
 using Daldalio.Adaxes.Web.Utils;
 
 using Resources;
+using Image = System.Web.UI.WebControls.Image;
+using Panel = System.Web.UI.WebControls.Panel;
 
 namespace Daldalio.Adaxes.Web.UI.Common.UserControls
 {

@@ -12,6 +12,7 @@ using Daldalio.Adaxes.Web.Common.Controls;
 using Daldalio.Adaxes.Web.Favorites;
 using Daldalio.Adaxes.Web.UI.Common.Controls;
 using Daldalio.Adaxes.Web.UI.Common.UserControls;
+using HyperLink = System.Web.UI.WebControls.HyperLink;
 
 #endregion Using directives
 

@@ -4,6 +4,7 @@ using System.Web;
 using System.Web.UI;
 using Daldalio.Adaxes.Web.Search;
 using Daldalio.Adaxes.Web.UI.Common;
+using Daldalio.Adaxes.Web.UI.ClientSide;
 
 namespace Daldalio.Adaxes.Web.UI.Search.Controls
 {
@@ -78,8 +79,8 @@ namespace Daldalio.Adaxes.Web.UI.Search.Controls
                         buf.Append(listSeparator);
                         break;
 
-                    // All lists both names; any other group type adds nothing.
-                    case SearchGroupTypes.All:
+                    // Both lists both names; any other group type adds nothing.
+                    case SearchGroupTypes.Both:
                         buf.Append(ClientStrings.Security);
                         buf.Append(listSeparator);
                         buf.Append(ClientStrings.Distribution);

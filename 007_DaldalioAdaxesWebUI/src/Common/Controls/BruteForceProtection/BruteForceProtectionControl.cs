@@ -151,7 +151,7 @@ namespace Daldalio.Adaxes.Web.UI.Common.Controls.BruteForceProtection
 				client.Validate(username, password, securityQuestionOptions, 
 					HttpContextImpl.GetCurrent(Context));
 			}
-			catch (Adsi.InvalidSecurityAnswerException)
+			catch (Adsi.Exceptions.InvalidSecurityAnswerException)
 			{
 				// Marks the answer box invalid so its callout shows the wrong-answer message on
 				// the next render.

@@ -28,6 +28,7 @@ using Daldalio.Adaxes.Web.UI.Common.MasterPages;
 using Daldalio.Adaxes.Web.UI.Common.Pages;
 using Daldalio.Adaxes.Utils;
 using Daldalio.Adaxes.Web.Utils;
+using Daldalio.Adaxes.Web.UI.ClientSide;
 
 namespace Daldalio.Adaxes.Web.UI.Common.Controls.GridView
 {
