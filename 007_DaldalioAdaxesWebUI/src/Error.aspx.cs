@@ -20,7 +20,7 @@ namespace Daldalio.Adaxes.Web.UI
         protected override void OnInit(EventArgs e)
         {
             base.OnInit(e);
-            CssReferencesBuilder.AddCssReferences(this, "ErrorPage.css");
+            CssReferencesBuilder.AddCssReferences(this, new[] { "ErrorPage.css" });
         }
 
         protected override void OnLoad(EventArgs e)

@@ -8,7 +8,6 @@ using ClientScript = Daldalio.Adaxes.Web.UI.ClientSide.ClientStrings;
 
 using Daldalio.Adaxes.Adsi;
 using Daldalio.Adaxes.Interop.Adsi;
-using schema = Daldalio.Adaxes.Web.UI.SchemaExtensions.SchemaHelper;
 
 namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls
 {

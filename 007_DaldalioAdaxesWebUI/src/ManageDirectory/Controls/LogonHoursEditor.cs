@@ -8,7 +8,6 @@ using System.Web.UI.WebControls;
 using Daldalio.Adaxes.Web.UI.Common;
 using Daldalio.Adaxes.Web.UI.Common.Controls;
 using Daldalio.Adaxes.Web.UI.Common.UserControls;
-using WebControl = Daldalio.Adaxes.Web.UI.Common.Controls.WebControl;
 using Daldalio.Adaxes.Web.Utils;
 using Table = Daldalio.Adaxes.Web.UI.Common.Controls.Table;
 
