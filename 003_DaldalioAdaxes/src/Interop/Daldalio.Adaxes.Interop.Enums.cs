@@ -57,7 +57,7 @@ namespace Daldalio.Adaxes.Interop
 
   --*/
 
-  internal static class SAM_OBJECTS
+  public static class SAM_OBJECTS
   {
     /// <summary>Identifies the Domain object.</summary>
     public const int SAM_DOMAIN_OBJECT = 0x00000000;

@@ -5,7 +5,6 @@ using ComponentArt.Web.UI;
 using Daldalio.Adaxes.Ldap;
 using Daldalio.Adaxes.Web.Common.Controls.GridView;
 using CommonGridView=Daldalio.Adaxes.Web.Common.Controls.GridView;
-using DataSource=Daldalio.Adaxes.Web.UI.Common.DataSources;
 using Web=Daldalio.Adaxes.Web.UI;
 using Resources = Daldalio.Adaxes.Web.UI.Resources;
 

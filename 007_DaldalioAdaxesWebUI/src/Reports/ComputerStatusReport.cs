@@ -59,17 +59,17 @@ namespace Daldalio.Adaxes.Web.UI.Reports
 			filter.Append("(&");
 			filter.Append(FilterBuilder.Create("objectCategory", "computer"));
 			filter.Append(FilterBuilder.Create("objectClass", "computer"));
-			filter.Append(FilterBuilder.CreateBitAndMatch("sAMAccountType", (int) SamAccountTypes.MachineAccount));
+			filter.Append(FilterBuilder.CreateBitAndMatch("sAMAccountType", (int) Interop.SAM_OBJECTS.SAM_MACHINE_ACCOUNT));
 
 			if ( Enabled )
 			{
 				// Enabled computers are those without the disabled bit in userAccountControl.
-				filter.Append(FilterBuilder.CreateNegation(FilterBuilder.CreateBitAndMatch("userAccountControl", (int) UserAccountControlFlags.AccountDisabled)));
+				filter.Append(FilterBuilder.CreateNegation(FilterBuilder.CreateBitAndMatch("userAccountControl", (int) Interop.Adsi.PersistentObjects.ADS_USER_FLAG_ENUM.ADS_UF_ACCOUNTDISABLE)));
 			}
 			else
 			{
 				// Disabled computers are those with the disabled bit set.
-				filter.Append(FilterBuilder.CreateBitAndMatch("userAccountControl", (int) UserAccountControlFlags.AccountDisabled));
+				filter.Append(FilterBuilder.CreateBitAndMatch("userAccountControl", (int) Interop.Adsi.PersistentObjects.ADS_USER_FLAG_ENUM.ADS_UF_ACCOUNTDISABLE));
 			}
 
 			filter.Append(")");

@@ -5,7 +5,6 @@ using ComponentArt.Web.UI;
 using Daldalio.Adaxes.Ldap;
 using Daldalio.Adaxes.Web.Common.Controls.GridView;
 using CommonGridView=Daldalio.Adaxes.Web.Common.Controls.GridView;
-using DataSource=Daldalio.Adaxes.Web.UI.Common.DataSources;
 using Web=Daldalio.Adaxes.Web.UI;
 using Resources = Daldalio.Adaxes.Web.UI.Resources;
 
@@ -61,7 +60,7 @@ namespace Daldalio.Adaxes.Web.UI.Reports
 			filterBuilder.Append("(&");
 			filterBuilder.Append(FilterBuilder.Create("objectCategory", "person"));
 			filterBuilder.Append(FilterBuilder.Create("objectClass", "user")); 
-			filterBuilder.Append(FilterBuilder.CreateBitAndMatch("sAMAccountType", (int)AccountTypes.SamUserObject));
+			filterBuilder.Append(FilterBuilder.CreateBitAndMatch("sAMAccountType", (int)Interop.SAM_OBJECTS.SAM_USER_OBJECT));
 			filterBuilder.Append(FilterBuilder.Create("mailNickname", "*", true));
 			filterBuilder.Append(FilterBuilder.Create("msExchHomeServerName", "*", true));
 			// The negated presence test keeps only objects where delivContLength is absent, which

@@ -12,6 +12,10 @@ using Daldalio.Adaxes.Web.Utils;
 using AdsHelper = Daldalio.Adaxes.Web.Utils.AdsiHelper;
 using Globalization = System.Globalization;
 using CheckBox = Daldalio.Adaxes.Web.UI.Common.Controls.CheckBox;
+using Label = Daldalio.Adaxes.Web.UI.Common.Controls.Label;
+using Panel = Daldalio.Adaxes.Web.UI.Common.Controls.Panel;
+using Table = Daldalio.Adaxes.Web.UI.Common.Controls.Table;
+using TableRow = Daldalio.Adaxes.Web.UI.Common.Controls.TableRow;
 
 namespace Daldalio.Adaxes.Web.UI.Reports
 {

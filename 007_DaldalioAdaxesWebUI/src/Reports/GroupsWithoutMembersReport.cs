@@ -113,15 +113,15 @@ namespace Daldalio.Adaxes.Web.UI.Reports
 			// The first pass finds groups whose member attribute has no value at all.
 			builder.Append("(&");
 			builder.Append(
-				FilterBuilder.Create(SchemaConstants.ObjectCategory, SchemaConstants.Group));
+				FilterBuilder.Create(AttributeNames.ObjectCategory, ObjectClassNames.Group));
 			builder.Append(
-				FilterBuilder.CreateNegation("(" + SchemaConstants.Member + "=*)")
+				FilterBuilder.CreateNegation("(" + AttributeNames.Member + "=*)")
 				);
 			builder.Append(")");
 
 			List<string> properties = new List<string>();
-			properties.Add(SchemaConstants.ObjectGuid);
-			properties.Add(SchemaConstants.ObjectSid);
+			properties.Add(AttributeNames.ObjectGuid);
+			properties.Add(AttributeNames.ObjectSid);
 			searcher.SearchFilter = builder.ToString();
 			searcher.SearchScope = Interop.Adsi.ADS_SCOPEENUM.ADS_SCOPE_SUBTREE;
 			searcher.SetPropertiesToLoad(properties);
@@ -133,9 +133,9 @@ namespace Daldalio.Adaxes.Web.UI.Reports
 			{
 				// Every group must carry an objectSid; one without it aborts the whole report
 				// rather than being skipped.
-				IList sids = objectInfo[SchemaConstants.ObjectSid];
+				IList sids = objectInfo[AttributeNames.ObjectSid];
 				if (sids == null || sids.Count == 0)
-					throw new Adaxes.Adsi.DirectoryComException(
+					throw new Adaxes.Adsi.Exceptions.DirectoryComException(
 						ReportsEmbeddedStrings.ErrorCannotReadObjectSid);
 
 				SecurityIdentifier securityIdentifier = new SecurityIdentifier((byte[])sids[0], 0);
@@ -145,7 +145,7 @@ namespace Daldalio.Adaxes.Web.UI.Reports
 				int lastIdIdx = sidString.LastIndexOf("-", StringComparison.Ordinal);
 				string relativeIdentifierString = sidString.Substring(lastIdIdx + 1);
 
-				IList guids = objectInfo[SchemaConstants.ObjectGuid];
+				IList guids = objectInfo[AttributeNames.ObjectGuid];
 				// Add throws on a repeated RID, so all groups found under one base path must have
 				// distinct RIDs.
 				groupsInfo.Add(relativeIdentifierString, (byte[])guids[0]);
@@ -160,20 +160,20 @@ namespace Daldalio.Adaxes.Web.UI.Reports
 				// proves that group is not empty.
 				builder.Append("(&(|");
 				builder.Append(
-					FilterBuilder.Create(SchemaConstants.ObjectCategory, SchemaConstants.Person));
+					FilterBuilder.Create(AttributeNames.ObjectCategory, ObjectClassNames.Person));
 				builder.Append(
-					FilterBuilder.Create(SchemaConstants.ObjectCategory, SchemaConstants.Computer));
+					FilterBuilder.Create(AttributeNames.ObjectCategory, ObjectClassNames.Computer));
 				builder.Append(")(|");
 				foreach (string groupId in groupsInfo.Keys)
 				{
 					builder.Append(
-						FilterBuilder.Create(SchemaConstants.PrimaryGroupID, groupId));
+						FilterBuilder.Create(AttributeNames.PrimaryGroupId, groupId));
 				}
 				builder.Append("))");
 
 				properties = new List<string>();
-				properties.Add(SchemaConstants.ObjectGuid);
-				properties.Add(SchemaConstants.PrimaryGroupID);
+				properties.Add(AttributeNames.ObjectGuid);
+				properties.Add(AttributeNames.PrimaryGroupId);
 				searcher.SearchFilter = builder.ToString();
 				searcher.SearchScope = Interop.Adsi.ADS_SCOPEENUM.ADS_SCOPE_SUBTREE;
 				searcher.SetPropertiesToLoad(properties);
@@ -182,7 +182,7 @@ namespace Daldalio.Adaxes.Web.UI.Reports
 
 				foreach (DirectoryObjectInfo objectInfo in results)
 				{
-					IList propVals = objectInfo[SchemaConstants.PrimaryGroupID];
+					IList propVals = objectInfo[AttributeNames.PrimaryGroupId];
 					Int32 relativeIdentifier = (Int32)propVals[0];
 
 					// Invariant culture keeps the key text identical to the RID string cut from

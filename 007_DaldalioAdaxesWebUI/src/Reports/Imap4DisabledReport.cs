@@ -54,26 +54,26 @@ namespace Daldalio.Adaxes.Web.UI.Reports
 			// entry that does not have "1" right after the first separator.
 			builder.Append("(&");
 			builder.Append(
-				FilterBuilder.Create(SchemaConstants.ObjectCategory, SchemaConstants.Person));
+				FilterBuilder.Create(AttributeNames.ObjectCategory, ObjectClassNames.Person));
 			builder.Append(
-				FilterBuilder.Create(SchemaConstants.ObjectClass, SchemaConstants.User));
+				FilterBuilder.Create(AttributeNames.ObjectClass, ObjectClassNames.User));
 			builder.Append(
 				FilterBuilder.CreateBitAndMatch(
-					SchemaConstants.SamAccountType, (int)AccountType.Normal));
+					AttributeNames.SamAccountType, (int)Interop.SAM_OBJECTS.SAM_NORMAL_USER_ACCOUNT));
 			builder.Append(
-				FilterBuilder.Create(SchemaConstants.MailNickname, "*", true));
+				FilterBuilder.Create(AttributeNames.MailNickname, "*", true));
 
 			// Users with no IMAP4 entry at all are left out here; the enabled report counts them
 			// instead.
 			builder.Append(
 				FilterBuilder.Create(
-					SchemaConstants.ProtocolSettings, "*IMAP4" + "§" + "*",true));
+					AttributeNames.ProtocolSettings, "*IMAP4" + "§" + "*",true));
 
 			// The "1" right after the separator marks the protocol as enabled, so negating it
 			// keeps only entries with another value there.
 			builder.Append(
 				FilterBuilder.CreateNegation(
-					FilterBuilder.Create(SchemaConstants.ProtocolSettings, 
+					FilterBuilder.Create(AttributeNames.ProtocolSettings, 
 						"*IMAP4" + 
 						"§" + 
 						"1" + 

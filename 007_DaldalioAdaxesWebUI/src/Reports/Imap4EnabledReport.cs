@@ -54,14 +54,14 @@ namespace Daldalio.Adaxes.Web.UI.Reports
 			// or an entry with "1" right after the separator.
 			builder.Append("(&");
 			builder.Append(
-				FilterBuilder.Create(SchemaConstants.ObjectCategory, SchemaConstants.Person));
+				FilterBuilder.Create(AttributeNames.ObjectCategory, ObjectClassNames.Person));
 			builder.Append(
-				FilterBuilder.Create(SchemaConstants.ObjectClass, SchemaConstants.User));
+				FilterBuilder.Create(AttributeNames.ObjectClass, ObjectClassNames.User));
 			builder.Append(
 				FilterBuilder.CreateBitAndMatch(
-					SchemaConstants.SamAccountType, (int)AccountType.Normal));
+					AttributeNames.SamAccountType, (int)Interop.SAM_OBJECTS.SAM_NORMAL_USER_ACCOUNT));
 			builder.Append(
-				FilterBuilder.Create(SchemaConstants.MailNickname, "*", true));
+				FilterBuilder.Create(AttributeNames.MailNickname, "*", true));
 			builder.Append(
 				FilterBuilder.Create("msExchHomeServerName", "*", true));
 
@@ -70,12 +70,12 @@ namespace Daldalio.Adaxes.Web.UI.Reports
 
 			builder.Append(
 				FilterBuilder.CreateNegation(
-					FilterBuilder.Create(SchemaConstants.ProtocolSettings, 
+					FilterBuilder.Create(AttributeNames.ProtocolSettings, 
 						"*IMAP4" + "§" + "*",
 						true)));
 
 			builder.Append(
-				FilterBuilder.Create(SchemaConstants.ProtocolSettings, 
+				FilterBuilder.Create(AttributeNames.ProtocolSettings, 
 					"*IMAP4" + 
 						"§" + 
 						"1" +

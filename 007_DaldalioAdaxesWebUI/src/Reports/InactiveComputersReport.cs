@@ -73,21 +73,21 @@ namespace Daldalio.Adaxes.Web.UI.Reports
 
 			StringBuilder builder = new StringBuilder("(&");
 			builder.Append(
-				FilterBuilder.CreateObjectTypesFilter(new string[] { SchemaConstants.Computer })
+				FilterBuilder.CreateObjectTypesFilter(new string[] { ObjectClassNames.Computer })
 			);
 			builder.Append(
 				FilterBuilder.CreateLess(
-					SchemaConstants.WhenCreated, shiftDateInGeneralizedTimeFormat)
+					AttributeNames.WhenCreated, shiftDateInGeneralizedTimeFormat)
 			);
 
 			// A missing lastLogonTimestamp counts as inactive, so never-used accounts are listed.
 			builder.Append("(|");
 			builder.Append(
-				FilterBuilder.CreateAttributeDoesNotHaveValueFilter(SchemaConstants.LastLogonTimestamp)
+				FilterBuilder.CreateAttributeDoesNotHaveValueFilter(AttributeNames.LastLogonTimestamp)
 			);
 			builder.Append(
 				FilterBuilder.CreateLess(
-					SchemaConstants.LastLogonTimestamp, shiftDateInFileTime)
+					AttributeNames.LastLogonTimestamp, shiftDateInFileTime)
 			);
 			builder.Append(")");
 
@@ -95,11 +95,11 @@ namespace Daldalio.Adaxes.Web.UI.Reports
 			// than the cutoff.
 			builder.Append("(|");
 			builder.Append(
-				FilterBuilder.CreateAttributeDoesNotHaveValueFilter(SchemaConstants.LastLogon)
+				FilterBuilder.CreateAttributeDoesNotHaveValueFilter(AttributeNames.LastLogon)
 			);
 			builder.Append(
 				FilterBuilder.CreateLess(
-					SchemaConstants.LastLogon, shiftDateInFileTime)
+					AttributeNames.LastLogon, shiftDateInFileTime)
 			);
 			builder.Append(")");
 
@@ -107,7 +107,7 @@ namespace Daldalio.Adaxes.Web.UI.Reports
 			// recently is treated as active.
 			builder.Append(
 				FilterBuilder.CreateLess(
-					SchemaConstants.PwdLastSet, shiftDateInFileTime)
+					AttributeNames.PwdLastSet, shiftDateInFileTime)
 			);
 			builder.Append(")");
 

@@ -74,32 +74,32 @@ namespace Daldalio.Adaxes.Web.UI.Reports
 			StringBuilder builder = new StringBuilder();
 			builder.Append("(&");
 			builder.Append(
-				FilterBuilder.CreateObjectTypesFilter(new string[] { SchemaConstants.User })
+				FilterBuilder.CreateObjectTypesFilter(new string[] { ObjectClassNames.User })
 			);
 			builder.Append(
 				FilterBuilder.CreateLess(
-					SchemaConstants.WhenCreated, shiftDateInGeneralizedTimeFormat)
+					AttributeNames.WhenCreated, shiftDateInGeneralizedTimeFormat)
 			);
 
 			// A missing lastLogonTimestamp counts as inactive, so accounts that never logged on
 			// are listed.
 			builder.Append("(|");
 			builder.Append(
-				FilterBuilder.CreateAttributeDoesNotHaveValueFilter(SchemaConstants.LastLogonTimestamp)
+				FilterBuilder.CreateAttributeDoesNotHaveValueFilter(AttributeNames.LastLogonTimestamp)
 			);
 			builder.Append(
 				FilterBuilder.CreateLess(
-					SchemaConstants.LastLogonTimestamp, shiftDateInFileTime)
+					AttributeNames.LastLogonTimestamp, shiftDateInFileTime)
 			);
 			builder.Append(")");
 
 			builder.Append("(|");
 			builder.Append(
-				FilterBuilder.CreateAttributeDoesNotHaveValueFilter(SchemaConstants.LastLogon)
+				FilterBuilder.CreateAttributeDoesNotHaveValueFilter(AttributeNames.LastLogon)
 			);
 			builder.Append(
 				FilterBuilder.CreateLess(
-					SchemaConstants.LastLogon, shiftDateInFileTime)
+					AttributeNames.LastLogon, shiftDateInFileTime)
 			);
 			builder.Append(")");
 
@@ -107,7 +107,7 @@ namespace Daldalio.Adaxes.Web.UI.Reports
 			// data.
 			builder.Append(
 				FilterBuilder.CreateLess(
-					SchemaConstants.PwdLastSet, shiftDateInFileTime)
+					AttributeNames.PwdLastSet, shiftDateInFileTime)
 			);
 			builder.Append(")");
 

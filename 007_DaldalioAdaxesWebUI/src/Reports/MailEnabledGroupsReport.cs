@@ -54,10 +54,10 @@ namespace Daldalio.Adaxes.Web.UI.Reports
 			// needed.
 			builder.Append("(&");
 			builder.Append(
-				FilterBuilder.Create(SchemaConstants.ObjectCategory, SchemaConstants.Group));
+				FilterBuilder.Create(AttributeNames.ObjectCategory, ObjectClassNames.Group));
 			// The closing ")" must follow the last clause, or the AND filter is left unterminated.
 			builder.Append(
-				FilterBuilder.Create(SchemaConstants.MailNickname, "*", true));
+				FilterBuilder.Create(AttributeNames.MailNickname, "*", true));
 
 			builder.Append(")");
 

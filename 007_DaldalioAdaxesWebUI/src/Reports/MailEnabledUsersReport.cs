@@ -54,17 +54,17 @@ namespace Daldalio.Adaxes.Web.UI.Reports
 			// outside address.
 			builder.Append("(&");
 			builder.Append(
-				FilterBuilder.Create(SchemaConstants.ObjectCategory, SchemaConstants.Person));
+				FilterBuilder.Create(AttributeNames.ObjectCategory, ObjectClassNames.Person));
 			builder.Append(
-				FilterBuilder.Create(SchemaConstants.ObjectClass, SchemaConstants.User));
+				FilterBuilder.Create(AttributeNames.ObjectClass, ObjectClassNames.User));
 			// The bit match on sAMAccountType limits results to normal user accounts.
 			builder.Append(
 				FilterBuilder.CreateBitAndMatch(
-					SchemaConstants.SamAccountType, (int)AccountType.Normal));
+					AttributeNames.SamAccountType, (int)Interop.SAM_OBJECTS.SAM_NORMAL_USER_ACCOUNT));
 			builder.Append(
-				FilterBuilder.Create(SchemaConstants.MailNickname, "*", true));
+				FilterBuilder.Create(AttributeNames.MailNickname, "*", true));
 			builder.Append(
-				FilterBuilder.Create(SchemaConstants.TargetAddress, "*", true));
+				FilterBuilder.Create(AttributeNames.TargetAddress, "*", true));
 
 			builder.Append(")");
 

@@ -54,14 +54,14 @@ namespace Daldalio.Adaxes.Web.UI.Reports
 			// their own rather than store defaults.
 			builder.Append("(&");
 			builder.Append(
-				FilterBuilder.Create(SchemaConstants.ObjectCategory, SchemaConstants.Person));
+				FilterBuilder.Create(AttributeNames.ObjectCategory, ObjectClassNames.Person));
 			builder.Append(
-				FilterBuilder.Create(SchemaConstants.ObjectClass, SchemaConstants.User));
+				FilterBuilder.Create(AttributeNames.ObjectClass, ObjectClassNames.User));
 			builder.Append(
 				FilterBuilder.CreateBitAndMatch(
-					SchemaConstants.SamAccountType, (int)AccountType.Normal));
+					AttributeNames.SamAccountType, (int)Interop.SAM_OBJECTS.SAM_NORMAL_USER_ACCOUNT));
 			builder.Append(
-				FilterBuilder.Create(SchemaConstants.MailNickname, "*", true));
+				FilterBuilder.Create(AttributeNames.MailNickname, "*", true));
 			builder.Append(
 				FilterBuilder.Create("msExchHomeServerName", "*", true));
 

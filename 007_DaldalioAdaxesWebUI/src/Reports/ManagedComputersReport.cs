@@ -53,14 +53,14 @@ namespace Daldalio.Adaxes.Web.UI.Reports
 			// Lists computer accounts that have any "Managed By" value.
 			builder.Append("(&");
 			builder.Append(
-				FilterBuilder.Create(SchemaConstants.ObjectCategory, SchemaConstants.Computer));
+				FilterBuilder.Create(AttributeNames.ObjectCategory, ObjectClassNames.Computer));
 			// The bit match on sAMAccountType keeps only accounts of the Net type.
 			builder.Append(
 				FilterBuilder.CreateBitAndMatch(
-					SchemaConstants.SamAccountType, (int)AccountType.Net));
+					AttributeNames.SamAccountType, (int)Interop.SAM_OBJECTS.SAM_MACHINE_ACCOUNT));
 			// The presence test is written by hand rather than through FilterBuilder.
 			builder.Append(
-				"(" + SchemaConstants.ManagedBy + "=*)");
+				"(" + AttributeNames.ManagedBy + "=*)");
 
 			builder.Append(")");
 

@@ -53,10 +53,10 @@ namespace Daldalio.Adaxes.Web.UI.Reports
 			// Lists groups that have any "Managed By" value.
 			builder.Append("(&");
 			builder.Append(
-				FilterBuilder.Create(SchemaConstants.ObjectCategory, SchemaConstants.Group));
+				FilterBuilder.Create(AttributeNames.ObjectCategory, ObjectClassNames.Group));
 			// The presence test is written by hand rather than through FilterBuilder.
 			builder.Append(
-				"(" + SchemaConstants.ManagedBy + "=*)");
+				"(" + AttributeNames.ManagedBy + "=*)");
 
 			builder.Append(")");
 

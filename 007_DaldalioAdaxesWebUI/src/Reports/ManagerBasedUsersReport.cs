@@ -10,6 +10,9 @@ using Daldalio.Adaxes.Web.UI.Common.Controls;
 using Daldalio.Adaxes.Web.UI.Resources;
 using Daldalio.Adaxes.Web.Utils;
 using Label = Daldalio.Adaxes.Web.UI.Common.Controls.Label;
+using Panel = Daldalio.Adaxes.Web.UI.Common.Controls.Panel;
+using Table = Daldalio.Adaxes.Web.UI.Common.Controls.Table;
+using TableRow = Daldalio.Adaxes.Web.UI.Common.Controls.TableRow;
 
 namespace Daldalio.Adaxes.Web.UI.Reports
 {
@@ -112,16 +115,16 @@ namespace Daldalio.Adaxes.Web.UI.Reports
 
 			builder.Append("(&");
 			builder.Append(
-				FilterBuilder.Create(SchemaConstants.ObjectCategory, SchemaConstants.Person));
+				FilterBuilder.Create(AttributeNames.ObjectCategory, ObjectClassNames.Person));
 			builder.Append(
-				FilterBuilder.Create(SchemaConstants.ObjectClass, SchemaConstants.User));
+				FilterBuilder.Create(AttributeNames.ObjectClass, ObjectClassNames.User));
 			builder.Append(
 				FilterBuilder.CreateBitAndMatch(
-					SchemaConstants.SamAccountType, (int)AccountType.Normal));
+					AttributeNames.SamAccountType, (int)Interop.SAM_OBJECTS.SAM_NORMAL_USER_ACCOUNT));
 			// The manager DN comes from the editor as it stands; the required validator is what
 			// keeps it from being empty.
 			builder.Append(
-				FilterBuilder.Create(SchemaConstants.Manager, Manager));
+				FilterBuilder.Create(AttributeNames.Manager, Manager));
 
 			builder.Append(")");
 
@@ -156,7 +159,7 @@ namespace Daldalio.Adaxes.Web.UI.Reports
 			managerDNEditor.Width = new Unit(250, UnitType.Pixel);
 			managerDNEditor.CssClass = "dialogTextBox";
 			managerDNEditor.DialogPage = "~/SelectObject.aspx";
-			managerDNEditor.ObjectTypes = new string[] { SchemaConstants.User };
+			managerDNEditor.ObjectTypes = new string[] { ObjectClassNames.User };
 			// The picker allows only user objects from this forest, matching the user filter in
 			// the search.
 			managerDNEditor.SearchOnlyInDomainForest = true;

@@ -83,7 +83,7 @@ namespace Daldalio.Adaxes.Web.UI.Reports
 					FilterBuilder.Create("objectClass", "computer")
 				);
 				filter.Append(
-					FilterBuilder.CreateBitAndMatch("sAMAccountType", (int)ADS_SAM_ACCOUNT_TYPE.ADS_SAM_ACCOUNT_TYPE_COMPUTER)
+					FilterBuilder.CreateBitAndMatch("sAMAccountType", (int)Interop.SAM_OBJECTS.SAM_MACHINE_ACCOUNT)
 				);
 				filter.Append(
 					FilterBuilder.Create("operatingSystem", osString + "*", true)

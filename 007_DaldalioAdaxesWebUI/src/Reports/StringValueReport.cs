@@ -3,6 +3,7 @@ using System.Web.UI.WebControls;
 using System.Web.UI;
 using Label = Daldalio.Adaxes.Web.UI.Common.Controls.Label;
 using TextBox = Daldalio.Adaxes.Web.UI.Common.Controls.TextBox;
+using Panel = Daldalio.Adaxes.Web.UI.Common.Controls.Panel;
 
 namespace Daldalio.Adaxes.Web.UI.Reports
 {

@@ -9,6 +9,9 @@ using Daldalio.Adaxes.Web.UI.Common.Controls;
 using Daldalio.Adaxes.Web.UI.Resources;
 using Daldalio.Adaxes.Web.Utils;
 using Label = Daldalio.Adaxes.Web.UI.Common.Controls.Label;
+using Panel = Daldalio.Adaxes.Web.UI.Common.Controls.Panel;
+using Table = Daldalio.Adaxes.Web.UI.Common.Controls.Table;
+using TableRow = Daldalio.Adaxes.Web.UI.Common.Controls.TableRow;
 
 namespace Daldalio.Adaxes.Web.UI.Reports
 {

@@ -50,7 +50,7 @@ namespace Daldalio.Adaxes.Web.UI.Reports
             sb.Append(FilterBuilder.CreateBitAndMatch("sAMAccountType", 805306368));
             // A bitwise AND match tests only this flag, whatever other account control bits are
             // set.
-            sb.Append(FilterBuilder.CreateBitAndMatch("userAccountControl", (int)Interop.Adsi.ADS_USER_FLAG_ENUM.ADS_UF_DONT_EXPIRE_PASSWD));
+            sb.Append(FilterBuilder.CreateBitAndMatch("userAccountControl", (int)Interop.Adsi.PersistentObjects.ADS_USER_FLAG_ENUM.ADS_UF_DONT_EXPIRE_PASSWD));
             sb.Append(")");
             gridView.SearchFilter = sb.ToString();
         }

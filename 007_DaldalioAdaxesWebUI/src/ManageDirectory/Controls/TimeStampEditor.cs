@@ -9,6 +9,7 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls
     using Daldalio.Adaxes.Web.Utils;
     using Resources;
     using Panel = Daldalio.Adaxes.Web.UI.Common.Controls.Panel;
+    using RadioButton = Daldalio.Adaxes.Web.UI.Common.Controls.RadioButton;
 
     /// <summary>
     /// Three-way date editor: "unspecified", "never", or a chosen date and time. Value is exposed

@@ -32,6 +32,7 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.UserControls
 	using Label = Daldalio.Adaxes.Web.UI.Common.Controls.Label;
 	using Panel = Daldalio.Adaxes.Web.UI.Common.Controls.Panel;
 	using TextBox = Daldalio.Adaxes.Web.UI.Common.Controls.TextBox;
+	using RadioButton = Daldalio.Adaxes.Web.UI.Common.Controls.RadioButton;
 
 	/// <summary>
 	/// View for the 'Advanced Terminal Server User Settings' dialog.

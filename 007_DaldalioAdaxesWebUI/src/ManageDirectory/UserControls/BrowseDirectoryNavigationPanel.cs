@@ -9,6 +9,7 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.UserControls
     using Daldalio.Adaxes.Web.UI.Common.Controls;
     using Daldalio.Adaxes.Web.UI.Common.UserControls;
     using Daldalio.Adaxes.Web.Utils;
+    using Repeater = Daldalio.Adaxes.Web.UI.Common.Controls.Repeater;
 
     /// <summary>
     /// UI provides displaying and browse directory navigation panel user control.

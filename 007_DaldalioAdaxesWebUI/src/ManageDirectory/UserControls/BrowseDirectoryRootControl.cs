@@ -11,6 +11,7 @@ using Daldalio.Adaxes.Web.Utils;
 using HyperLink = Daldalio.Adaxes.Web.UI.Common.Controls.HyperLink;
 using Label = Daldalio.Adaxes.Web.UI.Common.Controls.Label;
 using Panel = Daldalio.Adaxes.Web.UI.Common.Controls.Panel;
+using Repeater = Daldalio.Adaxes.Web.UI.Common.Controls.Repeater;
 
 namespace Daldalio.Adaxes.Web.UI.ManageDirectory.UserControls
 {

@@ -9,6 +9,8 @@ using Daldalio.Adaxes.Web.Common;
 using Daldalio.Adaxes.Web.UI.Common.Controls;
 using Daldalio.Adaxes.Web.Utils;
 using System.Web.UI.HtmlControls;
+using HyperLink = System.Web.UI.WebControls.HyperLink;
+using Panel = Daldalio.Adaxes.Web.UI.Common.Controls.Panel;
 
 namespace Daldalio.Adaxes.Web.UI.Reports.Controls
 {

@@ -12,7 +12,6 @@ using Collections = System.Collections.Generic;
 
 using Adsi = Daldalio.Adaxes.Adsi;
 using AdsiExchange = Daldalio.Adaxes.Adsi.Exchange;
-using Interop = Daldalio.Adaxes.Interop.Adsi;
 
 using Daldalio.Adaxes.Web.ManageDirectory.Controls.Exchange;
 using Daldalio.Adaxes.Web.UI.ManageDirectory.Controls.Exchange;
@@ -22,6 +21,7 @@ using Daldalio.Adaxes.Web.UI.Common.Controls;
 using System.Web.UI;
 
 namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls.Exchange {
+	using Interop = Daldalio.Adaxes.Interop.Adsi;
 
 	/// <summary>
 	/// Represents Archiving Feature properties dialog.
