@@ -21,11 +21,9 @@ namespace Daldalio.Adaxes.Web.UI.Configuration.Forms
     using Daldalio.Adaxes.Web.UI.Configuration.Forms.Dialogs.CustomizeConfig;
     using Daldalio.Adaxes.Web.UI.Configuration.Forms.Dialogs.CustomizeConfig.NewConfig;
     using Daldalio.Adaxes.Web.UI.Configuration.Forms.Dialogs.CustomizeConfig.RemoveConfig;
-    using Daldalio.Adaxes.Web.UI.Configuration.Repositories.AdaxesServiceRepository;
     using Daldalio.Adaxes.Web.UI.Configuration.Settings;
     using Daldalio.Adaxes.Web.UI.Configuration.Utils;
     using Daldalio.Adaxes.Web.UI.Configuration.Utils.Extensions;
-    using Daldalio.Adaxes.Web.UI.Configuration.Utils.VersionProviders;
 
     using Strings = Daldalio.Adaxes.Web.UI.Configuration.Resources.Strings;
 

@@ -13,6 +13,8 @@ using Daldalio.Adaxes.Web.UI.Configuration.Utils;
 using Daldalio.Adaxes.Interop.Adsi.PersistentObjects;
 using Daldalio.Adaxes.Interop.Adsi.Schema;
 
+using WebInterfaceConfigurationType = Daldalio.Adaxes.Models.WebApp.WebInterfaceConfiguration.WebInterfaceConfigurationType;
+
 namespace Daldalio.Adaxes.Web.UI.Configuration.Settings
 {
     internal class WebInterfaceConfigurationManager

@@ -16,6 +16,8 @@ using Daldalio.Adaxes.Web.UI.Configuration.Resources;
 using Daldalio.Adaxes.Web.UI.Configuration.Settings;
 using Daldalio.Adaxes.Web.UI.Configuration.Utils;
 
+using WebInterfaceConfigurationType = Daldalio.Adaxes.Models.WebApp.WebInterfaceConfiguration.WebInterfaceConfigurationType;
+
 namespace Daldalio.Adaxes.Web.UI.Configuration.Utils
 {
     class AuthSettingIISHelper

@@ -1,7 +1,5 @@
 using Daldalio.Adaxes.Web.Configuration;
-using Daldalio.Adaxes.Web.UI.Configuration.Localization;
 using Daldalio.Adaxes.Web.UI.Configuration.Settings;
-using Daldalio.Adaxes.Web.Configuration.MenuPathSettings;
 
 namespace Daldalio.Adaxes.Web.UI.Configuration.Utils
 {

@@ -315,5 +315,25 @@ namespace Daldalio.Adaxes.WinForms.Common.Utils
             toolTip.Active = true;
             toolTip.Show(message, parent, location.X + xMargin, location.Y + yMargin, showDurationMs);
         }
+
+        /// <summary>
+        /// Shows a balloon over the control, 3 px from its left at half its height, for 3 seconds.
+        /// </summary>
+        public static void ShowBalloon(Control parent, ToolTipIcon icon, string title, string message)
+        {
+            // Each call creates a new ToolTip, and the field keeps only the latest one.
+            toolTip = new ToolTip();
+            // Focus moves to the control before the balloon appears.
+            parent.Focus();
+            toolTip.ToolTipTitle = title;
+            toolTip.ToolTipIcon = icon;
+            toolTip.IsBalloon = true;
+            // if already shown, we need re-show the tool tip to force appearance over the parent control
+            toolTip.Active = false;
+            toolTip.Show(message, parent);
+            toolTip.Active = true;
+            // show again at specified position
+            toolTip.Show(message, parent, 3, parent.Height / 2, 3000);
+        }
     }
 }

@@ -16,6 +16,12 @@ namespace Daldalio.Adaxes.Web.Configuration
 			set { this["userPhotos"] = value; }
 		}
 
+		[ConfigurationProperty("columns")]
+		public DirectoryGridViewColumnElementCollection Columns
+		{
+			get { return (DirectoryGridViewColumnElementCollection)this["columns"]; }
+		}
+
 		[ConfigurationProperty("operations")]
 		[ConfigurationCollection(typeof(DirectoryGridViewOperationElementCollection))]
 		public DirectoryGridViewOperationElementCollection Operations

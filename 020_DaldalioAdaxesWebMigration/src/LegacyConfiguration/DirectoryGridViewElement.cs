@@ -1,4 +1,5 @@
 using System.Configuration;
+using DirectoryGridViewColumnElementCollection = Daldalio.Adaxes.Web.Configuration.DirectoryGridViewColumnElementCollection;
 
 namespace Daldalio.Adaxes.Web.Migration.LegacyConfiguration
 {

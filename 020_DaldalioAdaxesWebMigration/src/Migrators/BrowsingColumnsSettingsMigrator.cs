@@ -4,6 +4,10 @@ using Daldalio.Adaxes.Interop.Adsi.Management.WebUI;
 using Daldalio.Adaxes.Interop.Adsi.Management.WebUI.Browsing;
 using Daldalio.Adaxes.Management.WebUI.Browsing;
 using Daldalio.Adaxes.Web.Migration.LegacyConfiguration;
+using DirectoryGridViewColumnElement = Daldalio.Adaxes.Web.Configuration.DirectoryGridViewColumnElement;
+using DirectoryGridViewColumnElementCollection = Daldalio.Adaxes.Web.Configuration.DirectoryGridViewColumnElementCollection;
+using DirectoryGridViewColumnOverrideElement = Daldalio.Adaxes.Web.Configuration.DirectoryGridViewColumnOverrideElement;
+using DirectoryGridViewColumnOverrideElementCollection = Daldalio.Adaxes.Web.Configuration.DirectoryGridViewColumnOverrideElementCollection;
 
 
 namespace Daldalio.Adaxes.Web.Migration.Migrators
@@ -59,7 +63,7 @@ namespace Daldalio.Adaxes.Web.Migration.Migrators
 				bool visibleForGridView = false;
 
 				DirectoryGridViewColumnOverrideElement overrideElement =
-					overrideElementCollection.Get(gridViewUsage);
+					overrideElementCollection.Get((Daldalio.Adaxes.Web.Common.Controls.GridView.DirectoryGridViewUsage)gridViewUsage);
 
 				if (overrideElement != null)
 				{

@@ -9,6 +9,8 @@ using Daldalio.Adaxes.Web.UI.Configuration.Forms.Base;
 using Daldalio.Adaxes.Web.UI.Configuration.Forms.Dialogs.CustomizeConfig.Resources;
 using Daldalio.Adaxes.Web.UI.Configuration.Settings;
 
+using WebInterfaceConfigurationType = Daldalio.Adaxes.Models.WebApp.WebInterfaceConfiguration.WebInterfaceConfigurationType;
+
 namespace Daldalio.Adaxes.Web.UI.Configuration.Controls.FormMain
 {
 	internal partial class TopMenuControl : UserControl

@@ -31,10 +31,10 @@ namespace Daldalio.Adaxes.Web.UI.Configuration.Controls.FormMain.Reports
             this.components = new System.ComponentModel.Container();
             System.ComponentModel.ComponentResourceManager resources = new System.ComponentModel.ComponentResourceManager(typeof(ReportsTabPane));
             this.containerPanel = new System.Windows.Forms.Panel();
-            this.treeView = new Daldalio.Adaxes.Web.UI.Configuration.Controls.FormMain.Reports.TreeViewEx();
+            this.treeView = new Daldalio.Adaxes.Web.UI.Configuration.Controls.TreeViewEx();
             this.reportsContextMenu = new System.Windows.Forms.ContextMenuStrip(this.components);
-            this.copyMenuItem = new Daldalio.Adaxes.Web.UI.Configuration.Controls.FormMain.Reports.TreeViewCopyStripMenuItem();
-            this.toggleMenuItem = new Daldalio.Adaxes.Web.UI.Configuration.Controls.FormMain.Reports.TreeViewToggleStripMenuItem();
+            this.copyMenuItem = new Daldalio.Adaxes.Web.UI.Configuration.Controls.TreeViewCopyStripMenuItem();
+            this.toggleMenuItem = new Daldalio.Adaxes.Web.UI.Configuration.Controls.TreeViewToggleStripMenuItem();
             this.reportsTreeLabel = new System.Windows.Forms.Label();
             this.disableReportsLabel = new System.Windows.Forms.Label();
             this.disableCheck = new System.Windows.Forms.CheckBox();

@@ -1,6 +1,6 @@
 using Daldalio.Adaxes.Web.UI.Configuration.Controls;
 using Daldalio.Adaxes.Web.UI.Configuration.Controls.Base;
-using Daldalio.Adaxes.Web.UI.Configuration.Controls.ListViewEx;
+using static Daldalio.Adaxes.Web.UI.Configuration.Controls.ListViewEx;
 using Daldalio.Adaxes.Web.UI.Configuration.Forms.Dialogs.CustomizeOperations.Resources;
 using Daldalio.Adaxes.Web.UI.Configuration.Settings;
 using Daldalio.Adaxes.Web.UI.Configuration.Utils.Extensions;

@@ -5,6 +5,7 @@ using Daldalio.Adaxes.Ldap;
 using Daldalio.Adaxes.Utils.ValueReferences;
 using Daldalio.Adaxes.Web.UI.Configuration.Resources;
 using Daldalio.Adaxes.Web.UI.Configuration.Utils;
+using Daldalio.Adaxes.WinForms.Common.Utils;
 using Strings = Daldalio.Adaxes.Web.UI.Configuration.Resources.Strings;
 
 namespace Daldalio.Adaxes.Web.UI.Configuration.Forms.Wizards.HomePageAction

@@ -149,7 +149,7 @@ namespace Daldalio.Adaxes.Web.UI.Configuration.Forms.Wizards.RestoreConfiguratio
 			}
 			catch (Exception ex)
 			{
-				ConfiguratorLogger.Log (Utils.MessageType.Error, ex);
+				ConfiguratorLogger.Log (MessageType.Error, ex);
 			}
 			finally
 			{

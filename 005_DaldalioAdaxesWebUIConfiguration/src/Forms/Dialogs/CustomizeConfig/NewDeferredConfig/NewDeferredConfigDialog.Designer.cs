@@ -7,6 +7,8 @@ using Daldalio.Adaxes.WinForms.Common.Utils;
 using Daldalio.Adaxes.Web.UI.Configuration.Settings;
 using Daldalio.Adaxes.Web.UI.Configuration.Utils;
 
+using WebInterfaceConfigurationType = Daldalio.Adaxes.Models.WebApp.WebInterfaceConfiguration.WebInterfaceConfigurationType;
+
 namespace Daldalio.Adaxes.Web.UI.Configuration.Forms.Dialogs.CustomizeConfig.NewDeferredConfig
 {
     internal class NewDeferredConfigDialog : Form

@@ -10,6 +10,8 @@ using Daldalio.Adaxes.Web.UI.Configuration.Settings;
 using Daldalio.Adaxes.WinForms.Common.MVP;
 using Daldalio.Adaxes.WinForms.Common.Utils;
 
+using WebInterfaceConfigurationType = Daldalio.Adaxes.Models.WebApp.WebInterfaceConfiguration.WebInterfaceConfigurationType;
+
 namespace Daldalio.Adaxes.Web.UI.Configuration.Forms.Dialogs.CustomizeConfig.RemoveConfig
 {
 	[System.Diagnostics.CodeAnalysis.SuppressMessage("Microsoft.Naming", "CA1710:IdentifiersShouldHaveCorrectSuffix", Justification = "Classic Dialog.")]
@@ -175,7 +177,7 @@ namespace Daldalio.Adaxes.Web.UI.Configuration.Forms.Dialogs.CustomizeConfig.Rem
 			}
 			catch (Exception ex)
 			{
-				Utils.ConfiguratorLogger.Log(Utils.MessageType.Error, ex.Message);
+				Utils.ConfiguratorLogger.Log(MessageType.Error, ex.Message);
 				ei = ErrorInfo.CreateError("*", string.Empty, ex.Message);
 			}
 

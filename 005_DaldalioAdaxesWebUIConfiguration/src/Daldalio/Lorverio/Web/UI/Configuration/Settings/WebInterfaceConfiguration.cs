@@ -10,7 +10,8 @@ using Daldalio.Adaxes.Interop.Adsi;
 using Daldalio.Adaxes.Web.UI.Configuration.Controls;
 using Daldalio.Adaxes.Web.UI.Configuration.Resources;
 using Daldalio.Adaxes.Web.UI.Configuration.Utils;
-using Daldalio.Adaxes.Web.UI.Configuration.WebUXAdaxesSettings;
+
+using WebInterfaceConfigurationType = Daldalio.Adaxes.Models.WebApp.WebInterfaceConfiguration.WebInterfaceConfigurationType;
 
 namespace Daldalio.Adaxes.Web.UI.Configuration.Settings
 {

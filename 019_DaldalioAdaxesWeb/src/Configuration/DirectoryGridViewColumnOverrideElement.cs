@@ -1,6 +1,7 @@
 using System.Configuration;
+using Daldalio.Adaxes.Web.Common.Controls.GridView;
 
-namespace Daldalio.Adaxes.Web.Migration.LegacyConfiguration
+namespace Daldalio.Adaxes.Web.Configuration
 {
 	/// <summary>
 	/// Column settings that replace the general ones in one list.

@@ -1,7 +1,7 @@
 using System;
 using System.Configuration;
 
-namespace Daldalio.Adaxes.Web.Migration.LegacyConfiguration
+namespace Daldalio.Adaxes.Web.Configuration
 {
 	/// <summary>
 	/// Legacy list columns in their configured order, keyed by property name.

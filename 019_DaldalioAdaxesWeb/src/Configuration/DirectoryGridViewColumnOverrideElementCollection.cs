@@ -1,6 +1,7 @@
 using System;
+using Daldalio.Adaxes.Web.Common.Controls.GridView;
 
-namespace Daldalio.Adaxes.Web.Migration.LegacyConfiguration
+namespace Daldalio.Adaxes.Web.Configuration
 {
 	/// <summary>
 	/// Per-list overrides of a column, keyed by the list they apply to.

@@ -1,6 +1,6 @@
 using System.Configuration;
 
-namespace Daldalio.Adaxes.Web.Migration.LegacyConfiguration
+namespace Daldalio.Adaxes.Web.Configuration
 {
 	/// <summary>
 	/// Settings that a list column and its per-list override share.

@@ -1,6 +1,6 @@
 using System.Configuration;
 
-namespace Daldalio.Adaxes.Web.Migration.LegacyConfiguration
+namespace Daldalio.Adaxes.Web.Configuration
 {
 	/// <summary>
 	/// Legacy list column: the property it shows, its general settings and the overrides of

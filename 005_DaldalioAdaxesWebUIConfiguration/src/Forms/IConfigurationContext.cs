@@ -1,0 +1,15 @@
+using Daldalio.Adaxes.Web.UI.Configuration.Settings;
+
+namespace Daldalio.Adaxes.Web.UI.Configuration.Forms
+{
+	/// <summary>
+	/// Gives a pane of the main window the web interface configuration selected there.
+	/// </summary>
+	internal interface IConfigurationContext
+	{
+		/// <summary>
+		/// Gets the selected configuration; null when none is selected.
+		/// </summary>
+		WebInterfaceConfiguration GetCurrentConfiguration();
+	}
+}
