@@ -15,11 +15,35 @@ namespace Daldalio.Adaxes.Web.UI.Host
 	public class ListenerWorkerRequest : SimpleWorkerRequest
 	{
 		private readonly HttpListenerContext context;
+		private readonly string path;
 
 		public ListenerWorkerRequest(HttpListenerContext context)
 			: base(GetPage(context), context.Request.Url.Query.TrimStart('?'), TextWriter.Null)
 		{
 			this.context = context;
+			this.path = "/" + GetPage(context);
+		}
+
+		// Mono's SimpleWorkerRequest takes all after the page's first slash for path info, so a
+		// page in a folder gives its whole path here.
+		public override string GetUriPath()
+		{
+			return path;
+		}
+
+		public override string GetFilePath()
+		{
+			return path;
+		}
+
+		public override string GetPathInfo()
+		{
+			return string.Empty;
+		}
+
+		public override string GetFilePathTranslated()
+		{
+			return HostingEnvironment.MapPath(path);
 		}
 
 		private static string GetPage(HttpListenerContext context)

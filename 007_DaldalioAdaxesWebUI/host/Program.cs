@@ -20,10 +20,19 @@ namespace Daldalio.Adaxes.Web.UI.Host
 				return 1;
 			}
 
-			var site = (SiteListener)ApplicationHost.CreateApplicationHost(typeof(SiteListener), "/", sitePath);
 			Console.WriteLine("Serving " + sitePath + " at " + prefix);
-			site.Listen(prefix);
-			return 0;
+			while (true)
+			{
+				var site = (SiteListener)ApplicationHost.CreateApplicationHost(typeof(SiteListener), "/", sitePath);
+				try
+				{
+					site.Listen(prefix);
+				}
+				catch (AppDomainUnloadedException)
+				{
+					// ASP.NET unloads the site's domain when its files change; the next one takes over.
+				}
+			}
 		}
 	}
 }

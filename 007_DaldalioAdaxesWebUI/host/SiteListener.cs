@@ -15,9 +15,19 @@ namespace Daldalio.Adaxes.Web.UI.Host
 			var listener = new HttpListener();
 			listener.Prefixes.Add(prefix);
 			listener.Start();
+			AppDomain.CurrentDomain.DomainUnload += delegate { listener.Close(); };
 			while (true)
 			{
-				HttpListenerContext context = listener.GetContext();
+				HttpListenerContext context;
+				try
+				{
+					context = listener.GetContext();
+				}
+				catch (HttpListenerException)
+				{
+					// Closed as the domain unloads.
+					return;
+				}
 				HttpRuntime.ProcessRequest(new ListenerWorkerRequest(context));
 			}
 		}

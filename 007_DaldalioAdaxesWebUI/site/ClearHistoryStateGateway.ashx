@@ -1,0 +1,1 @@
+<%@ WebHandler Language="C#" Class="Daldalio.Adaxes.Web.UI.Utils.ClearHistoryStateRedirectGateway" %>
