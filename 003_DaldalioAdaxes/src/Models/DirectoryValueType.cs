@@ -42,5 +42,8 @@ namespace Daldalio.Adaxes.Models
 		M365Licenses = 20,
 		MembershipRules = 21,
 		RecurrencePattern = 22,
+		SecurityDescriptor = 23,
+		CaseExactStringWithBriefOctets = 24,
+		CaseIgnoreStringWithBriefOctets = 25,
 	}
 }

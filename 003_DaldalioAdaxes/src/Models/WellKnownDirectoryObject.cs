@@ -25,6 +25,7 @@ namespace Daldalio.Adaxes.Models
 		CustomCommands = 16,
 		ServiceLog = 17,
 		SecurityRoles = 18,
-		ClientAppContainer = 19
+		ClientAppContainer = 19,
+		DefaultDomain = 20
 	}
 }

@@ -138,7 +138,7 @@ namespace Daldalio.Adaxes.Web.Core.Directory
 
                 if (StringComparer.OrdinalIgnoreCase.Equals(value, "DnString"))
                 {
-                    return DirectoryValueType.Dn;
+                    return DirectoryValueType.DN;
                 }
 
                 if (StringComparer.OrdinalIgnoreCase.Equals(value, "CaseExactString"))
@@ -153,7 +153,7 @@ namespace Daldalio.Adaxes.Web.Core.Directory
 
                 if (StringComparer.OrdinalIgnoreCase.Equals(value, "UtcTime"))
                 {
-                    return DirectoryValueType.Date;
+                    return DirectoryValueType.DateTime;
                 }
             }
 

@@ -9,6 +9,7 @@ using Daldalio.Adaxes.Web.Core.Common;
 using Daldalio.Adaxes.Web.Core.Utils;
 using Daldalio.Adaxes.Web.Core.Utils.Logging;
 using Daldalio.Adaxes.Web.Core.Resources;
+using LogStrings = Daldalio.Adaxes.Web.Core.Utils.LogStrings;
 
 namespace Daldalio.Adaxes.Web.App.Configuration;
 
@@ -58,7 +59,7 @@ public class UseCommonSignInSettingsModifier : WebUIConfigurationModifier
             
         // Only full web interface configurations carry the opt-in flag; other configuration types
         // pass through unchanged.
-        if (configuration.Type == WebInterfaceConfigurationType.WebInterfaceConfiguration)
+        if (configuration.Type == WebInterfaceConfigurationType.WebInterface)
         {
             WebInterfaceConfiguration conf = (WebInterfaceConfiguration)configuration;
             // When the flag is off, the interface keeps its own sign-in settings untouched.

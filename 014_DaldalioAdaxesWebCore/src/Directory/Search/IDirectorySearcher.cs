@@ -66,7 +66,7 @@ public interface IDirectorySearcher
     /// If not specified on purpose, the search results contain all the properties. You can specify <see cref="string.Empty"/>
     /// to get the search results with default properties only.</param>
     /// <returns>Found AD objects.</returns>
-    AdmSearchResult[] ExecuteAsSearchResults(string[] requiredProperties);
+    AdmSearchResult[] ExecuteAsSearchResults(string[] requiredProperties = null);
 
     /// <summary>
     /// Gives the underlying searcher for settings this interface does not expose.

@@ -112,7 +112,7 @@ namespace Daldalio.Adaxes.Web.Core.AdaxesConfiguration.WebInterface.Provider
 			{
 				// Only components with values below 256 are treated as operation grid parts.
 				// Values from 256 upward and None are never offered for operations.
-				if (component != GridViewComponent.None && (int)component < 256)
+				if (component != GridViewComponent.Unspecified && (int)component < 256)
 					result.Add(component);
 			}
 
@@ -285,7 +285,7 @@ namespace Daldalio.Adaxes.Web.Core.AdaxesConfiguration.WebInterface.Provider
 					}
 					break;
 
-				case OperationType.Modify:
+				case OperationType.Edit:
 					foreach (PossibleObjectType type in possibleObjectTypes.Values)
 					{
 						if (type.HasModifyView)
@@ -416,7 +416,7 @@ namespace Daldalio.Adaxes.Web.Core.AdaxesConfiguration.WebInterface.Provider
 					}
 					break;
 
-				case OperationType.Undelete:
+				case OperationType.RestoreDeletedObject:
 					isNewBusinessUnitSupported = true;
 					isApprovalRequestSupported = true;
 
@@ -516,11 +516,11 @@ namespace Daldalio.Adaxes.Web.Core.AdaxesConfiguration.WebInterface.Provider
 					});
 					break;
 
-				case OperationType.AddMemberToGroup:
+				case OperationType.AddMembers:
 					matchedObjectTypes.Add("group");
 					break;
 
-				case OperationType.RemoveMailbox:
+				case OperationType.DeleteMailbox:
 					matchedObjectTypes.UnionWith(new[]
 					{
 						"user",
@@ -681,12 +681,12 @@ namespace Daldalio.Adaxes.Web.Core.AdaxesConfiguration.WebInterface.Provider
 					displayMode = OperationDisplayMode.Hidden;
 					break;
 
-				case OperationType.Modify:
+				case OperationType.Edit:
 				case OperationType.DisableOrEnable:
-				case OperationType.RemoveMailbox:
+				case OperationType.DeleteMailbox:
 				case OperationType.Rename:
 				case OperationType.ResetPassword:
-				case OperationType.Undelete:
+				case OperationType.RestoreDeletedObject:
 				case OperationType.Move:
 					borrowUserDisplayMode = true;
 					break;
@@ -799,10 +799,10 @@ namespace Daldalio.Adaxes.Web.Core.AdaxesConfiguration.WebInterface.Provider
 					}
 					break;
 
-				case OperationType.EditMemberOf:
+				case OperationType.ManageMemberships:
 					foreach (GridViewComponent component in operationsGridViewComponents)
 					{
-						if (component == GridViewComponent.MemberOf)
+						if (component == GridViewComponent.MemberOfSection)
 							allowedGridViewComponents.Add(component);
 					}
 					break;
@@ -888,7 +888,7 @@ namespace Daldalio.Adaxes.Web.Core.AdaxesConfiguration.WebInterface.Provider
 
 			switch (recipientType)
 			{
-				case ExchangePropertiesRecipientType.AdUserDefaultMailbox:
+				case ExchangePropertiesRecipientType.UserMailbox:
 					objectTypes.UnionWith(new[]
 					{
 						"user",
@@ -897,7 +897,7 @@ namespace Daldalio.Adaxes.Web.Core.AdaxesConfiguration.WebInterface.Provider
 						"adm-LinkedMailbox",
 					});
 					break;
-				case ExchangePropertiesRecipientType.AdCustomMailUser:
+				case ExchangePropertiesRecipientType.MailEnabledUser:
 					objectTypes.UnionWith(new[]
 					{
 						"user",
@@ -905,13 +905,13 @@ namespace Daldalio.Adaxes.Web.Core.AdaxesConfiguration.WebInterface.Provider
 						"adm-WebUIMyAccount",
 					});
 					break;
-				case ExchangePropertiesRecipientType.AdCustomMailContact:
+				case ExchangePropertiesRecipientType.MailEnabledContact:
 					objectTypes.Add("contact");
 					break;
-				case ExchangePropertiesRecipientType.AdDistributionGroup:
+				case ExchangePropertiesRecipientType.MailEnabledGroup:
 					objectTypes.Add("group");
 					break;
-				case ExchangePropertiesRecipientType.AdDynamicDistributionGroup:
+				case ExchangePropertiesRecipientType.DynamicDistributionGroup:
 					objectTypes.UnionWith(new[]
 					{
 						"user",
@@ -920,13 +920,13 @@ namespace Daldalio.Adaxes.Web.Core.AdaxesConfiguration.WebInterface.Provider
 						"contact",
 					});
 					break;
-				case ExchangePropertiesRecipientType.AdRoomMailbox:
+				case ExchangePropertiesRecipientType.RoomMailbox:
 					objectTypes.Add("adm-RoomMailbox");
 					break;
-				case ExchangePropertiesRecipientType.AdEquipmentMailbox:
+				case ExchangePropertiesRecipientType.EquipmentMailbox:
 					objectTypes.Add("adm-EquipmentMailbox");
 					break;
-				case ExchangePropertiesRecipientType.AdCustomMailboxAgent:
+				case ExchangePropertiesRecipientType.SharedMailbox:
 					objectTypes.UnionWith(new[]
 					{
 						"user",
@@ -934,7 +934,7 @@ namespace Daldalio.Adaxes.Web.Core.AdaxesConfiguration.WebInterface.Provider
 						"adm-WebUIMyAccount",
 					});
 					break;
-				case ExchangePropertiesRecipientType.AdLinkedMailbox:
+				case ExchangePropertiesRecipientType.LinkedMailbox:
 					objectTypes.Add("adm-LinkedMailbox");
 					break;
 			}
@@ -1003,7 +1003,7 @@ namespace Daldalio.Adaxes.Web.Core.AdaxesConfiguration.WebInterface.Provider
 			{
 				refs[i] = new OperationRefDto
 				{
-					OperationType = OperationType.Custom,
+					OperationType = OperationType.CustomCommand,
 					CustomCommandId = customCommands[i].Id
 				};
 			}
@@ -1019,16 +1019,16 @@ namespace Daldalio.Adaxes.Web.Core.AdaxesConfiguration.WebInterface.Provider
 			{
 				// Object-related actions without an object type are removed. Other action types
 				// are kept unchanged.
-				case ActionType.CreateObject:
+				case ActionType.Create:
 					return !string.IsNullOrEmpty(((CreateObjectActionDto)action).ObjectType);
-				case ActionType.ModifyObject:
+				case ActionType.Modify:
 					return !string.IsNullOrEmpty(((ModifyObjectActionDto)action).ObjectType);
-				case ActionType.CopyObject:
+				case ActionType.Copy:
 					return !string.IsNullOrEmpty(((CopyObjectActionDto)action).ObjectType);
-				case ActionType.ViewObject:
+				case ActionType.View:
 					return !string.IsNullOrEmpty(((ViewObjectActionDto)action).ObjectType);
 
-				case ActionType.ModifyExchangeProperties:
+				case ActionType.EditExchangeProperties:
 					return NormalizeAction((ModifyExchangePropertiesActionDto)action);
 
 				default:
@@ -1364,7 +1364,7 @@ namespace Daldalio.Adaxes.Web.Core.AdaxesConfiguration.WebInterface.Provider
 
 			public bool IsOperationExist(OperationRefDto item)
 			{
-				if (item.OperationType == OperationType.Custom)
+				if (item.OperationType == OperationType.CustomCommand)
 				{
 					Guid customCommandId = item.CustomCommandId ?? Guid.Empty;
 					return existingCustomCommands.Contains(customCommandId);
@@ -1378,7 +1378,7 @@ namespace Daldalio.Adaxes.Web.Core.AdaxesConfiguration.WebInterface.Provider
 				if (item == null)
 					return;
 
-				if (item.OperationType == OperationType.Custom)
+				if (item.OperationType == OperationType.CustomCommand)
 				{
 					// A custom command ref with no CustomCommandId is keyed as Guid.Empty. So only
 					// the first such ref in a group is kept, and later ones count as duplicates of

@@ -15,6 +15,7 @@ using Daldalio.Adaxes.Web.Core.Common;
 using Daldalio.Adaxes.Web.Core.Resources;
 using Daldalio.Adaxes.Web.Core.Utils;
 using Daldalio.Adaxes.Web.Core.Utils.Logging;
+using LogStrings = Daldalio.Adaxes.Web.Core.Utils.LogStrings;
 
 namespace Daldalio.Adaxes.Web.Core.AdaxesConfiguration.WebInterface.Provider
 {
@@ -63,13 +64,13 @@ namespace Daldalio.Adaxes.Web.Core.AdaxesConfiguration.WebInterface.Provider
         {
             if (configuration == null)
                 throw new ArgumentNullException(nameof(configuration));
-            // Only user configurations are normalized; other types are returned untouched.
-            if (configuration.Type != WebInterfaceConfigurationType.User)
+            // Only web interface configurations are normalized; other types are returned untouched.
+            if (configuration.Type != WebInterfaceConfigurationType.WebInterface)
                 return;
 
             // The schema is read once per call and shared through the context by every action and
             // object type.
-            var context = new ModifyConfigurationContext(GetAdaxesService().Schema, options);
+            var context = new ModifyConfigurationContext(GetAdaxesService().ServiceContext.Schema, options);
             // A user-type configuration is expected to be a WebInterfaceConfiguration; any other
             // type makes this cast throw.
             var webInterfaceConfiguration = (WebInterfaceConfiguration)configuration;
@@ -143,22 +144,22 @@ namespace Daldalio.Adaxes.Web.Core.AdaxesConfiguration.WebInterface.Provider
 
             switch (actionBase.Type)
             {
-                case ActionType.CreateObject:
+                case ActionType.Create:
                     var createObjectAction = (CreateObjectActionDto)actionBase;
                     viewCustomization = createObjectAction.FormCustomization;
                     objectType = createObjectAction.ObjectType;
                     break;
-                case ActionType.ModifyObject:
+                case ActionType.Modify:
                     var modifyObjectAction = (ModifyObjectActionDto)actionBase;
                     viewCustomization = modifyObjectAction.FormCustomization;
                     objectType = modifyObjectAction.ObjectType;
                     break;
-                case ActionType.CopyObject:
+                case ActionType.Copy:
                     var copyObjectAction = (CopyObjectActionDto)actionBase;
                     viewCustomization = copyObjectAction.FormCustomization;
                     objectType = copyObjectAction.ObjectType;
                     break;
-                case ActionType.ViewObject:
+                case ActionType.View:
                     var viewObjectAction = (ViewObjectActionDto)actionBase;
                     viewCustomization = viewObjectAction.ViewCustomization;
                     objectType = viewObjectAction.ObjectType;
@@ -194,20 +195,20 @@ namespace Daldalio.Adaxes.Web.Core.AdaxesConfiguration.WebInterface.Provider
                 // A variant is created only when it is missing, so variants already present in the
                 // configuration are kept as they are. The copy is taken from Default before
                 // Default is normalized.
-                if (objectClass.DirectoryType.HasFlag(DirectoryTypes.OnPremiseAD) && view.OnPrem == null)
+                if (objectClass.DirectoryType.HasFlag(DirectoryTypes.OnPremise) && view.OnPrem == null)
                 {
                     // The schema query sets are selected by directory name, and only the
                     // attributes they return for this class are kept in the copy.
                     var onpremObjectClassProps = context.Schema.GetQueries("OnPremiseAD")
-                        .CollectAttributes(objectClass.Name, QueryAttributeOptions.All);
+                        .CollectAttributes(objectClass.Name, QueryAttributeOptions.GetEverything);
                     view.OnPrem = CopyView(view.Default, onpremObjectClassProps, DirectoryType.OnPremise);
                 }
 
                 if (objectClass.DirectoryType.HasFlag(DirectoryTypes.AzureAD) && view.Azure == null)
                 {
                     var azureObjectClassProps = context.Schema.GetQueries("AzureAD")
-                        .CollectAttributes(objectClass.Name, QueryAttributeOptions.All);
-                    view.Azure = CopyView(view.Default, azureObjectClassProps, DirectoryType.Azure);
+                        .CollectAttributes(objectClass.Name, QueryAttributeOptions.GetEverything);
+                    view.Azure = CopyView(view.Default, azureObjectClassProps, DirectoryType.AzureAD);
                 }
             }
 
@@ -217,7 +218,7 @@ namespace Daldalio.Adaxes.Web.Core.AdaxesConfiguration.WebInterface.Provider
             InitViewCustomizationSections(view.Default.Sections, objectType, objectClass?.DirectoryType ?? DirectoryTypes.None);
 
             if (view.OnPrem != null)
-                InitViewCustomizationSections(view.OnPrem.Sections, objectType, DirectoryTypes.OnPremiseAD);
+                InitViewCustomizationSections(view.OnPrem.Sections, objectType, DirectoryTypes.OnPremise);
             if (view.Azure != null)
                 InitViewCustomizationSections(view.Azure.Sections, objectType, DirectoryTypes.AzureAD);
         }
@@ -272,15 +273,15 @@ namespace Daldalio.Adaxes.Web.Core.AdaxesConfiguration.WebInterface.Provider
 
         private static readonly Dictionary<string, DirectoryTypes> wkField2DirectoryTypeMap = new(StringComparer.OrdinalIgnoreCase)
         {
-            { "wkfield-address", DirectoryTypes.AzureAD | DirectoryTypes.OnPremiseAD },
-            { "wkfield-passwordExpiration", DirectoryTypes.AzureAD | DirectoryTypes.OnPremiseAD },
-            { "wkfield-showCreateMailboxForm", DirectoryTypes.OnPremiseAD },
-            { "wkfield-computerRole", DirectoryTypes.OnPremiseAD },
-            { "wkfield-principalCanJoinComputer", DirectoryTypes.OnPremiseAD },
-            { "wkfield-createComputerOptions", DirectoryTypes.OnPremiseAD },
-            { "wkfield-forestName", DirectoryTypes.OnPremiseAD },
-            { "wkfield-forestFunctionalLevel", DirectoryTypes.OnPremiseAD },
-            { "wkfield-domainFunctionalLevel", DirectoryTypes.OnPremiseAD },
+            { "wkfield-address", DirectoryTypes.AzureAD | DirectoryTypes.OnPremise },
+            { "wkfield-passwordExpiration", DirectoryTypes.AzureAD | DirectoryTypes.OnPremise },
+            { "wkfield-showCreateMailboxForm", DirectoryTypes.OnPremise },
+            { "wkfield-computerRole", DirectoryTypes.OnPremise },
+            { "wkfield-principalCanJoinComputer", DirectoryTypes.OnPremise },
+            { "wkfield-createComputerOptions", DirectoryTypes.OnPremise },
+            { "wkfield-forestName", DirectoryTypes.OnPremise },
+            { "wkfield-forestFunctionalLevel", DirectoryTypes.OnPremise },
+            { "wkfield-domainFunctionalLevel", DirectoryTypes.OnPremise },
         };
 
         private static bool IsItemSuitable(DirectoryPropertiesSectionItemDto item, ISet<string> objectClassProps, DirectoryType directoryType)
@@ -299,7 +300,7 @@ namespace Daldalio.Adaxes.Web.Core.AdaxesConfiguration.WebInterface.Provider
             {
                 switch (section.Type)
                 {
-                    case SectionType.Emails:
+                    case SectionType.ExchangeProperties:
                         var emailSectionItem = (ExchangePropertiesSectionDto)section;
                         emailSectionItem.RecipientTypeSettings = GetObjectTypeRecipientTypeOnly(objectType, emailSectionItem.RecipientTypeSettings);
                         break;
@@ -367,17 +368,17 @@ namespace Daldalio.Adaxes.Web.Core.AdaxesConfiguration.WebInterface.Provider
             {
                 result.AddRange([
                         ExchangePropertiesRecipientType.User,
-                        ExchangePropertiesRecipientType.Linked,
-                        ExchangePropertiesRecipientType.Shared,
+                        ExchangePropertiesRecipientType.LinkedMailbox,
+                        ExchangePropertiesRecipientType.SharedMailbox,
                     ]);
             }
             else if (string.Equals(objectType, "contact", StringComparison.OrdinalIgnoreCase))
             {
-                result.Add(ExchangePropertiesRecipientType.Contact);
+                result.Add(ExchangePropertiesRecipientType.MailEnabledContact);
             }
             else if (string.Equals(objectType, "group", StringComparison.OrdinalIgnoreCase))
             {
-                result.Add(ExchangePropertiesRecipientType.Group);
+                result.Add(ExchangePropertiesRecipientType.MailEnabledGroup);
             }
             else if (string.Equals(objectType, "adm-RoomMailbox", StringComparison.OrdinalIgnoreCase))
             {
@@ -416,13 +417,13 @@ namespace Daldalio.Adaxes.Web.Core.AdaxesConfiguration.WebInterface.Provider
             switch (directoryTypes)
             {
                 case DirectoryTypes.AzureAD:
-                    return parameters.Type == PropertiesSectionItemType.ManagedByParams
+                    return parameters.Type == PropertiesSectionItemType.ManagedBy
                         ? ConvertManagedByParametersToDn(parameters as DirectoryPropertiesSectionItemManagedByParamsDto)
                         : parameters;
 
-                case DirectoryTypes.OnPremiseAD:
+                case DirectoryTypes.OnPremise:
                 case DirectoryTypes.All:
-                    return parameters.Type == PropertiesSectionItemType.DistinguishedNameParams
+                    return parameters.Type == PropertiesSectionItemType.DirectoryObject
                         ? ConvertDnParametersToManagedBy(parameters as DirectoryPropertiesSectionItemDnParamsDto)
                         : parameters;
 
@@ -525,7 +526,7 @@ namespace Daldalio.Adaxes.Web.Core.AdaxesConfiguration.WebInterface.Provider
                 modifier.logger.Trace(LogStrings.EnterMethodTemplate,
                     nameof(NormalizeFormsAndViewsModifierBase) + ".ChangesTracker." + nameof(IsUpToDate));
 
-                int modifyTimestampHash = service.Schema.ModifyTimestampHash;
+                int modifyTimestampHash = service.ServiceContext.Schema.ModifyTimestampHash;
                 // The snapshot is the boxed int returned in the previous result, and
                 // Equals(object) holds only for a boxed int of the same value. A null snapshot,
                 // such as on the first check, always counts as out of date. Both results carry the

@@ -10,5 +10,6 @@ namespace Daldalio.Adaxes.Web.Core.AdaxesConfiguration.WebInterface.Provider
 	{
 		None = 0,
 		SplitPropertiesBasedDirectoryType = 1,
+		ExtendedGroups = 2,
 	}
 }

@@ -47,7 +47,7 @@ namespace Daldalio.Adaxes.Web.App.Directory.Search.Scopes
 				originalCriteria = Criteria.Create(objectGuids);
 			}
 
-			var forest = Context.DirectoryObjectProvider.GetWellKnownObject(WellKnownDirectoryObject.Forest);
+			var forest = Context.DirectoryObjectProvider.GetWellKnownObject(WellKnownDirectoryObject.ManagedDomains);
 			var crossDomainSearch = forest.As<ICrossDomainSearch>();
 
 			var resultList = new List<IDirectorySearcher>(2);
@@ -61,7 +61,7 @@ namespace Daldalio.Adaxes.Web.App.Directory.Search.Scopes
 				var defaultDomain =
 					Context.DirectoryObjectProvider.GetWellKnownObject(WellKnownDirectoryObject.DefaultDomain);
 
-				var domainSearcher = defaultDomain.FindChildObject();
+				var domainSearcher = defaultDomain.FindChildObject(true);
 				domainSearcher.Criteria = ApplyAppSpecificCriteria(originalCriteria, defaultDomain.GetObjectDN());
 
 				resultList.Add(domainSearcher);
@@ -70,7 +70,7 @@ namespace Daldalio.Adaxes.Web.App.Directory.Search.Scopes
 			{
 			}
 
-			return CreateAggregatedSearcher(resultList);
+			return CreateAggregatedSearcher(resultList, false);
 		}
 	}
 }

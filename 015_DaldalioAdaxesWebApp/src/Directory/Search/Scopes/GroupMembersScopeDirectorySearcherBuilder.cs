@@ -27,7 +27,7 @@ namespace Daldalio.Adaxes.Web.App.Directory.Search.Scopes
 
 		protected override IDirectorySearcher BuildSearcherCore()
 		{
-			var forest = Context.DirectoryObjectProvider.GetWellKnownObject(WellKnownDirectoryObject.Forest);
+			var forest = Context.DirectoryObjectProvider.GetWellKnownObject(WellKnownDirectoryObject.ManagedDomains);
 			var allDomainsSearcher = forest.As<ICrossDomainSearch>().FindInAllDomains();
 
 			List<Guid> guids = GetGroupMemberGuids();

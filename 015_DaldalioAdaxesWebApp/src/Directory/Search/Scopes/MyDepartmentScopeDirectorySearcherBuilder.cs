@@ -73,12 +73,12 @@ namespace Daldalio.Adaxes.Web.App.Directory.Search.Scopes
 			var desiredObjectSearchers = new List<IDirectorySearcher>(rootObjects.Count);
 			foreach (var rootObject in rootObjects)
 			{
-				var searcher = rootObject.FindChildObject();
+				var searcher = rootObject.FindChildObject(true);
 				searcher.Criteria = searchCriteria;
 				desiredObjectSearchers.Add(searcher);
 			}
 
-			return CreateAggregatedSearcher(desiredObjectSearchers);
+			return CreateAggregatedSearcher(desiredObjectSearchers, false);
 		}
 	}
 }

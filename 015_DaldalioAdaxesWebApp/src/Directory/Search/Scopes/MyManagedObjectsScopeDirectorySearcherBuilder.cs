@@ -47,12 +47,12 @@ namespace Daldalio.Adaxes.Web.App.Directory.Search.Scopes
 			var searchers = new List<IDirectorySearcher>();
 			foreach (var rootObject in rootObjects)
 			{
-				var searcher = rootObject.FindChildObject();
+				var searcher = rootObject.FindChildObject(true);
 				searcher.Criteria = searchCriteria;
 				searchers.Add(searcher);
 			}
 
-			return CreateAggregatedSearcher(searchers);
+			return CreateAggregatedSearcher(searchers, false);
 		}
 	}
 }

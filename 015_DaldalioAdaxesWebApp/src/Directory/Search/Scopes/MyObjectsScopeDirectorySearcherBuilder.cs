@@ -71,7 +71,7 @@ namespace Daldalio.Adaxes.Web.App.Directory.Search.Scopes
 			userDomains.Add(userDomain);
 			if (allDomainsAreAllowed)
 			{
-				var domains = Context.ManagedDomainsUtils.GetDomains(DirectoryTypes.Forest);
+				var domains = Context.ManagedDomainsUtils.GetDomains(DirectoryTypes.OnPremise, false);
 				foreach (var domain in domains)
 				{
 					// Domain names are compared without case, so the user's domain is never added
@@ -82,7 +82,7 @@ namespace Daldalio.Adaxes.Web.App.Directory.Search.Scopes
 					}
 				}
 			}
-			else if (userDomain.DomainType == DirectoryType.ExternalDomain)
+			else if (userDomain.DomainType == DirectoryType.AzureAD)
 			{
 				if (!userDomain.SyncedDomainNames.IsNullOrEmpty())
 				{
@@ -91,7 +91,7 @@ namespace Daldalio.Adaxes.Web.App.Directory.Search.Scopes
 			}
 			else
 			{
-				var domains = Context.ManagedDomainsUtils.GetDomains(DirectoryTypes.Forest);
+				var domains = Context.ManagedDomainsUtils.GetDomains(DirectoryTypes.OnPremise, false);
 				foreach (var domain in domains)
 				{
 					if (!StringComparer.OrdinalIgnoreCase.Equals(userDomain.Name, domain.Name))

@@ -32,7 +32,7 @@ namespace Daldalio.Adaxes.Web.App.Directory.Search.Scopes
         {
             // Roots are not narrowed to the current user, so peers and reports under any root can
             // match the criteria.
-            var searchRoot = GetSearchRoots(restrictScopeToCurrentUserOnly: false);
+            var searchRoot = GetSearchRoots(allDomainsAreAllowed: true);
             var providers = new List<IDirectorySearcher>(searchRoot.Count);
             foreach (var dirRoot in searchRoot)
             {
@@ -41,7 +41,7 @@ namespace Daldalio.Adaxes.Web.App.Directory.Search.Scopes
                 providers.Add(dirRoot.FindChildObject(true));
             }
 
-            var result = CreateAggregatedSearcher(providers);
+            var result = CreateAggregatedSearcher(providers, false);
             // Criteria are set on the aggregate after it is built, so every child searcher shares
             // the same filter.
             result.Criteria = BuildCriteria();
@@ -63,7 +63,7 @@ namespace Daldalio.Adaxes.Web.App.Directory.Search.Scopes
             if (hasSubordinates)
             {
                 // if manager selected and has manager=currentUser attr value - HasSubordinates = true, then show all objects with manager=currentUser (exec DR, peers)
-                return ApplyAppSpecificCriteria(Criteria.Create("manager", currentUserDN));
+                return ApplyAppSpecificCriteria(Criteria.Create("manager", currentUserDN), null);
             }
             else
             {
@@ -96,7 +96,7 @@ namespace Daldalio.Adaxes.Web.App.Directory.Search.Scopes
 
                     // App-specific criteria are applied to both non-void branches, but not to the
                     // void result.
-                    return ApplyAppSpecificCriteria(new Criteria(criteriaItem));
+                    return ApplyAppSpecificCriteria(new Criteria(criteriaItem), null);
                 }
                 else
                 {

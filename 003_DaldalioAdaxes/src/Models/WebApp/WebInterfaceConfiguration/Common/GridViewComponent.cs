@@ -46,5 +46,10 @@ namespace Daldalio.Adaxes.Models.WebApp.WebInterfaceConfiguration.Common
 		ContainerCrossReferenceResultTableUsersView = 282,
 		ContainerCrossReferenceResultTableCustomMetaView = 283,
 		WSTMemberships = 284,
+		Address,
+		Geography,
+		Mailbox,
+		Office,
+		Organization,
 	}
 }

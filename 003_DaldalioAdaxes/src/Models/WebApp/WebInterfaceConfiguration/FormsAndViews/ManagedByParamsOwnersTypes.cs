@@ -11,5 +11,6 @@ namespace Daldalio.Adaxes.Models.WebApp.WebInterfaceConfiguration.FormsAndViews
 		Primary = 0x0001,
 		Secondary = 0x0002,
 		PrimaryAndSecondary = Primary | Secondary,
+		External = 0x0004,
 	}
 }

@@ -8,5 +8,6 @@ namespace Daldalio.Adaxes.Models.WebApp.WebInterfaceConfiguration.Operations
 		Hidden = 0,
 		Visible,
 		Other,
+		ConfigurableByWorker,
 	}
 }

@@ -94,6 +94,24 @@ namespace Daldalio.Adaxes.Models.WebApp.WebInterfaceConfiguration.Operations
 		WebAP = 81,
 		Throttle = 82,
 		ApprovalScenario = 83,
-		AddOperationsFromBackup = 84
+		AddOperationsFromBackup = 84,
+		AddBuildingName,
+		AddBuildingNameMy,
+		AddGroupToGroups,
+		AssignLicenses,
+		Browse,
+		BulkEditProperties,
+		ChangeLanguage,
+		ConfigurePowerShellFeatures,
+		DisableMailboxAccess,
+		DisableOrEnable,
+		EditDisplaySettings,
+		EditMailProperties,
+		EditMailbox,
+		EditMyMailbox,
+		EditMyProperties,
+		EditProperties,
+		EnableMailboxAccess,
+		ResetDeviceAccount
 	}
 }
