@@ -17,6 +17,7 @@ using Daldalio.Adaxes.Web.Utils;
 using Resources;
 using Image = System.Web.UI.WebControls.Image;
 using Panel = System.Web.UI.WebControls.Panel;
+using Repeater = System.Web.UI.WebControls.Repeater;
 
 namespace Daldalio.Adaxes.Web.UI.Common.UserControls
 {
