@@ -3,7 +3,8 @@ using System.Collections.Generic;
 using Daldalio.Adaxes.Web.Profile;
 using Daldalio.Adaxes.Web.Configuration;
 
-using Daldalio.Adaxes.Web.Common;
+using OperationResult = Daldalio.Adaxes.Web.Common.OperationResult;
+using OperationResultType = Daldalio.Adaxes.Web.Common.OperationResultType;
 
 namespace Daldalio.Adaxes.Web
 {

@@ -108,7 +108,7 @@ namespace Daldalio.Adaxes.Web
 	        // Uses the same call as the grid's requestor view, so this counts the user's own
 	        // requests that are still pending.
 	        return ((object[])user.GetRequestsForApproval(
-	            Interop.Adsi.ApprovalRequests.ADM_APPROVALSTATE_ENUM.ADM_APPROVAL_STATE_PENDING)).Length;
+	            Interop.Adsi.ApprovalRequests.ADM_APPROVALSTATE_ENUM.ADM_APPROVALSTATE_PENDING)).Length;
 	    }
 	}
 }

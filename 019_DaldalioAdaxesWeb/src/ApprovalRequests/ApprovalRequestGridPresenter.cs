@@ -13,7 +13,9 @@ using Daldalio.Adaxes.Web.Resources;
 using Daldalio.Adaxes.Web.Utils;
 using Daldalio.Adaxes.Web.Profile;
 
-using Daldalio.Adaxes.Web.Common;
+using OperationResult = Daldalio.Adaxes.Web.Common.OperationResult;
+using OperationResultType = Daldalio.Adaxes.Web.Common.OperationResultType;
+using BatchOperationResult = Daldalio.Adaxes.Web.Common.BatchOperationResult;
 
 namespace Daldalio.Adaxes.Web.ApprovalRequests
 {
@@ -352,7 +354,7 @@ namespace Daldalio.Adaxes.Web.ApprovalRequests
         {
             // Actions exist only for pending requests. Approvers get approve/deny; requestors get
             // cancel only.
-            if (View.State == ADM_APPROVALSTATE_ENUM.ADM_APPROVAL_STATE_PENDING)
+            if (View.State == ADM_APPROVALSTATE_ENUM.ADM_APPROVALSTATE_PENDING)
             {
                 View.DisplaySelectObjectCheckBoxes = true;
 

@@ -12,7 +12,8 @@ using Daldalio.Adaxes.Web.Directory;
 using Daldalio.Adaxes.Web.Resources;
 using Daldalio.Adaxes.Web.Utils;
 
-using Daldalio.Adaxes.Web.Common;
+using OperationResult = Daldalio.Adaxes.Web.Common.OperationResult;
+using OperationResultType = Daldalio.Adaxes.Web.Common.OperationResultType;
 
 namespace Daldalio.Adaxes.Web.ApprovalRequests
 {
@@ -403,7 +404,7 @@ namespace Daldalio.Adaxes.Web.ApprovalRequests
                 return;
             }
 
-            if (approvalRequestState == ADM_APPROVALSTATE_ENUM.ADM_APPROVAL_STATE_PENDING)
+            if (approvalRequestState == ADM_APPROVALSTATE_ENUM.ADM_APPROVALSTATE_PENDING)
             {
                 byte[] currentUserGuid = AdsiHelper.GetSinglePropertyValue<byte[]>(
                     View.ExecutionContext.CurrentUser.AdmObject,
@@ -441,11 +442,11 @@ namespace Daldalio.Adaxes.Web.ApprovalRequests
                 if (!View.IsPostBack)
                 {
                     string operationResult;
-                    if (approvalRequestState == ADM_APPROVALSTATE_ENUM.ADM_APPROVAL_STATE_APPROVED)
+                    if (approvalRequestState == ADM_APPROVALSTATE_ENUM.ADM_APPROVALSTATE_APPROVED)
                     {
                         operationResult = ApprovalRequestsStrings.ApprovalRequestApproved;
                     }
-                    else if (approvalRequestState == ADM_APPROVALSTATE_ENUM.ADM_APPROVAL_STATE_DENIED)
+                    else if (approvalRequestState == ADM_APPROVALSTATE_ENUM.ADM_APPROVALSTATE_DENIED)
                     {
                         operationResult = ApprovalRequestsStrings.ApprovalRequestDenied;
                     }

@@ -7,7 +7,8 @@ using Daldalio.Adaxes.Interop.Adsi.PersistentObjects;
 using Daldalio.Adaxes.Web.Directory;
 using Daldalio.Adaxes.Web.Utils;
 
-using Daldalio.Adaxes.Web.Common;
+using OperationResult = Daldalio.Adaxes.Web.Common.OperationResult;
+using OperationResultType = Daldalio.Adaxes.Web.Common.OperationResultType;
 
 namespace Daldalio.Adaxes.Web.ManageDirectory
 {

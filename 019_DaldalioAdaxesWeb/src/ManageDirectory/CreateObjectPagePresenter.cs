@@ -2,7 +2,8 @@ using Daldalio.Adaxes.Ldap;
 using Daldalio.Adaxes.Web.Directory;
 using Daldalio.Adaxes.Web.Resources;
 
-using Daldalio.Adaxes.Web.Common;
+using OperationResult = Daldalio.Adaxes.Web.Common.OperationResult;
+using OperationResultType = Daldalio.Adaxes.Web.Common.OperationResultType;
 
 namespace Daldalio.Adaxes.Web.ManageDirectory
 {

@@ -3,7 +3,9 @@ using System.Collections.Generic;
 using Daldalio.Adaxes.Interop.Adsi;
 using Daldalio.Adaxes.Web.Resources;
 
-using Daldalio.Adaxes.Web.Common;
+using OperationResult = Daldalio.Adaxes.Web.Common.OperationResult;
+using OperationResultType = Daldalio.Adaxes.Web.Common.OperationResultType;
+using BatchOperationResult = Daldalio.Adaxes.Web.Common.BatchOperationResult;
 
 namespace Daldalio.Adaxes.Web.ManageDirectory
 {

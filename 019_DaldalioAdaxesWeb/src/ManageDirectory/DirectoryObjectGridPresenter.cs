@@ -12,7 +12,8 @@ using Daldalio.Adaxes.Interop.Adsi;
 using Daldalio.Adaxes.Interop.Adsi.Utils;
 using Daldalio.Adaxes.Interop;
 
-using Daldalio.Adaxes.Web.Common;
+using OperationResult = Daldalio.Adaxes.Web.Common.OperationResult;
+using OperationResultType = Daldalio.Adaxes.Web.Common.OperationResultType;
 
 namespace Daldalio.Adaxes.Web.ManageDirectory
 {

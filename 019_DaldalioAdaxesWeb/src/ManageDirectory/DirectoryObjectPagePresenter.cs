@@ -9,7 +9,8 @@ using Daldalio.Adaxes.Utils;
 using Daldalio.Adaxes.Ldap;
 using Daldalio.Adaxes.Interop.Adsi.Cache;
 
-using Daldalio.Adaxes.Web.Common;
+using OperationResult = Daldalio.Adaxes.Web.Common.OperationResult;
+using OperationResultType = Daldalio.Adaxes.Web.Common.OperationResultType;
 
 namespace Daldalio.Adaxes.Web.ManageDirectory
 {

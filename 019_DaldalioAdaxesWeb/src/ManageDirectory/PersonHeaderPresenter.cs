@@ -16,7 +16,8 @@ using Daldalio.Adaxes.Web.Utils;
 using AdsiConvert=Daldalio.Adaxes.Adsi.Utils.AdsiConvert;
 using FormsAuthenticationTicket=System.Web.Security.FormsAuthenticationTicket;
 
-using Daldalio.Adaxes.Web.Common;
+using OperationResult = Daldalio.Adaxes.Web.Common.OperationResult;
+using OperationResultType = Daldalio.Adaxes.Web.Common.OperationResultType;
 
 namespace Daldalio.Adaxes.Web.ManageDirectory
 {

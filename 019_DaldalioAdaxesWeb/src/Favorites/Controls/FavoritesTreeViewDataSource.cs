@@ -257,7 +257,7 @@ namespace Daldalio.Adaxes.Web.Favorites.Controls
 		    // FetchProperties may replace the container through the ref argument, so later reads
 		    // use the refreshed instance.
 		    adsi.ADM_FETCHPROPERTIESSTATUS_ENUM status = admUser.Favorites.FetchProperties(ref currentContainer, PropertiesToFetch);
-			if (status == adsi.ADM_FETCHPROPERTIESSTATUS_ENUM.ADM_FETCHPROPERTIESSTATUS_UPDATED)
+			if (status == adsi.ADM_FETCHPROPERTIESSTATUS_ENUM.ADM_FETCHPROPERTIESSTATUS_UPTODATE)
 			{
 				// When the fetch reports updated data, stored object names are refreshed and the
 				// whole tree is written back by reassigning the root before SetInfo.

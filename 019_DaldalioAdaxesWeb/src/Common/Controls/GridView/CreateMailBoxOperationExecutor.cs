@@ -47,11 +47,11 @@ namespace Daldalio.Adaxes.Web.Common.Controls.GridView
 			ADM_EXCHANGERECIPIENTTYPE_ENUM recipientType = exchangeMailOps.RecipientType;
 			// A mail-enabled recipient or an existing mailbox owner cannot get a new mailbox. The
 			// thrown message is shown as the result for a single selected object.
-			if (recipientType == ADM_EXCHANGERECIPIENTTYPE_ENUM.ADM_EXCHANGERECIPIENTTYPE_RECIPIENT)
+			if (recipientType == ADM_EXCHANGERECIPIENTTYPE_ENUM.ADM_EXCHANGERECIPIENTTYPE_MAILENABLED)
 			{
 				throw new Adaxes.Adsi.DirectoryComException(Strings.RecipientAlreadyHasEmailAddress);
 			}
-			if (recipientType == ADM_EXCHANGERECIPIENTTYPE_ENUM.ADM_EXCHANGERECIPIENTTYPE_MAILBOX)
+			if (recipientType == ADM_EXCHANGERECIPIENTTYPE_ENUM.ADM_EXCHANGERECIPIENTTYPE_MAILBOXENABLED)
 			{
 				throw new Adaxes.Adsi.DirectoryComException(Strings.UserAlreadyHasMailbox);
 			}

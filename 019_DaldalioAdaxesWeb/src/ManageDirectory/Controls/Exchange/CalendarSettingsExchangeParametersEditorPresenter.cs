@@ -40,7 +40,7 @@ namespace Daldalio.Adaxes.Web.ManageDirectory.Controls.Exchange
             
             // Any processing mode other than NONE counts as enabled for the single attendant
             // checkbox.
-            bool enabled = settings.AutomateProcessing != ADM_EXCHANGE_AUTOMATECALENDARPROCESSINGTYPE_ENUM.ADM_EXCHANGE_AUTOMATECALENDARPROCESSING_NONE;
+            bool enabled = settings.AutomateProcessing != ADM_EXCHANGE_AUTOMATECALENDARPROCESSINGTYPE_ENUM.ADM_EXCHANGE_AUTOMATECALENDARPROCESSINGTYPE_NONE;
             View.CalendarAttendantCheckBox.Checked = enabled;
 
             View.RemoveForwardedMeetingNotificationsCheckBox.Checked = settings.RemoveForwardedMeetingNotifications;
@@ -70,8 +70,8 @@ namespace Daldalio.Adaxes.Web.ManageDirectory.Controls.Exchange
                 // A checked box always saves AUTOUPDATE, so any other non-NONE mode the mailbox
                 // had is replaced.
                 settings.AutomateProcessing = View.CalendarAttendantCheckBox.Checked ?
-                    ADM_EXCHANGE_AUTOMATECALENDARPROCESSINGTYPE_ENUM.ADM_EXCHANGE_AUTOMATECALENDARPROCESSING_AUTOUPDATE :
-                    ADM_EXCHANGE_AUTOMATECALENDARPROCESSINGTYPE_ENUM.ADM_EXCHANGE_AUTOMATECALENDARPROCESSING_NONE;
+                    ADM_EXCHANGE_AUTOMATECALENDARPROCESSINGTYPE_ENUM.ADM_EXCHANGE_AUTOMATECALENDARPROCESSINGTYPE_AUTOUPDATE :
+                    ADM_EXCHANGE_AUTOMATECALENDARPROCESSINGTYPE_ENUM.ADM_EXCHANGE_AUTOMATECALENDARPROCESSINGTYPE_NONE;
 
                 // With processing turned off, the detail options keep their stored values rather
                 // than the checkbox states.

@@ -43,7 +43,7 @@ namespace Daldalio.Adaxes.Web.ManageDirectory.Controls.Exchange
             IAdmExchangeMailboxCalendarSettings settings = mailboxParameters.CalendarSettings;
 
             // Same rule as the editor: any mode other than NONE counts as enabled.
-            bool enabled = settings.AutomateProcessing != ADM_EXCHANGE_AUTOMATECALENDARPROCESSINGTYPE_ENUM.ADM_EXCHANGE_AUTOMATECALENDARPROCESSING_NONE;
+            bool enabled = settings.AutomateProcessing != ADM_EXCHANGE_AUTOMATECALENDARPROCESSINGTYPE_ENUM.ADM_EXCHANGE_AUTOMATECALENDARPROCESSINGTYPE_NONE;
             // The detail rows are filled only when processing is on; otherwise they keep their
             // previous values but stay hidden.
             if (enabled)

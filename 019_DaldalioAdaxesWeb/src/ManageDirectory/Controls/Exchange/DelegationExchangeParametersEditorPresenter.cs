@@ -69,7 +69,7 @@ namespace Daldalio.Adaxes.Web.ManageDirectory.Controls.Exchange
 				View.SendOnBehalfPanel.Visible = delegationSettings.SendOnBehalfOfEnabled;
 				View.FullAccessPanel.Visible = delegationSettings.FullAccessEnabled;
 			}
-			else if (mailParamsInfo.MailParameterType == ADM_EXCHANGE_MAILPARAMSTYPE_ENUM.ADM_EXCHANGE_MAIL_GROUP)
+			else if (mailParamsInfo.MailParameterType == ADM_EXCHANGE_MAILPARAMSTYPE_ENUM.ADM_EXCHANGE_MAILPARAMSTYPE_MAILENABLEDGROUP)
 			{
 				View.SendAsPanel.Visible = delegationSettings.SendAsEnabled;
 				View.SendOnBehalfPanel.Visible = delegationSettings.SendOnBehalfOfEnabled;
@@ -148,7 +148,7 @@ namespace Daldalio.Adaxes.Web.ManageDirectory.Controls.Exchange
 
 			try
 			{
-				IAdmObjectReference[] refs = mailboxParameters.MailboxRights.GetTrusteesGrantedRights(ADM_EXCHANGE_MAILBOX_RIGHTS_ENUM.ADM_EXCHANGE_MAILBOX_RIGHT_FULLACCESS);
+				IAdmObjectReference[] refs = mailboxParameters.MailboxRights.GetTrusteesGrantedRights(ADM_EXCHANGE_MAILBOX_RIGHTS_ENUM.ADM_EXCHANGE_MAILBOX_RIGHTS_FULL_ACCESS);
 				DirectoryObjectReference[] dirObjects = DirectoryObjectReference.GetDirectoryObjectReferences(refs);
 				View.FullAccessListBox.LoadItems(dirObjects);
 			}
@@ -197,7 +197,7 @@ namespace Daldalio.Adaxes.Web.ManageDirectory.Controls.Exchange
 			{
 				IAdmExchangeMailboxRights rights = mailboxParameters.MailboxRights;
 				IAdmObjectReference[] trustees = View.FullAccessListBox.GetItems();
-				rights.SetTrusteesGrantedRights(trustees, ADM_EXCHANGE_MAILBOX_RIGHTS_ENUM.ADM_EXCHANGE_MAILBOX_RIGHT_FULLACCESS);
+				rights.SetTrusteesGrantedRights(trustees, ADM_EXCHANGE_MAILBOX_RIGHTS_ENUM.ADM_EXCHANGE_MAILBOX_RIGHTS_FULL_ACCESS);
 				// Rights are assigned back so the changed trustee set is stored on the parameters.
 				mailboxParameters.MailboxRights = rights;
 			}

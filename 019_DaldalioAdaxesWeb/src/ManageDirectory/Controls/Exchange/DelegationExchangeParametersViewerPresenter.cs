@@ -58,7 +58,7 @@ namespace Daldalio.Adaxes.Web.ManageDirectory.Controls.Exchange
 
 				try
 				{
-					IAdmObjectReference[] rights = mailboxParameters.MailboxRights.GetTrusteesGrantedRights(ADM_EXCHANGE_MAILBOX_RIGHTS_ENUM.ADM_EXCHANGE_MAILBOX_RIGHT_FULLACCESS);
+					IAdmObjectReference[] rights = mailboxParameters.MailboxRights.GetTrusteesGrantedRights(ADM_EXCHANGE_MAILBOX_RIGHTS_ENUM.ADM_EXCHANGE_MAILBOX_RIGHTS_FULL_ACCESS);
 					DirectoryObjectReference[] trustees = DirectoryObjectReference.GetDirectoryObjectReferences(rights);
 					View.FullAccessRow.DisplayItems(trustees);
 				}

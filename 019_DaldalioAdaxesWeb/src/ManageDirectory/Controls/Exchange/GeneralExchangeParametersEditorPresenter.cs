@@ -180,9 +180,9 @@ namespace Daldalio.Adaxes.Web.ManageDirectory.Controls.Exchange
             ExchangePropertyGeneralSettingsElement generalConfigurationElement = configurationElement.General;
 
             bool isTypeGroup = mailParamsInfo.MailParameterType ==
-                               ADM_EXCHANGE_MAILPARAMSTYPE_ENUM.ADM_EXCHANGE_MAILPARAMSTYPE_GROUP;
+                               ADM_EXCHANGE_MAILPARAMSTYPE_ENUM.ADM_EXCHANGE_MAILPARAMSTYPE_MAILENABLEDGROUP;
             bool isTypeContact = mailParamsInfo.MailParameterType ==
-                                 ADM_EXCHANGE_MAILPARAMSTYPE_ENUM.ADM_EXCHANGE_MAILPARAMSTYPE_CONTACT;
+                                 ADM_EXCHANGE_MAILPARAMSTYPE_ENUM.ADM_EXCHANGE_MAILPARAMSTYPE_MAILENABLEDCONTACT;
             bool isTypeMailbox = mailParamsInfo.MailParameterType ==
                                  ADM_EXCHANGE_MAILPARAMSTYPE_ENUM.ADM_EXCHANGE_MAILPARAMSTYPE_MAILBOX;
 

@@ -61,8 +61,8 @@ namespace Daldalio.Adaxes.Web.ManageDirectory.Controls.Exchange
 
 			// Size restrictions are configured only for contacts and groups; for other types the
 			// editor's visibility is left as the base class set it.
-			if (mailParamsInfo.MailParameterType == ADM_EXCHANGE_MAILPARAMSTYPE_ENUM.ADM_EXCHANGE_MAILCONTACTPARAMS
-				|| mailParamsInfo.MailParameterType == ADM_EXCHANGE_MAILPARAMSTYPE_ENUM.ADM_EXCHANGE_MAILGROUPPARAMS)
+			if (mailParamsInfo.MailParameterType == ADM_EXCHANGE_MAILPARAMSTYPE_ENUM.ADM_EXCHANGE_MAILPARAMSTYPE_MAILENABLEDCONTACT
+				|| mailParamsInfo.MailParameterType == ADM_EXCHANGE_MAILPARAMSTYPE_ENUM.ADM_EXCHANGE_MAILPARAMSTYPE_MAILENABLEDGROUP)
 			{
 				ExchangePropertyMessageSizeRestrictionsElement messageSizeRestrictionsConfig =
 					mailFlowSettingsConfig.MessageSizeRestrictions;
@@ -79,7 +79,7 @@ namespace Daldalio.Adaxes.Web.ManageDirectory.Controls.Exchange
 				}
 			}
 			// Delivery restrictions are shown only for contacts, and hidden for every other type.
-			if (mailParamsInfo.MailParameterType == ADM_EXCHANGE_MAILPARAMSTYPE_ENUM.ADM_EXCHANGE_MAILCONTACTPARAMS)
+			if (mailParamsInfo.MailParameterType == ADM_EXCHANGE_MAILPARAMSTYPE_ENUM.ADM_EXCHANGE_MAILPARAMSTYPE_MAILENABLEDCONTACT)
 			{
 				View.DeliveryRestrictionsEditor.Visible = true;
 				ExchangePropertyDeliveryManagementElement messageDeliveryRestrictionsConfig =
