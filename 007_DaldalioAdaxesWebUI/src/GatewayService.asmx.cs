@@ -5,6 +5,7 @@ using Resources;
 using Daldalio.Adaxes.Web.Common;
 using Daldalio.Adaxes.Web.Configuration;
 using Daldalio.Adaxes.Web.Script;
+using Daldalio.Adaxes.Web.UI.Common;
 using System.Web.Services;
 
 namespace Daldalio.Adaxes.Web.UI

@@ -5,7 +5,6 @@ using System.Globalization;
 using System.Web.UI;
 using System.Web.UI.WebControls;
 
-using Daldalio.Adaxes.ManageDirectory;
 using Daldalio.Adaxes.Utils;
 using Daldalio.Adaxes.Web.Configuration;
 using Daldalio.Adaxes.Web.Search;

@@ -50,7 +50,7 @@ namespace Daldalio.Adaxes.Web.UI.ValueProcessors
         /// <param name="dialogPage">Dialog page URL.</param>
         /// <param name="dialogTitle">Dialog title.</param>
         /// <param name="objectTypes">Object Selector selected types.</param>
-        public DNValueProcessor(string editorCssClass, string dialogPage, string dialogTitle, string[] objectTypes)
+        public DNValueProcessor(string editorCssClass, string dialogPage, string dialogTitle, params string[] objectTypes)
         {
             // Unlike DNEditorAdapter, this processor requires a non-empty CSS class as well.
             ExceptionHelper.ThrowIfNullOrEmpty(editorCssClass, "editorCssClass");

@@ -42,7 +42,7 @@ namespace Daldalio.Adaxes.Web.UI.ValueProcessors
             // This check is used to flag groups whose domain runs at the Windows 2000 mixed
             // functional level. The domain is looked up through ManagedDomainCache.
             editor.IsGroupDomainInMixedMode =
-               cache.GetDomain(context.ObjectDomain).Mode == ADM_DOMAIN_FUNCTIONAL_LEVEL_ENUM.ADM_DOMAIN_FUNCTIONAL_LEVEL_WINDOWS_2000_MIXED;
+               cache.GetDomain(context.ObjectDomain).Mode == ADM_DOMAIN_FUNCTIONAL_LEVEL_ENUM.ADM_DOMAIN_FUNCTIONAL_LEVEL_2000MIXED;
             return editor;
         }
 

@@ -6,15 +6,16 @@ namespace Daldalio.Adaxes.Web.UI.ValueProcessors
 {
     /// <summary>
     /// Uses the account picker for editing; search and viewer adapters are not overridden in this
-    /// class.
+    /// class: they are those of the DN processor, a principal being named by its DN.
     /// </summary>
-    public class PrincipalValueProcessor : ValueProcessor
+    public class PrincipalValueProcessor : DNValueProcessor
     {
         private string dialogTitle;
         private string dialogPage;
         private string editorCssClass;
 
         public PrincipalValueProcessor(string editorCssClass, string dialogPage, string dialogTitle)
+            : base(editorCssClass, dialogPage, dialogTitle)
         {
             ExceptionHelper.ThrowIfNullOrEmpty(editorCssClass, "editorCssClass");
             ExceptionHelper.ThrowIfNullOrEmpty(dialogPage, "dialogPage");

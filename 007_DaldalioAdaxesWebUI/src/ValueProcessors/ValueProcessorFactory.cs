@@ -590,7 +590,7 @@ namespace Daldalio.Adaxes.Web.UI.ValueProcessors
 
 	internal static class ValueProcessorHelper
 	{
-		public static T EnsureParemeterIsCorrectType<T>(object parameter)
+		public static T EnsureParemeterIsCorrectType<T>(this object parameter)
 		{
 			try
 			{

@@ -2,7 +2,7 @@ using System;
 using System.Web.UI;
 using System.Globalization;
 using Daldalio.Adaxes.Web.UI.Common;
-using Daldalio.Adaxes.Web.UI.Common.Controls;
+using ScriptControlBase = Daldalio.Adaxes.Web.UI.Common.Controls.ScriptControlBase;
 using System.Web.UI.WebControls;
 using System.ComponentModel;
 using System.Text;

@@ -15,6 +15,7 @@ using Panel = Daldalio.Adaxes.Web.UI.Common.Controls.Panel;
 
 namespace Daldalio.Adaxes.Web.UI.PasswordSelfService.Controls
 {
+    using Dialog = Daldalio.Adaxes.Web.UI.Common.Controls.Dialog;
     /// <summary>
     /// Represents a control that implements the logic of self-service dialog 
     /// box for Validation of Mobile task.

@@ -10,6 +10,7 @@ using Daldalio.Adaxes.Web.Utils;
 
 namespace Daldalio.Adaxes.Web.UI.PasswordSelfService.Controls
 {
+    using Dialog = Daldalio.Adaxes.Web.UI.Common.Controls.Dialog;
     /// <summary>
     /// Dialog that asks for extra account properties through a directory form view, with HTML text
     /// above it.

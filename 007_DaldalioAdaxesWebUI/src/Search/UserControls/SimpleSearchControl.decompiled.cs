@@ -24,7 +24,7 @@ using Daldalio.Adaxes.Web.Configuration;
 using Daldalio.Adaxes.Web.Search;
 using Daldalio.Adaxes.Web.UI.ClientSide;
 using Daldalio.Adaxes.Web.UI.Common.Controls;
-using Daldalio.Adaxes.Web.UI.Common.ControlState;
+using Daldalio.Adaxes.Web.UI.Common;
 using Daldalio.Adaxes.Web.UI.Common.Controls.GridView;
 using Daldalio.Adaxes.Web.UI.Common.Pages;
 using Daldalio.Adaxes.Web.UI.Common.UserControls;

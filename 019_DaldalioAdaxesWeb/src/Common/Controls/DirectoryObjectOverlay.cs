@@ -1,6 +1,6 @@
 namespace Daldalio.Adaxes.Web.Common.Controls
 {
-    static class DirectoryObjectOverlay
+    public static class DirectoryObjectOverlay
     {
         public const string BigOverlayCssClass = "directoryObjOverlayBig";
         public const int BigOverlayWidth = 11;
