@@ -8,3 +8,6 @@ using System.Runtime.CompilerServices;
 
 // The migration wizard (008) calls the computer-name and window functions of Interop.SafeNativeMethods.
 [assembly: InternalsVisibleTo("Daldalio.Adaxes.Web.Migration.UI")]
+
+// The configurator (005) calls the file, registry and computer-name functions of Interop.SafeNativeMethods.
+[assembly: InternalsVisibleTo("Daldalio.Adaxes.Web.UI.Configuration")]

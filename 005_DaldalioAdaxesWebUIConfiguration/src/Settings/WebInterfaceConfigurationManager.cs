@@ -14,9 +14,12 @@ using Daldalio.Adaxes.Interop.Adsi.PersistentObjects;
 using Daldalio.Adaxes.Interop.Adsi.Schema;
 
 using WebInterfaceConfigurationType = Daldalio.Adaxes.Models.WebApp.WebInterfaceConfiguration.WebInterfaceConfigurationType;
+using Daldalio.Adaxes.WinForms.Common.Utils;
 
 namespace Daldalio.Adaxes.Web.UI.Configuration.Settings
 {
+    using Directory = System.IO.Directory;
+
     internal class WebInterfaceConfigurationManager
     {
         private Dictionary<string, ReadFileGlobalResourceRetriever> resourceReaderMap = new Dictionary<string, ReadFileGlobalResourceRetriever>(StringComparer.OrdinalIgnoreCase);

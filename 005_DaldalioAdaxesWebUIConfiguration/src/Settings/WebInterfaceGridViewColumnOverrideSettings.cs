@@ -51,7 +51,7 @@ namespace Daldalio.Adaxes.Web.UI.Configuration.Settings
 		{
 			ExceptionThrowHelper.ThrowIfConfigElementIsNull( overrideElement );
 
-			usage = overrideElement.Usage;
+			usage = overrideElement.GridViewUsage;
 
 			base.Load();
 		}
@@ -63,7 +63,7 @@ namespace Daldalio.Adaxes.Web.UI.Configuration.Settings
 				overrideElement = new DirectoryGridViewColumnOverrideElement();
 				// Usage is set only when the element is created; changing Usage later does not
 				// reach an existing element.
-				overrideElement.Usage = usage;
+				overrideElement.GridViewUsage = usage;
 				base.ConfigurationObject = overrideElement;
 			}
 			// Also written by the base Save; assigning it here keeps the new element and the

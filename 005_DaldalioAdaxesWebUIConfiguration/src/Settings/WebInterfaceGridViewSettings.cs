@@ -160,7 +160,7 @@ namespace Daldalio.Adaxes.Web.UI.Configuration.Settings
             this.DefaultPageSize = _gridViewElement.DefaultPageSize;
             // A clone is kept so that edits here do not change the configuration element until
             // Save, which is what lets IsModified see a difference.
-            this.PossiblePageSizesStrings = _gridViewElement.PossiblePageSizesStrings.Clone();
+            this.PossiblePageSizesStrings = ((CommaDelimitedStringCollection)_gridViewElement.PossiblePageSizesStrings).Clone();
         }
 
         /// <summary>

@@ -42,9 +42,8 @@ namespace Daldalio.Adaxes.Web.UI.Configuration.Settings
 
             bool isModified =
                 !IsResxEquals(AltText, ConfigurationResourceHelper.GetResourceString(ConfigurationType, config.AltText)) ||
-                this.TargetBlank != config.TargetBlank ||
                 !IsResxEquals(Text, ConfigurationResourceHelper.GetResourceString(ConfigurationType, config.Text)) ||
-                this.Url != config.Url ||
+                this.Url != GetUrl(config) ||
                 this.Visible != config.Visible;
 
             return isModified;
@@ -57,9 +56,8 @@ namespace Daldalio.Adaxes.Web.UI.Configuration.Settings
             LinkElement config = this.configurationObject;
 
             this.AltText = ConfigurationResourceHelper.GetResourceString(ConfigurationType, config.AltText);
-            this.TargetBlank = config.TargetBlank;
             this.Text = ConfigurationResourceHelper.GetResourceString(ConfigurationType, config.Text);
-            this.Url = config.Url;
+            this.Url = GetUrl(config);
             this.Visible = config.Visible;
         }
 
@@ -72,9 +70,8 @@ namespace Daldalio.Adaxes.Web.UI.Configuration.Settings
             // The texts are written through the resource helper under the element's existing keys.
             // The keys themselves are not changed.
             ConfigurationResourceHelper.SetResourceString(this.ConfigurationType, config.AltText, this.AltText);
-            config.TargetBlank = this.TargetBlank;
             ConfigurationResourceHelper.SetResourceString(this.ConfigurationType, config.Text, this.Text);
-            config.Url = this.Url;
+            SetUrl(config, this.Url);
             config.Visible = this.Visible;
         }
 
@@ -99,6 +96,29 @@ namespace Daldalio.Adaxes.Web.UI.Configuration.Settings
         public bool TargetBlank { get; set; }
 
         public string AltText { get; set; }
+
+        /// <summary>
+        /// The address of the link: the url of the support link, the navigate url of the help link.
+        /// The web.config's links keep no "open in a new window" flag, so TargetBlank is not stored.
+        /// </summary>
+        static string GetUrl(LinkElement config)
+        {
+            var support = config as SupportLinkElement;
+            if (support != null)
+                return support.Url;
+            var help = config as HelpLinkElement;
+            return help != null ? help.NavigateUrl : null;
+        }
+
+        static void SetUrl(LinkElement config, string url)
+        {
+            var support = config as SupportLinkElement;
+            if (support != null)
+                support.Url = url;
+            var help = config as HelpLinkElement;
+            if (help != null)
+                help.NavigateUrl = url ?? string.Empty;
+        }
 
         /// <summary>
         /// Null and an empty string count as equal, so clearing a field whose resource is missing

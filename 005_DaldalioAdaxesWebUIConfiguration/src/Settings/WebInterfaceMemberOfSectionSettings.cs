@@ -76,7 +76,7 @@ namespace Daldalio.Adaxes.Web.UI.Configuration.Settings
 
 			// A stored Auto value is always replaced on Load by concrete flags, so the state in
 			// memory can never equal it and is always saved again.
-			if (Web.ManageDirectory.MemberFilterSelection.Auto == configElement.FilterSelection)
+			if (Web.ManageDirectory.MemberFilterSelection.Unknown == configElement.FilterSelection)
 			{
 				return true;
 			}
@@ -88,7 +88,7 @@ namespace Daldalio.Adaxes.Web.UI.Configuration.Settings
 
 			// Group scope and type count only when the GroupType flag is set, so a stale value
 			// under a cleared flag is not a change.
-			if (FilterSelection.Has(Web.ManageDirectory.MemberFilterSelection.GroupType))
+			if (FilterSelection.Has(Web.ManageDirectory.MemberFilterSelection.Selected))
 			{
 				if (GroupScope != configElement.GroupScope)
 				{
@@ -101,7 +101,7 @@ namespace Daldalio.Adaxes.Web.UI.Configuration.Settings
 				}
 			}
 
-			if (FilterSelection.Has(Web.ManageDirectory.MemberFilterSelection.LdapQuery) &&
+			if (FilterSelection.Has(Web.ManageDirectory.MemberFilterSelection.Ldap) &&
 				LdapFilter != configElement.LdapFilter)
 			{
 				return true;
@@ -124,20 +124,20 @@ namespace Daldalio.Adaxes.Web.UI.Configuration.Settings
 
 			// Auto is turned into explicit flags. For example, a non-empty LDAP filter with a
 			// group scope set gives LdapQuery | GroupType.
-			if (configElement.FilterSelection == Web.ManageDirectory.MemberFilterSelection.Auto)
+			if (configElement.FilterSelection == Web.ManageDirectory.MemberFilterSelection.Unknown)
 			{
 				FilterSelection = Web.ManageDirectory.MemberFilterSelection.None;
 
 				// An empty or null filter leaves the LdapQuery flag off.
 				if (!string.IsNullOrEmpty(LdapFilter))
 				{
-					FilterSelection |= Web.ManageDirectory.MemberFilterSelection.LdapQuery;
+					FilterSelection |= Web.ManageDirectory.MemberFilterSelection.Ldap;
 				}
 
 				if (SearchGroupScopes.None != GroupScope ||
 					SearchGroupTypes.None != GroupType)
 				{
-					FilterSelection |= Web.ManageDirectory.MemberFilterSelection.GroupType;
+					FilterSelection |= Web.ManageDirectory.MemberFilterSelection.Selected;
 				}
 			}
 			else

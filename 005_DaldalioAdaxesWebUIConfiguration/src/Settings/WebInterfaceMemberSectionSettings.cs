@@ -71,7 +71,7 @@ namespace Daldalio.Adaxes.Web.UI.Configuration.Settings
 
 			// Auto in the stored element always counts as modified, because Load replaces it with
 			// explicit flags.
-			if (Web.ManageDirectory.MemberFilterSelection.Auto == configElement.FilterSelection)
+			if (Web.ManageDirectory.MemberFilterSelection.Unknown == configElement.FilterSelection)
 			{
 				return true;
 			}
@@ -83,13 +83,13 @@ namespace Daldalio.Adaxes.Web.UI.Configuration.Settings
 
 			// The GroupType flag controls the object type filter here; ObjectType counts only
 			// while that flag is set.
-			if (FilterSelection.Has(Web.ManageDirectory.MemberFilterSelection.GroupType) &&
+			if (FilterSelection.Has(Web.ManageDirectory.MemberFilterSelection.Selected) &&
 				ObjectType != configElement.ObjectType)
 			{
 				return true;
 			}
 
-			if (FilterSelection.Has(Web.ManageDirectory.MemberFilterSelection.LdapQuery) &&
+			if (FilterSelection.Has(Web.ManageDirectory.MemberFilterSelection.Ldap) &&
 				LdapFilter != configElement.LdapFilter)
 			{
 				return true;
@@ -111,18 +111,18 @@ namespace Daldalio.Adaxes.Web.UI.Configuration.Settings
 
 			// Auto becomes LdapQuery when a filter text exists and GroupType when an object type
 			// other than None is stored.
-			if (configElement.FilterSelection == Web.ManageDirectory.MemberFilterSelection.Auto)
+			if (configElement.FilterSelection == Web.ManageDirectory.MemberFilterSelection.Unknown)
 			{
 				FilterSelection = Web.ManageDirectory.MemberFilterSelection.None;
 
 				if (!string.IsNullOrEmpty(LdapFilter))
 				{
-					FilterSelection |= Web.ManageDirectory.MemberFilterSelection.LdapQuery;
+					FilterSelection |= Web.ManageDirectory.MemberFilterSelection.Ldap;
 				}
 
 				if (SearchObjectTypes.None != ObjectType)
 				{
-					FilterSelection |= Web.ManageDirectory.MemberFilterSelection.GroupType;
+					FilterSelection |= Web.ManageDirectory.MemberFilterSelection.Selected;
 				}
 			}
 			else

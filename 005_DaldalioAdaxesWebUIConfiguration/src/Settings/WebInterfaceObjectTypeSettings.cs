@@ -142,7 +142,7 @@ namespace Daldalio.Adaxes.Web.UI.Configuration.Settings
             ExceptionThrowHelper.ThrowIfConfigElementIsNull(objectTypeElement);
             name = objectTypeElement.Name;
             // Only the MMC view icon is kept, and it is read-only in this wrapper.
-            icon = objectTypeElement.Icons[ObjectTypeIconType.MmcView];
+            icon = objectTypeElement.Icons[ObjectTypeIconType.Small];
             ObjectViewer.Load();
             ObjectCreator.Load();
             ObjectEditor.Load();

@@ -653,7 +653,7 @@ namespace Daldalio.Adaxes.Web.UI.Configuration.Settings
 
 			// A deep copy keeps the saved element from sharing a parameters object with the
 			// settings, so later edits do not leak into the section.
-			element.Parameters = ( ( OperationParametersBaseElement )settings.Parameters.ConfigurationObject ).GetDeepCopy();
+			element.Parameters = ( OperationParametersBaseElement )( ( OperationParametersBaseElement )settings.Parameters.ConfigurationObject ).GetDeepCopy();
 		}
 
 		/// <summary>

@@ -212,8 +212,8 @@ namespace Daldalio.Adaxes.Web.UI.Configuration.Settings
             // The filter text has already been compared above.
             if (FilterSelection != configurationObject.FilterSelection)
             {
-                if (FilterSelection == MemberFilterSelection.LdapFilter &&
-                    configurationObject.FilterSelection == MemberFilterSelection.SearchQuery)
+                if (FilterSelection == MemberFilterSelection.Ldap &&
+                    configurationObject.FilterSelection == MemberFilterSelection.Ldap)
                     return false;
                 return true;
             }

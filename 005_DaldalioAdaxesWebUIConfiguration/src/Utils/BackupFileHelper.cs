@@ -9,9 +9,12 @@ using Microsoft.Web.Administration;
 using System.DirectoryServices;
 using System.Security.Principal;
 using System.Globalization;
+using Daldalio.Adaxes.WinForms.Common.Utils;
 
 namespace Daldalio.Adaxes.Web.UI.Configuration.Utils
 {
+    using Directory = System.IO.Directory;
+
 	/// <summary>
 	/// Reads and writes configuration backups: a zip whose top-level folders each hold one
 	/// Web.config, the folder name being the configuration id.

@@ -10,6 +10,8 @@ using Daldalio.Adaxes.Web.UI.Configuration.Resources;
 
 namespace Daldalio.Adaxes.Web.UI.Configuration.Utils
 {
+    using Directory = System.IO.Directory;
+
     /// <summary>
     /// Reads global .resx resources and object type icons straight from a web application folder on
     /// disk, without the ASP.NET runtime.

@@ -8,6 +8,7 @@ using System.Globalization;
 using System.Linq;
 using System.Text;
 using System.IO;
+using Daldalio.Adaxes.WinForms.Common.Utils;
 
 namespace Daldalio.Adaxes.Web.Migration.UI.Utils
 {

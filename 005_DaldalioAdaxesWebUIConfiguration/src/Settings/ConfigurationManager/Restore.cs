@@ -12,6 +12,7 @@ using Daldalio.Adaxes.Web.UI.Configuration.Resources;
 using Daldalio.Adaxes.Web.UI.Configuration.Utils;
 using System.Windows.Forms;
 using DialogResult = System.Windows.Forms.DialogResult;
+using Daldalio.Adaxes.WinForms.Common.Utils;
 
 namespace Daldalio.Adaxes.Web.UI.Configuration.Settings.ConfigurationManager
 {

@@ -10,9 +10,12 @@ using System.Web;
 using Daldalio.Adaxes.Web.UI.Configuration.Forms.Wizards.RestoreConfiguration;
 using Daldalio.Adaxes.Web.UI.Configuration.Resources;
 using Daldalio.Adaxes.Web.UI.Configuration.Utils;
+using Daldalio.Adaxes.WinForms.Common.Utils;
 
 namespace Daldalio.Adaxes.Web.UI.Configuration.Settings.ConfigurationManager
 {
+    using Directory = System.IO.Directory;
+
     /// <summary>
     /// Supports <see cref="WebInterfaceConfigurationManager"/> backup and restore operations with
     /// optional progress reporting.

@@ -21,7 +21,7 @@ namespace Daldalio.Adaxes.Web.UI.Configuration.Settings.HomePage
         {
             AllowEditing = true;
 
-            FilterSelection = MemberFilterSelection.All;
+            FilterSelection = MemberFilterSelection.None;
             ObjectType = SearchObjectTypes.None;
             LdapFilter = string.Empty;
         }
@@ -91,7 +91,7 @@ namespace Daldalio.Adaxes.Web.UI.Configuration.Settings.HomePage
                 return true;
             }
 
-            if (MemberFilterSelection.Custom == configurationObject.FilterSelection)
+            if (MemberFilterSelection.Unknown == configurationObject.FilterSelection)
             {
                 // A stored Custom selection is always reported as modified. Load turns Custom into
                 // a flag combination, so it would never match anyway.
@@ -105,12 +105,12 @@ namespace Daldalio.Adaxes.Web.UI.Configuration.Settings.HomePage
 
             // ObjectType and LdapFilter count only when their flag is selected, so changes to
             // hidden values do not mark the settings as modified.
-            if (FilterSelection.Has(MemberFilterSelection.Type) && ObjectType != configurationObject.ObjectType)
+            if (FilterSelection.Has(MemberFilterSelection.Selected) && ObjectType != configurationObject.ObjectType)
             {
                 return true;
             }
 
-            if (FilterSelection.Has(MemberFilterSelection.LDAPQuery) && LdapFilter != configurationObject.LdapFilter)
+            if (FilterSelection.Has(MemberFilterSelection.Ldap) && LdapFilter != configurationObject.LdapFilter)
             {
                 return true;
             }
@@ -124,7 +124,7 @@ namespace Daldalio.Adaxes.Web.UI.Configuration.Settings.HomePage
             // constructor's values.
             DefaultConfigurationObject = new ManageGroupMembershipHomeActionParametersElement();
             AllowEditing = true;
-            FilterSelection = MemberFilterSelection.All;
+            FilterSelection = MemberFilterSelection.None;
             ObjectType = SearchObjectTypes.None;
             LdapFilter = string.Empty;
         }
@@ -143,18 +143,18 @@ namespace Daldalio.Adaxes.Web.UI.Configuration.Settings.HomePage
 
             // Custom is rebuilt from the stored values. For example, a non-empty LdapFilter with
             // ObjectType None becomes NotSpecified | LDAPQuery.
-            if (configurationObject.FilterSelection == MemberFilterSelection.Custom)
+            if (configurationObject.FilterSelection == MemberFilterSelection.Unknown)
             {
-                FilterSelection = MemberFilterSelection.NotSpecified;
+                FilterSelection = MemberFilterSelection.None;
 
                 if (!string.IsNullOrEmpty(LdapFilter))
                 {
-                    FilterSelection |= MemberFilterSelection.LDAPQuery;
+                    FilterSelection |= MemberFilterSelection.Ldap;
                 }
 
                 if (ObjectType != SearchObjectTypes.None)
                 {
-                    FilterSelection |= MemberFilterSelection.Type;
+                    FilterSelection |= MemberFilterSelection.Selected;
                 }
             }
             else

@@ -76,7 +76,7 @@ namespace Daldalio.Adaxes.Web.UI.Configuration.Utils.Interop
                                     FILE_OPERATION_FLAGS.FOF_NOCONFIRMMKDIR | FILE_OPERATION_FLAGS.FOF_NOCONFIRMATION
                                     | FILE_OPERATION_FLAGS.FOF_NOERRORUI;
 
-            int hr = SafeNativeMethods.SHFileOperation(ref shFileOpStruct);
+            int hr = UnsafeNativeMethods.SHFileOperation(ref shFileOpStruct);
             // A nonzero result and an abort flag are checked separately, because an operation that
             // stops part-way through can still return zero.
             if (hr != 0 || shFileOpStruct.fAnyOperationsAborted)
@@ -146,7 +146,7 @@ namespace Daldalio.Adaxes.Web.UI.Configuration.Utils.Interop
                 | FILE_OPERATION_FLAGS.FOF_NOCONFIRMATION | FILE_OPERATION_FLAGS.FOF_NOERRORUI;
 
 
-            int hr = SafeNativeMethods.SHFileOperation(ref shFileOpStruct);
+            int hr = UnsafeNativeMethods.SHFileOperation(ref shFileOpStruct);
             if (hr != 0 || shFileOpStruct.fAnyOperationsAborted)
             {
                 string message = ConvertErrorToMessage(hr, shFileOpStruct.fAnyOperationsAborted);

@@ -4,7 +4,7 @@ using System.Globalization;
 using System.IO;
 using System.Xml.Linq;
 
-namespace Daldalio.Adaxes.Web.Migration.UI.Utils
+namespace Daldalio.Adaxes.WinForms.Common.Utils
 {
     /// <summary>
     /// Represents information about the content of a backup file
@@ -28,7 +28,7 @@ namespace Daldalio.Adaxes.Web.Migration.UI.Utils
         private static readonly XName siteIdName = "site";
         private static readonly XName vdirName = "vdir";
 
-        internal static readonly string BackupInfoFileName = "BackupInfo.xml";
+        public static readonly string BackupInfoFileName = "BackupInfo.xml";
 
         public BackupInfo()
             : this(new Version("0.0.0.0"))
@@ -106,9 +106,9 @@ namespace Daldalio.Adaxes.Web.Migration.UI.Utils
             get { return this.version; }
         }
 
-        internal Dictionary<string, Tuple<long, string>> ConfigSiteMap { get; private set; }
+        public Dictionary<string, Tuple<long, string>> ConfigSiteMap { get; private set; }
 
-        internal static BackupInfo LoadBackupInfo(string folder)
+        public static BackupInfo LoadBackupInfo(string folder)
         {
             if (folder == null)
             {
@@ -117,6 +117,28 @@ namespace Daldalio.Adaxes.Web.Migration.UI.Utils
 
             // Throws if the folder holds no BackupInfo.xml.
             return new BackupInfo(File.ReadAllText(Path.Combine(folder, BackupInfoFileName)));
+        }
+        /// <summary>
+        /// Writes BackupInfo.xml into the folder: the version of the program that makes the backup and the
+        /// configurations the backup holds (with no site or virtual directory).
+        /// </summary>
+        public static void SaveBackupInfo(string folder, IEnumerable<string> configurationNames)
+        {
+            if (folder == null)
+            {
+                throw new ArgumentNullException("folder");
+            }
+
+            var assembly = System.Reflection.Assembly.GetEntryAssembly() ?? typeof(BackupInfo).Assembly;
+            var root = new XElement(XName.Get("backupInfo", ns),
+                new XElement(versionName, assembly.GetName().Version.ToString()));
+            var map = new XElement(mapName);
+            foreach (string configurationName in configurationNames ?? new string[0])
+            {
+                map.Add(new XElement(itemName, configurationName));
+            }
+            root.Add(map);
+            new XDocument(root).Save(Path.Combine(folder, BackupInfoFileName));
         }
     }
 }
