@@ -3,13 +3,8 @@ using System.ComponentModel;
 using System.Web.UI;
 using ComponentArt.Web.UI;
 using Daldalio.Adaxes.Ldap;
-using Daldalio.Adaxes.Web.UI.Common.Navigation;
-using Daldalio.Adaxes.Web.Common.Sorting;
-using Daldalio.Adaxes.Web.Common.Filtering;
 using Daldalio.Adaxes.Web.Common.Controls.GridView;
-using Daldalio.Adaxes.Web.Common.Controls.GridView.Configuration;
 using CommonGridView=Daldalio.Adaxes.Web.Common.Controls.GridView;
-using DataSource=Daldalio.Adaxes.Web.UI.Common.DataSources;
 using Web=Daldalio.Adaxes.Web.UI;
 using Resources = Daldalio.Adaxes.Web.UI.Resources;
 

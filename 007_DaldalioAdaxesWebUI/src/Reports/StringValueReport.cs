@@ -1,6 +1,9 @@
 using Daldalio.Adaxes.Web.UI.Common.Controls;
 using System.Web.UI.WebControls;
 using System.Web.UI;
+using Label = Daldalio.Adaxes.Web.UI.Common.Controls.Label;
+using TextBox = Daldalio.Adaxes.Web.UI.Common.Controls.TextBox;
+using Panel = Daldalio.Adaxes.Web.UI.Common.Controls.Panel;
 
 namespace Daldalio.Adaxes.Web.UI.Reports
 {

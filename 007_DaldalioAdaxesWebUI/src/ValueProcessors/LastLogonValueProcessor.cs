@@ -5,6 +5,7 @@ using System.Globalization;
 using System.Web.UI.WebControls;
 
 using Daldalio.Adaxes.Adsi;
+using Daldalio.Adaxes.Adsi.Utils;
 using Daldalio.Adaxes.Interop.Adsi.DataTypes;
 using Daldalio.Adaxes.Web.Search;
 using Daldalio.Adaxes.Web.UI.ClientSide;
@@ -131,7 +132,7 @@ namespace Daldalio.Adaxes.Web.UI.ValueProcessors
 			catch (FormatException fe)
 			{
 				string excMsg = Daldalio.Adaxes.Utils.ExceptionHelper.FormatMessage(
-					Resources.ValueProcessorStrings.InvalidNumberStringTemplate, str);
+					global::Resources.ValueProcessorStrings.InvalidNumberStringTemplate, str);
 				throw new ConfigurationErrorsException(excMsg, fe);
 			}
 
