@@ -37,7 +37,7 @@ namespace Daldalio.Adaxes.Web.Core.AccessControl.Api
         /// <inheritdoc />
         public async Task<string[]> Handle(GetAllowedDomainsRequest request, CancellationToken cancellationToken)
         {
-            var domains = managedDomains.GetDomains(DirectoryTypes.DirectoryService, true);
+            var domains = managedDomains.GetDomains(DirectoryTypes.OnPremise, true);
             // With no managed domains, an empty array is returned without any directory call.
             if (domains.Count == 0)
             {
