@@ -22,7 +22,7 @@ public class GuidDirectoryObjectKey : DirectoryObjectKey
         this.objectGuid = objectGuid;
     }
 
-    internal Guid ObjectGuid
+    public Guid ObjectGuid
     {
         get { return objectGuid; }
     }

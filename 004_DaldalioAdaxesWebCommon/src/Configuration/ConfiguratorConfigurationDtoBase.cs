@@ -25,7 +25,7 @@ namespace Daldalio.Adaxes.Web.Common.Configuration
             BruteForceProtection = GetSignInBruteForceProtectionSettings();
             AutoLogon = new AutoLogonSettingsDto
             {
-                LogonType = settings.IsAutologonEnabled ? AutoLogonType.Windows : AutoLogonType.Form,
+                LogonType = settings.IsAutologonEnabled ? AutoLogonType.Windows : AutoLogonType.Disabled,
             };
             SignInPageCustomization = new SignInPageCustomizationDto
             {

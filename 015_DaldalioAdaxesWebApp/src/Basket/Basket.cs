@@ -244,7 +244,7 @@ public class Basket(
             return [];
         }
 
-        var wellKnownObject = objectProvider.GetWellKnownObjectFast(WellKnownDirectoryObject.Root);
+        var wellKnownObject = objectProvider.GetWellKnownObjectFast(WellKnownDirectoryObject.ManagedDomains);
         var search = wellKnownObject.As<ICrossDomainSearch>().FindInAllDomains();
         // One search across all domains for every stored GUID; GUIDs it does not return are
         // dropped.
@@ -321,7 +321,7 @@ public class Basket(
                 if (!Guid.TryParse(name.AsSpan(propertyNamePrefix.Length), out var id) ||
                     !ids.Contains(id))
                 {
-                    ownProps.SetProperty(name, null);
+                    ownProps.SetProperty(name, (string)null);
                     propsChanged = true;
                 }
             }
@@ -357,7 +357,7 @@ public class Basket(
 
     private HashSet<Guid> LoadWebInterfaceIds()
     {
-        var container = objectProvider.GetWellKnownObject<IWebInterfaceConfigurationDirectoryContainer>(WellKnownDirectoryObject.HostAppWebInterfacesContainer);
+        var container = objectProvider.GetWellKnownObject<IWebInterfaceConfigurationDirectoryContainer>(WellKnownDirectoryObject.WebUIConfigurationContainer);
         var webInterfaces = container.GetWebInterfaceConfigurationsDto(["id"], false);
         var ids = new HashSet<Guid>(webInterfaces.Length);
         foreach (var dto in webInterfaces)
