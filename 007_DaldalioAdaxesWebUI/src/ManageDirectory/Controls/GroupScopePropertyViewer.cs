@@ -22,7 +22,7 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls
 		/// <summary>
 		/// Asks for groupType to be loaded, because the displayed value is derived from it.
 		/// </summary>
-		public override void AddRequredPropertyNames( UniqueItemCollection<string> propertyNames )
+		public override void AddRequredPropertyNames( System.Collections.Generic.HashSet<string> propertyNames )
 		{
 			if( propertyNames == null )
 				throw new ArgumentNullException( "propertyNames" );

@@ -22,7 +22,7 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls
 		/// <summary>
 		/// The group type is derived from groupType, so that attribute has to be requested.
 		/// </summary>
-		public override void AddRequredPropertyNames( UniqueItemCollection<string> propertyNames )
+		public override void AddRequredPropertyNames( System.Collections.Generic.HashSet<string> propertyNames )
 		{
 			if( propertyNames == null )
 				throw new ArgumentNullException( "propertyNames" );

@@ -34,7 +34,7 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls
 	using Web.UI.Common.Controls;
 	using Web.UI.ValueProcessors;
 	using Web.Utils;
-	using DropDownList = Daldalio.Adaxes.Web.UI.Common.Controls.DropDownList;
+	using DropDownList = System.Web.UI.WebControls.DropDownList;
 	using HyperLink = Daldalio.Adaxes.Web.UI.Common.Controls.HyperLink;
 	using Label = Daldalio.Adaxes.Web.UI.Common.Controls.Label;
 	using Panel = Daldalio.Adaxes.Web.UI.Common.Controls.Panel;
