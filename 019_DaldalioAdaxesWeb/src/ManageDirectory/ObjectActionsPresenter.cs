@@ -11,6 +11,9 @@ using Daldalio.Adaxes.Web.Resources;
 using Daldalio.Adaxes.Web.Utils;
 using AdsiConvert=Daldalio.Adaxes.Adsi.Utils.AdsiConvert;
 
+using OperationResult = Daldalio.Adaxes.Web.Common.OperationResult;
+using OperationResultType = Daldalio.Adaxes.Web.Common.OperationResultType;
+
 namespace Daldalio.Adaxes.Web.ManageDirectory
 {
 	/// <summary>
@@ -132,7 +135,7 @@ namespace Daldalio.Adaxes.Web.ManageDirectory
 				if(guid == null)
 				{
 					OperationResult resultEmptyGuid = new OperationResult(ManageDirectoryStrings.ErrorAddToBasketObjectId,
-						OperationResultType.Erroneous);
+						OperationResultType.Error);
 					View.DisplayResult(resultEmptyGuid);
 					return;
 				}
