@@ -95,46 +95,6 @@ namespace Daldalio.Adaxes.Web.Core.AccessControl
 		/// <summary>
 		/// The key as the public CSP blob that the service keeps with the authentication ticket.
 		/// </summary>
-		public static RsaPublicKey Create(RSA rsa)
-		{
-			return new RsaPublicKey(rsa);
-		}
-
-		public static RsaPublicKey FromDto(Dto.RsaPublicKeyDto dto)
-		{
-			if (dto == null)
-			{
-				throw new System.ArgumentNullException(nameof(dto));
-			}
-
-			return new RsaPublicKey { Exponent = dto.Exponent, Modulus = dto.Modulus };
-		}
-
-		/// <summary>
-		/// The hash identifies the key: the client sends it back with data encrypted by this key.
-		/// It is taken from the key bytes, so it stays the same across processes and restarts.
-		/// </summary>
-		public Dto.RsaPublicKeyDto ToDto()
-		{
-			return new Dto.RsaPublicKeyDto
-			{
-				Exponent = this.exponent,
-				Modulus = this.modulus,
-				Hash = CalculateHash()
-			};
-		}
-
-		private int CalculateHash()
-		{
-			byte[] modulusBytes = this.modulus ?? System.Array.Empty<byte>();
-			byte[] exponentBytes = this.exponent ?? System.Array.Empty<byte>();
-			byte[] keyBytes = new byte[modulusBytes.Length + exponentBytes.Length];
-			modulusBytes.CopyTo(keyBytes, 0);
-			exponentBytes.CopyTo(keyBytes, modulusBytes.Length);
-
-			return System.BitConverter.ToInt32(SHA256.HashData(keyBytes), 0);
-		}
-
 		public byte[] ToByteArray()
 		{
 			using (RSACryptoServiceProvider rsa = new RSACryptoServiceProvider())
