@@ -85,13 +85,14 @@ namespace Daldalio.Adaxes.Adsi
 			writer.Flush();
 		}
 
+		// A hive the platform does not have (null where there is no registry) is read as no options.
 		[SuppressMessage("Microsoft.Reliability", "CA2000:DisposeObjectsBeforeLosingScope",
 			Justification = "Object will be diposed later")]
 		private static Options GetOptions(RegistryKey registryHive)
 		{
 			try
 			{
-				using (var key = registryHive.OpenSubKey(@"SOFTWARE\Microsoft\ADs\Providers\Adaxes", false))
+				using (var key = registryHive?.OpenSubKey(@"SOFTWARE\Microsoft\ADs\Providers\Adaxes", false))
 				{
 					if (key != null)
 						return (Options)((int?)key.GetValue(LoggingValueName)).GetValueOrDefault();

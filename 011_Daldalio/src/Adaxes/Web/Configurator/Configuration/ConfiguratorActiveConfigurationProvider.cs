@@ -14,7 +14,7 @@ using Microsoft.Extensions.DependencyInjection;
 
 namespace Daldalio.Adaxes.Web.Configurator.Configuration;
 
-[ServiceRegistration(typeof(IActiveConfigurationProvider), ServiceRegistrationScope.Instance)]
+[ServiceRegistration(typeof(IActiveConfigurationProvider), ServiceRegistrationScope.PerDependency)]
 public class ConfiguratorActiveConfigurationProvider : IActiveConfigurationProvider
 {
 	public ConfiguratorActiveConfigurationProvider(ConfiguratorTranslationProvider embeddedTranslationProvider, IWebUIConfiguratorSettingsProvider configurationSettingsProvider, ILogger logger)
@@ -59,7 +59,7 @@ public class ConfiguratorActiveConfigurationProvider : IActiveConfigurationProvi
 		// never fails the request.
 		try
 		{
-			var configuration = configurationProvider.GetConfiguration(configurationName);
+			var configuration = configurationProvider.GetConfiguration(configurationName, GetConfigurationOptions.None);
 			return configuration;
 		}
 		catch (Exception ex)

@@ -24,7 +24,7 @@ namespace Daldalio.Adaxes.Web.Configurator.Utils.Translations
       // them apart from the unprefixed WebUI configuration set added after them.
       base.AddAssemblyResources(container);
       container.Add(new AssemblyResources(GetResourceAssembly(), "Daldalio.Adaxes.Web.Resources.Configurator", keyPrefix));
-      container.Add(new AssemblyResources(GetResourceAssembly(), "Daldalio.Adaxes.Web.Resources.WebUI.Configuration"));
+      container.Add(new AssemblyResources(GetResourceAssembly(), "Daldalio.Adaxes.Web.Resources.WebUI.Configuration", null));
     }
   }
 }

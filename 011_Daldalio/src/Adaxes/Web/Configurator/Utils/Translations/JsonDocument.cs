@@ -63,7 +63,7 @@ public class JsonDocument
 		var itemCollection = new List<ResourceItemDto>(kvps.Count);
 		foreach (var kvp in kvps)
 		{
-			itemCollection.Add(new ResourceItemDto(kvp.Key, kvp.Value));
+			itemCollection.Add(new ResourceItemDto(kvp.Key, kvp.Value, null));
 		}
 
 		return itemCollection;
