@@ -12,6 +12,9 @@ using Daldalio.Adaxes.Web.Directory;
 using Daldalio.Adaxes.Web.Resources;
 using Daldalio.Adaxes.Web.Utils;
 
+using OperationResult = Daldalio.Adaxes.Web.Common.OperationResult;
+using OperationResultType = Daldalio.Adaxes.Web.Common.OperationResultType;
+
 namespace Daldalio.Adaxes.Web.ApprovalRequests
 {
     /// <summary>
@@ -103,7 +106,7 @@ namespace Daldalio.Adaxes.Web.ApprovalRequests
 
                 // If no errors - update page
                 // else - display message about errors that occured
-                if (operationResult.ResultType == OperationResultType.Successful)
+                if (operationResult.ResultType == OperationResultType.Success)
                 {
                     View.Reload();
                 }
@@ -145,7 +148,7 @@ namespace Daldalio.Adaxes.Web.ApprovalRequests
 
                 // If no errors - update page
                 // else - display message about errors that occured
-                if (operationResult.ResultType == OperationResultType.Successful)
+                if (operationResult.ResultType == OperationResultType.Success)
                 {
                     View.Reload();
                 }
@@ -185,7 +188,7 @@ namespace Daldalio.Adaxes.Web.ApprovalRequests
 
                 // If no errors - update page
                 // else - display message about errors that occured
-                if (operationResult.ResultType == OperationResultType.Successful)
+                if (operationResult.ResultType == OperationResultType.Success)
                 {
                     View.Reload();
                 }
@@ -393,7 +396,7 @@ namespace Daldalio.Adaxes.Web.ApprovalRequests
             // be checked.
             if (View.ExecutionContext.CurrentUser.AdmObject == null)
             {
-                OperationResult operationResult = new OperationResult(Strings.NotAllowedToReadProperties, OperationResultType.Erroneous);
+                OperationResult operationResult = new OperationResult(Strings.NotAllowedToReadProperties, OperationResultType.Error);
                 View.DisplayResult(operationResult);
 
                 View.DisplayApproveDenyPanel = false;
@@ -401,7 +404,7 @@ namespace Daldalio.Adaxes.Web.ApprovalRequests
                 return;
             }
 
-            if (approvalRequestState == ADM_APPROVALSTATE_ENUM.ADM_APPROVAL_STATE_PENDING)
+            if (approvalRequestState == ADM_APPROVALSTATE_ENUM.ADM_APPROVALSTATE_PENDING)
             {
                 byte[] currentUserGuid = AdsiHelper.GetSinglePropertyValue<byte[]>(
                     View.ExecutionContext.CurrentUser.AdmObject,
@@ -439,11 +442,11 @@ namespace Daldalio.Adaxes.Web.ApprovalRequests
                 if (!View.IsPostBack)
                 {
                     string operationResult;
-                    if (approvalRequestState == ADM_APPROVALSTATE_ENUM.ADM_APPROVAL_STATE_APPROVED)
+                    if (approvalRequestState == ADM_APPROVALSTATE_ENUM.ADM_APPROVALSTATE_APPROVED)
                     {
                         operationResult = ApprovalRequestsStrings.ApprovalRequestApproved;
                     }
-                    else if (approvalRequestState == ADM_APPROVALSTATE_ENUM.ADM_APPROVAL_STATE_DENIED)
+                    else if (approvalRequestState == ADM_APPROVALSTATE_ENUM.ADM_APPROVALSTATE_DENIED)
                     {
                         operationResult = ApprovalRequestsStrings.ApprovalRequestDenied;
                     }

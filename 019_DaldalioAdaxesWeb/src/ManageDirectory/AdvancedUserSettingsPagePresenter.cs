@@ -7,6 +7,9 @@ using Daldalio.Adaxes.Interop.Adsi.PersistentObjects;
 using Daldalio.Adaxes.Web.Directory;
 using Daldalio.Adaxes.Web.Utils;
 
+using OperationResult = Daldalio.Adaxes.Web.Common.OperationResult;
+using OperationResultType = Daldalio.Adaxes.Web.Common.OperationResultType;
+
 namespace Daldalio.Adaxes.Web.ManageDirectory
 {
 	/// <summary>
@@ -69,7 +72,7 @@ namespace Daldalio.Adaxes.Web.ManageDirectory
 
 			View.DisplayResult(result);
 
-			if (result.ResultType != OperationResultType.Erroneous)
+			if (result.ResultType != OperationResultType.Error)
 			{
 				View.DisplayObject(modifiedObjectSp);
 			}

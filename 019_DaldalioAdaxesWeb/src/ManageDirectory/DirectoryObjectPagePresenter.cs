@@ -9,6 +9,9 @@ using Daldalio.Adaxes.Utils;
 using Daldalio.Adaxes.Ldap;
 using Daldalio.Adaxes.Interop.Adsi.Cache;
 
+using OperationResult = Daldalio.Adaxes.Web.Common.OperationResult;
+using OperationResultType = Daldalio.Adaxes.Web.Common.OperationResultType;
+
 namespace Daldalio.Adaxes.Web.ManageDirectory
 {
 	public abstract class DirectoryObjectPagePresenter<T> : SkeletonPresenter<T>
@@ -49,7 +52,7 @@ namespace Daldalio.Adaxes.Web.ManageDirectory
 			{
 				OperationResult result = new OperationResult(
 					ManageDirectoryStrings.ErrorObjectNotFoundPathInvalid,
-					OperationResultType.Erroneous);
+					OperationResultType.Error);
 				page = View;
 				page.DisplayResult(result);
 				return null;
@@ -67,7 +70,7 @@ namespace Daldalio.Adaxes.Web.ManageDirectory
 			{
 				OperationResult result = new OperationResult(
 					ManageDirectoryStrings.ErrorObjectNotFoundPathInvalid,
-					OperationResultType.Erroneous);
+					OperationResultType.Error);
 				result.Messages.Add(new OperationMessage(exc));
 				page = View;
 				page.DisplayResult(result);
@@ -95,7 +98,7 @@ namespace Daldalio.Adaxes.Web.ManageDirectory
 
 				OperationResult result = new OperationResult(
 					ManageDirectoryStrings.ErrorObjectNotAvailable,
-					OperationResultType.Erroneous);
+					OperationResultType.Error);
 				result.Messages.Add(new OperationMessage(directoryExc));
 				View.DisplayResult(result);
 				return null;

@@ -8,7 +8,6 @@ using ClientScript = Daldalio.Adaxes.Web.UI.ClientSide.ClientStrings;
 
 using Daldalio.Adaxes.Adsi;
 using Daldalio.Adaxes.Interop.Adsi;
-using schema = Daldalio.Adaxes.Web.UI.SchemaExtensions.SchemaHelper;
 
 namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls
 {
@@ -23,7 +22,7 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls
 		/// <summary>
 		/// Asks for groupType to be loaded, because the displayed value is derived from it.
 		/// </summary>
-		public override void AddRequredPropertyNames( UniqueItemCollection<string> propertyNames )
+		public override void AddRequredPropertyNames( System.Collections.Generic.HashSet<string> propertyNames )
 		{
 			if( propertyNames == null )
 				throw new ArgumentNullException( "propertyNames" );

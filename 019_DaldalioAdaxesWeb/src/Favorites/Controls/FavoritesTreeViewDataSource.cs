@@ -257,7 +257,7 @@ namespace Daldalio.Adaxes.Web.Favorites.Controls
 		    // FetchProperties may replace the container through the ref argument, so later reads
 		    // use the refreshed instance.
 		    adsi.ADM_FETCHPROPERTIESSTATUS_ENUM status = admUser.Favorites.FetchProperties(ref currentContainer, PropertiesToFetch);
-			if (status == adsi.ADM_FETCHPROPERTIESSTATUS_ENUM.ADM_FETCHPROPERTIESSTATUS_UPDATED)
+			if (status == adsi.ADM_FETCHPROPERTIESSTATUS_ENUM.ADM_FETCHPROPERTIESSTATUS_UPTODATE)
 			{
 				// When the fetch reports updated data, stored object names are refreshed and the
 				// whole tree is written back by reassigning the root before SetInfo.
@@ -305,7 +305,7 @@ namespace Daldalio.Adaxes.Web.Favorites.Controls
 					// is shown by its stored name with an unavailable icon.
 					if (childObject.SearchResult != null)
 					{
-						Adsi.AdmSearchResult searchResult = new Daldalio.Adaxes.Adsi.AdmSearchResult(childObject.SearchResult);
+						Adsi.AdmSearchResult searchResult = new Daldalio.Adaxes.Adsi.Search.AdmSearchResult(childObject.SearchResult);
 						DirectoryObjectInfo info = new DirectoryObjectInfo(searchResult);
 						node = CreateNode(info);
 					}

@@ -12,6 +12,9 @@ using Daldalio.Adaxes.Web.Directory;
 using Daldalio.Adaxes.Web.ManageDirectory;
 using Daldalio.Adaxes.Web.Resources;
 
+using OperationResult = Daldalio.Adaxes.Web.Common.OperationResult;
+using OperationResultType = Daldalio.Adaxes.Web.Common.OperationResultType;
+
 namespace Daldalio.Adaxes.Web.Profile
 {
     /// <summary>
@@ -74,7 +77,7 @@ namespace Daldalio.Adaxes.Web.Profile
             {
                 OperationResult result = new OperationResult(
                     ProfileStrings.FavoritesFolderNotExist,
-                    OperationResultType.Erroneous);
+                    OperationResultType.Error);
                 control.DisplayResult(result);
 
                 control.DisplayContainer(new string[0]);
@@ -89,7 +92,7 @@ namespace Daldalio.Adaxes.Web.Profile
             {
                 OperationResult result = new OperationResult(
                     ProfileStrings.FavoritesFolderExist,
-                    OperationResultType.Erroneous);
+                    OperationResultType.Error);
                 control.DisplayResult(result);
 
                 return;
@@ -110,7 +113,7 @@ namespace Daldalio.Adaxes.Web.Profile
 
                 OperationResult result = new OperationResult(
                     Strings.OperationSucceed,
-                    OperationResultType.Successful);
+                    OperationResultType.Success);
                 control.DisplayResult(result);
             }
             catch (COMException e)
@@ -159,7 +162,7 @@ namespace Daldalio.Adaxes.Web.Profile
             {
                 OperationResult result = new OperationResult(
                     ProfileStrings.RootFolderCanNotBeDeleted,
-                    OperationResultType.Erroneous);
+                    OperationResultType.Error);
                 control.DisplayResult(result);
 
                 DataBindFavoritesGrid();
@@ -175,7 +178,7 @@ namespace Daldalio.Adaxes.Web.Profile
             {
                 OperationResult result = new OperationResult(
                     ProfileStrings.FavoritesFolderNotExist,
-                    OperationResultType.Erroneous);
+                    OperationResultType.Error);
                 control.DisplayResult(result);
 
                 control.DisplayContainer(new string[0]);
@@ -204,7 +207,7 @@ namespace Daldalio.Adaxes.Web.Profile
 
                 OperationResult result = new OperationResult(
                     Strings.OperationSucceed,
-                    OperationResultType.Successful);
+                    OperationResultType.Success);
                 control.DisplayResult(result);
             }
             catch (COMException e)
@@ -240,7 +243,7 @@ namespace Daldalio.Adaxes.Web.Profile
             {
                 OperationResult result = new OperationResult(
                     ProfileStrings.FavoritesFolderNotExist,
-                    OperationResultType.Erroneous);
+                    OperationResultType.Error);
                 control.DisplayResult(result);
 
                 DataBindFavoritesGrid();
@@ -289,7 +292,7 @@ namespace Daldalio.Adaxes.Web.Profile
                         operationResults.Add(result);
 
                         if (result.ResultType ==
-                            OperationResultType.Erroneous)
+                            OperationResultType.Error)
                         {
                             continue;
                         }
@@ -347,7 +350,7 @@ namespace Daldalio.Adaxes.Web.Profile
 
                 View.DisplayResult(new OperationResult(
                     Strings.NotAllowedToReadProperties,
-                    OperationResultType.Erroneous));
+                    OperationResultType.Error));
 
                 return;
             }
@@ -396,7 +399,7 @@ namespace Daldalio.Adaxes.Web.Profile
                 out errorMessage) == false)
             {
                 OperationResult result = new OperationResult(
-                    errorMessage, OperationResultType.Erroneous);
+                    errorMessage, OperationResultType.Error);
                 control.DisplayResult(result);
 
                 DataBindFavoritesGrid();
@@ -411,7 +414,7 @@ namespace Daldalio.Adaxes.Web.Profile
 
                 OperationResult result = new OperationResult(
                     Strings.OperationSucceed,
-                    OperationResultType.Successful);
+                    OperationResultType.Success);
                 control.DisplayResult(result);
             }
             catch (COMException e)
@@ -481,7 +484,7 @@ namespace Daldalio.Adaxes.Web.Profile
             {
                 OperationResult result = new OperationResult(
                     ProfileStrings.FavoritesFolderNotExist,
-                    OperationResultType.Erroneous);
+                    OperationResultType.Error);
                 control.DisplayResult(result);
 
                 DataBindFavoritesGrid();
@@ -496,7 +499,7 @@ namespace Daldalio.Adaxes.Web.Profile
             {
                 OperationResult result = new OperationResult(
                     ProfileStrings.FavoritesFolderNotExist,
-                    OperationResultType.Erroneous);
+                    OperationResultType.Error);
                 control.DisplayResult(result);
 
                 DataBindFavoritesGrid();
@@ -546,7 +549,7 @@ namespace Daldalio.Adaxes.Web.Profile
                             out errorMessage) == false)
                         {
                             OperationResult result = new OperationResult(
-                                errorMessage, OperationResultType.Erroneous);
+                                errorMessage, OperationResultType.Error);
                             operationResults.Add(result);
                         }
                         else
@@ -604,7 +607,7 @@ namespace Daldalio.Adaxes.Web.Profile
                     {
                         operationResults.Add(new OperationResult(
                             Strings.OperationSucceed,
-                            OperationResultType.Successful));
+                            OperationResultType.Success));
                     }
                 }
                 catch (COMException e)
@@ -648,7 +651,7 @@ namespace Daldalio.Adaxes.Web.Profile
             {
                 OperationResult result = new OperationResult(
                     ProfileStrings.RootFolderCanNotBeRenamed,
-                    OperationResultType.Erroneous);
+                    OperationResultType.Error);
                 control.DisplayResult(result);
 
                 DataBindFavoritesGrid();
@@ -666,7 +669,7 @@ namespace Daldalio.Adaxes.Web.Profile
             {
                 OperationResult result = new OperationResult(
                     ProfileStrings.FavoritesFolderNotExist,
-                    OperationResultType.Erroneous);
+                    OperationResultType.Error);
                 control.DisplayResult(result);
 
                 control.DisplayContainer(new string[0]);
@@ -695,7 +698,7 @@ namespace Daldalio.Adaxes.Web.Profile
             {
                 OperationResult result = new OperationResult(
                     ProfileStrings.FavoritesFolderExist,
-                    OperationResultType.Erroneous);
+                    OperationResultType.Error);
                 control.DisplayResult(result);
 
                 DataBindFavoritesGrid();
@@ -712,7 +715,7 @@ namespace Daldalio.Adaxes.Web.Profile
 
                 OperationResult result = new OperationResult(
                     Strings.OperationSucceed,
-                    OperationResultType.Successful);
+                    OperationResultType.Success);
                 control.DisplayResult(result);
             }
             catch (COMException e)
@@ -754,7 +757,7 @@ namespace Daldalio.Adaxes.Web.Profile
             {
                 OperationResult result = new OperationResult(
                     ProfileStrings.FavoritesFolderNotExist,
-                    OperationResultType.Erroneous);
+                    OperationResultType.Error);
                 control.DisplayResult(result);
 
                 control.DisplayContainer(new string[0]);
