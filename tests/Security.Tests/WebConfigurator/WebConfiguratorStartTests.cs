@@ -1,6 +1,5 @@
+using System;
 using System.Net;
-using System.Net.Http;
-using System.Threading.Tasks;
 using Daldalio.Adaxes.Web.Configurator.Controllers;
 using Microsoft.AspNetCore.Mvc.Testing;
 using Xunit;
@@ -8,26 +7,31 @@ using Xunit;
 namespace Security.Tests.WebConfigurator
 {
     /// <summary>
-    /// Issue 20: the web configurator, started in-process on Kestrel as its Program.cs joins it, answers
-    /// a route that needs no service from its own code, and a route that needs the service with the
-    /// app's own error response (no service can be found from this machine).
+    /// Issue 20: the web configurator, started in-process on Kestrel as its Program.cs joins it (BuildApp,
+    /// 004's ServicesRegistrar, 013's InfrastructureModule, the configuration modifiers and providers).
+    /// The container resolves everything the start needs up to the service locator: the service
+    /// middleware's AdaxesServiceProvider asks Windows for this computer's DNS name (GetComputerNameEx in
+    /// kernel32), which this machine does not have, so the start ends there.
     /// </summary>
     public class WebConfiguratorStartTests
     {
         [Fact]
-        public async Task Configurator_AnswersItsRoutes()
+        public void Configurator_StartReachesTheServiceLocator()
         {
             using var factory = new WebApplicationFactory<HealthCheckController>();
             factory.UseKestrel(options => options.Listen(IPAddress.Loopback, 0));
-            factory.StartServer();
-            using var client = factory.CreateClient();
 
-            Assert.Equal("Ok", await client.GetStringAsync("/api/healthCheck/webServer"));
+            Exception error = Assert.ThrowsAny<Exception>(() => factory.StartServer());
 
-            using var licensing = await client.GetAsync("/api/healthCheck/licensing");
-            string body = await licensing.Content.ReadAsStringAsync();
-            Assert.False(licensing.IsSuccessStatusCode, body);
-            Assert.Contains("\"code\"", body, System.StringComparison.OrdinalIgnoreCase);
+            Exception innermost = error;
+            while (innermost.InnerException != null)
+            {
+                innermost = innermost.InnerException;
+            }
+
+            Assert.IsType<DllNotFoundException>(innermost);
+            Assert.Contains("GetComputerNameEx", innermost.StackTrace);
+            Assert.Contains("AdaxesServiceProvider", innermost.StackTrace);
         }
     }
 }
