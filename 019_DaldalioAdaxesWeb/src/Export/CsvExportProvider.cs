@@ -9,6 +9,7 @@ using Daldalio.Adaxes.Interop.Adsi.PersistentObjects;
 using Daldalio.Adaxes.Utils;
 using Daldalio.Adaxes.Web.Common;
 using Daldalio.Adaxes.Web.Resources;
+using Daldalio.Adaxes.Directory.Schema;
 using IPropertySyntaxDetector = Daldalio.Adaxes.Utils.IPropertySyntaxDetector;
 using PropertyValueConverter = Daldalio.Adaxes.Utils.PropertyValueConverter;
 using ServiceSchemaPropertySyntaxDetector = Daldalio.Adaxes.Utils.ServiceSchemaPropertySyntaxDetector;
@@ -98,7 +99,7 @@ namespace Daldalio.Adaxes.Web.Export
 
             // The nearest service's schema decides how each field's values are formatted.
             var service = AdaxesServiceFactory.Instance.GetNearestService(httpContext);
-            var detector = new ServiceSchemaPropertySyntaxDetector((INtdsServiceSchema)service.Schema);
+            var detector = new ServiceSchemaPropertySyntaxDetector((IServiceDirectorySchema)service.Schema);
 
             foreach (IExportDataRecord record in source)
             {

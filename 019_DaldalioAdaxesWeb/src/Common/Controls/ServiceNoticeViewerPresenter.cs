@@ -52,8 +52,8 @@ namespace Daldalio.Adaxes.Web.Common.Controls
 				IAdmServiceNotice notice = (IAdmServiceNotice)serviceNoticeBoard.GetItem(i);
 				// Only warning and severe notices are shown; other types are skipped whatever
 				// their cookie state.
-				if (notice.Type == ADM_SERVICENOTICETYPE_ENUM.ADM_NOTICE_SERVICE_WARNING
-					|| notice.Type == ADM_SERVICENOTICETYPE_ENUM.ADM_NOTICE_SERVICE_SEVERE)
+				if (notice.Type == ADM_SERVICENOTICETYPE_ENUM.ADM_SERVICENOTICETYPE_ALERT
+					|| notice.Type == ADM_SERVICENOTICETYPE_ENUM.ADM_SERVICENOTICETYPE_CRITICALISSUE)
 				{
 					// A closed notice comes back when its type differs from the one stored in the
 					// cookie, for example a closed warning that becomes severe.

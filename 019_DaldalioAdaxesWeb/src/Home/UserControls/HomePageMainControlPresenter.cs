@@ -57,7 +57,7 @@ namespace Daldalio.Adaxes.Web.Home.UserControls
 		private void LoadActiveDirectoryPanel()
 		{
 			//if the content type is custom objects list then load the objects specified in the configuration file
-			if(configElement.ActiveDirectoryPanel.ContentType == ActiveDirectoryPanelContentType.CustomObjects)
+			if(configElement.ActiveDirectoryPanel.ContentType == ActiveDirectoryPanelContentType.CustomDirectoryObjects)
 			{
 				LoadActiveDirectoryCustomObjects();
 				return;

@@ -241,7 +241,7 @@ namespace Daldalio.Adaxes.Web.Home.UserControls
                         ? AdsiHelper.GetObjectFullName(adsPath)
                         : objectPath;
 
-                    operationResult = OperationResult.CreateErrorOperationResult(objectFullName, ex);
+                    operationResult = OperationResult.CreateErrorOperationResult(objectFullName, ex, null);
                 }
 
                 operationResults.Add(operationResult);

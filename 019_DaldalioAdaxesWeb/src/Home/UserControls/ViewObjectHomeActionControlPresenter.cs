@@ -51,7 +51,7 @@ namespace Daldalio.Adaxes.Web.Home.UserControls
                 }
                 catch (System.Runtime.InteropServices.COMException ex)
                 {
-                    OperationResult result = OperationResult.CreateErrorOperationResult(ex);
+                    OperationResult result = OperationResult.CreateErrorOperationResult(ex, null);
 
                     View.Page.DisplayResult(result);
 

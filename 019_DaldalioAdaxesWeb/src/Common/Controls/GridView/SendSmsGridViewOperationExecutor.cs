@@ -82,7 +82,7 @@ namespace Daldalio.Adaxes.Web.Common.Controls.GridView
             }
             catch (System.Runtime.InteropServices.COMException comException)
             {
-                sendSmsResult = OperationResult.CreateErrorOperationResult(comException);
+                sendSmsResult = OperationResult.CreateErrorOperationResult(comException, null);
             }
 
             OperationResults.Add(sendSmsResult);

@@ -124,7 +124,7 @@ namespace Daldalio.Adaxes.Web.ManageDirectory.Controls.Exchange
 
                 // With audience NONE no external reply goes out, so the message is hidden and a
                 // tip is shown in its place.
-                if (state != ADM_EXCHANGE_EXTERNALAUDIENCETYPE_ENUM.ADM_EXCHANGE_EXTERNALAUDIENCE_NONE)
+                if (state != ADM_EXCHANGE_EXTERNALAUDIENCETYPE_ENUM.ADM_EXCHANGE_EXTERNALAUDIENCETYPE_NONE)
                 {
                     View.OutsideOrgMsgLabel.Text = oofParameters.ExternalMessage;
 
