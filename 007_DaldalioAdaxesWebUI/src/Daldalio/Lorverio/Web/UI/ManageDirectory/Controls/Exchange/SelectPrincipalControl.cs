@@ -4,11 +4,8 @@ using System.Web.UI;
 
 using Daldalio.Adaxes;
 using Daldalio.Adaxes.Adsi;
-using Daldalio.Adaxes.Cts;
 using Daldalio.Adaxes.Ldap;
-using Daldalio.Adaxes.Web.IO;
 using Daldalio.Adaxes.Web.Common;
-using Daldalio.Adaxes.Web.Common.Ajax;
 using Daldalio.Adaxes.Web.ManageDirectory.Controls.Exchange;
 using Daldalio.Adaxes.Web.UI.Common;
 using Daldalio.Adaxes.Web.UI.Common.Controls;
