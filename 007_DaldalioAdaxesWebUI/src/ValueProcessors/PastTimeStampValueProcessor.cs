@@ -25,7 +25,7 @@ namespace Daldalio.Adaxes.Web.UI.ValueProcessors
         /// </summary>
         private int[] searchEditorPossibleValues;
 
-        public PastTimeStampValueProcessor(int[] searchEditorPossibleValues)
+        public PastTimeStampValueProcessor(params int[] searchEditorPossibleValues)
         {
             if (searchEditorPossibleValues == null)
             {

@@ -9,7 +9,6 @@ namespace Daldalio.Adaxes.Web.UI.Common.Controls
     using System.Web.UI.WebControls;
 
     using Daldalio.Adaxes.Web.Common.Controls;
-    using Daldalio.Adaxes.Web.Common.Controls.AjaxExtensions.Extenders;
     using Daldalio.Adaxes.Web.Utils;
 
     /// <summary>
