@@ -23,7 +23,7 @@ namespace Daldalio.Adaxes.Web.Core.Utils
 				throw new ArgumentNullException(nameof(objectDN));
 			}
 
-			var objectName = objectDN.GetObjectName();
+			var objectName = objectDN.Leaf.Value;
 
 			if (!includeParentPath)
 			{
@@ -57,7 +57,7 @@ namespace Daldalio.Adaxes.Web.Core.Utils
 				return objectKey.ToString();
 			}
 
-			return ToDisplayString(dnObjectKey.DN, includeParentPath);
+			return ToDisplayString(dnObjectKey.GetDN(), includeParentPath);
 		}
 	}
 }
