@@ -399,7 +399,7 @@ namespace Daldalio.Adaxes.Web.UI.Configuration.Forms
             yield return null;
 
             // Schedule for later
-            ConfigurationManager.RestoreProgress.AddConfig(
+            Settings.ConfigurationManager.RestoreProgress.AddConfig(
                 data.ConfigurationType,
                 null,
                 data.SiteId,
@@ -2071,13 +2071,13 @@ namespace Daldalio.Adaxes.Web.UI.Configuration.Forms
             {
                 // User names may be NT4 style (DOMAIN\name) or UPN style (name@domain); groups
                 // must be NT4 style.
-                if (principals != null && !ValidatePrincipals(principals, PrincipalStyle.NT4 | PrincipalStyle.UPN, out string invalidPrincipal))
+                if (principals != null && !ValidatePrincipals(principals, PrincipalStyle.Ntlm | PrincipalStyle.Kerberos, out string invalidPrincipal))
                 {
                     control = this.accessControlAllowSpecificRadioButton.Checked ? this.accessControlAllowSpecificUsersTextBox : this.accessControlDenySpecificUsersTextBox;
                     head = this.resources.GetString("invalidValue");
                     text = string.Format(CultureInfo.CurrentCulture, this.resources.GetString("invalidUserNameErrorMessageTemplate") ?? Fail("invalidUserNameErrorMessageTemplate"), invalidPrincipal);
                 }
-                else if (groups != null && !ValidatePrincipals(groups, PrincipalStyle.NT4, out invalidPrincipal))
+                else if (groups != null && !ValidatePrincipals(groups, PrincipalStyle.Ntlm, out invalidPrincipal))
                 {
                     control = this.accessControlAllowSpecificRadioButton.Checked ? this.accessControlAllowSpecificGroupsTextBox : this.accessControlDenySpecificGroupsTextBox;
                     head = this.resources.GetString("invalidValue");

@@ -266,7 +266,7 @@ namespace Daldalio.Adaxes.Web.UI.Configuration.Settings
                 //merge two arrays of SrcId to get all existent config type names, backup and current
                 //all titles of these configurations will be setted with GetConfigurationTitle
                 var cfgNames = (from c in currentConfigurations select c.ConfigurationType)
-                                             .Union(RestoreProgressDialog.RestoreContext.GetUniqConfigTypes(configTypes), cmp)
+                                             .Union(Forms.Wizards.RestoreConfiguration.RestoreProgressDialog.RestoreContext.GetUniqConfigTypes(configTypes), cmp)
                                              .Union(from c in instance.Configurations select c.ConfigurationType, cmp)
                                              .ToList();
 

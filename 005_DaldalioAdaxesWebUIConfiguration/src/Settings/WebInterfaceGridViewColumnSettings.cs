@@ -148,7 +148,7 @@ namespace Daldalio.Adaxes.Web.UI.Configuration.Settings
 			foreach( DirectoryGridViewColumnOverrideElement ovrd in gridViewColumnElement.Overrides )
 			{
 				WebInterfaceGridViewColumnOverrideSettings colInfo;
-				if( !overrides.TryGetValue( ovrd.Usage, out colInfo ) )
+				if( !overrides.TryGetValue( ovrd.GridViewUsage, out colInfo ) )
 				{
 					return true;
 				}

@@ -192,7 +192,7 @@ namespace Daldalio.Adaxes.Web.UI.Configuration.Settings
             // When the target has the same section types in the same order, its instances are
             // updated in place; otherwise new ones are built.
             if (this.sections.Count == copySettings.Sections.Count &&
-                this.sections.SequenceEqual(copySettings.Sections, (a, b) => a.GetType() == b.GetType()))
+                this.sections.SequenceEqual(copySettings.Sections, new ShallowComparer<WebInterfaceSectionSettings>((a, b) => a.GetType() == b.GetType())))
             {
                 for (int i = 0; i < this.sections.Count; i++)
                 {

@@ -100,7 +100,7 @@ namespace Daldalio.Adaxes.Web.UI.Configuration.Settings
             ShowDisenrollLink = true;
             ShowEnrollLink = true;
             ShowReenrollLink = true;
-            PromptUserToEnroll = UserPssPromptFrequency.OnAuthentication;
+            PromptUserToEnroll = UserPssPromptFrequency.EveryTime;
             UserPssPromptConfigEnabled = false;
         }
         internal bool ShowDisenrollLink

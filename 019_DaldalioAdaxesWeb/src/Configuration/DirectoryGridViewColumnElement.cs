@@ -15,6 +15,16 @@ namespace Daldalio.Adaxes.Web.Configuration
 			set { this["propertyName"] = value; }
 		}
 
+		/// <summary>
+		/// The column's share of the list width relative to the other columns; 0 leaves it to the list.
+		/// </summary>
+		[ConfigurationProperty("widthWeight", DefaultValue = 0)]
+		public int WidthWeight
+		{
+			get { return (int)this["widthWeight"]; }
+			set { this["widthWeight"] = value; }
+		}
+
 		[ConfigurationProperty("overrides")]
 		public DirectoryGridViewColumnOverrideElementCollection Overrides
 		{

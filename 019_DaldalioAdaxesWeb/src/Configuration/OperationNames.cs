@@ -144,5 +144,19 @@ namespace Daldalio.Adaxes.Web.Configuration
 				return name;
 			}
 		}
+
+		/// <summary>
+		/// Gets the display name of a standard operation from the operation names resource; null when
+		/// the resource names none.
+		/// </summary>
+		public static string GetOperationDisplayName(string operationName)
+		{
+			if (String.IsNullOrEmpty(operationName))
+			{
+				return null;
+			}
+
+			return Daldalio.Adaxes.Web.Resources.OperationNames.ResourceManager.GetString(operationName, CultureInfo.CurrentUICulture);
+		}
 	}
 }

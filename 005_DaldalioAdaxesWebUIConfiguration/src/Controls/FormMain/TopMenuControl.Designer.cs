@@ -1,6 +1,5 @@
 using System;
 using System.Windows.Forms;
-using Daldalio.Adaxes.Web.UI.Configuration.Forms.Base;
 using Daldalio.Adaxes.Web.UI.Configuration.Properties;
 
 namespace Daldalio.Adaxes.Web.UI.Configuration.Controls.FormMain

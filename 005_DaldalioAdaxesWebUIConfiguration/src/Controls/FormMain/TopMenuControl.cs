@@ -5,7 +5,6 @@ using System.Drawing;
 using System.Linq;
 using System.Windows.Forms;
 
-using Daldalio.Adaxes.Web.UI.Configuration.Forms.Base;
 using Daldalio.Adaxes.Web.UI.Configuration.Forms.Dialogs.CustomizeConfig.Resources;
 using Daldalio.Adaxes.Web.UI.Configuration.Settings;
 

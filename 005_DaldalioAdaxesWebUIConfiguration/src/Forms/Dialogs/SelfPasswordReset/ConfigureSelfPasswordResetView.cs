@@ -49,14 +49,14 @@ namespace Daldalio.Adaxes.Web.UI.Configuration.Forms.Dialogs.SelfPasswordReset
             showPssCombo.Items.Add(new ComboBoxItem(Common.UserPssPromptFrequency.EveryTime,
                 Strings.UserPssPromptFrequency_EveryTime));
 
-            showPssCombo.Items.Add(new ComboBoxItem(Common.UserPssPromptFrequency.OncePerDay,
+            showPssCombo.Items.Add(new ComboBoxItem(Common.UserPssPromptFrequency.OnceADay,
     Strings.UserPssPromptFrequency_OnceADay));
 
             // Any frequency other than OncePerDay falls back to index 0 (EveryTime). The indexes
             // depend on the order of the Add calls above.
             showPssCombo.SelectedIndex = 0;
 
-            if (data.PromptUserToEnroll == Common.UserPssPromptFrequency.OncePerDay)
+            if (data.PromptUserToEnroll == Common.UserPssPromptFrequency.OnceADay)
             {
                 showPssCombo.SelectedIndex = 1;
             }

@@ -9,6 +9,19 @@ namespace Daldalio.Adaxes.Web.UI.Configuration.Forms.Wizards.RestoreConfiguratio
     /// </summary>
     internal class ConfigurationTypeMapItem
     {
+        public ConfigurationTypeMapItem()
+        {
+        }
+
+        /// <summary>
+        /// A row restoring the backup's configuration named by the key to the configuration named by the value.
+        /// </summary>
+        public ConfigurationTypeMapItem(KeyValuePair<string, string> sourceToDestination)
+        {
+            SrcId = sourceToDestination.Key;
+            DstId = sourceToDestination.Value;
+        }
+
         public bool Checked { get; set; }
 
         public string SrcId { get; set; }
