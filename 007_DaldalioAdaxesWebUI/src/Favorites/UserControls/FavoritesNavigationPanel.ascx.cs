@@ -13,7 +13,7 @@ using Daldalio.Adaxes.Web.Favorites;
 using Daldalio.Adaxes.Web.UI.Common.Controls;
 using Daldalio.Adaxes.Web.UI.Common.UserControls;
 using HyperLink = System.Web.UI.WebControls.HyperLink;
-using Repeater = System.Web.UI.WebControls.Repeater;
+using Repeater = Daldalio.Adaxes.Web.UI.Common.Controls.Repeater;
 
 #endregion Using directives
 
