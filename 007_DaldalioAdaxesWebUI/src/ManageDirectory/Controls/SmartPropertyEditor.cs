@@ -22,6 +22,7 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls
 
 	using Directory;
 	using Utils;
+	using Daldalio.Adaxes.Utils;
 	using Web;
 	using Web.Common;
 	using Web.Common.Controls;
