@@ -65,6 +65,33 @@ namespace Daldalio.Adaxes.Web.Core.AccessControl
 			}
 		}
 
+		public static RsaPublicKey Create(RSA rsa)
+		{
+			return new RsaPublicKey(rsa);
+		}
+
+		/// <summary>
+		/// Hash is taken from the key bytes (SHA-256 of modulus then exponent), so it is the same
+		/// in every process that holds the same key.
+		/// </summary>
+		public Dto.RsaPublicKeyDto ToDto()
+		{
+			byte[] bytes = new byte[(this.modulus?.Length ?? 0) + (this.exponent?.Length ?? 0)];
+			this.modulus?.CopyTo(bytes, 0);
+			this.exponent?.CopyTo(bytes, this.modulus?.Length ?? 0);
+			return new Dto.RsaPublicKeyDto
+			{
+				Exponent = this.exponent,
+				Modulus = this.modulus,
+				Hash = System.BitConverter.ToInt32(SHA256.HashData(bytes), 0)
+			};
+		}
+
+		public static RsaPublicKey FromDto(Dto.RsaPublicKeyDto dto)
+		{
+			return new RsaPublicKey { Exponent = dto?.Exponent, Modulus = dto?.Modulus };
+		}
+
 		/// <summary>
 		/// The key as the public CSP blob that the service keeps with the authentication ticket.
 		/// </summary>
