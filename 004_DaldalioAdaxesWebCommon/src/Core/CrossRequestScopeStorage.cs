@@ -4,6 +4,7 @@ using Autofac;
 using Daldalio.Adaxes.Web.Common.AccessControl;
 using Daldalio.Adaxes.Web.Common.Utils;
 using Daldalio.Adaxes.Web.Core.Utils;
+using Daldalio.Adaxes.Web.Core.AccessControl;
 
 namespace Daldalio.Adaxes.Web.Common.Core
 {
@@ -19,11 +20,16 @@ namespace Daldalio.Adaxes.Web.Common.Core
         /// an entry lives without renewal.
         /// </summary>
         public CrossRequestScopeStorage(Daldalio.Adaxes.Utils.ITimerFactory timerFactory, TimeSpan cleanupInterval,
-            ILogger logger, TimeSpan scopeLifetime)
+            Daldalio.Adaxes.Web.Core.Utils.Logging.ILogger logger, TimeSpan scopeLifetime)
             : base(timerFactory, cleanupInterval, logger)
         {
             this.scopeLifetime = scopeLifetime;
         }
+
+        /// <summary>
+        /// How long a scope lives without renewal (the scope lifetime given to the constructor).
+        /// </summary>
+        public TimeSpan IdleTimeout => this.scopeLifetime;
 
         /// <summary>
         /// Saves a scope into the collection.
