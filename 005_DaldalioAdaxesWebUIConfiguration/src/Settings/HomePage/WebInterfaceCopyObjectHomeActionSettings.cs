@@ -6,8 +6,6 @@ using System.Diagnostics.CodeAnalysis;
 using System.Web.UI.WebControls;
 using Daldalio.Adaxes.Web.Configuration.Home;
 
-using HomeActionsElement = Daldalio.Adaxes.Web.Configuration.Home.HomeActionsElement;
-using ObjectPickerSettings = Daldalio.Adaxes.Web.UI.Configuration.Controls.ObjectPickerSettings;
 using Daldalio.Adaxes.Web.UI.Configuration.Utils;
 
 namespace Daldalio.Adaxes.Web.UI.Configuration.Settings.HomePage

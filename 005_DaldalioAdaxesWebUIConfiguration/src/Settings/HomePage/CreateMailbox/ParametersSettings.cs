@@ -168,7 +168,7 @@ namespace Daldalio.Adaxes.Web.UI.Configuration.Settings.HomePage.CreateMailbox
             AliasHideFromUI = false;
             AliasUseValue = false;
             TargetDbId = string.Empty;
-            TargetDbSelectOption = StorageSelectOption.Default;
+            TargetDbSelectOption = StorageSelectOption.Auto;
             TargetDbHideFromUI = false;
             TargetDbUseValue = false;
         }

@@ -214,15 +214,15 @@ namespace Daldalio.Adaxes.Web.UI.Configuration.Settings.HomePage.MoveMailbox
 
             base.ResetToDefault();
 
-            Mode = MoveMailboxMode.Once;
+            Mode = MoveMailboxMode.PrimaryAndArchive;
             ModeHideFromUI = false;
 
             TargetDbId = string.Empty;
-            TargetDbSelectOption = StorageSelectOption.Default;
+            TargetDbSelectOption = StorageSelectOption.Auto;
             TargetDbHideFromUI = false;
 
             ArchiveDbId = string.Empty;
-            ArchiveDbSelectOption = StorageSelectOption.Default;
+            ArchiveDbSelectOption = StorageSelectOption.Auto;
             ArchiveDbHideFromUI = false;
 
             BadItemLimit = "0";
