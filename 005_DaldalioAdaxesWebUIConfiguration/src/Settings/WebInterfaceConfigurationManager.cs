@@ -13,8 +13,13 @@ using Daldalio.Adaxes.Web.UI.Configuration.Utils;
 using Daldalio.Adaxes.Interop.Adsi.PersistentObjects;
 using Daldalio.Adaxes.Interop.Adsi.Schema;
 
+using WebInterfaceConfigurationType = Daldalio.Adaxes.Models.WebApp.WebInterfaceConfiguration.WebInterfaceConfigurationType;
+using Daldalio.Adaxes.WinForms.Common.Utils;
+
 namespace Daldalio.Adaxes.Web.UI.Configuration.Settings
 {
+    using Directory = System.IO.Directory;
+
     internal class WebInterfaceConfigurationManager
     {
         private Dictionary<string, ReadFileGlobalResourceRetriever> resourceReaderMap = new Dictionary<string, ReadFileGlobalResourceRetriever>(StringComparer.OrdinalIgnoreCase);
@@ -261,7 +266,7 @@ namespace Daldalio.Adaxes.Web.UI.Configuration.Settings
                 //merge two arrays of SrcId to get all existent config type names, backup and current
                 //all titles of these configurations will be setted with GetConfigurationTitle
                 var cfgNames = (from c in currentConfigurations select c.ConfigurationType)
-                                             .Union(RestoreProgressDialog.RestoreContext.GetUniqConfigTypes(configTypes), cmp)
+                                             .Union(Forms.Wizards.RestoreConfiguration.RestoreProgressDialog.RestoreContext.GetUniqConfigTypes(configTypes), cmp)
                                              .Union(from c in instance.Configurations select c.ConfigurationType, cmp)
                                              .ToList();
 

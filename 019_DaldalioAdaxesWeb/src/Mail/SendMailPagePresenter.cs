@@ -10,6 +10,9 @@ using Daldalio.Adaxes.Web.Directory;
 using Daldalio.Adaxes.Web.Resources;
 using Daldalio.Adaxes.Web.Utils;
 
+using OperationResult = Daldalio.Adaxes.Web.Common.OperationResult;
+using OperationResultType = Daldalio.Adaxes.Web.Common.OperationResultType;
+
 namespace Daldalio.Adaxes.Web.Mail
 {
 	public class SendMailPagePresenter
@@ -64,7 +67,7 @@ namespace Daldalio.Adaxes.Web.Mail
 				}
 				catch (COMException exc)
 				{
-					throw new Daldalio.Adaxes.Adsi.DirectoryComException(
+					throw new Daldalio.Adaxes.Adsi.Exceptions.DirectoryComException(
 						Strings.ErrorNotAllowedEmail, exc);
 				}
 
@@ -85,7 +88,7 @@ namespace Daldalio.Adaxes.Web.Mail
 					View.Text, null, from, cc, bcc);
 
 				OperationResult result = new OperationResult(
-					Strings.EmailWasSent, OperationResultType.Successful);
+					Strings.EmailWasSent, OperationResultType.Success);
 				View.DisplayResult(result);
 			}
 			catch (InvalidMailSettingsException exc)

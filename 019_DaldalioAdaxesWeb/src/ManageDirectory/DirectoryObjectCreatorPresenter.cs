@@ -10,6 +10,9 @@ using Daldalio.Adaxes.Web.Directory;
 using Daldalio.Adaxes.Web.Resources;
 using Daldalio.Adaxes.Web.Utils;
 
+using OperationResult = Daldalio.Adaxes.Web.Common.OperationResult;
+using OperationResultType = Daldalio.Adaxes.Web.Common.OperationResultType;
+
 namespace Daldalio.Adaxes.Web.ManageDirectory
 {
 	/// <summary>
@@ -110,7 +113,7 @@ namespace Daldalio.Adaxes.Web.ManageDirectory
 				dirtyValues, View.GetNewObjectPropertyMasks(), out newPath);
 			View.DisplayResult(operationResult);
 
-			if (operationResult.ResultType == OperationResultType.Erroneous) return;
+			if (operationResult.ResultType == OperationResultType.Error) return;
 
 			// A pending creation, waiting for approval, has no object to show yet, so the parent
 			// container is displayed instead.

@@ -5,9 +5,10 @@ using System.Drawing;
 using System.Linq;
 using System.Windows.Forms;
 
-using Daldalio.Adaxes.Web.UI.Configuration.Forms.Base;
 using Daldalio.Adaxes.Web.UI.Configuration.Forms.Dialogs.CustomizeConfig.Resources;
 using Daldalio.Adaxes.Web.UI.Configuration.Settings;
+
+using WebInterfaceConfigurationType = Daldalio.Adaxes.Models.WebApp.WebInterfaceConfiguration.WebInterfaceConfigurationType;
 
 namespace Daldalio.Adaxes.Web.UI.Configuration.Controls.FormMain
 {

@@ -13,6 +13,7 @@ using Daldalio.Adaxes.Web.Configuration;
 using Daldalio.Adaxes.Web.Configuration.Home;
 using Daldalio.Adaxes.Web.Resources;
 using Daldalio.Adaxes.Web.Utils;
+using Daldalio.Adaxes.Adsi.Utils;
 
 namespace Daldalio.Adaxes.Web.Home.UserControls
 {
@@ -56,7 +57,7 @@ namespace Daldalio.Adaxes.Web.Home.UserControls
 		private void LoadActiveDirectoryPanel()
 		{
 			//if the content type is custom objects list then load the objects specified in the configuration file
-			if(configElement.ActiveDirectoryPanel.ContentType == ActiveDirectoryPanelContentType.CustomObjects)
+			if(configElement.ActiveDirectoryPanel.ContentType == ActiveDirectoryPanelContentType.CustomDirectoryObjects)
 			{
 				LoadActiveDirectoryCustomObjects();
 				return;

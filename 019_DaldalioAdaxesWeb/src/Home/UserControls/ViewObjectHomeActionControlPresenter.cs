@@ -8,6 +8,7 @@ using Daldalio.Adaxes.Web.Common;
 using Daldalio.Adaxes.Web.Configuration.ManageDirectory;
 using Daldalio.Adaxes.Web.ManageDirectory.UserControls;
 using Daldalio.Adaxes.Web.Utils;
+using Daldalio.Adaxes.Interop.Adsi;
 
 namespace Daldalio.Adaxes.Web.Home.UserControls
 {
@@ -50,7 +51,7 @@ namespace Daldalio.Adaxes.Web.Home.UserControls
                 }
                 catch (System.Runtime.InteropServices.COMException ex)
                 {
-                    OperationResult result = OperationResult.CreateErrorOperationResult(ex);
+                    OperationResult result = OperationResult.CreateErrorOperationResult(ex, null);
 
                     View.Page.DisplayResult(result);
 

@@ -20,14 +20,12 @@ using Daldalio.Adaxes.Web.Apm;
 using Daldalio.Adaxes.Web.Common;
 using Daldalio.Adaxes.Web.Common.Controls;
 using Daldalio.Adaxes.Web.Common.Controls.GridView;
-using GridViewRowDataItem = Daldalio.Adaxes.Web.Common.Controls.GridView.GridViewRowDataItem;
-using IGridViewChildPanel = Daldalio.Adaxes.Web.Common.Controls.GridView.IGridViewChildPanel;
-using IGridViewPendingPanel = Daldalio.Adaxes.Web.Common.Controls.GridView.IGridViewPendingPanel;
 using Daldalio.Adaxes.Web.Script;
 using Daldalio.Adaxes.Web.UI.Common.MasterPages;
 using Daldalio.Adaxes.Web.UI.Common.Pages;
 using Daldalio.Adaxes.Utils;
 using Daldalio.Adaxes.Web.Utils;
+using Daldalio.Adaxes.Web.UI.ClientSide;
 
 namespace Daldalio.Adaxes.Web.UI.Common.Controls.GridView
 {

@@ -64,13 +64,13 @@ namespace Daldalio.Adaxes.Web.Core.AdaxesConfiguration.WebInterface.Provider
         {
             if (configuration == null)
                 throw new ArgumentNullException(nameof(configuration));
-            // Only user configurations are normalized; other types are returned untouched.
-            if (configuration.Type != WebInterfaceConfigurationType.User)
+            // Only web interface configurations are normalized; other types are returned untouched.
+            if (configuration.Type != WebInterfaceConfigurationType.WebInterface)
                 return;
 
             // The schema is read once per call and shared through the context by every action and
             // object type.
-            var context = new ModifyConfigurationContext(GetAdaxesService().Schema, options);
+            var context = new ModifyConfigurationContext(GetAdaxesService().ServiceContext.Schema, options);
             // A user-type configuration is expected to be a WebInterfaceConfiguration; any other
             // type makes this cast throw.
             var webInterfaceConfiguration = (WebInterfaceConfiguration)configuration;
@@ -144,22 +144,22 @@ namespace Daldalio.Adaxes.Web.Core.AdaxesConfiguration.WebInterface.Provider
 
             switch (actionBase.Type)
             {
-                case ActionType.CreateObject:
+                case ActionType.Create:
                     var createObjectAction = (CreateObjectActionDto)actionBase;
                     viewCustomization = createObjectAction.FormCustomization;
                     objectType = createObjectAction.ObjectType;
                     break;
-                case ActionType.ModifyObject:
+                case ActionType.Modify:
                     var modifyObjectAction = (ModifyObjectActionDto)actionBase;
                     viewCustomization = modifyObjectAction.FormCustomization;
                     objectType = modifyObjectAction.ObjectType;
                     break;
-                case ActionType.CopyObject:
+                case ActionType.Copy:
                     var copyObjectAction = (CopyObjectActionDto)actionBase;
                     viewCustomization = copyObjectAction.FormCustomization;
                     objectType = copyObjectAction.ObjectType;
                     break;
-                case ActionType.ViewObject:
+                case ActionType.View:
                     var viewObjectAction = (ViewObjectActionDto)actionBase;
                     viewCustomization = viewObjectAction.ViewCustomization;
                     objectType = viewObjectAction.ObjectType;
@@ -300,7 +300,7 @@ namespace Daldalio.Adaxes.Web.Core.AdaxesConfiguration.WebInterface.Provider
             {
                 switch (section.Type)
                 {
-                    case SectionType.Emails:
+                    case SectionType.ExchangeProperties:
                         var emailSectionItem = (ExchangePropertiesSectionDto)section;
                         emailSectionItem.RecipientTypeSettings = GetObjectTypeRecipientTypeOnly(objectType, emailSectionItem.RecipientTypeSettings);
                         break;
@@ -368,17 +368,17 @@ namespace Daldalio.Adaxes.Web.Core.AdaxesConfiguration.WebInterface.Provider
             {
                 result.AddRange([
                         ExchangePropertiesRecipientType.User,
-                        ExchangePropertiesRecipientType.Linked,
-                        ExchangePropertiesRecipientType.Shared,
+                        ExchangePropertiesRecipientType.LinkedMailbox,
+                        ExchangePropertiesRecipientType.SharedMailbox,
                     ]);
             }
             else if (string.Equals(objectType, "contact", StringComparison.OrdinalIgnoreCase))
             {
-                result.Add(ExchangePropertiesRecipientType.Contact);
+                result.Add(ExchangePropertiesRecipientType.MailEnabledContact);
             }
             else if (string.Equals(objectType, "group", StringComparison.OrdinalIgnoreCase))
             {
-                result.Add(ExchangePropertiesRecipientType.Group);
+                result.Add(ExchangePropertiesRecipientType.MailEnabledGroup);
             }
             else if (string.Equals(objectType, "adm-RoomMailbox", StringComparison.OrdinalIgnoreCase))
             {
@@ -417,13 +417,13 @@ namespace Daldalio.Adaxes.Web.Core.AdaxesConfiguration.WebInterface.Provider
             switch (directoryTypes)
             {
                 case DirectoryTypes.AzureAD:
-                    return parameters.Type == PropertiesSectionItemType.ManagedByParams
+                    return parameters.Type == PropertiesSectionItemType.ManagedBy
                         ? ConvertManagedByParametersToDn(parameters as DirectoryPropertiesSectionItemManagedByParamsDto)
                         : parameters;
 
                 case DirectoryTypes.OnPremise:
                 case DirectoryTypes.All:
-                    return parameters.Type == PropertiesSectionItemType.DistinguishedNameParams
+                    return parameters.Type == PropertiesSectionItemType.DirectoryObject
                         ? ConvertDnParametersToManagedBy(parameters as DirectoryPropertiesSectionItemDnParamsDto)
                         : parameters;
 
@@ -526,7 +526,7 @@ namespace Daldalio.Adaxes.Web.Core.AdaxesConfiguration.WebInterface.Provider
                 modifier.logger.Trace(LogStrings.EnterMethodTemplate,
                     nameof(NormalizeFormsAndViewsModifierBase) + ".ChangesTracker." + nameof(IsUpToDate));
 
-                int modifyTimestampHash = service.Schema.ModifyTimestampHash;
+                int modifyTimestampHash = service.ServiceContext.Schema.ModifyTimestampHash;
                 // The snapshot is the boxed int returned in the previous result, and
                 // Equals(object) holds only for a boxed int of the same value. A null snapshot,
                 // such as on the first check, always counts as out of date. Both results carry the
