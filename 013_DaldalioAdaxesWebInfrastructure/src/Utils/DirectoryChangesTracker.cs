@@ -2,6 +2,7 @@ using Daldalio.Adaxes.Utils;
 using Daldalio.Adaxes.Web.Core.Resources;
 using Daldalio.Adaxes.Web.Core.Utils;
 using Daldalio.Adaxes.Web.Core.Utils.Logging;
+using LogStrings = Daldalio.Adaxes.Web.Core.Utils.LogStrings;
 
 namespace Daldalio.Adaxes.Web.Infrastructure.Utils;
 

@@ -1,7 +1,3 @@
-using Daldalio.Adaxes.Abstracts.AdaxesConfiguration.CustomCommands;
-using Daldalio.Adaxes.Adsi.Autofac;
-using Daldalio.Adaxes.Directory.AccessControl.BuiltIn;
-using Daldalio.Adaxes.Directory.Management;
 using Daldalio.Adaxes.Interop.Adsi;
 using Daldalio.Adaxes.Interop.Adsi.BusinessRules;
 using Daldalio.Adaxes.Interop.Adsi.CustomCommands;

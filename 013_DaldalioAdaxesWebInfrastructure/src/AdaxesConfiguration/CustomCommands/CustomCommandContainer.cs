@@ -1,5 +1,3 @@
-using Daldalio.Adaxes.Abstracts.AdaxesConfiguration.CustomCommands;
-using Daldalio.Adaxes.Adsi.Autofac;
 using Daldalio.Adaxes.Adsi.Exceptions;
 using Daldalio.Adaxes.Directory.Criteria;
 using Daldalio.Adaxes.Interop.Adsi;

@@ -1,5 +1,3 @@
-using Daldalio.Adaxes.Abstracts.AdaxesConfiguration.CustomCommands;
-using Daldalio.Adaxes.Adsi.Autofac;
 using Daldalio.Adaxes.Interop.Adsi;
 using Daldalio.Adaxes.Interop.Adsi.CustomCommands;
 using Daldalio.Adaxes.Interop.Adsi.Parameters;

@@ -1,10 +1,6 @@
-using Daldalio.Adaxes.Abstracts.AdaxesConfiguration.Logging;
 using Daldalio.Adaxes.Adsi;
-using Daldalio.Adaxes.Adsi.Autofac;
-using Daldalio.Adaxes.Directory.AccessControl.BuiltIn;
 using Daldalio.Adaxes.Interop.Adsi;
 using Daldalio.Adaxes.Interop.Adsi.Logging;
-using Daldalio.Adaxes.Interop.Adsi.ObjectsFactory;
 using Daldalio.Adaxes.Models;
 using Daldalio.Adaxes.Models.Directory;
 using Daldalio.Adaxes.Models.OperationExecution;

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Runtime.InteropServices;
-using Daldalio.Adaxes.Interop.Adsi.Common;
 using Daldalio.Adaxes.Interop.Adsi.PropertyPatterns;
 using Daldalio.Adaxes.Models.Directory;
 using Daldalio.Adaxes.Utils;

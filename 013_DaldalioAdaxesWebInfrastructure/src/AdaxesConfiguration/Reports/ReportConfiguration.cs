@@ -2,9 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Diagnostics.CodeAnalysis;
 
-using Daldalio.Adaxes.Adsi.PersistentObjects;
 using Daldalio.Adaxes.Adsi.Search;
-using Daldalio.Adaxes.Interop.Adsi.Actions;
 using Daldalio.Adaxes.Interop.Adsi.PersistentObjects;
 using Daldalio.Adaxes.Interop.Adsi.Reports;
 using Daldalio.Adaxes.Models.Common;
@@ -14,8 +12,6 @@ using Daldalio.Adaxes.Web.Core.AdaxesConfiguration.Reports;
 using Daldalio.Adaxes.Web.Core.AdaxesConfiguration.Reports.Dto;
 using Daldalio.Adaxes.Web.Core.Common;
 using Daldalio.Adaxes.Web.Core.Resources;
-using Daldalio.Adaxes.Web.Core.Resources.Conversion;
-using Daldalio.Adaxes.Web.Core.Security;
 using Daldalio.Adaxes.Web.Core.Utils.DI;
 using Daldalio.Adaxes.Web.Core.Utils.Json;
 using Daldalio.Adaxes.Web.Infrastructure.AdaxesConfiguration.Parameters;

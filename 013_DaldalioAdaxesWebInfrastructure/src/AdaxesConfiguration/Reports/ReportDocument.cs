@@ -17,6 +17,7 @@ using Daldalio.Adaxes.Web.Infrastructure.Common;
 using Daldalio.Adaxes.Web.Infrastructure.ListItems;
 
 using DocumentType = Daldalio.Adaxes.Web.Core.Export.DocumentType;
+using ColumnsDto = Daldalio.Adaxes.Models.Common.ColumnsDto;
 
 namespace Daldalio.Adaxes.Web.Infrastructure.AdaxesConfiguration.Reports
 {

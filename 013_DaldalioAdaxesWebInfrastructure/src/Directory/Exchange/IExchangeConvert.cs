@@ -1,6 +1,5 @@
 using Daldalio.Adaxes.Interop.Adsi;
 using Daldalio.Adaxes.Interop.Adsi.Exchange;
-using Daldalio.Adaxes.Models.DirectoryObjects;
 using Daldalio.Adaxes.Models.Parameters;
 using Daldalio.Adaxes.Web.Core.Directory.Exchange.Dto;
 using Daldalio.Adaxes.Web.Core.Directory.Exchange.Dto.Properties;

@@ -14,6 +14,8 @@ using System.IO;
 using System.Text;
 using Daldalio.Adaxes.Web.Infrastructure.Resources;
 using Strings = Daldalio.Adaxes.Web.Infrastructure.Resources.Strings;
+using IBlobStorage = Daldalio.Adaxes.Web.Core.Utils.Binary.IBlobStorage;
+using ICurrentDateTime = Daldalio.Adaxes.Utils.ICurrentDateTime;
 
 namespace Daldalio.Adaxes.Web.Infrastructure.Utils.Binary;
 
