@@ -69,7 +69,7 @@ namespace Daldalio.Adaxes.Web.Infrastructure.AdaxesConfiguration
 			try
 			{
 				var customCommandsInfo = Adaptee.GetCustomCommandsInfo(onlyEnabledCommands);
-				return Array.ConvertAll(customCommandsInfo,
+				return Array.ConvertAll((object[])customCommandsInfo,
 					new Converter<object, ICustomCommandInfo>(item => customCommandInfoCreator((IAdmCustomCommandInfo)item)));
 			}
 			catch (COMException e)

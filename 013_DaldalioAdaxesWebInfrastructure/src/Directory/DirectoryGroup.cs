@@ -41,8 +41,8 @@ public class DirectoryGroup : DirectoryObject<IAdmGroup>, IDirectoryGroup
     /// <inheritdoc />
     public GroupMembershipType MembershipType
     {
-        get { return GetIAdmGroup2().MembershipType; }
-        set { GetIAdmGroup2().MembershipType = value; }
+        get { return (GroupMembershipType)GetIAdmGroup2().MembershipType; }
+        set { GetIAdmGroup2().MembershipType = (ADM_GROUPMEMBERSHIPTYPE_ENUM)value; }
     }
 
     /// <inheritdoc />

@@ -154,7 +154,7 @@ namespace Daldalio.Adaxes.Web.Infrastructure.AdaxesConfiguration.CustomCommands
         private bool IsNeedResolveParameter(IAdmCustomCommandParameter customCommandRawParameter)
         {
             string defaultValue = customCommandRawParameter.DefaultValue as string;
-            if ((customCommandRawParameter.Type != ADM_PARAMETERTYPE_ENUM.ADM_PARAMETERTYPE_EDIT) || defaultValue == null)
+            if ((customCommandRawParameter.Type != ADM_PARAMETERTYPE_ENUM.ADM_PARAMETERTYPE_TEXT) || defaultValue == null)
                 return false;
 
             var aliases = this.attributeAliasesProvider.GetAliasesAttributes();

@@ -47,7 +47,7 @@ namespace Daldalio.Adaxes.Web.Infrastructure.AdaxesConfiguration.Reports
 		public bool Disabled => Adaptee.Disabled;
 
 		/// <inheritdoc/>
-		public RecurrencePatternType RecurrenceType => Adaptee.GetRecurrencePattern().RecurrenceType;
+		public RecurrencePatternType RecurrenceType => (RecurrencePatternType)Adaptee.GetRecurrencePattern().RecurrenceType;
 
 
 		/// <inheritdoc/>
