@@ -1,5 +1,4 @@
 using System;
-using Daldalio.Adaxes.Adsi.Dto.Exchange;
 using Daldalio.Adaxes.Adsi.Exceptions;
 using Daldalio.Adaxes.Interop.Adsi;
 using Daldalio.Adaxes.Interop.Adsi.Exchange;

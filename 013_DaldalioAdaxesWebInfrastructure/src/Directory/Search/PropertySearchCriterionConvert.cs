@@ -12,7 +12,6 @@ using System.Linq;
 using Daldalio.Adaxes.Web.Core.Directory.Schema;
 using Daldalio.Adaxes.Directory.ServerInfo;
 using Daldalio.Adaxes.Web.Core.Localization;
-using Daldalio.Adaxes.Utils.ValueConverter;
 using Daldalio.Adaxes.Utils.FilterDescription;
 using Daldalio.Adaxes.Resources;
 

@@ -72,11 +72,11 @@ namespace Daldalio.Adaxes.Web.Infrastructure.Directory.Search
 
 		private class PlainPropertySyntaxDetector : IPropertySyntaxDetector
 		{
-			public NtdsSyntax DetectPropertySyntax(string propertyName)
+			public Daldalio.Adaxes.Directory.Schema.Syntax DetectSyntax(string propertyName)
 			{
 				if (StringComparer.OrdinalIgnoreCase.Equals(propertyName, "adm-CurrentDateTime"))
-					return NtdsSyntax.IntegerLargeInteger;
-				return NtdsSyntax.Unknown;
+					return Daldalio.Adaxes.Directory.Schema.Syntax.Int64;
+				return Daldalio.Adaxes.Directory.Schema.Syntax.Unknown;
 			}
 		}
 	}
