@@ -272,7 +272,7 @@ namespace Daldalio.Adaxes.Web.Favorites.Controls
 					Adsi.AdsPath userAdsPath = new Adsi.AdsPath(admUser.ADsPath);
 					string message = ExceptionHelper.FormatMessage(Strings.FailedUpdateFavoritesTemplate,
 						CanonicalNameBuilder.BuildObjectName(userAdsPath.DN, false));
-					Adsi.DirectoryComException exception = new Adsi.DirectoryComException(message, e.ErrorCode, e);
+					Adsi.Exceptions.DirectoryComException exception = new Adsi.Exceptions.DirectoryComException(message, e.ErrorCode, e);
 					Logger.Log(MessageType.Warning, exception);
 				}
 			}
@@ -305,7 +305,7 @@ namespace Daldalio.Adaxes.Web.Favorites.Controls
 					// is shown by its stored name with an unavailable icon.
 					if (childObject.SearchResult != null)
 					{
-						Adsi.AdmSearchResult searchResult = new Daldalio.Adaxes.Adsi.Search.AdmSearchResult(childObject.SearchResult);
+						Adsi.Search.AdmSearchResult searchResult = new Daldalio.Adaxes.Adsi.Search.AdmSearchResult(childObject.SearchResult);
 						DirectoryObjectInfo info = new DirectoryObjectInfo(searchResult);
 						node = CreateNode(info);
 					}

@@ -49,11 +49,11 @@ namespace Daldalio.Adaxes.Web.Common.Controls.GridView
 			// thrown message is shown as the result for a single selected object.
 			if (recipientType == ADM_EXCHANGERECIPIENTTYPE_ENUM.ADM_EXCHANGERECIPIENTTYPE_MAILENABLED)
 			{
-				throw new Adaxes.Adsi.DirectoryComException(Strings.RecipientAlreadyHasEmailAddress);
+				throw new Adaxes.Adsi.Exceptions.DirectoryComException(Strings.RecipientAlreadyHasEmailAddress);
 			}
 			if (recipientType == ADM_EXCHANGERECIPIENTTYPE_ENUM.ADM_EXCHANGERECIPIENTTYPE_MAILBOXENABLED)
 			{
-				throw new Adaxes.Adsi.DirectoryComException(Strings.UserAlreadyHasMailbox);
+				throw new Adaxes.Adsi.Exceptions.DirectoryComException(Strings.UserAlreadyHasMailbox);
 			}
 		}
 	}

@@ -7,6 +7,7 @@ using Daldalio.Adaxes.Adsi.Search;
 using Daldalio.Adaxes.Interop.Adsi;
 using Daldalio.Adaxes.Ldap;
 using Daldalio.Adaxes.Web.Apm;
+using Daldalio.Adaxes.Adsi.Utils;
 
 namespace Daldalio.Adaxes.Web.Common.Controls.GridView
 {
@@ -198,7 +199,7 @@ namespace Daldalio.Adaxes.Web.Common.Controls.GridView
             if (baseObject != null)
                 directorySearcher = new DirectoryObjectSearcher(this.BaseObject);
             else
-                directorySearcher = new DirectoryObjectSearcher(null, this.View.Context);
+                directorySearcher = new DirectoryObjectSearcher((AdsPath)null, this.View.Context);
 
             // The searcher and parameters travel in the state array. The callbacks read them back
             // by fixed position: result at 0, searcher at 1, parameters at 2.

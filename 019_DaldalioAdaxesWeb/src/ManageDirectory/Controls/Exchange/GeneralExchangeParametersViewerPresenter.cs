@@ -285,7 +285,7 @@ namespace Daldalio.Adaxes.Web.ManageDirectory.Controls.Exchange
 						View.ExpansionServerRow.Value = expansionServer.ObjectGuid;
 					}
 				}
-				catch (Adaxes.Adsi.DirectoryComException)
+				catch (Adaxes.Adsi.Exceptions.DirectoryComException)
 				{
 					View.ExpansionServerRow.Value = expansionServer.DisplayName;
 				}
