@@ -11,6 +11,7 @@ using Daldalio.Adaxes.Interop.Adsi.ApprovalRequests;
 using System.Web.UI.WebControls;
 using Daldalio.Adaxes.Utils;
 using Daldalio.Adaxes.Web.ApprovalRequests.UserControls;
+using ApprovalRequestGridType = Daldalio.Adaxes.Web.ApprovalRequests.ApprovalRequestGridType;
 
 namespace Daldalio.Adaxes.Web.UI.ApprovalRequests.Controls
 {
