@@ -9,6 +9,7 @@ using Daldalio.Adaxes.Web.Core.Common;
 using Daldalio.Adaxes.Web.Core.Common.Dto;
 using Daldalio.Adaxes.Web.Core.Directory.Search;
 using Daldalio.Adaxes.Web.Core.Utils.DI;
+using DirectoryObjectDto = Daldalio.Adaxes.Models.Directory.DirectoryObjectDto;
 
 namespace Daldalio.Adaxes.Web.Core.AdaxesConfiguration
 {
@@ -103,7 +104,7 @@ namespace Daldalio.Adaxes.Web.Core.AdaxesConfiguration
 		{
 			// Only direct children of the container are searched, so nested objects are never
 			// found.
-			IDirectorySearcher searcher = objectProvider.GetWellKnownObjectFast(wkContainer).FindChildObject(onlyOneLevel: true);
+			IDirectorySearcher searcher = objectProvider.GetWellKnownObjectFast(wkContainer).FindChildObject(deep: false);
 			searcher.Criteria = BuildCriteria(key, objectType);
 			searcher.SizeLimit = 1;
 			searcher.CreateObjectParameters = new CreateDirectoryObjectDtoParameters();

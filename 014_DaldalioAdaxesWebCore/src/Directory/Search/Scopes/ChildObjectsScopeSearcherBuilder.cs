@@ -21,6 +21,8 @@ namespace Daldalio.Adaxes.Web.Core.Directory.Search.Scopes
 
     using Common;
     using Common.Errors;
+    using static Daldalio.Adaxes.Utils.CollectionExtensions;
+    using ExceptionHelper = Daldalio.Adaxes.Utils.ExceptionHelper;
 
     /// <summary>
     /// Represents searcher builder for <see cref="ChildObjectsScopeDto"/>.

@@ -5,6 +5,7 @@ namespace Daldalio.Adaxes.Web.Core.Directory.Search.Scopes
     using Daldalio.Adaxes.Web.Core.Common;
     using Adaxes.Directory.Criteria;
     using Directory.Search.Dto;
+    using DNDirectoryObjectKey = Daldalio.Adaxes.Models.DNDirectoryObjectKey;
 
     public abstract class CriteriaAwareScopeDirectorySearcherBuilder<T> : ScopeDirectorySearcherBuilder<T>
         where T : CriteriaAwareScopeDto
@@ -110,7 +111,7 @@ namespace Daldalio.Adaxes.Web.Core.Directory.Search.Scopes
             {
                 var notDomainDnsCriteria = new Criteria(
                     SimpleCriteriaItem.CreateNotEqual("adm-SearchAttrObjectType", "domainDns"),
-                    subject: "*");
+                    objectType: "*");
 
                 return criteria.MergeWith(notDomainDnsCriteria, LogicalOperator.And);
             }

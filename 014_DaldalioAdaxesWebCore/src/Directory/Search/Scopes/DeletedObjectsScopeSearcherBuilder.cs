@@ -103,7 +103,7 @@ namespace Daldalio.Adaxes.Web.Core.Directory.Search.Scopes
             if (string.IsNullOrEmpty(Scope.BaseContainer))
             {
                 // get container for each managed domain except server local
-                return Context.ManagedDomainsUtils.GetDomains(Directory.DirectoryTypes.LargeDomain, includeDomainController: true);
+                return Context.ManagedDomainsUtils.GetDomains(Adaxes.Directory.DirectoryTypes.OnPremise, operatingOnly: false);
             }
 
             // if base container was set - only one container required

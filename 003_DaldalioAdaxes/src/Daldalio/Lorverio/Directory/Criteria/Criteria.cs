@@ -749,7 +749,7 @@ namespace Daldalio.Adaxes.Directory.Criteria
 			return String.IsNullOrEmpty(str) || StringComparer.OrdinalIgnoreCase.Equals(str, ALL_TYPES_NAME);
 		}
 
-		internal bool HasNoRestriction()
+		public bool HasNoRestriction()
 		{
 			// Any post filter counts as a restriction, even when there are no conditions.
 			if (postFilter != null)
