@@ -21,6 +21,32 @@ namespace Daldalio.Adaxes.Web.Configuration
         /// <summary>
         /// Gets the text of the link.
         /// </summary>
+        /// <summary>
+        /// Gets the link's address: the href of the support link, the navigateUrl of the help link.
+        /// </summary>
+        public string Url
+        {
+            get
+            {
+                var support = this as SupportLinkElement;
+                if (support != null)
+                    return support.Url;
+                var help = this as HelpLinkElement;
+                return help != null ? help.NavigateUrl : null;
+            }
+        }
+
+        /// <summary>
+        /// Gets or sets whether the link opens in a new window (the configurator's check box of each
+        /// link).
+        /// </summary>
+        [ConfigurationProperty("targetBlank", IsRequired = false, DefaultValue = false)]
+        public bool TargetBlank
+        {
+            get { return (bool)this["targetBlank"]; }
+            set { this["targetBlank"] = value; }
+        }
+
         [ConfigurationProperty("text")]
         public ResourceStringElement Text
         {

@@ -5,6 +5,8 @@ using System.Text;
 
 namespace Daldalio.Adaxes.Web.Utils
 {
+	using Directory = System.IO.Directory;
+
 	/// <summary>
 	/// Themes are the subdirectory names under App_Themes in the application's physical folder.
 	/// </summary>

@@ -196,6 +196,15 @@ namespace Daldalio.Adaxes.Web.UI.Common.Pages
 
         #endregion
 
+        /// <summary>
+        /// The web interface has no Global.asax: the global resource lookup that 019's
+        /// configuration helpers use is set here, once, before the first page is built.
+        /// </summary>
+        static PageBase()
+        {
+            GlobalResourceRetriever.Instance = new Daldalio.Adaxes.Web.UI.Utils.HttpContextGlobalResourceRetriever();
+        }
+
         #region Events
 
         /// <summary>
@@ -213,14 +222,23 @@ namespace Daldalio.Adaxes.Web.UI.Common.Pages
 
             if (EnableAsyncNavigation)
             {
-                ScriptManager scriptManager = this.ScriptManager;
-                scriptManager.EnableHistory = true;
-                // History state goes into the URL unencrypted, so QueryStringStateManager can read
-                // the same keys back in ScriptManager_Navigate.
-                scriptManager.EnableSecureHistoryState = false;
-
-                scriptManager.Navigate += new EventHandler<HistoryEventArgs>(ScriptManager_Navigate);
+                EnableScriptManagerHistory();
             }
+        }
+
+        /// <summary>
+        /// Kept out of OnInit: Mono's ScriptManager has no history members, and a method that
+        /// names them fails as a whole when it is first run there.
+        /// </summary>
+        private void EnableScriptManagerHistory()
+        {
+            ScriptManager scriptManager = this.ScriptManager;
+            scriptManager.EnableHistory = true;
+            // History state goes into the URL unencrypted, so QueryStringStateManager can read
+            // the same keys back in ScriptManager_Navigate.
+            scriptManager.EnableSecureHistoryState = false;
+
+            scriptManager.Navigate += new EventHandler<HistoryEventArgs>(ScriptManager_Navigate);
         }
 
         protected override void OnLoad(EventArgs e)

@@ -490,7 +490,7 @@ namespace Daldalio.Adaxes.Web.UI.Common.Controls.BruteForceProtection
 
 
 
-			AsyncResultNoResult asyncResult = new AsyncResultNoResult(callback, null);
+			AsyncResultNoResult asyncResult = new AsyncResultNoResult(callback, extraData);
 
 			// We should send a response immediately unless delay time is set
 			// It is unsafe (for performance) to get delayResponseStageMinAttempt property
