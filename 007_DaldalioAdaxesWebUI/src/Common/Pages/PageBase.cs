@@ -256,9 +256,8 @@ namespace Daldalio.Adaxes.Web.UI.Common.Pages
 
             InitLocalizationResources();
 
-            // Rendering is refused on runtime major version 4 or later, so the site must run on
-            // the 2.0 CLR that .NET Framework 3.5 uses.
-            if (Environment.Version.Major >= 4)
+            // Rendering is refused on a runtime older than the 4.x CLR that the site is built for.
+            if (Environment.Version.Major < 4)
             {
                 throw new FatalErrorException(Strings.ErrorIncorrectFrameworkVersion)
                       {
