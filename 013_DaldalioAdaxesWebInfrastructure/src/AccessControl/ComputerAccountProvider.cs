@@ -20,7 +20,7 @@ namespace Daldalio.Adaxes.Web.Infrastructure.AccessControl
 	/// <summary>
 	/// External lifetime. Each instance caches the host's account for as long as it lives.
 	/// </summary>
-	[ServiceRegistration(typeof(IComputerAccountProvider), lifetime: ServiceRegistrationScope.External)]
+	[ServiceRegistration(typeof(IComputerAccountProvider), scope: ServiceRegistrationScope.PerDependency)]
 	public class ComputerAccountProvider : IComputerAccountProvider
 	{
 		private readonly ILogger logger;

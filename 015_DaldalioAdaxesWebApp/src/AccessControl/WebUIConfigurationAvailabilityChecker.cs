@@ -57,7 +57,7 @@ namespace Daldalio.Adaxes.Web.App.AccessControl
             try
             {
                 // Open configurations skip the computer account lookup entirely.
-                if (accessControl.Settings.Type == AccessControlType.EveryoneIncludingAnonymous)
+                if (accessControl.Settings.Type == AccessControlType.AllowAll)
                 {
                     res = true;
                 }
@@ -124,7 +124,7 @@ namespace Daldalio.Adaxes.Web.App.AccessControl
             try
             {
                 var accessControlSettings = configuration.AccessControlForWebServers;
-                if (accessControlSettings.Type == AccessControlType.EveryoneIncludingAnonymous)
+                if (accessControlSettings.Type == AccessControlType.AllowAll)
                 {
                     res = true;
                 }

@@ -53,7 +53,7 @@ namespace Daldalio.Adaxes.Web.App.Configuration
             // rather than held by this singleton-style service.
             var configurationProvider = request.HttpContext.RequestServices.GetService<IWebUIConfigurationProvider>();
 
-            var configuration = configurationProvider.GetConfiguration(aacName);
+            var configuration = configurationProvider.GetConfiguration(aacName, GetConfigurationOptions.None);
             if (configuration == null)
                 throw new ItemNotFoundException(string.Format(CultureInfo.CurrentCulture, Strings.ErrorWebInterfaceNotExistTemplate, aacName));
 
