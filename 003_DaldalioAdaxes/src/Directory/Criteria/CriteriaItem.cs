@@ -170,7 +170,7 @@ namespace Daldalio.Adaxes.Directory.Criteria
         /// <summary>
         /// Maps the DTO type tag to a concrete item, then fills it from the same DTO.
         /// </summary>
-        internal static CriteriaItem CreateFromDto(Models.Directory.Criteria.CriteriaItemDtoBase dto)
+        public static CriteriaItem CreateFromDto(Models.Directory.Criteria.CriteriaItemDtoBase dto)
         {
             CriteriaItem item;
 

@@ -742,7 +742,7 @@ namespace Daldalio.Adaxes.Directory.Criteria
 			return new Criteria().AddType(objectType, new AdvancedCriteriaItem { LdapFilter = filter });
 		}
 
-		internal static bool IsAllTypesName(string str)
+		public static bool IsAllTypesName(string str)
 		{
 			// Unlike NormalizeObjectType, this treats null and "" as all types too, and compares
 			// "*" case-insensitively.
