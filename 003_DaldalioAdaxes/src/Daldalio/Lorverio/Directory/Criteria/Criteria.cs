@@ -742,14 +742,14 @@ namespace Daldalio.Adaxes.Directory.Criteria
 			return new Criteria().AddType(objectType, new AdvancedCriteriaItem { LdapFilter = filter });
 		}
 
-		internal static bool IsAllTypesName(string str)
+		public static bool IsAllTypesName(string str)
 		{
 			// Unlike NormalizeObjectType, this treats null and "" as all types too, and compares
 			// "*" case-insensitively.
 			return String.IsNullOrEmpty(str) || StringComparer.OrdinalIgnoreCase.Equals(str, ALL_TYPES_NAME);
 		}
 
-		internal bool HasNoRestriction()
+		public bool HasNoRestriction()
 		{
 			// Any post filter counts as a restriction, even when there are no conditions.
 			if (postFilter != null)
