@@ -14,6 +14,7 @@ using Daldalio.Adaxes.Web.Core.Resources;
 using Daldalio.Adaxes.Web.Core.Utils.DI;
 using Daldalio.Adaxes.Web.Core.Utils.Logging;
 using Daldalio.Adaxes.Web.Infrastructure.Resources;
+using Strings = Daldalio.Adaxes.Web.Infrastructure.Resources.Strings;
 
 namespace Daldalio.Adaxes.Web.Infrastructure.AccessControl
 {
@@ -82,7 +83,7 @@ namespace Daldalio.Adaxes.Web.Infrastructure.AccessControl
 			try
 			{
 				string domainName = SafeNativeMethods.GetComputerDomainName(null);
-				string hostName = SafeNativeMethods.GetComputerName(ComputerNameFormat.NetBIOS);
+				string hostName = SafeNativeMethods.GetComputerName(ComputerNameFormat.Netbios);
 				string accountName = hostName + "$";
 
 				SearchResultEntry foundElement = FindAccountInDirectory(domainName, accountName);
@@ -98,7 +99,7 @@ namespace Daldalio.Adaxes.Web.Infrastructure.AccessControl
 					throw new DirectoryObjectNotFoundException(errMessage);
 				}
 
-				string dnsHostName = SafeNativeMethods.GetComputerName(ComputerNameFormat.DNSFullyQualified);
+				string dnsHostName = SafeNativeMethods.GetComputerName(ComputerNameFormat.DnsFullyQualified);
 				ComputerAccountInfo info = CreateAccountInfo(foundElement, dnsHostName);
 
 				logger.Trace(LogStrings.ExitMethodTemplate, "ComputerAccountProvider.FetchCurrentComputerAccount");
@@ -180,14 +181,14 @@ namespace Daldalio.Adaxes.Web.Infrastructure.AccessControl
 			byte[] objectSid = LdapSearchHelper.GetBinaryValue(currentComputerEntry, "objectSid", true);
 			Sid sid = new Sid(objectSid);
 
-			byte[] objectGuidData = LdapSearchHelper.GetBinaryValue(currentComputerEntry, "objectGuid");
+			byte[] objectGuidData = LdapSearchHelper.GetBinaryValue(currentComputerEntry, "objectGuid", false);
 			Guid? guid = null;
 			if (objectGuidData != null)
 			{
 				guid = new Guid(objectGuidData);
 			}
 
-			byte[][] tokenGroupsData = LdapSearchHelper.GetBinaryValues(currentComputerEntry, "tokenGroups");
+			byte[][] tokenGroupsData = LdapSearchHelper.GetBinaryValues(currentComputerEntry, "tokenGroups", false);
 			Sid[] tokenGroups;
 			if (tokenGroupsData != null)
 				tokenGroups = Array.ConvertAll(tokenGroupsData, (x => new Sid(x)));

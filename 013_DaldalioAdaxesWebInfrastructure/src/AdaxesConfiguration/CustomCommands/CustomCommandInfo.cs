@@ -13,7 +13,7 @@ using Daldalio.Adaxes.Web.Infrastructure.AdaxesConfiguration.Parameters;
 using Daldalio.Adaxes.Web.Infrastructure.Common;
 using System;
 using System.Collections.Generic;
-using CustomCommandDto = Daldalio.Adaxes.Web.Core.AdaxesConfiguration.CustomCommands.CustomCommandDto;
+using CustomCommandDto = Daldalio.Adaxes.Models.WebApp.CustomCommandDto;
 
 
 namespace Daldalio.Adaxes.Web.Infrastructure.AdaxesConfiguration.CustomCommands

@@ -16,6 +16,7 @@ using Daldalio.Adaxes.Web.Infrastructure.Resources;
 using Strings = Daldalio.Adaxes.Web.Infrastructure.Resources.Strings;
 using IBlobStorage = Daldalio.Adaxes.Web.Core.Utils.Binary.IBlobStorage;
 using ICurrentDateTime = Daldalio.Adaxes.Utils.ICurrentDateTime;
+using Directory = System.IO.Directory;
 
 namespace Daldalio.Adaxes.Web.Infrastructure.Utils.Binary;
 
