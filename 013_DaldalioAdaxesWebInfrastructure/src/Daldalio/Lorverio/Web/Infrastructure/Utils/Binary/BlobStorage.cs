@@ -16,7 +16,6 @@ using Daldalio.Adaxes.Web.Infrastructure.Resources;
 using Strings = Daldalio.Adaxes.Web.Infrastructure.Resources.Strings;
 using IBlobStorage = Daldalio.Adaxes.Web.Core.Utils.Binary.IBlobStorage;
 using ICurrentDateTime = Daldalio.Adaxes.Utils.ICurrentDateTime;
-using Directory = System.IO.Directory;
 
 namespace Daldalio.Adaxes.Web.Infrastructure.Utils.Binary;
 
@@ -144,7 +143,7 @@ public sealed class BlobStorage : IBlobStorage, IDisposable
     /// </summary>
     public void Clear()
     {
-        var files = Directory.EnumerateFiles(blobStorageDirectoryPath);
+        var files = System.IO.Directory.EnumerateFiles(blobStorageDirectoryPath);
         foreach (var fileName in files)
         {
             File.Delete(fileName);
@@ -212,9 +211,9 @@ public sealed class BlobStorage : IBlobStorage, IDisposable
         blobStorageDirectoryPath = Path.Combine(appFolder, blobStorageDirectoryName);
         try
         {
-            if (!Directory.Exists(blobStorageDirectoryPath))
+            if (!System.IO.Directory.Exists(blobStorageDirectoryPath))
             {
-                Directory.CreateDirectory(blobStorageDirectoryPath);
+                System.IO.Directory.CreateDirectory(blobStorageDirectoryPath);
             }
             else
             {
@@ -241,7 +240,7 @@ public sealed class BlobStorage : IBlobStorage, IDisposable
 
         try
         {
-            var fileNames = Directory.GetFiles(blobStorageDirectoryPath);
+            var fileNames = System.IO.Directory.GetFiles(blobStorageDirectoryPath);
             // Failures are collected per file so one locked file does not stop the others from
             // being deleted; they are logged together in one warning.
             var errors = new Dictionary<string, Exception>(fileNames.Length, StringComparer.OrdinalIgnoreCase);
