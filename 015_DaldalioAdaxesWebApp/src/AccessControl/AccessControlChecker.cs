@@ -9,7 +9,6 @@ using Daldalio.Adaxes.Models.Directory.DirectoryObjectReference;
 using Daldalio.Adaxes.Web.Core.AccessControl;
 using Daldalio.Adaxes.Web.Core.AdaxesConfiguration.WebInterface;
 using Daldalio.Adaxes.Web.Core.Utils.Logging;
-using Daldalio.Adaxes.Web.Core.AdaxesConfiguration.Authorization;
 using Daldalio.Adaxes.Web.Core.Utils.DI;
 using Daldalio.Adaxes.Web.Core.Resources;
 using Daldalio.Adaxes.Utils;
@@ -60,17 +59,17 @@ namespace Daldalio.Adaxes.Web.App.AccessControl
             bool res;
             switch (accessControl.Settings.Type)
             {
-                case AccessControlType.EveryoneIncludingAnonymous:
+                case AccessControlType.AllowAll:
                     res = true;
                     break;
                 // With this type, access is granted only to accounts matching an allowed item, so
                 // an empty allowed list denies everyone.
-                case AccessControlType.AuthenticatedUsers:
+                case AccessControlType.AllowSpecific:
                     res = this.IsAccountBelongTo(accountInfo, accessControl.Settings.AllowedSpecificItems, accessControl.ReferencedObjects);
                     break;
                 // Inverse rule: every account is allowed unless it matches a denied item, so an
                 // empty denied list allows everyone.
-                case AccessControlType.DenySpecificItems:
+                case AccessControlType.DenySpecific:
                     res = !this.IsAccountBelongTo(accountInfo, accessControl.Settings.DeniedSpecificItems, accessControl.ReferencedObjects);
                     break;
                 // Any type not listed above throws instead of falling back to allow or deny.
@@ -94,13 +93,13 @@ namespace Daldalio.Adaxes.Web.App.AccessControl
             bool res;
             switch (accessControl.Settings.Type)
             {
-                case AccessControlType.EveryoneIncludingAnonymous:
+                case AccessControlType.AllowAll:
                     res = true;
                     break;
-                case AccessControlType.AuthenticatedUsers:
+                case AccessControlType.AllowSpecific:
                     res = this.IsAccountBelongTo(accountInfo, accessControl.Settings.AllowedSpecificItems, accessControl.ReferencedObjects);
                     break;
-                case AccessControlType.DenySpecificItems:
+                case AccessControlType.DenySpecific:
                     res = !this.IsAccountBelongTo(accountInfo, accessControl.Settings.DeniedSpecificItems, accessControl.ReferencedObjects);
                     break;
                 default:
