@@ -6,7 +6,7 @@ using Daldalio.Adaxes.Web.Common;
 using Daldalio.Adaxes.Web.ManageDirectory.Controls;
 using Daldalio.Adaxes.Utils.ValueReferences;
 using Daldalio.Adaxes.Interop.Adsi;
-using Daldalio.Adaxes.Directory.ServerInfo;
+using Daldalio.Adaxes.Directory.Schema;
 
 namespace Daldalio.Adaxes.Web.PasswordSelfService
 {
@@ -45,8 +45,8 @@ namespace Daldalio.Adaxes.Web.PasswordSelfService
             {
                 var expression = new ValueReferenceExpression(enrollmentParameters.EmailVerificationAddress);
                 IAdmService service = AdaxesServiceFactory.Instance.GetNearestService(this.FormView.Context);
-                var schema = (INtdsServiceSchema)service.Schema;
-                IPropertyAliasResolver resolver = new SchemaBasedPropertyAliasResolver(this.UserAdmObject.Class, schema);
+                var schema = (IServiceDirectorySchema)service.Schema;
+                IPropertyAliasResolver resolver = new SchemaBasedPropertyAliasResolver(this.UserAdmObject.Class, schema, new Daldalio.Adaxes.Management.AdmAttributeAliasProvider().GetAliases(service));
                 expression.ResolveAllAliases(resolver);
 
                 // Aliases are resolved first, so an alias of mail matches too.

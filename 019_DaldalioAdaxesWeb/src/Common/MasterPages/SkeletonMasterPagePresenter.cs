@@ -59,8 +59,8 @@ namespace Daldalio.Adaxes.Web.Common.MasterPages
 					View.MyRequestsLinkVisible = true;
 					// The pending count is queried on every load while approvals are enabled.
 					View.DisplayMyPendingRequestCount(
-						CurrentUserInfo.AdmObject.GetRequestsForApproval(
-						ADM_APPROVALSTATE_ENUM.ADM_APPROVALSTATE_PENDING).Length);
+						((object[])CurrentUserInfo.AdmObject.GetRequestsForApproval(
+						ADM_APPROVALSTATE_ENUM.ADM_APPROVALSTATE_PENDING)).Length);
 				}
 				else
 				{
