@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using Daldalio.Adaxes.Adsi;
+using Daldalio.Adaxes.Adsi.Search;
 using Daldalio.Adaxes.Web.Apm;
 using Daldalio.Adaxes.Web.Common;
 using Daldalio.Adaxes.Web.Common.Controls.GridView;
@@ -26,6 +27,42 @@ namespace Daldalio.Adaxes.Web.Favorites.Controls
 		protected override CollectGridView CreateCollectView(IGridView prototypeView)
 		{
 			return new FavoritesCollectGridView((IFavoritesGridView) prototypeView);
+		}
+
+		/// <summary>
+		/// Begins fetching of GridView data: the properties of the objects in the target favorites
+		/// container are fetched asynchronously.
+		/// </summary>
+		protected override IAsyncResult BeginFetchDataItems(FetchGridDataItemsParams parameters,
+			AsyncCallback callback, object state)
+		{
+			if (parameters == null)
+			{
+				throw new ArgumentNullException("parameters");
+			}
+
+			AuthenticatedUserInfo user = AuthenticatedUserInfo.GetCurrentUserInfo(View.Context);
+			if (user.AdmObject == null)
+			{
+				throw new InvalidOperationException(Resources.Strings.NotAllowedToReadProperties);
+			}
+
+			Daldalio.Adaxes.Interop.Adsi.PersistentObjects.IAdmFavorites favorites = user.AdmObject.Favorites;
+			Daldalio.Adaxes.Interop.Adsi.PersistentObjects.IAdmFavoriteObjectContainer container =
+				FavoritesUtils.FindContainer(favorites.RootContainer, View.TargetFavoriteContainerPath);
+			if (container == null)
+			{
+				throw new InvalidOperationException(Resources.Strings.FavoritesFolderNotExist);
+			}
+
+			string[] propertiesToFetch = new string[parameters.RequiredFieldNames.Count];
+			parameters.RequiredFieldNames.CopyTo(propertiesToFetch, 0);
+
+			AsyncResult<IList<GridViewRowDataItem>> result = new AsyncResult<IList<GridViewRowDataItem>>(callback, state);
+			FetchFavoritePropertiesDelegate fetchDelegate = favorites.FetchProperties;
+			fetchDelegate.BeginInvoke(ref container, propertiesToFetch, FetchFavoritePropertiesComplete,
+				new object[] { result, fetchDelegate, parameters });
+			return result;
 		}
 
 		/// <summary>
