@@ -18,6 +18,22 @@ namespace Daldalio.Adaxes.Web.Export {
 
 		#endregion
 
+		#region Constructors
+
+		/// <summary>
+		/// A vCard describes a person, so only users and contacts are exported; the properties
+		/// are those that <see cref="VCard"/> reads from each record.
+		/// </summary>
+		public VCardExportProvider()
+			: base(new string[] { "user", "contact" }, new string[] {
+				"name", "sn", "givenName", "initials", "company", "department", "title",
+				"postOfficeBox", "physicalDeliveryOfficeName", "streetAddress", "l", "st",
+				"postalCode", "co", "telephoneNumber", "facsimileTelephoneNumber", "mobile",
+				"homePhone", "mail", "description", "thumbnailPhoto", "wWWHomePage" }) {
+		}
+
+		#endregion
+
 		#region Properties
 
 		protected override string Name { 
