@@ -6,15 +6,6 @@ using Daldalio.Adaxes.Web.Utils;
 
 namespace Daldalio.Adaxes.Web.ManageDirectory.UserControls
 {
-    /// <summary>
-    /// Header view that shows a directory object's name.
-    /// </summary>
-    public interface IDirectoryObjectHeader
-        : ITargetDirectoryObjectView
-    {
-        string Name { set; }
-    }
-
     public class DirectoryObjectHeaderPresenter
         : AuthenticatedUserPresenter<IDirectoryObjectHeader>
     {
@@ -68,11 +59,6 @@ namespace Daldalio.Adaxes.Web.ManageDirectory.UserControls
         }
 
         #endregion
-    }
-
-    public interface ISimpleDirectoryObjectHeader
-        : IDirectoryObjectHeader, IThumbnailNameView
-    {
     }
 
     /// <summary>
