@@ -527,7 +527,7 @@ public class ConfigurationRestrictorExchangePropertiesOperation : ConfigurationR
         if (!messageApprovalSettings.NotificationsEnabled)
         {
             messageModeration.SendModerationNotificationType =
-                ADM_EXCHANGE_SENDMODERATIONNOTIFICATIONTYPE_ENUM.ADM_SendModerationNotifications_Always;
+                ADM_EXCHANGE_SENDMODERATIONNOTIFICATIONTYPE_ENUM.ADM_EXCHANGE_SENDMODERATIONNOTIFICATIONTYPE_ALWAYS;
         }
     }
 
@@ -565,8 +565,8 @@ public class ConfigurationRestrictorExchangePropertiesOperation : ConfigurationR
         if (!readSettings.Calendar.Enabled)
         {
             calendarSettings.AddNewRequestsTentatively = false;
-            // AutomateProcessing is reset to ADM_AutomateNone when calendar settings are hidden.
-            calendarSettings.AutomateProcessing = ADM_EXCHANGE_AUTOMATECALENDARPROCESSINGTYPE_ENUM.ADM_AutomateNone;
+            // AutomateProcessing is reset to none when calendar settings are hidden.
+            calendarSettings.AutomateProcessing = ADM_EXCHANGE_AUTOMATECALENDARPROCESSINGTYPE_ENUM.ADM_EXCHANGE_AUTOMATECALENDARPROCESSINGTYPE_NONE;
             calendarSettings.ProcessExternalMeetingMessages = false;
             calendarSettings.RemoveForwardedMeetingNotifications = false;
             calendarSettings.RemoveOldMeetingMessages = false;

@@ -28,6 +28,8 @@ namespace Daldalio.Adaxes.Web.Core.Directory.Exchange.Dto.Properties
 
         public ExchangeDirectoryObjectsValueDto SendAs { get; set; }
 
+        public ExchangeMailFlowParameters MailFlowSettings { get; set; }
+
         public ExchangeProxyAddressDto[] EmailAddresses { get; set; }
 
         public bool? EmailAddressPolicyEnabled { get; set; }
@@ -38,5 +40,14 @@ namespace Daldalio.Adaxes.Web.Core.Directory.Exchange.Dto.Properties
         /// Why the email address policy switch cannot be set; null when it can.
         /// </summary>
         public string SetEmailAddressPolicyEnabledError { get; set; }
+
+        // Kind-specific properties: the one that matches the recipient is set, the others are null.
+        public ExchangeMailboxPropertiesDto AsMailbox { get; set; }
+
+        public ExchangeMailContactPropertiesDto AsContact { get; set; }
+
+        public ExchangeMailGroupPropertiesDto AsGroup { get; set; }
+
+        public ExchangeResourceMailboxPropertiesDto AsResource { get; set; }
     }
 }
