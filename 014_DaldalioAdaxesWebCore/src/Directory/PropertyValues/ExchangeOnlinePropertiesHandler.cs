@@ -130,8 +130,7 @@ namespace Daldalio.Adaxes.Web.Core.Directory.PropertyValues
                     {
                         var resolvedObjs =
                             await keyResolver.ResolveObjectKeysAsync(keysToResolve,
-                                new CreateDirectoryObjectDtoParameters(),
-                                directAccessFailsafe: false);
+                                new CreateDirectoryObjectDtoParameters());
 
                         // Resolved DNs are appended after the directly known ones, so output order
                         // differs from the order in the mailbox.

@@ -3,12 +3,12 @@ namespace Daldalio.Adaxes.Web.Core.Directory.Exchange.Dto.Properties {
 	/// Class that provides mail flow properties of Exchange 2007/2010/2013 mail-enabled object.
 	/// </summary>
 	public class ExchangeMailFlowParameters {
-		private ExchangeDeliveryOptions deliveryOptions;
+		private ExchangeDeliveryOptionsDto deliveryOptions;
 
 		/// <summary>
 		/// Each group may be null; the holder does no checks and creates no defaults.
 		/// </summary>
-		public ExchangeDeliveryOptions DeliveryOptions {
+		public ExchangeDeliveryOptionsDto DeliveryOptions {
 			get { return deliveryOptions; }
 			set { deliveryOptions = value; }
 		}
@@ -18,9 +18,9 @@ namespace Daldalio.Adaxes.Web.Core.Directory.Exchange.Dto.Properties {
 			get { return messageDeliveryRestrictions; }
 			set { messageDeliveryRestrictions = value; }
 		}
-		private ExchangeMessageModeration messageModeration;
+		private ExchangeMessageModerationDto messageModeration;
 
-		public ExchangeMessageModeration MessageModeration {
+		public ExchangeMessageModerationDto MessageModeration {
 			get { return messageModeration; }
 			set { messageModeration = value; }
 		}

@@ -60,5 +60,15 @@ namespace Daldalio.Adaxes.Web.Core.Directory.Exchange.Dto.Properties {
 		public bool RequireSenderAuthenticationModificationEnabled {
 			get { return requireSenderAuthenticationModificationEnabled; }
 		}
+
+		/// <summary>
+		/// Whose messages are accepted; null leaves it unchanged when written back.
+		/// </summary>
+		public ExchangeAcceptFromValueDto AcceptFrom { get; set; }
+
+		/// <summary>
+		/// Whose messages are rejected; null leaves it unchanged when written back.
+		/// </summary>
+		public ExchangeDirectoryObjectsValueDto RejectFrom { get; set; }
 	}
 }
