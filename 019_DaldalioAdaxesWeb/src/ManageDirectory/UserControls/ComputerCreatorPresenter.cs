@@ -100,13 +100,13 @@ namespace Daldalio.Adaxes.Web.ManageDirectory.UserControls
 
 			// Adds the workstation-trust and password-not-required flags only when neither trust
 			// flag is already set. Other bits in the value are preserved.
-			userAccountControlValue |= (int)(Interop.Adsi.PropertyPatterns.ADM_UF_ENUM.ADS_UF_WORKSTATION_TRUST_ACCOUNT | Interop.Adsi.PropertyPatterns.ADM_UF_ENUM.ADS_UF_PASSWD_NOTREQD);
+			userAccountControlValue |= (int)(Interop.Adsi.PersistentObjects.ADS_USER_FLAG_ENUM.ADS_UF_WORKSTATION_TRUST_ACCOUNT | Interop.Adsi.PersistentObjects.ADS_USER_FLAG_ENUM.ADS_UF_PASSWD_NOTREQD);
 			// The added flags are merged into an existing mask so that they are applied. A null
 			// mask means the whole value is written.
 			if (userAccountControlMask.HasValue)
 			{
 				modifications["userAccountControl"] = new PropertyModification("userAccountControl", userAccountControlValue,
-					userAccountControlMask.Value | (int)(Interop.Adsi.PropertyPatterns.ADM_UF_ENUM.ADS_UF_WORKSTATION_TRUST_ACCOUNT | Interop.Adsi.PropertyPatterns.ADM_UF_ENUM.ADS_UF_PASSWD_NOTREQD));
+					userAccountControlMask.Value | (int)(Interop.Adsi.PersistentObjects.ADS_USER_FLAG_ENUM.ADS_UF_WORKSTATION_TRUST_ACCOUNT | Interop.Adsi.PersistentObjects.ADS_USER_FLAG_ENUM.ADS_UF_PASSWD_NOTREQD));
 			}
 			else
 			{
@@ -117,16 +117,16 @@ namespace Daldalio.Adaxes.Web.ManageDirectory.UserControls
 		{
 			// A flag counts only when the mask covers it; a null mask covers every bit. For
 			// example, with mask 0 neither flag counts, even if the value includes 4096.
-			if (!userAccountControlMask.HasValue || (userAccountControlMask.Value & (int)Interop.Adsi.PropertyPatterns.ADM_UF_ENUM.ADS_UF_WORKSTATION_TRUST_ACCOUNT) != 0)
+			if (!userAccountControlMask.HasValue || (userAccountControlMask.Value & (int)Interop.Adsi.PersistentObjects.ADS_USER_FLAG_ENUM.ADS_UF_WORKSTATION_TRUST_ACCOUNT) != 0)
 			{
-				if ((userAccountControlValue & (int)Interop.Adsi.PropertyPatterns.ADM_UF_ENUM.ADS_UF_WORKSTATION_TRUST_ACCOUNT) != 0)
+				if ((userAccountControlValue & (int)Interop.Adsi.PersistentObjects.ADS_USER_FLAG_ENUM.ADS_UF_WORKSTATION_TRUST_ACCOUNT) != 0)
 				{
 					return true;
 				}
 			}
-			if (!userAccountControlMask.HasValue || (userAccountControlMask.Value & (int)Interop.Adsi.PropertyPatterns.ADM_UF_ENUM.ADS_UF_SERVER_TRUST_ACCOUNT) != 0)
+			if (!userAccountControlMask.HasValue || (userAccountControlMask.Value & (int)Interop.Adsi.PersistentObjects.ADS_USER_FLAG_ENUM.ADS_UF_SERVER_TRUST_ACCOUNT) != 0)
 			{
-				if ((userAccountControlValue & (int)Interop.Adsi.PropertyPatterns.ADM_UF_ENUM.ADS_UF_SERVER_TRUST_ACCOUNT) != 0)
+				if ((userAccountControlValue & (int)Interop.Adsi.PersistentObjects.ADS_USER_FLAG_ENUM.ADS_UF_SERVER_TRUST_ACCOUNT) != 0)
 				{
 					return true;
 				}
