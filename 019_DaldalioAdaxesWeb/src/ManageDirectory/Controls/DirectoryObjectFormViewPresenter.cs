@@ -276,7 +276,7 @@ namespace Daldalio.Adaxes.Web.ManageDirectory.Controls
                 IAdmServiceSchema serviceSchema = parentPresenter.NearestService.Schema;
 
                 ServiceSchemaPropertySyntaxDetector syntaxDetector = 
-                    new ServiceSchemaPropertySyntaxDetector((INtdsServiceSchema)serviceSchema);
+                    new ServiceSchemaPropertySyntaxDetector((Daldalio.Adaxes.Directory.Schema.IServiceDirectorySchema)serviceSchema);
 
                 targetObjectClass = AdsiSchemaHelper.GetObjectClassByName(serviceSchema,
                                     parentPresenter.ViewFacade.FormView.TargetObject.ObjectType);
@@ -285,7 +285,7 @@ namespace Daldalio.Adaxes.Web.ManageDirectory.Controls
                 // attribute's LDAP display name.
                 string namingProperty = (string)((IADsClass)TargetObjectClass).NamingProperties;
 
-                IADsCollection attributes = targetObjectClass.FindAttributes((int)ADM_ATTRIBUTESQUERY_ENUM.ADM_ATTRQUERY_ALL);
+                IADsCollection attributes = targetObjectClass.FindAttributes((int)ADM_ATTRIBUTESQUERY_ENUM.ADM_ATTRIBUTESQUERY_EVERYTHING);
                 HashSet<string> requiredOids = GetRequiredPropertyOids();
                 properties = new Dictionary<string, PropertyInfo>(StringComparer.OrdinalIgnoreCase);
                 foreach (IAdmProperty prop in attributes)
@@ -376,7 +376,7 @@ namespace Daldalio.Adaxes.Web.ManageDirectory.Controls
                     IAdmService2 adminsService2 = parentPresenter.NearestService as IAdmService2;
                     if (adminsService2 != null)
                     {
-                        IAdmPropertyPatternInfo[] patterns = AdsiConvert.ToArray<IAdmPropertyPatternInfo>(
+                        IAdmPropertyPatternInfo[] patterns = Adsi.Utils.AdsiConvert.ToArray<IAdmPropertyPatternInfo>(
                                                         adminsService2.GetConfigurationQueries()
                                                             .GetEffectivePropertyPatterns(
                                                             parentPresenter.ViewFacade.FormView.TargetObject.AdmObject));
@@ -437,7 +437,7 @@ namespace Daldalio.Adaxes.Web.ManageDirectory.Controls
                                                         parentPresenter.NearestService.Schema);
                 ServiceSchemaPropertySyntaxDetector syntaxDetector = 
                                                     new ServiceSchemaPropertySyntaxDetector(
-                                                            (INtdsServiceSchema)parentPresenter.NearestService.Schema);
+                                                            (Daldalio.Adaxes.Directory.Schema.IServiceDirectorySchema)parentPresenter.NearestService.Schema);
                 IPropertyValueRetriever targetObjectPropertyValueRetriever = new PropertyValueRetriever(
                                                         parentPresenter.ViewFacade.FormView.TargetObject);
 
@@ -449,8 +449,9 @@ namespace Daldalio.Adaxes.Web.ManageDirectory.Controls
                 {
                     // A default UPN suffix is set only for LDAP paths. For other path types the
                     // context keeps its own default.
-                    context.DefaultUpnSuffix = AdsiHelper.GetObjectDomain(
-                                                    parentPresenter.ViewFacade.FormView.TargetObject.Path);
+                    context.RegisterValueModifier(Ldap.AttributeNames.UserPrincipalName, new UpnGeneratedValueModifier(
+                                                    context.DirectoryTypes, AdsiHelper.GetObjectDomain(
+                                                    parentPresenter.ViewFacade.FormView.TargetObject.Path), null));
                 }
 
                 // Auto-generation is allowed only when exactly one object is targeted.
@@ -631,8 +632,7 @@ namespace Daldalio.Adaxes.Web.ManageDirectory.Controls
 
                 // Only attributes that are required directly by this class are counted. The
                 // entries are compared with IAdmProperty.OID in CreatePropertiesFromSchema.
-                IADsCollection requiredProperties = targetObjectClass.FindAttributes((int)ADM_ATTRIBUTESQUERY_ENUM.ADM_ATTRQUERY_REQUIRED |
-                                                                                      (int)ADM_ATTRIBUTESQUERY_ENUM.ADM_ATTRQUERY_DIRECTPROPSONLY);
+                IADsCollection requiredProperties = targetObjectClass.FindAttributes((int)ADM_ATTRIBUTESQUERY_ENUM.ADM_ATTRIBUTESQUERY_REQUIRED);
                 foreach (string requiredProp in requiredProperties)
                 {
                     requiredOids.Add(requiredProp);
@@ -657,7 +657,7 @@ namespace Daldalio.Adaxes.Web.ManageDirectory.Controls
                 this.serviceSchema = serviceSchema;
 
                 IAdmClass objectClass = AdsiSchemaHelper.GetObjectClassByName(serviceSchema, targetObject.ObjectType);
-                objectClassProperties = objectClass.FindAttributes((int)ADM_ATTRIBUTESQUERY_ENUM.ADM_ATTRQUERY_ALL);
+                objectClassProperties = objectClass.FindAttributes((int)ADM_ATTRIBUTESQUERY_ENUM.ADM_ATTRIBUTESQUERY_EVERYTHING);
             }
 
             public string Resolve(string propertyNameOrAlias)
@@ -962,12 +962,12 @@ namespace Daldalio.Adaxes.Web.ManageDirectory.Controls
             List<string> allAffectedPropertyNames = ViewFacade.GetAllAffectedPropertyNames();
 
             // Two lists are built from the same set of excluded names: all attributes and
-            // operational attributes.
-            IList<PropertyDisplayInfo> properties = GetPropertiesToAdd(ADM_ATTRIBUTESQUERY_ENUM.ADM_ATTRQUERY_ALL,
+            // the default UI attributes (the useful list).
+            IList<PropertyDisplayInfo> properties = GetPropertiesToAdd(ADM_ATTRIBUTESQUERY_ENUM.ADM_ATTRIBUTESQUERY_EVERYTHING,
                                                         allAffectedPropertyNames);
 
             IList<PropertyDisplayInfo> opExpProperties = GetPropertiesToAdd(
-                                                        ADM_ATTRIBUTESQUERY_ENUM.ADM_ATTRQUERY_OPERATIONAL,
+                                                        ADM_ATTRIBUTESQUERY_ENUM.ADM_ATTRIBUTESQUERY_INCLUDE_ONLY_DEFAULT_UI_ATTRIBUTES,
                                                         allAffectedPropertyNames);
 
             ViewFacade.AdditionalPropertiesSection.AddPropertyRollupButton.SetPropertiesToDisplay(
