@@ -83,7 +83,7 @@ namespace Daldalio.Adaxes.Web
 
                 // A group that is already a mail-enabled recipient is rejected with an error
                 // rather than enabled twice.
-                if (exchangeMailOps.RecipientType == ADM_EXCHANGERECIPIENTTYPE_ENUM.ADM_RECIPIENT_USER)
+                if (exchangeMailOps.RecipientType == ADM_EXCHANGERECIPIENTTYPE_ENUM.ADM_EXCHANGERECIPIENTTYPE_MAILENABLED)
                 {
                     throw new DirectoryComException(Strings.RecipientAlreadyHasEmailAddress);
                 }

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Security.Principal;
 using Daldalio.Adaxes.Adsi;
+using Daldalio.Adaxes.Adsi.Search;
 using Daldalio.Adaxes.Interop.Adsi;
 using Daldalio.Adaxes.Ldap;
 using Daldalio.Adaxes.Web.Apm;

@@ -94,7 +94,7 @@ namespace Daldalio.Adaxes.Web
                 ADM_EXCHANGERECIPIENTTYPE_ENUM recipientType = exchangeMailOps.RecipientType;
 
                 // Objects that already have an e-mail address are refused.
-                if (recipientType == ADM_EXCHANGERECIPIENTTYPE_ENUM.ADM_RECIPIENT_USER)
+                if (recipientType == ADM_EXCHANGERECIPIENTTYPE_ENUM.ADM_EXCHANGERECIPIENTTYPE_MAILENABLED)
                 {
                     throw new DirectoryComException(Strings.RecipientAlreadyHasEmailAddress);
                 }

@@ -124,7 +124,7 @@ namespace Daldalio.Adaxes.Web
 
                 // The list is kept in the cache and only its key goes into the URL, which keeps
                 // the query string short.
-                string objectsToPrintKey = this.SaveValueInCache<List<string>>(this.objectToPrintPaths);
+                string objectsToPrintKey = this.SaveValueInCache(this.objectToPrintPaths);
                 string[] visibleColumns = this.visibleColumnNames.ToArray();
 
                 StringArrayConverter converter = new StringArrayConverter();

@@ -116,6 +116,40 @@ namespace Daldalio.Adaxes.Web.ApprovalRequests
 			}
 		}
 
+		/// <summary>
+		/// Starts retrieving the approvals of the current user in the given state; finish with
+		/// <see cref="EndGetRequestsOrApprovals"/>.
+		/// </summary>
+		public IAsyncResult BeginGetApprovals(ADM_APPROVALSTATE_ENUM approvalState, AsyncCallback callback, object asyncState)
+		{
+			IAdmUser user = GetCurrentUserObject();
+			AsyncResult<object[]> clientAsyncResult = new AsyncResult<object[]>(callback, asyncState);
+			GetApprovals caller = new GetApprovals(user.GetApprovals);
+			caller.BeginInvoke(approvalState, new AsyncCallback(GetApprovalsComplete),
+				new AsyncCallState(clientAsyncResult, caller, approvalState));
+			return clientAsyncResult;
+		}
+
+		/// <summary>
+		/// Starts retrieving the requests for approval of the current user in the given state;
+		/// finish with <see cref="EndGetRequestsOrApprovals"/>.
+		/// </summary>
+		public IAsyncResult BeginGetRequests(ADM_APPROVALSTATE_ENUM approvalState, AsyncCallback callback, object asyncState)
+		{
+			IAdmUser user = GetCurrentUserObject();
+			AsyncResult<object[]> clientAsyncResult = new AsyncResult<object[]>(callback, asyncState);
+			GetApprovals caller = new GetApprovals(user.GetRequestsForApproval);
+			caller.BeginInvoke(approvalState, new AsyncCallback(GetRequestsComplete),
+				new AsyncCallState(clientAsyncResult, caller, approvalState));
+			return clientAsyncResult;
+		}
+
+		private IAdmUser GetCurrentUserObject()
+		{
+			AuthenticatedUserInfo userInfo = AuthenticatedUserInfo.GetCurrentUserInfo(this.context);
+			return AdmObjectFactory.GetObject<IAdmUser>(userInfo.DirectoryObjectInfo.Path, this.context);
+		}
+
 		/// <summary> Suspends the current thread until list of requests or approvals is retreived from the server. </summary>
 		/// <param name="asyncResult"> The asynchronous result. </param>
 		/// <returns> list of approval requests. </returns>

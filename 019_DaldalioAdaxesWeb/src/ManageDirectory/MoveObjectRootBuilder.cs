@@ -1,4 +1,5 @@
 using Daldalio.Adaxes.Adsi.Exceptions;
+using Daldalio.Adaxes.Adsi.Search;
 namespace Daldalio.Adaxes.Web.ManageDirectory
 {
     using System;

@@ -145,7 +145,7 @@ namespace Daldalio.Adaxes.Web.Utils
         /// </summary>
         private void ReplaceUserTicketWithNewPassword(string newPassword)
         {
-            if (context.CurrentUser.AuthenticationType == AuthenticationType.Windows)
+            if (context.CurrentUser.AuthenticationType == Security.AuthenticationType.Windows)
                 return;
 
             // The new cookie replaces the old ticket, and the in-memory credential is updated for

@@ -228,6 +228,13 @@ namespace Daldalio.Adaxes.Management
             return Daldalio.Adaxes.Adsi.Exchange.ExchangeQueries.GetConfigurationObject(id, objType);
         }
 
+        /// <summary>
+        /// Empty on purpose: a call that returns means the remote object is reachable.
+        /// </summary>
+        public void PingIAdmExchangeQueries2()
+        {
+        }
+
         public ADM_TOTPENROLLMENTAPPLICATION_ENUM[] GetTotpApplications()
         {
             // A HashSet, so an application enabled in several places is returned only once. The

@@ -37,10 +37,10 @@ namespace Daldalio.Adaxes.Web.ApprovalRequests.Controls
             get
             {
                 // Each grid type keeps its own saved page size and columns; any type other than
-                // MyApprovals shares the MyRequests key.
+                // Approvals shares the MyRequests key.
                 switch (((IApprovalRequestGridView)View).GridType)
                 {
-                    case ApprovalRequestGridType.MyApprovals:
+                    case ApprovalRequestGridType.Approvals:
                         return "MyApprovals";
 
                     default:

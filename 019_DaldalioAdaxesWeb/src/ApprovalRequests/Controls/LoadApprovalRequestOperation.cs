@@ -187,7 +187,7 @@ namespace Daldalio.Adaxes.Web.ApprovalRequests.Controls
             // The grid type decides between approvals to act on and the user's own requests. Both
             // paths finish in GetApprovalRequestsIDsComplete.
             if (approvalRequestView.GridType ==
-                ApprovalRequestOrApprovalGridType.Approval)
+                ApprovalRequestGridType.Approvals)
             {
                 approvalRequestManager.BeginGetApprovals(
                     approvalRequestView.State,

@@ -37,9 +37,8 @@ namespace Daldalio.Adaxes.Web.Basket.UserControls
 					throw new ArgumentNullException("context");
 				}
 
-				// A missing Value argument defaults to true, which keeps the basket between
-				// sessions.
-				bool persistState = GetArgument(arguments, valueArgumentName, true);
+				// The Value argument is required: true keeps the basket between sessions.
+				bool persistState = GetArgument<bool>(arguments, valueArgumentName, true);
 
 				var userInfo = AuthenticatedUserInfo.GetCurrentUserInfo(context);
 				// The full settings are loaded and written back, so only PersistItems changes and

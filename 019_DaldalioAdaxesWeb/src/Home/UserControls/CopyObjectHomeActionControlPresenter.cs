@@ -146,7 +146,7 @@ namespace Daldalio.Adaxes.Web.Home.UserControls
                 --stepNumber;
             }
 
-            if (View.CopyObjectControl.CurrentState == CopyObjectControlState.None)
+            if (View.CopyObjectControl.CurrentState == CopyObjectControlState.SelectTargetContainerState)
             {
                 return stepNumber;
             }

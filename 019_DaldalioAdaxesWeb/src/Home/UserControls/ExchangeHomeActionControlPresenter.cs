@@ -156,7 +156,7 @@ namespace Daldalio.Adaxes.Web.Home.UserControls
                 if (omObj != null)
                 {
                     if ((omObj.RecipientType == ADM_EXCHANGERECIPIENTTYPE_ENUM.ADM_EXCHANGERECIPIENTTYPE_MAILBOXENABLED)
-                        || (omObj.RecipientType == ADM_EXCHANGERECIPIENTTYPE_ENUM.ADM_EXCHANGERECIPIENTTYPE_user))
+                        || (omObj.RecipientType == ADM_EXCHANGERECIPIENTTYPE_ENUM.ADM_EXCHANGERECIPIENTTYPE_MAILENABLED))
                     {
                         result.Add(objInfo);
                         continue;

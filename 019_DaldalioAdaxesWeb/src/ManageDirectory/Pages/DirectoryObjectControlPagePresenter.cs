@@ -38,7 +38,7 @@ namespace Daldalio.Adaxes.Web.ManageDirectory.Pages
 			var comException = exception as COMException;
 			// A missing object gets its own viewer instead of an error message.
 			if (comException != null &&
-				comException.ErrorCode == ComHresult.FromWin32(WinErrorCode.ERROR_DS_NO_SUCH_OBJECT))
+				comException.ErrorCode == ComHresult.FromWin32(Win32ErrorCode.ERROR_DS_NO_SUCH_OBJECT))
 			{
 				var objViewer = View.LoadControl(UnavailableViewerPath);
 				View.MainControl = (IDirectoryObjectControl) objViewer;

@@ -46,7 +46,7 @@ namespace Daldalio.Adaxes.Web.ManageDirectory.Pages
 			{
 				// An unknown task name throws ArgumentException, handled by the catch below.
 				var task = (ExchangeTask) UrlBuilder.ConvertStringToEnum(taksConst, typeof (ExchangeTask));
-				if (task == ExchangeTask.Mailbox)
+				if (task == ExchangeTask.CreateMailbox)
 				{
 					View.LoadCreateMailboxControl();
 					// The control is cast only after the matching Load call has replaced

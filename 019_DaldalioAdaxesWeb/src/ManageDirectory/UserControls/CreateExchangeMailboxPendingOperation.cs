@@ -107,7 +107,7 @@ namespace Daldalio.Adaxes.Web.ManageDirectory.UserControls
 				{
 					nextMailboxStorageIndex = GetInitialRoundRobinMailboxStoreIndex(targetObject);
 				}
-				else if (selectStorageType == ADM_MAILBOXSTORAGESELECTIONTYPE_ENUM.ADM_MAILBOXSTORAGESELECTIONTYPE_LEASTNUMBER)
+				else if (selectStorageType == ADM_MAILBOXSTORAGESELECTIONTYPE_ENUM.ADM_MAILBOXSTORAGESELECTIONTYPE_LEASTMAILBOXNUMBER)
 				{
 					nextMailboxStorageIndex = GetLeastNumberMailboxStoreIndex();
 				}
@@ -296,7 +296,7 @@ namespace Daldalio.Adaxes.Web.ManageDirectory.UserControls
 					return;
 				}
 			}
-			else if (selectStorageType == ADM_MAILBOXSTORAGESELECTIONTYPE_ENUM.ADM_MAILBOXSTORAGESELECTIONTYPE_LEASTNUMBER)
+			else if (selectStorageType == ADM_MAILBOXSTORAGESELECTIONTYPE_ENUM.ADM_MAILBOXSTORAGESELECTIONTYPE_LEASTMAILBOXNUMBER)
 			{
 				// The local count is raised so the next target sees this database as one mailbox
 				// fuller. With counts 2, 2, the first mailbox goes to index 0 and the next to

@@ -173,8 +173,9 @@ namespace Daldalio.Adaxes.Web.ManageDirectory.UserControls
 			}
 
 			List<ExchangeAdminGroup> administrativeGroups = new List<ExchangeAdminGroup>(groups.Count);
-			foreach (IAdmExchangeAdministrativeGroup group in groups)
+			for (int i = 0; i < groups.Count; i++)
 			{
+				IAdmExchangeAdministrativeGroup group = (IAdmExchangeAdministrativeGroup)groups.GetObject(i);
 				ExchangeAdminGroup wrapper = new ExchangeAdminGroup(group);
 				administrativeGroups.Add(wrapper);
 			}

@@ -108,7 +108,7 @@ namespace Daldalio.Adaxes.Web.ManageDirectory.UserControls
                         {
                             IAdmExchangeMailOps mailOps = (IAdmExchangeMailOps)view.NewObjectInfo.AdmObject;
                             mailOps.Ping();
-                            isUserMailEnabled = mailOps.RecipientType == ADM_EXCHANGERECIPIENTTYPE_ENUM.ADM_EXCHANGERECIPIENTTYPE_USER;
+                            isUserMailEnabled = mailOps.RecipientType == ADM_EXCHANGERECIPIENTTYPE_ENUM.ADM_EXCHANGERECIPIENTTYPE_MAILENABLED;
                         }
                         catch (Exception)
                         {

@@ -88,9 +88,8 @@ namespace Daldalio.Adaxes.Web.Common.Controls.GridView
             try
             {
                 IADsDeleteOps deleteSupport = (IADsDeleteOps)directoryObject;
-                // The confirmation override lets the delete run without a confirmation step from
-                // the service.
-                deleteSupport.DeleteObject(ADM_DELETEOBJECTFLAGS_ENUM.ADM_OVERRIDE_CONFIRMATION);
+                // The object is deleted with its children, as AdsiHelper.DeleteObject does.
+                deleteSupport.DeleteObject(ADM_DELETEOBJECTFLAGS_ENUM.ADM_DELETEOBJECTFLAGS_SUBTREE);
                 OperationResult result = OperationResult.CreateSuccessOperationResult(
                     AdsiHelper.GetLastOperationInfo(directoryObject));
                 return result;

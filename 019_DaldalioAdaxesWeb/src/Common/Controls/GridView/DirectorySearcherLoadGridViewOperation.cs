@@ -287,7 +287,7 @@ namespace Daldalio.Adaxes.Web.Common.Controls.GridView
                     directorySearcher.Sort = new AdmSortOption(
                         parameters.SortExpression,
                         parameters.SortDirection == SortDirection.Ascending ?
-                            AdmSortDirection.Asc : AdmSortDirection.Desc);
+                            AdmSortDirection.Ascending : AdmSortDirection.Descending);
                 }
 
                 // "1.1" asks the server for no attributes at all. Only object identity is then

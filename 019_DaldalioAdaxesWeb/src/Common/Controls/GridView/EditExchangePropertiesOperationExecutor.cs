@@ -107,7 +107,7 @@ public class EditExchangePropertiesOperationExecutor : ExchangeTaskCrossPageData
 		// Of the bound objects, only mail users and objects of the ADSI_EXTEND_MAILBOX type
 		// qualify.
 		if (admExchangeMailOps.RecipientType == ADM_EXCHANGERECIPIENTTYPE_ENUM.
-			ADSI_MAILUSER || admExchangeMailOps.RecipientType == 
+			ADM_EXCHANGERECIPIENTTYPE_MAILENABLED || admExchangeMailOps.RecipientType == 
 			ADM_EXCHANGERECIPIENTTYPE_ENUM.ADM_EXCHANGERECIPIENTTYPE_MAILBOXENABLED)
 		{
 			return directoryObjectInfo;

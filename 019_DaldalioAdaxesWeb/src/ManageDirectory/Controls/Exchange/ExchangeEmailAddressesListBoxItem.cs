@@ -61,13 +61,13 @@ namespace Daldalio.Adaxes.Web.ManageDirectory.Controls.Exchange
             addressType = String.Empty;
             switch (address.AddressType)
             {
-                case ADM_EXCHANGE_ADDRTYPE_ENUM.ADM_ADDRTYPE_SMTP:
+                case ADM_EXCHANGE_ADDRTYPE_ENUM.ADM_EXCHANGE_ADDRTYPE_SMTP:
                     addressType = "smtp";
                     break;
-                case ADM_EXCHANGE_ADDRTYPE_ENUM.ADM_ADDRTYPE_EUM:
+                case ADM_EXCHANGE_ADDRTYPE_ENUM.ADM_EXCHANGE_ADDRTYPE_EUM:
                     addressType = "eum";
                     break;
-                case ADM_EXCHANGE_ADDRTYPE_ENUM.ADM_ADDRTYPE_CUSTOM:
+                case ADM_EXCHANGE_ADDRTYPE_ENUM.ADM_EXCHANGE_ADDRTYPE_CUSTOM:
                     addressType = "custom";
                     break;
             }
