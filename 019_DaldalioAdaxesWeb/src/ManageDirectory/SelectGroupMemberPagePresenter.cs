@@ -67,7 +67,7 @@ namespace Daldalio.Adaxes.Web.ManageDirectory
 			this.targetGroupType = (ADS_GROUP_TYPE_ENUM)AdsiHelper.GetSinglePropertyValue<int>(
 				(IADs)View.TargetObject, "groupType");
 			bool isFilterAvailableWithoutExclusions = true;
-			bool isInNT4Mode = this.TargetObjectDomain.Mode == DomainFunctionality.Mixed2000;
+			bool isInNT4Mode = this.TargetObjectDomain.Mode == DomainFunctionality.NT;
 			bool isSecurityGroup = (this.targetGroupType & ADS_GROUP_TYPE_ENUM.ADS_GROUP_TYPE_SECURITY_ENABLED) != 0;
 			// Global or universal scope, used as nested-group candidates for domain local and
 			// universal targets.
