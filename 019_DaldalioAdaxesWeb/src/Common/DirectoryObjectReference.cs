@@ -57,6 +57,19 @@ namespace Daldalio.Adaxes.Web.Common
         }
 
         /// <summary>
+        /// The nearest service of the current request, which the reference's display names are
+        /// built with.
+        /// </summary>
+        private static Interop.Adsi.PersistentObjects.IAdmServiceContext ServiceContext
+        {
+            get
+            {
+                IHttpContext context = HttpContextImpl.GetCurrent(System.Web.HttpContext.Current);
+                return (Interop.Adsi.PersistentObjects.IAdmServiceContext)AdaxesServiceFactory.Instance.GetNearestService(context);
+            }
+        }
+
+        /// <summary>
         /// Gets the object identifier.
         /// </summary>
         /// <value>The object identifier.</value>
@@ -71,7 +84,7 @@ namespace Daldalio.Adaxes.Web.Common
         /// <value>The name of the object.</value>
         public string Name
         {
-            get { return objectReference.DisplayName; }
+            get { return objectReference.GetDisplayName(ServiceContext, false); }
         }
 
         /// <summary>
@@ -90,7 +103,7 @@ namespace Daldalio.Adaxes.Web.Common
                 }
                 else
                 {
-                    return objectReference.DisplayName;
+                    return objectReference.GetDisplayName(ServiceContext, false);
                 }
             }
         }
@@ -103,17 +116,7 @@ namespace Daldalio.Adaxes.Web.Common
         {
             get
             {
-                // Only the extended interface carries a detailed name, so older references reuse
-                // Name.
-                IAdmObjectReference2 objectReference2 = objectReference as IAdmObjectReference2;
-                if (objectReference2 != null)
-                {
-                    return objectReference2.DetailedDisplayName;
-                }
-                else
-                {
-                    return Name;
-                }
+                return objectReference.GetDisplayName(ServiceContext, true);
             }
         }
 
@@ -203,8 +206,7 @@ namespace Daldalio.Adaxes.Web.Common
         {
             get
             {
-                IAdmObjectReference2 extraInfo = objectReference as IAdmObjectReference2;
-                return extraInfo != null && extraInfo.IsReferenceToRealADObject;
+                return objectReference.IsRealObject;
             }
         }
 

@@ -69,7 +69,7 @@ namespace Daldalio.Adaxes.Web.ManageDirectory
             {
                 this.recipientLocation = exchangeMailOps2.RecipientLocation;
 
-                if (this.recipientLocation == ADM_EXCHANGERECIPIENTLOCATION_ENUM.ADM_EXCHANGE_RECIPIENT_LOCATION_REMOTE)
+                if (this.recipientLocation == ADM_EXCHANGERECIPIENTLOCATION_ENUM.ADM_EXCHANGERECIPIENTLOCATION_EXCHANGEONLINE)
                 {
                     recipientLocationSpecified = true;
                 }
@@ -84,7 +84,7 @@ namespace Daldalio.Adaxes.Web.ManageDirectory
                     throw new ArgumentException(Strings.ErrorNotExchangeServersInObjectDomain);
                 }
 
-                this.recipientLocation = ADM_EXCHANGERECIPIENTLOCATION_ENUM.ADM_EXCHANGE_RECIPIENT_LOCATION_LOCAL;
+                this.recipientLocation = ADM_EXCHANGERECIPIENTLOCATION_ENUM.ADM_EXCHANGERECIPIENTLOCATION_ONPREMISE;
             }
 
             // Ping confirms the interface actually works on this object; any failure means mail
@@ -208,7 +208,7 @@ namespace Daldalio.Adaxes.Web.ManageDirectory
             try
             {
                 this.ExchangeMailParametersOps.SetMailParameters(mailParameters,
-                    ADM_SET_EXCHANGE_PARAMS_FLAGS_ENUM.ADM_SET_EXCHANGE_PARAMS_NO_FLAG);
+                    ADM_SET_EXCHANGE_PARAMS_FLAGS_ENUM.ADM_SET_EXCHANGE_PARAMS_FLAGS_NONE);
 
                 var operationResult = OperationResult.CreateSuccessOperationResult(
                     AdsiHelper.GetLastOperationInfo(this.directoryObject.AdmObject));

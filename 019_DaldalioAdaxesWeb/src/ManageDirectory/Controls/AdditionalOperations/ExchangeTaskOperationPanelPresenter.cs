@@ -71,7 +71,7 @@ namespace Daldalio.Adaxes.Web.ManageDirectory.Controls.AdditionalOperations
 
             if (opsGc != null)
             {
-                isGcMailLocation = opsGc.RecipientLocation == ADM_EXCHANGERECIPIENTLOCATION_ENUM.ADM_EXCHANGERECIPIENTLOCATION_ENUM_GC;
+                isGcMailLocation = opsGc.RecipientLocation == ADM_EXCHANGERECIPIENTLOCATION_ENUM.ADM_EXCHANGERECIPIENTLOCATION_EXTERNAL;
             }
 
             // Every task is reset to hidden first so only those enabled below are shown.
@@ -117,12 +117,12 @@ namespace Daldalio.Adaxes.Web.ManageDirectory.Controls.AdditionalOperations
                 // Unknown recipient types leave only the remove attributes task visible.
                 switch (ops.RecipientType)
                 {
-                    case ADM_EXCHANGERECIPIENTTYPE_ENUM.ADM_EXCHANGERECIPIENTTYPE_ENUM_UNKNOWN:
+                    case ADM_EXCHANGERECIPIENTTYPE_ENUM.ADM_EXCHANGERECIPIENTTYPE_CORRUPTED:
                         {
                             break;
                         }
 
-                    case ADM_EXCHANGERECIPIENTTYPE_ENUM.ADM_EXCHANGERECIPIENTTYPE_ENUM_NOTMAIL_USERMAILBOX:
+                    case ADM_EXCHANGERECIPIENTTYPE_ENUM.ADM_EXCHANGERECIPIENTTYPE_NONE:
                         {
                             // A mailbox can be created only for an object that supports mailbox
                             // operations and is not disabled.
@@ -146,7 +146,7 @@ namespace Daldalio.Adaxes.Web.ManageDirectory.Controls.AdditionalOperations
                             break;
                         }
 
-                    case ADM_EXCHANGERECIPIENTTYPE_ENUM.ADM_EXCHANGERECIPIENTTYPE_MAILBOXENABLED:
+                    case ADM_EXCHANGERECIPIENTTYPE_ENUM.ADM_EXCHANGERECIPIENTTYPE_MAILENABLED:
                         {
                             buttonControl.MailDisableVisible = true;
                             buttonControl.ExchangePropertiesVisible = true;
