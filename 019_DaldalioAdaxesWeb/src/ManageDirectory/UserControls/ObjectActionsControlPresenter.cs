@@ -386,7 +386,7 @@ namespace Daldalio.Adaxes.Web.ManageDirectory.UserControls
 
         private void DeleteLinkButton_Click(object sender, EventArgs e)
         {
-            IAdmObject targetAdmObject = View.TargetObject.AdmObject;
+            IAdmTop targetAdmObject = View.TargetObject.AdmObject;
             // The parent path is read before deleting, because after a successful delete the page
             // redirects to the parent, as the object no longer exists.
             string parentContainerPath = ((IADs)View.TargetObject.AdmObject).Parent;
@@ -486,7 +486,7 @@ namespace Daldalio.Adaxes.Web.ManageDirectory.UserControls
                 IExportProvider exportProvider = args.Provider;
                 string[] objectPaths = new string[1] { View.TargetObject.Path.ToString() };
                 // An empty required-property set is passed as null, not as an empty collection.
-                ICollection<string> attributes = args.Provider.RequiredProperties.Count != 0 ? args.Provider.RequiredProperties : null;
+                IList<string> attributes = args.Provider.RequiredProperties.Count != 0 ? args.Provider.RequiredProperties : null;
                 byte[] fileContent = ExportUtils.Export(context, exportProvider, objectPaths, attributes);
                 string targetObjectName = AdsiHelper.ExtractObjectName(View.TargetObject.Path);
                 string fileName = ExportUtils.BuildExportFileName(targetObjectName, args.Provider.Extension);

@@ -123,7 +123,7 @@ namespace Daldalio.Adaxes.Web.ManageDirectory.Controls.Exchange
             // The whole editor is enabled only when the user may modify out-of-office parameters;
             // this also controls whether anything is saved.
             View.AutoRepliesEditor.Enabled = allowedOperations.Contains(
-                ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_MODIFY_OOFPARAMS);
+                ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_SET_MAILBOX_AUTOREPLY_CONFIG);
         }
         /// <summary>
         /// Gets the view.

@@ -142,7 +142,7 @@ namespace Daldalio.Adaxes.Web.ManageDirectory.Controls.Exchange
 
             // Only disables controls; it never re-enables them, so a disable made elsewhere stays
             // in effect.
-            if (!allowedOperations.Contains(ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_MODIFY_CALENDOPTIONS))
+            if (!allowedOperations.Contains(ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_SET_MAILBOX_CALENDAR_SETTINGS))
             {
                 View.CalendarAttendantCheckBox.Enabled = false;
                 View.RemoveForwardedMeetingNotificationsCheckBox.Enabled = false;

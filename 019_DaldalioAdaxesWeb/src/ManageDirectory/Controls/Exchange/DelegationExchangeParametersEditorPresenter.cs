@@ -63,7 +63,7 @@ namespace Daldalio.Adaxes.Web.ManageDirectory.Controls.Exchange
 			var delegationSettings = configurationElement.Delegation;
 			// Only mailboxes get the full access panel; mail groups show Send As and Send On
 			// Behalf Of only. Other recipient types keep whatever visibility the base class set.
-			if (mailParamsInfo.MailParameterType == ADM_EXCHANGE_MAILPARAMSTYPE_ENUM.ADM_EXCHANGE_MAIL)
+			if (mailParamsInfo.MailParameterType == ADM_EXCHANGE_MAILPARAMSTYPE_ENUM.ADM_EXCHANGE_MAILPARAMSTYPE_MAILBOX)
 			{
 				View.SendAsPanel.Visible = delegationSettings.SendAsEnabled;
 				View.SendOnBehalfPanel.Visible = delegationSettings.SendOnBehalfOfEnabled;
@@ -162,9 +162,9 @@ namespace Daldalio.Adaxes.Web.ManageDirectory.Controls.Exchange
 
 		private void ConfigureEditPermission(HashSet<ADM_EXCHANGEOPS_ENUM> allowToEditParameters)
 		{
-			View.SendAsListBox.Enabled = allowToEditParameters.Contains(ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGE_MAILFLOWADD_SENDASRIGHTS);
-			View.SendOnBehalfOfListBox.Enabled = allowToEditParameters.Contains(ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGE_MAILFLOWADD_SENDONBEHALFOF);
-			View.FullAccessListBox.Enabled = allowToEditParameters.Contains(ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGE_MAILBOXADD_RIGHT);
+			View.SendAsListBox.Enabled = allowToEditParameters.Contains(ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_SET_SEND_AS);
+			View.SendOnBehalfOfListBox.Enabled = allowToEditParameters.Contains(ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_SET_GRANT_SEND_ON_BEHALF_TO);
+			View.FullAccessListBox.Enabled = allowToEditParameters.Contains(ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_SET_MAILBOX_RIGHTS);
 		}
 
 		private void SetSendAsParameters(IAdmExchangeMailParameters parameters)

@@ -104,9 +104,9 @@ namespace Daldalio.Adaxes.Web.ManageDirectory.Controls.Exchange
 
 			base.ApplyAccessControlRestrictions(allowedOperations);
 
-			View.EmailAddressEditor.EmailAddressesModificationAllowed = allowedOperations.Contains(ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGE_MAILFLOWMODIFY_EMAILADDRESSES);
-			View.EmailAddressEditor.ExternalEmailAddressModificationAllowed = allowedOperations.Contains(ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGE_MAILCONTACTMODIFY_EXTERNALADDRESS);
-			View.EmailAddressEditor.AutoUpdateAddressBasedOnPolicyModificationAllowed = allowedOperations.Contains(ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGE_MAILFLOWMODIFY_EMAILPOLICYENABLED);
+			View.EmailAddressEditor.EmailAddressesModificationAllowed = allowedOperations.Contains(ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_SET_PROXY_ADDRESSES);
+			View.EmailAddressEditor.ExternalEmailAddressModificationAllowed = allowedOperations.Contains(ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_SET_MAILUSER_EXTERNAL_ADDRESS);
+			View.EmailAddressEditor.AutoUpdateAddressBasedOnPolicyModificationAllowed = allowedOperations.Contains(ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_SET_EMAIL_ADDRESS_POLICY_ENABLED);
 
 		}
 

@@ -287,7 +287,8 @@ namespace Daldalio.Adaxes.Web.ManageDirectory.Controls.Exchange
 				}
 				catch (Adaxes.Adsi.Exceptions.DirectoryComException)
 				{
-					View.ExpansionServerRow.Value = expansionServer.DisplayName;
+					View.ExpansionServerRow.Value = expansionServer.GetDisplayName(
+						(Interop.Adsi.PersistentObjects.IAdmServiceContext)NearestService, false);
 				}
 			}
 			catch (System.Runtime.InteropServices.COMException e)
@@ -418,7 +419,7 @@ namespace Daldalio.Adaxes.Web.ManageDirectory.Controls.Exchange
 						View.UseMapiRichTextFormatRow.Value = Strings.Never;
 						break;
 					case ADM_EXCHANGE_USEMAPIRICHTEXTFORMATTYPE_ENUM
-						.ADM_EXCHANGE_USEMAPIRICHTEXTFORMATTYPE_SYSTEM_DEFAULT:
+						.ADM_EXCHANGE_USEMAPIRICHTEXTFORMATTYPE_USEDEFAULTSETTINGS:
 						View.UseMapiRichTextFormatRow.Value = Strings.UseDefaultSettings;
 						break;
 				}

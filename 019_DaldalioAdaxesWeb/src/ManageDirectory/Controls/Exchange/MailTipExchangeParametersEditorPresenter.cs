@@ -59,7 +59,7 @@ protected override void ApplyAccessControlRestrictions(HashSet<ADM_EXCHANGEOPS_E
 
 	// Editing requires the enable-mail-tip operation.
 	View.MailTipTextBox.Enabled =
-		allowedOperations.Contains(ADM_EXCHANGEOPS_ENUM.ADM_ENABLE_MAILTIP);
+		allowedOperations.Contains(ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_SET_MAIL_TIP);
 }
 
 protected override void ConfigureVisibility(ExchangePropertiesElement configurationElement,

@@ -284,11 +284,11 @@ namespace Daldalio.Adaxes.Web.ManageDirectory.Controls.Exchange
         {
             //Delivery options
             View.DeliveryOptionsEditor.ForwardingAddressModificationEnabled =
-                allowToEditParameters.Contains(ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_SET_DELIVERY_OPTIONS_FORWARD_TO);
+                allowToEditParameters.Contains(ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_SET_FORWARDING_ADDRESS);
             View.DeliveryOptionsEditor.ForwardToAddressAndMailboxModificationEnabled =
-                allowToEditParameters.Contains(ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_SET_DELIVERY_OPTIONS_SEND_ONLY);
+                allowToEditParameters.Contains(ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_SET_DELIVER_TO_MAILBOX_AND_FORWARD);
             View.DeliveryOptionsEditor.RecipientLimitModificationEnabled =
-                allowToEditParameters.Contains(ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_SET_RECIPIENT_LIMIT);
+                allowToEditParameters.Contains(ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_SET_RECIPIENT_LIMITS);
 
             //Message size restrictions
             View.MessageSizeRestrictionsEditor.ConfigEditPermission(allowToEditParameters);

@@ -286,25 +286,25 @@ namespace Daldalio.Adaxes.Web.ManageDirectory.Controls.Exchange
 
             //storage quotas
             View.StorageQuotasEditor.UseDatabaseDefaultsAllowed
-                = allowedOperations.Contains(ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_USE_DATABASE_QUOTA_DEFAULTS);
+                = allowedOperations.Contains(ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_SET_MAILBOX_USE_DATABASE_QUOTA_DEFAULTS);
 
             // Each quota level is gated separately, so a user might change the warning quota but
             // not the prohibit-send limits.
             View.StorageQuotasEditor.IssueWarningQuotaModificationAllowed
-                = allowedOperations.Contains(ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_SET_ISSUE_WARNING_QUOTA);
+                = allowedOperations.Contains(ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_SET_MAILBOX_ISSUE_WARNING_QUOTA);
 
             View.StorageQuotasEditor.ProhibitSendQuotaModificationAllowed
-                = allowedOperations.Contains(ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_SET_PROHIBIT_SEND_QUOTA);
+                = allowedOperations.Contains(ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_SET_MAILBOX_PROHIBIT_SEND_QUOTA);
 
             View.StorageQuotasEditor.ProhibitSendReceiveQuotaModificationAllowed
-                = allowedOperations.Contains(ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_SET_PROHIBIT_SEND_RECEIVE_QUOTA);
+                = allowedOperations.Contains(ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_SET_MAILBOX_PROHIBIT_SEND_RECEIVE_QUOTA);
 
             //retention
             View.DeletedItemRetentionEditor.RetentionModificationAllowed
-                = allowedOperations.Contains(ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_RETAIN_DELETED_ITEMS_UNTIL_BACKUP);
+                = allowedOperations.Contains(ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_SET_MAILBOX_DELETED_ITEM_RETENTION);
 
             View.DeletedItemRetentionEditor.RetainDeletedItemsForDaysModificationAllowed
-                = allowedOperations.Contains(ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_SET_RETAIN_DELETE_ITEMS_FOR_OP_INT);
+                = allowedOperations.Contains(ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_SET_MAILBOX_RETAIN_DELETED_ITEMS_FOR);
         }
 
         /// <summary>

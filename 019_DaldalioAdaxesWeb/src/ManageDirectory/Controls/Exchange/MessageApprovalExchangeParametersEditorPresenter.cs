@@ -114,13 +114,13 @@ namespace Daldalio.Adaxes.Web.ManageDirectory.Controls.Exchange
 			// Each part has its own operation, so a user may toggle moderation without being able
 			// to change moderators, bypass list or notifications.
 			View.ModerationCheckBox.Enabled =
-				allowedOperations.Contains(ADM_EXCHANGEOPS_ENUM.ADM_ENABLE_MESSAGEMODERATION);
+				allowedOperations.Contains(ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_SET_MODERATION_ENABLED);
 			View.ModerationModificationEnabled =
-				allowedOperations.Contains(ADM_EXCHANGEOPS_ENUM.ADM_MODIFY_MESSAGEMODERATORS);
+				allowedOperations.Contains(ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_SET_MODERATED_BY);
 			View.BypassModerationModificationEnabled =
-				allowedOperations.Contains(ADM_EXCHANGEOPS_ENUM.ADM_MODIFY_MESSAGEMODERATIONBYPASSEDFOR);
+				allowedOperations.Contains(ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_SET_BYPASS_MODERATION_FROM);
 			View.NotificationModificationEnabled =
-				allowedOperations.Contains(ADM_EXCHANGEOPS_ENUM.ADM_MODIFY_MESSAGEMODERATIONNOTIFICATION);
+				allowedOperations.Contains(ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_SET_SEND_MODERATION_NOTIFICATION_TYPE);
 		}
 
 		protected override void LoadFromParametersCore(IAdmExchangeMailParameters parameters)
