@@ -1,3 +1,4 @@
+using Daldalio.Adaxes.Ldap;
 using Daldalio.Adaxes.Models;
 using Daldalio.Adaxes.Models.Common;
 using Daldalio.Adaxes.Utils;
@@ -90,7 +91,7 @@ public abstract class ExportOperation(ExportOperationParams parameters, IDirecto
                     return new OperationResult(listItems.GenerationException);
                 }
 
-                var retrieveReport = await objectProvider.GetWellKnownObjectAsync(WellKnownDirectoryObject.ReportSubsystem).ConfigureAwait(false);
+                var retrieveReport = await objectProvider.GetWellKnownObjectAsync(WellKnownDirectoryObject.ReportRoot).ConfigureAwait(false);
                 var documentFactory = retrieveReport.As<IReportDocumentFactory>();
                 var document = CreateDocument(documentFactory);
                 // Columns are set after FromDto so the prepared columns override any from the
@@ -98,7 +99,7 @@ public abstract class ExportOperation(ExportOperationParams parameters, IDirecto
                 document.FromDto(Parameters.Document);
                 document.Columns = this.parameters.Columns;
                 var generationResult = await GenerateDocumentAsync(document, listItems).ConfigureAwait(false);
-                if (generationResult.ResultType == OperationResultType.Content)
+                if (generationResult.ResultType == OperationResultType.Success)
                 {
                     var data = (byte[]) generationResult.ExtraData;
                     generationResult.ExtraData = data;
@@ -149,7 +150,7 @@ public abstract class ExportOperation(ExportOperationParams parameters, IDirecto
     protected virtual void PrepareColumns()
     {
         if (parameters.Columns == null)
-            parameters.Columns = new ColumnsDto(new[] { PropertyNames.Name, PropertyNames.Description });
+            parameters.Columns = new ColumnsDto(new[] { AttributeNames.Name, AttributeNames.Description });
     }
 
     protected ExportOperationParams Parameters => parameters;
