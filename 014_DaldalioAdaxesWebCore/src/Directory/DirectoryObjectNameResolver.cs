@@ -130,10 +130,10 @@ namespace Daldalio.Adaxes.Web.Core.Directory
                 {
                     switch (adsPath.PathType)
                     {
-                        case AdsPathType.GUID:
+                        case AdsPathType.Guid:
                             return new ObjectGuidResolvingName(adsPath.Guid);
 
-                        case AdsPathType.SID:
+                        case AdsPathType.Sid:
                             return new ObjectSidResolvingName(adsPath.Sid);
 
                         case AdsPathType.DN:
@@ -164,7 +164,7 @@ namespace Daldalio.Adaxes.Web.Core.Directory
                     {
                         return new UpnResolvingName(principal.Username, principal.Domain);
                     }
-                    else if (principal.Style == PrincipalStyle.Netbios)
+                    else if (principal.Style == PrincipalStyle.Ntlm)
                     {
                         // If no managed domain has this NetBIOS name, the name as typed is kept as
                         // the domain, and IsMatched then compares it against the object's

@@ -204,11 +204,11 @@ namespace Daldalio.Adaxes.Web.Core.Directory
                     continue;
                 }
 
-                if (each.ReferenceType == DirectoryObjectReferenceType.Concrete)
+                if (each.ReferenceType == Daldalio.Adaxes.Models.Directory.DirectoryObjectReference.DirectoryObjectReferenceType.DirectoryObject)
                 {
                     keys[i] = ((ConcreteDirectoryObjectReferenceDto)each).Id;
                 }
-                else if (each.ReferenceType == DirectoryObjectReferenceType.Template)
+                else if (each.ReferenceType == Daldalio.Adaxes.Models.Directory.DirectoryObjectReference.DirectoryObjectReferenceType.Template)
                 {
                     var template = ((TemplateDirectoryObjectReferenceDto)each).Template;
 

@@ -7,6 +7,7 @@ using Daldalio.Adaxes.Models.Directory;
 using Daldalio.Adaxes.Utils;
 using Daldalio.Adaxes.Web.Core.Common;
 using Daldalio.Adaxes.Web.Core.Common.Dto;
+using Daldalio.Adaxes.Web.Common.Utils;
 using Daldalio.Adaxes.Web.Core.Utils;
 using DirectoryObjectDto = Daldalio.Adaxes.Models.Directory.DirectoryObjectDto;
 

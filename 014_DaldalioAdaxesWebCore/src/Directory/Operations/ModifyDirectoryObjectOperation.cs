@@ -69,7 +69,7 @@ public class ModifyDirectoryObjectOperation(ModifyDirectoryObjectRequest request
 			{
 				string errorMessage;
 				if (StringComparer.OrdinalIgnoreCase.Equals(modification.PropertyName,
-					    nameof(ModifyDirectoryObjectRequest.Name)))
+					    "name"))
 				{
 					errorMessage = Strings.ErrorObjectCannotBeRenamed;
 				}
@@ -101,7 +101,7 @@ public class ModifyDirectoryObjectOperation(ModifyDirectoryObjectRequest request
 		foreach (var modification in modifications)
 		{
 			if (StringComparer.OrdinalIgnoreCase.Equals(modification.PropertyName,
-				    nameof(ModifyDirectoryObjectRequest.Name)))
+				    "name"))
 			{
 				return true;
 			}

@@ -1,3 +1,4 @@
+using Daldalio.Adaxes.Interop.Adsi.PersistentObjects;
 using Daldalio.Adaxes.Models;
 using Daldalio.Adaxes.Models.Directory;
 using Daldalio.Adaxes.Web.Core.Common;
@@ -33,21 +34,21 @@ public class ResetPasswordOperation(ResetPasswordRequest request, IValueReferenc
 		int controlsMask = 0, controlsValue = 0;
 		if (Request.Options.MustChangePassword != null)
 		{
-			// A pwdLastSet stamp of the current time is sent for this case. The mask bit is set
+			// A pwdLastSet of 0 (an unspecified timestamp) is sent for this case. The mask bit is set
 			// without a value bit, which clears DontExpirePassword.
 			if (Request.Options.MustChangePassword == true)
 			{
-				controlsMask |= (int)UserAccountControl.DontExpirePassword;
+				controlsMask |= (int)ADS_USER_FLAG_ENUM.ADS_UF_DONT_EXPIRE_PASSWD;
 				var pwdLastSet = new DirectoryPropertyModificationDto("pwdLastSet",
 					DirectoryValueType.Timestamp,
-					new TimestampDto(TimestampKind.CurrentFileTime));
+					[new TimestampDto(Daldalio.Adaxes.Models.Directory.TimestampKind.Unspecified)]);
 				modifications.Add(pwdLastSet);
 			}
 			else
 			{
 				var pwdLastSet = new DirectoryPropertyModificationDto("pwdLastSet",
 					DirectoryValueType.LargeInteger,
-					new LargeIntegerDto(-1));
+					[new LargeIntegerDto(-1)]);
 				modifications.Add(pwdLastSet);
 			}
 		}
@@ -55,7 +56,7 @@ public class ResetPasswordOperation(ResetPasswordRequest request, IValueReferenc
 		if (Request.Options.CannotChangePassword != null)
 		{
 			var cannotChangePassword = new DirectoryPropertyModificationDto("adm-CanNotChangePassword",
-				DirectoryValueType.Boolean, Request.Options.CannotChangePassword.Value);
+				DirectoryValueType.Boolean, [Request.Options.CannotChangePassword.Value]);
 			modifications.Add(cannotChangePassword);
 		}
 
@@ -65,9 +66,9 @@ public class ResetPasswordOperation(ResetPasswordRequest request, IValueReferenc
 		{
 			if (Request.Options.PasswordNeverExpires == true)
 			{
-				 controlsValue |= (int)UserAccountControl.DontExpirePassword;
+				 controlsValue |= (int)ADS_USER_FLAG_ENUM.ADS_UF_DONT_EXPIRE_PASSWD;
 			}
-			 controlsMask |= (int)UserAccountControl.DontExpirePassword;
+			 controlsMask |= (int)ADS_USER_FLAG_ENUM.ADS_UF_DONT_EXPIRE_PASSWD;
 		}
 
 		// userAccountControl is only sent when some flag is touched; the mask limits which bits
@@ -83,7 +84,7 @@ public class ResetPasswordOperation(ResetPasswordRequest request, IValueReferenc
 		{
 			var lockoutTime = new DirectoryPropertyModificationDto("lockoutTime",
 				DirectoryValueType.Timestamp,
-				new TimestampDto(TimestampKind.CurrentFileTime));
+				[new TimestampDto(Daldalio.Adaxes.Models.Directory.TimestampKind.Unspecified)]);
 			modifications.Add(lockoutTime);
 		}
 

@@ -19,11 +19,11 @@ public class UnlockAccountOperation(UnlockAccountRequest request)
 
 	protected override Task<OperationResult> ExecuteAsync(IDirectoryObject obj)
 	{
-		// Writing the current file time to lockoutTime is how this unlocks the account;
+		// Writing 0 (an unspecified timestamp) to lockoutTime is how this unlocks the account;
 		// ResetPasswordOperation does the same when UnlockAccount is set.
 		var lockoutTime = new DirectoryPropertyModificationDto("lockoutTime",
 			DirectoryValueType.Timestamp,
-			new TimestampDto(TimestampKind.CurrentFileTime));
+			[new TimestampDto(Daldalio.Adaxes.Models.Directory.TimestampKind.Unspecified)]);
 		obj.PutModifications(new List<DirectoryPropertyModificationDto>(1) { lockoutTime });
 
 		return obj.SetInfoAsync();

@@ -1,5 +1,6 @@
 using Daldalio.Adaxes.Web.Core.AdaxesConfiguration.PropertyPatterns;
 using Daldalio.Adaxes.Web.Common.Directory.PropertyPatterns;
+using ValueLengthConstraintInfo = Daldalio.Adaxes.Web.Common.Directory.PropertyPatterns.ValueLengthConstraintInfo;
 
 namespace Daldalio.Adaxes.Web.App.Directory.Controllers
 {

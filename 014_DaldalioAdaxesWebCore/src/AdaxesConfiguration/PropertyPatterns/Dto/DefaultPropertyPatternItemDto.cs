@@ -20,7 +20,7 @@ public class DefaultPropertyPatternItemDto : PropertyPatternItemBaseDto
     /// <summary>
     /// Gets or sets how to generate the default value.
     /// </summary>
-    public PropertyPatternDefaultValueOptions DefaultValueGenerationOptions { get; set; }
+    public PropertyPatternDefaultValueGenerationOptions DefaultValueGenerationOptions { get; set; }
 
     /// <summary>
     /// Gets or sets constraints applied to the property value.
