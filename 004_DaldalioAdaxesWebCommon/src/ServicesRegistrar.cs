@@ -112,6 +112,7 @@ namespace Daldalio.Adaxes.Web.Common
         {
             containerBuilder.RegisterType<AuthenticationUtils>().As<IAuthenticationUtils>();
             containerBuilder.RegisterType<AppUserPrincipalFactory>().As<IUserPrincipalFactory>();
+            containerBuilder.RegisterType<DigitalSignatureVerificator>().As<IDigitalSignatureVerificator>();
         }
 
         private static void RegisterUtilsServices(ContainerBuilder containerBuilder)
@@ -134,6 +135,16 @@ namespace Daldalio.Adaxes.Web.Common
                 .As<IResourceProvider>();
 
             containerBuilder.RegisterType<MimeParser>().As<IMimeParser>();
+
+            // One storage for the whole application: the scopes of searches, list view data
+            // sources and report jobs are reached again by later requests through it.
+            containerBuilder.Register(ctx => new Core.CrossRequestScopeStorage(
+                    ctx.Resolve<Daldalio.Adaxes.Utils.ITimerFactory>(),
+                    TimeSpan.FromMinutes(1),
+                    ctx.Resolve<Daldalio.Adaxes.Web.Core.Utils.Logging.ILogger>(),
+                    TimeSpan.FromMinutes(20)))
+                .As<ICrossRequestScopeStorage>()
+                .SingleInstance();
         }
     }
 }

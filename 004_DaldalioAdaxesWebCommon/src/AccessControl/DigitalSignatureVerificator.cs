@@ -1,10 +1,10 @@
 using System;
 using System.Collections.Generic;
-using System.Collections.Specialized;
 using System.Linq;
 using System.Security.Cryptography;
 using System.Text;
-using System.Web;
+using System.Threading.Tasks;
+using Microsoft.AspNetCore.Http;
 using Daldalio.Adaxes.Web.Core.AccessControl;
 
 namespace Daldalio.Adaxes.Web.Common.AccessControl
@@ -19,7 +19,7 @@ namespace Daldalio.Adaxes.Web.Common.AccessControl
     /// Returns false when the header is missing or empty; a header that is not Base64 throws
     /// FormatException instead of returning false.
     /// </summary>
-    public bool Verify(HttpRequestBase request, RsaPublicKey key)
+    public async Task<bool> VerifyAsync(HttpRequest request, RsaPublicKey key)
     {
       if (request == null)
       {
@@ -31,7 +31,7 @@ namespace Daldalio.Adaxes.Web.Common.AccessControl
         throw new ArgumentNullException("key");
       }
 
-      string signatureStr = request.Headers.Get("Adm-Signature");
+      string signatureStr = request.Headers["Adm-Signature"];
       if (string.IsNullOrEmpty(signatureStr))
       {
         return false;
@@ -39,7 +39,7 @@ namespace Daldalio.Adaxes.Web.Common.AccessControl
 
       byte[] signatureBytes = Convert.FromBase64String(signatureStr);
 
-      string cannonicalRequestStr = this.CreateCanonicalRequest(request);
+      string cannonicalRequestStr = await this.CreateCanonicalRequestAsync(request);
 
       byte[] canonicalRequestBytes = Encoding.UTF8.GetBytes(cannonicalRequestStr);
 
@@ -55,7 +55,7 @@ namespace Daldalio.Adaxes.Web.Common.AccessControl
 
         bool result = rsa.VerifyData(
           canonicalRequestBytes,
-          typeof(SHA256Cng),
+          typeof(SHA256),
           signatureBytes);
 
         return result;
@@ -67,26 +67,26 @@ namespace Daldalio.Adaxes.Web.Common.AccessControl
     /// each ending in a newline, followed by a lowercase hex SHA-256 of the body when there is one.
     /// The client must build exactly the same string.
     /// </summary>
-    private string CreateCanonicalRequest(HttpRequestBase request)
+    private async Task<string> CreateCanonicalRequestAsync(HttpRequest request)
     {
       var builder = new StringBuilder();
 
       // HTTP request method
-      builder.Append(request.HttpMethod);
+      builder.Append(request.Method);
       builder.Append("\n");
 
       // Canonical URL
-      builder.Append(request.AppRelativeCurrentExecutionFilePath);
+      builder.Append("~" + request.Path.Value);
       builder.Append("\n");
 
       // Canonical query string
-      string[] queryStringKeys = request.QueryString.AllKeys;
+      ICollection<string> queryStringKeys = request.Query.Keys;
       // Pairs are ordered by encoded key using the default string comparer. Add throws on two keys
       // that encode the same.
       var sortedKeyValuePairs = new SortedDictionary<string, string>();
       foreach (var key in queryStringKeys)
       {
-        sortedKeyValuePairs.Add(this.EncodeUriQuery(key), this.EncodeUriQuery(request.QueryString[key]));
+        sortedKeyValuePairs.Add(this.EncodeUriQuery(key), this.EncodeUriQuery(request.Query[key]));
       }
 
       var queryStr = new StringBuilder();
@@ -103,10 +103,10 @@ namespace Daldalio.Adaxes.Web.Common.AccessControl
       queryStr.Append("\n");
       builder.Append(queryStr);
 
-      NameValueCollection headers = request.Headers;
+      IHeaderDictionary headers = request.Headers;
 
       // Canonical headers
-      string signedHeadersStr = headers.Get("Adm-Signed-Headers");
+      string signedHeadersStr = headers["Adm-Signed-Headers"];
       if (!string.IsNullOrEmpty(signedHeadersStr))
       {
         // Only headers named in Adm-Signed-Headers are signed, in the order given. Names and
@@ -115,7 +115,7 @@ namespace Daldalio.Adaxes.Web.Common.AccessControl
 
         foreach (var header in signedHeaders)
         {
-          string headerValue = headers.Get(header);
+          string headerValue = headers[header];
           if (headerValue != null)
           {
             builder.AppendFormat("{0}:{1}", header.ToLowerInvariant(), headerValue.ToLowerInvariant());
@@ -125,14 +125,14 @@ namespace Daldalio.Adaxes.Web.Common.AccessControl
       }
 
       // Hashed payload
-      if (request.InputStream.Length > 0)
+      if (request.ContentLength > 0)
       {
         // Rewinds before hashing and again after, so model binding can still read the body.
-        request.InputStream.Position = 0;
-        using (SHA256 shaM = new SHA256Cng())
+        request.Body.Position = 0;
+        using (SHA256 shaM = SHA256.Create())
         {
-          byte[] hash = shaM.ComputeHash(request.InputStream);
-          request.InputStream.Position = 0;
+          byte[] hash = await shaM.ComputeHashAsync(request.Body);
+          request.Body.Position = 0;
           var hashHexStr = Adaxes.Utils.Transform.ToHexString(hash).ToLowerInvariant();
           builder.Append(hashHexStr);
         }
