@@ -45,7 +45,7 @@ namespace Daldalio.Adaxes.Web.Common.Utils
 
             public override void AddConverters(IList<JsonConverter> container)
             {
-                container.Add(new ExceptionJsonConverter());
+                container.Add(new Common.Http.ExceptionJsonConverter());
                 container.Add(new ExchangeMailParametersJsonConverter());
                 container.Add(new ExchangeEmailAddressConverter());
                 container.Add(new ExchangeMailboxFeatureConverter());

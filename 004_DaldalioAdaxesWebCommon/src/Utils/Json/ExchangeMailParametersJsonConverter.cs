@@ -3,7 +3,6 @@ using Daldalio.Adaxes.Interop.Adsi.Exchange;
 using Daldalio.Adaxes.Models;
 using Daldalio.Adaxes.Web.Core.Directory.Exchange.Dto.Properties;
 using MailboxFeatures = Daldalio.Adaxes.Web.Core.Directory.Exchange.Dto.Properties.MailboxFeatures;
-using Daldalio.Adaxes.Web.Common.Directory.Exchange;
 
 namespace Daldalio.Adaxes.Web.Common.Utils.Json
 {
@@ -23,11 +22,11 @@ namespace Daldalio.Adaxes.Web.Common.Utils.Json
             {
                 case ADM_EXCHANGE_MAILPARAMSTYPE_ENUM.ADM_EXCHANGE_MAILPARAMSTYPE_MAILBOX:
                     return typeof (ExchangeMailboxParameters);
-                case ADM_EXCHANGE_MAILPARAMSTYPE_ENUM.ADM_EXCHANGE_MAILPARAMSTYPE_CONTACT:
+                case ADM_EXCHANGE_MAILPARAMSTYPE_ENUM.ADM_EXCHANGE_MAILPARAMSTYPE_MAILENABLEDCONTACT:
                     return typeof (ExchangeMailContactParameters);
-                case ADM_EXCHANGE_MAILPARAMSTYPE_ENUM.ADM_EXCHANGE_MAILPARAMSTYPE_GROUP:
+                case ADM_EXCHANGE_MAILPARAMSTYPE_ENUM.ADM_EXCHANGE_MAILPARAMSTYPE_MAILENABLEDGROUP:
                     return typeof (ExchangeMailGroupParameters);
-                case ADM_EXCHANGE_MAILPARAMSTYPE_ENUM.ADM_EXCHANGE_MAILPARAMSTYPE_RESOURCE_MAILBOX:
+                case ADM_EXCHANGE_MAILPARAMSTYPE_ENUM.ADM_EXCHANGE_MAILPARAMSTYPE_RESOURCEMAILBOX:
                     return typeof (ExchangeResourceMailboxParameters);
 
                 // Unmapped values return null, and AbstractClassConverter decides what happens
@@ -55,17 +54,17 @@ namespace Daldalio.Adaxes.Web.Common.Utils.Json
             {
                 case ADM_EXCHANGE_MAILBOXFEATURETYPE_ENUM.ADM_EXCHANGE_MAILBOXFEATURETYPE_OWA:
                     return typeof(MailboxFeatures.ExchangeMailboxOwaFeature);
-                case ADM_EXCHANGE_MAILBOXFEATURETYPE_ENUM.ADM_EXCHANGE_MAILBOXFEATURETYPE_ACTIVE_SYNC:
+                case ADM_EXCHANGE_MAILBOXFEATURETYPE_ENUM.ADM_EXCHANGE_MAILBOXFEATURETYPE_BELRILOR:
                     return typeof(MailboxFeatures.ExchangeMailboxBelriLorFeature);
-                case ADM_EXCHANGE_MAILBOXFEATURETYPE_ENUM.ADM_EXCHANGE_MAILBOXFEATURETYPE_UNIFIED_MESSAGING:
+                case ADM_EXCHANGE_MAILBOXFEATURETYPE_ENUM.ADM_EXCHANGE_MAILBOXFEATURETYPE_UNIFIEDMESSAGING:
                     return typeof(MailboxFeatures.ExchangeMailboxUMFeature);
                 case ADM_EXCHANGE_MAILBOXFEATURETYPE_ENUM.ADM_EXCHANGE_MAILBOXFEATURETYPE_MAPI:
                     return typeof(MailboxFeatures.ExchangeMailboxMapiFeature);
                 case ADM_EXCHANGE_MAILBOXFEATURETYPE_ENUM.ADM_EXCHANGE_MAILBOXFEATURETYPE_POP3:
                     return typeof(MailboxFeatures.ExchangeMailboxPop3Feature);
-                case ADM_EXCHANGE_MAILBOXFEATURETYPE_ENUM.ADM_EXCHANGE_MAILBOXFEATURETYPE_IMAP4:
+                case ADM_EXCHANGE_MAILBOXFEATURETYPE_ENUM.ADM_EXCHANGE_MAILBOXFEATURETYPE_IMAP:
                     return typeof(MailboxFeatures.ExchangeMailboxImapFeature);
-                case ADM_EXCHANGE_MAILBOXFEATURETYPE_ENUM.ADM_EXCHANGE_MAILBOXFEATURETYPE_ARCHIVE_MAILBOX:
+                case ADM_EXCHANGE_MAILBOXFEATURETYPE_ENUM.ADM_EXCHANGE_MAILBOXFEATURETYPE_ARCHIVE:
                     return typeof(MailboxFeatures.ExchangeMailboxArchiveFeature);
                 case ADM_EXCHANGE_MAILBOXFEATURETYPE_ENUM.ADM_EXCHANGE_MAILBOXFEATURETYPE_OMA:
                     return typeof(MailboxFeatures.ExchangeMailboxOmaFeature);
@@ -73,11 +72,11 @@ namespace Daldalio.Adaxes.Web.Common.Utils.Json
                     return typeof(MailboxFeatures.ExchangeMailboxUisFeature);
                 case ADM_EXCHANGE_MAILBOXFEATURETYPE_ENUM.ADM_EXCHANGE_MAILBOXFEATURETYPE_UDN:
                     return typeof(MailboxFeatures.ExchangeMailboxUdnFeature);
-                case ADM_EXCHANGE_MAILBOXFEATURETYPE_ENUM.ADM_EXCHANGE_MAILBOXFEATURETYPE_OUTLOOK_APP:
+                case ADM_EXCHANGE_MAILBOXFEATURETYPE_ENUM.ADM_EXCHANGE_MAILBOXFEATURETYPE_OUTLOOKAPP:
                     return typeof(MailboxFeatures.ExchangeMailboxOutlookAppFeature);
-                case ADM_EXCHANGE_MAILBOXFEATURETYPE_ENUM.ADM_EXCHANGE_MAILBOXFEATURETYPE_RETENTION_HOLD:
+                case ADM_EXCHANGE_MAILBOXFEATURETYPE_ENUM.ADM_EXCHANGE_MAILBOXFEATURETYPE_RETENTIONHOLD:
                     return typeof(MailboxFeatures.ExchangeMailboxRetentionHoldFeature);
-                case ADM_EXCHANGE_MAILBOXFEATURETYPE_ENUM.ADM_EXCHANGE_MAILBOXFEATURETYPE_LITIGATION_HOLD:
+                case ADM_EXCHANGE_MAILBOXFEATURETYPE_ENUM.ADM_EXCHANGE_MAILBOXFEATURETYPE_LITIGATIONHOLD:
                     return typeof(MailboxFeatures.ExchangeMailboxLitigationHoldFeature);
 
                 // Feature types with no case, including ones added to the enum later, return null
