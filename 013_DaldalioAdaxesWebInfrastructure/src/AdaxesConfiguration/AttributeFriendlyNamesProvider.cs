@@ -48,7 +48,7 @@ namespace Daldalio.Adaxes.Web.Infrastructure.AdaxesConfiguration
 
       var target = new List<AttributeFriendlyNames>(source.Length);
       
-      foreach (Adsi.IAdmAttributeFriendlyNames item in source)
+      foreach (Interop.Adsi.Management.IAdmAttributeFriendlyNames item in source)
       {
         // Entries with no attribute name cannot be looked up, so they are dropped.
         if (string.IsNullOrEmpty(item.AttributeName))
@@ -60,7 +60,7 @@ namespace Daldalio.Adaxes.Web.Infrastructure.AdaxesConfiguration
           item.TypeSpecificFriendlyNames.Length, StringComparer.OrdinalIgnoreCase);
         AttributeFriendlyNames names;
         
-        foreach (Adsi.IAdmTypeSpecificAttributeFriendlyName appliedTo in item.TypeSpecificFriendlyNames)
+        foreach (Interop.Adsi.Management.IAdmTypeSpecificAttributeFriendlyName appliedTo in item.TypeSpecificFriendlyNames)
           if (!string.IsNullOrEmpty(appliedTo.ObjectType)
             && !string.IsNullOrEmpty(appliedTo.FriendlyName)
             && !dictionary.ContainsKey(appliedTo.ObjectType))

@@ -146,7 +146,7 @@ namespace Daldalio.Adaxes.Web.Infrastructure.Common
                         // If no "dc" component exists before the path runs out, the search falls
                         // back to the well-known root object.
                         if (objectPath.Rdns.Count == 0) // If method is not applicable to current directory, use Root.
-                              return Context.DirectoryObjectProvider.GetWellKnownObject(WellKnownDirectoryObject.Root);
+                              return Context.DirectoryObjectProvider.GetWellKnownObject(WellKnownDirectoryObject.BackendRootDse);
                   }
 
                   return Context.DirectoryObjectProvider.GetObject(new DNDirectoryObjectKey(objectPath));

@@ -59,10 +59,10 @@ public class CustomCommandExecutor : BaseAdmTopAdapter<IAdmTop>, ICustomCommandE
         // Arguments are built before the task starts, so conversion errors throw synchronously to
         // the caller instead of ending up in the returned task.
         IAdmCustomCommandArguments arguments = CreateArguments(customCommand, parameterValues, valueRefsAllowed);
-        Task<OperationResult> operation = ExecuteTaskSafe(() => Adaptee.ExecuteCustomCommand(
+        Task<OperationResult> operation = ExecuteTaskSafe(() => GetAdapteeAs<IAdmTop6>().ExecuteCustomCommand(
             customCommand.CustomCommandId.ToString("D",
                 System.Globalization.CultureInfo.InvariantCulture), arguments),
-            nameof(IAdmTop6) + "." + nameof(Adaptee.ExecuteCustomCommand));
+            nameof(IAdmTop6) + "." + nameof(IAdmTop6.ExecuteCustomCommand));
 
         return operation;
     }

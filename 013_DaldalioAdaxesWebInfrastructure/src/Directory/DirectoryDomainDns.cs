@@ -45,7 +45,7 @@ public class DirectoryDomainDns : DirectoryObject<Interop.Adsi.IAdmTop>, IDirect
         {
             // On failure the out value is set to the none level so callers always receive a
             // defined value alongside false.
-            result = ADM_FOREST_FUNCTIONAL_LEVEL_ENUM.ADM_FFL_NONE;
+            result = ADM_FOREST_FUNCTIONAL_LEVEL_ENUM.ADM_FOREST_FUNCTIONAL_LEVEL_NONE;
             return false;
         }
     }

@@ -22,6 +22,7 @@ using Daldalio.Adaxes.Web.Core.Favorites.Dto;
 using Daldalio.Adaxes.Web.Core.Utils.DI;
 using Daldalio.Adaxes.Web.Infrastructure.Common;
 using Daldalio.Adaxes.Web.Infrastructure.Resources;
+using DirectoryObjectDto = Daldalio.Adaxes.Models.Directory.DirectoryObjectDto;
 
 
 namespace Daldalio.Adaxes.Web.Infrastructure.Favorites
@@ -647,9 +648,9 @@ namespace Daldalio.Adaxes.Web.Infrastructure.Favorites
                 targetContainer.Objects.Add(newObj);
             }
 
-            // NEEDRECONCILE means stored favorites differ from what the directory returned, so a
+            // EXPIRED means stored favorites differ from what the directory returned, so a
             // save is attempted. A failed save is only logged so that loading still succeeds.
-            if (status == ADM_FETCHPROPERTIESSTATUS_ENUM.ADM_FETCHPROPERTIESSTATUS_NEEDRECONCILE)
+            if (status == ADM_FETCHPROPERTIESSTATUS_ENUM.ADM_FETCHPROPERTIESSTATUS_EXPIRED)
             {
                 try
                 {
@@ -793,13 +794,13 @@ namespace Daldalio.Adaxes.Web.Infrastructure.Favorites
         private IAdmFavorites GetAdmFavorites(FavoritesStorageId storageId)
         {
             // An adaptee that supports IUserFavorites can pick the storage. Without it only the
-            // default favorites are reachable, and a request for server storage fails.
+            // default (web interface) favorites are reachable, and a request for the console's storage fails.
             var userFavs = this.GetAdapteeAs<IUserFavorites>(null, true);
             if (userFavs != null)
             {
                 return userFavs.GetFavorites(storageId);
             }
-            if (storageId == FavoritesStorageId.Server)
+            if (storageId == FavoritesStorageId.Admc)
             {
                 string serviceName = Context.Service.DnsHostName;
                 string message = string.Format(CultureInfo.CurrentCulture, Strings.AdaxesServiceNotSupportFeatureTemplate, serviceName);

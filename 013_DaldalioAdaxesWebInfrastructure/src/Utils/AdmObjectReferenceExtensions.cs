@@ -82,11 +82,10 @@ namespace Daldalio.Adaxes.Web.Infrastructure.Utils
 			{
 				throw new ArgumentNullException("reference");
 			}
-			// The cast fails with InvalidCastException, not a COM error, if the result does not
-			// implement IAdmSearchResult2, so only COM failures become "top".
+			// Only COM failures become "top".
 			try
 			{
-				var searchResult = (IAdmSearchResult2)reference.SearchResult;
+				var searchResult = reference.SearchResult;
 				if (searchResult != null)
 				{
 					return searchResult.ObjectType;

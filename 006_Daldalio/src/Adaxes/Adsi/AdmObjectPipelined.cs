@@ -50,7 +50,7 @@ namespace Daldalio.Adaxes.Adsi
     public class AdmObjectPipelined : AdmMarshalByRefObject, IAdmObject, IAdmTop, IADs, IADsObjectOptions, IADsDeleteOps,
         IAdmSmsOps, IAdmRunScriptOps, IAdmSendMail, IAdmPropertyList, IADsPropertyList, IAdmAllowedOperationsInfo,
         IAdmLastOperationOps, IAdmCopyObjectOps, IAdmDirectorySearch, IDirectorySearch, IAdmDirectorySearcher,
-        IAggregatableDirectorySearcher, IScheduledTaskExecutor, INextOperationReason, IPropertyValueRetrieverProvider
+        IAggregatableDirectorySearcher, IScheduledTaskExecutor, INextOperationReason, IPropertyValueRetrieverProvider, IAdmTop6
     {
         private readonly AdmObject nonPipelinedObject;
         private readonly AdmPropertyList propertyList;

@@ -12,7 +12,7 @@ using Daldalio.Adaxes.Web.Core.Common.Dto;
 using Daldalio.Adaxes.Web.Core.Resources;
 using Daldalio.Adaxes.Web.Core.Utils.DI;
 using Daldalio.Adaxes.Web.Infrastructure.Common;
-using ReportDto = Daldalio.Adaxes.Web.Core.AdaxesConfiguration.Reports.Dto.ReportDto;
+using ReportDto = Daldalio.Adaxes.Models.ServiceConfiguration.Reports.ReportDto;
 
 namespace Daldalio.Adaxes.Web.Infrastructure.AdaxesConfiguration.Reports
 {

@@ -17,6 +17,8 @@ using Daldalio.Adaxes.Web.Core.Utils.Json;
 using Daldalio.Adaxes.Web.Infrastructure.AdaxesConfiguration.Parameters;
 using Daldalio.Adaxes.Web.Infrastructure.Common;
 using Daldalio.Adaxes.Web.Infrastructure.Utils;
+using SortByDto = Daldalio.Adaxes.Models.Common.SortByDto;
+using SortDirection = Daldalio.Adaxes.Models.Common.SortDirection;
 
 namespace Daldalio.Adaxes.Web.Infrastructure.AdaxesConfiguration.Reports
 {
@@ -343,7 +345,7 @@ namespace Daldalio.Adaxes.Web.Infrastructure.AdaxesConfiguration.Reports
                 if (sortByObject != null)
                 {
                     bool descending = reportColumns.SortDescending;
-                    var direction = descending ? SortDirection.Descending : SortDirection.Ascending;
+                    var direction = descending ? SortDirection.Desc : SortDirection.Asc;
                     sortBy = new SortByDto(sortByField, direction);
                 }
             }

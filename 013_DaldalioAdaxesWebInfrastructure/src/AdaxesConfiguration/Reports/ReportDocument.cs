@@ -18,6 +18,9 @@ using Daldalio.Adaxes.Web.Infrastructure.ListItems;
 
 using DocumentType = Daldalio.Adaxes.Web.Core.Export.DocumentType;
 using ColumnsDto = Daldalio.Adaxes.Models.Common.ColumnsDto;
+using SortByDto = Daldalio.Adaxes.Models.Common.SortByDto;
+using SortDirection = Daldalio.Adaxes.Models.Common.SortDirection;
+using Task = System.Threading.Tasks.Task;
 
 namespace Daldalio.Adaxes.Web.Infrastructure.AdaxesConfiguration.Reports
 {
@@ -40,7 +43,7 @@ namespace Daldalio.Adaxes.Web.Infrastructure.AdaxesConfiguration.Reports
 		/// <summary>
 		/// Gets document's type.
 		/// </summary>
-		public DocumentType Type => Adaptee.Type;
+		public DocumentType Type => (DocumentType)Adaptee.Type;
 
 		/// <summary>
 		/// Gets or sets columns' information.
@@ -94,7 +97,7 @@ namespace Daldalio.Adaxes.Web.Infrastructure.AdaxesConfiguration.Reports
 					var rawCsv = (Interop.Adsi.Reports.Document.IAdmReportDocumentCSV)rawDocument;
 					result = new DocumentCsvDto
 					{
-						LineBreak = rawCsv.LineBreak,
+						LineBreak = (LineBreak)rawCsv.LineBreak,
 						ColumnSeparator = rawCsv.ColumnSeparator,
 						MultiValueSeparator = rawCsv.MultiValueSeparator
 					};
@@ -131,12 +134,12 @@ namespace Daldalio.Adaxes.Web.Infrastructure.AdaxesConfiguration.Reports
 			{
 				if (rawDocument is Interop.Adsi.Reports.Document.IAdmReportDocumentPageLayout rawDocPageLayout)
 				{
-					resultExtended.Orientation = rawDocPageLayout.Orientation;
+					resultExtended.Orientation = (DocumentOrientation)rawDocPageLayout.Orientation;
 				}
 
 				if (rawDocument is Interop.Adsi.Reports.Document.IAdmReportDocumentExtended rawDocumentExtended)
 				{
-					resultExtended.Content = rawDocumentExtended.Content;
+					resultExtended.Content = (DocumentContent)rawDocumentExtended.Content;
 					resultExtended.EnableObjectLinks = rawDocumentExtended.EnableObjectLinks;
 					resultExtended.MultipleTables = rawDocumentExtended.MultipleTables;
 				}
@@ -161,7 +164,7 @@ namespace Daldalio.Adaxes.Web.Infrastructure.AdaxesConfiguration.Reports
 				&& rawDocument is Interop.Adsi.Reports.Document.IAdmReportDocumentCSV rawDocumentCsv)
 			{
 				rawDocumentCsv.ColumnSeparator = documentCsvDto.ColumnSeparator;
-				rawDocumentCsv.LineBreak = documentCsvDto.LineBreak;
+				rawDocumentCsv.LineBreak = (Interop.Adsi.Reports.Document.ADM_LINEBREAK_ENUM)documentCsvDto.LineBreak;
 				rawDocumentCsv.MultiValueSeparator = documentCsvDto.MultiValueSeparator;
 				return;
 			}
@@ -173,13 +176,13 @@ namespace Daldalio.Adaxes.Web.Infrastructure.AdaxesConfiguration.Reports
 			{
 				if (rawDocument is Interop.Adsi.Reports.Document.IAdmReportDocumentExtended rawDocExtended)
 				{
-					rawDocExtended.Content = dtoExtended.Content;
+					rawDocExtended.Content = (Interop.Adsi.Reports.Document.ADM_REPORTDOCUMENTCONTENT_ENUM)dtoExtended.Content;
 					rawDocExtended.EnableObjectLinks = dtoExtended.EnableObjectLinks;
 					rawDocExtended.MultipleTables = dtoExtended.MultipleTables;
 
 					if (rawDocument is Interop.Adsi.Reports.Document.IAdmReportDocumentPageLayout rawDocHasPageLayout)
 					{
-						rawDocHasPageLayout.Orientation = dtoExtended.Orientation;
+						rawDocHasPageLayout.Orientation = (Interop.Adsi.Reports.Document.ADM_DOCUMENTORIENTATION_ENUM)dtoExtended.Orientation;
 					}
 
 					if (dto is DocumentXlsxDto dtoXlsx
@@ -241,7 +244,7 @@ namespace Daldalio.Adaxes.Web.Infrastructure.AdaxesConfiguration.Reports
 				if (sortBy_ != null)
 				{
 					var sortDir = admColumns.SortDescending
-						? SortDirection.Descending : SortDirection.Ascending;
+						? SortDirection.Desc : SortDirection.Asc;
 					sortBy = new SortByDto(sortBy_, sortDir);
 				}
 			}
@@ -276,7 +279,7 @@ namespace Daldalio.Adaxes.Web.Infrastructure.AdaxesConfiguration.Reports
 			if (dto.SortBy != null)
 			{
 				admColumns.EnableSorting = true;
-				admColumns.SortDescending = dto.SortBy.Direction == SortDirection.Descending;
+				admColumns.SortDescending = dto.SortBy.Direction == SortDirection.Desc;
 				admColumns.SortBy = admColumns.GetColumnByIdentifier(dto.SortBy.Column);
 			}
 

@@ -36,22 +36,22 @@ namespace Daldalio.Adaxes.Web.Infrastructure.AdaxesConfiguration.Reports
 		/// <returns>New report document (<see cref="IReportDocument"/> object).</returns>
 		public IReportDocument CreateDocument(DocumentType documentType)
 		{
-			// None is refused before any call to the raw factory, which would otherwise be asked
+			// Unknown is refused before any call to the raw factory, which would otherwise be asked
 			// for a document with no format.
-			if (documentType == DocumentType.None)
+			if (documentType == DocumentType.Unknown)
 			{
 				throw new ArgumentOutOfRangeException(nameof(documentType));
 			}
 
 			// No report is passed, so the document is created without report context.
-			var rawDocument = Adaptee.CreateDocument(documentType, null);
+			var rawDocument = Adaptee.CreateDocument((Interop.Adsi.Reports.Document.ADM_REPORTDOCUMENTTYPE_ENUM)documentType, null);
 			return documentCreator.Invoke(rawDocument);
 		}
 
 
 		public IReportDocument CreateDocument(DocumentType documentType, IReport report)
 		{
-			if (documentType == DocumentType.None)
+			if (documentType == DocumentType.Unknown)
 			{
 				throw new ArgumentOutOfRangeException(nameof(documentType));
 			}
@@ -64,7 +64,7 @@ namespace Daldalio.Adaxes.Web.Infrastructure.AdaxesConfiguration.Reports
 			// The report has to expose its raw adaptee; another IReport implementation makes this
 			// cast fail.
 			var rawReport = (IRawAdapteeProvider<Interop.Adsi.IAdmTop>)report;
-			var rawDocument = Adaptee.CreateDocument(documentType, (Interop.Adsi.Reports.IAdmReport)rawReport.Adaptee);
+			var rawDocument = Adaptee.CreateDocument((Interop.Adsi.Reports.Document.ADM_REPORTDOCUMENTTYPE_ENUM)documentType, (Interop.Adsi.Reports.IAdmReport)rawReport.Adaptee);
 			return documentCreator.Invoke(rawDocument);
 		}
 	}

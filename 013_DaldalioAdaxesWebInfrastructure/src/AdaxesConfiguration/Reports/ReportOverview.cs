@@ -93,7 +93,7 @@ namespace Daldalio.Adaxes.Web.Infrastructure.AdaxesConfiguration.Reports
 
 			// Counters are read only on request, because each read fetches a section's item array;
 			// without the flag all counts stay 0.
-			if ((fetchInfoOptions & FetchReportOverviewInfoOptions.Counters) != 0)
+			if ((fetchInfoOptions & FetchReportOverviewInfoOptions.ItemCounts) != 0)
 			{
 				var mainReportsRaw = adaptee.MainReports;
 				if (mainReportsRaw != null)
@@ -270,7 +270,7 @@ namespace Daldalio.Adaxes.Web.Infrastructure.AdaxesConfiguration.Reports
 			ReportChartInfo chartInfo = null;
 			// Only main section items can carry a chart, and only when the report's chart is
 			// enabled. Other items get an explicit "none" chart instead of null.
-			if (rawItem.Type == ADM_REPORTOVERVIEWITEMTYPE_ENUM.ADM_REPORTOVERVIEWITEMTYPE_MAIN)
+			if (rawItem.Type == ADM_REPORTOVERVIEWITEMTYPE_ENUM.ADM_REPORTOVERVIEWITEMTYPE_CHART)
 			{
 				var reportChart = report.GetConfiguration().Chart;
 				if (reportChart != null && reportChart.Enabled)
@@ -281,7 +281,7 @@ namespace Daldalio.Adaxes.Web.Infrastructure.AdaxesConfiguration.Reports
 			else
 			{
 				chartInfo = new ReportChartInfo(
-					ADM_REPORTCHARTTYPE_ENUM.ADM_REPORTCHARTTYPE_NONE, 0, false);
+					ADM_REPORTCHARTTYPE_ENUM.ADM_REPORTCHARTTYPE_UNDEFINED, 0, false);
 			}
 
 			ReportArgumentsDto reportArgs;

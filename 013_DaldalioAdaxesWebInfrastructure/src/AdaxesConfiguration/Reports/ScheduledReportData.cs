@@ -104,7 +104,7 @@ namespace Daldalio.Adaxes.Web.Infrastructure.AdaxesConfiguration.Reports
 						Enabled = fileDelivery.Enabled,
 						NetworkPath = fileDelivery.NetworkPath,
 						Filename = fileDelivery.FileName,
-						OverwriteOptions = fileDelivery.OverwriteOptions
+						OverwriteOptions = (FileOverwriteOptions)fileDelivery.OverwriteOptions
 					}
 				};
 			}
@@ -139,7 +139,7 @@ namespace Daldalio.Adaxes.Web.Infrastructure.AdaxesConfiguration.Reports
 					// unchanged.
 					fileDelivery.NetworkPath = PrepareNetworkPath(value.FileDelivery.NetworkPath);
 					fileDelivery.FileName = PrepareFileName(value.FileDelivery.Filename);
-					fileDelivery.OverwriteOptions = value.FileDelivery.OverwriteOptions;
+					fileDelivery.OverwriteOptions = (Interop.Adsi.Reports.Schedule.ADM_FILEOVERWRITEOPTIONS_ENUM)value.FileDelivery.OverwriteOptions;
 				}
 			}
 		}
@@ -196,7 +196,7 @@ namespace Daldalio.Adaxes.Web.Infrastructure.AdaxesConfiguration.Reports
 		/// <inheritdoc/>
 		public IReportDocument CreateDocument(DocumentType docType)
 		{
-			var doc = Adaptee.CreateDocument(docType);
+			var doc = Adaptee.CreateDocument((Interop.Adsi.Reports.Document.ADM_REPORTDOCUMENTTYPE_ENUM)docType);
 			return docCreator(doc);
 		}
 

@@ -122,9 +122,9 @@ namespace Daldalio.Adaxes.Web.Infrastructure.AdaxesConfiguration.WebUI
 
         private Dictionary<Guid, ICustomCommandInfo> CreateCustomCommandInfoWrappers()
         {
-            // Dependent commands are not loaded, so only commands returned by this call can be
+            // Disabled commands are returned too, so each command the configuration names can be
             // looked up.
-            ICustomCommandInfo[] customCommandsInfo = configurationQueriesWrapper.GetCustomCommandsInfo(loadDependentCommands: false);
+            ICustomCommandInfo[] customCommandsInfo = configurationQueriesWrapper.GetCustomCommandsInfo(onlyEnabledCommands: false);
             Dictionary<Guid, ICustomCommandInfo> dictionary = new Dictionary<Guid, ICustomCommandInfo>(customCommandsInfo.Length);
             foreach (ICustomCommandInfo wrapper in customCommandsInfo)
             {

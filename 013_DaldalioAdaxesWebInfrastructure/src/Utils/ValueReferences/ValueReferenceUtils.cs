@@ -260,7 +260,7 @@ namespace Daldalio.Adaxes.Web.Infrastructure.Utils.ValueReferences
 
 			// Only string values can hold references; anything else comes back unchanged as the
 			// same instance.
-			if (!(this.valueConverter.FromDto(input.Value, input.Type) is string expression))
+			if (!(this.valueConverter.FromDto(input.Value, input.Type, null) is string expression))
 			{
 				return input;
 			}
@@ -375,7 +375,7 @@ namespace Daldalio.Adaxes.Web.Infrastructure.Utils.ValueReferences
 		{
 			// Only the ThrowIfEmpty flag turns a null result into an exception; without it null is
 			// returned quietly.
-			if (options.HasFlag(ResolveValueReferenceOptions.ThrowIfEmpty) && result is null)
+			if (options.HasFlag(ResolveValueReferenceOptions.ThrowIfEmptyResult) && result is null)
 			{
 				throw new ResolveValueReferencesException(
 					string.Format(

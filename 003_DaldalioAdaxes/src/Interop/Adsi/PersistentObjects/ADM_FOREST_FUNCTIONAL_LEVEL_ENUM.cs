@@ -19,6 +19,8 @@ namespace Daldalio.Adaxes.Interop.Adsi.PersistentObjects
     /// The value jumps from 7 to 10. Do not renumber to make it contiguous, because the stored
     /// values must match.
     /// </summary>
-    ADM_FOREST_FUNCTIONAL_LEVEL_2025 = 10
+    ADM_FOREST_FUNCTIONAL_LEVEL_2025 = 10,
+    /// <summary>No level: the value a failed read of the forest level gives.</summary>
+    ADM_FOREST_FUNCTIONAL_LEVEL_NONE = -1
   }
 }

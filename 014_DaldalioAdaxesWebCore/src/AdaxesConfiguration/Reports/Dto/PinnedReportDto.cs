@@ -11,7 +11,7 @@ public class PinnedReportDto
     /// <summary>
     /// Gets or sets the report.
     /// </summary>
-    public ReportDto Report { get; set; }
+    public Daldalio.Adaxes.Models.ServiceConfiguration.Reports.ReportDto Report { get; set; }
 
     /// <summary>
     /// Gets or sets the predefined argument values used when generating the report.

@@ -144,7 +144,7 @@ namespace Daldalio.Adaxes.Web.Infrastructure.AdaxesConfiguration.Reports
             // The reports container is the tree root; items directly under it land in the root
             // group's Items.
             string rootDn = Context.DirectoryObjectProvider
-                .GetWellKnownObjectDN(WellKnownDirectoryObject.ReportsContainer);
+                .GetWellKnownObjectDN(WellKnownDirectoryObject.Reports);
             BuildTree(result, rootDn, allItems);
 
             // Sorting happens after the whole tree is built, because BuildTree adds groups in
@@ -158,7 +158,7 @@ namespace Daldalio.Adaxes.Web.Infrastructure.AdaxesConfiguration.Reports
         public IReport GetReport(Guid reportId)
         {
             IDirectoryObject reportsRoot = Context.DirectoryObjectProvider
-                .GetWellKnownObjectFast(WellKnownDirectoryObject.ReportsContainer);
+                .GetWellKnownObjectFast(WellKnownDirectoryObject.Reports);
 
             return FindSingleObjectById(reportId, "adm-Report", reportsRoot)
                 .As<IReport>();
@@ -214,7 +214,7 @@ namespace Daldalio.Adaxes.Web.Infrastructure.AdaxesConfiguration.Reports
             }
 
             string rootDn = Context.DirectoryObjectProvider
-                .GetWellKnownObjectDN(WellKnownDirectoryObject.ReportOverviewsContainer);
+                .GetWellKnownObjectDN(WellKnownDirectoryObject.ReportOverviews);
             BuildTree(result, rootDn, allItems);
 
             SortOverviews(result);
@@ -226,7 +226,7 @@ namespace Daldalio.Adaxes.Web.Infrastructure.AdaxesConfiguration.Reports
         public IReportOverview GetOverview(Guid overviewId)
         {
             IDirectoryObject overviewsRoot = Context.DirectoryObjectProvider
-                .GetWellKnownObjectFast(WellKnownDirectoryObject.ReportOverviewsContainer);
+                .GetWellKnownObjectFast(WellKnownDirectoryObject.ReportOverviews);
 
             return FindSingleObjectById(overviewId, "adm-ReportOverview", overviewsRoot)
                 .As<IReportOverview>();
@@ -237,7 +237,7 @@ namespace Daldalio.Adaxes.Web.Infrastructure.AdaxesConfiguration.Reports
             FetchReportInfoOptions fetchInfoOptions)
         {
             IDirectorySearcher searcher = Context.DirectoryObjectProvider
-                .GetWellKnownObjectFast(WellKnownDirectoryObject.ReportsContainer)
+                .GetWellKnownObjectFast(WellKnownDirectoryObject.Reports)
                 .FindChildObject(true);
 
             searcher.Criteria = criteria;
@@ -294,7 +294,7 @@ namespace Daldalio.Adaxes.Web.Infrastructure.AdaxesConfiguration.Reports
             FetchReportOverviewInfoOptions fetchInfoOptions)
         {
             IDirectorySearcher searcher = Context.DirectoryObjectProvider
-                .GetWellKnownObjectFast(WellKnownDirectoryObject.ReportOverviewsContainer)
+                .GetWellKnownObjectFast(WellKnownDirectoryObject.ReportOverviews)
                 .FindChildObject(true);
 
             searcher.Criteria = new Criteria(criteriaItem, "adm-ReportOverview");
