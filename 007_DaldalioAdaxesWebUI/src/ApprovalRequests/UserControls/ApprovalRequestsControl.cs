@@ -97,7 +97,7 @@ namespace Daldalio.Adaxes.Web.UI.ApprovalRequests.UserControls
                 // since approval takes none.
                 this.MustBeExecuted = true;
 
-                this.newState = ADM_APPROVALSTATE_ENUM.ADS_APPROVALSTATE_APPROVED;
+                this.newState = ADM_APPROVALSTATE_ENUM.ADM_APPROVALSTATE_APPROVED;
                 this.OnSelectedForExecution(EventArgs.Empty);
             }
 
@@ -108,7 +108,7 @@ namespace Daldalio.Adaxes.Web.UI.ApprovalRequests.UserControls
 
                 this.MustBeExecuted = true;
 
-                this.newState = ADM_APPROVALSTATE_ENUM.ADS_APPROVALSTATE_DENIED;
+                this.newState = ADM_APPROVALSTATE_ENUM.ADM_APPROVALSTATE_DENIED;
                 this.reason = this.parentControl.DenialReasonTextBox.Text;
                 // The box is cleared after its text is captured, so the reason does not carry over
                 // into the next action.
@@ -123,7 +123,7 @@ namespace Daldalio.Adaxes.Web.UI.ApprovalRequests.UserControls
 
                 this.MustBeExecuted = true;
 
-                this.newState = ADM_APPROVALSTATE_ENUM.ADS_APPROVALSTATE_CANCELED;
+                this.newState = ADM_APPROVALSTATE_ENUM.ADM_APPROVALSTATE_CANCELED;
                 this.reason = this.parentControl.CancellationReasonTextBox.Text;
                 this.parentControl.CancellationReasonTextBox.Text = String.Empty;
                 this.OnSelectedForExecution(EventArgs.Empty);
@@ -215,7 +215,7 @@ namespace Daldalio.Adaxes.Web.UI.ApprovalRequests.UserControls
 
         private void SetGridState()
         {
-            ADM_APPROVALSTATE_ENUM selectedGridState = ADM_APPROVALSTATE_ENUM.ADS_APPROVALSTATE_SENT;
+            ADM_APPROVALSTATE_ENUM selectedGridState = ADM_APPROVALSTATE_ENUM.ADM_APPROVALSTATE_PENDING;
 
             int intSelectedGridStateValue;
             // An empty or non-numeric value leaves the grid on the pending (Sent) state; the item
@@ -234,7 +234,7 @@ namespace Daldalio.Adaxes.Web.UI.ApprovalRequests.UserControls
 
             // Only pending requests can be acted on, so the row selector and one action panel
             // appear for this state alone: approve/deny for MyApprovals, cancel for MyRequests.
-            if (this.Gr.State == ADM_APPROVALSTATE_ENUM.ADS_APPROVALSTATE_SENT)
+            if (this.Gr.State == ADM_APPROVALSTATE_ENUM.ADM_APPROVALSTATE_PENDING)
             {
                 if (approvalsColumn != null)
                     approvalsColumn.Visible = true;
@@ -278,15 +278,15 @@ namespace Daldalio.Adaxes.Web.UI.ApprovalRequests.UserControls
             if (this.StatusDropDown.Items.Count != 0)
                 return;
 
-            this.StatusDropDown.Items.Add(CreateStatusListItem(ADM_APPROVALSTATE_ENUM.ADS_APPROVALSTATE_SENT));
-            this.StatusDropDown.Items.Add(CreateStatusListItem(ADM_APPROVALSTATE_ENUM.ADS_APPROVALSTATE_APPROVED));
-            this.StatusDropDown.Items.Add(CreateStatusListItem(ADM_APPROVALSTATE_ENUM.ADS_APPROVALSTATE_DENIED));
+            this.StatusDropDown.Items.Add(CreateStatusListItem(ADM_APPROVALSTATE_ENUM.ADM_APPROVALSTATE_PENDING));
+            this.StatusDropDown.Items.Add(CreateStatusListItem(ADM_APPROVALSTATE_ENUM.ADM_APPROVALSTATE_APPROVED));
+            this.StatusDropDown.Items.Add(CreateStatusListItem(ADM_APPROVALSTATE_ENUM.ADM_APPROVALSTATE_DENIED));
 
             // Only the sender of a request can cancel it, so the Cancelled filter is offered for
             // MyRequests only. GridType must therefore be set before this first runs, which the
             // page does in its OnInit.
             if (this.GridType == ApprovalRequestGridType.Requests)
-                this.StatusDropDown.Items.Add(CreateStatusListItem(ADM_APPROVALSTATE_ENUM.ADS_APPROVALSTATE_CANCELED));
+                this.StatusDropDown.Items.Add(CreateStatusListItem(ADM_APPROVALSTATE_ENUM.ADM_APPROVALSTATE_CANCELED));
         }
 
         #region Event handlers
@@ -359,19 +359,19 @@ namespace Daldalio.Adaxes.Web.UI.ApprovalRequests.UserControls
         {
             switch (state)
             {
-                case ADM_APPROVALSTATE_ENUM.ADS_APPROVALSTATE_SENT:
+                case ADM_APPROVALSTATE_ENUM.ADM_APPROVALSTATE_PENDING:
                     return new ApprovalStateInfo(state, "approval.pending.png", "approval.pending.big.png",
                         Strings.Pending);
 
-                case ADM_APPROVALSTATE_ENUM.ADS_APPROVALSTATE_APPROVED:
+                case ADM_APPROVALSTATE_ENUM.ADM_APPROVALSTATE_APPROVED:
                     return new ApprovalStateInfo(state, "approval.approved.png", "approval.approved.big.png",
                         Strings.Approved);
 
-                case ADM_APPROVALSTATE_ENUM.ADS_APPROVALSTATE_DENIED:
+                case ADM_APPROVALSTATE_ENUM.ADM_APPROVALSTATE_DENIED:
                     return new ApprovalStateInfo(state, "approval.denied.png", "approval.denied.big.png",
                         Strings.Denied);
 
-                case ADM_APPROVALSTATE_ENUM.ADS_APPROVALSTATE_CANCELED:
+                case ADM_APPROVALSTATE_ENUM.ADM_APPROVALSTATE_CANCELED:
                     return new ApprovalStateInfo(state, "approval.cancelled.png", "approval.cancelled.big.png",
                         Strings.Cancelled);
             }

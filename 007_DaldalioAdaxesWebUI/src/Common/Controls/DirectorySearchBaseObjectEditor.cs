@@ -195,7 +195,7 @@ namespace Daldalio.Adaxes.Web.UI.Common.Controls
 			// setting
 			//
 			rollupButton.TreeView.FetchChildNodesFilter =
-				Adaxes.Ldap.FilterBuilder.CreateOrred(
+				Adaxes.Ldap.FilterBuilder.CombineWithOr(
 				"objectCategory",
 				GlobalConstants.CommonContainerObjectTypes);
 		}

@@ -243,11 +243,11 @@ namespace Daldalio.Adaxes.Web.UI.Common.Controls
 				// never be checked together. Every branch below sets them as an exclusive pair.
 				if (treeViewSwitchButton.Checked)
 				{
-					return SelectDirectoryContainerMode.Tree;
+					return SelectDirectoryContainerMode.TreeView;
 				}
 				else
 				{
-					return SelectDirectoryContainerMode.List;
+					return SelectDirectoryContainerMode.ListView;
 				}
 			}
 			set
@@ -264,11 +264,11 @@ namespace Daldalio.Adaxes.Web.UI.Common.Controls
 					}
 					switch (value)
 					{
-						case SelectDirectoryContainerMode.Tree:
+						case SelectDirectoryContainerMode.TreeView:
 							treeViewSwitchButton.Checked = true;
 							listViewSwitchButton.Checked = false;
 							break;
-						case SelectDirectoryContainerMode.List:
+						case SelectDirectoryContainerMode.ListView:
 							treeViewSwitchButton.Checked = false;
 							listViewSwitchButton.Checked = true;
 							break;
@@ -464,7 +464,7 @@ namespace Daldalio.Adaxes.Web.UI.Common.Controls
 			treeViewSwitchButton.CssClass = treeViewSwitchButtonCssClass;
 			treeViewSwitchButton.CheckedCssClass = treeViewSwitchButtonCheckedCssClass;
 			treeViewSwitchButton.UncheckedCssClass = treeViewSwitchButtonUncheckedCssClass;
-			treeViewSwitchButton.Checked = (initialContainerMode == SelectDirectoryContainerMode.Tree);
+			treeViewSwitchButton.Checked = (initialContainerMode == SelectDirectoryContainerMode.TreeView);
 			treeViewSwitchButton.ToolTip = Strings.TreeView;
 			listViewSwitchButton = new ToogleButton();
 			listViewSwitchButton.ID = "LViewSwBtn";
@@ -473,7 +473,7 @@ namespace Daldalio.Adaxes.Web.UI.Common.Controls
 			listViewSwitchButton.CheckedCssClass = listViewSwitchButtonCheckedCssClass;
 			listViewSwitchButton.UncheckedCssClass = listViewSwitchButtonUncheckedCssClass;
 			ToogleButtonExclusiveBehaviorComponent ebComp = new ToogleButtonExclusiveBehaviorComponent();
-			listViewSwitchButton.Checked = (initialContainerMode == SelectDirectoryContainerMode.List);
+			listViewSwitchButton.Checked = (initialContainerMode == SelectDirectoryContainerMode.ListView);
 			listViewSwitchButton.ToolTip = Strings.ListView;
 			ebComp.ID = "EBComp";
 			switchButtonsPanel.Controls.Add(ebComp);
@@ -584,10 +584,10 @@ namespace Daldalio.Adaxes.Web.UI.Common.Controls
 
 			switch (Mode)
 			{
-				case SelectDirectoryContainerMode.Tree:
+				case SelectDirectoryContainerMode.TreeView:
 					DisplayTreeView();
 					break;
-				case SelectDirectoryContainerMode.List:
+				case SelectDirectoryContainerMode.ListView:
 					DisplayListView();
 					break;
 				default:
@@ -856,7 +856,7 @@ namespace Daldalio.Adaxes.Web.UI.Common.Controls
 						case AdsPathType.Sid:
 							filter = FilterBuilder.Create(path.Sid);
 							break;
-						case AdsPathType.LdapDn:
+						case AdsPathType.DN:
 							filter = FilterBuilder.Create("distinguishedName", path.DN);
 							break;
 						default:
@@ -914,7 +914,7 @@ namespace Daldalio.Adaxes.Web.UI.Common.Controls
 			SelectDirectoryContainerMode? value = persister.LoadMode(PersistModeKey);
 
 			// No stored value for the key means Tree mode.
-			return (value.HasValue ? value.Value : SelectDirectoryContainerMode.Tree);
+			return (value.HasValue ? value.Value : SelectDirectoryContainerMode.TreeView);
 		}
 
 		private void BuildTreeViewFilter()

@@ -627,9 +627,9 @@ namespace Daldalio.Adaxes.Web.UI.Common.Controls
             GridView.SearchScope = ADS_SCOPEENUM.ADS_SCOPE_SUBTREE;
 
             AdsPath selectedObjectPath = new AdsPath(BaseObjectEditor.SelectedObjectPath);
-            // A path of unknown type gives a null base path, leaving the choice of search root to
+            // The namespace root (the whole directory) gives a null base path, leaving the choice of search root to
             // the grid.
-            if (selectedObjectPath.PathType == AdsPathType.Unknown)
+            if (selectedObjectPath.PathType == AdsPathType.NamespaceRoot)
             {
                 GridView.BaseObjectPath = null;
             }
@@ -649,13 +649,13 @@ namespace Daldalio.Adaxes.Web.UI.Common.Controls
         }
 
         /// <summary>
-        /// True only for a name-type path whose DN equals the default naming context of its domain;
+        /// True only for a DN path whose DN equals the default naming context of its domain;
         /// a domain that is not managed counts as false.
         /// </summary>
         private bool IsDefaultNamingContext(AdsPath adsPath)
         {
             bool result;
-            if (adsPath.PathType == AdsPathType.Name)
+            if (adsPath.PathType == AdsPathType.DN)
             {
                 string domainDnsName = AdsiHelper.GetObjectDomain(adsPath);
                 IHttpContext context = HttpContextImpl.GetCurrent(Context);
@@ -701,7 +701,7 @@ namespace Daldalio.Adaxes.Web.UI.Common.Controls
             }
             else
             {
-                string searchFilter = FilterBuilder.CreateAnded(eventArgs.ResultFilter,
+                string searchFilter = FilterBuilder.CombineWithAnd(eventArgs.ResultFilter,
                     controlSpecificFilter);
                 // With no filter from either source, every object is matched.
                 GridView.SearchFilter = (searchFilter == null) ? "(objectClass=*)" : searchFilter;

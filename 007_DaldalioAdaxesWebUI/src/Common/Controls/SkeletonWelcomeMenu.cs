@@ -68,7 +68,7 @@ namespace Daldalio.Adaxes.Web.UI.Common.Controls
 			this.Controls.Add(this.welcomeLabel);
 
 			// Create welcome menu's separator.
-			this.welcomeSeparator = new Literal { Text = this.SeparatorText };
+			this.welcomeSeparator = new Literal { Text = SeparatorText };
 			this.Controls.Add(this.welcomeSeparator);
 
 			// The base menu's own children go between the welcome separator and the sign-out
@@ -76,7 +76,7 @@ namespace Daldalio.Adaxes.Web.UI.Common.Controls
 			base.CreateChildControls();
 
 			// Create sign out total separator.
-			this.signOutSeparator = new Literal { Text = this.SeparatorText };
+			this.signOutSeparator = new Literal { Text = SeparatorText };
 			this.Controls.Add(this.signOutSeparator);
 
 			// Create sign out Link Button.

@@ -258,7 +258,7 @@ namespace Daldalio.Adaxes.Web.UI.Search.UserControls
 
             StringBuilder buf = new StringBuilder();
             buf.Append("(&");
-            buf.Append(FilterBuilder.CreateOrred("objectCategory", selectedObjectTypes));
+            buf.Append(FilterBuilder.CombineWithOr("objectCategory", selectedObjectTypes));
             // Ambiguous name resolution with one letter matches names that begin with it.
             buf.Append(FilterBuilder.Create("anr", new string(selectedChar, 1)));
             buf.Append(")");

@@ -1072,7 +1072,7 @@ namespace Daldalio.Adaxes.Web.UI.Search.UserControls
 					try
 					{
 						AdsPath adsPath = new AdsPath(BOEditor.SelectedObjectPath);
-						if (adsPath.PathType != AdsPathType.Leaf)
+						if (adsPath.PathType != AdsPathType.DN)
 						{
 							return new ValueSearchContext(null, selectedObjectTypes);
 						}

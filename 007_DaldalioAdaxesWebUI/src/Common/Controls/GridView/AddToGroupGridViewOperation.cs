@@ -61,10 +61,10 @@ namespace Daldalio.Adaxes.Web.UI.Common.Controls.GridView
 
 					// build filter string from ldap filter
 					string asFilter = null;
-					// The LDAP filter is applied when either the LdapFilter or the ObjectsTypes
+					// The LDAP filter is applied when either the Ldap or the Unknown (older settings: both)
 					// flag is set in the selection.
-					if ((selection & MemberFilterSelection.LdapFilter) != 0 ||
-						(selection & MemberFilterSelection.ObjectsTypes) != 0)
+					if ((selection & MemberFilterSelection.Ldap) != 0 ||
+						(selection & MemberFilterSelection.Unknown) != 0)
 					{
 						// Value references in the configured filter are resolved against the
 						// current user before the filter is used.
@@ -74,8 +74,8 @@ namespace Daldalio.Adaxes.Web.UI.Common.Controls.GridView
 
 					// build filter string for group type
 					string byFilter = null;
-					if ((selection & MemberFilterSelection.GroupType) != 0 ||
-						(selection & MemberFilterSelection.ObjectsTypes) != 0)
+					if ((selection & MemberFilterSelection.Selected) != 0 ||
+						(selection & MemberFilterSelection.Unknown) != 0)
 					{
 						SearchGroupScopes scope = cfgMemberOf.GroupScope;
 						SearchGroupTypes type = cfgMemberOf.GroupType;
@@ -90,7 +90,7 @@ namespace Daldalio.Adaxes.Web.UI.Common.Controls.GridView
 
 					// build common filter based on the plugin configuration
 					if (!string.IsNullOrEmpty(asFilter) || !string.IsNullOrEmpty(byFilter))
-						return FilterBuilder.CreateAnded(asFilter, byFilter);
+						return FilterBuilder.CombineWithAnd(asFilter, byFilter);
 					
 					// Filtering was enabled but produced no clause, so a filter that can match
 					// nothing is returned and no group is offered.

@@ -416,7 +416,7 @@ namespace Daldalio.Adaxes.Web.UI.Common.Controls.GridView
                 if (!string.IsNullOrEmpty(baseObjectPath))
                 {
                     Adsi.AdsPath path = new Adsi.AdsPath(baseObjectPath);
-                    if (path.PathType == Adsi.AdsPathType.Parent)
+                    if (path.PathType == Adsi.AdsPathType.DN)
                     {
                         return Utils.AdsiHelper.GetObjectDomain(path);
                     }
@@ -471,15 +471,15 @@ namespace Daldalio.Adaxes.Web.UI.Common.Controls.GridView
                     string filter = null;
                     Web.Search.SearchObjectTypes objectType = 0;
 
-                    // The All flag turns on both the LDAP filter and the object type restriction.
-                    if ((filterSelection & Configuration.ManageDirectory.MemberFilterSelection.Filter) != 0
-                        || (filterSelection & Configuration.ManageDirectory.MemberFilterSelection.All) != 0)
+                    // The Unknown flag (older settings) turns on both the LDAP filter and the object type restriction.
+                    if ((filterSelection & Configuration.ManageDirectory.MemberFilterSelection.Ldap) != 0
+                        || (filterSelection & Configuration.ManageDirectory.MemberFilterSelection.Unknown) != 0)
                     {
                         filter = membersParameters.LdapFilter;
                     }
 
-                    if ((filterSelection & Configuration.ManageDirectory.MemberFilterSelection.ObjectType) != 0
-                        || (filterSelection & Configuration.ManageDirectory.MemberFilterSelection.All) != 0)
+                    if ((filterSelection & Configuration.ManageDirectory.MemberFilterSelection.Selected) != 0
+                        || (filterSelection & Configuration.ManageDirectory.MemberFilterSelection.Unknown) != 0)
                     {
                         objectType = membersParameters.ObjectType;
                     }

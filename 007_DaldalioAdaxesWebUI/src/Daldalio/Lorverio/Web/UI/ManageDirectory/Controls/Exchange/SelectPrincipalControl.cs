@@ -76,7 +76,7 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls.Exchange
 			string specificFilter = base.BuildControlSpecificFilter();
 			if (!string.IsNullOrEmpty(specificFilter))
 			{
-				return FilterBuilder.CreateAnded(specificFilter, 
+				return FilterBuilder.CombineWithAnd(specificFilter, 
 					"(|(sAMAccountType=805306368)(&(objectCategory=group)(groupType:1.2.840.113556.1.4.803:=2147483648)))");
 			}
 			return "(|(sAMAccountType=805306368)(&(objectCategory=group)(groupType:1.2.840.113556.1.4.803:=2147483648)))";
