@@ -51,8 +51,8 @@ namespace Daldalio.Adaxes.Web.UI
 			// by the base call first.
 			this.Title = string.Format(
 				CultureInfo.CurrentCulture,
-				Resources.Strings.TitleTemplate,
-				Resources.Strings.Support);
+				global::Resources.Strings.TitleTemplate,
+				global::Resources.Strings.Support);
 		}
 	}
 }
