@@ -17,6 +17,7 @@ using Daldalio.Adaxes.Ldap;
 using Daldalio.Adaxes.Utils;
 using Daldalio.Adaxes.Web.ManageDirectory;
 using Daldalio.Adaxes.Web.UI.Common.Controls;
+using FileUpload = Daldalio.Adaxes.Web.UI.Common.Controls.FileUpload;
 
 namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls
 {

@@ -10,6 +10,8 @@ using Label=Daldalio.Adaxes.Web.UI.Common.Controls.Label;
 using TextBox=Daldalio.Adaxes.Web.UI.Common.Controls.TextBox;
 using Daldalio.Adaxes.Web.UI.ValueProcessors;
 using Daldalio.Adaxes.Web.Utils;
+using Table = Daldalio.Adaxes.Web.UI.Common.Controls.Table;
+using TableRow = Daldalio.Adaxes.Web.UI.Common.Controls.TableRow;
 
 namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls
 {

@@ -155,12 +155,12 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls
                 topLinkPanel.CssClass = "item";
                 // TopLinkAnchor and the resource text are inserted without encoding, so they have
                 // to be valid for direct use in an href and in HTML.
-                topLinkPanel.Controls.Add(new LiteralControl("<a href=\"#" + TopLinkAnchor + "\">" + Resources.Strings.Top + "</a>"));
+                topLinkPanel.Controls.Add(new LiteralControl("<a href=\"#" + TopLinkAnchor + "\">" + global::Resources.Strings.Top + "</a>"));
                 //add Bottom link
                 Panel bottomLinkPanel = new Panel();
                 menuPanel.Controls.Add(bottomLinkPanel);
                 bottomLinkPanel.CssClass = "item last";
-                bottomLinkPanel.Controls.Add(new LiteralControl("<a href=\"#" + BottomLinkAnchor + "\">" + Resources.Strings.Bottom + "</a>"));
+                bottomLinkPanel.Controls.Add(new LiteralControl("<a href=\"#" + BottomLinkAnchor + "\">" + global::Resources.Strings.Bottom + "</a>"));
             }
 
             StringBuilder cssClassBuilder = new StringBuilder();

@@ -8,6 +8,9 @@ using Daldalio.Adaxes.Interop.Adsi;
 using Daldalio.Adaxes.Web.UI.Common;
 using Daldalio.Adaxes.Web.UI.Common.Controls;
 using Table = Daldalio.Adaxes.Web.UI.Common.Controls.Table;
+using Daldalio.Adaxes.Web.UI.ClientSide;
+using Label = Daldalio.Adaxes.Web.UI.Common.Controls.Label;
+using TableRow = Daldalio.Adaxes.Web.UI.Common.Controls.TableRow;
 
 namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls
 {

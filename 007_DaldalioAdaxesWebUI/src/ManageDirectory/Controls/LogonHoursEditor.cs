@@ -10,6 +10,7 @@ using Daldalio.Adaxes.Web.UI.Common.Controls;
 using Daldalio.Adaxes.Web.UI.Common.UserControls;
 using Daldalio.Adaxes.Web.Utils;
 using Table = Daldalio.Adaxes.Web.UI.Common.Controls.Table;
+using TableRow = Daldalio.Adaxes.Web.UI.Common.Controls.TableRow;
 
 namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls
 {
@@ -371,8 +372,8 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls
 
             descriptor.AddProperty("enabled", enabled);
 
-            descriptor.AddProperty("disabledBalloonTitle", Resources.Strings.AccessDenied);
-            descriptor.AddProperty("disabledBalloonText", Resources.ManageDirectoryStrings.YouAreNotAllowedToChangeProperty);
+            descriptor.AddProperty("disabledBalloonTitle", global::Resources.Strings.AccessDenied);
+            descriptor.AddProperty("disabledBalloonText", global::Resources.ManageDirectoryStrings.YouAreNotAllowedToChangeProperty);
         }
 
         /// <summary>
@@ -484,12 +485,12 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls
 
                 if (anytime)
                 {
-                    writer.WriteLine(Resources.Strings.Anytime);
+                    writer.WriteLine(global::Resources.Strings.Anytime);
                     return;
                 }
                 if (never)
                 {
-                    writer.WriteLine(Resources.Strings.Never);
+                    writer.WriteLine(global::Resources.Strings.Never);
                     return;
                 }
             }
@@ -600,13 +601,13 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls
             cell.Style.Add(HtmlTextWriterStyle.Padding, "0px");
             if (columnIndex == 0)
             {
-                cell.ToolTip = Resources.Strings.LogonHoursAlways;
+                cell.ToolTip = global::Resources.Strings.LogonHoursAlways;
             }
             else
             {
             	cell.CssClass = cellCssClass + " " + ColumnHeaderCssClass;
                 cell.ToolTip = String.Format(CultureInfo.CurrentCulture,
-                    Resources.Strings.LogonHoursDaysPeriodTemplate, DayNames[0], DayNames[6], Hours[columnIndex - 1].LongString, Hours[columnIndex].LongString);
+                    global::Resources.Strings.LogonHoursDaysPeriodTemplate, DayNames[0], DayNames[6], Hours[columnIndex - 1].LongString, Hours[columnIndex].LongString);
             }
             return cell;
         }
@@ -622,7 +623,7 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls
             cell.Style.Add(HtmlTextWriterStyle.Padding, "0px");
             cell.CssClass = cellCssClass;
             cell.ToolTip = String.Format(CultureInfo.CurrentCulture,
-                Resources.Strings.LogonHoursDayTemplate, dayName, Hours[cellIndex].LongString, Hours[cellIndex + 1].LongString);
+                global::Resources.Strings.LogonHoursDayTemplate, dayName, Hours[cellIndex].LongString, Hours[cellIndex + 1].LongString);
             return cell;
         }
 
@@ -639,7 +640,7 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls
             cell.Style.Add(HtmlTextWriterStyle.PaddingTop, "0px");
             cell.Style.Add(HtmlTextWriterStyle.PaddingBottom, "0px");
             cell.HorizontalAlign = HorizontalAlign.Left;
-            cell.ToolTip = Resources.Strings.LogonHoursAllDay;
+            cell.ToolTip = global::Resources.Strings.LogonHoursAllDay;
             cell.CssClass = RowHeaderCssClass;
 
             Common.Controls.Label label = new Common.Controls.Label();
@@ -663,8 +664,8 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls
             TableRow legendTableRow = new TableRow();
             legendTable.Rows.Add(legendTableRow);
 
-            legendTableRow.Cells.Add(CreateLegendTableCell(HorizontalAlign.Right, AllowedHoursCssClass, Resources.Strings.LogonPermitted));
-            legendTableRow.Cells.Add(CreateLegendTableCell(HorizontalAlign.Left, DeniedHoursCssClass, Resources.Strings.LogonDenied));
+            legendTableRow.Cells.Add(CreateLegendTableCell(HorizontalAlign.Right, AllowedHoursCssClass, global::Resources.Strings.LogonPermitted));
+            legendTableRow.Cells.Add(CreateLegendTableCell(HorizontalAlign.Left, DeniedHoursCssClass, global::Resources.Strings.LogonDenied));
         }
 
         private static TableCell CreateLegendTableCell(HorizontalAlign tableAlign, string cssClass, string description)

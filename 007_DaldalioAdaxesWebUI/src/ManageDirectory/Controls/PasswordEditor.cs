@@ -8,7 +8,7 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls
 
     using Web.Common.Controls;
 
-    using Resources;
+    using global::Resources;
 
     using Daldalio.Adaxes.Web.UI.Common;
     using Daldalio.Adaxes.Web.UI.Common.Controls;

@@ -17,6 +17,7 @@ using SfRes2 = Resources.Strings;
 using SfRes3 = Resources.AccountOptionsStrings;
 using Daldalio.Adaxes.Web.Configuration.ResetPassword;
 using Table = Daldalio.Adaxes.Web.UI.Common.Controls.Table;
+using TableRow = Daldalio.Adaxes.Web.UI.Common.Controls.TableRow;
 
 namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls
 {

@@ -42,7 +42,7 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls
 			// the caller before child creation win.
 			if (String.IsNullOrEmpty(this.Title))
 			{
-				this.Title = Resources.ManageDirectoryStrings.ResetPassword;
+				this.Title = global::Resources.ManageDirectoryStrings.ResetPassword;
 			}
 
 			if (String.IsNullOrEmpty(this.ValidationGroup))

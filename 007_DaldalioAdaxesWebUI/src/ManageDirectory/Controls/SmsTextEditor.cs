@@ -104,13 +104,13 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls
 			headerPanel.Controls.Add(titleLabel);
 			titleLabel.CssClass = SmsTextEditor.titleLabelCssClass;
 			// Default title; the Title property can replace it after the children exist.
-			titleLabel.Text = Resources.ManageDirectoryStrings.SmsTextColon;
+			titleLabel.Text = global::Resources.ManageDirectoryStrings.SmsTextColon;
 
 			// Num chars: _
 			Label numCharsLabel = new Label();
 			headerPanel.Controls.Add(numCharsLabel);
 			numCharsLabel.CssClass = SmsTextEditor.numCharsLabelCssClass;
-			numCharsLabel.Controls.Add(new LiteralControl(Resources.ManageDirectoryStrings.NumChars));
+			numCharsLabel.Controls.Add(new LiteralControl(global::Resources.ManageDirectoryStrings.NumChars));
 			numCharsValueLabel = new Label();
 			numCharsLabel.Controls.Add(numCharsValueLabel);
 			numCharsValueLabel.CssClass = SmsTextEditor.numCharsValueLabelCssClass;
@@ -145,12 +145,12 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls
 			// CSS class.
 			randomCodeLink.NavigateUrl = "javascript:{}";
 			randomCodeLink.CssClass = SmsTextEditor.randomCodeLinkCssClass + " link";
-			randomCodeLink.Text = Resources.ManageDirectoryStrings.InsertRandomCode;
+			randomCodeLink.Text = global::Resources.ManageDirectoryStrings.InsertRandomCode;
 
 			Label exampleLabel = new Label();
 			footerPanel.Controls.Add(exampleLabel);
 			exampleLabel.CssClass = SmsTextEditor.exampleLabelCssClass;
-			exampleLabel.Text = Resources.ManageDirectoryStrings.SmsTextEditorExample;
+			exampleLabel.Text = global::Resources.ManageDirectoryStrings.SmsTextEditorExample;
 		}
 
 		/// <summary>Renders the control to the specified HTML writer.</summary>

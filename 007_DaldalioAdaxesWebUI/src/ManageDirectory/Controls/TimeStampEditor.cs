@@ -7,7 +7,7 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls
     using Daldalio.Adaxes.Web.UI.Common;
     using Daldalio.Adaxes.Web.UI.Common.Controls;
     using Daldalio.Adaxes.Web.Utils;
-    using Resources;
+    using global::Resources;
     using Panel = Daldalio.Adaxes.Web.UI.Common.Controls.Panel;
     using RadioButton = Daldalio.Adaxes.Web.UI.Common.Controls.RadioButton;
 

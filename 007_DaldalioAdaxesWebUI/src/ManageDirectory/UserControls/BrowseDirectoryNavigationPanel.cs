@@ -10,6 +10,8 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.UserControls
     using Daldalio.Adaxes.Web.UI.Common.UserControls;
     using Daldalio.Adaxes.Web.Utils;
     using Repeater = Daldalio.Adaxes.Web.UI.Common.Controls.Repeater;
+    using HyperLink = Daldalio.Adaxes.Web.UI.Common.Controls.HyperLink;
+    using Label = Daldalio.Adaxes.Web.UI.Common.Controls.Label;
 
     /// <summary>
     /// UI provides displaying and browse directory navigation panel user control.

@@ -12,7 +12,7 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.UserControls
     {
         protected override string GetSuccessOperationStatusDisplayString()
         {
-            return Resources.ManageDirectoryStrings.MoveRequestSent;
+            return global::Resources.ManageDirectoryStrings.MoveRequestSent;
         }
 	}
 }

@@ -35,7 +35,7 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.UserControls
         {
             base.OnLoad(e);
             
-            this.MessageLabel.Text = Resources.Strings.NoSuchObject;
+            this.MessageLabel.Text = global::Resources.Strings.NoSuchObject;
         }
 
         private class FakePresenter : DirectoryObjectControlPresenter

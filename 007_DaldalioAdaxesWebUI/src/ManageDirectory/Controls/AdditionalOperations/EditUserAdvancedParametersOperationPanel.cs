@@ -39,7 +39,7 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls.AdditionalOperations
 			HyperLink result = new HyperLink();
 			parentControl.Controls.Add(result);
 
-			result.Text = Resources.ManageDirectoryStrings.AdvancedLink;
+			result.Text = global::Resources.ManageDirectoryStrings.AdvancedLink;
 			result.CssClass = AdditionalOperationLinkCssClass;
 
 			return result;

@@ -43,11 +43,11 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls.AdditionalOperations
 
 			// Only the captions and texts differ from the forest panel; the rollup button is
 			// shared.
-			result.Caption = Resources.ManageDirectoryStrings.RaiseDomainLevel;
+			result.Caption = global::Resources.ManageDirectoryStrings.RaiseDomainLevel;
 			result.CaptionLabelCssClass = AdditionalOperationLinkCssClass;
-			result.HighestLevelText = Resources.ManageDirectoryStrings.HighestDomainLevelDescription;
-			result.AvailableLevelsDropDownListCaption = Resources.ManageDirectoryStrings.SelectDomainLevel;
-			result.RaiseLevelWarning = Resources.ManageDirectoryStrings.RaiseDomainWarning;
+			result.HighestLevelText = global::Resources.ManageDirectoryStrings.HighestDomainLevelDescription;
+			result.AvailableLevelsDropDownListCaption = global::Resources.ManageDirectoryStrings.SelectDomainLevel;
+			result.RaiseLevelWarning = global::Resources.ManageDirectoryStrings.RaiseDomainWarning;
 
 			// Hover is disabled, as on the other rollup panels here.
 			result.DisabledHoverBehavior = true;

@@ -42,11 +42,11 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls.AdditionalOperations
 			parentControl.Controls.Add(result);
 
 			// Forest-level resource strings; the layout is the same as the domain panel's.
-			result.Caption = Resources.ManageDirectoryStrings.RaiseForestLevel;
+			result.Caption = global::Resources.ManageDirectoryStrings.RaiseForestLevel;
 			result.CaptionLabelCssClass = AdditionalOperationLinkCssClass;
-			result.HighestLevelText = Resources.ManageDirectoryStrings.HighestForestLevelDescription;
-			result.AvailableLevelsDropDownListCaption = Resources.ManageDirectoryStrings.SelectForestLevel;
-			result.RaiseLevelWarning = Resources.ManageDirectoryStrings.RaiseForestWarning;
+			result.HighestLevelText = global::Resources.ManageDirectoryStrings.HighestForestLevelDescription;
+			result.AvailableLevelsDropDownListCaption = global::Resources.ManageDirectoryStrings.SelectForestLevel;
+			result.RaiseLevelWarning = global::Resources.ManageDirectoryStrings.RaiseForestWarning;
 
 			result.DisabledHoverBehavior = true;
 

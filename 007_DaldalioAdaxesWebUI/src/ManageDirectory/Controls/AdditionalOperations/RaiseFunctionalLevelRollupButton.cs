@@ -126,7 +126,7 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls.AdditionalOperations
 			raiseLevelButton.CssClass = "button defaultButton";
 			// The forest panel uses the same validation group name.
 			raiseLevelButton.ValidationGroup = "RaiseDomainLevel";
-			raiseLevelButton.Text = Resources.ManageDirectoryStrings.Raise;
+			raiseLevelButton.Text = global::Resources.ManageDirectoryStrings.Raise;
 
 			// This ties the raise button to the available-levels panel as its form, and it must
 			// run after CreateAvailableLevelsPanel has assigned availableLevelsPanel.

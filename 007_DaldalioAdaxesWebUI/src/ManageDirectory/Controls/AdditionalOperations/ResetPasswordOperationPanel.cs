@@ -39,7 +39,7 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls.AdditionalOperations
 			DialogHyperLink result = new DialogHyperLink();			
 			parentControl.Controls.Add(result);
 
-			result.LinkText = Resources.ManageDirectoryStrings.ResetPassword;
+			result.LinkText = global::Resources.ManageDirectoryStrings.ResetPassword;
 			result.LinkCssClass = AdditionalOperationLinkCssClass;
 
 			// The dialog is given its own ID and handed to the link, which owns showing it.

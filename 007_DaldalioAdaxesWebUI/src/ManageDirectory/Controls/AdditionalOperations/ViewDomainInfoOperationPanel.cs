@@ -12,6 +12,8 @@ using Daldalio.Adaxes.Web.Utils;
 using Panel = Daldalio.Adaxes.Web.UI.Common.Controls.Panel;
 using Label = Daldalio.Adaxes.Web.UI.Common.Controls.Label;
 using HyperLink = Daldalio.Adaxes.Web.UI.Common.Controls.HyperLink;
+using Table = Daldalio.Adaxes.Web.UI.Common.Controls.Table;
+using TableRow = Daldalio.Adaxes.Web.UI.Common.Controls.TableRow;
 
 namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls.AdditionalOperations
 {
@@ -95,7 +97,7 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls.AdditionalOperations
 			/// </summary>
 			protected override string DefaultCaption
 			{
-				get { return Resources.ManageDirectoryStrings.DomainInfo; }
+				get { return global::Resources.ManageDirectoryStrings.DomainInfo; }
 			}
 
 			protected override void BuildCssClass(StringBuilder cssClassBuilder)
@@ -127,7 +129,7 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls.AdditionalOperations
 				TableRow domainRow = new TableRow();
 				table.Rows.Add(domainRow);
 
-				domainRow.Cells.Add(CreateTitleRowCell(Resources.ManageDirectoryStrings.Forest));
+				domainRow.Cells.Add(CreateTitleRowCell(global::Resources.ManageDirectoryStrings.Forest));
 
 				TableCell domainNameCell = new TableCell();
 				domainRow.Cells.Add(domainNameCell);
@@ -138,7 +140,7 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls.AdditionalOperations
 				TableRow domainLevelRow = new TableRow();
 				table.Rows.Add(domainLevelRow);
 
-				domainLevelRow.Cells.Add(CreateTitleRowCell(Resources.ManageDirectoryStrings.DomainFunctionalLevel));				
+				domainLevelRow.Cells.Add(CreateTitleRowCell(global::Resources.ManageDirectoryStrings.DomainFunctionalLevel));				
 
 				TableCell domainLevelCell = new TableCell();
 				domainLevelRow.Cells.Add(domainLevelCell);
@@ -149,7 +151,7 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls.AdditionalOperations
 				TableRow forestLevelRow = new TableRow();
 				table.Rows.Add(forestLevelRow);
 
-				forestLevelRow.Cells.Add(CreateTitleRowCell(Resources.ManageDirectoryStrings.ForestFunctionalLevel));
+				forestLevelRow.Cells.Add(CreateTitleRowCell(global::Resources.ManageDirectoryStrings.ForestFunctionalLevel));
 
 				TableCell forestLevelCell = new TableCell();
 				forestLevelRow.Cells.Add(forestLevelCell);
@@ -160,7 +162,7 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls.AdditionalOperations
 				TableRow managedByRow = new TableRow();
 				table.Rows.Add(managedByRow);
 
-				managedByRow.Cells.Add(CreateTitleRowCell(Resources.ManageDirectoryStrings.ManagedBy));
+				managedByRow.Cells.Add(CreateTitleRowCell(global::Resources.ManageDirectoryStrings.ManagedBy));
 
 				TableCell managedByCell = new TableCell();
 				managedByRow.Cells.Add(managedByCell);

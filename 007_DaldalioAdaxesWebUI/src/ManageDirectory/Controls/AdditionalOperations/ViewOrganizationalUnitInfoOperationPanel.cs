@@ -11,6 +11,7 @@ using Daldalio.Adaxes.Web.Utils;
 using Label = System.Web.UI.WebControls.Label;
 using Panel = Daldalio.Adaxes.Web.UI.Common.Controls.Panel;
 using TableRow = Daldalio.Adaxes.Web.UI.Common.Controls.TableRow;
+using Table = Daldalio.Adaxes.Web.UI.Common.Controls.Table;
 
 namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls.AdditionalOperations
 {

@@ -113,19 +113,19 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls.Exchange {
 				// A state not listed in this switch leaves the status label text unchanged.
 				switch (this.controlStateData.State) {
 					case Interop.Exchange.ADM_EXCHANGE_ARCHIVEMAILBOX_STATE_ENUM.ADM_ARCHIVEMAILBOX_STATE_NONE:
-						this.statusValueLabel.Text = Resources.ManageDirectoryStrings.MailboxArchiveStatusNone;
+						this.statusValueLabel.Text = global::Resources.ManageDirectoryStrings.MailboxArchiveStatusNone;
 						break;
 					case Interop.Exchange.ADM_EXCHANGE_ARCHIVEMAILBOX_STATE_ENUM.ADM_ARCHIVEMAILBOX_STATE_LOCAL:
-						this.statusValueLabel.Text = Resources.ManageDirectoryStrings.MailboxArchiveStatusLocal;
+						this.statusValueLabel.Text = global::Resources.ManageDirectoryStrings.MailboxArchiveStatusLocal;
 						break;
 					case Interop.Exchange.ADM_EXCHANGE_ARCHIVEMAILBOX_STATE_ENUM.ADM_ARCHIVEMAILBOX_STATE_HOSTED_PROVISIONED:
-						this.statusValueLabel.Text = Resources.ManageDirectoryStrings.MailboxArchiveStatusHostedProvisioned;
+						this.statusValueLabel.Text = global::Resources.ManageDirectoryStrings.MailboxArchiveStatusHostedProvisioned;
 						break;
 					case Interop.Exchange.ADM_EXCHANGE_ARCHIVEMAILBOX_STATE_ENUM.ADM_ARCHIVEMAILBOX_STATE_HOSTED_PENDING:
-						this.statusValueLabel.Text = Resources.ManageDirectoryStrings.MailboxArchiveStatusHostedPending;
+						this.statusValueLabel.Text = global::Resources.ManageDirectoryStrings.MailboxArchiveStatusHostedPending;
 						break;
 					case Interop.Exchange.ADM_EXCHANGE_ARCHIVEMAILBOX_STATE_ENUM.ADM_ARCHIVEMAILBOX_STATE_ON_PREMISE:
-						this.statusValueLabel.Text = Resources.ManageDirectoryStrings.MailboxArchiveStatusOnPremise;
+						this.statusValueLabel.Text = global::Resources.ManageDirectoryStrings.MailboxArchiveStatusOnPremise;
 						break;
 				}
 				this.quotaUsage.WarningQuota = this.controlStateData.WarningQuota;
@@ -164,7 +164,7 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls.Exchange {
 			this.ContentPanel.Controls.Add(archiveNamePanel);
 			WebLabel archiveNameLabel = new WebLabel();
 			archiveNamePanel.Controls.Add(archiveNameLabel);
-			archiveNameLabel.Text = Resources.ManageDirectoryStrings.Name;
+			archiveNameLabel.Text = global::Resources.ManageDirectoryStrings.Name;
 
 			archiveNameTextBox = new TextBox();
 			archiveNameTextBox.ID = "ANameTBox";
@@ -177,10 +177,10 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls.Exchange {
 			// InitValidator adds its callout to validator.Parent.
 			this.ContentPanel.Controls.Add(archiveNameReqValidator);
 			archiveNameReqValidator.ControlToValidate = archiveNameTextBox.ID;
-			archiveNameReqValidator.ErrorMessage = Resources.ManageDirectoryStrings.EmptyValue;
+			archiveNameReqValidator.ErrorMessage = global::Resources.ManageDirectoryStrings.EmptyValue;
 			// The ErrorMessage is set just above and the errorDescription is passed here, so the
 			// callout shows both.
-			InitValidator(archiveNameReqValidator, Resources.ManageDirectoryStrings.RequiredFieldMessage);
+			InitValidator(archiveNameReqValidator, global::Resources.ManageDirectoryStrings.RequiredFieldMessage);
 
 			WebPanel storageQuotaPanel = new WebPanel();
 			this.ContentPanel.Controls.Add(storageQuotaPanel);
@@ -198,7 +198,7 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls.Exchange {
 			this.quotaEditor.ID = "QEdit";
 			this.storageQuotaEditorsPanel.Controls.Add(this.quotaEditor);
 			this.quotaEditor.CssClass = QuotaEditorCssClass;
-			this.quotaEditor.Text = Resources.ManageDirectoryStrings.QuotaValueGB;
+			this.quotaEditor.Text = global::Resources.ManageDirectoryStrings.QuotaValueGB;
 			// Both quota editors share the same gigabyte range and display mode.
 			InitQuotaEditor(this.quotaEditor);
 
@@ -206,7 +206,7 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls.Exchange {
 			this.issueWarningEditor.ID = "WarnQEdit";
 			this.storageQuotaEditorsPanel.Controls.Add(this.issueWarningEditor);
 			this.issueWarningEditor.CssClass = IssueWarningEditorCssClass;
-			this.issueWarningEditor.Text = Resources.ManageDirectoryStrings.IssueWarningAtGb;
+			this.issueWarningEditor.Text = global::Resources.ManageDirectoryStrings.IssueWarningAtGb;
 			InitQuotaEditor(this.issueWarningEditor);
 
 			this.quotaCompareValidator = new CompareValidator();
@@ -217,8 +217,8 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls.Exchange {
 			this.quotaCompareValidator.ControlToValidate = this.issueWarningEditor.ID;
 			this.quotaCompareValidator.ControlToCompare = this.quotaEditor.ID;
 			this.quotaCompareValidator.CompareOperator = CompareValidatorOperator.LessOrEqual;
-			this.quotaCompareValidator.ErrorMessage = Resources.Strings.InvalidValue;
-			InitValidator(this.quotaCompareValidator, Resources.ManageDirectoryStrings.ErrorValueMustBeLessQuota);
+			this.quotaCompareValidator.ErrorMessage = global::Resources.Strings.InvalidValue;
+			InitValidator(this.quotaCompareValidator, global::Resources.ManageDirectoryStrings.ErrorValueMustBeLessQuota);
 
 			WebPanel archiveInfoPanel = new WebPanel();
 			storageQuotaLeftPanel.Controls.Add(archiveInfoPanel);
@@ -233,7 +233,7 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls.Exchange {
 			TableCell statusNameCell = new TableCell();
 			statusRow.Cells.Add(statusNameCell);
 			statusNameCell.CssClass = PropertyNameCellCssClass;
-			statusNameCell.Text = Resources.ManageDirectoryStrings.Status;
+			statusNameCell.Text = global::Resources.ManageDirectoryStrings.Status;
 
 			TableCell statusValueCell = new TableCell();
 			statusRow.Cells.Add(statusValueCell);
@@ -248,7 +248,7 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls.Exchange {
 			TableCell databaseNameCell = new TableCell();
 			this.databaseRow.Cells.Add(databaseNameCell);
 			databaseNameCell.CssClass = PropertyNameCellCssClass;
-			databaseNameCell.Text = Resources.ManageDirectoryStrings.Database;
+			databaseNameCell.Text = global::Resources.ManageDirectoryStrings.Database;
 
 			TableCell databaseValueCell = new TableCell();
 			this.databaseRow.Cells.Add(databaseValueCell);
@@ -270,7 +270,7 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls.Exchange {
 
 			WebLabel quotaUsageTitle = new WebLabel();
 			quotaUsageTitlePanel.Controls.Add(quotaUsageTitle);
-			quotaUsageTitle.Text = Resources.ManageDirectoryStrings.QuotaUsage;
+			quotaUsageTitle.Text = global::Resources.ManageDirectoryStrings.QuotaUsage;
 
 			this.quotaUsage = new SizeUsageControl();
 			quotaUsagePanel.Controls.Add(quotaUsage);
@@ -406,7 +406,7 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls.Exchange {
 			maxValue.SetGBytes(QuotaMaxValueGB);
 			editor.MaxValue = maxValue;
 			// The message is filled with the bounds, e.g. "0" and "2047".
-			editor.OutOfRangeValueMessage = string.Format(Resources.ManageDirectoryStrings.OutOfRangeMessageGB, QuotaMinValueGB, QuotaMaxValueGB);
+			editor.OutOfRangeValueMessage = string.Format(global::Resources.ManageDirectoryStrings.OutOfRangeMessageGB, QuotaMinValueGB, QuotaMaxValueGB);
 		}
 
 		/// <summary>

@@ -240,30 +240,30 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls.Exchange
             switch (exchangeTask)
             {
                 case ExchangeTask.CreateMailbox:
-                    return Resources.ManageDirectoryStrings.CreateMailbox;
+                    return global::Resources.ManageDirectoryStrings.CreateMailbox;
                 case ExchangeTask.DeleteMailbox:
-                    return Resources.ManageDirectoryStrings.DeleteMailbox;
+                    return global::Resources.ManageDirectoryStrings.DeleteMailbox;
                 case ExchangeTask.EstablishEmailAddress:
                     return
-                        Resources.ManageDirectoryStrings.
+                        global::Resources.ManageDirectoryStrings.
                             EstablishEmailAddress;
                 case ExchangeTask.EstablishEmailAddressOnGroup:
                     return
-                        Resources.ManageDirectoryStrings.
+                        global::Resources.ManageDirectoryStrings.
                             EstablishEmailAddressOnGroup;
                 case ExchangeTask.MailDisable:
                     // MailDisable is shown with the DeleteEmailAddresses caption, not a caption
                     // named after the task.
                     return
-                        Resources.ManageDirectoryStrings.DeleteEmailAddresses;
+                        global::Resources.ManageDirectoryStrings.DeleteEmailAddresses;
                 case ExchangeTask.RemoveExchangeAttributes:
                     return
-                        Resources.ManageDirectoryStrings.
+                        global::Resources.ManageDirectoryStrings.
                             RemoveExchangeAttributes;
                 case ExchangeTask.MoveExchangeMailbox:
-                    return Resources.ManageDirectoryStrings.MoveExchangeMailbox;
+                    return global::Resources.ManageDirectoryStrings.MoveExchangeMailbox;
                 case ExchangeTask.ExchangeProperties:
-                    return Resources.ManageDirectoryStrings.ExchangeProperties;
+                    return global::Resources.ManageDirectoryStrings.ExchangeProperties;
                 default:
                     throw new ArgumentOutOfRangeException("exchangeTask");
             }

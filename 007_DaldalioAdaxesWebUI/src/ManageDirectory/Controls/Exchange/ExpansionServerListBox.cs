@@ -29,7 +29,7 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls.Exchange
 			base.AddColumns();
 
 			ListBoxColumn versionColumn = new ListBoxColumn("version", 
-				Resources.ManageDirectoryStrings.Version, 1);
+				global::Resources.ManageDirectoryStrings.Version, 1);
 			Columns.Add(versionColumn);
 		}
 		#endregion

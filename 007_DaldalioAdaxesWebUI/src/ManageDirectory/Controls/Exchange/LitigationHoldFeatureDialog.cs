@@ -15,6 +15,8 @@ using Daldalio.Adaxes.Web.Utils;
 using Label = Daldalio.Adaxes.Web.UI.Common.Controls.Label;
 using Panel = Daldalio.Adaxes.Web.UI.Common.Controls.Panel;
 using TextBox = Daldalio.Adaxes.Web.UI.Common.Controls.TextBox;
+using Table = Daldalio.Adaxes.Web.UI.Common.Controls.Table;
+using TableRow = Daldalio.Adaxes.Web.UI.Common.Controls.TableRow;
 
 namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls.Exchange
 {
@@ -114,7 +116,7 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls.Exchange
             {
                 Label featureNameLabel = new Label();
                 featureNameLabelPanel.Controls.Add( featureNameLabel );
-                featureNameLabel.Text = Resources.ManageDirectoryStrings.LitigationHoldFeatureDialogCaption;
+                featureNameLabel.Text = global::Resources.ManageDirectoryStrings.LitigationHoldFeatureDialogCaption;
             }
 
             durationPanel = new Panel();
@@ -123,12 +125,12 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls.Exchange
 
             durationEditor = new IntegerValueEditor();
             durationPanel.Controls.Add( durationEditor );
-            durationEditor.Text = Resources.ManageDirectoryStrings.LitigationHoldDuration;
+            durationEditor.Text = global::Resources.ManageDirectoryStrings.LitigationHoldDuration;
             durationEditor.MinValue = DurationMinValue;
             durationEditor.MaxValue = DurationMaxValue;
             durationEditor.OutOfRangeValueMessage =
                 String.Format(
-                    Resources.ManageDirectoryStrings.OutOfRangeMessage,
+                    global::Resources.ManageDirectoryStrings.OutOfRangeMessage,
                     DurationMinValue,
                     DurationMaxValue );
             durationEditor.CssClass = durationEditorCssClass;
@@ -144,7 +146,7 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls.Exchange
                 {
                     Label noteLabel = new Label();
                     noteLabelPanel.Controls.Add( noteLabel );
-                    noteLabel.Text = Resources.ManageDirectoryStrings.NoteTitle;
+                    noteLabel.Text = global::Resources.ManageDirectoryStrings.NoteTitle;
                 }
 
                 noteTextBox = new TextBox();
@@ -160,7 +162,7 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls.Exchange
                 Label noteDescriptionLabel = new Label();
                 notePanel.Controls.Add( noteDescriptionLabel );
                 noteDescriptionLabel.Text =
-                    Resources.ManageDirectoryStrings.LitigationHoldFeatureDialogNoteDescription;
+                    global::Resources.ManageDirectoryStrings.LitigationHoldFeatureDialogNoteDescription;
                 noteDescriptionLabel.CssClass = "helpTipLabel";
             }
 
@@ -175,7 +177,7 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls.Exchange
                 {
                     Label urlLabel = new Label();
                     urlLabelPanel.Controls.Add( urlLabel );
-                    urlLabel.Text = Resources.ManageDirectoryStrings.UrlTitle;
+                    urlLabel.Text = global::Resources.ManageDirectoryStrings.UrlTitle;
                 }
 
                 urlTextBox = new TextBox();
@@ -194,7 +196,7 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls.Exchange
 
                 urlRegExpValidator.ValidationExpression =
                     @"^(http(?:s)?\:\/\/[a-zA-Z0-9\-]+(?:\.[a-zA-Z0-9\-]+)*\.[a-zA-Z]{2,6}(?:\/?|(?:\/[\w\-]+)*)(?:\/?|\/\w+\.[a-zA-Z]{2,4}(?:\?[\w]+\=[\w\-]+)?)?(?:\&[\w]+\=[\w\-]+)*)$";
-                urlRegExpValidator.ErrorMessage = Resources.ManageDirectoryStrings.InvalidUrlMessage;
+                urlRegExpValidator.ErrorMessage = global::Resources.ManageDirectoryStrings.InvalidUrlMessage;
 
                 // Added to ContentPanel instead of urlPanel, but it still finds the text box by ID
                 // because both sit in the same naming container.
@@ -204,7 +206,7 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls.Exchange
                 urlRegExpValCalloutExt.ID = urlRegExpValidator.ID + "_Ex";
                 urlRegExpValCalloutExt.TargetControlID = urlRegExpValidator.ID;
                 urlRegExpValCalloutExt.ErrorDescription =
-                    Resources.ManageDirectoryStrings.InvalidUrlDescription;
+                    global::Resources.ManageDirectoryStrings.InvalidUrlDescription;
                 urlRegExpValCalloutExt.Width = new Unit( 250, UnitType.Pixel );
 
                 ContentPanel.Controls.Add( urlRegExpValCalloutExt );
@@ -214,7 +216,7 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls.Exchange
                 Label urlDescriptionLabel = new Label();
                 urlPanel.Controls.Add( urlDescriptionLabel );
                 urlDescriptionLabel.Text =
-                    Resources.ManageDirectoryStrings.LitigationHoldFeatureDialogUrlDescription;
+                    global::Resources.ManageDirectoryStrings.LitigationHoldFeatureDialogUrlDescription;
                 urlDescriptionLabel.CssClass = "helpTipLabel";
             }
 
@@ -234,7 +236,7 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls.Exchange
                     {
                         TableCell infoNameCell = new TableCell();
                         infoRow.Cells.Add( infoNameCell );
-                        infoNameCell.Text = Resources.ManageDirectoryStrings.HoldDate;
+                        infoNameCell.Text = global::Resources.ManageDirectoryStrings.HoldDate;
                         infoNameCell.CssClass = propertyNameCellCssClass;
                     }
 
@@ -257,7 +259,7 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls.Exchange
                         TableCell infoNameCell = new TableCell();
                         infoRow.Cells.Add( infoNameCell );
                         infoNameCell.CssClass = propertyNameCellCssClass;
-                        infoNameCell.Text = Resources.ManageDirectoryStrings.PutOnHoldBy;
+                        infoNameCell.Text = global::Resources.ManageDirectoryStrings.PutOnHoldBy;
                     }
 
                     {

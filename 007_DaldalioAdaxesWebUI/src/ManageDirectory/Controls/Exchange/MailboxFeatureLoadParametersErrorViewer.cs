@@ -32,7 +32,7 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls.Exchange
 
             // Sets the link to performing nothing.
             errIndicatorLink.NavigateUrl = "javascript:{}";
-            errIndicatorLink.ToolTip = Resources.Strings.ViewDetails;
+            errIndicatorLink.ToolTip = global::Resources.Strings.ViewDetails;
 
             Image errIconImage = new Image();
             errIndicatorLink.Controls.Add( errIconImage );

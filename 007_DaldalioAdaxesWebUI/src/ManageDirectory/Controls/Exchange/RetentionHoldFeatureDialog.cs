@@ -59,7 +59,7 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls.Exchange
 			// Create description label
 			Label captionLabel = new Label();
 			captionPanel.Controls.Add(captionLabel);
-			captionLabel.Text = Resources.ManageDirectoryStrings.RetentionHoldDialogCaption;
+			captionLabel.Text = global::Resources.ManageDirectoryStrings.RetentionHoldDialogCaption;
 
 			Panel dateTimeTablePanel = new Panel();
 			ContentPanel.Controls.Add(dateTimeTablePanel);
@@ -81,7 +81,7 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls.Exchange
 			// the client script may look them up too.
 			startDateCheckBox.ID = "StartDateCB";
 			startDateTitleCell.Controls.Add(startDateCheckBox);
-			startDateCheckBox.Text = Resources.ManageDirectoryStrings.StartDateTitle;
+			startDateCheckBox.Text = global::Resources.ManageDirectoryStrings.StartDateTitle;
 			startDateCheckBox.CssClass = "checkbox " + startDateCheckBoxCssClass;
 
 			TableCell startDateCell = new TableCell();
@@ -103,7 +103,7 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls.Exchange
 			endDateCheckBox = new CheckBox();
 			endDateCheckBox.ID = "EndDateCB";
 			endDateTitleCell.Controls.Add(endDateCheckBox);
-			endDateCheckBox.Text = Resources.ManageDirectoryStrings.EndDateTitle;
+			endDateCheckBox.Text = global::Resources.ManageDirectoryStrings.EndDateTitle;
 			endDateCheckBox.CssClass = "checkbox " + endDateCheckBoxCssClass;
 
 			TableCell endDateCell = new TableCell();
@@ -126,7 +126,7 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls.Exchange
 			// extender below.
 			dateTimeValidator.Display = ValidatorDisplay.None;
 			dateTimeValidator.SetFocusOnError = false;
-			dateTimeValidator.ErrorMessage = Resources.Strings.InvalidValue;
+			dateTimeValidator.ErrorMessage = global::Resources.Strings.InvalidValue;
 			dateTimeValidator.CssClass = dateTimeValidatorCssClass;
 			ContentPanel.Controls.Add(dateTimeValidator);
 
@@ -135,7 +135,7 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls.Exchange
 			ValidatorCalloutExtender calloutExtender = new ValidatorCalloutExtender();
 			calloutExtender.ID = dateTimeValidator.ID + "_Ex";
 			calloutExtender.TargetControlID = dateTimeValidator.ID;
-			calloutExtender.ErrorDescription = Resources.ManageDirectoryStrings.StartDateMustBeBeforeEndDate;
+			calloutExtender.ErrorDescription = global::Resources.ManageDirectoryStrings.StartDateMustBeBeforeEndDate;
 			calloutExtender.Width = new Unit(250, UnitType.Pixel);
 			ContentPanel.Controls.Add(calloutExtender);
 		}

@@ -39,17 +39,17 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls.Exchange
 
             //add "Domains" column
             ListBoxColumn domainsColumn = new ListBoxColumn(DomainsColumnName,
-                                                    Resources.ManageDirectoryStrings.Domains, 1);
+                                                    global::Resources.ManageDirectoryStrings.Domains, 1);
 
             Columns.Add(domainsColumn);
             //add "Sharing enabled" column
 
             ListBoxColumn sharingEnabledColumn = new ListBoxColumn(SharingEnabledColumnName,
-                                                    Resources.ManageDirectoryStrings.SharingEnabled, 1);
+                                                    global::Resources.ManageDirectoryStrings.SharingEnabled, 1);
             Columns.Add(sharingEnabledColumn);
             //add "Default" column
             ListBoxColumn defaultColumn = new ListBoxColumn(DefaultColumnName,
-                                                    Resources.ManageDirectoryStrings.Default, 1);
+                                                    global::Resources.ManageDirectoryStrings.Default, 1);
             Columns.Add(defaultColumn);
 
         }

@@ -22,6 +22,7 @@ using DropDownList = Daldalio.Adaxes.Web.UI.Common.Controls.DropDownList;
 using TextBox = Daldalio.Adaxes.Web.UI.Common.Controls.TextBox;
 using Label = Daldalio.Adaxes.Web.UI.Common.Controls.Label;
 using RadioButton = Daldalio.Adaxes.Web.UI.Common.Controls.RadioButton;
+using HyperLink = Daldalio.Adaxes.Web.UI.Common.Controls.HyperLink;
 
 namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls.O365
 {
