@@ -12,6 +12,7 @@ using Daldalio.Adaxes.Web.UI.Common.Pages;
 using Daldalio.Adaxes.Web.UI.ManageDirectory.Controls;
 using Daldalio.Adaxes.Web.Utils;
 using Daldalio.Adaxes.Interop.Adsi;
+using Dialog = Daldalio.Adaxes.Web.UI.Common.MasterPages.Dialog;
 
 namespace Daldalio.Adaxes.Web.UI
 {

@@ -10,6 +10,7 @@ using Daldalio.Adaxes.Web.UI.ManageDirectory.Controls;
 using Daldalio.Adaxes.Web.Utils;
 using Daldalio.Adaxes.Interop.Adsi;
 using System.Web;
+using Dialog = Daldalio.Adaxes.Web.UI.Common.MasterPages.Dialog;
 
 namespace Daldalio.Adaxes.Web.UI
 {

@@ -7,6 +7,7 @@ using Daldalio.Adaxes.Web.UI.Common.Controls;
 using Daldalio.Adaxes.Web.UI.Common.MasterPages;
 using Daldalio.Adaxes.Web.UI.Common.Pages;
 using Daldalio.Adaxes.Interop.Adsi;
+using Dialog = Daldalio.Adaxes.Web.UI.Common.MasterPages.Dialog;
 
 namespace Daldalio.Adaxes.Web.UI
 {

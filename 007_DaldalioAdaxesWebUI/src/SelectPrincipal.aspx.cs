@@ -9,6 +9,7 @@ using Daldalio.Adaxes.Web.UI.ManageDirectory.Controls.Exchange;
 using Daldalio.Adaxes.Interop.Adsi;
 using System.Collections.Generic;
 using Daldalio.Adaxes.Web.Common;
+using Dialog = Daldalio.Adaxes.Web.UI.Common.MasterPages.Dialog;
 
 namespace Daldalio.Adaxes.Web.UI
 {

@@ -5,7 +5,7 @@ using System.Diagnostics.CodeAnalysis;
 using System.Web.UI;
 using System.Web.UI.WebControls;
 using Resources;
-using Daldalio.Adaxes.Directory.ServerInfo;
+using Daldalio.Adaxes.Directory.Schema;
 using Daldalio.Adaxes.Interop.Adsi.PersistentObjects;
 using Daldalio.Adaxes.Utils;
 using Daldalio.Adaxes.Web.Common;
@@ -241,7 +241,7 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls
             {
                 IAdmService service = AdaxesServiceFactory.Instance.GetNearestService(HttpContextImpl.GetCurrent(Context));
                 ServiceSchemaPropertySyntaxDetector schemaDetector = new 
-                    ServiceSchemaPropertySyntaxDetector((INtdsServiceSchema)service.Schema);
+                    ServiceSchemaPropertySyntaxDetector((IServiceDirectorySchema)service.Schema);
                 PropertyValueConverter converter = PropertyValueConverter.GetConverter(propertyName, schemaDetector);
 
                 return converter;
@@ -341,9 +341,8 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls
 
                 // The helper works out the final flag value and mask, plus any related pwdLastSet
                 // and cannot-change-password changes.
-                UserAccountControlHelper helper = new UserAccountControlHelper
+                UserAccountControlModifications helper = UserAccountControlHelper.GetModifications
                     ((ADS_USER_FLAG_ENUM) uacValue, (ADS_USER_FLAG_ENUM?) modification.Mask);
-                helper.CalculateModifications();
 
                 List<PropertyModification> extraModifications = new List<PropertyModification>(3);
 

@@ -27,13 +27,13 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls
 		private PropertyTableRowCollection<PropertyEditor> editors;
 		private Label remarkLabel;
 
-		protected override void PopulateBodyPanel()
+		protected override void PopulateSectionPaneContentPanel()
 		{
-			base.PopulateBodyPanel();
+			base.PopulateSectionPaneContentPanel();
 			// The remark label is created hidden and only becomes visible when Remark is given
 			// non-empty text.
 			remarkLabel = new Label();
-			BodyPanel.Controls.Add( remarkLabel );
+			SectionPaneContentPanel.Controls.Add( remarkLabel );
 			remarkLabel.Visible = false;
 			remarkLabel.CssClass = remarkPanelCssClass;
 		}
@@ -65,7 +65,7 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls
 		/// </summary>
 		public string Remark
 		{
-			// Reading or setting this before PopulateBodyPanel runs throws, because the label is
+			// Reading or setting this before PopulateSectionPaneContentPanel runs throws, because the label is
 			// null until then.
 			get { return remarkLabel.Text; }
 			set

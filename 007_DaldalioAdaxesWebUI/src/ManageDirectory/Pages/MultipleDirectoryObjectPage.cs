@@ -23,7 +23,6 @@ using Daldalio.Adaxes.Web.UI.Common.UserControls;
 using Daldalio.Adaxes.Web.ManageDirectory.UserControls;
 using Daldalio.Adaxes.Web.Utils;
 using AdsiClass=Daldalio.Adaxes.Adsi;
-using AppCfgClass=Daldalio.Adaxes.Web.UI.Common.Configuration;
 using CommonGirdView=Daldalio.Adaxes.Web.Common.Controls.GridView;
 
 namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Pages
