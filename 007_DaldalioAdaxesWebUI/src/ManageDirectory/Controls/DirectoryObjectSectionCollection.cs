@@ -13,7 +13,7 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls
 	/// <summary>
 	/// Presents panel's child controls as <see cref="DirectoryObjectSection"/> collection
 	/// </summary>
-	public class DirectoryObjectSectionCollection : ICollection<DirectoryObjectSection>, IDirectoryObjectSectionCollection
+	public class DirectoryObjectSectionCollection : ICollection<DirectoryObjectSection>, ICollection, IDirectoryObjectSectionCollection
 	{
 
 		#region Fields
@@ -156,15 +156,15 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls
 			// enum number, throws ArgumentOutOfRangeException.
 			switch (sectionType)
 			{
-				case DirectoryObjectSectionType.AdditionalProperties:
+				case DirectoryObjectSectionType.AdditionalPropertiesFormViewSection:
 					return new DirectoryObjectAdditionalPropertiesSection();
-				case DirectoryObjectSectionType.DetailsView:
+				case DirectoryObjectSectionType.DetailsViewSection:
 					return new DirectoryObjectDetailsViewSection();
-				case DirectoryObjectSectionType.FormViewProperties:
+				case DirectoryObjectSectionType.FormViewPropertiesSection:
 					return new DirectoryObjectFormViewPropertiesSection();
-				case DirectoryObjectSectionType.Members:
+				case DirectoryObjectSectionType.GroupMembersSection:
 					return new DirectoryObjectMembersSection();
-				case DirectoryObjectSectionType.ParentGroups:
+				case DirectoryObjectSectionType.ParentGroupsSection:
 					return new DirectoryObjectParentGroupsSection();
 
 				default:

@@ -1,0 +1,2 @@
+<%@ Control Language="C#" Inherits="Daldalio.Adaxes.Web.UI.ManageDirectory.UserControls.NonExistentObjectControl" %>
+<asp:Label ID="MessageLabel" runat="server" />
