@@ -156,6 +156,15 @@ namespace Daldalio.Adaxes.Web.Common.Resources {
         }
         
         /// <summary>
+        ///   Looks up a localized string similar to Signature keys is not valid..
+        /// </summary>
+        internal static string ErrorSignatureKeyIsNotValid {
+            get {
+                return ResourceManager.GetString("ErrorSignatureKeyIsNotValid", resourceCulture);
+            }
+        }
+        
+        /// <summary>
         ///   Looks up a localized string similar to Input string is not in a valid format..
         /// </summary>
         internal static string ErrorStringInvalid {

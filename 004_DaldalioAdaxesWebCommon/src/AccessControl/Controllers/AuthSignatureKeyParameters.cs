@@ -12,6 +12,7 @@ namespace Daldalio.Adaxes.Web.Common.AccessControl.Controllers
 		private RsaPublicKey signatureKey;
 
 		protected AuthSignatureKeyParameters(RsaPublicKey signatureKey)
+			: base(signatureKey)
 		{
 			this.signatureKey = signatureKey;
 		}

@@ -15,4 +15,10 @@ public abstract class ApiAuthBaseException : ApiBaseException
         : base(message, innerException)
     {
     }
+
+    protected ApiAuthBaseException(System.Runtime.Serialization.SerializationInfo info,
+        System.Runtime.Serialization.StreamingContext context)
+        : base(info, context)
+    {
+    }
 }   // end of class ApiAuthBaseException
