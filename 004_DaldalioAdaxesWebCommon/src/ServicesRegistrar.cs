@@ -113,6 +113,7 @@ namespace Daldalio.Adaxes.Web.Common
             containerBuilder.RegisterType<AuthenticationUtils>().As<IAuthenticationUtils>();
             containerBuilder.RegisterType<AppUserPrincipalFactory>().As<IUserPrincipalFactory>();
             containerBuilder.RegisterType<DigitalSignatureVerificator>().As<IDigitalSignatureVerificator>();
+            containerBuilder.RegisterType<Impersonator>().As<IImpersonator>();
         }
 
         private static void RegisterUtilsServices(ContainerBuilder containerBuilder)

@@ -1,7 +1,7 @@
 using System;
 using System.Security.Principal;
 using System.Threading.Tasks;
-using Daldalio.Adaxes.Web.Common.Utils;
+using Daldalio.Adaxes.Web.Core.AccessControl;
 
 namespace Daldalio.Adaxes.Web.Common.AccessControl
 {
@@ -46,13 +46,10 @@ namespace Daldalio.Adaxes.Web.Common.AccessControl
         /// </param>
         public void Execute(IPrincipalContextOperation operation)
         {
-            // The impersonation is undone when the using block ends, even if the operation throws.
-            using(impersonator.Impersonate(identity))
-            {
-               // The operation gets null as its data, so it must act with the impersonated thread
-               // identity.
-               operation.Execute(null);
-            }
+            // The impersonation is undone when the delegate returns, even if the operation throws.
+            // The operation gets null as its data, so it must act with the impersonated thread
+            // identity.
+            impersonator.RunImpersonated(identity, () => operation.Execute(null));
         }
 
         /// <summary>
@@ -64,10 +61,7 @@ namespace Daldalio.Adaxes.Web.Common.AccessControl
             if (operation == null)
                 throw new ArgumentNullException("operation");
 
-            using (impersonator.Impersonate(identity))
-            {
-                operation.Execute(null);
-            }
+            impersonator.RunImpersonated(identity, () => operation.Execute(null));
             return Task.FromResult<object>(null);
         }
     }

@@ -192,6 +192,15 @@ namespace Daldalio.Adaxes.Web.Common.Resources {
         }
         
         /// <summary>
+        ///   Looks up a localized string similar to The specified identity &quot;{0}&quot; is not supported for impersonation by Admin Service..
+        /// </summary>
+        internal static string InvalidIdentityForImpersonation {
+            get {
+                return ResourceManager.GetString("InvalidIdentityForImpersonation", resourceCulture);
+            }
+        }
+        
+        /// <summary>
         ///   Looks up a localized string similar to Dependent operation is still in progress. Please try again later..
         /// </summary>
         internal static string ReportGenerationNotCompleted {

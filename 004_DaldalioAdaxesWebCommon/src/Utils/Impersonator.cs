@@ -2,6 +2,7 @@ using System;
 using System.Security.Principal;
 
 using Daldalio.Adaxes.Web.Common.Resources;
+using Daldalio.Adaxes.Web.Core.AccessControl;
 
 namespace Daldalio.Adaxes.Web.Common.Utils
 {
@@ -10,7 +11,17 @@ namespace Daldalio.Adaxes.Web.Common.Utils
     /// </summary>
     public class Impersonator : IImpersonator
     {
-        public IDisposable Impersonate(IIdentity identity)
+        public void RunImpersonated(IIdentity identity, Action action)
+        {
+            WindowsIdentity.RunImpersonated(GetWindowsIdentity(identity).AccessToken, action);
+        }
+
+        public T RunImpersonated<T>(IIdentity identity, Func<T> func)
+        {
+            return WindowsIdentity.RunImpersonated(GetWindowsIdentity(identity).AccessToken, func);
+        }
+
+        private static WindowsIdentity GetWindowsIdentity(IIdentity identity)
         {
             WindowsIdentity windowsIdentity = identity as WindowsIdentity;
             if (windowsIdentity == null)
@@ -18,8 +29,8 @@ namespace Daldalio.Adaxes.Web.Common.Utils
                 throw new ArgumentException(Strings.InvalidIdentityForImpersonation);
             }
 
-            // The caller must dispose the returned context to revert the impersonation.
-            return windowsIdentity.Impersonate();
+            // The impersonation is reverted when the delegate returns.
+            return windowsIdentity;
         }
     }
 }
