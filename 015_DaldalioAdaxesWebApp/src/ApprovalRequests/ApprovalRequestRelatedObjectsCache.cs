@@ -15,7 +15,7 @@ namespace Daldalio.Adaxes.Web.App.ApprovalRequests
 	/// <summary>
 	/// A singleton, so entries are shared by all requests until they expire.
 	/// </summary>
-	[ServiceRegistration(typeof(IApprovalRequestRelatedObjectsCache), ServiceRegistrationScope.Singleton)]
+	[ServiceRegistration(typeof(IApprovalRequestRelatedObjectsCache), ServiceRegistrationScope.SingleInstance)]
 	public sealed class ApprovalRequestRelatedObjectsCache : IApprovalRequestRelatedObjectsCache, IDisposable
 	{
 		/// <summary>

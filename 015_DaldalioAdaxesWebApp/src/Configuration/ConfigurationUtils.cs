@@ -29,7 +29,7 @@ namespace Daldalio.Adaxes.Web.App.Configuration
 
         public DirectoryRootDto[] GetTopLevelObjects()
         {
-            if (activeConfiguration.Type != Models.WebApp.WebInterfaceConfiguration.WebInterfaceConfigurationType.AdaxesServicesManagement)
+            if (activeConfiguration.Type != Models.WebApp.WebInterfaceConfiguration.WebInterfaceConfigurationType.WebInterface)
                 return null;
 
             var webIfaceConfig = (WebInterfaceConfiguration)activeConfiguration;
@@ -61,7 +61,7 @@ namespace Daldalio.Adaxes.Web.App.Configuration
             HashSet<string> containerObjectTypes = new HashSet<string>(StringComparer.OrdinalIgnoreCase) { "domainDns" };
 
             WebInterfaceConfiguration webUIConfig = null;
-            if (activeConfiguration.Type == Models.WebApp.WebInterfaceConfiguration.WebInterfaceConfigurationType.AdaxesServicesManagement)
+            if (activeConfiguration.Type == Models.WebApp.WebInterfaceConfiguration.WebInterfaceConfigurationType.WebInterface)
                 webUIConfig = (WebInterfaceConfiguration)activeConfiguration;
 
             if (webUIConfig != null && webUIConfig.BrowsingFilter?.ObjectTypes != null)
@@ -90,7 +90,7 @@ namespace Daldalio.Adaxes.Web.App.Configuration
         {
             // Other configuration types get an applier with no settings, which returns criteria
             // unchanged.
-            if (activeConfiguration.Type != Models.WebApp.WebInterfaceConfiguration.WebInterfaceConfigurationType.AdaxesServicesManagement)
+            if (activeConfiguration.Type != Models.WebApp.WebInterfaceConfiguration.WebInterfaceConfigurationType.WebInterface)
                 return new BrowsingSettingsApplier(null);
 
             var webIfaceConfig = (WebInterfaceConfiguration)activeConfiguration;

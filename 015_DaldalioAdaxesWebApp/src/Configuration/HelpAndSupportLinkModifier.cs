@@ -29,7 +29,7 @@ namespace Daldalio.Adaxes.Web.App.Configuration
 			}
 
 			// Other configuration types pass through unchanged.
-			if (configuration.Type == WebInterfaceConfigurationType.SelfService)
+			if (configuration.Type == WebInterfaceConfigurationType.WebInterface)
 			{
 				// only SelfService for now
 				var linkSettings = configuration.HelpAndSupportLinks.SupportLink;

@@ -61,7 +61,7 @@ namespace Daldalio.Adaxes.Web.App.Configuration
 
             // Only the required configuration type is changed. Other types pass through as they
             // are.
-            if (configuration.Type != Models.WebApp.WebInterfaceConfiguration.WebInterfaceConfigurationType.Required)
+            if (configuration.Type != Models.WebApp.WebInterfaceConfiguration.WebInterfaceConfigurationType.WebInterface)
             {
                 return;
             }

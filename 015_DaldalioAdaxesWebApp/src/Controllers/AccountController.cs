@@ -15,7 +15,7 @@ namespace Daldalio.Adaxes.Web.App.Controllers
     [Authorize]
     [ApiController]
     [Route("api/directoryObjects/account")]
-    [ConfigurationTypeRestrictFilter(Models.WebApp.WebInterfaceConfiguration.WebInterfaceConfigurationType.GovernorAccess)]
+    [ConfigurationTypeRestrictFilter(Models.WebApp.WebInterfaceConfiguration.WebInterfaceConfigurationType.WebInterface)]
     public class AccountController : MediatorApiController
     {
         /// <summary>

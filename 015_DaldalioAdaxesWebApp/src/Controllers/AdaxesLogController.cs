@@ -16,7 +16,7 @@ namespace Daldalio.Adaxes.Web.App.Controllers
     /// when reports are disabled on the host.
     /// </summary>
     [Authorize] // use default policy
-    [ConfigurationTypeRestrictFilter(WebInterfaceConfigurationType.Rest)]
+    [ConfigurationTypeRestrictFilter(WebInterfaceConfigurationType.WebInterface)]
     [ApiController]
     [Route("api/adaxesLog")]
     public class AdaxesLogController : MediatorApiController

@@ -40,7 +40,7 @@ namespace Daldalio.Adaxes.Web.App.Controllers
 
         [HttpGet("my/count")]
         [Authorize]
-        [ConfigurationTypeRestrictFilter(WebInterfaceConfigurationType.Rest)]
+        [ConfigurationTypeRestrictFilter(WebInterfaceConfigurationType.WebInterface)]
         public Task<ApprovalCountDto> GetMyRequestsCount()
         {
             // This action takes no input, so the approvals check is the only guard before the
@@ -54,7 +54,7 @@ namespace Daldalio.Adaxes.Web.App.Controllers
 
         [HttpGet("my")]
         [Authorize]
-        [ConfigurationTypeRestrictFilter(WebInterfaceConfigurationType.Rest)]
+        [ConfigurationTypeRestrictFilter(WebInterfaceConfigurationType.WebInterface)]
         public Task<IList<ApprovalRequestDto>> GetMyRequests([FromQuery] GetMyApprovalRequestsRequest request)
         {
             // Null is rejected before the feature check, so a missing body gives an argument error
@@ -67,7 +67,7 @@ namespace Daldalio.Adaxes.Web.App.Controllers
 
         [HttpPost("approve")]
         [Authorize]
-        [ConfigurationTypeRestrictFilter(WebInterfaceConfigurationType.Rest)]
+        [ConfigurationTypeRestrictFilter(WebInterfaceConfigurationType.WebInterface)]
         public Task Approve(ApproveApprovalRequestRequest request)
         {
             ExceptionHelper.ThrowIfNull(request, nameof(request));
@@ -78,7 +78,7 @@ namespace Daldalio.Adaxes.Web.App.Controllers
 
         [HttpPost("deny")]
         [Authorize]
-        [ConfigurationTypeRestrictFilter(WebInterfaceConfigurationType.Rest)]
+        [ConfigurationTypeRestrictFilter(WebInterfaceConfigurationType.WebInterface)]
         public Task Deny(DenyApprovalRequestRequest request)
         {
             ExceptionHelper.ThrowIfNull(request, nameof(request));
@@ -89,7 +89,7 @@ namespace Daldalio.Adaxes.Web.App.Controllers
 
         [HttpPost("cancel")]
         [Authorize]
-        [ConfigurationTypeRestrictFilter(WebInterfaceConfigurationType.Rest)]
+        [ConfigurationTypeRestrictFilter(WebInterfaceConfigurationType.WebInterface)]
         public Task Cancel(CancelApprovalRequestRequest request)
         {
             ExceptionHelper.ThrowIfNull(request, nameof(request));
@@ -103,7 +103,7 @@ namespace Daldalio.Adaxes.Web.App.Controllers
         /// </summary>
         [HttpPost("modifyAction")]
         [Authorize]
-        [ConfigurationTypeRestrictFilter(WebInterfaceConfigurationType.Rest)]
+        [ConfigurationTypeRestrictFilter(WebInterfaceConfigurationType.WebInterface)]
         public Task<ApprovalRequestDto> ModifyAction(ModifyApprovalRequestActionRequest request)
         {
             ExceptionHelper.ThrowIfNull(request, nameof(request));
@@ -118,7 +118,7 @@ namespace Daldalio.Adaxes.Web.App.Controllers
         /// </summary>
         [HttpPost("canModifyAction")]
         [Authorize]
-        [ConfigurationTypeRestrictFilter(WebInterfaceConfigurationType.Rest)]
+        [ConfigurationTypeRestrictFilter(WebInterfaceConfigurationType.WebInterface)]
         public Task<bool> CanModifyAction(CanModifyApprovalRequestActionRequest request)
         {
             ExceptionHelper.ThrowIfNull(request, nameof(request));
@@ -129,7 +129,7 @@ namespace Daldalio.Adaxes.Web.App.Controllers
 
         [HttpPost("resendNotification")]
         [Authorize]
-        [ConfigurationTypeRestrictFilter(WebInterfaceConfigurationType.Rest)]
+        [ConfigurationTypeRestrictFilter(WebInterfaceConfigurationType.WebInterface)]
         public Task ResendNotification(ResendNotificationRequest request)
         {
             ExceptionHelper.ThrowIfNull(request, nameof(request));
@@ -144,7 +144,7 @@ namespace Daldalio.Adaxes.Web.App.Controllers
 
         [HttpGet("approvers")]
         [Authorize]
-        [ConfigurationTypeRestrictFilter(WebInterfaceConfigurationType.Rest)]
+        [ConfigurationTypeRestrictFilter(WebInterfaceConfigurationType.WebInterface)]
         public Task<ApprovalRequestApproversDto> GetApprovers([FromQuery] GetApproversRequest request)
         {
             ExceptionHelper.ThrowIfNull(request, nameof(request));
@@ -159,7 +159,7 @@ namespace Daldalio.Adaxes.Web.App.Controllers
         /// </summary>
         [HttpPatch("approvers")]
         [Authorize]
-        [ConfigurationTypeRestrictFilter(WebInterfaceConfigurationType.Rest)]
+        [ConfigurationTypeRestrictFilter(WebInterfaceConfigurationType.WebInterface)]
         public Task<OperationResult> SetApprovers(SetApproversRequest request)
         {
             ExceptionHelper.ThrowIfNull(request, nameof(request));
@@ -177,7 +177,7 @@ namespace Daldalio.Adaxes.Web.App.Controllers
         /// </summary>
         [HttpPost("queries/getInitiators")]
         [Authorize]
-        [ConfigurationTypeRestrictFilter(WebInterfaceConfigurationType.Rest)]
+        [ConfigurationTypeRestrictFilter(WebInterfaceConfigurationType.WebInterface)]
         public Task<DirectoryObjectDto[]> GetInitiators(GetInitiatorsRequest request)
         {
             ExceptionHelper.ThrowIfNull(request, nameof(request));
@@ -188,7 +188,7 @@ namespace Daldalio.Adaxes.Web.App.Controllers
 
         [HttpPost("queries/getProcessedBy")]
         [Authorize]
-        [ConfigurationTypeRestrictFilter(WebInterfaceConfigurationType.Rest)]
+        [ConfigurationTypeRestrictFilter(WebInterfaceConfigurationType.WebInterface)]
         public Task<DirectoryObjectDto[]> GetProcessedBy(GetProcessedByRequest request)
         {
             ExceptionHelper.ThrowIfNull(request, nameof(request));

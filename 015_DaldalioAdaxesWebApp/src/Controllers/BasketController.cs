@@ -15,7 +15,7 @@ namespace Daldalio.Adaxes.Web.App.Controllers
     /// Every basket action needs a signed-in user and the REST configuration type.
     /// </summary>
     [Authorize] // default policy here
-    [ConfigurationTypeRestrictFilter(WebInterfaceConfigurationType.Rest)]
+    [ConfigurationTypeRestrictFilter(WebInterfaceConfigurationType.WebInterface)]
     [ApiController]
     [Route("api/my/basket")]
     public class BasketController : ControllerBase

@@ -34,7 +34,7 @@ public class ConfigurationsController : MediatorApiController
 
     [HttpGet("current/formsViews")]
     [Authorize]
-    [ConfigurationTypeRestrictFilter(Models.WebApp.WebInterfaceConfiguration.WebInterfaceConfigurationType.Current)]
+    [ConfigurationTypeRestrictFilter(Models.WebApp.WebInterfaceConfiguration.WebInterfaceConfigurationType.WebInterface)]
     public Task<FormsAndViewsSettingsDto> GetCurrentFormsViews()
     {
         return Mediator.Send(new GetEmptyRequest<FormsAndViewsSettingsDto>());
@@ -42,7 +42,7 @@ public class ConfigurationsController : MediatorApiController
 
     [HttpGet("current/operations")]
     [Authorize]
-    [ConfigurationTypeRestrictFilter(Models.WebApp.WebInterfaceConfiguration.WebInterfaceConfigurationType.Current)]
+    [ConfigurationTypeRestrictFilter(Models.WebApp.WebInterfaceConfiguration.WebInterfaceConfigurationType.WebInterface)]
     public Task<OperationsSettingsDto> GetCurrentOperations()
     {
         return Mediator.Send(new GetEmptyRequest<OperationsSettingsDto>());
@@ -50,7 +50,7 @@ public class ConfigurationsController : MediatorApiController
 
     [HttpGet("current/search")]
     [Authorize]
-    [ConfigurationTypeRestrictFilter(Models.WebApp.WebInterfaceConfiguration.WebInterfaceConfigurationType.Current)]
+    [ConfigurationTypeRestrictFilter(Models.WebApp.WebInterfaceConfiguration.WebInterfaceConfigurationType.WebInterface)]
     public Task<SearchSettingsDto> GetCurrentSearch()
     {
         return Mediator.Send(new GetEmptyRequest<SearchSettingsDto>());
@@ -58,7 +58,7 @@ public class ConfigurationsController : MediatorApiController
 
     [HttpGet("current/actions")]
     [Authorize]
-    [ConfigurationTypeRestrictFilter(Models.WebApp.WebInterfaceConfiguration.WebInterfaceConfigurationType.Current)]
+    [ConfigurationTypeRestrictFilter(Models.WebApp.WebInterfaceConfiguration.WebInterfaceConfigurationType.WebInterface)]
     public Task<ActionsSettingsDto> GetCurrentActions()
     {
         return Mediator.Send(new GetEmptyRequest<ActionsSettingsDto>());
@@ -66,14 +66,14 @@ public class ConfigurationsController : MediatorApiController
 
     [HttpGet("current/homePage")]
     [Authorize]
-    [ConfigurationTypeRestrictFilter(Models.WebApp.WebInterfaceConfiguration.WebInterfaceConfigurationType.Current)]
+    [ConfigurationTypeRestrictFilter(Models.WebApp.WebInterfaceConfiguration.WebInterfaceConfigurationType.WebInterface)]
     public Task<HomePageSettingsDto> GetCurrentHomePage()
     {
         return Mediator.Send(new GetEmptyRequest<HomePageSettingsDto>());
     }
 
     [HttpGet("current/mouseoverPopup")]
-    [ConfigurationTypeRestrictFilter(Models.WebApp.WebInterfaceConfiguration.WebInterfaceConfigurationType.Current)]
+    [ConfigurationTypeRestrictFilter(Models.WebApp.WebInterfaceConfiguration.WebInterfaceConfigurationType.WebInterface)]
     public Task<MouseoverPopupSettingsDto> GetCurrentMouseoverPopup()
     {
         return Mediator.Send(new GetEmptyRequest<MouseoverPopupSettingsDto>());

@@ -16,7 +16,7 @@ namespace Daldalio.Adaxes.Web.App.Controllers;
 [Authorize]
 [Route("api/directoryObjects/authApps")]
 [ApiController]
-[ConfigurationTypeRestrictFilter(Models.WebApp.WebInterfaceConfiguration.WebInterfaceConfigurationType.Current)]
+[ConfigurationTypeRestrictFilter(Models.WebApp.WebInterfaceConfiguration.WebInterfaceConfigurationType.WebInterface)]
 public class DirectoryObjectsAuthAppsController : MediatorApiController
 {
     [HttpGet("activations")]

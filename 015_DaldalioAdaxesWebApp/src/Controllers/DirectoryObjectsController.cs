@@ -37,7 +37,7 @@ namespace Daldalio.Adaxes.Web.App.Controllers
    [Route("api/directoryObjects")]
    [Authorize]
    [ApiController]
-   [ConfigurationTypeRestrictFilter(WebInterfaceConfigurationType.Standard)]
+   [ConfigurationTypeRestrictFilter(WebInterfaceConfigurationType.WebInterface)]
    public class DirectoryObjectsController : MediatorApiController
    {
       /// <summary>

@@ -20,7 +20,7 @@ namespace Daldalio.Adaxes.Web.App.Controllers
    [Route("api/directoryObjects/password")]
    [Authorize]
    [ApiController]
-   [ConfigurationTypeRestrictFilter(WebInterfaceConfigurationType.Standard)]
+   [ConfigurationTypeRestrictFilter(WebInterfaceConfigurationType.WebInterface)]
    public class DirectoryObjectsPasswordController : MediatorApiController
    {
       /// <summary>

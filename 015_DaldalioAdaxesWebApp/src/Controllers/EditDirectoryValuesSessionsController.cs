@@ -18,7 +18,7 @@ namespace Daldalio.Adaxes.Web.App.Controllers;
 [Authorize]
 [Route("api/directoryObjects/editValuesSessions")]
 [ApiController]
-[ConfigurationTypeRestrictFilter(WebInterfaceConfigurationType.Panel)]
+[ConfigurationTypeRestrictFilter(WebInterfaceConfigurationType.WebInterface)]
 public class EditDirectoryValuesSessionsController : MediatorApiController
 {
     [HttpPost]

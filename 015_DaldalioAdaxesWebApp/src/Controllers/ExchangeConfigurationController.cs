@@ -17,7 +17,7 @@ namespace Daldalio.Adaxes.Web.App.Controllers;
 [Authorize]
 [ApiController]
 [Route("api/exchangeConfiguration")]
-[ConfigurationTypeRestrictFilter(WebInterfaceConfigurationType.Panel)]
+[ConfigurationTypeRestrictFilter(WebInterfaceConfigurationType.WebInterface)]
 public class ExchangeConfigurationController : MediatorApiController
 {
     [HttpGet("mailboxDatabases/{id}")]

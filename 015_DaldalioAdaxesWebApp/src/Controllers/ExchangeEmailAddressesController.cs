@@ -16,7 +16,7 @@ namespace Daldalio.Adaxes.Web.App.Controllers;
 [Authorize]
 [ApiController]
 [Route("api/directoryObjects/exchange/emailAddresses")]
-[ConfigurationTypeRestrictFilter(WebInterfaceConfigurationType.Panel)]
+[ConfigurationTypeRestrictFilter(WebInterfaceConfigurationType.WebInterface)]
 public class ExchangeEmailAddressesController : MediatorApiController
 {
     /// <summary>

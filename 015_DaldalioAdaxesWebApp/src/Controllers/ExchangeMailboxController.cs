@@ -18,7 +18,7 @@ namespace Daldalio.Adaxes.Web.App.Controllers;
 [Authorize]
 [ApiController]
 [Route("api/directoryObjects/exchange/mailbox")]
-[ConfigurationTypeRestrictFilter(WebInterfaceConfigurationType.Panel)]
+[ConfigurationTypeRestrictFilter(WebInterfaceConfigurationType.WebInterface)]
 public class ExchangeMailboxController : MediatorApiController
 {
     [HttpPost]

@@ -22,7 +22,7 @@ namespace Daldalio.Adaxes.Web.App.Controllers
 	[Authorize]
 	[ApiController]
 	[Route("api/directoryObjects/exchange/properties")]
-	[ConfigurationTypeRestrictFilter(WebInterfaceConfigurationType.End)]
+	[ConfigurationTypeRestrictFilter(WebInterfaceConfigurationType.WebInterface)]
 	public class ExchangePropertiesController : MediatorApiController
 	{
 		/// <summary>

@@ -19,7 +19,7 @@ namespace Daldalio.Adaxes.Web.App.Controllers
 	[Authorize]
 	[ApiController]
 	[Route("api/directoryObjects/exchange/recipientInfo")]
-	[ConfigurationTypeRestrictFilter(WebInterfaceConfigurationType.End)]
+	[ConfigurationTypeRestrictFilter(WebInterfaceConfigurationType.WebInterface)]
 	public class ExchangeRecipientInfoController : MediatorApiController
 	{
 		/// <summary>

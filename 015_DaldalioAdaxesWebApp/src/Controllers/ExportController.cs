@@ -19,7 +19,7 @@ namespace Daldalio.Adaxes.Web.App.Controllers
 	[Authorize]
 	[ApiController]
 	[Route("api/export")]
-	[ConfigurationTypeRestrictFilter(WebInterfaceConfigurationType.End)]
+	[ConfigurationTypeRestrictFilter(WebInterfaceConfigurationType.WebInterface)]
 	public class ExportController : MediatorApiController
 	{
 		/// <summary>

@@ -18,7 +18,7 @@ namespace Daldalio.Adaxes.Web.App.Controllers
 	[Authorize]
 	[ApiController]
 	[Route("api/directoryObjects/exportVCard")]
-	[ConfigurationTypeRestrictFilter(WebInterfaceConfigurationType.End)]
+	[ConfigurationTypeRestrictFilter(WebInterfaceConfigurationType.WebInterface)]
 	public class ExportVCardController : MediatorApiController
 	{
 		/// <summary>

@@ -20,7 +20,7 @@ namespace Daldalio.Adaxes.Web.App.Controllers
 	[Authorize]
 	[ApiController]
 	[Route("api/directoryObjects/move")]
-	[ConfigurationTypeRestrictFilter(Models.WebApp.WebInterfaceConfiguration.WebInterfaceConfigurationType.UserOnly)]
+	[ConfigurationTypeRestrictFilter(Models.WebApp.WebInterfaceConfiguration.WebInterfaceConfigurationType.WebInterface)]
 	public class MoveController : MediatorApiController
 	{
 		[HttpPost]

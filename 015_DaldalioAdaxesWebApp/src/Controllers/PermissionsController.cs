@@ -40,14 +40,14 @@ namespace Daldalio.Adaxes.Web.App.Controllers
 		/// Only this endpoint and the property lookup are limited to user-only configurations.
 		/// </summary>
 		[HttpGet("operations")]
-		[ConfigurationTypeRestrictFilter(Models.WebApp.WebInterfaceConfiguration.WebInterfaceConfigurationType.UserOnly)]
+		[ConfigurationTypeRestrictFilter(Models.WebApp.WebInterfaceConfiguration.WebInterfaceConfigurationType.WebInterface)]
 		public Task<OperationPermissionDto[]> GetOperations(GetPermissionsRequest<OperationPermissionDto[]> request)
 		{
 			return Mediator.Send(request);
 		}
 
 		[HttpGet("properties")]
-		[ConfigurationTypeRestrictFilter(Models.WebApp.WebInterfaceConfiguration.WebInterfaceConfigurationType.UserOnly)]
+		[ConfigurationTypeRestrictFilter(Models.WebApp.WebInterfaceConfiguration.WebInterfaceConfigurationType.WebInterface)]
 		public Task<string[]> GetProperties(GetPermissionsRequest<string[]> request)
 		{
 			return Mediator.Send(request);

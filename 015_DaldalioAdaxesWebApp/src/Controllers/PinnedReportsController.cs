@@ -19,7 +19,7 @@ namespace Daldalio.Adaxes.Web.App.Controllers
 	/// </summary>
 	[Authorize]
 	[ApiController]
-	[ConfigurationTypeRestrictFilter(Models.WebApp.WebInterfaceConfiguration.WebInterfaceConfigurationType.UserOnly)]
+	[ConfigurationTypeRestrictFilter(Models.WebApp.WebInterfaceConfiguration.WebInterfaceConfigurationType.WebInterface)]
 	[Route("api/pinnedReports")]
 	public class PinnedReportsController : MediatorApiController
 	{

@@ -18,7 +18,7 @@ namespace Daldalio.Adaxes.Web.App.Controllers
 	/// configurations.
 	/// </summary>
 	[Authorize]
-	[ConfigurationTypeRestrictFilter(Models.WebApp.WebInterfaceConfiguration.WebInterfaceConfigurationType.UserOnly)]
+	[ConfigurationTypeRestrictFilter(Models.WebApp.WebInterfaceConfiguration.WebInterfaceConfigurationType.WebInterface)]
 	[Route("api/my/pss")]
 	[ApiController]
 	public class PssController : MediatorApiController

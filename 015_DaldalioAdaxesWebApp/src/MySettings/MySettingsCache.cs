@@ -9,7 +9,7 @@ namespace Daldalio.Adaxes.Web.App.MySettings
 	/// <summary>
 	/// One instance for the whole app, so entries are shared by all requests and users.
 	/// </summary>
-	[ServiceRegistration(typeof(IMySettingsCache), ServiceRegistrationScope.Singleton)]
+	[ServiceRegistration(typeof(IMySettingsCache), ServiceRegistrationScope.SingleInstance)]
 	public class MySettingsCache: TempItemContainer<MySettingsCacheItem>, IMySettingsCache
 	{
 		/// <summary>

@@ -11,7 +11,7 @@ namespace Daldalio.Adaxes.Web.App.PasswordSelfService
     /// One instance lives for the whole application, so every user's enrollment sessions share this
     /// store and its once-a-minute cleanup timer.
     /// </summary>
-    [ServiceRegistration(typeof(IPssEnrollmentSessionStorage), ServiceRegistrationScope.ApplicationLifetime)]
+    [ServiceRegistration(typeof(IPssEnrollmentSessionStorage), ServiceRegistrationScope.SingleInstance)]
     public class PssEnrollmentSessionStorage : TempItemContainer<PssEnrollmentSession>, IPssEnrollmentSessionStorage
     {
         internal static readonly TimeSpan CleanupPeriod = TimeSpan.FromMinutes(1);

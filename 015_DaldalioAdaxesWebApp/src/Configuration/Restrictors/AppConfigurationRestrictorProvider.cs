@@ -12,7 +12,7 @@ namespace Daldalio.Adaxes.Web.App.Configuration.Restrictors
 	/// <summary>
 	/// One instance serves the whole application, so the cache is shared across all requests.
 	/// </summary>
-	[ServiceRegistration(typeof(IConfigurationRestrictorProvider), ServiceRegistrationScope.Singleton)]
+	[ServiceRegistration(typeof(IConfigurationRestrictorProvider), ServiceRegistrationScope.SingleInstance)]
 	internal class AppConfigurationRestrictorProvider : ConfigurationRestrictorProvider
 	{
 		/// <summary>
@@ -74,7 +74,7 @@ namespace Daldalio.Adaxes.Web.App.Configuration.Restrictors
 						restrictor = new CommonSignInConfigurationRestrictor((CommonSignInConfiguration)configuration);
 						break;
 
-					case WebInterfaceConfigurationType.WebUI:
+					case WebInterfaceConfigurationType.WebInterface:
 						// WebUI configurations used as REST API apps get their own restrictor
 						// type. Both casts assume the object is a WebInterfaceConfiguration.
 						restrictor = configuration.IsRestApiApp() ? 

@@ -18,10 +18,10 @@ internal class WebUIAppOperationsSettingsProvider : HostAppOperationsSettingsPro
     {
         switch (configuration.Type)
         {
-            case WebInterfaceConfigurationType.CommonSignInConfiguration:
+            case WebInterfaceConfigurationType.CommonSignIn:
                 return new CommonSignInAppOperationsSettings((CommonSignInConfiguration) configuration);
 
-            case WebInterfaceConfigurationType.WebInterfaceConfiguration:
+            case WebInterfaceConfigurationType.WebInterface:
                 if (configuration.IsRestApiApp())
                     return new RestApiAppOperationsSettings((WebInterfaceConfiguration)configuration);
                 else

@@ -24,7 +24,7 @@ namespace Daldalio.Adaxes.Web.App.Directory.Controllers
     /// </summary>
     [Authorize]
     [Route("api/directoryObjects/businessUnitMembers")]
-    [ConfigurationTypeRestrictFilter(WebInterfaceConfigurationType.Personal)]
+    [ConfigurationTypeRestrictFilter(WebInterfaceConfigurationType.WebInterface)]
     [ApiController]
     public class BusinessUnitMembersController : DirectoryControllerBase
     {

@@ -19,7 +19,7 @@ namespace Daldalio.Adaxes.Web.App.Directory.Controllers
     /// controllers.
     /// </summary>
     [Authorize]
-    [ConfigurationTypeRestrictFilter(WebInterfaceConfigurationType.Personal)]
+    [ConfigurationTypeRestrictFilter(WebInterfaceConfigurationType.WebInterface)]
     [ApiController]
     [Route("api/businessUnits")]
     public class BusinessUnitsController : DirectoryControllerBase

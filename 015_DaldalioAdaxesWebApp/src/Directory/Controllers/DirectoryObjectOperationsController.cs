@@ -17,7 +17,7 @@ namespace Daldalio.Adaxes.Web.App.Directory.Controllers
     /// allowed-operation check.
     /// </summary>
     [Authorize]
-    [ConfigurationTypeRestrictFilter(WebInterfaceConfigurationType.Personal)]
+    [ConfigurationTypeRestrictFilter(WebInterfaceConfigurationType.WebInterface)]
     [ApiController]
     public abstract class DirectoryObjectOperationsController : DirectoryControllerBase
     {

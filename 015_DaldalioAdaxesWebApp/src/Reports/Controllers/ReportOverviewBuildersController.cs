@@ -16,7 +16,7 @@ namespace Daldalio.Adaxes.Web.App.Reports.Controllers
 	/// </summary>
 	[Authorize]
 	[ApiController]
-	[ConfigurationTypeRestrictFilter(WebInterfaceConfigurationType.Admin)]
+	[ConfigurationTypeRestrictFilter(WebInterfaceConfigurationType.WebInterface)]
 	[Route("api/reportOverviewBuilders")]
 	public class ReportOverviewBuildersController : MediatorApiController
 	{

@@ -14,7 +14,7 @@ namespace Daldalio.Adaxes.Web.App.Reports.Controllers
 	/// </summary>
 	[Authorize]
 	[ApiController]
-	[ConfigurationTypeRestrictFilter(WebInterfaceConfigurationType.Admin)]
+	[ConfigurationTypeRestrictFilter(WebInterfaceConfigurationType.WebInterface)]
 	[Route("api/reportOverviews")]
 	public class ReportOverviewsController : MediatorApiController
 	{

@@ -21,7 +21,7 @@ namespace Daldalio.Adaxes.Web.App.Reports.Controllers;
 /// Every action requires an authenticated user and is limited to the workstation web interface
 /// configuration type.
 /// </summary>
-[Authorize, ConfigurationTypeRestrictFilter(WebInterfaceConfigurationType.Workstation), ApiController]
+[Authorize, ConfigurationTypeRestrictFilter(WebInterfaceConfigurationType.WebInterface), ApiController]
 public abstract class ReportsBaseController : ControllerBase
 {
 	private readonly IDirectoryObjectProvider admObjectProvider; 

@@ -37,7 +37,7 @@ namespace Daldalio.Adaxes.Web.App.Directory.Controllers.AllowedOperations
     /// </summary>
     [Authorize]
     [Route("api/directoryObjects/allowedOperations")]
-    [ConfigurationTypeRestrictFilter(WebInterfaceConfigurationType.Load)]
+    [ConfigurationTypeRestrictFilter(WebInterfaceConfigurationType.WebInterface)]
     [ApiController]
     public class AllowedOperationsController : DirectoryControllerBase
     {

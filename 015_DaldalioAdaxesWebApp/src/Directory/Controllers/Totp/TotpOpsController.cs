@@ -13,7 +13,7 @@ namespace Daldalio.Adaxes.Web.App.Directory.Controllers.Totp
 	/// Served only in the Enrollment configuration type; other configurations are refused by the
 	/// filter.
 	/// </summary>
-	[ConfigurationTypeRestrictFilter(WebInterfaceConfigurationType.Enrollment)]
+	[ConfigurationTypeRestrictFilter(WebInterfaceConfigurationType.WebInterface)]
 	[Route("api/totp")]
 	[ApiController]
 	public class TotpOpsController : ControllerBase
