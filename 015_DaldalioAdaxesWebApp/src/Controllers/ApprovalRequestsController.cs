@@ -7,6 +7,7 @@ using Daldalio.Adaxes.Utils;
 using Daldalio.Adaxes.Web.App.ApprovalRequests.Api;
 using Daldalio.Adaxes.Web.App.Configuration;
 using Daldalio.Adaxes.Web.Core.AdaxesConfiguration.ApprovalRequests.Dto;
+using ApprovalRequestDto = Daldalio.Adaxes.Models.ServiceConfiguration.ApprovalRequests.ApprovalRequestDto;
 using Daldalio.Adaxes.Web.Core.ApprovalRequests.Api;
 using Daldalio.Adaxes.Web.Core.ApprovalRequests.Dto;
 using Daldalio.Adaxes.Web.Core.Common.Api;

@@ -6,6 +6,7 @@ using Daldalio.Adaxes.Models.WebApp.WebInterfaceConfiguration.TopLevelElements;
 using Daldalio.Adaxes.Web.App.Configuration;
 using Daldalio.Adaxes.Web.App.Configuration.Api;
 using Daldalio.Adaxes.Web.App.Configuration.Dto;
+using HomePageSettingsDto = Daldalio.Adaxes.Web.App.Configuration.Dto.HomePageSettingsDto;
 using Daldalio.Adaxes.Web.Core.AdaxesConfiguration.WebInterface.Dto;
 using Daldalio.Adaxes.Web.Core.Common.Api;
 using Daldalio.Adaxes.Web.Core.Controllers;

@@ -5,6 +5,7 @@ using Daldalio.Adaxes.Models.WebApp.WebInterfaceConfiguration.HomePage;
 using Daldalio.Adaxes.Models.WebApp.WebInterfaceConfiguration.TopLevelElements;
 using Daldalio.Adaxes.Utils;
 using Daldalio.Adaxes.Web.App.Configuration.Dto;
+using HomePageSettingsDto = Daldalio.Adaxes.Web.App.Configuration.Dto.HomePageSettingsDto;
 using Daldalio.Adaxes.Web.App.Reports;
 using Daldalio.Adaxes.Web.Common;
 using Daldalio.Adaxes.Web.Core.AdaxesConfiguration.Reports;
@@ -62,8 +63,8 @@ namespace Daldalio.Adaxes.Web.App.Configuration.Api
 			foreach (HomePageContentItemDtoBase itemBase in
 			         webInterfaceConfiguration.HomePageContent.Items)
 			{
-				// Disabled items and items of type None are never sent to the client.
-				if(!itemBase.Enabled || itemBase.Type == HomePageContentType.None)
+				// Disabled items and items of type Unknown are never sent to the client.
+				if(!itemBase.Enabled || itemBase.Type == HomePageContentType.Unknown)
 					continue;
 				
 				if (itemBase.Type == HomePageContentType.Report)
@@ -201,7 +202,7 @@ namespace Daldalio.Adaxes.Web.App.Configuration.Api
 				try
 				{
 					IAllowedReportOps allowedReportOps = this.objectProvider
-						.GetWellKnownObject(WellKnownDirectoryObject.AllowedReportsWk)
+						.GetWellKnownObject(WellKnownDirectoryObject.ReportRoot)
 						.As<IAllowedReportOps>();
 
 					this.allowedReportIdsCache = allowedReportOps.GetAllowedReportIds();
