@@ -335,6 +335,11 @@ namespace Daldalio.Adaxes.Web.Infrastructure.Common
             return GetServiceObject<IAdmMultifactorAuthenticationQueries>(ADM_SERVICEOBJECTID_ENUM.ADM_SERVICEOBJECTID_MULTIFACTORAUTHQUERIES, null);
         }
 
+        public Web.Core.Directory.AuthApps.AuthApplication[] GetUsedAuthApps()
+        {
+            return Array.ConvertAll(GetMfaQueries().GetTotpApplications(), app => (Web.Core.Directory.AuthApps.AuthApplication)app);
+        }
+
         public IAuthenticationManager GetAuthenticationManager()
         {
             return GetServiceObject<IAuthenticationManager>(ADM_SERVICEOBJECTID_ENUM.ADM_SERVICEOBJECTID_AUTHPROVIDER, null);

@@ -68,6 +68,8 @@ namespace Daldalio.Adaxes.Web.Core.Common
 		Daldalio.Adaxes.Adsi.PasswordSelfService.IAdmSelfPasswordResetManagerFactory3 GetSelfPasswordResetManagerFactory();
 		IAdmServiceNoticeBoard GetNoticeBoard();
 		Daldalio.Adaxes.Adsi.IAdmMultifactorAuthenticationQueries GetMfaQueries();
+		/// <summary>The authenticator apps the service's multifactor settings let users enroll.</summary>
+		Daldalio.Adaxes.Web.Core.Directory.AuthApps.AuthApplication[] GetUsedAuthApps();
 		Daldalio.Adaxes.AccessControl.Auth.IAuthenticationManager GetAuthenticationManager();
 		IApprovalRequestOps2 GetApprovalRequestOps();
 		IAdmDirectoryObjectRequirementsFactory GetDirectoryObjectRequirementsFactory();

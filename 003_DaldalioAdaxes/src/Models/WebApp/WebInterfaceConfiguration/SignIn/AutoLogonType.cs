@@ -7,6 +7,8 @@ namespace Daldalio.Adaxes.Models.WebApp.WebInterfaceConfiguration.SignIn
 	{
 		Disabled = 0,
 		Windows,
-		Saml
+		Saml,
+		/// <summary>Sign-in through another web interface configuration (the configurator keeps its name).</summary>
+		ExternalConfigurationSignIn
 	}
 }

@@ -2,7 +2,7 @@ namespace Daldalio.Adaxes.Web.Configurator.Configuration
 {
     using System.Collections.Generic;
 
-    using Directory.Criteria;
+    using Daldalio.Adaxes.Directory.Criteria;
     using Web.Common.Configuration;
     using Web.Core.AdaxesConfiguration.WebInterface;
     using Web.Core.Common.Settings;
@@ -10,6 +10,7 @@ namespace Daldalio.Adaxes.Web.Configurator.Configuration
     using Models.WebApp.WebInterfaceConfiguration.Common;
     using Web.Core.Utils;
     using Web.Core.Utils.DI;
+    using IConfigurationUtils = Daldalio.Adaxes.Web.Core.Utils.IConfigurationUtils;
 
     /// <summary>
     /// Configuration utils

@@ -59,7 +59,7 @@ namespace Daldalio.Adaxes.Web.Configurator.Controllers
     #region helpers
 
     private Task<Core.AdaxesConfiguration.WebInterface.IWebInterfaceConfigurationDirectoryContainer> GetConfigurationContainer() =>
-        admObjectProvider.GetWellKnownObjectAsync<Core.AdaxesConfiguration.WebInterface.IWebInterfaceConfigurationDirectoryContainer>(Daldalio.Adaxes.Models.WellKnownDirectoryObject.WebInterfaceConfiguration);
+        admObjectProvider.GetWellKnownObjectAsync<Core.AdaxesConfiguration.WebInterface.IWebInterfaceConfigurationDirectoryContainer>(Daldalio.Adaxes.Models.WellKnownDirectoryObject.WebUIConfigurationContainer);
     #endregion
   }
 }

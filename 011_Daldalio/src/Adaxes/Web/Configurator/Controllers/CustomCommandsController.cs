@@ -6,6 +6,7 @@ using Microsoft.AspNetCore.Mvc;
 using Daldalio.Adaxes.Models.WebApp;
 using Daldalio.Adaxes.Web.Core.AdaxesConfiguration;
 using Daldalio.Adaxes.Web.Core.AdaxesConfiguration.CustomCommands;
+using CustomCommandDto = Daldalio.Adaxes.Models.WebApp.CustomCommandDto;
 
 namespace Daldalio.Adaxes.Web.Configurator.Controllers
 {

@@ -74,7 +74,7 @@ namespace Daldalio.Adaxes.Web.Configurator.Controllers
             var result = new List<WebuiConfigDto>();
 
             var configurations = configurationContainer.GetWebInterfaceConfigurationsDto(
-                ["id", "name", "enabled", "priority", "displayName"]);
+                ["id", "name", "enabled", "priority", "displayName"], false);
             if (configurations != null)
             {
                 foreach (var conf in configurations)
@@ -104,7 +104,7 @@ namespace Daldalio.Adaxes.Web.Configurator.Controllers
             // exists, so the list is never empty. A missing "enabled" value is shown as enabled.
             var commonSignInConfiguration = configurationContainer.GetCommonSignInConfiguration()!;
             var commonSignInConfig = (CommonSignInConfigurationDto)commonSignInConfiguration.GetConfiguration(
-                ["enabled"]);
+                ["enabled"], false);
 
             result.Add(new WebuiConfigDto
             {
@@ -112,7 +112,7 @@ namespace Daldalio.Adaxes.Web.Configurator.Controllers
                 DefaultDisplayName = Strings.CommonSignInDisplayName,
                 Priority = 0,
                 Enabled = commonSignInConfig!.Enabled.GetValueOrDefault(true),
-                Type = WebInterfaceConfigurationType.CommonSignInPage,
+                Type = WebInterfaceConfigurationType.CommonSignIn,
             });
 
             return result;
@@ -212,7 +212,7 @@ namespace Daldalio.Adaxes.Web.Configurator.Controllers
             // the cast from throwing InvalidCastException.
             if (directoryObject is ICommonSignInConfigurationDirectoryObject commonSignInObject)
             {
-                if (bodyData.Type == WebInterfaceConfigurationType.CommonSignInPage)
+                if (bodyData.Type == WebInterfaceConfigurationType.CommonSignIn)
                 {
                     var commonSignInConfig = (CommonSignInConfigurationDto)bodyData;
                     // Auto-logon settings are rebuilt before saving, so only the fields that
@@ -425,7 +425,7 @@ namespace Daldalio.Adaxes.Web.Configurator.Controllers
                 DisplayName = Resources.Strings.BuiltInCommonSignInDisplayName,
                 Priority = displayOrder,
                 Enabled = true,
-                Type = WebInterfaceConfigurationType.CommonSignInPage,
+                Type = WebInterfaceConfigurationType.CommonSignIn,
             });
 
             return Task.FromResult(allConfigs);

@@ -12,6 +12,7 @@ using Daldalio.Adaxes.Web.Core.Localization.Api;
 using Daldalio.Adaxes.Web.Core.Localization.Dto;
 using Daldalio.Adaxes.Web.Core.Utils.DI;
 using Daldalio.Adaxes.Web.Infrastructure.Common;
+using Task = System.Threading.Tasks.Task;
 
 
 namespace Daldalio.Adaxes.Web.Configurator.Common.Api;

@@ -14,7 +14,6 @@ using System.Threading.Tasks;
 using Daldalio.Adaxes.Models;
 using Daldalio.Adaxes.Models.WebApp.WebInterfaceConfiguration;
 using Daldalio.Adaxes.Models.WebApp.WebInterfaceConfiguration.Actions;
-using Daldalio.Adaxes.Models.WebApp.WebInterfaceConfiguration.Utils;
 using Daldalio.Adaxes.Web.Core.AdaxesConfiguration.WebInterface;
 using Daldalio.Adaxes.Web.Configurator.Configuration.Api;
 
@@ -51,7 +50,7 @@ public class GetConfigurationHasActionRequestHandler(
 
         // Only the "actions" and "translations" parts are read, so the DTO's other sections are
         // not relied on here.
-        var configurationDto = (WebInterfaceConfigurationDto)((IWebInterfaceConfigurationDtoReader)configuration).GetConfiguration(new[] { "actions", "translations" });
+        var configurationDto = (WebInterfaceConfigurationDto)((IWebInterfaceConfigurationDtoReader)configuration).GetConfiguration(new[] { "actions", "translations" }, false);
 
         //translate the search terms
         var embeddedTranslation = embeddedTranslationProvider.GetEmbeddedTranslations();
@@ -104,6 +103,6 @@ public class GetConfigurationHasActionRequestHandler(
     private Task<IWebInterfaceConfigurationDirectoryContainer> GetConfigurationContainer()
     {
         return admObjectProvider.GetWellKnownObjectAsync<IWebInterfaceConfigurationDirectoryContainer>(
-            WellKnownDirectoryObject.StartupConfigurationsContainer);
+            WellKnownDirectoryObject.WebUIConfigurationContainer);
     }
 }

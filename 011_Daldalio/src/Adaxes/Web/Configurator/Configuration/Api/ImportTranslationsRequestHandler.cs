@@ -7,6 +7,7 @@ using Daldalio.Adaxes.Web.Configurator.Resources;
 using Daldalio.Adaxes.Web.Core.Common.Errors;
 using Daldalio.Adaxes.Web.Core.Utils.Binary;
 using Daldalio.Adaxes.Web.Core.Utils.DI;
+using Daldalio.Adaxes.Web.Configurator.Utils.Translations;
 
 namespace Daldalio.Adaxes.Web.Configurator.Configuration.Api;
 
@@ -60,10 +61,9 @@ public class ImportTranslationsRequestHandler(
         List<ResourceItemDto> content = [];
         switch (fileType)
         {
-            // JSON and plain text share a branch because CSV content can be detected as text; the
-            // content is probed for JSON and otherwise read as CSV.
-            case MimeTypeEnum.Json:
-            case MimeTypeEnum.Txt:
+            // JSON and CSV are both detected as plain text; the content is probed for JSON and
+            // otherwise read as CSV.
+            case MimeTypeEnum.GenericText:
                 if (JsonDocument.EnshureJson(fileContent))
                 {
                     content = JsonDocument.Import(fileContent);
@@ -74,7 +74,7 @@ public class ImportTranslationsRequestHandler(
                 }
 
                 break;
-            case MimeTypeEnum.Xliff:
+            case MimeTypeEnum.Xml:
                 content = XliffDocument.Import(fileContent);
                 break;
             // Every format other than JSON, text or XLIFF is refused here, so the result is never

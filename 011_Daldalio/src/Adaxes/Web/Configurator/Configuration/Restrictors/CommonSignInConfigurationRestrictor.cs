@@ -9,7 +9,7 @@ namespace Daldalio.Adaxes.Web.Configurator.Configuration.Restrictors;
 /// Limits what common sign-in can reach. When username properties are set, only user objects and
 /// those properties are allowed, and report generation is always refused.
 /// </summary>
-internal class CommonSignInConfigurationRestrictor : Common.Configuration.Restrictors.ConfigurationRestrictor
+internal class CommonSignInConfigurationRestrictor : ConfigurationRestrictor
 {
 	public CommonSignInConfigurationRestrictor(CommonSignInConfiguration configuration)
 	{

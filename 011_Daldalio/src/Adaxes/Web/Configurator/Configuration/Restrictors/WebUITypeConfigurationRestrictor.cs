@@ -184,7 +184,7 @@ namespace Daldalio.Adaxes.Web.Configurator.Configuration.Restrictors
                 // Action types other than these four add nothing.
                 switch (action.Type)
                 {
-                    case ActionType.CreateObject:
+                    case ActionType.Create:
                         var createObjectAction = (CreateObjectActionDto)action;
                         if (!string.IsNullOrEmpty(createObjectAction.ObjectType))
                         {
@@ -196,7 +196,7 @@ namespace Daldalio.Adaxes.Web.Configurator.Configuration.Restrictors
                         InitFromObjectView(createObjectAction.FormCustomization.CustomizedView);
                         InitFromPredefinedFields(createObjectAction.FormCustomization.PredefinedFields);
                         break;
-                    case ActionType.ModifyObject:
+                    case ActionType.Modify:
                         var modifyObjectAction = (ModifyObjectActionDto)action;
                         if (!string.IsNullOrEmpty(modifyObjectAction.ObjectType))
                         {
@@ -206,7 +206,7 @@ namespace Daldalio.Adaxes.Web.Configurator.Configuration.Restrictors
                         InitFromObjectView(modifyObjectAction.FormCustomization.CustomizedView);
                         InitFromPredefinedFields(modifyObjectAction.FormCustomization.PredefinedFields);
                         break;
-                    case ActionType.CopyObject:
+                    case ActionType.Copy:
                         var copyObjectAction = (CopyObjectActionDto)action;
                         if (!string.IsNullOrEmpty(copyObjectAction.ObjectType))
                         {
@@ -216,7 +216,7 @@ namespace Daldalio.Adaxes.Web.Configurator.Configuration.Restrictors
                         InitFromObjectView(copyObjectAction.FormCustomization.CustomizedView);
                         InitFromPredefinedFields(copyObjectAction.FormCustomization.PredefinedFields);
                         break;
-                    case ActionType.ViewObject:
+                    case ActionType.View:
                         var viewObjectAction = (ViewObjectActionDto)action;
                         if (!string.IsNullOrEmpty(viewObjectAction.ObjectType))
                         {
@@ -262,7 +262,7 @@ namespace Daldalio.Adaxes.Web.Configurator.Configuration.Restrictors
             {
                 switch (section.Type)
                 {
-                    case SectionType.DirectoryProperties:
+                    case SectionType.Properties:
                         var propertiesSection = (DirectoryPropertiesSectionDto)section;
                         foreach (var item in propertiesSection.Items)
                         {

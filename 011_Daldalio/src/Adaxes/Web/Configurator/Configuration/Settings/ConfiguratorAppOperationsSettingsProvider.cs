@@ -9,7 +9,7 @@ using Daldalio.Adaxes.Web.Core.Utils.DI;
 
 namespace Daldalio.Adaxes.Web.Configurator.Configuration.Settings;
 
-[ServiceRegistration(typeof(IHostAppOperationsSettingsProvider), ServiceRegistrationScope.DependencyScope)]
+[ServiceRegistration(typeof(IHostAppOperationsSettingsProvider), ServiceRegistrationScope.PerLifetimeScope)]
 class ConfiguratorAppOperationsSettingsProvider : HostAppOperationsSettingsProvider
 {
     /// <summary>

@@ -1,3 +1,9 @@
+using Daldalio.Adaxes.Utils;
+using Daldalio.Adaxes.Web.Core.AdaxesConfiguration.WebInterface;
+using Daldalio.Adaxes.Web.Core.OperationExecution;
+using Daldalio.Adaxes.Web.Core.Utils.DI;
+using MediatR;
+
 namespace Daldalio.Adaxes.Web.Configurator.Configuration.Api;
 
 /// <summary>

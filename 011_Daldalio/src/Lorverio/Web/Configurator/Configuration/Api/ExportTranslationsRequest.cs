@@ -1,3 +1,12 @@
+using System.ComponentModel.DataAnnotations;
+using Daldalio.Adaxes.Models.Utils;
+using Daldalio.Adaxes.Utils;
+using Daldalio.Adaxes.Web.Configurator.Utils.Translations;
+using Daldalio.Adaxes.Web.Core.Utils.Binary;
+using Daldalio.Adaxes.Web.Core.Utils.DI;
+using MediatR;
+using Task = System.Threading.Tasks.Task;
+
 namespace Daldalio.Adaxes.Web.Configurator.Configuration.Api;
 
 public class ExportTranslationsRequest : IRequest<string>

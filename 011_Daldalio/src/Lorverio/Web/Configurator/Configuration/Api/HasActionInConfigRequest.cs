@@ -1,3 +1,19 @@
+using System.ComponentModel.DataAnnotations;
+using System.Globalization;
+using Daldalio.Adaxes.Models.WebApp.WebInterfaceConfiguration;
+using Daldalio.Adaxes.Models.WebApp.WebInterfaceConfiguration.Actions;
+using Daldalio.Adaxes.Models.WebApp.WebInterfaceConfiguration.Actions.Utils;
+using Daldalio.Adaxes.Utils;
+using Daldalio.Adaxes.Web.Configurator.Resources;
+using Daldalio.Adaxes.Web.Core.AdaxesConfiguration.WebInterface;
+using Daldalio.Adaxes.Models;
+using Daldalio.Adaxes.Web.Core.Common;
+using Daldalio.Adaxes.Web.Core.Common.Errors;
+using Daldalio.Adaxes.Web.Core.Localization;
+using Daldalio.Adaxes.Web.Core.Utils.DI;
+using MediatR;
+using Microsoft.AspNetCore.Mvc;
+
 namespace Daldalio.Adaxes.Web.Configurator.Configuration.Api;
 
 public class HasActionInConfigRequest : IRequest<bool>
