@@ -8,7 +8,7 @@ using Daldalio.Adaxes.Web.Favorites.Controls;
 using Daldalio.Adaxes.Web.UI.Common.Controls;
 using Daldalio.Adaxes.Web.UI.Common.Controls.GridView;
 using Daldalio.Adaxes.Web.Utils;
-using HyperLink = Daldalio.Adaxes.Web.UI.Common.Controls.HyperLink;
+using HyperLink = System.Web.UI.WebControls.HyperLink;
 
 namespace Daldalio.Adaxes.Web.UI.Favorites.Controls
 {

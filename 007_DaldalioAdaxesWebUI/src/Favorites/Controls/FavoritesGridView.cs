@@ -9,7 +9,7 @@ using Daldalio.Adaxes.Web.Favorites.Controls;
 
 namespace Daldalio.Adaxes.Web.UI.Favorites.Controls
 {
-    public class FavoritesGridView : DirectoryGridViewBase, IFavoritesGridView
+    public class FavoritesGridView : DirectoryGridViewBase, IFavoritesGridView, Web.Common.Controls.GridView.ISearchDirectoryInfo
     {
         public IList<string> TargetFavoriteContainerPath
         {
