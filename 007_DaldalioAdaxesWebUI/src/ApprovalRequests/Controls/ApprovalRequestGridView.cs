@@ -12,6 +12,7 @@ using System.Web.UI.WebControls;
 using Daldalio.Adaxes.Utils;
 using Daldalio.Adaxes.Web.ApprovalRequests.UserControls;
 using ApprovalRequestGridType = Daldalio.Adaxes.Web.ApprovalRequests.ApprovalRequestGridType;
+using Label = Daldalio.Adaxes.Web.UI.Common.Controls.Label;
 
 namespace Daldalio.Adaxes.Web.UI.ApprovalRequests.Controls
 {

@@ -10,6 +10,9 @@ using Daldalio.Adaxes.Web.UI.Common.Controls;
 using Daldalio.Adaxes.Web.Utils;
 using Daldalio.Adaxes.Interop.Adsi.ApprovalRequests;
 using System.Web;
+using Label = Daldalio.Adaxes.Web.UI.Common.Controls.Label;
+using Table = Daldalio.Adaxes.Web.UI.Common.Controls.Table;
+using TableRow = Daldalio.Adaxes.Web.UI.Common.Controls.TableRow;
 
 namespace Daldalio.Adaxes.Web.UI.ApprovalRequests.Controls
 {

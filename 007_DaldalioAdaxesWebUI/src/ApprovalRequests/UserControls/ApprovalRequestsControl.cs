@@ -21,6 +21,7 @@ using Button = Daldalio.Adaxes.Web.UI.Common.Controls.Button;
 using DropDownList = Daldalio.Adaxes.Web.UI.Common.Controls.DropDownList;
 using Panel = Daldalio.Adaxes.Web.UI.Common.Controls.Panel;
 using TextBox = Daldalio.Adaxes.Web.UI.Common.Controls.TextBox;
+using ApprovalRequestGridType = Daldalio.Adaxes.Web.ApprovalRequests.ApprovalRequestGridType;
 
 namespace Daldalio.Adaxes.Web.UI.ApprovalRequests.UserControls
 {

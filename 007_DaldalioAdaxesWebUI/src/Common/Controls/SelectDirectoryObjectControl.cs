@@ -831,7 +831,7 @@ namespace Daldalio.Adaxes.Web.UI.Common.Controls
                 DoNotDisplayLinks = true;
                 DisplaySelectedRowOperations = false;
 
-                Usage = DirectoryGridViewUsage.CommonObjectSelection;
+                Usage = DirectoryGridViewUsage.SelectObjectControl;
                 
                 EmptyContentMessage = Strings.NoObjectsFound;
                 NotInitializedMessage = Strings.ClickToDisplayObjects;

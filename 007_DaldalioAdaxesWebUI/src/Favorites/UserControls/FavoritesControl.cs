@@ -15,6 +15,7 @@ using Button = Daldalio.Adaxes.Web.UI.Common.Controls.Button;
 using TextBox = Daldalio.Adaxes.Web.UI.Common.Controls.TextBox;
 using View = Daldalio.Adaxes.Web.Favorites.UserControls.IFavoritesControl;
 using Presenter = Daldalio.Adaxes.Web.Favorites.UserControls.FavoritesControlPresenter;
+using Label = System.Web.UI.WebControls.Label;
 
 namespace Daldalio.Adaxes.Web.UI.Favorites.UserControls
 {

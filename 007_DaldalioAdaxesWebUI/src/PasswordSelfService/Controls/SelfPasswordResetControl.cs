@@ -15,6 +15,7 @@ using Label = Daldalio.Adaxes.Web.UI.Common.Controls.Label;
 using Panel = Daldalio.Adaxes.Web.UI.Common.Controls.Panel;
 using RadioButton = Daldalio.Adaxes.Web.UI.Common.Controls.RadioButton;
 using TextBox = Daldalio.Adaxes.Web.UI.Common.Controls.TextBox;
+using Table = Daldalio.Adaxes.Web.UI.Common.Controls.Table;
 
 namespace Daldalio.Adaxes.Web.UI.PasswordSelfService.Controls
 {
@@ -85,22 +86,22 @@ namespace Daldalio.Adaxes.Web.UI.PasswordSelfService.Controls
         }
 
         /// <summary>
-        /// Stored in view state and defaults to ResetOnly; the setter also toggles both radio
+        /// Stored in view state and defaults to ResetPasswordOnly; the setter also toggles both radio
         /// buttons, so set it after the controls exist and on every request that changes it.
         /// </summary>
         public SelfPasswordResetControlMode Mode
         {
-            get { return ViewStateAccessor.GetValue<SelfPasswordResetControlMode>("Mode", SelfPasswordResetControlMode.ResetOnly); }
+            get { return ViewStateAccessor.GetValue<SelfPasswordResetControlMode>("Mode", SelfPasswordResetControlMode.ResetPasswordOnly); }
             set
             {
                 EnsureChildControls();
                 switch (value)
                 {
-                    case SelfPasswordResetControlMode.ResetOnly:
+                    case SelfPasswordResetControlMode.ResetPasswordOnly:
                         resetUnlockRadioButton.Visible = false;
                         unlockAccountRadioButton.Visible = false;
                         break;
-                    case SelfPasswordResetControlMode.ResetUnlock:
+                    case SelfPasswordResetControlMode.ResetPasswordAndUnlockAccount:
                         resetUnlockRadioButton.Visible = true;
                         unlockAccountRadioButton.Visible = true;
                         break;
@@ -115,7 +116,7 @@ namespace Daldalio.Adaxes.Web.UI.PasswordSelfService.Controls
         }
 
         /// <summary>
-        /// In ResetOnly mode the radio buttons are ignored. In ResetUnlock mode, if neither button
+        /// In ResetPasswordOnly mode the radio buttons are ignored. In ResetPasswordAndUnlockAccount mode, if neither button
         /// is checked the result falls back to reset plus unlock, the same as the default-checked
         /// button.
         /// </summary>
@@ -126,12 +127,12 @@ namespace Daldalio.Adaxes.Web.UI.PasswordSelfService.Controls
                 EnsureChildControls();
                 switch (this.Mode)
                 {
-                    case SelfPasswordResetControlMode.ResetOnly:
+                    case SelfPasswordResetControlMode.ResetPasswordOnly:
                         return SelfPasswordResetControlOperation.ResetPassword;
-                    case SelfPasswordResetControlMode.ResetUnlock:
+                    case SelfPasswordResetControlMode.ResetPasswordAndUnlockAccount:
                         if (resetUnlockRadioButton.Checked)
                         {
-                            return SelfPasswordResetControlOperation.ResetPasswordUnlockAccount;
+                            return SelfPasswordResetControlOperation.ResetPasswordAndUnlockAccount;
                         }
 
                         if (unlockAccountRadioButton.Checked)
@@ -139,7 +140,7 @@ namespace Daldalio.Adaxes.Web.UI.PasswordSelfService.Controls
                             return SelfPasswordResetControlOperation.UnlockAccount;
                         }
 
-                        return SelfPasswordResetControlOperation.ResetPasswordUnlockAccount;
+                        return SelfPasswordResetControlOperation.ResetPasswordAndUnlockAccount;
                     default:
                         throw new InvalidOperationException();
                 }
@@ -249,7 +250,7 @@ namespace Daldalio.Adaxes.Web.UI.PasswordSelfService.Controls
             this.Controls.Add(this.resetUnlockRadioButton);
             this.resetUnlockRadioButton.CssClass = resetUnlockRadioButtonCssClass + " radioBtn";
             this.resetUnlockRadioButton.GroupName = this.ClientID;
-            // Checked by default so an untouched form in ResetUnlock mode means reset plus unlock.
+            // Checked by default so an untouched form in ResetPasswordAndUnlockAccount mode means reset plus unlock.
             this.resetUnlockRadioButton.Checked = true;
             this.resetUnlockRadioButton.Text = PasswordSelfServiceStrings.PssResetPasswordUnlockAccount;
             this.resetUnlockRadioButton.Visible = false;
@@ -360,10 +361,10 @@ namespace Daldalio.Adaxes.Web.UI.PasswordSelfService.Controls
             // already rejects such values.
             switch (this.Mode)
             {
-                case SelfPasswordResetControlMode.ResetOnly:
+                case SelfPasswordResetControlMode.ResetPasswordOnly:
                     HtmlUtils.AddCssClass(cssClassBuilder, resetOnlyModeCssClass);
                     break;
-                case SelfPasswordResetControlMode.ResetUnlock:
+                case SelfPasswordResetControlMode.ResetPasswordAndUnlockAccount:
                     HtmlUtils.AddCssClass(cssClassBuilder, resetUnlockModeCssClass);
                     break;
                 default:

@@ -20,7 +20,7 @@ namespace Daldalio.Adaxes.Web.UI.Common.Controls.GridView
 			}
 			base.CreateControl(parentPanel);
 			parentPanel.IsIconVisible = true;
-			parentPanel.IconInfo = new OperationIconInfo(OperationIconType.SpriteIcon, 0);
+			parentPanel.IconInfo = new OperationIconInfo(OperationIconType.Standard, 0);
 		}
 
 		protected override IGridViewSelectedRowOperationExecutor CreateExecutor()

@@ -28,7 +28,7 @@ namespace Daldalio.Adaxes.Web.UI.Common.Controls.GridView
 			{
 				parentPanel.IsIconVisible = true;
 				parentPanel.IconInfo =
-					new OperationIconInfo(OperationIconType.WebResource,
+					new OperationIconInfo(OperationIconType.Custom,
 						this.customCommandInfo.IconIndex.Value);
 			}
 		}

@@ -28,7 +28,7 @@ namespace Daldalio.Adaxes.Web.UI.Common.Controls.GridView
 			}
 			base.CreateControl(parentPanel);
 			parentPanel.IsIconVisible = true;
-			parentPanel.IconInfo = new OperationIconInfo(OperationIconType.SpriteIcon, 1);
+			parentPanel.IconInfo = new OperationIconInfo(OperationIconType.Standard, 1);
 		}
 
 		protected override IGridViewSelectedRowOperationExecutor CreateExecutor()

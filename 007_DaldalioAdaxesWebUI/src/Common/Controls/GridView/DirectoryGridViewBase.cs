@@ -124,7 +124,7 @@ namespace Daldalio.Adaxes.Web.UI.Common.Controls.GridView
 
 		public DirectoryGridViewUsage Usage
 		{
-			get { return ViewStateAccessor.GetValue<DirectoryGridViewUsage>("usage", DirectoryGridViewUsage.Basic); }
+			get { return ViewStateAccessor.GetValue<DirectoryGridViewUsage>("usage", DirectoryGridViewUsage.Unspecified); }
 			set { ViewStateAccessor.SetValue<DirectoryGridViewUsage>("usage", value); }
 		}
 

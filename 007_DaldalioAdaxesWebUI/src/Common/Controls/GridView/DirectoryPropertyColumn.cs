@@ -168,9 +168,9 @@ namespace Daldalio.Adaxes.Web.UI.Common.Controls.GridView
                 objectTypeConfigElement.Add(objectType, value);
 			}
 
-            var propertyConfig = value.GetPropertyConfigElement( new [] { DirectoryObjectOperationType.Display, DirectoryObjectOperationType.List }, PropertyName);
+            var propertyConfig = value.GetPropertyConfigElement( new [] { DirectoryObjectOperationType.View, DirectoryObjectOperationType.Edit }, PropertyName);
         	KeyValueConfigurationCollection coll = null;
-			// Null when no property settings exist for Display or List; the viewer is then created
+			// Null when no property settings exist for View or Edit; the viewer is then created
 			// with no parameters.
 			if (propertyConfig != null)
                 coll = propertyConfig.Parameters;

@@ -1115,7 +1115,7 @@ namespace Daldalio.Adaxes.Web.UI.Common.Controls.GridView
                 GridViewRowDataItem[] result = new GridViewRowDataItem[dataTable.Rows.Count];
                 for (int i = 0; i < dataTable.Rows.Count; i++)
                 {
-                    TableRow rowFilledGeneric = dataTable.Rows[i];
+                    System.Web.UI.WebControls.TableRow rowFilledGeneric = dataTable.Rows[i];
 
                     GridViewDataRow dataRow = rowFilledGeneric as GridViewDataRow;
                     if (dataRow == null)
@@ -1242,7 +1242,7 @@ namespace Daldalio.Adaxes.Web.UI.Common.Controls.GridView
                     return;
                 }
 
-                TableRow firstRow = dataTable.Rows[0];
+                System.Web.UI.WebControls.TableRow firstRow = dataTable.Rows[0];
 
                 for (int i = 0; i < visibleColumns.Count; i++)
                 {
