@@ -96,11 +96,11 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls
 		/// <summary>
 		/// Gets or sets the view mode of the Control.
 		/// </summary>
-		[DefaultValue(ExchangeMailboxStorageEditorMode.Single)]
+		[DefaultValue(ExchangeMailboxStorageEditorMode.SingleSelection)]
 		public ExchangeMailboxStorageEditorMode Mode
 		{
 			get { return this.ViewStateAccessor.GetValue<ExchangeMailboxStorageEditorMode>("Mode",
-				ExchangeMailboxStorageEditorMode.Single); }
+				ExchangeMailboxStorageEditorMode.SingleSelection); }
 			set
 			{
 				// Mode can change only before BindDataSource has built the inputs, because Single
@@ -209,8 +209,8 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls
 				storageSelectionTypeDropDownList.Enabled = false;
 			}
 
-			storageSelectionTypePanel.Visible = (this.Mode == ExchangeMailboxStorageEditorMode.Multiple);
-			mailboxCountLabel.Visible = (this.Mode == ExchangeMailboxStorageEditorMode.Single);
+			storageSelectionTypePanel.Visible = (this.Mode == ExchangeMailboxStorageEditorMode.MultipleSelection);
+			mailboxCountLabel.Visible = (this.Mode == ExchangeMailboxStorageEditorMode.SingleSelection);
 		}
 
 		protected override void CreateChildControls()
@@ -398,7 +398,7 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls
 				}
 
 				// Single mode shows radio buttons, so at most one database can be selected.
-				if (this.Mode == ExchangeMailboxStorageEditorMode.Single && value.Length > 1)
+				if (this.Mode == ExchangeMailboxStorageEditorMode.SingleSelection && value.Length > 1)
 				{
 					throw new ArgumentException(null, "value");
 				}
@@ -499,7 +499,7 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls
 			if (selectedStorages == null)
 			{
 				selectedStorages = new HashSet<Guid>();
-				if (this.Mode == ExchangeMailboxStorageEditorMode.Multiple)
+				if (this.Mode == ExchangeMailboxStorageEditorMode.MultipleSelection)
 				{
 					foreach (ExchangeServer server in dataSource)
 					{
@@ -534,7 +534,7 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls
 					ExchangeStorageDatabase mStore = server.MailboxStorageDatabases[mStoreIndex];
 
 					// Filter out disallowed storages
-					if (this.Mode == ExchangeMailboxStorageEditorMode.Multiple ||
+					if (this.Mode == ExchangeMailboxStorageEditorMode.MultipleSelection ||
 						this.allowedStorages == null ||
 						allowedStorages.Contains(mStore.ObjectGuid))
 					{
@@ -556,7 +556,7 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls
 						HtmlInputControl input;
 						string hiddenContent;
 
-						if (this.Mode == ExchangeMailboxStorageEditorMode.Multiple)
+						if (this.Mode == ExchangeMailboxStorageEditorMode.MultipleSelection)
 						{
 							input = new HtmlInputCheckBox
 							{

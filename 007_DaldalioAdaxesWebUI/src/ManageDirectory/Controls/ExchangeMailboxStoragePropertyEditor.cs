@@ -105,12 +105,12 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls
 			// editor binds its data, because the Mode setter throws afterwards.
 			if (this.ParentFormView.TargetObjects.Count > 1)
 			{
-				mailboxStorageEditor.Mode = ExchangeMailboxStorageEditorMode.Multiple;
+				mailboxStorageEditor.Mode = ExchangeMailboxStorageEditorMode.MultipleSelection;
 				requiredValidatorExtender.ErrorDescription = ManageDirectoryStrings.SelectMailboxStore;
 			}
 			else
 			{
-				mailboxStorageEditor.Mode = ExchangeMailboxStorageEditorMode.Single;
+				mailboxStorageEditor.Mode = ExchangeMailboxStorageEditorMode.SingleSelection;
 				requiredValidatorExtender.ErrorDescription = ManageDirectoryStrings.ChooseMailboxStore;
 			}
 
@@ -214,7 +214,7 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls
 				}
 			}
 
-			if (mailboxStorageEditor.Mode == ExchangeMailboxStorageEditorMode.Multiple)
+			if (mailboxStorageEditor.Mode == ExchangeMailboxStorageEditorMode.MultipleSelection)
 			{
 				// The policy's rule is applied only on the first request, so a rule the operator
 				// picked is not overwritten on postback.
