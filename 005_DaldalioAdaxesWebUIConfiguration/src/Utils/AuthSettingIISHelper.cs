@@ -1452,10 +1452,10 @@ namespace Daldalio.Adaxes.Web.UI.Configuration.Utils
         {
             var iisUrl = "http://";
 
-            var host = BindingUtility.ParseIPInfoFromBindingInformation(binding, BindingUtility.Host);
+            var host = BindingUtility.ParseIPInfoFromBindingInformation(binding, (int)BindingContents.HostHeader);
             if (string.IsNullOrEmpty(host) || "*".Equals(host))
             {
-                var ipSection = BindingUtility.ParseIPInfoFromBindingInformation(binding, BindingUtility.IP);
+                var ipSection = BindingUtility.ParseIPInfoFromBindingInformation(binding, (int)BindingContents.IPAddress);
                 IPAddress ipaddress;
 
                 if (!IPAddress.TryParse(ipSection, out ipaddress))
@@ -1470,7 +1470,7 @@ namespace Daldalio.Adaxes.Web.UI.Configuration.Utils
             }
 
             iisUrl += host;
-            var port = BindingUtility.ParseIPInfoFromBindingInformation(binding, BindingUtility.Port);
+            var port = BindingUtility.ParseIPInfoFromBindingInformation(binding, (int)BindingContents.Port);
             // The scheme is always http, so port 80 is the default port that is left out.
             if (port != "80")
             {

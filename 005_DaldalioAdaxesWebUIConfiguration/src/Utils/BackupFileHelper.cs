@@ -141,7 +141,7 @@ namespace Daldalio.Adaxes.Web.UI.Configuration.Utils
 					}
 				}
 
-				Tuple<long, string> configSite;
+				System.Tuple<long, string> configSite;
 				// The info file can appear anywhere in the archive, so site data is applied only
 				// after every entry has been read.
 				if (backupInfo != null && backupInfo.ConfigSiteMap.Count > 0)
@@ -254,7 +254,7 @@ namespace Daldalio.Adaxes.Web.UI.Configuration.Utils
 			foreach (var folder in folders)
 			{
 				// Folder entries are written so that empty folders survive a round trip.
-				var entry = factory.MakeDirectoryEntry (MakePathRelative (folder, rootPath), withDirectoryNames: true);
+				var entry = factory.MakeDirectoryEntry (MakePathRelative (folder, rootPath), true);
 				entry.IsUnicodeText = true;
 				zipStream.PutNextEntry (entry);
 				CompressDirectory (folder, zipStream, factory, rootPath);
