@@ -64,7 +64,7 @@ namespace Daldalio.Adaxes.Web.UI.Configuration.Controls.PropertyEditors.Timestam
             calendar.SetDate(selectedDateTime.Date);
 
             // update care about time zone differences
-            var provider = Controls.PropertyEditors.BaseControls.Helper.GetSystemCultureInfo();
+            var provider = BaseControls.Helper.GetSystemCultureInfo();
             timePicker.Format = DateTimePickerFormat.Custom;
             timePicker.CustomFormat = provider.DateTimeFormat.ShortTimePattern;
 
@@ -139,7 +139,7 @@ namespace Daldalio.Adaxes.Web.UI.Configuration.Controls.PropertyEditors.Timestam
 
         private void InitControls()
         {
-            var provider = Controls.PropertyEditors.BaseControls.Helper.GetSystemCultureInfo();
+            var provider = BaseControls.Helper.GetSystemCultureInfo();
 
             var minValidDateTime = DateTimePicker.MinimumDateTime;
             var maxValidDateTime = DateTimePicker.MaximumDateTime;
