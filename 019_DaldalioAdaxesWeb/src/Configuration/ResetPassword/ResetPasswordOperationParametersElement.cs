@@ -4,9 +4,8 @@ using System.Configuration;
 namespace Daldalio.Adaxes.Web.Configuration.ResetPassword
 {
 	/// <summary>
-	/// Parameters of the Reset Password operation on selected list rows: the shared reset-password
-	/// parameters under a "parameters" element (the web.ui counterpart of the migration tool's
-	/// legacy element of the same name).
+	/// Parameters of the Reset Password operation on selected list rows: the shared
+	/// reset-password parameters under a "parameters" element.
 	/// </summary>
 	public class ResetPasswordOperationParametersElement : OperationParametersBaseElement,
 		IEquatable<ResetPasswordOperationParametersElement>
