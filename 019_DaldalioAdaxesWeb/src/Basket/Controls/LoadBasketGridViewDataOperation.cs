@@ -18,7 +18,6 @@ using Daldalio.Adaxes.Web.Common;
 using Daldalio.Adaxes.Web.Common.Controls.GridView;
 using Daldalio.Adaxes.Web.Resources;
 using Daldalio.Adaxes.Web.Security;
-using Daldalio.Adaxes.Web.UI;
 
 using Strings = Daldalio.Adaxes.Web.Resources.Strings;
 
@@ -369,9 +368,9 @@ namespace Daldalio.Adaxes.Web.Basket.Controls
 			// An empty sort expression returns null, which leaves the results unsorted.
 			if (!string.IsNullOrEmpty(parameters.SortExpression))
 			{
-				return parameters.SortDirection == SortDirection.Ascending
-					? new AdmSortOption(parameters.SortExpression, AdmSortDirection.Ascending)
-					: new AdmSortOption(parameters.SortExpression, AdmSortDirection.Descending);
+				return parameters.SortDirection == System.Web.UI.WebControls.SortDirection.Ascending
+					? new AdmSortOption(parameters.SortExpression, Adsi.Utils.AdmSortDirection.Ascending)
+					: new AdmSortOption(parameters.SortExpression, Adsi.Utils.AdmSortDirection.Descending);
 			}
 
 			return null;

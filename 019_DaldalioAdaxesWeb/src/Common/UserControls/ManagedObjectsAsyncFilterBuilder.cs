@@ -52,6 +52,30 @@ namespace Daldalio.Adaxes.Web.Common.UserControls
       #region AsyncFilterBuilder Members
 
       /// <summary>
+      /// Starts the filter calculation: the target's adm-ManagedObjectsGuid values are read where
+      /// the service knows that attribute; otherwise its adm-MemberOfGuid values, and the filter
+      /// matches the objects managed by the target or by those it is a member of.
+      /// </summary>
+      public override IAsyncResult BeginBuildFilter(AsyncCallback callback, object state)
+      {
+         AsyncResult<string> localResult = new AsyncResult<string>(callback, state);
+         GetInfoExDelegate handler = new GetInfoExDelegate(((Interop.Adsi.IADs)targetObject).GetInfoEx);
+
+         if (DoesServiceSupportAdmManagedObjectsGuid())
+         {
+            handler.BeginInvoke(new object[] { "adm-ManagedObjectsGuid" }, 0,
+               new AsyncCallback(GetInfoExComplete), new object[] { localResult, handler });
+         }
+         else
+         {
+            handler.BeginInvoke(new object[] { "adm-MemberOfGuid" }, 0,
+               new AsyncCallback(GetInfoExLegacyServersComplete), new object[] { localResult, handler });
+         }
+
+         return localResult;
+      }
+
+      /// <summary>
       /// Ends the response-time filter calculation.
       /// </summary>
       /// 

@@ -581,6 +581,8 @@ namespace Daldalio.Adaxes.Interop.Adsi.Exchange
 		ADM_EXCHANGEOPS_MOD_EXCHANGE_PROPERTIES = 132,
 		ADM_EXCHANGEOPS_SL_PRIMARY_SIP_ADDR = 133,
 		ADM_EXCHANGEOPS_MOD_SIP_WITH_SL = 134,
+		// Enabling Outlook Web App for devices, which the web interface's Exchange pages check.
+		ADM_EXCHANGEOPS_ENABLE_MAILBOX_FEATURE_OWAFORDEVICES = 135,
 	}
 
 	#endregion

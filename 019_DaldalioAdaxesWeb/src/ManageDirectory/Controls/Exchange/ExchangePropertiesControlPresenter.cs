@@ -158,7 +158,7 @@ namespace Daldalio.Adaxes.Web.ManageDirectory.Controls.Exchange
                 ShowNoExchangeParametersMessage();
                 View.RequireLoadParameters = false;
             }
-            else if (exchangeRecipient.RecipientType == ADM_EXCHANGERECIPIENTTYPE_ENUM.ADM_EXCHANGERECIPIENTTYPE_INVALID)
+            else if (exchangeRecipient.RecipientType == ADM_EXCHANGERECIPIENTTYPE_ENUM.ADM_EXCHANGERECIPIENTTYPE_CORRUPTED)
             {
                 ShowRecipientIsCurruptedMessage();
                 View.RequireLoadParameters = false;
@@ -293,11 +293,11 @@ namespace Daldalio.Adaxes.Web.ManageDirectory.Controls.Exchange
             string message;
             if (StringComparer.OrdinalIgnoreCase.Equals(View.TargetObject.ObjectType, "user"))
             {
-                if (operationParametersElement.EstablishEmailAddress && info.AllowedOperations.Contains(ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOP_MAILENABLE))
+                if (operationParametersElement.EstablishEmailAddress && info.AllowedOperations.Contains(ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_MAILENABLE))
                 {
                     View.EstablishEmailAddressLink.Visible = true;
                 }
-                if (operationParametersElement.CreateMailbox && info.AllowedOperations.Contains(ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOP_CREATEMAILBOX))
+                if (operationParametersElement.CreateMailbox && info.AllowedOperations.Contains(ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_CREATE_MAILBOX))
                 {
                     View.CreateMailBoxLink.Visible = true;
                 }
@@ -305,7 +305,7 @@ namespace Daldalio.Adaxes.Web.ManageDirectory.Controls.Exchange
             }
             else if (StringComparer.OrdinalIgnoreCase.Equals(View.TargetObject.ObjectType, "contact"))
             {
-                if (operationParametersElement.EstablishEmailAddress && info.AllowedOperations.Contains(ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOP_MAILENABLE))
+                if (operationParametersElement.EstablishEmailAddress && info.AllowedOperations.Contains(ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_MAILENABLE))
                 {
                     View.EstablishEmailAddressLink.Visible = true;
                 }
@@ -313,7 +313,7 @@ namespace Daldalio.Adaxes.Web.ManageDirectory.Controls.Exchange
             }
             else if (StringComparer.OrdinalIgnoreCase.Equals(View.TargetObject.ObjectType, "group"))
             {
-                if (operationParametersElement.EstablishEmailAddressOnGroup && info.AllowedOperations.Contains(ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOP_MAILENABLE))
+                if (operationParametersElement.EstablishEmailAddressOnGroup && info.AllowedOperations.Contains(ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_MAILENABLE))
                 {
                     View.EstablishEmailAddressOnGroupLink.Visible = true;
                 }
@@ -333,7 +333,7 @@ namespace Daldalio.Adaxes.Web.ManageDirectory.Controls.Exchange
             View.ExchangeMessageLabel.Text = Strings.ExchangePropertiesAreInvalid;
             if (operationParametersElement.RemoveExchangeAttributes &&
                 View.TargetObject.AllowedOperationsInfo.ExchangeOperationsInfo.AllowedOperations.Contains(
-                    ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOP_REMOVEATTRIBUTES))
+                    ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_REMOVEALLPROPS))
             {
                 View.RemoveExchangeAttributesLink.Visible = true;
             }

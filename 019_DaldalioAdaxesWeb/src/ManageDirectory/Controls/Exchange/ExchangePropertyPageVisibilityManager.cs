@@ -170,10 +170,10 @@ namespace Daldalio.Adaxes.Web.ManageDirectory.Controls.Exchange
 				// Each setting needs both its configuration switch and its operation. A single
 				// true pair is enough to make the page editable.
 				if (generalParams.AliasEnabled && IsOperationAllowed(allowedOperations,
-					ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_GENERAL_ALIAS_SET) ||
+					ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_SET_ALIAS) ||
 
 					generalParams.HideFromExAddressListEnabled && IsOperationAllowed(allowedOperations,
-					ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_HIDE_FROM_ADDRESS_LIST_SET) ||
+					ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_SET_HIDDEN_FROM_EXCHANGE_ADDRESS_LIST) ||
 
 					generalParams.CustomAttributesEnabled && IsAnyCustomAttributeAllowedToModify(allowedOperations))
 				{
@@ -184,7 +184,7 @@ namespace Daldalio.Adaxes.Web.ManageDirectory.Controls.Exchange
 
 				if (MailParameters is IAdmExchangeMailboxParameters && generalParams.SimpleDisplayNameEnabled &&
 					IsOperationAllowed(allowedOperations,
-					ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_GENERAL_DISPLAYNAME_SET))
+					ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_SET_SIMPLE_DISPLAY_NAME))
 				{
 					return true;
 				}
@@ -194,17 +194,17 @@ namespace Daldalio.Adaxes.Web.ManageDirectory.Controls.Exchange
 				if (MailParameters is IAdmExchangeMailGroupParameters)
 				{
 					if (generalParams.SimpleDisplayNameEnabled && IsOperationAllowed(allowedOperations,
-						ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_GENERAL_DISPLAYNAME_SET) ||
+						ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_SET_SIMPLE_DISPLAY_NAME) ||
 
 						generalParams.SendOofMsgToOriginatorEnabled && IsOperationAllowed(allowedOperations,
-						ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_SEND_OOF_TO_ORIGINATOR_SET) ||
+						ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_SET_MAILGROUP_OOF_MESSAGE_TO_ORIGINATOR) ||
 
 						generalParams.ExpansionServerEnabled && IsOperationAllowed(allowedOperations,
-						ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_EXPANSION_SERVER_SET) ||
+						ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_SET_MAILGROUP_EXPANSION_SERVER) ||
 
 						generalParams.SendDeliveryReportsEnabled && (IsOperationAllowed(allowedOperations,
-						ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_RECIPIENTS_WITH_REPORT) || IsOperationAllowed(
-						allowedOperations, ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_RECIPIENTS_WITHOUT_REPORT))
+						ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_SET_MAILGROUP_REPORT_TO_ORIGINATOR) || IsOperationAllowed(
+						allowedOperations, ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_SET_MAILGROUP_REPORT_TO_MANAGER))
 						)
 					{
 						return true;
@@ -215,7 +215,7 @@ namespace Daldalio.Adaxes.Web.ManageDirectory.Controls.Exchange
 
 				if (MailParameters is IAdmExchangeMailContactParameters && generalParams.MapiRichTextFormatEnabled &&
 					IsOperationAllowed(allowedOperations,
-					ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_CONTACT_MAPI_RICH_TEXT_FORMAT_SET))
+					ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_SET_MAILUSER_USE_MAPI_RICHTEXT_FORMAT))
 				{
 					return true;
 				}
@@ -228,21 +228,21 @@ namespace Daldalio.Adaxes.Web.ManageDirectory.Controls.Exchange
 			/// </summary>
 			private static bool IsAnyCustomAttributeAllowedToModify(HashSet<ADM_EXCHANGEOPS_ENUM> allowedOperations)
 			{
-				return IsOperationAllowed(allowedOperations, ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_CUSTOM_ATTR1) ||
-					IsOperationAllowed(allowedOperations, ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_CUSTOM_ATTR2) ||
-					IsOperationAllowed(allowedOperations, ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_CUSTOM_ATTR3) ||
-					IsOperationAllowed(allowedOperations, ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_CUSTOM_ATTR4) ||
-					IsOperationAllowed(allowedOperations, ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_CUSTOM_ATTR5) ||
-					IsOperationAllowed(allowedOperations, ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_CUSTOM_ATTR6) ||
-					IsOperationAllowed(allowedOperations, ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_CUSTOM_ATTR7) ||
-					IsOperationAllowed(allowedOperations, ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_CUSTOM_ATTR8) ||
-					IsOperationAllowed(allowedOperations, ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_CUSTOM_ATTR9) ||
-					IsOperationAllowed(allowedOperations, ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_CUSTOM_ATTR10) ||
-					IsOperationAllowed(allowedOperations, ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_CUSTOM_ATTR11) ||
-					IsOperationAllowed(allowedOperations, ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_CUSTOM_ATTR12) ||
-					IsOperationAllowed(allowedOperations, ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_CUSTOM_ATTR13) ||
-					IsOperationAllowed(allowedOperations, ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_CUSTOM_ATTR14) ||
-					IsOperationAllowed(allowedOperations, ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_CUSTOM_ATTR15);
+				return IsOperationAllowed(allowedOperations, ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_SET_CUSTOMATTR1) ||
+					IsOperationAllowed(allowedOperations, ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_SET_CUSTOMATTR2) ||
+					IsOperationAllowed(allowedOperations, ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_SET_CUSTOMATTR3) ||
+					IsOperationAllowed(allowedOperations, ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_SET_CUSTOMATTR4) ||
+					IsOperationAllowed(allowedOperations, ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_SET_CUSTOMATTR5) ||
+					IsOperationAllowed(allowedOperations, ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_SET_CUSTOMATTR6) ||
+					IsOperationAllowed(allowedOperations, ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_SET_CUSTOMATTR7) ||
+					IsOperationAllowed(allowedOperations, ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_SET_CUSTOMATTR8) ||
+					IsOperationAllowed(allowedOperations, ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_SET_CUSTOMATTR9) ||
+					IsOperationAllowed(allowedOperations, ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_SET_CUSTOMATTR10) ||
+					IsOperationAllowed(allowedOperations, ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_SET_CUSTOMATTR11) ||
+					IsOperationAllowed(allowedOperations, ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_SET_CUSTOMATTR12) ||
+					IsOperationAllowed(allowedOperations, ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_SET_CUSTOMATTR13) ||
+					IsOperationAllowed(allowedOperations, ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_SET_CUSTOMATTR14) ||
+					IsOperationAllowed(allowedOperations, ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_SET_CUSTOMATTR15);
 			}
 
 			private static bool ContainsArchive(IAdmExchangeMailboxParameters mailboxParameters)
@@ -298,10 +298,10 @@ namespace Daldalio.Adaxes.Web.ManageDirectory.Controls.Exchange
 				ExchangePropertyEmailAddressesElement emailAddrssesParams = configElement.EmailAddresses;
 
 				if (emailAddrssesParams.EmailAddressesEnabled && IsOperationAllowed(allowedOperations,
-					ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_EMAIL_PROXY_ADDR_SET) ||
+					ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_SET_PROXY_ADDRESSES) ||
 
 					emailAddrssesParams.AutoUpdateBasedOnPolicyEnabled && IsOperationAllowed(allowedOperations,
-					ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_AUTO_UPDATE_PROXY_ADDRESSES) &&
+					ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_SET_EMAIL_ADDRESS_POLICY_ENABLED) &&
 					MailParameters.ExchangeVersion != ADM_EXCHANGE_VERSION.ADM_EXCHANGE_ONLINE)
 				{
 					return true;
@@ -350,13 +350,13 @@ namespace Daldalio.Adaxes.Web.ManageDirectory.Controls.Exchange
 
 				if (MailParameters is IAdmExchangeMailboxParameters)
 					if (delegationParams.SendAsEnabled && IsOperationAllowed(allowedOperations,
-						ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_SEND_AS_SET) ||
+						ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_SET_SEND_AS) ||
 
 						delegationParams.SendOnBehalfOfEnabled && IsOperationAllowed(allowedOperations,
-						ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_DELIVER_ON_BEHALF_OF_SET) ||
+						ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_SET_GRANT_SEND_ON_BEHALF_TO) ||
 
 						delegationParams.FullAccessEnabled && IsOperationAllowed(allowedOperations,
-						ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_FULL_ACCESS_SET))
+						ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_SET_MAILBOX_RIGHTS))
 					{
 						return true;
 					}
@@ -365,9 +365,9 @@ namespace Daldalio.Adaxes.Web.ManageDirectory.Controls.Exchange
 
 				if (MailParameters is IAdmExchangeMailGroupParameters)
 					if (delegationParams.SendAsEnabled && IsOperationAllowed(allowedOperations,
-						ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_SEND_AS_SET) ||
+						ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_SET_SEND_AS) ||
 						delegationParams.SendOnBehalfOfEnabled && IsOperationAllowed(allowedOperations,
-						ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_DELIVER_ON_BEHALF_OF_SET))
+						ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_SET_GRANT_SEND_ON_BEHALF_TO))
 					{
 						return true;
 					}
@@ -429,13 +429,13 @@ namespace Daldalio.Adaxes.Web.ManageDirectory.Controls.Exchange
 					{
 						// Any one of the three quota operations makes the quotas editable.
 						if (IsOperationAllowed(allowedOperations,
-							ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_MAILBOX_STRG_QUOTA) ||
+							ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_SET_MAILBOX_PROHIBIT_SEND_QUOTA) ||
 
 							IsOperationAllowed(allowedOperations,
-							ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_MAILBOX_WARNING_QUOTA) ||
+							ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_SET_MAILBOX_ISSUE_WARNING_QUOTA) ||
 
 							IsOperationAllowed(allowedOperations,
-							ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_MAILBOX_PROHIBIT_SEND_RECEIVE_QUOTA))
+							ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_SET_MAILBOX_PROHIBIT_SEND_RECEIVE_QUOTA))
 						{
 							return true;
 						}
@@ -445,10 +445,10 @@ namespace Daldalio.Adaxes.Web.ManageDirectory.Controls.Exchange
 					{
 						// Either retention operation is enough, but neither counts on Online.
 						if ((IsOperationAllowed(allowedOperations,
-							ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_MAILBOX_RETENTION_DURATION) ||
+							ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_SET_MAILBOX_RETAIN_DELETED_ITEMS_FOR) ||
 
 							IsOperationAllowed(allowedOperations,
-							ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_MAILBOX_KEEP_DELETED_ITEMS_UNTIL_BACKUP))
+							ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_SET_MAILBOX_DELETED_ITEM_RETENTION))
 
 							&& MailParameters.ExchangeVersion != ADM_EXCHANGE_VERSION.ADM_EXCHANGE_ONLINE)
 						{
@@ -487,7 +487,7 @@ namespace Daldalio.Adaxes.Web.ManageDirectory.Controls.Exchange
 				ExchangePropertyGroupElement mailTipParams = configElement.MailTip;
 
 				if (mailTipParams.Enabled && IsOperationAllowed(allowedOperations,
-					ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_MAIL_TIP_SET))
+					ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_SET_MAIL_TIP))
 				{
 					return true;
 				}
@@ -533,11 +533,11 @@ namespace Daldalio.Adaxes.Web.ManageDirectory.Controls.Exchange
 					ExchangePropertyDeliveryManagementElement deliveryManagementParams = configElement.DeliveryManagement;
 
 					if (deliveryManagementParams.AcceptMessagesFromEnabled && (
-						IsOperationAllowed(allowedOperations, ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_AUTH_ORIG) ||
-						IsOperationAllowed(allowedOperations, ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_AUTH_ORIG_BL)) ||
+						IsOperationAllowed(allowedOperations, ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_SET_ACCEPT_MESSAGES_ONLY_FROM) ||
+						IsOperationAllowed(allowedOperations, ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_SET_ACCEPT_MESSAGES_ONLY_FROM)) ||
 
 						deliveryManagementParams.RejectMessagesFromEnabled && IsOperationAllowed(allowedOperations,
-						ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_UNAUTH_ORIG_BL))
+						ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_SET_REJECT_MESSAGES_FROM))
 					{
 						return true;
 					}
@@ -590,7 +590,7 @@ namespace Daldalio.Adaxes.Web.ManageDirectory.Controls.Exchange
 					// the user may turn moderation on. Per-field operations alone are not enough,
 					// because moderator settings cannot be used while moderation stays off.
 					if (!mailFlowParameters.MessageModeration.ModerationEnabled && !IsOperationAllowed(
-						allowedOperations, ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_MESSAGE_MODERATION_ENABLE_SET))
+						allowedOperations, ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_SET_MODERATION_ENABLED))
 					{
 						return false;
 					}
@@ -598,13 +598,13 @@ namespace Daldalio.Adaxes.Web.ManageDirectory.Controls.Exchange
 					ExchangePropertyMessageApprovalElement messageApprovalParams = configElement.MessageApproval;
 
 					if (messageApprovalParams.ModeratorsEnabled && IsOperationAllowed(allowedOperations,
-						ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_MODERATORS_SET) ||
+						ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_SET_MODERATED_BY) ||
 
 						messageApprovalParams.DontRequireMsgApprovalEnabled && IsOperationAllowed(allowedOperations,
-						ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_MODERATORS_ENABLE_SET) ||
+						ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_SET_MODERATION_ENABLED) ||
 
 						messageApprovalParams.NotificationsEnabled && IsOperationAllowed(allowedOperations,
-						ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_MESSAGE_MODERATION_NOTIFY_DISABLED_MODERATORS_SET))
+						ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_SET_SEND_MODERATION_NOTIFICATION_TYPE))
 					{
 						return true;
 					}
@@ -613,7 +613,7 @@ namespace Daldalio.Adaxes.Web.ManageDirectory.Controls.Exchange
 					// field is shown, even without the per-field operation for it. The earlier
 					// per-field check covers the case where moderation is already on.
 					if (IsOperationAllowed(allowedOperations,
-						ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_MESSAGE_MODERATION_ENABLE_SET))
+						ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_SET_MODERATION_ENABLED))
 					{
 						if (messageApprovalParams.ModeratorsEnabled || messageApprovalParams.DontRequireMsgApprovalEnabled ||
 							messageApprovalParams.NotificationsEnabled)
@@ -687,10 +687,10 @@ namespace Daldalio.Adaxes.Web.ManageDirectory.Controls.Exchange
 				{
 					if (mailFlowParams.MessageSizeRestrictions.MaxReceivingMessageSizeEnabled &&
 						IsOperationAllowed(allowedOperations,
-						ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_REJECT_LARGE_MESSAGES) ||
+						ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_SET_MESSAGE_MAX_RECEIVE_SIZE) ||
 
 						mailFlowParams.MessageSizeRestrictions.MaxSendingMessageSizeEnabled && IsOperationAllowed(
-						allowedOperations, ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_SEND_LARGE_MESSAGES))
+						allowedOperations, ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_SET_MESSAGE_MAX_SEND_SIZE))
 					{
 						// Group size-limit operations never count on Online.
 						if (MailParameters.ExchangeVersion != ADM_EXCHANGE_VERSION.ADM_EXCHANGE_ONLINE)
@@ -707,18 +707,18 @@ namespace Daldalio.Adaxes.Web.ManageDirectory.Controls.Exchange
 					// version.
 					if ((mailFlowParams.MessageSizeRestrictions.MaxReceivingMessageSizeEnabled &&
 						IsOperationAllowed(allowedOperations,
-						ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_REJECT_LARGE_MESSAGES) ||
+						ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_SET_MESSAGE_MAX_RECEIVE_SIZE) ||
 
 						mailFlowParams.MessageSizeRestrictions.MaxSendingMessageSizeEnabled && IsOperationAllowed(
-						allowedOperations, ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_SEND_LARGE_MESSAGES))
+						allowedOperations, ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_SET_MESSAGE_MAX_SEND_SIZE))
 
 						&& MailParameters.ExchangeVersion != ADM_EXCHANGE_VERSION.ADM_EXCHANGE_ONLINE
 
 						|| (mailFlowParams.MessageDeliveryRestrictions.AcceptMessagesFromEnabled &&
-						IsOperationAllowed(allowedOperations, ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_AUTH_ORIG) ||
+						IsOperationAllowed(allowedOperations, ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_SET_ACCEPT_MESSAGES_ONLY_FROM) ||
 
 						mailFlowParams.MessageDeliveryRestrictions.RejectMessagesFromEnabled && IsOperationAllowed(
-						allowedOperations, ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_UNAUTH_ORIG_BL)))
+						allowedOperations, ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_SET_REJECT_MESSAGES_FROM)))
 					{
 						return true;
 					}
@@ -765,7 +765,7 @@ namespace Daldalio.Adaxes.Web.ManageDirectory.Controls.Exchange
 
 				// The free/busy operation alone governs this page.
 				if (calendarSettingsParams.Enabled && IsOperationAllowed(allowedOperations,
-					ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_FREE_BUSY_SET))
+					ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_SET_MAILBOX_CALENDAR_SETTINGS))
 				{
 					return true;
 				}
@@ -811,7 +811,7 @@ namespace Daldalio.Adaxes.Web.ManageDirectory.Controls.Exchange
 
 				// Without the auto-replies operation nothing on this page is editable, whichever
 				// fields are enabled.
-				if (IsOperationAllowed(allowedOperations, ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_AUTO_REPLIES_SET))
+				if (IsOperationAllowed(allowedOperations, ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_SET_MAILBOX_AUTOREPLY_CONFIG))
 				{
 					if (autoRepliesParams.TimePeriodEnabled ||
 						autoRepliesParams.InsideMyOrganisationEnabled ||
@@ -955,23 +955,23 @@ namespace Daldalio.Adaxes.Web.ManageDirectory.Controls.Exchange
 					// on Online, the check falls through.
 					if (deliveryOptionsParams.ForwardingAddressEnabled &&
 						(IsOperationAllowed(allowedOperations,
-						ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_FORWARDING_ADDRESS_SET) ||
+						ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_SET_FORWARDING_ADDRESS) ||
 
 						IsOperationAllowed(allowedOperations,
-						ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_FORWARDING_ADDRESS_ENABLE_SET)) ||
+						ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_SET_DELIVER_TO_MAILBOX_AND_FORWARD)) ||
 
 						deliveryOptionsParams.RecipientsLimitsEnabled &&
-						IsOperationAllowed(allowedOperations, ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_RECIPIENT_LIMIT_SET) &&
+						IsOperationAllowed(allowedOperations, ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_SET_RECIPIENT_LIMITS) &&
 						MailParameters.ExchangeVersion != ADM_EXCHANGE_VERSION.ADM_EXCHANGE_ONLINE)
 					{
 						return true;
 					}
 
 					if (messageSizeParams.MaxReceivingMessageSizeEnabled && IsOperationAllowed(allowedOperations,
-						ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_REJECT_LARGE_MESSAGES) ||
+						ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_SET_MESSAGE_MAX_RECEIVE_SIZE) ||
 
 						messageSizeParams.MaxSendingMessageSizeEnabled && IsOperationAllowed(allowedOperations,
-						ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_SEND_LARGE_MESSAGES))
+						ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_SET_MESSAGE_MAX_SEND_SIZE))
 					{
 						// Mailbox size-limit operations never count on Online, even when they are
 						// allowed.
@@ -980,8 +980,8 @@ namespace Daldalio.Adaxes.Web.ManageDirectory.Controls.Exchange
 					}
 
 					if (messageDeliveryParams.AcceptMessagesFromEnabled && IsOperationAllowed(allowedOperations,
-						ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_AUTH_ORIG) || messageDeliveryParams.RejectMessagesFromEnabled &&
-						IsOperationAllowed(allowedOperations, ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_UNAUTH_ORIG_BL))
+						ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_SET_ACCEPT_MESSAGES_ONLY_FROM) || messageDeliveryParams.RejectMessagesFromEnabled &&
+						IsOperationAllowed(allowedOperations, ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_SET_REJECT_MESSAGES_FROM))
 					{
 						return true;
 					}
@@ -992,7 +992,7 @@ namespace Daldalio.Adaxes.Web.ManageDirectory.Controls.Exchange
 					{
 						case ADM_EXCHANGE_VERSION.ADM_EXCHANGE_2007:
 							if (policiesParams.ManagedFolderPolicyEnabled && IsOperationAllowed(allowedOperations,
-								ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_MAILBOX_MANAGED_FOLDER_POLICY_SET))
+								ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_SET_MAILBOX_MANAGED_FOLDER_POLICY))
 							{
 								return true;
 							}
@@ -1002,16 +1002,16 @@ namespace Daldalio.Adaxes.Web.ManageDirectory.Controls.Exchange
 						case ADM_EXCHANGE_VERSION.ADM_EXCHANGE_2013:
 						case ADM_EXCHANGE_VERSION.ADM_EXCHANGE_ONLINE:
 							if (policiesParams.SharingPolicyEnabled && IsOperationAllowed(allowedOperations,
-								ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_MAILBOX_SHARING_POLICY_SET) ||
+								ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_SET_MAILBOX_SHARING_POLICY) ||
 
 								policiesParams.RoleAssignmentPolicyEnabled && IsOperationAllowed(allowedOperations,
-								ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_MAILBOX_ROLE_POLICY_SET) ||
+								ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_SET_MAILBOX_ROLE_ASSIGNMENT_POLICY) ||
 
 								policiesParams.RetentionPolicyEnabled && IsOperationAllowed(allowedOperations,
-								ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_MAILBOX_RETENTION_POLICY_SET) ||
+								ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_SET_MAILBOX_RETENTION_POLICY) ||
 
 								policiesParams.AddressBookPolicyEnabled && IsOperationAllowed(allowedOperations,
-								ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_MAILBOX_ADDRESS_BOOK_POLICY_SET))
+								ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_SET_MAILBOX_ADDRESS_BOOK_POLICY))
 							{
 								return true;
 							}
@@ -1033,13 +1033,13 @@ namespace Daldalio.Adaxes.Web.ManageDirectory.Controls.Exchange
 					{
 						case ADM_EXCHANGE_VERSION.ADM_EXCHANGE_2003:
 							if (featuresParams.OutlookMobileAccessEnabled && IsOperationAllowed(allowedOperations,
-								ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_MAILBOX_OMA_SET) ||
+								ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_ENABLE_MAILBOX_FEATURE_OMA) ||
 
 								featuresParams.UserInitiatedSynchEnabled && IsOperationAllowed(allowedOperations,
-								ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_MAILBOX_USER_INIT_SYNC_SET) ||
+								ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_ENABLE_MAILBOX_FEATURE_UIS) ||
 
 								featuresParams.UpToDateNotificationsEnabled && IsOperationAllowed(allowedOperations,
-								ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_MAILBOX_UP_TO_DATE_NOTIF_SET))
+								ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_ENABLE_MAILBOX_FEATURE_UDN))
 							{
 								return true;
 							}
@@ -1049,7 +1049,7 @@ namespace Daldalio.Adaxes.Web.ManageDirectory.Controls.Exchange
 							if (featuresParams.UnifiedMessagingEnabled && IsUMFeatureAllowedToModify(allowedOperations) ||
 								featuresParams.ExchangeBelriLorEnabled && IsBelriLorFeatureAllowedToModify(allowedOperations) ||
 								featuresParams.MapiEnabled && IsOperationAllowed(allowedOperations,
-								ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_MAILBOX_MAPI_SET) ||
+								ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_ENABLE_MAILBOX_FEATURE_MAPI) ||
 								featuresParams.RetentionHoldEnabled && IsRetentionHoldFeatureAllowedToModify(allowedOperations))
 							{
 								return true;
@@ -1060,7 +1060,7 @@ namespace Daldalio.Adaxes.Web.ManageDirectory.Controls.Exchange
 							if (featuresParams.UnifiedMessagingEnabled && IsUMFeatureAllowedToModify(allowedOperations) ||
 								featuresParams.ExchangeBelriLorEnabled && IsBelriLorFeatureAllowedToModify(allowedOperations) ||
 								featuresParams.MapiEnabled && IsOperationAllowed(allowedOperations,
-								ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_MAILBOX_MAPI_SET) ||
+								ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_ENABLE_MAILBOX_FEATURE_MAPI) ||
 								featuresParams.RetentionHoldEnabled && IsRetentionHoldFeatureAllowedToModify(allowedOperations) ||
 								featuresParams.LitigationHoldEnabled &&
 								IsLitigationHoldFeatureAllowedToModify(allowedOperations, MailParameters.ExchangeVersion) ||
@@ -1076,7 +1076,7 @@ namespace Daldalio.Adaxes.Web.ManageDirectory.Controls.Exchange
 								featuresParams.ExchangeBelriLorEnabled && IsBelriLorFeatureAllowedToModify(allowedOperations) ||
 								featuresParams.OwaForDevicesEnabled && IsOwaForDevicesFatureAllowedToModify(allowedOperations) ||
 								featuresParams.MapiEnabled && IsOperationAllowed(allowedOperations,
-								ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_MAILBOX_MAPI_SET) ||
+								ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_ENABLE_MAILBOX_FEATURE_MAPI) ||
 								featuresParams.RetentionHoldEnabled && IsRetentionHoldFeatureAllowedToModify(allowedOperations) ||
 								featuresParams.LitigationHoldEnabled &&
 								IsLitigationHoldFeatureAllowedToModify(allowedOperations, MailParameters.ExchangeVersion) ||
@@ -1100,7 +1100,7 @@ namespace Daldalio.Adaxes.Web.ManageDirectory.Controls.Exchange
 			{
 				// Global operations to check
 
-				if (IsOperationAllowed(allowedOperations, ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_OWA_ENABLE_SET))
+				if (IsOperationAllowed(allowedOperations, ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_ENABLE_MAILBOX_FEATURE_OWA))
 					return true;
 
 				// When the feature is off and cannot be enabled, its detail operations do not make
@@ -1108,87 +1108,87 @@ namespace Daldalio.Adaxes.Web.ManageDirectory.Controls.Exchange
 				if (!IsFeatureEnabled(ADM_EXCHANGE_MAILBOXFEATURETYPE_ENUM.ADM_EXCHANGE_MAILBOXFEATURETYPE_OWA))
 					return false;
 
-				return IsOperationAllowed(allowedOperations, ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_OWA_MODIFY);
+				return IsOperationAllowed(allowedOperations, ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_SET_MAILBOX_FEATURE_OWA_POLICY);
 			}
 
 			private bool IsImapFeatureAllowedToModify(HashSet<ADM_EXCHANGEOPS_ENUM> allowedOperations)
 			{
 				// Global operations to check
 
-				if (IsOperationAllowed(allowedOperations, ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_IMAP4_ENABLE_SET))
+				if (IsOperationAllowed(allowedOperations, ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_ENABLE_MAILBOX_FEATURE_IMAP))
 					return true;
 
-				if (!IsFeatureEnabled(ADM_EXCHANGE_MAILBOXFEATURETYPE_ENUM.ADM_EXCHANGE_MAILBOXFEATURETYPE_IMAP4))
+				if (!IsFeatureEnabled(ADM_EXCHANGE_MAILBOXFEATURETYPE_ENUM.ADM_EXCHANGE_MAILBOXFEATURETYPE_IMAP))
 					return false;
 
 				// Either IMAP retrieval setting is enough.
-				return IsOperationAllowed(allowedOperations, ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_IMAP4_MAX_RETR_UIDL_SET) ||
-					IsOperationAllowed(allowedOperations, ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_IMAP4_DELETE_RETRIVED_ITEMS_SET);
+				return IsOperationAllowed(allowedOperations, ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_SET_MAILBOX_FEATURE_IMAP_LEGACYPARAMS) ||
+					IsOperationAllowed(allowedOperations, ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_SET_MAILBOX_FEATURE_IMAP_LEGACYPARAMS);
 			}
 
 			private bool IsPop3FeatureAllowedToModify(HashSet<ADM_EXCHANGEOPS_ENUM> allowedOperations)
 			{
 				// Global operations to check
 
-				if (IsOperationAllowed(allowedOperations, ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_POP3_ENABLE_SET))
+				if (IsOperationAllowed(allowedOperations, ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_ENABLE_MAILBOX_FEATURE_POP3))
 					return true;
 
 				if (!IsFeatureEnabled(ADM_EXCHANGE_MAILBOXFEATURETYPE_ENUM.ADM_EXCHANGE_MAILBOXFEATURETYPE_POP3))
 					return false;
 
 				// Either POP3 retrieval setting is enough.
-				return IsOperationAllowed(allowedOperations, ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_POP3_MAX_RETR_UIDL_SET) ||
-					IsOperationAllowed(allowedOperations, ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_POP3_DELETE_RETRIVED_ITEMS_SET);
+				return IsOperationAllowed(allowedOperations, ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_SET_MAILBOX_FEATURE_POP3_LEGACYPARAMS) ||
+					IsOperationAllowed(allowedOperations, ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_SET_MAILBOX_FEATURE_POP3_LEGACYPARAMS);
 			}
 
 			private bool IsUMFeatureAllowedToModify(HashSet<ADM_EXCHANGEOPS_ENUM> allowedOperations)
 			{
 				// Global operations to check
 
-				if (IsOperationAllowed(allowedOperations, ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_UM_ENABLE_SET))
+				if (IsOperationAllowed(allowedOperations, ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_ENABLE_MAILBOX_FEATURE_UM))
 					return true;
 
-				if (!IsFeatureEnabled(ADM_EXCHANGE_MAILBOXFEATURETYPE_ENUM.ADM_EXCHANGE_MAILBOXFEATURETYPE_UM))
+				if (!IsFeatureEnabled(ADM_EXCHANGE_MAILBOXFEATURETYPE_ENUM.ADM_EXCHANGE_MAILBOXFEATURETYPE_UNIFIEDMESSAGING))
 					return false;
 
 				// Any single unified messaging setting is enough.
-				return IsOperationAllowed(allowedOperations, ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_UM_DIAL_PLAN_SET) ||
-					IsOperationAllowed(allowedOperations, ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_UM_EXTENSION_SET) ||
-					IsOperationAllowed(allowedOperations, ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_UM_PIN_RESET_INTERVAL_SET) ||
-					IsOperationAllowed(allowedOperations, ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_UM_MIN_PIN_LENGTH_SET) ||
-					IsOperationAllowed(allowedOperations, ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_UM_MAX_ATTEMPTS_SET) ||
-					IsOperationAllowed(allowedOperations, ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_UM_MIN_DURATION_SET) ||
-					IsOperationAllowed(allowedOperations, ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_UM_MAX_GREETING_DURATION_SET) ||
-					IsOperationAllowed(allowedOperations, ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_UM_PIN_LIFETIME_SET) ||
-					IsOperationAllowed(allowedOperations, ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_UM_OPERATOR_NUM_SET);
+				return IsOperationAllowed(allowedOperations, ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_SET_MAILBOX_FEATURE_UM_POLICY) ||
+					IsOperationAllowed(allowedOperations, ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_SET_MAILBOX_FEATURE_UM_EXTENTIONS) ||
+					IsOperationAllowed(allowedOperations, ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_SET_MAILBOX_FEATURE_UM_POLICY) ||
+					IsOperationAllowed(allowedOperations, ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_SET_MAILBOX_FEATURE_UM_POLICY) ||
+					IsOperationAllowed(allowedOperations, ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_SET_MAILBOX_FEATURE_UM_POLICY) ||
+					IsOperationAllowed(allowedOperations, ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_SET_MAILBOX_FEATURE_UM_POLICY) ||
+					IsOperationAllowed(allowedOperations, ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_SET_MAILBOX_FEATURE_UM_POLICY) ||
+					IsOperationAllowed(allowedOperations, ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_SET_MAILBOX_FEATURE_UM_POLICY) ||
+					IsOperationAllowed(allowedOperations, ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_SET_MAILBOX_FEATURE_UM_OPERATORNUMBER);
 			}
 
 			private bool IsBelriLorFeatureAllowedToModify(HashSet<ADM_EXCHANGEOPS_ENUM> allowedOperations)
 			{
 				// Global operations to check
 
-				if (IsOperationAllowed(allowedOperations, ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_EAS_ENABLE_SET))
+				if (IsOperationAllowed(allowedOperations, ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_ENABLE_MAILBOX_FEATURE_BELRILOR))
 					return true;
 
-				if (!IsFeatureEnabled(ADM_EXCHANGE_MAILBOXFEATURETYPE_ENUM.ADM_EXCHANGE_MAILBOXFEATURETYPE_EAS))
+				if (!IsFeatureEnabled(ADM_EXCHANGE_MAILBOXFEATURETYPE_ENUM.ADM_EXCHANGE_MAILBOXFEATURETYPE_BELRILOR))
 					return false;
 
-				return IsOperationAllowed(allowedOperations, ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_EAS_POLICY_SET);
+				return IsOperationAllowed(allowedOperations, ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_SET_MAILBOX_FEATURE_BELRILOR_POLICY);
 			}
 
 			private bool IsOwaForDevicesFatureAllowedToModify(HashSet<ADM_EXCHANGEOPS_ENUM> allowedOperations)
 			{
 				// Global operations to check
 
-				if (IsOperationAllowed(allowedOperations, ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_OWA_DEVICES_ENABLE_SET))
+				if (IsOperationAllowed(allowedOperations, ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_ENABLE_MAILBOX_FEATURE_OWAFORDEVICES))
 					return true;
 
-				if (!IsFeatureEnabled(ADM_EXCHANGE_MAILBOXFEATURETYPE_ENUM.ADM_EXCHANGE_MAILBOXFEATURETYPE_OWA_FOR_DEVICES))
+				if (!IsFeatureEnabled(ADM_EXCHANGE_MAILBOXFEATURETYPE_ENUM.ADM_EXCHANGE_MAILBOXFEATURETYPE_OWAFORDEVICES))
 					return false;
 
 				// Editing OWA for devices is gated on the BelriLor policy operation, not on an
 				// operation of its own.
-				return IsOperationAllowed(allowedOperations, ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_EAS_POLICY_SET);
+				return IsOperationAllowed(allowedOperations, ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_SET_MAILBOX_FEATURE_BELRILOR_POLICY);
 			}
 
 			private bool IsRetentionHoldFeatureAllowedToModify(HashSet<ADM_EXCHANGEOPS_ENUM> allowedOperations)
@@ -1196,18 +1196,18 @@ namespace Daldalio.Adaxes.Web.ManageDirectory.Controls.Exchange
 				// Global operations to check
 
 				if (IsOperationAllowed(allowedOperations,
-					ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_MAILBOX_RETENTION_ENABLE_SET))
+					ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_ENABLE_MAILBOX_FEATURE_RETENTIONHOLD))
 				{
 					return true;
 				}
 
-				if (!IsFeatureEnabled(ADM_EXCHANGE_MAILBOXFEATURETYPE_ENUM.ADM_EXCHANGE_MAILBOXFEATURETYPE_RETENTION_HOLD))
+				if (!IsFeatureEnabled(ADM_EXCHANGE_MAILBOXFEATURETYPE_ENUM.ADM_EXCHANGE_MAILBOXFEATURETYPE_RETENTIONHOLD))
 					return false;
 
 				// Either the hold itself or its end date is enough.
-				return IsOperationAllowed(allowedOperations, ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_MAILBOX_RETENTION_HOLD_SET) ||
+				return IsOperationAllowed(allowedOperations, ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_SET_MAILBOX_FEATURE_RETENTIONHOLD_STARTDATE) ||
 					IsOperationAllowed(allowedOperations,
-					ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_MAILBOX_RETENTION_HOLD_END_DATE_SET);
+					ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_SET_MAILBOX_FEATURE_RETENTIONHOLD_ENDDATE);
 			}
 
 			private bool IsLitigationHoldFeatureAllowedToModify(HashSet<ADM_EXCHANGEOPS_ENUM> allowedOperations,
@@ -1216,26 +1216,26 @@ namespace Daldalio.Adaxes.Web.ManageDirectory.Controls.Exchange
 				// Global operations to check
 
 				if (IsOperationAllowed(allowedOperations,
-					ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_MAILBOX_LITIGATION_HOLD_ENABLE_SET))
+					ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_ENABLE_MAILBOX_FEATURE_LITIGATIONHOLD))
 				{
 					return true;
 				}
 
-				if (!IsFeatureEnabled(ADM_EXCHANGE_MAILBOXFEATURETYPE_ENUM.ADM_EXCHANGE_MAILBOXFEATURETYPE_LITIGATION_HOLD))
+				if (!IsFeatureEnabled(ADM_EXCHANGE_MAILBOXFEATURETYPE_ENUM.ADM_EXCHANGE_MAILBOXFEATURETYPE_LITIGATIONHOLD))
 					return false;
 
 				// The hold URL operation counts only for versions comparing at least 2013 in the
 				// version order. Earlier versions fall back to the hold and end-date operations.
 				if (exchangeVersion >= ADM_EXCHANGE_VERSION.ADM_EXCHANGE_2013 &&
 					IsOperationAllowed(allowedOperations,
-						ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_MAILBOX_LITIGATION_HOLD_URL_SET))
+						ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_SET_MAILBOX_FEATURE_LITIGATIONHOLD_URL))
 				{
 					return true;
 				}
 
-				return IsOperationAllowed(allowedOperations, ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_MAILBOX_LITIGATION_HOLD_SET) ||
+				return IsOperationAllowed(allowedOperations, ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_SET_MAILBOX_FEATURE_LITIGATIONHOLD_COMMENTS) ||
 					IsOperationAllowed(allowedOperations,
-					ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_MAILBOX_LITIGATION_HOLD_END_DATE_SET);
+					ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_SET_MAILBOX_FEATURE_LITIGATIONHOLD_DURATION);
 			}
 
 			private bool IsArchiveFeatureAllowedToModify(HashSet<ADM_EXCHANGEOPS_ENUM> allowedOperations)
@@ -1243,7 +1243,7 @@ namespace Daldalio.Adaxes.Web.ManageDirectory.Controls.Exchange
 				// Global operations to check
 
 				if (IsOperationAllowed(allowedOperations,
-					ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_MAILBOX_ARCHIVING_ENABLE_SET))
+					ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_ENABLE_MAILBOX_FEATURE_ARCHIVE))
 				{
 					return true;
 				}
@@ -1253,11 +1253,11 @@ namespace Daldalio.Adaxes.Web.ManageDirectory.Controls.Exchange
 
 				// Enabling, disabling or checking the archive each counts as editing it.
 				return IsOperationAllowed(allowedOperations,
-					ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_RECIPIENT_ENABLE_ARCHIVE) ||
+					ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_ENABLE_MAILBOX_FEATURE_ARCHIVE) ||
 					IsOperationAllowed(allowedOperations,
-					ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_RECIPIENT_DISABLE_ARCHIVE) ||
+					ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_ENABLE_MAILBOX_FEATURE_ARCHIVE) ||
 					IsOperationAllowed(allowedOperations,
-					ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_RECIPIENT_CHECK_ARCHIVE);
+					ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_ENABLE_MAILBOX_FEATURE_ARCHIVE);
 			}
 
 			/// <summary>

@@ -327,19 +327,19 @@ namespace Daldalio.Adaxes.Web.ManageDirectory.Controls.Exchange
 
         private void ConfigEditPermission(HashSet<ADM_EXCHANGEOPS_ENUM> allowToEditParameters)
         {
-            View.AliasTextBox.Enabled = allowToEditParameters.Contains(ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_ALIAS_WRITE);
+            View.AliasTextBox.Enabled = allowToEditParameters.Contains(ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_SET_ALIAS);
             // Each validator follows its text box, so a read-only field is not validated and
             // cannot block saving the rest of the form.
             View.AliasValidator.Enabled = View.AliasTextBox.Enabled;
 
-            View.SimpleDisplayNameTextBox.Enabled = allowToEditParameters.Contains(ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_SIMPLEDISPLAYNAME_WRITE);
+            View.SimpleDisplayNameTextBox.Enabled = allowToEditParameters.Contains(ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_SET_SIMPLE_DISPLAY_NAME);
             View.SimpleDisplayNameValidator.Enabled = View.SimpleDisplayNameTextBox.Enabled;
 
-            View.HideFromAddressListCheckBox.Enabled = allowToEditParameters.Contains(ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_HIDDENFROMEXCHANGEADDRLIST_WRITE);
-            View.UseMapiRichTextFormatList.Enabled = allowToEditParameters.Contains(ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_USEMAPIRICHTEXTFORMAT_WRITE);
-            View.SendOofMessageToOriginatorCheckBox.Enabled = allowToEditParameters.Contains(ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_SENDOOFMSGTOORIGINATOR_WRITE);
-            View.DeliveryReportsEditor.ManagerRadioButton.Enabled = allowToEditParameters.Contains(ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_REPORTTOMANAGER_WRITE);
-            View.DeliveryReportsEditor.OriginatorRadioButton.Enabled = allowToEditParameters.Contains(ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_REPORTTOORIGINATOR_WRITE);
+            View.HideFromAddressListCheckBox.Enabled = allowToEditParameters.Contains(ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_SET_HIDDEN_FROM_EXCHANGE_ADDRESS_LIST);
+            View.UseMapiRichTextFormatList.Enabled = allowToEditParameters.Contains(ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_SET_MAILUSER_USE_MAPI_RICHTEXT_FORMAT);
+            View.SendOofMessageToOriginatorCheckBox.Enabled = allowToEditParameters.Contains(ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_SET_MAILGROUP_OOF_MESSAGE_TO_ORIGINATOR);
+            View.DeliveryReportsEditor.ManagerRadioButton.Enabled = allowToEditParameters.Contains(ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_SET_MAILGROUP_REPORT_TO_MANAGER);
+            View.DeliveryReportsEditor.OriginatorRadioButton.Enabled = allowToEditParameters.Contains(ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_SET_MAILGROUP_REPORT_TO_ORIGINATOR);
             // "Do not send" is enabled when either report target is editable, since choosing it is
             // the way to turn that target off; it is never disabled here, so its state stays
             // whatever the view set before.
@@ -348,7 +348,7 @@ namespace Daldalio.Adaxes.Web.ManageDirectory.Controls.Exchange
             {
                 View.DeliveryReportsEditor.DoNotSendRadioButton.Enabled = true;
             }
-            View.ExpansionServerEditor.Enabled = allowToEditParameters.Contains(ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_EXPANSIONSERVER_WRITE);
+            View.ExpansionServerEditor.Enabled = allowToEditParameters.Contains(ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_SET_MAILGROUP_EXPANSION_SERVER);
         }
 
         private void FillAliasTextBox(IAdmExchangeMailParameters parameters)
