@@ -85,7 +85,7 @@ namespace Daldalio.Adaxes.Web.ManageDirectory.UserControls
 			// AdsiHelper.CreateObject runs.
 			IAdmTop admTop = (IAdmTop)((IADsContainer)view.ParentObjectInfo.AdmObject).Create(view.NewObjectType, newObjectName);
 			view.NewObjectInfo = new BoundDirectoryObjectInfo(admTop);
-			view.NewObjectInfo.FetchProperties(AttributeNames.AdaxesVirtualAttributes);
+			view.NewObjectInfo.FetchProperties(AttributeNames.AdaxesCalculatedAttributes);
 		}
 
 		/// <summary>

@@ -6,7 +6,6 @@ using Daldalio.Adaxes.Interop.Adsi;
 using Daldalio.Adaxes.Web.Common;
 using Daldalio.Adaxes.Web.Resources;
 using Daldalio.Adaxes.Web.Utils;
-using FormView = Daldalio.Adaxes.UI.Controls.FormView;
 
 namespace Daldalio.Adaxes.Web.ManageDirectory.UserControls
 {
@@ -41,7 +40,7 @@ namespace Daldalio.Adaxes.Web.ManageDirectory.UserControls
             // mailNickname is always loaded so that LoadView can tell whether the object has a
             // value for it.
             requiredProperties.Add("mailNickname");
-            requiredProperties.UnionWith(AttributeNames.AdaxesVirtualAttributes);
+            requiredProperties.UnionWith(AttributeNames.AdaxesCalculatedAttributes);
         }
 
         protected override void LoadView()

@@ -438,7 +438,7 @@ namespace Daldalio.Adaxes.Web.ManageDirectory.Controls.Exchange
         {
             var attributeNames = new HashSet<string>(System.StringComparer.OrdinalIgnoreCase);
             attributeNames.Add("*");
-            attributeNames.UnionWith(Daldalio.Adaxes.Ldap.AttributeNames.AdaxesVirtualAttributes);
+            attributeNames.UnionWith(Daldalio.Adaxes.Ldap.AttributeNames.AdaxesCalculatedAttributes);
 
             // Properties are fetched before the values are pushed below, so the later
             // SetPropertyValue calls are not replaced by a subsequent fetch; "*" requests all
