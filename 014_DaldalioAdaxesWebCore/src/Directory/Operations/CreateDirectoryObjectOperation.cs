@@ -24,6 +24,7 @@ using Daldalio.Adaxes.Web.Core.OperationExecution;
 using Daldalio.Adaxes.Web.Core.Resources;
 using Daldalio.Adaxes.Web.Core.Utils;
 using Daldalio.Adaxes.Web.Core.Utils.DI;
+using OperationResultMessageType = Daldalio.Adaxes.Models.OperationExecution.OperationResultMessageType;
 
 namespace Daldalio.Adaxes.Web.Core.Directory.Operations;
 
@@ -148,7 +149,7 @@ public class CreateDirectoryObjectOperation : ModifyDirectoryObjectOperationBase
             {
                 var m365LicensePropMod = new DirectoryPropertyModificationDto(
                     M365LicensesProperty,
-                    DirectoryValueType.ValueType_UsageRightsCollection,
+                    DirectoryValueType.M365Licenses,
                     [m365Licenses2Copy]);
                 // A license value the caller sent explicitly wins over a copied one. The copied
                 // value is added only when none is present.
@@ -458,7 +459,7 @@ public class CreateDirectoryObjectOperation : ModifyDirectoryObjectOperationBase
         // The type is forced to integer because the old entry may have had none.
         if (uacProperty.Values.IsNullOrEmpty())
         {
-            uacProperty.PropertyType = DirectoryValueType.SimpleInteger;
+            uacProperty.PropertyType = DirectoryValueType.Integer;
             uacProperty.Values = [ComputerAccountFlags];
             return;
         }
@@ -577,7 +578,7 @@ public class CreateDirectoryObjectOperation : ModifyDirectoryObjectOperationBase
         {
             properties.Add(new DirectoryPropertyModificationDto(
                 DelegatedMsaStateProperty,
-                DirectoryValueType.SimpleInteger,
+                DirectoryValueType.Integer,
                 [0]));
         }
     }
@@ -604,7 +605,7 @@ public class CreateDirectoryObjectOperation : ModifyDirectoryObjectOperationBase
             {
                 OperationResultType.Error => OperationResultMessageType.Error,
                 OperationResultType.Pending => OperationResultMessageType.Information,
-                _ => OperationResultMessageType.Confirmation,
+                _ => OperationResultMessageType.Information,
             };
 
             var innerMessages = result.InnerMessages;

@@ -58,7 +58,7 @@ namespace Daldalio.Adaxes.Web.Core.Utils.Binary
 			};
 
 			// OLE objects carry their full bytes and get no download link.
-			if (type == MimeTypeEnum.OleObject)
+			if (type == MimeTypeEnum.GenericOffice)
 			{
 				preview.Data = value;
 				return preview;
@@ -72,7 +72,7 @@ namespace Daldalio.Adaxes.Web.Core.Utils.Binary
 				});
 			
 			// Only raster image types get a 64x64 thumbnail; other types carry no Data.
-			if (type == MimeTypeEnum.Bitmap ||
+			if (type == MimeTypeEnum.Bmp ||
 				type == MimeTypeEnum.Gif ||
 				type == MimeTypeEnum.Jpeg ||
 				type == MimeTypeEnum.Png ||

@@ -184,7 +184,7 @@ namespace Daldalio.Adaxes.Web.Core.ListView.DataProviders.Membership
                     }
 
                     var newItemValues = this.Owner.taskParams.ListItemsBuilder.Result.GetColumnValues(
-                        newItemIds, "objectGuid", primaryGroupMembershipProperty);
+                        newItemIds, ["objectGuid", primaryGroupMembershipProperty]);
                     for (int i = 0; i < newItemIds.Length; i++)
                     {
                         var itemId = newItemIds[i];
