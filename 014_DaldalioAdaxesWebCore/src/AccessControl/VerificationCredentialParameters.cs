@@ -1,4 +1,3 @@
-using Daldalio.Adaxes.Web.Common.AccessControl.BruteForceProtection;
 using Daldalio.Adaxes.Web.Core.AccessControl;
 
 namespace Daldalio.Adaxes.Web.Common.AccessControl
