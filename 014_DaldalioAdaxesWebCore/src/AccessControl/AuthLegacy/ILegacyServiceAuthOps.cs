@@ -2,6 +2,7 @@ using Daldalio.Adaxes.Adsi;
 using Daldalio.Adaxes.Interop.Adsi;
 using Daldalio.Adaxes.Interop.Adsi.Utils;
 using System.Net;
+using Daldalio.Adaxes.Web.Common.AccessControl;
 
 namespace Daldalio.Adaxes.Web.Core.AccessControl.AuthLegacy
 {

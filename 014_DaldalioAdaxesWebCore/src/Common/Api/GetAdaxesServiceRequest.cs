@@ -1,7 +1,7 @@
 #region Using Directives
 
 using Daldalio.Adaxes.Web.Core.Common.Dto;
-using Daldalio.Adaxes.Web.Core.Localization;
+using Daldalio.Adaxes.Web.Infrastructure.Common;
 using Daldalio.Adaxes.Web.Core.Utils.DI;
 using MediatR;
 using System;
@@ -24,12 +24,12 @@ public class GetAdaxesServiceRequest : IRequest<AdaxesServiceDto>
 public class GetAdaxesServiceRequestHandler : IRequestHandler<GetAdaxesServiceRequest, AdaxesServiceDto>
 {
     private readonly IAdaxesServiceProviderBase adaxesServiceProvider;
-    private readonly IResourceProvider resourceProvider;
+    private readonly IAdaxesServiceDtoFactory adaxesServiceDtoFactory;
 
-    public GetAdaxesServiceRequestHandler(IAdaxesServiceProviderBase adaxesServiceProvider, IResourceProvider resourceProvider)
+    public GetAdaxesServiceRequestHandler(IAdaxesServiceProviderBase adaxesServiceProvider, IAdaxesServiceDtoFactory adaxesServiceDtoFactory)
     {
         this.adaxesServiceProvider = adaxesServiceProvider;
-        this.resourceProvider = resourceProvider;
+        this.adaxesServiceDtoFactory = adaxesServiceDtoFactory;
     }
 
     /// <summary>
@@ -43,7 +43,7 @@ public class GetAdaxesServiceRequestHandler : IRequestHandler<GetAdaxesServiceRe
         // What happens for an unknown id is left to the service provider; no not-found mapping is
         // done here.
         var serviceObj = adaxesServiceProvider.GetService(request.Id);
-        var dto = AdaxesServiceDto.Create(serviceObj, resourceProvider);
+        var dto = adaxesServiceDtoFactory.Create(serviceObj);
         return Task.FromResult(dto);
     }
 }
