@@ -10,13 +10,13 @@ namespace Daldalio.Adaxes.Web.Configurator.AccessControl
     /// The three checks run in order and stop at the first that grants; the outcome is kept in
     /// Result.
     /// </summary>
-    public class CheckModifyConfigurationPermissionOperation : Common.AccessControl.IPrincipalContextOperation
+    public class CheckModifyConfigurationPermissionOperation : Web.Common.AccessControl.IPrincipalContextOperation
     {
-        private readonly Common.Core.IAdaxesServiceProvider adaxesServiceProvider;
+        private readonly Web.Common.Core.IAdaxesServiceProvider adaxesServiceProvider;
         private bool result;
 
         public CheckModifyConfigurationPermissionOperation(
-            Common.Core.IAdaxesServiceProvider adaxesServiceProvider)
+            Web.Common.Core.IAdaxesServiceProvider adaxesServiceProvider)
         {
             this.adaxesServiceProvider = adaxesServiceProvider;
         }

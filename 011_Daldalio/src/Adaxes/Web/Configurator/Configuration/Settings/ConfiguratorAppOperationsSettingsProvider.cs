@@ -21,15 +21,15 @@ class ConfiguratorAppOperationsSettingsProvider : HostAppOperationsSettingsProvi
     {
         switch (configuration.Type)
         {
-            case WebInterfaceConfigurationType.CommonSignInConfiguration:
+            case WebInterfaceConfigurationType.CommonSignIn:
             {
                 return new CommonSignInAppOperationsSettings((CommonSignInConfiguration)configuration);
             }
-            case WebInterfaceConfigurationType.WebInterfaceConfiguration:
+            case WebInterfaceConfigurationType.WebInterface:
             {
                 return new WebUITypeAppOperationsSettings((WebInterfaceConfiguration)configuration);
             }
-            case WebInterfaceConfigurationType.ConfiguratorConfiguration:
+            case WebInterfaceConfigurationType.Configurator:
             {
                 var config = (ConfiguratorConfiguration)configuration;
 

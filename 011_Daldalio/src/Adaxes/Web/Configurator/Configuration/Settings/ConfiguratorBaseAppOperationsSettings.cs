@@ -1,5 +1,7 @@
 using Daldalio.Adaxes.Web.Configurator.AccessControl;
+using Daldalio.Adaxes.Models.WebApp.WebInterfaceConfiguration.Operations;
 using Daldalio.Adaxes.Web.Core.Common.Settings;
+using WebInterfaceConfiguration = Daldalio.Adaxes.Web.Core.AdaxesConfiguration.WebInterface.WebInterfaceConfiguration;
 
 namespace Daldalio.Adaxes.Web.Configurator.Configuration.Settings;
 
@@ -12,4 +14,12 @@ abstract class ConfiguratorBaseAppOperationsSettings : HostAppOperationsSettings
     {
         ReportsSettings = new ConfiguratorConfigurationRestrictorReportsSettings();
     }
+
+    // The configurator's settings are not built from a web interface's operations list (the base's
+    // InitFromOperations), so its per-operation steps add nothing here.
+    protected override void InitFromCopyOperation(OperationDtoBase operation, WebInterfaceConfiguration configuration) { }
+    protected override void InitFromCreateOperation(CreateOperationDto operation, WebInterfaceConfiguration configuration) { }
+    protected override void InitFromModifyOperation(OperationDtoBase operation, WebInterfaceConfiguration configuration) { }
+    protected override void InitFromEditExchangePropertiesConfiguration(EditExchangePropertiesOperationDto operation, WebInterfaceConfiguration configuration) { }
+    protected override void InitFromRenameOperation(OperationDtoBase operation, WebInterfaceConfiguration configuration) { }
 }

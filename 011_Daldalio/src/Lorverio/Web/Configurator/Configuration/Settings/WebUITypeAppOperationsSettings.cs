@@ -1,3 +1,14 @@
+using Daldalio.Adaxes.Models.WebApp.WebInterfaceConfiguration.Actions;
+using Daldalio.Adaxes.Models.WebApp.WebInterfaceConfiguration.Actions.Utils;
+using Daldalio.Adaxes.Models.WebApp.WebInterfaceConfiguration.Browsing;
+using Daldalio.Adaxes.Models.WebApp.WebInterfaceConfiguration.Common;
+using Daldalio.Adaxes.Models.WebApp.WebInterfaceConfiguration.FormsAndViews;
+using Daldalio.Adaxes.Models.WebApp.WebInterfaceConfiguration.Operations;
+using Daldalio.Adaxes.Models.WebApp.WebInterfaceConfiguration.TopLevelElements;
+using Daldalio.Adaxes.Utils;
+using Daldalio.Adaxes.Utils.ColumnValues;
+using Daldalio.Adaxes.Web.Core.AdaxesConfiguration.WebInterface;
+
 namespace Daldalio.Adaxes.Web.Configurator.Configuration.Settings;
 
 /// <summary>
@@ -231,7 +242,7 @@ internal class WebUITypeAppOperationsSettings : ConfiguratorBaseAppOperationsSet
         {
             switch (section.Type)
             {
-                case SectionType.DirectoryProperties:
+                case SectionType.Properties:
                     {
                         var settings = (DirectoryPropertiesSectionDto)section;
                         foreach (DirectoryPropertiesSectionItemDto item in settings.Items)

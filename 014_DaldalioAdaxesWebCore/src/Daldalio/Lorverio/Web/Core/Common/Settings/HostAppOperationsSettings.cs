@@ -97,10 +97,10 @@ public abstract class HostAppOperationsSettings : IHostAppOperationsSettings
 
             switch (operation.Type)
             {
-                case OperationType.AddMember:
+                case OperationType.AddMembers:
                     InitFromAddMemberOperation(operation, configuration);
                     break;
-                case OperationType.RemoveMember:
+                case OperationType.RemoveMembers:
                     InitFromRemoveMemberOperation(operation, configuration);
                     break;
                 case OperationType.AddToGroup:
@@ -125,10 +125,10 @@ public abstract class HostAppOperationsSettings : IHostAppOperationsSettings
                 case OperationType.DisableAccount:
                     InitFromDisableAccountOperation(operation, configuration);
                     break;
-                case OperationType.Modify:
+                case OperationType.Edit:
                     InitFromModifyOperation(operation, configuration);
                     break;
-                case OperationType.ModifyUserAdvancedParams:
+                case OperationType.AdvancedParameters:
                     ModifyUserAdvancedParams.SetIsAllowed();
                     break;
                 case OperationType.EnableAccount:
@@ -143,8 +143,8 @@ public abstract class HostAppOperationsSettings : IHostAppOperationsSettings
                 case OperationType.DeleteMailbox:
                     DeleteMailbox.SetIsAllowed();
                     break;
-                case OperationType.CreateEmailAddress:
-                case OperationType.ModifyEmailAddress:
+                case OperationType.EstablishEmailAddress:
+                case OperationType.EstablishEmailAddressOnGroup:
                     InitFromEnableEmailAddressOperation(operation, configuration);
                     break;
                 case OperationType.DeleteEmailAddress:
@@ -166,7 +166,7 @@ public abstract class HostAppOperationsSettings : IHostAppOperationsSettings
                 case OperationType.ResetPassword:
                     ResetPassword.SetIsAllowed();
                     break;
-                case OperationType.SendMail:
+                case OperationType.SendEmail:
                     SendMail.SetIsAllowed();
                     break;
                 case OperationType.SendSms:
@@ -175,10 +175,10 @@ public abstract class HostAppOperationsSettings : IHostAppOperationsSettings
                 case OperationType.UnlockAccount:
                     UnlockAccount.SetIsAllowed();
                     break;
-                case OperationType.RestoreDeletedObjects:
+                case OperationType.RestoreDeletedObject:
                     RestoreDeletedObjects.SetIsAllowed();
                     break;
-                case OperationType.None:
+                case OperationType.View:
                     break;
                 case OperationType.ExportVCard:
                     ExportVCard.SetIsAllowed();
