@@ -111,7 +111,7 @@ namespace Daldalio.Adaxes.Web.Infrastructure.AdaxesConfiguration.CustomCommands
             {
                 // Used as a validity test: the result is discarded and a throw means the value
                 // does not fit the parameter.
-                admParam.ValueToString(rawVal, ADM_VALUETARGET_ENUM.ADM_VALUETARGET_GUI);
+                admParam.ValueToString(rawVal, ADM_VALUETARGET_ENUM.ADM_VALUETARGET_REGULAR);
                 return null;
             }
             catch (Exception ex)
@@ -149,19 +149,19 @@ namespace Daldalio.Adaxes.Web.Infrastructure.AdaxesConfiguration.CustomCommands
             {
                 case ADM_PARAMETERTYPE_ENUM.ADM_PARAMETERTYPE_LIST:
                 case ADM_PARAMETERTYPE_ENUM.ADM_PARAMETERTYPE_DATETIME:
-                    result = CreateDefaultValue<string>(admParam.Type, rawProcessedValue);
+                    result = CreateDefaultValue<string>((ParameterType)admParam.Type, rawProcessedValue);
                     break;
                 case ADM_PARAMETERTYPE_ENUM.ADM_PARAMETERTYPE_CHECK:
-                    result = CreateDefaultValue<object>(admParam.Type, rawProcessedValue);
+                    result = CreateDefaultValue<object>((ParameterType)admParam.Type, rawProcessedValue);
                     break;
                 case ADM_PARAMETERTYPE_ENUM.ADM_PARAMETERTYPE_CHECKLIST:
-                    result = CreateDefaultValue<string[]>(admParam.Type, rawProcessedValue);
+                    result = CreateDefaultValue<string[]>((ParameterType)admParam.Type, rawProcessedValue);
                     break;
                 case ADM_PARAMETERTYPE_ENUM.ADM_PARAMETERTYPE_DIRECTORYOBJECT:
-                    result = CreateDefaultValue<DirectoryObjectReferenceDto[]>(admParam.Type, rawProcessedValue);
+                    result = CreateDefaultValue<DirectoryObjectReferenceDto[]>((ParameterType)admParam.Type, rawProcessedValue);
                     break;
                 default:
-                    result = CreateDefaultValue<object>(admParam.Type, rawProcessedValue);
+                    result = CreateDefaultValue<object>((ParameterType)admParam.Type, rawProcessedValue);
                     break;
             }
 

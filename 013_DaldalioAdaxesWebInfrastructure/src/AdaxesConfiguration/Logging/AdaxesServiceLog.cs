@@ -97,7 +97,7 @@ namespace Daldalio.Adaxes.Web.Infrastructure.AdaxesConfiguration.Logging
             {
                 initiator = new LogRecordObjectDto
                 {
-                    Kind = LogRecordObjectKind.Sid,
+                    Kind = LogRecordObjectKind.WellKnownPrincipal,
                     Value = sid.ToString()
                 };
             }
@@ -114,7 +114,7 @@ namespace Daldalio.Adaxes.Web.Infrastructure.AdaxesConfiguration.Logging
                 {
                     initiator = new LogRecordObjectDto
                     {
-                        Kind = LogRecordObjectKind.Unavailable,
+                        Kind = LogRecordObjectKind.UnavailableObject,
                         Value = new LogRecordUnavailableObjectDto
                         {
                             DisplayName = admRecord.Initiator.Name,
@@ -137,7 +137,7 @@ namespace Daldalio.Adaxes.Web.Infrastructure.AdaxesConfiguration.Logging
             {
                 dirObject = new LogRecordObjectDto
                 {
-                    Kind = LogRecordObjectKind.Unavailable,
+                    Kind = LogRecordObjectKind.UnavailableObject,
                     Value = new LogRecordUnavailableObjectDto
                     {
                         DisplayName = admRecord.TargetObjectName,
@@ -195,7 +195,7 @@ namespace Daldalio.Adaxes.Web.Infrastructure.AdaxesConfiguration.Logging
                 {
                     record.Initiator = new LogRecordObjectDto
                     {
-                        Kind = LogRecordObjectKind.Unavailable,
+                        Kind = LogRecordObjectKind.UnavailableObject,
                         Value = new LogRecordUnavailableObjectDto
                         {
                             Guid = initiatorGuid,
@@ -221,7 +221,7 @@ namespace Daldalio.Adaxes.Web.Infrastructure.AdaxesConfiguration.Logging
                 {
                     record.Object = new LogRecordObjectDto
                     {
-                        Kind = LogRecordObjectKind.Unavailable,
+                        Kind = LogRecordObjectKind.UnavailableObject,
                         Value = new LogRecordUnavailableObjectDto
                         {
                             Guid = targetGuid,

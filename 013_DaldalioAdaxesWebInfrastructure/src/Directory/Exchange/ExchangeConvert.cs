@@ -18,7 +18,6 @@ using Daldalio.Adaxes.Web.Core.Directory.Exchange.Dto.Properties.MailboxFeatures
 using System.Linq;
 using System.Text.RegularExpressions;
 using Daldalio.Adaxes.Models;
-using Daldalio.Adaxes.Web.Core.Common.Dto.Directory;
 using Daldalio.Adaxes.Web.Core.Directory.Exchange;
 using Daldalio.Adaxes.Models.Directory.DirectoryObjectReference;
 using Daldalio.Adaxes.Utils;
@@ -194,6 +193,56 @@ namespace Daldalio.Adaxes.Web.Infrastructure.Directory.Exchange
             ConvertFromMailAdmParameters(parameters, admParameters);
 
             return parameters;
+        }
+
+        /// <summary>
+        /// Applies the type-specific part first and the properties common to all recipients
+        /// afterwards, as ConvertMailParameters reads them. A type-specific part that the
+        /// modifications do not hold is left unchanged; an unknown parameters type throws.
+        /// </summary>
+        public void ModifyMailParameters(IAdmExchangeMailParameters admProps, ExchangePropertiesDto modifications)
+        {
+            if (admProps is null)
+            {
+                throw new ArgumentNullException(nameof(admProps));
+            }
+
+            if (modifications is null)
+            {
+                throw new ArgumentNullException(nameof(modifications));
+            }
+
+            switch (admProps.ParametersType)
+            {
+                case ADM_EXCHANGE_MAILPARAMSTYPE_ENUM.ADM_EXCHANGE_MAILPARAMSTYPE_MAILBOX:
+                    if (modifications.AsMailbox != null)
+                    {
+                        ModifyAdmExchangeMailboxParameters((IAdmExchangeMailboxParameters)admProps, modifications);
+                    }
+                    break;
+                case ADM_EXCHANGE_MAILPARAMSTYPE_ENUM.ADM_EXCHANGE_MAILPARAMSTYPE_CONTACT:
+                    if (modifications.AsContact != null)
+                    {
+                        ModifyAdmExchangeMailContactParameters((IAdmExchangeMailContactParameters)admProps, modifications);
+                    }
+                    break;
+                case ADM_EXCHANGE_MAILPARAMSTYPE_ENUM.ADM_EXCHANGE_MAILPARAMSTYPE_GROUP:
+                    if (modifications.AsGroup != null)
+                    {
+                        ModifyAdmExchangeMailGroupParameters((IAdmExchangeMailGroupParameters)admProps, modifications);
+                    }
+                    break;
+                case ADM_EXCHANGE_MAILPARAMSTYPE_ENUM.ADM_EXCHANGE_MAILPARAMSTYPE_RESOURCE:
+                    if (modifications.AsResource != null)
+                    {
+                        ModifyAdmExchangeResourceMailboxParameters((IAdmExchangeResourceMailboxParameters)admProps, modifications);
+                    }
+                    break;
+                default:
+                    throw new NotSupportedException();
+            }
+
+            ModifyCommonAdmExchangeMailParameters(admProps, modifications);
         }
 
         /// <summary>
@@ -1821,15 +1870,15 @@ namespace Daldalio.Adaxes.Web.Infrastructure.Directory.Exchange
                 acceptFrom = new ExchangeAcceptFromValueDto
                 {
                     Type = admDeliveryRestrictions.RequireSenderAuthentication
-                        ? ExchangeAcceptFromType.AuthenticatedSenders
-                        : ExchangeAcceptFromType.Everyone
+                        ? ExchangeAcceptFromType.Known
+                        : ExchangeAcceptFromType.All
                 };
             }
             else
             {
                 acceptFrom = new ExchangeAcceptFromValueDto
                 {
-                    Type = ExchangeAcceptFromType.ExplicitSenders,
+                    Type = ExchangeAcceptFromType.Specific,
                     Objects = ConvertFromAdmObjectReferences(admDeliveryRestrictions.AcceptMessagesOnlyFrom)
                 };
             }
@@ -1922,18 +1971,18 @@ namespace Daldalio.Adaxes.Web.Infrastructure.Directory.Exchange
                     var acceptMessagesOnlyFromRef = admMsgDeliveryRestrictions.AcceptMessagesOnlyFrom;
                     switch (msgDeliveryRestrictions.AcceptFrom.Type)
                     {
-                        case ExchangeAcceptFromType.Everyone:
+                        case ExchangeAcceptFromType.All:
                             // Switching to everyone or to authenticated senders also empties the
                             // explicit sender list, so the mode derived on read stays consistent
                             // with the flag.
                             admMsgDeliveryRestrictions.RequireSenderAuthentication = false;
                             acceptMessagesOnlyFromRef.Clear();
                             break;
-                        case ExchangeAcceptFromType.AuthenticatedSenders:
+                        case ExchangeAcceptFromType.Known:
                             admMsgDeliveryRestrictions.RequireSenderAuthentication = true;
                             acceptMessagesOnlyFromRef.Clear();
                             break;
-                        case ExchangeAcceptFromType.ExplicitSenders:
+                        case ExchangeAcceptFromType.Specific:
                             admMsgDeliveryRestrictions.RequireSenderAuthentication = false;
                             ModifyObjectReferenceCollection(acceptMessagesOnlyFromRef, msgDeliveryRestrictions.AcceptFrom.Objects);
                             break;
