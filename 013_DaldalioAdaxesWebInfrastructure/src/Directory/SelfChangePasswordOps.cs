@@ -1,3 +1,13 @@
+using System.Runtime.InteropServices;
+using Daldalio.Adaxes.Interop.Adsi;
+using Daldalio.Adaxes.Utils;
+using Daldalio.Adaxes.Web.Core.Directory;
+using Daldalio.Adaxes.Web.Core.Utils.DI;
+using Daldalio.Adaxes.Web.Infrastructure.Common;
+using Daldalio.Adaxes.Interop.Adsi.Utils;
+using Daldalio.Adaxes.Web.Core.AccessControl;
+using LogStrings = Daldalio.Adaxes.Web.Core.Utils.LogStrings;
+
 namespace Daldalio.Adaxes.Web.Infrastructure.Directory;
 
 /// <summary>

@@ -1,6 +1,16 @@
 using System.IO;
 using System.Xml;
 using System.Xml.Serialization;
+using System.Runtime.InteropServices;
+using Daldalio.Adaxes.Interop.Adsi;
+using Daldalio.Adaxes.Utils;
+using Daldalio.Adaxes.Web.Core.Directory;
+using Daldalio.Adaxes.Web.Core.Utils.DI;
+using Daldalio.Adaxes.Web.Infrastructure.Common;
+using Daldalio.Adaxes.Interop.Adsi.PersistentObjects;
+using System.Text;
+using Daldalio.Adaxes.Utils.Json;
+using LogStrings = Daldalio.Adaxes.Web.Core.Utils.LogStrings;
 
 namespace Daldalio.Adaxes.Web.Infrastructure.Directory;
 

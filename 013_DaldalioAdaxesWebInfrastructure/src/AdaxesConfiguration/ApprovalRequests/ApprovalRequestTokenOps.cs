@@ -13,7 +13,8 @@ using Daldalio.Adaxes.Web.Core.Resources;
 using Daldalio.Adaxes.Web.Core.Utils.DI;
 using Daldalio.Adaxes.Web.Infrastructure.Common;
 using Task = System.Threading.Tasks.Task;
-using ApprovalRequestInfo = Daldalio.Adaxes.Web.Core.AdaxesConfiguration.ApprovalRequests.ApprovalRequestInfo;
+using ApprovalRequestInfo = Daldalio.Adaxes.ApprovalRequests.ApprovalRequestInfo;
+using ApprovalRequestState = Daldalio.Adaxes.Web.Core.AdaxesConfiguration.ApprovalRequests.ApprovalRequestState;
 
 namespace Daldalio.Adaxes.Web.Infrastructure.AdaxesConfiguration.ApprovalRequests
 {
@@ -54,25 +55,45 @@ namespace Daldalio.Adaxes.Web.Infrastructure.AdaxesConfiguration.ApprovalRequest
 
 			ApprovalRequestProcessStatusDto statusDto = new ApprovalRequestProcessStatusDto();
 
-			statusDto.State = info.ApprovalState;
+			statusDto.State = (ApprovalRequestState)info.ApprovalState;
 
-			// For approved or declined requests By is the processor. For awaiting requests it is
+			// For approved or denied requests By is the processor. For pending requests it is
 			// the requestor. For any other state By stays null.
-			if (statusDto.State == ApprovalRequestState.Approved || statusDto.State == ApprovalRequestState.Declined)
+			if (statusDto.State == ApprovalRequestState.Approved || statusDto.State == ApprovalRequestState.Denied)
 			{
 				statusDto.By = ConvertToDirectoryObject(info.ProcessedBy, createObjectParams);
 			}
 
-			if ( statusDto.State == Models.ServiceConfiguration.ApprovalRequests.ApprovalRequestState.Awaiting)
+			if ( statusDto.State == ApprovalRequestState.Pending)
 			{
 				statusDto.By = ConvertToDirectoryObject(info.Requestor, createObjectParams);
 			}
 
-			// Date and reason are copied for every state, including awaiting.
+			// Date and reason are copied for every state, including pending.
 			statusDto.Date = info.ProcessingDateUtc;
 			statusDto.Reason = info.ProcessingReason;
 
 			return statusDto;
+		}
+
+		/// <summary>
+		/// Approves the request named by the token, with the given reason.
+		/// </summary>
+		public Task ApproveRequestAsync(string requestToken, string reason)
+		{
+			ExceptionHelper.ThrowIfNullOrEmpty(requestToken, "requestToken");
+
+			return ExecuteOperation(Adaptee.ApproveRequest, requestToken, reason, "IApprovalRequestOps2.ApproveRequest");
+		}
+
+		/// <summary>
+		/// Denies the request named by the token, with the given reason.
+		/// </summary>
+		public Task DenyRequestAsync(string requestToken, string reason)
+		{
+			ExceptionHelper.ThrowIfNullOrEmpty(requestToken, "requestToken");
+
+			return ExecuteOperation(Adaptee.DenyRequest, requestToken, reason, "IApprovalRequestOps2.DenyRequest");
 		}
 		#endregion
 
