@@ -41,7 +41,7 @@ namespace Daldalio.Adaxes.Web.UI.Favorites.Controls
 		{
 			// The container panel is tagged before the button is built so the row item is styled
 			// for a roll-up button.
-			ControlParentPanel.CssClass = Utils.HtmlUtils.AddCssClass(ControlParentPanel.CssClass, "itemWithRollupButton");
+			ControlParentPanel.CssClass = Web.Utils.HtmlUtils.AddCssClass(ControlParentPanel.CssClass, "itemWithRollupButton");
 			FavoritesRollupButton moveFavoriteObjectRollupButton = new FavoritesRollupButton();
 			moveFavoriteObjectRollupButton.ID = "MoveFavBtn";
 			// Only containers are listed, since a favourite can be moved only into a folder, not

@@ -286,12 +286,12 @@ namespace Daldalio.Adaxes.Web.UI.Search.UserControls
             Panel buttonPanel = (Panel)e.Item.FindControl("LetterPanel");
             if (character == selectedChar)
             {
-                buttonPanel.CssClass = Utils.HtmlUtils.AddCssClass(buttonPanel.CssClass, "selectedButton");
+                buttonPanel.CssClass = Web.Utils.HtmlUtils.AddCssClass(buttonPanel.CssClass, "selectedButton");
             }
             // The first button gets an extra class so styling can tell it apart.
             if (e.Item.ItemIndex == 0)
             {
-                buttonPanel.CssClass = Utils.HtmlUtils.AddCssClass(buttonPanel.CssClass, "firstLetter");
+                buttonPanel.CssClass = Web.Utils.HtmlUtils.AddCssClass(buttonPanel.CssClass, "firstLetter");
             }
             LinkButton link = (LinkButton)e.Item.FindControl("LetterLink");
             link.Text = character.ToString(CultureInfo.CurrentCulture);

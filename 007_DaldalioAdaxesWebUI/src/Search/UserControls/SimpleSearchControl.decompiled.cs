@@ -289,7 +289,7 @@ namespace Daldalio.Adaxes.Web.UI.Search.UserControls
 				}
 			}
 
-			private ValueProcessor ValueProcessor => ValueProcessorFactory.GetCurrent(base.Page, throwIfNotFound: true).GetValueProcessor(PropertyName);
+			private ValueProcessor ValueProcessor => ValueProcessorFactory.GetCurrent(base.Page, throwIfNotExist: true).GetValueProcessor(PropertyName);
 
 			public CriteriaPanel(SimpleSearchControl parentControl)
 			{
@@ -752,7 +752,7 @@ namespace Daldalio.Adaxes.Web.UI.Search.UserControls
 				foreach (IAdmProperty item in properties)
 				{
 					NtdsSearchFlags ntdsSearchFlags = (NtdsSearchFlags)item.SearchFlags;
-					if ((ntdsSearchFlags & NtdsSearchFlags.IndexedAtAnr) != 0)
+					if ((ntdsSearchFlags & NtdsSearchFlags.InAnr) != 0)
 					{
 						list.Add(item.LdapDisplayName);
 					}
@@ -1227,7 +1227,7 @@ namespace Daldalio.Adaxes.Web.UI.Search.UserControls
 				}
 			}
 			SearchButton.Click += SearchButton_Click;
-			ValueProcessorFactory current = ValueProcessorFactory.GetCurrent(base.Page, throwIfNotFound: true);
+			ValueProcessorFactory current = ValueProcessorFactory.GetCurrent(base.Page, throwIfNotExist: true);
 			current.EnableClientSide = true;
 			// All properties the form may offer are resolved up front so a value processor exists
 			// for any property a criteria panel selects.

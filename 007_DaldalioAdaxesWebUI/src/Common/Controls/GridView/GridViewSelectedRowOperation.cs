@@ -418,7 +418,7 @@ namespace Daldalio.Adaxes.Web.UI.Common.Controls.GridView
                     Adsi.AdsPath path = new Adsi.AdsPath(baseObjectPath);
                     if (path.PathType == Adsi.AdsPathType.DN)
                     {
-                        return Utils.AdsiHelper.GetObjectDomain(path);
+                        return Web.Utils.AdsiHelper.GetObjectDomain(path);
                     }
                 }
             }

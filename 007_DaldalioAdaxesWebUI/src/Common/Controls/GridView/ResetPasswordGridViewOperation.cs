@@ -73,7 +73,7 @@ namespace Daldalio.Adaxes.Web.UI.Common.Controls.GridView
       dialog.OkClick += Dialog_OkClick;
       // The dialog shows password input controls, and configuration parameters, when present,
       // customise it.
-      dialog.ResetPasswordControl.Mode = ResetPasswordControlMode.PasswordInputControls;
+      dialog.ResetPasswordControl.Mode = ResetPasswordControlMode.MultipleObjects;
 
       ResetPasswordOperationParametersElement parameters = ConfigurationParameters as ResetPasswordOperationParametersElement;
       if (parameters != null)
@@ -91,7 +91,7 @@ namespace Daldalio.Adaxes.Web.UI.Common.Controls.GridView
       {
         MustBeExecuted = true; // Note: set MustBeExecuted BEFORE executing OnSelectedForExecution 
         // (There is an exception thrown in OnSelectedForExecution method)
-        isTemplateUsed = (resetPasswordDialog.ResetPasswordControl.PasswordInputType == ResetPasswordInputType.PasswordTemplate);
+        isTemplateUsed = (resetPasswordDialog.ResetPasswordControl.PasswordInputType == ResetPasswordInputType.GenerateUsingTemplate);
         // With a template, newPassword holds the template text, not a real password; the executor
         // gets isTemplateUsed to tell them apart.
         if (isTemplateUsed)
