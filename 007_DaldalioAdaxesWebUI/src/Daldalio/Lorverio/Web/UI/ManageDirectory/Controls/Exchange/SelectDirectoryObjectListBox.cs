@@ -216,7 +216,7 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls.Exchange
             // search. Without a target, no domain property is sent.
             if (TargetObject != null)
             {
-                AdsPath adsPath = new AdsPath(TargetObject.Path);
+                AdsPath adsPath = TargetObject.Path;
                 Ldap.DN dn = new Ldap.DN(adsPath.DN);
                 string domain = Transform.ExtractDomainNameFromDN(dn);
 
