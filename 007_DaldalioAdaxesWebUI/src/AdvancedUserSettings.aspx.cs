@@ -62,7 +62,7 @@ namespace Daldalio.Adaxes.Web.UI
             // The title shows the object name taken from the current object's path.
             Page.Title = string.Format(
                 CultureInfo.CurrentCulture,
-                Resources.Strings.TitleTemplate, 
+                global::Resources.Strings.TitleTemplate, 
                 AdsiHelper.ExtractObjectName(this.CurrentObjectInfo.Path));
         }
 

@@ -16,7 +16,7 @@ using Daldalio.Adaxes.Web.UI.Common.MasterPages;
 using Daldalio.Adaxes.Web.UI.Common.Pages;
 using Daldalio.Adaxes.Web.UI.Common.UserControls;
 using Daldalio.Adaxes.Web.Utils;
-using Strings = Resources.Strings;
+using Strings = global::Resources.Strings;
 
 namespace Daldalio.Adaxes.Web.UI
 {
@@ -90,7 +90,7 @@ namespace Daldalio.Adaxes.Web.UI
                 approvalsControl.SetHeaderIconUrl(CommonImages.BuildImageUrl("myapprovals.big.png"));
                 this.Title = String.Format(CultureInfo.CurrentCulture, Strings.TitleTemplate, Strings.MyApprovals);
                 approvalsControl.Name = Strings.MyApprovals;
-                approvalsControl.Description = Resources.ApprovalRequestsStrings.MyApprovalsDescription;
+                approvalsControl.Description = global::Resources.ApprovalRequestsStrings.MyApprovalsDescription;
             }
             else
             {
@@ -99,7 +99,7 @@ namespace Daldalio.Adaxes.Web.UI
                 approvalsControl.SetHeaderIconUrl(CommonImages.BuildImageUrl("myrequests.big.png"));
                 this.Title = String.Format(CultureInfo.CurrentCulture, Strings.TitleTemplate, Strings.MyRequests);
                 approvalsControl.Name = Strings.MyRequests;
-                approvalsControl.Description = Resources.ApprovalRequestsStrings.MyRequestsDescription;
+                approvalsControl.Description = global::Resources.ApprovalRequestsStrings.MyRequestsDescription;
             }
         }
 

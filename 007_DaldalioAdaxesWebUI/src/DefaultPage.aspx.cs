@@ -19,8 +19,8 @@ namespace Daldalio.Adaxes.Web.UI
 		{
 			base.OnLoad(e);
 			Master.SelectedMainMenuItem = MainMenuItemType.Home;
-			Title = Resources.Strings.WelcomeAdaxes;
-			NavPanel.Name = Resources.Strings.Home;
+			Title = global::Resources.Strings.WelcomeAdaxes;
+			NavPanel.Name = global::Resources.Strings.Home;
 		}
 
 		/// <summary>

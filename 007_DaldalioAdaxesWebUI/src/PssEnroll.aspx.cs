@@ -42,10 +42,10 @@ namespace Daldalio.Adaxes.Web.UI {
 
             // The title is built by putting the enroll page title into the shared title template,
             // using the current UI culture.
-            Title = string.Format(System.Globalization.CultureInfo.CurrentCulture, Resources.Strings.TitleTemplate,
-                Resources.PasswordSelfServiceStrings.EnrollPageTitle);
+            Title = string.Format(System.Globalization.CultureInfo.CurrentCulture, global::Resources.Strings.TitleTemplate,
+                global::Resources.PasswordSelfServiceStrings.EnrollPageTitle);
 
-            NavPanel.Name = Resources.PasswordSelfServiceStrings.PasswordSelfService;
+            NavPanel.Name = global::Resources.PasswordSelfServiceStrings.PasswordSelfService;
         }
 
         /// <summary>

@@ -58,9 +58,9 @@ namespace Daldalio.Adaxes.Web.UI
 			base.InitLocalizationResources();
 			// The title is built with the current culture from the shared template, so it follows
 			// the language chosen for the request.
-			Title = String.Format(CultureInfo.CurrentCulture, Resources.Strings.TitleTemplate,
-				Resources.PasswordSelfServiceStrings.SelfPasswordResetTitle);
-			Master.WelcomeMessage = Resources.PasswordSelfServiceStrings.SelfPasswordResetTitle;
+			Title = String.Format(CultureInfo.CurrentCulture, global::Resources.Strings.TitleTemplate,
+				global::Resources.PasswordSelfServiceStrings.SelfPasswordResetTitle);
+			Master.WelcomeMessage = global::Resources.PasswordSelfServiceStrings.SelfPasswordResetTitle;
 		}
 
 		public new SimpleMasterPage Master

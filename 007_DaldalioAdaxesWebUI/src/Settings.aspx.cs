@@ -94,7 +94,7 @@ namespace Daldalio.Adaxes.Web.UI
 			base.OnInit(e);
 			
 			this.HeaderCtrl.SetIconUrl(CommonImages.BuildImageUrl("mysettings.big.png"));
-			this.HeaderCtrl.Name = Resources.Strings.MySettings;
+			this.HeaderCtrl.Name = global::Resources.Strings.MySettings;
 			this.HeaderCtrl.Description = (String)this.GetLocalResourceObject("SettingsDescription");
 
 
@@ -103,76 +103,76 @@ namespace Daldalio.Adaxes.Web.UI
 			if (PageUrl.IsPageEnabled("~/Default.aspx"))
 			{
 				System.Web.UI.WebControls.ListItem homeItem = new System.Web.UI.WebControls.ListItem(
-					Resources.Strings.Home, "~/Default.aspx");
+					global::Resources.Strings.Home, "~/Default.aspx");
 				StartPageDropDownList.Items.Add(homeItem);
 			}
 
 			if (PageUrl.IsPageEnabled("~/SearchSimple.aspx"))
 			{
 				System.Web.UI.WebControls.ListItem searchItem = new System.Web.UI.WebControls.ListItem(
-					Resources.Strings.Search, "~/SearchSimple.aspx");
+					global::Resources.Strings.Search, "~/SearchSimple.aspx");
 				StartPageDropDownList.Items.Add(searchItem);
 			}
 
 			if (PageUrl.IsPageEnabled("~/ViewReport.aspx"))
 			{
 				System.Web.UI.WebControls.ListItem reportsItem = new System.Web.UI.WebControls.ListItem(
-					Resources.Strings.Reports, "~/ViewReport.aspx");
+					global::Resources.Strings.Reports, "~/ViewReport.aspx");
 				StartPageDropDownList.Items.Add(reportsItem);
 			}
 
 			if (PageUrl.IsPageEnabled("~/BasketPage.aspx"))
 			{
 				System.Web.UI.WebControls.ListItem basketItem = new System.Web.UI.WebControls.ListItem(
-					Resources.Strings.Basket, "~/BasketPage.aspx");
+					global::Resources.Strings.Basket, "~/BasketPage.aspx");
 				StartPageDropDownList.Items.Add(basketItem);
 			}
 
 			if (PageUrl.IsPageEnabled("~/Favorites.aspx"))
 			{
 				System.Web.UI.WebControls.ListItem favoritesItem = new System.Web.UI.WebControls.ListItem(
-					Resources.Strings.MyFavorites, "~/Favorites.aspx");
+					global::Resources.Strings.MyFavorites, "~/Favorites.aspx");
 				StartPageDropDownList.Items.Add(favoritesItem);
 			}
 
 			if (PageUrl.IsPageEnabled("~/MyProperties.aspx"))
 			{
 				System.Web.UI.WebControls.ListItem myPropertiesItem = new System.Web.UI.WebControls.ListItem(
-					Resources.Strings.MyProperties, "~/MyProperties.aspx");
+					global::Resources.Strings.MyProperties, "~/MyProperties.aspx");
 				StartPageDropDownList.Items.Add(myPropertiesItem);
 			}
 
 			if (PageUrl.IsPageEnabled("~/MyTeam.aspx"))
 			{
 				System.Web.UI.WebControls.ListItem myTeamItem = new System.Web.UI.WebControls.ListItem(
-					Resources.Strings.MyTeam, "~/MyTeam.aspx");
+					global::Resources.Strings.MyTeam, "~/MyTeam.aspx");
 				StartPageDropDownList.Items.Add(myTeamItem);
 			}
 
 			if (PageUrl.IsPageEnabled("~/MyDepartment.aspx"))
 			{
 				System.Web.UI.WebControls.ListItem myDepartmentItem = new System.Web.UI.WebControls.ListItem(
-					Resources.Strings.MyDepartment, "~/MyDepartment.aspx");
+					global::Resources.Strings.MyDepartment, "~/MyDepartment.aspx");
 				StartPageDropDownList.Items.Add(myDepartmentItem);
 			}
 
 			if (PageUrl.IsPageEnabled("~/MyManagedObjects.aspx"))
 			{
 				System.Web.UI.WebControls.ListItem myManagedObjectsItem = new System.Web.UI.WebControls.ListItem(
-					Resources.Strings.MyManagedObjects, "~/MyManagedObjects.aspx");
+					global::Resources.Strings.MyManagedObjects, "~/MyManagedObjects.aspx");
 				StartPageDropDownList.Items.Add(myManagedObjectsItem);
 			}
 
 			if (PageUrl.IsPageEnabled("~/Approvals.aspx"))
 			{
 				System.Web.UI.WebControls.ListItem myApprovalRequestItem = new System.Web.UI.WebControls.ListItem(
-					Resources.Strings.MyApprovals, UrlBuilder.BuildUrl("~/Approvals.aspx",
+					global::Resources.Strings.MyApprovals, UrlBuilder.BuildUrl("~/Approvals.aspx",
 					"type",
 					ApprovalRequestGridType.MyApproval.ToString()));
 				StartPageDropDownList.Items.Add(myApprovalRequestItem);
 
 				System.Web.UI.WebControls.ListItem myRequestApprovalRequestItem = new System.Web.UI.WebControls.ListItem(
-					Resources.Strings.MyRequests, UrlBuilder.BuildUrl("~/Approvals.aspx",
+					global::Resources.Strings.MyRequests, UrlBuilder.BuildUrl("~/Approvals.aspx",
 					"type",
 					ApprovalRequestGridType.MyRequest.ToString()));
 				StartPageDropDownList.Items.Add(myRequestApprovalRequestItem);
@@ -181,7 +181,7 @@ namespace Daldalio.Adaxes.Web.UI
 			if (PageUrl.IsPageEnabled("~/Settings.aspx"))
 			{
 				System.Web.UI.WebControls.ListItem settingsItem = new System.Web.UI.WebControls.ListItem(
-					Resources.Strings.MySettings, "~/Settings.aspx");
+					global::Resources.Strings.MySettings, "~/Settings.aspx");
 				StartPageDropDownList.Items.Add(settingsItem);
 			}
 
@@ -194,7 +194,7 @@ namespace Daldalio.Adaxes.Web.UI
 			else
 			{
 				StartPageDropDownList.Items.Insert(0, new System.Web.UI.WebControls.ListItem(
-					String.Format("<{0}>", Resources.ManageDirectoryStrings.Default), String.Empty));
+					String.Format("<{0}>", global::Resources.ManageDirectoryStrings.Default), String.Empty));
 			}
 
 			// The handler is attached in OnInit so it is in place before postback events are
@@ -241,11 +241,11 @@ namespace Daldalio.Adaxes.Web.UI
 		{
 			base.InitLocalizationResources();
 
-			Title = String.Format(CultureInfo.CurrentCulture, Resources.Strings.TitleTemplate,
-				Resources.Strings.MySettings);
-			this.Submenu.Name = Resources.Strings.MySettings;
+			Title = String.Format(CultureInfo.CurrentCulture, global::Resources.Strings.TitleTemplate,
+				global::Resources.Strings.MySettings);
+			this.Submenu.Name = global::Resources.Strings.MySettings;
 
-			SaveButton.Text = Resources.Strings.Save;
+			SaveButton.Text = global::Resources.Strings.Save;
 		}
 
 		private SettingsPagePresenter Presenter

@@ -276,14 +276,14 @@ namespace Daldalio.Adaxes.Web.UI
 		{
 			base.InitLocalizationResources();
 
-			this.Title = string.Format(CultureInfo.CurrentCulture, Resources.Strings.TitleTemplate, GetLocalResourceObject("ApprovalRequest"));
+			this.Title = string.Format(CultureInfo.CurrentCulture, global::Resources.Strings.TitleTemplate, GetLocalResourceObject("ApprovalRequest"));
 
 			this.NavPanel.Name = (string)GetLocalResourceObject("ApprovalRequest");
-			this.ApproveButton.Text = Resources.ApprovalRequestsStrings.Approve;
-			this.DenyButton.Text = Resources.ApprovalRequestsStrings.Deny;
-			this.DenialReasonCueExtender.CueText = Resources.ApprovalRequestsStrings.TypeDenialReason;
-			this.CancellationReasonCueExtender.CueText = Resources.ApprovalRequestsStrings.TypeCancellationReason;
-			CancelButton.Text = Resources.Strings.Cancel;
+			this.ApproveButton.Text = global::Resources.ApprovalRequestsStrings.Approve;
+			this.DenyButton.Text = global::Resources.ApprovalRequestsStrings.Deny;
+			this.DenialReasonCueExtender.CueText = global::Resources.ApprovalRequestsStrings.TypeDenialReason;
+			this.CancellationReasonCueExtender.CueText = global::Resources.ApprovalRequestsStrings.TypeCancellationReason;
+			CancelButton.Text = global::Resources.Strings.Cancel;
 		}
 
 		#endregion Protected interface
@@ -327,7 +327,7 @@ namespace Daldalio.Adaxes.Web.UI
 			if (userInfo.ObjectInfo == null)
 			{
 				nameLink.Visible = false;
-				nameLabel.Text = Resources.Strings.NA;
+				nameLabel.Text = global::Resources.Strings.NA;
 				iconImg.ImageUrl =
 					CommonImages.BuildObjectTypeIconUrl("object.unavailable.png");
 
@@ -357,7 +357,7 @@ namespace Daldalio.Adaxes.Web.UI
 					nameLabel.Visible = true;
 					// The label may contain markup, so the UPN text is encoded separately and the
 					// non-breaking space is added after.
-					nameLabel.Text = "&nbsp;" + HttpUtility.HtmlEncode(string.Format(CultureInfo.CurrentCulture, Resources.Strings.BracketsTemplate, userInfo.UpnName));
+					nameLabel.Text = "&nbsp;" + HttpUtility.HtmlEncode(string.Format(CultureInfo.CurrentCulture, global::Resources.Strings.BracketsTemplate, userInfo.UpnName));
 				}
 				else
 				{

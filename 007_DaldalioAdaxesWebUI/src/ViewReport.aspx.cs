@@ -79,7 +79,7 @@ namespace Daldalio.Adaxes.Web.UI
 		protected override void InitLocalizationResources()
 		{
 			base.InitLocalizationResources();
-			String title = String.Format(System.Globalization.CultureInfo.CurrentCulture, Resources.Strings.TitleTemplate, Resources.Strings.Reports);
+			String title = String.Format(System.Globalization.CultureInfo.CurrentCulture, global::Resources.Strings.TitleTemplate, global::Resources.Strings.Reports);
 			// With additional assignment to fix ASP.NET rendering title code bug,
 			// which can encode tag inside title in some national cultures.
 			String stringFix = title;
