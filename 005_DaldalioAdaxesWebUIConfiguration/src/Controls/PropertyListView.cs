@@ -247,8 +247,8 @@ namespace Daldalio.Adaxes.Web.UI.Configuration.Controls
 			if (showAliases)
 			{
 				var cache = AttributeAliasesCache.Instance;
-				Func<String, Tuple<String, ReadOnlyCollection<String>>> selector = alias => new Tuple<String, ReadOnlyCollection<String>>(alias, cache.GetAttributeNames(alias));
-				Func<Tuple<String, ReadOnlyCollection<String>>, Boolean> predicate = a => a.Item2.Intersect(names, cmp).Any();
+				Func<String, System.Tuple<String, ReadOnlyCollection<String>>> selector = alias => new System.Tuple<String, ReadOnlyCollection<String>>(alias, cache.GetAttributeNames(alias));
+				Func<System.Tuple<String, ReadOnlyCollection<String>>, Boolean> predicate = a => a.Item2.Intersect(names, cmp).Any();
 
 				var aliasesObj = cache.GetAllAliases().Select(selector).Where(predicate).Select(a => a.Item1);
 				foreach (var alias in aliasesObj)

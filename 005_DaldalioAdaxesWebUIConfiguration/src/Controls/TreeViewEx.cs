@@ -19,6 +19,12 @@ namespace Daldalio.Adaxes.Web.UI.Configuration.Controls
 		/// </summary>
 		public event TreeViewEventHandler NodeStateChanged;
 
+		/// <summary>
+		/// The node over which the context menu was last opened: the node right-clicked, or the
+		/// selected node when the menu key or Shift+F10 opened it.
+		/// </summary>
+		public TreeNode ContextMenuNode { get; private set; }
+
 		public TreeViewEx()
 		{
 			StateImageList = CreateStateImageList();
@@ -56,6 +62,8 @@ namespace Daldalio.Adaxes.Web.UI.Configuration.Controls
 
 		protected override void OnNodeMouseClick(TreeNodeMouseClickEventArgs e)
 		{
+			if (e.Button == MouseButtons.Right)
+				ContextMenuNode = e.Node;
 			base.OnNodeMouseClick(e);
 			TreeViewHitTestInfo hit = HitTest(e.Location);
 			if (hit.Node != null && hit.Location == TreeViewHitTestLocations.StateImage)
@@ -64,6 +72,8 @@ namespace Daldalio.Adaxes.Web.UI.Configuration.Controls
 
 		protected override void OnKeyDown(KeyEventArgs e)
 		{
+			if (e.KeyCode == Keys.Apps || (e.KeyCode == Keys.F10 && e.Shift))
+				ContextMenuNode = SelectedNode;
 			base.OnKeyDown(e);
 			if (e.KeyCode == Keys.Space && SelectedNode != null)
 			{

@@ -25,5 +25,44 @@ namespace Daldalio.Adaxes.Web.UI.Configuration.Controls
 
         [DllImport("user32.dll")]
         internal static extern IntPtr WindowFromPoint(Point point);
+
+        [DllImport("user32.dll", CharSet = CharSet.Unicode)]
+        internal static extern IntPtr SendMessage(IntPtr hWnd, int msg, IntPtr wParam, ref HDITEM lParam);
+
+        /// <summary>
+        /// A header control item (commctrl.h HDITEMW), as HDM_GETITEM and HDM_SETITEM take it.
+        /// </summary>
+        [StructLayout(LayoutKind.Sequential, CharSet = CharSet.Unicode)]
+        internal struct HDITEM
+        {
+            /// <summary>Which members hold valid data (HDI_*).</summary>
+            [Flags]
+            internal enum Mask
+            {
+                Format = 0x0004,
+            }
+
+            /// <summary>The item's format flags (HDF_*).</summary>
+            [Flags]
+            internal enum Format
+            {
+                SortDown = 0x0200,
+                SortUp = 0x0400,
+            }
+
+            public Mask mask;
+            public int cxy;
+            [MarshalAs(UnmanagedType.LPWStr)]
+            public string pszText;
+            public IntPtr hbm;
+            public int cchTextMax;
+            public Format fmt;
+            public IntPtr lParam;
+            public int iImage;
+            public int iOrder;
+            public uint type;
+            public IntPtr pvFilter;
+            public uint state;
+        }
     }
 }

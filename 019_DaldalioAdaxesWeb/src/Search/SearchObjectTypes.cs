@@ -21,5 +21,6 @@ namespace Daldalio.Adaxes.Web.Search
         GroupsDistribution = 0x8,
         Contacts = 0x10,
         Computers = 0x20,
+        AllObjectTypes = Users | Groups | Contacts | Computers,
     }
 }

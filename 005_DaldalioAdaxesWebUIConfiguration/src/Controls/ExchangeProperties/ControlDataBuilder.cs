@@ -54,9 +54,9 @@ namespace Daldalio.Adaxes.Web.UI.Configuration.Controls.ExchangeProperties
         {
             switch (props)
             {
-                case RecipientType.User: return WinPropTree.UserMailboxEnabled;
-                case RecipientType.Contact: case RecipientType.UserContactMail: case RecipientType.MailContact: return WinPropTree.UserContactMailEnabled;
-                case RecipientType.Group: return WinPropTree.GroupMailEnabled;
+                case RecipientType.MailboxEnabledUser: return WinPropTree.UserMailboxEnabled;
+                case RecipientType.MailEnabledContact: case RecipientType.MailEnabledUserAndContact: case RecipientType.MailEnabledUser: return WinPropTree.UserContactMailEnabled;
+                case RecipientType.MailEnabledGroup: return WinPropTree.GroupMailEnabled;
                 // Unknown recipient types fall back to the user mailbox subset rather than the
                 // full tree.
                 default: return WinPropTree.UserMailboxEnabled;

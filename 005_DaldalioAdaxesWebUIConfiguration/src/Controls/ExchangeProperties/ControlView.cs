@@ -4,7 +4,6 @@ using System.ComponentModel;
 using System.Drawing;
 using System.Linq;
 using System.Windows.Forms;
-using Daldalio.Adaxes.Web.Configuration.Exchange.Extensions;
 
 namespace Daldalio.Adaxes.Web.UI.Configuration.Controls.ExchangeProperties
 {

@@ -88,7 +88,7 @@ namespace Daldalio.Adaxes.Web.UI.Configuration.Controls.SectionFieldParams
 		{
 			// The "G" format gives the enum member's name, so the stored default is that name as
 			// text, not its number.
-			var mode = BooleanEditorMode.Selcetion.ToString("G");
+			var mode = BooleanEditorMode.DropDown.ToString("G");
 			var defaults = new Dictionary<string, string>(cmp) { { "boolParameters", mode } };
 			// The default only fills in a missing key. A boolParameters value that is already
 			// configured is kept as it is.

@@ -37,8 +37,8 @@ namespace Daldalio.Adaxes.Web.UI.Configuration.Controls.SectionFieldParams.BoolP
                     // Only one of the three flags ends up true here, but the three-state mode
                     // leaves the simple-checkbox flag false.
                     vm.IsDropDownSelected = mode == BooleanEditorMode.DropDown;
-                    vm.IsSimpleCheckSelected = mode == BooleanEditorMode.SimpleCheckBox;
-                    vm.IsTristateCheckSelected = mode == BooleanEditorMode.TriStateCheckBox;
+                    vm.IsSimpleCheckSelected = mode == BooleanEditorMode.SimpleCheckbox;
+                    vm.IsTristateCheckSelected = mode == BooleanEditorMode.TristateCheckbox;
                 }
                 else if ("customTrueText".Equals(key, oic))
                     vm.CustomTrueText = val;
@@ -81,12 +81,12 @@ namespace Daldalio.Adaxes.Web.UI.Configuration.Controls.SectionFieldParams.BoolP
                 // with neither mode flag set, the result is empty.
                 if (vm.IsTristateCheckSelected)
                 {
-                    var mode = BooleanEditorMode.TriStateCheckBox.ToString("G");
+                    var mode = BooleanEditorMode.TristateCheckbox.ToString("G");
                     result["boolParameters"] = mode;
                 }
                 else
                 {
-                    var mode = BooleanEditorMode.SimpleCheckBox.ToString("G");
+                    var mode = BooleanEditorMode.SimpleCheckbox.ToString("G");
                     result["boolParameters"] = mode;
                 }
             }

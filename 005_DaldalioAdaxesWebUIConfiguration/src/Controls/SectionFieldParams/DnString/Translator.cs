@@ -75,19 +75,19 @@ namespace Daldalio.Adaxes.Web.UI.Configuration.Controls.SectionFieldParams.DnStr
             {
                 commonObjectTypes = (SearchObjectTypes)0;
             }
-            if (commonObjectTypes.Has(SearchObjectTypes.ActiveUsers))
+            if (commonObjectTypes.Has(SearchObjectTypes.UsersEnabled))
             {
                 result.UsersEnabledChecked = true;
             }
-            if (commonObjectTypes.Has(SearchObjectTypes.DisabledUsers))
+            if (commonObjectTypes.Has(SearchObjectTypes.UsersDisabled))
             {
                 result.UsersDisabledChecked = true;
             }
-            if (commonObjectTypes.Has(SearchObjectTypes.SecurityGroups))
+            if (commonObjectTypes.Has(SearchObjectTypes.GroupsSecurity))
             {
                 result.SecurityChecked = true;
             }
-            if (commonObjectTypes.Has(SearchObjectTypes.DistributionGroups))
+            if (commonObjectTypes.Has(SearchObjectTypes.GroupsDistribution))
             {
                 result.DistributionChecked = true;
             }
@@ -154,19 +154,19 @@ namespace Daldalio.Adaxes.Web.UI.Configuration.Controls.SectionFieldParams.DnStr
             SearchObjectTypes commonObjectTypesVal = 0;
             if (vm.UsersEnabledChecked)
             {
-                commonObjectTypesVal |= SearchObjectTypes.ActiveUsers;
+                commonObjectTypesVal |= SearchObjectTypes.UsersEnabled;
             }
             if (vm.UsersDisabledChecked)
             {
-                commonObjectTypesVal |= SearchObjectTypes.DisabledUsers;
+                commonObjectTypesVal |= SearchObjectTypes.UsersDisabled;
             }
             if (vm.SecurityChecked)
             {
-                commonObjectTypesVal |= SearchObjectTypes.SecurityGroups;
+                commonObjectTypesVal |= SearchObjectTypes.GroupsSecurity;
             }
             if (vm.DistributionChecked)
             {
-                commonObjectTypesVal |= SearchObjectTypes.DistributionGroups;
+                commonObjectTypesVal |= SearchObjectTypes.GroupsDistribution;
             }
             if (vm.ContactsChecked)
             {

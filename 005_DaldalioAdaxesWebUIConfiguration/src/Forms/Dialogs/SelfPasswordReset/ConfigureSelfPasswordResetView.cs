@@ -46,17 +46,17 @@ namespace Daldalio.Adaxes.Web.UI.Configuration.Forms.Dialogs.SelfPasswordReset
             // ComboBoxItem entries so that GetDataFromControls can cast SelectedItem and read Tag.
             // Clearing also keeps repeated SetData calls from adding duplicates.
             showPssCombo.Items.Clear();
-            showPssCombo.Items.Add(new ComboBoxItem(Common.UserPssPromptFrequency.EveryTime,
+            showPssCombo.Items.Add(new ComboBoxItem(Web.Common.UserPssPromptFrequency.EveryTime,
                 Strings.UserPssPromptFrequency_EveryTime));
 
-            showPssCombo.Items.Add(new ComboBoxItem(Common.UserPssPromptFrequency.OnceADay,
+            showPssCombo.Items.Add(new ComboBoxItem(Web.Common.UserPssPromptFrequency.OnceADay,
     Strings.UserPssPromptFrequency_OnceADay));
 
             // Any frequency other than OncePerDay falls back to index 0 (EveryTime). The indexes
             // depend on the order of the Add calls above.
             showPssCombo.SelectedIndex = 0;
 
-            if (data.PromptUserToEnroll == Common.UserPssPromptFrequency.OnceADay)
+            if (data.PromptUserToEnroll == Web.Common.UserPssPromptFrequency.OnceADay)
             {
                 showPssCombo.SelectedIndex = 1;
             }
@@ -92,7 +92,7 @@ namespace Daldalio.Adaxes.Web.UI.Configuration.Forms.Dialogs.SelfPasswordReset
             data.UserPssPromptConfigEnabled = promptEnabledCheck.Checked;
             // SetData must run first so that the selected item is a ComboBoxItem with a frequency
             // Tag.
-            data.PromptUserToEnroll = (Common.UserPssPromptFrequency)(((ComboBoxItem)showPssCombo.SelectedItem).Tag);
+            data.PromptUserToEnroll = (Web.Common.UserPssPromptFrequency)(((ComboBoxItem)showPssCombo.SelectedItem).Tag);
         }
         #endregion
         #endregion

@@ -2,7 +2,6 @@ using System;
 using System.Windows.Forms;
 using System.Drawing;
 
-using Daldalio.Adaxes.WinForms.Common.Forms;
 
 using Daldalio.Adaxes.WinForms.Common.Wizard;
 using Daldalio.Adaxes.Web.UI.Configuration.Forms.Wizards.DirectoryObjectSection.Pages;

@@ -5,7 +5,6 @@ using System.Drawing.Drawing2D;
 using System.Windows.Forms;
 using Daldalio.Adaxes.WinForms.Common.Wizard;
 using Daldalio.Adaxes.Web.UI.Configuration.Utils;
-using Daldalio.Adaxes.WinForms.Common.Forms;
 using Daldalio.Adaxes.Web.UI.Configuration.Resources;
 using Daldalio.Adaxes.Utils;
 

@@ -3,7 +3,6 @@ using System.Windows.Forms;
 
 using Daldalio.Adaxes.WinForms.Common.Wizard;
 using Daldalio.Adaxes.Web.UI.Configuration.Utils;
-using Daldalio.Adaxes.WinForms.Common.Forms;
 using Daldalio.Adaxes.Web.UI.Configuration.Resources;
 namespace Daldalio.Adaxes.Web.UI.Configuration.Forms.Wizards.DirectoryObjectSection.Pages
 {

@@ -190,7 +190,7 @@ namespace Daldalio.Adaxes.Web.UI.Configuration.Forms.Wizards.DirectoryObjectSect
 
     private void UpdateControls()
     {
-      this.wizard.SetWizardButtons(WizardButtons.Back | WizardButtons.Finish);
+      this.wizard.SetWizardButtons((int)(WizardButtons.Back | WizardButtons.Finish));
     }
 
     #endregion

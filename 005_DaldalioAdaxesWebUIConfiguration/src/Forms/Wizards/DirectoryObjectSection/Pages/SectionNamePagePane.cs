@@ -129,11 +129,11 @@ namespace Daldalio.Adaxes.Web.UI.Configuration.Forms.Wizards.DirectoryObjectSect
       var count = data.AvailableSections.Except(data.DisabledSections).Count();
       if (count > 1)
       {
-        this.wizard.SetWizardButtons(WizardButtons.Next);  
+        this.wizard.SetWizardButtons((int)WizardButtons.Next);  
       }
       else if (count == 1)
       {
-        this.wizard.SetWizardButtons(WizardButtons.Finish);  
+        this.wizard.SetWizardButtons((int)WizardButtons.Finish);  
       }
       else
       {

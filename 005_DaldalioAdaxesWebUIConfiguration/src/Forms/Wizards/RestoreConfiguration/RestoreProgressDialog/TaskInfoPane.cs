@@ -4,11 +4,11 @@ using System.Drawing.Drawing2D;
 using System.Windows.Forms;
 using System.Windows.Forms.VisualStyles;
 using Daldalio.Adaxes.Web.UI.Configuration.Utils.Extensions;
-using Resources = Daldalio.Adaxes.Web.UI.Configuration.Resources.Strings;
 using ImageResources = Daldalio.Adaxes.Web.UI.Configuration.Properties.Resources;
 
 namespace Daldalio.Adaxes.Web.UI.Configuration.Forms.Wizards.RestoreConfiguration.RestoreProgressDialog
 {
+    using Resources = Daldalio.Adaxes.Web.UI.Configuration.Resources.Strings;
     internal partial class TaskInfoPane : UserControl, ITaskInfoPane
     {
         /// <summary>
