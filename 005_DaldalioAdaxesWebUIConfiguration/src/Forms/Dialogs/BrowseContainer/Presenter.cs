@@ -52,7 +52,7 @@ namespace Daldalio.Adaxes.Web.UI.Configuration.Forms.Dialogs.BrowseContainer
 			SynchronizationContext localContext = new SynchronizationContext();
 			ThreadPool.QueueUserWorkItem((s) =>
 			{
-				string filter = FilterBuilder.CreateOrred("objectClass", new[] { "container", "organizationalUnit" });
+				string filter = FilterBuilder.CombineWithOr("objectClass", new[] { "container", "organizationalUnit" });
 
 				SearcherService searcherService = new SearcherService(
 					admService,

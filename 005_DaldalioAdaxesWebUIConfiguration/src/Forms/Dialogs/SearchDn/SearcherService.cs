@@ -3,19 +3,13 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.Security.Principal;
 using System.Threading;
-using Daldalio.Adaxes.BL;
 using Daldalio.Adaxes.Adsi;
+using Daldalio.Adaxes.Adsi.Search;
 using Daldalio.Adaxes.Interop.Adsi;
 using Daldalio.Adaxes.Interop.Adsi.PersistentObjects;
 using Daldalio.Adaxes.Ldap;
-using Daldalio.Adaxes.Puzzle;
-using Daldalio.Adaxes.PuzzleProvider;
 using Daldalio.Adaxes.Utils;
-using Daldalio.Adaxes.Web.UI.Configuration.Forms.Dialogs.SearchDn.Languages;
-using Daldalio.Adaxes.Web.UI.Configuration.Globalization;
-using Daldalio.Adaxes.Web.UI.Configuration.Languages.Schema;
 using Daldalio.Adaxes.Web.UI.Configuration.Utils;
-using Daldalio.Adaxes.Web.UI.Controls.Search;
 using Daldalio.Adaxes.Web.UI.Utils;
 
 namespace Daldalio.Adaxes.Web.UI.Configuration.Forms.Dialogs.SearchDn
