@@ -16,5 +16,10 @@ namespace Daldalio.Adaxes.Interop.Adsi.ApprovalRequests
         /// Names of the object types the operation to approve modifies.
         /// </summary>
         string[] TypeNamesOfOperationToApprove { get; set; }
+
+        /// <summary>
+        /// Sends the approvers of the request a notification about it.
+        /// </summary>
+        void NotifyApprovers();
     }
 }
