@@ -7,6 +7,7 @@ using Daldalio.Adaxes.Utils;
 using Daldalio.Adaxes.Web.App.ApprovalRequests.Api;
 using Daldalio.Adaxes.Web.App.Configuration;
 using Daldalio.Adaxes.Web.Core.AdaxesConfiguration.ApprovalRequests.Dto;
+using ApprovalRequestDto = Daldalio.Adaxes.Models.ServiceConfiguration.ApprovalRequests.ApprovalRequestDto;
 using Daldalio.Adaxes.Web.Core.ApprovalRequests.Api;
 using Daldalio.Adaxes.Web.Core.ApprovalRequests.Dto;
 using Daldalio.Adaxes.Web.Core.Common.Api;
@@ -40,7 +41,7 @@ namespace Daldalio.Adaxes.Web.App.Controllers
 
         [HttpGet("my/count")]
         [Authorize]
-        [ConfigurationTypeRestrictFilter(WebInterfaceConfigurationType.Rest)]
+        [ConfigurationTypeRestrictFilter(WebInterfaceConfigurationType.WebInterface)]
         public Task<ApprovalCountDto> GetMyRequestsCount()
         {
             // This action takes no input, so the approvals check is the only guard before the
@@ -54,7 +55,7 @@ namespace Daldalio.Adaxes.Web.App.Controllers
 
         [HttpGet("my")]
         [Authorize]
-        [ConfigurationTypeRestrictFilter(WebInterfaceConfigurationType.Rest)]
+        [ConfigurationTypeRestrictFilter(WebInterfaceConfigurationType.WebInterface)]
         public Task<IList<ApprovalRequestDto>> GetMyRequests([FromQuery] GetMyApprovalRequestsRequest request)
         {
             // Null is rejected before the feature check, so a missing body gives an argument error
@@ -67,7 +68,7 @@ namespace Daldalio.Adaxes.Web.App.Controllers
 
         [HttpPost("approve")]
         [Authorize]
-        [ConfigurationTypeRestrictFilter(WebInterfaceConfigurationType.Rest)]
+        [ConfigurationTypeRestrictFilter(WebInterfaceConfigurationType.WebInterface)]
         public Task Approve(ApproveApprovalRequestRequest request)
         {
             ExceptionHelper.ThrowIfNull(request, nameof(request));
@@ -78,7 +79,7 @@ namespace Daldalio.Adaxes.Web.App.Controllers
 
         [HttpPost("deny")]
         [Authorize]
-        [ConfigurationTypeRestrictFilter(WebInterfaceConfigurationType.Rest)]
+        [ConfigurationTypeRestrictFilter(WebInterfaceConfigurationType.WebInterface)]
         public Task Deny(DenyApprovalRequestRequest request)
         {
             ExceptionHelper.ThrowIfNull(request, nameof(request));
@@ -89,7 +90,7 @@ namespace Daldalio.Adaxes.Web.App.Controllers
 
         [HttpPost("cancel")]
         [Authorize]
-        [ConfigurationTypeRestrictFilter(WebInterfaceConfigurationType.Rest)]
+        [ConfigurationTypeRestrictFilter(WebInterfaceConfigurationType.WebInterface)]
         public Task Cancel(CancelApprovalRequestRequest request)
         {
             ExceptionHelper.ThrowIfNull(request, nameof(request));
@@ -103,7 +104,7 @@ namespace Daldalio.Adaxes.Web.App.Controllers
         /// </summary>
         [HttpPost("modifyAction")]
         [Authorize]
-        [ConfigurationTypeRestrictFilter(WebInterfaceConfigurationType.Rest)]
+        [ConfigurationTypeRestrictFilter(WebInterfaceConfigurationType.WebInterface)]
         public Task<ApprovalRequestDto> ModifyAction(ModifyApprovalRequestActionRequest request)
         {
             ExceptionHelper.ThrowIfNull(request, nameof(request));
@@ -118,7 +119,7 @@ namespace Daldalio.Adaxes.Web.App.Controllers
         /// </summary>
         [HttpPost("canModifyAction")]
         [Authorize]
-        [ConfigurationTypeRestrictFilter(WebInterfaceConfigurationType.Rest)]
+        [ConfigurationTypeRestrictFilter(WebInterfaceConfigurationType.WebInterface)]
         public Task<bool> CanModifyAction(CanModifyApprovalRequestActionRequest request)
         {
             ExceptionHelper.ThrowIfNull(request, nameof(request));
@@ -129,7 +130,7 @@ namespace Daldalio.Adaxes.Web.App.Controllers
 
         [HttpPost("resendNotification")]
         [Authorize]
-        [ConfigurationTypeRestrictFilter(WebInterfaceConfigurationType.Rest)]
+        [ConfigurationTypeRestrictFilter(WebInterfaceConfigurationType.WebInterface)]
         public Task ResendNotification(ResendNotificationRequest request)
         {
             ExceptionHelper.ThrowIfNull(request, nameof(request));
@@ -144,7 +145,7 @@ namespace Daldalio.Adaxes.Web.App.Controllers
 
         [HttpGet("approvers")]
         [Authorize]
-        [ConfigurationTypeRestrictFilter(WebInterfaceConfigurationType.Rest)]
+        [ConfigurationTypeRestrictFilter(WebInterfaceConfigurationType.WebInterface)]
         public Task<ApprovalRequestApproversDto> GetApprovers([FromQuery] GetApproversRequest request)
         {
             ExceptionHelper.ThrowIfNull(request, nameof(request));
@@ -159,7 +160,7 @@ namespace Daldalio.Adaxes.Web.App.Controllers
         /// </summary>
         [HttpPatch("approvers")]
         [Authorize]
-        [ConfigurationTypeRestrictFilter(WebInterfaceConfigurationType.Rest)]
+        [ConfigurationTypeRestrictFilter(WebInterfaceConfigurationType.WebInterface)]
         public Task<OperationResult> SetApprovers(SetApproversRequest request)
         {
             ExceptionHelper.ThrowIfNull(request, nameof(request));
@@ -177,7 +178,7 @@ namespace Daldalio.Adaxes.Web.App.Controllers
         /// </summary>
         [HttpPost("queries/getInitiators")]
         [Authorize]
-        [ConfigurationTypeRestrictFilter(WebInterfaceConfigurationType.Rest)]
+        [ConfigurationTypeRestrictFilter(WebInterfaceConfigurationType.WebInterface)]
         public Task<DirectoryObjectDto[]> GetInitiators(GetInitiatorsRequest request)
         {
             ExceptionHelper.ThrowIfNull(request, nameof(request));
@@ -188,7 +189,7 @@ namespace Daldalio.Adaxes.Web.App.Controllers
 
         [HttpPost("queries/getProcessedBy")]
         [Authorize]
-        [ConfigurationTypeRestrictFilter(WebInterfaceConfigurationType.Rest)]
+        [ConfigurationTypeRestrictFilter(WebInterfaceConfigurationType.WebInterface)]
         public Task<DirectoryObjectDto[]> GetProcessedBy(GetProcessedByRequest request)
         {
             ExceptionHelper.ThrowIfNull(request, nameof(request));
