@@ -39,5 +39,8 @@ namespace Daldalio.Adaxes.Web.Core.Directory.Exchange
 
         PublicFolderMailbox,
         SystemMailbox,
+
+        DynamicDL,
+        MailboxPlan,
     }
 }

@@ -44,20 +44,18 @@ namespace Daldalio.Adaxes.Web.App.Directory.Exchange.Dto
                 case ExchangeRecipientType.MailUser:
                 case ExchangeRecipientType.MailContact:
                 case ExchangeRecipientType.DynamicDL:
-                case ExchangeRecipientType.DL:
+                case ExchangeRecipientType.MailGroup:
                     RecipientType = ExchangeRecipientTypeRestApi.MailEnabled;
                     break;
 
                 // Every mailbox-backed variant, including linked and plan entries, is reported as
                 // mailbox-enabled.
-                case ExchangeRecipientType.User:
                 case ExchangeRecipientType.SharedMailbox:
-                case ExchangeRecipientType.ConferenceRoomMailbox:
+                case ExchangeRecipientType.RoomMailbox:
                 case ExchangeRecipientType.LinkedMailbox:
                 case ExchangeRecipientType.EquipmentMailbox:
                 case ExchangeRecipientType.MailboxPlan:
                 case ExchangeRecipientType.UserMailbox:
-                case ExchangeRecipientType.LinkedUser:
                     RecipientType = ExchangeRecipientTypeRestApi.MailboxEnabled;
                     break;
 
