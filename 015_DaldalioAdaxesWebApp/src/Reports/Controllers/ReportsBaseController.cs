@@ -46,7 +46,7 @@ public abstract class ReportsBaseController : ControllerBase
 	/// <summary>
 	/// May return null, if not allowed by DACL.
 	/// </summary>
-	protected IDirectoryObject ReportRootContainer => reportRootContainer ??= admObjectProvider.GetWellKnownObject(WellKnownDirectoryObject.ReportRootContainer);
+	protected IDirectoryObject ReportRootContainer => reportRootContainer ??= admObjectProvider.GetWellKnownObject(WellKnownDirectoryObject.ReportRoot);
 
 	/// <summary>
 	/// May return null, if <see cref="ReportRootContainer"/> container returns null.
