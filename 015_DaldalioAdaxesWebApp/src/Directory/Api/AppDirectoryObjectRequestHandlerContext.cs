@@ -101,7 +101,7 @@ namespace Daldalio.Adaxes.Web.App.Directory.Api
         private bool IsConfigurationContainer(string objectDN)
         {
             var objectDNInfo = new DN(objectDN);
-            var configContainerDNInfo = new DN(DirectoryObjectProvider.GetWellKnownObjectDN(WellKnownDirectoryObject.WellKnownObjectsAdaxesConfigContainer));
+            var configContainerDNInfo = new DN(DirectoryObjectProvider.GetWellKnownObjectDN(WellKnownDirectoryObject.ConfigurationRoot));
             // The container itself is not a descendant of itself, so only nested containers pass.
             if (objectDNInfo.IsDescendantOf(configContainerDNInfo))
             {
