@@ -1,4 +1,6 @@
+using System.Globalization;
 using System.Net;
+using Daldalio.Adaxes.Web.Core.Directory.UserAdvancedParameters;
 
 namespace Daldalio.Adaxes.Web.Infrastructure.Directory;
 

@@ -12,6 +12,7 @@ using Daldalio.Adaxes.Web.Core.Common;
 using Daldalio.Adaxes.Web.Core.Resources;
 using Daldalio.Adaxes.Web.Core.Utils.DI;
 using Daldalio.Adaxes.Web.Infrastructure.Common;
+using Task = System.Threading.Tasks.Task;
 
 namespace Daldalio.Adaxes.Web.Infrastructure.AdaxesConfiguration.PropertyPatterns
 {

@@ -33,13 +33,13 @@ namespace Daldalio.Adaxes.Web.Infrastructure.AdaxesConfiguration.PropertyPattern
 			// A default that could not be read or converted leaves options at None, so generation
 			// flags are only reported when there is a default to generate.
 			var defaultValue = GetDefaultValue(item);
-			PropertyPatternDefaultValueOptions options = PropertyPatternDefaultValueOptions.None;
+			PropertyPatternDefaultValueGenerationOptions options = PropertyPatternDefaultValueGenerationOptions.None;
 			if (defaultValue != null)
 			{
 				if (item.GenerateDefaultValueDuringCreating)
-					options |= PropertyPatternDefaultValueOptions.GenerateDuringCreating;
+					options |= PropertyPatternDefaultValueGenerationOptions.GenerateOnCreate;
 				if (item.GenerateDefaultValueDuringEditing)
-					options |= PropertyPatternDefaultValueOptions.GenerateDuringEditing;
+					options |= PropertyPatternDefaultValueGenerationOptions.GenerateOnEdit;
 			}
 			var constraints = new List<PropertyPatternConstraintInfo>();
 			// Constraint types with no mapping come back as null and are dropped, so the DTO may
@@ -67,7 +67,7 @@ namespace Daldalio.Adaxes.Web.Infrastructure.AdaxesConfiguration.PropertyPattern
 						domainOptions[i] = new UsernameDomainSelectionOptionsDto
 						{
 							Domain = domain,
-							Mode = domainOption != null ? domainOption.Mode : UsernameDomainSelectionMode.NotDefined,
+							Mode = domainOption != null ? domainOption.Mode : UsernameDomainSelectionMode.AlwaysUseDefault,
 							SpecificDomains = domainOption?.SpecificDomains,
 							DefaultDomain = domainOption?.DefaultDomain
 						};
@@ -82,7 +82,7 @@ namespace Daldalio.Adaxes.Web.Infrastructure.AdaxesConfiguration.PropertyPattern
 					DefaultValueGenerationOptions = options,
 					Constraints = constraints.ToArray(),
 					Hint = item.Hint,
-					PropertyInfoMode = item.PropertyInfoMode,
+					PropertyInfoMode = (PropertyPatternInfoMode)item.PropertyInfoMode,
 					CustomHelpText = item.CustomHelpText,
 					DomainOptions = domainOptions
 				};
@@ -96,7 +96,7 @@ namespace Daldalio.Adaxes.Web.Infrastructure.AdaxesConfiguration.PropertyPattern
 				DefaultValueGenerationOptions = options,
 				Constraints = constraints.ToArray(),
 				Hint = item.Hint,
-				PropertyInfoMode = item.PropertyInfoMode,
+				PropertyInfoMode = (PropertyPatternInfoMode)item.PropertyInfoMode,
 				CustomHelpText = item.CustomHelpText,
 			};
 		}
@@ -163,7 +163,7 @@ namespace Daldalio.Adaxes.Web.Infrastructure.AdaxesConfiguration.PropertyPattern
 						Array.ConvertAll(values, DirectoryValueDto.Create),
 						valueRangeConstraint.AreValuesDenied);
 				}
-			case ADM_PROPERTYCONSTRAINTTYPE_ENUM.ADM_PROPERTYCONSTRAINTTYPE_PATTERNSTRINGVALUE:
+			case ADM_PROPERTYCONSTRAINTTYPE_ENUM.ADM_PROPERTYCONSTRAINTTYPE_STRINGVALUE:
 				{
 					var constraint = (IAdmStringValueConstraintInfo)constraintInfo;
 					return new StringValueConstraintInfo(

@@ -58,6 +58,30 @@ namespace Daldalio.Adaxes.Web.Infrastructure.Directory.Totp
             return GetAdmTopAsEnrollmentOpsSafe().PreCheckSecretKey(secretKey, oneTimePassword);
         }
 
+        /// <summary>
+        /// Enrolls the user in the application with the given secret key, confirmed by a code from
+        /// it; the outcome comes back as the operation result.
+        /// </summary>
+        public System.Threading.Tasks.Task<Web.Core.OperationExecution.OperationResult> EnrollTotp(
+            ADM_TOTPENROLLMENTAPPLICATION_ENUM application, string secretKey, string oneTimePassword)
+        {
+            IAdmTotpEnrollmentOps ops = GetAdmTopAsEnrollmentOpsSafe();
+            return ExecuteTaskSafe(() => ops.EnrollTotp(application, secretKey, oneTimePassword),
+                nameof(IAdmTotpEnrollmentOps) + "." + nameof(IAdmTotpEnrollmentOps.EnrollTotp));
+        }
+
+        /// <summary>
+        /// Removes the user's enrollment in the given applications; the outcome comes back as the
+        /// operation result.
+        /// </summary>
+        public System.Threading.Tasks.Task<Web.Core.OperationExecution.OperationResult> DisenrollTotp(
+            ADM_TOTPENROLLMENTAPPLICATION_ENUM[] applications)
+        {
+            IAdmTotpEnrollmentOps ops = GetAdmTopAsEnrollmentOpsSafe();
+            return ExecuteTaskSafe(() => ops.DisenrollTotp(applications),
+                nameof(IAdmTotpEnrollmentOps) + "." + nameof(IAdmTotpEnrollmentOps.DisenrollTotp));
+        }
+
 
         // Private methods
 
