@@ -1,5 +1,4 @@
 using Daldalio.Adaxes.Web.App.Configuration;
-using Daldalio.Adaxes.Web.Core.Authorization;
 using Daldalio.Adaxes.Web.Core.Controllers;
 using Daldalio.Adaxes.Web.Core.Directory.Api;
 using Daldalio.Adaxes.Web.Core.OperationExecution;

@@ -9,7 +9,6 @@ using Daldalio.Adaxes.Models.WebApp.WebInterfaceConfiguration;
 using Daldalio.Adaxes.Utils;
 using Daldalio.Adaxes.Web.App.Configuration;
 using Daldalio.Adaxes.Web.App.Directory.Api;
-using Daldalio.Adaxes.Web.Core.Authentication;
 using Daldalio.Adaxes.Web.Core.Controllers;
 using Daldalio.Adaxes.Web.Core.Directory;
 using Daldalio.Adaxes.Web.Core.Directory.Api;

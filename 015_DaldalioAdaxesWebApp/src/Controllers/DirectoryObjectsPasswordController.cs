@@ -4,7 +4,6 @@ using Microsoft.AspNetCore.Mvc;
 using Daldalio.Adaxes.Models.Directory.Password;
 using Daldalio.Adaxes.Models.WebApp.WebInterfaceConfiguration;
 using Daldalio.Adaxes.Web.App.Configuration;
-using Daldalio.Adaxes.Web.Core.Authentication;
 using Daldalio.Adaxes.Web.Core.Controllers;
 using Daldalio.Adaxes.Web.Core.Directory.Dto;
 using Daldalio.Adaxes.Web.Core.Directory.Password.Api;

@@ -3,7 +3,6 @@ using Daldalio.Adaxes.Utils;
 using Daldalio.Adaxes.Web.App.Directory.Dto;
 using Daldalio.Adaxes.Web.Core.AdaxesConfiguration.PropertyPatterns;
 using Daldalio.Adaxes.Web.Core.AdaxesConfiguration.PropertyPatterns.Dto;
-using Daldalio.Adaxes.Web.Core.Common.Dto.Pipeline;
 using Daldalio.Adaxes.Web.Core.Common;
 using Daldalio.Adaxes.Web.Core.Directory.Api;
 using Daldalio.Adaxes.Web.Core.Directory;
@@ -15,12 +14,11 @@ using System.Threading;
 using System.Threading.Tasks;
 using Daldalio.Adaxes.Models;
 using Daldalio.Adaxes.Adsi.Exceptions;
-using Daldalio.Adaxes.Web.Core.Utils.Exceptions;
 using Daldalio.Adaxes.Web.Core.Common.Errors;
 
 namespace Daldalio.Adaxes.Web.App.Directory.Api
 {
-    public class GetPhotoRestrictionsRequest : DirectoryObjectRequestBase, IRequest<DirectoryPhotoRestrictionsDto>
+    public class GetPhotoRestrictionsRequest : Web.Core.Directory.Api.DirectoryObjectRequestBase, IRequest<DirectoryPhotoRestrictionsDto>
     {
     }
 
@@ -82,7 +80,7 @@ namespace Daldalio.Adaxes.Web.App.Directory.Api
         {
             foreach (var constraint in constraintList)
             {
-                if (constraint.ConstraintType == Interop.Adsi.PropertyPatterns.ADM_PROPERTYCONSTRAINTTYPE_ENUM.adm_ppcTypeValueLength)
+                if (constraint.ConstraintType == Interop.Adsi.PropertyPatterns.ADM_PROPERTYCONSTRAINTTYPE_ENUM.ADM_PROPERTYCONSTRAINTTYPE_VALUELENGTH)
                 {
                     // The as cast gives null if that constraint is not the expected info type.
                     return constraint as Web.Core.AdaxesConfiguration.PropertyPatterns.ValueLengthConstraintInfo;
