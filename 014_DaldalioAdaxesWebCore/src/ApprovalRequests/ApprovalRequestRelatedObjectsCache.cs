@@ -49,7 +49,7 @@ namespace Daldalio.Adaxes.Web.Core.ApprovalRequests
     public ApprovalRequestRelatedObjectsCache(ITimerFactory timerFactory)
     {
       // The cleanup runs synchronously on the timer callback; it is stopped only by Dispose.
-      this.timer = timerFactory.Create(this.CleanupCache, cleanupInterval, executeAsync: false);
+      this.timer = timerFactory.Create(this.CleanupCache, cleanupInterval, single: false);
       this.idleTimeLimit = defaultIdleTimeLimit;
     }
 
@@ -178,7 +178,7 @@ namespace Daldalio.Adaxes.Web.Core.ApprovalRequests
     }
 
     /// <summary>
-    /// Only values typed as Object are registered; every other value type in the item data is
+    /// Only values typed as DN (object keys) are registered; every other value type in the item data is
     /// ignored.
     /// </summary>
     private void AddRelatedObjects(OperationItemDto? item, DateTime expirationDate)
@@ -192,7 +192,7 @@ namespace Daldalio.Adaxes.Web.Core.ApprovalRequests
       {
         foreach (var valueObject in item.Data.Value)
         {
-          if (valueObject.Type == DirectoryValueType.Object)
+          if (valueObject.Type == DirectoryValueType.DN)
           {
             this.AddRelatedObject((DirectoryObjectKey)valueObject.Value, expirationDate);
           }

@@ -313,7 +313,7 @@ namespace Daldalio.Adaxes.Web.Core.Reports
                 return new ListItemTypeInfo(
                     count,
                     ListItemEntityType.DirectoryObject,
-                    new DirectoryObjectEntitySubtype(DirectoryObjectTypeCode.Report, "adm-Report", DirectoryTypes.Adaxes)
+                    new DirectoryObjectEntitySubtype(Models.Directory.DirectoryObjectTypeCode.Report, "adm-Report", DirectoryTypes.OnPremise)
                 );
             }
         }

@@ -46,11 +46,11 @@ namespace Daldalio.Adaxes.Web.Core.AdaxesConfiguration.WebUI.Actions
                     return typeof(UnlockAccountAction);
                 case ADM_WEBUI_ACTION_TYPE_ENUM.ADM_WEBUI_ACTION_TYPE_MOVE_OBJECT:
                     return typeof(MoveObjectAction);
-                case ADM_WEBUI_ACTION_TYPE_ENUM.ADM_WEBUI_ACTION_ADD_MEMBER_OF:
+                case ADM_WEBUI_ACTION_TYPE_ENUM.ADM_WEBUI_ACTION_TYPE_ADD_GROUP_MEMBER:
                     return typeof(AddGroupMemberAction);
-                case ADM_WEBUI_ACTION_TYPE_ENUM.ADM_WEBUI_ACTION_REMOVE_MEMBER_OF:
+                case ADM_WEBUI_ACTION_TYPE_ENUM.ADM_WEBUI_ACTION_TYPE_REMOVE_GROUP_MEMBER:
                     return typeof(RemoveGroupMemberAction);
-                case ADM_WEBUI_ACTION_TYPE_ENUM.ADM_WEBUI_ACTION_MODIFY_MEMBER_OF:
+                case ADM_WEBUI_ACTION_TYPE_ENUM.ADM_WEBUI_ACTION_TYPE_MANAGE_GROUP_MEMBERS:
                     return typeof(ManageGroupMembersAction);
                 case ADM_WEBUI_ACTION_TYPE_ENUM.ADM_WEBUI_ACTION_TYPE_DELETE_OBJECT:
                     return typeof(DeleteObjectAction);

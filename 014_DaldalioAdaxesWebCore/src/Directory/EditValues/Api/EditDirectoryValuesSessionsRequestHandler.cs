@@ -81,7 +81,7 @@ namespace Daldalio.Adaxes.Web.Core.Directory.EditValues.Api
 
             // In create mode the object does not exist yet, so the key must describe an unbound
             // child; any other key is rejected as an invalid request.
-            if (request.Mode == EditDirectoryValuesMode.Create)
+            if (request.Mode == EditDirectoryValuesMode.CreateObject)
             {
                 if (!IsUnboundChild(request.DirectoryObject, out ChildDirectoryObjectInfo childInfo))
                 {
@@ -95,7 +95,7 @@ namespace Daldalio.Adaxes.Web.Core.Directory.EditValues.Api
                 directoryObject = await GetDirectoryObjectAsync<IDirectoryObject>(request.DirectoryObject);
             }
 
-            IEditDirectoryValuesSession session = await sessionProvider.CreateSession(new CreateSessionParams
+            IEditDirectoryValuesSession session = await sessionProvider.CreateSession(new PropertyValues.CreateSessionParams
             {
                 DirectoryObject = directoryObject,
                 Mode = request.Mode,
@@ -275,7 +275,7 @@ namespace Daldalio.Adaxes.Web.Core.Directory.EditValues.Api
                         var v = pv.Values[vIndex];
 
                         // This cast assumes every blob-typed value carries a BinaryBlobDto.
-                        if (v.Type == DirectoryValueType.BlobData)
+                        if (v.Type == DirectoryValueType.BinaryBlob)
                         {
                             v.Value = PrepareBinaryBlobForClient((BinaryBlobDto)v.Value, session);
                         }
