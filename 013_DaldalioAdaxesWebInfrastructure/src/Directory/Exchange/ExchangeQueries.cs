@@ -14,6 +14,7 @@ using Daldalio.Adaxes.Web.Core.Directory.Exchange.Dto;
 using Daldalio.Adaxes.Web.Core.Resources;
 using Daldalio.Adaxes.Web.Core.Utils.DI;
 using Daldalio.Adaxes.Web.Infrastructure.Common;
+using Task = System.Threading.Tasks.Task;
 
 namespace Daldalio.Adaxes.Web.Infrastructure.Directory.Exchange
 {
@@ -48,13 +49,55 @@ namespace Daldalio.Adaxes.Web.Infrastructure.Directory.Exchange
             {
                 var adsiResult = Adaptee.GetUMMailboxPolicy(objectPaths, filterPoliciesByDialPlan);
                 Context.Logger.Trace(LogStrings.EndMethodSuccess, nameof(IAdmExchangeQueries.GetUMMailboxPolicy));
-                return ToExchangeConfigurationObjects(adsiResult, ExchangeConfigurationObjectType.UmMailboxPolicy);
+                return ToExchangeConfigurationObjects(adsiResult, ExchangeConfigurationObjectType.UMMailboxPolicy);
             }
             catch (Exception ex)
             {
                 Context.Logger.Trace(LogStrings.EndMethodErrorTemplate, nameof(IAdmExchangeQueries.GetUMMailboxPolicy), ex.Message);
                 // Every failure is logged with its message and rethrown through the ADSI
                 // converter, so callers see the normalized exception type rather than the raw one.
+                throw Context.AdsiConvert.NormalizeException(ex);
+            }
+        }
+
+        /// <summary>
+        /// Returns the configuration objects of the given type that the service finds for the
+        /// objects (all of them for a null key array), each typed as asked. Mailbox databases have
+        /// their own queries, so that type throws.
+        /// </summary>
+        public ExchangeConfigurationObjectDto[] GetConfigurationObjects(ExchangeConfigurationObjectType objType, DirectoryObjectKey[] objectKeys)
+        {
+            if (objType == ExchangeConfigurationObjectType.UMMailboxPolicy)
+            {
+                return GetUMMailboxPolicies(objectKeys, false);
+            }
+
+            Func<string[], IAdmObjectReference[]> query = objType switch
+            {
+                ExchangeConfigurationObjectType.ManagedFolderMailboxPolicy => Adaptee.GetManagedFolderMailboxPolicies,
+                ExchangeConfigurationObjectType.OwaMailboxPolicy => Adaptee.GetOwaMailboxPolicies,
+                ExchangeConfigurationObjectType.SharingPolicy => Adaptee.GetSharingPolicies,
+                ExchangeConfigurationObjectType.ExpansionServer => Adaptee.GetExpansionServers,
+                ExchangeConfigurationObjectType.UMDialPlan => Adaptee.GetExchangeUMDialPlans,
+                ExchangeConfigurationObjectType.BelriLorMailboxPolicy => Adaptee.GetMobileDevicesMailboxPolicies,
+                ExchangeConfigurationObjectType.MobileDeviceMailboxPolicy => Adaptee.GetMobileDevicesMailboxPolicies,
+                ExchangeConfigurationObjectType.RoleAssignmentPolicy => Adaptee.GetRoleAssignmentPolicies,
+                ExchangeConfigurationObjectType.AddressBookPolicy => Adaptee.GetAddressBookPolicies,
+                ExchangeConfigurationObjectType.RetentionPolicy => Adaptee.GetRetentionPolicies,
+                _ => throw new NotSupportedException(),
+            };
+
+            var objectPaths = GetObjectPaths(objectKeys);
+            Context.Logger.Trace(LogStrings.BeginMethodForObjectPathsTemplate, objType.ToString(), string.Join(", ", objectPaths ?? Array.Empty<string>()));
+            try
+            {
+                var adsiResult = query(objectPaths);
+                Context.Logger.Trace(LogStrings.EndMethodSuccess, objType.ToString());
+                return ToExchangeConfigurationObjects(adsiResult, objType);
+            }
+            catch (Exception ex)
+            {
+                Context.Logger.Trace(LogStrings.EndMethodErrorTemplate, objType.ToString(), ex.Message);
                 throw Context.AdsiConvert.NormalizeException(ex);
             }
         }
@@ -68,7 +111,7 @@ namespace Daldalio.Adaxes.Web.Infrastructure.Directory.Exchange
             ExceptionHelper.ThrowIfNullOrEmpty(id, nameof(id));
             // The cast assumes the converter builds a UmMailboxPolicyDto for the UmMailboxPolicy
             // type; any other result type would throw an invalid cast here.
-            return (UmMailboxPolicyDto)GetConfigurationObject(id, ExchangeConfigurationObjectReferenceType.UmMailboxPolicy, ExchangeConfigurationObjectType.UmMailboxPolicy);
+            return (UmMailboxPolicyDto)GetConfigurationObject(id, ExchangeConfigurationObjectReferenceType.UMMailboxPolicy, ExchangeConfigurationObjectType.UMMailboxPolicy);
         }
 
         /// <summary>
@@ -121,9 +164,9 @@ namespace Daldalio.Adaxes.Web.Infrastructure.Directory.Exchange
 
             try
             {
-                var adsiResult = Adaptee.GetNextMailboxStorageDatabase(selectionType, strAllowedMailboxStorageDatabases, admTopAdaptee);
+                var adsiResult = Adaptee.GetNextMailboxStorageDatabase((ADM_MAILBOXSTORAGESELECTIONTYPE_ENUM)selectionType, strAllowedMailboxStorageDatabases, admTopAdaptee);
                 Context.Logger.Trace(LogStrings.EndMethodSuccess, $"{nameof(IAdmExchangeQueries)}.{nameof(IAdmExchangeQueries.GetNextMailboxStorageDatabase)}");
-                return Task.FromResult(adapterCreator.Create<IExchangeStorageDatabase>(adsiResult, Context).ToDatabaseDto());
+                return Task.FromResult(adapterCreator.Create<IExchangeStorageDatabase>(adsiResult, (AdmTopAdapterContext)Context).ToDatabaseDto());
             }
             catch (Exception ex)
             {
@@ -162,7 +205,7 @@ namespace Daldalio.Adaxes.Web.Infrastructure.Directory.Exchange
 
             // Unlike the other calls here this one is not traced and its exceptions reach the
             // caller unnormalized.
-            Adaptee.NotifyMailBoxStorageDataBaseIsUsed(selectionType, strAllowedMailboxStorageDatabases, admTopAdaptee, admTopStorage);
+            Adaptee.NotifyMailBoxStorageDataBaseIsUsed((ADM_MAILBOXSTORAGESELECTIONTYPE_ENUM)selectionType, strAllowedMailboxStorageDatabases, admTopAdaptee, admTopStorage);
         }
 
         private static IAdmExchangeQueries GetAdaptee(IAdaxesService adaxesService)
