@@ -417,7 +417,7 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls
             selectContainerControl.AutoPostBackOnContainerSelected = true;
             selectContainerControl.AutoPostBackOnCancelled = true;
             selectContainerControl.PersistModeKey = "CopyObject";
-            selectContainerControl.Title = Resources.Strings.SelectCopyTargetContainerDescription;
+            selectContainerControl.Title = global::Resources.Strings.SelectCopyTargetContainerDescription;
             selectContainerControl.AutoStartSearch = false;
 
             objectCreatorPanel = new Panel();
@@ -435,7 +435,7 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls
             copyGroupMembershipCheckBox = new CheckBox();
             copyGroupMembershipCheckBox.ID = "CopyGroupsCBox";
             copyCheckBoxesPanel.Controls.Add(copyGroupMembershipCheckBox);
-            copyGroupMembershipCheckBox.Text = Resources.Strings.CopyGroupMempership;
+            copyGroupMembershipCheckBox.Text = global::Resources.Strings.CopyGroupMempership;
             copyGroupMembershipCheckBox.CssClass = "checkbox";
             // Group membership is copied by default, while copying group members is off unless the
             // user checks it.
@@ -444,7 +444,7 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls
             copyGroupMembersCheckBox = new CheckBox();
             copyGroupMembersCheckBox.ID = "CopyMembersCBox";
             copyCheckBoxesPanel.Controls.Add(copyGroupMembersCheckBox);
-            copyGroupMembersCheckBox.Text = Resources.Strings.CopyGroupMembers;
+            copyGroupMembersCheckBox.Text = global::Resources.Strings.CopyGroupMembers;
             copyGroupMembersCheckBox.CssClass = "checkbox";
         }
 

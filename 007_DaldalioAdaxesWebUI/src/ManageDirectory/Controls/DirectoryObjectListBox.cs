@@ -4,7 +4,6 @@ using System.Web;
 using System.Web.UI;
 
 using Daldalio.Adaxes.Web.Common.Controls;
-using Daldalio.Adaxes.Web.Common.Utils;
 using Daldalio.Adaxes.Web.ManageDirectory.Controls;
 using Daldalio.Adaxes.Web.Script;
 using Daldalio.Adaxes.Web.UI.Common;

@@ -62,7 +62,7 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls
         protected override MembershipInfoControl CreateMembershipInfoControl()
         {
             MembershipInfoControl membersInfoControl = new DirectoryObjectMembersControl();
-            membersInfoControl.NoObjectMessage = Resources.Strings.GroupNotHaveMembers;
+            membersInfoControl.NoObjectMessage = global::Resources.Strings.GroupNotHaveMembers;
             // Keyed by this section's client id so grids in different sections keep separate
             // query-string state.
             membersInfoControl.GridQueryStringControlKey = this.ClientID;

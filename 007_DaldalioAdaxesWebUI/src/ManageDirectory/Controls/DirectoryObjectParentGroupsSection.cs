@@ -82,7 +82,7 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls
         protected override MembershipInfoControl CreateMembershipInfoControl()
         {
             MembershipInfoControl membershipInfoControl = new DirectoryObjectParentGroupsControl();
-            membershipInfoControl.NoObjectMessage = Resources.ManageDirectoryStrings.ObjectNotBelongToGroup;
+            membershipInfoControl.NoObjectMessage = global::Resources.ManageDirectoryStrings.ObjectNotBelongToGroup;
             membershipInfoControl.GridQueryStringControlKey = this.ClientID;
             return membershipInfoControl;
         }

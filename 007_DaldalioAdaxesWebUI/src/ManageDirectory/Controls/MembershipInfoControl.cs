@@ -16,6 +16,7 @@ using Daldalio.Adaxes.Web.Search;
 using Daldalio.Adaxes.Web.Script;
 using Daldalio.Adaxes.Web.Settings;
 using Daldalio.Adaxes.Web.UI.Common;
+using ScriptControlBase = Daldalio.Adaxes.Web.UI.Common.Controls.ScriptControlBase;
 using Daldalio.Adaxes.Web.UI.Common.Controls.GridView;
 using Daldalio.Adaxes.Web.Utils;
 
@@ -205,7 +206,7 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls
             addButton.ID = "Add";
             buttonsPanel.Controls.Add(addButton);
             addButton.CssClass = "button";
-            addButton.Text = Resources.Strings.AddWithDots;
+            addButton.Text = global::Resources.Strings.AddWithDots;
             addButton.Enabled = false;
             // Rendered as plain buttons so a click does not submit the form; the client script
             // handles them.
@@ -214,7 +215,7 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls
             removeButton.ID = "Remove";
             buttonsPanel.Controls.Add(removeButton);
             removeButton.CssClass = "button";
-            removeButton.Text = Resources.Strings.Remove;
+            removeButton.Text = global::Resources.Strings.Remove;
             removeButton.Enabled = false;
             removeButton.UseSubmitBehavior = false;
         }
@@ -242,7 +243,7 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls
             if (scriptManager == null)
             {
                 string message = ExceptionHelper.FormatMessage(
-                        Resources.Strings.ErrorScriptManagerRequiredTemplate,
+                        global::Resources.Strings.ErrorScriptManagerRequiredTemplate,
                         typeof(ScriptManager).FullName);
                 throw new InvalidOperationException(message);
             }
@@ -318,7 +319,7 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls
             descriptor.AddElementProperty("removeButton", removeButton.ClientID);
             descriptor.AddProperty("selectObjectCallbackName", callbackMethodName);
             descriptor.AddElementProperty("showNestedCheckBox", showNestedCheckBox.ClientID);
-            descriptor.AddProperty("unableOpenWindowPopupBlockerRes", Resources.ManageDirectoryStrings.UnableOpenWindowPopupBlocker);
+            descriptor.AddProperty("unableOpenWindowPopupBlockerRes", global::Resources.ManageDirectoryStrings.UnableOpenWindowPopupBlocker);
             descriptor.AddProperty("removeItemsConfirmationRes", Presenter.RemoveItemsConfirmation);
         }
 

@@ -62,9 +62,9 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls
 			// Auto postback is off because selection is only reported through
 			// TreeViewNodeSelected, after the submit button is pressed.
 			rollupButton.TreeView.AutoPostBackOnItemSelect = false;
-			rollupButton.TreeView.EmptyContentText = Resources.Strings.NoObjects;
-			rollupButton.SubmitButtonText = Resources.Strings.Move;
-			rollupButton.SubmitButtonWidth = new Unit(Resources.Strings.MoveButtonWidth, CultureInfo.InvariantCulture);
+			rollupButton.TreeView.EmptyContentText = global::Resources.Strings.NoObjects;
+			rollupButton.SubmitButtonText = global::Resources.Strings.Move;
+			rollupButton.SubmitButtonWidth = new Unit(global::Resources.Strings.MoveButtonWidth, CultureInfo.InvariantCulture);
 			rollupButton.ContentMinimumWidth = 300;
 			rollupButton.ContentMinimumHeight = 310;
 			// Roots are loaded only once the drop-down opens, so building the page does not query
@@ -75,7 +75,7 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls
 			link = new HyperLink();
 			Controls.Add(link);
 			link.CssClass = linkCssClass;
-			link.Text = Resources.Strings.Move;
+			link.Text = global::Resources.Strings.Move;
 			// The link does nothing when clicked; the client script wires it to the dialog page.
 			link.NavigateUrl = "javascript:{}";
 			// Hidden by default; OnPreRender swaps it in for the rollup button only when

@@ -40,6 +40,16 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls
         }
 
         /// <summary>
+        /// Whether the objects being moved come from the business units container; reads false when
+        /// nothing has been stored.
+        /// </summary>
+        public bool AreMovingObjectsFromBusinessUnitsContainer
+        {
+            get { return ViewStateAccessor.GetValue("AreMovingObjectsFromBusinessUnitsContainer", false); }
+            set { ViewStateAccessor.SetValue("AreMovingObjectsFromBusinessUnitsContainer", value); }
+        }
+
+        /// <summary>
         /// Valid because CreateDataSource always makes a MoveObjectTreeViewDataSource; a subclass
         /// that overrides it with another type breaks this cast.
         /// </summary>

@@ -34,7 +34,7 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls
         /// <value>The default button caption.</value>
         protected override string DefaultCaption
         {
-            get { return Resources.Strings.Move; }
+            get { return global::Resources.Strings.Move; }
         }
 
         /// <summary>
@@ -73,7 +73,7 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls
             // visible.
             treeViewLink.Text = "&nbsp;";
             // The tooltip is the only text that names the link.
-            treeViewLink.ToolTip = Resources.Strings.TreeView;
+            treeViewLink.ToolTip = global::Resources.Strings.TreeView;
 
             HyperLink listViewLink = new HyperLink();
             buttonsPanel.Controls.Add(listViewLink);
@@ -83,7 +83,7 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls
                 listViewLinkCssClass;
             listViewLink.NavigateUrl = "javascript:{}";
             listViewLink.Text = "&nbsp;";
-            listViewLink.ToolTip = Resources.Strings.ListView;
+            listViewLink.ToolTip = global::Resources.Strings.ListView;
         }
     }
 }

@@ -38,7 +38,7 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls
 
 		protected override void DataBindChildren()
 		{
-			PropertyDisplayName = Resources.ManageDirectoryStrings.PasswordExpires;
+			PropertyDisplayName = global::Resources.ManageDirectoryStrings.PasswordExpires;
 
 			PropertyValuesCell.Controls.Clear();
 			IADsLargeInteger pwdLastSetValue;
@@ -74,21 +74,21 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls
 			if ((userFlags & ADS_USER_FLAG_ENUM.ADS_UF_DONT_EXPIRE_PASSWD)
 				== ADS_USER_FLAG_ENUM.ADS_UF_DONT_EXPIRE_PASSWD)
 			{
-				labelText = Resources.ManageDirectoryStrings.NeverExpires;
+				labelText = global::Resources.ManageDirectoryStrings.NeverExpires;
 			}
 			else if ((userFlags & ADS_USER_FLAG_ENUM.ADS_UF_SMARTCARD_REQUIRED)
 				== ADS_USER_FLAG_ENUM.ADS_UF_SMARTCARD_REQUIRED)
 			{
-				labelText = Resources.ManageDirectoryStrings.NoExpirySmartCardRequired;
+				labelText = global::Resources.ManageDirectoryStrings.NoExpirySmartCardRequired;
 			}
 			else if ((userFlags & ADS_USER_FLAG_ENUM.ADS_UF_INTERDOMAIN_TRUST_ACCOUNT)
 				== ADS_USER_FLAG_ENUM.ADS_UF_INTERDOMAIN_TRUST_ACCOUNT)
 			{
-				labelText = Resources.ManageDirectoryStrings.NoExpiryInterdomainTrustAccount;
+				labelText = global::Resources.ManageDirectoryStrings.NoExpiryInterdomainTrustAccount;
 			}
 			else if (pwdLastSetValue.HighPart == 0 && pwdLastSetValue.LowPart == 0)
 			{
-				labelText = Resources.ManageDirectoryStrings.NoExpiryMustBeChanged;
+				labelText = global::Resources.ManageDirectoryStrings.NoExpiryMustBeChanged;
 			}
 			else
 			{
@@ -100,7 +100,7 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls
 				}
 				catch (System.Runtime.InteropServices.COMException)
 				{
-					labelText = Resources.Strings.NA;
+					labelText = global::Resources.Strings.NA;
 				}
 			}
 
@@ -117,7 +117,7 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls
 			TimeSpan pwdMaxAge = GetMaxPwdAge();
 			if (pwdMaxAge == TimeSpan.MinValue)
 			{
-				return Resources.ManageDirectoryStrings.NeverExpires;
+				return global::Resources.ManageDirectoryStrings.NeverExpires;
 			}
 
 			DateTime lastSet = AdsiConvert.ToDateTime(pwdLastSetValue);
@@ -132,12 +132,12 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls
 				if (expiresIn.Days == 1)
 				{
 					return string.Format(System.Globalization.CultureInfo.CurrentCulture,
-						Resources.ManageDirectoryStrings.ExpiresInDayTemplate, expires);
+						global::Resources.ManageDirectoryStrings.ExpiresInDayTemplate, expires);
 				}
 				return string.Format(System.Globalization.CultureInfo.CurrentCulture,
-					Resources.ManageDirectoryStrings.ExpiresInDaysTemplate, expiresIn.Days, expires);
+					global::Resources.ManageDirectoryStrings.ExpiresInDaysTemplate, expiresIn.Days, expires);
 			}
-			return Resources.ManageDirectoryStrings.AlreadyExpired;
+			return global::Resources.ManageDirectoryStrings.AlreadyExpired;
 		}
 
 		/// <summary>

@@ -240,7 +240,7 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls
                     return formView;
             }
 
-            string errorMessage = ExceptionHelper.FormatMessage(Resources.Strings.ControlCanNotBeUsedTemplate,
+            string errorMessage = ExceptionHelper.FormatMessage(global::Resources.Strings.ControlCanNotBeUsedTemplate,
                 this.ID, typeof(DirectoryObjectFormView));
             throw new InvalidOperationException(errorMessage);
         }

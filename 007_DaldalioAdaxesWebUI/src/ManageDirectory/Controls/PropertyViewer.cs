@@ -56,7 +56,7 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls
                     control = control.Parent;
                 }
 
-                string message = ExceptionHelper.FormatMessage(Resources.Strings.ControlMustBeInsideTemplate,
+                string message = ExceptionHelper.FormatMessage(global::Resources.Strings.ControlMustBeInsideTemplate,
                     this.ClientID, typeof(DirectoryObjectDetailsView).FullName);
                 throw new InvalidOperationException(message);
             }

@@ -39,7 +39,7 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls
         protected override void PopulatePropertyNameCell()
         {
             base.PopulatePropertyNameCell();
-            this.PropertyNameLabel.Text = Resources.ManageDirectoryStrings.ExchangeMailBox;
+            this.PropertyNameLabel.Text = global::Resources.ManageDirectoryStrings.ExchangeMailBox;
         }
 
         protected override void PopulatePropertyValuesCell()
@@ -105,14 +105,14 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls
             {
                 this.checkBox = new CheckBox();
                 this.checkBox.CssClass = "checkbox";
-                this.checkBox.Text = Resources.ManageDirectoryStrings.ShowCreateMailboxFormAfterCreation;
+                this.checkBox.Text = global::Resources.ManageDirectoryStrings.ShowCreateMailboxFormAfterCreation;
                 this.Controls.Add(this.checkBox);
 
                 var infoLabel = new Label();
                 // The label is added before its text and class are set; either order renders the
                 // same.
                 this.Controls.Add(infoLabel);
-                infoLabel.Text = Resources.ManageDirectoryStrings.IfMailboxNotCreatedAutomatically;
+                infoLabel.Text = global::Resources.ManageDirectoryStrings.IfMailboxNotCreatedAutomatically;
 				infoLabel.CssClass = infoLabelCssClass + " quiet";
             }
 

@@ -157,7 +157,7 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls
 			if (PropertyInfo == null)
 			{
 				throw new HttpException(
-					ExceptionHelper.FormatMessage(Resources.Strings.ErrorPropertyMustNotBeNullTemplate,
+					ExceptionHelper.FormatMessage(global::Resources.Strings.ErrorPropertyMustNotBeNullTemplate,
 						"PropertyInfo")
 				);
 			}
@@ -352,7 +352,7 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls
 			if (!data.ContainsKey(PropertyName))
 			{
 				string message = ExceptionHelper.FormatMessage(
-					Resources.Strings.ErrorInfoPropertyNotFetchedTemplate, PropertyName);
+					global::Resources.Strings.ErrorInfoPropertyNotFetchedTemplate, PropertyName);
 				throw new InvalidOperationException(message);
 			}
 
@@ -615,7 +615,7 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls
 			container1Panel.Controls.Add(addLinkPanel);
 			
 			addLink = new HyperLink();
-			addLink.Text = Resources.Strings.Add;
+			addLink.Text = global::Resources.Strings.Add;
 			addLink.NavigateUrl = "javascript:{}";
 			addLink.CssClass = "link";
 			addLinkPanel.Controls.Add(addLink);
@@ -731,8 +731,8 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls
 							{
 								propertyPatternsPanel.Visible = true;
                                 propertyPatternsToolTip.DataSource = PropertyInfo.PropertyPatternItemInfo;
-                                propertyPatternsIcon.AlternateText = Resources.Strings.ValueGeneratingConstraints;
-                                propertyPatternsIcon.ToolTip = Resources.Strings.ValueGeneratingConstraints;
+                                propertyPatternsIcon.AlternateText = global::Resources.Strings.ValueGeneratingConstraints;
+                                propertyPatternsIcon.ToolTip = global::Resources.Strings.ValueGeneratingConstraints;
 
 								// Without edit rights or auto-generation the tooltip shows limits
 								// only, without Set, Generate or Disable links.
@@ -756,8 +756,8 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls
 							propertyPatternsPanel.Visible = true;
 							propertyPatternsIcon.IconIndex = PropertyPatternIconIndex.Help;
 							propertyPatternsToolTip.CustomHtml = PropertyInfo.PropertyPatternItemInfo.CustomHelpText;
-							propertyPatternsIcon.AlternateText = Resources.Strings.Help;
-							propertyPatternsIcon.ToolTip = Resources.Strings.Help;
+							propertyPatternsIcon.AlternateText = global::Resources.Strings.Help;
+							propertyPatternsIcon.ToolTip = global::Resources.Strings.Help;
 						} break;
 				}
 			}
@@ -988,7 +988,7 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls
 					Controls.Add(defValuesPanel);
 
 					Label defValuesTitleLabel = new Label();
-					defValuesTitleLabel.Text = Resources.Strings.DefaultValuesTitle;
+					defValuesTitleLabel.Text = global::Resources.Strings.DefaultValuesTitle;
 					defValuesTitleLabel.Style[HtmlTextWriterStyle.FontWeight] = "bold";
 					defValuesPanel.Controls.Add(defValuesTitleLabel);
 
@@ -996,7 +996,7 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls
 
 					Label exprLabel = new Label();
 					defValuesPanel.Controls.Add(exprLabel);
-					exprLabel.Controls.Add(new LiteralControl(Resources.Strings.GeneratingExpression + " "));
+					exprLabel.Controls.Add(new LiteralControl(global::Resources.Strings.GeneratingExpression + " "));
 
 					Label exprDefValueLabel = new Label();
 					exprDefValueLabel.CssClass = PropertyToolTip.defaultValueCssClass;
@@ -1018,16 +1018,16 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls
 						{
 							HyperLink disableHyperLink = new HyperLink();
 							disableHyperLink.NavigateUrl = "javascript:{}";
-							disableHyperLink.Text = Resources.Strings.Disable;
+							disableHyperLink.Text = global::Resources.Strings.Disable;
 							linkPanel.Controls.Add(disableHyperLink);
 
 							linkPanel.Controls.Add(new LiteralControl("&nbsp;|&nbsp;"));
 
-							enableText = Resources.Strings.Generate;
+							enableText = global::Resources.Strings.Generate;
 						}
 						else
 						{
-							enableText = Resources.Strings.Set;
+							enableText = global::Resources.Strings.Set;
 						}
 
 						HyperLink enableHyperLink = new HyperLink();
@@ -1060,7 +1060,7 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls
 					Controls.Add(constraintsPanel);
 
 					Label constrainsTitleLabel = new Label();
-					constrainsTitleLabel.Text = Resources.Strings.ConstraintsTitle;
+					constrainsTitleLabel.Text = global::Resources.Strings.ConstraintsTitle;
 					constrainsTitleLabel.Style[HtmlTextWriterStyle.FontWeight] = "bold";
 					constraintsPanel.Controls.Add(constrainsTitleLabel);
 
@@ -1068,7 +1068,7 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls
 
 					if (DataSource.IsPropertyRequired)
 					{
-						constraintsBulletedList.Items.Add(Resources.Strings.PropertyRequired);
+						constraintsBulletedList.Items.Add(global::Resources.Strings.PropertyRequired);
 					}
 
 					foreach (PropertyPatternConstraintInfo constraint in DataSource.Constraints)
@@ -1392,7 +1392,7 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls
 					validator.ID = valueEditor.ID + constraintValidatorSuffix + idCounter.ToString(CultureInfo.InvariantCulture);
 					validator.MinLength = propertyInfo.SchemaInfo.MinLength;
 					validator.MaxLength = propertyInfo.SchemaInfo.MaxLength;
-					validator.ErrorMessage = Resources.Strings.SchemaConstraintViolation;
+					validator.ErrorMessage = global::Resources.Strings.SchemaConstraintViolation;
 					InitValidatorCommonProperties(validator);
 					Controls.Add(validator);
 
@@ -1532,7 +1532,7 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls
 
 				ValidatorCalloutExtender calloutExtender = new ValidatorCalloutExtender();
 				InitValidatorExtenderCommonProperties(calloutExtender, requiredValidator);
-				calloutExtender.ErrorDescription = Resources.Strings.UnspecifiedValueDescription;
+				calloutExtender.ErrorDescription = global::Resources.Strings.UnspecifiedValueDescription;
 				Controls.Add(calloutExtender);
 			}
 
@@ -1541,7 +1541,7 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls
 				removeLink = new HyperLink();
 				removeLink.CssClass = SmartPropertyEditor.removeLinkCssClass + " link";
 				removeLink.NavigateUrl = "javascript:{}";
-				removeLink.Text = Resources.Strings.Remove;
+				removeLink.Text = global::Resources.Strings.Remove;
 				removeLink.Visible = parentEditor.Editable;
 				Controls.Add(removeLink);
 			}
@@ -1564,19 +1564,19 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls
 				if (minLength == 0)
 				{
 					return string.Format(CultureInfo.CurrentCulture,
-						Resources.Strings.ValueLengthMustNotGreaterThanTemplate,
+						global::Resources.Strings.ValueLengthMustNotGreaterThanTemplate,
 						maxLength);
 				}
 
 				if (maxLength == 0)
 				{
 					return string.Format(CultureInfo.CurrentCulture,
-						Resources.Strings.ValueLengthMustNotLessThanTemplate,
+						global::Resources.Strings.ValueLengthMustNotLessThanTemplate,
 						minLength);
 				}
 
 				return string.Format(CultureInfo.CurrentCulture,
-					Resources.Strings.ValueLengthMustNotLessGreaterThenTemplate,
+					global::Resources.Strings.ValueLengthMustNotLessGreaterThenTemplate,
 					minLength, maxLength);
 			}
 			#endregion

@@ -24,11 +24,11 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls
         protected override void PopulatePropertyNameCell()
         {
             base.PopulatePropertyNameCell();
-            this.PropertyNameLabel.Text = Resources.ManageDirectoryStrings.ChoosePassword;
+            this.PropertyNameLabel.Text = global::Resources.ManageDirectoryStrings.ChoosePassword;
 
             // Second label for the re-enter field; it sits in the name cell under the main label.
             Label label = new Label();
-            label.Text = Resources.ManageDirectoryStrings.ReEnterPassword;
+            label.Text = global::Resources.ManageDirectoryStrings.ReEnterPassword;
             this.PropertyNameCell.Controls.Add(label);
             label.CssClass = "fieldName";
         }

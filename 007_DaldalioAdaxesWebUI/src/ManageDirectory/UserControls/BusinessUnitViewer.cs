@@ -81,12 +81,12 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.UserControls
                 {
                     string messageText = string.Format(
                         CultureInfo.CurrentCulture, 
-                        Resources.Strings.BusnessUnitTooManyMembersTemplate, 
+                        global::Resources.Strings.BusnessUnitTooManyMembersTemplate, 
                         maxDisplayedMembers);
 
                     OperationResult warning = new OperationResult(messageText, OperationResultType.Warning);
 
-                    warning.InnerMessages.Add(new Message(MessageType.Error, Resources.Strings.BusnessUnitTooManyMembersDetais));
+                    warning.InnerMessages.Add(new Message(MessageType.Error, global::Resources.Strings.BusnessUnitTooManyMembersDetais));
 
                     ((IPage)this.Page).DisplayResult(warning);
                 }

@@ -153,17 +153,17 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.UserControls
         /// </summary>
         protected override void OnInit(EventArgs e)
         {
-            AddSection(ExchangePropertyPage.General, Resources.ManageDirectoryStrings.General, new GeneralExchangeParametersEditor());
-            AddSection(ExchangePropertyPage.DeliveryManagement, Resources.ManageDirectoryStrings.DeliveryManagement, new DeliveryManagementExchangeParametersEditor());
-            AddSection(ExchangePropertyPage.MessageApproval, Resources.ManageDirectoryStrings.MessageApproval, new MessageApprovalExchangeParametersEditor());
-            AddSection(ExchangePropertyPage.MailboxUsage, Resources.ManageDirectoryStrings.MailboxUsage, new MailboxUsageExchangeParametersEditor());
-            AddSection(ExchangePropertyPage.EMailAddresses, Resources.ManageDirectoryStrings.EMailAddresses, new EmailAddressesExchangeParametersEditor());
-            AddSection(ExchangePropertyPage.MailFlowSettings, Resources.ManageDirectoryStrings.MailFlowSettings, new MailFlowSettingsExchangeParametersEditor());
-            AddSection(ExchangePropertyPage.MailboxFeatures, Resources.ManageDirectoryStrings.MailboxFeatures, new MailboxFeaturesExchangeParametersEditor());
-            AddSection(ExchangePropertyPage.MailTip, Resources.ManageDirectoryStrings.MailTip, new MailTipExchangeParametersEditor());
-            AddSection(ExchangePropertyPage.CalendarSettings, Resources.ManageDirectoryStrings.CalendarSettings, new CalendarSettingsExchangeParametersEditor());
-            AddSection(ExchangePropertyPage.Delegation, Resources.ManageDirectoryStrings.Delegation, new DelegationExchangeParametersEditor());
-            AddSection(ExchangePropertyPage.AutomaticReplies, Resources.ManageDirectoryStrings.AutomaticReplies, new AutomaticRepliesExchangeParametersEditor());
+            AddSection(ExchangePropertyPage.General, global::Resources.ManageDirectoryStrings.General, new GeneralExchangeParametersEditor());
+            AddSection(ExchangePropertyPage.DeliveryManagement, global::Resources.ManageDirectoryStrings.DeliveryManagement, new DeliveryManagementExchangeParametersEditor());
+            AddSection(ExchangePropertyPage.MessageApproval, global::Resources.ManageDirectoryStrings.MessageApproval, new MessageApprovalExchangeParametersEditor());
+            AddSection(ExchangePropertyPage.MailboxUsage, global::Resources.ManageDirectoryStrings.MailboxUsage, new MailboxUsageExchangeParametersEditor());
+            AddSection(ExchangePropertyPage.EMailAddresses, global::Resources.ManageDirectoryStrings.EMailAddresses, new EmailAddressesExchangeParametersEditor());
+            AddSection(ExchangePropertyPage.MailFlowSettings, global::Resources.ManageDirectoryStrings.MailFlowSettings, new MailFlowSettingsExchangeParametersEditor());
+            AddSection(ExchangePropertyPage.MailboxFeatures, global::Resources.ManageDirectoryStrings.MailboxFeatures, new MailboxFeaturesExchangeParametersEditor());
+            AddSection(ExchangePropertyPage.MailTip, global::Resources.ManageDirectoryStrings.MailTip, new MailTipExchangeParametersEditor());
+            AddSection(ExchangePropertyPage.CalendarSettings, global::Resources.ManageDirectoryStrings.CalendarSettings, new CalendarSettingsExchangeParametersEditor());
+            AddSection(ExchangePropertyPage.Delegation, global::Resources.ManageDirectoryStrings.Delegation, new DelegationExchangeParametersEditor());
+            AddSection(ExchangePropertyPage.AutomaticReplies, global::Resources.ManageDirectoryStrings.AutomaticReplies, new AutomaticRepliesExchangeParametersEditor());
 
             base.OnInit(e);
 
@@ -186,7 +186,7 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.UserControls
             // targets the title keeps its markup text.
             if (TargetObjects.Count == 1)
             {
-                TitleLocalize.Text = Resources.ManageDirectoryStrings.ExchangeProperties + " - " + TargetObjects[0].Name;
+                TitleLocalize.Text = global::Resources.ManageDirectoryStrings.ExchangeProperties + " - " + TargetObjects[0].Name;
             }
 
             // The browser title always follows the heading text, whichever branch ran.

@@ -28,7 +28,7 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.UserControls
 
             // Title is built from the common title template with the "create group" text.
             this.Page.Title = string.Format(CultureInfo.CurrentCulture,
-                Resources.Strings.TitleTemplate, Resources.ManageDirectoryStrings.CreateGroup);
+                global::Resources.Strings.TitleTemplate, global::Resources.ManageDirectoryStrings.CreateGroup);
         }
 
         /// <summary>

@@ -72,12 +72,12 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.UserControls
             // message.
             members.TargetObjectPath = ((IADs)this.TargetObjectInfo.AdmObject).ADsPath;
             members.ParentViewName = "MembersGrid";
-            members.NoObjectMessage = Resources.ManageDirectoryStrings.GroupNotHaveMembers;
+            members.NoObjectMessage = global::Resources.ManageDirectoryStrings.GroupNotHaveMembers;
 
             MembershipInfoControl memberOf = FindMemberOfInfoControl();
             memberOf.TargetObjectPath = ((IADs)this.TargetObjectInfo.AdmObject).ADsPath;
             memberOf.ParentViewName = "ParentGroupsGrid";
-            memberOf.NoObjectMessage = Resources.ManageDirectoryStrings.ObjectNotBelongToGroup;
+            memberOf.NoObjectMessage = global::Resources.ManageDirectoryStrings.ObjectNotBelongToGroup;
         }
         
         private MembershipInfoControl FindMembersInfoControl()

@@ -183,7 +183,7 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.UserControls
             if (manager == null)
             {
                 string msg = ExceptionHelper.FormatMessage(
-                    Resources.Strings.ErrorScriptManagerRequiredTemplate,
+                    global::Resources.Strings.ErrorScriptManagerRequiredTemplate,
                     typeof(ScriptManager).FullName);
                 throw new InvalidOperationException(msg);
             }
@@ -278,7 +278,7 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.UserControls
             descriptor.AddProperty("selectObjectCallbackName", callbackMethodName);
             descriptor.AddElementProperty("showNestedCheckBox", ShowNestedCheckBox.ClientID);
             
-            descriptor.AddProperty("unableOpenWindowPopupBlockerRes", Resources.ManageDirectoryStrings.UnableOpenWindowPopupBlocker);
+            descriptor.AddProperty("unableOpenWindowPopupBlockerRes", global::Resources.ManageDirectoryStrings.UnableOpenWindowPopupBlocker);
             descriptor.AddProperty("removeItemsConfirmationRes", this.Presenter.RemoveItemsConfirmation);
         }
 

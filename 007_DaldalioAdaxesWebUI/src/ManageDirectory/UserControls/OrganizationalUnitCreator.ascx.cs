@@ -56,8 +56,8 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.UserControls
             // template, using the current culture.
             Page.Title = String.Format(
                 System.Globalization.CultureInfo.CurrentCulture,
-                Resources.Strings.TitleTemplate,
-                Resources.ManageDirectoryStrings.CreateOU);
+                global::Resources.Strings.TitleTemplate,
+                global::Resources.ManageDirectoryStrings.CreateOU);
         }
 	}
 }

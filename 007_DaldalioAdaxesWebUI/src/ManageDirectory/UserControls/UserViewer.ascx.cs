@@ -69,7 +69,7 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.UserControls
             // The membership control receives the ADSI path of the loaded object, which must
             // implement IADs.
             memberOfInfo.TargetObjectPath = ((IADs)TargetObjectInfo.AdmObject).ADsPath;
-            memberOfInfo.NoObjectMessage = Resources.ManageDirectoryStrings.ObjectNotBelongToGroup;
+            memberOfInfo.NoObjectMessage = global::Resources.ManageDirectoryStrings.ObjectNotBelongToGroup;
         }
 
         private MembershipInfoControl FindMemberOfInfoControl()

@@ -50,13 +50,13 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls.Exchange {
 		private RegExpValidator extNumberRegExpValidator;
 
 		public AdditionalUMExtensionsListBox() {
-			this.ItemNameColumnTitle = Resources.ManageDirectoryStrings.UMDialPlanTitle;
+			this.ItemNameColumnTitle = global::Resources.ManageDirectoryStrings.UMDialPlanTitle;
 			// The dial plan column gets twice the width weight of the extension number column,
 			// which is added next with weight 1.
 			this.Columns[0].ColumnWidthWeight = 2;
 
 			ListBoxColumn extensionNumberColumn = new ListBoxColumn("extensionNumber",
-				Resources.ManageDirectoryStrings.ExtensionNumberTitle, 1);
+				global::Resources.ManageDirectoryStrings.ExtensionNumberTitle, 1);
 			this.Columns.Add(extensionNumberColumn);
 			this.EditButtonVisible = true;
 			this.ShowHeader = true;
@@ -73,7 +73,7 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls.Exchange {
 			// content panel exists when the editor panels are added to it below.
 			this.Controls.Add(this.additionalUMExtensionDialog);
 			this.additionalUMExtensionDialog.DialogWidth = 450;
-			this.additionalUMExtensionDialog.Title = Resources.ManageDirectoryStrings.AddUMExtension;
+			this.additionalUMExtensionDialog.Title = global::Resources.ManageDirectoryStrings.AddUMExtension;
 			this.additionalUMExtensionDialog.CssClass = "exchangeDlg " + additionalUMExtensionDialogCssClass;
 			this.additionalUMExtensionDialog.ValidationGroup = addUMExtDlgValidationGroup;
 
@@ -81,24 +81,24 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls.Exchange {
 			// RecipientPath is passed on to it.
 			this.selectDialPlanTextBox = new SelectObjectTextBox(typeof(DialPlanListBox));
 			this.selectDialPlanTextBox.ID = "SelectDialPlanTB";
-			WebPanel editor = CreateEditorPanel(Resources.ManageDirectoryStrings.UMDialPlan,
+			WebPanel editor = CreateEditorPanel(global::Resources.ManageDirectoryStrings.UMDialPlan,
 				this.selectDialPlanTextBox);
 			this.additionalUMExtensionDialog.ContentPanel.Controls.Add(editor);
 
-			this.selectDialPlanTextBox.DialogTitle = Resources.ManageDirectoryStrings.SelectDialPlan;
+			this.selectDialPlanTextBox.DialogTitle = global::Resources.ManageDirectoryStrings.SelectDialPlan;
 			this.selectDialPlanTextBox.CssClass = string.Format("exchangeDlg {0}", selectDialPlanTextBoxCssClass);
 			this.selectDialPlanTextBox.DialogWidth = 500;
 
 			this.dialPlanRequiredValidator = new RequiredValidator();
 			// The validator takes its ID from the text box ID, so the ID has to be set before this
 			// call.
-			this.AddRequireValidator(dialPlanRequiredValidator, this.selectDialPlanTextBox, Resources.ManageDirectoryStrings.UnspecifiedParameter,
-				Resources.ManageDirectoryStrings.UmDialPlanNotSpecified);
+			this.AddRequireValidator(dialPlanRequiredValidator, this.selectDialPlanTextBox, global::Resources.ManageDirectoryStrings.UnspecifiedParameter,
+				global::Resources.ManageDirectoryStrings.UmDialPlanNotSpecified);
 
 			this.extensionNumberTextBox = new TextBox();
 			this.extensionNumberTextBox.ID = "ExtensionNumberTB";
 			this.extensionNumberTextBox.CssClass = string.Format("textBox {0}", extensionNumberTextBoxCssClass);
-			WebPanel editor2 = CreateEditorPanel(Resources.ManageDirectoryStrings.ExtensionNumber, this.extensionNumberTextBox);
+			WebPanel editor2 = CreateEditorPanel(global::Resources.ManageDirectoryStrings.ExtensionNumber, this.extensionNumberTextBox);
 			this.additionalUMExtensionDialog.ContentPanel.Controls.Add(editor2);
 			editor2.CssClass = editorPanelCssClass;
 
@@ -106,14 +106,14 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls.Exchange {
 			// extension numbers must be unique. Nothing in this control checks that.
 			Label label = new Label();
 			this.additionalUMExtensionDialog.ContentPanel.Controls.Add(label);
-			label.Text = Resources.ManageDirectoryStrings.ExtensionNumberMustBeUnique;
+			label.Text = global::Resources.ManageDirectoryStrings.ExtensionNumberMustBeUnique;
 			label.CssClass = helpLabelCssClass;
 
 			this.extNumberRequiredValidator = new RequiredValidator();
 			// The number field gets a required-value check and, below, a pattern check. Each
 			// reports through its own callout.
-			this.AddRequireValidator(extNumberRequiredValidator, this.extensionNumberTextBox, Resources.ManageDirectoryStrings.EmptyValue,
-				Resources.ManageDirectoryStrings.RequiredFieldMessage);
+			this.AddRequireValidator(extNumberRequiredValidator, this.extensionNumberTextBox, global::Resources.ManageDirectoryStrings.EmptyValue,
+				global::Resources.ManageDirectoryStrings.RequiredFieldMessage);
 
 			this.extNumberRegExpValidator = new RegExpValidator();
 			this.AddExtNumberRegExpValidator(extNumberRegExpValidator, this.extensionNumberTextBox);
@@ -219,7 +219,7 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls.Exchange {
 			validator.ControlToValidate = controlToValidate.ID;
 			validator.Display = ValidatorDisplay.None;
 			validator.SetFocusOnError = true;
-			validator.ErrorMessage = Resources.ManageDirectoryStrings.InvalidExtensionNumberMessage;
+			validator.ErrorMessage = global::Resources.ManageDirectoryStrings.InvalidExtensionNumberMessage;
 			validator.ValidationGroup = addUMExtDlgValidationGroup;
 			additionalUMExtensionDialog.ContentPanel.Controls.Add(validator);
 

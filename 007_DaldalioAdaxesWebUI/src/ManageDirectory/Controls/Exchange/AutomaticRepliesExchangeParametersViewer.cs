@@ -204,7 +204,7 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls.Exchange
 
 			this.disabledOofPanel = new DisabledParameterPanel();
 			Controls.Add(disabledOofPanel);
-			disabledOofPanel.Message = Resources.ManageDirectoryStrings.AutomaticRepliesDisabled;
+			disabledOofPanel.Message = global::Resources.ManageDirectoryStrings.AutomaticRepliesDisabled;
 
 			ExchangePropertiesTable enabledOofTable = new ExchangePropertiesTable();
 			enabledOofPanel.Controls.Add(enabledOofTable);
@@ -212,7 +212,7 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls.Exchange
 			dateRangeLabel = new Label();
 			// The row shows the "enabled" title with the date-range label as its value, and gets
 			// the "firstRow" class.
-			ExchangePropertyRow dateRangeRow = enabledOofTable.AddRow(Resources.ManageDirectoryStrings.AutomaticRepliesEnabled, dateRangeLabel, false, true);
+			ExchangePropertyRow dateRangeRow = enabledOofTable.AddRow(global::Resources.ManageDirectoryStrings.AutomaticRepliesEnabled, dateRangeLabel, false, true);
 			dateRangeRow.CssClass = "firstRow";
 
 			insideOrgPanel = new Panel();
@@ -230,7 +230,7 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls.Exchange
 
 			// Icon index 0 of the automatic-replies icon set marks the inside-organization title;
 			// the outside title uses index 1.
-			var titleIconLink = new IconLink(Resources.ManageDirectoryStrings.InsideMyOrganization, 0, 16, "exPropertyAutoReplies-icon");
+			var titleIconLink = new IconLink(global::Resources.ManageDirectoryStrings.InsideMyOrganization, 0, 16, "exPropertyAutoReplies-icon");
 			titleIconLink.CssClass = "coloredTitle titlePanel";
 			titleColumnCell.Controls.Add(titleIconLink);
 
@@ -250,7 +250,7 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls.Exchange
 			outsideOrgTitleTable = new ExchangePropertiesTable();
 			outsideOrgPanel.Controls.Add(outsideOrgTitleTable);
 
-			outsideOrgTitleLabel = new IconLink(Resources.ManageDirectoryStrings.OutsideOrganization, 1, 16, "exPropertyAutoReplies-icon");
+			outsideOrgTitleLabel = new IconLink(global::Resources.ManageDirectoryStrings.OutsideOrganization, 1, 16, "exPropertyAutoReplies-icon");
 			outsideOrgTitleLabel.CssClass = "titlePanel";
 			Panel outsideOrgTitleContainer = new Panel();
 			outsideOrgTitleContainer.Controls.Add(outsideOrgTitleLabel);
@@ -260,7 +260,7 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls.Exchange
 
 			// The "(Off)" tip after the outside title stays hidden until the presenter shows it,
 			// typically when replies outside the organization are off.
-			outsideOrgTitleTipPanel.Controls.Add(new Label { Text = String.Format("({0})", Resources.ManageDirectoryStrings.Off) });
+			outsideOrgTitleTipPanel.Controls.Add(new Label { Text = String.Format("({0})", global::Resources.ManageDirectoryStrings.Off) });
 			outsideOrgTitleTipPanel.Visible = false;
 
 			autoReplyToPanel = new Panel();
@@ -270,7 +270,7 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls.Exchange
 			outsideOrgTitleTable.AddRow(autoReplyToRow, false);
 			Label autoReplyToTitleLabel = new Label();
 			autoReplyToPanel.Controls.Add(autoReplyToTitleLabel);
-			autoReplyToTitleLabel.Text = Resources.ManageDirectoryStrings.AutoReplyTo;
+			autoReplyToTitleLabel.Text = global::Resources.ManageDirectoryStrings.AutoReplyTo;
 			autoReplyToTitleLabel.CssClass = autoReplyToTitleCssClass;
 			autoReplyToLabel = new Label();
 			autoReplyToPanel.Controls.Add(autoReplyToLabel);
@@ -315,12 +315,12 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls.Exchange
 		{
 			if (externalAudience == ADM_EXCHANGE_EXTERNALAUDIENCETYPE_ENUM.ADM_EXCHANGE_EXTERNALAUDIENCE_CONTACTS)
 			{
-				this.autoReplyToLabel.Text = Resources.ManageDirectoryStrings.SendersInContactsList;
+				this.autoReplyToLabel.Text = global::Resources.ManageDirectoryStrings.SendersInContactsList;
 				this.outsideOrgTitleLabel.CssClass += " coloredTitle";
 			}
 			else if (externalAudience == ADM_EXCHANGE_EXTERNALAUDIENCETYPE_ENUM.ADM_EXCHANGE_EXTERNALAUDIENCE_TOALL)
 			{
-				this.autoReplyToLabel.Text = Resources.ManageDirectoryStrings.AllSenders;
+				this.autoReplyToLabel.Text = global::Resources.ManageDirectoryStrings.AllSenders;
 				this.outsideOrgTitleLabel.CssClass += " coloredTitle";
 			}
 			else if(externalAudience == ADM_EXCHANGE_EXTERNALAUDIENCETYPE_ENUM.ADM_EXCHANGE_EXTERNALAUDIENCE_NONE)

@@ -195,8 +195,8 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls.Exchange
 			// uses a narrower width of 500.
 			DialogWidth = 560;
 
-			CancelButtonText = Resources.Strings.Cancel;
-			OkButtonText = Resources.Strings.Ok;
+			CancelButtonText = global::Resources.Strings.Cancel;
+			OkButtonText = global::Resources.Strings.Ok;
 		}
 
 		/// <summary>
@@ -220,13 +220,13 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls.Exchange
 			// reference stable across requests.
 			this.umMailboxPolicyEditor.ID = "PolEdit";
 
-			Panel umMailboxPolicyEditorPanel = CreateEditorPanel(Resources.ManageDirectoryStrings.UMMailboxPolicy,
+			Panel umMailboxPolicyEditorPanel = CreateEditorPanel(global::Resources.ManageDirectoryStrings.UMMailboxPolicy,
 				this.umMailboxPolicyEditor);
 
 			ContentPanel.Controls.Add(umMailboxPolicyEditorPanel);
 
 			this.umMailboxPolicyEditor.CssClass = umMailboxPolicyCssClass;
-			this.umMailboxPolicyEditor.DialogTitle = Resources.ManageDirectoryStrings.UnifiedMessagingPolicyCaption;
+			this.umMailboxPolicyEditor.DialogTitle = global::Resources.ManageDirectoryStrings.UnifiedMessagingPolicyCaption;
 			this.umMailboxPolicyEditor.AllowEmpty = false;
 			this.umMailboxPolicyEditor.DialogWidth = 500;
 
@@ -238,14 +238,14 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls.Exchange
 			//Operator extension editor
 			this.operatorExtensionTextBox = new TextBox();
 			this.operatorExtensionTextBox.ID = "operatorExtensionTB";
-			Panel operatorExtensionPanel = CreateEditorPanel(Resources.ManageDirectoryStrings.PersonalOperatorExtension,
+			Panel operatorExtensionPanel = CreateEditorPanel(global::Resources.ManageDirectoryStrings.PersonalOperatorExtension,
 				this.operatorExtensionTextBox);
 			this.operatorExtensionRegExpValidator = new RegExpValidator();
 			// With the maximum length of 20, this builds the pattern "^\d{0,20}".
 			operatorExtensionRegExpValidator.ValidationExpression = "^\\d{0," + OperatorExtensionMaxLength + "}";
 			AddRegExpValidator(operatorExtensionPanel, this.operatorExtensionRegExpValidator, this.operatorExtensionTextBox,
-				Resources.ManageDirectoryStrings.InvalidPersonalOperatorExtension, 
-				string.Format(Resources.ManageDirectoryStrings.InvalidPersonalOperatorExtensionDescription, OperatorExtensionMaxLength));
+				global::Resources.ManageDirectoryStrings.InvalidPersonalOperatorExtension, 
+				string.Format(global::Resources.ManageDirectoryStrings.InvalidPersonalOperatorExtensionDescription, OperatorExtensionMaxLength));
 
 			ContentPanel.Controls.Add(operatorExtensionPanel);
 
@@ -256,7 +256,7 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls.Exchange
 			helpHyperLink.ID = "Lnk";
 			operatorExtensionPanel.Controls.Add(helpHyperLink);
 			helpHyperLink.NavigateUrl = "javascript:{}";
-			helpHyperLink.ToolTip = Resources.Strings.ViewDetails;
+			helpHyperLink.ToolTip = global::Resources.Strings.ViewDetails;
 			helpHyperLink.CssClass = helpTipCssClass + " inline-block";
 
 			Image helpImage = new Image();
@@ -272,11 +272,11 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls.Exchange
 			helpToolTip.TargetControlID = helpHyperLink.ID;
 
 			helpToolTip.Width = new Unit(250, UnitType.Pixel);
-			helpToolTip.Text = Resources.ManageDirectoryStrings.PersonalOperatorExtensionHelpMessage;
+			helpToolTip.Text = global::Resources.ManageDirectoryStrings.PersonalOperatorExtensionHelpMessage;
 
 			//Additional UM extensions
 			this.additionalUMExtensionsListBox = new AdditionalUMExtensionsListBox();
-			Panel additionalExtensionsPanel = CreateEditorPanel(Resources.ManageDirectoryStrings.AdditionalUMExtensions,
+			Panel additionalExtensionsPanel = CreateEditorPanel(global::Resources.ManageDirectoryStrings.AdditionalUMExtensions,
 				this.additionalUMExtensionsListBox);
 
 			ContentPanel.Controls.Add(additionalExtensionsPanel);
@@ -297,7 +297,7 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls.Exchange
 
 			this.autoSpeechRecognitionCheckBox = new CheckBox();
 			this.autoSpeechRecognitionCheckBox.ID = "autoRecognCB";
-			this.autoSpeechRecognitionCheckBox.Text = Resources.ManageDirectoryStrings.EnableAutoSpeechRecognition;
+			this.autoSpeechRecognitionCheckBox.Text = global::Resources.ManageDirectoryStrings.EnableAutoSpeechRecognition;
 			AddCheckBox(optionsPanel, this.autoSpeechRecognitionCheckBox);
 			// AddCheckBox overwrites CssClass, so the specific class is appended afterward.
 			// Setting it before the call would lose it.
@@ -305,25 +305,25 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls.Exchange
 
 			this.allowUMCallsFromNonUsersCheckBox = new CheckBox();
 			this.allowUMCallsFromNonUsersCheckBox.ID = "allowCallNonUserCB";
-			this.allowUMCallsFromNonUsersCheckBox.Text = Resources.ManageDirectoryStrings.AllowUMCallsFromNonUsers;
+			this.allowUMCallsFromNonUsersCheckBox.Text = global::Resources.ManageDirectoryStrings.AllowUMCallsFromNonUsers;
 			AddCheckBox(optionsPanel, this.allowUMCallsFromNonUsersCheckBox);
 			this.allowUMCallsFromNonUsersCheckBox.CssClass += " " + allowUMCallsFromNonUsersCheckBoxCssClass;
 
 			this.faxEnabledCheckBox = new CheckBox();
 			this.faxEnabledCheckBox.ID = "faxEnabledCB";
-			this.faxEnabledCheckBox.Text = Resources.ManageDirectoryStrings.AllowUsersReceiveFaxes;
+			this.faxEnabledCheckBox.Text = global::Resources.ManageDirectoryStrings.AllowUsersReceiveFaxes;
 			AddCheckBox(optionsPanel, this.faxEnabledCheckBox);
 			this.faxEnabledCheckBox.CssClass += " " + faxEnabledCheckBoxCssClass;
 
 			this.anonymousCallersCanLeaveMessagesCheckBox = new CheckBox();
 			this.anonymousCallersCanLeaveMessagesCheckBox.ID = "allowDivertCallsCB";
-			this.anonymousCallersCanLeaveMessagesCheckBox.Text = Resources.ManageDirectoryStrings.AllowDivertCalls;
+			this.anonymousCallersCanLeaveMessagesCheckBox.Text = global::Resources.ManageDirectoryStrings.AllowDivertCalls;
 			AddCheckBox(optionsPanel, this.anonymousCallersCanLeaveMessagesCheckBox);
 			this.anonymousCallersCanLeaveMessagesCheckBox.CssClass += " " + anonymousCallersCanLeaveMessagesCheckBoxCssClass;
 
 			this.callAnsweringRulesCheckBox = new CheckBox();
 			this.callAnsweringRulesCheckBox.ID = "allowConfigAnsRulesCB";
-			this.callAnsweringRulesCheckBox.Text = Resources.ManageDirectoryStrings.AllowUsersConfigureAnsweringRules;
+			this.callAnsweringRulesCheckBox.Text = global::Resources.ManageDirectoryStrings.AllowUsersConfigureAnsweringRules;
 			AddCheckBox(optionsPanel, this.callAnsweringRulesCheckBox);
 			this.callAnsweringRulesCheckBox.CssClass += " " + callAnsweringRulesCheckBoxCssClass;
 		}
@@ -384,22 +384,22 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls.Exchange
 				}
 				else
 				{
-					umDialPlanLabel.Text = Resources.Strings.NA;
+					umDialPlanLabel.Text = global::Resources.Strings.NA;
 				}
 
 				// A lockout status not listed here leaves the PIN status label empty.
 				switch (this.controlStateData.LockoutStatus)
 				{
 					case ADM_EXCHANGE_UMLOCKOUTSTATUS_ENUM.ADM_EXCHANGE_UMLOCKOUTSTATUS_NOT_AVAILABLE:
-						pinStatusLabel.Text = Resources.Strings.NA;
+						pinStatusLabel.Text = global::Resources.Strings.NA;
 						break;
 
 					case ADM_EXCHANGE_UMLOCKOUTSTATUS_ENUM.ADM_EXCHANGE_UMLOCKOUTSTATUS_PIN_NOT_LOCKED_OUT:
-						pinStatusLabel.Text = Resources.ManageDirectoryStrings.NotLockedOut;
+						pinStatusLabel.Text = global::Resources.ManageDirectoryStrings.NotLockedOut;
 						break;
 
 					case ADM_EXCHANGE_UMLOCKOUTSTATUS_ENUM.ADM_EXCHANGE_UMLOCKOUTSTATUS_PIN_LOCKED_OUT:
-						pinStatusLabel.Text = Resources.ManageDirectoryStrings.LockedOut;
+						pinStatusLabel.Text = global::Resources.ManageDirectoryStrings.LockedOut;
 						// The warning style is applied only for a locked-out PIN. The other cases
 						// keep the default label style.
 						pinStatusLabel.CssClass = warningCssClass;
@@ -677,7 +677,7 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls.Exchange
 
 			Label dialPlanTitleLabel = new Label();
 			cell1.Controls.Add(dialPlanTitleLabel);
-			dialPlanTitleLabel.Text = Resources.ManageDirectoryStrings.UMDialPlan;
+			dialPlanTitleLabel.Text = global::Resources.ManageDirectoryStrings.UMDialPlan;
 
 			TableCell cell2 = new TableCell();
 			row1.Cells.Add(cell2);
@@ -692,15 +692,15 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls.Exchange
 
 			extensionNumberTitleLabel = new Label();
 			cell3.Controls.Add(extensionNumberTitleLabel);
-			extensionNumberTitleLabel.Text = Resources.ManageDirectoryStrings.ExtNumberTitle;
+			extensionNumberTitleLabel.Text = global::Resources.ManageDirectoryStrings.ExtNumberTitle;
 
 			sipAddressTitleLabel = new Label();
 			cell3.Controls.Add(sipAddressTitleLabel);
-			sipAddressTitleLabel.Text = Resources.ManageDirectoryStrings.SipAddressTitle;
+			sipAddressTitleLabel.Text = global::Resources.ManageDirectoryStrings.SipAddressTitle;
 
 			e164NumberTitleLabel = new Label();
 			cell3.Controls.Add(e164NumberTitleLabel);
-			e164NumberTitleLabel.Text = Resources.ManageDirectoryStrings.E164NumberTitle;
+			e164NumberTitleLabel.Text = global::Resources.ManageDirectoryStrings.E164NumberTitle;
 
 			TableCell cell4 = new TableCell();
 			row1.Cells.Add(cell4);
@@ -749,7 +749,7 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls.Exchange
 
 			Label pinStatusTitleLabel = new Label();
 			cell7.Controls.Add(pinStatusTitleLabel);
-			pinStatusTitleLabel.Text = Resources.ManageDirectoryStrings.PinStatusTitle;
+			pinStatusTitleLabel.Text = global::Resources.ManageDirectoryStrings.PinStatusTitle;
 
 			TableCell cell8 = new TableCell();
 			row3.Cells.Add(cell8);
@@ -786,7 +786,7 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls.Exchange
 			this.resetPinCheckBox = new CheckBox();
 			cell12.Controls.Add(this.resetPinCheckBox);
 			this.resetPinCheckBox.CssClass = "checkbox inline-block " + resetPinCheckBoxCssClass;
-			this.resetPinCheckBox.Text = Resources.ManageDirectoryStrings.ResetPIN;
+			this.resetPinCheckBox.Text = global::Resources.ManageDirectoryStrings.ResetPIN;
 
 			TableCell cell13 = new TableCell();
 			row5.Cells.Add(cell13);
@@ -810,7 +810,7 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls.Exchange
 			this.autoGeneratePinRadioButton.GroupName = this.UniqueID;
 			// Auto-generation is the initial choice, so the typed-PIN box starts unused.
 			this.autoGeneratePinRadioButton.Checked = true;
-			this.autoGeneratePinRadioButton.Text = Resources.ManageDirectoryStrings.AutoGeneratePIN;
+			this.autoGeneratePinRadioButton.Text = global::Resources.ManageDirectoryStrings.AutoGeneratePIN;
 			this.autoGeneratePinRadioButton.CssClass = 
 				"radioBtn " + autoGeneratePinRadioButtonCssClass + " inline-block";
 
@@ -821,7 +821,7 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls.Exchange
 			this.typePinRadioButton.ID = "TypePinRB";
 			checkBoxPanel.Controls.Add(this.typePinRadioButton);
 			this.typePinRadioButton.GroupName = this.UniqueID;
-			this.typePinRadioButton.Text = Resources.ManageDirectoryStrings.TypePIN;
+			this.typePinRadioButton.Text = global::Resources.ManageDirectoryStrings.TypePIN;
 			this.typePinRadioButton.CssClass = 
 				"radioBtn " + typePinRadioButtonCssClass + " inline-block";
 
@@ -844,7 +844,7 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls.Exchange
 			this.pinRegExpValidator.Enabled = false;
 			this.pinRegExpValidator.CssClass = pinRegExpValidatorCssClass;
 			AddRegExpValidator(checkBoxPanel, this.pinRegExpValidator, this.pinTextBox,
-				Resources.ManageDirectoryStrings.InvalidPinMessage, string.Empty);
+				global::Resources.ManageDirectoryStrings.InvalidPinMessage, string.Empty);
 
 			this.pinFormatLabel = new Label();
 			checkBoxPanel.Controls.Add(this.pinFormatLabel);
@@ -854,7 +854,7 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls.Exchange
 
 			this.requireResetPin = new CheckBox();
 			parameterPanel.Controls.Add(this.requireResetPin);
-			this.requireResetPin.Text = Resources.ManageDirectoryStrings.RequireUserResetPinFirstSignIn;
+			this.requireResetPin.Text = global::Resources.ManageDirectoryStrings.RequireUserResetPinFirstSignIn;
 			this.requireResetPin.CssClass = requireResetPinCssClass + " checkbox inline-block";
 
 			return table;
@@ -878,13 +878,13 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls.Exchange
 			// extender added below.
 			validator.Display = ValidatorDisplay.None;
 			validator.SetFocusOnError = true;
-			validator.ErrorMessage = Resources.ManageDirectoryStrings.EmptyValue;
+			validator.ErrorMessage = global::Resources.ManageDirectoryStrings.EmptyValue;
 			container.Controls.Add(validator);
 
 			ValidatorCalloutExtender extender = new ValidatorCalloutExtender();
 			extender.ID = validator.ID + "_Ex";
 			extender.TargetControlID = validator.ID;
-			extender.ErrorDescription = Resources.ManageDirectoryStrings.RequiredFieldMessage;
+			extender.ErrorDescription = global::Resources.ManageDirectoryStrings.RequiredFieldMessage;
 			extender.Width = new Unit(250, UnitType.Pixel);
 			container.Controls.Add(extender);
 		}

@@ -406,7 +406,7 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls.Exchange
 
 				// The dialog title is built from the recipient name. For example, with an
 				// extension caption "UM" and a recipient named "Sales" it reads "UM - Sales".
-				eumAddressDialog.Title = Resources.ManageDirectoryStrings.UmAddressExtension + " - " + Recipient.DirectoryObject.Name;
+				eumAddressDialog.Title = global::Resources.ManageDirectoryStrings.UmAddressExtension + " - " + Recipient.DirectoryObject.Name;
 			}
 
 			protected override void BuildCssClass(StringBuilder cssClassBuilder)
@@ -566,7 +566,7 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls.Exchange
 				// Validation runs only through this client script function. No server-side
 				// validation handler is attached here.
 				eMailAddressesValidator.ClientValidationFunction = "Daldalio.Adaxes.EmailAddressesEditor._validateEmailAddresses";
-				eMailAddressesValidator.ErrorMessage = Resources.ManageDirectoryStrings.InvalidEmailAddresses;
+				eMailAddressesValidator.ErrorMessage = global::Resources.ManageDirectoryStrings.InvalidEmailAddresses;
 				Controls.Add(eMailAddressesValidator);
 
 				ValidatorCalloutExtender extender = new ValidatorCalloutExtender();
@@ -600,7 +600,7 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls.Exchange
 			{
 				this.addButton = new ClientButton();
 				panel.Controls.Add(addButton);
-				this.addButton.Text = Resources.Strings.Add;
+				this.addButton.Text = global::Resources.Strings.Add;
 				this.addButton.CssClass = "button" + " " + AddButtonCssClass;
 				// The client script identifies each button by its buttonName attribute instead of
 				// by its ID, so these names must match the script.
@@ -617,7 +617,7 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls.Exchange
 			{
 				this.editButton = new ClientButton();
 				panel.Controls.Add(editButton);
-				this.editButton.Text = Resources.Strings.Edit;
+				this.editButton.Text = global::Resources.Strings.Edit;
 				this.editButton.CssClass = "button";
 				this.editButton.Attributes.Add(buttonNameAttribute, editButtonName);
 			}
@@ -626,7 +626,7 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls.Exchange
 			{
 				this.removeButton = new ClientButton();
 				panel.Controls.Add(removeButton);
-				this.removeButton.Text = Resources.Strings.Remove;
+				this.removeButton.Text = global::Resources.Strings.Remove;
 				this.removeButton.CssClass = "button";
 				this.removeButton.Attributes.Add(buttonNameAttribute, removeButtonName);
 			}
@@ -635,24 +635,24 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls.Exchange
 			{
 				this.setAsPrimaryButton = new ClientButton();
 				panel.Controls.Add(setAsPrimaryButton);
-				this.setAsPrimaryButton.Text = Resources.ManageDirectoryStrings.SetAsPrimary;
+				this.setAsPrimaryButton.Text = global::Resources.ManageDirectoryStrings.SetAsPrimary;
 				this.setAsPrimaryButton.CssClass = "button";
 				this.setAsPrimaryButton.Attributes.Add(buttonNameAttribute, setAsPrimaryButtonName);
 				// The button width comes from a resource string, so it can be sized per language.
-				this.setAsPrimaryButton.Width = new Unit(Resources.ManageDirectoryStrings.SetPrimaryExternalButtonWidth);
+				this.setAsPrimaryButton.Width = new Unit(global::Resources.ManageDirectoryStrings.SetPrimaryExternalButtonWidth);
 			}
 
 			private void AddSetAsExternalButton(Panel panel)
 			{
 				this.setAsExternalButton = new ClientButton();
 				panel.Controls.Add(setAsExternalButton);
-				this.setAsExternalButton.Text = Resources.ManageDirectoryStrings.SetAsExternal;
+				this.setAsExternalButton.Text = global::Resources.ManageDirectoryStrings.SetAsExternal;
 				this.setAsExternalButton.CssClass = "button";
 				this.setAsExternalButton.Attributes.Add(buttonNameAttribute, setAsExternalButtonName);
 				// The button is hidden by default. OnPreRender shows it only for mail-enabled
 				// persons.
 				this.setAsExternalButton.Visible = false;
-				this.setAsExternalButton.Width = new Unit(Resources.ManageDirectoryStrings.SetPrimaryExternalButtonWidth);
+				this.setAsExternalButton.Width = new Unit(global::Resources.ManageDirectoryStrings.SetPrimaryExternalButtonWidth);
 			}
 
 			private void AddAutoUpdateAddressPolicyCheckBox()
@@ -660,7 +660,7 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls.Exchange
 				this.autoUpdateAddressPolicyCheckBox = new Daldalio.Adaxes.Web.UI.Common.Controls.CheckBox();
 				this.autoUpdateAddressPolicyCheckBox.ID = "AUPolicyCBox";
 				Controls.Add(autoUpdateAddressPolicyCheckBox);
-				this.autoUpdateAddressPolicyCheckBox.Text = Resources.ManageDirectoryStrings.AutoUpdateAddresses;
+				this.autoUpdateAddressPolicyCheckBox.Text = global::Resources.ManageDirectoryStrings.AutoUpdateAddresses;
 				this.autoUpdateAddressPolicyCheckBox.CssClass = "checkbox" + " " + AutoUpdateAddressPolicyCheckBoxCssClass;
 			}
 
@@ -671,18 +671,18 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls.Exchange
 			/// </summary>
 			private void PopulateMenuButton(bool addEumAddressItem)
 			{
-				ListItem smtpItem = new ListItem(Resources.ManageDirectoryStrings.SmtpAddress + "...");
+				ListItem smtpItem = new ListItem(global::Resources.ManageDirectoryStrings.SmtpAddress + "...");
 				smtpItem.Attributes.Add("data-value", smtpItemName);
 				this.menuButton.Items.Add(smtpItem);
 
 				if (addEumAddressItem)
 				{
-					ListItem eumItem = new ListItem(Resources.ManageDirectoryStrings.EumAddress + "...");
+					ListItem eumItem = new ListItem(global::Resources.ManageDirectoryStrings.EumAddress + "...");
 					eumItem.Attributes.Add("data-value", eumItemName);
 					this.menuButton.Items.Add(eumItem);
 				}
 
-				ListItem customItem = new ListItem(Resources.ManageDirectoryStrings.CustomAddress + "...");
+				ListItem customItem = new ListItem(global::Resources.ManageDirectoryStrings.CustomAddress + "...");
 				customItem.Attributes.Add("data-value", customItemName);
 				// This accesses the menu through the MenuButton property, which calls
 				// EnsureChildControls, while the earlier items use the field directly. Both refer
@@ -713,10 +713,10 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls.Exchange
 
 				public EmailAddressDialog()
 				{
-					this.Title = Resources.ManageDirectoryStrings.SmtpAddress;
+					this.Title = global::Resources.ManageDirectoryStrings.SmtpAddress;
 					this.DialogWidth = 400;
-					this.OkButtonText = Resources.Strings.Ok;
-					this.CancelButtonText = Resources.Strings.Cancel;
+					this.OkButtonText = global::Resources.Strings.Ok;
+					this.CancelButtonText = global::Resources.Strings.Cancel;
 					this.CssClass = "exchangeDlg" + " " + AddressDialogCssClass;
 				}
 
@@ -726,7 +726,7 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls.Exchange
 
 					Label addressTextBoxTitle = new Label();
 					ContentPanel.Controls.Add(addressTextBoxTitle);
-					addressTextBoxTitle.Text = Resources.ManageDirectoryStrings.EmailAddress;
+					addressTextBoxTitle.Text = global::Resources.ManageDirectoryStrings.EmailAddress;
 					addressTextBoxTitle.CssClass = TextBoxTitleCssClass;
 
 					this.addressTextBox = new TextBox();
@@ -736,7 +736,7 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls.Exchange
 
 					Label addressTypeTextBoxTitle = new Label();
 					ContentPanel.Controls.Add(addressTypeTextBoxTitle);
-					addressTypeTextBoxTitle.Text = Resources.ManageDirectoryStrings.EmailType;
+					addressTypeTextBoxTitle.Text = global::Resources.ManageDirectoryStrings.EmailType;
 					addressTypeTextBoxTitle.CssClass = TextBoxTitleCssClass;
 
 					this.addressTypeTextBox = new TextBox();
@@ -747,7 +747,7 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls.Exchange
 					CueTextExtender cueExtender = new CueTextExtender();
 					cueExtender.ID = this.addressTypeTextBox.ID + "_ex";
 					ContentPanel.Controls.Add(cueExtender);
-					cueExtender.CueText = Resources.ManageDirectoryStrings.CustomEmailAddrTypeExample;
+					cueExtender.CueText = global::Resources.ManageDirectoryStrings.CustomEmailAddrTypeExample;
 					cueExtender.TargetControlID = this.addressTypeTextBox.ID;
 
 					// The type text box must be created before AddEmailAddressValidator runs,
@@ -816,14 +816,14 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls.Exchange
 					addressRequiredValidator.ControlToValidate = controlToValidate.ID;
 					addressRequiredValidator.Display = ValidatorDisplay.None;
 					addressRequiredValidator.SetFocusOnError = true;
-					addressRequiredValidator.ErrorMessage = Resources.ManageDirectoryStrings.ExternalEmailAddress;
+					addressRequiredValidator.ErrorMessage = global::Resources.ManageDirectoryStrings.ExternalEmailAddress;
 					ContentPanel.Controls.Add(addressRequiredValidator);
 
 					ValidatorCalloutExtender extender = new ValidatorCalloutExtender();
 					extender.ID = addressRequiredValidator.ID + "_Ex";
 					extender.TargetControlID = addressRequiredValidator.ID;
 					extender.Width = new Unit(250, UnitType.Pixel);
-					extender.ErrorDescription = Resources.ManageDirectoryStrings.SpecifyEmailAddress;
+					extender.ErrorDescription = global::Resources.ManageDirectoryStrings.SpecifyEmailAddress;
 					ContentPanel.Controls.Add(extender);
 				}
 
@@ -835,7 +835,7 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls.Exchange
 					eMailAddressValidator.Display = ValidatorDisplay.None;
 					eMailAddressValidator.SetFocusOnError = true;
 					eMailAddressValidator.AddressTypeControl = addressTypeTextBox.ClientID;
-					eMailAddressValidator.ErrorMessage = Resources.ManageDirectoryStrings.InvalidEmailAddress;
+					eMailAddressValidator.ErrorMessage = global::Resources.ManageDirectoryStrings.InvalidEmailAddress;
 					ContentPanel.Controls.Add(eMailAddressValidator);
 
 					ValidatorCalloutExtender extender = new ValidatorCalloutExtender();
@@ -852,14 +852,14 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls.Exchange
 					addressTypeRequiredValidator.ControlToValidate = controlToValidate.ID;
 					addressTypeRequiredValidator.Display = ValidatorDisplay.None;
 					addressTypeRequiredValidator.SetFocusOnError = true;
-					addressTypeRequiredValidator.ErrorMessage = Resources.ManageDirectoryStrings.UnspecifiedParameter;
+					addressTypeRequiredValidator.ErrorMessage = global::Resources.ManageDirectoryStrings.UnspecifiedParameter;
 					ContentPanel.Controls.Add(addressTypeRequiredValidator);
 
 					ValidatorCalloutExtender extender = new ValidatorCalloutExtender();
 					extender.ID = addressTypeRequiredValidator.ID + "_Ex";
 					extender.TargetControlID = addressTypeRequiredValidator.ID;
 					extender.Width = new Unit(250, UnitType.Pixel);
-					extender.ErrorDescription = Resources.ManageDirectoryStrings.SpecifyEmailAddressType;
+					extender.ErrorDescription = global::Resources.ManageDirectoryStrings.SpecifyEmailAddressType;
 					ContentPanel.Controls.Add(extender);
 				}
 
@@ -874,14 +874,14 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls.Exchange
 					addressTypeLengthValidator.MaxLength = 9;
 					addressTypeLengthValidator.Display = ValidatorDisplay.None;
 					addressTypeLengthValidator.SetFocusOnError = true;
-					addressTypeLengthValidator.ErrorMessage = Resources.ManageDirectoryStrings.InvalidEmailType;
+					addressTypeLengthValidator.ErrorMessage = global::Resources.ManageDirectoryStrings.InvalidEmailType;
 					ContentPanel.Controls.Add(addressTypeLengthValidator);
 
 					ValidatorCalloutExtender extender = new ValidatorCalloutExtender();
 					extender.ID = addressTypeLengthValidator.ID + "_Ex";
 					extender.TargetControlID = addressTypeLengthValidator.ID;
 					extender.Width = new Unit(250, UnitType.Pixel);
-					extender.ErrorDescription = Resources.ManageDirectoryStrings.EmailAddressTypeInvalidLength;
+					extender.ErrorDescription = global::Resources.ManageDirectoryStrings.EmailAddressTypeInvalidLength;
 					ContentPanel.Controls.Add(extender);
 				}
 
@@ -893,14 +893,14 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls.Exchange
 					uniqueEmailAddressValidator.Display = ValidatorDisplay.None;
 					uniqueEmailAddressValidator.SetFocusOnError = true;
 					uniqueEmailAddressValidator.ClientValidationFunction = "Daldalio.Adaxes.EmailAddressesEditor._validateUniqueAddress";
-					uniqueEmailAddressValidator.ErrorMessage = Resources.ManageDirectoryStrings.AlreadyExists;
+					uniqueEmailAddressValidator.ErrorMessage = global::Resources.ManageDirectoryStrings.AlreadyExists;
 					ContentPanel.Controls.Add(uniqueEmailAddressValidator);
 
 					ValidatorCalloutExtender extender = new ValidatorCalloutExtender();
 					extender.ID = uniqueEmailAddressValidator.ID + "_Ex";
 					extender.TargetControlID = uniqueEmailAddressValidator.ID;
 					extender.Width = new Unit(250, UnitType.Pixel);
-					extender.ErrorDescription = Resources.ManageDirectoryStrings.EmailAddressAlreadyExists;
+					extender.ErrorDescription = global::Resources.ManageDirectoryStrings.EmailAddressAlreadyExists;
 					ContentPanel.Controls.Add(extender);
 				}
 			}
@@ -925,9 +925,9 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls.Exchange
 				public EumAddressDialog()
 				{
 					this.DialogWidth = 400;
-					this.OkButtonText = Resources.Strings.Ok;
-					this.CancelButtonText = Resources.Strings.Cancel;
-					this.Title = Resources.ManageDirectoryStrings.UmAddressExtension;
+					this.OkButtonText = global::Resources.Strings.Ok;
+					this.CancelButtonText = global::Resources.Strings.Cancel;
+					this.Title = global::Resources.ManageDirectoryStrings.UmAddressExtension;
 					this.CssClass = "exchangeDlg" + " " + EumAddressDialogCssClass;
 				}
 
@@ -937,7 +937,7 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls.Exchange
 
 					Label eumAddressTextBoxTitle = new Label();
 					this.ContentPanel.Controls.Add(eumAddressTextBoxTitle);
-					eumAddressTextBoxTitle.Text = Resources.ManageDirectoryStrings.AddressExtension;
+					eumAddressTextBoxTitle.Text = global::Resources.ManageDirectoryStrings.AddressExtension;
 					eumAddressTextBoxTitle.CssClass = TextBoxTitleCssClass;
 
 					this.eumAddressTextBox = new TextBox();
@@ -947,7 +947,7 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls.Exchange
 
 					Label dialPlanTextBoxTitle = new Label();
 					this.ContentPanel.Controls.Add(dialPlanTextBoxTitle);
-					dialPlanTextBoxTitle.Text = Resources.ManageDirectoryStrings.DialPlanPhoneContext;
+					dialPlanTextBoxTitle.Text = global::Resources.ManageDirectoryStrings.DialPlanPhoneContext;
 					dialPlanTextBoxTitle.CssClass = TextBoxTitleCssClass;
 					
 					// The picker lists dial plans and is bound to the recipient path through
@@ -955,8 +955,8 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls.Exchange
 					this.selectDialPlanTextBox = new SelectObjectTextBox(typeof(DialPlanListBox));
 					this.selectDialPlanTextBox.ID = "selectDialPlanControl";
 					this.ContentPanel.Controls.Add(selectDialPlanTextBox);
-					this.selectDialPlanTextBox.EmptyListMessage = Resources.ManageDirectoryStrings.NoDialPlansToSelect;
-					this.selectDialPlanTextBox.DialogTitle = Resources.ManageDirectoryStrings.SelectDialPlan;
+					this.selectDialPlanTextBox.EmptyListMessage = global::Resources.ManageDirectoryStrings.NoDialPlansToSelect;
+					this.selectDialPlanTextBox.DialogTitle = global::Resources.ManageDirectoryStrings.SelectDialPlan;
 					this.selectDialPlanTextBox.AllowEmpty = false;
 					this.selectDialPlanTextBox.DialogWidth = 650;
 					this.selectDialPlanTextBox.CssClass = SelectDialPlanControlCssClass;
@@ -1019,7 +1019,7 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls.Exchange
 					this.eumAddressRequiredValidator.ControlToValidate = controlToValidate.ID;
 					this.eumAddressRequiredValidator.Display = ValidatorDisplay.None;
 					this.eumAddressRequiredValidator.SetFocusOnError = true;
-					this.eumAddressRequiredValidator.ErrorMessage = Resources.ManageDirectoryStrings.EmptyEmailAddress;
+					this.eumAddressRequiredValidator.ErrorMessage = global::Resources.ManageDirectoryStrings.EmptyEmailAddress;
 					// These validators are added to the dialog's own Controls collection instead
 					// of ContentPanel, unlike the validators in EmailAddressDialog.
 					this.Controls.Add(eumAddressRequiredValidator);
@@ -1028,7 +1028,7 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls.Exchange
 					extender.ID = eumAddressRequiredValidator.ID + "_Ex";
 					extender.TargetControlID = eumAddressRequiredValidator.ID;
 					extender.Width = new Unit(250, UnitType.Pixel);
-					extender.ErrorDescription = Resources.ManageDirectoryStrings.SpecifyEmailAddress;
+					extender.ErrorDescription = global::Resources.ManageDirectoryStrings.SpecifyEmailAddress;
 					this.Controls.Add(extender);
 				}
 
@@ -1039,14 +1039,14 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls.Exchange
 					this.dialPlanRequiredValidator.ControlToValidate = controlToValidate.ID;
 					this.dialPlanRequiredValidator.Display = ValidatorDisplay.None;
 					this.dialPlanRequiredValidator.SetFocusOnError = true;
-					this.dialPlanRequiredValidator.ErrorMessage = Resources.ManageDirectoryStrings.UnspecifiedParameter;
+					this.dialPlanRequiredValidator.ErrorMessage = global::Resources.ManageDirectoryStrings.UnspecifiedParameter;
 					this.Controls.Add(dialPlanRequiredValidator);
 
 					ValidatorCalloutExtender extender = new ValidatorCalloutExtender();
 					extender.ID = dialPlanRequiredValidator.ID + "_Ex";
 					extender.TargetControlID = dialPlanRequiredValidator.ID;
 					extender.Width = new Unit(250, UnitType.Pixel);
-					extender.ErrorDescription = Resources.ManageDirectoryStrings.UmDialPlanNotSpecified;
+					extender.ErrorDescription = global::Resources.ManageDirectoryStrings.UmDialPlanNotSpecified;
 					this.Controls.Add(extender);
 				}
 
@@ -1058,14 +1058,14 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls.Exchange
 					this.uniqueEumAddressValidator.Display = ValidatorDisplay.None;
 					this.uniqueEumAddressValidator.SetFocusOnError = true;
 					this.uniqueEumAddressValidator.ClientValidationFunction = "Daldalio.Adaxes.EmailAddressesEditor._validateUniqueEumAddress";
-					this.uniqueEumAddressValidator.ErrorMessage = Resources.ManageDirectoryStrings.AlreadyExists;
+					this.uniqueEumAddressValidator.ErrorMessage = global::Resources.ManageDirectoryStrings.AlreadyExists;
 					this.Controls.Add(uniqueEumAddressValidator);
 
 					ValidatorCalloutExtender extender = new ValidatorCalloutExtender();
 					extender.ID = this.uniqueEumAddressValidator.ID + "_Ex";
 					extender.TargetControlID = this.uniqueEumAddressValidator.ID;
 					extender.Width = new Unit(250, UnitType.Pixel);
-					extender.ErrorDescription = Resources.ManageDirectoryStrings.EmailAddressAlreadyExists;
+					extender.ErrorDescription = global::Resources.ManageDirectoryStrings.EmailAddressAlreadyExists;
 					this.Controls.Add(extender);
 				}
 			}

@@ -559,13 +559,13 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls.Exchange
                 // Each item value is the enum's integer as invariant text, and the Value getter
                 // switches on exactly these strings, so the order and values here must stay in
                 // step with that switch.
-                Items.Add(new ListItem(Resources.Strings.Never,
+                Items.Add(new ListItem(global::Resources.Strings.Never,
                     ((int)ADM_EXCHANGE_USEMAPIRICHTEXTFORMATTYPE_ENUM.ADS_EXCHANGE_USEMAPIRICHTEXTFORMATTYPE_NEVER)
                     .ToString(CultureInfo.InvariantCulture)));
-                Items.Add(new ListItem(Resources.Strings.Always,
+                Items.Add(new ListItem(global::Resources.Strings.Always,
                     ((int)ADM_EXCHANGE_USEMAPIRICHTEXTFORMATTYPE_ENUM.ADS_EXCHANGE_USEMAPIRICHTEXTFORMATTYPE_ALWAYS)
                     .ToString(CultureInfo.InvariantCulture)));
-                Items.Add(new ListItem(Resources.Strings.UseDefaultSettings,
+                Items.Add(new ListItem(global::Resources.Strings.UseDefaultSettings,
                     ((int)ADM_EXCHANGE_USEMAPIRICHTEXTFORMATTYPE_ENUM.ADS_EXCHANGE_USEMAPIRICHTEXTFORMATTYPE_USEDEFAULTSETTINGS)
                     .ToString(CultureInfo.InvariantCulture)));
 

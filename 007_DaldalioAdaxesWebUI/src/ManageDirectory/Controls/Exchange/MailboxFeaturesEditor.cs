@@ -1050,7 +1050,7 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls.Exchange
 				DetailsCell.Controls.Add(featureDetailsLink);
 				// The link navigates nowhere; client script opens the properties dialog.
 				featureDetailsLink.NavigateUrl = "javascript:{}";
-				featureDetailsLink.Text = Resources.ManageDirectoryStrings.Details;
+				featureDetailsLink.Text = global::Resources.ManageDirectoryStrings.Details;
 				featureDetailsLink.CssClass = DetailsLinkCssClass;
 
 				featurePropertiesField = new HiddenField();
@@ -1430,7 +1430,7 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls.Exchange
 			/// </summary>
 			protected override string FeatureDisplayName
 			{
-				get { return Resources.ManageDirectoryStrings.UnifiedMessaging; }
+				get { return global::Resources.ManageDirectoryStrings.UnifiedMessaging; }
 			}
 
 			/// <summary>
@@ -1438,7 +1438,7 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls.Exchange
 			/// </summary>
 			protected override string FeatureToolTip
 			{
-				get { return Resources.ManageDirectoryStrings.UnifiedMessagingTooltip; }
+				get { return global::Resources.ManageDirectoryStrings.UnifiedMessagingTooltip; }
 			}
 
 			/// <summary>
@@ -1472,7 +1472,7 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls.Exchange
 			/// </summary>
 			protected override string FeaturePropertiesDialogTitleFirstPart
 			{
-				get { return Resources.ManageDirectoryStrings.UMMailboxConfiguration; }
+				get { return global::Resources.ManageDirectoryStrings.UMMailboxConfiguration; }
 			}
 			#endregion
 
@@ -2098,7 +2098,7 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls.Exchange
 			/// </summary>
 			protected override string FeatureDisplayName
 			{
-				get { return Resources.ManageDirectoryStrings.ExchangeBelriLor; }
+				get { return global::Resources.ManageDirectoryStrings.ExchangeBelriLor; }
 			}
 
 			/// <summary>
@@ -2106,7 +2106,7 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls.Exchange
 			/// </summary>
 			protected override string FeatureToolTip
 			{
-				get { return Resources.ManageDirectoryStrings.ExchangeBelriLorTooltip; }
+				get { return global::Resources.ManageDirectoryStrings.ExchangeBelriLorTooltip; }
 			}
 
 			/// <summary>
@@ -2185,17 +2185,17 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls.Exchange
 				// first; otherwise the name is empty.
 				if (version >= ADM_EXCHANGE_VERSION.ADM_EXCHANGE_VERSION_2013)
 				{
-					this.FeatureDetailsLink.Text = Resources.ManageDirectoryStrings.MobileDeviceDetails;
+					this.FeatureDetailsLink.Text = global::Resources.ManageDirectoryStrings.MobileDeviceDetails;
 					
-					policyDialog.PolicyEditorDialogTitle = Resources.ManageDirectoryStrings.MobileDeviceMailboxPolicyTitle;
-					policyDialog.DialogCaption = Resources.ManageDirectoryStrings.MobileDeviceMailboxPolicyCaption;
-					this.dialogTitleFirstPart = Resources.ManageDirectoryStrings.MobileDeviceDetailsTitle;
+					policyDialog.PolicyEditorDialogTitle = global::Resources.ManageDirectoryStrings.MobileDeviceMailboxPolicyTitle;
+					policyDialog.DialogCaption = global::Resources.ManageDirectoryStrings.MobileDeviceMailboxPolicyCaption;
+					this.dialogTitleFirstPart = global::Resources.ManageDirectoryStrings.MobileDeviceDetailsTitle;
 				}
 				else
 				{
-					policyDialog.PolicyEditorDialogTitle = Resources.ManageDirectoryStrings.BelriLorPolicyCaption;
-					policyDialog.DialogCaption = Resources.ManageDirectoryStrings.BelriLorMailboxPolicyCaption;
-					this.dialogTitleFirstPart = Resources.ManageDirectoryStrings.BelriLorDetails;
+					policyDialog.PolicyEditorDialogTitle = global::Resources.ManageDirectoryStrings.BelriLorPolicyCaption;
+					policyDialog.DialogCaption = global::Resources.ManageDirectoryStrings.BelriLorMailboxPolicyCaption;
+					this.dialogTitleFirstPart = global::Resources.ManageDirectoryStrings.BelriLorDetails;
 				}
 
 				// This overwrites the title set in SetRecipentInfo. The last of the two calls
@@ -2222,8 +2222,8 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls.Exchange
 				// An BelriLor policy is required, while the OWA dialog accepts an empty policy.
 				dialog.AllowEmpty = false;
 
-				dialog.PolicyEditorDialogTitle = Resources.ManageDirectoryStrings.BelriLorPolicyCaption;
-				dialog.DialogCaption = Resources.ManageDirectoryStrings.BelriLorMailboxPolicyCaption;
+				dialog.PolicyEditorDialogTitle = global::Resources.ManageDirectoryStrings.BelriLorPolicyCaption;
+				dialog.DialogCaption = global::Resources.ManageDirectoryStrings.BelriLorMailboxPolicyCaption;
 
 				return dialog;
 			}
@@ -2289,7 +2289,7 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls.Exchange
 			/// <summary>
 			/// Stores the dialog title first part: it may depend on the exchange version
 			/// </summary>
-			private string dialogTitleFirstPart = Resources.ManageDirectoryStrings.BelriLorDetails;
+			private string dialogTitleFirstPart = global::Resources.ManageDirectoryStrings.BelriLorDetails;
 
 			/// <summary>
 			/// Stores the recipient name: it it used within the title of the properties dialog
@@ -2313,7 +2313,7 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls.Exchange
 			/// </summary>
 			protected override string FeatureDisplayName
 			{
-				get { return Resources.ManageDirectoryStrings.ExchangeOutlookWebAppForDevices; }
+				get { return global::Resources.ManageDirectoryStrings.ExchangeOutlookWebAppForDevices; }
 			}
 
 			/// <summary>
@@ -2321,7 +2321,7 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls.Exchange
 			/// </summary>
 			protected override string FeatureToolTip
 			{
-				get { return Resources.ManageDirectoryStrings.ExchangeOutlookWebAppForDevicesTooltip; }
+				get { return global::Resources.ManageDirectoryStrings.ExchangeOutlookWebAppForDevicesTooltip; }
 			}
 
 			/// <summary>
@@ -2597,7 +2597,7 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls.Exchange
 			/// </summary>
 			protected override string FeatureDisplayName
 			{
-				get { return Resources.ManageDirectoryStrings.OutlookWebApp; }
+				get { return global::Resources.ManageDirectoryStrings.OutlookWebApp; }
 			}
 
 			/// <summary>
@@ -2605,7 +2605,7 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls.Exchange
 			/// </summary>
 			protected override string FeatureToolTip
 			{
-				get { return Resources.ManageDirectoryStrings.OutlookWebAppTooltip; }
+				get { return global::Resources.ManageDirectoryStrings.OutlookWebAppTooltip; }
 			}
 
 			/// <summary>
@@ -2641,7 +2641,7 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls.Exchange
 			/// </summary>
 			protected override string FeaturePropertiesDialogTitleFirstPart
 			{
-				get { return Resources.ManageDirectoryStrings.OutlookWebAppProperties; }
+				get { return global::Resources.ManageDirectoryStrings.OutlookWebAppProperties; }
 			}
 
 			#endregion
@@ -2703,8 +2703,8 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls.Exchange
 				// policy.
 				dialog.AllowEmpty = true;
 
-				dialog.PolicyEditorDialogTitle = Resources.ManageDirectoryStrings.OutlookWebAppPolicyCaption;
-				dialog.DialogCaption = Resources.ManageDirectoryStrings.OutlookWebAppMailboxPolicy;
+				dialog.PolicyEditorDialogTitle = global::Resources.ManageDirectoryStrings.OutlookWebAppPolicyCaption;
+				dialog.DialogCaption = global::Resources.ManageDirectoryStrings.OutlookWebAppMailboxPolicy;
 
 				return dialog;
 			}
@@ -2858,7 +2858,7 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls.Exchange
 			/// </summary>
 			protected override string FeatureDisplayName
 			{
-				get { return Resources.ManageDirectoryStrings.POP3; }
+				get { return global::Resources.ManageDirectoryStrings.POP3; }
 			}
 
 			/// <summary>
@@ -2866,7 +2866,7 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls.Exchange
 			/// </summary>
 			protected override string FeatureToolTip
 			{
-				get { return Resources.ManageDirectoryStrings.Pop3Tooltip; }
+				get { return global::Resources.ManageDirectoryStrings.Pop3Tooltip; }
 			}
 
 			/// <summary>
@@ -2900,7 +2900,7 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls.Exchange
 			/// </summary>
 			protected override string FeaturePropertiesDialogTitleFirstPart
 			{
-				get { return Resources.ManageDirectoryStrings.Pop3Properties; }
+				get { return global::Resources.ManageDirectoryStrings.Pop3Properties; }
 			}
 			#endregion
 			#region Protected Methods
@@ -2934,7 +2934,7 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls.Exchange
 			/// </summary>
 			protected override string FeatureDisplayName
 			{
-				get { return Resources.ManageDirectoryStrings.IMAP; }
+				get { return global::Resources.ManageDirectoryStrings.IMAP; }
 			}
 
 			/// <summary>
@@ -2942,7 +2942,7 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls.Exchange
 			/// </summary>
 			protected override string FeatureToolTip
 			{
-				get { return Resources.ManageDirectoryStrings.ImapTooltip; }
+				get { return global::Resources.ManageDirectoryStrings.ImapTooltip; }
 			}
 
 			/// <summary>
@@ -2978,7 +2978,7 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls.Exchange
 			/// </summary>
 			protected override string FeaturePropertiesDialogTitleFirstPart
 			{
-				get { return Resources.ManageDirectoryStrings.ImapProperties; }
+				get { return global::Resources.ManageDirectoryStrings.ImapProperties; }
 			}
 
 			#endregion
@@ -3103,7 +3103,7 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls.Exchange
 			/// </summary>
 			protected override string FeatureDisplayName
 			{
-				get { return Resources.ManageDirectoryStrings.MAPI; }
+				get { return global::Resources.ManageDirectoryStrings.MAPI; }
 			}
 
 			/// <summary>
@@ -3111,7 +3111,7 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls.Exchange
 			/// </summary>
 			protected override string FeatureToolTip
 			{
-				get { return Resources.ManageDirectoryStrings.MapiTooltip; }
+				get { return global::Resources.ManageDirectoryStrings.MapiTooltip; }
 			}
 
 			/// <summary>
@@ -3152,7 +3152,7 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls.Exchange
 			/// </summary>
 			protected override string FeatureDisplayName
 			{
-				get { return Resources.ManageDirectoryStrings.OutlookMobileAccess; }
+				get { return global::Resources.ManageDirectoryStrings.OutlookMobileAccess; }
 			}
 
 			/// <summary>
@@ -3160,7 +3160,7 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls.Exchange
 			/// </summary>
 			protected override string FeatureToolTip
 			{
-				get { return Resources.ManageDirectoryStrings.OutlookMobileAccessTooltip; }
+				get { return global::Resources.ManageDirectoryStrings.OutlookMobileAccessTooltip; }
 			}
 
 			/// <summary>
@@ -3268,7 +3268,7 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls.Exchange
 			/// </summary>
 			protected override string FeatureDisplayName
 			{
-				get { return Resources.ManageDirectoryStrings.UserInitiatedSynchronization; }
+				get { return global::Resources.ManageDirectoryStrings.UserInitiatedSynchronization; }
 			}
 
 			/// <summary>
@@ -3276,7 +3276,7 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls.Exchange
 			/// </summary>
 			protected override string FeatureToolTip
 			{
-				get { return Resources.ManageDirectoryStrings.UserInitiatedSynchronizationTooltip; }
+				get { return global::Resources.ManageDirectoryStrings.UserInitiatedSynchronizationTooltip; }
 			}
 
 			/// <summary>
@@ -3468,7 +3468,7 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls.Exchange
 			/// </summary>
 			protected override string FeatureDisplayName
 			{
-				get { return Resources.ManageDirectoryStrings.UpToDateNotifications; }
+				get { return global::Resources.ManageDirectoryStrings.UpToDateNotifications; }
 			}
 
 			/// <summary>
@@ -3476,7 +3476,7 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls.Exchange
 			/// </summary>
 			protected override string FeatureToolTip
 			{
-				get { return Resources.ManageDirectoryStrings.UpToDateNotificationsTooltip; }
+				get { return global::Resources.ManageDirectoryStrings.UpToDateNotificationsTooltip; }
 			}
 
 			/// <summary>
@@ -3602,7 +3602,7 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls.Exchange
 			/// </summary>
 			protected override string FeatureDisplayName
 			{
-				get { return Resources.ManageDirectoryStrings.RetentionHold; }
+				get { return global::Resources.ManageDirectoryStrings.RetentionHold; }
 			}
 
 			/// <summary>
@@ -3610,7 +3610,7 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls.Exchange
 			/// </summary>
 			protected override string FeatureToolTip
 			{
-				get { return Resources.ManageDirectoryStrings.RetentionHoldTooltip; }
+				get { return global::Resources.ManageDirectoryStrings.RetentionHoldTooltip; }
 			}
 
 			/// <summary>
@@ -3644,7 +3644,7 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls.Exchange
 			/// </summary>
 			protected override string FeaturePropertiesDialogTitleFirstPart
 			{
-				get { return Resources.ManageDirectoryStrings.RetentionHold; }
+				get { return global::Resources.ManageDirectoryStrings.RetentionHold; }
 			}
 			#endregion
 			#region Protected Methods
@@ -3895,7 +3895,7 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls.Exchange
 			/// </summary>
 			protected override string FeatureDisplayName
 			{
-				get { return Resources.ManageDirectoryStrings.LitigationHold; }
+				get { return global::Resources.ManageDirectoryStrings.LitigationHold; }
 			}
 
 			/// <summary>
@@ -3903,7 +3903,7 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls.Exchange
 			/// </summary>
 			protected override string FeatureToolTip
 			{
-				get { return Resources.ManageDirectoryStrings.LitigationHoldTooltip; }
+				get { return global::Resources.ManageDirectoryStrings.LitigationHoldTooltip; }
 			}
 
 			/// <summary>
@@ -3937,7 +3937,7 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls.Exchange
 			/// </summary>
 			protected override string FeaturePropertiesDialogTitleFirstPart
 			{
-				get { return Resources.ManageDirectoryStrings.LitigationHold; }
+				get { return global::Resources.ManageDirectoryStrings.LitigationHold; }
 			}
 			#endregion
 			#region Protected Methods
@@ -4190,7 +4190,7 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls.Exchange
 			/// </summary>
 			protected override string FeatureDisplayName
 			{
-				get { return Resources.ManageDirectoryStrings.Archiving; }
+				get { return global::Resources.ManageDirectoryStrings.Archiving; }
 			}
 
 			/// <summary>
@@ -4198,7 +4198,7 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls.Exchange
 			/// </summary>
 			protected override string FeatureToolTip
 			{
-				get { return Resources.ManageDirectoryStrings.ArchivingTooltip; }
+				get { return global::Resources.ManageDirectoryStrings.ArchivingTooltip; }
 			}
 
 			/// <summary>
@@ -4232,7 +4232,7 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls.Exchange
 			/// </summary>
 			protected override string FeaturePropertiesDialogTitleFirstPart
 			{
-				get { return Resources.ManageDirectoryStrings.ArchiveMailbox; }
+				get { return global::Resources.ManageDirectoryStrings.ArchiveMailbox; }
 			}
 			#endregion
 			#region Protected Methods
@@ -4288,7 +4288,7 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls.Exchange
 
 				// This format has no culture argument, unlike the titles built in
 				// ParametersMailboxFeatureEditorRow.
-				dialog.Title = string.Format("{0} - {1}", Resources.ManageDirectoryStrings.CreateArchiveStorage, recipientInfo.Name);
+				dialog.Title = string.Format("{0} - {1}", global::Resources.ManageDirectoryStrings.CreateArchiveStorage, recipientInfo.Name);
 			}
 
 			public override void ApplyExchangeVersionRestrictions(ADM_EXCHANGE_VERSION version)

@@ -378,7 +378,7 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls.Exchange
                 // the callout extender added below.
                 validator.Display = ValidatorDisplay.None;
                 validator.SetFocusOnError = true;
-                validator.ErrorMessage = Resources.Strings.InvalidValue;
+                validator.ErrorMessage = global::Resources.Strings.InvalidValue;
                 // GreaterOrEqual lets equal limits pass; only a validated value below the compared
                 // one fails.
                 validator.CompareOperator = CompareValidatorOperator.GreaterOrEqual;
@@ -710,7 +710,7 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls.Exchange
                 validator.RequiredMessage = ManageDirectoryStrings.RequiredFieldMessage;
                 validator.InvalidValueMessage = ManageDirectoryStrings.OnlyNumberMessage;
                 validator.OutOfRangeMessage = String.Format(ManageDirectoryStrings.OutOfRangeMessage, validator.MinValue, validator.MaxValue);
-                validator.ErrorMessage = Resources.Strings.InvalidValue;
+                validator.ErrorMessage = global::Resources.Strings.InvalidValue;
 
                 Controls.Add(validator);
 

@@ -60,7 +60,7 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls.Exchange
             {
                 moderationCheckBox = new CheckBox();
                 Controls.Add( moderationCheckBox );
-                moderationCheckBox.Text = Resources.ManageDirectoryStrings.MessagesToGroupApprovedByModerator;
+                moderationCheckBox.Text = global::Resources.ManageDirectoryStrings.MessagesToGroupApprovedByModerator;
                 moderationCheckBox.CssClass = "checkbox " + EnableModerationCheckBoxCssClass;
                 // Keeps the checkbox's enabled state across postbacks, so a disabled box is not
                 // re-enabled when the page posts back.
@@ -325,7 +325,7 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls.Exchange
 
             private void AddModeratorsListBox( Panel panel )
             {
-                Panel title = CreateTitlePanel( Resources.ManageDirectoryStrings.Moderators, false );
+                Panel title = CreateTitlePanel( global::Resources.ManageDirectoryStrings.Moderators, false );
                 panel.Controls.Add( title );
 
                 // The fixed ID keeps the list box's posted values and client ID stable across
@@ -338,8 +338,8 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls.Exchange
                 moderatorsListBox.DialogFooterPanelVisible = true;
                 moderatorsListBox.SearchOnlyInCurrentForest = true;
                 moderatorsListBox.LdapFilter = "personmailrecipientmailenabledfiltername";
-                moderatorsListBox.DialogTitle = Resources.ManageDirectoryStrings.SelectModeratorCaption;
-                moderatorsListBox.PageControlTitle = Resources.ManageDirectoryStrings.SelectModeratorTitle;
+                moderatorsListBox.DialogTitle = global::Resources.ManageDirectoryStrings.SelectModeratorCaption;
+                moderatorsListBox.PageControlTitle = global::Resources.ManageDirectoryStrings.SelectModeratorTitle;
 
                 // Extra attributes are fetched for each selected object, and presumably identify
                 // moderators when they are saved.
@@ -353,11 +353,11 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls.Exchange
                 moderatorsListBox.TableWidth = 520;
                 moderatorsListBox.TableHeight = 120;
                 moderatorsListBox.ShowHeader = true;
-                moderatorsListBox.EmptyListMessage = Resources.ManageDirectoryStrings.NoModeratorSelected;
-                moderatorsListBox.ItemNameColumnTitle = Resources.ManageDirectoryStrings.Moderator;
+                moderatorsListBox.EmptyListMessage = global::Resources.ManageDirectoryStrings.NoModeratorSelected;
+                moderatorsListBox.ItemNameColumnTitle = global::Resources.ManageDirectoryStrings.Moderator;
 
                 // Adds a column showing each object's parent container next to its name.
-                ListBoxColumn parent = new ListBoxColumn( "parent", Resources.ManageDirectoryStrings.Parent, 1 );
+                ListBoxColumn parent = new ListBoxColumn( "parent", global::Resources.ManageDirectoryStrings.Parent, 1 );
                 moderatorsListBox.Columns.Add( parent );
             }
 
@@ -366,12 +366,12 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls.Exchange
             /// </summary>
             private void AddDontApprovalListBox( Panel panel )
             {
-                TitlePanel title = CreateTitlePanel( Resources.ManageDirectoryStrings.TrustedSenders, false );
+                TitlePanel title = CreateTitlePanel( global::Resources.ManageDirectoryStrings.TrustedSenders, false );
                 panel.Controls.Add( title );
                 title.Tip =
                     String.Format( CultureInfo.CurrentCulture,
                                    "({0})",
-                                   Resources.ManageDirectoryStrings.TrustedSendersDescription );
+                                   global::Resources.ManageDirectoryStrings.TrustedSendersDescription );
 
                 // This list sets no EmptyListMessage, unlike the moderators list.
                 bypassModerationListBox = new SelectDirectoryObjectListBox { ID = "DontApprovLB" };
@@ -382,8 +382,8 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls.Exchange
                 bypassModerationListBox.DialogFooterPanelVisible = true;
                 bypassModerationListBox.SearchOnlyInCurrentForest = true;
                 bypassModerationListBox.LdapFilter = "mailrecipientsinexchange";
-                bypassModerationListBox.DialogTitle = Resources.ManageDirectoryStrings.SelectSenderCaption;
-                bypassModerationListBox.PageControlTitle = Resources.ManageDirectoryStrings.SelectSenderTitle;
+                bypassModerationListBox.DialogTitle = global::Resources.ManageDirectoryStrings.SelectSenderCaption;
+                bypassModerationListBox.PageControlTitle = global::Resources.ManageDirectoryStrings.SelectSenderTitle;
 
                 bypassModerationListBox.AdditionalProperties = new[]
                 {
@@ -395,9 +395,9 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls.Exchange
                 bypassModerationListBox.TableWidth = 520;
                 bypassModerationListBox.TableHeight = 120;
                 bypassModerationListBox.ShowHeader = true;
-                bypassModerationListBox.ItemNameColumnTitle = Resources.ManageDirectoryStrings.Sender;
+                bypassModerationListBox.ItemNameColumnTitle = global::Resources.ManageDirectoryStrings.Sender;
 
-                ListBoxColumn parent = new ListBoxColumn( "parent", Resources.ManageDirectoryStrings.Parent, 1 );
+                ListBoxColumn parent = new ListBoxColumn( "parent", global::Resources.ManageDirectoryStrings.Parent, 1 );
                 bypassModerationListBox.Columns.Add( parent );
             }
          
@@ -406,7 +406,7 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls.Exchange
             {
                 // Only this title panel passes true as the second argument, unlike the moderators
                 // and trusted-senders titles.
-                Panel title = CreateTitlePanel( Resources.ManageDirectoryStrings.Notifications, true );
+                Panel title = CreateTitlePanel( global::Resources.ManageDirectoryStrings.Notifications, true );
                 panel.Controls.Add( title );
 
                 Panel container = new Panel { ID = "NotifyCtrl" };
@@ -414,15 +414,15 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls.Exchange
                 container.CssClass = SendNotificationEditorCssClass;
 
                 allSendersRadioButton = new RadioButton {ID = "notifyAllRB"};
-                AddRadioButton( container, allSendersRadioButton, Resources.ManageDirectoryStrings.NotifyAllSenders );
+                AddRadioButton( container, allSendersRadioButton, global::Resources.ManageDirectoryStrings.NotifyAllSenders );
 
                 sendersInOrgRadioButton = new RadioButton {ID = "notifyInOrgRB"};
                 AddRadioButton( container,
                                 sendersInOrgRadioButton,
-                                Resources.ManageDirectoryStrings.NotifySendersInOrganisation );
+                                global::Resources.ManageDirectoryStrings.NotifySendersInOrganisation );
 
                 dontNotifyRadioButton = new RadioButton {ID = "dontNotifyRB"};
-                AddRadioButton( container, dontNotifyRadioButton, Resources.ManageDirectoryStrings.DontNotify );
+                AddRadioButton( container, dontNotifyRadioButton, global::Resources.ManageDirectoryStrings.DontNotify );
             }
 
             private void AddRadioButton( Panel container, RadioButton radioButton, string title )

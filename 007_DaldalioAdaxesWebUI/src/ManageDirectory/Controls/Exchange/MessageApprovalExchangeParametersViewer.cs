@@ -145,7 +145,7 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls.Exchange
 			disabledMessageApprovalPanel = new DisabledParameterPanel();
 			this.Controls.Add(disabledMessageApprovalPanel);
 
-			disabledMessageApprovalPanel.Message = Resources.ManageDirectoryStrings.MessageApprovalDisabled;
+			disabledMessageApprovalPanel.Message = global::Resources.ManageDirectoryStrings.MessageApprovalDisabled;
 
 			enabledMessageApprovalPanel = new Panel();
 			this.Controls.Add(enabledMessageApprovalPanel);
@@ -156,7 +156,7 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls.Exchange
 
 			ExchangeBooleanPropertyRow moderationEnabledRow = new ExchangeBooleanPropertyRow();
 			moderationEnabledRow.CssClass = "firstRow";
-			moderationEnabledRow.Name = Resources.ManageDirectoryStrings.MessagesToGroupApprovedByModerator;
+			moderationEnabledRow.Name = global::Resources.ManageDirectoryStrings.MessagesToGroupApprovedByModerator;
 			// The first row is fixed to true because this panel is only meant for the case where
 			// moderation is on.
 			moderationEnabledRow.Value = true;
@@ -167,19 +167,19 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls.Exchange
 			messageApprovalTable.CssClass = "shiftedPanel";
 
 			moderatorsLinkList = new DirectoryObjectIconLinkList();
-			moderatorsRow = messageApprovalTable.AddRow(Resources.ManageDirectoryStrings.Moderators, moderatorsLinkList, true, true); 
+			moderatorsRow = messageApprovalTable.AddRow(global::Resources.ManageDirectoryStrings.Moderators, moderatorsLinkList, true, true); 
 			// An empty moderator list is shown as the group owners rather than as blank.
-			moderatorsLinkList.EmptyMessage = Resources.ManageDirectoryStrings.GroupOwners;
+			moderatorsLinkList.EmptyMessage = global::Resources.ManageDirectoryStrings.GroupOwners;
 
 			bypassModerationLinkList = new DirectoryObjectIconLinkList();
-			bypassModerationRow = messageApprovalTable.AddRow(Resources.ManageDirectoryStrings.TrustedSenders, bypassModerationLinkList, true, true); 
+			bypassModerationRow = messageApprovalTable.AddRow(global::Resources.ManageDirectoryStrings.TrustedSenders, bypassModerationLinkList, true, true); 
 			// The text is encoded here, which suggests the list writes EmptyMessage as raw markup;
 			// without it the angle brackets would be read as a tag.
 			bypassModerationLinkList.EmptyMessage = 
-				HttpUtility.HtmlEncode(String.Format("<{0}>", Resources.ManageDirectoryStrings.None));
+				HttpUtility.HtmlEncode(String.Format("<{0}>", global::Resources.ManageDirectoryStrings.None));
 
 			notificationsLabel = new Label();
-			notificationRow = messageApprovalTable.AddRow(Resources.ManageDirectoryStrings.Notifications, notificationsLabel, true, false); 
+			notificationRow = messageApprovalTable.AddRow(global::Resources.ManageDirectoryStrings.Notifications, notificationsLabel, true, false); 
 
 			// AddRow has already returned this row; adding it again to Rows keeps it in the table
 			// collection, so keep this line if AddRow is changed.
@@ -209,15 +209,15 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls.Exchange
 			switch (notification)
 			{
 				case AdmExchangePolicyConstants.ADM_EXCHANGE_PM_SENDMODNOTIF_ALWAYSNOTIFYALLSENDERS:
-					notificationsLabel.Text = Resources.ManageDirectoryStrings.NotifyAllSenders;
+					notificationsLabel.Text = global::Resources.ManageDirectoryStrings.NotifyAllSenders;
 					break;
 
 				case AdmExchangePolicyConstants.ADM_EXCHANGE_PM_SENDMODNOTIF_NEVER:
-					notificationsLabel.Text = Resources.ManageDirectoryStrings.DontNotify;
+					notificationsLabel.Text = global::Resources.ManageDirectoryStrings.DontNotify;
 					break;
 
 				case AdmExchangePolicyConstants.ADM_EXCHANGE_PM_SENDMODNOTIF_NOTIFYONLYINTERNALSENDERS:
-					notificationsLabel.Text = Resources.ManageDirectoryStrings.NotifySendersInOrganisation;
+					notificationsLabel.Text = global::Resources.ManageDirectoryStrings.NotifySendersInOrganisation;
 					break;
 			}
 

@@ -38,7 +38,7 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls.Exchange
             titleLabel = new Label();
             captionPanel.Controls.Add(titleLabel);
             // Default caption, replaced through DialogCaption.
-            titleLabel.Text = Resources.ManageDirectoryStrings.OutlookWebAppMailboxPolicy;
+            titleLabel.Text = global::Resources.ManageDirectoryStrings.OutlookWebAppMailboxPolicy;
 
             // Create policy editor
             if (StringComparer.OrdinalIgnoreCase.Equals(policyType, "BelriLorPolicy"))

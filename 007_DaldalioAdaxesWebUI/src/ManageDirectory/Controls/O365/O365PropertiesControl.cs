@@ -185,7 +185,7 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls.O365
 
 			ClientButton createAccountButton = new ClientButton();
 			createAccountPanel.Controls.Add(createAccountButton);
-			createAccountButton.Text = Resources.Strings.Create;
+			createAccountButton.Text = global::Resources.Strings.Create;
 			createAccountButton.CssClass = "button " + CreateAccountButtonCssClass;
 
 			viewer = new O365PropertiesViewer();
