@@ -160,7 +160,7 @@ namespace Daldalio.Adaxes.Web.UI.Configuration.Utils
         /// </summary>
         private static string GetCurrentMachineFullPath()
         {
-            string computerName = SafeNativeMethods.GetComputerName(ExtendedNameFormat.FullyQualifiedDN);
+            string computerName = SafeNativeMethods.GetComputerName(Daldalio.Adaxes.Interop.ExtendedNameFormat.FullyQualifiedDN);
             Daldalio.Adaxes.Adsi.AdsPath adsPath = new Daldalio.Adaxes.Adsi.AdsPath("LDAP", null, computerName);
             computerName = adsPath.ToString();
             return computerName;
