@@ -156,6 +156,15 @@ namespace Daldalio.Adaxes.Web.Common.Resources {
         }
         
         /// <summary>
+        ///   Looks up a localized string similar to Signature keys is not valid..
+        /// </summary>
+        internal static string ErrorSignatureKeyIsNotValid {
+            get {
+                return ResourceManager.GetString("ErrorSignatureKeyIsNotValid", resourceCulture);
+            }
+        }
+        
+        /// <summary>
         ///   Looks up a localized string similar to Input string is not in a valid format..
         /// </summary>
         internal static string ErrorStringInvalid {
@@ -179,6 +188,15 @@ namespace Daldalio.Adaxes.Web.Common.Resources {
         internal static string ErrorWebUIConfigNotExistTemplate {
             get {
                 return ResourceManager.GetString("ErrorWebUIConfigNotExistTemplate", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to The specified identity &quot;{0}&quot; is not supported for impersonation by Admin Service..
+        /// </summary>
+        internal static string InvalidIdentityForImpersonation {
+            get {
+                return ResourceManager.GetString("InvalidIdentityForImpersonation", resourceCulture);
             }
         }
         

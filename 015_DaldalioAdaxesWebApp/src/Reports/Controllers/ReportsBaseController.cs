@@ -21,7 +21,7 @@ namespace Daldalio.Adaxes.Web.App.Reports.Controllers;
 /// Every action requires an authenticated user and is limited to the workstation web interface
 /// configuration type.
 /// </summary>
-[Authorize, ConfigurationTypeRestrictFilter(WebInterfaceConfigurationType.Workstation), ApiController]
+[Authorize, ConfigurationTypeRestrictFilter(WebInterfaceConfigurationType.WebInterface), ApiController]
 public abstract class ReportsBaseController : ControllerBase
 {
 	private readonly IDirectoryObjectProvider admObjectProvider; 
@@ -46,7 +46,7 @@ public abstract class ReportsBaseController : ControllerBase
 	/// <summary>
 	/// May return null, if not allowed by DACL.
 	/// </summary>
-	protected IDirectoryObject ReportRootContainer => reportRootContainer ??= admObjectProvider.GetWellKnownObject(WellKnownDirectoryObject.ReportRootContainer);
+	protected IDirectoryObject ReportRootContainer => reportRootContainer ??= admObjectProvider.GetWellKnownObject(WellKnownDirectoryObject.ReportRoot);
 
 	/// <summary>
 	/// May return null, if <see cref="ReportRootContainer"/> container returns null.

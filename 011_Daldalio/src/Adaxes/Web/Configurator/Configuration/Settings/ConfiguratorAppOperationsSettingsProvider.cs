@@ -9,7 +9,7 @@ using Daldalio.Adaxes.Web.Core.Utils.DI;
 
 namespace Daldalio.Adaxes.Web.Configurator.Configuration.Settings;
 
-[ServiceRegistration(typeof(IHostAppOperationsSettingsProvider), ServiceRegistrationScope.DependencyScope)]
+[ServiceRegistration(typeof(IHostAppOperationsSettingsProvider), ServiceRegistrationScope.PerLifetimeScope)]
 class ConfiguratorAppOperationsSettingsProvider : HostAppOperationsSettingsProvider
 {
     /// <summary>
@@ -21,15 +21,15 @@ class ConfiguratorAppOperationsSettingsProvider : HostAppOperationsSettingsProvi
     {
         switch (configuration.Type)
         {
-            case WebInterfaceConfigurationType.CommonSignInConfiguration:
+            case WebInterfaceConfigurationType.CommonSignIn:
             {
                 return new CommonSignInAppOperationsSettings((CommonSignInConfiguration)configuration);
             }
-            case WebInterfaceConfigurationType.WebInterfaceConfiguration:
+            case WebInterfaceConfigurationType.WebInterface:
             {
                 return new WebUITypeAppOperationsSettings((WebInterfaceConfiguration)configuration);
             }
-            case WebInterfaceConfigurationType.ConfiguratorConfiguration:
+            case WebInterfaceConfigurationType.Configurator:
             {
                 var config = (ConfiguratorConfiguration)configuration;
 
