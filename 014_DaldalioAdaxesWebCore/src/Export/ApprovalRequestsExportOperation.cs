@@ -75,7 +75,7 @@ namespace Daldalio.Adaxes.Web.Core.Export
 
             // Defaults below apply only when the client sent no columns; each sorts descending by
             // the state's date column and groups by it.
-            if (advancedOperationParams.QueryParams.Type == ApprovalRequestQueryType.MyPendingByCreationDate)
+            if (advancedOperationParams.QueryParams.Type == ApprovalRequestQueryType.MyApprovals)
             {
                 if (advancedOperationParams.QueryParams.RequestState == ApprovalRequestState.Approved)
                 {
@@ -98,7 +98,7 @@ namespace Daldalio.Adaxes.Web.Core.Export
                         new SortByDto("adm-ApprovalRequestCreationTime", SortDirection.Desc), "adm-ApprovalRequestCreationTime");
                 }
             }
-            else if (advancedOperationParams.QueryParams.Type == ApprovalRequestQueryType.ByApprover)
+            else if (advancedOperationParams.QueryParams.Type == ApprovalRequestQueryType.MyRequests)
             {
                 if (advancedOperationParams.QueryParams.RequestState == ApprovalRequestState.Approved)
                 {
@@ -147,7 +147,7 @@ namespace Daldalio.Adaxes.Web.Core.Export
             if (Parameters.Document is DocumentExtendedDto extendedDto)
             {
                 // Extra description rows are generated in multitable document generator
-                extendedDto.Content &= ~DocumentContent.Description;
+                extendedDto.Content &= ~DocumentContent.ReportDescription;
             }
 
             IDirectorySearcher searcher;

@@ -146,7 +146,7 @@ public class ApprovalRequestsRequestHandler
 
         var approveSearchArgs = new ApprovalRequestQueryParamsDto
         {
-            Type = ApprovalRequestQueryType.RequestsToApprove,
+            Type = ApprovalRequestQueryType.MyApprovals,
             RequestState = ApprovalRequestState.Pending,
         };
 
@@ -187,8 +187,8 @@ public class ApprovalRequestsRequestHandler
 
         var searchArgs = new ApprovalRequestQueryParamsDto
         {
-            Type = request.RequestType,
-            RequestState = request.State,
+            Type = (ApprovalRequestQueryType)request.RequestType,
+            RequestState = (ApprovalRequestState)request.State,
         };
 
         var searcher = container.FindApprovalRequests(searchArgs);
