@@ -35,7 +35,7 @@ namespace Daldalio.Adaxes.Web.Infrastructure.Directory.Schema
             this.allDirectoryTypes = DirectoryTypes.None;
             foreach (ManagedDomainInfo domain in service.ManagedDomains)
             {
-                this.allDirectoryTypes |= domain.DomainType;
+                this.allDirectoryTypes |= (DirectoryTypes)domain.DomainType;
             }
         }
 
@@ -52,10 +52,10 @@ namespace Daldalio.Adaxes.Web.Infrastructure.Directory.Schema
         public Syntax GetAttributeSyntax(string name)
         {
             ExceptionHelper.ThrowIfNullOrEmpty(name, nameof(name));
-            // An unknown attribute gives the Undefined syntax instead of an exception.
+            // An unknown attribute gives the Unknown syntax instead of an exception.
             AttributeType? attribute = GetAttribute(name, suppressNotFoundException: true);
             return attribute == null
-                ? GetSyntax(SyntaxType.Undefined)
+                ? GetSyntax(SyntaxType.Unknown)
                 : attribute.Syntax;
         }
 
@@ -102,18 +102,18 @@ namespace Daldalio.Adaxes.Web.Infrastructure.Directory.Schema
         public AttributeDisplayName GetAttributeDisplayName(AttributeType attributeType, GetAttributeDisplayNameOptions options = GetAttributeDisplayNameOptions.None)
         {
             ExceptionHelper.ThrowIfNull(attributeType, nameof(attributeType));
-            // ScopeAgnostic skips both the friendly-name cache and the directory-specific
+            // IgnoreFriendlyNames skips both the friendly-name cache and the directory-specific
             // suffixes.
-            if ((options & GetAttributeDisplayNameOptions.ScopeAgnostic) != 0)
+            if ((options & GetAttributeDisplayNameOptions.IgnoreFriendlyNames) != 0)
             {
-                return new KnownAttributeDisplayName(attributeType);
+                return new KnownAttributeDisplayName(attributeType, null, null);
             }
 
-            string? friendlyName = this.friendlyNamesCache.GetFriendlyName(attributeType.Name);
+            string? friendlyName = this.friendlyNamesCache.GetFriendlyName(attributeType.Name, null);
             var typeSpecificFriendlyNames = this.friendlyNamesCache.GetTypeSpecificFriendlyNames(attributeType.Name);
             // The suffixes are added only when the managed domains include both directory types.
             // With a single type, the plain display name is used.
-            if (this.allDirectoryTypes == (DirectoryTypes.Ad | DirectoryTypes.AzureAd))
+            if (this.allDirectoryTypes == (DirectoryTypes.OnPremise | DirectoryTypes.AzureAD))
             {
                 if (StringComparer.OrdinalIgnoreCase.Equals(attributeType.Name, "groupType"))
                 {
@@ -124,8 +124,8 @@ namespace Daldalio.Adaxes.Web.Infrastructure.Directory.Schema
                         " (Active Directory)",
                         type => type switch
                         {
-                            DirectoryType.Unknown => true,
-                            DirectoryType.Ad => false,
+                            DirectoryType.None => true,
+                            DirectoryType.OnPremise => false,
                             _ => null
                         });
                 }
@@ -139,8 +139,8 @@ namespace Daldalio.Adaxes.Web.Infrastructure.Directory.Schema
                         " (Entra ID)",
                         type => type switch
                         {
-                            DirectoryType.Unknown => true,
-                            DirectoryType.AzureAd => false,
+                            DirectoryType.None => true,
+                            DirectoryType.AzureAD => false,
                             _ => null
                         });
                 }
@@ -225,9 +225,9 @@ namespace Daldalio.Adaxes.Web.Infrastructure.Directory.Schema
             // ArgumentOutOfRangeException.
             return directoryType switch
             {
-                DirectoryTypes.Ad | DirectoryTypes.AzureAd => null,
-                DirectoryTypes.AzureAd => "AzureAD",
-                DirectoryTypes.Ad => "OnPremiseAD",
+                DirectoryTypes.OnPremise | DirectoryTypes.AzureAD => null,
+                DirectoryTypes.AzureAD => "AzureAD",
+                DirectoryTypes.OnPremise => "OnPremiseAD",
                 _ => throw new ArgumentOutOfRangeException(nameof(directoryType)),
             };
         }
