@@ -60,9 +60,9 @@ namespace Daldalio.Adaxes.Web.UI.Common.Controls.GridView
 				{
 					AdsPath basePath = new AdsPath(searchInfo.BaseObjectPath);
 
-					// Only LDAP object paths carry a domain; other path types leave the selector
+					// Only DN paths carry a domain; other path types leave the selector
 					// unchanged.
-					if (basePath.PathType != AdsPathType.LDAPObject) return;
+					if (basePath.PathType != AdsPathType.DN) return;
 					string objectDomain = AdsiHelper.GetObjectDomain(basePath);
 					// A null domain is stored as an empty string, so the selector never gets null.
 					if (String.IsNullOrEmpty(objectDomain))
