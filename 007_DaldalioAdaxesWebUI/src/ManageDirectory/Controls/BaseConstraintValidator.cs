@@ -67,22 +67,22 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls
 
             switch (constraint.ConstraintType)
             {
-                case ADM_PROPERTYCONSTRAINTTYPE_ENUM.ADM_REGEXP_CONSTRAINT_TYPE:
+                case ADM_PROPERTYCONSTRAINTTYPE_ENUM.ADM_PROPERTYCONSTRAINTTYPE_REGEXP:
 
                     return new RegexpConstraintValidator(
                         (RegexpConstraintInfo)constraint, propertyName, propertySyntax);
 
-                case ADM_PROPERTYCONSTRAINTTYPE_ENUM.ADM_LENGTH_CONSTRAINT_TYPE:
+                case ADM_PROPERTYCONSTRAINTTYPE_ENUM.ADM_PROPERTYCONSTRAINTTYPE_VALUELENGTH:
 
                     return new ValueLengthConstraintValidator(
                         (ValueLengthConstraintInfo)constraint, propertyName, propertySyntax);
 
-                case ADM_PROPERTYCONSTRAINTTYPE_ENUM.ADM_RANGE_CONSTRAINT_TYPE:
+                case ADM_PROPERTYCONSTRAINTTYPE_ENUM.ADM_PROPERTYCONSTRAINTTYPE_VALUERANGE:
 
                     return new ValueRangeConstraintValidator(
                         (ValueRangeConstraintInfo)constraint, propertyName, propertySyntax);
 
-                case ADM_PROPERTYCONSTRAINTTYPE_ENUM.ADM_STRING_CONSTRAINT_TYPE:
+                case ADM_PROPERTYCONSTRAINTTYPE_ENUM.ADM_PROPERTYCONSTRAINTTYPE_STRINGVALUE:
 
                     return new StringValueConstraintValidator(
                         (StringValueConstraintInfo)constraint, propertyName, propertySyntax);

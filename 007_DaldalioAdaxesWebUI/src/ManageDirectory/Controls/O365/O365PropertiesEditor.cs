@@ -450,7 +450,7 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls.O365
 				if(pattern == null) { return null; }
 				foreach(var constraint in pattern.Constraints)
 				{
-					if(constraint.ConstraintType == ADM_PROPERTYCONSTRAINTTYPE_ENUM.ADM_PROPCONSTRAINT_VALUE_RANGE)
+					if(constraint.ConstraintType == ADM_PROPERTYCONSTRAINTTYPE_ENUM.ADM_PROPERTYCONSTRAINTTYPE_VALUERANGE)
 					{
 						return (ValueRangeConstraintInfo)constraint;
 					}
