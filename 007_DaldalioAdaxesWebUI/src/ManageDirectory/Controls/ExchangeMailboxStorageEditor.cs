@@ -252,13 +252,13 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls
 				{
 					ListItem newItem = new ListItem(ManageDirectoryStrings.MBoxSelectionRotationOrder,
 						ConvertToString(
-						ADM_MAILBOXSTORAGESELECTIONTYPE_ENUM.ADM_MAILBOXSTORAGESELECTIONTYPE_RoundRobin));
+						ADM_MAILBOXSTORAGESELECTIONTYPE_ENUM.ADM_MAILBOXSTORAGESELECTIONTYPE_ROUNDROBIN));
 					storageSelectionTypeDropDownList.Items.Add(newItem);
 				}
 				{
 					ListItem newItem = new ListItem(ManageDirectoryStrings.MBoxSelectionLeastMailboxes,
 						ConvertToString(
-						ADM_MAILBOXSTORAGESELECTIONTYPE_ENUM.ADM_MAILBOXSTORAGESELECTIONTYPE_LeastUsed));
+						ADM_MAILBOXSTORAGESELECTIONTYPE_ENUM.ADM_MAILBOXSTORAGESELECTIONTYPE_LEASTMAILBOXNUMBER));
 					storageSelectionTypeDropDownList.Items.Add(newItem);
 				}
 
@@ -342,11 +342,11 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls
 			Dictionary<string, string> descriptions = new Dictionary<string, string>(2);
 			descriptions.Add(
 				ConvertToString(
-				ADM_MAILBOXSTORAGESELECTIONTYPE_ENUM.ADM_MAILBOXSTORAGESELECTIONTYPE_RoundRobin),
+				ADM_MAILBOXSTORAGESELECTIONTYPE_ENUM.ADM_MAILBOXSTORAGESELECTIONTYPE_ROUNDROBIN),
 				ManageDirectoryStrings.RoundRobinSelectTypeDescription);
 			descriptions.Add(
 				ConvertToString(
-				ADM_MAILBOXSTORAGESELECTIONTYPE_ENUM.ADM_MAILBOXSTORAGESELECTIONTYPE_LeastUsed),
+				ADM_MAILBOXSTORAGESELECTIONTYPE_ENUM.ADM_MAILBOXSTORAGESELECTIONTYPE_LEASTMAILBOXNUMBER),
 				ManageDirectoryStrings.LeastMailboxSelectTypeDescription);
 			descriptor.AddProperty("storageSelectionTypeDescriptions", descriptions);
 		}
