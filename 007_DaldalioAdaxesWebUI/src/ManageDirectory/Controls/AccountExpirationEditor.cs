@@ -29,7 +29,7 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls
             // for this editor:
             this.UnspecifiedPanel.Visible = false;
             this.SelectDateRadioButton.Text = Strings.EndOf;
-            this.SelectDateRadioButton.AddCssClass("inline-block");
+            HtmlUtils.AddCssClass(this.SelectDateRadioButton, "inline-block");
 
             // Assigned after the base controls exist; the setter shifts any current value by a
             // day.

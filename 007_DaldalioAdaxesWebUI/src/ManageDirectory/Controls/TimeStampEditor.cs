@@ -213,7 +213,7 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls
                     this.selectDateRadioButton.Checked = true;
 
                     // Any other value is taken as a real timestamp and shown in the picker.
-                    var dateTime = Adsi.AdsiConvert.ToDateTime(value);
+                    var dateTime = Adsi.Utils.AdsiConvert.ToDateTime(value);
                     this.selectDatePicker.Value = dateTime;
                 }
             }
