@@ -1074,6 +1074,15 @@ namespace Resources {
         }
         
         /// <summary>
+        ///   Looks up a localized string named EstablishEmailAddressOnGroup.
+        /// </summary>
+        internal static string EstablishEmailAddressOnGroup {
+            get {
+                return ResourceManager.GetString("EstablishEmailAddressOnGroup", resourceCulture);
+            }
+        }
+        
+        /// <summary>
         ///   Looks up a localized string named EstablishEmailAddressTemplate.
         /// </summary>
         internal static string EstablishEmailAddressTemplate {
@@ -2658,6 +2667,24 @@ namespace Resources {
         }
         
         /// <summary>
+        ///   Looks up a localized string named PasswordColon.
+        /// </summary>
+        internal static string PasswordColon {
+            get {
+                return ResourceManager.GetString("PasswordColon", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string named PasswordTemplateColon.
+        /// </summary>
+        internal static string PasswordTemplateColon {
+            get {
+                return ResourceManager.GetString("PasswordTemplateColon", resourceCulture);
+            }
+        }
+        
+        /// <summary>
         ///   Looks up a localized string named POBox.
         /// </summary>
         internal static string POBox {
@@ -2937,6 +2964,15 @@ namespace Resources {
         }
         
         /// <summary>
+        ///   Looks up a localized string named RemoveExchangeAttributes.
+        /// </summary>
+        internal static string RemoveExchangeAttributes {
+            get {
+                return ResourceManager.GetString("RemoveExchangeAttributes", resourceCulture);
+            }
+        }
+        
+        /// <summary>
         ///   Looks up a localized string named RemoveMeetingsForwardNotificationsToTheDeletedItemsfolder.
         /// </summary>
         internal static string RemoveMeetingsForwardNotificationsToTheDeletedItemsfolder {
@@ -2987,6 +3023,15 @@ namespace Resources {
         internal static string ResetComputerAccountConfirm {
             get {
                 return ResourceManager.GetString("ResetComputerAccountConfirm", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string named ResetPasswordViewExampleDescription.
+        /// </summary>
+        internal static string ResetPasswordViewExampleDescription {
+            get {
+                return ResourceManager.GetString("ResetPasswordViewExampleDescription", resourceCulture);
             }
         }
         
@@ -3320,6 +3365,15 @@ namespace Resources {
         internal static string SendingMessageSize {
             get {
                 return ResourceManager.GetString("SendingMessageSize", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string named SendSmsVerificationCode.
+        /// </summary>
+        internal static string SendSmsVerificationCode {
+            get {
+                return ResourceManager.GetString("SendSmsVerificationCode", resourceCulture);
             }
         }
         

@@ -262,35 +262,35 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls
                 ExchangePropertiesVisible = false;
             }
 
-            if (!allowedOperationsInfo.AllowedOperations.Contains(Interop.Adsi.Exchange.ADM_EXCHANGEOPS_ENUM.e_ExchangeCreateMailbox))
+            if (!allowedOperationsInfo.AllowedOperations.Contains(Interop.Adsi.Exchange.ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_CREATE_MAILBOX))
             {
                 CreateMailboxVisible = false;
             }
 
-            if (!allowedOperationsInfo.AllowedOperations.Contains(Interop.Adsi.Exchange.ADM_EXCHANGEOPS_ENUM.e_ExchangeMoveMailbox))
+            if (!allowedOperationsInfo.AllowedOperations.Contains(Interop.Adsi.Exchange.ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_MOVE_MAILBOX))
             {
                 MoveMailboxVisible = false;
             }
 
-            if (!allowedOperationsInfo.AllowedOperations.Contains(Interop.Adsi.Exchange.ADM_EXCHANGEOPS_ENUM.e_ExchangeDeleteMailbox))
+            if (!allowedOperationsInfo.AllowedOperations.Contains(Interop.Adsi.Exchange.ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_DELETE_MAILBOX))
             {
                 DeleteMailboxVisible = false;
             }
 
             // One permission covers both the user and the group mail-enable tasks, so both are
             // hidden together.
-            if (!allowedOperationsInfo.AllowedOperations.Contains(Interop.Adsi.Exchange.ADM_EXCHANGEOPS_ENUM.e_ExchangeAddEmailAddresses))
+            if (!allowedOperationsInfo.AllowedOperations.Contains(Interop.Adsi.Exchange.ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_MAILENABLE))
             {
                 MailEnableVisible = false;
                 GroupMailEnableVisible = false;
             }
 
-            if (!allowedOperationsInfo.AllowedOperations.Contains(Interop.Adsi.Exchange.ADM_EXCHANGEOPS_ENUM.e_ExchangeDeleteEmailAddresses))
+            if (!allowedOperationsInfo.AllowedOperations.Contains(Interop.Adsi.Exchange.ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_MAILDISABLE))
             {
                 MailDisableVisible = false;
             }
 
-            if (!allowedOperationsInfo.AllowedOperations.Contains(Interop.Adsi.Exchange.ADM_EXCHANGEOPS_ENUM.e_ExchangeRemoveExchangeAttributes))
+            if (!allowedOperationsInfo.AllowedOperations.Contains(Interop.Adsi.Exchange.ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_REMOVEALLPROPS))
             {
                 RemoveExchangeAttributesVisible = false;
             }
@@ -366,7 +366,7 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls
             // The order of the Controls.Add calls is the order the tasks appear in the drop-down;
             // the separator must stay right after the properties link for the Render check to
             // match the layout.
-            exchangePropertiesLink = CreateItemPanel(ExchangeTask.ModifyExchangeProperties);
+            exchangePropertiesLink = CreateItemPanel(ExchangeTask.EditExchangeProperties);
             contentPanelContent.Controls.Add(exchangePropertiesLink);
 
             separator = new LiteralControl("<hr/>");

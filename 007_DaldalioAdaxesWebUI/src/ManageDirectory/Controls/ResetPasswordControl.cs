@@ -199,8 +199,8 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls
 
 		/// <summary>
 		/// Gets control's mode. Depends on number of selected objects:
-		/// <see cref="ResetPasswordControlMode.ResetMultiplePasswords"/> is set when
-		/// there are multiple objects selected and <see cref="ResetPasswordControlMode.ResetSinglePassword"/>
+		/// <see cref="ResetPasswordControlMode.MultipleObjects"/> is set when
+		/// there are multiple objects selected and <see cref="ResetPasswordControlMode.SingleObject"/>
 		/// when there is only one object selected.
 		/// </summary>
 		public ResetPasswordControlMode Mode
@@ -210,7 +210,7 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls
 				// Stored in view state so the mode survives postbacks; with no stored value the
 				// control is in single password mode.
 				return ViewStateAccessor.GetValue(
-					"Mode", ResetPasswordControlMode.ResetSinglePassword);
+					"Mode", ResetPasswordControlMode.SingleObject);
 			}
 
 			set
@@ -240,7 +240,7 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls
 
 		/// <summary>
 		/// Default exact password. Used only when the control is in
-		/// <see cref="ResetPasswordControlMode.ResetMultiplePasswords"/>.
+		/// <see cref="ResetPasswordControlMode.MultipleObjects"/>.
 		/// Default value is null.
 		/// </summary>
 		/// <remarks>
@@ -281,7 +281,7 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls
 
 		/// <summary>
 		/// Default password template. Used only when the control is in
-		/// <see cref="ResetPasswordControlMode.ResetMultiplePasswords"/>.
+		/// <see cref="ResetPasswordControlMode.MultipleObjects"/>.
 		/// Default value is "%username%".
 		/// </summary>
 		/// <remarks>
@@ -313,17 +313,17 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls
 
 				// Single object mode has no radio choice, so it always reports an exact password
 				// whatever the radio buttons hold.
-				if (Mode == ResetPasswordControlMode.ResetSinglePassword)
+				if (Mode == ResetPasswordControlMode.SingleObject)
 				{
-					return ResetPasswordInputType.ExactPassword;
+					return ResetPasswordInputType.TypeExactPassword;
 				}
 				else if (passwordTemplateRadioButton.Checked)
 				{
-					return ResetPasswordInputType.Template;
+					return ResetPasswordInputType.GenerateUsingTemplate;
 				}
 				else
 				{
-					return ResetPasswordInputType.ExactPassword;
+					return ResetPasswordInputType.TypeExactPassword;
 				}
 			}
 			set
@@ -332,7 +332,7 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls
 
 				// In single object mode the radio buttons are not offered, so the setter ignores
 				// the value instead of changing their state.
-				if (Mode == ResetPasswordControlMode.ResetSinglePassword)
+				if (Mode == ResetPasswordControlMode.SingleObject)
 				{
 					return;
 				}
@@ -340,7 +340,7 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls
 				// Both the check state and the client visibility of the inner panels are changed
 				// together so the shown editor always matches the checked radio button; any value
 				// other than ExactPassword selects the template.
-				if (value == ResetPasswordInputType.ExactPassword)
+				if (value == ResetPasswordInputType.TypeExactPassword)
 				{
 					exactPasswordRadioButton.Checked = true;
 					exactPasswordInnerPanel.ClientVisible = true;
@@ -362,9 +362,9 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls
 		/// <summary>
 		/// Default input type. The selected editor is indicated with the selected
 		/// radiobutton. Used only when the control is in
-		/// <see cref="ResetPasswordControlMode.ResetMultiplePasswords"/>.
-		/// Default value is null.  Value <see cref="ResetPasswordInputType.ExactPassword"/>
-		/// is the same as false. Value <see cref="ResetPasswordInputType.Template"/> is
+		/// <see cref="ResetPasswordControlMode.MultipleObjects"/>.
+		/// Default value is null.  Value <see cref="ResetPasswordInputType.TypeExactPassword"/>
+		/// is the same as false. Value <see cref="ResetPasswordInputType.GenerateUsingTemplate"/> is
 		/// the same as true.
 		/// </summary>
 		/// <remarks>
@@ -386,7 +386,7 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls
 
 		/// <summary>
 		/// Default password cant be changed value. Used only when the control is in
-		/// <see cref="ResetPasswordControlMode.ResetMultiplePasswords"/>.
+		/// <see cref="ResetPasswordControlMode.MultipleObjects"/>.
 		/// Default value is null.
 		/// </summary>
 		/// <remarks>
@@ -409,7 +409,7 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls
 
 		/// <summary>
 		/// Default password must be changed value. Used only when the control is in
-		/// <see cref="ResetPasswordControlMode.ResetMultiplePasswords"/>.
+		/// <see cref="ResetPasswordControlMode.MultipleObjects"/>.
 		/// Default value is null.
 		/// </summary>
 		/// <remarks>
@@ -432,7 +432,7 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls
 
 		/// <summary>
 		/// Default password must never expire value. Used only when the control is in
-		/// <see cref="ResetPasswordControlMode.ResetMultiplePasswords"/>.
+		/// <see cref="ResetPasswordControlMode.MultipleObjects"/>.
 		/// Default value is null.
 		/// </summary>
 		/// <remarks>
@@ -744,7 +744,7 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls
 			// shown the class is left off.
 			if (exactPasswordPanel.Visible && passwordTemplatePanel.Visible)
 			{
-				passwordEditorsPanel.AddCssClass(PasswordEditorsPanelBothItemsCssClass);
+				HtmlUtils.AddCssClass(passwordEditorsPanel, PasswordEditorsPanelBothItemsCssClass);
 			}
 
 			// The table is hidden only when both of its cells would be empty, so a visible unlock
@@ -779,12 +779,12 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls
 
 			switch(Mode)
 			{
-				case ResetPasswordControlMode.ResetSinglePassword:
+				case ResetPasswordControlMode.SingleObject:
 				{
 					cssClassBuilder.AddCssClass(SingleObjectModeCssClass);
 					break;
 				}
-				case ResetPasswordControlMode.ResetMultiplePasswords:
+				case ResetPasswordControlMode.MultipleObjects:
 				{
 					cssClassBuilder.AddCssClass(MultipleObjectModeCssClass);
 					break;

@@ -43,7 +43,7 @@ namespace Daldalio.Adaxes.Web.UI.Common.Controls.GridView
 
 			switch (selectedTask.Value)
 			{
-				case ExchangeTask.ExchangeProperties:
+				case ExchangeTask.EditExchangeProperties:
 					return new EditExchangePropertiesOperationExecutor();
 				case ExchangeTask.CreateMailbox:
 					return new CreateMailBoxOperationExecutor();

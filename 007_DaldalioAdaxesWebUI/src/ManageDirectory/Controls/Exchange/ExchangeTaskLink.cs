@@ -243,11 +243,11 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls.Exchange
                     return global::Resources.ManageDirectoryStrings.CreateMailbox;
                 case ExchangeTask.DeleteMailbox:
                     return global::Resources.ManageDirectoryStrings.DeleteMailbox;
-                case ExchangeTask.EstablishEmailAddress:
+                case ExchangeTask.MailEnable:
                     return
                         global::Resources.ManageDirectoryStrings.
                             EstablishEmailAddress;
-                case ExchangeTask.EstablishEmailAddressOnGroup:
+                case ExchangeTask.GroupMailEnable:
                     return
                         global::Resources.ManageDirectoryStrings.
                             EstablishEmailAddressOnGroup;
@@ -260,9 +260,9 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls.Exchange
                     return
                         global::Resources.ManageDirectoryStrings.
                             RemoveExchangeAttributes;
-                case ExchangeTask.MoveExchangeMailbox:
+                case ExchangeTask.MoveMailbox:
                     return global::Resources.ManageDirectoryStrings.MoveExchangeMailbox;
-                case ExchangeTask.ExchangeProperties:
+                case ExchangeTask.EditExchangeProperties:
                     return global::Resources.ManageDirectoryStrings.ExchangeProperties;
                 default:
                     throw new ArgumentOutOfRangeException("exchangeTask");
