@@ -4,6 +4,7 @@ using System.Web.UI;
 using Resources;
 using Daldalio.Adaxes.Configuration;
 using Daldalio.Adaxes.Utils;
+using Daldalio.Adaxes.Web.Common;
 using Daldalio.Adaxes.Web.ManageDirectory.Controls.AdditionalOperations;
 using Daldalio.Adaxes.Web.UI.Common.Controls;
 
