@@ -605,7 +605,7 @@ namespace Daldalio.Adaxes.Web.ManageDirectory.Controls.Exchange
 				// Relative paths are used as they are; any other path is bound once to get the
 				// server-normalized form, so the same domain always yields the same name for the
 				// duplicate check.
-				if (filePath.PathType != AdsPathType.Relative)
+				if (filePath.PathType != AdsPathType.DN)
 				{
 					IAdmTop recipientTop = AdmObjectFactory.GetObject<IAdmTop>(recipientPath, context,
 						default(ADS_AUTHENTICATION_ENUM));
