@@ -297,9 +297,11 @@ namespace Daldalio.Adaxes.Directory.ServerInfo
 				}
 			}
 
-			// The order of the returned attributes is the dictionary's order and is not defined.
+			// Without SortByName the order of the returned attributes is the dictionary's order and is not defined.
 			NtdsAttributeType[] array = new NtdsAttributeType[attributes.Count];
 			attributes.Keys.CopyTo(array, 0);
+			if ((options & SchemaAttributesQueryOptions.SortByName) != 0)
+				Array.Sort(array, (x, y) => StringComparer.OrdinalIgnoreCase.Compare(x.Name, y.Name));
 			return array;
 		}
 

@@ -18,5 +18,6 @@ namespace Daldalio.Adaxes.Directory.ServerInfo
 		DoNotIncludeAdaxesAttributes = 0x0040,
 		IncludeAdaxesCustomAttributes = 0x0080,
 		GetEverything = GetRequiredAttributes | GetOptionalAttributes | IncludeSuperiors | RespectContentRule,
+		SortByName = 0x0100,
 	}
 }

@@ -267,7 +267,7 @@ namespace Daldalio.Adaxes.Web.ManageDirectory.Controls
 					{
 						NtdsSchemaQuery schemaQuery = new NtdsSchemaQuery(schema);
 						NtdsAttributeType[] attributes = schemaQuery.GetAttributes(classes[0].ObjectIdentifier,
-							SchemaAttributesQueryOptions.IncludeMandatory | SchemaAttributesQueryOptions.SortByName);
+							SchemaAttributesQueryOptions.GetRequiredAttributes | SchemaAttributesQueryOptions.SortByName);
 
 						foreach (NtdsAttributeType attribute in attributes)
 						{
@@ -315,7 +315,7 @@ namespace Daldalio.Adaxes.Web.ManageDirectory.Controls
 			}
 
 			//copy password settings
-			View.SourceObjectInfo.FetchProperties("pwdLastSet", "adm-CanNotChangePassword");
+			View.SourceObjectInfo.FetchProperties(new[] { "pwdLastSet", "adm-CanNotChangePassword" });
 			if(View.SourceObjectInfo.Contains("pwdLastSet"))
 			{
 				IADsLargeInteger passwordSetTime = View.SourceObjectInfo.GetPropertyValue<IADsLargeInteger>("pwdLastSet");
