@@ -218,7 +218,7 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.UserControls
 
 			// Icon indexes select images by position. They are fixed numbers tied to the icon set,
 			// so they must change together with it.
-			EditPanel.IconInfo = new OperationIconInfo(OperationIconType.Large, 8);
+			EditPanel.IconInfo = new OperationIconInfo(OperationIconType.Standard, 8);
 			MCSelector.MovingObjectPath = TargetObject.Path;
 			ExportRollupButton.DirectoryObjectType = TargetObject.ObjectType;
 			DeleteIcon.IconIndex = 1;
