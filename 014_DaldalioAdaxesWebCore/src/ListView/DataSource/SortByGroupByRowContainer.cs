@@ -51,13 +51,13 @@ internal class SortByGroupByRowContainer<T> : GroupByListViewRowContainer, IList
 	{
 		lock (this)
 		{
-			if (this.sortDirection == SortDirection.Ascending)
+			if (this.sortDirection == SortDirection.Asc)
 			{
-				this.sortDirection = SortDirection.Descending;
+				this.sortDirection = SortDirection.Desc;
 			}
 			else
 			{
-				this.sortDirection = SortDirection.Ascending;
+				this.sortDirection = SortDirection.Asc;
 			}
 			// The lists are reversed instead of re-sorted, so they must already be in the previous
 			// direction's order.
@@ -119,7 +119,7 @@ internal class SortByGroupByRowContainer<T> : GroupByListViewRowContainer, IList
 
 			// Negating at the end also flips the position of items without a value, which then
 			// come first in descending order.
-			if (this.sortDirection == SortDirection.Descending)
+			if (this.sortDirection == SortDirection.Desc)
 			{
 				result = -result;
 			}
@@ -302,7 +302,7 @@ internal class SortByGroupByRowContainer<T> : GroupByListViewRowContainer, IList
 		protected override ListViewGroupComparer GetGroupComparer()
 		{
 			var container = (SortByGroupByRowContainer<T>)this.Container;
-			if (container.SortDirection == SortDirection.Descending
+			if (container.SortDirection == SortDirection.Desc
 				&& StringComparer.OrdinalIgnoreCase.Equals(container.SortByColumnAdapter.ColumnName, container.GroupByColumnAdapter.ColumnName))
 			{
 				// When sorting descending on the grouping column, the groups themselves are
