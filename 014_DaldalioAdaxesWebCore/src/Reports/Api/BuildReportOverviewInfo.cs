@@ -1,6 +1,5 @@
 using System;
 using Daldalio.Adaxes.Interop.Adsi;
-using Daldalio.Adaxes.Web.App.Reports;
 using Daldalio.Adaxes.Web.Core.AccessControl;
 using Daldalio.Adaxes.Web.Core.AdaxesConfiguration.Reports;
 using Daldalio.Adaxes.Web.Core.Common;

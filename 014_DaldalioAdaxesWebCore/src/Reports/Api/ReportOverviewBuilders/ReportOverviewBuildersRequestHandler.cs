@@ -60,7 +60,7 @@ public class ReportOverviewBuildersRequestHandler : ReportsBaseRequestHandler,
         var jobScope = await this._jobScopeFactory.CreateCrossRequestScope(_requestState, scope =>
         {
             var objProvider = scope.Resolve<IDirectoryObjectProvider>();
-            var reportRoot = objProvider.GetWellKnownObject((WellKnownDirectoryObject)WellKnownReportObject.AdaxesReports);
+            var reportRoot = objProvider.GetWellKnownObject(WellKnownDirectoryObject.ReportRoot);
             var overviewObj = reportRoot.As<IReportOverviewQueries>().GetOverview(request.OverviewId);
             return Task.FromResult(new BuildReportOverviewInfo(overviewObj));
         });
@@ -81,12 +81,12 @@ public class ReportOverviewBuildersRequestHandler : ReportsBaseRequestHandler,
         var dataHolder = GetBuilderInfoHolder(request.Id);
         try
         {
-            var itemBuilder = request.ItemLocation == ReportOverviewItemLocation.MainSection ?
+            var itemBuilder = request.ItemLocation == ReportOverviewItemLocation.Main ?
                 dataHolder.Instance.CreateMainSectionItemBuilder(request.ItemIndex) :
                 dataHolder.Instance.CreateSidebarItemBuilder(request.ItemIndex);
 
             ReportChartData? chartData = null;
-            if(itemBuilder.State == Interop.Adsi.Reports.Overviews.ADM_BUILDREPORTOVERVIEWITEMSTATUS_ENUM.ADM_BROIS_SUCCESS)
+            if(itemBuilder.State == Interop.Adsi.Reports.Overviews.ADM_BUILDREPORTOVERVIEWITEMSTATUS_ENUM.ADM_BUILDREPORTOVERVIEWITEMSTATUS_COMPLETED)
             {
                 // A successful item with no chart counts as an error rather than an empty result.
                 if (itemBuilder.Chart == null)
