@@ -5,6 +5,7 @@ using Daldalio.Adaxes.Interop;
 using Daldalio.Adaxes.Interop.Adsi;
 using Daldalio.Adaxes.Models;
 using Daldalio.Adaxes.Utils;
+using Daldalio.Adaxes.Web.Core.Common;
 using Daldalio.Adaxes.Web.Core.Common.Dto;
 using Daldalio.Adaxes.Web.Core.Directory;
 using Daldalio.Adaxes.Web.Core.Directory.Search;
@@ -65,7 +66,7 @@ namespace Daldalio.Adaxes.Web.Core.AccessControl.Api
                 IDirectorySearcher searcher = aggregator.GetResultSearcher();
                 // Only "name" is requested. A domain counts as allowed when that value comes back
                 // non-empty.
-                searcher.CreateObjectParameters = new CreateDirectoryObjectDtoParameters(new[] { "name" });
+                searcher.CreateObjectParameters = new CreateDirectoryObjectDtoParameters(new[] { "name" }, false);
                 using var iterator = searcher.Execute();
                 var dtos = await iterator.GetAllAsync();
 
@@ -100,7 +101,7 @@ namespace Daldalio.Adaxes.Web.Core.AccessControl.Api
             return await GetAllowedDomainsSlow(domains);
         }
         
-        private async Task<string[]> GetAllowedDomainsSlow(IList<ManagedDomainDto> domains)
+        private async Task<string[]> GetAllowedDomainsSlow(IReadOnlyList<ManagedDomainInfo> domains)
         {
             var result = new List<string>(domains.Count);
             foreach (var domain in domains)
@@ -120,7 +121,7 @@ namespace Daldalio.Adaxes.Web.Core.AccessControl.Api
         /// Returns false when the object is not found, when the domain is invalid or the service is
         /// unavailable, or on COM error 8250. Other failures propagate to the caller.
         /// </summary>
-        private async Task<bool> IsAllowed(ManagedDomainDto dto)
+        private async Task<bool> IsAllowed(ManagedDomainInfo dto)
         {
             var key = new DNDirectoryObjectKey(dto.DefaultNamingContext);
 
