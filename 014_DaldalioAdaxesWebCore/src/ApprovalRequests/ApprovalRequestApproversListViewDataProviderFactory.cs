@@ -61,7 +61,7 @@ public class ApprovalRequestApproversListViewDataProviderFactory
             await admObjectProvider.GetWellKnownObjectAsync<IApprovalRequestContainer>(WellKnownDirectoryObject
                 .ApprovalRequests);
 
-        IApprovalRequestApi approvalRequest =
+        IApprovalRequest approvalRequest =
             approvalRequestContainer.GetApprovalRequest(approverProviderParams.ApprovalRequestId);
 
         var approverGuids = await approvalRequest.GetApproverGuidsAsync();
