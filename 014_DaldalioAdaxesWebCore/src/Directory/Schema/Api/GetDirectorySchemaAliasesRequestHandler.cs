@@ -81,14 +81,14 @@ namespace Daldalio.Adaxes.Web.Core.Directory.Schema.Api
 				DirectoryPropertyAliasDto prop = new DirectoryPropertyAliasDto
 				{
 					Name = alias.Name,
-					Properties = alias.Attributes.ToArray()
+					Attributes = alias.Attributes.ToArray()
 				};
 
 				foreach (var x in alias.Attributes)
 				{
 					// A missing attribute throws, so one unknown alias attribute fails the whole
 					// request.
-					var attr = this.schemaOps.GetAttribute(x, throwIfDoesNotExist: true);
+					var attr = this.schemaOps.GetAttribute(x, suppressNotFoundException: false);
 					if (attr != null)
 					{
 						// Flags are ORed, so an alias whose attributes come from two directory
