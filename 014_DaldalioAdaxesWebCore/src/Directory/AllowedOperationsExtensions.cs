@@ -27,14 +27,14 @@ namespace Daldalio.Adaxes.Web.Core.Directory
         {
             switch (mailboxType)
             {
-                case ConvertMailboxType.ShareHosted:
-                    return ADM_EXCHANGEOPS_ENUM.ADM_EXCHOP_CONVTO_SHRHOSTED;
-                case ConvertMailboxType.AdaptReady:
-                    return ADM_EXCHANGEOPS_ENUM.ADM_EXCHOP_CONVTO_ADAPTREADY;
-                case ConvertMailboxType.Linked:
-                    return ADM_EXCHANGEOPS_ENUM.ADM_EXCHOP_CONVTO_LINKED;
+                case ConvertMailboxType.Regular:
+                    return ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_CONVERT_TO_REGULARMAILBOX;
+                case ConvertMailboxType.Shared:
+                    return ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_CONVERT_TO_SHAREDMAILBOX;
+                case ConvertMailboxType.Room:
+                    return ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_CONVERT_TO_ROOMMAILBOX;
                 case ConvertMailboxType.Equipment:
-                    return ADM_EXCHANGEOPS_ENUM.ADM_EXCHOP_CONVTO_EQUIPMENT;
+                    return ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_CONVERT_TO_EQUIPMENTMAILBOX;
                 default:
                     return null;
             }

@@ -1,6 +1,7 @@
 using Daldalio.Adaxes.Directory;
 using Daldalio.Adaxes.Ldap;
 using Daldalio.Adaxes.Models;
+using Daldalio.Adaxes.Models.Directory.Exchange;
 using Daldalio.Adaxes.Models.ServiceConfiguration.ManagedDomains;
 using Daldalio.Adaxes.Utils;
 using Daldalio.Adaxes.Web.Core.Common;
@@ -99,12 +100,12 @@ public class ExchangeConfigurationRequestsHandler : DirectoryObjectRequestHandle
 			return result;
 		}
 
-		// Database lookup for given directory objects goes through the Exchange configuration
-		// well-known object, not through each domain.
+		// Database lookup for given directory objects goes through the backend RootDSE
+		// (the well-known object that answers mailbox database queries), not through each domain.
 		if (!request.DirectoryObjects.IsNullOrEmpty())
 		{
 			var wellKnownObject = await Context.DirectoryObjectProvider
-				.GetWellKnownObjectAsync(WellKnownDirectoryObject.ExchangeConfiguration);
+				.GetWellKnownObjectAsync(WellKnownDirectoryObject.BackendRootDse);
 			var databaseQueries = wellKnownObject.As<IExchangeMailboxDatabaseQueries>();
 
 			return Array.ConvertAll(
@@ -127,7 +128,7 @@ public class ExchangeConfigurationRequestsHandler : DirectoryObjectRequestHandle
 
 		var databases = new List<MailboxDatabaseDto>();
 		var managedDomainsContainerDN = new DN(Context.DirectoryObjectProvider.GetWellKnownObjectDN(
-			WellKnownDirectoryObject.DomainManagementRoot));
+			WellKnownDirectoryObject.ManagedDomains));
 
 		// Create a unique list of forests that hold managed domains.
 		var processedForests = new HashSet<string>(StringComparer.OrdinalIgnoreCase);
@@ -137,8 +138,8 @@ public class ExchangeConfigurationRequestsHandler : DirectoryObjectRequestHandle
 		foreach (var managedDomain in domains)
 		{
 			// here we are interested in all Exchange servers, connected to our domains
-			if (managedDomain.Status == ManagedDomainStatus.Connected
-				&& managedDomain.AvailableExchangeOrganizationTypes.HasFlag(ExchangeOrganizationType.ExchangeSceNew)
+			if (managedDomain.Status == ManagedDomainStatus.Running
+				&& managedDomain.AvailableExchangeOrganizationTypes.HasFlag(ExchangeOrgTypes.OnPremise)
 				&& processedForests.Add(managedDomain.ForestName))
 			{
 				// The managed domain object is addressed as dc=<domain name> under the domain

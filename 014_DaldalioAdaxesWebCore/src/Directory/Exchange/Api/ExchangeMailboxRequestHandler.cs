@@ -2,7 +2,6 @@ using Autofac.Features.AttributeFilters;
 using MediatR;
 using Daldalio.Adaxes.Adsi.Exceptions;
 using Daldalio.Adaxes.Models;
-using Daldalio.Adaxes.Models.Directory;
 using Daldalio.Adaxes.Web.Core.AdaxesConfiguration.PropertyPatterns;
 using Daldalio.Adaxes.Web.Core.Common;
 using Daldalio.Adaxes.Web.Core.Common.Errors;
@@ -165,8 +164,8 @@ namespace Daldalio.Adaxes.Web.Core.Directory.Exchange.Api
         private async Task<ExchangeMailboxStorages> GetMailboxStorages(IDirectoryObject obj)
         {
             DirectoryPropertyCollection properties = await obj.GetPropertiesAsync(
-                "homeMDB",
-                "msExchArchiveDatabaseLink");
+                ["homeMDB",
+                "msExchArchiveDatabaseLink"]);
 
             MailboxDatabaseDto? primaryDatabase = null;
             // Only the first value of each link attribute is used; the attributes are read

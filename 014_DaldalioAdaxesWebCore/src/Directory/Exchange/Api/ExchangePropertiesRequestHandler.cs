@@ -273,7 +273,7 @@ namespace Daldalio.Adaxes.Web.Core.Directory.Exchange.Api
             }
             catch (UnwillingToPerformException e)
             {
-                if (recipientOps.GetRecipientInfo().RecipientType == ExchangeRecipientType.Unknown)
+                if (recipientOps.GetRecipientInfo().RecipientType == ExchangeRecipientType.None)
                 {
                     throw new Common.Errors.InappropriateDirectoryObjectException(
                                                                                   e.Message,

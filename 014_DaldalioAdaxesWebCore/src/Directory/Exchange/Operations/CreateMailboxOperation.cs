@@ -63,7 +63,7 @@ namespace Daldalio.Adaxes.Web.Core.Directory.Exchange.Operations
             mailNickName = AdmValueReferenceUtils.Instance.Escape(mailNickName);
             var result = await obj.As<IExchangeMailboxOps>().CreateMailbox(mailNickName, param.MailboxStorage);
             // On failure the result is returned without the extra mailbox details.
-            if (result.ResultType != ResultType.Success)
+            if (result.ResultType != OperationResultType.Success)
                 return result;
 
             string[] properties = { "mailNickname", "mail", "homeMDB" };

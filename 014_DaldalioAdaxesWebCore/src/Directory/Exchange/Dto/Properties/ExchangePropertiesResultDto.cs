@@ -8,5 +8,7 @@ namespace Daldalio.Adaxes.Web.Core.Directory.Exchange.Dto.Properties
         public T Value { get; set; }
 
         public string[] Warnings { get; set; }
+
+        public GetExchangePropertiesStatus Status { get; set; }
     }
 }
