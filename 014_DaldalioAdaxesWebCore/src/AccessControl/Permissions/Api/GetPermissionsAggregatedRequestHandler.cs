@@ -50,27 +50,27 @@ namespace Daldalio.Adaxes.Web.Core.AccessControl.Permissions.Api
 
 			// Each operation needs both the host application setting and the directory right;
 			// either one alone never adds the entry.
-			if (hostAppSettings.CreateMailbox.IsAllowed && allowedOperations.CanExchangeOperationBeExecuted(ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOP_CREATE_MAILBOX))
+			if (hostAppSettings.CreateMailbox.IsAllowed && allowedOperations.CanExchangeOperationBeExecuted(ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_CREATE_MAILBOX))
 			{
 				result.Add(new OperationPermissionDto(OperationPermissionDto.CreateMailbox));
 			}
 
-			if (hostAppSettings.MoveMailbox.IsAllowed && allowedOperations.CanExchangeOperationBeExecuted(ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOP_MOVE_MAILBOX))
+			if (hostAppSettings.MoveMailbox.IsAllowed && allowedOperations.CanExchangeOperationBeExecuted(ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_MOVE_MAILBOX))
 			{
 				result.Add(new OperationPermissionDto(OperationPermissionDto.MoveMailbox));
 			}
 
-			if (hostAppSettings.DeleteEmailAddress.IsAllowed && allowedOperations.CanExchangeOperationBeExecuted(ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOP_DELETE_EMAIL_ADDRESS))
+			if (hostAppSettings.DeleteEmailAddress.IsAllowed && allowedOperations.CanExchangeOperationBeExecuted(ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_MAILDISABLE))
 			{
 				result.Add(new OperationPermissionDto(OperationPermissionDto.DeleteEmailAddress));
 			}
 
-			if (hostAppSettings.DeleteMailbox.IsAllowed && allowedOperations.CanExchangeOperationBeExecuted(ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOP_DELETE_MAILBOX))
+			if (hostAppSettings.DeleteMailbox.IsAllowed && allowedOperations.CanExchangeOperationBeExecuted(ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_DELETE_MAILBOX))
 			{
 				result.Add(new OperationPermissionDto(OperationPermissionDto.DeleteMailbox));
 			}
 
-			if (hostAppSettings.EnableEmailAddress.IsAllowed && allowedOperations.CanExchangeOperationBeExecuted(ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOP_ENABLE_EMAIL_ADDRESS))
+			if (hostAppSettings.EnableEmailAddress.IsAllowed && allowedOperations.CanExchangeOperationBeExecuted(ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_MAILENABLE))
 			{
 				result.Add(new OperationPermissionDto(OperationPermissionDto.EnableEmailAddress));
 			}
