@@ -37,10 +37,10 @@ namespace Daldalio.Adaxes.Web.Common.Configuration.Exchange.Parts
 		/// <param name="sharingPolicyEnabled">Indicates whether management of sharing policies is enabled in the settings.</param>
 		[JsonConstructor]
 		public ExchangePoliciesSettings(bool addressBookPolicyEnabled, bool managedFolderPolicyEnabled, bool retentionPolicyEnabled, bool roleAssignmentPolicyEnabled, bool sharingPolicyEnabled)
-			: base(enabled: true)
+			: base(true)
 		{
-			// This constructor passes enabled true to the base, while the parameterless one passes
-			// false, so JSON-read settings always count as enabled.
+			// This constructor passes isReadOnly true to the base, while the parameterless one passes
+			// false, as the other Exchange settings parts of this container do.
 			AddressBookPolicyEnabled = addressBookPolicyEnabled;
 			ManagedFolderPolicyEnabled = managedFolderPolicyEnabled;
 			RetentionPolicyEnabled = retentionPolicyEnabled;
@@ -81,7 +81,7 @@ namespace Daldalio.Adaxes.Web.Common.Configuration.Exchange.Parts
 		{
 			// The value is read through the base container by key on each access rather than held
 			// in a field, so the key constant is the only link to the stored value.
-			get { return GetSettings<bool>(managedFolderPolicyEnabledKey); }
+			get { return GetSettings(managedFolderPolicyEnabledKey); }
 			private set { SetSettings(managedFolderPolicyEnabledKey, value); }
 		}
 
@@ -90,7 +90,7 @@ namespace Daldalio.Adaxes.Web.Common.Configuration.Exchange.Parts
 		/// </summary>
 		public bool SharingPolicyEnabled
 		{
-			get { return GetSettings<bool>(sharingPolicyEnabledKey); }
+			get { return GetSettings(sharingPolicyEnabledKey); }
 			private set { SetSettings(sharingPolicyEnabledKey, value); }
 		}
 
@@ -99,7 +99,7 @@ namespace Daldalio.Adaxes.Web.Common.Configuration.Exchange.Parts
 		/// </summary>
 		public bool RoleAssignmentPolicyEnabled
 		{
-			get { return GetSettings<bool>(roleAssignmentPolicyEnabledKey); }
+			get { return GetSettings(roleAssignmentPolicyEnabledKey); }
 			private set { SetSettings(roleAssignmentPolicyEnabledKey, value); }
 		}
 
@@ -108,7 +108,7 @@ namespace Daldalio.Adaxes.Web.Common.Configuration.Exchange.Parts
 		/// </summary>
 		public bool RetentionPolicyEnabled
 		{
-			get { return GetSettings<bool>(retentionPolicyEnabledKey); }
+			get { return GetSettings(retentionPolicyEnabledKey); }
 			private set { SetSettings(retentionPolicyEnabledKey, value); }
 		}
 
@@ -117,7 +117,7 @@ namespace Daldalio.Adaxes.Web.Common.Configuration.Exchange.Parts
 		/// </summary>
 		public bool AddressBookPolicyEnabled
 		{
-			get { return GetSettings<bool>(addressBookPolicyEnabledKey); }
+			get { return GetSettings(addressBookPolicyEnabledKey); }
 			private set { SetSettings(addressBookPolicyEnabledKey, value); }
 		}
 	}
