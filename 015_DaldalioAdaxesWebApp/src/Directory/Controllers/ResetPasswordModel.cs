@@ -2,6 +2,7 @@ using System.ComponentModel.DataAnnotations;
 using Daldalio.Adaxes.Web.Common.AccessControl;
 
 using Daldalio.Adaxes.Web.App.Directory.Api;
+using Daldalio.Adaxes.Web.Common.Directory;
 using Daldalio.Adaxes.Web.Core.AccessControl;
 using SecuritySensitiveData = Daldalio.Adaxes.Web.Common.AccessControl.SecuritySensitiveData;
 

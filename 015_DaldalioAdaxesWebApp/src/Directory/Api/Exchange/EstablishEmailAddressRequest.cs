@@ -1,6 +1,6 @@
 using System.ComponentModel.DataAnnotations;
 
-using Daldalio.Adaxes.Web.App.Directory.Controllers.Exchange;
+using Daldalio.Adaxes.Web.Common.Directory.Exchange;
 using Daldalio.Adaxes.Web.Core.Common;
 using Daldalio.Adaxes.Models;
 using Daldalio.Adaxes.Web.Core.Directory.Api;

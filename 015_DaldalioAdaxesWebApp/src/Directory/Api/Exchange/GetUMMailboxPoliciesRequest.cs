@@ -1,4 +1,5 @@
 using Daldalio.Adaxes.Models;
+using Daldalio.Adaxes.Web.Core.Directory.Exchange.Api;
 using Daldalio.Adaxes.Web.Core.Directory.Exchange.Dto;
 
 namespace Daldalio.Adaxes.Web.App.Directory.Api.Exchange

@@ -1,3 +1,4 @@
+using Daldalio.Adaxes.Web.Common.Directory.Search;
 using Daldalio.Adaxes.Web.Core.Directory.Search.Scopes.Filters;
 
 namespace Daldalio.Adaxes.Web.App.Directory.Search.Scopes.Filters
