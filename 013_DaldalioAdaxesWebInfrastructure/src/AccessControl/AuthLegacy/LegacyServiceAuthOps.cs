@@ -5,6 +5,7 @@ using Daldalio.Adaxes.Adsi;
 using IAdaxesService = Daldalio.Adaxes.Web.Core.Common.IAdaxesService;
 using Daldalio.Adaxes.Utils;
 using Daldalio.Adaxes.Web.Core.AccessControl;
+using Daldalio.Adaxes.Web.Common.AccessControl;
 using Daldalio.Adaxes.Web.Core.AccessControl.AuthLegacy;
 using Daldalio.Adaxes.Web.Core.Common;
 using Daldalio.Adaxes.Web.Infrastructure.Common;
@@ -137,7 +138,7 @@ namespace Daldalio.Adaxes.Web.Infrastructure.AccessControl.AuthLegacy
                 // ping, becomes ServiceNotSupportFeatureException naming the service host. The
                 // original exception is dropped.
                 ISamlAuthenticationProvider samlAuthenticationProvider =
-                    (ISamlAuthenticationProvider)((Interop.Adsi.PersistentObjects.IAdmServiceObjectProvider)Adaptee).GetRemoteObject(Interop.Adsi.PersistentObjects.ADM_SERVICEOBJECTID_ENUM.ADM_SERVICE_OBJECT_SAMLAUTHENTICATIONPROVIDER);
+                    (ISamlAuthenticationProvider)((Interop.Adsi.PersistentObjects.IAdmServiceObjectProvider)Adaptee).GetServiceObject(Interop.Adsi.PersistentObjects.ADM_SERVICEOBJECTID_ENUM.ADM_SERVICEOBJECTID_LEGACYSAMLAUTHPROVIDER);
 
                 // The ping makes sure the remote object really serves the SAML interface before it
                 // is returned, so an unsupported service fails here and not at first use.

@@ -15,7 +15,7 @@ using Daldalio.Adaxes.Web.Core.Directory;
 using Daldalio.Adaxes.Web.Core.Directory.UserAdvancedParameters;
 using Daldalio.Adaxes.Web.Core.OperationExecution;
 using Daldalio.Adaxes.Web.Core.Resources;
-using Daldalio.Adaxes.Web.Core.Utils.CollectionUtils;
+using UserAdvancedParameters = Daldalio.Adaxes.Web.Core.Directory.UserAdvancedParameters;
 using Daldalio.Adaxes.Web.Core.Utils.DI;
 using Daldalio.Adaxes.Web.Infrastructure.Common;
 
@@ -200,10 +200,10 @@ namespace Daldalio.Adaxes.Web.Infrastructure.Directory
             // explicit true or false maps to Allow or Deny.
             bool? dialinFlag = GetCachedPropertyValue<bool?>("msNPAllowDialin");
 
-            DialInRemoteAccessQualifier dialInRemoteAccessQualifier = DialInRemoteAccessQualifier.SetViaPolicy;
+            DialInRemoteAccessQualifier dialInRemoteAccessQualifier = DialInRemoteAccessQualifier.ThroughRemoteAccessPolicy;
             if (dialinFlag.HasValue)
             {
-                dialInRemoteAccessQualifier = dialinFlag.Value ? DialInRemoteAccessQualifier.Allow : DialInRemoteAccessQualifier.Deny;
+                dialInRemoteAccessQualifier = dialinFlag.Value ? DialInRemoteAccessQualifier.AllowAccess : DialInRemoteAccessQualifier.DenyAccess;
             }
 
             string? callingStationId = GetCachedPropertyValue<string?>("msNPCallingStationID");
@@ -243,11 +243,11 @@ namespace Daldalio.Adaxes.Web.Infrastructure.Directory
             {
                 if (!string.IsNullOrEmpty(callbackCaller))
                 {
-                    callbackOption = CallbackOption.AlwaysCallback;
+                    callbackOption = CallbackOption.Always;
                 }
                 else
                 {
-                    callbackOption = CallbackOption.CallerChoice;
+                    callbackOption = CallbackOption.SetByCaller;
                 }
             }
             else
@@ -406,7 +406,7 @@ namespace Daldalio.Adaxes.Web.Infrastructure.Directory
                 {
                     propertyModificationDtos.Add(
                         new DirectoryPropertyModificationDto(
-                            "userParameters", DirectoryValueType.Complex, userParameters));
+                            "userParameters", DirectoryValueType.UserParameters, [userParameters]));
                 }
             }
 
@@ -416,16 +416,16 @@ namespace Daldalio.Adaxes.Web.Infrastructure.Directory
                 {
                     bool? dialInValue = null;
 
-                    // SetViaPolicy leaves dialInValue null, so the attribute is cleared. A cleared
-                    // attribute reads back as SetViaPolicy.
+                    // ThroughRemoteAccessPolicy leaves dialInValue null, so the attribute is cleared. A cleared
+                    // attribute reads back as ThroughRemoteAccessPolicy.
                     switch (settings.DialIn.DialInRemoteAccessQualifier)
                     {
-                        case UserAdvancedParameters.DialInRemoteAccessQualifier.SetViaPolicy:
+                        case UserAdvancedParameters.DialInRemoteAccessQualifier.ThroughRemoteAccessPolicy:
                             break;
-                        case UserAdvancedParameters.DialInRemoteAccessQualifier.Allow:
+                        case UserAdvancedParameters.DialInRemoteAccessQualifier.AllowAccess:
                             dialInValue = true;
                             break;
-                        case UserAdvancedParameters.DialInRemoteAccessQualifier.Deny:
+                        case UserAdvancedParameters.DialInRemoteAccessQualifier.DenyAccess:
                             dialInValue = false;
                             break;
                     }
@@ -433,7 +433,7 @@ namespace Daldalio.Adaxes.Web.Infrastructure.Directory
                     propertyModificationDtos.Add(
                         new DirectoryPropertyModificationDto(
                             "msNPAllowDialin",
-                            DirectoryValueType.Boolean, dialInValue));
+                            DirectoryValueType.Boolean, dialInValue is { } dialIn ? [dialIn] : null));
                 }
 
                 if (settings.DialIn.CallerId != null)
@@ -447,11 +447,11 @@ namespace Daldalio.Adaxes.Web.Infrastructure.Directory
                         propertyModificationDtos.Add(
                             new DirectoryPropertyModificationDto(
                                 "msNPCallingStationID",
-                                DirectoryValueType.String, callerIdOptions.CallerId));
+                                DirectoryValueType.String, [callerIdOptions.CallerId]));
                         propertyModificationDtos.Add(
                             new DirectoryPropertyModificationDto(
                                 "msNPSavedCallingStationID",
-                                DirectoryValueType.String, callerIdOptions.CallerId));
+                                DirectoryValueType.String, [callerIdOptions.CallerId]));
                     }
                     else
                     {
@@ -472,7 +472,7 @@ namespace Daldalio.Adaxes.Web.Infrastructure.Directory
                             propertyModificationDtos.Add(
                                 new DirectoryPropertyModificationDto(
                                     "msNPSavedCallingStationID",
-                                    DirectoryValueType.String, callerIdOptions.CallerId));
+                                    DirectoryValueType.String, [callerIdOptions.CallerId]));
                         }
                     }
                 }
@@ -495,14 +495,14 @@ namespace Daldalio.Adaxes.Web.Infrastructure.Directory
                         propertyModificationDtos.Add(
                             new DirectoryPropertyModificationDto(
                                 "msRADIUSServiceType",
-                                DirectoryValueType.Integer, MsRadiusServiceTypeCallbackConst));
+                                DirectoryValueType.Integer, [MsRadiusServiceTypeCallbackConst]));
 
-                        if (callbackOptions.CallbackOption == CallbackOption.AlwaysCallback)
+                        if (callbackOptions.CallbackOption == CallbackOption.Always)
                         {
                             propertyModificationDtos.Add(
                                 new DirectoryPropertyModificationDto(
                                     "msRADIUSCallbackNumber",
-                                    DirectoryValueType.String, callbackOptions.CallbackCaller));
+                                    DirectoryValueType.String, [callbackOptions.CallbackCaller]));
                         }
                         else
                         {
@@ -518,7 +518,7 @@ namespace Daldalio.Adaxes.Web.Infrastructure.Directory
                     propertyModificationDtos.Add(
                         new DirectoryPropertyModificationDto(
                             "msRASSavedCallbackNumber",
-                            DirectoryValueType.String, callbackOptions.CallbackCaller));
+                            DirectoryValueType.String, [callbackOptions.CallbackCaller]));
                 }
 
                 if (settings.DialIn.StaticIpAddress != null)
@@ -539,13 +539,13 @@ namespace Daldalio.Adaxes.Web.Infrastructure.Directory
                         propertyModificationDtos.Add(
                             new DirectoryPropertyModificationDto(
                                 "msRASSavedFramedIPAddress",
-                                DirectoryValueType.Integer, address));
+                                DirectoryValueType.Integer, [address]));
                         if (ipAddressOptions.IpV4AddressEnabled)
                         {
                             propertyModificationDtos.Add(
                                 new DirectoryPropertyModificationDto(
                                     "msRADIUSFramedIPAddress",
-                                    DirectoryValueType.Integer, address));
+                                    DirectoryValueType.Integer, [address]));
                         }
                         else
                         {
@@ -751,27 +751,27 @@ namespace Daldalio.Adaxes.Web.Infrastructure.Directory
                 case RemoteControlDisabled:
                     enabled = false;
                     requiredUserPermission = false;
-                    level = RemoteControlLevel.View;
+                    level = RemoteControlLevel.ViewOnly;
                     break;
                 case RemoteControlEnableInputNotify:
                     enabled = true;
                     requiredUserPermission = true;
-                    level = RemoteControlLevel.Interact;
+                    level = RemoteControlLevel.FullControl;
                     break;
                 case RemoteControlEnableInputNoNotify:
                     enabled = true;
                     requiredUserPermission = false;
-                    level = RemoteControlLevel.Interact;
+                    level = RemoteControlLevel.FullControl;
                     break;
                 case RemoteControlEnableNoInputNotify:
                     enabled = true;
                     requiredUserPermission = true;
-                    level = RemoteControlLevel.View;
+                    level = RemoteControlLevel.ViewOnly;
                     break;
                 case RemoteControlEnableNoInputNoNotify:
                     enabled = true;
                     requiredUserPermission = false;
-                    level = RemoteControlLevel.View;
+                    level = RemoteControlLevel.ViewOnly;
                     break;
                 default:
                     throw new ArgumentOutOfRangeException(nameof(settings));
@@ -792,12 +792,12 @@ namespace Daldalio.Adaxes.Web.Infrastructure.Directory
 
             if (settings.RequiredUserPermission)
             {
-                return settings.Level == RemoteControlLevel.Interact
+                return settings.Level == RemoteControlLevel.FullControl
                            ? RemoteControlEnableInputNotify
                            : RemoteControlEnableNoInputNotify;
             }
 
-            return settings.Level == RemoteControlLevel.Interact
+            return settings.Level == RemoteControlLevel.FullControl
                        ? RemoteControlEnableInputNoNotify
                        : RemoteControlEnableNoInputNoNotify;
         }
