@@ -269,6 +269,18 @@ namespace Resources {
             }
         }
         
+        internal static string SpecifyMobileDlgText {
+            get {
+                return ResourceManager.GetString("SpecifyMobileDlgText", resourceCulture);
+            }
+        }
+        
+        internal static string SpecifyMobileDlgTitle {
+            get {
+                return ResourceManager.GetString("SpecifyMobileDlgTitle", resourceCulture);
+            }
+        }
+        
         internal static string SpecifyQuestion {
             get {
                 return ResourceManager.GetString("SpecifyQuestion", resourceCulture);

@@ -442,11 +442,11 @@ namespace Daldalio.Adaxes.Web.UI.Common.MasterPages
             MyApprovalsLink.NavigateUrl = UrlBuilder.BuildUrl(
                 "~/Approvals.aspx",
                 "type",
-                ApprovalRequestGridType.PendingApproval.ToString());
+                ApprovalRequestGridType.Approvals.ToString());
             MyRequestsLink.NavigateUrl = UrlBuilder.BuildUrl(
                 "~/Approvals.aspx",
                 "type",
-                ApprovalRequestGridType.PendingResolution.ToString());
+                ApprovalRequestGridType.Requests.ToString());
         }
 
         //private Methods

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Web;
 using System.Web.UI;
 using System.Web.UI.WebControls;
@@ -11,6 +12,10 @@ using Daldalio.Adaxes.Utils;
 using Daldalio.Adaxes.Interop.Adsi.PropertyPatterns;
 using Daldalio.Adaxes.Web.UI;
 using Daldalio.Adaxes.Web.UI.ValueProcessors;
+using Daldalio.Adaxes.Web.Common;
+using Daldalio.Adaxes.Web.Configuration.ManageDirectory;
+using Daldalio.Adaxes.Web.Configuration.O365;
+using DirectoryObjectInfo = Daldalio.Adaxes.Web.Common.DirectoryObjectInfo;
 
 namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls
 {
@@ -25,8 +30,11 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls
 		#region Fields
 
 		// Properties
-		private DirectoryObjectContext targetObjectContext;
+		private BoundDirectoryObjectInfo targetObject;
 		private DirectoryObjectSectionCollection sections;
+		private Panel sectionsPanel;
+		private Panel navigationLinksPanel;
+		private DirectoryObjectSectionNavigationMenu navigationMenu;
 
 		private ValueViewContext valueViewContext;
 
@@ -38,15 +46,43 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls
 		/// Gets or sets the directory object to show
 		/// the details about.
 		/// </summary>
-		public DirectoryObjectContext TargetObjectContext
+		public BoundDirectoryObjectInfo TargetObject
 		{
 			get
 			{
-				return targetObjectContext;
+				return targetObject;
 			}
 			set
 			{
-				targetObjectContext = value;
+				targetObject = value;
+			}
+		}
+
+		/// <summary>
+		/// Gets the directory object to show the details about.
+		/// </summary>
+		public DirectoryObjectInfo TargetObjectInfo
+		{
+			get
+			{
+				return targetObject;
+			}
+		}
+
+		/// <summary>
+		/// Gets or sets a value indicating whether the links to the sections are shown.
+		/// </summary>
+		public bool DisplayNavigationLinks
+		{
+			get
+			{
+				EnsureChildControls();
+				return navigationLinksPanel.Visible;
+			}
+			set
+			{
+				EnsureChildControls();
+				navigationLinksPanel.Visible = value;
 			}
 		}
 
@@ -60,14 +96,16 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls
 			{
 				if (sections == null)
 				{
-					sections = new DirectoryObjectSectionCollection(this);
+					// The sections stand in a panel of their own, after the navigation links.
+					sectionsPanel = new Panel();
+					sections = new DirectoryObjectSectionCollection(sectionsPanel);
 				}
 				return sections;
 			}
 		}
 
 		/// <summary>
-		/// Created lazily from TargetObjectContext on first use, so that context must be set before
+		/// Created lazily from TargetObject on first use, so that object must be set before
 		/// this is first read; later changes to it are not picked up.
 		/// </summary>
 		internal ValueViewContext ValueViewContext
@@ -76,7 +114,7 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls
 			{
 				if (valueViewContext == null)
 				{
-					valueViewContext = new ValueViewContext(TargetObjectContext);
+					valueViewContext = new ValueViewContext(TargetObject);
 				}
 				return valueViewContext;
 			}
@@ -90,12 +128,12 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls
 		/// Adds the names of properties required by the control to
 		/// the provided collection of property names.
 		/// </summary>
-		/// <param name="propertiesToLoad">Property names required by the control.</param>
-		public void AddPropertiesToLoad(UniqueItemCollection<string> propertiesToLoad)
+		/// <param name="requiredProperties">Property names required by the control.</param>
+		public void AddRequiredProperties(HashSet<string> requiredProperties)
 		{
-			if (propertiesToLoad == null)
+			if (requiredProperties == null)
 			{
-				throw new ArgumentNullException("propertiesToLoad");
+				throw new ArgumentNullException("requiredProperties");
 			}
 
 			// Only sections of the details-view kind add properties; other section types are
@@ -109,12 +147,87 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls
 				{
 					foreach (PropertyViewer viewer in dvSection.Viewers)
 					{
-						// The collection keeps each name once, so viewers that request the same
+						// The set keeps each name once, so viewers that request the same
 						// property do not load it twice.
-						viewer.AddRequredPropertyNames(propertiesToLoad);
+						viewer.AddRequredPropertyNames(requiredProperties);
 					}
 				}
 			}
+		}
+
+		/// <summary>
+		/// Creates the sections that the configuration element lists.
+		/// </summary>
+		public void Configure(DirectoryObjectDetailsViewElement configElement, DirectoryObjectTypeElementFacade objectTypeElementFacade)
+		{
+			// The configuration element may be absent; the sections in markup are then kept.
+			if (configElement == null)
+			{
+				return;
+			}
+
+			EnsureChildControls();
+
+			foreach (DirectoryObjectSectionElement se in configElement.Sections)
+			{
+				DirectoryObjectSection section = CreateSection(se);
+				// Element types that CreateSection does not recognize are skipped.
+				if (section != null)
+				{
+					Sections.Add(section);
+					section.Configure(se, objectTypeElementFacade);
+				}
+			}
+
+			DisplayNavigationLinks = configElement.DisplaySectionNavigationLinks;
+		}
+
+		/// <summary>
+		/// Hides the navigation links and makes each section printable.
+		/// </summary>
+		public void MakeForPrintView()
+		{
+			DisplayNavigationLinks = false;
+			foreach (DirectoryObjectSection section in Sections)
+			{
+				DirectoryObjectCustomSection customSection = section as DirectoryObjectCustomSection;
+				if (customSection != null)
+				{
+					customSection.MakeForPrintView();
+				}
+			}
+		}
+
+		/// <summary>
+		/// Adds the panel with the links to the sections in front of the sections.
+		/// </summary>
+		protected override void CreateChildControls()
+		{
+			base.CreateChildControls();
+
+			navigationLinksPanel = new Panel();
+			Controls.Add(navigationLinksPanel);
+			navigationLinksPanel.Visible = false;
+
+			navigationMenu = new DirectoryObjectSectionNavigationMenu();
+			navigationLinksPanel.Controls.Add(navigationMenu);
+
+			DirectoryObjectSectionCollection collection = Sections;
+			Controls.Add(sectionsPanel);
+		}
+
+		/// <summary>
+		/// Gives the navigation menu the sections.
+		/// </summary>
+		protected override void OnPreRender(EventArgs e)
+		{
+			base.OnPreRender(e);
+			List<DirectoryObjectSection> sectionList = new List<DirectoryObjectSection>();
+			foreach (DirectoryObjectSection section in Sections)
+			{
+				sectionList.Add(section);
+			}
+			navigationMenu.SetSections(sectionList);
 		}
 
 		/// <summary>
@@ -124,9 +237,47 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls
 		protected override void OnLoad(EventArgs e)
 		{
 			base.OnLoad(e);
-			// Binds on every load, postbacks included, so TargetObjectContext must be set by then
+			EnsureChildControls();
+			if (TargetObject != null)
+			{
+				foreach (DirectoryObjectSection section in Sections)
+				{
+					DirectoryObjectCustomSection customSection = section as DirectoryObjectCustomSection;
+					if (customSection != null)
+					{
+						customSection.InitSection(TargetObject);
+					}
+				}
+			}
+			// Binds on every load, postbacks included, so TargetObject must be set by then
 			// because viewers read its snapshot while binding.
 			DataBind();
+		}
+
+		/// <summary>
+		/// Each known configuration element type maps to one section type. Any other type returns
+		/// null, and the caller skips it.
+		/// </summary>
+		private static DirectoryObjectSection CreateSection(DirectoryObjectSectionElement configElement)
+		{
+			if (configElement is DirectoryObjectFieldsSectionElement)
+			{
+				return new DirectoryObjectDetailsViewSection();
+			}
+			if (configElement is DirectoryObjectMemberOfSectionElement)
+			{
+				return new DirectoryObjectParentGroupsSection();
+			}
+			if (configElement is DirectoryObjectMemberSectionElement)
+			{
+				return new DirectoryObjectMembersSection();
+			}
+			if (configElement is DirectoryObjectO365SectionElement)
+			{
+				return new DirectoryObjectO365PropertySection();
+			}
+
+			return null;
 		}
 
 		#endregion

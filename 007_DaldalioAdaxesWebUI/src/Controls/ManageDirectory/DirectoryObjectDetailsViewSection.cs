@@ -1,4 +1,7 @@
+using System;
 using System.Security.Permissions;
+using Daldalio.Adaxes.Web.Common;
+using Daldalio.Adaxes.Web.Configuration.ManageDirectory;
 using System.Web;
 using System.Web.UI;
 using System.Web.UI.WebControls;
@@ -34,6 +37,39 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls
 					viewers = new PropertyTableRowCollection<PropertyViewer>(PropertiesTable);
 				}
 				return viewers;
+			}
+		}
+
+		#endregion
+
+		#region Overrides of DirectoryObjectSection
+
+		/// <summary>
+		/// Adds a viewer for each field of a fields section element.
+		/// </summary>
+		public override void Configure(DirectoryObjectSectionElement configElement,
+			DirectoryObjectTypeElementFacade objectTypeElementFacade)
+		{
+			if (configElement == null)
+			{
+				throw new ArgumentNullException("configElement");
+			}
+
+			base.Configure(configElement, objectTypeElementFacade);
+			EnsureChildControls();
+
+			DirectoryObjectFieldsSectionElement element = configElement as DirectoryObjectFieldsSectionElement;
+			// Section elements of other types add no viewers.
+			if (element == null)
+			{
+				return;
+			}
+
+			foreach (DirectoryObjectFieldElement fieldElement in element.SectionFields)
+			{
+				PropertyViewer viewer = PropertyViewer.Create(fieldElement.Name);
+				Viewers.Add(viewer);
+				viewer.Configure(fieldElement.Parameters, objectTypeElementFacade);
 			}
 		}
 

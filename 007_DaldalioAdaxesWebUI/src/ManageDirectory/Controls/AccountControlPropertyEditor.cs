@@ -573,11 +573,11 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls
                 && userAccountControlInfo.PropertyPatternItemInfo.DefaultValueInfo != null)
             {
                 var generatingMode = userAccountControlInfo.PropertyPatternItemInfo.DefaultValueInfo.GeneratingMode;
-                // A pattern default overrides the stored value unless its mode is Empty or
-                // Existing. A default that cannot be cast is ignored, and the stored value is
+                // A pattern default overrides the stored value unless its mode is
+                // SkipOnLoadGeneration or DisableGeneration. A default that cannot be cast is ignored, and the stored value is
                 // kept.
-                if (generatingMode != PropertyPatternGenerateDefaultValueMode.Empty
-                    && generatingMode != PropertyPatternGenerateDefaultValueMode.Existing)
+                if (generatingMode != PropertyPatternGenerateDefaultValueMode.SkipOnLoadGeneration
+                    && generatingMode != PropertyPatternGenerateDefaultValueMode.DisableGeneration)
                 {
                     var defaultValInfo = userAccountControlInfo.PropertyPatternItemInfo.DefaultValueInfo;
                     try

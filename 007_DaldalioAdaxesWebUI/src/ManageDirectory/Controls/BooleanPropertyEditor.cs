@@ -72,10 +72,10 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls
 				// display name; reversing these two steps would hand the editor an empty name.
 				booleanEditor.PropertyDisplayName = ParentEditor.PropertyDisplayName;
 
-				editor.CssClass = Utils.HtmlUtils.AddCssClass(editor.CssClass, EditorCssClass);
+				editor.CssClass = Web.Utils.HtmlUtils.AddCssClass(editor.CssClass, EditorCssClass);
 
-				if(booleanEditor.EditorMode == Daldalio.Adaxes.Web.ManageDirectory.BooleanEditorMode.AdaptedCheckBox ||
-                    booleanEditor.EditorMode == Daldalio.Adaxes.Web.ManageDirectory.BooleanEditorMode.AdaptedComboBox)
+				if(booleanEditor.EditorMode == Daldalio.Adaxes.Web.ManageDirectory.BooleanEditorMode.SimpleCheckbox ||
+                    booleanEditor.EditorMode == Daldalio.Adaxes.Web.ManageDirectory.BooleanEditorMode.TristateCheckbox)
                 {
                     // In the adapted modes the editor shows the name itself, so the parent's label
                     // is cleared to avoid showing it twice. This changes the parent editor's state

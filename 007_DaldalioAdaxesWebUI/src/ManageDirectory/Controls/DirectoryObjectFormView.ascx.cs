@@ -149,7 +149,7 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls
                             // default authentication, so it can fail per object with a
                             // COMException.
                             IAdmTop admObj = AdmObjectFactory.GetObject<IAdmTop>
-                                (dObj.Path, httpContext, ADS_AUTHENTICATION_ENUM.ADS_AUTHENTICATION_DEFAULT);
+                                (dObj.Path, httpContext, default(ADS_AUTHENTICATION_ENUM));
 
                             targetObject = new BoundDirectoryObjectInfo(admObj);
 

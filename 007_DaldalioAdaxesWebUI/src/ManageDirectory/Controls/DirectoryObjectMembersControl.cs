@@ -15,7 +15,7 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls
 
         protected override DirectoryGridViewUsage GridViewUsage
         {
-            get { return DirectoryGridViewUsage.MembersOfGroup; }
+            get { return DirectoryGridViewUsage.GroupMembersSection; }
         }
 
         protected override MembershipInfoPresenter CreatePresenter()

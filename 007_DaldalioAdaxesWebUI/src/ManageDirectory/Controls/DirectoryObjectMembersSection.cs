@@ -37,22 +37,22 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls
 
             MemberFilterSelection filterSelection = memberSectionElement.FilterSelection;
             string ldapFilter = null;
-            // The UsedSpecified flag turns on both the LDAP filter and the object type filter.
-            if (((filterSelection & MemberFilterSelection.LdapFilter) != 0) ||
-                ((filterSelection & MemberFilterSelection.UsedSpecified) != 0))
+            // The Unknown flag turns on both the LDAP filter and the object type filter.
+            if (((filterSelection & MemberFilterSelection.Ldap) != 0) ||
+                ((filterSelection & MemberFilterSelection.Unknown) != 0))
             {
                 ldapFilter = memberSectionElement.LdapFilter;
             }
-            Search.SearchObjectTypes objectType = Search.SearchObjectTypes.None;
-            if (((filterSelection & MemberFilterSelection.ObjectType) != 0) ||
-                ((filterSelection & MemberFilterSelection.UsedSpecified) != 0))
+            Web.Search.SearchObjectTypes objectType = Web.Search.SearchObjectTypes.None;
+            if (((filterSelection & MemberFilterSelection.Selected) != 0) ||
+                ((filterSelection & MemberFilterSelection.Unknown) != 0))
             {
                 objectType = memberSectionElement.ObjectType;
             }
 
             // AdditionalFilter is set only when there is something to filter on; otherwise it
             // stays empty.
-            if ((!string.IsNullOrEmpty(ldapFilter)) || (objectType != Search.SearchObjectTypes.None))
+            if ((!string.IsNullOrEmpty(ldapFilter)) || (objectType != Web.Search.SearchObjectTypes.None))
             {
                 AdditionalFilterBuilder afBuilder = new AdditionalFilterBuilder(HttpContextImpl.GetCurrent(Context));
                 this.MembershipInfoControl.AdditionalFilter = afBuilder.BuildFilter(objectType, ldapFilter);

@@ -43,8 +43,8 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls
             MemberFilterSelection filterSelection = memberOfSectionElement.FilterSelection;
 
             string ldapFilter = null;
-            if ((filterSelection & MemberFilterSelection.LdapFilter) != 0 ||
-                    (filterSelection & MemberFilterSelection.UsedSpecified) != 0)
+            if ((filterSelection & MemberFilterSelection.Ldap) != 0 ||
+                    (filterSelection & MemberFilterSelection.Unknown) != 0)
             {
                 // Unlike the members section, references in the filter are resolved against the
                 // current user before use, and an empty filter is skipped.
@@ -56,8 +56,8 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls
             }
 
             string groupTypeFilter = null;
-            if ((filterSelection & MemberFilterSelection.ObjectType) != 0 ||
-                    (filterSelection & MemberFilterSelection.UsedSpecified) != 0)
+            if ((filterSelection & MemberFilterSelection.Selected) != 0 ||
+                    (filterSelection & MemberFilterSelection.Unknown) != 0)
             {
                 SearchGroupScopes groupScope = memberOfSectionElement.GroupScope;
                 SearchGroupTypes groupType = memberOfSectionElement.GroupType;
@@ -75,7 +75,7 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls
             {
                 // Both parts are ANDed; either one may be null when only the other was configured.
                 this.MembershipInfoControl.AdditionalFilter
-                        = FilterBuilder.CreateAnded(ldapFilter, groupTypeFilter);
+                        = FilterBuilder.CombineWithAnd(ldapFilter, groupTypeFilter);
             }
         }
 
@@ -99,7 +99,7 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls
 
             protected override DirectoryGridViewUsage GridViewUsage
             {
-                get { return DirectoryGridViewUsage.GroupsOfMember; }
+                get { return DirectoryGridViewUsage.ParentGroupSection; }
             }
 
             protected override MembershipInfoPresenter CreatePresenter()

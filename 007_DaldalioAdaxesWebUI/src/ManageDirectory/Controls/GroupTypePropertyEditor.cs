@@ -133,9 +133,9 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls
                 {
                     ManagedDomain domain = domainCache.GetDomain(objectDomain);
                     groupTypeEditor.IsGroupDomainInMixedMode =
-                        domain.Mode == ADM.ADM_DOMAIN_FUNCTIONAL_LEVEL_ENUM.adfMixed;
+                        domain.Mode == ADM.ADM_DOMAIN_FUNCTIONAL_LEVEL_ENUM.ADM_DOMAIN_FUNCTIONAL_LEVEL_2000MIXED;
                 }
-                catch (Daldalio.Adaxes.Adsi.InvalidDomainException)
+                catch (Daldalio.Adaxes.Adsi.Exceptions.InvalidDomainException)
                 { 
                     #region Skip
                     #endregion

@@ -10,6 +10,7 @@ using Daldalio.Adaxes.Interop.Adsi.PersistentObjects;
 using Daldalio.Adaxes.Interop.Adsi.Utils;
 using Daldalio.Adaxes.Web.Common;
 using Daldalio.Adaxes.Web.Utils;
+using AdsiConvert = Daldalio.Adaxes.Adsi.Utils.AdsiConvert;
 
 namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls
 {

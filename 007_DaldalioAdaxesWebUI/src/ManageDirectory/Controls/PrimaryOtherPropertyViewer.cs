@@ -7,6 +7,7 @@ using Daldalio.Adaxes.Web.UI.Common;
 using Daldalio.Adaxes.Web.UI.Common.Controls;
 using Daldalio.Adaxes.Web.UI.ValueProcessors;
 using Daldalio.Adaxes.Web.Utils;
+using Panel = Daldalio.Adaxes.Web.UI.Common.Controls.Panel;
 
 namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls
 {

@@ -58,8 +58,7 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls
             else if (objectTypeElementFacade != null)
             {
                 var elementConfig = objectTypeElementFacade.GetPropertyConfigElement(
-                    DirectoryObjectOperationType.Read, DirectoryObjectOperationType.None,
-                    PropertyName);
+                    DirectoryObjectOperationType.View, PropertyName);
                 if (elementConfig != null)
                 {
                     configParameters = elementConfig.Parameters;

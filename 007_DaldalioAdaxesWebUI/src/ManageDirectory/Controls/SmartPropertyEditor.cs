@@ -39,6 +39,9 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls
 	using HyperLink = Daldalio.Adaxes.Web.UI.Common.Controls.HyperLink;
 	using Label = Daldalio.Adaxes.Web.UI.Common.Controls.Label;
 	using Panel = Daldalio.Adaxes.Web.UI.Common.Controls.Panel;
+	using HtmlUtils = Daldalio.Adaxes.Web.Utils.HtmlUtils;
+	using JavaScriptUtils = Daldalio.Adaxes.Web.Script.JavaScriptUtils;
+	using DirectoryObjectInfo = Daldalio.Adaxes.Web.Common.DirectoryObjectInfo;
 
 	#endregion
 
@@ -722,7 +725,7 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls
 			{
 				switch (PropertyInfo.PropertyPatternItemInfo.PropertyInfoMode)
 				{
-					case ADM_PROPERTYPATTERNINFOMODE_ENUM.ADM_PROPERTYPATTERNINFOMODE_PROPERTYVALUES:
+					case ADM_PROPERTYPATTERNINFOMODE_ENUM.ADM_PROPERTYPATTERNINFOMODE_PATTERNINFO:
 						{
 							bool showDecorator = (PropertyInfo.PropertyPatternItemInfo.DefaultValueInfo != null ||
 												  PropertyInfo.PropertyPatternItemInfo.Constraints.Count > 0 ||
@@ -741,17 +744,17 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls
 									propertyPatternsToolTip.HideLinks();
 								}
 
-								// A NoValue generating mode shows the pattern icon in its disabled
+								// A DisableGeneration generating mode shows the pattern icon in its disabled
 								// state.
 								if (PropertyInfo.PropertyPatternItemInfo.DefaultValueInfo != null &&
 									PropertyInfo.PropertyPatternItemInfo.DefaultValueInfo.GeneratingMode ==
-									PropertyPatternGenerateDefaultValueMode.NoValue)
+									PropertyPatternGenerateDefaultValueMode.DisableGeneration)
 								{
 									this.propertyPatternsIcon.IconIndex = PropertyPatternIconIndex.Disabled;
 								}
 							}
 						} break;
-					case ADM_PROPERTYPATTERNINFOMODE_ENUM.ADM_PROPERTYPATTERNINFOMODE_CUSTOMHELPTEXT:
+					case ADM_PROPERTYPATTERNINFOMODE_ENUM.ADM_PROPERTYPATTERNINFOMODE_HELP:
 						{
 							propertyPatternsPanel.Visible = true;
 							propertyPatternsIcon.IconIndex = PropertyPatternIconIndex.Help;
@@ -813,9 +816,9 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls
 					}
 					else
 					{
-						// Generate is the default and is never serialized, so its absence means
-						// Generate.
-						defaultValueGeneratingMode = PropertyPatternGenerateDefaultValueMode.Generate;
+						// Normal is the default and is never serialized, so its absence means
+						// Normal.
+						defaultValueGeneratingMode = PropertyPatternGenerateDefaultValueMode.Normal;
 					}
 
 					loadedFromClientState = true;
@@ -869,7 +872,7 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls
 			// removed in the browser.
 			map.Add("Indexes", indexes);
 
-			if (defaultValueGeneratingMode != PropertyPatternGenerateDefaultValueMode.Generate)
+			if (defaultValueGeneratingMode != PropertyPatternGenerateDefaultValueMode.Normal)
 			{
 				map.Add("DefaultValueGeneratingMode", defaultValueGeneratingMode);
 			}
@@ -894,7 +897,7 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls
 			// Returns the first value range constraint only; further ones are ignored.
 			foreach (PropertyPatternConstraintInfo constraint in PropertyInfo.PropertyPatternItemInfo.Constraints)
 			{
-				if (constraint.ConstraintType == ADM_PROPERTYCONSTRAINTTYPE_ENUM.ADM_PROPERTYCONSTRAINT_VALUERANGE)
+				if (constraint.ConstraintType == ADM_PROPERTYCONSTRAINTTYPE_ENUM.ADM_PROPERTYCONSTRAINTTYPE_VALUERANGE)
 				{
 					ValueRangeConstraintInfo valueRangeConstraint = (ValueRangeConstraintInfo)constraint;
 					return valueRangeConstraint;
@@ -1588,7 +1591,7 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls
 				// Converter uses the nearest service's schema to get the property's syntax for
 				// string conversion.
 				var service = AdaxesServiceFactory.Instance.GetNearestService(HttpContextImpl.GetCurrent(Context));
-				var syntaxDetector = new ServiceSchemaPropertySyntaxDetector(service.Schema);
+				var syntaxDetector = new ServiceSchemaPropertySyntaxDetector((Daldalio.Adaxes.Directory.Schema.IServiceDirectorySchema)service.Schema);
 				return PropertyValueConverter.GetConverter(ParentEditor.PropertyName, syntaxDetector);
 			}
 

@@ -5,6 +5,7 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls
     using Daldalio.Adaxes.Web.UI.Common;
     using Daldalio.Adaxes.Web.UI.Common.Controls;
     using Daldalio.Adaxes.Web.Utils;
+    using Label = Daldalio.Adaxes.Web.UI.Common.Controls.Label;
 
     /// <summary>
     /// Password editor that labels both the password field and its confirmation field, and binds
