@@ -8,10 +8,8 @@ using Daldalio.Adaxes.WinForms.Common.Controls;
 using Daldalio.Adaxes.Web.Common.Controls.GridView;
 using Daldalio.Adaxes.Web.UI.Configuration.Controls;
 using Daldalio.Adaxes.Web.UI.Configuration.Controls.Base;
-using Daldalio.Adaxes.Web.UI.Configuration.Controls.ObjectHandler;
 using Daldalio.Adaxes.Web.UI.Configuration.Settings;
 using Daldalio.Adaxes.Web.Configuration;
-using Daldalio.Adaxes.Web.UI.Configuration.Utils.Constants;
 using Daldalio.Adaxes.Web.UI.Configuration.Utils.Extensions;
 using Daldalio.Adaxes.Web.UI.Configuration.Utils;
 

@@ -19,10 +19,8 @@ namespace Daldalio.Adaxes.Web.UI.Configuration.Forms
     using Daldalio.Adaxes.Web.UI.Configuration.Controls.SectionFieldParams;
     using Daldalio.Adaxes.Web.UI.Configuration.Controls.SectionParams.Exchange;
     using Daldalio.Adaxes.Web.UI.Configuration.Controls.SectionParams.Members;
-    using Daldalio.Adaxes.Web.UI.Configuration.Controls.SectionParams.O365;
     using Daldalio.Adaxes.Web.UI.Configuration.Controls.SectionParams.MemberOf;
     using Daldalio.Adaxes.Web.UI.Configuration.Forms.Dialogs;
-    using Daldalio.Adaxes.Web.UI.Configuration.Forms.Dialogs.EditSectionField;
     using Daldalio.Adaxes.Web.UI.Configuration.Forms.Wizards.DirectoryObjectSection;
     using Daldalio.Adaxes.Web.UI.Configuration.Resources;
     using Daldalio.Adaxes.Web.UI.Configuration.Settings;

@@ -4,7 +4,6 @@ using System.Diagnostics.CodeAnalysis;
 using System.Linq;
 using System.Threading;
 using Daldalio.Adaxes.Web.Configuration.Exchange;
-using Daldalio.Adaxes.Web.Configuration.Helpers;
 using Daldalio.Adaxes.Web.Configuration.Home.Base;
 using Daldalio.Adaxes.Web.UI.Configuration.Controls.MailboxStorages;
 using Daldalio.Adaxes.Web.UI.Configuration.Controls.MoveMailbox.Resources;

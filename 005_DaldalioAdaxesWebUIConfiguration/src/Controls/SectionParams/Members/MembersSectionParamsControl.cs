@@ -21,7 +21,7 @@ namespace Daldalio.Adaxes.Web.UI.Configuration.Controls.SectionParams.Members
 
         private IContainer components;
         private Panel containerPanel;
-        private View view;
+        private Control.View view;
 
         public MembersSectionParamsControl()
         {

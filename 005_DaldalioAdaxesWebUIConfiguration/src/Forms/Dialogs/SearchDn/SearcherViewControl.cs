@@ -16,7 +16,6 @@ using System.DirectoryServices;
 using Microsoft.Win32;
 
 using Daldalio.Adaxes.Web.UI.Configuration.Settings;
-using Daldalio.Adaxes.Client;
 using Daldalio.Adaxes.Web.UI.Configuration.Controls.ImageComboBox;
 using Daldalio.Adaxes.Web.UI.Configuration.Utils.Extensions;
 using Daldalio.Adaxes.WinForms.Common.MVP;

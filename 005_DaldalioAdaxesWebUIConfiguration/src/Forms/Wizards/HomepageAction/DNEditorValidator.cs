@@ -8,7 +8,7 @@ using Daldalio.Adaxes.Web.UI.Configuration.Utils;
 using Daldalio.Adaxes.WinForms.Common.Utils;
 using Strings = Daldalio.Adaxes.Web.UI.Configuration.Resources.Strings;
 
-namespace Daldalio.Adaxes.Web.UI.Configuration.Forms.Wizards.HomePageAction
+namespace Daldalio.Adaxes.Web.UI.Configuration.Forms.Wizards.HomepageAction
 {
 	/// <summary>
 	/// Validator of DN editors.

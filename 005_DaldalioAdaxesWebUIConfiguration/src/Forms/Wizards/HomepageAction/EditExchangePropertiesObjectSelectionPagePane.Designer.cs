@@ -2,7 +2,6 @@ using System;
 using System.ComponentModel;
 using System.Windows.Forms;
 using Daldalio.Adaxes.Web.Configuration.Home;
-using Daldalio.Adaxes.Web.Configuration.ValueRef;
 using Daldalio.Adaxes.Web.UI.Configuration.Utils.Extensions;
 
 namespace Daldalio.Adaxes.Web.UI.Configuration.Forms.Wizards.HomepageAction

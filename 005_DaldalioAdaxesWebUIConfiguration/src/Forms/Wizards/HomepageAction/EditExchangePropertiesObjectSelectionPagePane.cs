@@ -2,7 +2,6 @@ using System;
 using System.ComponentModel;
 using System.Windows.Forms;
 using Daldalio.Adaxes.Web.Configuration.Home;
-using Daldalio.Adaxes.Web.Configuration.ValueRef;
 using Daldalio.Adaxes.Web.UI.Configuration.Forms.Dialogs.SearchDn;
 using Daldalio.Adaxes.Web.UI.Configuration.Resources;
 using Daldalio.Adaxes.Web.UI.Configuration.Utils;

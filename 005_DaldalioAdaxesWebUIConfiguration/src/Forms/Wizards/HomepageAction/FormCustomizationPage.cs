@@ -13,9 +13,7 @@ using Daldalio.Adaxes.Web.UI.Configuration.Resources;
 using Daldalio.Adaxes.Web.UI.Configuration.Settings;
 using Daldalio.Adaxes.Web.UI.Configuration.Utils;
 using Daldalio.Adaxes.Web.UI.Configuration.Utils.Extensions;
-using Daldalio.Adaxes.WinForms.Common.Commands;
 using Daldalio.Adaxes.WinForms.Common.Controls;
-using Daldalio.Adaxes.WinForms.Common.ListViewItemColorization;
 using Daldalio.Adaxes.WinForms.Common.Utils;
 using Daldalio.Adaxes.WinForms.Common.Wizard;
 

@@ -1,6 +1,6 @@
 using Daldalio.Adaxes.Web.UI.Configuration.Controls;
 
-namespace Daldalio.Adaxes.Web.UI.Configuration.Forms.Wizards.HomePageAction
+namespace Daldalio.Adaxes.Web.UI.Configuration.Forms.Wizards.HomepageAction
 {
     partial class ObjectSelectionPagePane
     {

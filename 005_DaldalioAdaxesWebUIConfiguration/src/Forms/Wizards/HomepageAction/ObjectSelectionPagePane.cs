@@ -9,7 +9,7 @@ using Daldalio.Adaxes.Web.Configuration.Home;
 using Daldalio.Adaxes.Web.UI.Configuration.Resources;
 using Daldalio.Adaxes.Web.UI.Configuration.Utils;
 
-namespace Daldalio.Adaxes.Web.UI.Configuration.Forms.Wizards.HomePageAction
+namespace Daldalio.Adaxes.Web.UI.Configuration.Forms.Wizards.HomepageAction
 {
     [ExcludeFromCodeCoverage]
     internal partial class ObjectSelectionPagePane : WizardPaneControl, IWizardPage
@@ -160,6 +160,10 @@ namespace Daldalio.Adaxes.Web.UI.Configuration.Forms.Wizards.HomePageAction
         }
 
         public void OnWizardFinish(CancelEventArgs e)
+        {
+        }
+
+        public void OnBeforeShow(CancelEventArgs e)
         {
         }
 

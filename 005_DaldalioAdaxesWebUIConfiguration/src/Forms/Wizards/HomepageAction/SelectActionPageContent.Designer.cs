@@ -1,4 +1,4 @@
-namespace Daldalio.Adaxes.Web.UI.Configuration.Forms.Wizards.HomePageAction
+namespace Daldalio.Adaxes.Web.UI.Configuration.Forms.Wizards.HomepageAction
 {
 	partial class SelectActionPageContent
 	{
@@ -91,7 +91,7 @@ namespace Daldalio.Adaxes.Web.UI.Configuration.Forms.Wizards.HomePageAction
 			this.createNewRadioButton.MinimumSize = new System.Drawing.Size(125, 17);
 			this.createNewRadioButton.Name = "createNewRadioButton";
 			this.createNewRadioButton.TabStop = true;
-			this.createNewRadioButton.Tag = Daldalio.Adaxes.Web.UI.Configuration.Forms.Wizards.HomePageAction.HomePageActionType.CreateNew;
+			this.createNewRadioButton.Tag = Daldalio.Adaxes.Web.UI.Configuration.Forms.Wizards.HomepageAction.HomePageActionType.CreateNew;
 			this.createNewRadioButton.UseVisualStyleBackColor = true;
 			// 
 			// createNewComboBox
@@ -109,7 +109,7 @@ namespace Daldalio.Adaxes.Web.UI.Configuration.Forms.Wizards.HomePageAction
 			this.modifyRadioButton.MinimumSize = new System.Drawing.Size(125, 17);
 			this.modifyRadioButton.Name = "modifyRadioButton";
 			this.modifyRadioButton.TabStop = true;
-			this.modifyRadioButton.Tag = Daldalio.Adaxes.Web.UI.Configuration.Forms.Wizards.HomePageAction.HomePageActionType.Modify;
+			this.modifyRadioButton.Tag = Daldalio.Adaxes.Web.UI.Configuration.Forms.Wizards.HomepageAction.HomePageActionType.Modify;
 			this.modifyRadioButton.UseVisualStyleBackColor = true;
 			// 
 			// modifyComboBox
@@ -127,7 +127,7 @@ namespace Daldalio.Adaxes.Web.UI.Configuration.Forms.Wizards.HomePageAction
 			this.copyRadioButton.MinimumSize = new System.Drawing.Size(125, 17);
 			this.copyRadioButton.Name = "copyRadioButton";
 			this.copyRadioButton.TabStop = true;
-			this.copyRadioButton.Tag = Daldalio.Adaxes.Web.UI.Configuration.Forms.Wizards.HomePageAction.HomePageActionType.Copy;
+			this.copyRadioButton.Tag = Daldalio.Adaxes.Web.UI.Configuration.Forms.Wizards.HomepageAction.HomePageActionType.Copy;
 			this.copyRadioButton.UseVisualStyleBackColor = true;
 			// 
 			// copyComboBox
@@ -145,7 +145,7 @@ namespace Daldalio.Adaxes.Web.UI.Configuration.Forms.Wizards.HomePageAction
 			this.flowPanel.SetFlowBreak(this.resetPasswordRadioButton, true);
 			this.resetPasswordRadioButton.Name = "resetPasswordRadioButton";
 			this.resetPasswordRadioButton.TabStop = true;
-			this.resetPasswordRadioButton.Tag = Daldalio.Adaxes.Web.UI.Configuration.Forms.Wizards.HomePageAction.HomePageActionType.ResetPassword;
+			this.resetPasswordRadioButton.Tag = Daldalio.Adaxes.Web.UI.Configuration.Forms.Wizards.HomepageAction.HomePageActionType.ResetPassword;
 			this.resetPasswordRadioButton.UseVisualStyleBackColor = true;
 			// 
 			// changePasswordRadioButton
@@ -154,7 +154,7 @@ namespace Daldalio.Adaxes.Web.UI.Configuration.Forms.Wizards.HomePageAction
 			this.flowPanel.SetFlowBreak(this.changePasswordRadioButton, true);
 			this.changePasswordRadioButton.Name = "changePasswordRadioButton";
 			this.changePasswordRadioButton.TabStop = true;
-			this.changePasswordRadioButton.Tag = Daldalio.Adaxes.Web.UI.Configuration.Forms.Wizards.HomePageAction.HomePageActionType.ChangePassowrd;
+			this.changePasswordRadioButton.Tag = Daldalio.Adaxes.Web.UI.Configuration.Forms.Wizards.HomepageAction.HomePageActionType.ChangePassowrd;
 			this.changePasswordRadioButton.UseVisualStyleBackColor = true;
 			// 
 			// enableAccountRadioButton
@@ -163,7 +163,7 @@ namespace Daldalio.Adaxes.Web.UI.Configuration.Forms.Wizards.HomePageAction
 			this.flowPanel.SetFlowBreak(this.enableAccountRadioButton, true);
 			this.enableAccountRadioButton.Name = "enableAccountRadioButton";
 			this.enableAccountRadioButton.TabStop = true;
-			this.enableAccountRadioButton.Tag = Daldalio.Adaxes.Web.UI.Configuration.Forms.Wizards.HomePageAction.HomePageActionType.EnableAccount;
+			this.enableAccountRadioButton.Tag = Daldalio.Adaxes.Web.UI.Configuration.Forms.Wizards.HomepageAction.HomePageActionType.EnableAccount;
 			this.enableAccountRadioButton.UseVisualStyleBackColor = true;
 			// 
 			// disableAccountRadioButton
@@ -172,7 +172,7 @@ namespace Daldalio.Adaxes.Web.UI.Configuration.Forms.Wizards.HomePageAction
 			this.flowPanel.SetFlowBreak(this.disableAccountRadioButton, true);
 			this.disableAccountRadioButton.Name = "disableAccountRadioButton";
 			this.disableAccountRadioButton.TabStop = true;
-			this.disableAccountRadioButton.Tag = Daldalio.Adaxes.Web.UI.Configuration.Forms.Wizards.HomePageAction.HomePageActionType.DisableAccount;
+			this.disableAccountRadioButton.Tag = Daldalio.Adaxes.Web.UI.Configuration.Forms.Wizards.HomepageAction.HomePageActionType.DisableAccount;
 			this.disableAccountRadioButton.UseVisualStyleBackColor = true;
 			// 
 			// unlockAccountRadioButton
@@ -181,7 +181,7 @@ namespace Daldalio.Adaxes.Web.UI.Configuration.Forms.Wizards.HomePageAction
 			this.flowPanel.SetFlowBreak(this.unlockAccountRadioButton, true);
 			this.unlockAccountRadioButton.Name = "unlockAccountRadioButton";
 			this.unlockAccountRadioButton.TabStop = true;
-			this.unlockAccountRadioButton.Tag = Daldalio.Adaxes.Web.UI.Configuration.Forms.Wizards.HomePageAction.HomePageActionType.UnlockAccount;
+			this.unlockAccountRadioButton.Tag = Daldalio.Adaxes.Web.UI.Configuration.Forms.Wizards.HomepageAction.HomePageActionType.UnlockAccount;
 			this.unlockAccountRadioButton.UseVisualStyleBackColor = true;
 			// 
 			// moveRadioButton
@@ -190,7 +190,7 @@ namespace Daldalio.Adaxes.Web.UI.Configuration.Forms.Wizards.HomePageAction
 			this.flowPanel.SetFlowBreak(this.moveRadioButton, true);
 			this.moveRadioButton.Name = "moveRadioButton";
 			this.moveRadioButton.TabStop = true;
-			this.moveRadioButton.Tag = Daldalio.Adaxes.Web.UI.Configuration.Forms.Wizards.HomePageAction.HomePageActionType.Move;
+			this.moveRadioButton.Tag = Daldalio.Adaxes.Web.UI.Configuration.Forms.Wizards.HomepageAction.HomePageActionType.Move;
 			this.moveRadioButton.UseVisualStyleBackColor = true;
 			// 
 			// addToGroupRadioButton
@@ -199,7 +199,7 @@ namespace Daldalio.Adaxes.Web.UI.Configuration.Forms.Wizards.HomePageAction
 			this.flowPanel.SetFlowBreak(this.addToGroupRadioButton, true);
 			this.addToGroupRadioButton.Name = "addToGroupRadioButton";
 			this.addToGroupRadioButton.TabStop = true;
-			this.addToGroupRadioButton.Tag = Daldalio.Adaxes.Web.UI.Configuration.Forms.Wizards.HomePageAction.HomePageActionType.AddToGroup;
+			this.addToGroupRadioButton.Tag = Daldalio.Adaxes.Web.UI.Configuration.Forms.Wizards.HomepageAction.HomePageActionType.AddToGroup;
 			this.addToGroupRadioButton.UseVisualStyleBackColor = true;
 			// 
 			// removeFromGroupRadioButton
@@ -208,7 +208,7 @@ namespace Daldalio.Adaxes.Web.UI.Configuration.Forms.Wizards.HomePageAction
 			this.flowPanel.SetFlowBreak(this.removeFromGroupRadioButton, true);
 			this.removeFromGroupRadioButton.Name = "removeFromGroupRadioButton";
 			this.removeFromGroupRadioButton.TabStop = true;
-			this.removeFromGroupRadioButton.Tag = Daldalio.Adaxes.Web.UI.Configuration.Forms.Wizards.HomePageAction.HomePageActionType.RemoveFromGroup;
+			this.removeFromGroupRadioButton.Tag = Daldalio.Adaxes.Web.UI.Configuration.Forms.Wizards.HomepageAction.HomePageActionType.RemoveFromGroup;
 			this.removeFromGroupRadioButton.UseVisualStyleBackColor = true;
 			// 
 			// manageGroupMembershipRadioButton
@@ -217,7 +217,7 @@ namespace Daldalio.Adaxes.Web.UI.Configuration.Forms.Wizards.HomePageAction
 			this.flowPanel.SetFlowBreak(this.manageGroupMembershipRadioButton, true);
 			this.manageGroupMembershipRadioButton.Name = "manageGroupMembershipRadioButton";
 			this.manageGroupMembershipRadioButton.TabStop = true;
-			this.manageGroupMembershipRadioButton.Tag = Daldalio.Adaxes.Web.UI.Configuration.Forms.Wizards.HomePageAction.HomePageActionType.ManageGroupMembership;
+			this.manageGroupMembershipRadioButton.Tag = Daldalio.Adaxes.Web.UI.Configuration.Forms.Wizards.HomepageAction.HomePageActionType.ManageGroupMembership;
 			this.manageGroupMembershipRadioButton.UseVisualStyleBackColor = true;
 			// 
 			// deleteRadioButton
@@ -226,7 +226,7 @@ namespace Daldalio.Adaxes.Web.UI.Configuration.Forms.Wizards.HomePageAction
 			this.flowPanel.SetFlowBreak(this.deleteRadioButton, true);
 			this.deleteRadioButton.Name = "deleteRadioButton";
 			this.deleteRadioButton.TabStop = true;
-			this.deleteRadioButton.Tag = Daldalio.Adaxes.Web.UI.Configuration.Forms.Wizards.HomePageAction.HomePageActionType.Delete;
+			this.deleteRadioButton.Tag = Daldalio.Adaxes.Web.UI.Configuration.Forms.Wizards.HomepageAction.HomePageActionType.Delete;
 			this.deleteRadioButton.UseVisualStyleBackColor = true;
 			// 
 			// createExchangeMailboxRadioButton
@@ -235,7 +235,7 @@ namespace Daldalio.Adaxes.Web.UI.Configuration.Forms.Wizards.HomePageAction
 			this.flowPanel.SetFlowBreak(this.createExchangeMailboxRadioButton, true);
 			this.createExchangeMailboxRadioButton.Name = "createExchangeMailboxRadioButton";
 			this.createExchangeMailboxRadioButton.TabStop = true;
-			this.createExchangeMailboxRadioButton.Tag = Daldalio.Adaxes.Web.UI.Configuration.Forms.Wizards.HomePageAction.HomePageActionType.CreateMailbox;
+			this.createExchangeMailboxRadioButton.Tag = Daldalio.Adaxes.Web.UI.Configuration.Forms.Wizards.HomepageAction.HomePageActionType.CreateMailbox;
 			this.createExchangeMailboxRadioButton.UseVisualStyleBackColor = true;
 			// 
 			// sendSmsRadioButton
@@ -244,7 +244,7 @@ namespace Daldalio.Adaxes.Web.UI.Configuration.Forms.Wizards.HomePageAction
 			this.flowPanel.SetFlowBreak(this.sendSmsRadioButton, true);
 			this.sendSmsRadioButton.Name = "sendSmsRadioButton";
 			this.sendSmsRadioButton.TabStop = true;
-			this.sendSmsRadioButton.Tag = Daldalio.Adaxes.Web.UI.Configuration.Forms.Wizards.HomePageAction.HomePageActionType.SendSms;
+			this.sendSmsRadioButton.Tag = Daldalio.Adaxes.Web.UI.Configuration.Forms.Wizards.HomepageAction.HomePageActionType.SendSms;
 			this.sendSmsRadioButton.UseVisualStyleBackColor = true;
 			// 
 			// customCommandRadioButton
@@ -253,7 +253,7 @@ namespace Daldalio.Adaxes.Web.UI.Configuration.Forms.Wizards.HomePageAction
 			this.customCommandRadioButton.MinimumSize = new System.Drawing.Size(125, 17);
 			this.customCommandRadioButton.Name = "customCommandRadioButton";
 			this.customCommandRadioButton.TabStop = true;
-			this.customCommandRadioButton.Tag = Daldalio.Adaxes.Web.UI.Configuration.Forms.Wizards.HomePageAction.HomePageActionType.CustomCommand;
+			this.customCommandRadioButton.Tag = Daldalio.Adaxes.Web.UI.Configuration.Forms.Wizards.HomepageAction.HomePageActionType.CustomCommand;
 			this.customCommandRadioButton.UseVisualStyleBackColor = true;
 			// 
 			// customCommandComboBox
@@ -270,7 +270,7 @@ namespace Daldalio.Adaxes.Web.UI.Configuration.Forms.Wizards.HomePageAction
 			this.linkToURLRadioButton.MinimumSize = new System.Drawing.Size(125, 17);
 			this.linkToURLRadioButton.Name = "linkToURLRadioButton";
 			this.linkToURLRadioButton.TabStop = true;
-			this.linkToURLRadioButton.Tag = Daldalio.Adaxes.Web.UI.Configuration.Forms.Wizards.HomePageAction.HomePageActionType.LinkToURL;
+			this.linkToURLRadioButton.Tag = Daldalio.Adaxes.Web.UI.Configuration.Forms.Wizards.HomepageAction.HomePageActionType.LinkToURL;
 			this.linkToURLRadioButton.UseVisualStyleBackColor = true;
 			// 
 			// linkToURLTextBox

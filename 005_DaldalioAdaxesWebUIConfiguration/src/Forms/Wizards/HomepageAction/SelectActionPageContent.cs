@@ -1,6 +1,6 @@
 using System.Windows.Forms;
 
-namespace Daldalio.Adaxes.Web.UI.Configuration.Forms.Wizards.HomePageAction
+namespace Daldalio.Adaxes.Web.UI.Configuration.Forms.Wizards.HomepageAction
 {
 	public partial class SelectActionPageContent : UserControl
 	{

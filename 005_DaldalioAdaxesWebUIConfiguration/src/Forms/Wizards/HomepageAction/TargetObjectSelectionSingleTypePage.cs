@@ -1,4 +1,3 @@
-using Daldalio.Adaxes.Web.Configuration.HomePage;
 
 namespace Daldalio.Adaxes.Web.UI.Configuration.Forms.Wizards.HomepageAction
 {

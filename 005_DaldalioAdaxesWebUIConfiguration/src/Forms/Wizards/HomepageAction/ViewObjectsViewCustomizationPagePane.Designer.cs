@@ -1,4 +1,4 @@
-namespace Daldalio.Adaxes.Web.UI.Configuration.Forms.Wizards.HomePageAction
+namespace Daldalio.Adaxes.Web.UI.Configuration.Forms.Wizards.HomepageAction
 {
 	partial class ViewObjectsViewCustomizationPagePane
 	{

@@ -5,11 +5,16 @@ using Daldalio.Adaxes.Web.UI.Configuration.Forms.Dialogs;
 using Daldalio.Adaxes.Web.UI.Configuration.Settings;
 using Daldalio.Adaxes.WinForms.Common.Wizard;
 
-namespace Daldalio.Adaxes.Web.UI.Configuration.Forms.Wizards.HomePageAction
+namespace Daldalio.Adaxes.Web.UI.Configuration.Forms.Wizards.HomepageAction
 {
 	internal partial class ViewObjectsViewCustomizationPagePane : WizardPaneControl, IWizardPage
 	{
 		IHomePageActionWizard _wizard;
+
+		public ViewObjectsViewCustomizationPagePane()
+			: this(null)
+		{
+		}
 
 		public ViewObjectsViewCustomizationPagePane(IHomePageActionWizard wizard)
 		{
@@ -65,6 +70,10 @@ namespace Daldalio.Adaxes.Web.UI.Configuration.Forms.Wizards.HomePageAction
 		}
 
 		public void OnWizardFinish(CancelEventArgs e)
+		{
+		}
+
+		public void OnBeforeShow(CancelEventArgs e)
 		{
 		}
 

@@ -14,7 +14,7 @@ namespace Daldalio.Adaxes.Web.UI.Configuration.Forms.Wizards.RestoreConfiguratio
 {
     using System.Globalization;
 
-    public partial class InterfaceTypesPageContent : UserControl
+    internal partial class InterfaceTypesPageContent : UserControl
     {
         private static readonly StringComparer cmp = StringComparer.OrdinalIgnoreCase;
         private static readonly CultureInfo ic = CultureInfo.InvariantCulture;

@@ -4,13 +4,6 @@ using Daldalio.Adaxes.WinForms.Common.MVP;
 
 namespace Daldalio.Adaxes.Web.UI.Configuration.Controls.SectionParams.MemberOf.Control
 {
-	interface IViewModel
-	{
-		bool AllowEditing { get; set; }
-		bool FilterDisplayed { get; set; }
-        bool SpecifyCriteriaEnabled { get; set; }
-	}
-
 	/// <summary>
 	/// Holds the state of the member-of section; each setter raises PropertyChanged through Set
 	/// with cached event args.

@@ -3,8 +3,6 @@ using Daldalio.Adaxes.WinForms.Common.Utils;
 using System.Windows.Forms;
 using Daldalio.Adaxes.Web.UI.Configuration.Resources;
 using Daldalio.Adaxes.Web.UI.Configuration.Controls;
-using Daldalio.Adaxes.Web.Configuration.Home.WizardData;
-using Daldalio.Adaxes.DataModel;
 
 namespace Daldalio.Adaxes.Web.UI.Configuration.Forms.Wizards.HomepageAction.CreateMailbox
 {

@@ -25,7 +25,7 @@ namespace Daldalio.Adaxes.Web.UI.Configuration.Forms.Wizards.HomepageAction.Rese
 
         private IContainer components;
         private Panel viewPanel;
-        private View view;
+        private Controls.ResetPassword.View view;
         private Panel panel1;
         private RadioButton useCustomizedRb;
         private RadioButton useDefaultRb;

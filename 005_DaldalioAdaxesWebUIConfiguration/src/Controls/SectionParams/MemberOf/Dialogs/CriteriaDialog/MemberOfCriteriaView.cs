@@ -5,9 +5,7 @@ using System.Linq.Expressions;
 using System.Windows.Forms;
 using Daldalio.Adaxes.WinForms.Common.MVP;
 using Daldalio.Adaxes.WinForms.Common.Utils;
-using Daldalio.Adaxes.WinForms.Controls;
 using Daldalio.Adaxes.Web.UI.Configuration.Utils.Extensions;
-using Daldalio.Adaxes.Web.UI.Configuration.Utils.Sorting;
 
 namespace Daldalio.Adaxes.Web.UI.Configuration.Controls.SectionParams.MemberOf.Dialogs.CriteriaDialog
 {
@@ -125,7 +123,7 @@ namespace Daldalio.Adaxes.Web.UI.Configuration.Controls.SectionParams.MemberOf.D
         ///<summary>
         /// The dictionary is used to display ballon at the relevant control by it's field name.
         /// </summary>
-        private Dictionary<string, Control> scopeControlMap;
+        private Dictionary<string, System.Windows.Forms.Control> scopeControlMap;
 
         /// <summary>
         /// Reports valid when there is no presenter or the presenter reports no error.

@@ -21,7 +21,7 @@ namespace Daldalio.Adaxes.Web.UI.Configuration.Controls.SectionParams.Members.Di
 
         private BindingSource bs;
         private Presenter presenter;
-        private System.Collections.Generic.Dictionary<string, Control> scopeControlMap;
+        private System.Collections.Generic.Dictionary<string, System.Windows.Forms.Control> scopeControlMap;
 
         #endregion
 

@@ -9,8 +9,6 @@ using System.Windows.Forms;
 using Daldalio.Adaxes.Interop.Adsi.Schema;
 using Daldalio.Adaxes.Utils.ValueReferences;
 
-using AdsiConst = Daldalio.Adaxes.Interop.Adsi.AdsiConst;
-using AdmConst = Daldalio.Adaxes.Adsi.AdmConst;
 
 using Daldalio.Adaxes.Web.UI.Configuration.Forms;
 using Daldalio.Adaxes.Web.UI.Configuration.Forms.Dialogs.SearchDn;

@@ -10,13 +10,11 @@ using Daldalio.Adaxes.WinForms.Common.Utils;
 using Daldalio.Adaxes.WinForms.Common.Wizard;
 using Daldalio.Adaxes.Web.Configuration;
 using Daldalio.Adaxes.Web.Configuration.ManageDirectory;
-using Daldalio.Adaxes.Web.Configuration.Tree;
 using Daldalio.Adaxes.Web.Search;
 using Daldalio.Adaxes.Web.UI.Configuration.Controls.SectionParams.Members.Control;
-using Daldalio.Adaxes.Web.UI.Configuration.Controls.SectionParams.Members.Dialogs.CriteriaDialog;
+using CriteriaDialog = Daldalio.Adaxes.Web.UI.Configuration.Controls.SectionParams.Members.Dialogs.CriteriaDialog;
 using Daldalio.Adaxes.Web.UI.Configuration.Settings.HomePage;
 using Daldalio.Adaxes.Web.UI.Configuration.Utils.Extensions;
-using Daldalio.Adaxes.Web.UI.Configuration.Validation;
 
 #endregion
 

@@ -1,6 +1,5 @@
 #region Using
 
-using Daldalio.Adaxes.Web.UI.Configuration.Forms.Wizards.HomepageAction.Common;
 
 #endregion
 
