@@ -10,5 +10,10 @@ namespace Daldalio.Adaxes.Web.Authentication
 		/// The LDAP provider: the path reads "LDAP://server/DN".
 		/// </summary>
 		public const string Ldap = "LDAP";
+
+		/// <summary>
+		/// The Adaxes provider: the path reads "Adaxes://server/&lt;GUID=...&gt;".
+		/// </summary>
+		public const string Adaxes = Daldalio.Adaxes.Adsi.AdsPath.DefaultNamespace;
 	}
 }

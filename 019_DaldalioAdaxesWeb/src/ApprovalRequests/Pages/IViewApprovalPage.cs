@@ -19,7 +19,6 @@ namespace Daldalio.Adaxes.Web.ApprovalRequests.Pages
 	using Daldalio.Adaxes.Web.Basket;
 	using Daldalio.Adaxes.Web.Common;
 	using Daldalio.Adaxes.Web.Common.Controls;
-	using Daldalio.Adaxes.Web.Common.Controls.ListView;
 	using Daldalio.Adaxes.Web.Common.Pages;
 	using Daldalio.Adaxes.Web.Resources;
 

@@ -4,6 +4,9 @@ using System.Runtime.InteropServices;
 using Daldalio.Adaxes.Adsi;
 using Daldalio.Adaxes.Interop.Adsi.ApprovalRequests;
 using Daldalio.Adaxes.Interop.Adsi;
+using Daldalio.Adaxes.Interop;
+using Daldalio.Adaxes.Ldap;
+using Daldalio.Adaxes.Web.Authentication;
 using Daldalio.Adaxes.Web.Common;
 using Daldalio.Adaxes.Web.Utils;
 using Daldalio.Adaxes.Web.Configuration;
@@ -225,7 +228,7 @@ namespace Daldalio.Adaxes.Web.ApprovalRequests.Pages
 			catch (COMException comException)
 			{
 				// Read only attribute is not loaded
-				if (comException.ErrorCode != ActiveDsInterop.E_ADS_PROPERTY_NOT_SET)
+				if (comException.ErrorCode != ComHresult.E_ADS_PROPERTY_NOT_SET)
 				{
 					throw;
 				}
@@ -249,7 +252,7 @@ namespace Daldalio.Adaxes.Web.ApprovalRequests.Pages
 			catch (COMException comException)
 			{
 				// Requestor has been deleted or read-only attribute is not loaded
-				if (comException.ErrorCode == ActiveDsInterop.E_ADS_PROPERTY_NOT_SET)
+				if (comException.ErrorCode == ComHresult.E_ADS_PROPERTY_NOT_SET)
 				{
 					// Not set leaves the requestor empty, while any other COM error marks it as
 					// not available.
@@ -274,7 +277,7 @@ namespace Daldalio.Adaxes.Web.ApprovalRequests.Pages
 			catch (COMException comException)
 			{
 				// Read only attribute is not loaded
-				if (comException.ErrorCode != ActiveDsInterop.E_ADS_PROPERTY_NOT_SET)
+				if (comException.ErrorCode != ComHresult.E_ADS_PROPERTY_NOT_SET)
 				{
 					throw;
 				}
@@ -295,7 +298,7 @@ namespace Daldalio.Adaxes.Web.ApprovalRequests.Pages
 			catch (COMException comException)
 			{
 				// Processor has been deleted or read-only attribute is not loaded
-				if (comException.ErrorCode == ActiveDsInterop.E_ADS_PROPERTY_NOT_SET)
+				if (comException.ErrorCode == ComHresult.E_ADS_PROPERTY_NOT_SET)
 				{
 					View.SetRequestProcessorInfo(null);
 				}
@@ -318,7 +321,7 @@ namespace Daldalio.Adaxes.Web.ApprovalRequests.Pages
 			catch (COMException comException)
 			{
 				// Read only attribute is not loaded
-				if (comException.ErrorCode != ActiveDsInterop.E_ADS_PROPERTY_NOT_SET)
+				if (comException.ErrorCode != ComHresult.E_ADS_PROPERTY_NOT_SET)
 				{
 					throw;
 				}
@@ -345,9 +348,9 @@ namespace Daldalio.Adaxes.Web.ApprovalRequests.Pages
 					return;
 				}
 
-				if (approvalRequestState.Value == ADM_APPROVALSTATE_ENUM.ADM_APPROVALSTATE_EMPTY)
+				if (approvalRequestState.Value == ADM_APPROVALSTATE_ENUM.ADM_APPROVALSTATE_PENDING)
 				{
-					byte[] guid = AdsiHelper.GetSinglePropertyValue<byte[]>(CurrentUserInfo.AdmObject, ActiveDirUtils.GuidAttributeName);
+					byte[] guid = AdsiHelper.GetSinglePropertyValue<byte[]>(CurrentUserInfo.AdmObject, AttributeNames.ObjectGuid);
 					byte[] requestor = AdsiHelper.GetSinglePropertyValue<byte[]>(approvalRequest, "adm-ApprovalRequestorGuid");
 
 					// current user is the requestor => display cancel panel
@@ -407,9 +410,9 @@ namespace Daldalio.Adaxes.Web.ApprovalRequests.Pages
 			View.RequestApproversViewer.ApprovalRequestId = approvalRequest.ADsPath;
 			// Do not allow to send notification for request in non-pending state
 			View.RequestApproversViewer.ShowSendNotificationLink =
-				approvalRequest.ApprovalState == ADM_APPROVALSTATE_ENUM.ADM_APPROVALSTATE_EMPTY;
+				approvalRequest.ApprovalState == ADM_APPROVALSTATE_ENUM.ADM_APPROVALSTATE_PENDING;
 			View.RequestApproversViewer.ShowSendMailLinks =
-				!ConfigurationHelper.IsOperationDisabled(Operations.OpNames.SendMail, WebInterfaceSection.ReadOnlyInstance);
+				!ConfigurationHelper.IsOperationDisabled(Configuration.OperationNames.SendMail, WebInterfaceSection.ReadOnlyInstance);
 		}
 
 		/// <summary>
@@ -445,7 +448,7 @@ namespace Daldalio.Adaxes.Web.ApprovalRequests.Pages
 			if (approvers2 == null)
 			{
 				// No backend interface IAdmRequestApproversInfo2
-				return approvalRequest.GetApproversInfo().IsApprover(CurrentUserInfo.AdmObject, requestorAdmObj);
+				return approvalRequest.GetApproversInfo().IsApprover((IAdmTop)CurrentUserInfo.AdmObject, requestorAdmObj);
 			}
 
 			IAdmTop target;
@@ -460,7 +463,7 @@ namespace Daldalio.Adaxes.Web.ApprovalRequests.Pages
 			}
 
 			// target is ok
-			return approvers2.IsApproverEx(CurrentUserInfo.AdmObject, requestorAdmObj, target);
+			return approvers2.IsApproverEx((IAdmTop)CurrentUserInfo.AdmObject, requestorAdmObj, target);
 		}
 
 		/// <summary>
@@ -470,8 +473,8 @@ namespace Daldalio.Adaxes.Web.ApprovalRequests.Pages
 		{
 			// Lists every pending request the user can approve; the result is true only when this
 			// request's objectGUID is among them.
-			object[] approvals = (object[])CurrentUserInfo.AdmObject.GetApprovals(ADM_APPROVALSTATE_ENUM.ADM_APPROVALSTATE_EMPTY);
-			byte[] currentApprovalRequestGuid = AdsiHelper.GetSinglePropertyValue<byte[]>(approvalRequest, ActiveDirUtils.GuidAttributeName);
+			object[] approvals = (object[])CurrentUserInfo.AdmObject.GetApprovals(ADM_APPROVALSTATE_ENUM.ADM_APPROVALSTATE_PENDING);
+			byte[] currentApprovalRequestGuid = AdsiHelper.GetSinglePropertyValue<byte[]>(approvalRequest, AttributeNames.ObjectGuid);
 
 			foreach (byte[] requestGuid in approvals)
 			{

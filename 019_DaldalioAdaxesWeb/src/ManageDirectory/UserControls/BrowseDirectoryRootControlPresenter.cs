@@ -23,7 +23,7 @@ namespace Daldalio.Adaxes.Web.ManageDirectory.UserControls
 		public void Load()
 		{
 			//check active directory
-			if (WebInterfaceSection.ReadOnlyInstance.BrowseComponent.ActiveDirectoryVisible)
+			if (WebInterfaceSection.ReadOnlyInstance.HomeComponent.ActiveDirectoryVisible)
 			{
 				View.ActiveDirectoryPaneVisible = true;
 				LoadDomainsInfo();
@@ -34,7 +34,7 @@ namespace Daldalio.Adaxes.Web.ManageDirectory.UserControls
 			}
 
 			//check business unit
-			if (WebInterfaceSection.ReadOnlyInstance.BrowseComponent.BusinessUnitsVisible)
+			if (WebInterfaceSection.ReadOnlyInstance.HomeComponent.BusinessUnitsVisible)
 			{
 				View.BusinessUnitPaneVisible = true;
 				LoadBusinessUnitsInfo();
@@ -52,7 +52,7 @@ namespace Daldalio.Adaxes.Web.ManageDirectory.UserControls
 		/// </summary>
 		private void LoadDomainsInfo()
 		{
-			ManagedDomainCache forestCache = new ManagedDomainCache(NearestService);
+			ManagedDomainCache forestCache = new ManagedDomainCache(View.Context);
 
 			//gets domains
 			IList<ManagedForest> forests = forestCache.GetForests();
@@ -115,7 +115,7 @@ namespace Daldalio.Adaxes.Web.ManageDirectory.UserControls
 				// the root are listed, unlike the subtree count above.
 				searcher.SearchFilter = FilterBuilder.Create("objectCategory", "container");
 				searcher.SearchScope = ADS_SCOPEENUM.ADS_SCOPE_ONELEVEL;
-				searcher.Sort = new AdmSortOption("cn", AdmSortDirection.Asc);
+				searcher.Sort = new AdmSortOption("cn", AdmSortDirection.Ascending);
 
 				IList<DirectoryObjectInfo> containers = searcher.ExecuteSearch();
 				if (containers.Count == 0)
