@@ -373,6 +373,21 @@ namespace Daldalio.Adaxes.Utils
 		}
 
 		/// <summary>
+		/// Indicates whether the DN names a deleted object: one of its RDN values carries the
+		/// deleted-object mark ("\nDEL:").
+		/// </summary>
+		public static bool IsDeletedObject(this DN dn)
+		{
+			if (dn == null)
+			{
+				throw new ArgumentNullException("dn");
+			}
+
+			return dn.Rdns.Any(rdn => rdn.Value != null
+				&& rdn.Value.IndexOf(LdapConstants.DeletedObjectRdnValueSuffix, StringComparison.Ordinal) >= 0);
+		}
+
+		/// <summary>
 		/// Extracts the domain name from the trailing DC components of a DN.
 		/// </summary>
 		public static string ExtractDomainNameFromDN(this DN dn)

@@ -9,7 +9,7 @@ public class ListViewGroup
     private readonly int weight;
     private readonly int? valueHash;
 
-    public ListViewGroup(string displayName, int weight, int? valueHash)
+    public ListViewGroup(string displayName, int weight, int? valueHash = null)
     {
         if (displayName == null)
         {

@@ -1,6 +1,7 @@
 using Newtonsoft.Json;
 using Daldalio.Adaxes.Web.Core.Common.Dto;
 using System.Collections.Generic;
+using DirectoryObjectDto = Daldalio.Adaxes.Models.Directory.DirectoryObjectDto;
 
 namespace Daldalio.Adaxes.Web.Core.Directory.Search
 {

@@ -85,7 +85,7 @@ namespace Daldalio.Adaxes.Web.Core.ListView.Columns
                     return DirectoryValueType.Binary;
 
                 case ListViewColumnType.DirectoryObject:
-                    return DirectoryValueType.DirectoryObject;
+                    return DirectoryValueType.DN;
 
                 case ListViewColumnType.Guid:
                     return DirectoryValueType.Guid;
@@ -152,22 +152,22 @@ namespace Daldalio.Adaxes.Web.Core.ListView.Columns
         {
             switch (syntaxType)
             {
-                // These exact syntaxes are mapped before the base-syntax switch. Otherwise UTCTime
-                // and LargeInteger would resolve through their base syntaxes instead of Timestamp.
+                // These exact syntaxes are mapped before the base-syntax switch. Otherwise Timestamp
+                // and AccountExpires would resolve through their base syntax Int64 instead of Timestamp.
                 case SyntaxType.Guid:
                     return ListViewColumnType.Guid;
 
-                case SyntaxType.CaseIgnoreString:
+                case SyntaxType.String:
                     return ListViewColumnType.String;
 
-                case SyntaxType.UTCTime:
-                case SyntaxType.LargeInteger:
+                case SyntaxType.Timestamp:
+                case SyntaxType.AccountExpires:
                     return ListViewColumnType.Timestamp;
             }
 
             switch (syntaxType.GetBaseSyntax())
             {
-                case SyntaxType.DNString:
+                case SyntaxType.DN:
                     return ListViewColumnType.DirectoryObject;
 
                 case SyntaxType.String:
@@ -178,17 +178,16 @@ namespace Daldalio.Adaxes.Web.Core.ListView.Columns
                 case SyntaxType.Boolean:
                     return ListViewColumnType.Boolean;
 
-                case SyntaxType.Integer:
+                case SyntaxType.Int32:
                     return ListViewColumnType.Int32;
 
                 case SyntaxType.Binary:
-                case SyntaxType.OctetList:
                     return ListViewColumnType.Binary;
 
-                case SyntaxType.Time:
+                case SyntaxType.DateTime:
                     return ListViewColumnType.DateTime;
 
-                case SyntaxType.LongInteger:
+                case SyntaxType.Int64:
                     return ListViewColumnType.Int64;
 
                 default:

@@ -174,7 +174,7 @@ namespace Daldalio.Adaxes.Web.Core.ListView.Columns
             VirtualColumn virtualColumn = VirtualColumns.Instance.GetColumn(columnName);
             if (virtualColumn != null)
             {
-                if (virtualColumn.Syntax == SyntaxType.ObjectDN)
+                if (virtualColumn.Syntax == SyntaxType.DN)
                 {
                     return this.dnColumnAdapterCreator(columnName, false);
                 }
@@ -203,13 +203,13 @@ namespace Daldalio.Adaxes.Web.Core.ListView.Columns
             }
 
             Syntax syntax = this.schemaOps.GetAttributeSyntax(columnName);
-            // These DN syntaxes are shown as plain text (true), whereas ObjectDN values below stay
+            // These DN syntaxes are shown as plain text (true), whereas DN values below stay
             // object references (false).
-            if (syntax.Type == SyntaxType.AccessPointDN || syntax.Type == SyntaxType.OidDN)
+            if (syntax.Type == SyntaxType.SystemDN || syntax.Type == SyntaxType.MailboxDatabaseDN)
             {
                 return this.dnColumnAdapterCreator(columnName, true);
             }
-            else if (syntax.Type == SyntaxType.ObjectDN)
+            else if (syntax.Type == SyntaxType.DN)
             {
                 return this.dnColumnAdapterCreator(columnName, false);
             }

@@ -95,9 +95,9 @@ namespace Daldalio.Adaxes.Web.Core.ListView.Columns
 
         protected override DirectoryValueType GetClientValuesType()
         {
-            // Must stay in line with displayAsPlainText: a string for display names, DnWithBinary
+            // Must stay in line with displayAsPlainText: a string for display names, DN
             // for object references.
-            return this.displayAsPlainText ? DirectoryValueType.String : DirectoryValueType.DnWithBinary;
+            return this.displayAsPlainText ? DirectoryValueType.String : DirectoryValueType.DN;
         }
 
         public override object[] GetAllClientDataFieldValues(ListItem item, IListItemValues itemValues)
@@ -293,7 +293,7 @@ namespace Daldalio.Adaxes.Web.Core.ListView.Columns
                 if (values.IsNullOrEmpty())
                 {
                     return new ListViewGroup(
-                        LocalizationContext.Current.GetString(CommonResources.DisplayText.Empty), 1000);
+                        LocalizationContext.Current.GetString(InjectableResourceId.Unspecified), 1000);
                 }
                 else if (values.Length == 1)
                 {
@@ -302,12 +302,12 @@ namespace Daldalio.Adaxes.Web.Core.ListView.Columns
                     var clientValue = this.adapter.CreateClientValue(values[0]);
                     return new ListViewGroup(
                         this.adapter.formatUtils.ToDisplayString(clientValue.ObjectKey, true),
-                        sortWeight: 0, valueHash: clientValue.ObjectKey.GetHashCode());
+                        weight: 0, valueHash: clientValue.ObjectKey.GetHashCode());
                 }
                 else
                 {
                     return new ListViewGroup(
-                        LocalizationContext.Current.GetString(CommonResources.DisplayText.Multiple), 500);
+                        LocalizationContext.Current.GetString(InjectableResourceId.Multiple), 500);
                 }
             }
 

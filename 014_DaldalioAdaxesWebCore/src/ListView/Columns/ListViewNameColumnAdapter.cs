@@ -18,7 +18,7 @@ namespace Daldalio.Adaxes.Web.Core.ListView.Columns
         /// Shared by the default group provider so that names are grouped like a case-insensitive
         /// string column.
         /// </summary>
-        private static readonly ColumnInfo ColumnInfo = new ColumnInfo("name", SyntaxType.CaseIgnoreString);
+        private static readonly ColumnInfo ColumnInfo = new ColumnInfo("name", SyntaxType.String);
         private const string FirstLetterGroupByMode = "firstLetter";
 
         public ListViewNameColumnAdapter(ListViewColumnAdapterContext context)

@@ -32,22 +32,22 @@ namespace Daldalio.Adaxes.Web.Core.ListView.Columns
             {
                 switch (this.reportColumnType)
                 {
-                case ADM_REPORTCUSTOMCOLUMNTYPE_ENUM.ADM_REPORTCUSTOMCOLUMN_TYPE_STRING:
+                case ADM_REPORTCUSTOMCOLUMNTYPE_ENUM.ADM_REPORTCUSTOMCOLUMNTYPE_TEXT:
                     return ListViewColumnType.String;
 
-                case ADM_REPORTCUSTOMCOLUMNTYPE_ENUM.ADM_REPORTCUSTOMCOLUMN_TYPE_NUMBER:
+                case ADM_REPORTCUSTOMCOLUMNTYPE_ENUM.ADM_REPORTCUSTOMCOLUMNTYPE_NUMBER:
                     return ListViewColumnType.Int32;
 
-                case ADM_REPORTCUSTOMCOLUMNTYPE_ENUM.ADM_REPORTCUSTOMCOLUMN_TYPE_FILETIME:
+                case ADM_REPORTCUSTOMCOLUMNTYPE_ENUM.ADM_REPORTCUSTOMCOLUMNTYPE_DATETIME:
                     return ListViewColumnType.DateTime;
 
-                case ADM_REPORTCUSTOMCOLUMNTYPE_ENUM.ADM_REPORTCUSTOMCOLUMN_TYPE_DURATION:
+                case ADM_REPORTCUSTOMCOLUMNTYPE_ENUM.ADM_REPORTCUSTOMCOLUMNTYPE_TIMESTAMP:
                     return ListViewColumnType.Timestamp;
 
-                case ADM_REPORTCUSTOMCOLUMNTYPE_ENUM.ADM_REPORTCUSTOMCOLUMN_TYPE_YESNO:
+                case ADM_REPORTCUSTOMCOLUMNTYPE_ENUM.ADM_REPORTCUSTOMCOLUMNTYPE_BOOL:
                     return ListViewColumnType.Boolean;
 
-                case ADM_REPORTCUSTOMCOLUMNTYPE_ENUM.ADM_REPORTCUSTOMCOLUMN_TYPE_URLLINK:
+                case ADM_REPORTCUSTOMCOLUMNTYPE_ENUM.ADM_REPORTCUSTOMCOLUMNTYPE_URL:
                     return ListViewColumnType.Url;
 
                 default:
@@ -61,29 +61,29 @@ namespace Daldalio.Adaxes.Web.Core.ListView.Columns
             SyntaxType type;
             switch (this.reportColumnType)
             {
-            case ADM_REPORTCUSTOMCOLUMNTYPE_ENUM.ADM_REPORTCUSTOMCOLUMN_TYPE_STRING:
-                type = SyntaxType.CaseIgnoreString;
+            case ADM_REPORTCUSTOMCOLUMNTYPE_ENUM.ADM_REPORTCUSTOMCOLUMNTYPE_TEXT:
+                type = SyntaxType.String;
                 break;
 
-            case ADM_REPORTCUSTOMCOLUMNTYPE_ENUM.ADM_REPORTCUSTOMCOLUMN_TYPE_NUMBER:
-                type = SyntaxType.Integer;
+            case ADM_REPORTCUSTOMCOLUMNTYPE_ENUM.ADM_REPORTCUSTOMCOLUMNTYPE_NUMBER:
+                type = SyntaxType.Int32;
                 break;
 
-            case ADM_REPORTCUSTOMCOLUMNTYPE_ENUM.ADM_REPORTCUSTOMCOLUMN_TYPE_FILETIME:
-                type = SyntaxType.UTCTime;
+            case ADM_REPORTCUSTOMCOLUMNTYPE_ENUM.ADM_REPORTCUSTOMCOLUMNTYPE_DATETIME:
+                type = SyntaxType.DateTime;
                 break;
 
-            case ADM_REPORTCUSTOMCOLUMNTYPE_ENUM.ADM_REPORTCUSTOMCOLUMN_TYPE_DURATION:
-                type = SyntaxType.Interval;
+            case ADM_REPORTCUSTOMCOLUMNTYPE_ENUM.ADM_REPORTCUSTOMCOLUMNTYPE_TIMESTAMP:
+                type = SyntaxType.Timestamp;
                 break;
 
-            case ADM_REPORTCUSTOMCOLUMNTYPE_ENUM.ADM_REPORTCUSTOMCOLUMN_TYPE_YESNO:
+            case ADM_REPORTCUSTOMCOLUMNTYPE_ENUM.ADM_REPORTCUSTOMCOLUMNTYPE_BOOL:
                 type = SyntaxType.Boolean;
                 break;
 
-            case ADM_REPORTCUSTOMCOLUMNTYPE_ENUM.ADM_REPORTCUSTOMCOLUMN_TYPE_URLLINK:
+            case ADM_REPORTCUSTOMCOLUMNTYPE_ENUM.ADM_REPORTCUSTOMCOLUMNTYPE_URL:
                 // Inexact.
-                type = SyntaxType.CaseIgnoreString;
+                type = SyntaxType.String;
                 break;
 
             default:

@@ -13,6 +13,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
+using DirectoryObjectDto = Daldalio.Adaxes.Models.Directory.DirectoryObjectDto;
 
 namespace Daldalio.Adaxes.Web.Core.Directory.Search.Api
 {
@@ -89,7 +90,7 @@ namespace Daldalio.Adaxes.Web.Core.Directory.Search.Api
                 // For another search scope - iterate managed domains, because they are root directory objects
                 var directoryObjectKeys = managedDomainsUtils
                     .GetDomains(DirectoryTypes.All, true)
-                    .Select<ManagedDomainDto, DirectoryObjectKey>(domain => new GuidDirectoryObjectKey(domain.Guid))
+                    .Select<Daldalio.Adaxes.Web.Core.Common.ManagedDomainInfo, DirectoryObjectKey>(domain => new GuidDirectoryObjectKey(domain.Guid))
                     .ToList();
 
                 var managedDomains = await directoryObjectKeyResolver.ResolveObjectKeysAsync(
