@@ -114,7 +114,7 @@ namespace Daldalio.Adaxes.Web.Core.AdaxesConfiguration.WebUI
                 // The default components settings have every flag off and the password
                 // self-service prompt frequency set to always.
                 this.componentsSettings = new ComponentsSettings(false, false, false, false, ADM_WEBUI_USERPSSPROMPTFREQUENCY_ENUM.ADM_WEBUI_USERPSSPROMPTFREQUENCY_ALWAYS, false,
-                                                                 false, false, false, false, false, false, false, false, false, false, false, false, false, false, false, false, new PasswordSelfServiceComponentSettings(false, false, false,
+                                                                 false, false, false, false, false, false, false, false, false, false, false, false, false, false, false, new PasswordSelfServiceComponentSettings(false, false, false,
                                                                  new CustomMessage(false, null)));
             }
 
@@ -325,7 +325,7 @@ namespace Daldalio.Adaxes.Web.Core.AdaxesConfiguration.WebUI
                     return this.displayName;
                 }
 
-                string builtInConfigurationDisplayName = this.Translations.GetWebUIConfigurationDefaultDisplayName(this.id);
+                string builtInConfigurationDisplayName = WebInterface.WebInterfaceConfigurationBase.GetWebInterfaceDefaultDisplayName(this.id);
 
                 if (!string.IsNullOrEmpty(builtInConfigurationDisplayName))
                 {

@@ -245,7 +245,7 @@ namespace Daldalio.Adaxes.Web.Core.AdaxesConfiguration.WebUI.Operations
     {
       switch (typeId)
       {
-        case ADM_WEBUI_OPERATION_TYPE_ENUM.WEBUI_OPERATION_TYPE_PROPERTIES:
+        case ADM_WEBUI_OPERATION_TYPE_ENUM.ADM_WEBUI_OPERATION_TYPE_VIEW:
           return typeof(SimpleOperationConfiguration);
 
         case ADM_WEBUI_OPERATION_TYPE_ENUM.ADM_WEBUI_OPERATION_TYPE_ADD_MEMBERS:
@@ -296,7 +296,7 @@ namespace Daldalio.Adaxes.Web.Core.AdaxesConfiguration.WebUI.Operations
         case ADM_WEBUI_OPERATION_TYPE_ENUM.WEBUI_OPERATION_TYPE_RESETEXPIRATION:
           return typeof(SimpleOperationConfiguration);
 
-        case ADM_WEBUI_OPERATION_TYPE_ENUM.WEBUI_OPERATION_TYPE_RESETLOCKOUT:
+        case ADM_WEBUI_OPERATION_TYPE_ENUM.ADM_WEBUI_OPERATION_TYPE_UNLOCK_ACCOUNT:
           return typeof(SimpleOperationConfiguration);
 
         case ADM_WEBUI_OPERATION_TYPE_ENUM.ADM_WEBUI_OPERATION_TYPE_RESET_PASSWORD:
