@@ -12,6 +12,10 @@ namespace Daldalio.Adaxes.Web.App.Directory.Operations;
 public class CreateMoveMailboxRequestOperation(IExchangeMailboxOps mailboxOps,
 	ExchangeCreateMoveMailboxRequestParameters parameters) : IDirectoryOperation
 {
+	public void PrepareResultForClient(OperationResult result)
+	{
+	}
+
 	public Task<OperationResult> ExecuteAsync()
 	{
 		return mailboxOps.CreateMoveMailboxRequest(parameters.PrimaryDB, parameters.ArchiveDB, parameters.BadItemLimit,

@@ -9,6 +9,10 @@ namespace Daldalio.Adaxes.Web.App.Directory.Operations;
 /// </summary>
 public class DeleteExchangeMailboxOperation(IExchangeMailboxOps mailboxOps) : IDirectoryOperation
 {
+	public void PrepareResultForClient(OperationResult result)
+	{
+	}
+
 	public Task<OperationResult> ExecuteAsync()
 	{
 		return mailboxOps.DeleteMailbox();

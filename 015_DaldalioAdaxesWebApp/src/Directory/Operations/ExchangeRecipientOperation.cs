@@ -10,6 +10,10 @@ namespace Daldalio.Adaxes.Web.App.Directory.Operations;
 /// </summary>
 public abstract class ExchangeRecipientOperation : IDirectoryOperation
 {
+	public void PrepareResultForClient(OperationResult result)
+	{
+	}
+
 	private readonly IExchangeRecipientOps recipientOps;
 
 	protected ExchangeRecipientOperation(IExchangeRecipientOps recipientOps)

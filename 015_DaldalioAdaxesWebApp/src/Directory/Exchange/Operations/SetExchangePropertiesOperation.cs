@@ -8,6 +8,10 @@ namespace Daldalio.Adaxes.Web.App.Directory.Exchange.Operations;
 /// </summary>
 public class SetExchangePropertiesOperation : IDirectoryOperation
 {
+    public void PrepareResultForClient(OperationResult result)
+    {
+    }
+
     private readonly          IExchangeRecipientOps                recipientOps;
     private readonly          IExchangeProperties                  properties;
 
