@@ -42,6 +42,12 @@ namespace Daldalio.Adaxes.Web.App.PasswordSelfService
 			get { return id; }
 		}
 
+		// The storage finds a session by the string form of its id.
+		public string Key
+		{
+			get { return id.ToString(); }
+		}
+
 		public DateTime ExpiresAtUtc
 		{
 			get

@@ -5,8 +5,6 @@ using Daldalio.Adaxes.Web.App.PasswordSelfService.Dto;
 using Daldalio.Adaxes.Web.App.Resources;
 using Daldalio.Adaxes.Web.Common.Utils;
 using Daldalio.Adaxes.Web.Core.AccessControl;
-using Daldalio.Adaxes.Web.Core.Api;
-using Daldalio.Adaxes.Web.Core.Authentication;
 using Daldalio.Adaxes.Web.Core.Common;
 using Daldalio.Adaxes.Web.Core.Common.Errors;
 using Daldalio.Adaxes.Web.Core.Directory;

@@ -14,6 +14,7 @@ using Daldalio.Adaxes.Web.Core.Directory.AuthApps;
 using Daldalio.Adaxes.Web.Core.Directory.PasswordSelfService;
 using Daldalio.Adaxes.Web.Core.Localization;
 using Daldalio.Adaxes.Web.Core.OperationExecution;
+using Daldalio.Adaxes.Web.Common.Utils;
 using Daldalio.Adaxes.Web.Core.Utils.DI;
 
 
@@ -153,7 +154,8 @@ namespace Daldalio.Adaxes.Web.App.PasswordSelfService.Operations
                 OperationResult result = await authAppsOps
                     .ActivateApplication(
                         session.EnrollmentParams.AuthApp.Application,
-                        session.ActivateAuthAppParams.SecretKey)
+                        session.ActivateAuthAppParams.SecretKey,
+                        oneTimePassword: null)
                     .ConfigureAwait(continueOnCapturedContext: false);
                 messages.AddRange(result.InnerMessages);
                 if (result.ResultType != OperationResultType.Success)
