@@ -11,7 +11,6 @@ using Daldalio.Adaxes.Utils;
 using Daldalio.Adaxes.Web.Core.Common;
 using Daldalio.Adaxes.Web.Core.Common.Dto;
 using Daldalio.Adaxes.Web.Core.Common.Errors;
-using Daldalio.Adaxes.Web.Core.Common.Expressions;
 using Daldalio.Adaxes.Web.Core.Directory;
 using Daldalio.Adaxes.Web.Core.Directory.Api;
 using Daldalio.Adaxes.Web.Core.Directory.Search;
@@ -139,7 +138,7 @@ public class SearchDirectoryObjectsRequestHandler
         } else {
             scope = new ChildObjectsScopeDto {
                 BaseObject = request.BaseObject,
-                Depth = request.OneLevel ? ChildObjectsScopeDepth.OneLevel : ChildObjectsScopeDepth.AllLevels,
+                Depth = request.OneLevel ? ChildObjectsScopeDepth.OneLevel : ChildObjectsScopeDepth.Descendants,
                 Criteria = request.Criteria,
             };
         }

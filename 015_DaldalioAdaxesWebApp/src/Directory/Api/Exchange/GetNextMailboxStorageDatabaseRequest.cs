@@ -1,6 +1,6 @@
 using System.ComponentModel.DataAnnotations;
 
-using Daldalio.Adaxes.Directory.Exchange;
+using Daldalio.Adaxes.Web.Core.Directory.Exchange.Dto;
 using Daldalio.Adaxes.Models;
 using Daldalio.Adaxes.Web.Core.AdaxesConfiguration.PropertyPatterns;
 using Daldalio.Adaxes.Web.Core.Common;
