@@ -92,9 +92,9 @@ public class PropertyPatternsRequestHandler
         if (defaultValue == null) {
             return null;
         }
-        PropertyPatternDefaultValueOptions currentMode = isCreateObjectMode
-            ? PropertyPatternDefaultValueOptions.Create
-            : PropertyPatternDefaultValueOptions.Modify;
+        PropertyPatternDefaultValueGenerationOptions currentMode = isCreateObjectMode
+            ? PropertyPatternDefaultValueGenerationOptions.GenerateOnCreate
+            : PropertyPatternDefaultValueGenerationOptions.GenerateOnEdit;
         // The default is returned only when its generation options include the current mode; for
         // example, a Create-only default yields null when modifying.
         if ((item.DefaultValueGenerationOptions & currentMode) == 0) {
