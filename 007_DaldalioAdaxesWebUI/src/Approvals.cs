@@ -17,6 +17,7 @@ using Daldalio.Adaxes.Web.UI.Common.Pages;
 using Daldalio.Adaxes.Web.UI.Common.UserControls;
 using Daldalio.Adaxes.Web.Utils;
 using Strings = global::Resources.Strings;
+using ApprovalRequestGridType = Daldalio.Adaxes.Web.ApprovalRequests.ApprovalRequestGridType;
 
 namespace Daldalio.Adaxes.Web.UI
 {

@@ -18,7 +18,7 @@ namespace Daldalio.Adaxes.Web.UI
 	using Daldalio.Adaxes.Ldap;
 	using System.Globalization;
 	using Daldalio.Adaxes.Web.Utils;
-	using Resources;
+	using global::Resources;
 	using Daldalio.Adaxes.Utils;
 
 	/// <summary>

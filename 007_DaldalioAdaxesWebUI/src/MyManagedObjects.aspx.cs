@@ -14,7 +14,7 @@ namespace Daldalio.Adaxes.Web.UI
 	using Daldalio.Adaxes.Web.Configuration;
 	using System.Configuration;
 	using System.Globalization;
-	using Resources;
+	using global::Resources;
 	using Daldalio.Adaxes.Utils;
 	using Daldalio.Adaxes.Web.Utils;
 

@@ -18,7 +18,7 @@ namespace Daldalio.Adaxes.Web.UI
 	using System.Configuration;
 	using System.Text;
 	using System.Globalization;
-	using Resources;
+	using global::Resources;
 
 	/// <summary>
 	/// Contains methods for interacting with MyTeam.aspx web form.
@@ -75,7 +75,7 @@ namespace Daldalio.Adaxes.Web.UI
 					ldapFilter.Append( @"(|" );
 				}
 
-				ldapFilter.Append( FilterBuilder.CreateOrred( "distinguishedName", directReports ) );
+				ldapFilter.Append( FilterBuilder.CombineWithOr( "distinguishedName", directReports ) );
 
 				if ( objectGuid != null )
 				{

@@ -20,11 +20,12 @@ namespace Daldalio.Adaxes.Web.UI
 	using System.Collections.Generic;
 	using Resources;
 	using System.Globalization;
+	using Strings = global::Resources.Strings;
 
 	/// <summary>
 	/// Provides methods and properties to manipulate the printed view of the directory object.
 	/// </summary>
-	public class PrintObject : Daldalio.Adaxes.Web.UI.Common.Pages.PageBase, IDirectoryObjectControlPage
+	public class PrintObject : Daldalio.Adaxes.Web.UI.Common.Pages.PageBase, IDirectoryObjectControlPage, IQueryStringStateClient
 	{
 		private ViewObjectPagePresenter presenter;
 		private BoundDirectoryObjectInfo currentObjectInfo;

@@ -168,13 +168,13 @@ namespace Daldalio.Adaxes.Web.UI
 				System.Web.UI.WebControls.ListItem myApprovalRequestItem = new System.Web.UI.WebControls.ListItem(
 					global::Resources.Strings.MyApprovals, UrlBuilder.BuildUrl("~/Approvals.aspx",
 					"type",
-					ApprovalRequestGridType.MyApproval.ToString()));
+					ApprovalRequestGridType.Approvals.ToString()));
 				StartPageDropDownList.Items.Add(myApprovalRequestItem);
 
 				System.Web.UI.WebControls.ListItem myRequestApprovalRequestItem = new System.Web.UI.WebControls.ListItem(
 					global::Resources.Strings.MyRequests, UrlBuilder.BuildUrl("~/Approvals.aspx",
 					"type",
-					ApprovalRequestGridType.MyRequest.ToString()));
+					ApprovalRequestGridType.Requests.ToString()));
 				StartPageDropDownList.Items.Add(myRequestApprovalRequestItem);
 			}
 

@@ -19,8 +19,8 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls
     /// </summary>
     private static Dictionary<string, int> countriesMap;
     private static readonly object countriesMapSyncRoot = new object();
-    private PropertyEditorInfo coEditorInfo;
-    private PropertyEditorInfo countryCodeEditorInfo;
+    private PropertyInfo coEditorInfo;
+    private PropertyInfo countryCodeEditorInfo;
 
     /// <summary>
     /// Gets or sets a value indicating whether to save empty values as empty strings or as <see langword="null"/> values.
@@ -87,16 +87,13 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls
     }
 
     /// <exclude/>
-    public override void AddValues(IDictionary<string, object[]> map)
+    protected override PropertyModification[] GetModifications()
     {
-      if (map == null)
-      {
-        throw new ArgumentNullException("map");
-      }
+      var map = new List<PropertyModification>();
 
-      // Values holds the two-letter codes chosen in the editor; null means the user left the
+      // GetValues holds the two-letter codes chosen in the editor; null means the user left the
       // country empty.
-      var country = Values;
+      var country = GetValues();
       if (country == null)
       {
         // When the setting is off, an empty country adds nothing to the map and the stored
@@ -104,11 +101,11 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls
         if (InsertNullValuesIfNoValue)
         {
           // removing all values
-          map.Add("c", null);
+          map.Add(new PropertyModification("c"));
           // countryCode is written as a single 0 rather than null, so the numeric code is reset to
           // zero instead of being removed.
-          map.Add("countryCode", new object[] {0});
-          map.Add("co", null);
+          map.Add(new PropertyModification("countryCode", new object[] {0}));
+          map.Add(new PropertyModification("co"));
         }
       }
       else
@@ -155,49 +152,35 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls
         }
 
         // "c" is always written, even when a code could not be resolved.
-        map.Add("c", cos);
+        map.Add(new PropertyModification("c", cos));
         // "co" and "countryCode" are written only when every code resolved; otherwise both keep
         // their old values rather than being filled with partial arrays.
         if (!foundNotAll)
         {
-          map.Add("countryCode", coCodes);
-          map.Add("co", abrCos);
+          map.Add(new PropertyModification("countryCode", coCodes));
+          map.Add(new PropertyModification("co", abrCos));
         }
       }
+
+      return map.ToArray();
     }
 
     /// <exclude/>
-    public override void AddRequredPropertyNames(IDictionary<string, bool> propertyNames)
+    protected override IList<string> AffectedPropertyNames
     {
-      if (propertyNames == null)
-      {
-        throw new ArgumentNullException("propertyNames");
-      }
-
-      // Both related attributes are added with false, and only when absent, so a flag already set
-      // by another editor is kept.
-      base.AddRequredPropertyNames(propertyNames);
-
-      if (!propertyNames.ContainsKey("co"))
-      {
-        propertyNames.Add("co", false);
-      }
-
-      if (!propertyNames.ContainsKey("countryCode"))
-      {
-        propertyNames.Add("countryCode", false);
-      }
+      // The country is written to "c", "co" and "countryCode", so all three are fetched and bound.
+      get { return new string[] { PropertyName, "co", "countryCode" }; }
     }
 
     /// <exclude/>
-    public override void DataBind(IDictionary<string, PropertyEditorInfo> data)
+    protected override void DataBind(IDictionary<string, PropertyInfo> data)
     {
       if (data == null)
       {
         throw new ArgumentNullException("data");
       }
 
-      // DataBind needs the "co" and "countryCode" data that AddRequredPropertyNames asked for; if
+      // DataBind needs the "co" and "countryCode" data that AffectedPropertyNames asked for; if
       // either was not fetched, binding stops with a clear error instead of a null reference later
       // in Editable.
       if (!data.ContainsKey("co"))
@@ -491,7 +474,7 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls
       {
       }
 
-      protected override DropDownList CreateValueRangeControl(IAdmValueRangeConstraint rangeConstraint)
+      protected override DropDownList CreateValueRangeControl(ValueRangeConstraintInfo rangeConstraint)
       {
         var result = base.CreateValueRangeControl(rangeConstraint);
 

@@ -61,9 +61,9 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls
                     // enough to show the time field; the loop stops there.
                     foreach (ValueReference valueReference in parsedValue.FindAllValueReferences())
                     {
-                        if (valueReference.Modification != null)
+                        if (valueReference.Modifier != null)
                         {
-                            DateTimeValueReferenceModification dateTimeModification = valueReference.Modification as DateTimeValueReferenceModification;
+                            DateValueReferenceModifier dateTimeModification = valueReference.Modifier as DateValueReferenceModifier;
                             if (dateTimeModification != null
                                 && dateTimeModification.SetTimeSpan.HasValue == true)
                             {

@@ -5,6 +5,7 @@ using Daldalio.Adaxes.Web.Utils;
 using Daldalio.Adaxes.Web.UI.Common.Controls;
 using CustomValidator = Daldalio.Adaxes.Web.UI.Common.Controls.CustomValidator;
 using Panel = Daldalio.Adaxes.Web.UI.Common.Controls.Panel;
+using HyperLink = Daldalio.Adaxes.Web.UI.Common.Controls.HyperLink;
 using ManageDirectoryStrings = global::Resources.ManageDirectoryStrings;
 
 namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls

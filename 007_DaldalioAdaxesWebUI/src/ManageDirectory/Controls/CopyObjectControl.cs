@@ -132,9 +132,9 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls
                 // container is still being chosen, and visible means the object is being copied.
                 if(objectCreatorPanel.Visible)
                 {
-                    return CopyObjectControlState.CopyingObject;
+                    return CopyObjectControlState.FormViewState;
                 }
-                return CopyObjectControlState.SelectingContainer;
+                return CopyObjectControlState.SelectTargetContainerState;
             }
         }
 
@@ -470,7 +470,7 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls
 
             base.BuildCssClass(cssClassBuilder);
             
-            Utils.HtmlUtils.AddCssClass(cssClassBuilder, defaultCssClass);
+            Web.Utils.HtmlUtils.AddCssClass(cssClassBuilder, defaultCssClass);
         }
         #endregion
     }

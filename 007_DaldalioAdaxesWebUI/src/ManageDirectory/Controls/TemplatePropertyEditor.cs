@@ -5,7 +5,7 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls {
     using System.Web;
     using System.Web.UI;
     using Daldalio.Adaxes.Utils;
-    using Resources;
+    using global::Resources;
 
     /// <summary>
     /// Represents a custom property editor with ability to combine property name and input controls into a single UI block. 

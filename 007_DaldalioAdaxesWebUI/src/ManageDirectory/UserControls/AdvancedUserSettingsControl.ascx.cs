@@ -33,6 +33,7 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.UserControls
 	using Panel = Daldalio.Adaxes.Web.UI.Common.Controls.Panel;
 	using TextBox = Daldalio.Adaxes.Web.UI.Common.Controls.TextBox;
 	using RadioButton = Daldalio.Adaxes.Web.UI.Common.Controls.RadioButton;
+	using Image = Daldalio.Adaxes.Web.UI.Common.Controls.Image;
 
 	/// <summary>
 	/// View for the 'Advanced Terminal Server User Settings' dialog.
@@ -248,15 +249,15 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.UserControls
 		{
 			get
 			{
-				// Any state other than "disconnect" checked is read as EndSession.
+				// Any state other than "disconnect" checked is read as Terminate.
 				return this.DisconnectFromSessionRadioButton.Checked ?
-					BrokenConnectionAction.DisconnectFromSession :
-					BrokenConnectionAction.EndSession;
+					BrokenConnectionAction.Disconnect :
+					BrokenConnectionAction.Terminate;
 			}
 
 			set
 			{
-				if (value == BrokenConnectionAction.EndSession)
+				if (value == BrokenConnectionAction.Terminate)
 				{
 					this.EndSessionRadioButton.Checked = true;
 				}
@@ -300,7 +301,7 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.UserControls
 				else
 				if (this.AlwaysCallbackToRadioButton.Checked)
 				{
-					return CallbackOption.AlwaysCallback;
+					return CallbackOption.Always;
 				}
 				else
 				{
@@ -318,7 +319,7 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.UserControls
 				case CallbackOption.SetByCaller:
 					this.SetByCallerRadioButton.Checked = true;
 					break;
-				case CallbackOption.AlwaysCallback:
+				case CallbackOption.Always:
 					this.AlwaysCallbackToRadioButton.Checked = true;
 					// The callback number box is enabled whenever AlwaysCallback is selected.
 					// AdjustControlsEnableState still ANDs this with the section permission at
@@ -613,16 +614,16 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.UserControls
 				// ControlAccessThroughNPS.
 				if (this.AllowAccessRadioButton.Checked)
 				{
-					return DialInRemoteAccessQualifier.Allow;
+					return DialInRemoteAccessQualifier.AllowAccess;
 				}
 				else
 				if (this.DenyAccessRadioButton.Checked)
 				{
-					return DialInRemoteAccessQualifier.Deny;
+					return DialInRemoteAccessQualifier.DenyAccess;
 				}
 				else
 				{
-					return DialInRemoteAccessQualifier.ControlAccessThroughNPS;
+					return DialInRemoteAccessQualifier.ThroughRemoteAccessPolicy;
 				}
 			}
 
@@ -630,13 +631,13 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.UserControls
 			{
 				switch (value)
 				{
-				case DialInRemoteAccessQualifier.ControlAccessThroughNPS:
+				case DialInRemoteAccessQualifier.ThroughRemoteAccessPolicy:
 					this.ControlAccessThroughRemoteAccessPolicyRadioButton.Checked = true;
 					break;
-				case DialInRemoteAccessQualifier.Allow:
+				case DialInRemoteAccessQualifier.AllowAccess:
 					this.AllowAccessRadioButton.Checked = true;
 					break;
-				case DialInRemoteAccessQualifier.Deny:
+				case DialInRemoteAccessQualifier.DenyAccess:
 					this.DenyAccessRadioButton.Checked = true;
 					break;
 				default:
@@ -740,13 +741,13 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.UserControls
 				// Any state other than "from any client" checked is read as requiring the
 				// originating client.
 				return this.FromAnyClientRadioButton.Checked ?
-					ReconnectionAction.AllowReconnectionFromAnyClient :
-					ReconnectionAction.RequireReconnectionFromOriginatingClient;
+					ReconnectionAction.AllowFromAnyComputer :
+					ReconnectionAction.AllowFromOriginalComputerOnly;
 			}
 
 			set
 			{
-				if (value == ReconnectionAction.RequireReconnectionFromOriginatingClient)
+				if (value == ReconnectionAction.AllowFromOriginalComputerOnly)
 				{
 					this.FromOriginatingClientOnlyRadioButton.Checked = true;
 				}
@@ -769,7 +770,7 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.UserControls
 				{
 					// With remote control enabled, the level is View only when that button is
 					// checked. Every other state maps to Interact.
-					var level = this.ViewUserSessionRadioButton.Checked ? RemoteControlLevel.View : RemoteControlLevel.Interact;
+					var level = this.ViewUserSessionRadioButton.Checked ? RemoteControlLevel.ViewOnly : RemoteControlLevel.FullControl;
 					return new RemoteControlSettings(this.RequireUserPermissionCheckBox.Checked, level);
 				}
 				else
@@ -786,7 +787,7 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.UserControls
 				{
 					this.EnableRemoteControlCheckBox.Checked = true;
 					this.RequireUserPermissionCheckBox.Checked = value.RequiredUserPermission;
-					if (value.Level == RemoteControlLevel.View)
+					if (value.Level == RemoteControlLevel.ViewOnly)
 					{
 						this.ViewUserSessionRadioButton.Checked = true;
 					}

@@ -45,7 +45,7 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.UserControls
             base.SetDisplayMode(mode);
 
             // hide create new ribbon if we are making edits
-            this.NewObjRow.Visible = mode == DirectoryObjectFormViewControlDisplayMode.View;
+            this.NewObjRow.Visible = mode == DirectoryObjectFormViewControlDisplayMode.WholeControl;
         }
 
         protected override HtmlTableRow HeaderRow

@@ -89,7 +89,7 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.UserControls
 		{
 			// The form always stays visible; only the title depends on the mode.
 			FormView.Visible = true;
-			TitleControl.Visible = mode == DirectoryObjectFormViewControlDisplayMode.Edit;
+			TitleControl.Visible = mode == DirectoryObjectFormViewControlDisplayMode.WholeControl;
 		}
 	}
 }

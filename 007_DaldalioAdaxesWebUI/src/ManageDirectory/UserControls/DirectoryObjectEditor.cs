@@ -50,7 +50,7 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.UserControls
 		protected override void SetDisplayMode(DirectoryObjectFormViewControlDisplayMode mode)
 		{
 			// The header row is shown only in Edit mode.
-			HeaderRow.Visible = mode == DirectoryObjectFormViewControlDisplayMode.Edit;
+			HeaderRow.Visible = mode == DirectoryObjectFormViewControlDisplayMode.WholeControl;
 		}
 	}
 }
