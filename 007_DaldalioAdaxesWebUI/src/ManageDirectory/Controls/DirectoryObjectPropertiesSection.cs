@@ -58,6 +58,21 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls
 			}
 		}
 
+		/// <summary>
+		/// Gets or sets the CSS class of the properties table.
+		/// </summary>
+		public string PropertiesTableCssClass
+		{
+			get
+			{
+				return PropertiesTable.CssClass;
+			}
+			set
+			{
+				PropertiesTable.CssClass = value;
+			}
+		}
+
 		#endregion
 
 		/// <summary>

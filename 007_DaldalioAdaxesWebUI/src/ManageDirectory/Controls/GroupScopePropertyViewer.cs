@@ -5,6 +5,7 @@ using Daldalio.Adaxes.Web.Common;
 using Daldalio.Adaxes.Web.Common.Controls;
 using Daldalio.Adaxes.Web.UI.Common.Controls;
 using ClientScript = Daldalio.Adaxes.Web.UI.ClientSide.ClientStrings;
+using Label = Daldalio.Adaxes.Web.UI.Common.Controls.Label;
 
 using Daldalio.Adaxes.Adsi;
 using Daldalio.Adaxes.Interop.Adsi;
@@ -44,7 +45,7 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls
 			PropertyValuesCell.Controls.Add( label );
 			// The scope flags are checked in the order domain local, global, universal. If none is
 			// set, the label stays empty.
-			if( ( groupType & ADS_GROUP_TYPE_ENUM.ADS_GROUP_TYPE_RESOURCE_GROUP ) != 0 )
+			if( ( groupType & ADS_GROUP_TYPE_ENUM.ADS_GROUP_TYPE_DOMAIN_LOCAL_GROUP ) != 0 )
 				label.Text = ClientScript.Local;
 			else if( ( groupType & ADS_GROUP_TYPE_ENUM.ADS_GROUP_TYPE_GLOBAL_GROUP ) != 0 )
 				label.Text = ClientScript.Global;

@@ -5,6 +5,7 @@ using Daldalio.Adaxes.Web.Common;
 using Daldalio.Adaxes.Web.Common.Controls;
 using Daldalio.Adaxes.Web.UI.Common.Controls;
 using ClientScript = Daldalio.Adaxes.Web.UI.ClientSide.ClientStrings;
+using Label = Daldalio.Adaxes.Web.UI.Common.Controls.Label;
 
 using Daldalio.Adaxes.Adsi;
 using Daldalio.Adaxes.Interop.Adsi;

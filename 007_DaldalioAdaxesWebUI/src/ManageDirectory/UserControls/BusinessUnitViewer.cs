@@ -11,7 +11,7 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.UserControls
     using Daldalio.Adaxes.Web.UI.ManageDirectory.Controls;
     using Daldalio.Adaxes.Web.Utils;
 
-    using MessageType = Daldalio.Adaxes.Web.Common.MessageType;
+    using MessageType = Daldalio.Adaxes.MessageType;
 
     /// <summary>
     /// UI provides business unit viewer control.
