@@ -145,7 +145,7 @@ namespace Daldalio.Adaxes.Web.UI.Reports.UserControls
                 }
                 catch (ConfigurationErrorsException ex)
                 {
-                    OperationResult opResult = OperationResult.CreateErrorOperationResult(ex);
+                    OperationResult opResult = OperationResult.CreateErrorOperationResult(ex, null);
                     ((IPage)this.Page).DisplayResult(opResult);
 
                     return;
@@ -496,7 +496,7 @@ namespace Daldalio.Adaxes.Web.UI.Reports.UserControls
                 // not updated.
                 this.Gr.SearchFilter = null;
 
-                OperationResult opResult = OperationResult.CreateErrorOperationResult(ex);
+                OperationResult opResult = OperationResult.CreateErrorOperationResult(ex, null);
                 ((IPage)this.Page).DisplayResult(opResult);
 
                 return;
