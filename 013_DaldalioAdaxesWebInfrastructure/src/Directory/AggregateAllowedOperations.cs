@@ -140,7 +140,7 @@ public class AggregateAllowedOperations
             string[] rightsGuids;
             try
             {
-                rightsGuids = ((IAdmAggregateAllowedOperationsInfo)Adaptee).GetGrantedExtendedRights();
+                rightsGuids = ((IAdmAggregateAllowedOperationsInfo2)Adaptee).GetGrantedExtendedRights();
                 Context.Logger.Trace(LogStrings.ExitMethodTemplate,
                     nameof(IAdmAggregateAllowedOperationsInfo) + "." + nameof(Adaptee.GetGrantedExtendedRights));
             }
@@ -228,22 +228,17 @@ public class AggregateAllowedOperations
     }
 
     /// <summary>
-    /// Only single property-level operations count here; the none, create, delete, all, and grouped
-    /// modify values are skipped so they cannot make this return true.
+    /// Only single property-level operations count here; the create and delete values are skipped
+    /// so they cannot make this return true (the declared enum holds no none, all or grouped modify
+    /// values).
     /// </summary>
     public bool CanAnyExchangePropertyBeModified()
     {
         // not the most efficient way to get the info, but it should be rarely needed anyway
         foreach (ADM_EXCHANGEOPS_ENUM op in Enum.GetValues(typeof(ADM_EXCHANGEOPS_ENUM)))
         {
-            if (op != ADM_EXCHANGEOPS_ENUM.ADM_EXCHOPS_NONE &&
-                op != ADM_EXCHANGEOPS_ENUM.ADM_EXCHOPS_CREATE &&
-                op != ADM_EXCHANGEOPS_ENUM.ADM_EXCHOPS_DELETE &&
-                op != ADM_EXCHANGEOPS_ENUM.ADM_EXCHOPS_CMODIFY_MAILBOXSETTING &&
-                op != ADM_EXCHANGEOPS_ENUM.ADM_EXCHOPS_CMODIFY_UM &&
-                op != ADM_EXCHANGEOPS_ENUM.ADM_EXCHOPS_CMODIFY_OUTLOOK_WEBAPP &&
-                op != ADM_EXCHANGEOPS_ENUM.ADM_EXCHOPS_CMODIFY_MOBILE_ALL &&
-                op != ADM_EXCHANGEOPS_ENUM.ADM_EXCHOPS_ALL &&
+            if (op != ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_CREATE_MAILBOX &&
+                op != ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_DELETE_MAILBOX &&
                 CanExchangeOperationBeExecuted(op))
             {
                 // Stops at the first allowed operation; the first call still triggers the one
