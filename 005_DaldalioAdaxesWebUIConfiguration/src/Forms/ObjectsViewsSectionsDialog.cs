@@ -19,6 +19,7 @@ namespace Daldalio.Adaxes.Web.UI.Configuration.Forms
     using Daldalio.Adaxes.Web.UI.Configuration.Controls.SectionFieldParams;
     using Daldalio.Adaxes.Web.UI.Configuration.Controls.SectionParams.Exchange;
     using Daldalio.Adaxes.Web.UI.Configuration.Controls.SectionParams.Members;
+    using Daldalio.Adaxes.Web.UI.Configuration.Controls.SectionParams.O365;
     using Daldalio.Adaxes.Web.UI.Configuration.Controls.SectionParams.MemberOf;
     using Daldalio.Adaxes.Web.UI.Configuration.Forms.Dialogs;
     using Daldalio.Adaxes.Web.UI.Configuration.Forms.Wizards.DirectoryObjectSection;
