@@ -54,7 +54,7 @@ namespace Daldalio.Adaxes.Web.UI.Configuration.Forms
 			// informationIconLabel
 			// 
 			resources.ApplyResources(this.informationIconLabel, "informationIconLabel");
-			this.informationIconLabel.Icon = Daldalio.Adaxes.WinForms.Common.Controls.IconLabel.IconType.Info;
+			this.informationIconLabel.Icon = Daldalio.Adaxes.WinForms.Common.Controls.IconLabel.IconType.Information;
 			this.informationIconLabel.Name = "informationIconLabel";
 			// 
 			// informationLabel

@@ -330,8 +330,8 @@ namespace Daldalio.Adaxes.Web.UI.Configuration.Forms
             if (save)
             {
                 panelSettings.ContentType = showDomainRadioButton.Checked
-                    ? Web.Configuration.Home.ActiveDirectoryPanelContentType.Domain
-                    : Web.Configuration.Home.ActiveDirectoryPanelContentType.Custom;
+                    ? Web.Configuration.Home.ActiveDirectoryPanelContentType.ActiveDirectoryDomains
+                    : Web.Configuration.Home.ActiveDirectoryPanelContentType.CustomDirectoryObjects;
 
                 // Objects are saved before groups, matching the tree layout. Each helper keeps
                 // only nodes whose Tag has its own settings type, so the root level splits into
@@ -341,7 +341,7 @@ namespace Daldalio.Adaxes.Web.UI.Configuration.Forms
             }
             else
             {
-                if (panelSettings.ContentType == Web.Configuration.Home.ActiveDirectoryPanelContentType.Domain)
+                if (panelSettings.ContentType == Web.Configuration.Home.ActiveDirectoryPanelContentType.ActiveDirectoryDomains)
                 {
                     showDomainRadioButton.Checked = true;
                 }

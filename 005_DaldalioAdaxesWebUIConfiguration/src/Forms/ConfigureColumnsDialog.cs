@@ -244,16 +244,16 @@ namespace Daldalio.Adaxes.Web.UI.Configuration.Forms
 			{
 				column.OverrideDefaultSettings = customizeSettingsCheckBox.Checked;
 			}
-			SaveOverrideSettings(column, DirectoryGridViewUsage.Browsing, browsingComboBox);
-			SaveOverrideSettings(column, DirectoryGridViewUsage.BusinessUnits, businessUnitsComboBox);
-			SaveOverrideSettings(column, DirectoryGridViewUsage.DirectorySearch, directorySearchComboBox);
-			SaveOverrideSettings(column, DirectoryGridViewUsage.Reports, reportsComboBox);
-			SaveOverrideSettings(column, DirectoryGridViewUsage.Favorites, favoritesComboBox);
-			SaveOverrideSettings(column, DirectoryGridViewUsage.Basket, basketComboBox);
-			SaveOverrideSettings(column, DirectoryGridViewUsage.MyTeam, myTeamComboBox);
-			SaveOverrideSettings(column, DirectoryGridViewUsage.MyDepartment, myDepartmentComboBox);
-			SaveOverrideSettings(column, DirectoryGridViewUsage.MyManagedObjects, myManagedObjectsComboBox);
-			SaveOverrideSettings(column, DirectoryGridViewUsage.SelectingObject, selectingComboBox);
+			SaveOverrideSettings(column, DirectoryGridViewUsage.BrowseActiveDirectory, browsingComboBox);
+			SaveOverrideSettings(column, DirectoryGridViewUsage.BusinessUnitViewer, businessUnitsComboBox);
+			SaveOverrideSettings(column, DirectoryGridViewUsage.SearchComponent, directorySearchComboBox);
+			SaveOverrideSettings(column, DirectoryGridViewUsage.ReportsComponent, reportsComboBox);
+			SaveOverrideSettings(column, DirectoryGridViewUsage.FavoritesComponent, favoritesComboBox);
+			SaveOverrideSettings(column, DirectoryGridViewUsage.BasketComponent, basketComboBox);
+			SaveOverrideSettings(column, DirectoryGridViewUsage.MyTeamComponent, myTeamComboBox);
+			SaveOverrideSettings(column, DirectoryGridViewUsage.MyDepartmentComponent, myDepartmentComboBox);
+			SaveOverrideSettings(column, DirectoryGridViewUsage.MyManagedObjectsComponent, myManagedObjectsComboBox);
+			SaveOverrideSettings(column, DirectoryGridViewUsage.SelectObjectControl, selectingComboBox);
 		}
 
 		private void LoadColumns()
@@ -313,16 +313,16 @@ namespace Daldalio.Adaxes.Web.UI.Configuration.Forms
 			}
 			customizeSettingsCheckBox.CheckState = defaultCustomUICheckState;
 
-			LoadOverrideSettings(settings, DirectoryGridViewUsage.Browsing, browsingComboBox);
-			LoadOverrideSettings(settings, DirectoryGridViewUsage.BusinessUnits, businessUnitsComboBox);
-			LoadOverrideSettings(settings, DirectoryGridViewUsage.DirectorySearch, directorySearchComboBox);
-			LoadOverrideSettings(settings, DirectoryGridViewUsage.Reports, reportsComboBox);
-			LoadOverrideSettings(settings, DirectoryGridViewUsage.Favorites, favoritesComboBox);
-			LoadOverrideSettings(settings, DirectoryGridViewUsage.Basket, basketComboBox);
-			LoadOverrideSettings(settings, DirectoryGridViewUsage.MyTeam, myTeamComboBox);
-			LoadOverrideSettings(settings, DirectoryGridViewUsage.MyDepartment, myDepartmentComboBox);
-			LoadOverrideSettings(settings, DirectoryGridViewUsage.MyManagedObjects, myManagedObjectsComboBox);
-			LoadOverrideSettings(settings, DirectoryGridViewUsage.SelectingObject, selectingComboBox);
+			LoadOverrideSettings(settings, DirectoryGridViewUsage.BrowseActiveDirectory, browsingComboBox);
+			LoadOverrideSettings(settings, DirectoryGridViewUsage.BusinessUnitViewer, businessUnitsComboBox);
+			LoadOverrideSettings(settings, DirectoryGridViewUsage.SearchComponent, directorySearchComboBox);
+			LoadOverrideSettings(settings, DirectoryGridViewUsage.ReportsComponent, reportsComboBox);
+			LoadOverrideSettings(settings, DirectoryGridViewUsage.FavoritesComponent, favoritesComboBox);
+			LoadOverrideSettings(settings, DirectoryGridViewUsage.BasketComponent, basketComboBox);
+			LoadOverrideSettings(settings, DirectoryGridViewUsage.MyTeamComponent, myTeamComboBox);
+			LoadOverrideSettings(settings, DirectoryGridViewUsage.MyDepartmentComponent, myDepartmentComboBox);
+			LoadOverrideSettings(settings, DirectoryGridViewUsage.MyManagedObjectsComponent, myManagedObjectsComboBox);
+			LoadOverrideSettings(settings, DirectoryGridViewUsage.SelectObjectControl, selectingComboBox);
 
 			IsBusy = false;
 		}

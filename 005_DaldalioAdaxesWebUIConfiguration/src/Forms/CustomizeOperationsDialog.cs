@@ -305,17 +305,17 @@ namespace Daldalio.Adaxes.Web.UI.Configuration.Forms
 		
 		private void LoadOperationGridViewSettings(WebInterfaceOperationSettings operation)
 		{
-			LoadOverrideSettings(operation, DirectoryGridViewUsage.BasketObjects, basketCheckBox, basketComboBox);
-			LoadOverrideSettings(operation, DirectoryGridViewUsage.BrowsingObjects, browsingCheckBox, browsingComboBox);
-			LoadOverrideSettings(operation, DirectoryGridViewUsage.BusinessUnits, businessUnitsCheckBox, businessUnitsComboBox);
-			LoadOverrideSettings(operation, DirectoryGridViewUsage.Favorites, favoritesCheckBox, favoritesComboBox);
-			LoadOverrideSettings(operation, DirectoryGridViewUsage.GroupMembers, membersSectionCheckBox, membersSectionComboBox);
-			LoadOverrideSettings(operation, DirectoryGridViewUsage.MyDepartment, myDepartmentCheckBox, myDepartmentComboBox);
-			LoadOverrideSettings(operation, DirectoryGridViewUsage.MyManagedObjects, myManagedObjectsCheckBox, myManagedObjectsComboBox);
-			LoadOverrideSettings(operation, DirectoryGridViewUsage.MyTeam, myTeamCheckBox, myTeamComboBox);
-			LoadOverrideSettings(operation, DirectoryGridViewUsage.ObjectMembership, memberOfSectionCheckBox, memberOfSectionComboBox);
-			LoadOverrideSettings(operation, DirectoryGridViewUsage.Reports, reportsCheckBox, reportsComboBox);
-			LoadOverrideSettings(operation, DirectoryGridViewUsage.SearchResults, directorySearchCheckBox, directorySearchComboBox);
+			LoadOverrideSettings(operation, DirectoryGridViewUsage.BasketComponent, basketCheckBox, basketComboBox);
+			LoadOverrideSettings(operation, DirectoryGridViewUsage.BrowseActiveDirectory, browsingCheckBox, browsingComboBox);
+			LoadOverrideSettings(operation, DirectoryGridViewUsage.BusinessUnitViewer, businessUnitsCheckBox, businessUnitsComboBox);
+			LoadOverrideSettings(operation, DirectoryGridViewUsage.FavoritesComponent, favoritesCheckBox, favoritesComboBox);
+			LoadOverrideSettings(operation, DirectoryGridViewUsage.GroupMembersSection, membersSectionCheckBox, membersSectionComboBox);
+			LoadOverrideSettings(operation, DirectoryGridViewUsage.MyDepartmentComponent, myDepartmentCheckBox, myDepartmentComboBox);
+			LoadOverrideSettings(operation, DirectoryGridViewUsage.MyManagedObjectsComponent, myManagedObjectsCheckBox, myManagedObjectsComboBox);
+			LoadOverrideSettings(operation, DirectoryGridViewUsage.MyTeamComponent, myTeamCheckBox, myTeamComboBox);
+			LoadOverrideSettings(operation, DirectoryGridViewUsage.ParentGroupSection, memberOfSectionCheckBox, memberOfSectionComboBox);
+			LoadOverrideSettings(operation, DirectoryGridViewUsage.ReportsComponent, reportsCheckBox, reportsComboBox);
+			LoadOverrideSettings(operation, DirectoryGridViewUsage.SearchComponent, directorySearchCheckBox, directorySearchComboBox);
 		}
 
 		/// <summary>
@@ -434,17 +434,17 @@ namespace Daldalio.Adaxes.Web.UI.Configuration.Forms
 		
 		private void SaveOperationGridViewSettings(WebInterfaceOperationSettings operation)
 		{
-			SaveOverrideSettings(operation, DirectoryGridViewUsage.BasketObjects, basketCheckBox, basketComboBox);
-			SaveOverrideSettings(operation, DirectoryGridViewUsage.BrowsingObjects, browsingCheckBox, browsingComboBox);
-			SaveOverrideSettings(operation, DirectoryGridViewUsage.BusinessUnits, businessUnitsCheckBox, businessUnitsComboBox);
-			SaveOverrideSettings(operation, DirectoryGridViewUsage.Favorites, favoritesCheckBox, favoritesComboBox);
-			SaveOverrideSettings(operation, DirectoryGridViewUsage.GroupMembers, membersSectionCheckBox, membersSectionComboBox);
-			SaveOverrideSettings(operation, DirectoryGridViewUsage.MyDepartment, myDepartmentCheckBox, myDepartmentComboBox);
-			SaveOverrideSettings(operation, DirectoryGridViewUsage.MyManagedObjects, myManagedObjectsCheckBox, myManagedObjectsComboBox);
-			SaveOverrideSettings(operation, DirectoryGridViewUsage.MyTeam, myTeamCheckBox, myTeamComboBox);
-			SaveOverrideSettings(operation, DirectoryGridViewUsage.ObjectMembership, memberOfSectionCheckBox, memberOfSectionComboBox);
-			SaveOverrideSettings(operation, DirectoryGridViewUsage.Reports, reportsCheckBox, reportsComboBox);
-			SaveOverrideSettings(operation, DirectoryGridViewUsage.SearchResults, directorySearchCheckBox, directorySearchComboBox);
+			SaveOverrideSettings(operation, DirectoryGridViewUsage.BasketComponent, basketCheckBox, basketComboBox);
+			SaveOverrideSettings(operation, DirectoryGridViewUsage.BrowseActiveDirectory, browsingCheckBox, browsingComboBox);
+			SaveOverrideSettings(operation, DirectoryGridViewUsage.BusinessUnitViewer, businessUnitsCheckBox, businessUnitsComboBox);
+			SaveOverrideSettings(operation, DirectoryGridViewUsage.FavoritesComponent, favoritesCheckBox, favoritesComboBox);
+			SaveOverrideSettings(operation, DirectoryGridViewUsage.GroupMembersSection, membersSectionCheckBox, membersSectionComboBox);
+			SaveOverrideSettings(operation, DirectoryGridViewUsage.MyDepartmentComponent, myDepartmentCheckBox, myDepartmentComboBox);
+			SaveOverrideSettings(operation, DirectoryGridViewUsage.MyManagedObjectsComponent, myManagedObjectsCheckBox, myManagedObjectsComboBox);
+			SaveOverrideSettings(operation, DirectoryGridViewUsage.MyTeamComponent, myTeamCheckBox, myTeamComboBox);
+			SaveOverrideSettings(operation, DirectoryGridViewUsage.ParentGroupSection, memberOfSectionCheckBox, memberOfSectionComboBox);
+			SaveOverrideSettings(operation, DirectoryGridViewUsage.ReportsComponent, reportsCheckBox, reportsComboBox);
+			SaveOverrideSettings(operation, DirectoryGridViewUsage.SearchComponent, directorySearchCheckBox, directorySearchComboBox);
 		}
 		
 		/// <summary>

@@ -22,6 +22,7 @@ namespace Daldalio.Adaxes.Web.UI.Configuration.Forms
     using Daldalio.Adaxes.Web.UI.Configuration.Controls.SectionParams.O365;
     using Daldalio.Adaxes.Web.UI.Configuration.Controls.SectionParams.MemberOf;
     using Daldalio.Adaxes.Web.UI.Configuration.Forms.Dialogs;
+    using Daldalio.Adaxes.Web.UI.Configuration.Forms.Dialogs.EditSectionField;
     using Daldalio.Adaxes.Web.UI.Configuration.Forms.Wizards.DirectoryObjectSection;
     using Daldalio.Adaxes.Web.UI.Configuration.Resources;
     using Daldalio.Adaxes.Web.UI.Configuration.Settings;

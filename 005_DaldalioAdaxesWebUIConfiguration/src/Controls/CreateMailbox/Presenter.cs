@@ -80,7 +80,7 @@ namespace Daldalio.Adaxes.Web.UI.Configuration.Controls.CreateMailbox
         private void UpdateTargetDbClear()
         {
             // Clearing is only meaningful when a specific database was chosen.
-            this.Model.TargetDbClearEnabled = (StorageSelectOption.SpecificStorage == this.Model.TargetDbSelectOption);
+            this.Model.TargetDbClearEnabled = (StorageSelectOption.Specified == this.Model.TargetDbSelectOption);
         }
 
         private void UpdateTargetDbDisplayName()
@@ -101,7 +101,7 @@ namespace Daldalio.Adaxes.Web.UI.Configuration.Controls.CreateMailbox
         /// <summary>Goes back to automatic selection (FirstAvailable) with an empty id.</summary>
         public void ClearTargetDb()
         {
-            this.SetTargetDbOptions(StorageSelectOption.FirstAvailable, String.Empty);
+            this.SetTargetDbOptions(StorageSelectOption.Auto, String.Empty);
         }
     }
 }

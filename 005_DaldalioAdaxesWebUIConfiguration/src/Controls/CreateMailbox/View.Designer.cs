@@ -26,8 +26,8 @@ namespace Daldalio.Adaxes.Web.UI.Configuration.Controls.CreateMailbox
 			this.aliasGBox = new System.Windows.Forms.GroupBox();
 			this.aliasHideFromUIChk = new System.Windows.Forms.CheckBox();
 			this.aliasValuePanel = new System.Windows.Forms.Panel();
-			this.aliasExamplesLink = new Daldalio.Adaxes.Web.UI.Configuration.Controls.CreateMailbox.ViewExamplesLinkButton();
-			this.aliasTb = new Daldalio.Adaxes.Web.UI.Configuration.Controls.CreateMailbox.TextBoxWithValueRef(this.components);
+			this.aliasExamplesLink = new Daldalio.Adaxes.Web.UI.Configuration.Controls.ViewExamplesLinkButton();
+			this.aliasTb = new Daldalio.Adaxes.Web.UI.Configuration.Controls.TextBoxWithValueRef(this.components);
 			this.aliasLabel = new System.Windows.Forms.Label();
 			this.aliasUseValueChk = new System.Windows.Forms.CheckBox();
 			this.toolTip = new System.Windows.Forms.ToolTip(this.components);

@@ -68,7 +68,7 @@ namespace Daldalio.Adaxes.Web.UI.Configuration.Controls.CreateMailbox
 		private void InitViewBindings()
 		{
 			bs = new BindingSource(components);
-			bs.BeginInit();
+			((System.ComponentModel.ISupportInitialize)bs).BeginInit();
 			bs.AllowNew = false;
 			bs.DataSource = typeof(ViewModel); // <-- will be set to the ViewModel in Init method
 
@@ -87,7 +87,7 @@ namespace Daldalio.Adaxes.Web.UI.Configuration.Controls.CreateMailbox
 			BindROM(targetDbValuePanel, c => c.Enabled, vm => vm.TargetDbUseValue, bs);
 			BindROM(targetDbClearBtn,   c => c.Enabled, vm => vm.TargetDbClearEnabled,      bs);
 
-			bs.EndInit();
+			((System.ComponentModel.ISupportInitialize)bs).EndInit();
 		}
 
 		private static void Bind<T>(T control, Expression<Func<T, object>> propA, Expression<Func<ViewModel, object>> propB, BindingSource bs) where T : IBindableComponent

@@ -25,14 +25,14 @@ namespace Daldalio.Adaxes.Web.UI.Configuration.Controls.MoveMailbox
 		/// </summary>
 		private static readonly MoveMailboxMode[] primaryModes = new MoveMailboxMode[]
 		{
-			MoveMailboxMode.Both,
-			MoveMailboxMode.MailboxMode,
+			MoveMailboxMode.PrimaryAndArchive,
+			MoveMailboxMode.PrimaryOnly,
 		};
 
 		private static readonly MoveMailboxMode[] archiveModes = new MoveMailboxMode[]
 		{
-			MoveMailboxMode.Both,
-			MoveMailboxMode.ArchiveMode,
+			MoveMailboxMode.PrimaryAndArchive,
+			MoveMailboxMode.ArchiveOnly,
 		};
 
 		//
@@ -87,7 +87,7 @@ namespace Daldalio.Adaxes.Web.UI.Configuration.Controls.MoveMailbox
 				return null; // No warning if not applicable at all
 			}
 
-			if (StorageSelectOption.SpecificStorage == this.Model.TargetDbSelectOption)
+			if (StorageSelectOption.Specified == this.Model.TargetDbSelectOption)
 			{
 				return null; // No warning if explicit db is selected
 			}
@@ -115,7 +115,7 @@ namespace Daldalio.Adaxes.Web.UI.Configuration.Controls.MoveMailbox
 				return null; // No warning if not applicable at all
 			}
 
-			if (StorageSelectOption.SpecificStorage == this.Model.ArchiveDbSelectOption)
+			if (StorageSelectOption.Specified == this.Model.ArchiveDbSelectOption)
 			{
 				return null; // No warning if explicit db is selected
 			}
@@ -289,12 +289,12 @@ namespace Daldalio.Adaxes.Web.UI.Configuration.Controls.MoveMailbox
 		private void UpdateTargetDbClear()
 		{
 			// Clearing is only meaningful when a specific database was chosen.
-			this.Model.TargetDbClearEnabled = (StorageSelectOption.SpecificStorage == this.Model.TargetDbSelectOption);
+			this.Model.TargetDbClearEnabled = (StorageSelectOption.Specified == this.Model.TargetDbSelectOption);
 		}
 
 		private void UpdateArchiveDbClear()
 		{
-			this.Model.ArchiveDbClearEnabled = (StorageSelectOption.SpecificStorage == this.Model.ArchiveDbSelectOption);
+			this.Model.ArchiveDbClearEnabled = (StorageSelectOption.Specified == this.Model.ArchiveDbSelectOption);
 		}
 
 		private void UpdateArchiveDbDisplayName()
@@ -354,12 +354,12 @@ namespace Daldalio.Adaxes.Web.UI.Configuration.Controls.MoveMailbox
 		/// </summary>
 		public void ClearTargetDb()
 		{
-			this.SetTargetDbOptions(StorageSelectOption.FirstAvailable, String.Empty);
+			this.SetTargetDbOptions(StorageSelectOption.Auto, String.Empty);
 		}
 
 		public void ClearArchDb()
 		{
-			this.SetArchiveDbOptions(StorageSelectOption.FirstAvailable, String.Empty);
+			this.SetArchiveDbOptions(StorageSelectOption.Auto, String.Empty);
 		}
 	}
 }

@@ -35,7 +35,7 @@ namespace Daldalio.Adaxes.Web.UI.Configuration.Controls.ResetPassword
             // in the stored options are dropped.
             ResetPasswordConfigurationOptions options = ResetPasswordConfigurationOptions.None;
             Set(ref options, ResetPasswordConfigurationOptions.DefaultTemplateReadonly, vm.DefaultTemplateReadonly);
-            Set(ref options, ResetPasswordConfigurationOptions.GeneratePassword, vm.Generate);
+            Set(ref options, ResetPasswordConfigurationOptions.Generate, vm.Generate);
             Set(ref options, ResetPasswordConfigurationOptions.Spellout, vm.Spellout);
             Set(ref options, ResetPasswordConfigurationOptions.ViewPasswordPolicy, vm.ViewPasswordPolicy);
             Set(ref options, ResetPasswordConfigurationOptions.MustChangePasswordAtNextLogon, vm.MustChangePasswordAtNextLogon);
@@ -117,7 +117,7 @@ namespace Daldalio.Adaxes.Web.UI.Configuration.Controls.ResetPassword
 
             vm.DefaultTemplate = p.Parameters.DefaultTemplate;
             vm.DefaultTemplateReadonly = options.Has(ResetPasswordConfigurationOptions.DefaultTemplateReadonly);
-            vm.Generate = options.Has(ResetPasswordConfigurationOptions.GeneratePassword);
+            vm.Generate = options.Has(ResetPasswordConfigurationOptions.Generate);
             vm.Spellout = options.Has(ResetPasswordConfigurationOptions.Spellout);
             vm.ViewPasswordPolicy = options.Has(ResetPasswordConfigurationOptions.ViewPasswordPolicy);
             vm.MustChangePasswordAtNextLogon = options.Has(ResetPasswordConfigurationOptions.MustChangePasswordAtNextLogon);

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Drawing;
 using System.ComponentModel;
 using System.Globalization;
 using System.IO;

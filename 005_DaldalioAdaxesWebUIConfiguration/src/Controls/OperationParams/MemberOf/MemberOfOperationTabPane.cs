@@ -116,7 +116,7 @@ namespace Daldalio.Adaxes.Web.UI.Configuration.Controls.OperationParams.MemberOf
 			var groupScope = (SearchGroupScopes)0;
 			var groupType = (SearchGroupTypes)0;
 
-			Set(ref groupScope, SearchGroupScopes.DomainLocal, model.DomainLocalChecked);
+			Set(ref groupScope, SearchGroupScopes.Local, model.DomainLocalChecked);
 			Set(ref groupScope, SearchGroupScopes.Global, model.GlobalChecked);
 			Set(ref groupScope, SearchGroupScopes.Universal, model.UniversalChecked);
 			
@@ -137,9 +137,9 @@ namespace Daldalio.Adaxes.Web.UI.Configuration.Controls.OperationParams.MemberOf
 			memberOfParams.FilterSelection = 0;
 
 			if (model.ShowSelected)
-				memberOfParams.FilterSelection |= MemberFilterSelection.PredefinedQuery;
+				memberOfParams.FilterSelection |= MemberFilterSelection.Selected;
 			if (model.ShowLdapFilter)
-				memberOfParams.FilterSelection |= MemberFilterSelection.CustomFilter;
+				memberOfParams.FilterSelection |= MemberFilterSelection.Ldap;
 
 			// The filter settings are saved even while the operation is disabled, so they survive
 			// switching it off and on.
@@ -227,13 +227,13 @@ namespace Daldalio.Adaxes.Web.UI.Configuration.Controls.OperationParams.MemberOf
 			var model = new ViewModel
 				{
 					LdapFilter = memberOfParams.LdapFilter,
-					DomainLocalChecked = memberOfParams.GroupScope.Has(SearchGroupScopes.DomainLocal),
+					DomainLocalChecked = memberOfParams.GroupScope.Has(SearchGroupScopes.Local),
 					GlobalChecked = memberOfParams.GroupScope.Has(SearchGroupScopes.Global),
 					UniversalChecked = memberOfParams.GroupScope.Has(SearchGroupScopes.Universal),
 					SecurityChecked = memberOfParams.GroupType.Has(SearchGroupTypes.Security),
 					DistributionChecked = memberOfParams.GroupType.Has(SearchGroupTypes.Distribution),
-					ShowSelected = memberOfParams.FilterSelection.Has(MemberFilterSelection.PredefinedQuery),
-					ShowLdapFilter = memberOfParams.FilterSelection.Has(MemberFilterSelection.CustomFilter)
+					ShowSelected = memberOfParams.FilterSelection.Has(MemberFilterSelection.Selected),
+					ShowLdapFilter = memberOfParams.FilterSelection.Has(MemberFilterSelection.Ldap)
 					
 				};
 			return model;

@@ -28,8 +28,8 @@ namespace Daldalio.Adaxes.Web.UI.Configuration.Controls.PropertyEditors.DnString
             this.components = new System.ComponentModel.Container();
             System.ComponentModel.ComponentResourceManager resources = new System.ComponentModel.ComponentResourceManager(typeof(DnStringLineEditor));
             this.toolTip = new System.Windows.Forms.ToolTip(this.components);
-            this.valrefTBox = new Daldalio.Adaxes.Web.UI.Configuration.Controls.PropertyEditors.DnString.TextBoxWithDnValueRef(this.components);
-            this.examplesLink = new Daldalio.Adaxes.Web.UI.Configuration.Controls.PropertyEditors.DnString.ViewExamplesLinkButton();
+            this.valrefTBox = new Daldalio.Adaxes.Web.UI.Configuration.Controls.TextBoxWithDnValueRef(this.components);
+            this.examplesLink = new Daldalio.Adaxes.Web.UI.Configuration.Controls.ViewExamplesLinkButton();
             this.SuspendLayout();
             // 
             // valrefTBox

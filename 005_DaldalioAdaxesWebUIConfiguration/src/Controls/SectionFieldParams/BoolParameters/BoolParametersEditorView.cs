@@ -204,7 +204,7 @@ namespace Daldalio.Adaxes.Web.UI.Configuration.Controls.SectionFieldParams.BoolP
 		{
 			// BeginInit defers the bindings until EndInit. Using the model type as the data source
 			// lets bindings be declared before any model instance exists.
-			this.bs.BeginInit();
+			((System.ComponentModel.ISupportInitialize)this.bs).BeginInit();
 			this.bs.AllowNew = false;
 			this.bs.DataSource = typeof(ViewModel);
 
@@ -225,7 +225,7 @@ namespace Daldalio.Adaxes.Web.UI.Configuration.Controls.SectionFieldParams.BoolP
 			BindROM(this.checkBoxPreviewPanel, c => c.Visible, vm => vm.IsCheckPreviewPanelVisible, this.bs);
 			Bind(this.checkBoxPreviewChk, c => c.CheckState, vm => vm.PreviewCheckState, this.bs);
 
-			this.bs.EndInit();
+			((System.ComponentModel.ISupportInitialize)this.bs).EndInit();
 		}
 
 		// ReSharper disable RedundantNameQualifier

@@ -79,8 +79,8 @@ namespace Daldalio.Adaxes.Web.UI.Configuration.Controls.SectionParams.MemberOf
             criteriaDialogModel.SecurityChecked = section.GroupType.Has(SearchGroupTypes.Security);
             criteriaDialogModel.DistributionChecked = section.GroupType.Has(SearchGroupTypes.Distribution);
             criteriaDialogModel.LdapFilter = section.LdapFilter;
-            criteriaDialogModel.ShowSelected = section.FilterSelection.Has(MemberFilterSelection.SelectedItems);
-            criteriaDialogModel.ShowLdapFilter = section.FilterSelection.Has(MemberFilterSelection.LdapFilter);
+            criteriaDialogModel.ShowSelected = section.FilterSelection.Has(MemberFilterSelection.Selected);
+            criteriaDialogModel.ShowLdapFilter = section.FilterSelection.Has(MemberFilterSelection.Ldap);
 
             model.CriteriaDialogModel = criteriaDialogModel;
 
@@ -114,12 +114,12 @@ namespace Daldalio.Adaxes.Web.UI.Configuration.Controls.SectionParams.MemberOf
             section.FilterSelection = MemberFilterSelection.None;
             if (criteria.ShowSelected)
             {
-                section.FilterSelection |= MemberFilterSelection.SelectedItems;
+                section.FilterSelection |= MemberFilterSelection.Selected;
             }
 
             if (criteria.ShowLdapFilter)
             {
-                section.FilterSelection |= MemberFilterSelection.LdapFilter;
+                section.FilterSelection |= MemberFilterSelection.Ldap;
             }
         }
 

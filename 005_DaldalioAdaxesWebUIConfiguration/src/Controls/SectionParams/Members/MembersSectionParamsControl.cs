@@ -86,14 +86,14 @@ namespace Daldalio.Adaxes.Web.UI.Configuration.Controls.SectionParams.Members
             var criteriaDialogModel = new Dialogs.CriteriaDialog.ViewModel();
             // Each SearchObjectTypes flag maps to one check box. UsersCheckState is not set here
             // and stays Unchecked.
-            criteriaDialogModel.UsersEnabledChecked = section.ObjectType.Has(SearchObjectTypes.EnabledUser);
-            criteriaDialogModel.UsersDisabledChecked = section.ObjectType.Has(SearchObjectTypes.DisabledUser);
-            criteriaDialogModel.GroupsChecked = section.ObjectType.Has(SearchObjectTypes.Group);
-            criteriaDialogModel.ContactsChecked = section.ObjectType.Has(SearchObjectTypes.Contact);
-            criteriaDialogModel.ComputersChecked = section.ObjectType.Has(SearchObjectTypes.Computer);
+            criteriaDialogModel.UsersEnabledChecked = section.ObjectType.Has(SearchObjectTypes.UsersEnabled);
+            criteriaDialogModel.UsersDisabledChecked = section.ObjectType.Has(SearchObjectTypes.UsersDisabled);
+            criteriaDialogModel.GroupsChecked = section.ObjectType.Has(SearchObjectTypes.Groups);
+            criteriaDialogModel.ContactsChecked = section.ObjectType.Has(SearchObjectTypes.Contacts);
+            criteriaDialogModel.ComputersChecked = section.ObjectType.Has(SearchObjectTypes.Computers);
             criteriaDialogModel.LdapFilter = section.LdapFilter;
-            criteriaDialogModel.ShowSelected = section.FilterSelection.Has(MemberFilterSelection.SelectedItems);
-            criteriaDialogModel.ShowLdapFilter = section.FilterSelection.Has(MemberFilterSelection.LdapFilter);
+            criteriaDialogModel.ShowSelected = section.FilterSelection.Has(MemberFilterSelection.Selected);
+            criteriaDialogModel.ShowLdapFilter = section.FilterSelection.Has(MemberFilterSelection.Ldap);
 
             model.CriteriaDialogModel = criteriaDialogModel;
 
@@ -115,11 +115,11 @@ namespace Daldalio.Adaxes.Web.UI.Configuration.Controls.SectionParams.Members
             // add bits.
             var objectTypes = (SearchObjectTypes)0;
 
-            Set(ref objectTypes, SearchObjectTypes.EnabledUser, criteria.UsersEnabledChecked);
-            Set(ref objectTypes, SearchObjectTypes.DisabledUser, criteria.UsersDisabledChecked);
-            Set(ref objectTypes, SearchObjectTypes.Group, criteria.GroupsChecked);
-            Set(ref objectTypes, SearchObjectTypes.Contact, criteria.ContactsChecked);
-            Set(ref objectTypes, SearchObjectTypes.Computer, criteria.ComputersChecked);
+            Set(ref objectTypes, SearchObjectTypes.UsersEnabled, criteria.UsersEnabledChecked);
+            Set(ref objectTypes, SearchObjectTypes.UsersDisabled, criteria.UsersDisabledChecked);
+            Set(ref objectTypes, SearchObjectTypes.Groups, criteria.GroupsChecked);
+            Set(ref objectTypes, SearchObjectTypes.Contacts, criteria.ContactsChecked);
+            Set(ref objectTypes, SearchObjectTypes.Computers, criteria.ComputersChecked);
             
             var ldapFilter = criteria.LdapFilter;
 
@@ -133,12 +133,12 @@ namespace Daldalio.Adaxes.Web.UI.Configuration.Controls.SectionParams.Members
             section.FilterSelection = MemberFilterSelection.None;
             if (criteria.ShowSelected)
             {
-                section.FilterSelection |= MemberFilterSelection.SelectedItems;
+                section.FilterSelection |= MemberFilterSelection.Selected;
             }
 
             if (criteria.ShowLdapFilter)
             {
-                section.FilterSelection |= MemberFilterSelection.LdapFilter;
+                section.FilterSelection |= MemberFilterSelection.Ldap;
             }
         }
 
@@ -171,7 +171,7 @@ namespace Daldalio.Adaxes.Web.UI.Configuration.Controls.SectionParams.Members
         {
             var resources = new ComponentResourceManager(typeof(MembersSectionParamsControl));
             containerPanel = new Panel();
-            view = new View();
+            view = new Control.View();
             containerPanel.SuspendLayout();
             SuspendLayout();
 

@@ -130,8 +130,8 @@ namespace Daldalio.Adaxes.Web.UI.Configuration.Forms.Dialogs.CustomizeConfig
             {
                 // The old folder is moved aside rather than deleted, so the new copy can take its
                 // exact path.
-                ConfigurationManager.FileOperations.SafeMove(oldConfigPath, tempOldConfigPath);
-                ConfigurationManager.FileOperations.SafeMove(newConfigTempCopyDir.FullName, oldConfigPath);
+                Settings.ConfigurationManager.FileOperations.SafeMove(oldConfigPath, tempOldConfigPath);
+                Settings.ConfigurationManager.FileOperations.SafeMove(newConfigTempCopyDir.FullName, oldConfigPath);
                 DirectoryInfo dirInfo = new DirectoryInfo(oldConfigPath);
                 DirectorySecurity dirSec = dirInfo.GetAccessControl();
                 // Turning protection off with no preserved rules makes the moved folder inherit
@@ -144,7 +144,7 @@ namespace Daldalio.Adaxes.Web.UI.Configuration.Forms.Dialogs.CustomizeConfig
             {
                 // Runs even when a move or permission change fails, discarding the set-aside old
                 // configuration either way.
-                ConfigurationManager.FileOperations.SafeDelete(tempOldConfigPath);
+                Settings.ConfigurationManager.FileOperations.SafeDelete(tempOldConfigPath);
             }
 
             // Reload so the manager sees the replaced folder before the virtual directory and

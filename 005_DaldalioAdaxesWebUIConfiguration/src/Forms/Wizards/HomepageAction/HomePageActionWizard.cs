@@ -2870,7 +2870,7 @@ namespace Daldalio.Adaxes.Web.UI.Configuration.Forms.Wizards.HomepageAction
 		/// </summary>
 		private void homePageActionWizard_Closing(object sender, CancelEventArgs e)
 		{
-			if (Mode == WizardMode.Modify)
+			if (Mode == WizardMode.Edit)
 			{
 				// The current page's values are pushed into the wizard and written into the
 				// existing settings object before the prompt, so IsModified compares them with

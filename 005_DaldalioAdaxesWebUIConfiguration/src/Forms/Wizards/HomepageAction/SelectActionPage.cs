@@ -121,7 +121,7 @@ namespace Daldalio.Adaxes.Web.UI.Configuration.Forms.Wizards.HomepageAction
 
         private void UpdateControls()
         {
-            if (wizard.Mode == WizardMode.Creating)
+            if (wizard.Mode == WizardMode.Add)
             {
                 // Custom commands can be picked only when a schema is available.
                 customCommandRadioButton.Enabled = wizard.AdmService.GetSchemaOrDefault() != null;

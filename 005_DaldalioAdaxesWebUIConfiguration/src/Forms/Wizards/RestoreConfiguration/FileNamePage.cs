@@ -105,9 +105,9 @@ namespace Daldalio.Adaxes.Web.UI.Configuration.Forms.Wizards.RestoreConfiguratio
 						wizard.FileName = fileNameTextBox.Text;
 						// A file that opens as a .NET configuration file is one site
 						// configuration. Anything else is treated as a zip of several.
-						wizard.FileType = BackupFileHelper.IsApplicationConfigurationFile (fileNameTextBox.Text) ? BackupFileType.SiteConfiguration : BackupFileType.SiteListConfiguration;
+						wizard.FileType = BackupFileHelper.IsApplicationConfigurationFile (fileNameTextBox.Text) ? BackupFileType.ConfigurationFile : BackupFileType.ZipBackupFile;
 
-						if (wizard.FileType == BackupFileType.SiteListConfiguration)
+						if (wizard.FileType == BackupFileType.ZipBackupFile)
 						{
 							ConfigurationManager.RestoreProgress.FillMap(wizard.FileName, wizard.Map);
 						}

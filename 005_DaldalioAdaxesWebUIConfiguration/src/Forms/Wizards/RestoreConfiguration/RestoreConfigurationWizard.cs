@@ -70,7 +70,7 @@ namespace Daldalio.Adaxes.Web.UI.Configuration.Forms.Wizards.RestoreConfiguratio
 
 			using (new WaitCursor ())
 			{
-				if (FileType == BackupFileType.SiteListConfiguration)
+				if (FileType == BackupFileType.ZipBackupFile)
 				{
 					// Only checked items are restored, and they are cloned so the restore never
 					// changes the list the pages show.

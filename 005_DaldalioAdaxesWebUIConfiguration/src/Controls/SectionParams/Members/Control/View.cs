@@ -110,7 +110,7 @@ namespace Daldalio.Adaxes.Web.UI.Configuration.Controls.SectionParams.Members.Co
 		{
 			bs = new BindingSource(components);
 
-			bs.BeginInit();
+			((System.ComponentModel.ISupportInitialize)bs).BeginInit();
 			bs.AllowNew = false;
 			bs.DataSource = typeof(ViewModel);
 
@@ -118,7 +118,7 @@ namespace Daldalio.Adaxes.Web.UI.Configuration.Controls.SectionParams.Members.Co
 			Bind(filterDisplayedChk, c => c.Checked, vm => vm.FilterDisplayed, bs);
 			Bind(specifyCriteriaBtn, c => c.Enabled, vm => vm.SpecifyCriteriaEnabled, bs);
 
-			bs.EndInit();
+			((System.ComponentModel.ISupportInitialize)bs).EndInit();
 		}
 
 		private static void Bind<T>(

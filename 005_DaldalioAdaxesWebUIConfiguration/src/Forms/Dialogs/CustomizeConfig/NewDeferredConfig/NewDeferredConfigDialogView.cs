@@ -98,7 +98,7 @@ namespace Daldalio.Adaxes.Web.UI.Configuration.Forms.Dialogs.CustomizeConfig.New
         private void InitViewBindings()
         {
             bs = new BindingSource(components);
-            bs.BeginInit();
+            ((System.ComponentModel.ISupportInitialize)bs).BeginInit();
 
             bs.AllowNew = false;
             // Binding to the type lets the bindings exist before any model does; Init puts in the
@@ -108,7 +108,7 @@ namespace Daldalio.Adaxes.Web.UI.Configuration.Forms.Dialogs.CustomizeConfig.New
             // SelectedValue only carries the site Id because Init sets ValueMember to "Id".
             Bind(SitesCmb, c => c.SelectedValue, vm => vm.SiteId, bs);
 
-            bs.EndInit();
+            ((System.ComponentModel.ISupportInitialize)bs).EndInit();
         }
 
         private static void Bind<T>(T control, System.Linq.Expressions.Expression<Func<T, object>> propA, System.Linq.Expressions.Expression<Func<ViewModel, object>> propB, BindingSource bs)

@@ -257,7 +257,7 @@ namespace Daldalio.Adaxes.Web.UI.Configuration.Forms.Wizards.HomepageAction.Rese
         {
             ComponentResourceManager resources = new ComponentResourceManager(typeof(ParametersPagePane));
             this.viewPanel = new Panel();
-            this.view = new View();
+            this.view = new Controls.ResetPassword.View();
             this.panel1 = new Panel();
             this.defaultSettingsLabel = new Label();
             this.useCustomizedRb = new RadioButton();

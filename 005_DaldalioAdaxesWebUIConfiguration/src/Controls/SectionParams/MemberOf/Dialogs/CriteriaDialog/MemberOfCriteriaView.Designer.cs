@@ -21,7 +21,7 @@ namespace Daldalio.Adaxes.Web.UI.Configuration.Controls.SectionParams.MemberOf.D
             {
                 if (components != null)
                 {
-                    var controls = this.FilterControls<Control>().ToArray();
+                    var controls = this.FilterControls<System.Windows.Forms.Control>().ToArray();
 
                     foreach (var control in controls)
                     {

@@ -100,7 +100,7 @@ namespace Daldalio.Adaxes.Web.UI.Configuration.Controls.SectionParams.MemberOf.D
 
                 // Keys are the ViewModel property names, so an error can be matched to the control
                 // it concerns. Only the scope checkbox and the filter edit box are mapped.
-                this.scopeControlMap = new Dictionary<string, Control>
+                this.scopeControlMap = new Dictionary<string, System.Windows.Forms.Control>
                     {
                         {pi(mm => mm.ShowSelected), this.showSelectedRb},
                         {pi(mm => mm.LdapFilter), this.filterTb.EditBox},

@@ -50,7 +50,7 @@ namespace Daldalio.Adaxes.Web.UI.Configuration.Controls.SectionParams.Members.Di
             {
                 // Bindings are cleared first so no control still refers to the binding source when
                 // it is detached and disposed below.
-                foreach (var inputLine in this.FilterControls<Control>())
+                foreach (var inputLine in this.FilterControls<System.Windows.Forms.Control>())
                 {
                     if (inputLine.DataBindings != null)
                     {
@@ -149,7 +149,7 @@ namespace Daldalio.Adaxes.Web.UI.Configuration.Controls.SectionParams.Members.Di
                 // Keys are model property names, so an error on ShowSelected or LdapFilter gets
                 // its balloon at the matching control. Errors on other properties have no entry in
                 // this map.
-                this.scopeControlMap = new System.Collections.Generic.Dictionary<string, Control>
+                this.scopeControlMap = new System.Collections.Generic.Dictionary<string, System.Windows.Forms.Control>
                 {
                     { getPropName(m => m.ShowSelected), this.showSelectedRb },
                     { getPropName(m => m.LdapFilter), this.filterTb.EditBox },

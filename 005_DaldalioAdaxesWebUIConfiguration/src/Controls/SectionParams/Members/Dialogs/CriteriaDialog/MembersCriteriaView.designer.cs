@@ -24,8 +24,8 @@ namespace Daldalio.Adaxes.Web.UI.Configuration.Controls.SectionParams.Members.Di
             this.containerPanel = new System.Windows.Forms.Panel();
             this.filterPanel = new System.Windows.Forms.Panel();
             this.aliasValuePanel = new System.Windows.Forms.Panel();
-            this.filterExamplesLink = new Daldalio.Adaxes.Web.UI.Configuration.Controls.SectionParams.Members.Dialogs.CriteriaDialog.ViewExamplesLinkButton();
-            this.filterTb = new Daldalio.Adaxes.Web.UI.Configuration.Controls.SectionParams.Members.Dialogs.CriteriaDialog.TextBoxWithValueRef(this.components);
+            this.filterExamplesLink = new Daldalio.Adaxes.Web.UI.Configuration.Controls.ViewExamplesLinkButton();
+            this.filterTb = new Daldalio.Adaxes.Web.UI.Configuration.Controls.TextBoxWithValueRef(this.components);
             this.filterLabel = new System.Windows.Forms.Label();
             this.selectedPanel = new System.Windows.Forms.Panel();
             this.computersChk = new System.Windows.Forms.CheckBox();

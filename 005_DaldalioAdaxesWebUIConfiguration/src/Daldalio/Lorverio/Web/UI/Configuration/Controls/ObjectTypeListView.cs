@@ -222,7 +222,7 @@ namespace Daldalio.Adaxes.Web.UI.Configuration.Controls
                 return this.defaultObjectTypes;
             }
 
-            Adsi.PersistentObjects.IADsCollection classes;
+            Interop.Adsi.PersistentObjects.IADsCollection classes;
             try
             {
                 classes = this.serviceSchema.Classes;

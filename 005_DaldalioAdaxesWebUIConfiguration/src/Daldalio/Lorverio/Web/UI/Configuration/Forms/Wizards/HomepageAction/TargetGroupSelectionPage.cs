@@ -101,7 +101,7 @@ namespace Daldalio.Adaxes.Web.UI.Configuration.Forms.Wizards.HomepageAction
 			
 			if (localGroupCheckBox.Checked)
 			{
-				allowedGrouScopes |= SearchGroupScopes.DomainLocal;
+				allowedGrouScopes |= SearchGroupScopes.Local;
 			}
 			if (globalGroupCheckBox.Checked)
 			{
@@ -122,7 +122,7 @@ namespace Daldalio.Adaxes.Web.UI.Configuration.Forms.Wizards.HomepageAction
 			securityGroupCheckBox.Checked = (wizard.AllowedGroupTypes & SearchGroupTypes.Security) > 0;
 			distributionGroupCheckBox.Checked = (wizard.AllowedGroupTypes & SearchGroupTypes.Distribution) > 0;
 
-			localGroupCheckBox.Checked = (wizard.AllowedGroupScopes & SearchGroupScopes.DomainLocal) > 0;
+			localGroupCheckBox.Checked = (wizard.AllowedGroupScopes & SearchGroupScopes.Local) > 0;
 			globalGroupCheckBox.Checked = (wizard.AllowedGroupScopes & SearchGroupScopes.Global) > 0;
 			universalGroupCheckBox.Checked = (wizard.AllowedGroupScopes & SearchGroupScopes.Universal) > 0;
 		}

@@ -103,14 +103,14 @@ internal sealed partial class ParametersPagePane : WizardPaneControl, IWizardPag
         model.SpecifyCriteriaEnabled = model.FilterDisplayed;
 
         var criteriaDialogModel = new CriteriaDialog.ViewModel();
-        criteriaDialogModel.UsersEnabledChecked  = parameters.ObjectType.Has (SearchObjectTypes.User_Enabled);
-        criteriaDialogModel.UsersDisabledChecked = parameters.ObjectType.Has (SearchObjectTypes.User_Disabled);
-        criteriaDialogModel.GroupsChecked        = parameters.ObjectType.Has (SearchObjectTypes.Group);
-        criteriaDialogModel.ContactsChecked      = parameters.ObjectType.Has (SearchObjectTypes.Contact);
-        criteriaDialogModel.ComputersChecked     = parameters.ObjectType.Has (SearchObjectTypes.Computer);
+        criteriaDialogModel.UsersEnabledChecked  = parameters.ObjectType.Has (SearchObjectTypes.UsersEnabled);
+        criteriaDialogModel.UsersDisabledChecked = parameters.ObjectType.Has (SearchObjectTypes.UsersDisabled);
+        criteriaDialogModel.GroupsChecked        = parameters.ObjectType.Has (SearchObjectTypes.Groups);
+        criteriaDialogModel.ContactsChecked      = parameters.ObjectType.Has (SearchObjectTypes.Contacts);
+        criteriaDialogModel.ComputersChecked     = parameters.ObjectType.Has (SearchObjectTypes.Computers);
         criteriaDialogModel.LdapFilter           = parameters.LdapFilter;
-        criteriaDialogModel.ShowSelected         = parameters.FilterSelection.Has(MemberFilterSelection.SelectedObjects);
-        criteriaDialogModel.ShowLdapFilter       = parameters.FilterSelection.Has(MemberFilterSelection.LdapFilter);
+        criteriaDialogModel.ShowSelected         = parameters.FilterSelection.Has(MemberFilterSelection.Selected);
+        criteriaDialogModel.ShowLdapFilter       = parameters.FilterSelection.Has(MemberFilterSelection.Ldap);
         model.CriteriaDialogModel = criteriaDialogModel;
         return model;
         }
@@ -147,11 +147,11 @@ internal sealed partial class ParametersPagePane : WizardPaneControl, IWizardPag
         if (model.FilterDisplayed)
             {
             // Starting from None, checking Enabled users and Groups gives User_Enabled | Group.
-            Set (ref searchObjectTypes, SearchObjectTypes.User_Enabled,  criteriaModel.UsersEnabledChecked);
-            Set (ref searchObjectTypes, SearchObjectTypes.User_Disabled, criteriaModel.UsersDisabledChecked);
-            Set (ref searchObjectTypes, SearchObjectTypes.Group,         criteriaModel.GroupsChecked);
-            Set (ref searchObjectTypes, SearchObjectTypes.Contact,       criteriaModel.ContactsChecked);
-            Set (ref searchObjectTypes, SearchObjectTypes.Computer,      criteriaModel.ComputersChecked);
+            Set (ref searchObjectTypes, SearchObjectTypes.UsersEnabled,  criteriaModel.UsersEnabledChecked);
+            Set (ref searchObjectTypes, SearchObjectTypes.UsersDisabled, criteriaModel.UsersDisabledChecked);
+            Set (ref searchObjectTypes, SearchObjectTypes.Groups,         criteriaModel.GroupsChecked);
+            Set (ref searchObjectTypes, SearchObjectTypes.Contacts,       criteriaModel.ContactsChecked);
+            Set (ref searchObjectTypes, SearchObjectTypes.Computers,      criteriaModel.ComputersChecked);
             ldapFilter = criteriaModel.LdapFilter;
             }
 
@@ -163,11 +163,11 @@ internal sealed partial class ParametersPagePane : WizardPaneControl, IWizardPag
         settings.FilterSelection = MemberFilterSelection.None;
         if (criteriaModel.ShowSelected)
             {
-            settings.FilterSelection |= MemberFilterSelection.SelectedObjects;
+            settings.FilterSelection |= MemberFilterSelection.Selected;
             }
         if (criteriaModel.ShowLdapFilter)
             {
-            settings.FilterSelection |= MemberFilterSelection.LdapFilter;
+            settings.FilterSelection |= MemberFilterSelection.Ldap;
             }
 
         return settings;
