@@ -2,9 +2,10 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 
-using Daldalio.Adaxes.Directory.ServerInfo;
+using Daldalio.Adaxes.Interop.Adsi.Cache;
 using Daldalio.Adaxes.Interop.Adsi.Schema;
 using Daldalio.Adaxes.Utils;
+using Daldalio.Adaxes.Web.Utils;
 using Daldalio.Adaxes.Web.UI.Configuration.Controls.PropertyEditors.BaseControls;
 using Daldalio.Adaxes.Web.UI.Configuration.Controls.PropertyEditors.Bool;
 using Daldalio.Adaxes.Web.UI.Configuration.Controls.PropertyEditors.DnString;
@@ -128,41 +129,39 @@ namespace Daldalio.Adaxes.Web.UI.Configuration.Controls.PropertyEditors
 			// Any exception while detecting the syntax yields the default editor.
 			try
 			{
-				var propertySyntaxDetector = new
-					ServiceSchemaPropertySyntaxDetector( schema as INtdsServiceSchema );
+				var property = AdsiSchemaHelper.GetPropertyByName( schema, propertyName );
 
-				NtdsSyntax propertySyntax =
-					propertySyntaxDetector.DetectPropertySyntax( propertyName );
+				ADSTYPEENUM propertySyntax =
+					AdsiSchemaHelper.GetPropertyAdsType( property );
 
 				switch ( propertySyntax )
 				{
-					case NtdsSyntax.AdsString:
+					case ADSTYPEENUM.ADSTYPE_DN_STRING:
 						{
 							return dnEditorType;
 						}
 
-					case NtdsSyntax.AdsBoolean:
+					case ADSTYPEENUM.ADSTYPE_BOOLEAN:
 						{
 							return boolEditorType;
 						}
 
 					// Large integers get the timestamp editor only for the listed names; all
 					// others get the default editor.
-					case NtdsSyntax.AdsLargeInteger:
+					case ADSTYPEENUM.ADSTYPE_LARGE_INTEGER:
 						{
 							return ResolveLargeIntegerEditor( schema,
 								propertyName );
 						}
 
-					case NtdsSyntax.AdsUTCTime:
-					case NtdsSyntax.AdsGeneralizedTime:
+					case ADSTYPEENUM.ADSTYPE_UTC_TIME:
 						{
 							return utcEditorType;
 						}
 
 					// the next syntaxes are edited the same way as distinguished names
-					case NtdsSyntax.Syntax10:
-					case NtdsSyntax.Syntax8:
+					case ADSTYPEENUM.ADSTYPE_DN_WITH_STRING:
+					case ADSTYPEENUM.ADSTYPE_DN_WITH_BINARY:
 						{
 							return dnEditorType;
 						}

@@ -1,3 +1,4 @@
+using ConfigurationManager = Daldalio.Adaxes.Web.UI.Configuration.Settings.ConfigurationManager;
 using WebInterfaceConfigurationType = Daldalio.Adaxes.Models.WebApp.WebInterfaceConfiguration.WebInterfaceConfigurationType;
 
 namespace Daldalio.Adaxes.Web.UI.Configuration.Forms.Dialogs.CustomizeConfig
@@ -130,8 +131,8 @@ namespace Daldalio.Adaxes.Web.UI.Configuration.Forms.Dialogs.CustomizeConfig
             {
                 // The old folder is moved aside rather than deleted, so the new copy can take its
                 // exact path.
-                Settings.ConfigurationManager.FileOperations.SafeMove(oldConfigPath, tempOldConfigPath);
-                Settings.ConfigurationManager.FileOperations.SafeMove(newConfigTempCopyDir.FullName, oldConfigPath);
+                ConfigurationManager.FileOperations.SafeMove(oldConfigPath, tempOldConfigPath);
+                ConfigurationManager.FileOperations.SafeMove(newConfigTempCopyDir.FullName, oldConfigPath);
                 DirectoryInfo dirInfo = new DirectoryInfo(oldConfigPath);
                 DirectorySecurity dirSec = dirInfo.GetAccessControl();
                 // Turning protection off with no preserved rules makes the moved folder inherit
@@ -144,7 +145,7 @@ namespace Daldalio.Adaxes.Web.UI.Configuration.Forms.Dialogs.CustomizeConfig
             {
                 // Runs even when a move or permission change fails, discarding the set-aside old
                 // configuration either way.
-                Settings.ConfigurationManager.FileOperations.SafeDelete(tempOldConfigPath);
+                ConfigurationManager.FileOperations.SafeDelete(tempOldConfigPath);
             }
 
             // Reload so the manager sees the replaced folder before the virtual directory and

@@ -93,14 +93,14 @@ namespace Daldalio.Adaxes.Web.UI.Configuration.Forms.Dialogs.SearchDn
         {
             switch (recipientType)
             {
-                case RecipientType.Mailbox:
-                case RecipientType.Remote:
+                case RecipientType.MailboxEnabledUser:
+                case RecipientType.MailEnabledUser:
                     return TargetObjectDn(configurationType, "user");
-                case RecipientType.Contact:
+                case RecipientType.MailEnabledContact:
                     return TargetObjectDn(configurationType, "contact");
-                case RecipientType.Group:
+                case RecipientType.MailEnabledGroup:
                     return TargetObjectDn(configurationType, "group");
-                case RecipientType.UserOrContact:
+                case RecipientType.MailEnabledUserAndContact:
                     var userDialogData = TargetObjectDn(configurationType, "user");
                     // Union with a case-insensitive comparer avoids a duplicate "contact" entry.
                     // The result is selected {user, contact} and default {user, inetOrgPerson,

@@ -50,11 +50,11 @@ namespace Daldalio.Adaxes.Web.UI.Configuration.Forms.Wizards.HomepageAction
 			{
 				// If no radio button is checked, TargetSelectionType keeps its earlier value.
 				if (performOnCurrentUserRadioButton.Checked)
-					wizard.TargetSelectionType = TargetObjectSelectionType.CurrentUser;
+					wizard.TargetSelectionType = TargetObjectSelectionType.SelectSelf;
 				if (viewSpecificADObjectRadioButton.Checked)
-					wizard.TargetSelectionType = TargetObjectSelectionType.SpecificObject;
+					wizard.TargetSelectionType = TargetObjectSelectionType.SelectSpecificObject;
 				if (performOnSelectedADObjectsRadioButton.Checked)
-					wizard.TargetSelectionType = TargetObjectSelectionType.MultiSelection;
+					wizard.TargetSelectionType = TargetObjectSelectionType.AllowUserSelectObject;
 				// These fields are stored whatever mode is chosen, so values left in disabled
 				// panels are saved too.
 				wizard.TargetObjectSpecificDN = viewSpecificADObjectTextBox.Text;
@@ -75,13 +75,13 @@ namespace Daldalio.Adaxes.Web.UI.Configuration.Forms.Wizards.HomepageAction
 			{
 				switch (wizard.TargetSelectionType)
 				{
-					case TargetObjectSelectionType.CurrentUser:
+					case TargetObjectSelectionType.SelectSelf:
 						performOnCurrentUserRadioButton.Checked = true;
 						break;
-					case TargetObjectSelectionType.SpecificObject:
+					case TargetObjectSelectionType.SelectSpecificObject:
 						viewSpecificADObjectRadioButton.Checked = true;
 						break;
-					case TargetObjectSelectionType.MultiSelection:
+					case TargetObjectSelectionType.AllowUserSelectObject:
 						performOnSelectedADObjectsRadioButton.Checked = true;
 						break;
 					default:

@@ -54,13 +54,13 @@ namespace Daldalio.Adaxes.Web.UI.Configuration.Forms.Wizards.HomepageAction
         // The radio buttons are exclusive, so at most one of these assignments applies. If none is
         // checked, the previous TargetSelectionType is kept.
         if (this.performOnCurrentUserRadioButton.Checked)
-          this.wizard.TargetSelectionType = TargetObjectSelectionType.CurrentUser;
+          this.wizard.TargetSelectionType = TargetObjectSelectionType.SelectSelf;
 
         if (this.viewSpecificADObjectRadioButton.Checked)
-          this.wizard.TargetSelectionType = TargetObjectSelectionType.SpecificObject;
+          this.wizard.TargetSelectionType = TargetObjectSelectionType.SelectSpecificObject;
 
         if (this.performOnSelectedADObjectsRadioButton.Checked)
-          this.wizard.TargetSelectionType = TargetObjectSelectionType.SelectLater;
+          this.wizard.TargetSelectionType = TargetObjectSelectionType.AllowUserSelectObject;
 
         // Every field is written whatever mode is chosen, so values typed under an unselected mode
         // are still stored.
@@ -81,13 +81,13 @@ namespace Daldalio.Adaxes.Web.UI.Configuration.Forms.Wizards.HomepageAction
       {
         switch (wizard.TargetSelectionType)
         {
-          case TargetObjectSelectionType.CurrentUser:
+          case TargetObjectSelectionType.SelectSelf:
             this.performOnCurrentUserRadioButton.Checked = true;
             break;
-          case TargetObjectSelectionType.SpecificObject:
+          case TargetObjectSelectionType.SelectSpecificObject:
             this.viewSpecificADObjectRadioButton.Checked = true;
             break;
-          case TargetObjectSelectionType.SelectLater:
+          case TargetObjectSelectionType.AllowUserSelectObject:
             this.performOnSelectedADObjectsRadioButton.Checked = true;
             break;
           default:

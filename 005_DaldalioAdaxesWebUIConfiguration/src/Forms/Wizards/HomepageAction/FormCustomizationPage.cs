@@ -240,7 +240,7 @@ namespace Daldalio.Adaxes.Web.UI.Configuration.Forms.Wizards.HomepageAction
             defaultPropertyValuesDeleteButton.Enabled = isAnySelected;
 
             // Forward is always offered. Blocking bad input is left to ValidateData.
-            wizard.SetWizardButtons(WizardButtons.Cancel | WizardButtons.Back | WizardButtons.Forward);
+            wizard.SetWizardButtons((int)(WizardButtons.Back | WizardButtons.Next));
         }
 
         private void AddPredefinedField()

@@ -154,7 +154,7 @@ namespace Daldalio.Adaxes.Web.UI.Configuration.Forms.Wizards.HomepageAction
 			// The list is fetched once per wizard; later lookups by CustomCommandId only search
 			// this snapshot.
 			customCommands = new List<CustomCommandInfo>(CustomCommandInfo.FetchCustomCommands(AdmService));
-			TargetSelectionType = TargetObjectSelectionType.SearchDialog;
+			TargetSelectionType = TargetObjectSelectionType.AllowUserSelectObject;
 			TargetContainerAutoStartSearch = true;
 			TargetGroupAutoStartSearch = true;
 			TargetObjectAutoStartSearch = true;
@@ -954,10 +954,10 @@ namespace Daldalio.Adaxes.Web.UI.Configuration.Forms.Wizards.HomepageAction
 			SetDefaultActionTargetSelectionObjectTypesSettings();
 			if (ActionType == HomePageActionType.ChangePassowrd)
 			{
-				TargetSelectionType = TargetObjectSelectionType.CurrentUser;	// In case of Change Password action target object is always current user, so don't ask for it.
+				TargetSelectionType = TargetObjectSelectionType.SelectSelf;	// In case of Change Password action target object is always current user, so don't ask for it.
 			}
 			else
-				TargetSelectionType = TargetObjectSelectionType.SearchDialog;
+				TargetSelectionType = TargetObjectSelectionType.AllowUserSelectObject;
 			// Multiple selection starts on for every action type that CanPerformOnMultipleObjects
 			// allows and off for the four single-object types.
 			allowMultipleSelection = CanPerformOnMultipleObjects();
@@ -996,7 +996,7 @@ namespace Daldalio.Adaxes.Web.UI.Configuration.Forms.Wizards.HomepageAction
 			if (HomePageActionType.ViewObjects == ActionType)
 				return cmp.Equals(ActionObjectType, "user") || cmp.Equals(ActionObjectType, "inetOrgPerson");
 			if (HomePageActionType.ModifyExchangeProperties == ActionType)
-				return ExchangePropRecipentType.In(RecipientType.Mailbox, RecipientType.MailUser, RecipientType.User);
+				return ExchangePropRecipentType.In(RecipientType.MailboxEnabledUser, RecipientType.MailEnabledUser, RecipientType.MailEnabledUserAndContact);
 			// A command id missing from the fetched list yields false.
 			if (HomePageActionType.CustomCommand == ActionType)
 			{
@@ -1671,24 +1671,24 @@ namespace Daldalio.Adaxes.Web.UI.Configuration.Forms.Wizards.HomepageAction
 			// Mailbox and any recipient type not listed share the first branch.
 			switch (w.ExchangePropRecipentType)
 			{
-				case RecipientType.Mailbox:
+				case RecipientType.MailboxEnabledUser:
 				default:
 					w.actionName = w.resources.GetString("editExchangeMailboxActionName");
 					w.actionDescription = w.resources.GetString("editExchangeMailboxUserActionDescription");
 					break;
-				case RecipientType.MailUser:
+				case RecipientType.MailEnabledUser:
 					w.actionName = w.resources.GetString("editExchangeMailActionName");
 					w.actionDescription = w.resources.GetString("editExchangeMailUserActionDescription");
 					break;
-				case RecipientType.MailContact:
+				case RecipientType.MailEnabledContact:
 					w.actionName = w.resources.GetString("editExchangeMailActionName");
 					w.actionDescription = w.resources.GetString("editExchangeMailContactActionDescription");
 					break;
-				case RecipientType.DistributionGroup:
+				case RecipientType.MailEnabledGroup:
 					w.actionName = w.resources.GetString("editExchangeMailActionName");
 					w.actionDescription = w.resources.GetString("editExchangeMailGroupActionDescription");
 					break;
-				case RecipientType.User:
+				case RecipientType.MailEnabledUserAndContact:
 					w.actionName = w.resources.GetString("editExchangeMailActionName");
 					w.actionDescription = w.resources.GetString("editExchangeMailUserOrContactActionDescription");
 					break;
@@ -2241,10 +2241,10 @@ namespace Daldalio.Adaxes.Web.UI.Configuration.Forms.Wizards.HomepageAction
 			settings.LdapFilter = string.Empty;
 			switch (settings.SelectionType)
 			{
-				case TargetObjectSelectionType.SpecificObject:
+				case TargetObjectSelectionType.SelectSpecificObject:
 					settings.SelectSpecificObjectDN = targetObjectSpecificDN;
 					return;
-				case TargetObjectSelectionType.SearchDialog:
+				case TargetObjectSelectionType.AllowUserSelectObject:
 					settings.AllowMultipleSelection = allowMultipleSelection;
 					if (allowSelectingUnderSpecificObjectsOnly)
 						settings.BaseContainerDn = TargetObjectBaseContainerDn;
@@ -2269,12 +2269,12 @@ namespace Daldalio.Adaxes.Web.UI.Configuration.Forms.Wizards.HomepageAction
 			// container, group type and scope, and filter.
 			if (alwaysModifySpecifiedGroup)
 			{
-				settings.SelectionType = GroupSelectionType.Specified;
+				settings.SelectionType = GroupSelectionType.ForceUseSpecifiedGroup;
 				settings.ForcedSelectedGroupDn = ForcedSelectedGroupDn;
 			}
 			else
 			{
-				settings.SelectionType = GroupSelectionType.SearchDialog;
+				settings.SelectionType = GroupSelectionType.AllowUserSelectGroup;
 				settings.ForcedSelectedGroupDn = string.Empty;
 			}
 			settings.AllowMultipleSelection = allowGroupMultipleSelection && !alwaysModifySpecifiedGroup;
@@ -2549,12 +2549,12 @@ namespace Daldalio.Adaxes.Web.UI.Configuration.Forms.Wizards.HomepageAction
 		{
 			switch (selectionType)
 			{
-				case GroupSelectionType.Specified:
-					return TargetObjectSelectionType.SpecificObject;
-				case GroupSelectionType.SearchDialog:
-					return TargetObjectSelectionType.SearchDialog;
-				case GroupSelectionType.User:
-					return TargetObjectSelectionType.CurrentUser;
+				case GroupSelectionType.ForceUseSpecifiedGroup:
+					return TargetObjectSelectionType.SelectSpecificObject;
+				case GroupSelectionType.AllowUserSelectGroup:
+					return TargetObjectSelectionType.AllowUserSelectObject;
+				case GroupSelectionType.SelectSelf:
+					return TargetObjectSelectionType.SelectSelf;
 				default:
 					throw new ArgumentOutOfRangeException("selectionType");
 			}
@@ -2566,12 +2566,12 @@ namespace Daldalio.Adaxes.Web.UI.Configuration.Forms.Wizards.HomepageAction
 		{
 			switch (selectionType)
 			{
-				case TargetObjectSelectionType.CurrentUser:
-					return GroupSelectionType.User;
-				case TargetObjectSelectionType.SpecificObject:
-					return GroupSelectionType.Specified;
-				case TargetObjectSelectionType.SearchDialog:
-					return GroupSelectionType.SearchDialog;
+				case TargetObjectSelectionType.SelectSelf:
+					return GroupSelectionType.SelectSelf;
+				case TargetObjectSelectionType.SelectSpecificObject:
+					return GroupSelectionType.ForceUseSpecifiedGroup;
+				case TargetObjectSelectionType.AllowUserSelectObject:
+					return GroupSelectionType.AllowUserSelectGroup;
 				default:
 					throw new ArgumentOutOfRangeException("selectionType");
 			}
@@ -2697,7 +2697,7 @@ namespace Daldalio.Adaxes.Web.UI.Configuration.Forms.Wizards.HomepageAction
 
 		private void LoadActionGroupSelectionSettings(WebInterfaceGroupSelectionInfoSettings settings)
 		{
-			if (settings.SelectionType == GroupSelectionType.Specified)
+			if (settings.SelectionType == GroupSelectionType.ForceUseSpecifiedGroup)
 			{
 				alwaysModifySpecifiedGroup = true;
 				ForcedSelectedGroupDn = settings.ForcedSelectedGroupDn;

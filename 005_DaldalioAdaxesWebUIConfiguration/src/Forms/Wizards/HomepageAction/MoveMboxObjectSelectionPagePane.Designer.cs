@@ -105,17 +105,17 @@ namespace Daldalio.Adaxes.Web.UI.Configuration.Forms.Wizards.HomepageAction
                 //  get which selction type is used
                 if (performOnCurrentUserRadioButton.Checked)
                 {
-                    wizard.TargetSelectionType = Web.Configuration.Home.TargetObjectSelectionType.GivenCurrentUser;
+                    wizard.TargetSelectionType = Web.Configuration.Home.TargetObjectSelectionType.SelectSelf;
                 }
 
                 if (viewSpecificADObjectRadioButton.Checked)
                 {
-                    wizard.TargetSelectionType = Web.Configuration.Home.TargetObjectSelectionType.Specified;
+                    wizard.TargetSelectionType = Web.Configuration.Home.TargetObjectSelectionType.SelectSpecificObject;
                 }
 
                 if (performOnSelectedADObjectsRadioButton.Checked)
                 {
-                    wizard.TargetSelectionType = Web.Configuration.Home.TargetObjectSelectionType.AllVisible;
+                    wizard.TargetSelectionType = Web.Configuration.Home.TargetObjectSelectionType.AllowUserSelectObject;
                 }
 
                 // this parameter applies to the Specific selection type
@@ -140,13 +140,13 @@ namespace Daldalio.Adaxes.Web.UI.Configuration.Forms.Wizards.HomepageAction
             {
                 switch (wizard.TargetSelectionType)
                 {
-                    case Web.Configuration.Home.TargetObjectSelectionType.GivenCurrentUser:
+                    case Web.Configuration.Home.TargetObjectSelectionType.SelectSelf:
                         this.performOnCurrentUserRadioButton.Checked = true;
                         break;
-                    case Web.Configuration.Home.TargetObjectSelectionType.Specified:
+                    case Web.Configuration.Home.TargetObjectSelectionType.SelectSpecificObject:
                         this.viewSpecificADObjectRadioButton.Checked = true;
                         break;
-                    case Web.Configuration.Home.TargetObjectSelectionType.AllVisible:
+                    case Web.Configuration.Home.TargetObjectSelectionType.AllowUserSelectObject:
                         this.performOnSelectedADObjectsRadioButton.Checked = true;
                         break;
                     default:
@@ -347,7 +347,7 @@ specificLDAPFilterTextBox.EditBox,
             if (HomePageActionType.MoveMailbox == this.wizard.ActionType)
                 currentButtons |= Adaxes.WinForms.Common.Wizard.WizardButtons.Back;
             else
-                currentButtons |= Adaxes.WinForms.Common.Wizard.WizardButtons.Cancel;
+                currentButtons |= Adaxes.WinForms.Common.Wizard.WizardButtons.None;
 
 
             this.wizard.SetWizardButtons((int)currentButtons);

@@ -60,11 +60,11 @@ namespace Daldalio.Adaxes.Web.UI.Configuration.Forms.Wizards.HomepageAction
             if (fromControls)
             {
                 // If no radio button is checked, TargetSelectionType keeps its previous value.
-                if (performOnCurrentUserRadioButton.Checked) _wizard.TargetSelectionType = TargetObjectSelectionType.CurrentUser;
+                if (performOnCurrentUserRadioButton.Checked) _wizard.TargetSelectionType = TargetObjectSelectionType.SelectSelf;
 
-                if (viewSpecificADObjectRadioButton.Checked) _wizard.TargetSelectionType = TargetObjectSelectionType.SpecificObject;
+                if (viewSpecificADObjectRadioButton.Checked) _wizard.TargetSelectionType = TargetObjectSelectionType.SelectSpecificObject;
 
-                if (performOnSelectedADObjectsRadioButton.Checked) _wizard.TargetSelectionType = TargetObjectSelectionType.SelectedObjects;
+                if (performOnSelectedADObjectsRadioButton.Checked) _wizard.TargetSelectionType = TargetObjectSelectionType.AllowUserSelectObject;
 
                 // The DN, container and filter texts are saved even when their option is off, so
                 // they reappear if the admin turns it back on.
@@ -91,13 +91,13 @@ namespace Daldalio.Adaxes.Web.UI.Configuration.Forms.Wizards.HomepageAction
             {
                 switch (_wizard.TargetSelectionType)
                 {
-                    case TargetObjectSelectionType.CurrentUser:
+                    case TargetObjectSelectionType.SelectSelf:
                         performOnCurrentUserRadioButton.Checked = true;
                         break;
-                    case TargetObjectSelectionType.SpecificObject:
+                    case TargetObjectSelectionType.SelectSpecificObject:
                         viewSpecificADObjectRadioButton.Checked = true;
                         break;
-                    case TargetObjectSelectionType.SelectedObjects:
+                    case TargetObjectSelectionType.AllowUserSelectObject:
                         performOnSelectedADObjectsRadioButton.Checked = true;
                         break;
                     default:

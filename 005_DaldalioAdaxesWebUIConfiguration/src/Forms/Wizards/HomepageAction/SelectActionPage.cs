@@ -125,7 +125,7 @@ namespace Daldalio.Adaxes.Web.UI.Configuration.Forms.Wizards.HomepageAction
             {
                 // Custom commands can be picked only when a schema is available.
                 customCommandRadioButton.Enabled = wizard.AdmService.GetSchemaOrDefault() != null;
-                wizard.SetWizardButtons(WizardButtons.Next);
+                wizard.SetWizardButtons((int)(WizardButtons.Next));
             }
             else
             {

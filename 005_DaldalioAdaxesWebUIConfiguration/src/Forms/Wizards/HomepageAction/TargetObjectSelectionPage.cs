@@ -147,8 +147,8 @@ namespace Daldalio.Adaxes.Web.UI.Configuration.Forms.Wizards.HomepageAction
 			if (save)
 			{
 				wizard.TargetSelectionType = performOnSelectedADObjectsRadioButton.Checked 
-					? TargetObjectSelectionType.SelectExecutedOnObject 
-					: TargetObjectSelectionType.PerformOnCurrentUserObject;
+					? TargetObjectSelectionType.AllowUserSelectObject 
+					: TargetObjectSelectionType.SelectSelf;
 				wizard.AllowMultipleSelection = allowMultipeSelectionCheckBox.Checked;
 				wizard.AllowSelectingUnderSpecificObjectOnly = allowSelectingLocatedUnderOnlyCheckBox.Checked;
 				wizard.TargetObjectBaseContainerDn = allowSelectingLocatedUnderOnlyTextBox.Text;
@@ -167,7 +167,7 @@ namespace Daldalio.Adaxes.Web.UI.Configuration.Forms.Wizards.HomepageAction
 			allowSelectingLocatedUnderOnlyTextBox.Configure(Config.ContainerDn(wizard.ConfigurationType), wizard.GetValRefObjectTypes(), allowSelectingLocatedUnderOnlyExampleLink);
 			specificLDAPFilterTextBox.ConfigureAsSingleLine(wizard.AdmService.GetSchemaOrDefault(), wizard.GetValRefObjectTypes());
 
-			if (wizard.TargetSelectionType == TargetObjectSelectionType.SelectExecutedOnObject)
+			if (wizard.TargetSelectionType == TargetObjectSelectionType.AllowUserSelectObject)
 			{
 				performOnSelectedADObjectsRadioButton.Checked = true;
 			}

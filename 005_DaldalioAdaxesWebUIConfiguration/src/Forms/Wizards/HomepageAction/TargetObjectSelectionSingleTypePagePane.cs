@@ -64,15 +64,15 @@ namespace Daldalio.Adaxes.Web.UI.Configuration.Forms.Wizards.HomepageAction
                 // checked, the stored selection type is left unchanged.
                 if (performOnCurrentUserRadioButton.Checked)
                 {
-                    wizard.TargetSelectionType = TargetObjectSelectionType.CurrentUser;
+                    wizard.TargetSelectionType = TargetObjectSelectionType.SelectSelf;
                 }
                 if (viewSpecificADObjectRadioButton.Checked)
                 {
-                    wizard.TargetSelectionType = TargetObjectSelectionType.SpecificObject;
+                    wizard.TargetSelectionType = TargetObjectSelectionType.SelectSpecificObject;
                 }
                 if (performOnSelectedADObjectsRadioButton.Checked)
                 {
-                    wizard.TargetSelectionType = TargetObjectSelectionType.SelectedObject;
+                    wizard.TargetSelectionType = TargetObjectSelectionType.AllowUserSelectObject;
                 }
 
                 // The DN, container and filter texts are saved whatever mode is chosen, so values
@@ -100,13 +100,13 @@ namespace Daldalio.Adaxes.Web.UI.Configuration.Forms.Wizards.HomepageAction
                 // unchecked.
                 switch (wizard.TargetSelectionType)
                 {
-                    case TargetObjectSelectionType.CurrentUser:
+                    case TargetObjectSelectionType.SelectSelf:
                         performOnCurrentUserRadioButton.Checked = true;
                         break;
-                    case TargetObjectSelectionType.SpecificObject:
+                    case TargetObjectSelectionType.SelectSpecificObject:
                         viewSpecificADObjectRadioButton.Checked = true;
                         break;
-                    case TargetObjectSelectionType.SelectedObject:
+                    case TargetObjectSelectionType.AllowUserSelectObject:
                         performOnSelectedADObjectsRadioButton.Checked = true;
                         break;
                     default:

@@ -100,7 +100,7 @@ namespace Daldalio.Adaxes.Web.UI.Configuration.Forms.Wizards.HomepageAction
 		{
 			// Only Back and Next are set. The flags go to the wizard as an int.
 			WizardButtons buttons = 0;
-			buttons |= WizardButtons.BackButton | WizardButtons.NextButton;
+			buttons |= WizardButtons.Back | WizardButtons.Next;
 			wizard.SetWizardButtons((int)buttons);
 		}
 		#endregion

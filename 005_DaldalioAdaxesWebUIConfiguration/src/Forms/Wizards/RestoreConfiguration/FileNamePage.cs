@@ -1,3 +1,4 @@
+using ConfigurationManager = Daldalio.Adaxes.Web.UI.Configuration.Settings.ConfigurationManager;
 using System;
 using System.ComponentModel;
 using System.Windows.Forms;
@@ -89,7 +90,7 @@ namespace Daldalio.Adaxes.Web.UI.Configuration.Forms.Wizards.RestoreConfiguratio
 
 		void UpdateControls ()
 		{
-			wizard.SetWizardButtons (WizardButton.Back | WizardButton.Next);
+			wizard.SetWizardButtons((int)(WizardButtons.Back | WizardButtons.Next));
 		}
 
 		public override void UpdateData (bool fromControls)

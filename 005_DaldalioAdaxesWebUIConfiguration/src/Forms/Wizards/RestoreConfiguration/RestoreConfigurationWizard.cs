@@ -1,3 +1,4 @@
+using ConfigurationManager = Daldalio.Adaxes.Web.UI.Configuration.Settings.ConfigurationManager;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;

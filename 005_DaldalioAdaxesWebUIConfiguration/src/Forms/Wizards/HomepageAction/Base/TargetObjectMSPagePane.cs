@@ -77,15 +77,15 @@ namespace Daldalio.Adaxes.Web.UI.Configuration.Forms.Wizards.HomepageAction.Base
                 // wins. If none is checked, TargetSelectionType keeps its earlier value.
                 if (performOnCurrentUserRadioButton.Checked)
                 {
-                    wizard.TargetSelectionType = TargetObjectSelectionType.CurrentUser;
+                    wizard.TargetSelectionType = TargetObjectSelectionType.SelectSelf;
                 }
                 if (viewSpecificADObjectRadioButton.Checked)
                 {
-                    wizard.TargetSelectionType = TargetObjectSelectionType.SpecificDN;
+                    wizard.TargetSelectionType = TargetObjectSelectionType.SelectSpecificObject;
                 }
                 if (performOnSelectedADObjectsRadioButton.Checked)
                 {
-                    wizard.TargetSelectionType = TargetObjectSelectionType.ByUser;
+                    wizard.TargetSelectionType = TargetObjectSelectionType.AllowUserSelectObject;
                 }
 
                 // The DN, container and filter text are stored whatever option is selected, so
@@ -121,15 +121,15 @@ namespace Daldalio.Adaxes.Web.UI.Configuration.Forms.Wizards.HomepageAction.Base
             
             switch (wizard.TargetSelectionType)
             {
-                case TargetObjectSelectionType.CurrentUser:
+                case TargetObjectSelectionType.SelectSelf:
                     performOnCurrentUserRadioButton.Checked = true;
                     break;
 
-                case TargetObjectSelectionType.SpecificDN:
+                case TargetObjectSelectionType.SelectSpecificObject:
                     viewSpecificADObjectRadioButton.Checked = true;
                     break;
                 
-                case TargetObjectSelectionType.ByUser:
+                case TargetObjectSelectionType.AllowUserSelectObject:
                     performOnSelectedADObjectsRadioButton.Checked = true;
                     break;
                 

@@ -61,11 +61,11 @@ namespace Daldalio.Adaxes.Web.UI.Configuration.Forms.Wizards.HomepageAction.Base
                 // The radio buttons are read in order and the last checked one wins. If none is
                 // checked, TargetSelectionType keeps its previous value.
                 if (this.performOnCurrentUserRadioButton.Checked)
-                    this.wizard.TargetSelectionType = TargetObjectSelectionType.CurrentUser;
+                    this.wizard.TargetSelectionType = TargetObjectSelectionType.SelectSelf;
                 if (this.viewSpecificADObjectRadioButton.Checked)
-                    this.wizard.TargetSelectionType = TargetObjectSelectionType.SpecificObject;
+                    this.wizard.TargetSelectionType = TargetObjectSelectionType.SelectSpecificObject;
                 if (this.performOnSelectedADObjectsRadioButton.Checked)
-                    this.wizard.TargetSelectionType = TargetObjectSelectionType.Indeterminate;
+                    this.wizard.TargetSelectionType = TargetObjectSelectionType.AllowUserSelectObject;
 
                 this.wizard.TargetObjectSpecificDN = this.viewSpecificADObjectTextBox.Text;
                 this.wizard.AllowMultipleSelection = this.allowMultipeSelectionCheckBox.Checked;
@@ -94,13 +94,13 @@ namespace Daldalio.Adaxes.Web.UI.Configuration.Forms.Wizards.HomepageAction.Base
 
                 switch (this.wizard.TargetSelectionType)
                 {
-                    case TargetObjectSelectionType.CurrentUser:
+                    case TargetObjectSelectionType.SelectSelf:
                         this.performOnCurrentUserRadioButton.Checked = true;
                         break;
-                    case TargetObjectSelectionType.SpecificObject:
+                    case TargetObjectSelectionType.SelectSpecificObject:
                         this.viewSpecificADObjectRadioButton.Checked = true;
                         break;
-                    case TargetObjectSelectionType.Indeterminate:
+                    case TargetObjectSelectionType.AllowUserSelectObject:
                         this.performOnSelectedADObjectsRadioButton.Checked = true;
                         break;
 
@@ -345,7 +345,7 @@ namespace Daldalio.Adaxes.Web.UI.Configuration.Forms.Wizards.HomepageAction.Base
                 case HomePageActionType.RemoveFromGroup:
                 case HomePageActionType.SendSms:
 
-                    buttons |= WizardButtons.Previous;
+                    buttons |= WizardButtons.Back;
 
                     break;
                 case HomePageActionType.EnableAccount:

@@ -115,7 +115,7 @@ namespace Daldalio.Adaxes.Web.UI.Configuration.Forms.Wizards.HomepageAction.Crea
         {
             view.Enabled = useCustomizedRb.Checked;
             // Next stays enabled. Bad custom values are reported by ValidateData instead.
-            wizard.SetWizardButtons(WizardButton.Next);
+            wizard.SetWizardButtons((int)WizardButtons.Next);
         }
 
         /// <summary>

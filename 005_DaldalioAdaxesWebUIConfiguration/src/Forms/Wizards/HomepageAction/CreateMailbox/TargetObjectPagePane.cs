@@ -44,13 +44,13 @@ namespace Daldalio.Adaxes.Web.UI.Configuration.Forms.Wizards.HomepageAction.Crea
 				// These are three independent checks. If no radio button is checked,
 				// TargetSelectionType keeps its previous value.
 				if (performOnCurrentUserRadioButton.Checked)
-					wizard.TargetSelectionType = TargetObjectSelectionType.CurrentUser;
+					wizard.TargetSelectionType = TargetObjectSelectionType.SelectSelf;
 
 				if (viewSpecificADObjectRadioButton.Checked)
-					wizard.TargetSelectionType = TargetObjectSelectionType.SpecificObject;
+					wizard.TargetSelectionType = TargetObjectSelectionType.SelectSpecificObject;
 
 				if (performOnSelectedADObjectsRadioButton.Checked)
-					wizard.TargetSelectionType = TargetObjectSelectionType.Selectable;
+					wizard.TargetSelectionType = TargetObjectSelectionType.AllowUserSelectObject;
 
                 // Every field is saved whatever mode is selected, so text typed for an inactive
                 // mode survives switching modes.
@@ -76,13 +76,13 @@ namespace Daldalio.Adaxes.Web.UI.Configuration.Forms.Wizards.HomepageAction.Crea
 			{
 				switch (wizard.TargetSelectionType)
 				{
-					case TargetObjectSelectionType.CurrentUser:
+					case TargetObjectSelectionType.SelectSelf:
 						performOnCurrentUserRadioButton.Checked = true;
 						break;
-					case TargetObjectSelectionType.SpecificObject:
+					case TargetObjectSelectionType.SelectSpecificObject:
 						viewSpecificADObjectRadioButton.Checked = true;
 						break;
-					case TargetObjectSelectionType.Selectable:
+					case TargetObjectSelectionType.AllowUserSelectObject:
 						performOnSelectedADObjectsRadioButton.Checked = true;
 						break;
 					// Any TargetSelectionType outside the three handled values fails loudly rather
@@ -240,7 +240,7 @@ namespace Daldalio.Adaxes.Web.UI.Configuration.Forms.Wizards.HomepageAction.Crea
             
             // Cancel is always offered. A CreateMailbox action gets Finish, and any other action
             // type gets Next.
-            WizardButtons wizardButtons = WizardButtons.Cancel;
+            WizardButtons wizardButtons = WizardButtons.None;
 
 			if (HomePageActionType.CreateMailbox == wizard.ActionType)
 			{

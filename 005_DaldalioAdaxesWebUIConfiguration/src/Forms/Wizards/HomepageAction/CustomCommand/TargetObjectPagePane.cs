@@ -52,9 +52,9 @@ namespace Daldalio.Adaxes.Web.UI.Configuration.Forms.Wizards.HomepageAction.Cust
             if (fromControls)
             {
                 // If no radio button is checked, TargetSelectionType keeps its previous value.
-                if (performOnCurrentUserRadioButton.Checked) wizard.TargetSelectionType = TargetObjectSelectionType.CurrentUser;
-                if (viewSpecificADObjectRadioButton.Checked) wizard.TargetSelectionType = TargetObjectSelectionType.SpecificObject;
-                if (performOnSelectedADObjectsRadioButton.Checked) wizard.TargetSelectionType = TargetObjectSelectionType.SearchResult;
+                if (performOnCurrentUserRadioButton.Checked) wizard.TargetSelectionType = TargetObjectSelectionType.SelectSelf;
+                if (viewSpecificADObjectRadioButton.Checked) wizard.TargetSelectionType = TargetObjectSelectionType.SelectSpecificObject;
+                if (performOnSelectedADObjectsRadioButton.Checked) wizard.TargetSelectionType = TargetObjectSelectionType.AllowUserSelectObject;
                 
 
                 // Fields for every mode are written, not only the selected one, so entries under
@@ -90,13 +90,13 @@ namespace Daldalio.Adaxes.Web.UI.Configuration.Forms.Wizards.HomepageAction.Cust
                 // them before loading.
                 switch (wizard.TargetSelectionType)
                 {
-                    case TargetObjectSelectionType.CurrentUser:
+                    case TargetObjectSelectionType.SelectSelf:
                         performOnCurrentUserRadioButton.Checked = true;
                         break;
-                    case TargetObjectSelectionType.SpecificObject:
+                    case TargetObjectSelectionType.SelectSpecificObject:
                         viewSpecificADObjectRadioButton.Checked = true;
                         break;
-                    case TargetObjectSelectionType.SearchResult:
+                    case TargetObjectSelectionType.AllowUserSelectObject:
                         performOnSelectedADObjectsRadioButton.Checked = true;
                         break;
                     default:

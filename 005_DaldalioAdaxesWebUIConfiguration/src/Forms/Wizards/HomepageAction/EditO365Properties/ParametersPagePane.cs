@@ -148,7 +148,7 @@ namespace Daldalio.Adaxes.Web.UI.Configuration.Forms.Wizards.HomepageAction.Edit
 
 		private void UpdateControls()
 		{
-			wizard.SetWizardButtons(WizardButtons.Back | WizardButtons.Cancel | WizardButtons.Finish);
+			wizard.SetWizardButtons((int)(WizardButtons.Back | WizardButtons.Finish));
 			if (wizard == null)
 			{
 				return;

@@ -44,17 +44,17 @@ namespace Daldalio.Adaxes.Web.UI.Configuration.Forms.Wizards.HomepageAction.Edit
 				// keeps its previous value.
 				if (performOnCurrentUserRadioButton.Checked)
 				{
-					wizard.TargetSelectionType = TargetObjectSelectionType.CurrentUser;
+					wizard.TargetSelectionType = TargetObjectSelectionType.SelectSelf;
 				}
 
 				if (viewSpecificADObjectRadioButton.Checked)
 				{
-					wizard.TargetSelectionType = TargetObjectSelectionType.SpecificObject;
+					wizard.TargetSelectionType = TargetObjectSelectionType.SelectSpecificObject;
 				}
 
 				if (performOnSelectedADObjectsRadioButton.Checked)
 				{
-					wizard.TargetSelectionType = TargetObjectSelectionType.MultipleObjects;
+					wizard.TargetSelectionType = TargetObjectSelectionType.AllowUserSelectObject;
 				}
 
 				// All inputs are saved whatever the selection type, so values of unselected
@@ -81,13 +81,13 @@ namespace Daldalio.Adaxes.Web.UI.Configuration.Forms.Wizards.HomepageAction.Edit
 				// Any other value throws.
 				switch (wizard.TargetSelectionType)
 				{
-					case TargetObjectSelectionType.CurrentUser:
+					case TargetObjectSelectionType.SelectSelf:
 						performOnCurrentUserRadioButton.Checked = true;
 						break;
-					case TargetObjectSelectionType.SpecificObject:
+					case TargetObjectSelectionType.SelectSpecificObject:
 						viewSpecificADObjectRadioButton.Checked = true;
 						break;
-					case TargetObjectSelectionType.MultipleObjects:
+					case TargetObjectSelectionType.AllowUserSelectObject:
 						performOnSelectedADObjectsRadioButton.Checked = true;
 						break;
 					default:
@@ -213,7 +213,7 @@ namespace Daldalio.Adaxes.Web.UI.Configuration.Forms.Wizards.HomepageAction.Edit
 			allowSelectingObjectsMatchingFilterPanel.Enabled = allowSelectingObjectsMatchingFilter;
 
 			// This page always offers Next rather than Finish.
-			wizard.SetWizardButtons(WizardButtons.Back | WizardButtons.Next | WizardButtons.Cancel);
+			wizard.SetWizardButtons((int)(WizardButtons.Back | WizardButtons.Next));
 		}
 
 		protected override void Dispose(bool disposing)

@@ -71,17 +71,17 @@ namespace Daldalio.Adaxes.Web.UI.Configuration.Forms.Wizards.HomepageAction.Grou
 				// TargetSelectionType keeps its previous value.
 				if (performOnCurrentUserRadioButton.Checked)
 				{
-					wizard.TargetSelectionType = Web.Configuration.Home.TargetObjectSelectionType.CurrentUser;
+					wizard.TargetSelectionType = Web.Configuration.Home.TargetObjectSelectionType.SelectSelf;
 				}
 
 				if (viewSpecificADObjectRadioButton.Checked)
 				{
-					wizard.TargetSelectionType = Web.Configuration.Home.TargetObjectSelectionType.SpecificADObject;
+					wizard.TargetSelectionType = Web.Configuration.Home.TargetObjectSelectionType.SelectSpecificObject;
 				}
 
 				if (performOnSelectedADObjectsRadioButton.Checked)
 				{
-					wizard.TargetSelectionType = Web.Configuration.Home.TargetObjectSelectionType.UserSelected;
+					wizard.TargetSelectionType = Web.Configuration.Home.TargetObjectSelectionType.AllowUserSelectObject;
 				}
 
 				// Every field is saved whatever option is chosen. Text in disabled panels is kept
@@ -112,13 +112,13 @@ namespace Daldalio.Adaxes.Web.UI.Configuration.Forms.Wizards.HomepageAction.Grou
 
 				switch (wizard.TargetSelectionType)
 				{
-					case Web.Configuration.Home.TargetObjectSelectionType.CurrentUser:
+					case Web.Configuration.Home.TargetObjectSelectionType.SelectSelf:
 						performOnCurrentUserRadioButton.Checked = true;
 						break;
-					case Web.Configuration.Home.TargetObjectSelectionType.SpecificADObject:
+					case Web.Configuration.Home.TargetObjectSelectionType.SelectSpecificObject:
 						viewSpecificADObjectRadioButton.Checked = true;
 						break;
-					case Web.Configuration.Home.TargetObjectSelectionType.UserSelected:
+					case Web.Configuration.Home.TargetObjectSelectionType.AllowUserSelectObject:
 						performOnSelectedADObjectsRadioButton.Checked = true;
 						break;
 					default:
@@ -314,7 +314,7 @@ namespace Daldalio.Adaxes.Web.UI.Configuration.Forms.Wizards.HomepageAction.Grou
 			bool allowSelectingObjectsMatchingFilterEnabled = allowSelectingObjectsMatchingFilterCheckBox.Checked;
 			allowSelectingObjectsMatchingFilterPanel.Enabled = allowSelectingObjectsMatchingFilterEnabled;
 
-			WizardButtons wizardButtons = WizardButtons.Prev;
+			WizardButtons wizardButtons = WizardButtons.Back;
 			// Only group membership management has further pages after this one. Every other
 			// action type ends the wizard here, so Finish replaces Next.
 			if (HomePageActionType.ManageGroupMembership == wizard.ActionType)

@@ -189,7 +189,7 @@ internal sealed partial class ParametersPagePane : WizardPaneControl, IWizardPag
     private void UpdateControls ()
         {
         // Back and Help stay disabled on this page; every other wizard button is enabled.
-        wizard.SetWizardButtons (WizardButtons.All & ~(WizardButtons.Help | WizardButtons.Back));
+        wizard.SetWizardButtons((int)(WizardButtons.All & ~WizardButtons.Back));
         }
 
     /// <summary>

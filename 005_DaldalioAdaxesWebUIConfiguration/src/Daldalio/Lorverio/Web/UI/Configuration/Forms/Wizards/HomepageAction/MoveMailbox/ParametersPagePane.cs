@@ -113,7 +113,7 @@ namespace Daldalio.Adaxes.Web.UI.Configuration.Forms.Wizards.HomepageAction.Move
         {
             view.Enabled = useCustomizedRb.Checked;
             // Next stays enabled. Bad custom values are reported by ValidateData instead.
-            wizard.SetWizardButtons(WizardButton.Next);
+            wizard.SetWizardButtons((int)WizardButtons.Next);
         }
 
         /// <summary>

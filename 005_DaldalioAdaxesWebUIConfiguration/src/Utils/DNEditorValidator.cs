@@ -8,7 +8,7 @@ using Daldalio.Adaxes.Web.UI.Configuration.Utils;
 using Daldalio.Adaxes.WinForms.Common.Utils;
 using Strings = Daldalio.Adaxes.Web.UI.Configuration.Resources.Strings;
 
-namespace Daldalio.Adaxes.Web.UI.Configuration.Forms.Wizards.HomepageAction
+namespace Daldalio.Adaxes.Web.UI.Configuration.Utils
 {
 	/// <summary>
 	/// Validator of DN editors.
@@ -23,10 +23,18 @@ namespace Daldalio.Adaxes.Web.UI.Configuration.Forms.Wizards.HomepageAction
 		/// <returns></returns>
 		public static bool Validate(TextBox editor, string emptyDNErrorMessage)
 		{
+			return Validate(editor, null, emptyDNErrorMessage);
+		}
+
+		/// <summary>
+		/// Validates DN editor; the balloons belong to the given components (none: the editor's own).
+		/// </summary>
+		public static bool Validate(TextBox editor, System.ComponentModel.IContainer components, string emptyDNErrorMessage)
+		{
 			// Text made only of whitespace counts as empty.
 			if (String.IsNullOrEmpty(editor.Text.Trim()))
 			{
-				BalloonHelper.ShowBalloon(editor, ToolTipIcon.Error, Strings.UnspecifiedParameter, emptyDNErrorMessage);
+				ShowBalloon(editor, components, Strings.UnspecifiedParameter, emptyDNErrorMessage);
 				return false;
 			}
 
@@ -37,7 +45,7 @@ namespace Daldalio.Adaxes.Web.UI.Configuration.Forms.Wizards.HomepageAction
 			if (expression.InvalidReferences.Count > 0)
 			{
 				// Only the first invalid reference is reported.
-				BalloonHelper.ShowBalloon(editor, ToolTipIcon.Error, Strings.InvalidExpression,
+				ShowBalloon(editor, components, Strings.InvalidExpression,
 					String.Format(CultureInfo.CurrentCulture, Strings.ValueReferenceErrorTemplate, expression.InvalidReferences[0]));
 				return false;
 			}
@@ -56,7 +64,7 @@ namespace Daldalio.Adaxes.Web.UI.Configuration.Forms.Wizards.HomepageAction
 			}
 			catch (InvalidDNException)
 			{
-				BalloonHelper.ShowBalloon(editor, ToolTipIcon.Error, Strings.InvalidValue, Strings.InvalidDN);
+				ShowBalloon(editor, components, Strings.InvalidValue, Strings.InvalidDN);
 				return false;
 			}
 
@@ -75,6 +83,45 @@ namespace Daldalio.Adaxes.Web.UI.Configuration.Forms.Wizards.HomepageAction
 			// Invalid references are not checked here; only valid ones are counted.
 			var expression = new ValueReferenceExpression(editor.Text);
 			return expression.FindAllValueReferences().Count > 0;
+		}
+
+		/// <summary>
+		/// The position of the first invalid value reference in the text; -1 when there is none.
+		/// </summary>
+		public static int GetFirstValueRefErrorPos(string text)
+		{
+			if (String.IsNullOrEmpty(text))
+			{
+				return -1;
+			}
+			foreach (var item in new LowLevelValueReferenceExpression(text).GetItems())
+			{
+				if (item.IsValueReference && !item.IsValid)
+				{
+					return item.StartIndex;
+				}
+			}
+			return -1;
+		}
+
+		/// <summary>
+		/// Determines whether the text contains value references.
+		/// </summary>
+		public static bool ContainsValueReferences(string text)
+		{
+			return !String.IsNullOrEmpty(text) && new ValueReferenceExpression(text).FindAllValueReferences().Count > 0;
+		}
+
+		private static void ShowBalloon(TextBox editor, System.ComponentModel.IContainer components, string title, string message)
+		{
+			if (components == null)
+			{
+				BalloonHelper.ShowBalloon(editor, ToolTipIcon.Error, title, message);
+			}
+			else
+			{
+				BalloonHelper.ShowBalloon(editor, components, ToolTipIcon.Error, title, message);
+			}
 		}
 	}
 }
