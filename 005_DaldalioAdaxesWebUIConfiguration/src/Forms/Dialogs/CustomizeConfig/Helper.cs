@@ -1,3 +1,4 @@
+using ConfigurationManager = Daldalio.Adaxes.Web.UI.Configuration.Settings.ConfigurationManager;
 using WebInterfaceConfigurationType = Daldalio.Adaxes.Models.WebApp.WebInterfaceConfiguration.WebInterfaceConfigurationType;
 
 namespace Daldalio.Adaxes.Web.UI.Configuration.Forms.Dialogs.CustomizeConfig

@@ -1,3 +1,4 @@
+using ConfigurationManager = Daldalio.Adaxes.Web.UI.Configuration.Settings.ConfigurationManager;
 using System;
 using System.ComponentModel;
 using System.Windows.Forms;
@@ -89,7 +90,7 @@ namespace Daldalio.Adaxes.Web.UI.Configuration.Forms.Wizards.RestoreConfiguratio
 
 		void UpdateControls ()
 		{
-			wizard.SetWizardButtons (WizardButton.Back | WizardButton.Next);
+			wizard.SetWizardButtons((int)(WizardButtons.Back | WizardButtons.Next));
 		}
 
 		public override void UpdateData (bool fromControls)
@@ -105,9 +106,9 @@ namespace Daldalio.Adaxes.Web.UI.Configuration.Forms.Wizards.RestoreConfiguratio
 						wizard.FileName = fileNameTextBox.Text;
 						// A file that opens as a .NET configuration file is one site
 						// configuration. Anything else is treated as a zip of several.
-						wizard.FileType = BackupFileHelper.IsApplicationConfigurationFile (fileNameTextBox.Text) ? BackupFileType.SiteConfiguration : BackupFileType.SiteListConfiguration;
+						wizard.FileType = BackupFileHelper.IsApplicationConfigurationFile (fileNameTextBox.Text) ? BackupFileType.ConfigurationFile : BackupFileType.ZipBackupFile;
 
-						if (wizard.FileType == BackupFileType.SiteListConfiguration)
+						if (wizard.FileType == BackupFileType.ZipBackupFile)
 						{
 							ConfigurationManager.RestoreProgress.FillMap(wizard.FileName, wizard.Map);
 						}

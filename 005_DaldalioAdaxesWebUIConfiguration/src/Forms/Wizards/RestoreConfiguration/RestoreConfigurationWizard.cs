@@ -1,3 +1,4 @@
+using ConfigurationManager = Daldalio.Adaxes.Web.UI.Configuration.Settings.ConfigurationManager;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
@@ -70,7 +71,7 @@ namespace Daldalio.Adaxes.Web.UI.Configuration.Forms.Wizards.RestoreConfiguratio
 
 			using (new WaitCursor ())
 			{
-				if (FileType == BackupFileType.SiteListConfiguration)
+				if (FileType == BackupFileType.ZipBackupFile)
 				{
 					// Only checked items are restored, and they are cloned so the restore never
 					// changes the list the pages show.
