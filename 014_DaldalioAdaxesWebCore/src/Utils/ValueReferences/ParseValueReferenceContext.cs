@@ -42,15 +42,14 @@ public class ParseValueReferenceContext
 	/// </summary>
 	public ValueReferenceType GetValRefType(string propertyOrAlias, ParseValueReferenceOptionsDto options = null)
 	{
-		// Integer syntax maps to Dn here, and a user-defined NumInt parameter maps to stInteger,
-		// so it also comes out as Dn.
+		// Int32 syntax maps to Dn here.
 		return GetSyntaxType(propertyOrAlias, options) switch
 		{
-			SyntaxType.stUTCTime or SyntaxType.stGeneralizedTime
-				or SyntaxType.stTimestamp => ValueReferenceType.Date,
-			SyntaxType.stInteger or SyntaxType.stDN
-				or SyntaxType.stDNWithBinary or SyntaxType.stDNWithString => ValueReferenceType.Dn,
-			SyntaxType.stIA5String or SyntaxType.stCaseExactString => "username".Equals(propertyOrAlias, StringComparison.OrdinalIgnoreCase)
+			SyntaxType.DateTime
+				or SyntaxType.Timestamp => ValueReferenceType.Date,
+			SyntaxType.Int32 or SyntaxType.DN
+				or SyntaxType.DNWithBinary or SyntaxType.DNWithString => ValueReferenceType.Dn,
+			SyntaxType.Email or SyntaxType.CaseExactString => "username".Equals(propertyOrAlias, StringComparison.OrdinalIgnoreCase)
 				? ValueReferenceType.Username
 				: ValueReferenceType.Email,
 			_ => ValueReferenceType.Text,
@@ -61,7 +60,7 @@ public class ParseValueReferenceContext
 	{
 		if (string.IsNullOrEmpty(propertyOrAlias))
 		{
-			return SyntaxType.stNone;
+			return SyntaxType.Unknown;
 		}
 
 		SyntaxType? aliasSyntax = null;
@@ -86,8 +85,8 @@ public class ParseValueReferenceContext
 
 			if (aliasSyntax != directoryAttribute.Syntax.Type)
 			{
-				// Mixed syntaxes give stNone, which GetValRefType reports as Text.
-				aliasSyntax = SyntaxType.stNone; // alias can consist from different attribute types
+				// Mixed syntaxes give Unknown, which GetValRefType reports as Text.
+				aliasSyntax = SyntaxType.Unknown; // alias can consist from different attribute types
 				break;
 			}
 		}
@@ -106,19 +105,18 @@ public class ParseValueReferenceContext
 			return GetSyntaxType(parameter);
 		}
 
-		return SyntaxType.stNone;
+		return SyntaxType.Unknown;
 	}
 
 	private static SyntaxType GetSyntaxType(ParameterInfoDtoBase parameter)
 	{
 		return parameter.Type switch
 		{
-			Models.Parameters.ParameterType.Text or Models.Parameters.ParameterType.Boolean
-				or Models.Parameters.ParameterType.Guid or Models.Parameters.ParameterType.MultiValued
-				or Models.Parameters.ParameterType.Objects => SyntaxType.stCaseIgnoreString,
-			Models.Parameters.ParameterType.NumInt => SyntaxType.stInteger,
-			Models.Parameters.ParameterType.Date => SyntaxType.stUTCTime,
-			_ => SyntaxType.stNone,
+			Models.Parameters.ParameterType.Text or Models.Parameters.ParameterType.Check
+				or Models.Parameters.ParameterType.List or Models.Parameters.ParameterType.CheckList
+				or Models.Parameters.ParameterType.ADObject => SyntaxType.String,
+			Models.Parameters.ParameterType.DateTime => SyntaxType.DateTime,
+			_ => SyntaxType.Unknown,
 		};
 	}
 

@@ -24,7 +24,7 @@ namespace Daldalio.Adaxes.Web.Core.AdaxesConfiguration.WebInterface.Provider
 				throw new ArgumentNullException(nameof(configuration));
 			}
 
-			if (configuration.Type != WebInterfaceConfigurationType.Provider)
+			if (configuration.Type != WebInterfaceConfigurationType.WebInterface)
 			{
 				return;
 			}
@@ -110,9 +110,10 @@ namespace Daldalio.Adaxes.Web.Core.AdaxesConfiguration.WebInterface.Provider
 				case ActionType.ManageGroupMembers:
 
 					var mgmAction = (ManageGroupMembersActionDto)actionBase;
-					if (mgmAction.MemberManagement.MultipleSelectionEnabled == null)
+					var memberManagement = mgmAction.MemberManagementCustomization?.CustomizedValue;
+					if (memberManagement != null && memberManagement.MultipleSelectionEnabled == null)
 					{
-						mgmAction.MemberManagement.MultipleSelectionEnabled = true;
+						memberManagement.MultipleSelectionEnabled = true;
 					}
 					break;
 			}
@@ -210,9 +211,9 @@ namespace Daldalio.Adaxes.Web.Core.AdaxesConfiguration.WebInterface.Provider
 				result.AddRange(
 					new[]
 					{
-						ExchangePropertiesRecipientType.Mailbox,
-						ExchangePropertiesRecipientType.MailEnabledUserWithExternalEmail,
-						ExchangePropertiesRecipientType.DisconnectedMailbox
+						ExchangePropertiesRecipientType.UserMailbox,
+						ExchangePropertiesRecipientType.MailEnabledUser,
+						ExchangePropertiesRecipientType.UserMailboxErrors
 					});
 			}
 			else if (string.Equals(objectType, "contact", StringComparison.OrdinalIgnoreCase))
