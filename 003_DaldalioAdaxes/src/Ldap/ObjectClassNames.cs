@@ -327,7 +327,7 @@ namespace Daldalio.Adaxes.Ldap
 		/// group member type by code that checks it, so adding a new member type means listing it
 		/// here too.
 		/// </summary>
-		internal static readonly HashSet<string> GroupMemberTypes = new HashSet<string>(StringComparer.OrdinalIgnoreCase)
+		public static readonly HashSet<string> GroupMemberTypes = new HashSet<string>(StringComparer.OrdinalIgnoreCase)
 		{
 			User,
 			Group,

@@ -221,7 +221,7 @@ public class GetDirectoryObjectRequirementsRequestHandler(
 				break;
 			case DirectoryObjectRequirementsTarget.SendSms:
 				builder.SetSubject(GuessSubjectFromCriteriaSettings(request.CriteriaSettings, [DirectoryObjectRequirementSubject.User]))
-					.SetDefaultCriteria(new Criteria().AddTypes("user", "contact"), request.CriteriaSettings);
+					.SetDefaultCriteria(new Criteria().AddTypes(new[] { "user", "contact" }), request.CriteriaSettings);
 				break;
 			case DirectoryObjectRequirementsTarget.ExecuteCustomCommand:
 				{
@@ -308,7 +308,7 @@ public class GetDirectoryObjectRequirementsRequestHandler(
 					IM365Container m365Container = Context.DirectoryObjectProvider.GetWellKnownObject<IM365Container>(WellKnownDirectoryObject.CloudServicesM365);
 					HashSet<string> allowedDomains = new(StringComparer.OrdinalIgnoreCase);
 					allowedDomains.UnionWith(m365Container.GetAllAssociatedDomains());
-					allowedDomains.UnionWith(managedDomains.GetDomains(DirectoryTypes.OutlookDotComAndOffice365, enabledOnly: true).Select(x => x.Name));
+					allowedDomains.UnionWith(managedDomains.GetDomains(DirectoryTypes.AzureAD, operatingOnly: true).Select(x => x.Name));
 					builder.DirectoryRoots.SetAllowedDomains(allowedDomains.ToArray());
 				}
 			}
@@ -371,7 +371,7 @@ public class GetDirectoryObjectRequirementsRequestHandler(
 				throw new InvalidRequestException();
 
 			args.SetParameter("propertyName", request.Payload.Property);
-			if (request.Payload.EntraIdGroupType != AzureADGroupType.None)
+			if (request.Payload.EntraIdGroupType != AzureADGroupType.Unknown)
 				args.SetParameter("groupType", request.Payload.EntraIdGroupType);
 
 			Criteria criteriaFromSettings = criteriaUtils.ToCriteria(request.CriteriaSettings);
@@ -397,8 +397,8 @@ public class GetDirectoryObjectRequirementsRequestHandler(
 		return target switch
 		{
 			DirectoryObjectRequirementsTarget.PropertyValue => ServiceRequirementsTarget.PropertyValue,
-			DirectoryObjectRequirementsTarget.AddMembers => ServiceRequirementsTarget.AddMembers,
-			DirectoryObjectRequirementsTarget.AddToGroup => ServiceRequirementsTarget.AddToGroup,
+			DirectoryObjectRequirementsTarget.AddMembers => ServiceRequirementsTarget.Members,
+			DirectoryObjectRequirementsTarget.AddToGroup => ServiceRequirementsTarget.MemberOf,
 			DirectoryObjectRequirementsTarget.ExchangeDeliveryOptionsForwardTo => ServiceRequirementsTarget.ExchangeDeliveryOptionsForwardTo,
 			DirectoryObjectRequirementsTarget.ExchangeDeliveryRestrictionsSender => ServiceRequirementsTarget.ExchangeDeliveryRestrictionsSender,
 			DirectoryObjectRequirementsTarget.ExchangeCalendarPermissions => ServiceRequirementsTarget.ExchangeCalendarPermissions,
@@ -575,7 +575,7 @@ public class GetDirectoryObjectRequirementsRequestHandler(
 				criteria = CreateCriteriaForMailEnabled(domain, ["group"]);
 				break;
 
-			case ExchangePropertiesRecipientType.MailEnabledObject:
+			case ExchangePropertiesRecipientType.MailEnabledUserAndContact:
 				criteria = CreateCriteriaForMailEnabled(domain, ["user", "contact"]);
 				break;
 
@@ -609,7 +609,7 @@ public class GetDirectoryObjectRequirementsRequestHandler(
 	/// </summary>
 	private static Criteria CreateCriteriaForMailboxType(ManagedDomainInfo domain, string mailboxType)
 	{
-		if (domain.DomainType == DirectoryType.OutlookDotComAndOffice365)
+		if (domain.DomainType == DirectoryType.AzureAD)
 			return Criteria.Create("adm-SearchAttrMailboxType", mailboxType, "*");
 
 		bool isExchangeOnline = (domain.AvailableExchangeOrganizationTypes & ExchangeOrgTypes.Online) > 0;
@@ -634,7 +634,7 @@ public class GetDirectoryObjectRequirementsRequestHandler(
 	{
 		var mailEnableProperty = SimpleCriteriaItem.CreateEqual("adm-SearchAttrMailEnabled", true);
 
-		if (domain.DomainType == DirectoryType.OutlookDotComAndOffice365)
+		if (domain.DomainType == DirectoryType.AzureAD)
 		{
 			return CreateCriteria(objectTypes, mailEnableProperty);
 		}
@@ -692,7 +692,7 @@ public class GetDirectoryObjectRequirementsRequestHandler(
 	{
 		bool hasMailUsers = (domain.AvailableExchangeOrganizationTypes & ExchangeOrgTypes.External) != 0;
 		bool isExchangeOn = (domain.AvailableExchangeOrganizationTypes & ExchangeOrgTypes.OnPremise) != 0;
-		bool hasArchiveProp = mode == MoveMailboxMode.MailboxWithArchive;
+		bool hasArchiveProp = mode == MoveMailboxMode.PrimaryAndArchive;
 
 		// void criteria
 		if (!hasMailUsers && !isExchangeOn)
@@ -728,7 +728,7 @@ public class GetDirectoryObjectRequirementsRequestHandler(
 			else
 			{
 				// With mail users only, any user is offered, with no mailbox condition.
-				criteria.AddType("user", null);
+				criteria.AddType("user", (CriteriaItem)null);
 			}
 		}
 		else
@@ -776,11 +776,11 @@ public class GetDirectoryObjectRequirementsRequestHandler(
 		Criteria criteria = new Criteria();
 		switch (singleType)
 		{
-			case ConvertMailboxType.SharedMailbox:
+			case ConvertMailboxType.Shared:
 				criteria.AddType("user", SimpleCriteriaItem.CreateEqual("adm-SearchAttrMailboxType", "shared"));
 				break;
 
-			case ConvertMailboxType.RegularMailbox:
+			case ConvertMailboxType.Regular:
 				criteria.AddType("user", SimpleCriteriaItem.CreateEqual("adm-SearchAttrMailboxType", "user"));
 				break;
 
@@ -797,12 +797,12 @@ public class GetDirectoryObjectRequirementsRequestHandler(
 			criteria = criteria.MergeWith(new Criteria(CreateNotRecipientItem(), "user"), LogicalOperator.Or);
 		}
 
-		if (singleType != ConvertMailboxType.RoomMailbox)
+		if (singleType != ConvertMailboxType.Room)
 		{
 			criteria.AddType("adm-RoomMailbox");
 		}
 
-		if (singleType != ConvertMailboxType.EquipmentMailbox)
+		if (singleType != ConvertMailboxType.Equipment)
 		{
 			criteria.AddType("adm-EquipmentMailbox");
 		}
@@ -818,9 +818,9 @@ public class GetDirectoryObjectRequirementsRequestHandler(
 	private static Criteria CreateCriteriaForAddRemoveMember()
 	{
 		Criteria criteria = new Criteria();
-		criteria.AddTypes("user", "contact",
+		criteria.AddTypes(new[] { "user", "contact",
 				"computer", "adm-RoomMailbox", "adm-EquipmentMailbox", "adm-LinkedMailbox",
-				"msDS-ManagedServiceAccount", "msDS-GroupManagedServiceAccount", "msDS-DelegatedManagedServiceAccount")
+				"msDS-ManagedServiceAccount", "msDS-GroupManagedServiceAccount", "msDS-DelegatedManagedServiceAccount" })
 				.AddType("group", SimpleCriteriaItem.CreateNotEqual("adm-SearchAttrGroupType", "microsoft 365"));
 		return criteria;
 	}
@@ -860,7 +860,7 @@ public class GetDirectoryObjectRequirementsRequestHandler(
 						continue; // directory root isn't visible
 
 					// hide management domain container
-					if (topLevelObject.ObjectTypeCode == DirectoryObjectTypeCode.ManagementDomain
+					if (topLevelObject.ObjectTypeCode == Models.Directory.DirectoryObjectTypeCode.DomainDns
 					 && !managedDomains.IsDomainVisible(topLevelObject))
 					{
 						continue;
@@ -1126,7 +1126,7 @@ public class GetDirectoryObjectRequirementsRequestHandler(
 		{
 			AdmDirectoryObjectRequirementsArgs requirementsArgs = new()
 			{
-				Target = ServiceRequirementsTarget.AddToGroup,
+				Target = ServiceRequirementsTarget.MemberOf,
 				ObjectPaths = objectIds.Select(k => k.ToAdsPath()).ToArray()
 			};
 			AdmDirectoryObjectRequirements requirements = (AdmDirectoryObjectRequirements)adaxesService.GetDirectoryObjectRequirementsFactory()
@@ -1200,7 +1200,7 @@ public class GetDirectoryObjectRequirementsRequestHandler(
 
 		AdmDirectoryObjectRequirementsArgs requirementsArgs = new()
 		{
-			Target = ServiceRequirementsTarget.AddMembers,
+			Target = ServiceRequirementsTarget.Members,
 			ObjectPaths = objectIds.Select(k => k.ToAdsPath()).ToArray()
 		};
 
@@ -1253,8 +1253,8 @@ public class GetDirectoryObjectRequirementsRequestHandler(
 		Dictionary<WellKnownDirectoryObject, BackendContainerInfo>? commonBackendContainers = null;
 		if (remaining != null)
 		{
-			// Deleted objects must be resolvable here, so allowDeleted is set.
-			var resolved = objKeyResolver.ResolveObjectKeys(objectIds, GetCreateDirectoryObjectParams(), allowDeleted: true);
+			// Deleted objects must be resolvable here, so searchTombstone is set.
+			var resolved = objKeyResolver.ResolveObjectKeys(objectIds, GetCreateDirectoryObjectParams(), searchTombstone: true);
 
 			foreach (var kvp in resolved)
 			{
@@ -1303,7 +1303,7 @@ public class GetDirectoryObjectRequirementsRequestHandler(
 				[DirectoryObjectRequirementSubject.User,
 				DirectoryObjectRequirementSubject.MailboxRoom,
 				DirectoryObjectRequirementSubject.MailboxEquipment]))
-			.SetDefaultCriteria(new Criteria().AddTypes("user", "adm-RoomMailbox", "adm-EquipmentMailbox"), request.CriteriaSettings);
+			.SetDefaultCriteria(new Criteria().AddTypes(new[] { "user", "adm-RoomMailbox", "adm-EquipmentMailbox" }), request.CriteriaSettings);
 	}
 
 	private void BuildRequirementsForReports(DirectoryObjectRequirementsBuilder builder)
@@ -1579,7 +1579,7 @@ public class GetDirectoryObjectRequirementsRequestHandler(
 			case ExchangePropertiesRecipientType.MailEnabledGroup:
 				return DirectoryObjectRequirementSubject.Group;
 
-			case ExchangePropertiesRecipientType.MailEnabledObject:
+			case ExchangePropertiesRecipientType.MailEnabledUserAndContact:
 				return GuessSubjectFromCriteriaSettings(criteriaSettings, [DirectoryObjectRequirementSubject.User]);
 
 			case ExchangePropertiesRecipientType.RoomMailbox:
@@ -1760,7 +1760,7 @@ public class GetDirectoryObjectRequirementsRequestHandler(
 				return this;
 			}
 
-			return SetAllowedDomains(owner.managedDomains.GetDomains(directoryType, enabledOnly: true).Select(domain => domain.Name));
+			return SetAllowedDomains(owner.managedDomains.GetDomains(directoryType, operatingOnly: true).Select(domain => domain.Name));
 		}
 
 		/// <summary>
@@ -1769,7 +1769,7 @@ public class GetDirectoryObjectRequirementsRequestHandler(
 		/// </summary>
 		public DirectoryRootsBuilder SetAllowedDomains(ExchangeOrgTypes organizationType, DirectoryTypes directoryType = DirectoryTypes.All)
 		{
-			var domains = owner.managedDomains.GetDomains(DirectoryTypes.All, enabledOnly: true);
+			var domains = owner.managedDomains.GetDomains(DirectoryTypes.All, operatingOnly: true);
 
 			return SetAllowedDomains(
 				domains.Where(domain =>
@@ -1804,7 +1804,7 @@ public class GetDirectoryObjectRequirementsRequestHandler(
 				return this;
 			}
 
-			var domains = owner.managedDomains.GetDomains(DirectoryTypes.All, enabledOnly: true);
+			var domains = owner.managedDomains.GetDomains(DirectoryTypes.All, operatingOnly: true);
 
 			return SetAllowedDomains(
 				domains.Where(domain => objectClass.IsApplicableFor(domain.ForestName))
@@ -1849,7 +1849,7 @@ public class GetDirectoryObjectRequirementsRequestHandler(
 			IReadOnlyList<ManagedDomainInfo> domains;
 			if (allowedDomains == null)
 			{
-				domains = owner.managedDomains.GetDomains(DirectoryTypes.All, enabledOnly: true);
+				domains = owner.managedDomains.GetDomains(DirectoryTypes.All, operatingOnly: true);
 			}
 			else
 			{
@@ -1916,7 +1916,7 @@ public class GetDirectoryObjectRequirementsRequestHandler(
 					}
 				}
 
-				foreach (var domain in owner.managedDomains.GetDomains(DirectoryTypes.All, enabledOnly: true))
+				foreach (var domain in owner.managedDomains.GetDomains(DirectoryTypes.All, operatingOnly: true))
 				{
 					if (!string.IsNullOrEmpty(defaultDomain)
 						&& defaultDomain!.Equals(domain.Name, StringComparison.OrdinalIgnoreCase))
