@@ -6,6 +6,7 @@ using System.Security.AccessControl;
 using Daldalio.Adaxes.Adsi.Exceptions;
 using Daldalio.Adaxes.Adsi.Resources;
 using Daldalio.Adaxes.Adsi.Utils;
+using Daldalio.Adaxes.Directory.ServerInfo;
 using Daldalio.Adaxes.Interop;
 using Daldalio.Adaxes.Interop.Adsi;
 using Daldalio.Adaxes.Interop.Adsi.AccessControl;
@@ -163,6 +164,52 @@ namespace Daldalio.Adaxes.Adsi
             }
 
             return true;
+        }
+
+        // The ADSI data type of an Active Directory attribute syntax; a custom syntax has none.
+        public static ADSTYPEENUM ConvertSyntaxToAdsType(NtdsSyntax syntax)
+        {
+            switch (syntax)
+            {
+                case NtdsSyntax.DistinguishedName:
+                    return ADSTYPEENUM.ADSTYPE_DN_STRING;
+                case NtdsSyntax.CaseExactString:
+                    return ADSTYPEENUM.ADSTYPE_CASE_EXACT_STRING;
+                case NtdsSyntax.ObjectIdentifier:
+                case NtdsSyntax.CaseIgnoreString:
+                case NtdsSyntax.DirectoryString:
+                case NtdsSyntax.ORName:
+                case NtdsSyntax.PresentationAddress:
+                case NtdsSyntax.AccessPointDistinguishedName:
+                    return ADSTYPEENUM.ADSTYPE_CASE_IGNORE_STRING;
+                case NtdsSyntax.PrintableString:
+                case NtdsSyntax.IA5String:
+                    return ADSTYPEENUM.ADSTYPE_PRINTABLE_STRING;
+                case NtdsSyntax.NumericString:
+                    return ADSTYPEENUM.ADSTYPE_NUMERIC_STRING;
+                case NtdsSyntax.DistinguishedNameWithBinary:
+                    return ADSTYPEENUM.ADSTYPE_DN_WITH_BINARY;
+                case NtdsSyntax.DistinguishedNameWithString:
+                    return ADSTYPEENUM.ADSTYPE_DN_WITH_STRING;
+                case NtdsSyntax.Boolean:
+                    return ADSTYPEENUM.ADSTYPE_BOOLEAN;
+                case NtdsSyntax.Integer:
+                case NtdsSyntax.Enumeration:
+                    return ADSTYPEENUM.ADSTYPE_INTEGER;
+                case NtdsSyntax.OctetString:
+                case NtdsSyntax.ReplicaLink:
+                case NtdsSyntax.SecurityIdentifier:
+                    return ADSTYPEENUM.ADSTYPE_OCTET_STRING;
+                case NtdsSyntax.UniversalCoordinatedTime:
+                case NtdsSyntax.GeneralizedTime:
+                    return ADSTYPEENUM.ADSTYPE_UTC_TIME;
+                case NtdsSyntax.SecurityDescriptor:
+                    return ADSTYPEENUM.ADSTYPE_NT_SECURITY_DESCRIPTOR;
+                case NtdsSyntax.LargeInteger:
+                    return ADSTYPEENUM.ADSTYPE_LARGE_INTEGER;
+                default:
+                    return ADSTYPEENUM.ADSTYPE_UNKNOWN;
+            }
         }
 
         protected AdsType(ADSTYPEENUM type)
