@@ -36,14 +36,14 @@ namespace Daldalio.Adaxes.Web.Core.Directory.Schema
             // all is therefore treated as multi-valued.
             if ((options & AttributeTypeOptions.SingleValued) == 0)
                 result |= PropertyOptions.MultiValued;
-            if ((options & AttributeTypeOptions.Retrievable) != 0)
+            if ((options & AttributeTypeOptions.CanRead) != 0)
                 result |= PropertyOptions.CanRead;
-            if ((options & AttributeTypeOptions.Modifiable) != 0)
+            if ((options & AttributeTypeOptions.CanWrite) != 0)
                 result |= PropertyOptions.CanWrite;
-            if ((options & AttributeTypeOptions.InitialUpdateAllowed) != 0)
+            if ((options & AttributeTypeOptions.CanWriteOnCreate) != 0)
                 result |= PropertyOptions.CanWriteOnCreate;
-            // This flag is also inverted: anything not marked Hidden is visible by default.
-            if ((options & AttributeTypeOptions.Hidden) == 0)
+            // This flag is also inverted: anything not shown in the advanced view only is visible by default.
+            if ((options & AttributeTypeOptions.ShowInAdvancedViewOnly) == 0)
                 result |= PropertyOptions.VisibleByDefault;
             if (attribute.CanBeColumn())
                 result |= PropertyOptions.CanBeColumn;
@@ -97,7 +97,7 @@ namespace Daldalio.Adaxes.Web.Core.Directory.Schema
         public static bool IsAdaxesCalculated(this AttributeType attribute)
         {
             ExceptionHelper.ThrowIfNull(attribute, "attribute");
-            return AttributeNames.AdaxesCalculatedAttributes.Contains(attribute.Name);
+            return global::Daldalio.Adaxes.Directory.ServerInfo.NtdsSchemaQuery.AdaxesCalculatedAttributes.Contains(attribute.Name);
         }
 
         /// <summary>
@@ -131,43 +131,39 @@ namespace Daldalio.Adaxes.Web.Core.Directory.Schema
             switch (syntaxType)
             {
                 case SyntaxType.Boolean:
-                case SyntaxType.Interval:
                     return DirectoryValueType.Boolean;
-                case SyntaxType.Enumeration:
-                    return DirectoryValueType.Number;
+                case SyntaxType.Guid:
+                    return DirectoryValueType.Guid;
+                case SyntaxType.Timestamp:
+                case SyntaxType.AccountExpires:
+                    return DirectoryValueType.Timestamp;
+                case SyntaxType.UserParameters:
+                    return DirectoryValueType.UserParameters;
+                case SyntaxType.M365Licenses:
+                    return DirectoryValueType.M365Licenses;
+                case SyntaxType.MembershipRules:
+                    return DirectoryValueType.MembershipRules;
+                case SyntaxType.RecurrencePattern:
+                    return DirectoryValueType.RecurrencePattern;
                 case SyntaxType.NumericString:
                     return DirectoryValueType.String;
-                case SyntaxType.IntegerLarge:
-                    return DirectoryValueType.Currency;
-                case SyntaxType.SecurityIdentifier:
-                case SyntaxType.SecurityIdentifierString:
-                    return DirectoryValueType.SecurityIdentifier;
-                case SyntaxType.UnicodeString:
-                    return DirectoryValueType.Text;
-                case SyntaxType.IpAddress:
-                    return DirectoryValueType.IP;
-                case SyntaxType.XmlString:
-                    return DirectoryValueType.Xml;
             }
             switch (syntaxType.GetBaseSyntax())
             {
-                case SyntaxType.Boolean:
-                case SyntaxType.DistinguishedName:
-                    return DirectoryValueType.DistinguishedName;
-                case SyntaxType.OctetString:
-                    return DirectoryValueType.ByteArray;
-                case SyntaxType.PresentationAddress:
-                    return DirectoryValueType.Filetime;
-                case SyntaxType.Time:
-                    return DirectoryValueType.DateTime;
-                case SyntaxType.Literal:
-                case SyntaxType.DnString:
-                case SyntaxType.OrName:
+                case SyntaxType.DN:
+                    return DirectoryValueType.DN;
+                case SyntaxType.String:
                     return DirectoryValueType.String;
-                case SyntaxType.DecisionSupportDataDn:
-                    return DirectoryValueType.Moniker;
-                case SyntaxType.DsaSignature:
+                case SyntaxType.Int32:
+                    return DirectoryValueType.Integer;
+                case SyntaxType.Int64:
+                    return DirectoryValueType.LargeInteger;
+                case SyntaxType.Binary:
                     return DirectoryValueType.Binary;
+                case SyntaxType.DateTime:
+                    return DirectoryValueType.DateTime;
+                case SyntaxType.Sid:
+                    return DirectoryValueType.Sid;
                 case SyntaxType.SecurityDescriptor:
                     return DirectoryValueType.SecurityDescriptor;
             }
@@ -177,7 +173,7 @@ namespace Daldalio.Adaxes.Web.Core.Directory.Schema
         /// <summary>
         /// A case-insensitive copy of the known custom attribute names.
         /// </summary>
-        private static readonly HashSet<string> adaxesCustomAttributes = new(AttributeNames.AdaxesCustomAttributes,
+        private static readonly HashSet<string> adaxesCustomAttributes = new(global::Daldalio.Adaxes.Directory.ServerInfo.NtdsSchemaQuery.AdaxesCustomAttributes,
             StringComparer.OrdinalIgnoreCase);
 
         /// <summary>

@@ -57,7 +57,7 @@ public class PropertiesRequestHandler :
                 }
 
                 var propertyDto = PropertyDto.Create(attribute, directoryType,
-                    schemaOps.GetAttributeDisplayName(attribute, Directory.GetAttributeDisplayNameOptions.None));
+                    schemaOps.GetAttributeDisplayName(attribute, GetAttributeDisplayNameOptions.None), false);
 
                 properties.Add(propertyDto);
             }
@@ -93,10 +93,10 @@ public class PropertiesRequestHandler :
             if ((directoryType & DirectoryTypes.AzureAD) != 0)
             {
                 azureADAttrs = schemaOps.GetObjectClassAttributes(objectClass.Name,
-                      QueryAttributeOptions.Settable
-                    | QueryAttributeOptions.File
-                    | QueryAttributeOptions.InMust
-                    | QueryAttributeOptions.InMay,
+                      QueryAttributeOptions.IncludeSuperiors
+                    | QueryAttributeOptions.RespectContentRule
+                    | QueryAttributeOptions.GetRequiredAttributes
+                    | QueryAttributeOptions.GetOptionalAttributes,
                     DirectoryTypes.AzureAD);
             }
 
@@ -104,10 +104,10 @@ public class PropertiesRequestHandler :
             if ((directoryType & DirectoryTypes.OnPremise) != 0)
             {
                 onPremiseAttrs = schemaOps.GetObjectClassAttributes(objectClass.Name,
-                      QueryAttributeOptions.Settable
-                    | QueryAttributeOptions.File
-                    | QueryAttributeOptions.InMust
-                    | QueryAttributeOptions.InMay,
+                      QueryAttributeOptions.IncludeSuperiors
+                    | QueryAttributeOptions.RespectContentRule
+                    | QueryAttributeOptions.GetRequiredAttributes
+                    | QueryAttributeOptions.GetOptionalAttributes,
                     DirectoryTypes.OnPremise);
             }
 
@@ -151,8 +151,8 @@ public class PropertiesRequestHandler :
                 }
 
                 AttributeDisplayName displayName =
-                    schemaOps.GetAttributeDisplayName(attribute.Name, Directory.GetAttributeDisplayNameOptions.None);
-                var dto = PropertyDto.Create(attribute, directoryType, displayName, addType: false);
+                    schemaOps.GetAttributeDisplayName(attribute.Name, GetAttributeDisplayNameOptions.None);
+                var dto = PropertyDto.Create(attribute, directoryType, displayName, false);
                 // Create sets the requested directory kinds, but the property should carry only
                 // the kinds whose schema actually lists it for these object types, so the flags
                 // start empty and are added per object type.
@@ -191,7 +191,7 @@ public class PropertiesRequestHandler :
         var properties = new List<PropertyDto>(request.Names.Length);
         foreach (string name in request.Names)
         {
-            AttributeType? attribute = schemaOps.GetAttribute(name, throwIfNotExists: true);
+            AttributeType? attribute = schemaOps.GetAttribute(name, suppressNotFoundException: true);
             // Names that resolve to null are dropped, so the result can be shorter than the
             // requested list and its indexes need not match.
             if (attribute is null)
@@ -204,7 +204,7 @@ public class PropertiesRequestHandler :
             // Properties requested by name always report both directory kinds, whatever the schema
             // says.
             var dto = PropertyDto.Create(attribute, DirectoryTypes.OnPremise | DirectoryTypes.AzureAD,
-                schemaOps.GetAttributeDisplayName(attribute.Name, Directory.GetAttributeDisplayNameOptions.None));
+                schemaOps.GetAttributeDisplayName(attribute.Name, GetAttributeDisplayNameOptions.None), false);
             properties.Add(dto);
         }
 
@@ -260,20 +260,20 @@ public class PropertiesRequestHandler :
             if ((directoryType & DirectoryTypes.AzureAD) != 0)
             {
                 availableNames.UnionWith(schemaOps.GetObjectClassAttributes(objectClass.Name,
-                      QueryAttributeOptions.Settable
-                    | QueryAttributeOptions.File
-                    | QueryAttributeOptions.InMust
-                    | QueryAttributeOptions.InMay,
+                      QueryAttributeOptions.IncludeSuperiors
+                    | QueryAttributeOptions.RespectContentRule
+                    | QueryAttributeOptions.GetRequiredAttributes
+                    | QueryAttributeOptions.GetOptionalAttributes,
                     DirectoryTypes.AzureAD));
             }
 
             if ((directoryType & DirectoryTypes.OnPremise) != 0)
             {
                 availableNames.UnionWith(schemaOps.GetObjectClassAttributes(objectClass.Name,
-                      QueryAttributeOptions.Settable
-                    | QueryAttributeOptions.File
-                    | QueryAttributeOptions.InMust
-                    | QueryAttributeOptions.InMay,
+                      QueryAttributeOptions.IncludeSuperiors
+                    | QueryAttributeOptions.RespectContentRule
+                    | QueryAttributeOptions.GetRequiredAttributes
+                    | QueryAttributeOptions.GetOptionalAttributes,
                     DirectoryTypes.OnPremise));
             }
         }
@@ -332,9 +332,9 @@ public class PropertiesRequestHandler :
             {
                 required = schemaOps.CanObjectClassContainAttribute("top",
                                                                     property,
-                                                                    QueryAttributeOptions.InMust
-                                                                  | QueryAttributeOptions.Settable
-                                                                  | QueryAttributeOptions.File
+                                                                    QueryAttributeOptions.GetRequiredAttributes
+                                                                  | QueryAttributeOptions.IncludeSuperiors
+                                                                  | QueryAttributeOptions.RespectContentRule
                                                                   | (QueryAttributeOptions)16,
                                                                     DirectoryTypes.AzureAD | DirectoryTypes.OnPremise);
             }
@@ -342,7 +342,7 @@ public class PropertiesRequestHandler :
             {
                 foreach (ObjectClass? objectClass in schemaOps.GetAllObjectClasses())
                 {
-                    if (objectClass.IsInAttributes(property, AttributeRelationTypes.Must, null))
+                    if (objectClass.IsInAttributes(property, AttributeRelationTypes.Required, null))
                     {
                         required = true;
                     }
@@ -362,7 +362,7 @@ public class PropertiesRequestHandler :
             }
 
             if (schemaOps.CanObjectClassContainAttribute(objectType, request.Property,
-                    QueryAttributeOptions.InMust | QueryAttributeOptions.Settable | QueryAttributeOptions.File
+                    QueryAttributeOptions.GetRequiredAttributes | QueryAttributeOptions.IncludeSuperiors | QueryAttributeOptions.RespectContentRule
                     | (QueryAttributeOptions)16,
                     DirectoryTypes.AzureAD | DirectoryTypes.OnPremise))
             {
@@ -424,7 +424,7 @@ public class PropertiesRequestHandler :
         var result = new List<ObjectClass>(names.Count);
         foreach (string typeName in names)
         {
-            ObjectClass? type = schemaOps.GetObjectClass(typeName, throwIfNotExists: true);
+            ObjectClass? type = schemaOps.GetObjectClass(typeName, suppressNotFoundException: true);
             if (type is not null && (predicate is null || predicate(type)))
             {
                 result.Add(type);

@@ -81,8 +81,8 @@ namespace Daldalio.Adaxes.Web.Core.Directory.Schema.Dto
                 SingleValuedFor = attribute.GetSingleValuedFor(),
             };
 
-            // Range limits are not reported for Enumeration or SecurityDescriptor syntaxes.
-            if (attribute.Syntax.Type != SyntaxType.Enumeration && attribute.Syntax.Type != SyntaxType.SecurityDescriptor)
+            // Range limits are not reported for SecurityDescriptor syntaxes.
+            if (attribute.Syntax.Type != SyntaxType.SecurityDescriptor)
             {
                 dto.MinRange = attribute.RangeLower;
                 dto.MaxRange = attribute.RangeUpper;
