@@ -29,7 +29,7 @@ namespace Daldalio.Adaxes.Web.App.Directory.Api
 
         /// <summary>
         /// Returns every schema attribute the host settings allow, marked with
-        /// DirectoryTypes.Action and its display name.
+        /// DirectoryTypes.All and its display name.
         /// </summary>
         public Task<IList<PropertyDto>> Handle(GetInitialPropertiesRequest request, CancellationToken cancellationToken)
         {
@@ -41,7 +41,7 @@ namespace Daldalio.Adaxes.Web.App.Directory.Api
                 // the schema has.
                 if (this.hostAppSettings.IsPropertyAllowed(item.Name))
                 {
-                    properties.Add(PropertyDto.Create(item, DirectoryTypes.Action, this.schema.GetAttributeDisplayName(item.Name), true));
+                    properties.Add(PropertyDto.Create(item, DirectoryTypes.All, this.schema.GetAttributeDisplayName(item.Name), true));
                 }
             }
 
