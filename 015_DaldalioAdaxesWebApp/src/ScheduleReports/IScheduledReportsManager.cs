@@ -1,8 +1,8 @@
 using System;
 using System.Threading.Tasks;
+using Daldalio.Adaxes.Web.Common.ScheduledReports;
 using Daldalio.Adaxes.Web.Core.ListItems;
 using Daldalio.Adaxes.Web.Core.OperationExecution;
-using Daldalio.Adaxes.Web.Core.Services;
 
 namespace Daldalio.Adaxes.Web.App.ScheduleReports
 {

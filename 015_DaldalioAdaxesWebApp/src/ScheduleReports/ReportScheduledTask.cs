@@ -2,8 +2,8 @@ using System;
 using System.Globalization;
 using System.Web;
 using Daldalio.Adaxes.Interop.Adsi.ScheduledTasks;
+using Daldalio.Adaxes.Web.Common.ScheduledReports;
 using Daldalio.Adaxes.Web.Common.Utils;
-using Daldalio.Adaxes.Modules.ModuleService.Messages;
 
 namespace Daldalio.Adaxes.Web.App.ScheduleReports
 {
