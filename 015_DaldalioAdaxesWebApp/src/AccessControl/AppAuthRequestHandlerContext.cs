@@ -73,7 +73,7 @@ namespace Daldalio.Adaxes.Web.App.AccessControl
                 AccessControlSettingsDto accessControl = currentConfig.AccessControlForUsers;
                 // With this type and no allowed items, nobody could pass the access check, so
                 // sign-in is refused before an authenticator is created.
-                if (accessControl.Type == AccessControlType.AuthenticatedUsers
+                if (accessControl.Type == AccessControlType.AllowSpecific
                     && accessControl.AllowedSpecificItems.IsNullOrEmpty())
                 {
                     throw new UnauthorizedAccessException(Strings.LoginIsNotAllowed);

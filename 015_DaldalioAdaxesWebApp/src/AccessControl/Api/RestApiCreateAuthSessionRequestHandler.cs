@@ -35,7 +35,7 @@ public class RestApiCreateAuthSessionRequestHandler : IRequestHandler<RestApiCre
 
         try
         {
-            authenticator.SetCredentials(new(request.Username, request.Password));
+            authenticator.SetCredentials(new(request.Username, request.Password, null));
 
             // The session only exists once registration succeeds; its Id and expiry become the
             // client's session handle.
