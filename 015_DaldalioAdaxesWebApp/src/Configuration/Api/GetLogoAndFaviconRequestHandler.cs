@@ -88,7 +88,7 @@ namespace Daldalio.Adaxes.Web.App.Configuration.Api
 		public WebInterfaceConfigurationBase GetConfiguration(string configurationName)
 		{
 			WebInterfaceConfigurationBase configuration =
-				this.configurationProvider.GetConfiguration(configurationName);
+				this.configurationProvider.GetConfiguration(configurationName, GetConfigurationOptions.None);
 
 			// Disabled configurations are treated exactly like missing ones, so their images
 			// cannot be fetched by name.

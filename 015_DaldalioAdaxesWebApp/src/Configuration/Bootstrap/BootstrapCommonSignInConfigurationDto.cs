@@ -45,8 +45,8 @@ public class BootstrapCommonSignInConfigurationDto : BootstrapWebInterfaceConfig
         // The execution log is always shown disabled on this page.
         this.ExecutionLog = new ()
         {
-            DisplayMode = ExecutionLogDisplayMode.Disabled,
-            ExpandMode = ExecutionLogExpandMode.AllSteps,
+            DisplayMode = ExecutionLogDisplayMode.Never,
+            ExpandMode = ExecutionLogExpandMode.Always,
         };
         this.SignOutIdlePeriod = commonSignInSignOutIdlePeriod;
 

@@ -4,7 +4,6 @@ using System;
 using System.Linq;
 using System.Text.Json.Serialization;
 using Dto;
-using Daldalio.Adaxes.Models.AdaxesObjects;
 using Daldalio.Adaxes.Models.WebApp.WebInterfaceConfiguration;
 using Daldalio.Adaxes.Models.WebApp.WebInterfaceConfiguration.Actions.Utils;
 using Daldalio.Adaxes.Models.WebApp.WebInterfaceConfiguration.Browsing;
@@ -252,7 +251,7 @@ public class BootstrapWebInterfaceConfigurationDto : BootstrapWebInterfaceConfig
     /// </summary>
     private static bool DetermineRestrictAccessForAllUsers(AccessControlSettingsDto accessControlSettings)
     {
-        if (accessControlSettings.Type == AccessControlType.AllowExplicitly
+        if (accessControlSettings.Type == AccessControlType.AllowSpecific
             && accessControlSettings.AllowedSpecificItems.IsNullOrEmpty())
         {
             return true;

@@ -5,6 +5,7 @@ using Newtonsoft.Json.Linq;
 using Daldalio.Adaxes.Web.App.Directory.Api;
 using Daldalio.Adaxes.Web.Common.Resources;
 using Daldalio.Adaxes.Web.Core.Common.Errors;
+using Daldalio.Adaxes.Web.Core.Directory.Api;
 
 namespace Daldalio.Adaxes.Web.App.Directory.Controllers
 {
