@@ -1,5 +1,4 @@
 using System;
-using Daldalio.Adaxes.Web.Common.Scope;
 using Daldalio.Adaxes.Web.Core.AdaxesConfiguration.WebInterface.Provider;
 
 namespace Daldalio.Adaxes.Web.App.Configuration
