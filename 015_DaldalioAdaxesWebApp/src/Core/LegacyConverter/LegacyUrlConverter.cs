@@ -3,15 +3,11 @@ using System.Collections.Generic;
 using System.Collections.Specialized;
 
 using Daldalio.Adaxes.Adsi;
-using Daldalio.Adaxes.Adsi.Axo;
-using Daldalio.Adaxes.Interop.Adsi.Adxapi;
-using Daldalio.Adaxes.Interop.Adsi.Managed;
 using Daldalio.Adaxes.Interop.Adsi.Management.WebUI.Operations;
-using Daldalio.Adaxes.Interop.Adsi.Oids;
+using Daldalio.Adaxes.Models;
 using Daldalio.Adaxes.Utils;
 using Daldalio.Adaxes.Web.App.Core.Controllers;
 using Daldalio.Adaxes.Web.Core.Common;
-using Daldalio.Adaxes.Web.Core.UrlHelpers.Util;
 using Daldalio.Adaxes.Web.Core.Utils;
 
 namespace Daldalio.Adaxes.Web.App.Core.LegacyConverter
@@ -159,7 +155,7 @@ namespace Daldalio.Adaxes.Web.App.Core.LegacyConverter
                 SaveParameter(
                     stateParameters,
                     "operation",
-                    ADM_WEBUI_OPERATION_TYPE_ENUM.ADM_WEBUI_OPERATION_TYPE_USER_ADVANCED_SETTINGS);
+                    ADM_WEBUI_OPERATION_TYPE_ENUM.ADM_WEBUI_OPERATION_TYPE_EDIT_USER_ADVANCED_PARAMETERS);
             }
 
             if (StringComparer.OrdinalIgnoreCase.Equals(page, "CreateObject"))
@@ -262,11 +258,11 @@ namespace Daldalio.Adaxes.Web.App.Core.LegacyConverter
             // Only LDAP, provider GUID and SID paths give a key; any other path type gives null.
             switch (path.PathType)
             {
-                case AdsPathType.ADS_PATH_LDAP:
+                case AdsPathType.DN:
                     return new DNDirectoryObjectKey(path.DN);
-                case AdsPathType.ADS_PATH_PROVIDER:
+                case AdsPathType.Guid:
                     return new GuidDirectoryObjectKey(path.Guid);
-                case AdsPathType.ADS_PATH_SID:
+                case AdsPathType.Sid:
                     return new SidDirectoryObjectKey(path.Sid);
             }
 
