@@ -1,12 +1,9 @@
 using Daldalio.Adaxes.Adsi;
 using Daldalio.Adaxes.Utils;
-using Daldalio.Adaxes.Utils.DirectoryServices;
-using Daldalio.Adaxes.Web.Common.Directory.Search.Scopes.Filters;
 using Daldalio.Adaxes.Web.Core.Directory.Search.Scopes;
 using Daldalio.Adaxes.Web.Core.Directory.Search.Scopes.Filters;
 using Daldalio.Adaxes.Web.Core.Utils.DI;
 using Daldalio.Adaxes.Web.Core.Utils;
-using Daldalio.Adaxes.Web.App.Directory.Dal;
 
 namespace Daldalio.Adaxes.Web.App.Directory.Search.Scopes.Filters
 {
