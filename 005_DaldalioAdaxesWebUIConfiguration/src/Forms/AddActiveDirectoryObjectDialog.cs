@@ -16,7 +16,7 @@ namespace Daldalio.Adaxes.Web.UI.Configuration.Forms
 			InitializeComponent();
 
 			this.Text = edit ? Resources.Strings.EditAdObjectText : Resources.Strings.AddAdObjectText;
-			this.dnTb.Configure(SearchDn.Config.ADPane(configurationType), new String[0], this.dnExampleLink);
+			this.dnTb.Configure(Dialogs.SearchDn.Config.ADPane(configurationType), new String[0], this.dnExampleLink);
 		}
 
 		private void okButton_Click(Object sender, EventArgs e)

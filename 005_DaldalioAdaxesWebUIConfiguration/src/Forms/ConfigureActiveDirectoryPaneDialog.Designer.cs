@@ -82,8 +82,8 @@ namespace Daldalio.Adaxes.Web.UI.Configuration.Forms
             //
             // upDownImageList.Images
             //
-            this.upDownImageList.Images.Add(Forms.ResourceRetriever.GetImageResource("MoveUp.bmp"));
-            this.upDownImageList.Images.Add(Forms.ResourceRetriever.GetImageResource("MoveDown.bmp"));
+            this.upDownImageList.Images.Add(ResourceRetriever.GetImageResource("MoveUp.bmp"));
+            this.upDownImageList.Images.Add(ResourceRetriever.GetImageResource("MoveDown.bmp"));
             this.upDownImageList.TransparentColor = System.Drawing.Color.Black;
             //
             // titleLabel

@@ -11,5 +11,8 @@ namespace Daldalio.Adaxes.Web.UI.Configuration.Forms
 		/// Gets the selected configuration; null when none is selected.
 		/// </summary>
 		WebInterfaceConfiguration GetCurrentConfiguration();
+
+		/// <summary>Refreshes the context after a change made outside its own controls.</summary>
+		void ContextChangeHandler();
 	}
 }

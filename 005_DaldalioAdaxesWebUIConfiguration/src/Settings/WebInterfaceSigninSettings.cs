@@ -95,6 +95,19 @@ namespace Daldalio.Adaxes.Web.UI.Configuration.Settings
             PageSubHeader.Load();
         }
 
+        /// <summary>
+        /// Resolves the display names of the user name properties from the schema of the
+        /// configuration's service.
+        /// </summary>
+        public void LoadDataFromService()
+        {
+            var schema = WebInterfaceConfigurationManager.Instance.GetServiceSchema(ConfigurationType, e => { });
+            foreach (var propertySettings in UsernameProperties)
+            {
+                propertySettings.LoadDataFromService(schema);
+            }
+        }
+
         public override void Save()
         {
             ExceptionThrowHelper.ThrowIfConfigElementIsNull(this.configurationObject);

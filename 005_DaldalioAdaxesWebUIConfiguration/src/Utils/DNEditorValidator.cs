@@ -13,7 +13,7 @@ namespace Daldalio.Adaxes.Web.UI.Configuration.Utils
 	/// <summary>
 	/// Validator of DN editors.
 	/// </summary>
-	internal class DNEditorValidator
+	internal static class DNEditorValidator
 	{
 		/// <summary>
 		/// Validates DN editor.
@@ -29,7 +29,7 @@ namespace Daldalio.Adaxes.Web.UI.Configuration.Utils
 		/// <summary>
 		/// Validates DN editor; the balloons belong to the given components (none: the editor's own).
 		/// </summary>
-		public static bool Validate(TextBox editor, System.ComponentModel.IContainer components, string emptyDNErrorMessage)
+		public static bool Validate(this TextBox editor, System.ComponentModel.IContainer components, string emptyDNErrorMessage)
 		{
 			// Text made only of whitespace counts as empty.
 			if (String.IsNullOrEmpty(editor.Text.Trim()))
@@ -78,7 +78,7 @@ namespace Daldalio.Adaxes.Web.UI.Configuration.Utils
 		/// <returns>
 		/// 	<c>true</c> if text contains value references; otherwise, <c>false</c>.
 		/// </returns>
-		public static bool ContainsValueReferences(TextBox editor)
+		public static bool ContainsValueReferences(this TextBox editor)
 		{
 			// Invalid references are not checked here; only valid ones are counted.
 			var expression = new ValueReferenceExpression(editor.Text);

@@ -184,7 +184,7 @@ namespace Daldalio.Adaxes.Web.UI.Configuration.Forms.Dialogs
             {
                 // Read errors are only logged. No message is shown, and the list is left
                 // unchanged.
-                Logger.Log(MessageType.Info, _Ex);
+                Logger.Log(MessageType.Information, _Ex);
             }
         }
 

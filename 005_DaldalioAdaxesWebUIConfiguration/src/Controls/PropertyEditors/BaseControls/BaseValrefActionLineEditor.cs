@@ -1,5 +1,8 @@
 using System.Windows.Forms;
 
+using Daldalio.Adaxes.Web.UI.Configuration.Forms;
+using Daldalio.Adaxes.Web.UI.Configuration.Resources;
+
 namespace Daldalio.Adaxes.Web.UI.Configuration.Controls.PropertyEditors.BaseControls
 {
     /// <summary>
@@ -21,5 +24,19 @@ namespace Daldalio.Adaxes.Web.UI.Configuration.Controls.PropertyEditors.BaseCont
 
         /// <summary>The button that inserts a value reference.</summary>
         protected Button ValrefButton { get; private set; }
+
+        /// <summary>
+        /// Sets up the dialog that picks the property a value reference names, as the value
+        /// reference text boxes set it up.
+        /// </summary>
+        protected static void Configure(AddPropertyDialog dialog)
+        {
+            dialog.Text = Strings.InsertValueReferenceDialogCaption;
+            dialog.Title = Strings.InsertValueReferenceDialogTitle;
+            dialog.Icon = ResourceRetriever.GetIconResource("InsertPropRefButton.ico");
+            dialog.ShowBinary = false;
+            dialog.ShowAliases = true;
+            dialog.ShowVirtualProperties = true;
+        }
     }
 }

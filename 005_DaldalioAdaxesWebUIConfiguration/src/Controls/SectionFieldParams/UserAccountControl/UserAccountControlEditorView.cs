@@ -280,11 +280,11 @@ namespace Daldalio.Adaxes.Web.UI.Configuration.Controls.SectionFieldParams.UserA
                     var rodcText = map[ADS.ADS_UF_PARTIAL_SECRETS_ACCOUNT];
 
                     
-                    var text = string.Format(ci,Controls.SectionFieldParams.Resources.Strings.ConflictedOptionsWarningTextTemplate,
+                    var text = string.Format(ci,Configuration.Controls.SectionFieldParams.Resources.Strings.ConflictedOptionsWarningTextTemplate,
                         wsText, srvText, rodcText);
 
                     yield return ErrorInfo.CreateWarning("",
-                        Controls.SectionFieldParams.Resources.Strings.ConflictedOptionsWarningCaption,
+                        Configuration.Controls.SectionFieldParams.Resources.Strings.ConflictedOptionsWarningCaption,
                         text);
                     yield break;
                 }

@@ -534,8 +534,8 @@ namespace Daldalio.Adaxes.Web.UI.Configuration.Forms.Dialogs.SearchDn
         /// </summary>
         private void InitControls()
         {
-            OkButton.Text = Resources.Strings.Ok;
-            CancelButton.Text = Resources.Strings.Cancel;
+            OkButton.Text = Configuration.Resources.Strings.Ok;
+            CancelButton.Text = Configuration.Resources.Strings.Cancel;
 
             // SetStyle is protected on Control, so it is reached through reflection to turn on
             // optimized double buffering for the list. Without it, large result batches flicker.
@@ -774,7 +774,7 @@ namespace Daldalio.Adaxes.Web.UI.Configuration.Forms.Dialogs.SearchDn
                 return;
             }
             errorCount++;
-            string ttl = Resources.Strings.ApplicationTitle;
+            string ttl = Configuration.Resources.Strings.ApplicationTitle;
             if (ParentForm != null)
             {
                 ttl = ParentForm.Text;

@@ -107,9 +107,9 @@ namespace Daldalio.Adaxes.Web.UI.Configuration.Forms.Wizards.HomepageAction
 
     private void UpdateControls()
     {
-      wizard.SetWizardButtons(
-        WizardButtonOperation.Next |
-        WizardButtonOperation.Previous);
+      wizard.SetWizardButtons((int)(
+        WizardButtons.Next |
+        WizardButtons.Back));
     }
 
 

@@ -2,6 +2,7 @@ using System;
 using System.ComponentModel;
 using System.Windows.Forms;
 using Daldalio.Adaxes.Web.Configuration.Home;
+using Daldalio.Adaxes.Web.UI.Configuration.Controls;
 using Daldalio.Adaxes.Web.UI.Configuration.Forms.Dialogs.SearchDn;
 using Daldalio.Adaxes.Web.UI.Configuration.Resources;
 using Daldalio.Adaxes.Web.UI.Configuration.Utils;
@@ -269,7 +270,7 @@ namespace Daldalio.Adaxes.Web.UI.Configuration.Forms.Wizards.HomepageAction
       this.allowSelectingLocatedUnderOnlyPanel.Enabled = enabled1;
       bool enabled2 = this.allowSelectingObjectsMatchingFilterCheckBox.Checked;
       this.allowSelectingObjectsMatchingFilterPanel.Enabled = enabled2;
-      this.wizard.SetWizardButtons(WizardButtonOperation.Previous | WizardButtonOperation.Cancel);
+      this.wizard.SetWizardButtons((int)WizardButtons.Back);
     }
 	}
 }

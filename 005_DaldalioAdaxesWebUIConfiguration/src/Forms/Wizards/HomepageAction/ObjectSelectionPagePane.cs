@@ -8,6 +8,7 @@ using Daldalio.Adaxes.WinForms.Common.Wizard;
 using Daldalio.Adaxes.Web.Configuration.Home;
 using Daldalio.Adaxes.Web.UI.Configuration.Resources;
 using Daldalio.Adaxes.Web.UI.Configuration.Utils;
+using Daldalio.Adaxes.Web.UI.Configuration.Utils.Extensions;
 
 namespace Daldalio.Adaxes.Web.UI.Configuration.Forms.Wizards.HomepageAction
 {
@@ -172,9 +173,9 @@ namespace Daldalio.Adaxes.Web.UI.Configuration.Forms.Wizards.HomepageAction
             _wizard = (IHomePageActionWizard) wizard;
             // The text boxes need the wizard's schema, so they are set up here rather than in the
             // constructor.
-            viewSpecificADObjectTextBox.ConfigureAsSingleLine(_wizard.Schema);
-            specificOUTextBox.ConfigureAsSingleLine(_wizard.Schema);
-            specificLDAPFilterTextBox.ConfigureAsSingleLine(_wizard.Schema);
+            viewSpecificADObjectTextBox.ConfigureAsSingleLine(_wizard.AdmService.GetSchemaOrDefault());
+            specificOUTextBox.ConfigureAsSingleLine(_wizard.AdmService.GetSchemaOrDefault());
+            specificLDAPFilterTextBox.ConfigureAsSingleLine(_wizard.AdmService.GetSchemaOrDefault());
         }
         #endregion
 
@@ -193,7 +194,7 @@ namespace Daldalio.Adaxes.Web.UI.Configuration.Forms.Wizards.HomepageAction
 
             // Finish is always shown; the listed action types also get Next, and all others get
             // Cancel instead.
-            var buttonsToShow = PageButton.Finish;
+            var buttonsToShow = WizardButtons.Finish;
 
             if (_wizard.ActionType.In(
                 HomePageActionType.Modify, 
@@ -204,14 +205,14 @@ namespace Daldalio.Adaxes.Web.UI.Configuration.Forms.Wizards.HomepageAction
                 HomePageActionType.SendSms,
                 HomePageActionType.ViewObjects))
             {
-                buttonsToShow |= PageButton.Next;
+                buttonsToShow |= WizardButtons.Next;
             }
             else
             {
-                buttonsToShow |= PageButton.Cancel;
+                buttonsToShow |= WizardButtons.None;
             }
 
-            _wizard.SetWizardButtons(buttonsToShow);
+            _wizard.SetWizardButtons((int)buttonsToShow);
         }
     }
 }

@@ -28,7 +28,7 @@ namespace Daldalio.Adaxes.Web.UI.Configuration.Forms.Wizards.HomepageAction
 		private void UpdateControls()
 		{
 			// Back and Next are always enabled; this page does not gate navigation.
-			this.wizard.SetWizardButtons(NavigationButtons.Back | NavigationButtons.Next);
+			this.wizard.SetWizardButtons((int)(WizardButtons.Back | WizardButtons.Next));
 		}
 
 		#region IWizardPage members

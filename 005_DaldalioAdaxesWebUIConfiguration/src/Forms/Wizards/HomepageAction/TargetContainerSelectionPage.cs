@@ -159,7 +159,7 @@ namespace Daldalio.Adaxes.Web.UI.Configuration.Forms.Wizards.HomepageAction
             }
             else
             {
-                string containerDnConfig = Config.ContainerDn(wizard.ConfigurationType);
+                var containerDnConfig = Config.ContainerDn(wizard.ConfigurationType);
                 allowSelectingOnlySubtreeTextBox.Configure(containerDnConfig, wizard.GetValRefObjectTypes(),
                                                            allowSelectingOnlySubtreeExampleLink);
                 selectSpecificADContainerTextBox.Configure(containerDnConfig, wizard.GetValRefObjectTypes(),

@@ -270,7 +270,7 @@ namespace Daldalio.Adaxes.Web.UI.Configuration.Forms.Wizards.HomepageAction
             bool ldapCheckBoxChecked = allowSelectingObjectsMatchingFilterCheckBox.Checked;
             allowSelectingObjectsMatchingFilterPanel.Enabled = ldapCheckBoxChecked;
 
-            int availableButtons = (int) WizardButtonFlags.Back | (int)WizardButtonFlags.Cancel;
+            int availableButtons = (int) WizardButtons.Back;
 
             // These action types have further pages, so this page offers Next. Every other type
             // finishes here.
@@ -285,11 +285,11 @@ namespace Daldalio.Adaxes.Web.UI.Configuration.Forms.Wizards.HomepageAction
                 HomePageActionType.CreateMailbox,
                 HomePageActionType.MoveMailbox))
             {
-                availableButtons |= (int)WizardButtonFlags.Next;
+                availableButtons |= (int)WizardButtons.Next;
             }
             else
             {
-                availableButtons |= (int)WizardButtonFlags.Finish;
+                availableButtons |= (int)WizardButtons.Finish;
             }
 
             wizard.SetWizardButtons(availableButtons);

@@ -110,7 +110,7 @@ namespace Daldalio.Adaxes.Web.UI.Configuration.Forms.Wizards.HomepageAction
 			settingsObj.Save();
 			settingsObj.DefaultConfigurationObject = _wizard.CustomDetailsViewSettings.DefaultConfigurationObject;
 
-			using (var dialog = new CustomizeFormDialog(settingsObj, WebInterfaceObjectControlType.Viewer, _wizard.ViewActionObjectType))
+			using (var dialog = new CustomizeFormDialog(settingsObj, WebInterfaceObjectControlType.Viewer, _wizard.ActionObjectType, _wizard.AdmService))
 			{
 				if (DialogResult.OK == dialog.ShowDialog())
 				{

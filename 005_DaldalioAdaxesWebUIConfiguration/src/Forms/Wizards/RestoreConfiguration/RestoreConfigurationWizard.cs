@@ -167,7 +167,7 @@ namespace Daldalio.Adaxes.Web.UI.Configuration.Forms.Wizards.RestoreConfiguratio
 		/// </summary>
 		bool CheckWinAuthAndTrustFlag (RestoreContext context)
 		{
-			var webConfigFiles = Directory.GetFiles (context.BackupFolderPath, "Web.config", SearchOption.AllDirectories);
+			var webConfigFiles = System.IO.Directory.GetFiles (context.BackupFolderPath, "Web.config", SearchOption.AllDirectories);
 
 			var winAuthTypes = new List<string>();
 			foreach (var webConfigFile in webConfigFiles)

@@ -91,13 +91,13 @@ namespace Daldalio.Adaxes.Web.UI.Configuration.Forms.Wizards.HomepageAction.Crea
 				}
 
                 viewSpecificADObjectTextBox.Configure(
-                    SearchDn.Config.TargetObjectDn(wizard.ConfigurationType, "user"), 
+                    Dialogs.SearchDn.Config.TargetObjectDn(wizard.ConfigurationType, "user"), 
                     wizard.GetValRefObjectTypes(), 
                     viewSpecificADObjectExamplesLinkButton
                     );
 
                 specificOUTextBox.Configure(
-                    SearchDn.Config.ContainerDn(wizard.ConfigurationType), 
+                    Dialogs.SearchDn.Config.ContainerDn(wizard.ConfigurationType), 
                     wizard.GetValRefObjectTypes(),
                     specificOUExamplesLinkButton
                     );

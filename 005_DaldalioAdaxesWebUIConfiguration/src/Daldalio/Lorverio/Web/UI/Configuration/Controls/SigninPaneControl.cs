@@ -338,7 +338,7 @@ namespace Daldalio.Adaxes.Web.UI.Configuration.Controls
 		{
 			// locating the Help file in the Config folder
 			WebInterfaceConfiguration configuration = configurationContext.GetCurrentConfiguration();
-			string configPath = configuration.ConfigurationObject.FilePath;
+			string configPath = ((System.Configuration.Configuration)configuration.ConfigurationObject).FilePath;
 			string configFolder = Path.GetDirectoryName(configPath);
 
 			// A configuration path with no folder part ends here quietly, without the error

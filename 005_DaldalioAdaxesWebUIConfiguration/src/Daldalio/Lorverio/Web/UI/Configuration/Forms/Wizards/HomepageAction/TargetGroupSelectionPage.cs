@@ -73,12 +73,11 @@ namespace Daldalio.Adaxes.Web.UI.Configuration.Forms.Wizards.HomepageAction
 			ldapFilterExampleLink.Enabled = filterEditBoxEnabled;
 
 			//Update wizard buttons
-			const WizardPageButtons wizardButtons = WizardPageButtons.AllowBackNavigattion | 
-											WizardPageButtons.AllowNavigateForward |
-											WizardPageButtons.AllowRequestHelp;
+			const WizardButtons wizardButtons = WizardButtons.Back | 
+											WizardButtons.Next;
 			// The same buttons are set in every state. Incomplete input is caught only by
 			// ValidateData.
-			wizard.SetWizardButtons(wizardButtons);
+			wizard.SetWizardButtons((int)wizardButtons);
 		}
 
 		private void SaveGroupTypesAndScopes()
