@@ -19,9 +19,9 @@ namespace Daldalio.Adaxes.Web.Common.Configuration
             HomePagePaneSettings myAccountPane,
             HomePagePaneSettings multifactorAuthenticationPane)
         {
-            Daldalio.Adaxes.Utils.ExceptionHelper.ThrowIfNull(passwordSelfServicePane, "passwordSelfServicePane");
-            Daldalio.Adaxes.Utils.ExceptionHelper.ThrowIfNull(changePasswordPane, "changePasswordPane");
-            Daldalio.Adaxes.Utils.ExceptionHelper.ThrowIfNull(myAccountPane, "myAccountPane");
+            Utils.ExceptionHelper.ThrowIfNull(passwordSelfServicePane, "passwordSelfServicePane");
+            Utils.ExceptionHelper.ThrowIfNull(changePasswordPane, "changePasswordPane");
+            Utils.ExceptionHelper.ThrowIfNull(myAccountPane, "myAccountPane");
 
             this.passwordSelfServicePane = passwordSelfServicePane;
             this.changePasswordPane = changePasswordPane;

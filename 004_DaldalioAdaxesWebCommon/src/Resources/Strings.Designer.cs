@@ -75,15 +75,6 @@ namespace Daldalio.Adaxes.Web.Common.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Error instance cannot be modified.
-        /// </summary>
-        internal static string ErrorInstanceCannotBeModified {
-            get {
-                return ResourceManager.GetString("ErrorInstanceCannotBeModified", resourceCulture);
-            }
-        }
-        
-        /// <summary>
         ///   Looks up a localized string similar to Invalid value for property &apos;{0}&apos;..
         /// </summary>
         internal static string ErrorInvalidPropertyValueTemplate {

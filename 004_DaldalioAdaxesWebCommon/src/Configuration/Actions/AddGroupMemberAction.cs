@@ -53,7 +53,7 @@ namespace Daldalio.Adaxes.Web.Common.Configuration.Actions
         {
             // Target object and group selections are validated, if at all, by
             // TargetObjectGroupAction; this class adds none of its own.
-            get { return ADM_WEBUI_ACTION_TYPE_ENUM.ADM_WEBUI_ACTION_TYPE_ADD_GROUP_MEMBER; }
+            get { return ADM_WEBUI_ACTION_TYPE_ENUM.ADM_ACTION_TYPE_ADD_GROUP_MEMBER; }
         }
         #endregion //Properties
     }

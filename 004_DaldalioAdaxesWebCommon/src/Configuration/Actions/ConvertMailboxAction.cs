@@ -53,7 +53,7 @@ namespace Daldalio.Adaxes.Web.Common.Configuration.Actions
         {
             // Each action class reports a fixed action type, and this is how the portal tells the
             // kinds of action apart.
-            get { return ADM_WEBUI_ACTION_TYPE_ENUM.ADM_WEBUI_ACTION_TYPE_CONVERT_MAILBOX; }
+            get { return ADM_WEBUI_ACTION_TYPE_ENUM.ADM_ACTION_TYPE_CONVERT_MAILBOX; }
         }
 
         /// <summary>

@@ -68,7 +68,7 @@ namespace Daldalio.Adaxes.Web.Common.Configuration.Actions
         {
             // Copying is reported as its own action type, separate from CREATE_OBJECT, even though
             // the fields match CreateObjectAction.
-            get { return ADM_WEBUI_ACTION_TYPE_ENUM.ADM_WEBUI_ACTION_TYPE_COPY_OBJECT; }
+            get { return ADM_WEBUI_ACTION_TYPE_ENUM.ADM_ACTION_TYPE_COPY_OBJECT; }
         }
 
         /// <summary>

@@ -71,7 +71,7 @@ namespace Daldalio.Adaxes.Web.Common.Configuration.Actions
         /// </summary>
         public override ADM_WEBUI_ACTION_TYPE_ENUM ActionType
         {
-            get { return ADM_WEBUI_ACTION_TYPE_ENUM.ADM_WEBUI_ACTION_TYPE_CUSTOM_COMMAND; }
+            get { return ADM_WEBUI_ACTION_TYPE_ENUM.ADM_ACTION_TYPE_CUSTOM_COMMAND; }
         }
 
         /// <summary>

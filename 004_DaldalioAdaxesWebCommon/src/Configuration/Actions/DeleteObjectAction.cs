@@ -47,7 +47,7 @@ namespace Daldalio.Adaxes.Web.Common.Configuration.Actions
         {
             // This action adds no fields, so its behaviour comes entirely from TargetObjectAction
             // and this type code.
-            get { return ADM_WEBUI_ACTION_TYPE_ENUM.ADM_WEBUI_ACTION_TYPE_DELETE_OBJECT; }
+            get { return ADM_WEBUI_ACTION_TYPE_ENUM.ADM_ACTION_TYPE_DELETE_OBJECT; }
         }
         #endregion //Properties
     }

@@ -47,7 +47,7 @@ namespace Daldalio.Adaxes.Web.Common.Configuration.Actions
         public override ADM_WEBUI_ACTION_TYPE_ENUM ActionType
         {
             // Apart from this type code, the class is the same as EnableAccountAction.
-            get { return ADM_WEBUI_ACTION_TYPE_ENUM.ADM_WEBUI_ACTION_TYPE_DISABLE_ACCOUNT; }
+            get { return ADM_WEBUI_ACTION_TYPE_ENUM.ADM_ACTION_TYPE_DISABLE_ACCOUNT; }
         }
         #endregion //Properties
     }

@@ -47,7 +47,7 @@ namespace Daldalio.Adaxes.Web.Common.Configuration.Actions
         public override ADM_WEBUI_ACTION_TYPE_ENUM ActionType
         {
             // Apart from this type code, the class is the same as DisableAccountAction.
-            get { return ADM_WEBUI_ACTION_TYPE_ENUM.ADM_WEBUI_ACTION_TYPE_ENABLE_ACCOUNT; }
+            get { return ADM_WEBUI_ACTION_TYPE_ENUM.ADM_ACTION_TYPE_ENABLE_ACCOUNT; }
         }
         #endregion //Properties
     }

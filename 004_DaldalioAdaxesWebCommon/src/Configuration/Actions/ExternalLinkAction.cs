@@ -59,7 +59,7 @@ namespace Daldalio.Adaxes.Web.Common.Configuration.Actions
         /// </summary>
         public override ADM_WEBUI_ACTION_TYPE_ENUM ActionType
         {
-            get { return ADM_WEBUI_ACTION_TYPE_ENUM.ADM_WEBUI_ACTION_TYPE_EXTERNAL_LINK; }
+            get { return ADM_WEBUI_ACTION_TYPE_ENUM.ADM_ACTION_TYPE_EXTERNAL_LINK; }
         }
 
         /// <summary>

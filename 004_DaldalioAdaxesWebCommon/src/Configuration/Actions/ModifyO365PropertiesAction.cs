@@ -48,7 +48,7 @@ namespace Daldalio.Adaxes.Web.Common.Configuration.Actions
 		{
 			// Fixed per class; the enumeration value identifies which action this configuration
 			// describes, so it must stay unique among action classes.
-			get { return ADM_WEBUI_ACTION_TYPE_ENUM.ADM_WEBUI_ACTION_TYPE_MODIFY_O365_PROPERTIES; }
+			get { return ADM_WEBUI_ACTION_TYPE_ENUM.ADM_WEBUI_ACTION_TYPE_MODIFYO365; }
 		}
 
 		/// <summary>Gets the parameter customization.</summary>

@@ -48,7 +48,7 @@ namespace Daldalio.Adaxes.Web.Common.Configuration.Actions
 		{
 			// Each concrete action maps to exactly one value of the enumeration; keep this
 			// distinct from ViewObjectAction, which has a similar shape.
-			get { return ADM_WEBUI_ACTION_TYPE_ENUM.ADM_WEBUI_ACTION_TYPE_MODIFY_OBJECT; }
+			get { return ADM_WEBUI_ACTION_TYPE_ENUM.ADM_WEBUI_ACTION_TYPE_MODIFYOBJECT; }
 		}
 
 		/// <summary>Gets the class name of modified object, e.g. <c>user</c>.</summary>

@@ -47,7 +47,7 @@ namespace Daldalio.Adaxes.Web.Common.Configuration.Actions
 		{
 			// The type value for mailbox moves; consumers switch on ActionType rather than the CLR
 			// type.
-			get { return ADM_WEBUI_ACTION_TYPE_ENUM.ADM_WEBUI_ACTION_TYPE_MOVE_EXCHANGE_MAILBOX; }
+			get { return ADM_WEBUI_ACTION_TYPE_ENUM.ADM_WEBUI_ACTION_TYPE_MOVEEXCHANGEMAILBOX; }
 		}
 
 		/// <summary>Gets the customization of action parameters.</summary>

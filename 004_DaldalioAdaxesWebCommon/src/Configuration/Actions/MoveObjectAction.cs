@@ -34,7 +34,7 @@ namespace Daldalio.Adaxes.Web.Common.Configuration.Actions
 		{
 			// Both target object and target container selections are required by the base classes,
 			// so a move always has a container selection to choose the destination from.
-			get { return ADM_WEBUI_ACTION_TYPE_ENUM.ADM_WEBUI_ACTION_TYPE_MOVE_OBJECT; }
+			get { return ADM_WEBUI_ACTION_TYPE_ENUM.ADM_WEBUI_ACTION_TYPE_MOVEOBJECT; }
 		}
 	}
 }

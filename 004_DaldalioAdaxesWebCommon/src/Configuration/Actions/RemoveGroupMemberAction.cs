@@ -31,7 +31,7 @@ namespace Daldalio.Adaxes.Web.Common.Configuration.Actions
 		{
 			// The target group selection is validated in TargetObjectGroupAction; a null value
 			// throws before this type is ever used.
-			get { return ADM_WEBUI_ACTION_TYPE_ENUM.ADM_WEBUI_ACTION_TYPE_REMOVE_GROUP_MEMBER; }
+			get { return ADM_WEBUI_ACTION_TYPE_ENUM.ADM_WEBUI_ACTION_TYPE_REMOVEGROUPMEMBER; }
 		}
 	}
 }

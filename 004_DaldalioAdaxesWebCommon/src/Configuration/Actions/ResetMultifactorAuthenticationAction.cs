@@ -38,7 +38,7 @@ namespace Daldalio.Adaxes.Web.Common.Configuration.Actions
         {
             // This action adds no settings of its own, so the action type is the only thing that
             // sets it apart from its base class.
-            get { return ADM_WEBUI_ACTION_TYPE_ENUM.ADM_WEBUI_ACTION_TYPE_RESET_MULTIFACTOR_AUTHENTICATION; }
+            get { return ADM_WEBUI_ACTION_TYPE_ENUM.ADM_ACTION_TYPE_RESET_MULTIFACTOR_AUTHENTICATION; }
         }
     }
 }

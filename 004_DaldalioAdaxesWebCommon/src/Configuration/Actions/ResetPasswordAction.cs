@@ -56,7 +56,7 @@ namespace Daldalio.Adaxes.Web.Common.Configuration.Actions
 		{
 			// The type value for password resets; paired with the two customizations exposed
 			// below.
-			get { return ADM_WEBUI_ACTION_TYPE_ENUM.ADM_WEBUI_ACTION_TYPE_RESET_PASSWORD; }
+			get { return ADM_WEBUI_ACTION_TYPE_ENUM.ADM_WEBUI_ACTION_TYPE_RESETPASSWORD; }
 		}
 
 		/// <summary>Gets the settings of the action.</summary>

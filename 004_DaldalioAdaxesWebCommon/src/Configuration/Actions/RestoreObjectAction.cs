@@ -60,7 +60,7 @@ namespace Daldalio.Adaxes.Web.Common.Configuration.Actions
         public override ADM_WEBUI_ACTION_TYPE_ENUM ActionType
         {
             // The action type is fixed for the class and does not depend on the restore settings.
-            get { return ADM_WEBUI_ACTION_TYPE_ENUM.ADM_WEBUI_ACTION_TYPE_RESTORE_OBJECT; }
+            get { return ADM_WEBUI_ACTION_TYPE_ENUM.ADM_ACTION_TYPE_RESTORE_OBJECT; }
         }
 
         /// <summary>

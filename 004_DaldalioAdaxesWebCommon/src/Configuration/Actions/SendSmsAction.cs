@@ -46,7 +46,7 @@ namespace Daldalio.Adaxes.Web.Common.Configuration.Actions
 		{
 			// The type value for SMS actions; the text settings below are only meaningful for this
 			// type.
-			get { return ADM_WEBUI_ACTION_TYPE_ENUM.ADM_WEBUI_ACTION_TYPE_SEND_SMS; }
+			get { return ADM_WEBUI_ACTION_TYPE_ENUM.ADM_WEBUI_ACTION_TYPE_SENDSMS; }
 		}
 
 		/// <summary>Gets the  default text of the SMS message.</summary>

@@ -31,7 +31,7 @@ namespace Daldalio.Adaxes.Web.Common.Configuration.Actions
 		{
 			// This action carries no parameters beyond the target object selection checked in the
 			// base class.
-			get { return ADM_WEBUI_ACTION_TYPE_ENUM.ADM_WEBUI_ACTION_TYPE_UNLOCK_ACCOUNT; }
+			get { return ADM_WEBUI_ACTION_TYPE_ENUM.ADM_WEBUI_ACTION_TYPE_UNLOCKACCOUNT; }
 		}
 	}
 }

@@ -55,7 +55,7 @@ namespace Daldalio.Adaxes.Web.Common.Configuration.Actions
 		{
 			// Distinct from MODIFYOBJECT even though both carry an object type and a form
 			// customization.
-			get { return ADM_WEBUI_ACTION_TYPE_ENUM.ADM_WEBUI_ACTION_TYPE_VIEW_OBJECT; }
+			get { return ADM_WEBUI_ACTION_TYPE_ENUM.ADM_WEBUI_ACTION_TYPE_VIEWOBJECT; }
 		}
 
 		/// <summary>Gets the class name of modified object, e.g. <c>user</c>.</summary>

@@ -160,7 +160,7 @@ namespace Daldalio.Adaxes.Web.Common.Configuration.HomePage
             {
                 // The message names the service host so the user can see which service lacks the
                 // feature.
-                throw new Daldalio.Adaxes.Utils.ServiceNotSupportFeatureException(
+                throw new Utils.ServiceNotSupportFeatureException(
                     string.Format(CultureInfo.CurrentCulture,
                         Resources.Strings.AdaxesServiceNotSupportFeatureTemplate,
                         Context.Service.DnsHostName));
@@ -184,7 +184,7 @@ namespace Daldalio.Adaxes.Web.Common.Configuration.HomePage
             {
                 if (source.DisableDisenroll)
                 {
-                    throw new Daldalio.Adaxes.Utils.ServiceNotSupportFeatureException(
+                    throw new Utils.ServiceNotSupportFeatureException(
                         string.Format(CultureInfo.CurrentCulture, Resources.Strings.AdaxesServiceNotSupportFeatureTemplate,
                             Context.Service.DnsHostName));
                 }

@@ -37,7 +37,7 @@ namespace Daldalio.Adaxes.Web.Common.Configuration.Operations
 
         // Properties
 
-        public override ADM_WEBUI_OPERATION_TYPE_ENUM OperationType => ADM_WEBUI_OPERATION_TYPE_ENUM.ADM_WEBUI_OPERATION_TYPE_ADD_MEMBERS;
+        public override ADM_WEBUI_OPERATION_TYPE_ENUM OperationType => ADM_WEBUI_OPERATION_TYPE_ENUM.ADM_WEBUI_OPERATION_ADDMEMBERS;
 
         public bool? FilterEnabled => this.filterEnabled;
 

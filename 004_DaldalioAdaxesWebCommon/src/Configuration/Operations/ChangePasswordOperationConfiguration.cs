@@ -41,7 +41,7 @@ namespace Daldalio.Adaxes.Web.Common.Configuration.Operations
         {
             get
             {
-                return ADM_WEBUI_OPERATION_TYPE_ENUM.ADM_WEBUI_OPERATION_TYPE_CHANGE_PASSWORD;
+                return ADM_WEBUI_OPERATION_TYPE_ENUM.ADM_WEBUI_OPERATION_CHANGE_PASSWORD;
             }
         }
 

@@ -30,7 +30,7 @@ namespace Daldalio.Adaxes.Web.Common.Configuration.Operations
 
         public override ADM_WEBUI_OPERATION_TYPE_ENUM OperationType
         {
-            get { return ADM_WEBUI_OPERATION_TYPE_ENUM.ADM_WEBUI_OPERATION_TYPE_CREATE_MAILBOX; }
+            get { return ADM_WEBUI_OPERATION_TYPE_ENUM.ADM_WEBUI_OPERATION_CREATEMAILBOX; }
         }
 
         public CreateExchangeMailboxSettings CreateMailboxSettings => this.createMailboxSettings;

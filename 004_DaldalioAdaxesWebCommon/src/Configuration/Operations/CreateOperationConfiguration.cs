@@ -34,7 +34,7 @@ namespace Daldalio.Adaxes.Web.Common.Configuration.Operations
 
         // Properties
 
-        public override ADM_WEBUI_OPERATION_TYPE_ENUM OperationType => ADM_WEBUI_OPERATION_TYPE_ENUM.ADM_WEBUI_OPERATION_TYPE_CREATE;
+        public override ADM_WEBUI_OPERATION_TYPE_ENUM OperationType => ADM_WEBUI_OPERATION_TYPE_ENUM.ADM_WEBUI_OPERATION_CREATE;
 
         public bool? AllObjectTypesEnabled => this.allObjectTypesEnabled;
 

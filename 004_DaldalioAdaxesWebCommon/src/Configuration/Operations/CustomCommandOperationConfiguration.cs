@@ -41,7 +41,7 @@ namespace Daldalio.Adaxes.Web.Common.Configuration.Operations
 
         public override ADM_WEBUI_OPERATION_TYPE_ENUM OperationType
         {
-            get { return ADM_WEBUI_OPERATION_TYPE_ENUM.ADM_WEBUI_OPERATION_TYPE_CUSTOM; }
+            get { return ADM_WEBUI_OPERATION_TYPE_ENUM.ADM_WEBUI_OPERATION_CUSTOMCOMMAND; }
         }
 
         public Guid CustomCommandId => this.customCommandId;

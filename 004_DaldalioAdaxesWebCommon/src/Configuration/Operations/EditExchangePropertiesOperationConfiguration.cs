@@ -27,7 +27,7 @@ namespace Daldalio.Adaxes.Web.Common.Configuration.Operations
 
         // Properties
 
-        public override ADM_WEBUI_OPERATION_TYPE_ENUM OperationType => ADM_WEBUI_OPERATION_TYPE_ENUM.ADM_WEBUI_OPERATION_TYPE_EDIT_EXCHANGE_PROPERTIES;
+        public override ADM_WEBUI_OPERATION_TYPE_ENUM OperationType => ADM_WEBUI_OPERATION_TYPE_ENUM.ADM_WEBUI_OPERATION_EDITEXCHANGEPROPERTIES;
 
         /// <summary>
         /// Returns the stored array itself, not a copy. Writing to its elements changes this

@@ -89,7 +89,7 @@ namespace Daldalio.Adaxes.Web.Common.Configuration.Operations
 
         public override ADM_WEBUI_OPERATION_TYPE_ENUM OperationType
         {
-            get { return ADM_WEBUI_OPERATION_TYPE_ENUM.ADM_WEBUI_OPERATION_TYPE_EXCHANGE_TASKS; }
+            get { return ADM_WEBUI_OPERATION_TYPE_ENUM.ADM_WEBUI_OPERATION_GROUP_EXCHANGE; }
         }
 
         #region Methods

@@ -29,7 +29,7 @@ namespace Daldalio.Adaxes.Web.Common.Configuration.Operations
 
         public override ADM_WEBUI_OPERATION_TYPE_ENUM OperationType
         {
-            get { return ADM_WEBUI_OPERATION_TYPE_ENUM.ADM_WEBUI_OPERATION_TYPE_MOVE_MAILBOX; }
+            get { return ADM_WEBUI_OPERATION_TYPE_ENUM.ADM_WEBUI_OPERATION_MOVEMAILBOX; }
         }
 
         public MoveExchangeMailboxSettings MoveMailboxSettings => this.moveMailboxSettings;

@@ -26,7 +26,7 @@ namespace Daldalio.Adaxes.Web.Common.Configuration.Operations
 
         // Properties
 
-        public override ADM_WEBUI_OPERATION_TYPE_ENUM OperationType => ADM_WEBUI_OPERATION_TYPE_ENUM.ADM_WEBUI_OPERATION_TYPE_RESTORE_DELETED_OBJECT;
+        public override ADM_WEBUI_OPERATION_TYPE_ENUM OperationType => ADM_WEBUI_OPERATION_TYPE_ENUM.ADM_WEBUI_OPERATION_RESTOREOBJECT;
 
         public RestoreObjectSettings Parameters => this.parameters;
 

@@ -23,14 +23,14 @@ namespace Daldalio.Adaxes.Web.Common.Directory.Exchange
         /// </summary>
         /// <value>
         /// Mailbox proxy address type.
-        /// Always ADM_EXCHANGE_ADDRTYPE_CUSTOM.
+        /// Always ADM_EXCHANGE_ADDRTYPE_TYPE_CUSTOM.
         /// </value>
         public override ADM_EXCHANGE_ADDRTYPE_ENUM AddressType
         {
             get
             {
                 // Constant for this class, so it adds the same value to every hash code.
-                return ADM_EXCHANGE_ADDRTYPE_ENUM.ADM_EXCHANGE_ADDRTYPE_CUSTOM;
+                return ADM_EXCHANGE_ADDRTYPE_ENUM.ADM_EXCHANGE_ADDRTYPE_TYPE_CUSTOM;
             }
         }
 

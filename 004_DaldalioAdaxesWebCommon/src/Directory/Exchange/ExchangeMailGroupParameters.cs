@@ -16,7 +16,7 @@ namespace Daldalio.Adaxes.Web.Common.Directory.Exchange
             // it has before casting.
             get
             {
-                return ADM_EXCHANGE_MAILPARAMSTYPE_ENUM.ADM_EXCHANGE_MAILPARAMSTYPE_MAILENABLEDGROUP;
+                return ADM_EXCHANGE_MAILPARAMSTYPE_ENUM.ADM_EXCHANGE_MAILPARAMSTYPE_GROUP;
             }
         }
 

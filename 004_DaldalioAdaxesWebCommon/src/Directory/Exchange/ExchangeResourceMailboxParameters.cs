@@ -561,7 +561,7 @@ namespace Daldalio.Adaxes.Web.Common.Directory.Exchange
         /// </summary>
         public override ADM_EXCHANGE_MAILPARAMSTYPE_ENUM ParametersType
         {
-            get { return ADM_EXCHANGE_MAILPARAMSTYPE_ENUM.ADM_EXCHANGE_MAILPARAMSTYPE_RESOURCEMAILBOX; }
+            get { return ADM_EXCHANGE_MAILPARAMSTYPE_ENUM.ADM_EXCHANGE_MAILPARAMS_ROOM; }
         }
         #endregion
     }

@@ -12,7 +12,7 @@ namespace Daldalio.Adaxes.Web.Common.Directory.Exchange {
 		/// for all UM addresses.
 		/// </summary>
 		public override Interop.Adsi.Exchange.ADM_EXCHANGE_ADDRTYPE_ENUM AddressType {
-			get { return Interop.Adsi.Exchange.ADM_EXCHANGE_ADDRTYPE_ENUM.ADM_EXCHANGE_ADDRTYPE_EUM; }
+			get { return Interop.Adsi.Exchange.ADM_EXCHANGE_ADDRTYPE_ENUM.Adm_exAddrType_UM; }
 		}
 		
 		private string extension;

@@ -22,8 +22,8 @@ namespace Daldalio.Adaxes.Web.Common.Reports.Documents
             // therefore fails with an argument exception before anything reaches the raw document.
             ExceptionHelper.ThrowIfNullOrEmpty(columnSeparator, "columnSeparator");
             ExceptionHelper.ThrowIfNullOrEmpty(multiValueSeparator, "multiValueSeparator");
-            // Only ADM_LINEBREAK_NOT_SET is rejected; every other line break value passes.
-            if (lineBreak == ADM_LINEBREAK_ENUM.ADM_LINEBREAK_NOT_SET)
+            // Only ADM_LB_NONE is rejected; every other line break value passes.
+            if (lineBreak == ADM_LINEBREAK_ENUM.ADM_LB_NONE)
             {
                 throw new ArgumentOutOfRangeException("lineBreak");
             }
@@ -35,7 +35,7 @@ namespace Daldalio.Adaxes.Web.Common.Reports.Documents
 
         public override ADM_REPORTDOCUMENTTYPE_ENUM DocumentType
         {
-            get { return ADM_REPORTDOCUMENTTYPE_ENUM.ADM_REPORTDOCUMENTTYPE_CSV; }
+            get { return ADM_REPORTDOCUMENTTYPE_ENUM.ADM_RES_CSV; }
         }
 
         public string ColumnSeparator

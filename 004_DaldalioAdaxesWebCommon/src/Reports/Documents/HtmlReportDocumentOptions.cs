@@ -31,7 +31,7 @@ namespace Daldalio.Adaxes.Web.Common.Reports.Documents
 
         public override ADM_REPORTDOCUMENTTYPE_ENUM DocumentType
         {
-            get { return ADM_REPORTDOCUMENTTYPE_ENUM.ADM_REPORTDOCUMENTTYPE_HTML; }
+            get { return ADM_REPORTDOCUMENTTYPE_ENUM.ADM_RES_HTML; }
         }
     }
 }

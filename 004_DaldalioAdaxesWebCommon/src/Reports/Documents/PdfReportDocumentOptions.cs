@@ -39,7 +39,7 @@ namespace Daldalio.Adaxes.Web.Common.Reports.Documents
 
         public override ADM_REPORTDOCUMENTTYPE_ENUM DocumentType
         {
-            get { return ADM_REPORTDOCUMENTTYPE_ENUM.ADM_REPORTDOCUMENTTYPE_PDF; }
+            get { return ADM_REPORTDOCUMENTTYPE_ENUM.ADM_RES_PDF; }
         }
 
         public ADM_DOCUMENTORIENTATION_ENUM Orientation

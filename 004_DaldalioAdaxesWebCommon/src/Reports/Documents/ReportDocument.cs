@@ -89,28 +89,28 @@ namespace Daldalio.Adaxes.Web.Common.Reports.Documents
             // type not listed here gets no format settings, only columns.
             switch (initInfo.DocumentOptions.DocumentType)
             {
-                case Def.ADM_REPORTDOCUMENTTYPE_ENUM.ADM_REPORTDOCUMENTTYPE_PDF:
+                case Def.ADM_REPORTDOCUMENTTYPE_ENUM.ADM_RES_PDF:
                     InitDocumentOptions(
                         (Def.IAdmReportDocumentExtended)rawDocument,
                         (PdfReportDocumentOptions)initInfo.DocumentOptions);
                     break;
-                case Def.ADM_REPORTDOCUMENTTYPE_ENUM.ADM_REPORTDOCUMENTTYPE_CSV:
+                case Def.ADM_REPORTDOCUMENTTYPE_ENUM.ADM_RES_CSV:
                     InitDocumentOptions(
                         (Def.IAdmReportDocumentCSV)rawDocument,
                         (CsvReportDocumentOptions)initInfo.DocumentOptions);
                     break;
                 // HTML has no settings of its own beyond the extended ones.
-                case Def.ADM_REPORTDOCUMENTTYPE_ENUM.ADM_REPORTDOCUMENTTYPE_HTML:
+                case Def.ADM_REPORTDOCUMENTTYPE_ENUM.ADM_RES_HTML:
                     InitExtendedDocumentOptions(
                         (Def.IAdmReportDocumentExtended)rawDocument,
                         (HtmlReportDocumentOptions)initInfo.DocumentOptions);
                     break;
-                case Def.ADM_REPORTDOCUMENTTYPE_ENUM.ADM_REPORTDOCUMENTTYPE_XLSX:
+                case Def.ADM_REPORTDOCUMENTTYPE_ENUM.ADM_RES_XLSX:
                     InitDocumentOptions(
                         (Def.IAdmReportDocumentXLSX)rawDocument,
                         (XlsxReportDocumentOptions)initInfo.DocumentOptions);
                     break;
-                case Def.ADM_REPORTDOCUMENTTYPE_ENUM.ADM_REPORTDOCUMENTTYPE_RTF:
+                case Def.ADM_REPORTDOCUMENTTYPE_ENUM.ADM_RES_RTF:
                     InitDocumentOptions(
                         (Def.IAdmReportDocumentExtended)rawDocument,
                         (RtfReportDocumentOptions)initInfo.DocumentOptions);

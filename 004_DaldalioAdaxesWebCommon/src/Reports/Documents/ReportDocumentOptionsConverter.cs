@@ -56,15 +56,15 @@ namespace Daldalio.Adaxes.Web.Common.Reports.Documents
             // the received value.
             switch (documentType)
             {
-                case Def.ADM_REPORTDOCUMENTTYPE_ENUM.ADM_REPORTDOCUMENTTYPE_CSV:
+                case Def.ADM_REPORTDOCUMENTTYPE_ENUM.ADM_RES_CSV:
                     return jsonObject.ToObject(typeof(CsvReportDocumentOptions), serializer);
-                case Def.ADM_REPORTDOCUMENTTYPE_ENUM.ADM_REPORTDOCUMENTTYPE_PDF:
+                case Def.ADM_REPORTDOCUMENTTYPE_ENUM.ADM_RES_PDF:
                     return jsonObject.ToObject(typeof(PdfReportDocumentOptions), serializer);
-                case Def.ADM_REPORTDOCUMENTTYPE_ENUM.ADM_REPORTDOCUMENTTYPE_HTML:
+                case Def.ADM_REPORTDOCUMENTTYPE_ENUM.ADM_RES_HTML:
                     return jsonObject.ToObject(typeof(HtmlReportDocumentOptions), serializer);
-                case Def.ADM_REPORTDOCUMENTTYPE_ENUM.ADM_REPORTDOCUMENTTYPE_RTF:
+                case Def.ADM_REPORTDOCUMENTTYPE_ENUM.ADM_RES_RTF:
                     return jsonObject.ToObject(typeof(RtfReportDocumentOptions), serializer);
-                case Def.ADM_REPORTDOCUMENTTYPE_ENUM.ADM_REPORTDOCUMENTTYPE_XLSX:
+                case Def.ADM_REPORTDOCUMENTTYPE_ENUM.ADM_RES_XLSX:
                     return jsonObject.ToObject(typeof(XlsxReportDocumentOptions), serializer);
                 default:
                     {

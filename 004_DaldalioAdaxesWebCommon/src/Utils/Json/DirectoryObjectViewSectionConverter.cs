@@ -2,6 +2,7 @@ using System;
 using Newtonsoft.Json;
 using Daldalio.Adaxes.Interop.Adsi.Management.WebUI.Sections;
 using Daldalio.Adaxes.Web.Common.Configuration.Sections;
+using Daldalio.Adaxes.Web.Core.AdaxesConfiguration.WebUI.Sections;
 
 namespace Daldalio.Adaxes.Web.Common.Utils.Json
 {

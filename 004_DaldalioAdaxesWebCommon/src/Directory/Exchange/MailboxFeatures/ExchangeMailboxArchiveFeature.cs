@@ -8,7 +8,7 @@ namespace Daldalio.Adaxes.Web.Common.Directory.Exchange.MailboxFeatures {
 	/// </summary>
 	public class ExchangeMailboxArchiveFeature : ExchangeMailboxFeature {
 		public override ADM_EXCHANGE_MAILBOXFEATURETYPE_ENUM FeatureType {
-			get { return ADM_EXCHANGE_MAILBOXFEATURETYPE_ENUM.ADM_EXCHANGE_MAILBOXFEATURETYPE_ARCHIVE; }
+			get { return ADM_EXCHANGE_MAILBOXFEATURETYPE_ENUM.exFeatureArchive; }
 		}
 
 		#region Parameters

@@ -16,7 +16,7 @@ namespace Daldalio.Adaxes.Web.Common.Directory.Exchange.MailboxFeatures
 
 		public override ADM_EXCHANGE_MAILBOXFEATURETYPE_ENUM FeatureType
 		{
-			get { return ADM_EXCHANGE_MAILBOXFEATURETYPE_ENUM.ADM_EXCHANGE_MAILBOXFEATURETYPE_BELRILOR; }
+			get { return ADM_EXCHANGE_MAILBOXFEATURETYPE_ENUM.MS_EXCH_ACTIVE_SYNC; }
 		}
 
 		public ExchangeConfigurationObjectIdentifier Policy

@@ -9,7 +9,7 @@ namespace Daldalio.Adaxes.Web.Common.Directory.Exchange.MailboxFeatures
 	{
 		public override ADM_EXCHANGE_MAILBOXFEATURETYPE_ENUM FeatureType
 		{
-			get { return ADM_EXCHANGE_MAILBOXFEATURETYPE_ENUM.ADM_EXCHANGE_MAILBOXFEATURETYPE_OMA; }
+			get { return ADM_EXCHANGE_MAILBOXFEATURETYPE_ENUM.MS_EXCH_OMA; }
 		}
 	}
 }

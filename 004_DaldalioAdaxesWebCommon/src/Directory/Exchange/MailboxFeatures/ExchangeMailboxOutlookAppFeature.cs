@@ -9,7 +9,7 @@ namespace Daldalio.Adaxes.Web.Common.Directory.Exchange.MailboxFeatures {
 	/// </summary>
 	public class ExchangeMailboxOutlookAppFeature : ExchangeMailboxFeature {
 		public override ADM_EXCHANGE_MAILBOXFEATURETYPE_ENUM FeatureType {
-			get { return ADM_EXCHANGE_MAILBOXFEATURETYPE_ENUM.ADM_EXCHANGE_MAILBOXFEATURETYPE_OUTLOOKAPP; }
+			get { return ADM_EXCHANGE_MAILBOXFEATURETYPE_ENUM.exFeatureBelriLor; }
 		}
 
 		#region Parameters

@@ -13,7 +13,7 @@ namespace Daldalio.Adaxes.Web.Common.Directory.Exchange.MailboxFeatures
 
 		public override ADM_EXCHANGE_MAILBOXFEATURETYPE_ENUM FeatureType
 		{
-			get { return ADM_EXCHANGE_MAILBOXFEATURETYPE_ENUM.ADM_EXCHANGE_MAILBOXFEATURETYPE_OWA; }
+			get { return ADM_EXCHANGE_MAILBOXFEATURETYPE_ENUM.MS_EXCH_OWALOGON; }
 		}
 
 		public ExchangeConfigurationObjectIdentifier Policy

@@ -12,7 +12,7 @@ namespace Daldalio.Adaxes.Web.Common.Directory.Exchange.MailboxFeatures {
 	/// </summary>
 	public class ExchangeMailboxRetentionHoldFeature : ExchangeMailboxFeature {
 		public override ADM_EXCHANGE_MAILBOXFEATURETYPE_ENUM FeatureType {
-			get { return ADM_EXCHANGE_MAILBOXFEATURETYPE_ENUM.ADM_EXCHANGE_MAILBOXFEATURETYPE_RETENTIONHOLD; }
+			get { return ADM_EXCHANGE_MAILBOXFEATURETYPE_ENUM.exFeatureRetentionHold; }
 		}
 
 		/// <summary>

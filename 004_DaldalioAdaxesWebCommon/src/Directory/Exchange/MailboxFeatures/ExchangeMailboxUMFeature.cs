@@ -11,7 +11,7 @@ namespace Daldalio.Adaxes.Web.Common.Directory.Exchange.MailboxFeatures
 	/// </summary>
 	public class ExchangeMailboxUMFeature: ExchangeMailboxFeature {
 		public override ADM_EXCHANGE_MAILBOXFEATURETYPE_ENUM FeatureType {
-			get { return ADM_EXCHANGE_MAILBOXFEATURETYPE_ENUM.ADM_EXCHANGE_MAILBOXFEATURETYPE_UNIFIEDMESSAGING; }
+			get { return ADM_EXCHANGE_MAILBOXFEATURETYPE_ENUM.exFeatureUM; }
 		}
 
 		/// <summary>

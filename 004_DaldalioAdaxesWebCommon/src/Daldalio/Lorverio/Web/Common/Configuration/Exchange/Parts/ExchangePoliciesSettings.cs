@@ -37,10 +37,10 @@ namespace Daldalio.Adaxes.Web.Common.Configuration.Exchange.Parts
 		/// <param name="sharingPolicyEnabled">Indicates whether management of sharing policies is enabled in the settings.</param>
 		[JsonConstructor]
 		public ExchangePoliciesSettings(bool addressBookPolicyEnabled, bool managedFolderPolicyEnabled, bool retentionPolicyEnabled, bool roleAssignmentPolicyEnabled, bool sharingPolicyEnabled)
-			: base(true)
+			: base(enabled: true)
 		{
-			// This constructor passes isReadOnly true to the base, while the parameterless one passes
-			// false, as the other Exchange settings parts of this container do.
+			// This constructor passes enabled true to the base, while the parameterless one passes
+			// false, so JSON-read settings always count as enabled.
 			AddressBookPolicyEnabled = addressBookPolicyEnabled;
 			ManagedFolderPolicyEnabled = managedFolderPolicyEnabled;
 			RetentionPolicyEnabled = retentionPolicyEnabled;
@@ -81,7 +81,7 @@ namespace Daldalio.Adaxes.Web.Common.Configuration.Exchange.Parts
 		{
 			// The value is read through the base container by key on each access rather than held
 			// in a field, so the key constant is the only link to the stored value.
-			get { return GetSettings(managedFolderPolicyEnabledKey); }
+			get { return GetSettings<bool>(managedFolderPolicyEnabledKey); }
 			private set { SetSettings(managedFolderPolicyEnabledKey, value); }
 		}
 
@@ -90,7 +90,7 @@ namespace Daldalio.Adaxes.Web.Common.Configuration.Exchange.Parts
 		/// </summary>
 		public bool SharingPolicyEnabled
 		{
-			get { return GetSettings(sharingPolicyEnabledKey); }
+			get { return GetSettings<bool>(sharingPolicyEnabledKey); }
 			private set { SetSettings(sharingPolicyEnabledKey, value); }
 		}
 
@@ -99,7 +99,7 @@ namespace Daldalio.Adaxes.Web.Common.Configuration.Exchange.Parts
 		/// </summary>
 		public bool RoleAssignmentPolicyEnabled
 		{
-			get { return GetSettings(roleAssignmentPolicyEnabledKey); }
+			get { return GetSettings<bool>(roleAssignmentPolicyEnabledKey); }
 			private set { SetSettings(roleAssignmentPolicyEnabledKey, value); }
 		}
 
@@ -108,7 +108,7 @@ namespace Daldalio.Adaxes.Web.Common.Configuration.Exchange.Parts
 		/// </summary>
 		public bool RetentionPolicyEnabled
 		{
-			get { return GetSettings(retentionPolicyEnabledKey); }
+			get { return GetSettings<bool>(retentionPolicyEnabledKey); }
 			private set { SetSettings(retentionPolicyEnabledKey, value); }
 		}
 
@@ -117,7 +117,7 @@ namespace Daldalio.Adaxes.Web.Common.Configuration.Exchange.Parts
 		/// </summary>
 		public bool AddressBookPolicyEnabled
 		{
-			get { return GetSettings(addressBookPolicyEnabledKey); }
+			get { return GetSettings<bool>(addressBookPolicyEnabledKey); }
 			private set { SetSettings(addressBookPolicyEnabledKey, value); }
 		}
 	}
