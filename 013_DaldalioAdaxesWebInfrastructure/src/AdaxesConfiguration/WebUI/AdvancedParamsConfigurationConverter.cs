@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using Daldalio.Adaxes.Utils;
 using Daldalio.Adaxes.Interop.Adsi.Management.WebUI;
 using Daldalio.Adaxes.Management;
 using Daldalio.Adaxes.Web.Core.AdaxesConfiguration.WebUI;
@@ -34,7 +35,7 @@ namespace Daldalio.Adaxes.Web.Infrastructure.AdaxesConfiguration.WebUI
 		/// <returns>Instance of converted <see cref="AdvancedParameters "/>.</returns>
 		public AdvancedParameters ConvertParametersFromAdmConfiguration(IAdmWebUIAdvancedParameters admSettings)
 		{
-			Check.Argument.IsNotNull(admSettings, nameof(admSettings));
+			ExceptionHelper.ThrowIfNull(admSettings, nameof(admSettings));
 
 			// The private overload never returns null, so the fallback to an empty array only
 			// guards against that changing; the result is never null.
@@ -50,8 +51,8 @@ namespace Daldalio.Adaxes.Web.Infrastructure.AdaxesConfiguration.WebUI
 		/// <param name="target">Instance of the certain settings to convert to.</param>
 		public void ConvertFromAdmConfiguration(IAdmRestApiClientApplication source, WebUITypeConfigurationParameters target)
 		{
-			Check.Argument.IsNotNull(source, nameof(source));
-			Check.Argument.IsNotNull(target, nameof(target));
+			ExceptionHelper.ThrowIfNull(source, nameof(source));
+			ExceptionHelper.ThrowIfNull(target, nameof(target));
 
 			((WebUIConfigurationParameters)target).AdvancedParameters = ConvertFromAdmConfiguration(source.AdvancedParameters);
 		}
@@ -66,8 +67,8 @@ namespace Daldalio.Adaxes.Web.Infrastructure.AdaxesConfiguration.WebUI
 		/// <param name="target">Instance of the <see cref="WebUIConfigurationParameters"/> to convert to.</param>
 		public override void ConvertFromAdmConfiguration(IAdmWebUIConfiguration source, WebUIConfigurationParameters target)
 		{
-			Check.Argument.IsNotNull(source, nameof(source));
-			Check.Argument.IsNotNull(target, nameof(target));
+			ExceptionHelper.ThrowIfNull(source, nameof(source));
+			ExceptionHelper.ThrowIfNull(target, nameof(target));
 
 			target.AdvancedParameters = ConvertFromAdmConfiguration(source.AdvancedParameters);
 		}
@@ -78,8 +79,8 @@ namespace Daldalio.Adaxes.Web.Infrastructure.AdaxesConfiguration.WebUI
 		/// <param name="target">Adm configuration.</param>
 		public override void ConvertToAdmConfiguration(WebUIConfigurationParameters source, IAdmWebUIConfiguration target)
 		{
-			Check.Argument.IsNotNull(source, nameof(source));
-			Check.Argument.IsNotNull(target, nameof(target));
+			ExceptionHelper.ThrowIfNull(source, nameof(source));
+			ExceptionHelper.ThrowIfNull(target, nameof(target));
 
 			WriteAdvancedParameters(target, source);
 		}
@@ -92,7 +93,7 @@ namespace Daldalio.Adaxes.Web.Infrastructure.AdaxesConfiguration.WebUI
 		/// </summary>
 		private static AdvancedParameter[] ConvertFromAdmConfiguration(IAdmWebUIAdvancedParameters admAdvParams)
 		{
-			Check.Argument.IsNotNull(admAdvParams, nameof(admAdvParams));
+			ExceptionHelper.ThrowIfNull(admAdvParams, nameof(admAdvParams));
 
 			var advParams = new List<AdvancedParameter>();
 			// To expose another advanced parameter, add its name here; names not listed are never

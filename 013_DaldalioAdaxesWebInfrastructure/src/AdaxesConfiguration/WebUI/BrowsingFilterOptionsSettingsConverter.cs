@@ -1,3 +1,4 @@
+using Daldalio.Adaxes.Utils;
 using Daldalio.Adaxes.Interop.Adsi.Management.WebUI;
 using Daldalio.Adaxes.Interop.Adsi.Management.WebUI.Browsing;
 using Daldalio.Adaxes.Management;
@@ -7,7 +8,7 @@ using Daldalio.Adaxes.Web.Core.Utils;
 using Daldalio.Adaxes.Web.Core.Utils.DI;
 
 using BrowsingFilterOptionsSettings = Daldalio.Adaxes.Web.Core.AdaxesConfiguration.WebUI.Browsing.BrowsingFilterOptionsSettings;
-using SoftAdmWebUIBrowsingFilterOptionsSettings = Daldalio.Adaxes.Management.WebUI.Browsing.AdmWebUIBrowsingFilterOptionsSettings;
+using SoftAdmWebUIBrowsingFilterOptionsSettings = Daldalio.Adaxes.Management.WebUI.AdmWebUIBrowsingFilterOptionsSettings;
 
 namespace Daldalio.Adaxes.Web.Infrastructure.AdaxesConfiguration.WebUI
 {
@@ -40,8 +41,8 @@ namespace Daldalio.Adaxes.Web.Infrastructure.AdaxesConfiguration.WebUI
 		/// <param name="target">Instance of the <see cref="WebUITypeConfigurationParameters"/> to convert to.</param>
 		public void ConvertFromAdmConfiguration(IAdmRestApiClientApplication source, WebUITypeConfigurationParameters target)
 		{
-			Check.Argument.IsNotNull(source, nameof(source));
-			Check.Argument.IsNotNull(target, nameof(target));
+			ExceptionHelper.ThrowIfNull(source, nameof(source));
+			ExceptionHelper.ThrowIfNull(target, nameof(target));
 
 			// Unlike the other paths, this one does not check FilterOptionsSettings for null
 			// before building the settings.
@@ -50,7 +51,7 @@ namespace Daldalio.Adaxes.Web.Infrastructure.AdaxesConfiguration.WebUI
 
 		public BrowsingFilterOptionsSettings ConvertFromAdmConfiguration(IAdmWebUIBrowsingFilterOptionsSettings admSettings)
 		{
-			Check.Argument.IsNotNull(admSettings, nameof(admSettings));
+			ExceptionHelper.ThrowIfNull(admSettings, nameof(admSettings));
 			return CreateBrowsingFilterOptionsSettings(admSettings);
 		}
 
@@ -61,8 +62,8 @@ namespace Daldalio.Adaxes.Web.Infrastructure.AdaxesConfiguration.WebUI
 		/// <param name="target">Instance of the <see cref="WebUITypeConfigurationParameters"/> to convert to.</param>
 		protected override void ConvertFromAdmConfiguration(IAdmWebUITypeConfiguration source, WebUITypeConfigurationParameters target)
 		{
-			Check.Argument.IsNotNull(source, nameof(source));
-			Check.Argument.IsNotNull(target, nameof(target));
+			ExceptionHelper.ThrowIfNull(source, nameof(source));
+			ExceptionHelper.ThrowIfNull(target, nameof(target));
 
 			target.BrowsingFilterOptionsSettings = CreateBrowsingFilterOptionsSettings(source.BrowsingFilterOptionsSettings);
 		}
@@ -74,8 +75,8 @@ namespace Daldalio.Adaxes.Web.Infrastructure.AdaxesConfiguration.WebUI
 		/// <param name="target">Adm configuration.</param>
 		protected override void ConvertToAdmConfiguration(WebUITypeConfigurationParameters source, IAdmWebUITypeConfiguration target)
 		{
-			Check.Argument.IsNotNull(source, nameof(source));
-			Check.Argument.IsNotNull(target, nameof(target));
+			ExceptionHelper.ThrowIfNull(source, nameof(source));
+			ExceptionHelper.ThrowIfNull(target, nameof(target));
 
 			WriteBrowsingFilterOptionsSettings(source, target);
 		}

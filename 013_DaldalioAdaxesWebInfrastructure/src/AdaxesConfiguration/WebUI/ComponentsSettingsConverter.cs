@@ -1,4 +1,5 @@
 using System;
+using Daldalio.Adaxes.Utils;
 using Daldalio.Adaxes.Interop.Adsi.Management.WebUI;
 using Daldalio.Adaxes.Management;
 using Daldalio.Adaxes.Web.Core.AdaxesConfiguration.WebUI;
@@ -37,8 +38,8 @@ namespace Daldalio.Adaxes.Web.Infrastructure.AdaxesConfiguration.WebUI
 		/// <param name="target">Instance of the <see cref="WebUITypeConfigurationParameters"/> to convert to.</param>
 		public void ConvertFromAdmConfiguration(IAdmRestApiClientApplication source, WebUITypeConfigurationParameters target)
 		{
-			Check.Argument.IsNotNull(source, nameof(source));
-			Check.Argument.IsNotNull(target, nameof(target));
+			ExceptionHelper.ThrowIfNull(source, nameof(source));
+			ExceptionHelper.ThrowIfNull(target, nameof(target));
 			target.ComponentsSettings = ConvertFromAdmConfiguration(source.ComponentsSettings);
 		}
 
@@ -49,8 +50,8 @@ namespace Daldalio.Adaxes.Web.Infrastructure.AdaxesConfiguration.WebUI
 		/// <param name="target">Instance of the <see cref="WebUITypeConfigurationParameters"/> to convert to.</param>
 		protected override void ConvertFromAdmConfiguration(IAdmWebUITypeConfiguration source, WebUITypeConfigurationParameters target)
 		{
-			Check.Argument.IsNotNull(source, nameof(source));
-			Check.Argument.IsNotNull(target, nameof(target));
+			ExceptionHelper.ThrowIfNull(source, nameof(source));
+			ExceptionHelper.ThrowIfNull(target, nameof(target));
 
 			var admSettings = source.ComponentsSettings;
 			target.ComponentsSettings = ConvertFromAdmConfiguration(admSettings);
@@ -63,8 +64,8 @@ namespace Daldalio.Adaxes.Web.Infrastructure.AdaxesConfiguration.WebUI
 		/// <param name="target">Adm configuration.</param>
 		protected override void ConvertToAdmConfiguration(WebUITypeConfigurationParameters source, IAdmWebUITypeConfiguration target)
 		{
-			Check.Argument.IsNotNull(source, nameof(source));
-			Check.Argument.IsNotNull(target, nameof(target));
+			ExceptionHelper.ThrowIfNull(source, nameof(source));
+			ExceptionHelper.ThrowIfNull(target, nameof(target));
 
 			WriteComponentsSettings(source, target);
 		}
@@ -77,7 +78,7 @@ namespace Daldalio.Adaxes.Web.Infrastructure.AdaxesConfiguration.WebUI
 		/// </summary>
 		public WebUIComponentsSettings ConvertFromAdmConfiguration(IAdmWebUIComponentsSettings admSettings)
 		{
-			Check.Argument.IsNotNull(admSettings, nameof(admSettings));
+			ExceptionHelper.ThrowIfNull(admSettings, nameof(admSettings));
 
 			PasswordSelfServiceComponentSettings pssSettings = null;
 			// Objects that do not implement IAdmWebUIComponentsSettings2 return here, with

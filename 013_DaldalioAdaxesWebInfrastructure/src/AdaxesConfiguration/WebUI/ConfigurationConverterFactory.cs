@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using Autofac;
+using Daldalio.Adaxes.Utils;
 using Daldalio.Adaxes.Web.Core.Utils;
 using Daldalio.Adaxes.Web.Core.Utils.DI;
 
@@ -23,10 +24,10 @@ namespace Daldalio.Adaxes.Web.Infrastructure.AdaxesConfiguration.WebUI
 			, Func<ConfigurationConverterContext, IEnumerable<IRestApiConfigurationConverter>> restApiConverterCreator,
 			IComponentContext componentContext)
 		{
-			Check.Argument.IsNotNull(contextCreator, nameof(contextCreator));
-			Check.Argument.IsNotNull(converterCreator, nameof(converterCreator));
-			Check.Argument.IsNotNull(restApiConverterCreator, nameof(restApiConverterCreator));
-			Check.Argument.IsNotNull(componentContext, nameof(componentContext));
+			ExceptionHelper.ThrowIfNull(contextCreator, nameof(contextCreator));
+			ExceptionHelper.ThrowIfNull(converterCreator, nameof(converterCreator));
+			ExceptionHelper.ThrowIfNull(restApiConverterCreator, nameof(restApiConverterCreator));
+			ExceptionHelper.ThrowIfNull(componentContext, nameof(componentContext));
 
 			this.contextCreator = contextCreator;
 			this.converterCreator = converterCreator;

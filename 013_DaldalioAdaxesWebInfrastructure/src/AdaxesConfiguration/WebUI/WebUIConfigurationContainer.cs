@@ -3,6 +3,7 @@ using System.Globalization;
 using System.Net;
 using System.Threading.Tasks;
 using Daldalio.Adaxes.Adsi;
+using Daldalio.Adaxes.Adsi.Exceptions;
 using Daldalio.Adaxes.Interop.Adsi;
 using Daldalio.Adaxes.Interop.Adsi.Management.WebUI;
 using Daldalio.Adaxes.Management;
@@ -38,7 +39,7 @@ namespace Daldalio.Adaxes.Web.Infrastructure.AdaxesConfiguration.WebUI
             {
                 if (this.directoryChangesTracker == null)
                 {
-                    this.directoryChangesTracker = new DirectoryChangesTracker(this.Adaptee.GetChangesTracker());
+                    this.directoryChangesTracker = new DirectoryChangesTracker(this.Adaptee.GetChangesTracker(), Context.Logger);
                 }
                 return this.directoryChangesTracker;
             }

@@ -16,7 +16,6 @@ using Daldalio.Adaxes.Interop.Adsi.Utils;
 using Daldalio.Adaxes.Management.WebUI.Base;
 using Daldalio.Adaxes.Management.WebUI.Exchange;
 using Daldalio.Adaxes.Management.WebUI.O365;
-using Daldalio.Adaxes.Web.Core.AdaxesConfiguration.AdaxesService;
 using Daldalio.Adaxes.Web.Core.AdaxesConfiguration.CustomCommands;
 using Daldalio.Adaxes.Web.Core.AdaxesConfiguration.Parameters;
 using Daldalio.Adaxes.Web.Core.AdaxesConfiguration.WebUI;
