@@ -7,7 +7,7 @@ using static Daldalio.Adaxes.Web.Core.Utils.DI.ServiceRegistrationScope;
 
 namespace Daldalio.Adaxes.Web.App.Configuration.Settings;
 
-[ServiceRegistration( typeof(IHostAppOperationsSettingsProvider), Cached )]
+[ServiceRegistration( typeof(IHostAppOperationsSettingsProvider), SingleInstance )]
 internal class WebUIAppOperationsSettingsProvider : HostAppOperationsSettingsProvider
 {
     /// <summary>

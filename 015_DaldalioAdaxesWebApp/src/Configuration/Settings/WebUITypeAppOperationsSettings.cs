@@ -393,7 +393,7 @@ public class WebUITypeAppOperationsSettings : HostAppOperationsSettings
             var itemType = sectionItem.Parameters.Type;
             // Only distinguished-name and managed-by items reference other objects, so only they
             // make the types they can point to readable.
-            if (itemType != PropertiesSectionItemType.DistinguishedName &&
+            if (itemType != PropertiesSectionItemType.DirectoryObject &&
                 itemType != PropertiesSectionItemType.ManagedBy)
             {
                 continue;
@@ -544,7 +544,7 @@ public class WebUITypeAppOperationsSettings : HostAppOperationsSettings
 
             switch (actionDto.Type)
             {
-                case ActionType.CreateObject:
+                case ActionType.Create:
                 {
                     var action = (CreateObjectActionDto) actionDto;
                     AddReadableObjectType(action.ObjectType);
@@ -563,7 +563,7 @@ public class WebUITypeAppOperationsSettings : HostAppOperationsSettings
 
                     break;
                 }
-                case ActionType.ModifyObject:
+                case ActionType.Modify:
                 {
                     var action = (ModifyObjectActionDto) actionDto;
                     AddReadableObjectType(action.ObjectType);
@@ -592,7 +592,7 @@ public class WebUITypeAppOperationsSettings : HostAppOperationsSettings
 
                     break;
                 }
-                case ActionType.CopyObject:
+                case ActionType.Copy:
                 {
                     var action = (CopyObjectActionDto) actionDto;
                     AddReadableObjectType(action.ObjectType);
@@ -611,7 +611,7 @@ public class WebUITypeAppOperationsSettings : HostAppOperationsSettings
 
                     break;
                 }
-                case ActionType.ViewObject:
+                case ActionType.View:
                 {
                     var action = (ViewObjectActionDto) actionDto;
                     AddReadableObjectType(action.ObjectType);
@@ -658,7 +658,7 @@ public class WebUITypeAppOperationsSettings : HostAppOperationsSettings
                     AddReadableObjectType("user");
                     break;
                 }
-                case ActionType.MoveObject:
+                case ActionType.Move:
                 {
                     var action = (MoveObjectActionDto) actionDto;
                     InitFormTargetObjectSelection(action.ObjectSelection);
@@ -692,7 +692,7 @@ public class WebUITypeAppOperationsSettings : HostAppOperationsSettings
 
                     break;
                 }
-                case ActionType.DeleteObject:
+                case ActionType.Delete:
                 {
                     var action = (DeleteObjectActionDto) actionDto;
                     InitFormTargetObjectSelection(action.ObjectSelection);
@@ -701,14 +701,14 @@ public class WebUITypeAppOperationsSettings : HostAppOperationsSettings
                     RestoreDeletedObjects.SetIsAllowed();
                     break;
                 }
-                case ActionType.CreateMailbox:
+                case ActionType.CreateExchangeMailbox:
                 {
                     AddReadableObjectType("user");
                     CreateMailbox.SetIsAllowed();
                     DeleteMailbox.SetIsAllowed();
                     break;
                 }
-                case ActionType.ModifyExchangeProperties:
+                case ActionType.EditExchangeProperties:
                 {
                     var action = (ModifyExchangePropertiesActionDto) actionDto;
                     InitFormTargetObjectSelection(action.ObjectSelection);
@@ -720,13 +720,13 @@ public class WebUITypeAppOperationsSettings : HostAppOperationsSettings
 
                     break;
                 }
-                case ActionType.MoveMailbox:
+                case ActionType.MoveExchangeMailbox:
                 {
                     AddReadableObjectType("user");
                     MoveMailbox.SetIsAllowed();
                     break;
                 }
-                case ActionType.ModifyM365Properties:
+                case ActionType.EditMicrosoft365Properties:
                 {
                     var action = (ModifyM365PropertiesActionDto) actionDto;
 
@@ -740,14 +740,14 @@ public class WebUITypeAppOperationsSettings : HostAppOperationsSettings
                     SendSms.SetIsAllowed();
                     break;
                 }
-                case ActionType.ExecuteCustomCommand:
+                case ActionType.CustomCommand:
                 {
                     var action = (CustomCommandActionDto) actionDto;
                     ExecuteCustomCommand.AddAllowedCustomCommand(action.CustomCommandId);
                     InitFormTargetObjectSelection(action.ObjectSelection);
                     break;
                 }
-                case ActionType.RestoreDeletedObjects:
+                case ActionType.RestoreDeletedObject:
                 {
                     var action = (RestoreDeletedObjectActionDto) actionDto;
                     InitFormTargetObjectSelection(action.ObjectSelection);
@@ -826,7 +826,7 @@ public class WebUITypeAppOperationsSettings : HostAppOperationsSettings
             return allTypes;
         }
 
-        if (targetObjectSelection.CriteriaSettings.Mode == CriteriaSettingsMode.All)
+        if (targetObjectSelection.CriteriaSettings.Mode == CriteriaSettingsMode.Default)
         {
             return allTypes;
         }
@@ -870,7 +870,7 @@ public class WebUITypeAppOperationsSettings : HostAppOperationsSettings
         {
             // A display mode of None means the operation is hidden for that type, so its form
             // grants nothing.
-            if (objectTypeCustomization.DisplayMode == OperationDisplayMode.None)
+            if (objectTypeCustomization.DisplayMode == OperationDisplayMode.Hidden)
             {
                 //object type customization is disabled
                 continue;
@@ -892,7 +892,7 @@ public class WebUITypeAppOperationsSettings : HostAppOperationsSettings
         bool shouldApplyCustomizations = false;
         foreach (var gridCustomization in gridCustomizations)
         {
-            if (gridCustomization.DisplayMode != OperationDisplayMode.None)
+            if (gridCustomization.DisplayMode != OperationDisplayMode.Hidden)
             {
                 shouldApplyCustomizations = true;
                 break;
@@ -916,7 +916,7 @@ public class WebUITypeAppOperationsSettings : HostAppOperationsSettings
     {
         foreach (var objectTypeCustomization in objectTypesCustomizations)
         {
-            if (objectTypeCustomization.DisplayMode == OperationDisplayMode.None)
+            if (objectTypeCustomization.DisplayMode == OperationDisplayMode.Hidden)
             {
                 continue;
             }
@@ -1004,13 +1004,13 @@ public class WebUITypeAppOperationsSettings : HostAppOperationsSettings
                     Modify.AllowPropertiesModification(objectType, readableProperties);
                     break;
                 }
-                case SectionType.ManagedBy:
+                case SectionType.MemberOf:
                 {
                     var managedBySection = (MemberOfSectionDto) section;
                     InitFromManageMemberOfSettings(managedBySection.ManageMemberOfSettings);
                     break;
                 }
-                case SectionType.ManagedTheseGroups:
+                case SectionType.Members:
                 {
                     var managedGroupsSection = (MembersSectionDto) section;
                     InitFromManageGroupMembersSettings(managedGroupsSection.MemberManagement);
@@ -1124,19 +1124,19 @@ public class WebUITypeAppOperationsSettings : HostAppOperationsSettings
                     Modify.AllowPropertiesModification(objectType, properties);
                     break;
                 }
-                case SectionType.ManagedBy:
+                case SectionType.MemberOf:
                 {
                     var section = (MemberOfSectionDto) sectionBase;
                     InitFromManageMemberOfSettings(section.ManageMemberOfSettings);
                     break;
                 }
-                case SectionType.ManagedTheseGroups:
+                case SectionType.Members:
                 {
                     var section = (MembersSectionDto) sectionBase;
                     InitFromManageGroupMembersSettings(section.MemberManagement);
                     break;
                 }
-                case SectionType.AllProperties:
+                case SectionType.AdditionalProperties:
                 {
                     // An all-properties section allows every property of the type to be changed.
                     Modify.AllowAllPropertiesModification(objectType);
