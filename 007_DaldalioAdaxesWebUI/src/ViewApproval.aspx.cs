@@ -22,9 +22,9 @@ using Daldalio.Adaxes.Web.UI.Common.Pages;
 using Daldalio.Adaxes.Web.UI.Common.UserControls;
 using Daldalio.Adaxes.Web.UI.ApprovalRequests.Controls;
 using Daldalio.Adaxes.Web.Utils;
-using HyperLink = Daldalio.Adaxes.Web.UI.Common.Controls.HyperLink;
-using Image = Daldalio.Adaxes.Web.UI.Common.Controls.Image;
-using Label = Daldalio.Adaxes.Web.UI.Common.Controls.Label;
+using HyperLink = System.Web.UI.WebControls.HyperLink;
+using Image = System.Web.UI.WebControls.Image;
+using Label = System.Web.UI.WebControls.Label;
 
 namespace Daldalio.Adaxes.Web.UI
 {

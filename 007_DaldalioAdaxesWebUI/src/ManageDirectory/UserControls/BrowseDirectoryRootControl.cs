@@ -9,6 +9,7 @@ using Daldalio.Adaxes.Web.UI.Common.Controls;
 using Daldalio.Adaxes.Web.UI.Common.UserControls;
 using Daldalio.Adaxes.Web.Utils;
 using HyperLink = Daldalio.Adaxes.Web.UI.Common.Controls.HyperLink;
+using Image = System.Web.UI.WebControls.Image;
 using Label = Daldalio.Adaxes.Web.UI.Common.Controls.Label;
 using Panel = Daldalio.Adaxes.Web.UI.Common.Controls.Panel;
 using Repeater = Daldalio.Adaxes.Web.UI.Common.Controls.Repeater;
@@ -286,7 +287,7 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.UserControls
 			if (managedDomain.Status ==
 				Adaxes.Interop.Adsi.PersistentObjects.
 					ADM_MANAGEDDOMAINSTATUS_ENUM.
-						ADM_MANAGEDDOMAINSTATUS_REGISTERED)
+						ADM_MANAGEDDOMAINSTATUS_OPERATING)
 			{
 				HyperLink hyperLink = new HyperLink();
 				Daldalio.Adaxes.Adsi.AdsPath domainPath = new Daldalio.
@@ -324,7 +325,7 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.UserControls
 					Image DomainImage = (Image)e.Item.FindControl(
 						"DomainImage");
 
-					DomainImage.ImageUrl = GlobalConstants.
+					DomainImage.ImageUrl = CommonImages.
 						BuildObjectTypeIconUrl("domain.big.png");
 					DomainImage.AlternateText = managedDomain.Name;
 				}
@@ -337,7 +338,7 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.UserControls
 				Image DomainImage = (Image)e.Item.FindControl(
 					"DomainImage");
 
-				DomainImage.ImageUrl = GlobalConstants.
+				DomainImage.ImageUrl = CommonImages.
 					BuildObjectTypeIconUrl(
 						"domain.big.unregistered.png");
 				DomainImage.AlternateText = (String)
@@ -351,7 +352,7 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.UserControls
 				Image DomainImage = (Image)e.Item.FindControl(
 					"DomainImage");
 
-				DomainImage.ImageUrl = GlobalConstants.
+				DomainImage.ImageUrl = CommonImages.
 					BuildObjectTypeIconUrl(
 						"domain.big.unavailable.png");
 				DomainImage.AlternateText = (String)
