@@ -1,0 +1,9 @@
+<%@ Page Language="C#" Async="true" Inherits="Daldalio.Adaxes.Web.UI.EditObject" MasterPageFile="~/Common/MasterPages/Skeleton.master" %>
+<%@ Register TagPrefix="uc" TagName="BrowseDirectoryNavigationPanel" Src="~/ManageDirectory/UserControls/BrowseDirectoryNavigationPanel.ascx" %>
+<%@ Register TagPrefix="adx" Namespace="Daldalio.Adaxes.Web.UI.Common.Controls" Assembly="Daldalio.Adaxes.Web.UI" %>
+<asp:Content ContentPlaceHolderID="SM" runat="server">
+<uc:BrowseDirectoryNavigationPanel ID="BrowseSubmenu" runat="server" />
+</asp:Content>
+<asp:Content ContentPlaceHolderID="C1" runat="server">
+<adx:Panel ID="ObjectEditorContainer" runat="server" />
+</asp:Content>

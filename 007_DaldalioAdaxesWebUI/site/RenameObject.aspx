@@ -1,0 +1,8 @@
+<%@ Page Language="C#" Async="true" Inherits="Daldalio.Adaxes.Web.UI.RenameObject" MasterPageFile="~/Common/MasterPages/Skeleton.master" %>
+<%@ Register TagPrefix="uc" TagName="BrowseDirectoryNavigationPanel" Src="~/ManageDirectory/UserControls/BrowseDirectoryNavigationPanel.ascx" %>
+<asp:Content ContentPlaceHolderID="SM" runat="server">
+<uc:BrowseDirectoryNavigationPanel ID="NavPanel" runat="server" />
+</asp:Content>
+<asp:Content ContentPlaceHolderID="C1" runat="server">
+<asp:Panel ID="ObjectRenameControlContainer" runat="server" />
+</asp:Content>
