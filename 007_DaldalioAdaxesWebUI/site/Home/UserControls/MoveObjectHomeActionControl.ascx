@@ -1,0 +1,7 @@
+<%@ Control Language="C#" Inherits="Daldalio.Adaxes.Web.UI.Home.UserControls.MoveObjectHomeActionControl" %>
+<%@ Register TagPrefix="c1" Namespace="Daldalio.Adaxes.Web.UI.Home.Controls" Assembly="Daldalio.Adaxes.Web.UI" %>
+<%@ Register TagPrefix="adx" Namespace="Daldalio.Adaxes.Web.UI.Common.Controls" Assembly="Daldalio.Adaxes.Web.UI" %>
+<c1:HomeActionTitleControl ID="TitleCtrl" runat="server" />
+<adx:SelectDirectoryObjectControl ID="SOCtrl" runat="server" />
+<adx:Panel ID="STContainerPnl" runat="server" />
+<adx:SelectDirectoryContainerControl ID="STContainerCtrl" runat="server" />

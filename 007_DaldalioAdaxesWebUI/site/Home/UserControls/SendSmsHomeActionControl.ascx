@@ -1,0 +1,11 @@
+<%@ Control Language="C#" Inherits="Daldalio.Adaxes.Web.UI.Home.UserControls.SendSmsHomeActionControl" %>
+<%@ Register TagPrefix="c1" Namespace="Daldalio.Adaxes.Web.UI.Home.Controls" Assembly="Daldalio.Adaxes.Web.UI" %>
+<%@ Register TagPrefix="adx" Namespace="Daldalio.Adaxes.Web.UI.Common.Controls" Assembly="Daldalio.Adaxes.Web.UI" %>
+<%@ Register TagPrefix="c3" Namespace="Daldalio.Adaxes.Web.UI.ManageDirectory.Controls" Assembly="Daldalio.Adaxes.Web.UI" %>
+<c1:HomeActionTitleControl ID="TitleCtrl" runat="server" />
+<adx:SelectDirectoryObjectControl ID="SOCtrl" runat="server" />
+<adx:Panel ID="SendSmsCtrlPanel" runat="server" />
+<c3:SmsTextEditor ID="SmsTxtEditor" runat="server" />
+<adx:Button ID="OkBtn" runat="server" />
+<adx:Button ID="CancelBtn" runat="server" />
+<adx:FormSubmitComponent ID="FSubmitComponent" runat="server" />
