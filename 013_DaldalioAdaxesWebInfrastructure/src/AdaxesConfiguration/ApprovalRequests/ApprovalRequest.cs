@@ -25,6 +25,8 @@ using Daldalio.Adaxes.Web.Infrastructure.Common;
 using Daldalio.Adaxes.Web.Infrastructure.Directory;
 using Daldalio.Adaxes.Web.Infrastructure.Utils;
 using ApprovalRequestInfo = Daldalio.Adaxes.Web.Core.AdaxesConfiguration.ApprovalRequests.ApprovalRequestInfo;
+using ApprovalRequestState = Daldalio.Adaxes.Web.Core.AdaxesConfiguration.ApprovalRequests.ApprovalRequestState;
+using Task = System.Threading.Tasks.Task;
 
 namespace Daldalio.Adaxes.Web.Infrastructure.AdaxesConfiguration.ApprovalRequests
 {
@@ -470,8 +472,8 @@ namespace Daldalio.Adaxes.Web.Infrastructure.AdaxesConfiguration.ApprovalRequest
                 Syntax syntax = Context.SchemaOps.GetAttributeSyntax(propertyItem.Name);
                 // The schema syntax is checked as well as the entry type, so only octet-string and
                 // security-descriptor attributes pass.
-                if (syntax.Type != AdsOleSyntax.OPSYNTAX_OCTET_STRING
-                    && syntax.Type != AdsOleSyntax.OPSYNTAX_NT_SECURITY_DESCRIPTOR)
+                if (syntax.AdsType.Type != ADSTYPEENUM.ADSTYPE_OCTET_STRING
+                    && syntax.AdsType.Type != ADSTYPEENUM.ADSTYPE_NT_SECURITY_DESCRIPTOR)
                 {
                     continue;
                 }

@@ -16,6 +16,9 @@ using Daldalio.Adaxes.Web.Core.Common.Errors;
 using Daldalio.Adaxes.Web.Core.Directory.Search;
 using Daldalio.Adaxes.Web.Core.Utils;
 using Daldalio.Adaxes.Web.Core.Utils.DI;
+using ApprovalRequestQueryType = Daldalio.Adaxes.Web.Core.AdaxesConfiguration.ApprovalRequests.ApprovalRequestQueryType;
+using ApprovalRequestState = Daldalio.Adaxes.Web.Core.AdaxesConfiguration.ApprovalRequests.ApprovalRequestState;
+using IApprovalRequestQueries = Daldalio.Adaxes.ApprovalRequests.IApprovalRequestQueries;
 
 namespace Daldalio.Adaxes.Web.Infrastructure.AdaxesConfiguration.ApprovalRequests;
 
@@ -69,8 +72,8 @@ public class ApprovalRequestContainer : DirectoryObject<IAdmApprovalRequestConta
 		DateRangeDto dateRange = GetDateRange(parameters);
 		ApprovalRequestQueryParams parameters2 = new ApprovalRequestQueryParams
 		{
-			Type = parameters.Type,
-			RequestState = parameters.RequestState,
+			Type = (Daldalio.Adaxes.ApprovalRequests.ApprovalRequestQueryType)parameters.Type,
+			RequestState = (Daldalio.Adaxes.Models.ServiceConfiguration.ApprovalRequests.ApprovalRequestState)parameters.RequestState,
 			Initiator = parameters.Initiator,
 			ProcessedBy = parameters.ProcessedBy,
 			StartDateUtc = dateRange?.From,
@@ -86,15 +89,15 @@ public class ApprovalRequestContainer : DirectoryObject<IAdmApprovalRequestConta
 		ExceptionHelper.ThrowIfNull(parameters, "parameters");
 		AuthenticatedUserAccountInfo authenticatedUserAccountInfo = authUserProvider.GetAuthUserInfo();
 		// Only service administrators may list admin requests.
-		if (parameters.Type == ApprovalRequestQueryType.AdminRequests && !authenticatedUserAccountInfo.IsServiceAdministrator)
+		if (parameters.Type == ApprovalRequestQueryType.AllRequests && !authenticatedUserAccountInfo.IsServiceAdministrator)
 		{
 			throw new UnauthorizedAccessException();
 		}
 		CompoundCriteriaItem compoundCriteriaItem = new CompoundCriteriaItem
 		{
-			LogicalOperator = LogicalOperator.AndOperator
+			LogicalOperator = LogicalOperator.And
 		};
-		if (parameters.Type == ApprovalRequestQueryType.UserRequests)
+		if (parameters.Type == ApprovalRequestQueryType.MyRequests)
 		{
 			// Without a directory GUID the user can have no own requests, so a criteria that
 			// matches nothing is returned instead of an unfiltered search.
@@ -104,15 +107,15 @@ public class ApprovalRequestContainer : DirectoryObject<IAdmApprovalRequestConta
 			}
 			compoundCriteriaItem.Add(SimpleCriteriaItem.CreateEqual("adm-ApprovalRequestorGuid", authenticatedUserAccountInfo.ObjectGuid.Value));
 		}
-		else if (parameters.Type == ApprovalRequestQueryType.ReceivedRequests)
+		else if (parameters.Type == ApprovalRequestQueryType.MyApprovals)
 		{
 			if (!authenticatedUserAccountInfo.ObjectGuid.HasValue)
 			{
 				return Criteria.CreateVoid();
 			}
-			// Open requests are matched by current approvers; finished ones by whoever processed
+			// Pending requests are matched by current approvers; finished ones by whoever processed
 			// them.
-			if (parameters.RequestState == ApprovalRequestState.Pending || parameters.RequestState == ApprovalRequestState.Paused)
+			if (parameters.RequestState == ApprovalRequestState.Pending)
 			{
 				compoundCriteriaItem.Add(SimpleCriteriaItem.CreateEqual("adm-ApproversGuidStamped", authenticatedUserAccountInfo.ObjectGuid.Value));
 			}
@@ -155,7 +158,7 @@ public class ApprovalRequestContainer : DirectoryObject<IAdmApprovalRequestConta
 
 	/// <summary>
 	/// Returns null when no period is given, or when the period is not one of the listed values,
-	/// meaning no date filter. CustomRange passes through the caller's range, which may itself be
+	/// meaning no date filter. DateRange passes through the caller's range, which may itself be
 	/// null.
 	/// </summary>
 	private DateRangeDto GetDateRange(ApprovalRequestQueryParamsDto parameters)
@@ -183,7 +186,7 @@ public class ApprovalRequestContainer : DirectoryObject<IAdmApprovalRequestConta
 			case ApprovalRequestTimePeriod.Last30Days:
 				result = dateRange.GetLastDays(30);
 				break;
-			case ApprovalRequestTimePeriod.CustomRange:
+			case ApprovalRequestTimePeriod.DateRange:
 				result = parameters.DateRange;
 				break;
 			}
