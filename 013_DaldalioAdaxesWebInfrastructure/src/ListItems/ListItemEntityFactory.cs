@@ -61,7 +61,7 @@ namespace Daldalio.Adaxes.Web.Infrastructure.ListItems
 
 			// The photo flag must match the one CreateItemEntity uses for the same options,
 			// otherwise the entity would read properties that were never fetched.
-			var createObjParams = GetCreateObjParams((options & GetListItemsOptions.PhotoThumbnails) != 0);
+			var createObjParams = GetCreateObjParams((options & GetListItemsOptions.FetchPhoto) != 0);
 			columnNames.UnionWith(createObjParams.BuildAllPropertiesToFetch());
 
 			// Without a custom factory, "name" and "adm-ObjectType" are exactly the columns
@@ -81,7 +81,7 @@ namespace Daldalio.Adaxes.Web.Infrastructure.ListItems
 
 			// Approval entities are built from the search result, so the approval-specific
 			// properties must be fetched along with the common ones.
-			if (itemTypes.Contains(ADM_LISTITEMTYPE_ENUM.ADM_LISTITEMTYPE_APPROVAL))
+			if (itemTypes.Contains(ADM_LISTITEMTYPE_ENUM.ADM_LISTITEMTYPE_APPROVALREQUEST))
 			{
 				columnNames.Add("adm-ApprovalState");
 				columnNames.Add("adm-DescriptionOfOperationToApproveXml");
@@ -133,41 +133,38 @@ namespace Daldalio.Adaxes.Web.Infrastructure.ListItems
 			if (searchResult == null)
 				throw new ArgumentNullException(nameof(searchResult));
 
-			CreateDirectoryObjectDtoParameters createObjParams = GetCreateObjParams((options & GetListItemsOptions.PhotoThumbnails) != 0);
+			CreateDirectoryObjectDtoParameters createObjParams = GetCreateObjParams((options & GetListItemsOptions.FetchPhoto) != 0);
 			switch (admItem.Type)
 			{
-				case ADM_LISTITEMTYPE_ENUM.ADM_LISTITEMTYPE_DIROBJECT:
+				case ADM_LISTITEMTYPE_ENUM.ADM_LISTITEMTYPE_ADOBJECT:
 					var dirObject = CreateDirectoryObject(
 						Adsi.Search.AdmSearchResult.ToAdmSearchResult(searchResult),
 						createObjParams);
 					entityType = ListItemEntityType.DirectoryObject;
 					return dirObject;
 
-				case ADM_LISTITEMTYPE_ENUM.ADM_LISTITEMTYPE_APPROVAL:
+				case ADM_LISTITEMTYPE_ENUM.ADM_LISTITEMTYPE_APPROVALREQUEST:
 					var approvalEntity = directoryObjectFactory.CreateObject(
 						Adsi.Search.AdmSearchResult.ToAdmSearchResult(searchResult),
 						createObjParams);
-					entityType = ListItemEntityType.ApprovalObject;
+					entityType = ListItemEntityType.ApprovalRequest;
 					return approvalEntity;
 
 				case ADM_LISTITEMTYPE_ENUM.ADM_LISTITEMTYPE_LOGRECORD:
 					var logRecord = ((IAdmListItemLogRecord) admItem).LogRecord;
 					OperationResultType resultType;
 					// Any state not listed, including in-progress ones, is shown as a success.
-					// Error and Aborted both count as failed.
+					// Failed and canceled operations both count as errors.
 					switch (logRecord.State)
 					{
-						case OPERATION_STATE_ENUM.ListOnly:
-							resultType = OperationResultType.DryRun;
-							break;
-
-						case OPERATION_STATE_ENUM.Succeeded:
+						case OPERATION_STATE_ENUM.OPERATION_STATE_COMPLETED:
 							resultType = OperationResultType.Success;
 							break;
 
-						case OPERATION_STATE_ENUM.Error:
-						case OPERATION_STATE_ENUM.Aborted:
-							resultType = OperationResultType.Failed;
+						case OPERATION_STATE_ENUM.OPERATION_STATE_FAILED_NO_CONTINUE:
+						case OPERATION_STATE_ENUM.OPERATION_STATE_FAILED_CAN_CONTINUE:
+						case OPERATION_STATE_ENUM.OPERATION_STATE_CANCELED:
+							resultType = OperationResultType.Error;
 							break;
 
 						default:
@@ -226,7 +223,7 @@ namespace Daldalio.Adaxes.Web.Infrastructure.ListItems
 
 			switch (admTypeInfo.ItemType)
 			{
-				case ADM_LISTITEMTYPE_ENUM.ADM_LISTITEMTYPE_DIROBJECT:
+				case ADM_LISTITEMTYPE_ENUM.ADM_LISTITEMTYPE_ADOBJECT:
 					{
 						DirectoryObjectEntitySubtype type = null;
 						// SubType may be null, in which case the entity subtype stays null.
@@ -242,10 +239,10 @@ namespace Daldalio.Adaxes.Web.Infrastructure.ListItems
 							type);
 					}
 
-				case ADM_LISTITEMTYPE_ENUM.ADM_LISTITEMTYPE_APPROVAL:
+				case ADM_LISTITEMTYPE_ENUM.ADM_LISTITEMTYPE_APPROVALREQUEST:
 					return new ListItemTypeInfo(
 						admTypeInfo.Count,
-						ListItemEntityType.ApprovalObject,
+						ListItemEntityType.ApprovalRequest,
 						admTypeInfo.SubType);
 
 
@@ -406,7 +403,7 @@ namespace Daldalio.Adaxes.Web.Infrastructure.ListItems
 				if (createObjParamsWithPhoto == null)
 				{
 					createObjParamsWithPhoto = createObjParamsFactory
-						.Invoke(null, withPhoto: true);
+						.Invoke(null, fetchThumbnailPhoto: true);
 				}
 
 				return createObjParamsWithPhoto;
@@ -415,7 +412,7 @@ namespace Daldalio.Adaxes.Web.Infrastructure.ListItems
 			if (createObjParamsNoPhoto == null)
 			{
 				createObjParamsNoPhoto = createObjParamsFactory
-					.Invoke(null, withPhoto: false);
+					.Invoke(null, fetchThumbnailPhoto: false);
 			}
 
 			return createObjParamsNoPhoto;
