@@ -15,7 +15,6 @@ using Daldalio.Adaxes.Web.App.AccessControl;
 using Daldalio.Adaxes.Web.Core.AccessControl;
 using Daldalio.Adaxes.Web.Core.AdaxesConfiguration.Microsoft365;
 using Daldalio.Adaxes.Web.Core.AdaxesConfiguration.WebInterface;
-using Daldalio.Adaxes.Web.Core.AdaxesConfiguration.WebInterface.WebInterface;
 using Daldalio.Adaxes.Web.Core.Common;
 using Daldalio.Adaxes.Web.Core.Common.Api;
 using Daldalio.Adaxes.Web.Core.Common.Dto;

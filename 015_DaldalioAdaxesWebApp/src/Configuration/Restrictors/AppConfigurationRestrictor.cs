@@ -2,7 +2,7 @@ using System;
 using System.Linq;
 
 using Daldalio.Adaxes.Web.Common.Configuration.Restrictors;
-using Daldalio.Adaxes.Web.Core.Utils.Configuration;
+using Daldalio.Adaxes.Web.Core.Common.Settings;
 using Daldalio.Adaxes.Web.Core.AdaxesConfiguration.WebInterface;
 using Daldalio.Adaxes.Models.WebApp.WebInterfaceConfiguration.Exchange;
 using Daldalio.Adaxes.Models.WebApp.WebInterfaceConfiguration.Operations;
@@ -233,10 +233,10 @@ namespace Daldalio.Adaxes.Web.App.Configuration.Restrictors
 				{
 					// Types with per-type rules go through virtual or abstract InitFrom methods so
 					// subclasses can refine them. The rest are granted directly here.
-					case OperationType.AddMember:
+					case OperationType.AddMembers:
 						InitFromAddMemberOperation(operation, configuration);
 						break;
-					case OperationType.RemoveMember:
+					case OperationType.RemoveMembers:
 						InitFromRemoveMemberOperation(operation, configuration);
 						break;
 					case OperationType.AddToGroup:
@@ -267,7 +267,7 @@ namespace Daldalio.Adaxes.Web.App.Configuration.Restrictors
 					case OperationType.Edit:
 						InitFromModifyOperation(operation, configuration);
 						break;
-					case OperationType.EditUserAdvancedParams:
+					case OperationType.AdvancedParameters:
 						ModifyUserAdvancedParams.SetIsAllowed();
 						break;
 					case OperationType.EnableAccount:
@@ -282,11 +282,11 @@ namespace Daldalio.Adaxes.Web.App.Configuration.Restrictors
 					case OperationType.DeleteMailbox:
 						DeleteMailbox.SetIsAllowed();
 						break;
-					case OperationType.DeleteMailboxEmailAddress:
+					case OperationType.DeleteEmailAddress:
 						DeleteEmailAddress.SetIsAllowed();
 						break;
-					case OperationType.EnableMailboxEmailAddress:
-					case OperationType.EnableMailEnabledObjectEmailAddress:
+					case OperationType.EstablishEmailAddress:
+					case OperationType.EstablishEmailAddressOnGroup:
 						InitFromEnableEmailAddressOperation(operation, configuration);
 						break;
 					case OperationType.EditExchangeProperties:
@@ -307,7 +307,7 @@ namespace Daldalio.Adaxes.Web.App.Configuration.Restrictors
 					case OperationType.ResetPassword:
 						ResetPassword.SetIsAllowed();
 						break;
-					case OperationType.SendMail:
+					case OperationType.SendEmail:
 						SendMail.SetIsAllowed();
 						break;
 					case OperationType.SendSms:
@@ -316,7 +316,7 @@ namespace Daldalio.Adaxes.Web.App.Configuration.Restrictors
 					case OperationType.UnlockAccount:
 						UnlockAccount.SetIsAllowed();
 						break;
-					case OperationType.Undelete:
+					case OperationType.RestoreDeletedObject:
 						RestoreDeletedObjects.SetIsAllowed();
 						break;
 					case OperationType.ExportVCard:
@@ -325,7 +325,7 @@ namespace Daldalio.Adaxes.Web.App.Configuration.Restrictors
 					case OperationType.AddToBasket:
 						AddToBasket.SetIsAllowed();
 						break;
-					case OperationType.ResetMultifactorAuthentication:
+					case OperationType.ResetMfa:
 						ResetMultifactorAuthentication.SetIsAllowed();
 						break;
 					case OperationType.ConvertMailbox:

@@ -4,7 +4,7 @@ using Daldalio.Adaxes.Utils;
 using Daldalio.Adaxes.Models.WebApp.WebInterfaceConfiguration;
 using Daldalio.Adaxes.Web.Common.Configuration.Restrictors;
 using Daldalio.Adaxes.Web.Core.AdaxesConfiguration.WebInterface;
-using Daldalio.Adaxes.Web.Core.Utils.Configuration;
+using Daldalio.Adaxes.Web.Core.Common.Settings;
 using Daldalio.Adaxes.Web.Core.Utils.DI;
 
 namespace Daldalio.Adaxes.Web.App.Configuration.Restrictors

@@ -1,6 +1,7 @@
 using System;
 
 using Daldalio.Adaxes.Web.Common.Configuration.Restrictors;
+using Daldalio.Adaxes.Web.Core.Common.Settings;
 using Daldalio.Adaxes.Web.Core.AdaxesConfiguration.WebInterface;
 
 namespace Daldalio.Adaxes.Web.App.Configuration.Restrictors;

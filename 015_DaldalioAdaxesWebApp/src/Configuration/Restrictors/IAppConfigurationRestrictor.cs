@@ -1,4 +1,5 @@
 using Daldalio.Adaxes.Web.Common.Configuration.Restrictors;
+using Daldalio.Adaxes.Web.Core.Common.Settings;
 using Daldalio.Adaxes.Web.Core.Common;
 
 namespace Daldalio.Adaxes.Web.App.Configuration.Restrictors

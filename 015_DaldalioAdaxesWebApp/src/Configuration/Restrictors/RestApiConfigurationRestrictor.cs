@@ -2,7 +2,6 @@ using System;
 
 using Daldalio.Adaxes.Models.WebApp.WebInterfaceConfiguration.Browsing;
 using Daldalio.Adaxes.Models.WebApp.WebInterfaceConfiguration.Operations;
-using Daldalio.Adaxes.Models.WebApp.WebInterfaceConfiguration.Properties;
 using Daldalio.Adaxes.Web.Core.AdaxesConfiguration.WebInterface;
 
 namespace Daldalio.Adaxes.Web.App.Configuration.Restrictors

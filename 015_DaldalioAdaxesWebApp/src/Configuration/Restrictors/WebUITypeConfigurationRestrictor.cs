@@ -12,8 +12,8 @@ using Daldalio.Adaxes.Models.WebApp.WebInterfaceConfiguration.Exchange;
 using Daldalio.Adaxes.Models.WebApp.WebInterfaceConfiguration.FormsAndViews;
 using Daldalio.Adaxes.Models.WebApp.WebInterfaceConfiguration.Operations;
 using Daldalio.Adaxes.Models.WebApp.WebInterfaceConfiguration.TopLevelElements;
-using Daldalio.Adaxes.Web.App.Configuration.Restrictors.Utils;
 using Daldalio.Adaxes.Web.Core.AdaxesConfiguration.WebInterface;
+using Daldalio.Adaxes.Web.Core.Common.Settings;
 using Daldalio.Adaxes.Utils;
 using Daldalio.Adaxes.Utils.ColumnValues;
 
@@ -360,8 +360,8 @@ public class WebUITypeConfigurationRestrictor: AppConfigurationRestrictor
     foreach (DirectoryPropertiesSectionItemDto item in items)
     {
       if (item.Parameters != null &&
-          (item.Parameters.Type == PropertiesSectionItemType.DistinguishedName ||
-           item.Parameters.Type == PropertiesSectionItemType.ExchangeDistinguishedName))
+          (item.Parameters.Type == PropertiesSectionItemType.DirectoryObject ||
+           item.Parameters.Type == PropertiesSectionItemType.ManagedBy))
       {
         DirectoryPropertiesSectionItemDnParamsDto? parameters =
           (DirectoryPropertiesSectionItemDnParamsDto)item.Parameters;
@@ -454,7 +454,7 @@ public class WebUITypeConfigurationRestrictor: AppConfigurationRestrictor
       {
         switch (action.Type)
         {
-          case ActionType.CreateObject:
+          case ActionType.Create:
             CreateObjectActionDto createObjAction = (CreateObjectActionDto)action;
             AddReadableObjectType(createObjAction.ObjectType);
             Create.AddAllowedType(createObjAction.ObjectType);
@@ -467,7 +467,7 @@ public class WebUITypeConfigurationRestrictor: AppConfigurationRestrictor
               InitFromModifyView(createObjAction.FormCustomization.CustomizedView, createObjAction.ObjectType);
             }
             break;
-          case ActionType.ModifyObject:
+          case ActionType.Modify:
             ModifyObjectActionDto modifyObjAction = (ModifyObjectActionDto)action;
             AddReadableObjectType(modifyObjAction.ObjectType);
             if (modifyObjAction.FormCustomization.OverrideDefaults)
@@ -492,7 +492,7 @@ public class WebUITypeConfigurationRestrictor: AppConfigurationRestrictor
               Modify.AllowPropertiesModification(modifyObjAction.ObjectType, new[] { field.PropertyName });
             }
             break;
-          case ActionType.CopyObject:
+          case ActionType.Copy:
             CopyObjectActionDto copyObjAction = (CopyObjectActionDto)action;
             AddReadableObjectType(copyObjAction.ObjectType);
             Copy.SetIsAllowed();
@@ -506,7 +506,7 @@ public class WebUITypeConfigurationRestrictor: AppConfigurationRestrictor
               SchemaRestrictor.AddAllowedProperty(field.PropertyName);
             }
             break;
-          case ActionType.ViewObject:
+          case ActionType.View:
             ViewObjectActionDto viewObjAction = (ViewObjectActionDto)action;
             AddReadableObjectType(viewObjAction.ObjectType);
             if (viewObjAction.ViewCustomization.OverrideDefaults)
@@ -539,7 +539,7 @@ public class WebUITypeConfigurationRestrictor: AppConfigurationRestrictor
             UnlockAccount.SetIsAllowed();
             AddReadableObjectType("user");
             break;
-          case ActionType.MoveObject:
+          case ActionType.Move:
             MoveObjectActionDto moveAction = (MoveObjectActionDto)action;
             InitFormTargetObjectSelection(moveAction.ObjectSelection);
             Move.SetIsAllowed();
@@ -559,32 +559,33 @@ public class WebUITypeConfigurationRestrictor: AppConfigurationRestrictor
           case ActionType.ManageGroupMembers:
             ManageGroupMembersActionDto manGroupMembersAction = (ManageGroupMembersActionDto)action;
             AddReadableObjectType("group");
-            InitFromManageGroupMembersSettings(manGroupMembersAction.MemberManagement);
+            if (manGroupMembersAction.MemberManagementCustomization.OverrideDefaults)
+              InitFromManageGroupMembersSettings(manGroupMembersAction.MemberManagementCustomization.CustomizedValue);
             break;
-          case ActionType.DeleteObject:
+          case ActionType.Delete:
             DeleteObjectActionDto deleteAction = (DeleteObjectActionDto)action;
             InitFormTargetObjectSelection(deleteAction.ObjectSelection);
             Delete.SetIsAllowed();
             // Delete always brings restore with it.
             RestoreDeletedObjects.SetIsAllowed();
             break;
-          case ActionType.CreateMailbox:
+          case ActionType.CreateExchangeMailbox:
             AddReadableObjectType("user");
             CreateMailbox.SetIsAllowed();
             // Create mailbox always brings delete mailbox with it.
             DeleteMailbox.SetIsAllowed();
             break;
-          case ActionType.ModifyExchangeProperties:
+          case ActionType.EditExchangeProperties:
             ModifyExchangePropertiesActionDto modifyExchangePropsAction = (ModifyExchangePropertiesActionDto)action;
             InitFormTargetObjectSelection(modifyExchangePropsAction.ObjectSelection);
             ExchangeProperties.MergeAllowRead(modifyExchangePropsAction.Parameters);
             ExchangeProperties.MergeAllowWrite(modifyExchangePropsAction.Parameters);
             break;
-          case ActionType.MoveMailbox:
+          case ActionType.MoveExchangeMailbox:
             AddReadableObjectType("user");
             MoveMailbox.SetIsAllowed();
             break;
-          case ActionType.ModifyM365Properties:
+          case ActionType.EditMicrosoft365Properties:
             ModifyM365PropertiesActionDto modifyM365PropsAction = (ModifyM365PropertiesActionDto)action;
             InitFromModifyM365PropsAction(modifyM365PropsAction);
             break;
@@ -598,7 +599,7 @@ public class WebUITypeConfigurationRestrictor: AppConfigurationRestrictor
             ExecuteCustomCommand.AddAllowedCustomCommand(customCommandAction.CustomCommandId);
             InitFormTargetObjectSelection(customCommandAction.ObjectSelection);
             break;
-          case ActionType.RestoreDeleted:
+          case ActionType.RestoreDeletedObject:
             RestoreDeletedObjectActionDto restoreObjAction = (RestoreDeletedObjectActionDto)action;
             InitFormTargetObjectSelection(restoreObjAction.ObjectSelection);
             RestoreDeletedObjects.SetIsAllowed();
@@ -618,7 +619,7 @@ public class WebUITypeConfigurationRestrictor: AppConfigurationRestrictor
               InitFromConvertMailboxSettings(operation.Settings);
             }
             break;
-          case ActionType.ResetMultifactorAuthentication:
+          case ActionType.ResetMfa:
             ResetMultiFactorAuthenticationActionDto resetMFAAction = (ResetMultiFactorAuthenticationActionDto)action;
             InitFormTargetObjectSelection(resetMFAAction.ObjectSelection);
             ResetMultifactorAuthentication.SetIsAllowed();
@@ -658,7 +659,7 @@ public class WebUITypeConfigurationRestrictor: AppConfigurationRestrictor
       return allTypes;
     }
 
-    if (targetObjectSelection.CriteriaSettings.Mode == CriteriaSettingsMode.NoConstraints)
+    if (targetObjectSelection.CriteriaSettings.Mode == CriteriaSettingsMode.Default)
     {
       return allTypes;
     }
@@ -702,7 +703,7 @@ public class WebUITypeConfigurationRestrictor: AppConfigurationRestrictor
   {
     foreach (OperationObjectTypeCustomizationDto objTypeCustomization in objectTypesCustomizations)
     {
-      if (objTypeCustomization.DisplayMode != OperationDisplayMode.Off)
+      if (objTypeCustomization.DisplayMode != OperationDisplayMode.Hidden)
       {
         ObjectTypeConfigurationDto? objTypeConfig = GetObjectTypeConfig(objTypeCustomization.ObjectType, objectTypesConfig);
         if (objTypeConfig?.ModifyForm is not null)
@@ -724,7 +725,7 @@ public class WebUITypeConfigurationRestrictor: AppConfigurationRestrictor
     bool initModifyView = false;
     foreach (OperationGridViewCustomizationDto gridViewCustomization in gridCustomizations)
     {
-      if (gridViewCustomization.DisplayMode != OperationDisplayMode.Off)
+      if (gridViewCustomization.DisplayMode != OperationDisplayMode.Hidden)
       {
         initModifyView = true;
         break;
@@ -749,7 +750,7 @@ public class WebUITypeConfigurationRestrictor: AppConfigurationRestrictor
   {
     foreach (OperationObjectTypeCustomizationDto objTypeCustomization in objectTypesCustomizations)
     {
-      if (objTypeCustomization.DisplayMode != OperationDisplayMode.Off)
+      if (objTypeCustomization.DisplayMode != OperationDisplayMode.Hidden)
       {
         string objectType = objTypeCustomization.ObjectType;
         if (objectType.Equals("adm-WebUIMyAccount", StringComparison.OrdinalIgnoreCase))
@@ -928,7 +929,7 @@ public class WebUITypeConfigurationRestrictor: AppConfigurationRestrictor
           MembersSectionDto membersSection = (MembersSectionDto)section;
           InitFromManageGroupMembersSettings(membersSection.MemberManagement);
           break;
-        case SectionType.Exchange:
+        case SectionType.ExchangeProperties:
           Modify.AllowAllPropertiesModification(objectType);
           break;
         case SectionType.M365Properties:
@@ -1020,7 +1021,7 @@ public class WebUITypeConfigurationRestrictor: AppConfigurationRestrictor
   {
     // Types are only made readable in specific-types mode. Any other mode adds nothing, even if a
     // type list is present.
-    bool objectTypesSelectionMode = childObjectsSection.CriteriaSettings.Mode == CriteriaSettingsMode.SpecificObjectTypes;
+    bool objectTypesSelectionMode = childObjectsSection.CriteriaSettings.Mode == CriteriaSettingsMode.Specific;
 
     // The null-conditional chain turns a missing criteria block into an empty array. The Mode read
     // above, though, already dereferences CriteriaSettings without that guard.
