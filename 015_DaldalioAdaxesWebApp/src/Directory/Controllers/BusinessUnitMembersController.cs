@@ -16,6 +16,7 @@ using Daldalio.Adaxes.Web.Core.Directory.Search.Scopes;
 using System.Threading.Tasks;
 using Daldalio.Adaxes.Models.WebApp.WebInterfaceConfiguration;
 using Daldalio.Adaxes.Models.Directory;
+using DirectoryObjectDto = Daldalio.Adaxes.Models.Directory.DirectoryObjectDto;
 
 namespace Daldalio.Adaxes.Web.App.Directory.Controllers
 {

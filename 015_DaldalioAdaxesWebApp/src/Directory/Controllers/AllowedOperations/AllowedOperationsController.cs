@@ -21,9 +21,9 @@ using Daldalio.Adaxes.Web.App.Utils;
 using Daldalio.Adaxes.Web.Common.Configuration.Restrictors;
 using Daldalio.Adaxes.Web.Core.AccessControl;
 using Daldalio.Adaxes.Web.Core.AdaxesConfiguration.ApprovalRequests;
-using Daldalio.Adaxes.Web.Core.AdaxesConfiguration.AdvancedUI;
 using Daldalio.Adaxes.Web.Core.AdaxesConfiguration.WebInterface;
 using Daldalio.Adaxes.Web.Core.Common;
+using Daldalio.Adaxes.Web.Core.Common.Settings;
 using Daldalio.Adaxes.Web.Core.Controllers;
 using Daldalio.Adaxes.Web.Core.Directory;
 using Daldalio.Adaxes.Web.Core.Directory.Exchange;
@@ -47,7 +47,7 @@ namespace Daldalio.Adaxes.Web.App.Directory.Controllers.AllowedOperations
 
         public AllowedOperationsController(
             IDirectoryObjectProvider directoryObjectProvider, 
-            IConfigurationRestrictor configurationRestrictor,
+            IHostAppOperationsSettings configurationRestrictor,
             IDirectorySchemaOps schemaOps, 
             WebInterfaceConfigurationBase activeConfiguration,
             IAuthenticatedUserInfoProvider authUserProvider)
@@ -217,7 +217,7 @@ namespace Daldalio.Adaxes.Web.App.Directory.Controllers.AllowedOperations
                 return null;
             }
 
-            var configurationRestrictor = (IAppConfigurationRestrictor)HostAppRestrictions;
+            var configurationRestrictor = HostAppOperationsSettings;
             var directoryObjClass = directoryObj.Class;
             // The set is case-insensitive, so the later Contains and Remove calls match property
             // names whatever their case.
@@ -254,7 +254,7 @@ namespace Daldalio.Adaxes.Web.App.Directory.Controllers.AllowedOperations
                     var onPremisesSyncEnabled = directoryObj.GetPropertyValue<bool>("onPremisesSyncEnabled");
                     // Mail stays editable only for cloud-only distribution lists and mail-enabled
                     // security groups.
-                    if (onPremisesSyncEnabled || (groupType != Interop.Adsi.AzureADGroupType.DistributionList && groupType != Interop.Adsi.AzureADGroupType.MailEnabledSecurity))
+                    if (onPremisesSyncEnabled || (groupType != Interop.Adsi.AzureADGroupType.Distribution && groupType != Interop.Adsi.AzureADGroupType.MailEnabledSecurity))
                     {
                         filteredProperties.Remove("mail");
                     }
