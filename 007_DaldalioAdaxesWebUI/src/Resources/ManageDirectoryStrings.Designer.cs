@@ -353,6 +353,12 @@ namespace Resources {
             }
         }
         
+        internal static string AssociatedUMDialPlan {
+            get {
+                return ResourceManager.GetString("AssociatedUMDialPlan", resourceCulture);
+            }
+        }
+        
         /// <summary>
         ///   Looks up a localized string named AuthenticatedUsers.
         /// </summary>

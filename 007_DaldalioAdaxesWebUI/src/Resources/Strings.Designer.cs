@@ -115,6 +115,12 @@ namespace Resources {
             }
         }
         
+        internal static string Always {
+            get {
+                return ResourceManager.GetString("Always", resourceCulture);
+            }
+        }
+        
         internal static string Anytime {
             get {
                 return ResourceManager.GetString("Anytime", resourceCulture);
@@ -1918,6 +1924,12 @@ namespace Resources {
         internal static string Up {
             get {
                 return ResourceManager.GetString("Up", resourceCulture);
+            }
+        }
+        
+        internal static string UseDefaultSettings {
+            get {
+                return ResourceManager.GetString("UseDefaultSettings", resourceCulture);
             }
         }
         

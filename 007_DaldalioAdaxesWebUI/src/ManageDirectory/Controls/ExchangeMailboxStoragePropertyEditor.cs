@@ -225,7 +225,7 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls
 			}
 			else
 			{
-				if (mailboxSelectionType != ADM_MAILBOXSTORAGESELECTIONTYPE_ENUM.ADM_MAILBOXSTORAGESELECTIONTYPE_DefaultType)
+				if (mailboxSelectionType != ADM_MAILBOXSTORAGESELECTIONTYPE_ENUM.ADM_MAILBOXSTORAGESELECTIONTYPE_NONE)
 				{
 					try
 					{

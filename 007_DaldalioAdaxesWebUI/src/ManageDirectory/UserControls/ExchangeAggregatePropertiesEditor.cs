@@ -157,7 +157,7 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.UserControls
             AddSection(ExchangePropertyPage.DeliveryManagement, global::Resources.ManageDirectoryStrings.DeliveryManagement, new DeliveryManagementExchangeParametersEditor());
             AddSection(ExchangePropertyPage.MessageApproval, global::Resources.ManageDirectoryStrings.MessageApproval, new MessageApprovalExchangeParametersEditor());
             AddSection(ExchangePropertyPage.MailboxUsage, global::Resources.ManageDirectoryStrings.MailboxUsage, new MailboxUsageExchangeParametersEditor());
-            AddSection(ExchangePropertyPage.EMailAddresses, global::Resources.ManageDirectoryStrings.EMailAddresses, new EmailAddressesExchangeParametersEditor());
+            AddSection(ExchangePropertyPage.EmailAddresses, global::Resources.ManageDirectoryStrings.EMailAddresses, new EmailAddressesExchangeParametersEditor());
             AddSection(ExchangePropertyPage.MailFlowSettings, global::Resources.ManageDirectoryStrings.MailFlowSettings, new MailFlowSettingsExchangeParametersEditor());
             AddSection(ExchangePropertyPage.MailboxFeatures, global::Resources.ManageDirectoryStrings.MailboxFeatures, new MailboxFeaturesExchangeParametersEditor());
             AddSection(ExchangePropertyPage.MailTip, global::Resources.ManageDirectoryStrings.MailTip, new MailTipExchangeParametersEditor());

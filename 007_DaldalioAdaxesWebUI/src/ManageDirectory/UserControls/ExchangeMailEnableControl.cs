@@ -21,6 +21,7 @@ using Daldalio.Adaxes.Web.UI.ManageDirectory.Pages;
 using Daldalio.Adaxes.Web.Common;
 using Daldalio.Adaxes.Web.Common.Controls;
 using Daldalio.Adaxes.Interop.Adsi;
+using Daldalio.Adaxes.Web.UI.ClientSide;
 
 namespace Daldalio.Adaxes.Web.UI.ManageDirectory.UserControls
 {

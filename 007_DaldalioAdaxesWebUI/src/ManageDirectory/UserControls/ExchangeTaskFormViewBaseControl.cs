@@ -195,5 +195,20 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.UserControls
             // subclasses may override it to add more properties.
             FormView.AddRequiredProperties(propertiesToLoad);
         }
+
+        private void POPanel_OperationCancelled(object sender, EventArgs e)
+        {
+            ((MultipleObjectControlPresenter)Presenter).CancelOperation();
+        }
+
+        private void POPanel_OperationCompleted(object sender, EventArgs e)
+        {
+            ((MultipleObjectControlPresenter)Presenter).ShowOperationResults();
+        }
+
+        private void ResultViewer_OkClick(object sender, EventArgs e)
+        {
+            ((MultipleObjectControlPresenter)Presenter).CloseOperationResults();
+        }
     }
 }

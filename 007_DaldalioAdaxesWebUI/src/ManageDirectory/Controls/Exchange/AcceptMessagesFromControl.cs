@@ -245,7 +245,7 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls.Exchange
         {
             EnsureChildControls();
 
-            if (exchangeVersion ==  ADM_EXCHANGE_VERSION.Office365)
+            if (exchangeVersion ==  ADM_EXCHANGE_VERSION.ADM_EXCHANGE_ONLINE)
             {
                 this.listBox.LdapFilter = "o365mailrecipientsinexchange";
                 return;

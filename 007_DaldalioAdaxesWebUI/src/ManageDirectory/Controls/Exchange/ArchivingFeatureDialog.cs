@@ -112,19 +112,19 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls.Exchange {
 				this.databaseValueLabel.Text = this.controlStateData.DatabaseName;
 				// A state not listed in this switch leaves the status label text unchanged.
 				switch (this.controlStateData.State) {
-					case Interop.Exchange.ADM_EXCHANGE_ARCHIVEMAILBOX_STATE_ENUM.ADM_ARCHIVEMAILBOX_STATE_NONE:
+					case Interop.Exchange.ADM_EXCHANGE_ARCHIVEMAILBOX_STATE_ENUM.ADM_EXCHANGE_ARCHIVEMAILBOX_STATE_NONE:
 						this.statusValueLabel.Text = global::Resources.ManageDirectoryStrings.MailboxArchiveStatusNone;
 						break;
-					case Interop.Exchange.ADM_EXCHANGE_ARCHIVEMAILBOX_STATE_ENUM.ADM_ARCHIVEMAILBOX_STATE_LOCAL:
+					case Interop.Exchange.ADM_EXCHANGE_ARCHIVEMAILBOX_STATE_ENUM.ADM_EXCHANGE_ARCHIVEMAILBOX_STATE_LOCAL:
 						this.statusValueLabel.Text = global::Resources.ManageDirectoryStrings.MailboxArchiveStatusLocal;
 						break;
-					case Interop.Exchange.ADM_EXCHANGE_ARCHIVEMAILBOX_STATE_ENUM.ADM_ARCHIVEMAILBOX_STATE_HOSTED_PROVISIONED:
+					case Interop.Exchange.ADM_EXCHANGE_ARCHIVEMAILBOX_STATE_ENUM.ADM_EXCHANGE_ARCHIVEMAILBOX_STATE_HOSTEDPROVISIONED:
 						this.statusValueLabel.Text = global::Resources.ManageDirectoryStrings.MailboxArchiveStatusHostedProvisioned;
 						break;
-					case Interop.Exchange.ADM_EXCHANGE_ARCHIVEMAILBOX_STATE_ENUM.ADM_ARCHIVEMAILBOX_STATE_HOSTED_PENDING:
+					case Interop.Exchange.ADM_EXCHANGE_ARCHIVEMAILBOX_STATE_ENUM.ADM_EXCHANGE_ARCHIVEMAILBOX_STATE_HOSTEDPENDING:
 						this.statusValueLabel.Text = global::Resources.ManageDirectoryStrings.MailboxArchiveStatusHostedPending;
 						break;
-					case Interop.Exchange.ADM_EXCHANGE_ARCHIVEMAILBOX_STATE_ENUM.ADM_ARCHIVEMAILBOX_STATE_ON_PREMISE:
+					case Interop.Exchange.ADM_EXCHANGE_ARCHIVEMAILBOX_STATE_ENUM.ADM_EXCHANGE_ARCHIVEMAILBOX_STATE_ONPREMISE:
 						this.statusValueLabel.Text = global::Resources.ManageDirectoryStrings.MailboxArchiveStatusOnPremise;
 						break;
 				}
@@ -338,17 +338,17 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls.Exchange {
 			this.EnsureChildControls();
 
 			// the user can view this tab but can not change anything
-			if (!allowedOperations.Contains(Interop.Exchange.ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOP_MODIFY_ARCHIVEMAILBOX_NAME)) {
+			if (!allowedOperations.Contains(Interop.Exchange.ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_SET_MAILBOX_FEATURE_ARCHIVE_NAME)) {
 				this.archiveNameTextBox.Enabled = false;
 			} else {
 				showControl = true;
 			}
-			if (!allowedOperations.Contains(Interop.Exchange.ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOP_MODIFY_ARCHIVEWARNINGQUOTA)) {
+			if (!allowedOperations.Contains(Interop.Exchange.ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_SET_MAILBOX_ARCHIVE_WARNING_QUOTA)) {
 				this.issueWarningEditor.Enabled = false;
 			} else {
 				showControl = true;
 			}
-			if (!allowedOperations.Contains(Interop.Exchange.ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOP_MODIFY_ARCHIVEQUOTA)) {
+			if (!allowedOperations.Contains(Interop.Exchange.ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_SET_MAILBOX_ARCHIVE_QUOTA)) {
 				this.quotaEditor.Enabled = false;
 			} else {
 				showControl = true;
@@ -398,7 +398,7 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls.Exchange {
 		/// </summary>
 		/// <param name="editor">Editor control.</param>
 		private static void InitQuotaEditor(ByteQuantifiedSizeEditor editor) {
-			editor.DisplayMode = ByteQuantifiedSizeEditorDisplayMode.Gigabytes;
+			editor.DisplayMode = ByteQuantifiedSizeEditorDisplayMode.GBytes;
 			AdsiExchange.AdmByteQuantifiedSize minValue = new AdsiExchange.AdmByteQuantifiedSize();
 			minValue.SetGBytes(QuotaMinValueGB);
 			editor.MinValue = minValue;

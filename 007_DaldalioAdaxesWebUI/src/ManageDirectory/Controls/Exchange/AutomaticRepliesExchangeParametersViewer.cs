@@ -313,17 +313,17 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls.Exchange
 		/// </summary>
 		protected override void OnPreRender(EventArgs e)
 		{
-			if (externalAudience == ADM_EXCHANGE_EXTERNALAUDIENCETYPE_ENUM.ADM_EXCHANGE_EXTERNALAUDIENCE_CONTACTS)
+			if (externalAudience == ADM_EXCHANGE_EXTERNALAUDIENCETYPE_ENUM.ADM_EXCHANGE_EXTERNALAUDIENCETYPE_KNOWN)
 			{
 				this.autoReplyToLabel.Text = global::Resources.ManageDirectoryStrings.SendersInContactsList;
 				this.outsideOrgTitleLabel.CssClass += " coloredTitle";
 			}
-			else if (externalAudience == ADM_EXCHANGE_EXTERNALAUDIENCETYPE_ENUM.ADM_EXCHANGE_EXTERNALAUDIENCE_TOALL)
+			else if (externalAudience == ADM_EXCHANGE_EXTERNALAUDIENCETYPE_ENUM.ADM_EXCHANGE_EXTERNALAUDIENCETYPE_ALL)
 			{
 				this.autoReplyToLabel.Text = global::Resources.ManageDirectoryStrings.AllSenders;
 				this.outsideOrgTitleLabel.CssClass += " coloredTitle";
 			}
-			else if(externalAudience == ADM_EXCHANGE_EXTERNALAUDIENCETYPE_ENUM.ADM_EXCHANGE_EXTERNALAUDIENCE_NONE)
+			else if(externalAudience == ADM_EXCHANGE_EXTERNALAUDIENCETYPE_ENUM.ADM_EXCHANGE_EXTERNALAUDIENCETYPE_NONE)
 			{
 				this.outsideOrgTitleLabel.CssClass += " " + disabledTitleCssClass;
 			}

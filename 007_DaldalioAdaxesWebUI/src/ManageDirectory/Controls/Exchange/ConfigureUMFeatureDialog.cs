@@ -20,6 +20,7 @@ using Panel = Daldalio.Adaxes.Web.UI.Common.Controls.Panel;
 using HyperLink = Daldalio.Adaxes.Web.UI.Common.Controls.HyperLink;
 using Image = Daldalio.Adaxes.Web.UI.Common.Controls.Image;
 using Table = Daldalio.Adaxes.Web.UI.Common.Controls.Table;
+using TableRow = Daldalio.Adaxes.Web.UI.Common.Controls.TableRow;
 
 namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls.Exchange
 {
@@ -261,7 +262,7 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls.Exchange
 
 			Image helpImage = new Image();
 			helpHyperLink.Controls.Add(helpImage);
-			helpImage.ImageUrl = Utils.CommonImages.BuildImageUrl("helptip.icon.png");
+			helpImage.ImageUrl = Web.Utils.CommonImages.BuildImageUrl("helptip.icon.png");
 
 			ToolTip helpToolTip = new ToolTip();
 			helpToolTip.ID = "TTip";
@@ -390,15 +391,15 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls.Exchange
 				// A lockout status not listed here leaves the PIN status label empty.
 				switch (this.controlStateData.LockoutStatus)
 				{
-					case ADM_EXCHANGE_UMLOCKOUTSTATUS_ENUM.ADM_EXCHANGE_UMLOCKOUTSTATUS_NOT_AVAILABLE:
+					case ADM_EXCHANGE_UMLOCKOUTSTATUS_ENUM.ADM_EXCHANGE_UMLOCKOUTSTATUS_UNKNOWN:
 						pinStatusLabel.Text = global::Resources.Strings.NA;
 						break;
 
-					case ADM_EXCHANGE_UMLOCKOUTSTATUS_ENUM.ADM_EXCHANGE_UMLOCKOUTSTATUS_PIN_NOT_LOCKED_OUT:
+					case ADM_EXCHANGE_UMLOCKOUTSTATUS_ENUM.ADM_EXCHANGE_UMLOCKOUTSTATUS_NOTLOCKEDOUT:
 						pinStatusLabel.Text = global::Resources.ManageDirectoryStrings.NotLockedOut;
 						break;
 
-					case ADM_EXCHANGE_UMLOCKOUTSTATUS_ENUM.ADM_EXCHANGE_UMLOCKOUTSTATUS_PIN_LOCKED_OUT:
+					case ADM_EXCHANGE_UMLOCKOUTSTATUS_ENUM.ADM_EXCHANGE_UMLOCKOUTSTATUS_LOCKEDOUT:
 						pinStatusLabel.Text = global::Resources.ManageDirectoryStrings.LockedOut;
 						// The warning style is applied only for a locked-out PIN. The other cases
 						// keep the default label style.
@@ -514,42 +515,42 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls.Exchange
 			// themselves are not switched here.
 			this.resetPinCheckBox.Enabled = 
 				allowedOperations.Contains(
-				ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_EXCHOP_SETUMUSERPROP);
+				ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_MAILBOX_FEATURE_UM_RESETPIN);
 
 			this.umMailboxPolicyEditor.Enabled = 
 				allowedOperations.Contains(
-					ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_EXCHOP_SETUMUSERPOLICY);
+					ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_SET_MAILBOX_FEATURE_UM_POLICY);
 			// The required validator follows the editor, so a policy the admin cannot edit never
 			// blocks submission.
 			this.policyRequiredValidator.Enabled = this.umMailboxPolicyEditor.Enabled;
 
 			this.operatorExtensionTextBox.Enabled = 
 				allowedOperations.Contains(
-					ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_EXCHOP_SETUMOPERATOREXTENSION);
+					ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_SET_MAILBOX_FEATURE_UM_OPERATORNUMBER);
 
 			this.additionalUMExtensionsListBox.Enabled = 
 				allowedOperations.Contains(
-					ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_EXCHOP_EDITADDITIONALUMEXTENSIONLIST);
+					ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_SET_MAILBOX_FEATURE_UM_EXTENTIONS);
 
 			this.autoSpeechRecognitionCheckBox.Enabled = 
 				allowedOperations.Contains(
-					ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_EXCHOP_SETUMLISTENINGENABLED);
+					ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_SET_MAILBOX_FEATURE_UM_AUTOSPEECH);
 
 			this.allowUMCallsFromNonUsersCheckBox.Enabled =
 				allowedOperations.Contains(
-					ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_EXCHOP_SETUMDTMFFALLBACK);
+					ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_SET_MAILBOX_FEATURE_UM_ALLOWUMCALLSFROMNONUSERS);
 
 			this.faxEnabledCheckBox.Enabled = 
 				allowedOperations.Contains(
-					ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_EXCHOP_SETUMENABLEDASYNCNOTIFICATIONSASSISTEDTELEPHONYMODE);
+					ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_SET_MAILBOX_FEATURE_UM_FAXENABLE);
 
 			this.anonymousCallersCanLeaveMessagesCheckBox.Enabled = 
 				allowedOperations.Contains(
-					ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_EXCHOP_SETUMALLOWDIVERTEDCALLS);
+					ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_SET_MAILBOX_FEATURE_UM_ANONYMOUSCANLEAVEMESSAGES);
 
 			this.callAnsweringRulesCheckBox.Enabled = 
 				allowedOperations.Contains(
-					ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_EXCHOP_SETUMAUTHORIZEDTOUSECALLANSWERINGRULES);
+					ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_SET_MAILBOX_FEATURE_UM_CALLANSWERRULESENABLE);
 
 			// True means at least one setting is editable. With no allowed operations, every
 			// control is disabled and the result is false.

@@ -60,7 +60,7 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls.Exchange
 			// Only Exchange 2007 SP2 lets any user account, from any forest, be picked for Send on
 			// Behalf Of; other versions limit it to mailboxes and mail-enabled users in the
 			// current forest.
-			if (exchangeVersion == Interop.Adsi.Exchange.ADM_EXCHANGE_VERSION.ADM_EXCHANGE_2007_SP2)
+			if (exchangeVersion == Interop.Adsi.Exchange.ADM_EXCHANGE_VERSION.ADM_EXCHANGE_2007)
 			{
 				// Exchange 2007 SP2 server.
 

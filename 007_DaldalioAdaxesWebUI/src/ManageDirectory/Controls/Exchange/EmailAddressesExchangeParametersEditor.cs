@@ -396,10 +396,10 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls.Exchange
 				if (recipient == null)
 					throw new InvalidOperationException();
 
-				// The unified messaging item is offered only for distribution list recipients. The
+				// The unified messaging item is offered only for mailbox recipients. The
 				// menu is filled at prerender because the recipient type is not known when the
 				// child controls are built.
-				PopulateMenuButton(recipient.RecipientType == ADM_EXCHANGERECIPIENTTYPE_ENUM.ADM_EXCHANGERECIPIENTTYPE_DISTLIST);
+				PopulateMenuButton(recipient.RecipientType == ADM_EXCHANGERECIPIENTTYPE_ENUM.ADM_EXCHANGERECIPIENTTYPE_MAILBOXENABLED);
 				// The external address button is created hidden and is shown only for mail-enabled
 				// persons. This decision is made again on every prerender.
 				SetAsExternalButton.Visible = recipient.IsMailEnabledPerson();

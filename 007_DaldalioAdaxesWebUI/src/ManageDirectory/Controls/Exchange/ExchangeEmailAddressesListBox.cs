@@ -91,7 +91,7 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls.Exchange
             if (ExchangeEmailAddressesListBoxItem.IsExternalAddressGroupName(groupName))
             {
                 // The external group shows a localized label instead of its internal group name.
-                return Constants.ExternalEmailAddress;
+                return global::Resources.ManageDirectoryStrings.ExternalEmailAddress;
             }
 
             // Group names other than the external group are shown upper-cased, so "smtp" appears

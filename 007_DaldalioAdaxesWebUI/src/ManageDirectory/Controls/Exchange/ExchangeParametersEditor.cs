@@ -327,9 +327,9 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls.Exchange
                 EnsureChildControls();
 
                 acceptMessagesFromControl.Enabled =
-                    allowToEditParameters.Contains(ADM_EXCHANGEOPS_ENUM.adm_xeqAccMsgOnlyFrom);
+                    allowToEditParameters.Contains(ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_SET_ACCEPT_MESSAGES_ONLY_FROM);
                 rejectMessageFromListBox.Enabled =
-                    allowToEditParameters.Contains(ADM_EXCHANGEOPS_ENUM.adm_xeqDeniedFrom);
+                    allowToEditParameters.Contains(ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_SET_REJECT_MESSAGES_FROM);
             }
 
             public void DisplayParameters(IAdmExchangeMessageDeliveryRestrictions deliveryRestrictions)
@@ -485,7 +485,7 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls.Exchange
             {
                 EnsureChildControls();
                 acceptMessagesFromControl.ApplyExchangeVersionRestrictions(exchangeVersion);
-                if (exchangeVersion == ADM_EXCHANGE_VERSION.adm_xv_2013_365)
+                if (exchangeVersion == ADM_EXCHANGE_VERSION.ADM_EXCHANGE_ONLINE)
                 {
                     rejectMessageFromListBox.LdapFilter = "o365mailrecipientsinexchange";
                 }
@@ -618,12 +618,12 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls.Exchange
                 if (maxReceiveSizePanel.Visible)
                 {
                     maxReceiveSizeTextBox.Enabled = 
-                        allowToEditParameters.Contains(ADM_EXCHANGEOPS_ENUM.adm_xeqMaxRcvMsgSize);
+                        allowToEditParameters.Contains(ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_SET_MESSAGE_MAX_RECEIVE_SIZE);
                 }
                 if (maxSendSizePanel.Visible)
                 {
                     maxSendSizeTextBox.Enabled = 
-                        allowToEditParameters.Contains(ADM_EXCHANGEOPS_ENUM.adm_xeqMaxSndMsgSize);
+                        allowToEditParameters.Contains(ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_SET_MESSAGE_MAX_SEND_SIZE);
                 }
             }
 

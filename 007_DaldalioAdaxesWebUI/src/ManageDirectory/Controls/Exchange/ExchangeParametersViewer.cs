@@ -13,7 +13,7 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls.Exchange
    using Daldalio.Adaxes.Web.UI.Common.Controls;
    using Daldalio.Adaxes.Web.Utils;
 
-   using Resources;
+   using global::Resources;
    using Daldalio.Adaxes.Web.Configuration.Exchange;
    using Button = Daldalio.Adaxes.Web.UI.Common.Controls.Button;
    using Label = Daldalio.Adaxes.Web.UI.Common.Controls.Label;
@@ -1187,7 +1187,7 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls.Exchange
             {
                propertyValueLabel.Visible = true;
                emptyLabel.Visible = false;
-               propertyValueLabel.Text = objectReference.DisplayName;
+               propertyValueLabel.Text = new DirectoryObjectReference(objectReference).Name;
             }
             else
             {

@@ -4,7 +4,7 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls.Exchange
 	using System.Text;
 	using System.Web.UI;
 
-	using Resources;
+	using global::Resources;
 	using Daldalio.Adaxes.Web;
 	using Daldalio.Adaxes.Web.Common;
 	using Daldalio.Adaxes.Web.Common.Controls;
@@ -188,17 +188,17 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls.Exchange
 						typeof(DelegationExchangeParametersEditor))},
 					{ExchangePropertyPage.MailboxUsage, new TabPageInfo(() => ManageDirectoryStrings.MailboxUsage, typeof(MailboxUsageExchangeParametersViewer),
 						typeof(MailboxUsageExchangeParametersEditor))},
-					{ExchangePropertyPage.MailTips, new TabPageInfo(() => ManageDirectoryStrings.MailTip, typeof(MailTipExchangeParametersViewer),
+					{ExchangePropertyPage.MailTip, new TabPageInfo(() => ManageDirectoryStrings.MailTip, typeof(MailTipExchangeParametersViewer),
 						typeof(MailTipExchangeParametersEditor))},
 					{ExchangePropertyPage.DeliveryManagement, new TabPageInfo(() => ManageDirectoryStrings.DeliveryManagement,
 						typeof(DeliveryManagementExchangeParametersViewer), typeof(DeliveryManagementExchangeParametersEditor))},
 					{ExchangePropertyPage.MessageApproval, new TabPageInfo(() => ManageDirectoryStrings.MessageApproval,
 						typeof(MessageApprovalExchangeParametersViewer), typeof(MessageApprovalExchangeParametersEditor))},
-					{ExchangePropertyPage.Advanced, new TabPageInfo(() => ManageDirectoryStrings.MailFlowSettings,
+					{ExchangePropertyPage.MailFlowSettings, new TabPageInfo(() => ManageDirectoryStrings.MailFlowSettings,
 						typeof(MailFlowSettingsExchangeParametersViewer), typeof(MailFlowSettingsExchangeParametersEditor))},
-					{ExchangePropertyPage.Scheduling, new TabPageInfo(() => ManageDirectoryStrings.CalendarSettings,
+					{ExchangePropertyPage.CalendarSettings, new TabPageInfo(() => ManageDirectoryStrings.CalendarSettings,
 						typeof(CalendarSettingsExchangeParametersViewer), typeof(CalendarSettingsExchangeParametersEditor))},
-					{ExchangePropertyPage.AutomaticRepliesTab, new TabPageInfo(() => ManageDirectoryStrings.AutomaticReplies,
+					{ExchangePropertyPage.AutomaticReplies, new TabPageInfo(() => ManageDirectoryStrings.AutomaticReplies,
 						typeof(AutomaticRepliesExchangeParametersViewer), typeof(AutomaticRepliesExchangeParametersEditor))},
 					{ExchangePropertyPage.MailboxFeatures, new TabPageInfo(() => ManageDirectoryStrings.MailboxFeatures,
 						typeof(MailboxFeaturesExchangeParametersViewer), typeof(MailboxFeaturesExchangeParametersEditor))}
@@ -560,7 +560,7 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls.Exchange
 			this.removeExchangeAttributesLink = new ExchangeTaskLink();
 			this.removeExchangeAttributesLink.ID = "RemoveExAttrLnk";
 			this.exchangeMessagePanel.Controls.Add(this.removeExchangeAttributesLink);
-			this.removeExchangeAttributesLink.ExchangeTask = ExchangeTask.Disable;
+			this.removeExchangeAttributesLink.ExchangeTask = ExchangeTask.RemoveExchangeAttributes;
 			this.removeExchangeAttributesLink.CssClass = "inline-block";
 
 			// Registering these links as postback controls makes them cause a full postback even
@@ -569,7 +569,7 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls.Exchange
 			this.establishEmailAddrOnGroupLink = new ExchangeTaskLink();
 			this.establishEmailAddrOnGroupLink.ID = "MailEnableGrLnk";
 			this.exchangeMessagePanel.Controls.Add(this.establishEmailAddrOnGroupLink);
-			this.establishEmailAddrOnGroupLink.ExchangeTask = ExchangeTask.MailEnableGroup;
+			this.establishEmailAddrOnGroupLink.ExchangeTask = ExchangeTask.GroupMailEnable;
 			this.establishEmailAddrOnGroupLink.CssClass = "inline-block";
 			if (scriptManager != null) { scriptManager.RegisterPostBackControl(this.establishEmailAddrOnGroupLink); }
 

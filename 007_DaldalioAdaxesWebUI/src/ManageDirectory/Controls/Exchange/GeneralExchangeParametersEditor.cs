@@ -560,13 +560,13 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls.Exchange
                 // switches on exactly these strings, so the order and values here must stay in
                 // step with that switch.
                 Items.Add(new ListItem(global::Resources.Strings.Never,
-                    ((int)ADM_EXCHANGE_USEMAPIRICHTEXTFORMATTYPE_ENUM.ADS_EXCHANGE_USEMAPIRICHTEXTFORMATTYPE_NEVER)
+                    ((int)ADM_EXCHANGE_USEMAPIRICHTEXTFORMATTYPE_ENUM.ADM_EXCHANGE_USEMAPIRICHTEXTFORMATTYPE_NEVER)
                     .ToString(CultureInfo.InvariantCulture)));
                 Items.Add(new ListItem(global::Resources.Strings.Always,
-                    ((int)ADM_EXCHANGE_USEMAPIRICHTEXTFORMATTYPE_ENUM.ADS_EXCHANGE_USEMAPIRICHTEXTFORMATTYPE_ALWAYS)
+                    ((int)ADM_EXCHANGE_USEMAPIRICHTEXTFORMATTYPE_ENUM.ADM_EXCHANGE_USEMAPIRICHTEXTFORMATTYPE_ALWAYS)
                     .ToString(CultureInfo.InvariantCulture)));
                 Items.Add(new ListItem(global::Resources.Strings.UseDefaultSettings,
-                    ((int)ADM_EXCHANGE_USEMAPIRICHTEXTFORMATTYPE_ENUM.ADS_EXCHANGE_USEMAPIRICHTEXTFORMATTYPE_USEDEFAULTSETTINGS)
+                    ((int)ADM_EXCHANGE_USEMAPIRICHTEXTFORMATTYPE_ENUM.ADM_EXCHANGE_USEMAPIRICHTEXTFORMATTYPE_USEDEFAULTSETTINGS)
                     .ToString(CultureInfo.InvariantCulture)));
 
                 CssClass = defaultCssClass;
@@ -592,13 +592,13 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls.Exchange
                     switch (SelectedValue)
                     {
                         case "0":
-                            return ADM_EXCHANGE_USEMAPIRICHTEXTFORMATTYPE_ENUM.ADS_EXCHANGE_USEMAPIRICHTEXTFORMATTYPE_NEVER;
+                            return ADM_EXCHANGE_USEMAPIRICHTEXTFORMATTYPE_ENUM.ADM_EXCHANGE_USEMAPIRICHTEXTFORMATTYPE_NEVER;
                         case "1":
-                            return ADM_EXCHANGE_USEMAPIRICHTEXTFORMATTYPE_ENUM.ADS_EXCHANGE_USEMAPIRICHTEXTFORMATTYPE_ALWAYS;
+                            return ADM_EXCHANGE_USEMAPIRICHTEXTFORMATTYPE_ENUM.ADM_EXCHANGE_USEMAPIRICHTEXTFORMATTYPE_ALWAYS;
                         case "2":
-                            return ADM_EXCHANGE_USEMAPIRICHTEXTFORMATTYPE_ENUM.ADS_EXCHANGE_USEMAPIRICHTEXTFORMATTYPE_USEDEFAULTSETTINGS;
+                            return ADM_EXCHANGE_USEMAPIRICHTEXTFORMATTYPE_ENUM.ADM_EXCHANGE_USEMAPIRICHTEXTFORMATTYPE_USEDEFAULTSETTINGS;
                     }
-                    return ADM_EXCHANGE_USEMAPIRICHTEXTFORMATTYPE_ENUM.ADS_EXCHANGE_USEMAPIRICHTEXTFORMATTYPE_NEVER;
+                    return ADM_EXCHANGE_USEMAPIRICHTEXTFORMATTYPE_ENUM.ADM_EXCHANGE_USEMAPIRICHTEXTFORMATTYPE_NEVER;
                 }
                 set
                 {

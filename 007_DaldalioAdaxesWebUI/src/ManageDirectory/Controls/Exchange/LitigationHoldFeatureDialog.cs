@@ -348,7 +348,7 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls.Exchange
 
             EnsureChildControls();
 
-            if( !allowedOperations.Contains( ADM_EXCHANGEOPS_ENUM.ADM_EXCHOP_SET_HOLDDURATION ) )
+            if( !allowedOperations.Contains( ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_SET_MAILBOX_FEATURE_LITIGATIONHOLD_DURATION ) )
             {
                 durationEditor.Enabled = false;
             }
@@ -357,7 +357,7 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls.Exchange
                 isAnyParamSettingAllowed = durationPanelVisible;
             }
 
-            if( !allowedOperations.Contains( ADM_EXCHANGEOPS_ENUM.ADM_EXCHOP_SET_HOLDURL ) )
+            if( !allowedOperations.Contains( ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_SET_MAILBOX_FEATURE_LITIGATIONHOLD_URL ) )
             {
                 urlTextBox.Enabled = false;
                 // The validator is disabled along with its box so that an invalid value the user
@@ -369,7 +369,7 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls.Exchange
                 isAnyParamSettingAllowed = true;
             }
 
-            if( !allowedOperations.Contains( ADM_EXCHANGEOPS_ENUM.ADM_EXCHOP_SET_HOLDCOMMENT ) )
+            if( !allowedOperations.Contains( ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_SET_MAILBOX_FEATURE_LITIGATIONHOLD_COMMENTS ) )
             {
                 noteTextBox.Enabled = false;
             }

@@ -12,9 +12,11 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls.Exchange
 
 	using Daldalio.Adaxes.Adsi;
 	using Daldalio.Adaxes.Adsi.Exchange;
+	using Daldalio.Adaxes.Adsi.Exceptions;
 	using Daldalio.Adaxes.Interop.Adsi;
 	using Daldalio.Adaxes.Interop.Adsi.Cache;
 	using Daldalio.Adaxes.Interop.Adsi.Exchange;
+	using Daldalio.Adaxes.Interop.Adsi.Search;
 	using Daldalio.Adaxes.Interop.Adsi.PersistentObjects;
 	using Daldalio.Adaxes.Web.Common;
 	using Daldalio.Adaxes.Web.Common.Controls;
@@ -199,9 +201,9 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls.Exchange
 
 			switch (exchangeVersion)
 			{
-				// 2007 shows only its older mobile features; UM, BelriLor, MAPI and the hold and
+				// 2003 shows only its mobile features; UM, BelriLor, MAPI and the hold and
 				// archive rows are all hidden.
-				case ADM_EXCHANGE_VERSION.ADM_EXCHANGE_VERSION_2007:
+				case ADM_EXCHANGE_VERSION.ADM_EXCHANGE_2003:
 					outlookMobileAccessRow.Visible = configElement.OutlookMobileAccessEnabled;
 					userInitiatedSynchronizationRow.Visible = configElement.UserInitiatedSynchEnabled;
 					upToDateNotificationRow.Visible = configElement.UpToDateNotificationsEnabled;
@@ -217,7 +219,7 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls.Exchange
 					archivingRow.Visible = false;
 					break;
 
-				case ADM_EXCHANGE_VERSION.ADM_EXCHANGE_VERSION_2010:
+				case ADM_EXCHANGE_VERSION.ADM_EXCHANGE_2007:
 					unifiedMessagingRow.Visible = configElement.UnifiedMessagingEnabled;
 					exchangeBelriLorRow.Visible = configElement.ExchangeBelriLorEnabled;
 					outlookWebAppRow.Visible = configElement.OutlookWebAppEnabled;
@@ -233,7 +235,7 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls.Exchange
 					outlookWebAppForDevicesRow.Visible = false;
 					break;
 
-				case ADM_EXCHANGE_VERSION.ADM_EXCHANGE_VERSION_2010_SP1:
+				case ADM_EXCHANGE_VERSION.ADM_EXCHANGE_2010:
 					unifiedMessagingRow.Visible = configElement.UnifiedMessagingEnabled;
 					exchangeBelriLorRow.Visible = configElement.ExchangeBelriLorEnabled;
 					outlookWebAppRow.Visible = configElement.OutlookWebAppEnabled;
@@ -251,8 +253,8 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls.Exchange
 
 				// 2013 and Online share one layout, and only these versions show the
 				// OWA-for-devices row.
-				case ADM_EXCHANGE_VERSION.ADM_EXCHANGE_VERSION_2013:
-				case ADM_EXCHANGE_VERSION.ADM_EXCHANGE_VERSION_ONLINE:
+				case ADM_EXCHANGE_VERSION.ADM_EXCHANGE_2013:
+				case ADM_EXCHANGE_VERSION.ADM_EXCHANGE_ONLINE:
 					unifiedMessagingRow.Visible = configElement.UnifiedMessagingEnabled;
 					exchangeBelriLorRow.Visible = configElement.ExchangeBelriLorEnabled;
 					outlookWebAppRow.Visible = configElement.OutlookWebAppEnabled;
@@ -1454,7 +1456,7 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls.Exchange
 			/// </summary>
 			protected override ADM_EXCHANGE_MAILBOXFEATURETYPE_ENUM FeatureType
 			{
-				get { return ADM_EXCHANGE_MAILBOXFEATURETYPE_ENUM.ADM_EXCHANGE_MAILBOXFEATURETYPE_UM; }
+				get { return ADM_EXCHANGE_MAILBOXFEATURETYPE_ENUM.ADM_EXCHANGE_MAILBOXFEATURETYPE_UNIFIEDMESSAGING; }
 			}
 
 			/// <summary>
@@ -1462,7 +1464,7 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls.Exchange
 			/// </summary>
 			protected override ADM_EXCHANGEOPS_ENUM EnableFeatureOperation
 			{
-				get { return ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_ADM_ENABLEUMMAILBOX; }
+				get { return ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_ENABLE_MAILBOX_FEATURE_UM; }
 			}
 			#endregion
 			#region Protected Abstract Properties
@@ -1554,8 +1556,8 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls.Exchange
 				EnsureChildControls();
 
 				// This relies on the ADM_EXCHANGE_VERSION values being ordered by release. Call
-				// answering rules are shown only from 2010 SP1 onward.
-				if (version < ADM_EXCHANGE_VERSION.ADM_EXCHANGE_VERSION_2010_SP1)
+				// answering rules are shown only from 2010 onward.
+				if (version < ADM_EXCHANGE_VERSION.ADM_EXCHANGE_2010)
 				{
 					// Hide the "Call Answering Rules" checkbox
 					ConfigureUMFeatureDialog temp = this.FeaturePropertiesDialog as ConfigureUMFeatureDialog;
@@ -1991,7 +1993,7 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls.Exchange
 
 				this.autoSpeechRecognition = featureSpecific.AutomaticSpeechRecognitionEnabled;
 				this.allowUMCallsFromNonUsers =
-					(featureSpecific.AllowUMCallsFromNonUsersFlag == ADM_EXCHANGE_ALLOWUMCALLSFROMNONUSERSFLAG_ENUM.ADM_EXCHANGE_ALLOWUMCALLSFROMNONUSERSFLAG_ON);
+					(featureSpecific.AllowUMCallsFromNonUsersFlag == ADM_EXCHANGE_ALLOWUMCALLSFROMNONUSERSFLAG_ENUM.ADM_EXCHANGE_ALLOWUMCALLSFROMNONUSERSFLAG_SEARCHENABLED);
 
 				this.faxEnabled = featureSpecific.FaxEnabled;
 				this.anonymousCallersCanLeaveMessages = featureSpecific.AnonymousCallersCanLeaveMessages;
@@ -2070,12 +2072,12 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls.Exchange
 				if (this.allowUMCallsFromNonUsers)
 				{
 					featureSpecific.AllowUMCallsFromNonUsersFlag =
-						ADM_EXCHANGE_ALLOWUMCALLSFROMNONUSERSFLAG_ENUM.ADM_EXCHANGE_ALLOWUMCALLSFROMNONUSERSFLAG_ON;
+						ADM_EXCHANGE_ALLOWUMCALLSFROMNONUSERSFLAG_ENUM.ADM_EXCHANGE_ALLOWUMCALLSFROMNONUSERSFLAG_SEARCHENABLED;
 				}
 				else
 				{
 					featureSpecific.AllowUMCallsFromNonUsersFlag =
-						ADM_EXCHANGE_ALLOWUMCALLSFROMNONUSERSFLAG_ENUM.ADM_EXCHANGE_ALLOWUMCALLSFROMNONUSERSFLAG_OFF;
+						ADM_EXCHANGE_ALLOWUMCALLSFROMNONUSERSFLAG_ENUM.ADM_EXCHANGE_ALLOWUMCALLSFROMNONUSERSFLAG_NONE;
 				}
 
 				featureSpecific.FaxEnabled = this.faxEnabled;
@@ -2122,7 +2124,7 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls.Exchange
 			/// </summary>
 			protected override ADM_EXCHANGE_MAILBOXFEATURETYPE_ENUM FeatureType
 			{
-				get { return ADM_EXCHANGE_MAILBOXFEATURETYPE_ENUM.ADM_EXCHANGE_MAILBOXFEATURETYPE_EAS; }
+				get { return ADM_EXCHANGE_MAILBOXFEATURETYPE_ENUM.ADM_EXCHANGE_MAILBOXFEATURETYPE_BELRILOR; }
 			}
 
 			/// <summary>
@@ -2130,7 +2132,7 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls.Exchange
 			/// </summary>
 			protected override ADM_EXCHANGEOPS_ENUM EnableFeatureOperation
 			{
-				get { return ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_ADM_ENABLEEASMAILBOX; }
+				get { return ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_ENABLE_MAILBOX_FEATURE_BELRILOR; }
 			}
 			#endregion
 			#region Protected Abstract Properties
@@ -2162,7 +2164,7 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls.Exchange
 
 				base.ApplyAccessControlRestrictions(allowedOperations);
 
-				if (!allowedOperations.Contains(ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_ADM_MODIFYEASMAILBOXPOLICYATTACHMENT))
+				if (!allowedOperations.Contains(ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_SET_MAILBOX_FEATURE_BELRILOR_POLICY))
 				{
 					FeatureDetailsLink.Visible = false;
 				}
@@ -2183,7 +2185,7 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls.Exchange
 				// The title and captions switch to the mobile-device wording from 2013 onward. The
 				// dialog title is rebuilt here, so it uses recipientName only if SetRecipient ran
 				// first; otherwise the name is empty.
-				if (version >= ADM_EXCHANGE_VERSION.ADM_EXCHANGE_VERSION_2013)
+				if (version >= ADM_EXCHANGE_VERSION.ADM_EXCHANGE_2013)
 				{
 					this.FeatureDetailsLink.Text = global::Resources.ManageDirectoryStrings.MobileDeviceDetails;
 					
@@ -2345,7 +2347,7 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls.Exchange
 			/// </summary>
 			protected override ADM_EXCHANGEOPS_ENUM EnableFeatureOperation
 			{
-				get { return ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_ADM_ENABLEOWAFORDEVICES; }
+				get { return ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_ENABLE_MAILBOX_FEATURE_OWAFORDEVICES; }
 			}
 
 			#endregion
@@ -2390,7 +2392,7 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls.Exchange
 					// OWA-for-devices feature. A missing EAS feature is ignored, and the
 					// properties field then stays empty.
 					IAdmExchangeMailboxFeature feature = 
-						features.GetItemByType(ADM_EXCHANGE_MAILBOXFEATURETYPE_ENUM.ADM_EXCHANGE_MAILBOXFEATURETYPE_EAS);
+						features.GetItemByType(ADM_EXCHANGE_MAILBOXFEATURETYPE_ENUM.ADM_EXCHANGE_MAILBOXFEATURETYPE_BELRILOR);
 					LoadData(feature);
 				}
 				catch (Exception)
@@ -2423,7 +2425,7 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls.Exchange
 						}
 						break;
 
-					case ADM_EXCHANGE_MAILBOXFEATURETYPE_ENUM.ADM_EXCHANGE_MAILBOXFEATURETYPE_EAS:
+					case ADM_EXCHANGE_MAILBOXFEATURETYPE_ENUM.ADM_EXCHANGE_MAILBOXFEATURETYPE_BELRILOR:
 						{
 							this.FeaturePropertiesDialog.LoadData(feature);
 							
@@ -2468,7 +2470,7 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls.Exchange
 				try
 				{
 					IAdmExchangeMailboxFeature feature = 
-						features.GetItemByType(ADM_EXCHANGE_MAILBOXFEATURETYPE_ENUM.ADM_EXCHANGE_MAILBOXFEATURETYPE_EAS);
+						features.GetItemByType(ADM_EXCHANGE_MAILBOXFEATURETYPE_ENUM.ADM_EXCHANGE_MAILBOXFEATURETYPE_BELRILOR);
 					SaveData(feature);
 				}
 				catch (Exception)
@@ -2505,7 +2507,7 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls.Exchange
 						}
 						break;
 
-					case ADM_EXCHANGE_MAILBOXFEATURETYPE_ENUM.ADM_EXCHANGE_MAILBOXFEATURETYPE_EAS:
+					case ADM_EXCHANGE_MAILBOXFEATURETYPE_ENUM.ADM_EXCHANGE_MAILBOXFEATURETYPE_BELRILOR:
 						{
 							// The field is filled only when the EAS feature is loaded. An empty
 							// value means there is nothing to write, so the existing policy is
@@ -2629,7 +2631,7 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls.Exchange
 			/// </summary>
 			protected override ADM_EXCHANGEOPS_ENUM EnableFeatureOperation
 			{
-				get { return ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_ADM_ENABLEOWAMAILBOX; }
+				get { return ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_ENABLE_MAILBOX_FEATURE_OWA; }
 			}
 
 			#endregion
@@ -2662,7 +2664,7 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls.Exchange
 				base.ApplyAccessControlRestrictions(allowedOperations);
 
 				if (!allowedOperations.Contains(
-					ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_ADM_MODIFYOWAMAILBOXPOLICYATTACHMENT))
+					ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_SET_MAILBOX_FEATURE_OWA_POLICY))
 				{
 					FeatureDetailsLink.Visible = false;
 				}
@@ -2676,9 +2678,9 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls.Exchange
 			{
 				base.ApplyExchangeVersionRestrictions(version);
 
-				// Before 2010 SP1 there is no policy editing for this row, so the details link is
+				// Before 2010 there is no policy editing for this row, so the details link is
 				// hidden. BelriLorFeatureEditorRow is not affected by this.
-				if (version < ADM_EXCHANGE_VERSION.ADM_EXCHANGE_VERSION_2010_SP1)
+				if (version < ADM_EXCHANGE_VERSION.ADM_EXCHANGE_2010)
 				{
 					this.FeatureDetailsLink.Visible = false;
 				}
@@ -2768,12 +2770,12 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls.Exchange
 						}
 						else
 						{
-							this.policyName = policyReference.DisplayName;
+							this.policyName = new DirectoryObjectReference(policyReference).Name;
 						}
 					}
 					catch (DirectoryComException)
 					{
-						this.policyName = policyReference.DisplayName;
+						this.policyName = new DirectoryObjectReference(policyReference).Name;
 					}
 
 					this.policyIdentifier = policyReference.Identifier;
@@ -2890,7 +2892,7 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls.Exchange
 			/// </summary>
 			protected override ADM_EXCHANGEOPS_ENUM EnableFeatureOperation
 			{
-				get { return ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_ADM_ENABLEPOP3MAILBOX; }
+				get { return ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_ENABLE_MAILBOX_FEATURE_POP3; }
 			}
 			#endregion
 			#region Protected Abstract Properties
@@ -2912,8 +2914,8 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls.Exchange
 			protected override MailboxFeaturePropertiesDialog CreateFeaturePropertiesDialog(Control parent)
 			{
 				MailboxProtocolFeatureDialog dialog = new MailboxProtocolFeatureDialog(
-					ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_ADM_UPDATEPOP3ENABLEDONMAILBOX,
-					ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_ADM_UPDATEPOP3ENABLEDPROPERTIESONMAILBOX);
+					ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_SET_MAILBOX_FEATURE_POP3_USEDEFAULTS,
+					ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_SET_MAILBOX_FEATURE_POP3_RETMSGMIMEFORMAT);
 				dialog.ID = "PropsDlg";
 				parent.Controls.Add(dialog);
 
@@ -2966,7 +2968,7 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls.Exchange
 			/// </summary>
 			protected override ADM_EXCHANGEOPS_ENUM EnableFeatureOperation
 			{
-				get { return ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_ADM_ENABLEIMAPMAILBOX; }
+				get { return ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_ENABLE_MAILBOX_FEATURE_IMAP; }
 			}
 
 			#endregion
@@ -2993,8 +2995,8 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls.Exchange
 			protected override MailboxFeaturePropertiesDialog CreateFeaturePropertiesDialog(Control parent)
 			{
 				MailboxProtocolFeatureDialog dialog = new MailboxProtocolFeatureDialog(
-					ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_ADM_UPDATEIMAPENABLEDONMAILBOX,
-					ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_ADM_UPDATEIMAPENABLEDPROPERTIESONMAILBOX);
+					ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_SET_MAILBOX_FEATURE_IMAP_USEDEFAULTS,
+					ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_SET_MAILBOX_FEATURE_IMAP_RETMSGMIMEFORMAT);
 				dialog.ID = "PropsDlg";
 				parent.Controls.Add(dialog);
 				
@@ -3135,7 +3137,7 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls.Exchange
 			/// </summary>
 			protected override ADM_EXCHANGEOPS_ENUM EnableFeatureOperation
 			{
-				get { return ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_ADM_ENABLEMAPIMAILBOX; }
+				get { return ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_ENABLE_MAILBOX_FEATURE_MAPI; }
 			}
 			#endregion
 		}
@@ -3184,7 +3186,7 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls.Exchange
 			/// </summary>
 			protected override ADM_EXCHANGEOPS_ENUM EnableFeatureOperation
 			{
-				get { return ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_ADM_ENABLEOMAMAILBOX; }
+				get { return ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_ENABLE_MAILBOX_FEATURE_OMA; }
 			}
 			#endregion
 		}
@@ -3300,7 +3302,7 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls.Exchange
 			/// </summary>
 			protected override ADM_EXCHANGEOPS_ENUM EnableFeatureOperation
 			{
-				get { return ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_ADM_ENABLEUISMAILBOX; }
+				get { return ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_ENABLE_MAILBOX_FEATURE_UIS; }
 			}
 			#endregion
 			#region Protected Methods
@@ -3318,7 +3320,7 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls.Exchange
 				base.ApplyAccessControlRestrictions(allowedOperations);
 				// This flag is read at PreRender to decide whether the UIS checkbox is locked.
 				isUdnFeatureModificationAllowed =
-					allowedOperations.Contains(ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_ADM_ENABLEUDNMAILBOX);
+					allowedOperations.Contains(ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_ENABLE_MAILBOX_FEATURE_UDN);
 			}
 			#endregion
 			#region Feature Options Base Methods Overrides
@@ -3500,7 +3502,7 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls.Exchange
 			/// </summary>
 			protected override ADM_EXCHANGEOPS_ENUM EnableFeatureOperation
 			{
-				get { return ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_ADM_ENABLEUDNMAILBOX; }
+				get { return ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_ENABLE_MAILBOX_FEATURE_UDN; }
 			}
 
 			#endregion
@@ -3521,7 +3523,7 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls.Exchange
 				base.ApplyAccessControlRestrictions(allowedOperations);
 				// This flag is read at PreRender to decide whether the UDN checkbox is locked.
 				isUisFeatureModificationAllowed =
-					allowedOperations.Contains(ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_ADM_ENABLEUISMAILBOX);
+					allowedOperations.Contains(ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_ENABLE_MAILBOX_FEATURE_UIS);
 			}
 
 			/// <summary>
@@ -3634,7 +3636,7 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls.Exchange
 			/// </summary>
 			protected override ADM_EXCHANGEOPS_ENUM EnableFeatureOperation
 			{
-				get { return ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_ADM_ENABLERETENTIONHOLDMAILBOX; }
+				get { return ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_ENABLE_MAILBOX_FEATURE_RETENTIONHOLD; }
 			}
 			#endregion
 			#region Protected Abstract Properties
@@ -3927,7 +3929,7 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls.Exchange
 			/// </summary>
 			protected override ADM_EXCHANGEOPS_ENUM EnableFeatureOperation
 			{
-				get { return ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_ADM_ENABLELITIGATIONHOLDMAILBOX; }
+				get { return ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_ENABLE_MAILBOX_FEATURE_LITIGATIONHOLD; }
 			}
 			#endregion
 			#region Protected Abstract Properties
@@ -4000,7 +4002,7 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls.Exchange
 
 				// The duration-days field is shown only from 2013 onward, in both the properties
 				// dialog and the enable dialog.
-				if (version < ADM_EXCHANGE_VERSION.ADM_EXCHANGE_VERSION_2013)
+				if (version < ADM_EXCHANGE_VERSION.ADM_EXCHANGE_2013)
 				{
 					LitigationHoldFeatureDialog temp = this.FeaturePropertiesDialog as LitigationHoldFeatureDialog;
 
@@ -4222,7 +4224,7 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls.Exchange
 			/// </summary>
 			protected override ADM_EXCHANGEOPS_ENUM EnableFeatureOperation
 			{
-				get { return ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_ADM_ENABLEARCHIVEMAILBOX; }
+				get { return ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_ENABLE_MAILBOX_FEATURE_ARCHIVE; }
 			}
 			#endregion
 			#region Protected Abstract Properties
@@ -4314,7 +4316,7 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls.Exchange
 
 				// The client script uses this marker to treat the archive row differently for
 				// online mailboxes.
-				if (ExchangeVersion == ADM_EXCHANGE_VERSION.ADM_EXCHANGE_VERSION_ONLINE)
+				if (ExchangeVersion == ADM_EXCHANGE_VERSION.ADM_EXCHANGE_ONLINE)
 				{
 					writer.AddAttribute("data-onlinemailbox", "1");
 				}
@@ -4470,7 +4472,7 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls.Exchange
 
 				// Quotas are not written for Exchange Online. Elsewhere a null quota is written as
 				// null, which clears the value.
-				if (exchangeVersion != ADM_EXCHANGE_VERSION.ADM_EXCHANGE_VERSION_ONLINE)
+				if (exchangeVersion != ADM_EXCHANGE_VERSION.ADM_EXCHANGE_ONLINE)
 				{
 					featureSpecific.ArchiveQuota = (IAdmByteQuantifiedSize)this.GetQuota(totalQuota);
 					featureSpecific.ArchiveWarningQuota = (IAdmByteQuantifiedSize)this.GetQuota(issueWarningQuota);

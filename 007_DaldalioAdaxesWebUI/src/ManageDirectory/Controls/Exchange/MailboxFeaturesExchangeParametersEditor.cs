@@ -79,16 +79,16 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls.Exchange
 
 				switch (exchangeVersion)
 				{
-					case ADM_EXCHANGE_VERSION.ADM_ExchangeServer2007:
+					case ADM_EXCHANGE_VERSION.ADM_EXCHANGE_2007:
 						if (policyConfigElement.ManagedFolderPolicyEnabled)
 						{
 							managedFolderPolicyRow.Visible = true;
 							visible = true;
 						}
 						break;
-					case ADM_EXCHANGE_VERSION.ADM_ExchangeServer2010:
-					case ADM_EXCHANGE_VERSION.ADM_ExchangeServer2013:
-					case ADM_EXCHANGE_VERSION.ADM_ExchangeOnline:
+					case ADM_EXCHANGE_VERSION.ADM_EXCHANGE_2010:
+					case ADM_EXCHANGE_VERSION.ADM_EXCHANGE_2013:
+					case ADM_EXCHANGE_VERSION.ADM_EXCHANGE_ONLINE:
 						if (policyConfigElement.SharingPolicyEnabled)
 						{
 							sharingPolicyRow.Visible = true;
@@ -130,11 +130,11 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls.Exchange
 				// Each policy editor is enabled only when its matching permission is in the set,
 				// and an empty set disables all five. SetParameters also checks Enabled, so a
 				// disabled policy is never written.
-				managedFolderPolicyEditor.Enabled = allowToEditParameters.Contains(ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_MAILBOX_CAN_EDIT_MANAGED_FOLDER_POLICY);
-				sharingPolicyEditor.Enabled = allowToEditParameters.Contains(ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_MAILBOX_CAN_EDIT_SHARING_POLICY);
-				roleAssignmentPolicyEditor.Enabled = allowToEditParameters.Contains(ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_MAILBOX_CAN_EDIT_ROLE_ASSIGNMENT_POLICY);
-				retentionPolicyEditor.Enabled = allowToEditParameters.Contains(ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_MAILBOX_CAN_EDIT_RETENTION_POLICY);
-				addressBookPolicyEditor.Enabled = allowToEditParameters.Contains(ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_MAILBOX_CAN_EDIT_ADDRESS_BOOK_POLICY);
+				managedFolderPolicyEditor.Enabled = allowToEditParameters.Contains(ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_SET_MAILBOX_MANAGED_FOLDER_POLICY);
+				sharingPolicyEditor.Enabled = allowToEditParameters.Contains(ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_SET_MAILBOX_SHARING_POLICY);
+				roleAssignmentPolicyEditor.Enabled = allowToEditParameters.Contains(ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_SET_MAILBOX_ROLE_ASSIGNMENT_POLICY);
+				retentionPolicyEditor.Enabled = allowToEditParameters.Contains(ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_SET_MAILBOX_RETENTION_POLICY);
+				addressBookPolicyEditor.Enabled = allowToEditParameters.Contains(ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_SET_MAILBOX_ADDRESS_BOOK_POLICY);
 			}
 
 			void MailboxFeaturesExchangeParametersEditorPresenter._IPolicyEditor.DisplayParameters(IAdmExchangeMailboxParameters parameters)
@@ -495,7 +495,7 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls.Exchange
 			{
 				EnsureChildControls();
 
-				if (exchangeVersion == ADM_EXCHANGE_VERSION.ADM_ExchangeOnline)
+				if (exchangeVersion == ADM_EXCHANGE_VERSION.ADM_EXCHANGE_ONLINE)
 				{
 					// For Exchange Online the picker uses the Online recipient filter and searches
 					// outside the domain forest. Other versions search only mail recipients inside
@@ -655,7 +655,7 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls.Exchange
 
 				// The recipient's domain is taken from its directory path and passed to the
 				// forwarding picker, which receives it as its domain.
-				AdsPath recipientPath = new AdsPath(recipient.DirectoryObject.Path);
+				AdsPath recipientPath = recipient.DirectoryObject.Path;
 				DN recipientDN = new DN(recipientPath.DN);
 				string domain = Transform.ExtractDomainNameFromDN(recipientDN);
 				forwardToEditor.Domain = domain;

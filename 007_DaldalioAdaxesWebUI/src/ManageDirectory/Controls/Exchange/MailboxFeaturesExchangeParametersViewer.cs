@@ -19,6 +19,8 @@ using Daldalio.Adaxes.Web.Utils;
 using Label = Daldalio.Adaxes.Web.UI.Common.Controls.Label;
 using Panel = Daldalio.Adaxes.Web.UI.Common.Controls.Panel;
 using Table = Daldalio.Adaxes.Web.UI.Common.Controls.Table;
+using TableRow = System.Web.UI.WebControls.TableRow;
+using HyperLink = Daldalio.Adaxes.Web.UI.Common.Controls.HyperLink;
 
 namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls.Exchange
 {
@@ -288,25 +290,25 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls.Exchange
                 }
                 switch (protocolFeature.MessagesRetrievalMimeFormat)
                 {
-                    case ADM_EXCHANGE_MIMEMESSAGESRETRIEVALTYPE_ENUM.ADM_EXCHANGE_MIMEMESSAGESRETRIEVALTYPE_Text:
+                    case ADM_EXCHANGE_MIMEMESSAGESRETRIEVALTYPE_ENUM.ADM_EXCHANGE_MESSAGESRETRIEVALTYPE_TEXT:
                         featureLabel.Text = string.Format("{0}: {1}", ManageDirectoryStrings.FormatTitle, ManageDirectoryStrings.Text);
                         break;
-                    case ADM_EXCHANGE_MIMEMESSAGESRETRIEVALTYPE_ENUM.ADM_EXCHANGE_MIMEMESSAGESRETRIEVALTYPE_Html:
+                    case ADM_EXCHANGE_MIMEMESSAGESRETRIEVALTYPE_ENUM.ADM_EXCHANGE_MESSAGESRETRIEVALTYPE_HTML:
                         featureLabel.Text = string.Format("{0}: {1}", ManageDirectoryStrings.FormatTitle, ManageDirectoryStrings.Html);
                         break;
-                    case ADM_EXCHANGE_MIMEMESSAGESRETRIEVALTYPE_ENUM.ADM_EXCHANGE_MIMEMESSAGESRETRIEVALTYPE_HtmlAndTextAlternative:
+                    case ADM_EXCHANGE_MIMEMESSAGESRETRIEVALTYPE_ENUM.ADM_EXCHANGE_MESSAGESRETRIEVALTYPE_HTMLANDALTERNATIVETEXT:
                         featureLabel.Text = string.Format("{0}: {1}", ManageDirectoryStrings.FormatTitle, ManageDirectoryStrings.HtmlAndAlternativeText);
                         break;
-                    case ADM_EXCHANGE_MIMEMESSAGESRETRIEVALTYPE_ENUM.ADM_EXCHANGE_MIMEMESSAGESRETRIEVALTYPE_TextEnriched:
+                    case ADM_EXCHANGE_MIMEMESSAGESRETRIEVALTYPE_ENUM.ADM_EXCHANGE_MESSAGESRETRIEVALTYPE_ENRICHEDTEXT:
                         featureLabel.Text = string.Format("{0}: {1}", ManageDirectoryStrings.FormatTitle, ManageDirectoryStrings.EnrichedText);
                         break;
-                    case ADM_EXCHANGE_MIMEMESSAGESRETRIEVALTYPE_ENUM.ADM_EXCHANGE_MIMEMESSAGESRETRIEVALTYPE_AlternativeOfTextEnriched:
+                    case ADM_EXCHANGE_MIMEMESSAGESRETRIEVALTYPE_ENUM.ADM_EXCHANGE_MESSAGESRETRIEVALTYPE_ENRICHEDTEXTANDALTERNATIVETEXT:
                         featureLabel.Text = string.Format("{0}: {1}", ManageDirectoryStrings.FormatTitle, ManageDirectoryStrings.EnrichedTextAndAlternativeText);
                         break;
-                    case ADM_EXCHANGE_MIMEMESSAGESRETRIEVALTYPE_ENUM.ADM_EXCHANGE_MIMEMESSAGESRETRIEVALTYPE_EDKChooesesBestBody:
+                    case ADM_EXCHANGE_MIMEMESSAGESRETRIEVALTYPE_ENUM.ADM_EXCHANGE_MESSAGESRETRIEVALTYPE_BESTBODYFORMAT:
                         featureLabel.Text = string.Format("{0}: {1}", ManageDirectoryStrings.FormatTitle, ManageDirectoryStrings.BestBodyFormat);
                         break;
-                    case ADM_EXCHANGE_MIMEMESSAGESRETRIEVALTYPE_ENUM.ADM_EXCHANGE_MIMEMESSAGESRETRIEVALTYPE_TNEF:
+                    case ADM_EXCHANGE_MIMEMESSAGESRETRIEVALTYPE_ENUM.ADM_EXCHANGE_MESSAGESRETRIEVALTYPE_TNEF:
                         featureLabel.Text = string.Format("{0}: {1}", ManageDirectoryStrings.FormatTitle, ManageDirectoryStrings.TNEF);
                         break;
                 }
@@ -324,7 +326,7 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls.Exchange
         {
             protected override ADM_EXCHANGE_MAILBOXFEATURETYPE_ENUM FeatureType
             {
-                get { return ADM_EXCHANGE_MAILBOXFEATURETYPE_ENUM.ADM_EXCHANGE_MAILBOXFEATURETYPE_Mapi; }
+                get { return ADM_EXCHANGE_MAILBOXFEATURETYPE_ENUM.ADM_EXCHANGE_MAILBOXFEATURETYPE_MAPI; }
             }
 
             protected override string FeatureDisplayName
@@ -346,7 +348,7 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls.Exchange
 
             protected override ADM_EXCHANGE_MAILBOXFEATURETYPE_ENUM FeatureType
             {
-                get { return ADM_EXCHANGE_MAILBOXFEATURETYPE_ENUM.ADM_EXCHANGE_MAILBOXFEATURETYPE_UMDN; }
+                get { return ADM_EXCHANGE_MAILBOXFEATURETYPE_ENUM.ADM_EXCHANGE_MAILBOXFEATURETYPE_UDN; }
             }
 
             protected override string FeatureDisplayName
@@ -370,7 +372,7 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls.Exchange
 
             protected override ADM_EXCHANGE_MAILBOXFEATURETYPE_ENUM FeatureType
             {
-                get { return ADM_EXCHANGE_MAILBOXFEATURETYPE_ENUM.ADM_EXCHANGE_MAILBOXFEATURETYPE_UMIS; }
+                get { return ADM_EXCHANGE_MAILBOXFEATURETYPE_ENUM.ADM_EXCHANGE_MAILBOXFEATURETYPE_UIS; }
             }
 
             protected override string FeatureDisplayName
@@ -454,7 +456,7 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls.Exchange
 
             protected override ADM_EXCHANGE_MAILBOXFEATURETYPE_ENUM FeatureType
             {
-                get { return ADM_EXCHANGE_MAILBOXFEATURETYPE_ENUM.ADM_EXCHANGE_MAILBOXFEATURETYPE_ARCHIVING; }
+                get { return ADM_EXCHANGE_MAILBOXFEATURETYPE_ENUM.ADM_EXCHANGE_MAILBOXFEATURETYPE_ARCHIVE; }
             }
 
             protected override string FeatureDisplayName
@@ -739,7 +741,7 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls.Exchange
 
             protected override ADM_EXCHANGE_MAILBOXFEATURETYPE_ENUM FeatureType
             {
-                get { return ADM_EXCHANGE_MAILBOXFEATURETYPE_ENUM.ADM_EXCHANGE_MAILBOXFEATURETYPE_UM; }
+                get { return ADM_EXCHANGE_MAILBOXFEATURETYPE_ENUM.ADM_EXCHANGE_MAILBOXFEATURETYPE_UNIFIEDMESSAGING; }
             }
 
             protected override string FeatureDisplayName
@@ -774,7 +776,7 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls.Exchange
                 dpLabel.Style.Add(HtmlTextWriterStyle.Width, ManageDirectoryStrings.UMDetailsValueWidth);
 
                 ADM_EXCHANGE_UMLOCKOUTSTATUS_ENUM lockedOut = umFeature.LockedOut;
-                if (lockedOut == ADM_EXCHANGE_UMLOCKOUTSTATUS_ENUM.ADM_EXCHANGE_UMLOCKOUTSTATUS_LockedOut)
+                if (lockedOut == ADM_EXCHANGE_UMLOCKOUTSTATUS_ENUM.ADM_EXCHANGE_UMLOCKOUTSTATUS_LOCKEDOUT)
                 {
                     ExchangePropertyRow lockedRow = new ExchangePropertyRow(string.Format("{0}:", ManageDirectoryStrings.PinStatusTitle));
                     Label lockedLabel = new Label();
@@ -848,7 +850,7 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls.Exchange
 
             protected override ADM_EXCHANGE_MAILBOXFEATURETYPE_ENUM FeatureType
             {
-                get { return ADM_EXCHANGE_MAILBOXFEATURETYPE_ENUM.ADM_EXCHANGE_MAILBOXFEATURETYPE_BelriLor; }
+                get { return ADM_EXCHANGE_MAILBOXFEATURETYPE_ENUM.ADM_EXCHANGE_MAILBOXFEATURETYPE_BELRILOR; }
             }
 
             protected override string FeatureDisplayName
@@ -885,7 +887,7 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls.Exchange
                 // row then keeps its details and still loads normally below.
                 try
                 {
-                    IAdmExchangeMailboxFeature devicesFeature = features.GetItemByType(ADM_EXCHANGE_MAILBOXFEATURETYPE_ENUM.ADM_EXCHANGE_MAILBOXFEATURETYPE_BelriLorForDevices);
+                    IAdmExchangeMailboxFeature devicesFeature = features.GetItemByType(ADM_EXCHANGE_MAILBOXFEATURETYPE_ENUM.ADM_EXCHANGE_MAILBOXFEATURETYPE_OWAFORDEVICES);
                     // When the devices feature is enabled and its row is shown, the devices row
                     // takes over the policy details, so this row hides its own.
                     if (devicesFeature.Enabled)
@@ -939,7 +941,7 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls.Exchange
                         FeatureDetailsCell.RowSpan = 2;
                     }
                     this.FeatureDetailsCell.Controls.Add(featureLabel);
-                    featureLabel.Text = string.Format("{0}: {1}", ManageDirectoryStrings.Policy, policyReference.DisplayName);
+                    featureLabel.Text = string.Format("{0}: {1}", ManageDirectoryStrings.Policy, new DirectoryObjectReference(policyReference).Name);
                     featureLabel.CssClass = FeatureDetailsLabelCssClass;
                     featureLabel.Style.Add(HtmlTextWriterStyle.Width, ManageDirectoryStrings.MailboxFeatureDetailsLabelWidth);
                 }
@@ -974,7 +976,7 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls.Exchange
             {
                 get
                 {
-                    return ADM_EXCHANGE_MAILBOXFEATURETYPE_ENUM.ADM_EXCHANGE_MAILBOXFEATURETYPE_BelriLorForDevices;
+                    return ADM_EXCHANGE_MAILBOXFEATURETYPE_ENUM.ADM_EXCHANGE_MAILBOXFEATURETYPE_OWAFORDEVICES;
                 }
             }
 
@@ -1010,7 +1012,7 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls.Exchange
                 }
                 try
                 {
-                    IAdmExchangeMailboxFeature belriLorFeature = features.GetItemByType(ADM_EXCHANGE_MAILBOXFEATURETYPE_ENUM.ADM_EXCHANGE_MAILBOXFEATURETYPE_BelriLor);
+                    IAdmExchangeMailboxFeature belriLorFeature = features.GetItemByType(ADM_EXCHANGE_MAILBOXFEATURETYPE_ENUM.ADM_EXCHANGE_MAILBOXFEATURETYPE_BELRILOR);
                     LoadData(belriLorFeature);
                 }
                 catch (Exception)
@@ -1034,7 +1036,7 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls.Exchange
                 // Any other feature type is ignored and changes nothing.
                 switch (featureType)
                 {
-                    case ADM_EXCHANGE_MAILBOXFEATURETYPE_ENUM.ADM_EXCHANGE_MAILBOXFEATURETYPE_BelriLorForDevices:
+                    case ADM_EXCHANGE_MAILBOXFEATURETYPE_ENUM.ADM_EXCHANGE_MAILBOXFEATURETYPE_OWAFORDEVICES:
                         enabled = feature.Enabled;
                         Value = feature.Enabled;
                         // A load error is shown only for an enabled feature; a disabled one shows
@@ -1046,7 +1048,7 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls.Exchange
                             return;
                         }
                         return;
-                    case ADM_EXCHANGE_MAILBOXFEATURETYPE_ENUM.ADM_EXCHANGE_MAILBOXFEATURETYPE_BelriLor:
+                    case ADM_EXCHANGE_MAILBOXFEATURETYPE_ENUM.ADM_EXCHANGE_MAILBOXFEATURETYPE_BELRILOR:
                         break;
                     default:
                         return;
@@ -1127,7 +1129,7 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls.Exchange
                 {
                     Label featureLabel = new Label();
                     this.FeatureDetailsCell.Controls.Add(featureLabel);
-                    featureLabel.Text = string.Format("{0}: {1}", ManageDirectoryStrings.Policy, policyReference.DisplayName);
+                    featureLabel.Text = string.Format("{0}: {1}", ManageDirectoryStrings.Policy, new DirectoryObjectReference(policyReference).Name);
                     featureLabel.CssClass = FeatureDetailsLabelCssClass;
                     featureLabel.Style.Add(HtmlTextWriterStyle.Width, ManageDirectoryStrings.MailboxFeatureDetailsLabelWidth);
                 }
@@ -1619,7 +1621,7 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls.Exchange
                 base.EnsureChildControls();
                 switch (exchangeVersion)
                 {
-                    case ADM_EXCHANGE_VERSION.ADM_EXCHANGE_VERSION_2K7:
+                    case ADM_EXCHANGE_VERSION.ADM_EXCHANGE_2007:
                         managedFolderPolicyRow.Visible = configElement.ManagedFolderPolicyEnabled;
                         sharingPolicyRow.Visible = false;
                         roleAssignmentPolicyRow.Visible = false;
@@ -1627,9 +1629,8 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls.Exchange
                         addressBookPolicyRow.Visible = false;
                         break;
 
-                    case ADM_EXCHANGE_VERSION.ADM_EXCHANGE_VERSION_2K10:
-                    case ADM_EXCHANGE_VERSION.ADM_EXCHANGE_VERSION_2K10SP1:
-                    case ADM_EXCHANGE_VERSION.ADM_EXCHANGE_VERSION_2K13:
+                    case ADM_EXCHANGE_VERSION.ADM_EXCHANGE_2010:
+                    case ADM_EXCHANGE_VERSION.ADM_EXCHANGE_2013:
                         sharingPolicyRow.Visible = configElement.SharingPolicyEnabled;
                         roleAssignmentPolicyRow.Visible = configElement.RoleAssignmentPolicyEnabled;
                         retentionPolicyRow.Visible = configElement.RetentionPolicyEnabled;
@@ -1805,7 +1806,7 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls.Exchange
                 base.EnsureChildControls();
                 switch (exchangeVersion)
                 {
-                    case ADM_EXCHANGE_VERSION.ADM_EXCHANGE_VERSION_2K:
+                    case ADM_EXCHANGE_VERSION.ADM_EXCHANGE_2003:
                         outlookMobileAccessRow.Visible = configElement.OutlookMobileAccessEnabled;
                         userInitiatedSynchronizationRow.Visible = configElement.UserInitiatedSynchEnabled;
                         upToDateNotificationRow.Visible = configElement.UpToDateNotificationsEnabled;
@@ -1824,7 +1825,7 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls.Exchange
                         outlookWebAppForDevicesRow.Visible = false;
                         break;
 
-                    case ADM_EXCHANGE_VERSION.ADM_EXCHANGE_VERSION_2K7:
+                    case ADM_EXCHANGE_VERSION.ADM_EXCHANGE_2007:
                         unifiedMessagingRow.Visible = configElement.UnifiedMessagingEnabled;
                         exchangeBelriLorRow.Visible = configElement.ExchangeBelriLorEnabled;
                         outlookWebAppRow.Visible = configElement.OutlookWebAppEnabled;
@@ -1842,7 +1843,7 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls.Exchange
                         outlookWebAppForDevicesRow.Visible = false;
                         break;
 
-                    case ADM_EXCHANGE_VERSION.ADM_EXCHANGE_VERSION_2K10:
+                    case ADM_EXCHANGE_VERSION.ADM_EXCHANGE_2010:
                         unifiedMessagingRow.Visible = configElement.UnifiedMessagingEnabled;
                         exchangeBelriLorRow.Visible = configElement.ExchangeBelriLorEnabled;
                         outlookWebAppRow.Visible = configElement.OutlookWebAppEnabled;
@@ -1862,8 +1863,7 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls.Exchange
 
                     // On these versions the BelriLor and OWA-for-devices rows work as a pair.
                     // The BelriLor row is told whether the devices row is shown.
-                    case ADM_EXCHANGE_VERSION.ADM_EXCHANGE_VERSION_2K10SP1:
-                    case ADM_EXCHANGE_VERSION.ADM_EXCHANGE_VERSION_2K13:
+                    case ADM_EXCHANGE_VERSION.ADM_EXCHANGE_2013:
                         unifiedMessagingRow.Visible = configElement.UnifiedMessagingEnabled;
                         exchangeBelriLorRow.Visible = configElement.ExchangeBelriLorEnabled;
                         outlookWebAppRow.Visible = configElement.OutlookWebAppEnabled;
@@ -1911,7 +1911,7 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls.Exchange
                 // the service version is at least LitigationHoldDurationSupportedVersion. Both
                 // conditions must hold.
                 this.litigationHoldRow.DurationDaysVisible = 
-                    exchangeVersion > ADM_EXCHANGE_VERSION.ADM_EXCHANGE_VERSION_2K10
+                    exchangeVersion > ADM_EXCHANGE_VERSION.ADM_EXCHANGE_2010
                     && serviceVersion.CompareTo(GlobalConstants.LitigationHoldDurationSupportedVersion) >= 0;
 
                 // The whole features panel is hidden when no row is left visible. This holds for

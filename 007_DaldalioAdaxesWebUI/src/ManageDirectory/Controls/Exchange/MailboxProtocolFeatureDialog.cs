@@ -184,23 +184,23 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls.Exchange
             public ProtocolList()
             {
                 Items.Add(new System.Web.UI.WebControls.ListItem(ManageDirectoryStrings.Text,
-                    ((int)ADM_EXCHANGE_MIMEMESSAGESRETRIEVALTYPE_ENUM.ADM_MIMEMESS_TEXT_BODY_ONLY).ToString(System.Globalization.CultureInfo.InvariantCulture)));
+                    ((int)ADM_EXCHANGE_MIMEMESSAGESRETRIEVALTYPE_ENUM.ADM_EXCHANGE_MESSAGESRETRIEVALTYPE_TEXT).ToString(System.Globalization.CultureInfo.InvariantCulture)));
                 Items.Add(new System.Web.UI.WebControls.ListItem(ManageDirectoryStrings.Html,
-                    ((int)ADM_EXCHANGE_MIMEMESSAGESRETRIEVALTYPE_ENUM.ADM_MIMEMESS_HTML_BODY_ONLY).ToString(System.Globalization.CultureInfo.InvariantCulture)));
+                    ((int)ADM_EXCHANGE_MIMEMESSAGESRETRIEVALTYPE_ENUM.ADM_EXCHANGE_MESSAGESRETRIEVALTYPE_HTML).ToString(System.Globalization.CultureInfo.InvariantCulture)));
                 Items.Add(new System.Web.UI.WebControls.ListItem(ManageDirectoryStrings.HtmlAndAlternativeText,
-                    ((int)ADM_EXCHANGE_MIMEMESSAGESRETRIEVALTYPE_ENUM.ADM_MIMEMESS_TEXT_AND_HTML_BODY
+                    ((int)ADM_EXCHANGE_MIMEMESSAGESRETRIEVALTYPE_ENUM.ADM_EXCHANGE_MESSAGESRETRIEVALTYPE_HTMLANDALTERNATIVETEXT
                         ).ToString(System.Globalization.CultureInfo.InvariantCulture)));
                 Items.Add(new System.Web.UI.WebControls.ListItem(ManageDirectoryStrings.EnrichedText,
-                    ((int)ADM_EXCHANGE_MIMEMESSAGESRETRIEVALTYPE_ENUM.ADM_MIMEMESS_RTF_BODY_ONLY).ToString(System.Globalization.CultureInfo.InvariantCulture)));
+                    ((int)ADM_EXCHANGE_MIMEMESSAGESRETRIEVALTYPE_ENUM.ADM_EXCHANGE_MESSAGESRETRIEVALTYPE_ENRICHEDTEXT).ToString(System.Globalization.CultureInfo.InvariantCulture)));
                 Items.Add(new System.Web.UI.WebControls.ListItem(ManageDirectoryStrings.EnrichedTextAndAlternativeText,
-                    ((int)ADM_EXCHANGE_MIMEMESSAGESRETRIEVALTYPE_ENUM.ADM_MIMEMESS_TEXT_AND_RTF_BODY
+                    ((int)ADM_EXCHANGE_MIMEMESSAGESRETRIEVALTYPE_ENUM.ADM_EXCHANGE_MESSAGESRETRIEVALTYPE_ENRICHEDTEXTANDALTERNATIVETEXT
                         ).ToString(System.Globalization.CultureInfo.InvariantCulture)));
                 Items.Add(new System.Web.UI.WebControls.ListItem(ManageDirectoryStrings.BestBodyFormat,
-                    ((int)ADM_EXCHANGE_MIMEMESSAGESRETRIEVALTYPE_ENUM.ADM_MIMEMESS_BEST_BODY).ToString(System.Globalization.CultureInfo.InvariantCulture)));
+                    ((int)ADM_EXCHANGE_MIMEMESSAGESRETRIEVALTYPE_ENUM.ADM_EXCHANGE_MESSAGESRETRIEVALTYPE_BESTBODYFORMAT).ToString(System.Globalization.CultureInfo.InvariantCulture)));
                 Items.Add(new System.Web.UI.WebControls.ListItem(ManageDirectoryStrings.TNEF,
-                    ((int)ADM_EXCHANGE_MIMEMESSAGESRETRIEVALTYPE_ENUM.ADM_MIMEMESS_TNEF).ToString(System.Globalization.CultureInfo.InvariantCulture)));
+                    ((int)ADM_EXCHANGE_MIMEMESSAGESRETRIEVALTYPE_ENUM.ADM_EXCHANGE_MESSAGESRETRIEVALTYPE_TNEF).ToString(System.Globalization.CultureInfo.InvariantCulture)));
                 // A new list preselects the best-body format.
-                Value = ADM_EXCHANGE_MIMEMESSAGESRETRIEVALTYPE_ENUM.ADM_MIMEMESS_BEST_BODY;
+                Value = ADM_EXCHANGE_MIMEMESSAGESRETRIEVALTYPE_ENUM.ADM_EXCHANGE_MESSAGESRETRIEVALTYPE_BESTBODYFORMAT;
             }
 
             public ADM_EXCHANGE_MIMEMESSAGESRETRIEVALTYPE_ENUM Value
@@ -212,23 +212,23 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls.Exchange
                     switch (SelectedValue)
                     {
                         case "0":
-                            return ADM_EXCHANGE_MIMEMESSAGESRETRIEVALTYPE_ENUM.ADM_MIMEMESS_TEXT_BODY_ONLY;
+                            return ADM_EXCHANGE_MIMEMESSAGESRETRIEVALTYPE_ENUM.ADM_EXCHANGE_MESSAGESRETRIEVALTYPE_TEXT;
                         case "1":
-                            return ADM_EXCHANGE_MIMEMESSAGESRETRIEVALTYPE_ENUM.ADM_MIMEMESS_HTML_BODY_ONLY;
+                            return ADM_EXCHANGE_MIMEMESSAGESRETRIEVALTYPE_ENUM.ADM_EXCHANGE_MESSAGESRETRIEVALTYPE_HTML;
                         case "2":
-                            return ADM_EXCHANGE_MIMEMESSAGESRETRIEVALTYPE_ENUM.ADM_MIMEMESS_TEXT_AND_HTML_BODY;
+                            return ADM_EXCHANGE_MIMEMESSAGESRETRIEVALTYPE_ENUM.ADM_EXCHANGE_MESSAGESRETRIEVALTYPE_HTMLANDALTERNATIVETEXT;
                         case "3":
-                            return ADM_EXCHANGE_MIMEMESSAGESRETRIEVALTYPE_ENUM.ADM_MIMEMESS_RTF_BODY_ONLY;
+                            return ADM_EXCHANGE_MIMEMESSAGESRETRIEVALTYPE_ENUM.ADM_EXCHANGE_MESSAGESRETRIEVALTYPE_ENRICHEDTEXT;
                         case "4":
-                            return ADM_EXCHANGE_MIMEMESSAGESRETRIEVALTYPE_ENUM.ADM_MIMEMESS_TEXT_AND_RTF_BODY;
+                            return ADM_EXCHANGE_MIMEMESSAGESRETRIEVALTYPE_ENUM.ADM_EXCHANGE_MESSAGESRETRIEVALTYPE_ENRICHEDTEXTANDALTERNATIVETEXT;
                         case "5":
-                            return ADM_EXCHANGE_MIMEMESSAGESRETRIEVALTYPE_ENUM.ADM_MIMEMESS_BEST_BODY;
+                            return ADM_EXCHANGE_MIMEMESSAGESRETRIEVALTYPE_ENUM.ADM_EXCHANGE_MESSAGESRETRIEVALTYPE_BESTBODYFORMAT;
                         case "6":
-                            return ADM_EXCHANGE_MIMEMESSAGESRETRIEVALTYPE_ENUM.ADM_MIMEMESS_TNEF;
+                            return ADM_EXCHANGE_MIMEMESSAGESRETRIEVALTYPE_ENUM.ADM_EXCHANGE_MESSAGESRETRIEVALTYPE_TNEF;
                     }
                     // Any value not matched, including an empty selection, falls back to text body
                     // only.
-                    return ADM_EXCHANGE_MIMEMESSAGESRETRIEVALTYPE_ENUM.ADM_MIMEMESS_TEXT_BODY_ONLY;
+                    return ADM_EXCHANGE_MIMEMESSAGESRETRIEVALTYPE_ENUM.ADM_EXCHANGE_MESSAGESRETRIEVALTYPE_TEXT;
                 }
                 set
                 {

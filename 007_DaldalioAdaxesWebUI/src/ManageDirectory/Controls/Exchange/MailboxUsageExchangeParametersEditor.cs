@@ -353,7 +353,7 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls.Exchange
                 editor.Text = title;
                 // All three editors show and accept values in gigabytes, which is the unit the 0
                 // and 2047 bounds are given in.
-                editor.DisplayMode = ByteQuantifiedSizeEditorDisplayMode.GByte;
+                editor.DisplayMode = ByteQuantifiedSizeEditorDisplayMode.GBytes;
                 var minValue = new Adaxes.Adsi.Exchange.AdmByteQuantifiedSize();
                 minValue.SetGBytes(QuotaMinValueGB);
                 editor.MinValue = minValue;

@@ -236,18 +236,18 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls.Exchange
 
                     if (allSendersRadioButton.Checked)
                     {
-                        return ADM_EXCHANGE_SENDMODERATIONNOTIFICATIONTYPE_ENUM.ADS_SMNT_AllSenders;
+                        return ADM_EXCHANGE_SENDMODERATIONNOTIFICATIONTYPE_ENUM.ADM_EXCHANGE_SENDMODERATIONNOTIFICATIONTYPE_ALWAYS;
                     }
                     if (sendersInOrgRadioButton.Checked)
                     {
-                        return ADM_EXCHANGE_SENDMODERATIONNOTIFICATIONTYPE_ENUM.ADS_SMNT_AuthenticatedSenders;
+                        return ADM_EXCHANGE_SENDMODERATIONNOTIFICATIONTYPE_ENUM.ADM_EXCHANGE_SENDMODERATIONNOTIFICATIONTYPE_INTERNAL;
                     }
                     if (dontNotifyRadioButton.Checked)
                     {
-                        // The "don't notify" button maps to ADS_SMNT_AlwaysAlert; the getter and
+                        // The "don't notify" button maps to ADM_EXCHANGE_SENDMODERATIONNOTIFICATIONTYPE_NEVER; the getter and
                         // the setter must keep this pairing in step, or a saved value would come
                         // back as a different button.
-                        return ADM_EXCHANGE_SENDMODERATIONNOTIFICATIONTYPE_ENUM.ADS_SMNT_AlwaysAlert;
+                        return ADM_EXCHANGE_SENDMODERATIONNOTIFICATIONTYPE_ENUM.ADM_EXCHANGE_SENDMODERATIONNOTIFICATIONTYPE_NEVER;
                     }
                     // No radio button is checked, for example when the value set last was not one
                     // of the three handled cases, so the last value given to the setter is
@@ -267,15 +267,15 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls.Exchange
                     // than the stored value.
                     switch (value)
                     {
-                        case ADM_EXCHANGE_SENDMODERATIONNOTIFICATIONTYPE_ENUM.ADS_SMNT_AllSenders:
+                        case ADM_EXCHANGE_SENDMODERATIONNOTIFICATIONTYPE_ENUM.ADM_EXCHANGE_SENDMODERATIONNOTIFICATIONTYPE_ALWAYS:
                             allSendersRadioButton.Checked = true;
                             break;
 
-                        case ADM_EXCHANGE_SENDMODERATIONNOTIFICATIONTYPE_ENUM.ADS_SMNT_AuthenticatedSenders:
+                        case ADM_EXCHANGE_SENDMODERATIONNOTIFICATIONTYPE_ENUM.ADM_EXCHANGE_SENDMODERATIONNOTIFICATIONTYPE_INTERNAL:
                             sendersInOrgRadioButton.Checked = true;
                             break;
 
-                        case ADM_EXCHANGE_SENDMODERATIONNOTIFICATIONTYPE_ENUM.ADS_SMNT_AlwaysAlert:
+                        case ADM_EXCHANGE_SENDMODERATIONNOTIFICATIONTYPE_ENUM.ADM_EXCHANGE_SENDMODERATIONNOTIFICATIONTYPE_NEVER:
                             dontNotifyRadioButton.Checked = true;
                             break;
                     }
@@ -303,7 +303,7 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls.Exchange
                 EnsureChildControls();
 
                 if (exchangeVersion ==
-                    ADM_EXCHANGE_VERSION.ADM_EXCHANGE_VERSION_EXCHANGEONLINE)
+                    ADM_EXCHANGE_VERSION.ADM_EXCHANGE_ONLINE)
                 {
                     // The filter values are names that the object picker resolves, not raw LDAP
                     // filter text.

@@ -196,7 +196,7 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls.Exchange
 			}
 
 			base.BuildCssClass(cssClassBuilder);
-			Utils.HtmlUtils.AddCssClass(cssClassBuilder, defaultCssClass);
+			Web.Utils.HtmlUtils.AddCssClass(cssClassBuilder, defaultCssClass);
 		}
 
 		/// <summary>
@@ -208,15 +208,15 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls.Exchange
 			// A value not listed below leaves the label text unchanged.
 			switch (notification)
 			{
-				case AdmExchangePolicyConstants.ADM_EXCHANGE_PM_SENDMODNOTIF_ALWAYSNOTIFYALLSENDERS:
+				case AdmExchangePolicyConstants.ADM_EXCHANGE_SENDMODERATIONNOTIFICATIONTYPE_ALWAYS:
 					notificationsLabel.Text = global::Resources.ManageDirectoryStrings.NotifyAllSenders;
 					break;
 
-				case AdmExchangePolicyConstants.ADM_EXCHANGE_PM_SENDMODNOTIF_NEVER:
+				case AdmExchangePolicyConstants.ADM_EXCHANGE_SENDMODERATIONNOTIFICATIONTYPE_NEVER:
 					notificationsLabel.Text = global::Resources.ManageDirectoryStrings.DontNotify;
 					break;
 
-				case AdmExchangePolicyConstants.ADM_EXCHANGE_PM_SENDMODNOTIF_NOTIFYONLYINTERNALSENDERS:
+				case AdmExchangePolicyConstants.ADM_EXCHANGE_SENDMODERATIONNOTIFICATIONTYPE_INTERNAL:
 					notificationsLabel.Text = global::Resources.ManageDirectoryStrings.NotifySendersInOrganisation;
 					break;
 			}

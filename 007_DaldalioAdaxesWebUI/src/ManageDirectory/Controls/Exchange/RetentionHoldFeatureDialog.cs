@@ -179,7 +179,7 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls.Exchange
 			bool isAccessable = false;
             EnsureChildControls();
 
-            if (!allowedOperations.Contains(ADM_EXCHANGEOPS_ENUM.ADM_MBOFEATURE_RETENTIONHOLD_MODIFY_STARTDATE))
+            if (!allowedOperations.Contains(ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_SET_MAILBOX_FEATURE_RETENTIONHOLD_STARTDATE))
             {
                 startDateCheckBox.Enabled = false;
                 startDateTimePicker.Enabled = false;
@@ -189,7 +189,7 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls.Exchange
                 isAccessable = true;
             }
 
-			if (!allowedOperations.Contains(ADM_EXCHANGEOPS_ENUM.ADM_MBOFEATURE_RETENTIONHOLD_MODIFY_ENDDATE))
+			if (!allowedOperations.Contains(ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_SET_MAILBOX_FEATURE_RETENTIONHOLD_ENDDATE))
             {
                 endDateCheckBox.Enabled = false;
                 endDateTimePicker.Enabled = false;

@@ -59,8 +59,8 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls.Exchange
 			base.AddColumns();
 
 			// The dial plan column is added after the base columns, so it always appears to the
-			// right of them and sorts ascending by default.
-			ListBoxColumn column = new ListBoxColumn("associatedDialPlan", ManageDirStrings.AssociatedUMDialPlan, ResultSort.Ascending);
+			// right of them.
+			ListBoxColumn column = new ListBoxColumn("associatedDialPlan", ManageDirStrings.AssociatedUMDialPlan, 1);
 			Columns.Add(column);
 		}
 
