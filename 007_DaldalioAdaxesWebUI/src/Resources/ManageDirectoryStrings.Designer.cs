@@ -2240,12 +2240,36 @@ namespace Resources {
             }
         }
         
+        internal static string MoveArchiveOnly {
+            get {
+                return ResourceManager.GetString("MoveArchiveOnly", resourceCulture);
+            }
+        }
+        
         /// <summary>
         ///   Looks up a localized string named MoveExchangeMailbox.
         /// </summary>
         internal static string MoveExchangeMailbox {
             get {
                 return ResourceManager.GetString("MoveExchangeMailbox", resourceCulture);
+            }
+        }
+        
+        internal static string MoveMailboxOptions {
+            get {
+                return ResourceManager.GetString("MoveMailboxOptions", resourceCulture);
+            }
+        }
+        
+        internal static string MovePrimaryAndArchive {
+            get {
+                return ResourceManager.GetString("MovePrimaryAndArchive", resourceCulture);
+            }
+        }
+        
+        internal static string MovePrimaryOnly {
+            get {
+                return ResourceManager.GetString("MovePrimaryOnly", resourceCulture);
             }
         }
         

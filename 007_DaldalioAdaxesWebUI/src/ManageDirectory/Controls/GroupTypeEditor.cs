@@ -11,6 +11,7 @@ using Table = Daldalio.Adaxes.Web.UI.Common.Controls.Table;
 using Daldalio.Adaxes.Web.UI.ClientSide;
 using Label = Daldalio.Adaxes.Web.UI.Common.Controls.Label;
 using TableRow = Daldalio.Adaxes.Web.UI.Common.Controls.TableRow;
+using RadioButtonList = System.Web.UI.WebControls.RadioButtonList;
 
 namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls
 {
