@@ -1,0 +1,1 @@
+<%@ Control Language="C#" Inherits="Daldalio.Adaxes.Web.UI.ManageDirectory.UserControls.ExchangeMoveMailboxControl" %>
