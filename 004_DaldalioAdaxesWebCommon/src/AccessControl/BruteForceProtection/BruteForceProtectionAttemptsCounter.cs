@@ -142,7 +142,7 @@ namespace Daldalio.Adaxes.Web.Common.AccessControl.BruteForceProtection
         private static string CalculateHash(string input)
         {
             var sb = new StringBuilder();
-            using (SHA256 hash = new SHA256Cng())
+            using (SHA256 hash = SHA256.Create())
             {
                 byte[] inputBytes = Encoding.UTF8.GetBytes(input);
                 foreach (byte b in hash.ComputeHash(inputBytes))

@@ -1,5 +1,6 @@
 using System;
 using Daldalio.Adaxes.Web.Common.AccessControl;
+using Daldalio.Adaxes.Web.Core.AccessControl;
 
 namespace Daldalio.Adaxes.Web.Common.Directory.Basket
 {
