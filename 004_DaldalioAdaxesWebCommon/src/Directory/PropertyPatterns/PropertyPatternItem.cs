@@ -19,9 +19,9 @@ namespace Daldalio.Adaxes.Web.Common.Directory.PropertyPatterns
 
 			propertyPatternDisplayNames = new List<string>();
 			propertyPatternDisplayNames.Add(propertyPatternDisplayName);
-			// FromOU is the starting mode; the merger replaces it with the first other mode it
+			// NONE is the starting mode; the merger replaces it with the first other mode it
 			// meets.
-			propertyInfoMode = ADM_PROPERTYPATTERNINFOMODE_ENUM.ADM_PROPERTYPATTERNINFOMODE_FromOU;
+			propertyInfoMode = ADM_PROPERTYPATTERNINFOMODE_ENUM.ADM_PROPERTYPATTERNINFOMODE_NONE;
 		}
 
 		public PropertyPatternItem(IEnumerable<string> propertyPatternDisplayNames, bool isPropertyRequired, object defaultValue,

@@ -54,8 +54,8 @@ namespace Daldalio.Adaxes.Web.Common.Directory.PropertyPatterns
 			IAdmPropertyPatternItemInfo2 itemInfo = (IAdmPropertyPatternItemInfo2) propertyPatterInfo;
 			item.Hint = itemInfo.Hint;
 			item.PropertyInfoMode = itemInfo.PropertyInfoMode;
-			// Custom help text is taken only in custom-text mode; in other modes it stays null.
-			if (item.PropertyInfoMode == ADM_PROPERTYPATTERNINFOMODE_ENUM.ADM_PROPERTYPATTERNINFOMODE_FromCustomText)
+			// Custom help text is taken only in HELP (custom help text) mode; in other modes it stays null.
+			if (item.PropertyInfoMode == ADM_PROPERTYPATTERNINFOMODE_ENUM.ADM_PROPERTYPATTERNINFOMODE_HELP)
 			{
 				item.CustomHelpText = itemInfo.CustomHelpText;
 			}
@@ -202,13 +202,13 @@ namespace Daldalio.Adaxes.Web.Common.Directory.PropertyPatterns
 			}
 			switch (constraintInfo.Type)
 			{
-				case ADM_PROPERTYCONSTRAINTTYPE_ENUM.ADM_PROPERTYCONSTRAINTTYPE_Regexp:
+				case ADM_PROPERTYCONSTRAINTTYPE_ENUM.ADM_PROPERTYCONSTRAINTTYPE_REGEXP:
 					return new RegexpConstraintInfo((IAdmRegexpConstraintInfo) constraintInfo);
-				case ADM_PROPERTYCONSTRAINTTYPE_ENUM.ADM_PROPERTYCONSTRAINTTYPE_ValueLength:
+				case ADM_PROPERTYCONSTRAINTTYPE_ENUM.ADM_PROPERTYCONSTRAINTTYPE_VALUELENGTH:
 					return new ValueLengthConstraintInfo((IAdmValueLengthConstraintInfo)constraintInfo);
-				case ADM_PROPERTYCONSTRAINTTYPE_ENUM.ADM_PROPERTYCONSTRAINTTYPE_ValueRange:
+				case ADM_PROPERTYCONSTRAINTTYPE_ENUM.ADM_PROPERTYCONSTRAINTTYPE_VALUERANGE:
 					return new ValueRangeConstraintInfo(propertyName, (IAdmValueRangeConstraintInfo)constraintInfo, propertyValueConverter);
-				case ADM_PROPERTYCONSTRAINTTYPE_ENUM.ADM_PROPERTYCONSTRAINTTYPE_StringValue:
+				case ADM_PROPERTYCONSTRAINTTYPE_ENUM.ADM_PROPERTYCONSTRAINTTYPE_STRINGVALUE:
 					return new StringValueConstraintInfo((IAdmStringValueConstraintInfo) constraintInfo);
 				default:
 					// Any other constraint type is unsupported and fails the whole merge.
@@ -230,9 +230,9 @@ namespace Daldalio.Adaxes.Web.Common.Directory.PropertyPatterns
 
 			// A flag is true only for types present in the first pattern; MergeConstraint then
 			// keeps a type only while every pattern has a similar constraint of it.
-			this.similarValueRangeConstraint = GetConstraintByType(newConstraints, ADM_PROPERTYCONSTRAINTTYPE_ENUM.ADM_PROPERTYCONSTRAINTTYPE_ValueRange) != null;
-			this.similarValueLengthConstraint = GetConstraintByType(newConstraints, ADM_PROPERTYCONSTRAINTTYPE_ENUM.ADM_PROPERTYCONSTRAINTTYPE_ValueLength) != null;
-			this.similarStringConstraint = GetConstraintByType(newConstraints, ADM_PROPERTYCONSTRAINTTYPE_ENUM.ADM_PROPERTYCONSTRAINTTYPE_StringValue) != null;
+			this.similarValueRangeConstraint = GetConstraintByType(newConstraints, ADM_PROPERTYCONSTRAINTTYPE_ENUM.ADM_PROPERTYCONSTRAINTTYPE_VALUERANGE) != null;
+			this.similarValueLengthConstraint = GetConstraintByType(newConstraints, ADM_PROPERTYCONSTRAINTTYPE_ENUM.ADM_PROPERTYCONSTRAINTTYPE_VALUELENGTH) != null;
+			this.similarStringConstraint = GetConstraintByType(newConstraints, ADM_PROPERTYCONSTRAINTTYPE_ENUM.ADM_PROPERTYCONSTRAINTTYPE_STRINGVALUE) != null;
 		}
 
 		private static PropertyPatternConstraintInfo GetConstraintByType(IList<PropertyPatternConstraintInfo> constraintList, ADM_PROPERTYCONSTRAINTTYPE_ENUM constraintType)
@@ -295,13 +295,13 @@ namespace Daldalio.Adaxes.Web.Common.Directory.PropertyPatterns
 			}
 
 			ADM_PROPERTYPATTERNINFOMODE_ENUM newHelpType = itemInfo2.PropertyInfoMode;
-			// Only FromOU can be replaced, so the first non-FromOU mode met is kept from then on.
+			// Only NONE can be replaced, so the first non-NONE mode met is kept from then on.
 			if (item.PropertyInfoMode != newHelpType
-				&& item.PropertyInfoMode == ADM_PROPERTYPATTERNINFOMODE_ENUM.ADM_PROPERTYPATTERNINFOMODE_FromOU)
+				&& item.PropertyInfoMode == ADM_PROPERTYPATTERNINFOMODE_ENUM.ADM_PROPERTYPATTERNINFOMODE_NONE)
 			{
 				item.PropertyInfoMode = newHelpType;
 			}
-			if (item.PropertyInfoMode == ADM_PROPERTYPATTERNINFOMODE_ENUM.ADM_PROPERTYPATTERNINFOMODE_FromCustomText
+			if (item.PropertyInfoMode == ADM_PROPERTYPATTERNINFOMODE_ENUM.ADM_PROPERTYPATTERNINFOMODE_HELP
 				&& string.IsNullOrEmpty(item.CustomHelpText))
 			{
 				item.CustomHelpText = itemInfo2.CustomHelpText;
@@ -317,9 +317,9 @@ namespace Daldalio.Adaxes.Web.Common.Directory.PropertyPatterns
 				return;
 			}
 
-			MergeConstraint(newConstraints, ADM_PROPERTYCONSTRAINTTYPE_ENUM.ADM_PROPERTYCONSTRAINTTYPE_ValueRange, ref this.similarValueRangeConstraint);
-			MergeConstraint(newConstraints, ADM_PROPERTYCONSTRAINTTYPE_ENUM.ADM_PROPERTYCONSTRAINTTYPE_ValueLength, ref this.similarValueLengthConstraint);
-			MergeConstraint(newConstraints, ADM_PROPERTYCONSTRAINTTYPE_ENUM.ADM_PROPERTYCONSTRAINTTYPE_StringValue, ref this.similarStringConstraint);
+			MergeConstraint(newConstraints, ADM_PROPERTYCONSTRAINTTYPE_ENUM.ADM_PROPERTYCONSTRAINTTYPE_VALUERANGE, ref this.similarValueRangeConstraint);
+			MergeConstraint(newConstraints, ADM_PROPERTYCONSTRAINTTYPE_ENUM.ADM_PROPERTYCONSTRAINTTYPE_VALUELENGTH, ref this.similarValueLengthConstraint);
+			MergeConstraint(newConstraints, ADM_PROPERTYCONSTRAINTTYPE_ENUM.ADM_PROPERTYCONSTRAINTTYPE_STRINGVALUE, ref this.similarStringConstraint);
 		}
 
 		private void MergeConstraint(List<PropertyPatternConstraintInfo> newConstraints, ADM_PROPERTYCONSTRAINTTYPE_ENUM constraintType, ref bool isSimilar)
