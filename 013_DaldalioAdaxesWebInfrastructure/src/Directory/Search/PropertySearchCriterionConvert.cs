@@ -88,7 +88,7 @@ namespace Daldalio.Adaxes.Web.Infrastructure.Directory.Search
       {
         criterionItems[i] = ToDto(ldapFilterStructure.CriterionItems[i]);
       }
-      return new SearchCriteriaFilterDto(criterionItems, ldapFilterStructure.LogicalOperator, ldapFilterStructure.ObjectTypes);
+      return new SearchCriteriaFilterDto(criterionItems, (LogicalOperatorType)ldapFilterStructure.LogicalOperator, ldapFilterStructure.ObjectTypes);
     }
 
     /// <summary>
@@ -179,13 +179,13 @@ namespace Daldalio.Adaxes.Web.Infrastructure.Directory.Search
       foreach (AccountExpirationCriterionValue value in criterion.Values)
       {
         values.Add(new AccountExpirationCriterionValueDto(
-          value.ExpirationOperator,
-          value.PeriodOperator,
+          (ExpirationOperatorType)value.ExpirationOperator,
+          (PeriodComparisonOperatorType)value.PeriodOperator,
           value.PeriodDays));
       }
       return new AccountExpirationCriterionDto(
         criterion.PropertyName,
-        criterion.LogicalOperator,
+        (LogicalOperatorType)criterion.LogicalOperator,
         values.ToArray());
     }
 
@@ -200,7 +200,7 @@ namespace Daldalio.Adaxes.Web.Infrastructure.Directory.Search
       }
       return new DateTimePropertyCriterionDto(
         criterion.PropertyName,
-        criterion.LogicalOperator,
+        (LogicalOperatorType)criterion.LogicalOperator,
         values.ToArray());
     }
 
@@ -215,7 +215,7 @@ namespace Daldalio.Adaxes.Web.Infrastructure.Directory.Search
       }
       return new FlagsPropertyCriterionDto(
         criterion.PropertyName,
-        criterion.LogicalOperator,
+        (LogicalOperatorType)criterion.LogicalOperator,
         values.ToArray());
     }
 
@@ -230,7 +230,7 @@ namespace Daldalio.Adaxes.Web.Infrastructure.Directory.Search
       }
       return new GroupTypeCriterionDto(
         criterion.PropertyName,
-        criterion.LogicalOperator,
+        (LogicalOperatorType)criterion.LogicalOperator,
         values.ToArray());
     }
 
@@ -250,14 +250,14 @@ namespace Daldalio.Adaxes.Web.Infrastructure.Directory.Search
       {
         // Values are converted by property name, while FromDto below converts back by the DTO's
         // stored ValueType.
-        criterionValues = valueConverter.FromAdsiValues(criterion.PropertyName, criterion.Values.ToArray());
+        criterionValues = valueConverter.ToDto(criterion.PropertyName, criterion.Values.ToArray());
       }
       return new PropertyOperatorValueCriterionDto(
         criterion.PropertyName,
-        criterion.LogicalOperator,
+        (LogicalOperatorType)criterion.LogicalOperator,
         criterionValues,
         valueType,
-        criterion.ComparisonOperator);
+        (ComparisonOperatorType)criterion.ComparisonOperator);
     }
 
     /// <summary>
@@ -306,12 +306,12 @@ namespace Daldalio.Adaxes.Web.Infrastructure.Directory.Search
     private static PropertySearchCriterion FromDto(AccountExpirationCriterionDto criterionDto)
     {
       var criterion = new AccountExpirationCriterion();
-      criterion.LogicalOperator = criterionDto.LogicalOperator;
+      criterion.LogicalOperator = (Daldalio.Adaxes.Interop.Adsi.BusinessRules.ADM_LOGICALOPERATION_ENUM)criterionDto.LogicalOperator;
       foreach (AccountExpirationCriterionValueDto valueDto in criterionDto.Values)
       {
         criterion.Values.Add(new AccountExpirationCriterionValue(
-          valueDto.ExpirationOperator,
-          valueDto.PeriodOperator,
+          (Daldalio.Adaxes.Interop.Adsi.BusinessRules.ADM_EXPIRATIONOPERATOR_ENUM)valueDto.ExpirationOperator,
+          (Daldalio.Adaxes.Interop.Adsi.BusinessRules.ADM_PERIODCOMPARISONOPERATOR_ENUM)valueDto.PeriodOperator,
           valueDto.PeriodDays));
       }
       return criterion;
@@ -320,7 +320,7 @@ namespace Daldalio.Adaxes.Web.Infrastructure.Directory.Search
     private static PropertySearchCriterion FromDto(ValuesPropertySearchCriterionDto<DateTimePropertyCriterionValueDto> criterionDto)
     {
       var criterion = new DateTimePropertyCriterion(criterionDto.PropertyName);
-      criterion.LogicalOperator = criterionDto.LogicalOperator;
+      criterion.LogicalOperator = (Daldalio.Adaxes.Interop.Adsi.BusinessRules.ADM_LOGICALOPERATION_ENUM)criterionDto.LogicalOperator;
       foreach (DateTimePropertyCriterionValueDto valueDto in criterionDto.Values)
       {
         criterion.Values.Add(new DateTimePropertyCriterionValue(
@@ -333,7 +333,7 @@ namespace Daldalio.Adaxes.Web.Infrastructure.Directory.Search
     private static PropertySearchCriterion FromDto(ValuesPropertySearchCriterionDto<FlagsPropertyCriterionValueDto> criterionDto)
     {
       var criterion = new FlagsPropertyCriterion(criterionDto.PropertyName);
-      criterion.LogicalOperator = criterionDto.LogicalOperator;
+      criterion.LogicalOperator = (Daldalio.Adaxes.Interop.Adsi.BusinessRules.ADM_LOGICALOPERATION_ENUM)criterionDto.LogicalOperator;
       foreach (FlagsPropertyCriterionValueDto valueDto in criterionDto.Values)
       {
         criterion.Values.Add(new FlagsPropertyCriterionValue(
@@ -346,7 +346,7 @@ namespace Daldalio.Adaxes.Web.Infrastructure.Directory.Search
     private static PropertySearchCriterion FromDto(GroupTypeCriterionDto criterionDto)
     {
       var criterion = new GroupTypeCriterion();
-      criterion.LogicalOperator = criterionDto.LogicalOperator;
+      criterion.LogicalOperator = (Daldalio.Adaxes.Interop.Adsi.BusinessRules.ADM_LOGICALOPERATION_ENUM)criterionDto.LogicalOperator;
       foreach (GroupTypeCriterionValueDto valueDto in criterionDto.Values)
       {
         criterion.Values.Add(new GroupTypeCriterionValue(
@@ -363,16 +363,16 @@ namespace Daldalio.Adaxes.Web.Infrastructure.Directory.Search
     private PropertySearchCriterion FromDto(PropertyOperatorValueCriterionDto criterionDto)
     {
       var criterion = new PropertyOperatorValueCriterion(criterionDto.PropertyName);
-      criterion.LogicalOperator = criterionDto.LogicalOperator;
+      criterion.LogicalOperator = (Daldalio.Adaxes.Interop.Adsi.BusinessRules.ADM_LOGICALOPERATION_ENUM)criterionDto.LogicalOperator;
       foreach (Object value in criterionDto.Values)
       {
-        var adsiClassStoreastedValue = valueConverter.ToAdsiValue(
-          criterionDto.ValueType,
+        var adsiClassStoreastedValue = valueConverter.FromDto(
           value,
+          (Daldalio.Adaxes.Models.DirectoryValueType)criterionDto.ValueType,
           null);
         criterion.Values.Add(adsiClassStoreastedValue);
       }
-      criterion.ComparisonOperator = criterionDto.ComparisonOperator;
+      criterion.ComparisonOperator = (Daldalio.Adaxes.Interop.Adsi.ADM_COMPARISONOPERATOR_ENUM)criterionDto.ComparisonOperator;
       return criterion;
     }
 
@@ -389,7 +389,7 @@ namespace Daldalio.Adaxes.Web.Infrastructure.Directory.Search
       }
       return new SearchCriteriaLdapFilterStructure(
         criterionItems,
-        filterDto.LogicalOperator,
+        (Daldalio.Adaxes.Interop.Adsi.BusinessRules.ADM_LOGICALOPERATION_ENUM)filterDto.LogicalOperator,
         filterDto.ObjectTypes);
     }
 	}
