@@ -144,7 +144,7 @@ namespace Daldalio.Adaxes.Web.App.Configuration.Api
                     try
                     {
                         var localDomain = directoryObjectProvider.GetWellKnownObject<IM365Container>(
-                            WellKnownDirectoryObject.LocalDomain);
+                            WellKnownDirectoryObject.DefaultDomain);
                         hasTenants = localDomain.HasTenants();
                     }
                     catch (Exception)
@@ -183,7 +183,7 @@ namespace Daldalio.Adaxes.Web.App.Configuration.Api
         {
             switch (selection.Type)
             {
-                case TargetObjectSelectionType.CustomRoots:
+                case TargetObjectSelectionType.Select:
                     {
                         var roots = selection.RootContainersEnabled ? selection.RootContainers : null;
                         return GetDirectoryTypes(roots);
@@ -198,9 +198,9 @@ namespace Daldalio.Adaxes.Web.App.Configuration.Api
                         var managedDomain = managedDomainsUtils.GetDomain(domainName);
                         if (managedDomain == null)
                             return 0;
-                        return managedDomain.DomainType;
+                        return (DirectoryTypes)managedDomain.DomainType;
                     }
-                case TargetObjectSelectionType.SpecificObject:
+                case TargetObjectSelectionType.Specific:
                     return GetDirectoryTypes(new[]
                     {
                         selection.SpecificObject,
@@ -232,7 +232,7 @@ namespace Daldalio.Adaxes.Web.App.Configuration.Api
             {
                 if (objectRefResolver.TryGet(objRef, out var objDto))
                 {
-                    result |= objDto.DirectoryType;
+                    result |= (DirectoryTypes)objDto.DirectoryType;
                 }
             }
             return result;
@@ -255,7 +255,7 @@ namespace Daldalio.Adaxes.Web.App.Configuration.Api
         private ExchangeOrgTypes GetExchangeOrganizationTypes()
         {
             var result = ExchangeOrgTypes.None;
-            var managedDomains = managedDomainsUtils.GetDomains(DirectoryTypes.Local | DirectoryTypes.AzureAd, true);
+            var managedDomains = managedDomainsUtils.GetDomains(DirectoryTypes.OnPremise | DirectoryTypes.AzureAD, true);
             foreach (var domain in managedDomains)
             {
                 result |= domain.AvailableExchangeOrganizationTypes;
@@ -326,7 +326,7 @@ namespace Daldalio.Adaxes.Web.App.Configuration.Api
                 return;
             switch (selection.Type)
             {
-                case TargetObjectSelectionType.CustomRoots:
+                case TargetObjectSelectionType.Select:
                     CollectObjectRefsToResolve(
                         selection.RootContainersEnabled,
                         selection.RootContainers);
@@ -347,7 +347,7 @@ namespace Daldalio.Adaxes.Web.App.Configuration.Api
                         break;
                     }
 
-                case TargetObjectSelectionType.SpecificObject:
+                case TargetObjectSelectionType.Specific:
                     AddObjectRefToResolve(selection.SpecificObject);
                     break;
             }
@@ -373,13 +373,13 @@ namespace Daldalio.Adaxes.Web.App.Configuration.Api
                 return;
             switch (selection.Type)
             {
-                case TargetGroupSelectionType.CustomRoots:
+                case TargetGroupSelectionType.Select:
                     CollectObjectRefsToResolve(
                         selection.RootContainersEnabled,
                         selection.RootContainers);
                     break;
 
-                case TargetGroupSelectionType.SpecificGroup:
+                case TargetGroupSelectionType.Specific:
                     AddObjectRefToResolve(selection.SpecificGroup);
                     break;
             }
@@ -427,27 +427,27 @@ namespace Daldalio.Adaxes.Web.App.Configuration.Api
 
             switch (action.Type)
             {
-                case ActionType.CreateObject:
+                case ActionType.Create:
                     {
                         var createObjectAction = (CreateObjectActionDto)action;
                         return DetermineIsVisible(createObjectAction);
                     }
-                case ActionType.ModifyObject:
+                case ActionType.Modify:
                     {
                         var modifyObjectAction = (ModifyObjectActionDto)action;
                         return DetermineIsVisible(modifyObjectAction);
                     }
-                case ActionType.CopyObject:
+                case ActionType.Copy:
                     {
                         var copyObjectAction = (CopyObjectActionDto)action;
                         return DetermineIsVisible(copyObjectAction);
                     }
-                case ActionType.ViewObject:
+                case ActionType.View:
                     {
                         var viewObjectAction = (ViewObjectActionDto)action;
                         return DetermineIsVisible(viewObjectAction);
                     }
-                case ActionType.ForceChangePassword:
+                case ActionType.ResetPassword:
                     if (!DetermineIsVisible((TargetObjectActionDtoBase)action))
                         return false;
                     return AggregateAllowedOps.CanExtendedRightOperationBeExecuted(
@@ -456,7 +456,7 @@ namespace Daldalio.Adaxes.Web.App.Configuration.Api
                     // Change password ignores any selection on the action. It is shown only when
                     // the top-level browse objects include a local directory and the extended
                     // right is granted.
-                    if (((GetDirectoryTypes((DirectoryRootDto[])null) & DirectoryTypes.Local) == 0))
+                    if (((GetDirectoryTypes((DirectoryRootDto[])null) & DirectoryTypes.OnPremise) == 0))
                         return false;
                     return AggregateAllowedOps.CanExtendedRightOperationBeExecuted(
                         ExtendedRights.UserChangePassword);
@@ -467,22 +467,22 @@ namespace Daldalio.Adaxes.Web.App.Configuration.Api
                     return IsChangedAccountStatusActionAllowed((TargetObjectActionDtoBase)action);
                 case ActionType.UnlockAccount:
                     return DetermineIsVisible((UnlockAccountActionDto)action);
-                case ActionType.MoveObject:
+                case ActionType.Move:
                     return DetermineIsVisible((MoveObjectActionDto)action);
-                case ActionType.AddMembers:
-                case ActionType.RemoveMembers:
+                case ActionType.AddGroupMember:
+                case ActionType.RemoveGroupMember:
                     return DetermineIsVisible((TargetObjectGroupActionDtoBase)action);
                 case ActionType.ManageGroupMembers:
                     return DetermineIsVisible((ManageGroupMembersActionDto)action);
-                case ActionType.DeleteObject:
+                case ActionType.Delete:
                     return DetermineIsVisible((DeleteObjectActionDto)action);
                 case ActionType.CreateExchangeMailbox:
                     return DetermineIsVisible((CreateExchangeMailboxActionDto)action);
-                case ActionType.ModifyExchangeProperties:
+                case ActionType.EditExchangeProperties:
                     return DetermineIsVisible((ModifyExchangePropertiesActionDto)action);
                 case ActionType.MoveExchangeMailbox:
                     return DetermineIsVisible((MoveExchangeMailboxActionDto)action);
-                case ActionType.ModifyO365Properties:
+                case ActionType.EditMicrosoft365Properties:
                     return DetermineIsVisible((ModifyM365PropertiesActionDto)action);
                 case ActionType.SendSms:
                     return DetermineIsVisible((SendSmsActionDto)action);
@@ -599,12 +599,12 @@ namespace Daldalio.Adaxes.Web.App.Configuration.Api
         {
             switch (selection.Type)
             {
-                case TargetGroupSelectionType.CustomRoots:
+                case TargetGroupSelectionType.Select:
                     return DetermineIsVisible(
                         selection.RootContainersEnabled,
                         selection.RootContainers);
 
-                case TargetGroupSelectionType.SpecificGroup:
+                case TargetGroupSelectionType.Specific:
                     return DetermineIsVisible(selection.SpecificGroup);
             }
             // An unknown group selection type hides the action.
@@ -615,7 +615,7 @@ namespace Daldalio.Adaxes.Web.App.Configuration.Api
         {
             if (!DetermineIsVisible(action.ObjectSelection))
                 return false;
-            if (((GetDirectoryTypes(action.ObjectSelection) & DirectoryTypes.Local) == 0))
+            if (((GetDirectoryTypes(action.ObjectSelection) & DirectoryTypes.OnPremise) == 0))
                 return false;
             // When the type is unknown, only user and inetOrgPerson are tried for lockoutTime.
             // Unlocking also requires a local directory among the selection's directory types.
@@ -650,7 +650,7 @@ namespace Daldalio.Adaxes.Web.App.Configuration.Api
             // Creating a mailbox needs at least one on-premises Exchange organization.
             if (((ExchangeOrganizationTypes & ExchangeOrgTypes.OnPremise) == 0))
                 return false;
-            return AggregateAllowedOps.CanExchangeOperationBeExecuted(ADM_EXCHANGEOPS_ENUM.ADME_CREATE);
+            return AggregateAllowedOps.CanExchangeOperationBeExecuted(ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_CREATE_MAILBOX);
         }
 
         private bool DetermineIsVisible(ConvertMailboxActionDto action)
@@ -736,24 +736,24 @@ namespace Daldalio.Adaxes.Web.App.Configuration.Api
             ExchangeOrgTypes orgTypes;
             // By default both local and Azure AD domains are searched. Mail contacts are limited
             // to local domains.
-            var forestTypes = DirectoryTypes.Local | DirectoryTypes.AzureAd;
+            var forestTypes = DirectoryTypes.OnPremise | DirectoryTypes.AzureAD;
             switch (action.RecipientType)
             {                   
-                case ExchangePropertiesRecipientType.Mailbox:
+                case ExchangePropertiesRecipientType.UserMailbox:
                     // Mailboxes are accepted in any Exchange organization type. Mail users need
                     // on-premises Exchange. Contacts and other recipients need on-premises or
                     // hybrid Exchange.
-                    orgTypes = ExchangeOrgTypes.All;
+                    orgTypes = ExchangeOrgTypes.OnPremise | ExchangeOrgTypes.Online | ExchangeOrgTypes.External;
                     break;
-                case ExchangePropertiesRecipientType.MailUser:
+                case ExchangePropertiesRecipientType.MailEnabledUser:
                     orgTypes = ExchangeOrgTypes.OnPremise;
                     break;
-                case ExchangePropertiesRecipientType.MailContact:
-                    orgTypes = ExchangeOrgTypes.OnPremise | ExchangeOrgTypes.Hybrid;
-                    forestTypes = DirectoryTypes.Local;
+                case ExchangePropertiesRecipientType.MailEnabledContact:
+                    orgTypes = ExchangeOrgTypes.OnPremise | ExchangeOrgTypes.External;
+                    forestTypes = DirectoryTypes.OnPremise;
                     break;
                 default:
-                    orgTypes = ExchangeOrgTypes.OnPremise | ExchangeOrgTypes.Hybrid;
+                    orgTypes = ExchangeOrgTypes.OnPremise | ExchangeOrgTypes.External;
                     break;
             }
 
@@ -779,12 +779,12 @@ namespace Daldalio.Adaxes.Web.App.Configuration.Api
             if (!DetermineIsVisible(action.ObjectSelection))
                 return false;
 
-            var targetOrgTypes = ExchangeOrgTypes.OnPremise | ExchangeOrgTypes.Cloud;
+            var targetOrgTypes = ExchangeOrgTypes.OnPremise | ExchangeOrgTypes.Online;
             // Moving a mailbox needs at least one on-premises or cloud organization.
             if ((ExchangeOrganizationTypes & targetOrgTypes) == 0)
                 return false;
 
-            return AggregateAllowedOps.CanExchangeOperationBeExecuted(ADM_EXCHANGEOPS_ENUM.ADME_MOVE_MAILBOX);
+            return AggregateAllowedOps.CanExchangeOperationBeExecuted(ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_MOVE_MAILBOX);
         }
 
         private bool DetermineIsVisible(SendSmsActionDto action)
@@ -855,7 +855,7 @@ namespace Daldalio.Adaxes.Web.App.Configuration.Api
                     "inetOrgPerson",
                 };
             }
-            else if (targetObjectSelection.Type == TargetObjectSelectionType.SpecificObject)
+            else if (targetObjectSelection.Type == TargetObjectSelectionType.Specific)
             {
                 // An unset specific object falls back to the caller's default, which may be null.
                 if (targetObjectSelection.SpecificObject == null)
@@ -890,7 +890,7 @@ namespace Daldalio.Adaxes.Web.App.Configuration.Api
         {
             switch (selection.Type)
             {
-                case TargetObjectSelectionType.CustomRoots:
+                case TargetObjectSelectionType.Select:
                     return DetermineIsVisible(
                         selection.RootContainersEnabled,
                         selection.RootContainers);
@@ -905,7 +905,7 @@ namespace Daldalio.Adaxes.Web.App.Configuration.Api
                         return DetermineIsVisible(objRef);
                     }
 
-                case TargetObjectSelectionType.SpecificObject:
+                case TargetObjectSelectionType.Specific:
                     return DetermineIsVisible(selection.SpecificObject);
             }
             // An unknown object selection type hides the action.
