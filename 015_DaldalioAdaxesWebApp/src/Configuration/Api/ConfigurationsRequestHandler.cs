@@ -106,11 +106,10 @@ public class ConfigurationsRequestHandler : IRequestHandler<GetEmptyRequest<ILis
             throw new ArgumentNullException(nameof(configDirectoryObject));
         }
 
-        // Inherited values are included so a variant with no own settings uses the defaults for
-        // these checks.
+        // Referenced objects are included, as the access control checks below read them.
         var configDto = (WebInterfaceConfigurationDto)configDirectoryObject.GetConfiguration(
             ["enabled", "accessControlForUsers", "accessControlForWebServers"],
-            inheritedFromDefaultConfiguration: true);
+            includeReferencedObjects: true);
 
         // A missing value counts as enabled.
         bool enabled = configDto.Enabled ?? true;
@@ -134,7 +133,7 @@ public class ConfigurationsRequestHandler : IRequestHandler<GetEmptyRequest<ILis
         if (configDto.AccessControlForUsers != null)
         {
             // An explicit allow list with no entries rejects every caller, signed in or not.
-            if (configDto.AccessControlForUsers.Type == AccessControlType.AllowExplicitly
+            if (configDto.AccessControlForUsers.Type == AccessControlType.AllowSpecific
                 && configDto.AccessControlForUsers.AllowedSpecificItems.IsNullOrEmpty())
             {
                 return WebUITypeAvailability.DenyAccessForAllUsers;
@@ -170,7 +169,7 @@ public class ConfigurationsRequestHandler : IRequestHandler<GetEmptyRequest<ILis
 
         var configDto = (WebInterfaceConfigurationDto)configurationDirectoryObject.GetConfiguration(
             ["id", "name", "priority", "displayName", "enabled"],
-            inheritedFromDefaultConfiguration: false);
+            includeReferencedObjects: false);
 
         // A missing id becomes Guid.Empty for the name lookup, but the Id sent out stays null.
         var configId = configDto.Id ?? Guid.Empty;
