@@ -116,8 +116,8 @@ namespace Daldalio.Adaxes.Web.App.PasswordSelfService.Api
                 return Task.FromResult(PssEnrollmentStatusDto.Empty);
             }
 
-            var userParams = pssOps.GetEnrollmentParams(ADM_PSSPOLICYTYPE_ENUM.ADM_PSSPOLICYTYPE_USER);
-            var preconfiguredParams = pssOps.GetEnrollmentParams(ADM_PSSPOLICYTYPE_ENUM.ADM_PSSPOLICYTYPE_PRECONFIGURED);
+            var userParams = pssOps.GetEnrollmentParams(ADM_PSSPOLICYTYPE_ENUM.ADM_PSSPOLICYTYPE_ENROLLMENT);
+            var preconfiguredParams = pssOps.GetEnrollmentParams(ADM_PSSPOLICYTYPE_ENUM.ADM_PSSPOLICYTYPE_EFFECTIVE);
 
             var status = new PssEnrollmentStatusDto();
             // Without a preconfigured policy only the user policy counts, and disenrollment is
@@ -194,11 +194,11 @@ namespace Daldalio.Adaxes.Web.App.PasswordSelfService.Api
             // applies.
             if (!request.Reenroll)
             {
-                enrollParams = pss.GetEnrollmentParams(ADM_PSSPOLICYTYPE_ENUM.ADM_PSSPOLICYTYPE_PRECONFIGURED);
+                enrollParams = pss.GetEnrollmentParams(ADM_PSSPOLICYTYPE_ENUM.ADM_PSSPOLICYTYPE_EFFECTIVE);
             }
             if (enrollParams == null)
             {
-                enrollParams = pss.GetEnrollmentParams(ADM_PSSPOLICYTYPE_ENUM.ADM_PSSPOLICYTYPE_USER);
+                enrollParams = pss.GetEnrollmentParams(ADM_PSSPOLICYTYPE_ENUM.ADM_PSSPOLICYTYPE_ENROLLMENT);
             }
             if (enrollParams == null)
             {
@@ -255,7 +255,7 @@ namespace Daldalio.Adaxes.Web.App.PasswordSelfService.Api
             }
 
             //get the configured constraints first
-            var objPatternContainer = await objProvider.GetWellKnownObjectAsync<IPropertyPatternContainer>(WellKnownDirectoryObject.PropertyPatterns);
+            var objPatternContainer = await objProvider.GetWellKnownObjectAsync<IPropertyPatternContainer>(WellKnownDirectoryObject.PropertyPatternsContainer);
             var patterns = objPatternContainer.GetPropertyConstraints(authUserProvider.GetAuthUser(), authParams.PropertyName);
             // Sized for the constraints plus room for one default validator when no constraints
             // are returned.
@@ -270,7 +270,7 @@ namespace Daldalio.Adaxes.Web.App.PasswordSelfService.Api
                     // a pattern.
                     if (pc is IValueValidatorProvider provider)
                     {
-                        if (pc.Type == ADM_PROPERTYCONSTRAINTTYPE_ENUM.ADM_PROPERTYCONSTRAINTTYPE_PATTERN)
+                        if (pc.Type == ADM_PROPERTYCONSTRAINTTYPE_ENUM.ADM_PROPERTYCONSTRAINTTYPE_REGEXP)
                         {
                             hasPatternType = true;
                         }
