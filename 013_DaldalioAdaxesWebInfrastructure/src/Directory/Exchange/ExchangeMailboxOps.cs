@@ -50,7 +50,7 @@ namespace Daldalio.Adaxes.Web.Infrastructure.Directory.Exchange
         public Task<OperationResult> ConvertMailbox(Models.Directory.Exchange.ConvertMailboxType mailboxType)
         {
             var exchangeMailboxOps2 = GetAdapteeAs<IAdmExchangeMailboxOps3>();
-            return ExecuteTaskSafe(() => { exchangeMailboxOps2.ConvertMailboxTo(mailboxType); },
+            return ExecuteTaskSafe(() => { exchangeMailboxOps2.ConvertMailboxTo((ADM_MAILBOXTYPEFORCONVERSION_ENUM)mailboxType); },
                 nameof(IAdmMoveExchangeMailboxOps) + '.' + nameof(IAdmMoveExchangeMailboxOps.CreateMoveMailboxRequest));
         }
 

@@ -12,6 +12,7 @@ using Daldalio.Adaxes.Web.Core.Resources;
 using Daldalio.Adaxes.Web.Core.Utils.DI;
 using Daldalio.Adaxes.Web.Infrastructure.Common;
 using System.Threading.Tasks;
+using Task = System.Threading.Tasks.Task;
 
 namespace Daldalio.Adaxes.Web.Infrastructure.Directory.Exchange
 {
@@ -38,9 +39,9 @@ namespace Daldalio.Adaxes.Web.Infrastructure.Directory.Exchange
         /// True only for mailbox recipients; a mail-enabled user is reported by IsMailEnabled
         /// instead, so at most one of the two holds.
         /// </summary>
-        public bool HasMailbox => Adaptee.RecipientType == ADM_EXCHANGERECIPIENTTYPE_ENUM.ADM_EXCHANGERECIPIENTTYPE_MAILBOX;
+        public bool HasMailbox => Adaptee.RecipientType == ADM_EXCHANGERECIPIENTTYPE_ENUM.ADM_EXCHANGERECIPIENTTYPE_MAILBOXENABLED;
 
-        public bool IsMailEnabled => Adaptee.RecipientType == ADM_EXCHANGERECIPIENTTYPE_ENUM.ADM_EXCHANGERECIPIENTTYPE_MAILENABLEDUSER;
+        public bool IsMailEnabled => Adaptee.RecipientType == ADM_EXCHANGERECIPIENTTYPE_ENUM.ADM_EXCHANGERECIPIENTTYPE_MAILENABLED;
 
         public ExchangeRecipientLocation RecipientLocation => (ExchangeRecipientLocation)GetAdapteeAs<IAdmExchangeMailOps2>().RecipientLocation;
 
@@ -85,46 +86,33 @@ namespace Daldalio.Adaxes.Web.Infrastructure.Directory.Exchange
 
             switch (recipientType)
             {
-                case ADM_EXCHANGERECIPIENTTYPE_ENUM.ADM_EXCHANGERECIPIENTTYPE_MAILBOX:
+                case ADM_EXCHANGERECIPIENTTYPE_ENUM.ADM_EXCHANGERECIPIENTTYPE_MAILBOXENABLED:
                     var mailboxOps = GetAdapteeAs<IAdmExchangeMailboxOps2>();
                     result.MailboxType = (ExchangeMailboxType)mailboxOps.MailboxType;
-                    // A mailbox in the cloud is always reported as a remote user mailbox, whatever
-                    // its mailbox type.
-                    if (result.RecipientLocation == ExchangeRecipientLocation.Cloud)
-                    {
-                        result.RecipientType = ExchangeRecipientType.EXORemoteUserMailbox;
-                        return result;
-                    }
-
+                    // A mailbox in the cloud keeps the recipient type of its mailbox type; its
+                    // RecipientLocation (ExchangeOnline) tells it apart.
                     switch (result.MailboxType)
                     {
-                        case ExchangeMailboxType.UserMailbox:
+                        case ExchangeMailboxType.User:
                             result.RecipientType = ExchangeRecipientType.UserMailbox;
                             break;
 
-                        case ExchangeMailboxType.LinkedMailbox:
+                        case ExchangeMailboxType.Linked:
                             result.RecipientType = ExchangeRecipientType.LinkedMailbox;
                             break;
 
-                        case ExchangeMailboxType.SharedMailbox:
+                        case ExchangeMailboxType.Shared:
                             result.RecipientType = ExchangeRecipientType.SharedMailbox;
                             break;
 
-                        case ExchangeMailboxType.RoomMailbox:
+                        case ExchangeMailboxType.Room:
                             result.RecipientType = ExchangeRecipientType.RoomMailbox;
                             break;
 
-                        case ExchangeMailboxType.EquipmentMailbox:
+                        case ExchangeMailboxType.Equipment:
                             result.RecipientType = ExchangeRecipientType.EquipmentMailbox;
                             break;
 
-                        case ExchangeMailboxType.DiscoveryMailbox:
-                            result.RecipientType = ExchangeRecipientType.DiscoveryMailbox;
-                            break;
-
-                        case ExchangeMailboxType.SchedulingMailbox:
-                            result.RecipientType = ExchangeRecipientType.SchedulingMailbox;
-                            break;
                         // Mailbox types without their own recipient type are reported as an
                         // ordinary user mailbox.
                         default:
@@ -133,7 +121,7 @@ namespace Daldalio.Adaxes.Web.Infrastructure.Directory.Exchange
                     }
                     return result;
 
-                case ADM_EXCHANGERECIPIENTTYPE_ENUM.ADM_EXCHANGERECIPIENTTYPE_MAILENABLEDUSER:
+                case ADM_EXCHANGERECIPIENTTYPE_ENUM.ADM_EXCHANGERECIPIENTTYPE_MAILENABLED:
                     var className = ((IADs)AdapteeAsTop).Class;
                     // Object class names are compared without regard to case.
                     if (StringComparer.OrdinalIgnoreCase.Equals(className, "user") ||

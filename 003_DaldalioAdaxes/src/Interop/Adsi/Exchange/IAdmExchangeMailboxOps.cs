@@ -8,7 +8,7 @@ namespace Daldalio.Adaxes.Interop.Adsi.Exchange
     /// </summary>
     [ComVisible(true)]
     [InterfaceType(ComInterfaceType.InterfaceIsDual)]
-    public interface IAdmExchangeMailboxOps
+    public interface IAdmExchangeMailboxOps : IAdmExchangeMailOps
     {
         void CreateMailbox(string aliasArg, string storageDatabasePathArg);
 
