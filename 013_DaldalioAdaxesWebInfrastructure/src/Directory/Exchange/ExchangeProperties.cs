@@ -116,7 +116,7 @@ namespace Daldalio.Adaxes.Web.Infrastructure.Directory.Exchange
 						if (false == umDto.Extensions.IsNullOrEmpty())
 						{
 							var dialPlans = exchangeQueries.GetConfigurationObjects(ExchangeConfigurationObjectType.UMDialPlan,
-								new DNDirectoryObjectKey(createParams.Object.GetObjectDN()));
+								new DirectoryObjectKey[] { new DNDirectoryObjectKey(createParams.Object.GetObjectDN()) });
 
 							foreach (var address in umDto.Extensions)
 							{
@@ -136,7 +136,7 @@ namespace Daldalio.Adaxes.Web.Infrastructure.Directory.Exchange
 				List<string> warnings = new List<string>();
 				// Adapter warnings come first. Feature load errors are appended after them in the
 				// order Um, Archive, LitigationHold, RetentionHold.
-				warnings.AddRange(Adaptee.GetWarnings(GetExchangeParameterMode.Core));
+				warnings.AddRange(Adaptee.GetWarnings(GetExchangeParameterMode.Initial));
 
 				if (props.AsMailbox?.Features != null)
 				{
@@ -162,7 +162,7 @@ namespace Daldalio.Adaxes.Web.Infrastructure.Directory.Exchange
 				return new ExchangePropertiesResultDto<ExchangeMailboxUsageInfo>
 				{
 					Value = usageDto,
-					Warnings = Adaptee.GetWarnings(GetExchangeParameterMode.UsageInfo),
+					Warnings = Adaptee.GetWarnings(GetExchangeParameterMode.MailboxUsageOnly),
 				};
 			}
 		}
@@ -177,7 +177,7 @@ namespace Daldalio.Adaxes.Web.Infrastructure.Directory.Exchange
 				return new ExchangePropertiesResultDto<ExchangeAutoReplyValueDto>
 				{
 					Value = autoReplyDto,
-					Warnings = Adaptee.GetWarnings(GetExchangeParameterMode.AutoReply),
+					Warnings = Adaptee.GetWarnings(GetExchangeParameterMode.AutoRelpyOnly),
 				};
 			}
 		}
@@ -190,7 +190,7 @@ namespace Daldalio.Adaxes.Web.Infrastructure.Directory.Exchange
 				return new ExchangePropertiesResultDto<ExchangeDirectoryObjectsValueDto>
 				{
 					Value = new ExchangeDirectoryObjectsValueDto { Objects = dtoObjects },
-					Warnings = Adaptee.GetWarnings(GetExchangeParameterMode.SendAs),
+					Warnings = Adaptee.GetWarnings(GetExchangeParameterMode.SendAsOnly),
 				};
 			}
 		}
@@ -206,7 +206,7 @@ namespace Daldalio.Adaxes.Web.Infrastructure.Directory.Exchange
 				return new ExchangePropertiesResultDto<ExchangeCalendarAccessValueDto>
 				{
 					Value = dto,
-					Warnings = Adaptee.GetWarnings(GetExchangeParameterMode.CalendarPermissions),
+					Warnings = Adaptee.GetWarnings(GetExchangeParameterMode.CalendarPermissionsOnly),
 				};
 			}
 		}
@@ -229,7 +229,7 @@ namespace Daldalio.Adaxes.Web.Infrastructure.Directory.Exchange
 				return new ExchangePropertiesResultDto<ExchangeFullAccessValueDto>
 				{
 					Value = dto,
-					Warnings = Adaptee.GetWarnings(GetExchangeParameterMode.MailboxRights),
+					Warnings = Adaptee.GetWarnings(GetExchangeParameterMode.MailboxRightsOnly),
 				};
 			}
 		}
@@ -297,7 +297,7 @@ namespace Daldalio.Adaxes.Web.Infrastructure.Directory.Exchange
 					right = mailboxParams.MailboxRights;
 					break;
 
-				case ADM_EXCHANGE_MAILPARAMSTYPE_ENUM.ADM_EXCHANGE_MAILPARAMSTYPE_RESOURCE:
+				case ADM_EXCHANGE_MAILPARAMSTYPE_ENUM.ADM_EXCHANGE_MAILPARAMSTYPE_RESOURCEMAILBOX:
 					var resourceParams = (IAdmExchangeResourceMailboxParameters)Adaptee;
 					right = resourceParams.MailboxRights;
 					break;
@@ -311,7 +311,7 @@ namespace Daldalio.Adaxes.Web.Infrastructure.Directory.Exchange
 
 		private ExchangeFullAccessItemBuilder[] CreateFullAccessItemBuilders(IAdmExchangeMailboxRights2 mailboxRights2, bool includeInheritedPermissions)
 		{
-			const ADM_EXCHANGE_MAILBOX_RIGHTS_ENUM faRights = ADM_EXCHANGE_MAILBOX_RIGHTS_ENUM.ADM_EXCHANGE_MAILBOX_RIGHTS_FULLACCESS;
+			const ADM_EXCHANGE_MAILBOX_RIGHTS_ENUM faRights = ADM_EXCHANGE_MAILBOX_RIGHTS_ENUM.ADM_EXCHANGE_MAILBOX_RIGHTS_FULL_ACCESS;
 
 			IAdmObjectReference[] adminRefs = mailboxRights2.GetTrusteesGrantedRights(faRights, includeInheritedPermissions);
 			List<ExchangeFullAccessItemBuilder> builders = new List<ExchangeFullAccessItemBuilder>(adminRefs.Length);
@@ -386,7 +386,7 @@ namespace Daldalio.Adaxes.Web.Infrastructure.Directory.Exchange
 					result.Automapping[i] = new ExchangeObjectRefWithValueDto<bool>
 					{
 						ObjectRef = i,
-						Value = builder.AutoMapping == ADM_EXCHANGE_AUTOMAPINGSTATE_ENUM.ADM_EXCHANGE_AUTOMAPINGSTATE_ON,
+						Value = builder.AutoMapping == ADM_EXCHANGE_AUTOMAPINGSTATE_ENUM.ADM_EXCHANGE_AUTOMAPINGSTATE_ENABLED,
 					};
 				}
 			}
@@ -505,8 +505,8 @@ namespace Daldalio.Adaxes.Web.Infrastructure.Directory.Exchange
 
 				// The name is matched case-insensitively, and the first match wins. If no object
 				// matches, the method returns null.
-				ExchangeConfigurationObjectDto configObject = queries.GetConfigurationObjects(objectType, objRef)
-					.FirstOrDefault(x => StringComparer.OrdinalIgnoreCase.Equals(x.Name, name));
+				ExchangeConfigurationObjectDto configObject = queries.GetConfigurationObjects(objectType, new DirectoryObjectKey[] { objRef })
+					.FirstOrDefault(x => StringComparer.OrdinalIgnoreCase.Equals(x.DisplayName, name));
 
 				if (configObject == null)
 				{

@@ -15,5 +15,10 @@ namespace Daldalio.Adaxes.Web.Core.Directory.Exchange.Dto
         public string Id { get; set; }
 
         public string DisplayName { get; set; }
+
+        /// <summary>
+        /// The key in ExchangePropertiesDto.Metadata of the object looked up for this id.
+        /// </summary>
+        public string MetadataId { get; set; }
     }
 }

@@ -41,5 +41,7 @@ namespace Daldalio.Adaxes.Web.Core.Directory.Exchange.Dto.Properties
         public DirectoryObjectReferenceDto LinkedMailbox { get; set; }
 
         public string[] LinkedMailboxTrustedDomains { get; set; }
+
+        public DirectoryObjectReferenceDto LinkedMasterAccount { get; set; }
     }
 }

@@ -49,5 +49,13 @@ namespace Daldalio.Adaxes.Web.Core.Directory.Exchange.Dto.Properties
         public ExchangeMailGroupPropertiesDto AsGroup { get; set; }
 
         public ExchangeResourceMailboxPropertiesDto AsResource { get; set; }
+
+        public ExchangeRecipientLocation Location { get; set; }
+
+        /// <summary>
+        /// Objects looked up for the properties (UM mailbox policy, dial plans), by the ids that
+        /// the properties carry as MetadataId/DialPlanMetadataId; null when nothing was looked up.
+        /// </summary>
+        public Dictionary<string, object> Metadata { get; set; }
     }
 }

@@ -10,5 +10,10 @@ namespace Daldalio.Adaxes.Web.Core.Directory.Exchange.Dto.Properties
         public string Extension { get; set; }
 
         public string PhoneContext { get; set; }
+
+        /// <summary>
+        /// The key in ExchangePropertiesDto.Metadata of the dial plan whose phone context matches.
+        /// </summary>
+        public string DialPlanMetadataId { get; set; }
     }
 }
