@@ -9,7 +9,7 @@ using Daldalio.Adaxes.Web.Core.Common;
 using Daldalio.Adaxes.Web.Core.Common.Dto;
 using Daldalio.Adaxes.Web.Core.Directory.Exchange.Dto;
 using Daldalio.Adaxes.Web.Core.Utils.DI;
-using Daldalio.Adaxes.Web.Infrastructure.Utils;
+using IAdsiConvert = Daldalio.Adaxes.Web.Infrastructure.Utils.IAdsiConvert;
 using Daldalio.Adaxes.Web.Core.Directory.Exchange.Dto.Properties;
 using Daldalio.Adaxes.Interop.Adsi.Exchange;
 using Daldalio.Adaxes.Web.Core.Directory.Exchange.Dto.Properties.AutoReply;
@@ -98,10 +98,8 @@ namespace Daldalio.Adaxes.Web.Infrastructure.Directory.Exchange
                     resDto = dto;
                     break;
                 case ExchangeConfigurationObjectType.AddressBookPolicy:
-                case ExchangeConfigurationObjectType.MailboxPlan:
                 case ExchangeConfigurationObjectType.OwaMailboxPolicy:
                 case ExchangeConfigurationObjectType.RoleAssignmentPolicy:
-                case ExchangeConfigurationObjectType.AddressListsPolicy:
 				case ExchangeConfigurationObjectType.RetentionPolicy:
                     resDto = new ExchangePolicyDto(objectGuid, name);
                     break;
@@ -177,13 +175,13 @@ namespace Daldalio.Adaxes.Web.Infrastructure.Directory.Exchange
                 case ADM_EXCHANGE_MAILPARAMSTYPE_ENUM.ADM_EXCHANGE_MAILPARAMSTYPE_MAILBOX:
                     ConvertFromMailboxAdmParameters(parameters, (IAdmExchangeMailboxParameters)admParameters, context);
                     break;
-                case ADM_EXCHANGE_MAILPARAMSTYPE_ENUM.ADM_EXCHANGE_MAILPARAMSTYPE_CONTACT:
+                case ADM_EXCHANGE_MAILPARAMSTYPE_ENUM.ADM_EXCHANGE_MAILPARAMSTYPE_MAILENABLEDCONTACT:
                     ConvertFromMailContactAdmParameters(parameters, (IAdmExchangeMailContactParameters)admParameters);
                     break;
-                case ADM_EXCHANGE_MAILPARAMSTYPE_ENUM.ADM_EXCHANGE_MAILPARAMSTYPE_GROUP:
+                case ADM_EXCHANGE_MAILPARAMSTYPE_ENUM.ADM_EXCHANGE_MAILPARAMSTYPE_MAILENABLEDGROUP:
                     ConvertFromMailGroupAdmParameters(parameters, (IAdmExchangeMailGroupParameters)admParameters, context);
                     break;
-                case ADM_EXCHANGE_MAILPARAMSTYPE_ENUM.ADM_EXCHANGE_MAILPARAMSTYPE_RESOURCE:
+                case ADM_EXCHANGE_MAILPARAMSTYPE_ENUM.ADM_EXCHANGE_MAILPARAMSTYPE_RESOURCEMAILBOX:
                     ConvertFromResourceMailboxAdmParameters(parameters, (IAdmExchangeResourceMailboxParameters)admParameters, context);
                     break;
                 default:
@@ -220,19 +218,19 @@ namespace Daldalio.Adaxes.Web.Infrastructure.Directory.Exchange
                         ModifyAdmExchangeMailboxParameters((IAdmExchangeMailboxParameters)admProps, modifications);
                     }
                     break;
-                case ADM_EXCHANGE_MAILPARAMSTYPE_ENUM.ADM_EXCHANGE_MAILPARAMSTYPE_CONTACT:
+                case ADM_EXCHANGE_MAILPARAMSTYPE_ENUM.ADM_EXCHANGE_MAILPARAMSTYPE_MAILENABLEDCONTACT:
                     if (modifications.AsContact != null)
                     {
                         ModifyAdmExchangeMailContactParameters((IAdmExchangeMailContactParameters)admProps, modifications);
                     }
                     break;
-                case ADM_EXCHANGE_MAILPARAMSTYPE_ENUM.ADM_EXCHANGE_MAILPARAMSTYPE_GROUP:
+                case ADM_EXCHANGE_MAILPARAMSTYPE_ENUM.ADM_EXCHANGE_MAILPARAMSTYPE_MAILENABLEDGROUP:
                     if (modifications.AsGroup != null)
                     {
                         ModifyAdmExchangeMailGroupParameters((IAdmExchangeMailGroupParameters)admProps, modifications);
                     }
                     break;
-                case ADM_EXCHANGE_MAILPARAMSTYPE_ENUM.ADM_EXCHANGE_MAILPARAMSTYPE_RESOURCE:
+                case ADM_EXCHANGE_MAILPARAMSTYPE_ENUM.ADM_EXCHANGE_MAILPARAMSTYPE_RESOURCEMAILBOX:
                     if (modifications.AsResource != null)
                     {
                         ModifyAdmExchangeResourceMailboxParameters((IAdmExchangeResourceMailboxParameters)admProps, modifications);
@@ -291,7 +289,7 @@ namespace Daldalio.Adaxes.Web.Infrastructure.Directory.Exchange
 
             return new ExchangeAutoReplyValueDto()
             {
-                Enabled = admAutoReplyConfiguration.AutoReplyState != ADM_EXCHANGE_OOFSTATETYPE_ENUM.ADM_EXCHANGE_OOFSTATE_DISABLED,
+                Enabled = admAutoReplyConfiguration.AutoReplyState != ADM_EXCHANGE_OOFSTATETYPE_ENUM.ADM_EXCHANGE_OOFSTATETYPE_DISABLED,
                 Internal = new ExchangeAutoReplyInternalMessageDto
                 {
                     Message = admAutoReplyConfiguration.InternalMessage
@@ -303,7 +301,7 @@ namespace Daldalio.Adaxes.Web.Infrastructure.Directory.Exchange
                 },
                 Schedule = new ExchangeAutoReplyScheduleSettingsDto()
                 {
-                    Enabled = admAutoReplyConfiguration.AutoReplyState == ADM_EXCHANGE_OOFSTATETYPE_ENUM.ADM_EXCHANGE_OOFSTATE_SCHEDULED,
+                    Enabled = admAutoReplyConfiguration.AutoReplyState == ADM_EXCHANGE_OOFSTATETYPE_ENUM.ADM_EXCHANGE_OOFSTATETYPE_SCHEDULED,
                     Period = new ExchangeAutoReplySchedulePeriodDto
                     {
                         Start = ConvertToDateTime(admAutoReplyConfiguration.StartTime),
@@ -352,7 +350,7 @@ namespace Daldalio.Adaxes.Web.Infrastructure.Directory.Exchange
                 rights[i] = new ExchangeObjectRefWithValueDto<ExchangeCalendarRight>
                 {
                     ObjectRef = i,
-                    Value = permission.AccessRight
+                    Value = permission.AccessRight == ADM_EXCHANGE_CALENDAR_RIGHT_ENUM.ADM_EXCHANGE_CALENDAR_RIGHT_CUSTOM ? ExchangeCalendarRight.Custom : (ExchangeCalendarRight)permission.AccessRight
                 };
             }
 
@@ -477,7 +475,7 @@ namespace Daldalio.Adaxes.Web.Infrastructure.Directory.Exchange
                     ToExchangeConfigObjectId(
                         admProps.AddressBookPolicy,
                         ExchangeConfigurationObjectType.AddressBookPolicy,
-                        ExchangeConfigObjectIdType.CustomId,
+                        ExchangeConfigObjectIdType.Name,
                         context));
 
             props.AsResource.StorageDatabase = admProps.StorageDatabase;
@@ -539,7 +537,7 @@ namespace Daldalio.Adaxes.Web.Infrastructure.Directory.Exchange
                 ToExchangeConfigObjectId(
                     admProps.ExpansionServer,
                     ExchangeConfigurationObjectType.ExpansionServer,
-                    ExchangeConfigObjectIdType.CustomId,
+                    ExchangeConfigObjectIdType.Name,
                     context));
         }
 
@@ -550,7 +548,7 @@ namespace Daldalio.Adaxes.Web.Infrastructure.Directory.Exchange
         private static void ConvertFromMailContactAdmParameters(ExchangePropertiesDto props, IAdmExchangeMailContactParameters admProps)
         {
             props.AsContact = new ExchangeMailContactPropertiesDto();
-            props.AsContact.UseMapiRichTextFormat = admProps.UseMapiRichTextFormat;
+            props.AsContact.UseMapiRichTextFormat = (UseMapiRichTextFormatType)admProps.UseMapiRichTextFormat;
             if (admProps.ExternalEmailAddress != null)
             {
                 props.AsContact.ExternalEmailAddress = ConvertFromAdmExternalAddress(admProps.ExternalEmailAddress);
@@ -575,11 +573,11 @@ namespace Daldalio.Adaxes.Web.Infrastructure.Directory.Exchange
             {
                 if (!modification.Enabled.Value)
                 {
-                    admSettings.AutoReplyState = ADM_EXCHANGE_OOFSTATETYPE_ENUM.ADM_EXCHANGE_OOFSTATE_DISABLED;
+                    admSettings.AutoReplyState = ADM_EXCHANGE_OOFSTATETYPE_ENUM.ADM_EXCHANGE_OOFSTATETYPE_DISABLED;
                 }
-                else if (admSettings.AutoReplyState == ADM_EXCHANGE_OOFSTATETYPE_ENUM.ADM_EXCHANGE_OOFSTATE_DISABLED)
+                else if (admSettings.AutoReplyState == ADM_EXCHANGE_OOFSTATETYPE_ENUM.ADM_EXCHANGE_OOFSTATETYPE_DISABLED)
                 {
-                    admSettings.AutoReplyState = ADM_EXCHANGE_OOFSTATETYPE_ENUM.ADM_EXCHANGE_OOFSTATE_ENABLED;
+                    admSettings.AutoReplyState = ADM_EXCHANGE_OOFSTATETYPE_ENUM.ADM_EXCHANGE_OOFSTATETYPE_ENABLED;
                 }
             }
 
@@ -598,11 +596,11 @@ namespace Daldalio.Adaxes.Web.Infrastructure.Directory.Exchange
             {
                 // The schedule switch only chooses between enabled and scheduled. It never turns a
                 // disabled auto-reply on, so Enabled must be set to true in the same edit.
-                if (admSettings.AutoReplyState != ADM_EXCHANGE_OOFSTATETYPE_ENUM.ADM_EXCHANGE_OOFSTATE_DISABLED)
+                if (admSettings.AutoReplyState != ADM_EXCHANGE_OOFSTATETYPE_ENUM.ADM_EXCHANGE_OOFSTATETYPE_DISABLED)
                 {
                     admSettings.AutoReplyState = modification.Schedule.Enabled
-                        ? ADM_EXCHANGE_OOFSTATETYPE_ENUM.ADM_EXCHANGE_OOFSTATE_SCHEDULED
-                        : ADM_EXCHANGE_OOFSTATETYPE_ENUM.ADM_EXCHANGE_OOFSTATE_ENABLED;
+                        ? ADM_EXCHANGE_OOFSTATETYPE_ENUM.ADM_EXCHANGE_OOFSTATETYPE_SCHEDULED
+                        : ADM_EXCHANGE_OOFSTATETYPE_ENUM.ADM_EXCHANGE_OOFSTATETYPE_ENABLED;
                 }
 
                 if (modification.Schedule.Period != null)
@@ -715,13 +713,13 @@ namespace Daldalio.Adaxes.Web.Infrastructure.Directory.Exchange
             }
 
             var custAttrModif = modifications.CustomAttributes;
-            // Modification must be enabled on the collection before custom attributes are set.
-            // Only the keys present are written, and other indexes keep their values.
+            // Modification is enabled for each index that is set. Only the keys present are
+            // written, and other indexes keep their values.
             if (custAttrModif != null && custAttrModif.Count > 0)
             {
-                admParameters.CustomAttributes.IsModificationEnabled = true;
                 foreach (var attr in custAttrModif)
                 {
+                    admParameters.CustomAttributes.SetCustomAttributeModificationEnabled(attr.Key, true);
                     admParameters.CustomAttributes.SetCustomAttribute(attr.Key, attr.Value);
                 }
             }
@@ -762,7 +760,7 @@ namespace Daldalio.Adaxes.Web.Infrastructure.Directory.Exchange
             // General
             if (modifications.AsResource.AddressBookPolicy != null)
             {
-                admProps.AddressBookPolicy = (IAdmObjectReference)FromExchangeConfigObjectId(modifications.AsResource.AddressBookPolicy.Value, ExchangeConfigObjectIdType.CustomId);
+                admProps.AddressBookPolicy = (IAdmObjectReference)FromExchangeConfigObjectId(modifications.AsResource.AddressBookPolicy.Value, ExchangeConfigObjectIdType.Name);
             }
 
             var resourceCapacity = modifications.AsResource.ResourceCapacity;
@@ -915,7 +913,7 @@ namespace Daldalio.Adaxes.Web.Infrastructure.Directory.Exchange
             }
             if (modifications.AsGroup.ExpansionServer != null)
             {
-                admProps.ExpansionServer = (IAdmObjectReference)FromExchangeConfigObjectId(modifications.AsGroup.ExpansionServer.Value, ExchangeConfigObjectIdType.CustomId);
+                admProps.ExpansionServer = (IAdmObjectReference)FromExchangeConfigObjectId(modifications.AsGroup.ExpansionServer.Value, ExchangeConfigObjectIdType.Name);
             }
         }
 
@@ -923,7 +921,7 @@ namespace Daldalio.Adaxes.Web.Infrastructure.Directory.Exchange
         {
             if (modifications.AsContact.UseMapiRichTextFormat.HasValue)
             {
-                admProps.UseMapiRichTextFormat = modifications.AsContact.UseMapiRichTextFormat.Value;
+                admProps.UseMapiRichTextFormat = (ADM_EXCHANGE_USEMAPIRICHTEXTFORMATTYPE_ENUM)modifications.AsContact.UseMapiRichTextFormat.Value;
             }
 
             if ((modifications.AsContact.ExternalEmailAddress != null))
@@ -1072,7 +1070,7 @@ namespace Daldalio.Adaxes.Web.Infrastructure.Directory.Exchange
                 // array length is not checked here.
                 if (index >= 0)
                 {
-                    exchPerms[index].AccessRight = item.Value;
+                    exchPerms[index].AccessRight = item.Value == ExchangeCalendarRight.Custom ? ADM_EXCHANGE_CALENDAR_RIGHT_ENUM.ADM_EXCHANGE_CALENDAR_RIGHT_CUSTOM : (ADM_EXCHANGE_CALENDAR_RIGHT_ENUM)item.Value;
                 }
             }
 
@@ -1086,11 +1084,11 @@ namespace Daldalio.Adaxes.Web.Infrastructure.Directory.Exchange
         private void ApplyMailboxMembers(ExchangeObjectReferenceDto[] mailboxMembers, IAdmExchangeMailboxParameters admMailboxParams)
         {
             var mbRights = (IAdmExchangeMailboxRights2)admMailboxParams.MailboxRights;
-            var currentValue = mbRights.GetTrusteesGrantedRights(ADM_EXCHANGE_MAILBOX_RIGHTS_ENUM.ADM_EXCHANGE_MAILBOX_RIGHTS_FULLACCESS, false);
+            var currentValue = mbRights.GetTrusteesGrantedRights(ADM_EXCHANGE_MAILBOX_RIGHTS_ENUM.ADM_EXCHANGE_MAILBOX_RIGHTS_FULL_ACCESS, false);
 
             var modifiedValue = ModifyObjectReferenceCollection(currentValue, mailboxMembers);
 
-            mbRights.SetTrusteesGrantedRights(modifiedValue, ADM_EXCHANGE_MAILBOX_RIGHTS_ENUM.ADM_EXCHANGE_MAILBOX_RIGHTS_FULLACCESS, false);
+            mbRights.SetTrusteesGrantedRights(modifiedValue, ADM_EXCHANGE_MAILBOX_RIGHTS_ENUM.ADM_EXCHANGE_MAILBOX_RIGHTS_FULL_ACCESS, false);
 
             admMailboxParams.MailboxRights = mbRights;
 
@@ -1112,14 +1110,14 @@ namespace Daldalio.Adaxes.Web.Infrastructure.Directory.Exchange
         {
             int count = fullAccessPerms.Objects.Length;
 
-            var currentValue = admRights.GetTrusteesGrantedRights(ADM_EXCHANGE_MAILBOX_RIGHTS_ENUM.ADM_EXCHANGE_MAILBOX_RIGHTS_FULLACCESS);
+            var currentValue = admRights.GetTrusteesGrantedRights(ADM_EXCHANGE_MAILBOX_RIGHTS_ENUM.ADM_EXCHANGE_MAILBOX_RIGHTS_FULL_ACCESS);
 
             var modifiedValue = ModifyObjectReferenceCollection(currentValue, fullAccessPerms.Objects);
 
             var admRightsExt = (IAdmExchangeMailboxRights2)admRights;
             admRightsExt.SetTrusteesGrantedRights(
                 modifiedValue,
-                ADM_EXCHANGE_MAILBOX_RIGHTS_ENUM.ADM_EXCHANGE_MAILBOX_RIGHTS_FULLACCESS,
+                ADM_EXCHANGE_MAILBOX_RIGHTS_ENUM.ADM_EXCHANGE_MAILBOX_RIGHTS_FULL_ACCESS,
                 fullAccessPerms.IncludeInherited);
 
             if (fullAccessPerms.Automapping != null)
@@ -1146,7 +1144,7 @@ namespace Daldalio.Adaxes.Web.Infrastructure.Directory.Exchange
         /// </summary>
         private void ModifyMailboxStorageQuotasAdmParameters(IAdmExchangeStorageQuotas admValue, ExchangeStorageQuotasDto value)
         {
-            admValue.UseDatabaseQuotaDefaults = value.UseDatabaseDefaults;
+            admValue.UseDatabaseQuotaDefaults = value.UseDatabaseDefaults.GetValueOrDefault();
             admValue.IssueWarningQuota = (IAdmByteQuantifiedSize)adsiConvert.ToAdmByteQuantifiedSizeKb(value.IssueWarning);
             admValue.ProhibitSendQuota = (IAdmByteQuantifiedSize)adsiConvert.ToAdmByteQuantifiedSizeKb(value.ProhibitSend);
             admValue.ProhibitSendReceiveQuota = (IAdmByteQuantifiedSize)adsiConvert.ToAdmByteQuantifiedSizeKb(value.ProhibitSendReceive);
@@ -1158,15 +1156,15 @@ namespace Daldalio.Adaxes.Web.Infrastructure.Directory.Exchange
         /// </summary>
         private void ModifyMailboxDeletedRetentionAdmParameters(IAdmExchangeStorageQuotas admValue, ExchangeDeletedRetentionDto value)
         {
-            if (value.UseDatabaseDefaults)
+            if (value.UseDatabaseDefaults.GetValueOrDefault())
             {
                 admValue.UseDatabaseRetentionDefaults = true;
                 return;
             }
 
             admValue.UseDatabaseRetentionDefaults = false;
-            admValue.RetainDeletedItemsFor = value.RetainFor;
-            admValue.RetainDeletedItemsUntilBackup = value.RetainUntilBackup;
+            admValue.RetainDeletedItemsFor = value.RetainFor.GetValueOrDefault();
+            admValue.RetainDeletedItemsUntilBackup = value.RetainUntilBackup.GetValueOrDefault();
         }
 
         private void ConvertFromMailboxPoliciesAdmParameters(
@@ -1178,7 +1176,7 @@ namespace Daldalio.Adaxes.Web.Infrastructure.Directory.Exchange
             mailboxParameters.SharingPolicy = ToExchangeConfigObjectId(
                 admMailboxParameters.SharingPolicy,
                 ExchangeConfigurationObjectType.SharingPolicy,
-                ExchangeConfigObjectIdType.CustomId,
+                ExchangeConfigObjectIdType.Name,
                 context);
 
 
@@ -1186,7 +1184,7 @@ namespace Daldalio.Adaxes.Web.Infrastructure.Directory.Exchange
             mailboxParameters.RoleAssignmentPolicy = ToExchangeConfigObjectId(
                 admMailboxParameters.RoleAssignmentPolicy,
                 ExchangeConfigurationObjectType.RoleAssignmentPolicy,
-                ExchangeConfigObjectIdType.CustomId,
+                ExchangeConfigObjectIdType.Name,
                 context);
 
             // Retention policy
@@ -1194,7 +1192,7 @@ namespace Daldalio.Adaxes.Web.Infrastructure.Directory.Exchange
                 ToExchangeConfigObjectId(
                     admMailboxParameters.RetentionPolicy,
                     ExchangeConfigurationObjectType.RetentionPolicy,
-                    ExchangeConfigObjectIdType.CustomId,
+                    ExchangeConfigObjectIdType.Name,
                     context));
 
 
@@ -1203,7 +1201,7 @@ namespace Daldalio.Adaxes.Web.Infrastructure.Directory.Exchange
                 ToExchangeConfigObjectId(
                     admMailboxParameters.AddressBookPolicy,
                     ExchangeConfigurationObjectType.AddressBookPolicy,
-                    ExchangeConfigObjectIdType.CustomId,
+                    ExchangeConfigObjectIdType.Name,
                     context));
         }
 
@@ -1219,28 +1217,28 @@ namespace Daldalio.Adaxes.Web.Infrastructure.Directory.Exchange
             if (mailboxParameters.SharingPolicy != null)
             {
                 admMailboxParameters.SharingPolicy =
-                    (IAdmObjectReference)FromExchangeConfigObjectId(mailboxParameters.SharingPolicy, ExchangeConfigObjectIdType.CustomId);
+                    (IAdmObjectReference)FromExchangeConfigObjectId(mailboxParameters.SharingPolicy, ExchangeConfigObjectIdType.Name);
             }
 
             // RBAC
             if (mailboxParameters.RoleAssignmentPolicy != null)
             {
                 admMailboxParameters.RoleAssignmentPolicy =
-                    (IAdmObjectReference)FromExchangeConfigObjectId(mailboxParameters.RoleAssignmentPolicy, ExchangeConfigObjectIdType.CustomId);
+                    (IAdmObjectReference)FromExchangeConfigObjectId(mailboxParameters.RoleAssignmentPolicy, ExchangeConfigObjectIdType.Name);
             }
 
             // MRM
             if (mailboxParameters.RetentionPolicy != null)
             {
                 admMailboxParameters.RetentionPolicy =
-                    (IAdmObjectReference)FromExchangeConfigObjectId(mailboxParameters.RetentionPolicy.Value, ExchangeConfigObjectIdType.CustomId);
+                    (IAdmObjectReference)FromExchangeConfigObjectId(mailboxParameters.RetentionPolicy.Value, ExchangeConfigObjectIdType.Name);
             }
 
             // Address Book policy
             if (mailboxParameters.AddressBookPolicy != null)
             {
                 admMailboxParameters.AddressBookPolicy =
-                    (IAdmObjectReference)FromExchangeConfigObjectId(mailboxParameters.AddressBookPolicy.Value, ExchangeConfigObjectIdType.CustomId);
+                    (IAdmObjectReference)FromExchangeConfigObjectId(mailboxParameters.AddressBookPolicy.Value, ExchangeConfigObjectIdType.Name);
             }
         }
 
@@ -1265,34 +1263,34 @@ namespace Daldalio.Adaxes.Web.Infrastructure.Directory.Exchange
 
                 switch (admFeature.FeatureType)
                 {
-                    case ADM_EXCHANGE_MAILBOXFEATURETYPE_ENUM.ADM_EXCHANGE_MAILBOXFEATURE_OWA:
+                    case ADM_EXCHANGE_MAILBOXFEATURETYPE_ENUM.ADM_EXCHANGE_MAILBOXFEATURETYPE_OWA:
                         result.Owa = dto;
                         break;
-                    case ADM_EXCHANGE_MAILBOXFEATURETYPE_ENUM.ADM_EXCHANGE_MAILBOXFEATURE_BELRILOR:
+                    case ADM_EXCHANGE_MAILBOXFEATURETYPE_ENUM.ADM_EXCHANGE_MAILBOXFEATURETYPE_BELRILOR:
                         result.BelriLor = dto;
                         break;
-                    case ADM_EXCHANGE_MAILBOXFEATURETYPE_ENUM.ADM_EXCHANGE_MAILBOXFEATURE_OUTLOOKAPP:
+                    case ADM_EXCHANGE_MAILBOXFEATURETYPE_ENUM.ADM_EXCHANGE_MAILBOXFEATURETYPE_OUTLOOKAPP:
                         result.OutlookApp = dto;
                         break;
-                    case ADM_EXCHANGE_MAILBOXFEATURETYPE_ENUM.ADM_EXCHANGE_MAILBOXFEATURE_UNIFIEDMESSAGING:
+                    case ADM_EXCHANGE_MAILBOXFEATURETYPE_ENUM.ADM_EXCHANGE_MAILBOXFEATURETYPE_UNIFIEDMESSAGING:
                         result.Um = dto;
                         break;
-                    case ADM_EXCHANGE_MAILBOXFEATURETYPE_ENUM.ADM_EXCHANGE_MAILBOXFEATURE_MAPI:
+                    case ADM_EXCHANGE_MAILBOXFEATURETYPE_ENUM.ADM_EXCHANGE_MAILBOXFEATURETYPE_MAPI:
                         result.Mapi = dto;
                         break;
-                    case ADM_EXCHANGE_MAILBOXFEATURETYPE_ENUM.ADM_EXCHANGE_MAILBOXFEATURE_POP3:
+                    case ADM_EXCHANGE_MAILBOXFEATURETYPE_ENUM.ADM_EXCHANGE_MAILBOXFEATURETYPE_POP3:
                         result.Pop3 = dto;
                         break;
-                    case ADM_EXCHANGE_MAILBOXFEATURETYPE_ENUM.ADM_EXCHANGE_MAILBOXFEATURE_IMAP4:
+                    case ADM_EXCHANGE_MAILBOXFEATURETYPE_ENUM.ADM_EXCHANGE_MAILBOXFEATURETYPE_IMAP:
                         result.Imap = dto;
                         break;
-                    case ADM_EXCHANGE_MAILBOXFEATURETYPE_ENUM.ADM_EXCHANGE_MAILBOXFEATURE_ARCHIVE:
+                    case ADM_EXCHANGE_MAILBOXFEATURETYPE_ENUM.ADM_EXCHANGE_MAILBOXFEATURETYPE_ARCHIVE:
                         result.Archive = dto;
                         break;
-                    case ADM_EXCHANGE_MAILBOXFEATURETYPE_ENUM.ADM_EXCHANGE_MAILBOXFEATURE_RETENTIONHOLD:
+                    case ADM_EXCHANGE_MAILBOXFEATURETYPE_ENUM.ADM_EXCHANGE_MAILBOXFEATURETYPE_RETENTIONHOLD:
                         result.RetentionHold = dto;
                         break;
-                    case ADM_EXCHANGE_MAILBOXFEATURETYPE_ENUM.ADM_EXCHANGE_MAILBOXFEATURE_LITIGATIONHOLD:
+                    case ADM_EXCHANGE_MAILBOXFEATURETYPE_ENUM.ADM_EXCHANGE_MAILBOXFEATURETYPE_LITIGATIONHOLD:
                         result.LitigationHold = dto;
                         break;
                 }
@@ -1300,10 +1298,10 @@ namespace Daldalio.Adaxes.Web.Infrastructure.Directory.Exchange
 
             // This second lookup is needed because the policy is read from the BelriLor feature
             // object itself, not from its converted transfer object.
-            var admBelriLor = (IAdmExchangeMailboxBelriLorFeature2)collection.GetItemByType(ADM_EXCHANGE_MAILBOXFEATURETYPE_ENUM.ADM_EXCHANGE_MAILBOXFEATURE_BELRILOR);
+            var admBelriLor = (IAdmExchangeMailboxBelriLorFeature2)collection.GetItemByType(ADM_EXCHANGE_MAILBOXFEATURETYPE_ENUM.ADM_EXCHANGE_MAILBOXFEATURETYPE_BELRILOR);
             result.MobileDevicesPolicy = new NullableValueDto<ExchangeConfigObjectIdDto>(ToExchangeConfigObjectId(admBelriLor.Policy,
                                                                               ExchangeConfigurationObjectType.BelriLorMailboxPolicy,
-                                                                              ExchangeConfigObjectIdType.CustomId,
+                                                                              ExchangeConfigObjectIdType.Name,
                                                                               context));
 
             return result;
@@ -1318,21 +1316,21 @@ namespace Daldalio.Adaxes.Web.Infrastructure.Directory.Exchange
         {
             var features = admProps.MailboxFeatures;
 
-            ModifyAdmMailboxFeature(features, ADM_EXCHANGE_MAILBOXFEATURETYPE_ENUM.ADM_EXCHANGE_MAILBOXFEATURE_OWA, modifications.Owa);
-            ModifyAdmMailboxFeature(features, ADM_EXCHANGE_MAILBOXFEATURETYPE_ENUM.ADM_EXCHANGE_MAILBOXFEATURE_BELRILOR, modifications.BelriLor);
-            ModifyAdmMailboxFeature(features, ADM_EXCHANGE_MAILBOXFEATURETYPE_ENUM.ADM_EXCHANGE_MAILBOXFEATURE_OUTLOOKAPP, modifications.OutlookApp);
-            ModifyAdmMailboxFeature(features, ADM_EXCHANGE_MAILBOXFEATURETYPE_ENUM.ADM_EXCHANGE_MAILBOXFEATURE_UNIFIEDMESSAGING, modifications.Um);
-            ModifyAdmMailboxFeature(features, ADM_EXCHANGE_MAILBOXFEATURETYPE_ENUM.ADM_EXCHANGE_MAILBOXFEATURE_MAPI, modifications.Mapi);
-            ModifyAdmMailboxFeature(features, ADM_EXCHANGE_MAILBOXFEATURETYPE_ENUM.ADM_EXCHANGE_MAILBOXFEATURE_POP3, modifications.Pop3);
-            ModifyAdmMailboxFeature(features, ADM_EXCHANGE_MAILBOXFEATURETYPE_ENUM.ADM_EXCHANGE_MAILBOXFEATURE_IMAP4, modifications.Imap);
-            ModifyAdmMailboxFeature(features, ADM_EXCHANGE_MAILBOXFEATURETYPE_ENUM.ADM_EXCHANGE_MAILBOXFEATURE_ARCHIVE, modifications.Archive);
-            ModifyAdmMailboxFeature(features, ADM_EXCHANGE_MAILBOXFEATURETYPE_ENUM.ADM_EXCHANGE_MAILBOXFEATURE_RETENTIONHOLD, modifications.RetentionHold);
-            ModifyAdmMailboxFeature(features, ADM_EXCHANGE_MAILBOXFEATURETYPE_ENUM.ADM_EXCHANGE_MAILBOXFEATURE_LITIGATIONHOLD, modifications.LitigationHold);
+            ModifyAdmMailboxFeature(features, ADM_EXCHANGE_MAILBOXFEATURETYPE_ENUM.ADM_EXCHANGE_MAILBOXFEATURETYPE_OWA, modifications.Owa);
+            ModifyAdmMailboxFeature(features, ADM_EXCHANGE_MAILBOXFEATURETYPE_ENUM.ADM_EXCHANGE_MAILBOXFEATURETYPE_BELRILOR, modifications.BelriLor);
+            ModifyAdmMailboxFeature(features, ADM_EXCHANGE_MAILBOXFEATURETYPE_ENUM.ADM_EXCHANGE_MAILBOXFEATURETYPE_OUTLOOKAPP, modifications.OutlookApp);
+            ModifyAdmMailboxFeature(features, ADM_EXCHANGE_MAILBOXFEATURETYPE_ENUM.ADM_EXCHANGE_MAILBOXFEATURETYPE_UNIFIEDMESSAGING, modifications.Um);
+            ModifyAdmMailboxFeature(features, ADM_EXCHANGE_MAILBOXFEATURETYPE_ENUM.ADM_EXCHANGE_MAILBOXFEATURETYPE_MAPI, modifications.Mapi);
+            ModifyAdmMailboxFeature(features, ADM_EXCHANGE_MAILBOXFEATURETYPE_ENUM.ADM_EXCHANGE_MAILBOXFEATURETYPE_POP3, modifications.Pop3);
+            ModifyAdmMailboxFeature(features, ADM_EXCHANGE_MAILBOXFEATURETYPE_ENUM.ADM_EXCHANGE_MAILBOXFEATURETYPE_IMAP, modifications.Imap);
+            ModifyAdmMailboxFeature(features, ADM_EXCHANGE_MAILBOXFEATURETYPE_ENUM.ADM_EXCHANGE_MAILBOXFEATURETYPE_ARCHIVE, modifications.Archive);
+            ModifyAdmMailboxFeature(features, ADM_EXCHANGE_MAILBOXFEATURETYPE_ENUM.ADM_EXCHANGE_MAILBOXFEATURETYPE_RETENTIONHOLD, modifications.RetentionHold);
+            ModifyAdmMailboxFeature(features, ADM_EXCHANGE_MAILBOXFEATURETYPE_ENUM.ADM_EXCHANGE_MAILBOXFEATURETYPE_LITIGATIONHOLD, modifications.LitigationHold);
 
             if (modifications.MobileDevicesPolicy != null)
             {
-                var belriLor = GetAdmFeature<IAdmExchangeMailboxBelriLorFeature>(features, ADM_EXCHANGE_MAILBOXFEATURETYPE_ENUM.ADM_EXCHANGE_MAILBOXFEATURE_BELRILOR);
-                belriLor.Policy = (IAdmObjectReference)FromExchangeConfigObjectId(modifications.MobileDevicesPolicy.Value, ExchangeConfigObjectIdType.CustomId);
+                var belriLor = GetAdmFeature<IAdmExchangeMailboxBelriLorFeature>(features, ADM_EXCHANGE_MAILBOXFEATURETYPE_ENUM.ADM_EXCHANGE_MAILBOXFEATURETYPE_BELRILOR);
+                belriLor.Policy = (IAdmObjectReference)FromExchangeConfigObjectId(modifications.MobileDevicesPolicy.Value, ExchangeConfigObjectIdType.Name);
                 // Both modification flags are set, otherwise the assigned policy would not be
                 // written.
                 belriLor.PolicyModificationEnabled = true;
@@ -1342,7 +1340,7 @@ namespace Daldalio.Adaxes.Web.Infrastructure.Directory.Exchange
             if (!modifications.MobileDevices.IsNullOrEmpty())
             {
                 UpdateExchangeMobileDevices(
-                    GetAdmFeature<IAdmExchangeMailboxBelriLorFeature>(features, ADM_EXCHANGE_MAILBOXFEATURETYPE_ENUM.ADM_EXCHANGE_MAILBOXFEATURE_BELRILOR),
+                    GetAdmFeature<IAdmExchangeMailboxBelriLorFeature>(features, ADM_EXCHANGE_MAILBOXFEATURETYPE_ENUM.ADM_EXCHANGE_MAILBOXFEATURETYPE_BELRILOR),
                     modifications.MobileDevices);
             }
         }
@@ -1397,23 +1395,23 @@ namespace Daldalio.Adaxes.Web.Infrastructure.Directory.Exchange
                 FeatureConverter converter;
                 switch (type)
                 {
-                    case ADM_EXCHANGE_MAILBOXFEATURETYPE_ENUM.ADM_EXCHANGE_MAILBOXFEATURE_OWA:
+                    case ADM_EXCHANGE_MAILBOXFEATURETYPE_ENUM.ADM_EXCHANGE_MAILBOXFEATURETYPE_OWA:
                         converter = new OwaFeatureConverter();
                         break;
-                    case ADM_EXCHANGE_MAILBOXFEATURETYPE_ENUM.ADM_EXCHANGE_MAILBOXFEATURE_UNIFIEDMESSAGING:
+                    case ADM_EXCHANGE_MAILBOXFEATURETYPE_ENUM.ADM_EXCHANGE_MAILBOXFEATURETYPE_UNIFIEDMESSAGING:
                         converter = new UmFeatureConverter();
                         break;
-                    case ADM_EXCHANGE_MAILBOXFEATURETYPE_ENUM.ADM_EXCHANGE_MAILBOXFEATURE_POP3:
-                    case ADM_EXCHANGE_MAILBOXFEATURETYPE_ENUM.ADM_EXCHANGE_MAILBOXFEATURE_IMAP4:
+                    case ADM_EXCHANGE_MAILBOXFEATURETYPE_ENUM.ADM_EXCHANGE_MAILBOXFEATURETYPE_POP3:
+                    case ADM_EXCHANGE_MAILBOXFEATURETYPE_ENUM.ADM_EXCHANGE_MAILBOXFEATURETYPE_IMAP:
                         converter = new ProtocolFeatureConverter();
                         break;
-                    case ADM_EXCHANGE_MAILBOXFEATURETYPE_ENUM.ADM_EXCHANGE_MAILBOXFEATURE_ARCHIVE:
+                    case ADM_EXCHANGE_MAILBOXFEATURETYPE_ENUM.ADM_EXCHANGE_MAILBOXFEATURETYPE_ARCHIVE:
                         converter = new ArchiveFeatureConverter();
                         break;
-                    case ADM_EXCHANGE_MAILBOXFEATURETYPE_ENUM.ADM_EXCHANGE_MAILBOXFEATURE_RETENTIONHOLD:
+                    case ADM_EXCHANGE_MAILBOXFEATURETYPE_ENUM.ADM_EXCHANGE_MAILBOXFEATURETYPE_RETENTIONHOLD:
                         converter = new RetentionHoldFeatureConverter();
                         break;
-                    case ADM_EXCHANGE_MAILBOXFEATURETYPE_ENUM.ADM_EXCHANGE_MAILBOXFEATURE_LITIGATIONHOLD:
+                    case ADM_EXCHANGE_MAILBOXFEATURETYPE_ENUM.ADM_EXCHANGE_MAILBOXFEATURETYPE_LITIGATIONHOLD:
                         converter = new LitigationHoldFeatureConverter();
                         break;
                     default:
@@ -1521,7 +1519,7 @@ namespace Daldalio.Adaxes.Web.Infrastructure.Directory.Exchange
             protected override void FromDtoParams(ExchangeMailboxFeatureDto feature, IAdmExchangeMailboxOwaFeature admFeature)
             {
                 var prms = feature.GetParamsAs<ExchangeMailboxFeatureOutlookOnWebParamsDto>();
-                admFeature.Policy = (IAdmObjectReference)ExchangeConvert.FromExchangeConfigObjectId(prms.Policy, ExchangeConfigObjectIdType.CustomId);
+                admFeature.Policy = (IAdmObjectReference)ExchangeConvert.FromExchangeConfigObjectId(prms.Policy, ExchangeConfigObjectIdType.Name);
                 admFeature.PolicyModificationEnabled = true;
                 admFeature.ParametersModificationsEnabled = true;
             }
@@ -1541,7 +1539,7 @@ namespace Daldalio.Adaxes.Web.Infrastructure.Directory.Exchange
                     Policy = Convert.ToExchangeConfigObjectId(
                         admFeature.Policy,
                         ExchangeConfigurationObjectType.OwaMailboxPolicy,
-                        ExchangeConfigObjectIdType.CustomId,
+                        ExchangeConfigObjectIdType.Name,
                         context),
                 };
             }
@@ -1576,7 +1574,7 @@ namespace Daldalio.Adaxes.Web.Infrastructure.Directory.Exchange
                     Options = new ExchangeMailboxFeatureUmOptions()
                     {
                         AutoSpeechRecognition = admFeature.AutomaticSpeechRecognitionEnabled,
-                        CallsFromNonUsers = admFeature.AllowUMCallsFromNonUsersFlag == ADM_EXCHANGE_ALLOWUMCALLSFROMNONUSERSFLAG_ENUM.ADM_EXCHANGE_ALLOWUMCALLSFROMNONUSERSFLAG_ENABLED,
+                        CallsFromNonUsers = admFeature.AllowUMCallsFromNonUsersFlag == ADM_EXCHANGE_ALLOWUMCALLSFROMNONUSERSFLAG_ENUM.ADM_EXCHANGE_ALLOWUMCALLSFROMNONUSERSFLAG_SEARCHENABLED,
                         Fax = admFeature.FaxEnabled,
                         AnonymousCanLeaveMessages = admFeature.AnonymousCallersCanLeaveMessages,
                         CallAnsweringRules = admFeature.CallAnsweringRulesEnabled
@@ -1642,7 +1640,7 @@ namespace Daldalio.Adaxes.Web.Infrastructure.Directory.Exchange
                 if (prms.Options != null)
                 {
                     admFeature.AutomaticSpeechRecognitionEnabled = prms.Options.AutoSpeechRecognition;
-                    admFeature.AllowUMCallsFromNonUsersFlag = prms.Options.CallsFromNonUsers ? ADM_EXCHANGE_ALLOWUMCALLSFROMNONUSERSFLAG_ENUM.ADM_EXCHANGE_ALLOWUMCALLSFROMNONUSERSFLAG_ENABLED : ADM_EXCHANGE_ALLOWUMCALLSFROMNONUSERSFLAG_ENUM.ADM_EXCHANGE_ALLOWUMCALLSFROMNONUSERSFLAG_DISABLED;
+                    admFeature.AllowUMCallsFromNonUsersFlag = prms.Options.CallsFromNonUsers ? ADM_EXCHANGE_ALLOWUMCALLSFROMNONUSERSFLAG_ENUM.ADM_EXCHANGE_ALLOWUMCALLSFROMNONUSERSFLAG_SEARCHENABLED : ADM_EXCHANGE_ALLOWUMCALLSFROMNONUSERSFLAG_ENUM.ADM_EXCHANGE_ALLOWUMCALLSFROMNONUSERSFLAG_NONE;
                     admFeature.FaxEnabled = prms.Options.Fax;
                     admFeature.AnonymousCallersCanLeaveMessages = prms.Options.AnonymousCanLeaveMessages;
                     admFeature.CallAnsweringRulesEnabled = prms.Options.CallAnsweringRules;
@@ -1687,7 +1685,7 @@ namespace Daldalio.Adaxes.Web.Infrastructure.Directory.Exchange
                     var dbKey = DirectoryObjectKey.Parse(prms.Database);
                     var refToConvert = new AdmObjectReference();
                     refToConvert.FromDto(new ConcreteDirectoryObjectReferenceDto(dbKey));
-                    res.Database = new AdmExchangeConfigurationObjectReference(refToConvert, ExchangeConfigurationObjectReferenceType.Database);
+                    res.Database = new AdmExchangeConfigurationObjectReference(refToConvert, ExchangeConfigurationObjectReferenceType.MailboxDatabase);
                 }
                 return res;
             }
@@ -1839,7 +1837,7 @@ namespace Daldalio.Adaxes.Web.Infrastructure.Directory.Exchange
             {
                 AdmObjectReferenceCustomId customId = default;
                 if (!string.IsNullOrEmpty(forwardingAddress.UnknownObjectId)
-                    && AdmObjectReferenceCustomId.TryParse(forwardingAddress.UnknownObjectId, ref customId)
+                    && AdmObjectReferenceCustomId.TryParse(forwardingAddress.UnknownObjectId, out customId)
                     && customId.IdType == "ExternalSmtpAddress")
                 {
                     forwardTo = new ExchangeForwardToEmailDto
@@ -1894,8 +1892,8 @@ namespace Daldalio.Adaxes.Web.Infrastructure.Directory.Exchange
             var admSizeRestrictions = admMailFlowSettings.MessageSizeRestrictions;
             result.MessageSizeRestrictions = new ExchangeMessageSizeRestrictions
             {
-                MaxReceiveSize = admSizeRestrictions.MaxReceiveSize?.GetKBytes(),
-                MaxSendSize = admSizeRestrictions.MaxSendSize?.GetKBytes()
+                MaxReceiveSize = admSizeRestrictions.MaxReceiveSize != null ? new Web.Core.Directory.LargeInteger(admSizeRestrictions.MaxReceiveSize.GetKBytes()) : null,
+                MaxSendSize = admSizeRestrictions.MaxSendSize != null ? new Web.Core.Directory.LargeInteger(admSizeRestrictions.MaxSendSize.GetKBytes()) : null
             };
 
             var admModeration = admMailFlowSettings.MessageModeration;
@@ -2040,12 +2038,12 @@ namespace Daldalio.Adaxes.Web.Infrastructure.Directory.Exchange
                 // with the flag set clears the limit.
                 if (msgSizeRestrictions.MaxReceiveSizeModificationEnabled)
                 {
-                    admMsgSizeRestrictions.MaxReceiveSize = (IAdmByteQuantifiedSize)adsiConvert.ToAdmByteQuantifiedSizeKb(msgSizeRestrictions.MaxReceiveSize);
+                    admMsgSizeRestrictions.MaxReceiveSize = (IAdmByteQuantifiedSize)adsiConvert.ToAdmByteQuantifiedSizeKb(msgSizeRestrictions.MaxReceiveSize?.ToLong());
                 }
 
                 if (msgSizeRestrictions.MaxSendSizeModificationEnabled)
                 {
-                    admMsgSizeRestrictions.MaxSendSize = (IAdmByteQuantifiedSize)adsiConvert.ToAdmByteQuantifiedSizeKb(msgSizeRestrictions.MaxSendSize);
+                    admMsgSizeRestrictions.MaxSendSize = (IAdmByteQuantifiedSize)adsiConvert.ToAdmByteQuantifiedSizeKb(msgSizeRestrictions.MaxSendSize?.ToLong());
                 }
             }
         }
@@ -2157,7 +2155,7 @@ namespace Daldalio.Adaxes.Web.Infrastructure.Directory.Exchange
                         Address = admExchangeProxyAddress.Address
                     };
                     break;
-                case ADM_EXCHANGE_ADDRTYPE_ENUM.ADM_EXCHANGE_ADDRTYPE_UM:
+                case ADM_EXCHANGE_ADDRTYPE_ENUM.ADM_EXCHANGE_ADDRTYPE_EUM:
                     var umProxyAddress = (IAdmExchangeUMProxyAddress)admExchangeProxyAddress;
                     if (eumAddressesAllowed)
                     {
@@ -2227,7 +2225,7 @@ namespace Daldalio.Adaxes.Web.Infrastructure.Directory.Exchange
                     res = new AdmExchangeSmtpProxyAddress(((ExchangeProxyAddressSmtpDto)proxyAddress).Address);
                     break;
 
-                case ExchangeEmailAddressType.UnifiedMessaging:
+                case ExchangeEmailAddressType.Eum:
                     var umAddress = (ExchangeProxyAddressUMDto)proxyAddress;
                     res = new AdmExchangeUMProxyAddress(umAddress.Extension, umAddress.PhoneContext);
                     break;
@@ -2311,7 +2309,7 @@ namespace Daldalio.Adaxes.Web.Infrastructure.Directory.Exchange
 
             if (mobileDevicesSettings != null)
             {
-                foreach (IAdmExchangeMobileDevice device in mobileDevicesSettings)
+                foreach (IAdmExchangeMobileDevice device in Enumerable.Range(0, mobileDevicesSettings.Count).Select(mobileDevicesSettings.GetItemByIndex))
                 {
                     foreach (var updateDevice in mobileDevices)
                     {
@@ -2347,7 +2345,7 @@ namespace Daldalio.Adaxes.Web.Infrastructure.Directory.Exchange
             }
 
             var res = new List<ExchangeMobileDeviceDto>();
-            foreach (IAdmExchangeMobileDevice device in mobileDevices)
+            foreach (IAdmExchangeMobileDevice device in Enumerable.Range(0, mobileDevices.Count).Select(mobileDevices.GetItemByIndex))
             {
                 var deviceDto = new ExchangeMobileDeviceDto
                 {
@@ -2364,7 +2362,7 @@ namespace Daldalio.Adaxes.Web.Infrastructure.Directory.Exchange
                 };
                 if (device.DevicePolicyApplied != null)
                 {
-                    deviceDto.DevicePolicyApplied = device.DevicePolicyApplied.GetDisplayName(service.ServiceContext);
+                    deviceDto.DevicePolicyApplied = device.DevicePolicyApplied.GetDisplayName(service.ServiceContext, false);
                 }
                 deviceDto.DevicePolicyApplicationStatus = device.DevicePolicyApplicationStatus;
                 deviceDto.LastPolicyUpdateTime = device.LastPolicyUpdateTime;
@@ -2650,7 +2648,7 @@ namespace Daldalio.Adaxes.Web.Infrastructure.Directory.Exchange
 
             // The display name is read before the GUID check because both outputs carry it,
             // although the CustomId path builds its own id through the context.
-            string displayName = reference.GetDisplayName(service.ServiceContext);
+            string displayName = reference.GetDisplayName(service.ServiceContext, false);
             Guid? objectGuid = reference.GetObjectGuid();
             if (objectGuid != null)
             {
@@ -2659,7 +2657,7 @@ namespace Daldalio.Adaxes.Web.Infrastructure.Directory.Exchange
 
             switch (identifierType)
             {
-                case ExchangeConfigObjectIdType.CustomId:
+                case ExchangeConfigObjectIdType.Name:
                     var customId = AdmObjectReference.ToAdmObjectReference(reference);
                     // Expansion servers are stored as legacy DNs, so only the server part is
                     // passed on as the name. If the DN cannot be parsed, the name becomes null.
@@ -2690,7 +2688,7 @@ namespace Daldalio.Adaxes.Web.Infrastructure.Directory.Exchange
                 case ExchangeConfigObjectIdType.Guid:
                     admIdentifier = AdmObjectReference.CreateFromGuid(new Guid(identifier.Id));
                     break;
-                case ExchangeConfigObjectIdType.CustomId:
+                case ExchangeConfigObjectIdType.Name:
                     admIdentifier = AdmObjectReference.CreateFromCustomId(identifier.Id);
                     break;
             }

@@ -43,5 +43,7 @@ namespace Daldalio.Adaxes.Web.Core.Directory.Exchange.Dto.Properties
         public string[] LinkedMailboxTrustedDomains { get; set; }
 
         public DirectoryObjectReferenceDto LinkedMasterAccount { get; set; }
+
+        public ExchangeCalendarAccessValueDto CalendarAccess { get; set; }
     }
 }

@@ -1,3 +1,6 @@
+using Daldalio.Adaxes.Web.Core.Common.Dto;
+using Daldalio.Adaxes.Web.Core.Directory.Exchange.Dto;
+
 namespace Daldalio.Adaxes.Web.Core.Directory.Exchange.Dto.Properties.MailboxFeatures
 {
     /// <summary>
@@ -24,5 +27,9 @@ namespace Daldalio.Adaxes.Web.Core.Directory.Exchange.Dto.Properties.MailboxFeat
         public ExchangeMailboxFeatureDto RetentionHold { get; set; }
 
         public ExchangeMailboxFeatureDto LitigationHold { get; set; }
+
+        public NullableValueDto<ExchangeConfigObjectIdDto> MobileDevicesPolicy { get; set; }
+
+        public ExchangeMobileDeviceModsDto[] MobileDevices { get; set; }
     }
 }
