@@ -8,6 +8,18 @@ using Daldalio.Adaxes.Web.Core.Common;
 using Daldalio.Adaxes.Web.Core.Directory.AuthApps.Dto;
 using Daldalio.Adaxes.Web.Core.Directory.Dto;
 using Daldalio.Adaxes.Web.Core.Utils;
+using Daldalio.Adaxes.Utils;
+using Daldalio.Adaxes.Adsi;
+using Daldalio.Adaxes.Adsi.Exceptions;
+using Daldalio.Adaxes.Models;
+using Daldalio.Adaxes.Models.WebApp.WebInterfaceConfiguration;
+using Daldalio.Adaxes.Models.WebApp.WebInterfaceConfiguration.Common;
+using Daldalio.Adaxes.Web.Core.AdaxesConfiguration.WebInterface;
+using Daldalio.Adaxes.Web.Core.Common.Errors;
+using Daldalio.Adaxes.Web.Core.Directory;
+using Daldalio.Adaxes.AccessControl.Captcha;
+using Daldalio.Adaxes.Interop;
+using Daldalio.Adaxes.Interop.Adsi;
 namespace Daldalio.Adaxes.Web.Core.AccessControl.Auth.Api;
 
 [ServiceRegistration(typeof(IRequestHandler<CreateAuthSessionPreCheckRequest, AuthSessionResponse>))]
@@ -143,7 +155,7 @@ public class AuthSessionRequestsHandler
 					throw new ServiceNotSupportFeatureException(Resources.Strings.CannotSignInWithEntraIdCreds);
 				}
 
-				await entraAuthenticator.SetUsernameAsync(request.Username, SetUsernameOptions.EntraIdOnly);
+				await entraAuthenticator.SetUsernameAsync(request.Username, SetUsernameOptions.PreferAzureAD);
 			}
 			else
 			{
@@ -314,7 +326,7 @@ public class AuthSessionRequestsHandler
 		ExceptionHelper.ThrowIfNull(request, nameof(request));
 		// Spelling out does not need a session, so it goes straight to the password operations on
 		// the database object.
-		return (await objectProvider.GetWellKnownObjectAsync(WellKnownDirectoryObject.AdaxesDatabase)).As<IPasswordOps>().SpellOut(request.Body.Password);
+		return (await objectProvider.GetWellKnownObjectAsync(WellKnownDirectoryObject.ServiceSettings)).As<IPasswordOps>().SpellOut(request.Body.Password);
 	}
 
 	#endregion AuthSessionSpellOutNewPasswordRequest 
@@ -496,7 +508,7 @@ public class AuthSessionRequestsHandler
 		// Azure AD accounts only get OAuth parameters; the password, security question, password
 		// change and authenticator app steps apply only to other directory types.
 		if (authenticator is IExplicitCredAuthenticator2 explicitCredAuthenticator2
-			&& explicitCredAuthenticator2.DirectoryType == Directory.DirectoryType.AzureAD)
+			&& explicitCredAuthenticator2.DirectoryType == Daldalio.Adaxes.Directory.DirectoryType.AzureAD)
 		{
 			OAuthParams oauthParams = explicitCredAuthenticator2.OAuthParams;
 			if (oauthParams != null)
@@ -541,7 +553,7 @@ public class AuthSessionRequestsHandler
 			{
 				result.AuthApp = new AuthSessionAuthAppDto()
 				{
-					Application = totp.Application,
+					Application = (Directory.AuthApps.AuthApplication)totp.Application,
 					ActivationRequired = !totp.IsEnrolled,
 					CodeLength = totp.OneTimePasswordLength
 				};
@@ -588,7 +600,7 @@ public class AuthSessionRequestsHandler
 
 			if (info.WebInterfacesAllowedToRedirect.IsNullOrEmpty())
 			{
-				throw new LogonFailureException(LogonFailureReason.ComputerRestriction);
+				throw new LogonFailureException(LogonFailureReason.AccessDenied);
 			}
 		}
 		return new PostAuthRedirectDto()
@@ -612,7 +624,7 @@ public class AuthSessionRequestsHandler
 		{
 			var set = new HashSet<string>(names, StringComparer.OrdinalIgnoreCase);
 
-			IWebInterfaceConfigurationDirectoryContainer container = objectProvider.GetWellKnownObject<IWebInterfaceConfigurationDirectoryContainer>(WellKnownDirectoryObject.WebInterfacesDocument);
+			IWebInterfaceConfigurationDirectoryContainer container = objectProvider.GetWellKnownObject<IWebInterfaceConfigurationDirectoryContainer>(WellKnownDirectoryObject.WebUIConfigurationContainer);
 
 			WebInterfaceConfigurationDto[] configurations
 				= container.GetWebInterfaceConfigurationsDto(["id", "name", "priority", "displayName"], false);
@@ -721,7 +733,7 @@ public class AuthSessionRequestsHandler
 		{
 			switch (lfe.Reason)
 			{
-				case LogonFailureReason.InvalidPassword:
+				case LogonFailureReason.InvalidCredentials:
 					result = new AuthErrorDto()
 					{
 						Code = AuthErrorCode.InvalidPassword
@@ -776,7 +788,7 @@ public class AuthSessionRequestsHandler
 					};
 					hideErrors = true;
 					break;
-				case LogonFailureReason.InvalidLogonHours:
+				case LogonFailureReason.LogonTimeIncorrect:
 					result = new AuthErrorDto()
 					{
 						Code = AuthErrorCode.LogonTimeIncorrect
@@ -786,14 +798,14 @@ public class AuthSessionRequestsHandler
 
 				// An unknown user name is reported with the same code as an ambiguous one, so the
 				// response does not reveal whether the name matched zero or several accounts.
-				case LogonFailureReason.UnknownUserName:
+				case LogonFailureReason.UsernameIsAmbiguous:
 					result = new AuthErrorDto()
 					{
 						Code = AuthErrorCode.UsernameIsAmbiguous
 					};
 					hideErrors = true;
 					break;
-				case LogonFailureReason.ComputerRestriction:
+				case LogonFailureReason.AccessDenied:
 					result = new AuthErrorDto()
 					{
 						Code = AuthErrorCode.AuthNotAllowed
@@ -872,7 +884,7 @@ public class AuthSessionRequestsHandler
 		try
 		{
 			IWebInterfaceConfigurationDirectoryObject[] settings
-				= objectProvider.GetWellKnownObject<IWebInterfaceConfigurationDirectoryContainer>(WellKnownDirectoryObject.WebInterfacesDocument).GetWebInterfaceConfigurations();
+				= objectProvider.GetWellKnownObject<IWebInterfaceConfigurationDirectoryContainer>(WellKnownDirectoryObject.WebUIConfigurationContainer).GetWebInterfaceConfigurations();
 
 			List<string> result = new(settings.Length);
 			foreach (IWebInterfaceConfigurationDirectoryObject config in settings)
