@@ -4,6 +4,7 @@ using System.Collections.ObjectModel;
 using System.Linq;
 using Daldalio.Adaxes.Adsi;
 using IAdaxesService = Daldalio.Adaxes.Web.Core.Common.IAdaxesService;
+using Daldalio.Adaxes.Directory;
 using Daldalio.Adaxes.Directory.ServerInfo;
 using Daldalio.Adaxes.Interop.Adsi.PersistentObjects;
 using Daldalio.Adaxes.Ldap;
@@ -65,7 +66,7 @@ namespace Daldalio.Adaxes.Web.Infrastructure.Directory.Schema
 			}
 			catch (UnknownSchemaObjectException)
 			{
-				return DirectoryPropertyType.Undefined;
+				return DirectoryPropertyType.Unknown;
 			}
 		}
 
@@ -427,7 +428,7 @@ namespace Daldalio.Adaxes.Web.Infrastructure.Directory.Schema
 				return result;
 			}
 
-			return DirectoryPropertyType.Undefined;
+			return DirectoryPropertyType.Unknown;
 		}
 
 		private static DirectorySchemaPropertyOptions GetPropertyOptions(NtdsAttributeType admProperty)
@@ -436,7 +437,7 @@ namespace Daldalio.Adaxes.Web.Infrastructure.Directory.Schema
 			if (admProperty.IsMultiValued &&
 				!forcedSingleValuedProperties.Contains(admProperty.Name))
 			{
-				options |= DirectorySchemaPropertyOptions.IsMultiValued;
+				options |= DirectorySchemaPropertyOptions.MultiValued;
 			}
 
 			if (NtdsSchemaQuery.AdaxesCustomAttributes.Contains(admProperty.Name))
@@ -444,39 +445,36 @@ namespace Daldalio.Adaxes.Web.Infrastructure.Directory.Schema
 				options |= DirectorySchemaPropertyOptions.IsAdaxesCustom;
 			}
 
-			if (NtdsSchemaQuery.AdaxesCalculatedAttributes.Contains(admProperty.Name))
-			{
-				// Constructed attributes and Adaxes' calculated attributes are always Read-only.
-				options |= DirectorySchemaPropertyOptions.IsCalculated;
-			}
+			// Constructed attributes and Adaxes' calculated attributes are always Read-only.
+			var isCalculated = NtdsSchemaQuery.AdaxesCalculatedAttributes.Contains(admProperty.Name);
 
 			// A property is read-only when it is system-only, calculated or constructed; the
 			// forced lists below can override this either way.
 			var isReadOnly = admProperty.IsSystemOnly ||
-				((options & DirectorySchemaPropertyOptions.IsCalculated) != 0) ||
-				((admProperty.SystemFlags & PropertySystemFlags.Constructed) != 0);
+				isCalculated ||
+				((admProperty.SystemFlags & NtdsSystemFlags.Constructed) != 0);
 
 			// A forced read-write name clears a read-only result, and a forced read-only name sets
-			// it on an otherwise writable property.
-			if ((isReadOnly && !forcedReadWriteProperties.Contains(admProperty.Name)) ||
-				(!isReadOnly && forcedReadOnlyProperties.Contains(admProperty.Name)))
+			// it on an otherwise writable property; a property that is not read-only can be written.
+			if (!((isReadOnly && !forcedReadWriteProperties.Contains(admProperty.Name)) ||
+				(!isReadOnly && forcedReadOnlyProperties.Contains(admProperty.Name))))
 			{
-				options |= DirectorySchemaPropertyOptions.IsReadOnly;
+				options |= DirectorySchemaPropertyOptions.CanWrite;
 			}
 
 			if (NtdsSchemaQuery.DefaultUiAttributes.Contains(admProperty.Name))
 			{
-				options |= DirectorySchemaPropertyOptions.IsDefaultUi;
+				options |= DirectorySchemaPropertyOptions.VisibleByDefault;
 			}
 
-			if (propertiesCanNotBeColumns.Contains(admProperty.Name))
+			if (!propertiesCanNotBeColumns.Contains(admProperty.Name))
 			{
-				options |= DirectorySchemaPropertyOptions.CanNotBeColumns;
+				options |= DirectorySchemaPropertyOptions.CanBeColumn;
 			}
 
 			// Constructed properties cannot be used in search criteria unless they are listed as
 			// allowed.
-			if ((admProperty.SystemFlags & PropertySystemFlags.Constructed) != 0
+			if ((admProperty.SystemFlags & NtdsSystemFlags.Constructed) != 0
 				&& !constructedPropertiesCanBeUsedInSearchCriteria.Contains(admProperty.Name))
 			{
 				options |= DirectorySchemaPropertyOptions.CanNotBeUsedInSearchCriteria;
@@ -537,7 +535,7 @@ namespace Daldalio.Adaxes.Web.Infrastructure.Directory.Schema
 			
 			var relativeNamingPropertyName = admObjectType.RdnAttribute.Name;
 
-			var kind = DirectorySchemaObjectTypeKind.Other;
+			var kind = DirectorySchemaObjectTypeKind.Abstract;
 			if (admObjectType.Kind == ObjectClassKind.Structural)
 			{
 				kind = DirectorySchemaObjectTypeKind.Structural;
@@ -550,9 +548,9 @@ namespace Daldalio.Adaxes.Web.Infrastructure.Directory.Schema
 			// Mandatory names exclude inherited ones, while optional names start from all
 			// attributes and then drop the mandatory set, so a name is never in both.
 			var mandatoryPropertyNames = this.CreatePropertyNamesSet(
-				admObjectType, SchemaAttributesQueryOptions.MandatoryAttributes | SchemaAttributesQueryOptions.NoInherited);
+				admObjectType, SchemaAttributesQueryOptions.GetRequiredAttributes);
 			var optionalPropertyNames = this.CreatePropertyNamesSet(
-				admObjectType, SchemaAttributesQueryOptions.AllAttributes);
+				admObjectType, SchemaAttributesQueryOptions.GetEverything);
 			// An inherited mandatory attribute is not in the mandatory set, so it remains in the
 			// optional set.
 			optionalPropertyNames.ExceptWith(mandatoryPropertyNames);
@@ -751,28 +749,28 @@ namespace Daldalio.Adaxes.Web.Infrastructure.Directory.Schema
 			return new Dictionary<NtdsSyntax, DirectoryPropertyType>
 			{
 				{ NtdsSyntax.Boolean, DirectoryPropertyType.Boolean },
-				{ NtdsSyntax.CaseExactString, DirectoryPropertyType.CaseSensitiveString },
-				{ NtdsSyntax.CaseIgnoreString, DirectoryPropertyType.String },
-				{ NtdsSyntax.Unicode, DirectoryPropertyType.String },
-				{ NtdsSyntax.DN, DirectoryPropertyType.Reference },
-				{ NtdsSyntax.ORName, DirectoryPropertyType.Reference },
-				{ NtdsSyntax.GeneralizedTime, DirectoryPropertyType.DateTime },
-				{ NtdsSyntax.UTCTime, DirectoryPropertyType.DateTime },
-				{ NtdsSyntax.PrintableString, DirectoryPropertyType.String },
+				{ NtdsSyntax.CaseExactString, DirectoryPropertyType.CaseExactString },
+				{ NtdsSyntax.CaseIgnoreString, DirectoryPropertyType.CaseIgnoreString },
+				{ NtdsSyntax.DirectoryString, DirectoryPropertyType.CaseIgnoreString },
+				{ NtdsSyntax.DistinguishedName, DirectoryPropertyType.DnString },
+				{ NtdsSyntax.ORName, DirectoryPropertyType.DnString },
+				{ NtdsSyntax.GeneralizedTime, DirectoryPropertyType.UtcTime },
+				{ NtdsSyntax.UniversalCoordinatedTime, DirectoryPropertyType.UtcTime },
+				{ NtdsSyntax.PrintableString, DirectoryPropertyType.CaseIgnoreString },
 				{ NtdsSyntax.Integer, DirectoryPropertyType.Integer },
 				{ NtdsSyntax.Enumeration, DirectoryPropertyType.Integer },
-				{ NtdsSyntax.SID, DirectoryPropertyType.SecurityIdentifier },
+				{ NtdsSyntax.SecurityIdentifier, DirectoryPropertyType.Sid },
 				{ NtdsSyntax.NumericString, DirectoryPropertyType.NumericString },
-				{ NtdsSyntax.OctetString, DirectoryPropertyType.Binary },
-				{ NtdsSyntax.ReplicaLink, DirectoryPropertyType.Binary },
-				{ NtdsSyntax.PresentationAddress, DirectoryPropertyType.Binary },
-				{ NtdsSyntax.AccessPoint, DirectoryPropertyType.Binary },
-				{ NtdsSyntax.OID, DirectoryPropertyType.String },
-				{ NtdsSyntax.DNWithString, DirectoryPropertyType.String },
-				{ NtdsSyntax.IA5String, DirectoryPropertyType.IA5String },
+				{ NtdsSyntax.OctetString, DirectoryPropertyType.OctetString },
+				{ NtdsSyntax.ReplicaLink, DirectoryPropertyType.OctetString },
+				{ NtdsSyntax.PresentationAddress, DirectoryPropertyType.OctetString },
+				{ NtdsSyntax.AccessPointDistinguishedName, DirectoryPropertyType.OctetString },
+				{ NtdsSyntax.ObjectIdentifier, DirectoryPropertyType.CaseIgnoreString },
+				{ NtdsSyntax.DistinguishedNameWithString, DirectoryPropertyType.CaseIgnoreString },
+				{ NtdsSyntax.IA5String, DirectoryPropertyType.PrintableString },
 				{ NtdsSyntax.LargeInteger, DirectoryPropertyType.LargeInteger },
-				{ NtdsSyntax.DNWithBinary, DirectoryPropertyType.ReferenceWithBinary },
-				{ NtdsSyntax.NTSecurityDescriptor, DirectoryPropertyType.NTSecurityDescriptor },
+				{ NtdsSyntax.DistinguishedNameWithBinary, DirectoryPropertyType.DnWithBinary },
+				{ NtdsSyntax.SecurityDescriptor, DirectoryPropertyType.SecurityDescriptor },
 			};
 		}
 
@@ -790,10 +788,10 @@ namespace Daldalio.Adaxes.Web.Infrastructure.Directory.Schema
 			}
 
 			// Records host-encrypted unicodePwd property as a write-only property.
-			AddPropertyType(map, "unicodePwd", DirectoryPropertyType.Password);
+			AddPropertyType(map, "unicodePwd", DirectoryPropertyType.SecuritySensitive);
 
-			AddPropertyType(map, "distinguishedName", DirectoryPropertyType.String);
-			AddPropertyType(map, "userParameters", DirectoryPropertyType.BinaryMultiValued);
+			AddPropertyType(map, "distinguishedName", DirectoryPropertyType.CaseIgnoreString);
+			AddPropertyType(map, "userParameters", DirectoryPropertyType.UserParameters);
 			AddPropertyType(map, "logonHours", DirectoryPropertyType.LogonHours);
 
 			AddPropertyType(map, "adm-ManagedObjectsGuid", DirectoryPropertyType.Guid);
@@ -828,10 +826,10 @@ namespace Daldalio.Adaxes.Web.Infrastructure.Directory.Schema
 			AddPropertyType(map, "msExchImmutableSid", DirectoryPropertyType.Sid);
 			AddPropertyType(map, "msExchPreviousAccountSid", DirectoryPropertyType.Sid);
 
-			AddPropertyType(map, "photo", DirectoryPropertyType.Photo);
-			AddPropertyType(map, "jpegPhoto", DirectoryPropertyType.Photo);
-			AddPropertyType(map, "thumbnailPhoto", DirectoryPropertyType.Photo);
-			AddPropertyType(map, "thumbnailLogo", DirectoryPropertyType.Photo);
+			AddPropertyType(map, "photo", DirectoryPropertyType.Image);
+			AddPropertyType(map, "jpegPhoto", DirectoryPropertyType.Image);
+			AddPropertyType(map, "thumbnailPhoto", DirectoryPropertyType.Image);
+			AddPropertyType(map, "thumbnailLogo", DirectoryPropertyType.Image);
 
 			return map;
 		}
@@ -844,7 +842,7 @@ namespace Daldalio.Adaxes.Web.Infrastructure.Directory.Schema
 				return true;
 			}
 
-			type = DirectoryPropertyType.Undefined;
+			type = DirectoryPropertyType.Unknown;
 			return false;
 		}
 
