@@ -46,5 +46,15 @@ namespace Daldalio.Adaxes.Web.Core.Directory.Schema
         /// Property can be used as a column in lists.
         /// </summary>
         CanBeColumn = 0x20,
+
+        /// <summary>
+        /// Property is one of the product's own (custom) properties.
+        /// </summary>
+        IsAdaxesCustom = 0x40,
+
+        /// <summary>
+        /// Property cannot be used in search criteria.
+        /// </summary>
+        CanNotBeUsedInSearchCriteria = 0x80,
     }
 }
