@@ -146,7 +146,7 @@ public abstract class TopLevelDirectoryObjectCacheBase : ITopLevelDirectoryObjec
         private static int CalculateManagedDomainsHash(IManagedDomainsUtils managedDomains)
         {
             int hash = 0;
-            foreach (var domainInfo in managedDomains.GetDomains(Daldalio.Adaxes.Directory.DirectoryTypes.AD | Daldalio.Adaxes.Directory.DirectoryTypes.LDS, true))
+            foreach (var domainInfo in managedDomains.GetDomains(Daldalio.Adaxes.Directory.DirectoryTypes.OnPremise, true))
             {
                 // Combining in enumeration order makes the hash order-sensitive, so the same
                 // domains returned in a different order also expire the entry.
@@ -274,9 +274,8 @@ public abstract class TopLevelDirectoryObjectCacheBase : ITopLevelDirectoryObjec
                             var dnKey = new DNDirectoryObjectKey(domain.DefaultNamingContext);
                             IDirectoryObject adObj = this.objectProvider.GetObjectFast(dnKey);
                             return adObj;
-                        }));
+                        })) { CustomDisplayName = cachedObj.CustomDisplayName };
 
-                        domainObj.CustomDisplayName = cachedObj.CustomDisplayName;
                         objs.Add(domainObj);
                         continue;
                     }
@@ -285,8 +284,7 @@ public abstract class TopLevelDirectoryObjectCacheBase : ITopLevelDirectoryObjec
                 GuidDirectoryObjectKey guidKey = new GuidDirectoryObjectKey(cachedObj.ObjectGuid);
                 IDirectoryObject obj = this.objectProvider.GetObject(guidKey, cachedObj.Domain);
 
-                TopLevelDirectoryObjectGeneral topLevelObj = new TopLevelDirectoryObjectGeneral(obj);
-                topLevelObj.CustomDisplayName = cachedObj.CustomDisplayName;
+                TopLevelDirectoryObjectGeneral topLevelObj = new TopLevelDirectoryObjectGeneral(obj) { CustomDisplayName = cachedObj.CustomDisplayName };
                 objs.Add(topLevelObj);
             }
             catch (Exception)
