@@ -297,7 +297,7 @@ namespace Daldalio.Adaxes.Ldap
 		/// "adm-RoomMailbox". A new artificial mailbox kind must be added here as well as declared
 		/// above, or checks against this set will treat it as an ordinary schema class.
 		/// </summary>
-		internal static readonly HashSet<string> ArtificialMailboxTypes = new HashSet<string>(StringComparer.OrdinalIgnoreCase)
+		public static readonly HashSet<string> ArtificialMailboxTypes = new HashSet<string>(StringComparer.OrdinalIgnoreCase)
 		{
 			AdmRoomMailbox,
 			AdmEquipmentMailbox,

@@ -15,6 +15,8 @@ using Daldalio.Adaxes.Web.Core.Utils.DI;
 using Daldalio.Adaxes.Web.Core.Utils.ValueReferences;
 
 namespace Daldalio.Adaxes.Web.Core.Directory.TopLevelObjects {
+	using DirectoryObjectReference = Daldalio.Adaxes.Models.Directory.DirectoryObjectReference;
+
 	[ServiceRegistration(typeof(ITopLevelDirectoryObjectProvider))]
 	public class TopLevelDirectoryObjectProvider : ITopLevelDirectoryObjectProvider {
 		private readonly IDirectoryObjectProvider objectProvider;
@@ -109,7 +111,7 @@ namespace Daldalio.Adaxes.Web.Core.Directory.TopLevelObjects {
 				IList<TopLevelDirectoryObject> topLevelObjects = GetForBrowse(null);
 				DirectoryTypes result = DirectoryTypes.None;
 				foreach (TopLevelDirectoryObject obj in topLevelObjects) {
-					result |= obj.Object.DirectoryType;
+					result |= (DirectoryTypes)obj.Object.DirectoryType;
 				}
 				return result;
 			}
@@ -188,7 +190,7 @@ namespace Daldalio.Adaxes.Web.Core.Directory.TopLevelObjects {
 					try {
 						DirectoryObjectKey key;
 						switch (root.Container.ReferenceType) {
-							case DirectoryObjectReference.DirectoryObjectReferenceType.Concrete:
+							case DirectoryObjectReference.DirectoryObjectReferenceType.DirectoryObject:
 								key = ((DirectoryObjectReference.ConcreteDirectoryObjectReferenceDto)root.Container).Id;
 								break;
 
@@ -334,7 +336,7 @@ namespace Daldalio.Adaxes.Web.Core.Directory.TopLevelObjects {
 				List<TopLevelDirectoryObject> objs = new List<TopLevelDirectoryObject>();
 				IEnumerable<ManagedDomainInfo> managedDomains = allowedDomains != null
 					? Owner.managedDomains.GetDomains(allowedDomains)
-					: Owner.managedDomains.GetDomains(DirectoryTypes.NotDomainDns | DirectoryTypes.DomainDns, true);
+					: Owner.managedDomains.GetDomains(DirectoryTypes.All, true);
 				foreach (ManagedDomainInfo managedDomain in managedDomains) {
 					try {
 						DNDirectoryObjectKey domainDnsKey = new DNDirectoryObjectKey(managedDomain.DefaultNamingContext);
@@ -381,7 +383,7 @@ namespace Daldalio.Adaxes.Web.Core.Directory.TopLevelObjects {
 
 				IEnumerable<ManagedDomainInfo> managedDomains = allowedDomains != null
 					? Owner.managedDomains.GetDomains(allowedDomains)
-					: Owner.managedDomains.GetDomains(DirectoryTypes.NotDomainDns | DirectoryTypes.DomainDns, true);
+					: Owner.managedDomains.GetDomains(DirectoryTypes.All, true);
 				foreach (ManagedDomainInfo managedDomain in managedDomains) {
 					if (defaultDomain == null || !defaultDomain.Equals(managedDomain.Name, StringComparison.OrdinalIgnoreCase)) {
 						objs.Add(CreateTopLevelObject(managedDomain));
@@ -419,7 +421,7 @@ namespace Daldalio.Adaxes.Web.Core.Directory.TopLevelObjects {
 					if (StringComparer.OrdinalIgnoreCase.Equals(oc, "domainDns") || nonContainers.Contains(oc)) {
 						continue;
 					}
-					criteria.AddType(oc, null);
+					criteria.AddType(oc);
 				}
 
 				// If no object types are left after the exclusions, no unrestricted search is run

@@ -10,6 +10,7 @@ namespace Daldalio.Adaxes.Models.Directory.Password
 		MustNotContainUsername,
 		CharGroups,
 		PasswordAge,
-		PasswordHistory
+		PasswordHistory,
+		Count
 	}
 }

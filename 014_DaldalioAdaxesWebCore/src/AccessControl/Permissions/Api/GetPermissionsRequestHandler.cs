@@ -45,8 +45,7 @@ namespace Daldalio.Adaxes.Web.Core.AccessControl.Permissions.Api
             // The request's DirectoryObject value is passed straight through as the object
             // identifier; only the property names the user may modify are returned, not the full
             // operation list.
-            string wellKnownType = request.DirectoryObject;
-            var directoryObj = await GetDirectoryObjectAsync(wellKnownType);
+            var directoryObj = await GetDirectoryObjectAsync(request.DirectoryObject);
             var allowedOps = await directoryObj.As<IDirectoryObjectAllowedOpsProvider>().GetAllowedOperations();
             return allowedOps.PropertiesAllowedToModify;
         }
@@ -240,7 +239,7 @@ namespace Daldalio.Adaxes.Web.Core.AccessControl.Permissions.Api
             }
 
             // Objects flagged DisallowDelete cannot have deletion protection toggled.
-            if (validatedAllowedProperties.Contains("adm-ProtectedFromDeletion") && (directoryObj.GetSystemFlags() & SystemFlags.DisallowDelete) != SystemFlags.None)
+            if (validatedAllowedProperties.Contains("adm-ProtectedFromDeletion") && (directoryObj.GetSystemFlags() & Adaxes.Directory.ServerInfo.NtdsSystemFlags.DisallowDelete) != Adaxes.Directory.ServerInfo.NtdsSystemFlags.None)
             {
                 validatedAllowedProperties.Remove("adm-ProtectedFromDeletion");
             }
@@ -274,7 +273,7 @@ namespace Daldalio.Adaxes.Web.Core.AccessControl.Permissions.Api
                 lookupObjectTypes.Add("group");
             }
 
-            return Context.DirectoryObjectProvider.GetWellKnownObject(WellKnownDirectoryObject.AllObjects).As<IAggregateAllowedOperationsProvider>()
+            return Context.DirectoryObjectProvider.GetWellKnownObject(WellKnownDirectoryObject.BackendRootDse).As<IAggregateAllowedOperationsProvider>()
                 .GetAggregateAllowedOperations(lookupObjectTypes != null ? [.. lookupObjectTypes] : null);
         }
     }

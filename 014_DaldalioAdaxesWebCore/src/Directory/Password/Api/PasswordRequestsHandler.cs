@@ -95,7 +95,7 @@ namespace Daldalio.Adaxes.Web.Core.Directory.Password.Api
                 Data = oldDtoResult.Data
             };
 
-            if (oldDtoResult.Type == CanChangePasswordResultType.PasswordMinAgeViolation)
+            if (oldDtoResult.Type == CanChangePasswordResultType.MinAgeViolation)
             {
                 var passwordMinAgeSeconds = (int)oldDtoResult.Data;
                 dtoResult.Data = new MinAgeViolationDataDto
@@ -115,12 +115,12 @@ namespace Daldalio.Adaxes.Web.Core.Directory.Password.Api
 
             var dirObj = await GetDirectoryObjectAsync<IDirectoryUser>(request.DirectoryObject);
             var confirmResult = dirObj.ConfirmPassword(request.Password);
-            if (confirmResult.Type == ConfirmPasswordResultType.OperationSucceeded)
+            if (confirmResult.Type == ConfirmPasswordResultType.Valid)
             {
                 return new ConfirmPasswordResultDto {
                     // We're distancing the module from the operation result types, since it's likely to be used somewhere else
                     // in the future - this is not specific enough for the custom code module.
-                    Type = ConfirmPasswordResultType.Success,
+                    Type = ConfirmPasswordResultType.Valid,
                 };
             }
 
@@ -303,11 +303,11 @@ namespace Daldalio.Adaxes.Web.Core.Directory.Password.Api
             bool passwordNeverExpires = false;
             if (directoryProperties.TryGetFirstValue("userAccountControl", out int userAccountControl))
             {
-                passwordNeverExpires = (userAccountControl & (int)ADS_USER_FLAG_ENUM.ADS_UF_DONT_EXPIRE_PASSWD) != 0;
+                passwordNeverExpires = (userAccountControl & (int)Interop.Adsi.PersistentObjects.ADS_USER_FLAG_ENUM.ADS_UF_DONT_EXPIRE_PASSWD) != 0;
             }
 
             bool mustChangePassword = false;
-            if (!passwordNeverExpires && directoryProperties.TryGetFirstValue("pwdLastSet", out TimestampDto dateTime))
+            if (!passwordNeverExpires && directoryProperties.TryGetFirstValue("pwdLastSet", out global::Daldalio.Adaxes.Models.Directory.TimestampDto dateTime))
             {
                 mustChangePassword = dateTime.Kind == global::Daldalio.Adaxes.Models.Directory.TimestampKind.Unspecified;
             }
