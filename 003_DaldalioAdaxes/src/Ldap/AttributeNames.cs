@@ -1957,7 +1957,7 @@ namespace Daldalio.Adaxes.Ldap
 		/// and 5 multi-valued object. That gives 50 + 20 + 5 + 15 + 25 + 40 + 15 + 15 + 5 = 190
 		/// entries. A new slot constant is not part of this list until it is also added here.
 		/// </summary>
-		internal static readonly string[] AdaxesCustomAttributes = new string[] {
+		public static readonly string[] AdaxesCustomAttributes = new string[] {
 			AdmCustomAttributeText1, AdmCustomAttributeText2, AdmCustomAttributeText3,
 			AdmCustomAttributeText4, AdmCustomAttributeText5, AdmCustomAttributeText6,
 			AdmCustomAttributeText7, AdmCustomAttributeText8, AdmCustomAttributeText9,

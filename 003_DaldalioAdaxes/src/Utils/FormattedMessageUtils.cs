@@ -391,7 +391,7 @@ namespace Daldalio.Adaxes.Utils
         }
     }
 
-    internal struct GetPropertyDisplayNameOptions
+    public struct GetPropertyDisplayNameOptions
     {
         public string[] ObjectClasses { get; set; }
 

@@ -8,7 +8,7 @@ namespace Daldalio.Adaxes.Utils
 	using Daldalio.Adaxes.Management;
 	using Daldalio.Adaxes.Directory;
 
-	internal static class PropertyNameHelper
+	public static class PropertyNameHelper
 	{
 		public const string SuffixActiveDirectory = " (Active Directory)";
 		public const string SuffixEntraId = " (Entra ID)";

@@ -82,7 +82,7 @@ namespace Daldalio.Adaxes.Utils.ColumnValues
 		/// The map is built on first access under the lock. The second null check stops two threads
 		/// that both saw null from building it twice. Later reads skip the lock.
 		/// </summary>
-		internal Dictionary<string, VirtualColumn> Columns {
+		public Dictionary<string, VirtualColumn> Columns {
 			get {
 				if (columns == null) {
 					lock (syncRoot) {

@@ -13,6 +13,7 @@ using Daldalio.Adaxes.Web.Core.Common;
 using Daldalio.Adaxes.Web.Core.Common.Api;
 using Daldalio.Adaxes.Web.Core.Common.Dto;
 using Daldalio.Adaxes.Web.Core.Common.Settings;
+using Daldalio.Adaxes.Web.Core.Directory.Schema;
 using Daldalio.Adaxes.Web.Core.Directory.Search;
 using Daldalio.Adaxes.Web.Core.Localization;
 using Daldalio.Adaxes.Web.Core.Localization.Api;
@@ -212,7 +213,7 @@ public class InitialDataRequestsHandler(
             var attributeType = context.Schema.TryGetAttributeType(property);
             if (attributeType != null)
             {
-                return PropertyNameHelper.GetDisplayName(attributeType.Name, context: context);
+                return PropertyNameHelper.GetDisplayName(attributeType.Name, null, context);
             }
 
             // Properties unknown to both virtual columns and the schema show their raw name.
@@ -232,7 +233,7 @@ public class InitialDataRequestsHandler(
 
             var attributeType = context.Schema.TryGetAttributeType(property);
             if (attributeType != null &&
-                (attributeType.Options & AttributeTypeOptions.IsCalculated) == 0)
+                !attributeType.IsAdaxesCalculated())
             {
                 if (!adaxesCustomAttributes.Contains(property))
                 {
