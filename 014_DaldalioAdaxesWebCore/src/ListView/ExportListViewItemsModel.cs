@@ -8,11 +8,11 @@ namespace Daldalio.Adaxes.Web.Core.ListView;
 /// </summary>
 public class ExportListViewItemsModel
 {
-    private readonly Export.Dto.DocumentDto document;
+    private readonly Core.Export.Dto.DocumentDto document;
     private readonly string? title;
     private readonly bool selectedOnly;
 
-    public ExportListViewItemsModel(Export.Dto.DocumentDto document, string? title, bool selectedOnly)
+    public ExportListViewItemsModel(Core.Export.Dto.DocumentDto document, string? title, bool selectedOnly)
     {
         if (document == null)
         {
@@ -24,7 +24,7 @@ public class ExportListViewItemsModel
         this.selectedOnly = selectedOnly;
     }
 
-    public Export.Dto.DocumentDto Document => this.document;
+    public Core.Export.Dto.DocumentDto Document => this.document;
 
     public string? Title => this.title;
 
