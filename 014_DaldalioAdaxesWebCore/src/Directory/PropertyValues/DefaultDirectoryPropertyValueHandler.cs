@@ -23,7 +23,10 @@ public class DefaultDirectoryPropertyValueHandler() : DirectoryPropertyValueHand
 			return new GetPropertyValuesResultDto(null);
 
 		var dirProps = await obj.GetPropertiesAsync([.. properties]);
-		return new GetPropertyValuesResultDto(dirProps);
+		var values = new Daldalio.Adaxes.Models.Directory.DirectoryPropertyCollection();
+		foreach (var pair in dirProps)
+			values[pair.Key] = pair.Value;
+		return new GetPropertyValuesResultDto(values);
 	}
 
 	/// <inheritdoc/>

@@ -2,7 +2,7 @@ using Daldalio.Adaxes.Models.Directory;
 using Daldalio.Adaxes.Web.Core.Common;
 using Daldalio.Adaxes.Web.Core.Directory.Dto;
 using System.Diagnostics.CodeAnalysis;
-using DirectoryPropertyCollection = Daldalio.Adaxes.Web.Core.Common.DirectoryPropertyCollection;
+using DirectoryPropertyCollection = Daldalio.Adaxes.Models.Directory.DirectoryPropertyCollection;
 
 namespace Daldalio.Adaxes.Web.Core.Directory.PropertyValues;
 

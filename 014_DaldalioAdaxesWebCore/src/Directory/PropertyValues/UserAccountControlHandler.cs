@@ -125,13 +125,13 @@ namespace Daldalio.Adaxes.Web.Core.Directory.PropertyValues
                 }
                 else if (Adaxes.Adsi.AdsLargeInteger.IsUnspecified((IADsLargeInteger)pwdLastSet))
                 {
-                    if (initialPwdLastSet.Value.Kind != TimestampKind.Unspecified)
+                    if (initialPwdLastSet.Value.Kind != Adaxes.Models.Directory.TimestampKind.Unspecified)
                     {
                         newModifications.Add(new DirectoryPropertyModificationDto(
                             "pwdLastSet", DirectoryValueType.LargeInteger, [newPwdLastSetWin32Dto]));
                     }
                 }
-                else if (initialPwdLastSet.Value.Kind == TimestampKind.Unspecified)
+                else if (initialPwdLastSet.Value.Kind == Adaxes.Models.Directory.TimestampKind.Unspecified)
                 {
                     newModifications.Add(new DirectoryPropertyModificationDto(
                         "pwdLastSet", DirectoryValueType.LargeInteger, [newPwdLastSetWin32Dto]));

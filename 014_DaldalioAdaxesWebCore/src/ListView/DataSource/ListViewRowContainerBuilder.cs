@@ -392,19 +392,13 @@ namespace Daldalio.Adaxes.Web.Core.ListView.DataSource
 			{
 				if (fetchInfo.FetchItems)
 				{
-					data.Items = dataProvider.GetItems(itemIds);
+					data.Items = dataProvider.GetItems(itemIds, GetListItemsOptions.None);
 					cancellationToken.ThrowIfCancellationRequested();
 				}
 				if (fetchInfo.DataFieldNames.Count > 0)
 				{
 					data.ItemValues = dataProvider.GetPropertyValues(itemIds, fetchInfo.DataFieldNames.ToArray());
 					cancellationToken.ThrowIfCancellationRequested();
-				}
-				// Extra item IDs are read only when fetch info is given.
-				IList<int> extraItemIds = dataProvider.GetExtraItemIds();
-				if (extraItemIds != null)
-				{
-					data.SetExtraItemIds(extraItemIds);
 				}
 			}
 			return data;

@@ -32,7 +32,7 @@ namespace Daldalio.Adaxes.Web.Core.ListView.DataSource
 			}
 		};
 
-		public LoadAllListViewRowContainerBuilder(ListViewFilterParams filterParams, ListViewSortParams sortBy, ListViewGroupParams groupBy,
+		public LoadAllListViewRowContainerBuilder(ListViewFilterParams filterParams, Models.Common.SortByDto sortBy, string groupBy,
 			IListViewColumnAdapterProvider columnAdapterProvider, IListViewDataProvider dataProvider, ILocalizationContextInitializer localizationContextInitializer)
 			: base(CreateItemIdsContainer(columnAdapterProvider, filterParams, sortBy, groupBy),
 				dataProvider, localizationContextInitializer)
@@ -49,7 +49,7 @@ namespace Daldalio.Adaxes.Web.Core.ListView.DataSource
 		/// container, otherwise the sort column's type picks the generic value type T.
 		/// </summary>
 		private static IListViewRowContainer CreateItemIdsContainer(IListViewColumnAdapterProvider columnAdapterProvider,
-			ListViewFilterParams filterParams, ListViewSortParams sortBy, ListViewGroupParams groupBy)
+			ListViewFilterParams filterParams, Models.Common.SortByDto sortBy, string groupBy)
 		{
 			IListViewColumnAdapter groupByColumnAdapter = null;
 			string groupByMode = null;
@@ -57,8 +57,7 @@ namespace Daldalio.Adaxes.Web.Core.ListView.DataSource
 			// CreateSortableContainer then builds a sort-only container.
 			if (groupBy != null)
 			{
-				groupByColumnAdapter = columnAdapterProvider.GetAdapter(groupBy.Column);
-				groupByMode = groupBy.Mode;
+				groupByColumnAdapter = columnAdapterProvider.GetAdapter(groupBy);
 			}
 
 			if (sortBy == null)
@@ -88,7 +87,7 @@ namespace Daldalio.Adaxes.Web.Core.ListView.DataSource
 		/// A non-null group adapter gives a container that sorts inside groups; with no group
 		/// adapter the rows are only sorted.
 		/// </summary>
-		private static IListViewRowContainer CreateSortableContainer<T>(IListViewColumnAdapter sortByColumnAdapter, ListViewSortDirection sortDirection,
+		private static IListViewRowContainer CreateSortableContainer<T>(IListViewColumnAdapter sortByColumnAdapter, Models.Common.SortDirection sortDirection,
 			IListViewColumnAdapter groupByColumnAdapter, string groupByMode, ListViewFilterParams filterParams)
 		{
 			if (groupByColumnAdapter != null)

@@ -13,7 +13,6 @@ namespace Daldalio.Adaxes.Web.Core.ListView.DataSource
     /// direction, and inserts newly fetched items at their sorted position.
     /// </summary>
     internal class SortByOnlyRowContainer<T> : NoGroupListViewRowContainer, IListViewRowSortableContainer
-        where T : struct, IComparable<T>
     {
         private readonly IListViewColumnAdapter sortByColumnAdapter;
         private Models.Common.SortDirection sortDirection;
