@@ -38,7 +38,7 @@ namespace Daldalio.Adaxes.Web.App.Directory.Search
 			if (!string.IsNullOrEmpty(baseObjectDN))
 			{
 				var configurationContainerDN = DirectoryObjectProvider.GetWellKnownObjectDN(WellKnownDirectoryObject
-					.Configuration);
+					.ConfigurationRoot);
 
 				var configurationContainer = new DN(configurationContainerDN);
 				var bo = new DN(baseObjectDN);
@@ -68,7 +68,7 @@ namespace Daldalio.Adaxes.Web.App.Directory.Search
 				}
 			}
 
-			return configurationUtils.ApplyCommonBrowsingCriteria(criteria);
+			return configurationUtils.ApplyCommonBrowsingCriteria(criteria, null);
 		}
 
 		/// <summary>
@@ -82,7 +82,7 @@ namespace Daldalio.Adaxes.Web.App.Directory.Search
 			var adType = adapter.ObjectType;
 			var searchCriteria = new Criteria(SimpleCriteriaItem.CreateNotEqual("adm-Enabled", false), adType);
 			var obj = DirectoryObjectProvider.GetObjectFast(new DNDirectoryObjectKey(baseObjectDN));
-			var searcher = obj.FindChildObject();
+			var searcher = obj.FindChildObject(true);
 			searcher.Criteria = searchCriteria;
 			searcher.PageSize = 500;
 			var objects = searcher.ExecuteAsSearchResults(["objectGuid"]);
@@ -242,7 +242,7 @@ namespace Daldalio.Adaxes.Web.App.Directory.Search
 				if (allowedIds == null)
 				{
 					var getAllowedReportsRoles = ObjectProvider
-						.GetWellKnownObject(WellKnownDirectoryObject.AdaxesService).As<IAllowedReportOps>();
+						.GetWellKnownObject(WellKnownDirectoryObject.ServiceSettings).As<IAllowedReportOps>();
 
 					allowedIds = getAllowedReportsRoles.GetAllowedReportIds();
 				}
@@ -268,7 +268,7 @@ namespace Daldalio.Adaxes.Web.App.Directory.Search
 				if (allowedIds == null)
 				{
 					var getAllowedReportsRoles = ObjectProvider
-						.GetWellKnownObject(WellKnownDirectoryObject.AdaxesService).As<IAllowedReportOps>();
+						.GetWellKnownObject(WellKnownDirectoryObject.ServiceSettings).As<IAllowedReportOps>();
 
 					allowedIds = getAllowedReportsRoles.GetAllowedOverviewIds();
 				}
