@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using Daldalio.Adaxes.Adsi.Exceptions;
 using Daldalio.Adaxes.Adsi.Search;
 using Daldalio.Adaxes.Utils;
+using Daldalio.Adaxes.Web.Common.Directory.Basket;
 using Daldalio.Adaxes.Web.Core.AccessControl;
 using Daldalio.Adaxes.Web.Core.Common;
 using Daldalio.Adaxes.Web.Core.Directory;
@@ -129,14 +130,14 @@ namespace Daldalio.Adaxes.Web.App.Basket {
 		}
 
 		private List<Guid> FilterNonExistentObjectGuids(List<Guid> objectGuids) {
-			var rootContainer = directoryObjectProvider.GetWellKnownObjectFast(Models.WellKnownDirectoryObject.DomainsContainer);
+			var rootContainer = directoryObjectProvider.GetWellKnownObjectFast(Models.WellKnownDirectoryObject.ManagedDomains);
 			var crossDomainSearcher = rootContainer.As<ICrossDomainSearch>();
 			IDirectorySearcher searcher = crossDomainSearcher.FindInAllDomains();
 			// Searches all domains for the given GUIDs. The result keeps only those objects that
 			// still exist.
-			searcher.Criteria = Directory.Criteria.Criteria.Create(objectGuids, "*");
+			searcher.Criteria = Adaxes.Directory.Criteria.Criteria.Create(objectGuids, "*");
 			searcher.PageSize = 500;
-			var results = searcher.ExecuteAsSearchResults("objectGuid");
+			var results = searcher.ExecuteAsSearchResults(["objectGuid"]);
 
 			var filteredGuids = new List<Guid>(results.Length);
 			foreach (var result in results) {

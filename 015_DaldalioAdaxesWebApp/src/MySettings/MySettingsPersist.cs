@@ -3,7 +3,7 @@ using Daldalio.Adaxes.Utils;
 using Daldalio.Adaxes.Web.App.MySettings.Dto;
 using Daldalio.Adaxes.Web.Core.OperationExecution;
 using System.ComponentModel;
-using Daldalio.Adaxes.Models.NoticeBoard;
+using Daldalio.Adaxes.Interop.Adsi.Management;
 using Daldalio.Adaxes.Models.OperationExecution;
 using Daldalio.Adaxes.Models.WebApp.WebInterfaceConfiguration.TopLevelElements;
 using Daldalio.Adaxes.Web.Core.AccessControl;
@@ -68,7 +68,7 @@ namespace Daldalio.Adaxes.Web.App.MySettings
 			if (userSpecificSettingsDoc != null)
 			{
 				// Any stored value other than Dark reads as the light theme.
-				res.DarkTheme = (UiTheme)userSpecificSettingsDoc.AppTheme == UiTheme.Dark;
+				res.DarkTheme = (ADM_THEMING_MODE_ENUM)userSpecificSettingsDoc.AppTheme == ADM_THEMING_MODE_ENUM.ADM_DARK;
 			}
 
 			return res;
@@ -102,7 +102,7 @@ namespace Daldalio.Adaxes.Web.App.MySettings
 
 				var userSpecificSettingsDoc = new UserSpecificSettingsDocument()
 				{
-					AppTheme = (int)(value.DarkTheme != false? UiTheme.Dark : UiTheme.Light)
+					AppTheme = (int)(value.DarkTheme != false? ADM_THEMING_MODE_ENUM.ADM_DARK : ADM_THEMING_MODE_ENUM.ADM_LIGHT)
 				};
 
 				// The theme is stored once per user, shared by all configurations.
@@ -175,7 +175,7 @@ namespace Daldalio.Adaxes.Web.App.MySettings
 					{
 						LogExpandMode = value.GetValueOrDefault() == false
 							? ExecutionLogExpandMode.Always
-							: ExecutionLogExpandMode.ErrorWarning;
+							: ExecutionLogExpandMode.ErrorOrWarning;
 					}
 				}
 			}
@@ -206,7 +206,7 @@ namespace Daldalio.Adaxes.Web.App.MySettings
 					case "ADM_WEBUI_EXECUTIONLOGEXPANDMODE_ALWAYS":
 						return ExecutionLogExpandMode.Always;
 					case "ADM_WEBUI_EXECUTIONLOGEXPANDMODE_ERRORWARNING":
-						return ExecutionLogExpandMode.ErrorWarning;
+						return ExecutionLogExpandMode.ErrorOrWarning;
 					case "ADM_WEBUI_EXECUTIONLOGEXPANDMODE_NEVER":
 						return ExecutionLogExpandMode.Never;
 					default:
@@ -220,7 +220,7 @@ namespace Daldalio.Adaxes.Web.App.MySettings
 		public class UserSpecificSettingsDocument
 		{
 			/// <summary>
-			/// Stored as an int; 0 becomes whichever UiTheme member has that value.
+			/// Stored as an int; 0 becomes whichever ADM_THEMING_MODE_ENUM member has that value.
 			/// </summary>
 			[XmlAttribute("appTheme")]
 			public int AppTheme { get; set; }
