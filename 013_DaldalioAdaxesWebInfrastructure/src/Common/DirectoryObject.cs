@@ -25,7 +25,6 @@ using Daldalio.Adaxes.Web.Core.Utils.DI;
 using Daldalio.Adaxes.Web.Infrastructure.Resources;
 using Daldalio.Adaxes.Web.Infrastructure.Utils;
 using DirectoryObjectDto = Daldalio.Adaxes.Models.Directory.DirectoryObjectDto;
-using DirectoryPropertyCollection = Daldalio.Adaxes.Web.Core.Common.DirectoryPropertyCollection;
 using Task = System.Threading.Tasks.Task;
 
 namespace Daldalio.Adaxes.Web.Infrastructure.Common

@@ -1,3 +1,4 @@
+using TimestampKind = Daldalio.Adaxes.Models.Directory.TimestampKind;
 using System;
 using Newtonsoft.Json;
 

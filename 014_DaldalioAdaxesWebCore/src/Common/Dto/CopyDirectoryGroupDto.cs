@@ -1,3 +1,4 @@
+using DirectoryPropertyCollection = Daldalio.Adaxes.Models.Directory.DirectoryPropertyCollection;
 using Daldalio.Adaxes.Web.Core.Directory.Dto;
 
 namespace Daldalio.Adaxes.Web.Core.Common.Dto

@@ -1,3 +1,4 @@
+using DirectoryPropertyCollection = Daldalio.Adaxes.Models.Directory.DirectoryPropertyCollection;
 namespace Daldalio.Adaxes.Web.Core.Common.Dto
 {
     public class CopyDirectoryObjectDto

@@ -1,3 +1,4 @@
+using DirectoryPropertyCollection = Daldalio.Adaxes.Models.Directory.DirectoryPropertyCollection;
 using System;
 using Newtonsoft.Json;
 using Daldalio.Adaxes.Directory;

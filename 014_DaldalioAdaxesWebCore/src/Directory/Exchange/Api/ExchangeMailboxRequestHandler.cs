@@ -1,3 +1,4 @@
+using DirectoryPropertyCollection = Daldalio.Adaxes.Models.Directory.DirectoryPropertyCollection;
 using Autofac.Features.AttributeFilters;
 using MediatR;
 using Daldalio.Adaxes.Adsi.Exceptions;

@@ -1,3 +1,4 @@
+using TimestampKind = Daldalio.Adaxes.Models.Directory.TimestampKind;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using Daldalio.Adaxes.Utils;
