@@ -3,6 +3,7 @@ using Daldalio.Adaxes.Ldap;
 using Daldalio.Adaxes.Utils;
 using Transform = Daldalio.Adaxes.Utils.Transform;
 using Newtonsoft.Json;
+using DirectoryPropertyCollection = Daldalio.Adaxes.Models.Directory.DirectoryPropertyCollection;
 
 namespace Daldalio.Adaxes.Web.Common.Directory
 {
