@@ -22,5 +22,15 @@ namespace Daldalio.Adaxes.Adsi.PasswordSelfService
         AccountIsDisabled               = 11,
         AccountIsExpired                = 12,
         PssDisabled                     = 13,
+        /// <summary>Too many reset attempts for the account.</summary>
+        TooManyResetAttempts            = 14,
+        /// <summary>Too many wrong verification codes in the session.</summary>
+        TooManyVerificationAttempts     = 15,
+        /// <summary>Too many wrong answers to the security questions in the session.</summary>
+        TooManyAnswers                  = 16,
+        /// <summary>The SMS or e-mail verification code is wrong.</summary>
+        InvalidVerificationCode         = 17,
+        /// <summary>The answer to a security question is wrong.</summary>
+        InvalidAnswer                   = 18,
     }
 }

@@ -115,7 +115,7 @@ namespace Daldalio.Adaxes.Web.App.PasswordSelfService.Api
                 {
                     session.AuthApp = new PssResetSessionAuthAppDto()
                     {
-                        Application = manager.TotpApplication,
+                        Application = (Web.Core.Directory.AuthApps.AuthApplication)manager.TotpApplication,
                         CodeLength = manager.TotpCodeLength
                     };
                 }
@@ -184,7 +184,7 @@ namespace Daldalio.Adaxes.Web.App.PasswordSelfService.Api
                 // ItemNotFoundException, and other failures propagate.
                 return await factory.RenewAsync(request.Id);
             }
-            catch (SelfPasswordResetException e) when (e.Reason == SelfPasswordResetExceptionReason.ResetSessionNotFound)
+            catch (SelfPasswordResetException e) when (e.Reason == SelfPasswordResetExceptionReason.CookieExpired)
             {
                 throw new ItemNotFoundException(e.Message);
             }
@@ -303,9 +303,9 @@ namespace Daldalio.Adaxes.Web.App.PasswordSelfService.Api
             ExceptionHelper.ThrowIfNull(request, nameof(request));
             EnsurePssEnabled();
 
-            // Spelling out does not use the session manager. It uses the directory prototype, so
+            // Spelling out does not use the session manager. It uses the service settings object, so
             // the session id is not looked up.
-            var prototype = await this.objectProvider.GetWellKnownObjectAsync(WellKnownDirectoryObject.DirectoryPrototype);
+            var prototype = await this.objectProvider.GetWellKnownObjectAsync(WellKnownDirectoryObject.ServiceSettings);
             return prototype.As<IPasswordOps>().SpellOut(request.Body.Password);
         }
 
@@ -356,10 +356,10 @@ namespace Daldalio.Adaxes.Web.App.PasswordSelfService.Api
             IPssResetManager manager = await GetManager(request.Id);
             var operInfo = (Interop.IAdmOperationInfo2)manager.GetUnlockAccountInfo();
             // A null info means the operation has not finished yet, and it is reported as
-            // SuccessTimeout rather than as a failure.
+            // Pending rather than as a failure.
             if (operInfo == null)
             {
-                return new OperationResult(OperationResultType.SuccessTimeout, null, null, null);
+                return new OperationResult(OperationResultType.Pending, null, null, null);
             }
 
             if (!operInfo.OperationSucceeded)
@@ -397,10 +397,10 @@ namespace Daldalio.Adaxes.Web.App.PasswordSelfService.Api
             IPssResetManager manager = await GetManager(request.Id);
             var operInfo = (Interop.IAdmOperationInfo2)manager.GetResetPasswordInfo();
             // As with unlock, no operation info means the reset is still pending and is reported
-            // as SuccessTimeout.
+            // as Pending.
             if (operInfo == null)
             {
-                return new OperationResult(OperationResultType.SuccessTimeout, null, null, null);
+                return new OperationResult(OperationResultType.Pending, null, null, null);
             }
 
             if (!operInfo.OperationSucceeded)
@@ -497,7 +497,7 @@ namespace Daldalio.Adaxes.Web.App.PasswordSelfService.Api
                 // Ambiguous usernames, too many attempts, and wrong codes or answers are the
                 // outcomes hidden behind GenericError. Invalid usernames, missing contact data, a
                 // busy service and a disabled account are always reported as they are.
-                errorCode = showGenericErrorMessage ? PssResetSessionErrorCode.GenericError : PssResetSessionErrorCode.AmbiguousUsername;
+                errorCode = showGenericErrorMessage ? PssResetSessionErrorCode.GenericError : PssResetSessionErrorCode.UsernameIsAmbiguous;
             }
             else if (e is InvalidUsernameException)
             {
@@ -519,17 +519,17 @@ namespace Daldalio.Adaxes.Web.App.PasswordSelfService.Api
                     case SelfPasswordResetExceptionReason.MobileNumberIsNotSpecified:
                         errorCode = PssResetSessionErrorCode.MobileNumberIsNotSpecified;
                         break;
-                    case SelfPasswordResetExceptionReason.ResetSessionNotFound:
+                    case SelfPasswordResetExceptionReason.CookieExpired:
                         // A missing session is not turned into an error DTO; it escapes as
                         // ItemNotFoundException even from the handlers that catch every exception.
                         throw new ItemNotFoundException(e.Message);
                     case SelfPasswordResetExceptionReason.ServiceBusy:
                         errorCode = PssResetSessionErrorCode.ServiceBusy;
                         break;
-                    case SelfPasswordResetExceptionReason.EmailMissing:
+                    case SelfPasswordResetExceptionReason.NoEmailAddressesForVerification:
                         errorCode = PssResetSessionErrorCode.EmailIsNotSpecified;
                         break;
-                    case SelfPasswordResetExceptionReason.InvalidUsername:
+                    case SelfPasswordResetExceptionReason.UserDoesNotExist:
                         errorCode = PssResetSessionErrorCode.InvalidUsername;
                         break;
                     case SelfPasswordResetExceptionReason.InvalidVerificationCode:
@@ -538,7 +538,7 @@ namespace Daldalio.Adaxes.Web.App.PasswordSelfService.Api
                     case SelfPasswordResetExceptionReason.InvalidAnswer:
                         errorCode = showGenericErrorMessage ? PssResetSessionErrorCode.GenericError : PssResetSessionErrorCode.InvalidAnswer;
                         break;
-                    case SelfPasswordResetExceptionReason.AccountDisabled:
+                    case SelfPasswordResetExceptionReason.AccountIsDisabled:
                         errorCode = PssResetSessionErrorCode.PssDisabled;
                         break;
                 }
@@ -572,7 +572,7 @@ namespace Daldalio.Adaxes.Web.App.PasswordSelfService.Api
 
                 return await factory.GetAsync(id);
             }
-            catch (SelfPasswordResetException e) when (e.Reason == SelfPasswordResetExceptionReason.ResetSessionNotFound)
+            catch (SelfPasswordResetException e) when (e.Reason == SelfPasswordResetExceptionReason.CookieExpired)
             {
                 throw new ItemNotFoundException(e.Message);
             }
@@ -582,7 +582,7 @@ namespace Daldalio.Adaxes.Web.App.PasswordSelfService.Api
         // for each call and not cached.
         private IPssResetManagerFactory GetFactory()
         {
-            return this.requestState.AdaxesService.GetSelfPasswordResetManagerFactory();
+            return (IPssResetManagerFactory)this.requestState.AdaxesService.GetSelfPasswordResetManagerFactory();
         }
     }
 }

@@ -42,5 +42,18 @@ public enum PssResetSessionErrorCode
 
     ServiceBusy,
 
-    InvalidClientRequestKey
+    InvalidClientRequestKey,
+
+    /// <summary>One message in place of the outcomes brute-force protection hides.</summary>
+    GenericError,
+
+    TooManyResetAttempts,
+
+    TooManyVerificationAttempts,
+
+    TooManyAnswers,
+
+    InvalidVerificationCode,
+
+    InvalidAnswer
 }
