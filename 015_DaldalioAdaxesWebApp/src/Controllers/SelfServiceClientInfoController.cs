@@ -104,7 +104,7 @@ namespace Daldalio.Adaxes.Web.App.Controllers
 			}
 			catch (SelfPasswordResetException exc)
 			{
-				if (exc.Reason == SelfPasswordResetExceptionReason.UserNotEnrolled
+				if (exc.Reason == SelfPasswordResetExceptionReason.UserIsNotEnrolled
 					|| exc.Reason == SelfPasswordResetExceptionReason.UserEnrollmentDataIsOutdated
 					|| exc.Reason == SelfPasswordResetExceptionReason.ChallengesInvalid)
 				{

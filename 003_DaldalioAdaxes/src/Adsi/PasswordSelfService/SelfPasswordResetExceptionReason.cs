@@ -32,5 +32,9 @@ namespace Daldalio.Adaxes.Adsi.PasswordSelfService
         InvalidVerificationCode         = 17,
         /// <summary>The answer to a security question is wrong.</summary>
         InvalidAnswer                   = 18,
+        /// <summary>The user's enrollment data no longer fits the policy; the user must enroll again.</summary>
+        UserEnrollmentDataIsOutdated    = 19,
+        /// <summary>The user's enrolled challenges are not valid; the user must enroll again.</summary>
+        ChallengesInvalid               = 20,
     }
 }
