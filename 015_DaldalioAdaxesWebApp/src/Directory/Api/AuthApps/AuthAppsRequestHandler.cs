@@ -1,6 +1,5 @@
 using MediatR;
 using Daldalio.Adaxes.Adsi;
-using Daldalio.Adaxes.Extension.Directory;
 using Daldalio.Adaxes.Models.Directory;
 using Daldalio.Adaxes.Utils;
 using Daldalio.Adaxes.Web.Core.AccessControl;
