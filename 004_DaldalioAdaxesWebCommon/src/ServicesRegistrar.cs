@@ -137,6 +137,9 @@ namespace Daldalio.Adaxes.Web.Common
 
             containerBuilder.RegisterType<MimeParser>().As<IMimeParser>();
 
+            containerBuilder.RegisterType<RandomImpl>().As<IRandom>().SingleInstance();
+            containerBuilder.RegisterType<Delayer>().As<IDelayer>();
+
             // One storage for the whole application: the scopes of searches, list view data
             // sources and report jobs are reached again by later requests through it.
             containerBuilder.Register(ctx => new Core.CrossRequestScopeStorage(
