@@ -92,6 +92,8 @@ namespace Daldalio.Adaxes.Web.Common
                                ? ((WebInterfaceConfiguration)config).Id.ToString("N", CultureInfo.InvariantCulture)
                                : config.Name;
                 }).As<IListViewStateProvider>();
+
+            containerBuilder.Register(ctx => ctx.Resolve<IAdaxesServiceProvider>()).As<IAdaxesServiceProviderBase>();
         }
 
         private static void RegisterConfigurationServices(ContainerBuilder containerBuilder)
@@ -114,6 +116,7 @@ namespace Daldalio.Adaxes.Web.Common
             containerBuilder.RegisterType<AppUserPrincipalFactory>().As<IUserPrincipalFactory>();
             containerBuilder.RegisterType<DigitalSignatureVerificator>().As<IDigitalSignatureVerificator>();
             containerBuilder.RegisterType<Impersonator>().As<IImpersonator>();
+            containerBuilder.Register(ctx => ctx.Resolve<IAuthenticatedUserInfoProvider>().GetAuthUserInfo());
         }
 
         private static void RegisterUtilsServices(ContainerBuilder containerBuilder)
@@ -140,6 +143,15 @@ namespace Daldalio.Adaxes.Web.Common
             containerBuilder.RegisterType<RandomImpl>().As<IRandom>().SingleInstance();
             containerBuilder.RegisterType<Delayer>().As<IDelayer>();
 
+            // Carries the request's culture and client time zone to the work that list views and
+            // exports run later.
+            containerBuilder.Register(ctx => new LocalizationContextInitializer(
+                    ctx.Resolve<HttpRequestState>().TimeZoneInfo,
+                    CultureInfo.CurrentCulture,
+                    ctx.Resolve<ITimeZoneInfoProvider>(),
+                    ctx.Resolve<IResourceProvider>()))
+                .As<ILocalizationContextInitializer>();
+
             // One storage for the whole application: the scopes of searches, list view data
             // sources and report jobs are reached again by later requests through it.
             containerBuilder.Register(ctx => new Core.CrossRequestScopeStorage(
@@ -148,6 +160,12 @@ namespace Daldalio.Adaxes.Web.Common
                     ctx.Resolve<Daldalio.Adaxes.Web.Core.Utils.Logging.ILogger>(),
                     TimeSpan.FromMinutes(20)))
                 .As<ICrossRequestScopeStorage>()
+                .SingleInstance();
+            containerBuilder.Register(ctx => new Daldalio.Adaxes.Web.Core.Directory.Exchange.ExchangeMailParametersCache(
+                    ctx.Resolve<Daldalio.Adaxes.Utils.ITimerFactory>(),
+                    TimeSpan.FromMinutes(1),
+                    ctx.Resolve<Daldalio.Adaxes.Web.Core.Utils.Logging.ILogger>()))
+                .As<Daldalio.Adaxes.Web.Core.Directory.Exchange.IExchangePropertiesCache>()
                 .SingleInstance();
         }
     }

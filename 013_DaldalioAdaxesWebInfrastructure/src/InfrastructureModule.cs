@@ -73,6 +73,7 @@ public class InfrastructureModule : Module
                 return new ServiceApiProxyFactory(admServiceObjectProvider, requestState.Principal?.LogonSession);
             })
             .As<IServiceApiProxyFactory>();
+        builder.RegisterType<Daldalio.Adaxes.Service.AdaxesServiceConfiguration>().As<Daldalio.Adaxes.Service.IAdaxesServiceConfiguration>();
 
         // Outside an HTTP request, or for a request with no principal, the provider that works
         // without credentials is used instead of the per-request one.

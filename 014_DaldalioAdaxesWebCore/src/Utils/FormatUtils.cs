@@ -11,7 +11,8 @@ namespace Daldalio.Adaxes.Web.Core.Utils
 	/// An implementation of the <see cref="IFormatUtils"/> interface.
 	/// </summary>
 	[ServiceRegistration(typeof(IFormatUtils))]
-	public class FormatUtils : IFormatUtils
+	[ServiceRegistration(typeof(IDisplayNameUtils))]
+	public class FormatUtils : IFormatUtils, IDisplayNameUtils
 	{
 		/// <summary>
 		/// <see cref="IFormatUtils.ToDisplayString(Ldap.DN, bool)"/>.
