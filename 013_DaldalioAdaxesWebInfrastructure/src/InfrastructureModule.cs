@@ -95,6 +95,7 @@ public class InfrastructureModule : Module
             .ExternallyOwned();
 
         builder.Register(ctx => (IServiceDirectorySchema)ctx.Resolve<IAdaxesService>().Schema);
+        builder.Register(ctx => (Daldalio.Adaxes.Directory.ServerInfo.INtdsServiceSchema)ctx.Resolve<IAdaxesService>().Schema);
     }
 
     private static void AddUtilsRegistrations(ContainerBuilder builder)
