@@ -81,7 +81,6 @@ namespace Daldalio.Adaxes.Web.UI.Configuration.Controls.CreateMailbox
 			if (operation == null) return;
 			if (operation.Parameters == null) return;
 
-			// Notice: Fix wrong configuration element. !!!
 			if (operation.Parameters.ConfigurationObject == null)
 			{
 				// When the parameters have no configuration object, a new element is attached to
