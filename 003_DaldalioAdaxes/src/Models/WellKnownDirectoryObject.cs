@@ -26,6 +26,8 @@ namespace Daldalio.Adaxes.Models
 		ServiceLog = 17,
 		SecurityRoles = 18,
 		ClientAppContainer = 19,
-		DefaultDomain = 20
+		DefaultDomain = 20,
+		/// <summary>Root container of the hidden user objects.</summary>
+		HiddenUserObjectsRootContainer = 21
 	}
 }

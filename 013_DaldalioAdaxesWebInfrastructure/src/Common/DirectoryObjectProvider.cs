@@ -403,6 +403,8 @@ namespace Daldalio.Adaxes.Web.Infrastructure.Common
 					return adaxesService.GetWellKnowObjectPath("AccessControlRoles");
 				case WellKnownDirectoryObject.ClientAppContainer:
 					return adaxesService.GetWellKnowObjectPath("ClientAppsContainer");
+				case WellKnownDirectoryObject.HiddenUserObjectsRootContainer:
+					return adaxesService.GetWellKnowObjectPath("HiddenUserObjectsRootContainer");
 				// An unlisted enum value throws instead of producing an empty path; a new alias
 				// needs its own case here.
 				default:

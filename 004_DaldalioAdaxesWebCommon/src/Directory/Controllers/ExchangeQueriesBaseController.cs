@@ -5,6 +5,7 @@ using Microsoft.AspNetCore.Mvc;
 using Daldalio.Adaxes.Ldap;
 using Daldalio.Adaxes.Models;
 using Daldalio.Adaxes.Web.Core.Common;
+using Daldalio.Adaxes.Web.Core.Common.Settings;
 using Daldalio.Adaxes.Web.Core.Controllers;
 using Daldalio.Adaxes.Web.Core.Directory.Exchange;
 using Daldalio.Adaxes.Web.Core.Directory.Exchange.Dto;
@@ -23,7 +24,7 @@ namespace Daldalio.Adaxes.Web.Common.Directory.Controllers
 
         protected ExchangeQueriesBaseController(
             IDirectoryObjectProvider directoryObjectProvider,
-            IHostApplicationRestrictions hostAppRestrictions,
+            IHostAppOperationsSettings hostAppRestrictions,
             IAdaxesService adaxesService,
             IManagedDomainsUtils managedDomainsUtils)
             : base(directoryObjectProvider, hostAppRestrictions)
@@ -88,7 +89,7 @@ namespace Daldalio.Adaxes.Web.Common.Directory.Controllers
             foreach (string domainName in domainNames)
             {
                 Rdn rdn = new Rdn("dc", domainName);
-                DirectoryObjectKey key = new DNDirectoryObjectKey(managedDomainsContainerAdsPathObj.CreateChildPath(rdn.ToString()).DN);
+                Adaxes.Models.DirectoryObjectKey key = new Adaxes.Models.DNDirectoryObjectKey(managedDomainsContainerAdsPathObj.CreateChildPath(rdn.ToString()).DN);
                 IDirectoryObject managedDomainOps = await this.DirectoryObjectProvider.GetObjectAsync<IDirectoryObject>(key);
                 result.Add(managedDomainOps.As<IManagedDomainExchangeOps>());
             }
@@ -123,11 +124,11 @@ namespace Daldalio.Adaxes.Web.Common.Directory.Controllers
         private List<string> GetExchangeDomainNames()
         {
             List<string> retVal = new List<string>();
-            IList<Core.Common.Dto.ManagedDomainDto> managedDomains = this.managedDomainsUtils.GetDomains(Adaxes.Directory.DirectoryTypes.WindowsAD, true);
-            foreach (Core.Common.Dto.ManagedDomainDto domain in managedDomains)
+            IReadOnlyList<Web.Core.Common.ManagedDomainInfo> managedDomains = this.managedDomainsUtils.GetDomains(Adaxes.Directory.DirectoryTypes.OnPremise, true);
+            foreach (Web.Core.Common.ManagedDomainInfo domain in managedDomains)
             {
                 // Keeps only domains whose available organization types include the Exchange flag.
-                if ((domain.AvailableExchangeOrganizationTypes & Core.Directory.Exchange.ExchangeOrganizationType.Exchange) > 0)
+                if ((domain.AvailableExchangeOrganizationTypes & Adaxes.Models.Directory.Exchange.ExchangeOrgTypes.OnPremise) > 0)
                 {
                     retVal.Add(domain.Name);
                 }

@@ -2,6 +2,7 @@ using Microsoft.AspNetCore.Mvc;
 using System.Threading.Tasks;
 using Daldalio.Adaxes.Utils;
 using Daldalio.Adaxes.Web.Core.Common;
+using Daldalio.Adaxes.Web.Core.Common.Settings;
 using Daldalio.Adaxes.Web.Core.Directory.Exchange.Dto;
 using Daldalio.Adaxes.Web.Core.Utils;
 using Daldalio.Adaxes.Web.Common.Directory.Controllers;
@@ -13,7 +14,7 @@ public class ExchangeQueriesController : ExchangeQueriesBaseController
 {
 	public ExchangeQueriesController(
 		IDirectoryObjectProvider directoryObjectProvider, 
-		IHostApplicationRestrictions hostAppRestrictions, 
+		IHostAppOperationsSettings hostAppRestrictions, 
 		IAdaxesService adaxesService, 
 		IManagedDomainsUtils managedDomainsUtils) 
 		: base(directoryObjectProvider, hostAppRestrictions, adaxesService, managedDomainsUtils)
