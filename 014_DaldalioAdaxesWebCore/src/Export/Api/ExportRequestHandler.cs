@@ -91,7 +91,7 @@ namespace Daldalio.Adaxes.Web.Core.Export.Api
             // Each managed domain becomes a base-object-only scope on its default naming context.
             // The document lists the domain objects themselves, not their contents. With no
             // managed domains the aggregate scope is empty.
-            IReadOnlyList<ManagedDomainInfo> managedDomainInfos = managedDomains.GetDomains(DirectoryTypes.AD | DirectoryTypes.AdamAndLds, true);
+            IReadOnlyList<ManagedDomainInfo> managedDomainInfos = managedDomains.GetDomains(DirectoryTypes.OnPremise, true);
             var searchScope = new AggregateScopeDto
             {
                 InnerScopes = managedDomainInfos.Select(x =>
@@ -166,7 +166,7 @@ namespace Daldalio.Adaxes.Web.Core.Export.Api
                 {
                     // Two one-level scopes under the container: first the child containers, then
                     // the children whose search type is not container.
-                    var searchScope = new AggregateScopeDto
+                    var containerScope = new AggregateScopeDto
                     {
                         InnerScopes = new DirectorySearchScopeDto[]
                         {
@@ -182,7 +182,7 @@ namespace Daldalio.Adaxes.Web.Core.Export.Api
                         new SearchExportOperationParams
                         {
                             Title = request.Title,
-                            SearchScope = searchScope,
+                            SearchScope = containerScope,
                             Document = request.Document,
                             Columns = request.Columns,
                         },
@@ -235,7 +235,7 @@ namespace Daldalio.Adaxes.Web.Core.Export.Api
                             new Criteria.SimpleCriteriaItem()
                                 .SetProperty("objectClass")
                                 .SetComparisonOperator("ne")
-                                .SetValueLogicalOperator(Criteria.LogicalOperator.OR)
+                                .SetValueLogicalOperator(Criteria.LogicalOperator.Or)
                                 .AddValues(containerObjectTypes),
                             "*");
 
