@@ -108,7 +108,7 @@ public class ChunkValueReferencesRequestHandler : IRequestHandler<ChunkValueRefe
         // is pending opens a value reference.
         if (chunk.Type == ValueReferenceChunkType.Text)
         {
-            if (chunk.State == ValueReferenceParserState.EscapeExpectingChar)
+            if (chunk.State == ValueReferenceParserState.WaitPropertyName)
             {
                 return new BuilderValrefEscapedChar();
             }
@@ -117,7 +117,7 @@ public class ChunkValueReferencesRequestHandler : IRequestHandler<ChunkValueRefe
                 return new BuilderPlainText();
             }
         }
-        else if (chunk.Type == ValueReferenceChunkType.Boundary && chunk.State == ValueReferenceParserState.EscapeExpectingChar)
+        else if (chunk.Type == ValueReferenceChunkType.StartEndChar && chunk.State == ValueReferenceParserState.WaitPropertyName)
         {
             return new BuilderValref(parseValRefContext, options);
         }
@@ -180,7 +180,7 @@ public class ChunkValueReferencesRequestHandler : IRequestHandler<ChunkValueRefe
             // Only normal-state text is plain. Escape-pending chars and reference chars end the
             // text piece.
             if (chunk.Type == ValueReferenceChunkType.Text
-                &&  chunk.State == ValueReferenceParserState.Normal)
+                &&  chunk.State == ValueReferenceParserState.Text)
             {
                 text.Append(chunk.Char);
                 return true;
@@ -254,7 +254,7 @@ public class ChunkValueReferencesRequestHandler : IRequestHandler<ChunkValueRefe
 
             // A boundary char in escape state opens the reference. The same char in normal state
             // closes it.
-            if (chunk.Type == ValueReferenceChunkType.Boundary && chunk.State == ValueReferenceParserState.EscapeExpectingChar)
+            if (chunk.Type == ValueReferenceChunkType.StartEndChar && chunk.State == ValueReferenceParserState.WaitPropertyName)
             {
                 chunks.Add(new ValrefChunkDto
                 {
@@ -263,7 +263,7 @@ public class ChunkValueReferencesRequestHandler : IRequestHandler<ChunkValueRefe
                 });
                 return true;
             }
-            else if (chunk.Type == ValueReferenceChunkType.Boundary && chunk.State == ValueReferenceParserState.Normal)
+            else if (chunk.Type == ValueReferenceChunkType.StartEndChar && chunk.State == ValueReferenceParserState.Text)
             {
                 chunks.Add(new ValrefChunkDto
                 {
@@ -374,20 +374,20 @@ public class ChunkValueReferencesRequestHandler : IRequestHandler<ChunkValueRefe
                 case ValueReferenceChunkType.PropertyName:
                     return new BuilderValrefPlain(ValrefChunkType.PropertyName, chunk.Type);
 
-                case ValueReferenceChunkType.DoubleSpecialChar:
+                case ValueReferenceChunkType.TextCase:
                     return new BuilderValrefPlain(GetTextCaseChunkType(type), chunk.Type);
 
-                case ValueReferenceChunkType.SpecialCharFormatValueStart:
+                case ValueReferenceChunkType.FormatValueStart:
                     return new BuilderValrefPlain(GetFormatValueStartChunkType(type), chunk.Type);
 
-                case ValueReferenceChunkType.SpecialCharFormatValueEnd:
+                case ValueReferenceChunkType.FormatValueEnd:
                     return new BuilderValrefPlain(GetFormatValueEndChunkType(type), chunk.Type);
 
                 case ValueReferenceChunkType.FormatValue:
                     return new BuilderValrefPlain(GetFormatValueChunkType(type), chunk.Type);
 
-                case ValueReferenceChunkType.SeparatorChar:
-                    if (chunk.State == ValueReferenceParserState.LetterCase)
+                case ValueReferenceChunkType.FormatDelimiter:
+                    if (chunk.State == ValueReferenceParserState.WaitTextCase)
                     {
                         return new BuilderValrefPlain(ValrefChunkType.SeparatorLetterCase, chunk.Type, chunk.State);
                     }
@@ -395,19 +395,19 @@ public class ChunkValueReferencesRequestHandler : IRequestHandler<ChunkValueRefe
                     {
                         return new BuilderValrefPlain(GetSeparatorWaitTextCaseOrFormatChunkType(type), chunk.Type, chunk.State);
                     }
-                    if (chunk.State == ValueReferenceParserState.WaitFormatPrefix)
+                    if (chunk.State == ValueReferenceParserState.WaitFormat)
                     {
                         return new BuilderValrefPlain(GetSeparatorWaitFormatChunkType(type), chunk.Type, chunk.State);
                     }
                     return new BuilderValrefPlain(GetFormatPrefixChunkType(type), chunk.Type, chunk.State);
 
-                case ValueReferenceChunkType.SpecialCharTextModification:
+                case ValueReferenceChunkType.TextModificationDelimiter:
                     return new BuilderValrefPlain(GetTextModificationDelimiterChunkType(type, chunk.State), chunk.Type, chunk.State);
 
-                case ValueReferenceChunkType.MaxChars:
+                case ValueReferenceChunkType.TextModificationLength:
                     return new BuilderValrefPlain(ValrefChunkType.MaxChars, chunk.Type);
 
-                case ValueReferenceChunkType.Padding:
+                case ValueReferenceChunkType.TextModificationPaddingChar:
                     return new BuilderValrefPlain(ValrefChunkType.PaddingChar, chunk.Type);
                 
                 case ValueReferenceChunkType.DateModificationOperator:
@@ -442,39 +442,37 @@ public class ChunkValueReferencesRequestHandler : IRequestHandler<ChunkValueRefe
         {
             switch (chunk.State)
             {
-                case ValueReferenceParserState.ErrorProperty:
+                case ValueReferenceParserState.WaitPropertyName:
+                case ValueReferenceParserState.PropertyName:
                     return new BuilderValrefPlain(ValrefChunkType.PropertyName, chunk.Type, chunk.State, true);
 
-                case ValueReferenceParserState.ErrorTextCase:
+                case ValueReferenceParserState.WaitTextCase:
                     return new BuilderValrefPlain(ValrefChunkType.LetterCase, chunk.Type, chunk.State, true);
 
-                case ValueReferenceParserState.ErrorWaitTextCaseOrFormat:
+                case ValueReferenceParserState.WaitTextCaseOrFormat:
                     return new BuilderValrefPlain(GetErrorWaitTextCaseOrFormatChunkType(GetValRefType()), chunk.Type, chunk.State, true);
 
-                case ValueReferenceParserState.ErrorWaitFormat:
-                case ValueReferenceParserState.ErrorFormat:
+                case ValueReferenceParserState.WaitFormat:
+                case ValueReferenceParserState.Format:
                     return new BuilderValrefPlain(GetErrorWaitFormatChunkType(GetValRefType()), chunk.Type, chunk.State, true);
 
-                case ValueReferenceParserState.ErrorMaxChars:
+                case ValueReferenceParserState.WaitTextModification:
+                case ValueReferenceParserState.TextModificationLength:
                     return new BuilderValrefPlain(ValrefChunkType.MaxChars, chunk.Type, chunk.State, true);
 
-                case ValueReferenceParserState.ErrorDateModificationOperator:
+                case ValueReferenceParserState.WaitDateModificationOperator:
                     return new BuilderValrefPlain(ValrefChunkType.DateModificationOperator, chunk.Type, chunk.State, true);
 
-                case ValueReferenceParserState.ErrorDateModificationValue:
-                case ValueReferenceParserState.ErrorDateModificationValueType:
+                case ValueReferenceParserState.WaitDateModificationValue:
                     return new BuilderValrefPlain(ValrefChunkType.DateModificationValue, chunk.Type, chunk.State, true);
 
-                case ValueReferenceParserState.ErrorDateModificationTime:
-                case ValueReferenceParserState.ErrorDateModificationTimeDigits:
+                case ValueReferenceParserState.DateModificationSetTime:
                     return new BuilderValrefPlain(ValrefChunkType.DateModificationTime, chunk.Type, chunk.State, true);
 
-                case ValueReferenceParserState.ErrorDateModificationTimezone:
-                case ValueReferenceParserState.ErrorDateModificationTimezoneDigits:
+                case ValueReferenceParserState.DateModificationTimeZone:
                     return new BuilderValrefPlain(ValrefChunkType.DateTimeZone, chunk.Type, chunk.State, true);
                 
-                case ValueReferenceParserState.ErrorMaxCharsPadding:
-                case ValueReferenceParserState.ErrorDateModificationPadding:
+                case ValueReferenceParserState.WaitEnd:
                     return new BuilderValrefPlain(ValrefChunkType.PaddingChar, chunk.Type, chunk.State, true);
                 
                 default:
@@ -650,14 +648,13 @@ public class ChunkValueReferencesRequestHandler : IRequestHandler<ChunkValueRefe
         {
             switch (state)
             {
-                case ValueReferenceParserState.WaitingPadding:
+                case ValueReferenceParserState.TextModificationPaddingChar:
                     return ValrefChunkType.SeparatorPaddingChar;
-                case ValueReferenceParserState.WaitTimeType:
+                case ValueReferenceParserState.WaitDateModificationSetTime:
                     return ValrefChunkType.SeparatorTime;
-                case ValueReferenceParserState.WaitTimezoneType:
+                case ValueReferenceParserState.WaitDateModificationTimeZone:
                     return ValrefChunkType.SeparatorTimeZone;
                 case ValueReferenceParserState.DateModificationValue:
-                case ValueReferenceParserState.WaitDateModificationValueType:
                     return ValrefChunkType.SeparatorDateModification;
             }
 
@@ -742,7 +739,7 @@ public class ChunkValueReferencesRequestHandler : IRequestHandler<ChunkValueRefe
         {
             if (!firstChar.HasValue
                 && chunk.Type == ValueReferenceChunkType.Text
-                && chunk.State == ValueReferenceParserState.EscapeExpectingChar)
+                && chunk.State == ValueReferenceParserState.WaitPropertyName)
             {
                 firstChar = chunk.Char;
                 return true;
@@ -750,7 +747,7 @@ public class ChunkValueReferencesRequestHandler : IRequestHandler<ChunkValueRefe
 
             if (!secondChar.HasValue
                 && chunk.Type == ValueReferenceChunkType.Text
-                && chunk.State == ValueReferenceParserState.Normal)
+                && chunk.State == ValueReferenceParserState.Text)
             {
                 secondChar = chunk.Char;
                 return true;
