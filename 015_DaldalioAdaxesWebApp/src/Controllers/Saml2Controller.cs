@@ -162,7 +162,7 @@ namespace Daldalio.Adaxes.Web.App.Controllers
 			{
 				logger.Trace("SAML authentication: failed to process response. {0}", exc);
 
-				if (exc.Reason == InvalidSamlResponseReason.Replayed)
+				if (exc.Reason == InvalidSamlResponseReason.InvalidRequestId)
 				{
 					// Try again
 					return RedirectToInitAuthAction(configurationName);
