@@ -4,9 +4,11 @@ namespace Daldalio.Adaxes.Web.Core.Export.Dto
 {
     /// <summary>
     /// Settings of an export or report document. Type tells the format, and
-    /// <see cref="DocumentDtoConverter"/> picks the derived class from it when reading JSON.
+    /// <see cref="DocumentDtoConverter"/> (<see cref="DocumentDtoJsonConverter"/> for System.Text.Json)
+    /// picks the derived class from it when reading JSON.
     /// </summary>
     [JsonConverter(typeof(DocumentDtoConverter))]
+    [System.Text.Json.Serialization.JsonConverter(typeof(DocumentDtoJsonConverter))]
     public class DocumentDto
     {
         public DocumentType Type { get; set; }
