@@ -8,6 +8,7 @@ using Daldalio.Adaxes.Interop.Adsi.DataTypes;
 using Daldalio.Adaxes.Adsi;
 using Daldalio.Adaxes.Web.Core.Common;
 using Daldalio.Adaxes.Directory;
+using Daldalio.Adaxes.Ldap;
 using Daldalio.Adaxes.Web.Core.Utils.DI;
 using Daldalio.Adaxes.Web.Infrastructure.Common;
 using Daldalio.Adaxes.Web.Infrastructure.Utils;
@@ -96,7 +97,7 @@ namespace Daldalio.Adaxes.Web.Infrastructure.Directory {
 
             // For AD LDS with no mask, only the disable, don't-expire and must-change bits are
             // treated as modified.
-            if (mask == null && admTop.DirectoryType == DirectoryType.ActiveDirectoryLds) {
+            if (mask == null && admTop.DirectoryType == DirectoryType.OnPremise) {
                 mask = ADS_USER_FLAG_ENUM.ADS_UF_ACCOUNTDISABLE | ADS_USER_FLAG_ENUM.ADS_UF_DONT_EXPIRE_PASSWD | MustChangePasswordFlag;
             }
 

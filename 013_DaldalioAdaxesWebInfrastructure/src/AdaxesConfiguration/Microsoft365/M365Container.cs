@@ -61,7 +61,7 @@ namespace Daldalio.Adaxes.Web.Infrastructure.AdaxesConfiguration.Microsoft365
 			// Services of each license are passed as a lazy projection and enumerated by the
 			// builder.
 			foreach (IAdmM365License license in Adaptee.GetAllRegisteredLicenses(true))
-				builder.Add(license.Sku, license.Services.Select(x => x.Service), AddM365SkuOptions.CreateArray);
+				builder.Add(license.Sku, license.Services.Select(x => x.Service), AddM365SkuOptions.SkipUnitNumbers);
 			return builder.Build();
 		}
 
@@ -129,11 +129,11 @@ namespace Daldalio.Adaxes.Web.Infrastructure.AdaxesConfiguration.Microsoft365
 					switch (scopeItem.Type)
 					{
 						// An excluded whole-tree scope overrides every inclusion.
-						case ADM_SCOPEBASEOBJECTTYPE_ENUM.ADM_SBO_SEARCHTREE:
+						case ADM_SCOPEBASEOBJECTTYPE_ENUM.ADM_SCOPEBASEOBJECTTYPE_ALL_DIRECTORY:
 							// Nothing is assigned.
 							return Array.Empty<string>();
 
-						case ADM_SCOPEBASEOBJECTTYPE_ENUM.ADM_SBO_OBJECT:
+						case ADM_SCOPEBASEOBJECTTYPE_ENUM.ADM_SCOPEBASEOBJECTTYPE_CONTAINER:
 							if (scopeItem.Inheritance != ADS_SCOPEENUM.ADS_SCOPE_SUBTREE) break;
 							IAdmTop baseObject = scopeItem.BaseObject;
 							if (!StringComparer.OrdinalIgnoreCase.Equals(baseObject.Class, "domainDns")) break;
@@ -156,14 +156,14 @@ namespace Daldalio.Adaxes.Web.Infrastructure.AdaxesConfiguration.Microsoft365
 					{
 						// A whole-tree or container inclusion ends the pass early with all domains
 						// minus exclusions, so later items are not examined.
-						case ADM_SCOPEBASEOBJECTTYPE_ENUM.ADM_SBO_SEARCHTREE:
+						case ADM_SCOPEBASEOBJECTTYPE_ENUM.ADM_SCOPEBASEOBJECTTYPE_ALL_DIRECTORY:
 							return BuildAllAssignedDomains(excludedDomains);
 
-						case ADM_SCOPEBASEOBJECTTYPE_ENUM.ADM_SBO_CONTAINER:
+						case ADM_SCOPEBASEOBJECTTYPE_ENUM.ADM_SCOPEBASEOBJECTTYPE_CONFIGURATION:
 							// All descendant tenants considered visible for managed domains of the container.
 							return BuildAllAssignedDomains(excludedDomains);
 
-						case ADM_SCOPEBASEOBJECTTYPE_ENUM.ADM_SBO_OBJECT:
+						case ADM_SCOPEBASEOBJECTTYPE_ENUM.ADM_SCOPEBASEOBJECTTYPE_CONTAINER:
 							{
 								IAdmTop baseObject = scopeItem.BaseObject;
 								string tenantDomain = Transform.ExtractDomainNameFromDN(new DN(BaseAdmTopAdapter<IAdmM365Container>.GetObjectDN(baseObject)));
@@ -173,7 +173,7 @@ namespace Daldalio.Adaxes.Web.Infrastructure.AdaxesConfiguration.Microsoft365
 							}
 							break;
 
-						case ADM_SCOPEBASEOBJECTTYPE_ENUM.ADM_SBO_BUSINESSUNIT:
+						case ADM_SCOPEBASEOBJECTTYPE_ENUM.ADM_SCOPEBASEOBJECTTYPE_BUSINESSUNIT:
 							{
 								IAdmTop baseObject = scopeItem.BaseObject;
 								IAdmDirectoryObjectRequirementsFactory factory = Context.Service.GetDirectoryObjectRequirementsFactory();
@@ -199,8 +199,8 @@ namespace Daldalio.Adaxes.Web.Infrastructure.AdaxesConfiguration.Microsoft365
 		private string[] BuildAllAssignedDomains(HashSet<string> excludedDomains)
 		{
 			if (excludedDomains == null)
-				return domainUtils.GetDomains(DirectoryTypes.AD_LDS, true).Select(d => d.Name).ToArray();
-			return domainUtils.GetDomains(DirectoryTypes.AD_LDS, true).Where(d => !excludedDomains.Contains(d.Name)).Select(d => d.Name).ToArray();
+				return domainUtils.GetDomains(DirectoryTypes.OnPremise, true).Select(d => d.Name).ToArray();
+			return domainUtils.GetDomains(DirectoryTypes.OnPremise, true).Where(d => !excludedDomains.Contains(d.Name)).Select(d => d.Name).ToArray();
 		}
 	}
 }

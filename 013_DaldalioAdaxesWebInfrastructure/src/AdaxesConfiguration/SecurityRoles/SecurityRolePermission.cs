@@ -54,8 +54,8 @@ internal class SecurityRolePermission : AdaxesConfigurationObject<IAdmRolePermis
 
     public SecurityRoleAccessType AccessType
     {
-        get => Adaptee.AccessType;
-        set => Adaptee.AccessType = value;
+        get => (SecurityRoleAccessType)Adaptee.AccessType;
+        set => Adaptee.AccessType = (Interop.Adsi.AccessControl.ADM_PERMISSION_TYPE_ENUM)value;
     }
 
     /// <summary>
@@ -123,15 +123,15 @@ internal class SecurityRolePermission : AdaxesConfigurationObject<IAdmRolePermis
         }
         if ((adsRights & Interop.Adsi.AccessControl.ADS_RIGHTS_ENUM.ADS_RIGHT_ACCESS_SYSTEM_SECURITY) != 0)
         {
-            rights.Add(SecurityRoleRight.AccessSystemSecurity);
+            rights.Add(SecurityRoleRight.WriteSacl);
         }
         if ((adsRights & Interop.Adsi.AccessControl.ADS_RIGHTS_ENUM.ADS_RIGHT_GENERIC_READ) != 0)
         {
-            rights.Add(SecurityRoleRight.GenericRead);
+            rights.Add(SecurityRoleRight.ReadAll);
         }
         if ((adsRights & Interop.Adsi.AccessControl.ADS_RIGHTS_ENUM.ADS_RIGHT_GENERIC_WRITE) != 0)
         {
-            rights.Add(SecurityRoleRight.GenericWrite);
+            rights.Add(SecurityRoleRight.WriteAll);
         }
         if ((adsRights & Interop.Adsi.AccessControl.ADS_RIGHTS_ENUM.ADS_RIGHT_DS_CREATE_CHILD) != 0)
         {
@@ -165,21 +165,21 @@ internal class SecurityRolePermission : AdaxesConfigurationObject<IAdmRolePermis
         {
             rights.Add(SecurityRoleRight.ExtendedRight);
         }
-        if ((adsRights & Interop.Adsi.AccessControl.ADS_RIGHTS_ENUM.ADS_RIGHT_ADM_CUSTOM_1) != 0)
+        if ((adsRights & Interop.Adsi.AccessControl.ADS_RIGHTS_ENUM.ADS_RIGHT_DS_MOVE_TO) != 0)
         {
-            rights.Add(SecurityRoleRight.Custom1);
+            rights.Add(SecurityRoleRight.MoveTo);
         }
-        if ((adsRights & Interop.Adsi.AccessControl.ADS_RIGHTS_ENUM.ADS_RIGHT_ADM_CUSTOM_2) != 0)
+        if ((adsRights & Interop.Adsi.AccessControl.ADS_RIGHTS_ENUM.ADS_RIGHT_DS_MOVE) != 0)
         {
-            rights.Add(SecurityRoleRight.Custom2);
+            rights.Add(SecurityRoleRight.Move);
         }
-        if ((adsRights & Interop.Adsi.AccessControl.ADS_RIGHTS_ENUM.ADS_RIGHT_ADM_CUSTOM_3) != 0)
+        if ((adsRights & Interop.Adsi.AccessControl.ADS_RIGHTS_ENUM.ADS_RIGHT_DS_RESTORE_TO) != 0)
         {
-            rights.Add(SecurityRoleRight.Custom3);
+            rights.Add(SecurityRoleRight.RestoreTo);
         }
         if ((adsRights & Interop.Adsi.AccessControl.ADS_RIGHTS_ENUM.ADS_RIGHT_GENERIC_ALL) != 0)
         {
-            rights.Add(SecurityRoleRight.GenericAll);
+            rights.Add(SecurityRoleRight.FullControl);
         }
 
         return rights.ToArray();
@@ -201,11 +201,11 @@ internal class SecurityRolePermission : AdaxesConfigurationObject<IAdmRolePermis
                 return Interop.Adsi.AccessControl.ADS_RIGHTS_ENUM.ADS_RIGHT_WRITE_DAC;
             case SecurityRoleRight.WriteOwner:
                 return Interop.Adsi.AccessControl.ADS_RIGHTS_ENUM.ADS_RIGHT_WRITE_OWNER;
-            case SecurityRoleRight.AccessSystemSecurity:
+            case SecurityRoleRight.WriteSacl:
                 return Interop.Adsi.AccessControl.ADS_RIGHTS_ENUM.ADS_RIGHT_ACCESS_SYSTEM_SECURITY;
-            case SecurityRoleRight.GenericRead:
+            case SecurityRoleRight.ReadAll:
                 return Interop.Adsi.AccessControl.ADS_RIGHTS_ENUM.ADS_RIGHT_GENERIC_READ;
-            case SecurityRoleRight.GenericWrite:
+            case SecurityRoleRight.WriteAll:
                 return Interop.Adsi.AccessControl.ADS_RIGHTS_ENUM.ADS_RIGHT_GENERIC_WRITE;
             case SecurityRoleRight.CreateChild:
                 return Interop.Adsi.AccessControl.ADS_RIGHTS_ENUM.ADS_RIGHT_DS_CREATE_CHILD;
@@ -223,13 +223,13 @@ internal class SecurityRolePermission : AdaxesConfigurationObject<IAdmRolePermis
                 return Interop.Adsi.AccessControl.ADS_RIGHTS_ENUM.ADS_RIGHT_DS_LIST_OBJECT;
             case SecurityRoleRight.ExtendedRight:
                 return Interop.Adsi.AccessControl.ADS_RIGHTS_ENUM.ADS_RIGHT_DS_CONTROL_ACCESS;
-            case SecurityRoleRight.Custom1:
-                return Interop.Adsi.AccessControl.ADS_RIGHTS_ENUM.ADS_RIGHT_ADM_CUSTOM_1;
-            case SecurityRoleRight.Custom2:
-                return Interop.Adsi.AccessControl.ADS_RIGHTS_ENUM.ADS_RIGHT_ADM_CUSTOM_2;
-            case SecurityRoleRight.Custom3:
-                return Interop.Adsi.AccessControl.ADS_RIGHTS_ENUM.ADS_RIGHT_ADM_CUSTOM_3;
-            case SecurityRoleRight.GenericAll:
+            case SecurityRoleRight.MoveTo:
+                return Interop.Adsi.AccessControl.ADS_RIGHTS_ENUM.ADS_RIGHT_DS_MOVE_TO;
+            case SecurityRoleRight.Move:
+                return Interop.Adsi.AccessControl.ADS_RIGHTS_ENUM.ADS_RIGHT_DS_MOVE;
+            case SecurityRoleRight.RestoreTo:
+                return Interop.Adsi.AccessControl.ADS_RIGHTS_ENUM.ADS_RIGHT_DS_RESTORE_TO;
+            case SecurityRoleRight.FullControl:
                 return Interop.Adsi.AccessControl.ADS_RIGHTS_ENUM.ADS_RIGHT_GENERIC_ALL;
             default:
                 return 0;

@@ -8,6 +8,7 @@ using Daldalio.Adaxes.Adsi.PasswordSelfService;
 using Daldalio.Adaxes.Interop.Adsi;
 using Daldalio.Adaxes.Interop.Adsi.PasswordSelfService;
 using Daldalio.Adaxes.Web.Core.Directory;
+using Daldalio.Adaxes.Web.Core.Directory.AuthApps;
 using Daldalio.Adaxes.Web.Core.Directory.PasswordSelfService;
 using Daldalio.Adaxes.Web.Core.Directory.PasswordSelfService.Dto;
 using Daldalio.Adaxes.Web.Core.OperationExecution;
@@ -63,7 +64,7 @@ namespace Daldalio.Adaxes.Web.Infrastructure.Directory.PasswordSelfService
 			IAdmPasswordSelfServiceOps admPssOps = Adaptee;
 
 			// Any policy type other than password reset is treated as the unlock policy.
-			if (policyType == ADM_PSSPOLICYTYPE_ENUM.ADM_PSSPOLICYTYPE_PASSWORDRESET)
+			if (policyType == ADM_PSSPOLICYTYPE_ENUM.ADM_PSSPOLICYTYPE_ENROLLMENT)
 			{
 				// For password reset, no parameters are returned until the user has enrolled, so
 				// callers get null rather than an empty policy.
@@ -71,9 +72,9 @@ namespace Daldalio.Adaxes.Web.Infrastructure.Directory.PasswordSelfService
 				{
 					return null;
 				}
-				return GetPssPolicyEnrollmentParameters(admPssOps, ADM_PSSPOLICYTYPE_ENUM.ADM_PSSPOLICYTYPE_PASSWORDRESET);
+				return GetPssPolicyEnrollmentParameters(admPssOps, ADM_PSSPOLICYTYPE_ENUM.ADM_PSSPOLICYTYPE_ENROLLMENT);
 			}
-			return GetPssPolicyEnrollmentParameters(admPssOps, ADM_PSSPOLICYTYPE_ENUM.ADM_PSSPOLICYTYPE_UNLOCK);
+			return GetPssPolicyEnrollmentParameters(admPssOps, ADM_PSSPOLICYTYPE_ENUM.ADM_PSSPOLICYTYPE_EFFECTIVE);
 		}
 
 		/// <summary>
@@ -167,18 +168,18 @@ namespace Daldalio.Adaxes.Web.Infrastructure.Directory.PasswordSelfService
 			if (admEnrollmentParams.QuestionsAndAnswersEnabled)
 			{
 				bool isQuestionsAndAnswersEnrolled = false;
-				if (policyType == ADM_PSSPOLICYTYPE_ENUM.ADM_PSSPOLICYTYPE_PASSWORDRESET)
+				if (policyType == ADM_PSSPOLICYTYPE_ENUM.ADM_PSSPOLICYTYPE_ENROLLMENT)
 				{
 					// Reaching here for password reset means GetEnrollmentParams already saw
 					// IsEnrolled as true, so the questions count as enrolled.
 					isQuestionsAndAnswersEnrolled = true;
 				}
-				else // ADM_PSSPOLICYTYPE_UNLOCK
+				else // ADM_PSSPOLICYTYPE_EFFECTIVE
 				{
 					// For unlock, the answers count as enrolled only when the user's password
 					// reset policy is the same policy, because answers are stored against the
 					// password reset enrollment.
-					IAdmPasswordSelfServiceEnrollmentParameters4 passwordResetEnrollmentParams = GetAdmPolicyEnrollmentParameters(pssOps, ADM_PSSPOLICYTYPE_ENUM.ADM_PSSPOLICYTYPE_PASSWORDRESET);
+					IAdmPasswordSelfServiceEnrollmentParameters4 passwordResetEnrollmentParams = GetAdmPolicyEnrollmentParameters(pssOps, ADM_PSSPOLICYTYPE_ENUM.ADM_PSSPOLICYTYPE_ENROLLMENT);
 					if (passwordResetEnrollmentParams != null)
 					{
 						// Different policy GUIDs leave the flag false, so the user is asked to
@@ -305,7 +306,7 @@ namespace Daldalio.Adaxes.Web.Infrastructure.Directory.PasswordSelfService
 				isEnrolled = false;
 			}
 #pragma warning restore CA1031
-			return new PssAuthApplicationParams(admEnrollmentParams.TotpApplication, isEnrolled);
+			return new PssAuthApplicationParams((AuthApplication)admEnrollmentParams.TotpApplication, isEnrolled);
 		}
 
 		private bool IsTotpEnrolled(ADM_TOTPENROLLMENTAPPLICATION_ENUM application)

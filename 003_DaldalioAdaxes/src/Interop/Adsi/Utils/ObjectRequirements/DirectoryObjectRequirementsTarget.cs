@@ -21,6 +21,7 @@ namespace Daldalio.Adaxes.Interop.Adsi.Utils.ObjectRequirements
         ExchangeMessageApprovalModerator = 10,
         ExchangeMessageApprovalSender = 11,
         ExchangeBookingDelegates = 12,
-        ExchangeBookingDelegatesPolicyUsers = 13
+        ExchangeBookingDelegatesPolicyUsers = 13,
+        NamingContext = 14
     }
 }
