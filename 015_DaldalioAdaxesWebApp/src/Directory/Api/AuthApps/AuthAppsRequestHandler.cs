@@ -61,7 +61,7 @@ namespace Daldalio.Adaxes.Web.App.Directory.Api.AuthApps
         {
             ExceptionHelper.ThrowIfNull(request, nameof(request));
 
-            IDirectoryObject obj = await GetDirectoryObjectAsync(request.DirectoryObject);
+            IDirectoryObject obj = await GetDirectoryObjectAsync(request.ObjectKey);
             IAuthApplicationsOps ops = obj.As<IAuthApplicationsOps>();
 
             AuthAppActivationDto[] applications = ops.GetActivatedApps();
@@ -91,7 +91,7 @@ namespace Daldalio.Adaxes.Web.App.Directory.Api.AuthApps
         {
             ExceptionHelper.ThrowIfNull(request, nameof(request));
 
-            IDirectoryObject obj = await GetDirectoryObjectAsync(request.DirectoryObject);
+            IDirectoryObject obj = await GetDirectoryObjectAsync(request.ObjectKey);
             IAuthApplicationsOps ops = obj.As<IAuthApplicationsOps>();
 
             return ops.GenerateActivationParams();
@@ -107,7 +107,7 @@ namespace Daldalio.Adaxes.Web.App.Directory.Api.AuthApps
         {
             ExceptionHelper.ThrowIfNull(request, nameof(request));
 
-            IDirectoryObject obj = await GetDirectoryObjectAsync(request.DirectoryObject);
+            IDirectoryObject obj = await GetDirectoryObjectAsync(request.ObjectKey);
             IAuthApplicationsOps ops = obj.As<IAuthApplicationsOps>();
 
             // This only tests the key and code pair and returns whether it is valid; activation
@@ -127,7 +127,7 @@ namespace Daldalio.Adaxes.Web.App.Directory.Api.AuthApps
         {
             ExceptionHelper.ThrowIfNull(request, nameof(request));
 
-            IDirectoryObject obj = await GetDirectoryObjectAsync(request.DirectoryObject);
+            IDirectoryObject obj = await GetDirectoryObjectAsync(request.ObjectKey);
             IAuthApplicationsOps ops = obj.As<IAuthApplicationsOps>();
 
             return await ops.ActivateApplication(request.App, request.SecretKey, request.VerificationCode);
@@ -144,30 +144,30 @@ namespace Daldalio.Adaxes.Web.App.Directory.Api.AuthApps
 
             IWebInterfaceConfigurationDirectoryContainer configContainer =
                 await Context.DirectoryObjectProvider.GetWellKnownObjectAsync<IWebInterfaceConfigurationDirectoryContainer>(
-                    WellKnownDirectoryObject.Webui);
+                    Models.WellKnownDirectoryObject.WebUIConfigurationContainer);
 
             ICommonSignInConfigurationDirectoryObject commonSignInObj = configContainer.GetCommonSignInConfiguration();
             var commonSignIn = commonSignInObj.GetConfiguration(new string[] { "enabled", "autoLogon" }, false);
 
             var autoLogon = commonSignIn.AutoLogon;
             // Enabled is nullable here, so only an explicit true counts; the TOTP app is taken
-            // only when auto logon is limited to a single application.
+            // only when auto logon is off (form sign-in), the logon type that carries TOTP settings.
             if (commonSignIn.Enabled==true &&
-                autoLogon.LogonType == Models.WebApp.WebInterfaceConfiguration.SignIn.AutoLogonType.SingleApplication &&
+                autoLogon.LogonType == Models.WebApp.WebInterfaceConfiguration.SignIn.AutoLogonType.Disabled &&
                 autoLogon.TotpSettings.Enabled)
             {
                 // TotpApplication is assumed to be set whenever TOTP is enabled for
                 // single-application logon; the null-forgiving Value throws otherwise.
-                apps.Add(autoLogon.TotpSettings.TotpApplication!.Value);
+                apps.Add((AuthApplication)autoLogon.TotpSettings.TotpApplication!.Value);
             }
 
             AccountInfo? accessControlUserAccount = null;
             bool accessControlUserLoaded = false;
 
-            // Configurations are read with bypassTrashbin set, so the check covers configurations
-            // regardless of trash-bin state.
+            // Configurations are read with their referenced objects, which the access control
+            // check below needs.
             var configurations = configContainer.GetWebInterfaceConfigurationsDto(
-                new string[] { "enabled", "accessControlForUsers", "useCommonSignInSettings", "autoLogon" }, bypassTrashbin: true);
+                new string[] { "enabled", "accessControlForUsers", "useCommonSignInSettings", "autoLogon" }, true);
             foreach (var config in configurations)
             {
                 // Only enabled configurations (a null Enabled counts as enabled) with their own
@@ -197,10 +197,10 @@ namespace Daldalio.Adaxes.Web.App.Directory.Api.AuthApps
                     }
 
                     if (config.AutoLogon != null &&
-                        config.AutoLogon.LogonType == Models.WebApp.WebInterfaceConfiguration.SignIn.AutoLogonType.SingleApplication &&
+                        config.AutoLogon.LogonType == Models.WebApp.WebInterfaceConfiguration.SignIn.AutoLogonType.Disabled &&
                         config.AutoLogon.TotpSettings.Enabled)
                     {
-                        apps.Add(config.AutoLogon.TotpSettings.TotpApplication!.Value);
+                        apps.Add((AuthApplication)config.AutoLogon.TotpSettings.TotpApplication!.Value);
                     }
                 }
             }
@@ -208,8 +208,8 @@ namespace Daldalio.Adaxes.Web.App.Directory.Api.AuthApps
             IPasswordSelfServiceOps ops = obj.As<IPasswordSelfServiceOps>();
             // The user-level self-service policy takes precedence; the global policy is consulted
             // only when no user-level enrollment parameters exist.
-            var enrollmentParams = ops.GetEnrollmentParams(Interop.Adsi.PasswordSelfService.ADM_PSSPOLICYTYPE_ENUM.ADM_PSSPOLICYTYPE_USER) ??
-                ops.GetEnrollmentParams(Interop.Adsi.PasswordSelfService.ADM_PSSPOLICYTYPE_ENUM.ADM_PSSPOLICYTYPE_GLOBAL);
+            var enrollmentParams = ops.GetEnrollmentParams(Interop.Adsi.PasswordSelfService.ADM_PSSPOLICYTYPE_ENUM.ADM_PSSPOLICYTYPE_ENROLLMENT) ??
+                ops.GetEnrollmentParams(Interop.Adsi.PasswordSelfService.ADM_PSSPOLICYTYPE_ENUM.ADM_PSSPOLICYTYPE_EFFECTIVE);
             if (enrollmentParams?.AuthApp != null && enrollmentParams.AuthApp.IsEnrolled)
             {
                 apps.Add(enrollmentParams.AuthApp.Application);
