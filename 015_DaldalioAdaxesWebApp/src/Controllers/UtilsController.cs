@@ -1,7 +1,7 @@
 using Daldalio.Adaxes.Ldap;
-using System.Web.Http;
+using Microsoft.AspNetCore.Authorization;
+using Microsoft.AspNetCore.Mvc;
 using Daldalio.Adaxes.Models;
-using Daldalio.Adaxes.Models.WebApp.Principals;
 using Daldalio.Adaxes.Utils;
 using Daldalio.Adaxes.Web.App.Directory.Api;
 using Daldalio.Adaxes.Web.Common.AccessControl;
@@ -10,16 +10,16 @@ using Daldalio.Adaxes.Web.Core.Common;
 using Daldalio.Adaxes.Web.Core.Controllers;
 using Daldalio.Adaxes.Web.Core.Directory;
 using Daldalio.Adaxes.Web.Core.Directory.UserAdvancedParameters;
-using Daldalio.Adaxes.Web.Core.Utils.InputValidation;
 
 namespace Daldalio.Adaxes.Web.App.Controllers
 {
 	/// <summary>
 	/// Small helper endpoints for signed-in users.
 	/// </summary>
-	[AdmAuthorize]
-	[RoutePrefix("api/utils")]
-	public class UtilsController : ApiController
+	[Authorize]
+	[ApiController]
+	[Route("api/utils")]
+	public class UtilsController : ControllerBase
 	{
 		[HttpPost]
 		[Route("transliterate")]
