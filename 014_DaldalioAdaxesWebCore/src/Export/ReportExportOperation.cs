@@ -1,9 +1,13 @@
 using Daldalio.Adaxes.Models;
+using Daldalio.Adaxes.Web.App.Reports;
 using Daldalio.Adaxes.Web.Core.AdaxesConfiguration.Reports;
 using Daldalio.Adaxes.Web.Core.AdaxesConfiguration.Reports.Documents;
 using Daldalio.Adaxes.Web.Core.Common;
+using Daldalio.Adaxes.Web.Core.Common.Dto;
 using Daldalio.Adaxes.Web.Core.Directory.Search;
 using Daldalio.Adaxes.Web.Core.ListItems;
+using Daldalio.Adaxes.Web.Core.ListView.Columns;
+using Daldalio.Adaxes.Web.Core.ListView.DataSource;
 using Daldalio.Adaxes.Web.Core.Localization;
 using Daldalio.Adaxes.Web.Core.OperationExecution;
 using Daldalio.Adaxes.Web.Core.Utils.Binary;
@@ -17,20 +21,30 @@ namespace Daldalio.Adaxes.Web.Core.Export;
 [ServiceRegistration]
 public class ReportExportOperation : ExportOperation
 {
+    private readonly Func<IListViewColumnAdapterProvider> columnAdapterProviderFactory;
+    private readonly Func<ReportColumns, ReportListViewCustomColumnAdapterFactory> reportColumnAdapterFactoryCreator;
+    private readonly CreateDirectoryObjectDtoParametersFactory createDirectoryObjectParamsFactory;
     private IReport report;
 
     public ReportExportOperation(ReportExportOperationParams parameters,
                                  IDirectoryObjectProvider objectProvider,
                                  IDirectorySearcherFactory searcherFactory,
                                  ILocalizationContextInitializer localizationContextInitializer,
-                                 IBlobPublisher blobPublisher) :
+                                 IBlobPublisher blobPublisher,
+                                 Func<IListViewColumnAdapterProvider> columnAdapterProviderFactory,
+                                 Func<ReportColumns, ReportListViewCustomColumnAdapterFactory> reportColumnAdapterFactoryCreator,
+                                 CreateDirectoryObjectDtoParametersFactory createDirectoryObjectParamsFactory) :
         base(parameters, objectProvider, searcherFactory, localizationContextInitializer, blobPublisher)
     {
+        this.columnAdapterProviderFactory = columnAdapterProviderFactory;
+        this.reportColumnAdapterFactoryCreator = reportColumnAdapterFactoryCreator;
+        this.createDirectoryObjectParamsFactory = createDirectoryObjectParamsFactory;
     }
 
     /// <summary>
     /// Looks the report up through the well-known reports object and starts its generation with
-    /// the properties behind the columns added to the arguments.
+    /// the columns added to the arguments and mapped, as report generation maps them, through the
+    /// report's column adapters into the data fields to fetch.
     /// </summary>
     protected override async Task<IListItems> GetListItems()
     {
@@ -40,7 +54,23 @@ public class ReportExportOperation : ExportOperation
             .As<IReportQueries>();
         this.report = reportQueries.GetReport(operationParams.ReportId);
 
-        operationParams.ReportArguments.Columns.UnionWith(GetPropertiesToFetch(GetAllColumns()));
+        var reportArgs = operationParams.ReportArguments;
+        reportArgs.Columns.UnionWith(GetAllColumns());
+        var columnAdapterProvider = this.columnAdapterProviderFactory();
+        columnAdapterProvider.RegisterCustomColumnFactory(
+            this.reportColumnAdapterFactoryCreator(this.report.GetConfiguration().GetColumns()));
+        var columnAdapters = new ListViewItemFetchInfoBuilder();
+        foreach (var column in reportArgs.Columns)
+        {
+            columnAdapterProvider.GetAdapter(column).AddRequiredFetchInfo(columnAdapters, AddRequiredFetchInfoPurpose.Unknown);
+        }
+        var columnAdaptersResult = columnAdapters.GetResult();
+        reportArgs.Columns.Clear();
+        if (columnAdaptersResult.FetchItems)
+        {
+            reportArgs.Columns.UnionWith(this.createDirectoryObjectParamsFactory(Array.Empty<string>(), false).BuildAllPropertiesToFetch());
+        }
+        reportArgs.Columns.UnionWith(columnAdaptersResult.DataFieldNames);
         return this.report.Generate(operationParams.ReportArguments).GetListItems();
     }
 
