@@ -92,5 +92,11 @@ public class Program
       , ctx.Resolve<IWebUIConfigurationProviderCache>(), ctx.Resolve<ILogger>(), TimeSpan.Zero, ctx.Resolve<IWebUIConfiguratorSettingsProvider>()))
       .As<IWebUIConfigurationProvider>()
       ;
+
+    // The user picture settings of the active configuration, which the create and modify
+    // operations take.
+    containerBuilder.Register(ctx => Daldalio.Adaxes.Web.Core.Directory.UserImagePropertySettings.LoadFrom(
+        ctx.Resolve<Daldalio.Adaxes.Web.Core.AdaxesConfiguration.WebInterface.WebInterfaceConfigurationBase>()))
+      .As<Daldalio.Adaxes.Web.Core.Directory.UserImagePropertySettings>();
   }
 }
