@@ -5,47 +5,46 @@ using System.Drawing;
 using Daldalio.Adaxes.Adsi;
 using Daldalio.Adaxes.Interop;
 using Daldalio.Adaxes.Interop.Adsi;
-using Daldalio.Adaxes.Interop.Adsi.Cache;
 using Daldalio.Adaxes.Interop.Adsi.ListItems;
 using Daldalio.Adaxes.Interop.Adsi.Reports;
-using Daldalio.Adaxes.Web.Common.Core;
-using Daldalio.Adaxes.Web.Common.Core.ListItems;
-using Daldalio.Adaxes.Web.Common.Directory;
-using Daldalio.Adaxes.Web.Common.Utils;
-using Daldalio.Adaxes.Web.Common.Utils.Localization;
+using Daldalio.Adaxes.Models.OperationExecution;
+using Daldalio.Adaxes.Models.WebApp;
+using Daldalio.Adaxes.Web.Core.AdaxesConfiguration.Reports;
+using Daldalio.Adaxes.Web.Core.Directory.Schema;
+using Daldalio.Adaxes.Web.Core.Localization;
+using Daldalio.Adaxes.Web.Core.Utils.DI;
+using Daldalio.Adaxes.Web.Infrastructure.ListItems;
+using Daldalio.Adaxes.Web.Infrastructure.Utils;
 using Daldalio.Adaxes.Interop.Adsi.Search;
-using Daldalio.Adaxes.Web.Core.OperationExecution;
 
-namespace Daldalio.Adaxes.Web.Common.Reports {
+namespace Daldalio.Adaxes.Web.Infrastructure.AdaxesConfiguration.Reports {
     /// <summary>
     /// An adapter for IAdmReportChart interface.
     /// </summary>
-    public class AdmReportChartWrapper : IAdmReportChartWrapper {
+    [ServiceRegistration(typeof(IReportChart))]
+    public class ReportChart : IReportChart {
         #region fields
         // injected members
         private IAdmReportChart rawChart;
         private IAdsiConvert adsiConvert;
         private IReportConvert reportConvert;
         private IResourceProvider resourceProvider;
-        private IAdaxesServiceProvider serviceProvider;
-        private IDirectorySchemaUtils schemaUtils;
-
-        // cached values
-        private IAdaxesService adaxesService;
+        private IDirectorySchema directorySchema;
+        private IDirectoryPropertyValueConverter propertyValueConverter;
         #endregion fields
 
         #region constructors
         /// <summary>
-        /// Initializes a new instance of the <see cref="AdmReportChartWrapper"/> class.
+        /// Initializes a new instance of the <see cref="ReportChart"/> class.
         /// </summary>
         /// <param name="rawChart">The raw chart to decorate.</param>
         /// <param name="adsiConvert">The ADSI convert service.</param>
         /// <param name="reportConvert">The report convert service.</param>
         /// <param name="resourceProvider">The resource provider.</param>
-        /// <param name="serviceProvider">The service provider.</param>
-        /// <param name="schemaUtils">The schema utility methods.</param>
-        public AdmReportChartWrapper(IAdmReportChart rawChart, IAdsiConvert adsiConvert, IReportConvert reportConvert,
-            IResourceProvider resourceProvider, IAdaxesServiceProvider serviceProvider, IDirectorySchemaUtils schemaUtils) {
+        /// <param name="directorySchema">The directory schema.</param>
+        /// <param name="propertyValueConverter">The property value converter.</param>
+        public ReportChart(IAdmReportChart rawChart, IAdsiConvert adsiConvert, IReportConvert reportConvert,
+            IResourceProvider resourceProvider, IDirectorySchema directorySchema, IDirectoryPropertyValueConverter propertyValueConverter) {
 
             if (rawChart == null) {
                 throw new ArgumentNullException("rawChart");
@@ -59,23 +58,23 @@ namespace Daldalio.Adaxes.Web.Common.Reports {
             if (resourceProvider == null) {
                 throw new ArgumentNullException("resourceProvider");
             }
-            if (serviceProvider == null) {
-                throw new ArgumentNullException("serviceProvider");
+            if (directorySchema == null) {
+                throw new ArgumentNullException("directorySchema");
             }
-            if (schemaUtils == null) {
-                throw new ArgumentNullException("schemaUtils");
+            if (propertyValueConverter == null) {
+                throw new ArgumentNullException("propertyValueConverter");
             }
 
             this.rawChart = rawChart;
             this.adsiConvert = adsiConvert;
             this.reportConvert = reportConvert;
             this.resourceProvider = resourceProvider;
-            this.serviceProvider = serviceProvider;
-            this.schemaUtils = schemaUtils;
+            this.directorySchema = directorySchema;
+            this.propertyValueConverter = propertyValueConverter;
         }
         #endregion constructors
 
-        #region IAdmReportChartWrapper members
+        #region IReportChart members
         /// <summary>
         /// Gets the chart type.
         /// </summary>
@@ -95,7 +94,7 @@ namespace Daldalio.Adaxes.Web.Common.Reports {
         /// </summary>
         public ReportChartInfo GetChartInfo() {
             // Each recognised type builds its own info object. Top records also carries both
-            // column descriptors and the record count. Pie and histogram carry one entry per
+            // column descriptors and the record count. Pie and bar carry one entry per
             // configured item.
             ADM_REPORTCHARTTYPE_ENUM chartType = rawChart.Type;
             switch (chartType) {
@@ -109,18 +108,18 @@ namespace Daldalio.Adaxes.Web.Common.Reports {
                     return new ReportChartTopRecordsInfo(rawChart.Type, EnsureColorHasNoAlpha(rawChart.Color),
                         rawChart.DisplayTotalCount, displayTextColumn, orderByColumn, tr.NumberOfRecords);
                 case ADM_REPORTCHARTTYPE_ENUM.ADM_REPORTCHARTTYPE_PIE:
-                case ADM_REPORTCHARTTYPE_ENUM.ADM_REPORTCHARTTYPE_HISTOGRAM:
+                case ADM_REPORTCHARTTYPE_ENUM.ADM_REPORTCHARTTYPE_BAR:
                     ReportChartItemInfo[] items = Array.ConvertAll((
                         (IAdmReportChartMultiItem)rawChart).Items, FromRawChartItemConfig);
                     return new ReportChartMultiItemInfo(rawChart.Type, EnsureColorHasNoAlpha(rawChart.Color),
                         rawChart.DisplayTotalCount, items);
-                case ADM_REPORTCHARTTYPE_ENUM.ADM_REPORTCHARTTYPE_TOTALSIZE:
+                case ADM_REPORTCHARTTYPE_ENUM.ADM_REPORTCHARTTYPE_TOTALCOUNT:
                     return new ReportChartInfo(rawChart.Type, EnsureColorHasNoAlpha(rawChart.Color),
                         rawChart.DisplayTotalCount);
             }
-            // Any unrecognised type falls back to a NONE chart with colour 0 and no total count,
+            // Any unrecognised type falls back to an UNDEFINED chart with colour 0 and no total count,
             // so callers always get a non-null info object.
-            return new ReportChartInfo(ADM_REPORTCHARTTYPE_ENUM.ADM_REPORTCHARTTYPE_NONE, 0, false);
+            return new ReportChartInfo(ADM_REPORTCHARTTYPE_ENUM.ADM_REPORTCHARTTYPE_UNDEFINED, 0, false);
         }
 
         /// <summary>
@@ -131,7 +130,8 @@ namespace Daldalio.Adaxes.Web.Common.Reports {
                 throw new ArgumentNullException("generateReportResult");
             }
 
-            AdmListItemsSyncHolder listItemsHolder = generateReportResult.ListItemsHolder;
+            IGenerateReportResultInternal generateReportResultInternal = (IGenerateReportResultInternal)generateReportResult;
+            AdmListItemsSyncHolder listItemsHolder = generateReportResultInternal.ListItemsHolder;
             IAdmListItems reportItems = listItemsHolder.Items;
             // A failure recorded while generating the list items is raised here, before any lock
             // is taken or any chart data is computed.
@@ -159,16 +159,16 @@ namespace Daldalio.Adaxes.Web.Common.Reports {
                         rawData = CreateTopRecordsChartItems(searchResults, chartTopRecords);
                         break;
                     case ADM_REPORTCHARTTYPE_ENUM.ADM_REPORTCHARTTYPE_PIE:
-                    case ADM_REPORTCHARTTYPE_ENUM.ADM_REPORTCHARTTYPE_HISTOGRAM:
+                    case ADM_REPORTCHARTTYPE_ENUM.ADM_REPORTCHARTTYPE_BAR:
                         IAdmReportChartMultiItem chartMultiItems = (IAdmReportChartMultiItem)rawChart;
-                        rawData = chartMultiItems.CalculateChartItemValues(reportItems, generateReportResult.RawReportArguments);
+                        rawData = chartMultiItems.CalculateChartItemValues(reportItems, generateReportResultInternal.RawReportArguments);
                         break;
-                    case ADM_REPORTCHARTTYPE_ENUM.ADM_REPORTCHARTTYPE_TOTALSIZE:
+                    case ADM_REPORTCHARTTYPE_ENUM.ADM_REPORTCHARTTYPE_TOTALCOUNT:
                         // no additional data to calculate
                         break;
                     default:
                         // Only the four chart types above can produce data. Any other type fails
-                        // here, unlike GetChartInfo, which returns a NONE chart.
+                        // here, unlike GetChartInfo, which returns an UNDEFINED chart.
                         throw new NotSupportedException();
                 }
             }
@@ -176,7 +176,7 @@ namespace Daldalio.Adaxes.Web.Common.Reports {
             // The total is taken from the whole item list, not from the chart's records, so a top
             // records chart still reports the full count.
             int totalItemCount = reportItems.GetCount(true);
-            OperationResultMessage[] log = this.BuildLog(generateReportResult);
+            OperationResultMessageDto[] log = this.BuildLog(generateReportResult);
             ReportChartData result = new ReportChartData(rawData, totalItemCount, log);
             return result;
         }
@@ -185,7 +185,7 @@ namespace Daldalio.Adaxes.Web.Common.Reports {
         /// Runs the calculation.
         /// </summary>
         /// <param name="overviewItemBuilder">Report overview item builder to calculate values from.</param>
-        public ReportChartData CalculateChartData(IAdmReportOverviewItemBuilderWrapper overviewItemBuilder) {
+        public ReportChartData CalculateChartData(IReportOverviewItemBuilder overviewItemBuilder) {
             if (overviewItemBuilder == null) {
                 throw new ArgumentNullException("overviewItemBuilder");
             }
@@ -203,10 +203,10 @@ namespace Daldalio.Adaxes.Web.Common.Reports {
                     rawData = CreateTopRecordsChartItems(searchResults, tr);
                     break;
                 case ADM_REPORTCHARTTYPE_ENUM.ADM_REPORTCHARTTYPE_PIE:
-                case ADM_REPORTCHARTTYPE_ENUM.ADM_REPORTCHARTTYPE_HISTOGRAM:
+                case ADM_REPORTCHARTTYPE_ENUM.ADM_REPORTCHARTTYPE_BAR:
                     rawData = chartData;
                     break;
-                case ADM_REPORTCHARTTYPE_ENUM.ADM_REPORTCHARTTYPE_TOTALSIZE:
+                case ADM_REPORTCHARTTYPE_ENUM.ADM_REPORTCHARTTYPE_TOTALCOUNT:
                     // no additional data to calculate
                     rawData = chartData;
                     break;
@@ -214,11 +214,11 @@ namespace Daldalio.Adaxes.Web.Common.Reports {
                     throw new NotSupportedException();
             }
 
-            OperationResultMessage[] log = BuildLog(overviewItemBuilder);
+            OperationResultMessageDto[] log = BuildLog(overviewItemBuilder);
             // The item count comes from the builder rather than from a list of report items.
             return new ReportChartData(rawData, overviewItemBuilder.ReportItemCount, log);
         }
-        #endregion IAdmReportChartWrapper members
+        #endregion IReportChart members
 
         #region private methods
         /// <summary>
@@ -240,9 +240,8 @@ namespace Daldalio.Adaxes.Web.Common.Reports {
             }
 
             // default values
-            IAdaxesService service = GetAdaxesService();
             // Columns reaching this point must be strings, or the cast throws.
-            return schemaUtils.GetPropertyDisplayName(service.Schema, (string)column);
+            return directorySchema.GetPropertyDisplayName((string)column, null);
         }
 
         /// <summary>
@@ -265,15 +264,15 @@ namespace Daldalio.Adaxes.Web.Common.Reports {
         }
 
         private ReportChartItemInfo FromRawChartItemConfig(IAdmReportChartItem admItem) {
-            ReportInfo linkedReportInfo = null;
-            ReportArguments reportArguments = null;
+            ReportInfoDto linkedReportInfo = null;
+            ReportArgumentsDto reportArguments = null;
             // Reading the linked report or its arguments can fail with a COM error. In that case
             // the item is still shown, just without a link. Arguments are only converted when the
             // linked report exists and is enabled.
             try {
                 IAdmReport linkedReport = admItem.LinkedReport;
                 if (linkedReport != null && !linkedReport.Disabled) {
-                    linkedReportInfo = reportConvert.CreateReportInfo(linkedReport);
+                    linkedReportInfo = reportConvert.CreateReportInfo(linkedReport, null);
                     IAdmReportArguments linkedReportRawArguments = admItem.LinkedReportArguments;
                     if (linkedReportRawArguments != null) {
                         reportArguments = reportConvert.FromRawArguments(
@@ -289,17 +288,6 @@ namespace Daldalio.Adaxes.Web.Common.Reports {
                 linkedReportInfo, reportArguments);
         }
 
-        /// <summary>
-        /// The service is looked up once, on first use, and reused for later display-name lookups
-        /// by this wrapper.
-        /// </summary>
-        private IAdaxesService GetAdaxesService() {
-            if (adaxesService == null) {
-                adaxesService = serviceProvider.GetNearestService();
-            }
-            return adaxesService;
-        }
-
         private ReportTopRecordsItem[] CreateTopRecordsChartItems(IAdmSearchResult[] searchResults,
             IAdmReportChartTopRecords chart) {
             
@@ -312,15 +300,15 @@ namespace Daldalio.Adaxes.Web.Common.Reports {
                 string dn = null;
                 string adsPath = item.AdsPath;
                 // The DN stays null when there is no path, when the object is an approval request,
-                // or when the path is not a directory path. Only the display column gets a DN; the
+                // or when the path is not a DN path. Only the display column gets a DN; the
                 // sort column never does.
                 if (!String.IsNullOrEmpty(adsPath)) {
-                    string itemClass = adsiConvert.GetPropertyValue<string>(item, "objectClass");
+                    string itemClass = item.GetPropertyValue<string>("objectClass");
                     // The class comparison ignores case.
                     if (!StringComparer.OrdinalIgnoreCase.Equals(itemClass, "adm-ApprovalRequest")) {
                         // Valid for all except ApprovalRequest -- it's the only non-directory class.
                         AdsPath adsPathParser = new AdsPath(adsPath);
-                        if (adsPathParser.PathType == AdsPathType.Directory) {
+                        if (adsPathParser.PathType == AdsPathType.DN) {
                             dn = adsPathParser.DN;
                         }
                     }
@@ -340,22 +328,21 @@ namespace Daldalio.Adaxes.Web.Common.Reports {
             string columnName = reportConvert.ToColumnName(column);
             // A missing value stays null and skips conversion. Present values are converted by
             // column name, with the ADSI type left unknown.
-            object rawValue = adsiConvert.GetPropertyValue<object>(searchResult, columnName);
+            object rawValue = searchResult.GetPropertyValue<object>(columnName);
             if (rawValue != null) {
-                rawValue = adsiConvert.PropertyValueConverter.FromAdsiValue(columnName,
-                    ADSTYPEENUM.ADSTYPE_UNKNOWN, rawValue);
+                rawValue = propertyValueConverter.ToDto(columnName, rawValue);
             }
             return rawValue;
         }
 
-        private OperationResultMessage[] BuildLog(IGenerateReportResult generateReportResult) {
-            IList<OperationResultMessage> chartLog = null;
+        private OperationResultMessageDto[] BuildLog(IGenerateReportResult generateReportResult) {
+            IList<OperationResultMessageDto> chartLog = null;
             ADM_REPORTCHARTTYPE_ENUM chartType = rawChart.Type;
-            // Only pie, histogram and top records charts add the chart's own execution log. Total
-            // size charts get only the generation and data-retrieval sections.
+            // Only pie, bar and top records charts add the chart's own execution log. Total
+            // count charts get only the generation and data-retrieval sections.
             switch (chartType) {
                 case ADM_REPORTCHARTTYPE_ENUM.ADM_REPORTCHARTTYPE_PIE:
-                case ADM_REPORTCHARTTYPE_ENUM.ADM_REPORTCHARTTYPE_HISTOGRAM:
+                case ADM_REPORTCHARTTYPE_ENUM.ADM_REPORTCHARTTYPE_BAR:
                 case ADM_REPORTCHARTTYPE_ENUM.ADM_REPORTCHARTTYPE_TOPRECORDS:
                     IAdmExecutionLogEntryCollection chartRawLog = rawChart.Log;
                     if (chartRawLog.Count > 0) {
@@ -363,10 +350,16 @@ namespace Daldalio.Adaxes.Web.Common.Reports {
                     }
                     break;
             }
-            return this.BuildLog(generateReportResult.GetGenerationLog(), generateReportResult.GetDataRetrievalLog(), chartLog);
+            // The report result adds its own generation and data-retrieval sections.
+            ReportLogBuilder log = new ReportLogBuilder();
+            generateReportResult.BuildLog(log);
+            if (chartLog != null && chartLog.Count > 0) {
+                log.AddMessage(resourceProvider.GetString(StringKeys.ReportChartLog), chartLog);
+            }
+            return log.GetResult();
         }
 
-        private OperationResultMessage[] BuildLog(IAdmReportOverviewItemBuilderWrapper overviewItemBuilder) {
+        private OperationResultMessageDto[] BuildLog(IReportOverviewItemBuilder overviewItemBuilder) {
             return this.BuildLog(overviewItemBuilder.GetGenerationLog(), overviewItemBuilder.GetDataRetrievalLog(),
                 overviewItemBuilder.GetChartLog());
         }
@@ -375,16 +368,16 @@ namespace Daldalio.Adaxes.Web.Common.Reports {
         /// Each section is added only when its list is non-null and non-empty, in this fixed order:
         /// generation, data retrieval, chart. If all three are empty, the result holds no sections.
         /// </summary>
-        private OperationResultMessage[] BuildLog(IList<OperationResultMessage> generationLog, IList<OperationResultMessage> dataRetrievalLog, IList<OperationResultMessage> chartLog) {
+        private OperationResultMessageDto[] BuildLog(IList<OperationResultMessageDto> generationLog, IList<OperationResultMessageDto> dataRetrievalLog, IList<OperationResultMessageDto> chartLog) {
             ReportLogBuilder log = new ReportLogBuilder();
             if (generationLog != null && generationLog.Count > 0) {
-                log.AddMessage(resourceProvider.GetString("Reports.ReportGenerationLog"), generationLog);
+                log.AddMessage(resourceProvider.GetString(StringKeys.ReportGenerationLog), generationLog);
             }
             if (dataRetrievalLog != null && dataRetrievalLog.Count > 0) {
-                log.AddMessage(resourceProvider.GetString("Reports.ReportDataRetrievalLog"), dataRetrievalLog);
+                log.AddMessage(resourceProvider.GetString(StringKeys.ReportDataRetrievalLog), dataRetrievalLog);
             }
             if (chartLog != null && chartLog.Count > 0) {
-                log.AddMessage(resourceProvider.GetString("Reports.ReportChartLog"), chartLog);
+                log.AddMessage(resourceProvider.GetString(StringKeys.ReportChartLog), chartLog);
             }
             return log.GetResult();
         }
