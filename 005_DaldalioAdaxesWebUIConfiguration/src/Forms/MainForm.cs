@@ -3268,7 +3268,7 @@ namespace Daldalio.Adaxes.Web.UI.Configuration.Forms
             // pwdSelfServiceDisableCheckBox
             // 
             this.pwdSelfServiceDisableCheckBox.AutoSize = true;
-            this.pwdSelfServiceDisableCheckBox.Location = new System.Drawing.Point(9, -1);
+            this.pwdSelfServiceDisableCheckBox.Location = new System.Drawing.Point(9, 0);
             this.pwdSelfServiceDisableCheckBox.Name = "pwdSelfServiceDisableCheckBox";
             this.pwdSelfServiceDisableCheckBox.Size = ((System.Drawing.Size)(this.resources.GetObject("pwdSelfServiceDisableCheckBox.Size")));
             this.pwdSelfServiceDisableCheckBox.TabIndex = 0;
