@@ -183,7 +183,7 @@ namespace Daldalio.Adaxes.Web.UI.Configuration.Forms.Dialogs
       this.objectControlPanel.Controls.Add(this.navigationLinksLabel);
       this.objectControlPanel.Location = (Point)this.resources.GetObject("objectControlPanel.Location");
       this.objectControlPanel.TabIndex = 5;
-      this.objectControlPanel.Size = new Size(451, 417);
+      this.objectControlPanel.Size = new Size(451, 407);
       // 
       // sectionPanel
       // 
