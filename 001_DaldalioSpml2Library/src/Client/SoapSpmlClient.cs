@@ -272,6 +272,7 @@ namespace Daldalio.Spml2Library.Client
 
 			if (httpWebResponse.StatusCode == HttpStatusCode.Unauthorized)
 			{
+				httpWebResponse.Close();
 				return new Spml2UnauthorizedException( exception.Message, exception );
 			}
 			else
@@ -293,6 +294,10 @@ namespace Daldalio.Spml2Library.Client
 				catch (XmlException)
 				{
 				}
+				finally
+				{
+					httpWebResponse.Close();
+				}
 				return new Spml2Exception( exception.Message, exception );
 			}
 		}
@@ -303,7 +308,7 @@ namespace Daldalio.Spml2Library.Client
 		/// </summary>
 		private static Spml2Exception CreateExceptionFromFaultElement( XmlReader reader, Exception innerException )
 		{
-			if (reader.ReadToFollowing( "faultstring", "http://schemas.xmlsoap.org/soap/envelope/" ))
+			if (ReadToFaultString( reader ))
 			{
 				return new Spml2Exception( reader.ReadElementString(), innerException );
 			}
@@ -315,6 +320,20 @@ namespace Daldalio.Spml2Library.Client
 			{
 				return new Spml2Exception();
 			}
+		}
+
+		private static bool ReadToFaultString( XmlReader reader )
+		{
+			while (reader.Read())
+			{
+				if (reader.NodeType == XmlNodeType.Element
+					&& reader.LocalName == "faultstring"
+					&& ( reader.NamespaceURI.Length == 0 || reader.NamespaceURI == "http://schemas.xmlsoap.org/soap/envelope/" ))
+				{
+					return true;
+				}
+			}
+			return false;
 		}
 
 		private IWebClient CreateAndInitializedWebClient()
