@@ -90,9 +90,10 @@ namespace Daldalio.Spml2Library.Messages.Async
 
 		    if (StringComparer.Ordinal.Equals(xmlAttribute.Name, returnResultsAttribute))
 			{
-				// Accepts only "True" or "False" in any case, with surrounding white space; any
-				// other text, such as "1", makes Convert throw a FormatException.
-				returnResults = Convert.ToBoolean(xmlAttribute.Value, CultureInfo.InvariantCulture);
+				// Accepts "1", "0", or "True" or "False" in any case, with surrounding white space;
+				// any other text makes Convert throw a FormatException.
+				string value = xmlAttribute.Value.Trim();
+				returnResults = value == "1" ? true : value == "0" ? false : Convert.ToBoolean(value, CultureInfo.InvariantCulture);
 				// Returns so that the base handler never sees this attribute.
 				return;
 			}
@@ -120,8 +121,8 @@ namespace Daldalio.Spml2Library.Messages.Async
 			if (this.returnResults != null)
 			{
 				var attribute = xmlDocument.CreateAttribute(returnResultsAttribute);
-				// bool.ToString gives "True" or "False", which Convert.ToBoolean above reads back.
-				attribute.Value = returnResults.Value.ToString();
+				// XmlConvert.ToString gives "true" or "false", which Convert.ToBoolean above reads back.
+				attribute.Value = XmlConvert.ToString(returnResults.Value);
 				extraAttributes.Add(attribute);
 			}
 		}
