@@ -17,7 +17,7 @@ namespace Daldalio.Spml2Library.Messages.Batch
 		public const string ElementName = "batchRequest";
 
 		private ProcessingMode processingMode;
-		private OnError onError;
+		private OnError onError = OnError.Exit;
 		/// <summary>
 		/// Wrapped with this request as owner; the collection carries the nested requests as open
 		/// content, since NestedRequests is XmlIgnore.
