@@ -125,9 +125,9 @@ namespace Daldalio.Spml2Library.Messages.Bulk
 			{
 				XmlAttribute recursiveXmlAttr =
 					xmlDocument.CreateAttribute(recursiveAttribute);
-				// bool.ToString yields "True" or "False", which Convert.ToBoolean above reads
+				// XmlConvert.ToString yields "true" or "false", which Convert.ToBoolean above reads
 				// back.
-				recursiveXmlAttr.Value = this.recursive.Value.ToString();
+				recursiveXmlAttr.Value = XmlConvert.ToString(this.recursive.Value);
 				extraAttributes.Add(recursiveXmlAttr);
 			}
 		}
