@@ -181,9 +181,12 @@ namespace Daldalio.Spml2Library.Messages.Suspend
 
             if (StringComparer.Ordinal.Equals(xmlAttribute.Name, activeAttribute))
             {
-                // Convert.ToBoolean accepts only "True" or "False" in any case; the XML form "1"
-                // or "0" throws FormatException.
-                isActive = Convert.ToBoolean(xmlAttribute.Value, CultureInfo.InvariantCulture);
+                // Convert.ToBoolean accepts "True" or "False" in any case; the XML form "1"
+                // or "0" is handled separately.
+                string activeValue = xmlAttribute.Value.Trim();
+                isActive = activeValue == "1" || activeValue == "0"
+                    ? activeValue == "1"
+                    : Convert.ToBoolean(activeValue, CultureInfo.InvariantCulture);
             }
             else
             {
@@ -212,9 +215,9 @@ namespace Daldalio.Spml2Library.Messages.Suspend
             if (isActive != null)
             {
                 XmlAttribute activeAtr = xmlDocument.CreateAttribute(activeAttribute);
-                // bool.ToString gives "True" or "False", which the reader above accepts back.
+                // XmlConvert.ToString gives "true" or "false", which the reader above accepts back.
                 activeAtr.Value
-                    = isActive.Value.ToString();
+                    = XmlConvert.ToString(isActive.Value);
                 extraAttributes.Add(activeAtr);
             }
         }
