@@ -562,11 +562,11 @@ namespace Daldalio.Spml2Library.Profiles.Dsml
 				}
 
 				StringBuilder result = new StringBuilder(byteArray.Length * 2);
-				// Setting Length to Capacity fills the builder with placeholder characters, so the
-				// loop can write by index without appending. Capacity is exactly byteArray.Length
+				// Setting Length fills the builder with placeholder characters, so the
+				// loop can write by index without appending. Length is exactly byteArray.Length
 				// * 2 here, and every slot is overwritten. For example, { 0x1F, 0xA0 } becomes
 				// "1FA0".
-				result.Length = result.Capacity; // to speed up the loop
+				result.Length = byteArray.Length * 2; // to speed up the loop
 				for (int i = 0; i < byteArray.Length; ++i)
 				{
 					byte v = byteArray[i];
@@ -762,12 +762,11 @@ namespace Daldalio.Spml2Library.Profiles.Dsml
 					IConvertible iconv = value as IConvertible;
 					if (!(value is IConvertible))
 					{
-						// Both the byte and unsignedByte registrations report the unsignedByte
-						// name in this error, whichever one was requested.
+						// This error reports the unsignedByte name, whichever
+						// registration was requested.
 						throw CreateCanNotConvertException(value.GetType(), XsdTypeUnsignedByte);
 					}
-					// Negative values and values above 255 throw OverflowException, so an XSD byte
-					// such as -5 cannot be written through this converter.
+					// Negative values and values above 255 throw OverflowException.
 					v = iconv.ToByte(CultureInfo.InvariantCulture);
 				}
 				return XmlConvert.ToString(v);
@@ -775,6 +774,41 @@ namespace Daldalio.Spml2Library.Profiles.Dsml
 			public override object ConvertToObject(string value)
 			{
 				return XmlConvert.ToByte(value);
+			}
+		}
+
+		class SByteSimpleTypeConverter : SimpleTypeConverter
+		{
+			public override XmlTypeCode TypeCode
+			{
+				get
+				{
+					return XmlTypeCode.Byte;
+				}
+			}
+
+			public override string ConvertToString(object value)
+			{
+				sbyte v;
+				try
+				{
+					v = (sbyte)value;
+				}
+				catch (InvalidCastException)
+				{
+					IConvertible iconv = value as IConvertible;
+					if (!(value is IConvertible))
+					{
+						throw CreateCanNotConvertException(value.GetType(), XsdTypeByte);
+					}
+					v = iconv.ToSByte(CultureInfo.InvariantCulture);
+				}
+				return XmlConvert.ToString(v);
+			}
+
+			public override object ConvertToObject(string value)
+			{
+				return XmlConvert.ToSByte(value);
 			}
 		}
 
@@ -956,7 +990,7 @@ namespace Daldalio.Spml2Library.Profiles.Dsml
 
 				{XsdTypeAnyUri, new DefaultSimpleTypeConverter(XmlTypeCode.AnyUri)},
 				{XsdTypeBase64Binary, new Base64SimpleTypeConverter()},
-				{XsdTypeByte, new ByteSimpleTypeConverter(XmlTypeCode.Byte)},
+				{XsdTypeByte, new SByteSimpleTypeConverter()},
 				{XsdTypeBoolean, new BooleanSimpleTypeConverter()},
 				{XsdTypeDate, new DateSimpleTypeConverter()},
 				{XsdTypeDateTime, new DateTimeSimpleTypeConverter()},
