@@ -208,7 +208,7 @@ namespace Daldalio.Spml2Library.Profiles.Dsml.Schema {
       }
 
       // MemberAttributes is never null after the getter runs, so member attributes are always
-      // compared. SuperiorClasses is compared only when this instance has one.
+      // compared. SuperiorClasses match only when both are null or both are equal.
       return
         StringComparer.Ordinal.Equals(Description, other.Description) &&
         StringComparer.Ordinal.Equals(Name, other.Name) &&
@@ -217,7 +217,7 @@ namespace Daldalio.Spml2Library.Profiles.Dsml.Schema {
            : true) &&
         (SuperiorClasses != null
            ? SuperiorClasses.Equals(other.SuperiorClasses)
-           : true);
+           : other.SuperiorClasses == null);
     }
 
     /// <summary>
