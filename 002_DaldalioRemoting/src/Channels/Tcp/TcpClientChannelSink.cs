@@ -91,6 +91,10 @@ internal class TcpClientChannelSink : ClientChannelSink
                 {
                     // Retry failed eat the exception
                 }
+                catch (Exception retryEx)
+                {
+                    return new MethodCallResultMessage { Exception = retryEx };
+                }
             }
 
             return new MethodCallResultMessage { Exception = ex };
