@@ -94,23 +94,20 @@ namespace Daldalio.Remoting.Channels.Tcp
 
 		protected async Task ReadPreambleAndVersionAsync(Stream stream)
 		{
-			// A single read may return fewer than four bytes. A short read then fails the check as
-			// a bad marker rather than being retried.
-			ValidatePreamble(await ReadFromStreamAsync(stream, byteBuffer, 0, byteBuffer.Length).ConfigureAwait(false), byteBuffer);
-			ValidateVersion(await ReadFromStreamAsync(stream, byteBuffer, 0, ProtocolVersion.Length).ConfigureAwait(false), byteBuffer);
+			ValidatePreamble(await ReadFullyFromStreamAsync(stream, byteBuffer, 0, byteBuffer.Length).ConfigureAwait(false), byteBuffer);
+			ValidateVersion(await ReadFullyFromStreamAsync(stream, byteBuffer, 0, ProtocolVersion.Length).ConfigureAwait(false), byteBuffer);
 		}
 
 		protected void ReadPreambleAndVersion(Stream stream)
 		{
-			ValidatePreamble(ReadFromStream(stream, byteBuffer, 0, byteBuffer.Length), byteBuffer);
-			ValidateVersion(ReadFromStream(stream, byteBuffer, 0, ProtocolVersion.Length), byteBuffer);
+			ValidatePreamble(ReadFullyFromStream(stream, byteBuffer, 0, byteBuffer.Length), byteBuffer);
+			ValidateVersion(ReadFullyFromStream(stream, byteBuffer, 0, ProtocolVersion.Length), byteBuffer);
 		}
 
 		protected async Task<int> ReadInt32Async(Stream stream)
 		{
-			// The count read is not checked. A partial read leaves the stale bytes of an earlier
-			// value in the high positions.
-			await ReadFromStreamAsync(stream, byteBuffer, 0, 4).ConfigureAwait(false);
+			// Reads until all four bytes have arrived.
+			await ReadFullyFromStreamAsync(stream, byteBuffer, 0, 4).ConfigureAwait(false);
 			return (byteBuffer[0]) |
 				(byteBuffer[1] << 8) |
 				(byteBuffer[2] << 16) |
@@ -119,7 +116,7 @@ namespace Daldalio.Remoting.Channels.Tcp
 
 		protected int ReadInt32(Stream stream)
 		{
-			ReadFromStream(stream, byteBuffer, 0, 4);
+			ReadFullyFromStream(stream, byteBuffer, 0, 4);
 			return (byteBuffer[0]) |
 				(byteBuffer[1] << 8) |
 				(byteBuffer[2] << 16) |
@@ -235,6 +232,26 @@ namespace Daldalio.Remoting.Channels.Tcp
 				throw new IOException(Strings.ErrorConnectionWasClosed);
 			}
 			return countBytesRead;
+		}
+
+		private static int ReadFullyFromStream(Stream stream, byte[] buffer, int offset, int count)
+		{
+			int total = 0;
+			while (total < count)
+			{
+				total += ReadFromStream(stream, buffer, offset + total, count - total);
+			}
+			return total;
+		}
+
+		private static async Task<int> ReadFullyFromStreamAsync(Stream stream, byte[] buffer, int offset, int count)
+		{
+			int total = 0;
+			while (total < count)
+			{
+				total += await ReadFromStreamAsync(stream, buffer, offset + total, count - total).ConfigureAwait(false);
+			}
+			return total;
 		}
 
 		private static void ValidateVersion(int countBytes, byte[] bytes)
