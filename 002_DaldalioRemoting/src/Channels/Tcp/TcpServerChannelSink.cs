@@ -21,6 +21,8 @@ namespace Daldalio.Remoting.Channels.Tcp
 		// Networking constants.
 		// maximum delay for resending a "NoSuchObjectException" response to the client
 		private const int unknownObjectUrlMaxDelayMs = 1000;
+		// delay before accepting again after a failed accept
+		private const int acceptRetryDelayMs = 1000;
 
 		// Thread-Safe Singleton access variable
 		private static IPAddress machineAddress;
@@ -119,7 +121,8 @@ namespace Daldalio.Remoting.Channels.Tcp
 		}
 
 		/// <summary>
-		/// The loop exits on cancellation. Other accept errors are ignored and accepting goes on.
+		/// The loop exits on cancellation or when the listener is disposed. After other accept errors,
+		/// accepting goes on after a short wait.
 		/// </summary>
 		private async void DoAcceptTcpClients(CancellationToken cancellationToken)
 		{
@@ -138,7 +141,15 @@ namespace Daldalio.Remoting.Channels.Tcp
 				{
 					break;
 				}
-				catch (Exception) { }
+				catch (InvalidOperationException)
+				{
+					// Also ObjectDisposedException: the listener is stopped or disposed.
+					break;
+				}
+				catch (Exception)
+				{
+					await Task.Delay(acceptRetryDelayMs).ConfigureAwait(false);
+				}
 				if (cancellationToken.IsCancellationRequested)
 				{
 					breakLoop = true;
