@@ -176,6 +176,11 @@ namespace Daldalio.Remoting.Serialization
 
 		private Type? ResolveType(Assembly assembly, string typeName, bool ignoreCase)
 		{
+			if (assembly == null)
+			{
+				assembly = typeof(object).Assembly;
+			}
+
 			var typeFullName = new TypeFullName(typeName, assembly.GetName());
 			if (this.blacklistedTypes.Contains(typeFullName))
 			{
