@@ -643,7 +643,7 @@ namespace Daldalio.Adaxes.Adsi
 			{
 				IAdaxesService service = GetLocalAdaxesService();
 				IADs root = BindToBackendRootDse(service);
-				root.Put("adm-CleanUpOnShutdown", true);
+				root.Put("adm-CleanUpOnShutdown", cleanupOnShutdown.Value);
 				root.SetInfo();
 			}
 			catch (System.Runtime.InteropServices.COMException ex)
@@ -665,6 +665,8 @@ namespace Daldalio.Adaxes.Adsi
 			// When a credential was given, the secret is written while impersonating it with an
 			// interactive logon. Any failure is reported as ERROR_DS_UNWILLING_TO_PERFORM carrying
 			// the original message.
+			if (!value)
+				return;
 			if (credential != null)
 			{
 				try
