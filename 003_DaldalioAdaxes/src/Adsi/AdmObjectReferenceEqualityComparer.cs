@@ -80,9 +80,11 @@ namespace Daldalio.Adaxes.Adsi
 
             // Must agree with Equals: if the identity cannot be extracted, hash the reference
             // object itself so that references equal only by object.Equals still hash alike.
-            return originalValue != null
-                ? originalValue.GetHashCode()
-                : obj.GetHashCode();
+            return originalValue is string dn
+                ? StringComparer.OrdinalIgnoreCase.GetHashCode(dn)
+                : originalValue != null
+                    ? originalValue.GetHashCode()
+                    : obj.GetHashCode();
         }
         
         private enum ReferenceType
@@ -109,7 +111,7 @@ namespace Daldalio.Adaxes.Adsi
             string originalValueY =
                 AdmObjectReference.ExtractObjectDN(y);
             // DNs compare ordinal and case-insensitive, so "CN=A,DC=x" equals "cn=a,dc=x"; this
-            // differs from the default string hash used in GetHashCode.
+            // matches the case-insensitive string hash used in GetHashCode.
             return !(originalValueX is null || originalValueY is null)
                 ? StringComparer.OrdinalIgnoreCase.Equals(
                     originalValueX,
