@@ -206,7 +206,11 @@ namespace Daldalio.Adaxes.Adsi
 		/// </summary>
 		public string Version
 		{
-			get { return this.version.ToString(4); }
+			get
+			{
+				return new System.Version(this.version.Major, this.version.Minor,
+					Math.Max(this.version.Build, 0), Math.Max(this.version.Revision, 0)).ToString(4);
+			}
 		}
 
 		/// <summary>
