@@ -312,7 +312,7 @@ namespace Daldalio.Adaxes.Adsi
             public BestServiceCache(DomainServicesCache domain2ServicesCache)
             {
                 this.domain2ServicesCache = domain2ServicesCache;
-                this.items = new Dictionary<string, BestServiceCacheItem>();
+                this.items = new Dictionary<string, BestServiceCacheItem>(StringComparer.OrdinalIgnoreCase);
                 this.timer = new System.Timers.Timer(timerInterval);
                 this.timer.Elapsed += BestServiceCacheTimer_Elapsed;
                 // One-shot timer; the Elapsed handler restarts it when done.
