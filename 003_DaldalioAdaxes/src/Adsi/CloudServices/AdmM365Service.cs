@@ -39,6 +39,7 @@ namespace Daldalio.Adaxes.Adsi.CloudServices
                 throw new ArgumentNullException(nameof(prototype));
             }
             this.enabled = prototype.Enabled;
+            this.unavailable = prototype.Unavailable;
             this.serviceName = prototype.ServiceName;
             this.autoAssignable = prototype.AutoAssignable;
             this.customDisplayName = prototype.CustomDisplayName;
@@ -113,8 +114,7 @@ namespace Daldalio.Adaxes.Adsi.CloudServices
                 return false;
             }
 
-            // Names match without regard to case, but the hash below uses the case-sensitive
-            // string hash, so two services that are equal here can hash differently.
+            // Names match without regard to case, and the hash below ignores case as well.
             return string.Equals(serviceName, service.serviceName, StringComparison.OrdinalIgnoreCase) &&
                    enabled == service.enabled &&
                    autoAssignable == service.autoAssignable &&
@@ -125,7 +125,7 @@ namespace Daldalio.Adaxes.Adsi.CloudServices
         /// <inheritdoc />
         public override int GetHashCode()
         {
-            var result = serviceName != null ? serviceName.GetHashCode() : 0;
+            var result = serviceName != null ? StringComparer.OrdinalIgnoreCase.GetHashCode(serviceName) : 0;
             result = (result * 397) ^ enabled.GetHashCode();
             result = (result * 397) ^ autoAssignable.GetHashCode();
             result = (result * 397) ^ unavailable.GetHashCode();
