@@ -38,6 +38,7 @@ namespace Daldalio.Adaxes.Adsi.CloudServices
             this.totalUnits = prototype.TotalUnits;
             this.consumedUnits = prototype.ConsumedUnits;
             this.displayName = prototype.DisplayName;
+            this.isUnavailable = prototype.IsUnavailable;
         }
 
         public AdmM365SkuInfo()
@@ -112,8 +113,9 @@ namespace Daldalio.Adaxes.Adsi.CloudServices
             totalUnits = XmlSerializationHelper.ReadIntAttribute(reader, totalUnitsAttr, null, false);
             consumedUnits = XmlSerializationHelper.ReadIntAttribute(reader, consumedUnitsAttr, null, false);
             displayName = XmlSerializationHelper.ReadStringAttribute(reader, displayNameAttr, null, false);
-            // The reader is not moved past the element here.
+            // The reader is moved past the element once the attributes are read.
             isUnavailable = XmlSerializationHelper.ReadBoolAttribute(reader, isUnavailableAttr, null, false);
+            reader.Skip();
         }
 
         public void WriteXml(XmlWriter writer)
