@@ -77,9 +77,9 @@ namespace Daldalio.Adaxes.Adsi.CloudServices.Office365
 			this.skuPartNumber = prototype.SkuPartNumber;
 			this.totalUnits = prototype.TotalUnits;
 			this.consumedUnits = prototype.ConsumedUnits;
-			// The unavailable flag is not copied, so copies built from a prototype always report
-			// the sku as available.
+			// The unavailable flag is copied as well, so the copy reports the same availability.
 			this.displayName = prototype.DisplayName;
+			this.isUnavailable = prototype.IsUnavailable;
 		}
 
 
@@ -222,7 +222,7 @@ namespace Daldalio.Adaxes.Adsi.CloudServices.Office365
 				throw new System.ArgumentNullException(nameof(reader));
 
 			// The reader must be positioned on the element itself because all values are read as
-			// attributes of it; the reader is not advanced past the element.
+			// attributes of it; the reader is then advanced past the element.
 			if (reader.NodeType != XmlNodeType.Element)
 				throw new System.ArgumentException(Strings.ErrorCurrentNodeMustBeElement, "reader");
 
@@ -235,6 +235,9 @@ namespace Daldalio.Adaxes.Adsi.CloudServices.Office365
 			this.consumedUnits = XmlSerializationHelper.ReadIntAttribute(reader, ConsumedUnitsAttr, null, false);
 			this.displayName = XmlSerializationHelper.ReadStringAttribute(reader, DisplayNameAttr, null, false);
 			this.isUnavailable = XmlSerializationHelper.ReadBoolAttribute(reader, IsUnavailableAttr, null, false);
+
+			reader.MoveToElement();
+			reader.Skip();
 		}
 
 
