@@ -507,8 +507,10 @@ namespace Daldalio.Adaxes.Adsi.Exchange
 			}
 
 			// Parameter values are copied by the base class. Here only the plain fields are
-			// copied, and the linked-mailbox fields are not copied here at all.
+			// copied, including the linked-mailbox fields.
 			storageDatabase = sourceParameters.storageDatabase;
+			linkedMailbox = sourceParameters.linkedMailbox;
+			linkedMailboxTrustedDomains = sourceParameters.linkedMailboxTrustedDomains == null ? null : (string[])sourceParameters.linkedMailboxTrustedDomains.Clone();
 			usageInfo = sourceParameters.usageInfo;
 			usageInfoException = sourceParameters.usageInfoException;
 			// The proxy wraps the source's loader and is not carried over. It is rebuilt lazily
