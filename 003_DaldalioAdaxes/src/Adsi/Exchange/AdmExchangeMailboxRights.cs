@@ -1395,6 +1395,7 @@ namespace Daldalio.Adaxes.Adsi.Exchange
 				{
 					reader.ReadEndElement();
 				}
+				reader.MoveToContent();
 			}
 
 			reader.ReadEndElement(); // xmlElementAutoMappings
