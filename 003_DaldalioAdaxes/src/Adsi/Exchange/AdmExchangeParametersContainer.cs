@@ -98,13 +98,23 @@ namespace Daldalio.Adaxes.Adsi.Exchange
                 return;
             }
 
-            // Only keys this container already has are replaced, so the copy never adds new child
-            // containers. The same child instances are shared between source and target.
+            // Only keys this container already has are copied, so the copy never adds new child
+            // containers. Nested containers copy into this container's own child instances.
             foreach (KeyValuePair<string, IExchangeParametersContainer> pair in sourceContainer.ParameterContainers)
             {
                 if (this.ParameterContainers.ContainsKey(pair.Key))
                 {
-                    this.ParameterContainers[pair.Key] = pair.Value;
+                    AdmExchangeParametersContainer targetChild =
+                        this.ParameterContainers[pair.Key] as AdmExchangeParametersContainer;
+                    ExchangeParametersContainer sourceChild = pair.Value as ExchangeParametersContainer;
+                    if (targetChild != null && sourceChild != null && !ReferenceEquals(targetChild, sourceChild))
+                    {
+                        targetChild.CopyFrom(sourceChild);
+                    }
+                    else
+                    {
+                        this.ParameterContainers[pair.Key] = pair.Value;
+                    }
                 }
             }
         }
