@@ -24,7 +24,7 @@ namespace Daldalio.Adaxes.Adsi.ListItems
         }
 
         /// <summary>
-        /// This overload sets no HRESULT, which means clones made through Clone lose the 1223 code.
+        /// This overload sets no HRESULT; Clone copies the code of the original onto the clone.
         /// </summary>
         public ListItemsGenerationAbortedException(string message, Exception inner) : base(message, inner)
         {
@@ -36,7 +36,9 @@ namespace Daldalio.Adaxes.Adsi.ListItems
 
         public override Exception Clone(Exception innerException)
         {
-            return new ListItemsGenerationAbortedException(this.Message, innerException);
+            var clone = new ListItemsGenerationAbortedException(this.Message, innerException);
+            clone.HResult = this.HResult;
+            return clone;
         }
     }
 }
