@@ -19,11 +19,11 @@ namespace Daldalio.Adaxes.Adsi
     {
         /// <summary>
         /// Set to null after initialization. Later calls see isInitialized and never reach the
-        /// lock; isInitialized is not volatile, so a thread that does not yet see the flag as true
-        /// could reach lock(null) and get ArgumentNullException.
+        /// lock; a thread that read the flag as false just before it was set locks on a fresh
+        /// object instead and then sees the flag as true.
         /// </summary>
         private static object objectLock = new object();
-        private static bool isInitialized;
+        private static volatile bool isInitialized;
 
         /// <summary>
         /// Performs an initialization of the assembly.
@@ -32,7 +32,7 @@ namespace Daldalio.Adaxes.Adsi
         {
             if (!isInitialized)
             {
-                lock (objectLock)
+                lock (objectLock ?? new object())
                 {
                     if (!isInitialized)
                     {
