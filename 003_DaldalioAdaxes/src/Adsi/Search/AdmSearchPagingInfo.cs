@@ -84,7 +84,7 @@ namespace Daldalio.Adaxes.Adsi.Search
             }
             set
             {
-                if (offset <= 0)
+                if (value <= 0)
                     throw new ArgumentOutOfRangeException("value", Strings.ErrorParameterMustBePositive);
                 this.offset = value;
             }
@@ -101,7 +101,7 @@ namespace Daldalio.Adaxes.Adsi.Search
             }
             set
             {
-                if (offset <= 0)
+                if (value <= 0)
                     throw new ArgumentOutOfRangeException("value", Strings.ErrorParameterMustBePositive);
                 this.length = value;
             }
