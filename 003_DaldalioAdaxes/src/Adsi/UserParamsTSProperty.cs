@@ -102,7 +102,10 @@ namespace Daldalio.Adaxes.Adsi
         public void WriteData(UserParamsWriter writer)
         {
             var nameBytes = System.Text.Encoding.Unicode.GetBytes(name);
-            var valueBytes = ConvertPropertyValueToBytes(_value);
+            var valueBytes = ConvertPropertyValueToBytes(
+                _value is string stringValue && UnicodeStringPropertyNames.Contains(name)
+                    ? System.Text.Encoding.Unicode.GetBytes(stringValue + "\0")
+                    : _value);
 
             writer.WriteInt16((short)nameBytes.Length);
             writer.WriteInt16((short)valueBytes.Length);
@@ -194,8 +197,8 @@ namespace Daldalio.Adaxes.Adsi
 
             if (value is string stringValue)
             {
-                // Every string is written as ASCII with a NUL terminator, including values for the
-                // wide-string (W) names that Parse decodes as UTF-16.
+                // A string is written as ASCII with a NUL terminator. Values for the wide-string (W)
+                // names are already turned into UTF-16 bytes by WriteData before they reach here.
                 result = System.Text.Encoding.ASCII.GetBytes(stringValue + "\0");
             }
             else if (value.GetType() == typeof(int))
