@@ -106,9 +106,10 @@ namespace Daldalio.Adaxes.Adsi.Utils
         /// </returns>
         public bool Equals(GroupTypeValue other)
         {
-            // Equality and the hash use only OnPremise and Azure. Two values that differ only in
-            // AzureSecurityEnabled compare equal.
-            return this.OnPremise == other.OnPremise && this.Azure == other.Azure;
+            // Equality uses OnPremise, Azure and AzureSecurityEnabled. The hash uses only OnPremise
+            // and Azure.
+            return this.OnPremise == other.OnPremise && this.Azure == other.Azure &&
+                this.AzureSecurityEnabled == other.AzureSecurityEnabled;
         }
 
         /// <summary>
