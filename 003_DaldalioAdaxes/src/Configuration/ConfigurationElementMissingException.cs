@@ -27,7 +27,7 @@ namespace Daldalio.Adaxes.Configuration
 		/// </summary>
 		/// <param name="elementName">Name of configuration element.</param>
 		public ConfigurationElementMissingException(string elementName) :
-			base(BuildErrorMessage(elementName)) { }
+			base(BuildErrorMessage(elementName)) { this.elementName = elementName; }
 
 		/// <summary>
 		/// Initializes a new instance of the <see cref="ConfigurationElementMissingException"/> class.
@@ -37,7 +37,7 @@ namespace Daldalio.Adaxes.Configuration
 		/// cause of the current <see cref="ConfigurationElementMissingException"/>, or a null reference (<b>Nothing</b>
 		/// in Visual Basic) if no inner exception is specified.</param>
 		public ConfigurationElementMissingException(string elementName, Exception innerException) :
-			base(BuildErrorMessage(elementName), innerException) { }
+			base(BuildErrorMessage(elementName), innerException) { this.elementName = elementName; }
 
 		/// <summary>
 		/// Initializes a new instance of the <see cref="ConfigurationElementMissingException"/> class.
@@ -75,8 +75,8 @@ namespace Daldalio.Adaxes.Configuration
 		{
 			if (info != null)
 			{
-                // ElementName is never set by the public constructors, so the stored value is
-                // empty unless the exception was itself deserialized.
+                // ElementName is empty when the exception was built with the parameterless
+                // constructor.
                 info.AddValue(ElementSerializationName, this.ElementName);
 			}
 			base.GetObjectData(info, context);
