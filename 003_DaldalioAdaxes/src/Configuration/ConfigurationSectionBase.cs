@@ -31,7 +31,7 @@ namespace Daldalio.Adaxes.Configuration
 				ConfigurationPropertyCollection properties = base.Properties;
 				
 				// Double-checked lock so that the attributes are added at most once; the flag is
-				// static and shared by all derived section types.
+				// kept per section instance, so every derived section type gets the attributes.
 				if (!extraPropertiesAdded)
 				{
 					lock (propertiesSyncRoot)
@@ -61,7 +61,7 @@ namespace Daldalio.Adaxes.Configuration
         #region Private fields
 
         private static readonly object propertiesSyncRoot = new object();
-		private static bool extraPropertiesAdded = false;
+		private bool extraPropertiesAdded = false;
 
 		#endregion
 	}
