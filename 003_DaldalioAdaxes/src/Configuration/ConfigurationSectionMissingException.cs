@@ -27,7 +27,7 @@ namespace Daldalio.Adaxes.Configuration
 		/// </summary>
 		/// <param name="sectionName">Name of the missing section.</param>
 		public ConfigurationSectionMissingException(string sectionName) :
-			base(BuildErrorMessage(sectionName)) { }
+			base(BuildErrorMessage(sectionName)) { this.sectionName = sectionName; }
 
 		/// <summary>
 		/// Initializes a new instance of <see cref="ConfigurationSectionMissingException"/> class.
@@ -35,7 +35,7 @@ namespace Daldalio.Adaxes.Configuration
 		/// <param name="sectionName">Name of the missing section.</param>
 		/// <param name="innerException">The exception that is the cause of the current exception.</param>
 		public ConfigurationSectionMissingException(string sectionName, Exception innerException) :
-			base(BuildErrorMessage(sectionName), innerException) { }
+			base(BuildErrorMessage(sectionName), innerException) { this.sectionName = sectionName; }
 
 		/// <summary>
 		/// Initializes a new instance of <see cref="ConfigurationSectionMissingException"/> class.
@@ -72,8 +72,8 @@ namespace Daldalio.Adaxes.Configuration
 		{
 			if (info != null)
 			{
-				// SectionName is empty unless the exception was deserialized, since the public
-				// constructors never set it.
+				// SectionName is empty when the exception was built with the parameterless
+				// constructor.
 				info.AddValue(sectionSerializationName, this.SectionName);
 			}
 			base.GetObjectData(info, context);
