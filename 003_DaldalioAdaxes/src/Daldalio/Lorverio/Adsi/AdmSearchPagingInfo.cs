@@ -53,8 +53,8 @@ namespace Daldalio.Adaxes.Adsi
             get { return this.offset; }
             set
             {
-                // This check tests the current offset, not the incoming value.
-                if (this.offset <= 0) {
+                // This check tests the incoming value.
+                if (value <= 0) {
                     throw new System.ArgumentOutOfRangeException(
                         "value", Strings.ErrorParameterMustBePositive);
                 }
@@ -68,8 +68,8 @@ namespace Daldalio.Adaxes.Adsi
             get { return this.length; }
             set
             {
-                // This check tests the offset, not the incoming length.
-                if (this.offset <= 0) {
+                // This check tests the incoming length.
+                if (value <= 0) {
                     throw new System.ArgumentOutOfRangeException(
                         "value", Strings.ErrorParameterMustBePositive);
                 }
