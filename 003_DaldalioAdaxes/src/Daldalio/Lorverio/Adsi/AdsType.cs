@@ -317,7 +317,7 @@ namespace Daldalio.Adaxes.Adsi
 
             public override string Serialize(object value)
             {
-                return ((int)value).ToString(CultureInfo.InvariantCulture);
+                return System.Convert.ToInt32(value, CultureInfo.InvariantCulture).ToString(CultureInfo.InvariantCulture);
             }
 
             public override object Deserialize(string source)
@@ -327,8 +327,7 @@ namespace Daldalio.Adaxes.Adsi
 
             /// <summary>
             /// Unlike the other types, this check throws on null instead of returning false. It
-            /// also accepts short, even though Serialize casts to int and would fail to unbox a
-            /// boxed short.
+            /// also accepts short, which Serialize widens to int.
             /// </summary>
             public override bool IsTypeSuitable(object value)
             {
