@@ -57,9 +57,9 @@ namespace Daldalio.Adaxes.Directory.Criteria
 			Int32 hashCode = 0;
 			foreach (string type in types)
 			{
-				// string.GetHashCode is case-sensitive, unlike the case-insensitive type
+				// The type name is hashed ignoring case, matching the case-insensitive type
 				// comparison in Equals.
-				hashCode ^= type.GetHashCode();
+				hashCode ^= StringComparer.OrdinalIgnoreCase.GetHashCode(type);
 				hashCode ^= CriteriaItemEqualityComparer.Instance.GetHashCode(obj[type]);
 			}
 
