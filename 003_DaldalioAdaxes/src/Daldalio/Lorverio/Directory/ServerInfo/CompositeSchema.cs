@@ -336,7 +336,8 @@ namespace Daldalio.Adaxes.Directory.ServerInfo
 				// The hash is XORed onto its current value, so each call accumulates on top of
 				// earlier ones; injecting the same set twice cancels its contribution.
 				objectclassExtensionsHash ^= StringComparer.OrdinalIgnoreCase.GetHashCode(pair.Key);
-				objectclassExtensionsHash ^= StringComparer.OrdinalIgnoreCase.GetHashCode(pair.Value.ExtendingClass);
+				if (pair.Value.ExtendingClass != null)
+					objectclassExtensionsHash ^= StringComparer.OrdinalIgnoreCase.GetHashCode(pair.Value.ExtendingClass);
 				foreach (string value in pair.Value.AuxilaryObjectClasses)
 					objectclassExtensionsHash ^= StringComparer.OrdinalIgnoreCase.GetHashCode(value);
 			}
