@@ -1654,7 +1654,7 @@ namespace Daldalio.Adaxes.Utils
 
 				// The last pair may end without a trailing ';'. Text after the last ';' that has
 				// no '=' is dropped.
-				if ((propertyName != null) && !TryAddProperty(propertyName, propertyValue, result))
+				if ((propertyName != null) && !TryAddProperty(propertyName, buffer.ToString(), result))
 				{
 					return false;
 				}
@@ -2430,7 +2430,7 @@ namespace Daldalio.Adaxes.Utils
                     number -= 128;
                 }
 
-                if ((number & 96) != 0)
+                if ((number & 96) == 96)
                 {
                     AddCommaSeparator(result);
                     result.Append(
