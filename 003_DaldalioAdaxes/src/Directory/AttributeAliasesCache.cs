@@ -229,6 +229,9 @@ namespace Daldalio.Adaxes.Directory
                 catch (XmlException)
                 {
                 }
+                catch (InvalidOperationException)
+                {
+                }
 
                 // A file that cannot be read or fails validation also leaves an empty cache for
                 // the life of the process.
