@@ -227,7 +227,7 @@ namespace Daldalio.Adaxes.Directory
             settings.IgnoreWhitespace = true;
 
             // Schema locations named in the file are honoured, so a document that fails validation
-            // raises an XmlException and falls back to an empty cache.
+            // makes Deserialize throw and falls back to an empty cache.
             settings.ValidationType = ValidationType.Schema;
             settings.ValidationFlags = XmlSchemaValidationFlags.ProcessSchemaLocation;
             using (XmlReader reader = XmlReader.Create(filePath, settings))
@@ -241,6 +241,9 @@ namespace Daldalio.Adaxes.Directory
                 {
                 }
                 catch (XmlException)
+                {
+                }
+                catch (InvalidOperationException)
                 {
                 }
 
