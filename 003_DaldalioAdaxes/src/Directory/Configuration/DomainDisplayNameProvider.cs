@@ -166,12 +166,13 @@ namespace Daldalio.Adaxes.Directory.Configuration
                     // otherwise only the check time moves forward.
                     if (lastKnownUsnChanged != usnChanged || displayNames == null)
                     {
-                        lastKnownUsnChanged = usnChanged;
                         // A new dictionary is filled and then replaces the old one, so readers
                         // never see it while it is being changed.
-                        displayNames =
+                        var newDisplayNames =
                             new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
-                        GetDomainDisplayNames(displayNames);
+                        GetDomainDisplayNames(newDisplayNames);
+                        displayNames = newDisplayNames;
+                        lastKnownUsnChanged = usnChanged;
                     }
 
                     LastCheckTime = now;
