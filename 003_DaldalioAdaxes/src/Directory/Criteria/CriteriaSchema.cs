@@ -1553,7 +1553,7 @@ namespace Daldalio.Adaxes.Directory.Criteria
                 // A non-Adaxes class gets the general multi-directory listing.
                 if (!objectClass.IsAdaxesObjectClass())
                 {
-                    return GetProperties(name);
+                    return base.GetProperties(objectTypeNames);
                 }
 
                 var result = new List<CriteriaProperty>();
