@@ -259,6 +259,14 @@ namespace Daldalio.Adaxes.Directory.Criteria.PSExpressionParser
                 }
 
                 var value = GetValue(operatorAst.Right);
+
+                // (eq|ne) $null convert to empty criteria and cannot be merged with other values
+                if (value == null && (StringComparer.OrdinalIgnoreCase.Equals(uniformOperator, "eq") ||
+                    StringComparer.OrdinalIgnoreCase.Equals(uniformOperator, "ne")))
+                {
+                    return false;
+                }
+
                 tmpValues.Add(value);
             }
 
