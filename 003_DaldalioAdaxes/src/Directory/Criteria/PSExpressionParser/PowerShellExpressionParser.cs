@@ -25,8 +25,13 @@ namespace Daldalio.Adaxes.Directory.Criteria.PSExpressionParser
 
         public ExpressionAst ParseExpression(string input)
         {
+            ungotToken = null;
             tokenizer.Initialize(input);
-            return ExpressionRule();
+            ExpressionAst result = ExpressionRule();
+            Token token = NextToken();
+            if (token.Kind != TokenKind.EndOfInput)
+                throw ParseErrorHelper.Create(token.Extent.StartColumnNumber);
+            return result;
         }
 
         /// <summary>
