@@ -426,6 +426,7 @@ namespace Daldalio.Adaxes.Directory.Schema
 			foreach (var item in schema.ObjectClasses)
 			{
 				if (!classesWithAttribute.Contains(item.Name) &&
+					IsApplicable(item) &&
 					IsAnySuperiorOrAuxiliaryInSet(item, classesWithAttribute))
 				{
 					classesWithAttribute.Add(item.Name);
