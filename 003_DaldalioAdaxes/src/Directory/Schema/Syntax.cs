@@ -448,8 +448,8 @@ namespace Daldalio.Adaxes.Directory.Schema
             }
 
             // Values that are neither binary nor string after conversion are formatted from the
-            // original input with its default ToString, not from the converted value.
-            return value.ToString();
+            // converted value with its default ToString.
+            return object_value.ToString();
         }
 
         /// <summary>
