@@ -46,7 +46,7 @@ namespace Daldalio.Adaxes.Directory.Schema.Syntaxes
 				UserParamsValue upv;
 				// Text that does not parse as a settings list is stored verbatim rather than
 				// rejected.
-				if (!TryParseTerminalServiceSettings(vs, context, out upv))
+				if (vs.IndexOf(nameValueSeparator) < 0 || !TryParseTerminalServiceSettings(vs, context, out upv))
 				{
 					return value;
 				}
