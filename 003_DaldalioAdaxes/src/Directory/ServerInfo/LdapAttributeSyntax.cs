@@ -456,7 +456,7 @@ namespace Daldalio.Adaxes.Directory.ServerInfo
 		/// or null if there is none.</summary>
 		public static LdapAttributeSyntax GetCached(string syntaxOid)
 		{
-			// Lazy seeding with a double check: the unlocked test skips the lock on later calls
+			// Lazy seeding with a double check: the unlocked test skips the seeding on later calls
 			// and the second test under the lock stops two threads from both adding the table,
 			// which would throw on duplicate keys.
 			if (cache.Count == 0)
@@ -474,9 +474,12 @@ namespace Daldalio.Adaxes.Directory.ServerInfo
 			}
 
 			LdapAttributeSyntax result;
-			// The lookup runs outside the lock, so it can overlap an Add from Acquire. A null OID
+			// The lookup runs under the lock, so it cannot overlap an Add from Acquire. A null OID
 			// makes TryGetValue throw.
-			cache.TryGetValue(syntaxOid, out result);
+			lock (cache)
+			{
+				cache.TryGetValue(syntaxOid, out result);
+			}
 			return result;
 		}
 
