@@ -239,9 +239,11 @@ namespace Daldalio.Adaxes.Directory.ServerInfo
 				substring = schema.GetMatchingRule((string)substring);
 			}
 			// The syntax is resolved through the shared cache, not the schema; an unknown OID is
-			// added as human-readable with no description. A missing syntax passes null to
-			// Acquire, whose cache lookup then throws.
-			syntax = LdapAttributeSyntax.Acquire((string)syntax, null, true, null);
+			// added as human-readable with no description. A missing syntax is left null.
+			if (syntax != null)
+			{
+				syntax = LdapAttributeSyntax.Acquire((string)syntax, null, true, null);
+			}
 		}
 
 		/// <summary>Returns a copy of this instance.</summary>
@@ -309,7 +311,10 @@ namespace Daldalio.Adaxes.Directory.ServerInfo
 			}
 
 			// Keep only the object identifier of the syntax
-			syntax = other.Syntax.ObjectIdentifier;
+			if (other.Syntax != null)
+			{
+				syntax = other.Syntax.ObjectIdentifier;
+			}
 		}
 
 		#endregion Auxiliary
