@@ -296,13 +296,19 @@ namespace Daldalio.Adaxes.Directory.ServerInfo
 
             /// <summary>
             /// Normal form is whatever DN.ToString produces after parsing. Input that does not
-            /// parse as a DN throws instead of coming back unchanged.
+            /// parse as a DN throws instead of coming back unchanged. The DN-with-binary and
+            /// DN-with-string syntaxes, which inherit this, return their values unchanged.
             /// </summary>
             public override string NormalizeObject(string value)
             {
                 if (value == null)
                 {
                     throw new ArgumentNullException("value");
+                }
+
+                if (NtdsSyntax != NtdsSyntax.DistinguishedName)
+                {
+                    return value;
                 }
 
                 DN dn = new DN(value);
@@ -318,6 +324,11 @@ namespace Daldalio.Adaxes.Directory.ServerInfo
                 if (value == null)
                 {
                     throw new ArgumentNullException("value");
+                }
+
+                if (NtdsSyntax != NtdsSyntax.DistinguishedName)
+                {
+                    return value;
                 }
 
                 UTF8Encoding encoding = CheckedUtf8Decoder;
