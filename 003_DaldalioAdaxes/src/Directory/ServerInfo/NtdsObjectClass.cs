@@ -883,6 +883,7 @@ namespace Daldalio.Adaxes.Directory.ServerInfo
             this.defaultSecurityDescriptor = other.defaultSecurityDescriptor;
             this.category = other.category;
             this.systemFlags = other.systemFlags;
+            this.isArtificial = other.isArtificial;
 
             // The bit arrays are shared with the source rather than copied, so any in-place change
             // to them affects both instances.
