@@ -37,7 +37,7 @@ namespace Daldalio.Adaxes.Directory.ServerInfo
 		private LdapContentRule[] contentRules;
 		private IDictionary<String, LdapContentRule> contentRulesMap;
 
-		private static LdapMatchingRule[] matchingRules;
+		private static volatile LdapMatchingRule[] matchingRules;
 		private static IDictionary<String, LdapMatchingRule> matchingRulesMap;
 
 
@@ -1172,8 +1172,8 @@ namespace Daldalio.Adaxes.Directory.ServerInfo
 				{
 					if (matchingRules == null)
 					{
-						// Assigns matchingRules before matchingRulesMap. A thread that passes the
-						// unlocked check between those two steps can find the map still null.
+						// Assigns matchingRulesMap before matchingRules, so a thread that passes the
+						// unlocked check always finds the map already built.
 						InitializeMatchingRulesImpl();
 					}
 				}
@@ -1184,7 +1184,7 @@ namespace Daldalio.Adaxes.Directory.ServerInfo
 		private static void InitializeMatchingRulesImpl()
 		{
 			// http://msdn.microsoft.com/en-us/library/cc223242.aspx
-			matchingRules = new LdapMatchingRule[]
+			LdapMatchingRule[] rules = new LdapMatchingRule[]
 				{
 					new LdapMatchingRule(
 						"2.5.13.16", "bitStringMatch", "1.3.6.1.4.1.1466.115.121.1.6"),
@@ -1273,12 +1273,16 @@ namespace Daldalio.Adaxes.Directory.ServerInfo
 				};
 
 			// Keys are both OID and name, with case ignored.
-			matchingRulesMap = new Dictionary<String, LdapMatchingRule>(StringComparer.OrdinalIgnoreCase);
-			foreach (LdapMatchingRule item in matchingRules)
+			IDictionary<String, LdapMatchingRule> map =
+				new Dictionary<String, LdapMatchingRule>(StringComparer.OrdinalIgnoreCase);
+			foreach (LdapMatchingRule item in rules)
 			{
-				matchingRulesMap[item.ObjectIdentifier] = item;
-				matchingRulesMap[item.Name] = item;
+				map[item.ObjectIdentifier] = item;
+				map[item.Name] = item;
 			}
+
+			matchingRulesMap = map;
+			matchingRules = rules;
 		}
 
 
