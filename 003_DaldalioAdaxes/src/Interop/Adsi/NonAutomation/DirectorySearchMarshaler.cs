@@ -239,6 +239,7 @@ namespace Daldalio.Adaxes.Interop.Adsi.NonAutomation
 				FreeAdsValueFields(adsValue, GetProviderSpecificType(name));
 				current = AdvanceIntPtr(current, szAdsValue);
 			}
+			Marshal.FreeCoTaskMem(asColumn.Values);
 		}
 
 		private static AdsSearchPrefInfo ConvertSearchPrefInfo(ADS_SEARCHPREF_INFO source)
@@ -544,14 +545,14 @@ namespace Daldalio.Adaxes.Interop.Adsi.NonAutomation
 		{
 			public override AdsValue MarshalFromUnmanaged(ADSVALUE source)
 			{
-				// The native block is laid out as an int length, then a pointer to the bytes, then
+				// The native block is laid out as an int length padded to pointer size, then a pointer to the bytes, then
 				// a pointer to a UTF-16 DN string. MarshalToUnmanaged and FreeValueFields step
 				// through the same offsets, so all three must change together.
 				IntPtr p = source.Pointer.Value;
 
 				int offset = 0;
 				int length = Marshal.ReadInt32(p, offset);
-				offset += Marshal.SizeOf(typeof(int));
+				offset += Marshal.SizeOf(typeof(IntPtr));
 				IntPtr binaryValue = Marshal.ReadIntPtr(p, offset);
 				offset += Marshal.SizeOf(typeof(IntPtr));
 				byte[] binary = new byte[length];
@@ -573,13 +574,13 @@ namespace Daldalio.Adaxes.Interop.Adsi.NonAutomation
 				// One block holds the length and both pointers. The byte buffer and the string are
 				// separate CoTaskMem allocations, and FreeValueFields releases each of them.
 				IntPtr p = Marshal.AllocCoTaskMem(
-					Marshal.SizeOf(typeof(int)) +
+					Marshal.SizeOf(typeof(IntPtr)) +
 					Marshal.SizeOf(typeof(IntPtr)) +
 					Marshal.SizeOf(typeof(IntPtr)));
 
 				int offset = 0;
 				Marshal.WriteInt32(p, offset, dnWithBinaryValue.BinaryValue.Length);
-				offset += Marshal.SizeOf(typeof(int));
+				offset += Marshal.SizeOf(typeof(IntPtr));
 				IntPtr ptrBinaryValue = Marshal.AllocCoTaskMem(dnWithBinaryValue.BinaryValue.Length * Marshal.SizeOf(typeof(byte)));
 				Marshal.WriteIntPtr(p, offset, ptrBinaryValue);
 				offset += Marshal.SizeOf(typeof(IntPtr));
@@ -598,7 +599,7 @@ namespace Daldalio.Adaxes.Interop.Adsi.NonAutomation
 				// Both inner pointers are read out of the block before the block itself is freed.
 				// After that free they could no longer be reached.
 				IntPtr p = value.Pointer.Value;
-				IntPtr ptrBinaryValue = AdvanceIntPtr(p, Marshal.SizeOf(typeof(int)));
+				IntPtr ptrBinaryValue = AdvanceIntPtr(p, Marshal.SizeOf(typeof(IntPtr)));
 				IntPtr binaryValue = Marshal.ReadIntPtr(ptrBinaryValue);
 				IntPtr ptrDnString = AdvanceIntPtr(ptrBinaryValue, Marshal.SizeOf(typeof(IntPtr)));
 
