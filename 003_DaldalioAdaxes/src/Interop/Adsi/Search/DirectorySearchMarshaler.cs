@@ -429,8 +429,7 @@ namespace Daldalio.Adaxes.Interop.Adsi.Search
             // for each value below.
             Marshal.FreeCoTaskMem(adsColumn.AttributeName);
 
-            // With no values there is nothing more to free. The values array itself is not
-            // released here.
+            // With no values there is nothing more to free.
             if (adsColumn.Values == IntPtr.Zero || adsColumn.NumValues == 0)
             {
                 return;
@@ -445,6 +444,8 @@ namespace Daldalio.Adaxes.Interop.Adsi.Search
                 FreeAdsValueFields(adsValue, GetProviderSpecificType(name));
                 current = AdvanceIntPtr(current, structSize);
             }
+
+            Marshal.FreeCoTaskMem(adsColumn.Values);
         }
 
         #endregion
@@ -753,7 +754,7 @@ namespace Daldalio.Adaxes.Interop.Adsi.Search
                 var offset = 0;
 
                 int length = Marshal.ReadInt32(ptrBase, offset);
-                offset += Marshal.SizeOf(typeof(int));
+                offset += IntPtr.Size;
 
                 var ptrBinaryValue = Marshal.ReadIntPtr(ptrBase, offset);
                 offset += Marshal.SizeOf(typeof(IntPtr));
@@ -779,14 +780,14 @@ namespace Daldalio.Adaxes.Interop.Adsi.Search
                 // them. The byte buffer and the string get separate allocations, and
                 // FreeValueFields releases all three.
                 var ptrBase = Marshal.AllocCoTaskMem(
-                      Marshal.SizeOf(typeof(int)) 
+                      IntPtr.Size
                     + Marshal.SizeOf(typeof(IntPtr))
                     + Marshal.SizeOf(typeof(IntPtr)));
 
                 var offset = 0;
 
                 Marshal.WriteInt32(ptrBase, offset, dn.BinaryValue.Length);
-                offset += Marshal.SizeOf(typeof(int));
+                offset += IntPtr.Size;
 
                 var ptrBinaryValue = Marshal.AllocCoTaskMem(dn.BinaryValue.Length * Marshal.SizeOf(typeof(byte)));
                 Marshal.WriteIntPtr(ptrBase, offset, ptrBinaryValue);
@@ -807,7 +808,7 @@ namespace Daldalio.Adaxes.Interop.Adsi.Search
                 // Both inner pointers are read before ptrBase is freed, because they live inside
                 // it.
                 var ptrBase = value.Pointer.Value;
-                var offset = Marshal.SizeOf(typeof(int));
+                var offset = IntPtr.Size;
 
                 var ptrBinaryValue = Marshal.ReadIntPtr(ptrBase, offset);
                 offset += Marshal.SizeOf(typeof(IntPtr));
