@@ -41,7 +41,7 @@ namespace Daldalio.Adaxes.Interop.Adsi.ValueReferences {
     /// </remarks>
     void GetValueReferences(
         out int resultSizeArg,
-        [MarshalAs(UnmanagedType.LPArray)]
+        [MarshalAs(UnmanagedType.LPArray, SizeParamIndex = 0)]
         out ValueReferenceInfo[] infoArg);
     /// <summary>
     /// Inserts a new value reference at a specified position in a list of value references.
