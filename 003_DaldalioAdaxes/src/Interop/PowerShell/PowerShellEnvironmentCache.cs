@@ -227,10 +227,19 @@ namespace Daldalio.Adaxes.Interop.PowerShell
 
                 if (needToInitializeCache || (DateTime.Now - cacheLastChecked) > minCheckInterval)
                 {
-                    InitializeOrUpdateCache(throwOnError);
-                    // Updated even when the refresh ended early, so a failing environment is
-                    // retried only after the interval.
-                    cacheLastChecked = DateTime.Now;
+                    try
+                    {
+                        InitializeOrUpdateCache(throwOnError);
+                    }
+                    catch (Exception) when (!throwOnError)
+                    {
+                    }
+                    finally
+                    {
+                        // Updated even when the refresh ended early, so a failing environment is
+                        // retried only after the interval.
+                        cacheLastChecked = DateTime.Now;
+                    }
                 }
             }
         }
