@@ -168,7 +168,7 @@ namespace Daldalio.Adaxes.Ldap
 									// other character is rejected.
 									if (IsDigit(ch))
 									{
-										buffer[idx++] = ch;
+										--i; // step back
 										state = ParserState.OidAttrType;
 									}
 									else
