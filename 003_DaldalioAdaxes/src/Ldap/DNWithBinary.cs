@@ -176,7 +176,7 @@ namespace Daldalio.Adaxes.Ldap
 		public override int GetHashCode()
 		{
 			return unchecked((int)0xCFF82E9B) ^ 
-				dn.GetHashCode() ^ Fnv32.GetHash(bvalue); 
+				StringComparer.OrdinalIgnoreCase.GetHashCode(dn) ^ Fnv32.GetHash(bvalue); 
 		}
 
 		/// <summary>
