@@ -136,9 +136,9 @@ namespace Daldalio.Adaxes.Ldap.Filter
                         break;
 
                     case notOperator:
-                        // A second '!' directly under a Not is read as plain text, not as a new
-                        // operator.
-                        if (parent != null && parent.Data.ComponentType == FilterComponentType.Not)
+                        // A second '!' right after a Not's own '!' is read as plain text, not as a
+                        // new operator.
+                        if (parent != null && parent.Data.ComponentType == FilterComponentType.Not && GetCharacter(-1) == notOperator)
                         {
                             // If the author of LDAP filter does not use parentheses for !-operators
                             // he creates invalid LDAP filters
@@ -461,6 +461,11 @@ namespace Daldalio.Adaxes.Ldap.Filter
                 }
                 // "dn:" is matched case-insensitively and removed, e.g. "dn:1.2.3" gives rule
                 // "1.2.3" with the flag set.
+                if (string.Equals(matchingRule, "dn", StringComparison.OrdinalIgnoreCase))
+                {
+                    dnFlag = true;
+                    return string.Empty;
+                }
                 dnFlag = matchingRule.StartsWith("dn:", StringComparison.OrdinalIgnoreCase);
                 return dnFlag
                     ? matchingRule.Substring(3)
