@@ -142,10 +142,11 @@ namespace Daldalio.Adaxes.Ldap.Filter
         /// </returns>
         public override int GetHashCode()
         {
-            // The hash uses the array's reference hash and culture-sensitive string hashes, while
-            // Equals compares values by sequence and ignores case. Components equal by content can
-            // therefore hash differently.
-            return (((((int)componentType * 397 ^ matchingType.GetHashCode()) * 397 ^ (attributeName != null ? attributeName.GetHashCode() : 0)) * 397 ^ dn.GetHashCode()) * 397 ^ (matchingRule != null ? matchingRule.GetHashCode() : 0)) * 397 ^ (values != null ? values.GetHashCode() : 0);
+            // The hash is built from the same members Equals compares, hashing the attribute name
+            // and each value case-insensitively, so components equal by content hash alike.
+            StringComparer c = StringComparer.OrdinalIgnoreCase;
+            int valuesHash = values != null ? values.Aggregate(0, (h, v) => h * 397 ^ (v != null ? c.GetHashCode(v) : 0)) : 0;
+            return (((((int)componentType * 397 ^ matchingType.GetHashCode()) * 397 ^ (attributeName != null ? c.GetHashCode(attributeName) : 0)) * 397 ^ dn.GetHashCode()) * 397 ^ (matchingRule != null ? matchingRule.GetHashCode() : 0)) * 397 ^ valuesHash;
         }
 
         /// <summary>
