@@ -1211,12 +1211,12 @@ namespace Daldalio.Adaxes.Ldap.Filter
 			if (node.Data.ComponentType != FilterComponentType.Or && node.Data.ComponentType != FilterComponentType.Not)
 				return false;
 
-			bool equalOperator = false;
+			bool equalOperator = true;
 			// The pattern is "value equals anytime OR the attribute is missing". Wrapping it in
-			// NOT turns it into EQUAL, and the bare OR is NOTEQUAL.
+			// NOT turns it into NOTEQUAL, and the bare OR is EQUAL.
 			if (node.Data.ComponentType == FilterComponentType.Not)
 			{
-				equalOperator = true;
+				equalOperator = false;
 				if (node.Children.Count != 1 || node.Children[0].Data.ComponentType != FilterComponentType.Or)
 					return false;
 
