@@ -136,6 +136,6 @@ namespace Daldalio.Adaxes.Ldap
         public const string CertificateList = 					"2.5.13.39";
 
         // Searches for an exact match against an algorithm identifier attribute.
-        public const string AlgorithmIdentifier = 					"2.5.13.39";
+        public const string AlgorithmIdentifier = 					"2.5.13.40";
     }
 }
