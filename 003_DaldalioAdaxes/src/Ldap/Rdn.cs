@@ -413,7 +413,7 @@ namespace Daldalio.Adaxes.Ldap
                     sb.Remove(index, 1);
                     string replace = Transform.ToRfc2254HexString(bytes);
                     sb.Insert(index, replace);
-                    index += replace.Length;
+                    index += replace.Length - 1;
                 }
             }
 
