@@ -191,7 +191,7 @@ namespace Daldalio.Adaxes.Ldap
             }
 
             // errorcode 32 - no such object
-            string message = ExceptionHelper.FormatMessage(Strings.ErrorWellKnownObjectWasNotFoundTemplate, GetFriendlyName(wkObject));
+            string message = ExceptionHelper.FormatMessage(Strings.ErrorWellKnownObjectWasNotFoundTemplate, GetFriendlyName(wkObjectId));
             // Reports "no such object" (result code 32) so that callers can handle a missing
             // container like any other failed LDAP lookup.
             throw new LdapException(32, message);
