@@ -109,9 +109,9 @@ namespace Daldalio.Adaxes.Logging
 		/// </returns>
 		public override int GetHashCode()
 		{
-			// Hashes with case-sensitive string hashing although Equals ignores case on the server
-			// name; a null server or database name throws here.
-			return this.server.GetHashCode() * 397 ^ this.databaseName.GetHashCode();
+			// Hashes with the same comparers as Equals (server name ignores case); a null server
+			// or database name throws here.
+			return StringComparer.OrdinalIgnoreCase.GetHashCode(this.server) * 397 ^ StringComparer.Ordinal.GetHashCode(this.databaseName);
 		}
 		#endregion
 
