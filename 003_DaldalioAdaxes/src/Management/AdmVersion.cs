@@ -88,7 +88,7 @@ namespace Daldalio.Adaxes.Management
 		/// The string representation of that version 
 		/// </summary>
 		/// <returns>The string representation of version.</returns>
-		public string ToString()
+		public override string ToString()
 		{
 			return this.version.ToString();
 		}
