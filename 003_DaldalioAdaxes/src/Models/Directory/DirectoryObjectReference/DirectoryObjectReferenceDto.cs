@@ -1,4 +1,5 @@
 using System;
+using System.Reflection;
 using System.Text.Json;
 using System.Text.Json.Serialization;
 using System.Text.Json.Serialization.Metadata;
@@ -65,7 +66,7 @@ namespace Daldalio.Adaxes.Models.Directory.DirectoryObjectReference
 				{
 					foreach (JsonPropertyInfo propInfo in info.Properties)
 					{
-						if (propInfo.Name == key)
+						if (propInfo.Name == key || (propInfo.AttributeProvider as MemberInfo)?.Name == nameof(ConcreteDirectoryObjectReferenceDto.Id))
 						{
 							if (legacy)
 								propInfo.Name = legacyPropNameId;
