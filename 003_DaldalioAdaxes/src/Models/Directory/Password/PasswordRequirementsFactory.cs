@@ -56,12 +56,12 @@ namespace Daldalio.Adaxes.Models.Directory.Password
 				});
 			}
 
-			// Without an object there are no names to exclude, so the whole complexity block is
-			// skipped, including the character-group rule.
-			if(policy.PasswordComplexityEnabled && admObj != null)
+			// Without an object there are no names to exclude, so only the character-group rule
+			// is added.
+			if(policy.PasswordComplexityEnabled)
 			{
-				MustNotContainUsernameRequirementDto excludeNameReq = CreateUsernameNotIncludeRequirement(
-					admObj);
+				MustNotContainUsernameRequirementDto excludeNameReq = admObj != null ? CreateUsernameNotIncludeRequirement(
+					admObj) : null;
 				if (excludeNameReq != null)
 				{
 					reqs.Add(excludeNameReq);
