@@ -140,20 +140,20 @@ public class LegacyPolymorphicJsonConverter<T, TInterfaceType> : JsonConverter<T
 	}
 
 	/// <summary>
-	/// The naming policy wins over JsonPropertyName here, so a policy set in the options changes
-	/// the legacy name that is looked up.
+	/// JsonPropertyName wins over the naming policy here, so a policy set in the options changes
+	/// the legacy name that is looked up only when no explicit name is given.
 	/// </summary>
 	private static string GetJsonPropertyName(PropertyInfo propInfo, JsonSerializerOptions options)
 	{
-		if (options.PropertyNamingPolicy is not null)
+		var jsonPropertyNameAttribute = propInfo.GetCustomAttribute<JsonPropertyNameAttribute>(inherit: false);
+		if (jsonPropertyNameAttribute is not null)
 		{
-			return options.PropertyNamingPolicy.ConvertName(propInfo.Name);
+			return jsonPropertyNameAttribute.Name;
 		}
 		else
 		{
-			var jsonPropertyNameAttribute = propInfo.GetCustomAttribute<JsonPropertyNameAttribute>(inherit: false);
-			return jsonPropertyNameAttribute is not null
-				? jsonPropertyNameAttribute.Name
+			return options.PropertyNamingPolicy is not null
+				? options.PropertyNamingPolicy.ConvertName(propInfo.Name)
 				: propInfo.Name;
 		}
 	}
