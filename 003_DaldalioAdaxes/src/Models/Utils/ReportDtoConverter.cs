@@ -129,6 +129,9 @@ namespace Daldalio.Adaxes.Models.Utils
 				reportArgs.SetParameterValue(paramValue.Name, paramRawValue);
 			}
 
+			if (dto.Columns == null)
+				return reportArgs;
+
 			// Each identifier is resolved through the generator's columns. Entries keep the order
 			// in which the column set enumerates.
 			var rawColumns = new object[dto.Columns.Count];
