@@ -102,7 +102,7 @@ namespace Daldalio.Adaxes.Remoting
 
             Trace.TraceInformation("Begin {0} ({1})", methodCallMsg.MethodName, methodCallMsg.Type.FullName);
 
-            var methodResultMsg = (MethodCallResultMessage)await NextSink.ProcessMessageAsync(uri, message).ConfigureAwait(false);
+            var methodResultMsg = (MethodCallResultMessage)await NextSink.ProcessMessageAsync(uri, methodCallMsg).ConfigureAwait(false);
 
             Trace.TraceInformation("End {0}({1})", methodCallMsg.MethodName, methodCallMsg.Type.FullName);
 
