@@ -115,10 +115,10 @@ namespace Daldalio.Adaxes.Remoting
 
             if (!StringComparer.OrdinalIgnoreCase.Equals(dnsHostName, other.dnsHostName)) return false;
 
-            if (!StringComparer.OrdinalIgnoreCase.Equals(userPrincipalName, other.userPrincipalName))
-                return other.userPrincipalName == null;
+            if (!StringComparer.OrdinalIgnoreCase.Equals(userPrincipalName, other.userPrincipalName) &&
+                other.userPrincipalName != null) return false;
 
-            if (processId != other.processId) return other.processId == 0;
+            if (processId != other.processId && other.processId != 0) return false;
 
             return domainId == other.domainId || other.domainId == 0;
         }
