@@ -82,8 +82,11 @@ namespace Daldalio.Adaxes.ServiceLocation
                 attributeModification.Name = "serviceDNSName";
                 attributeModification.Operation = DirectoryAttributeOperation.Replace;
 
-                // DnsName is added as given; a null value reaches Add unchanged.
-                attributeModification.Add(newScp.DnsName);
+                // A null DnsName adds no value, which clears the attribute.
+                if (newScp.DnsName != null)
+                {
+                    attributeModification.Add(newScp.DnsName);
+                }
 
                 request.Modifications.Add(attributeModification);
             }
@@ -111,7 +114,10 @@ namespace Daldalio.Adaxes.ServiceLocation
                 attributeModification.Name = "description";
                 attributeModification.Operation = DirectoryAttributeOperation.Replace;
 
-                attributeModification.Add(newScp.Description);
+                if (newScp.Description != null)
+                {
+                    attributeModification.Add(newScp.Description);
+                }
 
                 request.Modifications.Add(attributeModification);
             }
@@ -198,7 +204,7 @@ namespace Daldalio.Adaxes.ServiceLocation
                     return retVal;
                 }
 
-                // DnsNameType is compared as a string here but hashed with its own GetHashCode.
+                // DnsNameType is compared as a string here and hashed case-insensitively.
                 retVal = stringComparer2.Compare(x.DnsNameType, y.DnsNameType);
                 if (retVal != 0)
                 {
@@ -296,8 +302,8 @@ namespace Daldalio.Adaxes.ServiceLocation
 
             if ((compareOptions & ServiceConnectionPointCompareOptions.DnsInformation) != 0)
             {
-                retVal = retVal ^ StringComparer.OrdinalIgnoreCase.GetHashCode(obj.DnsName);
-                retVal = retVal ^ obj.DnsNameType.GetHashCode();
+                retVal = retVal ^ (obj.DnsName == null ? 0 : StringComparer.OrdinalIgnoreCase.GetHashCode(obj.DnsName));
+                retVal = retVal ^ (obj.DnsNameType == null ? 0 : StringComparer.OrdinalIgnoreCase.GetHashCode(obj.DnsNameType));
             }
 
             if ((compareOptions & ServiceConnectionPointCompareOptions.BindingInformation) != 0)
@@ -317,7 +323,7 @@ namespace Daldalio.Adaxes.ServiceLocation
 
             if ((compareOptions & ServiceConnectionPointCompareOptions.Description) != 0)
             {
-                retVal = retVal ^ StringComparer.OrdinalIgnoreCase.GetHashCode(obj.Description);
+                retVal = retVal ^ (obj.Description == null ? 0 : StringComparer.OrdinalIgnoreCase.GetHashCode(obj.Description));
             }
 
             return retVal;
