@@ -415,8 +415,11 @@ namespace Daldalio.Adaxes.ServiceLocation
                 {
                     filter.Append(Ldap.FilterBuilder.Create("serviceClassName", "Adaxes"));
                 }
-                // Keywords are ORed, so an SCP matching any one keyword is returned.
-                filter.Append(Ldap.FilterBuilder.CombineWithOr("keywords", keywords));
+                // Keywords are ANDed, so an SCP is returned only when it has every keyword.
+                foreach (string keyword in keywords)
+                {
+                    filter.Append(Ldap.FilterBuilder.Create("keywords", keyword));
+                }
                 filter.Append(")");
 
                 var searchHelper = new LdapSearchHelper(connection);
