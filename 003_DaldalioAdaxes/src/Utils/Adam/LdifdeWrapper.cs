@@ -261,9 +261,10 @@ namespace Daldalio.Adaxes.Utils.Adam
                 RedirectStandardError = true,
             }))
             {
-                // Stdout is read to the end before stderr. If the tool fills the stderr pipe
-                // first, both processes wait on each other.
-                string output = process.StandardOutput.ReadToEnd() + process.StandardError.ReadToEnd();
+                // Stderr is drained in the background while stdout is read, so neither pipe can
+                // fill up and block the tool. Stdout still comes first in the result.
+                var errorTask = process.StandardError.ReadToEndAsync();
+                string output = process.StandardOutput.ReadToEnd() + errorTask.Result;
 
                 process.WaitForExit();
 
