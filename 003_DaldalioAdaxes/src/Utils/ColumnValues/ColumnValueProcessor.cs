@@ -777,7 +777,7 @@ namespace Daldalio.Adaxes.Utils.ColumnValues
                      yesterday.Month == localUtcNow.Month &&
                      yesterday.Day == localUtcNow.Day)
             {
-                InjectableResourceId resId = isPast ? InjectableResourceId.Yesterday : InjectableResourceId.Tomorrow;
+                InjectableResourceId resId = isPast ? InjectableResourceId.Tomorrow : InjectableResourceId.Yesterday;
                 return new ColumnValueGroup(LocalizationContext.Current.GetString(resId), isPast ? 2 : -2);
             }
             else if ((isPast && (utcNow + deltaDays) < 7) || (!isPast && (utcNow - deltaDays) > 1))
