@@ -16,8 +16,8 @@ namespace Daldalio.Adaxes.Utils
 		private const string ElementSerializationName = "ElementName";
 
 		/// <summary>
-		/// The field stays empty on the normal constructors; only deserialization fills it, so
-		/// ElementName is empty for a newly thrown instance.
+		/// The field is filled by the constructors that take an element name and by
+		/// deserialization; it stays empty for the parameterless constructor.
 		/// </summary>
 		private string elementName = String.Empty;
 
@@ -39,7 +39,9 @@ namespace Daldalio.Adaxes.Utils
 		/// </param>
 		public ConfigurationElementMissingException(string elementName)
 			: base(BuildErrorMessage(elementName))
-		{ /* Pass through */ }
+		{
+			this.elementName = elementName;
+		}
 
 		/// <summary>
 		/// Initializes a new instance of the <see cref="ConfigurationElementMissingException"/> class
@@ -53,7 +55,9 @@ namespace Daldalio.Adaxes.Utils
 		/// </param>
 		public ConfigurationElementMissingException(string elementName, Exception innerException)
 			: base(BuildErrorMessage(elementName), innerException)
-		{ /* Pass through */ }
+		{
+			this.elementName = elementName;
+		}
 
 		/// <summary>
 		/// Initializes a new instance of the <see cref="ConfigurationElementMissingException"/> class
