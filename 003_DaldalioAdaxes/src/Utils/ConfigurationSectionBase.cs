@@ -11,10 +11,6 @@ namespace Daldalio.Adaxes.Utils
 		// A lock object for properties alteration.
 		private static readonly object propertiesSyncRoot = new object();
 
-		// A value indicating that additional properties  is added to the config sections
-		// for further attributes serialization.
-		private static bool extraPropertiesAdded = false;
-
 		/// <summary>
 		/// The extra attributes let a section carry XML namespace and schema attributes without
 		/// being rejected as unrecognized.
@@ -25,16 +21,15 @@ namespace Daldalio.Adaxes.Utils
 			{
 				ConfigurationPropertyCollection properties = base.Properties;
 
-				// The flag is static and shared by all derived section types, so after the first
-				// section adds the attributes, later types with their own property collections do
-				// not get them.
-				if (!extraPropertiesAdded)
+				// Each derived section type has its own property collection, so the attributes
+				// are looked for in that collection rather than by a shared flag.
+				if (!HasExtraProperties(properties))
 				{
 					lock (propertiesSyncRoot)
 					{
 						// The second check inside the lock keeps two threads from both adding the
 						// same properties.
-						if (!extraPropertiesAdded)
+						if (!HasExtraProperties(properties))
 						{
 							// Each attribute is added only when absent, because adding a duplicate
 							// name would fail.
@@ -58,14 +53,21 @@ namespace Daldalio.Adaxes.Utils
 								properties.Add(
 									new ConfigurationProperty("xsi:type", typeof(string)));
 							}
-
-							extraPropertiesAdded = true;
 						}
 					}
 				}
 
 				return properties;
 			}
+		}
+
+		// Returns whether the given collection already holds all the extra attributes.
+		private static bool HasExtraProperties(ConfigurationPropertyCollection properties)
+		{
+			return properties.Contains("xmlns")
+				&& properties.Contains("xmlns:xsi")
+				&& properties.Contains("xsi:schemaLocation")
+				&& properties.Contains("xsi:type");
 		}
 	}
 }
