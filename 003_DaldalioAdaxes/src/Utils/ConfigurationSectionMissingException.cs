@@ -16,8 +16,8 @@ namespace Daldalio.Adaxes.Utils
 		private const string sectionSerializationName = "SectionName";
 
 		/// <summary>
-		/// As with the element exception, only deserialization sets this field; a newly thrown
-		/// instance reports an empty name.
+		/// Set by the constructors that take a section name and by deserialization;
+		/// otherwise the name is empty.
 		/// </summary>
 		private string sectionName = String.Empty;
 
@@ -39,7 +39,9 @@ namespace Daldalio.Adaxes.Utils
 		/// </param>
 		public ConfigurationSectionMissingException(string sectionName)
 			: base(BuildErrorMessage(sectionName))
-		{ /* Pass through */ }
+		{
+			this.sectionName = sectionName;
+		}
 
 		/// <summary>
 		/// Initializes a new instance of the <see cref="ConfigurationSectionMissingException"/> class
@@ -53,7 +55,9 @@ namespace Daldalio.Adaxes.Utils
 		/// </param>
 		public ConfigurationSectionMissingException(string sectionName, Exception innerException)
 			: base(BuildErrorMessage(sectionName), innerException)
-		{ /* Pass through */ }
+		{
+			this.sectionName = sectionName;
+		}
 
 		/// <summary>
 		/// Initializes a new instance of the <see cref="ConfigurationSectionMissingException"/> class
