@@ -15,7 +15,7 @@ namespace Daldalio.Adaxes.Utils
 		{
 			{ "en-US", "MMM d, yyyy h:mm tt" },
 			{ "en-UK", "d MMM yyyy h:mm tt" },
-			{ "en-GB", "d MMM yyyy h:mm" },
+			{ "en-GB", "d MMM yyyy h:mm tt" },
 			{ "en-CA", "MMM d, yyyy h:mm tt" },
 			{ "en-AU", "d MMM yyyy h:mm tt" },
 			{ "fr-FR", "d MMM yyyy HH:mm" },
