@@ -135,7 +135,7 @@ namespace Daldalio.Adaxes.Utils
 
             // This code is written in advance of .NET Framework supporting HResult property
             // for all exceptions.
-            PropertyInfo pi = exception.GetType().GetProperty("HResult", BindingFlags.Instance | BindingFlags.NonPublic);
+            PropertyInfo pi = exception.GetType().GetProperty("HResult", BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public);
 
             if (pi != null)
             {
