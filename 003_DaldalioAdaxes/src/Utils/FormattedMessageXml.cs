@@ -190,10 +190,10 @@ namespace Daldalio.Adaxes.Utils
                 this.tagToTxtDictionary.Add(FormattedMessageXml.TagPropertyName, new TxtEnclosure(FormattedMessageUtils.OpenPropertyNameEnclosure, FormattedMessageUtils.ClosePropertyNameEnclosure));
                 this.tagToTxtDictionary.Add(FormattedMessageXml.TagPropertyValue, new TxtEnclosure(FormattedMessageUtils.OpenPropertyValueEnclosure, FormattedMessageUtils.ClosePropertyValueEnclosure));
                 this.tagToTxtDictionary.Add(FormattedMessageXml.TagRegexp, new TxtEnclosure(FormattedMessageUtils.OpenRegexpEnclosure, FormattedMessageUtils.CloseRegexpEnclosure));
-                // additionalData and relation map to their own XML tag text, so that text appears
-                // literally in the plain-text result.
-                this.tagToTxtDictionary.Add(FormattedMessageXml.TagAdditionalData, new TxtEnclosure(FormattedMessageXml.TagOpenAdditionalData, FormattedMessageXml.TagCloseAdditionalData));
-                this.tagToTxtDictionary.Add(FormattedMessageXml.TagRelation, new TxtEnclosure(FormattedMessageXml.TagOpenRelation, FormattedMessageXml.TagCloseRelation));
+                // additionalData and relation map to empty strings, so only their content appears
+                // in the plain-text result.
+                this.tagToTxtDictionary.Add(FormattedMessageXml.TagAdditionalData, new TxtEnclosure(String.Empty, String.Empty));
+                this.tagToTxtDictionary.Add(FormattedMessageXml.TagRelation, new TxtEnclosure(String.Empty, String.Empty));
             }
 
             public string GetEnclosure(string name, bool openTag)
