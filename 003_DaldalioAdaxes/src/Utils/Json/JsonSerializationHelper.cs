@@ -103,12 +103,13 @@ namespace Daldalio.Adaxes.Utils.Json
 		}
 
 		/// <summary>
-		/// Must be called before Options is first built, because CreateOptions captures
-		/// isServiceSide at that moment.
+		/// Must be called before options are first used, because CreateOptions captures
+		/// isServiceSide at that moment; Options is rebuilt here.
 		/// </summary>
 		internal static void SetServiceContext()
 		{
 			isServiceSide = true;
+			Options = CreateOptions();
 		}
 
 		public const string DefaultTypeDiscriminator = "type";
@@ -138,7 +139,7 @@ namespace Daldalio.Adaxes.Utils.Json
 		/// Current-version options, used when no compatibility version is given or it is not older
 		/// than every breaking version.
 		/// </summary>
-		public static readonly JsonSerializerOptions Options = CreateOptions();
+		public static JsonSerializerOptions Options = CreateOptions();
 		private static bool isServiceSide;
 
 		private static JsonSerializerOptions GetOptions(
