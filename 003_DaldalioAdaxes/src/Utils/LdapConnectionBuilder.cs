@@ -138,8 +138,8 @@ public class LdapConnectionBuilder
     }
 
     /// <summary>
-    /// The connection argument is not used; acceptance depends only on whether the certificate
-    /// chain can be built.
+    /// Acceptance depends on whether the certificate chain can be built and, when the connection
+    /// names its servers, whether the certificate matches one of those host names.
     /// </summary>
     private static bool VerifyServerCertificate(LdapConnection connection, X509Certificate certificate)
     {
@@ -148,10 +148,61 @@ public class LdapConnectionBuilder
             return false;
 
         using var serverCertificate = new X509Certificate2(certificate);
+        if (connection?.Directory is LdapDirectoryIdentifier identifier && identifier.Servers is { Length: > 0 } servers
+            && !servers.Any(server => !string.IsNullOrEmpty(server) && MatchesHostname(serverCertificate, StripPort(server))))
+            return false;
+
         using var chain = new X509Chain();
         // Build uses the chain's default policy, which includes revocation checking, so a
         // certificate whose revocation status cannot be determined may fail here even when it is
         // otherwise valid.
         return chain.Build(serverCertificate);
     }
+
+    private static string StripPort(string server)
+    {
+        var index = server.LastIndexOf(':');
+        return index > 0 && server.IndexOf(':') == index ? server[..index] : server;
+    }
+
+#if NET
+    private static bool MatchesHostname(X509Certificate2 certificate, string host) => certificate.MatchesHostname(host);
+#else
+    /// <summary>
+    /// net48 lacks X509Certificate2.MatchesHostname: compares the DNS names and IP addresses of the subject
+    /// alternative name extension (else the common name), where a leading "*." stands for one label.
+    /// </summary>
+    private static bool MatchesHostname(X509Certificate2 certificate, string host)
+    {
+        var names = new List<string>();
+        var san = certificate.Extensions["2.5.29.17"]?.RawData;
+        for (int i = 1, end = san == null ? 0 : ReadLength(san, ref i) + i; i < end;)
+        {
+            var tag = san[i++];
+            var length = ReadLength(san, ref i);
+            if (tag == 0x82)
+                names.Add(System.Text.Encoding.ASCII.GetString(san, i, length));
+            else if (tag == 0x87)
+                names.Add(new IPAddress(san.Skip(i).Take(length).ToArray()).ToString());
+            i += length;
+        }
+        if (names.Count == 0)
+            names.Add(certificate.GetNameInfo(X509NameType.SimpleName, false));
+        var dot = host.IndexOf('.');
+        return names.Any(name => string.Equals(name, host, StringComparison.OrdinalIgnoreCase)
+            || (name.StartsWith("*.", StringComparison.Ordinal) && dot > 0
+                && string.Equals(name.Substring(1), host.Substring(dot), StringComparison.OrdinalIgnoreCase)));
+    }
+
+    private static int ReadLength(byte[] data, ref int index)
+    {
+        int length = data[index++];
+        if (length < 0x80)
+            return length;
+        var value = 0;
+        for (var count = length - 0x80; count > 0; count--)
+            value = (value << 8) | data[index++];
+        return value;
+    }
+#endif
 }
