@@ -146,13 +146,15 @@ namespace Daldalio.Adaxes.Utils.Ldif
 				lineWriter.Write(modification.Name);
 				lineWriter.WriteLine();
 
-				WriteAttribute(modification);
-			}
+				if (modification.Count > 0)
+				{
+					WriteAttribute(modification);
+				}
 
-			// Only one hyphen follows all the modifications, so a record with several
-			// modifications does not close each block on its own.
-			lineWriter.Write(LdifReader.Hyphen);
-			lineWriter.WriteLine();
+				// A hyphen closes each modification block.
+				lineWriter.Write(LdifReader.Hyphen);
+				lineWriter.WriteLine();
+			}
 		}
 
 		private void WriteModDNContent(LdifModDNContent modDNContent)
