@@ -61,7 +61,7 @@ namespace Daldalio.Adaxes.Utils.Ldif
 						{
 							try
 							{
-								strValue = Encoding.UTF8.GetString(binaryValue);
+								strValue = new UTF8Encoding(false, true).GetString(binaryValue);
 							}
 							catch (ArgumentException)
 							{
