@@ -357,7 +357,7 @@ namespace Daldalio.Adaxes.Utils.Mime
 						usedAsQualifier = false;
 						break;
 					}
-					if ( neighbour != '\0' )
+					if ( neighbour != '\0' && neighbour != ' ' )
 					{
 						separatorsCandidates.Add( neighbour );
 						if ( separatorsCandidates.Count > 1 )
@@ -367,7 +367,7 @@ namespace Daldalio.Adaxes.Utils.Mime
 						}
                     }
                 }
-				if ( isQuote || quotesCount == 0 || quotesCount % 2 != 0 )
+				if ( isQuote || quotesCount == 0 || quotesCount % 2 != 0 || separatorsCandidates.Count == 0 )
 				{
 					usedAsQualifier = false;
                 }
