@@ -85,6 +85,12 @@ namespace Daldalio.Adaxes.Utils.Mime.Mcdf
 				throw new InvalidDataException();
 			}
 
+			// a traversal reads each entry once, so it cannot read more entries than the file can hold
+			if (++entriesRead > buffer.Length / McdfEntry.SIZE)
+			{
+				throw new InvalidDataException();
+			}
+
 			LocateFinalSector(header.FirstDirectorySectorId, entryId * McdfEntry.SIZE, out uint finalSectorOffset, out uint finalOffset);
 			return new McdfEntry(buffer, SectorOffsetToGlobalOffset(finalSectorOffset, finalOffset), parentEntry);
 		}
@@ -151,5 +157,6 @@ namespace Daldalio.Adaxes.Utils.Mime.Mcdf
 
 		private readonly McdfHeader header;
 		private readonly byte[] buffer;
+		private int entriesRead;
 	}
 }
