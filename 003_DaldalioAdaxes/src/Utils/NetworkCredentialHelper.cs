@@ -127,10 +127,9 @@ public static class NetworkCredentialHelper
                 }
                 else
                 {
-                    // For names that are not in Kerberos style, the domain part is resolved
-                    // through DNS, and the host name it returns becomes the domain. Resolution
-                    // failures are not caught here.
-                    defaultDomainName = System.Net.Dns.GetHostEntry(principal.Domain).HostName;
+                    // For names that are not in Kerberos style, the normalized domain name of
+                    // the principal becomes the domain.
+                    defaultDomainName = principal.NormalizedDomainName;
                 }
 
                 credential = new(principal.Username, credential.Password, defaultDomainName);
