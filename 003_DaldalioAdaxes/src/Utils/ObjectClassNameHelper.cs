@@ -87,7 +87,7 @@ public static class ObjectClassNameHelper
                 ? caseAwareDisplayNameKey.LowercaseDisplayNameKey
                 : caseAwareDisplayNameKey.DisplayNameKey;
 
-            return AdsiStrings.ResourceManager.GetString(translationKey, CultureInfo.CurrentCulture);
+            return AdsiStrings.ResourceManager.GetString(translationKey, CultureInfo.CurrentUICulture);
         }
 
         string displayName;
