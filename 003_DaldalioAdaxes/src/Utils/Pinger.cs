@@ -59,10 +59,10 @@ namespace Daldalio.Adaxes.Utils
                 {
                     lock (replySyncRoot)
                     {
-                        if (reply == null)
+                        if (reply == null && Error == null)
                         {
-                            // A single Wait is used with no loop. PulseAll in the setter wakes the
-                            // readers, and on a timeout the null is returned.
+                            // A single Wait is used with no loop. PulseAll in the setter or in Ping
+                            // wakes the readers, and on a timeout the null is returned.
                             Monitor.Wait(replySyncRoot, TimeSpan.FromSeconds(10));
                         }
                         return reply;
@@ -120,13 +120,17 @@ namespace Daldalio.Adaxes.Utils
                 Ping p = new Ping();
                 try
                 {
-                    // 500 ms timeout. On an exception Reply is never set, so a waiting reader only
-                    // returns after its own timeout.
+                    // 500 ms timeout. On an exception Reply is never set, so waiting readers are
+                    // woken here and later reads do not wait.
                     Reply = p.Send(destination, 500);
                 }
                 catch (Exception e)
                 {
                     Error = e;
+                    lock (replySyncRoot)
+                    {
+                        Monitor.PulseAll(replySyncRoot);
+                    }
                 }
                 finally
                 {
