@@ -42,7 +42,7 @@ namespace Daldalio.Adaxes.Utils
 		{
 			return GetDisplayNameEx(
 				propertyName, serviceContext,
-				new GetPropertyDisplayNameOptions { ObjectClasses = objectClasses });
+				new GetPropertyDisplayNameOptions { ObjectClasses = objectClasses, Culture = culture });
 		}
 
 		public static string GetDisplayNameEx(string propertyName, IAdmServiceContext serviceContext, GetPropertyDisplayNameOptions options)
