@@ -96,6 +96,7 @@ namespace Daldalio.Adaxes.Utils
 			while (reader.NodeType == XmlNodeType.Element && reader.LocalName == elementDictionary)
 			{
 				string lang = reader.XmlLang;
+				bool isEmptyDictionary = reader.IsEmptyElement;
 
 				CharToWordMap charToWordMap = new CharToWordMap();
 
@@ -126,7 +127,10 @@ namespace Daldalio.Adaxes.Utils
 
 				// Consumes the end tag of the dictionary element so the outer loop starts at the
 				// next sibling.
-				reader.ReadEndElement();
+				if (!isEmptyDictionary)
+				{
+					reader.ReadEndElement();
+				}
 			}
 		}
 
