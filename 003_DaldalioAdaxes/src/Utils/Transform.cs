@@ -163,12 +163,12 @@ namespace Daldalio.Adaxes.Utils
 
 			for (int i = 0; i < byteValue.Length; i++)
 			{
-				if (value[i * 3] != '\\')
+				if (value[i * 3] != '\\' || !Uri.IsHexDigit(value[i * 3 + 1]) || !Uri.IsHexDigit(value[i * 3 + 2]))
 				{
 					return false;
 				}
 
-				// A non-hex digit throws from HexCharToByte instead of returning false.
+				// Both digits are known to be hex here, so HexCharToByte does not throw.
 				byte b = (byte)(HexCharToByte(value[i * 3 + 1]) << 4);
 				b += HexCharToByte(value[i * 3 + 2]);
 				byteValue[i] = b;
