@@ -634,6 +634,7 @@ namespace Daldalio.Adaxes.Utils.ValueReferences
                     return ValueReferenceChunkType.TextModificationDelimiter;
                 }
 
+                currentItemBuilder.IsValid = false;
                 return ValueReferenceChunkType.Error;
             }
 
