@@ -76,7 +76,7 @@ namespace Daldalio.Adaxes.Utils
 				    XmlSchemaValidationFlags.ProcessSchemaLocation |
 				    XmlSchemaValidationFlags.ReportValidationWarnings;
 				settings.Schemas = schemas;
-				settings.XmlResolver = new XmlUrlResolver();
+				settings.XmlResolver = null;
 
 				using (XmlReader reader = XmlReader.Create(xmlReader, settings))
 				{
