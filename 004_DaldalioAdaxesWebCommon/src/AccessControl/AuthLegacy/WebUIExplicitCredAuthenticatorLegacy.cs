@@ -221,6 +221,7 @@ namespace Daldalio.Adaxes.Web.Common.AccessControl.AuthLegacy
                 // The normalized name is stored, so a later SignIn uses the form of the name the
                 // service resolved.
                 verifiedCredentials = new NetworkCredential(credentialParams.NormalizedUsername, setParams.Password);
+                pwdMustBeChanged = false;
             }
             catch (AggregateException ex)
             {
