@@ -74,10 +74,11 @@ namespace Daldalio.Adaxes.Web.Common.AccessControl.Controllers
             // The access check runs before any session lookup or password work.
             EnsureUserAccessIsAllowed();
 
-            // Changing a password is refused outright when automatic logon is disabled in the
-            // active configuration.
-            if (RequestState.ActiveConfiguration.AutoLogon.LogonType ==
-                Models.WebApp.WebInterfaceConfiguration.SignIn.AutoLogonType.Disabled)
+            // Changing a password is refused outright when the active configuration signs in
+            // through SAML or another configuration, which take no explicit credentials here.
+            var logonType = RequestState.ActiveConfiguration.AutoLogon.LogonType;
+            if (logonType != Models.WebApp.WebInterfaceConfiguration.SignIn.AutoLogonType.Disabled &&
+                logonType != Models.WebApp.WebInterfaceConfiguration.SignIn.AutoLogonType.Windows)
             {
                 throw ErrorUtils.CreateActionNotAllowedException();
             }
