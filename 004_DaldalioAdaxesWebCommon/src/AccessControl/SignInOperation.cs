@@ -299,11 +299,12 @@ namespace Daldalio.Adaxes.Web.Common.AccessControl
 			string details,
 			LogonFailureReason reason)
 		{
-			var settings = ExecutionContext.ActiveConfiguration.SignInBruteForceProtectionSettings;
+			var configuration = ExecutionContext.ActiveConfiguration;
+			var settings = configuration != null ? configuration.SignInBruteForceProtectionSettings : null;
 			// With generic messages on, details are dropped and every reason gets the same text,
 			// but the reason code is still passed on so the executor can decide whether to count
 			// the attempt.
-			if (settings.Enabled && settings.ShowGenericErrorMessageEnabled)
+			if (settings != null && settings.Enabled && settings.ShowGenericErrorMessageEnabled)
 			{
 				return new ProtectableOperationFailedException(
 					ResourceProvider.GetString("SignIn.GenericLoginError_Srv"),
