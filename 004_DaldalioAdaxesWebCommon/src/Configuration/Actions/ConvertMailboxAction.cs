@@ -8,6 +8,7 @@ namespace Daldalio.Adaxes.Web.Common.Configuration.Actions
     /// <summary>
     /// Action of Exchange mailbox conversion.
     /// </summary>
+    [Serializable]
     public class ConvertMailboxAction : TargetObjectAction
     {
         /// <summary>
