@@ -564,6 +564,7 @@ namespace Daldalio.Adaxes.Web.Common.Configuration
 
             // Inline SAML is kept only when the type is SAML and settings are supplied; otherwise
             // the stored SAML block is cleared.
+            newAdmSettings2.CopySamlSettingsFrom = null;
             if (settings.LogonType == ADM_WEBUI_AUTOLOGONTYPE_ENUM.ADM_WEBUI_AUTOLOGONTYPE_SAML && settings.SamlSettings != null)
             {
                 IAdmWebUISignInSamlSettings admSamlSettings = newAdmSettings2.SamlSettings;
