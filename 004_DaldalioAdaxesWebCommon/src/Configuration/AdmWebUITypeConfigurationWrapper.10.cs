@@ -150,9 +150,9 @@ namespace Daldalio.Adaxes.Web.Common.Configuration
 
 			ColumnSettingsCustomization columnsCustomization = null;
 
-			// Here ColumnsCustomization is not checked for null, unlike the member and member-of
+			// Here ColumnsCustomization is checked for null, like the member and member-of
 			// settings.
-			if (customization != null)
+			if (customization != null && customization.ColumnsCustomization != null)
 				columnsCustomization = CreateColumnSettingsCustomization(customization.ColumnsCustomization);
 
 			return new ChildObjectsSection(admSection.Id, admSection.Title, admSection.Description,
