@@ -61,6 +61,10 @@ namespace Daldalio.Adaxes.Web.Common.Configuration
             List<IAdmWebUIDirectoryPropertiesSectionItem> allUnknownPropertySectionitems =
                 GetAllPropertiesSectionItems(oldObjectViewAdmSections);
 
+            // Section ids must be unique and non-null here, otherwise Dictionary.Add throws.
+            Dictionary<string, IAdmWebUIDirectoryObjectViewSection> allSectionsFromConfig =
+                GetAllDirectoryObjectViewSectionsFromConfig(oldObjectViewAdmSections);
+
             // Clearing happens only after the old sections and items have been read from
             // oldAdmView. This keeps them available for reuse when oldAdmView and admView share
             // the same collection.
@@ -72,10 +76,6 @@ namespace Daldalio.Adaxes.Web.Common.Configuration
             {
                 return;
             }
-
-            // Section ids must be unique and non-null here, otherwise Dictionary.Add throws.
-            Dictionary<string, IAdmWebUIDirectoryObjectViewSection> allSectionsFromConfig =
-                GetAllDirectoryObjectViewSectionsFromConfig(oldAdmView.Sections);
 
             foreach (DirectoryObjectViewSection objectViewSection in newView.Sections)
             {
