@@ -107,7 +107,7 @@ namespace Daldalio.Adaxes.Web.Common.Configuration
 
             if (webConfiguration != null)
             {
-                foreach (var objectTypeSettings in webConfiguration.BrowsingFilter.ObjectTypes)
+                foreach (var objectTypeSettings in webConfiguration.BrowsingFilter?.ObjectTypes ?? Array.Empty<BrowsingObjectTypeSettingsDto>())
                 {
                     if (objectTypeSettings.IsContainer)
                         containerObjectTypes.Add(objectTypeSettings.ObjectType);
@@ -312,7 +312,7 @@ namespace Daldalio.Adaxes.Web.Common.Configuration
                     }
 
                     if (settingsForOtherTypes == null)
-                        combinedCommon = criteria["*"];
+                        combinedCommon = null;
                     else
                     {
                         combinedCommon = new CompoundCriteriaItem
