@@ -7,6 +7,7 @@ namespace Daldalio.Adaxes.Web.Common.Configuration.HomePage
     /// Represents an Active Directory object item displayed in an Active Directory home
     /// page content item.
     /// </summary>
+    [System.Serializable]
     public class ActiveDirectoryObjectItem
     {
         /// <summary>
