@@ -8,6 +8,7 @@ namespace Daldalio.Adaxes.Web.Common.Configuration.Operations
     /// <summary>
     /// Defines settings for RestoreObject operation.
     /// </summary>
+    [System.Serializable]
     public class RestoreObjectOperationConfiguration : OperationConfiguration
     {
         // Fields
