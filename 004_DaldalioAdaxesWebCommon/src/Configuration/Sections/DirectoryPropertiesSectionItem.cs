@@ -4,6 +4,7 @@ namespace Daldalio.Adaxes.Web.Common.Configuration.Sections
 	/// A named property row in a properties section. Its parameters can be replaced after
 	/// construction, and nothing here checks that they fit the property.
 	/// </summary>
+	[System.Serializable]
 	public class DirectoryPropertiesSectionItem
 	{
 		private readonly string name;
