@@ -249,8 +249,13 @@ namespace Daldalio.Adaxes.Web.Common.Core.ListItems
             var results = new ListItemValues[searchResults.Length];
             for (var i = 0; i < searchResults.Length; i++)
             {
-                // This converts each raw result so its properties and ADS path can be read. Unlike
-                // CreateListItems, this loop does not check entries for null.
+                // This converts each raw result so its properties and ADS path can be read. A null
+                // entry, e.g. a removed item, gets an empty row, as ListViewDataProvider fills blanks.
+                if (searchResults[i] == null)
+                {
+                    results[i] = new ListItemValues(new AdmSearchResultPropertyCollection(), null);
+                    continue;
+                }
                 var searchResult = AdmSearchResult.ToAdmSearchResult(searchResults[i]);
                 results[i] = new ListItemValues(searchResult.Properties, searchResult.AdsPath);
             }
