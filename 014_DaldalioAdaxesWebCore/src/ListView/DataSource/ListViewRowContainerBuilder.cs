@@ -62,7 +62,7 @@ namespace Daldalio.Adaxes.Web.Core.ListView.DataSource
 
 		/// <summary>
 		/// Returns once the container holds more than prevRowCount + missignRowCount rows, when the
-		/// builder is inactive, or when timeout ends. It restarts the loop if it has stopped.
+		/// builder is inactive, when cancellationToken is cancelled, or when timeout ends. It restarts the loop if it has stopped.
 		/// </summary>
 		public async Task WaitForNewRows(int prevRowCount, int missignRowCount, int timeout, CancellationToken cancellationToken)
 		{
@@ -71,7 +71,7 @@ namespace Daldalio.Adaxes.Web.Core.ListView.DataSource
 
 			while (waitTimeout > TimeSpan.Zero)
 			{
-				if (container.Count > prevRowCount + missignRowCount)
+				if (container.Count > prevRowCount + missignRowCount || cancellationToken.IsCancellationRequested)
 				{
 					return;
 				}
