@@ -132,9 +132,9 @@ namespace Daldalio.Adaxes.Web.Common.Core.ListView.DataSource
 					if (All[first].GroupId != lastGroupId)
 						break;
 				}
-				// The loop stops at the first row from another group, so when that row is at index
-				// 0 the whole list is reversed in one call.
-				if (first == 0)
+				// The loop stops at the first row from another group, so when there is no such row
+				// the whole list is reversed in one call.
+				if (first < 0)
 				{
 					base.Reverse();
 					return;
@@ -156,7 +156,7 @@ namespace Daldalio.Adaxes.Web.Common.Core.ListView.DataSource
 						if (Filtered[first].GroupId != lastGroupId)
 							break;
 					}
-					if (first == 0)
+					if (first < 0)
 					{
 						Filtered.Reverse();
 						return;
