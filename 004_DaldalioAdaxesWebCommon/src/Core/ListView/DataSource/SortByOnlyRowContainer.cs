@@ -122,12 +122,14 @@ namespace Daldalio.Adaxes.Web.Common.Core.ListView.DataSource
 			private ListViewSortDirection sortDirection;
 			private Dictionary<int, T> itemCompareValues;
 			private HashSet<int> extraItemIds;
+			private SortByOnlyRowContainer<T> container;
 
 			public SortableListPair(SortByOnlyRowContainer<T> container) :
 				base(container)
 			{
 				this.sortByColumnAdapter = container.sortByColumnAdapter;
 				this.sortDirection = container.sortDirection;
+				this.container = container;
 				itemCompareValues = new Dictionary<int, T>();
 			}
 
@@ -175,8 +177,9 @@ namespace Daldalio.Adaxes.Web.Common.Core.ListView.DataSource
 					}
 				}
 
-				// Fixed at construction, so a direction changed later is not seen by this
+				// Read from the container, so a direction changed later is seen by this
 				// comparer.
+				sortDirection = container.sortDirection;
 				var comparer = new SortableItemComparer(sortByColumnAdapter, sortDirection, itemCompareValues, extraItemIds);
 				var indexComparer = new IndexComparer(comparer, insertData.ItemIds);
 
