@@ -124,7 +124,8 @@ namespace Daldalio.Adaxes.Web.Common.Directory.Controllers
 
         /// <summary>
         /// Returns one entry per requested key, in request order, so duplicate keys yield duplicate
-        /// entries. An entry stays null when the key did not resolve or the object is not a person.
+        /// entries. An entry stays null when the key did not resolve, the object is not a person,
+        /// or the object is not readable.
         /// </summary>
         [HttpPost]
         public async Task<byte[][]> GetThumbnailPhotos(DirectoryObjectKey[] keys, [FromUri] bool highQuality = false)
@@ -153,7 +154,7 @@ namespace Daldalio.Adaxes.Web.Common.Directory.Controllers
                 {
                     // Only persons provide a thumbnail photo.
                     DirectoryPerson person = o as DirectoryPerson;
-                    if (person != null)
+                    if (person != null && this.IsDirectoryObjectReadable(person))
                     {
                         thumbnails[i] = person.ThumbnailPhoto;
                     }
