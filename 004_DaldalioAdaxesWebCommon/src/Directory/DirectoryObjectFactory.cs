@@ -1,6 +1,7 @@
 namespace Daldalio.Adaxes.Web.Common.Directory
 {
     using System;
+    using System.Collections.Concurrent;
     using System.Collections.Generic;
     using System.Linq;
     using Daldalio.Adaxes.Adsi;
@@ -46,7 +47,7 @@ namespace Daldalio.Adaxes.Web.Common.Directory
         /// <summary>
         /// This maps a domain name to the domain's maxPwdAge, filled on first use.
         /// </summary>
-        private IDictionary<string, long> defaultMaxPwdAgeCache = new Dictionary<string, long>(StringComparer.OrdinalIgnoreCase);
+        private IDictionary<string, long> defaultMaxPwdAgeCache = new ConcurrentDictionary<string, long>(StringComparer.OrdinalIgnoreCase);
 
         public DirectoryObjectFactory(
             IAdaxesService service,
@@ -780,7 +781,7 @@ namespace Daldalio.Adaxes.Web.Common.Directory
 
                 long maxPwdAge;
 
-                // The cache is keyed by domain name and filled without locking. A domain that
+                // The cache is keyed by domain name and is safe for concurrent use. A domain that
                 // returns early is never cached, so it is looked up again on every call.
                 if (!defaultMaxPwdAgeCache.TryGetValue(objectDomain, out maxPwdAge))
                 {
