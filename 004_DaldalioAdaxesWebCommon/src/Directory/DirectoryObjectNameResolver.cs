@@ -88,10 +88,10 @@ namespace Daldalio.Adaxes.Web.Common.Directory
 				resolvingName.AddRequiredProperties(createObjectParamsCopy.PropertiesToCopy);
 			}
 
-			// No name could be searched, so every entry stays null. The array keeps its length so
-			// indexes still line up with the input.
+			// No name could be searched, so every entry gets a result with no object. The array
+			// keeps its length so indexes still line up with the input.
 			if (filterBuilder.Length == 0)
-				return new ResolveDirectoryObjectNameResult[names.Length];
+				return names.Select(n => new ResolveDirectoryObjectNameResult(n)).ToArray();
 
 			filterBuilder.Append(")");
 
