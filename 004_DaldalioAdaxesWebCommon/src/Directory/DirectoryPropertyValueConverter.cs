@@ -173,7 +173,7 @@ namespace Daldalio.Adaxes.Web.Common.Directory
 				case ADSTYPEENUM.ADSTYPE_INTEGER:
 					return DirectoryPropertyType.Integer;
 
-				case ADSTYPEENUM.ADSTYPE_OCTET_LIST:
+				case ADSTYPEENUM.ADSTYPE_OCTET_STRING:
 					return DirectoryPropertyType.OctetString;
 
 				case ADSTYPEENUM.ADSTYPE_UTC_TIME:
@@ -225,7 +225,7 @@ namespace Daldalio.Adaxes.Web.Common.Directory
 					return ADSTYPEENUM.ADSTYPE_INTEGER;
 
 				case DirectoryPropertyType.OctetString:
-					return ADSTYPEENUM.ADSTYPE_OCTET_LIST;
+					return ADSTYPEENUM.ADSTYPE_OCTET_STRING;
 
 				case DirectoryPropertyType.UtcTime:
 					return ADSTYPEENUM.ADSTYPE_UTC_TIME;
