@@ -93,7 +93,7 @@ namespace Daldalio.Adaxes.Web.Common.Directory.PropertyPatterns
 		return false;
 	}
 			
-			for ( int i = 1; i < this.Values.Count; i++ )
+			for ( int i = 0; i < this.Values.Count; i++ )
 			{
 				if ( !StringComparer.Ordinal.Equals( this.Values[i], other.Values[i] ) )
 				{
