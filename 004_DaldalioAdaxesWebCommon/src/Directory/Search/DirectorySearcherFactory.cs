@@ -2073,7 +2073,7 @@ namespace Daldalio.Adaxes.Web.Common.Directory.Search
                         if (!managedDomains.TryGetValue(directoryObject.DomainName, out objectDomain))
                         {
                             objectDomain = Owner.Owner.managedDomainsUtils.GetDomain(directoryObject.DomainName);
-                            managedDomains.Add(objectDomain.Name, objectDomain);
+                            managedDomains.Add(directoryObject.DomainName, objectDomain);
                         }
 
                         if (objectDomain != null && StringComparer.OrdinalIgnoreCase.Equals(objectDomain.ForestName, baseObjectDomain.ForestName))
