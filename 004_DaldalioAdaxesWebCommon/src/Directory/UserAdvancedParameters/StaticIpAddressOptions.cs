@@ -20,6 +20,10 @@ namespace Daldalio.Adaxes.Web.Common.Directory.UserAdvancedParameters
 
 		public override object ReadJson( Newtonsoft.Json.JsonReader reader, Type objectType, object existingValue, Newtonsoft.Json.JsonSerializer serializer )
 		{
+			if ( reader.TokenType == Newtonsoft.Json.JsonToken.Null )
+			{
+				return null;
+			}
 			return System.Net.IPAddress.Parse( Newtonsoft.Json.Linq.JToken.Load( reader ).ToString() );
 			}
 
