@@ -493,12 +493,12 @@ namespace Daldalio.Adaxes.Web.Common.ScheduledReports {
                     string[] invalidValueReferences = invalidValueReferences1.Concat(invalidValueReferences2).ToArray();
                     if (invalidValueReferences.Length == 1) {
                         // A single invalid reference is shown inline. Several are listed one per
-                        // line. The reference text is inserted into markup as is.
-                        pathInvalidMessageSb.AppendFormat(Resources.ScheduledReportsPathInvalidValueReferenceTemplate_Srv, "<span class=\"u-nowrap\">" + invalidValueReferences[0] + "</span>");
+                        // line. The reference text is HTML-encoded before it is inserted into markup.
+                        pathInvalidMessageSb.AppendFormat(Resources.ScheduledReportsPathInvalidValueReferenceTemplate_Srv, "<span class=\"u-nowrap\">" + System.Net.WebUtility.HtmlEncode(invalidValueReferences[0]) + "</span>");
                     } else {
                         StringBuilder invalidValueReferencesSb = new StringBuilder();
                         for (int i = 0; i < invalidValueReferences.Length; i++) {
-                            invalidValueReferencesSb.Append("<br><span class=\"u-nowrap\"> - " + invalidValueReferences[i] + "</span>");
+                            invalidValueReferencesSb.Append("<br><span class=\"u-nowrap\"> - " + System.Net.WebUtility.HtmlEncode(invalidValueReferences[i]) + "</span>");
                         }
                         pathInvalidMessageSb.AppendFormat(Resources.ScheduledReportsPathInvalidValueReferencesTemplate_Srv, invalidValueReferencesSb);
                     }
@@ -511,7 +511,7 @@ namespace Daldalio.Adaxes.Web.Common.ScheduledReports {
                     // dot, with an optional trailing backslash. Matching ignores case.
                     Regex regex = new Regex(@"^\\\\(?!\.)(?![0-9]+\\)[^`~!@#\$\^&\*\(\)=\+\[\]\{\}\\\|;:'"",\<\>\/\?]+(?<!\.)(\\(?!\.)[^\\\/:\*\?""\<\>\|]+(?<!\.))+(\\?)$", RegexOptions.IgnoreCase);
                     if (!regex.IsMatch(path)) {
-                        pathInvalidMessageSb.AppendFormat(Resources.ScheduledReportsPathInvalidTemplate_Srv, path);
+                        pathInvalidMessageSb.AppendFormat(Resources.ScheduledReportsPathInvalidTemplate_Srv, System.Net.WebUtility.HtmlEncode(path));
                     }
                 }
 
