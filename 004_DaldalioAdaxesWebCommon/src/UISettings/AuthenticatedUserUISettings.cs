@@ -89,14 +89,16 @@ namespace Daldalio.Adaxes.Web.Common.UISettings
             get { return this.expandMode.ToString(); }
             set
             {
-                this.expandMode = ParseExpandMode(value);
+                this.expandMode = string.IsNullOrEmpty(value)
+                    ? (ExecutionLogExpandMode?)null
+                    : ParseExpandMode(value);
             }
         }
 
         /// <summary>
         /// Accepts enum member names and the ADM_WEBUI_EXECUTIONLOGEXPANDMODE_* strings. Anything
-        /// else, including null or empty, falls back to Always, so a stored null mode comes back as
-        /// Always after a round trip.
+        /// else, including null or empty, falls back to Always; the caller keeps a stored empty
+        /// value as a null mode.
         /// </summary>
         private static ExecutionLogExpandMode ParseExpandMode(string strExpandMode)
         {
