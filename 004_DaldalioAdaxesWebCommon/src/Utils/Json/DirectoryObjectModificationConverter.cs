@@ -89,12 +89,12 @@ namespace Daldalio.Adaxes.Web.Common.Utils.Json
 		}
 
 		/// <summary>
-		/// A missing or unreadable operation defaults to Replace.
+		/// A missing or null operation defaults to Replace; an unreadable operation fails the read.
 		/// </summary>
 		private static DirectoryPropertyModificationOperationType GetPropertyOperation(JObject jObject)
 		{
 			JToken operationToken = jObject.GetValue("operation", StringComparison.OrdinalIgnoreCase);
-			if (operationToken == null)
+			if (operationToken == null || operationToken.Type == JTokenType.Null)
 			{
 				return DirectoryPropertyModificationOperationType.Replace;
 			}
@@ -102,9 +102,9 @@ namespace Daldalio.Adaxes.Web.Common.Utils.Json
 			{
 				return operationToken.ToObject<DirectoryPropertyModificationOperationType>();
 			}
-			catch (Exception)
+			catch (Exception ex)
 			{
-				return DirectoryPropertyModificationOperationType.Replace;
+				throw new JsonSerializationException("Invalid value for 'operation'.", ex);
 			}
 		}
 	}
