@@ -107,9 +107,15 @@ namespace Daldalio.Adaxes.Web.Common.Utils.Localization
 
 			if (!string.IsNullOrEmpty(clientInfo.Id))
 			{
-				// Unlike the table lookup below, this call is not wrapped, so an unknown id throws
-				// to the caller.
-				return TimeZoneInfo.FindSystemTimeZoneById(clientInfo.Id);
+				// An id that is not installed on this machine falls through to the table lookup
+				// and custom zone below.
+				try
+				{
+					return TimeZoneInfo.FindSystemTimeZoneById(clientInfo.Id);
+				}
+				catch (TimeZoneNotFoundException)
+				{
+				}
 			}
 
 			bool supportsDaylightSavingTime = (clientInfo.DaylightInfo != null);
