@@ -84,6 +84,11 @@ namespace Daldalio.Adaxes.WinForms.Common.Controls
 				builder.Append(item.Text);
 			}
 
+			if (builder.Length == 0)
+			{
+				return;
+			}
+
 			Clipboard.SetText(builder.ToString());
 		}
 	}
