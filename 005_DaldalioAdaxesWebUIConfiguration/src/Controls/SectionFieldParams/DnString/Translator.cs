@@ -184,7 +184,7 @@ namespace Daldalio.Adaxes.Web.UI.Configuration.Controls.SectionFieldParams.DnStr
             result["objectTypeFilterEnabled"] = vm.ObjectTypesChecked.ToString(ic);
             result["commonObjectTypes"] = commonObjectTypesVal.ToString("G");
             // Saved with no spaces after the commas; the reader trims the entries anyway.
-            result["objectTypes"] = String.Join(",", vm.ObjectTypes);
+            result["objectTypes"] = String.Join(",", vm.ObjectTypes ?? new string[0]);
             result["ldapFilterEnabled"] = vm.LdapFilterChecked.ToString(ic);
             result["ldapFilter"] = vm.LdapFilter;
             result["autoStartSearch"] = (false == vm.DoNotAutoSearch).ToString(ic);
