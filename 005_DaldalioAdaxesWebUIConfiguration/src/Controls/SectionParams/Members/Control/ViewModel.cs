@@ -62,6 +62,6 @@ namespace Daldalio.Adaxes.Web.UI.Configuration.Controls.SectionParams.Members.Co
 			= CreateArgs<IViewModel>(m => m.FilterDisplayed);
 
 		private static readonly PropertyChangedEventArgs specifyCriteriaEnabledChangedArgs
-			= CreateArgs<IViewModel>(m => m.FilterDisplayed);
+			= CreateArgs<IViewModel>(m => m.SpecifyCriteriaEnabled);
 	}
 }
