@@ -5,7 +5,7 @@ namespace Daldalio.Adaxes.Web.UI.Configuration.Controls
         public ListItem()
         {
             Id = default(T);
-            Text = Id.ToString();
+            Text = Id == null ? null : Id.ToString();
         }
 
         public ListItem(T id, string text)
@@ -19,7 +19,7 @@ namespace Daldalio.Adaxes.Web.UI.Configuration.Controls
         /// </summary>
         public override string ToString()
         {
-            return this.Text ?? this.Id.ToString();
+            return this.Text ?? (this.Id == null ? string.Empty : this.Id.ToString());
         }
 
         public string Text { get; set; }
