@@ -149,7 +149,7 @@ namespace Daldalio.Adaxes.Web.UI.Configuration.Controls.PropertyEditors.LogonHou
 					return singleLine;
 				}
 
-				string stopText = Helper.GetShortWeekDayName(data, chunk.StopWeekDayIndex);
+				string stopText = Helper.GetShortWeekDayName(data, GetWeekDay((chunk.StopIndex + 1) % (data.UtcHoursBytes.Length * 8)));
 				// Recomputed with the same value as above.
 				endHourText = Helper.GetHourText(chunk.StopHour + 1);
 				string multipleLine = string.Format(CultureInfo.InvariantCulture, "{0} - {1}", startText + " " + startHourText, stopText + " " + endHourText);
@@ -191,7 +191,7 @@ namespace Daldalio.Adaxes.Web.UI.Configuration.Controls.PropertyEditors.LogonHou
 					return singleLine;
 				}
 
-				string stopText = Helper.GetWeekDayName(data, chunk.StopWeekDayIndex);
+				string stopText = Helper.GetWeekDayName(data, GetWeekDay((chunk.StopIndex + 1) % (data.UtcHoursBytes.Length * 8)));
 				endHourText = Helper.GetHourText(chunk.StopHour + 1);
 				string multipleLine = string.Format(CultureInfo.InvariantCulture, Strings.LogonHoursColumnTemplate, startText + " " + startHourText, stopText + " " + endHourText);
 				return multipleLine;
