@@ -171,10 +171,9 @@ namespace Daldalio.Adaxes.Web.UI.Configuration.Settings
 			foreach (AssemblyInfo assemblyInfo in compilationSection.Assemblies)
 			{
 				AssemblyName assemblyName = new AssemblyName(assemblyInfo.Assembly);
-				// Ordinal, case-sensitive match, unlike the case-insensitive match in
-				// LoadLorverioAssemblyInfo, so a reference that differs only in case is read on
-				// load but not rewritten on save.
-				if (StringComparer.Ordinal.Equals(assemblyName.Name,
+				// Case-insensitive match, the same as in LoadAdaxesAssemblyInfo, so a reference
+				// that is read on load is also rewritten on save.
+				if (cmp.Equals(assemblyName.Name,
 					newAdaxesInteropAdsiAssemblyName.Name))
 				{
 					// Rewrites the referenced assembly's version to the version of the running
