@@ -50,6 +50,7 @@ internal partial class AddDefaultPropertyValueDialog : Form
 		if (isBusy)
 			return;
 
+		string previousPropertyName = data.SelectedPropertyName;
 		data.SelectedPropertyName = string.Empty;
 		data.SelectedPropertyValue = string.Empty;
 		var selected = propertyListView.SelectedItems;
@@ -58,9 +59,9 @@ internal partial class AddDefaultPropertyValueDialog : Form
 			data.SelectedPropertyName = selected[0].Name;
 		}
 
-		// Read the value after the new name is set, so whatever was typed carries into the editor
-		// for the newly chosen property.
-		if (propertyEditor != null)
+		// Read the value after the new name is set; whatever was typed carries into the editor
+		// only when the same property stays chosen.
+		if (propertyEditor != null && data.SelectedPropertyName == previousPropertyName)
 			data.SelectedPropertyValue = propertyEditor.GetData();
 
 		UpdateEditor();
