@@ -86,6 +86,11 @@ namespace Daldalio.Adaxes.Web.UI.Configuration.Forms
 			{
 				// Save current column configuration
 				SaveColumn(e.Item);
+				WebInterfaceGridViewColumnSettings deselectedColumn = e.Item.Tag as WebInterfaceGridViewColumnSettings;
+				if (deselectedColumn != null)
+				{
+					SaveColumnSettings(deselectedColumn);
+				}
 
 				// item became unselected, 
 				// save display setting even if selection changed
