@@ -22,6 +22,7 @@ namespace Daldalio.Adaxes.Web.UI.Configuration.Forms
 		private WebInterfaceOperationsSettings operationsSettings;
 		private ComponentResourceManager resources;
 		private IOperationParametersEditor parametersEditor;
+		private ListViewItem shownOperationItem;
 #region Windows Forms generated code
 		private IContainer components;
 		private System.Windows.Forms.Label operationsLabel;
@@ -114,6 +115,11 @@ namespace Daldalio.Adaxes.Web.UI.Configuration.Forms
 		{
 			if (operationsListView.SelectedItems.Count > 0)
 			{
+				// The controls still show the previously shown operation, so store them first.
+				if (shownOperationItem != null && shownOperationItem != operationsListView.SelectedItems[0]
+					&& shownOperationItem.ListView == operationsListView)
+					SaveOperationSettings(shownOperationItem);
+				shownOperationItem = operationsListView.SelectedItems[0];
 				UpdateData(false);
 				UpdateControls();
 			}
@@ -415,11 +421,14 @@ namespace Daldalio.Adaxes.Web.UI.Configuration.Forms
 		/// </summary>
 		private void SaveFromOperationParametersEditor(WebInterfaceOperationSettings operation)
 		{
-			if (operation.Parameters.ConfigurationObject == null)
+			if (operation.Parameters == null || operation.Parameters.ConfigurationObject == null)
 				return;
 			
 			if (customizeCheckBox.Checked)
-				parametersEditor.GetDataFromControl(operation);
+			{
+				if (parametersEditor != null)
+					parametersEditor.GetDataFromControl(operation);
+			}
 			else
 			{
 				// The default object is swapped in only to load from it. The original object is
@@ -1366,7 +1375,7 @@ namespace Daldalio.Adaxes.Web.UI.Configuration.Forms
 					if (isDefaultX)
 						return 1;
 					else
-						return 0;
+						return -1;
 				}
 				
 				// Operations with the same Default flag are ordered by display text, ignoring
