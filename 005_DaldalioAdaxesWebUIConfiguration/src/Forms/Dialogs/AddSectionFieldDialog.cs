@@ -553,8 +553,9 @@ namespace Daldalio.Adaxes.Web.UI.Configuration.Forms.Dialogs
         private void ShowOtherFields()
         {
             // Only the first object type decides which well-known fields are offered.
-            IList<String> _OtherFields = WellKnownSectionFieldsHelper.GetWellKnownSectionFields(
-                (this.dialogData.ObjectTypes ?? new String[] { })[0], this.dialogData.ObjectControlType);
+            String _ObjectType = (this.dialogData.ObjectTypes ?? new String[] { }).FirstOrDefault();
+            IList<String> _OtherFields = (_ObjectType == null) ? new List<String>() : WellKnownSectionFieldsHelper.GetWellKnownSectionFields(
+                _ObjectType, this.dialogData.ObjectControlType);
             String _DisplayName;
             foreach (String _FieldName in _OtherFields)
             {
