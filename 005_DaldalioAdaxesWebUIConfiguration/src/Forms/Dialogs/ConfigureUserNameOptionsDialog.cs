@@ -364,10 +364,10 @@ namespace Daldalio.Adaxes.Web.UI.Configuration.Forms.Dialogs
 				return;
 			}
 
-			// Down is allowed only when the position is at least two rows before the end and
+			// Down is allowed only when the position is at least one row before the end and
 			// neither the current row nor the next one is always-present. For example, with 5 rows
-			// only positions 0 to 2 pass.
-			bool isLast = unamePropsSource.Position < unamePropsSource.Count - 2;
+			// only positions 0 to 3 pass.
+			bool isLast = unamePropsSource.Position < unamePropsSource.Count - 1;
 			if (isLast) isLast = !((PropListItem)unamePropsSource.Current).IsReadonly;
 			int generalPos = unamePropsSource.Position + 1;
 			if (isLast) isLast = !((PropListItem)unamePropsSource[generalPos]).IsReadonly;
@@ -408,9 +408,10 @@ namespace Daldalio.Adaxes.Web.UI.Configuration.Forms.Dialogs
 				}
 
 				int pos = unamePropsSource.Position;
+				if (pos < 0) pos = 0;
 
 				// Can't insert an item in the middle of unchangeable group
-				if (list[pos].IsReadonly)
+				if (pos < list.Count && list[pos].IsReadonly)
 				{
 					pos = 0;
 					for (; pos < list.Count; pos++)
@@ -432,7 +433,7 @@ namespace Daldalio.Adaxes.Web.UI.Configuration.Forms.Dialogs
 					PropertyName = dialog.PropertyName,
 					DisplayName = dialog.PropertyDisplayName,
 					IsReadonly = settings.AlwaysUsernameProperties.Contains(dialog.PropertyName),
-					OrderNo = list[pos].OrderNo - 1
+					OrderNo = (pos < list.Count) ? list[pos].OrderNo - 1 : pos
 				};
 				list.Insert(pos, newItem);
 
