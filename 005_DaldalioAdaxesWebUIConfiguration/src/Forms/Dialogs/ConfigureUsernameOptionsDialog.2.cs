@@ -285,9 +285,9 @@ namespace Daldalio.Adaxes.Web.UI.Configuration.Forms.Dialogs
 				return;
 			}
 
-			// Down is enabled only when at least two entries follow the current one, and neither
+			// Down is enabled only when at least one entry follows the current one, and neither
 			// the current entry nor the next one is read-only.
-			bool canMove = unamePropsSource.Position < (unamePropsSource.Count - 2);
+			bool canMove = unamePropsSource.Position < (unamePropsSource.Count - 1);
 			if (canMove)
 			{
 				var current = (PropListItem)unamePropsSource.Current;
@@ -343,7 +343,7 @@ namespace Daldalio.Adaxes.Web.UI.Configuration.Forms.Dialogs
 				// goes above the first read-only entry instead, so read-only entries stay at the
 				// bottom.
 				int idx = unamePropsSource.Position;
-				if (list[idx].IsReadonly)
+				if (idx < 0 || list[idx].IsReadonly)
 				{
 					idx = 0;
 
@@ -368,7 +368,7 @@ namespace Daldalio.Adaxes.Web.UI.Configuration.Forms.Dialogs
 						PropertyName = dlg.PropertyName,
 						DisplayName = dlg.PropertyDisplayName,
 						IsReadonly = _settings.AlwaysUsernameProperties.Contains(dlg.PropertyName),
-						OrderNo = (list[idx].OrderNo - 1),
+						OrderNo = (idx < list.Count ? list[idx].OrderNo - 1 : 0),
 					};
 
 				list.Insert(idx, item);
@@ -394,8 +394,8 @@ namespace Daldalio.Adaxes.Web.UI.Configuration.Forms.Dialogs
 		}
 
 		/// <summary>
-		/// Copies the values currently held in _settings. The domain combo text reaches _settings
-		/// only through UpdateData(true). Each portal is saved separately.
+		/// Copies the enabled flag held in _settings and the domain selected in the combo. Each
+		/// portal is saved separately.
 		/// </summary>
 		void DefaultDomainApplyToAllWebButtonClick(object sender, EventArgs e)
 		{
@@ -406,7 +406,7 @@ namespace Daldalio.Adaxes.Web.UI.Configuration.Forms.Dialogs
 				foreach (WebInterfaceConfiguration conf in manager.Configurations)
 				{
 					var settings = conf.ConfigurationSettings.SigninSettings;
-					settings.DefaultDomain = _settings.DefaultDomain;
+					settings.DefaultDomain = defaultDomainCombo.Text;
 					settings.DefaultDomainEnabled = _settings.DefaultDomainEnabled;
 					manager.SaveConfigurationSettings(settings, null);
 				}
@@ -424,7 +424,7 @@ namespace Daldalio.Adaxes.Web.UI.Configuration.Forms.Dialogs
 				foreach (WebInterfaceConfiguration conf in manager.Configurations)
 				{
 					var settings = conf.ConfigurationSettings.SigninSettings;
-					settings.ExampleText = _settings.ExampleText;
+					settings.ExampleText = examleTextEdit.Text;
 					settings.ExampleTextEnabled = _settings.ExampleTextEnabled;
 
 					manager.SaveConfigurationSettings(settings, null);
