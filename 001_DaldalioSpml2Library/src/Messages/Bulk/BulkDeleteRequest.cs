@@ -100,11 +100,14 @@ namespace Daldalio.Spml2Library.Messages.Bulk
 			if (xmlAttribute == null)
 				throw new ArgumentNullException("xmlAttribute");
 
-			// Convert.ToBoolean accepts only "True" or "False", ignoring case and surrounding
-			// whitespace; other text, such as "1", throws FormatException.
+			// Accepts "1", "0", or "True" or "False" ignoring case and surrounding whitespace;
+			// other text throws FormatException.
 			if (StringComparer.Ordinal.Equals(xmlAttribute.Name, recursiveAttribute))
-				this.recursive = Convert.ToBoolean(
-					xmlAttribute.Value, CultureInfo.InvariantCulture);
+			{
+				string value = xmlAttribute.Value.Trim();
+				this.recursive = value == "1" ? true : value == "0" ? false : Convert.ToBoolean(
+					value, CultureInfo.InvariantCulture);
+			}
 			else
 				base.DeserializeExtraAttribute(xmlAttribute);
 		}
