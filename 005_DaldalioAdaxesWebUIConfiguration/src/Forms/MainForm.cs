@@ -708,6 +708,10 @@ namespace Daldalio.Adaxes.Web.UI.Configuration.Forms
                 }
                 stringBuilder.Append(item);
             }
+            if (stringBuilder.Length == 0)
+            {
+                return;
+            }
             Clipboard.SetText(stringBuilder.ToString());
         }
 
