@@ -126,6 +126,70 @@ public sealed class RemotingTests : IDisposable
         Assert.Equal(2, value);
     }
 
+    /// <summary>
+    /// The frame a client sends for Add(2, 40) is caught on a port no server holds yet, then sent
+    /// to a server on that port with its header one byte at a time.
+    /// </summary>
+    [Fact(Timeout = TimeoutMs)]
+    public async Task RequestWhoseHeaderArrivesInPiecesIsAnswered()
+    {
+        var piecePort = GetFreePort();
+        byte[] frame;
+        var catcher = new TcpListener(IPAddress.Loopback, piecePort);
+        catcher.Start();
+        try
+        {
+            _ = Task.Run(() =>
+            {
+                try
+                {
+                    client.GetRemoteObject<ICalculatorService>($"tcp://127.0.0.1:{piecePort}/Calculator.rem").Add(2, 40);
+                }
+                catch (Exception)
+                {
+                }
+            });
+            using var sender = await catcher.AcceptTcpClientAsync();
+            var header = new byte[11];
+            await sender.GetStream().ReadExactlyAsync(header);
+            frame = new byte[header.Length + BitConverter.ToInt32(header, 7)];
+            header.CopyTo(frame, 0);
+            await sender.GetStream().ReadExactlyAsync(frame, header.Length, frame.Length - header.Length);
+        }
+        finally
+        {
+            catcher.Stop();
+        }
+
+        var pieceServer = new RemotingServerBuilder()
+            .SetChannel(new TcpChannel { ServerNetworkPort = piecePort, ServerBindTo = "127.0.0.1", Secure = false })
+            .RegisterWellKnownService(typeof(CalculatorService), "Calculator.rem", WellKnownObjectMode.Singleton)
+            .Build();
+        pieceServer.StartListening();
+        try
+        {
+            using var raw = new TcpClient { NoDelay = true };
+            await raw.ConnectAsync(IPAddress.Loopback, piecePort);
+            var stream = raw.GetStream();
+            for (int i = 0; i < 11; i++)
+            {
+                await stream.WriteAsync(frame, i, 1);
+                await Task.Delay(5);
+            }
+            await stream.WriteAsync(frame, 11, frame.Length - 11);
+
+            var reply = new byte[7];
+            await stream.ReadExactlyAsync(reply);
+            // After ".REM" and version 1.0, response type 0 carries the result.
+            Assert.Equal(new byte[] { (byte)'.', (byte)'R', (byte)'E', (byte)'M', 1, 0, 0 }, reply);
+        }
+        finally
+        {
+            pieceServer.StopListening();
+            (pieceServer as IDisposable)?.Dispose();
+        }
+    }
+
     private static int GetFreePort()
     {
         var listener = new TcpListener(IPAddress.Loopback, 0);
