@@ -1,9 +1,12 @@
 using System;
+using System.IO;
 using System.Net;
+using System.Net.Sockets;
 using System.Text;
 using System.Xml.Linq;
 using Daldalio.Spml2Library.Client;
 using Daldalio.Spml2Library.Messages.Core;
+using Daldalio.Spml2Library.Utils;
 using Xunit;
 
 namespace Security.Tests.Spml2Library
@@ -45,6 +48,39 @@ namespace Security.Tests.Spml2Library
             Assert.Equal(soap + "Envelope", sent.Name);
             Assert.NotNull(sent.Element(soap + "Body").Element(XName.Get("addRequest", "urn:oasis:names:tc:SPML:2:0")));
             Assert.Equal("POST", webClient.Method);
+        }
+
+        [Fact]
+        public void Send_Soap11FaultReply_ReportsFaultstring()
+        {
+            // SOAP 1.1 leaves faultcode and faultstring unqualified.
+            byte[] fault = Encoding.UTF8.GetBytes(
+                "<soap:Envelope xmlns:soap='http://schemas.xmlsoap.org/soap/envelope/'><soap:Body><soap:Fault>" +
+                "<faultcode>soap:Server</faultcode><faultstring>Target target1 is offline</faultstring>" +
+                "</soap:Fault></soap:Body></soap:Envelope>");
+            var listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            int port = ((IPEndPoint)listener.LocalEndpoint).Port;
+            listener.Stop();
+            using var server = new HttpListener();
+            server.Prefixes.Add($"http://127.0.0.1:{port}/");
+            server.Start();
+            var serving = server.GetContextAsync().ContinueWith(t =>
+            {
+                HttpListenerContext context = t.Result;
+                context.Request.InputStream.CopyTo(Stream.Null);
+                context.Response.StatusCode = 500;
+                context.Response.ContentType = "text/xml; charset=utf-8";
+                context.Response.OutputStream.Write(fault, 0, fault.Length);
+                context.Response.Close();
+            });
+            var client = new SoapSpmlClient(new Uri($"http://127.0.0.1:{port}/spml"));
+
+            var ex = Assert.Throws<Spml2Exception>(() => client.Send(
+                new AddRequest(new PsoIdentifier("OU=Sales,DC=example,DC=com"), new Extensible(), "target1")));
+
+            Assert.Equal("Target target1 is offline", ex.Message);
+            serving.Wait();
         }
 
         private sealed class CannedSoapSpmlClient : SoapSpmlClient
