@@ -1,9 +1,12 @@
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Text;
 using System.Xml;
 using System.Xml.Linq;
 using Daldalio.Spml2Library.Marshalling;
+using Daldalio.Spml2Library.Messages.Async;
+using Daldalio.Spml2Library.Messages.Batch;
 using Daldalio.Spml2Library.Messages.Core;
 using Daldalio.Spml2Library.Profiles;
 using Daldalio.Spml2Library.Profiles.Dsml;
@@ -65,6 +68,31 @@ namespace Security.Tests.Spml2Library
             Assert.Equal("req-1", back.RequestId);
             var backAttr = Assert.IsType<DsmlAttribute>(back.Data.OpenContentElements.Single());
             Assert.Equal(new DsmlAttribute("cn", new DsmlValue("John Smith")), backAttr);
+        }
+
+        [Fact]
+        public void BatchDefaultAndNumericBoolean_ReadBackAsTheStandardMeansThem()
+        {
+            var marshaller = new SimpleSpmlMarshaller();
+
+            // onError="exit" is the standard's default, so it is left out and must read back as Exit.
+            var batch = new BatchRequest(new List<Request>());
+            var xml = new StringBuilder();
+            using (var writer = XmlWriter.Create(xml, new XmlWriterSettings { OmitXmlDeclaration = true }))
+            {
+                marshaller.SerializeObject(batch, writer);
+            }
+            using (var reader = XmlReader.Create(new StringReader(xml.ToString())))
+            {
+                Assert.Equal(OnError.Exit, Assert.IsType<BatchRequest>(marshaller.DeserializeObject(reader)).OnError);
+            }
+
+            // "1" is an XML Schema boolean.
+            const string status = "<statusRequest xmlns='urn:oasis:names:tc:SPML:2:0:async' asyncRequestID='a-1' returnResults='1'/>";
+            using (var reader = XmlReader.Create(new StringReader(status)))
+            {
+                Assert.True(Assert.IsType<StatusRequest>(marshaller.DeserializeObject(reader)).ReturnResults);
+            }
         }
     }
 }
