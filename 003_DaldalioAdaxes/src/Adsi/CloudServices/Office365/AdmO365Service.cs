@@ -68,10 +68,13 @@ namespace Daldalio.Adaxes.Adsi.CloudServices.Office365
 			if (prototype is IAdmO365Service2 sinceAdaxes400)
 				this.isAutoAssignable = sinceAdaxes400.IsAutoAssignable;
 
-			// The unavailable flag is never copied from a prototype, so a copy of an unavailable
-			// service reports itself as available.
+			// The unavailable flag is copied with the custom display name, so a copy of an
+			// unavailable service reports itself as unavailable too.
 			if (prototype is IAdmO365Service3 sinceAdaxes501)
+			{
 				this.customDisplayName = sinceAdaxes501.CustomDisplayName;
+				this.isUnavailable = sinceAdaxes501.IsUnavailable;
+			}
 		}
 
 
