@@ -1,3 +1,5 @@
+using System.Collections.Generic;
+using Daldalio.Adaxes.Adsi;
 using Daldalio.Adaxes.Directory.Schema;
 using Daldalio.Adaxes.Utils;
 using Xunit;
@@ -17,6 +19,18 @@ namespace Security.Tests.Ldap
             var encoded = (string)syntax.FromAny("InitialProgram=notepad.exe;", LocalizationContext.Current);
 
             Assert.Contains("InitialProgram=notepad.exe;", syntax.ToString(encoded, LocalizationContext.Current));
+        }
+
+        [Fact]
+        public void DNComparer_DNsDifferingInCase_AreOneKey()
+        {
+            var references = new HashSet<AdmObjectReference>(AdmObjectReferenceEqualityComparer.DNComparer)
+            {
+                new AdmObjectReference("dn:CN=John Smith,OU=Sales,DC=example,DC=com"),
+                new AdmObjectReference("dn:cn=john smith,ou=sales,dc=example,dc=com"),
+            };
+
+            Assert.Single(references);
         }
     }
 }
