@@ -1487,7 +1487,8 @@ namespace Daldalio.Adaxes.Utils
 
 					// Text that is neither a raw userParameters blob nor valid name=value pairs is
 					// passed through unchanged, not rejected.
-					if (!TryParseTerminalServiceSettings(userParameterString, out userParameter))
+					if (userParameterString.IndexOf(nameValueSeparator) < 0 ||
+						!TryParseTerminalServiceSettings(userParameterString, out userParameter))
 					{
 						return value;
 					}
