@@ -1,4 +1,8 @@
+using Daldalio.Adaxes.Adsi;
+using Daldalio.Adaxes.Directory.Schema;
+using Daldalio.Adaxes.Directory.ServerInfo;
 using Daldalio.Adaxes.Ldap;
+using Daldalio.Adaxes.Utils;
 using Xunit;
 
 namespace Security.Tests.Ldap
@@ -18,6 +22,31 @@ namespace Security.Tests.Ldap
             Assert.True(dn.Parent.Equals(new DN("ou=sales,dc=example,dc=com")));
             Assert.True(dn.IsDescendantOf(new DN("DC=example,DC=com")));
             Assert.False(dn.IsDescendantOf(new DN("OU=Sales,DC=other,DC=com")));
+        }
+    }
+
+    /// <summary>
+    /// Issue 42: the client core turns typed-in attribute values into what it writes.
+    /// </summary>
+    public class AttributeValueTests
+    {
+        [Fact]
+        public void UserParameters_LastPairWithoutSemicolonIsKept_PlainTextIsStoredVerbatim()
+        {
+            var converter = PropertyValueConverter.GetConverter("userParameters", NtdsSyntax.DirectoryString);
+
+            var encoded = converter.ConvertFromOtherAdsType("HomeDrive=H:");
+            Assert.Contains("HomeDrive=H:;", converter.ConvertToString(encoded));
+
+            Assert.Equal("H:", Syntax.GetSyntax(SyntaxType.UserParameters).FromAny("H:", LocalizationContext.Current));
+        }
+
+        [Fact]
+        public void AdsType_ShortValue_IsSerialized()
+        {
+            short value = 5;
+
+            Assert.Equal("5", AdsType.GetAdsType(value).Serialize(value));
         }
     }
 }
