@@ -99,7 +99,7 @@ namespace Daldalio.Adaxes.Management
 		/// </summary>
 		/// <returns>The string representation of the value of this <see cref="AdmVersion" /> object,
 		/// as specified by the "major[.minor[.build[.revision]]]" format.</returns>
-		public string ToString()
+		public override string ToString()
 		{
 			return this.version.ToString();
 		}
