@@ -23,6 +23,25 @@ namespace Security.Tests.Ldap
             Assert.True(dn.IsDescendantOf(new DN("DC=example,DC=com")));
             Assert.False(dn.IsDescendantOf(new DN("OU=Sales,DC=other,DC=com")));
         }
+
+        [Fact]
+        public void Parse_OidTypeWithOneDigitFirstComponent_IsAccepted()
+        {
+            var dn = new DN("OID.2.5.4.3=John,DC=example,DC=com");
+
+            Assert.Equal(3, dn.Rdns.Count);
+            Assert.Equal("2.5.4.3", dn.Leaf.Type);
+            Assert.Equal("John", dn.Leaf.Value);
+        }
+
+        [Fact]
+        public void EscapeAttributeValue_ControlCharacterBeforeComma_EscapesTheComma()
+        {
+            string escaped = Rdn.EscapeAttributeValue("a\n,b");
+
+            Assert.EndsWith("\\,b", escaped);
+            Assert.Equal("a\n,b", new DN("CN=" + escaped + ",DC=example,DC=com").Leaf.Value);
+        }
     }
 
     /// <summary>
