@@ -141,7 +141,7 @@ public class LdapConnectionBuilder
     /// Acceptance depends on whether the certificate chain can be built and, when the connection
     /// names its servers, whether the certificate matches one of those host names.
     /// </summary>
-    private static bool VerifyServerCertificate(LdapConnection connection, X509Certificate certificate)
+    internal static bool VerifyServerCertificate(LdapConnection connection, X509Certificate certificate)
     {
         // A missing certificate is rejected rather than accepted.
         if (certificate == null)

@@ -1399,19 +1399,12 @@ namespace Daldalio.Adaxes.Directory
             private const int ISC_REQ_DELEGATE = 0x00000001;
 
             /// <summary>
-            /// The certificate is accepted only if X509Chain.Build succeeds with the default chain
-            /// policy. A missing certificate is rejected.
+            /// The certificate is accepted only if it matches the connection's server host name and
+            /// X509Chain.Build succeeds with the default chain policy. A missing certificate is rejected.
             /// </summary>
             private static bool VerifyServerCertificate(LdapConnection connection, X509Certificate certificate)
             {
-                if (certificate == null)
-                {
-                    return false;
-                }
-
-                X509Certificate2 serverCertificate = new X509Certificate2(certificate);
-                X509Chain chain = new X509Chain();
-                return chain.Build(serverCertificate);
+                return Daldalio.Adaxes.Utils.LdapConnectionBuilder.VerifyServerCertificate(connection, certificate);
             }
 
             private static void SetSessionOptions(ILdapConnection connection, ADS_AUTHENTICATION_ENUM authOptions)
