@@ -762,6 +762,7 @@ namespace Daldalio.Adaxes.Web.Infrastructure.AdaxesConfiguration.WebUI
             }
             else
             {
+                admSettings.CopySamlSettingsFrom = null;
                 // The SAML settings object is fetched, changed and assigned back. Any other type,
                 // or SAML without settings, clears the stored SAML settings.
                 if (settings.LogonType == ADM_WEBUI_AUTOLOGONTYPE_ENUM.ADM_WEBUI_AUTOLOGONTYPE_SAML &&
