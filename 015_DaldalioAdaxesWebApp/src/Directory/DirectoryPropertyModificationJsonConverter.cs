@@ -165,7 +165,7 @@ namespace Daldalio.Adaxes.Web.App.Directory
         private static DirectoryPropertyOperationType GetPropertyOperation(JObject jObject)
         {
             JToken jOperation = jObject.GetValue("operation", StringComparison.OrdinalIgnoreCase);
-            if (jOperation == null)
+            if (jOperation == null || jOperation.Type == JTokenType.Null)
             {
                 return DirectoryPropertyOperationType.Set;
             }
@@ -174,9 +174,9 @@ namespace Daldalio.Adaxes.Web.App.Directory
             {
                 return jOperation.ToObject<DirectoryPropertyOperationType>();
             }
-            catch (Exception)
+            catch (Exception ex)
             {
-                return DirectoryPropertyOperationType.Set;
+                throw new JsonSerializationException("Invalid value for 'operation'.", ex);
             }
         }
     }
