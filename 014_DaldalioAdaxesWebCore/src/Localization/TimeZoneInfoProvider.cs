@@ -85,9 +85,15 @@ public class TimeZoneInfoProvider : ITimeZoneInfoProvider
 
         if (!string.IsNullOrEmpty(clientInfo.Id))
         {
-            // The id is passed straight on. FindSystemTimeZoneById throws for an id the system
-            // does not know, and nothing here catches that.
-            return System.TimeZoneInfo.FindSystemTimeZoneById(clientInfo.Id);
+            // An id the system does not know falls through to the table lookup and custom zone
+            // below.
+            try
+            {
+                return System.TimeZoneInfo.FindSystemTimeZoneById(clientInfo.Id);
+            }
+            catch (System.TimeZoneNotFoundException)
+            {
+            }
         }
 
         bool hasDaylightSaving = clientInfo.DaylightInfo != null;
