@@ -206,6 +206,12 @@ namespace Daldalio.Adaxes.Web.Infrastructure.ListItems
 			var values = new IListItemValues[rawValues.Length];
 			for (int i = 0; i < rawValues.Length; i++)
 			{
+				// An item with no search result, e.g. a removed one, gets an empty row.
+				if (rawValues[i] == null)
+				{
+					values[i] = new ListItemValues();
+					continue;
+				}
 				var searchResult = Adsi.Search.AdmSearchResult.ToAdmSearchResult(rawValues[i]);
 				values[i] = new ListItemValues(searchResult.Properties, searchResult.AdsPath);
 			}
