@@ -201,7 +201,7 @@ internal class SortByGroupByRowContainer<T> : GroupByListViewRowContainer, IList
 				}
 			}
 			// Here the whole list is the unnamed group, so a plain reverse gives the same result.
-			if (index == 0)
+			if (index < 0)
 			{
 				base.Reverse();
 				return;
@@ -230,7 +230,7 @@ internal class SortByGroupByRowContainer<T> : GroupByListViewRowContainer, IList
 						break;
 					}
 				}
-				if (index == 0)
+				if (index < 0)
 				{
 					this.Filtered.Reverse();
 					return;
