@@ -53,8 +53,7 @@ namespace Daldalio.Adaxes.Web.Core.ListView.DataSource
             }
 
             // Reversing the stored lists in place keeps the rows matching the new direction
-            // without re-sorting; only the container's field is flipped, not the direction the
-            // list pair captured at construction.
+            // without re-sorting; the list pair reads the flipped direction for later inserts.
             this.Lists.Reverse();
         }
 
@@ -191,7 +190,6 @@ namespace Daldalio.Adaxes.Web.Core.ListView.DataSource
         private class SortableListPair : ItemIdOnlyListPair
         {
             private readonly IListViewColumnAdapter sortByColumnAdapter;
-            private readonly Models.Common.SortDirection sortDirection;
             /// <summary>
             /// Set to null by CleanupValues, after which AddItems refuses to run.
             /// </summary>
@@ -200,7 +198,6 @@ namespace Daldalio.Adaxes.Web.Core.ListView.DataSource
             public SortableListPair(SortByOnlyRowContainer<T> container) : base(container)
             {
                 this.sortByColumnAdapter = container.sortByColumnAdapter;
-                this.sortDirection = container.sortDirection;
                 this.itemCompareValues = new Dictionary<int, T>();
             }
 
@@ -249,7 +246,7 @@ namespace Daldalio.Adaxes.Web.Core.ListView.DataSource
 
                 // Sort the index array by item the values that they reference.
                 // This does not change the order of item ids.
-                SortableItemComparer innerComparer = new SortableItemComparer(this.sortByColumnAdapter, this.sortDirection, this.itemCompareValues);
+                SortableItemComparer innerComparer = new SortableItemComparer(this.sortByColumnAdapter, ((SortByOnlyRowContainer<T>)this.Container).sortDirection, this.itemCompareValues);
                 IndexComparer comparer = new IndexComparer(innerComparer, insertData.ItemIds);
                 Array.Sort(itemIndexes, comparer);
 
