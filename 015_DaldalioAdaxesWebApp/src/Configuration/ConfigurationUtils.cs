@@ -287,7 +287,7 @@ namespace Daldalio.Adaxes.Web.App.Configuration
                     }
 
                     if (sOtherCriteria == null)
-                        sAllCriteria = criteria["*"];
+                        sAllCriteria = null;
                     else
                     {
                         sAllCriteria = new CompoundCriteriaItem
