@@ -1460,6 +1460,10 @@ namespace Daldalio.Adaxes.Web.Infrastructure.AdaxesConfiguration.WebUI
             // target.Sections is cleared, because target and oldValue may share the same
             // collection and the clear would otherwise leave nothing to preserve.
             List<IAdmWebUIDirectoryPropertiesSectionItem> allPropertiesSectionItems = GetAllPropertiesSectionItems(oldValue.Sections);
+            // Existing sections are looked up in the old value by Id so that a section already
+            // present keeps its stored object, including any settings this converter does not
+            // read; only sections without a known Id are created anew.
+            Dictionary<string, IAdmWebUIDirectoryObjectViewSection> allSections = GetAllDirectoryObjectViewSectionsFromConfig(oldValue.Sections);
             target.Sections.Clear();
 
             if (source.Sections.Count == 0)
@@ -1467,10 +1471,6 @@ namespace Daldalio.Adaxes.Web.Infrastructure.AdaxesConfiguration.WebUI
                 return;
             }
 
-            // Existing sections are looked up in the old value by Id so that a section already
-            // present keeps its stored object, including any settings this converter does not
-            // read; only sections without a known Id are created anew.
-            Dictionary<string, IAdmWebUIDirectoryObjectViewSection> allSections = GetAllDirectoryObjectViewSectionsFromConfig(oldValue.Sections);
             foreach (DirectoryObjectViewSection section in source.Sections)
             {
                 IAdmWebUIDirectoryObjectViewSection admSection;
