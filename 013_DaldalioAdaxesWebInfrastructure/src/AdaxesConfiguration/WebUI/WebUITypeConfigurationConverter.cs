@@ -1775,7 +1775,7 @@ namespace Daldalio.Adaxes.Web.Infrastructure.AdaxesConfiguration.WebUI
             }
 
             ColumnSettingsCustomization columnsCustomization = null;
-            if (admSection2 != null)
+            if (admSection2 != null && admSection2.ColumnsCustomization != null)
             {
                 columnsCustomization = ReadColumnSettingsCustomization(admSection2.ColumnsCustomization);
             }
