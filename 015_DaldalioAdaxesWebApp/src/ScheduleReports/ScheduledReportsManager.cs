@@ -526,14 +526,14 @@ namespace Daldalio.Adaxes.Web.App.ScheduleReports
                     if (invalidVariables.Length == 1)
                     {
                         warningStringBuilder.AppendFormat(CultureInfo.CurrentCulture, resourceProvider.GetString("Reports.ScheduledReportsPathInvalidValueReferenceTemplate_Srv"),
-                            "<span class=\"u-nowrap\">" + invalidVariables[0] + "</span>");
+                            "<span class=\"u-nowrap\">" + System.Net.WebUtility.HtmlEncode(invalidVariables[0]) + "</span>");
                     }
                     else
                     {
                         var stringBuilder = new StringBuilder();
                         foreach (string invalidVariable in invalidVariables)
                         {
-                            stringBuilder.Append("<br><span class=\"u-nowrap\"> - " + invalidVariable + "</span>");
+                            stringBuilder.Append("<br><span class=\"u-nowrap\"> - " + System.Net.WebUtility.HtmlEncode(invalidVariable) + "</span>");
                         }
                         warningStringBuilder.AppendFormat(CultureInfo.CurrentCulture, resourceProvider.GetString("Reports.ScheduledReportsPathInvalidValueReferencesTemplate_Srv"),
                             stringBuilder);
@@ -559,7 +559,7 @@ namespace Daldalio.Adaxes.Web.App.ScheduleReports
                         {
                             warningStringBuilder.AppendFormat(CultureInfo.CurrentCulture,
                                 resourceProvider.GetString("Reports.ScheduledReportsPathInvalidTemplate_Srv"),
-                                filePath);
+                                System.Net.WebUtility.HtmlEncode(filePath));
                         }
                     }
                 }
