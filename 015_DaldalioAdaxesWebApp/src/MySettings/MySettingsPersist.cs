@@ -184,9 +184,9 @@ namespace Daldalio.Adaxes.Web.App.MySettings
 			// For backward compatibility with the old version
 			public string LogExpandModeInternal
 			{
-				// A null mode writes an empty string, which reads back as Always.
+				// A null mode writes an empty string, which reads back as null.
 				get { return LogExpandMode.ToString(); }
-				set { LogExpandMode = ParseExpandMode(value); }
+				set { LogExpandMode = string.IsNullOrEmpty(value) ? (ExecutionLogExpandMode?)null : ParseExpandMode(value); }
 			}
 
 			private static ExecutionLogExpandMode ParseExpandMode(string strExpandMode)
@@ -210,7 +210,7 @@ namespace Daldalio.Adaxes.Web.App.MySettings
 					case "ADM_WEBUI_EXECUTIONLOGEXPANDMODE_NEVER":
 						return ExecutionLogExpandMode.Never;
 					default:
-						// Unknown or empty text defaults to Always rather than failing.
+						// Unknown text defaults to Always rather than failing.
 						return ExecutionLogExpandMode.Always;
 				}
 			}
