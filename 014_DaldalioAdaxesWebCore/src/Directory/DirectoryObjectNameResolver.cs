@@ -725,11 +725,11 @@ namespace Daldalio.Adaxes.Web.Core.Directory
                 resolvingName.AddRequiredProperties(copyParams.PropertiesToCopy);
             }
 
-            // If every name was null or empty, an array of nulls of the same length is returned
-            // and no search is run.
+            // If every name was null or empty, each gets a result with no object, as in the mixed
+            // case below, and no search is run.
             if (criteriaItem.Items.Count == 0)
             {
-                return new ResolveDirectoryObjectNameResult[names.Length];
+                return names.Select(n => new ResolveDirectoryObjectNameResult(n, null)).ToArray();
             }
 
             var criteria = new Criteria(
