@@ -79,12 +79,11 @@ namespace Daldalio.Adaxes.Web.Core.Directory.Api
                 ThumbnailPhoto = true
             });
 
-            // Only live objects are resolved here, with no deleted-object retry and no readability
-            // check.
+            // Only live objects are resolved here, with no deleted-object retry.
             var resolvedObjMap = await directoryObjectKeyResolver.ResolveObjectKeysAsync(request.Keys, createObjectParams);
 
             // One slot per requested key, in request order; a slot stays null when the key is
-            // unresolved, the object is not a person, or it has no photo.
+            // unresolved, the object is not a person or not readable, or it has no photo.
             var result = new byte[request.Keys.Length][];
 
             for (int i = 0; i < request.Keys.Length; i++)
@@ -92,7 +91,7 @@ namespace Daldalio.Adaxes.Web.Core.Directory.Api
                 var key = request.Keys[i];
                 if (resolvedObjMap.TryGetValue(key, out var obj))
                 {
-                    if (obj is DirectoryPersonDto person)
+                    if (obj is DirectoryPersonDto person && Context.CanObjectBeRead(person))
                     {
                         result[i] = person.ThumbnailPhoto;
                     }
