@@ -1,0 +1,96 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using Xunit;
+
+namespace Security.Tests.WebUIConfiguration
+{
+    /// <summary>
+    /// The configurator's (005, net48) settings code, run under Mono: a small program, compiled with mcs,
+    /// loads the configurator's assembly from its output and calls the internal classes by reflection.
+    /// </summary>
+    public class ConfiguratorSettingsTests
+    {
+        private const string Prologue = @"
+using System; using System.Collections.Generic; using System.Globalization; using System.Reflection;
+static class Program {
+  const BindingFlags All = BindingFlags.Static | BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
+  static Type T(Assembly asm, string name) { return asm.GetType(""Daldalio.Adaxes.Web.UI.Configuration.Controls."" + name, true); }
+  static void Main(string[] args) {
+    System.Threading.Thread.CurrentThread.CurrentCulture = CultureInfo.InvariantCulture;
+    Assembly asm = Assembly.LoadFrom(args[0]);
+";
+
+        [Fact]
+        public void DnStringField_WithNoObjectTypes_IsSaved()
+        {
+            // A field whose stored parameters name no object types is loaded and saved back unchanged.
+            string output = Run(@"
+    Type translator = T(asm, ""SectionFieldParams.DnString.Translator"");
+    object model = translator.GetMethod(""Translate"", All, null, new[] { typeof(Dictionary<string, string>) }, null)
+      .Invoke(null, new object[] { new Dictionary<string, string> { { ""ldapFilter"", ""(cn=*)"" } } });
+    var saved = (Dictionary<string, string>)translator.GetMethod(""Translate"", All, null, new[] { model.GetType() }, null)
+      .Invoke(null, new[] { model });
+    Console.Write(""["" + saved[""objectTypes""] + ""]"");
+");
+            Assert.Equal("[]", output);
+        }
+
+        [Fact]
+        public void LogonHours_RunEndingAtMidnight_EndsOnTheNextDay()
+        {
+            // Sunday 22:00 through all of Monday, and Friday 9:00-10:00 (UTC, week from Sunday).
+            string output = Run(@"
+    Type dataType = T(asm, ""PropertyEditors.LogonHours.ControlData"");
+    object data = Activator.CreateInstance(dataType, true);
+    var hours = new byte[21];
+    hours[2] = 0xC0; hours[3] = hours[4] = hours[5] = 0xFF; hours[16] = 0x02;
+    dataType.GetProperty(""WeekStart"", All).SetValue(data, DayOfWeek.Sunday, null);
+    dataType.GetProperty(""DayOfWeekNames"", All).SetValue(data, CultureInfo.InvariantCulture.DateTimeFormat.DayNames, null);
+    dataType.GetProperty(""DayOfWeekShortNames"", All).SetValue(data, CultureInfo.InvariantCulture.DateTimeFormat.AbbreviatedDayNames, null);
+    dataType.GetProperty(""UtcHoursBytes"", All).SetValue(data, hours, null);
+    dataType.GetProperty(""Is24H"", All).SetValue(data, true, null);
+    Console.Write(T(asm, ""PropertyEditors.LogonHours.LogonHoursVisualizer"").GetMethod(""AsStringSmart"", All).Invoke(null, new[] { data }));
+");
+            Assert.Equal("Sun 22:00 - Tue 00:00, Fri 09:00-10:00", output);
+        }
+
+        private static string Run(string body)
+        {
+            // This test's output is tests/Security.Tests/bin/<configuration>/net10.0; 005's lies
+            // in 005_DaldalioAdaxesWebUIConfiguration/bin/<configuration>/net48 of the same tree.
+            var testOutput = new DirectoryInfo(AppContext.BaseDirectory.TrimEnd(Path.DirectorySeparatorChar));
+            string root = testOutput.Parent!.Parent!.Parent!.Parent!.Parent!.FullName;
+            string configurator = Path.Combine(root, "005_DaldalioAdaxesWebUIConfiguration", "bin", testOutput.Parent.Name,
+                "net48", "Daldalio.Adaxes.Web.UI.Configuration.exe");
+
+            string dir = Directory.CreateTempSubdirectory("configurator-settings").FullName;
+            try
+            {
+                File.WriteAllText(Path.Combine(dir, "Program.cs"), Prologue + body + "  }\n}\n");
+                Exec("mcs", "-out:Program.exe Program.cs", dir);
+                return Exec("mono", "Program.exe \"" + configurator + "\"", dir);
+            }
+            finally
+            {
+                Directory.Delete(dir, true);
+            }
+        }
+
+        private static string Exec(string file, string arguments, string directory)
+        {
+            var startInfo = new ProcessStartInfo(file, arguments)
+            {
+                WorkingDirectory = directory,
+                RedirectStandardOutput = true,
+                RedirectStandardError = true,
+            };
+            using var process = Process.Start(startInfo)!;
+            var standardError = process.StandardError.ReadToEndAsync();
+            string standardOutput = process.StandardOutput.ReadToEnd();
+            process.WaitForExit();
+            Assert.True(process.ExitCode == 0, standardOutput + standardError.Result);
+            return standardOutput;
+        }
+    }
+}
