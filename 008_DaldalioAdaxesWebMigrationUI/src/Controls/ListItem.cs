@@ -14,7 +14,7 @@ namespace Daldalio.Adaxes.Web.Migration.UI.Controls
 			T id = default(T);
 			this.Id = id;
 			id = this.Id;
-			this.Text = id.ToString();
+			this.Text = id == null ? null : id.ToString();
 		}
 
 		/// <summary>
@@ -37,7 +37,7 @@ namespace Daldalio.Adaxes.Web.Migration.UI.Controls
 		{
 			// A null Text falls back to the ID's own string, so an item built from an ID alone
 			// still has a label.
-			return this.Text ?? this.Id.ToString();
+			return this.Text ?? (this.Id == null ? string.Empty : this.Id.ToString());
 		}
 
 		// Public props
