@@ -127,6 +127,7 @@ namespace Daldalio.Adaxes.Web.UI.Configuration.Forms.Dialogs.CustomizeConfig
                 Path.GetTempPath(),
                 Guid.NewGuid().ToString("N"));
 
+            bool replaced = false;
             try
             {
                 // The old folder is moved aside rather than deleted, so the new copy can take its
@@ -139,13 +140,25 @@ namespace Daldalio.Adaxes.Web.UI.Configuration.Forms.Dialogs.CustomizeConfig
                 // permissions from its new parent instead of keeping temp-folder permissions.
                 dirSec.SetAccessRuleProtection(false, false);
                 dirInfo.SetAccessControl(dirSec);
+                replaced = true;
 
+            }
+            catch
+            {
+                if (Directory.Exists(tempOldConfigPath))
+                {
+                    ConfigurationManager.FileOperations.SafeDelete(oldConfigPath);
+                    ConfigurationManager.FileOperations.SafeMove(tempOldConfigPath, oldConfigPath);
+                }
+                throw;
             }
             finally
             {
-                // Runs even when a move or permission change fails, discarding the set-aside old
-                // configuration either way.
-                ConfigurationManager.FileOperations.SafeDelete(tempOldConfigPath);
+                // The set-aside old configuration is discarded only once the replacement succeeded.
+                if (replaced)
+                {
+                    ConfigurationManager.FileOperations.SafeDelete(tempOldConfigPath);
+                }
             }
 
             // Reload so the manager sees the replaced folder before the virtual directory and
