@@ -47,6 +47,7 @@ namespace Daldalio.Adaxes.Web.UI.Configuration.Forms.Dialogs
 			bool allApplied;
 			using (new WaitCursor())
 			{
+				UpdateData(true);
 				allApplied = SaveAllSettings();
 			}
 
