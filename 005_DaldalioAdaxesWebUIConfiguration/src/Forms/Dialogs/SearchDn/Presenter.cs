@@ -211,14 +211,16 @@ namespace Daldalio.Adaxes.Web.UI.Configuration.Forms.Dialogs.SearchDn
 
 			errorHandler = errorHandlerArg;
 
+			SearcherService created = null;
 			searcher = new SearcherService(
 					admService,
 					Model.StartDNValue,
 					GetSearchFilter(),
 					context,
 					progressHandler,
-					CompleteHandler,
+					st => { if (ReferenceEquals(searcher, created)) CompleteHandler(st); },
 					ADS_SCOPEENUM.ADS_SCOPE_SUBTREE);
+			created = searcher;
 			searcher.StartAsync();
 		}
 
