@@ -315,6 +315,16 @@ namespace Daldalio.Adaxes.Web.UI.Configuration.Forms.Dialogs.SearchDn
                }
             }
 
+            if (localBuffer.Count > 0)
+            {
+               lock (sharedBufferSynchObject)
+               {
+                  sharedBuffer.AddRange(localBuffer);
+               }
+
+               localBuffer.Clear();
+            }
+
             if (!hasAnyObjectToShow)
                CheckCurrentUserAndManagedDomains();
          }
