@@ -43,6 +43,7 @@ namespace Daldalio.Adaxes.Web.UI.Configuration.Forms
         private void applyToAllButton_Click(object sender, EventArgs e)
         {
             bool result;
+            UpdateData(true);
             using (new Daldalio.Adaxes.WinForms.Common.Utils.WaitCursor())
             {
                 // The wait cursor covers only the save, and nothing is logged here on failure.
