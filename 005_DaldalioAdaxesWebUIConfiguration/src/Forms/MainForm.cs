@@ -64,6 +64,11 @@ namespace Daldalio.Adaxes.Web.UI.Configuration.Forms
         private bool faviconModified;
 
         /// <summary>
+        /// The configuration types whose favicon was changed since the last save.
+        /// </summary>
+        private readonly HashSet<string> faviconModifiedTypes = new HashSet<string>(StringComparer.OrdinalIgnoreCase);
+
+        /// <summary>
         /// Flag indicating that the favicon change message has been shown.
         /// </summary>
         private bool changeFaviconMessageShown;
@@ -1179,16 +1184,26 @@ namespace Daldalio.Adaxes.Web.UI.Configuration.Forms
 
             // Save the favicon files if modified
             byte[] favicon;
-            // The favicon file is written only when it was changed, for the current configuration
+            // A favicon file is written only when it was changed, for each changed configuration
             // type, and only if non-empty bytes are cached.
-            if (this.faviconModified &&
-                this.favIcons.TryGetValue(this.configuration.ConfigurationType, out favicon) &&
-                favicon != null &&
-                favicon.Length > 0 &&
-                !this.SaveFavicon(this.configuration.ConfigurationType, ref favicon))
+            if (this.faviconModified)
             {
-                return false;
+                foreach (var type in this.faviconModifiedTypes)
+                {
+                    // A configuration removed since its favicon was picked has no folder to write to.
+                    if (mgr.GetConfiguration(type) != null &&
+                        this.favIcons.TryGetValue(type, out favicon) &&
+                        favicon != null &&
+                        favicon.Length > 0 &&
+                        !this.SaveFavicon(type, ref favicon))
+                    {
+                        this.faviconModified = true;
+                        return false;
+                    }
+                }
             }
+
+            this.faviconModifiedTypes.Clear();
 
             // This is reached only when everything succeeded; the flag is cleared so IsModified
             // reflects the saved state.
@@ -1690,6 +1705,7 @@ namespace Daldalio.Adaxes.Web.UI.Configuration.Forms
                 if (dialog.ShowDialog() == DialogResult.OK && this.LoadFavicon(dialog.FileName))
                 {
                     this.faviconModified = true;
+                    this.faviconModifiedTypes.Add(this.configuration.ConfigurationType);
                     return true;
                 }
             }
@@ -1844,6 +1860,10 @@ namespace Daldalio.Adaxes.Web.UI.Configuration.Forms
         {
             this.configuration = this.GetSelectedConfiguration();
             this.UpdateData(false);
+            if (this.configuration == null)
+            {
+                return;
+            }
             // Cached bytes win over the file on disk. A favicon that was picked but not yet saved
             // therefore survives switching to another configuration and back.
             if (!this.favIcons.ContainsKey(this.configuration.ConfigurationType))
@@ -2050,13 +2070,13 @@ namespace Daldalio.Adaxes.Web.UI.Configuration.Forms
 
             if (this.accessControlAllowSpecificRadioButton.Checked)
             {
-                principals = this.configuration.AuthorizationSettings.AllowUsers;
-                groups = this.configuration.AuthorizationSettings.AllowGroups;
+                principals = GetStringListFromText(this.accessControlAllowSpecificUsersTextBox.Text);
+                groups = GetStringListFromText(this.accessControlAllowSpecificGroupsTextBox.Text);
             }
             else if (this.accessControlDenySpecificRadioButton.Checked)
             {
-                principals = this.configuration.AuthorizationSettings.DenyUsers;
-                groups = this.configuration.AuthorizationSettings.DenyGroups;
+                principals = GetStringListFromText(this.accessControlDenySpecificUsersTextBox.Text);
+                groups = GetStringListFromText(this.accessControlDenySpecificGroupsTextBox.Text);
             }
 
             string head = null;
