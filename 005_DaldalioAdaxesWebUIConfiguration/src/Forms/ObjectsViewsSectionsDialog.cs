@@ -1058,6 +1058,8 @@ namespace Daldalio.Adaxes.Web.UI.Configuration.Forms
 
             this.IsBusy = false;
 
+            this.UpdateObjectTypeControls();
+
             // This has to run before the sections below are cleared, so the deleted type's
             // settings still hold the current list when they are saved and then emptied.
             this.ObjectControlSelected();
