@@ -17,6 +17,7 @@ namespace Daldalio.Adaxes.Web.UI.Configuration.Forms.Wizards.BackupConfiguration
         private System.ComponentModel.ComponentResourceManager resources;
 
         private bool warningShown;
+        private string confirmedFileName;
 
         #region constructors
         /// <summary>
@@ -144,9 +145,10 @@ namespace Daldalio.Adaxes.Web.UI.Configuration.Forms.Wizards.BackupConfiguration
                 return false;
             }
 
-            // Once the user answers Yes, the question is not asked again for this page instance,
-            // even if the file name is changed afterwards.
-            if (!warningShown && File.Exists(fileNameTextBox.Text))
+            // Once the user answers Yes, the question is not asked again for this page instance
+            // while the file name stays the same.
+            if ((!warningShown || !string.Equals(confirmedFileName, fileNameTextBox.Text,
+                    StringComparison.OrdinalIgnoreCase)) && File.Exists(fileNameTextBox.Text))
             {
                 var result = MessageBox.Show(
                     resources.GetString("fileAlreadyExists.Message"),
@@ -163,6 +165,7 @@ namespace Daldalio.Adaxes.Web.UI.Configuration.Forms.Wizards.BackupConfiguration
                 // Set only after Yes, so No or Cancel leaves the question to be asked again next
                 // time.
                 warningShown = true;
+                confirmedFileName = fileNameTextBox.Text;
             }
 
             return true;
