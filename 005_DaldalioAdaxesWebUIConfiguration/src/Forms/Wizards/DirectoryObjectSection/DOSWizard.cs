@@ -97,9 +97,9 @@ namespace Daldalio.Adaxes.Web.UI.Configuration.Forms.Wizards.DirectoryObjectSect
         #region GetNextPageType
         public override Type GetNextPageType()
         {
-            // The page order is fixed at name, then contents. Any other page falls through to the
-            // base navigation.
-            if (CurrentPage is SectionNamePage)
+            // The page order is fixed at name, then contents (Add mode only). Any other case falls
+            // through to the base navigation.
+            if (CurrentPage is SectionNamePage && Data.Mode == WizardMode.Add)
             {
                 return typeof(SectionContentsPage);
             }
