@@ -1508,7 +1508,7 @@ namespace Daldalio.Adaxes.Web.UI.Configuration.Forms.Wizards.HomepageAction
 						break;
 					case HomePageActionType.ManageGroupMembership:
 						AddWizardPage(actionNamePage);
-						AddWizardPage(targetObjectSelectionPage);
+						AddWizardPage(groupMembershipTargetObjectPage);
 						AddWizardPage(groupMembershipParametersPage);
 						break;
 					default:
@@ -1579,7 +1579,7 @@ namespace Daldalio.Adaxes.Web.UI.Configuration.Forms.Wizards.HomepageAction
 						break;
 					case (HomePageActionType.ResetPassword):
 						AddWizardPage(actionNamePage);
-						AddWizardPage(multiTypesObjectSelectionPage);
+						AddWizardPage(multiSingleObjectSelectionPage);
 						AddWizardPage(resetPasswordParametersPage);
 						break;
 					case (HomePageActionType.CreateMailbox):
