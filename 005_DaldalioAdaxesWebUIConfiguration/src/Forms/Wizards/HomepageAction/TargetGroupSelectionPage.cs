@@ -251,7 +251,7 @@ namespace Daldalio.Adaxes.Web.UI.Configuration.Forms.Wizards.HomePageAction
 			}
 
 
-			if (allowSelectingGroupsMatchingFilterCheckBox.Checked)
+			if (allowUsersSelectingGroupsRadioButton.Checked && allowSelectingGroupsMatchingFilterCheckBox.Checked)
 			{
 				// Text made only of whitespace counts as an empty filter.
 				if (string.IsNullOrEmpty(allowSelectingGroupsMatchingFilterTextBox.Text.Trim()))
