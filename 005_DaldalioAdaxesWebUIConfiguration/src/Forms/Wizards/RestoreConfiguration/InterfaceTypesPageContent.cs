@@ -316,7 +316,7 @@ namespace Daldalio.Adaxes.Web.UI.Configuration.Forms.Wizards.RestoreConfiguratio
 
         private void GridCellClick(object sender, DataGridViewCellEventArgs e)
         {
-            if (e.RowIndex < 0)
+            if (e.RowIndex < 0 || e.ColumnIndex < 0)
             {
                 return;
             }
@@ -396,6 +396,7 @@ namespace Daldalio.Adaxes.Web.UI.Configuration.Forms.Wizards.RestoreConfiguratio
                 {
                     this.prevConfigTypeValue = null;
                 }
+                edit.SelectionChangeCommitted -= ConfigsCombo_SelectionChangeCommitted;
                 edit.SelectionChangeCommitted += ConfigsCombo_SelectionChangeCommitted;
             }
         }
