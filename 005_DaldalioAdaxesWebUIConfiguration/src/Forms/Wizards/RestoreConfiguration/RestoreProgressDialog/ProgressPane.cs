@@ -515,8 +515,25 @@ namespace Daldalio.Adaxes.Web.UI.Configuration.Forms.Wizards.RestoreConfiguratio
 
 			this.progressBar.Value = this.progressBar.Maximum;
 
+			if (null != e.Error)
+			{
+				foreach (var x in _tasks.Where(x => TaskStates.Pending == x.State || TaskStates.InProgress == x.State))
+				{
+					x.State = TaskStates.Failed;
+					x.Error = e.Error;
+					x.Pane.Error = x.Error;
+					x.Pane.State = x.State;
+				}
+			}
+
 			UpdateTotalSummary();
 			ShowFirst(this.summaryPanel, this.progressBarPanel);
+
+			if (null != e.Error)
+			{
+				this.State = ProcessState.Failed;
+				return;
+			}
 
 			// A failed task outranks cancellation only while the state is still InProgress.
 			if (ProcessState.InProgress == this.State)
