@@ -251,8 +251,8 @@ namespace Daldalio.Adaxes.Web.UI.Configuration.Settings.ConfigurationManager
 				return;
 
 			// to fight the guiPath != path problem
-			srcFolderPath = srcFolderPath.Trim(Path.DirectorySeparatorChar);
-			dstFolderPath = dstFolderPath.Trim(Path.DirectorySeparatorChar);
+			srcFolderPath = srcFolderPath.TrimEnd(Path.DirectorySeparatorChar);
+			dstFolderPath = dstFolderPath.TrimEnd(Path.DirectorySeparatorChar);
 
 			// Both folders are created even when the method then returns early because a path is
 			// not rooted.
@@ -308,8 +308,8 @@ namespace Daldalio.Adaxes.Web.UI.Configuration.Settings.ConfigurationManager
 				return;
 
 			// to fight the guiPath != path problem
-			srcFolderPath = srcFolderPath.Trim(Path.DirectorySeparatorChar);
-			dstFolderPath = dstFolderPath.Trim(Path.DirectorySeparatorChar);
+			srcFolderPath = srcFolderPath.TrimEnd(Path.DirectorySeparatorChar);
+			dstFolderPath = dstFolderPath.TrimEnd(Path.DirectorySeparatorChar);
 
 			if (!Directory.Exists(srcFolderPath))
 				return;
