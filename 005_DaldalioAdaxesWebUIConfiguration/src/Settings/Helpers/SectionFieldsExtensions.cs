@@ -132,7 +132,8 @@ namespace Daldalio.Adaxes.Web.UI.Configuration.Settings.Helpers
 			{
 				// Values in self win over defaults. Example: defaults {A=1,B=2}, self {b=3} gives
 				// {A=1,B=3}.
-				result[key] = self.ContainsKey(key) ? self[key] : defaults[key];
+				var selfKey = self.Keys.FirstOrDefault(k => StringComparer.OrdinalIgnoreCase.Equals(k, key));
+				result[key] = selfKey != null ? self[selfKey] : defaults[key];
 			}
 
 			return result;
