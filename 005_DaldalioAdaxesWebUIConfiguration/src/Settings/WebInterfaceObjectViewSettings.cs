@@ -84,13 +84,19 @@ namespace Daldalio.Adaxes.Web.UI.Configuration.Settings
 
                     Web.ManageDirectory.DirectoryObjectSectionElement config =
                         s.ConfigurationObject as Web.ManageDirectory.DirectoryObjectSectionElement;
-                    s.ConfigurationObject = sectionsElement[i];
 
-                    bool areDifferent = s.IsModified();
-
-                    // Skipped when IsModified throws, which leaves the section bound to the stored
-                    // element.
-                    s.ConfigurationObject = config;
+                    bool areDifferent;
+                    try
+                    {
+                        s.ConfigurationObject = sectionsElement[i];
+                        areDifferent = s.IsModified();
+                    }
+                    finally
+                    {
+                        // Runs also when the binding or IsModified throws, so the section is always
+                        // rebound to its own element.
+                        s.ConfigurationObject = config;
+                    }
 
                     if (areDifferent)
                     {
