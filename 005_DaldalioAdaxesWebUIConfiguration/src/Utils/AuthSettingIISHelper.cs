@@ -951,7 +951,7 @@ namespace Daldalio.Adaxes.Web.UI.Configuration.Utils
                     long siteId;
                     // A site root is never deleted, so removing the portal never takes down a
                     // whole web site that shares its physical folder.
-                    if (!long.TryParse(kuku[4], NumberStyles.Any, ic, out siteId) || !IsSiteRootIIS6(path, siteId))
+                    if (!long.TryParse(kuku[4], NumberStyles.Any, ic, out siteId) || !IISWebServerSchemaName.Equals(parebt.SchemaClassName, oic))
                     {
                         entry.DeleteTree();
                     }
