@@ -19,14 +19,18 @@ namespace Daldalio.Adaxes.Web.UI.Configuration.Utils
 		{
 			var dstRct = new GdiRectangle(0, 0, width, height);
 
-			var res = new GdiBitmap(dstRct.Width, dstRct.Height, sourceImage.PixelFormat);
+			var res = new GdiBitmap(dstRct.Width, dstRct.Height,
+				(sourceImage.PixelFormat & System.Drawing.Imaging.PixelFormat.Indexed) != 0
+					? System.Drawing.Imaging.PixelFormat.Format32bppArgb
+					: sourceImage.PixelFormat);
 
 			try
 			{
-				var graph = GdiGraphics.FromImage(res);
-
-				var srcRct = new GdiRectangle(0, 0, sourceImage.Width, sourceImage.Height);
-				graph.DrawImage(sourceImage, dstRct, srcRct, GdiGraphicsUnit.Pixel);
+				using (var graph = GdiGraphics.FromImage(res))
+				{
+					var srcRct = new GdiRectangle(0, 0, sourceImage.Width, sourceImage.Height);
+					graph.DrawImage(sourceImage, dstRct, srcRct, GdiGraphicsUnit.Pixel);
+				}
 
 				return res;
 			}
