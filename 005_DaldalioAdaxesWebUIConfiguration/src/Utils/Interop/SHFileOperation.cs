@@ -30,7 +30,8 @@ namespace Daldalio.Adaxes.Web.UI.Configuration.Utils.Interop
                 // Trailing separators are removed first, so that "C:\Target\" yields the parent
                 // "C:\" rather than "C:\Target" and so that the path handed to the shell ends with
                 // the name itself.
-                destinationName = destinationName.TrimEnd(Path.DirectorySeparatorChar);
+                string trimmedName = destinationName.TrimEnd(Path.DirectorySeparatorChar);
+                destinationName = trimmedName.Length < destinationName.Length && trimmedName.EndsWith(Path.VolumeSeparatorChar.ToString(), StringComparison.Ordinal) ? trimmedName + Path.DirectorySeparatorChar : trimmedName;
                 directory = new DirectoryInfo(destinationName);
                 DirectoryInfo parent = directory.Parent;
                 // A destination with no parent, such as a drive root, is rejected here just like a
@@ -102,7 +103,8 @@ namespace Daldalio.Adaxes.Web.UI.Configuration.Utils.Interop
             DirectoryInfo directory;
             if (string.IsNullOrEmpty(destinationName) == false)
             {
-                destinationName = destinationName.TrimEnd(Path.DirectorySeparatorChar);
+                string trimmedName = destinationName.TrimEnd(Path.DirectorySeparatorChar);
+                destinationName = trimmedName.Length < destinationName.Length && trimmedName.EndsWith(Path.VolumeSeparatorChar.ToString(), StringComparison.Ordinal) ? trimmedName + Path.DirectorySeparatorChar : trimmedName;
                 directory = new DirectoryInfo(destinationName);
                 DirectoryInfo parent = directory.Parent;
                 if (parent == null || parent.Exists == false)
