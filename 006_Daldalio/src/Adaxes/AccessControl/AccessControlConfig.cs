@@ -108,11 +108,13 @@ namespace Daldalio.Adaxes.AccessControl
 
 			// IsEmptyElement must be captured before ReadStartElement consumes the element. An
 			// empty checkers element has no end tag for ReadEndElement to read.
+			reader.MoveToContent();
 			bool isEmptyElement = reader.IsEmptyElement;
 			reader.ReadStartElement(elementCheckers, "http://config.example/adaxes/config");
 
 			if (!isEmptyElement)
 			{
+				reader.MoveToContent();
 				// The loop stops at the first node that is not a checker element in the config
 				// namespace. ReadEndElement then expects the end tag of checkers.
 				while (reader.LocalName == elementChecker
