@@ -34,6 +34,7 @@ namespace Daldalio.Adaxes.AccessControl
 		#region Fields
 
 		internal const ADS_RIGHTS_ENUM GenericReadRights = ADS_RIGHTS_ENUM.ADS_RIGHT_READ_CONTROL
+			| ADS_RIGHTS_ENUM.ADS_RIGHT_ACTRL_DS_LIST
 			| ADS_RIGHTS_ENUM.ADS_RIGHT_DS_READ_PROP
 			| ADS_RIGHTS_ENUM.ADS_RIGHT_DS_LIST_OBJECT;
 
