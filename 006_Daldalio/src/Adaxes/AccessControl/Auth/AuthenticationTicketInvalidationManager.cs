@@ -406,12 +406,12 @@ internal sealed class AuthenticationTicketInvalidationManager : IAuthenticationT
 
 		try
 		{
-			// A failed search counts as "not revoked", so directory errors never lock users out.
+			// A failed search is passed to the caller, so no status is cached for the ticket.
 			return enumerator.FetchAll().Length != 0;
 		}
 		catch (Exception)
 		{
-			return false;
+			throw;
 		}
 	}
 
