@@ -23,12 +23,6 @@ namespace Daldalio.Adaxes.AccessControl
 													  IServiceDirectorySchema serviceSchema)
 			: base(accessToken, acceptableObjectTypes, serviceSchema)
 		{
-			// Multifactor reset is always reported as granted when user or inetOrgPerson objects
-			// are in scope, whatever the roles say.
-			if (IsObjectTypeAcceptable(ObjectClassGuids.User) || IsObjectTypeAcceptable(ObjectClassGuids.InetOrgPerson))
-			{
-				grantedExtendedRights.Add(ExtendedRights.ResetMultifactorAuthentication);
-			}
 		}
 
 		protected override bool CanPermissionBeIgnored(RolePermission rolePermission)
