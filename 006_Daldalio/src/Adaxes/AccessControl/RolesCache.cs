@@ -109,7 +109,12 @@ namespace Daldalio.Adaxes.AccessControl
             // scopes against data from the previous configuration.
             scopeCache.Reset();
             scopeItemBaseObjectCache.ResetCache();
-            roles = ReadRoles();
+            try {
+                roles = ReadRoles();
+            } catch {
+                changesTracker.Reset();
+                throw;
+            }
             // The version is bumped only after the new roles are published, so a client seeing the
             // new version also sees the new list.
             Interlocked.Increment(ref version);
@@ -438,7 +443,7 @@ namespace Daldalio.Adaxes.AccessControl
             }
 
             // specific rights that replace the generic ones
-            private const ADS_RIGHTS_ENUM GenericReadRights = (ADS_RIGHTS_ENUM)0x20090;
+            private const ADS_RIGHTS_ENUM GenericReadRights = (ADS_RIGHTS_ENUM)0x20094;
             private const ADS_RIGHTS_ENUM GenericWriteRights = (ADS_RIGHTS_ENUM)0x20028;
             private const ADS_RIGHTS_ENUM GenericExecuteRights = (ADS_RIGHTS_ENUM)0x20004;
             private const ADS_RIGHTS_ENUM GenericAllRights = (ADS_RIGHTS_ENUM)0x10F0FFF;
