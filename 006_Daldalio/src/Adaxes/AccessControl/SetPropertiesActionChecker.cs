@@ -508,10 +508,10 @@ public class SetPropertiesActionChecker : BaseCommandChecker
     }
 
     /// <summary>
-    /// WRITE_PROP is always requested first. When ntSecurityDescriptor is present, the mask is
-    /// replaced rather than OR-ed, so WRITE_PROP and CONTROL_ACCESS are dropped, leaving for
-    /// example just WRITE_OWNER|WRITE_DAC. The per-attribute checks for unicodePwd and other
-    /// attributes then read from access info fetched with only those rights.
+    /// WRITE_PROP is always requested first. When ntSecurityDescriptor is present, its rights are
+    /// OR-ed into the mask, so WRITE_PROP and CONTROL_ACCESS are kept alongside, for example,
+    /// WRITE_OWNER|WRITE_DAC. The per-attribute checks for unicodePwd and other attributes then
+    /// read from access info fetched with all those rights.
     /// </summary>
     private static ADS_RIGHTS_ENUM GetDesiredRightsForSetProperties(IAdmSetPropertiesAction action,
         ICommand command)
@@ -525,7 +525,7 @@ public class SetPropertiesActionChecker : BaseCommandChecker
 
         if (AdmPropertyList.IsEntryInCache(action.PropertyList, "ntSecurityDescriptor"))
         {
-            rights = GetDesiredRightsForSecurityDescriptor(
+            rights |= GetDesiredRightsForSecurityDescriptor(
                 (IADsPropertyEntry)((IADsPropertyList)action.PropertyList).Item("ntSecurityDescriptor"),
                 command);
 
