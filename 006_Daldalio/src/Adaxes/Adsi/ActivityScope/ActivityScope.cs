@@ -336,8 +336,8 @@ namespace Daldalio.Adaxes.Adsi.ActivityScope
 		}
 
 		/// <summary>
-		/// Returns only DNs matched by items on the requested side; DNs first matched by the other
-		/// side stay unprocessed rather than being reported, so this is not strict first-match.
+		/// Returns only DNs whose first matching item is on the requested side; DNs first matched by
+		/// the other side are dropped without being reported, following first-match order.
 		/// </summary>
 		private ICollection<string> GetIncludedOrExcludedObjectDNs(
 			ICollection<string> sourceDNs, 
@@ -362,6 +362,7 @@ namespace Daldalio.Adaxes.Adsi.ActivityScope
 
 				if (scopeItem.Exclude != returnExcluded)
 				{
+					unprocessedDNs.ExceptWith(scopeItem.FilterByMembership(unprocessedDNs, context));
 					continue;
 				}
 
