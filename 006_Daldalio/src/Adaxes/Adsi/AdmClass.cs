@@ -365,9 +365,9 @@ namespace Daldalio.Adaxes.Adsi
             get
             {
                 var queries = this.GetDirectorySchema().GetQueries();
-                // The result is true when "leaf" appears among the superiors collected from the
+                // The result is false when "leaf" appears among the superiors collected from the
                 // schema for this class.
-                return queries.CollectSuperiors(this.LdapDisplayNameCached).Contains("leaf");
+                return !queries.CollectSuperiors(this.LdapDisplayNameCached).Contains("leaf");
             }
             set
             {
