@@ -560,9 +560,10 @@ namespace Daldalio.Adaxes.Adsi
                 RuleBasedGroupManager.SetOwnerToGroup((AdmObject)this);
             }
 
-            // The schedule is re-registered only when its XML changed and the group is rule-based
-            // after the write. A schedule change on a fixed group does nothing here.
-            if (updateScheduleChanged && this.MembershipType == ADM_GROUPMEMBERSHIPTYPE_ENUM.ADM_GROUPMEMBERSHIPTYPE_RULEBASED)
+            // The schedule is re-registered when its XML changed or the membership type was set to
+            // rule-based, and the group is rule-based after the write. A schedule change on a fixed
+            // group does nothing here.
+            if ((updateScheduleChanged || rulesPropertiesModified) && this.MembershipType == ADM_GROUPMEMBERSHIPTYPE_ENUM.ADM_GROUPMEMBERSHIPTYPE_RULEBASED)
             {
                 RuleBasedGroupManager.Instance.UpdateSchedule();
             }
