@@ -84,6 +84,7 @@ namespace Daldalio.Adaxes.Adsi {
 			// A self-closing element has no child context, so ClientContext keeps whatever value
 			// it held before this call.
 			if (reader.IsEmptyElement) {
+				reader.Read();
 				return;
 			}
 
