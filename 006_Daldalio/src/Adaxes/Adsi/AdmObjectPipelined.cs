@@ -147,8 +147,8 @@ namespace Daldalio.Adaxes.Adsi
                 operation = new CreateObjectOperation(this, propsArg);
             }
 
-            bool refreshObject = (paramsArg & ADM_SETINFOPARAMS_ENUM.ADM_SETINFO_NO_AUTH_REFRESH) != 0;
-            ExecuteOperation(operation, refreshObject);
+            bool resolveValueRefs = (paramsArg & ADM_SETINFOPARAMS_ENUM.ADM_SETINFOPARAMS_RESOLVEVALUEREFERENCES) != 0;
+            ExecuteOperation(operation, resolveValueRefs);
         }
         public void UpdateAdsPath()
         {
