@@ -144,9 +144,8 @@ namespace Daldalio.Adaxes.Adsi
 			{
 				try
 				{
-					// The value is read as a string and parsed, so any text other than "True" or
-					// "False" throws FormatException.
-					return bool.Parse( ( string )Get( "isMemberOfPartialAttributeSet" ) );
+					// The value is read as a boolean.
+					return ( bool )Get( "isMemberOfPartialAttributeSet" );
 				}
 				catch ( System.Runtime.InteropServices.COMException e )
 				{
