@@ -4169,6 +4169,7 @@ namespace Daldalio.Adaxes.Adsi
 					context.PropertiesToWrite.TryGetValue(PropertyName, out PropertyModification modification))
 				{
 					context.SaveCustomPropertyHandlerState(this, modification);
+					context.PropertiesToWrite.Remove(PropertyName);
 				}
 			}
 
