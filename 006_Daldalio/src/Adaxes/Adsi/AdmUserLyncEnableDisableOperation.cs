@@ -270,7 +270,8 @@ namespace Daldalio.Adaxes.Adsi
 
             // The backtick must be doubled first. If it came after the other replacements, the
             // backticks they add would be doubled again. For example, a$b"c becomes a`$b""c.
-            return text.Replace("`", "``").Replace("$", "`$").Replace("\"", "\"\"");
+            return text.Replace("`", "``").Replace("$", "`$").Replace("\"", "\"\"")
+                .Replace("\u201C", "\u201C\u201C").Replace("\u201D", "\u201D\u201D").Replace("\u201E", "\u201E\u201E");
         }
 
         private string GetDomainController()
