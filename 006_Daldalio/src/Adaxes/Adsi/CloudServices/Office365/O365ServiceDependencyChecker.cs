@@ -321,7 +321,7 @@ namespace Daldalio.Adaxes.Adsi.CloudServices.Office365
 			foreach (AdmO365Service service in sku.Services)
 			{
 				O365ServiceInfo serviceInfo = GetServiceInfo(service.ServiceName);
-				if (serviceInfo != null && serviceInfo.DependOnServiceGroup != O365ServiceGroup.Unknown)
+				if (serviceInfo != null && serviceInfo.ServiceGroup != O365ServiceGroup.Unknown)
 				{
 					bool satisfied = false;
 					O365Sku batchSku = null;
