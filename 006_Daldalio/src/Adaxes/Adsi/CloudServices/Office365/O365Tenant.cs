@@ -473,6 +473,10 @@ namespace Daldalio.Adaxes.Adsi.CloudServices.Office365
             {
                 result.SearchParameters.PropertiesToLoad.Add("objectClass");
                 result.SearchParameters.PropertiesToLoad.Add("objectGuid");                
+                foreach (string property in propertiesToFetch)
+                {
+                    result.SearchParameters.PropertiesToLoad.Add(property);
+                }
             }
 
             result.SearchParameters.PageSize = 500;
