@@ -190,8 +190,8 @@ namespace Daldalio.Adaxes.Adsi.CloudServices.Office365
                     disposedLocal = this.disposed;
                     if (!disposedLocal)
                     {
-                        // Rescheduled only after a check succeeds; an exception skips this line,
-                        // so after one failed check the cache is no longer refreshed by the timer.
+                        // Rescheduled here after a check succeeds; a failed check is rescheduled
+                        // in the catch block, so the timer keeps refreshing the cache.
                         this.checkCacheTimer.Change(this.checkCacheInterval, TimeSpan.Zero);
                     }
                 }
@@ -204,6 +204,14 @@ namespace Daldalio.Adaxes.Adsi.CloudServices.Office365
                 {
                     Exception continueTimerException = new BackgroundThreadException(Office365Strings.ErrorRefreshO365TenantCache, ex);
                     Logger.Log(MessageType.Error, continueTimerException);
+                }
+
+                lock (this.disposedSyncRoot)
+                {
+                    if (!this.disposed)
+                    {
+                        this.checkCacheTimer.Change(this.checkCacheInterval, TimeSpan.Zero);
+                    }
                 }
             }            
         }
