@@ -113,6 +113,7 @@ namespace Daldalio.Adaxes.Adsi.Exchange
             size = default(ByteQuantifiedSize);
 
             string scalarValueString = String.Empty;
+            string fractionString = String.Empty;
             Quantifier q = Quantifier.KB;
 
             // A parenthesized byte count takes priority over the scalar and unit, so "100MB
@@ -145,9 +146,16 @@ namespace Daldalio.Adaxes.Adsi.Exchange
                     // A unit at index 0 has no scalar before it and is skipped.
                     if (i > 0)
                     {
-                        // Every non-digit before the unit is removed, so "1.5GB" becomes 15 GB and
-                        // a minus sign is lost.
-                        scalarValueString = RemoveNonNumericCharacters(expression.Substring(0, i));
+                        // Digits after the first '.' form a fraction of the unit; every other
+                        // non-digit before the unit is removed, so a minus sign is lost.
+                        string scalarPart = expression.Substring(0, i);
+                        int point = scalarPart.IndexOf('.');
+                        if (point >= 0)
+                        {
+                            fractionString = RemoveNonNumericCharacters(scalarPart.Substring(point + 1));
+                            scalarPart = scalarPart.Substring(0, point);
+                        }
+                        scalarValueString = RemoveNonNumericCharacters(scalarPart);
                         q = quantifier;
                         break;
                     }
@@ -167,6 +175,15 @@ namespace Daldalio.Adaxes.Adsi.Exchange
             // The multiplication is unchecked and can wrap: 20000000TB exceeds 2^64 bytes and
             // returns true with a wrapped value.
             size.Bytes = scalarValue * (ulong)q;
+
+            if (fractionString.Length > 0)
+            {
+                decimal fraction;
+                if (!decimal.TryParse("0." + fractionString, NumberStyles.AllowDecimalPoint,
+                                      CultureInfo.InvariantCulture, out fraction))
+                    return false;
+                size.Bytes += (ulong)(fraction * (ulong)q);
+            }
 
             return true;
         }
