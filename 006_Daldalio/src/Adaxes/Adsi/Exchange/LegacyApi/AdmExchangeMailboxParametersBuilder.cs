@@ -131,9 +131,9 @@ namespace Daldalio.Adaxes.Adsi.Exchange.LegacyApi
 
             // Calendar settings
             AdmExchangeServerVersion serverVersion = mailParameters.ExchangeVersion;
-            // The calendar settings exception is set only for servers newer than Exchange 2007.
-            // For Exchange 2007 itself the exception field is left untouched.
-            if (serverVersion > AdmExchangeServerVersion.Exchange2007)
+            // The calendar settings exception is set only for Exchange 2007 servers.
+            // For newer servers the exception field is left untouched.
+            if (serverVersion == AdmExchangeServerVersion.Exchange2007)
             {
                 // Calendar settings are not correctly returned, so we manually create exception here
                 DirectoryComException operationNotSupportedException = new DirectoryComException(
