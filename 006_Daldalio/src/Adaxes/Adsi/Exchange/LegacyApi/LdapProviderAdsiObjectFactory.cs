@@ -46,10 +46,10 @@ namespace Daldalio.Adaxes.Adsi.Exchange.LegacyApi
                 password = credential.Password;
             }
 
-            // Flags of zero request no special bind options. The caller owns the returned COM
+            // A flag of one (ADS_SECURE_AUTHENTICATION) requests a secure bind. The caller owns the returned COM
             // object and releases it through ReleaseObject.
             return UnsafeNativeMethods.AdsOpenObject(ldapAdsPath.ToString(), userName,
-                password, 0);
+                password, 1);
         }
         
         /// <summary>
