@@ -379,6 +379,8 @@ namespace Daldalio.Adaxes.Adsi.Exchange.ObjectReferenceConverters
 					// matches the associated tenant. If none is registered, the ids stay
 					// unresolved.
 					M365Tenant tenant = associatedTenant.Value;
+					if (tenant == null)
+						return;
 					foreach (ManagedDomain domain in ManagedDomainServices.GetManagedDomains(DirectoryType.AzureAD))
 					{
 						if (((AzureADManagedDomain)domain).Guid == tenant.Id)
@@ -706,7 +708,8 @@ namespace Daldalio.Adaxes.Adsi.Exchange.ObjectReferenceConverters
 					if (!string.IsNullOrEmpty(recipient.LegacyExchangeDN))
 						legacyExchangeDNs.Remove(recipient.LegacyExchangeDN);
 
-					if (!m365Guid2RecipientMap.ContainsKey(recipient.ExternalDirectoryObjectId))
+					if (!string.IsNullOrEmpty(recipient.ExternalDirectoryObjectId) &&
+						!m365Guid2RecipientMap.ContainsKey(recipient.ExternalDirectoryObjectId))
 						m365Guid2RecipientMap.Add(recipient.ExternalDirectoryObjectId, recipient);
 				}
 			}
