@@ -44,9 +44,10 @@ namespace Daldalio.Adaxes.Adsi.Exchange.PowerShellApi.Commands
 		/// <param name="displayName">The display name.</param>
 		/// <param name="userFriendlyName">Name of the user friendly.</param>
 		public ExtendedSecurityPrincipalPropertySet(Guid guid, string distinguishedName, string sid, SecurityPrincipalType type, string displayName, string userFriendlyName)
+			: this()
 		{
-			// The values are set through the private setters, so the entries added by the
-			// parameterless constructor are not added here.
+			// The values are set through the private setters, after the parameterless
+			// constructor has added their entries.
 			Sid = sid;
 			Guid = guid;
 			DistinguishedName = distinguishedName;
