@@ -49,7 +49,7 @@ namespace Daldalio.Adaxes.Adsi.Exchange.PowerShellApi
                     var filterBuilder = new System.Text.StringBuilder();
                     filterBuilder.Append("(&");
                     filterBuilder.Append(FilterBuilder.Create("name", "AdmStampingTask"));
-                    FilterBuilder.CreateObjectTypeFilter("adm-O365TenantStampTask");
+                    filterBuilder.Append(FilterBuilder.CreateObjectTypeFilter("adm-O365TenantStampTask"));
                     filterBuilder.Append(")");
 
                     return filterBuilder.ToString();
