@@ -458,6 +458,7 @@ namespace Daldalio.Adaxes.Adsi.Exchange.PowerShellApi
 
 			protected override void FetchPropertiesWithoutObjectId(IPowerShellCommandExecutor commandExecutor)
 			{
+				Context.StampingProperties.RecipientType = O365RecipientType.None;
 				O365AccountInfo accountInfo = this.AccountInfo;
 				if (accountInfo == null)
 					return;
