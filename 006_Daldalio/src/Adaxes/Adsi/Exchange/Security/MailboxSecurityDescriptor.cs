@@ -59,10 +59,10 @@ namespace Daldalio.Adaxes.Adsi.Exchange.Security
                 result.OwnerInternal = Owner;
 			}
 
-            // One permission per trustee, built in entry order; the dictionary uses the default
-            // comparer for references, not the principal comparer used elsewhere.
+            // One permission per trustee, built in entry order; the dictionary uses the principal
+            // comparer for references, as used elsewhere.
             Dictionary<AdmObjectReference, AdmExchangeMailboxPermission> allowAndDenyDictionary
-				= new Dictionary<AdmObjectReference, AdmExchangeMailboxPermission>(dacl.Count);
+				= new Dictionary<AdmObjectReference, AdmExchangeMailboxPermission>(dacl.Count, PrincipalReferenceEqualityComparer.Instance);
 			for (int aceIndex = 0; aceIndex < dacl.Count; aceIndex++)
 			{
                 var ace = dacl[aceIndex];
