@@ -498,7 +498,13 @@ namespace Daldalio.Adaxes.Adsi.Exchange.WebServices
                 request.UserOofSettings.ExternalReply = new ReplyBody();
                 request.UserOofSettings.ExternalReply.Message = this.autoReplyConfiguration.ExternalMessage;
 
-                serviceBinding.SetUserOofSettings(request);
+                SetUserOofSettingsResponse response = serviceBinding.SetUserOofSettings(request);
+                if (response != null && response.ResponseMessage != null
+                    && response.ResponseMessage.ResponseClass == ResponseClassType.Error
+                )
+                {
+                    throw new InvalidOperationException(response.ResponseMessage.MessageText);
+                }
             }
 
             /// <summary>
