@@ -251,7 +251,7 @@ internal class ExtendingObjectFetcher : IExtendingObjectFetcher
                     return;
                 }
 
-                extendingObjectId = null;
+                throw;
             }
 
             if (extendingObjectId == null)
@@ -289,12 +289,12 @@ internal class ExtendingObjectFetcher : IExtendingObjectFetcher
                 return;
             }
 
-            objectsToDelete = [.. mergeResult.ObjectsToDelete];
-
             if (mergeResult.HasModifications)
             {
                 mergeResult.MergedObject.SetInfo();
             }
+
+            objectsToDelete = [.. mergeResult.ObjectsToDelete];
 
             var message = string.Format(
                 System.Globalization.CultureInfo.CurrentCulture,
