@@ -821,7 +821,18 @@ namespace Daldalio.Adaxes.Adsi
             {
                 // Binding by SID reaches the outside account the principal stands for. That
                 // account is then checked as a candidate.
-                var adsiObject = AdmObjectBinder.BindToObject(sids[i], null, false, null);
+                IAdmObject adsiObject;
+                try
+                {
+                    adsiObject = AdmObjectBinder.BindToObject(sids[i], null, false, null);
+                }
+                catch (COMException ex)
+                {
+                    // An outside account that no longer exists is skipped.
+                    if (ex.ErrorCode == ComHresult.FromWin32(ErrorDsNoSuchObject))
+                        continue;
+                    throw;
+                }
                 if (objects.ContainsKey(adsiObject.ObjectInfo.Path.DN))
                     objects[adsiObject.ObjectInfo.Path.DN] = true;
 
@@ -939,9 +950,10 @@ namespace Daldalio.Adaxes.Adsi
 
                     for (int i = 0; i < results.Count; i++)
                     {
-                        // Every group found is marked as proven, and its own members are then
-                        // walked.
-                        objects[results[i].AdsPath.DN] = true;
+                        // A found group that is a candidate is marked as proven, and the
+                        // members of every found group are then walked.
+                        if (objects.ContainsKey(results[i].AdsPath.DN))
+                            objects[results[i].AdsPath.DN] = true;
 
                         MarkMembers(
                             AdmObjectBinder.BindToObject(results[i], null, false),
@@ -1502,7 +1514,7 @@ namespace Daldalio.Adaxes.Adsi
             }
             catch (COMException ex)
             {
-                if (ex.ErrorCode != PropertyNotFound)
+                if (ex.ErrorCode == PropertyNotFound)
                     return;
                 throw;
             }
