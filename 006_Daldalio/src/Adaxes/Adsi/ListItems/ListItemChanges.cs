@@ -129,8 +129,8 @@ namespace Daldalio.Adaxes.Adsi.ListItems
             }
 
             /// <summary>
-            /// Blocks until loading signals completion; if loading throws before that, nothing ever
-            /// sets initialized and this wait does not return.
+            /// Blocks until loading signals completion; loading signals completion even when it
+            /// throws.
             /// </summary>
             public void WaitForInit()
             {
@@ -159,14 +159,17 @@ namespace Daldalio.Adaxes.Adsi.ListItems
                     // The empty-string key holds the USN of the backend server, used for items
                     // whose path has no domain.
                     LoadHighestCommittedUsn(String.Empty);
+                }
+                catch (Exception)
+                {
+                }
+                finally
+                {
                     lock (map)
                     {
                         initialized = true;
                         Monitor.PulseAll(map);
                     }
-                }
-                catch (Exception)
-                {
                 }
             }
 
