@@ -32,8 +32,8 @@ namespace Daldalio.Adaxes.Adsi.Microsoft365
                 return false;
             }
 
-            // Names compare case-insensitively, but GetHashCode hashes the name case-sensitively,
-            // so two equal domains whose names differ only in case can get different hash codes.
+            // Names compare case-insensitively, and GetHashCode hashes the name case-insensitively,
+            // so two equal domains whose names differ only in case get the same hash code.
             return string.Equals(name, other.name, StringComparison.OrdinalIgnoreCase) &&
                    isDefault == other.isDefault &&
                    status == other.status &&
@@ -44,7 +44,7 @@ namespace Daldalio.Adaxes.Adsi.Microsoft365
         {
             unchecked
             {
-                int hashCode = name != null ? name.GetHashCode() : 0;
+                int hashCode = name != null ? StringComparer.OrdinalIgnoreCase.GetHashCode(name) : 0;
                 // Mixing with the prime 397 under unchecked arithmetic lets the product wrap
                 // silently instead of throwing on overflow.
                 hashCode = (hashCode * 397) ^ isDefault.GetHashCode();
