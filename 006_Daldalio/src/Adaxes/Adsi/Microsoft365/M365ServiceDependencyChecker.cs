@@ -139,14 +139,19 @@ internal static class M365ServiceDependencyChecker
             }
             else if( serviceInfo.DependOnServices is not null )
             {
-                // The list is scanned in order and the first named service found in the SKU wins,
-                // even if it is disabled. For example, with VISIOONLINE, a disabled
-                // SHAREPOINTSTANDARD found first fails the check, even when ONEDRIVEENTERPRISE is
-                // enabled later in the SKU.
+                // The list is scanned in order and the first enabled named service found in the SKU
+                // wins. If none is enabled, the first named service found is kept. For example, with
+                // VISIOONLINE, a disabled SHAREPOINTSTANDARD found first does not fail the check
+                // when ONEDRIVEENTERPRISE is enabled later in the SKU.
                 foreach( var dependOn in serviceInfo.DependOnServices )
                 {
-                    dependOnService = GetServiceByName( sku, dependOn );
-                    if( dependOnService is not null )
+                    var candidate = GetServiceByName( sku, dependOn );
+                    if( candidate is not null && ( dependOnService is null || candidate.Enabled ) )
+                    {
+                        dependOnService = candidate;
+                    }
+
+                    if( dependOnService is not null && dependOnService.Enabled )
                     {
                         break;
                     }
@@ -388,7 +393,7 @@ internal static class M365ServiceDependencyChecker
         foreach( var service in sku.Services )
         {
             var serviceInfo = GetServiceInfo( service.ServiceName );
-            if( serviceInfo == null || serviceInfo.DependOnServiceGroup == M365ServiceGroup.Unknown )
+            if( serviceInfo == null || serviceInfo.ServiceGroup == M365ServiceGroup.Unknown )
             {
                 continue;
             }
