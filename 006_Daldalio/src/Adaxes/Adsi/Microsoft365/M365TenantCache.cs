@@ -159,6 +159,7 @@ internal sealed class M365TenantCache : IDisposable, IM365TenantCache
     {
         changesTracker.Reload();
         tenants = new List<M365Tenant>(M365TenantManager.LoadTenantsFromDirectory());
+        tenantsMap = null;
         updateSequenceNumber++;
         if (fireChangeOnNextReload)
         {
