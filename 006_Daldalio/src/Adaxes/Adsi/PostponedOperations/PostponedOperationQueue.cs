@@ -507,7 +507,7 @@ namespace Daldalio.Adaxes.Adsi.PostponedOperations
                 try
                 {
                     var adsObject = (IADs)AdmObjectBinder.BindToObject(path);
-                    adsObject.Put("adm-PostponedOperationStartTime", item.WhenToExecute);
+                    adsObject.Put("adm-PostponedOperationStartTime", item.WhenToExecute.ToUniversalTime());
                     adsObject.SetInfo();
                 }
                 catch (COMException e)
@@ -520,10 +520,10 @@ namespace Daldalio.Adaxes.Adsi.PostponedOperations
                     string rdn = CreateItemRdn(item);
                     var newItem = (IADs)((IADsContainer)container).Create("adm-PostponedOperation", rdn);
                     newItem.Put("adm-PostponedOperationObjectGuid", item.AdmObjectId.ToByteArray());
-                    newItem.Put("adm-PostponedOperationStartTime", item.WhenToExecute);
+                    newItem.Put("adm-PostponedOperationStartTime", item.WhenToExecute.ToUniversalTime());
                     if (item.NotAfter.HasValue)
                     {
-                        newItem.Put("adm-PostponedOperationNotAfter", item.NotAfter.Value);
+                        newItem.Put("adm-PostponedOperationNotAfter", item.NotAfter.Value.ToUniversalTime());
                     }
 
                     newItem.Put("adm-SerializedXmlData", SerializeOperation(item.Operation));
