@@ -18,8 +18,6 @@ namespace Daldalio.Adaxes.Adsi.PowerShell.Commands
             Properties.Add(NameName, new PSProperty(NameName, PrimitivesPSPropertyConverter.StringConverter));
             Properties.Add(ModuleTypeName, new PSProperty(ModuleTypeName));
             Properties.Add(VersionName, new PSProperty(VersionName, PrimitivesPSPropertyConverter.VersionConverter));
-            // VersionName is added a second time here.
-            Properties.Add(VersionName, new PSProperty(VersionName, PrimitivesPSPropertyConverter.VersionConverter));
             Properties.Add(ExportedFunctionsName, new PSProperty(ExportedFunctionsName));
         }
 
