@@ -161,6 +161,12 @@ namespace Daldalio.Adaxes.Adsi.PowerShell
                                 Directory.CreateDirectory(directoryPath);
                             }
 
+                            // Folder entries have no file name; their directory was created above.
+                            if (string.IsNullOrEmpty(archiveEntry.Name))
+                            {
+                                continue;
+                            }
+
                             // ExtractToFile without overwrite throws on duplicate entry names, and
                             // that triggers the cleanup below.
                             archiveEntry.ExtractToFile(filePath);
