@@ -118,7 +118,7 @@ namespace Daldalio.Adaxes.Adsi.PowerShell
 
         /// <summary>
         /// Reads the Add or Remove array from a modification table. Returns null if none is set or
-        /// if the stored table is not an IDictionary&lt;string, T[]&gt;.
+        /// if the stored table is neither an IDictionary&lt;string, T[]&gt; nor an IDictionary.
         /// </summary>
         protected T[] GetPropertyModification<T>(string propertyName, ValueModification mod)
         {
@@ -126,6 +126,12 @@ namespace Daldalio.Adaxes.Adsi.PowerShell
             if (modifications != null && modifications.ContainsKey(GetValueModificationKey(mod)))
             {
                 return modifications[GetValueModificationKey(mod)];
+            }
+
+            var table = Properties[propertyName].Value as IDictionary;
+            if (table != null && table.Contains(GetValueModificationKey(mod)))
+            {
+                return table[GetValueModificationKey(mod)] as T[];
             }
 
             return null;
