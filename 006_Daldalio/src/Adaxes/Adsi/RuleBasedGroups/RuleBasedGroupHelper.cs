@@ -126,7 +126,7 @@ namespace Daldalio.Adaxes.Adsi.RuleBasedGroups
         {
             TimeSpan minReplicationInterval = BackendInfo.Instance.CalculateReplicationInterval(5);
             var executionInterval = CalculateExecutionInterval(groupExtendingObject);
-            return TimeSpan.FromMinutes((long)Math.Max(Math.Min(minReplicationInterval.Minutes, executionInterval.Minutes), 5));
+            return TimeSpan.FromMinutes((long)Math.Max(Math.Min(minReplicationInterval.TotalMinutes, executionInterval.TotalMinutes), 5));
         }
 
         /// <summary>
