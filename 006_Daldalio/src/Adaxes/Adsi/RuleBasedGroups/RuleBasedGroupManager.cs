@@ -649,10 +649,6 @@ namespace Daldalio.Adaxes.Adsi.RuleBasedGroups
                     try
                     {
                         task.Execute();
-
-                        // Runs only when the update succeeds. After an exception, this instance
-                        // stays registered until it is replaced or removed as finished.
-                        RuleBasedGroupManager.Instance.RemoveTask(task, true);
                     }
                     catch (Exception err)
                     {
@@ -672,6 +668,11 @@ namespace Daldalio.Adaxes.Adsi.RuleBasedGroups
                                 Exception = err
                             }
                         );
+                    }
+                    finally
+                    {
+                        // Runs whether or not the update succeeds, removing this exact instance.
+                        RuleBasedGroupManager.Instance.RemoveTask(task, true);
                     }
                 }
             }
