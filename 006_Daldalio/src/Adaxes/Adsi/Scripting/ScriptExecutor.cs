@@ -118,6 +118,11 @@ namespace Daldalio.Adaxes.Adsi.Scripting
                         process.StartInfo = startInfo;
 
                         process.Start();
+
+                        // Both pipes are drained while the program runs, so a full pipe buffer
+                        // cannot block it.
+                        var outputTask = process.StandardOutput.ReadToEndAsync();
+                        var errorTask = process.StandardError.ReadToEndAsync();
                         
                         // Waits at most the configured timeout; on expiry the process is killed
                         // but output is still read below, so whatever it wrote before termination
@@ -130,11 +135,11 @@ namespace Daldalio.Adaxes.Adsi.Scripting
 
 
                         // Only the first MaxOutputTextLen (1024) characters of standard output are
-                        // read. Exactly 1024 characters read is treated as truncated, even if the
+                        // kept. Exactly 1024 characters kept is treated as truncated, even if the
                         // output was exactly that long.
-                        var buffer = new char[MaxOutputTextLen];
-                        var readCharacters = process.StandardOutput.ReadBlock(buffer, 0, MaxOutputTextLen);
-                        var output = new string(buffer, 0, readCharacters);
+                        var fullOutput = outputTask.GetAwaiter().GetResult();
+                        var readCharacters = Math.Min(fullOutput.Length, MaxOutputTextLen);
+                        var output = fullOutput.Substring(0, readCharacters);
                         if (readCharacters >= MaxOutputTextLen)
                         {
                             output += "\n" + Strings.ScriptExecutorOutputTrancated;
@@ -155,10 +160,8 @@ namespace Daldalio.Adaxes.Adsi.Scripting
                             logMessageParams = new object[] { scriptNameFormatted, output };
                         }
 
-                        // Standard error is read after standard output with no length cap. A
-                        // program that fills the error pipe before exiting can block until the
-                        // timeout kills it.
-                        errorOutput = process.StandardError.ReadToEnd().TrimEnd('\r', '\n');
+                        // Standard error is read alongside standard output with no length cap.
+                        errorOutput = errorTask.GetAwaiter().GetResult().TrimEnd('\r', '\n');
 
                         var extErr = new StringBuilder();
                         if(!string.IsNullOrEmpty(errorOutput))
@@ -251,10 +254,8 @@ namespace Daldalio.Adaxes.Adsi.Scripting
                 var endPos = scriptLocal.IndexOf(endSymbol, 1);
                 if (endPos == -1)
                 {
-                    // With no terminator the untrimmed original is used; the trailing Trim(' ')
-                    // removes only spaces, so other surrounding whitespace such as tabs or
-                    // newlines is kept.
-                    fileName = script;
+                    // With no terminator the whole trimmed command line is the file name.
+                    fileName = scriptLocal;
                     args = string.Empty;
                 }
                 else
