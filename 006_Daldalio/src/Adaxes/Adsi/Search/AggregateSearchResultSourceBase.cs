@@ -494,6 +494,7 @@ namespace Daldalio.Adaxes.Adsi.Search
 
                             isSizeLimitExceeded |= finishedInnerTask.IsSizeLimitExceeded;
                             isTimeLimitExceeded |= finishedInnerTask.IsTimeLimitExceeded;
+                            finishedInnerTask.CopySearchReferences(resultBuilder);
 
                             finishedInnerTask.Dispose();
                         }
@@ -587,6 +588,11 @@ namespace Daldalio.Adaxes.Adsi.Search
                     }
                 }
 
+                public void CopySearchReferences(SearchFetchingResultBuilder resultBuilder)
+                {
+                    resultBuilder.AddSearchReferences(this.iterator.SearchReferences);
+                }
+
                 public Task<bool> LoadNextPage(CancellationToken cancellationToken)
                 {
                     Task<bool> resultTask;
@@ -648,9 +654,10 @@ namespace Daldalio.Adaxes.Adsi.Search
                                     promise.SetResult(true);
                                 }
                             }
-                            catch(Exception)
+                            catch(Exception exception)
                             {
-                                // Only in case the task is already disposed. So it's safe to ignore it.
+                                // The error is passed to the awaiting fetch; if the task is already completed, this does nothing.
+                                promise.TrySetException(exception);
                             }
                         }
                     }, TaskScheduler.Default);
