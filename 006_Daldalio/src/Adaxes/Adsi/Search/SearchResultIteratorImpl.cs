@@ -218,10 +218,9 @@ namespace Daldalio.Adaxes.Adsi.Search
 						AdsiStrings.ErrorPropertyCanNotBeUsedCacheTurnedOff);
 				}
 
-				// Fetches only once, when nothing is cached yet; after that it counts what has
-				// been loaded so far, which need not be the full result.
-				if (this.cache.Count == 0
-					&& !this.IsSearchCompleted)
+				// Fetches the remaining batches until the search is completed, so the whole
+				// result is counted.
+				while (!this.IsSearchCompleted)
 				{
 					this.FetchSearchResults();
 				}
