@@ -93,11 +93,11 @@ namespace Daldalio.Adaxes.Adsi.Utils.ObjectRequirements
 				};
 				requirementsArgs.SetParameter("propertyName", "adm-ManagedByList");
 				var domainsDesc = new DirectoryObjectRequirementsPropertyValue(requirementsArgs);
-				// A null result leaves AllowedDomains empty, because the check below skips it.
-				allowedDomains = domainsDesc.GetAllowedDomains(out var message)?.ToArray();
+				// A null result becomes an empty array, which leaves AllowedDomains empty.
+				allowedDomains = domainsDesc.GetAllowedDomains(out var message)?.ToArray() ?? [];
 			}
 
-			// The empty guard also covers a null array from the property path above.
+			// The empty guard also covers an empty array from the property path above.
 			if (!allowedDomains.IsNullOrEmpty())
 			{
 				result.AllowedDomains.AddRange(allowedDomains);
@@ -105,8 +105,8 @@ namespace Daldalio.Adaxes.Adsi.Utils.ObjectRequirements
 
 			if (isAzureGroup)
 			{
-				// A null allowedDomains would reach the foreach inside this call, so the property
-				// path must return a list for cloud groups.
+				// allowedDomains is never null here, since the property path turns a null result
+				// into an empty array.
 				SetCriteriaForAzureGroups(result, Object, allowedDomains);
 			}
 			else
