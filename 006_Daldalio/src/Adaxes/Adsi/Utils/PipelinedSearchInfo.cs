@@ -127,7 +127,7 @@ internal class PipelinedSearchInfo
 			// no invisible element lies below the index
 			if (floorIndex == -1)
 			{
-				return index;
+				return this.SkipInvisibleAt(index, 0);
 			}
 
 			// Counts hidden indexes below the given one; each pushes the visible position one step
@@ -153,8 +153,22 @@ internal class PipelinedSearchInfo
 				newIndex++;
 			}
 
-			return newIndex;
+			return this.SkipInvisibleAt(newIndex, invisibleFloorElemIndex);
 		}
+	}
+
+	/// <summary>
+	/// Moves a candidate past hidden indexes that sit exactly at it, starting at the given list position.
+	/// </summary>
+	private int SkipInvisibleAt(int candidate, int position)
+	{
+		while (position < this.invisibleItems.Count && this.invisibleItems[position] == candidate)
+		{
+			position++;
+			candidate++;
+		}
+
+		return candidate;
 	}
 
 	/// <summary>
