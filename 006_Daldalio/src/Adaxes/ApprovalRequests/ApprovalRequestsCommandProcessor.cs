@@ -992,10 +992,13 @@ namespace Daldalio.Adaxes.ApprovalRequests
                 }
             }
 
-            // An entry without errors is kept in the dictionary; it is removed only after an error
-            // mail is sent.
+            // An entry without errors is removed at once; nothing is mailed for it.
             if (command.ExecutionLog.FirstErrorEntry == null)
             {
+                lock (this.approvedCommands)
+                {
+                    this.approvedCommands.Remove(command.Id);
+                }
                 return;
             }
 
@@ -3897,7 +3900,7 @@ namespace Daldalio.Adaxes.ApprovalRequests
                 }
                 else
                 {
-                    return BuildMessage(logEntry.Message, depth, html);
+                    return BuildMessage(html ? WebUtility.HtmlEncode(logEntry.Message) : logEntry.Message, depth, html);
                 }
             }
 
