@@ -631,7 +631,7 @@ namespace Daldalio.Adaxes.BusinessRules
 		return base.GetHashCode()
 			^ ComparisonOperator.GetHashCode()
 			^ AttributeName.GetHashCode()
-			^ (Value != null ? Value.GetHashCode() : 0)
+			^ (Value != null ? Value.ADsType.GetHashCode() : 0)
 			^ CaseSensitive.GetHashCode()
 			;
 	}
