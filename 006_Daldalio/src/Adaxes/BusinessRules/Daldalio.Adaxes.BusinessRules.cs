@@ -72,11 +72,10 @@ namespace Daldalio.Adaxes.BusinessRules
 
                 // Priority order is ascending, so a lower number runs earlier; a rule without a
                 // priority gets Int32.MaxValue and sorts after every rule that has one. The
-                // subtraction cannot overflow in practice only while stored priorities stay
-                // non-negative: a priority of -1 (as written by Copy) against Int32.MaxValue gives
-                // -2147483648, which is still negative, but larger negative values would wrap.
+                // values are compared rather than subtracted, so a priority of -1 (as written by
+                // Copy) against Int32.MaxValue cannot wrap.
                 if (xPriority != yPriority)
-                    return (xPriority - yPriority);
+                    return xPriority < yPriority ? xLessY : xGreaterY;
 
 
                 // Ties on operation type and priority fall back to the identifier, then to
@@ -365,7 +364,7 @@ namespace Daldalio.Adaxes.BusinessRules
 
             var objectTypeFilterCondition = new CompoundCriteriaItem
             {
-                LogicalOperator = LogicalOperator.Or,
+                LogicalOperator = LogicalOperator.And,
                 Items =
                 {
                     new CompoundCriteriaItem
