@@ -99,7 +99,7 @@ namespace Daldalio.Adaxes.BusinessRules
             get => LocalDataStorageGuid.ToString("B");
             // Throws ArgumentNullException on null and FormatException on text that does not parse
             // as a GUID.
-            set => localDataStorageGuid = new Guid(value);
+            set => LocalDataStorageGuid = new Guid(value);
         }
 
         /// <summary>
