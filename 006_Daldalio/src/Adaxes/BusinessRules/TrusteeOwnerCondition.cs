@@ -151,13 +151,16 @@ namespace Daldalio.Adaxes.BusinessRules
                 catch (COMException ce)
                 {
                     // Only this one HRESULT switches to the fallback path; any other COMException
-                    // is swallowed, leaving whatever managers were collected before the failure
-                    // and skipping the fallback.
+                    // is passed on to the caller.
                     if (ce.ErrorCode == ComHresult.FromWin32(0x2030))
                     {
                         // can't get managedBy attribute
 
                         useAPI = true;
+                    }
+                    else
+                    {
+                        throw;
                     }
                 }
             }
