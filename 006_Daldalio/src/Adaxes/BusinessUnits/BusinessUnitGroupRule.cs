@@ -370,13 +370,13 @@ namespace Daldalio.Adaxes.BusinessUnits
 		}
 
 		/// <summary>
-		/// The cached group counts as existing without any rebind; when nothing is cached, binding
-		/// errors, bad DNs and non-group objects all give false.
+		/// A cached object counts as existing without any rebind when it is a group; when nothing
+		/// is cached, binding errors, bad DNs and non-group objects all give false.
 		/// </summary>
 		private bool GroupExists()
 		{
 			if (group != null)
-				return true;
+				return group is IAdmGroup;
 
 			try
 			{
