@@ -509,7 +509,7 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions
                         if (lastKnownDn.IsNullOrEmpty() == false)
                         {
                             return context.DisplayDataHelper.GetObjectDisplayName(
-                                new AdsPath("Adaxes:", null, lastKnownDn),
+                                new AdsPath("Adaxes", null, lastKnownDn),
                                 objectDisplayNameOptions);
                         }
                     }
