@@ -345,17 +345,18 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions
                 // target name as {1}.
                 bool isDifferentUser = !this.ClientContext.AccessToken.IsSameUser(targetObject);
 
-                // Applications must be set before a name is built; an empty array (or a single
+                // Unset applications are treated as an empty array; an empty array (or a single
                 // entry) selects the single-app wording, and only two or more select the multi-app
                 // templates.
-                bool isMultiApp = applications.Length > 1;
+                ADM_TOTPENROLLMENTAPPLICATION_ENUM[] apps = applications ?? new ADM_TOTPENROLLMENTAPPLICATION_ENUM[0];
+                bool isMultiApp = apps.Length > 1;
 
                 if (isDifferentUser)
                 {
                     // "Disenroll TOTP for...other user" template.
                     string template = isMultiApp ? GetDisenrollTotpMultiAppTemplateForAnotherUser(formatWrapper) :
                         GetDisenrollTotpTemplateForAnotherUser(formatWrapper);
-                    string applicationNames = TotpApplicationNameHelper.GetApplicationNames(applications, context.Formatter);
+                    string applicationNames = TotpApplicationNameHelper.GetApplicationNames(apps, context.Formatter);
                     operationName = String.Format(CultureInfo.CurrentCulture, template, applicationNames, objectName);
                 }
                 else
@@ -363,7 +364,7 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions
                     // "Disenroll TOTP for...current user" template.
                     string template = isMultiApp ? GetDisenrollTotpMultiAppTemplate(formatWrapper) :
                         GetDisenrollTotpTemplate(formatWrapper);
-                    string applicationNames = TotpApplicationNameHelper.GetApplicationNames(applications, context.Formatter);
+                    string applicationNames = TotpApplicationNameHelper.GetApplicationNames(apps, context.Formatter);
                     operationName = String.Format(CultureInfo.CurrentCulture, template, applicationNames);
                 }
             }
