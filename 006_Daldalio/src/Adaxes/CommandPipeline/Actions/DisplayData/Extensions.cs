@@ -25,6 +25,11 @@ internal static class Extensions
         bool isDetailItemAdded = false;
         foreach (var itemGroup in displayData.DetailItems)
         {
+            if (itemGroup.Items == null)
+            {
+                continue;
+            }
+
             foreach (var item in itemGroup.Items)
             {
                 if (!string.IsNullOrEmpty(item.Xml))
