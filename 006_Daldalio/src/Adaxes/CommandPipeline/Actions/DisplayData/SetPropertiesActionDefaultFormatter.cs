@@ -1855,7 +1855,8 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions.DisplayData
                                 ADProperties.Country, [helper.CValue], context.ParentContext);
                         }
                     }
-                    else if (helper.CoSpecified && context.ParentContext.TargetObject.DirectoryType == DirectoryType.AzureAD)
+                    else if (helper.CoSpecified && context.ParentContext.TargetObject != null
+                        && context.ParentContext.TargetObject.DirectoryType == DirectoryType.AzureAD)
                     {
                         if (helper.CoValue == null)
                         {
@@ -2193,7 +2194,10 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions.DisplayData
                 {
                     var item = CreateItemFromEntry(entry, null, context);
 
-                    AddItems([item], action, context);
+                    if (item != null)
+                    {
+                        AddItems([item], action, context);
+                    }
 
                     return;
                 }
