@@ -168,7 +168,7 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions
             // Steps past the start element; the loop then runs until the matching end tag,
             // skipping any unknown nodes.
             reader.Read();
-            while (reader.NodeType != XmlNodeType.EndElement || reader.Name != elementName)
+            while (reader.NodeType != XmlNodeType.EndElement || reader.LocalName != elementName || reader.NamespaceURI != AdaxesConstants.ADAXES_XML_NAMESPACE)
             {
                 // Not self-closed element
                 if (reader.IsStartElement(tag, AdaxesConstants.ADAXES_XML_NAMESPACE))
