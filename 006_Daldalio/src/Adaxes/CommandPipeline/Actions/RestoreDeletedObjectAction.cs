@@ -349,7 +349,7 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions
 			
 			// Three phrasings: an explicit container, a last known parent that is named only in
 			// short-name format, or no location at all.
-			if (TargetContainer != null)
+			if (targetContainer != null || containerGuid != Guid.Empty)
 			{
 				// This can be null when the container no longer exists; the display helper then
 				// gets a null object.
