@@ -411,6 +411,7 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions
                 // Write inner object tag.
                 writer.WriteStartElement(RunScriptAction.tagContextAction, XmlSerializationHelper.AdaxesNamespace);
                 XmlSerializationHelper.SerializeObject(contextAction, writer, false); 
+                writer.WriteEndElement();
             }
         }
 
