@@ -255,7 +255,7 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions
 	
 		protected override object HandleExecutionException(Exception exception, ICommand command)
 		{
-			base.HandleExecutionException(exception, command);
+			object baseResult = base.HandleExecutionException(exception, command);
 
 			// Add details of the error to execution log, as the error message returned by SMS sender component may contain important details
 			// of why a request could not be processed.
@@ -266,8 +266,8 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions
 				command.ExecutionLog.Add(entry);
 			}
 
-			// Returning null leaves the outcome to the base handling that already ran.
-			return null;
+			// The outcome of the base handling is passed on to the caller.
+			return baseResult;
 		}
 
 		protected override void BuildOperationDisplayData(BuildDisplayDataContext context)
