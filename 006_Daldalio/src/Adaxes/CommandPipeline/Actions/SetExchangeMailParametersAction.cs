@@ -106,14 +106,22 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions
 
             // This reads without removing used properties. The new command action gets a fresh
             // property list serialized from these parameters, so the source action is left
-            // untouched. A list with no parameters would make mailParams null here.
+            // untouched. A list with no parameters would make mailParams null here, and its plain
+            // properties are then copied as they are.
             var mailParams = DeserializeMailParameters((IExchangeParametersPropertyList)this.PropertyList, false);
 			var newCommandAction = new SetExchangeMailParametersAction( context, false ) { CustomDescription = this.CustomDescription };
 
             var propertyListContext = new PropertyListSerializationContext((IExchangeParametersPropertyList)newCommandAction.PropertyList);
 			// The second argument is true here, while the setter passes false; the serializer
 			// decides what that flag changes.
-			mailParams.SaveToPropertyList(propertyListContext, true);
+			if (mailParams != null)
+			{
+				mailParams.SaveToPropertyList(propertyListContext, true);
+			}
+			else
+			{
+				this.PropertyList.CopyTo((SDK.AdmPropertyList)newCommandAction.PropertyList);
+			}
 
             return new Command(newCommandAction, SDK.Utils.AdsiHelper.GetPipelined((SDK.IAdmObject)targetObject, false), sender, context);
 		}
