@@ -136,15 +136,22 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions
                 // The attribute is read before ReadStartElement moves the reader off the element.
                 enrollmentInfo.PolicyGuid = reader[attrPolicyGuid];
 
-                // read the start tag of the Enrollment Info element
-                reader.ReadStartElement();
-                reader.MoveToContent();
+                bool isEmptyEnrollmentInfo = reader.IsEmptyElement;
+
+                // read the start tag of the Enrollment Info element; an empty element is its own
+                // last node, so the reader stays on it
+                if (!isEmptyEnrollmentInfo)
+                {
+                    reader.ReadStartElement();
+                    reader.MoveToContent();
+                }
 
                 List<AdmPasswordSelfServiceQuestionWithAnswer> questions =
                     new List<AdmPasswordSelfServiceQuestionWithAnswer>();
 
                 // The loop stops at the first node that is not a questionWithAnswer element.
-                while (reader.LocalName == tagQuestionWithAnswer &&
+                while (!isEmptyEnrollmentInfo &&
+                    reader.LocalName == tagQuestionWithAnswer &&
                     reader.NamespaceURI == XmlSerializationHelper.AdaxesNamespace &&
                     reader.NodeType == XmlNodeType.Element)
                 {
