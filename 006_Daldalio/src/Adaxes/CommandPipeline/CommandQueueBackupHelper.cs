@@ -176,10 +176,10 @@ namespace Daldalio.Adaxes.CommandPipeline
             // the list wins because the comparison is strict.
             foreach (String filePath in backupFiles)
             {
-                if (File.Exists(filePath))
+                if (File.Exists(filePath) && new FileInfo(filePath).Length > 0)
                 {
-                    // Local time is compared; a missing file is skipped, and if no file exists the
-                    // method returns false with selectedFilePath left null.
+                    // Local time is compared; a missing or empty file is skipped, and if no such file
+                    // exists the method returns false with selectedFilePath left null.
                     DateTime modificationTime = File.GetLastWriteTime(filePath);
                     if (modificationTime > latestModificationTime)
                     {
@@ -193,10 +193,12 @@ namespace Daldalio.Adaxes.CommandPipeline
                 return false;
 
             FileInfo fileInfo = new FileInfo(selectedFilePath);
-            // An empty newest file returns false, but selectedFilePath still holds its path, and
-            // older non-empty copies are not tried.
+            // A file emptied after selection returns false with selectedFilePath reset to null.
             if (fileInfo.Length == 0)
+            {
+                selectedFilePath = null;
                 return false;
+            }
 
             // The existing container is deleted before import, so the restored LDIF replaces the
             // queue instead of colliding with entries already present.
@@ -222,6 +224,8 @@ namespace Daldalio.Adaxes.CommandPipeline
 
             var connection = new LdapConnectionBuilder(directoryIdentifier)
                 .Build();
+            if (credential != null)
+                connection.Credential = credential;
             using (connection)
             {
                 LdapSearchHelper searchHelper = new LdapSearchHelper(connection);
