@@ -97,7 +97,7 @@ namespace Daldalio.Adaxes.CommandPipeline
 			Processors
 		{
 			// The list is built on first access and cached, so processor types are instantiated
-			// once per config instance; this is not synchronized.
+			// once per config instance; the build is synchronized and published only when complete.
 			get
 			{
 				if (ProcessorInfoList == null)
@@ -107,31 +107,38 @@ namespace Daldalio.Adaxes.CommandPipeline
 				}
 				if (processors == null)
 				{
-					processors = new System.Collections.Generic.List<ICommandProcessor>();
-					foreach (ConfigProcessorInfo info in this.ProcessorInfoList)
+					lock (currentSyncRoot)
 					{
-						// Disabled entries are skipped before the type is loaded, so their type
-						// names are never resolved.
-						if (info.Disabled) continue;
-						// Passing true makes a type name that cannot be resolved throw instead of
-						// returning null.
-						Type processorType = Type.GetType(info.TypeName, true);
-						ICommandProcessor processor = (ICommandProcessor)Activator.CreateInstance(processorType);
-						// Ids must be unique among enabled processors. A duplicate throws, and the
-						// partly filled cache is kept, so a later read returns it without the
-						// error.
-						foreach (ICommandProcessor existedProcessor in processors)
+						if (processors == null)
 						{
-							if (processor.Id == existedProcessor.Id)
+							var list = new System.Collections.Generic.List<ICommandProcessor>();
+							foreach (ConfigProcessorInfo info in this.ProcessorInfoList)
 							{
-								throw new InitializationException(
-									string.Format(CultureInfo.CurrentCulture,
-										Daldalio.Adaxes.Resources.Strings.ErrorEqualProcessorsIdDetected,
-										processor.Name, existedProcessor.Name, processor.Id)
-									);
+								// Disabled entries are skipped before the type is loaded, so their type
+								// names are never resolved.
+								if (info.Disabled) continue;
+								// Passing true makes a type name that cannot be resolved throw instead of
+								// returning null.
+								Type processorType = Type.GetType(info.TypeName, true);
+								ICommandProcessor processor = (ICommandProcessor)Activator.CreateInstance(processorType);
+								// Ids must be unique among enabled processors. A duplicate throws, and
+								// nothing is cached, so a later read throws the same error.
+								foreach (ICommandProcessor existedProcessor in list)
+								{
+									if (processor.Id == existedProcessor.Id)
+									{
+										throw new InitializationException(
+											string.Format(CultureInfo.CurrentCulture,
+												Daldalio.Adaxes.Resources.Strings.ErrorEqualProcessorsIdDetected,
+												processor.Name, existedProcessor.Name, processor.Id)
+											);
+									}
+								}
+								list.Add(processor);
 							}
+							Thread.MemoryBarrier();
+							processors = list;
 						}
-						processors.Add(processor);
 					}
 				}
 				// Callers get a read-only wrapper over the cached list.
