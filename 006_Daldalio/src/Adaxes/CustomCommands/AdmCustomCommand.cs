@@ -511,12 +511,16 @@ namespace Daldalio.Adaxes.CustomCommands
 				{
 					string paramName = Utils.XmlSerializationHelper.ReadStringAttribute( reader, xmlAttributeParamName );
 
-					// Moves inside the param element before checking for a value; an empty param
-					// element yields a null value.
-					reader.Read();
+					// Moves inside a non-empty param element before checking for a value; an empty
+					// param element yields a null value.
+					bool isEmptyParam = reader.IsEmptyElement;
+					if ( !isEmptyParam )
+					{
+						reader.Read();
+					}
 
 					object paramValue = null;
-					if ( !reader.IsEmptyElement )
+					if ( !isEmptyParam && !reader.IsEmptyElement )
 					{
 						paramValue = Utils.XmlSerializationHelper.ReadSerializedObjectAsBase64( reader );
 					}
