@@ -239,7 +239,7 @@ namespace Daldalio.Adaxes.Directory.Configuration
 				}
 				return null;
 			}
-			if (objectPath.PathType == AdsPathType.WellKnownGuid)
+			if (objectPath.PathType == AdsPathType.Sid)
 			{
 				// Only the account domain part of the SID is compared, so any account SID maps to
 				// the domain that issued it.
@@ -253,7 +253,7 @@ namespace Daldalio.Adaxes.Directory.Configuration
 				{
 					foreach (KeyValuePair<string, ManagedDomain> pair in managedDomains)
 					{
-						if (pair.Value.SecurityIdentifier.Equals(domainSid))
+						if (object.Equals(pair.Value.SecurityIdentifier, domainSid))
 						{
 							return pair.Value;
 						}
@@ -842,7 +842,7 @@ namespace Daldalio.Adaxes.Directory.Configuration
 			{
 				foreach (Tuple<ManagedDomain, ManagedDomain> tuple in removedDomains)
 				{
-					RaiseDomainUnregistrationEvents(tuple.Item1, tuple.Item2, true);
+					RaiseDomainUnregistrationEvents(tuple.Item1, tuple.Item2, !registeredAdmObjectsMap.ContainsKey(tuple.Item1.Name));
 				}
 			}
 		}
@@ -1004,11 +1004,13 @@ namespace Daldalio.Adaxes.Directory.Configuration
 				{
 					throw;
 				}
-				// When there is no result, an inactive domain keeps its previous object. In other
-				// cases initializedDomain can still be null at the status check below.
-				if (managedDomain.Status.IsInactive && initializedDomain == null)
+				// When there is no result, an inactive domain keeps its previous object. Any other
+				// domain is marked inactive with the error.
+				if (initializedDomain == null)
 				{
-					initializedDomain = managedDomain;
+					initializedDomain = managedDomain.Status.IsInactive
+						? managedDomain
+						: managedDomain.SetStatus(ManagedDomainStatusInfo.GetInactive(ex));
 				}
 			}
 
