@@ -84,8 +84,12 @@ internal class AzureADExchangeOperations : DirectoryConnectorExchangeOperations<
     public override void UpdateRecipientInfoCache(AdsPath objectPath, DirectoryConnectorOperationContext context)
     {
         AdmSearchResult? val = Connector.GetObject(objectPath, ["objectClass"], true, context);
-        // Only users and room or equipment mailboxes are refreshed, and groups are skipped. The
-        // result of GetObject is not checked for null before ObjectType is read.
+        if (val == null)
+        {
+            return;
+        }
+        // Only users and room or equipment mailboxes are refreshed, and groups are skipped. A
+        // missing object is skipped before ObjectType is read.
         if (StringComparer.OrdinalIgnoreCase.Equals(val.ObjectType, "user") || StringComparer.OrdinalIgnoreCase.Equals(val.ObjectType, "adm-RoomMailbox") || StringComparer.OrdinalIgnoreCase.Equals(val.ObjectType, "adm-EquipmentMailbox"))
         {
             UpdateUserRecipientType(objectPath, context);
