@@ -109,6 +109,7 @@ internal class AzureADOperationData
         {
             return;
         }
+        syncedWithOnPrem = null;
         Init(path);
     }
 
