@@ -378,9 +378,8 @@ namespace Daldalio.Adaxes.Directory.Connectors.Azure.Executors
 
                         // check forest
                         string domainObject = GetDomainFromDN(val);
-                        if (string.IsNullOrEmpty(domainObject))
+                        if (!string.IsNullOrEmpty(domainObject) && ManagedDomainServices.TryGetManagedDomain(domainObject, out ManagedDomain domainObj))
                         {
-                            ManagedDomain domainObj = ManagedDomainServices.GetManagedDomain(domainObject);
                             if (domainObj.DirectoryType == DirectoryType.OnPremise)
                             {
                                 string domainObj2 = AdsiHelper.GetAttributeValue(data.Object, "onPremisesDomainName", string.Empty);
@@ -465,7 +464,11 @@ namespace Daldalio.Adaxes.Directory.Connectors.Azure.Executors
                                 string domainInternalDN = dnConvert.ToInternalDN(row);
                                 if (newValuesInternal.Contains(domainInternalDN))
                                 {
-                                    newValuesInternal.Remove(row);
+                                    newValuesInternal.Remove(domainInternalDN);
+                                    string existingOnPremDN = GetOnPremisesDN(row);
+                                    onPremModValues = onPremModValues
+                                        .Where(v => !string.Equals(v, existingOnPremDN, StringComparison.OrdinalIgnoreCase))
+                                        .ToArray();
                                     continue;
                                 }
 
