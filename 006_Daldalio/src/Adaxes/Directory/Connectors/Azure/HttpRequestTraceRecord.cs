@@ -120,8 +120,8 @@ namespace Daldalio.Adaxes.Directory.Connectors.Azure
 
                 // Only POST and PUT bodies are traced; for other methods, including PATCH, the
                 // body is left out.
-                if (request.Method == HttpMethod.Post ||
-                    request.Method == HttpMethod.Put)
+                if ((request.Method == HttpMethod.Post ||
+                    request.Method == HttpMethod.Put) && request.Content != null)
                 {
                     AppendContent(strBuilder, request.Content);
                 }
