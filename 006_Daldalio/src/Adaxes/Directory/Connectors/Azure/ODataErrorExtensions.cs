@@ -8,7 +8,7 @@ namespace Daldalio.Adaxes.Directory.Connectors.Azure
         internal static string ParseErrorMessage(this ODataError error)
         {
             // The nested error message is preferred and the exception message is the fallback.
-            string message = !string.IsNullOrEmpty(error.Error.Message)
+            string message = !string.IsNullOrEmpty(error.Error?.Message)
                 ? error.Error.Message
                 : error.Message;
 
