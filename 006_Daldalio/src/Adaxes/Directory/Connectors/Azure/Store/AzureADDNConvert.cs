@@ -343,7 +343,7 @@ namespace Daldalio.Adaxes.Directory.Connectors.Azure.Store
 
 			var criteriaItem = new CompoundCriteriaItem
 			{
-				LogicalOperator = LogicalOperator.Or,
+				LogicalOperator = LogicalOperator.And,
 				Items =
 				{
 					SimpleCriteriaItem.CombineWithOr("distinguishedName", internalDNs),
