@@ -899,9 +899,9 @@ namespace Daldalio.Adaxes.Directory.Connectors.Azure.Store
 			string[] azureIds = new[] { azureId };
 			IAdmObject[] userObjs = GetSyncedObjects(azureIds);
 
-			// An empty azureId gives zero objects and returns early; a missing object gives one
-			// null entry, which would fail below.
-			if (userObjs.Length != 1)
+			// An empty azureId or a missing object gives one null entry and returns early, as
+			// does a missing domainDNS, which gives zero objects.
+			if (userObjs.Length != 1 || userObjs[0] == null)
 			{
 				return;
 			}
@@ -2059,7 +2059,7 @@ namespace Daldalio.Adaxes.Directory.Connectors.Azure.Store
 		{
 			IAdmObject[] objs = GetSyncedObjects(new[] { azureId });
 
-			// An empty azureId yields an empty array, and this index throws.
+			// An empty azureId yields a null entry.
 			if (objs[0] == null)
 			{
 				return;
@@ -2889,7 +2889,7 @@ namespace Daldalio.Adaxes.Directory.Connectors.Azure.Store
 
 			if (validAzureADIds.Length == 0)
 			{
-				return Array.Empty<IAdmObject>();
+				return new IAdmObject[azureADIds.Count];
 			}
 
 			IAdmObject domainDnsObj = GetDomainDnsObj();
@@ -2905,7 +2905,7 @@ namespace Daldalio.Adaxes.Directory.Connectors.Azure.Store
 				.Criteria(Criteria.Create("adm-AzureId", validAzureADIds))
 				.Build();
 			Dictionary<string, IAdmObject> objsMap = new Dictionary<string, IAdmObject>(validAzureADIds.Length, StringComparer.OrdinalIgnoreCase);
-			IAdmObject[] result = new IAdmObject[validAzureADIds.Length];
+			IAdmObject[] result = new IAdmObject[azureADIds.Count];
 
 			foreach (AdmSearchResult searchResult in searcher)
 			{
@@ -2918,9 +2918,9 @@ namespace Daldalio.Adaxes.Directory.Connectors.Azure.Store
 				}
 			}
 
-			for (int i = 0; i < validAzureADIds.Length; i++)
+			for (int i = 0; i < azureADIds.Count; i++)
 			{
-				string objId = validAzureADIds[i];
+				string objId = azureADIds[i];
 				if (!string.IsNullOrEmpty(objId) && objsMap.TryGetValue(objId, out IAdmObject obj))
 				{
 					result[i] = obj;
@@ -2932,8 +2932,8 @@ namespace Daldalio.Adaxes.Directory.Connectors.Azure.Store
 
 		private IAdmObject GetSyncedObject(string azureId, string[] propertiesToLoad = null)
 		{
-			// This assumes a non-empty azureId; an empty one gives an empty array and index 0
-			// throws.
+			// An empty azureId gives a null entry; with no domainDNS object the array is empty
+			// and index 0 throws.
 			return GetSyncedObjects(new[] { azureId }, propertiesToLoad)[0];
 		}
 
