@@ -921,7 +921,7 @@ namespace Daldalio.Adaxes.Directory.Connectors.Azure.Store
 
 			protected override bool? ConvertToAzureValue(IReadOnlyCollection<object> values)
 			{
-				object val = values?.ElementAt(0);
+				object val = values?.FirstOrDefault();
 
 				// Anything that is not a bool, including an empty value, reads as unknown rather
 				// than shown.
