@@ -224,7 +224,7 @@ namespace Daldalio.Adaxes.Directory.Connectors.Azure.Syncing
 
                     // The call reverses marks for the range prevSchemaVersion to
                     // currentSchemaVersion.
-                    if (prevSchemaVersion < currentSchemaVersion)
+                    if (prevSchemaVersion > currentSchemaVersion)
                     {
                         // Reverts the pending for sync those properties that are not supported yet after the up-time.
                         synchronizer.UnmarkUnsupportedPropertiesAsPendingForSync(prevSchemaVersion, currentSchemaVersion);
@@ -547,7 +547,7 @@ namespace Daldalio.Adaxes.Directory.Connectors.Azure.Syncing
             /// <inheritdoc/>
             public void UnmarkUnsupportedPropertiesAsPendingForSync(int lastKnownVersion, int newVersion)
             {
-                string[] unsupportedProps = schemaUpdates.GetNotSupportedProperties(ADResource, lastKnownVersion, newVersion);
+                string[] unsupportedProps = schemaUpdates.GetNotSupportedProperties(ADResource, newVersion, lastKnownVersion);
                 if (unsupportedProps.Length > 0)
                 {
                     BackendStore.UnmarkPropertiesAsPendingForSync(ADResource, unsupportedProps);
