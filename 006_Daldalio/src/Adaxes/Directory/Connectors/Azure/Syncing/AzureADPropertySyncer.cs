@@ -45,7 +45,7 @@ internal class AzureADPropertySyncer
             skipNotExistentObjects: false,
             CancellationToken.None)
         {
-            WhenChangedToSet = setWhenChanged ? DateTime.Now : null
+            WhenChangedToSet = setWhenChanged ? DateTime.UtcNow : null
         };
 
         AzureADObjectBackendStore userStore = new(data.Domain);
