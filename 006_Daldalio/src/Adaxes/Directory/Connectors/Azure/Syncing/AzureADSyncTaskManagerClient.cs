@@ -142,7 +142,7 @@ namespace Daldalio.Adaxes.Directory.Connectors.Azure.Syncing
           takeOwnershipTask.RemoveDomain(azureManaged.Name);
           if (!finalRemove)
             takeOwnershipTask.AddDomain(azureManaged);
-          if (!managedDomain.Status.IsWaitingForInit && azureManaged.Settings.IsCurrentServiceOwner)
+          if (!finalRemove && !managedDomain.Status.IsWaitingForInit && azureManaged.Settings.IsCurrentServiceOwner)
           {
             // Rebuilt from scratch, so the tenant starts over with a store check and possibly a
             // new initial sync.
