@@ -270,7 +270,7 @@ internal class NotSupportedByGraphApiGroupPropertiesSynchronizer
 			{
 				Property = "objectSid",
 				Operator = "eq",
-				ValueLogicalOperator = LogicalOperator.And,
+				ValueLogicalOperator = LogicalOperator.Or,
 			};
 			var endOffset = Math.Min(domainGroups.Count, beginOffset + maxBatchSize);
 			var sidOfGroupId = new Dictionary<Sid, string>(endOffset - beginOffset);
@@ -397,7 +397,7 @@ internal class NotSupportedByGraphApiGroupPropertiesSynchronizer
 		var query = new Daldalio.Adaxes.Directory.Criteria.Criteria(
 			new CompoundCriteriaItem
 			{
-				LogicalOperator = LogicalOperator.Or,
+				LogicalOperator = LogicalOperator.And,
 				Items =
 				{
 					SimpleCriteriaItem.CombineWithOr<string>("distinguishedName", dnGuidMap.Keys),
@@ -420,9 +420,8 @@ internal class NotSupportedByGraphApiGroupPropertiesSynchronizer
 			if (objectGuid != null)
 			{
 				// The key is the DN from the result's path, which must match the managedBy or
-				// co-manager DN under DN.StringComparer for the entry to be overwritten. Entries
-				// the recipient-type clause adds beyond the requested DNs are also resolved, but
-				// no group references them.
+				// co-manager DN under DN.StringComparer for the entry to be overwritten. Only
+				// requested DNs that also pass the recipient-type clause are resolved.
 				dnGuidMap[objectResult.AdsPath.DN] = objectGuid.Value;
 			}
 		}
