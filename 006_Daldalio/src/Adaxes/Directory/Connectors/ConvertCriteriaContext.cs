@@ -214,7 +214,7 @@ namespace Daldalio.Adaxes.Directory.Connectors
 		}
 
 		/// <summary>
-		/// Guids found in the cache are answered directly; the rest go into one OR-less equality
+		/// Guids found in the cache are answered directly; the rest go into one OR-joined equality
 		/// criterion and a single inter-forest search. Guids that match nothing are absent from the
 		/// result and are not cached, so they are searched again next time.
 		/// </summary>
@@ -225,7 +225,7 @@ namespace Daldalio.Adaxes.Directory.Connectors
 
 			// The criterion item is reused as a bag of values; it is only queried when at least
 			// one guid missed the cache.
-			var criteriaItem = new SimpleCriteriaItem { Property = "objectGuid", Operator = "eq", ValueLogicalOperator = LogicalOperator.And };
+			var criteriaItem = new SimpleCriteriaItem { Property = "objectGuid", Operator = "eq", ValueLogicalOperator = LogicalOperator.Or };
 
 			foreach (var guid in objectGuids)
 			{
@@ -361,7 +361,7 @@ namespace Daldalio.Adaxes.Directory.Connectors
 					continue;
 				}
 
-				var criteriaItem = new SimpleCriteriaItem { Property = "onPremisesObjectGuid", Operator = "eq", ValueLogicalOperator = LogicalOperator.And };
+				var criteriaItem = new SimpleCriteriaItem { Property = "onPremisesObjectGuid", Operator = "eq", ValueLogicalOperator = LogicalOperator.Or };
 
 				foreach (var pair in domainedObjects)
 				{
