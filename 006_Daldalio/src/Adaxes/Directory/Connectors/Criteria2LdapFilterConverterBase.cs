@@ -2227,6 +2227,10 @@ namespace Daldalio.Adaxes.Directory.Connectors
 				Guid? extendingObjectGuid = extendingObject.GetGuidValue("adm-ExtendingObjectGuid");
 				// The OR is opened lazily. When the fetch returns nothing, nothing is written and
 				// false is returned, and the caller must supply its own fallback filter.
+				if (extendingObjectGuid == null)
+				{
+					continue;
+				}
 				if (!hasResult)
 				{
 					if (addNegation)
