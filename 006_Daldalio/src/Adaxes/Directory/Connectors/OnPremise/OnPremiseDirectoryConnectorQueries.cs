@@ -476,7 +476,7 @@ namespace Daldalio.Adaxes.Directory.Connectors.OnPremise
 					// appear in configured partitions).
 					AdmSearchResult correctedSearchResult = CorrectSearchResultServer(sr);
 
-					if (oneObjectExpected)
+					if (oneObjectExpected && correctedSearchResult != null)
 					{
 						container.Add(correctedSearchResult);
 						return true;
@@ -616,7 +616,7 @@ namespace Daldalio.Adaxes.Directory.Connectors.OnPremise
 
 				// With a single object expected, only the first result is taken and the loop
 				// stops.
-				if (oneObjectExpected)
+				if (oneObjectExpected && correctedSearchResult != null)
 				{
 					container.Add(correctedSearchResult);
 					break;
@@ -624,7 +624,7 @@ namespace Daldalio.Adaxes.Directory.Connectors.OnPremise
 
 				if (correctedSearchResult != null)
 				{
-					container.Add(sr);
+					container.Add(correctedSearchResult);
 				}
 			}
 		}
