@@ -252,7 +252,7 @@ namespace Daldalio.Adaxes.Directory.Connectors.OnPremise
                 // throwNotFound is false, so owner may be null here.
                 ManagedDomain owner = ManagedDomainServices.GetManagedDomainFor(searchResult.AdsPath);
 
-                if (ExchangeConfiguration.Queries.TryGetM365Organization(owner.Guid, out ExchangeOnlineOrganization guestOrg))
+                if (owner != null && ExchangeConfiguration.Queries.TryGetM365Organization(owner.Guid, out ExchangeOnlineOrganization guestOrg))
                 {
                     return guestOrg;
                 }
