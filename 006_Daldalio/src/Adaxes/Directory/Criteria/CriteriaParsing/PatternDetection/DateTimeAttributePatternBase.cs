@@ -131,7 +131,7 @@ namespace Daldalio.Adaxes.Directory.Criteria.CriteriaParsing.PatternDetection
             {
                 return null;
             }
-            if (!TryExtractDayNumber(valueReferenceMax, true, out int numberMax) || numberMax >= 0)
+            if (!TryExtractDayNumber(valueReferenceMax, true, out int numberMax) || numberMax > 0)
             {
                 return null;
             }
