@@ -58,7 +58,7 @@ namespace Daldalio.Adaxes.Directory.Criteria.CriteriaParsing.PatternDetection
             }
 
             // This check uses &&, so a string is passed unchanged only when neither end is a
-            // brace. Even then the loop only copies characters and removes nothing.
+            // brace. Otherwise the loop reduces each doubled brace to a single one.
             if (str[0] != startPlaceholderChar && str[str.Length - 1] != endPlaceholderChar)
             {
                 return str;
@@ -68,6 +68,10 @@ namespace Daldalio.Adaxes.Directory.Criteria.CriteriaParsing.PatternDetection
             for (int i = 0; i < str.Length; i++)
             {
                 builder.Append(str[i]);
+                if ((str[i] == startPlaceholderChar || str[i] == endPlaceholderChar) && i + 1 < str.Length && str[i + 1] == str[i])
+                {
+                    i++;
+                }
             }
             return builder.ToString();
         }
