@@ -1,3 +1,4 @@
+using System.Globalization;
 using Daldalio.Adaxes.Adsi;
 using Daldalio.Adaxes.Adsi.Utils;
 using Daldalio.Adaxes.Interop.Adsi;
@@ -441,8 +442,8 @@ internal class ExtendingObjectSyncDecorator
                 if (value is not string json)
                     continue;
                 if (TotpEnrollmentInfo.TryParse(json, objGuid.Value, out TotpEnrollmentInfo info))
-                    hashes.Add(HashCode.Combine(info.Application.GetHashCode(),
-                        info.EnrollmentTime.GetHashCode()) ^ Fnv64.GetHash(info.SecretCode));
+                    hashes.Add(Fnv64.GetHash(string.Format(CultureInfo.InvariantCulture,
+                        "{0}|{1}", info.Application, info.EnrollmentTime)) ^ Fnv64.GetHash(info.SecretCode));
             }
             return hashes.ToArray();
         }
