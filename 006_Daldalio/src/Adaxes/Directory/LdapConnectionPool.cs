@@ -1024,7 +1024,7 @@ namespace Daldalio.Adaxes.Directory
                     // waiter and only one of them can take the item.
                     while (poolItem.CurrentOwner != null)
                     {
-                        Monitor.Wait(this);
+                        Monitor.Wait(this, this.parentPool.acquireTimeout);
                     }
 
                     poolItem.CurrentOwner = newOwner;
