@@ -172,10 +172,10 @@ namespace Daldalio.Adaxes
 					action();
 				}
 
-				// To allow Adaxes to connect using LDAPS with invalid server/root server certificates
+				// Accept only server certificates that pass standard validation
 				ServicePointManager.ServerCertificateValidationCallback =
-					delegate (Object _, X509Certificate _, X509Chain _, SslPolicyErrors _)
-						{ return true; };
+					delegate (Object _, X509Certificate _, X509Chain _, SslPolicyErrors sslPolicyErrors)
+						{ return sslPolicyErrors == SslPolicyErrors.None; };
 				ServicePointManager.SecurityProtocol =
 					SecurityProtocolType.Tls12 |
 					SecurityProtocolType.Tls13;
