@@ -104,11 +104,11 @@ namespace Daldalio.Adaxes
             lock (Container)
             {
                 // From past the end, one step back lands on the last item; on an empty list this
-                // gives -1 and still returns true.
+                // gives -1 and returns false.
                 if (currentIndex >= Container.Count)
                 {
                     currentIndex = Container.Count - 1;
-                    return true;
+                    return currentIndex >= 0;
                 }
                 if (currentIndex == -1)
                 {
