@@ -172,9 +172,9 @@ namespace Daldalio.Adaxes.Logging
             {
                 record.DataFetcher = this;
                 if (record.Initiator == null)
-                    return;
+                    continue;
                 if (record.GetExecutionLog() == null)
-                    return;
+                    continue;
 
                 writer.WriteStartElement(tagRecord, XmlSerializationHelper.AdaxesLoggingNs);
                 writer.WriteAttributeString(attrTargetObject, record.TargetObjectGuid);
