@@ -504,7 +504,7 @@ namespace Daldalio.Adaxes.Logging
                     state = OPERATION_STATE_ENUM.OPERATION_STATE_FAILED_NO_CONTINUE;
                 }
                 else if (state == OPERATION_STATE_ENUM.OPERATION_STATE_COMPLETED &&
-                         command.ExecutionStage == CommandExecutionStage.Executed)
+                         command.ExecutionStage != CommandExecutionStage.Executed)
                 {
                     state = OPERATION_STATE_ENUM.OPERATION_STATE_FAILED_NO_CONTINUE;
                 }
