@@ -58,10 +58,10 @@ namespace Daldalio.Adaxes.Logging
 			{
 				try
 				{
-					// Parameters are added again on every pass, so a retry sees the collection of
-					// the earlier attempt plus this one's.
+					// Parameters are added on the first pass only; a retry reuses the same
+					// collection.
 					command.CommandText = query;
-					if (parameters != null)
+					if (parameters != null && retriesAttempted == 0)
 					{
 						AddParameters(parameters, command);
 					}
@@ -96,7 +96,7 @@ namespace Daldalio.Adaxes.Logging
 			object value = command.ExecuteScalar();
 			// A NULL scalar maps to default(T); any other value is cast directly, so T must match
 			// the column type exactly.
-			if (DBNull.Value == value)
+			if (value == null || DBNull.Value == value)
 			{
 				return default(T);
 			}
