@@ -134,6 +134,17 @@ namespace Daldalio.Adaxes.Management {
 
       public static void SetUnmanagedAccounts(IAdmObject admObject, string[] unmanagedAccountSids) {
          try {
+            //validate all sids before existing holders are touched
+            foreach (string sidString in unmanagedAccountSids ?? Array.Empty<string>()) {
+               try {
+                  new Sid(sidString);
+               }
+               catch (Exception e) {
+                  //replace original exception with exception with message saying that sid was wrong
+                  throw new Adsi.Exceptions.DirectoryComException(e.Message, unchecked ((int) 0x80005008));
+               }
+            }
+
             List<AdmSearchResult> holdersList = GetUnmanagedAccountHolders(admObject, false);
 
             //delete existing holders
