@@ -88,7 +88,7 @@ namespace Daldalio.Adaxes.Management
 				{
 					smtpAuth = null;
 				}
-				if (smtpAuth != null && smtpAuth.AuthType == SmtpAuthType.Basic)
+				else if (smtpAuth != null && smtpAuth.AuthType == SmtpAuthType.Basic)
 				{
 					((IAdmSmtpBasicAuth)smtpAuth).UserName = value;
 				}
