@@ -58,8 +58,7 @@ namespace Daldalio.Adaxes.Management
                 }
 
                 var entry = new SyncResult();
-                // PolicyId is not copied here, so it is written as absent and comes back null
-                // after a round trip.
+                // PolicyId is copied along with the other fields, so it survives a round trip.
                 entry.FromAdmSelfServiceClientEntraDomainSyncResult(item);
                 serializationResults.Add(entry);
             }
@@ -215,6 +214,7 @@ namespace Daldalio.Adaxes.Management
             {
                 this.Type = result.Type;
                 this.DomainName = result.DomainName;
+                this.PolicyId = result.PolicyId;
                 this.Success = result.Success;
                 this.Date = result.Date;
                 this.Error = result.Error;
