@@ -43,6 +43,7 @@ namespace Daldalio.Adaxes.Management.WebInterface.Common
         /// <summary>
         /// Gets or sets a value denoting whether the password is read-only.
         /// </summary>
+        [XmlAttribute("isPasswordReadOnly")]
         public bool IsPasswordReadOnly
         {
             get { return isPasswordReadOnly; }
