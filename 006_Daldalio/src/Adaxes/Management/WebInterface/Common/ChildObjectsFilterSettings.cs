@@ -82,7 +82,7 @@ namespace Daldalio.Adaxes.Management.WebInterface.Common
             var criteriaSettings = new CriteriaSettings();
 
             // Object type names are keyed case-insensitively, so "User" and "user" are the same
-            // key; Add throws if the stored list repeats a name in either case.
+            // key; a name repeated in the stored list, in either case, collapses into one entry.
             var objectTypesCriteriaItems = new Dictionary<string, Directory.Criteria.CompoundCriteriaItem>(StringComparer.OrdinalIgnoreCase);
 
             if (this.ObjectTypesEnabled && this.ObjectTypes?.Length > 0)
@@ -90,7 +90,7 @@ namespace Daldalio.Adaxes.Management.WebInterface.Common
                 foreach (var item in this.ObjectTypes)
                 {
                     // A null value means the type is allowed with no extra condition.
-                    objectTypesCriteriaItems.Add(item, null);
+                    objectTypesCriteriaItems[item] = null;
                 }
             }
 
