@@ -133,9 +133,10 @@ namespace Daldalio.Adaxes.Management.WebInterface.Common
 		{
 			get
 			{
-				// Created on first read, so this getter never returns null. As a result
-				// XmlSerializer also writes a criteria element once this has been read.
-				return (criteria ?? (criteria = new CriteriaItemSettings()));
+				// Created on first read (from the legacy filter when one was loaded), so this getter
+				// never returns null. As a result XmlSerializer also writes a criteria element once
+				// this has been read.
+				return (criteria ?? (criteria = filterSettings?.ToCriteriaSettings() ?? new CriteriaItemSettings()));
 			}
 			set
 			{
