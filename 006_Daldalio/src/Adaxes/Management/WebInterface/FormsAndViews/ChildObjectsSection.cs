@@ -102,7 +102,7 @@ namespace Daldalio.Adaxes.Management.WebInterface.FormsAndViews
 		{
 			// Prefers criteria settings, then converts the legacy filter settings, then falls back
 			// to defaults, so the DTO never carries a null criteria object.
-			return (criteriaSettings ?? filterSettings.ToCriteriaSettings() ?? new CriteriaSettings()).ToDto();
+			return (criteriaSettings ?? filterSettings?.ToCriteriaSettings() ?? new CriteriaSettings()).ToDto();
 		}
 
 		private bool ShowIndirectChildrenEnabledToDto()
