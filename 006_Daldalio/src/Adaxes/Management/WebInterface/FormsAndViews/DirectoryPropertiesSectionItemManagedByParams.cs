@@ -113,8 +113,8 @@ namespace Daldalio.Adaxes.Management.WebInterface.FormsAndViews
 		}
 
 		/// <summary>
-		/// Unlike the base class, this does not clear the legacy base container. A container loaded
-		/// from XML still takes priority in ToDto after a DTO update.
+		/// Like the base class, this clears the legacy base container, so the root containers from
+		/// the DTO apply in ToDto after a DTO update.
 		/// </summary>
 		public override void FromDto(Models.WebApp.WebInterfaceConfiguration.FormsAndViews.DirectoryPropertiesSectionItemParamsDto dto)
 		{
@@ -122,6 +122,7 @@ namespace Daldalio.Adaxes.Management.WebInterface.FormsAndViews
 			var dnItem = (Models.WebApp.WebInterfaceConfiguration.FormsAndViews.DirectoryPropertiesSectionItemManagedByParamsDto) dto;
 			RootContainersEnabled = dnItem.RootContainersEnabled;
 			RootContainers = DirectoryRoot.FromDto(dnItem.RootContainers);
+			BaseContainer = null;
 			OwnersTypes = dnItem.OwnersTypes;
 			HideManagerCanUpdateMembership = dnItem.HideManagerCanUpdateMembership;
 
