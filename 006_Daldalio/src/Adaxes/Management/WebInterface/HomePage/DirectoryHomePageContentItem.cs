@@ -89,10 +89,14 @@ namespace Daldalio.Adaxes.Management.WebInterface.HomePage
                 foreach (var item in itemDto.Items)
                 {
                     var obj = this.Items.Create();
-                    // A fresh reference is built for each entry, so the items never share
-                    // reference objects with the DTO.
-                    var reference = new Adaxes.Adsi.AdmObjectReference();
-                    reference.FromDto(item.ObjectReference);
+                    // A fresh reference is built for each entry that has one, so the items never
+                    // share reference objects with the DTO.
+                    Adaxes.Adsi.AdmObjectReference reference = null;
+                    if (item.ObjectReference != null)
+                    {
+                        reference = new Adaxes.Adsi.AdmObjectReference();
+                        reference.FromDto(item.ObjectReference);
+                    }
                     obj.ObjectReference = reference;
                     obj.Scope = item.Scope;
                     this.Items.Add(obj);
