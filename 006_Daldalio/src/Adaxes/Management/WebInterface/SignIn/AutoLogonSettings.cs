@@ -158,11 +158,11 @@ namespace Daldalio.Adaxes.Management.WebInterface.SignIn
 						LogonType = AutoLogonType.Saml,
 						SamlSettings = new SignInSamlSettingsDto
 						{
-							EntityId = SamlSettings.EntityId,
-							ProviderEntityId = SamlSettings.ProviderEntityId,
-							ProviderSignInUrl = SamlSettings.ProviderSignInUrl,
-							ProviderSignOutUrl = SamlSettings.ProviderSignOutUrl,
-							ProviderCertificate = SamlSettings.ProviderCertificate,
+							EntityId = SamlSettings?.EntityId,
+							ProviderEntityId = SamlSettings?.ProviderEntityId,
+							ProviderSignInUrl = SamlSettings?.ProviderSignInUrl,
+							ProviderSignOutUrl = SamlSettings?.ProviderSignOutUrl,
+							ProviderCertificate = SamlSettings?.ProviderCertificate,
 						}
 					}
 					: new AutoLogonSettingsDto
@@ -189,6 +189,7 @@ namespace Daldalio.Adaxes.Management.WebInterface.SignIn
 			}
 			else
 			{
+				CopySamlSettingsFrom = null;
 				if (dto.LogonType == AutoLogonType.Saml && dto.SamlSettings != null)
 				{
 					if (SamlSettings == null)
