@@ -408,11 +408,12 @@ namespace Daldalio.Adaxes.Parameters
             }
             else
             {
-                // The array elements are replaced in place, so the source parameter's array ends
-                // up holding the resolved values as well.
+                // The array is copied before its elements are replaced, so the source parameter's
+                // array keeps its templates.
                 string[] multiValued = DefaultValue as string[];
                 if (multiValued != null)
                 {
+                    multiValued = (string[])multiValued.Clone();
                     for (int i = 0; i < multiValued.Length; i++)
                     {
                         //Resolve every value
