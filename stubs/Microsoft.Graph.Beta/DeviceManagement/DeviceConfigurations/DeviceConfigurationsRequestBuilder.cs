@@ -45,6 +45,11 @@ namespace Microsoft.Graph.Beta.DeviceManagement.DeviceConfigurations
             return requestInfo;
         }
 
+        public DeviceConfigurationsRequestBuilder WithUrl(string rawUrl)
+        {
+            return new DeviceConfigurationsRequestBuilder(rawUrl, RequestAdapter);
+        }
+
         public class DeviceConfigurationsRequestBuilderGetQueryParameters
         {
             [QueryParameter("%24count")]

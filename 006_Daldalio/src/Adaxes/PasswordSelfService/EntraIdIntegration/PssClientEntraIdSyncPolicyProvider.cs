@@ -309,14 +309,22 @@ namespace Daldalio.Adaxes.PasswordSelfService.EntraIdIntegration
                         return result.ToArray();
                     }
 
-                    foreach (var policy in configurations.Value)
+                    while (configurations?.Value != null)
                     {
-                        // Both the type check and a non-empty id are needed for an entry to be
-                        // listed.
-                        if (policy is MacOSCustomAppConfiguration && !string.IsNullOrEmpty(policy.Id))
+                        foreach (var policy in configurations.Value)
                         {
-                            result.Add(MapToIAdmEntraIdDomainPolicy(policy));
+                            // Both the type check and a non-empty id are needed for an entry to be
+                            // listed.
+                            if (policy is MacOSCustomAppConfiguration && !string.IsNullOrEmpty(policy.Id))
+                            {
+                                result.Add(MapToIAdmEntraIdDomainPolicy(policy));
+                            }
                         }
+
+                        configurations = string.IsNullOrEmpty(configurations.OdataNextLink)
+                            ? null
+                            : ServiceClient.DeviceManagement.DeviceConfigurations
+                                .WithUrl(configurations.OdataNextLink).GetAsync().ExecuteSync();
                     }
 
                     return result.ToArray();
