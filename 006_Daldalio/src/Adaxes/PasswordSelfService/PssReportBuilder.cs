@@ -748,7 +748,7 @@ namespace Daldalio.Adaxes.PasswordSelfService
                 Criteria criteria = new Criteria();
                 criteria.AddType("*", new CompoundCriteriaItem
                 {
-                    LogicalOperator = LogicalOperator.And,
+                    LogicalOperator = LogicalOperator.Or,
                     Items = { 
                         new SimpleCriteriaItem
                         {
