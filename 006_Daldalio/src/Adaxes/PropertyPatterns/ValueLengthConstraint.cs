@@ -94,7 +94,7 @@ namespace Daldalio.Adaxes.PropertyPatterns
 		{
 			ExceptionHelper.ThrowIfNullOrEmpty(propertyName, "propertyName");
 
-			return new ValueLengthValidator(minLength, maxLength);
+			return new ValueLengthValidator(MinLength, MaxLength);
 		}
 
 		///<exclude />
