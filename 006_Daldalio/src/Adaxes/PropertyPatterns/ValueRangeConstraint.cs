@@ -337,6 +337,12 @@ namespace Daldalio.Adaxes.PropertyPatterns
 			object[] valuesToCheck = ExtractValues(propertyEntry);
 			foreach (object value in valuesToCheck)
 			{
+				if (value == null)
+				{
+					errorMessageArg = GetErrorMessage(propertyEntry.Name, targetObjectArg);
+					return false;
+				}
+
 				// A single value of a different type settles the result for the whole entry: it
 				// passes in deny mode (it cannot equal a listed value) and fails in allow mode.
 				if (rangeValues[0].GetType() != value.GetType())
