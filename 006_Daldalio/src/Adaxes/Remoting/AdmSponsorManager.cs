@@ -60,19 +60,16 @@ namespace Daldalio.Adaxes.Remoting
 		{
 			AdmClientSponsor sponsor;
 
-			// Mustn't lock here to prevent deadlock with TimerCallback
-			if (!sponsors.TryGetValue(clientCookie, out sponsor))
+			// The dictionary is read under the lock because other threads may write to it
+			lock (sponsors)
 			{
-				lock (sponsors)
+				if (!sponsors.TryGetValue(clientCookie, out sponsor))
 				{
-					if (!sponsors.TryGetValue(clientCookie, out sponsor))
-					{
-						sponsor = new AdmClientSponsor();
+					sponsor = new AdmClientSponsor();
 
-						// Server singleton client sponsor lease is initialized on the first call to the client cookie
-						RemotingServerKeeper.Server.Register(sponsor);
-						sponsors.Add(clientCookie, sponsor);
-					}
+					// Server singleton client sponsor lease is initialized on the first call to the client cookie
+					RemotingServerKeeper.Server.Register(sponsor);
+					sponsors.Add(clientCookie, sponsor);
 				}
 			}
 
@@ -168,6 +165,10 @@ namespace Daldalio.Adaxes.Remoting
 			{
 				ProcessExpiredItems();
 				BanManager.ClearExpiredBans();
+			}
+			catch (Exception ex)
+			{
+				System.Diagnostics.Trace.TraceError(ex.ToString());
 			}
 			finally
 			{
