@@ -502,7 +502,7 @@ namespace Daldalio.Adaxes.Reports
                     (item.Type == ADM_LISTITEMTYPE_ENUM.ADM_LISTITEMTYPE_ADOBJECT || item.Type == ADM_LISTITEMTYPE_ENUM.ADM_LISTITEMTYPE_APPROVALREQUEST))
                 {
                     // search result to check access for will be removed later
-                    lock (objectsToCheck)
+                    lock (objectsToCheckSync)
                     {
                         this.objectsToCheck.Add(new ReportItemInfo(item, searchResult, columnValues, itemStyle));
                     }
@@ -516,7 +516,7 @@ namespace Daldalio.Adaxes.Reports
             {
                 get
                 {
-                    lock (objectsToCheck)
+                    lock (objectsToCheckSync)
                     {
                         return objectsToCheck.Count;
                     }
@@ -526,6 +526,7 @@ namespace Daldalio.Adaxes.Reports
             private System.Timers.Timer timer;
 
             private List<ReportItemInfo> objectsToCheck = new List<ReportItemInfo>();
+            private readonly object objectsToCheckSync = new object();
             private readonly object timerSync = new object();
 
 
@@ -566,7 +567,7 @@ namespace Daldalio.Adaxes.Reports
             private void ProcessPendingItems()
             {
                 List<ReportItemInfo> objectsToCheckCopy;
-                lock (objectsToCheck)
+                lock (objectsToCheckSync)
                 {
                     if (objectsToCheck.Count == 0)
                     {
@@ -697,7 +698,7 @@ namespace Daldalio.Adaxes.Reports
                         {
                             this.ProcessPendingItems();
 
-                            lock (this.objectsToCheck)
+                            lock (this.objectsToCheckSync)
                             {
                                 if (this.objectsToCheck.Count < objectsToForceCheck)
                                 {
