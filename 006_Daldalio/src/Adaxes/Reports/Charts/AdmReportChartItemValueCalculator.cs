@@ -1038,7 +1038,7 @@ namespace Daldalio.Adaxes.Reports.Charts
 		/// unchecked because ~int.MinValue is computed on a constant.
 		/// </summary>
 		private const int userMustChangePasswordFlag = int.MinValue;
-		private const int errorDsNoAttributeOrValue = 8240;
+		private const int errorDsNoAttributeOrValue = 8202;
 
 		#region Xml serialization
 		private const string currentXmlVersion = "1.0";
