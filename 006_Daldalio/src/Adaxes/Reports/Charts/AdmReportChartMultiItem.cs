@@ -136,6 +136,8 @@ namespace Daldalio.Adaxes.Reports.Charts
 				}
 			}
 
+			writer.WriteEndElement();
+
 			return null;
 		}
 
