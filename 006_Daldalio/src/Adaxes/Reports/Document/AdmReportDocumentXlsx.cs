@@ -451,7 +451,7 @@ namespace Daldalio.Adaxes.Reports.Document {
 								valueCell.Style.VerticalAlignment = ExcelVerticalAlignment.Center;
                                 ApplyItemStyle(valueCell, sr);
 
-								object value = columnValues[0];
+								object value = columnValues[j];
 								string valueText = GetCellValueText(columnInfo, columnValues[j]);
 								HyperlinkType hyperlinkType;
 								string valueUrl = EnableObjectLinks
