@@ -196,7 +196,7 @@ namespace Daldalio.Adaxes.Reports.Overviews
         public void Build()
         {
             // Each call creates a new thread; overlapping builds are refused by the BUSY check in
-            // BuildCore, which throws on the worker thread.
+            // BuildCore, which returns on the worker thread without touching the running build.
             var newThread = new BuildItemThread(this);
             newThread.Start();
         }
@@ -329,7 +329,7 @@ namespace Daldalio.Adaxes.Reports.Overviews
 				if (state == ADM_BUILDREPORTOVERVIEWITEMSTATUS_ENUM.ADM_BUILDREPORTOVERVIEWITEMSTATUS_PENDING)
 				{
 					// Already running (sanity check).
-					throw new InvalidOperationException();
+					return;
 				}
 
 				// Results from the previous run are cleared while the state becomes BUSY, under
@@ -337,6 +337,7 @@ namespace Daldalio.Adaxes.Reports.Overviews
 				state = ADM_BUILDREPORTOVERVIEWITEMSTATUS_ENUM.ADM_BUILDREPORTOVERVIEWITEMSTATUS_PENDING;
 				// Reset the cached data.
 				this.chartData = null;
+				buildException = null;
 				reportItemCount = 0;
 				reportGenerationLog = null;
 				dataRetrievalLog = null;
@@ -394,10 +395,14 @@ namespace Daldalio.Adaxes.Reports.Overviews
 				}
 			}
 
-			// If generation was aborted elsewhere, no results are stored and the state stays BUSY
-			// unless Cancel set it to ABORTED.
+			// If generation was aborted elsewhere, no results are stored and the state becomes
+			// ABORTED.
 			if (generationResult.Aborted)
 			{
+				lock (syncRoot)
+				{
+					state = ADM_BUILDREPORTOVERVIEWITEMSTATUS_ENUM.ADM_BUILDREPORTOVERVIEWITEMSTATUS_CANCELLED;
+				}
 				return;
 			}
 
