@@ -558,10 +558,10 @@ namespace Daldalio.Adaxes.Reports.Schedule
 						InsertLineBreak(bodyBuilder, deliveryInfo.FormatAsHtml);
 					}
 
-					// The CSV is wrapped in pre without HTML-encoding.
+					// In HTML, the CSV is HTML-encoded and wrapped in pre.
 					string csvDoc = Encoding.UTF8.GetString(documentBytes);
 					bodyBuilder.Append(deliveryInfo.FormatAsHtml ?
-						"<pre>" + csvDoc + "</pre>" : csvDoc);
+						"<pre>" + WebUtility.HtmlEncode(csvDoc) + "</pre>" : csvDoc);
 				}
 				else
 				{
