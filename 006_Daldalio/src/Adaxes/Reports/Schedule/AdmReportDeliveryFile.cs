@@ -149,7 +149,7 @@ public class AdmReportDeliveryFile : AdmMarshalByRefObject, IAdmReportDeliveryFi
             return String.Empty;
         }
 
-        return Path.Combine (delivery.NetworkPath, delivery.FileName);
+        return Path.Combine (delivery.NetworkPath ?? String.Empty, delivery.FileName ?? String.Empty);
     }
 
 
