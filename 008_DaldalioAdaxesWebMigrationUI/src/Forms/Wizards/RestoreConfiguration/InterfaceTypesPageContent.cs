@@ -212,7 +212,7 @@ namespace Daldalio.Adaxes.Web.Migration.UI.Forms.Wizards.RestoreConfiguration
 
 		private void GridCellClick(object sender, DataGridViewCellEventArgs e)
 		{
-			if (e.RowIndex < 0)
+			if (e.RowIndex < 0 || e.ColumnIndex < 0)
 			{
 				return;
 			}
@@ -266,6 +266,7 @@ namespace Daldalio.Adaxes.Web.Migration.UI.Forms.Wizards.RestoreConfiguration
 				// The value before editing is kept so a cancelled new-interface dialog can restore
 				// it.
 				lastDestinationConfigItem = (DestinationConfigItem) tb.SelectedItem;
+				tb.SelectionChangeCommitted -= ConfigsCombo_SelectionChangeCommitted;
 				tb.SelectionChangeCommitted += ConfigsCombo_SelectionChangeCommitted;
 			}
 		}
