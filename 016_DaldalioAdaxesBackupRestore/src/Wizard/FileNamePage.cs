@@ -20,9 +20,10 @@ namespace Daldalio.Adaxes.BackupRestore.Wizard
         private ComponentResourceManager resources;
         /// <summary>
         /// Set once the user accepts overwriting an existing backup file, so returning to Next does
-        /// not ask again for the same page instance.
+        /// not ask again for the same file name.
         /// </summary>
         private bool warningShown;
+        private string confirmedFileName;
         /// <summary>
         /// True only in restore mode when the backend reports approval requests or cannot tell
         /// (null); the warning under the checkbox is shown only while this flag and the checkbox
@@ -198,7 +199,8 @@ namespace Daldalio.Adaxes.BackupRestore.Wizard
 
             if (this.wizard.ActionType == BackupRestoreActionType.Backup)
             {
-                if (!this.warningShown && File.Exists(this.fileNameTextBox.Text))
+                if ((!this.warningShown || !string.Equals(this.confirmedFileName, this.fileNameTextBox.Text,
+                        StringComparison.OrdinalIgnoreCase)) && File.Exists(this.fileNameTextBox.Text))
                 {
                     DialogResult result = MessageBox.Show(
                         this.resources.GetString("fileAlreadyExists.Message", CultureInfo.InvariantCulture),
@@ -215,6 +217,7 @@ namespace Daldalio.Adaxes.BackupRestore.Wizard
                     }
 
                     this.warningShown = true;
+                    this.confirmedFileName = this.fileNameTextBox.Text;
                 }
             }
             else
