@@ -55,6 +55,20 @@ static class Program {
             Assert.Equal("Sun 22:00 - Tue 00:00, Fri 09:00-10:00", output);
         }
 
+        [Fact]
+        public void WithDefaults_KeyDifferingInCase_KeepsTheGivenValue()
+        {
+            // Stored parameters spell a key in another case than the defaults do.
+            string output = Run(@"
+    Type ext = asm.GetType(""Daldalio.Adaxes.Web.UI.Configuration.Settings.Helpers.SectionFieldsExtensions"", true);
+    var data = new Dictionary<string, string> { { ""ldapfilter"", ""(cn=a*)"" } };
+    var defaults = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase) { { ""ldapFilter"", """" }, { ""objectTypes"", ""user"" } };
+    var result = (Dictionary<string, string>)ext.GetMethod(""WithDefaults"", All).Invoke(null, new object[] { data, defaults });
+    Console.Write(result[""ldapFilter""] + "" "" + result[""objectTypes""]);
+");
+            Assert.Equal("(cn=a*) user", output);
+        }
+
         private static string Run(string body)
         {
             // This test's output is tests/Security.Tests/bin/<configuration>/net10.0; 005's lies
