@@ -69,6 +69,27 @@ static class Program {
             Assert.Equal("(cn=a*) user", output);
         }
 
+        [Fact]
+        public void SafeMove_FolderGivenByFullPath_MovesItsFiles()
+        {
+            // A configuration folder is moved aside to another full path, as the configurator does before replacing it.
+            string output = Run(@"
+    Type ops = asm.GetType(""Daldalio.Adaxes.Web.UI.Configuration.Settings.ConfigurationManager.FileOperations"", true);
+    string src = System.IO.Path.Combine(System.IO.Path.GetTempPath(), Guid.NewGuid().ToString(""N""));
+    string dst = System.IO.Path.Combine(System.IO.Path.GetTempPath(), Guid.NewGuid().ToString(""N""));
+    System.IO.Directory.CreateDirectory(src);
+    System.IO.File.WriteAllText(System.IO.Path.Combine(src, ""Web.config""), ""<configuration />"");
+    try {
+      ops.GetMethod(""SafeMove"", All).Invoke(null, new object[] { src, dst });
+      Console.Write(System.IO.File.Exists(System.IO.Path.Combine(dst, ""Web.config"")) + "" "" + System.IO.Directory.Exists(src));
+    } finally {
+      if (System.IO.Directory.Exists(src)) System.IO.Directory.Delete(src, true);
+      if (System.IO.Directory.Exists(dst)) System.IO.Directory.Delete(dst, true);
+    }
+");
+            Assert.Equal("True False", output);
+        }
+
         private static string Run(string body)
         {
             // This test's output is tests/Security.Tests/bin/<configuration>/net10.0; 005's lies
