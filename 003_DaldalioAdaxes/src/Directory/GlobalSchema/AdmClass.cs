@@ -212,9 +212,9 @@ internal class AdmClass : global::Daldalio.Adaxes.Directory.GlobalSchema.AdsNotI
 	{
 		get
 		{
-			// As for a class schema object in the directory: true when "leaf" is among the
+			// As for a class schema object in the directory: false when "leaf" is among the
 			// superiors the schema collects for this class.
-			return this.schema.GetQueries().CollectSuperiors(this.objectClass.Name).Contains("leaf");
+			return !this.schema.GetQueries().CollectSuperiors(this.objectClass.Name).Contains("leaf");
 		}
 		set
 		{
