@@ -236,12 +236,19 @@ internal sealed class M365TenantCache : IDisposable, IM365TenantCache
         }
         catch (Exception ex)
         {
-            // Errors after disposal are not logged. When an exception escapes, the timer is not
-            // re-armed.
+            // Errors after disposal are not logged. The timer is re-armed after a failed check too.
             if (!shouldStop)
             {
                 Logger.Log(1303,
                     new SystemLog.LogMessageOptions { Exception = ex });
+            }
+
+            lock (disposedSyncRoot)
+            {
+                if (!disposed)
+                {
+                    checkCacheTimer.Change(checkCacheInterval, TimeSpan.Zero);
+                }
             }
         }
     }
