@@ -291,8 +291,8 @@ namespace Daldalio.Adaxes.Adsi
 
 
         /// <summary>
-        /// Assigns each DN to the first item of the requested kind that matches it; items of the
-        /// other kind are ignored, so the result does not take their precedence into account.
+        /// Assigns each DN to the first item that matches it; DNs first matched by an item of the
+        /// other kind are dropped, following first-match order.
         /// </summary>
         private ICollection<string> GetIncludedOrExcludedObjectDNs(ICollection<string> sourceDNs, bool returnExcluded)
         {
@@ -311,6 +311,10 @@ namespace Daldalio.Adaxes.Adsi
                     filteredDnsSet.ExceptWith(matchedDns);
 
                     includedDns.AddRange(matchedDns);
+                }
+                else
+                {
+                    filteredDnsSet.ExceptWith(scopeItems[i].FilterByMembership(filteredDnsSet, null));
                 }
             }
 
