@@ -23,6 +23,43 @@ namespace Security.Tests.Server
             Assert.False(ByteQuantifiedSize.TryParse("Unlimited", out _));
         }
 
+        // Issue 44: a fractional size with a unit and no byte count keeps its fraction.
+        [Fact]
+        public void ByteQuantifiedSize_ReadsFractionalSizeWithoutByteCount()
+        {
+            Assert.True(ByteQuantifiedSize.TryParse("1.5GB", out var size));
+            Assert.Equal(1610612736UL, size.ToBytes());
+        }
+
+        // Issue 44: an object info with no client context is written as a self-closing element;
+        // reading it moves the reader past that element.
+        [Fact]
+        public void AdmObjectInfo_ReadsSelfClosingElementAndMovesPastIt()
+        {
+            var written = new Daldalio.Adaxes.Adsi.AdmObjectInfo(
+                new Daldalio.Adaxes.Adsi.AdsPath("LDAP://dc1.example.com/CN=Jane Doe,CN=Users,DC=example,DC=com"),
+                true, null, System.Guid.NewGuid());
+            var text = new System.Text.StringBuilder();
+            using (var writer = System.Xml.XmlWriter.Create(text, new System.Xml.XmlWriterSettings { OmitXmlDeclaration = true }))
+            {
+                writer.WriteStartElement("objects");
+                writer.WriteStartElement("objectInfo");
+                written.WriteXml(writer);
+                writer.WriteEndElement();
+                writer.WriteElementString("next", "x");
+                writer.WriteEndElement();
+            }
+
+            using var reader = System.Xml.XmlReader.Create(new System.IO.StringReader(text.ToString()));
+            reader.ReadToFollowing("objectInfo");
+            var read = new Daldalio.Adaxes.Adsi.AdmObjectInfo();
+            read.ReadXml(reader);
+            reader.MoveToContent();
+
+            Assert.Equal("next", reader.LocalName);
+            Assert.Equal(written.ObjectGuid, read.ObjectGuid);
+        }
+
         // Issue 10: home directories are given as UNC paths; the share root and bad forms matter.
         [Fact]
         public void UncPath_SplitsServerShareAndPath_AndRejectsEmptyParts()
