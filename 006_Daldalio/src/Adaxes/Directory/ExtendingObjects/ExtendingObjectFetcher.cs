@@ -305,13 +305,9 @@ namespace Daldalio.Adaxes.Directory.ExtendingObjects
                     // merge, so there is nothing to do and nothing to log.
                     return;
                 }
-                catch (COMException)
-                {
-                    extendingObjectGuid = null;
-                }
 
-                // A record that cannot be read, or that carries no adm-ExtendingObjectGuid, cannot
-                // be matched to a directory object, so it is deleted instead of merged.
+                // A record that carries no adm-ExtendingObjectGuid cannot be matched to a
+                // directory object, so it is deleted instead of merged.
                 if (extendingObjectGuid == null)
                 {
                     AdsiHelper.DeleteEntryIfExist(searchResult.AdsPath);
@@ -342,11 +338,11 @@ namespace Daldalio.Adaxes.Directory.ExtendingObjects
                 {
                     return;
                 }
-                objectsToDelete = mergeResult.ObjectsToDelete;
                 if (mergeResult.HasModifications)
                 {
                     mergeResult.MergedObject.SetInfo();
                 }
+                objectsToDelete = mergeResult.ObjectsToDelete;
 
                 Logger.Log(1009,
                     new object[]
