@@ -1,5 +1,6 @@
 using System.Linq;
 using Daldalio.Adaxes.Adsi.Exchange;
+using Daldalio.Adaxes.Adsi.Utils;
 using Daldalio.Adaxes.Utils;
 using Xunit;
 
@@ -92,6 +93,22 @@ namespace Security.Tests.Server
                 Assert.Contains(password, c => "123".Contains(c));
                 Assert.All(password, c => Assert.Contains(c, "ABCabc!#123"));
             }
+        }
+
+        // Issue 44: a visible position maps to the next index that is not hidden, also when the
+        // index first reached is itself hidden.
+        [Fact]
+        public void PipelinedSearchInfo_CorrectIndex_SkipsHiddenIndexAtTheResult()
+        {
+            var info = new PipelinedSearchInfo();
+            info.AddInvisibleElements(new[] { 2 }, 1, 10);
+            Assert.Equal(1, info.CorrectIndex(1));
+            Assert.Equal(3, info.CorrectIndex(2));
+
+            info = new PipelinedSearchInfo();
+            info.AddInvisibleElements(new[] { 1, 3 }, 1, 10);
+            Assert.Equal(2, info.CorrectIndex(1));
+            Assert.Equal(4, info.CorrectIndex(2));
         }
     }
 }
