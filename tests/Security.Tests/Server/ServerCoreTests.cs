@@ -1,5 +1,8 @@
+using System;
 using System.Linq;
+using Daldalio.Adaxes.Adsi.CloudServices;
 using Daldalio.Adaxes.Adsi.Exchange;
+using Daldalio.Adaxes.Adsi.Microsoft365;
 using Daldalio.Adaxes.Adsi.Utils;
 using Daldalio.Adaxes.Utils;
 using Xunit;
@@ -109,6 +112,22 @@ namespace Security.Tests.Server
             info.AddInvisibleElements(new[] { 1, 3 }, 1, 10);
             Assert.Equal(2, info.CorrectIndex(1));
             Assert.Equal(4, info.CorrectIndex(2));
+        }
+
+        // Issue 44: Visio Online needs one of several services; a disabled one listed first does
+        // not block the license when a later one is enabled.
+        [Fact]
+        public void M365ServiceDependencyChecker_AcceptsAnEnabledLaterAlternative()
+        {
+            var sku = new M365Sku(Guid.NewGuid(), "contoso:VISIOCLIENT", "VISIOCLIENT", 10, 0, null, true, new[]
+            {
+                new AdmM365Service("VISIOONLINE", true, true),
+                new AdmM365Service("SHAREPOINTSTANDARD", false, true),
+                new AdmM365Service("ONEDRIVEENTERPRISE", true, true),
+            });
+
+            Assert.True(M365ServiceDependencyChecker.CanLicenseWithSkuBeAssigned(sku, out var message));
+            Assert.Null(message);
         }
     }
 }
