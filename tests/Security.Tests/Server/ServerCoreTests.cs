@@ -3,6 +3,7 @@ using System.Linq;
 using Daldalio.Adaxes.Adsi.CloudServices;
 using Daldalio.Adaxes.Adsi.Exchange;
 using Daldalio.Adaxes.Adsi.Microsoft365;
+using Daldalio.Adaxes.Adsi.Scripting;
 using Daldalio.Adaxes.Adsi.Utils;
 using Daldalio.Adaxes.Utils;
 using Xunit;
@@ -128,6 +129,17 @@ namespace Security.Tests.Server
 
             Assert.True(M365ServiceDependencyChecker.CanLicenseWithSkuBeAssigned(sku, out var message));
             Assert.Null(message);
+        }
+
+        // Issue 44: a program command line with no arguments is trimmed of all surrounding
+        // whitespace, not only spaces.
+        [Fact]
+        public void ExternalProgramExecutor_SplitsCommandLineEndingWithNewline()
+        {
+            ScriptExecutor.ExternalProgramExecutor.SplitProgramCommandLine("\tnotepad.exe\r\n", out var fileName, out var args);
+
+            Assert.Equal("notepad.exe", fileName);
+            Assert.Equal(string.Empty, args);
         }
     }
 }
