@@ -44,10 +44,9 @@ namespace Daldalio.Adaxes.Management.WebUI.Base
     /// <summary>
     /// Gets or sets a value that indicates whether the "New Password" box is read-only.
     /// </summary>
+    [XmlAttribute("isPasswordReadOnly")]
     public bool IsPasswordReadOnly
     {
-      // No XmlAttribute here, so XmlSerializer writes it as a child element named
-      // IsPasswordReadOnly rather than an attribute, unlike the other flags.
       get { return isPasswordReadOnly; }
       set { isPasswordReadOnly = value; }
     }
