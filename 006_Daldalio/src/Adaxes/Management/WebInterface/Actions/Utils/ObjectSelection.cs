@@ -413,13 +413,13 @@ namespace Daldalio.Adaxes.Management.WebInterface.Actions.Utils
 			var result = new CriteriaSettings();
 
 			var legacyAllowedObjectTypes = new Dictionary<string, CompoundCriteriaItem>(StringComparer.OrdinalIgnoreCase);
-			// Types are taken only when the legacy flag was on; a duplicate path differing only by
-			// case would make Add throw because the dictionary ignores case.
+			// Types are taken only when the legacy flag was on; a path repeated in either case
+			// collapses into one entry because the dictionary ignores case.
 			if (AllowedObjectTypesEnabled && AllowedObjectTypes?.Length > 0)
 			{
 				foreach (var path in AllowedObjectTypes)
 				{
-					legacyAllowedObjectTypes.Add(path, null);
+					legacyAllowedObjectTypes[path] = null;
 				}
 			}
 
