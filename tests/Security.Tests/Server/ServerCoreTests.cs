@@ -1,10 +1,15 @@
 using System;
+using System.IO;
 using System.Linq;
+using System.Xml;
 using Daldalio.Adaxes.Adsi.CloudServices;
 using Daldalio.Adaxes.Adsi.Exchange;
 using Daldalio.Adaxes.Adsi.Microsoft365;
+using Daldalio.Adaxes.Adsi.PasswordSelfService;
 using Daldalio.Adaxes.Adsi.Scripting;
 using Daldalio.Adaxes.Adsi.Utils;
+using Daldalio.Adaxes.CommandPipeline.Actions;
+using Daldalio.Adaxes.Interop.Adsi.PasswordSelfService;
 using Daldalio.Adaxes.Utils;
 using Xunit;
 
@@ -140,6 +145,50 @@ namespace Security.Tests.Server
 
             Assert.Equal("notepad.exe", fileName);
             Assert.Equal(string.Empty, args);
+        }
+
+        // Issue 44: an enrollment step is stored inside a command; reading it back must stop on its
+        // own end tag, both when the enrollment info has only a policy (an empty element) and when
+        // it holds question pairs.
+        [Theory]
+        [InlineData(false)]
+        [InlineData(true)]
+        public void SetPasswordSelfServiceEnrollmentInfoAction_ReadsBackAndStopsOnItsEndTag(bool withQuestions)
+        {
+            var written = new SetPasswordSelfServiceEnrollmentInfoAction
+            {
+                EnrollmentInfo = new AdmPasswordSelfServiceEnrollmentInfo
+                {
+                    PolicyGuid = "{6f1e3a52-8c3b-4d0e-9a7f-2b5c1d4e8f90}",
+                    QuestionsWithAnswers = withQuestions
+                        ? new IAdmPasswordSelfServiceQuestionWithAnswer[]
+                        {
+                            new AdmPasswordSelfServiceQuestionWithAnswer { Question = "First pet?", Answer = "Rex" },
+                        }
+                        : new IAdmPasswordSelfServiceQuestionWithAnswer[0],
+                },
+            };
+
+            var text = new StringWriter();
+            using (XmlWriter writer = XmlWriter.Create(text, new XmlWriterSettings { OmitXmlDeclaration = true }))
+            {
+                writer.WriteStartElement("command");
+                writer.WriteStartElement("action");
+                written.WriteXml(writer);
+                writer.WriteEndElement();
+                writer.WriteElementString("next", "after");
+                writer.WriteEndElement();
+            }
+
+            using XmlReader reader = XmlReader.Create(new StringReader(text.ToString()));
+            reader.ReadToDescendant("action");
+            var read = new SetPasswordSelfServiceEnrollmentInfoAction();
+            read.ReadXml(reader);
+
+            Assert.Equal(XmlNodeType.EndElement, reader.NodeType);
+            Assert.Equal("action", reader.LocalName);
+            Assert.Equal(written.EnrollmentInfo.PolicyGuid, read.EnrollmentInfo.PolicyGuid);
+            Assert.Equal(withQuestions ? 1 : 0, read.EnrollmentInfo.QuestionsWithAnswers.Length);
         }
     }
 }
