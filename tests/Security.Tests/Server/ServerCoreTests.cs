@@ -10,6 +10,7 @@ using Daldalio.Adaxes.Adsi.Scripting;
 using Daldalio.Adaxes.Adsi.Utils;
 using Daldalio.Adaxes.CommandPipeline.Actions;
 using Daldalio.Adaxes.Interop.Adsi.PasswordSelfService;
+using Daldalio.Adaxes.Management.WebInterface.Common;
 using Daldalio.Adaxes.Utils;
 using Xunit;
 
@@ -189,6 +190,19 @@ namespace Security.Tests.Server
             Assert.Equal("action", reader.LocalName);
             Assert.Equal(written.EnrollmentInfo.PolicyGuid, read.EnrollmentInfo.PolicyGuid);
             Assert.Equal(withQuestions ? 1 : 0, read.EnrollmentInfo.QuestionsWithAnswers.Length);
+        }
+
+        // Issue 44: legacy child-object filters may list a type twice, in any letter case.
+        [Fact]
+        public void ChildObjectsFilterSettings_RepeatedObjectTypeConvertsToCriteria()
+        {
+            var legacy = new ChildObjectsFilterSettings
+            {
+                ObjectTypesEnabled = true,
+                ObjectTypes = new[] { "user", "group", "User" },
+            };
+
+            Assert.NotNull(legacy.ToCriteriaSettings());
         }
     }
 }
