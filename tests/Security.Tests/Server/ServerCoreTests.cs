@@ -11,6 +11,7 @@ using Daldalio.Adaxes.Adsi.Utils;
 using Daldalio.Adaxes.CommandPipeline.Actions;
 using Daldalio.Adaxes.Interop.Adsi.PasswordSelfService;
 using Daldalio.Adaxes.Management.WebInterface.Common;
+using Daldalio.Adaxes.Reports.Schedule;
 using Daldalio.Adaxes.Utils;
 using Xunit;
 
@@ -203,6 +204,18 @@ namespace Security.Tests.Server
             };
 
             Assert.NotNull(legacy.ToCriteriaSettings());
+        }
+
+        // Issue 44: a scheduled report saved to a share with only the folder or only the file
+        // name set (the unset one is stored as no attribute, so it reads back as null).
+        [Fact]
+        public void ReportDeliveryFile_BuildsFullNameWhenOnePartIsUnset()
+        {
+            var onlyFolder = new AdmReportDeliveryFile { NetworkPath = @"\\fs01\reports", FileName = null };
+            Assert.Equal(@"\\fs01\reports", AdmReportDeliveryFile.BuildFullFileName(onlyFolder));
+
+            var onlyName = new AdmReportDeliveryFile { NetworkPath = null, FileName = "weekly.pdf" };
+            Assert.Equal("weekly.pdf", AdmReportDeliveryFile.BuildFullFileName(onlyName));
         }
     }
 }
