@@ -296,8 +296,9 @@ namespace Daldalio.Adaxes.Parameters
                 var defaultObjects = DefaultValue as string[];
                 if (defaultObjects != null)
                 {
-                    // The string array is resolved in place, so the array that came from
-                    // DefaultValue is changed too.
+                    // The array is copied before its elements are replaced, so the source
+                    // parameter's array keeps its templates.
+                    defaultObjects = (string[])defaultObjects.Clone();
                     for (var i = 0; i < defaultObjects.Length; i++)
                     {
                         defaultObjects[i] = ResolveValueReferenceInParameterConfig(
