@@ -45,6 +45,11 @@ namespace Microsoft.Graph.Beta.DeviceManagement.GroupPolicyConfigurations
             return requestInfo;
         }
 
+        public GroupPolicyConfigurationsRequestBuilder WithUrl(string rawUrl)
+        {
+            return new GroupPolicyConfigurationsRequestBuilder(rawUrl, RequestAdapter);
+        }
+
         public class GroupPolicyConfigurationsRequestBuilderGetQueryParameters
         {
             [QueryParameter("%24count")]

@@ -194,12 +194,20 @@ namespace Daldalio.Adaxes.PasswordSelfService.EntraIdIntegration
                         return result.ToArray();
                     }
 
-                    foreach (var policy in configurations.Value)
+                    while (configurations?.Value != null)
                     {
-                        if (!string.IsNullOrEmpty(policy.Id))
+                        foreach (var policy in configurations.Value)
                         {
-                            result.Add(MapToIAdmEntraIdDomainPolicy(policy));
+                            if (!string.IsNullOrEmpty(policy.Id))
+                            {
+                                result.Add(MapToIAdmEntraIdDomainPolicy(policy));
+                            }
                         }
+
+                        configurations = string.IsNullOrEmpty(configurations.OdataNextLink)
+                            ? null
+                            : ServiceClient.DeviceManagement.GroupPolicyConfigurations
+                                .WithUrl(configurations.OdataNextLink).GetAsync().ExecuteSync();
                     }
 
                     return result.ToArray();
