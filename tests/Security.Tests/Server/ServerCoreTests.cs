@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Xml;
+using Daldalio.Adaxes;
 using Daldalio.Adaxes.Adsi.CloudServices;
 using Daldalio.Adaxes.Adsi.Exchange;
 using Daldalio.Adaxes.Adsi.Microsoft365;
@@ -9,6 +10,7 @@ using Daldalio.Adaxes.Adsi.PasswordSelfService;
 using Daldalio.Adaxes.Adsi.Scripting;
 using Daldalio.Adaxes.Adsi.Utils;
 using Daldalio.Adaxes.CommandPipeline.Actions;
+using Daldalio.Adaxes.CustomCommands;
 using Daldalio.Adaxes.Interop.Adsi.PasswordSelfService;
 using Daldalio.Adaxes.Management.WebInterface.Common;
 using Daldalio.Adaxes.Reports.Schedule;
@@ -216,6 +218,49 @@ namespace Security.Tests.Server
 
             var onlyName = new AdmReportDeliveryFile { NetworkPath = null, FileName = "weekly.pdf" };
             Assert.Equal("weekly.pdf", AdmReportDeliveryFile.BuildFullFileName(onlyName));
+        }
+
+        // Issue 44: custom command arguments with parameters left empty are written as empty
+        // param elements and must all come back when read.
+        [Fact]
+        public void CustomCommandArguments_ReadBackEveryEmptyParameter()
+        {
+            var args = new AdmCustomCommandArguments("{8a0f8b64-1b1e-4a3c-9d0e-2f6c1a7b9e10}");
+            args.SetParameterValue("param-first", null);
+            args.SetParameterValue("param-second", null);
+            args.SetParameterValue("param-third", null);
+
+            string written = WriteArguments(args);
+            var readBack = new AdmCustomCommandArguments();
+            using (var reader = XmlReader.Create(new StringReader(written)))
+            {
+                reader.MoveToContent();
+                readBack.ReadXml(reader);
+            }
+
+            Assert.Equal(written, WriteArguments(readBack));
+        }
+
+        // Issue 44: stepping back from the end of an empty list reaches no item.
+        [Fact]
+        public void ListIterator_MovePreviousFromEndOfEmptyList_ReportsNoItem()
+        {
+            var iterator = new ListIterator<string>(new string[0]);
+            iterator.End();
+
+            Assert.False(iterator.MovePrevious());
+        }
+
+        private static string WriteArguments(AdmCustomCommandArguments args)
+        {
+            var text = new StringWriter();
+            using (var writer = XmlWriter.Create(text, new XmlWriterSettings { OmitXmlDeclaration = true }))
+            {
+                writer.WriteStartElement("arguments");
+                args.WriteXml(writer);
+                writer.WriteEndElement();
+            }
+            return text.ToString();
         }
     }
 }
