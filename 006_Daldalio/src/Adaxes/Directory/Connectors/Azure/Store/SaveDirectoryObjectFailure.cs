@@ -29,7 +29,7 @@ namespace Daldalio.Adaxes.Directory.Connectors.Azure.Store {
 
 			string message;
 			if(Exception is ODataError error) {
-				message = error.Error.Message;
+				message = error.Error?.Message ?? error.Message;
 			}
 			else {
 				message = Exception.Message;
