@@ -21,7 +21,7 @@ namespace Daldalio.Adaxes.Directory.Connectors.Azure.Store {
 			if(tryShowPartOfError) {
 				string exceptionMessage;
 				if(Exception is ODataError error) {
-					exceptionMessage = error.Error.Message;
+					exceptionMessage = error.Error?.Message ?? error.Message;
 				}
 				else {
 					exceptionMessage = Environment.NewLine + Exception.Message;
