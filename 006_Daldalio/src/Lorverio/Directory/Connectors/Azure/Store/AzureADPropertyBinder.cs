@@ -704,7 +704,7 @@ namespace Daldalio.Adaxes.Directory.Connectors.Azure.Store
             {
                 // Only the first value is used. A value of the wrong type becomes default rather
                 // than throwing.
-                object adsValue = values?.ElementAt(0);
+                object adsValue = values?.FirstOrDefault();
                 if (adsValue is TPropValue typedValue)
                 {
                     return typedValue;
