@@ -130,14 +130,14 @@ namespace Daldalio.Adaxes.Directory.Connectors.Azure.Executors
 
             /// <summary>
             /// Saves the user to the local store with the given properties and whenChanged set to
-            /// local time. When updatePath is set, the operation path is moved to the stored
+            /// UTC time. When updatePath is set, the operation path is moved to the stored
             /// location. Save failures become warnings, not errors.
             /// </summary>
             protected void SaveUserToBackend(User user, IList<string> props, bool updatePath, AdsPath parentPath = null)
             {
                 var ctx = new SaveAzureADUserContext(Data.Domain, props, false, false, CancellationToken.None)
                 {
-                    WhenChangedToSet = DateTime.Now,
+                    WhenChangedToSet = DateTime.UtcNow,
                     ParentPath = parentPath
                 };
 
@@ -336,7 +336,7 @@ namespace Daldalio.Adaxes.Directory.Connectors.Azure.Executors
             {
                 var ctx = new SaveAzureADObjectContext(props, false, false, CancellationToken.None)
                 {
-                    WhenChangedToSet = DateTime.Now,
+                    WhenChangedToSet = DateTime.UtcNow,
                     ParentPath = parentPath
                 };
 
