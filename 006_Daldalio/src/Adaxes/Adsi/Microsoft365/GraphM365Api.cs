@@ -1018,7 +1018,7 @@ namespace Daldalio.Adaxes.Adsi.Microsoft365
       SaveAzureADUserContext irContext = new SaveAzureADUserContext(azureDomain,
         selectExpression, false, false, System.Threading.CancellationToken.None)
       {
-        WhenChangedToSet = DateTime.Now
+        WhenChangedToSet = DateTime.UtcNow
       };
       store.SaveUsers(new List<User>(1) { user }, irContext);
 
