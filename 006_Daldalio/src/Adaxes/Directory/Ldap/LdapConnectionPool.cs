@@ -643,7 +643,7 @@ internal sealed class LdapConnectionPool : IDisposable
                 // wake-up because PulseAll wakes all waiters, and only one of them gets the item.
                 while (poolItem.CurrentOwner != null)
                 {
-                    Monitor.Wait(this);
+                    Monitor.Wait(this, parentPool.acquireTimeout);
                 }
 
                 poolItem.CurrentOwner = newOwner;
