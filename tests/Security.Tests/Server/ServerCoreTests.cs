@@ -11,10 +11,12 @@ using Daldalio.Adaxes.Adsi.Scripting;
 using Daldalio.Adaxes.Adsi.Utils;
 using Daldalio.Adaxes.CommandPipeline.Actions;
 using Daldalio.Adaxes.CustomCommands;
+using Daldalio.Adaxes.Directory.Connectors.Azure;
 using Daldalio.Adaxes.Interop.Adsi.PasswordSelfService;
 using Daldalio.Adaxes.Management.WebInterface.Common;
 using Daldalio.Adaxes.Reports.Schedule;
 using Daldalio.Adaxes.Utils;
+using Microsoft.Graph.Beta.Models.ODataErrors;
 using Xunit;
 
 namespace Security.Tests.Server
@@ -261,6 +263,16 @@ namespace Security.Tests.Server
                 writer.WriteEndElement();
             }
             return text.ToString();
+        }
+
+        // Issue 44: a Graph error whose body has no nested error object falls back to the error's
+        // own message instead of failing while the error is handled.
+        [Fact]
+        public void ODataError_WithoutNestedError_GivesTheFallbackMessage()
+        {
+            var error = new ODataError();
+
+            Assert.Equal(error.Message, error.ParseErrorMessage());
         }
     }
 }
