@@ -228,13 +228,13 @@ namespace Daldalio.Adaxes.PowerShellModule.Provider
                 LogicalOperator = LogicalOperator.And
             };
 
-            // Values are ANDed, so two include names only match an object whose name equals both.
+            // Values are ORed, so an object matches when its name equals any include name.
             if (include != null && include.Count > 0)
             {
                 SimpleCriteriaItem includeCriteriaItem = new SimpleCriteriaItem()
                 {
                     Property = "name",
-                    ValueLogicalOperator = LogicalOperator.And,
+                    ValueLogicalOperator = LogicalOperator.Or,
                     Operator = "eq"
                 };
 
