@@ -375,9 +375,9 @@ namespace Daldalio.Adaxes.BusinessRules
                         LogicalOperator = LogicalOperator.And,
                         Items =
                         {
-                            new SimpleCriteriaItem { Property = "adm-ObjectType", Operator = "eq", ValueLogicalOperator = LogicalOperator.And }
+                            new SimpleCriteriaItem { Property = "adm-ObjectType", Operator = "eq", ValueLogicalOperator = LogicalOperator.Or }
                             .AddValues<string>(objTypes),
-                            new SimpleCriteriaItem { Property = "adm-AdditionalObjectType", Operator = "eq", ValueLogicalOperator = LogicalOperator.And }
+                            new SimpleCriteriaItem { Property = "adm-AdditionalObjectType", Operator = "eq", ValueLogicalOperator = LogicalOperator.Or }
                             .AddValues<string>(objTypes),
                         }
                     },
