@@ -50,7 +50,7 @@ namespace Daldalio.Adaxes.ScheduledTasks
             string numOfPeriodsAttr = "adm-ScheduleNumOfPeriods";
             string weekDaysAttr = "adm-ScheduleWeekDays";
             string monthDayAttr = "adm-ScheduleMonthDay";
-            string[] names = new string[] { periodTypeAttr, startDateTimeAttr, numOfPeriodsAttr, weekDaysAttr, monthDayAttr };
+            string[] names = new string[] { periodTypeAttr, startDateTimeAttr, numOfPeriodsAttr, weekDaysAttr, monthDayAttr, "adm-ScheduledTaskNotBeforeDateTime" };
             obj.GetInfoEx(names, 0);
 
             AdmRecurrencePattern result = new AdmRecurrencePattern();
