@@ -88,10 +88,11 @@ namespace Daldalio.Adaxes.Service
 					if (guidsToRemove != null && guidsToRemove.Length > 0)
 					{
 						// When removals are requested, an account without an objectGuid cannot be
-						// matched and is dropped from the list.
+						// matched and is kept in the list.
 						Guid? accountGuid = accountAdmSearchResult.GetGuidValue("objectGuid");
 						if (accountGuid == null)
 						{
+							unmanagedAccountSids.Add(new Sid(unmanagedAccount.Key));
 							continue;
 						}
 						bool removeAccount = false;
