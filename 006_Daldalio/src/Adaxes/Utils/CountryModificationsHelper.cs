@@ -24,10 +24,10 @@ public class CountryModificationsHelper
     }
 
     public string? CValue => cValue?.Value;
-    [MemberNotNullWhen(true, nameof(CValue))]
+    [MemberNotNullWhen(true, nameof(cValue))]
     public bool CSpecified => cValue != null;
     public string? CoValue => coValue?.Value;
-    [MemberNotNullWhen(true, nameof(CoValue))]
+    [MemberNotNullWhen(true, nameof(coValue))]
     public bool CoSpecified => coValue != null;
 
     /// <summary>
