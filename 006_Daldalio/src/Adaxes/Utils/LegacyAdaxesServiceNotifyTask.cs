@@ -31,9 +31,16 @@ internal class LegacyAdaxesServiceNotifyTask : Task
 		}
 		catch (Exception ex)
 		{
-			// On failure the warning is cleared rather than left possibly stale.
-			RemoveWarning();
 			Logger.Log(LogId.LegacyAdaxesServiceNotifyTaskProblem, new LogMessageOptions { Exception = ex });
+			// On failure the warning is cleared rather than left possibly stale.
+			try
+			{
+				RemoveWarning();
+			}
+			catch (Exception removeEx)
+			{
+				Logger.Log(LogId.LegacyAdaxesServiceNotifyTaskProblem, new LogMessageOptions { Exception = removeEx });
+			}
 		}
 	}
 
