@@ -128,6 +128,7 @@ internal class ObjectCache<TKey, TValue> : IDisposable where TValue : class
 
     protected virtual void Dispose(bool disposing)
     {
+        lock (this)
         if (!disposed)
         {
             if (disposing)
@@ -150,7 +151,13 @@ internal class ObjectCache<TKey, TValue> : IDisposable where TValue : class
     {
         // Stops the timer while the sweep runs so that callbacks cannot overlap. The finally block
         // restarts it even if the sweep throws.
-        timer.Change(Timeout.Infinite, Timeout.Infinite);
+        lock (this)
+        {
+            if (disposed)
+                return;
+
+            timer.Change(Timeout.Infinite, Timeout.Infinite);
+        }
 
         try
         {
@@ -159,6 +166,9 @@ internal class ObjectCache<TKey, TValue> : IDisposable where TValue : class
 
             lock (this)
             {
+                if (disposed)
+                    return;
+
                 foreach (var pair in dictionary)
                 {
                     if (pair.Value is CacheItem item)
@@ -210,7 +220,9 @@ internal class ObjectCache<TKey, TValue> : IDisposable where TValue : class
         }
         finally
         {
-            timer.Change(timerPeriod, timerPeriod);
+            lock (this)
+                if (!disposed)
+                    timer.Change(timerPeriod, timerPeriod);
         }
     }
 
