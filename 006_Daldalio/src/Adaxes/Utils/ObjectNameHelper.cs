@@ -445,8 +445,8 @@ public static class ObjectNameHelper
 
         if ((options & ObjectNameFormattingOptions.UseObjectTypeName) != 0)
         {
-            var openingApostrophe = enclosedInApostrophes ? "'," : string.Empty;
-            var closingApostrophe = enclosedInApostrophes ? "'," : string.Empty;
+            var openingApostrophe = enclosedInApostrophes ? "'" : string.Empty;
+            var closingApostrophe = enclosedInApostrophes ? "'" : string.Empty;
 
             var nameWithType = openingApostrophe + objectName + closingApostrophe;
             var format = (options & ObjectNameFormattingOptions.TypeNameOfSpecificObject) != 0
