@@ -98,12 +98,11 @@ namespace Daldalio.Adaxes.Utils
         /// </summary>
         public override int GetHashCode()
         {
-            // null hashes to 0, the same as an empty string would have to for the
-            // null-equals-empty rule in Equals. string.GetHashCode on an empty string is not 0, so
-            // equal instances with null and empty fields can hash differently.
+            // null hashes the same as an empty string, as the null-equals-empty rule in Equals
+            // requires.
             int GetStringHashCode(string s)
             {
-                return s == null ? 0 : s.GetHashCode() * 397;
+                return (s ?? string.Empty).GetHashCode() * 397;
             }
 
             // In C#, * binds tighter than ^, so each term is multiplied by 397 first and the
