@@ -255,7 +255,7 @@ namespace Daldalio.Adaxes.Utils
                     // choosing a random buffer from available ones
                     int currentAvailableBuffer =
                         (lastAvailableBuffer == 0) ? 0 :
-                        RandomNumberGenerator.GetInt32(0, lastAvailableBuffer);
+                        RandomNumberGenerator.GetInt32(0, lastAvailableBuffer + 1);
                     int currentBuffer = availableBuffers[currentAvailableBuffer];
 
                     // choosing a random char in current buffer
