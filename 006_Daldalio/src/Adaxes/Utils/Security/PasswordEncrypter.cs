@@ -191,6 +191,7 @@ namespace Daldalio.Adaxes.Utils.Security
                     }
                     catch (System.Runtime.InteropServices.COMException)
                     {
+                        throw;
                     }
 
                     return info;
