@@ -224,10 +224,9 @@ namespace Daldalio.Adaxes.Utils.Security
 			{
 				lock( ReplicableSecureStorage.publishMasterKeyTimer )
 				{
-					// A disposed timer cannot be restarted, so Init after Shutdown cannot start
-					// them again.
-					updateMasterKeyTimer.Dispose();
-					publishMasterKeyTimer.Dispose();
+					// The timers are only stopped, so Init after Shutdown can start them again.
+					updateMasterKeyTimer.Change( Timeout.Infinite, Timeout.Infinite );
+					publishMasterKeyTimer.Change( Timeout.Infinite, Timeout.Infinite );
 					timersDisposed = true;
 				}
 			}
@@ -1359,6 +1358,10 @@ namespace Daldalio.Adaxes.Utils.Security
 				// Узнаем только что еще действующий и новый, но уже опубликованный ключи
 				var currentKey = AcquireCurrentMasterKey();
 				var newKey = AcquireNewMasterKey();
+				if( newKey == null )
+				{
+					throw new ArgumentNullException( "key" );
+				}
 
 				CreateAndPublishKeyPair();
 
@@ -1520,9 +1523,8 @@ namespace Daldalio.Adaxes.Utils.Security
 								System.IO.Directory.CreateDirectory( directory );
 							}
 
-							// OpenOrCreate does not truncate, so a shorter new blob would leave
-							// old trailing bytes after it.
-							using( var fs = new FileStream( filePath, FileMode.OpenOrCreate, FileAccess.Write ) )
+							// Create truncates an existing file, so no old trailing bytes remain.
+							using( var fs = new FileStream( filePath, FileMode.Create, FileAccess.Write ) )
 							using( var writer = new BinaryWriter( fs ) )
 							{
 								writer.Write( data );
