@@ -313,7 +313,20 @@ namespace Daldalio.Adaxes.Utils
 				{
 					runningTaskExecuters.Add(executer);
 				}
-				executer.ExecuteAsync();
+				try
+				{
+					executer.ExecuteAsync();
+				}
+				catch (Exception e)
+				{
+					RemoveExecuter(executer);
+					Logger.Log(2619, task,
+						new LogMessageOptions
+						{
+							Exception = e
+						});
+					OnTaskExecutedCallback(task);
+				}
 			}
 
 			private void RemoveExecuter(TaskExecuter taskExecuter)
