@@ -91,7 +91,7 @@ namespace Daldalio.Adaxes.Utils
 			// URL short, and authenticator apps assume the same values when they are absent.
 			if (mode != OtpHashMode.Sha1)
 			{
-				var algorithmName = CreateParameter(algorithmParameter, mode);
+				var algorithmName = CreateParameter(algorithmParameter, mode.ToString().ToUpperInvariant());
 				totpUrlBuffer.Append(algorithmName);
 			}
 
