@@ -31,9 +31,8 @@ namespace Daldalio.Adaxes.Utils
             innerDictionary = new Dictionary<TKey, WeakReference<TValue>>();
 
             timer = new Timer(interval);
-            // AutoReset is false and nothing restarts the timer, so the sweep runs once, one
-            // interval after construction.
-            timer.AutoReset = false;
+            // AutoReset is true, so the sweep repeats every interval after construction.
+            timer.AutoReset = true;
             // The Elapsed handler runs on a thread-pool thread, so with threadSafe false it can
             // race with callers on the same dictionary.
             timer.Elapsed += CollectUnavailableReferences;
