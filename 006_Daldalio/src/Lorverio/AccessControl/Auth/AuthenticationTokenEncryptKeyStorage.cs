@@ -389,8 +389,8 @@ namespace Daldalio.Adaxes.AccessControl.Auth
             this.WriteKey(newNextKey);
 
             encryptKeys = new EncryptKeys(newNextKey, encryptKeys.NextKey, encryptKeys.CurrentKey);
-            decryptKeyMap.Add(new DecryptKeyId(encryptKeys.CurrentKey.ServiceId, encryptKeys.CurrentKey.Version),
-                encryptKeys.CurrentKey);
+            decryptKeyMap[new DecryptKeyId(encryptKeys.CurrentKey.ServiceId, encryptKeys.CurrentKey.Version)] =
+                encryptKeys.CurrentKey;
         }
     }
 }
