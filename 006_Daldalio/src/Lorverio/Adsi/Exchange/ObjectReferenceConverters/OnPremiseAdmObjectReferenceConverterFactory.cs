@@ -239,12 +239,12 @@ namespace Daldalio.Adaxes.Adsi.Exchange.ObjectReferenceConverters
                     var canonicalNames = objectNameTranslator.Translate(originalNames.ToArray(), originalType,
                                                                         ObjectNameType.Guid);
                     // A length mismatch means the batch results cannot be paired with the inputs
-                    // by index, so every name is retried one at a time. The loop below still
-                    // indexes the batch array and throws if it is shorter, so a later name can
-                    // fail even after the slow pass has run.
+                    // by index, so every name is retried one at a time. The loop below is then
+                    // skipped, so the batch array is only indexed when its length matches.
                     if (canonicalNames.Length != originalNames.Count)
                     {
                         ResolveAllViaNameTranslatorSlowly(originalNames);
+                        return;
                     }
                     for (int i = 0; i < originalNames.Count; ++i)
                     {
