@@ -33,7 +33,7 @@ namespace Daldalio.Lorverio.Adsi
          searcher.SearchParameters.ReferralChasing = ADS_CHASE_REFERRALS_ENUM.ADS_CHASE_REFERRALS_NEVER;
          // "1.1" asks the server for no attributes, because only the result count is used.
          searcher.SearchParameters.PropertiesToLoad.Add( "1.1" );
-         searcher.SearchParameters.Filter = string.Format( CultureInfo.InvariantCulture,  "(&({0}={1})({2}))",
+         searcher.SearchParameters.Filter = string.Format( CultureInfo.InvariantCulture,  "(&({0}={1}){2})",
             ObjectGuidAttribute, Transform.ToRfc2254HexString( objToCheckNonPipelined.ObjectInfo.ObjectGuid.ToByteArray() ), filter );
          searcher.SearchParameters.PageSize = AdsiHelper.GetServerMaxPageSize( baseObjectPath );
          // A null base makes this a virtual-root search instead of a search under one directory
