@@ -583,7 +583,11 @@ namespace Daldalio.Adaxes.CommandPipeline
 					if (!listeners.ContainsKey(commandId))
 						return;
 
-					listeners[commandId] -= handler;
+					var remaining = listeners[commandId] - handler;
+					if (remaining == null)
+						listeners.Remove(commandId);
+					else
+						listeners[commandId] = remaining;
 				}
 			}
 
