@@ -357,7 +357,7 @@ namespace Daldalio.Adaxes.Directory.Connectors.Azure
         private static string AppendDeltaTokenLatestParam(Uri requestUri)
         {
             var ub = new UriBuilder(requestUri);
-            var queryBuilder = new StringBuilder(ub.Query);
+            var queryBuilder = new StringBuilder(ub.Query.StartsWith("?", StringComparison.Ordinal) ? ub.Query.Substring(1) : ub.Query);
             if (queryBuilder.Length != 0)
             {
                 queryBuilder.Append("&");
