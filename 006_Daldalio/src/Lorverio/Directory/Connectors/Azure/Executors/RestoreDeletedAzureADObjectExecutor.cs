@@ -317,6 +317,7 @@ namespace Daldalio.Adaxes.Directory.Connectors.Azure.Executors
 
                     AdsPath parent = AdsiHelper.GetObjectParent(syncSource.ObjectInfo.Path);
                     connector.MoveObject(syncSource.ObjectInfo.Path, parent, newRdn, context);
+                    syncSource.UpdateAdsPath();
                     renamedSource = newRdn;
                 }
                 catch (Exception e)
