@@ -574,8 +574,8 @@ namespace Daldalio.Adaxes.Directory.Connectors.Azure.Store
 			protected override void AddEqualOperatorFilter(IDictionary<Guid, string> ownerGuid2DNs, bool addNegation,
 				ContextObjectTypeInfo typeInfo, ConvertCriteriaContext context, StringBuilder result)
 			{
-				// The negation flag is also passed to each adm-AzureManagedBy term, so those terms
-				// end up double negated inside the outer "(!".
+				// Negation wraps the whole OR, so each adm-AzureManagedBy term is written
+				// without it.
 				if (addNegation)
 				{
 					result.Append("(!");
@@ -589,7 +589,7 @@ namespace Daldalio.Adaxes.Directory.Connectors.Azure.Store
 					foreach (var pair in ownerGuid2DNs)
 					{
 						string dnStr = ToFilterValue(pair.Value, ownerSyntax, null, context);
-						AddPropertyOperatorValueFilter("adm-AzureManagedBy", "=", dnStr, addNegation, result);
+						AddPropertyOperatorValueFilter("adm-AzureManagedBy", "=", dnStr, false, result);
 						filterCreated = true;
 					}
 				}
