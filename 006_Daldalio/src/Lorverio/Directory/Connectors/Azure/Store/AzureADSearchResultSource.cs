@@ -705,6 +705,8 @@ namespace Daldalio.Adaxes.Directory.Connectors.Azure.Store {
 				list.Add(externalObjectDN);
 			}
 
+			context.ExternalObjectDNs.Clear();
+
 			foreach (KeyValuePair<string, List<string>> item in processedDomains) {
 				if (!ManagedDomainServices.TryGetManagedDomain(item.Key, out var domain)) {
 					continue;
