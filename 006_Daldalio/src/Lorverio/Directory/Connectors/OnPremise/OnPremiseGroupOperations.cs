@@ -956,10 +956,10 @@ namespace Daldalio.Adaxes.Directory.Connectors.OnPremise
 
 						foreach (AdmSearchResult member in batch)
 						{
-							// Objects found through a referral are marked even if they are not in
-							// the map, which adds new entries set to true; FilterByMembership then
-							// returns those too.
-							this.objectsMap[member.AdsPath.DN] = true;
+							// Objects found through a referral are marked only when they are
+							// already in the map.
+							if (this.objectsMap.ContainsKey(member.AdsPath.DN))
+								this.objectsMap[member.AdsPath.DN] = true;
 							MarkMembers(member);
 						}
 					}
