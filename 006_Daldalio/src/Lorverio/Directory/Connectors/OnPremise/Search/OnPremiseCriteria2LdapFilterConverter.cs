@@ -801,7 +801,7 @@ internal class OnPremiseCriteria2LdapFilterConverter : Criteria2LdapFilterConver
         foreach (KeyValuePair<Guid, string> pair in ownerGuid2DNs)
         {
           string value = ToFilterValue(pair.Value, handler, null, context);
-          AddPropertyOperatorValueFilter("managedBy", "=", value, addNegation, result);
+          AddPropertyOperatorValueFilter("managedBy", "=", value, false, result);
         }
         // This adds the backend owner list inside the same OR.
         AddEqualAdmManagedByListGuidsFilter(ownerGuid2DNs, context, result);
