@@ -163,25 +163,24 @@ namespace Daldalio.Adaxes.Directory.Criteria.CriteriaParsing
 			Criteria additionalCriteria;
 			if ((additionalCriteria = AccountExpiresDetector.DetectAsPartOfAndOrComponent(treeNode, context)) != null)
 			{
-				// The criteria here comes from ObjectTypeDetector and is used without a null
-				// check.
-				criteria = criteria.And(additionalCriteria, true);
+				// The criteria here comes from ObjectTypeDetector and may be null.
+				criteria = criteria == null ? additionalCriteria : criteria.And(additionalCriteria, true);
 			}
 			if ((additionalCriteria = TimestampAttributeDetector.DetectAsPartOfAndOrComponent(treeNode, context)) != null)
 			{
-				criteria = criteria.And(additionalCriteria, true);
+				criteria = criteria == null ? additionalCriteria : criteria.And(additionalCriteria, true);
 			}
 			if ((additionalCriteria = DateTimeAttributeDetector.DetectAsPartOfAndOrComponent(treeNode, context)) != null)
 			{
-				criteria = criteria.And(additionalCriteria, true);
+				criteria = criteria == null ? additionalCriteria : criteria.And(additionalCriteria, true);
 			}
 			if ((additionalCriteria = AccountOptionsDetector.DetectAsPartOfAndOrComponent(treeNode, context)) != null)
 			{
-				criteria = criteria.And(additionalCriteria, true);
+				criteria = criteria == null ? additionalCriteria : criteria.And(additionalCriteria, true);
 			}
 			if ((additionalCriteria = ComputerTypeDetector.DetectAsPartOfAndOrComponent(treeNode, context)) != null)
 			{
-				criteria = criteria.And(additionalCriteria, true);
+				criteria = criteria == null ? additionalCriteria : criteria.And(additionalCriteria, true);
 			}
 			for (int i = 0; i < treeNode.Children.Count; i++)
 			{
