@@ -158,8 +158,10 @@ internal class PssClientEntraIdSyncService
 		public async Task<List<GroupPolicyDefinition>> GetPssDefinitions(CancellationToken token)
 		{
 			var sb = new StringBuilder();
+			int categoryCount = 0;
 			foreach (string dn in PssSettingsAdmx.Instance.GetCategoriesDisplayNames())
 			{
+				categoryCount++;
 				if (sb.Length > 0)
 				{
 					sb.Append(" or ");
@@ -177,7 +179,7 @@ internal class PssClientEntraIdSyncService
 				{
 					options.QueryParameters.Filter = categoryFilter;
 					options.QueryParameters.Expand = ["definitions"];
-					options.QueryParameters.Top = 1;
+					options.QueryParameters.Top = Math.Max(categoryCount, 1);
 				}, token);
 			var categories = response?.Value;
 
