@@ -121,7 +121,10 @@ internal class PssClientEntraIdSyncTaskManagerClient : TaskManagerClient
 			{
 				// The running entry is removed in finally, so a failing save or log never leaves
 				// the task marked running.
-				runningTasks.Remove(pssTask.Id);
+				if (runningTasks.TryGetValue(pssTask.Id, out var runningTask) && ReferenceEquals(runningTask, pssTask))
+				{
+					runningTasks.Remove(pssTask.Id);
+				}
 			}
 		}
 	}
