@@ -358,13 +358,13 @@ namespace Daldalio.Adaxes.PasswordSelfService.EntraIdIntegration
 					// A missing attribute falls back to a default large integer.
 					IADsLargeInteger uSNChangedLargeInt = AdsiHelper.GetAttributeValue<AdsLargeInteger>(pssSettings, "uSNChanged", new AdsLargeInteger(), false);
 					bool hasChanged = false;
+					long uSNChanged;
 					lock (this.syncRoot)
 					{
-						long uSNChanged = AdsLargeInteger.ToInt64(uSNChangedLargeInt);
+						uSNChanged = AdsLargeInteger.ToInt64(uSNChangedLargeInt);
 						// The first poll only records the baseline USN, so no event fires until a
 						// second read; a lower or equal USN never counts as a change.
 						if (prevPssSettings != null) { hasChanged = uSNChanged > this.lastUsnChanged; }
-						this.lastUsnChanged = uSNChanged;
 					}
 					// Handlers get the settings object from the previous poll as the old value, so
 					// they can compare per-domain flags before and after.
@@ -373,7 +373,7 @@ namespace Daldalio.Adaxes.PasswordSelfService.EntraIdIntegration
 					// Stored after the event so a throwing handler leaves the previous snapshot in
 					// place; the catch below swallows it and the next tick compares against the
 					// same old value.
-					lock (this.syncRoot) { this.prevPssSettings = pssSettings; }
+					lock (this.syncRoot) { this.lastUsnChanged = uSNChanged; this.prevPssSettings = pssSettings; }
 				}
 				catch (Exception) { }
 			}
