@@ -269,9 +269,8 @@ namespace Daldalio.Adaxes.PasswordSelfService.EntraIdIntegration
                 private void ApplyPresentationsLocalization(AdministrativeTemplateLanguage adml)
                 {
                     // Only references of the form "$(presentation.Key)" add labels; a policy with
-                    // any other presentation value gets no element labels, while a missing
-                    // presentation attribute throws here.
-                    if (PresentationRef.StartsWith(Utils.PresentationKey.StartPart, StringComparison.OrdinalIgnoreCase))
+                    // any other presentation value, or none at all, gets no element labels.
+                    if (PresentationRef != null && PresentationRef.StartsWith(Utils.PresentationKey.StartPart, StringComparison.OrdinalIgnoreCase))
                     {
                         string key = Utils.PresentationKey.Find(PresentationRef);
                         if (!string.IsNullOrEmpty(key))
@@ -611,9 +610,12 @@ namespace Daldalio.Adaxes.PasswordSelfService.EntraIdIntegration
                                 // The child's own tag name is passed as the end tag so its content
                                 // loop stops at the matching close.
                                 ReadPresentationElement(reader, element, reader.LocalName);
-                                // A child without refId gives a null key and throws; a repeated
+                                // A child without refId is skipped; a repeated
                                 // refId keeps the last one read.
-                                presentation.Elements[element.RefId] = element;
+                                if (element.RefId != null)
+                                {
+                                    presentation.Elements[element.RefId] = element;
+                                }
                             }
                         }
                     }
