@@ -43,11 +43,19 @@ namespace Daldalio.Adaxes.Utils
         return Array.Empty<ITask>();
       }
 
-      // The slot is already claimed here; if CreateTask throws, isRunning stays 1 and no new task
-      // is handed out.
-      nextPollTimeSpan = CalculateNextPollTimeSpan();
+      // The slot is already claimed here; if CreateTask throws, the slot is released again and the
+      // exception is passed on.
+      try
+      {
+        nextPollTimeSpan = CalculateNextPollTimeSpan();
 
-      return new ITask[] { CreateTask() };
+        return new ITask[] { CreateTask() };
+      }
+      catch
+      {
+        Interlocked.Exchange(ref isRunning, isNotRunningValue);
+        throw;
+      }
     }
 
     public override void NotifyTaskIsExecuted(ITask task)
