@@ -152,7 +152,7 @@ namespace Daldalio.Adaxes.Web.UI.Common.Controls
                     {
                         if (!String.IsNullOrEmpty(PropertyDisplayName))
                         {
-                            writer.Write(PropertyDisplayName);
+                            writer.WriteEncodedText(PropertyDisplayName);
                         }
                     }
                     writer.RenderEndTag(); //Label
