@@ -125,7 +125,7 @@ namespace Daldalio.Adaxes.Web.UI.Common.Controls
                 {
                     // Page_IsValid == undefined if the form doesn't have any validators
                     clientClickScript.Append(
-                        "if(Page_IsValid == true || Page_IsValid == undefined)");
+                        "if(typeof(Page_IsValid) == 'undefined' || Page_IsValid == true)");
                     clientClickScript.Append("{this.disabled = true;}}");
                 }
                 // Relies on ASP.NET AJAX for Function.createDelegate so that "this" is still the
