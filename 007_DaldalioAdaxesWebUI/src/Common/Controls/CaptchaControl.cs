@@ -63,6 +63,7 @@ namespace Daldalio.Adaxes.Web.UI.Common.Controls
             // The expected text lives in session under this key; the image handler must write to
             // the same key.
             var captchaTextInSession = Context.Session["AdaxesCaptchaTextKey"] as string;
+            Context.Session.Remove("AdaxesCaptchaTextKey");
             if (string.IsNullOrEmpty(captchaTextInSession))
             {
                 // With no text in session, for example after the session expires, every answer
