@@ -88,13 +88,15 @@ namespace Daldalio.Adaxes.Web.UI.Common.Controls
 				if(this.dialog != null)
 				{
 					this.Controls.Remove(this.dialog);
-					this.link.NavigateUrl = null;
+					if (String.IsNullOrEmpty(OpenDialogErrorMessage))
+						this.link.NavigateUrl = null;
 				}
 				this.dialog = value;
 				if(this.dialog != null)
 				{
 					this.Controls.Add(this.dialog);
-					this.link.NavigateUrl = "javascript:{$find('" + this.dialog.ClientID + "').open()}";
+					if (String.IsNullOrEmpty(OpenDialogErrorMessage))
+						this.link.NavigateUrl = "javascript:{$find('" + this.dialog.ClientID + "').open()}";
 				}
 			}
 		}
@@ -111,8 +113,8 @@ namespace Daldalio.Adaxes.Web.UI.Common.Controls
         }
 
         /// <summary>
-        /// Setting a different message replaces the link URL with an alert, overriding any dialog
-        /// link; setting the same value changes nothing.
+        /// Setting a different non-empty message replaces the link URL with an alert, overriding any
+        /// dialog link; clearing it restores the dialog link; setting the same value changes nothing.
         /// </summary>
         public string OpenDialogErrorMessage
         {
@@ -123,11 +125,14 @@ namespace Daldalio.Adaxes.Web.UI.Common.Controls
                 if (OpenDialogErrorMessage != value)
                 {
                     ViewState["OpenDialogErrorMessage"] = value;
-                    link.NavigateUrl = String.Format(
-                        CultureInfo.InvariantCulture,
-                        "javascript:{{alert({0})}}",
-                        JavaScriptUtils.EscapeString(value, true)
-                        );
+                    if (String.IsNullOrEmpty(value))
+                        link.NavigateUrl = this.dialog != null ? "javascript:{$find('" + this.dialog.ClientID + "').open()}" : null;
+                    else
+                        link.NavigateUrl = String.Format(
+                            CultureInfo.InvariantCulture,
+                            "javascript:{{alert({0})}}",
+                            JavaScriptUtils.EscapeString(value, true)
+                            );
                 }
             }
         }
