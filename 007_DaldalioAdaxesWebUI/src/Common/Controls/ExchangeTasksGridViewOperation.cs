@@ -96,11 +96,11 @@ namespace Daldalio.Adaxes.Web.UI.Common.Controls
                 {
                     if (domain.IsExchangeSupported)
                     {
-                        // If no domain supports mail, the loop ends and the method returns without
-                        // hiding the task.
+                        // If no domain supports mail, the loop ends and the task is hidden below.
                         return;
                     }
                 }
+                Visible = false;
             }
             else if (String.IsNullOrEmpty(search.BaseObjectPath))
             {
