@@ -1412,7 +1412,10 @@ namespace Daldalio.Adaxes.Web.UI.Common.Controls.GridView
                         }
                     }
                 }
-                this.otherOperationsRollupButtonPanel.Visible = flagOperationInRollup;
+                if (this.otherOperationsRollupButtonPanel != null)
+                {
+                    this.otherOperationsRollupButtonPanel.Visible = flagOperationInRollup;
+                }
                 if (!flagOperationExist)
                 {
                     Visible = false;
@@ -3071,6 +3074,7 @@ namespace Daldalio.Adaxes.Web.UI.Common.Controls.GridView
             {
                 AsyncResultNoResult result = (AsyncResultNoResult) asyncResult;
                 result.EndInvoke();
+                return;
             }
 
             Presenter.EndLoadData(asyncResult);
