@@ -30,10 +30,10 @@ namespace Daldalio.Adaxes.Web.UI.Common.Controls.GridView
 		private string name;
 		private GridView parentGridView;
 		/// <summary>
-		/// The field defaults to false although the attribute declares true, so a new column starts
-		/// hidden unless Visible is set.
+		/// The field defaults to true, matching the declared default value, so a new column starts
+		/// visible unless Visible is set.
 		/// </summary>
-		private bool visible;
+		private bool visible = true;
 		private int widthWeight = DefaultWidthWeight;
 
 		private string title;
