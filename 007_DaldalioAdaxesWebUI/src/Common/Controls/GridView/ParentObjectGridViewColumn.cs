@@ -105,8 +105,8 @@ namespace Daldalio.Adaxes.Web.UI.Common.Controls.GridView
       }
 
       // Falls back to the plain display name when the row is not a directory item or has no parent
-      // path. It goes into Cell.Text without encoding.
-      cell.Text = parentDisplayName;
+      // path. It is HTML-encoded before going into Cell.Text.
+      cell.Text = HttpUtility.HtmlEncode(parentDisplayName);
     }
 
     protected override IList<string> GetRequiredFieldNames()
