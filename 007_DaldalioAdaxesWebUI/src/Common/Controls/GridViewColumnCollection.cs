@@ -73,13 +73,13 @@ namespace Daldalio.Adaxes.Web.UI.Common.Controls
         /// </returns>
         bool ICollection<IGridViewColumn>.Remove(IGridViewColumn item)
         {
-            // Goes through RemoveAt, which skips OnColumnRemoveFromGridView, unlike
-            // Remove(GridViewColumn).
+            // Goes through Remove(GridViewColumn), which also calls
+            // OnColumnRemoveFromGridView.
             int index = IndexOf((GridViewColumn)item);
             if (index < 0)
                 return false;
 
-            RemoveAt(index);
+            Remove((GridViewColumn)item);
             return true;
         }
 
