@@ -58,13 +58,14 @@ namespace Daldalio.Adaxes.Web.UI.Common.Controls
 
 		bool ICollection<IGridViewSelectedRowOperation>.Remove( IGridViewSelectedRowOperation item )
 		{
-			// Goes through IndexOf and RemoveAt rather than the typed Remove, so
-			// OnOperationRemoveFromGridView is not called on this path.
+			// Goes through IndexOf and RemoveAt rather than the typed Remove, and calls
+			// OnOperationRemoveFromGridView only when the item is found.
 			int index = IndexOf( ( GridViewSelectedRowOperation )item );
 			// A missing item is reported as false instead of throwing.
 			if( index < 0 )
 				return false;
 
+			this[ index ].OnOperationRemoveFromGridView();
 			RemoveAt( index );
 			return true;
 		}
