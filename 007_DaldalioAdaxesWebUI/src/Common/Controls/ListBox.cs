@@ -284,7 +284,7 @@ namespace Daldalio.Adaxes.Web.UI.Common.Controls
                 factor = (double)col.ColumnWidthWeight / (double)weightSum;
 				// Width.Value is used as pixels, so a Width in other units gives meaningless
 				// column sizes.
-				col.ColumnWidth = (int)(factor * (Width.Value - scrollWidth));
+				col.ColumnWidth = Math.Max(0, (int)(factor * (Width.Value - scrollWidth)));
 			}
 
 			if (ShowHeader)
