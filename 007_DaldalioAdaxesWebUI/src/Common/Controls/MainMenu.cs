@@ -58,16 +58,21 @@ namespace Daldalio.Adaxes.Web.UI.Common.Controls
             }
         }
 
+        protected override void AddAttributesToRender(HtmlTextWriter writer)
+        {
+            // The default classes are merged into CssClass before the outer div's attributes
+            // are written.
+            this.CssClass = HtmlUtils.AddCssClass(this.CssClass, defaultCssClass);
+
+            base.AddAttributesToRender(writer);
+        }
+
         protected override void RenderContents(HtmlTextWriter writer)
         {
             if (writer == null)
             {
                 throw new ArgumentNullException("writer");
             }
-
-            // The default classes are merged into CssClass before rendering, but the outer div's
-            // attributes are already written by then, so this takes effect on the next render.
-            this.CssClass = HtmlUtils.AddCssClass(this.CssClass, defaultCssClass);
 
             base.RenderContents(writer);
 
