@@ -275,7 +275,7 @@ namespace Daldalio.Adaxes.Web.UI.Common.Controls
                     if (reader.NodeType == XmlNodeType.Element)
                     {
                         AdditionalDataPanel additionalDataPanel = new AdditionalDataPanel();
-                        additionalDataPanel.ID = "AddDataPnl";
+                        additionalDataPanel.ID = "AddDataPnl" + currentlyAddingControlHolder.Peek().Controls.Count;
                         currentlyAddingControlHolder.Peek().Controls.Add(additionalDataPanel);
 
                         currentlyAddingControlHolder.Push(additionalDataPanel.ContentPanel);
@@ -336,7 +336,9 @@ namespace Daldalio.Adaxes.Web.UI.Common.Controls
                         currentlyAddingControlHolder.Peek().Controls.Add(label);
                     }
                 }
-                else if (reader.NodeType == XmlNodeType.Text)
+                else if (reader.NodeType == XmlNodeType.Text ||
+                    reader.NodeType == XmlNodeType.Whitespace ||
+                    reader.NodeType == XmlNodeType.SignificantWhitespace)
                 {
                     currentlyAddingControlHolder.Peek().Controls.Add(
                         new LiteralControl(HttpUtility.HtmlEncode(reader.ReadString())));
