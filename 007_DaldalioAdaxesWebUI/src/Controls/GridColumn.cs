@@ -193,13 +193,20 @@ namespace Daldalio.Adaxes.Web.UI.Controls
 		}
 
 		/// <summary>
-		/// Only PropertyName is copied here; the other ViewState-backed settings are not.
+		/// Copies the ViewState-backed settings; an unset PropertyName is left unset.
 		/// </summary>
 		protected override void CopyProperties(DataControlField newField)
 		{
 			GridColumn field = newField as GridColumn;
 			if (field != null)
-				field.PropertyName = PropertyName;
+			{
+				if (!String.IsNullOrEmpty(PropertyName))
+					field.PropertyName = PropertyName;
+				field.Name = Name;
+				field.ViewStateAccessor.SetValue<string>("Title", ViewStateAccessor.GetValue<string>("Title", String.Empty));
+				field.WidthWeight = WidthWeight;
+				field.IsSelective = IsSelective;
+			}
 			base.CopyProperties(newField);
 		}
 		public override void InitializeCell(DataControlFieldCell cell, DataControlCellType cellType, DataControlRowState rowState, int rowIndex)
