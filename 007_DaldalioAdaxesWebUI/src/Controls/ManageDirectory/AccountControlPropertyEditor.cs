@@ -205,9 +205,12 @@ namespace Daldalio.Adaxes.Web.UI.Controls.ManageDirectory
 				ADS_USER_FLAG_ENUM.ADS_UF_NORMAL_ACCOUNT;
 
 			// Checking "cannot change password" clears "must change"; the two are exclusive.
-			if (userCanNotChangePasswordCheckBox.Enabled && userCanNotChangePasswordCheckBox.Checked)
+			if (userCanNotChangePasswordCheckBox.Enabled)
 			{
-				userMustChangePasswordCheckBox.Checked = false;
+				if (userCanNotChangePasswordCheckBox.Checked)
+				{
+					userMustChangePasswordCheckBox.Checked = false;
+				}
 				map["adm-CanNotChangePassword"] = new object[] { userCanNotChangePasswordCheckBox.Checked };
 			}
 
