@@ -194,8 +194,8 @@ namespace Daldalio.Adaxes.Web.UI.Controls.ManageDirectory
 		{
 			get
 			{
-				// Reads the radio button without EnsureChildControls, so reading Enabled before
-				// the children exist throws a NullReferenceException.
+				// Creates the children first, so Enabled can be read before they exist.
+				EnsureChildControls();
 				return neverRadioButton.Enabled;
 			}
 			set
