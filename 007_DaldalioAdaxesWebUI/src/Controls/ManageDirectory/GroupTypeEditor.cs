@@ -48,8 +48,8 @@ namespace Daldalio.Adaxes.Web.UI.Controls.ManageDirectory
             }
             get
             {
-                // Reads the child list without EnsureChildControls, so it needs the controls built
-                // by an earlier call.
+                // Builds the child controls first if needed, then reads the scope list.
+                EnsureChildControls();
                 return this.groupScopeRadioButtonList.Enabled;
             }
         }
