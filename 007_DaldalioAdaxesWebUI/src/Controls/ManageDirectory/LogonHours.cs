@@ -58,7 +58,7 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls
         /// Holds the value given to Enabled, which reaches the client script and decides the cursor
         /// in Render.
         /// </summary>
-        private bool enabled;
+        private bool enabled = true;
 
         public LogonHours()
         {
