@@ -906,7 +906,10 @@ namespace Daldalio.Lorverio.Web.UI.Controls.ManageDirectory
             {
                 foreach (ValueEditorPanel itemPanel in container2Panel.Controls)
                 {
-                    itemPanel.RequiredValidator.Enabled = true;
+                    if (itemPanel.RequiredValidator != null)
+                    {
+                        itemPanel.RequiredValidator.Enabled = true;
+                    }
                 }
             }
             else if (container2Panel.Controls.Count == 1)
