@@ -42,6 +42,8 @@ namespace Daldalio.Adaxes.Web.UI.Controls
 
 		private int lastRequestGridSize = -1;
 
+		private ICollection createdColumns;
+
 		private readonly Dictionary<GridViewRow, object> rows2DataItemsMap = new Dictionary<GridViewRow, object>();
 
 		private DataItemIdentityConverter dataItemIdentityConverter = DataItemIdentityConverter.DefaultConverter;
@@ -421,6 +423,7 @@ namespace Daldalio.Adaxes.Web.UI.Controls
 			// visibility depends on GenerateCommandColumn.
 			commandColumn.Visible = GenerateCommandColumn;
 
+			createdColumns = columns;
 			return columns;
 		}
 
@@ -691,11 +694,11 @@ namespace Daldalio.Adaxes.Web.UI.Controls
 		private int CalculateTotalWidthWeight()
 		{
 			int totalWidthWeight = 0;
-			for (int i = 0; i < Columns.Count; ++i)
+			foreach (DataControlField column in createdColumns ?? (ICollection)Columns)
 			{
-				if (Columns[i].Visible)
+				if (column.Visible)
 				{
-					IGridColumn gridColumn = Columns[i] as IGridColumn;
+					IGridColumn gridColumn = column as IGridColumn;
 					if (gridColumn == null || gridColumn.WidthWeight == 0)
 					{
 						totalWidthWeight += WidthWeightDefault;
