@@ -36,10 +36,10 @@ namespace Daldalio.Adaxes.Web.UI.Home.Controls
 
             if (!string.IsNullOrEmpty(this.ConfirmationText))
             {
-                // The text is inserted between double quotes without escaping, so a double quote
-                // in ConfirmationText changes the script; returning false from confirm cancels the
+                // The text is encoded as a JavaScript string literal and inserted between double
+                // quotes; returning false from confirm cancels the
                 // navigation.
-                string confirmationScript = @"javascript: return confirm(""" + this.ConfirmationText + @""")";
+                string confirmationScript = @"javascript: return confirm(""" + System.Web.HttpUtility.JavaScriptStringEncode(this.ConfirmationText) + @""")";
                 this.iconLink.Attributes["onclick"] = confirmationScript;
                 this.contentLink.Attributes["onclick"] = confirmationScript;
             }
