@@ -256,6 +256,7 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls
             accountControlNewValue |= RetrieveCheckBoxFlagIfSelected(serverTrustAccountCheckBox, ADS_USER_FLAG_ENUM.ADS_UF_SERVER_TRUST_ACCOUNT);
             accountControlNewValue |= RetrieveCheckBoxFlagIfSelected(mnsLogonAccountCheckBox, ADS_USER_FLAG_ENUM.ADS_UF_MNS_LOGON_ACCOUNT);
             accountControlNewValue |= RetrieveCheckBoxFlagIfSelected(partialSecretAccountCheckBox, ADS_USER_FLAG_ENUM.ADS_UF_PARTIAL_SECRETS_ACCOUNT);
+            accountControlNewValue |= RetrieveCheckBoxFlagIfSelected(accountTrustedToAuthForDelegationCheckBox, ADS_USER_FLAG_ENUM.ADS_UF_TRUSTED_TO_AUTHENTICATE_FOR_DELEGATION);
 
             if (userAccountControlInfo.Editable && accountControlMask != 0)
             {
@@ -520,9 +521,9 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls
                 ((Panel)notRequireKerboresPreauthCheckBox.Parent).ClientVisible = false;
                 ((Panel)accountTrustedToAuthForDelegationCheckBox.Parent).ClientVisible = false;
 
-                ((Panel)workstationTrustAccountCheckBox.Parent).ClientVisible = false;
-                ((Panel)serverTrustAccountCheckBox.Parent).ClientVisible = false;
-                ((Panel)partialSecretAccountCheckBox.Parent).ClientVisible = false;
+                ((Panel)workstationTrustAccountCheckBox.Parent).ClientVisible = true;
+                ((Panel)serverTrustAccountCheckBox.Parent).ClientVisible = true;
+                ((Panel)partialSecretAccountCheckBox.Parent).ClientVisible = true;
             }
         }
 
