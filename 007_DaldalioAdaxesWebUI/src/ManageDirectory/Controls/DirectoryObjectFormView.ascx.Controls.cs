@@ -148,8 +148,8 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls
                 propertyInfo = data[propertyName];
                 propertyInfoField.Value = JavaScriptUtils.Serialize(propertyInfo);
                 propertyValueField.Value = SerializeValues(propertyInfo.Values);
-                // The changed flag is only ever set here, never cleared, so a property that was
-                // modified once stays marked as changed across postbacks.
+                // The changed flag is set here and cleared only by ResetValues, so a property that
+                // was modified once stays marked as changed across postbacks.
                 if (propertyInfo.IsModified)
                 {
                     propertyValueChangedField.Value = "1";
@@ -161,7 +161,8 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls
             {
                 EnsureChildControls();
                 propertyInfoField.Value = null;
-                propertyInfoField.Value = null;
+                propertyValueField.Value = null;
+                propertyValueChangedField.Value = null;
             }
 
 
