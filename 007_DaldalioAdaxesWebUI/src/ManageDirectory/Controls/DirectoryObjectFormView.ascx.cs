@@ -140,6 +140,7 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls
                         if (bdObj != null)
                         {
                             targetObject = bdObj;
+                            comException = null;
                             break;
                         }
 
