@@ -132,7 +132,7 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls
 			container.Controls.Add(nameExtensionLabel);
 			if (!string.IsNullOrEmpty(listBoxItem.NameExtension))
 			{
-				nameExtensionLabel.Text = listBoxItem.NameExtension;
+				nameExtensionLabel.Text = HttpUtility.HtmlEncode(listBoxItem.NameExtension);
 			}
 			if (!string.IsNullOrEmpty(listBoxItem.NameExtensionToolTip))
 			{
