@@ -141,18 +141,7 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls.Exchange
 		{
 			base.OnPreRender(e);
 
-			// The Checked state read here has already been loaded from postback, so the
-			// server-side enabled state matches what the user last chose.
 			EnsureChildControls();
-			// Options are only ever disabled here, never re-enabled; when the attendant box is
-			// checked they keep whatever Enabled value they already had.
-			if (!calendarAttendantCheckBox.Checked)
-			{
-				removeForwardedMeetingNotificationsCheckBox.Enabled = false;
-				removeOldMeetingMessagesCheckBox.Enabled = false;
-				addNewRequestsTentativelyCheckBox.Enabled = false;
-				processExternalMeetingMessagesCheckBox.Enabled = false;
-			}
 		}
 
 		/// <inheritdoc />
@@ -174,6 +163,19 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls.Exchange
 			if (writer == null)
 			{
 				throw new ArgumentNullException("writer");
+			}
+
+			// The Checked state read here has already been loaded from postback, so the
+			// server-side enabled state matches what the user last chose. It is set at render
+			// time, after view state is saved, so it never blocks the next postback's values.
+			// Options are only disabled here, never re-enabled, so the access control
+			// restrictions applied by the presenter stay in effect.
+			if (!calendarAttendantCheckBox.Checked)
+			{
+				removeForwardedMeetingNotificationsCheckBox.Enabled = false;
+				removeOldMeetingMessagesCheckBox.Enabled = false;
+				addNewRequestsTentativelyCheckBox.Enabled = false;
+				processExternalMeetingMessagesCheckBox.Enabled = false;
 			}
 
 			StringBuilder js = new StringBuilder();
