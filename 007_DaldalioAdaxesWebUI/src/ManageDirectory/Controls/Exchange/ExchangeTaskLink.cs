@@ -294,10 +294,16 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls.Exchange
             {
                 // Appended rather than assigned so any existing OnClientClick script still runs.
                 // Returning false when the user cancels stops the postback.
-                LinkButton.OnClientClick +=
+                string confirmScript =
                     string.Format(CultureInfo.InvariantCulture,
                                   "if (!confirm({0})){{ return false;}};",
                                   confirmString);
+                string existingScript = LinkButton.OnClientClick;
+                if (string.IsNullOrEmpty(existingScript) ||
+                    !existingScript.Contains(confirmScript))
+                {
+                    LinkButton.OnClientClick += confirmScript;
+                }
             }
         }
 
