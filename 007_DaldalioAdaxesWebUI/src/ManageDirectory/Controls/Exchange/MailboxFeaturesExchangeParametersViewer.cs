@@ -590,8 +590,13 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls.Exchange
                     ExchangePropertyRow urlPropertyRow = new ExchangePropertyRow(ManageDirectoryStrings.UrlTitle);
                     table.AddRow(urlPropertyRow, false);
                     HyperLink link = new HyperLink();
-                    link.NavigateUrl = url;
-                    link.Text = url;
+                    Uri parsedUrl;
+                    if (Uri.TryCreate(url, UriKind.Absolute, out parsedUrl)
+                        && (parsedUrl.Scheme == Uri.UriSchemeHttp || parsedUrl.Scheme == Uri.UriSchemeHttps))
+                    {
+                        link.NavigateUrl = url;
+                    }
+                    link.Text = HttpUtility.HtmlEncode(url);
                     link.CssClass = "link";
                     urlPropertyRow.PropertyValueCell.Controls.Add(link);
                 }
@@ -1639,12 +1644,16 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls.Exchange
                         break;
 
                     default:
+                        managedFolderPolicyRow.Visible = false;
+                        sharingPolicyRow.Visible = false;
+                        roleAssignmentPolicyRow.Visible = false;
+                        retentionPolicyRow.Visible = false;
+                        addressBookPolicyRow.Visible = false;
                         this.Visible = false;
                         break;
                 }
                 // The panel's visibility is recomputed from the rows after the switch. In the
-                // default branch all rows keep their earlier state, so the panel is hidden only if
-                // none of them is visible.
+                // default branch all rows are hidden, so the panel is hidden as well.
                 this.Visible = this.managedFolderPolicyRow.Visible || this.sharingPolicyRow.Visible
                     || this.roleAssignmentPolicyRow.Visible || this.retentionPolicyRow.Visible
                     || this.addressBookPolicyRow.Visible;
