@@ -244,11 +244,13 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls.Exchange
 				{
 					double result;
 
-					// Tries the current culture first and then the invariant culture, so "1.5"
-					// parses even where the comma is the decimal separator. Text that fits neither
+					// Tries the current culture and then the invariant culture without group
+					// separators, and only then the current culture with them, so "1.5"
+					// parses even where the comma is the decimal separator. Text that fits none
 					// gives null, the same as an unchecked box.
-					if(double.TryParse(valueTextBox.Text, NumberStyles.Number, CultureInfo.CurrentCulture, out result) ||
-						double.TryParse(valueTextBox.Text, NumberStyles.Number, CultureInfo.InvariantCulture, out result))
+					if(double.TryParse(valueTextBox.Text, NumberStyles.Number & ~NumberStyles.AllowThousands, CultureInfo.CurrentCulture, out result) ||
+						double.TryParse(valueTextBox.Text, NumberStyles.Number & ~NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out result) ||
+						double.TryParse(valueTextBox.Text, NumberStyles.Number, CultureInfo.CurrentCulture, out result))
 					{
 						return result;
 					}
@@ -277,8 +279,8 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls.Exchange
 				{
 					switchCheckBox.Checked = true;
 					valueTextBox.Enabled = Enabled;
-					// Formatted in the current culture, so it round-trips through the first parse
-					// attempt in the getter.
+					// Formatted in the current culture, so it round-trips through a current-culture
+					// parse attempt in the getter.
 					valueTextBox.Text = value.Value.ToString(ValueFormat, CultureInfo.CurrentCulture);
 				}
 			}
