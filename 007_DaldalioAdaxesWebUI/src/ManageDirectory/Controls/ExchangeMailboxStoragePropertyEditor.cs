@@ -233,7 +233,7 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls
 						// The service is asked for a suggestion only when nothing is selected yet,
 						// so a stored homeMDB is never replaced. Service failures leave the
 						// selection empty.
-						if (exchangeQueries != null && mailboxStorageEditor.SelectedStorages.Length == 0)
+						if (!Page.IsPostBack && exchangeQueries != null && mailboxStorageEditor.SelectedStorages.Length == 0)
 						{
 							// Call admin's method to choose the best storage from among
 							// the allowed and select the correct radio selection.
