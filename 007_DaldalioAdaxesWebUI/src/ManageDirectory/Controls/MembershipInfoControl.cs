@@ -161,9 +161,9 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls
             }
             set
             {
-                // Acts only on a real change, so setting the same value twice does not rebuild the
-                // filter.
-                if (Visible != value)
+                // Hiding always applies; showing acts only on a real change, so setting the same
+                // value twice does not rebuild the filter.
+                if (Visible != value || !value)
                 {
                     base.Visible = value;
                     if (value)
