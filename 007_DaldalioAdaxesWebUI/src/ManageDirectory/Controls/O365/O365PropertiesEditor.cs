@@ -352,6 +352,8 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls.O365
 					ValueRangeConstraintInfo valueRange = GetValueRangeConstraint(propertyPattern);
 					if(valueRange != null && !valueRange.AreValuesDenied)
 					{
+						bool itemsLoaded = locationList.Items.Count > 0;
+						if(!itemsLoaded)
 						foreach(object valueobj in valueRange.Values)
 						{
 							string value = valueobj.ToString();
@@ -367,7 +369,7 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls.O365
 						// A blank first entry is inserted so that "no location" can still be
 						// chosen. It is added only when at least one real value exists, so an
 						// empty range produces no list at all.
-						if(locationList.Items.Count > 0)
+						if(!itemsLoaded && locationList.Items.Count > 0)
 						{
 							// empty value
 							locationList.Items.Insert(0, string.Empty);
