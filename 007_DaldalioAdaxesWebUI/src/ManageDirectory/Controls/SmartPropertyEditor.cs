@@ -337,6 +337,7 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls
 			// Clears the client state so the next DataBind repopulates from the data source
 			// instead of the posted rows.
 			clientStateHiddenField.Value = null;
+			loadedFromClientState = false;
 			container2Panel.Controls.Clear();
 		}
 
@@ -1297,7 +1298,7 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls
 						if (!found)
 						{
 							string propDisplayString = value == null ? String.Empty : converter.ConvertToDisplayString(value);
-							ListItem item = new ListItem(propValue, propDisplayString);
+							ListItem item = new ListItem(propDisplayString, propValue);
 							editor.Items.Add(item);
 							editor.SelectedIndex = editor.Items.Count - 1;
 						}
