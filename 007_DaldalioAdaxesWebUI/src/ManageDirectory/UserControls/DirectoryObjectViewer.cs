@@ -112,8 +112,11 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.UserControls
 		protected virtual void MakeForPrintView()
 		{
 			Header.ForPrintView = true;
-			// Assumes a details view; if it is null this throws.
-			ObjectDetailsView.DisplayNavigationLinks = false;
+			// The details view may be absent; it is skipped when null.
+			if (ObjectDetailsView != null)
+			{
+				ObjectDetailsView.DisplayNavigationLinks = false;
+			}
 		}
 	}
 }
