@@ -117,7 +117,7 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.UserControls
                 else
                 {
                     managedByLink.Visible = true;
-                    managedByLink.Text = AdsiHelper.ExtractObjectName(value);
+                    managedByLink.Text = HttpUtility.HtmlEncode(AdsiHelper.ExtractObjectName(value));
                     // The link opens the object's view page, passing the full ADS path as the
                     // "path" query parameter.
                     managedByLink.NavigateUrl = UrlBuilder.BuildUrl(
