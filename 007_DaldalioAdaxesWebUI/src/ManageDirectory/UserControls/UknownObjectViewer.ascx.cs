@@ -28,7 +28,7 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.UserControls
         protected Daldalio.Adaxes.Web.UI.ManageDirectory.Controls.DirectoryObjectDetailsViewSection GeneralSection;
         protected Daldalio.Adaxes.Web.UI.ManageDirectory.Controls.DirectoryObjectDetailsViewSection OtherSection;
 
-        protected override DirectoryObjectHeaderBase Header
+        protected override DirectoryObjectHeader Header
         {
             get { return this.ObjectHeader; }
         }
