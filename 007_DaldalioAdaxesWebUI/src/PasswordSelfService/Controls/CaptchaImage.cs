@@ -17,10 +17,14 @@ namespace Daldalio.Adaxes.Web.UI.PasswordSelfService.Controls
         public bool IsTextValid(string text)
         {
             // This key must match GenerateCaptchaHandler.SessionKey. A missing or empty value
-            // means no image has been made for this session, so every answer fails.
+            // means no image has been made for this session or its answer was already checked,
+            // so every answer fails.
             string captchaKey = Context.Session["AdaxesCaptchaKey"] as string;
             if (string.IsNullOrEmpty(captchaKey))
                 return false;
+
+            // Each stored answer is checked only once; a new image must be fetched afterwards.
+            Context.Session.Remove("AdaxesCaptchaKey");
 
             // The comparison ignores case. A null answer never matches a non-empty key.
             return StringComparer.OrdinalIgnoreCase.Equals(captchaKey, text);
