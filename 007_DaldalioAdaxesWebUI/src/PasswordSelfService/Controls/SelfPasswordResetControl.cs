@@ -382,7 +382,10 @@ namespace Daldalio.Adaxes.Web.UI.PasswordSelfService.Controls
             base.BuildScriptDescriptor(descriptor);
 
             // Passes the form submit component by ID; an empty ID leaves it unset on the client.
-            descriptor.AddComponentProperty("formSubmitComponent", this.FSComponentID);
+            if (!String.IsNullOrEmpty(this.FSComponentID))
+            {
+                descriptor.AddComponentProperty("formSubmitComponent", this.FSComponentID);
+            }
             descriptor.AddProperty("isOffline", this.IsOffline);
         }
         #endregion ScriptControlBase implementation
