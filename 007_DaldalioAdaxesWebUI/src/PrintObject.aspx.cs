@@ -209,7 +209,7 @@ namespace Daldalio.Adaxes.Web.UI
 		/// <value>The master page.</value>
 		public Daldalio.Adaxes.Web.UI.Common.MasterPages.Print Master
 		{
-			get { return (Print)base.Master; }
+			get { return (Daldalio.Adaxes.Web.UI.Common.MasterPages.Print)base.Master; }
 		}
 	}
 }
