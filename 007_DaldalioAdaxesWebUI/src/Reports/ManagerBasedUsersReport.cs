@@ -194,20 +194,29 @@ namespace Daldalio.Adaxes.Web.UI.Reports
 		{
 			try
 			{
-				// The controls exist only after CreateOptionsControl, so disposing before that
-				// throws on null fields.
+				// The controls exist only after CreateOptionsControl, so each one is disposed
+				// only if it was created.
 				if (!Disposed)
 				{
 					if (disposing)
 					{
-						requiredValidator.Dispose();
-						requiredValidator = null;
+						if (requiredValidator != null)
+						{
+							requiredValidator.Dispose();
+							requiredValidator = null;
+						}
 
-						captionLabel.Dispose();
-						captionLabel = null;
+						if (captionLabel != null)
+						{
+							captionLabel.Dispose();
+							captionLabel = null;
+						}
 
-						managerDNEditor.Dispose();
-						managerDNEditor = null;
+						if (managerDNEditor != null)
+						{
+							managerDNEditor.Dispose();
+							managerDNEditor = null;
+						}
 					}
 				}
 			}
