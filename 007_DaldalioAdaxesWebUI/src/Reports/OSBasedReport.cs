@@ -174,11 +174,17 @@ namespace Daldalio.Adaxes.Web.UI.Reports
 			        {
 						// These fields are set only by CreateOptionsControl. If it never ran, they
 						// are null here.
-						captionLabel.Dispose();
-						captionLabel = null;
+						if (captionLabel != null)
+						{
+							captionLabel.Dispose();
+							captionLabel = null;
+						}
 
-						osList.Dispose();
-						osList = null;
+						if (osList != null)
+						{
+							osList.Dispose();
+							osList = null;
+						}
 			        }
 			    }
 			}
