@@ -236,6 +236,10 @@ namespace Daldalio.Adaxes.Web.UI.Search.UserControls
                 // posted.
                 MainPanel.Style[HtmlTextWriterStyle.Display] = "none";
             }
+            else
+            {
+                MainPanel.Style.Remove(HtmlTextWriterStyle.Display);
+            }
         }
 
         private void MainRepeater_ItemDataBound(object sender, RepeaterItemEventArgs e)
