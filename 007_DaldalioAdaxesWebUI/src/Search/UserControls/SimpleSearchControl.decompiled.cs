@@ -1148,9 +1148,10 @@ namespace Daldalio.Adaxes.Web.UI.Search.UserControls
 						flag = true;
 					}
 					// Malformed criteria in the address fall back to a single empty criterion with
-					// no search run. Panels already added before the failure are kept.
+					// no search run. Panels already added before the failure are discarded.
 					if (flag)
 					{
+						CriteriasPanel.Controls.Clear();
 						CreateAndAddCriteriaPanel(0);
 						return;
 					}
