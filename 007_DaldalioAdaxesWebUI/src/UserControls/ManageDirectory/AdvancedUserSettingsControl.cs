@@ -298,10 +298,10 @@ namespace Daldalio.Adaxes.Web.UI.UserControls.ManageDirectory
 
 					case CallbackOption.AlwaysCallbackTo:
 						AlwaysCallbackToRadioButton.Checked = true;
-						// The text box is enabled regardless of the callback permission.
+						// The text box follows the callback permission.
 						// AdjustControlsEnableState runs later and does not recheck that
 						// permission.
-						AlwaysCallbackToTextBox.Enabled = true;
+						AlwaysCallbackToTextBox.Enabled = CanChangeCallbackOptions;
 						break;
 					
 					default:
@@ -1399,6 +1399,9 @@ namespace Daldalio.Adaxes.Web.UI.UserControls.ManageDirectory
 						result.Add(staticRoutePanel.Value);
 					}
 					catch (FormatException)
+					{
+					}
+					catch (OverflowException)
 					{
 					}
 				}
