@@ -208,7 +208,7 @@ namespace Daldalio.Adaxes.Web.UI.UserControls.ManageDirectory
                 }
 
                 managedByLink.Visible = true;
-                managedByLink.Text = AdsiHelper.ExtractObjectName(value);
+                managedByLink.Text = HttpUtility.HtmlEncode(AdsiHelper.ExtractObjectName(value));
                 managedByLink.NavigateUrl = UrlBuilder.BuildUrl("~/ViewObject.aspx", "path", value.ToString());
             }
         }
