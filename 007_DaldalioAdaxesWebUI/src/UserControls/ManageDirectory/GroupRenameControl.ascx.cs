@@ -37,8 +37,8 @@ namespace Daldalio.Adaxes.Web.UI.UserControls.ManageDirectory
 
         protected override void OnPreRender(EventArgs e)
         {
-            //call the expected protected method, not base.OnPreRender() because it is overriden in DirectoryObjectEditor.
-            base.OnLoad(e);
+            //call base.OnPreRender() so the PreRender event is raised, then hide the rename link on the rename page.
+            base.OnPreRender(e);
 
             this.GroupHeader.RenameLinkVisible = false;
         }
