@@ -441,6 +441,16 @@ namespace Daldalio.Adaxes.Web.UI.UserControls.ManageDirectory
                         // failed to deserialize the context; assume the postback is not for us
                         eventContext = null;
                     }
+                    catch (InvalidOperationException)
+                    {
+                        // the value is not a JSON object; assume the postback is not for us
+                        eventContext = null;
+                    }
+                    catch (InvalidCastException)
+                    {
+                        // a field has an unexpected type; assume the postback is not for us
+                        eventContext = null;
+                    }
 
                     // The marker separates contexts meant for this control from other components
                     // on the page that also post JSON.
