@@ -130,8 +130,8 @@ namespace Daldalio.Adaxes.Web.UI.UserControls.Profile
 			}
 
 			// One key per bound row, in row order, so that selected row indexes can later be
-			// mapped back to objects. An unavailable object without objectGuid adds no key, which
-			// shifts every later row's index by one.
+			// mapped back to objects. An unavailable object without objectGuid adds a null key, so
+			// every later row keeps its index.
 			lastDataSourceKeys = new ArrayList(dataSource.Count);
 			foreach (DirectoryObjectInfo item in dataSource)
 			{
@@ -148,6 +148,11 @@ namespace Daldalio.Adaxes.Web.UI.UserControls.Profile
 						// Only the first objectGuid value is kept. It is a byte[], which
 						// FetchSelectedObjects tells apart from the other key kinds.
 						lastDataSourceKeys.Add(item[ObjectGuidProperty][0]);
+					}
+					else
+					{
+						// A null key holds the row's place and is skipped when selected.
+						lastDataSourceKeys.Add(null);
 					}
 				}
 				else
