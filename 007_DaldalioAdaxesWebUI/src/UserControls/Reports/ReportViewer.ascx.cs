@@ -84,7 +84,7 @@ namespace Daldalio.Adaxes.Web.UI.UserControls.Reports
 			descriptor.AddProperty("isReportGenerated", isReportGenerated);
 			// Reports without options are generated at once, so the client needs to know there is
 			// no options panel to show.
-			descriptor.AddProperty("noReportOption", report.OptionsControl == null);
+			descriptor.AddProperty("noReportOption", report == null || report.OptionsControl == null);
 
 			if (PrintReportPanel.Visible)
 			{
@@ -109,7 +109,7 @@ namespace Daldalio.Adaxes.Web.UI.UserControls.Reports
 
 			// Only callouts inside the options control are collected, so the client can manage
 			// their popups.
-			if (report.OptionsControl != null)
+			if (report != null && report.OptionsControl != null)
 			{
 				Control c = report.OptionsControl;
 				List<string> l = new List<string>();
