@@ -323,6 +323,12 @@ namespace Daldalio.Adaxes.Web.UI.ValueProcessors
                 }
             }
 
+            protected override void AddAttributesToRender(HtmlTextWriter writer)
+            {
+                writer.AddAttribute(HtmlTextWriterAttribute.Name, UniqueID);
+                base.AddAttributesToRender(writer);
+            }
+
             protected override void RenderContents(HtmlTextWriter writer)
             {
                 if (writer == null)
