@@ -157,7 +157,7 @@ namespace Daldalio.Adaxes.Web.Migration.UI.Forms.Dialogs.NewWebConfig
 				return;
 			}
 
-			string trimmedDisplayName = this.displayNameTextBox.Text;
+			string trimmedDisplayName = this.displayNameTextBox.Text.Trim();
 			// An empty display name falls back to the trimmed name, which then must not clash with
 			// existing display names either.
 			if (string.IsNullOrEmpty(trimmedDisplayName))
