@@ -296,7 +296,7 @@ namespace Daldalio.Adaxes.Web.Migration.UI.Forms.Wizards.RestoreConfiguration
             var fileNameChanged = !StringComparer.CurrentCultureIgnoreCase.Equals(
                 oldFileName, this.fileName);
 
-            if (configsChanged || fileNameChanged)
+            if ((configsChanged || fileNameChanged) && this.serviceWebConfigs != null)
             {
                 foreach (var map in this.ConfigMap)
                 {
