@@ -677,7 +677,7 @@ namespace Daldalio.Adaxes.Web.Migration.UI.Forms.Wizards.RestoreConfiguration.Re
             }
 
             // switch state
-            if (e.Cancelled)
+            if (e.Cancelled || ProcessState.Cancelling == this.State)
             {
                 this.State = ProcessState.Cancelled;
                 return;
