@@ -404,7 +404,7 @@ namespace Daldalio.Adaxes.PowerShellModule.Commands
 					AccountPredicate = IsAccountLockedOut;
 				}
 
-				if (nodes.Count == 0)
+				if (nodes.Count <= 1)
 				{
 					return false;
 				}
