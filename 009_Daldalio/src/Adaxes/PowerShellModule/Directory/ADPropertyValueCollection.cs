@@ -66,8 +66,14 @@ namespace Daldalio.Adaxes.PowerShellModule.Directory
 				}
 
 				object[] valueArray = value as object[];
-				// Arrays that are neither byte[] nor object[] cast to null here, and AddRange then
-				// throws ArgumentNullException after Clear has already emptied the collection.
+				// Arrays that are neither byte[] nor object[] cast to null here, so their elements
+				// are added one by one.
+				if (valueArray == null)
+				{
+					foreach (object o in (Array)value)
+						Add(o);
+					return;
+				}
 				AddRange(valueArray);
 			}
 		}
