@@ -46,7 +46,10 @@ namespace Daldalio.Adaxes.PowerShellModule.Directory.ValueProcessors
 				return null;
 
 			var groupTypeValue = GetMaskValueFromSearchResult(searchResult, connection);
-			ADGroupCategory groupType = ConvertFromDirectoryValue(groupTypeValue, connection.DefaultNamingContext.DirectoryType);
+			DirectoryType directoryType = searchResult.Properties.Contains("adm-DirectoryType")
+				? (DirectoryType) searchResult.Properties["adm-DirectoryType"].Value
+				: connection.DefaultNamingContext.DirectoryType;
+			ADGroupCategory groupType = ConvertFromDirectoryValue(groupTypeValue, directoryType);
 			return new ADProperty(PropertyDescriptor.PropertyName, new object[] { groupType });
 		}
 
