@@ -88,7 +88,7 @@ namespace Daldalio.Adaxes.PowerShellModule.Directory.ValueProcessors
             long lockoutTime = 0;
             if (searchResult.Properties.Contains("lockoutTime"))
             {
-                lockoutTime = (Int32)searchResult.Properties["lockoutTime"].Value;
+                lockoutTime = Convert.ToInt64(searchResult.Properties["lockoutTime"].Value, CultureInfo.InvariantCulture);
             }
 
             if (lockoutTime > 0)
@@ -102,6 +102,11 @@ namespace Daldalio.Adaxes.PowerShellModule.Directory.ValueProcessors
                 }
                 // The domain stores the duration as a negative interval, so its magnitude is used;
                 // for example -18000000000 gives 30 minutes.
+                if (lockoutDuration == long.MinValue)
+                {
+                    // Locked until an administrator unlocks the account.
+                    return (int)ADS_USER_FLAG_ENUM.ADS_UF_LOCKOUT;
+                }
                 lockoutDuration = Math.Abs(lockoutDuration);
 
                 DateTime unlockDateTime = DateTime.UtcNow;
