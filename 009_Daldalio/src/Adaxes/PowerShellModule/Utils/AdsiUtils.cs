@@ -74,9 +74,9 @@ namespace Daldalio.Adaxes.PowerShellModule.Utils
             propertyEntry.ADsType = adsType;
 
             AdsPropertyValue propertyValue = new AdsPropertyValue();
-            // The value is always stored as ADSTYPE_INTEGER, whatever adsType says, so callers
+            // The value is stored with the ADS type given by adsType, so callers
             // should only pass values that fit that type.
-            propertyValue.PutObjectProperty(ADSTYPEENUM.ADSTYPE_INTEGER, value);
+            propertyValue.PutObjectProperty(adsType, value);
             // The entry always carries exactly one value.
             propertyEntry.Values = new object[] { propertyValue };
 
