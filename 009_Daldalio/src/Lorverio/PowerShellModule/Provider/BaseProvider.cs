@@ -243,7 +243,7 @@ namespace Daldalio.Adaxes.PowerShellModule.Provider
         {
             public System.Management.Automation.PSCredential Credential
             {
-                get { return new PSCredential(null, null); }
+                get { return PSCredential.Empty; }
             }
 
             public string Name
