@@ -122,8 +122,7 @@ namespace Daldalio.Adaxes.PowerShellModule.Provider
                 AdsConnection connection =
                     AdsConnection.CreateConnection(path.Server, credential, adaxesService);
 
-                // This list is built but not passed on; the fetch below receives the original
-                // properties.
+                // The wildcard keeps the default attributes alongside any requested properties.
                 List<string> requiredProperties = new List<string>();
                 requiredProperties.Add("*");
                 if (properties != null && properties.Count > 0)
@@ -131,7 +130,7 @@ namespace Daldalio.Adaxes.PowerShellModule.Provider
                     requiredProperties.AddRange(properties);
                 }
 
-                ADRootDse rootDse = (ADRootDse)connection.FetchDirectoryEntity("RootDSE", properties,
+                ADRootDse rootDse = (ADRootDse)connection.FetchDirectoryEntity("RootDSE", requiredProperties,
                     ADEntityTypeDescriptor.ADRootDseTypeDescritpor);
 
                 // For a managed domain, the service record is wrapped around the RootDSE that was
