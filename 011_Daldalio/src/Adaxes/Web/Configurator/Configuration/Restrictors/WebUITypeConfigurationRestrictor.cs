@@ -267,10 +267,9 @@ namespace Daldalio.Adaxes.Web.Configurator.Configuration.Restrictors
                         foreach (var item in propertiesSection.Items)
                         {
                             // Names with the "wkfield-" prefix are skipped as they are not schema
-                            // properties. An item whose Name is null throws here, since StartsWith
-                            // runs before the empty check.
-                            if (item.Name.StartsWith("wkfield-", StringComparison.OrdinalIgnoreCase)
-                                || string.IsNullOrEmpty(item.Name))
+                            // properties, and so are empty names.
+                            if (string.IsNullOrEmpty(item.Name)
+                                || item.Name.StartsWith("wkfield-", StringComparison.OrdinalIgnoreCase))
                             {
                                 continue;
                             }
@@ -281,10 +280,8 @@ namespace Daldalio.Adaxes.Web.Configurator.Configuration.Restrictors
                         break;
                     case SectionType.ChildObjects:
                         var childObjectsSection = (ChildObjectsSectionDto)section;
-                        // Mode is read without a null check while the next line guards
-                        // CriteriaSettings with "?.", so a null CriteriaSettings throws here
-                        // first.
-                        var useSpecificObjectTypes = childObjectsSection.CriteriaSettings.Mode == CriteriaSettingsMode.Specific;
+                        // Missing criteria settings are treated as not being in Specific mode.
+                        var useSpecificObjectTypes = childObjectsSection.CriteriaSettings?.Mode == CriteriaSettingsMode.Specific;
                         var objectTypes = childObjectsSection.CriteriaSettings?.Specific?.ObjectTypes?.Select(settings => settings.Type).ToArray() ?? Array.Empty<string>();
                         // Child object types are allowed only in Specific mode with at least one
                         // type listed; other modes add none.
