@@ -40,7 +40,7 @@ public class CsvDocument
 
 	public static List<ResourceItemDto> Import(byte[] csvBytes)
 	{
-		var parser = new CsvParser(Encoding.UTF8.GetString(csvBytes));
+		var parser = new CsvParser(Encoding.UTF8.GetString(csvBytes).TrimStart('\uFEFF'));
 		return parser.Parse();
 	}
 
