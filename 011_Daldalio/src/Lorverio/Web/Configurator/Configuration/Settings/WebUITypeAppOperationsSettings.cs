@@ -248,10 +248,10 @@ internal class WebUITypeAppOperationsSettings : ConfiguratorBaseAppOperationsSet
                         foreach (DirectoryPropertiesSectionItemDto item in settings.Items)
                         {
                             // Items prefixed "wkfield-" (case-insensitive) are not added as
-                            // directory properties. StartsWith is evaluated before the empty
-                            // check, so a null Name would throw here.
-                            if (!item.Name.StartsWith("wkfield-", StringComparison.OrdinalIgnoreCase)
-                                && !string.IsNullOrEmpty(item.Name))
+                            // directory properties. The empty check runs before StartsWith,
+                            // so a null Name is skipped.
+                            if (!string.IsNullOrEmpty(item.Name)
+                                && !item.Name.StartsWith("wkfield-", StringComparison.OrdinalIgnoreCase))
                             {
                                 AllowedProperties.Add(item.Name);
                             }
@@ -264,7 +264,7 @@ internal class WebUITypeAppOperationsSettings : ConfiguratorBaseAppOperationsSet
                         var settings = (ChildObjectsSectionDto)section;
                         // Only a Specific criteria mode names concrete child types. Any other
                         // mode, or an empty type list, adds nothing.
-                        bool specificObjectTypesOnly = settings.CriteriaSettings.Mode == CriteriaSettingsMode.Specific;
+                        bool specificObjectTypesOnly = settings.CriteriaSettings?.Mode == CriteriaSettingsMode.Specific;
                         string[] objectTypes = settings.CriteriaSettings?.Specific?.ObjectTypes?.Select(settings => settings.Type).ToArray()
                             ?? [];
 
