@@ -333,7 +333,7 @@ namespace Daldalio.Adaxes.WinForms.Common.Wizard
                 // Setting SelectedTab raises Deselecting and Selecting, so the page hooks run from
                 // here as well.
                 pageTabControl.SelectedTab = (TabPage)value;
-                if (value != null)
+                if (value != null && pageTabControl.SelectedTab == (TabPage)value)
                 {
                     value.OnAfterShow(EventArgs.Empty);
                 }
