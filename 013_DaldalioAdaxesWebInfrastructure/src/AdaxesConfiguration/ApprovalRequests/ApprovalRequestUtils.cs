@@ -55,9 +55,24 @@ namespace Daldalio.Adaxes.Web.Infrastructure.AdaxesConfiguration.ApprovalRequest
 				int endTagIndex = descriptionXml.IndexOf
 				(
                     additionalDataEndTag, 
+                    startTagIndex,
                     StringComparison.OrdinalIgnoreCase
-                ) + additionalDataEndTag.Length;
+                );
+				if (endTagIndex != -1)
+				{
+					endTagIndex += additionalDataEndTag.Length;
+				}
+				else
+				{
+					int tagCloseIndex = descriptionXml.IndexOf('>', startTagIndex);
+					if (tagCloseIndex > 0 && descriptionXml[tagCloseIndex - 1] == '/')
+					{
+						endTagIndex = tagCloseIndex + 1;
+					}
+				}
 
+				if (endTagIndex != -1)
+				{
 				additionalDataXml = descriptionXml.Substring(
                     startTagIndex, 
                     endTagIndex - startTagIndex
@@ -67,6 +82,7 @@ namespace Daldalio.Adaxes.Web.Infrastructure.AdaxesConfiguration.ApprovalRequest
                     startTagIndex, 
                     endTagIndex - startTagIndex
                 );
+				}
 			}
 
 			ApprovalRequestDescriptionXml info = new ApprovalRequestDescriptionXml
