@@ -277,7 +277,7 @@ public sealed class GenerateReportResult : IGenerateReportResult, IGenerateRepor
 
             for (int i = 0; i < columnValues.Length; i++)
             {
-                if (columnValues[i].ContainsProperty("objectClass"))
+                if (columnValues[i] != null && columnValues[i].ContainsProperty("objectClass"))
                 {
                     string objectClass = columnValues[i].ObjectType;
 
