@@ -303,6 +303,11 @@ namespace Daldalio.Adaxes.Web.Infrastructure.AdaxesConfiguration.Reports
                 }
             }
 
+            if (resolveValueRefs)
+            {
+                rawArguments = rawArguments.ResolveValueReferences(out _);
+            }
+
             return reportConvert.FromRawArguments(rawArguments, !resolveValueRefs);
         }
 
