@@ -187,8 +187,8 @@ namespace Daldalio.Adaxes.Web.Infrastructure.AdaxesConfiguration.Reports
 				Title = CustomTitle,
 				Arguments = reportConvert.FromRawArguments(Adaptee.ReportArguments, true),
 				Delivery = Delivery,
-				Document = Document.ToDto(),
-				Columns = Document.Columns,
+				Document = Document?.ToDto(),
+				Columns = Document?.Columns,
 				SelfScheduled = SelfScheduled
 			};
 		}
