@@ -123,7 +123,7 @@ namespace Daldalio.Adaxes.Web.Infrastructure.AdaxesConfiguration.WebUI {
                 // For a type that already existed, the original view is also passed in, so stored
                 // view data for that type can be kept. A new type gets its views from the model
                 // only.
-                if (admObjectTypes.TryGetValue(objectType.ObjectType, out admObjectTypeConfigOriginal)) {
+                if (objectType.ObjectType != null && admObjectTypes.TryGetValue(objectType.ObjectType, out admObjectTypeConfigOriginal)) {
                     WriteDirectoryObjectView(admObjectType.DetailsView, objectType.DetailsView, admObjectTypeConfigOriginal.DetailsView);
                     WriteDirectoryObjectView(admObjectType.CreateView, objectType.CreateView, admObjectTypeConfigOriginal.CreateView);
                     WriteDirectoryObjectView(admObjectType.ModifyView, objectType.ModifyView, admObjectTypeConfigOriginal.ModifyView);
