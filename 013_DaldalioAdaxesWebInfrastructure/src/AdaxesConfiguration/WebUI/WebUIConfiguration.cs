@@ -820,7 +820,7 @@ namespace Daldalio.Adaxes.Web.Infrastructure.AdaxesConfiguration.WebUI
             if (translationsOverrides == null)
                 return;
 
-            IAdmWebUITranslation[] origTranslations = admConfiguration.GetTranslations();
+            IAdmWebUITranslation[] origTranslations = admConfiguration.GetTranslations() ?? new IAdmWebUITranslation[0];
             Dictionary<string, IAdmWebUITranslation> translations =
                 new Dictionary<string, IAdmWebUITranslation>(StringComparer.OrdinalIgnoreCase);
             foreach (IAdmWebUITranslation origTranslation in origTranslations)
