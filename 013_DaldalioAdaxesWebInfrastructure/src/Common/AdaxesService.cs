@@ -530,7 +530,7 @@ namespace Daldalio.Adaxes.Web.Infrastructure.Common
                     {
                         Guid = new Guid(((IAdmManagedDomainInfo)admDomainInfo).Guid),
                         Name = ((IAdmManagedDomainInfo)admDomainInfo).Name,
-                        DisplayName = GetDomainDisplayName(admDomainInfo, serviceContext),
+                        DisplayName = GetDomainDisplayName((IAdmManagedDomainInfo)admDomainInfo, serviceContext),
                         NetbiosName = ((IAdmManagedDomainInfo)admDomainInfo).NetbiosName,
                         ForestName = ((IAdmManagedDomainInfo)admDomainInfo).Forest,
                         Status = admDomainInfo.DomainStatus,
