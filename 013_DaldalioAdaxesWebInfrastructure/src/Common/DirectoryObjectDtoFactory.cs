@@ -799,7 +799,7 @@ namespace Daldalio.Adaxes.Web.Infrastructure.Common
 			result.InitiatorId = propertiesSource.GetPropertyValue<Guid>("adm-ApprovalRequestorGuid");
 			// When there is no display data, or it cannot be parsed, a placeholder primary item
 			// with a "not available" text is used. This means result.Operation.PrimaryItem is
-			// never null on the next line.
+			// never null where its Xml is read.
 			result.Operation = GetOperationDisplayData(result.Guid, propertiesSource) ??
 			                   new OperationDisplayDataDto
 			                   {
@@ -808,6 +808,8 @@ namespace Daldalio.Adaxes.Web.Infrastructure.Common
 					                   Xml = Strings.NotAvailable
 				                   }
 			                   };
+			if (result.Operation.PrimaryItem == null)
+				result.Operation.PrimaryItem = new OperationItemDto { Xml = Strings.NotAvailable };
 			result.DisplayNameXml = propertiesSource.GetPropertyValue<string>("adm-DescriptionOfOperationToApproveXml2") ?? result.Operation.PrimaryItem.Xml;
 			result.DisplayName = propertiesSource.GetPropertyValue<string>("adm-DescriptionOfOperationToApprove");
 			// A missing creation time becomes DateTime.MinValue, not null.
