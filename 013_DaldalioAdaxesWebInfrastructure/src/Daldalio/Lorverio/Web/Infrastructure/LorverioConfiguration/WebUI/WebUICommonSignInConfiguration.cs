@@ -560,20 +560,24 @@ namespace Daldalio.Adaxes.Web.Infrastructure.AdaxesConfiguration.WebUI
 
             if (isWOWNGAvailable)
             {
-                // Once the ping succeeds, Settings and its CustomMessage are both dereferenced.
-                // The caller must supply both whenever PasswordSelfServiceSettings is non-null.
+                // Once the ping succeeds, Settings is dereferenced; its CustomMessage is written
+                // only when present. The caller must supply Settings whenever
+                // PasswordSelfServiceSettings is non-null.
                 PasswordSelfServiceComponentSettings parameterSettingsWOWNG = parameterSettings.Settings;
                 IAdmWebUIPasswordSelfServiceComponentSettings admSettingsWOWNG = admSettings2.Settings;
                 admSettingsWOWNG.IsGenerateLinkVisible = parameterSettingsWOWNG.IsGenerateLinkVisible;
                 admSettingsWOWNG.IsSpelloutLinkVisible = parameterSettingsWOWNG.IsSpelloutLinkVisible;
                 admSettingsWOWNG.IsViewPasswordPolicyLinkVisible = parameterSettingsWOWNG.IsViewPasswordPolicyLinkVisible;
                 CustomMessage pwSsCustomMessage = parameterSettingsWOWNG.CustomMessage;
-                IAdmWebUICustomMessage admChangePasswordCustomMessage = admSettingsWOWNG.CustomMessage;
-                admChangePasswordCustomMessage.Enabled = pwSsCustomMessage.Enabled;
-                admChangePasswordCustomMessage.Text = pwSsCustomMessage.Text;
-                // The custom message and then the component settings are assigned back to their
-                // parents after being changed.
-                admSettingsWOWNG.CustomMessage = admChangePasswordCustomMessage;
+                if (pwSsCustomMessage != null)
+                {
+                    IAdmWebUICustomMessage admChangePasswordCustomMessage = admSettingsWOWNG.CustomMessage;
+                    admChangePasswordCustomMessage.Enabled = pwSsCustomMessage.Enabled;
+                    admChangePasswordCustomMessage.Text = pwSsCustomMessage.Text;
+                    // The custom message, when present, and then the component settings are
+                    // assigned back to their parents after being changed.
+                    admSettingsWOWNG.CustomMessage = admChangePasswordCustomMessage;
+                }
                 admSettings2.Settings = admSettingsWOWNG;
             }
 
