@@ -1049,11 +1049,11 @@ namespace Daldalio.Adaxes.Web.Infrastructure.Directory.Exchange
             admPerms.Clear();
 
             var exchPerms = Array.ConvertAll(
-                calendarAccess.Objects,
+                calendarAccess.Objects ?? Array.Empty<ExchangeObjectReferenceDto>(),
                 x => new AdmExchangeCalendarPermission(ConvertToAdmObjectRef(x), ADM_EXCHANGE_CALENDAR_RIGHT_ENUM.ADM_EXCHANGE_CALENDAR_RIGHT_REVIEWER)
                 );
 
-            foreach (var item in calendarAccess.Rights)
+            foreach (var item in calendarAccess.Rights ?? Enumerable.Empty<ExchangeObjectRefWithValueDto<ExchangeCalendarRight>>())
             {
                 int index;
                 if (item.ObjectRef is int objectIndex)
@@ -1697,6 +1697,7 @@ namespace Daldalio.Adaxes.Web.Infrastructure.Directory.Exchange
                 admFeature.ArchiveName = prms.ArchiveName;
                 admFeature.ArchiveWarningQuota = (IAdmByteQuantifiedSize)Convert.adsiConvert.ToAdmByteQuantifiedSizeKb(prms.WarningQuota);
                 admFeature.ArchiveQuota = (IAdmByteQuantifiedSize)Convert.adsiConvert.ToAdmByteQuantifiedSizeKb(prms.Quota);
+                admFeature.ParametersModificationsEnabled = true;
             }
         }
 
