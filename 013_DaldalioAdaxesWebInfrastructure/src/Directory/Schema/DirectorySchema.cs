@@ -324,16 +324,19 @@ namespace Daldalio.Adaxes.Web.Infrastructure.Directory.Schema
 						// name narrows it to the common inferiors; results from different
 						// requested types are merged into one set.
 						var classInferiors = classes[0].PossibleInferiors;
+						var typeInferiors = new HashSet<string>(StringComparer.OrdinalIgnoreCase);
 						foreach (var inferior in classInferiors)
 						{
-							inferiors.Add(inferior.CommonName);
+							typeInferiors.Add(inferior.CommonName);
 						}
 
 						foreach (var admClass in classes)
 						{
 							classInferiors = admClass.PossibleInferiors;
-							inferiors.IntersectWith(classInferiors.Select(x => x.CommonName));
+							typeInferiors.IntersectWith(classInferiors.Select(x => x.CommonName));
 						}
+
+						inferiors.UnionWith(typeInferiors);
 					}
 				}
 			}
@@ -708,7 +711,7 @@ namespace Daldalio.Adaxes.Web.Infrastructure.Directory.Schema
 
 			lock (this.cache)
 			{
-				if (this.cache.AttributeFriendlyNames.TryGetValue(defaultLanguage, out item))
+				if (this.cache.AttributeFriendlyNames.TryGetValue(defaultLanguage, out item) && item != null)
 				{
 					return item;
 				}
@@ -717,7 +720,7 @@ namespace Daldalio.Adaxes.Web.Infrastructure.Directory.Schema
 			// The default language is fetched outside the lock, so concurrent first callers may
 			// each build an item; the last one stored is kept.
 			item = new DirectorySchemaAttributeFriendlyNamesCache(
-				defaultLanguage, this.friendlyNamesProvider.GetAttributeFriendlyNames(defaultLanguage));
+				defaultLanguage, this.friendlyNamesProvider.GetAttributeFriendlyNames(defaultLanguage) ?? new AttributeFriendlyNames[0]);
 
 			lock (this.cache)
 			{
