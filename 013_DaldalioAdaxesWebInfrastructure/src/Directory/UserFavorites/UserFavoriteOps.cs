@@ -244,6 +244,11 @@ namespace Daldalio.Adaxes.Web.Infrastructure.Directory.UserFavorites
             {
                 throw new ArgumentNullException("name");
             }
+            // A comma separates folder names in a path, so a name cannot contain one.
+            if (name.Contains(','))
+            {
+                throw new ArgumentException("A Favorites folder name cannot contain a comma.", "name");
+            }
 
             IList<string> parentPathList = string.IsNullOrEmpty(parentPath) ? null : parentPath.Split(',').ToList();
             Interop.Adsi.PersistentObjects.IAdmFavoriteObjectContainer rootContainer = AdmFavorites.RootContainer;
