@@ -28,7 +28,7 @@ namespace Daldalio.Adaxes.Web.Core.AdaxesConfiguration.Parameters
                 {
                     // Only non-empty string secrets are decrypted; empty values are skipped
                     // because TryDecryptFromJson throws on empty input.
-                    if (x.Type == ParameterType.Secret &&
+                    if (x.Type == global::Daldalio.Adaxes.Models.Parameters.ParameterType.Secret &&
                         x is ParameterValueDto<string> valueDto &&
                         !string.IsNullOrEmpty(valueDto.Value) &&
                         cryptoManager.TryDecryptFromJson(valueDto.Value, out string decryptedValue))
@@ -36,7 +36,7 @@ namespace Daldalio.Adaxes.Web.Core.AdaxesConfiguration.Parameters
                         // A new object replaces the decrypted entry, so the input array's items
                         // are not mutated.
                         return new ParameterValueObjectDto(
-                            ParameterType.Secret, x.Name, decryptedValue);
+                            global::Daldalio.Adaxes.Models.Parameters.ParameterType.Secret, x.Name, decryptedValue);
                     }
 
                     // Values that are not secrets or not encrypted JSON pass through unchanged.
