@@ -479,10 +479,10 @@ namespace Daldalio.Adaxes.Web.Core.AdaxesConfiguration.WebInterface.Provider
 					continue;
 				}
 
-				// Mailboxes is dropped for user or mailbox commands and kept for group commands or
+				// Mailboxes is kept for user or mailbox commands and dropped for group commands or
 				// commands of any other object type.
 				if (customization.GridViewComponent == GridViewComponent.Mailboxes &&
-						(isMailboxCustomCommand || isUserCustomCommand))
+						!(isMailboxCustomCommand || isUserCustomCommand))
 				{
 					continue;
 				}
