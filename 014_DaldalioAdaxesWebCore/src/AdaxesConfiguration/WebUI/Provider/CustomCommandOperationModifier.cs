@@ -427,7 +427,7 @@ namespace Daldalio.Adaxes.Web.Core.AdaxesConfiguration.WebUI.Provider
                     }
                     else if (gridCustomization.GridViewComponent == ADM_WEBUI_GRIDVIEWCOMPONENT_ENUM.ADM_WEBUI_GRIDVIEWCOMPONENT_MAILBOX)
                     {
-                        if (!(hasUserOrContactObjectType || hasMailboxObjectType))
+                        if (hasUserOrContactObjectType || hasMailboxObjectType)
                             result.Add(gridCustomization);
                     }
                     else
@@ -456,7 +456,7 @@ namespace Daldalio.Adaxes.Web.Core.AdaxesConfiguration.WebUI.Provider
                     bool isValidationNeeded;
                     if (defaultValue.Type == ADM_VALUE_TYPE_ENUM.ADM_TYPE_UNKNOWN)
                     {
-                        isValidationNeeded = false;
+                        isValidationNeeded = true;
                     }
                     else if (receivedValue == null)
                     {
