@@ -89,7 +89,7 @@ namespace Daldalio.Adaxes.Web.Core.Configuration.Api
         private Task<IWebInterfaceConfigurationDirectoryContainer> GetConfigContainer()
         {
             return objectProvider.GetWellKnownObjectAsync<IWebInterfaceConfigurationDirectoryContainer>(
-                WellKnownDirectoryObject.WebInterfaceConfigurationParentContainer);
+                WellKnownDirectoryObject.WebUIConfigurationContainer);
         }
 
         private async Task<IList<WebuiConfigDto>> GetConfigurations()
