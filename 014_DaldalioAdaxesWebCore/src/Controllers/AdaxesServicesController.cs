@@ -18,7 +18,7 @@ public class AdaxesServicesController : MediatorApiController
     /// route.
     /// </summary>
     [HttpGet("{id:guid}")]
-    public Task<AdaxesServiceDto> GetAdaxesService(GetAdaxesServiceRequest request)
+    public Task<AdaxesServiceDto> GetAdaxesService([FromRoute] GetAdaxesServiceRequest request)
     {
         return Mediator.Send(request);
     }
