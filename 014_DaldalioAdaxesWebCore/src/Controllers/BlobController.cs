@@ -43,13 +43,17 @@ namespace Daldalio.Adaxes.Web.Core.Controllers
             {
                 var content = this.blobStorage.LoadBlob(blobId);
                 var mime = this.mimeParser.Detect(content);
+                var mimeString = MimeTypes.ConvertToString(mime);
+                var isMarkup = mimeString.IndexOf("html", StringComparison.OrdinalIgnoreCase) >= 0 ||
+                    mimeString.IndexOf("xml", StringComparison.OrdinalIgnoreCase) >= 0;
                 var response = this.Request.CreateResponse(HttpStatusCode.OK);
+                response.Headers.Add("X-Content-Type-Options", "nosniff");
 
                 response.Content = new StreamContent(new MemoryStream(content));
                 response.Content.Headers.ContentType = new MediaTypeHeaderValue(MimeTypes.ConvertToString(mime));
 
                 response.Content.Headers.ContentDisposition =
-                    new ContentDispositionHeaderValue(asInline ? "inline" : "attachment");
+                    new ContentDispositionHeaderValue(asInline && !isMarkup ? "inline" : "attachment");
                 response.Content.Headers.ContentDisposition.FileName = Uri.EscapeDataString(fileName);
 
                 return response;
