@@ -78,7 +78,8 @@ namespace Daldalio.Adaxes.Web.Core.Directory.Api
                 var resolvedDeletedObjectMap = await directoryObjectKeyResolver.ResolveObjectKeysAsync(request.Keys, createObjectParams, searchTombstone: true);
                 foreach (var resolvedDeletedObject in resolvedDeletedObjectMap)
                 {
-                    if (resolvedDeletedObject.Value != null)
+                    if (resolvedDeletedObject.Value != null
+                        && (!resolvedObjectMap.TryGetValue(resolvedDeletedObject.Key, out var existingObject) || existingObject == null))
                     {
                         resolvedObjectMap[resolvedDeletedObject.Key] = resolvedDeletedObject.Value;
                     }
