@@ -145,7 +145,7 @@ namespace Daldalio.Adaxes.Web.Core.AdaxesConfiguration.WebUI
 				}
 				else if (instance.Equals("Security.AuthTicketLifeTime", parameter.Name))
 				{
-					authTicketLifeTime = ExtractValue(parameter, DefaultAuthTicketLifeTime);
+					authTicketLifeTime = Convert.ToInt32(ExtractValue<object>(parameter, DefaultAuthTicketLifeTime));
 				}
 				else
 				{
@@ -154,7 +154,7 @@ namespace Daldalio.Adaxes.Web.Core.AdaxesConfiguration.WebUI
 					// unchanged.
 					if (instance.Equals("Security.SignInSessionLifeTime", parameter.Name))
 					{
-						signInSessionLifeTime = ExtractValue(parameter, DefaultSignInSessionLifeTime);
+						signInSessionLifeTime = Convert.ToInt32(ExtractValue<object>(parameter, DefaultSignInSessionLifeTime));
 					}
 					if (instance.Equals("Security.IFrameEmbeddingAllowed", parameter.Name))
 					{
