@@ -532,12 +532,15 @@ public class CreateDirectoryObjectOperation : ModifyDirectoryObjectOperationBase
             uac &= userAccluProperty.Mask.Value;
         }
 
-        // Writes only when the flag is missing. The mask is left unchanged, so when a mask is set
-        // that does not cover 0x1000 the added flag is still not written.
+        // Writes only when the flag is missing. When a mask is set, the flag is added to the mask
+        // too, or it would not be written.
         if ((uac & ServiceAccountFlags) == 0)
         {
             uac |= ServiceAccountFlags;
             userAccluProperty.Values = [uac];
+            userAccluProperty.Mask = userAccluProperty.Mask.HasValue
+                ? userAccluProperty.Mask | ServiceAccountFlags
+                : null;
         }
     }
 
