@@ -1,4 +1,5 @@
 using System;
+using System.Diagnostics;
 using System.Threading;
 using System.Threading.Tasks;
 using Autofac;
@@ -53,15 +54,16 @@ public class DirectoryTreeRequestsHandler : CrossRequestHandlerBase,
                 var job = lifetimeScope.Resolve<BuildDirectoryTreeJob>(new TypedParameter(typeof(CreateDirectoryTreeRequest), request));
 
                 // The job runs on the thread pool and the id is returned at once; exceptions from
-                // Start are swallowed so a failing job cannot bring down the process.
+                // Start are caught and logged so a failing job cannot bring down the process.
                 ThreadPool.QueueUserWorkItem(static state =>
                 {
                     try
                     {
                         ((BuildDirectoryTreeJob)state!).Start();
                     }
-                    catch (Exception)
+                    catch (Exception ex)
                     {
+                        Trace.TraceError(ex.ToString());
                     }
                 }, job);
 
