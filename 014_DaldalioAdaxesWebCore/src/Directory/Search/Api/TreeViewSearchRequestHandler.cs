@@ -232,9 +232,9 @@ namespace Daldalio.Adaxes.Web.Core.Directory.Search.Api
             int sizeLimit = 0)
         {
             var searcher = this.searcherFactory.CreateSearcher(scope, new CreateDirectoryObjectDtoParameters());
-            // The scope's own criteria are combined with ours using OR.
+            // The scope's own criteria are combined with ours using AND.
             searcher.Criteria = searcher.Criteria == null ? criteria :
-                searcher.Criteria.MergeWith(criteria, LogicalOperator.Or);
+                searcher.Criteria.MergeWith(criteria, LogicalOperator.And);
             // A page size of 500 limits each page sent to the server. A size limit of 0 is passed
             // when no limit is set, which is what the parent-load search uses.
             searcher.PageSize = 500;
