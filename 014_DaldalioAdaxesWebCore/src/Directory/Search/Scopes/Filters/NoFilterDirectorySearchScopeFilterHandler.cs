@@ -15,7 +15,7 @@ namespace Daldalio.Adaxes.Web.Core.Directory.Search.Scopes.Filters
     {
         /// <inheritdoc/>
         public bool CanHandle(DirectorySearchScopeFilter filter)
-            => filter is null;
+            => filter is null || filter is NoFilterDirectorySearchScopeFilter;
 
         /// <inheritdoc/>
         public DirectorySearchScopeFilterSetters CreateFilterSetters(
