@@ -18,12 +18,12 @@ namespace Daldalio.Adaxes.Web.Core.Directory
 
 		public TimeData(int hour, int minute)
 		{
-			if (hour < 0 && hour > maxHour)
+			if (hour < 0 || hour > maxHour)
 				throw new ArgumentOutOfRangeException("hour");
 
 			this.hour = hour;
 
-			if (minute < 0 && minute > maxMinute)
+			if (minute < 0 || minute > maxMinute)
 				throw new ArgumentOutOfRangeException("minute");
 
 			this.minute = minute;
