@@ -419,6 +419,10 @@ public class VCard
     {
         var nameBuilder = new StringBuilder();
         nameBuilder.Append(propertyName);
+        if (propertyName.EndsWith(':'))
+        {
+            nameBuilder[nameBuilder.Length - 1] = ';';
+        }
         nameBuilder.Append("CHARSET=utf-8;");
         nameBuilder.Append("ENCODING=QUOTED-PRINTABLE:");
         // The header length counts toward the first line, so the first encoded line is shorter
@@ -699,6 +703,7 @@ public class VCard
                 {
                     segments = false;
                     sb.Append(thisLine.Substring(lineStart, charsPerLine + 1).Trim());
+                    lineEnd += 1;
                 }
                 if (!String.IsNullOrEmpty(endOfLineDelimiter))
                 {
