@@ -297,9 +297,13 @@ namespace Daldalio.Adaxes.Web.Core.ListView.Columns
                 }
                 else if (values.Length == 1)
                 {
-                    // clientValue is not checked for null here, so a value that converts to null
-                    // makes the next line throw.
+                    // A value that converts to null is placed in the same group as empty cells.
                     var clientValue = this.adapter.CreateClientValue(values[0]);
+                    if (clientValue == null)
+                    {
+                        return new ListViewGroup(
+                            LocalizationContext.Current.GetString(InjectableResourceId.Unspecified), 1000);
+                    }
                     return new ListViewGroup(
                         this.adapter.formatUtils.ToDisplayString(clientValue.ObjectKey, true),
                         weight: 0, valueHash: clientValue.ObjectKey.GetHashCode());
