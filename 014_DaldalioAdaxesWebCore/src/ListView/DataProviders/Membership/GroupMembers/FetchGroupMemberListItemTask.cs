@@ -207,7 +207,7 @@ public sealed class FetchGroupMemberListItemTask : FetchMembershipListItemTask
         protected override string PrimaryGroupMembershipProperty => "primaryGroupID";
 
         /// <summary>
-        /// Criteria are combined with AND. Global and universal groups also search the running
+        /// Criteria are combined with AND. Domain local and universal groups also search the running
         /// domains of the group's forest, since their members can come from other domains.
         /// </summary>
         protected override Directory.Search.Dto.DirectorySearchScopeDto CreateSearchItemsScope(Daldalio.Adaxes.Directory.Criteria.Criteria? criteria)
@@ -241,7 +241,7 @@ public sealed class FetchGroupMemberListItemTask : FetchMembershipListItemTask
                     domainName = domainInfo.Name;
                 }
 
-                if (((groupType & ADS_GROUP_TYPE_ENUM.ADS_GROUP_TYPE_GLOBAL_GROUP) != 0)
+                if (((groupType & ADS_GROUP_TYPE_ENUM.ADS_GROUP_TYPE_DOMAIN_LOCAL_GROUP) != 0)
                     || ((groupType & ADS_GROUP_TYPE_ENUM.ADS_GROUP_TYPE_UNIVERSAL_GROUP) != 0))
                 {
                     var managedDomains = owner.ManagedDomainsUtils.GetObjectForestDomains(directoryObjectDN);
