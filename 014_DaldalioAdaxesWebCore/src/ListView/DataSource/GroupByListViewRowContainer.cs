@@ -382,9 +382,13 @@ namespace Daldalio.Adaxes.Web.Core.ListView.DataSource
                     maxPrevItemIndex = Math.Max(maxPrevItemIndex, endInfo.PrevItemIndex.Value);
                 }
 
-                // A start group header adds no ids on its own side; its items already fall inside
-                // the middle span, since its next index is its first item.
-                if (!startInfo.RowInfo.IsGroup)
+                // A start group header adds all of its items, since the middle span may end before
+                // the group when the end anchor lies above it.
+                if (startInfo.RowInfo.IsGroup)
+                {
+                    itemIds.UnionWith(lists.GetGroupItemIds(startInfo.RowInfo.Id));
+                }
+                else
                 {
                     itemIds.Add(startInfo.RowInfo.Id);
                 }
