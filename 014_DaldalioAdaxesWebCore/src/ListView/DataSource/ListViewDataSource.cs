@@ -532,7 +532,10 @@ public sealed class ListViewDataSource : IListViewDataSource, IDisposable
 
 	public async Task<ListViewSummaryDto> GetSummary(CancellationToken cancellationToken)
 	{
-		await WaitForLoadAllItems(cancellationToken);
+		while (!await WaitForLoadAllItems(cancellationToken))
+		{
+			cancellationToken.ThrowIfCancellationRequested();
+		}
 		return dataProvider.GetSummary();
 	}
 
