@@ -1,5 +1,6 @@
 using System;
 using System.Globalization;
+using System.Runtime.ExceptionServices;
 using System.Threading;
 
 using Daldalio.Adaxes.Utils;
@@ -101,6 +102,7 @@ namespace Daldalio.Adaxes.Web.Core.ListView.Export
             private readonly CancellationTokenSource cts;
 
             private OperationResult result;
+            private ExceptionDispatchInfo failure;
             private readonly CultureInfo currentCulture;
             private readonly CultureInfo currentUiCulture;
 
@@ -146,7 +148,7 @@ namespace Daldalio.Adaxes.Web.Core.ListView.Export
 					// Result is written from the pool thread, so reads and writes share this lock.
 					lock (this)
 					{
-						return this.result != null; 
+						return this.result != null || this.failure != null; 
 					}
 			    }
 		    }
@@ -163,6 +165,10 @@ namespace Daldalio.Adaxes.Web.Core.ListView.Export
             {
                 lock (this)
                 {
+					if (this.failure != null)
+					{
+						this.failure.Throw();
+					}
 					return this.result;
                 }
             }
@@ -188,7 +194,19 @@ namespace Daldalio.Adaxes.Web.Core.ListView.Export
 				using (new ChangeCurrentCultureContext(currentCulture, currentUiCulture))
 				{
 					CancellationToken cancellationToken = (CancellationToken)state;
-					OperationResult operationResult = await this.dataProvider.ExportItemsAsync(this.parameters, cancellationToken);
+					OperationResult operationResult;
+					try
+					{
+						operationResult = await this.dataProvider.ExportItemsAsync(this.parameters, cancellationToken);
+					}
+					catch (Exception ex)
+					{
+						lock (this)
+						{
+							this.failure = ExceptionDispatchInfo.Capture(ex);
+						}
+						return;
+					}
 					
 					lock (this)
 					{
