@@ -78,8 +78,8 @@ namespace Daldalio.Adaxes.Web.Core.ListView.Filter
 		}
 
 		/// <summary>
-		/// The hash depends on the order the set enumerates, while equality ignores order, so sets
-		/// that are equal may still hash differently.
+		/// The hash ignores the order the set enumerates, matching equality, so sets that are equal
+		/// hash the same.
 		/// </summary>
 		public override int GetHashCode()
 		{
@@ -88,7 +88,7 @@ namespace Daldalio.Adaxes.Web.Core.ListView.Filter
 				int hash = 0;
 				foreach (Guid id in this.objectIds)
 				{
-					hash = hash * 397 ^ id.GetHashCode();
+					hash ^= id.GetHashCode();
 				}
 				return hash;
 			}
