@@ -24,6 +24,21 @@ namespace Security.Tests.Server
             manager.Dispose();
         }
 
+        // With two character sets, the first character of a password comes from either set.
+        [Fact]
+        public void PasswordGenerator_PicksFromEveryCharacterSet()
+        {
+            bool upper = false, lower = false;
+            for (int i = 0; i < 200 && !(upper && lower); i++)
+            {
+                string password = PasswordGenerator.Generate(1, 1, "B", "a", null, null, null);
+                upper |= password == "B";
+                lower |= password == "a";
+            }
+
+            Assert.True(upper && lower);
+        }
+
         private sealed class ThrowingAsyncTask : ITaskAsync
         {
             public TaskExecutionMode ExecutionMode => TaskExecutionMode.ThreadPool;
