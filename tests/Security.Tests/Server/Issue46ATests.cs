@@ -1,6 +1,7 @@
 using System;
 using System.Threading;
 using Daldalio.Adaxes.Utils;
+using OtpNet;
 using Xunit;
 
 namespace Security.Tests.Server
@@ -37,6 +38,16 @@ namespace Security.Tests.Server
             }
 
             Assert.True(upper && lower);
+        }
+
+        // The key URI names the hash algorithm in upper case.
+        [Fact]
+        public void TotpKeyUrl_NamesAlgorithmInUpperCase()
+        {
+            string url = TotpKeyUrlBuilder.BuildTotpUrl("JBSWY3DPEHPK3PXP", "Example", "jane",
+                mode: OtpHashMode.Sha256);
+
+            Assert.EndsWith("&algorithm=SHA256", url);
         }
 
         private sealed class ThrowingAsyncTask : ITaskAsync
