@@ -531,17 +531,17 @@ namespace Daldalio.Adaxes.Web.Configurator.Controllers
         {
             try
             {
-                // The string is passed as UTF-8 bytes rather than Base64-decoded, so the loader is
-                // given the text itself, such as PEM.
+                // The string is passed as UTF-8 bytes and read as the service's SAML sign-in reads
+                // it: Base64 text, with or without PEM armour.
                 var certificateBytes = System.Text.Encoding.UTF8.GetBytes(certificate);
                 // The certificate is loaded only to prove that it parses. It is disposed straight
                 // away and nothing from it is kept.
-                using var loadedCert = System.Security.Cryptography.X509Certificates.X509CertificateLoader.LoadCertificate(certificateBytes);
+                using var loadedCert = new Daldalio.Saml.Tokens.X509RawDataKeyIdentifierClause(certificateBytes).CreateCertificate();
             }
-            catch (System.Security.Cryptography.CryptographicException)
+            catch (Exception ex) when (ex is System.Security.Cryptography.CryptographicException || ex is ArgumentException)
             {
-                // Only CryptographicException is converted here; other exceptions from the loader
-                // propagate unchanged.
+                // Only CryptographicException and a missing or empty certificate are converted here;
+                // other exceptions from the loader propagate unchanged.
                 throw new InvalidOperationException(Strings.ErrorCanInvalidCertificate);
             }
         }
