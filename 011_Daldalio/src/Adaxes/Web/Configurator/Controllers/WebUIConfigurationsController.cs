@@ -309,11 +309,11 @@ namespace Daldalio.Adaxes.Web.Configurator.Controllers
 			try
 			{
 				var certificateBytes = Encoding.UTF8.GetBytes(certificate);
-				using (var cer = X509CertificateLoader.LoadCertificate(certificateBytes))
+				using (var cer = new Daldalio.Saml.Tokens.X509RawDataKeyIdentifierClause(certificateBytes).CreateCertificate())
 				{
 				}
 			}
-			catch (System.Security.Cryptography.CryptographicException)
+			catch (Exception ex) when (ex is System.Security.Cryptography.CryptographicException || ex is ArgumentException)
 			{
 				// if value is not set trough code, but trough direct patch, it can be inavlid
 				throw new InvalidOperationException(Strings.ErrorCanInvalidCertificate);
