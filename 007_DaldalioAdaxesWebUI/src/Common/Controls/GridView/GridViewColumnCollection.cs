@@ -93,7 +93,7 @@ namespace Daldalio.Adaxes.Web.UI.Common.Controls.GridView
 			int index = IndexOf((GridViewColumn)item);
 			if (index < 0) return false;
 
-			RemoveAt(index);
+			Remove((GridViewColumn)item);
 			return true;
 		}
 
