@@ -79,12 +79,12 @@ namespace Daldalio.Adaxes.Web.UI.Common.Controls.GridView
 		/// <returns></returns>
 		bool ICollection<IGridViewSelectedRowOperation>.Remove(IGridViewSelectedRowOperation item)
 		{
-			// Removal through the interface goes through RemoveAt, which skips
-			// OnOperationRemoveFromGridView; the typed Remove calls it.
+			// Removal through the interface goes through the typed Remove, which calls
+			// OnOperationRemoveFromGridView.
 			int index = IndexOf((GridViewSelectedRowOperation)item);
 			if (index < 0) return false;
 
-			RemoveAt(index);
+			Remove((GridViewSelectedRowOperation)item);
 			return true;
 		}
 
