@@ -225,7 +225,7 @@ namespace Daldalio.Adaxes.Web.UI.Common.Controls
                     }
                 }
 
-                cell.Text = parentName;
+                cell.Text = System.Web.HttpUtility.HtmlEncode(parentName);
             }
 
             protected override IList<string> GetRequiredFieldNames()
