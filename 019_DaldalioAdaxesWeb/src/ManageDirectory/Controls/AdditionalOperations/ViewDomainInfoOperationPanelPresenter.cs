@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Runtime.InteropServices;
+using System.Web;
 using Daldalio.Adaxes.Adsi;
 using Daldalio.Adaxes.Interop.Adsi.PersistentObjects;
 using Daldalio.Adaxes.Ldap;
@@ -110,7 +111,7 @@ namespace Daldalio.Adaxes.Web.ManageDirectory.Controls.AdditionalOperations
 				// binds through the same server.
 				AdsPath path = new AdsPath(View.TargetObject.Path.Server, managedBy);
 				string name = Utils.AdsiHelper.ExtractObjectName(path);
-				button.ManagedByLink.Text = name;
+				button.ManagedByLink.Text = HttpUtility.HtmlEncode(name);
 				button.ManagedByLink.NavigateUrl = UrlBuilder.BuildUrl("~/ViewObject.aspx", "path", path.ToString());
 			}
 			else
