@@ -86,7 +86,7 @@ namespace Daldalio.Adaxes.Web.UI.Reports
                 // The Disposed check means the second call does not dispose the children again.
                 if (!Disposed)
                 {
-                    if (disposing)
+                    if (disposing && captionLabel != null)
                     {
                         captionLabel.Dispose();
                         captionLabel = null;
