@@ -135,10 +135,10 @@ namespace Daldalio.Adaxes.Web.UI.Reports
             {
                 if (!Disposed)
                 {
-                    if (disposing)
+                    if (disposing && captionLabel != null)
                     {
-                        // This assumes the options control was built. If it never was, these
-                        // fields are null.
+                        // The fields are set only by CreateOptionsControl; if it never ran, they
+                        // are null and nothing is disposed.
                         captionLabel.Dispose();
                         captionLabel = null;
                         userDNEditor.Dispose();
