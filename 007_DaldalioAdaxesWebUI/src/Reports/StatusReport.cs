@@ -100,7 +100,7 @@ namespace Daldalio.Adaxes.Web.UI.Reports
 			{
 				if ( !Disposed )
 				{
-					if ( disposing )
+					if ( disposing && captionLabel != null )
 					{
 						// Child controls are released only on an explicit dispose and only once;
 						// the base dispose runs in finally even if this part throws.
