@@ -321,10 +321,9 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.UserControls
 					break;
 				case CallbackOption.Always:
 					this.AlwaysCallbackToRadioButton.Checked = true;
-					// The callback number box is enabled whenever AlwaysCallback is selected.
-					// AdjustControlsEnableState still ANDs this with the section permission at
-					// Load.
-					this.AlwaysCallbackToTextBox.Enabled = true;
+					// The callback number box follows the callback permission.
+					// AdjustControlsEnableState runs later and does not recheck that permission.
+					this.AlwaysCallbackToTextBox.Enabled = this.CanChangeCallbackOptions;
 					break;
 				default:
 					// Any value outside the three defined options throws, and no radio button is
@@ -1581,6 +1580,9 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.UserControls
 					catch (FormatException)
 					{
 						// Skip malformed static route
+					}
+					catch (OverflowException)
+					{
 					}
 				}
 
