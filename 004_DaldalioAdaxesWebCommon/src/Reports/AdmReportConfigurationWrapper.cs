@@ -254,6 +254,10 @@ namespace Daldalio.Adaxes.Web.Common.Reports
 				}
 			}
 
+			if (resolveValueRefs) {
+				reportArguments = reportArguments.ResolveValueReferences(out _);
+			}
+
 			return reportConvert.FromRawArguments(reportArguments, !resolveValueRefs);
 		}
 
