@@ -1021,10 +1021,9 @@ public class WebUITypeConfigurationRestrictor: AppConfigurationRestrictor
   {
     // Types are only made readable in specific-types mode. Any other mode adds nothing, even if a
     // type list is present.
-    bool objectTypesSelectionMode = childObjectsSection.CriteriaSettings.Mode == CriteriaSettingsMode.Specific;
+    bool objectTypesSelectionMode = childObjectsSection.CriteriaSettings?.Mode == CriteriaSettingsMode.Specific;
 
-    // The null-conditional chain turns a missing criteria block into an empty array. The Mode read
-    // above, though, already dereferences CriteriaSettings without that guard.
+    // The null-conditional chain turns a missing criteria block into an empty array.
     string[] objectTypes = childObjectsSection?.CriteriaSettings?.Specific?.ObjectTypes?.Select(settings => settings.Type)
       .ToArray() ?? Array.Empty<string>();
 
