@@ -1236,9 +1236,8 @@ public class WebUITypeAppOperationsSettings : HostAppOperationsSettings
     private void InitFromChildObjectsSection(ChildObjectsSectionDto childObjectsSection)
     {
         // Object types are added only in Specific mode; in any other mode child object types are
-        // not registered here. CriteriaSettings is dereferenced here before the null-conditional
-        // access below, so a null value throws at this line.
-        var isAutoMode = childObjectsSection.CriteriaSettings.Mode
+        // not registered here. Missing criteria settings count as not being in Specific mode.
+        var isAutoMode = childObjectsSection.CriteriaSettings?.Mode
                          == CriteriaSettingsMode.Specific;
         var objectTypes =
             childObjectsSection.CriteriaSettings?.Specific?.ObjectTypes?.Select(settings => settings.Type)
