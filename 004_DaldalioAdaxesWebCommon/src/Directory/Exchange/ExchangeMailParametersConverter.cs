@@ -1401,6 +1401,7 @@ namespace Daldalio.Adaxes.Web.Common.Directory.Exchange
                                     admArchiveFeature.ArchiveQuota = (IAdmByteQuantifiedSize)
                                         adsiConvert.ToAdmByteQuantifiedSize(archiveFeature.ArchiveQuota);
                                 }
+                                admArchiveFeature.ParametersModificationsEnabled = true;
                             }
                         }
 
