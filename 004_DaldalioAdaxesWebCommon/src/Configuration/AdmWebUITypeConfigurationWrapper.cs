@@ -629,7 +629,7 @@ namespace Daldalio.Adaxes.Web.Common.Configuration
 				admObjectTypeConfiguration.ObjectType = objectTypeConfig.ObjectType;
 
 				IAdmWebUIObjectTypeConfiguration oldAdmobjectTypeConfig;
-				if (allObjectTypeConfigurations.TryGetValue(objectTypeConfig.ObjectType, out oldAdmobjectTypeConfig))
+				if (objectTypeConfig.ObjectType != null && allObjectTypeConfigurations.TryGetValue(objectTypeConfig.ObjectType, out oldAdmobjectTypeConfig))
 				{
 					WriteDirectoryObjectView(admObjectTypeConfiguration.DetailsView, objectTypeConfig.DetailsView,
 						oldAdmobjectTypeConfig.DetailsView);
