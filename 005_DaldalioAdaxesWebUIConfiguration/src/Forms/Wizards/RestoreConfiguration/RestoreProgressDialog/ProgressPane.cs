@@ -545,7 +545,7 @@ namespace Daldalio.Adaxes.Web.UI.Configuration.Forms.Wizards.RestoreConfiguratio
 				}
 			}
 
-			if (e.Cancelled)
+			if (e.Cancelled || ProcessState.Cancelling == this.State)
 			{
 				this.State = ProcessState.Cancelled;
 				return;
