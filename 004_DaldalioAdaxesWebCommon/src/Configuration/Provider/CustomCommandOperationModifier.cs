@@ -389,9 +389,9 @@ namespace Daldalio.Adaxes.Web.Common.Configuration.Provider
 					}
 					else if (gridCustomization.GridViewComponent == ADM_WEBUI_GRIDVIEWCOMPONENT_ENUM.ADM_WEBUI_GRIDVIEWCOMPONENT_MAILBOXLIST)
 					{
-						// The mailbox list is kept only when neither a user/contact nor a mailbox
-						// type was seen first.
-						if (!isUserExist && !isMailboxExist)
+						// The mailbox list is kept only when a user/contact or a mailbox type was
+						// seen first.
+						if (isUserExist || isMailboxExist)
 						{
 							newCustomizationList.Add(gridCustomization);
 						}
