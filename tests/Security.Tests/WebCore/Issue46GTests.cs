@@ -1,0 +1,27 @@
+using System;
+using System.Linq;
+using Daldalio.Adaxes.Web.Core.AdaxesConfiguration.WebUI;
+using Daldalio.Adaxes.Web.Core.Directory;
+using Daldalio.Adaxes.Web.Core.ListView.Filter;
+using Newtonsoft.Json;
+using Xunit;
+
+namespace Security.Tests.WebCore
+{
+    /// <summary>
+    /// Issue 46 (group g): 014's vCard folding, advanced parameters read from JSON and the
+    /// forbidden-ids list view filter.
+    /// </summary>
+    public class Issue46GTests
+    {
+        [Fact]
+        public void FoldLine_UnfoldsBackToTheSameLine()
+        {
+            string line = "NOTE:" + string.Concat(Enumerable.Range(0, 200).Select(i => (char)('a' + i % 26)));
+
+            string unfolded = VCard.FoldLine(line).Replace("\r\n ", string.Empty);
+
+            Assert.Equal(line, unfolded);
+        }
+    }
+}
