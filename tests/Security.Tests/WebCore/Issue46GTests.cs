@@ -23,5 +23,18 @@ namespace Security.Tests.WebCore
 
             Assert.Equal(line, unfolded);
         }
+
+        [Fact]
+        public void AdvancedParameters_ReadLifetimesDeserializedFromJson()
+        {
+            var parameters = new AdvancedParameters(new[]
+            {
+                new AdvancedParameter("Security.AuthTicketLifeTime", JsonConvert.DeserializeObject<object[]>("[45]")),
+                new AdvancedParameter("Security.SignInSessionLifeTime", JsonConvert.DeserializeObject<object[]>("[20]")),
+            });
+
+            Assert.Equal(45, parameters.AuthTicketLifeTime);
+            Assert.Equal(20, parameters.SignInSessionLifeTime);
+        }
     }
 }
