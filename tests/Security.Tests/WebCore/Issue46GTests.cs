@@ -36,5 +36,16 @@ namespace Security.Tests.WebCore
             Assert.Equal(45, parameters.AuthTicketLifeTime);
             Assert.Equal(20, parameters.SignInSessionLifeTime);
         }
+
+        [Fact]
+        public void ForbiddenIdsFilters_WithTheSameIds_HashTheSame()
+        {
+            var ids = Enumerable.Range(1, 8).Select(i => new Guid(i, 0, 0, new byte[8])).ToArray();
+            var filter = new ForbiddenIdsListViewItemFilter(ids);
+            var reordered = new ForbiddenIdsListViewItemFilter(ids.Reverse());
+
+            Assert.Equal(filter, reordered);
+            Assert.Equal(filter.GetHashCode(), reordered.GetHashCode());
+        }
     }
 }
