@@ -681,6 +681,9 @@ namespace Daldalio.Adaxes.Web.Export {
 			string propertyName, string propertyValue) {
 			StringBuilder curLine = new StringBuilder();
 			curLine.Append(propertyName);
+			if (curLine[curLine.Length - 1] == ':') {
+				curLine[curLine.Length - 1] = ';';
+			}
 			curLine.Append("CHARSET=utf-8;");
 			curLine.Append("ENCODING=QUOTED-PRINTABLE:");
 			// Counts characters of the header too, so the first encoded line is shorter than later
