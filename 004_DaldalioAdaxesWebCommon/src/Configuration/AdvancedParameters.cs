@@ -59,8 +59,8 @@ namespace Daldalio.Adaxes.Web.Common.Configuration
 
             // A name that appears more than once takes its last value. The loop throws a
             // NullReferenceException on a null element, and an InvalidCastException when a value's
-            // boxed type differs from the setting's type (for example a long given for a
-            // lifetime).
+            // boxed type differs from the setting's type (for example a string given for a
+            // switch); the lifetimes take any number type.
             foreach (var parameter in parameters)
             {
                 if (!parameter.IsNotSupported)
@@ -80,12 +80,12 @@ namespace Daldalio.Adaxes.Web.Common.Configuration
 
                 if (nameComparer.Equals("Security.AuthTicketLifeTime", parameter.Name))
                 {
-                    authTicketLifeTime = ExtractValue(parameter, DefaultAuthTicketLifeTime);
+                    authTicketLifeTime = Convert.ToInt32(ExtractValue<object>(parameter, DefaultAuthTicketLifeTime));
                 }
 
                 if (nameComparer.Equals("Security.SignInSessionLifeTime", parameter.Name))
                 {
-                    signInSessionLifeTime = ExtractValue(parameter, DefaultSignInSessionLifeTime);
+                    signInSessionLifeTime = Convert.ToInt32(ExtractValue<object>(parameter, DefaultSignInSessionLifeTime));
                 }
 
                 if (nameComparer.Equals("Security.IFrameEmbeddingAllowed", parameter.Name))
