@@ -348,8 +348,9 @@ public class CreateDirectoryObjectRequestHandler : AppDirectoryObjectRequestHand
         }
 
         uac |= WorkstationTrustAccountFlag;
-        // The mask itself is left unchanged here, unlike the computer path.
+        // The flag joins the mask too, as in the computer path, or it would not be written.
         uacProp.Values = [uac];
+        uacProp.Mask |= WorkstationTrustAccountFlag;
     }
 
     private static bool IsAnyComputerFlagSet(int userAccountControlValue, int? userAccountControlMask)
