@@ -331,8 +331,11 @@ namespace Daldalio.Adaxes.Web.Common.Core.ListView.DataSource
                 if (endAnchorInfo.PrevItemIndex != null)
                     firstItemIndex = Math.Max(firstItemIndex, endAnchorInfo.PrevItemIndex.Value);
 
-                // A start anchor that is a group header adds no ids of its own here.
-                if (!startAnchorInfo.RowInfo.IsGroup)
+                // A start anchor that is a group header adds all of its items, since the bounds may
+                // end before the group when the end anchor lies above it.
+                if (startAnchorInfo.RowInfo.IsGroup)
+                    result.UnionWith(lists.GetGroupItemIds(startAnchorInfo.RowInfo.Id));
+                else
                     result.Add(startAnchorInfo.RowInfo.Id);
 
                 if (lastItemIndex <= firstItemIndex)
