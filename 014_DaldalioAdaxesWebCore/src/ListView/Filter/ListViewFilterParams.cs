@@ -103,8 +103,8 @@ public sealed class ListViewFilterParams
 
 
     /// <summary>
-    /// Returns true when this filter selects a subset of what other selects, so results for other
-    /// can be narrowed instead of fetched again.
+    /// Returns true when other selects a subset of what this filter selects, so results for this
+    /// filter can be narrowed instead of fetched again.
     /// </summary>
     public bool IsMoreSpecificFilter(ListViewFilterParams other)
     {
@@ -152,8 +152,8 @@ public sealed class ListViewFilterParams
                 if (!StringComparer.OrdinalIgnoreCase.Equals(myFilter.Column, bigFilter.Column))
                     continue;
 
-                // Narrower means other's text is contained in this text, ignoring case. For
-                // example, this "smith" against other "smi": "smi" must appear in "smith", since
+                // Narrower means this text is contained in other's text, ignoring case. For
+                // example, this "smi" against other "smith": "smi" must appear in "smith", since
                 // IndexOf is called on other's value. If a same-column entry fails this check, the
                 // method returns immediately without trying the remaining entries.
                 if (bigFilter.Value.IndexOf(myFilter.Value, StringComparison.OrdinalIgnoreCase) < 0)
