@@ -150,6 +150,8 @@ public sealed class RemotingTests : IDisposable
                 }
             });
             using var sender = await catcher.AcceptTcpClientAsync();
+            // Closed with a reset, so the port holds no closing connection when the server binds it.
+            sender.LingerState = new LingerOption(true, 0);
             var header = new byte[11];
             await sender.GetStream().ReadExactlyAsync(header);
             frame = new byte[header.Length + BitConverter.ToInt32(header, 7)];
