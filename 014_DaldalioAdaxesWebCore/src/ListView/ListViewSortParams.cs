@@ -47,8 +47,8 @@ namespace Daldalio.Adaxes.Web.Core.ListView
 				return false;
 			}
 			
-			// The column is compared ignoring case, but GetHashCode below hashes it
-			// case-sensitively.
+			// The column is compared ignoring case, and GetHashCode below hashes it
+			// ignoring case as well.
 			return System.StringComparer.OrdinalIgnoreCase.Equals(this.column, paramsObj.column) 
 				&& this.direction == paramsObj.direction;
 		}
@@ -62,7 +62,7 @@ namespace Daldalio.Adaxes.Web.Core.ListView
 			unchecked
 			{
 				// Column is never null because the constructor rejects null and empty values.
-				return (this.column.GetHashCode() * 397) ^ (int) this.direction;
+				return (System.StringComparer.OrdinalIgnoreCase.GetHashCode(this.column) * 397) ^ (int) this.direction;
 			}
 		}
 
