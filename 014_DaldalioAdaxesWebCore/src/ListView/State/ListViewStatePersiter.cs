@@ -336,9 +336,21 @@ public class ListViewStatePersiter : IListViewStatePersiter
                 {
                     lock (currentSyncRoot)
                     {
+                        object stillHeldSyncRoot;
+                        bool stillHeld;
+
+                        lock (this.syncMap)
+                        {
+                            stillHeld = syncMap.TryGetValue(stateId, out stillHeldSyncRoot)
+                                && stillHeldSyncRoot == currentSyncRoot;
+                        }
+
                         // Wait has no timeout, so this depends on Dispose calling PulseAll on the
                         // same object.
-                        Monitor.Wait(currentSyncRoot);
+                        if (stillHeld)
+                        {
+                            Monitor.Wait(currentSyncRoot);
+                        }
                     }
                 }
             }
