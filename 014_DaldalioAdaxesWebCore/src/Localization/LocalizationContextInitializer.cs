@@ -28,7 +28,7 @@ namespace Daldalio.Adaxes.Web.Core.Localization
 
             // Converting here, once, keeps later date conversions in this context from asking the
             // provider again. The client zone itself may be null.
-            this.timeZoneInfo = timeZoneInfoProvider.GetTimeZoneInfo(timeZoneInfo);
+            this.timeZoneInfo = timeZoneInfoProvider.GetTimeZoneInfo(timeZoneInfo) ?? TimeZoneInfo.Utc;
             this.cultureInfo = cultureInfo;
             this.resourceProvider = resourceProvider;
         }
