@@ -126,6 +126,7 @@ namespace Daldalio.Adaxes.Web.App.AccessControl.Controllers
          // "/" sends the cookie with every request to the host, not only to this controller's
          // route.
          authTokenCookie.Path = "/";
+         authTokenCookie.Secure = Request.RequestUri.Scheme == Uri.UriSchemeHttps;
          response.Headers.AddCookies(new CookieHeaderValue[] { authTokenCookie });
 
          return response;
