@@ -61,14 +61,18 @@ namespace Daldalio.Adaxes.Web.App.ApprovalRequests
             }
             ExceptionHelper.ThrowIfNullOrEmpty(filterTerm, "filterTerm");
 
-            // A value that is missing or of another type makes the cast fail, and such rows simply
-            // fail to match instead of breaking the filter.
+            // A value of another type makes the cast fail; such rows, like rows with a missing value,
+            // simply fail to match instead of breaking the filter.
             ApprovalRequestUserClientValue userClientValue = null;
             try
             {
                 userClientValue = (ApprovalRequestUserClientValue)itemValues.GetColumnValue(this.ColumnName);
             }
             catch
+            {
+                return false;
+            }
+            if (userClientValue == null)
             {
                 return false;
             }
@@ -95,7 +99,7 @@ namespace Daldalio.Adaxes.Web.App.ApprovalRequests
             {
                 return null;
             }
-            return userClientValue.DisplayName;
+            return userClientValue == null ? null : userClientValue.DisplayName;
         }
 
         public override IListViewColumnGroupProvider CreateGroupProvider(string mode)
