@@ -49,9 +49,11 @@ namespace Daldalio.Adaxes.Web.App.Basket {
 		/// Returns a snapshot array, so later changes to the basket do not affect it.
 		/// </summary>
 		public Guid[] Get() {
-			var result = new Guid[items.Count];
-			items.CopyTo(result);
-			return result;
+			lock (this) {
+				var result = new Guid[items.Count];
+				items.CopyTo(result);
+				return result;
+			}
 		}
 	}
 }
