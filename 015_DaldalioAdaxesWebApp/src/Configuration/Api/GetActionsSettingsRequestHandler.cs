@@ -407,6 +407,8 @@ namespace Daldalio.Adaxes.Web.App.Configuration.Api
             var result = new List<ActionDtoBase>(source.Count);
             foreach (var action in source)
             {
+                if (!action.Enabled)
+                    continue;
                 bool visible = DetermineIsVisible(action);
                 if (visible)
                 {
