@@ -464,7 +464,7 @@ public class WebUITypeConfigurationRestrictor: AppConfigurationRestrictor
             }
             if (createObjAction.FormCustomization.OverrideDefaults)
             {
-              InitFromModifyView(createObjAction.FormCustomization.CustomizedView, createObjAction.ObjectType);
+              InitFromCreateView(createObjAction.FormCustomization.CustomizedView);
             }
             break;
           case ActionType.Modify:
