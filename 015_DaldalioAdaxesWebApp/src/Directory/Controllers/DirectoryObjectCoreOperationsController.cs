@@ -397,9 +397,9 @@ namespace Daldalio.Adaxes.Web.App.Directory.Controllers
                     {
                         var cnValue = (string)cnPropertyValues[0];
                         // The initial password of a pre-Windows 2000 computer account is derived
-                        // from its cn. Example: cn "WS01" gives "ws01$" before conversion to the
+                        // from its cn. Example: cn "WS01" gives "ws01" before conversion to the
                         // unicodePwd octet form. Without a cn value, no password is added.
-                        var unicodePwdValue = cnValue.ToLowerInvariant() + "$";
+                        var unicodePwdValue = cnValue.ToLowerInvariant();
 
                         properties.Add(
                             new DirectoryPropertyModification(
