@@ -296,6 +296,9 @@ namespace Daldalio.Adaxes.Web.App.Directory.Controllers
 					// object, not from the request.
 					if (StringComparer.OrdinalIgnoreCase.Equals(request.Properties[i].PropertyName, objectClass.RdnAttribute.ItemName))
 					{
+						if (!restrictor.Modify.IsPropertyModificationAllowed(className, "name"))
+							throw new ActionNotAllowedException(Strings.ErrorObjectCannotBeRenamed);
+
 						request.Properties[i] = new DirectoryPropertyModification(
 							"name", request.Properties[i].PropertyType, request.Properties[i].Values);
 						break;
