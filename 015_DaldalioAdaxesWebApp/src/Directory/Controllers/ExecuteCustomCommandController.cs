@@ -85,7 +85,7 @@ namespace Daldalio.Adaxes.Web.App.Directory.Controllers
             var customCommandContainer = adminContainer.As<ICustomCommandContainer>();
             try
             {
-                return customCommandContainer.GetCustomCommand(customCommandId, throwIfNotFound: false);
+                return customCommandContainer.GetCustomCommand(customCommandId, suppressNotFoundException: false);
             }
             catch (DirectoryObjectNotFoundException ex)
             {
