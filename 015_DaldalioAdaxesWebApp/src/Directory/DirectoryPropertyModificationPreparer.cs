@@ -99,7 +99,11 @@ public class DirectoryPropertyModificationPreparer :
     {
         value.Type = DirectoryValueType.CaseExactString;
         var securityValue = value.Value as SecuritySensitiveData;
-        securityValue?.Decrypt(this.cryptoManager);
+        if (securityValue != null)
+        {
+            securityValue.Decrypt(this.cryptoManager);
+            value.Value = securityValue.Value;
+        }
     }
 
     private async Task PrepareBinaryBlobValuesAsync(DirectoryPropertyModificationDto modification)
