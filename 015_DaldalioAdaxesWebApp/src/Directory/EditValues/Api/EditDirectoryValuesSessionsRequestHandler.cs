@@ -342,6 +342,10 @@ namespace Daldalio.Adaxes.Web.App.Directory.EditValues.Api
             foreach (var propValues in valuesToSet)
             {
                 var values = propValues.Values;
+                if (values == null)
+                {
+                    continue;
+                }
                 
                 foreach (var value in values)
                 {
