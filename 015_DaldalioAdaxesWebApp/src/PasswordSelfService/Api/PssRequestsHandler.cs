@@ -64,7 +64,7 @@ namespace Daldalio.Adaxes.Web.App.PasswordSelfService.Api
         // Accepts an optional leading plus followed by digit groups that may be separated by
         // spaces, dots, dashes or parentheses; "+1 (555) 010-0199" matches, an empty string does
         // not.
-        private const string defaultMobileNumberRegEx = @"^\+?([\(\)\.\-\ ]*\d+[\(\)\.\-\ ]*)+$";
+        private const string defaultMobileNumberRegEx = @"^\+?[\(\)\.\-\ ]*\d[\d\(\)\.\-\ ]*$";
         private const string defaultEmailRegEx = @"^[^@]+@([a-zA-Z0-9_\-]+\.)+[a-zA-Z0-9_\-]+$";
 
         private readonly IHostAppOperationsSettings hostAppSettings;
@@ -355,7 +355,8 @@ namespace Daldalio.Adaxes.Web.App.PasswordSelfService.Api
 
             EnsurePssComponentIsEnabled();
             var session = GetSession(request.SessionId);
-            return Task.FromResult(StringComparer.Ordinal.Equals(session.VerificationCode, request.Code));
+            return Task.FromResult(session.VerificationCode != null &&
+                StringComparer.Ordinal.Equals(session.VerificationCode, request.Code));
         }
 
         public Task<bool> Handle(PreCheckPssAuthAppActivationCodeRequest request,
