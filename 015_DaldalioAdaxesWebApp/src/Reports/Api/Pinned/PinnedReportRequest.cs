@@ -88,7 +88,7 @@ namespace Daldalio.Adaxes.Web.App.Reports.Api.Pinned
 			catch (InvalidOperationException)
 			{
 				var authUserInfo = authUserProvider.GetAuthUserInfo();
-				if (authUserInfo.IsFromManagedDomain)
+				if (!authUserInfo.IsFromManagedDomain)
 					return Array.Empty<PinnedReportDto>();
 
 				try
