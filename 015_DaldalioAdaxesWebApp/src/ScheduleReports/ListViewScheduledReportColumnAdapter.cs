@@ -54,10 +54,10 @@ namespace Daldalio.Adaxes.Web.App.ScheduleReports
 
       // Items of any other entity type give a null sort key. Their ScheduledTaskInfo may also be
       // null, because the entity factory leaves it unset when the source string is empty; in that
-      // case this line throws.
+      // case the sort key is null as well.
       var entity = item.Entity as ScheduledReportListItemEntity;
 
-      return entity?.ScheduledTaskInfo.DisplayName;
+      return entity?.ScheduledTaskInfo?.DisplayName;
     }
 
     /// <summary>
@@ -86,6 +86,10 @@ namespace Daldalio.Adaxes.Web.App.ScheduleReports
         }
 
         var taskInfo = entity.ScheduledTaskInfo;
+        if (taskInfo == null)
+        {
+          return null;
+        }
 
         return new ListViewGroup(taskInfo.DisplayName, (int)taskInfo.Recurrence);
       }
