@@ -50,6 +50,7 @@ namespace Daldalio.Adaxes.BackupRestore
 			// Version parsing throws on a missing or malformed value, so a damaged archive fails
 			// here.
 			this.serviceVersion = new Version(reader.ReadElementString(elementServiceVersion, XmlNamespace));
+			reader.ReadEndElement();
 		}
 
 		public void WriteXml(XmlWriter writer)
