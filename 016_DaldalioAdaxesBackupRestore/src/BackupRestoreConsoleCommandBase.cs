@@ -117,10 +117,7 @@ namespace Daldalio.Adaxes.BackupRestore
 
 		protected override IWaitServiceReadyCallback GetWaitServiceReadyCallBack()
 		{
-			using (ConsoleWaitServiceReadyCallback callback = new())
-			{
-				return callback;
-			}
+			return new ConsoleWaitServiceReadyCallback();
 		}
 
 		/// <summary>
