@@ -343,7 +343,7 @@ namespace Daldalio.Adaxes.BackupRestore.Processors
 							{
 								// The whole multi-valued attribute is replaced, hence all original
 								// values are gathered, not just the changed one.
-								entry.InvokeSet(propertyName, newValues.ToArray());
+								entry.InvokeSet(propertyName, (object)newValues.ToArray());
 								modified = true;
 							}
 						}
