@@ -66,8 +66,9 @@ public static class AdmObjectFactory
             }
             else
             {
-                var service = AdaxesNamespace.GetNearestService(null, credential.UserName, credential.Password);
-                return (T)service.OpenObject(path.ToString(), credential.UserName, credential.Password, (int)flags);
+                string userName = NetworkCredentialHelper.ExtractUserName(credential);
+                var service = AdaxesNamespace.GetNearestService(null, userName, credential.Password);
+                return (T)service.OpenObject(path.ToString(), userName, credential.Password, (int)flags);
             }
         }
         else
