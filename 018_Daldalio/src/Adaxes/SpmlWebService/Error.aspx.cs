@@ -53,7 +53,7 @@ namespace Daldalio.Adaxes.SpmlWebService
 			{
 				if (error.InnerException != null)
 				{
-					descriptionHtml = error.InnerException.Message;
+					descriptionHtml = HttpUtility.HtmlEncode(error.InnerException.Message);
 				}
 			}
 
