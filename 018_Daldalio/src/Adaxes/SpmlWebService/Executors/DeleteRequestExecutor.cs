@@ -47,11 +47,11 @@ public class DeleteRequestExecutor : BaseExecutor
 			}
 			catch (COMException ex)
 			{
-				// Win32 error 8213 is reported as NoSuchIdentifier; any other COM error
+				// Win32 error 8213 is reported as ContainerNotEmpty; any other COM error
 				// propagates.
 				if (ex.ErrorCode == ComHresult.FromWin32(8213))
 				{
-					return CreateFailureResponse(ErrorCode.NoSuchIdentifier, ex.Message, concrete.RequestId);
+					return CreateFailureResponse(ErrorCode.ContainerNotEmpty, ex.Message, concrete.RequestId);
 				}
 				else
 				{
