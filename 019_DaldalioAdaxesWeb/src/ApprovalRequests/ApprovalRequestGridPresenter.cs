@@ -259,10 +259,11 @@ namespace Daldalio.Adaxes.Web.ApprovalRequests
                 objGuids = (object[])user.GetRequestsForApproval(View.State);
             }
 
-            // No matching requests yields an empty filter instead of an OR with no terms.
+            // No matching requests yields a filter that matches no object instead of an OR with
+            // no terms.
             if (objGuids.Length == 0)
             {
-                return string.Empty;
+                return "(!(objectClass=*))";
             }
 
             // Each GUID arrives as a byte array inside an object array. Each one becomes one
