@@ -401,7 +401,7 @@ namespace Daldalio.Adaxes.Web.Authentication
 
 			if (IsUrlRelative(loginUrl))
 			{
-				loginUrl = CombinePath(context.Request.ApplicationPath, context.Request.ApplicationPath, loginUrl, context);
+				loginUrl = CombinePath(context.Request.ApplicationPath, VirtualPathUtility.AppendTrailingSlash(context.Request.ApplicationPath), loginUrl, context);
 			}
 			return loginUrl;
 		}
