@@ -112,12 +112,13 @@ namespace Daldalio.Adaxes.Web.Basket.Controls
 			}
 			catch (COMException ex)
 			{
-				// For these two Win32 codes the backend search is still started, but the exception
-				// is rethrown afterwards, so the caller sees the failure.
+				// For these two Win32 codes the backend search is started instead; any other
+				// exception is rethrown, so the caller sees the failure.
 				if (ex.ErrorCode == ComHresult.FromWin32(8240) ||
 					ex.ErrorCode == ComHresult.FromWin32(8202))
 				{
 					AsyncFetchAllItemsInBackend(context);
+					return;
 				}
 				throw;
 			}
