@@ -48,7 +48,7 @@ namespace Daldalio.Adaxes.Web.Common
 							var ex2 = new FatalErrorException(description);
 							// The 8-byte pointer check selects the description by the bitness of
 							// the current process.
-							if (IntPtr.Size == 8)
+							if (IntPtr.Size != 8)
 							{
 								ex2.DescriptionHtml = Strings.ErrorAdsiProviderUnavailableDescription32;
 							}
