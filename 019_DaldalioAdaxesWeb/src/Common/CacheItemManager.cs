@@ -165,7 +165,14 @@ namespace Daldalio.Adaxes.Web.Common
             finally
             {
                 // Re-arming in finally keeps cleanup running even after a failed pass.
-                WindUpCleanupTimer();
+                try
+                {
+                    WindUpCleanupTimer();
+                }
+                catch (ObjectDisposedException)
+                {
+                    // The manager was disposed during the pass; no further passes are needed.
+                }
             }
         }
 
