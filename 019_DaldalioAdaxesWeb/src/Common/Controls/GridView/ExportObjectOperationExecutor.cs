@@ -162,7 +162,7 @@ namespace Daldalio.Adaxes.Web.Common.Controls.GridView
             // A negative BinarySearch result means the type is not supported. The match ignores
             // case, for example "User" matches "user".
             if (this.selectedProviderSupportedTypes != null &&
-                System.Array.BinarySearch(this.selectedProviderSupportedTypes, directoryRowDataItem.Type) < 0)
+                System.Array.BinarySearch(this.selectedProviderSupportedTypes, directoryRowDataItem.Type, System.StringComparer.OrdinalIgnoreCase) < 0)
             {
                 this.incompatibleObjectNames.Add(directoryRowDataItem.Name);
                 return;
