@@ -340,8 +340,8 @@ namespace Daldalio.Adaxes.Web.Common
 				}
 				else
 				{
-					// whatever it is, if it's not an absolute url, then it should be fine to redirect
-					return true;
+					// a relative url is fine to redirect; an absolute url without a host only if all hosts are allowed
+					return !externalUrl.IsAbsoluteUri || RedirectUrlWhitelistInstance.AreAllHostsAllowed;
 				}
 			}
 			catch(Exception)
