@@ -20,7 +20,7 @@ namespace Daldalio.Adaxes.Web.Configuration
       }
 
       /// <summary>
-      /// Writes only the simple name of the assembly that contains the base type, not of the type
+      /// Writes only the simple name of the assembly that contains the type
       /// itself, with no version or key.
       /// </summary>
       public override object ConvertTo(ITypeDescriptorContext ctx, System.Globalization.CultureInfo ci, object value, Type type)
@@ -31,9 +31,8 @@ namespace Daldalio.Adaxes.Web.Configuration
          {
             StringBuilder builder = new StringBuilder(valueAsType.FullName);
             builder.Append(", ");
-            // BaseType is null for interfaces and System.Object, and this line then throws
-            // NullReferenceException.
-            builder.Append(valueAsType.BaseType.Assembly.GetName().Name);
+            // Assembly is set for every type, interfaces and System.Object included.
+            builder.Append(valueAsType.Assembly.GetName().Name);
             return builder.ToString();
          }
 
