@@ -78,7 +78,7 @@ namespace Daldalio.Adaxes.Web.Configuration
 
 			if (element == null && StringComparer.OrdinalIgnoreCase.Equals(objectTypeName, "inetOrgPerson"))
 			{
-				objectTypeName = "inetOrgPerson";
+				objectTypeName = "user";
 				element = (DirectoryObjectTypeElement)BaseGet(objectTypeName.ToUpperInvariant());
 			}
 
