@@ -13,7 +13,7 @@ namespace Daldalio.Adaxes.Web.Configuration.ManageDirectory
 	{
 		#region IEquatable<DirectoryObjectMembersParametersElement> Implement
 		/// <summary>
-		/// Equal when Enabled, FilterSelection and ObjectType all match.
+		/// Equal when Enabled, FilterSelection, ObjectType and LdapFilter all match.
 		/// </summary>
 		public bool Equals(DirectoryObjectMembersParametersElement other)
 		{
@@ -34,6 +34,10 @@ namespace Daldalio.Adaxes.Web.Configuration.ManageDirectory
 				return false;
 			}
 			if (ObjectType != other.ObjectType)
+			{
+				return false;
+			}
+			if ((LdapFilter ?? "") != (other.LdapFilter ?? ""))
 			{
 				return false;
 			}
@@ -157,7 +161,7 @@ namespace Daldalio.Adaxes.Web.Configuration.ManageDirectory
 	{
 		#region IEquatable<DirectoryObjectMemberOfParametersElement> Implement
 		/// <summary>
-		/// Equal when Enabled, FilterSelection, GroupScope and GroupType all match.
+		/// Equal when Enabled, FilterSelection, GroupScope, GroupType and LdapFilter all match.
 		/// </summary>
 		public bool Equals(DirectoryObjectMemberOfParametersElement other)
 		{
@@ -182,6 +186,10 @@ namespace Daldalio.Adaxes.Web.Configuration.ManageDirectory
 				return false;
 			}
 			if (GroupType != other.GroupType)
+			{
+				return false;
+			}
+			if ((LdapFilter ?? "") != (other.LdapFilter ?? ""))
 			{
 				return false;
 			}
