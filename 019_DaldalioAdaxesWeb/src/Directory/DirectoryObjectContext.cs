@@ -57,9 +57,9 @@ namespace Daldalio.Adaxes.Web.Directory
                 if (objectClass == null)
                 {
                     // The snapshot is preferred so that no ADSI call is made. Note that it takes
-                    // the snapshot's Name as the class.
+                    // the snapshot's Class as the class.
                     if (snapshot != null)
-                        objectClass = snapshot.Name;
+                        objectClass = snapshot.Class;
                     else
                         objectClass = ((IADs)directoryObject).Class;
                 }
