@@ -61,7 +61,7 @@ namespace Daldalio.Adaxes.Web.Export {
 		/// Converts wrapped objects to VCard-like string representation
 		/// </summary>
 		/// <returns>String representation</returns>
-		public string ToString() {
+		public override string ToString() {
 			StringBuilder vCardDocument = new StringBuilder();
 			foreach (VCard objVCard in this.VCards) {
 				// Cards are separated by one CRLF; an empty source gives an empty string.
