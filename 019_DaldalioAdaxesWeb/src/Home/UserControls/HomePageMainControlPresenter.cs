@@ -85,9 +85,9 @@ namespace Daldalio.Adaxes.Web.Home.UserControls
 				forestGroup=new HomePageDataItemGroup(forest.Name);
 				foreach (ManagedDomain domain in forest.Domains)
 				{
-					// Domains whose default naming context cannot be bound are left out of every
-					// group, including the non-operational one.
-					if(!domain.IsDefaultContextBindable)
+					// Operating domains whose default naming context cannot be bound are left out
+					// of every group; unavailable and unregistered ones still go to the non-operational one.
+					if(!domain.IsDefaultContextBindable && domain.Status == ADM_MANAGEDDOMAINSTATUS_ENUM.ADM_MANAGEDDOMAINSTATUS_OPERATING)
 					{
 						continue;
 					}
@@ -245,9 +245,9 @@ namespace Daldalio.Adaxes.Web.Home.UserControls
 			Dictionary<DN, DirectoryObjectInfo> dictionary = new Dictionary<DN, DirectoryObjectInfo>(directoryObjects.Count);
 			foreach(DirectoryObjectInfo directoryObject in directoryObjects)
 			{
-				// Dictionary.Add throws if two results share the same DN, so the configuration
-				// must not list the same object twice.
-				dictionary.Add(new DN(directoryObject.Path.DN), directoryObject);
+				// Results sharing the same DN are stored once, so the configuration may list
+				// the same object twice.
+				dictionary[new DN(directoryObject.Path.DN)] = directoryObject;
 			}
 			//sort the directory object array based on the dnList sequence
 			directoryObjects=new List<DirectoryObjectInfo>(dictionary.Count);
