@@ -173,6 +173,10 @@ namespace Daldalio.Adaxes.Web
                     {
                         firstRowIndex -= wellKnownPrincipals.Length;
                     }
+                    else
+                    {
+                        firstRowIndex = 0;
+                    }
                 }
 
                 // AdmSearchPagingInfo requires rows indexes a 1-based.
