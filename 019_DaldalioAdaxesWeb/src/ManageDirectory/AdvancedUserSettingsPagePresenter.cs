@@ -38,7 +38,7 @@ namespace Daldalio.Adaxes.Web.ManageDirectory
 			Array.Sort(allowedProperties, StringComparer.OrdinalIgnoreCase);
 			// All four remote desktop sections are stored inside the single userParameters
 			// attribute, so one permission decides whether they are editable.
-			bool canUserParameterBeModified = Array.BinarySearch(allowedProperties, "userParameters") >= 0;
+			bool canUserParameterBeModified = Array.BinarySearch(allowedProperties, "userParameters", StringComparer.OrdinalIgnoreCase) >= 0;
 			LoadEnvironmentSection(canUserParameterBeModified);
 			LoadSessionSection(canUserParameterBeModified);
 			LoadRemoteControlSection(canUserParameterBeModified);
@@ -181,7 +181,7 @@ namespace Daldalio.Adaxes.Web.ManageDirectory
 
 		private void LoadRemoteAccessPermission(string[] allowedProperties, IAdmPropertyList propertyList)
 		{
-			View.CanChangeRemoteAccessPermission = Array.BinarySearch(allowedProperties, "msNPAllowDialin") >= 0;
+			View.CanChangeRemoteAccessPermission = Array.BinarySearch(allowedProperties, "msNPAllowDialin", StringComparer.OrdinalIgnoreCase) >= 0;
 
 			if (View.IsPostBack && View.CanChangeRemoteAccessPermission)
 			{
@@ -204,8 +204,8 @@ namespace Daldalio.Adaxes.Web.ManageDirectory
 		{
 			// Both the active and the saved attribute must be writable, because saving writes
 			// both.
-			View.CanChangeCollerId = Array.BinarySearch(allowedProperties, "msNPCallingStationID") >= 0 &&
-									 Array.BinarySearch(allowedProperties, "msNPSavedCallingStationID") >= 0;
+			View.CanChangeCollerId = Array.BinarySearch(allowedProperties, "msNPCallingStationID", StringComparer.OrdinalIgnoreCase) >= 0 &&
+									 Array.BinarySearch(allowedProperties, "msNPSavedCallingStationID", StringComparer.OrdinalIgnoreCase) >= 0;
 
 			if (View.IsPostBack && View.CanChangeCollerId)
 			{
@@ -231,9 +231,9 @@ namespace Daldalio.Adaxes.Web.ManageDirectory
 
 		private void LoadCallbackOptions(string[] allowedProperties, IAdmPropertyList propertyList)
 		{
-			View.CanChangeCallbackOptions = Array.BinarySearch(allowedProperties, "msRADIUSCallbackNumber") >= 0 &&
-											Array.BinarySearch(allowedProperties, "msRASSavedCallbackNumber") >= 0 &&
-											Array.BinarySearch(allowedProperties, "msRADIUSServiceType") >= 0;
+			View.CanChangeCallbackOptions = Array.BinarySearch(allowedProperties, "msRADIUSCallbackNumber", StringComparer.OrdinalIgnoreCase) >= 0 &&
+											Array.BinarySearch(allowedProperties, "msRASSavedCallbackNumber", StringComparer.OrdinalIgnoreCase) >= 0 &&
+											Array.BinarySearch(allowedProperties, "msRADIUSServiceType", StringComparer.OrdinalIgnoreCase) >= 0;
 
 			if (View.IsPostBack && View.CanChangeCallbackOptions)
 			{
@@ -268,8 +268,8 @@ namespace Daldalio.Adaxes.Web.ManageDirectory
 
 		private void StaticIPAddress(string[] allowedProperties, IAdmPropertyList propertyList)
 		{
-			View.CanChangeStaticIP = Array.BinarySearch(allowedProperties, "msRADIUSFramedIPAddress") >= 0 &&
-									 Array.BinarySearch(allowedProperties, "msRASSavedFramedIPAddress") >= 0;
+			View.CanChangeStaticIP = Array.BinarySearch(allowedProperties, "msRADIUSFramedIPAddress", StringComparer.OrdinalIgnoreCase) >= 0 &&
+									 Array.BinarySearch(allowedProperties, "msRASSavedFramedIPAddress", StringComparer.OrdinalIgnoreCase) >= 0;
 
 			if (View.IsPostBack && View.CanChangeStaticIP)
 			{
@@ -297,8 +297,8 @@ namespace Daldalio.Adaxes.Web.ManageDirectory
 
 		private void LoadStaticRoutes(string[] allowedProperties, IAdmPropertyList propertyList)
 		{
-			View.CanChangeStaticRoutes = Array.BinarySearch(allowedProperties, "msRADIUSFramedRoute") >= 0 &&
-									 Array.BinarySearch(allowedProperties, "msRASSavedFramedRoute") >= 0;
+			View.CanChangeStaticRoutes = Array.BinarySearch(allowedProperties, "msRADIUSFramedRoute", StringComparer.OrdinalIgnoreCase) >= 0 &&
+									 Array.BinarySearch(allowedProperties, "msRASSavedFramedRoute", StringComparer.OrdinalIgnoreCase) >= 0;
 
 			if (View.IsPostBack && View.CanChangeStaticRoutes)
 			{
