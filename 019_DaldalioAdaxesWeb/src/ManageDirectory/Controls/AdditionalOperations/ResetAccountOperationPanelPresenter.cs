@@ -76,6 +76,14 @@ namespace Daldalio.Adaxes.Web.ManageDirectory.Controls.AdditionalOperations
                 return;
             }
 
+            // Only workstation (0x1000) and server (0x2000) trust accounts are computer accounts.
+            ADS_USER_FLAG_ENUM accountControl = View.TargetObject.GetPropertyValue<ADS_USER_FLAG_ENUM>("userAccountControl");
+            if ((accountControl & (ADS_USER_FLAG_ENUM.ADS_UF_WORKSTATION_TRUST_ACCOUNT | ADS_USER_FLAG_ENUM.ADS_UF_SERVER_TRUST_ACCOUNT)) == 0)
+            {
+                View.Visible = false;
+                return;
+            }
+
             // The link is shown only when the force-change-password right is granted.
             if (!View.TargetObject.AllowedOperationsInfo.IsExtendedRightGranted(ExtendedRights.UserForceChangePassword))
             {
