@@ -807,6 +807,7 @@ namespace Daldalio.Adaxes.Web.ManageDirectory.Controls
             // initial modification, allows on-load generation and rebuilds the invisible editors.
             firstLoadingPerformed = false;
             isDataLoaded = false;
+            targetObjectInfo = null;
 
             foreach (IPropertyEditor editor in ViewFacade.GetAllEditors())
             {
