@@ -337,9 +337,13 @@ namespace Daldalio.Adaxes.Web.ManageDirectory.Controls.Exchange
                 throw new ArgumentNullException("parameters");
             }
 
-            // The result of this cast is dereferenced on the next line, so this path relies on
-            // being given mailbox parameters.
+            // Non-mailbox parameters have no storage quotas, so loading does nothing for them.
             var mailboxParameters = parameters as IAdmExchangeMailboxParameters;
+            if (mailboxParameters == null)
+            {
+                return;
+            }
+
             // Every field is loaded whatever its visibility or permission, so a read-only or
             // hidden field still holds the stored value.
             IAdmExchangeStorageQuotas storageQuotas = mailboxParameters.StorageQuotas;
