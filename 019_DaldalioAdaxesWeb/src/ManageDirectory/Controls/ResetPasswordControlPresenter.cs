@@ -335,7 +335,7 @@ namespace Daldalio.Adaxes.Web.ManageDirectory.Controls
 			//we don't generate the "custom access denied" since some functionality is still allowed
 			if (View.Mode == ResetPasswordControlMode.SingleObject && View.TargetObject != null)
 			{
-				// At most two entries are added; the capacity of 3 only reserves room.
+				// At most three entries are added, one per option property.
 				var notAllowedProperties = new List<string>(3);
 
 				if (!View.TargetObject.AllowedOperationsInfo.CanPropertyBeModified("userAccountControl"))
@@ -345,6 +345,10 @@ namespace Daldalio.Adaxes.Web.ManageDirectory.Controls
 				if (!View.TargetObject.AllowedOperationsInfo.CanPropertyBeModified("adm-CanNotChangePassword"))
 				{
 					notAllowedProperties.Add("adm-CanNotChangePassword");
+				}
+				if (!View.TargetObject.AllowedOperationsInfo.CanPropertyBeModified("pwdLastSet"))
+				{
+					notAllowedProperties.Add("pwdLastSet");
 				}
 
 				// When any option property is read-only for the current user, all three checkboxes
