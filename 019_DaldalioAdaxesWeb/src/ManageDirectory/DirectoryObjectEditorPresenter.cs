@@ -71,7 +71,12 @@ namespace Daldalio.Adaxes.Web.ManageDirectory
             // Change object values, if any
             if (objectValues.Count > 0)
             {
-                ModifyObject(objectValues, View.GetObjectPropertyMasks(), operationResults, out objectPath);
+                string newPath;
+                ModifyObject(objectValues, View.GetObjectPropertyMasks(), operationResults, out newPath);
+                if (newPath != null)
+                {
+                    objectPath = newPath;
+                }
             }
 
 			DisplayResults(operationResults, objectPath);
