@@ -39,6 +39,7 @@ namespace Daldalio.Adaxes.Web.ManageDirectory
 			}
 			
 			propertiesToLoad.Add("objectClass");
+			propertiesToLoad.Add("objectGuid");
 			propertiesToLoad.Add("mail");
 		}
 
