@@ -45,8 +45,11 @@ namespace Daldalio.Adaxes.Web.ManageDirectory.Pages
 					View.CurrentObjectInfo.Name);
 				// The cast throws if the loaded control is not an IDirectoryObjectEditor.
 				var objectEditor = (IDirectoryObjectEditor) View.MainControl;
-				objectEditor.OperationPerformed += ObjectEditor_OperationPerformed;
-				objectEditor.CancelUrl = GetOriginalPageUrl();
+				if (objectEditor != null)
+				{
+					objectEditor.OperationPerformed += ObjectEditor_OperationPerformed;
+					objectEditor.CancelUrl = GetOriginalPageUrl();
+				}
 			}
 		}
 
