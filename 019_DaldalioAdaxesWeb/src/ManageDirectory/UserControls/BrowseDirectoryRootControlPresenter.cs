@@ -85,8 +85,8 @@ namespace Daldalio.Adaxes.Web.ManageDirectory.UserControls
 
 
 		/// <summary>
-		/// One searcher is reused for three queries, so each step must set its own filter and scope
-		/// before running.
+		/// The count uses its own searcher, and a second searcher is reused for the two listing
+		/// queries, so each step must set its own filter and scope before running.
 		/// </summary>
 		private void LoadBusinessUnitsInfo()
 		{
@@ -113,6 +113,8 @@ namespace Daldalio.Adaxes.Web.ManageDirectory.UserControls
 
 				// From here the scope is one level, so only containers and units directly under
 				// the root are listed, unlike the subtree count above.
+				searcher = new DirectoryObjectSearcher(container);
+				searcher.CacheResults = false;
 				searcher.SearchFilter = FilterBuilder.Create("objectCategory", "container");
 				searcher.SearchScope = ADS_SCOPEENUM.ADS_SCOPE_ONELEVEL;
 				searcher.Sort = new AdmSortOption("cn", AdmSortDirection.Ascending);
