@@ -159,6 +159,7 @@ namespace Daldalio.Adaxes.Web.ManageDirectory.UserControls
 			if ((results == null) || (results.Count == 0))
 			{
 				RedirectToOriginalPage();
+				return;
 			}
 
 			// Store results in cache.
