@@ -220,11 +220,10 @@ namespace Daldalio.Adaxes.Web.ManageDirectory.UserControls
 
         private void View_Load(object sender, EventArgs args)
         {
-            // With no target object the control stays visible but no handlers are wired, so none
-            // of its buttons act.
+            // With no target object the control is hidden, since no handlers are wired.
             if (View.TargetObject == null)
             {
-                View.Visible = true;
+                View.Visible = false;
                 return;
             }
 
