@@ -1213,28 +1213,44 @@ namespace Daldalio.Adaxes.Web.PasswordSelfService.UserControls
 		private void ResendSmsVerificationCodeLinkButton_Click(object sender, EventArgs e)
 		{
 			// Always sends a new code, whatever the sent flag says.
-			if (PasswordResetManager != null)
+			try
 			{
-				PasswordResetManager.SendVerificationCode();
-				string message = string.Format(CultureInfo.CurrentCulture,
-											   PssResources.VerificationCodeIsSentTemplate,
-											   PasswordResetManager.SmsVerificationMobileNumber);
-				OperationResult operatonResult = new OperationResult(message, OperationResultType.Success);
-				View.Page.DisplayResult(operatonResult);
+				if (PasswordResetManager != null)
+				{
+					PasswordResetManager.SendVerificationCode();
+					string message = string.Format(CultureInfo.CurrentCulture,
+												   PssResources.VerificationCodeIsSentTemplate,
+												   PasswordResetManager.SmsVerificationMobileNumber);
+					OperationResult operatonResult = new OperationResult(message, OperationResultType.Success);
+					View.Page.DisplayResult(operatonResult);
+				}
+			}
+			catch (Exception error)
+			{
+				DisplayErrorOperationResult(error);
+				LoadView();
 			}
 		}
 
 		private void ResendEmailVerificationCodeLinkButton_Click(object sender, EventArgs eventArgs)
 		{
-			var manager = this.PasswordResetManager4;
-			if (manager != null)
+			try
 			{
-				manager.SendEmailVerificationCode();
-				string message = string.Format(CultureInfo.CurrentCulture,
-											   PssResources.VerificationCodeIsSentTemplate,
-											   BuildEmailsForDescription(manager.EmailVerificationAddresses));
-				OperationResult operatonResult = new OperationResult(message, OperationResultType.Success);
-				View.Page.DisplayResult(operatonResult);
+				var manager = this.PasswordResetManager4;
+				if (manager != null)
+				{
+					manager.SendEmailVerificationCode();
+					string message = string.Format(CultureInfo.CurrentCulture,
+												   PssResources.VerificationCodeIsSentTemplate,
+												   BuildEmailsForDescription(manager.EmailVerificationAddresses));
+					OperationResult operatonResult = new OperationResult(message, OperationResultType.Success);
+					View.Page.DisplayResult(operatonResult);
+				}
+			}
+			catch (Exception error)
+			{
+				DisplayErrorOperationResult(error);
+				LoadView();
 			}
 		}
 		#endregion // Control event handlers
