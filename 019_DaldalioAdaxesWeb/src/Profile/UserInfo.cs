@@ -139,6 +139,7 @@ namespace Daldalio.Adaxes.Web.Profile
             {
                 admObject = null;
                 bindUserObjectFailureReason = BindCurrentUserFailureReason.UserIsNotAuthenticated;
+                return;
             }
 
             Daldalio.Adaxes.Utils.NetworkCredentialHelper.EnsureCredentialValid(Identity.Credential);
