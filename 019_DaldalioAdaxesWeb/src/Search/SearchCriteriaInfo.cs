@@ -32,6 +32,7 @@ namespace Daldalio.Adaxes.Web.Search
 	    /// </summary>
 	    public SearchCriteriaInfo()
 	    {
+	        this.values = new List<object>();
 	    }
 
 	    /// <summary>
