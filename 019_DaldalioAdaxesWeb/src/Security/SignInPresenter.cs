@@ -87,6 +87,7 @@ namespace Daldalio.Adaxes.Web.Security
                     {
                         view.DisplayResult(new OperationResult(Res.SecurityStrings.ChangePasswordMessage, OperationResultType.Warning));
                         view.DisplayChangePasswordForm(principal.ToString());
+                        return;
                     }
                 }
                 else
