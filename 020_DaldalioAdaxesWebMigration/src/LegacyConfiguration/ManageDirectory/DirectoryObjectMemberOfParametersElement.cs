@@ -40,6 +40,11 @@ namespace Daldalio.Adaxes.Web.Migration.LegacyConfiguration.ManageDirectory
 				return false;
 			}
 
+			if (this.LdapFilter != other.LdapFilter)
+			{
+				return false;
+			}
+
 			return true;
 		}
 
