@@ -36,9 +36,9 @@ namespace Daldalio.Adaxes.Web.Migration.Migrators
 			PasswordManagementElement pwdSettings =
 				webInterface.PasswordManagementSettings;
 
-			// HomeComponent is dereferenced here before the null check below, so a null
-			// HomeComponent throws at this line.
+			// HomeComponent may be null; the flag is only used when it is present.
 			bool disabledActionsAreHidden =
+				webInterface.HomeComponent != null &&
 				!webInterface.HomeComponent.ActionsVisible;
 
 			if (webInterface.HomeComponent != null &&
