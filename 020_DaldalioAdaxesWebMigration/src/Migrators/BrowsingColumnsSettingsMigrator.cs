@@ -99,8 +99,8 @@ namespace Daldalio.Adaxes.Web.Migration.Migrators
 
 			using (new SectionMark("Columns"))
 			{
-				// Sized to all elements; skipped excluded columns leave trailing null slots in the
-				// array.
+				// Sized to all elements; trimmed to the kept columns once excluded columns are
+				// skipped.
 				var columnSettingsCollection =
 					new IAdmWebUIGridViewColumnSettings[columnCollection.Count];
 
@@ -161,6 +161,7 @@ namespace Daldalio.Adaxes.Web.Migration.Migrators
 					}
 				}
 
+				Array.Resize(ref columnSettingsCollection, index);
 				target.Columns = columnSettingsCollection;
 			}
 		}
