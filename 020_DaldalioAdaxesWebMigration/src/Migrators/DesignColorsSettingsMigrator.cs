@@ -36,7 +36,7 @@ namespace Daldalio.Adaxes.Web.Migration.Migrators
 					// Throws if the old CSS values have no "NavigationPanel.BackColor" entry.
 					string val = srcElement.CustomCssValues["NavigationPanel.BackColor"].Value;
 
-					// "#4F657E" is treated as the old default and skipped, so ActionButtonsColor
+					// "#4F657E" is treated as the old default and skipped, so Accent1Color
 					// keeps its current value.
 					if (!StringComparer.Ordinal.Equals("#4F657E", val))
 					{
@@ -44,7 +44,7 @@ namespace Daldalio.Adaxes.Web.Migration.Migrators
 						Color color = ColorTranslator.FromHtml(val);
 						color = EnsureNotLight(color);
 
-						target.ActionButtonsColor = Transform.CreateRgbColorValue(color.R, color.G, color.B);
+						target.Accent1Color = Transform.CreateRgbColorValue(color.R, color.G, color.B);
 					}
 
 					// Ends the method after the one colour; nothing below it in this block runs.
