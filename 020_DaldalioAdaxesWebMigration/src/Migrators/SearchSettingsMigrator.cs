@@ -58,9 +58,12 @@ namespace Daldalio.Adaxes.Web.Migration.Migrators
 
                     using (new SectionMark("Visible"))
                     {
-                        // Quick search has no separate default flag, so an item shows only when it
-                        // was both visible and default in the legacy quick search.
-                        searchObjectType.Visible = legacySearchObjectType.DefaultForQuickSearch && legacySearchObjectType.VisibleForQuickSearch;
+                        searchObjectType.Visible = legacySearchObjectType.VisibleForQuickSearch;
+                    }
+
+                    using (new SectionMark("SearchByDefault"))
+                    {
+                        searchObjectType.SearchByDefault = legacySearchObjectType.DefaultForQuickSearch;
                     }
 
                     quickSearchObjectTypes.Add(searchObjectType);
