@@ -424,21 +424,20 @@ namespace Daldalio.Adaxes.Web.Migration.Migrators
                 "daldalio.adaxes/web.ui");
 
                 // The actions group runs whenever the web.ui section exists. HomeComponent only
-                // decides the value of homePageEnabled.
+                // decides the value of homePageDisabled.
                 if (sourceWebInterfaceSection != null)
                 {
-                    // If HomeComponent is missing, homePageEnabled stays false. In that case
+                    // If HomeComponent is missing, homePageDisabled stays false. In that case
                     // target.HomePageEnabled is not written here, and ActionsSettingsMigrator is
                     // still given false.
-                    bool homePageEnabled = false;
+                    bool homePageDisabled = false;
                     if (sourceWebInterfaceSection.HomeComponent != null)
                     {
                         using (new SectionMark("HomePageEnabled"))
                         {
-                            // One expression writes target.HomePageEnabled and also keeps the same
-                            // value for the actions migrator, so both always agree.
-                            homePageEnabled = target.HomePageEnabled
-                                = !sourceWebInterfaceSection.HomeComponent.Enabled;
+                            // The actions migrator takes the opposite of target.HomePageEnabled.
+                            target.HomePageEnabled = sourceWebInterfaceSection.HomeComponent.Enabled;
+                            homePageDisabled = !sourceWebInterfaceSection.HomeComponent.Enabled;
                         }
                     }
 
@@ -446,7 +445,7 @@ namespace Daldalio.Adaxes.Web.Migration.Migrators
                     // The value passed to the migrator comes from the source. SetDefaultsCore
                     // always passes true.
                     ActionsSettingsMigrator migrator =
-                        new ActionsSettingsMigrator(settings, homePageEnabled);
+                        new ActionsSettingsMigrator(settings, homePageDisabled);
 
                     migrator.Migrate(sourceWebInterfaceSection);
                     target.ActionsSettings = settings;
