@@ -36,7 +36,7 @@ namespace Daldalio.Adaxes.Web.Common.Utils.Localization
 
             // The client description is resolved to a system TimeZoneInfo once, when the object is
             // constructed.
-            this.timeZoneInfo = timeZoneInfoProvider.GetTimeZoneInfo(timeZoneInfo);
+            this.timeZoneInfo = timeZoneInfoProvider.GetTimeZoneInfo(timeZoneInfo) ?? TimeZoneInfo.Utc;
             this.cultureInfo = cultureInfo;
             this.resourceProvider = resourceProvider;
         }
