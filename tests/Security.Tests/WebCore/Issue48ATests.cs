@@ -1,0 +1,23 @@
+using System.Collections.Generic;
+using Daldalio.Adaxes.Web.Core.ListView;
+using Xunit;
+
+namespace Security.Tests.WebCore
+{
+    /// <summary>
+    /// Issue 48 (group A): 014's list view sort parameters used as hash keys.
+    /// </summary>
+    public class Issue48ATests
+    {
+        [Fact]
+        public void SortParams_ColumnsDifferingOnlyInCase_FindEachOtherInAHashSet()
+        {
+            var set = new HashSet<ListViewSortParams>
+            {
+                new ListViewSortParams("displayName", ListViewSortDirection.Asc),
+            };
+
+            Assert.Contains(new ListViewSortParams("DisplayName", ListViewSortDirection.Asc), set);
+        }
+    }
+}
