@@ -64,6 +64,7 @@ namespace Daldalio.Adaxes.Web.App.Core.Controllers
             var cookie = new CookieHeaderValue(AuthTokenCookieKey, token);
             cookie.Expires = DateTime.Now.AddHours(1);
             cookie.Path = "/";
+            cookie.Secure = Request.RequestUri.Scheme == Uri.UriSchemeHttps;
             response.Headers.AddCookies(new CookieHeaderValue[] { cookie });
             return response;
         }
