@@ -383,7 +383,8 @@ namespace Daldalio.Adaxes.Web.App.AccessControl.Controllers
             {
                 Value = authenticationToken,
                 Expires = DateTime.Now.AddHours(1),
-                Path = "/"
+                Path = "/",
+                Secure = Request.IsSecureConnection
             };
 
             Response.Cookies.Add(authTokenCookie);
