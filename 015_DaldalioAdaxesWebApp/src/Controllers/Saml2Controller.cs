@@ -339,7 +339,7 @@ namespace Daldalio.Adaxes.Web.App.Controllers
 			Response.Cookies.Append(
 				authTokenCookieKey,
 				authenticationToken,
-				new CookieOptions { Expires = DateTime.Now.AddHours(1), Path = "/" });
+				new CookieOptions { Expires = DateTime.Now.AddHours(1), Path = "/", Secure = Request.IsHttps });
 		}
 
 		private ISamlAuthenticator GetSamlAuthenticator(IAdaxesService service, string configurationName)
