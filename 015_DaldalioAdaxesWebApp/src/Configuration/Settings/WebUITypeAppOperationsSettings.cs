@@ -556,9 +556,8 @@ public class WebUITypeAppOperationsSettings : HostAppOperationsSettings
 
                     if (action.FormCustomization.OverrideDefaults)
                     {
-                        // Create forms with overridden defaults go through the modify path, so
-                        // their properties also become modifiable for that type.
-                        InitFromModifyView(action.FormCustomization.CustomizedView, action.ObjectType);
+                        // Create forms use the create path, which only makes properties readable.
+                        InitFromCreateView(action.FormCustomization.CustomizedView);
                     }
 
                     break;
