@@ -129,7 +129,7 @@ namespace Daldalio.Adaxes.Web.App.Directory.CustomCommands.Api
             // ItemNotFoundException, keeping its message and inner exception.
             try
             {
-                return customCommandContainer.GetCustomCommand(customCommandId, throwIfNotFound: false);
+                return customCommandContainer.GetCustomCommand(customCommandId, suppressNotFoundException: false);
             }
             catch (DirectoryObjectNotFoundException e)
             {
