@@ -354,7 +354,7 @@ namespace Daldalio.Adaxes.Web.App.Directory.Controllers
 		{
 			if (createComputerModel.IsPreWindows2000Computer)
 			{
-				// for preWin2k computer we should set its password equal to lowercased common name + $
+				// for preWin2k computer we should set its password equal to lowercased common name
 				var cnModification = properties.FirstOrDefault(x => x.PropertyName.Equals("cn", StringComparison.OrdinalIgnoreCase));
 
 				if (cnModification != null)
@@ -363,9 +363,9 @@ namespace Daldalio.Adaxes.Web.App.Directory.Controllers
 
 					if (values != null && values.Length > 0)
 					{
-						// Example: cn "WS01" gives password "ws01$". A value that is not a string
+						// Example: cn "WS01" gives password "ws01". A value that is not a string
 						// throws InvalidCastException here.
-						var defaultPassword = ((string)values[0]).ToLowerInvariant() + "$";
+						var defaultPassword = ((string)values[0]).ToLowerInvariant();
 						properties.Add(new DirectoryPropertyModification(
 							"unicodePwd", DirectoryValueType.DirectoryString, new object[] { defaultPassword }));
 					}
