@@ -35,7 +35,7 @@ namespace Daldalio.Adaxes.Web.UI.UserControls.ManageDirectory
 		{
 			IDictionary<string, object[]> values = base.GetNewObjectPropertyValues();
 
-			// pre-Windows 2000 computer password must be the same as computer name in lowercase with $ (dollar sign) appended.
+			// pre-Windows 2000 computer password must be the same as computer name in lowercase.
 			CheckBox preWin2000ComputerCheckBox = (CheckBox)this.PreWin2000Editor.FindControl("PreWindows2000ComputerCheckBox");
 			// The password is set only when the box is checked and a name was entered; otherwise
 			// the values pass through unchanged.
@@ -44,8 +44,8 @@ namespace Daldalio.Adaxes.Web.UI.UserControls.ManageDirectory
 				object[] cn = values["cn"];
 				if (cn != null && cn.Length > 0)
 				{
-					// Example: the name "WS01" gives the password "ws01$".
-					string password = ((string)cn[0]).ToLowerInvariant() + "$";
+					// Example: the name "WS01" gives the password "ws01".
+					string password = ((string)cn[0]).ToLowerInvariant();
 					values["unicodePwd"] = new object[] { AdsiConvert.ConvertPasswordToUnicodePwd(password) };
 				}
 			}
