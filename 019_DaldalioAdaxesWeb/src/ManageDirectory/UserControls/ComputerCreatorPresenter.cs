@@ -37,15 +37,15 @@ namespace Daldalio.Adaxes.Web.ManageDirectory.UserControls
 
 			IComputerCreator view = (IComputerCreator)View;
 
-			// For a pre-Windows 2000 computer, the initial password is the lowercased cn followed
-			// by "$". For example, "PC01" gives "pc01$".
+			// For a pre-Windows 2000 computer, the initial password is the lowercased cn. For
+			// example, "PC01" gives "pc01".
 			if (view.IsPreWindows2000ComputerChecked && modifications.ContainsKey("cn"))
 			{
 				object[] cnArray = modifications["cn"].Values;
 				if (cnArray != null && cnArray.Length > 0)
 				{
 					string name = (string)cnArray[0];
-					name = name.ToLowerInvariant() + '$';
+					name = name.ToLowerInvariant();
 					modifications["unicodePwd"] = new PropertyModification("unicodePwd", AdsiConvert.ConvertPasswordToUnicodePwd(name));
 				}
 			}
