@@ -309,9 +309,13 @@ namespace Daldalio.Adaxes.Web.Core.Directory.EditValues.Api
 
         private async Task<PropertyValuesDto[]> PrepareValuesForService(PropertyValuesDto[] valuesToSet, IEditDirectoryValuesSession session)
         {
-            // This assumes each property value array is non-null.
             foreach (var propValues in valuesToSet)
             {
+                if (propValues.Values == null)
+                {
+                    continue;
+                }
+
                 foreach (var v in propValues.Values)
                 {
                     BinaryBlobDto blob = v.Value as BinaryBlobDto;
