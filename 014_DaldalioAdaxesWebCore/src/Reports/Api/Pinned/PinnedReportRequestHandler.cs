@@ -68,7 +68,7 @@ namespace Daldalio.Adaxes.Web.Core.Reports.Api.Pinned
             }
             catch (InvalidOperationException)
             {
-                if (_authUserProvider.GetAuthUserInfo().IsFromManagedDomain)
+                if (!_authUserProvider.GetAuthUserInfo().IsFromManagedDomain)
                     return Array.Empty<PinnedReportDto>();
 
                 try
