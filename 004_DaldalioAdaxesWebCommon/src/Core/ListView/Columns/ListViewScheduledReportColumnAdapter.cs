@@ -67,7 +67,7 @@ namespace Daldalio.Adaxes.Web.Common.Core.ListView.Columns
 			{
 				return null;
 			}
-			return reportScheduledTask.ScheduledTaskInfo.DisplayName;
+			return reportScheduledTask.ScheduledTaskInfo?.DisplayName;
 		}
 
 		/// <summary>
@@ -94,6 +94,10 @@ namespace Daldalio.Adaxes.Web.Common.Core.ListView.Columns
 				}
 
 				ReportScheduledTaskInfo reportTaskInfo = reportScheduledTask.ScheduledTaskInfo;
+				if (reportTaskInfo == null)
+				{
+					return null;
+				}
 				// The recurrence value is used as the group's order, so groups are arranged by how
 				// often the task runs rather than by name.
 				return new ListViewGroup(reportTaskInfo.DisplayName, (int)reportTaskInfo.Recurrence);
