@@ -43,7 +43,7 @@ namespace Daldalio.Adaxes.Web.App.PasswordSelfService.Controllers
         // So an RFC3966 mobile number is likely to be acceptable across various systems.
         // Our default regular expression is somewhat boarder than RFC3966.
         private const string defaultMobileNumberRegEx
-            = @"^\+?([\(\)\.\-\ ]*\d+[\(\)\.\-\ ]*)+$";
+            = @"^\+?[\(\)\.\-\ ]*\d[\d\(\)\.\-\ ]*$";
 
         private const string defaultEmailRegEx
             = @"^[^@]+@([a-zA-Z0-9_\-]+\.)+[a-zA-Z0-9_\-]+$";
@@ -276,7 +276,8 @@ namespace Daldalio.Adaxes.Web.App.PasswordSelfService.Controllers
             this.EnsurePssComponentIsEnabled();
 
             var session = this.GetSession(itemId: id);
-            return StringComparer.Ordinal.Equals(session.VerificationCode, model.CodeToVerify);
+            return session.VerificationCode != null &&
+                StringComparer.Ordinal.Equals(session.VerificationCode, model.CodeToVerify);
         }
 
         [HttpPost]
