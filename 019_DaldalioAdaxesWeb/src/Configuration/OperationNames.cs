@@ -105,7 +105,7 @@ namespace Daldalio.Adaxes.Web.Configuration
 			}
 
 			// One (only fisrt!) of names is custom command
-			if ( !IsCustomCommandName(name2) )
+			if ( String.IsNullOrEmpty(name2) || !IsCustomCommandName(name2) )
 			{
 				return false;
 			}
