@@ -401,7 +401,7 @@ namespace Daldalio.Adaxes.Web.Export {
 		/// Return vCard string representation
 		/// </summary>
 		/// <returns>String representation of creates vCard</returns>
-		public string ToString() {
+		public override string ToString() {
 			StringBuilder vCardString = new StringBuilder();
 
 			vCardString.Append("BEGIN:VCARD");
