@@ -105,11 +105,7 @@ public class VCard
         }
     }
 
-    /// <summary>
-    /// Hides object.ToString with "new", so a call through an object reference returns the default
-    /// text, not the card.
-    /// </summary>
-    public new string ToString()
+    public override string ToString()
     {
         var str = new StringBuilder();
         str.Append("BEGIN:VCARD");
