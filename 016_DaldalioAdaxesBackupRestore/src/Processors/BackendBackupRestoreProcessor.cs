@@ -322,8 +322,7 @@ namespace Daldalio.Adaxes.BackupRestore.Processors
 				// Every occurrence of the live base DN at the tail of a DN is replaced by a fixed
 				// placeholder, so the file does not depend on where the base container lived. On
 				// restore the placeholder is mapped to the restore container.
-				ReplaceTailStringModifier item = new ReplaceTailStringModifier(exportContext.BaseObjectDN, exportContext.BaseObjectDNReplacement);
-				exportContext.postExportModifiers.Add(item);
+				exportContext.postExportModifiers.Add(new ReplaceTailStringModifier(exportContext.BaseObjectDN, exportContext.BaseObjectDNReplacement));
 			}
 		}
 
@@ -341,11 +340,11 @@ namespace Daldalio.Adaxes.BackupRestore.Processors
 					string filter = FilterBuilder.Create("adm-DirectoryType", ((int)directoryType).ToString(CultureInfo.InvariantCulture));
 					searchResultEntryCollection = new LdapSearchHelper(connection).FetchOneLevelChildren(context.ServiceInfo.BackendInfo.ManagedDomainsBaseContainerDN, filter, false, "1.1");
 				}
-				foreach (SearchResultEntry item in searchResultEntryCollection)
+				foreach (SearchResultEntry domainEntry in searchResultEntryCollection)
 				{
-					DN dN = new DN(item.DistinguishedName);
+					DN dN = new DN(domainEntry.DistinguishedName);
 					using FileStream outputStream = System.IO.File.Create(Path.Combine(GetProcessorDirPath(context.ArchiveTmpDirectory), string.Format(CultureInfo.InvariantCulture, "ManagedDomainsContent-{0}.ldif", dN.Leaf)));
-					new AzureManagedDomainContentBackupRestore(context.ServiceAdministratorCredential, context.ServiceInfo.BackendInfo.InstanceInfo, context.ServiceInfo.BackendSchema, item.DistinguishedName).Backup(outputStream);
+					new AzureManagedDomainContentBackupRestore(context.ServiceAdministratorCredential, context.ServiceInfo.BackendInfo.InstanceInfo, context.ServiceInfo.BackendSchema, domainEntry.DistinguishedName).Backup(outputStream);
 				}
 			}
 		}
@@ -567,15 +566,15 @@ namespace Daldalio.Adaxes.BackupRestore.Processors
 				// records that lack the attribute.
 				if (backupRestoreContext.CrossProcessorData.ContainsKey("AttributeAliasesToRestore"))
 				{
-					object[] attributeValues = new object[1] { backupRestoreContext.CrossProcessorData["AttributeAliasesToRestore"] };
-					AddAttributeModifier item = new AddAttributeModifier("adm-AttributeAliases", attributeValues, "adm-ConfigurationSetSettings");
-					importContext.PreImportModifiers.Add(item);
+					object[] aliasValues = new object[1] { backupRestoreContext.CrossProcessorData["AttributeAliasesToRestore"] };
+					AddAttributeModifier aliasesModifier = new AddAttributeModifier("adm-AttributeAliases", aliasValues, "adm-ConfigurationSetSettings");
+					importContext.PreImportModifiers.Add(aliasesModifier);
 				}
 				if (backupRestoreContext.CrossProcessorData.ContainsKey("AttributeFriendlyNamesToRestore"))
 				{
-					object[] attributeValues2 = (object[])backupRestoreContext.CrossProcessorData["AttributeFriendlyNamesToRestore"];
-					AddAttributeModifier item2 = new AddAttributeModifier("adm-AttributeFriendlyNames", attributeValues2, "adm-ConfigurationSetSettings");
-					importContext.PreImportModifiers.Add(item2);
+					object[] friendlyNameValues = (object[])backupRestoreContext.CrossProcessorData["AttributeFriendlyNamesToRestore"];
+					AddAttributeModifier friendlyNamesModifier = new AddAttributeModifier("adm-AttributeFriendlyNames", friendlyNameValues, "adm-ConfigurationSetSettings");
+					importContext.PreImportModifiers.Add(friendlyNamesModifier);
 				}
 				// If ReadLicense returns a license, it is added back in place of the
 				// adm-LicenseInfo value that backup excluded. AddAttributeModifier skips records
@@ -631,8 +630,7 @@ namespace Daldalio.Adaxes.BackupRestore.Processors
 				importContext.caption = Strings.RestoreReports;
 				importContext.baseContainerDNReplacement = "[ReportsRootReplacement-{86962A79-CE21-4156-B8DC-697B49505789}]";
 				AddCommonModifiers(importContext, backupRestoreContext);
-				FixRequiredDNAttributeModifier item = new FixRequiredDNAttributeModifier("adm-TrusteeRoleCondition", "adm-TrusteeRole");
-				importContext.preImportModifiers.Add(item);
+				importContext.preImportModifiers.Add(new FixRequiredDNAttributeModifier("adm-TrusteeRoleCondition", "adm-TrusteeRole"));
 				return importContext;
 			}
 
@@ -682,25 +680,18 @@ namespace Daldalio.Adaxes.BackupRestore.Processors
 			{
 				if (backupRestoreContext.ArchiveInfo.ServiceVersion <= new Version(2, 6, 6513))
 				{
-					ReplaceTailStringModifier item = new ReplaceTailStringModifier(importContext.BaseContainerDN, importContext.BaseContainerDNReplacement);
-					importContext.preImportModifiers.Add(item);
+					importContext.preImportModifiers.Add(new ReplaceTailStringModifier(importContext.BaseContainerDN, importContext.BaseContainerDNReplacement));
 				}
-				ReplaceTailStringModifier item2 = new ReplaceTailStringModifier(importContext.BaseContainerDNReplacement, importContext.RestoreBaseContainerDN);
-				importContext.preImportModifiers.Add(item2);
-				FixDNWithUnsafeCharsModifier item3 = new FixDNWithUnsafeCharsModifier(importContext.RestoreBaseContainerDN);
-				importContext.preImportModifiers.Add(item3);
-				FixConflictedNamesModifier item4 = new FixConflictedNamesModifier();
-				importContext.preImportModifiers.Add(item4);
-				RemoveTombstoneDNsModifier item5 = new RemoveTombstoneDNsModifier();
-				importContext.preImportModifiers.Add(item5);
-				MoveDNModificationToEndModifier item6 = new MoveDNModificationToEndModifier();
-				importContext.preImportModifiers.Add(item6);
+				importContext.preImportModifiers.Add(new ReplaceTailStringModifier(importContext.BaseContainerDNReplacement, importContext.RestoreBaseContainerDN));
+				importContext.preImportModifiers.Add(new FixDNWithUnsafeCharsModifier(importContext.RestoreBaseContainerDN));
+				importContext.preImportModifiers.Add(new FixConflictedNamesModifier());
+				importContext.preImportModifiers.Add(new RemoveTombstoneDNsModifier());
+				importContext.preImportModifiers.Add(new MoveDNModificationToEndModifier());
 			}
 
 			private static void AddBusinessRuleSpecificModifiers(ImportContext importContext)
 			{
-				FixRequiredDNAttributeModifier item = new FixRequiredDNAttributeModifier("adm-TrusteeRoleCondition", "adm-TrusteeRole");
-				importContext.preImportModifiers.Add(item);
+				importContext.preImportModifiers.Add(new FixRequiredDNAttributeModifier("adm-TrusteeRoleCondition", "adm-TrusteeRole"));
 			}
 		}
 
@@ -717,9 +708,9 @@ namespace Daldalio.Adaxes.BackupRestore.Processors
 					// BackupAdditionalContent. Appending RestoreBaseContainerDN restores the
 					// content under the domain's copy in the restore container, before the swap.
 					// For example "ManagedDomainsContent-CN=d1" gives "CN=d1,<restore DN>".
-					string text = Path.GetFileNameWithoutExtension(fileInfo.FullName).Substring("ManagedDomainsContent-".Length) + "," + RestoreBaseContainerDN;
+					string restoredDomainDN = Path.GetFileNameWithoutExtension(fileInfo.FullName).Substring("ManagedDomainsContent-".Length) + "," + RestoreBaseContainerDN;
 					using FileStream fileStream = System.IO.File.OpenRead(fileInfo.FullName);
-					new AzureManagedDomainContentBackupRestore(context.ServiceAdministratorCredential, context.ServiceInfo.BackendInfo.InstanceInfo, context.ServiceInfo.BackendSchema, text).Restore(fileStream, CancellationToken.None);
+					new AzureManagedDomainContentBackupRestore(context.ServiceAdministratorCredential, context.ServiceInfo.BackendInfo.InstanceInfo, context.ServiceInfo.BackendSchema, restoredDomainDN).Restore(fileStream, CancellationToken.None);
 				}
 			}
 		}
@@ -852,9 +843,9 @@ namespace Daldalio.Adaxes.BackupRestore.Processors
 
 			private static byte[] GetDefaultServiceAdministratorSid(Sid defaultServiceAdministratorSid)
 			{
-				byte[] array = new byte[defaultServiceAdministratorSid.BinaryLength];
-				defaultServiceAdministratorSid.GetBinaryForm(array, 0);
-				return array;
+				byte[] binarySid = new byte[defaultServiceAdministratorSid.BinaryLength];
+				defaultServiceAdministratorSid.GetBinaryForm(binarySid, 0);
+				return binarySid;
 			}
 		}
 
@@ -862,13 +853,13 @@ namespace Daldalio.Adaxes.BackupRestore.Processors
 		{
 			public override bool ModifyRecord(ref LdifRecord ldifRecord, ILdifRecordModifierContext context)
 			{
-				bool flag = false;
+				bool modified = false;
 				// The record DN and every string value are passed through DNNormalizer. The
 				// modifier reports a change if any of them was rewritten.
 				if (DNNormalizer.Normalize(ldifRecord.DN, out var normalizedDN))
 				{
 					ldifRecord = new LdifRecord(normalizedDN, ldifRecord.Content);
-					flag = true;
+					modified = true;
 				}
 				if (ldifRecord.Content.ContentType == LdifContentType.Add)
 				{
@@ -876,7 +867,7 @@ namespace Daldalio.Adaxes.BackupRestore.Processors
 					{
 						if (ProcessDirectoryAttribute(attribute))
 						{
-							flag = true;
+							modified = true;
 						}
 					}
 				}
@@ -886,26 +877,26 @@ namespace Daldalio.Adaxes.BackupRestore.Processors
 					{
 						if (ProcessDirectoryAttribute(modification))
 						{
-							flag = true;
+							modified = true;
 						}
 					}
 				}
-				return flag;
+				return modified;
 			}
 
 			private static bool ProcessDirectoryAttribute(DirectoryAttribute attribute)
 			{
-				bool result = false;
+				bool modified = false;
 				for (int i = 0; i < attribute.Count; i++)
 				{
-					string text = attribute[i] as string;
-					if (text != null && DNNormalizer.Normalize(text, out var normalizedDN))
+					string stringValue = attribute[i] as string;
+					if (stringValue != null && DNNormalizer.Normalize(stringValue, out var normalizedDN))
 					{
 						attribute[i] = normalizedDN;
-						result = true;
+						modified = true;
 					}
 				}
-				return result;
+				return modified;
 			}
 		}
 
@@ -921,7 +912,7 @@ namespace Daldalio.Adaxes.BackupRestore.Processors
 					return false;
 				}
 				LdifAddContent ldifAddContent = (LdifAddContent)ldifRecord.Content;
-				List<DirectoryAttribute> list = null;
+				List<DirectoryAttribute> dnAttributes = null;
 				foreach (DirectoryAttribute attribute in ldifAddContent.Attributes)
 				{
 					AttributeType attributeType;
@@ -939,30 +930,30 @@ namespace Daldalio.Adaxes.BackupRestore.Processors
 					// are dropped without being re-sent.
 					if (attributeType.Syntax.Type == SyntaxType.DN && !StringComparer.OrdinalIgnoreCase.Equals("distinguishedName", attribute.Name))
 					{
-						if (list == null)
+						if (dnAttributes == null)
 						{
-							list = new List<DirectoryAttribute>();
+							dnAttributes = new List<DirectoryAttribute>();
 						}
-						list.Add(attribute);
+						dnAttributes.Add(attribute);
 					}
 				}
-				if (list == null)
+				if (dnAttributes == null)
 				{
 					return false;
 				}
-				foreach (DirectoryAttribute item in list)
+				foreach (DirectoryAttribute dnAttribute in dnAttributes)
 				{
-					ldifAddContent.Attributes.Remove(item);
-					AttributeType attributeType2 = backupRestoreModifierContext.Schema.GetAttributeType(item.Name);
-					if (NonWritableAttributest.Contains(item.Name) || !attributeType2.CanWrite)
+					ldifAddContent.Attributes.Remove(dnAttribute);
+					AttributeType dnAttributeType = backupRestoreModifierContext.Schema.GetAttributeType(dnAttribute.Name);
+					if (NonWritableAttributest.Contains(dnAttribute.Name) || !dnAttributeType.CanWrite)
 					{
 						continue;
 					}
 					DirectoryAttributeModification directoryAttributeModification = new DirectoryAttributeModification();
-					directoryAttributeModification.Name = item.Name;
+					directoryAttributeModification.Name = dnAttribute.Name;
 					// A single-valued attribute uses Replace and a multi-valued one uses Add. A
 					// modification with no values is skipped.
-					if (attributeType2.SingleValued)
+					if (dnAttributeType.SingleValued)
 					{
 						directoryAttributeModification.Operation = DirectoryAttributeOperation.Replace;
 					}
@@ -970,7 +961,7 @@ namespace Daldalio.Adaxes.BackupRestore.Processors
 					{
 						directoryAttributeModification.Operation = DirectoryAttributeOperation.Add;
 					}
-					directoryAttributeModification.AddRange(item.GetValues(typeof(string)));
+					directoryAttributeModification.AddRange(dnAttribute.GetValues(typeof(string)));
 					if (directoryAttributeModification.Count != 0)
 					{
 						LdifModifyContent ldifModifyContent = new LdifModifyContent();
@@ -1180,25 +1171,25 @@ namespace Daldalio.Adaxes.BackupRestore.Processors
 			// names of one run belong together. The result depends on the local clock and looks
 			// like "_Restore{01/02/2025 13:45:10}". Two runs in the same second would produce the
 			// same names.
-			string text = DateTime.Now.ToString(CultureInfo.InvariantCulture);
-			string str = "_Restore{" + text + "}";
-			string str2 = "_Rollback{" + text + "}";
+			string timestamp = DateTime.Now.ToString(CultureInfo.InvariantCulture);
+			string restoreSuffix = "_Restore{" + timestamp + "}";
+			string rollbackSuffix = "_Rollback{" + timestamp + "}";
 			bool restoreApprovalRequests = context.RestoreApprovalRequests;
 			if (restoreApprovalRequests)
 			{
 				// When standalone status is not cached, it is queried from the server. On a
 				// service that is not standalone, approval requests are not restored and only
 				// their container settings are applied further down.
-				bool valueOrDefault;
+				bool isStandAlone;
 				if (!context.ServiceInfo.IsStandAlong.HasValue)
 				{
-                    valueOrDefault = ServiceInfo.DetermineIsStandAloneService(context.ServiceInfo.BackendInfo.InstanceInfo.Server, context.ServiceAdministratorCredential);
+                    isStandAlone = ServiceInfo.DetermineIsStandAloneService(context.ServiceInfo.BackendInfo.InstanceInfo.Server, context.ServiceAdministratorCredential);
 				}
 				else
 				{
-					valueOrDefault = context.ServiceInfo.IsStandAlong.Value;
+					isStandAlone = context.ServiceInfo.IsStandAlong.Value;
 				}
-				if (!valueOrDefault)
+				if (!isStandAlone)
 				{
 					restoreApprovalRequests = false;
 					Logger.Log(30014);
@@ -1216,62 +1207,62 @@ namespace Daldalio.Adaxes.BackupRestore.Processors
 			string tmpContainerDN = GetTmpContainerDN(context.ServiceInfo.BackendInfo.ReplicatedPartitionDN);
 			DeleteContainer(context, tmpContainerDN);
 			CreateContainer(context, tmpContainerDN);
-			string tmpContainerDN2 = GetTmpContainerDN(context.ServiceInfo.BackendInfo.LocalPartitionDN);
-			DeleteContainer(context, tmpContainerDN2);
-			CreateContainer(context, tmpContainerDN2);
+			string localTmpContainerDN = GetTmpContainerDN(context.ServiceInfo.BackendInfo.LocalPartitionDN);
+			DeleteContainer(context, localTmpContainerDN);
+			CreateContainer(context, localTmpContainerDN);
 			// Each context is added to contextsToRollback before its import runs, so a failure in
 			// the middle of a category is still visible to RollBackRestore. Whether it is actually
 			// undone depends on NeedToRollback.
-			ImportContext contextForAccessControl = ImportContext.GetContextForAccessControl(context, str, str2, tmpContainerDN);
+			ImportContext contextForAccessControl = ImportContext.GetContextForAccessControl(context, restoreSuffix, rollbackSuffix, tmpContainerDN);
 			contextsToRollback.Add(contextForAccessControl);
 			ImportObjects(context, contextForAccessControl);
-			ImportContext contextForBusinessRules = ImportContext.GetContextForBusinessRules(context, str, str2, tmpContainerDN);
+			ImportContext contextForBusinessRules = ImportContext.GetContextForBusinessRules(context, restoreSuffix, rollbackSuffix, tmpContainerDN);
 			contextsToRollback.Add(contextForBusinessRules);
 			ImportObjects(context, contextForBusinessRules);
-			ImportContext contextForBusinessUnits = ImportContext.GetContextForBusinessUnits(context, str, str2, tmpContainerDN);
+			ImportContext contextForBusinessUnits = ImportContext.GetContextForBusinessUnits(context, restoreSuffix, rollbackSuffix, tmpContainerDN);
 			contextsToRollback.Add(contextForBusinessUnits);
 			ImportObjects(context, contextForBusinessUnits);
-			ImportContext contextForPasswordSelfService = ImportContext.GetContextForPasswordSelfService(context, str, str2, tmpContainerDN);
+			ImportContext contextForPasswordSelfService = ImportContext.GetContextForPasswordSelfService(context, restoreSuffix, rollbackSuffix, tmpContainerDN);
 			contextsToRollback.Add(contextForPasswordSelfService);
 			ImportObjects(context, contextForPasswordSelfService);
-			ImportContext contextForExtendingObjects = ImportContext.GetContextForExtendingObjects(context, str, str2, tmpContainerDN);
+			ImportContext contextForExtendingObjects = ImportContext.GetContextForExtendingObjects(context, restoreSuffix, rollbackSuffix, tmpContainerDN);
 			contextsToRollback.Add(contextForExtendingObjects);
 			ImportObjects(context, contextForExtendingObjects);
-			ImportContext contextForManagedDomains = ImportContext.GetContextForManagedDomains(context, str, str2, tmpContainerDN);
+			ImportContext contextForManagedDomains = ImportContext.GetContextForManagedDomains(context, restoreSuffix, rollbackSuffix, tmpContainerDN);
 			contextsToRollback.Add(contextForManagedDomains);
 			ImportObjects(context, contextForManagedDomains);
-			ImportContext contextForPropertyPatterns = ImportContext.GetContextForPropertyPatterns(context, str, str2, tmpContainerDN);
+			ImportContext contextForPropertyPatterns = ImportContext.GetContextForPropertyPatterns(context, restoreSuffix, rollbackSuffix, tmpContainerDN);
 			contextsToRollback.Add(contextForPropertyPatterns);
 			ImportObjects(context, contextForPropertyPatterns);
-			ImportContext contextForCustomCommands = ImportContext.GetContextForCustomCommands(context, str, str2, tmpContainerDN);
+			ImportContext contextForCustomCommands = ImportContext.GetContextForCustomCommands(context, restoreSuffix, rollbackSuffix, tmpContainerDN);
 			contextsToRollback.Add(contextForCustomCommands);
 			ImportObjects(context, contextForCustomCommands);
-			ImportContext contextForWebUISettings = ImportContext.GetContextForWebUISettings(context, str, str2, tmpContainerDN);
+			ImportContext contextForWebUISettings = ImportContext.GetContextForWebUISettings(context, restoreSuffix, rollbackSuffix, tmpContainerDN);
 			contextsToRollback.Add(contextForWebUISettings);
 			ImportObjects(context, contextForWebUISettings);
-			ImportContext contextForConfigurationSetSettings = ImportContext.GetContextForConfigurationSetSettings(context, str, str2, tmpContainerDN);
+			ImportContext contextForConfigurationSetSettings = ImportContext.GetContextForConfigurationSetSettings(context, restoreSuffix, rollbackSuffix, tmpContainerDN);
 			contextsToRollback.Add(contextForConfigurationSetSettings);
 			ImportObjects(context, contextForConfigurationSetSettings);
-			ImportContext contextForScheduledTasks = ImportContext.GetContextForScheduledTasks(context, str, str2, tmpContainerDN);
+			ImportContext contextForScheduledTasks = ImportContext.GetContextForScheduledTasks(context, restoreSuffix, rollbackSuffix, tmpContainerDN);
 			contextsToRollback.Add(contextForScheduledTasks);
 			ImportObjects(context, contextForScheduledTasks);
-			ImportContext contextForSmsSettings = ImportContext.GetContextForSmsSettings(context, str, str2, tmpContainerDN);
+			ImportContext contextForSmsSettings = ImportContext.GetContextForSmsSettings(context, restoreSuffix, rollbackSuffix, tmpContainerDN);
 			contextsToRollback.Add(contextForSmsSettings);
 			ImportObjects(context, contextForSmsSettings);
-			ImportContext contextForSelfServiceClientSettings = ImportContext.GetContextForSelfServiceClientSettings(context, str, str2, tmpContainerDN);
+			ImportContext contextForSelfServiceClientSettings = ImportContext.GetContextForSelfServiceClientSettings(context, restoreSuffix, rollbackSuffix, tmpContainerDN);
 			contextsToRollback.Add(contextForSelfServiceClientSettings);
 			ImportObjects(context, contextForSelfServiceClientSettings);
 			// This context is built even when approval requests are skipped, because
 			// RestoreApprovalRequestContainerProperties needs its file name and DNs. It is not
 			// added to the rollback list in that case, because its container is modified in place.
-			ImportContext contextForApprovalRequests = ImportContext.GetContextForApprovalRequests(context, str, str2, tmpContainerDN);
+			ImportContext contextForApprovalRequests = ImportContext.GetContextForApprovalRequests(context, restoreSuffix, rollbackSuffix, tmpContainerDN);
 			if (restoreApprovalRequests)
 			{
 				contextsToRollback.Add(contextForApprovalRequests);
 				ImportObjects(context, contextForApprovalRequests);
-				// The command queue is the only category placed under tmpContainerDN2, the
+				// The command queue is the only category placed under localTmpContainerDN, the
 				// local-partition temporary container.
-				ImportContext contextForCommandQueue = ImportContext.GetContextForCommandQueue(context, str, str2, tmpContainerDN2);
+				ImportContext contextForCommandQueue = ImportContext.GetContextForCommandQueue(context, restoreSuffix, rollbackSuffix, localTmpContainerDN);
 				contextsToRollback.Add(contextForCommandQueue);
 				ImportObjects(context, contextForCommandQueue);
 			}
@@ -1279,16 +1270,16 @@ namespace Daldalio.Adaxes.BackupRestore.Processors
 			{
 				RestoreApprovalRequestContainerProperties(context, contextForApprovalRequests);
 			}
-			ImportContext contextForServiceLog = ImportContext.GetContextForServiceLog(context, str, str2, tmpContainerDN);
+			ImportContext contextForServiceLog = ImportContext.GetContextForServiceLog(context, restoreSuffix, rollbackSuffix, tmpContainerDN);
 			contextsToRollback.Add(contextForServiceLog);
 			ImportObjects(context, contextForServiceLog);
-			ImportContext contextForCloudServicesContainer = ImportContext.GetContextForCloudServicesContainer(context, str, str2, tmpContainerDN);
+			ImportContext contextForCloudServicesContainer = ImportContext.GetContextForCloudServicesContainer(context, restoreSuffix, rollbackSuffix, tmpContainerDN);
 			contextsToRollback.Add(contextForCloudServicesContainer);
 			ImportObjects(context, contextForCloudServicesContainer);
-			ImportContext contextForReportsRoot = ImportContext.GetContextForReportsRoot(context, str, str2, tmpContainerDN);
+			ImportContext contextForReportsRoot = ImportContext.GetContextForReportsRoot(context, restoreSuffix, rollbackSuffix, tmpContainerDN);
 			contextsToRollback.Add(contextForReportsRoot);
 			ImportObjects(context, contextForReportsRoot);
-			ImportContext contextForClientApps = ImportContext.GetContextForClientApps(context, str, str2, tmpContainerDN);
+			ImportContext contextForClientApps = ImportContext.GetContextForClientApps(context, restoreSuffix, rollbackSuffix, tmpContainerDN);
 			contextsToRollback.Add(contextForClientApps);
 			ImportObjects(context, contextForClientApps);
 		}
@@ -1304,19 +1295,19 @@ namespace Daldalio.Adaxes.BackupRestore.Processors
 			// The list is in import order, and only contexts whose swap had begun carry
 			// NeedToRollback. Contexts added to the list before their import failed are skipped,
 			// because their live container was never moved.
-			foreach (ImportContext item in contextsToRollback)
+			foreach (ImportContext importContext in contextsToRollback)
 			{
-				if (item.NeedToRollback)
+				if (importContext.NeedToRollback)
 				{
-					DeleteContainer(context, item.BaseContainerDN);
+					DeleteContainer(context, importContext.BaseContainerDN);
 					// The rollback copy exists only if ImportObjects renamed a live container
 					// away. A category that had no live container is only deleted.
-					if (DoesObjectExist(context, item.RollbackBaseContainerDN))
+					if (DoesObjectExist(context, importContext.RollbackBaseContainerDN))
 					{
 						// throwTimeoutException is false here, so a timeout while moving the copy
 						// back is ignored and does not abort the rollback of the remaining
 						// categories. Any other directory error still throws.
-						RenameContainer(context, item.RollbackBaseContainerDN, item.BaseContainerDN, throwTimeoutException: false);
+						RenameContainer(context, importContext.RollbackBaseContainerDN, importContext.BaseContainerDN, throwTimeoutException: false);
 					}
 				}
 			}
@@ -1327,22 +1318,22 @@ namespace Daldalio.Adaxes.BackupRestore.Processors
 			ExceptionHelper.ThrowIfNull(context, "context");
 			if (contextsToRollback != null)
 			{
-				foreach (ImportContext item in contextsToRollback)
+				foreach (ImportContext importContext in contextsToRollback)
 				{
 					// Rollback containers are deleted only after the whole restore has succeeded.
 					// A failed deletion is logged and skipped, so one stale container does not
 					// block the GUID correction and container-info steps that follow.
-					if (!item.NeedToDeleteRollbackContainer)
+					if (!importContext.NeedToDeleteRollbackContainer)
 					{
 						continue;
 					}
 					try
 					{
-						DeleteContainer(context, item.RollbackBaseContainerDN);
+						DeleteContainer(context, importContext.RollbackBaseContainerDN);
 					}
 					catch (COMException ex)
 					{
-						Logger.Log(30020, item.RollbackBaseContainerDN, ex.Message, new LogMessageOptions
+						Logger.Log(30020, importContext.RollbackBaseContainerDN, ex.Message, new LogMessageOptions
 						{
 							Exception = ex
 						});
@@ -1359,11 +1350,11 @@ namespace Daldalio.Adaxes.BackupRestore.Processors
 				LoadConfigurationObjectGuidCorrectorData(context);
 				configurationObjectGuidCorrector.CorrectGuids();
 			}
-			catch (Exception ex2)
+			catch (Exception ex)
 			{
-				Logger.Log(30016, ex2.Message, new LogMessageOptions
+				Logger.Log(30016, ex.Message, new LogMessageOptions
 				{
-					Exception = ex2
+					Exception = ex
 				});
 			}
 			LoadConfigurationObjectContainerInfo(context);
@@ -1395,13 +1386,13 @@ namespace Daldalio.Adaxes.BackupRestore.Processors
 			}
 			catch (DirectoryException ex)
 			{
-				DirectoryComException ex2 = new DirectoryErrorExceptionBuilder(ex, backupRestoreContext.ServiceInfo.BackendInfo.InstanceInfo.Server).CreateException();
+				DirectoryComException comException = new DirectoryErrorExceptionBuilder(ex, backupRestoreContext.ServiceInfo.BackendInfo.InstanceInfo.Server).CreateException();
 				// The two Win32 codes accepted here are treated as non-fatal, so deleting is
 				// idempotent for these callers. Every other error is rethrown as a
 				// DirectoryComException.
-				if (ex2.ErrorCode != ComHresult.FromWin32(8240) && ex2.ErrorCode != ComHresult.FromWin32(1460))
+				if (comException.ErrorCode != ComHresult.FromWin32(ComHresult.ERROR_DS_NO_SUCH_OBJECT) && comException.ErrorCode != ComHresult.FromWin32(1460))
 				{
-					throw ex2;
+					throw comException;
 				}
 			}
 		}
@@ -1431,10 +1422,10 @@ namespace Daldalio.Adaxes.BackupRestore.Processors
 			{
 				return;
 			}
-			string text = Path.Combine(GetProcessorDirPath(backupRestoreContext.ArchiveTmpDirectory), exportContext.File);
+			string ldifFilePath = Path.Combine(GetProcessorDirPath(backupRestoreContext.ArchiveTmpDirectory), exportContext.File);
 			LdifdeWrapper ldifdeWrapper = new LdifdeWrapper(backupRestoreContext.ServiceInfo.BackendInfo.InstanceInfo)
 			{
-				LdifFilePath = text,
+				LdifFilePath = ldifFilePath,
 				SubstitutionFrom = exportContext.BaseObjectDN,
 				SubstitutionTo = exportContext.BaseObjectDNReplacement,
 				BaseObjectDN = exportContext.BaseObjectDN,
@@ -1479,14 +1470,14 @@ namespace Daldalio.Adaxes.BackupRestore.Processors
 			string tempFileName = Path.GetTempFileName();
 			try
 			{
-				new LdifRecordModifierApplier(exportContext.PostExportModifiers, new BackupLdifRecordModifierContext(backupRestoreContext)).Apply(text, tempFileName);
-				System.IO.File.Copy(tempFileName, text, overwrite: true);
+				new LdifRecordModifierApplier(exportContext.PostExportModifiers, new BackupLdifRecordModifierContext(backupRestoreContext)).Apply(ldifFilePath, tempFileName);
+				System.IO.File.Copy(tempFileName, ldifFilePath, overwrite: true);
 			}
 			finally
 			{
 				System.IO.File.Delete(tempFileName);
 			}
-			configurationObjectGuidCorrector.ParseLdifFile(text);
+			configurationObjectGuidCorrector.ParseLdifFile(ldifFilePath);
 			Logger.Log(30006, new object[] { exportContext.Caption, ldifdeWrapper.GetLaunchAppDisplayString(), stdout });
 		}
 
@@ -1498,14 +1489,14 @@ namespace Daldalio.Adaxes.BackupRestore.Processors
 		private static void ImportObjects(BackupRestoreContext backupRestoreContext, ImportContext importContext)
 		{
 			string path = Path.Combine(GetProcessorDirPath(backupRestoreContext.ArchiveTmpDirectory), importContext.File);
-			bool flag = false;
+			bool imported = false;
 			if (System.IO.File.Exists(path))
 			{
-				string path2 = Path.GetTempFileName();
+				string modifiedLdifPath = Path.GetTempFileName();
 				// The pre-import modifiers rewrite the archive into a temp file, so the extracted
 				// archive file itself is never changed. The temp file is deleted in the finally
 				// block whether the import succeeds or not.
-				new LdifRecordModifierApplier(importContext.PreImportModifiers, new BackupLdifRecordModifierContext(backupRestoreContext)).Apply(path, path2);
+				new LdifRecordModifierApplier(importContext.PreImportModifiers, new BackupLdifRecordModifierContext(backupRestoreContext)).Apply(path, modifiedLdifPath);
 				LdifImporter ldifImporter = new LdifImporter(backupRestoreContext.ServiceInfo.BackendInfo.InstanceInfo.Server, backupRestoreContext.ServiceAdministratorCredential, new LdifImportReplacement(importContext.BaseContainerDNReplacement, importContext.RestoreBaseContainerDN));
 				try
 				{
@@ -1513,7 +1504,7 @@ namespace Daldalio.Adaxes.BackupRestore.Processors
 					// afterward. Any later code on this thread runs under en-US.
 					Thread.CurrentThread.CurrentCulture = new CultureInfo("en-US");
 					Thread.CurrentThread.CurrentUICulture = new CultureInfo("en-US");
-					ldifImporter.Import(path2, CancellationToken.None);
+					ldifImporter.Import(modifiedLdifPath, CancellationToken.None);
 					importContext.RestoreAdditionalContent(backupRestoreContext);
 				}
 				catch (Exception ex)
@@ -1533,13 +1524,13 @@ namespace Daldalio.Adaxes.BackupRestore.Processors
 				}
 				finally
 				{
-					if (System.IO.File.Exists(path2))
+					if (System.IO.File.Exists(modifiedLdifPath))
 					{
-						System.IO.File.Delete(path2);
+						System.IO.File.Delete(modifiedLdifPath);
 					}
 				}
 				Logger.Log(30001, importContext.Caption);
-				flag = true;
+				imported = true;
 			}
 			// The order matters: the live container is renamed to its rollback name first, so the
 			// base DN is free when the restore container is renamed onto it.
@@ -1553,7 +1544,7 @@ namespace Daldalio.Adaxes.BackupRestore.Processors
 			// This is set once the live container has been moved. From then on RollBackRestore
 			// deletes whatever sits at the base DN and moves the rollback copy back.
 			importContext.NeedToRollback = true;
-			if (flag)
+			if (imported)
 			{
 				// Only when an archive file was actually imported is the restore container renamed
 				// into place; with no file, the live container is still moved aside, so after
@@ -1584,11 +1575,11 @@ namespace Daldalio.Adaxes.BackupRestore.Processors
 			}
 			catch (DirectoryException ex)
 			{
-				DirectoryComException ex2 = new DirectoryErrorExceptionBuilder(ex, context.ServiceInfo.BackendInfo.InstanceInfo.Server).CreateException();
+				DirectoryComException comException = new DirectoryErrorExceptionBuilder(ex, context.ServiceInfo.BackendInfo.InstanceInfo.Server).CreateException();
 				// A timeout error is suppressed only when throwTimeoutException is false.
-				if (throwTimeoutException || ex2.ErrorCode != ComHresult.FromWin32(1460))
+				if (throwTimeoutException || comException.ErrorCode != ComHresult.FromWin32(1460))
 				{
-					throw ex2;
+					throw comException;
 				}
 			}
 		}
@@ -1636,10 +1627,10 @@ namespace Daldalio.Adaxes.BackupRestore.Processors
 
 		private void LoadConfigurationObjectGuidCorrectorData(BackupRestoreContext context)
 		{
-			string text = Path.Combine(GetProcessorDirPath(context.ArchiveTmpDirectory), "ConfigurationObjectGuidCorrector.xml");
-			if (System.IO.File.Exists(text))
+			string path = Path.Combine(GetProcessorDirPath(context.ArchiveTmpDirectory), "ConfigurationObjectGuidCorrector.xml");
+			if (System.IO.File.Exists(path))
 			{
-				using StreamReader reader = new StreamReader(text, Encoding.UTF8);
+				using StreamReader reader = new StreamReader(path, Encoding.UTF8);
 				configurationObjectGuidCorrector.LoadData(reader);
 			}
 		}
@@ -1687,7 +1678,7 @@ namespace Daldalio.Adaxes.BackupRestore.Processors
 				{
 					return;
 				}
-				HashSet<string> hashSet = new HashSet<string>(StringComparer.OrdinalIgnoreCase)
+				HashSet<string> attributeNamesToRestore = new HashSet<string>(StringComparer.OrdinalIgnoreCase)
 				{
 					"description",
 					"adm-RequestEmailTemplateInitiatedFooter",
@@ -1716,13 +1707,13 @@ namespace Daldalio.Adaxes.BackupRestore.Processors
 					ModifyRequest modifyRequest = new ModifyRequest(approvalRequestsImportContext.BaseContainerDN, Array.Empty<DirectoryAttributeModification>());
 					foreach (DirectoryAttribute attribute in ldifAddContent.Attributes)
 					{
-						if (!hashSet.Contains(attribute.Name))
+						if (!attributeNamesToRestore.Contains(attribute.Name))
 						{
 							continue;
 						}
 						// Each name is removed from the set once it has been handled. The names
 						// left in the set are the ones absent from the backup.
-						hashSet.Remove(attribute.Name);
+						attributeNamesToRestore.Remove(attribute.Name);
 						DirectoryAttributeModification directoryAttributeModification = new DirectoryAttributeModification();
 						directoryAttributeModification.Name = attribute.Name;
 						foreach (object item in (CollectionBase)attribute)
@@ -1741,12 +1732,12 @@ namespace Daldalio.Adaxes.BackupRestore.Processors
 						directoryAttributeModification.Operation = DirectoryAttributeOperation.Replace;
 						modifyRequest.Modifications.Add(directoryAttributeModification);
 					}
-					foreach (string item2 in hashSet)
+					foreach (string missingAttributeName in attributeNamesToRestore)
 					{
-						DirectoryAttributeModification directoryAttributeModification2 = new DirectoryAttributeModification();
-						directoryAttributeModification2.Name = item2;
-						directoryAttributeModification2.Operation = DirectoryAttributeOperation.Replace;
-						modifyRequest.Modifications.Add(directoryAttributeModification2);
+						DirectoryAttributeModification clearModification = new DirectoryAttributeModification();
+						clearModification.Name = missingAttributeName;
+						clearModification.Operation = DirectoryAttributeOperation.Replace;
+						modifyRequest.Modifications.Add(clearModification);
 					}
 					ldapConnection.SendRequest(modifyRequest);
 				}
