@@ -1373,13 +1373,12 @@ namespace Daldalio.Adaxes.Web.UI.Configuration.Forms
         /// </summary>
         internal static Dictionary<string, string> GetFieldData(AddSectionFieldDialogData dialogData, string fieldName)
         {
-            var d1 = (dialogData.SectionsFields.Where(t => t.Item2 != null) // exclude non field sections
+            return (dialogData.SectionsFields.Where(t => t.Item2 != null) // exclude non field sections
                 .SelectMany(t => t.Item2) // select fields from every section
                 .Where(p => cmp.Equals(p.Key, fieldName)) // select only the requested field
                 .Select(p => p.Value)
                 .FirstOrDefault() ?? new Dictionary<string, string>(cmp))
                 .GetCopy(); // copy it
-            return d1;
         }
 
         /// <summary>
@@ -1848,8 +1847,7 @@ namespace Daldalio.Adaxes.Web.UI.Configuration.Forms
 
         protected override bool IsModified()
         {
-            var o = this.objectTypesSettings.IsModified();
-            return o;
+            return this.objectTypesSettings.IsModified();
         }
 
         private void SaveToAllButtonClick(object sender, EventArgs e)

@@ -477,9 +477,8 @@ namespace Daldalio.Adaxes.Web.UI.Configuration.Forms.Dialogs
     {
       // Every section type offered by the wizard needs a constructor taking the configuration
       // type, or this throws at run time.
-      var v = (WebInterfaceSectionSettings)Activator.CreateInstance(
+      return (WebInterfaceSectionSettings)Activator.CreateInstance(
       sectionType, this.settings.ConfigurationType);
-      return v;
     }
 
     private void AddSection()

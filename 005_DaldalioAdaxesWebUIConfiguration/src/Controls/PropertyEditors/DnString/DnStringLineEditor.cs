@@ -35,8 +35,7 @@ namespace Daldalio.Adaxes.Web.UI.Configuration.Controls.PropertyEditors.DnString
 
         internal override string GetDataFromControls()
         {
-            var sret = this.valrefTBox.EditBox.Text;
-            return sret;
+            return this.valrefTBox.EditBox.Text;
         }
 
 		internal override IEnumerable<IErrorInfo> GetErrors()

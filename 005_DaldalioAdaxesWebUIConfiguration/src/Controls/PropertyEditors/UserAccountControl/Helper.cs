@@ -87,9 +87,7 @@ namespace Daldalio.Adaxes.Web.UI.Configuration.Controls.PropertyEditors.UserAcco
                 val = 0;
             }
 
-            var flag = (ADS_USER_FLAG_ENUM) val;
-
-            return flag;
+            return (ADS_USER_FLAG_ENUM) val;
         }
     }
 }

@@ -191,13 +191,12 @@ namespace Daldalio.Adaxes.Web.UI.Configuration.Controls.SectionFieldParams.DnStr
             {
                 return null;
             }
-            var err1 = TextboxErrorInfo.CreateError(
+            return TextboxErrorInfo.CreateError(
                 scope,
                 Strings.InvalidValueRefTitle,
                 Strings.InvalidValueRefText,
                 firstValueRefErrorPos
                 );
-            return err1;
         }
 
 

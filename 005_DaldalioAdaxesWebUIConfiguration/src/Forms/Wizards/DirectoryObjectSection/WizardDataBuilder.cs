@@ -140,8 +140,7 @@ namespace Daldalio.Adaxes.Web.UI.Configuration.Forms.Wizards.DirectoryObjectSect
             Func<string> designation;
             if (sectionDesignationMap.TryGetValue(sectionType, out designation))
             {
-                string s = designation();
-                return s;
+                return designation();
             }
             return string.Empty;
         }

@@ -81,8 +81,7 @@ namespace Daldalio.Adaxes.Web.UI.Configuration.Forms.Wizards.HomepageAction.Base
                 }
                 string tx = item1.Text;
                 string ty = item2.Text;
-                int cvc = cmp.Compare(tx, ty);
-                return cvc;
+                return cmp.Compare(tx, ty);
             }
         }
 
