@@ -559,11 +559,11 @@ namespace Daldalio.Adaxes.Web.UI.Configuration.Forms
 
 			ShowDisplayInOtherColumn(CanBeShownInOtherMenu());
 
-			bool enabled2 = enabled && customizeCheckBox.Checked && customizeCheckBox.Enabled;
-			tabs.Enabled = enabled2;
-			objectGridsTabPage.Enabled = enabled2;
-			objectViewsTabPage.Enabled = enabled2;
-			parametersEditorTabPage.Enabled = enabled2;
+			bool tabsEnabled = enabled && customizeCheckBox.Checked && customizeCheckBox.Enabled;
+			tabs.Enabled = tabsEnabled;
+			objectGridsTabPage.Enabled = tabsEnabled;
+			objectViewsTabPage.Enabled = tabsEnabled;
+			parametersEditorTabPage.Enabled = tabsEnabled;
 		}
 
 		/// <summary>

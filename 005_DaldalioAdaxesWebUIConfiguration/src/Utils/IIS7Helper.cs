@@ -113,12 +113,12 @@ namespace Daldalio.Adaxes.Web.UI.Configuration.Utils
 							// HTTPS and other protocols are skipped; a site with only non-HTTP
 							// bindings yields no URL.
 							IEnumerable<Binding> siteBindings = site.Bindings.Where(b => cmp.Equals(Uri.UriSchemeHttp, b.Protocol));
-							var vdirPath1 = app.Path;
+							var appPath = app.Path;
 
 							foreach (Binding bind in siteBindings)
 							{
 								var url = AuthSettingIISHelper.ParseBindingForUrl(bind.BindingInformation);
-								url = AuthSettingIISHelper.Combine(url, vdirPath1);
+								url = AuthSettingIISHelper.Combine(url, appPath);
 								// Bindings that yield no URL are passed over in favour of the next
 								// one.
 								if (!String.IsNullOrEmpty(url))

@@ -87,21 +87,21 @@ namespace Daldalio.Adaxes.Web.UI.Configuration.Controls.PropertyEditors.GroupTyp
                 val = 0;
             }
 
-            var flag = (ADS_GROUP_TYPE_ENUM)val;
+            var groupType = (ADS_GROUP_TYPE_ENUM)val;
 
             var scope = "";
             
             // If several scope bits are set, local wins over global, and global over universal.
             // This is the same order GroupTypePanelEditor uses, so the text and the dialog agree.
-            if (flag.Has(ADS_GROUP_TYPE_ENUM.ADS_GROUP_TYPE_LOCAL_GROUP))
+            if (groupType.Has(ADS_GROUP_TYPE_ENUM.ADS_GROUP_TYPE_LOCAL_GROUP))
             {
                 scope = Strings.Local;
             }
-            else if (flag.Has(ADS_GROUP_TYPE_ENUM.ADS_GROUP_TYPE_GLOBAL_GROUP))
+            else if (groupType.Has(ADS_GROUP_TYPE_ENUM.ADS_GROUP_TYPE_GLOBAL_GROUP))
             {
                 scope = Strings.Global;
             }
-            else if(flag.Has(ADS_GROUP_TYPE_ENUM.ADS_GROUP_TYPE_UNIVERSAL_GROUP))
+            else if(groupType.Has(ADS_GROUP_TYPE_ENUM.ADS_GROUP_TYPE_UNIVERSAL_GROUP))
             {
                 scope = Strings.Universal;
             }
@@ -109,7 +109,7 @@ namespace Daldalio.Adaxes.Web.UI.Configuration.Controls.PropertyEditors.GroupTyp
             var strType = "";
             // The security word goes after the scope. Without the security bit, only the scope is
             // shown.
-            if (flag.Has(ADS_GROUP_TYPE_ENUM.ADS_GROUP_TYPE_SECURITY_ENABLED))
+            if (groupType.Has(ADS_GROUP_TYPE_ENUM.ADS_GROUP_TYPE_SECURITY_ENABLED))
             {
                 strType = scope + " " + Strings.Security;
             }

@@ -37,24 +37,24 @@ namespace Daldalio.Adaxes.Web.UI.Configuration.Controls.PropertyEditors.GroupTyp
                 val = 0;
             }
 
-            var flag = (ADS_GROUP_TYPE_ENUM)val;
+            var groupType = (ADS_GROUP_TYPE_ENUM)val;
 
             // The first matching scope bit wins, in the same order as
             // GroupTypeLineEditor.ConvertValueToDisplayString.
-            if (flag.Has(ADS_GROUP_TYPE_ENUM.ADS_GROUP_TYPE_LOCAL_GROUP))
+            if (groupType.Has(ADS_GROUP_TYPE_ENUM.ADS_GROUP_TYPE_LOCAL_GROUP))
             {
                 localRb.Checked = true;
             }
-            else if (flag.Has(ADS_GROUP_TYPE_ENUM.ADS_GROUP_TYPE_GLOBAL_GROUP))
+            else if (groupType.Has(ADS_GROUP_TYPE_ENUM.ADS_GROUP_TYPE_GLOBAL_GROUP))
             {
                 globalRb.Checked = true;
             }
-            else if(flag.Has(ADS_GROUP_TYPE_ENUM.ADS_GROUP_TYPE_UNIVERSAL_GROUP))
+            else if(groupType.Has(ADS_GROUP_TYPE_ENUM.ADS_GROUP_TYPE_UNIVERSAL_GROUP))
             {
                 universalRb.Checked = true;
             }
 
-            if (flag.Has(ADS_GROUP_TYPE_ENUM.ADS_GROUP_TYPE_SECURITY_ENABLED))
+            if (groupType.Has(ADS_GROUP_TYPE_ENUM.ADS_GROUP_TYPE_SECURITY_ENABLED))
             {
                 this.securityRb.Checked = true;
             }

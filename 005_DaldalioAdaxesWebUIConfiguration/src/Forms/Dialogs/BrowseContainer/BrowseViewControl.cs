@@ -478,13 +478,13 @@ namespace Daldalio.Adaxes.Web.UI.Configuration.Forms.Dialogs.BrowseContainer
 			// search asynchronously
 			ThreadPool.QueueUserWorkItem((state) =>
 				{
-					DnItemData nodeData1 = node.Tag as DnItemData;
-					if (nodeData1 == null)
+					DnItemData expandedNodeData = node.Tag as DnItemData;
+					if (expandedNodeData == null)
 					{
 						return;
 					}
 
-					IList<DnItemData> dataItems = this.presenter.FindChildNodes(nodeData1,
+					IList<DnItemData> dataItems = this.presenter.FindChildNodes(expandedNodeData,
 						(e) =>
 						{
 							context.Send((o) =>
@@ -541,15 +541,15 @@ namespace Daldalio.Adaxes.Web.UI.Configuration.Forms.Dialogs.BrowseContainer
 								ImageList imgList = treeView.ImageList;
 
 								// set image for node
-								int index = imgList.IndexOf(nodeData1.ObjectType);
+								int index = imgList.IndexOf(expandedNodeData.ObjectType);
 								if (unknownIndex == index)
 								{
-									index = GetImageIndex(nodeData1);
+									index = GetImageIndex(expandedNodeData);
 								}
 								node.ImageIndex = index;
 
 								// set image for selectedNode
-								index = imgList.IndexOfSelected(nodeData1.ObjectType);
+								index = imgList.IndexOfSelected(expandedNodeData.ObjectType);
 								if (unknownIndex == index)
 								{
 									index = node.ImageIndex;

@@ -255,8 +255,8 @@ namespace Daldalio.Adaxes.Web.UI.Configuration.Forms.Dialogs.SearchDn
 				};
 
 				// Text made only of '*' adds no condition, so only the object type filter applies.
-				string t2 = t.Replace('*'.ToString(CultureInfo.InvariantCulture), "");
-				if (String.IsNullOrEmpty(t2))
+				string textWithoutStars = t.Replace('*'.ToString(CultureInfo.InvariantCulture), "");
+				if (String.IsNullOrEmpty(textWithoutStars))
 					return ot;
 
 				// With wildcards the filter is an OR of anr on the text without stars plus each
@@ -265,7 +265,7 @@ namespace Daldalio.Adaxes.Web.UI.Configuration.Forms.Dialogs.SearchDn
 				StringBuilder sb = new StringBuilder();
 				sb.Append("(|");
 
-				sb.Append(FilterBuilder.Create("anr", t2));
+				sb.Append(FilterBuilder.Create("anr", textWithoutStars));
 				foreach (string a in attrs)
 					sb.Append(FilterBuilder.Create(a, t, true));
 

@@ -729,13 +729,13 @@ namespace Daldalio.Adaxes.Web.UI.Configuration.Forms.Dialogs.SearchDn
                 {
                     // If the cached domain list is empty, the managed domains are fetched again
                     // before the browse dialog opens.
-                    DnItemData[] managedDomain2 = managedDomains.ToArray();
-                    if (managedDomain2.Length < 1)
+                    DnItemData[] managedDomainItems = managedDomains.ToArray();
+                    if (managedDomainItems.Length < 1)
                     {
-                        managedDomain2 = Helper.GetCachedManagedDomainsItemDatas(controlData.AdmService).ToArray();
+                        managedDomainItems = Helper.GetCachedManagedDomainsItemDatas(controlData.AdmService).ToArray();
                     }
                     f.SetData(controlData.AdmService, configuration.ConfigurationType,
-                        presenter.Model.StartDNValue, configuration.ObjectTypeImageList, managedDomain2);
+                        presenter.Model.StartDNValue, configuration.ObjectTypeImageList, managedDomainItems);
                     DialogResult dlgRes = f.ShowDialog(this);
 
                     if (DialogResult.OK == dlgRes)

@@ -266,10 +266,10 @@ namespace Daldalio.Adaxes.Web.UI.Configuration.Forms.Wizards.HomepageAction
       this.performOnSelectedADObjectsPanel.Enabled = this.performOnSelectedADObjectsRadioButton.Checked;
       this.viewSpecificADObjectPanel.Enabled = viewSpecificADObjectRadioButton.Checked;
 
-      bool enabled1 = this.allowSelectingLocatedUnderOnlyCheckBox.Checked;
-      this.allowSelectingLocatedUnderOnlyPanel.Enabled = enabled1;
-      bool enabled2 = this.allowSelectingObjectsMatchingFilterCheckBox.Checked;
-      this.allowSelectingObjectsMatchingFilterPanel.Enabled = enabled2;
+      bool locatedUnderOnlyChecked = this.allowSelectingLocatedUnderOnlyCheckBox.Checked;
+      this.allowSelectingLocatedUnderOnlyPanel.Enabled = locatedUnderOnlyChecked;
+      bool matchingFilterChecked = this.allowSelectingObjectsMatchingFilterCheckBox.Checked;
+      this.allowSelectingObjectsMatchingFilterPanel.Enabled = matchingFilterChecked;
       this.wizard.SetWizardButtons((int)WizardButtons.Back);
     }
 	}

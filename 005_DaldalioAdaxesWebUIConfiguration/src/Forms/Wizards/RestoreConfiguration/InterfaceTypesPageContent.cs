@@ -321,9 +321,9 @@ namespace Daldalio.Adaxes.Web.UI.Configuration.Forms.Wizards.RestoreConfiguratio
                 return;
             }
 
-            DataGridViewCell cell2 = grid[e.ColumnIndex, e.RowIndex];
+            DataGridViewCell cell = grid[e.ColumnIndex, e.RowIndex];
 
-            if (cell2.ReadOnly)
+            if (cell.ReadOnly)
             {
                 return;
             }

@@ -222,17 +222,17 @@ namespace Daldalio.Adaxes.Web.UI.Configuration.Forms.Wizards.HomepageAction.Cust
             // Disabling a panel also disables the nested panels and checkboxes inside it.
             performOnSelectedADObjectsPanel.Enabled = performOnSelectedADObjectsRadioButton.Checked;
             viewSpecificADObjectPanel.Enabled = viewSpecificADObjectRadioButton.Checked;
-            bool en1 = allowSelectingLocatedUnderOnlyCheckBox.Checked;
-            allowSelectingLocatedUnderOnlyPanel.Enabled = en1;
+            bool locatedUnderOnlyChecked = allowSelectingLocatedUnderOnlyCheckBox.Checked;
+            allowSelectingLocatedUnderOnlyPanel.Enabled = locatedUnderOnlyChecked;
 
             // Depends on the wizard's capability only, but the checkbox still goes inactive with
             // its parent panel.
-            bool en2 = wizard.CanPerformOnMultipleObjects();
-            allowMultipeSelectionCheckBox.Enabled = en2;
-            allowMultipeSelectionLabel.Enabled = en2;
+            bool canPerformOnMultipleObjects = wizard.CanPerformOnMultipleObjects();
+            allowMultipeSelectionCheckBox.Enabled = canPerformOnMultipleObjects;
+            allowMultipeSelectionLabel.Enabled = canPerformOnMultipleObjects;
 
-            bool en4 = allowSelectingObjectsMatchingFilterCheckBox.Checked;
-            allowSelectingObjectsMatchingFilterPanel.Enabled = en4;
+            bool matchingFilterChecked = allowSelectingObjectsMatchingFilterCheckBox.Checked;
+            allowSelectingObjectsMatchingFilterPanel.Enabled = matchingFilterChecked;
 
             // Next is never offered here. Back and Finish are set for every action type.
             WizardButtons btns = WizardButtons.Back;
