@@ -627,7 +627,7 @@ namespace Daldalio.Adaxes.Web.Migration.Utils
                 availableColumns.Add("adm-VirtualColumnAuthenticatorApps");
             }
             browsingColumnsSettings2.AvailableColumns = availableColumns.ToArray();
-            configuration.BrowsingColumnsSettings = (IAdmWebUIBrowsingColumnsSettings)browsingColumnsSettings2;
+            configuration.BrowsingColumnsSettings = browsingColumnsSettings2;
         }
 
         /// <summary>
@@ -642,7 +642,7 @@ namespace Daldalio.Adaxes.Web.Migration.Utils
             // The multifactor pane is switched on for self-service and switched off for every
             // other interface, whatever its previous state.
             homePageCardsSettings2.MultifactorAuthenticationPane.Enabled = isSelfServiceConfig;
-            configuration.HomePageCardsSettings = (IAdmWebUIHomePageCardsSettings)homePageCardsSettings2;
+            configuration.HomePageCardsSettings = homePageCardsSettings2;
         }
 
         /// <summary>
@@ -733,7 +733,7 @@ namespace Daldalio.Adaxes.Web.Migration.Utils
                 availableColumns.Add("adm-VirtualColumnGroupMembershipLastUpdateDuration");
                 availableColumns.Add("adm-GroupMembershipLastUpdateDate");                
                 browsingColumnsSettings2.AvailableColumns = availableColumns.ToArray();
-                configuration.BrowsingColumnsSettings = (IAdmWebUIBrowsingColumnsSettings)browsingColumnsSettings2;
+                configuration.BrowsingColumnsSettings = browsingColumnsSettings2;
 
                 string[] additionalProperties =
                 {
