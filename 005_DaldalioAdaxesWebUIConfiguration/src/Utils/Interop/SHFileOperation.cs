@@ -166,12 +166,12 @@ namespace Daldalio.Adaxes.Web.UI.Configuration.Utils.Interop
             // message 1223.
             if (operationAborted)
             {
-                return ErrorHelper.FormatSystemMessage(1223, IntPtr.Zero);
+                return ErrorHelper.FormatSystemMessage(Win32Error.ERROR_CANCELLED, IntPtr.Zero);
             }
 
             // Code 1223 is checked before the masking below; otherwise its low byte (0xC7) would
             // be looked up in the enumeration by mistake.
-            if (error == 1223)
+            if (error == Win32Error.ERROR_CANCELLED)
             {
                 return SHFileOperationStrings.ErrorOperationWasCanceledDueToUnspecifiedError;
             }
