@@ -235,7 +235,7 @@ namespace Daldalio.Adaxes.Web.Migration.UI.Forms.Wizards.RestoreConfiguration
                     System.Runtime.InteropServices.COMException cex = ex as System.Runtime.InteropServices.COMException;
                     // Win32 error 8240 as an HRESULT means the object was not found; it is taken
                     // as no admin rights rather than as a failure.
-                    if (cex != null && cex.HResult == ComHresult.FromWin32(8240)) // ERROR_DS_NO_SUCH_OBJECT
+                    if (cex != null && cex.HResult == ComHresult.FromWin32(ComHresult.ERROR_DS_NO_SUCH_OBJECT))
                     {
                         isAdmin = false;
                     }
