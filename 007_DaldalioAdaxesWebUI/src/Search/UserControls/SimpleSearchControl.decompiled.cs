@@ -97,17 +97,17 @@ namespace Daldalio.Adaxes.Web.UI.Search.UserControls
 					EnsureChildControls();
 					string propertyName = PropertyName;
 					SearchCondition condition = Condition;
-					List<object> list = new List<object>(valueEditors.Count);
+					List<object> values = new List<object>(valueEditors.Count);
 					for (int i = 0; i < valueEditors.Count; i++)
 					{
 						WebControl editor = valueEditors[i];
 						object value = ValueProcessor.SearchAdapter.GetValue(editor);
 						if (value != null)
 						{
-							list.Add(value);
+							values.Add(value);
 						}
 					}
-					return new SearchCriteriaInfo(propertyName, condition, list);
+					return new SearchCriteriaInfo(propertyName, condition, values);
 				}
 				set
 				{
@@ -140,17 +140,17 @@ namespace Daldalio.Adaxes.Web.UI.Search.UserControls
 				get
 				{
 					SearchCriteriaInfo value = Value;
-					object[] array = new object[3];
-					array[0] = value.PropertyName;
-					array[1] = value.Condition;
-					List<string> list = new List<string>(value.Values.Count);
-					array[2] = list;
-					foreach (object item2 in value.Values)
+					object[] serializedValue = new object[3];
+					serializedValue[0] = value.PropertyName;
+					serializedValue[1] = value.Condition;
+					List<string> valueStrings = new List<string>(value.Values.Count);
+					serializedValue[2] = valueStrings;
+					foreach (object criterionValue in value.Values)
 					{
-						string item = (string)ValueProcessor.SearchAdapter.ValueConverter.ConvertTo(item2, typeof(string));
-						list.Add(item);
+						string valueString = (string)ValueProcessor.SearchAdapter.ValueConverter.ConvertTo(criterionValue, typeof(string));
+						valueStrings.Add(valueString);
 					}
-					return array;
+					return serializedValue;
 				}
 				set
 				{
@@ -161,26 +161,26 @@ namespace Daldalio.Adaxes.Web.UI.Search.UserControls
 					EnsureChildControls();
 					try
 					{
-						ArrayList arrayList = (ArrayList)value;
-						PropertyName = (string)arrayList[0];
+						ArrayList serializedParts = (ArrayList)value;
+						PropertyName = (string)serializedParts[0];
 						ClearValueEditors();
-						ArrayList arrayList2 = (ArrayList)arrayList[2];
+						ArrayList valueStrings = (ArrayList)serializedParts[2];
 						// An empty value list still gets one empty editor. Empty strings stand for
 						// blank editors and are not converted.
-						if (arrayList2.Count == 0)
+						if (valueStrings.Count == 0)
 						{
-							arrayList2.Add(string.Empty);
+							valueStrings.Add(string.Empty);
 						}
-						for (int i = 0; i < arrayList2.Count; i++)
+						for (int i = 0; i < valueStrings.Count; i++)
 						{
-							object value2 = null;
-							if (!(arrayList2[i] is string text) || text.Length != 0)
+							object editorValue = null;
+							if (!(valueStrings[i] is string valueString) || valueString.Length != 0)
 							{
-								value2 = ValueProcessor.SearchAdapter.ValueConverter.ConvertFrom(arrayList2[i]);
+								editorValue = ValueProcessor.SearchAdapter.ValueConverter.ConvertFrom(valueStrings[i]);
 							}
-							CreateValueEditorPanel(value2, i, i == 0);
+							CreateValueEditorPanel(editorValue, i, i == 0);
 						}
-						Condition = (SearchCondition)arrayList[1];
+						Condition = (SearchCondition)serializedParts[1];
 					}
 					catch (Exception innerException)
 					{
@@ -252,22 +252,22 @@ namespace Daldalio.Adaxes.Web.UI.Search.UserControls
 				{
 					if (!base.Page.Items.Contains("Adaxes.CriteriaPanel.Conditions"))
 					{
-						Dictionary<int, string> dictionary = new Dictionary<int, string>();
-						dictionary.Add(0, ClientStrings.EqualsOperation);
-						dictionary.Add(1, ClientStrings.StartsWithOperation);
-						dictionary.Add(2, ClientStrings.EndsWithOperation);
-						dictionary.Add(3, ClientStrings.ContainsOperation);
-						dictionary.Add(4, ClientStrings.IsEmptyOperation);
-						dictionary.Add(5, ClientStrings.NotEqualOperation);
-						dictionary.Add(6, ClientStrings.NotStartWithOperation);
-						dictionary.Add(7, ClientStrings.NotEndWithOperation);
-						dictionary.Add(8, ClientStrings.NotContainOperation);
-						dictionary.Add(9, ClientStrings.NotEmptyOperation);
-						dictionary.Add(10, ClientStrings.LessOrEqualOperation);
-						dictionary.Add(11, ClientStrings.GreaterOrEqualOperation);
+						Dictionary<int, string> conditions = new Dictionary<int, string>();
+						conditions.Add(0, ClientStrings.EqualsOperation);
+						conditions.Add(1, ClientStrings.StartsWithOperation);
+						conditions.Add(2, ClientStrings.EndsWithOperation);
+						conditions.Add(3, ClientStrings.ContainsOperation);
+						conditions.Add(4, ClientStrings.IsEmptyOperation);
+						conditions.Add(5, ClientStrings.NotEqualOperation);
+						conditions.Add(6, ClientStrings.NotStartWithOperation);
+						conditions.Add(7, ClientStrings.NotEndWithOperation);
+						conditions.Add(8, ClientStrings.NotContainOperation);
+						conditions.Add(9, ClientStrings.NotEmptyOperation);
+						conditions.Add(10, ClientStrings.LessOrEqualOperation);
+						conditions.Add(11, ClientStrings.GreaterOrEqualOperation);
 						// Condition 12 has an empty label.
-						dictionary.Add(12, string.Empty);
-						base.Page.Items["Adaxes.CriteriaPanel.Conditions"] = dictionary;
+						conditions.Add(12, string.Empty);
+						base.Page.Items["Adaxes.CriteriaPanel.Conditions"] = conditions;
 					}
 					return (Dictionary<int, string>)base.Page.Items["Adaxes.CriteriaPanel.Conditions"];
 				}
@@ -281,9 +281,9 @@ namespace Daldalio.Adaxes.Web.UI.Search.UserControls
 					// shared by all panels.
 					if (!base.Page.Items.Contains("Adaxes.CriteriaPanel.PropertyNames"))
 					{
-						List<KeyValuePair<string, string>> list = propertyNameListBuilder.BuildPropertiesForTypes(parentControl.CBPanel.GetSelectedObjectTypesGrouped(), parentControl.IsQuickSearch);
-						list.Sort(PropertyNamePairComparer.Instance);
-						base.Page.Items["Adaxes.CriteriaPanel.PropertyNames"] = list;
+						List<KeyValuePair<string, string>> propertyNames = propertyNameListBuilder.BuildPropertiesForTypes(parentControl.CBPanel.GetSelectedObjectTypesGrouped(), parentControl.IsQuickSearch);
+						propertyNames.Sort(PropertyNamePairComparer.Instance);
+						base.Page.Items["Adaxes.CriteriaPanel.PropertyNames"] = propertyNames;
 					}
 					return (List<KeyValuePair<string, string>>)base.Page.Items["Adaxes.CriteriaPanel.PropertyNames"];
 				}
@@ -372,15 +372,15 @@ namespace Daldalio.Adaxes.Web.UI.Search.UserControls
 
 			private void BuildConditionListItems()
 			{
-				SearchCondition[] array = new SearchCondition[ValueProcessor.SearchAdapter.AllowedConditions.Count];
-				ValueProcessor.SearchAdapter.AllowedConditions.CopyTo(array, 0);
-				Array.Sort(array);
-				Dictionary<int, string> dictionary = new Dictionary<int, string>();
+				SearchCondition[] allowedConditions = new SearchCondition[ValueProcessor.SearchAdapter.AllowedConditions.Count];
+				ValueProcessor.SearchAdapter.AllowedConditions.CopyTo(allowedConditions, 0);
+				Array.Sort(allowedConditions);
+				Dictionary<int, string> conditionItems = new Dictionary<int, string>();
 				foreach (KeyValuePair<int, string> condition in Conditions)
 				{
-					if (Array.BinarySearch(array, (SearchCondition)condition.Key) >= 0)
+					if (Array.BinarySearch(allowedConditions, (SearchCondition)condition.Key) >= 0)
 					{
-						dictionary.Add(condition.Key, condition.Value);
+						conditionItems.Add(condition.Key, condition.Value);
 					}
 				}
 				if (parentControl.IsPropertyRequired(propertyNameList.SelectedValue))
@@ -388,13 +388,13 @@ namespace Daldalio.Adaxes.Web.UI.Search.UserControls
 					// When the property is required for every selected type, the empty and
 					// not-empty conditions are dropped. Keys 4 and 9 are the same keys labelled
 					// IsEmpty and NotEmpty above.
-					dictionary.Remove(4);
-					dictionary.Remove(9);
+					conditionItems.Remove(4);
+					conditionItems.Remove(9);
 				}
 				// The selection is cleared before rebinding so a previous value missing from the
 				// new list does not make DataBind throw.
 				conditionList.SelectedValue = null;
-				conditionList.DataSource = dictionary;
+				conditionList.DataSource = conditionItems;
 				conditionList.DataValueField = "Key";
 				conditionList.DataTextField = "Value";
 				conditionList.DataBind();
@@ -457,11 +457,11 @@ namespace Daldalio.Adaxes.Web.UI.Search.UserControls
 				{
 					// Malformed client state is ignored and the editors set by the property name
 					// are kept.
-					List<int> list = jsSerializer.Deserialize<List<int>>(source);
+					List<int> valueEditorIndexes = jsSerializer.Deserialize<List<int>>(source);
 					ClearValueEditors();
-					for (int i = 0; i < list.Count; i++)
+					for (int i = 0; i < valueEditorIndexes.Count; i++)
 					{
-						int valueEditorIndex = list[i];
+						int valueEditorIndex = valueEditorIndexes[i];
 						CreateValueEditorPanel(null, valueEditorIndex, i == 0);
 					}
 				}
@@ -474,12 +474,12 @@ namespace Daldalio.Adaxes.Web.UI.Search.UserControls
 			{
 				// The empty and not-empty conditions take no values, so the editors are hidden and
 				// their validators disabled.
-				bool flag = Condition != SearchCondition.IsEmpty && Condition != SearchCondition.IsNotEmpty;
+				bool takesValues = Condition != SearchCondition.IsEmpty && Condition != SearchCondition.IsNotEmpty;
 				foreach (RequiredValidator validator in validators)
 				{
-					validator.Enabled = flag;
+					validator.Enabled = takesValues;
 				}
-				valueEditorsPanel.Style[HtmlTextWriterStyle.Display] = (flag ? "" : "none");
+				valueEditorsPanel.Style[HtmlTextWriterStyle.Display] = (takesValues ? "" : "none");
 			}
 
 			private void ConditionList_SelectedIndexChanged(object sender, EventArgs e)
@@ -571,65 +571,65 @@ namespace Daldalio.Adaxes.Web.UI.Search.UserControls
 			/// </summary>
 			public bool CanObjectTypeContainProperty(string objectType, string propertyName)
 			{
-				int num = Array.BinarySearch(objectTypes, objectType, StringComparer.OrdinalIgnoreCase);
-				if (num < 0)
+				int objectTypeIndex = Array.BinarySearch(objectTypes, objectType, StringComparer.OrdinalIgnoreCase);
+				if (objectTypeIndex < 0)
 				{
 					return false;
 				}
-				if (!properties.TryGetValue(propertyName, out var value))
+				if (!properties.TryGetValue(propertyName, out var propertyFlags))
 				{
 					return false;
 				}
-				return (value[num] & PropertyForObjectType.Contains) != 0;
+				return (propertyFlags[objectTypeIndex] & PropertyForObjectType.Contains) != 0;
 			}
 
 			private Dictionary<string, IADsCollection> CreateObjectType2PropertiesMap(IAdmServiceSchema schema)
 			{
-				Dictionary<string, IADsCollection> dictionary = new Dictionary<string, IADsCollection>(StringComparer.OrdinalIgnoreCase);
+				Dictionary<string, IADsCollection> objectType2Properties = new Dictionary<string, IADsCollection>(StringComparer.OrdinalIgnoreCase);
 				foreach (SearchForItemElement searchForItem in WebInterfaceSection.ReadOnlyInstance.SearchComponent.SearchForItems)
 				{
-					foreach (string key in searchForItem.ObjectTypes)
+					foreach (string objectType in searchForItem.ObjectTypes)
 					{
 						// A type listed under several search items is resolved once. Types missing
 						// from the schema throw COMException and are left out, so objectTypes
 						// holds only types that resolved.
-						if (dictionary.ContainsKey(key))
+						if (objectType2Properties.ContainsKey(objectType))
 						{
 							continue;
 						}
 						try
 						{
-							IAdmClass objectClassByName = AdsiSchemaHelper.GetObjectClassByName(schema, key);
-							IADsCollection iADsCollection = objectClassByName.FindAttributes(int.MinValue);
-							if (objectType2ExcludedProperties.TryGetValue(key, out var value))
+							IAdmClass objectClassByName = AdsiSchemaHelper.GetObjectClassByName(schema, objectType);
+							IADsCollection attributes = objectClassByName.FindAttributes(int.MinValue);
+							if (objectType2ExcludedProperties.TryGetValue(objectType, out var excludedProperties))
 							{
-								for (int i = 0; i < value.Length; i++)
+								for (int i = 0; i < excludedProperties.Length; i++)
 								{
 									try
 									{
 										// Excluded attributes that the class does not have raise
 										// COMException and are skipped.
-										iADsCollection.Remove(value[i]);
+										attributes.Remove(excludedProperties[i]);
 									}
 									catch (COMException)
 									{
 									}
 								}
 							}
-							dictionary.Add(key, iADsCollection);
+							objectType2Properties.Add(objectType, attributes);
 						}
 						catch (COMException)
 						{
 						}
 					}
 				}
-				return dictionary;
+				return objectType2Properties;
 			}
 
 			private static Dictionary<string, string[]> CreateObjectType2ExcludedPropertiesMap()
 			{
-				Dictionary<string, string[]> dictionary = new Dictionary<string, string[]>(StringComparer.OrdinalIgnoreCase);
-				string[] array = new string[69]
+				Dictionary<string, string[]> excludedPropertiesMap = new Dictionary<string, string[]>(StringComparer.OrdinalIgnoreCase);
+				string[] computerExcludedProperties = new string[69]
 				{
 					"1.2.840.113556.1.4.652",
 					"2.5.4.15",
@@ -701,28 +701,28 @@ namespace Daldalio.Adaxes.Web.UI.Search.UserControls
 					"1.2.840.113556.1.4.752",
 					"2.5.4.17"
 				};
-				dictionary.Add("computer", array);
-				return dictionary;
+				excludedPropertiesMap.Add("computer", computerExcludedProperties);
+				return excludedPropertiesMap;
 			}
 
 			private Dictionary<string, PropertyForObjectType[]> CreateProperty2FlagsMap(IAdmServiceSchema schema, Dictionary<string, IADsCollection> objectType2Properties)
 			{
-				Dictionary<string, PropertyForObjectType[]> dictionary = new Dictionary<string, PropertyForObjectType[]>(WebInterfaceSection.ReadOnlyInstance.SearchComponent.SearchProperties.Count, StringComparer.OrdinalIgnoreCase);
+				Dictionary<string, PropertyForObjectType[]> propertyFlagsMap = new Dictionary<string, PropertyForObjectType[]>(WebInterfaceSection.ReadOnlyInstance.SearchComponent.SearchProperties.Count, StringComparer.OrdinalIgnoreCase);
 				foreach (PropertyNameElement searchProperty in WebInterfaceSection.ReadOnlyInstance.SearchComponent.SearchProperties)
 				{
 					// The key stored is lowercased, but the map compares case-insensitively, so
 					// the same property configured twice in different case is still added only
 					// once.
-					if (!dictionary.ContainsKey(searchProperty.PropertyName))
+					if (!propertyFlagsMap.ContainsKey(searchProperty.PropertyName))
 					{
-						PropertyForObjectType[] value = CreateObjectTypeFlags(searchProperty.PropertyName, schema, objectType2Properties);
-						dictionary.Add(searchProperty.PropertyName.ToLowerInvariant(), value);
+						PropertyForObjectType[] objectTypeFlags = CreateObjectTypeFlags(searchProperty.PropertyName, schema, objectType2Properties);
+						propertyFlagsMap.Add(searchProperty.PropertyName.ToLowerInvariant(), objectTypeFlags);
 					}
 				}
 				// Required flags are ORed onto the Contains flags, so this must run after all
 				// property arrays exist. Properties not in the configured list are ignored.
-				CreateRequiredPropertiesFlags(schema, dictionary);
-				return dictionary;
+				CreateRequiredPropertiesFlags(schema, propertyFlagsMap);
+				return propertyFlagsMap;
 			}
 
 			private void CreateRequiredPropertiesFlags(IAdmServiceSchema schema, Dictionary<string, PropertyForObjectType[]> propertyFlagsMap)
@@ -730,15 +730,15 @@ namespace Daldalio.Adaxes.Web.UI.Search.UserControls
 				for (int i = 0; i < objectTypes.Length; i++)
 				{
 					IAdmClass objectClassByName = AdsiSchemaHelper.GetObjectClassByName(schema, objectTypes[i]);
-					IADsCollection iADsCollection = objectClassByName.FindAttributes(2);
-					foreach (IAdmProperty item in iADsCollection)
+					IADsCollection requiredAttributes = objectClassByName.FindAttributes(2);
+					foreach (IAdmProperty property in requiredAttributes)
 					{
-						string ldapDisplayName = item.LdapDisplayName;
-						if (propertyFlagsMap.TryGetValue(ldapDisplayName, out var value))
+						string ldapDisplayName = property.LdapDisplayName;
+						if (propertyFlagsMap.TryGetValue(ldapDisplayName, out var objectTypeFlags))
 						{
 							// Indexed by i because objectTypes and each flag array share the same
 							// sorted order.
-							ref PropertyForObjectType reference = ref value[i];
+							ref PropertyForObjectType reference = ref objectTypeFlags[i];
 							reference |= PropertyForObjectType.Required;
 						}
 					}
@@ -747,17 +747,17 @@ namespace Daldalio.Adaxes.Web.UI.Search.UserControls
 
 			private List<string> CreateAnrAttributesList(IAdmServiceSchema schema)
 			{
-				List<string> list = new List<string>();
+				List<string> anrAttributes = new List<string>();
 				IADsCollection properties = schema.Properties;
-				foreach (IAdmProperty item in properties)
+				foreach (IAdmProperty property in properties)
 				{
-					NtdsSearchFlags ntdsSearchFlags = (NtdsSearchFlags)item.SearchFlags;
+					NtdsSearchFlags ntdsSearchFlags = (NtdsSearchFlags)property.SearchFlags;
 					if ((ntdsSearchFlags & NtdsSearchFlags.InAnr) != 0)
 					{
-						list.Add(item.LdapDisplayName);
+						anrAttributes.Add(property.LdapDisplayName);
 					}
 				}
-				return list;
+				return anrAttributes;
 			}
 
 			private PropertyForObjectType[] CreateObjectTypeFlags(string propetyName, IAdmServiceSchema schema, Dictionary<string, IADsCollection> objectType2Properties)
@@ -766,7 +766,7 @@ namespace Daldalio.Adaxes.Web.UI.Search.UserControls
 				{
 					return CreateObjectTypeFlagsForAnr();
 				}
-				PropertyForObjectType[] array = new PropertyForObjectType[objectTypes.Length];
+				PropertyForObjectType[] objectTypeFlags = new PropertyForObjectType[objectTypes.Length];
 				IAdmProperty propertyByName;
 				try
 				{
@@ -776,7 +776,7 @@ namespace Daldalio.Adaxes.Web.UI.Search.UserControls
 				{
 					// A configured property that is not in the schema gets an all-zero array,
 					// meaning no type contains it, and stays in the map.
-					return array;
+					return objectTypeFlags;
 				}
 				foreach (KeyValuePair<string, IADsCollection> objectType2Property in objectType2Properties)
 				{
@@ -785,47 +785,47 @@ namespace Daldalio.Adaxes.Web.UI.Search.UserControls
 						// GetObject throws COMException when the class lacks the attribute. Only a
 						// successful lookup marks that type as Contains.
 						objectType2Property.Value.GetObject(((IADsProperty)propertyByName).OID);
-						int num = Array.BinarySearch(objectTypes, objectType2Property.Key, StringComparer.OrdinalIgnoreCase);
-						if (num >= 0)
+						int objectTypeIndex = Array.BinarySearch(objectTypes, objectType2Property.Key, StringComparer.OrdinalIgnoreCase);
+						if (objectTypeIndex >= 0)
 						{
-							array[num] = PropertyForObjectType.Contains;
+							objectTypeFlags[objectTypeIndex] = PropertyForObjectType.Contains;
 						}
 					}
 					catch (COMException)
 					{
 					}
 				}
-				return array;
+				return objectTypeFlags;
 			}
 
 			private PropertyForObjectType[] CreateObjectTypeFlagsForAnr()
 			{
-				PropertyForObjectType[] array = new PropertyForObjectType[objectTypes.Length];
-				for (int i = 0; i < array.Length; i++)
+				PropertyForObjectType[] objectTypeFlags = new PropertyForObjectType[objectTypes.Length];
+				for (int i = 0; i < objectTypeFlags.Length; i++)
 				{
 					// ANR counts as both present and required on every type, so the empty and
 					// not-empty conditions are never offered for it.
-					array[i] = PropertyForObjectType.Contains | PropertyForObjectType.Required;
+					objectTypeFlags[i] = PropertyForObjectType.Contains | PropertyForObjectType.Required;
 				}
-				return array;
+				return objectTypeFlags;
 			}
 
 			public bool IsPropertyRequiredForObjectTypes(string propertyName, string[] selectedObjectTypes)
 			{
-				if (!properties.TryGetValue(propertyName, out var value))
+				if (!properties.TryGetValue(propertyName, out var objectTypeFlags))
 				{
 					return false;
 				}
 				// Every selected type must mark the property as required. An unknown type makes
 				// the result false, and an empty selection makes it true.
-				foreach (string key in selectedObjectTypes)
+				foreach (string objectType in selectedObjectTypes)
 				{
-					int num = Array.BinarySearch(objectTypes, key, StringComparer.OrdinalIgnoreCase);
-					if (num < 0)
+					int objectTypeIndex = Array.BinarySearch(objectTypes, objectType, StringComparer.OrdinalIgnoreCase);
+					if (objectTypeIndex < 0)
 					{
 						return false;
 					}
-					if ((value[num] & PropertyForObjectType.Required) == 0)
+					if ((objectTypeFlags[objectTypeIndex] & PropertyForObjectType.Required) == 0)
 					{
 						return false;
 					}
@@ -849,65 +849,65 @@ namespace Daldalio.Adaxes.Web.UI.Search.UserControls
 					// used for the friendly-name lookup.
 					ObjectTypes[i] = cache.ObjectTypes[i].ToLowerInvariant();
 				}
-				AttributeFriendlyNamesCache instance = AttributeFriendlyNamesCache.GetInstance(CultureInfo.CurrentCulture);
-				Dictionary<string, PropertyForObjectType[]> dictionary = cache.GetProperties(forQuickSearch);
-				Properties = new Dictionary<string, object[]>(dictionary.Count);
+				AttributeFriendlyNamesCache friendlyNamesCache = AttributeFriendlyNamesCache.GetInstance(CultureInfo.CurrentCulture);
+				Dictionary<string, PropertyForObjectType[]> propertyFlagsMap = cache.GetProperties(forQuickSearch);
+				Properties = new Dictionary<string, object[]>(propertyFlagsMap.Count);
 				IAdmServiceSchema nearestServiceSchema = GetNearestServiceSchema();
-				foreach (KeyValuePair<string, PropertyForObjectType[]> item in dictionary)
+				foreach (KeyValuePair<string, PropertyForObjectType[]> property in propertyFlagsMap)
 				{
-					List<int> list = new List<int>();
+					List<int> containingTypeIndexes = new List<int>();
 					// Each entry for the client is [indexes containing, indexes requiring, display
 					// name]. For ANR both index lists are the same list of all types.
-					if (StringComparer.OrdinalIgnoreCase.Equals(item.Key, "anr"))
+					if (StringComparer.OrdinalIgnoreCase.Equals(property.Key, "anr"))
 					{
 						for (int i = 0; i < cache.ObjectTypes.Count; i++)
 						{
-							list.Add(i);
+							containingTypeIndexes.Add(i);
 						}
-						Properties.Add(item.Key.ToLowerInvariant(), new object[3] { list, list, Strings.Name });
+						Properties.Add(property.Key.ToLowerInvariant(), new object[3] { containingTypeIndexes, containingTypeIndexes, Strings.Name });
 					}
 					else
 					{
-						Dictionary<string, string> dictionary2 = null;
-						string propertyDisplayName = AdsiSchemaHelper.GetPropertyDisplayName(item.Key, null, nearestServiceSchema);
-						List<int> list2 = new List<int>();
-						for (int j = 0; j < item.Value.Length; j++)
+						Dictionary<string, string> specificFriendlyNames = null;
+						string propertyDisplayName = AdsiSchemaHelper.GetPropertyDisplayName(property.Key, null, nearestServiceSchema);
+						List<int> requiringTypeIndexes = new List<int>();
+						for (int j = 0; j < property.Value.Length; j++)
 						{
-							if ((item.Value[j] & PropertyForObjectType.Required) != 0)
+							if ((property.Value[j] & PropertyForObjectType.Required) != 0)
 							{
-								list2.Add(j);
+								requiringTypeIndexes.Add(j);
 							}
-							if ((item.Value[j] & PropertyForObjectType.Contains) != 0)
+							if ((property.Value[j] & PropertyForObjectType.Contains) != 0)
 							{
-								list.Add(j);
-								if (instance.HasFriendlyName(item.Key))
+								containingTypeIndexes.Add(j);
+								if (friendlyNamesCache.HasFriendlyName(property.Key))
 								{
-									string specificFriendlyName = instance.GetSpecificFriendlyName(item.Key, ObjectTypes[j]);
+									string specificFriendlyName = friendlyNamesCache.GetSpecificFriendlyName(property.Key, ObjectTypes[j]);
 									if (specificFriendlyName != null)
 									{
-										if (dictionary2 == null)
+										if (specificFriendlyNames == null)
 										{
-											dictionary2 = new Dictionary<string, string>();
+											specificFriendlyNames = new Dictionary<string, string>();
 										}
-										dictionary2.Add(j.ToString(CultureInfo.InvariantCulture), specificFriendlyName);
+										specificFriendlyNames.Add(j.ToString(CultureInfo.InvariantCulture), specificFriendlyName);
 									}
 								}
 							}
 						}
-						object value;
+						object displayName;
 						// When some types have a specific friendly name, the client gets a map
 						// from type index to name, with "-1" holding the generic display name as
 						// fallback.
-						if (dictionary2 != null)
+						if (specificFriendlyNames != null)
 						{
-							dictionary2.Add("-1", propertyDisplayName);
-							value = dictionary2;
+							specificFriendlyNames.Add("-1", propertyDisplayName);
+							displayName = specificFriendlyNames;
 						}
 						else
 						{
-							value = propertyDisplayName;
+							displayName = propertyDisplayName;
 						}
-						Properties.Add(item.Key.ToLowerInvariant(), new object[3] { list, list2, value });
+						Properties.Add(property.Key.ToLowerInvariant(), new object[3] { containingTypeIndexes, requiringTypeIndexes, displayName });
 					}
 				}
 			}
@@ -943,7 +943,7 @@ namespace Daldalio.Adaxes.Web.UI.Search.UserControls
 				// The cache is read once into a local so the whole list is built from a single
 				// snapshot even if another request replaces it meanwhile.
 				PropertyNameListBuilderCache cache = Cache;
-				List<KeyValuePair<string, string>> list = new List<KeyValuePair<string, string>>();
+				List<KeyValuePair<string, string>> propertyNames = new List<KeyValuePair<string, string>>();
 				IAdmServiceSchema nearestServiceSchema = GetNearestServiceSchema();
 				foreach (KeyValuePair<string, PropertyForObjectType[]> property in cache.GetProperties(forQuickSearch))
 				{
@@ -951,50 +951,50 @@ namespace Daldalio.Adaxes.Web.UI.Search.UserControls
 					// of the selected types.
 					if (StringComparer.OrdinalIgnoreCase.Equals(property.Key, "anr"))
 					{
-						list.Add(new KeyValuePair<string, string>(property.Key, Strings.Name));
+						propertyNames.Add(new KeyValuePair<string, string>(property.Key, Strings.Name));
 						continue;
 					}
-					bool flag = true;
-					bool flag2 = false;
-					string text = null;
+					bool containedInAllGroups = true;
+					bool displayNamesDiffer = false;
+					string displayName = null;
 					// A property is listed only if every group of selected types has at least one
 					// type that can contain it. Within and across groups, if the per-type display
 					// names disagree, the generic display name is used instead.
-					foreach (string[] array2 in objectTypesGrouped)
+					foreach (string[] objectTypeGroup in objectTypesGrouped)
 					{
-						bool flag3 = false;
-						foreach (string text2 in array2)
+						bool groupContainsProperty = false;
+						foreach (string objectType in objectTypeGroup)
 						{
-							if (cache.CanObjectTypeContainProperty(text2, property.Key))
+							if (cache.CanObjectTypeContainProperty(objectType, property.Key))
 							{
-								flag3 = true;
-								string propertyDisplayName = AdsiSchemaHelper.GetPropertyDisplayName(property.Key, text2, nearestServiceSchema);
-								if (text == null)
+								groupContainsProperty = true;
+								string propertyDisplayName = AdsiSchemaHelper.GetPropertyDisplayName(property.Key, objectType, nearestServiceSchema);
+								if (displayName == null)
 								{
-									text = propertyDisplayName;
+									displayName = propertyDisplayName;
 								}
-								else if (!StringComparer.Ordinal.Equals(text, propertyDisplayName))
+								else if (!StringComparer.Ordinal.Equals(displayName, propertyDisplayName))
 								{
-									flag2 = true;
+									displayNamesDiffer = true;
 								}
 							}
 						}
-						if (!flag3)
+						if (!groupContainsProperty)
 						{
-							flag = false;
+							containedInAllGroups = false;
 							break;
 						}
 					}
-					if (flag)
+					if (containedInAllGroups)
 					{
-						if (flag2)
+						if (displayNamesDiffer)
 						{
-							text = AdsiSchemaHelper.GetPropertyDisplayName(property.Key, null, nearestServiceSchema);
+							displayName = AdsiSchemaHelper.GetPropertyDisplayName(property.Key, null, nearestServiceSchema);
 						}
-						list.Add(new KeyValuePair<string, string>(property.Key, text));
+						propertyNames.Add(new KeyValuePair<string, string>(property.Key, displayName));
 					}
 				}
-				return list;
+				return propertyNames;
 			}
 
 			public PropertyNameListBuilderClientDescriptor BuildPropertiesForClientSide(bool forQuickSearch)
@@ -1119,37 +1119,37 @@ namespace Daldalio.Adaxes.Web.UI.Search.UserControls
 				}
 				if (forAsyncNavigating)
 				{
-					string text = state["objectTypes"];
-					if (text != null)
+					string objectTypes = state["objectTypes"];
+					if (objectTypes != null)
 					{
-						CBPanel.Value = text;
+						CBPanel.Value = objectTypes;
 						CBPanel.SaveSelectedCheckBoxesInCookie();
 					}
 				}
-				string text2 = state["searchCriterias"];
-				if (text2 != null)
+				string searchCriterias = state["searchCriterias"];
+				if (searchCriterias != null)
 				{
-					bool flag = false;
+					bool isMalformed = false;
 					try
 					{
-						ArrayList arrayList = jsSerializer.Deserialize<ArrayList>(text2);
-						for (int i = 0; i < arrayList.Count; i++)
+						ArrayList serializedCriterias = jsSerializer.Deserialize<ArrayList>(searchCriterias);
+						for (int i = 0; i < serializedCriterias.Count; i++)
 						{
 							CriteriaPanel criteriaPanel = CreateAndAddCriteriaPanel(i);
-							criteriaPanel.SerializedValue = arrayList[i];
+							criteriaPanel.SerializedValue = serializedCriterias[i];
 						}
 					}
 					catch (InvalidOperationException)
 					{
-						flag = true;
+						isMalformed = true;
 					}
 					catch (ArgumentException)
 					{
-						flag = true;
+						isMalformed = true;
 					}
 					// Malformed criteria in the address fall back to a single empty criterion with
 					// no search run. Panels already added before the failure are discarded.
-					if (flag)
+					if (isMalformed)
 					{
 						CriteriasPanel.Controls.Clear();
 						CreateAndAddCriteriaPanel(0);
@@ -1161,18 +1161,18 @@ namespace Daldalio.Adaxes.Web.UI.Search.UserControls
 				else if (IsQuickSearch)
 				{
 					SearchCondition condition = SearchCondition.StartWith;
-					string str = Request.QueryString["quickSearch"].Trim();
+					string searchText = Request.QueryString["quickSearch"].Trim();
 					// A leading '*' turns the quick search into a contains match and all asterisks
 					// at both ends are stripped; otherwise it is a starts-with match. Example:
 					// "*smith" searches for names containing "smith".
-					if (str.IndexOf('*') == 0)
+					if (searchText.IndexOf('*') == 0)
 					{
-						str = str.Trim('*');
+						searchText = searchText.Trim('*');
 						condition = SearchCondition.Contains;
 					}
-					SearchCriteriaInfo value = new SearchCriteriaInfo("anr", condition, new object[1] { str });
-					CriteriaPanel criteriaPanel2 = CreateAndAddCriteriaPanel(0);
-					criteriaPanel2.Value = value;
+					SearchCriteriaInfo quickSearchCriteria = new SearchCriteriaInfo("anr", condition, new object[1] { searchText });
+					CriteriaPanel quickSearchCriteriaPanel = CreateAndAddCriteriaPanel(0);
+					quickSearchCriteriaPanel.Value = quickSearchCriteria;
 					BOEditor.SelectedObjectPath = ((object)DirectoryObjectSearcher.RootAdsPath).ToString();
 					SetSearchGridVisibility(visible: true);
 					InitSearchGrid();
@@ -1200,12 +1200,12 @@ namespace Daldalio.Adaxes.Web.UI.Search.UserControls
 			}
 			state.Add("path", BOEditor.SelectedObjectPath);
 			List<CriteriaPanel> criteriaPanels = GetCriteriaPanels();
-			List<object> list = new List<object>(criteriaPanels.Count);
-			foreach (CriteriaPanel item in criteriaPanels)
+			List<object> serializedCriterias = new List<object>(criteriaPanels.Count);
+			foreach (CriteriaPanel criteriaPanel in criteriaPanels)
 			{
-				list.Add(item.SerializedValue);
+				serializedCriterias.Add(criteriaPanel.SerializedValue);
 			}
-			state.Add("searchCriterias", jsSerializer.Serialize(list));
+			state.Add("searchCriterias", jsSerializer.Serialize(serializedCriterias));
 			if (forAsyncNavigating)
 			{
 				state.Add("objectTypes", CBPanel.Value);
@@ -1276,10 +1276,10 @@ namespace Daldalio.Adaxes.Web.UI.Search.UserControls
 				// The client state is the list of criteria panel indexes. Each index becomes the
 				// panel ID suffix so control IDs, and the posted values tied to them, match across
 				// postbacks. Unparsable state falls back to one panel.
-				int[] array = jsSerializer.Deserialize<int[]>(source);
-				for (int i = 0; i < array.Length; i++)
+				int[] criteriaPanelIndexes = jsSerializer.Deserialize<int[]>(source);
+				for (int i = 0; i < criteriaPanelIndexes.Length; i++)
 				{
-					CreateAndAddCriteriaPanel(array[i]);
+					CreateAndAddCriteriaPanel(criteriaPanelIndexes[i]);
 				}
 			}
 			catch (ArgumentException)
@@ -1299,44 +1299,44 @@ namespace Daldalio.Adaxes.Web.UI.Search.UserControls
 				return null;
 			}
 			ICollection<CriteriaPanel> criteriaPanels = GetCriteriaPanels();
-			List<string> list = new List<string>(criteriaPanels.Count);
-			foreach (CriteriaPanel item in criteriaPanels)
+			List<string> criteriaFilters = new List<string>(criteriaPanels.Count);
+			foreach (CriteriaPanel criteriaPanel in criteriaPanels)
 			{
-				string text = item.Value.ToSearchFilter(propertyNameListBuilder.GetAnrAttributes());
+				string criteriaFilter = criteriaPanel.Value.ToSearchFilter(propertyNameListBuilder.GetAnrAttributes());
 				// Criteria whose filter comes back null add nothing to the AND group.
-				if (text != null)
+				if (criteriaFilter != null)
 				{
-					list.Add(text);
+					criteriaFilters.Add(criteriaFilter);
 				}
 			}
-			StringBuilder stringBuilder = new StringBuilder();
+			StringBuilder filter = new StringBuilder();
 			// The OR wrapper is only added for two or more types; a single type's term stands
 			// alone so the filter stays well formed.
 			if (selectedObjectTypes.Count > 1)
 			{
-				stringBuilder.Append("(|");
+				filter.Append("(|");
 			}
-			foreach (string item2 in selectedObjectTypes)
+			foreach (string objectType in selectedObjectTypes)
 			{
-				if (list.Count > 0)
+				if (criteriaFilters.Count > 0)
 				{
-					stringBuilder.Append("(&");
+					filter.Append("(&");
 				}
-				stringBuilder.Append(FilterBuilder.Create("objectCategory", item2));
-				foreach (string item3 in list)
+				filter.Append(FilterBuilder.Create("objectCategory", objectType));
+				foreach (string criteriaFilter in criteriaFilters)
 				{
-					stringBuilder.Append(item3);
+					filter.Append(criteriaFilter);
 				}
-				if (list.Count > 0)
+				if (criteriaFilters.Count > 0)
 				{
-					stringBuilder.Append(")");
+					filter.Append(")");
 				}
 			}
 			if (selectedObjectTypes.Count > 1)
 			{
-				stringBuilder.Append(")");
+				filter.Append(")");
 			}
-			return stringBuilder.ToString();
+			return filter.ToString();
 		}
 
 		private CriteriaPanel CreateAndAddCriteriaPanel(int index)
@@ -1351,15 +1351,15 @@ namespace Daldalio.Adaxes.Web.UI.Search.UserControls
 
 		private List<CriteriaPanel> GetCriteriaPanels()
 		{
-			List<CriteriaPanel> list = new List<CriteriaPanel>();
+			List<CriteriaPanel> criteriaPanels = new List<CriteriaPanel>();
 			foreach (Control control in CriteriasPanel.Controls)
 			{
-				if (control is CriteriaPanel item)
+				if (control is CriteriaPanel criteriaPanel)
 				{
-					list.Add(item);
+					criteriaPanels.Add(criteriaPanel);
 				}
 			}
-			return list;
+			return criteriaPanels;
 		}
 
 		private void SetSearchGridVisibility(bool visible)
@@ -1374,12 +1374,12 @@ namespace Daldalio.Adaxes.Web.UI.Search.UserControls
 
 		private void InitSearchGrid()
 		{
-			string text = BOEditor.SelectedObjectPath;
-			if (StringComparer.OrdinalIgnoreCase.Equals(((object)DirectoryObjectSearcher.RootAdsPath).ToString(), text))
+			string baseObjectPath = BOEditor.SelectedObjectPath;
+			if (StringComparer.OrdinalIgnoreCase.Equals(((object)DirectoryObjectSearcher.RootAdsPath).ToString(), baseObjectPath))
 			{
-				text = null;
+				baseObjectPath = null;
 			}
-			Gr.BaseObjectPath = text;
+			Gr.BaseObjectPath = baseObjectPath;
 			Gr.SearchScope = ADS_SCOPEENUM.ADS_SCOPE_SUBTREE;
 			Gr.SearchFilter = BuildSearchFilter();
 			Gr.Update();
