@@ -738,8 +738,7 @@ namespace Daldalio.Adaxes.Web.UI.Search.UserControls
 						{
 							// Indexed by i because objectTypes and each flag array share the same
 							// sorted order.
-							ref PropertyForObjectType reference = ref objectTypeFlags[i];
-							reference |= PropertyForObjectType.Required;
+							objectTypeFlags[i] |= PropertyForObjectType.Required;
 						}
 					}
 				}
@@ -784,7 +783,7 @@ namespace Daldalio.Adaxes.Web.UI.Search.UserControls
 					{
 						// GetObject throws COMException when the class lacks the attribute. Only a
 						// successful lookup marks that type as Contains.
-						objectType2Property.Value.GetObject(((IADsProperty)propertyByName).OID);
+						objectType2Property.Value.GetObject(propertyByName.OID);
 						int objectTypeIndex = Array.BinarySearch(objectTypes, objectType2Property.Key, StringComparer.OrdinalIgnoreCase);
 						if (objectTypeIndex >= 0)
 						{
@@ -1109,13 +1108,13 @@ namespace Daldalio.Adaxes.Web.UI.Search.UserControls
 				// address replace them rather than add to them.
 				CriteriasPanel.Controls.Clear();
 				AdsPath adsPathParameter = QueryStringUtils.GetAdsPathParameter(state, HttpContextImpl.GetCurrent(Context));
-				if (adsPathParameter != (AdsPath)null)
+				if (adsPathParameter != null)
 				{
-					BOEditor.SelectedObjectPath = ((object)adsPathParameter).ToString();
+					BOEditor.SelectedObjectPath = adsPathParameter.ToString();
 				}
 				else if (forAsyncNavigating)
 				{
-					BOEditor.SelectedObjectPath = ((object)DirectoryObjectSearcher.RootAdsPath).ToString();
+					BOEditor.SelectedObjectPath = DirectoryObjectSearcher.RootAdsPath.ToString();
 				}
 				if (forAsyncNavigating)
 				{
@@ -1173,7 +1172,7 @@ namespace Daldalio.Adaxes.Web.UI.Search.UserControls
 					SearchCriteriaInfo quickSearchCriteria = new SearchCriteriaInfo("anr", condition, new object[1] { searchText });
 					CriteriaPanel quickSearchCriteriaPanel = CreateAndAddCriteriaPanel(0);
 					quickSearchCriteriaPanel.Value = quickSearchCriteria;
-					BOEditor.SelectedObjectPath = ((object)DirectoryObjectSearcher.RootAdsPath).ToString();
+					BOEditor.SelectedObjectPath = DirectoryObjectSearcher.RootAdsPath.ToString();
 					SetSearchGridVisibility(visible: true);
 					InitSearchGrid();
 				}
@@ -1375,7 +1374,7 @@ namespace Daldalio.Adaxes.Web.UI.Search.UserControls
 		private void InitSearchGrid()
 		{
 			string baseObjectPath = BOEditor.SelectedObjectPath;
-			if (StringComparer.OrdinalIgnoreCase.Equals(((object)DirectoryObjectSearcher.RootAdsPath).ToString(), baseObjectPath))
+			if (StringComparer.OrdinalIgnoreCase.Equals(DirectoryObjectSearcher.RootAdsPath.ToString(), baseObjectPath))
 			{
 				baseObjectPath = null;
 			}
