@@ -253,20 +253,20 @@ namespace Daldalio.Adaxes.Web.UI.Search.UserControls
 					if (!base.Page.Items.Contains("Adaxes.CriteriaPanel.Conditions"))
 					{
 						Dictionary<int, string> conditions = new Dictionary<int, string>();
-						conditions.Add(0, ClientStrings.EqualsOperation);
-						conditions.Add(1, ClientStrings.StartsWithOperation);
-						conditions.Add(2, ClientStrings.EndsWithOperation);
-						conditions.Add(3, ClientStrings.ContainsOperation);
-						conditions.Add(4, ClientStrings.IsEmptyOperation);
-						conditions.Add(5, ClientStrings.NotEqualOperation);
-						conditions.Add(6, ClientStrings.NotStartWithOperation);
-						conditions.Add(7, ClientStrings.NotEndWithOperation);
-						conditions.Add(8, ClientStrings.NotContainOperation);
-						conditions.Add(9, ClientStrings.NotEmptyOperation);
-						conditions.Add(10, ClientStrings.LessOrEqualOperation);
-						conditions.Add(11, ClientStrings.GreaterOrEqualOperation);
-						// Condition 12 has an empty label.
-						conditions.Add(12, string.Empty);
+						conditions.Add((int)SearchCondition.Equals, ClientStrings.EqualsOperation);
+						conditions.Add((int)SearchCondition.StartWith, ClientStrings.StartsWithOperation);
+						conditions.Add((int)SearchCondition.EndsWith, ClientStrings.EndsWithOperation);
+						conditions.Add((int)SearchCondition.Contains, ClientStrings.ContainsOperation);
+						conditions.Add((int)SearchCondition.IsEmpty, ClientStrings.IsEmptyOperation);
+						conditions.Add((int)SearchCondition.DoesNotEqual, ClientStrings.NotEqualOperation);
+						conditions.Add((int)SearchCondition.DoesNotStartWith, ClientStrings.NotStartWithOperation);
+						conditions.Add((int)SearchCondition.DoesNotEndWith, ClientStrings.NotEndWithOperation);
+						conditions.Add((int)SearchCondition.DoesNotContain, ClientStrings.NotContainOperation);
+						conditions.Add((int)SearchCondition.IsNotEmpty, ClientStrings.NotEmptyOperation);
+						conditions.Add((int)SearchCondition.IsLessOrEqual, ClientStrings.LessOrEqualOperation);
+						conditions.Add((int)SearchCondition.IsGreaterOrEqual, ClientStrings.GreaterOrEqualOperation);
+						// The custom condition has an empty label.
+						conditions.Add((int)SearchCondition.Custom, string.Empty);
 						base.Page.Items["Adaxes.CriteriaPanel.Conditions"] = conditions;
 					}
 					return (Dictionary<int, string>)base.Page.Items["Adaxes.CriteriaPanel.Conditions"];
@@ -321,7 +321,7 @@ namespace Daldalio.Adaxes.Web.UI.Search.UserControls
 				conditionList = new DropDownList();
 				conditionList.ID = "Conditions";
 				BuildConditionListItems();
-				conditionList.SelectedValue = 3.ToString(CultureInfo.InvariantCulture);
+				conditionList.SelectedValue = ((int)SearchCondition.Contains).ToString(CultureInfo.InvariantCulture);
 				conditionList.Width = new Unit(150.0, UnitType.Pixel);
 				conditionList.SelectedIndexChanged += ConditionList_SelectedIndexChanged;
 				conditionPanel.Controls.Add(conditionList);
@@ -386,10 +386,9 @@ namespace Daldalio.Adaxes.Web.UI.Search.UserControls
 				if (parentControl.IsPropertyRequired(propertyNameList.SelectedValue))
 				{
 					// When the property is required for every selected type, the empty and
-					// not-empty conditions are dropped. Keys 4 and 9 are the same keys labelled
-					// IsEmpty and NotEmpty above.
-					conditionItems.Remove(4);
-					conditionItems.Remove(9);
+					// not-empty conditions are dropped.
+					conditionItems.Remove((int)SearchCondition.IsEmpty);
+					conditionItems.Remove((int)SearchCondition.IsNotEmpty);
 				}
 				// The selection is cleared before rebinding so a previous value missing from the
 				// new list does not make DataBind throw.
@@ -600,7 +599,7 @@ namespace Daldalio.Adaxes.Web.UI.Search.UserControls
 						try
 						{
 							IAdmClass objectClassByName = AdsiSchemaHelper.GetObjectClassByName(schema, objectType);
-							IADsCollection attributes = objectClassByName.FindAttributes(int.MinValue);
+							IADsCollection attributes = objectClassByName.FindAttributes((int)ADM_ATTRIBUTESQUERY_ENUM.ADM_ATTRIBUTESQUERY_RETURN_AS_OID);
 							if (objectType2ExcludedProperties.TryGetValue(objectType, out var excludedProperties))
 							{
 								for (int i = 0; i < excludedProperties.Length; i++)
@@ -730,7 +729,7 @@ namespace Daldalio.Adaxes.Web.UI.Search.UserControls
 				for (int i = 0; i < objectTypes.Length; i++)
 				{
 					IAdmClass objectClassByName = AdsiSchemaHelper.GetObjectClassByName(schema, objectTypes[i]);
-					IADsCollection requiredAttributes = objectClassByName.FindAttributes(2);
+					IADsCollection requiredAttributes = objectClassByName.FindAttributes((int)ADM_ATTRIBUTESQUERY_ENUM.ADM_ATTRIBUTESQUERY_REQUIRED);
 					foreach (IAdmProperty property in requiredAttributes)
 					{
 						string ldapDisplayName = property.LdapDisplayName;
