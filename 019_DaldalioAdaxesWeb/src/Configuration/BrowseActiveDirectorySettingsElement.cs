@@ -29,8 +29,7 @@ namespace Daldalio.Adaxes.Web.Configuration
             {
                 // The configuration system supplies the declared default of 200 when the attribute
                 // is absent, so the cast does not see null.
-                object obj = this["browseTreeViewSizeLimit"];
-                return (int)obj;
+                return (int)this["browseTreeViewSizeLimit"];
             }
             set
             {
@@ -112,8 +111,7 @@ namespace Daldalio.Adaxes.Web.Configuration
         {
             get
             {
-                object obj = this["displayBrowseActiveDirectoryNode"];
-                return (bool)obj;
+                return (bool)this["displayBrowseActiveDirectoryNode"];
             }
             set { this["displayBrowseActiveDirectoryNode"] = value; }
         }
@@ -126,8 +124,7 @@ namespace Daldalio.Adaxes.Web.Configuration
         {
             get
             {
-                object obj = this["displayBrowseBusinessUnitsNode"];
-                return (bool)obj;
+                return (bool)this["displayBrowseBusinessUnitsNode"];
             }
             set { this["displayBrowseBusinessUnitsNode"] = value; }
         }
@@ -141,8 +138,7 @@ namespace Daldalio.Adaxes.Web.Configuration
         {
             get
             {
-                object obj = this["displayBrowseControlsOnNavigationPanel"];
-                return (bool)obj;
+                return (bool)this["displayBrowseControlsOnNavigationPanel"];
             }
             set { this["displayBrowseControlsOnNavigationPanel"] = value; }
         }
