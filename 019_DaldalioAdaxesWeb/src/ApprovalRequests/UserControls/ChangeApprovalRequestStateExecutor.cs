@@ -214,13 +214,13 @@ namespace Daldalio.Adaxes.Web.ApprovalRequests.UserControls
 				return;
 			}
 
-			BatchOperationResult result2 = new BatchOperationResult(OperationResults);
-			result2.Result = String.Format(
+			BatchOperationResult batchResult = new BatchOperationResult(OperationResults);
+			batchResult.Result = String.Format(
 				CultureInfo.CurrentCulture,
 				Resources.Strings.FailedToProcessApprovalRequestsTemplate,
 				failed
 			);
-			this.View.Page.DisplayResult(result2);
+			this.View.Page.DisplayResult(batchResult);
 		}
 
 		private static void ApproveRequest(IAdmApprovalRequest request, string argument)
