@@ -45,19 +45,19 @@ namespace Daldalio.Adaxes.Web.Common
 						if (ex.ErrorCode == ProviderUnavailableErrorCode)
 						{
 							string description = Strings.ErrorAdsiProviderUnavailable;
-							var ex2 = new FatalErrorException(description);
+							var fatalError = new FatalErrorException(description);
 							// The 8-byte pointer check selects the description by the bitness of
 							// the current process.
 							if (IntPtr.Size != 8)
 							{
-								ex2.DescriptionHtml = Strings.ErrorAdsiProviderUnavailableDescription32;
+								fatalError.DescriptionHtml = Strings.ErrorAdsiProviderUnavailableDescription32;
 							}
 							else
 							{
-								ex2.DescriptionHtml = Strings.ErrorAdsiProviderUnavailableDescription64;
+								fatalError.DescriptionHtml = Strings.ErrorAdsiProviderUnavailableDescription64;
 							}
 
-							throw ex2;
+							throw fatalError;
 						}
 
 						// Rethrow keeps the original stack trace for any other COM failure.
