@@ -259,17 +259,17 @@ namespace Daldalio.Adaxes.Web.Common.Controls
 				return node;
 			}
 
-			TreeViewNodeInfo node2;
+			TreeViewNodeInfo nonOperatingNode;
 			if (domainInfo.Status == ADM_MANAGEDDOMAINSTATUS_ENUM.ADM_MANAGEDDOMAINSTATUS_INACTIVE)
 			{
-				node2 = CreateNode(domainInfo.Name, "domain.small.unavailable.png", null, Resources.Strings.DomainIsUnavailable, null);
+				nonOperatingNode = CreateNode(domainInfo.Name, "domain.small.unavailable.png", null, Resources.Strings.DomainIsUnavailable, null);
 			}
 			else
 			{
-				node2 = CreateNode(domainInfo.Name, "domain.small.unregistered.png", null, Resources.Strings.DomainIsUnregistered, null);
+				nonOperatingNode = CreateNode(domainInfo.Name, "domain.small.unregistered.png", null, Resources.Strings.DomainIsUnregistered, null);
 			}
 
-			return node2;
+			return nonOperatingNode;
 		}
 
 		protected void ExpandSelectedNode(IList<TreeViewNodeInfo> nodes, string selectedNodePath)
