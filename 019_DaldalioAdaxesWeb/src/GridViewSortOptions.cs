@@ -89,7 +89,7 @@ namespace Daldalio.Adaxes.Web
                 {
                     // 397 is an odd multiplier that spreads the column hash before it is combined
                     // with the direction. unchecked lets the product wrap without throwing.
-                    return ((this.columnName != null ? this.columnName.GetHashCode() : 0) * 397) ^ ((object)this.direction).GetHashCode();
+                    return ((this.columnName != null ? this.columnName.GetHashCode() : 0) * 397) ^ this.direction.GetHashCode();
                 }
             }
 

@@ -113,7 +113,7 @@ namespace Daldalio.Adaxes.Web.Configuration
 			base.Unmerge(sourceElement, parentElement, saveMode);
 			// Parameters are not a ConfigurationProperty, so base.Unmerge does not carry them. The
 			// source must be this type, or the cast throws.
-			this.parameters = ((DirectoryGridViewOperationElement)(object)sourceElement).parameters;
+			this.parameters = ((DirectoryGridViewOperationElement)sourceElement).parameters;
 		}
 
 		[ConfigurationProperty("operationName", IsRequired = true)]
