@@ -35,7 +35,7 @@ namespace Daldalio.Adaxes.Web.UI.Common.Controls
 
 		IPage IControl.Page
 		{
-			get => (IPage)(object)Page;
+			get => (IPage)Page;
 		}
 
 		bool IControl.Visible

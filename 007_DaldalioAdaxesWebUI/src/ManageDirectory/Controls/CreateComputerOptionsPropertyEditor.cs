@@ -97,7 +97,7 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls
 				{
 					// The default value comes from the property pattern. Only a boxed int passes
 					// this cast; any other type throws InvalidCastException, which is ignored.
-					int userAccountControl = (int)(object)valueInfo.PropertyPatternItemInfo.DefaultValueInfo.DefaultValue;
+					int userAccountControl = (int)valueInfo.PropertyPatternItemInfo.DefaultValueInfo.DefaultValue;
 
 					// Only the backup domain controller checkbox is set from the default; the
 					// pre-Windows 2000 checkbox is never bound from data here.
