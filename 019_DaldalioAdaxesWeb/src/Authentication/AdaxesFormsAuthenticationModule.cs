@@ -426,7 +426,7 @@ namespace Daldalio.Adaxes.Web.Authentication
 		/// </summary>
 		private static string CombinePath(string appPath, string basepath, string relative, HttpContext context)
 		{
-			string text;
+			string combined;
 			if (string.IsNullOrEmpty(relative))
 				throw new ArgumentNullException("relative");
 			if (string.IsNullOrEmpty(basepath))
@@ -444,20 +444,20 @@ namespace Daldalio.Adaxes.Web.Authentication
 			}
 
 			if (IsUrlRooted(relative)) // if relative is absolute, basepath doesn't matter
-				text = relative;
+				combined = relative;
 
 			else if (relative.Length == 1 && relative[0] == '~')
 				return appPath;
 
 			else if (IsAppRelativePath(relative))
 				if (appPath.Length > 1)
-					text = appPath + "/" + relative.Substring(2);
+					combined = appPath + "/" + relative.Substring(2);
 				else
-					text = "/" + relative.Substring(2);
+					combined = "/" + relative.Substring(2);
 
 			else
-				text = PlainCombine(basepath, relative);
-			return Reduce(text, context);
+				combined = PlainCombine(basepath, relative);
+			return Reduce(combined, context);
 		}
 
 		private static bool IsAppRelativePath(string path)
@@ -516,10 +516,10 @@ namespace Daldalio.Adaxes.Web.Authentication
 			virtualPath = virtualPath.Replace('\\', '/');
 			while (true)
 			{
-				string text = virtualPath.Replace("//", "/");
-				if (text == virtualPath)
+				string collapsed = virtualPath.Replace("//", "/");
+				if (collapsed == virtualPath)
 					break;
-				virtualPath = text;
+				virtualPath = collapsed;
 			}
 
 			return virtualPath;
