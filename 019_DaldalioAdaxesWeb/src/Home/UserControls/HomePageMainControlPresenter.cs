@@ -281,9 +281,9 @@ namespace Daldalio.Adaxes.Web.Home.UserControls
 			{
 				// The configured text may contain value references resolved for the current user,
 				// so one setting can give each user a different DN.
-				String text = ValueReferenceUtils.ResolveOnCurrentUser(dnString, View.Context, true);
+				String resolvedDn = ValueReferenceUtils.ResolveOnCurrentUser(dnString, View.Context, true);
 				
-				dn=new DN(text);
+				dn=new DN(resolvedDn);
 			}
 			catch(Exception ex)
 			{
