@@ -217,41 +217,41 @@ namespace Daldalio.Adaxes.Web.PasswordSelfService.UserControls
 
         private void InitAnswersDescriptionPanel(IAdmPasswordSelfServiceEnrollmentParameters enrollmentParams)
         {
-            string text;
+            string description;
             // A minimum length of 1 only means the answer is non-empty, so no length rule is shown
             // for it. Case sensitivity may still produce a description.
             if (enrollmentParams.AnswerMinLengthEnabled && enrollmentParams.AnswerMinLength > 1)
             {
                 if (enrollmentParams.AnswersAreCaseSensitive)
                 {
-                    text = string.Format(CultureInfo.CurrentCulture,
+                    description = string.Format(CultureInfo.CurrentCulture,
                         Strings.AnswersDescCaseAndLengthTemplate,
                         enrollmentParams.AnswerMinLength);
                 }
                 else
                 {
-                    text = string.Format(CultureInfo.CurrentCulture,
+                    description = string.Format(CultureInfo.CurrentCulture,
                         Strings.AnswersDescLengthTemplate,
                         enrollmentParams.AnswerMinLength);
                 }
             }
             else if (enrollmentParams.AnswersAreCaseSensitive)
             {
-                text = Strings.AnswersDescCaseSensitive;
+                description = Strings.AnswersDescCaseSensitive;
             }
             else
             {
-                text = null;
+                description = null;
             }
 
-            if (string.IsNullOrEmpty(text))
+            if (string.IsNullOrEmpty(description))
             {
                 View.AnswersDescriptionPanel.Visible = false;
                 return;
             }
 
             View.AnswersDescriptionPanel.Visible = true;
-            View.AnswersDescriptionLabel.Text = text;
+            View.AnswersDescriptionLabel.Text = description;
         }
 
         private void BindQuestionsAndAnswersData(IAdmPasswordSelfServiceEnrollmentParameters enrollmentParams)
