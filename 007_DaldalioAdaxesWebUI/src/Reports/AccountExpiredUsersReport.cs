@@ -64,7 +64,7 @@ namespace Daldalio.Adaxes.Web.UI.Reports
 			StringBuilder filter = new StringBuilder("(&");
 			filter.Append(FilterBuilder.Create("objectCategory", "person"));
 			filter.Append(FilterBuilder.Create("objectClass", "user"));
-			filter.Append(FilterBuilder.CreateBitAndMatch("sAMAccountType", (int) Interop.SAM_OBJECTS.SAM_NORMAL_USER_ACCOUNT));
+			filter.Append(FilterBuilder.CreateBitAndMatch("sAMAccountType", Interop.SAM_OBJECTS.SAM_NORMAL_USER_ACCOUNT));
 			// Both 0 and Int64.MaxValue mean the account never expires; they are excluded first,
 			// because 0 would otherwise pass the less-than test and be listed as expired.
 			filter.Append(FilterBuilder.CreateNegation(FilterBuilder.Create("accountExpires", 0.ToString(CultureInfo.InvariantCulture))));

@@ -59,7 +59,7 @@ namespace Daldalio.Adaxes.Web.UI.Reports
 			StringBuilder filter = new StringBuilder("(&");
 			filter.Append(FilterBuilder.Create("objectCategory", "person"));
 			filter.Append(FilterBuilder.Create("objectClass", "user"));
-			filter.Append(FilterBuilder.CreateBitAndMatch("sAMAccountType", (int) Interop.SAM_OBJECTS.SAM_NORMAL_USER_ACCOUNT));
+			filter.Append(FilterBuilder.CreateBitAndMatch("sAMAccountType", Interop.SAM_OBJECTS.SAM_NORMAL_USER_ACCOUNT));
 			// Opens an OR group inside the outer AND, so a user matches with either never-expires
 			// value; the two closing parentheses below close the OR and then the AND.
 			filter.Append("(|");

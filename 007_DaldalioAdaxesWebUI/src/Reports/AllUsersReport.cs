@@ -60,7 +60,7 @@ namespace Daldalio.Adaxes.Web.UI.Reports
 			// Category alone also matches other person-type objects; the sAMAccountType bit test
 			// narrows the result to user accounts.
 			filter.Append(FilterBuilder.Create("objectCategory", "user"));
-			filter.Append(FilterBuilder.CreateBitAndMatch("sAMAccountType", (int) Interop.SAM_OBJECTS.SAM_NORMAL_USER_ACCOUNT));
+			filter.Append(FilterBuilder.CreateBitAndMatch("sAMAccountType", Interop.SAM_OBJECTS.SAM_NORMAL_USER_ACCOUNT));
 			filter.Append(")");
 
 			gridView.SearchFilter = filter.ToString();

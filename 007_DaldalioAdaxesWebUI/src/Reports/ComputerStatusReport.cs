@@ -59,7 +59,7 @@ namespace Daldalio.Adaxes.Web.UI.Reports
 			filter.Append("(&");
 			filter.Append(FilterBuilder.Create("objectCategory", "computer"));
 			filter.Append(FilterBuilder.Create("objectClass", "computer"));
-			filter.Append(FilterBuilder.CreateBitAndMatch("sAMAccountType", (int) Interop.SAM_OBJECTS.SAM_MACHINE_ACCOUNT));
+			filter.Append(FilterBuilder.CreateBitAndMatch("sAMAccountType", Interop.SAM_OBJECTS.SAM_MACHINE_ACCOUNT));
 
 			if ( Enabled )
 			{

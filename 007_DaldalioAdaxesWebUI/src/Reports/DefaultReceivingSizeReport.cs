@@ -60,7 +60,7 @@ namespace Daldalio.Adaxes.Web.UI.Reports
 			filterBuilder.Append("(&");
 			filterBuilder.Append(FilterBuilder.Create("objectCategory", "person"));
 			filterBuilder.Append(FilterBuilder.Create("objectClass", "user")); 
-			filterBuilder.Append(FilterBuilder.CreateBitAndMatch("sAMAccountType", (int)Interop.SAM_OBJECTS.SAM_USER_OBJECT));
+			filterBuilder.Append(FilterBuilder.CreateBitAndMatch("sAMAccountType", Interop.SAM_OBJECTS.SAM_USER_OBJECT));
 			filterBuilder.Append(FilterBuilder.Create("mailNickname", "*", true));
 			filterBuilder.Append(FilterBuilder.Create("msExchHomeServerName", "*", true));
 			// The negated presence test keeps only objects where delivContLength is absent, which

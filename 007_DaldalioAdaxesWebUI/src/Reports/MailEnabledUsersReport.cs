@@ -60,7 +60,7 @@ namespace Daldalio.Adaxes.Web.UI.Reports
 			// The bit match on sAMAccountType limits results to normal user accounts.
 			builder.Append(
 				FilterBuilder.CreateBitAndMatch(
-					AttributeNames.SamAccountType, (int)Interop.SAM_OBJECTS.SAM_NORMAL_USER_ACCOUNT));
+					AttributeNames.SamAccountType, Interop.SAM_OBJECTS.SAM_NORMAL_USER_ACCOUNT));
 			builder.Append(
 				FilterBuilder.Create(AttributeNames.MailNickname, "*", true));
 			builder.Append(

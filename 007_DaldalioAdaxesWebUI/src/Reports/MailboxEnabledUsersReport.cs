@@ -61,7 +61,7 @@ namespace Daldalio.Adaxes.Web.UI.Reports
 			// out other person-class objects.
 			builder.Append(
 				FilterBuilder.CreateBitAndMatch(
-					AttributeNames.SamAccountType, (int)Interop.SAM_OBJECTS.SAM_NORMAL_USER_ACCOUNT));
+					AttributeNames.SamAccountType, Interop.SAM_OBJECTS.SAM_NORMAL_USER_ACCOUNT));
 			builder.Append(
 				FilterBuilder.Create(AttributeNames.MailNickname, "*", true));
 			builder.Append(

@@ -57,7 +57,7 @@ namespace Daldalio.Adaxes.Web.UI.Reports
 			// The bit match on sAMAccountType keeps only accounts of the Net type.
 			builder.Append(
 				FilterBuilder.CreateBitAndMatch(
-					AttributeNames.SamAccountType, (int)Interop.SAM_OBJECTS.SAM_MACHINE_ACCOUNT));
+					AttributeNames.SamAccountType, Interop.SAM_OBJECTS.SAM_MACHINE_ACCOUNT));
 			// The presence test is written by hand rather than through FilterBuilder.
 			builder.Append(
 				"(" + AttributeNames.ManagedBy + "=*)");

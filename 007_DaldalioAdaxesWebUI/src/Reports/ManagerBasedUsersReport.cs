@@ -120,7 +120,7 @@ namespace Daldalio.Adaxes.Web.UI.Reports
 				FilterBuilder.Create(AttributeNames.ObjectClass, ObjectClassNames.User));
 			builder.Append(
 				FilterBuilder.CreateBitAndMatch(
-					AttributeNames.SamAccountType, (int)Interop.SAM_OBJECTS.SAM_NORMAL_USER_ACCOUNT));
+					AttributeNames.SamAccountType, Interop.SAM_OBJECTS.SAM_NORMAL_USER_ACCOUNT));
 			// The manager DN comes from the editor as it stands; the required validator is what
 			// keeps it from being empty.
 			builder.Append(

@@ -66,7 +66,7 @@ namespace Daldalio.Adaxes.Web.UI.Reports
 						FilterBuilder.Create("objectClass", "user")
 					);
 					filter.Append(
-						FilterBuilder.CreateBitAndMatch("sAMAccountType", (int)Interop.SAM_OBJECTS.SAM_NORMAL_USER_ACCOUNT)
+						FilterBuilder.CreateBitAndMatch("sAMAccountType", Interop.SAM_OBJECTS.SAM_NORMAL_USER_ACCOUNT)
 					);
 				filter.Append(")");
 				filter.Append("(&");

@@ -83,7 +83,7 @@ namespace Daldalio.Adaxes.Web.UI.Reports
 					FilterBuilder.Create("objectClass", "computer")
 				);
 				filter.Append(
-					FilterBuilder.CreateBitAndMatch("sAMAccountType", (int)Interop.SAM_OBJECTS.SAM_MACHINE_ACCOUNT)
+					FilterBuilder.CreateBitAndMatch("sAMAccountType", Interop.SAM_OBJECTS.SAM_MACHINE_ACCOUNT)
 				);
 				filter.Append(
 					FilterBuilder.Create("operatingSystem", osString + "*", true)

@@ -51,7 +51,7 @@ namespace Daldalio.Adaxes.Web.UI.Reports
 					FilterBuilder.Create("objectClass", "user")
 				);
 				searchFilter.Append(
-					FilterBuilder.CreateBitAndMatch("sAMAccountType", (int)Interop.SAM_OBJECTS.SAM_NORMAL_USER_ACCOUNT)
+					FilterBuilder.CreateBitAndMatch("sAMAccountType", Interop.SAM_OBJECTS.SAM_NORMAL_USER_ACCOUNT)
 				);
 				searchFilter.Append(
 					FilterBuilder.Create("mailNickname", "*", true)

@@ -52,7 +52,7 @@ namespace Daldalio.Adaxes.Web.UI.Reports
 					FilterBuilder.Create("objectClass", "person")
 				);
 				searchFilter.Append(
-					FilterBuilder.CreateBitAndMatch("sAMAccountType", (int)Interop.SAM_OBJECTS.SAM_NORMAL_USER_ACCOUNT)
+					FilterBuilder.CreateBitAndMatch("sAMAccountType", Interop.SAM_OBJECTS.SAM_NORMAL_USER_ACCOUNT)
 				);
 				// NOT(pwdLastSet <= cutoff) is used in place of ">". It also matches users with no
 				// pwdLastSet value, because a negated comparison on an absent attribute matches.

@@ -49,7 +49,7 @@ namespace Daldalio.Adaxes.Web.UI.Reports
 					FilterBuilder.Create("objectCategory", "person")
 				);
 				searchFilter.Append(
-					FilterBuilder.CreateBitAndMatch("sAMAccountType", (int)Interop.SAM_OBJECTS.SAM_NORMAL_USER_ACCOUNT)
+					FilterBuilder.CreateBitAndMatch("sAMAccountType", Interop.SAM_OBJECTS.SAM_NORMAL_USER_ACCOUNT)
 				);
 				// pwdLastSet 0 means the user must change the password at next logon. Those users
 				// are excluded so they are not counted as stale.

@@ -53,7 +53,7 @@ namespace Daldalio.Adaxes.Web.UI.Reports
 					FilterBuilder.Create("objectClass", "user")
 				);
 				searchFilter.Append(
-					FilterBuilder.CreateBitAndMatch("sAMAccountType", (int)Interop.SAM_OBJECTS.SAM_NORMAL_USER_ACCOUNT)
+					FilterBuilder.CreateBitAndMatch("sAMAccountType", Interop.SAM_OBJECTS.SAM_NORMAL_USER_ACCOUNT)
 				);
 				// Accounts set never to expire hold 0 or the maximum Int64 value, so both are
 				// outside this window and are excluded.
