@@ -620,7 +620,7 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls.Exchange
 		public string ObjectName
 		{
 			// Returns an empty string when no name has been set.
-			get { return (string)this.ViewStateAccessor.GetValue<string>("objectName", string.Empty); }
+			get { return this.ViewStateAccessor.GetValue<string>("objectName", string.Empty); }
 			set { this.ViewStateAccessor.SetValue<string>("objectName", value); }
 		}
 
