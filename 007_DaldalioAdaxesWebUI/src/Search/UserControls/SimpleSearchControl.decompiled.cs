@@ -758,9 +758,9 @@ namespace Daldalio.Adaxes.Web.UI.Search.UserControls
 				return anrAttributes;
 			}
 
-			private PropertyForObjectType[] CreateObjectTypeFlags(string propetyName, IAdmServiceSchema schema, Dictionary<string, IADsCollection> objectType2Properties)
+			private PropertyForObjectType[] CreateObjectTypeFlags(string propertyName, IAdmServiceSchema schema, Dictionary<string, IADsCollection> objectType2Properties)
 			{
-				if (StringComparer.OrdinalIgnoreCase.Equals(propetyName, "anr"))
+				if (StringComparer.OrdinalIgnoreCase.Equals(propertyName, "anr"))
 				{
 					return CreateObjectTypeFlagsForAnr();
 				}
@@ -768,7 +768,7 @@ namespace Daldalio.Adaxes.Web.UI.Search.UserControls
 				IAdmProperty propertyByName;
 				try
 				{
-					propertyByName = AdsiSchemaHelper.GetPropertyByName(schema, propetyName);
+					propertyByName = AdsiSchemaHelper.GetPropertyByName(schema, propertyName);
 				}
 				catch (COMException)
 				{
