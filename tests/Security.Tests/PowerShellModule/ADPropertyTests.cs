@@ -5,9 +5,9 @@ using Xunit;
 namespace Security.Tests.PowerShellModule
 {
     /// <summary>
-    /// Issue 46, group h: property values of the PowerShell module.
+    /// Property values of the PowerShell module.
     /// </summary>
-    public class Issue46HTests
+    public class ADPropertyTests
     {
         [Fact]
         public void CopyingAPropertyWithTwoIntegerValues_KeepsBothValues()
