@@ -7,9 +7,9 @@ using Xunit;
 namespace Security.Tests.Server
 {
     /// <summary>
-    /// Issue 46, group a: mends in the service core's utilities (006).
+    /// Mends in the service core's utilities (006).
     /// </summary>
-    public class Issue46ATests
+    public class ServerUtilsTests
     {
         // An async task whose start throws at once still ends its run: the completion callback
         // comes, and the manager's dispose does not wait for it forever.
