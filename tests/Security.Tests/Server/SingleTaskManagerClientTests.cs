@@ -5,9 +5,9 @@ using Xunit;
 namespace Security.Tests.Server
 {
     /// <summary>
-    /// Issue 46, group b: mends in the service core (006) that a run can show without a directory.
+    /// Mends in the service core (006) that a run can show without a directory.
     /// </summary>
-    public class Issue46bTests
+    public class SingleTaskManagerClientTests
     {
         // A task that fails to be created once does not keep the single-task client from handing
         // out a task at the next poll.
