@@ -5,9 +5,9 @@ using Xunit;
 namespace Security.Tests.WebConfigurator
 {
     /// <summary>
-    /// Issue 46 (group f): the translations CSV import of the web configurator.
+    /// The translations CSV import of the web configurator.
     /// </summary>
-    public class Issue46FTests
+    public class TranslationsCsvImportTests
     {
         [Fact]
         public void Import_Utf8FileWithByteOrderMark_ReadsHeaderAsHeader()
