@@ -8,9 +8,9 @@ using Xunit;
 namespace Security.Tests.WebConfigurator
 {
     /// <summary>
-    /// Issue 46, group b: the SAML certificate check of the web configurator.
+    /// The SAML certificate check of the web configurator.
     /// </summary>
-    public class Issue46bTests
+    public class SamlCertificateCheckTests
     {
         // The provider certificate as api/samlMetadata/extractProviderInfo gives it (Base64 of the
         // raw data) and as PEM text both pass the check that saving SAML settings makes.
