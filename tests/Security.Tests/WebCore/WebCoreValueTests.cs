@@ -9,10 +9,10 @@ using Xunit;
 namespace Security.Tests.WebCore
 {
     /// <summary>
-    /// Issue 46 (group g): 014's vCard folding, advanced parameters read from JSON and the
+    /// 014's vCard folding, advanced parameters read from JSON and the
     /// forbidden-ids list view filter.
     /// </summary>
-    public class Issue46GTests
+    public class WebCoreValueTests
     {
         [Fact]
         public void FoldLine_UnfoldsBackToTheSameLine()
