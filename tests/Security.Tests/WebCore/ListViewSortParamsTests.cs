@@ -5,9 +5,9 @@ using Xunit;
 namespace Security.Tests.WebCore
 {
     /// <summary>
-    /// Issue 48 (group A): 014's list view sort parameters used as hash keys.
+    /// 014's list view sort parameters used as hash keys.
     /// </summary>
-    public class Issue48ATests
+    public class ListViewSortParamsTests
     {
         [Fact]
         public void SortParams_ColumnsDifferingOnlyInCase_FindEachOtherInAHashSet()
