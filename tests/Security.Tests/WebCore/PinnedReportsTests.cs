@@ -19,10 +19,10 @@ using Xunit;
 namespace Security.Tests.WebCore
 {
     /// <summary>
-    /// Issue 48 (group C): the web app's pinned reports, read through 014's handler that its
+    /// The web app's pinned reports, read through 014's handler that its
     /// controllers send the request to.
     /// </summary>
-    public class Issue48CTests
+    public class PinnedReportsTests
     {
         [Fact]
         public async Task PinnedReports_UserOutsideManagedDomains_GetsEmptyList()
