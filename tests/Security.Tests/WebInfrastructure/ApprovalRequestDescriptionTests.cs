@@ -4,9 +4,9 @@ using Xunit;
 namespace Security.Tests.WebInfrastructure
 {
     /// <summary>
-    /// Issue 46 (group f): 013's approval request description split.
+    /// 013's approval request description split.
     /// </summary>
-    public class Issue46FTests
+    public class ApprovalRequestDescriptionTests
     {
         [Fact]
         public void ParseDescriptionXml_SelfClosingAdditionalData_SplitsWholeElement()
