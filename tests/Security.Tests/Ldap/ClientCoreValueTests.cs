@@ -7,7 +7,7 @@ using Xunit;
 namespace Security.Tests.Ldap
 {
     /// <summary>
-    /// Issue 42: values the client core encodes and compares (userParameters, object references).
+    /// Values the client core encodes and compares (userParameters, object references).
     /// </summary>
     public class ClientCoreValueTests
     {

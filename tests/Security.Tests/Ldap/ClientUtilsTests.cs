@@ -9,7 +9,7 @@ using Xunit;
 namespace Security.Tests.Ldap
 {
     /// <summary>
-    /// Issue 42: the client core's LDIF writer, LDAP filter hex parsing and CSV detection.
+    /// The client core's LDIF writer, LDAP filter hex parsing and CSV detection.
     /// </summary>
     public class ClientUtilsTests
     {

@@ -8,7 +8,7 @@ using Xunit;
 namespace Security.Tests.Ldap
 {
     /// <summary>
-    /// Issue 6: the client core reads distinguished names (escaped values, parent, leaf, containment).
+    /// The client core reads distinguished names (escaped values, parent, leaf, containment).
     /// </summary>
     public class DNTests
     {
@@ -45,7 +45,7 @@ namespace Security.Tests.Ldap
     }
 
     /// <summary>
-    /// Issue 42: the client core turns typed-in attribute values into what it writes.
+    /// The client core turns typed-in attribute values into what it writes.
     /// </summary>
     public class AttributeValueTests
     {
