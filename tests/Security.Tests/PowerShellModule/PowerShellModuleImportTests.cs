@@ -9,7 +9,7 @@ using Xunit;
 namespace Security.Tests.PowerShellModule
 {
     /// <summary>
-    /// Issue 37: the module's net10.0 build imported into a PowerShell 7 runspace, as Import-Module loads
+    /// The module's net10.0 build imported into a PowerShell 7 runspace, as Import-Module loads
     /// it: its cmdlets and provider register, and New-AdmCriteria builds criteria through the module's own
     /// expression parser, with no service.
     /// </summary>
