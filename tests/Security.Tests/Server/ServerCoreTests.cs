@@ -22,11 +22,11 @@ using Xunit;
 namespace Security.Tests.Server
 {
     /// <summary>
-    /// Issues 8-11: jobs of the service core (006) that need no directory.
+    /// Jobs of the service core (006) that need no directory.
     /// </summary>
     public class ServerCoreTests
     {
-        // Issue 8: Exchange reports mailbox quotas as "2 GB (2,147,483,648 bytes)" or "50GB".
+        // Exchange reports mailbox quotas as "2 GB (2,147,483,648 bytes)" or "50GB".
         [Fact]
         public void ByteQuantifiedSize_ReadsExchangeQuotaStrings()
         {
@@ -39,7 +39,7 @@ namespace Security.Tests.Server
             Assert.False(ByteQuantifiedSize.TryParse("Unlimited", out _));
         }
 
-        // Issue 44: a fractional size with a unit and no byte count keeps its fraction.
+        // A fractional size with a unit and no byte count keeps its fraction.
         [Fact]
         public void ByteQuantifiedSize_ReadsFractionalSizeWithoutByteCount()
         {
@@ -47,7 +47,7 @@ namespace Security.Tests.Server
             Assert.Equal(1610612736UL, size.ToBytes());
         }
 
-        // Issue 44: an object info with no client context is written as a self-closing element;
+        // An object info with no client context is written as a self-closing element;
         // reading it moves the reader past that element.
         [Fact]
         public void AdmObjectInfo_ReadsSelfClosingElementAndMovesPastIt()
@@ -76,7 +76,7 @@ namespace Security.Tests.Server
             Assert.Equal(written.ObjectGuid, read.ObjectGuid);
         }
 
-        // Issue 10: home directories are given as UNC paths; the share root and bad forms matter.
+        // Home directories are given as UNC paths; the share root and bad forms matter.
         [Fact]
         public void UncPath_SplitsServerShareAndPath_AndRejectsEmptyParts()
         {
@@ -93,7 +93,7 @@ namespace Security.Tests.Server
             Assert.False(UncPath.TryParse(@"C:\home", out _));
         }
 
-        // Issue 11: generated passwords take a character from every set once the length allows it.
+        // Generated passwords take a character from every set once the length allows it.
         [Fact]
         public void PasswordGenerator_UsesEverySetWithinTheLengthRange()
         {
@@ -110,7 +110,7 @@ namespace Security.Tests.Server
             }
         }
 
-        // Issue 44: a visible position maps to the next index that is not hidden, also when the
+        // A visible position maps to the next index that is not hidden, also when the
         // index first reached is itself hidden.
         [Fact]
         public void PipelinedSearchInfo_CorrectIndex_SkipsHiddenIndexAtTheResult()
@@ -126,7 +126,7 @@ namespace Security.Tests.Server
             Assert.Equal(4, info.CorrectIndex(2));
         }
 
-        // Issue 44: Visio Online needs one of several services; a disabled one listed first does
+        // Visio Online needs one of several services; a disabled one listed first does
         // not block the license when a later one is enabled.
         [Fact]
         public void M365ServiceDependencyChecker_AcceptsAnEnabledLaterAlternative()
@@ -142,7 +142,7 @@ namespace Security.Tests.Server
             Assert.Null(message);
         }
 
-        // Issue 44: a program command line with no arguments is trimmed of all surrounding
+        // A program command line with no arguments is trimmed of all surrounding
         // whitespace, not only spaces.
         [Fact]
         public void ExternalProgramExecutor_SplitsCommandLineEndingWithNewline()
@@ -153,7 +153,7 @@ namespace Security.Tests.Server
             Assert.Equal(string.Empty, args);
         }
 
-        // Issue 44: an enrollment step is stored inside a command; reading it back must stop on its
+        // An enrollment step is stored inside a command; reading it back must stop on its
         // own end tag, both when the enrollment info has only a policy (an empty element) and when
         // it holds question pairs.
         [Theory]
@@ -197,7 +197,7 @@ namespace Security.Tests.Server
             Assert.Equal(withQuestions ? 1 : 0, read.EnrollmentInfo.QuestionsWithAnswers.Length);
         }
 
-        // Issue 44: legacy child-object filters may list a type twice, in any letter case.
+        // Legacy child-object filters may list a type twice, in any letter case.
         [Fact]
         public void ChildObjectsFilterSettings_RepeatedObjectTypeConvertsToCriteria()
         {
@@ -210,7 +210,7 @@ namespace Security.Tests.Server
             Assert.NotNull(legacy.ToCriteriaSettings());
         }
 
-        // Issue 44: a scheduled report saved to a share with only the folder or only the file
+        // A scheduled report saved to a share with only the folder or only the file
         // name set (the unset one is stored as no attribute, so it reads back as null).
         [Fact]
         public void ReportDeliveryFile_BuildsFullNameWhenOnePartIsUnset()
@@ -222,7 +222,7 @@ namespace Security.Tests.Server
             Assert.Equal("weekly.pdf", AdmReportDeliveryFile.BuildFullFileName(onlyName));
         }
 
-        // Issue 44: custom command arguments with parameters left empty are written as empty
+        // Custom command arguments with parameters left empty are written as empty
         // param elements and must all come back when read.
         [Fact]
         public void CustomCommandArguments_ReadBackEveryEmptyParameter()
@@ -243,7 +243,7 @@ namespace Security.Tests.Server
             Assert.Equal(written, WriteArguments(readBack));
         }
 
-        // Issue 44: stepping back from the end of an empty list reaches no item.
+        // Stepping back from the end of an empty list reaches no item.
         [Fact]
         public void ListIterator_MovePreviousFromEndOfEmptyList_ReportsNoItem()
         {
@@ -265,7 +265,7 @@ namespace Security.Tests.Server
             return text.ToString();
         }
 
-        // Issue 44: a Graph error whose body has no nested error object falls back to the error's
+        // A Graph error whose body has no nested error object falls back to the error's
         // own message instead of failing while the error is handled.
         [Fact]
         public void ODataError_WithoutNestedError_GivesTheFallbackMessage()
