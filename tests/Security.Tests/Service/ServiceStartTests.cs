@@ -10,7 +10,7 @@ using Xunit;
 namespace Security.Tests.Service
 {
     /// <summary>
-    /// Issue 22: the service program (017) started the way README starts it, from a copy of its
+    /// The service program (017) started the way README starts it, from a copy of its
     /// output whose configuration puts the remoting channel on a free loopback port.
     /// </summary>
     public sealed class ServiceStartTests : IDisposable
