@@ -12,7 +12,7 @@ using Xunit;
 namespace Security.Tests.Spml2Library
 {
     /// <summary>
-    /// Issue 2 and 3: the SOAP client reads a response whose status is failure and raises
+    /// The SOAP client reads a response whose status is failure and raises
     /// Spml2ResponseException carrying the response.
     /// </summary>
     public class SoapSpmlClientErrorTests

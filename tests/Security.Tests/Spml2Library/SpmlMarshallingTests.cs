@@ -15,7 +15,7 @@ using Xunit;
 namespace Security.Tests.Spml2Library
 {
     /// <summary>
-    /// Issue 3: an SPML request goes through the library's own marshaller into the XML of the
+    /// An SPML request goes through the library's own marshaller into the XML of the
     /// standard and back.
     /// </summary>
     [Collection(SpmlWebService.SpmlWebServiceStartTests.SharedRegistrations)]
