@@ -13,7 +13,7 @@ using Xunit;
 namespace Security.Tests.SpmlWebService
 {
     /// <summary>
-    /// Issue 21: the SPML web service, started in-process as its Program.cs joins it, with the
+    /// The SPML web service, started in-process as its Program.cs joins it, with the
     /// configuration it ships, answers the sample listTargetsRequest on its SOAP endpoint with an SPML
     /// listTargetsResponse: the configured target, or a failure that says why (here the Windows
     /// security API the executors ask first is absent), never a SOAP fault or an HTTP error.
