@@ -6,7 +6,7 @@ using Xunit;
 namespace Security.Tests.WebApp
 {
     /// <summary>
-    /// Issue 19: the REST web app, run from its output as its users run it. Its Program.cs composes the
+    /// The REST web app, run from its output as its users run it. Its Program.cs composes the
     /// container (BuildApp, 004's ServicesRegistrar, 013's InfrastructureModule, the app's own
     /// registrations) and resolves everything the start needs up to the service locator: the service
     /// middleware's AdaxesServiceProvider asks Windows for this computer's DNS name (GetComputerNameEx in
