@@ -10,7 +10,7 @@ using Xunit;
 namespace Security.Tests.WebCommon
 {
     /// <summary>
-    /// Issue 18: the cross-request scopes that hold searches, list view data sources and report
+    /// The cross-request scopes that hold searches, list view data sources and report
     /// jobs between requests. A scope is a child of the root container (it outlives the request
     /// scope the factory was resolved from), holds the creating request's state and the created
     /// object, and is disposed when creating the object fails.

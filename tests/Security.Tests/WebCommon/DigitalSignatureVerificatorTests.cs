@@ -11,7 +11,7 @@ using Xunit;
 namespace Security.Tests.WebCommon
 {
     /// <summary>
-    /// Issue 18: 004's DigitalSignatureVerificator over an ASP.NET Core request (014's
+    /// 004's DigitalSignatureVerificator over an ASP.NET Core request (014's
     /// VerifyRequestSignatureFilter calls it for every signed request). The client signs
     /// method, app-relative path, sorted query, the headers it lists and the body's SHA-256.
     /// </summary>

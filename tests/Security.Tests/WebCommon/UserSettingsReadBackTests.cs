@@ -12,7 +12,7 @@ using Core = Daldalio.Adaxes.Web.Core.Localization;
 namespace Security.Tests.WebCommon
 {
     /// <summary>
-    /// Issue 42: values that a user or client sends are read back without failing and without
+    /// Values that a user or client sends are read back without failing and without
     /// turning an unset value into a set one.
     /// </summary>
     public class UserSettingsReadBackTests
