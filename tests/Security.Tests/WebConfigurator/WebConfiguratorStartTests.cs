@@ -7,7 +7,7 @@ using Xunit;
 namespace Security.Tests.WebConfigurator
 {
     /// <summary>
-    /// Issue 20: the web configurator, started in-process on Kestrel as its Program.cs joins it (BuildApp,
+    /// The web configurator, started in-process on Kestrel as its Program.cs joins it (BuildApp,
     /// 004's ServicesRegistrar, 013's InfrastructureModule, the configuration modifiers and providers).
     /// The container resolves everything the start needs up to the service locator: the service
     /// middleware's AdaxesServiceProvider asks Windows for this computer's DNS name (GetComputerNameEx in
