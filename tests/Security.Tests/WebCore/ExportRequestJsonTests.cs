@@ -13,7 +13,7 @@ using Xunit;
 namespace Security.Tests.WebCore
 {
     /// <summary>
-    /// Issue 17: an export request's body, read with the JSON options BuildApp gives the REST web app,
+    /// An export request's body, read with the JSON options BuildApp gives the REST web app,
     /// carries its document as the class its Type names, with that format's settings.
     /// </summary>
     public class ExportRequestJsonTests
