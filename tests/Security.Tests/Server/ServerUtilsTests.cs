@@ -7,7 +7,7 @@ using Xunit;
 namespace Security.Tests.Server
 {
     /// <summary>
-    /// Mends in the service core's utilities (006).
+    /// The service core's utilities (006).
     /// </summary>
     public class ServerUtilsTests
     {

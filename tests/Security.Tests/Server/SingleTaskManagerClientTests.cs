@@ -5,7 +5,7 @@ using Xunit;
 namespace Security.Tests.Server
 {
     /// <summary>
-    /// Mends in the service core (006) that a run can show without a directory.
+    /// Jobs of the service core (006) that a run can show without a directory.
     /// </summary>
     public class SingleTaskManagerClientTests
     {
