@@ -124,12 +124,12 @@ public abstract class DBAccessProvider : IDBAccessProvider, ILogRecordDataFetche
 		}
 		// Example: 1001 records with page size 100 give 10 full pages plus a remainder of 1, so 11
 		// pages.
-		int num = recordCount / requestParams.PageSize;
+		int pageCount = recordCount / requestParams.PageSize;
 		if (recordCount % requestParams.PageSize > 0)
 		{
-			num++;
+			pageCount++;
 		}
-		return num;
+		return pageCount;
 	}
 
 	/// <summary>

@@ -144,11 +144,11 @@ internal abstract class ExternalDBAccessProvider : DBAccessProvider, IExternalDB
 		// A fixed record Guid, so every test insert uses the same operation id.
 		Guid newGuid = new Guid("961F162B-3871-4B48-9378-92DD359E28CC");
 		Sid initiatorSid = new Sid(WellKnownSidType.AnonymousSid, null);
-		byte[] array = new byte[initiatorSid.BinaryLength];
-		initiatorSid.GetBinaryForm(array, 0);
+		byte[] initiatorSidBytes = new byte[initiatorSid.BinaryLength];
+		initiatorSid.GetBinaryForm(initiatorSidBytes, 0);
 		// An all-zero initiator Guid marks this initiator as not fully described for the initiator
 		// cache.
-		AdmInitiator initiator = new AdmInitiator(new AdsPath("Adaxes", null, initiatorSid).ToString(), initiatorSid.ToString(), null, array, Guid.Empty.ToByteArray(), null);
+		AdmInitiator initiator = new AdmInitiator(new AdsPath("Adaxes", null, initiatorSid).ToString(), initiatorSid.ToString(), null, initiatorSidBytes, Guid.Empty.ToByteArray(), null);
 		return new AdmLogRecord(DateTime.Today, DateTime.Today.AddMinutes(1.0), newGuid.ToByteArray(), initiator, CommandSender.Service.ToString(), new string[1] { "set properties" }, "<root>Fake Description</root>", OPERATION_STATE_ENUM.OPERATION_STATE_COMPLETED, new AdmExecutionLogEntryCollection(), newGuid.ToString(), null, AdaxesEnvironment.CurrentComputerDnsFullyQualifiedName, new OperationReasonInfo("Fake operation reason", "Fake operation reason label"));
 	}
 }

@@ -33,22 +33,22 @@ internal class ExternalDatabaseComparer : Comparer<ExternalDatabase>
 		{
 			throw new ArgumentNullException("y");
 		}
-		bool flag = false;
+		bool xIsInCurrentSite = false;
 		// A database whose site is unknown is treated as being in a different site.
 		if (x.ComputerSiteName != null)
 		{
-			flag = StringComparer.OrdinalIgnoreCase.Equals(currentComputerSiteName, x.ComputerSiteName);
+			xIsInCurrentSite = StringComparer.OrdinalIgnoreCase.Equals(currentComputerSiteName, x.ComputerSiteName);
 		}
-		bool flag2 = false;
+		bool yIsInCurrentSite = false;
 		if (y.ComputerSiteName != null)
 		{
-			flag2 = StringComparer.OrdinalIgnoreCase.Equals(currentComputerSiteName, y.ComputerSiteName);
+			yIsInCurrentSite = StringComparer.OrdinalIgnoreCase.Equals(currentComputerSiteName, y.ComputerSiteName);
 		}
-		if (flag && !flag2)
+		if (xIsInCurrentSite && !yIsInCurrentSite)
 		{
 			return -1;
 		}
-		if (!flag && flag2)
+		if (!xIsInCurrentSite && yIsInCurrentSite)
 		{
 			return 1;
 		}

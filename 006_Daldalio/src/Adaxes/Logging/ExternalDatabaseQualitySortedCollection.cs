@@ -25,7 +25,7 @@ internal class ExternalDatabaseQualitySortedCollection : ReadOnlyCollection<Exte
 	/// </summary>
 	public IExternalDBAccessProvider GetNearestAvailableDatabaseProvider()
 	{
-		Exception ex = null;
+		Exception firstException = null;
 		int i;
 		for (i = 0; i < base.Items.Count; i++)
 		{
@@ -36,17 +36,17 @@ internal class ExternalDatabaseQualitySortedCollection : ReadOnlyCollection<Exte
 				externalDBAccessProvider.CanWriteToDatabase();
 				return externalDBAccessProvider;
 			}
-			catch (Exception ex2)
+			catch (Exception exception)
 			{
-				if (ex == null)
+				if (firstException == null)
 				{
-					ex = ex2;
+					firstException = exception;
 				}
 			}
 		}
-		if (ex != null)
+		if (firstException != null)
 		{
-			throw ex;
+			throw firstException;
 		}
 		// Reached only when the collection is empty.
 		throw new InvalidOperationException(LoggingStrings.ErrorFoundNearestDBCollectionEmpty);
