@@ -26,7 +26,7 @@ public class CleanupWaitingForDeletionPermissionTask : Utils.Task
 		}
 		ArrangedExtendedRights arrangedExtendedRights = ArrangeExtendedRights(permissions);
 		// Counts deletions only; the value is not read afterwards.
-		int num = 0;
+		int deletedCount = 0;
 		foreach (PermissionInfo item in permissions)
 		{
 			// DeletedRights holds only IDs not found among built-in rights, live custom commands
@@ -34,7 +34,7 @@ public class CleanupWaitingForDeletionPermissionTask : Utils.Task
 			if (arrangedExtendedRights.DeletedRights.Contains(item.ExtendedRightId))
 			{
 				((Interop.Adsi.Utils.IADsDeleteOps)item.Permission).DeleteObject(Interop.Adsi.ADM_DELETEOBJECTFLAGS_ENUM.ADM_DELETEOBJECTFLAGS_AUTO);
-				num++;
+				deletedCount++;
 			}
 			else if (arrangedExtendedRights.AliveRights.Contains(item.ExtendedRightId))
 			{
