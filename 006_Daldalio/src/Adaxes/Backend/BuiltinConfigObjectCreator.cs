@@ -98,7 +98,7 @@ namespace Daldalio.Adaxes.Backend
         }
       }
 
-      int num = 0;
+      int suffix = 0;
       AdsPath parent = new AdsPath(containerPath);
       string name;
 
@@ -108,11 +108,11 @@ namespace Daldalio.Adaxes.Backend
       {
         string escapedName = Rdn.EscapeAttributeValue(this.Name);
 
-        name = num == 0 ?
+        name = suffix == 0 ?
           String.Format(CultureInfo.InvariantCulture, "CN={0}", escapedName) :
-          String.Format(CultureInfo.InvariantCulture, "CN={0}{1}", escapedName, num);
-        num++;
-      } while (Daldalio.Adaxes.Adsi.Utils.AdsiHelper.DoesObjectExist(parent.CreateChildPath(name)) && num < 10000);
+          String.Format(CultureInfo.InvariantCulture, "CN={0}{1}", escapedName, suffix);
+        suffix++;
+      } while (Daldalio.Adaxes.Adsi.Utils.AdsiHelper.DoesObjectExist(parent.CreateChildPath(name)) && suffix < 10000);
 
       return parentContainer.MoveHere(((IADs)builtinObj).ADsPath, name);
     }
