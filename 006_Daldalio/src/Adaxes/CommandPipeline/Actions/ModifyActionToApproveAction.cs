@@ -338,11 +338,11 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions
 											new UserAccountControlFlags((ADS_USER_FLAG_ENUM)uac),
 											new UserAccountControlFlags((ADS_USER_FLAG_ENUM)userAccountControlMask.Value),
 											CapitalizeMode.LowerCase);
-									for (int i1 = 0; i1 < items.Count; i1++)
+									for (int itemIndex = 0; itemIndex < items.Count; itemIndex++)
 									{
-										var operationItemDto = items[i1];
+										var operationItemDto = items[itemIndex];
 										sb.Append(operationItemDto.Xml);
-										if (i1 < items.Count - 1)
+										if (itemIndex < items.Count - 1)
 										{
 											sb.Append(", ");
 										}

@@ -370,10 +370,10 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions
 
                         // A log that does not implement IXmlSerializable is written as an empty
                         // element and reads back as null.
-                        var s = log as IXmlSerializable;
-                        if (s != null)
+                        var serializableLog = log as IXmlSerializable;
+                        if (serializableLog != null)
                         {
-                            s.WriteXml(writer);
+                            serializableLog.WriteXml(writer);
                         }
                         writer.WriteEndElement();     
             
@@ -392,10 +392,10 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions
                         // Serialize delivery info.
                         writer.WriteStartElement(xmlElementDeliveryInfo);
 
-                        var s2 = deliveryInfo as IXmlSerializable;
-                        if (s2 != null)
+                        var serializableDeliveryInfo = deliveryInfo as IXmlSerializable;
+                        if (serializableDeliveryInfo != null)
                         {
-                            s2.WriteXml(writer);
+                            serializableDeliveryInfo.WriteXml(writer);
                         }
                         writer.WriteEndElement();
 

@@ -939,24 +939,24 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions
 
 				if (StringComparer.OrdinalIgnoreCase.Equals(propertyName, "c"))
 				{
-					var result2 = this.GetPropertyValuesCore("co");
-					if (result2.IsNullOrEmpty())
-						return result2;
+					var countryNames = this.GetPropertyValuesCore("co");
+					if (countryNames.IsNullOrEmpty())
+						return countryNames;
 
 					// Names with no matching code are dropped rather than returned as null.
-					return result2.Select(value => Adsi.Utils.CountryPropertyHelper.CountryNameToTwoLetterIsoName(value as string)).Where(value => value != null).ToArray();
+					return countryNames.Select(value => Adsi.Utils.CountryPropertyHelper.CountryNameToTwoLetterIsoName(value as string)).Where(value => value != null).ToArray();
 				}
 
 				if (StringComparer.OrdinalIgnoreCase.Equals(propertyName, "co"))
 				{
-					var result2 = this.GetPropertyValuesCore("c");
-					if (result2.IsNullOrEmpty())
-						return result2;
+					var countryCodes = this.GetPropertyValuesCore("c");
+					if (countryCodes.IsNullOrEmpty())
+						return countryCodes;
 
-					var resultList = new List<object>(result2.Length);
+					var resultList = new List<object>(countryCodes.Length);
 					// Non-string values, and codes TwoLetterIsoNameToEnglishName rejects with
 					// ArgumentException, are skipped, so the result can be shorter than the input.
-					foreach (object countryTwoLetterIsoName in result2)
+					foreach (object countryTwoLetterIsoName in countryCodes)
 					{
 						if (countryTwoLetterIsoName is string countryTwoLetterIsoNameStr)
 						{
