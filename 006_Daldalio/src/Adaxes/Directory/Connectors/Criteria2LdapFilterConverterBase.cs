@@ -1167,13 +1167,13 @@ namespace Daldalio.Adaxes.Directory.Connectors
 					{
 						return result;
 					}
-					StringBuilder result2 = new StringBuilder();
-					result2.Append("(|");
-					result2.Append(FilterBuilder.CreateAttributeDoesNotHaveValueFilter("msExchRecipientTypeDetails"));
-					result2.Append("(!");
-					result2.Append(FilterBuilder.CreateBitOrMatch("msExchRecipientTypeDetails", allMailboxes));
-					result2.Append("))");
-					return result2.ToString();
+					StringBuilder noneFilter = new StringBuilder();
+					noneFilter.Append("(|");
+					noneFilter.Append(FilterBuilder.CreateAttributeDoesNotHaveValueFilter("msExchRecipientTypeDetails"));
+					noneFilter.Append("(!");
+					noneFilter.Append(FilterBuilder.CreateBitOrMatch("msExchRecipientTypeDetails", allMailboxes));
+					noneFilter.Append("))");
+					return noneFilter.ToString();
 				}
 				// Null tells the caller the value is unknown, and the caller raises a "value not
 				// supported" error.

@@ -1235,29 +1235,29 @@ namespace Daldalio.Adaxes.Directory.Connectors
                             if (property.Values.Count != 0)
                             {
                                 // Updates Values Collection
-                                for (int i1 = property.Values.Count - 1; i1 >= 0; i1--)
+                                for (int valueIndex = property.Values.Count - 1; valueIndex >= 0; valueIndex--)
                                 {
-                                    var value = property.Values[i1];
+                                    var value = property.Values[valueIndex];
                                     if (!(value is byte[] bytes) || bytes.Length != 16)
                                     {
-                                        property.Values.RemoveAt(i1);
+                                        property.Values.RemoveAt(valueIndex);
                                         continue;
                                     }
 
                                     var id = new Guid(bytes);
                                     if (!map.TryGetValue(id, out var dn))
                                     {
-                                        property.Values.RemoveAt(i1);
+                                        property.Values.RemoveAt(valueIndex);
                                         continue;
                                     }
 
                                     if (dn == null)
                                     {
-                                        property.Values.RemoveAt(i1);
+                                        property.Values.RemoveAt(valueIndex);
                                         continue;
                                     }
 
-                                    property.Values[i1] = dn;
+                                    property.Values[valueIndex] = dn;
                                 }
 
                                 if (property.Values.Count == 0)

@@ -508,15 +508,15 @@ namespace Daldalio.Adaxes.Directory.Criteria
 
                 try
                 {
-                    foreach (AdmSearchResult result2 in searcher)
+                    foreach (AdmSearchResult searchResult in searcher)
                     {
-                        Guid? resultGuid = result2.GetObjectGuid();
+                        Guid? resultGuid = searchResult.GetObjectGuid();
 
                         if (resultGuid.HasValue &&
                             !result.ContainsKey(resultGuid.Value) &&
-                            result2.AdsPath.PathType == AdsPathType.DN) // other path type cannot have a GUID
+                            searchResult.AdsPath.PathType == AdsPathType.DN) // other path type cannot have a GUID
                         {
-                            result.Add(resultGuid.Value, result2.AdsPath.DN);
+                            result.Add(resultGuid.Value, searchResult.AdsPath.DN);
                         }
                     }
                 }

@@ -199,7 +199,7 @@ namespace Daldalio.Adaxes.Directory.Connectors.OnPremise
 			// DNs are grouped by replica server, compared without regard to case, so each server
 			// gets one search for all of its DNs. DNs that do not parse, and DNs with no replica
 			// server, are dropped without an error.
-			Dictionary<string, List<string>> dictionary = new Dictionary<string, List<string>>(StringComparer.OrdinalIgnoreCase);
+			Dictionary<string, List<string>> dnsByReplicaServer = new Dictionary<string, List<string>>(StringComparer.OrdinalIgnoreCase);
 
 			foreach (string objectDN in objectDNs)
 			{
@@ -217,10 +217,10 @@ namespace Daldalio.Adaxes.Directory.Connectors.OnPremise
 				if (!String.IsNullOrEmpty(replicaServerName))
 				{
 					List<string> names;
-					if (!dictionary.TryGetValue(replicaServerName, out names))
+					if (!dnsByReplicaServer.TryGetValue(replicaServerName, out names))
 					{
 						names = new List<string>();
-						dictionary.Add(replicaServerName, names);
+						dnsByReplicaServer.Add(replicaServerName, names);
 					}
 					names.Add(objectDN);
 				}
@@ -228,7 +228,7 @@ namespace Daldalio.Adaxes.Directory.Connectors.OnPremise
 
 			var returnItems = new List<AdmSearchResult>(objectDNs.Count);
 
-			foreach (KeyValuePair<String, List<String>> kvp in dictionary)
+			foreach (KeyValuePair<String, List<String>> kvp in dnsByReplicaServer)
 			{
 				AdsPath basePath = new AdsPath(kvp.Key, String.Empty);
 
