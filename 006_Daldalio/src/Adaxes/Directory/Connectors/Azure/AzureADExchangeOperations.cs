@@ -343,8 +343,7 @@ internal class AzureADExchangeOperations : DirectoryConnectorExchangeOperations<
 		{
 			return false;
 		}
-		AzureADAssignedLicense[] array = userAssignedLicenses;
-		foreach (AzureADAssignedLicense assignedLicense in array)
+		foreach (AzureADAssignedLicense assignedLicense in userAssignedLicenses)
 		{
 			AzureADSku sku = AzureADSubscribedSkuProvider.Instance.GetSku(managedDomainFor.Name, assignedLicense.SkuId, CancellationToken.None).ExecuteSync();
 			if (HasExchangeLicense(sku, assignedLicense))
