@@ -630,9 +630,9 @@ namespace Daldalio.Adaxes.AccessControl
 			)).Build();
 
 			List<string> currentMemberDNs = new List<string>();
-			foreach (AdmSearchResult result0 in searcher)
+			foreach (AdmSearchResult searchResult in searcher)
 			{
-				Sid sid = new Sid((byte[])result0.Properties["objectSid"].Values[0], 0);
+				Sid sid = new Sid((byte[])searchResult.Properties["objectSid"].Values[0], 0);
 				// Builtin SIDs are the same in every domain, so they are qualified with the domain
 				// SID to keep one domain's builtin groups apart from another's; without a domain
 				// SID they are dropped.
@@ -649,7 +649,7 @@ namespace Daldalio.Adaxes.AccessControl
 				if (!result.Contains(sid))
 				{
 					result.Add(sid);
-					currentMemberDNs.Add((string)result0.Properties["distinguishedName"].Values[0]);
+					currentMemberDNs.Add((string)searchResult.Properties["distinguishedName"].Values[0]);
 				}
 			}
 
@@ -729,9 +729,9 @@ namespace Daldalio.Adaxes.AccessControl
 			}
 			);
 
-			foreach (AdmSearchResult result0 in searcherBuilder.Criteria(new Criteria(criteriaItems)).Build())
+			foreach (AdmSearchResult searchResult in searcherBuilder.Criteria(new Criteria(criteriaItems)).Build())
 			{
-				result.Add((string)result0.Properties["distinguishedName"].Values[0]);
+				result.Add((string)searchResult.Properties["distinguishedName"].Values[0]);
 			}
 		}
 
