@@ -1100,14 +1100,13 @@ internal static class WebInterfaceCommonConfigHelper
 			}
 			return new Dictionary<Guid, AdmCustomCommandInfo>();
 		}
-		Dictionary<Guid, AdmCustomCommandInfo> dictionary = new Dictionary<Guid, AdmCustomCommandInfo>((commandsInfo != null) ? commandsInfo.Length : 0);
-		IAdmCustomCommandInfo[] array = commandsInfo ?? Array.Empty<IAdmCustomCommandInfo>();
-		foreach (IAdmCustomCommandInfo admCustomCommandInfo in array)
+		Dictionary<Guid, AdmCustomCommandInfo> commandsInfoById = new Dictionary<Guid, AdmCustomCommandInfo>((commandsInfo != null) ? commandsInfo.Length : 0);
+		foreach (IAdmCustomCommandInfo admCustomCommandInfo in commandsInfo ?? Array.Empty<IAdmCustomCommandInfo>())
 		{
 			// Later entries with the same ID overwrite earlier ones instead of throwing.
-			dictionary[new Guid(admCustomCommandInfo.Id)] = (AdmCustomCommandInfo)admCustomCommandInfo;
+			commandsInfoById[new Guid(admCustomCommandInfo.Id)] = (AdmCustomCommandInfo)admCustomCommandInfo;
 		}
-		return dictionary;
+		return commandsInfoById;
 	}
 
 	/// <summary>
@@ -1140,8 +1139,8 @@ internal static class WebInterfaceCommonConfigHelper
 		// Settings containers first get the chance to rewrite web interface type names into GUID
 		// strings, so what is stored uses IDs.
 		BeforeSerialization(value);
-		string value2 = XmlSerializationHelper.SerializeObjectByXmlSerializer(value, false, false);
-		((IADs)obj).Put(propertyName, value2);
+		string serializedValue = XmlSerializationHelper.SerializeObjectByXmlSerializer(value, false, false);
+		((IADs)obj).Put(propertyName, serializedValue);
 	}
 
 	private static void AfterDeserialization(IAdmObject obj, string serializedValue, object deserializedObject, Dictionary<DirectoryObjectKey, ReferencedObjectInfoDto> referencedObjects)

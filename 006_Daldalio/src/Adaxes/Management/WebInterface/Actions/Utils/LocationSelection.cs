@@ -412,18 +412,18 @@ namespace Daldalio.Adaxes.Management.WebInterface.Actions.Utils
 				switch (attribute.Name)
 				{
 					case selectOnlyOrganizationalUnitsEnabledAttr:
-						if (!bool.TryParse(attribute.Value, out bool val))
+						if (!bool.TryParse(attribute.Value, out bool isSelectOnlyOrganizationalUnitsEnabled))
 						{
 							continue;
 						}
-						SelectOnlyOrganizationalUnitsEnabled = val;
+						SelectOnlyOrganizationalUnitsEnabled = isSelectOnlyOrganizationalUnitsEnabled;
 						continue;
 					case ldapFilterEnabledAttr:
-						if (!bool.TryParse(attribute.Value, out bool val1))
+						if (!bool.TryParse(attribute.Value, out bool isLdapFilterEnabled))
 						{
 							continue;
 						}
-						LdapFilterEnabled = val1;
+						LdapFilterEnabled = isLdapFilterEnabled;
 						continue;
 					case ldapFilterAttr:
                         LdapFilter = attribute.Value;
