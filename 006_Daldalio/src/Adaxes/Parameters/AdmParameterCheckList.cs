@@ -368,14 +368,14 @@ namespace Daldalio.Adaxes.Parameters
             bool valAsIds = false;
             if (value is string[])
             {
-                var value2 = (string[])value;
-                if (value2.Length == 0)
+                var stringValues = (string[])value;
+                if (stringValues.Length == 0)
                 {
                     valAsIds = true;
                 }
                 else
                 {
-                    valAsIds = AdmParameterBase.IsParameterId(value2[0]);
+                    valAsIds = AdmParameterBase.IsParameterId(stringValues[0]);
                 }
             }
             if (valAsIds)
@@ -383,10 +383,10 @@ namespace Daldalio.Adaxes.Parameters
                 int numSelected = 0;
                 // ID matching ignores case, and duplicate IDs count once.
                 var valuesAsIds = new System.Collections.Generic.HashSet<string>(StringComparer.OrdinalIgnoreCase);
-                string[] value2 = (string[])value;
-                for (int i = 0; i < value2.Length; ++i)
+                string[] ids = (string[])value;
+                for (int i = 0; i < ids.Length; ++i)
                 {
-                    valuesAsIds.Add(value2[i]);
+                    valuesAsIds.Add(ids[i]);
                 }
 
                 int[] valuesAsStates = new int[this.items.Length];
