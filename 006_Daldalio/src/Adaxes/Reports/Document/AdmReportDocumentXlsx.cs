@@ -985,8 +985,8 @@ namespace Daldalio.Adaxes.Reports.Document {
 			}
 
 			try {
-				var obj2 = AdmObjectBinder.BindToObject(adsPath, clientContext, pipelined);
-				InsertObjectName(cell, obj2);
+				var referencedObject = AdmObjectBinder.BindToObject(adsPath, clientContext, pipelined);
+				InsertObjectName(cell, referencedObject);
 			} catch (COMException) {
 				string objName = ObjectNameHelper.GetObjectName(adsPath, ObjectNameFormattingOptions.None);	// to comply with ANR
 				cell.Value = objName;
