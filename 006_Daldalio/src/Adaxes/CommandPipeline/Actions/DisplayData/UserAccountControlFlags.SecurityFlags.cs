@@ -22,53 +22,53 @@ internal readonly struct UserAccountControlFlags
     /// Each property tests a single bit, and a result of zero means the flag is clear. Combined
     /// masks would report true if any one of their bits were set.
     /// </summary>
-    public bool MustChangePasswordAtLogon => ((ADS_USER_FLAG_ENUM)flags & MustChangePasswordAtLogonFlag) != default;
+    public bool MustChangePasswordAtLogon => (flags & MustChangePasswordAtLogonFlag) != default;
 
-    public bool Script => ((ADS_USER_FLAG_ENUM)flags & ADS_USER_FLAG_ENUM.ADS_UF_SCRIPT) != default;
+    public bool Script => (flags & ADS_USER_FLAG_ENUM.ADS_UF_SCRIPT) != default;
 
-    public bool AccountDisable => ((ADS_USER_FLAG_ENUM)flags & ADS_USER_FLAG_ENUM.ADS_UF_ACCOUNTDISABLE) != default;
+    public bool AccountDisable => (flags & ADS_USER_FLAG_ENUM.ADS_UF_ACCOUNTDISABLE) != default;
 
-    public bool HomeDirectoryRequired => ((ADS_USER_FLAG_ENUM)flags & ADS_USER_FLAG_ENUM.ADS_UF_HOMEDIR_REQUIRED) != default;
+    public bool HomeDirectoryRequired => (flags & ADS_USER_FLAG_ENUM.ADS_UF_HOMEDIR_REQUIRED) != default;
 
-    public bool LockOut => ((ADS_USER_FLAG_ENUM)flags & ADS_USER_FLAG_ENUM.ADS_UF_LOCKOUT) != default;
+    public bool LockOut => (flags & ADS_USER_FLAG_ENUM.ADS_UF_LOCKOUT) != default;
 
-    public bool PasswordNotRequired => ((ADS_USER_FLAG_ENUM)flags & ADS_USER_FLAG_ENUM.ADS_UF_PASSWD_NOTREQD) != default;
+    public bool PasswordNotRequired => (flags & ADS_USER_FLAG_ENUM.ADS_UF_PASSWD_NOTREQD) != default;
 
-    public bool PasswordCanNotChange => ((ADS_USER_FLAG_ENUM)flags & ADS_USER_FLAG_ENUM.ADS_UF_PASSWD_CANT_CHANGE) != default;
+    public bool PasswordCanNotChange => (flags & ADS_USER_FLAG_ENUM.ADS_UF_PASSWD_CANT_CHANGE) != default;
 
-    public bool EncryptedTextPasswordAllowed => ((ADS_USER_FLAG_ENUM)flags & ADS_USER_FLAG_ENUM.ADS_UF_ENCRYPTED_TEXT_PASSWORD_ALLOWED) != default;
+    public bool EncryptedTextPasswordAllowed => (flags & ADS_USER_FLAG_ENUM.ADS_UF_ENCRYPTED_TEXT_PASSWORD_ALLOWED) != default;
 
-    public bool DuplicatedAccount => ((ADS_USER_FLAG_ENUM)flags & ADS_USER_FLAG_ENUM.ADS_UF_TEMP_DUPLICATE_ACCOUNT) != default;
+    public bool DuplicatedAccount => (flags & ADS_USER_FLAG_ENUM.ADS_UF_TEMP_DUPLICATE_ACCOUNT) != default;
 
-    public bool NormalAccount => ((ADS_USER_FLAG_ENUM)flags & ADS_USER_FLAG_ENUM.ADS_UF_NORMAL_ACCOUNT) != default;
+    public bool NormalAccount => (flags & ADS_USER_FLAG_ENUM.ADS_UF_NORMAL_ACCOUNT) != default;
 
-    public bool InterDomainTrustAccount => ((ADS_USER_FLAG_ENUM)flags & ADS_USER_FLAG_ENUM.ADS_UF_INTERDOMAIN_TRUST_ACCOUNT) != default;
+    public bool InterDomainTrustAccount => (flags & ADS_USER_FLAG_ENUM.ADS_UF_INTERDOMAIN_TRUST_ACCOUNT) != default;
 
-    public bool WorkstationTrustAccount => ((ADS_USER_FLAG_ENUM)flags & ADS_USER_FLAG_ENUM.ADS_UF_WORKSTATION_TRUST_ACCOUNT) != default;
+    public bool WorkstationTrustAccount => (flags & ADS_USER_FLAG_ENUM.ADS_UF_WORKSTATION_TRUST_ACCOUNT) != default;
 
-    public bool ServerTrustAccount => ((ADS_USER_FLAG_ENUM)flags & ADS_USER_FLAG_ENUM.ADS_UF_SERVER_TRUST_ACCOUNT) != default;
+    public bool ServerTrustAccount => (flags & ADS_USER_FLAG_ENUM.ADS_UF_SERVER_TRUST_ACCOUNT) != default;
 
-    public bool PasswordNotExpired => ((ADS_USER_FLAG_ENUM)flags & ADS_USER_FLAG_ENUM.ADS_UF_DONT_EXPIRE_PASSWD) != default;
+    public bool PasswordNotExpired => (flags & ADS_USER_FLAG_ENUM.ADS_UF_DONT_EXPIRE_PASSWD) != default;
 
-    public bool MnsLogonAccount => ((ADS_USER_FLAG_ENUM)flags & ADS_USER_FLAG_ENUM.ADS_UF_MNS_LOGON_ACCOUNT) != default;
+    public bool MnsLogonAccount => (flags & ADS_USER_FLAG_ENUM.ADS_UF_MNS_LOGON_ACCOUNT) != default;
 
-    public bool SmartCardRequired => ((ADS_USER_FLAG_ENUM)flags & ADS_USER_FLAG_ENUM.ADS_UF_SMARTCARD_REQUIRED) != default;
+    public bool SmartCardRequired => (flags & ADS_USER_FLAG_ENUM.ADS_UF_SMARTCARD_REQUIRED) != default;
 
-    public bool TrustedForDelegation => ((ADS_USER_FLAG_ENUM)flags & ADS_USER_FLAG_ENUM.ADS_UF_TRUSTED_FOR_DELEGATION) != default;
+    public bool TrustedForDelegation => (flags & ADS_USER_FLAG_ENUM.ADS_UF_TRUSTED_FOR_DELEGATION) != default;
 
-    public bool NotDelegated => ((ADS_USER_FLAG_ENUM)flags & ADS_USER_FLAG_ENUM.ADS_UF_NOT_DELEGATED) != default;
+    public bool NotDelegated => (flags & ADS_USER_FLAG_ENUM.ADS_UF_NOT_DELEGATED) != default;
 
-    public bool UseDesKeyOnly => ((ADS_USER_FLAG_ENUM)flags & ADS_USER_FLAG_ENUM.ADS_UF_USE_DES_KEY_ONLY) != default;
+    public bool UseDesKeyOnly => (flags & ADS_USER_FLAG_ENUM.ADS_UF_USE_DES_KEY_ONLY) != default;
 
-    public bool NoPreAuthRequired => ((ADS_USER_FLAG_ENUM)flags & ADS_USER_FLAG_ENUM.ADS_UF_DONT_REQUIRE_PREAUTH) != default;
+    public bool NoPreAuthRequired => (flags & ADS_USER_FLAG_ENUM.ADS_UF_DONT_REQUIRE_PREAUTH) != default;
 
-    public bool PasswordExpired => ((ADS_USER_FLAG_ENUM)flags & ADS_USER_FLAG_ENUM.ADS_UF_PASSWORD_EXPIRED) != default;
+    public bool PasswordExpired => (flags & ADS_USER_FLAG_ENUM.ADS_UF_PASSWORD_EXPIRED) != default;
 
-    public bool TrustedToAuthenticateForDelegation => ((ADS_USER_FLAG_ENUM)flags & ADS_USER_FLAG_ENUM.ADS_UF_TRUSTED_TO_AUTHENTICATE_FOR_DELEGATION) != default;
+    public bool TrustedToAuthenticateForDelegation => (flags & ADS_USER_FLAG_ENUM.ADS_UF_TRUSTED_TO_AUTHENTICATE_FOR_DELEGATION) != default;
 
-    public bool NoAuthDataRequired => ((ADS_USER_FLAG_ENUM)flags & ADS_USER_FLAG_ENUM.ADS_UF_NO_AUTH_DATA_REQUIRED) != default;
+    public bool NoAuthDataRequired => (flags & ADS_USER_FLAG_ENUM.ADS_UF_NO_AUTH_DATA_REQUIRED) != default;
 
-    public bool PartialSecretsAccount => ((ADS_USER_FLAG_ENUM)flags & ADS_USER_FLAG_ENUM.ADS_UF_PARTIAL_SECRETS_ACCOUNT) != default;
+    public bool PartialSecretsAccount => (flags & ADS_USER_FLAG_ENUM.ADS_UF_PARTIAL_SECRETS_ACCOUNT) != default;
 
     /// <summary>
     /// Returns the raw value as a signed int, so the value is negative whenever
