@@ -788,7 +788,7 @@ namespace Daldalio.Adaxes.BusinessRules
             {
                 get
                 {
-                    return (int)LogMessagesService.ErrorCantExecuteBusinessRuleActionNoSuchObject;
+                    return LogMessagesService.ErrorCantExecuteBusinessRuleActionNoSuchObject;
                 }
             }
 
@@ -796,7 +796,7 @@ namespace Daldalio.Adaxes.BusinessRules
             {
                 get
                 {
-                    return (int)LogMessagesService.ErrorProcessActionValRefsLogger;
+                    return LogMessagesService.ErrorProcessActionValRefsLogger;
                 }
             }
 
@@ -804,7 +804,7 @@ namespace Daldalio.Adaxes.BusinessRules
             {
                 get
                 {
-                    return (int)LogMessagesService.ErrorProcessConditionValRefsLogger;
+                    return LogMessagesService.ErrorProcessConditionValRefsLogger;
                 }
             }
 
@@ -812,7 +812,7 @@ namespace Daldalio.Adaxes.BusinessRules
             {
                 get
                 {
-                    return (int)LogMessagesService.WarningResolveValueRefsInRuleAction;
+                    return LogMessagesService.WarningResolveValueRefsInRuleAction;
                 }
             }
 
@@ -871,7 +871,7 @@ namespace Daldalio.Adaxes.BusinessRules
             {
                 get
                 {
-                    return (int)LogMessagesService.ErrorCantExecuteCustomCommandActionNoSuchObject;
+                    return LogMessagesService.ErrorCantExecuteCustomCommandActionNoSuchObject;
                 }
             }
 
@@ -879,7 +879,7 @@ namespace Daldalio.Adaxes.BusinessRules
             {
                 get
                 {
-                    return (int)LogMessagesService.ErrorProcessCustomCommandActionValRefsLogger;
+                    return LogMessagesService.ErrorProcessCustomCommandActionValRefsLogger;
                 }
             }
 
@@ -887,7 +887,7 @@ namespace Daldalio.Adaxes.BusinessRules
             {
                 get
                 {
-                    return (int)LogMessagesService.ErrorProcessCustomCommandConditionValRefsLogger;
+                    return LogMessagesService.ErrorProcessCustomCommandConditionValRefsLogger;
                 }
             }
 
@@ -895,7 +895,7 @@ namespace Daldalio.Adaxes.BusinessRules
             {
                 get
                 {
-                    return (int)LogMessagesService.WarningResolveValueRefsInCmdAction;
+                    return LogMessagesService.WarningResolveValueRefsInCmdAction;
                 }
             }
 
@@ -947,7 +947,7 @@ namespace Daldalio.Adaxes.BusinessRules
             {
                 get
                 {
-                    return (int)LogMessagesService.ErrorCantExecuteScheduledTaskActionNoSuchObject;
+                    return LogMessagesService.ErrorCantExecuteScheduledTaskActionNoSuchObject;
                 }
             }
 
@@ -955,7 +955,7 @@ namespace Daldalio.Adaxes.BusinessRules
             {
                 get
                 {
-                    return (int)LogMessagesService.ErrorProcessScheduledTaskActionValRefsLogger;
+                    return LogMessagesService.ErrorProcessScheduledTaskActionValRefsLogger;
                 }
             }
 
@@ -963,7 +963,7 @@ namespace Daldalio.Adaxes.BusinessRules
             {
                 get
                 {
-                    return (int)LogMessagesService.ErrorProcessScheduledTaskConditionValRefsLogger;
+                    return LogMessagesService.ErrorProcessScheduledTaskConditionValRefsLogger;
                 }
             }
 
@@ -971,7 +971,7 @@ namespace Daldalio.Adaxes.BusinessRules
             {
                 get
                 {
-                    return (int)LogMessagesService.WarningResolveValueRefsInScheduledTask;
+                    return LogMessagesService.WarningResolveValueRefsInScheduledTask;
                 }
             }
 

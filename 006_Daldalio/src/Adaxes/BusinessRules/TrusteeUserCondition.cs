@@ -275,7 +275,7 @@ namespace Daldalio.Adaxes.BusinessRules
 				}
 				catch (COMException ex)
 				{
-					if (ex.ErrorCode == ComHresult.FromWin32( (int)Win32ErrorCode.ERROR_DS_NO_SUCH_OBJECT ))
+					if (ex.ErrorCode == ComHresult.FromWin32( Win32ErrorCode.ERROR_DS_NO_SUCH_OBJECT ))
 					{
 						return (IsOperator == ADM_ISOPERATOR_ENUM.ADM_ISOPERATOR_ISNOT);
 					}
@@ -420,7 +420,7 @@ namespace Daldalio.Adaxes.BusinessRules
 			}
 			catch (COMException ex)
 			{
-				if (ex.ErrorCode == ComHresult.FromWin32( (int)Win32ErrorCode.ERROR_DS_NO_SUCH_OBJECT ))
+				if (ex.ErrorCode == ComHresult.FromWin32( Win32ErrorCode.ERROR_DS_NO_SUCH_OBJECT ))
 				{
 					userGuid = Guid.Empty;
 				}
@@ -436,7 +436,7 @@ namespace Daldalio.Adaxes.BusinessRules
 			}
 			catch (COMException ex)
 			{
-				if (ex.ErrorCode == ComHresult.FromWin32( (int)Win32ErrorCode.ERROR_DS_NO_SUCH_OBJECT ))
+				if (ex.ErrorCode == ComHresult.FromWin32( Win32ErrorCode.ERROR_DS_NO_SUCH_OBJECT ))
 				{
 					otherUserGuid = Guid.Empty;
 				}
@@ -480,7 +480,7 @@ namespace Daldalio.Adaxes.BusinessRules
 			}
 			catch (COMException ex)
 			{
-				if (ex.ErrorCode == ComHresult.FromWin32( (int)Win32ErrorCode.ERROR_DS_NO_SUCH_OBJECT ))
+				if (ex.ErrorCode == ComHresult.FromWin32( Win32ErrorCode.ERROR_DS_NO_SUCH_OBJECT ))
 				{
 					userGuid = Guid.Empty;
 				}
@@ -531,7 +531,7 @@ namespace Daldalio.Adaxes.BusinessRules
 			}
 			catch (COMException ex)
 			{
-				if (ex.ErrorCode == ComHresult.FromWin32( (int)Win32ErrorCode.ERROR_DS_NO_SUCH_OBJECT ))
+				if (ex.ErrorCode == ComHresult.FromWin32( Win32ErrorCode.ERROR_DS_NO_SUCH_OBJECT ))
 				{
 					// A deleted user is named from its stored GUID path so the description still
 					// renders.
