@@ -838,7 +838,7 @@ namespace Daldalio.Adaxes.ApprovalRequests
 						// A cached approver that was deleted, or whose reference is not set, is
 						// skipped instead of failing the whole approver list. Any other COM error
 						// is passed on.
-						if (exc.ErrorCode == (int)ComHresult.E_ADS_PROPERTY_NOT_SET
+						if (exc.ErrorCode == ComHresult.E_ADS_PROPERTY_NOT_SET
 								|| exc.ErrorCode == ComHresult.FromWin32(ErrorDsNoSuchObject))
 						{
 							owner = null;
@@ -894,7 +894,7 @@ namespace Daldalio.Adaxes.ApprovalRequests
 					}
 					catch (COMException exc)
 					{
-						if (exc.ErrorCode == (int)ComHresult.E_ADS_PROPERTY_NOT_SET
+						if (exc.ErrorCode == ComHresult.E_ADS_PROPERTY_NOT_SET
 								|| exc.ErrorCode == ComHresult.FromWin32(ErrorDsNoSuchObject))
 						{
 							obj = null;
@@ -1015,7 +1015,7 @@ namespace Daldalio.Adaxes.ApprovalRequests
 			}
 			catch (COMException exc)
 			{
-				if (exc.ErrorCode == (int)ComHresult.E_ADS_PROPERTY_NOT_SET
+				if (exc.ErrorCode == ComHresult.E_ADS_PROPERTY_NOT_SET
 						|| exc.ErrorCode == ComHresult.FromWin32(ErrorDsNoSuchObject))
 				{
 					return;
