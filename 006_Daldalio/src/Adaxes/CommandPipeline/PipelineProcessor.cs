@@ -535,7 +535,7 @@ namespace Daldalio.Adaxes.CommandPipeline {
 
                     // in some cases processor declined command but didn't expained it in executionlog
                     if (firstErrorEntry == null) {
-                        throw new ComExceptionBuilder((int)ComHresult.E_FAIL, null).CreateException();
+                        throw new ComExceptionBuilder(ComHresult.E_FAIL, null).CreateException();
                     }
 
                     throw new DirectoryComException(firstErrorEntry.Message, firstErrorEntry.HResult);
@@ -812,7 +812,7 @@ namespace Daldalio.Adaxes.CommandPipeline {
             Logger.Log(LogMessagesService.ErrorCommandProcessorThrewException, processor.Name, command, new LogMessageOptions() { Exception = e });
 
             string message = FormattedMessageUtils.Format(new CommandProcessingException(string.Format(CultureInfo.CurrentCulture, Strings.ErrorExecLogCmmandProcessorThrewExceptionTemplate, processor.Name), e), FormattedMessageContent.PrimaryAndFirstInner);
-            command.ExecutionLog.Add(new AdmExecutionLogEntry((int)ComHresult.E_FAIL, MessageType.Error, message, processor.Name));
+            command.ExecutionLog.Add(new AdmExecutionLogEntry(ComHresult.E_FAIL, MessageType.Error, message, processor.Name));
         }
 
         /// <summary>

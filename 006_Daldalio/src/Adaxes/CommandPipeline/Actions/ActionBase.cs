@@ -561,7 +561,7 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions
 			// data and related objects, unlike the operation-name methods.
 			var displayDataOptions = BuildDisplayDataOptions.Xml | BuildDisplayDataOptions.ObjectNamesInShortFormat;
 
-			using (var context = BuildDisplayDataContext.Create((ADS.IAdmObject)obj, displayDataOptions))
+			using (var context = BuildDisplayDataContext.Create(obj, displayDataOptions))
 			{
                 // The target is added as a related object before the subclass builds its own
                 // display data, so it comes ahead of any related objects the subclass adds.

@@ -234,7 +234,7 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions
                 catch (System.Runtime.InteropServices.COMException e)
                 {
                     // Check if attribute is not set.
-                    if (e.ErrorCode == (int) Daldalio.Adaxes.Interop.ComHresult.E_ADS_PROPERTY_NOT_FOUND)
+                    if (e.ErrorCode == Daldalio.Adaxes.Interop.ComHresult.E_ADS_PROPERTY_NOT_FOUND)
                     {
                         return string.Empty;
                     }
@@ -255,7 +255,7 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions
                 catch (System.Runtime.InteropServices.COMException e)
                 {
                     // Check if attribute is not set.
-                    if (e.ErrorCode == (int) Daldalio.Adaxes.Interop.ComHresult.E_ADS_PROPERTY_NOT_FOUND)
+                    if (e.ErrorCode == Daldalio.Adaxes.Interop.ComHresult.E_ADS_PROPERTY_NOT_FOUND)
                     {
                         return string.Empty;
                     }
@@ -483,7 +483,7 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions
             // The missing-property error goes to the execution log and the logger, and the action
             // returns false without throwing. ExecuteAction then returns null and creates nothing.
             AdmExecutionLogEntry executionLogEntry = new AdmExecutionLogEntry(
-                (int) Daldalio.Adaxes.Interop.ComHresult.E_ADS_PROPERTY_NOT_FOUND,
+                Daldalio.Adaxes.Interop.ComHresult.E_ADS_PROPERTY_NOT_FOUND,
                 MessageType.Error,
                 message,
                 name);

@@ -563,7 +563,7 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions
 			if (this.stage == ADM_GENERATEREPORTACTIONSTAGE_ENUM.ADM_GENERATEREPORTACTIONSTAGE_START)
 			{
 				//это реальное исполнение. надо по окончанию переисполнить.
-				AdmObjectPipelined reportPipelined = AdsiHelper.GetPipelined((IAdmTop)targetObject, true) as AdmObjectPipelined;
+				AdmObjectPipelined reportPipelined = AdsiHelper.GetPipelined(targetObject, true) as AdmObjectPipelined;
 				if (reportPipelined != null)
 				{
 					ExecuteFinishActionParams p = new ExecuteFinishActionParams(reportPipelined, this.args, itemEnum);
