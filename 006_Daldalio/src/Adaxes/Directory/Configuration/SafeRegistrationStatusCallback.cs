@@ -88,7 +88,7 @@ namespace Daldalio.Adaxes.Directory.Configuration
 			}
 			else
 			{
-				OnStop((int)Interop.ComHresult.E_FAIL, e.Message);
+				OnStop(Interop.ComHresult.E_FAIL, e.Message);
 			}
 		}
 

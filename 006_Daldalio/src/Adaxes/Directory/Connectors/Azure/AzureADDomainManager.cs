@@ -226,7 +226,7 @@ namespace Daldalio.Adaxes.Directory.Connectors.Azure
 				organizationCollection = AzureADExtensions.ExecuteSync(
 					AzureADExtensions.ToComException(graphServiceClient.Organization.GetAsync()));
 			}
-			catch (COMException e) when (e.HResult == (int)Interop.ComHresult.E_ACCESSDENIED)
+			catch (COMException e) when (e.HResult == Interop.ComHresult.E_ACCESSDENIED)
 			{
 				AzureADDomainAppRightsValidator appRightsValidator =
 					new AzureADDomainAppRightsValidator(applicationId, graphServiceClient);

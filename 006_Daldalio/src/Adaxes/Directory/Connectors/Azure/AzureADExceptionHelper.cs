@@ -259,7 +259,7 @@ namespace Daldalio.Adaxes.Directory.Connectors.Azure
 			// permission check.
 			if (exception.ResponseStatusCode == 403)
 			{
-				return new DirectoryComException(message, (int)ComHresult.E_ACCESSDENIED);
+				return new DirectoryComException(message, ComHresult.E_ACCESSDENIED);
 			}
 
 			return new DirectoryComException(message);

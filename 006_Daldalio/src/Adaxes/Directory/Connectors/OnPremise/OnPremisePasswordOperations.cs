@@ -995,12 +995,12 @@ namespace Daldalio.Adaxes.Directory.Connectors.OnPremise
                 if (supportedControls.Contains(PolicyHintsControlOid))
                 {
                     //  Let's prefer the new control over the old one.
-                    var hint = BerConverter.Encode("{i}", (int)1);
+                    var hint = BerConverter.Encode("{i}", 1);
                     return new DirectoryControl(PolicyHintsControlOid, hint, true, true);
                 }
                 else if (supportedControls.Contains(PolicyHintsDeprecatedControlOid))
                 {
-                    var hint = BerConverter.Encode("{i}", (int)1);
+                    var hint = BerConverter.Encode("{i}", 1);
                     return new DirectoryControl(PolicyHintsDeprecatedControlOid, hint, true, true);
                 }
                 throw new NotSupportedException();
