@@ -232,7 +232,7 @@ namespace Daldalio.Adaxes
 			catch (Exception ex)
 			{
 				string error = String.Format(CultureInfo.CurrentCulture, Strings.ErrorServiceTerminatedWithErrorTemplate, ex.ToString());
-				Logger.Log((int)LogMessagesService.ErrorServiceTerminatedWithError, ex.ToString(), new LogMessageOptions() { Exception = ex });
+				Logger.Log(LogMessagesService.ErrorServiceTerminatedWithError, ex.ToString(), new LogMessageOptions() { Exception = ex });
 			}
 			finally
 			{
@@ -366,7 +366,7 @@ namespace Daldalio.Adaxes
 			}
 			catch (Exception ex)
 			{
-				Logger.Log((int)LogMessagesService.ErrorUpdateMaxVersionInConfigSet, new LogMessageOptions { Exception = ex }, (object)null);
+				Logger.Log(LogMessagesService.ErrorUpdateMaxVersionInConfigSet, new LogMessageOptions { Exception = ex }, (object)null);
 			}
 		}
 
@@ -503,7 +503,7 @@ namespace Daldalio.Adaxes
 			}
 			catch (Exception ex)
 			{
-				Logger.Log((int)LogMessagesService.ErrorRegisterDefaultAdminDomain, new LogMessageOptions() { Exception = ex }, (object)null);
+				Logger.Log(LogMessagesService.ErrorRegisterDefaultAdminDomain, new LogMessageOptions() { Exception = ex }, (object)null);
 			}
 		}
 
@@ -551,7 +551,7 @@ namespace Daldalio.Adaxes
 			}
 			catch (ServiceConnectionPointException ex)
 			{
-				Logger.Log((int)LogMessagesService.ErrorUpdateScpCurrentComputer, new LogMessageOptions { Exception = ex });
+				Logger.Log(LogMessagesService.ErrorUpdateScpCurrentComputer, new LogMessageOptions { Exception = ex });
 			}
 		}
 
@@ -562,7 +562,7 @@ namespace Daldalio.Adaxes
 				try
 				{
 					BackendInfo.Instance.AdamInstance.DeletePartition(BackendInfo.Instance.LocalPartition.PartitionDN);
-					Logger.Log((int)LogMessagesService.LocalPartitionWasDeleted);
+					Logger.Log(LogMessagesService.LocalPartitionWasDeleted);
 				}
 				catch (COMException ex)
 				{
@@ -573,12 +573,12 @@ namespace Daldalio.Adaxes
 					DeleteRequest delRequest = new DeleteRequest(BackendInfo.Instance.LocalPartition.PartitionDN);
 					delRequest.Controls.Add(new TreeDeleteControl());
 					conn.SendRequest(delRequest);
-					Logger.Log((int)LogMessagesService.LocalPartitionWasDeleted, partitonDisplayPath);
+					Logger.Log(LogMessagesService.LocalPartitionWasDeleted, partitonDisplayPath);
 				}
 			}
 			catch (COMException ex)
 			{
-				Logger.Log((int)LogMessagesService.FailedDeleteLocalPartition, new LogMessageOptions { Exception = ex });
+				Logger.Log(LogMessagesService.FailedDeleteLocalPartition, new LogMessageOptions { Exception = ex });
 			}
 
 			////Uninstall the AD LDS instance
@@ -594,11 +594,11 @@ namespace Daldalio.Adaxes
 					// remove call (no need to call set.remove too).
 					BackendInfo.Instance.AdamInstance.ConfigurationSet.RemoveInstance(BackendInfo.Instance.AdamInstance);
 				}
-				Logger.Log((int)LogMessagesService.AdamWasUninstalled);
+				Logger.Log(LogMessagesService.AdamWasUninstalled);
 			}
 			catch (COMException ex)
 			{
-				Logger.Log((int)LogMessagesService.ErrorRemoveAdam, new object[] { BackendInfo.Instance.AdamInstance.DsServiceName, ex.Message }, new LogMessageOptions { Exception = ex });
+				Logger.Log(LogMessagesService.ErrorRemoveAdam, new object[] { BackendInfo.Instance.AdamInstance.DsServiceName, ex.Message }, new LogMessageOptions { Exception = ex });
 			}
 		}
 
@@ -676,7 +676,7 @@ namespace Daldalio.Adaxes
 			}
 			catch (Exception ex)
 			{
-				Logger.Log((int)LogMessagesService.ErrorRegisterWebUI, new LogMessageOptions { Exception = ex });
+				Logger.Log(LogMessagesService.ErrorRegisterWebUI, new LogMessageOptions { Exception = ex });
 			}
 		}
 
@@ -736,7 +736,7 @@ namespace Daldalio.Adaxes
 			}
 			catch (Exception ex)
 			{
-				Logger.Log((int)LogMessagesService.ErrorReadMailSettingsFromConfig, new LogMessageOptions { Exception = ex });
+				Logger.Log(LogMessagesService.ErrorReadMailSettingsFromConfig, new LogMessageOptions { Exception = ex });
 			}
 			if (mailSettingsConfigSection != null)
 			{
@@ -754,7 +754,7 @@ namespace Daldalio.Adaxes
 					catch (Exception ex)
 					{
 						failed = true;
-						Logger.Log((int)LogMessagesService.ErrorMigrateMailSettingsFromConfig, new LogMessageOptions { Exception = ex });
+						Logger.Log(LogMessagesService.ErrorMigrateMailSettingsFromConfig, new LogMessageOptions { Exception = ex });
 					}
 				}
 				if (failed == false) // conservative deleting without a new secure storage copy
@@ -765,7 +765,7 @@ namespace Daldalio.Adaxes
 					}
 					catch (Exception ex)
 					{
-						Logger.Log((int)LogMessagesService.ErrorDeleteMailSettingsFromConfig, new LogMessageOptions { Exception = ex });
+						Logger.Log(LogMessagesService.ErrorDeleteMailSettingsFromConfig, new LogMessageOptions { Exception = ex });
 					}
 				}
 			}
@@ -808,7 +808,7 @@ namespace Daldalio.Adaxes
 			}
 			catch (Exception ex)
 			{
-				Logger.Log((int)LogMessagesService.ErrorLoadLocalConfigurationData, ex.Message, new LogMessageOptions { Exception = ex });
+				Logger.Log(LogMessagesService.ErrorLoadLocalConfigurationData, ex.Message, new LogMessageOptions { Exception = ex });
 			}
 		}
 
@@ -820,14 +820,14 @@ namespace Daldalio.Adaxes
 			}
 			catch (Exception ex)
 			{
-				Logger.Log((int)LogMessagesService.ErrorSaveLocalConfigurationData, ex.Message, new LogMessageOptions { Exception = ex });
+				Logger.Log(LogMessagesService.ErrorSaveLocalConfigurationData, ex.Message, new LogMessageOptions { Exception = ex });
 			}
 		}
 
 		private static void CurrentDomain_UnhandledException(object sender, UnhandledExceptionEventArgs e)
 		{
 			FatalException fatalEx = new FatalException(ExceptionHelper.FormatMessage(Strings.UnhandledExceptionTemplate, e.ExceptionObject == null ? Strings.NotAvailable : e.ExceptionObject.ToString()));
-			Logger.Log((int)LogMessagesService.UnhandledExceptionId, new LogMessageOptions { Exception = fatalEx });
+			Logger.Log(LogMessagesService.UnhandledExceptionId, new LogMessageOptions { Exception = fatalEx });
 		}
 	}
 }
