@@ -24,43 +24,43 @@ namespace Daldalio.Adaxes.Logging.MSSql
 			}
 
 
-			Guid operationId = dataRecord.GetGuid((int)Field.Id);
+			Guid operationId = dataRecord.GetGuid(Field.Id);
 			// Start and completion time are read through the base helpers, which are given the raw
 			// ordinal.
-			DateTime startTime = GetDateTimeFromDataRecord(dataRecord, (int) Field.StartTime);
-			DateTime completionTime = GetDateTimeFromDataRecord(dataRecord, (int) Field.CompletionTime);
-			string commandSender = GetStringFromDataRecord(dataRecord, (int) Field.CommandSender);
-			string descriptionXml = GetStringFromDataRecord(dataRecord, (int) Field.DescriptionXml);
-			OPERATION_STATE_ENUM state = (OPERATION_STATE_ENUM) dataRecord.GetInt32((int) Field.State);
-			string logonComputer = GetStringFromDataRecord(dataRecord, (int) Field.LogonComputer);
-			string serviceHost = GetStringFromDataRecord(dataRecord, (int) Field.ServiceHost);
-			Guid targetObjectId = GetGuidFromDataRecord(dataRecord, (int) Field.TargetObjectId);
-			string targetObjectName = GetStringFromDataRecord(dataRecord, (int) Field.TargetObjectName);
-			string targetObjectType = GetStringFromDataRecord(dataRecord, (int) Field.TargetObjectType);
-			Guid initiatorId = GetGuidFromDataRecord(dataRecord, (int) Field.InitiatorId);
-			string initiatorAdspath = GetStringFromDataRecord(dataRecord, (int) Field.InitiatorAdsPath);
-			string initiatorName = GetStringFromDataRecord(dataRecord, (int) Field.InitiatorName);
+			DateTime startTime = GetDateTimeFromDataRecord(dataRecord, Field.StartTime);
+			DateTime completionTime = GetDateTimeFromDataRecord(dataRecord, Field.CompletionTime);
+			string commandSender = GetStringFromDataRecord(dataRecord, Field.CommandSender);
+			string descriptionXml = GetStringFromDataRecord(dataRecord, Field.DescriptionXml);
+			OPERATION_STATE_ENUM state = (OPERATION_STATE_ENUM) dataRecord.GetInt32(Field.State);
+			string logonComputer = GetStringFromDataRecord(dataRecord, Field.LogonComputer);
+			string serviceHost = GetStringFromDataRecord(dataRecord, Field.ServiceHost);
+			Guid targetObjectId = GetGuidFromDataRecord(dataRecord, Field.TargetObjectId);
+			string targetObjectName = GetStringFromDataRecord(dataRecord, Field.TargetObjectName);
+			string targetObjectType = GetStringFromDataRecord(dataRecord, Field.TargetObjectType);
+			Guid initiatorId = GetGuidFromDataRecord(dataRecord, Field.InitiatorId);
+			string initiatorAdspath = GetStringFromDataRecord(dataRecord, Field.InitiatorAdsPath);
+			string initiatorName = GetStringFromDataRecord(dataRecord, Field.InitiatorName);
 			// The SID is read with Sid.MaxBinaryLength as its limit. A NULL SID becomes an empty
 			// array because AdmInitiator receives the array as it stands.
 			byte[] initiatorSid = 
-				GetBytesFromDataRecord(dataRecord, (int) Field.InitiatorSid, Sid.MaxBinaryLength);
+				GetBytesFromDataRecord(dataRecord, Field.InitiatorSid, Sid.MaxBinaryLength);
 			if (initiatorSid == null)
 			{
 				initiatorSid = new byte[] { };
 			}
-			string initiatorObjectClass = GetStringFromDataRecord(dataRecord, (int) Field.InitiatorObjectClass);
+			string initiatorObjectClass = GetStringFromDataRecord(dataRecord, Field.InitiatorObjectClass);
 			
 			AdmInitiator initiator = new AdmInitiator(initiatorAdspath, initiatorName, logonComputer, initiatorSid,
 				initiatorId.ToByteArray(), initiatorObjectClass);
 
 			OperationReasonInfo operationReason = null;
-			string reasonCode = GetStringFromDataRecord(dataRecord, (int) Field.OperationReason);
+			string reasonCode = GetStringFromDataRecord(dataRecord, Field.OperationReason);
 			// The reason label is read only when a reason code exists; a NULL code leaves
 			// operationReason null.
 			if (reasonCode != null)
 			{
 				operationReason = new OperationReasonInfo(reasonCode,
-					GetStringFromDataRecord(dataRecord, (int)Field.OperationReasonLabel));
+					GetStringFromDataRecord(dataRecord, Field.OperationReasonLabel));
 			}
 
 			// Path and execution log entries are passed as null. The DataFetcher set below is the
