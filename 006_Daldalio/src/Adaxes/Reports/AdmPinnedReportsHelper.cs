@@ -73,7 +73,7 @@ namespace Daldalio.Adaxes.Reports
 					try
 					{
 						var pinnedObjectStorageOps = (IADsDeleteOps)pinnedObjectStorage;
-						pinnedObjectStorageOps.DeleteObject((ADM_DELETEOBJECTFLAGS_ENUM)(int)ADM_DELETEOBJECTFLAGS_ENUM.ADM_DELETEOBJECTFLAGS_SUBTREE);
+						pinnedObjectStorageOps.DeleteObject(ADM_DELETEOBJECTFLAGS_ENUM.ADM_DELETEOBJECTFLAGS_SUBTREE);
 					}
 					catch (COMException) { }
 
@@ -165,7 +165,7 @@ namespace Daldalio.Adaxes.Reports
 				if (admIdGuid == idGuid)
 				{
 					var pinnedObjectStorageOps = (IADsDeleteOps)pinnedObjectStorage;
-					pinnedObjectStorageOps.DeleteObject((ADM_DELETEOBJECTFLAGS_ENUM)(int)ADM_DELETEOBJECTFLAGS_ENUM.ADM_DELETEOBJECTFLAGS_SUBTREE);
+					pinnedObjectStorageOps.DeleteObject(ADM_DELETEOBJECTFLAGS_ENUM.ADM_DELETEOBJECTFLAGS_SUBTREE);
 				}
 			}
 		}

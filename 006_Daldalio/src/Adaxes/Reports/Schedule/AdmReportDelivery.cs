@@ -205,7 +205,7 @@ namespace Daldalio.Adaxes.Reports.Schedule
 			if (!deliveryInfo.FileDelivery.Enabled && !deliveryInfo.EmailDelivery.Enabled)
 			{
 				throw new DirectoryComException(ReportStrings.ErrorNoDeliveryMethodsEnabled,
-					ComHresult.FromWin32((int) Win32Error.ERROR_DS_UNWILLING_TO_PERFORM));
+					ComHresult.FromWin32(Win32Error.ERROR_DS_UNWILLING_TO_PERFORM));
 			}
 
 			string fileDeliveryErrorMessage = null;
@@ -273,7 +273,7 @@ namespace Daldalio.Adaxes.Reports.Schedule
 				}
 			}
 
-			throw new DirectoryComException(errorMessage, ComHresult.FromWin32((int) Win32Error.ERROR_DS_UNWILLING_TO_PERFORM));
+			throw new DirectoryComException(errorMessage, ComHresult.FromWin32(Win32Error.ERROR_DS_UNWILLING_TO_PERFORM));
 		}
 
 		/// <summary>
@@ -408,7 +408,7 @@ namespace Daldalio.Adaxes.Reports.Schedule
 			}
 			catch (COMException comE)
 			{
-				if (comE.ErrorCode == ComHresult.FromWin32((int) Win32Error.ERROR_DS_NO_SUCH_OBJECT))
+				if (comE.ErrorCode == ComHresult.FromWin32(Win32Error.ERROR_DS_NO_SUCH_OBJECT))
 				{
 					throw new DirectoryComException(ReportStrings.ErrorCannotDeliverDocNoEmail, comE.ErrorCode);
 				}
