@@ -336,7 +336,7 @@ namespace Daldalio.Adaxes.Utils
 							// A missing object is tolerated and leaves guid empty. Any other COM
 							// error propagates.
 							if ( e.HResult != ComHresult.FromWin32(
-								(int)Win32ErrorCode.ERROR_DS_NO_SUCH_OBJECT ) )
+								Win32ErrorCode.ERROR_DS_NO_SUCH_OBJECT ) )
 							{
 								throw;
 							}
@@ -384,7 +384,7 @@ namespace Daldalio.Adaxes.Utils
 				catch ( System.Runtime.InteropServices.COMException e )
 				{
 					if ( e.HResult != ComHresult.FromWin32(
-						(int)Win32ErrorCode.ERROR_DS_NO_SUCH_OBJECT ) )
+						Win32ErrorCode.ERROR_DS_NO_SUCH_OBJECT ) )
 					{
 						throw;
 					}

@@ -370,7 +370,7 @@ namespace Daldalio.Adaxes.Utils
                     }
 
                     // act depending of HTTP method
-                    if ((ADM_HTTP2SMSGATEWAYMETHOD_ENUM)gatewaySettings.Method == ADM_HTTP2SMSGATEWAYMETHOD_ENUM.ADM_SMS2HTTPGATEWAYMETHOD_GET)
+                    if (gatewaySettings.Method == ADM_HTTP2SMSGATEWAYMETHOD_ENUM.ADM_SMS2HTTPGATEWAYMETHOD_GET)
                     {
                         context.TraceRecord.SetHttpRequest("GET", url, requestHeaders, null);
                         byte[] responseBinary = webClient.DownloadData(url);
@@ -537,7 +537,7 @@ namespace Daldalio.Adaxes.Utils
 
             private string BuildHttpMethod()
             {
-                switch ((ADM_HTTP2SMSGATEWAYMETHOD_ENUM)gatewaySettings.Method)
+                switch (gatewaySettings.Method)
                 {
                     case ADM_HTTP2SMSGATEWAYMETHOD_ENUM.ADM_SMS2HTTPGATEWAYMETHOD_POST:
                         return "POST";
