@@ -76,7 +76,7 @@ namespace Daldalio.Adaxes.Parameters
             string strValue = valueArg as string;
             if (string.IsNullOrEmpty(strValue))
             {
-                strValue = (string) AdmParameterBase.ConvertValueToString(valueArg);
+                strValue = AdmParameterBase.ConvertValueToString(valueArg);
             }
 
             // Comparison is ordinal and case-sensitive. The unchecked value is tried first, so if
@@ -131,7 +131,7 @@ namespace Daldalio.Adaxes.Parameters
                 if (defaultState == null)
                 {
                     // not int, try to parse the string representation of the value
-                    string value = (string)AdmParameterBase.ConvertValueToString(DefaultValue);
+                    string value = AdmParameterBase.ConvertValueToString(DefaultValue);
 
                     try
                     {
@@ -278,7 +278,7 @@ namespace Daldalio.Adaxes.Parameters
             string defaultValue = DefaultValue as string;
             if ( !string.IsNullOrEmpty(defaultValue) )
             {
-                string resolvedValue = (string)ResolveValueReferenceInParameterConfig(defaultValue, contextFactory, null, warningsList);
+                string resolvedValue = ResolveValueReferenceInParameterConfig(defaultValue, contextFactory, null, warningsList);
 
                 // The name reads inverted: true means the resolved text did not become a state
                 // number, so the original unresolved default is kept below.
@@ -318,9 +318,9 @@ namespace Daldalio.Adaxes.Parameters
                 }
             }
 
-            resolvedParameter.ValueWhenChecked = (string) ResolveValueReferenceInParameterConfig(ValueWhenChecked, contextFactory, null, warningsList);
-            resolvedParameter.ValueWhenUnchecked = (string) ResolveValueReferenceInParameterConfig(ValueWhenUnchecked, contextFactory, null, warningsList);
-            resolvedParameter.ValueWhenUndetermined = (string) ResolveValueReferenceInParameterConfig(ValueWhenUndetermined, contextFactory, null, warningsList);
+            resolvedParameter.ValueWhenChecked = ResolveValueReferenceInParameterConfig(ValueWhenChecked, contextFactory, null, warningsList);
+            resolvedParameter.ValueWhenUnchecked = ResolveValueReferenceInParameterConfig(ValueWhenUnchecked, contextFactory, null, warningsList);
+            resolvedParameter.ValueWhenUndetermined = ResolveValueReferenceInParameterConfig(ValueWhenUndetermined, contextFactory, null, warningsList);
 
             if (warningsList.Count > 0)
             {
@@ -365,7 +365,7 @@ namespace Daldalio.Adaxes.Parameters
             }
 
             // not int, try to convert the value to Boolean, then to Int32
-            string valueStr = (string) ConvertValueToString(val);
+            string valueStr = ConvertValueToString(val);
 
             bool booleanValue;
             if (Boolean.TryParse(valueStr, out booleanValue))

@@ -130,7 +130,7 @@ namespace Daldalio.Adaxes.Parameters
                 DateTime? val = ConvertToDateTime(valueArg);
                 if (val == null)
                 {
-                    string sval = (string)ConvertValueToString(valueArg);
+                    string sval = ConvertValueToString(valueArg);
                     // "never" and "unspecified" are accepted in any case. Scripts get the word
                     // itself; other targets treat it as DateTime.MaxValue, so it then fails if a
                     // MaxDate is set.
