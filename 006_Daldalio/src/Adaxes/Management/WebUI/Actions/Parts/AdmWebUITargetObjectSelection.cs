@@ -260,7 +260,7 @@ namespace Daldalio.Adaxes.Management.WebUI.Actions.Parts
 			// Null becomes an empty array, and null items are dropped, so ["user", null, "group"]
 			// is stored as ["user", "group"].
 			allowedObjectTypes = (values == null) ? new string[0]
-				: (string[])new System.Collections.Generic.List<string>(values).FindAll(
+				: new System.Collections.Generic.List<string>(values).FindAll(
 					delegate(string item) { return item != null; }
 					).ToArray();
 		}
