@@ -230,21 +230,21 @@ namespace Daldalio.Adaxes.Utils.ColumnValues
 			}
 			// The cast assumes the property values come back as an object array. A value that is
 			// not an int yields null.
-			object[] array = (object[])searchResult.GetPropertyByName(accountOptionsPropertyName).Values;
-			if (array == null || array.Length == 0)
+			object[] values = (object[])searchResult.GetPropertyByName(accountOptionsPropertyName).Values;
+			if (values == null || values.Length == 0)
 			{
 				return null;
 			}
-			object obj = array[0];
-			if (!(obj is int))
+			object value = values[0];
+			if (!(value is int))
 			{
 				return null;
 			}
-			int num = (int)obj;
+			int accountControl = (int)value;
 			// For example, userAccountControl 514 with flag 2 gives 514 & 2 = 2, so true. With
 			// flag 16 it gives 514 & 16 = 0, so false. Only the first value of the attribute is
 			// tested.
-			return (num & this.flag) != 0;
+			return (accountControl & this.flag) != 0;
 		}
 
 		public override ColumnValueGroup? GetGroupForValue(object value, string objectType)
@@ -285,31 +285,31 @@ namespace Daldalio.Adaxes.Utils.ColumnValues
 			{
 				return null;
 			}
-			object[] array = (object[])searchResult.GetPropertyByName("pwdLastSet").Values;
-			if (array == null || array.Length == 0)
+			object[] pwdLastSetValues = (object[])searchResult.GetPropertyByName("pwdLastSet").Values;
+			if (pwdLastSetValues == null || pwdLastSetValues.Length == 0)
 			{
 				return null;
 			}
-			object obj = array[0];
-			if (!(obj is long))
+			object value = pwdLastSetValues[0];
+			if (!(value is long))
 			{
 				return null;
 			}
-			long num = (long)obj;
-			if (num != 0L)
+			long pwdLastSet = (long)value;
+			if (pwdLastSet != 0L)
 			{
 				return false;
 			}
 			if (searchResult.ContainsProperty("userAccountControl"))
 			{
-				object[] array2 = (object[])searchResult.GetPropertyByName("userAccountControl").Values;
-				if (array2 != null && array2.Length > 0)
+				object[] accountControlValues = (object[])searchResult.GetPropertyByName("userAccountControl").Values;
+				if (accountControlValues != null && accountControlValues.Length > 0)
 				{
-					obj = array2[0];
+					value = accountControlValues[0];
 					// A set 65536 bit (the bit the PasswordNeverExpires column tests) overrides a
 					// zero pwdLastSet. If userAccountControl is missing or not an int, the result
 					// stays true.
-					if (obj is int && ((int)obj & 65536) != 0)
+					if (value is int && ((int)value & 65536) != 0)
 					{
 						return false;
 					}
@@ -596,7 +596,7 @@ namespace Daldalio.Adaxes.Utils.ColumnValues
 
 		public override object GetRawValue(IAdmSearchResult searchResult, IGetColumnRawValueContext context)
 		{
-			int num;
+			int accountControl;
 			if (searchResult == null)
 			{
 				return null;
@@ -609,11 +609,11 @@ namespace Daldalio.Adaxes.Utils.ColumnValues
 			// a true msDS-isRODC wins even when the account bits are missing.
 			if (searchResult.ContainsProperty("msDS-isRODC"))
 			{
-				object[] array = (object[])searchResult.GetPropertyByName("msDS-isRODC").Values;
-				if (array != null && array.Length > 0)
+				object[] isRodcValues = (object[])searchResult.GetPropertyByName("msDS-isRODC").Values;
+				if (isRodcValues != null && isRodcValues.Length > 0)
 				{
-					object obj = array[0];
-					if (obj is bool && (bool)obj)
+					object isRodc = isRodcValues[0];
+					if (isRodc is bool && (bool)isRodc)
 					{
 						return LocalizationContext.Current.GetString(InjectableResourceId.ReadOnlyDomainController);
 					}
@@ -623,20 +623,20 @@ namespace Daldalio.Adaxes.Utils.ColumnValues
 			{
 				return null;
 			}
-			object[] array2 = (object[])searchResult.GetPropertyByName("userAccountControl").Values;
-			if (array2 == null || array2.Length == 0)
+			object[] accountControlValues = (object[])searchResult.GetPropertyByName("userAccountControl").Values;
+			if (accountControlValues == null || accountControlValues.Length == 0)
 			{
 				return null;
 			}
-			object obj2 = array2[0];
-			if (!(obj2 is int))
+			object accountControlValue = accountControlValues[0];
+			if (!(accountControlValue is int))
 			{
 				return null;
 			}
-			num = (int)obj2;
+			accountControl = (int)accountControlValue;
 			// Bit 8192 selects the "trusted to authenticate host" label. Any other int value of
 			// userAccountControl is labeled as workstation or server.
-			return LocalizationContext.Current.GetString((((num & 8192) != 0) ? InjectableResourceId.AccoutOptionTrustedToAuthenticateHost : InjectableResourceId.AccoutOptionIsWorkstationOrServer));
+			return LocalizationContext.Current.GetString((((accountControl & 8192) != 0) ? InjectableResourceId.AccoutOptionTrustedToAuthenticateHost : InjectableResourceId.AccoutOptionIsWorkstationOrServer));
 		}
 
 		public override ColumnValueGroup? GetGroupForValue(object value, string objectType)
@@ -676,18 +676,18 @@ namespace Daldalio.Adaxes.Utils.ColumnValues
 			{
 				return null;
 			}
-			object obj = AdmSearchResult.ExtractValue(searchResult, "adm-DirectoryType");
-			if (obj == null)
+			object value = AdmSearchResult.ExtractValue(searchResult, "adm-DirectoryType");
+			if (value == null)
 			{
 				return null;
 			}
 			// Values that are not ints, for example strings, give null instead of throwing.
-			if (!(obj is int))
+			if (!(value is int))
 			{
 				return null;
 			}
-			int num = (int)obj;
-			switch ((DirectoryType)num)
+			int directoryType = (int)value;
+			switch ((DirectoryType)directoryType)
 			{
 			// None yields an empty cell, not a label. An unrecognized number is shown as Unknown.
 			case Directory.DirectoryType.None:
@@ -976,8 +976,8 @@ namespace Daldalio.Adaxes.Utils.ColumnValues
 			InjectableResourceId injectableResourceId = VirtualColumnGroupMembershipType.GetInjectableResourceId(membershipType.Value);
 			// Assigned groups sort before rule-based groups. Null or non-int values go to
 			// Unspecified with order 1000.
-			int num = (membershipType.Value == ADM_GROUPMEMBERSHIPTYPE_ENUM.ADM_GROUPMEMBERSHIPTYPE_RULEBASED) ? 1 : 0;
-			return new ColumnValueGroup?(new ColumnValueGroup(LocalizationContext.Current.GetString(injectableResourceId), num));
+			int order = (membershipType.Value == ADM_GROUPMEMBERSHIPTYPE_ENUM.ADM_GROUPMEMBERSHIPTYPE_RULEBASED) ? 1 : 0;
+			return new ColumnValueGroup?(new ColumnValueGroup(LocalizationContext.Current.GetString(injectableResourceId), order));
 		}
 
 		private static ADM_GROUPMEMBERSHIPTYPE_ENUM? ConvertToMembershipType(object value)
