@@ -485,89 +485,89 @@ namespace Daldalio.Adaxes.Ldap.Filter
 		private static List<Tuple<ADS_USER_FLAG_ENUM, bool>> CollectAccountOptions(FlagsPropertyCriterionValue criterionValue)
 		{
 			List<Tuple<ADS_USER_FLAG_ENUM, bool>> accountOptions = new List<Tuple<ADS_USER_FLAG_ENUM, bool>>();
-			const ADS_USER_FLAG_ENUM flag1 = ADS_USER_FLAG_ENUM.ADS_UF_ACCOUNTDISABLE;
-			if ((criterionValue.Mask & (int)flag1) != 0)
+			const ADS_USER_FLAG_ENUM accountDisable = ADS_USER_FLAG_ENUM.ADS_UF_ACCOUNTDISABLE;
+			if ((criterionValue.Mask & (int)accountDisable) != 0)
 			{
-				bool value = (criterionValue.Value & (int)flag1) != 0;
-				accountOptions.Add(new Tuple<ADS_USER_FLAG_ENUM, bool>(flag1, value));
+				bool value = (criterionValue.Value & (int)accountDisable) != 0;
+				accountOptions.Add(new Tuple<ADS_USER_FLAG_ENUM, bool>(accountDisable, value));
 			}
-			const ADS_USER_FLAG_ENUM flag2 = ADS_USER_FLAG_ENUM.ADS_UF_PASSWD_NOTREQD;
-			if ((criterionValue.Mask & (int)flag2) != 0)
+			const ADS_USER_FLAG_ENUM passwordNotRequired = ADS_USER_FLAG_ENUM.ADS_UF_PASSWD_NOTREQD;
+			if ((criterionValue.Mask & (int)passwordNotRequired) != 0)
 			{
-				bool value = (criterionValue.Value & (int)flag2) != 0;
-				accountOptions.Add(new Tuple<ADS_USER_FLAG_ENUM, bool>(flag2, value));
+				bool value = (criterionValue.Value & (int)passwordNotRequired) != 0;
+				accountOptions.Add(new Tuple<ADS_USER_FLAG_ENUM, bool>(passwordNotRequired, value));
 			}
-			const ADS_USER_FLAG_ENUM flag3 = ADS_USER_FLAG_ENUM.ADS_UF_ENCRYPTED_TEXT_PASSWORD_ALLOWED;
-			if ((criterionValue.Mask & (int)flag3) != 0)
+			const ADS_USER_FLAG_ENUM encryptedTextPasswordAllowed = ADS_USER_FLAG_ENUM.ADS_UF_ENCRYPTED_TEXT_PASSWORD_ALLOWED;
+			if ((criterionValue.Mask & (int)encryptedTextPasswordAllowed) != 0)
 			{
-				bool value = (criterionValue.Value & (int)flag3) != 0;
-				accountOptions.Add(new Tuple<ADS_USER_FLAG_ENUM, bool>(flag3, value));
+				bool value = (criterionValue.Value & (int)encryptedTextPasswordAllowed) != 0;
+				accountOptions.Add(new Tuple<ADS_USER_FLAG_ENUM, bool>(encryptedTextPasswordAllowed, value));
 			}
-			const ADS_USER_FLAG_ENUM flag4 = ADS_USER_FLAG_ENUM.ADS_UF_NORMAL_ACCOUNT;
-			if ((criterionValue.Mask & (int)flag4) != 0)
+			const ADS_USER_FLAG_ENUM normalAccount = ADS_USER_FLAG_ENUM.ADS_UF_NORMAL_ACCOUNT;
+			if ((criterionValue.Mask & (int)normalAccount) != 0)
 			{
-				bool value = (criterionValue.Value & (int)flag4) != 0;
-				accountOptions.Add(new Tuple<ADS_USER_FLAG_ENUM, bool>(flag4, value));
+				bool value = (criterionValue.Value & (int)normalAccount) != 0;
+				accountOptions.Add(new Tuple<ADS_USER_FLAG_ENUM, bool>(normalAccount, value));
 			}
-			const ADS_USER_FLAG_ENUM flag5 = ADS_USER_FLAG_ENUM.ADS_UF_WORKSTATION_TRUST_ACCOUNT;
-			if ((criterionValue.Mask & (int)flag5) != 0)
+			const ADS_USER_FLAG_ENUM workstationTrustAccount = ADS_USER_FLAG_ENUM.ADS_UF_WORKSTATION_TRUST_ACCOUNT;
+			if ((criterionValue.Mask & (int)workstationTrustAccount) != 0)
 			{
-				bool value = (criterionValue.Value & (int)flag5) != 0;
-				accountOptions.Add(new Tuple<ADS_USER_FLAG_ENUM, bool>(flag5, value));
+				bool value = (criterionValue.Value & (int)workstationTrustAccount) != 0;
+				accountOptions.Add(new Tuple<ADS_USER_FLAG_ENUM, bool>(workstationTrustAccount, value));
 			}
-			const ADS_USER_FLAG_ENUM flag6 = ADS_USER_FLAG_ENUM.ADS_UF_SERVER_TRUST_ACCOUNT;
-			if ((criterionValue.Mask & (int)flag6) != 0)
+			const ADS_USER_FLAG_ENUM serverTrustAccount = ADS_USER_FLAG_ENUM.ADS_UF_SERVER_TRUST_ACCOUNT;
+			if ((criterionValue.Mask & (int)serverTrustAccount) != 0)
 			{
-				bool value = (criterionValue.Value & (int)flag6) != 0;
-				accountOptions.Add(new Tuple<ADS_USER_FLAG_ENUM, bool>(flag6, value));
+				bool value = (criterionValue.Value & (int)serverTrustAccount) != 0;
+				accountOptions.Add(new Tuple<ADS_USER_FLAG_ENUM, bool>(serverTrustAccount, value));
 			}
-			const ADS_USER_FLAG_ENUM flag7 = ADS_USER_FLAG_ENUM.ADS_UF_DONT_EXPIRE_PASSWD;
-			if ((criterionValue.Mask & (int)flag7) != 0)
+			const ADS_USER_FLAG_ENUM dontExpirePassword = ADS_USER_FLAG_ENUM.ADS_UF_DONT_EXPIRE_PASSWD;
+			if ((criterionValue.Mask & (int)dontExpirePassword) != 0)
 			{
-				bool value = (criterionValue.Value & (int)flag7) != 0;
-				accountOptions.Add(new Tuple<ADS_USER_FLAG_ENUM, bool>(flag7, value));
+				bool value = (criterionValue.Value & (int)dontExpirePassword) != 0;
+				accountOptions.Add(new Tuple<ADS_USER_FLAG_ENUM, bool>(dontExpirePassword, value));
 			}
-			const ADS_USER_FLAG_ENUM flag8 = ADS_USER_FLAG_ENUM.ADS_UF_MNS_LOGON_ACCOUNT;
-			if ((criterionValue.Mask & (int)flag8) != 0)
+			const ADS_USER_FLAG_ENUM mnsLogonAccount = ADS_USER_FLAG_ENUM.ADS_UF_MNS_LOGON_ACCOUNT;
+			if ((criterionValue.Mask & (int)mnsLogonAccount) != 0)
 			{
-				bool value = (criterionValue.Value & (int)flag8) != 0;
-				accountOptions.Add(new Tuple<ADS_USER_FLAG_ENUM, bool>(flag8, value));
+				bool value = (criterionValue.Value & (int)mnsLogonAccount) != 0;
+				accountOptions.Add(new Tuple<ADS_USER_FLAG_ENUM, bool>(mnsLogonAccount, value));
 			}
-			const ADS_USER_FLAG_ENUM flag9 = ADS_USER_FLAG_ENUM.ADS_UF_SMARTCARD_REQUIRED;
-			if ((criterionValue.Mask & (int)flag9) != 0)
+			const ADS_USER_FLAG_ENUM smartcardRequired = ADS_USER_FLAG_ENUM.ADS_UF_SMARTCARD_REQUIRED;
+			if ((criterionValue.Mask & (int)smartcardRequired) != 0)
 			{
-				bool value = (criterionValue.Value & (int)flag9) != 0;
-				accountOptions.Add(new Tuple<ADS_USER_FLAG_ENUM, bool>(flag9, value));
+				bool value = (criterionValue.Value & (int)smartcardRequired) != 0;
+				accountOptions.Add(new Tuple<ADS_USER_FLAG_ENUM, bool>(smartcardRequired, value));
 			}
-			const ADS_USER_FLAG_ENUM flag10 = ADS_USER_FLAG_ENUM.ADS_UF_TRUSTED_FOR_DELEGATION;
-			if ((criterionValue.Mask & (int)flag10) != 0)
+			const ADS_USER_FLAG_ENUM trustedForDelegation = ADS_USER_FLAG_ENUM.ADS_UF_TRUSTED_FOR_DELEGATION;
+			if ((criterionValue.Mask & (int)trustedForDelegation) != 0)
 			{
-				bool value = (criterionValue.Value & (int)flag10) != 0;
-				accountOptions.Add(new Tuple<ADS_USER_FLAG_ENUM, bool>(flag10, value));
+				bool value = (criterionValue.Value & (int)trustedForDelegation) != 0;
+				accountOptions.Add(new Tuple<ADS_USER_FLAG_ENUM, bool>(trustedForDelegation, value));
 			}
-			const ADS_USER_FLAG_ENUM flag11 = ADS_USER_FLAG_ENUM.ADS_UF_NOT_DELEGATED;
-			if ((criterionValue.Mask & (int)flag11) != 0)
+			const ADS_USER_FLAG_ENUM notDelegated = ADS_USER_FLAG_ENUM.ADS_UF_NOT_DELEGATED;
+			if ((criterionValue.Mask & (int)notDelegated) != 0)
 			{
-				bool value = (criterionValue.Value & (int)flag11) != 0;
-				accountOptions.Add(new Tuple<ADS_USER_FLAG_ENUM, bool>(flag11, value));
+				bool value = (criterionValue.Value & (int)notDelegated) != 0;
+				accountOptions.Add(new Tuple<ADS_USER_FLAG_ENUM, bool>(notDelegated, value));
 			}
-			const ADS_USER_FLAG_ENUM flag12 = ADS_USER_FLAG_ENUM.ADS_UF_USE_DES_KEY_ONLY;
-			if ((criterionValue.Mask & (int)flag12) != 0)
+			const ADS_USER_FLAG_ENUM useDesKeyOnly = ADS_USER_FLAG_ENUM.ADS_UF_USE_DES_KEY_ONLY;
+			if ((criterionValue.Mask & (int)useDesKeyOnly) != 0)
 			{
-				bool value = (criterionValue.Value & (int)flag12) != 0;
-				accountOptions.Add(new Tuple<ADS_USER_FLAG_ENUM, bool>(flag12, value));
+				bool value = (criterionValue.Value & (int)useDesKeyOnly) != 0;
+				accountOptions.Add(new Tuple<ADS_USER_FLAG_ENUM, bool>(useDesKeyOnly, value));
 			}
-			const ADS_USER_FLAG_ENUM flag13 = ADS_USER_FLAG_ENUM.ADS_UF_DONT_REQUIRE_PREAUTH;
-			if ((criterionValue.Mask & (int)flag13) != 0)
+			const ADS_USER_FLAG_ENUM dontRequirePreauth = ADS_USER_FLAG_ENUM.ADS_UF_DONT_REQUIRE_PREAUTH;
+			if ((criterionValue.Mask & (int)dontRequirePreauth) != 0)
 			{
-				bool value = (criterionValue.Value & (int)flag13) != 0;
-				accountOptions.Add(new Tuple<ADS_USER_FLAG_ENUM, bool>(flag13, value));
+				bool value = (criterionValue.Value & (int)dontRequirePreauth) != 0;
+				accountOptions.Add(new Tuple<ADS_USER_FLAG_ENUM, bool>(dontRequirePreauth, value));
 			}
-			const ADS_USER_FLAG_ENUM flag14 = ADS_USER_FLAG_ENUM.ADS_UF_TRUSTED_TO_AUTHENTICATE_FOR_DELEGATION;
-			if ((criterionValue.Mask & (int)flag14) != 0)
+			const ADS_USER_FLAG_ENUM trustedToAuthenticateForDelegation = ADS_USER_FLAG_ENUM.ADS_UF_TRUSTED_TO_AUTHENTICATE_FOR_DELEGATION;
+			if ((criterionValue.Mask & (int)trustedToAuthenticateForDelegation) != 0)
 			{
-				bool value = (criterionValue.Value & (int)flag14) != 0;
-				accountOptions.Add(new Tuple<ADS_USER_FLAG_ENUM, bool>(flag14, value));
+				bool value = (criterionValue.Value & (int)trustedToAuthenticateForDelegation) != 0;
+				accountOptions.Add(new Tuple<ADS_USER_FLAG_ENUM, bool>(trustedToAuthenticateForDelegation, value));
 			}
 			return accountOptions;
 		}
