@@ -3,7 +3,7 @@ using System.Runtime.InteropServices;
 namespace Daldalio.Adaxes.Interop.Adsi.CloudServices.Office365
 {
     /// <summary>
-    /// National cloud a Microsoft 365 tenant is registered in. No caller names a member yet; members are added with the code that first names them.
+    /// National cloud a Microsoft 365 tenant is registered in.
     /// </summary>
     [ComVisible(true)]
     public enum ADM_O365NATIONALCLOUD_ENUM

@@ -3,7 +3,7 @@ using System.Runtime.InteropServices;
 namespace Daldalio.Adaxes.Interop.Adsi.CloudServices.Office365
 {
     /// <summary>
-    /// A requirement on the state of a Microsoft 365 service plan, used by business rule conditions. No caller uses a member of it yet; members are added with the code that first calls them.
+    /// A requirement on the state of a Microsoft 365 service plan, used by business rule conditions.
     /// </summary>
     [ComVisible(true)]
     [Guid("0295B28F-A488-5C64-B8B2-263E29E86171")]

@@ -3,7 +3,7 @@ using System.Runtime.InteropServices;
 namespace Daldalio.Adaxes.Interop.Adsi.CloudServices.Office365
 {
     /// <summary>
-    /// Synchronization of the Microsoft 365 data of a tenant. No caller uses a member of it yet; members are added with the code that first calls them.
+    /// Synchronization of the Microsoft 365 data of a tenant.
     /// </summary>
     [ComVisible(true)]
     [Guid("7A65594A-7A4D-5FED-B6B0-1EBD6FE88CD8")]

@@ -3,7 +3,7 @@ using System.Runtime.InteropServices;
 namespace Daldalio.Adaxes.Interop.Adsi.Management.WebUI.Exchange
 {
     /// <summary>
-    /// Web interface settings container for Exchange ArbitrationMailboxes. No caller uses a member of it yet; members are added with the code that first calls them.
+    /// Web interface settings container for Exchange ArbitrationMailboxes.
     /// </summary>
     [ComVisible(true)]
     [Guid("AFA9DEFD-5A9D-53A2-87E3-6C911A684406")]

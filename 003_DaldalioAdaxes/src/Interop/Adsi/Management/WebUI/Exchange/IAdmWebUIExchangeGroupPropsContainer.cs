@@ -3,7 +3,7 @@ using System.Runtime.InteropServices;
 namespace Daldalio.Adaxes.Interop.Adsi.Management.WebUI.Exchange
 {
     /// <summary>
-    /// Web interface settings container for Exchange Group properties. No caller uses a member of it yet; members are added with the code that first calls them.
+    /// Web interface settings container for Exchange Group properties.
     /// </summary>
     [ComVisible(true)]
     [Guid("D8AEDE9C-5FD3-5BA1-B09F-9939F810DBCB")]

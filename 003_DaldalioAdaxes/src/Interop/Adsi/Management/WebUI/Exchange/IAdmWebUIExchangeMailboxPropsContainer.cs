@@ -3,7 +3,7 @@ using System.Runtime.InteropServices;
 namespace Daldalio.Adaxes.Interop.Adsi.Management.WebUI.Exchange
 {
     /// <summary>
-    /// Web interface settings container for Exchange Mailbox properties. No caller uses a member of it yet; members are added with the code that first calls them.
+    /// Web interface settings container for Exchange Mailbox properties.
     /// </summary>
     [ComVisible(true)]
     [Guid("BD6AD1EE-E599-578E-9E5F-2E053D69DE71")]

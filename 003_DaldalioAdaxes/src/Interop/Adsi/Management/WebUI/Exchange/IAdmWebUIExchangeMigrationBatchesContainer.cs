@@ -3,7 +3,7 @@ using System.Runtime.InteropServices;
 namespace Daldalio.Adaxes.Interop.Adsi.Management.WebUI.Exchange
 {
     /// <summary>
-    /// Web interface settings container for Exchange MigrationBatches. No caller uses a member of it yet; members are added with the code that first calls them.
+    /// Web interface settings container for Exchange MigrationBatches.
     /// </summary>
     [ComVisible(true)]
     [Guid("0B3C1E6A-294D-5BA8-A778-AAAEEBDB6C93")]

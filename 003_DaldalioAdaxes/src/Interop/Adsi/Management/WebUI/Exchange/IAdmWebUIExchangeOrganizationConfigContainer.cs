@@ -3,7 +3,7 @@ using System.Runtime.InteropServices;
 namespace Daldalio.Adaxes.Interop.Adsi.Management.WebUI.Exchange
 {
     /// <summary>
-    /// Web interface settings container for Exchange OrganizationConfig. No caller uses a member of it yet; members are added with the code that first calls them.
+    /// Web interface settings container for Exchange OrganizationConfig.
     /// </summary>
     [ComVisible(true)]
     [Guid("095209B3-B707-51FA-A1D3-72D59BE08FB1")]

@@ -3,7 +3,7 @@ using System.Runtime.InteropServices;
 namespace Daldalio.Adaxes.Interop.Adsi.Management.WebUI.Exchange
 {
     /// <summary>
-    /// Web interface settings container for Exchange RemoteMailbox properties. No caller uses a member of it yet; members are added with the code that first calls them.
+    /// Web interface settings container for Exchange RemoteMailbox properties.
     /// </summary>
     [ComVisible(true)]
     [Guid("CFB4D974-BE20-5D44-B069-59AC7C44F396")]

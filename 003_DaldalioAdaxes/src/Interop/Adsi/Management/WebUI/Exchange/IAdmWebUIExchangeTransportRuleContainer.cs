@@ -3,7 +3,7 @@ using System.Runtime.InteropServices;
 namespace Daldalio.Adaxes.Interop.Adsi.Management.WebUI.Exchange
 {
     /// <summary>
-    /// Web interface settings container for Exchange TransportRule. No caller uses a member of it yet; members are added with the code that first calls them.
+    /// Web interface settings container for Exchange TransportRule.
     /// </summary>
     [ComVisible(true)]
     [Guid("11D2048E-07D2-54A5-8672-938D688F67E3")]
