@@ -465,8 +465,8 @@ namespace Daldalio.Adaxes.Adsi
 			// An empty or null host leaves the choice of server to the factory. Otherwise the
 			// named host is used with no target server.
 			return string.IsNullOrEmpty(admHost)
-				? AdmServiceFactory.GetService((string)null, credential, 0)
-				: AdmServiceFactory.GetService(admHost, (string)null, credential, 0);
+				? AdmServiceFactory.GetService(null, credential, 0)
+				: AdmServiceFactory.GetService(admHost, null, credential, 0);
 		}
 
 		/// <seealso cref="IAdmNamespace.GetService(string,string,string,string)" />

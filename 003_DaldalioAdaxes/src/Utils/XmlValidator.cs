@@ -21,7 +21,7 @@ namespace Daldalio.Adaxes.Utils
 		/// </param>
 		public static void ValidateDocument(string formattedMessageDoc)
 		{
-			ValidateDocument(formattedMessageDoc, (XmlSchemaSet) null);
+			ValidateDocument(formattedMessageDoc, null);
 		}
 
 		/// <summary>
@@ -32,7 +32,7 @@ namespace Daldalio.Adaxes.Utils
 		/// </param>
 		public static void ValidateDocument(XmlDocument doc)
 		{
-			ValidateDocument(doc, (XmlSchemaSet)null);
+			ValidateDocument(doc, null);
 		}
 
 		/// <summary>

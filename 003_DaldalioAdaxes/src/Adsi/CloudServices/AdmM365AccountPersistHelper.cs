@@ -327,7 +327,7 @@ namespace Daldalio.Adaxes.Adsi.CloudServices
             {
                 foreach (var value in assignLicenseCommand)
                 {
-                    var license = new AdmM365License(AdmM365SkuInfo.CreateUnavailableSkuInfo(value.Key), (AdmM365ServiceAssignment[])null)
+                    var license = new AdmM365License(AdmM365SkuInfo.CreateUnavailableSkuInfo(value.Key), null)
                     {
                         Assigned = true,
                         AssignedModificationEnabled = true
@@ -341,7 +341,7 @@ namespace Daldalio.Adaxes.Adsi.CloudServices
             {
                 foreach (string license in revokeLicenseCommand)
                 {
-                    var lic = new AdmM365License(AdmM365SkuInfo.CreateUnavailableSkuInfo(license), (AdmM365ServiceAssignment[])null)
+                    var lic = new AdmM365License(AdmM365SkuInfo.CreateUnavailableSkuInfo(license), null)
                     {
                         Assigned = false,
                         AssignedModificationEnabled = true

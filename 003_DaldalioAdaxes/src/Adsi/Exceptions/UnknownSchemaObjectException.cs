@@ -12,7 +12,7 @@ namespace Daldalio.Adaxes.Adsi.Exceptions
     public class UnknownSchemaObjectException : DirectoryComException
     {
         public UnknownSchemaObjectException()
-            : this((string)null)
+            : this(null)
         {
         }
 

@@ -12,7 +12,7 @@ namespace Daldalio.Adaxes.Adsi.Exceptions
     public class UnwillingToPerformException : DirectoryComException
     {
         public UnwillingToPerformException()
-            : this((string)null)
+            : this(null)
         {
         }
 

@@ -12,7 +12,7 @@ namespace Daldalio.Adaxes.Adsi.Exceptions
     public class ValueExistsException : DirectoryComException
     {
         public ValueExistsException()
-            : this((string)null)
+            : this(null)
         {
         }
 

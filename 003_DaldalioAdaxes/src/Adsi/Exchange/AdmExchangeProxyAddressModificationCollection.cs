@@ -159,7 +159,7 @@ namespace Daldalio.Adaxes.Adsi.Exchange
 					address = new AdmExchangeSmtpProxyAddress(null);
 					break;
 				case ADM_EXCHANGE_ADDRTYPE_ENUM.ADM_EXCHANGE_ADDRTYPE_EUM:
-					address = new AdmExchangeUMProxyAddress((string)null, (string)null);
+					address = new AdmExchangeUMProxyAddress(null, null);
 					break;
 				case ADM_EXCHANGE_ADDRTYPE_ENUM.ADM_EXCHANGE_ADDRTYPE_CUSTOM:
 					// Only the custom type needs a prefix; the SMTP and UM types ignore

@@ -52,7 +52,7 @@ namespace Daldalio.Adaxes.Adsi.Exchange
 
 		public IAdmExchangeUMProxyAddress CreateAddress()
 		{
-			return new AdmExchangeUMProxyAddress((string)null, (string)null);
+			return new AdmExchangeUMProxyAddress(null, null);
 		}
 
 		public IAdmExchangeUMProxyAddress GetAddress(int indexArg, out ADS_PROPERTY_OPERATION_ENUM operationArg)

@@ -68,7 +68,7 @@ namespace Daldalio.Adaxes.Directory.Criteria
             CriteriaFormattingOptions options,
             CriteriaValidationParams validationParams)
         {
-            return GetDescription(item, objectType, options, (IAdmParameter[])null, validationParams);
+            return GetDescription(item, objectType, options, null, validationParams);
         }
 
         public string GetDescription(CriteriaItem item,
@@ -103,7 +103,7 @@ namespace Daldalio.Adaxes.Directory.Criteria
             CriteriaFormattingOptions options,
             CriteriaValidationParams validationParams)
         {
-            return GetDescription(criteria, options, (IAdmParameter[])null, validationParams);
+            return GetDescription(criteria, options, null, validationParams);
         }
 
         public string GetDescription(Criteria criteria,

@@ -321,7 +321,7 @@ namespace Daldalio.Adaxes.Models.Directory
             protected override object ToDto(object adsValue)
             {
                 string dn = (string)adsValue;
-                var key = new AdsPath((string)null, dn);
+                var key = new AdsPath(null, dn);
                 // A DN that cannot be turned into a key is kept as an InvalidDirectoryObjectKey,
                 // so reading one bad value does not fail the whole property.
                 try
