@@ -165,7 +165,7 @@ namespace Daldalio.Adaxes.Directory.Schema
                         cacheFilePath,
                         Path.GetDirectoryName(cacheFilePath)
                     },
-                    (LogMessageOptions)null,
+                    null,
                     (object)null);
             }
             else
@@ -173,9 +173,9 @@ namespace Daldalio.Adaxes.Directory.Schema
                 // SUPPRESS 101
                 Logger.Log(
                     106,
-                    (object)cacheFilePath,
-                    (object)exception.Message,
-                    (LogMessageOptions)null);
+                    cacheFilePath,
+                    exception.Message,
+                    null);
             }
         }
 
@@ -210,7 +210,7 @@ namespace Daldalio.Adaxes.Directory.Schema
                         cacheFilePath,
                         Path.GetDirectoryName(cacheFilePath)
                     },
-                    (LogMessageOptions)null,
+                    null,
                     (object)null);
             }
             else
@@ -218,9 +218,9 @@ namespace Daldalio.Adaxes.Directory.Schema
                 // SUPPRESS 101
                 Logger.Log(
                     105,
-                    (object)cacheFilePath,
-                    (object)exception.Message,
-                    (LogMessageOptions)null);
+                    cacheFilePath,
+                    exception.Message,
+                    null);
             }
         }
 

@@ -138,7 +138,7 @@ namespace Daldalio.Adaxes.Directory.Schema
                         cacheFilePath,
                         Path.GetDirectoryName(cacheFilePath)
                     },
-                    (LogMessageOptions)null,
+                    null,
                     (object)null);
             }
             else
@@ -146,9 +146,9 @@ namespace Daldalio.Adaxes.Directory.Schema
                 // SUPPRESS 101
                 Logger.Log(
                     106,
-                    (object)cacheFilePath,
-                    (object)exception.Message,
-                    (LogMessageOptions)null);
+                    cacheFilePath,
+                    exception.Message,
+                    null);
             }
         }
     }
