@@ -260,7 +260,7 @@ namespace Daldalio.Adaxes.Directory.ServerInfo
 		/// <returns>Modify timestamps hash.</returns>
 		protected static int GetModifyTimestampHash(ICollection<INtdsSchema> schemas)
 		{
-			int hash = (int)0x34AB2FA1;
+			int hash = 0x34AB2FA1;
 			foreach (NtdsSchema schema in schemas)
 			{
 				// XOR makes the hash independent of source order; two sources with equal
@@ -319,7 +319,7 @@ namespace Daldalio.Adaxes.Directory.ServerInfo
 		}
 
 		private static IDictionary<string, ObjectClassExtentionInfo> objectClassExtensions;
-		private static int objectclassExtensionsHash = (int)0x5D314601;
+		private static int objectclassExtensionsHash = 0x5D314601;
 
 		/// <summary>
 		/// Injects configured object class extensions into schema initialization pipeline.

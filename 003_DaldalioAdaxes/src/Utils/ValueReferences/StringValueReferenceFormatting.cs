@@ -67,7 +67,7 @@ namespace Daldalio.Adaxes.Utils.ValueReferences
 
 		public override int GetHashCode()
 		{
-			return (int) 0x5FDDF4BD ^ this.formattingType.GetHashCode();
+			return 0x5FDDF4BD ^ this.formattingType.GetHashCode();
 		}
 
 		public override string FormatValue(string propertyName, object propertyValue,

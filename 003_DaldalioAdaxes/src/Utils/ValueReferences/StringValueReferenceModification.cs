@@ -61,7 +61,7 @@ namespace Daldalio.Adaxes.Utils.ValueReferences
 		public override int GetHashCode()
 		{
 			return
-				unchecked(((int) 0x1AE8EED8) ^
+				unchecked(0x1AE8EED8 ^
 				(this.length.GetHashCode() ^
 				this.paddingChar.GetHashCode()));
 		}
