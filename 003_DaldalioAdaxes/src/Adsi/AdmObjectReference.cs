@@ -368,7 +368,7 @@ namespace Daldalio.Adaxes.Adsi
     /// <returns>A cloned object.</returns>
     public virtual object Clone()
     {
-      return new AdmObjectReference((IAdmObjectReference)this);
+      return new AdmObjectReference(this);
     }
 
     /// <summary>
@@ -974,7 +974,7 @@ namespace Daldalio.Adaxes.Adsi
         if(other == null)
           return false;
         
-        return this.objectSid.Equals((object)other.objectSid);
+        return this.objectSid.Equals(other.objectSid);
       }
 
       public override int GetHashCode()

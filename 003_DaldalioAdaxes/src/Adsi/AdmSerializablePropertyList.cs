@@ -41,7 +41,7 @@ namespace Daldalio.Adaxes.Adsi
                 string key = GetKeyForItem(item);
                 if (Contains(key))
                 {
-                    int index = IndexOf((AdsPropertyEntry)this[key]);
+                    int index = IndexOf(this[key]);
                     SetItem(index, item);
                 }
                 else

@@ -275,7 +275,7 @@ namespace Daldalio.Adaxes.Adsi
         {
             // The directory error is converted to the same COMException form so both overloads
             // share one HRESULT test.
-            return IsServerUnavailable((System.Runtime.InteropServices.COMException)
+            return IsServerUnavailable(
                 new DirectoryErrorExceptionBuilder(directoryException, "server").CreateException());
         }
 

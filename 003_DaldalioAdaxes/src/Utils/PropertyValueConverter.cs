@@ -914,7 +914,7 @@ namespace Daldalio.Adaxes.Utils
 				{
 					try
 					{
-						var utcdate = DateTime.FromFileTimeUtc(AdsLargeInteger.ToInt64((IADsLargeInteger)value));
+						var utcdate = DateTime.FromFileTimeUtc(AdsLargeInteger.ToInt64(value));
 						var date = LocalizationContext.Current.ConvertToLocalDateTime(utcdate);
 						return date.ToString(LocalizationContext.Current.CultureInfo);
 					}

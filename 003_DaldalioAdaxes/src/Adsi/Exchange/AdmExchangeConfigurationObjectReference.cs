@@ -32,7 +32,7 @@ namespace Daldalio.Adaxes.Adsi.Exchange
         }
 
         public AdmExchangeConfigurationObjectReference(AdmExchangeConfigurationObjectReference prototype)
-            : base((IAdmObjectReference)prototype)
+            : base(prototype)
         {
             if (prototype == null)
             {

@@ -283,7 +283,7 @@ namespace Daldalio.Adaxes.Adsi.Exchange
                     ExchangeConfigurationObjectReferenceType.MailboxDatabase)
                 {
                     configurationObjectRef = new AdmExchangeConfigurationObjectReference(
-                        (IAdmObjectReference)value,
+                        value,
                         ExchangeConfigurationObjectReferenceType.MailboxDatabase);
                 }
 

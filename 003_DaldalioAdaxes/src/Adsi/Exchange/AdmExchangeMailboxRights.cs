@@ -130,7 +130,7 @@ namespace Daldalio.Adaxes.Adsi.Exchange
 					return null;
 				}
 
-				return new AdmObjectReference((IAdmObjectReference)OwnerInternal);
+				return new AdmObjectReference(OwnerInternal);
 			}
 			set
 			{
@@ -702,7 +702,7 @@ namespace Daldalio.Adaxes.Adsi.Exchange
 				{
 					// The old trustee is copied before resolving so its auto-mapping entry can be
 					// moved to the resolved key.
-					AdmObjectReference oldTrustee = new AdmObjectReference((IAdmObjectReference)permission.TrusteeInternal);
+					AdmObjectReference oldTrustee = new AdmObjectReference(permission.TrusteeInternal);
 					permission.TrusteeInternal = (AdmObjectReference)owningResolver.ResolveValueReferences(
 						permission.TrusteeInternal, context, ExchangeParameterNames.MailboxPermission, warnings);
 					if (permission.TrusteeInternal != null)
@@ -725,7 +725,7 @@ namespace Daldalio.Adaxes.Adsi.Exchange
 				foreach (AdmExchangeMailboxRightsModification modification in modificationsArray)
 				{
 					AdmObjectReference oldTrustee = new AdmObjectReference(
-						(IAdmObjectReference)modification.PermissionInternal.TrusteeInternal);
+						modification.PermissionInternal.TrusteeInternal);
 					modification.PermissionInternal.TrusteeInternal = (AdmObjectReference)owningResolver
 						.ResolveValueReferences(modification.PermissionInternal.TrusteeInternal, context,
 						ExchangeParameterNames.MailboxPermission, warnings);

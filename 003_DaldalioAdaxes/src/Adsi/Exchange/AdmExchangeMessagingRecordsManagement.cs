@@ -24,7 +24,7 @@ namespace Daldalio.Adaxes.Adsi.Exchange {
       // The value is already a DateTime, so the conversion returns it unchanged and the culture
       // argument has no effect here.
       set {
-        endDateForRetentionHold = Convert.ToDateTime ((object) value, CultureInfo.CurrentCulture);
+        endDateForRetentionHold = Convert.ToDateTime (value, CultureInfo.CurrentCulture);
       }
     }
 
@@ -54,7 +54,7 @@ namespace Daldalio.Adaxes.Adsi.Exchange {
         return AdmExchangeParametersHelper.GetValue (startDateForRetentionHold);
       }
       set {
-        startDateForRetentionHold = Convert.ToDateTime ((object) value, CultureInfo.CurrentCulture);
+        startDateForRetentionHold = Convert.ToDateTime (value, CultureInfo.CurrentCulture);
       }
     }
 

@@ -111,7 +111,7 @@ namespace Daldalio.Adaxes.Adsi.Exchange
 			if (item == null)
 				throw new ArgumentNullException("item");
 
-			return GetKeyForItem((IAdmObjectReference)item.Value);
+			return GetKeyForItem(item.Value);
 		}
 
 		#endregion MultiValuedParameterModificationCollection Members.

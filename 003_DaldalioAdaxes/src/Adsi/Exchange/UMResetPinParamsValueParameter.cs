@@ -61,7 +61,7 @@ namespace Daldalio.Adaxes.Adsi.Exchange
 					return new AdmExchangeUMResetPinParams();
 				}
 
-				return new AdmExchangeUMResetPinParams((IAdmExchangeUMResetPinParams)value);
+				return new AdmExchangeUMResetPinParams(value);
 			}
 			set
 			{

@@ -50,12 +50,12 @@ namespace Daldalio.Adaxes.Adsi.Utils
             if (obj.DirectoryType == DirectoryType.AzureAD)
             {
                 this.onPremise = null;
-                this.azure = Get<AzureADGroupType>((IADs)obj, "adm-AzureGroupType");
-                this.azureSecurityEnabled = Get<bool>((IADs)obj, "adm-AzureSecurityEnabled");
+                this.azure = Get<AzureADGroupType>(obj, "adm-AzureGroupType");
+                this.azureSecurityEnabled = Get<bool>(obj, "adm-AzureSecurityEnabled");
             }
             else
             {
-                this.onPremise = Get<ADS_GROUP_TYPE_ENUM>((IADs)obj, "groupType");
+                this.onPremise = Get<ADS_GROUP_TYPE_ENUM>(obj, "groupType");
                 this.azure = null;
                 this.azureSecurityEnabled = null;
             }

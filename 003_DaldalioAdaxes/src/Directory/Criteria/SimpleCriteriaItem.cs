@@ -415,7 +415,7 @@ namespace Daldalio.Adaxes.Directory.Criteria
                 return null;
             }
 
-            AttributeType attributeType = ((IDirectorySchema)context.Schema).TryGetAttributeType(property);
+            AttributeType attributeType = context.Schema.TryGetAttributeType(property);
             if (attributeType != null)
                 return attributeType.Syntax;
 

@@ -129,7 +129,7 @@ namespace Daldalio.Adaxes.Directory.ServerInfo
 
 			// The connection is disposed as soon as loading ends, so the instance keeps no live
 			// link to the server.
-			using (LdapConnection connection = new Daldalio.Adaxes.Utils.LdapConnectionBuilder((LdapDirectoryIdentifier)serverInfo.DirectoryIdentifier, serverInfo.Credential).Build())
+			using (LdapConnection connection = new Daldalio.Adaxes.Utils.LdapConnectionBuilder(serverInfo.DirectoryIdentifier, serverInfo.Credential).Build())
 			{
 				try
 				{

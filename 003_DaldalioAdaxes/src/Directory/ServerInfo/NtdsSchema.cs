@@ -563,7 +563,7 @@ namespace Daldalio.Adaxes.Directory.ServerInfo
 			)
 		{
 			using (LdapConnection connection = new LdapConnectionBuilder(
-				(LdapDirectoryIdentifier)serverInfo.DirectoryIdentifier,
+				serverInfo.DirectoryIdentifier,
 				serverInfo.Credential
 			).Build())
 			{
@@ -667,7 +667,7 @@ namespace Daldalio.Adaxes.Directory.ServerInfo
 			)
 		{
 			using (LdapConnection connection = new LdapConnectionBuilder(
-				(LdapDirectoryIdentifier)serverInfo.DirectoryIdentifier,
+				serverInfo.DirectoryIdentifier,
 				serverInfo.Credential
 			).Build())
 			{
@@ -726,7 +726,7 @@ namespace Daldalio.Adaxes.Directory.ServerInfo
 				String message = String.Format(
 					CultureInfo.InvariantCulture,
 					ServerInfoStrings.ErrorCantParseModifyTimestampTemplate,
-					((Object)attribute[0]));
+					attribute[0]);
 				throw new SchemaException(message, exc);
 			}
 		}

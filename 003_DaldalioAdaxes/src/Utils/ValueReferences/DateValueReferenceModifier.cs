@@ -189,7 +189,7 @@ namespace Daldalio.Adaxes.Utils.ValueReferences
             bool convertUtcTimeToLocal = false;
             // Int64 attributes hold file times, which count 100 ns ticks since 1601 in UTC, so
             // they need no zone conversion here.
-            if (((SyntaxType)attributeSyntax.Type).GetBaseSyntax() == SyntaxType.Int64)
+            if (attributeSyntax.Type.GetBaseSyntax() == SyntaxType.Int64)
             {
                 //value is in UTC already
 
@@ -203,7 +203,7 @@ namespace Daldalio.Adaxes.Utils.ValueReferences
 
                 utcDateTime = DateTime.FromFileTimeUtc(AdsLargeInteger.ToInt64(ia));
             }
-            else if (((SyntaxType)attributeSyntax.Type).GetBaseSyntax() == SyntaxType.DateTime)
+            else if (attributeSyntax.Type.GetBaseSyntax() == SyntaxType.DateTime)
             {
                 object valueFormatted = attributeSyntax.FromAny(value, LocalizationContext.Current);
                 // A null conversion result is treated as "no date", and the original value is

@@ -20,7 +20,7 @@ internal class MailboxDatabaseDNSyntax : DNSyntax
     {
         ExceptionHelper.ThrowIfNull(context, nameof(context));
 
-        var objectDN = (string)ToStringCore(value, context);
+        var objectDN = ToStringCore(value, context);
         // An empty DN is returned as is, without querying Exchange.
         if (string.IsNullOrEmpty(objectDN))
         {
