@@ -205,11 +205,10 @@ namespace Daldalio.Adaxes.Ldap
             // FromAsync calls BeginSendRequest at once and EndSendRequest from the completion
             // callback, so the task ends when the server answers or when cancellation invokes the
             // callback itself.
-            Task<DirectoryResponse> t = Task<DirectoryResponse>.Factory.FromAsync(
+            return Task<DirectoryResponse>.Factory.FromAsync(
                 launcher.BeginSendRequest,
                 launcher.EndSendRequest,
                 null);
-            return t;
         }
         #endregion
         #region IDisposable Members

@@ -81,8 +81,7 @@ namespace Daldalio.Adaxes.Adsi.CloudServices
             schemas.Add(XmlSerializationHelper.AdaxesCoreSchema);
 
             // Ties the type to M365SkuInfo in the core schema that is added to the set just above.
-            var result = new XmlQualifiedName(xsdTypeName, "http://daldalio.com/adaxes");
-            return result;
+            return new XmlQualifiedName(xsdTypeName, "http://daldalio.com/adaxes");
         }
 
         /// <summary>

@@ -80,8 +80,7 @@ namespace Daldalio.Adaxes.Service.RemoteExecution
 
 		private object DeserializeResult(ServiceApiSerializedData serializedData, Type returnType)
 		{
-			var returnValue = serializer.Deserialize(serializedData, returnType);
-			return returnValue;
+			return serializer.Deserialize(serializedData, returnType);
 		}
 
 		private void InterceptSynchronous(IInvocation invocation)
