@@ -91,7 +91,7 @@ public class WritePropertiesContext : PropertiesOperationContextBase
         {
             throw new ArgumentNullException("admObject");
         }
-        Dictionary<string, PropertyModification> dictionary = new Dictionary<string, PropertyModification>(StringComparer.OrdinalIgnoreCase);
+        Dictionary<string, PropertyModification> propertiesToWrite = new Dictionary<string, PropertyModification>(StringComparer.OrdinalIgnoreCase);
         // An unbound object has not been created yet. It has no stored values to merge with, so
         // masks are not applied.
         bool isObjectBeingCreated = !admObject.ObjectInfo.Bound;
@@ -104,31 +104,30 @@ public class WritePropertiesContext : PropertiesOperationContextBase
                 AdsPropertyEntry entryWithoutCloning = admObject.PropertyList.GetEntryWithoutCloning(i);
                 if (entryWithoutCloning.ControlCode != 0)
                 {
-                    PropertyModification value = new PropertyModification(entryWithoutCloning.Name, entryWithoutCloning.ADsType, entryWithoutCloning.ControlCode, entryWithoutCloning.ExtractRawValues<object>(useCloning: false));
-                    dictionary.Add(entryWithoutCloning.Name, value);
+                    PropertyModification modification = new PropertyModification(entryWithoutCloning.Name, entryWithoutCloning.ADsType, entryWithoutCloning.ControlCode, entryWithoutCloning.ExtractRawValues<object>(useCloning: false));
+                    propertiesToWrite.Add(entryWithoutCloning.Name, modification);
                 }
             }
         }
         else
         {
-            string[] array = propertiesToModify;
-            foreach (string name in array)
+            foreach (string name in propertiesToModify)
             {
                 if (!admObject.PropertyList.ContainsEntry(name))
                 {
                     continue;
                 }
-                AdsPropertyEntry entryWithoutCloning2 = admObject.PropertyList.GetEntryWithoutCloning(name);
-                if (entryWithoutCloning2.ControlCode != 0)
+                AdsPropertyEntry entryWithoutCloning = admObject.PropertyList.GetEntryWithoutCloning(name);
+                if (entryWithoutCloning.ControlCode != 0)
                 {
-                    PropertyModification value2 = new PropertyModification(entryWithoutCloning2.Name, entryWithoutCloning2.ADsType, entryWithoutCloning2.ControlCode, entryWithoutCloning2.ExtractRawValues<object>(useCloning: false));
+                    PropertyModification modification = new PropertyModification(entryWithoutCloning.Name, entryWithoutCloning.ADsType, entryWithoutCloning.ControlCode, entryWithoutCloning.ExtractRawValues<object>(useCloning: false));
                     // The caller's spelling of the name is the key here. A name listed twice in
                     // different case throws, because the dictionary ignores case.
-                    dictionary.Add(name, value2);
+                    propertiesToWrite.Add(name, modification);
                 }
             }
         }
-        WritePropertiesContext writePropertiesContext = new WritePropertiesContext(admObject, isObjectBeingCreated, dictionary);
+        WritePropertiesContext writePropertiesContext = new WritePropertiesContext(admObject, isObjectBeingCreated, propertiesToWrite);
         if (!isObjectBeingCreated)
         {
             UpdatePropertyEntriesWithMasks(writePropertiesContext);
@@ -138,85 +137,85 @@ public class WritePropertiesContext : PropertiesOperationContextBase
 
     private static void UpdatePropertyEntriesWithMasks(WritePropertiesContext context)
     {
-        Dictionary<string, PropertyValueWithMask> dictionary = new Dictionary<string, PropertyValueWithMask>(StringComparer.OrdinalIgnoreCase);
+        Dictionary<string, PropertyValueWithMask> maskedValues = new Dictionary<string, PropertyValueWithMask>(StringComparer.OrdinalIgnoreCase);
         foreach (KeyValuePair<string, PropertyModification> item in context.PropertiesToWrite)
         {
             // Merging applies only to a single-value integer update that has a mask. Any other
             // change is written as given.
             if (context.TargetObject.PropertyList.ContainsMask(item.Key) && item.Value.ControlCode == ADS_PROPERTY_OPERATION_ENUM.ADS_PROPERTY_UPDATE && item.Value.PropertyType == ADSTYPEENUM.ADSTYPE_INTEGER && item.Value.Values.Count == 1)
             {
-                object obj = item.Value.Values[0];
-                if (obj == null)
+                object rawValue = item.Value.Values[0];
+                if (rawValue == null)
                 {
                     continue;
                 }
-                int value2;
+                int newValue;
                 try
                 {
-                    value2 = (int)obj;
+                    newValue = (int)rawValue;
                 }
                 catch (InvalidCastException)
                 {
                     continue;
                 }
                 int propertyItemMask = context.TargetObject.PropertyList.GetPropertyItemMask(item.Key);
-                dictionary.Add(item.Key, new PropertyValueWithMask(value2, propertyItemMask));
+                maskedValues.Add(item.Key, new PropertyValueWithMask(newValue, propertyItemMask));
             }
         }
-        if (dictionary.Count == 0)
+        if (maskedValues.Count == 0)
         {
             return;
         }
-        string[] value = new string[dictionary.Count];
-        dictionary.Keys.CopyTo(value, 0);
+        string[] propertyNames = new string[maskedValues.Count];
+        maskedValues.Keys.CopyTo(propertyNames, 0);
         DirectorySearcher directorySearcher = new DirectorySearcherBuilder().BaseObjectPath(context.TargetObject.ObjectInfo.Path).Scope(ADS_SCOPEENUM.ADS_SCOPE_BASE).ReferralChasing(ADS_CHASE_REFERRALS_ENUM.ADS_CHASE_REFERRALS_NEVER).DNRecover(new AdmObjectDNRecover(context.TargetObject))
-            .AddPropertiesToLoad(value)
+            .AddPropertiesToLoad(propertyNames)
             .Build();
         // The computed value is fetched as well, because one of its bits is merged into the
         // current userAccountControl below.
-        if (dictionary.ContainsKey("userAccountControl") && !dictionary.ContainsKey("msDS-User-Account-Control-Computed"))
+        if (maskedValues.ContainsKey("userAccountControl") && !maskedValues.ContainsKey("msDS-User-Account-Control-Computed"))
         {
             directorySearcher.SearchParameters.PropertiesToLoad.Add("msDS-User-Account-Control-Computed");
         }
         AdmSearchResult admSearchResult;
         using (ISearchResultIterator searchResultIterator = directorySearcher.ExecuteSearch())
         {
-            AdmSearchResult[] array = searchResultIterator.FetchAll();
+            AdmSearchResult[] results = searchResultIterator.FetchAll();
             // If the object cannot be read back as exactly one result, nothing is merged and the
             // unmerged values are written.
-            if (array.Length != 1)
+            if (results.Length != 1)
             {
                 return;
             }
-            admSearchResult = array[0];
+            admSearchResult = results[0];
         }
-        foreach (KeyValuePair<string, PropertyValueWithMask> item2 in dictionary)
+        foreach (KeyValuePair<string, PropertyValueWithMask> maskedValue in maskedValues)
         {
-            string key = item2.Key;
-            int mask = item2.Value.Mask;
-            int value3 = item2.Value.Value;
+            string key = maskedValue.Key;
+            int mask = maskedValue.Value.Mask;
+            int newValue = maskedValue.Value.Value;
             // When the stored property is missing or is not a single integer, the current value is
             // taken as 0.
-            int num = 0;
+            int currentValue = 0;
             if (admSearchResult.Properties.Contains(key))
             {
                 AdmSearchResultProperty admSearchResultProperty = admSearchResult.Properties[key];
                 if (admSearchResultProperty.AdsType == ADSTYPEENUM.ADSTYPE_INTEGER && admSearchResultProperty.Values.Count == 1)
                 {
-                    num = (int)admSearchResultProperty.Value;
+                    currentValue = (int)admSearchResultProperty.Value;
                 }
             }
             if (StringComparer.OrdinalIgnoreCase.Equals("userAccountControl", key) && admSearchResult.ContainsProperty("msDS-User-Account-Control-Computed"))
             {
-                int num2 = (int)AdmSearchResult.ExtractValue(admSearchResult, "msDS-User-Account-Control-Computed");
+                int computedValue = (int)AdmSearchResult.ExtractValue(admSearchResult, "msDS-User-Account-Control-Computed");
                 // Only bit 0x10 of the computed value is added to the current value, so it
                 // survives for positions outside the mask.
-                num |= num2 & 0x10;
+                currentValue |= computedValue & 0x10;
             }
             // Masked bits come from the new value, and unmasked bits come from the current value.
             // For example, with mask 0x2, new 0x2 and current 0x200, the result is 0x202.
-            value3 = (~mask | value3) & (mask | num);
-            context.PropertiesToWrite[key] = new PropertyModification(key, ADSTYPEENUM.ADSTYPE_INTEGER, ADS_PROPERTY_OPERATION_ENUM.ADS_PROPERTY_UPDATE, new object[] { value3 });
+            newValue = (~mask | newValue) & (mask | currentValue);
+            context.PropertiesToWrite[key] = new PropertyModification(key, ADSTYPEENUM.ADSTYPE_INTEGER, ADS_PROPERTY_OPERATION_ENUM.ADS_PROPERTY_UPDATE, new object[] { newValue });
         }
     }
 }
