@@ -49,10 +49,10 @@ internal class SetPropertiesOperation : PipelinedObjectOperation
                 AdsPropertyEntry entryWithoutCloning = propertyList.GetEntryWithoutCloning("member");
                 if (entryWithoutCloning.ControlCode == ADS_PROPERTY_OPERATION_ENUM.ADS_PROPERTY_APPEND || entryWithoutCloning.ControlCode == ADS_PROPERTY_OPERATION_ENUM.ADS_PROPERTY_UPDATE || entryWithoutCloning.ControlCode == ADS_PROPERTY_OPERATION_ENUM.ADS_PROPERTY_DELETE)
                 {
-                    string[] array = entryWithoutCloning.ExtractRawValues<string>(useCloning: false);
-                    if (array.Length == 1)
+                    string[] memberPaths = entryWithoutCloning.ExtractRawValues<string>(useCloning: false);
+                    if (memberPaths.Length == 1)
                     {
-                        string path = array[0];
+                        string path = memberPaths[0];
                         // Any failure while binding the member path falls through to the default
                         // affected object.
                         return ((IADs)AdmObjectBinder.BindToObject(new AdsPath(null, path), null, pipelined: false)).ADsPath;
@@ -92,8 +92,7 @@ internal class SetPropertiesOperation : PipelinedObjectOperation
         base.ProcessResult(command);
         // propertyNames is set in CreateAction, so this relies on CreateAction having run before
         // the result is processed.
-        string[] array = propertyNames;
-        foreach (string name in array)
+        foreach (string name in propertyNames)
         {
             if (base.ParentObject.PropertyList.ContainsEntry(name))
             {
@@ -113,16 +112,16 @@ internal class SetPropertiesOperation : PipelinedObjectOperation
         // pending change.
         if (propertyNames == null)
         {
-            List<string> list = new List<string>();
+            List<string> pendingNames = new List<string>();
             for (int i = 0; i < base.ParentObject.PropertyList.PropertyCount; i++)
             {
                 AdsPropertyEntry entryWithoutCloning = base.ParentObject.PropertyList.GetEntryWithoutCloning(i);
                 if (entryWithoutCloning.ControlCode != 0)
                 {
-                    list.Add(entryWithoutCloning.Name);
+                    pendingNames.Add(entryWithoutCloning.Name);
                 }
             }
-            propertyNames = list.ToArray();
+            propertyNames = pendingNames.ToArray();
         }
         if (propertyNames.Length == 0)
         {
@@ -156,14 +155,13 @@ internal class SetPropertiesOperation : PipelinedObjectOperation
     {
         AdmPropertyList admPropertyList = new AdmPropertyList();
         ServiceSchemaPropertySyntaxDetector detector = new ServiceSchemaPropertySyntaxDetector(ServiceDirectorySchemaProvider.Schema);
-        string[] array = propertyNames;
-        foreach (string text in array)
+        foreach (string name in propertyNames)
         {
-            if (!base.ParentObject.PropertyList.ContainsEntry(text))
+            if (!base.ParentObject.PropertyList.ContainsEntry(name))
             {
                 continue;
             }
-            AdsPropertyEntry entryWithoutCloning = base.ParentObject.PropertyList.GetEntryWithoutCloning(text);
+            AdsPropertyEntry entryWithoutCloning = base.ParentObject.PropertyList.GetEntryWithoutCloning(name);
             if (entryWithoutCloning.ControlCode == 0)
             {
                 continue;
