@@ -779,8 +779,8 @@ namespace Daldalio.Adaxes.Adsi
 					throw new ArgumentNullException(nameof(context));
 				}
 
-				var flag = context.LoadCustomPropertyHandlerState(this) as bool?;
-				if (flag != null && (bool)flag)
+				var readLogonName = context.LoadCustomPropertyHandlerState(this) as bool?;
+				if (readLogonName != null && (bool)readLogonName)
 				{
 					string logonName;
 					try

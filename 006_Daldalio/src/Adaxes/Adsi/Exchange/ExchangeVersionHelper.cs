@@ -24,12 +24,12 @@ internal static class ExchangeVersionHelper
     public static AdmVersion GetRecepientExchangeVersion(IAdmObject obj)
     {
         // The attribute is read through the non-pipelined form of the object.
-        IAdmObject obj2 = obj.AsNonPipelined();
+        IAdmObject nonPipelinedObject = obj.AsNonPipelined();
 
         Interop.Adsi.DataTypes.IADsLargeInteger msExchVersion = null;
         try
         {
-            msExchVersion = (Interop.Adsi.DataTypes.IADsLargeInteger)obj2.Get("msExchVersion");
+            msExchVersion = (Interop.Adsi.DataTypes.IADsLargeInteger)nonPipelinedObject.Get("msExchVersion");
         }
         catch (System.Runtime.InteropServices.COMException ex)
         {
