@@ -145,9 +145,9 @@ namespace Daldalio.Adaxes.Adsi.Exchange.PowerShellApi
                         {
                             foreach (var proxyAddress in Operation.MailParameters.EmailAddressesInternal.ToItems())
                             {
-                                if (!proxyAddress.IsValid(out var ex2))
+                                if (!proxyAddress.IsValid(out var errorMessage))
                                 {
-                                    throw new UnwillingToPerformException(ex2);
+                                    throw new UnwillingToPerformException(errorMessage);
                                 }
                             }
                         }
@@ -583,8 +583,8 @@ namespace Daldalio.Adaxes.Adsi.Exchange.PowerShellApi
 
             objectReferenceResolver.ResolveObjectReferences(modified);
 
-            var list1 = new List<string>();
-            var list2 = new List<string>();
+            var groupIdList = new List<string>();
+            var userIdList = new List<string>();
             foreach (var objRef in modified)
             {
                 mergedRefsContainer?.Add(objRef);
@@ -595,17 +595,17 @@ namespace Daldalio.Adaxes.Adsi.Exchange.PowerShellApi
                     if (objRef.SearchResult != null && StringComparer.OrdinalIgnoreCase.Equals("group",
                             objRef.SearchResult.ObjectType))
                     {
-                        list1.Add(objId);
+                        groupIdList.Add(objId);
                     }
                     else
                     {
-                        list2.Add(objId);
+                        userIdList.Add(objId);
                     }
                 }
             }
 
-            groupIds = list1.ToArray();
-            userIds = list2.ToArray();
+            groupIds = groupIdList.ToArray();
+            userIds = userIdList.ToArray();
         }
 
         protected class ProxyAddressesProvider
