@@ -612,14 +612,14 @@ namespace Daldalio.Adaxes.Adsi.ListItems
                         Values = { maxUsn }
                     };
 
-                    var criteria2 = new Criteria();
+                    var searchCriteria = new Criteria();
                     foreach (string objType in itemObjectTypes)
                     {
-                        criteria2.AddType(objType, criteria);
+                        searchCriteria.AddType(objType, criteria);
                     }
 
                     DirectorySearcher searcher = DirectorySearcherBuilder.Default(path)
-                        .Criteria(criteria2)
+                        .Criteria(searchCriteria)
                         .PropertiesToLoad("objectGuid")
                         .Build();
 
@@ -680,14 +680,14 @@ namespace Daldalio.Adaxes.Adsi.ListItems
                         }
                     };
 
-                    var criteria2 = new Criteria();
+                    var searchCriteria = new Criteria();
                     foreach (string objType in itemObjectTypes)
                     {
-                        criteria2.AddType(objType, criteria);
+                        searchCriteria.AddType(objType, criteria);
                     }
 
                     DirectorySearcher searcher = DirectorySearcherBuilder.Default(path)
-                        .Criteria(criteria2)
+                        .Criteria(searchCriteria)
                         .PropertiesToLoad("objectGuid")
                         .Tombstone(true)
                         .Build();
