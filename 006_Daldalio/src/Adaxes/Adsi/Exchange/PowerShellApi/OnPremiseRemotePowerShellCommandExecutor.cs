@@ -355,12 +355,12 @@ internal class OnPremiseRemotePowerShellCommandExecutor : RemotePowerShellComman
             // leaks a half-built pool.
             runspacePool.Dispose();
 
-            var ex2 = ex as PSRemotingTransportException;
-            if (ex2 != null)
+            var transportException = ex as PSRemotingTransportException;
+            if (transportException != null)
             {
                 // We are not member of domain and connecting to on-premise exchange server.
                 // So we must alter exception message for a more explanations.
-                if ((isFromCurrentForest == false) && (ex2.ErrorCode == 5))
+                if ((isFromCurrentForest == false) && (transportException.ErrorCode == 5))
                 {
                     throw new PSRemotingTransportException(
                         string.Format(
@@ -368,25 +368,25 @@ internal class OnPremiseRemotePowerShellCommandExecutor : RemotePowerShellComman
                             AdsiStrings.ErrorConnectExchangeServerWinAuthTemplate,
                             serverFqdn
                         ),
-                        ex2
+                        transportException
                     );
                 }
                 // The transport message can end with null characters, so they are trimmed before
                 // formatting.
-                if (ex2.ErrorCode == -2144108477) // Cannot connect to server.
+                if (transportException.ErrorCode == -2144108477) // Cannot connect to server.
                 {
                     throw new PSRemotingTransportException(
                         string.Format(
                             CultureInfo.CurrentCulture,
                             AdsiStrings.ErrorConnectToExchangeServerTemplate,
                             serverFqdn,
-                            ex2.TransportMessage.Trim('\0')
+                            transportException.TransportMessage.Trim('\0')
                         ),
-                        ex2
+                        transportException
                     );
                 }
 
-                throw PrepareExceptionMessage(ex2);
+                throw PrepareExceptionMessage(transportException);
             }
             throw;
         }
