@@ -32,7 +32,7 @@ namespace Daldalio.Adaxes.Adsi
    public class AdmRootDsePipelined : AdmObjectPipelined, IAdmPasswordOps, IAdmChangePasswordOps, IAdmChangePasswordOps2, IAdmChangePasswordOps3, IAdmAggregateAllowedOperationsProvider, IAdmAggregateDirectorySearch, IAdmListItemsBuilderFactory, IAdmExchangeMailboxDatabaseQueries
    {
       public AdmRootDsePipelined(AdmRootDse nonPipelinedObject)
-         : base((AdmObject) nonPipelinedObject)
+         : base(nonPipelinedObject)
       {
       }
 
@@ -42,12 +42,12 @@ namespace Daldalio.Adaxes.Adsi
       /// </summary>
       public void ChangeUserPassword(string usernameArg, string oldPassword, string newPassword)
       {
-         this.ChangeUserPasswordEx(usernameArg, (string) null, (string[]) null, oldPassword, newPassword);
+         this.ChangeUserPasswordEx(usernameArg, null, null, oldPassword, newPassword);
       }
 
       public void ChangeUserPasswordEx(string usernameArg, string defaultDomainArg, string[] usernamePropertiesArg, string oldPassword, string newPassword)
       {
-         this.ChangeUserPasswordEx2(usernameArg, defaultDomainArg, usernamePropertiesArg, (string) null, (string) null, oldPassword, newPassword);
+         this.ChangeUserPasswordEx2(usernameArg, defaultDomainArg, usernamePropertiesArg, null, null, oldPassword, newPassword);
       }
 
       public void PingIAdmChangePasswordOps2()
@@ -63,9 +63,9 @@ namespace Daldalio.Adaxes.Adsi
          ExceptionHelper.ThrowIfNullOrEmpty(usernameArg, "usernameArg");
          // Clears any earlier result so that a failure before the finally block cannot leave stale
          // info from a previous call.
-         this.SetLastOperationInfo((AdmOperationInfo) null);
-         IAdmOperationInfo admOperationInfo = (IAdmOperationInfo) null;
-         Exception ex = (Exception) null;
+         this.SetLastOperationInfo(null);
+         IAdmOperationInfo admOperationInfo = null;
+         Exception ex = null;
          try
          {
             // ThrowIfNotFound makes an unknown username fail here, before any binding takes place.
@@ -77,7 +77,7 @@ namespace Daldalio.Adaxes.Adsi
             // context means the check runs before the user's own session is set up.
             if (!string.IsNullOrEmpty(securityAnswerTemplateArg))
             {
-               IAdmObject admAdsObject = clientLogonSession.BindToObject((ClientContext) null, false, (string[]) null);
+               IAdmObject admAdsObject = clientLogonSession.BindToObject(null, false, null);
                if (!new SecurityAnswerVerifier(admAdsObject).IsAnswerCorrect(securityAnswerTemplateArg, securityUserAnswerArg))
                   throw new InvalidSecurityAnswerException(Strings.ErrorSecurityAnswerIsIncorrect);
             }
@@ -87,19 +87,19 @@ namespace Daldalio.Adaxes.Adsi
             });
             // The change runs through the user's own client context, so the user's permissions and
             // the operation log apply.
-            IAdmUser admUser1 = (IAdmUser) clientLogonSession.BindToObject(clientContext, true, (string[]) null);
+            IAdmUser admUser = (IAdmUser) clientLogonSession.BindToObject(clientContext, true, null);
             try
             {
                try
                {
-                  ((IADsUser) admUser1).ChangePassword(oldPassword, newPassword);
+                  ((IADsUser) admUser).ChangePassword(oldPassword, newPassword);
                }
-               catch (COMException ex2)
+               catch (COMException comException)
                {
                   // Win32 error 86 is rewritten into an invalid-password error carrying the same
                   // HRESULT. Every other COM error is rethrown unchanged.
-                  if (ex2.ErrorCode == ComHresult.FromWin32(86))
-                     throw new DirectoryComException(AdsiStrings.ErrorPasswordInvalid, ex2.ErrorCode);
+                  if (comException.ErrorCode == ComHresult.FromWin32(86))
+                     throw new DirectoryComException(AdsiStrings.ErrorPasswordInvalid, comException.ErrorCode);
                   throw;
                }
             }
@@ -107,15 +107,15 @@ namespace Daldalio.Adaxes.Adsi
             {
                // The user object's log is taken even when ChangePassword throws, so the pipeline's
                // record is kept on failure as well.
-               IAdmLastOperationOps admLastOperationOps = admUser1 as IAdmLastOperationOps;
+               IAdmLastOperationOps admLastOperationOps = admUser as IAdmLastOperationOps;
                if (admLastOperationOps != null)
                   admOperationInfo = admLastOperationOps.GetLastOperationInfo();
             }
          }
-         catch (Exception ex2)
+         catch (Exception exception)
          {
             // The exception is only captured for the finally block and is always rethrown.
-            ex = ex2;
+            ex = exception;
             throw;
          }
          finally
@@ -133,11 +133,11 @@ namespace Daldalio.Adaxes.Adsi
                // With no pipeline record (for example when resolution or the security check
                // failed), a record is built from the username, marked failed with the exception's
                // HRESULT and message if one was thrown.
-               string operationName = string.Format((IFormatProvider) CultureInfo.CurrentCulture, ActionNameTemplates.ChangePasswordPresentSpecificCapitalized, (object) usernameArg);
+               string operationName = string.Format(CultureInfo.CurrentCulture, ActionNameTemplates.ChangePasswordPresentSpecificCapitalized, usernameArg);
                if (ex != null)
                {
                   operationInfo = new AdmOperationInfo(operationName, this.ADsPath, false);
-                  operationInfo.ExecutionLog.Add((IAdmExecutionLogEntry) new AdmExecutionLogEntry(ExceptionHelper.ExtractHResult(ex), MessageType.Error, ex.Message, (string) null));
+                  operationInfo.ExecutionLog.Add(new AdmExecutionLogEntry(ExceptionHelper.ExtractHResult(ex), MessageType.Error, ex.Message, null));
                }
                else
                   operationInfo = new AdmOperationInfo(operationName, this.ADsPath, true);
@@ -152,12 +152,12 @@ namespace Daldalio.Adaxes.Adsi
 
       public IAdmPasswordPolicyInfo GetPasswordPolicyInfoForUser(IADs userArg)
       {
-         return (IAdmPasswordPolicyInfo) new AdmUserPasswordPolicyInfo((IAdmObject) userArg);
+         return new AdmUserPasswordPolicyInfo((IAdmObject) userArg);
       }
 
       public IAdmPasswordPolicyInfo GetPasswordPolicyInfoForNewUser(string userAdsPathArg, string usernameArg)
       {
-         return (IAdmPasswordPolicyInfo) new AdmUserPasswordPolicyInfo(new AdsPath(userAdsPathArg));
+         return new AdmUserPasswordPolicyInfo(new AdsPath(userAdsPathArg));
       }
 
       public string GeneratePassword(IADs userArg)
@@ -177,7 +177,7 @@ namespace Daldalio.Adaxes.Adsi
 
       public IAdmSpellOutMap CreatePasswordSpellOutMap()
       {
-         return (IAdmSpellOutMap)(SpellOutMap)ConfigurationParameterCache.Instance.GetParameter("Adsi.PasswordSpellOut");
+         return (SpellOutMap)ConfigurationParameterCache.Instance.GetParameter("Adsi.PasswordSpellOut");
       }
 
       public void PingIAdmPasswordOps()
@@ -189,8 +189,8 @@ namespace Daldalio.Adaxes.Adsi
          // Service administrators get the unrestricted view; everyone else gets operations derived
          // from their roles for the same token.
          if (AdmConfigurationSetAdmistratorManager.IsAdministrator(this.ObjectInfo.ClientContext.AccessToken))
-            return (IAdmAggregateAllowedOperationsInfo) new AdmServiceAdminAggregateAllowedOperationsInfo(objectTypesArg);
-         return (IAdmAggregateAllowedOperationsInfo) new AdmRoleBasedAggregateAllowedOperationsInfo(this.ObjectInfo.ClientContext.AccessToken, objectTypesArg);
+            return new AdmServiceAdminAggregateAllowedOperationsInfo(objectTypesArg);
+         return new AdmRoleBasedAggregateAllowedOperationsInfo(this.ObjectInfo.ClientContext.AccessToken, objectTypesArg);
       }
 
       public void PingIAdmAggregateAllowedOperationsProvider()
@@ -199,7 +199,7 @@ namespace Daldalio.Adaxes.Adsi
 
       public IAdmDirectorySearchAggregator CreateAggregator(bool trackDuplicatesArg)
       {
-         return (IAdmDirectorySearchAggregator) new AdmDirectorySearchAggregator(trackDuplicatesArg, this.ObjectInfo.ClientContext, true);
+         return new AdmDirectorySearchAggregator(trackDuplicatesArg, this.ObjectInfo.ClientContext, true);
       }
 
       public void PingIAdmAggregateDirectorySearch()
@@ -208,7 +208,7 @@ namespace Daldalio.Adaxes.Adsi
 
       public IAdmListItemsBuilder Create()
       {
-         return (IAdmListItemsBuilder) new AdmListItemsBuilder(this.ObjectInfo.ClientContext, true);
+         return new AdmListItemsBuilder(this.ObjectInfo.ClientContext, true);
       }
 
       public IAdmListItemsBuilder CreateFor(IAdmListItems listItemsArg)
@@ -217,7 +217,7 @@ namespace Daldalio.Adaxes.Adsi
             throw new ArgumentNullException("listItemsArg");
          // The cast assumes the argument is this library's own AdmListItems implementation; any
          // other IAdmListItems throws InvalidCastException.
-         return (IAdmListItemsBuilder) new AdmListItemsBuilder((AdmListItems) listItemsArg);
+         return new AdmListItemsBuilder((AdmListItems) listItemsArg);
       }
 
       /// <summary>
@@ -228,15 +228,15 @@ namespace Daldalio.Adaxes.Adsi
       {
          List<AdsPath> databasePaths = ExchangeQueries.GetMailboxStorageDatabases(recipientPathsArg);
          if (databasePaths.IsNullOrEmpty())
-            return (IAdmObjects) new AdmObjects();
+            return new AdmObjects();
          // A null exception catcher leaves binding failures to AdmObjectBinder's default handling.
          ICollection<IAdmObject> objects = AdmObjectBinder.BindToObjects(databasePaths, this.ObjectInfo.ClientContext, true);
          if (objects.IsNullOrEmpty())
-            return (IAdmObjects) new AdmObjects();
+            return new AdmObjects();
          AdmObjects admObjects = new AdmObjects();
-         foreach (IAdmObject admObject in (IEnumerable<IAdmObject>) objects)
+         foreach (IAdmObject admObject in objects)
             admObjects.Add(admObject);
-         return (IAdmObjects) admObjects;
+         return admObjects;
       }
 
       public void PingIAdmExchangeMailboxDatabaseQueries()
