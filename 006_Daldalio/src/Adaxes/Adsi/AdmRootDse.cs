@@ -80,7 +80,7 @@ namespace Daldalio.Adaxes.Adsi
       /// </summary>
       protected override AdmObjectPipelined CreatePipelinedObject()
       {
-         return (AdmObjectPipelined)new AdmRootDsePipelined(this);
+         return new AdmRootDsePipelined(this);
       }
 
       protected override void AddCustomPropertyHandlers(List<CustomPropertyHandlerCollection> handlers)
@@ -96,7 +96,7 @@ namespace Daldalio.Adaxes.Adsi
       /// </summary>
       private static bool GetPropertyValue(ReadPropertiesContext context)
       {
-         AdmObject targetObject = (AdmObject) context.TargetObject;
+         AdmObject targetObject = context.TargetObject;
          IDirectoryServerInfo serverInfo = targetObject.ObjectInfo.GetServerInfo();
          if (string.IsNullOrEmpty(serverInfo.DomainName))
             return true;
@@ -107,7 +107,7 @@ namespace Daldalio.Adaxes.Adsi
       /// One shared set of handlers for every root instance. Each handler maps one adm-* property
       /// onto a service action instead of a stored directory attribute.
       /// </summary>
-      private static readonly CustomPropertyHandlerCollection customPropertyHandlers = new CustomPropertyHandlerCollection((CustomPropertyHandler) new AdmRootDse.AdmCleanupOnShutdownPropertyHandler(), (CustomPropertyHandler) new AdmRootDse.AdmRecycleBinEnabledPropertyHandler(), (CustomPropertyHandler) new AdmRootDse.AdmRequestAuthorizationPropertyHandler(), (CustomPropertyHandler) new AdmRootDse.AdmBackupCredentialsPropertyHandler(), (CustomPropertyHandler) new AdmRootDse.AdmServiceVersionPropertyHandler());
+      private static readonly CustomPropertyHandlerCollection customPropertyHandlers = new CustomPropertyHandlerCollection(new AdmRootDse.AdmCleanupOnShutdownPropertyHandler(), new AdmRootDse.AdmRecycleBinEnabledPropertyHandler(), new AdmRootDse.AdmRequestAuthorizationPropertyHandler(), new AdmRootDse.AdmBackupCredentialsPropertyHandler(), new AdmRootDse.AdmServiceVersionPropertyHandler());
 
       /// <summary>
       /// Write-only switch: reads return no value, and a boolean update sets the process-wide
@@ -122,12 +122,12 @@ namespace Daldalio.Adaxes.Adsi
 
          protected override object[] FetchPropertyValues(ReadPropertiesContext context)
          {
-            return (object[]) null;
+            return null;
          }
 
          protected override void OnPropertyWriting(PropertyModification propertyModification, WritePropertiesContext context)
          {
-            if (propertyModification == (PropertyModification) null)
+            if (propertyModification == null)
                throw new ArgumentNullException("propertyModification");
             if (context == null)
                throw new ArgumentNullException("context");
@@ -135,17 +135,17 @@ namespace Daldalio.Adaxes.Adsi
             base.OnPropertyWriting(propertyModification, context);
             // Every rejection here uses Win32 error 8245, so a write to an unbound object, a
             // non-update operation and a wrong type all fail with the same code.
-            if (!((AdmObject) context.TargetObject).ObjectInfo.Bound)
-               throw new ComExceptionBuilder(ComHresult.FromWin32(8245), (Exception) null).CreateException();
+            if (!context.TargetObject.ObjectInfo.Bound)
+               throw new ComExceptionBuilder(ComHresult.FromWin32(8245), null).CreateException();
             if (propertyModification.ControlCode != ADS_PROPERTY_OPERATION_ENUM.ADS_PROPERTY_UPDATE)
-               throw new ComExceptionBuilder(ComHresult.FromWin32(8245), (Exception) null).CreateException();
+               throw new ComExceptionBuilder(ComHresult.FromWin32(8245), null).CreateException();
             if (propertyModification.PropertyType != ADSTYPEENUM.ADSTYPE_BOOLEAN)
-               throw new ComExceptionBuilder(ComHresult.FromWin32(8245), (Exception) null).CreateException();
+               throw new ComExceptionBuilder(ComHresult.FromWin32(8245), null).CreateException();
          }
 
          protected override void WriteProperty(PropertyModification propertyModification, WritePropertiesContext context)
          {
-            if (propertyModification == (PropertyModification) null)
+            if (propertyModification == null)
                throw new ArgumentNullException("propertyModification");
             if (context == null)
                throw new ArgumentNullException("context");
@@ -158,7 +158,7 @@ namespace Daldalio.Adaxes.Adsi
             }
             catch (InvalidCastException ex)
             {
-               throw new ComExceptionBuilder(ComHresult.FromWin32(8245), (Exception) ex).CreateException();
+               throw new ComExceptionBuilder(ComHresult.FromWin32(8245), ex).CreateException();
             }
          }
       }
@@ -185,10 +185,10 @@ namespace Daldalio.Adaxes.Adsi
             }
             catch (Exception ex)
             {
-               string server = ((AdmObject) context.TargetObject).ObjectInfo.Path.Server;
+               string server = context.TargetObject.ObjectInfo.Path.Server;
                Logger.Log(1116, (object) server, new LogMessageOptions() { Exception = ex });
             }
-            return (object[]) null;
+            return null;
          }
       }
 
@@ -204,22 +204,22 @@ namespace Daldalio.Adaxes.Adsi
 
          protected override object[] FetchPropertyValues(ReadPropertiesContext context)
          {
-            return (object[]) null;
+            return null;
          }
 
          protected override void OnPropertyWriting(PropertyModification propertyModification, WritePropertiesContext context)
          {
-            if (propertyModification == (PropertyModification) null)
+            if (propertyModification == null)
                throw new ArgumentNullException("propertyModification");
             if (context == null)
                throw new ArgumentNullException("context");
             base.OnPropertyWriting(propertyModification, context);
-            if (!((AdmObject) context.TargetObject).ObjectInfo.Bound)
-               throw new ComExceptionBuilder(ComHresult.FromWin32(8245), (Exception) null).CreateException();
+            if (!context.TargetObject.ObjectInfo.Bound)
+               throw new ComExceptionBuilder(ComHresult.FromWin32(8245), null).CreateException();
             if (propertyModification.ControlCode != ADS_PROPERTY_OPERATION_ENUM.ADS_PROPERTY_UPDATE)
-               throw new ComExceptionBuilder(ComHresult.FromWin32(8245), (Exception) null).CreateException();
+               throw new ComExceptionBuilder(ComHresult.FromWin32(8245), null).CreateException();
             if (propertyModification.PropertyType != ADSTYPEENUM.ADSTYPE_CASE_IGNORE_STRING)
-               throw new ComExceptionBuilder(ComHresult.FromWin32(8245), (Exception) null).CreateException();
+               throw new ComExceptionBuilder(ComHresult.FromWin32(8245), null).CreateException();
          }
 
          protected override void WriteProperty(PropertyModification propertyModification, WritePropertiesContext context)
@@ -244,22 +244,22 @@ namespace Daldalio.Adaxes.Adsi
 
          protected override object[] FetchPropertyValues(ReadPropertiesContext context)
          {
-            return (object[]) null;
+            return null;
          }
 
          protected override void OnPropertyWriting(PropertyModification propertyModification, WritePropertiesContext context)
          {
-            if (propertyModification == (PropertyModification) null)
+            if (propertyModification == null)
                throw new ArgumentNullException("propertyModification");
             if (context == null)
                throw new ArgumentNullException("context");
             base.OnPropertyWriting(propertyModification, context);
-            if (!((AdmObject) context.TargetObject).ObjectInfo.Bound)
-               throw new ComExceptionBuilder(ComHresult.FromWin32(8245), (Exception) null).CreateException();
+            if (!context.TargetObject.ObjectInfo.Bound)
+               throw new ComExceptionBuilder(ComHresult.FromWin32(8245), null).CreateException();
             if (propertyModification.ControlCode != ADS_PROPERTY_OPERATION_ENUM.ADS_PROPERTY_UPDATE)
-               throw new ComExceptionBuilder(ComHresult.FromWin32(8245), (Exception) null).CreateException();
+               throw new ComExceptionBuilder(ComHresult.FromWin32(8245), null).CreateException();
             if (propertyModification.PropertyType != ADSTYPEENUM.ADSTYPE_BOOLEAN)
-               throw new ComExceptionBuilder(ComHresult.FromWin32(8245), (Exception) null).CreateException();
+               throw new ComExceptionBuilder(ComHresult.FromWin32(8245), null).CreateException();
          }
 
          protected override void WriteProperty(PropertyModification propertyModification, WritePropertiesContext context)
@@ -283,7 +283,7 @@ namespace Daldalio.Adaxes.Adsi
          {
             return new object[1]
             {
-               (object) System.Reflection.Assembly.GetExecutingAssembly().GetName().Version.ToString()
+               System.Reflection.Assembly.GetExecutingAssembly().GetName().Version.ToString()
             };
          }
       }
