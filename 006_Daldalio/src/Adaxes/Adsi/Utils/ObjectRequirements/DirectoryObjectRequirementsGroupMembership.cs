@@ -101,13 +101,13 @@ namespace Daldalio.Adaxes.Adsi.Utils.ObjectRequirements
 
 		private void CreateAddMemberOnPrem(AdmDirectoryObjectRequirements result)
 		{
-			int attributeValue = AdsiHelper.GetAttributeValue<int>(Object, "groupType", 0, false);
+			int groupType = AdsiHelper.GetAttributeValue<int>(Object, "groupType", 0, false);
 			// Passing true to GetDomainsFromSameForest is assumed to leave out the group's own
 			// domain, which is added first below.
-			string[] array = ManagedDomains.GetDomainsFromSameForest(Domain, true).ToArray<string>();
+			string[] forestDomains = ManagedDomains.GetDomainsFromSameForest(Domain, true).ToArray<string>();
 			// Bit 2 marks a global group. It takes accounts, persons and global groups of its own
 			// domain only. Other domains of the forest may add only persons.
-			if ((attributeValue & 2) != 0)
+			if ((groupType & 2) != 0)
 			{
 				Criteria criteria = new Criteria();
 				DirectoryObjectRequirementsGroupMembership.AddType.Accounts(criteria);
@@ -116,161 +116,161 @@ namespace Daldalio.Adaxes.Adsi.Utils.ObjectRequirements
 				criteria = DirectoryObjectRequirementsGroupMembership.Exclude.Self(Object, criteria);
 				result.DefaultCriteria = criteria;
 				result.DomainCriteria[Domain] = criteria;
-				Criteria criteria2 = null;
-				foreach (string text in array)
+				Criteria forestCriteria = null;
+				foreach (string forestDomain in forestDomains)
 				{
 					// The criteria are built once, on the first domain, and shared by every domain
 					// in the loop. They stay null when there are no domains.
-					if (criteria2 == null)
+					if (forestCriteria == null)
 					{
-						criteria2 = new Criteria();
-						DirectoryObjectRequirementsGroupMembership.AddType.Persons(criteria2);
+						forestCriteria = new Criteria();
+						DirectoryObjectRequirementsGroupMembership.AddType.Persons(forestCriteria);
 					}
-					result.DomainCriteria[text] = criteria2;
+					result.DomainCriteria[forestDomain] = forestCriteria;
 				}
 				result.AllowedDomains.Add(Domain);
-				result.AllowedDomains.AddRange(array);
+				result.AllowedDomains.AddRange(forestDomains);
 				return;
 			}
 			// Bit 4 marks a domain-local group. It takes accounts, persons and any non-system
 			// group from its own domain; global and universal groups, accounts and persons from
 			// the forest; and accounts and global or universal groups from outside the forest.
-			if ((attributeValue & 4) != 0)
+			if ((groupType & 4) != 0)
 			{
-				Criteria criteria3 = new Criteria();
-				DirectoryObjectRequirementsGroupMembership.AddType.Accounts(criteria3);
-				DirectoryObjectRequirementsGroupMembership.AddType.Persons(criteria3);
-				DirectoryObjectRequirementsGroupMembership.AddType.Groups(criteria3, true, DirectoryObjectRequirementsGroupMembership.GroupTypes.Include, Array.Empty<string>());
-				criteria3 = DirectoryObjectRequirementsGroupMembership.Exclude.Self(Object, criteria3);
-				result.DefaultCriteria = criteria3;
-				result.DomainCriteria[Domain] = criteria3;
-				Criteria criteria4 = null;
-				foreach (string text2 in array)
+				Criteria criteria = new Criteria();
+				DirectoryObjectRequirementsGroupMembership.AddType.Accounts(criteria);
+				DirectoryObjectRequirementsGroupMembership.AddType.Persons(criteria);
+				DirectoryObjectRequirementsGroupMembership.AddType.Groups(criteria, true, DirectoryObjectRequirementsGroupMembership.GroupTypes.Include, Array.Empty<string>());
+				criteria = DirectoryObjectRequirementsGroupMembership.Exclude.Self(Object, criteria);
+				result.DefaultCriteria = criteria;
+				result.DomainCriteria[Domain] = criteria;
+				Criteria forestCriteria = null;
+				foreach (string forestDomain in forestDomains)
 				{
-					if (criteria4 == null)
+					if (forestCriteria == null)
 					{
-						criteria4 = new Criteria();
-						DirectoryObjectRequirementsGroupMembership.AddType.Accounts(criteria4);
-						DirectoryObjectRequirementsGroupMembership.AddType.Persons(criteria4);
-						DirectoryObjectRequirementsGroupMembership.AddType.Groups(criteria4, true, DirectoryObjectRequirementsGroupMembership.GroupTypes.Include, new string[] { "global", "universal" });
+						forestCriteria = new Criteria();
+						DirectoryObjectRequirementsGroupMembership.AddType.Accounts(forestCriteria);
+						DirectoryObjectRequirementsGroupMembership.AddType.Persons(forestCriteria);
+						DirectoryObjectRequirementsGroupMembership.AddType.Groups(forestCriteria, true, DirectoryObjectRequirementsGroupMembership.GroupTypes.Include, new string[] { "global", "universal" });
 					}
-					result.DomainCriteria[text2] = criteria4;
+					result.DomainCriteria[forestDomain] = forestCriteria;
 				}
-				string[] array3 = ManagedDomains.GetOnPremDomainsOutsideForest(Domain).ToArray<string>();
-				Criteria criteria5 = null;
-				foreach (string text3 in array3)
+				string[] outsideForestDomains = ManagedDomains.GetOnPremDomainsOutsideForest(Domain).ToArray<string>();
+				Criteria outsideForestCriteria = null;
+				foreach (string outsideDomain in outsideForestDomains)
 				{
-					if (criteria5 == null)
+					if (outsideForestCriteria == null)
 					{
-						criteria5 = new Criteria();
-						DirectoryObjectRequirementsGroupMembership.AddType.Accounts(criteria5);
-						DirectoryObjectRequirementsGroupMembership.AddType.Groups(criteria5, true, DirectoryObjectRequirementsGroupMembership.GroupTypes.Include, new string[] { "global", "universal" });
+						outsideForestCriteria = new Criteria();
+						DirectoryObjectRequirementsGroupMembership.AddType.Accounts(outsideForestCriteria);
+						DirectoryObjectRequirementsGroupMembership.AddType.Groups(outsideForestCriteria, true, DirectoryObjectRequirementsGroupMembership.GroupTypes.Include, new string[] { "global", "universal" });
 					}
-					result.DomainCriteria[text3] = criteria5;
+					result.DomainCriteria[outsideDomain] = outsideForestCriteria;
 				}
 				result.AllowedDomains.Add(Domain);
-				result.AllowedDomains.AddRange(array);
-				result.AllowedDomains.AddRange(array3);
+				result.AllowedDomains.AddRange(forestDomains);
+				result.AllowedDomains.AddRange(outsideForestDomains);
 				return;
 			}
 			// Bit 8 marks a universal group. One set of criteria serves the whole forest. Only the
 			// copy used for the group's own domain hides the group itself, so other domains can
 			// still list an object with the same GUID.
-			if ((attributeValue & 8) != 0)
+			if ((groupType & 8) != 0)
 			{
-				Criteria criteria6 = new Criteria();
-				DirectoryObjectRequirementsGroupMembership.AddType.Accounts(criteria6);
-				DirectoryObjectRequirementsGroupMembership.AddType.Persons(criteria6);
-				DirectoryObjectRequirementsGroupMembership.AddType.Groups(criteria6, true, DirectoryObjectRequirementsGroupMembership.GroupTypes.Include, new string[] { "global", "universal" });
-				Criteria criteria7 = criteria6.Clone();
-				criteria7 = DirectoryObjectRequirementsGroupMembership.Exclude.Self(Object, criteria7);
-				result.DefaultCriteria = criteria7;
-				result.DomainCriteria[Domain] = criteria7;
-				foreach (string text4 in array)
+				Criteria criteria = new Criteria();
+				DirectoryObjectRequirementsGroupMembership.AddType.Accounts(criteria);
+				DirectoryObjectRequirementsGroupMembership.AddType.Persons(criteria);
+				DirectoryObjectRequirementsGroupMembership.AddType.Groups(criteria, true, DirectoryObjectRequirementsGroupMembership.GroupTypes.Include, new string[] { "global", "universal" });
+				Criteria ownDomainCriteria = criteria.Clone();
+				ownDomainCriteria = DirectoryObjectRequirementsGroupMembership.Exclude.Self(Object, ownDomainCriteria);
+				result.DefaultCriteria = ownDomainCriteria;
+				result.DomainCriteria[Domain] = ownDomainCriteria;
+				foreach (string forestDomain in forestDomains)
 				{
-					result.DomainCriteria[text4] = criteria6;
+					result.DomainCriteria[forestDomain] = criteria;
 				}
 				result.AllowedDomains.Add(Domain);
-				result.AllowedDomains.AddRange(array);
+				result.AllowedDomains.AddRange(forestDomains);
 			}
 		}
 
 		private void CreateAddMemberAzure(AdmDirectoryObjectRequirements result)
 		{
-			AzureADGroupType attributeValue = AdsiHelper.GetAttributeValue<AzureADGroupType>(Object, "adm-AzureGroupType", AzureADGroupType.Unknown, false);
-			if (attributeValue == AzureADGroupType.Microsoft365)
+			AzureADGroupType azureGroupType = AdsiHelper.GetAttributeValue<AzureADGroupType>(Object, "adm-AzureGroupType", AzureADGroupType.Unknown, false);
+			if (azureGroupType == AzureADGroupType.Microsoft365)
 			{
 				Criteria criteria = new Criteria().AddTypes(new string[] { "user", "adm-RoomMailbox", "adm-EquipmentMailbox" });
-				Criteria criteria2 = DirectoryObjectRequirementsGroupMembership.Exclude.Self(Object, criteria.Clone());
-				result.DefaultCriteria = criteria2;
-				result.DomainCriteria[Domain] = criteria2;
-				string[] array = GetSyncedOnPremDomains(Object, Domain)?.ToArray<string>();
-				if (array != null)
+				Criteria ownDomainCriteria = DirectoryObjectRequirementsGroupMembership.Exclude.Self(Object, criteria.Clone());
+				result.DefaultCriteria = ownDomainCriteria;
+				result.DomainCriteria[Domain] = ownDomainCriteria;
+				string[] syncedOnPremDomains = GetSyncedOnPremDomains(Object, Domain)?.ToArray<string>();
+				if (syncedOnPremDomains != null)
 				{
-					Criteria criteria3 = DirectoryObjectRequirementsBase.CriteriaOps.ExcludeNotSyncedToAzure(criteria);
-					foreach (string text in array)
+					Criteria syncedDomainCriteria = DirectoryObjectRequirementsBase.CriteriaOps.ExcludeNotSyncedToAzure(criteria);
+					foreach (string syncedDomain in syncedOnPremDomains)
 					{
-						result.DomainCriteria[text] = criteria3;
+						result.DomainCriteria[syncedDomain] = syncedDomainCriteria;
 					}
 				}
 				result.AllowedDomains.Add(Domain);
-				if (array != null)
+				if (syncedOnPremDomains != null)
 				{
-					result.AllowedDomains.AddRange(array);
+					result.AllowedDomains.AddRange(syncedOnPremDomains);
 				}
 			}
-			else if (attributeValue == AzureADGroupType.Security)
+			else if (azureGroupType == AzureADGroupType.Security)
 			{
-				Criteria criteria4 = new Criteria().AddTypes(new string[] { "user", "adm-RoomMailbox", "adm-EquipmentMailbox" });
-				Criteria criteria5 = criteria4.Clone();
-				DirectoryObjectRequirementsGroupMembership.AddType.Groups(criteria5, false, DirectoryObjectRequirementsGroupMembership.GroupTypes.Exclude, new string[] { "microsoft 365" });
-				criteria5 = DirectoryObjectRequirementsGroupMembership.Exclude.Self(Object, criteria5);
-				criteria5 = DirectoryObjectRequirementsBase.CriteriaOps.AddCriteriaForSyncedAzureObjects(Object, criteria5, ManagedDomains);
-				result.DefaultCriteria = criteria5;
-				result.DomainCriteria[Domain] = criteria5;
-				string[] array2 = GetSyncedOnPremDomains(Object, Domain)?.ToArray<string>();
-				if (!array2.IsNullOrEmpty())
+				Criteria criteria = new Criteria().AddTypes(new string[] { "user", "adm-RoomMailbox", "adm-EquipmentMailbox" });
+				Criteria ownDomainCriteria = criteria.Clone();
+				DirectoryObjectRequirementsGroupMembership.AddType.Groups(ownDomainCriteria, false, DirectoryObjectRequirementsGroupMembership.GroupTypes.Exclude, new string[] { "microsoft 365" });
+				ownDomainCriteria = DirectoryObjectRequirementsGroupMembership.Exclude.Self(Object, ownDomainCriteria);
+				ownDomainCriteria = DirectoryObjectRequirementsBase.CriteriaOps.AddCriteriaForSyncedAzureObjects(Object, ownDomainCriteria, ManagedDomains);
+				result.DefaultCriteria = ownDomainCriteria;
+				result.DomainCriteria[Domain] = ownDomainCriteria;
+				string[] syncedOnPremDomains = GetSyncedOnPremDomains(Object, Domain)?.ToArray<string>();
+				if (!syncedOnPremDomains.IsNullOrEmpty())
 				{
-					Criteria criteria6 = criteria4.Clone();
-					DirectoryObjectRequirementsGroupMembership.AddType.Groups(criteria6, false, DirectoryObjectRequirementsGroupMembership.GroupTypes.Include, Array.Empty<string>());
-					criteria6 = DirectoryObjectRequirementsBase.CriteriaOps.ExcludeNotSyncedToAzure(criteria6);
-					criteria6 = DirectoryObjectRequirementsGroupMembership.Exclude.Self(Object, criteria6);
-					foreach (string text2 in array2)
+					Criteria syncedDomainCriteria = criteria.Clone();
+					DirectoryObjectRequirementsGroupMembership.AddType.Groups(syncedDomainCriteria, false, DirectoryObjectRequirementsGroupMembership.GroupTypes.Include, Array.Empty<string>());
+					syncedDomainCriteria = DirectoryObjectRequirementsBase.CriteriaOps.ExcludeNotSyncedToAzure(syncedDomainCriteria);
+					syncedDomainCriteria = DirectoryObjectRequirementsGroupMembership.Exclude.Self(Object, syncedDomainCriteria);
+					foreach (string syncedDomain in syncedOnPremDomains)
 					{
-						result.DomainCriteria[text2] = criteria6;
+						result.DomainCriteria[syncedDomain] = syncedDomainCriteria;
 					}
 				}
 				result.AllowedDomains.Add(Domain);
-				if (array2 != null)
+				if (syncedOnPremDomains != null)
 				{
-					result.AllowedDomains.AddRange(array2);
+					result.AllowedDomains.AddRange(syncedOnPremDomains);
 				}
 			}
-			else if (attributeValue == AzureADGroupType.Distribution || attributeValue == AzureADGroupType.MailEnabledSecurity)
+			else if (azureGroupType == AzureADGroupType.Distribution || azureGroupType == AzureADGroupType.MailEnabledSecurity)
 			{
-				Criteria criteria7 = new Criteria().AddTypes(new string[] { "adm-RoomMailbox", "adm-EquipmentMailbox" });
-				DirectoryObjectRequirementsGroupMembership.AddType.ExchangeRecipientUsers(criteria7);
-				DirectoryObjectRequirementsGroupMembership.AddType.MailEnabledGroups(true, criteria7);
-				criteria7 = DirectoryObjectRequirementsGroupMembership.Exclude.Self(Object, criteria7);
-				criteria7 = DirectoryObjectRequirementsBase.CriteriaOps.AddCriteriaForSyncedAzureObjects(Object, criteria7, ManagedDomains);
-				result.DefaultCriteria = criteria7;
-				result.DomainCriteria[Domain] = criteria7;
-				string[] array3 = GetSyncedOnPremDomains(Object, Domain)?.ToArray<string>();
-				if (array3 != null)
+				Criteria ownDomainCriteria = new Criteria().AddTypes(new string[] { "adm-RoomMailbox", "adm-EquipmentMailbox" });
+				DirectoryObjectRequirementsGroupMembership.AddType.ExchangeRecipientUsers(ownDomainCriteria);
+				DirectoryObjectRequirementsGroupMembership.AddType.MailEnabledGroups(true, ownDomainCriteria);
+				ownDomainCriteria = DirectoryObjectRequirementsGroupMembership.Exclude.Self(Object, ownDomainCriteria);
+				ownDomainCriteria = DirectoryObjectRequirementsBase.CriteriaOps.AddCriteriaForSyncedAzureObjects(Object, ownDomainCriteria, ManagedDomains);
+				result.DefaultCriteria = ownDomainCriteria;
+				result.DomainCriteria[Domain] = ownDomainCriteria;
+				string[] syncedOnPremDomains = GetSyncedOnPremDomains(Object, Domain)?.ToArray<string>();
+				if (syncedOnPremDomains != null)
 				{
-					Criteria criteria8 = new Criteria().AddTypes(new string[] { "user", "adm-RoomMailbox", "adm-EquipmentMailbox" });
-					DirectoryObjectRequirementsGroupMembership.AddType.GroupsWithEmailOrProxy(criteria8);
-					criteria8 = DirectoryObjectRequirementsBase.CriteriaOps.ExcludeNotSyncedToAzure(criteria8);
-					criteria8 = DirectoryObjectRequirementsGroupMembership.Exclude.Self(Object, criteria8);
-					foreach (string text3 in array3)
+					Criteria syncedDomainCriteria = new Criteria().AddTypes(new string[] { "user", "adm-RoomMailbox", "adm-EquipmentMailbox" });
+					DirectoryObjectRequirementsGroupMembership.AddType.GroupsWithEmailOrProxy(syncedDomainCriteria);
+					syncedDomainCriteria = DirectoryObjectRequirementsBase.CriteriaOps.ExcludeNotSyncedToAzure(syncedDomainCriteria);
+					syncedDomainCriteria = DirectoryObjectRequirementsGroupMembership.Exclude.Self(Object, syncedDomainCriteria);
+					foreach (string syncedDomain in syncedOnPremDomains)
 					{
-						result.DomainCriteria[text3] = criteria8;
+						result.DomainCriteria[syncedDomain] = syncedDomainCriteria;
 					}
 				}
 				result.AllowedDomains.Add(Domain);
-				if (array3 != null)
+				if (syncedOnPremDomains != null)
 				{
-					result.AllowedDomains.AddRange(array3);
+					result.AllowedDomains.AddRange(syncedOnPremDomains);
 				}
 			}
 			else
@@ -304,72 +304,72 @@ namespace Daldalio.Adaxes.Adsi.Utils.ObjectRequirements
 			// Forms with several objects get per-domain rules only when all of them share one
 			// domain. Otherwise every member type is allowed, and the empty allowed list imposes
 			// no domain limit.
-			string text = ((Domains.Count == 1) ? Domains.ElementAt(0) : null);
-			if (!string.IsNullOrEmpty(text))
+			string singleDomain = ((Domains.Count == 1) ? Domains.ElementAt(0) : null);
+			if (!string.IsNullOrEmpty(singleDomain))
 			{
-				DirectoryType domainType = ManagedDomains.GetDomainType(text);
+				DirectoryType domainType = ManagedDomains.GetDomainType(singleDomain);
 				if (domainType == DirectoryType.OnPremise)
 				{
 					Criteria criteria = CreateAllMembersCriteria();
 					result.DefaultCriteria = criteria;
-					result.DomainCriteria[text] = criteria;
-					string[] array = ManagedDomains.GetDomainsFromSameForest(text, true)?.ToArray<string>();
-					if (!array.IsNullOrEmpty())
+					result.DomainCriteria[singleDomain] = criteria;
+					string[] forestDomains = ManagedDomains.GetDomainsFromSameForest(singleDomain, true)?.ToArray<string>();
+					if (!forestDomains.IsNullOrEmpty())
 					{
-						Criteria criteria2 = new Criteria();
-						DirectoryObjectRequirementsGroupMembership.AddType.Accounts(criteria2);
-						DirectoryObjectRequirementsGroupMembership.AddType.Persons(criteria2);
-						DirectoryObjectRequirementsGroupMembership.AddType.Groups(criteria2, true, DirectoryObjectRequirementsGroupMembership.GroupTypes.Include, new string[] { "global", "universal" });
-						foreach (string text2 in array)
+						Criteria forestCriteria = new Criteria();
+						DirectoryObjectRequirementsGroupMembership.AddType.Accounts(forestCriteria);
+						DirectoryObjectRequirementsGroupMembership.AddType.Persons(forestCriteria);
+						DirectoryObjectRequirementsGroupMembership.AddType.Groups(forestCriteria, true, DirectoryObjectRequirementsGroupMembership.GroupTypes.Include, new string[] { "global", "universal" });
+						foreach (string forestDomain in forestDomains)
 						{
-							result.DomainCriteria[text2] = criteria2;
+							result.DomainCriteria[forestDomain] = forestCriteria;
 						}
 					}
-					string[] array3 = ManagedDomains.GetOnPremDomainsOutsideForest(text).ToArray<string>();
-					Criteria criteria3 = null;
-					foreach (string text3 in array3)
+					string[] outsideForestDomains = ManagedDomains.GetOnPremDomainsOutsideForest(singleDomain).ToArray<string>();
+					Criteria outsideForestCriteria = null;
+					foreach (string outsideDomain in outsideForestDomains)
 					{
-						if (criteria3 == null)
+						if (outsideForestCriteria == null)
 						{
-							criteria3 = new Criteria();
-							DirectoryObjectRequirementsGroupMembership.AddType.Accounts(criteria3);
-							DirectoryObjectRequirementsGroupMembership.AddType.Groups(criteria3, true, DirectoryObjectRequirementsGroupMembership.GroupTypes.Include, new string[] { "global", "universal" });
+							outsideForestCriteria = new Criteria();
+							DirectoryObjectRequirementsGroupMembership.AddType.Accounts(outsideForestCriteria);
+							DirectoryObjectRequirementsGroupMembership.AddType.Groups(outsideForestCriteria, true, DirectoryObjectRequirementsGroupMembership.GroupTypes.Include, new string[] { "global", "universal" });
 						}
-						result.DomainCriteria[text3] = criteria3;
+						result.DomainCriteria[outsideDomain] = outsideForestCriteria;
 					}
-					result.DefaultDomain = text;
+					result.DefaultDomain = singleDomain;
 					// Cleared before it is filled, so only this domain, its forest and the domains
 					// outside the forest remain.
 					result.AllowedDomains.Clear();
-					result.AllowedDomains.Add(text);
-					if (array != null)
+					result.AllowedDomains.Add(singleDomain);
+					if (forestDomains != null)
 					{
-						result.AllowedDomains.AddRange(array);
+						result.AllowedDomains.AddRange(forestDomains);
 					}
-					result.AllowedDomains.AddRange(array3);
+					result.AllowedDomains.AddRange(outsideForestDomains);
 					return;
 				}
 				if (domainType == DirectoryType.AzureAD)
 				{
-					Criteria criteria4 = new Criteria().AddTypes(new string[] { "user", "adm-RoomMailbox", "adm-EquipmentMailbox" });
-					DirectoryObjectRequirementsGroupMembership.AddType.Groups(criteria4, false, DirectoryObjectRequirementsGroupMembership.GroupTypes.Exclude, new string[] { "microsoft 365" });
-					result.DefaultCriteria = criteria4;
-					result.DomainCriteria[text] = criteria4;
-					string[] array4 = GetSyncedOnPremDomains(null, text)?.ToArray<string>();
-					if (array4 != null)
+					Criteria criteria = new Criteria().AddTypes(new string[] { "user", "adm-RoomMailbox", "adm-EquipmentMailbox" });
+					DirectoryObjectRequirementsGroupMembership.AddType.Groups(criteria, false, DirectoryObjectRequirementsGroupMembership.GroupTypes.Exclude, new string[] { "microsoft 365" });
+					result.DefaultCriteria = criteria;
+					result.DomainCriteria[singleDomain] = criteria;
+					string[] syncedOnPremDomains = GetSyncedOnPremDomains(null, singleDomain)?.ToArray<string>();
+					if (syncedOnPremDomains != null)
 					{
-						Criteria criteria5 = new Criteria().AddTypes(new string[] { "user", "adm-RoomMailbox", "adm-EquipmentMailbox", "group" });
-						criteria5 = DirectoryObjectRequirementsBase.CriteriaOps.ExcludeNotSyncedToAzure(criteria5);
-						foreach (string text4 in array4)
+						Criteria syncedDomainCriteria = new Criteria().AddTypes(new string[] { "user", "adm-RoomMailbox", "adm-EquipmentMailbox", "group" });
+						syncedDomainCriteria = DirectoryObjectRequirementsBase.CriteriaOps.ExcludeNotSyncedToAzure(syncedDomainCriteria);
+						foreach (string syncedDomain in syncedOnPremDomains)
 						{
-							result.DomainCriteria[text4] = criteria5;
+							result.DomainCriteria[syncedDomain] = syncedDomainCriteria;
 						}
 					}
-					result.DefaultDomain = text;
-					result.AllowedDomains.Add(text);
-					if (array4 != null)
+					result.DefaultDomain = singleDomain;
+					result.AllowedDomains.Add(singleDomain);
+					if (syncedOnPremDomains != null)
 					{
-						result.AllowedDomains.AddRange(array4);
+						result.AllowedDomains.AddRange(syncedOnPremDomains);
 					}
 					return;
 				}
@@ -409,92 +409,92 @@ namespace Daldalio.Adaxes.Adsi.Utils.ObjectRequirements
 
 		private void CreateAddToGroupOnPremGroup(AdmDirectoryObjectRequirements result)
 		{
-			int attributeValue = AdsiHelper.GetAttributeValue<int>(Object, "groupType", 0, false);
+			int groupType = AdsiHelper.GetAttributeValue<int>(Object, "groupType", 0, false);
 			// A global group may join any group in its own domain; domain-local or universal
 			// groups elsewhere in the forest; and only domain-local groups outside the forest.
-			if ((attributeValue & 2) != 0)
+			if ((groupType & 2) != 0)
 			{
 				Criteria criteria = new Criteria();
 				DirectoryObjectRequirementsGroupMembership.AddType.Groups(criteria, false, DirectoryObjectRequirementsGroupMembership.GroupTypes.Include, Array.Empty<string>());
 				criteria = DirectoryObjectRequirementsGroupMembership.Exclude.Self(Object, criteria);
 				result.DefaultCriteria = criteria;
 				result.DomainCriteria[Domain] = criteria;
-				string[] array = ManagedDomains.GetDomainsFromSameForest(Domain, true)?.ToArray<string>();
-				if (array != null)
+				string[] forestDomains = ManagedDomains.GetDomainsFromSameForest(Domain, true)?.ToArray<string>();
+				if (forestDomains != null)
 				{
-					Criteria criteria2 = new Criteria();
-					DirectoryObjectRequirementsGroupMembership.AddType.Groups(criteria2, false, DirectoryObjectRequirementsGroupMembership.GroupTypes.Include, new string[] { "local", "universal" });
-					foreach (string text in array)
+					Criteria forestCriteria = new Criteria();
+					DirectoryObjectRequirementsGroupMembership.AddType.Groups(forestCriteria, false, DirectoryObjectRequirementsGroupMembership.GroupTypes.Include, new string[] { "local", "universal" });
+					foreach (string forestDomain in forestDomains)
 					{
-						result.DomainCriteria[text] = criteria2;
+						result.DomainCriteria[forestDomain] = forestCriteria;
 					}
 				}
-				string[] array3 = ManagedDomains.GetOnPremDomainsOutsideForest(Domain)?.ToArray<string>();
-				if (array3 != null)
+				string[] outsideForestDomains = ManagedDomains.GetOnPremDomainsOutsideForest(Domain)?.ToArray<string>();
+				if (outsideForestDomains != null)
 				{
-					Criteria criteria3 = new Criteria();
-					DirectoryObjectRequirementsGroupMembership.AddType.Groups(criteria3, false, DirectoryObjectRequirementsGroupMembership.GroupTypes.Include, new string[] { "local" });
-					foreach (string text2 in array3)
+					Criteria outsideForestCriteria = new Criteria();
+					DirectoryObjectRequirementsGroupMembership.AddType.Groups(outsideForestCriteria, false, DirectoryObjectRequirementsGroupMembership.GroupTypes.Include, new string[] { "local" });
+					foreach (string outsideDomain in outsideForestDomains)
 					{
-						result.DomainCriteria[text2] = criteria3;
+						result.DomainCriteria[outsideDomain] = outsideForestCriteria;
 					}
 				}
 				result.AllowedDomains.Add(Domain);
-				if (array != null)
+				if (forestDomains != null)
 				{
-					result.AllowedDomains.AddRange(array);
+					result.AllowedDomains.AddRange(forestDomains);
 				}
-				if (array3 != null)
+				if (outsideForestDomains != null)
 				{
-					result.AllowedDomains.AddRange(array3);
+					result.AllowedDomains.AddRange(outsideForestDomains);
 					return;
 				}
 			}
-			else if ((attributeValue & 4) != 0)
+			else if ((groupType & 4) != 0)
 			{
-				Criteria criteria4 = new Criteria();
-				DirectoryObjectRequirementsGroupMembership.AddType.Groups(criteria4, true, DirectoryObjectRequirementsGroupMembership.GroupTypes.Include, new string[] { "local" });
-				criteria4 = DirectoryObjectRequirementsGroupMembership.Exclude.Self(Object, criteria4);
-				result.DefaultCriteria = criteria4;
-				result.DomainCriteria[Domain] = criteria4;
+				Criteria criteria = new Criteria();
+				DirectoryObjectRequirementsGroupMembership.AddType.Groups(criteria, true, DirectoryObjectRequirementsGroupMembership.GroupTypes.Include, new string[] { "local" });
+				criteria = DirectoryObjectRequirementsGroupMembership.Exclude.Self(Object, criteria);
+				result.DefaultCriteria = criteria;
+				result.DomainCriteria[Domain] = criteria;
 				result.AllowedDomains.Add(Domain);
 				return;
 			}
-			else if ((attributeValue & 8) != 0)
+			else if ((groupType & 8) != 0)
 			{
-				Criteria criteria5 = new Criteria();
-				DirectoryObjectRequirementsGroupMembership.AddType.Groups(criteria5, false, DirectoryObjectRequirementsGroupMembership.GroupTypes.Include, new string[] { "local", "universal" });
-				criteria5 = DirectoryObjectRequirementsGroupMembership.Exclude.Self(Object, criteria5);
-				result.DefaultCriteria = criteria5;
-				result.DomainCriteria[Domain] = criteria5;
-				string[] array4 = ManagedDomains.GetDomainsFromSameForest(Domain, true)?.ToArray<string>();
-				if (array4 != null)
+				Criteria criteria = new Criteria();
+				DirectoryObjectRequirementsGroupMembership.AddType.Groups(criteria, false, DirectoryObjectRequirementsGroupMembership.GroupTypes.Include, new string[] { "local", "universal" });
+				criteria = DirectoryObjectRequirementsGroupMembership.Exclude.Self(Object, criteria);
+				result.DefaultCriteria = criteria;
+				result.DomainCriteria[Domain] = criteria;
+				string[] forestDomains = ManagedDomains.GetDomainsFromSameForest(Domain, true)?.ToArray<string>();
+				if (forestDomains != null)
 				{
-					Criteria criteria6 = new Criteria();
-					DirectoryObjectRequirementsGroupMembership.AddType.Groups(criteria6, false, DirectoryObjectRequirementsGroupMembership.GroupTypes.Include, new string[] { "local", "universal" });
-					foreach (string text3 in array4)
+					Criteria forestCriteria = new Criteria();
+					DirectoryObjectRequirementsGroupMembership.AddType.Groups(forestCriteria, false, DirectoryObjectRequirementsGroupMembership.GroupTypes.Include, new string[] { "local", "universal" });
+					foreach (string forestDomain in forestDomains)
 					{
-						result.DomainCriteria[text3] = criteria6;
+						result.DomainCriteria[forestDomain] = forestCriteria;
 					}
 				}
-				string[] array6 = ManagedDomains.GetOnPremDomainsOutsideForest(Domain)?.ToArray<string>();
-				if (array6 != null)
+				string[] outsideForestDomains = ManagedDomains.GetOnPremDomainsOutsideForest(Domain)?.ToArray<string>();
+				if (outsideForestDomains != null)
 				{
-					Criteria criteria7 = new Criteria();
-					DirectoryObjectRequirementsGroupMembership.AddType.Groups(criteria7, false, DirectoryObjectRequirementsGroupMembership.GroupTypes.Include, new string[] { "local" });
-					foreach (string text4 in array6)
+					Criteria outsideForestCriteria = new Criteria();
+					DirectoryObjectRequirementsGroupMembership.AddType.Groups(outsideForestCriteria, false, DirectoryObjectRequirementsGroupMembership.GroupTypes.Include, new string[] { "local" });
+					foreach (string outsideDomain in outsideForestDomains)
 					{
-						result.DomainCriteria[text4] = criteria7;
+						result.DomainCriteria[outsideDomain] = outsideForestCriteria;
 					}
 				}
 				result.AllowedDomains.Add(Domain);
-				if (array4 != null)
+				if (forestDomains != null)
 				{
-					result.AllowedDomains.AddRange(array4);
+					result.AllowedDomains.AddRange(forestDomains);
 				}
-				if (array6 != null)
+				if (outsideForestDomains != null)
 				{
-					result.AllowedDomains.AddRange(array6);
+					result.AllowedDomains.AddRange(outsideForestDomains);
 				}
 			}
 		}
@@ -508,61 +508,61 @@ namespace Daldalio.Adaxes.Adsi.Utils.ObjectRequirements
 			// Lazy, so the schema is asked at most once, and only when other domains exist. The
 			// check is whether the object type carries objectSid, meaning it can be a member
 			// across domains.
-			Lazy<bool> lazy = new Lazy<bool>(() => ((IDirectorySchema)ServiceDirectorySchemaProvider.Schema).GetQueries().IsInAttributes(ObjectType, "objectSid", QueryAttributeOptions.GetEverything));
-			string[] array = ManagedDomains.GetDomainsFromSameForest(Domain, true)?.ToArray<string>();
-			if (array != null)
+			Lazy<bool> hasObjectSid = new Lazy<bool>(() => ((IDirectorySchema)ServiceDirectorySchemaProvider.Schema).GetQueries().IsInAttributes(ObjectType, "objectSid", QueryAttributeOptions.GetEverything));
+			string[] forestDomains = ManagedDomains.GetDomainsFromSameForest(Domain, true)?.ToArray<string>();
+			if (forestDomains != null)
 			{
 				// Object types without a SID reuse the own-domain criteria, and no domains outside
 				// the forest are offered.
-				Criteria criteria2 = criteria;
-				if (lazy.Value)
+				Criteria forestCriteria = criteria;
+				if (hasObjectSid.Value)
 				{
-					criteria2 = new Criteria();
-					DirectoryObjectRequirementsGroupMembership.AddType.Groups(criteria2, false, DirectoryObjectRequirementsGroupMembership.GroupTypes.Include, new string[] { "local", "universal" });
+					forestCriteria = new Criteria();
+					DirectoryObjectRequirementsGroupMembership.AddType.Groups(forestCriteria, false, DirectoryObjectRequirementsGroupMembership.GroupTypes.Include, new string[] { "local", "universal" });
 				}
-				foreach (string text in array)
+				foreach (string forestDomain in forestDomains)
 				{
-					result.DomainCriteria[text] = criteria2;
+					result.DomainCriteria[forestDomain] = forestCriteria;
 				}
 			}
-			string[] array3 = null;
-			if (lazy.Value)
+			string[] outsideForestDomains = null;
+			if (hasObjectSid.Value)
 			{
-				array3 = ManagedDomains.GetOnPremDomainsOutsideForest(Domain)?.ToArray<string>();
-				if (array3 != null)
+				outsideForestDomains = ManagedDomains.GetOnPremDomainsOutsideForest(Domain)?.ToArray<string>();
+				if (outsideForestDomains != null)
 				{
-					Criteria criteria3 = new Criteria();
-					DirectoryObjectRequirementsGroupMembership.AddType.Groups(criteria3, false, DirectoryObjectRequirementsGroupMembership.GroupTypes.Include, new string[] { "local" });
-					foreach (string text2 in array3)
+					Criteria outsideForestCriteria = new Criteria();
+					DirectoryObjectRequirementsGroupMembership.AddType.Groups(outsideForestCriteria, false, DirectoryObjectRequirementsGroupMembership.GroupTypes.Include, new string[] { "local" });
+					foreach (string outsideDomain in outsideForestDomains)
 					{
-						result.DomainCriteria[text2] = criteria3;
+						result.DomainCriteria[outsideDomain] = outsideForestCriteria;
 					}
 				}
 			}
 			result.AllowedDomains.Add(Domain);
-			if (array != null)
+			if (forestDomains != null)
 			{
-				result.AllowedDomains.AddRange(array);
+				result.AllowedDomains.AddRange(forestDomains);
 			}
-			if (array3 != null)
+			if (outsideForestDomains != null)
 			{
-				result.AllowedDomains.AddRange(array3);
+				result.AllowedDomains.AddRange(outsideForestDomains);
 			}
 		}
 
 		private void CreateAddToGroupAzure(AdmDirectoryObjectRequirements result)
 		{
-			bool flag = Object.Class.Equals("group", StringComparison.OrdinalIgnoreCase);
-			bool flag2 = !flag && Object.Class.Equals("user", StringComparison.OrdinalIgnoreCase) || Object.Class.Equals("inetOrgPerson", StringComparison.OrdinalIgnoreCase);
-			bool flag3 = !flag && !flag2 && (Object.Class.Equals("adm-RoomMailbox", StringComparison.OrdinalIgnoreCase) || Object.Class.Equals("adm-EquipmentMailbox", StringComparison.OrdinalIgnoreCase));
+			bool isGroup = Object.Class.Equals("group", StringComparison.OrdinalIgnoreCase);
+			bool isUser = !isGroup && Object.Class.Equals("user", StringComparison.OrdinalIgnoreCase) || Object.Class.Equals("inetOrgPerson", StringComparison.OrdinalIgnoreCase);
+			bool isResourceMailbox = !isGroup && !isUser && (Object.Class.Equals("adm-RoomMailbox", StringComparison.OrdinalIgnoreCase) || Object.Class.Equals("adm-EquipmentMailbox", StringComparison.OrdinalIgnoreCase));
 			// New objects (empty GUID) are judged by their planned licenses. Existing ones count
 			// as recipients if they are room or equipment mailboxes, or users who are mail-enabled
 			// or have a mailbox.
-			bool flag4 = ((Object.ObjectInfo.ObjectGuid == Guid.Empty) ? WillBeExchangeOnlineRecipient(Object) : (flag3 || (flag2 && IsUserMailboxOrMailUser(Object))));
-			if (flag)
+			bool isExchangeOnlineRecipient = ((Object.ObjectInfo.ObjectGuid == Guid.Empty) ? WillBeExchangeOnlineRecipient(Object) : (isResourceMailbox || (isUser && IsUserMailboxOrMailUser(Object))));
+			if (isGroup)
 			{
-				AzureADGroupType attributeValue = AdsiHelper.GetAttributeValue<AzureADGroupType>(Object, "adm-AzureGroupType", AzureADGroupType.Unknown, false);
-				if (attributeValue == AzureADGroupType.Security)
+				AzureADGroupType azureGroupType = AdsiHelper.GetAttributeValue<AzureADGroupType>(Object, "adm-AzureGroupType", AzureADGroupType.Unknown, false);
+				if (azureGroupType == AzureADGroupType.Security)
 				{
 					Criteria criteria = new Criteria();
 					DirectoryObjectRequirementsGroupMembership.AddType.SecurityNotMailEnabledGroups(criteria);
@@ -576,15 +576,15 @@ namespace Daldalio.Adaxes.Adsi.Utils.ObjectRequirements
 					result.AllowedDomains.Add(Domain);
 					return;
 				}
-				if (attributeValue == AzureADGroupType.Distribution || attributeValue == AzureADGroupType.MailEnabledSecurity)
+				if (azureGroupType == AzureADGroupType.Distribution || azureGroupType == AzureADGroupType.MailEnabledSecurity)
 				{
-					Criteria criteria2 = new Criteria();
-					DirectoryObjectRequirementsGroupMembership.AddType.SecurityMailEnabledNotM365Groups(criteria2);
-					criteria2 = DirectoryObjectRequirementsGroupMembership.Exclude.Self(Object, criteria2);
-					criteria2 = DirectoryObjectRequirementsGroupMembership.Exclude.DynamicGroups(criteria2);
-					criteria2 = DirectoryObjectRequirementsGroupMembership.Exclude.SyncedObjectsIfObjectNotSynced(Object, criteria2);
-					result.DefaultCriteria = criteria2;
-					result.DomainCriteria[Domain] = criteria2;
+					Criteria criteria = new Criteria();
+					DirectoryObjectRequirementsGroupMembership.AddType.SecurityMailEnabledNotM365Groups(criteria);
+					criteria = DirectoryObjectRequirementsGroupMembership.Exclude.Self(Object, criteria);
+					criteria = DirectoryObjectRequirementsGroupMembership.Exclude.DynamicGroups(criteria);
+					criteria = DirectoryObjectRequirementsGroupMembership.Exclude.SyncedObjectsIfObjectNotSynced(Object, criteria);
+					result.DefaultCriteria = criteria;
+					result.DomainCriteria[Domain] = criteria;
 					result.AllowedDomains.Add(Domain);
 					return;
 				}
@@ -593,65 +593,65 @@ namespace Daldalio.Adaxes.Adsi.Utils.ObjectRequirements
 			{
 				// Exchange Online recipients may join any non-dynamic group. Other objects are
 				// limited to security groups that are not mail-enabled, plus Microsoft 365 groups.
-				if (flag4)
+				if (isExchangeOnlineRecipient)
 				{
-					Criteria criteria3 = new Criteria().AddType("group", (CriteriaItem)null);
-					criteria3 = DirectoryObjectRequirementsGroupMembership.Exclude.DynamicGroups(criteria3);
-					criteria3 = DirectoryObjectRequirementsGroupMembership.Exclude.SyncedObjectsIfObjectNotSynced(Object, criteria3);
-					result.DefaultCriteria = criteria3;
-					result.DomainCriteria[Domain] = criteria3;
+					Criteria recipientCriteria = new Criteria().AddType("group", (CriteriaItem)null);
+					recipientCriteria = DirectoryObjectRequirementsGroupMembership.Exclude.DynamicGroups(recipientCriteria);
+					recipientCriteria = DirectoryObjectRequirementsGroupMembership.Exclude.SyncedObjectsIfObjectNotSynced(Object, recipientCriteria);
+					result.DefaultCriteria = recipientCriteria;
+					result.DomainCriteria[Domain] = recipientCriteria;
 					result.AllowedDomains.Add(Domain);
 					return;
 				}
-				Criteria criteria4 = new Criteria();
-				DirectoryObjectRequirementsGroupMembership.AddType.SecurityAndM365Groups(criteria4);
-				criteria4 = DirectoryObjectRequirementsGroupMembership.Exclude.DynamicGroups(criteria4);
-				criteria4 = DirectoryObjectRequirementsGroupMembership.Exclude.SyncedObjectsIfObjectNotSynced(Object, criteria4);
-				result.DefaultCriteria = criteria4;
-				result.DomainCriteria[Domain] = criteria4;
+				Criteria criteria = new Criteria();
+				DirectoryObjectRequirementsGroupMembership.AddType.SecurityAndM365Groups(criteria);
+				criteria = DirectoryObjectRequirementsGroupMembership.Exclude.DynamicGroups(criteria);
+				criteria = DirectoryObjectRequirementsGroupMembership.Exclude.SyncedObjectsIfObjectNotSynced(Object, criteria);
+				result.DefaultCriteria = criteria;
+				result.DomainCriteria[Domain] = criteria;
 				result.AllowedDomains.Add(Domain);
 			}
 		}
 
 		private void CreateAddToGroupMulti(AdmDirectoryObjectRequirements result)
 		{
-			string text = ((Domains.Count == 1) ? Domains.ElementAt(0) : null);
-			if (!string.IsNullOrEmpty(text))
+			string singleDomain = ((Domains.Count == 1) ? Domains.ElementAt(0) : null);
+			if (!string.IsNullOrEmpty(singleDomain))
 			{
-				DirectoryType domainType = ManagedDomains.GetDomainType(text);
+				DirectoryType domainType = ManagedDomains.GetDomainType(singleDomain);
 				if (domainType == DirectoryType.OnPremise)
 				{
 					Criteria criteria = new Criteria().AddType("group", (CriteriaItem)null);
 					criteria = DirectoryObjectRequirementsGroupMembership.Exclude.DynamicGroups(criteria);
 					result.DefaultCriteria = criteria;
-					result.DomainCriteria[text] = criteria;
-					string[] array = ManagedDomains.GetDomainsFromSameForest(text, true)?.ToArray<string>();
-					if (array != null)
+					result.DomainCriteria[singleDomain] = criteria;
+					string[] forestDomains = ManagedDomains.GetDomainsFromSameForest(singleDomain, true)?.ToArray<string>();
+					if (forestDomains != null)
 					{
-						foreach (string text2 in array)
+						foreach (string forestDomain in forestDomains)
 						{
-							result.DomainCriteria[text2] = criteria;
+							result.DomainCriteria[forestDomain] = criteria;
 						}
 					}
-					string[] array3 = ManagedDomains.GetOnPremDomainsOutsideForest(text)?.ToArray<string>();
-					if (array3 != null)
+					string[] outsideForestDomains = ManagedDomains.GetOnPremDomainsOutsideForest(singleDomain)?.ToArray<string>();
+					if (outsideForestDomains != null)
 					{
-						Criteria criteria2 = new Criteria();
-						DirectoryObjectRequirementsGroupMembership.AddType.Groups(criteria2, true, DirectoryObjectRequirementsGroupMembership.GroupTypes.Include, new string[] { "local" });
-						foreach (string text3 in array3)
+						Criteria outsideForestCriteria = new Criteria();
+						DirectoryObjectRequirementsGroupMembership.AddType.Groups(outsideForestCriteria, true, DirectoryObjectRequirementsGroupMembership.GroupTypes.Include, new string[] { "local" });
+						foreach (string outsideDomain in outsideForestDomains)
 						{
-							result.DomainCriteria[text3] = criteria2;
+							result.DomainCriteria[outsideDomain] = outsideForestCriteria;
 						}
 					}
-					string[] array5 = ManagedDomains.GetAzureDomains()?.ToArray<string>();
-					if (array5 != null)
+					string[] azureDomains = ManagedDomains.GetAzureDomains()?.ToArray<string>();
+					if (azureDomains != null)
 					{
-						foreach (string text4 in array5)
+						foreach (string azureDomain in azureDomains)
 						{
-							result.DomainCriteria[text4] = criteria;
+							result.DomainCriteria[azureDomain] = criteria;
 						}
 					}
-					result.DefaultDomain = text;
+					result.DefaultDomain = singleDomain;
 					// With several on-premises objects, the allowed list is left empty while the
 					// criteria still cover the forest, outside and cloud domains.
 					result.AllowedDomains.Clear();
@@ -659,40 +659,40 @@ namespace Daldalio.Adaxes.Adsi.Utils.ObjectRequirements
 				}
 				if (domainType == DirectoryType.AzureAD)
 				{
-					Criteria criteria3 = new Criteria().AddType("group", (CriteriaItem)null);
-					criteria3 = DirectoryObjectRequirementsGroupMembership.Exclude.DynamicGroups(criteria3);
-					result.DefaultCriteria = criteria3;
-					result.DomainCriteria[text] = criteria3;
-					result.DefaultDomain = text;
+					Criteria criteria = new Criteria().AddType("group", (CriteriaItem)null);
+					criteria = DirectoryObjectRequirementsGroupMembership.Exclude.DynamicGroups(criteria);
+					result.DefaultCriteria = criteria;
+					result.DomainCriteria[singleDomain] = criteria;
+					result.DefaultDomain = singleDomain;
 					result.AllowedDomains.Clear();
-					result.AllowedDomains.Add(text);
+					result.AllowedDomains.Add(singleDomain);
 					return;
 				}
 			}
 			// Mixed or unknown domains allow any non-dynamic group with no domain limit.
-			Criteria criteria4 = new Criteria().AddType("group", (CriteriaItem)null);
-			criteria4 = DirectoryObjectRequirementsGroupMembership.Exclude.DynamicGroups(criteria4);
-			result.DefaultCriteria = criteria4;
+			Criteria anyGroupCriteria = new Criteria().AddType("group", (CriteriaItem)null);
+			anyGroupCriteria = DirectoryObjectRequirementsGroupMembership.Exclude.DynamicGroups(anyGroupCriteria);
+			result.DefaultCriteria = anyGroupCriteria;
 		}
 
 		private void AddSyncedAzureDomain(AdmDirectoryObjectRequirements result)
 		{
-			bool flag = Object.Class.Equals("group", StringComparison.OrdinalIgnoreCase);
-			bool flag2 = !flag && Object.Class.Equals("user", StringComparison.OrdinalIgnoreCase) || Object.Class.Equals("inetOrgPerson", StringComparison.OrdinalIgnoreCase);
-			bool flag3 = !flag && !flag2 && (Object.Class.Equals("adm-RoomMailbox", StringComparison.OrdinalIgnoreCase) || Object.Class.Equals("adm-EquipmentMailbox", StringComparison.OrdinalIgnoreCase));
+			bool isGroup = Object.Class.Equals("group", StringComparison.OrdinalIgnoreCase);
+			bool isUser = !isGroup && Object.Class.Equals("user", StringComparison.OrdinalIgnoreCase) || Object.Class.Equals("inetOrgPerson", StringComparison.OrdinalIgnoreCase);
+			bool isResourceMailbox = !isGroup && !isUser && (Object.Class.Equals("adm-RoomMailbox", StringComparison.OrdinalIgnoreCase) || Object.Class.Equals("adm-EquipmentMailbox", StringComparison.OrdinalIgnoreCase));
 			// Only groups, users, inetOrgPersons and room or equipment mailboxes can take cloud
 			// groups. Other classes add no synced domain.
-			if (!flag && !flag2 && !flag3)
+			if (!isGroup && !isUser && !isResourceMailbox)
 			{
 				return;
 			}
-			string[] array = ManagedDomains.GetSyncedAzureDomains(Domain)?.ToArray<string>();
-			if (array == null || array.Length == 0)
+			string[] syncedAzureDomains = ManagedDomains.GetSyncedAzureDomains(Domain)?.ToArray<string>();
+			if (syncedAzureDomains == null || syncedAzureDomains.Length == 0)
 			{
 				return;
 			}
 			Criteria criteria;
-			if (flag)
+			if (isGroup)
 			{
 				AzureADGroupType groupTypeWhenSyncedToAzure = GetGroupTypeWhenSyncedToAzure(Object);
 				if (groupTypeWhenSyncedToAzure == AzureADGroupType.Unknown)
@@ -717,26 +717,26 @@ namespace Daldalio.Adaxes.Adsi.Utils.ObjectRequirements
 				{
 					// An object not created yet is offered only the one cloud domain chosen for it
 					// at pre-create. Without pre-create info, no synced domain is added.
-					PreCreateAzureADObjectInfo @for = PreCreateAzureADObjectInfo.GetFor(Object);
+					PreCreateAzureADObjectInfo preCreateInfo = PreCreateAzureADObjectInfo.GetFor(Object);
 					if (PreCreateAzureADObjectInfo.GetFor(Object) == null)
 					{
 						return;
 					}
-					array = new string[] { @for.AzureDomain.Name };
-					willBeExchangeOnlineRecipient = WillBeExchangeOnlineRecipient(Object, @for.Tenant);
+					syncedAzureDomains = new string[] { preCreateInfo.AzureDomain.Name };
+					willBeExchangeOnlineRecipient = WillBeExchangeOnlineRecipient(Object, preCreateInfo.Tenant);
 				}
 				else
 				{
 					// An existing user or mailbox gets the synced domains only if it passes the
 					// synced-to-cloud filter for its own class.
-					Criteria criteria2 = DirectoryObjectRequirementsBase.CriteriaOps.ExcludeNotSyncedToAzure(new Criteria().AddType(Object.Class, (CriteriaItem)null));
-					if (!DirectoryObjectRequirementsBase.DoesObjectMeetCriteria(Object, criteria2))
+					Criteria syncedCriteria = DirectoryObjectRequirementsBase.CriteriaOps.ExcludeNotSyncedToAzure(new Criteria().AddType(Object.Class, (CriteriaItem)null));
+					if (!DirectoryObjectRequirementsBase.DoesObjectMeetCriteria(Object, syncedCriteria))
 					{
 						return;
 					}
 					// The recipient check also asks the synced cloud copy, since the on-premises
 					// object alone may not show the mailbox.
-					willBeExchangeOnlineRecipient = flag3 || IsUserMailboxOrMailUser(Object) || IsSyncedObjectUserMailboxOrMailUser(Object);
+					willBeExchangeOnlineRecipient = isResourceMailbox || IsUserMailboxOrMailUser(Object) || IsSyncedObjectUserMailboxOrMailUser(Object);
 				}
 				criteria = new Criteria();
 				if (willBeExchangeOnlineRecipient)
@@ -749,11 +749,11 @@ namespace Daldalio.Adaxes.Adsi.Utils.ObjectRequirements
 				}
 			}
 			criteria = DirectoryObjectRequirementsGroupMembership.Exclude.DynamicGroups(criteria);
-			foreach (string text in array)
+			foreach (string syncedDomain in syncedAzureDomains)
 			{
-				result.DomainCriteria[text] = criteria;
+				result.DomainCriteria[syncedDomain] = criteria;
 			}
-			result.AllowedDomains.AddRange(array);
+			result.AllowedDomains.AddRange(syncedAzureDomains);
 		}
 
 		private static AzureADGroupType GetGroupTypeWhenSyncedToAzure(IAdmObject obj)
@@ -773,13 +773,13 @@ namespace Daldalio.Adaxes.Adsi.Utils.ObjectRequirements
 				{
 					return AzureADGroupType.Unknown;
 				}
-				bool flag = !string.IsNullOrEmpty(AdsiHelper.GetAttributeValue<string>(obj, "mail", null, false)) || !AdsiHelper.GetAttributeValues<object>(obj, "proxyAddresses", false).IsNullOrEmpty();
-				int num;
+				bool hasAddress = !string.IsNullOrEmpty(AdsiHelper.GetAttributeValue<string>(obj, "mail", null, false)) || !AdsiHelper.GetAttributeValues<object>(obj, "proxyAddresses", false).IsNullOrEmpty();
+				int groupType;
 				try
 				{
 					// Read straight from the object so that a missing or unreadable groupType
 					// yields None instead of a default group type.
-					num = (int)obj.Get("groupType");
+					groupType = (int)obj.Get("groupType");
 				}
 				catch (Exception)
 				{
@@ -789,15 +789,15 @@ namespace Daldalio.Adaxes.Adsi.Utils.ObjectRequirements
 				// Directory. A security group becomes Security, or Both if it has mail or proxy
 				// addresses. A group without that bit becomes M365MailEnabled only when it has an
 				// address, and None otherwise.
-				if ((num & int.MinValue) != 0)
+				if ((groupType & int.MinValue) != 0)
 				{
-					if (!flag)
+					if (!hasAddress)
 					{
 						return AzureADGroupType.Security;
 					}
 					return AzureADGroupType.MailEnabledSecurity;
 				}
-				else if (!flag)
+				else if (!hasAddress)
 				{
 					return AzureADGroupType.Unknown;
 				}
@@ -807,8 +807,8 @@ namespace Daldalio.Adaxes.Adsi.Utils.ObjectRequirements
 			{
 				// A group that does not exist yet takes its cloud type from the pre-create info.
 				// Any other kind of pre-create info, or none at all, gives None.
-				PreCreateAzureADObjectInfo @for = PreCreateAzureADObjectInfo.GetFor(obj);
-				PreCreateAzureADGroupInfo preCreateAzureADGroupInfo = ((@for != null) ? (@for as PreCreateAzureADGroupInfo) : null);
+				PreCreateAzureADObjectInfo preCreateInfo = PreCreateAzureADObjectInfo.GetFor(obj);
+				PreCreateAzureADGroupInfo preCreateAzureADGroupInfo = ((preCreateInfo != null) ? (preCreateInfo as PreCreateAzureADGroupInfo) : null);
 				if (preCreateAzureADGroupInfo == null)
 				{
 					return AzureADGroupType.Unknown;
@@ -832,7 +832,7 @@ namespace Daldalio.Adaxes.Adsi.Utils.ObjectRequirements
 			{
 				return null;
 			}
-			HashSet<string> hashSet = null;
+			HashSet<string> syncedForestDomains = null;
 			if (obj != null)
 			{
 				// When an object is given, the result is narrowed to the forest that this cloud
@@ -841,20 +841,20 @@ namespace Daldalio.Adaxes.Adsi.Utils.ObjectRequirements
 				IEnumerable<string> domainsFromForestAzureObjectSyncedWith = ManagedDomains.GetDomainsFromForestAzureObjectSyncedWith(obj);
 				if (domainsFromForestAzureObjectSyncedWith != null)
 				{
-					hashSet = new HashSet<string>(domainsFromForestAzureObjectSyncedWith, StringComparer.OrdinalIgnoreCase);
+					syncedForestDomains = new HashSet<string>(domainsFromForestAzureObjectSyncedWith, StringComparer.OrdinalIgnoreCase);
 				}
 			}
-			List<string> list = new List<string>();
-			foreach (string text in syncedDomainNames)
+			List<string> syncedDomains = new List<string>();
+			foreach (string syncedDomainName in syncedDomainNames)
 			{
 				// A synced domain name is returned only when it is also a managed domain, so later
 				// lookups by these keys find a domain.
-				if ((hashSet == null || hashSet.Contains(text)) && ManagedDomains.Domains.ContainsKey(text))
+				if ((syncedForestDomains == null || syncedForestDomains.Contains(syncedDomainName)) && ManagedDomains.Domains.ContainsKey(syncedDomainName))
 				{
-					list.Add(text);
+					syncedDomains.Add(syncedDomainName);
 				}
 			}
-			return list;
+			return syncedDomains;
 		}
 
 		private void MergeCriteriaForOnPremDomains(Dictionary<string, Criteria> from, Dictionary<string, Criteria> to)
@@ -865,10 +865,10 @@ namespace Daldalio.Adaxes.Adsi.Utils.ObjectRequirements
 			}
 			// Only on-premises domains are merged. Entries for cloud domains keep the cloud rules
 			// that were already worked out.
-			HashSet<string> hashSet = new HashSet<string>(ManagedDomains.GetOnPremDomains() ?? Array.Empty<string>(), StringComparer.OrdinalIgnoreCase);
+			HashSet<string> onPremDomains = new HashSet<string>(ManagedDomains.GetOnPremDomains() ?? Array.Empty<string>(), StringComparer.OrdinalIgnoreCase);
 			foreach (KeyValuePair<string, Criteria> keyValuePair in from)
 			{
-				if (hashSet.Contains(keyValuePair.Key))
+				if (onPremDomains.Contains(keyValuePair.Key))
 				{
 					Criteria value = keyValuePair.Value;
 					if (value != null && !value.HasNoRestriction())
@@ -995,12 +995,12 @@ namespace Daldalio.Adaxes.Adsi.Utils.ObjectRequirements
 
 			public static void Persons(Criteria criteria)
 			{
-				string[] array = new string[] { "contact", "person", "organizationalPerson" };
-				for (int i = 0; i < array.Length; i++)
+				string[] personTypes = new string[] { "contact", "person", "organizationalPerson" };
+				for (int i = 0; i < personTypes.Length; i++)
 				{
 					// Persons are allowed only with an empty objectSid, which keeps security
 					// principals out of this type entry.
-					criteria.AddType(array[i], SimpleCriteriaItem.CreateEmpty("objectSid", true));
+					criteria.AddType(personTypes[i], SimpleCriteriaItem.CreateEmpty("objectSid", true));
 				}
 			}
 
@@ -1197,8 +1197,8 @@ namespace Daldalio.Adaxes.Adsi.Utils.ObjectRequirements
 			{
 				// Groups with dynamic membership are removed for the "group" type by AND-ing this
 				// item with the given criteria.
-				Criteria criteria2 = new Criteria().AddType("group", SimpleCriteriaItem.CreateNotEqual("adm-AzureDynamicMembership", true));
-				return criteria.And(criteria2, true);
+				Criteria notDynamicCriteria = new Criteria().AddType("group", SimpleCriteriaItem.CreateNotEqual("adm-AzureDynamicMembership", true));
+				return criteria.And(notDynamicCriteria, true);
 			}
 
 			public static Criteria SyncedObjectsIfObjectNotSynced(IAdmObject obj, Criteria criteria)
@@ -1211,11 +1211,11 @@ namespace Daldalio.Adaxes.Adsi.Utils.ObjectRequirements
 				{
 					return criteria.Clone();
 				}
-				Criteria criteria2 = new Criteria();
+				Criteria notSyncedCriteria = new Criteria();
 				// For an object that is not synced, any synced target is dropped:
 				// onPremisesSyncEnabled must not be true on any object type ("*").
-				criteria2.AddType("*", SimpleCriteriaItem.CreateNotEqual("onPremisesSyncEnabled", true));
-				return criteria2.And(criteria, true);
+				notSyncedCriteria.AddType("*", SimpleCriteriaItem.CreateNotEqual("onPremisesSyncEnabled", true));
+				return notSyncedCriteria.And(criteria, true);
 			}
 
 			public static Criteria Self(IAdmObject self, Criteria criteria)
