@@ -107,7 +107,7 @@ namespace Daldalio.Adaxes.Adsi.Utils.ObjectRequirements
 			string[] forestDomains = ManagedDomains.GetDomainsFromSameForest(Domain, true).ToArray<string>();
 			// Bit 2 marks a global group. It takes accounts, persons and global groups of its own
 			// domain only. Other domains of the forest may add only persons.
-			if ((groupType & 2) != 0)
+			if ((groupType & (int)ADS_GROUP_TYPE_ENUM.ADS_GROUP_TYPE_GLOBAL_GROUP) != 0)
 			{
 				Criteria criteria = new Criteria();
 				DirectoryObjectRequirementsGroupMembership.AddType.Accounts(criteria);
@@ -135,7 +135,7 @@ namespace Daldalio.Adaxes.Adsi.Utils.ObjectRequirements
 			// Bit 4 marks a domain-local group. It takes accounts, persons and any non-system
 			// group from its own domain; global and universal groups, accounts and persons from
 			// the forest; and accounts and global or universal groups from outside the forest.
-			if ((groupType & 4) != 0)
+			if ((groupType & (int)ADS_GROUP_TYPE_ENUM.ADS_GROUP_TYPE_DOMAIN_LOCAL_GROUP) != 0)
 			{
 				Criteria criteria = new Criteria();
 				DirectoryObjectRequirementsGroupMembership.AddType.Accounts(criteria);
@@ -176,7 +176,7 @@ namespace Daldalio.Adaxes.Adsi.Utils.ObjectRequirements
 			// Bit 8 marks a universal group. One set of criteria serves the whole forest. Only the
 			// copy used for the group's own domain hides the group itself, so other domains can
 			// still list an object with the same GUID.
-			if ((groupType & 8) != 0)
+			if ((groupType & (int)ADS_GROUP_TYPE_ENUM.ADS_GROUP_TYPE_UNIVERSAL_GROUP) != 0)
 			{
 				Criteria criteria = new Criteria();
 				DirectoryObjectRequirementsGroupMembership.AddType.Accounts(criteria);
@@ -412,7 +412,7 @@ namespace Daldalio.Adaxes.Adsi.Utils.ObjectRequirements
 			int groupType = AdsiHelper.GetAttributeValue<int>(Object, "groupType", 0, false);
 			// A global group may join any group in its own domain; domain-local or universal
 			// groups elsewhere in the forest; and only domain-local groups outside the forest.
-			if ((groupType & 2) != 0)
+			if ((groupType & (int)ADS_GROUP_TYPE_ENUM.ADS_GROUP_TYPE_GLOBAL_GROUP) != 0)
 			{
 				Criteria criteria = new Criteria();
 				DirectoryObjectRequirementsGroupMembership.AddType.Groups(criteria, false, DirectoryObjectRequirementsGroupMembership.GroupTypes.Include, Array.Empty<string>());
@@ -450,7 +450,7 @@ namespace Daldalio.Adaxes.Adsi.Utils.ObjectRequirements
 					return;
 				}
 			}
-			else if ((groupType & 4) != 0)
+			else if ((groupType & (int)ADS_GROUP_TYPE_ENUM.ADS_GROUP_TYPE_DOMAIN_LOCAL_GROUP) != 0)
 			{
 				Criteria criteria = new Criteria();
 				DirectoryObjectRequirementsGroupMembership.AddType.Groups(criteria, true, DirectoryObjectRequirementsGroupMembership.GroupTypes.Include, new string[] { "local" });
@@ -460,7 +460,7 @@ namespace Daldalio.Adaxes.Adsi.Utils.ObjectRequirements
 				result.AllowedDomains.Add(Domain);
 				return;
 			}
-			else if ((groupType & 8) != 0)
+			else if ((groupType & (int)ADS_GROUP_TYPE_ENUM.ADS_GROUP_TYPE_UNIVERSAL_GROUP) != 0)
 			{
 				Criteria criteria = new Criteria();
 				DirectoryObjectRequirementsGroupMembership.AddType.Groups(criteria, false, DirectoryObjectRequirementsGroupMembership.GroupTypes.Include, new string[] { "local", "universal" });
