@@ -2241,9 +2241,9 @@ namespace Daldalio.Adaxes.Adsi.Exchange.PowerShellApi
 
                     public override void EnsurePropertiesExist(IDirectorySchema schema)
                     {
-                        var exchAttributeType = schema.TryGetAttributeType(usersLdapPropertyName);
-                        var exchAttributeType2 = schema.TryGetAttributeType(groupsLdapPropertyName);
-                        if (exchAttributeType == null || exchAttributeType2 == null)
+                        var usersAttributeType = schema.TryGetAttributeType(usersLdapPropertyName);
+                        var groupsAttributeType = schema.TryGetAttributeType(groupsLdapPropertyName);
+                        if (usersAttributeType == null || groupsAttributeType == null)
                         {
                             throw new UnwillingToPerformException(
                                 string.Format(
