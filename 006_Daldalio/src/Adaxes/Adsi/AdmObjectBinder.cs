@@ -169,8 +169,7 @@ namespace Daldalio.Adaxes.Adsi
 
             // objectGuid and objectClass are always requested, since the search-result overload
             // needs both to build the object info and to pick the concrete type.
-            IAdmObject result = AdmObjectBinder.BindToObject(AdmObjectLocator.Instance.Locate(adsPath, clientContext, pipelined, AdsiHelper.MergeAttributeNames(requiredAttributes, "objectGuid", "objectClass")), clientContext, pipelined);
-            return result;
+            return AdmObjectBinder.BindToObject(AdmObjectLocator.Instance.Locate(adsPath, clientContext, pipelined, AdsiHelper.MergeAttributeNames(requiredAttributes, "objectGuid", "objectClass")), clientContext, pipelined);
         }
 
         /// <summary>

@@ -58,8 +58,7 @@ namespace Daldalio.Adaxes.Adsi
             ClientContext clientContext = logonSession.GetClientContext(new ClientContextParams { ClientVersion = ClientVersionHolder.Get() });
 
             // Paths from this entry point are always bound pipelined.
-            object result = AdmObjectBinder.BindToObject(adsPath, clientContext, true, null);
-            return result;
+            return AdmObjectBinder.BindToObject(adsPath, clientContext, true, null);
         }
 
         /// <summary>
