@@ -437,8 +437,7 @@ namespace Daldalio.Adaxes.Adsi.Microsoft365
 
       var paramsForPSOnlineExecutor = new ExchangeOnlinePSCommandExecutorParams(Guid.Parse(appCredential.TenantId),
         GetInitialDomainName(organization.VerifiedDomains), tenantCredentials, new M365NationalCloudInfo(nationalCloud.NationalCloud));
-      var result = new M365TenantAppRightsValidator(appCredential.AppId, adClient, paramsForPSOnlineExecutor);
-      return result;
+      return new M365TenantAppRightsValidator(appCredential.AppId, adClient, paramsForPSOnlineExecutor);
     }
 
     public override string GetAppDisplayName(string appId)
@@ -612,8 +611,7 @@ namespace Daldalio.Adaxes.Adsi.Microsoft365
       const string numbers = "23456789";
 
       // Minimum and maximum length are both set to length, so the result is exactly that long.
-      string res = PasswordGenerator.Generate(length, length, upperCase, lowercase, special, numbers, null);
-      return res;
+      return PasswordGenerator.Generate(length, length, upperCase, lowercase, special, numbers, null);
     }
 
     private Dictionary<string, Guid> GetServiceName2GuidMap()
