@@ -344,8 +344,7 @@ namespace Daldalio.Adaxes.Adsi.Scripting
         {
             ExceptionHelper.ThrowIfNullOrEmpty(dn, "dn");
 
-            var value = AdsiHelper.GetObjectDomain(new Ldap.DN(dn));
-            return value;
+            return AdsiHelper.GetObjectDomain(new Ldap.DN(dn));
         }
 
         public string GetDomainController(string domain)
