@@ -116,7 +116,7 @@ namespace Daldalio.Adaxes.Adsi
       {
          AdsPropertyEntry entry = new AdsPropertyEntry(name, ADSTYPEENUM.ADSTYPE_CASE_IGNORE_STRING, default(ADS_PROPERTY_OPERATION_ENUM), new object[1]
          {
-            (object) value
+            value
          });
          // The new entry is stored without cloning and replaces any cached entry of the same name,
          // so later reads return this value instead of one from the directory.
@@ -136,7 +136,7 @@ namespace Daldalio.Adaxes.Adsi
       {
          AdsPropertyEntry entry = new AdsPropertyEntry(name, ADSTYPEENUM.ADSTYPE_OCTET_STRING, default(ADS_PROPERTY_OPERATION_ENUM), new object[1]
          {
-            (object) value.ToByteArray()
+            value.ToByteArray()
          });
          this.PropertyList.SetEntryWithoutCloning(entry);
       }
