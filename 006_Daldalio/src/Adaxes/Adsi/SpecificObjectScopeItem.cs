@@ -41,16 +41,16 @@ internal class SpecificObjectScopeItem : ScopeItem
     {
         // At most one DN can match, so the loop stops at the first one. Duplicate DNs in the input
         // yield a single entry.
-        List<string> list = new List<string>(1);
-        foreach (string dN in dns)
+        List<string> matchingDns = new List<string>(1);
+        foreach (string dn in dns)
         {
-            if (objectDN.Equals(new DN(dN)))
+            if (objectDN.Equals(new DN(dn)))
             {
-                list.Add(dN);
+                matchingDns.Add(dn);
                 break;
             }
         }
-        return list;
+        return matchingDns;
     }
 
     public override bool IsInScope(IAdmObject obj, ActivityScopeCalculationContext context)
@@ -86,9 +86,9 @@ internal class SpecificObjectScopeItem : ScopeItem
                 DNRecover = new AdmObjectDNRecover(admObject),
                 ClientContext = clientContext
             };
-            ISearchResultSource obj = connector.CreateSearchResultSource(admObject.ObjectInfo.Path, operationContext);
-            obj.SearchScope = ADS_SCOPEENUM.ADS_SCOPE_BASE;
-            return obj;
+            ISearchResultSource searchResultSource = connector.CreateSearchResultSource(admObject.ObjectInfo.Path, operationContext);
+            searchResultSource.SearchScope = ADS_SCOPEENUM.ADS_SCOPE_BASE;
+            return searchResultSource;
         }
         catch (COMException)
         {
