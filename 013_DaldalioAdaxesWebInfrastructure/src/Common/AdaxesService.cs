@@ -521,28 +521,28 @@ namespace Daldalio.Adaxes.Web.Infrastructure.Common
                 {
                     // The suffixes are sorted in place ignoring case, then ordered again with the
                     // default comparer when assigned.
-                    var upnSuffixes = ((IAdmManagedDomainInfo)admDomainInfo).UpnSuffixes ?? Array.Empty<string>();
+                    var upnSuffixes = admDomainInfo.UpnSuffixes ?? Array.Empty<string>();
                     // Null suffix lists become empty arrays so sorting and the ordering below
                     // never see null.
                     Array.Sort(upnSuffixes, StringComparer.OrdinalIgnoreCase);
 
                     var managedDomain = new ManagedDomainInfo
                     {
-                        Guid = new Guid(((IAdmManagedDomainInfo)admDomainInfo).Guid),
-                        Name = ((IAdmManagedDomainInfo)admDomainInfo).Name,
-                        DisplayName = GetDomainDisplayName((IAdmManagedDomainInfo)admDomainInfo, serviceContext),
-                        NetbiosName = ((IAdmManagedDomainInfo)admDomainInfo).NetbiosName,
-                        ForestName = ((IAdmManagedDomainInfo)admDomainInfo).Forest,
+                        Guid = new Guid(admDomainInfo.Guid),
+                        Name = admDomainInfo.Name,
+                        DisplayName = GetDomainDisplayName(admDomainInfo, serviceContext),
+                        NetbiosName = admDomainInfo.NetbiosName,
+                        ForestName = admDomainInfo.Forest,
                         Status = admDomainInfo.DomainStatus,
-                        DefaultNamingContext = ((IAdmManagedDomainInfo)admDomainInfo).DefaultNamingContext,
-                        Mode = (DomainFunctionalLevel)((IAdmManagedDomainInfo)admDomainInfo).Mode,
-                        ForestMode = (ForestFunctionalLevel)((IAdmManagedDomainInfo)admDomainInfo).ForestMode,
-                        AvailableExchangeOrganizationTypes = (Daldalio.Adaxes.Models.Directory.Exchange.ExchangeOrgTypes)((IAdmManagedDomainInfo)admDomainInfo).AvailableExchangeOrganizationTypes,
-                        IsRecycleBinEnabled = IsRecycleBinEnabled(((IAdmManagedDomainInfo)admDomainInfo).Name),
-                        DomainType = ((IAdmManagedDomainInfo)admDomainInfo).DomainType,
-                        DefaultUpnSuffix = ((IAdmManagedDomainInfo)admDomainInfo).DefaultUpnSuffix,
+                        DefaultNamingContext = admDomainInfo.DefaultNamingContext,
+                        Mode = (DomainFunctionalLevel)admDomainInfo.Mode,
+                        ForestMode = (ForestFunctionalLevel)admDomainInfo.ForestMode,
+                        AvailableExchangeOrganizationTypes = (Daldalio.Adaxes.Models.Directory.Exchange.ExchangeOrgTypes)admDomainInfo.AvailableExchangeOrganizationTypes,
+                        IsRecycleBinEnabled = IsRecycleBinEnabled(admDomainInfo.Name),
+                        DomainType = admDomainInfo.DomainType,
+                        DefaultUpnSuffix = admDomainInfo.DefaultUpnSuffix,
                         UpnSuffixes = upnSuffixes.OrderBy(x => x).ToArray(),
-                        SyncedDomainNames = ((IAdmManagedDomainInfo)admDomainInfo).SyncedDomainNames ?? Array.Empty<string>(),
+                        SyncedDomainNames = admDomainInfo.SyncedDomainNames ?? Array.Empty<string>(),
                         HasAssociatedM365Tenants = admDomainInfo.HasAssociatedM365Tenants
                     };
                     list.Add(managedDomain);
