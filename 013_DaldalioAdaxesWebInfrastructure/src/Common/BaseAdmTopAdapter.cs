@@ -146,7 +146,7 @@ namespace Daldalio.Adaxes.Web.Infrastructure.Common
             
             try
             {
-                var entry = (IADsPropertyEntry)((IADsPropertyList)propertyList).Item(propertyName);
+                var entry = (IADsPropertyEntry)propertyList.Item(propertyName);
                 if (!convertValues)
                 {
                     var result = AdsPropertyEntry.ExtractRawValues<T>(entry, false);
@@ -187,11 +187,11 @@ namespace Daldalio.Adaxes.Web.Infrastructure.Common
             {
                 if (propertyNames == null || propertyNames.Length == 0)
                 {
-                    ((IADs)AdapteeAsTop).GetInfo();
+                    AdapteeAsTop.GetInfo();
                 }
                 else
                 {
-                    ((IADs)AdapteeAsTop).GetInfoEx(propertyNames, 0);
+                    AdapteeAsTop.GetInfoEx(propertyNames, 0);
                 }
             }
             catch (System.Runtime.InteropServices.COMException exception)
@@ -207,11 +207,11 @@ namespace Daldalio.Adaxes.Web.Infrastructure.Common
             {
                 if (propertyNames == null || propertyNames.Length == 0)
                 {
-                    ((IADs)AdapteeAsTop).GetInfo();
+                    AdapteeAsTop.GetInfo();
                 }
                 else
                 {
-                    ((IADs)AdapteeAsTop).GetInfoEx(propertyNames, 0);
+                    AdapteeAsTop.GetInfoEx(propertyNames, 0);
                 }
             }
             catch (System.Runtime.InteropServices.COMException exception)
@@ -283,7 +283,7 @@ namespace Daldalio.Adaxes.Web.Infrastructure.Common
         {
             ExceptionHelper.ThrowIfNull(admObj, nameof(admObj));
 
-            AdsPath adsPath = new AdsPath(((IADs)admObj).ADsPath);
+            AdsPath adsPath = new AdsPath(admObj.ADsPath);
             if (adsPath.PathType == AdsPathType.DN)
             {
                 return adsPath.DN;

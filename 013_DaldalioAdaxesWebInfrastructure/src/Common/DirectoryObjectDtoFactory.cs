@@ -980,7 +980,7 @@ namespace Daldalio.Adaxes.Web.Infrastructure.Common
 				{
 					var binaryBlobDto = (BinaryBlobDto)data.Value[i].Value;
 					BinaryDataProviderId provider = BinaryDataSourceApprovalValue.CreateProviderId(requestId, data.Property, i);
-					data.Value[i].Value = (object)context.BinaryUtils.CreateBlobPreview(binaryBlobDto, provider);
+					data.Value[i].Value = context.BinaryUtils.CreateBlobPreview(binaryBlobDto, provider);
 				}
 			}
 			return data;

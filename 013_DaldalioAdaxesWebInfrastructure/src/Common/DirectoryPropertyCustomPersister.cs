@@ -40,7 +40,7 @@ namespace Daldalio.Adaxes.Web.Infrastructure.Common
             try
             {
                 T[] values = AdsPropertyEntry.ExtractRawValues<T>(
-                    (IADsPropertyEntry)((IADsPropertyList)propertyList).Item(propertyName), false);
+                    (IADsPropertyEntry)propertyList.Item(propertyName), false);
                 return values != null && values.Length > 0
                     ? values[0]
                     : default(T);
