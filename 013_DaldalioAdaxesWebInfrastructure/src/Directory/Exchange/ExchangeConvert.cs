@@ -760,7 +760,7 @@ namespace Daldalio.Adaxes.Web.Infrastructure.Directory.Exchange
             // General
             if (modifications.AsResource.AddressBookPolicy != null)
             {
-                admProps.AddressBookPolicy = (IAdmObjectReference)FromExchangeConfigObjectId(modifications.AsResource.AddressBookPolicy.Value, ExchangeConfigObjectIdType.Name);
+                admProps.AddressBookPolicy = FromExchangeConfigObjectId(modifications.AsResource.AddressBookPolicy.Value, ExchangeConfigObjectIdType.Name);
             }
 
             var resourceCapacity = modifications.AsResource.ResourceCapacity;
@@ -913,7 +913,7 @@ namespace Daldalio.Adaxes.Web.Infrastructure.Directory.Exchange
             }
             if (modifications.AsGroup.ExpansionServer != null)
             {
-                admProps.ExpansionServer = (IAdmObjectReference)FromExchangeConfigObjectId(modifications.AsGroup.ExpansionServer.Value, ExchangeConfigObjectIdType.Name);
+                admProps.ExpansionServer = FromExchangeConfigObjectId(modifications.AsGroup.ExpansionServer.Value, ExchangeConfigObjectIdType.Name);
             }
         }
 
@@ -1145,9 +1145,9 @@ namespace Daldalio.Adaxes.Web.Infrastructure.Directory.Exchange
         private void ModifyMailboxStorageQuotasAdmParameters(IAdmExchangeStorageQuotas admValue, ExchangeStorageQuotasDto value)
         {
             admValue.UseDatabaseQuotaDefaults = value.UseDatabaseDefaults.GetValueOrDefault();
-            admValue.IssueWarningQuota = (IAdmByteQuantifiedSize)adsiConvert.ToAdmByteQuantifiedSizeKb(value.IssueWarning);
-            admValue.ProhibitSendQuota = (IAdmByteQuantifiedSize)adsiConvert.ToAdmByteQuantifiedSizeKb(value.ProhibitSend);
-            admValue.ProhibitSendReceiveQuota = (IAdmByteQuantifiedSize)adsiConvert.ToAdmByteQuantifiedSizeKb(value.ProhibitSendReceive);
+            admValue.IssueWarningQuota = adsiConvert.ToAdmByteQuantifiedSizeKb(value.IssueWarning);
+            admValue.ProhibitSendQuota = adsiConvert.ToAdmByteQuantifiedSizeKb(value.ProhibitSend);
+            admValue.ProhibitSendReceiveQuota = adsiConvert.ToAdmByteQuantifiedSizeKb(value.ProhibitSendReceive);
         }
 
         /// <summary>
@@ -1217,28 +1217,28 @@ namespace Daldalio.Adaxes.Web.Infrastructure.Directory.Exchange
             if (mailboxParameters.SharingPolicy != null)
             {
                 admMailboxParameters.SharingPolicy =
-                    (IAdmObjectReference)FromExchangeConfigObjectId(mailboxParameters.SharingPolicy, ExchangeConfigObjectIdType.Name);
+                    FromExchangeConfigObjectId(mailboxParameters.SharingPolicy, ExchangeConfigObjectIdType.Name);
             }
 
             // RBAC
             if (mailboxParameters.RoleAssignmentPolicy != null)
             {
                 admMailboxParameters.RoleAssignmentPolicy =
-                    (IAdmObjectReference)FromExchangeConfigObjectId(mailboxParameters.RoleAssignmentPolicy, ExchangeConfigObjectIdType.Name);
+                    FromExchangeConfigObjectId(mailboxParameters.RoleAssignmentPolicy, ExchangeConfigObjectIdType.Name);
             }
 
             // MRM
             if (mailboxParameters.RetentionPolicy != null)
             {
                 admMailboxParameters.RetentionPolicy =
-                    (IAdmObjectReference)FromExchangeConfigObjectId(mailboxParameters.RetentionPolicy.Value, ExchangeConfigObjectIdType.Name);
+                    FromExchangeConfigObjectId(mailboxParameters.RetentionPolicy.Value, ExchangeConfigObjectIdType.Name);
             }
 
             // Address Book policy
             if (mailboxParameters.AddressBookPolicy != null)
             {
                 admMailboxParameters.AddressBookPolicy =
-                    (IAdmObjectReference)FromExchangeConfigObjectId(mailboxParameters.AddressBookPolicy.Value, ExchangeConfigObjectIdType.Name);
+                    FromExchangeConfigObjectId(mailboxParameters.AddressBookPolicy.Value, ExchangeConfigObjectIdType.Name);
             }
         }
 
@@ -1330,7 +1330,7 @@ namespace Daldalio.Adaxes.Web.Infrastructure.Directory.Exchange
             if (modifications.MobileDevicesPolicy != null)
             {
                 var belriLor = GetAdmFeature<IAdmExchangeMailboxBelriLorFeature>(features, ADM_EXCHANGE_MAILBOXFEATURETYPE_ENUM.ADM_EXCHANGE_MAILBOXFEATURETYPE_BELRILOR);
-                belriLor.Policy = (IAdmObjectReference)FromExchangeConfigObjectId(modifications.MobileDevicesPolicy.Value, ExchangeConfigObjectIdType.Name);
+                belriLor.Policy = FromExchangeConfigObjectId(modifications.MobileDevicesPolicy.Value, ExchangeConfigObjectIdType.Name);
                 // Both modification flags are set, otherwise the assigned policy would not be
                 // written.
                 belriLor.PolicyModificationEnabled = true;
@@ -1519,7 +1519,7 @@ namespace Daldalio.Adaxes.Web.Infrastructure.Directory.Exchange
             protected override void FromDtoParams(ExchangeMailboxFeatureDto feature, IAdmExchangeMailboxOwaFeature admFeature)
             {
                 var prms = feature.GetParamsAs<ExchangeMailboxFeatureOutlookOnWebParamsDto>();
-                admFeature.Policy = (IAdmObjectReference)ExchangeConvert.FromExchangeConfigObjectId(prms.Policy, ExchangeConfigObjectIdType.Name);
+                admFeature.Policy = ExchangeConvert.FromExchangeConfigObjectId(prms.Policy, ExchangeConfigObjectIdType.Name);
                 admFeature.PolicyModificationEnabled = true;
                 admFeature.ParametersModificationsEnabled = true;
             }
@@ -1602,7 +1602,7 @@ namespace Daldalio.Adaxes.Web.Infrastructure.Directory.Exchange
 
                 return new AdmExchangeEnableUMMailboxParams
                 {
-                    Policy = (IAdmObjectReference)ExchangeConvert.FromExchangeConfigObjectId(prms.Policy, ExchangeConfigObjectIdType.Guid),
+                    Policy = ExchangeConvert.FromExchangeConfigObjectId(prms.Policy, ExchangeConfigObjectIdType.Guid),
                     E164Address = prms.E164Address,
                     SipResourceIdentifier = prms.SipResourceId,
                     Extension = prms.Extension,
@@ -1631,11 +1631,11 @@ namespace Daldalio.Adaxes.Web.Infrastructure.Directory.Exchange
                     admFeature.PinResetParameters = pinPrms;
                 }
 
-                admFeature.Policy = (IAdmObjectReference)ExchangeConvert.FromExchangeConfigObjectId(prms.Policy, ExchangeConfigObjectIdType.Guid);
+                admFeature.Policy = ExchangeConvert.FromExchangeConfigObjectId(prms.Policy, ExchangeConfigObjectIdType.Guid);
                 admFeature.OperatorNumber = prms.OperatorExtension;
                 // OverrideOldValues is true on the built collection, so the edited extensions
                 // replace the stored ones. A null array writes an empty list.
-                admFeature.Extensions = (IAdmExchangeUMProxyAddressModificationCollection)ExchangeConvert.ConvertToAdmUmProxyAddresses(prms.Extensions);
+                admFeature.Extensions = ExchangeConvert.ConvertToAdmUmProxyAddresses(prms.Extensions);
 
                 if (prms.Options != null)
                 {
@@ -1695,8 +1695,8 @@ namespace Daldalio.Adaxes.Web.Infrastructure.Directory.Exchange
                 var prms = feature.GetParamsAs<ExchangeMailboxFeatureArchiveParamsDto>();
 
                 admFeature.ArchiveName = prms.ArchiveName;
-                admFeature.ArchiveWarningQuota = (IAdmByteQuantifiedSize)Convert.adsiConvert.ToAdmByteQuantifiedSizeKb(prms.WarningQuota);
-                admFeature.ArchiveQuota = (IAdmByteQuantifiedSize)Convert.adsiConvert.ToAdmByteQuantifiedSizeKb(prms.Quota);
+                admFeature.ArchiveWarningQuota = Convert.adsiConvert.ToAdmByteQuantifiedSizeKb(prms.WarningQuota);
+                admFeature.ArchiveQuota = Convert.adsiConvert.ToAdmByteQuantifiedSizeKb(prms.Quota);
                 admFeature.ParametersModificationsEnabled = true;
             }
         }
@@ -1936,13 +1936,13 @@ namespace Daldalio.Adaxes.Web.Infrastructure.Directory.Exchange
                 {
                     if (deliveryOptions.ForwardTo.Value is ExchangeForwardToObjectDto objectForwardingAddress)
                     {
-                        admDeliveryOptions.ForwardingAddress = (IAdmObjectReference)ConvertToAdmObjectRef(objectForwardingAddress.Object);
+                        admDeliveryOptions.ForwardingAddress = ConvertToAdmObjectRef(objectForwardingAddress.Object);
                         admDeliveryOptions.DeliverToMailboxAndForward = objectForwardingAddress.KeepCopy;
                     }
                     else if (deliveryOptions.ForwardTo.Value is ExchangeForwardToEmailDto emailForwardingAddress)
                     {
                         admDeliveryOptions.ForwardingAddress =
-                            (IAdmObjectReference)AdmObjectReference.CreateFromCustomId(
+                            AdmObjectReference.CreateFromCustomId(
                                 new AdmObjectReferenceCustomId("ExternalSmtpAddress", emailForwardingAddress.Email).ToString());
                         admDeliveryOptions.DeliverToMailboxAndForward = emailForwardingAddress.KeepCopy;
                     }
@@ -2039,12 +2039,12 @@ namespace Daldalio.Adaxes.Web.Infrastructure.Directory.Exchange
                 // with the flag set clears the limit.
                 if (msgSizeRestrictions.MaxReceiveSizeModificationEnabled)
                 {
-                    admMsgSizeRestrictions.MaxReceiveSize = (IAdmByteQuantifiedSize)adsiConvert.ToAdmByteQuantifiedSizeKb(msgSizeRestrictions.MaxReceiveSize?.ToLong());
+                    admMsgSizeRestrictions.MaxReceiveSize = adsiConvert.ToAdmByteQuantifiedSizeKb(msgSizeRestrictions.MaxReceiveSize?.ToLong());
                 }
 
                 if (msgSizeRestrictions.MaxSendSizeModificationEnabled)
                 {
-                    admMsgSizeRestrictions.MaxSendSize = (IAdmByteQuantifiedSize)adsiConvert.ToAdmByteQuantifiedSizeKb(msgSizeRestrictions.MaxSendSize?.ToLong());
+                    admMsgSizeRestrictions.MaxSendSize = adsiConvert.ToAdmByteQuantifiedSizeKb(msgSizeRestrictions.MaxSendSize?.ToLong());
                 }
             }
         }
@@ -2067,7 +2067,7 @@ namespace Daldalio.Adaxes.Web.Infrastructure.Directory.Exchange
             {
                 foreach (var dto in umProxyAddresses)
                 {
-                    result.Add(ADS_PROPERTY_OPERATION_ENUM.ADS_PROPERTY_APPEND, (IAdmExchangeUMProxyAddress)(AdmExchangeUMProxyAddress)ConvertToAdmProxyAddress(dto));
+                    result.Add(ADS_PROPERTY_OPERATION_ENUM.ADS_PROPERTY_APPEND, (AdmExchangeUMProxyAddress)ConvertToAdmProxyAddress(dto));
                 }
             }
 
@@ -2093,7 +2093,7 @@ namespace Daldalio.Adaxes.Web.Infrastructure.Directory.Exchange
             {
                 foreach (var addressDto in proxyAddresses)
                 {
-                    addressesRef.Add(ADS_PROPERTY_OPERATION_ENUM.ADS_PROPERTY_APPEND, (IAdmExchangeProxyAddress)ConvertToAdmProxyAddress(addressDto));
+                    addressesRef.Add(ADS_PROPERTY_OPERATION_ENUM.ADS_PROPERTY_APPEND, ConvertToAdmProxyAddress(addressDto));
                 }
             }
 
