@@ -92,7 +92,7 @@ public class AggregateAllowedOperations
         {
             // Passing null asks the back-end whether any property at all may be modified, rather
             // than one named property.
-            bool result = ((IAdmAggregateAllowedOperationsInfo)Adaptee).CanPropertyBeModified(null);
+            bool result = Adaptee.CanPropertyBeModified(null);
             Context.Logger.Trace(LogStrings.ExitMethodTemplate,
                 nameof(IAdmAggregateAllowedOperationsInfo) + "." + nameof(Adaptee.CanPropertyBeModified));
 
@@ -112,7 +112,7 @@ public class AggregateAllowedOperations
             nameof(IAdmAggregateAllowedOperationsInfo) + "." + nameof(CanAnyObjectBeRenamed));
         try
         {
-            bool result = ((IAdmAggregateAllowedOperationsInfo)Adaptee).CanAnyObjectBeRenamed();
+            bool result = Adaptee.CanAnyObjectBeRenamed();
             Context.Logger.Trace(LogStrings.ExitMethodTemplate,
                 nameof(IAdmAggregateAllowedOperationsInfo) + "." + nameof(CanAnyObjectBeRenamed));
 
@@ -140,7 +140,7 @@ public class AggregateAllowedOperations
             string[] rightsGuids;
             try
             {
-                rightsGuids = ((IAdmAggregateAllowedOperationsInfo2)Adaptee).GetGrantedExtendedRights();
+                rightsGuids = Adaptee.GetGrantedExtendedRights();
                 Context.Logger.Trace(LogStrings.ExitMethodTemplate,
                     nameof(IAdmAggregateAllowedOperationsInfo) + "." + nameof(Adaptee.GetGrantedExtendedRights));
             }

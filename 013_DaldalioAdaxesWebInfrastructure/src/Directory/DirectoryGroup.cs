@@ -85,7 +85,7 @@ public class DirectoryGroup : DirectoryObject<IAdmGroup>, IDirectoryGroup
 
         // The add runs through the safe task wrapper, so failures come back in the operation
         // result rather than as a thrown exception.
-        Task<OperationResult> operation = ExecuteTaskSafe(() => ((IADsGroup)Adaptee).Add(memberPath.ToString()),
+        Task<OperationResult> operation = ExecuteTaskSafe(() => Adaptee.Add(memberPath.ToString()),
             nameof(IADsGroup) + "." + nameof(IADsGroup.Add));
 
         return operation;
@@ -98,7 +98,7 @@ public class DirectoryGroup : DirectoryObject<IAdmGroup>, IDirectoryGroup
 
         var memberPath = new AdsPath(member.GetObjectGuid());
 
-        Task<OperationResult> operation = ExecuteTaskSafe(() => ((IADsGroup)Adaptee).Remove(memberPath.ToString()),
+        Task<OperationResult> operation = ExecuteTaskSafe(() => Adaptee.Remove(memberPath.ToString()),
             nameof(IADsGroup) + "." + nameof(IADsGroup.Remove));
 
         return operation;

@@ -33,7 +33,7 @@ public class PasswordUtils : BaseAdmTopAdapter<IAdmPasswordOps>, IPasswordOps
 		var obj = ((IRawAdapteeProvider<IAdmTop>)user).Adaptee;
 
 		return PasswordRequirementsFactory.CreateForChangePassword(
-			Adaptee.GetPasswordPolicyInfoForUser((IADs)obj),
+			Adaptee.GetPasswordPolicyInfoForUser(obj),
 			obj
 		);
 	}
@@ -45,7 +45,7 @@ public class PasswordUtils : BaseAdmTopAdapter<IAdmPasswordOps>, IPasswordOps
 		var obj = ((IRawAdapteeProvider<IAdmTop>)user).Adaptee;
 
 		return PasswordRequirementsFactory.CreateForResetPassword(
-			Adaptee.GetPasswordPolicyInfoForUser((IADs)obj),
+			Adaptee.GetPasswordPolicyInfoForUser(obj),
 			obj
 		);
 	}
@@ -59,7 +59,7 @@ public class PasswordUtils : BaseAdmTopAdapter<IAdmPasswordOps>, IPasswordOps
 		ExceptionHelper.ThrowIfNull(newUserId, nameof(newUserId));
 
 		return PasswordRequirementsFactory.CreateForResetPassword(
-			Adaptee.GetPasswordPolicyInfoForNewUser(((DirectoryObjectKey)newUserId).ToAdsPath().ToString(), null),
+			Adaptee.GetPasswordPolicyInfoForNewUser(newUserId.ToAdsPath().ToString(), null),
 			null
 		);
 	}
@@ -81,7 +81,7 @@ public class PasswordUtils : BaseAdmTopAdapter<IAdmPasswordOps>, IPasswordOps
 		return Adaptee.GeneratePasswordForNewUser(
 			newUserKey == null
 				? null
-				: ((DirectoryObjectKey)newUserKey).ToAdsPath().ToString()
+				: newUserKey.ToAdsPath().ToString()
 		);
 	}
 

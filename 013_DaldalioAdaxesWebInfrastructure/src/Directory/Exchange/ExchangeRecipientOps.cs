@@ -122,7 +122,7 @@ namespace Daldalio.Adaxes.Web.Infrastructure.Directory.Exchange
                     return result;
 
                 case ADM_EXCHANGERECIPIENTTYPE_ENUM.ADM_EXCHANGERECIPIENTTYPE_MAILENABLED:
-                    var className = ((IADs)AdapteeAsTop).Class;
+                    var className = AdapteeAsTop.Class;
                     // Object class names are compared without regard to case.
                     if (StringComparer.OrdinalIgnoreCase.Equals(className, "user") ||
                         StringComparer.OrdinalIgnoreCase.Equals(className, "inetOrgPerson"))
@@ -238,7 +238,7 @@ namespace Daldalio.Adaxes.Web.Infrastructure.Directory.Exchange
 
         private DirectoryObjectReferenceDto GetLinkedMasterAccount()
         {
-            var className = ((IADs)AdapteeAsTop).Class;
+            var className = AdapteeAsTop.Class;
             // The master account SID is read only for objects of class adm-LinkedMailbox; other
             // classes yield null.
             if (!StringComparer.OrdinalIgnoreCase.Equals(className, "adm-LinkedMailbox"))
