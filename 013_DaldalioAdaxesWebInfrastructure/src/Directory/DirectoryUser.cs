@@ -100,7 +100,7 @@ namespace Daldalio.Adaxes.Web.Infrastructure.Directory
             // on the instance that was current when the call was made.
             IAdmUser adaptee = Adaptee;
             return ExecuteTaskSafe(
-                () => ((IADsUser)adaptee).ChangePassword(oldPassword, newPassword),
+                () => adaptee.ChangePassword(oldPassword, newPassword),
                 nameof(IADsUser) + "." + nameof(IADsUser.ChangePassword));
         }
 
@@ -109,7 +109,7 @@ namespace Daldalio.Adaxes.Web.Infrastructure.Directory
         {
             IAdmUser adaptee = Adaptee;
             return ExecuteTaskSafe(
-                () => ((IADsUser)adaptee).SetPassword(newPassword),
+                () => adaptee.SetPassword(newPassword),
                 nameof(IADsUser) + "." + nameof(IADsUser.SetPassword));
         }
 
