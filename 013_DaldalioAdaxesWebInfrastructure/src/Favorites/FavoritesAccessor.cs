@@ -641,7 +641,7 @@ namespace Daldalio.Adaxes.Web.Infrastructure.Favorites
             IAdmFavoriteObjectContainer tempContainer = targetContainer;
             // FetchProperties may return a different container through the ref parameter. Its
             // objects are copied back so the tree held in the folders map keeps its instances.
-            ADM_FETCHPROPERTIESSTATUS_ENUM status = admFavorites.FetchProperties(ref tempContainer, (object)propertiesToLoad);
+            ADM_FETCHPROPERTIESSTATUS_ENUM status = admFavorites.FetchProperties(ref tempContainer, propertiesToLoad);
             targetContainer.Objects.Clear();
             foreach (IAdmFavoriteObject newObj in tempContainer.Objects)
             {
@@ -787,7 +787,7 @@ namespace Daldalio.Adaxes.Web.Infrastructure.Favorites
         {
             // The service receives a dried copy of the whole tree, so every change saves the full
             // favorites rather than a diff.
-            admFavorites.RootContainer = (IAdmFavoriteObjectContainer)root.Dry();
+            admFavorites.RootContainer = root.Dry();
             admFavorites.SetInfo();
         }
 
