@@ -37,7 +37,7 @@ namespace Daldalio.Adaxes.Web.Infrastructure.AdaxesConfiguration
 			Context.Logger.Trace(LogStrings.EnterMethodTemplate, "IAdmTop.SetInfo");
 			try
 			{
-				((IADs)AdapteeAsTop).SetInfo();
+				AdapteeAsTop.SetInfo();
 				Context.Logger.Trace(LogStrings.ExitMethodTemplate, "IAdmTop.SetInfo");
 			}
 			catch (Exception e)

@@ -234,7 +234,7 @@ namespace Daldalio.Adaxes.Web.Infrastructure.AdaxesConfiguration.Reports
 		/// </summary>
 		private ColumnsDto GetColumnsDto(Interop.Adsi.Reports.IAdmReportColumns admColumns)
 		{
-			var columns = reportConvert.ToColumnNames((object[])admColumns.Columns);
+			var columns = reportConvert.ToColumnNames(admColumns.Columns);
 
 			SortByDto sortBy = null;
 			if (admColumns.EnableSorting)
