@@ -84,7 +84,7 @@ namespace Daldalio.Adaxes.Web.Infrastructure.AccessControl.AuthLegacy
         {
             // Casting through IAdmService5 first makes the call fail unless the service implements
             // that interface, even though GetUsernameOps comes from IAdmService3.
-            return ((Interop.Adsi.Utils.IAdmUsernameOps5)((Interop.Adsi.PersistentObjects.IAdmService3)(Interop.Adsi.PersistentObjects.IAdmService5)Adaptee).GetUsernameOps()).ResolveUsername(admLogonSession);
+            return ((Interop.Adsi.Utils.IAdmUsernameOps5)((Interop.Adsi.PersistentObjects.IAdmService5)Adaptee).GetUsernameOps()).ResolveUsername(admLogonSession);
         }
 
         /// <inheritdoc />
@@ -95,7 +95,7 @@ namespace Daldalio.Adaxes.Web.Infrastructure.AccessControl.AuthLegacy
             if (parameters == null)
                 throw new ArgumentNullException("parameters");
 
-            Interop.Adsi.Utils.IAdmUsernameOps4 usernameOps = (Interop.Adsi.Utils.IAdmUsernameOps4)((Interop.Adsi.PersistentObjects.IAdmService3)(Interop.Adsi.PersistentObjects.IAdmService4)Adaptee).GetUsernameOps();
+            Interop.Adsi.Utils.IAdmUsernameOps4 usernameOps = (Interop.Adsi.Utils.IAdmUsernameOps4)((Interop.Adsi.PersistentObjects.IAdmService4)Adaptee).GetUsernameOps();
             var authParameters = parameters.AuthenticationParameters;
             var usernameParameters = parameters.UsernameParameters;
             var securityQuestionParameters = parameters.SecurityQuestionParameters;
