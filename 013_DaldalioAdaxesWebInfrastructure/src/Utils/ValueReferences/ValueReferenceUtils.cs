@@ -310,7 +310,7 @@ namespace Daldalio.Adaxes.Web.Infrastructure.Utils.ValueReferences
 
 			var propertyValueRetriever = this.CreateValueRetriever(admObject, customProps);
 
-			var propertySyntaxDetector = new ServiceSchemaPropertySyntaxDetector((IServiceDirectorySchema) directorySchema);
+			var propertySyntaxDetector = new ServiceSchemaPropertySyntaxDetector(directorySchema);
 
 			return new ResolveValueReferenceContext(aliasResolver, propertyValueRetriever, propertySyntaxDetector);
 		}
