@@ -743,7 +743,7 @@ namespace Daldalio.Adaxes.Web.Common.Core
 
                 var domainRoot = (IAdmTop)this.admService.OpenObject(path.ToString(), null, null, 0);
 
-                bool isRecycleBinEnabled = (bool)((IADs)domainRoot)
+                bool isRecycleBinEnabled = (bool)domainRoot
                     .Get("adm-RecycleBinEnabled");
 
                 return isRecycleBinEnabled;
