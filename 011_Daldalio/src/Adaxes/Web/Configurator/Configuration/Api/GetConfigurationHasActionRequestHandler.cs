@@ -50,7 +50,7 @@ public class GetConfigurationHasActionRequestHandler(
 
         // Only the "actions" and "translations" parts are read, so the DTO's other sections are
         // not relied on here.
-        var configurationDto = (WebInterfaceConfigurationDto)((IWebInterfaceConfigurationDtoReader)configuration).GetConfiguration(new[] { "actions", "translations" }, false);
+        var configurationDto = (WebInterfaceConfigurationDto)configuration.GetConfiguration(new[] { "actions", "translations" }, false);
 
         //translate the search terms
         var embeddedTranslation = embeddedTranslationProvider.GetEmbeddedTranslations();
