@@ -81,16 +81,16 @@ public class ApprovalRequestApprovers : BaseAdsiAdapter<IAdmRequestApproversInfo
 		ExceptionHelper.ThrowIfNull(createParams, "createParams");
 		List<IDirectoryObject> trustees = GetTrustees();
 		List<IDirectoryObject> groups = GetGroups();
-		List<DirectoryObjectDto> list = new List<DirectoryObjectDto>(trustees.Count + groups.Count);
+		List<DirectoryObjectDto> approvers = new List<DirectoryObjectDto>(trustees.Count + groups.Count);
 		for (int i = 0; i < trustees.Count; i++)
 		{
-			list.Add(trustees[i].ToDto(createParams));
+			approvers.Add(trustees[i].ToDto(createParams));
 		}
 		for (int j = 0; j < groups.Count; j++)
 		{
-			list.Add(groups[j].ToDto(createParams));
+			approvers.Add(groups[j].ToDto(createParams));
 		}
-		return list.ToArray();
+		return approvers.ToArray();
 	}
 
 	/// <summary>
@@ -119,11 +119,10 @@ public class ApprovalRequestApprovers : BaseAdsiAdapter<IAdmRequestApproversInfo
 	{
 		List<IDirectoryObject> trustees = GetTrustees();
 		List<IDirectoryObject> groups = GetGroups();
-		Dictionary<Guid, IDirectoryObject> dictionary = CreateApproversMap(trustees, groups);
-		bool flag = false;
+		Dictionary<Guid, IDirectoryObject> approversByGuid = CreateApproversMap(trustees, groups);
+		bool changed = false;
 		AdmTopAdapterContext admTopAdapterContext = (AdmTopAdapterContext)base.Context;
-		DirectoryObjectKey[] array = newApprovers;
-		foreach (DirectoryObjectKey key in array)
+		foreach (DirectoryObjectKey key in newApprovers)
 		{
 			// Every key is resolved before its GUID is compared, so an unresolvable key fails the
 			// call partway through, after earlier additions were applied.
@@ -131,19 +130,19 @@ public class ApprovalRequestApprovers : BaseAdsiAdapter<IAdmRequestApproversInfo
 			Guid objectGuid = directoryObject.GetObjectGuid();
 			// Removing matched GUIDs from the map leaves only the approvers absent from the new
 			// list, which the next loop removes.
-			if (!dictionary.Remove(objectGuid))
+			if (!approversByGuid.Remove(objectGuid))
 			{
 				AddApprover(directoryObject);
-				flag = true;
+				changed = true;
 			}
 		}
-		foreach (KeyValuePair<Guid, IDirectoryObject> item in dictionary)
+		foreach (KeyValuePair<Guid, IDirectoryObject> item in approversByGuid)
 		{
 			RemoveApprover(item.Value);
-			flag = true;
+			changed = true;
 		}
 		undoModifications = null;
-		if (flag)
+		if (changed)
 		{
 			// Undo is a full Replace with the previous trustees and groups, captured before any
 			// change was made.
@@ -162,9 +161,9 @@ public class ApprovalRequestApprovers : BaseAdsiAdapter<IAdmRequestApproversInfo
 	{
 		List<IDirectoryObject> trustees = GetTrustees();
 		List<IDirectoryObject> groups = GetGroups();
-		Dictionary<Guid, IDirectoryObject> dictionary = CreateApproversMap(trustees, groups);
+		Dictionary<Guid, IDirectoryObject> approversByGuid = CreateApproversMap(trustees, groups);
 		AdmTopAdapterContext admTopAdapterContext = (AdmTopAdapterContext)base.Context;
-		List<DirectoryObjectKey> list = null;
+		List<DirectoryObjectKey> removedKeys = null;
 		if (remove != null)
 		{
 			foreach (DirectoryObjectKey directoryObjectKey in remove)
@@ -173,45 +172,45 @@ public class ApprovalRequestApprovers : BaseAdsiAdapter<IAdmRequestApproversInfo
 				Guid objectGuid = directoryObject.GetObjectGuid();
 				// Only keys that were really removed go into the undo Add list, so undoing never
 				// adds back something that was not there.
-				if (dictionary.ContainsKey(objectGuid))
+				if (approversByGuid.ContainsKey(objectGuid))
 				{
 					RemoveApprover(directoryObject);
-					if (list == null)
+					if (removedKeys == null)
 					{
-						list = new List<DirectoryObjectKey>(remove.Length);
+						removedKeys = new List<DirectoryObjectKey>(remove.Length);
 					}
-					list.Add(directoryObjectKey);
+					removedKeys.Add(directoryObjectKey);
 				}
 			}
 		}
-		List<DirectoryObjectKey> list2 = null;
+		List<DirectoryObjectKey> addedKeys = null;
 		if (add != null)
 		{
-			foreach (DirectoryObjectKey directoryObjectKey2 in add)
+			foreach (DirectoryObjectKey directoryObjectKey in add)
 			{
-				IDirectoryObject directoryObject2 = admTopAdapterContext.DirectoryObjectProvider.GetObject(directoryObjectKey2);
-				Guid objectGuid2 = directoryObject2.GetObjectGuid();
+				IDirectoryObject directoryObject = admTopAdapterContext.DirectoryObjectProvider.GetObject(directoryObjectKey);
+				Guid objectGuid = directoryObject.GetObjectGuid();
 				// Already-present keys are skipped, so duplicates in the add list are filtered
 				// only against the initial state; a repeated new key reaches AddApprover twice.
-				if (!dictionary.ContainsKey(objectGuid2))
+				if (!approversByGuid.ContainsKey(objectGuid))
 				{
-					AddApprover(directoryObject2);
-					if (list2 == null)
+					AddApprover(directoryObject);
+					if (addedKeys == null)
 					{
-						list2 = new List<DirectoryObjectKey>(add.Length);
+						addedKeys = new List<DirectoryObjectKey>(add.Length);
 					}
-					list2.Add(directoryObjectKey2);
+					addedKeys.Add(directoryObjectKey);
 				}
 			}
 		}
 		undoModifications = null;
-		if (list != null || list2 != null)
+		if (removedKeys != null || addedKeys != null)
 		{
 			// Undo swaps the lists: what was removed is added back, and what was added is removed.
 			undoModifications = new CollectionModificationsDto<DirectoryObjectKey>
 			{
-				Add = list?.ToArray(),
-				Remove = list2?.ToArray()
+				Add = removedKeys?.ToArray(),
+				Remove = addedKeys?.ToArray()
 			};
 		}
 	}
@@ -224,61 +223,61 @@ public class ApprovalRequestApprovers : BaseAdsiAdapter<IAdmRequestApproversInfo
 	{
 		AdmTopAdapterContext context = (AdmTopAdapterContext)base.Context;
 		IAdmApproverTrustees admApproverTrustees = base.Adaptee.ApproverTrustees;
-		int num = admApproverTrustees.Count;
-		List<IDirectoryObject> list = new List<IDirectoryObject>(num);
-		for (int i = 0; i < num; i++)
+		int count = admApproverTrustees.Count;
+		List<IDirectoryObject> trustees = new List<IDirectoryObject>(count);
+		for (int i = 0; i < count; i++)
 		{
 			try
 			{
 				IAdmTop admTop = admApproverTrustees.GetObject(i);
 				IDirectoryObject directoryObject = context.ObjectCreator.Create<IDirectoryObject>(admTop, context);
-				list.Add(directoryObject);
+				trustees.Add(directoryObject);
 			}
 			catch (COMException)
 			{
 			}
 		}
-		return list;
+		return trustees;
 	}
 
 	private List<IDirectoryObject> GetGroups()
 	{
 		AdmTopAdapterContext context = (AdmTopAdapterContext)base.Context;
 		IAdmApproverGroups admApproverGroups = base.Adaptee.ApproverGroups;
-		int num = admApproverGroups.Count;
-		List<IDirectoryObject> list = new List<IDirectoryObject>(num);
-		for (int i = 0; i < num; i++)
+		int count = admApproverGroups.Count;
+		List<IDirectoryObject> groups = new List<IDirectoryObject>(count);
+		for (int i = 0; i < count; i++)
 		{
 			try
 			{
 				IAdmTop group = (IAdmTop)admApproverGroups.GetObject(i);
 				IDirectoryObject directoryObject = context.ObjectCreator.Create<IDirectoryObject>(group, context);
-				list.Add(directoryObject);
+				groups.Add(directoryObject);
 			}
 			catch (COMException)
 			{
 			}
 		}
-		return list;
+		return groups;
 	}
 
 	private static Dictionary<Guid, IDirectoryObject> CreateApproversMap(List<IDirectoryObject> trustees, List<IDirectoryObject> groups)
 	{
 		// Capacity is only a hint; if it is too small, the dictionary grows.
-		Dictionary<Guid, IDirectoryObject> dictionary = new Dictionary<Guid, IDirectoryObject>(trustees.Count + trustees.Count);
+		Dictionary<Guid, IDirectoryObject> approversByGuid = new Dictionary<Guid, IDirectoryObject>(trustees.Count + trustees.Count);
 		foreach (IDirectoryObject trustee in trustees)
 		{
 			Guid objectGuid = trustee.GetObjectGuid();
 			// TryAdd keeps the first object for a GUID, so a trustee wins over a group with the
 			// same GUID, and duplicates do not throw.
-			dictionary.TryAdd(objectGuid, trustee);
+			approversByGuid.TryAdd(objectGuid, trustee);
 		}
 		foreach (IDirectoryObject group in groups)
 		{
-			Guid objectGuid2 = group.GetObjectGuid();
-			dictionary.TryAdd(objectGuid2, group);
+			Guid objectGuid = group.GetObjectGuid();
+			approversByGuid.TryAdd(objectGuid, group);
 		}
-		return dictionary;
+		return approversByGuid;
 	}
 
 	/// <summary>
