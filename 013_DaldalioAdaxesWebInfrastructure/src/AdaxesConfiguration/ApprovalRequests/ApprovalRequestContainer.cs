@@ -44,14 +44,14 @@ public class ApprovalRequestContainer : DirectoryObject<IAdmApprovalRequestConta
 	{
 		IDirectorySearcher directorySearcher = FindChildObject(false);
 		directorySearcher.Criteria = Criteria.Create(new Guid[1] { id }, "adm-ApprovalRequest");
-		Daldalio.Adaxes.Adsi.Search.AdmSearchResult[] array = directorySearcher.ExecuteAsSearchResults();
-		if (array.Length == 0)
+		Daldalio.Adaxes.Adsi.Search.AdmSearchResult[] searchResults = directorySearcher.ExecuteAsSearchResults();
+		if (searchResults.Length == 0)
 		{
 			throw new ItemNotFoundException(Strings.ApprovalRequestNotFound);
 		}
 		// The search result only gives a path, so the full object is reloaded through the provider
 		// by its DN.
-		DNDirectoryObjectKey key = new DNDirectoryObjectKey(new Daldalio.Adaxes.Ldap.DN(array[0].AdsPath.DN));
+		DNDirectoryObjectKey key = new DNDirectoryObjectKey(new Daldalio.Adaxes.Ldap.DN(searchResults[0].AdsPath.DN));
 		return base.Context.DirectoryObjectProvider.GetObject<IApprovalRequest>(key);
 	}
 
@@ -70,7 +70,7 @@ public class ApprovalRequestContainer : DirectoryObject<IAdmApprovalRequestConta
 			return directorySearcher;
 		}
 		DateRangeDto dateRange = GetDateRange(parameters);
-		ApprovalRequestQueryParams parameters2 = new ApprovalRequestQueryParams
+		ApprovalRequestQueryParams queryParams = new ApprovalRequestQueryParams
 		{
 			Type = (Daldalio.Adaxes.ApprovalRequests.ApprovalRequestQueryType)parameters.Type,
 			RequestState = (Daldalio.Adaxes.Models.ServiceConfiguration.ApprovalRequests.ApprovalRequestState)parameters.RequestState,
@@ -81,7 +81,7 @@ public class ApprovalRequestContainer : DirectoryObject<IAdmApprovalRequestConta
 		};
 		// The native path receives parameters as given; the authorization check and the void
 		// result for users without a GUID in BuildCriteria do not apply here.
-		return base.Context.SearcherCreator(approvalRequestQueries.FindApprovalRequests(parameters2));
+		return base.Context.SearcherCreator(approvalRequestQueries.FindApprovalRequests(queryParams));
 	}
 
 	public Criteria BuildCriteria(ApprovalRequestQueryParamsDto parameters)
