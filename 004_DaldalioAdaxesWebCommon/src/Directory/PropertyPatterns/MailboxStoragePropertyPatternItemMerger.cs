@@ -28,9 +28,9 @@ namespace Daldalio.Adaxes.Web.Common.Directory.PropertyPatterns
 			}
 			if (allowedMailboxStorageDatabases != null)
 			{
-				int num = allowedMailboxStorageDatabases.Length;
-				allowedMailboxStorageGuids = new Guid[num];
-				for (int i = 0; i < num; ++i)
+				int count = allowedMailboxStorageDatabases.Length;
+				allowedMailboxStorageGuids = new Guid[count];
+				for (int i = 0; i < count; ++i)
 				{
 					// Each entry must be a GUID string; a malformed entry throws FormatException
 					// from the constructor.
