@@ -55,7 +55,7 @@ namespace Daldalio.Adaxes.Web.Common.Utils
                         // offsets are x = 0 and y = (100 - 50) / 2 = 25.
                         int resizedX = (width - resizedWidth)/2;
                         int resizedY = (height - resizedHeight)/2;
-                        Rectangle source2 = new Rectangle(
+                        Rectangle sourceRectangle = new Rectangle(
                             0, 0,
                             sourceImage.Width, sourceImage.Height);
                         Rectangle destination = new Rectangle(
@@ -68,7 +68,7 @@ namespace Daldalio.Adaxes.Web.Common.Utils
                             using (Graphics destinationGraphics = Graphics.FromImage(destinationImage))
                             {
                                 destinationGraphics.InterpolationMode = InterpolationMode.High;
-                                destinationGraphics.DrawImage(sourceImage, destination, source2, GraphicsUnit.Pixel);
+                                destinationGraphics.DrawImage(sourceImage, destination, sourceRectangle, GraphicsUnit.Pixel);
                                 using (MemoryStream destinationStream = new MemoryStream())
                                 {
                                     // The output is always PNG, whatever the input format was.
