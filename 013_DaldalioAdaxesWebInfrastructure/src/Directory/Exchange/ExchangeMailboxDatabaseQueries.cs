@@ -26,13 +26,13 @@ namespace Daldalio.Adaxes.Web.Infrastructure.Directory.Exchange
             // Array.ConvertAll throw before any query runs.
             IAdmObjects result = exchangeMailboxQueries.GetMailboxStorageDatabases(Array.ConvertAll(recipients, recipient => recipient.ToAdsPath().ToString()));
             var count = result.Count;
-            var result1 = new IExchangeStorageDatabase[count];
+            var databases = new IExchangeStorageDatabase[count];
             for (int i = 0; i < count; ++i)
             {
                 // Each object is wrapped through the shared creator with this adapter's context.
-                result1[i] = Context.ObjectCreator.Create<IExchangeStorageDatabase>(result.GetObject(i), Context);
+                databases[i] = Context.ObjectCreator.Create<IExchangeStorageDatabase>(result.GetObject(i), Context);
             }
-            return result1;
+            return databases;
         }
     }
 }
