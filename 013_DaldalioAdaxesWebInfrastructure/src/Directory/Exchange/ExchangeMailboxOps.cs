@@ -49,8 +49,8 @@ namespace Daldalio.Adaxes.Web.Infrastructure.Directory.Exchange
 
         public Task<OperationResult> ConvertMailbox(Models.Directory.Exchange.ConvertMailboxType mailboxType)
         {
-            var exchangeMailboxOps2 = GetAdapteeAs<IAdmExchangeMailboxOps3>();
-            return ExecuteTaskSafe(() => { exchangeMailboxOps2.ConvertMailboxTo((ADM_MAILBOXTYPEFORCONVERSION_ENUM)mailboxType); },
+            var exchangeMailboxOps3 = GetAdapteeAs<IAdmExchangeMailboxOps3>();
+            return ExecuteTaskSafe(() => { exchangeMailboxOps3.ConvertMailboxTo((ADM_MAILBOXTYPEFORCONVERSION_ENUM)mailboxType); },
                 nameof(IAdmMoveExchangeMailboxOps) + '.' + nameof(IAdmMoveExchangeMailboxOps.CreateMoveMailboxRequest));
         }
 
