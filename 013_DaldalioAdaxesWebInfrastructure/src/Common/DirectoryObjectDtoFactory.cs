@@ -127,8 +127,7 @@ namespace Daldalio.Adaxes.Web.Infrastructure.Common
 				throw new ArgumentNullException(nameof(createObjectParams));
 			DirectoryObjectPropertiesSource propertiesSource =
 				new DirectoryObjectPropertiesSearchSource(searchResult, context.PropertyValueConverter);
-			DirectoryObjectDto result = CreateObject(propertiesSource, createObjectParams);
-			return result;
+			return CreateObject(propertiesSource, createObjectParams);
 		}
 
 		/// <summary>
@@ -158,8 +157,7 @@ namespace Daldalio.Adaxes.Web.Infrastructure.Common
 				throw new ArgumentNullException(nameof(createObjectParams));
 			DirectoryObjectPropertiesSource propertiesSource =
 				new DirectoryObjectPropertiesSnapshotSource(objectSnapshot, context.PropertyValueConverter);
-			DirectoryObjectDto result = CreateObject(propertiesSource, createObjectParams);
-			return result;
+			return CreateObject(propertiesSource, createObjectParams);
 		}
 
 		/// <summary>
@@ -1328,8 +1326,7 @@ namespace Daldalio.Adaxes.Web.Infrastructure.Common
 			}
 			DateTime? accountExpirationDate =
 				ToDateTime(properties.GetPropertyValue<TimestampDto?>("accountExpires"));
-			var result = new DirectoryAccountStatusDto(disabled, isLockedOut, accountExpirationDate);
-			return result;
+			return new DirectoryAccountStatusDto(disabled, isLockedOut, accountExpirationDate);
 		}
 
 		private DirectoryPasswordStatusDto GetPasswordStatus(DirectoryObjectPropertiesSource properties)
@@ -1383,8 +1380,7 @@ namespace Daldalio.Adaxes.Web.Infrastructure.Common
 				}
 			}
 
-			var result = new DirectoryPasswordStatusDto(passwordLastSetDate, passwordExpirationStatus, passwordExpirationDate);
-			return result;
+			return new DirectoryPasswordStatusDto(passwordLastSetDate, passwordExpirationStatus, passwordExpirationDate);
 		}
 
 		private DateTime? GetPasswordExpirationDate(DirectoryObjectPropertiesSource propertiesSource)
