@@ -177,8 +177,7 @@ namespace Daldalio.Adaxes.Web.Infrastructure.AdaxesConfiguration.Reports {
             // records chart still reports the full count.
             int totalItemCount = reportItems.GetCount(true);
             OperationResultMessageDto[] log = this.BuildLog(generateReportResult);
-            ReportChartData result = new ReportChartData(rawData, totalItemCount, log);
-            return result;
+            return new ReportChartData(rawData, totalItemCount, log);
         }
 
         /// <summary>
