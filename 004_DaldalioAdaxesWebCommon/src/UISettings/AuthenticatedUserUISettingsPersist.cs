@@ -237,8 +237,7 @@ namespace Daldalio.Adaxes.Web.Common.UISettings
         /// </summary>
         private static string BuildWebUIOwnPropertyName(string webUIName)
         {
-            string result = AttributeAppSettings + AttributeSeparator + webUIName;
-            return result;
+            return AttributeAppSettings + AttributeSeparator + webUIName;
         }
 
         private static string BuildUserOwnPropertyName()
