@@ -76,7 +76,7 @@ namespace Daldalio.Adaxes.Web.Infrastructure.AdaxesConfiguration
 			{
 				// Error 8240 means nothing could be listed, so it is treated as an empty result
 				// rather than a failure.
-				if (e.ErrorCode == ComHresult.FromWin32(8240))
+				if (e.ErrorCode == ComHresult.FromWin32(Win32Error.ERROR_DS_NO_SUCH_OBJECT))
 				{
 					return Array.Empty<ICustomCommandInfo>();
 				}
