@@ -192,7 +192,7 @@ namespace Daldalio.Adaxes.Web.Infrastructure.Common
                               // raw error for a clearer message and keep the same error code. Any
                               // other failure, or this code with neither cause found, is rethrown
                               // unchanged.
-                              if (comEx.ErrorCode == ComHresult.FromWin32(8245))
+                              if (comEx.ErrorCode == ComHresult.FromWin32(Win32Error.ERROR_DS_UNWILLING_TO_PERFORM))
                               {
                                     if (IsObjectBeingMovedToItSelf())
                                     {
