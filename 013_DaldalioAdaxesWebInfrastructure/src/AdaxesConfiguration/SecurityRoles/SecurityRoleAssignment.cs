@@ -72,7 +72,7 @@ public class SecurityRoleAssignment : AdaxesConfigurationObject<IAdmRoleAssignme
             catch (COMException ex)
             {
                 // This one COM error code yields null directly, with no domain SID fallback.
-                if (ex.HResult == unchecked((int)0x8000500D))
+                if (ex.HResult == AdsiError.E_ADS_PROPERTY_NOT_FOUND)
                 {
                     return null;
                 }
