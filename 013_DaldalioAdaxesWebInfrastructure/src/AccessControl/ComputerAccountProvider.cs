@@ -56,11 +56,11 @@ namespace Daldalio.Adaxes.Web.Infrastructure.AccessControl
 				{
 					if (currentComputerAccount == null)
 					{
-						ComputerAccountInfo idntt = FetchCurrentComputerAccount();
+						ComputerAccountInfo computerAccount = FetchCurrentComputerAccount();
 						// The barrier makes the fully built object visible before other threads
 						// can see the field as non-null.
 						Thread.MemoryBarrier();
-						currentComputerAccount = idntt;
+						currentComputerAccount = computerAccount;
 					}
 				}
 			}
