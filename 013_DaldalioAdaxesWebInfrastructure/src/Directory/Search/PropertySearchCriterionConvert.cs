@@ -366,11 +366,11 @@ namespace Daldalio.Adaxes.Web.Infrastructure.Directory.Search
       criterion.LogicalOperator = (Daldalio.Adaxes.Interop.Adsi.BusinessRules.ADM_LOGICALOPERATION_ENUM)criterionDto.LogicalOperator;
       foreach (Object value in criterionDto.Values)
       {
-        var adsiClassStoreastedValue = valueConverter.FromDto(
+        var adsiValue = valueConverter.FromDto(
           value,
           (Daldalio.Adaxes.Models.DirectoryValueType)criterionDto.ValueType,
           null);
-        criterion.Values.Add(adsiClassStoreastedValue);
+        criterion.Values.Add(adsiValue);
       }
       criterion.ComparisonOperator = (Daldalio.Adaxes.Interop.Adsi.ADM_COMPARISONOPERATOR_ENUM)criterionDto.ComparisonOperator;
       return criterion;
