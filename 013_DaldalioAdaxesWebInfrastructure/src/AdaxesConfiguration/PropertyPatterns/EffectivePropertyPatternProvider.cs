@@ -114,9 +114,9 @@ namespace Daldalio.Adaxes.Web.Infrastructure.AdaxesConfiguration.PropertyPattern
             {
                 // Although it returns a task, this runs synchronously and any failure is thrown
                 // before a task is produced.
-                var x = (IAdmPropertyPatternInfo[])Adaptee.GetEffectivePropertyPatterns(admObject);
+                var propertyPatterns = (IAdmPropertyPatternInfo[])Adaptee.GetEffectivePropertyPatterns(admObject);
                 Context.Logger.Trace(LogStrings.ExitMethodTemplate, "IAdmConfigurationQueries.GetEffectivePropertyPatterns");
-                return Task.FromResult(x);
+                return Task.FromResult(propertyPatterns);
             }
             catch (Exception e)
             {
@@ -130,9 +130,9 @@ namespace Daldalio.Adaxes.Web.Infrastructure.AdaxesConfiguration.PropertyPattern
             Context.Logger.Trace(LogStrings.EnterMethodTemplate, "IAdmConfigurationQueries.GetEffectivePropertyPatternsEx");
             try
             {
-                var x = (IAdmPropertyPatternInfo[])Adaptee.GetEffectivePropertyPatternsEx(objectPaths);
+                var propertyPatterns = (IAdmPropertyPatternInfo[])Adaptee.GetEffectivePropertyPatternsEx(objectPaths);
                 Context.Logger.Trace(LogStrings.ExitMethodTemplate, "IAdmConfigurationQueries.GetEffectivePropertyPatternsEx");
-                return x;
+                return propertyPatterns;
             }
             catch (Exception e)
             {
