@@ -199,8 +199,8 @@ namespace Daldalio.Adaxes.Web.Core
 		public const string OwaMailboxPoliciesRoute = "owaMailboxPolicies" + ExchangeQueryRouteSuffix;
 		public const string MobileDevicesPolicyRoute = "mobileDevicesPolicies/" + IdParamRoute;
 		public const string MobileDevicesPoliciesRoute = "mobileDevicesPolicies" + ExchangeQueryRouteSuffix;
-		public const string BelriLorPolicyRoute = "belriLorPolicies/" + IdParamRoute;
-		public const string BelriLorPoliciesRoute = "belriLorPolicies" + ExchangeQueryRouteSuffix;
+		public const string ActiveSyncPolicyRoute = "activeSyncPolicies/" + IdParamRoute;
+		public const string ActiveSyncPoliciesRoute = "activeSyncPolicies" + ExchangeQueryRouteSuffix;
 		/// <summary>
 		/// Query route only, with no single-item counterpart.
 		/// </summary>

@@ -216,7 +216,7 @@ namespace Daldalio.Adaxes.Ldap
         public static readonly Guid AdmMsExchUMFaxEnabled = new Guid("B6B37EF2-3DB5-442C-90E1-C64CBF0E3CF6");
         public static readonly Guid AdmMsExchUMAnonymousCanLeaveMessages = new Guid("410EB0EF-1999-4F2B-955B-A764CA19BED0");
         public static readonly Guid AdmMsExchUMCallAnswerRulesEnabled = new Guid("29ACC466-C8A9-45CB-BBB7-0A8B1471D99F");
-        public static readonly Guid AdmMsExchBelriLorEnabled = new Guid("D10D7C6C-7CDD-4751-8E06-FF01FB014C7D");
+        public static readonly Guid AdmMsExchActiveSyncEnabled = new Guid("D10D7C6C-7CDD-4751-8E06-FF01FB014C7D");
         public static readonly Guid AdmMsExchMobileDevices = new Guid("681E0089-2356-4913-A907-C4AB16524F14");
         public static readonly Guid MsExchMobileMailboxPolicyLink = new Guid("E6B5A02A-F581-4C42-AE60-108FE7C1EDB5");
         public static readonly Guid AdmMsExchArchiveEnabled = new Guid("315DF76D-9674-47CF-9FAA-83E5269C6A57");

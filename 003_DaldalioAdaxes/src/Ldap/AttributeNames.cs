@@ -1560,7 +1560,7 @@ namespace Daldalio.Adaxes.Ldap
 		public const string AdmMsExchImapUseProtocolDefaults = "adm-MsExchImapUseProtocolDefaults";
 		public const string AdmMsExchImapMsgRetrievalMimeFormat = "adm-MsExchImapMsgRetrievalMimeFormat";
 		public const string AdmMsExchImapLegacyParameters = "adm-MsExchImapLegacyParameters";
-		public const string AdmMsExchBelriLorEnabled = "adm-MsExchBelriLorEnabled";
+		public const string AdmMsExchActiveSyncEnabled = "adm-MsExchActiveSyncEnabled";
 		public const string AdmMsExchMobileDevices = "adm-MsExchMobileDevices";
 		public const string AdmMsExchUMEnabled = "adm-MsExchUMEnabled";
 		public const string AdmMsExchUMResetPinParams = "adm-MsExchUMResetPinParams";

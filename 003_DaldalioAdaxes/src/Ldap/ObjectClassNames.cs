@@ -82,7 +82,7 @@ namespace Daldalio.Adaxes.Ldap
 		public const string MsExchUMRecipientTemplate = "msExchUMRecipientTemplate";
 		public const string MsExchSharingPolicy = "msExchSharingPolicy";
 		public const string MsExchManagedFolderPolicy = "msExchManagedFolderPolicy";
-		public const string MsExchBelriLorPolicy = "msExchBelriLorPolicy";
+		public const string MsExchActiveSyncPolicy = "msExchActiveSyncPolicy";
 		public const string MsExchOWAMailboxPolicy = "msExchOWAMailboxPolicy";
 		public const string MsExchWebServicesVirtualDirectory = "msExchWebServicesVirtualDirectory";
 		public const string MsRtcSipPool = "msRTCSIP-Pool";

@@ -47,7 +47,7 @@ namespace Daldalio.Adaxes.Ldap
         public static readonly Guid ExchangeMailboxQuotasProperties = new Guid("DD6540B6-CA2B-45C6-8D0D-EFBCD51EBD3E");
         public static readonly Guid ExchangeMailboxPoliciesProperties = new Guid("2C902617-EA87-4AEE-A26A-C3DCA79B38BE");
         public static readonly Guid ExchangeUMFeatureProperties = new Guid("CA1A1A17-09D6-4AA7-8369-2B936CCBC674");
-        public static readonly Guid ExchangeBelriLorFeatureProperties = new Guid("360B7E6B-8042-436E-9117-D9691B10AC0F");
+        public static readonly Guid ExchangeActiveSyncFeatureProperties = new Guid("360B7E6B-8042-436E-9117-D9691B10AC0F");
         public static readonly Guid ExchangeOutlookAppProperties = new Guid("F60B34ED-3B9D-4FBF-8397-A02829B88B95");
         public static readonly Guid ExchangeArchiveFeatureProperties = new Guid("3BEF8F48-F5E4-422D-B100-168D4F06ABD9");
         public static readonly Guid ExchangeMapiFeatureProperties = new Guid("3CF80F35-49ED-4BEF-B41F-88C7456BE394");

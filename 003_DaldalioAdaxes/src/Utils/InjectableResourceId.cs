@@ -421,7 +421,7 @@ namespace Daldalio.Adaxes.Utils
         ObjectType,
         GroupType,
         OperatorMayWorkIncorrectlyCrossDomain,
-        BelriLorEnabled,
+        ActiveSyncEnabled,
         LitigationHoldEnabled,
         OwaForDevicesEnabled,
         /// <summary>

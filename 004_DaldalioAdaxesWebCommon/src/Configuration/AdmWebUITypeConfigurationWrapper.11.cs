@@ -9,7 +9,7 @@ using Daldalio.Adaxes.Web.Common.Configuration.Operations;
 using Daldalio.Adaxes.Web.Common.Configuration.Sections;
 using Daldalio.Adaxes.Web.Common.Directory;
 using AdmConst = Daldalio.Adaxes.Interop.Adsi.Management.WebUI.AdmWebUIConst;
-using AdmExchBelriLorProps = Daldalio.Adaxes.Interop.Adsi.Management.WebUI.Exchange.IAdmWebUIExchangeFeaturesSettings2;
+using AdmExchActiveSyncProps = Daldalio.Adaxes.Interop.Adsi.Management.WebUI.Exchange.IAdmWebUIExchangeFeaturesSettings2;
 using AdmExchArbitration = Daldalio.Adaxes.Interop.Adsi.Management.WebUI.Exchange.IAdmWebUIExchangeArbitrationMailboxesContainer;
 using AdmExchContactProps = Daldalio.Adaxes.Interop.Adsi.Management.WebUI.Exchange.IAdmWebUIExchangeContactPropsContainer;
 using AdmExchContainerProps = Daldalio.Adaxes.Interop.Adsi.Management.WebUI.Exchange.IAdmWebUIExchangeContainerPropsContainer;
@@ -100,10 +100,10 @@ namespace Daldalio.Adaxes.Web.Common.Configuration
             IAdmWebUIExchangeFeaturesSettings admFeaturesSettings = admSettings.Features;
             // This is a hard cast to the second features interface, which supplies the
             // mobile-device flags. A features object that lacks it throws InvalidCastException.
-            AdmExchBelriLorProps admBelriLorSettings = (AdmExchBelriLorProps)admFeaturesSettings;
+            AdmExchActiveSyncProps admActiveSyncSettings = (AdmExchActiveSyncProps)admFeaturesSettings;
             ExchangeFeaturesSettings features = new ExchangeFeaturesSettings(
                 admFeaturesSettings.UnifiedMessagingEnabled,
-                admFeaturesSettings.ExchangeBelriLorEnabled,
+                admFeaturesSettings.ExchangeActiveSyncEnabled,
                 admFeaturesSettings.OwaForDevicesEnabled,
                 admFeaturesSettings.OutlookWebAppEnabled,
                 admFeaturesSettings.ImapEnabled,
@@ -112,8 +112,8 @@ namespace Daldalio.Adaxes.Web.Common.Configuration
                 admFeaturesSettings.RetentionHoldEnabled,
                 admFeaturesSettings.LitigationHoldEnabled,
                 admFeaturesSettings.ArchivingEnabled,
-                admBelriLorSettings.MobileDevicesEnabled,
-                CreateMobileDevicesSettings(admBelriLorSettings.MobileDevicesSettings));
+                admActiveSyncSettings.MobileDevicesEnabled,
+                CreateMobileDevicesSettings(admActiveSyncSettings.MobileDevicesSettings));
             // The mailbox-features mail flow is built by a separate method from
             // CreateExchangePropertyMailFlow above, using the same recipient type.
             ExchangeMailFlowSettings mailFlow =

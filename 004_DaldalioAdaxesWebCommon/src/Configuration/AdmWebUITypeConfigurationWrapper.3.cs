@@ -354,7 +354,7 @@ namespace Daldalio.Adaxes.Web.Common.Configuration
         private void WriteExchangePropertiesSettings(IAdmWebUIExchangeFeaturesSettings adm, ExchangeFeaturesSettings data)
         {
             adm.OutlookWebAppEnabled = data.OutlookWebAppEnabled;
-            adm.ExchangeBelriLorEnabled = data.ExchangeBelriLorEnabled;
+            adm.ExchangeActiveSyncEnabled = data.ExchangeActiveSyncEnabled;
             adm.OwaForDevicesEnabled = data.OwaForDevicesEnabled;
             adm.UnifiedMessagingEnabled = data.UnifiedMessagingEnabled;
             adm.MapiEnabled = data.MapiEnabled;

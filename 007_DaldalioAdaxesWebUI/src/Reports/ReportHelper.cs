@@ -64,17 +64,17 @@ namespace Daldalio.Adaxes.Web.UI.Reports
 		/// When enabled is true, the result matches mailbox users without bit 4 set in
 		/// msExchOmaAdminWirelessEnable. When enabled is false, it matches users with that bit set.
 		/// </summary>
-		public static string BuildBelriLorStateReport(bool enabled)
+		public static string BuildActiveSyncStateReport(bool enabled)
 		{
 			#region filter building logic
 
-			/* Simpler BelriLor enabled report:
+			/* Simpler ActiveSync enabled report:
 				(&(objectClass=user)
 				(mailNickname=*)
 				(msExchHomeServerName=*)
 				(msExchVersion=*)
 				(!(msExchOmaAdminWirelessEnable:1.2.840.113556.1.4.804:=4)))
-			   Simpler BelriLor disabled report:
+			   Simpler ActiveSync disabled report:
 				(&(objectClass=user)
 				(mailNickname=*)
 				(msExchHomeServerName=*)

@@ -423,29 +423,29 @@ namespace Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string named BelriLorDetails.
+        ///   Looks up a localized string named ActiveSyncDetails.
         /// </summary>
-        internal static string BelriLorDetails {
+        internal static string ActiveSyncDetails {
             get {
-                return ResourceManager.GetString("BelriLorDetails", resourceCulture);
+                return ResourceManager.GetString("ActiveSyncDetails", resourceCulture);
             }
         }
         
         /// <summary>
-        ///   Looks up a localized string named BelriLorMailboxPolicyCaption.
+        ///   Looks up a localized string named ActiveSyncMailboxPolicyCaption.
         /// </summary>
-        internal static string BelriLorMailboxPolicyCaption {
+        internal static string ActiveSyncMailboxPolicyCaption {
             get {
-                return ResourceManager.GetString("BelriLorMailboxPolicyCaption", resourceCulture);
+                return ResourceManager.GetString("ActiveSyncMailboxPolicyCaption", resourceCulture);
             }
         }
         
         /// <summary>
-        ///   Looks up a localized string named BelriLorPolicyCaption.
+        ///   Looks up a localized string named ActiveSyncPolicyCaption.
         /// </summary>
-        internal static string BelriLorPolicyCaption {
+        internal static string ActiveSyncPolicyCaption {
             get {
-                return ResourceManager.GetString("BelriLorPolicyCaption", resourceCulture);
+                return ResourceManager.GetString("ActiveSyncPolicyCaption", resourceCulture);
             }
         }
         
@@ -1125,20 +1125,20 @@ namespace Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string named ExchangeBelriLor.
+        ///   Looks up a localized string named ExchangeActiveSync.
         /// </summary>
-        internal static string ExchangeBelriLor {
+        internal static string ExchangeActiveSync {
             get {
-                return ResourceManager.GetString("ExchangeBelriLor", resourceCulture);
+                return ResourceManager.GetString("ExchangeActiveSync", resourceCulture);
             }
         }
         
         /// <summary>
-        ///   Looks up a localized string named ExchangeBelriLorTooltip.
+        ///   Looks up a localized string named ExchangeActiveSyncTooltip.
         /// </summary>
-        internal static string ExchangeBelriLorTooltip {
+        internal static string ExchangeActiveSyncTooltip {
             get {
-                return ResourceManager.GetString("ExchangeBelriLorTooltip", resourceCulture);
+                return ResourceManager.GetString("ExchangeActiveSyncTooltip", resourceCulture);
             }
         }
         

@@ -107,27 +107,27 @@ namespace Daldalio.Adaxes.Web.UI.Resources
 			}
 		}
 		
-		internal static string BelriLorDisabled {
+		internal static string ActiveSyncDisabled {
 			get {
-				return ResourceManager.GetString("BelriLorDisabled", resourceCulture);
+				return ResourceManager.GetString("ActiveSyncDisabled", resourceCulture);
 			}
 		}
 		
-		internal static string BelriLorDisabledDescription {
+		internal static string ActiveSyncDisabledDescription {
 			get {
-				return ResourceManager.GetString("BelriLorDisabledDescription", resourceCulture);
+				return ResourceManager.GetString("ActiveSyncDisabledDescription", resourceCulture);
 			}
 		}
 		
-		internal static string BelriLorEnabled {
+		internal static string ActiveSyncEnabled {
 			get {
-				return ResourceManager.GetString("BelriLorEnabled", resourceCulture);
+				return ResourceManager.GetString("ActiveSyncEnabled", resourceCulture);
 			}
 		}
 		
-		internal static string BelriLorEnabledDescription {
+		internal static string ActiveSyncEnabledDescription {
 			get {
-				return ResourceManager.GetString("BelriLorEnabledDescription", resourceCulture);
+				return ResourceManager.GetString("ActiveSyncEnabledDescription", resourceCulture);
 			}
 		}
 		

@@ -137,14 +137,14 @@ public class ExchangeConfigurationController : MediatorApiController
         return Mediator.Send(request);
     }
 
-    [HttpPost("belriLorPolicies/query")]
-    public Task<ExchangeConfigurationObjectDto[]> GetBelriLorPolicies(GetBelriLorPoliciesRequest request)
+    [HttpPost("activeSyncPolicies/query")]
+    public Task<ExchangeConfigurationObjectDto[]> GetActiveSyncPolicies(GetActiveSyncPoliciesRequest request)
     {
         return Mediator.Send(request);
     }
 
-    [HttpGet("belriLorPolicies/{id}")]
-    public Task<ExchangeConfigurationObjectDto> GetBelriLorPolicy([FromRoute] GetBelriLorPolicyRequest request)
+    [HttpGet("activeSyncPolicies/{id}")]
+    public Task<ExchangeConfigurationObjectDto> GetActiveSyncPolicy([FromRoute] GetActiveSyncPolicyRequest request)
     {
         return Mediator.Send(request);
     }

@@ -57,9 +57,9 @@ namespace Daldalio.Adaxes.Web.Common {
 		public const int OutlookMobileAccessFeatureIconIndex = 9;
 
 		/// <summary>
-		/// Gets the index of the icon associated with the Exchange feature Exchange BelriLor.
+		/// Gets the index of the icon associated with the Exchange feature Exchange ActiveSync.
 		/// </summary>
-		public const int ExBelriLorFeatureIconIndex = 10;
+		public const int ExActiveSyncFeatureIconIndex = 10;
 
 		/// <summary>
 		/// Gets the index of the icon associated with the Exchange feature Up-to-date notifications.

@@ -233,9 +233,9 @@ namespace Daldalio.Adaxes.Web.Resources {
             }
         }
         
-        internal static string MailboxFeaturesSettingsFeaturesExchangeBelriLor {
+        internal static string MailboxFeaturesSettingsFeaturesExchangeActiveSync {
             get {
-                return ResourceManager.GetString("MailboxFeaturesSettingsFeaturesExchangeBelriLor", resourceCulture);
+                return ResourceManager.GetString("MailboxFeaturesSettingsFeaturesExchangeActiveSync", resourceCulture);
             }
         }
         

@@ -338,12 +338,12 @@ namespace Daldalio.Adaxes.Web.Migration.Migrators
         /// <summary>
         ///   Contains the names of predefined mailbox reports for users.
         /// </summary>
-        public const string belriLorEnabled = "7A7A5A8B-5F70-4B35-97CD-343FDABEB790";
+        public const string activeSyncEnabled = "7A7A5A8B-5F70-4B35-97CD-343FDABEB790";
 
         /// <summary>
         ///   Contains the names of predefined mailbox reports for users.
         /// </summary>
-        public const string belriLorDisabled = "A3A2B8DF-11A6-4256-8669-64DAD260F44D";
+        public const string activeSyncDisabled = "A3A2B8DF-11A6-4256-8669-64DAD260F44D";
 
         /// <summary>
         ///   Contains the names of predefined mailbox reports for DLs.

@@ -715,21 +715,21 @@ namespace Daldalio.Adaxes.Web.Migration.Resources {
             }
         }
         
-        internal static string ManageDirectoryStrings_BelriLorDetails {
+        internal static string ManageDirectoryStrings_ActiveSyncDetails {
             get {
-                return ResourceManager.GetString("ManageDirectoryStrings_BelriLorDetails", resourceCulture);
+                return ResourceManager.GetString("ManageDirectoryStrings_ActiveSyncDetails", resourceCulture);
             }
         }
         
-        internal static string ManageDirectoryStrings_BelriLorMailboxPolicyCaption {
+        internal static string ManageDirectoryStrings_ActiveSyncMailboxPolicyCaption {
             get {
-                return ResourceManager.GetString("ManageDirectoryStrings_BelriLorMailboxPolicyCaption", resourceCulture);
+                return ResourceManager.GetString("ManageDirectoryStrings_ActiveSyncMailboxPolicyCaption", resourceCulture);
             }
         }
         
-        internal static string ManageDirectoryStrings_BelriLorPolicyCaption {
+        internal static string ManageDirectoryStrings_ActiveSyncPolicyCaption {
             get {
-                return ResourceManager.GetString("ManageDirectoryStrings_BelriLorPolicyCaption", resourceCulture);
+                return ResourceManager.GetString("ManageDirectoryStrings_ActiveSyncPolicyCaption", resourceCulture);
             }
         }
         

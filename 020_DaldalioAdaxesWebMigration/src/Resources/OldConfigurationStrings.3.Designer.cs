@@ -325,15 +325,15 @@ namespace Daldalio.Adaxes.Web.Migration.Resources {
             }
         }
         
-        internal static string ManageDirectoryStrings_ExchangeBelriLor {
+        internal static string ManageDirectoryStrings_ExchangeActiveSync {
             get {
-                return ResourceManager.GetString("ManageDirectoryStrings_ExchangeBelriLor", resourceCulture);
+                return ResourceManager.GetString("ManageDirectoryStrings_ExchangeActiveSync", resourceCulture);
             }
         }
         
-        internal static string ManageDirectoryStrings_ExchangeBelriLorTooltip {
+        internal static string ManageDirectoryStrings_ExchangeActiveSyncTooltip {
             get {
-                return ResourceManager.GetString("ManageDirectoryStrings_ExchangeBelriLorTooltip", resourceCulture);
+                return ResourceManager.GetString("ManageDirectoryStrings_ExchangeActiveSyncTooltip", resourceCulture);
             }
         }
         

@@ -1387,11 +1387,11 @@ namespace Daldalio.Adaxes.Web.Migration.Resources {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Select Exchange BelriLor policy.
+        ///   Looks up a localized string similar to Select Exchange ActiveSync policy.
         /// </summary>
-        internal static string ManageDirectoryStrings_SelectBelriLorPolicy {
+        internal static string ManageDirectoryStrings_SelectActiveSyncPolicy {
             get {
-                return ResourceManager.GetString("ManageDirectoryStrings_SelectBelriLorPolicy", resourceCulture);
+                return ResourceManager.GetString("ManageDirectoryStrings_SelectActiveSyncPolicy", resourceCulture);
             }
         }
         

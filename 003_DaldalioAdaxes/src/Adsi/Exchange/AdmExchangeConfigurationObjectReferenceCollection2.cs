@@ -17,7 +17,7 @@ namespace Daldalio.Adaxes.Adsi.Exchange
         OwaMailboxPolicy            = 1,
         SharingPolicy               = 2,
         ExpansionServer             = 3,
-        BelriLorMailboxPolicy     = 4,
+        ActiveSyncMailboxPolicy     = 4,
         UMMailboxPolicy             = 5,
         RoleAssignmentPolicy        = 6,
         AddressBookPolicy           = 7,

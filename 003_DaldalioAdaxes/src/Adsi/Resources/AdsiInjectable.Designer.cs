@@ -87,9 +87,9 @@ namespace Daldalio.Adaxes.Adsi.Resources {
             }
         }
         
-        internal static string BelriLorEnabled {
+        internal static string ActiveSyncEnabled {
             get {
-                return ResourceManager.GetString("BelriLorEnabled", resourceCulture);
+                return ResourceManager.GetString("ActiveSyncEnabled", resourceCulture);
             }
         }
         

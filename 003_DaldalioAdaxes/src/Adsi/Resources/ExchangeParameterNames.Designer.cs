@@ -55,9 +55,9 @@ namespace Daldalio.Adaxes.Adsi.Resources {
             }
         }
         
-        internal static string BelriLorFeaturePolicy {
+        internal static string ActiveSyncFeaturePolicy {
             get {
-                return ResourceManager.GetString("BelriLorFeaturePolicy", resourceCulture);
+                return ResourceManager.GetString("ActiveSyncFeaturePolicy", resourceCulture);
             }
         }
         

@@ -2819,15 +2819,15 @@ namespace Daldalio.Adaxes.Adsi.Resources {
             }
         }
         
-        internal static string ReportDescriptionBelriLorDisabled {
+        internal static string ReportDescriptionActiveSyncDisabled {
             get {
-                return ResourceManager.GetString("ReportDescriptionBelriLorDisabled", resourceCulture);
+                return ResourceManager.GetString("ReportDescriptionActiveSyncDisabled", resourceCulture);
             }
         }
         
-        internal static string ReportDescriptionBelriLorEnabled {
+        internal static string ReportDescriptionActiveSyncEnabled {
             get {
-                return ResourceManager.GetString("ReportDescriptionBelriLorEnabled", resourceCulture);
+                return ResourceManager.GetString("ReportDescriptionActiveSyncEnabled", resourceCulture);
             }
         }
         
@@ -4295,15 +4295,15 @@ namespace Daldalio.Adaxes.Adsi.Resources {
             }
         }
         
-        internal static string ReportNameBelriLorDisabled {
+        internal static string ReportNameActiveSyncDisabled {
             get {
-                return ResourceManager.GetString("ReportNameBelriLorDisabled", resourceCulture);
+                return ResourceManager.GetString("ReportNameActiveSyncDisabled", resourceCulture);
             }
         }
         
-        internal static string ReportNameBelriLorEnabled {
+        internal static string ReportNameActiveSyncEnabled {
             get {
-                return ResourceManager.GetString("ReportNameBelriLorEnabled", resourceCulture);
+                return ResourceManager.GetString("ReportNameActiveSyncEnabled", resourceCulture);
             }
         }
         

@@ -42,7 +42,7 @@ namespace Daldalio.Adaxes.Directory.Criteria
         public const string GroupType = "adm-SearchAttrGroupType";
         public const string MembershipType = "adm-SearchAttrMembershipType";
         public const string ObjectType = "adm-SearchAttrObjectType";
-        public const string BelriLorEnabled = "adm-SearchAttrBelriLorEnabled";
+        public const string ActiveSyncEnabled = "adm-SearchAttrActiveSyncEnabled";
         public const string LitigationHoldEnabled = "adm-SearchAttrLitigationHoldEnabled";
         public const string OwaForDevicesEnabled = "adm-SearchAttrOwaForDevicesEnabled";
         public const string RetentionHoldEnabled = "adm-SearchAttrRetentionHoldEnabled";

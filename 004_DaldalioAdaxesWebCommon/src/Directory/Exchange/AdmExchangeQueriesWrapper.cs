@@ -105,9 +105,9 @@ namespace Daldalio.Adaxes.Web.Common.Directory.Exchange
 			return GetExchangeConfigurationObjects(ExchangeConfigurationObjectType.MobileDeviceMailboxPolicy, objectKeys);
 		}
 
-		public Task<ExchangeConfigurationObject[]> GetBelriLorMailboxPolicies(DirectoryObjectKey[] objectKeys)
+		public Task<ExchangeConfigurationObject[]> GetActiveSyncMailboxPolicies(DirectoryObjectKey[] objectKeys)
 		{
-			return GetExchangeConfigurationObjects(ExchangeConfigurationObjectType.BelriLorMailboxPolicy, objectKeys);
+			return GetExchangeConfigurationObjects(ExchangeConfigurationObjectType.ActiveSyncMailboxPolicy, objectKeys);
 		}
 
 		/// <summary>
@@ -195,8 +195,8 @@ namespace Daldalio.Adaxes.Web.Common.Directory.Exchange
 						DefaultPolicy = adsiConvert.GetPropertyValue<bool>(objectReference, "adm-CustomAttributeBoolean1")
 					};
 					break;
-				case ExchangeConfigurationObjectType.BelriLorMailboxPolicy:
-					configObject = new BelriLorMailboxPolicy()
+				case ExchangeConfigurationObjectType.ActiveSyncMailboxPolicy:
+					configObject = new ActiveSyncMailboxPolicy()
 					{
 						NonProvisionableDeviceAllowed = adsiConvert.GetPropertyValue<bool>(objectReference, "adm-CustomAttributeBoolean3"),
 						DevicePasswordRequired = adsiConvert.GetPropertyValue<bool>(objectReference, "adm-CustomAttributeBoolean2"),
@@ -318,9 +318,9 @@ namespace Daldalio.Adaxes.Web.Common.Directory.Exchange
 					getExchConfigObjectsFn = adaxesClient.GetMobileDevicesMailboxPolicies;
 					methodName = "GetMobileDevicesMailboxPolicies";
 					break;
-				case ExchangeConfigurationObjectType.BelriLorMailboxPolicy:
-					getExchConfigObjectsFn = adaxesClient.GetBelriLorMailboxPolicies;
-					methodName = "GetBelriLorMailboxPolicies";
+				case ExchangeConfigurationObjectType.ActiveSyncMailboxPolicy:
+					getExchConfigObjectsFn = adaxesClient.GetActiveSyncMailboxPolicies;
+					methodName = "GetActiveSyncMailboxPolicies";
 					break;
 			}
 

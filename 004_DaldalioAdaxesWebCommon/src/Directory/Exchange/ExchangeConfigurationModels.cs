@@ -27,7 +27,7 @@ namespace Daldalio.Adaxes.Web.Common.Directory.Exchange
         SharingPolicy,
         ExpansionServer,
         UMDialPlan,
-        BelriLorMailboxPolicy,
+        ActiveSyncMailboxPolicy,
         MobileDeviceMailboxPolicy,
         UMMailboxPolicy,
         RoleAssignmentPolicy,

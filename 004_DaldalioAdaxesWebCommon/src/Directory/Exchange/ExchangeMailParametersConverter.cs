@@ -223,7 +223,7 @@ namespace Daldalio.Adaxes.Web.Common.Directory.Exchange
                 };
 
                 if (item.DevicePolicyApplied != null)
-                    exchangeMobileDevice.DevicePolicyApplied = CreateBelriLorMailboxPolicyFromAdmObject(item.DevicePolicyApplied);
+                    exchangeMobileDevice.DevicePolicyApplied = CreateActiveSyncMailboxPolicyFromAdmObject(item.DevicePolicyApplied);
 
                 exchangeMobileDevice.DevicePolicyApplicationStatus = item.DevicePolicyApplicationStatus;
                 exchangeMobileDevice.LastPolicyUpdateTime = item.LastPolicyUpdateTime;
@@ -249,9 +249,9 @@ namespace Daldalio.Adaxes.Web.Common.Directory.Exchange
         /// The policy flags and the organization are read from custom attributes on the referenced
         /// policy object.
         /// </summary>
-        private BelriLorMailboxPolicy CreateBelriLorMailboxPolicyFromAdmObject(IAdmObjectReference objectReference)
+        private ActiveSyncMailboxPolicy CreateActiveSyncMailboxPolicyFromAdmObject(IAdmObjectReference objectReference)
         {
-            return new BelriLorMailboxPolicy()
+            return new ActiveSyncMailboxPolicy()
             {
                 NonProvisionableDeviceAllowed = adsiConvert.GetPropertyValue<bool>(
                     objectReference, "adm-CustomAttributeBoolean3"),
@@ -260,7 +260,7 @@ namespace Daldalio.Adaxes.Web.Common.Directory.Exchange
                 DefaultPolicy = adsiConvert.GetPropertyValue<bool>(
                     objectReference, "adm-CustomAttributeBoolean1"),
                 Name = adsiConvert.GetExchangeConfigurationObjectName(
-                    objectReference, ExchangeConfigurationObjectType.BelriLorMailboxPolicy),
+                    objectReference, ExchangeConfigurationObjectType.ActiveSyncMailboxPolicy),
                 DN = adsiConvert.GetObjectDN(objectReference),
                 Guid = adsiConvert.GetObjectGuid(objectReference),
                 Organization = adsiConvert.GetPropertyValue<string>(objectReference, "adm-CustomAttributeText1")
@@ -526,21 +526,21 @@ namespace Daldalio.Adaxes.Web.Common.Directory.Exchange
                         }
                     case ADM_EXCHANGE_MAILBOXFEATURETYPE_ENUM.ADM_EXCHANGE_MAILBOXFEATURE_EAS:
                         {
-                            var admEasFeature = (IAdmExchangeMailboxBelriLorFeature)admMailboxFeature;
-                            ((ExchangeMailboxBelriLorFeature)featureWrapper).Policy = adsiConvert.ToExchangeConfigurationObjectIdentifier(
-                                admEasFeature.Policy, ExchangeConfigurationObjectReferenceType.BelriLorMailboxPolicy,
+                            var admEasFeature = (IAdmExchangeMailboxActiveSyncFeature)admMailboxFeature;
+                            ((ExchangeMailboxActiveSyncFeature)featureWrapper).Policy = adsiConvert.ToExchangeConfigurationObjectIdentifier(
+                                admEasFeature.Policy, ExchangeConfigurationObjectReferenceType.ActiveSyncMailboxPolicy,
                                 ExchangeConfigurationObjectIdentifierType.Name);
                             break;
                         }
                     case ADM_EXCHANGE_MAILBOXFEATURETYPE_ENUM.ADM_EXCHANGE_MAILBOXFEATURE_OUTLOOK:
                         {
                             // The Outlook app feature has no policy of its own. It shows the
-                            // policy of the BelriLor feature, which must be present in the
+                            // policy of the ActiveSync feature, which must be present in the
                             // collection for this lookup to succeed.
-                            var outlookFeature = (IAdmExchangeMailboxBelriLorFeature)admMailboxFeatures.GetItemByType(
+                            var outlookFeature = (IAdmExchangeMailboxActiveSyncFeature)admMailboxFeatures.GetItemByType(
                                 ADM_EXCHANGE_MAILBOXFEATURETYPE_ENUM.ADM_EXCHANGE_MAILBOXFEATURE_EAS);
                             ((ExchangeMailboxOutlookAppFeature)featureWrapper).Policy = adsiConvert.ToExchangeConfigurationObjectIdentifier(
-                                outlookFeature.Policy, ExchangeConfigurationObjectReferenceType.BelriLorMailboxPolicy,
+                                outlookFeature.Policy, ExchangeConfigurationObjectReferenceType.ActiveSyncMailboxPolicy,
                                 ExchangeConfigurationObjectIdentifierType.Name);
                             break;
                         }
@@ -1206,8 +1206,8 @@ namespace Daldalio.Adaxes.Web.Common.Directory.Exchange
                         }
                     case ADM_EXCHANGE_MAILBOXFEATURETYPE_ENUM.ADM_EXCHANGE_MAILBOXFEATURE_EAS:
                         {
-                            var easFeature = (ExchangeMailboxBelriLorFeature)featureWrapper;
-                            var admEasFeature = (IAdmExchangeMailboxBelriLorFeature)admMailboxFeature;
+                            var easFeature = (ExchangeMailboxActiveSyncFeature)featureWrapper;
+                            var admEasFeature = (IAdmExchangeMailboxActiveSyncFeature)admMailboxFeature;
                             if (easFeature.Enabled && easFeature.PolicyModificationEnabled)
                             {
                                 admEasFeature.Policy = (IAdmObjectReference)adsiConvert.ToAdmObjectReference(easFeature.Policy);
@@ -1227,8 +1227,8 @@ namespace Daldalio.Adaxes.Web.Common.Directory.Exchange
                         {
                             var outlookAppFeature = (ExchangeMailboxOutlookAppFeature)featureWrapper;
                             // Policy and device changes for the Outlook app feature are written to
-                            // the BelriLor feature, so they share one policy.
-                            var admEasFeature = (IAdmExchangeMailboxBelriLorFeature)admMailboxFeatures.GetItemByType(
+                            // the ActiveSync feature, so they share one policy.
+                            var admEasFeature = (IAdmExchangeMailboxActiveSyncFeature)admMailboxFeatures.GetItemByType(
                                 ADM_EXCHANGE_MAILBOXFEATURETYPE_ENUM.ADM_EXCHANGE_MAILBOXFEATURE_EAS);
                             if (outlookAppFeature.PolicyModificationEnabled)
                             {
@@ -1514,7 +1514,7 @@ namespace Daldalio.Adaxes.Web.Common.Directory.Exchange
                 case ADM_EXCHANGE_MAILBOXFEATURETYPE_ENUM.ADM_EXCHANGE_MAILBOXFEATURE_OWA:
                     return new ExchangeMailboxOwaFeature();
                 case ADM_EXCHANGE_MAILBOXFEATURETYPE_ENUM.ADM_EXCHANGE_MAILBOXFEATURE_EAS:
-                    return new ExchangeMailboxBelriLorFeature();
+                    return new ExchangeMailboxActiveSyncFeature();
                 case ADM_EXCHANGE_MAILBOXFEATURETYPE_ENUM.ADM_EXCHANGE_MAILBOXFEATURE_UM:
                     return new ExchangeMailboxUMFeature();
                 case ADM_EXCHANGE_MAILBOXFEATURETYPE_ENUM.ADM_EXCHANGE_MAILBOXFEATURE_POP3:
@@ -1797,16 +1797,16 @@ namespace Daldalio.Adaxes.Web.Common.Directory.Exchange
             return admProxyAddress;
         }
 
-        private void UpdateExchangeMobileDevices(IAdmExchangeMailboxBelriLorFeature admBelriLorFeature, MailboxFeatures.ExchangeMobileDeviceParameters[] MobileDevices)
+        private void UpdateExchangeMobileDevices(IAdmExchangeMailboxActiveSyncFeature admActiveSyncFeature, MailboxFeatures.ExchangeMobileDeviceParameters[] MobileDevices)
         {
             IAdmExchangeMobileDeviceCollection admMobileDevices = null;
 
             try
             {
-                // A service without the extended BelriLor interface cannot manage devices. The
+                // A service without the extended ActiveSync interface cannot manage devices. The
                 // failed cast is reported as a WebApiException that says the feature is not
                 // supported.
-                admMobileDevices = ((IAdmExchangeMailboxBelriLorFeature2)admBelriLorFeature).MobileDevices;
+                admMobileDevices = ((IAdmExchangeMailboxActiveSyncFeature2)admActiveSyncFeature).MobileDevices;
             }
             catch
             {

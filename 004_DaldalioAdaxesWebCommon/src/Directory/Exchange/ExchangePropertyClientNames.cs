@@ -197,7 +197,7 @@ namespace Daldalio.Adaxes.Web.Common.Directory.Exchange
         /// exactly these strings.
         /// </summary>
         public const string OutlookWebApp = "Outlook Web App";
-        public const string ExchangeBelriLor = "Exchange BelriLor";
+        public const string ExchangeActiveSync = "Exchange ActiveSync";
         public const string OwaForDevices = "Owa for devices";
         public const string UnifiedMessaging = "Unified Messaging";
         public const string MAPI = "MAPI";
@@ -206,9 +206,9 @@ namespace Daldalio.Adaxes.Web.Common.Directory.Exchange
         public const string Archiving = "Archiving";
         public const string OutlookMobileAccess = "Outlook Mobile Access";
         #endregion
-        #region Exchange BelriLor
+        #region Exchange ActiveSync
         /// <summary>
-        /// Sub-features of Exchange BelriLor.
+        /// Sub-features of Exchange ActiveSync.
         /// </summary>
         public const string UserInitiatedSynchronization = "User Initiated Synchronization";
         public const string UpToDateNotifications = "Up-to-date Notifications";

@@ -402,19 +402,19 @@ namespace Daldalio.Adaxes.Web.Common.Directory.Exchange
                 var mailFeature =
                     mailBoxFeatureCollection.GetItemByType(ADM_EXCHANGE_MAILBOXFEATURETYPE_ENUM
                         .ADM_EXCHANGE_MAILBOXFEATURETYPE_ACTSYNC);
-                IAdmExchangeMailboxBelriLorFeature2 mailboxBelriLorFeature = null;
-                // The feature cast fails when the server side lacks the newer BelriLor
+                IAdmExchangeMailboxActiveSyncFeature2 mailboxActiveSyncFeature = null;
+                // The feature cast fails when the server side lacks the newer ActiveSync
                 // interface; that is reported as an unsupported feature.
                 try
                 {
-                    mailboxBelriLorFeature = (IAdmExchangeMailboxBelriLorFeature2)mailFeature;
+                    mailboxActiveSyncFeature = (IAdmExchangeMailboxActiveSyncFeature2)mailFeature;
                 }
                 catch (Exception)
                 {
                     throw new WebApiException(Adaxes.Adsi.Resources.Strings.AdaxesServiceNotSupportFeature);
                 }
 
-                return this.mailParametersConverter.ConvertFromMobileDevicesAdmParameters(mailboxBelriLorFeature.MobileDevices);
+                return this.mailParametersConverter.ConvertFromMobileDevicesAdmParameters(mailboxActiveSyncFeature.MobileDevices);
             }
             throw new WebApiException("Unexpected exchange mail parameters type");
         }

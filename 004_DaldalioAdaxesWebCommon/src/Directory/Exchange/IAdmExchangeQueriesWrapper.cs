@@ -31,7 +31,7 @@ namespace Daldalio.Adaxes.Web.Common.Directory.Exchange
 
         Task<ExchangeConfigurationObject[]> GetMobileDevicesMailboxPolicies(DirectoryObjectKey[] objectKeys);
 
-        Task<ExchangeConfigurationObject[]> GetBelriLorMailboxPolicies(DirectoryObjectKey[] objectKeys);
+        Task<ExchangeConfigurationObject[]> GetActiveSyncMailboxPolicies(DirectoryObjectKey[] objectKeys);
 
         /// <summary>
         /// When filterPoliciesByDialPlan is set, policies are limited by UM dial plan.

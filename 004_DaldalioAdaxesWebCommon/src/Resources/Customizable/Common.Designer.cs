@@ -101,9 +101,9 @@ namespace Daldalio.Adaxes.Web.Common.Resources.Customizable {
             }
         }
         
-        internal static string BelriLorVersion {
+        internal static string ActiveSyncVersion {
             get {
-                return ResourceManager.GetString("BelriLorVersion", resourceCulture);
+                return ResourceManager.GetString("ActiveSyncVersion", resourceCulture);
             }
         }
         

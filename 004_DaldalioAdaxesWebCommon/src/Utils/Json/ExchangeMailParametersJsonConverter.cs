@@ -54,8 +54,8 @@ namespace Daldalio.Adaxes.Web.Common.Utils.Json
             {
                 case ADM_EXCHANGE_MAILBOXFEATURETYPE_ENUM.ADM_EXCHANGE_MAILBOXFEATURETYPE_OWA:
                     return typeof(MailboxFeatures.ExchangeMailboxOwaFeature);
-                case ADM_EXCHANGE_MAILBOXFEATURETYPE_ENUM.ADM_EXCHANGE_MAILBOXFEATURETYPE_BELRILOR:
-                    return typeof(MailboxFeatures.ExchangeMailboxBelriLorFeature);
+                case ADM_EXCHANGE_MAILBOXFEATURETYPE_ENUM.ADM_EXCHANGE_MAILBOXFEATURETYPE_ACTIVESYNC:
+                    return typeof(MailboxFeatures.ExchangeMailboxActiveSyncFeature);
                 case ADM_EXCHANGE_MAILBOXFEATURETYPE_ENUM.ADM_EXCHANGE_MAILBOXFEATURETYPE_UNIFIEDMESSAGING:
                     return typeof(MailboxFeatures.ExchangeMailboxUMFeature);
                 case ADM_EXCHANGE_MAILBOXFEATURETYPE_ENUM.ADM_EXCHANGE_MAILBOXFEATURETYPE_MAPI:

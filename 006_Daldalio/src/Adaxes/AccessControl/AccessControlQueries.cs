@@ -849,7 +849,7 @@ namespace Daldalio.Adaxes.AccessControl
 			map.Add(PropertySets.ExchangeMailboxQuotasProperties, ExchangePropertySets.MailboxQuotasPropertiesGuids);
 			map.Add(PropertySets.ExchangeMailboxPoliciesProperties, ExchangePropertySets.MailboxPoliciesPropertiesGuids);
 			map.Add(PropertySets.ExchangeUMFeatureProperties, ExchangePropertySets.UMFeaturePropertiesGuids);
-			map.Add(PropertySets.ExchangeBelriLorFeatureProperties, ExchangePropertySets.BelriLorFeaturePropertiesGuids);
+			map.Add(PropertySets.ExchangeActiveSyncFeatureProperties, ExchangePropertySets.ActiveSyncFeaturePropertiesGuids);
 			map.Add(PropertySets.ExchangeOutlookAppProperties, ExchangePropertySets.OutlookAppFeatureProperties);
 			map.Add(PropertySets.ExchangeArchiveFeatureProperties, ExchangePropertySets.ArchiveFeaturePropertiesGuids);
 			map.Add(PropertySets.ExchangeMapiFeatureProperties, ExchangePropertySets.MapiFeaturePropertiesGuids);

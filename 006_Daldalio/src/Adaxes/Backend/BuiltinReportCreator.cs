@@ -868,7 +868,7 @@ namespace Daldalio.Adaxes.Backend
 					ReportStrings.ReportDescriptionOutlookWebAppDisabled,
 					WellKnownBuiltinConfigObjects.ReportGuidOutlookWebAppEnabled));
 			creators.Add(WellKnownBuiltinConfigObjects.ReportGuidOwaForDevicesEnabled, new CreatorOwaForDevicesEnabled());
-			// OWA for devices, BelriLor, unified messaging and retention hold are limited to
+			// OWA for devices, ActiveSync, unified messaging and retention hold are limited to
 			// MailboxTypes.UserLinked and test a boolean adm-SearchAttr attribute. The
 			// protocolSettings, litigation hold and archiving reports use UserSharedLinked.
 			creators.Add(
@@ -884,20 +884,20 @@ namespace Daldalio.Adaxes.Backend
 					 ReportStrings.ReportNameOwaForDevicesDisabled,
 					 ReportStrings.ReportDescriptionOwaForDevicesDisabled,
 					 WellKnownBuiltinConfigObjects.ReportGuidOwaForDevicesEnabled));
-			creators.Add(WellKnownBuiltinConfigObjects.ReportGuidBelriLorEnabled, new CreatorBelriLorEnabled());
+			creators.Add(WellKnownBuiltinConfigObjects.ReportGuidActiveSyncEnabled, new CreatorActiveSyncEnabled());
 			creators.Add(
-				WellKnownBuiltinConfigObjects.ReportGuidBelriLorDisabled,
+				WellKnownBuiltinConfigObjects.ReportGuidActiveSyncDisabled,
 				new CreatorDisabledMailboxFeature(
 					new SimpleCriteriaItem
 					{
-						Property = "adm-SearchAttrBelriLorEnabled",
+						Property = "adm-SearchAttrActiveSyncEnabled",
 						Operator = "eq",
 						Values = { false }
 					},
 					 MailboxTypes.UserLinked,
-					 ReportStrings.ReportNameBelriLorDisabled,
-					 ReportStrings.ReportDescriptionBelriLorDisabled,
-					 WellKnownBuiltinConfigObjects.ReportGuidBelriLorEnabled));
+					 ReportStrings.ReportNameActiveSyncDisabled,
+					 ReportStrings.ReportDescriptionActiveSyncDisabled,
+					 WellKnownBuiltinConfigObjects.ReportGuidActiveSyncEnabled));
 			creators.Add(WellKnownBuiltinConfigObjects.ReportGuidPop3Enabled, new CreatorPop3Enabled());
 			creators.Add(
 				WellKnownBuiltinConfigObjects.ReportGuidPop3Disabled,

@@ -63,8 +63,8 @@ namespace Daldalio.Adaxes.Backend
 						Operations = new OperationRefDto[]
                         {
                             new OperationRefDto{OperationType=OperationType.EditExchangeProperties},
-                            new OperationRefDto{OperationType=OperationType.ExchangeEnableBelriLor},
-                            new OperationRefDto{OperationType=OperationType.ExchangeDisableBelriLor},
+                            new OperationRefDto{OperationType=OperationType.ExchangeEnableActiveSync},
+                            new OperationRefDto{OperationType=OperationType.ExchangeDisableActiveSync},
                             new OperationRefDto{OperationType=OperationType.ExchangeEnableOWA},
                             new OperationRefDto{OperationType=OperationType.ExchangeDisableOWA},
                             new OperationRefDto{OperationType=OperationType.ExchangeOpenInOwa},

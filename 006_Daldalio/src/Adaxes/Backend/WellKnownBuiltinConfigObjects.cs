@@ -411,8 +411,8 @@ internal static class WellKnownBuiltinConfigObjects
     public static readonly System.Guid ReportGuidImapDisabled = new("6B35F3A8-3335-4DBE-9954-2560324D4067");
     public static readonly System.Guid ReportGuidMapiEnabled = new("1021A7F9-DA0C-41C4-B241-2924C0F38E7D");
     public static readonly System.Guid ReportGuidMapiDisabled = new("59A70C89-64D2-42C1-8793-20E30316C294");
-    public static readonly System.Guid ReportGuidBelriLorEnabled = new("7A7A5A8B-5F70-4B35-97CD-343FDABEB790");
-    public static readonly System.Guid ReportGuidBelriLorDisabled = new("A3A2B8DF-11A6-4256-8669-64DAD260F44D");
+    public static readonly System.Guid ReportGuidActiveSyncEnabled = new("7A7A5A8B-5F70-4B35-97CD-343FDABEB790");
+    public static readonly System.Guid ReportGuidActiveSyncDisabled = new("A3A2B8DF-11A6-4256-8669-64DAD260F44D");
     public static readonly System.Guid ReportGuidUnifiedMessagingEnabled = new("52924F9D-25AF-4E11-8063-525B019B306F");
     public static readonly System.Guid ReportGuidUnifiedMessagingDisabled = new("686183A6-75B5-4734-8B87-B28F9F9B39FD");
 

@@ -94,9 +94,9 @@ namespace Daldalio.Adaxes.Resources {
             }
         }
         
-        internal static string BelriLorFeatureName {
+        internal static string ActiveSyncFeatureName {
             get {
-                return ResourceManager.GetString("BelriLorFeatureName", resourceCulture);
+                return ResourceManager.GetString("ActiveSyncFeatureName", resourceCulture);
             }
         }
         

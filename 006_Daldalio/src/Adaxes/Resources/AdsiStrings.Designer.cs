@@ -1745,9 +1745,9 @@ namespace Daldalio.Adaxes.Resources {
             }
         }
         
-        internal static string GetBelriLorMailboxPolicies {
+        internal static string GetActiveSyncMailboxPolicies {
             get {
-                return ResourceManager.GetString("GetBelriLorMailboxPolicies", resourceCulture);
+                return ResourceManager.GetString("GetActiveSyncMailboxPolicies", resourceCulture);
             }
         }
         

@@ -462,7 +462,7 @@ namespace Daldalio.Adaxes.Backend
             return new ExchangeFeaturesSettingsDto
             {
                 OutlookWebAppEnabled = true,
-                ExchangeBelriLorEnabled = true,
+                ExchangeActiveSyncEnabled = true,
                 OwaForDevicesEnabled = true,
                 UnifiedMessagingEnabled = true,
                 MapiEnabled = true,

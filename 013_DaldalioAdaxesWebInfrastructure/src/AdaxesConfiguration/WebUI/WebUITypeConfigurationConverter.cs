@@ -564,7 +564,7 @@ namespace Daldalio.Adaxes.Web.Infrastructure.AdaxesConfiguration.WebUI
             IAdmWebUIExchangeFeaturesSettings2 admSectionFeatures2 = (IAdmWebUIExchangeFeaturesSettings2)admSectionFeatures;
             ExchangeFeaturesSettings features = new ExchangeFeaturesSettings(
                 admSectionFeatures.UnifiedMessagingEnabled,
-                admSectionFeatures.ExchangeBelriLorEnabled,
+                admSectionFeatures.ExchangeActiveSyncEnabled,
                 admSectionFeatures.OwaForDevicesEnabled,
                 admSectionFeatures.OutlookWebAppEnabled,
                 admSectionFeatures.ImapEnabled,
@@ -649,7 +649,7 @@ namespace Daldalio.Adaxes.Web.Infrastructure.AdaxesConfiguration.WebUI
         private static void WriteExchangePropertiesSettings(IAdmWebUIExchangeFeaturesSettings adm, ExchangeFeaturesSettings data)
         {
             adm.OutlookWebAppEnabled = data.OutlookWebAppEnabled;
-            adm.ExchangeBelriLorEnabled = data.ExchangeBelriLorEnabled;
+            adm.ExchangeActiveSyncEnabled = data.ExchangeActiveSyncEnabled;
             adm.OwaForDevicesEnabled = data.OwaForDevicesEnabled;
             adm.UnifiedMessagingEnabled = data.UnifiedMessagingEnabled;
             adm.MapiEnabled = data.MapiEnabled;

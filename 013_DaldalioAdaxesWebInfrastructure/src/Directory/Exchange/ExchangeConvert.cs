@@ -76,8 +76,8 @@ namespace Daldalio.Adaxes.Web.Infrastructure.Directory.Exchange
                             DefaultPolicy = objectReference.GetPropertyValue<bool>("adm-CustomAttributeBoolean1")
                         };
                     break;
-                case ExchangeConfigurationObjectType.BelriLorMailboxPolicy:
-                    resDto = new BelriLorMailboxPolicyDto(objectGuid, name)
+                case ExchangeConfigurationObjectType.ActiveSyncMailboxPolicy:
+                    resDto = new ActiveSyncMailboxPolicyDto(objectGuid, name)
                     {
                         NonProvisionableDeviceAllowed = objectReference.GetPropertyValue<bool>("adm-CustomAttributeBoolean3"),
                         DevicePasswordRequired = objectReference.GetPropertyValue<bool>("adm-CustomAttributeBoolean2"),
@@ -1245,8 +1245,8 @@ namespace Daldalio.Adaxes.Web.Infrastructure.Directory.Exchange
         #region Advanced Features
 
         /// <summary>
-        /// The BelriLor feature is cast unconditionally after the loop, so the collection is
-        /// expected to contain it and to implement the second BelriLor interface. Feature types
+        /// The ActiveSync feature is cast unconditionally after the loop, so the collection is
+        /// expected to contain it and to implement the second ActiveSync interface. Feature types
         /// not listed in the switch are converted and then dropped.
         /// </summary>
         private ExchangeMailboxFeaturesDto ConvertFromAdmMailboxFeatures(IAdmExchangeMailboxParameters admProps, IConvertMailParametersContext context)
@@ -1266,8 +1266,8 @@ namespace Daldalio.Adaxes.Web.Infrastructure.Directory.Exchange
                     case ADM_EXCHANGE_MAILBOXFEATURETYPE_ENUM.ADM_EXCHANGE_MAILBOXFEATURETYPE_OWA:
                         result.Owa = dto;
                         break;
-                    case ADM_EXCHANGE_MAILBOXFEATURETYPE_ENUM.ADM_EXCHANGE_MAILBOXFEATURETYPE_BELRILOR:
-                        result.BelriLor = dto;
+                    case ADM_EXCHANGE_MAILBOXFEATURETYPE_ENUM.ADM_EXCHANGE_MAILBOXFEATURETYPE_ACTIVESYNC:
+                        result.ActiveSync = dto;
                         break;
                     case ADM_EXCHANGE_MAILBOXFEATURETYPE_ENUM.ADM_EXCHANGE_MAILBOXFEATURETYPE_OUTLOOKAPP:
                         result.OutlookApp = dto;
@@ -1296,11 +1296,11 @@ namespace Daldalio.Adaxes.Web.Infrastructure.Directory.Exchange
                 }
             }
 
-            // This second lookup is needed because the policy is read from the BelriLor feature
+            // This second lookup is needed because the policy is read from the ActiveSync feature
             // object itself, not from its converted transfer object.
-            var admBelriLor = (IAdmExchangeMailboxBelriLorFeature2)collection.GetItemByType(ADM_EXCHANGE_MAILBOXFEATURETYPE_ENUM.ADM_EXCHANGE_MAILBOXFEATURETYPE_BELRILOR);
-            result.MobileDevicesPolicy = new NullableValueDto<ExchangeConfigObjectIdDto>(ToExchangeConfigObjectId(admBelriLor.Policy,
-                                                                              ExchangeConfigurationObjectType.BelriLorMailboxPolicy,
+            var admActiveSync = (IAdmExchangeMailboxActiveSyncFeature2)collection.GetItemByType(ADM_EXCHANGE_MAILBOXFEATURETYPE_ENUM.ADM_EXCHANGE_MAILBOXFEATURETYPE_ACTIVESYNC);
+            result.MobileDevicesPolicy = new NullableValueDto<ExchangeConfigObjectIdDto>(ToExchangeConfigObjectId(admActiveSync.Policy,
+                                                                              ExchangeConfigurationObjectType.ActiveSyncMailboxPolicy,
                                                                               ExchangeConfigObjectIdType.Name,
                                                                               context));
 
@@ -1309,7 +1309,7 @@ namespace Daldalio.Adaxes.Web.Infrastructure.Directory.Exchange
 
         /// <summary>
         /// Features whose transfer object is null are left untouched. The mobile device policy and
-        /// the device list are applied after the BelriLor feature itself, so they act on its
+        /// the device list are applied after the ActiveSync feature itself, so they act on its
         /// updated state.
         /// </summary>
         private void ModifyAdmMailboxFeatures(IAdmExchangeMailboxParameters admProps, ExchangeMailboxFeaturesDto modifications)
@@ -1317,7 +1317,7 @@ namespace Daldalio.Adaxes.Web.Infrastructure.Directory.Exchange
             var features = admProps.MailboxFeatures;
 
             ModifyAdmMailboxFeature(features, ADM_EXCHANGE_MAILBOXFEATURETYPE_ENUM.ADM_EXCHANGE_MAILBOXFEATURETYPE_OWA, modifications.Owa);
-            ModifyAdmMailboxFeature(features, ADM_EXCHANGE_MAILBOXFEATURETYPE_ENUM.ADM_EXCHANGE_MAILBOXFEATURETYPE_BELRILOR, modifications.BelriLor);
+            ModifyAdmMailboxFeature(features, ADM_EXCHANGE_MAILBOXFEATURETYPE_ENUM.ADM_EXCHANGE_MAILBOXFEATURETYPE_ACTIVESYNC, modifications.ActiveSync);
             ModifyAdmMailboxFeature(features, ADM_EXCHANGE_MAILBOXFEATURETYPE_ENUM.ADM_EXCHANGE_MAILBOXFEATURETYPE_OUTLOOKAPP, modifications.OutlookApp);
             ModifyAdmMailboxFeature(features, ADM_EXCHANGE_MAILBOXFEATURETYPE_ENUM.ADM_EXCHANGE_MAILBOXFEATURETYPE_UNIFIEDMESSAGING, modifications.Um);
             ModifyAdmMailboxFeature(features, ADM_EXCHANGE_MAILBOXFEATURETYPE_ENUM.ADM_EXCHANGE_MAILBOXFEATURETYPE_MAPI, modifications.Mapi);
@@ -1329,18 +1329,18 @@ namespace Daldalio.Adaxes.Web.Infrastructure.Directory.Exchange
 
             if (modifications.MobileDevicesPolicy != null)
             {
-                var belriLor = GetAdmFeature<IAdmExchangeMailboxBelriLorFeature>(features, ADM_EXCHANGE_MAILBOXFEATURETYPE_ENUM.ADM_EXCHANGE_MAILBOXFEATURETYPE_BELRILOR);
-                belriLor.Policy = FromExchangeConfigObjectId(modifications.MobileDevicesPolicy.Value, ExchangeConfigObjectIdType.Name);
+                var activeSync = GetAdmFeature<IAdmExchangeMailboxActiveSyncFeature>(features, ADM_EXCHANGE_MAILBOXFEATURETYPE_ENUM.ADM_EXCHANGE_MAILBOXFEATURETYPE_ACTIVESYNC);
+                activeSync.Policy = FromExchangeConfigObjectId(modifications.MobileDevicesPolicy.Value, ExchangeConfigObjectIdType.Name);
                 // Both modification flags are set, otherwise the assigned policy would not be
                 // written.
-                belriLor.PolicyModificationEnabled = true;
-                belriLor.ParametersModificationsEnabled = true;
+                activeSync.PolicyModificationEnabled = true;
+                activeSync.ParametersModificationsEnabled = true;
             }
 
             if (!modifications.MobileDevices.IsNullOrEmpty())
             {
                 UpdateExchangeMobileDevices(
-                    GetAdmFeature<IAdmExchangeMailboxBelriLorFeature>(features, ADM_EXCHANGE_MAILBOXFEATURETYPE_ENUM.ADM_EXCHANGE_MAILBOXFEATURETYPE_BELRILOR),
+                    GetAdmFeature<IAdmExchangeMailboxActiveSyncFeature>(features, ADM_EXCHANGE_MAILBOXFEATURETYPE_ENUM.ADM_EXCHANGE_MAILBOXFEATURETYPE_ACTIVESYNC),
                     modifications.MobileDevices);
             }
         }
@@ -1368,7 +1368,7 @@ namespace Daldalio.Adaxes.Web.Infrastructure.Directory.Exchange
 
         /// <summary>
         /// Chooses a per-feature converter. Types without a dedicated converter, such as
-        /// BelriLor, MAPI and the Outlook app, get the generic converter, which handles only the
+        /// ActiveSync, MAPI and the Outlook app, get the generic converter, which handles only the
         /// enabled flag and any load error.
         /// </summary>
         private abstract class FeatureConverter
@@ -2292,16 +2292,16 @@ namespace Daldalio.Adaxes.Web.Infrastructure.Directory.Exchange
         /// <summary>
         /// Applies state changes only to devices whose id matches an entry. A field is written only
         /// when it is given and differs from the current value. Missing support for the second
-        /// BelriLor interface is reported as a feature the service does not support.
+        /// ActiveSync interface is reported as a feature the service does not support.
         /// </summary>
         private static void UpdateExchangeMobileDevices(
-            IAdmExchangeMailboxBelriLorFeature admBelriLorFeature,
+            IAdmExchangeMailboxActiveSyncFeature admActiveSyncFeature,
             ExchangeMobileDeviceModsDto[] mobileDevices)
         {
             IAdmExchangeMobileDeviceCollection mobileDevicesSettings;
             try
             {
-                mobileDevicesSettings = ((IAdmExchangeMailboxBelriLorFeature2)admBelriLorFeature).MobileDevices;
+                mobileDevicesSettings = ((IAdmExchangeMailboxActiveSyncFeature2)admActiveSyncFeature).MobileDevices;
             }
             catch (Exception)
             {

@@ -239,10 +239,10 @@ namespace Daldalio.Adaxes.Web.Infrastructure.Directory.Exchange
 			lock (syncRoot)
 			{
 				var mailboxParams = GetAdapteeAsMailboxParams();
-				var belriLor = (IAdmExchangeMailboxBelriLorFeature2)mailboxParams.MailboxFeatures.GetItemByType(
-					ADM_EXCHANGE_MAILBOXFEATURETYPE_ENUM.ADM_EXCHANGE_MAILBOXFEATURETYPE_BELRILOR);
+				var activeSync = (IAdmExchangeMailboxActiveSyncFeature2)mailboxParams.MailboxFeatures.GetItemByType(
+					ADM_EXCHANGE_MAILBOXFEATURETYPE_ENUM.ADM_EXCHANGE_MAILBOXFEATURETYPE_ACTIVESYNC);
 
-				var dto = exchangeConvert.ConvertMobileDevices(belriLor.MobileDevices);
+				var dto = exchangeConvert.ConvertMobileDevices(activeSync.MobileDevices);
 
 				// Mobile devices are returned without warnings, unlike the other getters.
 				return new ExchangePropertiesResultDto<ExchangeMobileDeviceDto[]>

@@ -79,7 +79,7 @@ namespace Daldalio.Adaxes.Web.Infrastructure.Directory.Exchange
                 ExchangeConfigurationObjectType.SharingPolicy => Adaptee.GetSharingPolicies,
                 ExchangeConfigurationObjectType.ExpansionServer => Adaptee.GetExpansionServers,
                 ExchangeConfigurationObjectType.UMDialPlan => Adaptee.GetExchangeUMDialPlans,
-                ExchangeConfigurationObjectType.BelriLorMailboxPolicy => Adaptee.GetMobileDevicesMailboxPolicies,
+                ExchangeConfigurationObjectType.ActiveSyncMailboxPolicy => Adaptee.GetMobileDevicesMailboxPolicies,
                 ExchangeConfigurationObjectType.MobileDeviceMailboxPolicy => Adaptee.GetMobileDevicesMailboxPolicies,
                 ExchangeConfigurationObjectType.RoleAssignmentPolicy => Adaptee.GetRoleAssignmentPolicies,
                 ExchangeConfigurationObjectType.AddressBookPolicy => Adaptee.GetAddressBookPolicies,

@@ -625,9 +625,9 @@ public class ConfigurationRestrictorExchangePropertiesOperation : ConfigurationR
             features.Owa = null;
         }
 
-        if (features.BelriLor is not null && featuresSettings.ExchangeBelriLorEnabled == false)
+        if (features.ActiveSync is not null && featuresSettings.ExchangeActiveSyncEnabled == false)
         {
-            features.BelriLor = null;
+            features.ActiveSync = null;
         }
 
         if (features.OutlookApp is not null && featuresSettings.OwaForDevicesEnabled == false)
@@ -1098,10 +1098,10 @@ public class ConfigurationRestrictorExchangePropertiesOperation : ConfigurationR
             ThrowFeatureDenied("Outlook Web App");
         }
 
-        if (mailboxFeatures.BelriLor is not null
-            && featuresSettings.ExchangeBelriLorEnabled == false)
+        if (mailboxFeatures.ActiveSync is not null
+            && featuresSettings.ExchangeActiveSyncEnabled == false)
         {
-            ThrowFeatureDenied("Exchange BelriLor");
+            ThrowFeatureDenied("Exchange ActiveSync");
         }
 
         if (mailboxFeatures.OutlookApp is not null

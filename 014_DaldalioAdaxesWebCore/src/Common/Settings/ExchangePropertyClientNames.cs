@@ -88,7 +88,7 @@ namespace Daldalio.Adaxes.Web.Core.Common.Settings
         /// "Up-to-date Notifications" is not the same value as "upToDateNotifications".
         /// </summary>
         public const string OutlookWebApp = "Outlook Web App";
-        public const string ExchangeBelriLor = "Exchange BelriLor";
+        public const string ExchangeActiveSync = "Exchange ActiveSync";
         public const string OwaForDevices = "Owa for devices";
         public const string UnifiedMessaging = "Unified Messaging";
         public const string MAPI = "MAPI";

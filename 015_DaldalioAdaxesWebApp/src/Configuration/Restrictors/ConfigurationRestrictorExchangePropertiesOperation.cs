@@ -460,8 +460,8 @@ namespace Daldalio.Adaxes.Web.App.Configuration.Restrictors {
                 features.Owa = null;
             }
 
-            if (features.BelriLor != null && !featuresSettings.ExchangeBelriLorEnabled) {
-                features.BelriLor = null;
+            if (features.ActiveSync != null && !featuresSettings.ExchangeActiveSyncEnabled) {
+                features.ActiveSync = null;
             }
 
             if (features.OutlookApp != null && !featuresSettings.OwaForDevicesEnabled) {
@@ -863,8 +863,8 @@ namespace Daldalio.Adaxes.Web.App.Configuration.Restrictors {
                 ThrowFeatureDenied("Outlook Web App");
             }
 
-            if (features.BelriLor != null && !featuresSettings.ExchangeBelriLorEnabled) {
-                ThrowFeatureDenied("Exchange BelriLor");
+            if (features.ActiveSync != null && !featuresSettings.ExchangeActiveSyncEnabled) {
+                ThrowFeatureDenied("Exchange ActiveSync");
             }
 
             if (features.OutlookApp != null && !featuresSettings.OwaForDevicesEnabled) {

@@ -158,7 +158,7 @@ namespace Daldalio.Adaxes.Web.App.Configuration.Restrictors
 		/// </summary>
 		public const string OutlookWebApp = "Outlook Web App";
 
-		public const string ExchangeBelriLor = "Exchange BelriLor";
+		public const string ExchangeActiveSync = "Exchange ActiveSync";
 
 		public const string OwaForDevices = "Owa for devices";
 

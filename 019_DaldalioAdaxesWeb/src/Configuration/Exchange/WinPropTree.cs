@@ -234,10 +234,10 @@ namespace Daldalio.Adaxes.Web.Configuration.Exchange
             (c, b) => c.MailboxFeaturesSettings.Features.OutlookWebAppEnabled = b,
             ExchangePropertiesNames.MailboxFeaturesSettingsFeaturesOutlookWebApp);
 
-        private static readonly ExchangePropertiesMapping MailboxFeaturesSettingsFeaturesExchangeBelriLor = new ExchangePropertiesMapping(
-            c => c.MailboxFeaturesSettings.Features.ExchangeBelriLorEnabled,
-            (c, b) => c.MailboxFeaturesSettings.Features.ExchangeBelriLorEnabled = b,
-            ExchangePropertiesNames.MailboxFeaturesSettingsFeaturesExchangeBelriLor);
+        private static readonly ExchangePropertiesMapping MailboxFeaturesSettingsFeaturesExchangeActiveSync = new ExchangePropertiesMapping(
+            c => c.MailboxFeaturesSettings.Features.ExchangeActiveSyncEnabled,
+            (c, b) => c.MailboxFeaturesSettings.Features.ExchangeActiveSyncEnabled = b,
+            ExchangePropertiesNames.MailboxFeaturesSettingsFeaturesExchangeActiveSync);
 
         private static readonly ExchangePropertiesMapping MailboxFeaturesSettingsFeaturesOwaForDevices = new ExchangePropertiesMapping(
             c => c.MailboxFeaturesSettings.Features.OwaForDevicesEnabled,
@@ -478,7 +478,7 @@ namespace Daldalio.Adaxes.Web.Configuration.Exchange
                                     new BNode(MailboxFeaturesSettingsPoliciesAddressBookPolicy)),
                           new BNode(ExchangePropertiesNames.Features,
                                     new BNode(MailboxFeaturesSettingsFeaturesUnifiedMessaging),
-                                    new BNode(MailboxFeaturesSettingsFeaturesExchangeBelriLor),
+                                    new BNode(MailboxFeaturesSettingsFeaturesExchangeActiveSync),
                                     new BNode(MailboxFeaturesSettingsFeaturesOwaForDevices),
                                     new BNode(MailboxFeaturesSettingsFeaturesOutlookMobileAccess),
                                     new BNode(MailboxFeaturesSettingsFeaturesUserInitiatedSynch),
@@ -527,7 +527,7 @@ namespace Daldalio.Adaxes.Web.Configuration.Exchange
                                     new BNode(MailboxFeaturesSettingsPoliciesAddressBookPolicy)),
                           new BNode(ExchangePropertiesNames.Features,
                                     new BNode(MailboxFeaturesSettingsFeaturesUnifiedMessaging),
-                                    new BNode(MailboxFeaturesSettingsFeaturesExchangeBelriLor),
+                                    new BNode(MailboxFeaturesSettingsFeaturesExchangeActiveSync),
                                     new BNode(MailboxFeaturesSettingsFeaturesOwaForDevices),
                                     new BNode(MailboxFeaturesSettingsFeaturesOutlookMobileAccess),
                                     new BNode(MailboxFeaturesSettingsFeaturesUserInitiatedSynch),
@@ -583,7 +583,7 @@ namespace Daldalio.Adaxes.Web.Configuration.Exchange
                                     new BNode(MailboxFeaturesSettingsPoliciesAddressBookPolicy)),
                           new BNode(ExchangePropertiesNames.Features,
                                     new BNode(MailboxFeaturesSettingsFeaturesUnifiedMessaging),
-                                    new BNode(MailboxFeaturesSettingsFeaturesExchangeBelriLor),
+                                    new BNode(MailboxFeaturesSettingsFeaturesExchangeActiveSync),
                                     new BNode(MailboxFeaturesSettingsFeaturesOwaForDevices),
                                     new BNode(MailboxFeaturesSettingsFeaturesOutlookMobileAccess),
                                     new BNode(MailboxFeaturesSettingsFeaturesUserInitiatedSynch),

@@ -17,16 +17,16 @@ namespace Daldalio.Adaxes.Web.Migration.LegacyConfiguration.Exchange
             }
         }
 
-        [ConfigurationProperty("exchangeBelriLorEnabled", DefaultValue = true)]
-        public bool ExchangeBelriLorEnabled
+        [ConfigurationProperty("exchangeActiveSyncEnabled", DefaultValue = true)]
+        public bool ExchangeActiveSyncEnabled
         {
             get
             {
-                return (bool)this["exchangeBelriLorEnabled"];
+                return (bool)this["exchangeActiveSyncEnabled"];
             }
             set
             {
-                this["exchangeBelriLorEnabled"] = value;
+                this["exchangeActiveSyncEnabled"] = value;
             }
         }
 

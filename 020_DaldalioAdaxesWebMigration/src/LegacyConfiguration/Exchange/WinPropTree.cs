@@ -333,12 +333,12 @@ namespace Daldalio.Adaxes.Web.Migration.LegacyConfiguration.Exchange
 			ExchangePropertiesNames.MailboxFeaturesSettingsFeaturesOutlookWebApp
 		);
 
-		private static readonly ExchangePropertiesMapping MailboxFeaturesSettingsFeaturesExchangeBelriLor =
+		private static readonly ExchangePropertiesMapping MailboxFeaturesSettingsFeaturesExchangeActiveSync =
 		new ExchangePropertiesMapping(
 			(Expression<Func<ExchangePropertiesElement, bool>>)
-			(c => c.MailboxFeaturesSettings.Features.ExchangeBelriLorEnabled),
-			(c, b) => { c.MailboxFeaturesSettings.Features.ExchangeBelriLorEnabled = b; },
-			ExchangePropertiesNames.MailboxFeaturesSettingsFeaturesExchangeBelriLor
+			(c => c.MailboxFeaturesSettings.Features.ExchangeActiveSyncEnabled),
+			(c, b) => { c.MailboxFeaturesSettings.Features.ExchangeActiveSyncEnabled = b; },
+			ExchangePropertiesNames.MailboxFeaturesSettingsFeaturesExchangeActiveSync
 		);
 
 		private static readonly ExchangePropertiesMapping MailboxFeaturesSettingsFeaturesUnifiedMessaging =
@@ -546,7 +546,7 @@ namespace Daldalio.Adaxes.Web.Migration.LegacyConfiguration.Exchange
 				// Features group.
 				new BNode(ExchangePropertiesNames.Features,
 					new BNode(MailboxFeaturesSettingsFeaturesUnifiedMessaging),
-					new BNode(MailboxFeaturesSettingsFeaturesExchangeBelriLor),
+					new BNode(MailboxFeaturesSettingsFeaturesExchangeActiveSync),
 					new BNode(MailboxFeaturesSettingsFeaturesOutlookMobileAccess),
 					new BNode(MailboxFeaturesSettingsFeaturesUserInitiatedSynch),
 					new BNode(MailboxFeaturesSettingsFeaturesUpToDateNotifications),
@@ -626,7 +626,7 @@ namespace Daldalio.Adaxes.Web.Migration.LegacyConfiguration.Exchange
 				// Features group.
 				new BNode(ExchangePropertiesNames.Features,
 					new BNode(MailboxFeaturesSettingsFeaturesUnifiedMessaging),
-					new BNode(MailboxFeaturesSettingsFeaturesExchangeBelriLor),
+					new BNode(MailboxFeaturesSettingsFeaturesExchangeActiveSync),
 					new BNode(MailboxFeaturesSettingsFeaturesOutlookMobileAccess),
 					new BNode(MailboxFeaturesSettingsFeaturesUserInitiatedSynch),
 					new BNode(MailboxFeaturesSettingsFeaturesUpToDateNotifications),
@@ -712,7 +712,7 @@ namespace Daldalio.Adaxes.Web.Migration.LegacyConfiguration.Exchange
 				// Features group.
 				new BNode(ExchangePropertiesNames.Features,
 					new BNode(MailboxFeaturesSettingsFeaturesUnifiedMessaging),
-					new BNode(MailboxFeaturesSettingsFeaturesExchangeBelriLor),
+					new BNode(MailboxFeaturesSettingsFeaturesExchangeActiveSync),
 					new BNode(MailboxFeaturesSettingsFeaturesOutlookMobileAccess),
 					new BNode(MailboxFeaturesSettingsFeaturesUserInitiatedSynch),
 					new BNode(MailboxFeaturesSettingsFeaturesUpToDateNotifications),

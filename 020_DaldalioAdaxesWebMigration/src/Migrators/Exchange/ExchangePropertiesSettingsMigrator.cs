@@ -377,9 +377,9 @@ namespace Daldalio.Adaxes.Web.Migration.Migrators.Exchange
                             {
                                 target.MailboxFeatures.Features.OutlookWebAppEnabled = features.OutlookWebAppEnabled;
                             }
-                            using (new SectionMark("ExchangeBelriLorEnabled"))
+                            using (new SectionMark("ExchangeActiveSyncEnabled"))
                             {
-                                target.MailboxFeatures.Features.ExchangeBelriLorEnabled = features.ExchangeBelriLorEnabled;
+                                target.MailboxFeatures.Features.ExchangeActiveSyncEnabled = features.ExchangeActiveSyncEnabled;
                             }
                             using (new SectionMark("UnifiedMessagingEnabled"))
                             {
@@ -726,9 +726,9 @@ namespace Daldalio.Adaxes.Web.Migration.Migrators.Exchange
                     {
                         target.MailboxFeatures.Features.OutlookWebAppEnabled = true;
                     }
-                    using (new SectionMark("ExchangeBelriLorEnabled"))
+                    using (new SectionMark("ExchangeActiveSyncEnabled"))
                     {
-                        target.MailboxFeatures.Features.ExchangeBelriLorEnabled = true;
+                        target.MailboxFeatures.Features.ExchangeActiveSyncEnabled = true;
                     }
                     using (new SectionMark("UnifiedMessagingEnabled"))
                     {

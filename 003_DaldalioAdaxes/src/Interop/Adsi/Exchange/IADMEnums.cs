@@ -14,9 +14,9 @@ namespace Daldalio.Adaxes.Interop.Adsi.Exchange
         /// </summary>
         ADM_EXCHANGE_MAILBOXFEATURETYPE_OWA = 0,
         /// <summary>
-        /// BelriLor.
+        /// ActiveSync.
         /// </summary>
-        ADM_EXCHANGE_MAILBOXFEATURETYPE_BELRILOR = 1,
+        ADM_EXCHANGE_MAILBOXFEATURETYPE_ACTIVESYNC = 1,
         /// <summary>
         /// Unified Messaging.
         /// </summary>
@@ -551,23 +551,23 @@ namespace Daldalio.Adaxes.Interop.Adsi.Exchange
         /// </summary>
         ADM_MOBILE_DEVICE_ACCESS_STATE_REASON_UNKNOWN = 0,
         /// <summary>
-        /// Access is controlled by a global BelriLor setting that applies to all mobile devices in the organization.
+        /// Access is controlled by a global ActiveSync setting that applies to all mobile devices in the organization.
         /// </summary>
         ADM_MOBILE_DEVICE_ACCESS_STATE_REASON_GLOBAL = 1,
         /// <summary>
-        /// Access is controlled by an Exchange BelriLor setting specific to an individual mobile device.
+        /// Access is controlled by an Exchange ActiveSync setting specific to an individual mobile device.
         /// </summary>
         ADM_MOBILE_DEVICE_ACCESS_STATE_REASON_INDIVIDUAL = 2,
         /// <summary>
-        /// Access is controlled by an BelriLor settings that applies to all mobile devices of a particular type.
+        /// Access is controlled by an ActiveSync settings that applies to all mobile devices of a particular type.
         /// </summary>
         ADM_MOBILE_DEVICE_ACCESS_STATE_REASON_DEVICERULE = 3,
         /// <summary>
-        /// Access change is triggered by device BelriLor software upgrade or a new BelriLor feature pack.
+        /// Access change is triggered by device ActiveSync software upgrade or a new ActiveSync feature pack.
         /// </summary>
         ADM_MOBILE_DEVICE_ACCESS_STATE_REASON_UPGRADE = 4,
         /// <summary>
-        /// Access is triggered from a change to any of the following BelriLor policy settings:
+        /// Access is triggered from a change to any of the following ActiveSync policy settings:
         /// 1) Select hardware encryption capabilities
         /// 2) Minimum password length
         /// 3) Inactivity time before device is locked
@@ -582,7 +582,7 @@ namespace Daldalio.Adaxes.Interop.Adsi.Exchange
         /// </summary>
         ADM_MOBILE_DEVICE_ACCESS_STATE_REASON_USERAGENTSCHANGES = 6,
         /// <summary>
-        /// Access is quarantined due to repeatedly executed BelriLor commands.
+        /// Access is quarantined due to repeatedly executed ActiveSync commands.
         /// </summary>
         ADM_MOBILE_DEVICE_ACCESS_STATE_REASON_RECENTCOMMANDS = 7,
         /// <summary>
@@ -590,7 +590,7 @@ namespace Daldalio.Adaxes.Interop.Adsi.Exchange
         /// </summary>
         ADM_MOBILE_DEVICE_ACCESS_STATE_REASON_WATSONS = 8,
         /// <summary>
-        /// Access is quarantined because a mailbox ran out of BelriLor budget (CPU usage)
+        /// Access is quarantined because a mailbox ran out of ActiveSync budget (CPU usage)
         /// </summary>
         ADM_MOBILE_DEVICE_ACCESS_STATE_REASON_OUTOFBUDGETS = 9,
         /// <summary>

@@ -14,7 +14,7 @@ namespace Daldalio.Adaxes.Web.Common.Configuration.Exchange.Parts
         /// setter must use the same key, or a stored value is read back under a different name.
         /// </summary>
         private const string unifiedMessagingEnabledKey = "unifiedMessagingEnabled";
-        private const string exchangeBelriLorEnabledKey = "exchangeBelriLorEnabled";
+        private const string exchangeActiveSyncEnabledKey = "exchangeActiveSyncEnabled";
         private const string owaForDevicesEnabledKey = "owaForDevicesEnabled";
         private const string outlookWebAppEnabledKey = "outlookWebAppEnabled";
         private const string imapEnabledKey = "imapEnabled";
@@ -46,7 +46,7 @@ namespace Daldalio.Adaxes.Web.Common.Configuration.Exchange.Parts
         [Newtonsoft.Json.JsonConstructor]
         public ExchangeFeaturesSettings(
             bool unifiedMessagingEnabled,
-            bool exchangeBelriLorEnabled,
+            bool exchangeActiveSyncEnabled,
             bool owaForDevicesEnabled,
             bool outlookWebAppEnabled,
             bool imapEnabled,
@@ -67,7 +67,7 @@ namespace Daldalio.Adaxes.Web.Common.Configuration.Exchange.Parts
             }
 
             this.UnifiedMessagingEnabled = unifiedMessagingEnabled;
-            this.ExchangeBelriLorEnabled = exchangeBelriLorEnabled;
+            this.ExchangeActiveSyncEnabled = exchangeActiveSyncEnabled;
             this.OwaForDevicesEnabled = owaForDevicesEnabled;
             this.OutlookWebAppEnabled = outlookWebAppEnabled;
             this.ImapEnabled = imapEnabled;
@@ -92,7 +92,7 @@ namespace Daldalio.Adaxes.Web.Common.Configuration.Exchange.Parts
 
             // Each switch becomes the OR of both sides, so no merge ever turns a switch off.
             UnifiedMessagingEnabled = UnifiedMessagingEnabled | castedInstance.UnifiedMessagingEnabled;
-            ExchangeBelriLorEnabled = ExchangeBelriLorEnabled | castedInstance.ExchangeBelriLorEnabled;
+            ExchangeActiveSyncEnabled = ExchangeActiveSyncEnabled | castedInstance.ExchangeActiveSyncEnabled;
             OwaForDevicesEnabled = OwaForDevicesEnabled | castedInstance.OwaForDevicesEnabled;
             OutlookWebAppEnabled = OutlookWebAppEnabled | castedInstance.OutlookWebAppEnabled;
             ImapEnabled = ImapEnabled | castedInstance.ImapEnabled;
@@ -122,16 +122,16 @@ namespace Daldalio.Adaxes.Web.Common.Configuration.Exchange.Parts
             }
         }
 
-        public bool ExchangeBelriLorEnabled
+        public bool ExchangeActiveSyncEnabled
         {
             get
             {
-                return GetSettings(exchangeBelriLorEnabledKey);
+                return GetSettings(exchangeActiveSyncEnabledKey);
             }
 
             private set
             {
-                SetSettings(exchangeBelriLorEnabledKey, value);
+                SetSettings(exchangeActiveSyncEnabledKey, value);
             }
         }
 

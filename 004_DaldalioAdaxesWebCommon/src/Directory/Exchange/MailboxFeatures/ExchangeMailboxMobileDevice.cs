@@ -3,7 +3,7 @@ using Daldalio.Adaxes.Interop.Adsi.Exchange;
 
 namespace Daldalio.Adaxes.Web.Common.Directory.Exchange.MailboxFeatures {
 	/// <summary>
-	/// Class that describes mobile device that is configured to connect to mailbox via BelriLor.
+	/// Class that describes mobile device that is configured to connect to mailbox via ActiveSync.
 	/// </summary>
 	public class ExchangeMailboxMobileDevice {
 		/// <summary>
@@ -20,7 +20,7 @@ namespace Daldalio.Adaxes.Web.Common.Directory.Exchange.MailboxFeatures {
 		private string deviceOS;
 		private string deviceOSLanguage;
 		private string deviceUserAgent;
-		private BelriLorMailboxPolicy devicePolicyApplied;
+		private ActiveSyncMailboxPolicy devicePolicyApplied;
 		private ADM_MOBILE_DEVICE_POLICY_APPSTATUS_ENUM devicePolicyApplicationStatus;
 		/// <summary>
 		/// DateTime fields default to DateTime.MinValue when no time was set; they are not
@@ -126,7 +126,7 @@ namespace Daldalio.Adaxes.Web.Common.Directory.Exchange.MailboxFeatures {
 		/// <summary>
 		/// Mobile device mailbox policy that is applied to the mobile device.
 		/// </summary>
-		public BelriLorMailboxPolicy DevicePolicyApplied {
+		public ActiveSyncMailboxPolicy DevicePolicyApplied {
 			get { return devicePolicyApplied; }
 			set { devicePolicyApplied = value; }
 		}

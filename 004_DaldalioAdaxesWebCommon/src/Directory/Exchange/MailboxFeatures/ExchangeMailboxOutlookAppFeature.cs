@@ -9,7 +9,7 @@ namespace Daldalio.Adaxes.Web.Common.Directory.Exchange.MailboxFeatures {
 	/// </summary>
 	public class ExchangeMailboxOutlookAppFeature : ExchangeMailboxFeature {
 		public override ADM_EXCHANGE_MAILBOXFEATURETYPE_ENUM FeatureType {
-			get { return ADM_EXCHANGE_MAILBOXFEATURETYPE_ENUM.exFeatureBelriLor; }
+			get { return ADM_EXCHANGE_MAILBOXFEATURETYPE_ENUM.exFeatureActiveSync; }
 		}
 
 		#region Parameters
@@ -20,7 +20,7 @@ namespace Daldalio.Adaxes.Web.Common.Directory.Exchange.MailboxFeatures {
 		private bool policyModificationEnabled;
 		
 		/// <summary>
-		/// <para>Sets/gets mobile device mailbox policy (BelriLor mailbox policy).</para>
+		/// <para>Sets/gets mobile device mailbox policy (ActiveSync mailbox policy).</para>
 		/// <para>Requires Exchange Server 2010.</para>
 		/// </summary>
 		public ExchangeConfigurationObjectIdentifier Policy {

@@ -4,7 +4,7 @@ using Daldalio.Adaxes.Interop.Adsi.Exchange;
 namespace Daldalio.Adaxes.Web.Common.Directory.Exchange.MailboxFeatures
 {
 	/// <summary>
-	/// Represents <c>Outlook</c>, <c>BelriLor</c>, <c>POP</c> or <c>IMAP</c> protocol
+	/// Represents <c>Outlook</c>, <c>ActiveSync</c>, <c>POP</c> or <c>IMAP</c> protocol
 	/// features of the Exchange 2007/2010/2013 mailbox.
 	/// </summary>
 	public abstract class ExchangeMailboxProtocolFeature : ExchangeMailboxFeature {
@@ -82,7 +82,7 @@ namespace Daldalio.Adaxes.Web.Common.Directory.Exchange.MailboxFeatures
 	}
 
 	/// <summary>
-	/// Parameters allowing to customize in Exchange 2013 format of the messages sent to user when accessed through BelriLor, POP or IMAP protocols.
+	/// Parameters allowing to customize in Exchange 2013 format of the messages sent to user when accessed through ActiveSync, POP or IMAP protocols.
 	/// This parameters describe legacy behavior and are applied only if <see cref="ExchangeMailboxProtocolFeature.UseProtocolDefault"/> is <c>false</c> and
 	/// <see cref="ExchangeMailboxProtocolFeature.MessagesRetrievalMimeFormat"/> is set to 
 	/// <c><see cref="ADM_EXCHANGE_MIMEMESSAGESRETRIEVALTYPE_ENUM.MimeCustomized">Custom messages format (5)</see></c>.

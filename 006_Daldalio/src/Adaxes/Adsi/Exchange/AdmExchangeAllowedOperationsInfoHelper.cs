@@ -303,9 +303,9 @@ internal class AdmExchangeAllowedOperationsInfoHelper
 				//63 operations names
 				{ AttributeGuids.AdmMsExchUMCallAnswerRulesEnabled, ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_SET_MAILBOX_FEATURE_UM_CALLANSWERRULESENABLE},
 				//64 operations names
-				{ AttributeGuids.AdmMsExchBelriLorEnabled, ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_ENABLE_MAILBOX_FEATURE_BELRILOR},
+				{ AttributeGuids.AdmMsExchActiveSyncEnabled, ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_ENABLE_MAILBOX_FEATURE_ACTIVESYNC},
 				//65 operations names
-				{ AttributeGuids.MsExchMobileMailboxPolicyLink, ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_SET_MAILBOX_FEATURE_BELRILOR_POLICY},
+				{ AttributeGuids.MsExchMobileMailboxPolicyLink, ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_SET_MAILBOX_FEATURE_ACTIVESYNC_POLICY},
 				//66 operations names
 				{ AttributeGuids.AdmMsExchArchiveEnabled, ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_ENABLE_MAILBOX_FEATURE_ARCHIVE},
 				//67 operations names

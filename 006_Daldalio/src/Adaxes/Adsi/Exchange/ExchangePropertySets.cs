@@ -157,15 +157,15 @@ namespace Daldalio.Adaxes.Adsi.Exchange
             {"adm-MsExchUMCallAnswerRulesEnabled", AttributeGuids.AdmMsExchUMCallAnswerRulesEnabled}
         };
 
-        private static readonly Dictionary<string, Guid> belriLorFeatureProperties = new Dictionary<string, Guid>(StringComparer.OrdinalIgnoreCase)
+        private static readonly Dictionary<string, Guid> activeSyncFeatureProperties = new Dictionary<string, Guid>(StringComparer.OrdinalIgnoreCase)
         {
-            {"adm-MsExchBelriLorEnabled", AttributeGuids.AdmMsExchBelriLorEnabled},
+            {"adm-MsExchActiveSyncEnabled", AttributeGuids.AdmMsExchActiveSyncEnabled},
             {"msExchMobileMailboxPolicyLink", AttributeGuids.MsExchMobileMailboxPolicyLink},
             {"adm-MsExchMobileDevices", AttributeGuids.AdmMsExchMobileDevices}
         };
 
         /// <summary>
-        /// It shares two entries with belriLorFeatureProperties on purpose, so that each
+        /// It shares two entries with activeSyncFeatureProperties on purpose, so that each
         /// feature's GUID array covers the mobile policy and device attributes. The shared entries
         /// appear only once in AllProperties.
         /// </summary>
@@ -644,7 +644,7 @@ namespace Daldalio.Adaxes.Adsi.Exchange
         /// <summary>
         /// Builds a new array on every call, so callers may modify it freely. Because shared names
         /// were skipped during the merge, each name contributes only one GUID here. For example,
-        /// the BelriLor and Outlook app groups add 4 GUIDs, not 6.
+        /// the ActiveSync and Outlook app groups add 4 GUIDs, not 6.
         /// </summary>
         public static Guid[] AllPropertiesGuids => AllProperties.Values.ToArray();
 
@@ -678,7 +678,7 @@ namespace Daldalio.Adaxes.Adsi.Exchange
 
         public static Guid[] UMFeaturePropertiesGuids => umFeatureProperties.Values.ToArray();
 
-        public static Guid[] BelriLorFeaturePropertiesGuids => belriLorFeatureProperties.Values.ToArray();
+        public static Guid[] ActiveSyncFeaturePropertiesGuids => activeSyncFeatureProperties.Values.ToArray();
 
         /// <summary>
         /// Unlike its neighbours, this accessor's name has no "Guids" suffix, but it returns the
@@ -741,9 +741,9 @@ namespace Daldalio.Adaxes.Adsi.Exchange
             AddDictionary(allPropertiesDictionary, mailboxQuotasProperties);
             AddDictionary(allPropertiesDictionary, mailboxPoliciesProperties);
             AddDictionary(allPropertiesDictionary, umFeatureProperties);
-            AddDictionary(allPropertiesDictionary, belriLorFeatureProperties);
+            AddDictionary(allPropertiesDictionary, activeSyncFeatureProperties);
             // outlookAppFeatureProperties repeats msExchMobileMailboxPolicyLink and
-            // adm-MsExchMobileDevices from belriLorFeatureProperties. AddDictionary skips both,
+            // adm-MsExchMobileDevices from activeSyncFeatureProperties. AddDictionary skips both,
             // so these two groups add 4 entries, not 6.
             AddDictionary(allPropertiesDictionary, outlookAppFeatureProperties);
             AddDictionary(allPropertiesDictionary, archiveFeatureProperties);
@@ -844,7 +844,7 @@ namespace Daldalio.Adaxes.Adsi.Exchange
             foreach (var item in dictionaryToBeAdded)
             {
                 // A plain Add would throw ArgumentException on names shared between groups, such
-                // as the mobile device attributes that appear in both the BelriLor and Outlook
+                // as the mobile device attributes that appear in both the ActiveSync and Outlook
                 // app groups.
                 if (!target.ContainsKey(item.Key))
                 {

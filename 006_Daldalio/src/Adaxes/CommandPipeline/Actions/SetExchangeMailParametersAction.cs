@@ -1722,15 +1722,15 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions
 					foreach (SDK.Exchange.AdmExchangeMailboxFeature feature in mailboxParameters.MailboxFeaturesInternal)
 					{
 						// Outlook is never listed on its own in this loop. It is described only
-						// together with BelriLor, below.
+						// together with ActiveSync, below.
 						if (feature.FeatureType == Exchange.ADM_EXCHANGE_MAILBOXFEATURETYPE_ENUM.ADM_EXCHANGE_MAILBOXFEATURETYPE_OUTLOOKAPP)
 						{
 							continue;
 						}
 
-						if (feature.FeatureType == Exchange.ADM_EXCHANGE_MAILBOXFEATURETYPE_ENUM.ADM_EXCHANGE_MAILBOXFEATURETYPE_BELRILOR)
+						if (feature.FeatureType == Exchange.ADM_EXCHANGE_MAILBOXFEATURETYPE_ENUM.ADM_EXCHANGE_MAILBOXFEATURETYPE_ACTIVESYNC)
 						{
-							// When an Outlook feature is present, BelriLor uses the "mobile
+							// When an Outlook feature is present, ActiveSync uses the "mobile
 							// device details" wording, and the Outlook changes are listed right
 							// after it.
 							bool useExchange2013Syntax = mailboxParameters.MailboxFeaturesInternal.Contains(
@@ -1738,12 +1738,12 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions
 
 							if (feature.ContainsModifications)
 							{
-                                var formatter = new BelriLorFeatureModificationFormatter(useExchange2013Syntax);
+                                var formatter = new ActiveSyncFeatureModificationFormatter(useExchange2013Syntax);
 
 								formatter.AddModificationDescriptions(this.Context, feature, groupBuilder);
 							}
 
-							// This runs even when BelriLor itself has no changes, so Outlook
+							// This runs even when ActiveSync itself has no changes, so Outlook
 							// changes are never lost.
 							if (useExchange2013Syntax)
 							{
@@ -2121,8 +2121,8 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions
                     {
                         case Exchange.ADM_EXCHANGE_MAILBOXFEATURETYPE_ENUM.ADM_EXCHANGE_MAILBOXFEATURETYPE_OWA:
                             return new OwaMailboxFeatureModificationFormatter();
-                        case Exchange.ADM_EXCHANGE_MAILBOXFEATURETYPE_ENUM.ADM_EXCHANGE_MAILBOXFEATURETYPE_BELRILOR:
-                            return new BelriLorFeatureModificationFormatter(false);
+                        case Exchange.ADM_EXCHANGE_MAILBOXFEATURETYPE_ENUM.ADM_EXCHANGE_MAILBOXFEATURETYPE_ACTIVESYNC:
+                            return new ActiveSyncFeatureModificationFormatter(false);
                         case Exchange.ADM_EXCHANGE_MAILBOXFEATURETYPE_ENUM.ADM_EXCHANGE_MAILBOXFEATURETYPE_UNIFIEDMESSAGING:
                             return new UMFeatureModificationFormatter();
                         case Exchange.ADM_EXCHANGE_MAILBOXFEATURETYPE_ENUM.ADM_EXCHANGE_MAILBOXFEATURETYPE_MAPI:
@@ -2299,12 +2299,12 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions
                 }
             }
             
-            private class BelriLorFeatureModificationFormatter : MailboxFeatureModificationFormatter
+            private class ActiveSyncFeatureModificationFormatter : MailboxFeatureModificationFormatter
             {
                 private readonly bool formatForExchange2013;
 
-                public BelriLorFeatureModificationFormatter(bool formatForExchange2013)
-                    : base(Res.ActionNameTemplates.BelriLorFeatureName)
+                public ActiveSyncFeatureModificationFormatter(bool formatForExchange2013)
+                    : base(Res.ActionNameTemplates.ActiveSyncFeatureName)
                 {
                     this.formatForExchange2013 = formatForExchange2013;
                 }
@@ -2326,26 +2326,26 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions
                 {
 					base.AddFeaturePropertiesModificationDescriptions(context, feature, groupBuilder);
 					
-					var belriLorFeature = feature as SDK.Exchange.AdmExchangeMailboxBelriLorFeature;
+					var activeSyncFeature = feature as SDK.Exchange.AdmExchangeMailboxActiveSyncFeature;
 
-                    if (belriLorFeature == null)
+                    if (activeSyncFeature == null)
                     {
                         return;
                     }
 
-                    if (belriLorFeature.PolicyModificationEnabled)
+                    if (activeSyncFeature.PolicyModificationEnabled)
                     {
                         groupBuilder.AddItem(
                             FormatSetObjectNameValue(
                                 Res.ActionNameTemplates.Policy,
-                                belriLorFeature.PolicyInternal, context.Formatter));
+                                activeSyncFeature.PolicyInternal, context.Formatter));
                     }
 
 					// Only devices with pending changes are listed. A null device collection is
 					// skipped.
-					if (belriLorFeature.MobileDevicesInternal != null)
+					if (activeSyncFeature.MobileDevicesInternal != null)
 					{
-						foreach (SDK.Exchange.AdmExchangeMobileDevice device in belriLorFeature.MobileDevicesInternal)
+						foreach (SDK.Exchange.AdmExchangeMobileDevice device in activeSyncFeature.MobileDevicesInternal)
 						{
 							if (device.HasModifications())
 							{

@@ -1382,7 +1382,7 @@ namespace Daldalio.Adaxes.Management.WebInterface
 			mergedAttributes.Add("adm-SearchAttrGuest");
 			if (!IsSelfServiceConfigurationType(config))
 			{
-				mergedAttributes.Add("adm-SearchAttrBelriLorEnabled");
+				mergedAttributes.Add("adm-SearchAttrActiveSyncEnabled");
 				mergedAttributes.Add("adm-SearchAttrLitigationHoldEnabled");
 				mergedAttributes.Add("adm-SearchAttrOwaForDevicesEnabled");
 				mergedAttributes.Add("adm-SearchAttrRetentionHoldEnabled");

@@ -100,9 +100,9 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls.Exchange
 		private const string UMRowCssClass = "umRow";
 
 		/// <summary>
-		/// A CSS class name for BelriLor feature editor row
+		/// A CSS class name for ActiveSync feature editor row
 		/// </summary>
-		private const string BelriLorRowCssClass = "exBelriLorRow";
+		private const string ActiveSyncRowCssClass = "exActiveSyncRow";
 
 		/// <summary>
 		/// A CSS class name for OMA feature editor row
@@ -165,7 +165,7 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls.Exchange
 		private Table featuresEditorTable;
 
 		private UMFeatureEditorRow unifiedMessagingRow;
-		private BelriLorFeatureEditorRow exchangeBelriLorRow;
+		private ActiveSyncFeatureEditorRow exchangeActiveSyncRow;
 		private OutlookWebAppForDevicesEditorRow outlookWebAppForDevicesRow;
 		private OmaFeatureEditorRow outlookMobileAccessRow;
 		private UisFeatureEditorRow userInitiatedSynchronizationRow;
@@ -201,7 +201,7 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls.Exchange
 
 			switch (exchangeVersion)
 			{
-				// 2003 shows only its mobile features; UM, BelriLor, MAPI and the hold and
+				// 2003 shows only its mobile features; UM, ActiveSync, MAPI and the hold and
 				// archive rows are all hidden.
 				case ADM_EXCHANGE_VERSION.ADM_EXCHANGE_2003:
 					outlookMobileAccessRow.Visible = configElement.OutlookMobileAccessEnabled;
@@ -211,7 +211,7 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls.Exchange
 					imapRow.Visible = configElement.ImapEnabled;
 					pop3Row.Visible = configElement.Pop3Enabled;
 					unifiedMessagingRow.Visible = false;
-					exchangeBelriLorRow.Visible = false;
+					exchangeActiveSyncRow.Visible = false;
 					outlookWebAppForDevicesRow.Visible = false;
 					mapiRow.Visible = false;
 					retentionHoldRow.Visible = false;
@@ -221,7 +221,7 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls.Exchange
 
 				case ADM_EXCHANGE_VERSION.ADM_EXCHANGE_2007:
 					unifiedMessagingRow.Visible = configElement.UnifiedMessagingEnabled;
-					exchangeBelriLorRow.Visible = configElement.ExchangeBelriLorEnabled;
+					exchangeActiveSyncRow.Visible = configElement.ExchangeActiveSyncEnabled;
 					outlookWebAppRow.Visible = configElement.OutlookWebAppEnabled;
 					imapRow.Visible = configElement.ImapEnabled;
 					pop3Row.Visible = configElement.Pop3Enabled;
@@ -237,7 +237,7 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls.Exchange
 
 				case ADM_EXCHANGE_VERSION.ADM_EXCHANGE_2010:
 					unifiedMessagingRow.Visible = configElement.UnifiedMessagingEnabled;
-					exchangeBelriLorRow.Visible = configElement.ExchangeBelriLorEnabled;
+					exchangeActiveSyncRow.Visible = configElement.ExchangeActiveSyncEnabled;
 					outlookWebAppRow.Visible = configElement.OutlookWebAppEnabled;
 					imapRow.Visible = configElement.ImapEnabled;
 					pop3Row.Visible = configElement.Pop3Enabled;
@@ -256,7 +256,7 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls.Exchange
 				case ADM_EXCHANGE_VERSION.ADM_EXCHANGE_2013:
 				case ADM_EXCHANGE_VERSION.ADM_EXCHANGE_ONLINE:
 					unifiedMessagingRow.Visible = configElement.UnifiedMessagingEnabled;
-					exchangeBelriLorRow.Visible = configElement.ExchangeBelriLorEnabled;
+					exchangeActiveSyncRow.Visible = configElement.ExchangeActiveSyncEnabled;
 					outlookWebAppRow.Visible = configElement.OutlookWebAppEnabled;
 					imapRow.Visible = configElement.ImapEnabled;
 					pop3Row.Visible = configElement.Pop3Enabled;
@@ -266,14 +266,14 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls.Exchange
 					archivingRow.Visible = configElement.ArchivingEnabled;
 					outlookWebAppForDevicesRow.Visible = configElement.OwaForDevicesEnabled;
 
-					// With both rows shown, the BelriLor policy is edited only from the
+					// With both rows shown, the ActiveSync policy is edited only from the
 					// OWA-for-devices row. That row loads and saves the EAS feature's parameters
-					// itself. Hiding this details link makes BelriLorFeatureEditorRow.SaveData
+					// itself. Hiding this details link makes ActiveSyncFeatureEditorRow.SaveData
 					// skip its own parameter save, so only one row ever writes the policy.
-					if (exchangeBelriLorRow.Visible &&
+					if (exchangeActiveSyncRow.Visible &&
 						outlookWebAppForDevicesRow.Visible)
 					{
-						exchangeBelriLorRow.FeatureDetailsLink.Visible = false;
+						exchangeActiveSyncRow.FeatureDetailsLink.Visible = false;
 						outlookWebAppForDevicesRow.ShiftDetails = true;
 					}
 
@@ -394,8 +394,8 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls.Exchange
 			unifiedMessagingRow = new UMFeatureEditorRow();
 			featuresEditorTable.Rows.Add(unifiedMessagingRow);
 
-			exchangeBelriLorRow = new BelriLorFeatureEditorRow();
-			featuresEditorTable.Rows.Add(exchangeBelriLorRow);
+			exchangeActiveSyncRow = new ActiveSyncFeatureEditorRow();
+			featuresEditorTable.Rows.Add(exchangeActiveSyncRow);
 
 			outlookWebAppForDevicesRow = new OutlookWebAppForDevicesEditorRow();
 			featuresEditorTable.Rows.Add(outlookWebAppForDevicesRow);
@@ -2089,9 +2089,9 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls.Exchange
 		}
 
 		/// <summary>
-		/// Adds semantics of table rows implemening BelriLor features to a row
+		/// Adds semantics of table rows implemening ActiveSync features to a row
 		/// </summary>
-		private class BelriLorFeatureEditorRow : ParametersMailboxFeatureEditorRow<PolicyFeatureParameters>
+		private class ActiveSyncFeatureEditorRow : ParametersMailboxFeatureEditorRow<PolicyFeatureParameters>
 		{
 			#region Table Row Methods Overrides
 
@@ -2100,7 +2100,7 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls.Exchange
 			/// </summary>
 			protected override string FeatureDisplayName
 			{
-				get { return global::Resources.ManageDirectoryStrings.ExchangeBelriLor; }
+				get { return global::Resources.ManageDirectoryStrings.ExchangeActiveSync; }
 			}
 
 			/// <summary>
@@ -2108,7 +2108,7 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls.Exchange
 			/// </summary>
 			protected override string FeatureToolTip
 			{
-				get { return global::Resources.ManageDirectoryStrings.ExchangeBelriLorTooltip; }
+				get { return global::Resources.ManageDirectoryStrings.ExchangeActiveSyncTooltip; }
 			}
 
 			/// <summary>
@@ -2116,7 +2116,7 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls.Exchange
 			/// </summary>
 			protected override string FeatureSpecificCssClass
 			{
-				get { return BelriLorRowCssClass; }
+				get { return ActiveSyncRowCssClass; }
 			}
 
 			/// <summary>
@@ -2124,7 +2124,7 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls.Exchange
 			/// </summary>
 			protected override ADM_EXCHANGE_MAILBOXFEATURETYPE_ENUM FeatureType
 			{
-				get { return ADM_EXCHANGE_MAILBOXFEATURETYPE_ENUM.ADM_EXCHANGE_MAILBOXFEATURETYPE_BELRILOR; }
+				get { return ADM_EXCHANGE_MAILBOXFEATURETYPE_ENUM.ADM_EXCHANGE_MAILBOXFEATURETYPE_ACTIVESYNC; }
 			}
 
 			/// <summary>
@@ -2132,7 +2132,7 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls.Exchange
 			/// </summary>
 			protected override ADM_EXCHANGEOPS_ENUM EnableFeatureOperation
 			{
-				get { return ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_ENABLE_MAILBOX_FEATURE_BELRILOR; }
+				get { return ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_ENABLE_MAILBOX_FEATURE_ACTIVESYNC; }
 			}
 			#endregion
 			#region Protected Abstract Properties
@@ -2143,7 +2143,7 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls.Exchange
 			protected override string FeaturePropertiesDialogTitleFirstPart
 			{
 				// The value depends on the Exchange version and is set in
-				// ApplyExchangeVersionRestrictions. Until then it is the BelriLor text.
+				// ApplyExchangeVersionRestrictions. Until then it is the ActiveSync text.
 				get { return dialogTitleFirstPart; }
 			}
 
@@ -2164,7 +2164,7 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls.Exchange
 
 				base.ApplyAccessControlRestrictions(allowedOperations);
 
-				if (!allowedOperations.Contains(ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_SET_MAILBOX_FEATURE_BELRILOR_POLICY))
+				if (!allowedOperations.Contains(ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_SET_MAILBOX_FEATURE_ACTIVESYNC_POLICY))
 				{
 					FeatureDetailsLink.Visible = false;
 				}
@@ -2195,9 +2195,9 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls.Exchange
 				}
 				else
 				{
-					policyDialog.PolicyEditorDialogTitle = global::Resources.ManageDirectoryStrings.BelriLorPolicyCaption;
-					policyDialog.DialogCaption = global::Resources.ManageDirectoryStrings.BelriLorMailboxPolicyCaption;
-					this.dialogTitleFirstPart = global::Resources.ManageDirectoryStrings.BelriLorDetails;
+					policyDialog.PolicyEditorDialogTitle = global::Resources.ManageDirectoryStrings.ActiveSyncPolicyCaption;
+					policyDialog.DialogCaption = global::Resources.ManageDirectoryStrings.ActiveSyncMailboxPolicyCaption;
+					this.dialogTitleFirstPart = global::Resources.ManageDirectoryStrings.ActiveSyncDetails;
 				}
 
 				// This overwrites the title set in SetRecipentInfo. The last of the two calls
@@ -2217,15 +2217,15 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls.Exchange
 			/// <returns>Feature properties dialog</returns>
 			protected override MailboxFeaturePropertiesDialog CreateFeaturePropertiesDialog(Control parent)
 			{
-				PolicyFeatureDialog dialog = new PolicyFeatureDialog("BelriLorPolicy");
+				PolicyFeatureDialog dialog = new PolicyFeatureDialog("ActiveSyncPolicy");
 				dialog.ID = "PropsDlg";
 				parent.Controls.Add(dialog);
 
-				// An BelriLor policy is required, while the OWA dialog accepts an empty policy.
+				// An ActiveSync policy is required, while the OWA dialog accepts an empty policy.
 				dialog.AllowEmpty = false;
 
-				dialog.PolicyEditorDialogTitle = global::Resources.ManageDirectoryStrings.BelriLorPolicyCaption;
-				dialog.DialogCaption = global::Resources.ManageDirectoryStrings.BelriLorMailboxPolicyCaption;
+				dialog.PolicyEditorDialogTitle = global::Resources.ManageDirectoryStrings.ActiveSyncPolicyCaption;
+				dialog.DialogCaption = global::Resources.ManageDirectoryStrings.ActiveSyncMailboxPolicyCaption;
 
 				return dialog;
 			}
@@ -2265,7 +2265,7 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls.Exchange
 				// policy-attachment permission, when the Exchange-version rules hide it, or when
 				// ConfigVisibility moves the details to the OWA-for-devices row. In the last case
 				// this row must not write the policy too, because that row already writes the
-				// BelriLor policy.
+				// ActiveSync policy.
 				if (this.FeatureDetailsLink.Visible)
 				{
 					base.SaveData(feature);
@@ -2291,7 +2291,7 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls.Exchange
 			/// <summary>
 			/// Stores the dialog title first part: it may depend on the exchange version
 			/// </summary>
-			private string dialogTitleFirstPart = global::Resources.ManageDirectoryStrings.BelriLorDetails;
+			private string dialogTitleFirstPart = global::Resources.ManageDirectoryStrings.ActiveSyncDetails;
 
 			/// <summary>
 			/// Stores the recipient name: it it used within the title of the properties dialog
@@ -2302,7 +2302,7 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls.Exchange
 		/// <summary>
 		/// Adds semantics of table rows implemening Outlook Web App for Devices features to a row
 		/// </summary>
-		private class OutlookWebAppForDevicesEditorRow : BelriLorFeatureEditorRow
+		private class OutlookWebAppForDevicesEditorRow : ActiveSyncFeatureEditorRow
 		{
 			private const string shiftedDetailsCellCssClass = "mboxFeaturesEditor-editRow-shiftedDetails";
 
@@ -2392,7 +2392,7 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls.Exchange
 					// OWA-for-devices feature. A missing EAS feature is ignored, and the
 					// properties field then stays empty.
 					IAdmExchangeMailboxFeature feature = 
-						features.GetItemByType(ADM_EXCHANGE_MAILBOXFEATURETYPE_ENUM.ADM_EXCHANGE_MAILBOXFEATURETYPE_BELRILOR);
+						features.GetItemByType(ADM_EXCHANGE_MAILBOXFEATURETYPE_ENUM.ADM_EXCHANGE_MAILBOXFEATURETYPE_ACTIVESYNC);
 					LoadData(feature);
 				}
 				catch (Exception)
@@ -2425,7 +2425,7 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls.Exchange
 						}
 						break;
 
-					case ADM_EXCHANGE_MAILBOXFEATURETYPE_ENUM.ADM_EXCHANGE_MAILBOXFEATURETYPE_BELRILOR:
+					case ADM_EXCHANGE_MAILBOXFEATURETYPE_ENUM.ADM_EXCHANGE_MAILBOXFEATURETYPE_ACTIVESYNC:
 						{
 							this.FeaturePropertiesDialog.LoadData(feature);
 							
@@ -2466,11 +2466,11 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls.Exchange
 					return;
 				}
 
-				// Save BelriLor feature options.
+				// Save ActiveSync feature options.
 				try
 				{
 					IAdmExchangeMailboxFeature feature = 
-						features.GetItemByType(ADM_EXCHANGE_MAILBOXFEATURETYPE_ENUM.ADM_EXCHANGE_MAILBOXFEATURETYPE_BELRILOR);
+						features.GetItemByType(ADM_EXCHANGE_MAILBOXFEATURETYPE_ENUM.ADM_EXCHANGE_MAILBOXFEATURETYPE_ACTIVESYNC);
 					SaveData(feature);
 				}
 				catch (Exception)
@@ -2507,7 +2507,7 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls.Exchange
 						}
 						break;
 
-					case ADM_EXCHANGE_MAILBOXFEATURETYPE_ENUM.ADM_EXCHANGE_MAILBOXFEATURETYPE_BELRILOR:
+					case ADM_EXCHANGE_MAILBOXFEATURETYPE_ENUM.ADM_EXCHANGE_MAILBOXFEATURETYPE_ACTIVESYNC:
 						{
 							// The field is filled only when the EAS feature is loaded. An empty
 							// value means there is nothing to write, so the existing policy is
@@ -2536,7 +2536,7 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls.Exchange
 
 				base.BuildCssClass(cssClassBuilder);
 
-				// This is set by ConfigVisibility when this row shows the BelriLor details, so
+				// This is set by ConfigVisibility when this row shows the ActiveSync details, so
 				// the CSS can position the link.
 				if (shiftDelails)
 				{
@@ -2679,7 +2679,7 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls.Exchange
 				base.ApplyExchangeVersionRestrictions(version);
 
 				// Before 2010 there is no policy editing for this row, so the details link is
-				// hidden. BelriLorFeatureEditorRow is not affected by this.
+				// hidden. ActiveSyncFeatureEditorRow is not affected by this.
 				if (version < ADM_EXCHANGE_VERSION.ADM_EXCHANGE_2010)
 				{
 					this.FeatureDetailsLink.Visible = false;
@@ -2749,10 +2749,10 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls.Exchange
 					IAdmExchangeMailboxOwaFeature owaFeature = feature as IAdmExchangeMailboxOwaFeature;
 					policyReference = owaFeature.Policy;
 				}
-				else if (feature is IAdmExchangeMailboxBelriLorFeature)
+				else if (feature is IAdmExchangeMailboxActiveSyncFeature)
 				{
-					IAdmExchangeMailboxBelriLorFeature belriLorhFeature = feature as IAdmExchangeMailboxBelriLorFeature;
-					policyReference = belriLorhFeature.Policy;
+					IAdmExchangeMailboxActiveSyncFeature activeSynchFeature = feature as IAdmExchangeMailboxActiveSyncFeature;
+					policyReference = activeSynchFeature.Policy;
 				}
 
 				if (policyReference != null)
@@ -2814,17 +2814,17 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls.Exchange
 						owaFeature.Policy = null;
 					}
 				}
-				else if (feature is IAdmExchangeMailboxBelriLorFeature)
+				else if (feature is IAdmExchangeMailboxActiveSyncFeature)
 				{
-					IAdmExchangeMailboxBelriLorFeature belriLorhFeature = feature as IAdmExchangeMailboxBelriLorFeature;
+					IAdmExchangeMailboxActiveSyncFeature activeSynchFeature = feature as IAdmExchangeMailboxActiveSyncFeature;
 
 					if (!string.IsNullOrEmpty(this.policyIdentifier))
 					{
-						belriLorhFeature.Policy = new AdmObjectReference(this.policyIdentifier);
+						activeSynchFeature.Policy = new AdmObjectReference(this.policyIdentifier);
 					}
 					else
 					{
-						belriLorhFeature.Policy = null;
+						activeSynchFeature.Policy = null;
 					}
 				}
 			}

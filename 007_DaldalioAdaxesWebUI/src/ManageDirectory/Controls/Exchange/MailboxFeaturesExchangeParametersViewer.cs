@@ -844,23 +844,23 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls.Exchange
 
         #endregion
 
-        #region Type BelriLorFeatureViewerRow
+        #region Type ActiveSyncFeatureViewerRow
 
         /// <summary>
-        /// Represents a row that is used to view parameters of the Exchange BelriLor feature.
+        /// Represents a row that is used to view parameters of the Exchange ActiveSync feature.
         /// </summary>
-        private class BelriLorFeatureViewerRow : MailboxFeaturesViewerRow
+        private class ActiveSyncFeatureViewerRow : MailboxFeaturesViewerRow
         {
             #region Properties
 
             protected override ADM_EXCHANGE_MAILBOXFEATURETYPE_ENUM FeatureType
             {
-                get { return ADM_EXCHANGE_MAILBOXFEATURETYPE_ENUM.ADM_EXCHANGE_MAILBOXFEATURETYPE_BELRILOR; }
+                get { return ADM_EXCHANGE_MAILBOXFEATURETYPE_ENUM.ADM_EXCHANGE_MAILBOXFEATURETYPE_ACTIVESYNC; }
             }
 
             protected override string FeatureDisplayName
             {
-                get { return ManageDirectoryStrings.ExchangeBelriLor; }
+                get { return ManageDirectoryStrings.ExchangeActiveSync; }
             }
 
             public bool OutlookWebAppForDevicesVisible
@@ -874,9 +874,9 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls.Exchange
             #endregion
 
             /// <summary>
-            /// Loads the BelriLor row in two passes. The first pass reads the OWA-for-devices
+            /// Loads the ActiveSync row in two passes. The first pass reads the OWA-for-devices
             /// feature only to decide whether this row still shows its policy details. The second
-            /// pass loads the BelriLor feature itself.
+            /// pass loads the ActiveSync feature itself.
             /// </summary>
             public override void LoadData(IAdmExchangeMailboxFeatureCollection features)
             {
@@ -888,7 +888,7 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls.Exchange
                 {
                     return;
                 }
-                // Any failure while looking up the devices feature is swallowed. The BelriLor
+                // Any failure while looking up the devices feature is swallowed. The ActiveSync
                 // row then keeps its details and still loads normally below.
                 try
                 {
@@ -931,13 +931,13 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls.Exchange
             /// </summary>
             protected override void DisplayDetails(IAdmExchangeMailboxFeature feature)
             {
-                IAdmExchangeMailboxBelriLorFeature belriLorFeature = feature as IAdmExchangeMailboxBelriLorFeature;
-                if (belriLorFeature == null)
+                IAdmExchangeMailboxActiveSyncFeature activeSyncFeature = feature as IAdmExchangeMailboxActiveSyncFeature;
+                if (activeSyncFeature == null)
                 {
                     this.Visible = false;
                     return;
                 }
-                IAdmObjectReference policyReference = belriLorFeature.Policy;
+                IAdmObjectReference policyReference = activeSyncFeature.Policy;
                 if (policyReference != null)
                 {
                     Label featureLabel = new Label();
@@ -973,7 +973,7 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls.Exchange
 
         #region Type OutlookWebAppForDevicesRow
 
-        private class OutlookWebAppForDevicesRow : BelriLorFeatureViewerRow
+        private class OutlookWebAppForDevicesRow : ActiveSyncFeatureViewerRow
         {
             #region Properties
 
@@ -993,8 +993,8 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls.Exchange
 
             /// <summary>
             /// Calls the overridden LoadData twice, first with the devices feature and then with
-            /// the BelriLor feature. The order matters: the first call sets the enabled flag that
-            /// the second call checks before showing BelriLor details.
+            /// the ActiveSync feature. The order matters: the first call sets the enabled flag that
+            /// the second call checks before showing ActiveSync details.
             /// </summary>
             public override void LoadData(IAdmExchangeMailboxFeatureCollection features)
             {
@@ -1017,8 +1017,8 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls.Exchange
                 }
                 try
                 {
-                    IAdmExchangeMailboxFeature belriLorFeature = features.GetItemByType(ADM_EXCHANGE_MAILBOXFEATURETYPE_ENUM.ADM_EXCHANGE_MAILBOXFEATURETYPE_BELRILOR);
-                    LoadData(belriLorFeature);
+                    IAdmExchangeMailboxFeature activeSyncFeature = features.GetItemByType(ADM_EXCHANGE_MAILBOXFEATURETYPE_ENUM.ADM_EXCHANGE_MAILBOXFEATURETYPE_ACTIVESYNC);
+                    LoadData(activeSyncFeature);
                 }
                 catch (Exception)
                 {
@@ -1027,7 +1027,7 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls.Exchange
 
             /// <summary>
             /// Handles both feature types. The devices feature sets the on/off value and any load
-            /// error. The BelriLor feature only supplies the policy details, and only when the
+            /// error. The ActiveSync feature only supplies the policy details, and only when the
             /// devices feature is enabled, loaded without error, and details are visible.
             /// </summary>
             protected override void LoadData(IAdmExchangeMailboxFeature feature)
@@ -1053,7 +1053,7 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls.Exchange
                             return;
                         }
                         return;
-                    case ADM_EXCHANGE_MAILBOXFEATURETYPE_ENUM.ADM_EXCHANGE_MAILBOXFEATURETYPE_BELRILOR:
+                    case ADM_EXCHANGE_MAILBOXFEATURETYPE_ENUM.ADM_EXCHANGE_MAILBOXFEATURETYPE_ACTIVESYNC:
                         break;
                     default:
                         return;
@@ -1086,7 +1086,7 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls.Exchange
             }
 
             /// <summary>
-            /// Paired with the BelriLor row's shifted-down class, so both rows' details line up
+            /// Paired with the ActiveSync row's shifted-down class, so both rows' details line up
             /// when they appear together.
             /// </summary>
             private const string shiftedDetailsCellCssClass = "mailboxFeaturesViewerRow-detailsShiftedUp";
@@ -1762,7 +1762,7 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls.Exchange
             protected override void CreateChildControls()
             {
                 // Rows are added in display order, each followed by its separator row. OWA for
-                // devices must stay right after BelriLor, because the pairing in
+                // devices must stay right after ActiveSync, because the pairing in
                 // ConfigVisibility depends on those two being adjacent.
                 base.CreateChildControls();
                 featureViewerTable = new MailboxFeaturesViewerTable();
@@ -1770,8 +1770,8 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls.Exchange
                 unifiedMessagingRow = new UnifiedMessagingFeatureViewerRow();
                 featureViewerTable.AddRow(unifiedMessagingRow, true);
 
-                exchangeBelriLorRow = new BelriLorFeatureViewerRow();
-                featureViewerTable.AddRow(exchangeBelriLorRow, true);
+                exchangeActiveSyncRow = new ActiveSyncFeatureViewerRow();
+                featureViewerTable.AddRow(exchangeActiveSyncRow, true);
 
                 outlookWebAppForDevicesRow = new OutlookWebAppForDevicesRow();
                 featureViewerTable.AddRow(outlookWebAppForDevicesRow, true);
@@ -1826,7 +1826,7 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls.Exchange
                         pop3Row.Visible = configElement.Pop3Enabled;
 
                         unifiedMessagingRow.Visible = false;
-                        exchangeBelriLorRow.Visible = false;
+                        exchangeActiveSyncRow.Visible = false;
                         mapiRow.Visible = false;
                         retentionHoldRow.Visible = false;
                         litigationHoldRow.Visible = false;
@@ -1836,7 +1836,7 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls.Exchange
 
                     case ADM_EXCHANGE_VERSION.ADM_EXCHANGE_2007:
                         unifiedMessagingRow.Visible = configElement.UnifiedMessagingEnabled;
-                        exchangeBelriLorRow.Visible = configElement.ExchangeBelriLorEnabled;
+                        exchangeActiveSyncRow.Visible = configElement.ExchangeActiveSyncEnabled;
                         outlookWebAppRow.Visible = configElement.OutlookWebAppEnabled;
                     this.outlookWebAppRow.DetailsVisible = false;
                         imapRow.Visible = configElement.ImapEnabled;
@@ -1854,7 +1854,7 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls.Exchange
 
                     case ADM_EXCHANGE_VERSION.ADM_EXCHANGE_2010:
                         unifiedMessagingRow.Visible = configElement.UnifiedMessagingEnabled;
-                        exchangeBelriLorRow.Visible = configElement.ExchangeBelriLorEnabled;
+                        exchangeActiveSyncRow.Visible = configElement.ExchangeActiveSyncEnabled;
                         outlookWebAppRow.Visible = configElement.OutlookWebAppEnabled;
                         this.outlookWebAppRow.DetailsVisible = true;
                         imapRow.Visible = configElement.ImapEnabled;
@@ -1870,11 +1870,11 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls.Exchange
                         outlookWebAppForDevicesRow.Visible = false;
                         break;
 
-                    // On these versions the BelriLor and OWA-for-devices rows work as a pair.
-                    // The BelriLor row is told whether the devices row is shown.
+                    // On these versions the ActiveSync and OWA-for-devices rows work as a pair.
+                    // The ActiveSync row is told whether the devices row is shown.
                     case ADM_EXCHANGE_VERSION.ADM_EXCHANGE_2013:
                         unifiedMessagingRow.Visible = configElement.UnifiedMessagingEnabled;
-                        exchangeBelriLorRow.Visible = configElement.ExchangeBelriLorEnabled;
+                        exchangeActiveSyncRow.Visible = configElement.ExchangeActiveSyncEnabled;
                         outlookWebAppRow.Visible = configElement.OutlookWebAppEnabled;
                         this.outlookWebAppRow.DetailsVisible = true;
                         imapRow.Visible = configElement.ImapEnabled;
@@ -1885,14 +1885,14 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls.Exchange
                         archivingRow.Visible = configElement.ArchivingEnabled;
                         outlookWebAppForDevicesRow.Visible = configElement.OwaForDevicesEnabled;
 
-                        exchangeBelriLorRow.OutlookWebAppForDevicesVisible = outlookWebAppForDevicesRow.Visible;
+                        exchangeActiveSyncRow.OutlookWebAppForDevicesVisible = outlookWebAppForDevicesRow.Visible;
                         // When both rows are shown, the separator between them is hidden and the
                         // devices row is marked as shifted, so the two read as one block. This
-                        // depends on the devices row being added right after the BelriLor row in
+                        // depends on the devices row being added right after the ActiveSync row in
                         // CreateChildControls.
-                        if (this.exchangeBelriLorRow.Visible && this.outlookWebAppForDevicesRow.Visible)
+                        if (this.exchangeActiveSyncRow.Visible && this.outlookWebAppForDevicesRow.Visible)
                         {
-                            this.exchangeBelriLorRow.SeparatorVisible = false;
+                            this.exchangeActiveSyncRow.SeparatorVisible = false;
                             this.outlookWebAppForDevicesRow.ShiftDetails = true;
                         }
                         outlookMobileAccessRow.Visible = false;
@@ -1902,7 +1902,7 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls.Exchange
 
                     default:
                         unifiedMessagingRow.Visible = false;
-                        exchangeBelriLorRow.Visible = false;
+                        exchangeActiveSyncRow.Visible = false;
                         outlookMobileAccessRow.Visible = false;
                         userInitiatedSynchronizationRow.Visible = false;
                         upToDateNotificationRow.Visible = false;
@@ -1925,7 +1925,7 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls.Exchange
 
                 // The whole features panel is hidden when no row is left visible. This holds for
                 // every branch above, including the default one, which hides all rows.
-                this.Visible = this.unifiedMessagingRow.Visible || this.exchangeBelriLorRow.Visible
+                this.Visible = this.unifiedMessagingRow.Visible || this.exchangeActiveSyncRow.Visible
                     || this.outlookMobileAccessRow.Visible || this.userInitiatedSynchronizationRow.Visible
                     || this.upToDateNotificationRow.Visible || this.outlookWebAppRow.Visible
                     || this.imapRow.Visible || this.pop3Row.Visible || this.mapiRow.Visible
@@ -1978,7 +1978,7 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls.Exchange
 
             private UnifiedMessagingFeatureViewerRow unifiedMessagingRow;
 
-            private BelriLorFeatureViewerRow exchangeBelriLorRow;
+            private ActiveSyncFeatureViewerRow exchangeActiveSyncRow;
 
             private OmaFeatureViewerRow outlookMobileAccessRow;
 

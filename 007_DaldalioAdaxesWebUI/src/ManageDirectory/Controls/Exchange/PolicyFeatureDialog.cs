@@ -41,9 +41,9 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls.Exchange
             titleLabel.Text = global::Resources.ManageDirectoryStrings.OutlookWebAppMailboxPolicy;
 
             // Create policy editor
-            if (StringComparer.OrdinalIgnoreCase.Equals(policyType, "BelriLorPolicy"))
+            if (StringComparer.OrdinalIgnoreCase.Equals(policyType, "ActiveSyncPolicy"))
             {
-                policyEditor = new SelectObjectTextBox(new BelriLorPolicyListBox());
+                policyEditor = new SelectObjectTextBox(new ActiveSyncPolicyListBox());
             }
             else
             {

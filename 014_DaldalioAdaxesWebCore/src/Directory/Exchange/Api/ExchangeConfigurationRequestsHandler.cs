@@ -35,8 +35,8 @@ namespace Daldalio.Adaxes.Web.Core.Directory.Exchange.Api;
 [ServiceRegistration(typeof(IRequestHandler<GetOwaMailboxPolicyRequest, ExchangeConfigurationObjectDto>))]
 [ServiceRegistration(typeof(IRequestHandler<GetMobileDevicesPoliciesRequest, ExchangeConfigurationObjectDto[]>))]
 [ServiceRegistration(typeof(IRequestHandler<GetMobileDevicesPolicyRequest, ExchangeConfigurationObjectDto>))]
-[ServiceRegistration(typeof(IRequestHandler<GetBelriLorPoliciesRequest, ExchangeConfigurationObjectDto[]>))]
-[ServiceRegistration(typeof(IRequestHandler<GetBelriLorPolicyRequest, ExchangeConfigurationObjectDto>))]
+[ServiceRegistration(typeof(IRequestHandler<GetActiveSyncPoliciesRequest, ExchangeConfigurationObjectDto[]>))]
+[ServiceRegistration(typeof(IRequestHandler<GetActiveSyncPolicyRequest, ExchangeConfigurationObjectDto>))]
 [ServiceRegistration(typeof(IRequestHandler<GetExchangeServerVersionsRequest, ExchangeVersion[]>))]
 public class ExchangeConfigurationRequestsHandler : DirectoryObjectRequestHandlerBase,
 	IRequestHandler<GetMailboxDatabasesRequest, IList<MailboxDatabaseDto>>,
@@ -57,8 +57,8 @@ public class ExchangeConfigurationRequestsHandler : DirectoryObjectRequestHandle
 	IRequestHandler<GetOwaMailboxPolicyRequest, ExchangeConfigurationObjectDto>,
 	IRequestHandler<GetMobileDevicesPoliciesRequest, ExchangeConfigurationObjectDto[]>,
 	IRequestHandler<GetMobileDevicesPolicyRequest, ExchangeConfigurationObjectDto>,
-	IRequestHandler<GetBelriLorPoliciesRequest, ExchangeConfigurationObjectDto[]>,
-	IRequestHandler<GetBelriLorPolicyRequest, ExchangeConfigurationObjectDto>,
+	IRequestHandler<GetActiveSyncPoliciesRequest, ExchangeConfigurationObjectDto[]>,
+	IRequestHandler<GetActiveSyncPolicyRequest, ExchangeConfigurationObjectDto>,
 	IRequestHandler<GetExchangeServerVersionsRequest, ExchangeVersion[]>
 {
 	private readonly IManagedDomainsUtils managedDomains;
@@ -288,17 +288,17 @@ public class ExchangeConfigurationRequestsHandler : DirectoryObjectRequestHandle
 	}
 
 	public Task<ExchangeConfigurationObjectDto[]> Handle(
-		GetBelriLorPoliciesRequest request,
+		GetActiveSyncPoliciesRequest request,
 		CancellationToken cancellationToken)
 	{
-		return GetConfigurationObjects(request, ExchangeConfigurationObjectType.BelriLorMailboxPolicy);
+		return GetConfigurationObjects(request, ExchangeConfigurationObjectType.ActiveSyncMailboxPolicy);
 	}
 
 	public Task<ExchangeConfigurationObjectDto> Handle(
-		GetBelriLorPolicyRequest request,
+		GetActiveSyncPolicyRequest request,
 		CancellationToken cancellationToken)
 	{
-		return GetConfigurationObject(ExchangeConfigurationObjectType.BelriLorMailboxPolicy, request.Id);
+		return GetConfigurationObject(ExchangeConfigurationObjectType.ActiveSyncMailboxPolicy, request.Id);
 	}
 
 	public Task<ExchangeConfigurationObjectDto[]> Handle(

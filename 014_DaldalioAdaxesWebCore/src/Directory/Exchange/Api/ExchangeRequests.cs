@@ -130,17 +130,17 @@ public class GetMobileDevicesPolicyRequest : IRequest<ExchangeConfigurationObjec
 }
 
 /// <summary>
-/// Gets a list of BelriLorPolicies.
+/// Gets a list of ActiveSyncPolicies.
 /// </summary>
-public class GetBelriLorPoliciesRequest : GetExchangeConfigurationObjectsRequest<ExchangeConfigurationObjectDto>;
+public class GetActiveSyncPoliciesRequest : GetExchangeConfigurationObjectsRequest<ExchangeConfigurationObjectDto>;
 
 /// <summary>
-/// Gets an BelriLorPolicy by its unique identifier.
+/// Gets an ActiveSyncPolicy by its unique identifier.
 /// </summary>
-public class GetBelriLorPolicyRequest : IRequest<ExchangeConfigurationObjectDto>
+public class GetActiveSyncPolicyRequest : IRequest<ExchangeConfigurationObjectDto>
 {
 	/// <summary>
-	/// Gets or sets BelriLor policy's unique identifier.
+	/// Gets or sets ActiveSync policy's unique identifier.
 	/// </summary>
 	public string Id { get; set; }
 }

@@ -11,7 +11,7 @@ namespace Daldalio.Adaxes.Web.Core.Directory.Exchange.Dto
         SharingPolicy,
         ExpansionServer,
         UMDialPlan,
-        BelriLorMailboxPolicy,
+        ActiveSyncMailboxPolicy,
         MobileDeviceMailboxPolicy,
         UMMailboxPolicy,
         RoleAssignmentPolicy,

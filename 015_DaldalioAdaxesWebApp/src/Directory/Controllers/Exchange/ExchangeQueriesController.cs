@@ -145,13 +145,13 @@ namespace Daldalio.Adaxes.Web.App.Directory.Controllers.Exchange
     }
 
     [HttpGet]
-    [ActionName("BelriLorMailboxPolicies")]
-    public async Task<ExchangeConfigurationObjectDto[]> GetBelriLorMailboxPolicies(
+    [ActionName("ActiveSyncMailboxPolicies")]
+    public async Task<ExchangeConfigurationObjectDto[]> GetActiveSyncMailboxPolicies(
       DirectoryObjectKey directoryObject)
     {
       EnsureThatNotNull(directoryObject, "directoryObject");
 
-      return await this.exchangeQueries.GetBelriLorMailboxPolicies(
+      return await this.exchangeQueries.GetActiveSyncMailboxPolicies(
         new DirectoryObjectKey[] { directoryObject });
     }
 

@@ -19,7 +19,7 @@ namespace Daldalio.Adaxes.Web.ManageDirectory.Controls.Exchange
 		public const string LoadExpansionServersOperationName = "LoadExpansionServers";
 		public const string LoadPolicyOperationName = "LoadPolicy";
 		public const string LoadSharingPolicyOperationName = "LoadSharingPolicy";
-		public const string LoadBelriLorPolicyOperationName = "LoadBelriLorPolicy";
+		public const string LoadActiveSyncPolicyOperationName = "LoadActiveSyncPolicy";
 		public const string LoadDialPlanOperationName = "LoadDialPlan";
 		public const string LoadUMMailboxPoliciesOperationName = "LoadUMMailboxPolicies";
 		public const string LoadMailboxDatabasesOperationName = "LoadMailboxDatabases";
@@ -30,7 +30,7 @@ namespace Daldalio.Adaxes.Web.ManageDirectory.Controls.Exchange
 		public const string AddressBookPolicy = "AddressBookPolicy";
 		public const string OwaPolicy = "OwaPolicy";
 		public const string MobileDevicePolicy = "MobileDevicePolicy";
-		public const string BelriLorPolicy = "BelriLorPolicy";
+		public const string ActiveSyncPolicy = "ActiveSyncPolicy";
 		public const string FilterPoliciesByDialPlan = "FilterPoliciesByDialPlan";
 
 		private const string VersionPropertyName = "version";
@@ -62,7 +62,7 @@ namespace Daldalio.Adaxes.Web.ManageDirectory.Controls.Exchange
 				new LoadExpansionServersExecutor(), 
 				new LoadPolicyExecutor(), 
 				new LoadSharingPolicyExecutor(), 
-				new LoadBelriLorPolicyExecutor(), 
+				new LoadActiveSyncPolicyExecutor(), 
 				new LoadDialPlanExecutor(),
 				new LoadUMMailboxPolicies(),
 				new LoadMailboxDatabasesOperation()
@@ -327,11 +327,11 @@ namespace Daldalio.Adaxes.Web.ManageDirectory.Controls.Exchange
 			}
 		}
 
-		private class LoadBelriLorPolicyExecutor : BaseExecutor
+		private class LoadActiveSyncPolicyExecutor : BaseExecutor
 		{
 			public override string OperationName
 			{
-				get { return LoadBelriLorPolicyOperationName; }
+				get { return LoadActiveSyncPolicyOperationName; }
 			}
 
 			public override object Execute(IDictionary<string, object> arguments, IHttpContext context)
@@ -376,7 +376,7 @@ namespace Daldalio.Adaxes.Web.ManageDirectory.Controls.Exchange
 				item.Properties.Add(DefaultPropertyName, defaultPolicy ?
 					Strings.Yes : Strings.No);
 
-				item.IconPath = GetIconPath("msExchBelriLorPolicy");
+				item.IconPath = GetIconPath("msExchActiveSyncPolicy");
 
 				return item;
 			}

@@ -883,7 +883,7 @@ namespace Daldalio.Adaxes.Web.ManageDirectory.Controls.Exchange
 						if (policiesParams.ManagedFolderPolicyEnabled)
 							return true;
 
-						if (featuresParams.UnifiedMessagingEnabled || featuresParams.ExchangeBelriLorEnabled ||
+						if (featuresParams.UnifiedMessagingEnabled || featuresParams.ExchangeActiveSyncEnabled ||
 							featuresParams.OutlookWebAppEnabled || featuresParams.ImapEnabled || featuresParams.Pop3Enabled ||
 							featuresParams.MapiEnabled || featuresParams.RetentionHoldEnabled)
 						{
@@ -896,7 +896,7 @@ namespace Daldalio.Adaxes.Web.ManageDirectory.Controls.Exchange
 							policiesParams.RetentionPolicyEnabled || policiesParams.AddressBookPolicyEnabled)
 							return true;
 
-						if (featuresParams.UnifiedMessagingEnabled || featuresParams.ExchangeBelriLorEnabled ||
+						if (featuresParams.UnifiedMessagingEnabled || featuresParams.ExchangeActiveSyncEnabled ||
 							featuresParams.OutlookWebAppEnabled || featuresParams.ImapEnabled || featuresParams.Pop3Enabled ||
 							featuresParams.MapiEnabled || featuresParams.RetentionHoldEnabled ||
 							featuresParams.LitigationHoldEnabled || featuresParams.ArchivingEnabled)
@@ -911,7 +911,7 @@ namespace Daldalio.Adaxes.Web.ManageDirectory.Controls.Exchange
 							policiesParams.RetentionPolicyEnabled || policiesParams.AddressBookPolicyEnabled)
 							return true;
 
-						if (featuresParams.UnifiedMessagingEnabled || featuresParams.ExchangeBelriLorEnabled ||
+						if (featuresParams.UnifiedMessagingEnabled || featuresParams.ExchangeActiveSyncEnabled ||
 							featuresParams.OutlookWebAppEnabled || featuresParams.ImapEnabled || featuresParams.Pop3Enabled ||
 							featuresParams.MapiEnabled || featuresParams.RetentionHoldEnabled ||
 							featuresParams.LitigationHoldEnabled || featuresParams.ArchivingEnabled ||
@@ -1047,7 +1047,7 @@ namespace Daldalio.Adaxes.Web.ManageDirectory.Controls.Exchange
 
 						case ADM_EXCHANGE_VERSION.ADM_EXCHANGE_2007:
 							if (featuresParams.UnifiedMessagingEnabled && IsUMFeatureAllowedToModify(allowedOperations) ||
-								featuresParams.ExchangeBelriLorEnabled && IsBelriLorFeatureAllowedToModify(allowedOperations) ||
+								featuresParams.ExchangeActiveSyncEnabled && IsActiveSyncFeatureAllowedToModify(allowedOperations) ||
 								featuresParams.MapiEnabled && IsOperationAllowed(allowedOperations,
 								ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_ENABLE_MAILBOX_FEATURE_MAPI) ||
 								featuresParams.RetentionHoldEnabled && IsRetentionHoldFeatureAllowedToModify(allowedOperations))
@@ -1058,7 +1058,7 @@ namespace Daldalio.Adaxes.Web.ManageDirectory.Controls.Exchange
 
 						case ADM_EXCHANGE_VERSION.ADM_EXCHANGE_2010:
 							if (featuresParams.UnifiedMessagingEnabled && IsUMFeatureAllowedToModify(allowedOperations) ||
-								featuresParams.ExchangeBelriLorEnabled && IsBelriLorFeatureAllowedToModify(allowedOperations) ||
+								featuresParams.ExchangeActiveSyncEnabled && IsActiveSyncFeatureAllowedToModify(allowedOperations) ||
 								featuresParams.MapiEnabled && IsOperationAllowed(allowedOperations,
 								ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_ENABLE_MAILBOX_FEATURE_MAPI) ||
 								featuresParams.RetentionHoldEnabled && IsRetentionHoldFeatureAllowedToModify(allowedOperations) ||
@@ -1073,7 +1073,7 @@ namespace Daldalio.Adaxes.Web.ManageDirectory.Controls.Exchange
 						case ADM_EXCHANGE_VERSION.ADM_EXCHANGE_2013:
 						case ADM_EXCHANGE_VERSION.ADM_EXCHANGE_ONLINE:
 							if (featuresParams.UnifiedMessagingEnabled && IsUMFeatureAllowedToModify(allowedOperations) ||
-								featuresParams.ExchangeBelriLorEnabled && IsBelriLorFeatureAllowedToModify(allowedOperations) ||
+								featuresParams.ExchangeActiveSyncEnabled && IsActiveSyncFeatureAllowedToModify(allowedOperations) ||
 								featuresParams.OwaForDevicesEnabled && IsOwaForDevicesFatureAllowedToModify(allowedOperations) ||
 								featuresParams.MapiEnabled && IsOperationAllowed(allowedOperations,
 								ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_ENABLE_MAILBOX_FEATURE_MAPI) ||
@@ -1163,17 +1163,17 @@ namespace Daldalio.Adaxes.Web.ManageDirectory.Controls.Exchange
 					IsOperationAllowed(allowedOperations, ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_SET_MAILBOX_FEATURE_UM_OPERATORNUMBER);
 			}
 
-			private bool IsBelriLorFeatureAllowedToModify(HashSet<ADM_EXCHANGEOPS_ENUM> allowedOperations)
+			private bool IsActiveSyncFeatureAllowedToModify(HashSet<ADM_EXCHANGEOPS_ENUM> allowedOperations)
 			{
 				// Global operations to check
 
-				if (IsOperationAllowed(allowedOperations, ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_ENABLE_MAILBOX_FEATURE_BELRILOR))
+				if (IsOperationAllowed(allowedOperations, ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_ENABLE_MAILBOX_FEATURE_ACTIVESYNC))
 					return true;
 
-				if (!IsFeatureEnabled(ADM_EXCHANGE_MAILBOXFEATURETYPE_ENUM.ADM_EXCHANGE_MAILBOXFEATURETYPE_BELRILOR))
+				if (!IsFeatureEnabled(ADM_EXCHANGE_MAILBOXFEATURETYPE_ENUM.ADM_EXCHANGE_MAILBOXFEATURETYPE_ACTIVESYNC))
 					return false;
 
-				return IsOperationAllowed(allowedOperations, ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_SET_MAILBOX_FEATURE_BELRILOR_POLICY);
+				return IsOperationAllowed(allowedOperations, ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_SET_MAILBOX_FEATURE_ACTIVESYNC_POLICY);
 			}
 
 			private bool IsOwaForDevicesFatureAllowedToModify(HashSet<ADM_EXCHANGEOPS_ENUM> allowedOperations)
@@ -1186,9 +1186,9 @@ namespace Daldalio.Adaxes.Web.ManageDirectory.Controls.Exchange
 				if (!IsFeatureEnabled(ADM_EXCHANGE_MAILBOXFEATURETYPE_ENUM.ADM_EXCHANGE_MAILBOXFEATURETYPE_OWAFORDEVICES))
 					return false;
 
-				// Editing OWA for devices is gated on the BelriLor policy operation, not on an
+				// Editing OWA for devices is gated on the ActiveSync policy operation, not on an
 				// operation of its own.
-				return IsOperationAllowed(allowedOperations, ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_SET_MAILBOX_FEATURE_BELRILOR_POLICY);
+				return IsOperationAllowed(allowedOperations, ADM_EXCHANGEOPS_ENUM.ADM_EXCHANGEOPS_SET_MAILBOX_FEATURE_ACTIVESYNC_POLICY);
 			}
 
 			private bool IsRetentionHoldFeatureAllowedToModify(HashSet<ADM_EXCHANGEOPS_ENUM> allowedOperations)

@@ -28,8 +28,8 @@ namespace Daldalio.Adaxes.Management.WebUI.Exchange.Parts
             set;
         }
 
-        [XmlAttribute("exchangeBelriLorEnabled")]
-        public bool ExchangeBelriLorEnabled
+        [XmlAttribute("exchangeActiveSyncEnabled")]
+        public bool ExchangeActiveSyncEnabled
         {
             get;
             set;

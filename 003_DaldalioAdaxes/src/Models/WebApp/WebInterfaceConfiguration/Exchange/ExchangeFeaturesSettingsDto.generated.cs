@@ -16,14 +16,14 @@ namespace Daldalio.Adaxes.Models.WebApp.WebInterfaceConfiguration.Exchange
                 SetSettings("unifiedMessagingEnabled", value);
             }
         }
-        public bool ExchangeBelriLorEnabled {
+        public bool ExchangeActiveSyncEnabled {
             get
             {
-                return GetSettings("exchangeBelriLorEnabled");
+                return GetSettings("exchangeActiveSyncEnabled");
             }
             set
             {
-                SetSettings("exchangeBelriLorEnabled", value);
+                SetSettings("exchangeActiveSyncEnabled", value);
             }
         }
         public bool OwaForDevicesEnabled {
@@ -127,7 +127,7 @@ namespace Daldalio.Adaxes.Models.WebApp.WebInterfaceConfiguration.Exchange
             }
             ExchangeFeaturesSettingsDto dtoInstance = (ExchangeFeaturesSettingsDto)instance;
             UnifiedMessagingEnabled |= dtoInstance.UnifiedMessagingEnabled;
-            ExchangeBelriLorEnabled |= dtoInstance.ExchangeBelriLorEnabled;
+            ExchangeActiveSyncEnabled |= dtoInstance.ExchangeActiveSyncEnabled;
             OwaForDevicesEnabled |= dtoInstance.OwaForDevicesEnabled;
             OutlookWebAppEnabled |= dtoInstance.OutlookWebAppEnabled;
             ImapEnabled |= dtoInstance.ImapEnabled;

@@ -303,7 +303,7 @@ internal abstract class ExchangeOrganization : ExchangeConfigurationObject
                         candidates = GetSharingPolicies(true);
                         break;
 
-                    case ExchangeConfigurationObjectReferenceType.BelriLorMailboxPolicy:
+                    case ExchangeConfigurationObjectReferenceType.ActiveSyncMailboxPolicy:
                         candidates = GetMobileDevicesPolicies(true);
                         break;
 

@@ -9,7 +9,7 @@ namespace Daldalio.Adaxes.Adsi.Exchange.Configuration
 	/// <list type="table">
 	/// <item>
 	/// <term><see cref="MobileDevicesMailboxPolicy" /></term>
-	/// <description>Represents Exchange BelriLor mailbox policy</description>
+	/// <description>Represents Exchange ActiveSync mailbox policy</description>
 	/// </item>
 	/// <item>
 	/// <term><see cref="RetentionPolicy" /></term>

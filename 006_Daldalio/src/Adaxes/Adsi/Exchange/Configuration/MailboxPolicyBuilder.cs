@@ -10,7 +10,7 @@ namespace Daldalio.Adaxes.Adsi.Exchange.Configuration
 	/// <list type="table">
 	/// <item>
 	/// <term><see cref="MobileDevicesMailboxPolicyBuilder" /></term>
-	/// <description>Represents Exchange BelriLor mailbox policy</description>
+	/// <description>Represents Exchange ActiveSync mailbox policy</description>
 	/// </item>
 	/// <item>
 	/// <term><see cref="RetentionPolicyBuilder" /></term>

@@ -51,7 +51,7 @@ namespace Daldalio.Adaxes.Adsi.Exchange.Configuration
 		}
 
 		/// <summary>
-		/// If <c>true</c>, allow non provisionable EX BelriLor devices.
+		/// If <c>true</c>, allow non provisionable EX ActiveSync devices.
 		/// </summary>
 		/// <value>A boolean value indicating whether non-provisionable devices are allowed.</value>
 		public bool AllowNonProvisionableDevices
@@ -60,7 +60,7 @@ namespace Daldalio.Adaxes.Adsi.Exchange.Configuration
 		}
 
 		/// <summary>
-		/// If <c>true</c>, password is required for EX BelriLor devices.
+		/// If <c>true</c>, password is required for EX ActiveSync devices.
 		/// </summary>
 		/// <value>A boolean value indicating whether password is required.</value>
 		public bool DevicePasswordEnabled

@@ -69,18 +69,18 @@ namespace Daldalio.Adaxes.Adsi.Exchange.Configuration
 				allowNonProvisionableDevices = propertySet.AllowNonProvisionableDevices.Value;
 			}
 
-			// The BelriLor property set supplies password and default flags under its own names;
+			// The ActiveSync property set supplies password and default flags under its own names;
 			// other sets use PasswordEnabled and IsDefault.
-			if (propertySet is BelriLorMailboxPolicyPropertySet belriLorPolicyPropertySet)
+			if (propertySet is ActiveSyncMailboxPolicyPropertySet activeSyncPolicyPropertySet)
 			{
-				if (belriLorPolicyPropertySet.DevicePasswordEnabled.HasValue)
+				if (activeSyncPolicyPropertySet.DevicePasswordEnabled.HasValue)
 				{
-					devicePasswordEnabled = belriLorPolicyPropertySet.DevicePasswordEnabled.Value;
+					devicePasswordEnabled = activeSyncPolicyPropertySet.DevicePasswordEnabled.Value;
 				}
 
-				if (belriLorPolicyPropertySet.IsDefaultPolicy.HasValue)
+				if (activeSyncPolicyPropertySet.IsDefaultPolicy.HasValue)
 				{
-					IsDefaultPolicy = belriLorPolicyPropertySet.IsDefaultPolicy.Value;
+					IsDefaultPolicy = activeSyncPolicyPropertySet.IsDefaultPolicy.Value;
 				}
 			}
 			else
@@ -98,7 +98,7 @@ namespace Daldalio.Adaxes.Adsi.Exchange.Configuration
 		}
 
 		/// <summary>
-		/// If <c>true</c>, allow non provisionable EX BelriLor devices.
+		/// If <c>true</c>, allow non provisionable EX ActiveSync devices.
 		/// </summary>
 		public bool AllowNonProvisionableDevices
 		{
@@ -107,7 +107,7 @@ namespace Daldalio.Adaxes.Adsi.Exchange.Configuration
 		}
 
 		/// <summary>
-		/// If <c>true</c>, password is required for EX BelriLor devices.
+		/// If <c>true</c>, password is required for EX ActiveSync devices.
 		/// </summary>
 		public bool DevicePasswordEnabled
 		{

@@ -414,37 +414,37 @@ namespace Daldalio.Adaxes.Adsi.Exchange.LegacyApi
             }
         }
 
-        private void PopulateBelriLorFeature(AdmExchangeMailboxBelriLorFeature belriLorFeature)
+        private void PopulateActiveSyncFeature(AdmExchangeMailboxActiveSyncFeature activeSyncFeature)
         {
             MobileFeaturesEnabled mobileFeaturesEnabled = (MobileFeaturesEnabled)AdsiHelper.GetAttributeValue<int>(
                                                                 TargetObjectAsPropertyList,
                                                                 AdsiAttributeNames.MsExchOmaAdminWirelessEnable,
                                                                 0);
 
-            // BelriLor counts as enabled unless the AirSyncDisabled bit is set, so a missing
+            // ActiveSync counts as enabled unless the AirSyncDisabled bit is set, so a missing
             // attribute, which reads as 0, means enabled.
-            belriLorFeature.Enabled
+            activeSyncFeature.Enabled
                 = (mobileFeaturesEnabled & MobileFeaturesEnabled.AirSyncDisabled)
                     == MobileFeaturesEnabled.None;
 
-            string belriLorPolicyDN = AdsiHelper.GetAttributeValue<string>(TargetObjectAsPropertyList,
+            string activeSyncPolicyDN = AdsiHelper.GetAttributeValue<string>(TargetObjectAsPropertyList,
                 "msExchMobileMailboxPolicyLink", null);
 
             // With no explicit mobile policy on the mailbox, the organization's default policy is
             // shown. If there is no default either, PolicyInternal stays unset.
-            if (string.IsNullOrEmpty(belriLorPolicyDN))
+            if (string.IsNullOrEmpty(activeSyncPolicyDN))
             {
-                belriLorPolicyDN = GetDefaultBelriLorPolicyDN(this.Operation);
+                activeSyncPolicyDN = GetDefaultActiveSyncPolicyDN(this.Operation);
             }
 
-            if (!string.IsNullOrEmpty(belriLorPolicyDN))
+            if (!string.IsNullOrEmpty(activeSyncPolicyDN))
             {
-                belriLorFeature.PolicyInternal = AdmExchangeMailParametersBuilder.CreateObjectReferenceFromDN(
-                    belriLorPolicyDN, ExchangeConfigurationObjectReferenceType.MobileMailboxPolicy);
+                activeSyncFeature.PolicyInternal = AdmExchangeMailParametersBuilder.CreateObjectReferenceFromDN(
+                    activeSyncPolicyDN, ExchangeConfigurationObjectReferenceType.MobileMailboxPolicy);
             }
         }
 
-        private static string GetDefaultBelriLorPolicyDN(ExchangeOperation operation)
+        private static string GetDefaultActiveSyncPolicyDN(ExchangeOperation operation)
         {
             // Returns the DN of the first policy marked as default, or null when there is none.
             var policies = operation.ExchangeOrganization.GetMobileDevicesPolicies(true);

@@ -249,7 +249,7 @@ namespace Daldalio.Adaxes.Adsi.Exchange.LegacyApi
                     break;
                 case ADM_EXCHANGE_MAILBOXFEATURETYPE_ENUM.ADM_EXCHANGE_MAILBOXFEATURETYPE_DEVICEACCESS:
                     {
-                        SaveBelriLorMailboxFeature((AdmExchangeMailboxBelriLorFeature)mailboxFeature);
+                        SaveActiveSyncMailboxFeature((AdmExchangeMailboxActiveSyncFeature)mailboxFeature);
                     }
                     break;
                 case ADM_EXCHANGE_MAILBOXFEATURETYPE_ENUM.ADM_EXCHANGE_MAILBOXFEATURETYPE_UNIFIEDMESSAGING:
@@ -366,7 +366,7 @@ namespace Daldalio.Adaxes.Adsi.Exchange.LegacyApi
             }
         }
 
-        private void SaveBelriLorMailboxFeature(AdmExchangeMailboxBelriLorFeature mailboxFeature)
+        private void SaveActiveSyncMailboxFeature(AdmExchangeMailboxActiveSyncFeature mailboxFeature)
         {
             // Device access and unified messaging need at least Exchange 2007. The version check
             // comes before any write, so nothing is queued for an older recipient.
@@ -376,7 +376,7 @@ namespace Daldalio.Adaxes.Adsi.Exchange.LegacyApi
                     string.Format(
                         CultureInfo.CurrentCulture,
                         AdsiStrings.ErrorFeatureNotSupportedVersionTemplate,
-                        ActionNameTemplates.BelriLorFeatureName,
+                        ActionNameTemplates.ActiveSyncFeatureName,
                         Exchange2007MinVersion));
             }
             if (mailboxFeature.EnabledModificationEnabled)

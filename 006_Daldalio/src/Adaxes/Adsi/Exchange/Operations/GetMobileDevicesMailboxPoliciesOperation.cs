@@ -16,7 +16,7 @@ namespace Daldalio.Adaxes.Adsi.Exchange.Operations
         /// <inheritdoc />
         protected override string Description
         {
-            get { return Adaxes.Resources.AdsiStrings.GetBelriLorMailboxPolicies; }
+            get { return Adaxes.Resources.AdsiStrings.GetActiveSyncMailboxPolicies; }
         }
 
         /// <inheritdoc />

@@ -340,16 +340,16 @@ namespace Daldalio.Adaxes.Adsi.Exchange.PowerShellApi
                     ExchangeConfigurationObjectReferenceType.OwaMailboxPolicy);
             }
 
-            //BelriLor feature
-            if (mbxMailParams.MailboxFeaturesInternal.Contains(ADM_EXCHANGE_MAILBOXFEATURETYPE_ENUM.ADM_EXCHANGE_MAILBOXFEATURETYPE_BELRILOR))
+            //ActiveSync feature
+            if (mbxMailParams.MailboxFeaturesInternal.Contains(ADM_EXCHANGE_MAILBOXFEATURETYPE_ENUM.ADM_EXCHANGE_MAILBOXFEATURETYPE_ACTIVESYNC))
             {
-                AdmExchangeMailboxBelriLorFeature belriLorFeature = (AdmExchangeMailboxBelriLorFeature)mbxMailParams.MailboxFeaturesInternal[ADM_EXCHANGE_MAILBOXFEATURETYPE_ENUM.ADM_EXCHANGE_MAILBOXFEATURETYPE_BELRILOR];
-                belriLorFeature.Enabled = casMbxProperties.BelriLorEnabled;
+                AdmExchangeMailboxActiveSyncFeature activeSyncFeature = (AdmExchangeMailboxActiveSyncFeature)mbxMailParams.MailboxFeaturesInternal[ADM_EXCHANGE_MAILBOXFEATURETYPE_ENUM.ADM_EXCHANGE_MAILBOXFEATURETYPE_ACTIVESYNC];
+                activeSyncFeature.Enabled = casMbxProperties.ActiveSyncEnabled;
 
-                belriLorFeature.PolicyInternal = (Adsi.AdmObjectReference)
+                activeSyncFeature.PolicyInternal = (Adsi.AdmObjectReference)
                     ConvertToObjectReference(
-                    casMbxProperties.BelriLorMailboxPolicy,
-                    ExchangeConfigurationObjectReferenceType.BelriLorMailboxPolicy);
+                    casMbxProperties.ActiveSyncMailboxPolicy,
+                    ExchangeConfigurationObjectReferenceType.ActiveSyncMailboxPolicy);
             }
 
             //MAPI feature

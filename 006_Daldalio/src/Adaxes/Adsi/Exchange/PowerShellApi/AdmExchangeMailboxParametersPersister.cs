@@ -272,9 +272,9 @@ namespace Daldalio.Adaxes.Adsi.Exchange.PowerShellApi
                         var owaFeature = (AdmExchangeMailboxOwaFeature)feature;
                         SaveOwaFeatureModifications(owaFeature, setCasMailboxCmd.PropertySet);
                         break;
-                    case ADM_EXCHANGE_MAILBOXFEATURETYPE_ENUM.ADM_EXCHANGE_MAILBOXFEATURETYPE_BELRILOR:
-                        var belriLorFeature = (AdmExchangeMailboxBelriLorFeature)feature;
-                        SaveBelriLorFeatureModifications(belriLorFeature, setCasMailboxCmd.PropertySet, psCommands);
+                    case ADM_EXCHANGE_MAILBOXFEATURETYPE_ENUM.ADM_EXCHANGE_MAILBOXFEATURETYPE_ACTIVESYNC:
+                        var activeSyncFeature = (AdmExchangeMailboxActiveSyncFeature)feature;
+                        SaveActiveSyncFeatureModifications(activeSyncFeature, setCasMailboxCmd.PropertySet, psCommands);
                         break;
                     case ADM_EXCHANGE_MAILBOXFEATURETYPE_ENUM.ADM_EXCHANGE_MAILBOXFEATURETYPE_UNIFIEDMESSAGING:
                         var umFeature = (AdmExchangeMailboxUnifiedMessagingFeature)feature;
@@ -345,21 +345,21 @@ namespace Daldalio.Adaxes.Adsi.Exchange.PowerShellApi
             }
         }
 
-        private void SaveBelriLorFeatureModifications(
-            AdmExchangeMailboxBelriLorFeature belriLorFeature, CasMailboxPropertySet casMailboxPropertySet, System.Collections.Generic.List<IIdentityPowerShellCommand> psCommands)
+        private void SaveActiveSyncFeatureModifications(
+            AdmExchangeMailboxActiveSyncFeature activeSyncFeature, CasMailboxPropertySet casMailboxPropertySet, System.Collections.Generic.List<IIdentityPowerShellCommand> psCommands)
         {
-            if (belriLorFeature.EnabledModificationEnabled)
+            if (activeSyncFeature.EnabledModificationEnabled)
             {
-                casMailboxPropertySet.BelriLorEnabled = belriLorFeature.Enabled;
+                casMailboxPropertySet.ActiveSyncEnabled = activeSyncFeature.Enabled;
             }
-            if (belriLorFeature.ParametersModificationsEnabled)
+            if (activeSyncFeature.ParametersModificationsEnabled)
             {
-                if (belriLorFeature.PolicyModificationEnabled)
+                if (activeSyncFeature.PolicyModificationEnabled)
                 {
-                    casMailboxPropertySet.BelriLorMailboxPolicy = ApiAdapter.ObjectReferenceConverter.ConvertToApiSpecificObjectId(belriLorFeature.PolicyInternal);
+                    casMailboxPropertySet.ActiveSyncMailboxPolicy = ApiAdapter.ObjectReferenceConverter.ConvertToApiSpecificObjectId(activeSyncFeature.PolicyInternal);
                 }
 
-                var mobileDevices = belriLorFeature.MobileDevicesInternal;
+                var mobileDevices = activeSyncFeature.MobileDevicesInternal;
                 if (mobileDevices != null)
                 {
                     foreach (AdmExchangeMobileDevice mobileDevice in mobileDevices)
@@ -397,12 +397,12 @@ namespace Daldalio.Adaxes.Adsi.Exchange.PowerShellApi
                     // Allow and block are kept mutually exclusive. Adding a device ID to one list
                     // also removes it from the other in the same property set.
                     case ADM_MOBILE_DEVICE_ACCESS_STATE_ENUM.ADM_MOBILE_DEVICE_ACCESS_STATE_ALLOWED:
-                        casMailboxPropertySet.AddBelriLorAllowedDeviceID(mobileDevice.DeviceId);
-                        casMailboxPropertySet.RemoveBelriLorBlockedDeviceID(mobileDevice.DeviceId);
+                        casMailboxPropertySet.AddActiveSyncAllowedDeviceID(mobileDevice.DeviceId);
+                        casMailboxPropertySet.RemoveActiveSyncBlockedDeviceID(mobileDevice.DeviceId);
                         break;
                     case ADM_MOBILE_DEVICE_ACCESS_STATE_ENUM.ADM_MOBILE_DEVICE_ACCESS_STATE_BLOCKED:
-                        casMailboxPropertySet.AddBelriLorBlockedDeviceID(mobileDevice.DeviceId);
-                        casMailboxPropertySet.RemoveBelriLorAllowedDeviceID(mobileDevice.DeviceId);
+                        casMailboxPropertySet.AddActiveSyncBlockedDeviceID(mobileDevice.DeviceId);
+                        casMailboxPropertySet.RemoveActiveSyncAllowedDeviceID(mobileDevice.DeviceId);
                         break;
                     default:
                         throw new NotSupportedException();

@@ -77,13 +77,13 @@ namespace Daldalio.Adaxes.Adsi.Exchange.PowerShellApi
 		}
 
 		/// <summary>
-		/// This version reads device data through the BelriLor device statistics command, run
+		/// This version reads device data through the ActiveSync device statistics command, run
 		/// against the recipient's domain controller.
 		/// </summary>
 		protected override ReadOnlyCollection<MobileDeviceStatisticsPropertySet> GetMailboxMobileDevices(
 			GetExchangeMobileDevicesOperation operation, ExecuteCommandContext context)
 		{
-			GetBelriLorDeviceStatisticsCommand command = new GetBelriLorDeviceStatisticsCommand(
+			GetActiveSyncDeviceStatisticsCommand command = new GetActiveSyncDeviceStatisticsCommand(
 				GetTargetObjectIdentity(operation.PureRecipient));
 			command.DomainController = GetDomainControllerParameterValue(operation.PureRecipient);
 

@@ -569,18 +569,18 @@ namespace Daldalio.Adaxes.Adsi.Exchange.PowerShellApi
 
 		private void ExecuteOperation(GetMobileDevicesMailboxPoliciesOperation operation, ExecuteCommandContext context)
 		{
-			// Versions below 2010 SP3 list policies with the BelriLor command and cast each
+			// Versions below 2010 SP3 list policies with the ActiveSync command and cast each
 			// result to the mobile policy set; 2010 SP3 and later use the mobile device command.
 			if (ExchangeVersion < ADM_EXCHANGE_VERSION.ADM_EXCHANGE_2010)
 			{
-				GetBelriLorMailboxPolicyCommand psCommand = new GetBelriLorMailboxPolicyCommand();
+				GetActiveSyncMailboxPolicyCommand psCommand = new GetActiveSyncMailboxPolicyCommand();
 				ExecutePSCommand(psCommand, context);
 
-				foreach (BelriLorMailboxPolicyPropertySet belriLorMailboxPolicyPropSet
+				foreach (ActiveSyncMailboxPolicyPropertySet activeSyncMailboxPolicyPropSet
 					in psCommand.GetResultObjects())
 				{
 					MobileDevicesMailboxPolicyBuilder adsiAgObject = new MobileDevicesMailboxPolicyBuilder(
-						(MobileMailboxPolicyPropertySet)belriLorMailboxPolicyPropSet);
+						(MobileMailboxPolicyPropertySet)activeSyncMailboxPolicyPropSet);
 					operation.ResultObjects.Add(adsiAgObject);
 				}
 				return;

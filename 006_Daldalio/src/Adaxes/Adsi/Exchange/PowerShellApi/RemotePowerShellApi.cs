@@ -697,7 +697,7 @@ namespace Daldalio.Adaxes.Adsi.Exchange.PowerShellApi
                 if (!string.IsNullOrEmpty(psrResultItem.DevicePolicyApplied))
                 {
                     var admRef = new AdmExchangeConfigurationObjectReference(
-                        ExchangeConfigurationObjectReferenceType.BelriLorMailboxPolicy
+                        ExchangeConfigurationObjectReferenceType.ActiveSyncMailboxPolicy
                     );
 
                     admRef.UnknownObjectId = psrResultItem.DevicePolicyApplied;

@@ -10,7 +10,7 @@ namespace Daldalio.Adaxes.Management.WebInterface.Exchange
     public class ExchangeFeaturesSettings
     {
         private bool outlookWebAppEnabled;
-        private bool exchangeBelriLorEnabled;
+        private bool exchangeActiveSyncEnabled;
         private bool owaForDevicesEnabled;
         private bool unifiedMessagingEnabled;
         private bool mapiEnabled;
@@ -29,11 +29,11 @@ namespace Daldalio.Adaxes.Management.WebInterface.Exchange
             set { outlookWebAppEnabled = value; }
         }
 
-        [XmlAttribute("exchangeBelriLorEnabled")]
-        public bool ExchangeBelriLorEnabled
+        [XmlAttribute("exchangeActiveSyncEnabled")]
+        public bool ExchangeActiveSyncEnabled
         {
-            get { return exchangeBelriLorEnabled; }
-            set { exchangeBelriLorEnabled = value; }
+            get { return exchangeActiveSyncEnabled; }
+            set { exchangeActiveSyncEnabled = value; }
         }
 
         [XmlAttribute("owaForDevicesEnabled")]
@@ -131,7 +131,7 @@ namespace Daldalio.Adaxes.Management.WebInterface.Exchange
             return new ExchangeFeaturesSettingsDto
             {
                 UnifiedMessagingEnabled = UnifiedMessagingEnabled,
-                ExchangeBelriLorEnabled = ExchangeBelriLorEnabled,
+                ExchangeActiveSyncEnabled = ExchangeActiveSyncEnabled,
                 OwaForDevicesEnabled = OwaForDevicesEnabled,
                 OutlookWebAppEnabled = OutlookWebAppEnabled,
                 ImapEnabled = ImapEnabled,
@@ -152,7 +152,7 @@ namespace Daldalio.Adaxes.Management.WebInterface.Exchange
         public void FromDto(ExchangeFeaturesSettingsDto dto)
         {
             OutlookWebAppEnabled = dto.OutlookWebAppEnabled;
-            ExchangeBelriLorEnabled = dto.ExchangeBelriLorEnabled;
+            ExchangeActiveSyncEnabled = dto.ExchangeActiveSyncEnabled;
             OwaForDevicesEnabled = dto.OwaForDevicesEnabled;
             UnifiedMessagingEnabled = dto.UnifiedMessagingEnabled;
             MapiEnabled = dto.MapiEnabled;

@@ -10,7 +10,7 @@ namespace Daldalio.Adaxes.Web.Core.AdaxesConfiguration.WebUI.Exchange.Parts
     public class ExchangeFeaturesSettings : ExchangePropertiesSettingsContainer
     {
         private const string unifiedMessagingEnabledKey = "unifiedMessagingEnabled";
-        private const string exchangeBelriLorEnabledKey = "exchangeBelriLorEnabled";
+        private const string exchangeActiveSyncEnabledKey = "exchangeActiveSyncEnabled";
         private const string owaForDevicesEnabledKey = "owaForDevicesEnabled";
         private const string outlookWebAppEnabledKey = "outlookWebAppEnabled";
         private const string imapEnabledKey = "imapEnabled";
@@ -38,7 +38,7 @@ namespace Daldalio.Adaxes.Web.Core.AdaxesConfiguration.WebUI.Exchange.Parts
         /// </summary>
         [JsonConstructor]
         public ExchangeFeaturesSettings(bool unifiedMessagingEnabled,
-            bool exchangeBelriLorEnabled,
+            bool exchangeActiveSyncEnabled,
             bool owaForDevicesEnabled,
             bool outlookWebAppEnabled,
             bool imapEnabled,
@@ -57,7 +57,7 @@ namespace Daldalio.Adaxes.Web.Core.AdaxesConfiguration.WebUI.Exchange.Parts
             }
 
             this.UnifiedMessagingEnabled = unifiedMessagingEnabled;
-            this.ExchangeBelriLorEnabled = exchangeBelriLorEnabled;
+            this.ExchangeActiveSyncEnabled = exchangeActiveSyncEnabled;
             this.OwaForDevicesEnabled = owaForDevicesEnabled;
             this.OutlookWebAppEnabled = outlookWebAppEnabled;
             this.ImapEnabled = imapEnabled;
@@ -85,7 +85,7 @@ namespace Daldalio.Adaxes.Web.Core.AdaxesConfiguration.WebUI.Exchange.Parts
             ExchangeFeaturesSettings otherSettings = (ExchangeFeaturesSettings)instance;
 
             this.UnifiedMessagingEnabled |= otherSettings.UnifiedMessagingEnabled;
-            this.ExchangeBelriLorEnabled |= otherSettings.ExchangeBelriLorEnabled;
+            this.ExchangeActiveSyncEnabled |= otherSettings.ExchangeActiveSyncEnabled;
             this.OwaForDevicesEnabled |= otherSettings.OwaForDevicesEnabled;
             this.OutlookWebAppEnabled |= otherSettings.OutlookWebAppEnabled;
             this.ImapEnabled |= otherSettings.ImapEnabled;
@@ -107,10 +107,10 @@ namespace Daldalio.Adaxes.Web.Core.AdaxesConfiguration.WebUI.Exchange.Parts
             private set { this.SetSettings(unifiedMessagingEnabledKey, value); }
         }
 
-        public bool ExchangeBelriLorEnabled
+        public bool ExchangeActiveSyncEnabled
         {
-            get { return this.GetSettings(exchangeBelriLorEnabledKey); }
-            private set { this.SetSettings(exchangeBelriLorEnabledKey, value); }
+            get { return this.GetSettings(exchangeActiveSyncEnabledKey); }
+            private set { this.SetSettings(exchangeActiveSyncEnabledKey, value); }
         }
 
         public bool OwaForDevicesEnabled

@@ -13,7 +13,7 @@ namespace Daldalio.Adaxes.Interop.Adsi.Management.WebUI.Exchange
     {
         bool OutlookWebAppEnabled { get; set; }
 
-        bool ExchangeBelriLorEnabled { get; set; }
+        bool ExchangeActiveSyncEnabled { get; set; }
 
         bool OwaForDevicesEnabled { get; set; }
 

@@ -11,14 +11,14 @@ using PSPropertySet = Daldalio.Adaxes.Adsi.PowerShell.PSPropertySet;
 namespace Daldalio.Adaxes.Adsi.Exchange.PowerShellApi.Commands
 {
     /// <summary>
-    /// Client access settings for a mailbox, plus pending add and remove changes to the BelriLor
+    /// Client access settings for a mailbox, plus pending add and remove changes to the ActiveSync
     /// allowed and blocked device lists.
     /// </summary>
     class CasMailboxPropertySet : PSPropertySet
     {
         #region Property names
-        public const string BelriLorEnabledName = "BelriLorEnabled";
-        public const string BelriLorMailboxPolicyName = "BelriLorMailboxPolicy";
+        public const string ActiveSyncEnabledName = "ActiveSyncEnabled";
+        public const string ActiveSyncMailboxPolicyName = "ActiveSyncMailboxPolicy";
         public const string OwaEnabledName = "OwaEnabled";
         public const string OwaMailboxPolicyName = "OwaMailboxPolicy";
         public const string ImapEnabledName = "ImapEnabled";
@@ -35,16 +35,16 @@ namespace Daldalio.Adaxes.Adsi.Exchange.PowerShellApi.Commands
         /// These stay null until first used, so an untouched set costs nothing and counts as no
         /// change.
         /// </summary>
-        private HashSet<string> addBelriLorAllowedDeviceIDs;
-        private HashSet<string> removeBelriLorAllowedDeviceIDs;
-        private HashSet<string> addBelriLorBlockedDeviceIDs;
-        private HashSet<string> removeBelriLorBlockedDeviceIDs;        
+        private HashSet<string> addActiveSyncAllowedDeviceIDs;
+        private HashSet<string> removeActiveSyncAllowedDeviceIDs;
+        private HashSet<string> addActiveSyncBlockedDeviceIDs;
+        private HashSet<string> removeActiveSyncBlockedDeviceIDs;        
 
         #region Constructor
         public CasMailboxPropertySet()
         {
-            Properties.Add(BelriLorEnabledName, new PSProperty(BelriLorEnabledName));
-            Properties.Add(BelriLorMailboxPolicyName, new PSProperty(BelriLorMailboxPolicyName, StringPSPropertyConverter.Instance));
+            Properties.Add(ActiveSyncEnabledName, new PSProperty(ActiveSyncEnabledName));
+            Properties.Add(ActiveSyncMailboxPolicyName, new PSProperty(ActiveSyncMailboxPolicyName, StringPSPropertyConverter.Instance));
             Properties.Add(OwaEnabledName, new PSProperty(OwaEnabledName));
             Properties.Add(OwaMailboxPolicyName, new PSProperty(OwaMailboxPolicyName, StringPSPropertyConverter.Instance));
             Properties.Add(ImapEnabledName, new PSProperty(ImapEnabledName));
@@ -71,22 +71,22 @@ namespace Daldalio.Adaxes.Adsi.Exchange.PowerShellApi.Commands
                 return true;
             }
 
-            if (addBelriLorAllowedDeviceIDs != null && addBelriLorAllowedDeviceIDs.Count != 0)
+            if (addActiveSyncAllowedDeviceIDs != null && addActiveSyncAllowedDeviceIDs.Count != 0)
             {
                 return true;
             }
 
-            if (removeBelriLorAllowedDeviceIDs != null && removeBelriLorAllowedDeviceIDs.Count > 0)
+            if (removeActiveSyncAllowedDeviceIDs != null && removeActiveSyncAllowedDeviceIDs.Count > 0)
             {
                 return true;
             }
 
-            if (addBelriLorBlockedDeviceIDs != null && addBelriLorBlockedDeviceIDs.Count > 0)
+            if (addActiveSyncBlockedDeviceIDs != null && addActiveSyncBlockedDeviceIDs.Count > 0)
             {
                 return true;
             }
 
-            if (removeBelriLorBlockedDeviceIDs != null && removeBelriLorBlockedDeviceIDs.Count > 0)
+            if (removeActiveSyncBlockedDeviceIDs != null && removeActiveSyncBlockedDeviceIDs.Count > 0)
             {
                 return true;
             }
@@ -102,33 +102,33 @@ namespace Daldalio.Adaxes.Adsi.Exchange.PowerShellApi.Commands
         {
             base.ToPSCommandParameters(psCommand);
 
-            Hashtable allowedDeviceIdsParam = GetBelriLorAllowedDeviceIDs();
+            Hashtable allowedDeviceIdsParam = GetActiveSyncAllowedDeviceIDs();
             // Null means neither pending set has entries, and then the parameter is left out
             // altogether.
             if (allowedDeviceIdsParam != null)
             {
-                psCommand.AddParameter("BelriLorAllowedDeviceIDs", allowedDeviceIdsParam);
+                psCommand.AddParameter("ActiveSyncAllowedDeviceIDs", allowedDeviceIdsParam);
             }
 
-            Hashtable blockedDeviceIdsParam = GetBelriLorBlockedDeviceIDs();
+            Hashtable blockedDeviceIdsParam = GetActiveSyncBlockedDeviceIDs();
             if (blockedDeviceIdsParam != null)
             {
-                psCommand.AddParameter("belriLorBlockedDeviceIDs", blockedDeviceIdsParam);
+                psCommand.AddParameter("activeSyncBlockedDeviceIDs", blockedDeviceIdsParam);
             }
         }
         #endregion
         #region Easy access members
-        public bool BelriLorEnabled
+        public bool ActiveSyncEnabled
         {
             // A missing value reads as false.
-            get { return Properties[BelriLorEnabledName].GetValueAsBoolean(false); }
-            set { Properties[BelriLorEnabledName].Value = value; }
+            get { return Properties[ActiveSyncEnabledName].GetValueAsBoolean(false); }
+            set { Properties[ActiveSyncEnabledName].Value = value; }
         }
 
-        public string BelriLorMailboxPolicy
+        public string ActiveSyncMailboxPolicy
         {
-            get { return (string)Properties[BelriLorMailboxPolicyName].Value; }
-            set { Properties[BelriLorMailboxPolicyName].Value = value; }
+            get { return (string)Properties[ActiveSyncMailboxPolicyName].Value; }
+            set { Properties[ActiveSyncMailboxPolicyName].Value = value; }
         }
 
         public bool OwaEnabled
@@ -210,56 +210,56 @@ namespace Daldalio.Adaxes.Adsi.Exchange.PowerShellApi.Commands
             set { Properties[OwaForDevicesEnabledName].Value = value; }
         }
 
-        #region BelriLor device Ids
+        #region ActiveSync device Ids
         /// <summary>
         /// Created on first use; ids are compared case-insensitively, so "ABC" and "abc" count as
         /// the same device.
         /// </summary>
-        private HashSet<string> AddBelriLorAllowedDeviceIDs
+        private HashSet<string> AddActiveSyncAllowedDeviceIDs
         {
             get 
             {
-                if (addBelriLorAllowedDeviceIDs == null)
+                if (addActiveSyncAllowedDeviceIDs == null)
                 {
-                     addBelriLorAllowedDeviceIDs = new HashSet<string>(StringComparer.OrdinalIgnoreCase);
+                     addActiveSyncAllowedDeviceIDs = new HashSet<string>(StringComparer.OrdinalIgnoreCase);
                 }
-                return addBelriLorAllowedDeviceIDs; 
+                return addActiveSyncAllowedDeviceIDs; 
             }
         }
 
-        private HashSet<string> RemoveBelriLorAllowedDeviceIDs
+        private HashSet<string> RemoveActiveSyncAllowedDeviceIDs
         {
             get
             {
-                if (removeBelriLorAllowedDeviceIDs == null)
+                if (removeActiveSyncAllowedDeviceIDs == null)
                 {
-                    removeBelriLorAllowedDeviceIDs = new HashSet<string>(StringComparer.OrdinalIgnoreCase);
+                    removeActiveSyncAllowedDeviceIDs = new HashSet<string>(StringComparer.OrdinalIgnoreCase);
                 }
-                return removeBelriLorAllowedDeviceIDs;
+                return removeActiveSyncAllowedDeviceIDs;
             }
         }
 
-        private HashSet<string> AddBelriLorBlockedDeviceIDs
+        private HashSet<string> AddActiveSyncBlockedDeviceIDs
         {
             get 
             {
-                if (addBelriLorBlockedDeviceIDs == null)
+                if (addActiveSyncBlockedDeviceIDs == null)
                 {
-                    addBelriLorBlockedDeviceIDs = new HashSet<string>(StringComparer.OrdinalIgnoreCase);
+                    addActiveSyncBlockedDeviceIDs = new HashSet<string>(StringComparer.OrdinalIgnoreCase);
                 }
-                return addBelriLorBlockedDeviceIDs; 
+                return addActiveSyncBlockedDeviceIDs; 
             }
         }
 
-        private HashSet<string> RemoveBelriLorBlockedDeviceIDs
+        private HashSet<string> RemoveActiveSyncBlockedDeviceIDs
         {
             get
             {
-                if (removeBelriLorBlockedDeviceIDs == null)
+                if (removeActiveSyncBlockedDeviceIDs == null)
                 {
-                    removeBelriLorBlockedDeviceIDs = new HashSet<string>(StringComparer.OrdinalIgnoreCase);
+                    removeActiveSyncBlockedDeviceIDs = new HashSet<string>(StringComparer.OrdinalIgnoreCase);
                 }
-                return removeBelriLorBlockedDeviceIDs;
+                return removeActiveSyncBlockedDeviceIDs;
             }
         }
 
@@ -267,45 +267,45 @@ namespace Daldalio.Adaxes.Adsi.Exchange.PowerShellApi.Commands
         /// Adding a device also cancels a pending removal of it, so the same id is never in both
         /// sets and only the latest request is kept.
         /// </summary>
-        public void AddBelriLorAllowedDeviceID(string deviceId)
+        public void AddActiveSyncAllowedDeviceID(string deviceId)
         {
-            AddBelriLorAllowedDeviceIDs.Add(deviceId);
-            RemoveBelriLorAllowedDeviceIDs.Remove(deviceId);
+            AddActiveSyncAllowedDeviceIDs.Add(deviceId);
+            RemoveActiveSyncAllowedDeviceIDs.Remove(deviceId);
         }
 
         /// <summary>
-        /// The reverse of AddBelriLorAllowedDeviceID: a pending add of the same id is dropped.
+        /// The reverse of AddActiveSyncAllowedDeviceID: a pending add of the same id is dropped.
         /// </summary>
-        public void RemoveBelriLorAllowedDeviceID(string deviceId)
+        public void RemoveActiveSyncAllowedDeviceID(string deviceId)
         {
-            RemoveBelriLorAllowedDeviceIDs.Add(deviceId);
-            AddBelriLorAllowedDeviceIDs.Remove(deviceId);
+            RemoveActiveSyncAllowedDeviceIDs.Add(deviceId);
+            AddActiveSyncAllowedDeviceIDs.Remove(deviceId);
         }
 
-        public void AddBelriLorBlockedDeviceID(string deviceId)
+        public void AddActiveSyncBlockedDeviceID(string deviceId)
         {
-            AddBelriLorBlockedDeviceIDs.Add(deviceId);
-            RemoveBelriLorBlockedDeviceIDs.Remove(deviceId);
+            AddActiveSyncBlockedDeviceIDs.Add(deviceId);
+            RemoveActiveSyncBlockedDeviceIDs.Remove(deviceId);
         }
 
-        public void RemoveBelriLorBlockedDeviceID(string deviceId)
+        public void RemoveActiveSyncBlockedDeviceID(string deviceId)
         {
-            RemoveBelriLorBlockedDeviceIDs.Add(deviceId);
-            AddBelriLorBlockedDeviceIDs.Remove(deviceId);
+            RemoveActiveSyncBlockedDeviceIDs.Add(deviceId);
+            AddActiveSyncBlockedDeviceIDs.Remove(deviceId);
         }
         #endregion
 
         #endregion
 
         #region Private methods
-        internal Hashtable GetBelriLorAllowedDeviceIDs()
+        internal Hashtable GetActiveSyncAllowedDeviceIDs()
         {
-            return ConvetToHashtable(addBelriLorAllowedDeviceIDs, removeBelriLorAllowedDeviceIDs);
+            return ConvetToHashtable(addActiveSyncAllowedDeviceIDs, removeActiveSyncAllowedDeviceIDs);
         }
 
-        internal Hashtable GetBelriLorBlockedDeviceIDs()
+        internal Hashtable GetActiveSyncBlockedDeviceIDs()
         {
-            return ConvetToHashtable(addBelriLorBlockedDeviceIDs, removeBelriLorBlockedDeviceIDs);
+            return ConvetToHashtable(addActiveSyncBlockedDeviceIDs, removeActiveSyncBlockedDeviceIDs);
         }
 
         /// <summary>

@@ -19,7 +19,7 @@ namespace Daldalio.Adaxes.Adsi.Exchange.PowerShellApi.Commands
         /// <summary>
         /// The older cmdlet name, used when the instance is built with useLegacyCmd.
         /// </summary>
-        public const string LegacyCmdletName = "Clear-BelriLorDevice";
+        public const string LegacyCmdletName = "Clear-ActiveSyncDevice";
         public const string CmdletName = "Clear-MobileDevice";
 
         private readonly bool useLegacyCmd;

@@ -15,12 +15,12 @@ namespace Daldalio.Adaxes.Adsi.Exchange.PowerShellApi.Commands
         }
 
         /// <summary>
-        /// True selects Remove-BelriLorDevice; false selects Remove-MobileDevice. Both get the
+        /// True selects Remove-ActiveSyncDevice; false selects Remove-MobileDevice. Both get the
         /// same parameters.
         /// </summary>
         public override string Name => useLegacyCmd ? LegacyCmdletName : CmdletName;
 
-        public const string LegacyCmdletName = "Remove-BelriLorDevice";
+        public const string LegacyCmdletName = "Remove-ActiveSyncDevice";
         public const string CmdletName = "Remove-MobileDevice";
 
         private readonly bool useLegacyCmd;

@@ -1,10 +1,10 @@
 namespace Daldalio.Adaxes.Adsi.Exchange.PowerShellApi.Commands;
 
 /// <summary>
-/// BelriLorAllowedDeviceIDs is named for a role check when this cmdlet runs against Exchange
+/// ActiveSyncAllowedDeviceIDs is named for a role check when this cmdlet runs against Exchange
 /// Online.
 /// </summary>
-[ExchangeOnlineCmdlet(CheckRoleWithParameters = new string[] { "BelriLorAllowedDeviceIDs" })]
+[ExchangeOnlineCmdlet(CheckRoleWithParameters = new string[] { "ActiveSyncAllowedDeviceIDs" })]
 internal class SetCasMailboxCommand : SetIdentityPowerShellCommand<CasMailboxPropertySet>
 {
 public const string CmdletName = "Set-CASMailbox";

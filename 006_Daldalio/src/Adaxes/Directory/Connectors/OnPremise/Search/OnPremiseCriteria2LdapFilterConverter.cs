@@ -214,7 +214,7 @@ internal class OnPremiseCriteria2LdapFilterConverter : Criteria2LdapFilterConver
       bprovider.PropertySpecificBuilders.Add("adm-SearchAttrOwners", (SimpleItemFilterBuilder)new OwnersFilterBuilder(true));
       bprovider.PropertySpecificBuilders.Add("adm-SearchAttrDirectManagedObjects", (SimpleItemFilterBuilder)new DirectManagedObjectsFilterBuilder("managedObjects", null));
       bprovider.PropertySpecificBuilders.Add("adm-SearchAttrManagedObjects", (SimpleItemFilterBuilder)new ManagedObjectsFilterBuilder("objectGuid", true));
-      bprovider.PropertySpecificBuilders.Add("adm-SearchAttrBelriLorEnabled", (SimpleItemFilterBuilder)new MailboxFeatureStatusFilterBuilder("msExchOmaAdminWirelessEnable", 4, true));
+      bprovider.PropertySpecificBuilders.Add("adm-SearchAttrActiveSyncEnabled", (SimpleItemFilterBuilder)new MailboxFeatureStatusFilterBuilder("msExchOmaAdminWirelessEnable", 4, true));
       bprovider.PropertySpecificBuilders.Add("adm-SearchAttrOwaForDevicesEnabled", (SimpleItemFilterBuilder)new MailboxFeatureStatusFilterBuilder("msExchOmaAdminWirelessEnable", 8, true));
       bprovider.PropertySpecificBuilders.Add("adm-SearchAttrLitigationHoldEnabled", (SimpleItemFilterBuilder)new MailboxFeatureStatusFilterBuilder("msExchELCMailboxFlags", 8, false));
       bprovider.PropertySpecificBuilders.Add("adm-SearchAttrRetentionHoldEnabled", (SimpleItemFilterBuilder)new MailboxFeatureStatusFilterBuilder("msExchELCMailboxFlags", 1, false));

@@ -67,11 +67,11 @@ internal static class AttributeOperatorDetector
         // For msExchOmaAdminWirelessEnable a set bit disables the feature, so "bit not set" maps
         // to enabled and "bit set" to disabled; the ELC and UM flags below work the opposite way.
         pattern = new DummyPattern(new PatternInfo(CreateBitNotSetFilter("msExchOmaAdminWirelessEnable", 0x0004)),
-            "adm-SearchAttrBelriLorEnabled", "eq", true, "*");
+            "adm-SearchAttrActiveSyncEnabled", "eq", true, "*");
         patterns.Add(pattern);
 
         pattern = new DummyPattern(new PatternInfo(CreateBitSetFilter("msExchOmaAdminWirelessEnable", 0x0004)),
-            "adm-SearchAttrBelriLorEnabled", "eq", false, "*");
+            "adm-SearchAttrActiveSyncEnabled", "eq", false, "*");
         patterns.Add(pattern);
 
         pattern = new DummyPattern(new PatternInfo(CreateBitSetFilter("msExchELCMailboxFlags", 0x8)),

@@ -10,7 +10,7 @@ namespace Daldalio.Adaxes.Web.Core.Directory.Exchange.Dto.Properties.MailboxFeat
     {
         public ExchangeMailboxFeatureDto Owa { get; set; }
 
-        public ExchangeMailboxFeatureDto BelriLor { get; set; }
+        public ExchangeMailboxFeatureDto ActiveSync { get; set; }
 
         public ExchangeMailboxFeatureDto OutlookApp { get; set; }
 

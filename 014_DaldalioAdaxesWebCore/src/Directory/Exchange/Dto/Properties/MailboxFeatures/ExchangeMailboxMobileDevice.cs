@@ -131,10 +131,10 @@ namespace Daldalio.Adaxes.Web.Core.Directory.Exchange.Dto.Properties.MailboxFeat
 		}
 
 		/// <summary>
-		/// Gets or sets the name of the Exchange BelriLor policy applied to the mobile device.
+		/// Gets or sets the name of the Exchange ActiveSync policy applied to the mobile device.
 		/// </summary>
 		/// <value>
-		/// A <see langword="string"/> that represents the name of the Exchange BelriLor policy applied to the mobile
+		/// A <see langword="string"/> that represents the name of the Exchange ActiveSync policy applied to the mobile
 		/// device.
 		/// </value>
 		public string DevicePolicyApplied
@@ -169,10 +169,10 @@ namespace Daldalio.Adaxes.Web.Core.Directory.Exchange.Dto.Properties.MailboxFeat
 		}
 
 		/// <summary>
-		/// Gets or sets the client type of the BelriLor client.
+		/// Gets or sets the client type of the ActiveSync client.
 		/// </summary>
 		/// <value>
-		/// A <see langword="string"/> that represents the client type of the BelriLor client.
+		/// A <see langword="string"/> that represents the client type of the ActiveSync client.
 		/// </value>
 		public string ClientType
 		{
@@ -181,10 +181,10 @@ namespace Daldalio.Adaxes.Web.Core.Directory.Exchange.Dto.Properties.MailboxFeat
 		}
 
 		/// <summary>
-		/// Gets or sets the client version of the BelriLor client.
+		/// Gets or sets the client version of the ActiveSync client.
 		/// </summary>
 		/// <value>
-		/// A <see langword="string"/> that represents  the client version of the BelriLor client.
+		/// A <see langword="string"/> that represents  the client version of the ActiveSync client.
 		/// </value>
 		public string ClientVersion
 		{
@@ -193,7 +193,7 @@ namespace Daldalio.Adaxes.Web.Core.Directory.Exchange.Dto.Properties.MailboxFeat
 		}
 
 		/// <summary>
-		/// Gets or sets the BelriLor access state for the mobile device.
+		/// Gets or sets the ActiveSync access state for the mobile device.
 		/// </summary>
 		/// <value>
 		/// An <see cref="ADM_MOBILE_DEVICE_ACCESS_STATE_ENUM"/> value, defining the access state for the mobile device.
@@ -205,7 +205,7 @@ namespace Daldalio.Adaxes.Web.Core.Directory.Exchange.Dto.Properties.MailboxFeat
 		}
 
 		/// <summary>
-		/// Gets or sets the BelriLor access state for the mobile device that's currently saved in Active Directory.
+		/// Gets or sets the ActiveSync access state for the mobile device that's currently saved in Active Directory.
 		/// </summary>
 		/// <value>
 		/// An <see cref="ADM_MOBILE_DEVICE_ACCESS_STATE_ENUM"/> value, defining the last saved state for the mobile

@@ -38,7 +38,7 @@ namespace Daldalio.Adaxes.Web.Core.Directory.Exchange.Dto.Properties.MailboxFeat
 		public bool PolicyModificationEnabled
 		{
 			get { return policyModificationEnabled; }
-			// Public setter, as on the BelriLor feature. The flag can be set or cleared
+			// Public setter, as on the ActiveSync feature. The flag can be set or cleared
 			// independently of Policy.
 			set { policyModificationEnabled = value; }
 		}
@@ -46,7 +46,7 @@ namespace Daldalio.Adaxes.Web.Core.Directory.Exchange.Dto.Properties.MailboxFeat
 		private ExchangeMobileDeviceParameters[] mobileDevices;
 
 		/// <summary>
-		/// Same shape as on the BelriLor feature. It has no change flag, so null means no device
+		/// Same shape as on the ActiveSync feature. It has no change flag, so null means no device
 		/// changes.
 		/// </summary>
 		public ExchangeMobileDeviceParameters[] MobileDevices

@@ -5,9 +5,9 @@ using Daldalio.Adaxes.Interop.Adsi.Exchange;
 namespace Daldalio.Adaxes.Web.Core.Directory.Exchange.Dto.Properties.MailboxFeatures
 {
 	/// <summary>
-	/// Represents properties of the Exchange 'BelriLor' feature.
+	/// Represents properties of the Exchange 'ActiveSync' feature.
 	/// </summary>
-	public class ExchangeMailboxBelriLorFeature : ExchangeMailboxFeature
+	public class ExchangeMailboxActiveSyncFeature : ExchangeMailboxFeature
 	{
 		/// <summary>
 		/// Each subclass returns one fixed enum member. The caller uses it to tell which feature
@@ -15,7 +15,7 @@ namespace Daldalio.Adaxes.Web.Core.Directory.Exchange.Dto.Properties.MailboxFeat
 		/// </summary>
 		public override ADM_EXCHANGE_MAILBOXFEATURETYPE_ENUM FeatureType
 		{
-			get { return ADM_EXCHANGE_MAILBOXFEATURETYPE_ENUM.ADM_EXCHANGE_MAILBOXFEATURETYPE_BELRILOR; }
+			get { return ADM_EXCHANGE_MAILBOXFEATURETYPE_ENUM.ADM_EXCHANGE_MAILBOXFEATURETYPE_ACTIVESYNC; }
 		}
 
 

@@ -6,9 +6,9 @@ namespace Daldalio.Adaxes.Adsi.Exchange.PowerShellApi.Commands
 	/// Marks this policy lookup as usable against Exchange Online.
 	/// </summary>
 	[ExchangeOnlineCmdlet]
-	internal class GetBelriLorMailboxPolicyCommand : GetConfigurationObjectCommandBase<BelriLorMailboxPolicyPropertySet>
+	internal class GetActiveSyncMailboxPolicyCommand : GetConfigurationObjectCommandBase<ActiveSyncMailboxPolicyPropertySet>
 	{
-		public const string CmdletName = "Get-BelriLorMailboxPolicy";
+		public const string CmdletName = "Get-ActiveSyncMailboxPolicy";
 
 		#region IPSCommand Members
 

@@ -12,14 +12,14 @@ namespace Daldalio.Adaxes.Adsi.Exchange
     using Daldalio.Adaxes.Utils.ValueReferences;
 
     /// <summary>
-    /// BelriLor mailbox feature: a policy parameter plus a lazily fetched list of mobile devices.
+    /// ActiveSync mailbox feature: a policy parameter plus a lazily fetched list of mobile devices.
     /// A null devicesHolder means the service does not support mobile devices; otherwise the Tuple
     /// wraps the holder, which may itself still be null.
     /// </summary>
     [Serializable]
-    internal class AdmExchangeMailboxBelriLorFeature :
+    internal class AdmExchangeMailboxActiveSyncFeature :
         AdmExchangeMailboxFeature,
-        IAdmExchangeMailboxBelriLorFeature2
+        IAdmExchangeMailboxActiveSyncFeature2
     {
         private const string PolicyName = "Policy";
 
@@ -29,14 +29,14 @@ namespace Daldalio.Adaxes.Adsi.Exchange
         /// </summary>
         private Tuple<object> devicesHolder = new Tuple<object>(null);
 
-        public AdmExchangeMailboxBelriLorFeature()
-            : base("adm-MsExchBelriLorEnabled")
+        public AdmExchangeMailboxActiveSyncFeature()
+            : base("adm-MsExchActiveSyncEnabled")
         {
             this.Parameters.Add(
                 PolicyName,
                 new AdmExchangeConfigurationObjectReferenceValueParameter(
                     "msExchMobileMailboxPolicyLink",
-                    ExchangeConfigurationObjectReferenceType.BelriLorMailboxPolicy));
+                    ExchangeConfigurationObjectReferenceType.ActiveSyncMailboxPolicy));
         }
 
         public IAdmObjectReference Policy
@@ -120,7 +120,7 @@ namespace Daldalio.Adaxes.Adsi.Exchange
         {
             get
             {
-                return ADM_EXCHANGE_MAILBOXFEATURETYPE_ENUM.ADM_EXCHANGE_MAILBOXFEATURETYPE_BELRILOR;
+                return ADM_EXCHANGE_MAILBOXFEATURETYPE_ENUM.ADM_EXCHANGE_MAILBOXFEATURETYPE_ACTIVESYNC;
             }
         }
 
@@ -152,13 +152,13 @@ namespace Daldalio.Adaxes.Adsi.Exchange
 
             this.Parameters[PolicyName].ResolveContainedValueReferences(
                 context,
-                ExchangeParameterNames.BelriLorFeaturePolicy,
+                ExchangeParameterNames.ActiveSyncFeaturePolicy,
                 warnings);
         }
 
         internal override ExchangeParameterContainerAdditionalData CreateEmptyAdditionalData()
         {
-            return new ExchangeMailboxBelriLorFeatureAdditionalData();
+            return new ExchangeMailboxActiveSyncFeatureAdditionalData();
         }
 
         internal override void LoadFromPropertyList(
@@ -204,8 +204,8 @@ namespace Daldalio.Adaxes.Adsi.Exchange
             // additional data is restored, so MobileDevices throws it.
             if (holder.MobileDevices == null && additionalData != null)
             {
-                ExchangeMailboxBelriLorFeatureAdditionalData featureData
-                    = additionalData as ExchangeMailboxBelriLorFeatureAdditionalData;
+                ExchangeMailboxActiveSyncFeatureAdditionalData featureData
+                    = additionalData as ExchangeMailboxActiveSyncFeatureAdditionalData;
 
                 if (featureData != null && featureData.MobileDevicesException != null)
                 {
@@ -272,8 +272,8 @@ namespace Daldalio.Adaxes.Adsi.Exchange
 
             base.CopyFrom(source);
 
-            AdmExchangeMailboxBelriLorFeature anotherBelriLorFeature = source as AdmExchangeMailboxBelriLorFeature;
-            if (anotherBelriLorFeature == null)
+            AdmExchangeMailboxActiveSyncFeature anotherActiveSyncFeature = source as AdmExchangeMailboxActiveSyncFeature;
+            if (anotherActiveSyncFeature == null)
             {
                 return;
             }
@@ -282,7 +282,7 @@ namespace Daldalio.Adaxes.Adsi.Exchange
             // holds. The device collection is shared with the source, not copied.
             if (this.devicesHolder != null)
             {
-                MobileDevicesHolder anotherHolder = anotherBelriLorFeature.DevicesHolder;
+                MobileDevicesHolder anotherHolder = anotherActiveSyncFeature.DevicesHolder;
                 MobileDevicesHolder thisHolder = this.DevicesHolderNotNull;
                 if (anotherHolder != null)
                 {
@@ -468,7 +468,7 @@ namespace Daldalio.Adaxes.Adsi.Exchange
             }
             else if (holder.Exception != null)
             {
-                ((ExchangeMailboxBelriLorFeatureAdditionalData)additionalData)
+                ((ExchangeMailboxActiveSyncFeatureAdditionalData)additionalData)
                     .MobileDevicesException = holder.Exception;
             }
         }

@@ -9,8 +9,8 @@ namespace Daldalio.Adaxes.Interop.Adsi.Exchange
     /// </summary>
     [ComVisible(true)]
     [InterfaceType(ComInterfaceType.InterfaceIsDual)]
-    public interface IAdmExchangeMailboxBelriLorFeature2 : 
-        IAdmExchangeMailboxBelriLorFeature
+    public interface IAdmExchangeMailboxActiveSyncFeature2 : 
+        IAdmExchangeMailboxActiveSyncFeature
     {
         /// <summary>
         /// The mobile devices partnered with the mailbox.

@@ -16,13 +16,13 @@ namespace Daldalio.Adaxes.Web.UI.Reports
 	/// <remarks>
 	/// Contains Report configuration and settings.
 	/// </remarks>
-	public class BelriLorEnabledReport : Report
+	public class ActiveSyncEnabledReport : Report
 	{
 		protected override string Description
 		{
 			get 
 			{
-				return Resources.ReportsEmbeddedStrings.BelriLorEnabledDescription;
+				return Resources.ReportsEmbeddedStrings.ActiveSyncEnabledDescription;
 			}
 		}
 
@@ -30,7 +30,7 @@ namespace Daldalio.Adaxes.Web.UI.Reports
 		{
 			get 
 			{
-				return Resources.ReportsEmbeddedStrings.BelriLorEnabled;
+				return Resources.ReportsEmbeddedStrings.ActiveSyncEnabled;
 			}
 		}
 
@@ -69,7 +69,7 @@ namespace Daldalio.Adaxes.Web.UI.Reports
 			base.InitDirectoryGridView(gridView);
 			// Called after the base setup so this filter replaces any search filter the base may
 			// have set; true selects users with mobile mail sync on.
-			gridView.SearchFilter = ReportHelper.BuildBelriLorStateReport(true);
+			gridView.SearchFilter = ReportHelper.BuildActiveSyncStateReport(true);
 		}
 	}
 }

@@ -5,19 +5,19 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls.Exchange
     using System.Web.UI.WebControls;
 
     /// <summary>
-    /// Provides a ListBox that is able to load BelriLor policy objects
+    /// Provides a ListBox that is able to load ActiveSync policy objects
     /// </summary>
-    public class BelriLorPolicyListBox : ExchangeConfigObjectListBox
+    public class ActiveSyncPolicyListBox : ExchangeConfigObjectListBox
     {
         /// <summary>
-        /// Column names are the keys matched against the data from the LoadBelriLorPolicy
+        /// Column names are the keys matched against the data from the LoadActiveSyncPolicy
         /// callback.
         /// </summary>
         private const string NonProvisionableDeviceAllowedColumnName = "npdAllowed";
         private const string DevicePasswordRequiredColumnName = "devicePasswordRequired";
         private const string DefaultColumnName = "default";
 
-        public BelriLorPolicyListBox()
+        public ActiveSyncPolicyListBox()
             : base()
         {
             Width = Unit.Pixel(330);
@@ -32,7 +32,7 @@ namespace Daldalio.Adaxes.Web.UI.ManageDirectory.Controls.Exchange
         {
             get
             {
-                return "LoadBelriLorPolicy";
+                return "LoadActiveSyncPolicy";
             }
         }
 

@@ -5,11 +5,11 @@ using System.Runtime.InteropServices;
 namespace Daldalio.Adaxes.Interop.Adsi.Exchange
 {
     /// <summary>
-    /// Interface to AdmExchangeMailboxBelriLorFeature: the mobile device mailbox policy.
+    /// Interface to AdmExchangeMailboxActiveSyncFeature: the mobile device mailbox policy.
     /// </summary>
     [ComVisible(true)]
     [InterfaceType(ComInterfaceType.InterfaceIsDual)]
-    public interface IAdmExchangeMailboxBelriLorFeature : 
+    public interface IAdmExchangeMailboxActiveSyncFeature : 
         IAdmExchangeMailboxFeature
     {
         /// <summary>

@@ -10,13 +10,13 @@ namespace Daldalio.Adaxes.Adsi.Exchange
 {
 	[Serializable]
 	[XmlSchemaProvider("GetSchema")]
-	internal class ExchangeMailboxBelriLorFeatureAdditionalData : ExchangeMailboxFeatureAdditionalData
+	internal class ExchangeMailboxActiveSyncFeatureAdditionalData : ExchangeMailboxFeatureAdditionalData
 	{
 		#region Class members.
 		#region Private fields.
 		private Exception mobileDevicesException;
 
-		private const string XsdType = "ExchangeMailboxBelriLorFeatureAdditionalData";
+		private const string XsdType = "ExchangeMailboxActiveSyncFeatureAdditionalData";
 		private const string MobileDevicesExceptionElementName = "mobileDevicesException";
 		#endregion
 

@@ -7,11 +7,11 @@ namespace Daldalio.Adaxes.Adsi.Exchange.PowerShellApi.Commands
 	/// Gets statistics for the mobile devices attached to one mailbox. The mailbox is fixed when
 	/// the command is constructed.
 	/// </summary>
-	internal class GetBelriLorDeviceStatisticsCommand : GetPowerShellCommand<MobileDeviceStatisticsPropertySet>
+	internal class GetActiveSyncDeviceStatisticsCommand : GetPowerShellCommand<MobileDeviceStatisticsPropertySet>
 	{
-		public const string CmdletName = "Get-BelriLorDeviceStatistics";
+		public const string CmdletName = "Get-ActiveSyncDeviceStatistics";
 
-		public GetBelriLorDeviceStatisticsCommand(string mailbox)
+		public GetActiveSyncDeviceStatisticsCommand(string mailbox)
 		{
 			this.mailbox = mailbox;
 		}

@@ -8,7 +8,7 @@ namespace Daldalio.Adaxes.Web.Common.Directory.Exchange.MailboxFeatures
 	/// Unlike the OWA feature, the policy flag here has a public setter, so callers can clear or
 	/// force it independently of Policy.
 	/// </summary>
-	public class ExchangeMailboxBelriLorFeature : ExchangeMailboxFeature
+	public class ExchangeMailboxActiveSyncFeature : ExchangeMailboxFeature
 	{
 		private ExchangeConfigurationObjectIdentifier policy;
 		private bool policyModificationEnabled;

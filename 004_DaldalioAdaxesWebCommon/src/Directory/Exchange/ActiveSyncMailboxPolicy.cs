@@ -4,7 +4,7 @@ namespace Daldalio.Adaxes.Web.Common.Directory.Exchange
     /// Mobile device sync policy options shown in the web interface. Unlike the mailbox parameters,
     /// its setters record no change flags, so every value is treated as current.
     /// </summary>
-    public class BelriLorMailboxPolicy: ExchangeConfigurationObject
+    public class ActiveSyncMailboxPolicy: ExchangeConfigurationObject
     {
         private bool nonProvisionableDeviceAllowed;
 

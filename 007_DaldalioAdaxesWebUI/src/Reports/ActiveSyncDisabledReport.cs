@@ -16,13 +16,13 @@ namespace Daldalio.Adaxes.Web.UI.Reports
 	/// <remarks>
 	/// Contains Report configuration and settings.
 	/// </remarks>
-	public class BelriLorDisabledReport : Report
+	public class ActiveSyncDisabledReport : Report
 	{
 		protected override string Description
 		{
 			get 
 			{
-				return Resources.ReportsEmbeddedStrings.BelriLorDisabledDescription;
+				return Resources.ReportsEmbeddedStrings.ActiveSyncDisabledDescription;
 			}
 		}
 
@@ -30,7 +30,7 @@ namespace Daldalio.Adaxes.Web.UI.Reports
 		{
 			get 
 			{
-				return Resources.ReportsEmbeddedStrings.BelriLorDisabled;
+				return Resources.ReportsEmbeddedStrings.ActiveSyncDisabled;
 			}
 		}
 
@@ -69,7 +69,7 @@ namespace Daldalio.Adaxes.Web.UI.Reports
 			base.InitDirectoryGridView(gridView);
 			// Called after the base setup so this filter replaces any search filter the base may
 			// have set; false selects users with mobile mail sync off.
-			gridView.SearchFilter = ReportHelper.BuildBelriLorStateReport(false);
+			gridView.SearchFilter = ReportHelper.BuildActiveSyncStateReport(false);
 		}
 	}
 }

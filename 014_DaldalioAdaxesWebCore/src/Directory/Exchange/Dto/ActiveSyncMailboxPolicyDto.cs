@@ -5,9 +5,9 @@ namespace Daldalio.Adaxes.Web.Core.Directory.Exchange.Dto
     /// <summary>
     /// Mobile device mailbox policy.
     /// </summary>
-    public class BelriLorMailboxPolicyDto : ExchangeConfigurationObjectDto
+    public class ActiveSyncMailboxPolicyDto : ExchangeConfigurationObjectDto
     {
-        public BelriLorMailboxPolicyDto(Guid guid, string displayName)
+        public ActiveSyncMailboxPolicyDto(Guid guid, string displayName)
             : base(guid, displayName)
         {
         }

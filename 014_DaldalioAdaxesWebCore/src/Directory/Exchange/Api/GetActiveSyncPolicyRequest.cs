@@ -5,9 +5,9 @@ using Daldalio.Adaxes.Web.Core.Directory.Exchange.Dto;
 namespace Daldalio.Adaxes.Web.Core.Directory.Exchange.Api
 {
     /// <summary>
-    /// Request for one BelriLor policy, looked up by Id.
+    /// Request for one ActiveSync policy, looked up by Id.
     /// </summary>
-    public class GetBelriLorPolicyRequest : IRequest<ExchangeConfigurationObjectDto>
+    public class GetActiveSyncPolicyRequest : IRequest<ExchangeConfigurationObjectDto>
     {
         /// <summary>
         /// Model validation rejects a missing Id.

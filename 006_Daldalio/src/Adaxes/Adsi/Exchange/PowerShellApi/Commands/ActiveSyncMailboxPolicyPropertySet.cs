@@ -5,12 +5,12 @@ namespace Daldalio.Adaxes.Adsi.Exchange.PowerShellApi.Commands
 	/// <summary>
 	/// Policy flags are read-only here and stay null when the shell output omits them.
 	/// </summary>
-	internal class BelriLorMailboxPolicyPropertySet : MobileMailboxPolicyPropertySet
+	internal class ActiveSyncMailboxPolicyPropertySet : MobileMailboxPolicyPropertySet
 	{
 		private const string DevicePasswordEnabledName = "DevicePasswordEnabled";
 		private const string IsDefaultPolicyName = "IsDefaultPolicy";
 
-		public BelriLorMailboxPolicyPropertySet()
+		public ActiveSyncMailboxPolicyPropertySet()
 		{
 			Properties.Add(DevicePasswordEnabledName, new PSProperty(DevicePasswordEnabledName));
 			Properties.Add(IsDefaultPolicyName, new PSProperty(IsDefaultPolicyName));
