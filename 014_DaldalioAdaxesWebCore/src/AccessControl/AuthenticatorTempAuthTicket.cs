@@ -13,7 +13,7 @@ namespace Daldalio.Adaxes.Web.Core.AccessControl
 
 		public AuthenticatorTempAuthTicket(IAuthenticator authenticator)
 		{
-			if ((object)authenticator == null)
+			if (authenticator == null)
 			{
 				throw new ArgumentNullException("authenticator");
 			}
