@@ -79,7 +79,7 @@ namespace Daldalio.Adaxes.Web.Core.Directory.Api
                 {
                     // An unreadable match is replaced with an empty result for that name, so it
                     // looks unresolved rather than forbidden.
-                    result[i] = new ResolveDirectoryObjectNameResult(request.Names[i], (DirectoryObjectDto[])null);
+                    result[i] = new ResolveDirectoryObjectNameResult(request.Names[i], null);
                 }
             }
 
