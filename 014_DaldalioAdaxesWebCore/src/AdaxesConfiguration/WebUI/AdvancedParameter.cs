@@ -67,7 +67,7 @@ namespace Daldalio.Adaxes.Web.Core.AdaxesConfiguration.WebUI
 		/// Builds a supported parameter with no default value.
 		/// </summary>
 		public AdvancedParameter(string name, object[] values)
-			: this(name, values, (object)null, false)
+			: this(name, values, null, false)
 		{
 		}
 
