@@ -1,5 +1,4 @@
 using System;
-using System.Collections.Generic;
 
 #nullable disable
 namespace Daldalio.Adaxes.Web.Core.Directory.Microsoft365
@@ -22,9 +21,9 @@ namespace Daldalio.Adaxes.Web.Core.Directory.Microsoft365
     /// </summary>
     public bool? GetServiceAssignedModification(string serviceName)
     {
-      if (this.EnabledServices != null && Daldalio.Adaxes.Utils.CollectionExtensions.IsContains<string>((IList<string>) this.EnabledServices, serviceName, (IEqualityComparer<string>) StringComparer.OrdinalIgnoreCase))
+      if (this.EnabledServices != null && Daldalio.Adaxes.Utils.CollectionExtensions.IsContains<string>(this.EnabledServices, serviceName, StringComparer.OrdinalIgnoreCase))
         return new bool?(true);
-      if (this.DisabledServices != null && Daldalio.Adaxes.Utils.CollectionExtensions.IsContains<string>((IList<string>) this.DisabledServices, serviceName, (IEqualityComparer<string>) StringComparer.OrdinalIgnoreCase))
+      if (this.DisabledServices != null && Daldalio.Adaxes.Utils.CollectionExtensions.IsContains<string>(this.DisabledServices, serviceName, StringComparer.OrdinalIgnoreCase))
         return new bool?(false);
       return new bool?();
     }
