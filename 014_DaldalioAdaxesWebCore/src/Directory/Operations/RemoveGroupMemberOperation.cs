@@ -51,7 +51,7 @@ public class RemoveGroupMemberOperation(RemoveGroupMemberRequest request)
 
 			if (!Context.HostAppOperationsSettings.IsObjectTypeReadable(obj.Class))
 			{
-				throw new DirectoryObjectNotFoundException((string?)null);
+				throw new DirectoryObjectNotFoundException(null);
 			}
 
 			return obj;
