@@ -32,7 +32,7 @@ public class AccountExpiresHandler(IDirectoryPropertyValueHandler next) : Direct
 		// passes through unchanged.
 		if (modifications.TryGetValue("accountExpires", out var mod)
 			&& mod.Operation == DirectoryPropertyOperationType.Replace
-			&& ((object[]?)mod.Values).IsNullOrEmpty())
+			&& mod.Values.IsNullOrEmpty())
 		{
 			// The empty replace is sent as an explicit Never timestamp, and the original entry is
 			// removed so the next handlers do not apply it a second time.

@@ -52,7 +52,7 @@ public class CountryHandler(IDirectoryPropertyValueHandler next, IResourceProvid
 	private bool TrySetCountryModification(DirectoryPropertyModificationDto modification, Common.IDirectoryObject obj)
 	{
 		// Null values count as empty, so a cleared country arrives here as a null code.
-		var modValues = (object[]?)modification.Values ?? [ ];
+		var modValues = modification.Values ?? [ ];
 		string? countryCode = null;
 
 		if (modValues.Length != 0)

@@ -59,10 +59,8 @@ public abstract class DirectoryPropertyValueHandler : IDirectoryPropertyValueHan
 		ArgumentNullException.ThrowIfNull(properties, nameof(properties));
 		ArgumentNullException.ThrowIfNull(propertiesToRemove, nameof(propertiesToRemove));
 
-		// Assumes the collection is a Dictionary of value arrays; any other implementation makes
-		// this cast throw.
 		foreach (var propToRemove in propertiesToRemove)
-			((Dictionary<string, object[]>)properties).Remove(propToRemove);
+			properties.Remove(propToRemove);
 	}
 
 	/// <summary>
@@ -74,8 +72,8 @@ public abstract class DirectoryPropertyValueHandler : IDirectoryPropertyValueHan
 		ArgumentNullException.ThrowIfNull(mod, nameof(mod));
 
 		if (mod.Operation != DirectoryPropertyOperationType.Replace ||
-			((object[]?)mod.Values)?.Length != 1 ||
-			((object[]?)mod.Values)[0] is not T obj)
+			mod.Values?.Length != 1 ||
+			mod.Values[0] is not T obj)
 		{
 			throw new NotSupportedException();
 		}

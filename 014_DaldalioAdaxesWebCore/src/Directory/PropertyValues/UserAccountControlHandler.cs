@@ -1,4 +1,3 @@
-using Daldalio.Adaxes.Interop.Adsi.DataTypes;
 using Daldalio.Adaxes.Interop.Adsi.PersistentObjects;
 using Daldalio.Adaxes.Models;
 using Daldalio.Adaxes.Models.Directory;
@@ -113,7 +112,7 @@ namespace Daldalio.Adaxes.Web.Core.Directory.PropertyValues
             if (modifications.PwdLastSetValue is { } pwdLastSet)
             {
                 var initialPwdLastSet = obj.GetPropertyValue<TimestampDto?>("pwdLastSet");
-                var newPwdLastSetWin32Dto = new LargeIntegerDto(Adaxes.Adsi.AdsLargeInteger.ToInt64((IADsLargeInteger)pwdLastSet));
+                var newPwdLastSetWin32Dto = new LargeIntegerDto(Adaxes.Adsi.AdsLargeInteger.ToInt64(pwdLastSet));
 
                 // pwdLastSet is written when it is absent, when an unspecified value replaces a
                 // defined one, or when a specified value replaces an undefined one; other cases
@@ -123,7 +122,7 @@ namespace Daldalio.Adaxes.Web.Core.Directory.PropertyValues
                     newModifications.Add(new DirectoryPropertyModificationDto(
                         "pwdLastSet", DirectoryValueType.LargeInteger, [newPwdLastSetWin32Dto]));
                 }
-                else if (Adaxes.Adsi.AdsLargeInteger.IsUnspecified((IADsLargeInteger)pwdLastSet))
+                else if (Adaxes.Adsi.AdsLargeInteger.IsUnspecified(pwdLastSet))
                 {
                     if (initialPwdLastSet.Value.Kind != Adaxes.Models.Directory.TimestampKind.Unspecified)
                     {
