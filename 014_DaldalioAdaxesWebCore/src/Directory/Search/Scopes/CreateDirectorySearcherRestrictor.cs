@@ -70,7 +70,7 @@ namespace Daldalio.Adaxes.Web.Core.Directory.Search.Scopes
                                         ValueLogicalOperator = LogicalOperator.Or,
                                     }
                                     .AddValues(allowedTypes),
-                                    (CriteriaItem)criteria["*"],
+                                    criteria["*"],
                                 },
                     };
 
