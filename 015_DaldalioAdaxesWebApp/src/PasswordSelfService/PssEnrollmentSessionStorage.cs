@@ -68,9 +68,7 @@ namespace Daldalio.Adaxes.Web.App.PasswordSelfService
             PssEnrollmentSession itemWithMinExpiresAtUtc = null;
             foreach (PssEnrollmentSession value in currentItems)
             {
-                // Boxed to object so equality goes through the Sid's Equals override rather than
-                // reference comparison.
-                if (((object)value.Id.UserSid).Equals(newItemHolder.Id.UserSid))
+                if (value.Id.UserSid.Equals(newItemHolder.Id.UserSid))
                 {
                     if (itemWithMinExpiresAtUtc == null
                         || itemWithMinExpiresAtUtc.ExpiresAtUtc > value.ExpiresAtUtc)
