@@ -19,11 +19,10 @@ public class RestApiDirectoryPropertyCollectionJsonConverter : JsonConverter<Dir
         var values = JsonSerializer.Deserialize<Dictionary<string, object[]>>(ref reader, options);
 
         var result = new DirectoryPropertyCollection();
-        // Entries are copied through the Dictionary base-type cast, so a duplicate key throws on
-        // Add.
+        // A duplicate key throws on Add.
         foreach (var item in values)
         {
-            ((Dictionary<string, object[]>)result).Add(item.Key, item.Value);
+            result.Add(item.Key, item.Value);
         }
 
         return result;
