@@ -1,7 +1,6 @@
 using System;
 using System.Collections;
 using System.Management.Automation;
-using Daldalio.Adaxes.PowerShellModule.Core;
 using Daldalio.Adaxes.PowerShellModule.Directory;
 using Daldalio.Adaxes.PowerShellModule.Directory.TypeDescriptors;
 
@@ -147,7 +146,7 @@ namespace Daldalio.Adaxes.PowerShellModule.Commands
 			// than skipped.
 			if (instance.AdsPath == null)
 				throw new ArgumentException(Resources.Strings.ErrorInstanceValueIsIvalid);
-			if (!(Command as IPowerShellObject).ShouldProcess(instance.AdsPath.DN, "Set"))
+			if (!Command.ShouldProcess(instance.AdsPath.DN, "Set"))
 				return;
 			// The Instance path commits without calling AddModificationsToObject, so only changes
 			// already held by the instance are sent; Add, Replace, Remove, Clear and dynamic

@@ -7,7 +7,6 @@ using Daldalio.Adaxes.Interop.Adsi.Cache;
 using Daldalio.Adaxes.PowerShellModule.Directory.IdentityResolvers;
 using Daldalio.Adaxes.PowerShellModule.Directory;
 using Daldalio.Adaxes.PowerShellModule.Directory.TypeDescriptors;
-using Daldalio.Adaxes.PowerShellModule.Core;
 using Daldalio.Adaxes.PowerShellModule.Utils;
 
 namespace Daldalio.Adaxes.PowerShellModule.Commands
@@ -157,7 +156,7 @@ namespace Daldalio.Adaxes.PowerShellModule.Commands
 			}
 			// The confirmation prompt shows the distinguished name, and nothing is changed if the
 			// user declines.
-			if (!(Command as IPowerShellObject).ShouldProcess(obj.AdsPath.DN, "Set"))
+			if (!Command.ShouldProcess(obj.AdsPath.DN, "Set"))
 				return;
 			AddModificationsToObject(obj);
 			CommitModifications(obj);

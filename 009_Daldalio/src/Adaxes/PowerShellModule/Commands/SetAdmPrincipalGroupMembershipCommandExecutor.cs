@@ -8,7 +8,6 @@ using Daldalio.Adaxes.Ldap;
 using Daldalio.Adaxes.PowerShellModule.Directory;
 using Daldalio.Adaxes.PowerShellModule.Directory.IdentityResolvers;
 using Daldalio.Adaxes.PowerShellModule.Directory.TypeDescriptors;
-using Daldalio.Adaxes.PowerShellModule.Core;
 using Daldalio.Adaxes.PowerShellModule.Utils;
 using Daldalio.Adaxes.Utils;
 using DN = Daldalio.Adaxes.Ldap.DN;
@@ -155,7 +154,7 @@ namespace Daldalio.Adaxes.PowerShellModule.Commands
 			}
 			string vebose = string.Format(CultureInfo.CurrentCulture, operationInfo.ShouldProcessVerboseDescription, principal.AdsPath.Path);
 			string warning = string.Format(CultureInfo.CurrentCulture, operationInfo.ShouldProcessVerboseWarning, principal.AdsPath.Path);
-			if (!(Command as IPowerShellObject).ShouldProcess(vebose, warning, operationInfo.ShouldProcessCaption))
+			if (!Command.ShouldProcess(vebose, warning, operationInfo.ShouldProcessCaption))
 				return;
 			// A SID-based path as the member value also works for principals from other domains.
 			string principalSidPath = AdsiUtils.ConvertSidToObjectPath(principal.Sid);
