@@ -197,7 +197,7 @@ namespace Daldalio.Adaxes.PowerShellModule.Directory
 					{
 						if (disposing && this.iterator != null)
 						{
-							((IDisposable)iterator).Dispose();
+							iterator.Dispose();
 							iterator = null;
 						}
 					}
