@@ -31,8 +31,7 @@ public class ResetMfaRequestsHandler(IDirectoryObjectRequestHandlerContext conte
 	/// </returns>
 	public async Task<OperationResult> Handle(ResetMfaRequest request, CancellationToken cancellationToken)
 	{
-		var result = await Context.OperationExecutor.ExecuteOperationAsync<ResetMfaRequest, ResetMfaOperation>(request);
-		return result;
+		return await Context.OperationExecutor.ExecuteOperationAsync<ResetMfaRequest, ResetMfaOperation>(request);
 	}
 
 
