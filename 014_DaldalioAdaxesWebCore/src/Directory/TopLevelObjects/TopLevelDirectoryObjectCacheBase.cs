@@ -272,8 +272,7 @@ public abstract class TopLevelDirectoryObjectCacheBase : ITopLevelDirectoryObjec
                         var domainObj = new TopLevelDirectoryObjectDomain(domain, new Lazy<IDirectoryObject>(() =>
                         {
                             var dnKey = new DNDirectoryObjectKey(domain.DefaultNamingContext);
-                            IDirectoryObject adObj = this.objectProvider.GetObjectFast(dnKey);
-                            return adObj;
+                            return this.objectProvider.GetObjectFast(dnKey);
                         })) { CustomDisplayName = cachedObj.CustomDisplayName };
 
                         objs.Add(domainObj);

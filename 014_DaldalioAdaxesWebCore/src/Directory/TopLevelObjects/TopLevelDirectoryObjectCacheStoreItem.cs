@@ -45,8 +45,7 @@ public class TopLevelDirectoryObjectCacheStoreItem : ITempItemHolder
                 return DateTime.MinValue;
             }
 
-            DateTime result = DateTime.FromFileTime(ticks);
-            return result;
+            return DateTime.FromFileTime(ticks);
         }
         private set
         {
