@@ -103,8 +103,7 @@ namespace Daldalio.Adaxes.Web.Core.Controllers
             {
                 // An empty 401 with no body; the caller learns only that the Windows identity was
                 // refused.
-                var result = new UnauthorizedResult();
-                return result;
+                return new UnauthorizedResult();
             }
         }
 

@@ -92,8 +92,7 @@ namespace Daldalio.Adaxes.Web.Core.Controllers
             // Throws ItemNotFoundException when the object is missing or its type is not readable
             // here.
             var directoryObject = await GetDirectoryObjectAsync(key);
-            var result = await directoryObject.ToDtoAsync(createObjectParams);
-            return result;
+            return await directoryObject.ToDtoAsync(createObjectParams);
         }
 
         /// <summary>
