@@ -239,8 +239,7 @@ namespace Daldalio.Adaxes.Web.Core.AdaxesConfiguration.WebUI
 					objects[i] = values[i];
 				}
 			}
-			object[] array = objects;
-			return CreateParameter(name, array, defaultValue);
+			return CreateParameter(name, objects, defaultValue);
 		}
 
 		private AdvancedParameter CreateParameter(string name, object[] values, object defaultValue)
