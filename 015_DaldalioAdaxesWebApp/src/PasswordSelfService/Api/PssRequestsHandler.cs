@@ -401,8 +401,7 @@ namespace Daldalio.Adaxes.Web.App.PasswordSelfService.Api
             // Passing false lets an UnauthorizedAccessException propagate instead of returning
             // null.
             var pssOps = GetPssOps(suppressException: false);
-            var result = pssOps.DisenrollQuestionsAndAnswers();
-            return result;
+            return pssOps.DisenrollQuestionsAndAnswers();
         }
 
 
