@@ -1271,8 +1271,7 @@ public class WebUITypeAppOperationsSettings : HostAppOperationsSettings
     {
         // First throws InvalidOperationException when the operations list has no entry of the
         // requested type, which aborts the whole constructor.
-        var op = settings.Operations.First(op => op.Type == operationType);
-        return op;
+        return settings.Operations.First(op => op.Type == operationType);
     }
 
     /// <summary>
