@@ -142,8 +142,7 @@ public sealed class ManagedDomainCache
 
             // A copy is returned so callers can enumerate it while a later refresh clears the
             // shared list. The forest objects themselves are shared.
-            var result = new List<ManagedForest>(cacheInfo.Forests);
-            return result;
+            return new List<ManagedForest>(cacheInfo.Forests);
         }
     }
 

@@ -93,8 +93,7 @@ namespace Daldalio.Adaxes.SpmlWebService.Executors
             string referenceIdString = (psoId != null && psoId.Id != null) ? psoId.Id : null;
             string targetIdString = (psoId != null && psoId.TargetId != null) ? psoId.TargetId : null;
 
-            IADs result = BindToObjectById(referenceIdString, targetIdString);
-            return result;
+            return BindToObjectById(referenceIdString, targetIdString);
         }
 
         protected static IADs BindToObjectById(string id, string targetId)
