@@ -53,8 +53,7 @@ namespace Daldalio.Adaxes.PowerShellModule.Directory
 			var path = CreateAdsPath(objectPath);
 			// The path is rebuilt with the "Adaxes" provider and this server, so the caller passes
 			// only the object part.
-			IADs pObjADs = (IADs)AdaxesService.OpenObject(path.ToString(), userName, password, flags);
-			return pObjADs;
+			return (IADs)AdaxesService.OpenObject(path.ToString(), userName, password, flags);
 		}
 
 		public override DirectoryObjectSearcher CreateSearcher(string baseObjectPath)
