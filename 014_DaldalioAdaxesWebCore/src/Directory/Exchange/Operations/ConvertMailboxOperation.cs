@@ -31,8 +31,8 @@ namespace Daldalio.Adaxes.Web.Core.Directory.Exchange.Operations
         protected override Task<OperationResult> ExecuteAsync(IDirectoryObject obj)
         {
             ArgumentNullException.ThrowIfNull(obj);
-            var ugroup = obj.As<IExchangeMailboxOps>();
-            return ugroup.ConvertMailbox(Request.ConvertTo);
+            var mailboxOps = obj.As<IExchangeMailboxOps>();
+            return mailboxOps.ConvertMailbox(Request.ConvertTo);
         }
     }
 }

@@ -25,8 +25,8 @@ namespace Daldalio.Adaxes.Web.Core.Directory.Exchange.Operations
         protected override Task<OperationResult> ExecuteAsync(IDirectoryObject obj)
         {
             ArgumentNullException.ThrowIfNull(obj);
-            var ugroup = obj.As<IExchangeMailboxOps>();
-            return ugroup.DeleteMailbox();
+            var mailboxOps = obj.As<IExchangeMailboxOps>();
+            return mailboxOps.DeleteMailbox();
         }
     }
 }
