@@ -112,11 +112,11 @@ namespace Daldalio.Adaxes.Web.App.Configuration.Dto
 		/// </summary>
 		public override int GetHashCode()
 		{
-			int num = this.id.GetHashCode();
+			int hashCode = this.id.GetHashCode();
 			// A null name would throw here, which the prototype constructor does not rule out.
-			num = num * 397 ^ this.name.GetHashCode(System.StringComparison.Ordinal);
-			num = num * 397 ^ this.displayName.GetHashCode(System.StringComparison.Ordinal);
-			return (num * 397) ^ this.priority.GetHashCode();
+			hashCode = hashCode * 397 ^ this.name.GetHashCode(System.StringComparison.Ordinal);
+			hashCode = hashCode * 397 ^ this.displayName.GetHashCode(System.StringComparison.Ordinal);
+			return (hashCode * 397) ^ this.priority.GetHashCode();
 		}
 	}
 }
