@@ -90,23 +90,23 @@ namespace Daldalio.Adaxes.Web.Core.AccessControl
 			}
 			ExceptionHelper.ThrowIfNullOrEmpty(username, "username");
 			AuthenticatedUserAccountInfo authenticatedUserAccountInfo;
-			List<Sid> list = new List<Sid>();
+			List<Sid> groupSids = new List<Sid>();
 			// Missing token groups give an empty membership set instead of an error.
 			string[] tokenGroups = userInfo.GetTokenGroups();
 			if (tokenGroups != null)
 			{
-				list.AddRange(Array.ConvertAll(tokenGroups, (string item) => new Sid(item)));
+				groupSids.AddRange(Array.ConvertAll(tokenGroups, (string item) => new Sid(item)));
 			}
 			if (userInfo.IsFromManagedDomain)
 			{
 				string domainName = Transform.ExtractDomainNameFromDN(new DN(userInfo.DN));
 				// For managed users the implicit UPN is stored instead of the name that was typed.
-				authenticatedUserAccountInfo = new AuthenticatedUserAccountInfo(new Sid(userInfo.Sid), userInfo.DN, new Guid(userInfo.Guid), new HashSet<Sid>(list), userInfo.ImplicitUserPrincipalName, domainName, userInfo.IsServiceAdministrator);
+				authenticatedUserAccountInfo = new AuthenticatedUserAccountInfo(new Sid(userInfo.Sid), userInfo.DN, new Guid(userInfo.Guid), new HashSet<Sid>(groupSids), userInfo.ImplicitUserPrincipalName, domainName, userInfo.IsServiceAdministrator);
 			}
 			else
 			{
-				string domainName2 = ExtractDomainNameFromUserName(username);
-				authenticatedUserAccountInfo = new AuthenticatedUserAccountInfo(new Sid(userInfo.Sid), new HashSet<Sid>(list), username, domainName2, userInfo.IsServiceAdministrator);
+				string domainName = ExtractDomainNameFromUserName(username);
+				authenticatedUserAccountInfo = new AuthenticatedUserAccountInfo(new Sid(userInfo.Sid), new HashSet<Sid>(groupSids), username, domainName, userInfo.IsServiceAdministrator);
 			}
 			return authenticatedUserAccountInfo;
 		}

@@ -41,8 +41,8 @@ namespace Daldalio.Adaxes.Web.Core.AccessControl
 			}
 			try
 			{
-				SidDirectoryObjectKey key2 = new SidDirectoryObjectKey(authUserInfo.ObjectSid);
-				return objectProvider.GetObject<IDirectoryUser>(key2);
+				SidDirectoryObjectKey sidKey = new SidDirectoryObjectKey(authUserInfo.ObjectSid);
+				return objectProvider.GetObject<IDirectoryUser>(sidKey);
 			}
 			catch (DirectoryObjectNotFoundException)
 			{
