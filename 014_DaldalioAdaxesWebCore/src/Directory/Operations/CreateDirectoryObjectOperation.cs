@@ -501,11 +501,11 @@ public class CreateDirectoryObjectOperation : ModifyDirectoryObjectOperationBase
     private void EnsureUserAccountControlServiceAccountFlagsSet(
         List<DirectoryPropertyModificationDto> properties)
     {
-        var userAccluProperty = properties
+        var uacModification = properties
             .Find(p => StringComparer.OrdinalIgnoreCase.Equals(p.PropertyName, UserAccountControlProperty));
         // An entry that exists but has no values is left in the list, and a second
         // userAccountControl entry is appended after it.
-        if (userAccluProperty is null || userAccluProperty.Values.IsNullOrEmpty())
+        if (uacModification is null || uacModification.Values.IsNullOrEmpty())
         {
             // userAccountControl property is not specified or has no value
             properties.Add(new DirectoryPropertyModificationDto(
@@ -518,18 +518,18 @@ public class CreateDirectoryObjectOperation : ModifyDirectoryObjectOperationBase
         try
         {
             // A non-integer value is left as given, and no flags are forced.
-            uac = (int)userAccluProperty.Values[0];
+            uac = (int)uacModification.Values[0];
         }
         catch (InvalidCastException)
         {
             return;
         }
 
-        if (userAccluProperty.Mask is not null)
+        if (uacModification.Mask is not null)
         {
             // Bits outside the mask are not written, so they are cleared before the check. The
             // value written back then holds only the masked bits plus the service account flag.
-            uac &= userAccluProperty.Mask.Value;
+            uac &= uacModification.Mask.Value;
         }
 
         // Writes only when the flag is missing. When a mask is set, the flag is added to the mask
@@ -537,9 +537,9 @@ public class CreateDirectoryObjectOperation : ModifyDirectoryObjectOperationBase
         if ((uac & ServiceAccountFlags) == 0)
         {
             uac |= ServiceAccountFlags;
-            userAccluProperty.Values = [uac];
-            userAccluProperty.Mask = userAccluProperty.Mask.HasValue
-                ? userAccluProperty.Mask | ServiceAccountFlags
+            uacModification.Values = [uac];
+            uacModification.Mask = uacModification.Mask.HasValue
+                ? uacModification.Mask | ServiceAccountFlags
                 : null;
         }
     }
