@@ -80,10 +80,10 @@ public class ChunkValueReferencesRequestHandler : IRequestHandler<ChunkValueRefe
             // here.
             if (i == count)
             {
-                var chunk2 = builder.GetChunk();
-                if (chunk2 != null)
+                var lastChunk = builder.GetChunk();
+                if (lastChunk != null)
                 {
-                    chunks.Add(chunk2);
+                    chunks.Add(lastChunk);
                 }
             }
         }
@@ -243,10 +243,10 @@ public class ChunkValueReferencesRequestHandler : IRequestHandler<ChunkValueRefe
                 }
                 else
                 {
-                    var chunk2 = (ValrefChunkDto?)builder.GetChunk();
-                    if (chunk2 != null)
+                    var oldChunk = (ValrefChunkDto?)builder.GetChunk();
+                    if (oldChunk != null)
                     {
-                        chunks.Add(chunk2);
+                        chunks.Add(oldChunk);
                     }
                     builder = null;
                 }
@@ -293,10 +293,10 @@ public class ChunkValueReferencesRequestHandler : IRequestHandler<ChunkValueRefe
         {
             if (builder != null)
             {
-                var chunk2 = (ValrefChunkDto?)builder.GetChunk();
-                if (chunk2 != null)
+                var lastChunk = (ValrefChunkDto?)builder.GetChunk();
+                if (lastChunk != null)
                 {
-                    chunks.Add(chunk2);
+                    chunks.Add(lastChunk);
                 }
                 builder = null;
             }
