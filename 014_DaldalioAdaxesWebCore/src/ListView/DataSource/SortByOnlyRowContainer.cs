@@ -278,8 +278,8 @@ namespace Daldalio.Adaxes.Web.Core.ListView.DataSource
                     bool isInserted = false;
                     while (countAll > 0)
                     {
-                        int i1 = this.All[countAll - 1];
-                        if (innerComparer.Compare(itemId, i1) > 0)
+                        int precedingId = this.All[countAll - 1];
+                        if (innerComparer.Compare(itemId, precedingId) > 0)
                         {
                             // Inserting at countAll puts the item just after the first existing
                             // item it exceeds, and leaves countAll pointing at the new item.
@@ -307,8 +307,8 @@ namespace Daldalio.Adaxes.Web.Core.ListView.DataSource
                             isInserted = false;
                             while (countFiltered > 0)
                             {
-                                int i2 = this.Filtered[countFiltered - 1];
-                                if (innerComparer.Compare(itemId, i2) > 0)
+                                int precedingId = this.Filtered[countFiltered - 1];
+                                if (innerComparer.Compare(itemId, precedingId) > 0)
                                 {
                                     this.Filtered.Insert(countFiltered, itemId);
                                     isInserted = true;

@@ -63,11 +63,11 @@ public class ObjectTypeListViewItemFilter : ListViewItemFilter
     /// </summary>
     public override bool IsMoreSpecificFilter(ListViewItemFilter other)
     {
-        var other1 = other as ObjectTypeListViewItemFilter;
-        if (other1 == null)
+        var otherTypeFilter = other as ObjectTypeListViewItemFilter;
+        if (otherTypeFilter == null)
             return false;
 
-        return StringComparer.OrdinalIgnoreCase.Equals(objectType, other1.objectType);
+        return StringComparer.OrdinalIgnoreCase.Equals(objectType, otherTypeFilter.objectType);
     }
 
     protected bool Equals(ObjectTypeListViewItemFilter other)
