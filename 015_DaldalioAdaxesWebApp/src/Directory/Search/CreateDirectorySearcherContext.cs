@@ -188,13 +188,13 @@ namespace Daldalio.Adaxes.Web.App.Directory.Search
 
 			var depth = baseDN.Rdns.Count;
 			var fullDepth = objectDN.Rdns.Count;
-			var container1 = objectDN;
+			var ancestorDN = objectDN;
 			for (var i = 0; i < fullDepth - depth; i++)
 			{
-				container1 = container1.Parent;
+				ancestorDN = ancestorDN.Parent;
 				// Once an ancestor is already in the set, its own ancestors were added with it, so
 				// the walk can stop early.
-				if (!container.Add(container1.ToString()))
+				if (!container.Add(ancestorDN.ToString()))
 				{
 					return;
 				}
