@@ -520,11 +520,11 @@ namespace Daldalio.Adaxes.Web.Core.Directory
                 {
                     // This catches accounts whose logon name combined with their domain gives the
                     // typed name even though their UPN is different.
-                    var upn2 = PrincipalCracker.ToKerberosStyleName(
+                    var kerberosStyleName = PrincipalCracker.ToKerberosStyleName(
                         username,
                         directoryObject.DomainName);
 
-                    if (StringComparer.OrdinalIgnoreCase.Equals(upn2, BuildUpn()))
+                    if (StringComparer.OrdinalIgnoreCase.Equals(kerberosStyleName, BuildUpn()))
                     {
                         return true;
                     }

@@ -165,8 +165,8 @@ namespace Daldalio.Adaxes.Web.Core.Common.Dto
 
             if (this.displayNameProperties.Length > 0)
             {
-                var set1 = new HashSet<string>(this.displayNameProperties, StringComparer.OrdinalIgnoreCase);
-                if (!set1.SetEquals(proto.displayNameProperties))
+                var displayNameSet = new HashSet<string>(this.displayNameProperties, StringComparer.OrdinalIgnoreCase);
+                if (!displayNameSet.SetEquals(proto.displayNameProperties))
                 {
                     return false;
                 }

@@ -251,10 +251,10 @@ namespace Daldalio.Adaxes.Web.Core.Directory.Password.Api
                     {
                         var obj = await GetDirectoryObjectAsync(objKey);
 
-                        var pwd2 = passwordOps.GeneratePassword(obj);
-                        if (pwd == null || pwd.Length < pwd2.Length)
+                        var objectPwd = passwordOps.GeneratePassword(obj);
+                        if (pwd == null || pwd.Length < objectPwd.Length)
                         {
-                            pwd = pwd2;
+                            pwd = objectPwd;
                         }
                     }
                     catch (DirectoryObjectNotFoundException)
