@@ -90,7 +90,7 @@ namespace Daldalio.Adaxes.Web.Core.AccessControl.Api
             {
                 // Ignore unavailable domains.
             }
-            catch (DirectoryComException ex) when (ComHresult.GetErrorCode(ex.ErrorCode) == 8250)
+            catch (DirectoryComException ex) when (ComHresult.GetErrorCode(ex.ErrorCode) == Win32Error.ERROR_DS_SERVER_DOWN)
             {
                 // 8250 = The servers in this group could not be contacted (i.e. RODC).
             }
@@ -140,7 +140,7 @@ namespace Daldalio.Adaxes.Web.Core.AccessControl.Api
             catch (ServiceUnavailableException)
             {
             }
-            catch (DirectoryComException ex) when (ComHresult.GetErrorCode(ex.ErrorCode) == 8250)
+            catch (DirectoryComException ex) when (ComHresult.GetErrorCode(ex.ErrorCode) == Win32Error.ERROR_DS_SERVER_DOWN)
             {
                 // 8250 = The servers in this group could not be contacted (i.e. RODC).
             }

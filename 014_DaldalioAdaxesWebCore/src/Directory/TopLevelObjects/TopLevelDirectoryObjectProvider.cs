@@ -356,7 +356,7 @@ namespace Daldalio.Adaxes.Web.Core.Directory.TopLevelObjects {
 					catch (Adsi.Exceptions.InvalidDomainException) {
 						// keep caching session alive - do not propagate exception
 					}
-					catch (Adsi.Exceptions.DirectoryComException e) when (Interop.ComHresult.GetErrorCode(e.ErrorCode) == 8250) {
+					catch (Adsi.Exceptions.DirectoryComException e) when (Interop.ComHresult.GetErrorCode(e.ErrorCode) == Interop.Win32Error.ERROR_DS_SERVER_DOWN) {
 						// keep caching session alive - do not propagate exception
 					}
 				}

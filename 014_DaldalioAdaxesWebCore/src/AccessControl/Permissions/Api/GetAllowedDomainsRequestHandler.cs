@@ -81,7 +81,7 @@ namespace Daldalio.Adaxes.Web.Core.AccessControl.Permissions.Api
 			catch (Adaxes.Adsi.Exceptions.InvalidDomainException)
 			{
 			}
-			catch (Adaxes.Adsi.Exceptions.DirectoryComException ex) when (Interop.ComHresult.GetErrorCode(ex.ErrorCode) == 8250)
+			catch (Adaxes.Adsi.Exceptions.DirectoryComException ex) when (Interop.ComHresult.GetErrorCode(ex.ErrorCode) == Interop.Win32Error.ERROR_DS_SERVER_DOWN)
 			{
 			}
 
@@ -127,7 +127,7 @@ namespace Daldalio.Adaxes.Web.Core.AccessControl.Permissions.Api
 			catch (Adsi.Exceptions.ServiceUnavailableException)
 			{
 			}
-			catch (Adsi.Exceptions.DirectoryComException ex) when (Interop.ComHresult.GetErrorCode(ex.ErrorCode) == 8250)
+			catch (Adsi.Exceptions.DirectoryComException ex) when (Interop.ComHresult.GetErrorCode(ex.ErrorCode) == Interop.Win32Error.ERROR_DS_SERVER_DOWN)
 			{
 			}
 
