@@ -61,7 +61,7 @@ namespace Daldalio.Adaxes.Web.Core.Utils.Binary
 				values = approvalRequest.GetActionToApprovePropertyValues(
 					sourceArgs.PropertyName);
 			}
-			catch (COMException e) when (e.HResult == unchecked((int)0x8000500D))
+			catch (COMException e) when (e.HResult == Interop.ComHresult.E_ADS_PROPERTY_NOT_FOUND)
 			{
 				return null;
 			}
