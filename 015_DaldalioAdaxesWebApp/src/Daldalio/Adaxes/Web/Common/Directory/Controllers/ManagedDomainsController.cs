@@ -98,7 +98,7 @@ namespace Daldalio.Adaxes.Web.Common.Directory.Controllers {
 				return null;
 			} catch (ServiceUnavailableException) {
 				return null;
-			} catch (DirectoryComException ex) when (ComHresult.GetErrorCode(ex.ErrorCode) == 0x203A) {
+			} catch (DirectoryComException ex) when (ComHresult.GetErrorCode(ex.ErrorCode) == Win32Error.ERROR_DS_SERVER_DOWN) {
 				return null;
 			}
 		}
