@@ -125,7 +125,7 @@ namespace Daldalio.Adaxes.SpmlWebService.Executors
                 // Win32 8240 and the ADSI 0x80005001 HRESULT both mean the container could not be
                 // found here, so they map to invalidContainment rather than the base class's
                 // noSuchIdentifier.
-                if (e.ErrorCode == ComHresult.FromWin32(8240) || // LDAP object doesn't exist
+                if (e.ErrorCode == ComHresult.FromWin32(ComHresult.ERROR_DS_NO_SUCH_OBJECT) || // LDAP object doesn't exist
                     e.ErrorCode == unchecked((int)0x80005001))   // invalid ADSI path
                 {
                     message = Strings.ErrorContainerDoesNotExist;
@@ -144,7 +144,7 @@ namespace Daldalio.Adaxes.SpmlWebService.Executors
                 }
 
                 // Object already exists
-                if (e.ErrorCode == ComHresult.FromWin32(5010))
+                if (e.ErrorCode == ComHresult.FromWin32(Win32Error.ERROR_OBJECT_ALREADY_EXISTS))
                 {
                     return CreateFailureResponse(ErrorCode.AlreadyExists, e.Message, addRequest.RequestId);
                 }

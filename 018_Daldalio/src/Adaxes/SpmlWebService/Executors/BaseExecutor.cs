@@ -59,7 +59,7 @@ namespace Daldalio.Adaxes.SpmlWebService.Executors
             {
                 // Missing objects, invalid paths and Win32 8235 all map to noSuchIdentifier; only
                 // other COM errors are logged.
-                if (ex.ErrorCode == ComHresult.FromWin32(8240) || // LDAP object doesn't exist
+                if (ex.ErrorCode == ComHresult.FromWin32(ComHresult.ERROR_DS_NO_SUCH_OBJECT) || // LDAP object doesn't exist
                     ex.ErrorCode == unchecked((int)0x80005001) || // invalid ADSI path
                     ex.ErrorCode == ComHresult.FromWin32(8235))
                 {
@@ -357,8 +357,8 @@ namespace Daldalio.Adaxes.SpmlWebService.Executors
                     {
                         // Win32 8207 and 8250 still count as acceptable authentication; any other
                         // COM error rejects the request.
-                        if (ce.ErrorCode == ComHresult.FromWin32(8207) ||
-                            ce.ErrorCode == ComHresult.FromWin32(8250))
+                        if (ce.ErrorCode == ComHresult.FromWin32(Win32Error.ERROR_DS_UNAVAILABLE) ||
+                            ce.ErrorCode == ComHresult.FromWin32(Win32Error.ERROR_DS_SERVER_DOWN))
                         {
                             return true;
                         }
@@ -381,8 +381,8 @@ namespace Daldalio.Adaxes.SpmlWebService.Executors
                     }
                     catch (COMException ce)
                     {
-                        if (ce.ErrorCode == ComHresult.FromWin32(8207) ||
-                            ce.ErrorCode == ComHresult.FromWin32(8250))
+                        if (ce.ErrorCode == ComHresult.FromWin32(Win32Error.ERROR_DS_UNAVAILABLE) ||
+                            ce.ErrorCode == ComHresult.FromWin32(Win32Error.ERROR_DS_SERVER_DOWN))
                         {
                             return true;
                         }
