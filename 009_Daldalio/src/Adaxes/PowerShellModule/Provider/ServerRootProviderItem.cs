@@ -236,7 +236,7 @@ namespace Daldalio.Adaxes.PowerShellModule.Provider
                 {
                     // A server whose RootDSE has no namingContexts attribute lists no children;
                     // any other COM error is rethrown.
-                    if (e.ErrorCode == unchecked((int)0x8000500D /* E_ADS_PROPERTY_NOT_FOUND */))
+                    if (e.ErrorCode == Interop.ComHresult.E_ADS_PROPERTY_NOT_FOUND)
                     {
                         return Array.Empty<ProviderItem>();
                     }
