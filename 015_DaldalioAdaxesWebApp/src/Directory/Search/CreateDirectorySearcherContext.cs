@@ -179,7 +179,7 @@ namespace Daldalio.Adaxes.Web.App.Directory.Search
 		/// itself. For base depth 3 and object depth 6, the three ancestors at depths 5, 4 and 3
 		/// are added. Objects outside the base add nothing.
 		/// </summary>
-		private static void AddParentContainerDNs(DN objectDN, DN baseDN, HashSet<string> container)
+		private static void AddParentContainerDNs(DN objectDN, DN baseDN, HashSet<string> containerDNs)
 		{
 			if (!objectDN.IsDescendantOf(baseDN))
 			{
@@ -194,7 +194,7 @@ namespace Daldalio.Adaxes.Web.App.Directory.Search
 				ancestorDN = ancestorDN.Parent;
 				// Once an ancestor is already in the set, its own ancestors were added with it, so
 				// the walk can stop early.
-				if (!container.Add(ancestorDN.ToString()))
+				if (!containerDNs.Add(ancestorDN.ToString()))
 				{
 					return;
 				}
