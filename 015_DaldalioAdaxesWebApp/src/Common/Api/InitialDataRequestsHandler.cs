@@ -158,9 +158,9 @@ public class InitialDataRequestsHandler(
         WebInterfaceConfigurationBase configuration)
     {
         // Sign-in configurations have their own DTO and skip the column sorting below.
-        if (configuration is CommonSignInConfiguration cte)
+        if (configuration is CommonSignInConfiguration signInConfiguration)
         {
-            return BootstrapCommonSignInConfigurationDto.Create(cte);
+            return BootstrapCommonSignInConfigurationDto.Create(signInConfiguration);
         }
 
         // Any configuration that is not a sign-in configuration is assumed to be a
