@@ -79,7 +79,7 @@ namespace Daldalio.Adaxes.Web.Common.Configuration.Browsing
                 admSettings = source2.QuickSelectFilterSettings;
             }
 
-            var list1 = new List<QuickSelectFilterItem>(defaultFilterItems.Count);
+            var filterItems = new List<QuickSelectFilterItem>(defaultFilterItems.Count);
             // Iterates over the defaults rather than the stored items, so stored items whose ID is
             // not among the defaults are ignored.
             foreach (var pair in defaultFilterItems)
@@ -91,16 +91,16 @@ namespace Daldalio.Adaxes.Web.Common.Configuration.Browsing
                 }
                 if (admItem == null)
                 {
-                    list1.Add(pair.Value);
+                    filterItems.Add(pair.Value);
                 }
                 else
                 {
-                    list1.Add(ConvertFromAdmItem(admItem));
+                    filterItems.Add(ConvertFromAdmItem(admItem));
                 }
             }
-            list1.Sort(comparer);
+            filterItems.Sort(comparer);
 
-            var list2 = new List<QuickSelectFilterItem>(defaultSelectItems.Count);
+            var selectItems = new List<QuickSelectFilterItem>(defaultSelectItems.Count);
             foreach (var pair in defaultSelectItems)
             {
                 IAdmWebUIQuickSelectFilterItem admItem = null;
@@ -110,18 +110,18 @@ namespace Daldalio.Adaxes.Web.Common.Configuration.Browsing
                 }
                 if (admItem == null)
                 {
-                    list2.Add(pair.Value);
+                    selectItems.Add(pair.Value);
                 }
                 else
                 {
-                    list2.Add(ConvertFromAdmItem(admItem));
+                    selectItems.Add(ConvertFromAdmItem(admItem));
                 }
             }
-            list2.Sort(comparer);
+            selectItems.Sort(comparer);
 
             // The constructor takes select items first and filter items second, the reverse of the
             // order they are built in here.
-            target.QuickSelectFilterSettings = new AdmWebUIQuickSelectFilterSettings(list2.ToArray(), list1.ToArray());
+            target.QuickSelectFilterSettings = new AdmWebUIQuickSelectFilterSettings(selectItems.ToArray(), filterItems.ToArray());
         }
 
         /// <summary>

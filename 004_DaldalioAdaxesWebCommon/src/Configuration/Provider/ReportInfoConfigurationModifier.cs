@@ -60,7 +60,7 @@ namespace Daldalio.Adaxes.Web.Common.Configuration.Provider
             if (!this.fetchForEnabledOnly || webUIConfig.HomePageChartsSettings.Enabled)
             {
                 List<Guid> ids = new List<Guid>();
-                List<HomePageChartItem> list2 = new List<HomePageChartItem>();
+                List<HomePageChartItem> chartItems = new List<HomePageChartItem>();
                 foreach (HomePageChartItem item in webUIConfig.HomePageChartsSettings.Charts)
                 {
                     if (!this.fetchForEnabledOnly || item.Enabled)
@@ -73,7 +73,7 @@ namespace Daldalio.Adaxes.Web.Common.Configuration.Provider
                         try
                         {
                             ids.Add(item.ReportId);
-                            list2.Add(item);
+                            chartItems.Add(item);
                         }
                         catch (FormatException)
                         {
@@ -87,13 +87,13 @@ namespace Daldalio.Adaxes.Web.Common.Configuration.Provider
                     // Charts ask for ChartType as well, while content items use
                     // FetchReportInfoOptions.None.
                     IDictionary<Guid, ReportInfo> dictionary = reportQueries.GetReports(ids, FetchReportInfoOptions.ChartType);
-                    foreach (HomePageChartItem item2 in list2)
+                    foreach (HomePageChartItem chartItem in chartItems)
                     {
                         ReportInfo info;
-                        Guid key = item2.ReportId;
+                        Guid key = chartItem.ReportId;
                         if (dictionary.TryGetValue(key, out info))
                         {
-                            item2.ReportInfo = info;
+                            chartItem.ReportInfo = info;
                         }
                     }
                 }
@@ -103,19 +103,19 @@ namespace Daldalio.Adaxes.Web.Common.Configuration.Provider
         private void FetchForHomePageContentItems(IReportQueries reportQueries, WebUITypeConfiguration webUIConfig)
         {
             List<Guid> ids = new List<Guid>();
-            List<ReportHomePageContentItem> list2 = new List<ReportHomePageContentItem>();
+            List<ReportHomePageContentItem> reportItems = new List<ReportHomePageContentItem>();
             foreach (HomePageContentItem item in webUIConfig.HomePageContentSettings.ContentItems)
             {
-                ReportHomePageContentItem item2 = item as ReportHomePageContentItem;
+                ReportHomePageContentItem reportItem = item as ReportHomePageContentItem;
                 // Only report content items count here: enabled ones when fetchForEnabledOnly is
                 // set, and only those with a non-empty report id.
-                if ((item2 != null) && ((!this.fetchForEnabledOnly || item.Enabled) && (item2.ReportId != Guid.Empty)))
+                if ((reportItem != null) && ((!this.fetchForEnabledOnly || item.Enabled) && (reportItem.ReportId != Guid.Empty)))
                 {
                     try
                     {
-                        Guid reportId = item2.ReportId;
+                        Guid reportId = reportItem.ReportId;
                         ids.Add(reportId);
-                        list2.Add(item2);
+                        reportItems.Add(reportItem);
                     }
                     catch (FormatException)
                     {
@@ -127,13 +127,13 @@ namespace Daldalio.Adaxes.Web.Common.Configuration.Provider
                 // One batch query covers all collected ids. Ids that are not found leave the
                 // item's ReportInfo unchanged.
                 IDictionary<Guid, ReportInfo> dictionary = reportQueries.GetReports(ids, FetchReportInfoOptions.None);
-                foreach (ReportHomePageContentItem item3 in list2)
+                foreach (ReportHomePageContentItem reportItem in reportItems)
                 {
                     ReportInfo info;
-                    Guid key = item3.ReportId;
+                    Guid key = reportItem.ReportId;
                     if (dictionary.TryGetValue(key, out info))
                     {
-                        item3.ReportInfo = info;
+                        reportItem.ReportInfo = info;
                     }
                 }
             }
