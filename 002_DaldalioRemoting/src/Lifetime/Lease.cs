@@ -220,9 +220,11 @@ namespace Daldalio.Remoting.Lifetime {
 			if (items != null) {
 				foreach (var sponsor in items) {
 					try {
-						// The first sponsor returning a positive time wins. Zero or negative is
-						// skipped, and a sponsor that throws is unregistered.
+						// The first sponsor returning a positive time wins; zero asks for InitialLeaseTime.
+						// Negative is skipped, and a sponsor that throws is unregistered.
 						TimeSpan ts = sponsor.Renewal(this);
+						if (ts == TimeSpan.Zero)
+							ts = InitialLeaseTime;
 						if (ts > TimeSpan.Zero) {
 							Renew(ts);
 							break;

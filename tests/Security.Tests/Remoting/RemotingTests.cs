@@ -4,6 +4,7 @@ using System.Net.Sockets;
 using System.Threading.Tasks;
 using Daldalio.Remoting;
 using Daldalio.Remoting.Channels.Tcp;
+using Daldalio.Remoting.Lifetime;
 using Xunit;
 
 namespace Security.Tests.Remoting;
@@ -34,6 +35,20 @@ public class Counter : MarshalByRefObjectBase, ICounter
     public int Value { get; private set; }
 
     public int Increment() => ++Value;
+}
+
+/// <summary>
+/// A short-lived object whose sponsor answers zero, asking for renewal by InitialLeaseTime.
+/// </summary>
+public class ZeroSponsoredObject : MarshalByRefObjectBase, ISponsor
+{
+    public TimeSpan Renewal(ILease lease) => TimeSpan.Zero;
+
+    protected override void OnLeaseInitialized(ILease currentLease)
+    {
+        currentLease.InitialLeaseTime = TimeSpan.FromMilliseconds(100);
+        currentLease.Register(this);
+    }
 }
 
 public class CalculatorService : MarshalByRefObjectBase, ICalculatorService
@@ -189,6 +204,28 @@ public sealed class RemotingTests : IDisposable
         {
             pieceServer.StopListening();
             (pieceServer as IDisposable)?.Dispose();
+        }
+    }
+
+    [Fact(Timeout = TimeoutMs)]
+    public async Task SponsorAnsweringZeroKeepsLeaseActive()
+    {
+        var leaseServer = new RemotingServerBuilder()
+            .SetChannel(new TcpChannel { ServerNetworkPort = GetFreePort(), ServerBindTo = "127.0.0.1", Secure = false })
+            .SetObjectRepository(new ObjectRepository(20))
+            .Build();
+        try
+        {
+            var obj = new ZeroSponsoredObject();
+            leaseServer.Register(obj);
+
+            await Task.Delay(600);
+
+            Assert.Equal(LeaseState.Active, ((ILease)obj.GetLifetimeService()).CurrentState);
+        }
+        finally
+        {
+            (leaseServer as IDisposable)?.Dispose();
         }
     }
 
