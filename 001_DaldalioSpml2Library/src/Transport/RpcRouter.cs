@@ -83,7 +83,7 @@ namespace Daldalio.Spml2Library.Transport
 			// Buffering keeps the reply unsent until Flush, so a dispatcher failure can still
 			// change the status code.
 			context.Response.BufferOutput = true;
-			context.Response.ContentType = "text/xml";
+			context.Response.ContentType = this.dispatcher.ContentType;
 
 			this.dispatcher.DispatchRequest(context.Request.InputStream, context.Response.OutputStream);
 
