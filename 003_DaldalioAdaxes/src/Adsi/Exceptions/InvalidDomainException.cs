@@ -6,8 +6,8 @@ using Daldalio.Adaxes.Utils;
 namespace Daldalio.Adaxes.Adsi.Exceptions
 {
     /// <summary>
-    /// The exception raised when domain is <see cref="Daldalio.Adaxes.Interop.Adsi.PersistentObjects.ADM_MANAGEDDOMAINSTATUS_ENUM.ADM_MANAGEDDOMAIN_DISABLED"/> or
-    /// <see cref="Daldalio.Adaxes.Interop.Adsi.PersistentObjects.ADM_MANAGEDDOMAINSTATUS_ENUM.ADM_MANAGEDDOMAIN_NOTOPERATING"/>.
+    /// The exception raised when domain is <see cref="Daldalio.Adaxes.Interop.Adsi.PersistentObjects.ADM_MANAGEDDOMAINSTATUS_ENUM.ADM_MANAGEDDOMAINSTATUS_INACTIVE"/> or
+    /// <see cref="Daldalio.Adaxes.Interop.Adsi.PersistentObjects.ADM_MANAGEDDOMAINSTATUS_ENUM.ADM_MANAGEDDOMAINSTATUS_UNREGISTERED"/>.
     /// </summary>
     [Serializable]
     public class InvalidDomainException : DirectoryComException
@@ -68,8 +68,8 @@ namespace Daldalio.Adaxes.Adsi.Exceptions
         }
 
         /// <summary>
-        /// Only the disabled status gives the not-operating text; every other status, the
-        /// not-operating one included, gives the not-managed text.
+        /// Only the inactive (not operating) status gives the not-operating text; every other
+        /// status, the unregistered one included, gives the not-managed text.
         /// </summary>
         private static string CreateMessage(string domainName, Interop.Adsi.PersistentObjects.ADM_MANAGEDDOMAINSTATUS_ENUM domainStatus)
         {
