@@ -9,8 +9,8 @@ using Daldalio.Adaxes.Interop.Adsi.Criteria;
 namespace Daldalio.Adaxes.Interop.Adsi.Search
 {
     /// <summary>
-    /// IUnknown-only, so clients bind through the vtable and the inherited IDirectorySearch slots
-    /// come first.
+    /// IUnknown-only, so clients bind through the vtable; COM interop leaves the inherited
+    /// IDirectorySearch members out of it, so they are reached by querying for IDirectorySearch.
     /// </summary>
     [ComVisible(true)]  
 	[Guid("F4B48317-9FFB-400E-A577-CBB89F08A511")]
