@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using Daldalio.Adaxes.Adsi;
 using Daldalio.Adaxes.Directory.Schema;
+using Daldalio.Adaxes.Models.WebApp.WebInterfaceConfiguration.Exchange;
 using Daldalio.Adaxes.Utils;
 using Xunit;
 
@@ -31,6 +32,14 @@ namespace Security.Tests.Ldap
             };
 
             Assert.Single(references);
+        }
+
+        [Fact]
+        public void ExchangeMobileDevicesSettingsDto_OnlyWipeEnabled_CountsAsEnabled()
+        {
+            var settings = new ExchangeMobileDevicesSettingsDto { WipeOperationEnabled = true };
+
+            Assert.True(settings.IsAtLeastOneSettingsEnabled());
         }
     }
 }

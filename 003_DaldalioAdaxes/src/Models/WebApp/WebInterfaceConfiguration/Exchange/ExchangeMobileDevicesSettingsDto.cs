@@ -3,33 +3,33 @@ using System;
 namespace Daldalio.Adaxes.Models.WebApp.WebInterfaceConfiguration.Exchange
 {
 	/// <summary>
-	/// Mobile-device operations that can be offered; unlike the other containers these flags are
-	/// plain fields, so the inherited IsAtLeastOneSettingsEnabled ignores them.
+	/// Mobile-device operations that can be offered; the flags are stored in the base dictionary, so
+	/// the inherited IsAtLeastOneSettingsEnabled sees them.
 	/// </summary>
 	public class ExchangeMobileDevicesSettingsDto : ExchangePropertiesSettingsContainer
 	{
 		public bool AllowOperationEnabled
 		{
-			get;
-			set;
+			get { return GetSettings("allowOperationEnabled"); }
+			set { SetSettings("allowOperationEnabled", value); }
 		}
 
 		public bool BlockOperationEnabled
 		{
-			get;
-			set;
+			get { return GetSettings("blockOperationEnabled"); }
+			set { SetSettings("blockOperationEnabled", value); }
 		}
 
 		public bool WipeOperationEnabled
 		{
-			get;
-			set;
+			get { return GetSettings("wipeOperationEnabled"); }
+			set { SetSettings("wipeOperationEnabled", value); }
 		}
 
 		public bool DeleteOperationEnabled
 		{
-			get;
-			set;
+			get { return GetSettings("deleteOperationEnabled"); }
+			set { SetSettings("deleteOperationEnabled", value); }
 		}
 
 		protected override void MergeWithCore(ExchangePropertiesSettingsContainer instance)
