@@ -2,7 +2,9 @@ using System.Collections.Generic;
 using Daldalio.Adaxes.Adsi;
 using Daldalio.Adaxes.Directory.Schema;
 using Daldalio.Adaxes.Models.WebApp.WebInterfaceConfiguration.Exchange;
+using Daldalio.Adaxes.Models.WebApp.WebInterfaceConfiguration.FormsAndViews;
 using Daldalio.Adaxes.Utils;
+using Newtonsoft.Json;
 using Xunit;
 
 namespace Security.Tests.Ldap
@@ -40,6 +42,16 @@ namespace Security.Tests.Ldap
             var settings = new ExchangeMobileDevicesSettingsDto { WipeOperationEnabled = true };
 
             Assert.True(settings.IsAtLeastOneSettingsEnabled());
+        }
+
+        [Fact]
+        public void DirectoryPropertyParametersDtoJsonConverter_DateTimeParams_ReadBackAsDateTime()
+        {
+            string json = JsonConvert.SerializeObject(new DirectoryPropertiesSectionItemDateTimeParamsDto { AllowChangeTime = true });
+
+            var read = JsonConvert.DeserializeObject<DirectoryPropertiesSectionItemParamsDto>(json, new DirectoryPropertyParametersDtoJsonConverter());
+
+            Assert.True(Assert.IsType<DirectoryPropertiesSectionItemDateTimeParamsDto>(read).AllowChangeTime);
         }
     }
 }

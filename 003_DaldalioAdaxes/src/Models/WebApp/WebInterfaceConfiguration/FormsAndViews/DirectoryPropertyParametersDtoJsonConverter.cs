@@ -36,6 +36,8 @@ public class DirectoryPropertyParametersDtoJsonConverter : AbstractClassConverte
                 return typeof(DirectoryPropertiesSectionItemBinaryParamsDto);
             case PropertiesSectionItemType.PhoneNumber:
                 return typeof(DirectoryPropertiesSectionItemPhoneParamsDto);
+            case PropertiesSectionItemType.DateTime:
+                return typeof(DirectoryPropertiesSectionItemDateTimeParamsDto);
             // Unlisted item types map to the unknown parameters object instead of failing the
             // read.
             default:
