@@ -1,14 +1,18 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Runtime.InteropServices;
 using System.Xml;
 using Daldalio.Adaxes;
+using Daldalio.Adaxes.AccessControl;
+using Daldalio.Adaxes.Adsi;
 using Daldalio.Adaxes.Adsi.CloudServices;
 using Daldalio.Adaxes.Adsi.Exchange;
 using Daldalio.Adaxes.Adsi.Microsoft365;
 using Daldalio.Adaxes.Adsi.PasswordSelfService;
 using Daldalio.Adaxes.Adsi.Scripting;
 using Daldalio.Adaxes.Adsi.Utils;
+using Daldalio.Adaxes.CommandPipeline;
 using Daldalio.Adaxes.CommandPipeline.Actions;
 using Daldalio.Adaxes.CustomCommands;
 using Daldalio.Adaxes.Directory.Connectors.Azure;
@@ -18,6 +22,7 @@ using Daldalio.Adaxes.Reports.Schedule;
 using Daldalio.Adaxes.Utils;
 using Microsoft.Graph.Beta.Models.ODataErrors;
 using Xunit;
+using Fake = Security.Tests.WebCore.PinnedReportsTests.Fake;
 
 namespace Security.Tests.Server
 {
@@ -273,6 +278,31 @@ namespace Security.Tests.Server
             var error = new ODataError();
 
             Assert.Equal(error.Message, error.ParseErrorMessage());
+        }
+
+        // A compare on an object bound by its GUID is checked like one bound by its DN, through
+        // the object's distinguished name. (Failing it for a gone object needs Windows' message
+        // table, so only the look-up is asserted.)
+        [Fact]
+        public void ComparePropertyActionChecker_ChecksObjectBoundByGuid()
+        {
+            var objectInfo = new AdmObjectInfo(new AdsPath(Guid.NewGuid()), true, null, Guid.Empty);
+            string? read = null;
+            var target = Fake.Of<IAdmObject>((m, args) =>
+            {
+                if (m.Name == "Get")
+                {
+                    read = (string)args![0]!;
+                    throw new COMException("There is no such object on the server.", unchecked((int)0x80072030));
+                }
+                return m.Name == "get_ObjectInfo" ? objectInfo : null;
+            });
+            var action = new ComparePropertyAction { RequestedProperties = new[] { "description" } };
+            var command = Fake.Of<ICommand>((m, _) => m.Name == "get_Action" ? action : m.Name == "get_TargetObject" ? target : null);
+
+            Record.Exception(() => ((ICommandChecker)new ComparePropertyActionChecker()).Preprocess(command));
+
+            Assert.Equal("distinguishedName", read);
         }
     }
 }

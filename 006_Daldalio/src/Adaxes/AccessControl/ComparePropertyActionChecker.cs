@@ -62,12 +62,10 @@ namespace Daldalio.Adaxes.AccessControl
 					return;
 				}
 
-				// Global catalog targets are not checked further and the command is allowed to
-				// proceed.
-				if (targetObject.ObjectInfo.Path.PathType == AdsPathType.Guid)
-					return;
-
-				DN targetObjectDN = new DN(targetObject.ObjectInfo.Path.DN);
+				// A GUID path holds no DN, so the object's own distinguishedName is checked.
+				DN targetObjectDN = new DN(targetObject.ObjectInfo.Path.PathType == AdsPathType.Guid
+					? (string)((IADs)targetObject).Get("distinguishedName")
+					: targetObject.ObjectInfo.Path.DN);
 				// A DN with no parent is treated as the root DSE, which IsPropertyAllowedToRead
 				// handles differently.
 				bool isRootDSE
