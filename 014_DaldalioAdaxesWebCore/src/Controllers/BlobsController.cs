@@ -37,8 +37,8 @@ namespace Daldalio.Adaxes.Web.Core.Controllers
             // The handler builds the file result; the headers below are added on the way out.
             var fileResult = await Mediator.Send(request);
 
-            // AsInline picks the disposition; without a file name the browser chooses its own when
-            // saving.
+            // AsInline picks the disposition, unless the handler's result names a download (it does
+            // for markup), which makes it an attachment.
             Response.Headers.ContentDisposition = request.AsInline ? "inline" : "attachment";
             // nosniff makes browsers keep the declared content type instead of guessing one from
             // the bytes.

@@ -1,16 +1,22 @@
 using System;
 using System.Linq;
+using System.Threading;
+using System.Threading.Tasks;
+using Daldalio.Adaxes.Utils.Mime;
 using Daldalio.Adaxes.Web.Core.AdaxesConfiguration.WebUI;
 using Daldalio.Adaxes.Web.Core.Directory;
 using Daldalio.Adaxes.Web.Core.ListView.Filter;
+using Daldalio.Adaxes.Web.Core.Utils;
+using Daldalio.Adaxes.Web.Core.Utils.Binary;
+using Daldalio.Adaxes.Web.Core.Utils.Binary.Api;
 using Newtonsoft.Json;
 using Xunit;
 
 namespace Security.Tests.WebCore
 {
     /// <summary>
-    /// 014's vCard folding, advanced parameters read from JSON and the
-    /// forbidden-ids list view filter.
+    /// 014's vCard folding, advanced parameters read from JSON, the
+    /// forbidden-ids list view filter and the disposition of published blobs.
     /// </summary>
     public class WebCoreValueTests
     {
@@ -46,6 +52,23 @@ namespace Security.Tests.WebCore
 
             Assert.Equal(filter, reordered);
             Assert.Equal(filter.GetHashCode(), reordered.GetHashCode());
+        }
+
+        [Fact]
+        public async Task GetBlob_AskedInline_ShowsAnImageInlineButSendsSvgAsAttachment()
+        {
+            MimeTypeEnum detected = MimeTypeEnum.Png;
+            var handler = new BlobRequestsHandler(
+                PinnedReportsTests.Fake.Of<IBlobPublisher>((m, _) => new byte[] { 1 }),
+                PinnedReportsTests.Fake.Of<IMimeParser>((m, _) => detected),
+                PinnedReportsTests.Fake.Of<IDelayer>((m, _) => Task.CompletedTask));
+
+            var png = await handler.Handle(new GetBlobRequest { Id = "b1", FileName = "photo.png", AsInline = true }, CancellationToken.None);
+            detected = MimeTypeEnum.Svg;
+            var svg = await handler.Handle(new GetBlobRequest { Id = "b2", AsInline = true }, CancellationToken.None);
+
+            Assert.Empty(png.FileDownloadName);
+            Assert.Equal("b2", svg.FileDownloadName);
         }
     }
 }

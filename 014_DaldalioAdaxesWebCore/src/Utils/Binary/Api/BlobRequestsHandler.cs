@@ -1,3 +1,4 @@
+using System;
 using System.IO;
 using System.Threading;
 using System.Threading.Tasks;
@@ -45,11 +46,15 @@ namespace Daldalio.Adaxes.Web.Core.Utils.Binary.Api
 			
 			var blob = blobPublisher.GetPublished(request.Id);
 			var type = mimeParser.Detect(blob);
+			// Markup (XML, SVG) is never shown inline: the browser would run it in the site's origin.
+			var asInline = request.AsInline &&
+				MimeTypes.ConvertToString(type).IndexOf("xml", StringComparison.OrdinalIgnoreCase) < 0;
 
-			// FileDownloadName comes from the request; AsInline is not read here.
+			// A download name makes the result an attachment; without the caller's name the id
+			// names the file, as the browser would.
 			return new FileStreamResult(new MemoryStream(blob), MimeTypes.ConvertToString(type))
 			{
-				FileDownloadName = request.FileName,
+				FileDownloadName = asInline ? null : request.FileName ?? request.Id,
 			};
 		}
 	}
