@@ -82,6 +82,48 @@ namespace Daldalio.Adaxes.Web.App.PasswordSelfService
 			}
 		}
 
+		/// <summary>
+		/// The phone number or e-mail the last code went to; replaced together with the code.
+		/// </summary>
+		public string VerificationCodeDestination
+		{
+			set
+			{
+				lock (this)
+				{
+					verificationCodeDestination = value;
+				}
+			}
+			get
+			{
+				lock (this)
+				{
+					return verificationCodeDestination;
+				}
+			}
+		}
+
+		/// <summary>
+		/// The phone number or e-mail whose code the user entered; only it may be enrolled.
+		/// </summary>
+		public string VerifiedPropertyValue
+		{
+			set
+			{
+				lock (this)
+				{
+					verifiedPropertyValue = value;
+				}
+			}
+			get
+			{
+				lock (this)
+				{
+					return verifiedPropertyValue;
+				}
+			}
+		}
+
 		public AuthAppActivationParamsDto ActivateAuthAppParams
 		{
 			set
@@ -272,6 +314,8 @@ namespace Daldalio.Adaxes.Web.App.PasswordSelfService
 		private readonly PssUserEnrollmentParams enrollmentParams;
 		private readonly DirectoryUserDto directoryUser;
 		private string verificationCode;
+		private string verificationCodeDestination;
+		private string verifiedPropertyValue;
 		private AuthAppActivationParamsDto totpSetupParameters;
 	}
 }

@@ -342,7 +342,12 @@ namespace Daldalio.Adaxes.Web.App.PasswordSelfService.Api
             {
                 code = pss.SendVerificationCodeViaEmail(request.Destination);
             }
-            session.VerificationCode = code;
+            // The code and the value it went to are replaced together.
+            lock (session)
+            {
+                session.VerificationCode = code;
+                session.VerificationCodeDestination = request.Destination;
+            }
 
             return Task.CompletedTask;
         }
@@ -355,8 +360,17 @@ namespace Daldalio.Adaxes.Web.App.PasswordSelfService.Api
 
             EnsurePssComponentIsEnabled();
             var session = GetSession(request.SessionId);
-            return Task.FromResult(session.VerificationCode != null &&
-                StringComparer.Ordinal.Equals(session.VerificationCode, request.Code));
+            lock (session)
+            {
+                bool verified = session.VerificationCode != null &&
+                    StringComparer.Ordinal.Equals(session.VerificationCode, request.Code);
+                // A matching code verifies the value it went to, which enrollment then accepts.
+                if (verified)
+                {
+                    session.VerifiedPropertyValue = session.VerificationCodeDestination;
+                }
+                return Task.FromResult(verified);
+            }
         }
 
         public Task<bool> Handle(PreCheckPssAuthAppActivationCodeRequest request,

@@ -264,7 +264,12 @@ namespace Daldalio.Adaxes.Web.App.PasswordSelfService.Controllers
                 verCode = pssOps.SendVerificationCodeViaEmail(email: model.WhereToSend);
             }
 
-            session.VerificationCode = verCode;
+            // The code and the value it went to are replaced together.
+            lock (session)
+            {
+                session.VerificationCode = verCode;
+                session.VerificationCodeDestination = model.WhereToSend;
+            }
         }
 
         [HttpPost]
@@ -276,8 +281,17 @@ namespace Daldalio.Adaxes.Web.App.PasswordSelfService.Controllers
             this.EnsurePssComponentIsEnabled();
 
             var session = this.GetSession(itemId: id);
-            return session.VerificationCode != null &&
-                StringComparer.Ordinal.Equals(session.VerificationCode, model.CodeToVerify);
+            lock (session)
+            {
+                bool verified = session.VerificationCode != null &&
+                    StringComparer.Ordinal.Equals(session.VerificationCode, model.CodeToVerify);
+                // A matching code verifies the value it went to, which enrollment then accepts.
+                if (verified)
+                {
+                    session.VerifiedPropertyValue = session.VerificationCodeDestination;
+                }
+                return verified;
+            }
         }
 
         [HttpPost]
@@ -354,6 +368,15 @@ namespace Daldalio.Adaxes.Web.App.PasswordSelfService.Controllers
             var session = this.GetSession(itemId: id);
             var verificationAuthParams = session.EnrollmentParams.VerificationCodeAuth;
             if (verificationAuthParams == null)
+            {
+                throw new WebApiException(
+                    Strings.ErrorOperationNotAvailable,
+                    HttpStatusCode.MethodNotAllowed);
+            }
+
+            // Only a value a verified code went to is enrolled, unless the service cannot send codes.
+            if (!session.ToSessionInfo().SkipVerifyCodePropertyValueVerification
+                && !StringComparer.Ordinal.Equals(model.PropertyValue, session.VerifiedPropertyValue))
             {
                 throw new WebApiException(
                     Strings.ErrorOperationNotAvailable,

@@ -73,6 +73,17 @@ namespace Daldalio.Adaxes.Web.App.PasswordSelfService.Operations
                 return new OperationResult(unwillingException);
             }
 
+            // A phone number or e-mail is enrolled only after a code sent to it was verified, unless
+            // it is the value already set; checked before any factor is written.
+            var codeAuth = session.EnrollmentParams.VerificationCodeAuth;
+            string codeValue = Request.VerificationCode?.PropertyValue;
+            if (codeAuth != null && codeValue != null
+                && !StringComparer.Ordinal.Equals(codeValue, session.VerifiedPropertyValue)
+                && !StringComparer.Ordinal.Equals(codeValue, codeAuth.PropertyValue))
+            {
+                throw new ActionNotAllowedException();
+            }
+
             IPasswordSelfServiceOps pssOps = obj.As<IPasswordSelfServiceOps>();
 
             var messages = new List<OperationResultMessageDto>();
