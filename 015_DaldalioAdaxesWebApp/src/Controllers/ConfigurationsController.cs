@@ -74,6 +74,7 @@ public class ConfigurationsController : MediatorApiController
     }
 
     [HttpGet("current/mouseoverPopup")]
+    [Authorize]
     [ConfigurationTypeRestrictFilter(Models.WebApp.WebInterfaceConfiguration.WebInterfaceConfigurationType.WebInterface)]
     public Task<MouseoverPopupSettingsDto> GetCurrentMouseoverPopup()
     {
