@@ -5,6 +5,7 @@ using Microsoft.AspNetCore.Http;
 using Daldalio.Adaxes.AccessControl;
 using Daldalio.Adaxes.AccessControl.Auth;
 using Daldalio.Adaxes.Adsi;
+using Daldalio.Adaxes.Management.WebUI;
 using Daldalio.Adaxes.Utils;
 using Daldalio.Adaxes.Web.Core.AccessControl;
 using Daldalio.Adaxes.Web.Core.AdaxesConfiguration.WebInterface;
@@ -40,7 +41,7 @@ namespace Daldalio.Adaxes.Web.Common.AccessControl
 
         /// <summary>
         /// Authenticates and returns ticket information whose expiry comes from the active
-        /// configuration's ticket lifetime.
+        /// configuration's ticket lifetime, or the default one when none is active.
         /// </summary>
         public AuthTicketInfo SignIn(IAuthenticator authenticator, RsaPublicKey signatureKey, string prototypeTicketId)
         {
@@ -121,8 +122,9 @@ namespace Daldalio.Adaxes.Web.Common.AccessControl
 
         private TimeSpan GetLogonSessionLifeTime()
         {
-            // AuthTicketLifeTime is in minutes; this requires an active configuration.
-            return TimeSpan.FromMinutes(requestState.ActiveConfiguration.AdvancedParameters.AuthTicketLifeTime);
+            // AuthTicketLifeTime is in minutes; with no active configuration the default applies.
+            WebInterfaceConfigurationBase config = requestState.ActiveConfiguration;
+            return TimeSpan.FromMinutes(config != null ? config.AdvancedParameters.AuthTicketLifeTime : WebUIConfigurationConstants.AdvParamNameAuthTicketLifeTimeDefaultValue);
         }
 
         /// <summary>
