@@ -67,9 +67,7 @@ namespace Daldalio.Adaxes.Web.Common.Configuration.Actions
         /// </summary>
         public override ADM_WEBUI_ACTION_TYPE_ENUM ActionType
         {
-            // This reports the multiple-password type, not a single-password one, for every
-            // instance of this class.
-            get { return ADM_WEBUI_ACTION_TYPE_ENUM.ADM_ACTION_TYPE_SET_MULTIPLE_PASSWORDS; }
+            get { return ADM_WEBUI_ACTION_TYPE_ENUM.ADM_WEBUI_ACTION_TYPE_CHANGE_PASSWORD; }
         }
 
         /// <summary>
