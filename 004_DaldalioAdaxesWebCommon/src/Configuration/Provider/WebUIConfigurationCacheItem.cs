@@ -87,6 +87,7 @@ namespace Daldalio.Adaxes.Web.Common.Configuration.Provider
             {
                 modifier.ModifyConfiguration(configuration);
             }
+            configuration.MakeReadOnly();
             return configuration;
         }
     }
