@@ -90,7 +90,23 @@ static class Program {
             Assert.Equal("True False", output);
         }
 
-        private static string Run(string body)
+        [Fact]
+        public void UtcTimeEditor_PlainTimeTypedOffUtc_IsShiftedOnce()
+        {
+            // 12:00 typed in the editable box in Berlin (UTC+1 in January) is 11:00 UTC.
+            string output = Run(@"
+    Environment.SetEnvironmentVariable(""TZ"", ""Europe/Berlin"");
+    Type editorType = T(asm, ""PropertyEditors.UtcTime.UtcTimeLineEditor"");
+    object editor = Activator.CreateInstance(editorType, true);
+    object box = editorType.GetProperty(""ValueTextbox"", All).GetValue(editor, null);
+    box.GetType().GetProperty(""ReadOnly"").SetValue(box, false, null);
+    box.GetType().GetProperty(""Text"").SetValue(box, ""2024-01-15 12:00"", null);
+    Console.Write(editorType.GetMethod(""GetDataFromControls"", All).Invoke(editor, null));
+", display: true);
+            Assert.Equal("2024-01-15T11:00:00.0000000Z", output);
+        }
+
+        private static string Run(string body, bool display = false)
         {
             // This test's output is tests/Security.Tests/bin/<configuration>/net10.0; 005's lies
             // in 005_DaldalioAdaxesWebUIConfiguration/bin/<configuration>/net48 of the same tree.
@@ -104,7 +120,7 @@ static class Program {
             {
                 File.WriteAllText(Path.Combine(dir, "Program.cs"), Prologue + body + "  }\n}\n");
                 Exec("mcs", "-out:Program.exe Program.cs", dir);
-                return Exec("mono", "Program.exe \"" + configurator + "\"", dir);
+                return Exec(display ? "xvfb-run" : "mono", (display ? "-a mono " : "") + "Program.exe \"" + configurator + "\"", dir);
             }
             finally
             {

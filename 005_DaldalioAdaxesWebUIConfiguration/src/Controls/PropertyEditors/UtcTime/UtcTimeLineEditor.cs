@@ -97,7 +97,6 @@ namespace Daldalio.Adaxes.Web.UI.Configuration.Controls.PropertyEditors.UtcTime
 				return text;
 			}
 
-			utcDateTime = utcDateTime.AsLocal().ToUniversalTime();
 			string result = Helper.GetSerializedValue(serviceSchema, propertyName, utcDateTime);
 			return result;
 		}
