@@ -106,6 +106,27 @@ static class Program {
             Assert.Equal("2024-01-15T11:00:00.0000000Z", output);
         }
 
+        [Fact]
+        public void SortableList_Sorted_RaisesReset()
+        {
+            // A grid bound to the list learns of a sort only through a reset.
+            string output = Run(@"
+    Type itemType = asm.GetType(""Daldalio.Adaxes.Web.UI.Configuration.Forms.Dialogs.PropListItem"", true);
+    var list = (System.ComponentModel.IBindingList)Activator.CreateInstance(
+      asm.GetType(""Daldalio.Adaxes.Web.UI.Configuration.Forms.Dialogs.SortableList`1"", true).MakeGenericType(itemType), true);
+    foreach (int orderNo in new[] { 2, 1 }) {
+      object item = Activator.CreateInstance(itemType, true);
+      itemType.GetProperty(""OrderNo"").SetValue(item, orderNo, null);
+      list.Add(item);
+    }
+    string seen = """";
+    list.ListChanged += (s, e) => seen += e.ListChangedType + "" "";
+    list.ApplySort(System.ComponentModel.TypeDescriptor.GetProperties(itemType)[""OrderNo""], System.ComponentModel.ListSortDirection.Ascending);
+    Console.Write(seen + itemType.GetProperty(""OrderNo"").GetValue(list[0], null));
+");
+            Assert.Equal("Reset 1", output);
+        }
+
         private static string Run(string body, bool display = false)
         {
             // This test's output is tests/Security.Tests/bin/<configuration>/net10.0; 005's lies

@@ -90,6 +90,7 @@ namespace Daldalio.Adaxes.Web.UI.Configuration.Forms.Dialogs
 				Items.Clear();
 				foreach (var item in list)
 					Items.Add(item);
+				OnListChanged(new ListChangedEventArgs(ListChangedType.Reset, -1));
 			}
 		}
 

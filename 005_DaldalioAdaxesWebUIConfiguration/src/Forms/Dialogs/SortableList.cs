@@ -83,6 +83,7 @@ namespace Daldalio.Adaxes.Web.UI.Configuration.Forms.Dialogs
             {
                 Items.Add(item);
             }
+            OnListChanged(new ListChangedEventArgs(ListChangedType.Reset, -1));
         }
     }
 }
