@@ -238,9 +238,9 @@ namespace Daldalio.Adaxes.Web.UI.Configuration.Forms.Wizards.HomepageAction.Crea
             bool allowSelectingObjectsMatchingFilter = allowSelectingObjectsMatchingFilterCheckBox.Checked;
             allowSelectingObjectsMatchingFilterPanel.Enabled = allowSelectingObjectsMatchingFilter;
             
-            // Cancel is always offered. A CreateMailbox action gets Finish, and any other action
+            // Back is always offered. A CreateMailbox action gets Finish, and any other action
             // type gets Next.
-            WizardButtons wizardButtons = WizardButtons.None;
+            WizardButtons wizardButtons = WizardButtons.Back;
 
 			if (HomePageActionType.CreateMailbox == wizard.ActionType)
 			{
