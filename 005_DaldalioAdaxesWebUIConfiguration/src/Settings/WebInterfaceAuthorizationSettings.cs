@@ -275,13 +275,13 @@ namespace Daldalio.Adaxes.Web.UI.Configuration.Settings
             {
                 return;
             }
-            // Lists are shared by reference, not copied, so edits to the copy's lists change this
-            // instance's lists.
+            // The lists are copied, so edits to the copy's lists leave this instance's lists as
+            // they are.
             authData.authorizationType = this.authorizationType;
-            authData.allowUsers = this.allowUsers;
-            authData.allowGroups = this.allowGroups;
-            authData.denyUsers = this.denyUsers;
-            authData.denyGroups = this.denyGroups;
+            authData.allowUsers = new List<string>(this.allowUsers);
+            authData.allowGroups = new List<string>(this.allowGroups);
+            authData.denyUsers = new List<string>(this.denyUsers);
+            authData.denyGroups = new List<string>(this.denyGroups);
         }
     }
 }

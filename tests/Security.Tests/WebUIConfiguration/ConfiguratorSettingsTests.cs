@@ -127,6 +127,22 @@ static class Program {
             Assert.Equal("Reset 1", output);
         }
 
+        [Fact]
+        public void AuthorizationSettings_CopyEdited_LeavesTheOriginalAsItWas()
+        {
+            // The copy's allowed users are changed after the copy is made.
+            string output = Run(@"
+    Type settingsType = asm.GetType(""Daldalio.Adaxes.Web.UI.Configuration.Settings.WebInterfaceAuthorizationSettings"", true);
+    object original = Activator.CreateInstance(settingsType, new object[] { ""cfg"" });
+    object copy = Activator.CreateInstance(settingsType, new object[] { ""cfg"" });
+    ((List<string>)settingsType.GetProperty(""AllowUsers"").GetValue(original, null)).Add(""alice"");
+    settingsType.GetMethod(""CopyTo"").Invoke(original, new[] { copy });
+    ((List<string>)settingsType.GetProperty(""AllowUsers"").GetValue(copy, null)).Add(""bob"");
+    Console.Write(string.Join("","", ((List<string>)settingsType.GetProperty(""AllowUsers"").GetValue(original, null)).ToArray()));
+");
+            Assert.Equal("alice", output);
+        }
+
         private static string Run(string body, bool display = false)
         {
             // This test's output is tests/Security.Tests/bin/<configuration>/net10.0; 005's lies
