@@ -23,8 +23,7 @@ namespace Daldalio.Adaxes.Adsi
         private const string BuiltinObjectGuidProperty = "adm-BuiltinObjectGuid";
 
         /// <summary>
-        /// Keys are well-known container aliases. Both ScheduledTasks and ReportSchedule use the
-        /// report scheduled task class but have separate restorers.
+        /// Keys are well-known container aliases.
         /// </summary>
         private static readonly Dictionary<string, WellKnownContainerRestoreInfo> restoreInfoMap =
             new Dictionary<string, WellKnownContainerRestoreInfo>
@@ -52,7 +51,7 @@ namespace Daldalio.Adaxes.Adsi
                     {
                         "ScheduledTasks",
                         new WellKnownContainerRestoreInfo(
-                            ObjectClassGuids.AdmReportScheduledTask, BuiltinConfigInitializer.RestoreScheduledTasks)
+                            ObjectClassGuids.AdmScheduledTask, BuiltinConfigInitializer.RestoreScheduledTasks)
                     },
                     {
                         "ReportCategories",
