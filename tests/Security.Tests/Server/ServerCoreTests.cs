@@ -304,5 +304,25 @@ namespace Security.Tests.Server
 
             Assert.Equal("distinguishedName", read);
         }
+
+        // Raising a domain to the Windows Server 2008 functional level writes that level.
+        [Fact]
+        public void AdmDomainHelper_SetsWindows2008DomainLevel()
+        {
+            object? written = null;
+            var domain = Fake.Of<Daldalio.Adaxes.Interop.Adsi.IAdmTop>((m, args) =>
+            {
+                if (m.Name == "Put" && (string)args![0]! == "msDS-Behavior-Version")
+                {
+                    written = args[1];
+                }
+                return m.Name == "get_DirectoryType" ? Daldalio.Adaxes.Directory.DirectoryType.OnPremise : null;
+            });
+
+            AdmDomainHelper.SetDomainFunctionalLevel(domain,
+                Daldalio.Adaxes.Interop.Adsi.PersistentObjects.ADM_DOMAIN_FUNCTIONAL_LEVEL_ENUM.ADM_DOMAIN_FUNCTIONAL_LEVEL_2008);
+
+            Assert.Equal((int)MsDsBehaviorVersion.Windows2008, written);
+        }
     }
 }

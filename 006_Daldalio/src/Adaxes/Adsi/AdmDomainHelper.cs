@@ -185,7 +185,7 @@ namespace Daldalio.Adaxes.Adsi
             // partial change is staged.
             if (
                 level == PersistentObjects.ADM_DOMAIN_FUNCTIONAL_LEVEL_ENUM.ADM_DOMAIN_FUNCTIONAL_LEVEL_2003INTERIM ||
-                level == PersistentObjects.ADM_DOMAIN_FUNCTIONAL_LEVEL_ENUM.ADM_DOMAIN_FUNCTIONAL_LEVEL_2008
+                level == PersistentObjects.ADM_DOMAIN_FUNCTIONAL_LEVEL_ENUM.ADM_DOMAIN_FUNCTIONAL_LEVEL_2000MIXED
             )
                 throw new ComExceptionBuilder(E_ADS_BAD_PARAMETER, null).CreateException ();
 
