@@ -324,5 +324,21 @@ namespace Security.Tests.Server
 
             Assert.Equal((int)MsDsBehaviorVersion.Windows2008, written);
         }
+
+        // When the Exchange configuration cannot be built, a reader waiting for it gets the
+        // not-ready error instead of waiting for ever.
+        [Fact]
+        public void ExchangeConfigurationCache_FailedBuildWakesWaitingReader()
+        {
+            var builder = Fake.Of<Daldalio.Adaxes.Adsi.Exchange.Configuration.IExchangeConfigurationBuilder>(
+                (_, _) => throw new InvalidOperationException("The directory is unreachable."));
+            using var cache = new Daldalio.Adaxes.Adsi.Exchange.Configuration.ExchangeConfigurationCache(
+                TimeSpan.FromMilliseconds(50), builder);
+
+            var read = System.Threading.Tasks.Task.Run(() => cache.ExchangeConfiguration);
+
+            Assert.True(((IAsyncResult)read).AsyncWaitHandle.WaitOne(TimeSpan.FromSeconds(10)));
+            Assert.IsType<Daldalio.Adaxes.Adsi.Exceptions.DirectoryComException>(read.Exception!.InnerException);
+        }
     }
 }

@@ -312,6 +312,11 @@ namespace Daldalio.Adaxes.Adsi.Exchange.Configuration
 				catch (Exception exception)
 				{
 					Logger.Log(1315, new Daldalio.Adaxes.Utils.SystemLog.LogMessageOptions() { Exception = exception });
+					lock (parentCache.currentResultSyncRoot)
+					{
+						// Wakes readers waiting for a first result, so they report not ready.
+						Monitor.PulseAll(parentCache.currentResultSyncRoot);
+					}
 				}
 			}
 
