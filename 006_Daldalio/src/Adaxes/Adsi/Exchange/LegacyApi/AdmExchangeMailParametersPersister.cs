@@ -107,11 +107,13 @@ namespace Daldalio.Adaxes.Adsi.Exchange.LegacyApi
         /// <summary>
         /// Every change is first written into the target's property cache and only then committed
         /// with one SetInfo call, so a validation exception thrown while building the list leaves
-        /// the directory object untouched.
+        /// the directory object untouched. Send-as rights, written straight to the security
+        /// descriptor, are saved only after the whole list has been built.
         /// </summary>
         public void SaveChanges()
         {
             this.SaveChangesToPropertyList();
+            this.SaveSendAs();
             this.Operation.TargetObject.SetInfo();
         }
 
@@ -161,8 +163,6 @@ namespace Daldalio.Adaxes.Adsi.Exchange.LegacyApi
                 this.PutPropertyValue("publicDelegates",
                     this.Operation.MailParameters.GrantSendOnBehalfToInternal);
             }
-
-            this.SaveSendAs();
 
             if (this.Operation.MailParameters.MailTipModificationEnabled)
             {
