@@ -65,14 +65,6 @@ namespace Daldalio.Adaxes.Adsi.Exchange.LegacyApi
                 return;
             }
 
-            // Auto-reply settings are saved first, and that save goes through the auto-reply
-            // manager, not the property list. A calendar or policy exception thrown below
-            // therefore does not undo a reply configuration already applied.
-            if (mailboxParameters.AutoReplyConfigurationModificationEnabled)
-            {
-                SaveAutoReplyConfiguration(mailboxParameters.AutoReplyConfigurationInternal);
-            }
-
             // Calendar settings and permissions cannot be set through this path at all, whatever
             // the version, so they raise the same exception type the auto-reply and rights paths
             // pass straight through.
@@ -83,12 +75,6 @@ namespace Daldalio.Adaxes.Adsi.Exchange.LegacyApi
             if (mailboxParameters.CalendarPermissionsModificationEnabled)
             {
                 throw new PowerlessExchangeApiException(AdsiStrings.ErrorModifyCalendarPermissionsViaAdsi);
-            }
-
-            if (mailboxParameters.MailboxRightsModificationEnabled)
-            {
-                var mailboxRights = mailboxParameters.MailboxRightsInternal;
-                SaveMailboxRights(mailboxRights);
             }
 
             // Each of these policies needs Exchange 2010 or later. One requested change to any of
@@ -143,10 +129,24 @@ namespace Daldalio.Adaxes.Adsi.Exchange.LegacyApi
                         Exchange2010MinVersion));
             }
 
-            // Quotas and features are written last, after every refusal check above has passed. A
+            // Quotas and features are written after every refusal check above has passed. A
             // request that is refused therefore never reaches these writes.
             SaveStorageQuotas(mailboxParameters.StorageQuotasInternal);
             SaveMailboxFeatures(mailboxParameters.MailboxFeaturesInternal);
+
+            // Auto-reply settings and mailbox rights are saved last, as they go through the
+            // auto-reply manager and the mailbox security descriptor, not the property list, and
+            // a refusal thrown after them could not undo them.
+            if (mailboxParameters.AutoReplyConfigurationModificationEnabled)
+            {
+                SaveAutoReplyConfiguration(mailboxParameters.AutoReplyConfigurationInternal);
+            }
+
+            if (mailboxParameters.MailboxRightsModificationEnabled)
+            {
+                var mailboxRights = mailboxParameters.MailboxRightsInternal;
+                SaveMailboxRights(mailboxRights);
+            }
         }
 
         /// <summary>
