@@ -340,5 +340,41 @@ namespace Security.Tests.Server
             Assert.True(((IAsyncResult)read).AsyncWaitHandle.WaitOne(TimeSpan.FromSeconds(10)));
             Assert.IsType<Daldalio.Adaxes.Adsi.Exceptions.DirectoryComException>(read.Exception!.InnerException);
         }
+
+        internal interface IFakeRecipient : IAdmObject, IExchangeRecipient,
+            Daldalio.Adaxes.Interop.Adsi.Exchange.IAdmExchangeMailOps2
+        {
+        }
+
+        private static IFakeRecipient FakeRecipient(ExchangeRecipientType type, Func<System.Reflection.MethodInfo, object?[]?, object?> handler) =>
+            Fake.Of<IFakeRecipient>((m, args) => m.Name == "GetRecipientInfo"
+                ? new ExchangeRecipientInfo(type, Daldalio.Adaxes.Interop.Adsi.Exchange.ADM_EXCHANGE_VERSION.ADM_EXCHANGE_UNKNOWN, null!, null!)
+                : handler(m, args));
+
+        // Deleting the mailbox of an on-premises room mailbox goes on to read its mailbox
+        // database instead of being refused as a recipient without a mailbox.
+        [Fact]
+        public void DeleteMailboxOperation_AcceptsRoomMailbox()
+        {
+            string? read = null;
+            var recipient = FakeRecipient(ExchangeRecipientType.RoomMailbox, (m, args) =>
+            {
+                if (m.Name == "Get")
+                {
+                    read = (string)args![0]!;
+                    throw new COMException("The directory property cannot be found in the cache.", unchecked((int)0x8000500D));
+                }
+                return m.Name switch
+                {
+                    "get_RecipientType" => Daldalio.Adaxes.Interop.Adsi.Exchange.ADM_EXCHANGERECIPIENTTYPE_ENUM.ADM_EXCHANGERECIPIENTTYPE_ROOMMAILBOX,
+                    "get_RecipientLocation" => Daldalio.Adaxes.Interop.Adsi.Exchange.ADM_EXCHANGERECIPIENTLOCATION_ENUM.ADM_EXCHANGERECIPIENTLOCATION_ONPREMISE,
+                    _ => null,
+                };
+            });
+
+            Record.Exception(() => new Daldalio.Adaxes.Adsi.Exchange.Operations.DeleteMailboxOperation(recipient, null!));
+
+            Assert.Equal("homeMDB", read);
+        }
     }
 }

@@ -112,19 +112,19 @@ namespace Daldalio.Adaxes.Adsi.Exchange.Operations
             {
                 case ADM_EXCHANGERECIPIENTTYPE_ENUM.ADM_EXCHANGERECIPIENTTYPE_MAILBOXENABLED:
                 case ADM_EXCHANGERECIPIENTTYPE_ENUM.ADM_EXCHANGERECIPIENTTYPE_SHAREDMAILBOX:
+                case ADM_EXCHANGERECIPIENTTYPE_ENUM.ADM_EXCHANGERECIPIENTTYPE_ROOMMAILBOX:
 
                     if (exchangeRecipient.RecipientLocation == ADM_EXCHANGERECIPIENTLOCATION_ENUM.ADM_EXCHANGERECIPIENTLOCATION_EXCHANGEONLINE)
                     {
                         throw new NotSupportedException(AdsiStrings.ErrorOperationNotSupportedExchangeOnline);
                     }
 
-                    // An on-premises user or shared mailbox is the only case accepted by this
-                    // switch.
+                    // An on-premises user, shared or room mailbox is the only case accepted by
+                    // this switch.
                     return;
-                // Plain users and room mailboxes are refused with the same error used for
-                // recipients that are not mail objects at all.
+                // Plain users are refused with the same error used for recipients that are not
+                // mail objects at all.
                 case ADM_EXCHANGERECIPIENTTYPE_ENUM.ADM_EXCHANGERECIPIENTTYPE_NONE:
-                case ADM_EXCHANGERECIPIENTTYPE_ENUM.ADM_EXCHANGERECIPIENTTYPE_ROOMMAILBOX:
                     throw new DirectoryComException(
                         Strings.ErrorExchangeRecipientTypeDoesntHaveMailbox, ComHresult.FromWin32(8245), null);
             }
