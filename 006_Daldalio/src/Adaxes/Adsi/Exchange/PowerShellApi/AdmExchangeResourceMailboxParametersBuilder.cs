@@ -33,9 +33,9 @@ namespace Daldalio.Adaxes.Adsi.Exchange.PowerShellApi
 			{
 				mailboxPropertySet = GetMailboxPropertySet();
 				BuildFromMailboxProperties(mailboxPropertySet);
-				if (MailParameters.ExchangeVersion == ADM_EXCHANGE_VERSION.ADM_EXCHANGE_2007)
+				if (MailParameters.ExchangeVersion == ADM_EXCHANGE_VERSION.ADM_EXCHANGE_ONLINE)
 				{
-					// This runs only for ADM_EXCHANGE_12, after the mailbox properties are in
+					// This runs only for Exchange Online, after the mailbox properties are in
 					// place, so that any value it sets is not overwritten.
 					InitEmailAddressPolicyEnabledFromRemoteMailbox();
 				}
