@@ -108,7 +108,7 @@ internal static class MailboxParametersHelper
         MailboxFolderSharingPermissionFlags sharingPermissionFlags)
     {
         // Despite its name this holds the CanViewPrivateItems flag: a delegate without it gets the
-        // private-visible right, with it the owner-reduced right.
+        // plain delegate right, with it the delegate-and-private-events right.
         const MailboxFolderSharingPermissionFlags
             sharingWithoutPrivate = MailboxFolderSharingPermissionFlags.CanViewPrivateItems;
 
