@@ -79,13 +79,13 @@ namespace Daldalio.Adaxes.Adsi.Exchange.PowerShellApi
 
 		public void Reload()
 		{
-			// The directory is read before the trackers reload, so the snapshot can only be older
-			// than the tracker state, never newer. The worst case is one extra stale report, not a
+			// The trackers reload before the directory is read, so the snapshot can only be newer
+			// than the tracker state, never older. The worst case is one extra stale report, not a
 			// missed change.
-			O365TenantInfo[] cacheData = ReadCacheData();
-
 			_scopeItemsChangesTracker.Reload();
 			_tenantChangesTracker.Reload();
+
+			O365TenantInfo[] cacheData = ReadCacheData();
 
 			lock (_cacheDataSyncRoot)
 			{
