@@ -376,5 +376,19 @@ namespace Security.Tests.Server
 
             Assert.Equal("homeMDB", read);
         }
+
+        // Only unified messaging (eum:) addresses are extensions; a custom address stays as it is.
+        [Fact]
+        public void UMExtensionModificationApplier_KeepsCustomAddressAsOrdinary()
+        {
+            var applier = new UMExtensionModificationApplier(() => null, new[] { "SMTP:a@example.com", "x400:c=US;a= ;p=Org" });
+            var apply = typeof(UMExtensionModificationApplier).GetMethod("ApplyModificationsToEmailAddresses")!;
+            object noEdits = Activator.CreateInstance(apply.GetParameters()[0].ParameterType.Assembly
+                .GetType("Daldalio.Adaxes.Adsi.Exchange.AdmExchangeUMProxyAddressModificationCollection")!)!;
+
+            var result = (Array)apply.Invoke(applier, new[] { noEdits })!;
+
+            Assert.Equal(new[] { "SMTP:a@example.com", "x400:c=US;a= ;p=Org" }, result.Cast<object>().Select(x => x.ToString()));
+        }
     }
 }

@@ -64,9 +64,9 @@ internal class UMExtensionModificationApplier : ProxyAddressModificationApplier<
 
     private static bool IsUMExtension(AdmExchangeProxyAddress proxyAddress)
     {
-        // An extension here is any non-primary address of type eATOther; a primary eATOther
-        // address is treated as an ordinary address.
-        return proxyAddress.AddressType == ADM_EXCHANGE_ADDRTYPE_ENUM.ADM_EXCHANGE_ADDRTYPE_CUSTOM
+        // An extension here is any non-primary unified messaging address; a primary one is
+        // treated as an ordinary address.
+        return proxyAddress.AddressType == ADM_EXCHANGE_ADDRTYPE_ENUM.ADM_EXCHANGE_ADDRTYPE_EUM
             && !proxyAddress.IsPrimary;
     }
 }
