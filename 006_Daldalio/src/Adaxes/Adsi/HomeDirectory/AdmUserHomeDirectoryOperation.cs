@@ -117,7 +117,8 @@ namespace Daldalio.Adaxes.Adsi.HomeDirectory
 			{
 				int fileSystemRights = 0;
 
-				// READ is not mapped for the user, so READ alone throws NotSupportedException.
+				if( ( userAccessPermissions & ADM_USERACCESSPERMISSION_ENUM.ADM_USERACCESSPERMISSION_READ ) != 0 )
+					fileSystemRights |= ( int )FileSystemRights.ReadAndExecute;
 				if( ( userAccessPermissions & ADM_USERACCESSPERMISSION_ENUM.ADM_USERACCESSPERMISSION_CHANGE ) != 0 )
 					fileSystemRights |= ( int )FileSystemRights.Modify;
 				if( ( userAccessPermissions & ADM_USERACCESSPERMISSION_ENUM.ADM_USERACCESSPERMISSION_FULL ) != 0 )

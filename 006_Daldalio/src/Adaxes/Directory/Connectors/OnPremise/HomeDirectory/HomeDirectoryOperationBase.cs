@@ -132,9 +132,12 @@ namespace Daldalio.Adaxes.Directory.Connectors.OnPremise.HomeDirectory
 
 			if ( userAccessPermissions != ADM_USERACCESSPERMISSION_ENUM.ADM_USERACCESSPERMISSION_NONE )
 			{
-				// There is no read-only mapping for the user; a value carrying only the read bit
-				// throws NotSupportedException.
 				int rights = 0;
+				if ( ( userAccessPermissions & ADM_USERACCESSPERMISSION_ENUM.ADM_USERACCESSPERMISSION_READ ) != 0 )
+				{
+					rights |= ( int ) FileSystemRights.ReadAndExecute;
+				}
+
 				if ( ( userAccessPermissions & ADM_USERACCESSPERMISSION_ENUM.ADM_USERACCESSPERMISSION_CHANGE ) != 0 )
 				{
 					rights |= ( int ) FileSystemRights.Modify;
