@@ -30,8 +30,7 @@ namespace Daldalio.Adaxes.Adsi.Search
         /// <param name="trackDuplicates">The value of <see cref="TrackDuplicates"/> that will be used.</param>
         /// <param name="clientContext">The original <see cref="ClientContext"/>
         /// to which the browsed object must belong, and by which the security rights of the browsed objects will be determined.
-        /// Can be <see langword="null"/>. If set to <see langword="null"/>, the client context of the application
-        /// (if any) will be used.
+        /// Can be <see langword="null"/> only when <paramref name="pipelined"/> is <see langword="false"/>.
         /// </param>
         /// <param name="pipelined">
         /// <see langword="true"/> to asynchronously populate the search result as the user interacts with it,
