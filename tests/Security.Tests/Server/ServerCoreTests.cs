@@ -131,6 +131,19 @@ namespace Security.Tests.Server
             Assert.Equal(4, info.CorrectIndex(2));
         }
 
+        // Widening the before-count steps over a hidden row that is the first one recorded:
+        // with rows 2 and 3 hidden, one visible row before row 4 is row 1, three rows back.
+        [Fact]
+        public void VlvSearchInfo_CorrectLeftOffset_StepsOverTheFirstHiddenRow()
+        {
+            var infoType = typeof(Daldalio.Adaxes.Adsi.Search.VlvPipelinedSearchResultSource)
+                .GetNestedType("VlvSearchInfo", System.Reflection.BindingFlags.NonPublic)!;
+            var info = (PipelinedSearchInfo)Activator.CreateInstance(infoType)!;
+            info.AddInvisibleElements(new[] { 2, 3 }, 1, 10);
+
+            Assert.Equal(3, infoType.GetMethod("CorrectLeftOffset")!.Invoke(info, new object[] { 4, 1 }));
+        }
+
         // Visio Online needs one of several services; a disabled one listed first does
         // not block the license when a later one is enabled.
         [Fact]

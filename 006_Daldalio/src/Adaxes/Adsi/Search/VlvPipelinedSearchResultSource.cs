@@ -163,7 +163,7 @@ namespace Daldalio.Adaxes.Adsi.Search
                             // A position that is itself hidden moves the edge without paying off a
                             // hidden entry, so the window keeps growing until enough visible slots
                             // are gained.
-                            if (itemBelowIndex > 0 && this.InvisibleItems[itemBelowIndex] == newLeftOffsetIndex)
+                            if (itemBelowIndex >= 0 && this.InvisibleItems[itemBelowIndex] == newLeftOffsetIndex - 1)
                             {
                                 --itemBelowIndex;
                             }
