@@ -124,7 +124,7 @@ namespace Daldalio.Adaxes.Adsi
             // The loop raises min to the highest value any controller reports and lowers max to
             // the lowest, e.g. controllers at 2008 and 2012 give min 2012 and max 2008.
             ADM_DOMAIN_FUNCTIONAL_LEVEL_ENUM minFunctionalLevel = ADM_DOMAIN_FUNCTIONAL_LEVEL_ENUM.ADM_DOMAIN_FUNCTIONAL_LEVEL_2000NATIVE;
-            ADM_DOMAIN_FUNCTIONAL_LEVEL_ENUM maxFunctionalLevel = ADM_DOMAIN_FUNCTIONAL_LEVEL_ENUM.ADM_DOMAIN_FUNCTIONAL_LEVEL_2012;
+            ADM_DOMAIN_FUNCTIONAL_LEVEL_ENUM maxFunctionalLevel = ADM_DOMAIN_FUNCTIONAL_LEVEL_ENUM.ADM_DOMAIN_FUNCTIONAL_LEVEL_2025;
 
             foreach (KeyValuePair<string, ADM_DOMAIN_FUNCTIONAL_LEVEL_ENUM> entry in dcMaxSupportedLevelMap)
             {

@@ -94,9 +94,9 @@ namespace Daldalio.Adaxes.Adsi.Utils
 		{
 			// exclusive
 			var maxLevel = ADM_DOMAIN_FUNCTIONAL_LEVEL_ENUM.ADM_DOMAIN_FUNCTIONAL_LEVEL_2000MIXED;
-			// These start values are inverted bounds, so the first DC value replaces each. With no
-			// DCs they stay inverted and the current level matches neither.
-			var minLevel = ADM_DOMAIN_FUNCTIONAL_LEVEL_ENUM.ADM_DOMAIN_FUNCTIONAL_LEVEL_2012R2;
+			// These start values are inverted bounds (the lowest and the highest level a DC can
+			// report), so the first DC value replaces each.
+			var minLevel = ADM_DOMAIN_FUNCTIONAL_LEVEL_ENUM.ADM_DOMAIN_FUNCTIONAL_LEVEL_2025;
 
 			Dictionary<string, ADM_DOMAIN_FUNCTIONAL_LEVEL_ENUM> dc2MaxSupportedLevelMap = GetDc2MaxSupportedLevelMap(ntdsObjectsDNs);
 			foreach (var kvp in dc2MaxSupportedLevelMap)
