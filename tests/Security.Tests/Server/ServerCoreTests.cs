@@ -403,5 +403,25 @@ namespace Security.Tests.Server
 
             Assert.Equal(new[] { "SMTP:a@example.com", "x400:c=US;a= ;p=Org" }, result.Cast<object>().Select(x => x.ToString()));
         }
+
+        // Clearing an attribute that holds values counts as changing it.
+        [Fact]
+        public void AttributeChangedCondition_CountsClearingHeldValuesAsChange()
+        {
+            var entry = Fake.Of<Daldalio.Adaxes.Interop.Adsi.Cache.IADsPropertyEntry>((m, _) => m.Name switch
+            {
+                "get_Name" => "department",
+                "get_ControlCode" => Daldalio.Adaxes.Interop.Adsi.Cache.ADS_PROPERTY_OPERATION_ENUM.ADS_PROPERTY_CLEAR,
+                _ => null,
+            });
+            var list = Fake.Of<Daldalio.Adaxes.Interop.Adsi.Cache.IAdmPropertyList>((m, _) => m.Name == "Item" ? entry : null);
+            var action = Fake.Of<Daldalio.Adaxes.Interop.Adsi.IAdmSetPropertiesAction>((m, _) => m.Name == "get_PropertyList" ? list : null);
+            var target = Fake.Of<IAdmObject>((m, _) => m.Name == "GetEx" ? new object[] { "Sales" } : null);
+            var command = Fake.Of<ICommand>((m, _) => m.Name == "get_TargetObject" ? target : null);
+            var check = typeof(Daldalio.Adaxes.BusinessRules.AttributeChangedCondition).GetMethod("IsAttributeBeingModified",
+                System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static)!;
+
+            Assert.True((bool)check.Invoke(null, new object[] { "department", action, command })!);
+        }
     }
 }

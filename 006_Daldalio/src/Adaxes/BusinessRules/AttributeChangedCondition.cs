@@ -266,10 +266,10 @@ namespace Daldalio.Adaxes.BusinessRules
 				throw;
 			}
 
-			// Clearing the attribute is deliberately not counted as a change, even if the
-			// attribute held values before.
+			// Clearing the attribute is a change, unless in the Before stage it holds no values.
 			if (entry.ControlCode == ADS_PROPERTY_OPERATION_ENUM.ADS_PROPERTY_CLEAR)
-				return false;
+				return command.ExecutionStage != CommandExecutionStage.NotExecuted ||
+					AdsiHelper.GetAttributeValues<object>(command.TargetObject, entry.Name, false) != null;
 
 			// Only an update in the Before stage can be a no-op, since the target still holds its
 			// old values to compare against. Append, delete and any update seen in a later stage
