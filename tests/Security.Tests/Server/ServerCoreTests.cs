@@ -423,5 +423,19 @@ namespace Security.Tests.Server
 
             Assert.True((bool)check.Invoke(null, new object[] { "department", action, command })!);
         }
+
+        // A not-in location condition whose DN template cannot be bound fails.
+        [Fact]
+        public void LocationCondition_NotInFailsWhenTemplateCannotBeBound()
+        {
+            var condition = new Daldalio.Adaxes.BusinessRules.LocationCondition
+            {
+                IsOperator = Daldalio.Adaxes.Interop.Adsi.BusinessRules.ADM_ISOPERATOR_ENUM.ADM_ISOPERATOR_ISNOT,
+                ContainerDnTemplate = "OU=Sales,DC=example,DC=com",
+            };
+            var target = Fake.Of<IAdmObject>((_, _) => null);
+
+            Assert.False(condition.Test(Fake.Of<ICommand>((m, _) => m.Name == "get_TargetObject" ? target : null)));
+        }
     }
 }

@@ -390,13 +390,15 @@ namespace Daldalio.Adaxes.BusinessRules
          // Compare the GUID of the container object the target object is 
          // located in with the GUID of the container.
          object[] containersTarget;
-         // An empty cached GUID means no container was set or it could not be resolved; the object
-         // then counts as outside every container, so only ADM_ISNOT passes. The empty GUID is
-         // cached too, so a failed lookup is not retried for this instance.
+         // An empty cached GUID means no container was set or it does not exist; the object then
+         // counts as outside every container, so only ADM_ISNOT passes. A DN template that could
+         // not be bound fails the condition. The empty GUID is cached too, so a failed lookup is
+         // not retried for this instance.
          byte[] containerGuid = cachedContainerGuid.Value.ToByteArray ();
          if (cachedContainerGuid.Value == System.Guid.Empty)
          {
-            return IsOperator == ADM_ISOPERATOR_ENUM.ADM_ISOPERATOR_ISNOT;
+            return IsOperator == ADM_ISOPERATOR_ENUM.ADM_ISOPERATOR_ISNOT &&
+               string.IsNullOrEmpty (ContainerDnTemplate);
          }
          try
          {
