@@ -437,5 +437,17 @@ namespace Security.Tests.Server
 
             Assert.False(condition.Test(Fake.Of<ICommand>((m, _) => m.Name == "get_TargetObject" ? target : null)));
         }
+
+        // Objects excluded from one members search stay out of the rule's own criteria.
+        [Fact]
+        public void BusinessUnitQueryRule_KeepsExclusionOffRuleCriteria()
+        {
+            var rule = new Daldalio.Adaxes.BusinessUnits.BusinessUnitQueryRule(null!, null!, null!, false);
+
+            Record.Exception(() => ((Daldalio.Adaxes.BusinessUnits.IBusinessUnitMembersSearchResultSourceProvider)rule)
+                .GetMembersSearchResultSource(null!, new System.Collections.Generic.HashSet<Guid> { Guid.NewGuid() }, null!));
+
+            Assert.Null(rule.GetCriteriaForSearch().PostFilter);
+        }
     }
 }

@@ -602,8 +602,8 @@ namespace Daldalio.Adaxes.BusinessUnits
 
 			if (objectsToExclude != null && objectsToExclude.Count > 0)
 			{
-				// The post filter is set on the criteria returned by GetCriteriaForSearch, which
-				// may be the cached resolved instance, so it stays on that cached object.
+				// The post filter is set on a copy, so the cached resolved criteria stays without it.
+				searchParameters.Criteria = searchParameters.Criteria.Clone();
 				searchParameters.Criteria.PostFilter = new ExcludeObjectsCriteriaPostFilter(objectsToExclude);
 			}
 
