@@ -692,8 +692,10 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions
             {
                 string targetContainerName = this.GetTargetContainerName(context);
                 // An empty name means the container is missing, was deleted, or could not be
-                // resolved. In that case the text shows "not available" instead of an empty slot.
-                if (string.IsNullOrEmpty(targetContainerName))
+                // resolved. In that case the text shows "not available" instead of an empty slot,
+                // and the container is not bound again for the related objects below.
+                bool targetContainerFound = !string.IsNullOrEmpty(targetContainerName);
+                if (!targetContainerFound)
                 {
                     targetContainerName = context.Formatter.EnclosePropertyValue(Strings.NotAvailable);
                 }
@@ -719,7 +721,7 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions
 
                 if (context.RelatedObjectShouldBeAdded)
                 {
-                    if (this.TargetContainer != null)
+                    if (targetContainerFound && this.TargetContainer != null)
                     {
                         context.ResultBuilder.AddRelatedObject((IAdmObject)this.TargetContainer, RelatedObjectType.NewLocation);
                     }
