@@ -449,5 +449,26 @@ namespace Security.Tests.Server
 
             Assert.Null(rule.GetCriteriaForSearch().PostFilter);
         }
+
+        // A false cannot-change-password is left out of the command for an LDAP target only;
+        // the action keeps it for a later target of another directory type.
+        [Fact]
+        public void SetAccountOptionsAction_KeepsCannotChangePasswordAfterLdapTarget()
+        {
+            var action = new SetAccountOptionsAction(new ClientContext(), false);
+            ((Daldalio.Adaxes.Interop.Adsi.Cache.IADsPropertyList)action.PropertyList).PutPropertyItem(new AdsPropertyEntry
+            {
+                Name = "adm-CanNotChangePassword",
+                ADsType = Daldalio.Adaxes.Interop.Adsi.Cache.ADSTYPEENUM.ADSTYPE_BOOLEAN,
+                ControlCode = Daldalio.Adaxes.Interop.Adsi.Cache.ADS_PROPERTY_OPERATION_ENUM.ADS_PROPERTY_UPDATE,
+                Values = new object[] { new AdsPropertyValue { Boolean = 0 } },
+            });
+            var ldapUser = Fake.Of<IAdmObject>((m, _) => m.Name == "get_DirectoryType" ? Daldalio.Adaxes.Directory.DirectoryType.OnPremise : null);
+
+            ICommand command = action.ToCommand(ldapUser, CommandSender.Client, new ClientContext());
+
+            Assert.Equal(0, ((SetAccountOptionsAction)command.Action).PropertyList.PropertyCount);
+            Assert.Equal(1, action.PropertyList.PropertyCount);
+        }
     }
 }

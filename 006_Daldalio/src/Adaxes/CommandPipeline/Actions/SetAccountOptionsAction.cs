@@ -47,8 +47,8 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions
 		public override ICommand ToCommand(IAdmTop targetObject, CommandSender sender, ClientContext context)
 		{
 			// Only for LDAP objects: a pending update that sets adm-CanNotChangePassword to false
-			// is dropped from the list before the command is built, so that value is never sent.
-			// Other operations, a true value or an unreadable value are kept.
+			// is dropped from the command's list, so that value is never sent. Other operations, a
+			// true value or an unreadable value are kept.
 			if (targetObject.DirectoryType == DirectoryType.OnPremise)
 			{
 				if (this.AdmPropertyList.ContainsEntry("adm-CanNotChangePassword"))
@@ -59,9 +59,13 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions
 						AdsPropertyEntry.TryExtractValue(entry, out value) &&
 						value == false)
 					{
-						// This changes the action's own property list, so the reset stays in
-						// effect for later calls on the same instance.
-						this.AdmPropertyList.ResetPropertyItem("adm-CanNotChangePassword");
+						// The command gets a copy of the action with its own list, so the action
+						// keeps the entry for later targets of other directory types.
+						SetAccountOptionsAction copy = (SetAccountOptionsAction)this.MemberwiseClone(false);
+						copy.AdmPropertyList = this.CreatePropertyList();
+						this.AdmPropertyList.CopyTo(copy.AdmPropertyList);
+						copy.AdmPropertyList.ResetPropertyItem("adm-CanNotChangePassword");
+						return copy.ToCommand(targetObject, sender, context);
 					}
 				}
 			}
