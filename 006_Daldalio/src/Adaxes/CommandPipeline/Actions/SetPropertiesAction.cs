@@ -1088,7 +1088,8 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions
 				if (values.Length == 0)
 					return values;
 				// Only DN-syntax attributes are rewritten. Values given as <GUID=...> or <SID=...>
-				// are bound and replaced by the object's DN, so references show readable names.
+				// are bound and replaced by the object's DN, so references show readable names. A
+				// reference to an object that does not exist is kept as it is.
 				var attributeType = ((IDirectorySchema)ServiceDirectorySchemaProvider.Schema).TryGetAttributeType(propertyEntry.Name);
 				if (attributeType == null)
 					return values;
@@ -1114,8 +1115,8 @@ namespace Daldalio.Adaxes.CommandPipeline.Actions
 						catch (COMException ex)
 						{
 							if (ex.ErrorCode != ComHresult.FromWin32(ComHresult.ERROR_DS_NO_SUCH_OBJECT))
-								resultValues[i] = val;
-							throw;
+								throw;
+							resultValues[i] = val;
 						}
 					}
 					else
