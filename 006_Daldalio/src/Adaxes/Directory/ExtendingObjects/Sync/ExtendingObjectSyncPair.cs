@@ -117,7 +117,7 @@ namespace Daldalio.Adaxes.Directory.ExtendingObjects.Sync
 
             var criteria = new CompoundCriteriaItem
             {
-                LogicalOperator = LogicalOperator.Or,
+                LogicalOperator = LogicalOperator.And,
                 Items = { SimpleCriteriaItem.CombineWithOr("adm-ExtendingObjectSyncIds", syncIds) }
             };
 
