@@ -133,11 +133,11 @@ namespace Daldalio.Adaxes.Directory.ExtendingObjects.Sync
                 // GetDirectoryType treats an empty value as on-premises.
                 criteria.Add(new CompoundCriteriaItem()
                 {
-                    LogicalOperator = LogicalOperator.And,
+                    LogicalOperator = LogicalOperator.Or,
                     Items =
                     {
                         SimpleCriteriaItem.CreateEqual("adm-DirectoryType", (int)DirectoryType.OnPremise),
-                        SimpleCriteriaItem.CreateEmpty("adm-DirectoryType", isEmpty: false)
+                        SimpleCriteriaItem.CreateEmpty("adm-DirectoryType", isEmpty: true)
                     }
                 });
             }
