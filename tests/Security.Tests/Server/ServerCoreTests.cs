@@ -470,5 +470,20 @@ namespace Security.Tests.Server
             Assert.Equal(0, ((SetAccountOptionsAction)command.Action).PropertyList.PropertyCount);
             Assert.Equal(1, action.PropertyList.PropertyCount);
         }
+
+        // An integer member narrower than int is written to an Int32 or string attribute and read
+        // back as its own type.
+        [Fact]
+        public void DataTypeConvertor_WritesAndReadsUInt16()
+        {
+            var convertor = Daldalio.Adaxes.Directory.Serialization.DataTypeConvertor.GetConvertor(typeof(ushort), null!);
+            var int32 = Daldalio.Adaxes.Directory.Schema.SyntaxType.Int32;
+            var text = Daldalio.Adaxes.Directory.Schema.SyntaxType.String;
+
+            Assert.Equal(new object[] { 7 }, convertor.ConvertToDirectoryType((ushort)7, int32));
+            Assert.Equal(new object[] { "7" }, convertor.ConvertToDirectoryType((ushort)7, text));
+            Assert.Equal((ushort)7, convertor.ConvertFromDirectoryType(new object[] { 7 }, int32));
+            Assert.Equal((ushort)7, convertor.ConvertFromDirectoryType(new object[] { "7" }, text));
+        }
     }
 }

@@ -431,11 +431,11 @@ namespace Daldalio.Adaxes.Directory.Serialization
 				switch (syntax.GetBaseSyntax())
 				{
 					case SyntaxType.String:
-						replacedValue = ((int)value).ToString(CultureInfo.InvariantCulture);
+						replacedValue = Convert.ToString(value, CultureInfo.InvariantCulture);
 						break;
 
 					case SyntaxType.Int32:
-						replacedValue = (int)value;
+						replacedValue = Convert.ToInt32(value, CultureInfo.InvariantCulture);
 						break;
 
 					case SyntaxType.Binary:
@@ -458,10 +458,10 @@ namespace Daldalio.Adaxes.Directory.Serialization
 				switch (syntax.GetBaseSyntax())
 				{
 					case SyntaxType.String:
-						return int.Parse((string)values[0], CultureInfo.InvariantCulture);
+						return Convert.ChangeType((string)values[0], intType, CultureInfo.InvariantCulture);
 
 					case SyntaxType.Int32:
-						return values[0];
+						return Convert.ChangeType(values[0], intType, CultureInfo.InvariantCulture);
 
 					case SyntaxType.Binary:
 						return Deserialize((byte[])values[0]);
