@@ -485,5 +485,23 @@ namespace Security.Tests.Server
             Assert.Equal((ushort)7, convertor.ConvertFromDirectoryType(new object[] { 7 }, int32));
             Assert.Equal((ushort)7, convertor.ConvertFromDirectoryType(new object[] { "7" }, text));
         }
+
+        // Log records can be read sorted by result.
+        [Fact]
+        public void SQLiteAccessProvider_ReadsRecordsSortedByResult()
+        {
+            // The host name comes from a Windows call; the cached value stands in for it.
+            typeof(AdaxesEnvironment).GetField("currentComputerDnsFullyQualifiedName",
+                System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static)!.SetValue(null, "host.example");
+            var provider = new Daldalio.Adaxes.Logging.SQLiteAccessProvider();
+            var search = new Daldalio.Adaxes.Logging.SearchParams
+            {
+                Sort = new Daldalio.Adaxes.Logging.AdmSortOptions(
+                    Daldalio.Adaxes.Interop.Adsi.Logging.ADM_SORTPROPERTYNAME_ENUM.ADM_SORTPROPERTYNAME_RESULT,
+                    Daldalio.Adaxes.Interop.Adsi.Logging.ADM_SORTDIRECTION_ENUM.ADM_SORTDIRECTION_ASCENDING),
+            };
+
+            Assert.NotNull(provider.GetRecords(search, 0));
+        }
     }
 }

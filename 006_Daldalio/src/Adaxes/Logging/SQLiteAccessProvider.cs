@@ -196,7 +196,7 @@ namespace Daldalio.Adaxes.Logging
                     sortColumn = "OperationCommandSender";
                     break;
                 case ADM_SORTPROPERTYNAME_ENUM.ADM_SORTPROPERTYNAME_RESULT:
-                    sortColumn = "OperationResult";
+                    sortColumn = "OpeartionState";
                     break;
                 case ADM_SORTPROPERTYNAME_ENUM.ADM_SORTPROPERTYNAME_INITIATOR:
                     sortColumn = "InitiatorName";
