@@ -503,5 +503,15 @@ namespace Security.Tests.Server
 
             Assert.NotNull(provider.GetRecords(search, 0));
         }
+
+        // A local facility is sent with its standard code: Local0 and Warning give priority 132.
+        [Fact]
+        public void SyslogMessage_SendsLocal0WithStandardPriority()
+        {
+            var message = new Daldalio.Adaxes.Logging.Syslog.SyslogMessage(
+                Daldalio.Adaxes.Logging.Syslog.SyslogFacilities.Local0, 4, new DateTime(2024, 1, 2), "host", "tag", "text");
+
+            Assert.StartsWith("<132>", System.Text.Encoding.ASCII.GetString(message.ToSyslogFormat(0, System.Text.Encoding.ASCII)));
+        }
     }
 }

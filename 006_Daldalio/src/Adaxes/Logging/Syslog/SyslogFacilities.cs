@@ -6,7 +6,7 @@ namespace Daldalio.Adaxes.Logging.Syslog;
 internal static class SyslogFacilities
 {
 	/// <summary>
-	/// Codes 0 to 9 follow the standard syslog facility numbering.
+	/// The codes follow the standard syslog facility numbering (RFC 3164).
 	/// </summary>
 	public const int Kernel = 0;
 	public const int User = 1;
@@ -19,16 +19,12 @@ internal static class SyslogFacilities
 	public const int UUCP = 8;
 	public const int Cron = 9;
 
-	/// <summary>
-	/// Local0 to Local7 are numbered 10 to 17 here, not 16 to 23 as in the syslog standard, so
-	/// numbers sent on the wire depend on this table.
-	/// </summary>
-	public const int Local0 = 10;
-	public const int Local1 = 11;
-	public const int Local2 = 12;
-	public const int Local3 = 13;
-	public const int Local4 = 14;
-	public const int Local5 = 15;
-	public const int Local6 = 16;
-	public const int Local7 = 17;
+	public const int Local0 = 16;
+	public const int Local1 = 17;
+	public const int Local2 = 18;
+	public const int Local3 = 19;
+	public const int Local4 = 20;
+	public const int Local5 = 21;
+	public const int Local6 = 22;
+	public const int Local7 = 23;
 }
