@@ -513,5 +513,15 @@ namespace Security.Tests.Server
 
             Assert.StartsWith("<132>", System.Text.Encoding.ASCII.GetString(message.ToSyslogFormat(0, System.Text.Encoding.ASCII)));
         }
+
+        // A date parameter given as an ordinary date string is checked against its bounds.
+        [Fact]
+        public void DateTimeParameter_ChecksDateStringAgainstMaxDate()
+        {
+            var parameter = new Daldalio.Adaxes.Parameters.AdmParameterDateTime { DisplayName = "Until", MaxDate = "2000-01-01" };
+
+            Assert.Throws<Daldalio.Adaxes.Parameters.InvalidParameterValueException>(() =>
+                parameter.ValueToString("2030-01-01", Daldalio.Adaxes.Interop.Adsi.ADM_VALUETARGET_ENUM.ADM_VALUETARGET_REGULAR));
+        }
     }
 }

@@ -105,8 +105,8 @@ namespace Daldalio.Adaxes.Parameters
         /// <returns>Value to use.</returns>
         public override string ValueToString(object valueArg, ADM_VALUETARGET_ENUM valueTargetArg)
         {
-            // A non-empty string is passed through unchecked: it is only escaped for LDAP, with no
-            // MinDate or MaxDate check and no date conversion.
+            // A string holding value references is passed through unchecked: it is only escaped
+            // for LDAP, with no MinDate or MaxDate check and no date conversion.
             string strVal = valueArg as string;
 
             if (valueArg == null || (strVal != null && strVal == string.Empty))
@@ -115,7 +115,7 @@ namespace Daldalio.Adaxes.Parameters
                     ParameterStrings.ErrorParamValueCannotBeEmptyTemplate, this.DisplayName));
             }
 
-            if (!string.IsNullOrEmpty(strVal))
+            if (ValueReferenceExpression.ContainsValueReferences(strVal))
             {
                 switch (valueTargetArg)
                 {
