@@ -290,19 +290,19 @@ namespace Daldalio.Adaxes.Parameters
             string minDateStr = MinDate as string;
             if ( !string.IsNullOrEmpty(minDateStr) )
             {
-                resolvedParameter.MinDate = (string) ResolveValueReferenceInDateParameterConfig(minDateStr, contextFactory, null, warningsList);
+                resolvedParameter.MinDate = ResolveValueReferenceInDateParameterConfig(minDateStr, contextFactory, null, warningsList);
             }
 
             string maxDateStr = MaxDate as string;
             if ( !string.IsNullOrEmpty(maxDateStr) )
             {
-                resolvedParameter.MaxDate = (string) ResolveValueReferenceInDateParameterConfig(maxDateStr, contextFactory, null, warningsList);
+                resolvedParameter.MaxDate = ResolveValueReferenceInDateParameterConfig(maxDateStr, contextFactory, null, warningsList);
             }
 
             string defaultValue = DefaultValue as string;
             if ( !string.IsNullOrEmpty(defaultValue) )
             {
-                resolvedParameter.DefaultValue = (string) ResolveValueReferenceInDateParameterConfig(defaultValue, contextFactory, null, warningsList);
+                resolvedParameter.DefaultValue = ResolveValueReferenceInDateParameterConfig(defaultValue, contextFactory, null, warningsList);
             }
 
             if (warningsList.Count > 0)
