@@ -514,6 +514,24 @@ namespace Security.Tests.Server
             Assert.StartsWith("<132>", System.Text.Encoding.ASCII.GetString(message.ToSyslogFormat(0, System.Text.Encoding.ASCII)));
         }
 
+        // Legacy criteria: all types with a condition, plus users and groups with none of their own.
+        [Fact]
+        public void CriteriaSettings_LegacyAllTypesWithTwoTypesMatchesEachType()
+        {
+            var legacy = new Daldalio.Adaxes.Directory.Criteria.Criteria()
+                .AddType("*", new Daldalio.Adaxes.Directory.Criteria.SimpleCriteriaItem { Property = "department", Values = { "IT" } })
+                .AddType("user")
+                .AddType("group");
+            var settings = new CriteriaSettings();
+
+            settings.FromCriteria(legacy);
+
+            var item = settings.Default.Item;
+            Assert.Equal(Daldalio.Adaxes.Directory.Criteria.LogicalOperator.Or, item.LogicalOperator);
+            Assert.Equal(new[] { "user", "group" }, item.Items.OfType<Daldalio.Adaxes.Directory.Criteria.SimpleCriteriaItem>()
+                .Where(i => i.Operator == "eq").Select(i => (string)i.Values[0]));
+        }
+
         // A date parameter given as an ordinary date string is checked against its bounds.
         [Fact]
         public void DateTimeParameter_ChecksDateStringAgainstMaxDate()

@@ -176,15 +176,27 @@ namespace Daldalio.Adaxes.Management.WebInterface.Common
                 Specific = null;
             } else if (allTypesCriteria != null)
             {
-                // The all-types criteria is ANDed with one clause per specific type. Each clause
-                // is either "object type equals T" or "object type equals T OR T's criteria". For
-                // example, all-types A with user→U and group with no criteria gives A AND
-                // (type=user OR U) AND (type=group).
+                // The all-types criteria, limited to objects of none of the specific types, is
+                // ORed with one clause per specific type. Each clause is either "object type
+                // equals T" or "object type equals T AND T's criteria". For example, all-types A
+                // with user→U and group with no criteria gives (A AND type not user or group) OR
+                // (type=user AND U) OR (type=group).
                 var patches = new CompoundCriteriaItem
+                {
+                    LogicalOperator = LogicalOperator.Or
+                };
+                var otherTypes = new CompoundCriteriaItem
                 {
                     LogicalOperator = LogicalOperator.And
                 };
-                patches.Add(allTypesCriteria);
+                otherTypes.Add(allTypesCriteria);
+                otherTypes.Add(new SimpleCriteriaItem
+                {
+                    Property = "adm-SearchAttrObjectType",
+                    Operator = "ne",
+                    ValueLogicalOperator = LogicalOperator.And,
+                }.AddValues(specificTypesCriteria.Keys));
+                patches.Add(otherTypes);
                 foreach (KeyValuePair<string, CompoundCriteriaItem> pair in specificTypesCriteria)
                 {
                     var expression = new SimpleCriteriaItem
@@ -194,12 +206,12 @@ namespace Daldalio.Adaxes.Management.WebInterface.Common
                         Values = { pair.Key },
                     };
                     // A null criteria or one with no items becomes a bare type-equality test with
-                    // no OR group.
+                    // no AND group.
                     if (pair.Value?.Items.Count > 0)
                     {
                         var result = new CompoundCriteriaItem
                         {
-                            LogicalOperator = LogicalOperator.Or
+                            LogicalOperator = LogicalOperator.And
                         };
                         result.Add(expression);
                         result.Add(pair.Value);
