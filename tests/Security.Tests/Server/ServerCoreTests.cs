@@ -514,6 +514,18 @@ namespace Security.Tests.Server
             Assert.StartsWith("<132>", System.Text.Encoding.ASCII.GetString(message.ToSyslogFormat(0, System.Text.Encoding.ASCII)));
         }
 
+        // Web interface reset-MFA settings are stored in the same element as the other actions' ones.
+        [Fact]
+        public void ResetMfaWebAction_WritesCustomizationInSchemaElement()
+        {
+            var element = (System.Xml.Serialization.XmlElementAttribute)Attribute.GetCustomAttribute(
+                typeof(Daldalio.Adaxes.Management.WebInterface.Actions.ResetMfaAction).GetProperty("ParametersCustomization")!,
+                typeof(System.Xml.Serialization.XmlElementAttribute))!;
+
+            Assert.Equal("parametersCustomization", element?.ElementName);
+            Assert.Equal(Daldalio.Adaxes.Management.AdaxesXml.NamespaceUri, element?.Namespace);
+        }
+
         // Legacy criteria: all types with a condition, plus users and groups with none of their own.
         [Fact]
         public void CriteriaSettings_LegacyAllTypesWithTwoTypesMatchesEachType()

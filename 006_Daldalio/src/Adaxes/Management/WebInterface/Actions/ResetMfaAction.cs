@@ -16,9 +16,10 @@ namespace Daldalio.Adaxes.Management.WebInterface.Actions
 	public class ResetMfaAction : TargetObjectAction
 	{
 		/// <summary>
-		/// This public property has no XmlIgnore, so XmlSerializer writes it under its own name.
+		/// Written to XML as the parametersCustomization element, as in the other actions.
 		/// Assigning null yields an empty customization, so it is never null.
 		/// </summary>
+		[XmlElement("parametersCustomization", Namespace = AdaxesXml.NamespaceUri)]
 		public ResetMfaSettingsCustomization ParametersCustomization
 		{
 			get { return parametersCustomization; }
