@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Concurrent;
 using System.Collections.Generic;
 using Daldalio.Adaxes.Adsi;
 using Daldalio.Adaxes.Utils;
@@ -28,7 +29,7 @@ namespace Daldalio.Adaxes.Remoting
 		/// </summary>
 		private readonly ISponsor sponsor = new DummySponsor(TimeSpan.FromMinutes(1));
 		private readonly DateTime whenCreated = DateTime.UtcNow;
-		private readonly IDictionary<Sid, string> logons = new Dictionary<Sid, string>();
+		private readonly IDictionary<Sid, string> logons = new ConcurrentDictionary<Sid, string>();
 
 		private ILease selfLease;
 
