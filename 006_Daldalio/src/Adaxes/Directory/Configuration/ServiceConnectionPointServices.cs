@@ -191,10 +191,10 @@ namespace Daldalio.Adaxes.Directory.Configuration
 			NetworkCredential credential,
 			bool removeFromAllServices)
 		{
-			using (ServiceConnectionPointManager scpManager = new ServiceConnectionPointManager(
-				Directory.Connectors.OnPremise.DirectoryIdentifierPortResolver.Resolve(managedDomain.Name), credential, LocatorFlags.WriteableRequired))
+			try
 			{
-				try
+				using (ServiceConnectionPointManager scpManager = new ServiceConnectionPointManager(
+					Directory.Connectors.OnPremise.DirectoryIdentifierPortResolver.Resolve(managedDomain.Name), credential, LocatorFlags.WriteableRequired))
 				{
 					// Find the target service scp.
 					IList<ServiceConnectionPoint> targetScps;
@@ -233,10 +233,10 @@ namespace Daldalio.Adaxes.Directory.Configuration
 						}
 					}
 				}
-				catch (Exception ex)
-				{
-					Logger.Log(1102, managedDomain.Name, new LogMessageOptions { Exception = ex });
-				}
+			}
+			catch (Exception ex)
+			{
+				Logger.Log(1102, managedDomain.Name, new LogMessageOptions { Exception = ex });
 			}
 		}
 
