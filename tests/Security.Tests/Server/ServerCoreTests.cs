@@ -1,6 +1,8 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Reflection;
+using System.Runtime.CompilerServices;
 using System.Runtime.InteropServices;
 using System.Xml;
 using Daldalio.Adaxes;
@@ -553,5 +555,34 @@ namespace Security.Tests.Server
             Assert.Throws<Daldalio.Adaxes.Parameters.InvalidParameterValueException>(() =>
                 parameter.ValueToString("2030-01-01", Daldalio.Adaxes.Interop.Adsi.ADM_VALUETARGET_ENUM.ADM_VALUETARGET_REGULAR));
         }
+
+        // Schema refresh: a second cached server named after the forest still gets a slot, so
+        // no null is left at the end of the sorted list.
+        [Fact]
+        public void OnPremiseServerInfoFactory_SortKeepsSecondForestNamedServer()
+        {
+            const BindingFlags Private = BindingFlags.NonPublic | BindingFlags.Instance;
+            var rootDseType = typeof(Daldalio.Adaxes.Directory.ServerInfo.NtdsRootDse);
+            object rootDse = RuntimeHelpers.GetUninitializedObject(rootDseType);
+            rootDseType.GetField("supportedCapabilities", Private)!.SetValue(rootDse, new[] { "1.2.840.113556.1.4.800" });
+            rootDseType.GetField("rootDomainNamingContext", Private)!.SetValue(rootDse, "DC=corp,DC=local");
+            rootDseType.GetField("defaultNamingContext", Private)!.SetValue(rootDse, "DC=corp,DC=local");
+            var infoType = typeof(Daldalio.Adaxes.Directory.Connectors.OnPremise.NtdsServerInfo);
+            var infos = new System.Collections.Generic.List<Daldalio.Adaxes.Directory.Connectors.OnPremise.NtdsServerInfo>();
+            foreach (string server in new[] { "corp.local", "corp.local:389" })
+            {
+                var id = new Daldalio.Adaxes.Directory.ServerInfo.NtdsDirectoryIdentifier(server);
+                var info = (Daldalio.Adaxes.Directory.Connectors.OnPremise.NtdsServerInfo)RuntimeHelpers.GetUninitializedObject(infoType);
+                infoType.GetField("directoryId", Private)!.SetValue(info, id);
+                infoType.GetField("rootDse", Private)!.SetValue(info, Activator.CreateInstance(infoType.GetNestedType("OnPremiseDirectoryRootDse", BindingFlags.NonPublic)!, rootDse, id));
+                infos.Add(info);
+            }
+
+            var sorted = (Array)typeof(Daldalio.Adaxes.Directory.Connectors.OnPremise.OnPremiseServerInfoFactory)
+                .GetMethod("SortServerInfos", BindingFlags.NonPublic | BindingFlags.Static)!.Invoke(null, new object[] { infos })!;
+
+            Assert.DoesNotContain(null, sorted.Cast<object?>());
+        }
+
     }
 }

@@ -782,8 +782,8 @@ internal static class OnPremiseServerInfoFactory
                 if (rootServerInfo == null)
                 {
                     rootServerInfo = currInfo;
+                    continue;
                 }
-                continue;
             }
 
             if (StringComparer.OrdinalIgnoreCase.Equals(directoryServerName, currInfo.DomainName))
