@@ -584,5 +584,33 @@ namespace Security.Tests.Server
             Assert.DoesNotContain(null, sorted.Cast<object?>());
         }
 
+        // A negated two-flag bitwise userAccountControl test means "not all flags set", so the
+        // cleared flags are joined with Or.
+        [Fact]
+        public void AccountOptionsDetector_NegatedBitAndOfTwoFlagsJoinsWithOr()
+        {
+            var uac = (Daldalio.Adaxes.Directory.Schema.AttributeType)RuntimeHelpers.GetUninitializedObject(typeof(Daldalio.Adaxes.Directory.Schema.AttributeType));
+            typeof(Daldalio.Adaxes.Directory.Schema.AttributeType).GetField("syntax", BindingFlags.NonPublic | BindingFlags.Instance)!
+                .SetValue(uac, Daldalio.Adaxes.Directory.Schema.Syntax.GetSyntax(Daldalio.Adaxes.Directory.Schema.SyntaxType.Int32));
+            var schema = Fake.Of<Daldalio.Adaxes.Directory.Schema.IServiceDirectorySchema>((m, _) => m.Name == "TryGetAttributeType" ? uac : null);
+            var service = Fake.Of<Daldalio.Adaxes.Interop.Adsi.PersistentObjects.IAdmServiceContext>((m, _) => m.Name == "get_Schema" ? schema : null);
+
+            // (&(userAccountControl=*)(!(userAccountControl:1.2.840.113556.1.4.803:=65538))), built
+            // as a tree: the string parser needs Windows.
+            var componentType = typeof(Daldalio.Adaxes.Utils.TreeNode<>).Assembly.GetType("Daldalio.Adaxes.Ldap.Filter.LdapFilterComponent")!;
+            var treeType = typeof(Daldalio.Adaxes.Utils.TreeNode<>).MakeGenericType(componentType);
+            object Component(string name, params object[] args) => componentType.GetMethod(name, args.Select(a => a.GetType()).ToArray())!.Invoke(null, args)!;
+            object Add(object parent, object child) => treeType.GetMethod("CreateAndAddAsChild")!.Invoke(parent, new[] { child })!;
+            object root = treeType.GetMethod("CreateRootNode")!.Invoke(null, new[] { Component("CreateAndComponent") })!;
+            Add(root, Component("CreatePresentComponent", "userAccountControl"));
+            Add(Add(root, Component("CreateNotComponent")), Component("CreateExtensibleMatchComponent", "userAccountControl", false, "1.2.840.113556.1.4.803", "65538"));
+            var parser = typeof(Daldalio.Adaxes.Directory.Criteria.CriteriaParsing.CriteriaParser);
+            object tree = parser.GetMethod("ConvertTree", BindingFlags.NonPublic | BindingFlags.Static)!.Invoke(null, new[] { root, null })!;
+
+            var criteria = (Daldalio.Adaxes.Directory.Criteria.Criteria)typeof(Daldalio.Adaxes.Directory.Criteria.CriteriaParsing.PatternDetection.AccountOptionsDetector)
+                .GetMethod("DetectDirectly")!.Invoke(null, new[] { tree, new Daldalio.Adaxes.Directory.Criteria.CriteriaParsing.CriteriaParsingContext(false, false, service) })!;
+
+            Assert.Equal(Daldalio.Adaxes.Directory.Criteria.LogicalOperator.Or, criteria["*"].LogicalOperator);
+        }
     }
 }

@@ -74,20 +74,20 @@ internal static class AccountOptionsDetector
             true, LogicalOperator.Or);
         patterns.Add(pattern);
 
-        // Negated AND: not all flags are set; matched flags become false and are still joined with
-        // And as in the source filter.
+        // Negated AND: not all flags are set; matched flags become false and, the negation
+        // swapping the operator, are joined with Or (negated OR: none is set, joined with And).
         var treeNode2 = TreeNode<LdapFilterComponent>.CreateRootNode(LdapFilterComponent.CreateNotComponent());
         treeNode2.CreateAndAddAsChild(bitAndMatchFilter);
 
         pattern = new AccountOptionsPattern(new PatternInfo(treeNode2),
-            false, LogicalOperator.And);
+            false, LogicalOperator.Or);
         patterns.Add(pattern);
 
         var treeNode3 = TreeNode<LdapFilterComponent>.CreateRootNode(LdapFilterComponent.CreateNotComponent());
         treeNode3.CreateAndAddAsChild(bitOrMatchFilter);
 
         pattern = new AccountOptionsPattern(new PatternInfo(treeNode3),
-            false, LogicalOperator.Or);
+            false, LogicalOperator.And);
         patterns.Add(pattern);
 
         // Same as the negated forms, but additionally requiring the attribute to be present, so
@@ -97,7 +97,7 @@ internal static class AccountOptionsDetector
         treeNode4.CreateAndAddAsChild(LdapFilterComponent.CreateNotComponent()).CreateAndAddAsChild(bitAndMatchFilter);
 
         pattern = new AccountOptionsPattern(new PatternInfo(treeNode4),
-            false, LogicalOperator.And);
+            false, LogicalOperator.Or);
         patterns.Add(pattern);
 
         var treeNode5 = TreeNode<LdapFilterComponent>.CreateRootNode(LdapFilterComponent.CreateAndComponent());
@@ -105,7 +105,7 @@ internal static class AccountOptionsDetector
         treeNode5.CreateAndAddAsChild(LdapFilterComponent.CreateNotComponent()).CreateAndAddAsChild(bitOrMatchFilter);
 
         pattern = new AccountOptionsPattern(new PatternInfo(treeNode5),
-            false, LogicalOperator.Or);
+            false, LogicalOperator.And);
         patterns.Add(pattern);
 
         // Sorting after all patterns are added decides match priority; adding a pattern later
