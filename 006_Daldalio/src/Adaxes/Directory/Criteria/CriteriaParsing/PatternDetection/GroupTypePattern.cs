@@ -25,8 +25,7 @@ namespace Daldalio.Adaxes.Directory.Criteria.CriteriaParsing.PatternDetection
 		/// <summary>
 		/// Returns the node itself when nothing changes, and a new node with the same parent when
 		/// the value or rule is rewritten; the original node is never edited. Only groupType
-		/// equality nodes with the bitwise AND matching type and one of the two bitwise rules are
-		/// considered.
+		/// extensible match nodes with one of the two bitwise rules are considered.
 		/// </summary>
 		public static TreeNode<LdapFilterComponent> PrepareFilter(TreeNode<LdapFilterComponent> node)
 		{
