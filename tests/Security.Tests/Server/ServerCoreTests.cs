@@ -488,24 +488,6 @@ namespace Security.Tests.Server
             Assert.Equal((ushort)7, convertor.ConvertFromDirectoryType(new object[] { "7" }, text));
         }
 
-        // Log records can be read sorted by result.
-        [Fact]
-        public void SQLiteAccessProvider_ReadsRecordsSortedByResult()
-        {
-            // The host name comes from a Windows call; the cached value stands in for it.
-            typeof(AdaxesEnvironment).GetField("currentComputerDnsFullyQualifiedName",
-                System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static)!.SetValue(null, "host.example");
-            var provider = new Daldalio.Adaxes.Logging.SQLiteAccessProvider();
-            var search = new Daldalio.Adaxes.Logging.SearchParams
-            {
-                Sort = new Daldalio.Adaxes.Logging.AdmSortOptions(
-                    Daldalio.Adaxes.Interop.Adsi.Logging.ADM_SORTPROPERTYNAME_ENUM.ADM_SORTPROPERTYNAME_RESULT,
-                    Daldalio.Adaxes.Interop.Adsi.Logging.ADM_SORTDIRECTION_ENUM.ADM_SORTDIRECTION_ASCENDING),
-            };
-
-            Assert.NotNull(provider.GetRecords(search, 0));
-        }
-
         // A local facility is sent with its standard code: Local0 and Warning give priority 132.
         [Fact]
         public void SyslogMessage_SendsLocal0WithStandardPriority()
@@ -611,6 +593,39 @@ namespace Security.Tests.Server
                 .GetMethod("DetectDirectly")!.Invoke(null, new[] { tree, new Daldalio.Adaxes.Directory.Criteria.CriteriaParsing.CriteriaParsingContext(false, false, service) })!;
 
             Assert.Equal(Daldalio.Adaxes.Directory.Criteria.LogicalOperator.Or, criteria["*"].LogicalOperator);
+        }
+    }
+
+    /// <summary>
+    /// The service log (006) in its local SQLite database.
+    /// </summary>
+    [Collection(WebConfigurator.WebConfiguratorStartTests.ComputerName)]
+    public class ServerLogTests
+    {
+        // Log records can be read sorted by result.
+        [Fact]
+        public void SQLiteAccessProvider_ReadsRecordsSortedByResult()
+        {
+            // The host name comes from a Windows call; the cached value stands in for it.
+            var hostName = typeof(AdaxesEnvironment).GetField("currentComputerDnsFullyQualifiedName",
+                System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static)!;
+            hostName.SetValue(null, "host.example");
+            var provider = new Daldalio.Adaxes.Logging.SQLiteAccessProvider();
+            var search = new Daldalio.Adaxes.Logging.SearchParams
+            {
+                Sort = new Daldalio.Adaxes.Logging.AdmSortOptions(
+                    Daldalio.Adaxes.Interop.Adsi.Logging.ADM_SORTPROPERTYNAME_ENUM.ADM_SORTPROPERTYNAME_RESULT,
+                    Daldalio.Adaxes.Interop.Adsi.Logging.ADM_SORTDIRECTION_ENUM.ADM_SORTDIRECTION_ASCENDING),
+            };
+
+            try
+            {
+                Assert.NotNull(provider.GetRecords(search, 0));
+            }
+            finally
+            {
+                hostName.SetValue(null, null);
+            }
         }
     }
 }

@@ -13,8 +13,15 @@ namespace Security.Tests.WebConfigurator
     /// middleware's AdaxesServiceProvider asks Windows for this computer's DNS name (GetComputerNameEx in
     /// kernel32), which this machine does not have, so the start ends there.
     /// </summary>
+    [Collection(ComputerName)]
     public class WebConfiguratorStartTests
     {
+        /// <summary>
+        /// The tests that set this computer's cached DNS name, which this start must find unset, run
+        /// one after another.
+        /// </summary>
+        public const string ComputerName = "Cached computer name";
+
         [Fact]
         public void Configurator_StartReachesTheServiceLocator()
         {
