@@ -498,16 +498,25 @@ namespace Security.Tests.Server
             Assert.StartsWith("<132>", System.Text.Encoding.ASCII.GetString(message.ToSyslogFormat(0, System.Text.Encoding.ASCII)));
         }
 
-        // Web interface reset-MFA settings are stored in the same element as the other actions' ones.
+        // Web interface reset-MFA settings, in a group of actions, are stored and read back in the
+        // schema's namespace as the other actions' ones.
         [Fact]
-        public void ResetMfaWebAction_WritesCustomizationInSchemaElement()
+        public void ResetMfaWebAction_CustomizationInGroupSurvivesSaving()
         {
-            var element = (System.Xml.Serialization.XmlElementAttribute)Attribute.GetCustomAttribute(
-                typeof(Daldalio.Adaxes.Management.WebInterface.Actions.ResetMfaAction).GetProperty("ParametersCustomization")!,
-                typeof(System.Xml.Serialization.XmlElementAttribute))!;
+            var action = new Daldalio.Adaxes.Management.WebInterface.Actions.ResetMfaAction();
+            action.ParametersCustomization.OverrideDefaults = true;
+            var group = Daldalio.Adaxes.Management.WebInterface.Actions.Utils.ActionGroupCollection.Create();
+            group.Actions.Add(action);
+            var settings = new Daldalio.Adaxes.Management.WebInterface.TopLevelElements.ActionsSettings();
+            settings.Groups.Add(group);
 
-            Assert.Equal("parametersCustomization", element?.ElementName);
-            Assert.Equal(Daldalio.Adaxes.Management.AdaxesXml.NamespaceUri, element?.Namespace);
+            string xml = XmlSerializationHelper.SerializeObjectByXmlSerializer(settings);
+            var read = XmlSerializationHelper.DeserializeObjectByXmlSerializer<Daldalio.Adaxes.Management.WebInterface.TopLevelElements.ActionsSettings>(xml);
+
+            Assert.Contains("<parametersCustomization overrideDefaults=\"true\" />", xml);
+
+            var readAction = (Daldalio.Adaxes.Management.WebInterface.Actions.ResetMfaAction)read.Groups.GetItem(0).Actions.GetItem(0);
+            Assert.True(readAction.ParametersCustomization.OverrideDefaults);
         }
 
         // Legacy criteria: all types with a condition, plus users and groups with none of their own.

@@ -37,7 +37,7 @@ namespace Daldalio.Adaxes.Management.WebInterface.Actions.Utils
 		/// Each call builds a fresh holder array, so changes to that array do not reach the
 		/// collection; assigning replaces all actions.
 		/// </summary>
-		[XmlArray("actions", Namespace = "http://daldalio.example/adaxes"), XmlArrayItem("add")]
+		[XmlArray("actions", Namespace = "http://daldalio.com/adaxes"), XmlArrayItem("add")]
 		public ActionHolder[] ActionsInternal
 		{
 			get { return actions.ToActionHolders(); }
