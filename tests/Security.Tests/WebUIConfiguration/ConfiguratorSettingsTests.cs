@@ -9,6 +9,7 @@ namespace Security.Tests.WebUIConfiguration
     /// The configurator's (005, net48) settings code, run under Mono: a small program, compiled with mcs,
     /// loads the configurator's assembly from its output and calls the internal classes by reflection.
     /// </summary>
+    [Collection(ConfiguratorStartTests.Display)]
     public class ConfiguratorSettingsTests
     {
         private const string Prologue = @"

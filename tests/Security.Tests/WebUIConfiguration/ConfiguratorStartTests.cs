@@ -11,8 +11,15 @@ namespace Security.Tests.WebUIConfiguration
     /// window, which stays up with nothing written to stderr (a configuration folder it cannot read, or
     /// an unhandled exception, shows there).
     /// </summary>
+    [Collection(Display)]
     public class ConfiguratorStartTests
     {
+        /// <summary>
+        /// The tests that run a program under xvfb-run run one after another: two at once may pick
+        /// the same free display.
+        /// </summary>
+        public const string Display = "Xvfb display";
+
         [Fact]
         public void Configurator_LoadsItsConfigurationsAndStaysUp()
         {
