@@ -603,6 +603,21 @@ namespace Security.Tests.Server
 
             Assert.Equal(Daldalio.Adaxes.Directory.Criteria.LogicalOperator.Or, criteria["*"].LogicalOperator);
         }
+
+        // A report whose parameter list holds an LDAP filter parameter loads.
+        [Fact]
+        public void ReportParameters_ReadsLdapFilterParameter()
+        {
+            var saved = new Daldalio.Adaxes.Reports.Parameters.ReportParameters
+            {
+                Parameters = new Daldalio.Adaxes.Interop.Adsi.Parameters.IAdmParameter[] { new Daldalio.Adaxes.Reports.Parameters.AdmReportParameterLdapFilter { Name = "filter" } },
+            };
+            var loaded = new Daldalio.Adaxes.Reports.Parameters.ReportParameters();
+
+            loaded.Deserialize(saved.Serialize());
+
+            Assert.IsType<Daldalio.Adaxes.Reports.Parameters.AdmReportParameterLdapFilter>(Assert.Single(loaded.Parameters));
+        }
     }
 
     /// <summary>

@@ -33,6 +33,8 @@ public static class ReportParameterHelper
 				return new AdmReportParameterDirectoryObject();
 			case ADM_PARAMETERTYPE_ENUM.ADM_PARAMETERTYPE_PROPERTYNAME:
 				return new AdmReportParameterPropertyName();
+			case ADM_PARAMETERTYPE_ENUM.ADM_PARAMETERTYPE_LDAPFILTER:
+				return new AdmReportParameterLdapFilter();
 			default:
 				// Any new parameter type has to be added here, or deserializing it will throw.
 				throw new ArgumentOutOfRangeException("type", ParameterStrings.ErrorNotSupportedParameterType);
