@@ -618,6 +618,21 @@ namespace Security.Tests.Server
 
             Assert.IsType<Daldalio.Adaxes.Reports.Parameters.AdmReportParameterLdapFilter>(Assert.Single(loaded.Parameters));
         }
+
+        // An anixis.ppe element that only enables support keeps the built-in port, timeout and retries.
+        [Fact]
+        public void AnixisPpeSettingsElement_OmittedAttributesKeepDefaults()
+        {
+            var element = new AnixisPpeSettingsElement();
+            using (var reader = XmlReader.Create(new StringReader("<anixis.ppe enableSupport=\"true\" />")))
+            {
+                reader.MoveToContent();
+                typeof(System.Configuration.ConfigurationElement).GetMethod("DeserializeElement", BindingFlags.NonPublic | BindingFlags.Instance)!
+                    .Invoke(element, new object[] { reader, false });
+            }
+
+            Assert.Equal((1333, 1000, 2), (element.Port, element.Timeout, element.Retries));
+        }
     }
 
     /// <summary>

@@ -25,7 +25,7 @@ namespace Daldalio.Adaxes.Utils {
         /// Stored as Int32 but narrowed to UInt16 by the consumer, so values must stay within
         /// 0..65535.
         /// </summary>
-        [ConfigurationProperty(AnixisPpeSettingsElement.portPropertyName)]
+        [ConfigurationProperty(AnixisPpeSettingsElement.portPropertyName, DefaultValue = 1333)]
         public Int32 Port {
             get { return (Int32)base[AnixisPpeSettingsElement.portPropertyName]; }
             set { base[AnixisPpeSettingsElement.portPropertyName] = value; }
@@ -35,7 +35,7 @@ namespace Daldalio.Adaxes.Utils {
         /// Passed straight to the native client; the consumer's own fallback of 1000 suggests the
         /// unit is milliseconds.
         /// </summary>
-        [ConfigurationProperty(AnixisPpeSettingsElement.timeoutPropertyName)]
+        [ConfigurationProperty(AnixisPpeSettingsElement.timeoutPropertyName, DefaultValue = 1000)]
         public Int32 Timeout {
             get { return (Int32)base[AnixisPpeSettingsElement.timeoutPropertyName]; }
             set { base[AnixisPpeSettingsElement.timeoutPropertyName] = value; }
@@ -44,7 +44,7 @@ namespace Daldalio.Adaxes.Utils {
         /// <summary>
         /// Also narrowed to UInt16 by the consumer, so it must not exceed 65535.
         /// </summary>
-        [ConfigurationProperty(AnixisPpeSettingsElement.retriesPropertyName)]
+        [ConfigurationProperty(AnixisPpeSettingsElement.retriesPropertyName, DefaultValue = 2)]
         public Int32 Retries {
             get { return (Int32)base[AnixisPpeSettingsElement.retriesPropertyName]; }
             set { base[AnixisPpeSettingsElement.retriesPropertyName] = value; }
