@@ -633,6 +633,25 @@ namespace Security.Tests.Server
 
             Assert.Equal((1333, 1000, 2), (element.Port, element.Timeout, element.Retries));
         }
+
+        // A background credential refresh that fails on a storage read lets a later read start
+        // another refresh.
+        [Fact]
+        public void CredentialManager_FailedRefreshClearsUpdateFlag()
+        {
+            const BindingFlags Private = BindingFlags.NonPublic | BindingFlags.Instance;
+            var manager = new Daldalio.Adaxes.Utils.Security.ExternalDbCredentialManager();
+            var type = typeof(Daldalio.Adaxes.Utils.Security.CredentialManager<string>);
+            type.GetField("initialized", Private)!.SetValue(manager, true);
+            type.GetField("cache", Private)!.SetValue(manager, type.GetMethod("CreateCache", Private)!.Invoke(manager, null));
+            var flag = type.GetField("cacheIsBeingUpdated", Private)!;
+            flag.SetValue(manager, true);
+
+            type.GetMethod("UpdateCacheThreadProc", BindingFlags.NonPublic | BindingFlags.Static)!.Invoke(null, new object[] { manager });
+
+            Assert.False((bool)flag.GetValue(manager)!);
+        }
+
     }
 
     /// <summary>

@@ -456,8 +456,8 @@ internal abstract class CredentialManager<TKey>
 
                 credentialManager.cache = cache;
                 credentialManager.cacheLastUpdated = credentialManager.currentDate.GetNow();
-                // If the refresh throws before this point, the flag stays set and no later read
-                // starts another refresh.
+                // If the refresh throws before this point, the catch below clears the flag, so a
+                // later read starts another refresh.
                 credentialManager.cacheIsBeingUpdated = false;
             }
             
@@ -481,6 +481,10 @@ internal abstract class CredentialManager<TKey>
         }
         catch (Exception e)
         {
+            lock (credentialManager.SyncRoot)
+            {
+                credentialManager.cacheIsBeingUpdated = false;
+            }
             Logger.Log(LogMessagesService.ErrorUpdateCredentialCache, credentialManager.Name, new() { Exception = e } );
         }
     }
