@@ -652,6 +652,19 @@ namespace Security.Tests.Server
             Assert.False((bool)flag.GetValue(manager)!);
         }
 
+        // A stored credential with accented letters reads back unchanged.
+        [Fact]
+        public void CredentialManagerItem_KeepsNonAsciiCharacters()
+        {
+            var blob = Daldalio.Adaxes.Utils.Security.CredentialManagerItem.CredentialToByteArray(
+                new System.Net.NetworkCredential("josé", "pässwörd", "société"));
+
+            var read = new Daldalio.Adaxes.Utils.Security.CredentialManagerItem(
+                new Daldalio.Adaxes.Utils.Security.ReplicableSecureStorageData(blob, Guid.NewGuid())).Credential;
+
+            Assert.Equal(("josé", "société", "pässwörd"), (read.UserName, read.Domain, read.Password));
+        }
+
     }
 
     /// <summary>

@@ -41,11 +41,10 @@ namespace Daldalio.Adaxes.Utils.Security
                 return new[] { (byte)BlobMetadata.Empty };
             }
 
-            // ASCII encoding turns any character outside ASCII into a question mark, so such names
-            // and passwords do not survive the round trip.
-            var userBytes = string.IsNullOrEmpty(credential.UserName) ? Array.Empty<byte>() : Encoding.ASCII.GetBytes(credential.UserName);
-            var domainBytes = string.IsNullOrEmpty(credential.Domain) ? Array.Empty<byte>() : Encoding.ASCII.GetBytes(credential.Domain);
-            var passwordBytes = string.IsNullOrEmpty(credential.Password) ? Array.Empty<byte>() : Encoding.ASCII.GetBytes(credential.Password);
+            // UTF-8 keeps every character, and reads blobs stored in ASCII the same.
+            var userBytes = string.IsNullOrEmpty(credential.UserName) ? Array.Empty<byte>() : Encoding.UTF8.GetBytes(credential.UserName);
+            var domainBytes = string.IsNullOrEmpty(credential.Domain) ? Array.Empty<byte>() : Encoding.UTF8.GetBytes(credential.Domain);
+            var passwordBytes = string.IsNullOrEmpty(credential.Password) ? Array.Empty<byte>() : Encoding.UTF8.GetBytes(credential.Password);
 
             // For example, user "ab", an empty domain and password "xyz" give 1 + 12 + 2 + 0 + 3 =
             // 18 bytes.
@@ -129,7 +128,7 @@ namespace Daldalio.Adaxes.Utils.Security
             position += 4;
             if (userLength > 0)
             {
-                credential.UserName = Encoding.ASCII.GetString(blob, position, userLength);
+                credential.UserName = Encoding.UTF8.GetString(blob, position, userLength);
                 position += userLength;
             }
 
@@ -137,7 +136,7 @@ namespace Daldalio.Adaxes.Utils.Security
             position += 4;
             if (domainLength > 0)
             {
-                credential.Domain = Encoding.ASCII.GetString(blob, position, domainLength);
+                credential.Domain = Encoding.UTF8.GetString(blob, position, domainLength);
                 position += domainLength;
             }
 
@@ -145,7 +144,7 @@ namespace Daldalio.Adaxes.Utils.Security
             position += 4;
             if (passwordLength > 0)
             {
-                credential.Password = Encoding.ASCII.GetString(blob, position, passwordLength);
+                credential.Password = Encoding.UTF8.GetString(blob, position, passwordLength);
             }
 
             return credential;
