@@ -665,6 +665,39 @@ namespace Security.Tests.Server
             Assert.Equal(("josé", "société", "pässwörd"), (read.UserName, read.Domain, read.Password));
         }
 
+        // In update mode the regenerated manager flag stays dirty, so it is written back, also
+        // when the user has no permission for it.
+        [Fact]
+        public void EditDirectoryValuesSession_RegeneratedManagerFlagStaysDirty()
+        {
+            const BindingFlags Private = BindingFlags.NonPublic | BindingFlags.Instance;
+            const string Flag = "adm-ManagerCanUpdateMembershipViaNativeTools";
+            var sessionType = typeof(Daldalio.Adaxes.Directory.EditValues.EditDirectoryValuesSession);
+            Type Nested(string name) => sessionType.GetNestedType(name, BindingFlags.NonPublic)!;
+            object session = RuntimeHelpers.GetUninitializedObject(sessionType);
+            object state = Activator.CreateInstance(Nested("SessionState"))!;
+            sessionType.GetField("state", Private)!.SetValue(session, state);
+            sessionType.GetField("mode", Private)!.SetValue(session, Daldalio.Adaxes.Directory.EditValues.EditDirectoryValuesMode.UpdateObject);
+            object handler = Activator.CreateInstance(Nested("PrimaryManagedByHandler"), session, Activator.CreateInstance(Nested("DefaultPropertyHandler"), session))!;
+            sessionType.GetField("propertyHandler", Private)!.SetValue(session, handler);
+
+            var attribute = (Daldalio.Adaxes.Directory.Schema.AttributeType)RuntimeHelpers.GetUninitializedObject(typeof(Daldalio.Adaxes.Directory.Schema.AttributeType));
+            typeof(Daldalio.Adaxes.Directory.Schema.DirectorySchemaItem).GetField("name", Private)!.SetValue(attribute, Flag);
+            typeof(Daldalio.Adaxes.Directory.Schema.AttributeType).GetField("syntax", Private)!
+                .SetValue(attribute, Daldalio.Adaxes.Directory.Schema.Syntax.GetSyntax(Daldalio.Adaxes.Directory.Schema.SyntaxType.Boolean));
+            object property = Activator.CreateInstance(Nested("PropertyState"), session)!;
+            property.GetType().GetProperty("AttributeType")!.SetValue(property, attribute);
+            property.GetType().GetProperty("NoPermissions")!.SetValue(property, true);
+            object converter = sessionType.GetMethod("GetValueConvertor", Private, new[] { typeof(Daldalio.Adaxes.Directory.Schema.AttributeType) })!.Invoke(session, new object[] { attribute })!;
+            object values = Activator.CreateInstance(Nested("PropertyValuesState"), converter, new object?[] { true }, 0)!;
+            ((System.Collections.IDictionary)state.GetType().GetProperty("Properties")!.GetValue(state)!)[Flag] = property;
+            ((System.Collections.IDictionary)state.GetType().GetProperty("Values")!.GetValue(state)!)[Flag] = values;
+
+            handler.GetType().GetMethod("UpdateDependentValues")!.Invoke(handler, new[] { property,
+                new System.Collections.Generic.Dictionary<string, object?[]?> { [Flag] = new object?[] { false } }, 1 });
+
+            Assert.True((bool)values.GetType().GetProperty("Dirty")!.GetValue(values)!);
+        }
     }
 
     /// <summary>

@@ -2779,6 +2779,8 @@ namespace Daldalio.Adaxes.Directory.EditValues
                 IDictionary<string, object?[]?> generatedValues,
                 int usn)
             {
+                base.UpdateDependentValues(propertyState, generatedValues, usn);
+
                 // Any regenerated value of this flag is forced dirty, so it is always written,
                 // even when generation would otherwise reset the dirty state.
                 if (StringComparer.OrdinalIgnoreCase.Equals(
@@ -2791,8 +2793,6 @@ namespace Daldalio.Adaxes.Directory.EditValues
                 {
                     stateValues.Dirty = true;
                 }
-
-                base.UpdateDependentValues(propertyState, generatedValues, usn);
             }
 
             /// <summary>
