@@ -231,9 +231,8 @@ namespace Daldalio.Adaxes.Web.UI.ValueProcessors
                 }
                 else
                 {
-                    // Without a filter, the raw dictionary is passed, whose values are resource
-                    // keys, not the resolved texts used on the filtered path.
-                    filteredFlagDescriptiors = this.flagDescriptions;
+                    // Without a filter, the resolved descriptions are passed as they are.
+                    filteredFlagDescriptiors = originalFlagDescriptions;
                 }
 
                 FlagSearchEditor editor = new FlagSearchEditor(filteredFlagDescriptiors);
