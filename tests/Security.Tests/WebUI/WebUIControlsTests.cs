@@ -28,6 +28,22 @@ static class Program {
 ";
 
         [Fact]
+        public void ComboBox_ValueSetOnTheServer_IsRenderedInItsInput()
+        {
+            // The input must carry the value, else the next postback sends it back empty.
+            string output = Run(@"
+    var box = new Daldalio.Adaxes.Web.UI.Common.Controls.ComboBox();
+    box.Value = ""First pet"";
+    var text = new StringWriter();
+    // The link after the input reads a site resource, which a plain run does not have.
+    try { box.GetType().GetMethod(""RenderContents"", All).Invoke(box, new object[] { new HtmlTextWriter(text) }); }
+    catch (TargetInvocationException) { }
+    Console.Write(text.ToString().Contains(""value=\""First pet\"""") ? ""rendered"" : text.ToString());
+");
+            Assert.Equal("rendered", output);
+        }
+
+        [Fact]
         public void FlagProcessorWithoutFilter_SearchEditor_GetsTheDescriptionTexts()
         {
             string output = Run(@"

@@ -159,8 +159,8 @@ namespace Daldalio.Adaxes.Web.UI.Common.Controls
 			// if not Editable we need readonly attribute
 			if (!Editable)
 				writer.AddAttribute(HtmlTextWriterAttribute.ReadOnly, "ReadOnly");
-			// No value attribute is rendered, so the client script is expected to fill the text
-			// box from the control's state.
+			// The stored value is rendered, so a postback sends it back unchanged.
+			writer.AddAttribute(HtmlTextWriterAttribute.Value, Value);
 			writer.RenderBeginTag(HtmlTextWriterTag.Input);
 			writer.RenderEndTag(); // TextBox
 
