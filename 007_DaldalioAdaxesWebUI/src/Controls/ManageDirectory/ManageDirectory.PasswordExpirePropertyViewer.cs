@@ -90,14 +90,20 @@ namespace Daldalio.Adaxes.Web.UI.Controls.ManageDirectory
 
             DateTime lastSet = AdsiConvert.ToDateTime(pwdLastSet);
             // maxPwdAge is stored as a negative tick count, so Math.Abs turns it into a positive
-            // span. For example, -36288000000000 gives 42 days.
-            TimeSpan age = new TimeSpan(Math.Abs(AdsLargeInteger.ToInt64(maxPwdAge)));
+            // span. For example, -36288000000000 gives 42 days. The minimum value, which has no
+            // positive counterpart, means the domain policy lets passwords never expire.
+            long maxPwdAgeValue = AdsLargeInteger.ToInt64(maxPwdAge);
+            TimeSpan age = new TimeSpan(maxPwdAgeValue == Int64.MinValue ? 0 : Math.Abs(maxPwdAgeValue));
 
             DateTime expireTime = lastSet.Add(age);
             // Compares against local time, so AdsiConvert.ToDateTime is expected to return local
             // time as well.
             DateTime now = DateTime.Now;
-            if (expireTime > now)
+            if (maxPwdAgeValue == Int64.MinValue)
+            {
+              statusString = ManageDirectoryStrings.NeverExpires;
+            }
+            else if (expireTime > now)
             {
               TimeSpan expireAt = expireTime.Subtract(now);
               // Days is rounded down, so 1 day and 23 hours still counts as 1 and uses the
