@@ -12,6 +12,7 @@ using Daldalio.Adaxes.Web.Common;
 using Daldalio.Adaxes.Web.Common.Controls;
 using Daldalio.Adaxes.Web.Common.Controls.GridView;
 using Daldalio.Adaxes.Web.UI.Resources;
+using Daldalio.Adaxes.Web.Utils;
 
 namespace Daldalio.Adaxes.Web.UI.Reports
 {
@@ -174,6 +175,12 @@ namespace Daldalio.Adaxes.Web.UI.Reports
 				properties = new List<string>();
 				properties.Add(AttributeNames.ObjectGuid);
 				properties.Add(AttributeNames.PrimaryGroupId);
+				// A group's primary-group members may lie outside the base path, anywhere in its
+				// domain, so this pass searches the whole domain of the base path.
+				string domainName = AdsiHelper.GetObjectDomain(baseObjectPath);
+				if (!String.IsNullOrEmpty(domainName))
+					searcher = new DirectoryObjectSearcher(
+						new AdsPath(domainName, Transform.CreateDefaultNamingContext(domainName)), context);
 				searcher.SearchFilter = builder.ToString();
 				searcher.SearchScope = Interop.Adsi.ADS_SCOPEENUM.ADS_SCOPE_SUBTREE;
 				searcher.SetPropertiesToLoad(properties);
