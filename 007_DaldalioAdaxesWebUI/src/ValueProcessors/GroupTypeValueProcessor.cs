@@ -10,8 +10,8 @@ using Daldalio.Adaxes.Web.UI.Search.Controls;
 namespace Daldalio.Adaxes.Web.UI.ValueProcessors
 {
     /// <summary>
-    /// Processes the groupType value. It is edited as plain text, searched by scope and type, and
-    /// viewed as a localized description.
+    /// Processes the groupType value. It is edited in the group type editor, searched by scope and
+    /// type, and viewed as a localized description.
     /// </summary>
     public class GroupTypeValueProcessor : ValueProcessor
     {
@@ -82,9 +82,7 @@ namespace Daldalio.Adaxes.Web.UI.ValueProcessors
         /// the <see cref="IValueEditorAdapter"/>.</returns>
         protected override IValueEditorAdapter CreateEditorAdapter()
         {
-            // Editing falls back to a single-line text box. The meaning of the last argument
-            // depends on TextBoxAdapter.
-            return new TextBoxAdapter("textBox", TextBoxMode.SingleLine, 0);
+            return new GroupTypeEditorAdapter();
         }
 
         /// <summary>
