@@ -202,15 +202,18 @@ namespace Daldalio.Adaxes.Web.Migration.UI.Forms.Wizards.RestoreConfiguration
 
             using (var cursor = new WaitCursor())
             {
-                // Blocks the UI thread, checking once a second, until the service leaves the
-                // stopped, failed or starting state. There is no time limit, so a service that
-                // never starts keeps the wizard waiting.
+                // Blocks the UI thread, checking once a second for at most a minute, until the
+                // service leaves the stopped, failed or starting state. A service that is still not
+                // ready then fails the privileges check below, which reports the error.
+                int secondsLeft = 60;
                 while (
-                    adaxesSrv.Status == ADM_SERVICE_STATUS_ENUM.ADM_SERVICE_STATUS_UNAVAILABLE
+                    secondsLeft-- > 0
+                    &&
+                    (adaxesSrv.Status == ADM_SERVICE_STATUS_ENUM.ADM_SERVICE_STATUS_UNAVAILABLE
                     ||
                     adaxesSrv.Status == ADM_SERVICE_STATUS_ENUM.ADM_SERVICE_STATUS_UNAVAILABLE
                     ||
-                    adaxesSrv.Status == ADM_SERVICE_STATUS_ENUM.ADM_SERVICE_STATUS_INITIALIZING)
+                    adaxesSrv.Status == ADM_SERVICE_STATUS_ENUM.ADM_SERVICE_STATUS_INITIALIZING))
                 {
                     System.Threading.Thread.Sleep(1000);
                 }
