@@ -169,22 +169,21 @@ namespace Daldalio.Adaxes.Web.Migration.UI.Forms.Wizards.RestoreConfiguration
 
                 foreach (var item in map)
                 {
-                    if (i >= maxAvailableWebUICount)
-                    {
-                        newWebInterfaces.Add(null);
-                        break;
-                    }
-
                     // Only checked mappings whose destination portal does not exist yet and must
-                    // be created are listed as new.
+                    // be created are listed as new, and only they count towards the cap.
                     if (item != null &&
                         item.Checked && item.DestinationConfig != null &&
                         item.DestinationConfig.MustBeCreated)
                     {
-                        newWebInterfaces.Add(item.DestinationConfig.DisplayName);
-                    }
+                        if (i >= maxAvailableWebUICount)
+                        {
+                            newWebInterfaces.Add(null);
+                            break;
+                        }
 
-                    i++;
+                        newWebInterfaces.Add(item.DestinationConfig.DisplayName);
+                        i++;
+                    }
                 }
             }
 
