@@ -189,10 +189,9 @@ namespace Daldalio.Adaxes.PowerShellModule.Directory.TypeDescriptors
             container["Enabled"] = new BooleanInvariantSimpleCriteriaItemAdjustment("adm-SearchAttrAccountDisabled");
             container["HomedirRequired"] = new SimpleCriteriaItemAdjustment("adm-SearchAttrHomeDirectoryRequired");
             container["MNSLogonAccount"] = new SimpleCriteriaItemAdjustment("adm-SearchAttrMNSLogonAccount");
-            // PasswordExpired is searched through the never-expires attribute with an inverted
-            // adjustment, the same search attribute that PasswordNeverExpires uses without
-            // inversion.
-            container["PasswordExpired"] = new BooleanInvariantSimpleCriteriaItemAdjustment("adm-SearchAttrPasswordNeverExpires");
+            // PasswordExpired cannot be searched: a password that can expire has not necessarily
+            // expired, so no search attribute stands for it.
+            container["PasswordExpired"] = new ErrorNotSupportCriteriaItemAdjustment("PasswordExpired");
             container["PasswordNeverExpires"] = new SimpleCriteriaItemAdjustment("adm-SearchAttrPasswordNeverExpires");
             container["PasswordNotRequired"] = new SimpleCriteriaItemAdjustment("adm-SearchAttrPasswordNotRequired");
             container["TrustedForDelegation"] = new SimpleCriteriaItemAdjustment("adm-SearchAttrTrustedForDelegation");
