@@ -58,6 +58,7 @@ public class SecurityRoleAssignment : AdaxesConfigurationObject<IAdmRoleAssignme
             var propertyModification = new DirectoryPropertyModificationDto(
                 "adm-TrusteeSid", propertyValue
             );
+            PutModification(propertyModification);
         }
     }
 
