@@ -68,15 +68,15 @@ namespace Daldalio.Adaxes.Web.Infrastructure.AdaxesConfiguration.WebInterface
         public override WebInterfaceConfigurationDtoBase GetConfiguration(
             string[]? elements, bool includeReferencedObjects)
         {
-            // Unlike the other readers, includeReferencedObjects is not copied into the
-            // parameters; it only decides whether parameters are built, so Elements may be null
-            // with it set to true.
+            // Parameters are built only when elements are chosen or referenced objects are asked
+            // for, so Elements may be null with includeReferencedObjects set to true.
             WebInterfaceConfigJsonParams? parameters = null;
             if (elements?.Length > 0 || includeReferencedObjects)
             {
                 parameters = new WebInterfaceConfigJsonParams
                 {
-                    Elements = elements
+                    Elements = elements,
+                    IncludeReferencedObjects = includeReferencedObjects
                 };
             }
 
