@@ -8,6 +8,8 @@ namespace Daldalio.Adaxes.Web.Core.AdaxesConfiguration.PropertyPatterns.Dto;
 /// </summary>
 [JsonDerivedType(typeof(DefaultPropertyPatternItemDto), "DefaultPropertyPatternItemDto")]
 [JsonDerivedType(typeof(UsernamePropertyPatternItemDto), "UsernamePropertyPatternItemDto")]
+[JsonDerivedType(typeof(MailboxDatabasePropertyPatternItemDto), "MailboxDatabasePropertyPatternItemDto")]
+[JsonDerivedType(typeof(MailboxStoragePropertyPatternItemDto), "MailboxStoragePropertyPatternItemDto")]
 public abstract class PropertyPatternItemBaseDto
 {
     /// <summary>
