@@ -32,5 +32,15 @@ namespace Security.Tests.WebCore
 
             Assert.Contains("\"$type\":\"MailboxDatabasePropertyPatternItemDto\"", json);
         }
+
+        [Fact]
+        public void GroupMemberCondition_ReadsBackThroughTheConverter()
+        {
+            string json = JsonConvert.SerializeObject(new WebUISignInGroupMemberCondition("c1", ADM_ISOPERATOR_ENUM.ADM_ISOPERATOR_IS, true, null));
+
+            var condition = JsonConvert.DeserializeObject<WebUISignInCondition>(json, new SignInTargetWebUISelectionConditionConverter());
+
+            Assert.True(Assert.IsType<WebUISignInGroupMemberCondition>(condition).CheckDirectMembersOnly);
+        }
     }
 }
