@@ -42,5 +42,36 @@ namespace Security.Tests.WebCore
 
             Assert.True(Assert.IsType<WebUISignInGroupMemberCondition>(condition).CheckDirectMembersOnly);
         }
+
+        [Fact]
+        public void NormalizeViews_ClassInBothDirectories_KeepsManagedByParametersOfTheDefaultView()
+        {
+            var objectClass = (ObjectClass)RuntimeHelpers.GetUninitializedObject(typeof(ObjectClass));
+            typeof(DirectorySchemaItem).GetField("name", BindingFlags.NonPublic | BindingFlags.Instance)!.SetValue(objectClass, "group");
+            typeof(DirectorySchemaItem).GetField("directoryType", BindingFlags.NonPublic | BindingFlags.Instance)!.SetValue(objectClass, DirectoryTypes.All);
+            var queries = Fake.Of<IDirectorySchemaQueries>((m, _) => new HashSet<string> { "adm-ManagedByList" });
+            var schema = Fake.Of<IServiceDirectorySchema>((m, _) => m.Name == "GetQueries" ? queries : m.Name == "TryGetObjectClass" ? objectClass : null);
+            var item = new DirectoryPropertiesSectionItemDto { Name = "adm-ManagedByList", Parameters = new DirectoryPropertiesSectionItemDnParamsDto() };
+            DirectoryObjectViewDto View(params DirectoryObjectViewSectionDtoBase[] sections) => new() { Default = new() { Sections = sections } };
+            var settings = new ObjectTypeConfigurationDto
+            {
+                ObjectType = "group",
+                ObjectView = View(new DirectoryPropertiesSectionDto { Items = [item] }),
+                CreateForm = View(), ModifyForm = View(), RenameForm = View(),
+            };
+
+            new Modifier().Run(settings, schema);
+
+            Assert.IsType<DirectoryPropertiesSectionItemManagedByParamsDto>(item.Parameters);
+            Assert.IsType<DirectoryPropertiesSectionItemDnParamsDto>(((DirectoryPropertiesSectionDto)settings.ObjectView.Azure.Sections[0]).Items[0].Parameters);
+        }
+
+        private class Modifier() : NormalizeFormsAndViewsModifierBase(NormalizeFormsAndViewsOptions.SplitPropertiesBasedDirectoryType, null)
+        {
+            protected override IAdaxesService GetAdaxesService() => null!;
+
+            public void Run(ObjectTypeConfigurationDto settings, IServiceDirectorySchema schema) =>
+                ApplyModificationsToObjectType(settings, new ModifyConfigurationContext(schema, NormalizeFormsAndViewsOptions.SplitPropertiesBasedDirectoryType));
+        }
     }
 }

@@ -244,10 +244,11 @@ namespace Daldalio.Adaxes.Web.Core.AdaxesConfiguration.WebInterface.Provider
                         };
                         if (item.Items != null)
                         {
-                            // The filter keeps references to the original items instead of copying
-                            // them.
+                            // Each kept item is copied, so normalizing the variant's parameters
+                            // leaves the Default view's items as they are.
                             newSection.Items = [.. item.Items
-                                .Where(item => IsItemSuitable(item, objectClassProps, directoryType))];
+                                .Where(item => IsItemSuitable(item, objectClassProps, directoryType))
+                                .Select(item => new DirectoryPropertiesSectionItemDto { Name = item.Name, Parameters = item.Parameters })];
                         }
                         // A properties section left with no items after filtering is dropped from
                         // the copy instead of being kept empty.
