@@ -4,6 +4,7 @@ using System.Threading;
 using System.Threading.Tasks;
 using Daldalio.Adaxes.Utils.Mime;
 using Daldalio.Adaxes.Web.Core.AdaxesConfiguration.WebUI;
+using Daldalio.Adaxes.Web.Core.Common.Settings;
 using Daldalio.Adaxes.Web.Core.Directory;
 using Daldalio.Adaxes.Web.Core.ListView.Filter;
 using Daldalio.Adaxes.Web.Core.Utils;
@@ -16,7 +17,8 @@ namespace Security.Tests.WebCore
 {
     /// <summary>
     /// 014's vCard folding, advanced parameters read from JSON, the
-    /// forbidden-ids list view filter and the disposition of published blobs.
+    /// forbidden-ids list view filter, the disposition of published blobs, and the custom
+    /// command restrictor.
     /// </summary>
     public class WebCoreValueTests
     {
@@ -70,5 +72,14 @@ namespace Security.Tests.WebCore
             Assert.Empty(png.FileDownloadName);
             Assert.Equal("b2", svg.FileDownloadName);
         }
+
+        [Fact]
+        public void CustomCommandOperation_AllowedAll_AllowsAnyCommand()
+        {
+            var operation = new ConfigurationRestrictorCustomCommandOperation(true, true);
+
+            Assert.True(operation.IsAllowedFor(Guid.NewGuid()));
+        }
+
     }
 }

@@ -17,11 +17,11 @@ public class ConfigurationRestrictorCustomCommandOperation : ConfigurationRestri
     }
 
     /// <summary>
-    /// Consults only the explicit id list, not allowedAll.
+    /// allowedAll admits every command; otherwise only the explicit id list is consulted.
     /// </summary>
     public bool IsAllowedFor(Guid customCommandId)
     {
-        return allowedCustomCommandsId.Contains(customCommandId);
+        return allowedAll || allowedCustomCommandsId.Contains(customCommandId);
     }
 
     public Guid[]? GetAllowedCustomCommands()
