@@ -6,6 +6,7 @@ using Daldalio.Adaxes.Utils.Mime;
 using Daldalio.Adaxes.Web.Core.AdaxesConfiguration.WebUI;
 using Daldalio.Adaxes.Web.Core.Common.Settings;
 using Daldalio.Adaxes.Web.Core.Directory;
+using Daldalio.Adaxes.Web.Core.Directory.Exchange.Dto.Properties;
 using Daldalio.Adaxes.Web.Core.ListView.Filter;
 using Daldalio.Adaxes.Web.Core.Utils;
 using Daldalio.Adaxes.Web.Core.Utils.Binary;
@@ -17,8 +18,8 @@ namespace Security.Tests.WebCore
 {
     /// <summary>
     /// 014's vCard folding, advanced parameters read from JSON, the
-    /// forbidden-ids list view filter, the disposition of published blobs, and the custom
-    /// command restrictor.
+    /// forbidden-ids list view filter, the disposition of published blobs, the custom command
+    /// restrictor and plain proxy address hashing.
     /// </summary>
     public class WebCoreValueTests
     {
@@ -81,5 +82,14 @@ namespace Security.Tests.WebCore
             Assert.True(operation.IsAllowedFor(Guid.NewGuid()));
         }
 
+        [Fact]
+        public void PlainProxyAddresses_EqualButOfOtherType_HashTheSame()
+        {
+            var smtp = new ExchangePlainProxyAddress { Address = "a@example.com", AddressType = ExchangeEmailAddressType.Smtp };
+            var x400 = new ExchangePlainProxyAddress { Address = "a@example.com", AddressType = ExchangeEmailAddressType.X400 };
+
+            Assert.Equal(smtp, x400);
+            Assert.Equal(smtp.GetHashCode(), x400.GetHashCode());
+        }
     }
 }

@@ -36,9 +36,6 @@ public class ExchangePlainProxyAddress : ExchangeProxyAddress
     {
         int hashCode = 776397253;
         hashCode ^= Primary ? 397 : 0;
-        // AddressType is read from the base and is settable, so two equal instances with different
-        // AddressType values hash differently.
-        hashCode ^= AddressType.GetHashCode();
 
         if (address != null)
         {
