@@ -1,6 +1,6 @@
 using System;
-using System.Diagnostics;
 using System.IO;
+using Security.Tests.WebUIConfiguration;
 using Xunit;
 
 namespace Security.Tests.WebUI
@@ -54,29 +54,13 @@ static class Program {
             try
             {
                 File.WriteAllText(Path.Combine(dir, "Program.cs"), program);
-                Exec("mcs", "-out:Program.exe Program.cs", dir);
-                return Exec("mono", "Program.exe \"" + wizard + "\"", dir);
+                ConfiguratorSettingsTests.Exec("mcs", "-out:Program.exe Program.cs", dir);
+                return ConfiguratorSettingsTests.Exec("mono", "Program.exe \"" + wizard + "\"", dir);
             }
             finally
             {
                 Directory.Delete(dir, true);
             }
-        }
-
-        private static string Exec(string file, string arguments, string directory)
-        {
-            var startInfo = new ProcessStartInfo(file, arguments)
-            {
-                WorkingDirectory = directory,
-                RedirectStandardOutput = true,
-                RedirectStandardError = true,
-            };
-            using var process = Process.Start(startInfo)!;
-            var standardError = process.StandardError.ReadToEndAsync();
-            string standardOutput = process.StandardOutput.ReadToEnd();
-            process.WaitForExit();
-            Assert.True(process.ExitCode == 0, standardOutput + standardError.Result);
-            return standardOutput;
         }
     }
 }

@@ -1,6 +1,6 @@
 using System;
-using System.Diagnostics;
 using System.IO;
+using Security.Tests.WebUIConfiguration;
 using Xunit;
 
 namespace Security.Tests.WebUI
@@ -67,30 +67,13 @@ static class Program {
             try
             {
                 File.WriteAllText(Path.Combine(dir, "Program.cs"), Prologue + body + "  }\n}\n");
-                Exec("mcs", "-out:Program.exe -lib:\"" + bin + "\" -r:System.Web -r:System.Web.Extensions -r:Daldalio.Adaxes.Web.UI -r:Daldalio.Adaxes.Web Program.cs", dir, bin);
-                return Exec("mono", "Program.exe", dir, bin);
+                ConfiguratorSettingsTests.Exec("mcs", "-out:Program.exe -lib:\"" + bin + "\" -r:System.Web -r:System.Web.Extensions -r:Daldalio.Adaxes.Web.UI -r:Daldalio.Adaxes.Web Program.cs", dir, bin);
+                return ConfiguratorSettingsTests.Exec("mono", "Program.exe", dir, bin);
             }
             finally
             {
                 Directory.Delete(dir, true);
             }
-        }
-
-        private static string Exec(string file, string arguments, string directory, string bin)
-        {
-            var startInfo = new ProcessStartInfo(file, arguments)
-            {
-                WorkingDirectory = directory,
-                RedirectStandardOutput = true,
-                RedirectStandardError = true,
-            };
-            startInfo.Environment["MONO_PATH"] = bin;
-            using var process = Process.Start(startInfo)!;
-            var standardError = process.StandardError.ReadToEndAsync();
-            string standardOutput = process.StandardOutput.ReadToEnd();
-            process.WaitForExit();
-            Assert.True(process.ExitCode == 0, standardOutput + standardError.Result);
-            return standardOutput;
         }
     }
 }

@@ -166,7 +166,7 @@ static class Program {
             }
         }
 
-        private static string Exec(string file, string arguments, string directory)
+        internal static string Exec(string file, string arguments, string directory, string? monoPath = null)
         {
             var startInfo = new ProcessStartInfo(file, arguments)
             {
@@ -174,6 +174,8 @@ static class Program {
                 RedirectStandardOutput = true,
                 RedirectStandardError = true,
             };
+            if (monoPath != null)
+                startInfo.Environment["MONO_PATH"] = monoPath;
             using var process = Process.Start(startInfo)!;
             var standardError = process.StandardError.ReadToEndAsync();
             string standardOutput = process.StandardOutput.ReadToEnd();
